@@ -1,0 +1,1522 @@
+using Obdanix.Reporting.Composer;
+using Obdanix.Reporting.Consumers;
+using Obdanix.Reporting.Surrogate;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Windows.Media.Media3D;
+using Telerik.Windows.Documents.Flow.Model;
+using Obdanix.MetaPiping.Core;
+
+namespace Obdanix.Reporting
+{
+    public partial class CommonDocumentFiller : BaseDocumentFiller
+    {
+        /// <summary>
+        /// Yields one filled copy of aBlock per item that the placeholder key selects. The sequence
+        /// is lazy, so nothing is read or filled until the caller enumerates it. Result keys yield
+        /// a single null when no solution is loaded, and the stress key can also yield null
+        /// mid-sequence, so callers must skip null entries.
+        /// </summary>
+        private IEnumerable<BlockBase> FillBlocks(BlockBase aBlock, ReportSection aReportSection, PlaceholderParser aPlaceHolder)
+        {
+            BlockBase copyBlock;
+            switch (aReportSection)
+            {
+                case ReportSection.Header:
+                case ReportSection.Footer:
+                    // Header and footer blocks are filled exactly once with no item, whatever the
+                    // placeholder key says.
+                    copyBlock = DuplicateBlock(aBlock);
+                    if (copyBlock == null)
+                        yield break;
+                    FillBlock(copyBlock, null);
+                    yield return copyBlock;
+                    yield break;
+
+                case ReportSection.Content:
+                    break;
+
+                default:
+                    yield break;
+            }
+
+            // The key is compared only after the tokenizer pattern has been stripped from it. A
+            // placeholder that differs only in the stripped part therefore selects the same
+            // branch.
+            var key = Regex.Replace(aPlaceHolder.Key, RepositoryMockConsumer.OrderTokenizer(920), string.Empty);
+            if (key == null)
+                yield break;
+
+            // Only pipe and beam sections produce rows. Any other section type is skipped, and
+            // rows come in name order.
+            if (key == RepositoryMockConsumer.OrderTokenizer(924) || key == RepositoryMockConsumer.OrderTokenizer(948))
+            {
+                var sections = m_TemplateAlgo.Sections.OrderBy(z => z.Name).ToList();
+                foreach (var section in sections)
+                {
+                    if (section is PipeSection pipeSection)
+                    {
+                        copyBlock = DuplicateBlock(aBlock);
+                        if (copyBlock == null)
+                            continue;
+                        FillBlock(copyBlock, pipeSection);
+                        yield return copyBlock;
+                    }
+                    else
+                    {
+                        if (!(section is BeamSection beamSection))
+                            continue;
+                        copyBlock = DuplicateBlock(aBlock);
+                        if (copyBlock == null)
+                            continue;
+                        FillBlock(copyBlock, beamSection);
+                        yield return copyBlock;
+                    }
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(964))
+            {
+                var materials = m_TemplateAlgo.Materials.OrderBy(z => z.Name).ToList();
+                foreach (var material in materials)
+                {
+                    // Materials that the model does not use are left out of the report entirely.
+                    if (!ModelHelper.IsMaterialUsed(m_TemplateAlgo, material.Name, false))
+                        continue;
+                    if (material is RegularMaterial refMat)
+                    {
+                        // The first property key acts as the reference temperature, and its row is
+                        // emitted first. With no properties it is -1, so one row with temperature
+                        // -1 appears and the loop below adds nothing.
+                        var refTemperature = refMat.Properties.Count > 0 ? refMat.Properties.First().Key : -1;
+                        var reportMaterial = new ReportMaterial();
+                        reportMaterial.material = refMat;
+                        reportMaterial.temperature = refTemperature;
+                        copyBlock = DuplicateBlock(aBlock);
+                        if (copyBlock != null)
+                        {
+                            FillBlock(copyBlock, reportMaterial);
+                            yield return copyBlock;
+                        }
+                        foreach (var property in refMat.Properties)
+                        {
+                            // Skipping the reference key stops the first temperature from being
+                            // listed twice.
+                            if (property.Key == refTemperature)
+                                continue;
+                            var reportMaterial1 = new ReportMaterial();
+                            reportMaterial1.material = refMat;
+                            reportMaterial1.temperature = property.Key;
+                            copyBlock = DuplicateBlock(aBlock);
+                            if (copyBlock == null)
+                                continue;
+                            FillBlock(copyBlock, reportMaterial1);
+                            yield return copyBlock;
+                        }
+                        // A trailing row with a null material and temperature -1 closes each
+                        // regular material's group. The FillBlock overload for ReportMaterial has
+                        // to accept this null material.
+                        var reportMaterial2 = new ReportMaterial();
+                        reportMaterial2.material = null;
+                        reportMaterial2.temperature = -1;
+                        copyBlock = DuplicateBlock(aBlock);
+                        // continue here only skips the closing row. The material's other rows have
+                        // already been yielded.
+                        if (copyBlock == null)
+                            continue;
+                        FillBlock(copyBlock, reportMaterial2);
+                        yield return copyBlock;
+                    }
+                    else if (material is HDPEMaterial hdpe)
+                    {
+                        var reportMaterial = new ReportMaterial();
+                        reportMaterial.material = hdpe;
+                        reportMaterial.temperature = hdpe.RefTemperature;
+                        copyBlock = DuplicateBlock(aBlock);
+                        if (copyBlock == null)
+                            continue;
+                        FillBlock(copyBlock, reportMaterial);
+                        yield return copyBlock;
+                    }
+                    else
+                    {
+                        if (!(material is RCCMRxMaterial rccmrx))
+                            continue;
+                        var reportMaterial = new ReportMaterial();
+                        reportMaterial.material = rccmrx;
+                        reportMaterial.temperature = rccmrx.RefTemperature;
+                        copyBlock = DuplicateBlock(aBlock);
+                        if (copyBlock == null)
+                            continue;
+                        FillBlock(copyBlock, reportMaterial);
+                        yield return copyBlock;
+                    }
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(984) || key == RepositoryMockConsumer.OrderTokenizer(988))
+            {
+                var nodes = m_TemplateAlgo.Nodes;
+                foreach (var node in nodes)
+                {
+                    copyBlock = DuplicateBlock(aBlock);
+                    if (copyBlock == null)
+                        continue;
+                    FillBlock(copyBlock, node);
+                    yield return copyBlock;
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(952) || key == RepositoryMockConsumer.OrderTokenizer(992))
+            {
+                var elements = m_TemplateAlgo.Elements;
+                foreach (var element in elements)
+                {
+                    copyBlock = DuplicateBlock(aBlock);
+                    if (copyBlock == null)
+                        continue;
+                    FillBlock(copyBlock, element);
+                    yield return copyBlock;
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(1008))
+            {
+                var elements = new List<Element>();
+                foreach (var element in m_TemplateAlgo.Elements)
+                {
+                    // Only elements with a non-zero local X direction are listed. An all-zero XDir
+                    // counts as no orientation set.
+                    if (element.XDir.X != 0.0 || element.XDir.Y != 0.0 || element.XDir.Z != 0.0)
+                        elements.Add(element);
+                }
+                foreach (var element in elements)
+                {
+                    copyBlock = DuplicateBlock(aBlock);
+                    if (copyBlock == null)
+                        continue;
+                    FillBlock(copyBlock, element);
+                    yield return copyBlock;
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(1012))
+            {
+                var dLCSs = m_TemplateAlgo.DLCSs;
+                foreach (var dLCS in dLCSs)
+                {
+                    copyBlock = DuplicateBlock(aBlock);
+                    if (copyBlock == null)
+                        continue;
+                    FillBlock(copyBlock, dLCS);
+                    yield return copyBlock;
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(928))
+            {
+                var lumpedMasses = m_TemplateAlgo.LumpedMasses;
+                foreach (var lumpedMass in lumpedMasses)
+                {
+                    copyBlock = DuplicateBlock(aBlock);
+                    if (copyBlock == null)
+                        continue;
+                    FillBlock(copyBlock, lumpedMass);
+                    yield return copyBlock;
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(956) || key == RepositoryMockConsumer.OrderTokenizer(1016))
+            {
+                var restraints = m_TemplateAlgo.Restraints;
+                foreach (var restraint in restraints)
+                {
+                    copyBlock = DuplicateBlock(aBlock);
+                    if (copyBlock == null)
+                        continue;
+                    FillBlock(copyBlock, restraint);
+                    yield return copyBlock;
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(1028))
+            {
+                var staticCases = m_TemplateAlgo.StaticCases;
+                foreach (var staticCase in staticCases)
+                {
+                    // Static cases without node loads contribute nothing, but the linked external
+                    // loads below are still emitted.
+                    if (staticCase.NodeLoads == null)
+                        continue;
+                    foreach (var nodeLoad in staticCase.NodeLoads)
+                    {
+                        var reportLoadForceMoment = new ReportLoadForceMoment();
+                        reportLoadForceMoment.loadId = staticCase.Number;
+                        reportLoadForceMoment.loadTitle = staticCase.Title;
+                        reportLoadForceMoment.node = nodeLoad.Key;
+                        reportLoadForceMoment.fx = nodeLoad.Value.Force.X;
+                        reportLoadForceMoment.fy = nodeLoad.Value.Force.Y;
+                        reportLoadForceMoment.fz = nodeLoad.Value.Force.Z;
+                        reportLoadForceMoment.mx = nodeLoad.Value.Moment.X;
+                        reportLoadForceMoment.my = nodeLoad.Value.Moment.Y;
+                        reportLoadForceMoment.mz = nodeLoad.Value.Moment.Z;
+                        reportLoadForceMoment.local = nodeLoad.Value.Local;
+                        var obj = reportLoadForceMoment;
+                        copyBlock = DuplicateBlock(aBlock);
+                        if (copyBlock == null)
+                            continue;
+                        FillBlock(copyBlock, obj);
+                        yield return copyBlock;
+                    }
+                }
+                // When there are no links or no external cases, the sequence ends here and
+                // FillInterpreter is never reached.
+                if (m_TemplateAlgo.Links == null || m_TemplateAlgo.ExternalCases == null || m_TemplateAlgo.Links.Count <= 0 || m_TemplateAlgo.ExternalCases.Count <= 0)
+                    yield break;
+                // num1 and num2 undo the result-unit scaling before converting to MKS. For
+                // example, a multiplier of 1000 turns a raw 2500 into 2.5 before the conversion.
+                var num1 = 1.0 / m_TemplateAlgo.Units.GetUnitMultiplier(UNIT.FORCE_RESULT);
+                var num2 = 1.0 / m_TemplateAlgo.Units.GetUnitMultiplier(UNIT.MOMENT_RESULT);
+                var externalCases = m_TemplateAlgo.ExternalCases;
+                foreach (var externalCase in externalCases)
+                {
+                    var byStudyId = ModelHelper.getLinkedSolutionByStudyID(externalCase.StudyID);
+                    if (byStudyId == null)
+                        continue;
+                    var analysisModel = byStudyId.GetAnalysisModel();
+                    // Reactions come as six values per restrained node of the linked model, in
+                    // RestrainedNodes order.
+                    var reactions = new double[analysisModel.RestrainedNodes.Count * 6];
+                    byStudyId.GetReactions(externalCase.CaseID, -1, ref reactions);
+                    ((IDisposable)byStudyId).Dispose();
+                    foreach (var link in m_TemplateAlgo.Links)
+                    {
+                        if (!(link is NodeLink nodeLink) || nodeLink.StudyID != externalCase.StudyID)
+                            continue;
+                        // Links whose external node is not restrained in the linked model have no
+                        // reaction to transfer and are skipped.
+                        var num3 = analysisModel.RestrainedNodes.IndexOf(nodeLink.ExternalNode);
+                        if (num3 <= -1)
+                            continue;
+                        // The reaction is negated, because the force the linked model's support
+                        // takes is applied to this model in the opposite sense. If restrained
+                        // index num3 is 2, the forces are entries 12..14 and the moments are
+                        // entries 15..17.
+                        var vector = new Vector3D(-reactions[num3 * 6], -reactions[num3 * 6 + 1], -reactions[num3 * 6 + 2]);
+                        var v = new Vector3D(-reactions[num3 * 6 + 3], -reactions[num3 * 6 + 4], -reactions[num3 * 6 + 5]);
+                        var reportLoadForceMoment = new ReportLoadForceMoment();
+                        reportLoadForceMoment.loadId = externalCase.Number;
+                        reportLoadForceMoment.loadTitle = externalCase.Title;
+                        // The load is attached to the first node of the link and is always given
+                        // in global axes.
+                        reportLoadForceMoment.node = nodeLink.NodeList[0];
+                        reportLoadForceMoment.fx = m_TemplateAlgo.Units.ConvertToMKS(UNIT.FORCE, vector.X * num1);
+                        reportLoadForceMoment.fy = m_TemplateAlgo.Units.ConvertToMKS(UNIT.FORCE, vector.Y * num1);
+                        reportLoadForceMoment.fz = m_TemplateAlgo.Units.ConvertToMKS(UNIT.FORCE, vector.Z * num1);
+                        reportLoadForceMoment.mx = m_TemplateAlgo.Units.ConvertToMKS(UNIT.MOMENT, v.X * num2);
+                        reportLoadForceMoment.my = m_TemplateAlgo.Units.ConvertToMKS(UNIT.MOMENT, v.Y * num2);
+                        reportLoadForceMoment.mz = m_TemplateAlgo.Units.ConvertToMKS(UNIT.MOMENT, v.Z * num2);
+                        reportLoadForceMoment.local = false;
+                        var obj = reportLoadForceMoment;
+                        copyBlock = DuplicateBlock(aBlock);
+                        if (copyBlock == null)
+                            continue;
+                        FillBlock(copyBlock, obj);
+                        yield return copyBlock;
+                    }
+                }
+                // This runs only after every row above has been yielded. It is skipped if the
+                // caller stops enumerating early or if the guard above ended the sequence.
+                FillInterpreter();
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(932) || key == RepositoryMockConsumer.OrderTokenizer(968))
+            {
+                var staticCases = m_TemplateAlgo.StaticCases;
+                foreach (var staticCase in staticCases)
+                {
+                    if (staticCase.RestraintMovements == null)
+                        continue;
+                    foreach (var restraintMovement in staticCase.RestraintMovements)
+                    {
+                        var reportLoadMovement = new ReportLoadMovement();
+                        reportLoadMovement.loadId = staticCase.Number;
+                        reportLoadMovement.loadTitle = staticCase.Title;
+                        reportLoadMovement.node = restraintMovement.Key.Node;
+                        reportLoadMovement.dx = restraintMovement.Value.Translation.X;
+                        reportLoadMovement.dy = restraintMovement.Value.Translation.Y;
+                        reportLoadMovement.dz = restraintMovement.Value.Translation.Z;
+                        reportLoadMovement.rx = restraintMovement.Value.Rotation.X;
+                        reportLoadMovement.ry = restraintMovement.Value.Rotation.Y;
+                        reportLoadMovement.rz = restraintMovement.Value.Rotation.Z;
+                        reportLoadMovement.local = restraintMovement.Value.Local;
+                        var obj = reportLoadMovement;
+                        copyBlock = DuplicateBlock(aBlock);
+                        if (copyBlock == null)
+                            continue;
+                        FillBlock(copyBlock, obj);
+                        yield return copyBlock;
+                    }
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(1036) || key == RepositoryMockConsumer.OrderTokenizer(1040))
+            {
+                var staticCases = m_TemplateAlgo.StaticCases;
+                foreach (var staticCase in staticCases)
+                {
+                    // The case-wide default becomes a row with a null element and isDefault true.
+                    // Per-element overrides follow as separate rows.
+                    if (staticCase.DefaultOperatingCondition != null)
+                    {
+                        var reportLoadTemperature1 = new ReportLoadTemperature();
+                        reportLoadTemperature1.loadId = staticCase.Number;
+                        reportLoadTemperature1.loadTitle = staticCase.Title;
+                        reportLoadTemperature1.element = null;
+                        reportLoadTemperature1.isDefault = true;
+                        reportLoadTemperature1.temperature = staticCase.DefaultOperatingCondition.Temperature;
+                        reportLoadTemperature1.pressure = staticCase.DefaultOperatingCondition.Pressure;
+                        var reportLoadTemperature2 = reportLoadTemperature1;
+                        copyBlock = DuplicateBlock(aBlock);
+                        if (copyBlock != null)
+                        {
+                            FillBlock(copyBlock, reportLoadTemperature2);
+                            yield return copyBlock;
+                        }
+                    }
+                    if (staticCase.OperatingConditions == null)
+                        continue;
+                    foreach (var operatingCondition in staticCase.OperatingConditions)
+                    {
+                        var reportLoadTemperature1 = new ReportLoadTemperature();
+                        reportLoadTemperature1.loadId = staticCase.Number;
+                        reportLoadTemperature1.loadTitle = staticCase.Title;
+                        reportLoadTemperature1.element = operatingCondition.Key;
+                        reportLoadTemperature1.isDefault = false;
+                        reportLoadTemperature1.temperature = operatingCondition.Value.Temperature;
+                        reportLoadTemperature1.pressure = operatingCondition.Value.Pressure;
+                        var reportLoadTemperature2 = reportLoadTemperature1;
+                        copyBlock = DuplicateBlock(aBlock);
+                        if (copyBlock == null)
+                            continue;
+                        FillBlock(copyBlock, reportLoadTemperature2);
+                        yield return copyBlock;
+                    }
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(972))
+            {
+                var staticCases = m_TemplateAlgo.StaticCases;
+                foreach (var staticCase in staticCases)
+                {
+                    if (staticCase.DefaultContentDensity != null)
+                    {
+                        var reportLoadDensity1 = new ReportLoadDensity();
+                        reportLoadDensity1.loadId = staticCase.Number;
+                        reportLoadDensity1.loadTitle = staticCase.Title;
+                        reportLoadDensity1.element = null;
+                        reportLoadDensity1.isDefault = true;
+                        reportLoadDensity1.density = staticCase.DefaultContentDensity.Density;
+                        var reportLoadDensity2 = reportLoadDensity1;
+                        copyBlock = DuplicateBlock(aBlock);
+                        if (copyBlock != null)
+                        {
+                            FillBlock(copyBlock, reportLoadDensity2);
+                            yield return copyBlock;
+                        }
+                    }
+                    if (staticCase.ContentDensities == null)
+                        continue;
+                    foreach (var contentDensity in staticCase.ContentDensities)
+                    {
+                        var reportLoadDensity1 = new ReportLoadDensity();
+                        reportLoadDensity1.loadId = staticCase.Number;
+                        reportLoadDensity1.loadTitle = staticCase.Title;
+                        reportLoadDensity1.element = contentDensity.Key;
+                        reportLoadDensity1.isDefault = false;
+                        reportLoadDensity1.density = contentDensity.Value.Density;
+                        var reportLoadDensity2 = reportLoadDensity1;
+                        copyBlock = DuplicateBlock(aBlock);
+                        if (copyBlock == null)
+                            continue;
+                        FillBlock(copyBlock, reportLoadDensity2);
+                        yield return copyBlock;
+                    }
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(1044))
+            {
+                var staticCases = m_TemplateAlgo.StaticCases;
+                foreach (var staticCase in staticCases)
+                {
+                    if (staticCase.Stratifications == null)
+                        continue;
+                    foreach (var stratification in staticCase.Stratifications)
+                    {
+                        var reportLoadStratification = new ReportLoadStratification();
+                        reportLoadStratification.loadId = staticCase.Number;
+                        reportLoadStratification.loadTitle = staticCase.Title;
+                        reportLoadStratification.element = stratification.Key;
+                        reportLoadStratification.stratification = stratification.Value;
+                        var obj = reportLoadStratification;
+                        copyBlock = DuplicateBlock(aBlock);
+                        if (copyBlock == null)
+                            continue;
+                        FillBlock(copyBlock, obj);
+                        yield return copyBlock;
+                    }
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(1048))
+            {
+                var staticCases = m_TemplateAlgo.StaticCases;
+                foreach (var staticCase in staticCases)
+                {
+                    if (staticCase.ColdSprings == null)
+                        continue;
+                    foreach (var coldSpring in staticCase.ColdSprings)
+                    {
+                        var reportLoadColdSpring = new ReportLoadColdSpring();
+                        reportLoadColdSpring.loadId = staticCase.Number;
+                        reportLoadColdSpring.loadTitle = staticCase.Title;
+                        reportLoadColdSpring.element = coldSpring.Key;
+                        reportLoadColdSpring.length = coldSpring.Value.LengthChange;
+                        var obj = reportLoadColdSpring;
+                        copyBlock = DuplicateBlock(aBlock);
+                        if (copyBlock == null)
+                            continue;
+                        FillBlock(copyBlock, obj);
+                        yield return copyBlock;
+                    }
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(1056))
+            {
+                var staticCases = m_TemplateAlgo.StaticCases;
+                foreach (var staticCase in staticCases)
+                {
+                    // Uniform loads are reported as raw components with p fixed at 1, so x, y and
+                    // z already carry the magnitude.
+                    if (staticCase.DefaultDistributedLoad != null && staticCase.DefaultDistributedLoad.Type == DistributedLoadType.UNIFORM)
+                    {
+                        var reportDistributedForce1 = new ReportDistributedForce();
+                        reportDistributedForce1.loadId = staticCase.Number;
+                        reportDistributedForce1.loadTitle = staticCase.Title;
+                        reportDistributedForce1.element = null;
+                        reportDistributedForce1.isDefault = true;
+                        reportDistributedForce1.p = 1.0;
+                        reportDistributedForce1.x = staticCase.DefaultDistributedLoad.Load.X;
+                        reportDistributedForce1.y = staticCase.DefaultDistributedLoad.Load.Y;
+                        reportDistributedForce1.z = staticCase.DefaultDistributedLoad.Load.Z;
+                        reportDistributedForce1.type = staticCase.DefaultDistributedLoad.Type;
+                        var reportDistributedForce2 = reportDistributedForce1;
+                        copyBlock = DuplicateBlock(aBlock);
+                        if (copyBlock != null)
+                        {
+                            FillBlock(copyBlock, reportDistributedForce2);
+                            yield return copyBlock;
+                        }
+                    }
+                    if (staticCase.DistributedLoads == null)
+                        continue;
+                    foreach (var distributedLoad in staticCase.DistributedLoads)
+                    {
+                        if (distributedLoad.Value.Type != DistributedLoadType.UNIFORM)
+                            continue;
+                        var reportDistributedForce1 = new ReportDistributedForce();
+                        reportDistributedForce1.loadId = staticCase.Number;
+                        reportDistributedForce1.loadTitle = staticCase.Title;
+                        reportDistributedForce1.element = distributedLoad.Key;
+                        reportDistributedForce1.isDefault = false;
+                        reportDistributedForce1.p = 1.0;
+                        reportDistributedForce1.x = distributedLoad.Value.Load.X;
+                        reportDistributedForce1.y = distributedLoad.Value.Load.Y;
+                        reportDistributedForce1.z = distributedLoad.Value.Load.Z;
+                        reportDistributedForce1.type = distributedLoad.Value.Type;
+                        var reportDistributedForce2 = reportDistributedForce1;
+                        copyBlock = DuplicateBlock(aBlock);
+                        if (copyBlock == null)
+                            continue;
+                        FillBlock(copyBlock, reportDistributedForce2);
+                        yield return copyBlock;
+                    }
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(1064))
+            {
+                var staticCases = m_TemplateAlgo.StaticCases;
+                foreach (var staticCase in staticCases)
+                {
+                    if (staticCase.DefaultDistributedLoad != null && staticCase.DefaultDistributedLoad.Type == DistributedLoadType.LINEAR)
+                    {
+                        // Linear loads are split into a magnitude p and a unit direction. For
+                        // example, a load of (3, 0, 4) gives p = 5, x = 0.6, y = 0 and z = 0.8. A
+                        // zero-length load gives p = 0 and a zero direction instead of dividing by
+                        // zero.
+                        var num = staticCase.DefaultDistributedLoad.Load.Length;
+                        var reportDistributedForce1 = new ReportDistributedForce();
+                        reportDistributedForce1.loadId = staticCase.Number;
+                        reportDistributedForce1.loadTitle = staticCase.Title;
+                        reportDistributedForce1.element = null;
+                        reportDistributedForce1.isDefault = true;
+                        reportDistributedForce1.p = num;
+                        reportDistributedForce1.x = num == 0.0 ? 0.0 : staticCase.DefaultDistributedLoad.Load.X / num;
+                        reportDistributedForce1.y = num == 0.0 ? 0.0 : staticCase.DefaultDistributedLoad.Load.Y / num;
+                        reportDistributedForce1.z = num == 0.0 ? 0.0 : staticCase.DefaultDistributedLoad.Load.Z / num;
+                        reportDistributedForce1.type = staticCase.DefaultDistributedLoad.Type;
+                        var reportDistributedForce2 = reportDistributedForce1;
+                        copyBlock = DuplicateBlock(aBlock);
+                        if (copyBlock != null)
+                        {
+                            FillBlock(copyBlock, reportDistributedForce2);
+                            yield return copyBlock;
+                        }
+                    }
+                    if (staticCase.DistributedLoads == null)
+                        continue;
+                    foreach (var distributedLoad in staticCase.DistributedLoads)
+                    {
+                        if (distributedLoad.Value.Type != DistributedLoadType.LINEAR)
+                            continue;
+                        var num = distributedLoad.Value.Load.Length;
+                        var reportDistributedForce1 = new ReportDistributedForce();
+                        reportDistributedForce1.loadId = staticCase.Number;
+                        reportDistributedForce1.loadTitle = staticCase.Title;
+                        reportDistributedForce1.element = distributedLoad.Key;
+                        reportDistributedForce1.isDefault = false;
+                        reportDistributedForce1.p = num;
+                        reportDistributedForce1.x = num == 0.0 ? 0.0 : distributedLoad.Value.Load.X / num;
+                        reportDistributedForce1.y = num == 0.0 ? 0.0 : distributedLoad.Value.Load.Y / num;
+                        reportDistributedForce1.z = num == 0.0 ? 0.0 : distributedLoad.Value.Load.Z / num;
+                        reportDistributedForce1.type = distributedLoad.Value.Type;
+                        var reportDistributedForce2 = reportDistributedForce1;
+                        copyBlock = DuplicateBlock(aBlock);
+                        if (copyBlock == null)
+                            continue;
+                        FillBlock(copyBlock, reportDistributedForce2);
+                        yield return copyBlock;
+                    }
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(1068))
+            {
+                var staticCases = m_TemplateAlgo.StaticCases;
+                foreach (var staticCase in staticCases)
+                {
+                    if (staticCase.DefaultDistributedLoad != null && staticCase.DefaultDistributedLoad.Type == DistributedLoadType.PARTIAL)
+                    {
+                        // Partial loads report only the magnitude p and leave the direction fields
+                        // unset.
+                        var num = staticCase.DefaultDistributedLoad.Load.Length;
+                        var reportDistributedForce3 = new ReportDistributedForce();
+                        reportDistributedForce3.loadId = staticCase.Number;
+                        reportDistributedForce3.loadTitle = staticCase.Title;
+                        reportDistributedForce3.element = null;
+                        reportDistributedForce3.isDefault = true;
+                        reportDistributedForce3.p = num;
+                        reportDistributedForce3.type = staticCase.DefaultDistributedLoad.Type;
+                        var reportDistributedForce4 = reportDistributedForce3;
+                        copyBlock = DuplicateBlock(aBlock);
+                        if (copyBlock != null)
+                        {
+                            FillBlock(copyBlock, reportDistributedForce4);
+                            yield return copyBlock;
+                        }
+                    }
+                    if (staticCase.DistributedLoads == null)
+                        continue;
+                    foreach (var distributedLoad in staticCase.DistributedLoads)
+                    {
+                        if (distributedLoad.Value.Type != DistributedLoadType.PARTIAL)
+                            continue;
+                        var num = distributedLoad.Value.Load.Length;
+                        var reportDistributedForce3 = new ReportDistributedForce();
+                        reportDistributedForce3.loadId = staticCase.Number;
+                        reportDistributedForce3.loadTitle = staticCase.Title;
+                        reportDistributedForce3.element = distributedLoad.Key;
+                        reportDistributedForce3.isDefault = false;
+                        reportDistributedForce3.p = num;
+                        reportDistributedForce3.type = distributedLoad.Value.Type;
+                        var reportDistributedForce4 = reportDistributedForce3;
+                        copyBlock = DuplicateBlock(aBlock);
+                        if (copyBlock == null)
+                            continue;
+                        FillBlock(copyBlock, reportDistributedForce4);
+                        yield return copyBlock;
+                    }
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(936))
+            {
+                var staticCases = m_TemplateAlgo.StaticCases;
+                foreach (var staticCase in staticCases)
+                {
+                    if (staticCase.DefaultStaticAcceleration != null)
+                    {
+                        var reportLoadAcceleration1 = new ReportLoadAcceleration();
+                        reportLoadAcceleration1.loadId = staticCase.Number;
+                        reportLoadAcceleration1.loadTitle = staticCase.Title;
+                        reportLoadAcceleration1.element = null;
+                        reportLoadAcceleration1.isDefault = true;
+                        reportLoadAcceleration1.gx = staticCase.DefaultStaticAcceleration.Acceleration.X;
+                        reportLoadAcceleration1.gy = staticCase.DefaultStaticAcceleration.Acceleration.Y;
+                        reportLoadAcceleration1.gz = staticCase.DefaultStaticAcceleration.Acceleration.Z;
+                        var reportLoadAcceleration2 = reportLoadAcceleration1;
+                        copyBlock = DuplicateBlock(aBlock);
+                        if (copyBlock != null)
+                        {
+                            FillBlock(copyBlock, reportLoadAcceleration2);
+                            yield return copyBlock;
+                        }
+                    }
+                    if (staticCase.StaticAccelerations == null)
+                        continue;
+                    foreach (var staticAcceleration in staticCase.StaticAccelerations)
+                    {
+                        var reportLoadAcceleration1 = new ReportLoadAcceleration();
+                        reportLoadAcceleration1.loadId = staticCase.Number;
+                        reportLoadAcceleration1.loadTitle = staticCase.Title;
+                        reportLoadAcceleration1.element = staticAcceleration.Key;
+                        reportLoadAcceleration1.isDefault = false;
+                        reportLoadAcceleration1.gx = staticAcceleration.Value.Acceleration.X;
+                        reportLoadAcceleration1.gy = staticAcceleration.Value.Acceleration.Y;
+                        reportLoadAcceleration1.gz = staticAcceleration.Value.Acceleration.Z;
+                        var reportLoadAcceleration2 = reportLoadAcceleration1;
+                        copyBlock = DuplicateBlock(aBlock);
+                        if (copyBlock == null)
+                            continue;
+                        FillBlock(copyBlock, reportLoadAcceleration2);
+                        yield return copyBlock;
+                    }
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(1076))
+            {
+                var thermalCases = m_TemplateAlgo.ThermalCases;
+                foreach (var thermalCase in thermalCases)
+                {
+                    if (thermalCase.DefaultTransient != null)
+                    {
+                        var reportLoadTransient1 = new ReportLoadTransient();
+                        reportLoadTransient1.loadId = thermalCase.Number;
+                        reportLoadTransient1.loadTitle = thermalCase.Title;
+                        reportLoadTransient1.element = null;
+                        reportLoadTransient1.isDefault = true;
+                        reportLoadTransient1.transientName = thermalCase.DefaultTransient.Label;
+                        var reportLoadTransient2 = reportLoadTransient1;
+                        copyBlock = DuplicateBlock(aBlock);
+                        if (copyBlock != null)
+                        {
+                            FillBlock(copyBlock, reportLoadTransient2);
+                            yield return copyBlock;
+                        }
+                    }
+                    // Unlike the static-case branches, Transients is read without a null check.
+                    foreach (var transient in thermalCase.Transients)
+                    {
+                        var reportLoadTransient1 = new ReportLoadTransient();
+                        reportLoadTransient1.loadId = thermalCase.Number;
+                        reportLoadTransient1.loadTitle = thermalCase.Title;
+                        reportLoadTransient1.element = transient.Key;
+                        reportLoadTransient1.isDefault = false;
+                        reportLoadTransient1.transientName = transient.Value.Label;
+                        var reportLoadTransient2 = reportLoadTransient1;
+                        copyBlock = DuplicateBlock(aBlock);
+                        if (copyBlock == null)
+                            continue;
+                        FillBlock(copyBlock, reportLoadTransient2);
+                        yield return copyBlock;
+                    }
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(976))
+            {
+                var loadSets = m_TemplateAlgo.LoadSets;
+                foreach (var loadSet in loadSets)
+                {
+                    copyBlock = DuplicateBlock(aBlock);
+                    if (copyBlock == null)
+                        continue;
+                    FillBlock(copyBlock, loadSet);
+                    yield return copyBlock;
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(1052))
+            {
+                var staticCases = m_TemplateAlgo.StaticCases;
+                foreach (var staticCase in staticCases)
+                {
+                    copyBlock = DuplicateBlock(aBlock);
+                    if (copyBlock == null)
+                        continue;
+                    FillBlock(copyBlock, staticCase);
+                    yield return copyBlock;
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(996))
+            {
+                var externalCases = m_TemplateAlgo.ExternalCases;
+                foreach (var externalCase in externalCases)
+                {
+                    copyBlock = DuplicateBlock(aBlock);
+                    if (copyBlock == null)
+                        continue;
+                    FillBlock(copyBlock, externalCase);
+                    yield return copyBlock;
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(1000))
+            {
+                var tHFEvents = m_TemplateAlgo.THFEvents;
+                foreach (var tHFEvent in tHFEvents)
+                {
+                    if (tHFEvent.NodeLoads == null)
+                        continue;
+                    foreach (var nodeLoad in tHFEvent.NodeLoads)
+                    {
+                        var reportDynamicNodeLoad = new ReportDynamicNodeLoad();
+                        reportDynamicNodeLoad.loadTitle = tHFEvent.Title;
+                        reportDynamicNodeLoad.node = nodeLoad.Key;
+                        reportDynamicNodeLoad.load = nodeLoad.Value;
+                        var obj = reportDynamicNodeLoad;
+                        copyBlock = DuplicateBlock(aBlock);
+                        if (copyBlock == null)
+                            continue;
+                        FillBlock(copyBlock, obj);
+                        yield return copyBlock;
+                    }
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(940))
+            {
+                var tHFCases = m_TemplateAlgo.THFCases;
+                foreach (var tHFCase in tHFCases)
+                {
+                    copyBlock = DuplicateBlock(aBlock);
+                    if (copyBlock == null)
+                        continue;
+                    FillBlock(copyBlock, tHFCase);
+                    yield return copyBlock;
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(1020))
+            {
+                var rSpectra = m_TemplateAlgo.RSpectra;
+                foreach (var rSpectrum in rSpectra)
+                {
+                    copyBlock = DuplicateBlock(aBlock);
+                    if (copyBlock == null)
+                        continue;
+                    FillBlock(copyBlock, rSpectrum);
+                    yield return copyBlock;
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(1080))
+            {
+                var rPrimCases = m_TemplateAlgo.RPrimCases;
+                foreach (var rPrimCase in rPrimCases)
+                {
+                    copyBlock = DuplicateBlock(aBlock);
+                    if (copyBlock == null)
+                        continue;
+                    FillBlock(copyBlock, rPrimCase);
+                    yield return copyBlock;
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(1060))
+            {
+                var rSecCases = m_TemplateAlgo.RSecCases;
+                foreach (var rSecCase in rSecCases)
+                {
+                    copyBlock = DuplicateBlock(aBlock);
+                    if (copyBlock == null)
+                        continue;
+                    FillBlock(copyBlock, rSecCase);
+                    yield return copyBlock;
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(1084))
+            {
+                var combiCases = m_TemplateAlgo.CombiCases;
+                foreach (var combiCase in combiCases)
+                {
+                    for (var index = 0; index < combiCase.Cases.Count; index++)
+                    {
+                        var reportLoadCombination = new ReportLoadCombination();
+                        // Each combination gives one row per member case. firstLine marks the row
+                        // where the template can print the combination's own data once.
+                        reportLoadCombination.firstLine = index == 0;
+                        // Multipliers[index] is paired with Cases[index], so both lists must have
+                        // the same length and order.
+                        reportLoadCombination.factorxcase = string.Format(RepositoryMockConsumer.OrderTokenizer(860), combiCase.Multipliers[index], combiCase.Cases[index].Number);
+                        reportLoadCombination.combiCase = combiCase;
+                        var obj = reportLoadCombination;
+                        copyBlock = DuplicateBlock(aBlock);
+                        if (copyBlock == null)
+                            continue;
+                        FillBlock(copyBlock, obj);
+                        yield return copyBlock;
+                    }
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(1088))
+            {
+                var stressCases = m_TemplateAlgo.StressCases;
+                foreach (var stressCase in stressCases)
+                {
+                    copyBlock = DuplicateBlock(aBlock);
+                    if (copyBlock == null)
+                        continue;
+                    FillBlock(copyBlock, stressCase);
+                    yield return copyBlock;
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(1004))
+            {
+                if (_IndexerAlgo == null || m_ServiceAlgo == null)
+                {
+                    // A null is yielded instead of an empty sequence when there is no solution, so
+                    // the caller can tell "no results" apart from "no rows".
+                    yield return null;
+                    yield break;
+                }
+                var placeholder = aPlaceHolder.Deserialize<ResultParams>(0);
+                var stringList = new List<string>();
+                // -99 is the load case used when the placeholder has no parameters. Any value that
+                // GetLoadCaseIndex maps outside listenerAlgo falls back to reporting every load
+                // case.
+                var caseIndex = -99;
+                var num3 = 0;
+                if (placeholder != null)
+                {
+                    stringList = placeholder.Layers;
+                    caseIndex = placeholder.LoadCase;
+                    num3 = placeholder.NMax;
+                }
+                var loadCaseIndex1 = GetLoadCaseIndex(caseIndex);
+                var intList1 = new List<int>();
+                if (loadCaseIndex1 > -1 && loadCaseIndex1 < listenerAlgo.Count)
+                    intList1.Add(loadCaseIndex1);
+                else
+                {
+                    for (var index = 0; index < listenerAlgo.Count; ++index)
+                        intList1.Add(index);
+                }
+                var dictionary1 = new SortedList<double, ReportDisplacement>(new ResolverValComp());
+                var count1 = m_ServiceAlgo.Nodes.Count;
+                var index3 = -1;
+                foreach (var num5 in intList1)
+                {
+                    var num6 = -1;
+                    if (num5 != -1)
+                        num6 = listenerAlgo[num5].Id;
+                    var caseid = num6;
+                    var empty = new double[count1 * 6];
+                    // Load case indices below the frequency count are modal cases. For those, the
+                    // mode shape is read instead of displacements.
+                    if (num5 < _IndexerAlgo.GetFrequencies().Count)
+                        _IndexerAlgo.GetModeShape(caseid, ref empty);
+                    else
+                        _IndexerAlgo.GetDisplacements(caseid, index3, ref empty);
+                    var index4 = 0;
+                    for (var index5 = 0; index5 < count1; ++index5)
+                    {
+                        var restrainedNode = m_ServiceAlgo.Nodes[index5];
+                        // An empty layer list keeps every node. Otherwise a node is kept if any
+                        // element attached to it lies on a listed layer.
+                        var flag = stringList.Count == 0;
+                        if (!flag)
+                        {
+                            foreach (var element in restrainedNode.Elements)
+                            {
+                                if (stringList.Contains(element.Layer.Name))
+                                {
+                                    flag = true;
+                                    break;
+                                }
+                            }
+                        }
+                        if (flag)
+                        {
+                            var reportDisplacement1 = new ReportDisplacement();
+                            reportDisplacement1.node = restrainedNode;
+                            reportDisplacement1.load = listenerAlgo[num5];
+                            reportDisplacement1.dx = empty[index4];
+                            reportDisplacement1.dy = empty[index4 + 1];
+                            reportDisplacement1.dz = empty[index4 + 2];
+                            reportDisplacement1.rx = empty[index4 + 3];
+                            reportDisplacement1.ry = empty[index4 + 4];
+                            reportDisplacement1.rz = empty[index4 + 5];
+                            var reportDisplacement2 = reportDisplacement1;
+                            // Rows where all six components are exactly zero are dropped, both in
+                            // the direct output and in the NMax ranking.
+                            if (reportDisplacement2.dx != 0.0 || reportDisplacement2.dy != 0.0 || (reportDisplacement2.dz != 0.0 || reportDisplacement2.rx != 0.0) || (reportDisplacement2.ry != 0.0 || reportDisplacement2.rz != 0.0))
+                            {
+                                if (num3 <= 0)
+                                {
+                                    copyBlock = DuplicateBlock(aBlock);
+                                    if (copyBlock != null)
+                                    {
+                                        FillBlock(copyBlock, reportDisplacement2);
+                                        yield return copyBlock;
+                                    }
+                                }
+                                else
+                                {
+                                    // When NMax is set, rows are ranked by the squared translation
+                                    // magnitude. An equal key is nudged up by 1e-6 until it is
+                                    // unique, because SortedList rejects duplicate keys. For
+                                    // example, two nodes both at 4.0 get the keys 4.0 and
+                                    // 4.000001.
+                                    for (var sortKey = Math.Pow(reportDisplacement2.dx, 2.0) + Math.Pow(reportDisplacement2.dy, 2.0) + Math.Pow(reportDisplacement2.dz, 2.0); ; sortKey += 1E-06)
+                                    {
+                                        if (!dictionary1.ContainsKey(sortKey))
+                                        {
+                                            dictionary1.Add(sortKey, reportDisplacement2);
+                                            break;
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                        // The offset advances for every node, including filtered-out ones, so it
+                        // stays aligned with the six-values-per-node buffer.
+                        index4 += 6;
+                    }
+                }
+                if (num3 > 0 && dictionary1.Count > 0)
+                {
+                    // Only the first NMax entries in the order ResolverValComp defines are
+                    // emitted, across all selected load cases together.
+                    for (var index5 = 0; index5 < Math.Min(num3, dictionary1.Count); ++index5)
+                    {
+                        var reportDisplacement = dictionary1.Values[index5];
+                        copyBlock = DuplicateBlock(aBlock);
+                        if (copyBlock == null)
+                            continue;
+                        FillBlock(copyBlock, reportDisplacement);
+                        yield return copyBlock;
+                    }
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(1024))
+            {
+                if (_IndexerAlgo == null || m_ServiceAlgo == null)
+                {
+                    yield return null;
+                    yield break;
+                }
+                var resultParams1 = aPlaceHolder.Deserialize<ResultParams>(0);
+                List<string> stringList1 = new List<string>();
+                int num7 = -99;
+                int num8 = 0;
+                if (resultParams1 != null)
+                {
+                    stringList1 = resultParams1.Layers;
+                    num7 = resultParams1.LoadCase;
+                    num8 = resultParams1.NMax;
+                }
+                var loadCaseIndex2 = GetLoadCaseIndex(num7);
+                var intList3 = new List<int>();
+                if (loadCaseIndex2 > -1 && loadCaseIndex2 < listenerAlgo.Count)
+                    intList3.Add(loadCaseIndex2);
+                else
+                {
+                    for (int index1 = 0; index1 < listenerAlgo.Count; index1++)
+                        intList3.Add(index1);
+                }
+                var dictionary2 = new SortedList<double, ReportForceMoment>(new ResolverValComp());
+                int elementCount2 = m_ServiceAlgo.Elements.Count;
+                int num9 = -1;
+                foreach (int num10 in intList3)
+                {
+                    int num11 = -1;
+                    if (num10 != -1)
+                        num11 = listenerAlgo[num10].Id;
+                    int caseid = num11;
+                    // Modal cases have no element forces, so they produce no rows here.
+                    if (num10 >= _IndexerAlgo.GetFrequencies().Count)
+                    {
+                        // There are twelve values per element: six for the Node1 end, then six for
+                        // the Node2 end.
+                        var empty = new double[elementCount2 * 12];
+                        _IndexerAlgo.GetForces(caseid, num9, ref empty);
+                        int index1 = 0;
+                        for (int index2 = 0; index2 < elementCount2; ++index2)
+                        {
+                            var element = m_ServiceAlgo.Elements[index2];
+                            bool flag = stringList1.Count == 0;
+                            if (!flag)
+                                flag = stringList1.Contains(element.Layer.Name);
+                            if (flag)
+                            {
+                                // One row per end, in the same Node1-then-Node2 order as the
+                                // buffer.
+                                for (int index3 = 0; index3 < 2; ++index3)
+                                {
+                                    var reportForceMoment1 = new ReportForceMoment();
+                                    reportForceMoment1.element = element;
+                                    ReportForceMoment reportForceMoment2 = reportForceMoment1;
+                                    Node node;
+                                    if (index3 != 0)
+                                        node = element.Node2;
+                                    else
+                                        node = element.Node1;
+                                    reportForceMoment2.node = node;
+                                    reportForceMoment1.load = listenerAlgo[num10];
+                                    reportForceMoment1.fx = empty[index1];
+                                    reportForceMoment1.fy = empty[index1 + 1];
+                                    reportForceMoment1.fz = empty[index1 + 2];
+                                    reportForceMoment1.mx = empty[index1 + 3];
+                                    reportForceMoment1.my = empty[index1 + 4];
+                                    reportForceMoment1.mz = empty[index1 + 5];
+                                    var reportForceMoment3 = reportForceMoment1;
+                                    if (reportForceMoment3.fx != 0.0 || reportForceMoment3.fy != 0.0 || (reportForceMoment3.fz != 0.0 || reportForceMoment3.mx != 0.0) || (reportForceMoment3.my != 0.0 || reportForceMoment3.mz != 0.0))
+                                    {
+                                        if (num8 <= 0)
+                                        {
+                                            copyBlock = DuplicateBlock(aBlock);
+                                            if (copyBlock != null)
+                                            {
+                                                FillBlock(copyBlock, reportForceMoment3);
+                                                yield return copyBlock;
+                                            }
+                                        }
+                                        else
+                                        {
+                                            // Forces are ranked by the translation magnitude
+                                            // itself, while displacements and reactions use its
+                                            // square. The order is the same, but the 1e-6 nudge is
+                                            // relatively larger here.
+                                            double sortKey = Math.Pow(Math.Pow(reportForceMoment3.fx, 2.0) + Math.Pow(reportForceMoment3.fy, 2.0) + Math.Pow(reportForceMoment3.fz, 2.0), 0.5);
+                                            for (; dictionary2.ContainsKey(sortKey); sortKey += 1E-06)
+                                            {
+                                            }
+                                            dictionary2.Add(sortKey, reportForceMoment3);
+                                        }
+                                    }
+                                    index1 += 6;
+                                }
+                            }
+                            else
+                                index1 += 12;
+                        }
+                    }
+                }
+                if (num8 > 0 && dictionary2.Count > 0)
+                {
+                    for (var index1 = 0; index1 < Math.Min(num8, dictionary2.Count); ++index1)
+                    {
+                        var reportForceMoment = dictionary2.Values[index1];
+                        copyBlock = DuplicateBlock(aBlock);
+                        if (copyBlock == null)
+                            continue;
+                        FillBlock(copyBlock, reportForceMoment);
+                        yield return copyBlock;
+                    }
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(980))
+            {
+                if (_IndexerAlgo == null || m_ServiceAlgo == null)
+                {
+                    yield return null;
+                    yield break;
+                }
+                var resultParams2 = aPlaceHolder.Deserialize<ResultParams>(0);
+                List<string> stringList2 = new List<string>();
+                int num12 = -99;
+                int num13 = 0;
+                if (resultParams2 != null)
+                {
+                    stringList2 = resultParams2.Layers;
+                    num12 = resultParams2.LoadCase;
+                    num13 = resultParams2.NMax;
+                }
+                var loadCaseIndex3 = GetLoadCaseIndex(num12);
+                var intList5 = new List<int>();
+                if (loadCaseIndex3 > -1 && loadCaseIndex3 < listenerAlgo.Count)
+                    intList5.Add(loadCaseIndex3);
+                else
+                {
+                    for (int index1 = 0; index1 < listenerAlgo.Count; index1++)
+                        intList5.Add(index1);
+                }
+                var dictionary3 = new SortedList<double, ReportReaction>(new ResolverValComp());
+                int nRestraints3 = m_ServiceAlgo.RestrainedNodes.Count;
+                int num14 = -1;
+                foreach (int num15 in intList5)
+                {
+                    int num16 = -1;
+                    if (num15 != -1)
+                        num16 = listenerAlgo[num15].Id;
+                    int caseid = num16;
+                    // Modal cases have no reactions and are skipped.
+                    if (num15 >= _IndexerAlgo.GetFrequencies().Count)
+                    {
+                        // Reactions are read from instanceAlgo.Solution, with six values per
+                        // restrained node in RestrainedNodes order.
+                        var empty = new double[nRestraints3 * 6];
+                        instanceAlgo.Solution.GetReactions(caseid, num14, ref empty);
+                        int index1 = 0;
+                        for (int index2 = 0; index2 < nRestraints3; ++index2)
+                        {
+                            var restrainedNode = m_ServiceAlgo.RestrainedNodes[index2];
+                            // A restraint is kept when any element attached to it lies on a listed
+                            // layer, or when no layers are given.
+                            bool flag = stringList2.Count == 0;
+                            if (!flag)
+                            {
+                                foreach (var element in restrainedNode.Elements)
+                                {
+                                    if (stringList2.Contains(element.Layer.Name))
+                                    {
+                                        flag = true;
+                                        break;
+                                    }
+                                }
+                            }
+                            if (flag)
+                            {
+                                var reportReaction1 = new ReportReaction();
+                                reportReaction1.node = restrainedNode;
+                                reportReaction1.load = listenerAlgo[num15];
+                                reportReaction1.fx = empty[index1];
+                                reportReaction1.fy = empty[index1 + 1];
+                                reportReaction1.fz = empty[index1 + 2];
+                                reportReaction1.mx = empty[index1 + 3];
+                                reportReaction1.my = empty[index1 + 4];
+                                reportReaction1.mz = empty[index1 + 5];
+                                var reportReaction2 = reportReaction1;
+                                if (reportReaction2.fx != 0.0 || reportReaction2.fy != 0.0 || (reportReaction2.fz != 0.0 || reportReaction2.mx != 0.0) || (reportReaction2.my != 0.0 || reportReaction2.mz != 0.0))
+                                {
+                                    if (num13 <= 0)
+                                    {
+                                        copyBlock = DuplicateBlock(aBlock);
+                                        if (copyBlock != null)
+                                        {
+                                            FillBlock(copyBlock, reportReaction2);
+                                            yield return copyBlock;
+                                        }
+                                    }
+                                    else
+                                    {
+                                        double sortKey = Math.Pow(reportReaction2.fx, 2.0) + Math.Pow(reportReaction2.fy, 2.0) + Math.Pow(reportReaction2.fz, 2.0);
+                                        for (; dictionary3.ContainsKey(sortKey); sortKey += 1E-06)
+                                        {
+                                        }
+                                        dictionary3.Add(sortKey, reportReaction2);
+                                    }
+                                }
+                            }
+                            // The offset advances for filtered nodes too, so the next node reads
+                            // its own six values.
+                            index1 += 6;
+                        }
+                    }
+                }
+                if (num13 > 0 && dictionary3.Count > 0)
+                {
+                    for (var index1 = 0; index1 < Math.Min(num13, dictionary3.Count); ++index1)
+                    {
+                        var reportReaction = dictionary3.Values[index1];
+                        copyBlock = DuplicateBlock(aBlock);
+                        if (copyBlock == null)
+                            continue;
+                        FillBlock(copyBlock, reportReaction);
+                        yield return copyBlock;
+                    }
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(960))
+            {
+                if (_IndexerAlgo == null || m_ServiceAlgo == null)
+                {
+                    yield return null;
+                    yield break;
+                }
+                var resultParams3 = aPlaceHolder.Deserialize<ResultParams>(0);
+                List<string> stringList3 = new List<string>();
+                int num17 = -99;
+                int num18 = 0;
+                int num19 = 0;
+                if (resultParams3 != null)
+                {
+                    stringList3 = resultParams3.Layers;
+                    num17 = resultParams3.LoadCase;
+                    num18 = resultParams3.NMax;
+                    num19 = resultParams3.StressIndex;
+                }
+                var loadCaseIndex4 = GetLoadCaseIndex(num17);
+                var intList7 = new List<int>();
+                if (loadCaseIndex4 > -1 && loadCaseIndex4 < listenerAlgo.Count)
+                    intList7.Add(loadCaseIndex4);
+                else
+                {
+                    for (int index1 = 0; index1 < listenerAlgo.Count; index1++)
+                        intList7.Add(index1);
+                }
+                var dictionary4 = new SortedList<double, ReportStress>(new ResolverValComp());
+                int elementCount4 = m_ServiceAlgo.Elements.Count;
+                int num20 = -1;
+                foreach (int num21 in intList7)
+                {
+                    int num22 = -1;
+                    if (num21 != -1)
+                        num22 = listenerAlgo[num21].Id;
+                    int caseid = num22;
+                    if (num21 >= _IndexerAlgo.GetFrequencies().Count)
+                    {
+                        List<string> stringIdList = instanceAlgo.Solution.GetStressIDList(caseid);
+                        int count2 = stringIdList.Count;
+                        // Load cases that define no stress components produce no rows.
+                        if (count2 != 0)
+                        {
+                            List<UNIT> stressUnitList = instanceAlgo.Solution.GetStressUnitList(caseid);
+                            var numArray = new double[count2];
+                            // Each stress component has its own unit. Its multiplier is taken once
+                            // per case and divided out below.
+                            for (int index0 = 0; index0 < count2; ++index0)
+                                numArray[index0] = m_ServiceAlgo.Units.GetUnitMultiplier(stressUnitList[index0]);
+                            // Per element, the buffer holds two consecutive groups of count2
+                            // stresses, one for each end.
+                            var empty = new double[elementCount4 * 2 * count2];
+                            instanceAlgo.Solution.GetAllStresses(caseid, num20, ref empty);
+                            if (empty.Length == 0)
+                            {
+                                // An empty stress buffer yields a null entry and moves on to the
+                                // next load case. The sequence does not end here.
+                                yield return null;
+                                continue;
+                            }
+                            int index1 = 0;
+                            for (int index2 = 0; index2 < elementCount4; ++index2)
+                            {
+                                var element = m_ServiceAlgo.Elements[index2];
+                                bool flag = stringList3.Count == 0;
+                                if (!flag)
+                                    flag = stringList3.Contains(element.Layer.Name);
+                                if (flag)
+                                {
+                                    // The end whose first component is larger is reported. On a
+                                    // tie the second end is used. For example, with count2 = 3 and
+                                    // first components 10 and 12, the group starting at index1 + 3
+                                    // is used.
+                                    var index3 = !(empty[index1] > empty[index1 + count2]) ? index1 + count2 : index1;
+                                    var numArray1 = new double[count2];
+                                    for (int index4 = 0; index4 < count2; ++index4)
+                                        numArray1[index4] = empty[index3 + index4] / numArray[index4];
+                                    double num23 = 0.0;
+                                    // A StressIndex outside 0..count2-1 reports 0 instead of
+                                    // failing.
+                                    if (num19 > -1 && num19 < count2)
+                                        num23 = numArray1[num19];
+                                    var reportStress1 = new ReportStress();
+                                    reportStress1.element = element;
+                                    reportStress1.load = listenerAlgo[num21];
+                                    reportStress1.stress = num23;
+                                    var reportStress2 = reportStress1;
+                                    // Unlike the other results, zero stresses are not filtered
+                                    // out.
+                                    if (num18 <= 0)
+                                    {
+                                        copyBlock = DuplicateBlock(aBlock);
+                                        if (copyBlock != null)
+                                        {
+                                            FillBlock(copyBlock, reportStress2);
+                                            yield return copyBlock;
+                                        }
+                                    }
+                                    else
+                                    {
+                                        // Stresses are ranked by their own signed value, with the
+                                        // same 1e-6 nudge for equal keys.
+                                        double stress = reportStress2.stress;
+                                        for (; dictionary4.ContainsKey(stress); stress += 1E-06)
+                                        {
+                                        }
+                                        dictionary4.Add(stress, reportStress2);
+                                    }
+                                }
+                                // Each element takes 2 * count2 values, whether it was filtered or
+                                // not.
+                                index1 += 2 * count2;
+                            }
+                        }
+                    }
+                }
+                if (num18 > 0 && dictionary4.Count > 0)
+                {
+                    for (var index1 = 0; index1 < Math.Min(num18, dictionary4.Count); ++index1)
+                    {
+                        var reportStress = dictionary4.Values[index1];
+                        copyBlock = DuplicateBlock(aBlock);
+                        if (copyBlock == null)
+                            continue;
+                        FillBlock(copyBlock, reportStress);
+                        yield return copyBlock;
+                    }
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(944))
+            {
+                if (_IndexerAlgo == null || m_ServiceAlgo == null)
+                {
+                    yield return null;
+                    yield break;
+                }
+                // The anchor ratio always reports component 0. There is no layer filter, no NMax
+                // and no load-case selection, and modal cases are included.
+                int index = 0;
+                List<int> intList9 = new List<int>();
+                for (int index1 = 0; index1 < listenerAlgo.Count; ++index1)
+                    intList9.Add(index1);
+                int nRestraints4 = m_ServiceAlgo.Restraints.Count;
+                int num24 = -1;
+                foreach (int current1 in intList9)
+                {
+                    int num25 = -1;
+                    if (current1 != -1)
+                        num25 = listenerAlgo[current1].Id;
+                    int caseid = num25;
+                    // The solution must implement IAnchorSolution, otherwise this cast throws.
+                    var anchorSolution = (IAnchorSolution)instanceAlgo.Solution;
+                    List<string> anchorStressIdList = anchorSolution.GetAnchorStressIDList(caseid);
+                    List<UNIT> anchorStressUnitList = anchorSolution.GetAnchorStressUnitList(caseid);
+                    int count2 = anchorStressIdList.Count;
+                    var numArray1 = new double[count2];
+                    for (int index1 = 0; index1 < count2; ++index1)
+                        numArray1[index1] = m_ServiceAlgo.Units.GetUnitMultiplier(anchorStressUnitList[index1]);
+                    // There are count2 values per restraint, in Restraints order.
+                    var stresses = new double[nRestraints4 * count2];
+                    anchorSolution.GetAnchorStresses(caseid, num24, ref stresses);
+                    // A case with no anchor stresses contributes nothing, and later cases are
+                    // still processed.
+                    if (stresses.Length == 0)
+                        continue;
+                    int offset = 0;
+                    for (int index2 = 0; index2 < nRestraints4; ++index2)
+                    {
+                        var num43 = new double[count2];
+                        for (int index4 = 0; index4 < count2; ++index4)
+                            num43[index4] = stresses[offset + index4] / numArray1[index4];
+                        double num44 = 0.0;
+                        if (index > -1 && index < count2)
+                            num44 = num43[index];
+                        var anchorPlateRatio1 = new ReportAnchorPlateRatio();
+                        anchorPlateRatio1.restraint = m_ServiceAlgo.Restraints[index2];
+                        anchorPlateRatio1.load = listenerAlgo[current1];
+                        anchorPlateRatio1.ratio = num44;
+                        var anchorPlateRatio2 = anchorPlateRatio1;
+                        copyBlock = DuplicateBlock(aBlock);
+                        if (copyBlock != null)
+                        {
+                            FillBlock(copyBlock, anchorPlateRatio2);
+                            yield return copyBlock;
+                        }
+                        offset += count2;
+                    }
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(1032))
+            {
+                if (_IndexerAlgo == null || m_ServiceAlgo == null)
+                {
+                    yield return null;
+                    yield break;
+                }
+                // The joint ratio always reports component 0 for every element end, in every load
+                // case.
+                int num45 = 0;
+                List<int> intList11 = new List<int>();
+                for (int index1 = 0; index1 < listenerAlgo.Count; ++index1)
+                    intList11.Add(index1);
+                int nElements3 = m_ServiceAlgo.Elements.Count;
+                int num46 = -1;
+                foreach (int current2 in intList11)
+                {
+                    int num47 = -1;
+                    if (current2 != -1)
+                        num47 = listenerAlgo[current2].Id;
+                    int caseid = num47;
+                    // The solution must implement IJointSolution, otherwise this cast throws.
+                    var jointSolution = (IJointSolution)instanceAlgo.Solution;
+                    List<string> jointStressIdList = jointSolution.GetJointStressIDList(caseid);
+                    List<UNIT> jointStressUnitList = jointSolution.GetJointStressUnitList(caseid);
+                    int count2 = jointStressIdList.Count;
+                    var numArray1 = new double[count2];
+                    for (int index2 = 0; index2 < count2; ++index2)
+                        numArray1[index2] = m_ServiceAlgo.Units.GetUnitMultiplier(jointStressUnitList[index2]);
+                    // There are two groups of count2 values per element, Node1 end first, then
+                    // Node2 end.
+                    var stresses = new double[nElements3 * 2 * count2];
+                    jointSolution.GetJointStresses(caseid, num46, ref stresses);
+                    if (stresses.Length == 0)
+                        continue;
+                    int offset = 0;
+                    for (int index4 = 0; index4 < nElements3; ++index4)
+                    {
+                        for (int index2 = 0; index2 < 2; ++index2)
+                        {
+                            var num48 = new double[count2];
+                            for (int index3 = 0; index3 < count2; ++index3)
+                                num48[index3] = stresses[offset + index3] / numArray1[index3];
+                            double num49 = 0.0;
+                            if (num45 > -1 && num45 < count2)
+                                num49 = num48[num45];
+                            var jointRatio1 = new ReportJointRatio();
+                            jointRatio1.element = m_ServiceAlgo.Elements[index4];
+                            ReportJointRatio reportJointRatio = jointRatio1;
+                            Node node;
+                            if (index2 != 0)
+                                node = m_ServiceAlgo.Elements[index4].Node2;
+                            else
+                                node = m_ServiceAlgo.Elements[index4].Node1;
+                            reportJointRatio.node = node;
+                            jointRatio1.load = listenerAlgo[current2];
+                            jointRatio1.ratio = num49;
+                            var jointRatio2 = jointRatio1;
+                            copyBlock = DuplicateBlock(aBlock);
+                            if (copyBlock != null)
+                            {
+                                FillBlock(copyBlock, jointRatio2);
+                                yield return copyBlock;
+                            }
+                            offset += count2;
+                        }
+                    }
+                }
+            }
+            else if (key == RepositoryMockConsumer.OrderTokenizer(1072))
+            {
+                if (_IndexerAlgo == null || m_ServiceAlgo == null)
+                {
+                    yield return null;
+                    yield break;
+                }
+                var fileParams = aPlaceHolder.Deserialize<FileParams>(0);
+                // With no parameters or an empty extension, no rows are produced.
+                if (fileParams != null && fileParams.Ext != "")
+                {
+                    var ext = fileParams.Ext;
+                    // An extension given without a leading dot gets the tokenizer prefix added, so
+                    // both spellings select the same files.
+                    if (ext[0] != '.')
+                        ext = RepositoryMockConsumer.OrderTokenizer(1092) + ext;
+                    // Only the first matching file in _InvocationAlgo is used. Directory.GetFiles
+                    // does not promise any order when several files match.
+                    var files = Directory.GetFiles(_InvocationAlgo, RepositoryMockConsumer.OrderTokenizer(1096) + ext);
+                    if (files.Length == 0)
+                        yield break;
+                    var strArray = File.ReadAllLines(files[0]);
+                    var index5 = 0;
+                    // One row per line of the file, including empty lines.
+                    while (index5 < strArray.Length)
+                    {
+                        var str = strArray[index5];
+                        copyBlock = DuplicateBlock(aBlock);
+                        if (copyBlock != null)
+                        {
+                            FillBlock(copyBlock, str);
+                            yield return copyBlock;
+                        }
+                        ++index5;
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+internal interface IBatchConverter
+{
+	IReadOnlyList<ConvertedItem> ConvertAll(IEnumerable<SourceItem> items);
+	/// <summary>
+	/// This overload takes options; the other overload takes none.
+	/// </summary>
+	IReadOnlyList<ConvertedItem> ConvertAll(IEnumerable<SourceItem> items, ConversionOptions options);
+}

@@ -1,0 +1,7 @@
+internal interface IFontProvider
+{
+	/// <summary>
+	/// Looks up font data by a name string.
+	/// </summary>
+	FontData FindFont(string name);
+}

@@ -1,0 +1,20 @@
+namespace ZenviNia.Ifc
+{
+	internal enum IfcAirToAirHeatRecoveryTypeEnum
+	{
+		/// <summary>
+		/// Exchanger kinds occupy 2 through 10, and 0 is also the default value.
+		/// </summary>
+		NOTDEFINED = 0,
+		USERDEFINED = 1,
+		FIXEDPLATECOUNTERFLOWEXCHANGER = 2,
+		FIXEDPLATECROSSFLOWEXCHANGER = 3,
+		FIXEDPLATEPARALLELFLOWEXCHANGER = 4,
+		ROTARYWHEEL = 5,
+		RUNAROUNDCOILLOOP = 6,
+		HEATPIPE = 7,
+		TWINTOWERENTHALPYRECOVERYLOOPS = 8,
+		THERMOSIPHONSEALEDTUBEHEATEXCHANGERS = 9,
+		THERMOSIPHONCOILTYPEHEATEXCHANGERS = 10
+	}
+}

@@ -1,0 +1,92 @@
+using Obdanix.Controls;
+using Obdanix.Lists;
+using Obdanix.MetaPiping.Core;
+using Obdanix.MetaPiping.Specification;
+using Obdanix.SDK;
+using Obdanix.Treeview;
+using System;
+
+namespace Obdanix.MetaPiping.Pages
+{
+    /// <summary>
+    /// Interaction logic for FastenerPropertiesPage.xaml
+    /// </summary>
+    public partial class FastenerPropertiesPage : System.Windows.Controls.Page
+    {
+        /// <summary>
+        /// Fills one combo box according to the key s. Every control starts with the page's
+        /// editable state, though the unit-system box is then always disabled.
+        /// </summary>
+        private void StopCode(ExtendedTreeviewItem i, System.Windows.Controls.ComboBox m, string s
+            , int w)
+        {
+            m.IsEnabled = m_TokenizerInstance;
+            m.Items.Clear();
+
+            if (s == MethodDispatcher.AddEvent(64))
+            {
+                string n = "";
+                foreach (var a in m_BroadcasterInstance)
+                {
+                    m.Items.Add(a.Key);
+
+                    // If no entry's value matches the fastener's type, n stays empty and the box
+                    // shows no selection; with several matches the last key wins.
+                    if (m_ExpressionInstance.fastener.Type == a.Value)
+                    {
+                        n = a.Key;
+                    }
+                }
+
+                m.SelectedItem = n;
+            }
+            else if (s == MethodDispatcher.AddEvent(68))
+            {
+                CommonMethods.OnInitComboBox((int)m_StatusInstance, m, s, w);
+
+                // Every unit system other than METRIC maps to ENGLISH, so the Units object is only
+                // ever built for one of these two.
+                UNITSYSTEM p;
+                if (m_StatusInstance == UNITSYSTEM.METRIC)
+                {
+                    p = UNITSYSTEM.METRIC;
+                }
+                else
+                {
+                    p = UNITSYSTEM.ENGLISH;
+                }
+
+                containerInstance.Units = new Units(p);
+                m.IsEnabled = false;
+            }
+        }
+
+        /// <summary>
+        /// Sets up a check box from the fastener data according to the key s.
+        /// </summary>
+        private void SortCode(ExtendedTreeviewItem i, System.Windows.Controls.CheckBox m, string s
+            , int w)
+        {
+            bool n;
+            m.IsEnabled = m_TokenizerInstance;
+
+            if (s == MethodDispatcher.AddEvent(664))
+            {
+                m.Content = invocationInstance.GetTranslated(MethodDispatcher.AddEvent(1228));
+                // Checked only when all five uncracked values equal their cracked counterparts;
+                // any single difference leaves the box unchecked.
+                n = m_ExpressionInstance.fastener.SUcr == m_ExpressionInstance.fastener.SCr && 
+                    m_ExpressionInstance.fastener.SminUcr == m_ExpressionInstance.fastener.SminCr && 
+                    m_ExpressionInstance.fastener.HminUcr == m_ExpressionInstance.fastener.HminCr && 
+                    m_ExpressionInstance.fastener.CminUcr == m_ExpressionInstance.fastener.CminCr && 
+                    m_ExpressionInstance.fastener.CUcr == m_ExpressionInstance.fastener.CCr;
+                m.IsChecked = n;
+            }
+            else if (s == MethodDispatcher.AddEvent(784))
+            {
+                m.Content = invocationInstance.GetTranslated(MethodDispatcher.AddEvent(1232));
+                m.IsChecked = m_ExpressionInstance.fastener.ConcreteThicknessDependence;
+            }
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using Obdanix.Lists;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Obdanix.MetaPiping.Pages
+{
+    /// <summary>
+    /// Lógica de interacción para SpecificationRibbonPage.xaml
+    /// </summary>
+    public partial class SpecificationRibbonPage : Page
+    {
+    }
+}

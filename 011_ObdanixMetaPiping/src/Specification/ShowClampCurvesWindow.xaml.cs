@@ -1,0 +1,28 @@
+namespace Obdanix.MetaPiping.Specification
+{
+	using System.Windows;
+	using System.Windows.Controls;
+	using Obdanix.MetaPiping.Core;
+	using Obdanix.Helper;
+
+	/// <summary>
+	/// Interaction logic for ShowClampCurvesWindow.xaml
+	/// </summary>
+	public partial class ShowClampCurvesWindow : Window
+	{
+		private Clamp clamp;
+
+		public ShowClampCurvesWindow()
+		{
+			InitializeComponent();
+		}
+
+		private void OKButton_Click(object sender, RoutedEventArgs e)
+		{
+			// The window returns true from ShowDialog only through OK; closing it any other way
+			// returns false.
+			DialogResult = true;
+			Close();
+		}
+	}
+}

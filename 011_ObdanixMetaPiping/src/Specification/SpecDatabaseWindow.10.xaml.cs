@@ -1,0 +1,554 @@
+using Obdanix.Helper;
+using Obdanix.Lists;
+using Obdanix.MetaPiping.Core;
+using Obdanix.Treeview;
+using System.Windows;
+using System.Windows.Controls;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+
+namespace Obdanix.MetaPiping.Specification
+{
+	/// <summary>
+	/// Interaction logic for SpecDatabaseWindow.xaml
+	/// </summary>
+	public partial class SpecDatabaseWindow : Window
+	{
+		[MethodImplAttribute(MethodImplOptions.NoInlining)]
+		void CreateEvent(ExtendedTreeviewItem i, TextBox m, string s, int w)
+		{
+			// Every double.TryParse leaves this at 0 on failure, so unparsable input writes 0
+			// rather than being rejected, except where a round-trip check follows.
+			double value = 0;
+			// Both guards must pass before anything is changed. Either one returning early leaves
+			// the model untouched and the flag unset.
+			if (!MethodDispatcher.DeleteEvent(692))
+				return;
+			if (!_WorkerDispatcher)
+				return;
+			// The flag is set before the null check on s, so it is set even when no entry is
+			// updated.
+			m_ProcessDispatcher = true;
+			if (s == null)
+				return;
+			if (s == MethodDispatcher.AddEvent(1320))
+			{
+				double.TryParse(m.Text, out value);
+				MaterialModel mm = (MaterialModel)i.Tag;
+				mm.MaxTemperature = value;
+			}
+			else if (s == MethodDispatcher.AddEvent(2140))
+			{
+				double.TryParse(m.Text, out value);
+				MaterialModel mm = (MaterialModel)i.Tag;
+				mm.RefTemp = value;
+			}
+			else if (s == MethodDispatcher.AddEvent(2988))
+			{
+				SpecificationPipe pipe = (SpecificationPipe)i.Tag;
+				double.TryParse(m.Text, out value);
+				List<SpecificationPipe> lsp;
+				switch (w)
+				{
+					case 4:     //Mismatch
+						// For non-metric units with the flag on, the text is re-read as an
+						// imperial length. If that read fails, the value becomes 0 instead of
+						// keeping the plain numeric parse.
+						if (m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
+							value = 0;
+						pipe.Mismatch = value;
+						break;
+					case 6:     //LongWeldMismatch
+						if (m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
+							value = 0;
+						pipe.LongWeldMismatch = value;
+						break;
+					case 7:
+						// An edit is applied only when the text matches the parsed value's default
+						// string form; otherwise the method returns without changing anything. For
+						// example, "2.50" parses to 2.5, but "2.5" != "2.50", so that input is
+						// dropped.
+						if (m.Text != value.ToString())
+							return;
+						// A null list means the pipe has no linked specifications, so only this
+						// pipe is set and PostEvent is skipped. Otherwise every pipe in the list
+						// gets the value, and PostEvent runs once afterwards.
+						lsp = PublishEvent(pipe);
+						if (lsp == null)
+						{
+							pipe.TotalMass = value;
+							return;
+						}
+						foreach (SpecificationPipe sp in lsp)
+						{
+							sp.TotalMass = value;
+						}
+						PostEvent();
+						break;
+					case 8:
+						if (m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
+							value = 0;
+						// This runs after the imperial read, so the comparison is against the
+						// converted value, not the number typed.
+						if (m.Text != value.ToString())
+							return;
+						lsp = PublishEvent(pipe);
+						if (lsp == null)
+						{
+							pipe.InsulationThickness = value;
+							return;
+						}
+						foreach (SpecificationPipe sp in lsp)
+						{
+							sp.InsulationThickness = value;
+						}
+						PostEvent();
+						break;
+					case 9:     //Corrosion
+						if (m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
+							value = 0;
+						if (m.Text != value.ToString())
+							return;
+						lsp = PublishEvent(pipe);
+						if (lsp == null)
+						{
+							pipe.Corrosion = value;
+							return;
+						}
+						foreach (SpecificationPipe sp in lsp)
+						{
+							sp.Corrosion = value;
+						}
+						PostEvent();
+						break;
+					case 10: // ErosionThickness
+						if (m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
+							value = 0;
+						if (m.Text != value.ToString())
+							return;
+						lsp = PublishEvent(pipe);
+						if (lsp == null)
+						{
+							pipe.Erosion = value;
+							return;
+						}
+						foreach (SpecificationPipe sp in lsp)
+						{
+							sp.Erosion = value;
+						}
+						PostEvent();
+						break;
+					case 12:
+						if (m.Text != value.ToString())
+							return;
+						lsp = PublishEvent(pipe);
+						if (lsp == null)
+						{
+							pipe.OutOfRoundnessRatio = value;
+							return;
+						}
+						foreach (SpecificationPipe sp in lsp)
+						{
+							sp.OutOfRoundnessRatio = value;
+						}
+						PostEvent();
+						break;
+					case 13:
+						if (m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
+							value = 0;
+						if (m.Text != value.ToString())
+							return;
+						lsp = PublishEvent(pipe);
+						if (lsp == null)
+						{
+							pipe.LinerThickness = value;
+							return;
+						}
+						foreach (SpecificationPipe sp in lsp)
+						{
+							sp.LinerThickness = value;
+						}
+						PostEvent();
+						break;
+					case 14:     //TopCoatThickness
+						if (m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
+							value = 0;
+						if (m.Text != value.ToString())
+							return;
+						lsp = PublishEvent(pipe);
+						if (lsp == null)
+						{
+							pipe.TopCoatThickness = value;
+							return;
+						}
+						foreach (SpecificationPipe sp in lsp)
+						{
+							sp.TopCoatThickness = value;
+						}
+						PostEvent();
+						break;
+					case 15:
+						if (m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
+							value = 0;
+						if (m.Text != value.ToString())
+							return;
+						lsp = PublishEvent(pipe);
+						if (lsp == null)
+						{
+							pipe.SpecialThickness = value;
+							return;
+						}
+						foreach (SpecificationPipe sp in lsp)
+						{
+							sp.SpecialThickness = value;
+						}
+						PostEvent();
+						break;
+					case 16:     //Bend Thickness
+						if (m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
+							value = 0;
+						if (m.Text != value.ToString())
+							return;
+						lsp = PublishEvent(pipe);
+						if (lsp == null)
+						{
+							pipe.BendThickness = value;
+							return;
+						}
+						foreach (SpecificationPipe sp in lsp)
+						{
+							sp.BendThickness = value;
+						}
+						PostEvent();
+						break;
+					case 17:
+						// Empty text is accepted here and stored as -1. Any other text must
+						// round-trip exactly as in the other cases.
+						if (m.Text != value.ToString() && m.Text != "")
+							return;
+						lsp = PublishEvent(pipe);
+						if (lsp == null)
+						{
+							// -1 marks a cleared density. It is distinct from an entered 0.
+							pipe.OperatingDensity = m.Text == "" ? -1 : value;
+							return;
+						}
+						foreach (SpecificationPipe sp in lsp)
+						{
+							sp.OperatingDensity = m.Text == "" ? -1 : value;
+						}
+						PostEvent();
+						break;
+					case 18:       //Test density
+						if (m.Text != value.ToString() && m.Text != "")
+							return;
+						lsp = PublishEvent(pipe);
+						if (lsp == null)
+						{
+							pipe.TestDensity = m.Text == "" ? -1 : value;
+							return;
+						}
+						foreach (SpecificationPipe sp in lsp)
+						{
+							sp.TestDensity = m.Text == "" ? -1 : value;
+						}
+						PostEvent();
+						break;
+					case 19:
+						// The description is stored as typed, with no parsing or propagation to
+						// linked pipes.
+						pipe.Description = m.Text;
+						break;
+					default:
+						break;
+				}
+			}
+			else if (s == MethodDispatcher.AddEvent(2152))
+			{
+				MaterialProperties mp = (MaterialProperties)i.Tag;
+				double.TryParse(m.Text, out value);
+				switch (w)
+				{
+					case 0:
+						mp.TE = value;
+						break;
+					case 1:
+						mp.EH = value;
+						break;
+					case 2:
+						mp.EX = value;
+						break;
+					case 3:
+						mp.SH = value;
+						break;
+					case 4:
+						mp.SY = value;
+						break;
+					case 5:
+						mp.SU = value;
+						break;
+					case 6:
+						mp.SM = value;
+						break;
+					case 7:
+						mp.CR = value;
+						break;
+					case 8:
+						mp.GH = value;
+						break;
+					case 9:
+						mp.E2 = value;
+						break;
+					case 10:
+						mp.CO = value;
+						break;
+					case 11:
+						mp.DI = value;
+						break;
+					default:
+						break;
+				}
+			}
+			else if (s == MethodDispatcher.AddEvent(3016))
+			{
+				BeamSpecificationModel bsm = (BeamSpecificationModel)i.Tag;
+				bsm.Description = m.Text;
+			}
+			else if (s == MethodDispatcher.AddEvent(2316))
+			{
+				WeldingTee wt = (WeldingTee)i.Tag;
+				// The tee length takes the imperial reader only for non-metric units with the flag
+				// on. Otherwise it takes a plain numeric parse.
+				if (m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC)
+				{
+					if (!StrUtils.ReadImperialLength(m.Text, ref value, 1))
+						value = 0;
+				}
+				else
+				{
+					double.TryParse(m.Text, out value);
+				}
+				wt.Length = value;
+			}
+			else if (s == MethodDispatcher.AddEvent(2324))
+			{
+				PipeBranchItem pb = (PipeBranchItem)i.Tag;
+				// The plain parse is done first. For w == 1 it may be replaced by the imperial
+				// read, and mass always uses the plain parse.
+				double.TryParse(m.Text, out value);
+				if (w == 1)
+				{
+					if (m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
+						value = 0;
+					pb.Length = value;
+				}
+				else if (w == 2)
+				{
+					pb.Mass = value;
+				}
+			}
+			else if (s == MethodDispatcher.AddEvent(3056))
+			{
+				Soil soil = (Soil)i.Tag;
+				double.TryParse(m.Text, out value);
+				switch (w)
+				{
+					case 1:
+						// Soil values are entered in display units and stored converted to MKS.
+						// Most other entries in this method store the parsed number unconverted.
+						soil.Kh = _CustomerDispatcher.Units.ConvertToMKS(UNIT.PIPE_STIFFNESS, value);
+						break;
+					case 2:
+						soil.Ku = _CustomerDispatcher.Units.ConvertToMKS(UNIT.PIPE_STIFFNESS, value);
+						break;
+					case 3:
+						soil.Kd = _CustomerDispatcher.Units.ConvertToMKS(UNIT.PIPE_STIFFNESS, value);
+						break;
+					case 4:
+						soil.Ff = _CustomerDispatcher.Units.ConvertToMKS(UNIT.FORCE_PER_LENGTH, value);
+						break;
+					default:
+						break;
+				}
+			}
+			else if (s == MethodDispatcher.AddEvent(3064))
+			{
+				Soil soil = (Soil)i.Tag;
+				double.TryParse(m.Text, out value);
+				switch (w)
+				{
+					case 1:
+						soil.Gh = _CustomerDispatcher.Units.ConvertToMKS(UNIT.PRESSURE, value);
+						break;
+					case 2:
+						soil.Gu = _CustomerDispatcher.Units.ConvertToMKS(UNIT.PRESSURE, value);
+						break;
+					case 3:
+						soil.Gd = _CustomerDispatcher.Units.ConvertToMKS(UNIT.PRESSURE, value);
+						break;
+					case 4:
+						soil.Gf = _CustomerDispatcher.Units.ConvertToMKS(UNIT.PRESSURE, value);
+						break;
+					default:
+						break;
+				}
+			}
+			else if (s == MethodDispatcher.AddEvent(3048))
+			{
+				Soil soil = (Soil)i.Tag;
+				// The same text is parsed twice. Lengths use the double, counts use the int, and
+				// text like "2.5" gives a count of 0.
+				double length;
+				double.TryParse(m.Text, out length);
+				int count;
+				int.TryParse(m.Text, out count);
+				switch (w)
+				{
+					case 1:
+						soil.Lk = _CustomerDispatcher.Units.ConvertToMKS(UNIT.LENGTH, length);
+						break;
+					case 2:
+						soil.Lf = _CustomerDispatcher.Units.ConvertToMKS(UNIT.LENGTH, length);
+						break;
+					case 3:
+						soil.Nk = count;
+						break;
+					case 4:
+						soil.Nf = count;
+						break;
+					default:
+						break;
+				}
+			}
+			else if (s == MethodDispatcher.AddEvent(3072))
+			{
+				Soil soil = (Soil)i.Tag;
+				double.TryParse(m.Text, out value);
+				if (w == 1)
+					soil.Dm = _CustomerDispatcher.Units.ConvertToMKS(UNIT.LENGTH, value);
+				else if (w == 2)
+					soil.Db = _CustomerDispatcher.Units.ConvertToMKS(UNIT.LENGTH, value);
+			}
+			else if (s == MethodDispatcher.AddEvent(1380))
+			{
+				PipeReducerItem pr = (PipeReducerItem)i.Tag;
+				double.TryParse(m.Text, out value);
+				switch (w)
+				{
+					case 1:
+						pr.Length = value;
+						break;
+					case 2:
+						pr.Mass = value;
+						break;
+				}
+			}
+			else if (s == MethodDispatcher.AddEvent(1308))
+			{
+				MaterialModel mm = (MaterialModel)i.Tag;
+				// An empty name falls back to the denomination, so the description is never set to
+				// empty.
+				string name = m.Text != "" ? m.Text : mm.Denomination;
+				// Pipes are matched on the old description, so this loop must run before
+				// mm.Description is overwritten. Otherwise no pipe would match.
+				foreach (SpecificationPipe sp in specificationDispatcher.Pipes)
+				{
+					if (sp.Material == mm.Description)
+						sp.Material = name;
+				}
+				mm.Description = name;
+			}
+			else if (s == MethodDispatcher.AddEvent(3004))
+			{
+				MaterialModel mm = (MaterialModel)i.Tag;
+				int index = (int)i.Tag2;
+				double.TryParse(m.Text, out value);
+				// The points are copied before the removal so the untouched half of the pair can
+				// be read back. index comes from Tag2 and must be within the curve's range.
+				List<KeyValuePair<double, double>> points = new List<KeyValuePair<double, double>>(mm.FatigueCurve);
+				double oldKey = points[index].Key;
+				double oldValue = points[index].Value;
+				// Removing and reinserting at the same index keeps the point's position in the
+				// curve while one half of the pair is replaced.
+				mm.FatigueCurve.RemoveAt(index);
+				switch (w)
+				{
+					case 0:
+						mm.FatigueCurve.Insert(index, new KeyValuePair<double, double>(value, oldValue));
+						break;
+					case 1:
+						mm.FatigueCurve.Insert(index, new KeyValuePair<double, double>(oldKey, value));
+						break;
+				}
+			}
+			else if (s == MethodDispatcher.AddEvent(1364))
+			{
+				PipeBend pl = (PipeBend)i.Tag;
+				double.TryParse(m.Text, out value);
+				switch (w)
+				{
+					case 1:
+						pl.LR = value;
+						break;
+					case 2:
+						pl.SR = value;
+						break;
+					case 3:
+						pl.Mass = value;
+						break;
+				}
+			}
+			else if (s == MethodDispatcher.AddEvent(60))
+			{
+				MaterialModel mm = (MaterialModel)i.Tag;
+				mm.Denomination = m.Text;
+			}
+			else if (s == MethodDispatcher.AddEvent(1352))
+			{
+				PipeModel pm = (PipeModel)i.Tag;
+				switch (w)
+				{
+					case 1:
+						// PN is kept as text. Only the numeric columns are parsed.
+						pm.PN = m.Text;
+						break;
+					case 2:
+						double.TryParse(m.Text, out value);
+						pm.OutsideDiameter = value;
+						break;
+					case 3:
+						double.TryParse(m.Text, out value);
+						pm.Thickness = value;
+						break;
+					case 4:
+						double.TryParse(m.Text, out value);
+						pm.LinearMass = value;
+						break;
+				}
+			}
+			else if (s == MethodDispatcher.AddEvent(3040))
+			{
+				Soil soil = (Soil)i.Tag;
+				soil.Label = m.Text;
+			}
+			else if (s == MethodDispatcher.AddEvent(2156))
+			{
+				double.TryParse(m.Text, out value);
+				MaterialModel mm = (MaterialModel)i.Tag;
+				mm.HDPE_EX = value;
+			}
+			else if (s == MethodDispatcher.AddEvent(1720))
+			{
+				double.TryParse(m.Text, out value);
+				MaterialModel mm = (MaterialModel)i.Tag;
+				mm.RO = value;
+			}
+			else if (s == MethodDispatcher.AddEvent(1724))
+			{
+				double.TryParse(m.Text, out value);
+				MaterialModel mm = (MaterialModel)i.Tag;
+				mm.SG = value;
+			}
+		}
+	}
+}

@@ -1,0 +1,161 @@
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using Newtonsoft.Json;
+using Telerik.Windows.Controls;
+using Telerik.Windows.Controls.Chart;
+using Obdanix.SDK;
+using Obdanix.Treeview;
+using Obdanix.MetaPiping.Core;
+using Obdanix.Helper;
+using Obdanix.Lists;
+
+namespace Obdanix.MetaPiping.Specification
+{
+    /// <summary>
+    /// Interaction logic for SpecDatabaseWindow.xaml
+    /// </summary>
+    public partial class SpecDatabaseWindow : Window
+    {
+        #region Data member
+        private IObdanixApplication messageDispatcher;
+        private PipingLibraryModel m_RegistryDispatcher;
+        private bool _WorkerDispatcher = false;
+        private bool m_ProcessDispatcher = false;
+        #endregion
+
+        #region Events
+        /// <summary>
+        /// Applies a drop-down change to the tree item's tagged entry. s selects the entry kind and
+        /// w selects the edited column; an unmatched s or w leaves the entry unchanged.
+        /// </summary>
+        private void DefineEvent(ExtendedTreeviewItem i, ComboBox m, string s, int w)
+        {
+            if (!MethodDispatcher.DeleteEvent(696))
+                return;
+
+            if (!_WorkerDispatcher)
+                return;
+
+            // Set before any tag is touched, so even the paths that return without recording still
+            // mark the editor as changed.
+            m_ProcessDispatcher = true;
+
+            if (s == MethodDispatcher.AddEvent(2988))
+            {
+                // The cast assumes this branch only ever sees items tagged with a
+                // SpecificationPipe; any other tag throws InvalidCastException.
+                SpecificationPipe tag = (SpecificationPipe)i.Tag;
+                switch (w)
+                {
+                    case 1:
+                        {
+                            tag.PN = (string)m.SelectedItem;
+                            // When ListMapper returns true, the schedule string is kept but the
+                            // dimensions are not looked up again, and the change is recorded only
+                            // if InvokeMapper also returns true.
+                            if (ListMapper())
+                            {
+                                if (InvokeMapper())
+                                    CollectEvent(0);
+                                return;
+                            }
+
+                            // The lookup result is used without a null check, so a DN/PN pair
+                            // missing from the library throws here.
+                            PipeModel t3 = this.m_RegistryDispatcher.GetPipeModelByNameAndSchedule(tag.DN, tag.PN);
+                            // Bend thickness starts out equal to the wall thickness of the newly
+                            // chosen schedule.
+                            tag.BendThickness = t3.Thickness;
+                            tag.Diameter = t3.OutsideDiameter;
+                            tag.Thickness = t3.Thickness;
+                            tag.TotalMass = t3.LinearMass;
+                            tag.Description = tag.DN + MethodDispatcher.AddEvent(448) + tag.PN;
+                            CollectEvent(0);
+                            return;
+                        }
+                    case 2:
+                        tag.Material = (string)m.SelectedItem;
+                        CollectEvent(0);
+                        return;
+                    case 3:
+                        tag.Connection = ConnectionHelper.GetConnectionTypeFromString(messageDispatcher, (string)m.SelectedItem);
+                        CollectEvent(0);
+                        return;
+                    case 4:
+                        return;
+                    case 5:
+                        // Relies on the combo items being listed in the same order as the
+                        // LongWeldType values.
+                        tag.LongWeldType = (LongWeldType)m.SelectedIndex;
+                        CollectEvent(0);
+                        return;
+                    case 11:
+                        {
+                            // When PublishEvent returns a list, the shape goes to every pipe in it
+                            // and is saved through PostEvent. Otherwise only this pipe is set.
+                            IList<SpecificationPipe> specificationPipeList = PublishEvent(tag);
+                            if (specificationPipeList != null)
+                            {
+                                foreach (SpecificationPipe specificationPipe in specificationPipeList)
+                                    specificationPipe.OutOfRoundnessShape = (OvalizationOption)m.SelectedIndex;
+                                this.PostEvent();
+                                return;
+                            }
+                            tag.OutOfRoundnessShape = (OvalizationOption)m.SelectedIndex;
+                            InvokeMapper();
+                            return;
+                        }
+                }
+                return;
+            }
+
+            if (s == MethodDispatcher.AddEvent(1772))
+            {
+                ((MaterialModel)i.Tag).MaterialType = (MaterialType)CommonMethods.TransforComboIndexToMaterialType(m.SelectedIndex);
+                return;
+            }
+
+            if (s == MethodDispatcher.AddEvent(2168))
+            {
+                ((MaterialModel)i.Tag).ThermalExpansionOption = m.SelectedIndex;
+                CollectEvent(0);
+                return;
+            }
+
+            if (s == MethodDispatcher.AddEvent(2160))
+            {
+                ((MaterialModel)i.Tag).HDPE_Spec = HDPEMaterial.SupportedSpecIDs[m.SelectedIndex];
+                CollectEvent(0);
+                return;
+            }
+
+            // Runs for every s value not handled above, including when no branch below matches.
+            ListMapper();
+
+            if (s == MethodDispatcher.AddEvent(2992))
+            {
+                ((MaterialModel)i.Tag).RCCMRx_Spec = CommonMethods.ComboIndexToRCCMRxSpecId(m.SelectedIndex);
+                CollectEvent(0);
+                return;
+            }
+
+            if (s == MethodDispatcher.AddEvent(3016))
+            {
+                BeamSpecificationModel beam = (BeamSpecificationModel)i.Tag;
+                switch (w)
+                {
+                    case 1:
+                        // Beam edits return without calling CollectEvent.
+                        beam.SectionName = (string)m.SelectedItem;
+                        return;
+                    case 2:
+                        beam.MaterialName = (string)m.SelectedItem;
+                        return;
+                }
+            }
+        }
+        #endregion
+    }
+}

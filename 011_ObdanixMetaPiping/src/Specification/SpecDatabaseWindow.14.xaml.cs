@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using Obdanix.Lists;
+using Obdanix.MetaPiping.Core;
+using Obdanix.MetaPiping.Specification.Windows;
+using Obdanix.SDK;
+using Obdanix.Treeview;
+
+namespace Obdanix.MetaPiping.Specification
+{
+    public partial class SpecDatabaseWindow : Window, System.Windows.Markup.IComponentConnector
+    {
+        private string GetSectionProperties(BeamSection section)
+        {
+            string text = "";
+            string dimension;
+            dimension = ModelHelper.GetDimension(section, MethodDispatcher.AddEvent(116));
+            if (dimension != "")
+                text = text + dimension + MethodDispatcher.AddEvent(3316) + Convert.ToString(section.H) + MethodDispatcher.AddEvent(448) + _CustomerDispatcher.Units.GetUnitLabel(UNIT.UNIT_LENGTH) + MethodDispatcher.AddEvent(2520);
+            dimension = ModelHelper.GetDimension(section, MethodDispatcher.AddEvent(120));
+            if (dimension != "")
+                text = text + dimension + MethodDispatcher.AddEvent(3316) + Convert.ToString(section.B) + MethodDispatcher.AddEvent(448) + _CustomerDispatcher.Units.GetUnitLabel(UNIT.UNIT_LENGTH) + MethodDispatcher.AddEvent(2520);
+            dimension = ModelHelper.GetDimension(section, MethodDispatcher.AddEvent(124));
+            if (dimension != "")
+                text = text + dimension + MethodDispatcher.AddEvent(3316) + Convert.ToString(section.Tw) + MethodDispatcher.AddEvent(448) + _CustomerDispatcher.Units.GetUnitLabel(UNIT.UNIT_LENGTH) + MethodDispatcher.AddEvent(2520);
+            dimension = ModelHelper.GetDimension(section, MethodDispatcher.AddEvent(128));
+            if (dimension != "")
+                text = text + dimension + MethodDispatcher.AddEvent(3316) + Convert.ToString(section.Tf) + MethodDispatcher.AddEvent(448) + _CustomerDispatcher.Units.GetUnitLabel(UNIT.UNIT_LENGTH) + MethodDispatcher.AddEvent(2520);
+            text = text + MethodDispatcher.AddEvent(3320) + Convert.ToString(section.A) + MethodDispatcher.AddEvent(448) + _CustomerDispatcher.Units.GetUnitLabel(UNIT.UNIT_AREA) + MethodDispatcher.AddEvent(2520);
+            text = text + MethodDispatcher.AddEvent(3324) + Convert.ToString(section.Ax) + MethodDispatcher.AddEvent(448) + _CustomerDispatcher.Units.GetUnitLabel(UNIT.UNIT_AREA) + MethodDispatcher.AddEvent(2520);
+            text = text + MethodDispatcher.AddEvent(3328) + Convert.ToString(section.Ay) + MethodDispatcher.AddEvent(448) + _CustomerDispatcher.Units.GetUnitLabel(UNIT.UNIT_AREA) + MethodDispatcher.AddEvent(2520);
+            text = text + MethodDispatcher.AddEvent(3332) + Convert.ToString(section.Ix) + MethodDispatcher.AddEvent(448) + _CustomerDispatcher.Units.GetUnitLabel(UNIT.UNIT_INERTIA) + MethodDispatcher.AddEvent(2520);
+            text = text + MethodDispatcher.AddEvent(3336) + Convert.ToString(section.Iy) + MethodDispatcher.AddEvent(448) + _CustomerDispatcher.Units.GetUnitLabel(UNIT.UNIT_INERTIA) + MethodDispatcher.AddEvent(2520);
+            text = text + MethodDispatcher.AddEvent(3340) + Convert.ToString(section.It) + MethodDispatcher.AddEvent(448) + _CustomerDispatcher.Units.GetUnitLabel(UNIT.UNIT_INERTIA) + MethodDispatcher.AddEvent(2520);
+            if (section.Y0 != 0)
+                text = text + MethodDispatcher.AddEvent(3344) + Convert.ToString(section.Y0) + MethodDispatcher.AddEvent(448) + _CustomerDispatcher.Units.GetUnitLabel(UNIT.UNIT_LENGTH) + MethodDispatcher.AddEvent(2520);
+            if (section.X0 != 0)
+                text = text + MethodDispatcher.AddEvent(3348) + Convert.ToString(section.X0) + MethodDispatcher.AddEvent(448) + _CustomerDispatcher.Units.GetUnitLabel(UNIT.UNIT_LENGTH) + MethodDispatcher.AddEvent(2520);
+            if (section.Iw != 0)
+                text = text + MethodDispatcher.AddEvent(3352) + Convert.ToString(section.Iw) + MethodDispatcher.AddEvent(448) + _CustomerDispatcher.Units.GetUnitLabel(UNIT.UNIT_WARPING_CONSTANT) + MethodDispatcher.AddEvent(2520);
+            text = text + MethodDispatcher.AddEvent(3356) + Convert.ToString(section.WT) + MethodDispatcher.AddEvent(448) + _CustomerDispatcher.Units.GetUnitLabel(UNIT.UNIT_SECTION_MODULUS) + MethodDispatcher.AddEvent(2520);
+            text = text + MethodDispatcher.AddEvent(3360) + Convert.ToString(section.Wy) + MethodDispatcher.AddEvent(448) + _CustomerDispatcher.Units.GetUnitLabel(UNIT.UNIT_AREA) + MethodDispatcher.AddEvent(2520) + MethodDispatcher.AddEvent(3364) + Convert.ToString(section.Wx) + MethodDispatcher.AddEvent(448) + _CustomerDispatcher.Units.GetUnitLabel(UNIT.UNIT_AREA) + MethodDispatcher.AddEvent(2520);
+            text = text + MethodDispatcher.AddEvent(3368) + Convert.ToString(section.WEly) + MethodDispatcher.AddEvent(448) + _CustomerDispatcher.Units.GetUnitLabel(UNIT.UNIT_SECTION_MODULUS) + MethodDispatcher.AddEvent(2520);
+            text = text + MethodDispatcher.AddEvent(3372) + Convert.ToString(section.WElx) + MethodDispatcher.AddEvent(448) + _CustomerDispatcher.Units.GetUnitLabel(UNIT.UNIT_SECTION_MODULUS) + MethodDispatcher.AddEvent(2520);
+            text = text + MethodDispatcher.AddEvent(3376) + Convert.ToString(section.WPly) + MethodDispatcher.AddEvent(448) + _CustomerDispatcher.Units.GetUnitLabel(UNIT.UNIT_SECTION_MODULUS) + MethodDispatcher.AddEvent(2520);
+            text = text + MethodDispatcher.AddEvent(3380) + Convert.ToString(section.WPlx) + MethodDispatcher.AddEvent(448) + _CustomerDispatcher.Units.GetUnitLabel(UNIT.UNIT_SECTION_MODULUS) + MethodDispatcher.AddEvent(2520);
+            return text;
+        }
+
+        private void PipeMassButton_Click(Object sender, RoutedEventArgs e)
+        {
+            Button button = sender as Button;
+            if (button == null)
+                return;
+            SpecificationPipe pipe = (SpecificationPipe)button.Tag;
+            PipeMassWindow window = new PipeMassWindow(messageDispatcher, pipe, _CustomerDispatcher, _AuthenticationDispatcher);
+            var result = window.ShowDialog();
+            if (result.Value)
+            {
+                double totalMass = window.GetTotalMass();
+                double insulationThickness = window.GetInsulationThickness();
+                List<SpecificationPipe> pipes = PublishEvent(pipe);
+                if (pipes != null)
+                {
+                    foreach (SpecificationPipe p in pipes)
+                    {
+                        p.TotalMass = totalMass;
+                        p.InsulationThickness = insulationThickness;
+                    }
+                }
+                else
+                {
+                    pipe.TotalMass = totalMass;
+                    pipe.InsulationThickness = insulationThickness;
+                }
+                PostEvent();
+                m_ProcessDispatcher = true;
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        [System.Diagnostics.DebuggerNonUserCode()]
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+        public void InitializeComponent()
+        {
+            if (m_IteratorDispatcher)
+                return;
+            m_IteratorDispatcher = true;
+            Uri resourceLocater = new Uri(MethodDispatcher.AddEvent(3384), System.UriKind.Relative);
+            System.Windows.Application.LoadComponent(this, resourceLocater);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        [System.Diagnostics.DebuggerNonUserCode()]
+        [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
+        {
+            switch (connectionId)
+            {
+                case 1:
+                    this.Tabs = ((System.Windows.Controls.TabControl)(target));
+                    this.Tabs.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(this.TestEvent);
+                    return;
+                case 2:
+                    this.SpecificationsTab = ((System.Windows.Controls.TabItem)(target));
+                    return;
+                case 3:
+                    this.SpecificationTreeView = ((Obdanix.Treeview.ExtendedTreeview)(target));
+                    return;
+                case 5:
+                    this.BeamSpecificationsTab = ((System.Windows.Controls.TabItem)(target));
+                    return;
+                case 6:
+                    this.BeamSpecificationsTreeView = ((Obdanix.Treeview.ExtendedTreeview)(target));
+                    return;
+                case 7:
+                    this.PipingTab = ((System.Windows.Controls.TabItem)(target));
+                    return;
+                case 8:
+                    this.PipingTreeView = ((Obdanix.Treeview.ExtendedTreeview)(target));
+                    return;
+                case 10:
+                    this.SectionTab = ((System.Windows.Controls.TabItem)(target));
+                    return;
+                case 11:
+                    this.SectionTreeView = ((Obdanix.Treeview.ExtendedTreeview)(target));
+                    return;
+                case 13:
+                    this.MaterialTab = ((System.Windows.Controls.TabItem)(target));
+                    return;
+                case 14:
+                    this.MaterialTreeView = ((Obdanix.Treeview.ExtendedTreeview)(target));
+                    return;
+                case 16:
+                    this.SoilTab = ((System.Windows.Controls.TabItem)(target));
+                    return;
+                case 17:
+                    this.SoilTreeView = ((Obdanix.Treeview.ExtendedTreeview)(target));
+                    return;
+                case 18:
+                    this.OKButton = ((System.Windows.Controls.Button)(target));
+                    this.OKButton.Click += new System.Windows.RoutedEventHandler(this.ResolveEvent);
+                    return;
+                case 19:
+                    this.CancelButton = ((System.Windows.Controls.Button)(target));
+                    this.CancelButton.Click += new System.Windows.RoutedEventHandler(this.CallEvent);
+                    return;
+                case 9:
+                    ((System.Windows.Controls.Button)(target)).Click += new System.Windows.RoutedEventHandler(this.AwakeEvent);
+                    return;
+                case 12:
+                    ((System.Windows.Controls.Button)(target)).Click += new System.Windows.RoutedEventHandler(this.WriteEvent);
+                    return;
+                case 15:
+                    ((System.Windows.Controls.Button)(target)).Click += new System.Windows.RoutedEventHandler(this.QueryEvent);
+                    return;
+                case 4:
+                    ((System.Windows.Controls.Button)(target)).Click += new System.Windows.RoutedEventHandler(this.ForgotEvent);
+                    return;
+            }
+            this.m_IteratorDispatcher = true;
+        }
+    }
+}

@@ -1,0 +1,60 @@
+using System.Windows;
+
+namespace Obdanix.MetaPiping.Specification
+{
+    /// <summary>
+    ///     Interaction logic for SpecDatabaseWindow.xaml
+    /// </summary>
+    public partial class SpecDatabaseWindow : Window
+    {
+        #region  ExtenalAccess
+
+        #region Methods
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void CollectEvent(int i = 0)
+        {
+            // The flag stays false for the whole sequence and is set back only at the end, so an
+            // exception in any step leaves it false.
+            _WorkerDispatcher = false;
+            FillEvent(i);
+
+            ListMapper();
+            RegisterEvent(i);
+
+            CompareEvent(i);
+            InvokeMapper();
+
+            // ListMapper runs again here and its result decides whether the remaining steps run,
+            // so its earlier call does not settle this branch.
+            if (!ListMapper())
+            {
+                ListMapper();
+                ViewEvent(i);
+
+                ConcatEvent(i);
+
+                LogoutEvent(i);
+            }
+
+            _WorkerDispatcher = true;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void PostEvent()
+        {
+            _WorkerDispatcher = false;
+            InvokeMapper();
+            // The tree is refreshed only when ListMapper returns false.
+            if (!ListMapper())
+            {
+                SpecificationTreeView.RefreshControls(true);
+            }
+            _WorkerDispatcher = true;
+        }
+
+        #endregion
+
+        #endregion
+    }
+}

@@ -1,0 +1,15 @@
+using Obdanix.MetaPiping.Core;
+
+namespace Obdanix.MetaPiping.Specification
+{
+    /// <summary>
+    /// Groups a specification with the component and material libraries it uses, keyed by its name.
+    /// </summary>
+    public class SpecificationLibraries
+    {
+        public string specificationName;
+        public SpecificationLibraryModel specification;
+        public PipingLibraryModel pipingLibrary;
+        public MaterialLibraryModel materialLibrary;
+    }
+}

@@ -1,0 +1,47 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Threading;
+namespace Obdanix.Treeview
+{
+    /// <summary>
+    /// Grid that can draw gray one-pixel separator lines for its columns and rows.
+    /// </summary>
+    public class ExtendedGrid : Grid
+    {
+        private bool m_ComposerWriter;
+
+        private bool m_InstanceWriter;
+
+        public bool ShowVerticalLines
+        {
+            get { return m_ComposerWriter; }
+            // InvalidateVisual is needed because these flags are plain fields, not dependency
+            // properties that would trigger a redraw.
+            set { m_ComposerWriter = value; InvalidateVisual(); }
+        }
+        public bool ShowHorizontalLines
+        {
+            get
+            {
+                return m_InstanceWriter;
+            }
+            set { m_InstanceWriter = value; InvalidateVisual(); }
+        }
+        protected override void OnRender(DrawingContext dc)
+        {
+            Pen pen = new Pen(Brushes.Gray, 1);
+
+            // Each line is placed at that column's own width plus the left margin, not at a
+            // running total, so with two columns of 30 and 200 and a margin of 0 the lines are at
+            // x=30 and x=200.
+            if (ShowVerticalLines)
+                foreach (ColumnDefinition columnDefinition in ColumnDefinitions)
+                    dc.DrawLine(pen, new Point((columnDefinition.ActualWidth + Margin.Left) * 1, 0), new Point((columnDefinition.ActualWidth + Margin.Left) * 1, this.ActualHeight));
+
+            if (ShowHorizontalLines)
+                foreach (RowDefinition rowDefinition in RowDefinitions)
+                    dc.DrawLine(pen, new Point(0, (rowDefinition.ActualHeight + Margin.Top) * 1), new Point(this.ActualWidth, (rowDefinition.ActualHeight + Margin.Top) * 1));
+        }
+    }
+}

@@ -1,0 +1,61 @@
+using System.Drawing;
+
+namespace Obdanix.MetaPiping.Metal.Properties
+{
+  [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "16.0.0.0")]
+  [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+  internal class Resources
+  {
+    private static global::System.Resources.ResourceManager resourceMan;
+    private static global::System.Globalization.CultureInfo resourceCulture;
+
+    internal Resources()
+    {
+    }
+
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    internal static global::System.Resources.ResourceManager ResourceManager
+    {
+      get
+      {
+        if (object.ReferenceEquals(resourceMan, null))
+        {
+          global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Obdanix.MetaPiping.Metal.Properties.Resources", typeof(Resources).Assembly);
+          resourceMan = temp;
+        }
+        return resourceMan;
+      }
+    }
+
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    internal static global::System.Globalization.CultureInfo Culture
+    {
+      get
+      {
+        return resourceCulture;
+      }
+      set
+      {
+        resourceCulture = value;
+      }
+    }
+
+    internal static global::System.Drawing.Bitmap file32x32
+    {
+      get
+      {
+        var obj = ResourceManager.GetObject(Templates.MappingValueTemplate.CallError(280), resourceCulture);
+        return (global::System.Drawing.Bitmap)(obj);
+      }
+    }
+
+    internal static global::System.Drawing.Bitmap warning32x32
+    {
+      get
+      {
+        var obj = ResourceManager.GetObject(Templates.MappingValueTemplate.CallError(284), resourceCulture);
+        return (global::System.Drawing.Bitmap)(obj);
+      }
+    }
+  }
+}

@@ -1,0 +1,6 @@
+namespace Obdanix.Engine3D.Annotations
+{
+    internal partial class ParameterModelAnnotation
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Obdanix.Engine3D
+{
+    /// <summary>
+    /// Implemented by objects that must be called on each animation tick.
+    /// </summary>
+    public interface IObdanixAnimatingObserver
+    {
+        void Animating();
+    }
+}

@@ -1,0 +1,148 @@
+using Obdanix.MetaPiping.Core;
+using devDept.Geometry;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows;
+using System.Windows.Controls;
+using Obdanix.Aster.Core;
+using LoadCaseList = System.Collections.Generic.List<System.Collections.Generic.List<double>>;
+using System.Drawing;
+
+namespace Obdanix.FEA
+{
+    public partial class FEAAnchorPlateConfiguration : FEABaseConfiguration
+    {
+        private AnchorPlate m_AnchorPlate;
+        private HolePositionOffset m_HolePositionOffset;
+        private List<System.Windows.Point> m_Points;
+        private FEAAnchorPlatePropertiesPage m_PropertiesPage;
+        private FEASimpleMeshDefinitionPage m_MeshDefinitionPage;
+        private FEAAnalysisPage m_AnalysisPage;
+        private FEAAnchorPlateResultPage m_ResultPage;
+        private FEAReportingPage m_ReportingPage;
+        private int m_Count1;
+        private int m_Count2;
+        private LoadCaseList m_LoadCaseValues1;
+        private LoadCaseList m_LoadCaseValues2;
+        private Point3D m_Point;
+        private double m_Value1;
+        private FEAGeo m_Geo;
+        private string m_ReportTemplateFilename;
+        private string m_ReportTableDefinitionFilename;
+        private string m_ReportFilename;
+        private IMechanicalSolution m_Solution;
+        private int m_Count3;
+        private double m_Value2;
+        private double m_Value3;
+        private double m_Value4;
+        private double m_Value5;
+        private double m_Value6;
+        private double m_Value7;
+        private Model m_Model;
+        private AnchorCode m_AnchorCode;
+        private LoadCase m_LoadCase;
+
+        /// <summary>
+        /// Only calls the base constructor; the page fields are not set here.
+        /// </summary>
+        public FEAAnchorPlateConfiguration(FEABaseTemplate aTemplate, string aName)
+          : base(aTemplate, aName)
+        {
+        }
+
+        /// <summary>
+        /// The page getters return the stored page fields as they are, with no creation on demand,
+        /// so each one is null until that field is assigned.
+        /// </summary>
+        public override Page GetPropertiesPage()
+        {
+            return m_PropertiesPage;
+        }
+
+        public override Page GetMeshDefinitionPage()
+        {
+            return m_MeshDefinitionPage;
+        }
+
+        public override Page GetAnalysisPage()
+        {
+            return m_AnalysisPage;
+        }
+
+        public override Page GetResultPage()
+        {
+            return m_ResultPage;
+        }
+
+        public override Page GetReportPage()
+        {
+            return m_ReportingPage;
+        }
+
+        /// <summary>
+        /// Clears the stored name and the textbox first, so a missing file leaves the page empty
+        /// rather than showing the previous report. The stored name keeps only the file name; the
+        /// folder is kept in the textbox Tag.
+        /// </summary>
+        public override void SetReportFilename(string aFilename)
+        {
+            m_ReportFilename = "";
+            m_ReportingPage.ReportTextbox.Text = "";
+            m_ReportingPage.ReportTextbox.Tag = null;
+
+            if (!File.Exists(aFilename))
+                return;
+
+            m_ReportFilename = Path.GetFileName(aFilename);
+            m_ReportingPage.ReportTextbox.Text = Path.GetFileName(aFilename);
+            m_ReportingPage.ReportTextbox.Tag = Path.GetDirectoryName(aFilename);
+        }
+
+        public override void SetReportTemplates(string aTemplatefilename, string aTabledefinitionfilename)
+        {
+            m_ReportTemplateFilename = "";
+            m_ReportingPage.TemplateTextbox.Text = "";
+            // Unlike the report textbox, whose Tag is cleared to null, these Tags are cleared to
+            // an empty string.
+            m_ReportingPage.TemplateTextbox.Tag = "";
+
+            m_ReportTableDefinitionFilename = "";
+            m_ReportingPage.TableTextbox.Text = "";
+            m_ReportingPage.TableTextbox.Tag = "";
+
+            // The template and table definition are set only as a pair. If either file is missing,
+            // both stay cleared, so the page never shows a template without its table definition.
+            if (File.Exists(aTemplatefilename) && System.IO.File.Exists(aTabledefinitionfilename))
+            {
+                m_ReportTemplateFilename = Path.GetFileName(aTemplatefilename);
+                m_ReportingPage.TemplateTextbox.Text = Path.GetFileName(aTemplatefilename);
+                m_ReportingPage.TemplateTextbox.Tag = Path.GetDirectoryName(aTemplatefilename);
+
+                m_ReportTableDefinitionFilename = Path.GetFileName(aTabledefinitionfilename);
+                m_ReportingPage.TableTextbox.Text = Path.GetFileName(aTabledefinitionfilename);
+                m_ReportingPage.TableTextbox.Tag = Path.GetDirectoryName(aTabledefinitionfilename);
+            }
+        }
+
+        /// <summary>
+        /// Returns bare file names without folders, and empty strings for any file that was not
+        /// found when it was last set.
+        /// </summary>
+        public override void GetAllReportFilenames(out String aFilename, out String aTemplatefilename, out String aTabledefinitionfilename)
+        {
+            aFilename = m_ReportFilename;
+            aTemplatefilename = m_ReportTemplateFilename;
+            aTabledefinitionfilename = m_ReportTableDefinitionFilename;
+        }
+
+        /// <summary>
+        /// Passes the plot settings straight to the anchor plate result page, which must already
+        /// exist.
+        /// </summary>
+        public override void InitializeResultPage(PlotMode aPlotMode, double aFactor, Boolean aShowDimensions)
+        {
+            m_ResultPage.InitializeResultPage(aPlotMode, aFactor, aShowDimensions);
+        }
+    }
+}

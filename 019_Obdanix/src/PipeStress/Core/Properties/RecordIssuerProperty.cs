@@ -1,0 +1,6 @@
+namespace Obdanix.PipeStress.Core.Properties
+{
+    internal partial class RecordIssuerProperty
+    {
+    }
+}

@@ -1,0 +1,26 @@
+using System.Windows;
+using System.Windows.Controls;
+using Obdanix.Helper;
+using Obdanix.SDK.Base.Interfaces;
+using Obdanix.Treeview.ViewModels;
+using System.Runtime.CompilerServices;
+
+namespace Obdanix.Controls
+{
+    /// <summary>
+    /// Values follow declaration order from zero, so inserting or reordering members changes every
+    /// stored or compared numeric value.
+    /// </summary>
+    public enum HierarchyEventType
+    {
+        OnFolderCreated,
+        OnFileCreated,
+        OnSelectedRemoved,
+        OnSelected,
+        isFile,
+        isFileAuthorized,
+        canRemoveSelected,
+        userFileCreation,
+        OnDoubleClick
+    }
+}

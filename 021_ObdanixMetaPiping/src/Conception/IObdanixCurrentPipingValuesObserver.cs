@@ -1,0 +1,11 @@
+namespace Obdanix.MetaPiping.Conception
+{
+    /// <summary>
+    /// Notified after the current piping values change.
+    /// </summary>
+    public interface IObdanixCurrentPipingValuesObserver
+    {
+        void CurrentPipingValuesChanged();
+    }
+
+}

@@ -1,0 +1,166 @@
+using Obdanix.MetaPiping.Conception;
+using Obdanix.MetaPiping.Conception.Configurations;
+using Obdanix.MetaPiping.Core;
+using Obdanix.MetaPiping.Draw;
+using Obdanix.MetaPiping.Layers;
+using Obdanix.MetaPiping.Selection;
+using Obdanix.MetaPiping.Specification;
+using devDept.Eyeshot;
+using devDept.Geometry;
+using devDept.Graphics;
+using System.Windows.Controls;
+using System.Windows.Media.Media3D;
+using static Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig;
+
+
+namespace Obdanix.MetaPiping.Pages
+{
+    /// <summary>
+    /// Interaction logic for BeamPage.xaml
+    /// </summary>
+    public partial class BeamPage : Page, IObdanixLeftPage
+    {
+        public void InitializePage()
+        {
+            // When this returns true the page is left as it is, with no list, units or flag set.
+            if (InvokeReponse(224))
+            {
+                return;
+            }
+
+            // Every step below reads m_FieldPrototype.model, so nothing can be filled without it.
+            if (m_FieldPrototype == null)
+            {
+                return;
+            }
+
+            // Set here and cleared first in FinalizePage, so it is true only between opening and
+            // closing.
+            schemaPrototype = true;
+
+            // Small offset of 0.1 along whichever axis the model treats as vertical, giving (0, 0,
+            // 0.1) when ZVertical is set and (0, 0.1, 0) otherwise.
+            _TestsPrototype = m_FieldPrototype.model.ZVertical ? new Vector3D(0, 0, 0.1) : new Vector3D(0, 0.1, 0);
+
+            // Clear section list
+            SectionCombobox.Items.Clear();
+
+            // The list is cleared before being refilled, so opening the page again does not add
+            // the same sections twice. Items follow the order of the specification's beam list.
+            foreach (BeamSpecificationModel i in _PrototypePrototype.outofspecSpecification.Beams)
+            {
+                SectionCombobox.Items.Add(i.SectionName);
+            }
+            _StubPrototype.InitializePage();
+            // Labels
+            #region LABELS
+
+            m_ValuePrototype.InitializePage();
+            // Runs after the sub-page has been initialized, so the selection is applied to a ready
+            // sub-page.
+            SelectionChanged();
+
+            // Units   
+            // Scantling units
+            Length.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_FORMAT_CUSTOM);
+            E.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_FORCE);
+            D1.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_SLENGTH);
+            D2.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_SLENGTH);
+            D3.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_ANGLE);
+
+            HT.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_LENGTH);
+            TW.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_LENGTH);
+            BF.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_LENGTH);
+            TF.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_LENGTH);
+
+            AR.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_SAREA);
+            XS.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_SAREA);
+            YS.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_SAREA);
+            IX.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_SINERTIA);
+            IY.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_SINERTIA);
+            IT.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_SINERTIA);
+
+            HTextbox.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_LENGTH);
+            BTextbox.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_LENGTH);
+            TWTextbox.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_LENGTH);
+            TFTextbox.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_LENGTH);
+
+            // Offset value is in LENGTH
+            Offset1Textbox.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_LENGTH);
+            Offset2Textbox.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_LENGTH);
+
+            // Ensures that the unit is shown even when the field is disabled
+            Length.SetValue(ToolTipService.ShowOnDisabledProperty, true);
+            // WPF does not show tooltips on disabled controls by default, so without this a
+            // disabled field would hide its unit.
+            E.SetValue(ToolTipService.ShowOnDisabledProperty, true);
+            D1.SetValue(ToolTipService.ShowOnDisabledProperty, true);
+            D2.SetValue(ToolTipService.ShowOnDisabledProperty, true);
+            D3.SetValue(ToolTipService.ShowOnDisabledProperty, true);
+
+            HT.SetValue(ToolTipService.ShowOnDisabledProperty, true);
+            TW.SetValue(ToolTipService.ShowOnDisabledProperty, true);
+            BF.SetValue(ToolTipService.ShowOnDisabledProperty, true);
+            TF.SetValue(ToolTipService.ShowOnDisabledProperty, true);
+
+            AR.SetValue(ToolTipService.ShowOnDisabledProperty, true);
+            XS.SetValue(ToolTipService.ShowOnDisabledProperty, true);
+            YS.SetValue(ToolTipService.ShowOnDisabledProperty, true);
+            IX.SetValue(ToolTipService.ShowOnDisabledProperty, true);
+            IY.SetValue(ToolTipService.ShowOnDisabledProperty, true);
+            IT.SetValue(ToolTipService.ShowOnDisabledProperty, true);
+
+            HTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
+            BTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
+            TWTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
+            TFTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
+
+            Offset1Textbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
+            Offset2Textbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
+
+            #endregion
+        }
+
+        public void FinalizePage()
+        {
+            schemaPrototype = false;
+
+            // The flag is cleared before the refresh, so each pending change causes one scene
+            // invalidation and a second close does none.
+            if (producerPrototype)
+            {
+                producerPrototype = false;
+                procSingleton.InvalidateScene(false);
+            }
+
+            // Close the sub pages
+            m_ValuePrototype.FinalizePage();
+            _StubPrototype.FinalizePage();
+            m_VisitorPrototype.FinalizePage();
+            _ReponsePrototype.FinalizePage();
+
+            if (m_FieldPrototype == null)
+            {
+                return;
+            }
+
+            // The comparison runs only when nothing is selected, servicePrototype is null, the
+            // left mouse button is recorded, _ComparatorPrototype is non-zero and
+            // m_StructPrototype exists.
+            if (m_FieldPrototype.selectedList.Count == 0
+                && servicePrototype == null
+                && m_FieldPrototype.mouseButton == FenceMouseButton.Left
+                && _ComparatorPrototype != 0
+                && m_StructPrototype != null)
+            {
+                CompareSingleton();
+            }
+        }
+
+
+        void ManageSingleton()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,344 @@
+using Obdanix.MetaPiping.Controller;
+using Obdanix.MetaPiping.Conception;
+using Obdanix.MetaPiping.Conception.Utils;
+using Obdanix.MetaPiping.Conception.Configurations;
+using Obdanix.MetaPiping.Conception.Helpers;
+using Obdanix.MetaPiping.Core;
+using Obdanix.MetaPiping.DynamicSettings.Controls;
+using Obdanix.MetaPiping.Elements;
+using Obdanix.MetaPiping.Selection;
+using Obdanix.SDK;
+using DynamicSettings.Controls;
+using System;
+using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Controls;
+using Obdanix.Helper;
+
+namespace Obdanix.MetaPiping.Pages
+{
+    /// <summary>
+    /// Logique d'interaction pour BeamPage.xaml
+    /// </summary>
+    public partial class BeamPage : Page, IObdanixLeftPage
+    {
+        #region Selection button click event
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        /// <summary>
+        /// Triggered when selection changed in tree view or geometry
+        /// </summary>
+        public void SelectionChanged()
+        {
+            if (ParamsDatabaseConfig.InvokeReponse(228))
+                return;
+
+            // Case of selection change before displaying the page
+            if (m_FieldPrototype == null)
+                return;
+            if (!schemaPrototype)
+                return;
+
+            // The cached node, beam and positions are cleared first, so a branch that returns
+            // early never leaves values from the previous selection behind.
+            _FacadePrototype = null;
+            servicePrototype = null;
+            producerPrototype = false;
+            _IdentifierPrototype.X = _IdentifierPrototype.Y = _IdentifierPrototype.Z = 0;
+            errorPrototype.X = errorPrototype.Y = errorPrototype.Z = 0;
+            ButtonFrame.Height = 0;
+            NextNodeFrame.Height = 0;
+            AddSingleton(false);
+
+            // Any selection other than exactly one item shows a message and hides the properties.
+            // An empty selection and a multiple selection both land here.
+            if (m_FieldPrototype.selectedList.Count != 1)
+            {
+                if (_BroadcasterSingleton != null)
+                {
+                    if (m_FieldPrototype.GetSelectionType() == SelectionType.ElementSelection)
+                        m_StatusPrototype.Message.Text = _BroadcasterSingleton.GetTranslated(ParamsDatabaseConfig.DeleteReponse(316));
+                    else
+                        m_StatusPrototype.Message.Text = _BroadcasterSingleton.GetTranslated(ParamsDatabaseConfig.DeleteReponse(320));
+                }
+                MessageFrame.Height = 40;
+                BeamProperties.Visibility = Visibility.Hidden;
+                BeamPanel.Height = 0;
+                StructurePanel.Height = 0;
+                procSingleton.InvalidateScene(false);
+                return;
+            }
+
+            MessageFrame.Height = 0;
+            BeamProperties.Visibility = Visibility.Visible;
+            // The beam panel is used only in the Plant3D module and the structure panel only in
+            // the Structure3D module. A height of 0 collapses the panel that is not in use.
+            BeamPanel.Visibility = m_ClientPrototype == ObdanixModule.Plant3D ? Visibility.Visible : Visibility.Hidden;
+            BeamPanel.Height = m_ClientPrototype == ObdanixModule.Plant3D ? m_InitializerPrototype : 0;
+            StructurePanel.Visibility = m_ClientPrototype == ObdanixModule.Structure3D ? Visibility.Visible : Visibility.Hidden;
+            StructurePanel.Height = m_ClientPrototype == ObdanixModule.Structure3D ? _ConfigurationPrototype : 0;
+            _PoolPrototype.SetValues(0, 0, 0, null);
+
+            // All fields are reset to defaults before the node or beam branch fills them. A field
+            // the branch does not touch therefore shows its default and not the last beam's value.
+            Length.Text = ParamsDatabaseConfig.DeleteReponse(140);
+            Length.IsEnabled = true;
+            chkCable.IsChecked = false;
+            E.Text = ParamsDatabaseConfig.DeleteReponse(140);
+            R1.IsChecked = false;
+            R2.IsChecked = false;
+            Radio1.IsChecked = true;
+            D1.Text = ParamsDatabaseConfig.DeleteReponse(140);
+            D1.IsEnabled = true;
+            D2.Text = ParamsDatabaseConfig.DeleteReponse(140);
+            D2.IsEnabled = false;
+            D3.Text = ParamsDatabaseConfig.DeleteReponse(140);
+            D3.IsEnabled = false;
+            OrientationFrame.Height = 0;
+            m_VisitorPrototype.SetActive(false);
+            InsertionFrame.Height = 0;
+            GraphicalEndingGrid.Height = _AnnotationPrototype;
+            Extremity1Combo.SelectedIndex = 0;
+            Extremity2Combo.SelectedIndex = 0;
+            Offset1Textbox.Text = ParamsDatabaseConfig.DeleteReponse(140);
+            Offset2Textbox.Text = ParamsDatabaseConfig.DeleteReponse(140);
+            Joint1Combo.SelectedIndex = -1;
+            Joint2Combo.SelectedIndex = -1;
+            _ConsumerPrototype = null;
+            merchantPrototype = null;
+            _UtilsPrototype = null;
+            m_IssuerPrototype = null;
+            connectionPrototype = null;
+            _ImporterPrototype = null;
+            m_IteratorPrototype = null;
+            _RefPrototype = null;
+            BucklingXTextbox.Text = ParamsDatabaseConfig.DeleteReponse(312);
+            BucklingYTextbox.Text = ParamsDatabaseConfig.DeleteReponse(312);
+            BucklingZTextbox.Text = ParamsDatabaseConfig.DeleteReponse(312);
+            LTBCombobox.SelectedIndex = 0;
+
+            // A node selection prepares a new beam from the current specification rather than
+            // showing an existing one.
+            Node node = m_FieldPrototype.selectedList[0] as Node;
+
+            if (node != null)
+            {
+                _FacadePrototype = node;
+                if (_PrototypePrototype.currentPipingValues.MKS_SpecBeamSection != null)
+                {
+                    // The specification section is deep-cloned so that edits on this page do not
+                    // change the specification itself.
+                    m_InstancePrototype = _PrototypePrototype.currentPipingValues.MKS_SpecBeamSection.DeepClone();
+                    callbackPrototype = _PrototypePrototype.currentPipingValues.SpecMaterial;
+                }
+                else
+                {
+                    m_InstancePrototype = null;
+                    callbackPrototype = null;
+                }
+
+                GraphicalEndingGrid.Height = 0;
+                m_VisitorPrototype.InitializePage(node.Coor.X, node.Coor.Y, node.Coor.Z, false);
+                _IdentifierPrototype.X = node.Coor.X;
+                _IdentifierPrototype.Y = node.Coor.Y;
+                _IdentifierPrototype.Z = node.Coor.Z;
+
+                Obdanix.MetaPiping.Core.ModelHelper.CalculateDirection(node, ref errorPrototype);
+
+                if (BeamType.SelectedIndex == -1)
+                    BeamType.SelectedIndex = 0;
+
+                // Orientation can only be set when the node carries a single element. In every
+                // other case insertion is switched off.
+                if (node.Elements.Count == 1)
+                {
+                    OrientationFrame.Height = _DatabasePrototype;
+                    m_VisitorPrototype.SetActive(true);
+                }
+                else
+                {
+                    AddSingleton(false);
+                    ChkInsert.IsChecked = false;
+                    PrintSingleton(null, null);
+                }
+
+                // Length comes from the end nodes and cannot be typed here.
+                Length.IsEnabled = false;
+                ExcludeSingleton();
+                Joint1Combo.SelectedIndex = 0;
+                Joint2Combo.SelectedIndex = 0;
+                Extremity1Combo.SelectedIndex = 0;
+                Extremity2Combo.SelectedIndex = 0;
+
+                // With a specification section the section is fixed: the combo is disabled and
+                // only the specification's dimensions are shown.
+                if (_PrototypePrototype.currentPipingValues.MKS_SpecBeamSection != null)
+                {
+                    SectionCombobox.SelectedItem = _PrototypePrototype.currentPipingValues.MKS_SpecBeamSection.Description;
+                    SectionCombobox.IsEnabled = false;
+                    HTextbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Section, _PrototypePrototype.currentPipingValues.MKS_SpecBeamSection.H);
+                    BTextbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Section, _PrototypePrototype.currentPipingValues.MKS_SpecBeamSection.B);
+                    TWTextbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Section, _PrototypePrototype.currentPipingValues.MKS_SpecBeamSection.Tw);
+                    TFTextbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Section, _PrototypePrototype.currentPipingValues.MKS_SpecBeamSection.Tf);
+                    SectionCanvas.Children.Clear();
+                    procSingleton.DrawBeamSectionOnCanvas(_PrototypePrototype.currentPipingValues.MKS_SpecBeamSection, SectionCanvas);
+                }
+
+                m_DecoratorPrototype.SetCurrentMaterial(_PrototypePrototype.currentPipingValues.SpecMaterial);
+                m_DecoratorPrototype.SelectionChanged(m_FieldPrototype.model);
+                NextNodeFrame.Height = m_BridgePrototype;
+                procSingleton.InvalidateScene(false);
+                return;
+            }
+
+            // A selection that is neither a node nor a beam hides the properties without any
+            // message.
+            Beam beam = m_FieldPrototype.selectedList[0] as Beam;
+            if (beam == null)
+            {
+                MessageFrame.Height = 0;
+                BeamProperties.Visibility = Visibility.Hidden;
+                procSingleton.InvalidateScene(false);
+                return;
+            }
+
+            servicePrototype = beam;
+            // A beam that is not part of the current model is not shown for editing. The material
+            // control is still refreshed.
+            if (!Obdanix.MetaPiping.Core.ModelHelper.IsSelectedFromModel(servicePrototype, m_FieldPrototype.model))
+            {
+                MessageFrame.Height = 0;
+                BeamProperties.Visibility = Visibility.Hidden;
+                m_DecoratorPrototype.SelectionChanged(m_FieldPrototype.model);
+                procSingleton.InvalidateScene(false);
+                return;
+            }
+
+            // The section and material are edited as copies, so the beam keeps its values until
+            // the changes are applied.
+            m_InstancePrototype = beam.Section.DeepClone();
+            callbackPrototype = new MaterialModel("");
+            callbackPrototype.Clone(m_FieldPrototype.model, beam.Material);
+
+            Length.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Length, beam.DL.Length);
+            Length.IsEnabled = false;
+            chkCable.IsChecked = beam.IsCable;
+
+            // Only an existing beam shows the apply buttons.
+            ButtonFrame.Height = 55;
+            producerPrototype = true;
+            ExcludeSingleton();
+            // The section type selects the panel. Index 0 shows the area and inertia fields, and
+            // other types show the height, flange and thickness fields.
+            BeamType.SelectedIndex = (int)beam.Section.Type;
+
+            // The direction is set before the panel fields are filled.
+            _PoolPrototype.SetValues(beam.XDir.X, beam.XDir.Y, beam.XDir.Z, beam);
+
+            if (BeamType.SelectedIndex == 0)
+            {
+                AR.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Effort, beam.Section.A);
+                XS.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Effort, beam.Section.Ax);
+                YS.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Effort, beam.Section.Ay);
+                IX.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Strain, beam.Section.Ix);
+                IY.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Strain, beam.Section.Iy);
+                IT.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Strain, beam.Section.It);
+            }
+            else
+            {
+                HT.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Section, beam.Section.H);
+                BF.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Section, beam.Section.B);
+                TW.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Section, beam.Section.Tw);
+                TF.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Section, beam.Section.Tf);
+            }
+
+            E.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Density, beam.E);
+            R1.IsChecked = beam.Joint1 != null;
+            R2.IsChecked = beam.Joint2 != null;
+
+            // The mass model decides which mass box is filled and enabled. Cylindrical and
+            // distributed masses are per unit length, and a refined mass is a total mass. A mass
+            // model outside these three leaves the reset defaults in place.
+            switch (beam.MassModel)
+            {
+                case MassModel.Cylindrical:
+                    Radio1.IsChecked = true;
+                    D1.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.LinearDensity, beam.Mass);
+                    D1.IsEnabled = true;
+                    break;
+                case MassModel.Distributed:
+                    Radio2.IsChecked = true;
+                    D2.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.LinearDensity, beam.Mass);
+                    D2.IsEnabled = true;
+                    break;
+                case MassModel.Refined:
+                    Radio3.IsChecked = true;
+                    D3.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Mass, beam.Mass);
+                    D3.IsEnabled = true;
+                    break;
+            }
+
+            Offset1Textbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Section, beam.Offset1);
+            Offset2Textbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Section, beam.Offset2);
+            // Maps the joint to its combo index: no joint is 0, bolted is 2, welded is 3, and any
+            // other joint kind is 1. This order must match the combo items.
+            Joint1Combo.SelectedIndex = (beam.Joint1 == null) ? 0 : (beam.Joint1 is BoltedJoint) ? 2 : (beam.Joint1 is WeldedJoint) ? 3 : 1;
+            Joint2Combo.SelectedIndex = (beam.Joint2 == null) ? 0 : (beam.Joint2 is BoltedJoint) ? 2 : (beam.Joint2 is WeldedJoint) ? 3 : 1;
+            Extremity1Combo.SelectedIndex = PrepareSingleton(beam.Extremity1, 1);
+            Extremity2Combo.SelectedIndex = PrepareSingleton(beam.Extremity2, 2);
+
+            SectionCombobox.SelectedItem = beam.Section.Description;
+            SectionCombobox.IsEnabled = true;
+            HTextbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Section, beam.Section.H);
+            BTextbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Section, beam.Section.B);
+            TWTextbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Section, beam.Section.Tw);
+            TFTextbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Section, beam.Section.Tf);
+
+            // Update section 2D drawing
+            SectionCanvas.Children.Clear();
+            procSingleton.DrawBeamSectionOnCanvas(beam.Section, SectionCanvas);
+
+            // Joints are deep-cloned so that edits stay local until they are applied. A missing
+            // joint leaves the field null, as set by the reset above.
+            if (beam.Joint1 != null)
+                _ConsumerPrototype = Joint.DeepClone(beam.Joint1);
+
+            if (beam.Joint2 != null)
+                merchantPrototype = Joint.DeepClone(beam.Joint2);
+
+            BucklingXTextbox.Text = StrUtils.SmartFormat(beam.BucklingX);
+            BucklingYTextbox.Text = StrUtils.SmartFormat(beam.BucklingY);
+            BucklingZTextbox.Text = StrUtils.SmartFormat(beam.BucklingZ);
+
+            LTBCombobox.SelectedIndex = (int)beam.LTBmodel;
+
+            m_DecoratorPrototype.SetCurrentMaterial(m_FieldPrototype.model, beam.Material);
+            m_ValuePrototype.SetLabel(beam.Label);
+            m_DecoratorPrototype.SelectionChanged(m_FieldPrototype.model);
+
+            procSingleton.InvalidateScene(false);
+        }
+        #endregion
+
+        /// <summary>
+        /// Returns the index of the item in the chosen extremity combo whose Tag equals the given
+        /// extremity, or 0 when none matches. Every item must be a ComboBoxItem whose Tag holds a
+        /// BeamExtremity, or the casts throw.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private int PrepareSingleton(Obdanix.MetaPiping.Core.BeamExtremity e, int q = 1)
+        {
+            ComboBox combo = null;
+            if (q == 1)
+                combo = Extremity1Combo;
+            else
+                combo = Extremity2Combo;
+
+            for (int i = 0; i < combo.Items.Count; i++)
+            {
+                if ((BeamExtremity)((ComboBoxItem)combo.Items[i]).Tag == e)
+                    return i;
+            }
+            return 0;
+        }
+    }
+}

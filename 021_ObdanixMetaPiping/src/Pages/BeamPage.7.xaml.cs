@@ -1,0 +1,152 @@
+using Obdanix.MetaPiping.Selection;
+using System.Windows.Controls;
+using Obdanix.SDK;
+using Obdanix.MetaPiping.Core;
+using Obdanix.MetaPiping.Conception;
+using System.Windows;
+ 
+
+namespace Obdanix.MetaPiping.Pages
+{
+    /// <summary>
+    /// Interaction logic for BeamPage.xaml
+    /// </summary>
+    public partial class BeamPage : Page, IObdanixLeftPage
+    {
+        private void CreateSingleton(object aSender, System.Windows.RoutedEventArgs e)
+        {
+            if (schemaPrototype)
+            {
+                // All three dimension fields are reset to the same text and disabled first, then
+                // only the one matching the clicked radio button is enabled; any sender other than
+                // Radio1 or Radio2 enables D3.
+                this.D1.Text = Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(140);
+                this.D1.IsEnabled = false;
+                this.D2.Text = Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(140);
+                this.D2.IsEnabled = false;
+                this.D3.Text = Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(140);
+                this.D3.IsEnabled = false;
+
+                if (aSender == Radio1)
+                {
+                    this.D1.IsEnabled = true;
+                }
+                else if (aSender == Radio2)
+                {
+                    this.D2.IsEnabled = true;
+                }
+                else
+                {
+                    this.D3.IsEnabled = true;
+                }
+            }
+        }
+
+        void AddSingleton(bool aVisible)
+        {
+            this.InsertText.Visibility = aVisible ? System.Windows.Visibility.Visible : System.Windows.Visibility.Hidden;
+            // The checkbox always takes the label's visibility. Hidden keeps the layout space,
+            // unlike Collapsed.
+            this.ChkInsert.Visibility = InsertText.Visibility;
+        }
+
+        void PrintSingleton(object aSender, System.Windows.RoutedEventArgs e)
+        {
+            if (_FacadePrototype != null)
+            {
+                bool? aChk = this.ChkInsert.IsChecked;
+                // Reading Value assumes the checkbox is never in the indeterminate state; a null
+                // here would throw.
+                if (!aChk.Value)
+                {
+                    // Unchecked shows the orientation panel at its stored height and collapses the
+                    // insertion panel to 0, so only one sub-panel is active at a time.
+                    m_VisitorPrototype.InitializePage(_FacadePrototype.Coor.X, _FacadePrototype.Coor.Y, _FacadePrototype.Coor.Z, false);
+                    this.OrientationFrame.Height = _DatabasePrototype;
+                    m_VisitorPrototype.SetActive(true);
+                    this.InsertionFrame.Height = 0;
+                    _ReponsePrototype.SetActive(false);
+                    producerPrototype = false;
+                }
+                else
+                {
+                    this.OrientationFrame.Height = 0;
+                    m_VisitorPrototype.SetActive(false);
+                    // The length text is converted to MKS before it is passed to the insertion
+                    // panel.
+                    double rLength = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.DISTNACE, Length.Text);
+                    this.InsertionFrame.Height = m_RulesPrototype;
+                    _ReponsePrototype.InitializePage(_FacadePrototype, rLength);
+                    _ReponsePrototype.SetActive(true);
+                    producerPrototype = true;
+                }
+            }
+        }
+
+        public void SpecificationChanged()
+        {
+            this.SelectionChanged();
+        }
+        
+        public void SetCurrentStudy(string aWorkingDirectory, Core.StudyModel aStudyModel)
+        {
+            // Opening another study clears only the copied joint; the other copied settings are
+            // kept.
+            this.tokenPrototype = null;
+        }
+
+        void QuerySingleton(object aSender, System.Windows.RoutedEventArgs e)
+        {
+            // Copies end 1's joint as a deep clone so later edits to end 1 do not change the
+            // clipboard; a missing joint is copied as null, which pasting maps to combo index 0.
+            tokenPrototype = this._ConsumerPrototype != null ? Core.Joint.DeepClone(_ConsumerPrototype) : null;
+            m_ModelPrototype = _UtilsPrototype;
+            this._ExpressionPrototype = m_IssuerPrototype;
+            this.m_GlobalPrototype = m_IteratorPrototype;
+            System.Windows.MessageBox.Show(_BroadcasterSingleton.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(352)));
+        }
+
+        void ResetSingleton(object aSender, System.Windows.RoutedEventArgs e)
+        {
+            // Combo index is derived from the copied joint's type: no joint gives 0, a bolted
+            // joint 2, a welded joint 3, and any other joint 1. BoltedJoint is tested before
+            // WeldedJoint, so a type matching both picks 2.
+            this.Joint1Combo.SelectedIndex = tokenPrototype == null ? 0 : tokenPrototype is Core.BoltedJoint ? 2 : tokenPrototype is Core.WeldedJoint ? 3 : 1;
+            // Pastes a deep clone rather than the clipboard joint itself, so the same copied joint
+            // can be pasted onto both ends without the ends sharing one instance.
+            this._ConsumerPrototype = tokenPrototype != null ? Core.Joint.DeepClone(tokenPrototype): null;
+            this._UtilsPrototype = m_ModelPrototype;
+            this.m_IssuerPrototype = _ExpressionPrototype;
+            this.m_IteratorPrototype = m_GlobalPrototype;
+            System.Windows.MessageBox.Show(_BroadcasterSingleton.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(356)));
+        }
+
+        void UpdateSingleton(object aSender, System.Windows.RoutedEventArgs e)
+        {
+            // Same copy as for end 1 but from end 2's joint and settings; the same message is then
+            // shown.
+            this.tokenPrototype = merchantPrototype != null ? Core.Joint.DeepClone(merchantPrototype) : null;
+            this.m_ModelPrototype = connectionPrototype;
+            this._ExpressionPrototype = _ImporterPrototype;
+            this.m_GlobalPrototype = _RefPrototype;
+            System.Windows.MessageBox.Show(_BroadcasterSingleton.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(352)));
+        }
+
+        void PopSingleton(object aSender, System.Windows.RoutedEventArgs e)
+        {
+            // Pastes the clipboard onto end 2 using the same type-to-index mapping as for end 1.
+            this.Joint2Combo.SelectedIndex = tokenPrototype == null ? 0 : tokenPrototype is Core.BoltedJoint ? 2 : tokenPrototype is Core.WeldedJoint ? 3 : 1;
+            this.merchantPrototype = tokenPrototype != null ? Core.Joint.DeepClone(tokenPrototype):null;
+            this.connectionPrototype = m_ModelPrototype;
+            this._ImporterPrototype = _ExpressionPrototype;
+            this._RefPrototype = m_GlobalPrototype;
+            System.Windows.MessageBox.Show(_BroadcasterSingleton.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(356)));
+        }
+
+
+        public void MouseDownWithSelection(object aSelectedObject)
+        {
+            if(schemaPrototype) m_VisitorPrototype.MouseDownWithSelection(aSelectedObject);
+        }
+    }
+}

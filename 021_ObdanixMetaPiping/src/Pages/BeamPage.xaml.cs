@@ -1,0 +1,307 @@
+using Obdanix.MetaPiping.Conception;
+using Obdanix.MetaPiping.Conception.Configurations;
+using Obdanix.MetaPiping.Core;
+using Obdanix.MetaPiping.Draw;
+using Obdanix.MetaPiping.Layers;
+using Obdanix.MetaPiping.Selection;
+using Obdanix.MetaPiping.Specification;
+using Obdanix.SDK;
+using System.Windows;
+using System.Windows.Controls;
+using Point3D = devDept.Geometry.Point3D;
+using Vector3D = System.Windows.Media.Media3D.Vector3D;
+
+namespace Obdanix.MetaPiping.Pages
+{
+    /// <summary>
+    /// Logique d'interaction pour BeamPage.xaml
+    /// </summary>
+    public partial class BeamPage : Page, IObdanixLeftPage
+    {
+        private IObdanixApplication m_Broadcaster;
+        private CommandController m_CommandController;
+        private DrawController drawController;
+        private SelectionController selectionController;
+        private LayerController layerController;
+        private SpecController specController;
+
+        private TitlePage titlePage;
+        private MessagePage messagePage;
+        private LocalXPage localXPage;
+        private OrientationPage orientationPage;
+        private InsertionPage insertionPage;
+        private MaterialPage materialPage;
+        private NextNodePage nextNodePage;
+        private LabelPage labelPage;
+
+        private Point3D shareSect;
+        private Vector3D localizedPos;
+        private Vector3D localizedRot;
+
+        private bool m_HasValues;
+
+        private double sectionAxisG;
+        private double sectionDiam;
+        private double sectionHeigth;
+        private double regionW;
+        private double regionHT;
+        private double regionTW;
+        private double regionBF;
+
+        private bool m_HasChanged;
+
+        private ObdanixModule projectRemote;
+        private Node selectedNode;
+        private Beam selectedSection;
+
+        private Joint beamJoint1;
+        private Joint beamJoint2;
+        private Joint copyJoint;
+        private MaterialModel beamMaterial;
+        private MaterialModel copyMaterial;
+        private MaterialModel materialBase;
+        private MaterialModel materialR1;
+        private MaterialModel materialR2;
+        private MaterialModel materialL;
+        private MaterialModel materialT;
+        private MaterialModel materialTT;
+        private MaterialModel nodeMaterial;
+        private BeamSection sectionSelected;
+        private MaterialModel tempBeamMaterial;
+
+        private double regionTF;
+
+        private DataPoint LocalBetaData;
+
+        internal Frame TitleFrame;
+        internal Frame MessageFrame;
+        internal StackPanel BeamProperties;
+        internal StackPanel BeamPanel;
+        internal ComboBox BeamType;
+        internal TextBlock LengthText;
+        internal TextBlock EText;
+        internal TextBox Length;
+        internal TextBox E;
+        internal TextBlock R1Text;
+        internal TextBlock R2Text;
+        internal CheckBox R1;
+        internal CheckBox R2;
+        internal TextBlock D1Text;
+        internal TextBox D1;
+        internal RadioButton Radio1;
+        internal TextBlock D2Text;
+        internal TextBox D2;
+        internal RadioButton Radio2;
+        internal TextBlock D3Text;
+        internal TextBox D3;
+        internal RadioButton Radio3;
+        internal Frame MaterialFrame;
+        internal Grid AllTypeGrid;
+        internal TextBlock HTText;
+        internal TextBlock TWText;
+        internal TextBox HT;
+        internal TextBox TW;
+        internal TextBlock BFText;
+        internal TextBlock TFText;
+        internal TextBox BF;
+        internal TextBox TF;
+        internal Grid Type0Grid;
+        internal TextBlock ARText;
+        internal TextBox AR;
+        internal TextBlock XSText;
+        internal TextBox XS;
+        internal TextBlock YSText;
+        internal TextBox YS;
+        internal TextBlock IXText;
+        internal TextBox IX;
+        internal TextBlock IYText;
+        internal TextBox IY;
+        internal TextBlock ITText;
+        internal TextBox IT;
+        internal TextBlock InsertText;
+        internal CheckBox ChkInsert;
+        internal StackPanel StructurePanel;
+        internal ComboBox SectionCombobox;
+        internal TextBox HTextbox;
+        internal TextBox BTextbox;
+        internal TextBox TWTextbox;
+        internal TextBox TFTextbox;
+        internal CheckBox chkCable;
+        internal Canvas SectionCanvas;
+        internal Grid GraphicalEndingGrid;
+        internal TextBlock Extremity1Text;
+        internal ComboBox Extremity1Combo;
+        internal TextBlock Extremity2Text;
+        internal ComboBox Extremity2Combo;
+        internal TextBlock Beam1Text;
+        internal ComboBox Beam1Combo;
+        internal TextBlock Beam2Text;
+        internal ComboBox Beam2Combo;
+        internal TextBlock Offset1Text;
+        internal TextBox Offset1Textbox;
+        internal TextBlock Offset2Text;
+        internal TextBox Offset2Textbox;
+        internal TextBlock Joint1Text;
+        internal ComboBox Joint1Combo;
+        internal TextBlock Joint2Text;
+        internal ComboBox Joint2Combo;
+        internal Button EditJoint1;
+        internal Button EditJoint2;
+        internal Button CopyJoint1;
+        internal Button PasteJoint1;
+        internal Button CopyJoint2;
+        internal Button PasteJoint2;
+        internal TextBlock BucklingXText;
+        internal TextBox BucklingXTextbox;
+        internal TextBlock BucklingYText;
+        internal TextBox BucklingYTextbox;
+        internal TextBlock BucklingZ;
+        internal TextBox BucklingZTextbox;
+        internal TextBlock LTBText;
+        internal ComboBox LTBCombobox;
+        internal Frame LabelFrame;
+        internal Frame LocalXFrame;
+        internal Frame NextNodeFrame;
+        internal Frame OrientationFrame;
+        internal StackPanel ButtonFrame;
+        internal Button Modify;
+        internal Button Remove;
+        internal Frame InsertionFrame;
+
+        /// <summary>
+        /// Stores the application before forwarding it, because TranslateAll reads m_Broadcaster
+        /// and throws a NullReferenceException if it is called before this. The sub-page fields
+        /// must already hold their pages when this runs, or the forwarding calls throw.
+        /// </summary>
+        public void SetApplication(IObdanixApplication application)
+        {
+            m_Broadcaster = application;
+
+            // Only these five sub-pages receive the application. The title, message and label
+            // pages are driven from this page's TranslateAll instead.
+            localXPage.SetApplication(application);
+            orientationPage.SetApplication(application);
+            insertionPage.SetApplication(application);
+            materialPage.SetApplication(application);
+            nextNodePage.SetApplication(application);
+        }
+
+        /// <summary>
+        /// Only the orientation page takes the selection controller. Set it before that page is
+        /// used for picking.
+        /// </summary>
+        public void SetSelectionController(SelectionController aSelectionController)
+        {
+            selectionController = aSelectionController;
+            orientationPage.SetSelectionController(selectionController);
+        }
+
+        public void SetLayerController(LayerController aLayerController) { layerController = aLayerController; }
+
+        /// <summary>
+        /// Forwarded to the three sub-pages that draw in the scene: orientation, insertion and
+        /// local X.
+        /// </summary>
+        public void SetDrawController(DrawController aDrawController)
+        {
+            drawController = aDrawController;
+
+            orientationPage.SetDrawController(aDrawController);
+            insertionPage.SetDrawController(aDrawController);
+            localXPage.SetDrawController(aDrawController);
+        }
+
+        /// <summary>
+        /// Only the material page consumes the specification controller.
+        /// </summary>
+        public void SetSpecificationController(SpecController aSpecController)
+        {
+            specController = aSpecController;
+            materialPage.SetSpecificationController(aSpecController);
+        }
+
+        /// <summary>
+        /// Needs SetApplication first, since every text comes through m_Broadcaster. It can be run
+        /// again after a language change, because each list is cleared before it is refilled and so
+        /// never holds duplicates.
+        /// </summary>
+        public void TranslateAll()
+        {
+            titlePage.Title.Text = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(212));
+            titlePage.Description.Text = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(216));
+            messagePage.Message.Text = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(208));
+
+            localXPage.TranslateAll();
+            orientationPage.TranslateAll();
+            insertionPage.TranslateAll();
+            nextNodePage.TranslateAll();
+
+            // Clearing a WPF ComboBox also drops its selection, so SelectedIndex becomes -1. Any
+            // value shown before this call has to be selected again afterwards.
+            BeamType.Items.Clear();
+            // BeamType items are plain strings, so their position is the only thing that
+            // identifies a choice. Inserting or reordering an entry shifts the meaning of every
+            // index after it.
+            BeamType.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(220)));
+            BeamType.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(224)));
+            BeamType.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(228)));
+            BeamType.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(232)));
+            BeamType.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(236)));
+            BeamType.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(240)));
+            BeamType.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(244)));
+            BeamType.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(248)));
+            BeamType.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(252)));
+
+            // Each entry carries its BeamExtremity in Tag, so code can read the end shape from the
+            // tag instead of the translated text, which changes with the language.
+            Extremity1Combo.Items.Clear();
+            // A new ComboBoxItem is built for each combo. A ComboBoxItem is a UI element that can
+            // have only one parent, so one instance cannot be added to both lists.
+            Extremity1Combo.Items.Add(new ComboBoxItem() { Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(76)), Tag = BeamExtremity.None });
+            Extremity1Combo.Items.Add(new ComboBoxItem() { Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(256)), Tag = BeamExtremity.Straight });
+            Extremity1Combo.Items.Add(new ComboBoxItem() { Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(260)), Tag = BeamExtremity.Mitered });
+            Extremity1Combo.Items.Add(new ComboBoxItem() { Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(264)), Tag = BeamExtremity.Notched });
+            Extremity1Combo.Items.Add(new ComboBoxItem() { Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(252)), Tag = BeamExtremity.Extended });
+
+            // Filled exactly like Extremity1Combo, so both ends of the beam offer the same choices
+            // in the same order. Change the two lists together.
+            Extremity2Combo.Items.Clear();
+            Extremity2Combo.Items.Add(new ComboBoxItem() { Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(76)), Tag = BeamExtremity.None });
+            Extremity2Combo.Items.Add(new ComboBoxItem() { Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(256)), Tag = BeamExtremity.Straight });
+            Extremity2Combo.Items.Add(new ComboBoxItem() { Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(260)), Tag = BeamExtremity.Mitered });
+            Extremity2Combo.Items.Add(new ComboBoxItem() { Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(264)), Tag = BeamExtremity.Notched });
+            Extremity2Combo.Items.Add(new ComboBoxItem() { Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(252)), Tag = BeamExtremity.Extended });
+
+            // Joint kinds are plain strings, so an entry is identified only by its index. Keep
+            // this list identical to Joint2Combo.
+            Joint1Combo.Items.Clear();
+            Joint1Combo.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(268)));
+            Joint1Combo.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(272)));
+            Joint1Combo.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(276)));
+            Joint1Combo.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(280)));
+
+            // Mirrors Joint1Combo item for item, so the same index means the same joint kind at
+            // either end.
+            Joint2Combo.Items.Clear();
+            Joint2Combo.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(268)));
+            Joint2Combo.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(272)));
+            Joint2Combo.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(276)));
+            Joint2Combo.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(280)));
+
+            // Lateral-torsional buckling choices, identified only by position. The first entry
+            // uses the same translation key as the None end shape.
+            LTBCombobox.Items.Clear();
+            LTBCombobox.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(76)));
+            LTBCombobox.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(284)));
+            LTBCombobox.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(288)));
+            LTBCombobox.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(292)));
+            LTBCombobox.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(296)));
+            LTBCombobox.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(300)));
+            LTBCombobox.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(304)));
+            LTBCombobox.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(308)));
+
+            // The label page is translated last, after this page's own lists have been filled.
+            labelPage.TranslateAll();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Obdanix.MetaPiping.Pages
+{
+    /// <summary>
+    /// One stress-factor row: a name and its value, both kept as text.
+    /// </summary>
+    public class SifData
+    {
+        public string SifName { get; set; }
+        public string SifValue { get; set; }
+    }
+}

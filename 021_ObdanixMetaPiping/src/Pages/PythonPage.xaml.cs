@@ -1,0 +1,10 @@
+using System.Runtime.CompilerServices;
+using Commons = Obdanix.SDK;
+
+namespace Obdanix.MetaPiping.Pages
+{
+    public partial class PythonPage
+    {
+
+    }
+}

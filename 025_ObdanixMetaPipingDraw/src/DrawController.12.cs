@@ -1,0 +1,335 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Reflection;
+using System.Resources;
+using System.Runtime.CompilerServices;
+using Obdanix.SDK;
+using devDept.Eyeshot;
+using devDept.Eyeshot.Entities;
+using devDept.Geometry;
+using devDept.Graphics;
+using Obdanix.MetaPiping.Core;
+using Vector3D = System.Windows.Media.Media3D.Vector3D;
+using Layer = Obdanix.MetaPiping.Core.Layer;
+using Model = Obdanix.MetaPiping.Core.Model;
+using Element = Obdanix.MetaPiping.Core.Element;
+using Obdanix.MetaPiping.Draw.Descriptors;
+using Obdanix.Helper;
+
+namespace Obdanix.MetaPiping.Draw
+{
+    public partial class DrawController
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void UpdateScene()
+        {
+            if (model == null)
+            {
+                return;
+            }
+
+            if (_BaseExporter == null)
+            {
+                return;
+            }
+
+            // The up axis is set before the scene is cleared and rebuilt, because PatchDecorator
+            // and DefineDecorator also choose their axes from ZVertical.
+            if (model.ZVertical)
+            {
+                _BaseExporter.OrientationMode = orientationType.UpAxisZ;
+            }
+            else
+            {
+                _BaseExporter.OrientationMode = orientationType.UpAxisY;
+            }
+
+            _BaseExporter.Clear();
+            _BaseExporter.Invalidate();
+            // The entity map and the unique element names are cleared along with the scene, so
+            // entries from the previous draw do not survive into this one.
+            ModelHelper.ClearEntityMap();
+            ModelHelper.ClearElementUniqueNames();
+
+            Bitmap baseBitmapExporter = GetImageByName(TokenizerProcessDescriptor.CompareExporter(120));
+            Material baseMaterialExporter = new Material(TokenizerProcessDescriptor.CompareExporter(104), baseBitmapExporter);
+            baseMaterialExporter.AlphaMapImage = GetImageByName(TokenizerProcessDescriptor.CompareExporter(124));
+            _BaseExporter.Materials.Add(baseMaterialExporter);
+
+            Bitmap texturedBitmapExporter = GetImageByName(TokenizerProcessDescriptor.CompareExporter(128));
+            Material texturedMaterialExporter = new Material(TokenizerProcessDescriptor.CompareExporter(132), texturedBitmapExporter);
+            texturedMaterialExporter.TextureImage = GetImageByName(TokenizerProcessDescriptor.CompareExporter(128));
+            _BaseExporter.Materials.Add(texturedMaterialExporter);
+
+            Bitmap bitmap = Get1DBitmapFrom2Colors(Color.Red, Color.Blue);
+            Material material = new Material(TokenizerProcessDescriptor.CompareExporter(136), bitmap);
+            _BaseExporter.Materials.Add(material);
+
+            Bitmap _4Exporter = GetImageByName(TokenizerProcessDescriptor.CompareExporter(140));
+            Material firstMaterialExporter = new Material(TokenizerProcessDescriptor.CompareExporter(144), _4Exporter);
+            _BaseExporter.Materials.Add(firstMaterialExporter);
+
+            Bitmap secondBitmapExporter = GetImageByName(TokenizerProcessDescriptor.CompareExporter(148));
+            Material secondMaterialExporter = new Material(TokenizerProcessDescriptor.CompareExporter(152), secondBitmapExporter);
+            _BaseExporter.Materials.Add(secondMaterialExporter);
+
+            attrExporter = GetImageByName(TokenizerProcessDescriptor.CompareExporter(156));
+            Material RestraintMaterial = new Material(TokenizerProcessDescriptor.CompareExporter(160), attrExporter);
+            _BaseExporter.Materials.Add(RestraintMaterial);
+
+            _WrapperExporter = GetImageByName(TokenizerProcessDescriptor.CompareExporter(164));
+
+            // The H+, H- and alpha restraint materials reuse the bitmaps of the plain materials
+            // above and share one alpha map. These bitmaps must therefore be loaded first.
+            Material RestraintHplusMaterial = new Material(TokenizerProcessDescriptor.CompareExporter(168), _4Exporter);
+            RestraintHplusMaterial.AlphaMapImage = _WrapperExporter;
+            _BaseExporter.Materials.Add(RestraintHplusMaterial);
+
+            Material RestraintHminusMaterial = new Material(TokenizerProcessDescriptor.CompareExporter(172), secondBitmapExporter);
+            RestraintHminusMaterial.AlphaMapImage = _WrapperExporter;
+            _BaseExporter.Materials.Add(RestraintHminusMaterial);
+
+            Material RestraintAlphaMaterial = new Material(TokenizerProcessDescriptor.CompareExporter(176), attrExporter);
+            RestraintAlphaMaterial.AlphaMapImage = _WrapperExporter;
+            _BaseExporter.Materials.Add(RestraintAlphaMaterial);
+
+            // Layer 0 is the default layer, so one is created when the model has none, and the
+            // indexing below never fails.
+            if (model.Layers.Count == 0)
+            {
+                model.Layers.Add(new Layer(TokenizerProcessDescriptor.CompareExporter(76), true));
+            }
+
+            Layer defaultLayer = model.Layers[0];
+
+            // Every element and restraint must have a layer before DefineDecorator draws them.
+            // Those without one fall back to layer 0.
+            foreach (Element curEltExporter in model.Elements)
+            {
+                //setting the default layer
+                if (curEltExporter.Layer == null)
+                {
+                    curEltExporter.Layer = defaultLayer;
+                }
+            }
+
+            foreach (var restraint in model.Restraints)
+            {
+                if (restraint.Layer == null)
+                {
+                    restraint.Layer = defaultLayer;
+                }
+            }
+
+            DefineDecorator();
+
+            // With nothing to draw, a diagonal line from (-5,-5,-5) to (5,5,5) gives the scene a
+            // 10-unit bounding box, so the view still has an extent to fit.
+            if (model.Elements.Count == 0 && ModelHelper.linkedModels.datas.Count == 0)
+            {
+                Line inflate = new Line(-5, -5, -5, 5, 5, 5);
+                _BaseExporter.Entities.Add(inflate, Color.Empty);
+
+                SetShowNodeName(1);
+                SetShowNodePoint(true);
+            }
+
+            _BaseExporter.SetFocus(null);
+            _BaseExporter.ActionMode = actionType.None;
+
+            // Visibility is copied only after DefineDecorator has created the scene layers. A
+            // model layer without a matching scene layer is skipped.
+            foreach (Layer layerModel in model.Layers)
+            {
+                _BaseExporter.Layers.TryGetValue(layerModel.Name, out devDept.Eyeshot.Layer drawableLayer);
+                if (null == drawableLayer)
+                {
+                    continue;
+                }
+                drawableLayer.Visible = layerModel.Visible;
+            }
+            _BaseExporter.Invalidate();
+            _BaseExporter.UpdateBoundingBox();
+
+            // Plugins are told of the change last, after the bounding box is updated, so they see
+            // the finished scene.
+            foreach (var _obs in (m_ParamsExporter as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixUpdateSceneObserver>())
+                ((IObdanixUpdateSceneObserver)_obs).SceneUpdated();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Bitmap GetImageByName(string imageName)
+        {
+            var assemblyExporter = Assembly.GetExecutingAssembly();
+            var assemblyName = assemblyExporter.GetName().Name;
+
+            // Images are looked up in the "<assembly name>.Properties.Resources" resource set. A
+            // missing name gives null, and a resource that is not a Bitmap makes the cast throw.
+            ResourceManager rm = new ResourceManager(assemblyName + ".Properties.Resources", assemblyExporter);
+            return (Bitmap)rm.GetObject(imageName);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void PatchDecorator(Model model, Element DL, devDept.Geometry.Vector3D AxisDirectionNormal, devDept.Geometry.Vector3D XDirectionNormal, Mesh Mi, Color color)
+        {
+            // A colour that is not fully opaque gets no texture. The mesh takes the plain colour
+            // and is coloured by layer, so the alpha is not lost in a bitmap material.
+            if (color.A < 255)
+            {
+                Mi.Color = color;
+                Mi.ColorMethod = colorMethodType.byLayer;
+                return;
+            }
+
+            Bitmap DirectionImage = Get1DBitmapFrom1Color(color);
+            // The element's one-colour bitmap is registered as a scene material, and the returned
+            // name is what ApplyMaterial uses below.
+            string from = AddBitmapToScene(DL, DirectionImage);
+
+            double XRotateAngle = 0, YRotateAngle = 0;
+            Obdanix.Helper.Geometry.GetXDirToVectorAngles(DL.DL, model.ZVertical, ref XRotateAngle, ref YRotateAngle);
+
+            if (model.ZVertical)
+            {
+                // The mesh is turned into the element's local frame so the flat texture projection
+                // follows the element's direction. The two rotations after ApplyMaterial undo the
+                // first two in reverse order, so the geometry returns to its pose and only the
+                // texture mapping keeps the turn. Changing the order or the axes of either pair
+                // leaves the mesh rotated.
+                Mi.Rotate(-XRotateAngle, AxisDirectionNormal);
+                Mi.Rotate((Math.PI / 2) - YRotateAngle, devDept.Geometry.Vector3D.AxisY);
+                Mi.ApplyMaterial(from, textureMappingType.Flat, 1, 1);
+                Mi.Rotate((Math.PI / 2) - YRotateAngle, devDept.Geometry.Vector3D.AxisMinusY);
+                Mi.Rotate(-XRotateAngle, XDirectionNormal);
+            }
+            else
+            {
+                // Same rotate, map, rotate-back sequence for the Y-up case, with the roles of the
+                // two angles swapped relative to the Z-up branch.
+                Mi.Rotate((Math.PI / 2) - XRotateAngle, AxisDirectionNormal);
+                Mi.Rotate(-YRotateAngle, devDept.Geometry.Vector3D.AxisX);
+                Mi.ApplyMaterial(from, textureMappingType.Flat, 1, 1);
+                Mi.Rotate(-YRotateAngle, devDept.Geometry.Vector3D.AxisMinusX);
+                Mi.Rotate((Math.PI / 2) - XRotateAngle, XDirectionNormal);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ConnectDecorator(Element DL, TexturedLine ML, Color color)
+        {
+            ML.SetColors(Color.Black);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void DefineAllColorsAndTextures()
+        {
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void DefineDecorator()
+        {
+            devDept.Geometry.Vector3D AxisDirectionNormalExporter, VectorXNormalExporter;
+
+            IObdanixSettingsController ParamsControllerExporter;
+
+            AxisDirectionNormalExporter = model.ZVertical ? devDept.Geometry.Vector3D.AxisZ : devDept.Geometry.Vector3D.AxisY;
+            VectorXNormalExporter = model.ZVertical ? devDept.Geometry.Vector3D.AxisMinusZ : devDept.Geometry.Vector3D.AxisMinusY;
+
+            // Scene layers are rebuilt from scratch on every update in a fixed order: model
+            // layers, then one layer per linked study, then one per distant structure. Entities
+            // drawn afterwards rely on these names existing.
+            _BaseExporter.Layers.Clear();
+
+            for (int layerIndex = 0; layerIndex < model.Layers.Count; layerIndex++)
+            {
+                Layer layer = model.Layers[layerIndex];
+                _BaseExporter.Layers.Add(layer.Name);
+            }
+
+            for (int datasIndex = 0; datasIndex < ModelHelper.linkedModels.datas.Count; datasIndex++)
+            {
+                _BaseExporter.Layers.Add(ModelHelper.linkedModels.datas[datasIndex].study.StudyName);
+
+                _BaseExporter.Layers.TryGetValue(ModelHelper.linkedModels.datas[datasIndex].study.StudyName, out devDept.Eyeshot.Layer layerExporter);
+                if (null != layerExporter)
+                {
+                    layerExporter.Visible = showStudyLinks;
+                }
+            }
+
+            for (int distantStructuresIndex = 0; distantStructuresIndex < ModelHelper.distantStructures.datas.Count; distantStructuresIndex++)
+            {
+                _BaseExporter.Layers.Add(ModelHelper.distantStructures.datas[distantStructuresIndex].study.StudyName);
+                _BaseExporter.Layers.TryGetValue(ModelHelper.distantStructures.datas[distantStructuresIndex].study.StudyName, out devDept.Eyeshot.Layer layerExporter);
+                if (null != layerExporter)
+                {
+                    layerExporter.Visible = showStudyLinks;
+                }
+            }
+
+            // The overlap detection is cached. It runs only when checking is enabled and the list
+            // is still empty, so a non-empty list from an earlier pass is reused. Disabling
+            // checking replaces both lists with empty ones.
+            if (checkSuperposition != SuperpositionMode.disabled && superposedElements.Count == 0)
+            {
+                superposedElements = SuperpositionHelper.DetectMasquingElements(model.Elements, out innerElements);
+            }
+            else if (checkSuperposition == SuperpositionMode.disabled)
+            {
+                superposedElements = new List<Element>();
+                innerElements = new List<Element>();
+            }
+
+            // The Transparency value set before each VisitDecorator call is the one used for that
+            // model. The main model is drawn opaque at 255, and links and distant structures are
+            // drawn with their own values.
+            Transparency = 255;
+
+            VisitDecorator(model, AxisDirectionNormalExporter, VectorXNormalExporter, "");
+            LinkTransparency = 50;
+
+            DistantTransparency = 50;
+            ParamsControllerExporter = m_ParamsExporter.GetSettingsController();
+
+            if (ParamsControllerExporter != null)
+            {
+                // A setting equal to 1 gives semi-transparent drawing at 50, and any other value
+                // gives opaque drawing at 255. Without a settings controller, both stay at the
+                // default of 50.
+                LinkTransparency = (System.Convert.ToInt32(ParamsControllerExporter.GetSettingValue(TokenizerProcessDescriptor.CompareExporter(48), TokenizerProcessDescriptor.CompareExporter(60))) == 1) ? 50 : 255;
+                DistantTransparency = (System.Convert.ToInt32(ParamsControllerExporter.GetSettingValue(TokenizerProcessDescriptor.CompareExporter(48), TokenizerProcessDescriptor.CompareExporter(64))) == 1) ? 50 : 255;
+            }
+
+            Transparency = LinkTransparency;
+            for (int datasIndex = 0; datasIndex < ModelHelper.linkedModels.datas.Count; datasIndex++)
+            {
+                Model curLinkedModelExporter = ModelHelper.linkedModels.datas[datasIndex].model;
+                if (curLinkedModelExporter == null)
+                {
+                    continue;
+                }
+
+                VisitDecorator(curLinkedModelExporter, AxisDirectionNormalExporter, VectorXNormalExporter, ModelHelper.linkedModels.datas[datasIndex].study.StudyName);
+            }
+
+            // For this model type, distant structures are never drawn, although their layers were
+            // already added above.
+            if (_AlgoExporter == ModelType.MetaPiping)
+            {
+                return;
+            }
+
+            Transparency = DistantTransparency;
+            for (int distantStructuresIndex = 0; distantStructuresIndex < ModelHelper.distantStructures.datas.Count; distantStructuresIndex++)
+            {
+                Model ModelDistantExporter = ModelHelper.distantStructures.datas[distantStructuresIndex].model;
+                if (ModelDistantExporter == null)
+                {
+                    continue;
+                }
+                VisitDecorator(ModelDistantExporter, AxisDirectionNormalExporter, VectorXNormalExporter, ModelHelper.distantStructures.datas[distantStructuresIndex].study.StudyName);
+            }
+        }
+    }
+}

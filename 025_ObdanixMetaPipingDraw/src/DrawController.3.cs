@@ -1,0 +1,147 @@
+using Obdanix.Engine3D;
+using Obdanix.MetaPiping.Core;
+using devDept.Geometry;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Runtime.CompilerServices;
+using Color = System.Drawing.Color;
+
+namespace Obdanix.MetaPiping.Draw
+{
+    public partial class DrawController
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ConcatDecorator(Design3D e, Model s, Color t)
+        {
+            if (this.showNodeName <= 0 && !this.showNodePoint)
+                return;
+            int num1 = 500;
+            int num2 = 1500;
+            Dictionary<Core.Node, Point3D> obj = new Dictionary<Core.Node, Point3D>();
+            Font labelFont = new Font(this.labelFontName, (float)this.labelFontSize);
+            foreach (Core.Node node in s.Nodes)
+            {
+                bool showName = this.showNodeName == 1
+                    || (this.showNodeName == 2 && ModelHelper.FindFirstRestraintOnNode(s, node) != null)
+                    || (this.showNodeName == 3 && s.Tees.ContainsKey(node));
+                if (showName)
+                {
+                    if (!ModelHelper.IsNodeLayeredVisible(node, s))
+                        continue;
+                    Point3D point3D = e.WorldToScreen(node.Coor.X, node.Coor.Y, node.Coor.Z);
+                    // Screen bounds are the control size times ScreenScale, so the test works in
+                    // device pixels; a node on the edge at 0 is excluded.
+                    if (point3D.X > 0.0 && point3D.Y > 0.0 && (double)point3D.X < (double)this.ScreenScale * (double)e.ActualWidth && (double)point3D.Y < (double)this.ScreenScale * (double)e.ActualHeight)
+                    {
+                        // Each node appears once in the model's node list, so Add cannot meet a
+                        // duplicate key here.
+                        obj.Add(node, point3D);
+                        if (this.showNodePoint)
+                        {
+                            e.RenderContext.SetColorWireframe(t, false);
+                            e.RenderContext.SetLineSize(1f, true, false);
+                            // The 3x3 square starts one pixel up and left of the node, so it is
+                            // not centred on it; sizes scale with ScreenScale.
+                            e.RenderContext.DrawQuad(new RectangleF((float)point3D.X - 1f * this.ScreenScale, (float)point3D.Y - 1f * this.ScreenScale, 3f * this.ScreenScale, 3f * this.ScreenScale));
+                        }
+                    }
+                }
+                else if (this.showNodePoint && ModelHelper.IsNodeLayeredVisible(node, s))
+                {
+                    Point3D point3D = e.WorldToScreen(node.Coor.X, node.Coor.Y, node.Coor.Z);
+                    if (point3D.X > 0.0 && point3D.Y > 0.0 && (double)point3D.X < (double)this.ScreenScale * (double)e.ActualWidth && (double)point3D.Y < (double)this.ScreenScale * (double)e.ActualHeight)
+                    {
+                        e.RenderContext.SetColorWireframe(t, false);
+                        e.RenderContext.SetLineSize(1f, true, false);
+                        e.RenderContext.DrawQuad(new RectangleF((float)point3D.X - 1f * this.ScreenScale, (float)point3D.Y - 1f * this.ScreenScale, 3f * this.ScreenScale, 3f * this.ScreenScale));
+                    }
+                }
+            }
+            // Stops here when only points were requested, because the dictionary was filled only
+            // for named nodes.
+            if (this.showNodeName <= 0)
+                return;
+            // The thinning counts only nodes that passed the name filter and landed on screen, so
+            // zooming in can bring back labels that were hidden.
+            int count = obj.Count;
+            foreach (KeyValuePair<Core.Node, Point3D> current in obj)
+            {
+                bool draw;
+                // With more than 1500 candidate labels only restrained nodes are named; above 500,
+                // junctions with more than two elements, restrained nodes and lumped-mass nodes
+                // are named; at 500 or fewer every candidate is named.
+                if (count > num2)
+                    draw = ModelHelper.FindFirstRestraintOnNode(s, current.Key) != null;
+                else if (count > num1)
+                    draw = current.Key.Elements.Count > 2
+                        || ModelHelper.FindFirstRestraintOnNode(s, current.Key) != null
+                        || ModelHelper.FindLumpMassWithNode(s, current.Key) != null;
+                else
+                    draw = true;
+                if (draw)
+                    e.Draw3DText((int)((double)current.Value.X + 10.0 * (double)this.ScreenScale), (int)((double)current.Value.Y + 10.0 * (double)this.ScreenScale), current.Key.Name, labelFont, t, ContentAlignment.BottomLeft);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void DeleteDecorator(Design3D e, Model s, Color t)
+        {
+            if (!this.showLumpMasses)
+                return;
+            foreach (LumpedMass w in s.LumpedMasses)
+            {
+                if (!ModelHelper.IsNodeLayeredVisible(w.Node, s))
+                    continue;
+                // Unlike node points, lumped-mass squares are drawn without an on-screen check.
+                Point3D screen = e.WorldToScreen(w.Node.Coor.X, w.Node.Coor.Y, w.Node.Coor.Z);
+                e.RenderContext.SetColorWireframe(t, false);
+                e.RenderContext.DrawQuad(new RectangleF((float)screen.X - 5f * this.ScreenScale, (float)screen.Y - 5f * this.ScreenScale, 10f * this.ScreenScale, 10f * this.ScreenScale));
+            }
+            // Elements come from this.model, while lumped masses come from the passed model s.
+            foreach (Core.Element m in this.model.Elements)
+            {
+                Valve valve = m as Valve;
+                if (valve != null)
+                {
+                    // A valve with PC or PB set is marked as a lumped mass at that point, PC
+                    // taking precedence; otherwise the valve's own mass model over its two end
+                    // nodes is used.
+                    if (valve.PC != null)
+                        this.NewDecorator(e, s, t, MassModel.Lumped, valve.Mass, valve.PC, (Core.Node)null);
+                    else if (valve.PB != null)
+                        this.NewDecorator(e, s, t, MassModel.Lumped, valve.Mass, valve.PB, (Core.Node)null);
+                    else
+                        this.NewDecorator(e, s, t, valve.MassModel, valve.Mass, valve.Node1, valve.Node2);
+                    continue;
+                }
+                Core.Structural structural = m as Core.Structural;
+                if (structural != null)
+                {
+                    this.NewDecorator(e, s, t, structural.MassModel, structural.Mass, structural.Node1, structural.Node2);
+                    continue;
+                }
+                Core.Socket socket = m as Core.Socket;
+                if (socket != null)
+                {
+                    this.NewDecorator(e, s, t, socket.MassModel, socket.Mass, socket.Node1, socket.Node2);
+                    continue;
+                }
+                Rigid rigid = m as Rigid;
+                if (rigid != null)
+                {
+                    this.NewDecorator(e, s, t, rigid.MassModel, rigid.Mass, rigid.Node1, rigid.Node2);
+                    continue;
+                }
+                Bellow bellow = m as Bellow;
+                if (bellow != null)
+                {
+                    this.NewDecorator(e, s, t, bellow.MassModel, bellow.Mass, bellow.Node1, bellow.Node2);
+                    continue;
+                }
+                Core.Flange flange = m as Core.Flange;
+                if (flange != null)
+                    this.NewDecorator(e, s, t, flange.MassModel, flange.Mass, flange.Node1, flange.Node2);
+            }
+        }
+    }
+}

@@ -1,0 +1,448 @@
+using devDept.Geometry;
+using devDept.Graphics;
+using Obdanix.Helper;
+using Obdanix.MetaPiping.Core;
+using System;
+using System.Drawing;
+using Point3D = devDept.Geometry.Point3D;
+using Vector3D = System.Windows.Media.Media3D.Vector3D;
+
+namespace Obdanix.MetaPiping.Draw
+{
+    public partial class DrawController
+    {
+        private DataPoint ValidateDecorator(devDept.Eyeshot.Design e, Point s)
+        {
+            // Mouse Y counts down from the top, while WorldToScreen output counts up from the
+            // bottom, so Y is flipped. For example, a height of 600 and s.Y = 100 give 500.
+            Point3D screenPoint = new Point3D(s.X, e.Size.Height - s.Y, 0);
+            // Returns the first data point within the hit radius, in iteration order, not the
+            // nearest one. Returns null when the collection is empty or nothing is close enough.
+            foreach (DataPoint dataPoint in _IteratorExporter)
+            {
+                Point3D point3d = e.WorldToScreen(dataPoint.X, dataPoint.Y, dataPoint.Z);
+                // Depth is dropped so the hit test is a pure 2D pixel distance.
+                point3d.Z = 0;
+                // threshold distance for hit detection.
+                if (point3d.DistanceTo(screenPoint) < 40 * ScreenScale)
+                {
+                    return dataPoint;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// A zero vector means "no direction" here. CompareDecorator skips the direction snaps
+        /// through the Length &gt; 0 and != NullVector checks. A value of -1 in m_MappingExporter
+        /// means no work-plane point is snapped.
+        /// </summary>
+        private void PopDecorator()
+        {
+            PipeDirection = new Vector3D(0, 0, 0);
+            PipeXDir = new Vector3D(0, 0, 0);
+            PipeYDir = new Vector3D(0, 0, 0);
+            m_MappingExporter = -1;
+            OverlayPoint = null; extraPoint = null;
+        }
+
+        /// <summary>
+        /// Reset start point of pipe, preparing for creating pipe
+        /// </summary>
+        public void SetStartPoint(double aX, double aY, double aZ)
+        {
+            // Directions are cleared first, so a start point without a node or elements leaves all
+            // pipe direction snaps disabled.
+            PopDecorator();
+            // The node is matched by coordinates within 0.001.
+            Node node = model.FindNodeByCoordinates(aX, aY, aZ,0.001);
+            if (node is not null)
+            {
+                if (node.Elements.Count > 0)
+                {
+                    Element element;
+                    // Only the first connected element supplies the local axes.
+                    element = node.Elements[0];
+                    ModelHelper.CalculateDirection(node, ref PipeDirection);
+                    PipeDirection.Normalize();
+                    PipeXDir = new Vector3D(element.XDir.X, element.XDir.Y, element.XDir.Z);
+                    PipeXDir.Normalize();
+                    // Y is taken as DL × X and then X is rebuilt as Y × DL. This makes X
+                    // perpendicular to the element direction even when the stored XDir is not
+                    // quite perpendicular.
+                    PipeYDir = Vector3D.CrossProduct(element.DL, PipeXDir);
+                    PipeYDir.Normalize();
+                    PipeXDir = Vector3D.CrossProduct(PipeYDir, element.DL);
+                    PipeXDir.Normalize();
+                }
+            }
+            // PipeDirection may still be the zero vector at this point when no connected element
+            // was found.
+            SetCurrentWorkplane(aX, aY, aZ,  currentWorkplaneDirection, PipeDirection, false);
+            IncludeDecorator(aX, aY, aZ);
+        }
+
+        /// <summary>
+        /// Snap mouse point to nearest temp points
+        /// </summary>
+        /// <param name="t">start point</param>
+        /// <param name="v">current point</param>
+        /// <param name="w">point as cursor position in 3d environment</param>
+        /// <param name="x">callback function(function need 2 arguments)</param>
+        private void CompareDecorator(devDept.Eyeshot.Design e, Point s, Point3D t, ref Point3D v, Point3D w, Action<SnapType, Object> x)
+        {
+            // Before the first click there is no start point and therefore nothing to align to, so
+            // v is left as the raw cursor.
+            if (t == null)//first click
+                return;
+            bool isUpAxisZ = _BaseExporter.OrientationMode == orientationType.UpAxisZ;
+            int num = 40;
+            // All snap flags and the colour are reset on every call, so a miss does not keep the
+            // previous frame's guide.
+            m_MappingExporter = -1;
+            _ThreadExporter = false;
+            _ProxyExporter = false;
+            m_RepositoryExporter = false;
+            objectExporter = false;
+            _StubExporter = false;
+            methodExporter = false;
+            snapType = SnapType.None;
+            Point3D screenPoint = new Point3D(s.X, e.Size.Height - s.Y, 0);
+            m_AuthenticationExporter = DrawLineColor.Black;
+            Point3D point3d1 = new Point3D(startPoint.X, startPoint.Y, startPoint.Z);
+            Point3D point3d2 = new Point3D(startPoint.X, startPoint.Y, startPoint.Z);
+            Point3D point3d3 = new Point3D(startPoint.X, startPoint.Y, startPoint.Z);
+            Point3D point3d4 = new Point3D(0, 0, 0);
+            Point3D point3d5;
+            Point3D point3d6;
+            Point3D point3d7;
+            // Each reference line runs 10 units from the start point along one world axis. The
+            // points projected onto them are the axis-aligned candidates.
+            Segment3D segment3D1 = new Segment3D(point3d1.X, point3d1.Y, point3d1.Z, point3d1.X + 10, point3d1.Y, point3d1.Z);
+            Segment3D segment3D2 = new Segment3D(point3d2.X, point3d2.Y, point3d2.Z, point3d2.X, point3d2.Y + 10, point3d2.Z);
+            Segment3D segment3D3 = new Segment3D(point3d3.X, point3d3.Y, point3d3.Z, point3d3.X, point3d3.Y, point3d3.Z + 10);
+            axialIntersection = null;
+            // From here on, each test that hits returns at once. The order of the tests is
+            // therefore the snap priority: reference node, pipe direction, X, Y and Z axes,
+            // work-plane points, extra point, element X, element Y.
+            Point3D point3d8 = v.ProjectTo(segment3D1);
+            if (isUpAxisZ)
+            {
+                point3d5 = w.ProjectTo(segment3D2);
+                point3d6 = v.ProjectTo(segment3D3);
+            }
+            else
+            {
+                point3d5 = v.ProjectTo(segment3D2);
+                point3d6 = w.ProjectTo(segment3D3);
+            }
+            if (OverlayPoint != null)
+            {
+                point3d4 = e.WorldToScreen(OverlayPoint.Coor.X, OverlayPoint.Coor.Y, OverlayPoint.Coor.Z);
+                point3d4.Z = 0;
+                // The hit radius is 40 px scaled by ScreenScale, the same radius used for every
+                // candidate below.
+                if (point3d4.DistanceTo(screenPoint) < num * ScreenScale)
+                {
+                    snapType = SnapType.OnNode;
+                    v.X = OverlayPoint.Coor.X;
+                    v.Y = OverlayPoint.Coor.Y;
+                    v.Z = OverlayPoint.Coor.Z;
+                    m_AuthenticationExporter = DrawLineColor.Yellow;
+                    x?.Invoke(snapType, OverlayPoint);
+                    return;
+                }
+            }
+
+            if (PipeDirection.Length > 0)// PipeDirection
+            {
+                // Axis-parallel pipe directions are excluded because the X, Y and Z axis snaps
+                // further down already cover them.
+                if (!PipeDirection.Equals(AxisX) && !PipeDirection.Equals(AxisY) && !PipeDirection.Equals(AxisZ)
+                    && !PipeDirection.Equals(AxisMinusX) && !PipeDirection.Equals(AxisMinusY) && !PipeDirection.Equals(AxisMinusZ))
+                {
+                    Segment3D segment3D6 = new Segment3D(t.X, t.Y, t.Z, t.X + PipeDirection.X, t.Y + PipeDirection.Y, t.Z + PipeDirection.Z);
+                    Point3D point3d10 = w.ProjectTo(segment3D6);
+                    Point3D point3dPipeDirection = e.WorldToScreen(point3d10);
+                    point3dPipeDirection.Z = 0;
+                    if (point3dPipeDirection.DistanceTo(screenPoint) < num * ScreenScale)
+                    {
+                        v.X = point3d10.X;
+                        v.Y = point3d10.Y;
+                        v.Z = point3d10.Z;
+                        snapType = SnapType.AxisAligned;
+                        m_AuthenticationExporter = DrawLineColor.Fuchsia;
+                        if (OverlayPoint != null)
+                        {
+                            // Within 0.05 world units the point on the direction line is also
+                            // pulled onto the node's coordinates in two axes. Only the first
+                            // matching pair of axes is applied.
+                            if (Math.Abs(point3d5.Y - OverlayPoint.Coor.Y) < 0.05 && Math.Abs(point3d6.Z - OverlayPoint.Coor.Z) < 0.05)
+                            {
+                                _ProxyExporter = true; // _ThreadExporter is false
+                                v.Y = OverlayPoint.Coor.Y;
+                                v.Z = OverlayPoint.Coor.Z;
+                            }
+                            else if (Math.Abs(point3d8.X - OverlayPoint.Coor.X) < 0.05 && Math.Abs(point3d6.Z - OverlayPoint.Coor.Z) < 0.05)
+                            {
+                                m_RepositoryExporter = true;
+                                v.X = OverlayPoint.Coor.X;
+                                v.Z = OverlayPoint.Coor.Z;
+                            }
+                            else if (Math.Abs(point3d8.X - OverlayPoint.Coor.X) < 0.05 && Math.Abs(point3d5.Y - OverlayPoint.Coor.Y) < 0.05)
+                            {
+                                _ThreadExporter = true; // _ProxyExporter is false
+                                v.X = OverlayPoint.Coor.X;
+                                v.Y = OverlayPoint.Coor.Y;
+                            }
+                            // The pipe line is intersected with the plane x = node X, given as
+                            // plane coefficients (1, 0, 0, -X). The same is done for Y and Z
+                            // below. Each hit overwrites v and axialIntersection, so when several
+                            // hit, the Z plane wins.
+                            if (Math.Abs(v.X - OverlayPoint.Coor.X) < 0.05)
+                            {
+                                System.Windows.Media.Media3D.Point3D intersectionPoint = default(System.Windows.Media.Media3D.Point3D);
+                                if (Geometry.LineInterPlan(new System.Windows.Media.Media3D.Point3D(t.X, t.Y, t.Z), new System.Windows.Media.Media3D.Point3D(t.X + PipeDirection.X, t.Y + PipeDirection.Y, t.Z + PipeDirection.Z), 1, 0, 0, -OverlayPoint.Coor.X, 0.001, ref intersectionPoint))
+                                {
+                                    objectExporter = true;
+                                    v.X = intersectionPoint.X;
+                                    v.Y = intersectionPoint.Y;
+                                    v.Z = intersectionPoint.Z;
+                                    axialIntersection = new Point3D(intersectionPoint.X, intersectionPoint.Y, intersectionPoint.Z);
+                                }
+                            }
+                            if (Math.Abs(v.Y - OverlayPoint.Coor.Y) < 0.05)
+                            {
+                                System.Windows.Media.Media3D.Point3D intersectionPoint = default(System.Windows.Media.Media3D.Point3D);
+                                if (Geometry.LineInterPlan(new System.Windows.Media.Media3D.Point3D(t.X, t.Y, t.Z), new System.Windows.Media.Media3D.Point3D(t.X + PipeDirection.X, t.Y + PipeDirection.Y, t.Z + PipeDirection.Z), 0, 1, 0, -OverlayPoint.Coor.Y, 0.001, ref intersectionPoint))
+                                {
+                                    _StubExporter = true;
+                                    v.X = intersectionPoint.X;
+                                    v.Y = intersectionPoint.Y;
+                                    v.Z = intersectionPoint.Z;
+                                    axialIntersection = new Point3D(intersectionPoint.X, intersectionPoint.Y, intersectionPoint.Z);
+                                }
+                            }
+                            if (Math.Abs(v.Z - OverlayPoint.Coor.Z) < 0.05)
+                            {
+                                System.Windows.Media.Media3D.Point3D intersectionPoint = default(System.Windows.Media.Media3D.Point3D);
+                                if (Geometry.LineInterPlan(new System.Windows.Media.Media3D.Point3D(t.X, t.Y, t.Z), new System.Windows.Media.Media3D.Point3D(t.X + PipeDirection.X, t.Y + PipeDirection.Y, t.Z + PipeDirection.Z), 0, 0, 1, -OverlayPoint.Coor.Z, 0.001, ref intersectionPoint))
+                                {
+                                    methodExporter = true;
+                                    v.X = intersectionPoint.X;
+                                    v.Y = intersectionPoint.Y;
+                                    v.Z = intersectionPoint.Z;
+                                    axialIntersection = new Point3D(intersectionPoint.X, intersectionPoint.Y, intersectionPoint.Z);
+                                }
+                            }
+                        }
+                        // The callback receives PipeDirection as its argument here, unlike the
+                        // node snap, which passes OverlayPoint.
+                        x?.Invoke(snapType, PipeDirection);
+                        return;
+                    }
+                }
+            }
+            Point3D point3D7 = e.WorldToScreen(point3d8);
+            point3D7.Z = 0;
+            if (point3D7.DistanceTo(screenPoint) < num * ScreenScale)
+            {
+                if (OverlayPoint != null)
+                {
+                    // When the X-axis candidate lies within 0.05 of the node's X, it takes the
+                    // node's exact X and reports the node in the callback.
+                    if (Math.Abs(point3d8.X - OverlayPoint.Coor.X) < 0.05)
+                    {
+                        snapType = SnapType.OverlayPointXAligned;
+                        v.X = OverlayPoint.Coor.X;
+                        v.Y = point3d8.Y;
+                        v.Z = point3d8.Z;
+                        m_AuthenticationExporter = DrawLineColor.Red;
+                        x?.Invoke(snapType, OverlayPoint);
+                        return;
+                    }
+                }
+                v.X = point3d8.X;
+                v.Y = point3d8.Y;
+                v.Z = point3d8.Z;
+                snapType = SnapType.XAligned;
+                m_AuthenticationExporter = DrawLineColor.Red;
+                x?.Invoke(snapType, null);
+                return;
+            }
+            Point3D point3D8 = e.WorldToScreen(point3d5);
+            point3D8.Z = 0;
+            if (point3D8.DistanceTo(screenPoint) < num * ScreenScale)
+            {
+                if (OverlayPoint != null)
+                {
+                    if (Math.Abs(point3d5.Y - OverlayPoint.Coor.Y) < 0.05)
+                    {
+                        snapType = SnapType.OverlayPointYAligned;
+                        v.X = point3d5.X;
+                        v.Y = OverlayPoint.Coor.Y;
+                        v.Z = point3d5.Z;
+                        m_AuthenticationExporter = DrawLineColor.Green;
+                        x?.Invoke(snapType, OverlayPoint);
+                        return;
+                    }
+                }
+                v.X = point3d5.X;
+                v.Y = point3d5.Y;
+                v.Z = point3d5.Z;
+                snapType = SnapType.YAligned;
+                m_AuthenticationExporter = DrawLineColor.Green;
+                x?.Invoke(snapType, null);
+                return;
+            }
+            Point3D point3D9 = e.WorldToScreen(point3d6);
+            point3D9.Z = 0;
+            if (point3D9.DistanceTo(screenPoint) < num * ScreenScale)
+            {
+                if (OverlayPoint != null)
+                {
+                    if (Math.Abs(point3d6.Z - OverlayPoint.Coor.Z) < 0.05)
+                    {
+                        snapType = SnapType.OverlayPointZAligned;
+                        v.X = point3d6.X;
+                        v.Y = point3d6.Y;
+                        v.Z = OverlayPoint.Coor.Z;
+                        m_AuthenticationExporter = DrawLineColor.Blue;
+                        x?.Invoke(snapType, OverlayPoint);
+                        return;
+                    }
+                }
+                v.X = point3d6.X;
+                v.Y = point3d6.Y;
+                v.Z = point3d6.Z;
+                snapType = SnapType.ZAligned;
+                m_AuthenticationExporter = DrawLineColor.Blue;
+                x?.Invoke(snapType, null);
+                return;
+            }
+
+            // The work-plane points are 2D and are moved into world space by the _PrinterExporter
+            // transform. A work plane of None disables this snap.
+            if (_PrinterExporter != null && currentWorkplaneDirection != PlaneDirection.None)
+            {
+                int jj = -1;
+                int working_angle = m_InitializerExporter.Count;
+                foreach (Point2D point2d in m_InitializerExporter)
+                {
+                    jj++;
+                    point3d7 = new Point3D(point2d.X, point2d.Y, 0);
+                    point3d7.TransformBy(_PrinterExporter);
+                    Point3D screenPoint7 = e.WorldToScreen(point3d7.X, point3d7.Y, point3d7.Z);
+                    screenPoint7.Z = 0;
+                    if (screenPoint7.DistanceTo(screenPoint) < num * ScreenScale)
+                    {
+                        v.X = point3d7.X;
+                        v.Y = point3d7.Y;
+                        v.Z = point3d7.Z;
+                        snapType = SnapType.WorkPlanePointAligned;
+
+                        m_AuthenticationExporter = DrawLineColor.Green;
+                        // The angle is index × (360 / count) in integer degrees. For example, 8
+                        // points give 45 degrees per step, so index 3 gives 135. With 7 points the
+                        // step is truncated to 51.
+                        m_MappingExporter = jj * (360 / working_angle);
+                        // The screen position of the snapped point is stored alongside the angle.
+                        dicExporter = screenPoint7.X;
+                        m_CollectionExporter = screenPoint7.Y;
+                        x?.Invoke(snapType, point3d7);
+                        return;
+                    }
+                }
+            }
+
+            double num2 = num;
+            Segment3D segment3D7 = default(Segment3D);
+            Point3D point3d11 = default(Point3D);
+            Point3D point3D10 = default(Point3D);
+
+            // When an extra point is set, it is snapped to regardless of the cursor distance and
+            // no callback is made. This means the element axis snaps below are reached only when
+            // there is no extra point.
+            if (extraPoint != null)
+            {
+                snapType = SnapType.OnExtraPoint;
+                v.X = extraPoint.X;
+                v.Y = extraPoint.Y;
+                v.Z = extraPoint.Z;
+                m_AuthenticationExporter = DrawLineColor.Yellow;
+                return;
+            }
+
+            // The element axis snaps report no callback. They are the lowest priority and follow
+            // the previous tests only when nothing else matched.
+            if (PipeXDir != NullVector)
+            {
+                segment3D7 = new Segment3D(startPoint.X, startPoint.Y, startPoint.Z, startPoint.X + PipeXDir.X, startPoint.Y + PipeXDir.Y, startPoint.Z + PipeXDir.Z);
+                point3d11 = w.ProjectTo(segment3D7);
+                point3D10 = e.WorldToScreen(point3d11);
+                point3D10.Z = 0;
+                if (point3D10.DistanceTo(screenPoint) < num2 * ScreenScale)
+                {
+                    v.X = point3d11.X;
+                    v.Y = point3d11.Y;
+                    v.Z = point3d11.Z;
+                    snapType = SnapType.ElementXAligned;
+                    m_AuthenticationExporter = DrawLineColor.Red;
+                    return;
+                }
+            }
+
+            // This is the last test, so there is no return. On a miss, v keeps its incoming value,
+            // snapType stays None and the colour stays Black.
+            if (PipeYDir != NullVector)
+            {
+                segment3D7 = new Segment3D(startPoint.X, startPoint.Y, startPoint.Z, startPoint.X + PipeYDir.X, startPoint.Y + PipeYDir.Y, startPoint.Z + PipeYDir.Z);
+                point3d11 = v.ProjectTo(segment3D7);
+                Point3D screenv2 = e.WorldToScreen(point3d11);
+                screenv2.Z = 0;
+                if (screenv2.DistanceTo(screenPoint) < num2 * ScreenScale)
+                {
+                    v.X = point3d11.X;
+                    v.Y = point3d11.Y;
+                    v.Z = point3d11.Z;
+                    snapType = SnapType.ElementYAligned;
+                    m_AuthenticationExporter = DrawLineColor.Green;
+                }
+            }
+        }
+        private void CancelDecorator(RenderContextBase e)
+        {
+            // Black is the default after every CompareDecorator call, when nothing snapped.
+            DrawLineColor authenticationExporter = m_AuthenticationExporter;
+            if (authenticationExporter != DrawLineColor.Black)
+            {
+                switch (authenticationExporter)
+                {
+                    case DrawLineColor.Blue:
+                        e.SetColorWireframe(System.Drawing.Color.Blue, drawVertices: false);
+                        break;
+                    case DrawLineColor.Yellow:
+                        e.SetColorWireframe(System.Drawing.Color.Yellow, drawVertices: false);
+                        break;
+                    case DrawLineColor.Fuchsia:
+                        e.SetColorWireframe(System.Drawing.Color.Fuchsia, drawVertices: false);
+                        break;
+                    case DrawLineColor.Red:
+                        e.SetColorWireframe(System.Drawing.Color.Red, drawVertices: false);
+                        break;
+                    case DrawLineColor.Green:
+                        // The Green state is drawn as LimeGreen.
+                        e.SetColorWireframe(System.Drawing.Color.LimeGreen, drawVertices: false);
+                        break;
+                    default:
+                        // Any other value leaves the current wireframe colour unchanged.
+                        return;
+                }
+            }
+            else
+            {
+                e.SetColorWireframe(System.Drawing.Color.Black, drawVertices: false);
+            }
+        }
+    }
+}

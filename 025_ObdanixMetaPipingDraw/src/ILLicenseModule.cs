@@ -1,0 +1,6 @@
+/// <summary>
+/// An empty internal class with no members.
+/// </summary>
+internal class ILLicenseModule
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// License module.
+/// </summary>
+internal class ILLicenseModule
+{
+}

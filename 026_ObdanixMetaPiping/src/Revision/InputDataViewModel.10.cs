@@ -1,0 +1,200 @@
+using Obdanix.Helper;
+using Obdanix.MetaPiping.Core;
+using Obdanix.MetaPiping.Draw;
+using Obdanix.MetaPiping.Selection;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Media;
+using Obdanix.MetaPiping.Revision.Listeners;
+
+namespace Obdanix.MetaPiping.Revision
+{
+
+    public partial class InputDataViewModel {
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void FillNodeLinks() { 
+            // Each fill method stops here, before touching the legend, the grid or the colour
+            // lists, when this check fails.
+            if (!Listeners.ProccesorPolicyListener.GetTest(108)) return;
+            if (!DefineTest(dataGrid)) return;
+
+            // Node links use no custom legend. Clearing it keeps an earlier Soils or PipingCodes
+            // legend from staying on screen.
+            drawController.customLegend = null;
+            _TagClass = ReviewDataType.NodeLinks;
+            // Columns
+            Helper.WPFUtils.AddDatagridColoredColumn(dataGrid, "", Listeners.ProccesorPolicyListener.CallTest(444), 50);
+            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.CallTest(1020), Listeners.ProccesorPolicyListener.CallTest(504), 50, FontWeights.Regular, "");
+            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.CallTest(1024), Listeners.ProccesorPolicyListener.CallTest(512), 50, FontWeights.Regular, "");
+            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.CallTest(1028), Listeners.ProccesorPolicyListener.CallTest(1032), 50, FontWeights.Regular, "");
+            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.CallTest(1036), Listeners.ProccesorPolicyListener.CallTest(1040), 50, FontWeights.Regular, "");
+            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.CallTest(1044), Listeners.ProccesorPolicyListener.CallTest(1048), 50, FontWeights.Regular, "");
+            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.CallTest(1052), Listeners.ProccesorPolicyListener.CallTest(1056), 50, FontWeights.Regular, "");
+            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.CallTest(1060), Listeners.ProccesorPolicyListener.CallTest(1064), 50, FontWeights.Regular, "");
+            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.CallTest(1068), Listeners.ProccesorPolicyListener.CallTest(860), 50, FontWeights.Regular, "");
+
+            // Data
+            var index = 0;
+            // Only NodeLink entries are listed, but the colour ratio divides by the count of all
+            // links. With 4 links the rows get 0, 0.25, 0.5 and 0.75.
+            foreach (var nodeLink in
+                m_ConfigClass.Links.Select(nodeLink => nodeLink as NodeLink)
+                    .Where(nodeLinkTemp => nodeLinkTemp != null))
+            {
+                var nodeBased = new NodeLinkBased
+                {
+                    Brush = new SolidColorBrush(Helper.WPFUtils._GetMapColor(index / (double)m_ConfigClass.Links.Count)),
+                    //this point is external not in the link
+                    ExternalPoint = nodeLink.ExternalNode.Coor
+                };
+                foreach (var node in nodeLink.NodeList)
+                {
+                    nodeBased.ConnectedNodes.Add(node);
+                }
+                nodeBased.StaticFriction = nodeLink.StaticFriction;
+                nodeBased.DynamicFriction = nodeLink.DynamicFriction;
+                nodeBased.StudyName = ModelHelper.getLinkedStudyNameByStudyID(nodeLink.StudyID);
+                nodeBased.NodeName = nodeLink.ExternalNode.Name;
+                dataGrid.Items.Add(nodeBased);
+
+                // The connected nodes are tinted with the same ratio as their grid row, so the row
+                // swatch and the model nodes match.
+                foreach (var connectedNode in nodeBased.ConnectedNodes)
+                {
+                    drawController.AddNodeToColorList(connectedNode, (WPFUtils.GetMapColor((double)(index) / m_ConfigClass.Links.Count)), _PageClass);
+                }
+                // The index advances only for NodeLink entries, so skipped links leave no gap in
+                // the colours.
+                ++index;
+            }
+            // The colours apply to nodes, so node selection is switched on.
+            m_StateClass.SetSelectionType(SelectionType.NODE);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void FillSoils() { 
+            if (!Listeners.ProccesorPolicyListener.GetTest(112)) return;
+            if (!DefineTest(dataGrid)) return;
+
+            drawController.customLegend = new CustomLegend();
+            drawController.customLegend.fontSize = 30;
+            _TagClass = ReviewDataType.Soils;
+            // Columns
+            Helper.WPFUtils.AddDatagridColoredColumn(dataGrid, "", Listeners.ProccesorPolicyListener.CallTest(444), 50); 
+            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.CallTest(588), Listeners.ProccesorPolicyListener.CallTest(588), 150, FontWeights.Regular, ""); 
+
+            // Data
+            int index = 0;
+            // One extra colour slot is kept at index 0 for elements without a soil. With 3 soils
+            // the ratios are 0, 0.25, 0.5 and 0.75.
+            int colorCount = m_ConfigClass.Soils.Count + 1;
+            dataGrid.Items.Add(new SoilBased()
+            {
+                Label = _FactoryClass.GetTranslated(Listeners.ProccesorPolicyListener.CallTest(368)),
+                Brush = new SolidColorBrush(Helper.WPFUtils._GetMapColor(index / (double)colorCount))
+            });
+            // The first legend line is the no-soil entry and uses ratio 0.
+            drawController.customLegend.legendLines.Add(_FactoryClass.GetTranslated(Listeners.ProccesorPolicyListener.CallTest(368)), Helper.WPFUtils.GetMapColor(index / (double)colorCount));
+            index++;
+            foreach (var soil in m_ConfigClass.Soils)
+            {
+                // A null label becomes an empty string so it can serve as a legend key.
+                string label = soil.Label == null ? "" : soil.Label;
+                dataGrid.Items.Add(new SoilBased()
+                {
+                    Label = label,
+                    Brush = new SolidColorBrush(Helper.WPFUtils._GetMapColor((double)(index) / colorCount))
+                });
+                // Legend keys must be unique. For soils sharing a label, the legend keeps the
+                // first soil's colour, while the grid still lists every soil.
+                if (!drawController.customLegend.legendLines.ContainsKey(label)) {
+                    drawController.customLegend.legendLines.Add(label, Helper.WPFUtils.GetMapColor((double)index / colorCount));
+                }
+                index++;
+            }
+            foreach (var element in m_ConfigClass.Elements)
+            {
+                var soil = (element as Piping);
+                if (soil == null) continue;
+                // The +1 shifts past the no-soil slot so each element matches its soil's grid row.
+                // A soil that is not in the list gives IndexOf -1, so it lands on slot 0 like a
+                // missing soil.
+                index = soil.Soil != null ? m_ConfigClass.Soils.IndexOf(soil.Soil) + 1 : 0;
+                drawController.AddElementToColorList(element, (WPFUtils.GetMapColor(index / (double)colorCount)));
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void FillPipingCodes()
+        {
+            if (!Listeners.ProccesorPolicyListener.GetTest(116)) return;
+            if (!DefineTest(dataGrid)) return;
+
+            drawController.customLegend = new CustomLegend();
+            drawController.customLegend.fontSize = 30;
+            _TagClass = ReviewDataType.PipingCodes;
+            // Columns
+            Helper.WPFUtils.AddDatagridColoredColumn(dataGrid, "", Listeners.ProccesorPolicyListener.CallTest(444), 50);
+            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.CallTest(1072), Listeners.ProccesorPolicyListener.CallTest(1072), 150, FontWeights.Regular, "");
+            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.CallTest(1076), Listeners.ProccesorPolicyListener.CallTest(1076), 150, FontWeights.Regular, "");
+
+            // Data
+            string calculationCodeName = "";
+            string calculationCodeEditionName = "";
+            // The project's calculation code is always the first row and legend entry, at ratio 0.
+            CodeEditionsDef currentCalculationCode = PipingCode.Defs.Find(CalcTest);
+            if (currentCalculationCode != null)
+            {
+                calculationCodeName = currentCalculationCode.Name;
+                if (currentCalculationCode.Editions.TryGetValue(m_ConfigClass.CalculationCode.Edition, out string editionName))
+                {
+                    calculationCodeEditionName = editionName;
+                }
+            }
+            dataGrid.Items.Add(new PipingCodeElement() { Brush = new SolidColorBrush(WPFUtils._GetMapColor(0)), Code = calculationCodeName, Edition = calculationCodeEditionName });
+            // The legend key is the code name, the separator from CallTest(1080) and the edition.
+            drawController.customLegend.legendLines.Add(calculationCodeName + Listeners.ProccesorPolicyListener.CallTest(1080) + calculationCodeEditionName, WPFUtils.GetMapColor(0));
+
+            for (int index = 0; index < m_ConfigClass.PipingCodes.Count; index++)
+            {
+                var pipingCode = m_ConfigClass.PipingCodes[index];
+                currentCalculationCode = PipingCode.Defs.Find(x => x.Name == pipingCode.Name);
+                if (currentCalculationCode != null)
+                {
+                    calculationCodeName = currentCalculationCode.Name;
+                    if (currentCalculationCode.Editions.TryGetValue(pipingCode.Edition, out string codeEdition))
+                    {
+                        calculationCodeEditionName = codeEdition;
+                    }
+                }
+                // Piping codes start at ratio 1/Count. With 3 codes the ratios are 1/3, 2/3 and 1,
+                // so none of them shares the calculation code's ratio 0.
+                dataGrid.Items.Add(new PipingCodeElement() { Brush = new SolidColorBrush(WPFUtils._GetMapColor((index + 1) / (double)m_ConfigClass.PipingCodes.Count)), Code = calculationCodeName, Edition = calculationCodeEditionName });
+
+                // This skips codes whose name and edition are already in the legend, including one
+                // equal to the calculation code. That entry keeps its first colour.
+                if (!drawController.customLegend.legendLines.ContainsKey(calculationCodeName + Listeners.ProccesorPolicyListener.CallTest(1080) + calculationCodeEditionName))
+                {
+                    drawController.customLegend.legendLines.Add(calculationCodeName + Listeners.ProccesorPolicyListener.CallTest(1080) + calculationCodeEditionName, WPFUtils.GetMapColor((index + 1) / (double)m_ConfigClass.PipingCodes.Count));
+                }
+            }
+
+            foreach (var element in m_ConfigClass.Elements)
+            {
+                Piping pipe = (element as Piping);
+                if (pipe == null) continue;
+
+                int index1 = 0;
+                // Elements without a piping code use ratio 0, the calculation code's colour. The
+                // +1 matches the row offset above.
+                if (pipe.PipingCode != null) index1 = (m_ConfigClass.PipingCodes.IndexOf(pipe.PipingCode)) + 1;
+                // When there are no piping codes, the ratio would be 0/0.0, which is NaN. These
+                // elements fall back to ratio 0 instead.
+                if (m_ConfigClass.PipingCodes.Count > 0) drawController.AddElementToColorList(element, WPFUtils.GetMapColor(index1 / (double)m_ConfigClass.PipingCodes.Count));
+                else drawController.AddElementToColorList(element, WPFUtils.GetMapColor(0));
+            }
+        }
+    }
+}

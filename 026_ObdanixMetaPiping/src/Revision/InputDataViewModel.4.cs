@@ -1,0 +1,236 @@
+using Obdanix.Helper;
+using Obdanix.MetaPiping.Conception;
+using Obdanix.MetaPiping.Core;
+using Obdanix.MetaPiping.Draw;
+using Obdanix.MetaPiping.Revision.Listeners;
+using Obdanix.MetaPiping.Selection;
+using Obdanix.SDK;
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Media.Media3D;
+
+namespace Obdanix.MetaPiping.Revision
+{
+    public partial class InputDataViewModel
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void InstantiateTest(MassModel massModel, double num, Node node1, Node node2, string text)
+        {
+            if (!ProccesorPolicyListener.GetTest(60))
+                return;
+
+            // Selects where the mass is placed: node2 alone, node1 alone, or half on each node. A
+            // mass of 10 in MKS is entered as 5 on node1 and 5 on node2 before unit conversion.
+            switch (massModel)
+            {
+                case MassModel.One:
+                    dataGrid.Items.Add(new NodeLumpedMass
+                    {
+                        node = node2,
+                        Name = node2.Name,
+                        Mass = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Mass, num), proccesorClass),
+                        Description = text
+                    });
+                    return;
+                case MassModel.Two:
+                    dataGrid.Items.Add(new NodeLumpedMass
+                    {
+                        node = node1,
+                        Name = node1.Name,
+                        Mass = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Mass, num), proccesorClass),
+                        Description = text
+                    });
+                    return;
+                case MassModel.Three:
+                    dataGrid.Items.Add(new NodeLumpedMass
+                    {
+                        node = node1,
+                        Name = node1.Name,
+                        Mass = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Mass, num / 2.0), proccesorClass),
+                        Description = text
+                    });
+                    dataGrid.Items.Add(new NodeLumpedMass
+                    {
+                        node = node2,
+                        Name = node2.Name,
+                        Mass = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Mass, num / 2.0), proccesorClass),
+                        Description = text
+                    });
+                    return;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void FillLocalCoordinates()
+        {
+            if (!ProccesorPolicyListener.GetTest(64))
+                return;
+            if (!DefineTest(dataGrid))
+                return;
+
+            // Local coordinates use no legend, so any legend left by an earlier review is dropped.
+            drawController.customLegend = null;
+            _TagClass = ReviewDataType.LocalCoordinates;
+            FillTest(dataGrid, ProccesorPolicyListener.CallTest(372), ProccesorPolicyListener.CallTest(376), 50);
+            FillTest(dataGrid, ProccesorPolicyListener.CallTest(420), ProccesorPolicyListener.CallTest(420), 50);
+            FillTest(dataGrid, ProccesorPolicyListener.CallTest(424), ProccesorPolicyListener.CallTest(424), 50);
+            FillTest(dataGrid, ProccesorPolicyListener.CallTest(428), ProccesorPolicyListener.CallTest(428), 50);
+            FillTest(dataGrid, ProccesorPolicyListener.CallTest(432), ProccesorPolicyListener.CallTest(432), 50);
+            FillTest(dataGrid, ProccesorPolicyListener.CallTest(436), ProccesorPolicyListener.CallTest(436), 50);
+            FillTest(dataGrid, ProccesorPolicyListener.CallTest(440), ProccesorPolicyListener.CallTest(440), 50);
+
+            // Each local system is shown by its X and Z axis components; Y is not listed.
+            foreach (DLCS dlcs in m_ConfigClass.DLCSs)
+            {
+                dataGrid.Items.Add(new NodeLocalCoordinates
+                {
+                    node = dlcs.NodeAt,
+                    Name = dlcs.NodeAt.Name,
+                    Xx = dlcs.X.X,
+                    Xy = dlcs.X.Y,
+                    Xz = dlcs.X.Z,
+                    Zx = dlcs.Z.X,
+                    Zy = dlcs.Z.Y,
+                    Zz = dlcs.Z.Z
+                });
+            }
+
+            // Rows in these grids are tied to nodes, so picking in the 3D view is set to node
+            // selection.
+            m_StateClass.SetSelectionType(SelectionType.Node);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void FillEndConditions()
+        {
+            if (!ProccesorPolicyListener.GetTest(68))
+                return;
+            if (!DefineTest(dataGrid))
+                return;
+
+            // A new legend is created on every fill; VerifyTest adds its lines to it, so it must
+            // exist before that call.
+            drawController.customLegend = new CustomLegend();
+            drawController.customLegend.fontSize = 30;
+            _TagClass = ReviewDataType.EndConditions;
+            AddColoredColumn("", ProccesorPolicyListener.CallTest(444), 30);
+            AddColumn(ProccesorPolicyListener.CallTest(372), ProccesorPolicyListener.CallTest(376), 40);
+            AddColumn(ProccesorPolicyListener.CallTest(448), ProccesorPolicyListener.CallTest(452), 200);
+            AddColumn(ProccesorPolicyListener.CallTest(456) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(460), 60);
+            AddColumn(ProccesorPolicyListener.CallTest(464) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(468), 45);
+            AddColumn(ProccesorPolicyListener.CallTest(472) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(476), 45);
+            // Groups the end conditions and fills the rows after the columns have been defined,
+            // since the rows are matched to these columns.
+            VerifyTest(1);
+            m_StateClass.SetSelectionType(SelectionType.Node);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void VerifyTest(int idx)
+        {
+            if (!ProccesorPolicyListener.GetTest(72))
+                return;
+
+            // Colours from an earlier fill are cleared before this grouping assigns new ones.
+            drawController.UncolorList();
+            List<EndConditionProperty> list = new List<EndConditionProperty>();
+
+            // First pass: collect the distinct end conditions. Values are converted and rounded
+            // before comparing, so nodes whose raw values differ only below the display precision
+            // fall into the same group.
+            foreach (Node node in m_ConfigClass.Nodes)
+            {
+                // Bend and valve special nodes are left out in both passes, so they are never
+                // listed or coloured.
+                if (ModelHelper.IsNodeABendNode3(m_ConfigClass, node) != null)
+                    continue;
+                if (ModelHelper.IsNodeaValveSpecialNode(m_ConfigClass, node) != null)
+                    continue;
+                // Nodes with joint type 0 carry no end condition and get no row, no legend entry
+                // and no colour.
+                if (node.JointType == 0)
+                    continue;
+
+                string jointType = ConnectionHelper.GetConnectionTypeString(_FactoryClass, node.JointType);
+                double mismatch = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, node.Mismatch), proccesorClass);
+                double filletLength = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, node.FilletLength), proccesorClass);
+                double tMax = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, node.TMax), proccesorClass);
+
+                if (!EndConditionProperty.Exists(list, jointType, mismatch, filletLength, tMax))
+                {
+                    list.Add(new EndConditionProperty
+                    {
+                        JointType = jointType,
+                        Mismatch = mismatch,
+                        Fillet = filletLength,
+                        TMax = tMax
+                    });
+                }
+            }
+
+            // Legend lines are added in list order, so entry index i gets map colour i /
+            // list.Count; the second pass below reuses that fraction, which keeps grid rows,
+            // legend and 3D colours matched. With three groups the fractions are 0, 1/3 and 2/3,
+            // so 1.0 is never reached.
+            for (int index = 0; index < list.Count; index++)
+            {
+                string jointType = list[index].JointType;
+                // A zero mismatch, fillet or thickness is left out of the legend text, so a group
+                // with all three at zero is labelled by its joint type alone.
+                if (list[index].Mismatch != 0.0)
+                {
+                    jointType += ProccesorPolicyListener.CallTest(480) + list[index].Mismatch;
+                }
+                if (list[index].Fillet != 0.0)
+                {
+                    jointType += ProccesorPolicyListener.CallTest(484) + list[index].Fillet;
+                }
+                if (list[index].TMax != 0.0)
+                {
+                    jointType += ProccesorPolicyListener.CallTest(488) + list[index].TMax;
+                }
+                drawController.customLegend.legendLines.Add(jointType, WPFUtils.GetMapColor((double)index / (double)list.Count));
+            }
+
+            foreach (Node node in m_ConfigClass.Nodes)
+            {
+                if (ModelHelper.IsNodeABendNode3(m_ConfigClass, node) != null)
+                    continue;
+                if (ModelHelper.IsNodeaValveSpecialNode(m_ConfigClass, node) != null)
+                    continue;
+                if (node.JointType == 0)
+                    continue;
+
+                string jointType = ConnectionHelper.GetConnectionTypeString(_FactoryClass, node.JointType);
+                // These conversions and the skip rules above must stay identical to the first
+                // pass; otherwise IndexOf would be looking for a combination that was never added
+                // to the list.
+                double mismatch = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, node.Mismatch), proccesorClass);
+                double filletLength = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, node.FilletLength), proccesorClass);
+                double tMax = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, node.TMax), proccesorClass);
+                int index = EndConditionProperty.IndexOf(list, jointType, mismatch, filletLength, tMax);
+
+                dataGrid.Items.Add(new NodeEndConditions
+                {
+                    Brush = new SolidColorBrush(WPFUtils._GetMapColor((double)index / (double)list.Count)),
+                    node = node,
+                    Name = node.Name,
+                    JointType = jointType,
+                    Mismatch = mismatch,
+                    FilletLength = filletLength,
+                    TMax = tMax
+                });
+                drawController.AddNodeToColorList(node, WPFUtils.GetMapColor((double)index / (double)list.Count), _PageClass);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string InitTest(Element element)
+        {
+            return element.GetType().Name;
+        }
+    }
+}

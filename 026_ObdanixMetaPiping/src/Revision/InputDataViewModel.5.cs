@@ -1,0 +1,182 @@
+using Obdanix.MetaPiping.Core;
+
+using Obdanix.MetaPiping.Revision.Listeners;
+using Obdanix.MetaPiping.Selection;
+using Obdanix.SDK;
+
+namespace Obdanix.MetaPiping.Revision
+{
+	public partial class InputDataViewModel
+	{
+		/// <summary>
+		/// Builds the element review grid: adds the shared columns, then module-specific columns,
+		/// then one row per element, and finally sets the selection mode for the active module.
+		/// </summary>
+		public void FillElements()
+		{
+			if (ProccesorPolicyListener.GetTest(76))
+			{
+				// When the check at 76 is on and DefineTest rejects the grid, nothing is added and
+				// the selection mode is left unchanged.
+				if (!DefineTest(dataGrid))
+					return;
+			}
+
+			drawController.customLegend = null;
+			_TagClass = ReviewDataType.Elements;
+
+			FillTest(dataGrid, ProccesorPolicyListener.CallTest(492), ProccesorPolicyListener.CallTest(496), 100);
+			FillTest(dataGrid, ProccesorPolicyListener.CallTest(500), ProccesorPolicyListener.CallTest(504), 50);
+			FillTest(dataGrid, ProccesorPolicyListener.CallTest(508), ProccesorPolicyListener.CallTest(512), 50);
+			// Length headers embed the current unit label, so they show the units the row values
+			// are converted to.
+			FillTest(dataGrid, ProccesorPolicyListener.CallTest(516) + m_ConfigClass.Units.GetUnitLabel(UNIT.LENGTH) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(520), 50);
+			FillTest(dataGrid, ProccesorPolicyListener.CallTest(524) + m_ConfigClass.Units.GetUnitLabel(UNIT.LENGTH) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(528), 50);
+			FillTest(dataGrid, ProccesorPolicyListener.CallTest(532) + m_ConfigClass.Units.GetUnitLabel(UNIT.LENGTH) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(536), 50);
+			FillTest(dataGrid, ProccesorPolicyListener.CallTest(540) + m_ConfigClass.Units.GetUnitLabel(UNIT.LENGTH) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(544), 50);
+
+			// The same module value decides the extra columns here and the selection mode at the
+			// end, so rows and columns stay aligned only if both branches use matching module
+			// cases.
+			ObdanixModule module = m_MapperClass;
+			if (module == ObdanixModule.STRESS)
+			{
+				FillTest(dataGrid, ProccesorPolicyListener.CallTest(548) + m_ConfigClass.Units.GetUnitLabel(UNIT.MASS) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(552), 60);
+				FillTest(dataGrid, ProccesorPolicyListener.CallTest(556) + m_ConfigClass.Units.GetUnitLabel(UNIT.MASS) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(560), 60);
+				FillTest(dataGrid, ProccesorPolicyListener.CallTest(564), ProccesorPolicyListener.CallTest(568), 80);
+				FillTest(dataGrid, ProccesorPolicyListener.CallTest(572), ProccesorPolicyListener.CallTest(576), 80);
+				FillTest(dataGrid, ProccesorPolicyListener.CallTest(580) + m_ConfigClass.Units.GetUnitLabel(UNIT.LENGTH) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(584), 60);
+				FillTest(dataGrid, ProccesorPolicyListener.CallTest(588), ProccesorPolicyListener.CallTest(588), 100);
+			}
+			else if (module == ObdanixModule.FLEXIBILITY)
+			{
+				FillTest(dataGrid, ProccesorPolicyListener.CallTest(592), ProccesorPolicyListener.CallTest(592), 100);
+				FillTest(dataGrid, ProccesorPolicyListener.CallTest(596), ProccesorPolicyListener.CallTest(600), 100);
+				FillTest(dataGrid, ProccesorPolicyListener.CallTest(588), ProccesorPolicyListener.CallTest(588), 100);
+			}
+
+			foreach (Element element in m_ConfigClass.Elements)
+			{
+				Piping piping = element as Piping;
+				if (piping != null)
+				{
+					// Piping without a section gets no row, since diameter, thickness and
+					// densities all come from the section.
+					if (piping.Section == null)
+						continue;
+
+					PipeSection pipeSection = piping.Section;
+					Reducer reducer = piping as Reducer;
+					// A reducer reports its second section, so the grid shows the outlet side's
+					// diameter, thickness and densities.
+					if (reducer != null)
+						pipeSection = reducer.Section2;
+
+					double diameter = pipeSection.Diameter;
+					double thickness = pipeSection.Thickness;
+
+					string operatingDensity;
+
+					// A density of -1 appears as an empty cell rather than a number.
+					if (pipeSection.OperatingDensity == -1)
+						operatingDensity = "";
+					else
+						operatingDensity = pipeSection.OperatingDensity.ToString();
+
+					string testDensity;
+
+					if (pipeSection.TestDensity == -1)
+						testDensity = "";
+					else
+						testDensity = pipeSection.TestDensity.ToString();
+					double length;
+					Bend bend = element as Bend;
+					// A bend's length is its arc, angle times radius, not the chord DL; for
+					// example an angle of 1.5708 with radius 0.5 gives about 0.785 before unit
+					// conversion.
+					if (bend != null)
+						length = bend.Angle * bend.Radius;
+					else
+						length = element.DL.Length;
+
+					// Offsets and length are converted from MKS and rounded to proccesorClass
+					// decimals, so the grid holds display values rather than model values.
+					BeamElement item = new PipingElement
+					{
+						element = element,
+						Type = InitTest(element),
+						Node1 = element.Node1.Name,
+						Node2 = element.Node2.Name,
+						DX = System.Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.X), proccesorClass),
+						DY = System.Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.Y), proccesorClass),
+						DZ = System.Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.Z), proccesorClass),
+						L = System.Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.LENGTH, length), proccesorClass),
+						Diameter = System.Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.MASS, diameter), proccesorClass),
+						Thickness = System.Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.MASS, thickness), proccesorClass),
+						OperatingDensity = operatingDensity,
+						TestDensity = testDensity,
+						Label = element.Label
+					};
+					// Only bends get a bend radius; other piping gets an empty string.
+					bend = element as Bend;
+					((PipingElement)item).BendRadius = (bend != null
+						? Helper.StrUtils.Format(m_ConfigClass.Units.ConvertFromMKS(UNIT.LENGTH, bend.Radius), 1, proccesorClass)
+						: "");
+					dataGrid.Items.Add(item);
+					// Piping is handled fully here, so it never reaches the beam or
+					// rigid/spring/matrix branches below.
+					continue;
+				}
+
+				Beam beam = element as Beam;
+				if (beam != null)
+				{
+					BeamElement item = new BeamElement
+					{
+						element = element,
+						Type = InitTest(element),
+						Node1 = element.Node1.Name,
+						Node2 = element.Node2.Name,
+						DX = System.Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.X), proccesorClass),
+						DY = System.Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.Y), proccesorClass),
+						DZ = System.Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.Z), proccesorClass),
+						L = System.Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.Length), proccesorClass),
+						Section = beam.Section.Description,
+						MaterialName = beam.Material.Name,
+						Label = element.Label
+					};
+					dataGrid.Items.Add(item);
+					continue;
+				}
+
+				// Rigids, springs and matrices have no section, so Section is left empty while the
+				// material still comes from the element.
+				if (element is Rigid || element is Spring || element is Matrix)
+				{
+					BeamElement item = new BeamElement
+					{
+						element = element,
+						Type = InitTest(element),
+						Node1 = element.Node1.Name,
+						Node2 = element.Node2.Name,
+						DX = System.Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.X), proccesorClass),
+						DY = System.Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.Y), proccesorClass),
+						DZ = System.Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.Z), proccesorClass),
+						L = System.Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.Length), proccesorClass),
+						Section = "",
+						MaterialName = element.Material.Name,
+						Label = element.Label
+					};
+					dataGrid.Items.Add(item);
+				}
+			}
+
+			// Modules other than STRESS and FLEXIBILITY leave the selection type as it was.
+			module = m_MapperClass;
+			if (module == ObdanixModule.STRESS)
+				m_StateClass.SetSelectionType(SelectionType.Selectable);
+			else if (module == ObdanixModule.FLEXIBILITY)
+				m_StateClass.SetSelectionType(SelectionType.Node);
+		}
+	}
+}

@@ -1,0 +1,240 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Media;
+using Obdanix.Helper;
+using Obdanix.MetaPiping.Core;
+using Obdanix.MetaPiping.Draw;
+using Obdanix.MetaPiping.Revision.Listeners;
+using Obdanix.MetaPiping.Selection;
+using Obdanix.SDK;
+
+namespace Obdanix.MetaPiping.Revision
+{
+    public partial class InputDataViewModel
+    {
+        /// <summary>
+        /// Builds the section review: grid columns for the active module, one coloured row and
+        /// legend entry per section, a colour for every model element, then the selection mode.
+        /// Modules other than metaPipingCore and metaPipingCad get no columns and no rows, every
+        /// element turns grey, and the selection mode is left as it was.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void FillSections()
+        {
+            // If either check fails the method returns before the legend is replaced, so the
+            // previous legend, grid and selection mode stay in place.
+            if (!ProccesorPolicyListener.GetTest(80))
+            {
+                return;
+            }
+            if (!DefineTest(dataGrid))
+            {
+                return;
+            }
+
+            // A fresh legend is created on every run, so entries from an earlier fill never carry
+            // over.
+            drawController.customLegend = new CustomLegend();
+            drawController.customLegend.fontSize = 30;
+            _TagClass = ReviewDataType.Sections;
+
+            // Each module gets its own column set. In metaPipingCore the first columns are the
+            // colour, the name and then the pipe properties. In metaPipingCad the name and
+            // description come first, followed by beam geometry, inertia and area columns.
+            if (m_MapperClass == ObdanixModule.metaPipingCore)
+            {
+                WPFUtils.AddDatagridColoredColumn(dataGrid, "", ProccesorPolicyListener.CallTest(444), 50);
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(376), ProccesorPolicyListener.CallTest(376), 40, FontWeights.Regular, "");
+                // Unit labels are read from the current unit system when the columns are built, so
+                // headers match the converted values below.
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(548) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(552), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(556) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(560), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(604) + m_ConfigClass.Units.GetUnitLabel(UNIT.Force) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(608), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(612) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(616), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(568), ProccesorPolicyListener.CallTest(568), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(576), ProccesorPolicyListener.CallTest(576), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(620) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(624), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(628) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(632), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(636) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(640), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(644) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(648), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(652), ProccesorPolicyListener.CallTest(652), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(656), ProccesorPolicyListener.CallTest(656), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(660) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(664), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(668) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(672), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(676) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(680), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(684) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(688), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(416), ProccesorPolicyListener.CallTest(416), 80, FontWeights.Regular, "");
+            }
+            else if (m_MapperClass == ObdanixModule.metaPipingCad)
+            {
+                WPFUtils.AddDatagridColoredColumn(dataGrid, "", ProccesorPolicyListener.CallTest(444), 50);
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(376), ProccesorPolicyListener.CallTest(376), 40, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(416), ProccesorPolicyListener.CallTest(416), 80, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(692) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(696), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(700) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(704), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(708) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(712), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(716) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(720), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(724) + m_ConfigClass.Units.GetUnitLabel(UNIT.InertiaMom) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(728), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(732) + m_ConfigClass.Units.GetUnitLabel(UNIT.InertiaMom) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(736), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(740) + m_ConfigClass.Units.GetUnitLabel(UNIT.InertiaMom) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(352), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(744) + m_ConfigClass.Units.GetUnitLabel(UNIT.Area) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(748), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(752) + m_ConfigClass.Units.GetUnitLabel(UNIT.Area) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(756), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(760) + m_ConfigClass.Units.GetUnitLabel(UNIT.Area) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(764), 60, FontWeights.Regular, "");
+            }
+
+            // The counter starts at -1 because it is incremented before use, so the first row gets
+            // index 0.
+            int colorIndex = -1;
+            List<Section> tempSectionList = new List<Section>();
+            foreach (Section section in m_ConfigClass.Sections)
+            {
+                // metaPipingCore lists only pipe sections. metaPipingCad lists every section, but
+                // only pipe and beam sections get a row below.
+                if ((m_MapperClass == ObdanixModule.metaPipingCore && section is PipeSection) || m_MapperClass == ObdanixModule.metaPipingCad)
+                {
+                    tempSectionList.Add(section);
+                }
+            }
+            // Sorting by name fixes the colour order. Both the grid rows and the element colours
+            // depend on each section's position in this sorted list.
+            tempSectionList = tempSectionList.OrderBy(p => p.Name).ToList();
+            // max is the divisor for every colour fraction. With 4 sections the indices 0 to 3
+            // give 0, 0.25, 0.5 and 0.75, so the fraction stays below 1. When the list is empty no
+            // division ever runs, because no row is added and every element lookup returns -1.
+            int max = tempSectionList.Count;
+
+            foreach (Section s in tempSectionList)
+            {
+                if (s is PipeSection)
+                {
+                    // The grid and legend colour uses this counter of rows added, while element
+                    // colours use IndexOf in the sorted list. Keep the two in step if the filter
+                    // or the sort changes, or a row and its elements will show different colours.
+                    colorIndex++;
+                    PipeSection piping = (PipeSection)s;
+                    // Values are stored in MKS, converted to the display units, then rounded to
+                    // proccesorClass decimal places.
+                    dataGrid.Items.Add(new SectionBased
+                    {
+                        Brush = new SolidColorBrush(WPFUtils._GetMapColor(colorIndex / (double)max)),
+                        Name = s.Name,
+                        Diameter = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, piping.Diameter), proccesorClass),
+                        Thickness = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, piping.Thickness), proccesorClass),
+                        LinearMass = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Force, s.LinearMass), proccesorClass),
+                        InsideDiameter = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, piping.InsideDiameter), proccesorClass),
+                        OperatingDensity = piping.OperatingDensity == -1 ? "" : piping.OperatingDensity.ToString(),
+                        TestDensity = piping.TestDensity == -1 ? "" : piping.TestDensity.ToString(),
+                        InsulationThickness = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, piping.InsulationThickness), proccesorClass),
+                        Corrosion = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, piping.Corrosion), proccesorClass),
+                        Erosion = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, piping.Erosion), proccesorClass),
+                        MillTolerance = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, piping.MillTolerance), proccesorClass),
+                        QualityFactor = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.None, piping.QualityFactor), proccesorClass),
+                        OvalizationRatio = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.None, piping.OvalizationRatio), proccesorClass),
+                        LinerThickness = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, piping.LinerThickness), proccesorClass),
+                        TopCoatThickness = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, piping.TopCoatThickness), proccesorClass),
+                        SpecialThickness = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, piping.SpecialThickness), proccesorClass),
+                        BendThickness = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, piping.BendThickness), proccesorClass),
+                        Description = s.Description
+                    });
+                    // Legend keys are section names. When two sections share a name, only the
+                    // first one in sorted order adds a legend line, while each still gets its own
+                    // grid row.
+                    if (!drawController.customLegend.legendLines.ContainsKey(s.Name))
+                    {
+                        drawController.customLegend.legendLines.Add(s.Name, WPFUtils.GetMapColor(colorIndex / (double)max));
+                    }
+                    // Skip the beam handling so a pipe section is never added twice.
+                    continue;
+                }
+
+                BeamSection beamSection = s as BeamSection;
+                // Beam rows are added only in metaPipingCad. Sections that are neither pipes nor
+                // beams add no row and do not advance the counter.
+                if (beamSection == null || m_MapperClass != ObdanixModule.metaPipingCad)
+                {
+                    continue;
+                }
+
+                colorIndex++;
+                dataGrid.Items.Add(new BeamSectionBased
+                {
+                    Brush = new SolidColorBrush(WPFUtils._GetMapColor(colorIndex / (double)max)),
+                    Name = s.Name,
+                    Description = s.Description,
+                    H = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, beamSection.H), proccesorClass),
+                    B = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, beamSection.B), proccesorClass),
+                    Tw = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, beamSection.Tw), proccesorClass),
+                    Tf = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, beamSection.Tf), proccesorClass),
+                    Ix = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.InertiaMom, s.Ix), proccesorClass),
+                    Iy = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.InertiaMom, s.Iy), proccesorClass),
+                    It = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.InertiaMom, s.It), proccesorClass),
+                    A = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Area, s.A), proccesorClass),
+                    Ax = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Area, s.Ax), proccesorClass),
+                    Ay = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Area, s.Ay), proccesorClass),
+                });
+                if (!drawController.customLegend.legendLines.ContainsKey(s.Name))
+                {
+                    drawController.customLegend.legendLines.Add(s.Name, WPFUtils.GetMapColor(colorIndex / (double)max));
+                }
+            }
+
+            // Every element is given a colour, whether or not its section appears in the grid.
+            foreach (Element element in m_ConfigClass.Elements)
+            {
+                int idx = -1;
+                Piping piping = element as Piping;
+                if (piping != null)
+                {
+                    // A reducer is coloured by its Section2, so its colour matches the section at
+                    // that end rather than piping.Section.
+                    Reducer reducer = piping as Reducer;
+                    if (reducer != null)
+                    {
+                        idx = tempSectionList.IndexOf(reducer.Section2);
+                    }
+                    else
+                    {
+                        idx = tempSectionList.IndexOf(piping.Section);
+                    }
+                }
+                else
+                {
+                    Beam beam = element as Beam;
+                    // Beams are coloured by section only in metaPipingCad. In metaPipingCore their
+                    // sections are not in the list, so they fall through to grey.
+                    if (beam != null && m_MapperClass == ObdanixModule.metaPipingCad)
+                    {
+                        idx = tempSectionList.IndexOf(beam.Section);
+                    }
+                }
+
+                // An element whose section was filtered out, or that has no matching section, gets
+                // an index of -1.
+                if (idx > -1)
+                {
+                    drawController.AddElementToColorList(element, WPFUtils.GetMapColor(idx / (double)max));
+                }
+                else
+                {
+                    // Unmatched elements are drawn in a fixed opaque light grey (200, 200, 200),
+                    // which keeps them apart from the section colours.
+                    drawController.AddElementToColorList(element, System.Drawing.Color.FromArgb(255, 200, 200, 200));
+                }
+            }
+
+            // The selection mode follows the module, so picking in metaPipingCore targets piping
+            // and in metaPipingCad targets any element.
+            if (m_MapperClass == ObdanixModule.metaPipingCore)
+            {
+                m_StateClass.SetSelectionType(SelectionType.SelectPiping);
+            }
+            else if (m_MapperClass == ObdanixModule.metaPipingCad)
+            {
+                m_StateClass.SetSelectionType(SelectionType.SelectElement);
+            }
+        }
+    }
+}

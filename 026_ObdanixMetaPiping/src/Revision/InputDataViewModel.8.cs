@@ -1,0 +1,174 @@
+using System;
+using System.Windows.Media.Media3D;
+using Obdanix.MetaPiping.Core;
+using Obdanix.MetaPiping.Selection;
+using static Obdanix.MetaPiping.Revision.Listeners.ProccesorPolicyListener;
+
+namespace Obdanix.MetaPiping.Revision
+{
+    public partial class InputDataViewModel
+    {
+        /// <summary>
+        /// Fills the review grid with one row per support and shows the supports in the 3D view;
+        /// returns early without touching the grid when either guard fails.
+        /// </summary>
+        public void FillRestraints()
+        {
+            if (GetTest(92))
+                return;
+            if (!DefineTest(dataGrid))
+                return;
+
+            // The custom legend is cleared so the supports view does not keep a legend from the
+            // previous review.
+            drawController.customLegend = null;
+            drawController.SetShowSupports(true);
+            _TagClass = ReviewDataType.Restraints;
+
+            // Columns are added in display order; each call passes a header, a bound name and a
+            // width in pixels.
+            FillTest(dataGrid, CallTest(372), CallTest(860), 50);
+            FillTest(dataGrid, CallTest(864), CallTest(868), 120);
+            FillTest(dataGrid, CallTest(872), CallTest(872), 50);
+            // Unit-dependent headers are built by inserting the current unit label between two
+            // fixed pieces, so they follow the model's unit settings at the time of filling.
+            FillTest(dataGrid, string.Concat(CallTest(380), m_ConfigClass.Units.GetUnitLabel(UNIT._LENGTH), CallTest(384)), CallTest(388), 50);
+            FillTest(dataGrid, string.Concat(CallTest(392), m_ConfigClass.Units.GetUnitLabel(UNIT._LENGTH), CallTest(384)), CallTest(396), 50);
+            FillTest(dataGrid, string.Concat(CallTest(400), m_ConfigClass.Units.GetUnitLabel(UNIT._LENGTH), CallTest(384)), CallTest(404), 50);
+            FillTest(dataGrid, CallTest(588), CallTest(588), 100);
+            FillTest(dataGrid, string.Concat(CallTest(876), m_ConfigClass.Units.GetUnitLabel(UNIT._TR_STIFFNESS), CallTest(384)), CallTest(880), 70);
+            FillTest(dataGrid, string.Concat(CallTest(884), m_ConfigClass.Units.GetUnitLabel(UNIT._TR_STIFFNESS), CallTest(384)), CallTest(888), 70);
+            FillTest(dataGrid, string.Concat(CallTest(892), m_ConfigClass.Units.GetUnitLabel(UNIT._TR_STIFFNESS), CallTest(384)), CallTest(896), 70);
+            FillTest(dataGrid, string.Concat(CallTest(900), m_ConfigClass.Units.GetUnitLabel(UNIT._RO_STIFFNESS), CallTest(384)), CallTest(904), 70);
+            FillTest(dataGrid, string.Concat(CallTest(908), m_ConfigClass.Units.GetUnitLabel(UNIT._RO_STIFFNESS), CallTest(384)), CallTest(912), 70);
+            FillTest(dataGrid, string.Concat(CallTest(916), m_ConfigClass.Units.GetUnitLabel(UNIT._RO_STIFFNESS), CallTest(384)), CallTest(920), 70);
+            FillTest(dataGrid, string.Concat(CallTest(924), m_ConfigClass.Units.GetUnitLabel(UNIT._TR_STIFFNESS), CallTest(384)), CallTest(928), 70);
+            FillTest(dataGrid, string.Concat(CallTest(932), m_ConfigClass.Units.GetUnitLabel(UNIT._FORCE), CallTest(384)), CallTest(936), 70);
+
+            foreach (Restraint r in m_ConfigClass.Restraints)
+            {
+                // Every value starts empty so a support type that does not set a column shows a
+                // blank cell rather than a value from the previous row.
+                string kx = "";
+                string ky = "";
+                string kz = "";
+                string krx = "";
+                string kry = "";
+                string krz = "";
+                string stiffness = "";
+                string force = "";
+
+                // The support's stiffness is given in its local axes; these vectors let it be
+                // expressed in global X, Y and Z.
+                Vector3D localX = default(Vector3D), localY = default(Vector3D), localZ = default(Vector3D);
+                m_ConfigClass.GetLocalAxesAtRestraint(r, ref localX, ref localY, ref localZ);
+
+                Vector3D stiffnessVector;
+                Anchor anchor = r as Anchor;
+                if (anchor != null)
+                {
+                    // Each local stiffness scales its local axis and the sum gives global
+                    // components. With Kx = 10, Ky = Kz = 0 and localX = (0, 1, 0), the global
+                    // result is (0, 10, 0), so only KY is non-zero.
+                    stiffnessVector = anchor.Kx * localX + anchor.Ky * localY + anchor.Kz * localZ;
+                    // The absolute value is taken because a rotated local axis can give negative
+                    // components, and a stiffness is shown as a magnitude.
+                    kx = m_ConfigClass.ConvertTrStiffnessFromMKS(CallTest(940), Math.Abs(stiffnessVector.X));
+                    ky = m_ConfigClass.ConvertTrStiffnessFromMKS(CallTest(940), Math.Abs(stiffnessVector.Y));
+                    kz = m_ConfigClass.ConvertTrStiffnessFromMKS(CallTest(940), Math.Abs(stiffnessVector.Z));
+
+                    stiffnessVector = anchor.Krx * localX + anchor.Kry * localY + anchor.Krz * localZ;
+                    krx = m_ConfigClass.ConvertRoStiffnessFromMKS(CallTest(940), Math.Abs(stiffnessVector.X));
+                    kry = m_ConfigClass.ConvertRoStiffnessFromMKS(CallTest(940), Math.Abs(stiffnessVector.Y));
+                    krz = m_ConfigClass.ConvertRoStiffnessFromMKS(CallTest(940), Math.Abs(stiffnessVector.Z));
+                }
+                else
+                {
+                    MultiRestraint multi = r as MultiRestraint;
+                    if (multi != null)
+                    {
+                        stiffnessVector = multi.Kx * localX + multi.Ky * localY + multi.Kz * localZ;
+                        // For a multi restraint the converted number is not shown; the cell holds
+                        // a fixed text only when the conversion returns an empty string, and stays
+                        // empty otherwise.
+                        kx = m_ConfigClass.ConvertTrStiffnessFromMKS(CallTest(944), Math.Abs(stiffnessVector.X)) == "" ? CallTest(948) : "";
+                        ky = m_ConfigClass.ConvertTrStiffnessFromMKS(CallTest(944), Math.Abs(stiffnessVector.Y)) == "" ? CallTest(948) : "";
+                        kz = m_ConfigClass.ConvertTrStiffnessFromMKS(CallTest(944), Math.Abs(stiffnessVector.Z)) == "" ? CallTest(948) : "";
+
+                        stiffnessVector = multi.Krx * localX + multi.Kry * localY + multi.Krz * localZ;
+                        krx = m_ConfigClass.ConvertRoStiffnessFromMKS(CallTest(944), Math.Abs(stiffnessVector.X)) == "" ? CallTest(948) : "";
+                        kry = m_ConfigClass.ConvertRoStiffnessFromMKS(CallTest(944), Math.Abs(stiffnessVector.Y)) == "" ? CallTest(948) : "";
+                        krz = m_ConfigClass.ConvertRoStiffnessFromMKS(CallTest(944), Math.Abs(stiffnessVector.Z)) == "" ? CallTest(948) : "";
+                    }
+                    else
+                    {
+                        LinearRestraint linear = r as LinearRestraint;
+                        if (linear != null)
+                        {
+                            switch (linear.Type)
+                            {
+                                case LinearRestraintType.Translational:
+                                    // All linear kinds are read through the AxialRestraint cast,
+                                    // so each must derive from it or the cast throws at run time.
+                                    stiffness = m_ConfigClass.ConvertTrStiffnessFromMKS(CallTest(952), ((AxialRestraint)linear).Stiffness);
+                                    break;
+                                case LinearRestraintType.Rotational:
+                                    stiffness = m_ConfigClass.ConvertRoStiffnessFromMKS(CallTest(956), ((AxialRestraint)linear).Stiffness);
+                                    break;
+                                // Lateral uses the translational conversion, since it acts along a
+                                // direction as a translational stiffness does.
+                                case LinearRestraintType.Lateral:
+                                    stiffness = m_ConfigClass.ConvertTrStiffnessFromMKS(CallTest(960), ((AxialRestraint)linear).Stiffness);
+                                    break;
+                            }
+                        }
+                        else
+                        {
+                            NonLinearRestraint nonLinear = r as NonLinearRestraint;
+                            if (nonLinear != null)
+                            {
+                                stiffness = m_ConfigClass.ConvertTrStiffnessFromMKS(CallTest(952), ((AxialRestraint)nonLinear).Stiffness);
+                            }
+                            else
+                            {
+                                SpringHanger hanger = r as SpringHanger;
+                                if (hanger != null)
+                                {
+                                    stiffness = m_ConfigClass.ConvertTrStiffnessFromMKS(CallTest(964), ((AxialRestraint)hanger).Stiffness);
+                                    // Only spring hangers fill the force column; the value is
+                                    // converted from MKS into the current force unit.
+                                    force = m_ConfigClass.Units.ConvertFromMKSToString(UNIT._FORCE, hanger.Force, 20, false);
+                                }
+                            }
+                        }
+                    }
+                }
+
+                // A stiffness that converts to this fixed text is shown as a blank cell.
+                if (stiffness == CallTest(968))
+                    stiffness = "";
+
+                // Coordinates are converted from MKS to the current length unit and rounded to the
+                // digit count held in proccesorClass.
+                dataGrid.Items.Add(new RestraintBased
+                {
+                    restraint = r,
+                    NodeName = r.Node.Name,
+                    ClassName = r.GetType().Name,
+                    Level = r.Level,
+                    X = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT._LENGTH, r.Node.Coor.X), proccesorClass),
+                    Y = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT._LENGTH, r.Node.Coor.Y), proccesorClass),
+                    Z = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT._LENGTH, r.Node.Coor.Z), proccesorClass),
+                    Label = r.Label,
+                    KX = kx, KY = ky, KZ = kz, KRX = krx, KRY = kry, KRZ = krz,
+                    Stiffness = stiffness,
+                    Force = force
+                });
+            }
+
+            // The selection mode is switched last so picks in the 3D view act on restraints once
+            // the grid holds them.
+            m_StateClass.SetSelectionType(SelectionType.RestraintInput);
+        }
+    }
+}

@@ -1,0 +1,20 @@
+#region References
+using System;
+using System.Text;
+#endregion
+
+namespace Obdanix.Common
+{
+    internal partial class Composer
+    {
+        [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static string MoveConsumer(string encoded)
+        {
+            // Throws FormatException on invalid Base64 and ArgumentNullException on null; empty
+            // input yields an empty string.
+            byte[] by = Convert.FromBase64String(encoded);
+            // Decodes as UTF-16 little-endian, two bytes per character.
+            return Encoding.Unicode.GetString(by, 0, by.Length);
+        }
+    }
+}

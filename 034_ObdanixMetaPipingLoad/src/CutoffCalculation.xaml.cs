@@ -1,0 +1,34 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Obdanix.MetaPiping.Load
+{
+    /// <summary>
+    /// Interaction logic for CutoffCalculation.xaml
+    /// </summary>
+    public partial class CutoffCalculation : Window
+    {
+        private CutoffCalculationViewModel _viewModel;
+
+        public CutoffCalculation()
+        {
+            InitializeComponent();
+        }
+
+        #region Events
+        /// <summary>
+        /// Both handlers forward to the view model and require _viewModel to be assigned first.
+        /// </summary>
+        private void Calculate_Click(object sender, RoutedEventArgs e)
+        {
+            this._viewModel.Calculate();
+        }
+
+        private void listCriteria_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            // Selecting a criterion in the list redraws the matching curves.
+            this._viewModel.ViewCurves();
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,75 @@
+using Obdanix.MetaPiping.Core;
+using Obdanix.MetaPiping.Load.Workers;
+using Obdanix.MetaPiping.Project;
+using Obdanix.SDK;
+using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Obdanix.MetaPiping.Load
+{
+    /// <summary>
+    /// Interaction logic for ExternalCaseDefinition.xaml
+    /// </summary>
+    public partial class ExternalCaseDefinition : Window
+    {
+        #region Internal Variables
+
+        private IObdanixApplication broadcaster;
+        private ExternalCaseDefinitionViewModel collection;
+
+        #endregion
+
+
+
+
+        #region Public Methods
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public string GetTranslated(string aText)
+        {
+            return broadcaster.GetTranslated(aText);
+        }
+
+        #endregion
+
+
+
+
+        #region On Event Methods
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ChangeConfig(object a, RoutedEventArgs b)
+        {
+            // Save shows its own message on failure, so the dialog only closes with a true result
+            // after the case has been written.
+            if (!collection.Save())
+                return;
+            DialogResult = true;
+            Close();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void InvokeConfig(object a, SelectionChangedEventArgs b)
+        {
+            // The study combo only holds ComboBoxItem entries tagged with an int study id, which
+            // this cast relies on.
+            collection.SelectStudyID((int)((ComboBoxItem)cbStudy.SelectedItem).Tag);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void CreateConfig(object a, SelectionChangedEventArgs b)
+        {
+            // Clearing the case list in SelectStudyID raises this with no selection, so a null
+            // item is skipped.
+            ComboBoxItem selectedCase = cbCase.SelectedItem as ComboBoxItem;
+            if (selectedCase == null)
+                return;
+            // The title box is filled from the item's whole displayed text, number prefix
+            // included.
+            collection.SelectCase((string)selectedCase.Content, (int)selectedCase.Tag);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,35 @@
+#region Namespace Using
+
+using Obdanix.MetaPiping.Core;
+using Obdanix.MetaPiping.Specification;
+using System.Windows;
+using System.Windows.Controls;
+
+#endregion
+
+namespace Obdanix.MetaPiping.Load
+{
+    public partial class LoadSetDefinition : System.Windows.Window
+    {
+        #region private members
+
+        private Obdanix.SDK.IObdanixApplication _Proccesor;
+
+        private LoadSetDefinitionViewModel m_List;
+
+        #endregion
+
+        /// <summary>
+        /// The dialog closes with DialogResult true only after Save accepts every entry; otherwise
+        /// it stays open for correction.
+        /// </summary>
+        private void InstantiateConfig(object sender, RoutedEventArgs e)
+        {
+            if (m_List.Save())
+            {
+                this.DialogResult = true;
+                Close();
+            }
+        }
+    }
+}

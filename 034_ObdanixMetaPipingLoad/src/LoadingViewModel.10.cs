@@ -1,0 +1,230 @@
+using Obdanix.Helper;
+using Obdanix.MetaPiping.Core;
+using Obdanix.MetaPiping.Draw;
+using Obdanix.MetaPiping.Load.Workers;
+using Obdanix.MetaPiping.Selection;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Obdanix.MetaPiping.Load
+{
+    public partial class LoadingViewModel
+    {
+        public void UpdateLoadingPageTransient()
+        {
+            double curr = 0;
+            double mult;
+
+            if (StateIdentifierWorker.DefineInterpreter(560))
+            {
+                _RecordParameter.ClearDataGrid();
+                _RecordParameter.AddColoredColumn("", StateIdentifierWorker.RunInterpreter(1064), 50);
+                _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1068), StateIdentifierWorker.RunInterpreter(992), 50, "");
+                _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(992), StateIdentifierWorker.RunInterpreter(1048), 100, "");
+
+                List<ModelParameter<Element, Transient>> transParam = new List<ModelParameter<Element, Transient>>();
+
+                // The default transient is added first, so it takes colour 0 and shows as the
+                // first row.
+                if (model.ThermalCases[currentCase].DefaultTransient != null)
+                {
+                    var modelParameterTransient = new ModelParameter<Element, Transient>();
+                    modelParameterTransient.Name = StateIdentifierWorker.RunInterpreter(1080);
+
+                    modelParameterTransient._InterpreterInterpreter = model.ThermalCases[currentCase].DefaultTransient;
+
+                    transParam.Add(modelParameterTransient);
+                }
+
+                foreach (var element in model.Elements)
+                {
+                    ErrorWrapperAuth transientTag = new ErrorWrapperAuth();
+                    transientTag.trans = model.ThermalCases[currentCase].GetTransient(element);
+                    if (transientTag.trans == null)
+                        continue;
+
+                    // Elements are grouped by the transient they carry, using the tag's match
+                    // predicate. Elements without a transient are skipped above and get no colour.
+                    ModelParameter<Element, Transient> v = transParam.Find(transientTag.NewInterpreter);
+                    if (v == null)
+                    {
+                        v = new ModelParameter<Element, Transient>();
+                        transParam.Add(v);
+                        v._InterpreterInterpreter = transientTag.trans;
+                    }
+
+                    v.m_GlobalInterpreter.Add(element);
+                }
+
+                // Each group gets an equal step along the colour map, so with 4 groups the colours
+                // are taken at 0, 0.25, 0.5 and 0.75. When there are no groups the step is
+                // infinite, but the loop below then never runs.
+                mult = 1d / transParam.Count;
+
+                foreach (ModelParameter<Element, Transient> parameter in transParam)
+                {
+                    // The default-transient group holds no elements, so indexing its first element
+                    // would throw. Its fixed name is what lets it skip this step. Other groups are
+                    // named from the first element's Node1 to the last element's Node2, in model
+                    // order.
+                    if (parameter.Name != StateIdentifierWorker.RunInterpreter(1080))
+                        parameter.Name = parameter.m_GlobalInterpreter[0].Node1.Name + StateIdentifierWorker.RunInterpreter(1052) + parameter.m_GlobalInterpreter.Last().Node2.Name;
+
+                    _RecordParameter.dataGrid.Items.Add(parameter);
+
+                    parameter.Brush = new System.Windows.Media.SolidColorBrush(
+                        Obdanix.Helper.WPFUtils._GetMapColor(curr));
+
+                    System.Drawing.Color color = Obdanix.Helper.WPFUtils.GetMapColor(
+                        curr);
+
+                    foreach (Element element in parameter.m_GlobalInterpreter)
+                    {
+
+                        _PrototypeParameter.AddElementToColorList(element, color);
+                    }
+
+                    curr += mult;
+                    // The row text comes from the transient's label, while the group name shows
+                    // the node span.
+                    parameter.Text = parameter._InterpreterInterpreter.Label;
+                }
+
+            }
+        }
+
+        public void CreateTransient(Transient aTransient)
+        {
+            // Applying a load equivalent to the one already shared by the selection would only add
+            // a no-op undo step.
+            if (m_InterceptorParameter != null && aTransient.IsEquivalent(m_InterceptorParameter))
+                return;
+
+            // The line set by the last UpdateParameter query is stamped onto the new load before
+            // the command records it.
+            aTransient.Line = _ParserParameter;
+            commandController.AddCommand(new GenericLoadCommand<Element, Transient>(
+                                model, _ListenerParameter.selectedList.Cast<Element>().ToList(),
+                                model.ThermalCases[currentCase].Transients, aTransient));
+        }
+
+        /// <summary>
+        /// Passing null through the same command clears the load on the selected elements, so
+        /// removal can be undone like any other edit.
+        /// </summary>
+        public void RemoveTransient()
+        {
+            commandController.AddCommand(new GenericLoadCommand<Element, Transient>(
+                                model, _ListenerParameter.selectedList.Cast<Element>().ToList(),
+                                model.ThermalCases[currentCase].Transients, null));
+        }
+
+        void UpdateParameter()
+        {
+            m_TemplateParameter.SetTitleDescription(string.Format(StateIdentifierWorker.RunInterpreter(984), _ListenerParameter.selectedList.Count));
+
+            // This finds the gross disc shared by the selected nodes and its line. Cast throws if
+            // the selection holds anything other than nodes.
+            m_InterceptorParameter = QueryParameter(
+                _ListenerParameter.selectedList.Cast<Node>().ToList(),
+                model.ThermalCases[currentCase].GrossDiscs, out _ParserParameter, null);
+
+            m_TemplateParameter.SetGrossDisc((GrossDisc)m_InterceptorParameter);
+        }
+
+        public void UpdateLoadingPageGrossDisc()
+        {
+            string unit;
+            double unitConvert;
+
+            List<ModelParameter<Node, GrossDisc>> cases = new List<ModelParameter<Node, GrossDisc>>();
+
+            if (StateIdentifierWorker.DefineInterpreter(564))
+            {
+                unit = StateIdentifierWorker.RunInterpreter(488) +
+                        model.Units.GetUnitLabel(UNIT.bar) + StateIdentifierWorker.RunInterpreter(492);
+
+                _RecordParameter.ClearDataGrid();
+                _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(988), StateIdentifierWorker.RunInterpreter(992),
+                                   50);
+
+                _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1196) + unit, StateIdentifierWorker.RunInterpreter(1000), 50);
+
+                foreach (var stressPair in model.ThermalCases[currentCase].GrossDiscs)
+                {
+                    AttributeTokenStrategy grossDiscStressTag = new AttributeTokenStrategy();
+                    grossDiscStressTag.grossDisc = stressPair.Value;
+
+                    // Nodes that share an equal gross disc are merged into one row.
+                    ModelParameter<Node, GrossDisc> currCaseTransient = cases.Find(grossDiscStressTag.MapInterpreter);
+                    if (currCaseTransient == null)
+                    {
+                        currCaseTransient = new ModelParameter<Node, GrossDisc>();
+                        cases.Add(currCaseTransient);
+                        currCaseTransient._InterpreterInterpreter = grossDiscStressTag.grossDisc;
+                    }
+
+                    currCaseTransient.m_GlobalInterpreter.Add(stressPair.Key);
+                }
+
+                // Stored stress is divided by the bar multiplier so it shows in the model's bar
+                // unit. For example, with a multiplier of 100000, a stored 200000 shows as 2.
+                unitConvert = 1d / model.Units.GetUnitMultiplier(
+                                                    UNIT.bar);
+
+                foreach (ModelParameter<Node, GrossDisc> parameter in cases)
+                {
+                    parameter.Name = parameter.m_GlobalInterpreter[0].Name;
+
+                    // A group with one node is named by that node alone. Otherwise it is named
+                    // first to last.
+                    if (parameter.m_GlobalInterpreter.Count > 1)
+                        parameter.Name += StateIdentifierWorker.RunInterpreter(1052) + parameter.m_GlobalInterpreter.Last().Name;
+
+                    parameter.F1 = parameter._InterpreterInterpreter.Stress * unitConvert;
+
+                    _RecordParameter.dataGrid.Items.Add(parameter);
+                }
+            }
+        }
+
+        public void CreateGrossDisc(GrossDisc aGrossDisc)
+        {
+            // With no current shared disc, any new disc is applied.
+            if (m_InterceptorParameter != null)
+            {
+                if (aGrossDisc.IsEquivalent(m_InterceptorParameter))
+                    return;
+            }
+
+            aGrossDisc.Line = _ParserParameter;
+
+            commandController.AddCommand(new GenericLoadCommand<Node, GrossDisc>(
+                                   model, _ListenerParameter.selectedList.Cast<Node>().ToList(),
+                                      model.ThermalCases[currentCase].GrossDiscs, aGrossDisc));
+        }
+
+        /// <summary>
+        /// Null clears the gross disc on the selected nodes as an undoable command.
+        /// </summary>
+        public void RemoveGrossDisc()
+        {
+            commandController.AddCommand(new GenericLoadCommand<Node, GrossDisc>(
+                                   model, _ListenerParameter.selectedList.Cast<Node>().ToList(),
+                                   model.ThermalCases[currentCase].GrossDiscs, null));
+        }
+
+        void PopParameter()
+        {
+            foreach (var pair in model.ThermalCases[currentCase].GrossDiscs)
+            {
+                Node node = pair.Key;
+
+                // Every node that carries a gross disc in this case gets a red square of size 5 at
+                // its coordinates.
+                _PrototypeParameter.DrawSquareOverlay(node.Coor.X, node.Coor.Y, node.Coor.Z, 5d, System.Drawing.Color.Red, 1);
+            }
+        }
+    }
+}

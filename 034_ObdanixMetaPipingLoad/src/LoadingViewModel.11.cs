@@ -1,0 +1,190 @@
+using Obdanix.MetaPiping.Conception;
+using Obdanix.MetaPiping.Core;
+using Obdanix.MetaPiping.Load.VIewModel;
+using Obdanix.MetaPiping.Specification.Command;
+using Obdanix.MetaPiping.Project;
+using Obdanix.MetaPiping.Selection;
+using Obdanix.MetaPiping.Specification;
+
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using Obdanix.SDK.Forms;
+using Obdanix.Engine3D;
+using System.Windows.Media.Media3D;
+using System.Windows.Media;
+using Obdanix.MetaPiping.Load.Handler;
+using Obdanix.SDK.WPF;
+using System.Drawing;
+using Obdanix.MetaPiping.Common.Load.Handler;
+
+namespace Obdanix.MetaPiping.Load
+{
+    public partial class LoadingViewModel
+    {
+        /// <summary>
+        /// Rebuilds the reaction grid for the external case at currentCase and records the largest
+        /// force or moment magnitude, in display units, in _ImporterParameter. Does nothing when
+        /// currentCase is -1.
+        /// </summary>
+        public void UpdateLoadingPageExternalCase()
+        {
+            string unitLabel;
+            string unitLabel2;
+            List<ModelParameter<Node, NodeLoad>> resultsReaction;
+
+            ExternalCase externalCase;
+            IMechanicalSolution mechanicalSolution;
+            Model analysisModel;
+            double[] array;
+
+            if (currentCase != -1)
+            {
+                // Reset before the loop so the maximum reflects only the rows of this case; it
+                // stays 0 when no link matches.
+                _ImporterParameter = 0;
+                unitLabel = string.Concat("[", this.model.Units.GetUnitLabel(UNIT.N), "]");
+                unitLabel2 = string.Concat("[", this.model.Units.GetUnitLabel(UNIT.NM), "]");
+
+                // Columns are rebuilt on every call so their headers follow the current unit
+                // labels.
+                _RecordParameter.ClearDataGrid();
+                _RecordParameter.AddColumn("ID", "ID", 50, "");
+                _RecordParameter.AddColumn(string.Concat("Fx", unitLabel), "Fx", 50, "{0:n2}");
+                _RecordParameter.AddColumn(string.Concat("Fy", unitLabel), "Fy", 50, "{0:n2}");
+                _RecordParameter.AddColumn(string.Concat("Fz", unitLabel), "Fz", 50, "{0:n2}");
+                _RecordParameter.AddColumn(string.Concat("Mx", unitLabel2), "Mx", 50, "{0:n2}");
+                _RecordParameter.AddColumn(string.Concat("My", unitLabel2), "My", 50, "{0:n2}");
+                _RecordParameter.AddColumn(string.Concat("Mz", unitLabel2), "Mz", 50, "{0:n2}");
+
+                resultsReaction = new List<ModelParameter<Node, NodeLoad>>();
+
+                externalCase = this.model.ExternalCases[currentCase];
+                mechanicalSolution = ModelHelper.getLinkedSolutionByStudyID(externalCase.StudyID);
+                if (mechanicalSolution != null)
+                {
+                    analysisModel = mechanicalSolution.GetAnalysisModel();
+                    // GetReactions fills six values per restrained node, Fx Fy Fz Mx My Mz, in
+                    // RestrainedNodes order; the buffer is sized to match.
+                    array = new double[analysisModel.RestrainedNodes.Count * 6];
+                    // The solution is disposed right after reading, so analysisModel is only used
+                    // afterwards for its RestrainedNodes list.
+                    mechanicalSolution.GetReactions(externalCase.CaseID, -1, ref array);
+                    ((IDisposable)mechanicalSolution).Dispose();
+                }
+                else
+                    return;
+
+                foreach (Link link in this.model.Links)
+                {
+                    if (link is NodeLink)
+                    {
+                        NodeLink nodeLink = link as NodeLink;
+                        if (nodeLink.StudyID == externalCase.StudyID)
+                        {
+                            // The reaction slot is the node's position in RestrainedNodes, e.g.
+                            // index 2 reads array[12] to array[17]; links whose external node is
+                            // not restrained are skipped.
+                            int index = analysisModel.RestrainedNodes.IndexOf(nodeLink.ExternalNode);
+                            if (index > -1)
+                            {
+                                ModelParameter<Node, NodeLoad> modelParameter = new ModelParameter<Node, NodeLoad>();
+                                // The external node goes first; later code reads element 0 for the
+                                // row name and the arrow origin.
+                                modelParameter.m_GlobalInterpreter.Add(nodeLink.ExternalNode);
+                                foreach (Node node in nodeLink.NodeList)
+                                {
+                                    modelParameter.m_GlobalInterpreter.Add(node);
+                                }
+                                modelParameter._InterpreterInterpreter = new NodeLoad();
+                                // Reactions are negated so the grid shows the load the restraint
+                                // receives rather than the reaction on the solution side.
+                                modelParameter._InterpreterInterpreter.Force = new Vector3D(-array[index * 6], -array[index * 6 + 1], -array[index * 6 + 2]);
+                                modelParameter._InterpreterInterpreter.Moment = new Vector3D(-array[index * 6 + 3], -array[index * 6 + 4], -array[index * 6 + 5]);
+                                resultsReaction.Add(modelParameter);
+                            }
+                        }
+                    }
+                }
+                // Converts stored values into display units, e.g. a multiplier of 1000 turns 2500
+                // into 2.5.
+                double num1 = 1.0 / this.model.Units.GetUnitMultiplier(UNIT.N);
+                double num2 = 1.0 / this.model.Units.GetUnitMultiplier(UNIT.NM);
+
+                foreach (ModelParameter<Node, NodeLoad> i in resultsReaction)
+                {
+                    i.Name = i.m_GlobalInterpreter[0].Name;
+                    i.F1 = (i._InterpreterInterpreter.Force.X * num1);
+                    i.F2 = (i._InterpreterInterpreter.Force.Y * num1);
+                    i.F3 = (i._InterpreterInterpreter.Force.Z * num1);
+                    i.F4 = (i._InterpreterInterpreter.Moment.X * num2);
+                    i.F5 = (i._InterpreterInterpreter.Moment.Y * num2);
+                    i.F6 = (i._InterpreterInterpreter.Moment.Z * num2);
+
+                    _RecordParameter.dataGrid.Items.Add(i);
+
+                    // Forces and moments share one maximum, so the larger of the two magnitudes
+                    // wins.
+                    _ImporterParameter = Math.Max(_ImporterParameter, i._InterpreterInterpreter.Force.Length * num1);
+
+                    _ImporterParameter = Math.Max(_ImporterParameter, i._InterpreterInterpreter.Moment.Length * num2);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Draws a force arrow and a moment double arrow per grid row, each ending at its node,
+        /// with the tail offset by the row's values scaled by mappingParameter.
+        /// </summary>
+        private void FillParameter()
+        {
+            // Out-of-range case indices draw nothing.
+            if (currentCase < 0) { }
+
+            else if (currentCase > (this.model.ExternalCases.Count - 1)) { }
+            else
+            {
+                foreach (object item in this._RecordParameter.dataGrid.Items)
+                {
+                    ModelParameter<Node, NodeLoad> i = item as ModelParameter<Node, NodeLoad>;
+                    if (i != null)
+                    {
+                        Node node = i.m_GlobalInterpreter[0];
+
+                        this._PrototypeParameter.DrawArrowOverlay(node.Coor.X + i.F1 * this.mappingParameter, node.Coor.Y + i.F2 * this.mappingParameter, node.Coor.Z + i.F3 * this.mappingParameter, node.Coor.X, node.Coor.Y, node.Coor.Z, System.Drawing.Color.Chocolate, 3f, 0.25);
+                        this._PrototypeParameter.DrawDoubleArrowOverlay(node.Coor.X + i.F4 * this.mappingParameter, node.Coor.Y + i.F5 * this.mappingParameter, node.Coor.Z + i.F6 * this.mappingParameter, node.Coor.X, node.Coor.Y, node.Coor.Z, System.Drawing.Color.Chocolate, 3f, 0.25);
+
+                        // F1 to F6 already hold display units.
+                        Vector3D force = new Vector3D(i.F1, i.F2, i.F3);
+                        Vector3D moment = new Vector3D(i.F4, i.F5, i.F6);
+
+                        // Zero vectors get no label.
+                        if (force.LengthSquared > 0)
+                        {
+                            // The label divides by the unit multiplier again on top of the
+                            // conversion done when the grid was filled, and rounds to three
+                            // decimals.
+                            this._PrototypeParameter.DrawTextOverlay(node.Coor.X + i.F1 * this.mappingParameter, node.Coor.Y + i.F2 * this.mappingParameter, node.Coor.Z + i.F3 * this.mappingParameter, Math.Round(force.Length / this.model.Units.GetUnitMultiplier(UNIT.N), 3).ToString() + this.model.Units.GetUnitLabel(UNIT.N), 10f, System.Drawing.Color.Chocolate, 10f, 10f);
+                        }
+
+                        if (moment.LengthSquared > 0)
+                        {
+                            this._PrototypeParameter.DrawTextOverlay(node.Coor.X + i.F4 * this.mappingParameter, node.Coor.Y + i.F5 * this.mappingParameter, node.Coor.Z + i.F6 * this.mappingParameter, Math.Round(moment.Length / this.model.Units.GetUnitMultiplier(UNIT.NM), 3).ToString() + this.model.Units.GetUnitLabel(UNIT.NM), 10f, System.Drawing.Color.Chocolate, 10f, 10f);
+                        }
+                    }
+                }
+            }
+        }
+        /// <summary>
+        /// Shows the selected restraint count in the title and passes the loads of those nodes for
+        /// the current time-history event to the force panel.
+        /// </summary>
+        private void DisableParameter()
+        {
+            _ParamParameter.SetTitleDescription(string.Format("Restraints:{0}", _ListenerParameter.selectedList.Count));
+            m_InterceptorParameter = QueryParameter<Node, DynamicNodeLoad>(_ListenerParameter.selectedList.Cast<Node>().ToList(), model.THFEvents[currentCase].NodeLoads, out _ParserParameter, null);
+            _ParamParameter.SetForce((DynamicNodeLoad)m_InterceptorParameter);
+        }
+    }
+}

@@ -1,0 +1,408 @@
+using System;
+using System.Collections.Generic;
+
+using System.Windows;
+using System.Windows.Media;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+
+using System.Windows.Media.Media3D;
+
+using System.Linq;
+using System.Drawing;
+
+using Obdanix.MetaPiping.Core;
+using Obdanix.MetaPiping.Load.Workers;
+using Obdanix.MetaPiping.Selection;
+
+namespace Obdanix.MetaPiping.Load
+{
+    public partial class LoadingViewModel
+    {
+        [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void UpdateLoadingPageDynForce()
+        {
+            // Nothing is cleared or rebuilt when this check returns true, so the grid keeps
+            // whatever it showed before.
+            if (StateIdentifierWorker.DefineInterpreter(576))
+            {
+                return;
+            }
+
+            // managerParameter holds the largest force or moment magnitude in user units. It is
+            // reset here because the loop below only ever raises it.
+            managerParameter = 0;
+
+            string mix0Parameter = StateIdentifierWorker.RunInterpreter(488) + model.Units.GetUnitLabel(UNIT.FORCE) + StateIdentifierWorker.RunInterpreter(492);
+            string mix1Parameter = StateIdentifierWorker.RunInterpreter(488) + model.Units.GetUnitLabel(UNIT.TORQUE) + StateIdentifierWorker.RunInterpreter(492);
+
+            // The grid is rebuilt from scratch on every call, so columns must be cleared before
+            // they are added again.
+            _RecordParameter.ClearDataGrid();
+
+            _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(988), StateIdentifierWorker.RunInterpreter(992), 50, "");
+            _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(996) + mix0Parameter, StateIdentifierWorker.RunInterpreter(1000), 50, "");
+            _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1004) + mix0Parameter, StateIdentifierWorker.RunInterpreter(1008), 50, "");
+            _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1012) + mix0Parameter, StateIdentifierWorker.RunInterpreter(1016), 50, "");
+            // The first three value columns take the force unit label and the last three take the
+            // torque label. This order must match F1–F6 below.
+            _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1020) + mix1Parameter, StateIdentifierWorker.RunInterpreter(1024), 50, "");
+            _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1028) + mix1Parameter, StateIdentifierWorker.RunInterpreter(1032), 50, "");
+            _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1036) + mix1Parameter, StateIdentifierWorker.RunInterpreter(1040), 50, "");
+
+            // Each entry is one grid row that gathers all nodes whose loads match under
+            // CompareInterpreter. Rows keep the order in which their first node is enumerated.
+            List<ModelParameter<Node, DynamicNodeLoad>> rules = new List<ModelParameter<Node, DynamicNodeLoad>>();
+
+            foreach (var pair in this.model.THFEvents[this.currentCase].NodeLoads)
+            {
+                ReaderInterpreter reader = new ReaderInterpreter();
+                Node node = pair.Key;
+                reader.force = pair.Value;
+
+                // Find is a linear search over the rows built so far, so grouping costs O(nodes ×
+                // rows).
+                ModelParameter<Node, DynamicNodeLoad> item = rules.Find(reader.CompareInterpreter);
+
+                if (item == null)
+                {
+                    item = new ModelParameter<Node, DynamicNodeLoad>();
+                    rules.Add(item);
+                    // The row keeps the load of the first node in its group. Later matching nodes
+                    // only add themselves to the node list.
+                    item._InterpreterInterpreter = reader.force;
+                }
+
+                // Every row gets at least its first node here, so m_GlobalInterpreter[0] below is
+                // never out of range.
+                item.m_GlobalInterpreter.Add(node);
+            }
+
+            // Stored values are divided by the unit multiplier to get user units. For example,
+            // with a multiplier of 1000, a stored 5000 shows as 5.
+            double forceFactor = 1.0 / model.Units.GetUnitMultiplier(UNIT.FORCE);
+            double torqueFactor = 1.0 / model.Units.GetUnitMultiplier(UNIT.TORQUE);
+
+            foreach (ModelParameter<Node, DynamicNodeLoad> item in rules)
+            {
+                // A row covering several nodes is labelled with its first and last node names
+                // only. The nodes between them are not listed.
+                item.Name = item.m_GlobalInterpreter[0].Name;
+
+                if (item.m_GlobalInterpreter.Count > 1)
+                    item.Name = item.Name + StateIdentifierWorker.RunInterpreter(1052) + item.m_GlobalInterpreter.Last().Name;
+
+                item.F1 = item._InterpreterInterpreter.Force.X * forceFactor;
+                item.F2 = item._InterpreterInterpreter.Force.Y * forceFactor;
+                item.F3 = item._InterpreterInterpreter.Force.Z * forceFactor;
+                item.F4 = item._InterpreterInterpreter.Moment.X * torqueFactor;
+                item.F5 = item._InterpreterInterpreter.Moment.Y * torqueFactor;
+                item.F6 = item._InterpreterInterpreter.Moment.Z * torqueFactor;
+
+                _RecordParameter.dataGrid.Items.Add(item);
+
+                // The largest of all force and moment magnitudes in user units. Forces and moments
+                // are compared on one scale even though their units differ.
+                managerParameter = Math.Max(managerParameter, item._InterpreterInterpreter.Force.Length * forceFactor);
+                managerParameter = Math.Max(managerParameter, item._InterpreterInterpreter.Moment.Length * torqueFactor);
+            }
+        }
+        
+        [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void CreateDynForce(DynamicNodeLoad aForce)
+        {
+            // A load equivalent to m_InterceptorParameter is ignored, so no command is queued.
+            if (m_InterceptorParameter != null && aForce.IsEquivalent(m_InterceptorParameter))
+            {
+                return;
+            }
+            
+            // Line is set before the command is built, so the command receives the load with this
+            // value already in place.
+            aForce.Line = _ParserParameter;
+            
+            // The load goes through the command controller rather than straight into NodeLoads,
+            // which keeps the change undoable. It targets every selected node, and the cast fails
+            // if the selection holds anything that is not a Node.
+            this.commandController.AddCommand(new GenericLoadCommand<Node, DynamicNodeLoad>(this.model, _ListenerParameter.selectedList.Cast<Core.Node>().ToList(), this.model.THFEvents[currentCase].NodeLoads, aForce));
+        }
+        
+        [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void RemoveDynForce()
+        {
+            // Same command as CreateDynForce, but with null in place of a load and without the
+            // equivalence check.
+            this.commandController.AddCommand(new GenericLoadCommand<Node, DynamicNodeLoad>(this.model, _ListenerParameter.selectedList.Cast<Core.Node>().ToList(), this.model.THFEvents[currentCase].NodeLoads, null));
+        }
+        
+        [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void ForgotParameter()
+        {
+            if (StateIdentifierWorker.DefineInterpreter(580))
+            {
+                return;
+            }
+
+            // This local shadows the field of the same name. It is a drawing scale, not the
+            // running maximum. Dividing by the unit multiplier makes arrow length follow the
+            // displayed value rather than the stored one.
+            double managerParameter = this.mappingParameter / this.model.Units.GetUnitMultiplier(UNIT.FORCE);
+            double schemaParameter = this.mappingParameter / this.model.Units.GetUnitMultiplier(UNIT.TORQUE);
+            Vector3D task_parameter = new Vector3D();
+            Vector3D strategyParameter = new Vector3D();
+            Point3D resource_range;
+            
+            foreach (KeyValuePair<Core.Node, DynamicNodeLoad> pair in this.model.THFEvents[this.currentCase].NodeLoads)
+            {
+                // Each arrow runs from an offset point back to the node, so the arrowhead sits on
+                // the node and the offset is the vector scaled by the factor above.
+                resource_range = pair.Key.Coor;
+                task_parameter = pair.Value.Force;
+                strategyParameter = pair.Value.Moment;
+
+                // Arrows are drawn even for zero vectors, where both ends fall on the node. Only
+                // the labels below are guarded.
+                this._PrototypeParameter.DrawArrowOverlay(resource_range.X + task_parameter.X * managerParameter, resource_range.Y + task_parameter.Y * managerParameter, resource_range.Z + task_parameter.Z * managerParameter, resource_range.X, resource_range.Y, resource_range.Z, System.Drawing.Color.Chocolate, 3f, 0.25);
+                this._PrototypeParameter.DrawDoubleArrowOverlay(resource_range.X + strategyParameter.X * schemaParameter, resource_range.Y + strategyParameter.Y * schemaParameter, resource_range.Z + strategyParameter.Z * schemaParameter, resource_range.X, resource_range.Y, resource_range.Z, System.Drawing.Color.Chocolate, 3f, 0.25);
+
+                // The label is placed at the far end of the arrow. It is skipped for a zero force,
+                // so that an empty "0" label is not stacked on the node.
+                if (task_parameter.LengthSquared > 0)
+                {
+                    // Rounded to three decimals in user units. For example, 1234.56789 shows as
+                    // 1234.568 followed by the unit label.
+                    double procParameter = Math.Round(pair.Value.Force.Length / model.Units.GetUnitMultiplier(UNIT.FORCE), 3);
+                    this._PrototypeParameter.DrawTextOverlay(resource_range.X + task_parameter.X * managerParameter, resource_range.Y + task_parameter.Y * managerParameter, resource_range.Z + task_parameter.Z * managerParameter, procParameter.ToString() + this.model.Units.GetUnitLabel(UNIT.FORCE), 10f, System.Drawing.Color.Chocolate, 10f, 10f);
+                }
+
+                // A moment label is placed the same way, using the torque scale and unit.
+                if (strategyParameter.LengthSquared > 0)
+                {
+                    double procParameter = Math.Round(pair.Value.Moment.Length / model.Units.GetUnitMultiplier(UNIT.TORQUE), 3);
+                    this._PrototypeParameter.DrawTextOverlay(resource_range.X + strategyParameter.X * schemaParameter, resource_range.Y + strategyParameter.Y * schemaParameter, resource_range.Z + strategyParameter.Z * schemaParameter, procParameter.ToString() + this.model.Units.GetUnitLabel(UNIT.TORQUE), 10f, System.Drawing.Color.Chocolate, 10f, 10f);
+                }
+            }
+        }
+        
+        internal static bool CancelWrapper() {
+            return true;
+        }
+        
+        internal static bool ViewWrapper() {
+            return false;
+        }
+        
+        /// <summary>
+        /// Holds one grid row: a shared value of type U, the objects of type T that carry it, and
+        /// display columns F1–F6 with a name, text and brush. For dynamic node loads, F1–F3 are
+        /// force X/Y/Z and F4–F6 are moment X/Y/Z, all in user units.
+        /// </summary>
+        private class ModelParameter<T, U> where T : PSObject
+        {
+            private string pageParameter;
+
+            private double _SchemaParameter;
+            private double m_TaskParameter;
+            private double candidateParameter;
+            private double strategyParameter;
+            private double structParameter;
+            private double procParameter;
+
+            private string _ConfigInterpreter;
+
+            private SolidColorBrush parameterInterpreter;
+
+            /// <summary>
+            /// The list is filled in enumeration order. The first and last entries form the row's
+            /// name.
+            /// </summary>
+            public List<T> m_GlobalInterpreter;
+            public U _InterpreterInterpreter;
+
+            public string Name
+            {
+                [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+                get { return this.pageParameter; }
+                [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+                set { this.pageParameter = value; }
+            }
+            public double F1
+            {
+                [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+                get { return this._SchemaParameter; }
+                [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+                set { _SchemaParameter = value; }
+            }
+            public double F2
+            {
+                [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+                get { return this.m_TaskParameter; }
+                [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+                set { m_TaskParameter = value; }
+            }
+            public double F3
+            {
+                [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+                get { return this.candidateParameter; }
+                [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+                set { candidateParameter = value; }
+            }
+            public double F4
+            {
+                [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+                get { return this.strategyParameter; }
+                [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+                set { strategyParameter = value; }
+            }
+            public double F5
+            {
+                [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+                get { return this.structParameter; }
+                [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+                set { structParameter = value; }
+            }
+            public double F6
+            {
+                [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+                get { return this.procParameter; }
+                [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+                set { procParameter = value; }
+            }
+
+            public string Text
+            {
+                [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+                get { return this._ConfigInterpreter; }
+                [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+                set { this._ConfigInterpreter = value; }
+            }
+            public SolidColorBrush Brush
+            {
+                [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+                get { return this.parameterInterpreter; }
+                [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+                set { parameterInterpreter = value; }
+            }
+            
+            internal static bool ResolveWrapper() {
+                return true;
+            }
+            
+            internal static bool FlushWrapper() {
+                return false;
+            }
+        }
+        
+        /// <summary>
+        /// Holds comparison and filter helpers for grid rows. The comparisons sort in ascending
+        /// order of a single column.
+        /// </summary>
+        [Serializable()]
+        private sealed class PropertyIndexerCandidate
+        {
+            public static readonly PropertyIndexerCandidate Instance = new PropertyIndexerCandidate();
+            public static Comparison<ModelParameter<Core.Element, Core.OperatingCondition>> CompareByF1;
+            public static Comparison<ModelParameter<Core.Element, Core.OperatingCondition>> CompareByF2;
+            public static Comparison<ModelParameter<Core.Element, Core.ContentDensity>> CompareDensityByF1;
+            public static Func<object, bool> IsNotPipe;
+
+            [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            public PropertyIndexerCandidate()
+            {
+            }
+            /// <summary>
+            /// Ascending by F1, using double.CompareTo, which places NaN before every number.
+            /// </summary>
+            [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            internal int CalculateInterpreter(ModelParameter<Core.Element, Core.OperatingCondition> a, ModelParameter<Core.Element, Core.OperatingCondition> b)
+            {
+                return a.F1.CompareTo(b.F1);
+            }
+            /// <summary>
+            /// Ascending by F2.
+            /// </summary>
+            [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            internal int AssetInterpreter(ModelParameter<Core.Element, Core.OperatingCondition> a, ModelParameter<Core.Element, Core.OperatingCondition> b)
+            {
+                return a.F2.CompareTo(b.F2);
+            }
+            /// <summary>
+            /// Ascending by F1 for density rows.
+            /// </summary>
+            [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            internal int InsertInterpreter(ModelParameter<Core.Element, Core.ContentDensity> a, ModelParameter<Core.Element, Core.ContentDensity> b)
+            {
+                return a.F1.CompareTo(b.F1);
+            }
+            [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            internal bool ValidateInterpreter(object e)
+            {
+                return (e is Core.Pipe) ? false : true;
+            }
+            
+            internal static bool RunWrapper() {
+                return true;
+            }
+            
+            internal static bool PostWrapper() {
+                return false;
+            }
+        }
+        
+        /// <summary>
+        /// Match predicate for grouping distributed loads into rows. A row matches when its value
+        /// equals force under the == operator.
+        /// </summary>
+        private sealed class RefInterpreter
+        {
+            
+            public DistributedLoad force;
+
+            [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            public RefInterpreter()
+            {
+            }
+            [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            internal bool SetupInterpreter(ModelParameter<Element, DistributedLoad> x)
+            {
+                return x._InterpreterInterpreter == this.force;
+            }
+            
+            internal static bool DestroyWrapper() {
+                return true;
+            }
+            
+            internal static bool CallWrapper() {
+                return false;
+            }
+        }
+        
+        /// <summary>
+        /// Match predicate for grouping stratification values into rows, on the same pattern as
+        /// RefInterpreter.
+        /// </summary>
+        private sealed class TokenInterpreter
+        {
+            
+            public Core.Stratification stratification;
+
+            [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            public TokenInterpreter()
+            {
+            }
+            [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            internal bool ExcludeInterpreter(ModelParameter<Element, Stratification> x)
+            {
+                return x._InterpreterInterpreter == this.stratification;
+            }
+            
+            internal static bool CollectWrapper() {
+                return true;
+            }
+            
+            internal static bool RevertWrapper() {
+                return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Obdanix.MetaPiping.Load
+{
+    public partial class LoadingViewModel
+    {
+    }
+}

@@ -1,0 +1,432 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+
+namespace Obdanix.MetaPiping.Load
+{
+    using Obdanix.MetaPiping.Core;
+    using Obdanix.MetaPiping.Load.Workers;
+    using Obdanix.MetaPiping.Selection;
+
+    public partial class LoadingViewModel
+    {
+        #region Member Functions
+
+        /// <summary>
+        /// Korrigiert die Auswahlliste der Lastfallinstanzen
+        /// </summary>
+        /// <param name="category">Kategorie der neuen Lastfallinstanzen</param>
+        public void SetLoadcaseCategory(int category)
+        {
+            // Resetting valParameter to -1 marks that no detail page is open, so
+            // UpdateViewAfterCommand stops refreshing pages of the previous category.
+            currentCategory = category;
+            valParameter = -1;
+
+            // The old selection, highlighting and detail record are cleared before the list is
+            // refilled, so nothing from the previous category stays visible.
+            _RecordParameter.Visibility = Visibility.Hidden;
+            _PrototypeParameter.UncolorList();
+            UnselectList();
+            SetSelectionType(SelectionType.NONE);
+            // The index is set to -1 before the items are cleared, so the selector does not point
+            // at an entry that is being removed.
+            _AttrParameter.cbLoadcases.SelectedIndex = -1;
+            SelectLoadcase(-1);
+
+            //combobox füllen, alle löschen
+            _AttrParameter.cbLoadcases.Items.Clear();
+
+            // Category numbers have to match those in UpdateViewAfterCommand. An unknown category
+            // leaves the selector empty.
+            switch (category)
+            {
+                case 0:
+                    {
+                        foreach (StaticCase sc in model.StaticCases)
+                        {
+                            _AttrParameter.cbLoadcases.Items.Add(sc.Number + StateIdentifierWorker.RunInterpreter(976) + sc.Title);
+                        }
+
+                        break;
+                    }
+                case 6:
+                    {
+                        foreach (StressCase sc in model.StressCases)
+                        {
+                            _AttrParameter.cbLoadcases.Items.Add(sc.Number + StateIdentifierWorker.RunInterpreter(976) + sc.Title);
+                        }
+
+                        break;
+                    }
+                case 10:
+                    {
+                        foreach (THFEvent tf in model.THFEvents)
+                        {
+                            _AttrParameter.cbLoadcases.Items.Add(tf.Name + StateIdentifierWorker.RunInterpreter(976) + tf.Title);
+                        }
+
+                        break;
+                    }
+
+                case 2:
+                    {
+                        foreach (RPrimCase rpc in model.RPrimCases)
+                        {
+                            _AttrParameter.cbLoadcases.Items.Add(rpc.Number + StateIdentifierWorker.RunInterpreter(976) + rpc.Title);
+                        }
+
+                        break;
+                    }
+                case 3:
+                    {
+                        foreach (RSecCase rsc in model.RSecCases)
+                        {
+                            _AttrParameter.cbLoadcases.Items.Add(rsc.Number + StateIdentifierWorker.RunInterpreter(976) + rsc.Title);
+                        }
+
+                        break;
+                    }
+                case 1:
+                    {
+                        // Spectra are labelled by Event rather than by Number.
+                        foreach (RSpectrum rs in model.RSpectra)
+                        {
+                            _AttrParameter.cbLoadcases.Items.Add(rs.Event + StateIdentifierWorker.RunInterpreter(976) + rs.Title);
+                        }
+
+                        break;
+                    }
+                case 4:
+                    {
+                        foreach (THFCase thc in model.THFCases)
+                        {
+                            _AttrParameter.cbLoadcases.Items.Add(thc.Number + StateIdentifierWorker.RunInterpreter(976) + thc.Title);
+                        }
+
+                        break;
+                    }
+                case 5:
+                    {
+                        foreach (CombiCase cc in model.CombiCases)
+                        {
+                            _AttrParameter.cbLoadcases.Items.Add(cc.Number + StateIdentifierWorker.RunInterpreter(976) + cc.Title);
+                        }
+
+                        break;
+                    }
+                case 7:
+                    {
+                        foreach (ThermalCase tc in model.ThermalCases)
+                        {
+                            _AttrParameter.cbLoadcases.Items.Add(tc.Number + StateIdentifierWorker.RunInterpreter(976) + tc.Title);
+                        }
+
+                        break;
+                    }
+
+                case 8:
+                    {
+                        // Load sets show only their title, with no number or separator.
+                        foreach (LoadSet ls in model.LoadSets)
+                        {
+                            _AttrParameter.cbLoadcases.Items.Add(ls.Title);
+                        }
+
+                        break;
+                    }
+
+                case 9:
+                    {
+                        foreach (ExternalCase ec in model.ExternalCases)
+                        {
+                            _AttrParameter.cbLoadcases.Items.Add(ec.Number + StateIdentifierWorker.RunInterpreter(976) + ec.Title);
+                        }
+
+                        break;
+                    }
+
+            }
+
+            // Only a non-empty list gets a default selection. An empty category keeps the index at
+            // -1 and shows no case.
+            if (_AttrParameter.cbLoadcases.Items.Count > 0)
+            {
+                //jetzt den ersten Lastfall anzeigen
+                _AttrParameter.cbLoadcases.SelectedIndex = 0;
+            }
+        }
+
+        /// <summary>
+        /// Lastfallauswahlliste beim Lastfallhinzufügen anpassen, Index kann von außen gesetzt werden
+        /// </summary>
+        public void SetLoadCaseByIndex(int aIndex)
+        {
+            // aIndex is passed straight to the selector. Callers must give -1 or a position within
+            // the current list.
+            _AttrParameter.cbLoadcases.SelectedIndex = aIndex;
+        }
+
+        /// <summary>
+        /// Only the static, transient and thermal categories tell the three loadcase commands apart
+        /// from other commands. All other categories rebuild the selector for any command, which
+        /// clears the selection unless the command is a new or edit command of the same case type.
+        /// </summary>
+        public void UpdateViewAfterCommand(BaseCommand aCommand)
+        {
+
+            switch (currentCategory)
+            {
+                #region STATIC
+                case 0:
+                    {
+                        // These three branches make the same call; ViewParameter itself decides
+                        // the selection from the command type.
+                        if (aCommand is NewLoadcaseCommand<StaticCase>)
+                        {
+                            ViewParameter(aCommand, model.StaticCases);
+                        }
+                        else if (aCommand is EditLoadcaseCommand<StaticCase>)
+                        {
+                            ViewParameter(aCommand, model.StaticCases);
+                        }
+                        else if (aCommand is DeleteLoadcaseCommand<StaticCase>)
+                        {
+                            ViewParameter(aCommand, model.StaticCases);
+                        }
+                        else if (valParameter != -1)
+                        {
+                            // Highlighting and list selection are cleared before the page is
+                            // rebuilt, so the page does not show marks left over from the previous
+                            // state.
+                            UnselectList();
+                            _PrototypeParameter.UncolorList();
+
+                            switch (valParameter)
+                            {
+                                case 0:
+                                    UpdateLoadingPageOper();
+                                    break;
+                                case 1:
+                                    UpdateLoadingPageForce();
+                                    break;
+                                case 2:
+                                    UpdateLoadingPageDensity();
+                                    break;
+                                case 3:
+                                    UpdateLoadingPageMovement();
+                                    break;
+                                case 4:
+                                    UpdateLoadingPageDistributed();
+                                    break;
+                                case 5:
+                                    UpdateLoadingPageStratification();
+                                    break;
+                                case 6:
+                                    UpdateLoadingPageColdspring();
+                                    break;
+                                case 7:
+                                    UpdateLoadingPageAcceleration();
+                                    break;
+                            }
+
+                            // Only the static branch redraws the scene after updating its page.
+                            _PrototypeParameter.InvalidateScene(false);
+                        }
+
+                        break;
+                    }
+                #endregion
+                #region STRESS
+                case 6:
+                    {
+                        ViewParameter(aCommand, model.StressCases);
+                        break;
+                    }
+                #endregion
+                #region TRANSIENT
+                case 10:
+                    {
+                        if (aCommand is NewLoadcaseCommand<THFEvent>)
+                        {
+                            ViewParameter(aCommand, model.THFEvents);
+                        }
+                        else if (aCommand is EditLoadcaseCommand<THFEvent>)
+                        {
+                            ViewParameter(aCommand, model.THFEvents);
+                        }
+                        else if (aCommand is DeleteLoadcaseCommand<THFEvent>)
+                        {
+                            ViewParameter(aCommand, model.THFEvents);
+                        }
+                        else if (valParameter != -1)
+                        {
+                            UnselectList();
+                            _PrototypeParameter.UncolorList();
+                            UpdateLoadingPageDynForce();
+                        }
+
+                        break;
+                    }
+                #endregion
+                #region RPRIM
+                case 2:
+                    {
+                        ViewParameter(aCommand, model.RPrimCases);
+                        break;
+                    }
+                #endregion
+                #region RSEC
+                case 3:
+                    {
+                        ViewParameter(aCommand, model.RSecCases);
+                        break;
+                    }
+                #endregion
+                #region RSPECT
+                case 1:
+                    {
+                        ViewParameter(aCommand, model.RSpectra);
+                        break;
+                    }
+                #endregion
+                #region THF
+                case 4:
+                    {
+                        ViewParameter(aCommand, model.THFCases);
+                        break;
+                    }
+                #endregion
+                #region COMBI
+                case 5:
+                    {
+                        ViewParameter(aCommand, model.CombiCases);
+                        break;
+                    }
+                #endregion
+                #region THERM
+                case 7:
+                    {
+                        if (aCommand is NewLoadcaseCommand<ThermalCase>)
+                        {
+                            ViewParameter(aCommand, model.ThermalCases);
+                        }
+                        else if (aCommand is EditLoadcaseCommand<ThermalCase>)
+                        {
+                            ViewParameter(aCommand, model.ThermalCases);
+                        }
+                        else if (aCommand is DeleteLoadcaseCommand<ThermalCase>)
+                        {
+                            ViewParameter(aCommand, model.ThermalCases);
+                        }
+                        else if (valParameter != -1)
+                        {
+                            UnselectList();
+                            _PrototypeParameter.UncolorList();
+
+                            // In the thermal category a value of 8 opens the transient page. Every
+                            // other value other than -1 falls through to the gross discontinuity
+                            // page.
+                            if (valParameter == 8)
+                                UpdateLoadingPageTransient();
+                            else
+                                UpdateLoadingPageGrossDisc();
+                        }
+
+                        break;
+                    }
+                #endregion
+                #region LOADSET
+                case 8:
+                    {
+                        ViewParameter(aCommand, model.LoadSets);
+                        break;
+                    }
+                #endregion
+                #region EXTERNAL
+                case 9:
+                    {
+                        ViewParameter(aCommand, model.ExternalCases);
+                        break;
+                    }
+                #endregion
+            }
+
+            // Runs for every category and every command, including categories not matched above.
+            m_AdvisorParameter.Refresh(true);
+        }
+
+        /// <summary>
+        /// Gibt die Lastfall-Bezeichner (Nummer: Title) zurück
+        /// </summary>
+        /// <param name="aObject">Lastfallinstanz</param>
+        public string GetLoadCaseNumberAndTitleString(object aObject)
+        {
+            // The checks run in a fixed order, and the first type that matches decides the format.
+            // Load sets show only their title, spectra their Event and transient events their
+            // Name, all others their Number.
+            LoadCase lc = aObject as LoadCase;
+            if (lc != null)
+                return lc.Number + StateIdentifierWorker.RunInterpreter(976) + lc.Title;
+
+            ThermalCase tc = aObject as ThermalCase;
+            if (tc != null)
+                return tc.Number + StateIdentifierWorker.RunInterpreter(976) + tc.Title;
+
+            LoadSet ls = aObject as LoadSet;
+            if (ls != null)
+                return ls.Title;
+
+            RSpectrum rs = aObject as RSpectrum;
+            if (rs != null)
+                return rs.Event + StateIdentifierWorker.RunInterpreter(976) + rs.Title;
+
+            THFEvent te = aObject as THFEvent;
+            if (te != null)
+                return te.Name + StateIdentifierWorker.RunInterpreter(976) + te.Title;
+
+            // Used for any object that matches none of the known types, null included.
+            return StateIdentifierWorker.RunInterpreter(980);
+        }
+
+        /// <summary>
+        /// Rebuilds the selector from aCases and picks the new selection from the command type: an
+        /// edit keeps the previous position, a new case selects the last entry, and anything else,
+        /// a delete included, leaves nothing selected.
+        /// </summary>
+        private void ViewParameter<T>(BaseCommand aCommand, List<T> aCases) where T : IDuplicatable
+        {
+            // The position is read before the list is cleared and the index reset to -1, so the
+            // edited case can be selected again after the rebuild.
+            int index = currentCase;
+            _AttrParameter.cbLoadcases.SelectedIndex = -1;
+            _AttrParameter.cbLoadcases.Items.Clear();
+
+            foreach (T item in aCases)
+            {
+                _AttrParameter.cbLoadcases.Items.Add(GetLoadCaseNumberAndTitleString(item));
+            }
+
+            if (aCommand is EditLoadcaseCommand<T>)
+            {
+                // This assumes the edit did not change the number or order of entries; the old
+                // index is reused as it stands.
+                _AttrParameter.cbLoadcases.SelectedIndex = index;
+                return;
+            }
+
+            if (aCommand is NewLoadcaseCommand<T>)
+            {
+                // The new case is taken to be the last one in aCases. With an empty list this is
+                // -1, so nothing is selected.
+                _AttrParameter.cbLoadcases.SelectedIndex = aCases.Count - 1;
+                return;
+            }
+
+            // Reached for delete commands and for any other command type, so the detail pages fall
+            // back to the unselected state.
+            _AttrParameter.cbLoadcases.SelectedIndex = -1;
+        }
+        #endregion
+    }
+}

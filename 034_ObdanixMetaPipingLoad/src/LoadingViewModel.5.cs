@@ -1,0 +1,269 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Input;
+using System.Windows.Media.Media3D;
+using System.Windows.Shapes;
+using System.Drawing;
+using Obdanix.MetaPiping.Core;
+using Obdanix.MetaPiping.Layers;
+using Obdanix.MetaPiping.Specification;
+using Obdanix.MetaPiping.Selection;
+using Obdanix.MetaPiping.Draw;
+
+namespace Obdanix.MetaPiping.Load
+{
+    public partial class LoadingViewModel
+    {
+        /// <summary>
+        /// Returns the load shared by every node in alist, or null if any two differ beyond
+        /// IsEquivalent. A node with no load takes aForce when given, else the result is null.
+        /// Assumes alist has at least one item. line is set only when all nodes hold the same
+        /// instance and no other node in cases holds it.
+        /// </summary>
+        static U QueryParameter<T, U>(List<T> alist, Dictionary<T, U> cases, out int line, U aForce = null)
+                                where T : PSObject
+                                where U : PSObject, IEquivalent
+        {
+            U value;
+            line = -1;
+            bool hasId = true;
+            cases.TryGetValue(alist[0], out value);
+            if (value is null)
+            {
+                if (aForce == null) return null;
+                value = aForce;
+            }
+            for (int i = 1; i < alist.Count; i++)
+            {
+                U force;
+                cases.TryGetValue(alist[i], out force);
+                if (force is null)
+                {
+                    if (aForce == null) 
+                        return null;
+                    else
+                        force = aForce;
+                }
+                // Reference inequality alone is allowed if the loads are equivalent, but then the
+                // selection no longer maps to one stored instance, so hasId is cleared.
+                if (force != value)
+                {
+                    if (!force.IsEquivalent(value))
+                        return null;
+                    else
+                        hasId = false;
+                }
+            }
+            // Counting instances across all of cases makes line stay -1 when the same load also
+            // sits on nodes outside the selection, so a new load does not take over a line shared
+            // with them.
+            if (hasId && value != aForce && cases.Values.Count(v => v == value) == alist.Count)
+                line = value.Line;
+            return value;
+        }
+
+        void EnableParameter()
+        {
+            m_AuthenticationParameter.SetTitleDescription(String.Format(
+                            Workers.StateIdentifierWorker.RunInterpreter(984), _ListenerParameter.selectedList.Count));
+            // The common load of the selection feeds the editor and the local flag;
+            // _ParserParameter gets the line that CreateForce later copies onto a new load.
+            m_InterceptorParameter = QueryParameter<Node, NodeLoad>(_ListenerParameter.selectedList.Cast<Node>().ToList(), model.StaticCases[currentCase].NodeLoads, out _ParserParameter);
+            m_AuthenticationParameter.SetForce((NodeLoad)m_InterceptorParameter);
+            _DescriptorParameter = m_InterceptorParameter != null && ((NodeLoad)m_InterceptorParameter).Local;
+            // Local axes can be chosen only when every selected node has a DLCS entry.
+            m_AuthenticationParameter.LO.IsEnabled = DefineParameter();
+        }
+
+        public void UpdateLoadingPageForce()
+        {
+            string title;
+            string title2;
+            List<ModelParameter<Node, NodeLoad>>
+                    result = new List<ModelParameter<Node, NodeLoad>>();
+
+            eventParameter = 0;
+            title = Workers.StateIdentifierWorker.RunInterpreter(488) +
+                    model.Units.GetUnitLabel(UNIT.Force) + Workers.StateIdentifierWorker.RunInterpreter(492);
+            title2 = Workers.StateIdentifierWorker.RunInterpreter(488) +
+                    model.Units.GetUnitLabel(UNIT.Moment) + Workers.StateIdentifierWorker.RunInterpreter(492);
+            _RecordParameter.ClearDataGrid();
+            _RecordParameter.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(988), Workers.StateIdentifierWorker.RunInterpreter(992), 50);
+            _RecordParameter.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(996) + title, Workers.StateIdentifierWorker.RunInterpreter(1000), 50);
+            _RecordParameter.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1004) + title, Workers.StateIdentifierWorker.RunInterpreter(1008), 50);
+            _RecordParameter.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1012) + title, Workers.StateIdentifierWorker.RunInterpreter(1016), 50);
+            _RecordParameter.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1020) + title2, Workers.StateIdentifierWorker.RunInterpreter(1024), 50);
+            _RecordParameter.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1028) + title2, Workers.StateIdentifierWorker.RunInterpreter(1032), 50);
+            _RecordParameter.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1036) + title2, Workers.StateIdentifierWorker.RunInterpreter(1040), 50);
+            _RecordParameter.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1044), Workers.StateIdentifierWorker.RunInterpreter(1048), 50);
+
+            // Nodes are grouped by load instance, not by equivalence, so equal but separate loads
+            // make separate rows.
+            foreach (var c in model.StaticCases[currentCase].NodeLoads)
+            {
+                NodeLoad force = c.Value;
+                ModelParameter<Node, NodeLoad> group = result.Find(p => p._InterpreterInterpreter == force);
+                if (group is null)
+                {
+                    group = new ModelParameter<Node, NodeLoad>();
+                    result.Add(group);
+                    group._InterpreterInterpreter = force;
+                }
+                group.m_GlobalInterpreter.Add(c.Key);
+            }
+
+            // Stored values are in base units; dividing by the unit multiplier gives display
+            // units. With a multiplier of 1000, a stored 5000 shows as 5.
+            double forceScale = 1.0 / model.Units.GetUnitMultiplier(UNIT.Force);
+            double momentScale = 1.0 / model.Units.GetUnitMultiplier(UNIT.Moment);
+            foreach (var res in result)
+            {
+                // A group of several nodes is named by its first and last node, joined by a
+                // separator, so for nodes A, B, C the name reads A plus the separator plus C.
+                res.Name = res.m_GlobalInterpreter[0].Name;
+                if (res.m_GlobalInterpreter.Count > 1)
+                    res.Name = res.Name + Workers.StateIdentifierWorker.RunInterpreter(1052) +
+                            res.m_GlobalInterpreter.Last().Name;
+                res.Text = res._InterpreterInterpreter.Local ? Workers.StateIdentifierWorker.RunInterpreter(1056) : "";
+                res.F1 = res._InterpreterInterpreter.Force.X * forceScale;
+                res.F2 = res._InterpreterInterpreter.Force.Y * forceScale;
+                res.F3 = res._InterpreterInterpreter.Force.Z * forceScale;
+                res.F4 = res._InterpreterInterpreter.Moment.X * momentScale;
+                res.F5 = res._InterpreterInterpreter.Moment.Y * momentScale;
+                res.F6 = res._InterpreterInterpreter.Moment.Z * momentScale;
+                _RecordParameter.dataGrid.Items.Add(res);
+                // eventParameter ends as the largest force or moment magnitude in display units,
+                // and stays 0 when the case has no loads.
+                eventParameter = Math.Max(eventParameter,
+                        res._InterpreterInterpreter.Force.Length * forceScale);
+                eventParameter = Math.Max(eventParameter,
+                        res._InterpreterInterpreter.Moment.Length * momentScale);
+            }
+        }
+
+        public void CreateForce(NodeLoad aForce)
+        {
+            // An equivalent load changes nothing, so no command is added and the undo stack is not
+            // filled with no-op entries.
+            if (m_InterceptorParameter != null && aForce.IsEquivalent(m_InterceptorParameter))
+                return;
+            // The new load takes the line of the current common load, or -1 when the selection had
+            // none of its own.
+            aForce.Line = _ParserParameter;
+            commandController.AddCommand(new GenericLoadCommand<Node, NodeLoad>(
+                    model,
+                    _ListenerParameter.selectedList.Cast<Node>().ToList(),
+                    model.StaticCases[currentCase].NodeLoads,
+                    aForce));
+        }
+
+        public void RemoveForce()
+        {
+            // A null load in the command clears the loads of the selected nodes in the current
+            // case.
+            commandController.AddCommand(new GenericLoadCommand<Node, NodeLoad>(
+                    model,
+                    _ListenerParameter.selectedList.Cast<Node>().ToList(),
+                    model.StaticCases[currentCase].NodeLoads,
+                    null));
+        }
+
+        public void ChangeLocalForce()
+        {
+            // Only the on-screen flag and the drawing change here; the stored load stays as it is
+            // until a new one is applied.
+            _DescriptorParameter = !_DescriptorParameter;
+            _PrototypeParameter.InvalidateScene(false);
+        }
+
+        void GetParameter()
+        {
+            Vector3D X = new Vector3D(), Y = new Vector3D(), Z = new Vector3D();
+            // mappingParameter sets the arrow length in scene units for each display unit of force
+            // or moment.
+            double forceScale = mappingParameter / model.Units.GetUnitMultiplier(UNIT.Force);
+            double momentScale = mappingParameter / model.Units.GetUnitMultiplier(UNIT.Moment);
+
+            foreach (var c in model.StaticCases[currentCase].NodeLoads)
+            {
+                var surface = c.Key;
+                var f = c.Value.Force;
+                var m = c.Value.Moment;
+                // Local components are turned into global vectors through the node's local axes
+                // before drawing.
+                if (c.Value.Local)
+                {
+                    model.GetLocalAxesAtNode(surface, ref X, ref Y, ref Z);
+                    f = f.X * X + f.Y * Y + f.Z * Z;
+                    m = m.X * X + m.Y * Y + m.Z * Z;
+                }
+
+                // The arrow runs from the scaled tip to the node, so its head rests on the node.
+                _PrototypeParameter.DrawArrowOverlay(
+                        surface.Coor.X + f.X * forceScale, surface.Coor.Y + f.Y * forceScale,
+                        surface.Coor.Z + f.Z * forceScale, surface.Coor.X, surface.Coor.Y,
+                        surface.Coor.Z,
+                        Color.Chocolate, 3.0f, 0.25);
+                _PrototypeParameter.DrawDoubleArrowOverlay(
+                        surface.Coor.X + m.X * momentScale,
+                        surface.Coor.Y + m.Y * momentScale,
+                        surface.Coor.Z + m.Z * momentScale,
+                        surface.Coor.X, surface.Coor.Y, surface.Coor.Z, Color.Chocolate,
+                        3.0f, 0.25);
+
+                // Labels are skipped for zero vectors; the shown value is the magnitude in display
+                // units rounded to 3 places, which does not change with the local rotation.
+                if (f.LengthSquared > 0)
+                    _PrototypeParameter.DrawTextOverlay(surface.Coor.X + f.X * forceScale,
+                            surface.Coor.Y + f.Y * forceScale, surface.Coor.Z + f.Z * forceScale,
+                            Math.Round(c.Value.Force.Length / model.Units.GetUnitMultiplier(UNIT.Force),
+                                    3) +
+                            model.Units.GetUnitLabel(UNIT.Force),
+                            10, Color.Chocolate, 10, 10);
+
+                if (m.LengthSquared > 0)
+                    _PrototypeParameter.DrawTextOverlay(
+                            surface.Coor.X + m.X * momentScale,
+                            surface.Coor.Y + m.Y * momentScale,
+                            surface.Coor.Z + m.Z * momentScale,
+                            Math.Round(c.Value.Moment.Length / model.Units.GetUnitMultiplier(UNIT.Moment), 3) +
+                            model.Units.GetUnitLabel(UNIT.Moment),
+                            10, Color.Chocolate, 10, 10);
+            }
+
+            // Local axes are drawn only while a common load is being edited in local mode.
+            if (m_InterceptorParameter is null || !_DescriptorParameter)
+                return;
+
+            Vector3D head = new Vector3D(), tail = new Vector3D(), body = new Vector3D();
+            foreach (var nd in _ListenerParameter.selectedList.Cast<Node>().ToList())
+            {
+                // Nodes without a DLCS entry get no axes.
+                if (model.DLCSs.Find(dlcs => dlcs.Node == nd) is null) continue;
+                model.GetLocalAxesAtNode(nd, ref head, ref tail, ref body);
+                _PrototypeParameter.DrawAxisFromPoint(nd.Coor.X, nd.Coor.Y, nd.Coor.Z,
+                        head.X, head.Y, head.Z,
+                        tail.X, tail.Y, tail.Z,
+                        body.X, body.Y, body.Z);
+            }
+        }
+
+        /// <summary>
+        /// Returns true for an empty selection.
+        /// </summary>
+        bool DefineParameter()
+        {
+            foreach (var node in _ListenerParameter.selectedList.Cast<Node>().ToList())
+            {
+                if (model.DLCSs.Find(dlcs => dlcs.Node == node) is null)
+                    return false;
+            }
+
+            return true;
+        }
+    }
+}

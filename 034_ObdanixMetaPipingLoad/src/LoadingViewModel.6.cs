@@ -1,0 +1,267 @@
+using Obdanix.Helper;
+using Obdanix.MetaPiping.Core;
+using Obdanix.MetaPiping.Draw;
+using Obdanix.MetaPiping.Selection;
+using Obdanix.SDK;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Obdanix.MetaPiping.Load.Workers;
+
+
+namespace Obdanix.MetaPiping.Load
+{
+	public partial class LoadingViewModel
+	{
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private void MoveParameter()
+		{
+			if (!( ViewWrapper() ))
+			{
+				testsParameter.SetTitleDescription( string.Format( 
+ Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1060 ), 
+ ( (List<object>)_ListenerParameter.selectedList ).Count ) );
+			}
+			
+			// The current condition shared by the selection and the row it belongs to are kept so
+			// CreateOper can compare against them and stamp the row onto a new condition.
+			m_InterceptorParameter = QueryParameter<Element, OperatingCondition>(System.Linq.Enumerable.ToList(System.Linq.Enumerable.Cast<Element>((System.Collections.IEnumerable)(List<object>)_ListenerParameter.selectedList)), model.StaticCases[currentCase].OperatingConditions, out _ParserParameter, model.StaticCases[currentCase].DefaultOperatingCondition);
+			
+			testsParameter.SetOper((OperatingCondition)m_InterceptorParameter);
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		public void UpdateLoadingPageOper()
+		{
+			StaticCase statement;
+			if (!Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.DefineInterpreter( 504 ))
+			{
+				return;
+			}
+			string layer = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 488 ) + model.Units.GetUnitLabel(UNIT.TEMPERATURE) + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 492 );
+			string length = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 488 ) + model.Units.GetUnitLabel(UNIT.PRESSURE) + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 492 );
+			_RecordParameter.ClearDataGrid();
+			_RecordParameter.AddColoredColumn("", Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1064 ), 50);
+			_RecordParameter.AddColumn(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1068 ), Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 992 ), 50, "");
+			_RecordParameter.AddColumn(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1072 ) +  
+ layer, Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1000 ), 50, "");
+			// The pressure column appears only in mode 0.
+			if (_RepositoryParameter == 0)
+			{
+				_RecordParameter.AddColumn(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1076 ) +  
+ length, Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1008 ), 50, "");
+			}
+			// The group list is rebuilt from scratch on each refresh, so groups of removed
+			// conditions do not linger.
+			m_DispatcherParameter = new List<ModelParameter<Element, OperatingCondition>>();
+
+			statement = model.StaticCases[currentCase];
+			// The default condition gets its own group with no elements, so it shows in the grid
+			// and takes part in the colour scale.
+			if( statement.DefaultOperatingCondition != null ) {
+				ModelParameter<Element, OperatingCondition> operator1 = new ModelParameter<Element, OperatingCondition>();
+				operator1.Name = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1080 );
+				operator1._InterpreterInterpreter = statement.DefaultOperatingCondition;
+				m_DispatcherParameter.Add(operator1);
+			}
+
+			// Elements whose conditions match are merged into one group; elements with no
+			// condition are left out of every group.
+			foreach (Element element in model.Elements) {
+				ReponseWrapperService closure = new ReponseWrapperService();
+				closure.oper = statement.GetOperatingCondition(element);
+				if( closure.oper == null ) continue;
+				ModelParameter<Element, OperatingCondition> definition = m_DispatcherParameter.Find(closure.CountInterpreter);
+				if( definition == null ) {
+					definition = new ModelParameter<Element, OperatingCondition>();
+					m_DispatcherParameter.Add(definition);
+					definition._InterpreterInterpreter = closure.oper;
+				}
+				definition.m_GlobalInterpreter.Add(element);
+			}
+			foreach (ModelParameter<Element, OperatingCondition> listener in m_DispatcherParameter) {
+				// The name comparison tells the default group apart, so no other group may be
+				// given that same name.
+				if (listener.Name != Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1080 ))
+				{
+					// A group is named after the first node of its first element and the second
+					// node of its last element, in the order the elements occur in the model; the
+					// default group keeps its fixed name.
+					listener.Name = listener.m_GlobalInterpreter[0].Node1.Name + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1052 ) + listener.m_GlobalInterpreter.Last().Node2.Name;
+				}
+				
+				// Temperature and pressure are stored in MKS and converted to display units here,
+				// so the colour scale and sort work on the values the grid shows.
+				listener.F1 = model.Units.ConvertTemperatureFromMKS(listener._InterpreterInterpreter.Temperature);
+				listener.F2 = model.Units.ConvertFromMKS(UNIT.PRESSURE, listener._InterpreterInterpreter.Pressure);
+			}
+			PushParameter(2);
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private void PushParameter(int mode)
+		{
+			if (!Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.DefineInterpreter( 508 ))
+			{
+				return;
+			}
+			// An empty list has no first or last entry to read the scale bounds from.
+			if (m_DispatcherParameter.Count == 0)
+			{
+				return;
+			}
+			// The mode is kept so later calls know which value the grid was coloured by; 2 means
+			// temperature, anything else pressure.
+			m_PrinterParameter = mode;
+			double numeratorConsumer;
+			double denominatorConsumer;
+			if (mode == 2)
+			{
+				// Sorting first makes the first and last entries the lowest and highest values,
+				// which bound the colour scale and set the grid order.
+				m_DispatcherParameter.Sort(delegate(ModelParameter<Element,OperatingCondition> left, ModelParameter<Element,OperatingCondition> right) { return left.F1.CompareTo(right.F1); });
+				numeratorConsumer = m_DispatcherParameter[0].F1;
+				denominatorConsumer = m_DispatcherParameter.Last().F1;
+			}
+			else
+			{
+				m_DispatcherParameter.Sort(delegate(ModelParameter<Element,OperatingCondition> left, ModelParameter<Element,OperatingCondition> right) { return left.F2.CompareTo(right.F2); });
+				numeratorConsumer = m_DispatcherParameter[0].F2;
+				denominatorConsumer = m_DispatcherParameter.Last().F2;
+			}
+			foreach (ModelParameter<Element, OperatingCondition> iteratorGlobalConsumer in m_DispatcherParameter)
+			{
+				_RecordParameter.dataGrid.Items.Add(iteratorGlobalConsumer);
+				double valueGrid = mode == 2 ? iteratorGlobalConsumer.F1 : iteratorGlobalConsumer.F2;
+				// With equal lowest and highest values the division would be by zero, so every
+				// group maps to the start of the scale. Example: values 20, 60 and 120 give 0, 0.4
+				// and 1.
+				double nodeGrid = numeratorConsumer == denominatorConsumer ? 0 : (valueGrid - numeratorConsumer) / (denominatorConsumer - numeratorConsumer);
+				iteratorGlobalConsumer.Brush = new System.Windows.Media.SolidColorBrush(WPFUtils._GetMapColor(nodeGrid));
+				System.Drawing.Color c = WPFUtils.GetMapColor(nodeGrid);
+				// Each element of the group gets the group colour in the drawing.
+				foreach (Element element in iteratorGlobalConsumer.m_GlobalInterpreter)
+				{
+					bool workers = CancelWrapper();
+					if  (!( ViewWrapper() ))
+					{
+						_PrototypeParameter.AddElementToColorList(element, c);
+					}
+					
+				}
+			}
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		public void CreateOper(OperatingCondition aOper)
+		{
+			// A command is only issued when the condition differs from the one the selection
+			// already shares, so an unchanged edit adds no undo step.
+			if( m_InterceptorParameter == null || !aOper.IsEquivalent(m_InterceptorParameter) ) {
+				// The new condition takes the row found for the selection before it is queued.
+				aOper.Line = _ParserParameter;
+				commandController.AddCommand(new GenericLoadCommand<Element, OperatingCondition>(model, System.Linq.Enumerable.ToList(System.Linq.Enumerable.Cast<Element>((System.Collections.IEnumerable)(System.Collections.Generic.List<object>)_ListenerParameter.selectedList)), model.StaticCases[currentCase].OperatingConditions, aOper));
+			}
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		public void RemoveOper()
+		{
+			// A null condition makes the command remove the operating condition from every
+			// selected element.
+			commandController.AddCommand(new GenericLoadCommand<Element, OperatingCondition>(model, System.Linq.Enumerable.ToList(System.Linq.Enumerable.Cast<Element>((System.Collections.IEnumerable)(System.Collections.Generic.List<object>)_ListenerParameter.selectedList)), model.StaticCases[currentCase].OperatingConditions, null));
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private void RunParameter()
+		{
+			if (!( ViewWrapper() ))
+			{
+				processParameter.SetTitleDescription( string.Format( 
+ Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1060 ), 
+ ( (List<object>)_ListenerParameter.selectedList ).Count ) );
+			}
+			
+			// Same as MoveParameter but for content density; the result is cast to ContentDensity
+			// for the density page.
+			m_InterceptorParameter = QueryParameter<Element, ContentDensity>(System.Linq.Enumerable.ToList(System.Linq.Enumerable.Cast<Element>((System.Collections.IEnumerable)(List<object>)_ListenerParameter.selectedList)), model.StaticCases[currentCase].ContentDensities, out _ParserParameter, model.StaticCases[currentCase].DefaultContentDensity);
+			processParameter.SetDensity((ContentDensity)m_InterceptorParameter);
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		public void UpdateLoadingPageDensity()
+		{
+			if (Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.DefineInterpreter( 512 ))
+			{
+				return;
+			}
+			_RecordParameter.ClearDataGrid();
+			_RecordParameter.AddColoredColumn("", Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1064 ), 50);
+			_RecordParameter.AddColumn(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1068 ), Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 992 ), 50, "");
+			_RecordParameter.AddColumn(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 148 ), Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1000 ), 50, "");
+
+			List<ModelParameter<Element, ContentDensity>> densityList = new List<ModelParameter<Element, ContentDensity>>();
+			
+			StaticCase model1 = model.StaticCases[currentCase];
+			double minimum = Double.MaxValue, maximum = Double.MinValue;
+			if( model1.DefaultContentDensity != null ) {
+				ModelParameter<Element, ContentDensity> defaultDensity = new ModelParameter<Element, ContentDensity>();
+				defaultDensity.Name = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1080 );
+				defaultDensity._InterpreterInterpreter = model1.DefaultContentDensity;
+				defaultDensity.F1 = defaultDensity._InterpreterInterpreter.Density;
+				densityList.Add(defaultDensity);
+			}
+			foreach ( Element element in model.Elements) {
+				IteratorGlobalConsumer iteratorGlobal = new IteratorGlobalConsumer();
+				iteratorGlobal.density = model1.GetContentDensity(element);
+				if( iteratorGlobal.density == null ) continue;
+				ModelParameter<Element, ContentDensity> density = densityList.Find(iteratorGlobal.CustomizeInterpreter);
+				if( density == null ) {
+					density = new ModelParameter<Element, ContentDensity>();
+					densityList.Add(density);
+					density._InterpreterInterpreter = iteratorGlobal.density;
+					density.F1 = iteratorGlobal.density.Density;
+				}
+				density.m_GlobalInterpreter.Add(element);
+			}
+			// Without groups there is no lowest or highest value, and densityList[0] below would
+			// throw, so the grid is left with its headers only.
+			if (densityList.Count == 0)
+			{
+				return;
+			}
+			// The list must be sorted before the lowest and highest densities are taken from its
+			// first and last entries.
+			densityList.Sort(delegate(ModelParameter<Element,ContentDensity>before, ModelParameter<Element,ContentDensity>afterwards) { return before.F1.CompareTo(afterwards.F1);});
+			
+			minimum = densityList[0].F1;
+			maximum = densityList.Last().F1;
+			foreach (ModelParameter<Element, ContentDensity> element1 in densityList) {
+				if (element1.Name != Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1080 ))
+				{
+					element1.Name = element1.m_GlobalInterpreter[0].Node1.Name + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1052 ) + element1.m_GlobalInterpreter.Last().Node2.Name;
+				}
+				
+				// Same normalisation as the operating view: densities 800, 1000 and 1200 give 0,
+				// 0.5 and 1, and a single distinct density gives 0 instead of dividing by zero.
+				double ratio = minimum == maximum ? 0 : (element1.F1 - minimum) / (maximum - minimum);
+				element1.Brush = new System.Windows.Media.SolidColorBrush(WPFUtils._GetMapColor(ratio));
+				System.Drawing.Color c = WPFUtils.GetMapColor(ratio);
+				foreach (Element item in element1.m_GlobalInterpreter)
+				{
+					bool repository = CancelWrapper();
+					if  (!( ViewWrapper() ))
+					{
+						_PrototypeParameter.AddElementToColorList(item, c);
+					}
+					
+				}
+				// Rows are added in the sorted order, lowest density first.
+				_RecordParameter.dataGrid.Items.Add(element1);
+			}
+			// The scene is redrawn once after all elements have been recoloured rather than once
+			// per element.
+			_PrototypeParameter.InvalidateScene(false);
+		}
+	}
+}

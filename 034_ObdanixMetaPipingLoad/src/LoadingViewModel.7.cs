@@ -1,0 +1,302 @@
+using Obdanix.MetaPiping.Core;
+using Obdanix.MetaPiping.Draw;
+using Obdanix.MetaPiping.Project;
+using Obdanix.MetaPiping.Selection;
+using Obdanix.MetaPiping.Specification;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Media.Media3D;
+
+namespace Obdanix.MetaPiping.Load
+{
+    public partial class LoadingViewModel
+    {
+        #region Methods
+
+        public void CreateDensity(ContentDensity aDensity)
+        {
+            // A density equivalent to the value already shown for the selection adds no command,
+            // so re-applying an unchanged value leaves the undo history alone.
+            if (m_InterceptorParameter != null &&
+                aDensity.IsEquivalent(m_InterceptorParameter))
+                return;
+
+            // The line from the last query of the selection is carried onto the new density before
+            // the command is built.
+            aDensity.Line = this._ParserParameter;
+
+            commandController.AddCommand(
+                new GenericLoadCommand<Element, ContentDensity>(
+                    model,
+                    _ListenerParameter.selectedList.Cast<Element>().ToList(),
+                    model.StaticCases[currentCase].ContentDensities,
+                    aDensity
+                    ));
+        }
+
+        /// <summary>
+        /// Built without a load value, the command acts on the selected elements' densities in the
+        /// current case through the undo stack.
+        /// </summary>
+        public void RemoveDensity()
+        {
+            commandController.AddCommand(
+                new GenericLoadCommand<Element, ContentDensity>(
+                    model,
+                    _ListenerParameter.selectedList.Cast<Element>().ToList(),
+                    model.StaticCases[currentCase].ContentDensities));
+        }
+
+        private void ConcatParameter()
+        {
+            issuerParameter.SetTitleDescription($"Movement ({_ListenerParameter.selectedList.Count})");
+
+            // The shared value and its line are gathered for every selected restraint in the
+            // current case and then shown in the movement panel.
+            m_InterceptorParameter = QueryParameter(
+                _ListenerParameter.selectedList.Cast<Restraint>().ToList(),
+                model.StaticCases[currentCase].RestraintMovements,
+                out _ParserParameter);
+
+            issuerParameter.SetMovement((RestraintMovement)m_InterceptorParameter);
+        }
+
+        public void UpdateLoadingPageMovement()
+        {
+            string rotationUnit = "Rotation";
+
+            string moveUnit = string.Format(
+                "Movement [{0}]", model.Units.GetUnitLabel(UNIT.LENGTH));
+
+            // The grid is cleared and its columns are rebuilt on every call, so the length unit
+            // label follows the current unit setting.
+            _RecordParameter.ClearDataGrid();
+
+            _RecordParameter.AddColumn(
+                "Name", "Name", 50, "");
+
+            _RecordParameter.AddColumn(
+                "X (Global)" + moveUnit, "F1", 50, "");
+            _RecordParameter.AddColumn(
+                "Y (Global)" + moveUnit, "F2", 50, "");
+            _RecordParameter.AddColumn(
+                "Z (Global)" + moveUnit, "F3", 50, "");
+
+            _RecordParameter.AddColumn(
+                "X (Rotation)" + rotationUnit, "F4", 50, "");
+            _RecordParameter.AddColumn(
+                "Y (Rotation)" + rotationUnit, "F5", 50, "");
+            _RecordParameter.AddColumn(
+                "Z (Rotation)" + rotationUnit, "F6", 50, "");
+
+            _RecordParameter.AddColumn(
+                "Local", "Text", 50, "");
+
+            List<ModelParameter<Restraint, RestraintMovement>> viewModelParameters =
+                new List<ModelParameter<Restraint, RestraintMovement>>();
+
+            // Restraints with matching movements share one grid row: a row is reused when
+            // ListDicSpec's predicate matches a row already collected, and the restraint is added
+            // to it.
+            foreach (var setting in model.StaticCases[currentCase].RestraintMovements)
+            {
+                ModelParameter<Restraint, RestraintMovement> viewModelParameter = null;
+                Restraint all = setting.Key;
+                ListDicSpec x = new ListDicSpec();
+                x.movement = setting.Value;
+                viewModelParameter = viewModelParameters.Find(x.LogoutInterpreter);
+                if (viewModelParameter == null)
+                {
+                    viewModelParameter = new ModelParameter<Restraint, RestraintMovement>();
+                    viewModelParameter.m_GlobalInterpreter.Add(all);
+                    viewModelParameter.Name = all.Node.Name;
+                    viewModelParameters.Add(viewModelParameter);
+                    viewModelParameter._InterpreterInterpreter = x.movement;
+                }
+                else
+                    viewModelParameter.m_GlobalInterpreter.Add(all);
+            }
+
+            // Stored translations are divided by the length unit multiplier for display. With a
+            // multiplier of 1000, a stored 2000 is shown as 2.
+            double translationUnitMultiplier = 1.0 / model.Units.GetUnitMultiplier(
+                        UNIT.LENGTH);
+            // Rotations are shown as stored, with no unit conversion.
+            double rotationUnitMultiplier = 1.0;
+
+            // Reset before the rows are rebuilt, so the maximum reflects only the current case's
+            // movements.
+            _ThreadParameter = 0;
+            foreach (var viewer in viewModelParameters)
+            {
+                // Rotation length is scaled by 1000 before joining the translation lengths in one
+                // running maximum, so small rotations can still size the grid's largest shown
+                // value.
+                _ThreadParameter = Math.Max(_ThreadParameter, viewer._InterpreterInterpreter.Rotation.Length * 1000);
+
+                // When a row stands for several restraints, the name becomes "first or last", so
+                // only two node names are shown however many share the row.
+                if (viewer.m_GlobalInterpreter.Count > 1)
+                    viewer.Name = viewer.Name + " or " +
+                        viewer.m_GlobalInterpreter.Last().Node.Name;
+
+                if (viewer._InterpreterInterpreter.Local)
+                {
+                    viewer.Text = "Local";
+
+                }
+                else
+                {
+                    viewer.Text = "";
+                }
+
+                viewer.F1 = viewer._InterpreterInterpreter.Translation.X * translationUnitMultiplier;
+                viewer.F2 = viewer._InterpreterInterpreter.Translation.Y * translationUnitMultiplier;
+                viewer.F3 = viewer._InterpreterInterpreter.Translation.Z * translationUnitMultiplier;
+
+                viewer.F4 = viewer._InterpreterInterpreter.Rotation.X * rotationUnitMultiplier;
+                viewer.F5 = viewer._InterpreterInterpreter.Rotation.Y * rotationUnitMultiplier;
+                viewer.F6 = viewer._InterpreterInterpreter.Rotation.Z * rotationUnitMultiplier;
+                _RecordParameter.dataGrid.Items.Add(viewer);
+                _ThreadParameter = Math.Max(_ThreadParameter, viewer._InterpreterInterpreter.Translation.Length * translationUnitMultiplier);
+            }
+        }
+
+        /// <summary>
+        /// Same rule as densities: a movement equivalent to the one shown is ignored.
+        /// </summary>
+        public void CreateMovement(RestraintMovement aMovement)
+        {
+            if (m_InterceptorParameter != null &&
+                aMovement.IsEquivalent(m_InterceptorParameter))
+                return;
+
+            aMovement.Line = this._ParserParameter;
+
+            commandController.AddCommand(
+                new GenericLoadCommand<Restraint, RestraintMovement>(
+                    model,
+                    _ListenerParameter.selectedList.Cast<Restraint>().ToList(),
+                    model.StaticCases[currentCase].RestraintMovements,
+                    aMovement));
+        }
+
+        public void RemoveMovement()
+        {
+            commandController.AddCommand(
+                new GenericLoadCommand<Restraint, RestraintMovement>(
+                    model,
+                    _ListenerParameter.selectedList.Cast<Restraint>().ToList(),
+                    model.StaticCases[currentCase].RestraintMovements));
+        }
+
+        private void AwakeParameter()
+        {
+            // Translation arrows are scaled from model units to display length by the set scale,
+            // and rotation arrows by 1000 times that scale.
+            double loadFactor = _SetterParameter / model.Units.GetUnitMultiplier(
+                        UNIT.LENGTH);
+
+            double resizeFactor = 1000 * _SetterParameter;
+
+            foreach (var viewModelParameter in model.StaticCases[currentCase].RestraintMovements)
+            {
+                Vector3D localZ = new Vector3D();
+                Vector3D localY = new Vector3D();
+                Vector3D localX = new Vector3D();
+
+                var node = viewModelParameter.Key.Node;
+
+                var trans = viewModelParameter.Value.Translation;
+
+                var rot = viewModelParameter.Value.Rotation;
+
+                // Local movements are turned into global vectors by the node's local axes before
+                // drawing, so arrows and labels use global directions.
+                if (viewModelParameter.Value.Local)
+                {
+                    model.GetLocalAxesAtNode(node, ref localX, ref localY, ref localZ);
+
+                    trans = trans.X * localX + trans.Y * localY + trans.Z * localZ;
+
+                    rot = rot.X * localX + rot.Y * localY + rot.Z * localZ;
+                }
+
+                _PrototypeParameter.DrawArrowOverlay(
+                    node.Coor.X + trans.X * loadFactor,
+                    node.Coor.Y + trans.Y * loadFactor,
+                    node.Coor.Z + trans.Z * loadFactor,
+                    node.Coor.X,
+                    node.Coor.Y,
+                    node.Coor.Z,
+                    System.Drawing.Color.Chocolate, 3, 0.25
+                    );
+
+                // The double arrow stands for rotation and is drawn for every restraint, even when
+                // the rotation is zero.
+                _PrototypeParameter.DrawDoubleArrowOverlay(
+                    node.Coor.X + rot.X * resizeFactor,
+                    node.Coor.Y + rot.Y * resizeFactor,
+                    node.Coor.Z + rot.Z * resizeFactor,
+                    node.Coor.X,
+                    node.Coor.Y,
+                    node.Coor.Z,
+                    System.Drawing.Color.Chocolate, 3, 0.25
+                    );
+
+                // A label is drawn only for a non-zero translation. Its value is the length
+                // converted to display units, rounded to three decimals.
+                if (trans.LengthSquared > 0)
+                {
+                    _PrototypeParameter.DrawTextOverlay(
+                        node.Coor.X + trans.X * loadFactor,
+                        node.Coor.Y + trans.Y * loadFactor,
+                        node.Coor.Z + trans.Z * loadFactor,
+                        System.Math.Round(trans.Length / model.Units.GetUnitMultiplier(
+                    UNIT.LENGTH), 3).ToString() + model.Units.GetUnitLabel(
+                    UNIT.LENGTH),
+                   10.0f,
+                        System.Drawing.Color.Chocolate,
+                        10, 10
+                        );
+
+                }
+
+                // The rotation label uses the raw vector length with the moment unit label and no
+                // conversion.
+                if (rot.LengthSquared > 0)
+                {
+                    _PrototypeParameter.DrawTextOverlay(
+                      node.Coor.X + rot.X * resizeFactor,
+                      node.Coor.Y + rot.Y * resizeFactor,
+                      node.Coor.Z + rot.Z * resizeFactor,
+                      System.Math.Round(rot.Length, 3).ToString() + model.Units.GetUnitLabel(
+                    UNIT.MOMENT),
+                      10.0f,
+                      System.Drawing.Color.Chocolate,
+                      10, 10
+                      );
+                }
+
+            }
+        }
+
+        private void FlushParameter()
+        {
+            facadeParameter.SetTitleDescription($"Distributed ({_ListenerParameter.selectedList.Count})");
+            var room = model.StaticCases[currentCase];
+
+            // Distributed loads fall back to the case's default when the selection gives no common
+            // value.
+            m_InterceptorParameter = QueryParameter(
+                _ListenerParameter.selectedList.Cast<Element>().ToList(),
+                room.DistributedLoads,
+                out _ParserParameter,
+                room.DefaultDistributedLoad);
+
+            facadeParameter.SetDistributed((DistributedLoad)m_InterceptorParameter, room.DistributedLoadType);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,247 @@
+using Obdanix.Helper;
+using Obdanix.MetaPiping.Core;
+using Obdanix.MetaPiping.Draw;
+using Obdanix.MetaPiping.Load.Workers;
+using Obdanix.MetaPiping.Selection;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls.Ribbon;
+using System.Windows.Media;
+using System.Runtime.CompilerServices;
+
+namespace Obdanix.MetaPiping.Load
+{
+    public partial class LoadingViewModel
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void UpdateLoadingPageStratification()
+        {
+            String header, unit;
+            List<ModelParameter<Element, Stratification>> stratificationItems;
+            int numOfStratifications;
+
+            // Leaves the page as it is when this check fails, so no grid is cleared.
+            if (!StateIdentifierWorker.DefineInterpreter(532))
+                return;
+
+            unit = StateIdentifierWorker.RunInterpreter(488) + model.Units.GetUnitLabel(UNIT.ANGLE) + StateIdentifierWorker.RunInterpreter(492);
+            header = StateIdentifierWorker.RunInterpreter(488) + model.Units.GetUnitLabel(UNIT.TEMPERATURE) + StateIdentifierWorker.RunInterpreter(1124) + model.Units.GetUnitLabel(UNIT.TEMPERATURE_GRADIENT) + StateIdentifierWorker.RunInterpreter(492);
+            // The grid is cleared and its columns rebuilt on every call, so unit labels follow the
+            // current unit settings.
+            _RecordParameter.ClearDataGrid();
+            _RecordParameter.AddColoredColumn("", StateIdentifierWorker.RunInterpreter(1064), 50);
+            _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1068), StateIdentifierWorker.RunInterpreter(992), 50, "");
+            _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1128), StateIdentifierWorker.RunInterpreter(1048), 50, "");
+            _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1132) + unit, StateIdentifierWorker.RunInterpreter(1000), 50, "");
+            _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1136) + header, StateIdentifierWorker.RunInterpreter(1008), 50, "");
+            _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1140) + header, StateIdentifierWorker.RunInterpreter(1016), 50, "");
+            stratificationItems = new List<ModelParameter<Element, Stratification>>();
+
+            // Elements that share an equal stratification are folded into one grid row, so each
+            // row is a group of elements and not a single element.
+            foreach (KeyValuePair<Element, Stratification> pair in model.StaticCases[currentCase].Stratifications)
+            {
+                TokenInterpreter client = new TokenInterpreter();
+                Element element = pair.Key;
+                client.stratification = pair.Value;
+                // The first group whose stratification matches this one takes the element;
+                // otherwise a new group is started below.
+                ModelParameter<Element, Stratification> parameter = stratificationItems.Find(client.ExcludeInterpreter);
+                if (parameter == null)
+                {
+                    parameter = new ModelParameter<Element, Stratification>();
+                    stratificationItems.Add(parameter);
+                    parameter._InterpreterInterpreter = client.stratification;
+                    parameter.F1 = model.Units.ConvertFromMKS(UNIT.ANGLE, client.stratification.Alpha);
+                    // BiGradient shows two gradients, Gradient shows one, and the other types show
+                    // two temperatures, so F3 stays unset for Gradient.
+                    if (client.stratification.Type == StratificationType.BiGradient)
+                    {
+                        parameter.Text = StateIdentifierWorker.RunInterpreter(1144);
+                        parameter.F2 = model.Units.ConvertFromMKS(UNIT.TEMPERATURE_GRADIENT, client.stratification.Gu);
+                        parameter.F3 = model.Units.ConvertFromMKS(UNIT.TEMPERATURE_GRADIENT, client.stratification.Gv);
+                    }
+                    else
+                    {
+                        parameter.Text = client.stratification.Type == StratificationType.TopBottom ? StateIdentifierWorker.RunInterpreter(1160)
+                            : client.stratification.Type == StratificationType.Step ? StateIdentifierWorker.RunInterpreter(1156)
+                            : client.stratification.Type == StratificationType.Linear ? StateIdentifierWorker.RunInterpreter(1152)
+                            : StateIdentifierWorker.RunInterpreter(1148);
+                        if (client.stratification.Type == StratificationType.Gradient)
+                        {
+                            parameter.F2 = model.Units.ConvertFromMKS(UNIT.TEMPERATURE_GRADIENT, client.stratification.Gu);
+                        }
+                        else
+                        {
+                            // Temperatures go through their own conversion and not ConvertFromMKS,
+                            // unlike the gradients above.
+                            parameter.F2 = model.Units.ConvertTemperatureFromMKS(client.stratification.T1);
+                            parameter.F3 = model.Units.ConvertTemperatureFromMKS(client.stratification.T2);
+                        }
+                    }
+                }
+                parameter.m_GlobalInterpreter.Add(element);
+            }
+
+            numOfStratifications = stratificationItems.Count;
+            for (int count = 0; count < numOfStratifications; count++)
+            {
+                ModelParameter<Element, Stratification> item = stratificationItems[count];
+                // The row name runs from the first element's Node1 to the last element's Node2, in
+                // the order the elements were added; each group has at least one element because
+                // it is only created when an element is added to it.
+                item.Name = item.m_GlobalInterpreter[0].Node1.Name + StateIdentifierWorker.RunInterpreter(1052) + item.m_GlobalInterpreter.Last().Node2.Name;
+                // Spreads the groups evenly over the colour map from 0 to 1; with 5 groups they
+                // get 0, 0.25, 0.5, 0.75 and 1. A single group takes 0 so the divisor is never
+                // zero.
+                double fraction = numOfStratifications != 1 ? (double)count / (double)(numOfStratifications - 1) : 0;
+                // The grid brush and the 3D tint come from the same fraction, so a row and its
+                // elements share one colour.
+                item.Brush = new SolidColorBrush(WPFUtils._GetMapColor(fraction));
+                System.Drawing.Color mapColor = WPFUtils.GetMapColor(fraction);
+                foreach (Element element in item.m_GlobalInterpreter)
+                {
+                    _PrototypeParameter.AddElementToColorList(element, mapColor);
+                }
+                _RecordParameter.dataGrid.Items.Add(item);
+            }
+
+            // The scene is redrawn once after all groups are tinted, not once per element.
+            _PrototypeParameter.InvalidateScene(false);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void CreateStratification(Stratification aStratification)
+        {
+            if (StateIdentifierWorker.DefineInterpreter(536))
+                return;
+
+            // When the new stratification matches the one shared by the current selection, no
+            // command is recorded, so the undo stack gets no empty entries.
+            if (m_InterceptorParameter != null && aStratification.IsEquivalent(m_InterceptorParameter))
+                return;
+
+            if (aStratification.Type == StratificationType.Step || aStratification.Type == StratificationType.Linear)
+            {
+                double level1 = aStratification.V1;
+                double level2 = aStratification.V2;
+                foreach (object selected in _ListenerParameter.selectedList)
+                {
+                    Piping piping = selected as Piping;
+                    if (piping == null)
+                        continue;
+
+                    // Inner radius is half the outer diameter less the wall thickness; a section
+                    // of diameter 0.3 and thickness 0.01 gives 0.14, so levels must lie in [-0.14,
+                    // 0.14].
+                    double radius = piping.Section.Diameter / 2 - piping.Section.Thickness;
+                    // A level outside the bore of any selected piping stops the whole command, so
+                    // no element is changed when even one fails.
+                    if (level1 < -radius || level1 > radius)
+                    {
+                        MessageBox.Show(StateIdentifierWorker.RunInterpreter(1164));
+                        return;
+                    }
+                    // Step uses only the first level, so the second level and the ordering check
+                    // apply to Linear alone.
+                    if (aStratification.Type != StratificationType.Linear)
+                        continue;
+
+                    if (level2 < -radius || level2 > radius)
+                    {
+                        MessageBox.Show(StateIdentifierWorker.RunInterpreter(1168));
+                        return;
+                    }
+                    // For Linear the second level must not be below the first; equal levels pass.
+                    if (level2 < level1)
+                    {
+                        MessageBox.Show(StateIdentifierWorker.RunInterpreter(1172));
+                        return;
+                    }
+                }
+            }
+
+            // The line picked up when the selection was queried is stamped on the stratification
+            // before the command takes it.
+            aStratification.Line = _ParserParameter;
+            // Every selected object is cast to Element, so the selection list must hold only
+            // elements or the cast throws.
+            commandController.AddCommand(new GenericLoadCommand<Element, Stratification>(model, _ListenerParameter.selectedList.Cast<Element>().ToList(), model.StaticCases[currentCase].Stratifications, aStratification));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void RemoveStratification()
+        {
+            // A null value tells the command to clear the stratification from every selected
+            // element, as an undoable step.
+            commandController.AddCommand(new GenericLoadCommand<Element, Stratification>(model, _ListenerParameter.selectedList.Cast<Element>().ToList(), model.StaticCases[currentCase].Stratifications, null));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void RateParameter()
+        {
+            // Shows how many objects are selected in the title.
+            m_AdapterParameter.SetTitleDescription(string.Format(StateIdentifierWorker.RunInterpreter(1060), _ListenerParameter.selectedList.Count));
+            // Finds the cold spring shared by the whole selection and keeps it for the equality
+            // check when a new value is created; the line found is written to _ParserParameter.
+            m_InterceptorParameter = QueryParameter<Element, ColdSpring>(_ListenerParameter.selectedList.Cast<Element>().ToList(), model.StaticCases[currentCase].ColdSprings, out _ParserParameter, null);
+            m_AdapterParameter.SetColdspring((ColdSpring)m_InterceptorParameter);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void UpdateLoadingPageColdspring()
+        {
+            String unit;
+            List<ModelParameter<Element, ColdSpring>> coldspringItems;
+            int numOfColdsprings;
+
+            if (!StateIdentifierWorker.DefineInterpreter(540))
+                return;
+
+            unit = StateIdentifierWorker.RunInterpreter(488) + model.Units.GetUnitLabel(UNIT.LENGTH) + StateIdentifierWorker.RunInterpreter(492);
+            _RecordParameter.ClearDataGrid();
+            _RecordParameter.AddColoredColumn("", StateIdentifierWorker.RunInterpreter(1064), 50);
+            _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1068), StateIdentifierWorker.RunInterpreter(992), 50, "");
+            _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1176) + unit, StateIdentifierWorker.RunInterpreter(1000), 50, "");
+            coldspringItems = new List<ModelParameter<Element, ColdSpring>>();
+
+            foreach (KeyValuePair<Element, ColdSpring> pair in model.StaticCases[currentCase].ColdSprings)
+            {
+                ClientInterpreter client = new ClientInterpreter();
+                Element element = pair.Key;
+                client.coldspring = pair.Value;
+                // Elements with matching cold springs share one row, in the same way as the
+                // stratification grid.
+                ModelParameter<Element, ColdSpring> parameter = coldspringItems.Find(client.RestartInterpreter);
+                if (parameter == null)
+                {
+                    parameter = new ModelParameter<Element, ColdSpring>();
+                    coldspringItems.Add(parameter);
+                    parameter._InterpreterInterpreter = client.coldspring;
+                    parameter.F1 = model.Units.ConvertFromMKS(UNIT.LENGTH, client.coldspring.LengthChange);
+                }
+                parameter.m_GlobalInterpreter.Add(element);
+            }
+
+            numOfColdsprings = coldspringItems.Count;
+            for (int count = 0; count < numOfColdsprings; count++)
+            {
+                ModelParameter<Element, ColdSpring> item = coldspringItems[count];
+                item.Name = item.m_GlobalInterpreter[0].Node1.Name + StateIdentifierWorker.RunInterpreter(1052) + item.m_GlobalInterpreter.Last().Node2.Name;
+                // Same even colour spread as the stratification grid; a single group takes 0.
+                double fraction = numOfColdsprings != 1 ? (double)count / (double)(numOfColdsprings - 1) : 0;
+                item.Brush = new SolidColorBrush(WPFUtils._GetMapColor(fraction));
+                System.Drawing.Color mapColor = WPFUtils.GetMapColor(fraction);
+                foreach (Element element in item.m_GlobalInterpreter)
+                {
+                    _PrototypeParameter.AddElementToColorList(element, mapColor);
+                }
+                _RecordParameter.dataGrid.Items.Add(item);
+            }
+
+            _PrototypeParameter.InvalidateScene(false);
+        }
+    }
+}

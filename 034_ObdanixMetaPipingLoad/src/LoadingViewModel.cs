@@ -1,0 +1,342 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Controls;
+using Obdanix.SDK;
+using Obdanix.MetaPiping.Core;
+using Obdanix.MetaPiping.Draw;
+using Obdanix.MetaPiping.Load.Pages;
+using Obdanix.MetaPiping.Selection;
+using Obdanix.MetaPiping.Specification;
+using System.Windows.Controls.Ribbon;
+using System.Windows.Media.Media3D;
+using Obdanix.MetaPiping.Layers;
+using Obdanix.Engine3D;
+using Obdanix.MetaPiping.Load.Workers;
+using System.Runtime.CompilerServices;
+
+namespace Obdanix.MetaPiping.Load
+{
+    public partial class LoadingViewModel
+    {
+        public Model model;
+
+        //-- plugin specific start ----------------------------
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public Model GetDesignModel()
+        {
+            return model;
+        }
+
+        //-- plugin specific end ----------------------------
+
+        private IObdanixApplication exporterParameter;
+        private DrawController _PrototypeParameter;
+        private ForcePage m_AuthenticationParameter;
+        private OperPage testsParameter;
+        private DensityPage processParameter;
+        private MovementPage issuerParameter;
+        private DistributedPage facadeParameter;
+        private StratificationPage m_ComposerParameter;
+        private ColdspringPage m_AdapterParameter;
+        private AccelerationPage attributeParameter;
+        private TransientLeftPage _ConnectionParameter;
+        private GrossDiscPage m_TemplateParameter;
+        private DynForcePage _ParamParameter;
+        private LoadingPage _RecordParameter;
+        private LoadingTreePage m_AdvisorParameter;
+        private LoadcaseRibbonPage _AttrParameter;
+        private RibbonToggleButton[] _InvocationParameter;
+        private SelectionController _ListenerParameter;
+        public CommandController commandController;
+        private SpecController _GetterParameter;
+        private Frame methodParameter;
+        /// <summary>
+        /// Category and case numbers pick the drawing and selection branches below; a case of -1
+        /// stops drawing.
+        /// </summary>
+        public int currentCategory = 0;
+        public int currentCase = 0;
+        /// <summary>
+        /// -1 means no sub-selection; both drawing and the selection response do nothing in that
+        /// state.
+        /// </summary>
+        private int valParameter = -1;
+        private int _ParserParameter = -1;
+        public int maxCombiCase = 0;
+        private IEquivalent m_InterceptorParameter;
+        private ObdanixModule _RepositoryParameter;
+        #region Compute Space Variables
+        /// <summary>
+        /// Starts at 1E+50 so that any real value compared against it is smaller.
+        /// </summary>
+        private double mappingParameter = 1E+50;
+        private bool _DescriptorParameter = false;
+        private List<ModelParameter<Element, OperatingCondition>> m_DispatcherParameter = new List<ModelParameter<Element, OperatingCondition>>();
+
+        private int m_PrinterParameter = 3;
+
+        private double _SetterParameter;
+        private double m_PropertyParameter;
+        private double m_RoleParameter;
+        private double eventParameter = 0;
+        private double _ThreadParameter = 0.01;
+        private double _ObserverParameter = 0.01;
+        private double _ObjectParameter = 20;
+        private double _ImporterParameter = 90;
+        private double managerParameter = 0;
+        #endregion
+
+        //-- plugin specific start ----------------------------
+        #region Pages Initialize
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SetDesignModel(Model aModel)
+        {
+            // The model is stored before the pages receive it, and the combination size is
+            // recalculated last so it matches the new model.
+            model = aModel;
+
+            // Every page assigned below must already be set, otherwise this throws; a null model
+            // is passed on to the pages unchecked.
+            m_AuthenticationParameter.SetDesignModel(model);
+            testsParameter.SetDesignModel(model);
+
+            issuerParameter.SetDesignModel(model);
+
+            facadeParameter.SetDesignModel(model);
+            m_ComposerParameter.SetDesignModel(model);
+
+            m_AdapterParameter.SetDesignModel(model);
+            attributeParameter.SetDesignModel(model);
+
+            _ConnectionParameter.SetDesignModel(model);
+
+            m_TemplateParameter.SetDesignModel(model);
+
+            _ParamParameter.SetDesignModel(model);
+            // Run after every model change so the largest combination size follows the current
+            // model.
+            UpdatemaxCombiCase();
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void UpdatemaxCombiCase()
+        {
+            // Reset first so a null model, or one without combinations, leaves the value at 0
+            // rather than a stale count.
+            maxCombiCase = 0;
+            if (model != null)
+            {
+                foreach (CombiCase case_cmb in model.CombiCases)
+                {
+                    // Holds the case count of the largest combination, e.g. combinations of 2, 5
+                    // and 3 cases give 5.
+                    maxCombiCase = Math.Max(maxCombiCase, case_cmb.Cases.Count);
+                }
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SetApplication(IObdanixApplication application)
+        {
+            exporterParameter = application;
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SetLoadingPage(LoadingPage aLoadingPage)
+        {
+            _RecordParameter = aLoadingPage;
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SetLoadingTreePage(LoadingTreePage aLoadingTreePage)
+        {
+            m_AdvisorParameter = aLoadingTreePage;
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SetRibbonControls(LoadcaseRibbonPage aLoadcaseRibbonPage, RibbonToggleButton[] aLoadButtons)
+        {
+            _AttrParameter = aLoadcaseRibbonPage;
+            _InvocationParameter = aLoadButtons;
+        }
+
+        #endregion
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SetSelectionController(SelectionController aSelectionController)
+        {
+            _ListenerParameter = aSelectionController;
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SetSpecificationController(SpecController aSpecController)
+        {
+            _GetterParameter = aSpecController;
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SetCommandController(CommandController aCommandController)
+        {
+            commandController = aCommandController;
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SetLeftUpFrame(Frame aLeftUpFrame)
+        {
+            methodParameter = aLeftUpFrame;
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SetDrawController(DrawController aDrawController)
+        {
+            _PrototypeParameter = aDrawController;
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SetCurrentModule(ObdanixModule aObdanixModule)
+        {
+            _RepositoryParameter = aObdanixModule;
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public ObdanixModule GetCurrentModule()
+        {
+            return _RepositoryParameter;
+        }
+
+        //-- plugin specific end ----------------------------
+        #region Draw
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void DrawOverlay(object aScene)
+        {
+            // A current case of -1 means no case is active, so no overlay is drawn; a
+            // sub-selection of -1 likewise draws nothing.
+            if (currentCase == -1) return;
+
+            if (valParameter == -1)
+            {
+                return;
+            }
+
+            // Category 0 draws only for sub-selections 1, 3, 4 and 7; any other value, including
+            // 11, falls through to the return and draws nothing.
+            if (currentCategory == 0)
+            {
+                switch (valParameter)
+                {
+                    case 1:
+                        GetParameter();
+                        break;
+                    case 3:
+                        AwakeParameter();
+                        break;
+                    case 4:
+                        RegisterParameter();
+                        return;
+                    case 7:
+                        ResetParameter();
+                        return;
+                    default:
+                        break;
+                }
+                return;
+            }
+
+            // Categories 9 and 10 draw regardless of the sub-selection, as long as it is not -1.
+            if (currentCategory == 9) { FillParameter(); return; }
+
+            if (currentCategory == 10)
+            {
+                ForgotParameter();
+                return;
+            }
+
+            // Category 7 draws only for sub-selection 11; every other combination of category and
+            // sub-selection leaves the scene untouched.
+            if (currentCategory == 7)
+            {
+                if (valParameter == 11)
+                {
+                    PopParameter();
+                    return;
+                }
+            }
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SelectionChanged()
+        {
+            // With no selection controller set, the method returns before touching the frame or
+            // the grid, so the frame keeps whatever visibility it had.
+            if (_ListenerParameter == null) return;
+
+            // The side frame is shown only when the category is 0, 7 or 10, a sub-selection is set
+            // and at least one item is selected; any other state hides it and clears the grid
+            // selection.
+            if ((currentCategory == 0 || currentCategory == 7 || currentCategory == 10)
+                && valParameter != -1
+                && _ListenerParameter.selectedList.Count != 0)
+            {
+                methodParameter.Visibility = System.Windows.Visibility.Visible;
+                // Sub-selection 9, and any value outside 0 to 11, shows the frame but runs no
+                // handler.
+                switch (valParameter)
+                {
+                    case 0:
+                        MoveParameter();
+                        return;
+                    case 1:
+                        EnableParameter();
+                        return;
+                    case 2:
+                        RunParameter();
+                        return;
+                    case 3:
+                        ConcatParameter();
+                        return;
+                    case 4:
+                        FlushParameter();
+                        return;
+                    case 5:
+                        PrintParameter();
+                        return;
+                    case 6:
+                        RateParameter();
+                        return;
+                    case 7:
+                        AddParameter();
+                        return;
+                    case 8:
+                        ManageParameter();
+                        return;
+                    case 9:
+                        return;
+                    case 10:
+                        DisableParameter();
+                        return;
+                    case 11:
+                        UpdateParameter();
+                        return;
+                }
+                return;
+            }
+
+            // Reached whenever the condition above fails; the frame and the loading page must both
+            // be set by now or this throws.
+            methodParameter.Visibility = System.Windows.Visibility.Hidden;
+            _RecordParameter.dataGrid.SelectedItem = null;
+        }
+        #endregion
+        #region Selection
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SetSelectionType(SelectionType aSelectionType)
+        {
+            // Ignored until a selection controller is set.
+            if (this._ListenerParameter != null) _ListenerParameter.SetSelectionType(aSelectionType);
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void UnselectList()
+        {
+            if (this._ListenerParameter != null)
+            {
+                // Unselects and notifies plugins only when something is selected, so an empty
+                // selection sends no change notice.
+                if (this._ListenerParameter.selectedList.Count > 0)
+                {
+                    this._ListenerParameter.UnselectList();
+                    this._ListenerParameter.NotifyAllPluginsFromSelectionChanged();
+                }
+            }
+        }
+        #endregion
+
+    }
+}

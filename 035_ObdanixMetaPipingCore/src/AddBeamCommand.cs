@@ -1,0 +1,76 @@
+using System.Runtime.CompilerServices;
+using InternalRepresentation;
+
+using Newtonsoft.Json;
+namespace Obdanix.MetaPiping.Core
+{
+    using Obdanix.Helper;
+
+    /// <summary>
+    /// Adds one beam to the model under a system id; undo removes it from the same system and
+    /// refreshes both end nodes.
+    /// </summary>
+    public class AddBeamCommand : BaseCommand
+    {
+        /// <summary>
+        /// The added beam.
+        /// </summary>
+        public Beam Beam { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] private set; } 
+
+        /// <summary>
+        /// The system (action) id in which the beam has been assigned.
+        /// </summary>
+        int m_SystemId;
+
+        /// <summary>
+        /// Whether the beam's material and section must be linked to the model's ones.
+        /// </summary>
+        bool m_LinkToModel;
+
+        /// <summary>
+        /// Executes the command.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override void Redo()
+        {
+            // Linking happens before the base call and the insertion, so the beam enters the model
+            // holding the model's own material and section instances rather than separate copies.
+            if (m_LinkToModel)
+            {
+                // link to the current section.
+                this.Beam.Material  = ModelHelper  .FindMaterial(conceptionModel, this.Beam.Material.Name);
+                
+                this.Beam.Section   =   ModelHelper.FindSection(conceptionModel, this.Beam.Section);
+            }
+
+            // super.
+            base.Redo();
+
+            // add.
+            ModelHelper.AddElementToModel(conceptionModel, this.Beam, m_SystemId);
+
+            // Both end nodes are refreshed after insertion, when the beam is already part of the
+            // model.
+            ModelHelper.SetNodeCoorInput(this.Beam.Node1);
+            ModelHelper.SetNodeCoorInput(this.Beam.Node2);
+        }
+
+        /// <summary>
+        /// Un-executes the command.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override void Undo()
+        {
+            // remove.
+            ModelHelper.RemoveElementFromModel(conceptionModel, this.Beam, m_SystemId);
+
+            // super.
+            base.Undo();
+
+            // Undo runs in reverse order: remove first, then the base undo, then refresh the nodes
+            // the beam left.
+            ModelHelper.SetNodeCoorInput(this.Beam.Node1);
+            ModelHelper.SetNodeCoorInput(this.Beam.Node2);
+        }
+    }
+}

@@ -1,0 +1,22 @@
+namespace Obdanix.MetaPiping.Core
+{
+    /// <summary>
+    /// Adds a lumped mass on redo and removes that same instance on undo.
+    /// </summary>
+    public class AddLumpedMassCommand : BaseCommand
+    {
+        private LumpedMass lumpedMass;
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public override void Redo()
+        {
+            conceptionModel.LumpedMasses.Add(lumpedMass);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public override void Undo()
+        {
+            conceptionModel.LumpedMasses.Remove(lumpedMass);
+        }
+    }
+}

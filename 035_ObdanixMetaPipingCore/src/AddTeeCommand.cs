@@ -1,0 +1,44 @@
+using System.Windows.Media.Media3D;
+
+namespace Obdanix.MetaPiping.Core
+{
+    public class AddTeeCommand : BaseCommand
+    {
+        private Tee m_Tee;
+        private Vector3D m_OldBranchXDir;
+        private Vector3D m_OldRun1XDir;
+        private Vector3D m_OldRun2XDir;
+
+        public override void Redo()
+        {
+            // Tees are keyed by their node.
+            conceptionModel.Tees.Add(m_Tee.Node, m_Tee);
+            // Only standard tees get computed local axes. Non-standard tees keep theirs.
+            if (m_Tee.Type != TeeType.NonStandard)
+                ModelHelper.SetTeeLocalAxes(m_Tee);
+        }
+
+        public override void Undo()
+        {
+            conceptionModel.Tees.Remove(m_Tee.Node);
+            // Puts back the axes that SetTeeLocalAxes overwrote. Non-standard tees were never
+            // changed.
+            if (m_Tee.Type != TeeType.NonStandard)
+            {
+                m_Tee.Branch.XDir = m_OldBranchXDir;
+                m_Tee.Run1.XDir = m_OldRun1XDir;
+                m_Tee.Run2.XDir = m_OldRun2XDir;
+            }
+        }
+
+        internal static bool CalcValue()
+        {
+            return true;
+        }
+
+        internal static bool PatchValue()
+        {
+            return false;
+        }
+    }
+}

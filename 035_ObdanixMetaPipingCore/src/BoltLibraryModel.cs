@@ -1,0 +1,116 @@
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace Obdanix.MetaPiping.Core
+{
+    /// <summary>
+    /// Bolt catalogue with its name and unit system, persisted as JSON through its public
+    /// properties.
+    /// </summary>
+    public class BoltLibraryModel
+    {
+        private int m_Version;
+        private string m_Name;
+        private UNITSYSTEM m_Units;
+        private List<BoltModel> m_Bolts;
+
+        public int Version
+        {
+            get
+            {
+                return m_Version;
+            }
+            set
+            {
+                m_Version = value;
+            }
+        }
+        public string Name
+        {
+            get
+            {
+                return m_Name;
+            }
+            set
+            {
+                m_Name = value;
+            }
+        }
+        public UNITSYSTEM Units
+        {
+            get
+            {
+                return m_Units;
+            }
+            set
+            {
+                m_Units = value;
+            }
+        }
+        public List<BoltModel> Bolts
+        {
+            get
+            {
+                return m_Bolts;
+            }
+            set
+            {
+                m_Bolts = value;
+            }
+        }
+
+        public void Clone(BoltLibraryModel aSource)
+        {
+            Version = aSource.Version;
+            Name = aSource.Name;
+            Units = aSource.Units;
+            // Takes the source's list reference rather than copying it; the two models then share
+            // one list.
+            Bolts = aSource.Bolts;
+        }
+
+        /// <summary>
+        /// True only when an existing file was read; a missing file is created from the current
+        /// state and false is returned. Only InvalidCastException is caught.
+        /// </summary>
+        public bool LoadFromFile(string aFilename)
+        {
+            if (File.Exists(aFilename))
+            {
+                try
+                {
+                    BoltLibraryModel lData = JsonConvert.DeserializeObject<BoltLibraryModel>(File.ReadAllText(aFilename));
+                    Clone(lData);
+                }
+                catch (InvalidCastException)
+                {
+                    return false;
+                }
+                return true;
+            }
+            else
+            {
+                SaveToFile(aFilename);
+            }
+            return false;
+        }
+
+        public void SaveToFile(string aFilename)
+        {
+            // Every save stamps version 1.
+            int nbVersion = 1;
+            Version = nbVersion;
+            // Write errors are swallowed, so the file may be missing afterwards without notice.
+            try
+            {
+                string lData = JsonConvert.SerializeObject(this);
+                File.WriteAllText(aFilename, lData);
+            }
+            catch (Exception)
+            {
+            }
+        }
+    }
+}

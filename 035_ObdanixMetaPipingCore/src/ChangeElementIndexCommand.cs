@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+using System.Windows.Media.Media3D;
+using Obdanix.Core.MetaPipingNamespace;
+
+namespace Obdanix.MetaPiping.Core
+{
+    public class ChangeElementIndexCommand : BaseCommand
+    {
+        public Element element;
+        public int oldIndex;
+        public int newIndex;
+
+        public override void Redo()
+        {
+            // Redo records the current position before moving, so Undo puts the element back where
+            // it stood when Redo last ran.
+            oldIndex = conceptionModel.Elements.IndexOf(element);
+            conceptionModel.Elements.Remove(element);
+            conceptionModel.Elements.Insert(newIndex, element);
+        }
+
+        public override void Undo()
+        {
+            // Removing first and then inserting at oldIndex restores the original order.
+            conceptionModel.Elements.Remove(element);
+            conceptionModel.Elements.Insert(oldIndex, element);
+        }
+    }
+
+}

@@ -1,0 +1,26 @@
+using System.Windows.Media.Media3D;
+using Obdanix.Core.MetaPipingNamespace;
+
+namespace Obdanix.MetaPiping.Core
+{
+    /// <summary>
+    /// Sets the element's X direction on Redo and restores the stored previous vector on Undo.
+    /// </summary>
+    public class ChangeElementXDirCommand : BaseCommand
+    {
+        public Element element;
+        public Vector3D oldDirX;
+        public Vector3D newDirX;
+
+        public override void Redo()
+        {
+            element.XDir = newDirX;
+        }
+
+        public override void Undo()
+        {
+            element.XDir = oldDirX;
+        }
+    }
+
+}

@@ -1,0 +1,55 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Obdanix.MetaPiping.Core
+{
+    public class CommandInfos
+    {
+        public string Name;
+
+        public Dictionary<string, string> Params;
+    }
+
+    /// <summary>
+    /// Base of all commands; with no override it acts as a composite over its children.
+    /// </summary>
+    public class BaseCommand
+    {
+        private CommandList childCommands;
+
+        protected CommandInfos commandInfos;
+
+        protected Model conceptionModel;
+
+        public bool NeedToReloadModelAfterCommand;
+
+        public bool NeedToSaveModelAfterCommand;
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public virtual void Redo()
+        {
+            // Children are redone in the order they were added.
+            foreach (BaseCommand childCommand in childCommands)
+            {
+                childCommand.Redo();
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public virtual void Undo()
+        {
+            // Undo walks the children in reverse so each one sees the state its own redo left
+            // behind.
+            foreach (BaseCommand childCommand in this.childCommands.Reverse<BaseCommand>())
+            {
+                childCommand.Undo();
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void AddChild(BaseCommand childCommand) => childCommands.Add(childCommand);
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public virtual CommandInfos GetInfos() => commandInfos;
+    }
+}

@@ -1,0 +1,23 @@
+using Obdanix.Helper;
+using Obdanix.SDK.Data;
+using Obdanix.Wrappers;
+
+namespace Obdanix.MetaPiping.Core
+{
+    /// <summary>
+    /// One hanger size within a constant-load series, adding travel, sizes and mass to the support
+    /// data.
+    /// </summary>
+    public class ConstantSpringHangerModel : SupportBaseModel
+    {
+        public string Description { get; set; } = AnnotationInterpreter.ExcludeIssuer(0);
+
+        public double MaxDisplacement { get; set; }
+
+        public double HangerSize { get; set; }
+
+        public double CanSize { get; set; }
+
+        public double Mass { get; set; }
+    }
+}

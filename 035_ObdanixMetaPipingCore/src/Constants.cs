@@ -1,0 +1,565 @@
+using System;
+
+namespace Obdanix.MetaPiping.Core
+{
+    /// <summary>
+    /// Constants on various enumeration types
+    /// </summary>
+
+    #region enumerations
+
+    /// <summary>Type of Joint <code>Enumeration</code></summary>
+    public enum JointType
+    {
+        /// <summary>
+        /// Values are explicit and not contiguous, so a stored or exchanged number maps to a member
+        /// only through these exact assignments; renumbering or filling gaps would change the
+        /// meaning of existing data.
+        /// </summary>
+        None = 0,
+        ButtWeldFlush = 1,
+        ButtWeldAsWelded = 2,
+        FilletWeld = 3,
+        CappedEnd = 4,
+        FullFilletWeld = 6,
+        TaperedFlush = 11,
+        TaperedAsWelded = 12,
+        Threaded = 13,
+        Brazed = 14,
+        OneThirdSlopeFlush = 15,
+        OneThirdSlopeAsWelded = 16,
+        LapFlange = 18,
+        DoubleWeldSlipOnFlange = 19,
+        SingleWeldSlipOnFlange = 20,
+        /// <summary>
+        /// Values from 101 up form a separate numbering block from the weld and flange joints below
+        /// 101, and 201 up another; keep new members inside the block they belong to.
+        /// </summary>
+        AdhesiveBonded = 101,
+        AdhesiveBondedWithOverlay = 102,
+        GasketWithOverlay = 103,
+        ButtAndStrap = 104,
+        ConcentricFabricatedReducer = 201,
+        ThrustCollar = 202,
+        ElectrofusionCoupling = 203,
+        HDPEBoltedFlange = 204
+    }
+
+    /// <summary>Type of Model <code>Enumeration</code></summary>
+    public enum ModelType
+    {
+        Design = 0,
+        Analysis = 1
+    }
+
+    /// <summary>Type of SolutionState <code>Enumeration</code></summary>
+    public enum SolutionState
+    {
+        Computed = 0,
+        Loaded = 1
+    }
+
+    /// <summary>Type of TransientType <code>Enumeration</code></summary>
+    public enum TransientType
+    {
+        PT = 0,
+        Film = 1,
+        UserDef = 2
+    }
+
+    /// <summary>Type of LongWeldType <code>Enumeration</code></summary>
+    public enum LongWeldType
+    {
+        /// <summary>
+        /// The first three values match JointType (None, ButtWeldFlush, ButtWeldAsWelded), so a
+        /// cast between the two enums keeps the meaning for these members only.
+        /// </summary>
+        None = 0,
+        ButtWeldFlush = 1,
+        ButtWeldAsWelded = 2
+    }
+
+    /// <summary>Type of InsertMode <code>Enumeration</code></summary>
+    public enum InsertMode
+    {
+        ShiftForward = 0,
+        ShiftBackward = 1,
+        ReduceNext = 2,
+        ReducePrevious = 3,
+        ReduceNeighbors = 4
+    }
+
+    /// <summary>Type of ReducerModulus <code>Enumeration</code></summary>
+    public enum ReducerModulus
+    {
+        AtEnd = 0,
+        MinimumAlways = 1,
+        MinimumForStress = 2
+    }
+
+    /// <summary>Type of MatrixType <code>Enumeration</code></summary>
+    public enum MatrixType
+    {
+        General = 0,
+        Symmetric = 1,
+        Rotation = 2,
+        Transfer = 3
+    }
+
+    /// <summary>Type of ValveType <code>Enumeration</code></summary>
+    public enum ValveType
+    {
+        /// <summary>
+        /// ValveType and the other enums with explicit values depend on those numbers staying
+        /// fixed; append new members with new values instead of inserting.
+        /// </summary>
+        Valve = 0,
+        ToCenter = 1,
+        FromCenter = 2,
+        Stem = 3
+    }
+
+    /// <summary>Type of TeeType <code>Enumeration</code></summary>
+    public enum TeeType
+    {
+        BranchConnection = 0,
+        WeldingTee = 1,
+        NonStandard = 2,
+        Fabricated = 3,
+        SweepoletFlush = 4,
+        SweepoletAsWelded = 5,
+        Weldolet = 6,
+        ExtrudedOutlet = 7,
+        WeldedInContourInsert = 8,
+        BranchWeldedOnFitting = 9,
+        Lateral = 10,
+        PartialPenetration = 11
+    }
+
+    /// <summary>Type of PipingClass <code>Enumeration</code></summary>
+    public enum PipingClass
+    {
+        NC = 0,
+        C1 = 1,
+        C2 = 2,
+        C3 = 3
+    }
+
+    /// <summary>Type of TeeModeling <code>Enumeration</code></summary>
+    public enum TeeModeling
+    {
+        Rigid = 0,
+        Pipe = 1,
+        Class1 = 2,
+        B31J = 3
+    }
+
+    /// <summary>Type of LTBModel <code>Enumeration</code></summary>
+    public enum LTBModel
+    {
+        None = 0,
+        BothHingedUniform = 1,
+        BothHingedNodal = 2,
+        BothFixedUniform = 3,
+        BothFixedNodal = 4,
+        Moments = 5,
+        CantileverUniform = 6,
+        CantileverNodal = 7
+    }
+
+    /// <summary>Type of RInterpolationMethod <code>Enumeration</code></summary>
+    public enum RInterpolationMethod
+    {
+        Lin_Lin = 0,
+        LinFreq_Lin = 1,
+        LinPer_Lin = 2,
+        Log_Lin = 3,
+        Log_Log = 4
+    }
+
+    /// <summary>Type of NodeTeeStatus <code>Enumeration</code></summary>
+    public enum NodeTeeStatus
+    {
+        Tee = 0,
+        TwoPipesRegular = 1,
+        TwoPipesNonRegular = 2,
+        ThreePipesRegular = 3,
+        ThreePipesNonRegular = 4,
+        Other = 5
+    }
+
+    /// <summary>Type of MassModel <code>Enumeration</code></summary>
+    public enum MassModel
+    {
+        None = 0,
+        AtEnd = 1,
+        AtStart = 2,
+        HalfAtBoth = 3,
+        LinearAtBoth = 4,
+        LinearAtEnd = 5,
+        Linear = 6,
+        Density = 7,
+        MaterialDensity = 8
+    }
+
+    /// <summary>Type of UNITSYSTEM <code>Enumeration</code></summary>
+    public enum UNITSYSTEM
+    {
+        /// <summary>
+        /// Undefined is -1 so that 0 stays Metric; a default-initialized UNITSYSTEM field is
+        /// therefore Metric, not Undefined.
+        /// </summary>
+        Undefined = -1,
+        Metric = 0,
+        USA = 1,
+        USA2 = 2,
+        MKS = 3,
+        Custom = 4
+    }
+
+    /// <summary>Type of LoadCategory <code>Enumeration</code></summary>
+    public enum LoadCategory
+    {
+        OperatingWeight = 0,
+        TestWeight = 1,
+        EmptyWeight = 2,
+        DesignWeight = 3,
+        Wind = 4,
+        Snow = 5,
+        Distributed = 6,
+        Acceleration = 7,
+        SAM = 8,
+        Thermal = 9,
+        Settlement = 10,
+        ColdSpring = 11,
+        Dummy = 12,
+        UserDefined = 13
+    }
+
+    /// <summary>Type of WeightOption <code>Enumeration</code></summary>
+    public enum WeightOption
+    {
+        /// <summary>
+        /// Undefined (-1) is distinct from None (0): a default-initialized field reads as None, not
+        /// Undefined.
+        /// </summary>
+        Undefined = -1,
+        None = 0,
+        Operating = 1,
+        Test = 2,
+        Empty = 3,
+        Design = 4
+    }
+
+    /// <summary>Type of ModalCombination <code>Enumeration</code></summary>
+    public enum ModalCombination
+    {
+        None = 0,
+        Grouping = 1,
+        TenPercent = 2,
+        DoubleSum = 3,
+        SRSS = 4,
+        AllCoupling = 5,
+        Rosenblueth = 6,
+        DerKiureghian = 7
+    }
+
+    /// <summary>Type of SecondaryCombination <code>Enumeration</code></summary>
+    public enum SecondaryCombination
+    {
+        Absolute = 0,
+        SRSS = 1
+    }
+
+    /// <summary>Type of RigidCorrection <code>Enumeration</code></summary>
+    public enum RigidCorrection
+    {
+        /// <summary>
+        /// SRSS is 0 here, unlike the other combination enums where 0 is Absolute or None, so a
+        /// default-initialized RigidCorrection is SRSS.
+        /// </summary>
+        SRSS = 0,
+        None = 1,
+        Absolute = 2,
+        SRSSWithModal = 3,
+        Gupta = 4,
+        LindleyYow = 5
+    }
+
+    /// <summary>Type of SpectrumType <code>Enumeration</code></summary>
+    public enum SpectrumType
+    {
+        X_Y_Z = 0,
+        X_YZ = 1,
+        Y_XZ = 2,
+        Z_XY = 3,
+        XYZ = 4
+    }
+
+    /// <summary>Type of SpatialCombination <code>Enumeration</code></summary>
+    public enum SpatialCombination
+    {
+        Absolute = 0,
+        SRSS = 1,
+        Newmark = 2
+    }
+
+    /// <summary>Type of LevelCombination <code>Enumeration</code></summary>
+    public enum LevelCombination
+    {
+        AbsoluteWithoutPhase = 0,
+        SRSSWithoutPhase = 1,
+        Algebraic = 2,
+        AbsoluteWithPhase = 3,
+        SRSSWithPhase = 4,
+        Envelope = 5,
+        SRSSCounterphase = 6
+    }
+
+    /// <summary>Type of ResultType <code>Enumeration</code></summary>
+    public enum ResultType
+    {
+        /// <summary>
+        /// None is -1 so that Displacements is 0; a default-initialized ResultType is
+        /// Displacements, not None.
+        /// </summary>
+        None = -1,
+        Displacements = 0,
+        Reactions = 1,
+        Forces = 2,
+        RestraintForces = 3,
+        Stresses = 4,
+        Anchors = 5,
+        Joints = 6,
+        Accelerations = 7
+    }
+
+    /// <summary>Type of ResidualRunMoment <code>Enumeration</code></summary>
+    public enum ResidualRunMoment
+    {
+        PIPESTRESS = 0,
+        PIPESTRESS_Center = 1,
+        Optimized = 2,
+        Optimized_Center = 3,
+        Simple = 4
+    }
+
+    /// <summary>Type of MoveMode <code>Enumeration</code></summary>
+    public enum MoveMode
+    {
+        Translation = 0,
+        Rotation = 1,
+        Mirror = 2
+    }
+
+    /// <summary>Type of PinnedCase <code>Enumeration</code></summary>
+    public enum PinnedCase
+    {
+        Design = 0,
+        DesignAndTest = 1,
+        DesignAndEmpty = 2
+    }
+
+    /// <summary>Type of OvalizationOption <code>Enumeration</code></summary>
+    public enum OvalizationOption
+    {
+        Circular = 0,
+        Elliptical = 1,
+        Discontinuity = 2
+    }
+
+    /// <summary>Type of StiffenerConfiguration <code>Enumeration</code></summary>
+    public enum StiffenerConfiguration
+    {
+        None = 0,
+        Web = 1,
+        Flange = 2,
+        WebFlange = 3,
+        Special = 4,
+        Complete = 5
+    }
+
+    /// <summary>Type of StratificationType <code>Enumeration</code></summary>
+    public enum StratificationType
+    {
+        HorizontalLinear = 0,
+        HorizontalStep = 1,
+        HorizontalLaminar = 2,
+        HorizontalGu = 3,
+        Skewed = 4,
+        General = 5
+    }
+
+    /// <summary>Type of MaterialLibraryType <code>Enumeration</code></summary>
+    public enum MaterialLibraryType
+    {
+        /// <summary>
+        /// No explicit values: members take 0 to 3 by position, matching the Piping to Welding
+        /// values of MaterialTarget; reordering breaks that match.
+        /// </summary>
+        Piping,
+        Structure,
+        Bolting,
+        Welding
+    }
+
+    /// <summary>Type of MaterialTarget <code>Enumeration</code></summary>
+    public enum MaterialTarget
+    {
+        /// <summary>
+        /// None is -1 so Piping to Welding line up with MaterialLibraryType's implicit 0 to 3.
+        /// </summary>
+        None = -1,
+        Piping = 0,
+        Structure = 1,
+        Bolting = 2,
+        Welding = 3
+    }
+
+    /// <summary>Type of MaterialFamily <code>Enumeration</code></summary>
+    public enum MaterialFamily
+    {
+        /// <summary>
+        /// There is no zero member, so a default-initialized MaterialFamily holds 0, which is not a
+        /// named value.
+        /// </summary>
+        Steel = 1,
+        Composite = 2,
+        HDPE = 3,
+        RCCMRx = 4
+    }
+
+    /// <summary>Type of MaterialType <code>Enumeration</code></summary>
+    public enum MaterialType
+    {
+        /// <summary>
+        /// No member has value 0, so a default-initialized MaterialType holds an unnamed 0; value
+        /// 100 stands apart from the 1 to 11 range.
+        /// </summary>
+        CarbonSteel = 1,
+        LowAlloySteel = 2,
+        MartensiticSteel = 3,
+        AusteniticSteel = 4,
+        NickelChromeSteel = 5,
+        NickelCopperSteel = 6,
+        Other = 9,
+        Composite = 10,
+        HDPE = 11,
+        RCCMRx = 100
+    }
+
+    /// <summary>Type of LinearRestraintType <code>Enumeration</code></summary>
+    public enum LinearRestraintType
+    {
+        Translational = 0,
+        Rotational = 1,
+        Snubber = 2
+    }
+
+    /// <summary>Type of WaterProperty <code>Enumeration</code></summary>
+    public enum WaterProperty
+    {
+        /// <summary>
+        /// Implicit values 0 to 9 follow declaration order, so inserting or reordering members
+        /// changes the number of every later member.
+        /// </summary>
+        v,
+        h,
+        s,
+        cp,
+        cv,
+        w,
+        av,
+        kt,
+        mu,
+        co
+    }
+
+    /// <summary>Type of UNIT <code>Enumeration</code></summary>
+    public enum UNIT
+    {
+        // Common
+        Length,
+        /// <summary>
+        /// Members are numbered implicitly from Length = 0; inserting a member anywhere shifts the
+        /// value of all later units, including any numbers already stored.
+        /// </summary>
+        Diameter,
+        Area,
+        Inertia,
+        Angle,
+        Displacement,
+        Rotation,
+
+        Mass,
+        LinearMass,
+        Density,
+        RotationInertia,
+
+        Force,
+        Moment,
+        LinearForce,
+        SurficialForce,
+
+        Pressure,
+        Stress,
+        YoungModulus,
+
+        // Stiffness
+        TranslationStiffness,
+        RotationStiffness,
+        TranRotStiffness,
+
+        // Thermal
+        Temperature,
+        TemperatureGradient,
+        LinearThermalExpansion,
+        ThermalExpansionCoefficient,
+
+        Acceleration,
+        Time,
+        FlowRate,
+        FilmCoefficient,
+
+        ThermalConductivity,
+        ThermalDiffusivity,
+
+        // AVL
+        SectionArea,
+        SectionInertia,
+        SectionModulus,
+        SectionWarping,
+
+        TranslationFlexibility,
+        LinearFrictionForce,
+
+        Duration,
+
+        RDisplacement,
+        RRotation,
+        RAcceleration,
+        RForce,
+        RMoment,
+        RStress,
+        RMass,
+        RStrain,
+
+        Dimensionless
+    };
+
+    /// <summary>Type of SupportType <code>Enumeration</code></summary>
+    public enum SupportType
+    {
+        /// <summary>
+        /// Restraint is 1 and Snubber 2, unlike LinearRestraintType where Snubber is also 2 but
+        /// Translational is 0; the two enums do not map one-to-one.
+        /// </summary>
+        RotationalRestraint = 0,
+        Restraint = 1,
+        Snubber = 2,
+        VariableSupportSpringHanger = 3,
+        ConstantSupportHanger = 4
+    }
+
+    #endregion enumerations
+}

@@ -1,0 +1,312 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+
+namespace Obdanix.MetaPiping.Core
+{
+    public partial class EN1992_4 : AnchorCode
+    {
+        /// <summary>
+        /// Sums the forces of one anchor group, its centroid, the smallest distance from any anchor
+        /// to the four bounds, and the eccentricity of the resultant about the centroid.
+        /// </summary>
+        void FillStub(List<int> anchors, double value, double[] forcesX, double[] forcesY, out int count, out double minEdge, out double result, out double eccentricity, out double resultant)
+        {
+            count = 0;
+            eccentricity = 0.0;
+            minEdge = double.PositiveInfinity;
+            double centerX = 0.0;
+            double centerY = 0.0;
+            double sumX = 0.0;
+            double sumY = 0.0;
+            double moment = 0.0;
+            foreach (int index in anchors)
+            {
+                count += 1;
+                double x = m_AdapterConfig.Positions[index].X;
+                double y = m_AdapterConfig.Positions[index].Y;
+                sumX += forcesX[index];
+                sumY += forcesY[index];
+                moment += -forcesX[index] * y + forcesY[index] * x;
+                centerX += x;
+                centerY += y;
+                minEdge = Math.Min(minEdge, Math.Min(Math.Min(x - m_WrapperConfig, structConfig - x), Math.Min(y - _ObjectConfig, identifierConfig - y)));
+            }
+            // An empty group leaves count at zero and the centroid becomes NaN; callers must pass
+            // at least one anchor.
+            centerX /= count;
+            centerY /= count;
+            resultant = Math.Sqrt(sumX * sumX + sumY * sumY);
+            eccentricity = 0.0;
+            // With no resultant force the eccentricity stays zero instead of dividing by zero.
+            if (resultant != 0.0)
+            {
+                // The moment was taken about the origin; adding this term moves it to the group
+                // centroid, so dividing by the resultant gives the lever arm there.
+                moment += sumX * centerY - sumY * centerX;
+                eccentricity = Math.Abs(moment / resultant);
+            }
+            result = WriteStub(anchors, value);
+        }
+
+        /// <summary>
+        /// Works out the loaded width, minimum edge distance and load eccentricity for one side;
+        /// side 0 and 1 use X, side 2 and 3 use Y, and sides 0 and 2 flip the sign.
+        /// </summary>
+        void StopStub(List<int> anchors, int side, double hef, double limit, double loadY, double loadX, double[] forcesX, double[] forcesY, double[] loadsY, double[] loadsX,
+            ref int count, ref double minEdge, ref double width, ref double eccentricity, ref double total, ref double sum)
+        {
+            total = 0.0;
+            sum = 0.0;
+            double mean = 0.0;
+            double center = 0.0;
+            int sign = (side == 0 || side == 2) ? -1 : 1;
+            double share = (side <= 1) ? loadX : loadY;
+            // Once hef reaches the limit the extra load is shared over count; below it, it is
+            // shared over the anchors of one row or column.
+            if (hef >= limit)
+            {
+                share /= count;
+            }
+            else if (side <= 1)
+            {
+                share /= m_AdapterConfig.n1;
+                // An extra load pointing away from this side is dropped when there is more than
+                // one line of anchors across it.
+                if (share * sign < 0.0 && m_AdapterConfig.n2 > 1) share = 0.0;
+            }
+            else
+            {
+                share /= m_AdapterConfig.n2;
+                if (share * sign < 0.0 && m_AdapterConfig.n1 > 1) share = 0.0;
+            }
+            foreach (int index in anchors)
+            {
+                // count is ref and is not reset here, so the caller must pass it in as zero or the
+                // mean and the last-anchor index are wrong.
+                count += 1;
+                double position;
+                double load;
+                if (side <= 1)
+                {
+                    position = m_AdapterConfig.Positions[index].X;
+                    sum += forcesX[index];
+                    load = loadsX[index] + share;
+                }
+                else
+                {
+                    position = m_AdapterConfig.Positions[index].Y;
+                    sum += forcesY[index];
+                    load = loadsY[index] + share;
+                }
+                // Loads acting away from the side are clamped to zero so they do not pull the load
+                // centre.
+                load *= sign;
+                if (load < 0)
+                {
+                    load = 0;
+                }
+                mean += position;
+                center += position * load;
+                total += load;
+            }
+            mean /= count;
+            // If nothing loads this side the centre stays zero and the eccentricity becomes the
+            // distance of the mean position from zero.
+            if (total != 0.0)
+            {
+                center /= total;
+            }
+            eccentricity = Math.Abs(center - mean);
+            // Assumes anchors are sorted along the side's axis, so the first and last hold the
+            // extreme positions.
+            int first = anchors[0];
+            int last = anchors[count - 1];
+            double start;
+            double end;
+            double edgeStart;
+            double edgeEnd;
+            double distanceStart;
+            double distanceEnd;
+            if (side <= 1)
+            {
+                start = m_AdapterConfig.Positions[first].X;
+                end = m_AdapterConfig.Positions[last].X;
+                edgeStart = start - m_GetterConfig;
+                edgeEnd = m_RepositoryConfig - end;
+                distanceStart = start - m_WrapperConfig;
+                distanceEnd = structConfig - end;
+            }
+            else
+            {
+                start = m_AdapterConfig.Positions[first].Y;
+                end = m_AdapterConfig.Positions[last].Y;
+                edgeStart = start - m_RequestConfig;
+                edgeEnd = _StateConfig - end;
+                distanceStart = start - _ObjectConfig;
+                distanceEnd = identifierConfig - end;
+            }
+            // Each end of the width adds the edge distance up to 1.5 * hef; with ends 100 apart,
+            // hef 80 and edges 50 and 200, the width is 100 + 50 + 120 = 270.
+            width = end - start + Math.Min(edgeStart, 1.5 * hef) + Math.Min(edgeEnd, 1.5 * hef);
+            minEdge = Math.Min(distanceStart, distanceEnd);
+        }
+
+        /// <summary>
+        /// Projected area of one anchor in a grid: inner sides take half the spacing and outer
+        /// sides the edge distance, each capped at characteristicDistance.
+        /// </summary>
+        void ReflectStub(double characteristicDistance, int row, int column, out double area, out double minEdge)
+        {
+            double left = Math.Min(schemaConfig / 2, characteristicDistance);
+            double right = left;
+            double bottom = Math.Min(m_AdvisorConfig / 2, characteristicDistance);
+            double top = bottom;
+            minEdge = double.PositiveInfinity;
+            if (row == 0)
+            {
+                bottom = Math.Min(visitorFacade, characteristicDistance);
+                minEdge = Math.Min(minEdge, _ThreadConfig);
+            }
+            if (row == m_AdapterConfig.n2 - 1)
+            {
+                top = Math.Min(parameterFacade, characteristicDistance);
+                minEdge = Math.Min(minEdge, _ProcConfig);
+            }
+            if (column == 0)
+            {
+                left = Math.Min(stubFacade, characteristicDistance);
+                minEdge = Math.Min(minEdge, valueConfig);
+            }
+            if (column == m_AdapterConfig.n1 - 1)
+            {
+                right = Math.Min(pageFacade, characteristicDistance);
+                minEdge = Math.Min(minEdge, m_ComposerConfig);
+            }
+            area = (left + right) * (bottom + top);
+        }
+
+        /// <summary>
+        /// Returns the smallest ratio, over all loaded anchors, of the area found with otherLoads
+        /// to the area found with loads.
+        /// </summary>
+        double AwakeStub(double[] loads, double[] otherLoads)
+        {
+            double hef = m_AdapterConfig.Fastener.Hef;
+            double[] filteredLoads = new double[loads.Length];
+            double[] filteredOtherLoads = new double[otherLoads.Length];
+            for (int t = 0; t < loads.Length; t++)
+            {
+                // Loads at or below _ContainerFacade count as zero; an anchor loaded only in loads
+                // gets that floor value in otherLoads so the ratio in ManageStub never divides by
+                // zero.
+                filteredLoads[t] = (loads[t] <= _ContainerFacade) ? 0.0 : loads[t];
+                filteredOtherLoads[t] = (otherLoads[t] <= _ContainerFacade) ? 0.0 : otherLoads[t];
+                if (filteredOtherLoads[t] == 0.0 && filteredLoads[t] > 0.0)
+                {
+                    filteredOtherLoads[t] = _ContainerFacade;
+                }
+            }
+            // If no anchor is loaded the result stays double.MaxValue.
+            double ratio = double.MaxValue;
+            int index = -1;
+            for (int row = 0; row < m_AdapterConfig.n2; row++)
+            {
+                for (int column = 0; column < m_AdapterConfig.n1; column++)
+                {
+                    // index walks the grid row by row, so the neighbour below is index - n1 and
+                    // the one above is index + n1.
+                    index++;
+                    if (filteredLoads[index] == 0.0)
+                    {
+                        continue;
+                    }
+                    double spacing;
+                    double left;
+                    double right;
+                    double bottom;
+                    double top;
+                    double otherLeft;
+                    double otherRight;
+                    double otherBottom;
+                    double otherTop;
+                    if (column == 0)
+                    {
+                        double edge = m_AdapterConfig.bp / 2 + m_AdapterConfig.p1l;
+                        left = Math.Min(edge + m_AdapterConfig.Positions[index].X, 1.5 * hef);
+                        otherLeft = left;
+                    }
+                    else
+                    {
+                        spacing = m_AdapterConfig.Positions[index].X - m_AdapterConfig.Positions[index - 1].X;
+                        left = ManageStub(filteredLoads[index], filteredLoads[index - 1], spacing, hef);
+                        otherLeft = ManageStub(filteredOtherLoads[index], filteredOtherLoads[index - 1], spacing, hef);
+                    }
+                    if (column == m_AdapterConfig.n1 - 1)
+                    {
+                        double edge = m_AdapterConfig.bp / 2 + m_AdapterConfig.p1r;
+                        right = Math.Min(edge - m_AdapterConfig.Positions[index].X, 1.5 * hef);
+                        otherRight = right;
+                    }
+                    else
+                    {
+                        spacing = m_AdapterConfig.Positions[index + 1].X - m_AdapterConfig.Positions[index].X;
+                        right = ManageStub(filteredLoads[index], filteredLoads[index + 1], spacing, hef);
+                        otherRight = ManageStub(filteredOtherLoads[index], filteredOtherLoads[index + 1], spacing, hef);
+                    }
+                    if (row == 0)
+                    {
+                        double edge = m_AdapterConfig.hp / 2 + m_AdapterConfig.p2b;
+                        bottom = Math.Min(edge + m_AdapterConfig.Positions[index].Y, 1.5 * hef);
+                        otherBottom = bottom;
+                    }
+                    else
+                    {
+                        spacing = m_AdapterConfig.Positions[index].Y - m_AdapterConfig.Positions[index - m_AdapterConfig.n1].Y;
+                        bottom = ManageStub(filteredLoads[index], filteredLoads[index - m_AdapterConfig.n1], spacing, hef);
+                        otherBottom = ManageStub(filteredOtherLoads[index], filteredOtherLoads[index - m_AdapterConfig.n1], spacing, hef);
+                    }
+                    if (row == m_AdapterConfig.n2 - 1)
+                    {
+                        double edge = m_AdapterConfig.hp / 2 + m_AdapterConfig.p2t;
+                        top = Math.Min(edge - m_AdapterConfig.Positions[index].Y, 1.5 * hef);
+                        otherTop = top;
+                    }
+                    else
+                    {
+                        spacing = m_AdapterConfig.Positions[index + m_AdapterConfig.n1].Y - m_AdapterConfig.Positions[index].Y;
+                        top = ManageStub(filteredLoads[index], filteredLoads[index + m_AdapterConfig.n1], spacing, hef);
+                        otherTop = ManageStub(filteredOtherLoads[index], filteredOtherLoads[index + m_AdapterConfig.n1], spacing, hef);
+                    }
+                    double area = (left + right) * (bottom + top);
+                    ratio = Math.Min((otherLeft + otherRight) * (otherBottom + otherTop) / area, ratio);
+                }
+            }
+            return ratio;
+        }
+
+        /// <summary>
+        /// Share of the gap between two anchors given to this anchor, shifted toward the lighter
+        /// neighbour; at spacing 3 * hef or more each side gets 1.5 * hef.
+        /// </summary>
+        double ManageStub(double load, double neighbourLoad, double spacing, double hef)
+        {
+            if (spacing >= 3 * hef)
+            {
+                return 1.5 * hef;
+            }
+            if (load == neighbourLoad)
+            {
+                return spacing / 2;
+            }
+            if (load > neighbourLoad)
+            {
+                // With spacing 100, hef 80 and a neighbour with zero load, this gives 50 + 1 *
+                // (120 - 50) = 120, the full 1.5 * hef.
+                return 0.5 * spacing + (1 - Math.Pow(neighbourLoad / load, 0.75)) * (1.5 * hef - 0.5 * spacing);
+            }
+            return 0.5 * spacing - (1 - Math.Pow(load / neighbourLoad, 0.75)) * (1.5 * hef - 0.5 * spacing);
+        }
+    }
+}

@@ -1,0 +1,159 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO.Compression;
+using System.Windows;
+using SDK = Obdanix.SDK.Services;
+using Obdanix.SDK.Services.Enums;
+using System.Windows.Controls;
+using Helper = Obdanix.Helper.Helper;
+using System.Xml.Serialization;
+using Obdanix.Helper;
+using System.Drawing.Imaging;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Obdanix.Controls;
+using System.Windows.Forms;
+using Forms = System.Windows.Forms;
+using System.Windows.Controls.Primitives;
+using Obdanix.SDK.Services.Models.RevitData;
+
+namespace Obdanix.MetaPiping.Core
+{
+    /// <summary>
+    /// Connection configuration as per EN 1992-4
+    /// </summary>
+    ///<library_version>3.0.0.0</library_version>    
+    public partial class EN1992_4 : AnchorCode
+    {
+        #region Fields
+        private Model _model;
+        private AnchorForceCalculator _forceCalculator;
+        private AnchorForceCalculator _secondaryForceCalculator;
+        private AnchorPlate _anchorPlate;
+        private Fastener _fastener;
+        private Concrete _concrete;
+        private int _count;
+        private double _value1;
+        private double _value2;
+        private double _value3;
+        private double _value4;
+        private double _value5;
+        private double _value6;
+        private double _value7;
+        private double _value8;
+        private double _value9;
+        private double _value10;
+        private double _value11;
+        private double _value12;
+        private double _value13;
+        private double _value14;
+        private double _value15;
+        private double _value16;
+        private double _value17;
+        private double _value18;
+        private bool _flag1;
+        private bool _flag2;
+        private double _value19;
+        private double _value20;
+        private double _value21;
+        private double _value22;
+        private double _value23;
+        private double _value24;
+        private double _value25;
+        private double _value26;
+        private double _value27;
+        private const double ConstantFactor = 0.1;
+        #endregion
+
+        #region Public Methods
+        /// <summary>
+        /// Get all stresses id as per code
+        /// </summary>
+        /// <returns>Returns List of Stress id</returns>
+        public override List<string> GetStressIDList()
+        {
+            // The fifteen ids are matched by position with the fifteen units in GetStressUnitList.
+            // Adding, removing or reordering an id needs the same change there, or ids and units
+            // fall out of step.
+            return new List<string>() {
+                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(200),
+                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(204),
+                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(208),
+                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(212),
+                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(216),
+                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(220),
+                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(224),
+                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(228),
+                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(232),
+                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(236),
+                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(240),
+                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(244),
+                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(248),
+                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(252),
+                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(256)
+            };
+        }
+
+        /// <summary>
+        /// Get all stress units as per code
+        /// </summary>
+        /// <returns>Returns List of UNIT</returns>
+        public override List<UNIT> GetStressUnitList()
+        {
+            // This list is index-aligned with GetStressIDList. Every entry is Dimensionless
+            // because each result is a utilisation ratio. The count must stay at fifteen to match
+            // the id list.
+            return new List<UNIT>() { UNIT.Dimensionless, UNIT.Dimensionless, UNIT.Dimensionless, UNIT.Dimensionless, UNIT.Dimensionless, UNIT.Dimensionless, UNIT.Dimensionless, UNIT.Dimensionless, UNIT.Dimensionless, UNIT.Dimensionless, UNIT.Dimensionless, UNIT.Dimensionless, UNIT.Dimensionless, UNIT.Dimensionless, UNIT.Dimensionless };
+        }
+
+        /// <summary>
+        /// Get description of code error based on error id
+        /// </summary>
+        /// <param name="error">Code Error</param>
+        /// <returns>Returns Code error Description</returns>
+        public override string GetErrorDescription(int error)
+        {
+            // This starting value is also what an error code without a case returns. An unknown
+            // code therefore gets an empty description and no exception.
+            string topic = String.Empty;
+            // The case order does not matter, because every case breaks. Each code from -1 to 6
+            // maps to its own text id.
+            switch (error)
+            {
+                case 5:
+                    topic = Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(280);
+                    break;
+                case 4:
+                    topic = Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(276);
+                    break;
+                case 6:
+                    topic = Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(284);
+                    break;
+                case 2:
+                    topic = Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(268);
+                    break;
+                case 1:
+                    topic = Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(264);
+                    break;
+                case 3:
+                    topic = Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(272);
+                    break;
+                // Zero returns an empty description, the same as an unlisted code. Callers cannot
+                // tell these two apart from the string alone.
+                case 0:
+                    topic = String.Empty;
+                    break;
+                // Minus one is the only negative code with a description. Other negative values
+                // fall through to the empty string.
+                case -1:
+                    topic = Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(260);
+                    break;
+            }
+
+            // The result is never null. It is either looked-up text or the empty string.
+            return topic;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,91 @@
+using Obdanix.SDK;
+using Obdanix.Wrappers;
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using static Obdanix.MetaPiping.Core.IOManager;
+using static Obdanix.SDK.SDK;
+
+namespace Obdanix.MetaPiping.Core
+{
+    /// <summary>
+    /// Holds one fastener together with the file version and the user's unit system it was saved
+    /// with.
+    /// </summary>
+    public class FastenerModel
+    {
+        private int structSpecification;
+        public int version { [MethodImpl(MethodImplOptions.NoInlining)] get => structSpecification; [MethodImpl(MethodImplOptions.NoInlining)] set => structSpecification = value; }
+
+        private UNITSYSTEM objectSpecification;
+        public UNITSYSTEM userUnits { [MethodImpl(MethodImplOptions.NoInlining)] get => objectSpecification; [MethodImpl(MethodImplOptions.NoInlining)] set => objectSpecification = value; }
+
+        private Fastener _IdentifierSpecification;
+        public Fastener fastener
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get
+            {
+                return _IdentifierSpecification;
+            }
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            set
+            {
+                _IdentifierSpecification = value;
+            }
+        }
+
+        #region File Methods
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void LoadFromFile(string aFilename)
+        {
+            Model lModel;
+            Dictionary<string, object> lProperties;
+
+            lModel = new Model();
+            // The deserialized dictionary is handed to the fastener whole, so its keys must match
+            // what GetProperties writes.
+            lProperties = new ObdanixSerializer(aFilename).Deserialize();
+
+            // The version key is required; a file without it throws here.
+            version = (int)lProperties[AnnotationInterpreter.ExcludeIssuer(3792)];
+            // A missing unit key loads as unit system 0, which SaveToFile never writes.
+            userUnits = (UNITSYSTEM)(lProperties.ContainsKey(AnnotationInterpreter.ExcludeIssuer(6712)) ? (UNITSYSTEM)lProperties[AnnotationInterpreter.ExcludeIssuer(6712)] : 0);
+            // Needs fastener set before loading; it is filled in place and reads the properties
+            // according to the file version.
+            fastener.SetProperties(lProperties, lModel, version);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SaveToFile(string aFilename)
+        {
+            Model lModel;
+            Dictionary<string, object> lProperties;
+
+            lModel = new Model();
+            lProperties = fastener.GetProperties(lModel);
+
+            // Add throws if the fastener's own properties already use the version key.
+            lProperties.Add(AnnotationInterpreter.ExcludeIssuer(3792), version);
+            if (userUnits != 0)
+            {
+                lProperties.Add(AnnotationInterpreter.ExcludeIssuer(6712), userUnits);
+            }
+
+            var serializer = new ObdanixSerializer(aFilename);
+
+            // A failing write is caught and not reported, so the caller cannot tell that the file
+            // was not saved.
+            try
+            {
+                serializer.Serialize(lProperties);
+            }
+            catch (Exception e)
+            {
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,21 @@
+using Obdanix.Core.MetaPipingNamespace;
+
+namespace Obdanix.MetaPiping.Core
+{
+    /// <summary>
+    /// Both overrides only call the base, so this command adds nothing beyond BaseCommand.
+    /// </summary>
+    public class InsertMatrixCommand : BaseCommand
+    {
+        public override void Redo()
+        {
+            base.Redo();
+        }
+
+        public override void Undo()
+        {
+            base.Undo();
+        }
+    }
+
+}

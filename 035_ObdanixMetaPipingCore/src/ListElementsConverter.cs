@@ -1,0 +1,137 @@
+using System;
+using System.Collections.Generic;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using static Obdanix.Wrappers.AnnotationInterpreter;
+
+namespace Obdanix.MetaPiping.Core
+{
+    /// <summary>
+    /// Saves a List&lt;Element&gt; as a JSON array of wrapper objects with the runtime type name, a
+    /// version marker and the serialized element, and rebuilds each element as its concrete type on
+    /// load.
+    /// </summary>
+    public class ListElementsConverter : JsonConverter
+    {
+
+        private int _ProccesorAccount = 0;
+
+        public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+        {
+          
+            List<Element> list = (List<Element>)value;
+
+            JArray array = new JArray();
+
+            foreach (Element el in list)
+            {
+               
+                JObject obj = new JObject();
+           
+                // The name comes from the runtime type, so each subclass such as Pipe or Valve is
+                // recorded under its own name.
+                var prop = el.GetType();
+                obj.Add(ExcludeIssuer(7052), prop.Name);
+                // This marker is written with every entry, and ReadJson compares it with 1 before
+                // it rebuilds anything.
+                obj.Add(ExcludeIssuer(7056), _ProccesorAccount);
+                // The element is serialized with the caller's serializer, so its settings and
+                // registered converters also apply to the inner data.
+                obj.Add(ExcludeIssuer(7060), JToken.FromObject(el, serializer));
+                array.Add(obj);
+              
+            }
+            array.WriteTo(writer);
+     
+        }
+
+        public override object ReadJson(JsonReader reader, Type objectType,
+                                    object existingValue, JsonSerializer serializer)
+        {
+
+            List<Element> list = new List<Element>();
+            Element el = null;
+
+            // A token other than the start of an array gives an empty list, and the reader is not
+            // advanced.
+            if (reader.TokenType != JsonToken.StartArray) return list;
+
+              foreach (JObject obj in JArray.Load(reader))
+            {
+                string type = (string)obj[ExcludeIssuer(7052)];
+                // The type name is read before the version check, and the name decides which
+                // concrete class the data entry becomes.
+                if ((int)obj[ExcludeIssuer(7056)] == 1)
+                {
+                    // Each branch compares the stored name with one ExcludeIssuer value, and the
+                    // first match wins. Adding a new element type requires a branch here that
+                    // matches the name written by WriteJson.
+                    if (type == ExcludeIssuer(1104))
+                    {
+                        el = obj[ExcludeIssuer(7060)].ToObject<Pipe>(serializer);
+                    }
+                    else if (type == ExcludeIssuer(1212))
+                    {
+                        el = obj[ExcludeIssuer(7060)].ToObject<Flange>(serializer);
+                    }
+                    else if (type == ExcludeIssuer(1120))
+                    {
+                        el = obj[ExcludeIssuer(7060)].ToObject<Bend>(serializer);
+                    }
+                    else if (type == ExcludeIssuer(1160))
+                    {
+                        el = obj[ExcludeIssuer(7060)].ToObject<Reducer>(serializer);
+                    }
+                    else if (type == ExcludeIssuer(1308))
+                    {
+                        el = obj[ExcludeIssuer(7060)].ToObject<Beam>(serializer);
+                    }
+                    else if (type == ExcludeIssuer(1280))
+                    {
+                        el = obj[ExcludeIssuer(7060)].ToObject<Bellow>(serializer);
+                    }
+                    else if (type == ExcludeIssuer(1188))
+                    {
+                        el = obj[ExcludeIssuer(7060)].ToObject<Valve>(serializer);
+                    }
+                    else if (type == ExcludeIssuer(1236))
+                    {
+                        el = obj[ExcludeIssuer(7060)].ToObject<Spring>(serializer);
+                    }
+                    else if (type == ExcludeIssuer(1272))
+                    {
+                        el = obj[ExcludeIssuer(7060)].ToObject<Matrix>(serializer);
+                    }
+                    else if (type == ExcludeIssuer(1224))
+                    {
+                        el = obj[ExcludeIssuer(7060)].ToObject<Socket>(serializer);
+                    }
+                    else if (type == ExcludeIssuer(1116))
+                    {
+                        el = obj[ExcludeIssuer(7060)].ToObject<Branch>(serializer);
+                    }
+                    else if (type == ExcludeIssuer(1232))
+                    {
+                        el = obj[ExcludeIssuer(7060)].ToObject<Rigid>(serializer);
+                    }
+                    else if (type == ExcludeIssuer(1228))
+                    {
+                        el = obj[ExcludeIssuer(7060)].ToObject<Structural>(serializer);
+                    }
+                }
+                // One item is added for every array entry, so the loaded list has the same count
+                // and order as the saved array.
+                list.Add(el);
+            }
+
+            return list;
+
+        }
+
+        public override bool CanConvert(Type objectType)
+        {
+            return objectType == typeof(List<Section>);
+        }
+
+    }
+}

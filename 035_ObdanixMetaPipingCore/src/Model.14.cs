@@ -1,0 +1,648 @@
+using Obdanix.Controls;
+using Obdanix.SDK;
+using Obdanix.SDK.Modeler;
+using Obdanix.Toolkit;
+using Obdanix.Wrappers;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+
+namespace Obdanix.MetaPiping.Core
+{
+    #region PIPE STRESS MODEL
+
+    public partial class Model
+    {
+        /// <summary>
+        /// Converts a translational stiffness typed by the user into metric; an empty value stands
+        /// for the default of the support kind obj, taken from RunPage.
+        /// </summary>
+        public double ConvertTrStiffnessToMKS(string obj, string value)
+        {
+            if (value == "")
+            {
+                return RunPage(obj);
+            }
+            else
+            {
+                return Units.ConvertToMKS(UNIT.TranslationStiffness, value);
+            }
+        }
+
+        /// <summary>
+        /// Inverse of ConvertTrStiffnessToMKS: a value equal to the default for obj returns "", so
+        /// an unchanged default stays empty on the next edit.
+        /// </summary>
+        public string ConvertTrStiffnessFromMKS(string obj, double value)
+        {
+            // The 1E-9 tolerance lets a value read back from storage still match the default after
+            // floating-point round-off, so it is shown as empty again instead of as a number.
+            if (System.Math.Abs(value - RunPage(obj)) <= 1E-9)
+            {
+                return "";
+            }
+            else
+            {
+                return Units.ConvertFromMKSToString(UNIT.TranslationStiffness, value, 20, false);
+            }
+        }
+
+        /// <summary>
+        /// Rotational counterpart of ConvertTrStiffnessToMKS; an empty value yields the default
+        /// from SortPage.
+        /// </summary>
+        public double ConvertRoStiffnessToMKS(string obj, string value)
+        {
+            if (value == "")
+            {
+                return SortPage(obj);
+            }
+            else
+            {
+                return Units.ConvertToMKS(UNIT.RotationStiffness, value);
+            }
+        }
+
+        /// <summary>
+        /// Returns "" when value is within 1E-9 of the rotational default for obj, so the default
+        /// round-trips as empty; any other value is formatted in the user's rotation stiffness
+        /// unit.
+        /// </summary>
+        public string ConvertRoStiffnessFromMKS(string obj, double value)
+        {
+            if (System.Math.Abs(value - SortPage(obj)) <= 1E-9)
+            {
+                return "";
+            }
+            else
+            {
+                return Units.ConvertFromMKSToString(UNIT.RotationStiffness, value, 20, false);
+            }
+        }
+
+        #region Private_Routines
+
+        /// <summary>
+        /// Default translational stiffness for a support kind. Two different keys (4104 and 4116)
+        /// both map to RSTN_STIFF, so editing that constant changes both kinds.
+        /// </summary>
+        double RunPage(string obj)
+        {
+            if (obj == AnnotationInterpreter.ExcludeIssuer(4100))
+            {
+                return ANCH_TSTIFF;
+            }
+            else if (obj == AnnotationInterpreter.ExcludeIssuer(4104))
+            {
+                return RSTN_STIFF;
+            }
+            else if (obj == AnnotationInterpreter.ExcludeIssuer(4108))
+            {
+                return SNUB_STIFF;
+            }
+            else if (obj == AnnotationInterpreter.ExcludeIssuer(4112))
+            {
+                return VSUP_STIFF;
+            }
+            else if (obj == AnnotationInterpreter.ExcludeIssuer(4116))
+            {
+                return RSTN_STIFF;
+            }
+            else if (obj == AnnotationInterpreter.ExcludeIssuer(4120))
+            {
+                return SPRS_TSTIFF;
+            }
+            else
+            {
+                // Kinds not listed get 0.0. ConvertTrStiffnessFromMKS then turns a stored zero for
+                // such a kind into an empty string.
+                return 0.0;
+            }
+        }
+
+        /// <summary>
+        /// Default rotational stiffness for a support kind. The key set differs from RunPage: 4104,
+        /// 4108 and 4112 have no rotational default here, and 4124 appears only here.
+        /// </summary>
+        double SortPage(string obj)
+        {
+            if (obj == AnnotationInterpreter.ExcludeIssuer(4100))
+            {
+                return ANCH_RSTIFF;
+            }
+            else if (obj == AnnotationInterpreter.ExcludeIssuer(4124))
+            {
+                return ROTR_STIFF;
+            }
+            else if (obj == AnnotationInterpreter.ExcludeIssuer(4116))
+            {
+                return ROTR_STIFF;
+            }
+            else if (obj == AnnotationInterpreter.ExcludeIssuer(4120))
+            {
+                return SPRS_RSTIFF;
+            }
+            else
+            {
+                // Unlisted kinds default to 0.0, so an empty rotational entry for them converts to
+                // zero stiffness.
+                return 0.0;
+            }
+        }
+
+        #endregion
+
+        #region Connection
+
+        /// <summary>
+        /// The methods in this region each return the property dictionary of one model item,
+        /// passing this model as context.
+        /// </summary>
+        Dictionary<string, object> ConcatPage(OperatingCondition condition)
+        {
+            return condition.GetProperties(this);
+        }
+
+        Dictionary<string, object> StartPage(Layer layer)
+        {
+            return layer.GetProperties(this);
+        }
+
+        Dictionary<string, object> EnablePage(Soil soil)
+        {
+            return soil.GetProperties(this);
+        }
+
+        Dictionary<string, object> InterruptPage(Node node)
+        {
+            return node.GetProperties(this);
+        }
+
+        Dictionary<string, object> DefinePage(Section section)
+        {
+            return section.GetProperties(this);
+        }
+
+        Dictionary<string, object> CancelPage(Material material)
+        {
+            return material.GetProperties(this);
+        }
+
+        Dictionary<string, object> ForgotPage(Element element)
+        {
+            return element.GetProperties(this);
+        }
+
+        Dictionary<string, object> FlushPage(Restraint restraint)
+        {
+            return restraint.GetProperties(this);
+        }
+
+        Dictionary<string, object> PopPage(Joint joint)
+        {
+            return joint.GetProperties(this);
+        }
+
+        Dictionary<string, object> CreatePage(LumpedMass mass)
+        {
+            return mass.GetProperties(this);
+        }
+
+        /// <summary>
+        /// Only the Tee in the pair is read; the Node key is ignored.
+        /// </summary>
+        Dictionary<string, object> PatchPage(KeyValuePair<Node, Tee> tee)
+        {
+            return tee.Value.GetProperties(this);
+        }
+
+        Dictionary<string, object> SelectPage(DLCS dlcs)
+        {
+            return dlcs.GetProperties(this);
+        }
+
+        Dictionary<string, object> RatePage(UserSIF sif)
+        {
+            return sif.GetProperties(this);
+        }
+
+        Dictionary<string, object> CountPage(Link link)
+        {
+            return link.GetProperties(this);
+        }
+
+        Dictionary<string, object> ResetPage(StaticCase staticCase)
+        {
+            return staticCase.GetProperties(this);
+        }
+
+        Dictionary<string, object> LogoutPage(THFEvent thfEvent)
+        {
+            return thfEvent.GetProperties(this);
+        }
+
+        Dictionary<string, object> WritePage(THFCase thfCase)
+        {
+            return thfCase.GetProperties(this);
+        }
+
+        Dictionary<string, object> QueryPage(RSpectrum spectrum)
+        {
+            return spectrum.GetProperties(this);
+        }
+
+        Dictionary<string, object> UpdatePage(RPrimCase primCase)
+        {
+            return primCase.GetProperties(this);
+        }
+
+        Dictionary<string, object> FillPage(RSecCase secCase)
+        {
+            return secCase.GetProperties(this);
+        }
+
+        Dictionary<string, object> StopPage(CombiCase combiCase)
+        {
+            return combiCase.GetProperties(this);
+        }
+
+        Dictionary<string, object> ReflectPage(StressCase stressCase)
+        {
+            return stressCase.GetProperties(this);
+        }
+
+        Dictionary<string, object> AwakePage(ThermalCase thermalCase)
+        {
+            return thermalCase.GetProperties(this);
+        }
+
+        Dictionary<string, object> ManagePage(LoadSet loadSet)
+        {
+            return loadSet.GetProperties(this);
+        }
+
+        Dictionary<string, object> PushPage(ExternalCase externalCase)
+        {
+            return externalCase.GetProperties(this);
+        }
+
+        Dictionary<string, object> RegisterPage(ModalSet modalSet)
+        {
+            return modalSet.GetProperties(this);
+        }
+
+        #endregion
+
+        /// <summary>
+        /// Always true; IncludeRegistry below is always false.
+        /// </summary>
+        internal static bool ValidateRegistry()
+        {
+            return true;
+        }
+
+        internal static bool IncludeRegistry()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Stateless predicate holder; the shared instance cs lets its methods be used as filters
+        /// without allocating.
+        /// </summary>
+        [Serializable]
+        sealed class ManagerQueueException
+        {
+            public static readonly ManagerQueueException cs = new ManagerQueueException();
+
+            public ManagerQueueException()
+            {
+
+            }
+
+            #region Configuration
+
+            internal bool DisableConfig(FreField field)
+            {
+                // The same name test as ManageConfig (key 2680).
+                return field.Name == AnnotationInterpreter.ExcludeIssuer(2680);
+            }
+
+            internal bool RunConfig(Element e)
+            {
+                return e is Piping;
+            }
+
+            /// <summary>
+            /// Matches elements whose second node has an empty name.
+            /// </summary>
+            internal bool SortConfig(Element x)
+            {
+                return x.Node2.Name == "";
+            }
+
+            internal bool ConcatConfig(Element x)
+            {
+                return x is Piping;
+            }
+
+            internal bool StartConfig(Element e)
+            {
+                return e is Piping;
+            }
+
+            internal bool EnableConfig(Element x)
+            {
+                return x is Bend;
+            }
+
+            /// <summary>
+            /// Orders nodes by ascending Index; usable as a Comparison&lt;Node&gt; for sorting.
+            /// </summary>
+            internal int InterruptConfig(Node p, Node q)
+            {
+                return p.Index.CompareTo(q.Index);
+            }
+
+            internal bool DefineConfig(Material m)
+            {
+                return m is HDPEMaterial;
+            }
+
+            internal bool CancelConfig(FreField x)
+            {
+                return x.Name == AnnotationInterpreter.ExcludeIssuer(2344);
+            }
+
+            internal bool ForgotConfig(FreField field)
+            {
+                return field.Name == AnnotationInterpreter.ExcludeIssuer(2348);
+            }
+
+            internal bool FlushConfig(FreField field)
+            {
+                return field.Name == AnnotationInterpreter.ExcludeIssuer(2448);
+            }
+
+            internal bool PopConfig(FreField x)
+            {
+                return x.Name == AnnotationInterpreter.ExcludeIssuer(2740);
+            }
+
+            internal bool CreateConfig(FreField x)
+            {
+                return x.Name == AnnotationInterpreter.ExcludeIssuer(2724);
+            }
+
+            internal bool PatchConfig(Section s)
+            {
+                return s is PipeSection;
+            }
+
+            internal bool SelectConfig(Section s)
+            {
+                return s is PipeSection;
+            }
+
+            /// <summary>
+            /// RateConfig and CountConfig are identical, and so are ResetConfig and LogoutConfig.
+            /// </summary>
+            internal bool RateConfig(Element e)
+            {
+                return (e is Pipe) || (e is Bend) || (e is Reducer);
+            }
+
+            internal bool CountConfig(Element e)
+            {
+                return (e is Pipe) || (e is Bend) || (e is Reducer);
+            }
+
+            internal bool ResetConfig(Element x)
+            {
+                return x is Pipe;
+            }
+
+            internal bool LogoutConfig(Element x)
+            {
+                return x is Pipe;
+            }
+
+            internal bool WriteConfig(Restraint r)
+            {
+                return r is MultiRestraint;
+            }
+
+            internal bool QueryConfig(Restraint r)
+            {
+                return r is NonLinearRestraint;
+            }
+
+            internal bool UpdateConfig(Element b)
+            {
+                return b is Beam;
+            }
+
+            internal bool FillConfig(Material m)
+            {
+                // Keeps every material type except Composite.
+                return m.Type != MaterialType.Composite;
+            }
+
+            internal bool StopConfig(Element e)
+            {
+                // Only pipes can pass; an element of any other type, or a Pipe whose Glue flag is
+                // false, returns false.
+                Pipe p = e as Pipe;
+
+                return p != null && p.Glue;
+            }
+
+            internal bool ReflectConfig(FreField f)
+            {
+                return f.Name == AnnotationInterpreter.ExcludeIssuer(2688);
+            }
+
+            internal bool AwakeConfig(FreField f)
+            {
+                return f.Name == AnnotationInterpreter.ExcludeIssuer(2692);
+            }
+
+            internal bool ManageConfig(FreField f)
+            {
+                return f.Name == AnnotationInterpreter.ExcludeIssuer(2680);
+            }
+
+            internal bool PushConfig(FreField f)
+            {
+                return f.Name == AnnotationInterpreter.ExcludeIssuer(2676);
+            }
+
+            internal bool RegisterConfig(FreField f)
+            {
+                return f.Name == AnnotationInterpreter.ExcludeIssuer(2552);
+            }
+
+            internal Dictionary<string, object> ViewConfig(PipingCode pc)
+            {
+                // Two-entry map holding the code letter and the edition of the piping code.
+                return new Dictionary<string, object>()
+                {
+                    { AnnotationInterpreter.ExcludeIssuer(3940), pc.Code },
+                    { AnnotationInterpreter.ExcludeIssuer(3944), pc.Edition }
+                };
+            }
+
+            internal bool ResolveConfig(Element e)
+            {
+                return e is Beam;
+            }
+
+            #endregion
+
+            internal static bool CalculateAttribute() { return true; }
+
+            internal static bool StopAttribute() { return false; }
+        }
+
+        /// <summary>
+        /// Matches a static case by number; RFModal must be assigned before RestartConfig is used.
+        /// </summary>
+        sealed class GlobalInterpreterFilter
+        {
+            public int RFModal;
+
+            #region Configuration
+
+            internal bool RestartConfig(StaticCase l)
+            {
+                return l.Number == RFModal;
+            }
+
+            #endregion
+
+            internal static bool PushAttribute() { return true; }
+
+            internal static bool LoginAttribute() { return false; }
+        }
+
+        /// <summary>
+        /// All four predicates compare a thermal case number with the integer field 2300 of psc,
+        /// reading 0 when the field is absent. psc must be set beforehand, otherwise they throw
+        /// NullReferenceException.
+        /// </summary>
+        sealed class ConnectionInterpreter
+        {
+            public FreCard psc;
+
+            #region Configuration
+
+            internal bool RevertConfig(ThermalCase thc)
+            {
+                return (thc.Number == psc.GetInteger(AnnotationInterpreter.ExcludeIssuer(2300), 0));
+            }
+
+            internal bool ReadFacade(ThermalCase thc)
+            {
+                return (thc.Number == psc.GetInteger(AnnotationInterpreter.ExcludeIssuer(2300), 0));
+            }
+
+            internal bool SetupFacade(ThermalCase thc)
+            {
+                return (thc.Number == psc.GetInteger(AnnotationInterpreter.ExcludeIssuer(2300), 0));
+            }
+
+            internal bool CustomizeFacade(ThermalCase thc)
+            {
+                return (thc.Number == psc.GetInteger(AnnotationInterpreter.ExcludeIssuer(2300), 0));
+            }
+
+            #endregion
+
+            internal static bool SelectAttribute() { return true; }
+
+            internal static bool DestroyAttribute() { return false; }
+        }
+
+        /// <summary>
+        /// Holds the values to match against; the fields must be set before the predicates are
+        /// used.
+        /// </summary>
+        sealed class StubMapMessage
+        {
+            public int number;
+            public char pc;
+            public string cd;
+
+            #region Configuration
+
+            internal bool LoginFacade(CombiCase cc)
+            {
+                return (cc.Number == number);
+            }
+
+            internal bool CheckFacade(StaticCase cc)
+            {
+                return (cc.Number == number);
+            }
+
+            internal bool PrepareFacade(LoadCase cc)
+            {
+                return (cc.Number == number);
+            }
+
+            internal bool FindFacade(ThermalCase cc)
+            {
+                // Thermal cases are matched on the absolute value of number, so a negative number
+                // still finds case |number|. Every other predicate here compares number as stored.
+                return (cc.Number == System.Math.Abs(number));
+            }
+
+            internal bool SetFacade(PipingCode pcc)
+            {
+                return (pcc.Code == pc);
+            }
+
+            internal bool ExcludeFacade(Material m)
+            {
+                return m.Name == cd;
+            }
+
+            internal bool PostFacade(Section c)
+            {
+                // A non-pipe section never matches, even when its name equals cd.
+                return (c is PipeSection && c.Name == cd);
+            }
+
+            #endregion
+
+            internal static bool CompareAttribute() { return true; }
+
+            internal static bool AwakeAttribute() { return false; }
+        }
+
+        /// <summary>
+        /// Predicate for a field whose name is built by formatting key 3460 with the index j.
+        /// </summary>
+        sealed class InterpreterIssuerStub
+        {
+            public int j;
+
+            #region Configuration
+
+            internal bool PrintFacade(FreField s)
+            {
+                return s.Name == string.Format(AnnotationInterpreter.ExcludeIssuer(3460), j);
+            }
+
+            #endregion
+
+            internal static bool InterruptAttribute() { return true; }
+
+            internal static bool MapAttribute() { return false; }
+        }
+    }
+
+    #endregion
+}

@@ -1,0 +1,321 @@
+using System;
+using System.Collections.Generic;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Obdanix.Helper;
+using Obdanix.MetaPiping.Core.Fre;
+
+namespace Obdanix.MetaPiping.Core
+{
+    public partial class Model
+    {
+        /// <summary>
+        /// Writes an operating-condition card for case b only when the condition at element c
+        /// differs by reference from the one last written for b. The dictionary a holds that
+        /// last-written value.
+        /// </summary>
+        private void AssetPage(Dictionary<StaticCase, OperatingCondition> a, StaticCase b, Element c)
+        {
+            if (b.OperatingConditions == null) return;
+
+            var operatingCondition = b.GetOperatingCondition(c);
+
+            a.TryGetValue(b, out OperatingCondition previousOperatingCondition);
+
+            // Reaching the else branches means the current value is null and the previous one is
+            // not, so reading previousOperatingCondition there cannot dereference null.
+            if (operatingCondition != previousOperatingCondition)
+            {
+                FreCard freCard;
+
+                if (operatingCondition != null)
+                {
+                    if (operatingCondition.Temperature == DefaultRoomTemperature)
+                    {
+                        // At room temperature with ColdModulus set, the card at the condition's
+                        // earlier Line is deep-cloned when CallPage accepts it. The clone keeps
+                        // the stored card in Cards unchanged.
+                        if (ColdModulus && CallPage(operatingCondition.Line, "11.10", "E", b.Number.ToString()))
+                        {
+                            freCard = Cards[operatingCondition.Line].DeepClone();
+                        }
+                        else
+                        {
+                            freCard = InvokePage(operatingCondition.Line, "7.1", "E", b.Number.ToString(), true);
+
+                            var t = Units.ConvertTemperatureFromMKS(operatingCondition.Temperature);
+                            freCard.SetFieldValue("3", t, 1d, collectionQueue, false, true);
+                        }
+                    }
+                    else
+                    {
+                        freCard = InvokePage(operatingCondition.Line, "7.1", "E", b.Number.ToString(), true);
+
+                        var t = Units.ConvertTemperatureFromMKS(operatingCondition.Temperature);
+                        freCard.SetFieldValue("3", t, 1d, collectionQueue, false, true);
+
+                        // A converted temperature of exactly zero also sets field 4 to 1. The
+                        // room-temperature path never does this.
+                        if (t == 0)
+                        {
+                            freCard.SetFieldValue("4", 1, false);
+                        }
+                    }
+
+                    freCard.SetFieldValue("5", operatingCondition.Pressure, utilsQueue, collectionQueue, false, false);
+                }
+                else if (previousOperatingCondition.Temperature == DefaultRoomTemperature)
+                {
+                    if (ColdModulus) freCard = InvokePage(-1, "11.10", "E", b.Number.ToString(), true);
+                    else freCard = InvokePage(-1, "7.1", "E", b.Number.ToString(), true);
+                }
+                else
+                {
+                    freCard = InvokePage(-1, "7.1", "E", b.Number.ToString(), true);
+                }
+
+                // Line is set to the index the card is about to take. For example, with 12 cards
+                // already queued, Line becomes 12. This must stay before the Add.
+                if (operatingCondition != null) operatingCondition.Line = m_TaskQueue.Count;
+                m_TaskQueue.Add(freCard);
+
+                // A null is stored too, so a later non-null condition on the same case counts as a
+                // change and writes a new card.
+                a[b] = operatingCondition;
+            }
+        }
+
+        /// <summary>
+        /// Same change detection as the operating conditions, for content density. The closing card
+        /// clears field 8 with an empty value.
+        /// </summary>
+        private void CalculatePage(Dictionary<StaticCase, ContentDensity> a, StaticCase b, Element c)
+        {
+            if (b.ContentDensities == null) return;
+
+            var contentDensity = b.GetContentDensity(c);
+
+            a.TryGetValue(b, out ContentDensity previousContentDensity);
+
+            if (contentDensity != previousContentDensity)
+            {
+                FreCard freCard;
+                if (contentDensity != null)
+                {
+                    freCard = InvokePage(contentDensity.Line, "8.1", "E", b.Number.ToString(), true);
+                    freCard.SetFieldValue("8", contentDensity.Density, 1d, 20, false, false);
+                }
+                else
+                {
+                    freCard = InvokePage(-1, "8.1", "E", b.Number.ToString(), true);
+                    freCard.SetFieldValue("8", "", false);
+                }
+
+                if (contentDensity != null) contentDensity.Line = m_TaskQueue.Count;
+                m_TaskQueue.Add(freCard);
+
+                a[b] = contentDensity;
+            }
+        }
+
+        /// <summary>
+        /// Same change detection, for static acceleration. The closing card sets no acceleration
+        /// values.
+        /// </summary>
+        private void InstantiatePage(Dictionary<StaticCase, StaticAcceleration> a, StaticCase b, Element c)
+        {
+            if (b.StaticAccelerations == null) return;
+
+            var accelaration = b.GetStaticAcceleration(c);
+
+            a.TryGetValue(b, out StaticAcceleration previousAcceleration);
+
+            if (accelaration != previousAcceleration)
+            {
+                FreCard freCard;
+
+                if (accelaration != null)
+                {
+                    freCard = InvokePage(accelaration.Line, "8.1", "E", b.Number.ToString(), true);
+
+                    ComputePage(freCard, 'G', accelaration.Acceleration, 1d, true);
+                }
+                else
+                {
+                    freCard = InvokePage(-1, "8.1", "E", b.Number.ToString(), true);
+                }
+
+                if (accelaration != null) accelaration.Line = m_TaskQueue.Count;
+                m_TaskQueue.Add(freCard);
+
+                a[b] = accelaration;
+            }
+        }
+
+        /// <summary>
+        /// Same change detection, for distributed loads. The page depends on the type: 8.2 for
+        /// FDIS, 8.8 for SNOW, 8.4 for WIND.
+        /// </summary>
+        private void ChangePage(Dictionary<StaticCase, DistributedLoad> a, StaticCase b, Element c)
+        {
+            if (b.DistributedLoads == null) return;
+
+            var distributedLoad = b.GetDistributedLoad(c);
+
+            a.TryGetValue(b, out DistributedLoad previousDistributedLoad);
+
+            if (distributedLoad != previousDistributedLoad)
+            {
+                // freCard stays null for a type other than the three handled, and that null is
+                // still added to m_TaskQueue.
+                FreCard freCard = null;
+
+                if (distributedLoad != null)
+                {
+                    if (distributedLoad.Type == DistributedLoadType.FDIS)
+                    {
+                        freCard = InvokePage(distributedLoad.Line, "8.2", "E", b.Number.ToString(), true);
+
+                        ComputePage(freCard, 'F', distributedLoad.Load, m_SetterQueue, true);
+                    }
+                    else if (distributedLoad.Type == DistributedLoadType.SNOW)
+                    {
+                        freCard = InvokePage(distributedLoad.Line, "8.8", "E", b.Number.ToString(), true);
+
+                        // For snow, only the length of the Load array goes into field 5.
+                        freCard.SetFieldValue("5", distributedLoad.Load.Length, m_SetterQueue, collectionQueue, false, false);
+                    }
+                    else if (distributedLoad.Type == DistributedLoadType.WIND)
+                    {
+                        freCard = InvokePage(distributedLoad.Line, "8.4", "E", b.Number.ToString(), true);
+
+                        // For wind, the length of Load is written to field 5 and also passed to
+                        // ComputePage.
+                        double s = distributedLoad.Load.Length;
+                        freCard.SetFieldValue("5", s, m_SetterQueue, collectionQueue, false, false);
+
+                        ComputePage(freCard, 'D', distributedLoad.Load, s, true);
+                    }
+                }
+                else
+                {
+                    // The closing card follows the previous load's type, so it lands on the same
+                    // page that opened it.
+                    if (previousDistributedLoad.Type == DistributedLoadType.FDIS)
+                    {
+                        freCard = InvokePage(-1, "8.2", "E", b.Number.ToString(), true);
+                    }
+                    else if (previousDistributedLoad.Type == DistributedLoadType.SNOW)
+                    {
+                        freCard = InvokePage(-1, "8.8", "E", b.Number.ToString(), true);
+                    }
+                    else if (previousDistributedLoad.Type == DistributedLoadType.WIND)
+                    {
+                        freCard = InvokePage(-1, "8.4", "E", b.Number.ToString(), true);
+                    }
+                }
+
+                if (distributedLoad != null) distributedLoad.Line = m_TaskQueue.Count;
+                m_TaskQueue.Add(freCard);
+
+                a[b] = distributedLoad;
+            }
+        }
+
+        /// <summary>
+        /// Same change detection, for thermal stratification. The element is looked up directly in
+        /// the Stratifications dictionary, so an element without an entry counts as no
+        /// stratification.
+        /// </summary>
+        private void VerifyPage(Dictionary<StaticCase, Stratification> a, StaticCase b, Element c)
+        {
+            if (b.Stratifications == null) return;
+
+            b.Stratifications.TryGetValue(c, out Stratification stratification);
+
+            a.TryGetValue(b, out Stratification previousStratification);
+
+            if (stratification != previousStratification)
+            {
+                FreCard freCard;
+
+                if (stratification != null)
+                {
+                    // This logic relies on the declared order of StratificationType. Types up to
+                    // Gaussian share page 9.1; Skewed uses 9.2; any other later type uses 9.3.
+                    // Reordering the enum changes which fields are written.
+                    if (stratification.Type <= StratificationType.Gaussian)
+                    {
+                        freCard = InvokePage(stratification.Line, "9.1", "E", b.Number.ToString(), true);
+
+                        // The enum's integer value is written as field 6, so its numeric values
+                        // are part of the file format.
+                        freCard.SetFieldValue("6", (int)stratification.Type, false);
+                        freCard.SetFieldValue("10", stratification.Alpha, _PredicateQueue, collectionQueue, false, false);
+
+                        // Types below Gaussian get the two temperatures in fields 11 and 12.
+                        // Gaussian gets Gu in field 9 instead.
+                        if (stratification.Type < StratificationType.Gaussian)
+                        {
+                            freCard.SetFieldValue("11", Units.ConvertTemperatureFromMKS(stratification.T1), 1d, 20, false, false);
+                            freCard.SetFieldValue("12", Units.ConvertTemperatureFromMKS(stratification.T2), 1d, 20, false, false);
+
+                            // V1 is written only for types after Uniform, and V2 only for types
+                            // after Constant.
+                            if (stratification.Type > StratificationType.Uniform) freCard.SetFieldValue("13", stratification.V1, tokenQueue, collectionQueue, false, false);
+                            if (stratification.Type > StratificationType.Constant) freCard.SetFieldValue("14", stratification.V2, tokenQueue, collectionQueue, false, false);
+                        }
+                        else
+                        {
+                            freCard.SetFieldValue("9", stratification.Gu, m_PublisherQueue, collectionQueue, false, false);
+                        }
+                    }
+                    else
+                    {
+                        if (stratification.Type == StratificationType.Skewed)
+                        {
+                            freCard = InvokePage(stratification.Line, "9.2", "E", b.Number.ToString(), true);
+                        }
+                        else
+                        {
+                            freCard = InvokePage(stratification.Line, "9.3", "E", b.Number.ToString(), true);
+                        }
+
+                        freCard.SetFieldValue("10", stratification.Alpha, _PredicateQueue, collectionQueue, false, false);
+                        freCard.SetFieldValue("9", stratification.Gu, m_PublisherQueue, collectionQueue, false, false);
+
+                        if (stratification.Type == StratificationType.Skewed)
+                        {
+                            // Only Skewed carries Gv in field 15.
+                            freCard.SetFieldValue("15", stratification.Gv, m_PublisherQueue, collectionQueue, false, false);
+                        }
+
+                        ComputePage(freCard, 'V', stratification.V, 1d, true);
+                    }
+                }
+                else
+                {
+                    // The closing card picks its page by the previous type, using the same
+                    // grouping as the opening card.
+                    if (previousStratification.Type <= StratificationType.Gaussian)
+                    {
+                        freCard = InvokePage(-1, "9.1", "E", b.Number.ToString(), true);
+                    }
+                    else if (previousStratification.Type == StratificationType.Skewed)
+                    {
+                        freCard = InvokePage(-1, "9.2", "E", b.Number.ToString(), true);
+                    }
+                    else
+                    {
+                        freCard = InvokePage(-1, "9.3", "E", b.Number.ToString(), true);
+                    }
+                }
+
+                if (stratification != null) stratification.Line = m_TaskQueue.Count;
+                m_TaskQueue.Add(freCard);
+
+                a[b] = stratification;
+            }
+        }
+    }
+}

@@ -1,0 +1,165 @@
+using System;
+using System.Collections.Generic;
+using System.Xml.Serialization;
+using System.Xml.Schema;
+
+namespace Obdanix.MetaPiping.Core
+{   
+    public partial class Model {
+        /// <summary>
+        /// Only this list and Errors are created with the object; every other collection here stays
+        /// null until assigned, so code reading a fresh Model must check for null or fill them
+        /// first.
+        /// </summary>
+        public List < FreCard > Cards = new List < FreCard > ();
+        public List < Node > Nodes;
+        public List < LumpedMass > LumpedMasses;
+        public List < Material > Materials;
+        public List < Section > Sections;
+        public List < Element > Elements;
+        public List < Restraint > Restraints;
+        public List < Joint > Joints;
+        public List < DLCS > DLCSs;
+        /// <summary>
+        /// Keyed by Node, so there is at most one Tee per node, and Add with a node already present
+        /// throws.
+        /// </summary>
+        public Dictionary < Node, Tee > Tees;
+        public List < StaticCase > StaticCases;
+        public List < THFCase > THFCases;
+        public List < RPrimCase > RPrimCases;
+        public List < RSecCase > RSecCases;
+        public List < CombiCase > CombiCases;
+        public List < StressCase > StressCases;
+        public List < RSpectrum > RSpectra;
+        public List < ThermalCase > ThermalCases;
+        public List < LoadSet > LoadSets;
+        public List < ExternalCase > ExternalCases;
+        public List < THFEvent > THFEvents;
+        public List < PipingCode > PipingCodes;
+        public List < OperatingCondition > DesignConditions;
+        public List < UserSIF > UserSIFs;
+        public List < Soil > Soils;
+        /// <summary>
+        /// Maps an element to the elements stored under it, and SupElements maps an element back to
+        /// one element. Nothing here keeps the two maps in step, so code that changes one must
+        /// change the other.
+        /// </summary>
+        public Dictionary < Element, List < Element >> SubElements;
+        public Dictionary < Element, Element > SupElements;
+        public List < Node > RestrainedNodes;
+        public List < Layer > Layers;
+        public List < string > Specifications;
+        public List < Link > Links;
+        public List < ModalSet > ModalSets;
+
+        /// <summary>
+        /// Static, so the value is shared by every Model in the process rather than stored per
+        /// instance.
+        /// </summary>
+        public static int Version = 170;
+
+        public Units Units;
+        public Units OutUnits;
+        public double DefaultRoomTemperature;
+        public double DefaultOperatingDensity;
+        public double DefaultTestDensity;
+        public bool ZVertical;
+        public int MassModeling;
+        public bool ColdModulus;
+        public bool HotAllowable;
+        public bool PressureStiffening;
+        public bool PressureElongation;
+        public bool SimplePressureStress;
+        public TeeModeling BranchModeling;
+        public bool ModalAnalysis;
+        public StaticCase ModalRefCase;
+        public double CutOffFrequency;
+        public double MassGenerationFrequency;
+        public int NbMaxModes;
+        /// <summary>
+        /// Starts as an empty string while Engineer and Title start as null, so code reading these
+        /// fields must handle both.
+        /// </summary>
+        public string Plant = "";
+        public string Engineer;
+        public string Title;
+        public CalculationCode CalculationCode;
+        public OperatingCondition DefaultDesignCondition;
+        public int JobNumber;
+        public bool BranchForcesAtSurface;
+        public bool ThermalCyclesPerElement;
+        public bool TrueTransientRange;
+        public bool AlternativeKe;
+        public bool Average3Sm;
+        public ResidualRunMoment ResidualRunMoment;
+        public bool OutputFatigueAtAllPoints;
+        public bool OutputEq12And13Always;
+        public bool ExtrapolateFatigueCurves;
+        public bool ExtrapolateCreepCurves;
+        public bool RB3661_15;
+        public ReducerModulus ReducerModulus;
+        public bool RB3662_24;
+        public bool RB3662_Relaxation;
+        public double SteelToConcreteRatio;
+        public bool ConsistentMasses;
+        public double BendMeshAngle;
+
+        /// <summary>
+        /// These default support stiffness and flexibility values are static and shared by all
+        /// Model instances, so setting them for one model changes them for every other model loaded
+        /// in the same process. They are 0 until assigned.
+        /// </summary>
+        public static double ANCH_TSTIFF;
+        public static double ANCH_RSTIFF;
+        public static double ROTR_STIFF;
+        public static double RSTN_STIFF;
+        public static double SNUB_STIFF;
+        public static double VSUP_STIFF;
+        public static double VSUP_KPIN;
+        public static double SPRS_TSTIFF;
+        public static double SPRS_RSTIFF;
+        public static double SPRF_TFLEX;
+        public static double SPRF_RFLEX;
+
+        // Error Stuff
+        public List < FreError > Errors = new List < FreError > ();
+
+        private double invocationQueue;
+        private double tokenQueue;
+        private double _WriterQueue;
+        private double _RegistryQueue;
+        private double utilsQueue;
+        private double m_DecoratorQueue;
+        private double m_ModelQueue;
+        private double _ResolverQueue;
+        private double listenerQueue;
+        private double connectionQueue;
+        private double _ExpressionQueue;
+        private double _PredicateQueue;
+        private double _MapperQueue;
+        private double _BroadcasterQueue;
+        private double m_ReaderQueue;
+        private double m_WatcherQueue;
+        private double m_TagQueue;
+        private double m_MessageQueue;
+        private double m_CandidateQueue;
+        private double clientQueue;
+        private double _ServiceQueue;
+        private double reponseQueue;
+        private double m_SetterQueue;
+        private double m_PublisherQueue;
+        private double m_ItemQueue;
+        private bool _RefQueue;
+        private char proccesorQueue;
+        private List < FreCard > m_TaskQueue;
+        private int collectionQueue;
+        private bool m_PolicyQueue;
+        private bool _InstanceQueue;
+        private int consumerQueue;
+        private bool _AnnotationQueue;
+        private bool contextQueue;
+        private bool _ClassQueue;
+        private Dictionary < PSObject, List < string >> attributeQueue;
+    }
+}

@@ -1,0 +1,291 @@
+using Obdanix.SDK;
+using System.Collections.Generic;
+using System;
+using Obdanix.Wrappers;
+using Newtonsoft.Json;
+
+namespace Obdanix.MetaPiping.Core
+{
+    public static partial class ModelHelper
+    {
+        static Dictionary<object, string> _MessageAccount = new Dictionary<object, string>();
+        static Dictionary<object, object> tagAccount = new Dictionary<object, object>();
+        static int m_ClientAccount = 0;
+        static int serviceAccount = 0;
+        static int publisherAccount = 0;
+        public static IObdanixApplication application;
+        public static ProjectModel currentProjectModel;
+        public static StudyLinks linkedModels;
+        public static StudyLinks distantStructures;
+        public static StudyModel currentStudy;
+        public static Model currentModel;
+        /// <summary>
+        /// Numbering state is static and shared by every model. start must be a multiple of
+        /// increment so that start - increment stays on the grid and the first generated name is
+        /// exactly start. An increment of zero throws DivideByZeroException here.
+        /// </summary>
+        public static bool InitializeNodeIndex(Model model, int start = 1, int increment = 1)
+        {
+            // For example, start 5 with increment 10 is rejected, leaving the counters unchanged.
+            if (start % increment != 0)
+                return false;
+            m_ClientAccount = start;
+            serviceAccount = increment;
+            CalculateNodeIndex(model);
+            return true;
+        }
+
+        /// <summary>
+        /// Sets the counter to the highest numeric node name, rounded down to a multiple of the
+        /// increment. For example, with increment 10 and names "10", "25" and "A", the counter
+        /// becomes 20, so the next name is "30". With no numeric names and start 10, the counter
+        /// becomes 0 and the next name is "10".
+        /// </summary>
+        public static void CalculateNodeIndex(Model model)
+        {
+            // This seed makes an empty or non-numeric model still yield start as the first created
+            // name.
+            publisherAccount = m_ClientAccount - serviceAccount;
+            int result;
+            foreach (Node node in model.Nodes)
+            {
+                if (int.TryParse(node.Name, out result) && result > publisherAccount)
+                    publisherAccount = result;
+            }
+            // Rounding down keeps generated names on the increment grid. Any name above the
+            // counter is still passed, because the next name is the counter plus a full increment.
+            publisherAccount -= publisherAccount % serviceAccount;
+        }
+
+        /// <summary>
+        /// Call after a node is added so that later created names stay above it. This only ever
+        /// raises the counter, with no rescan.
+        /// </summary>
+        public static void NodeNameAdded(Model model, string name)
+        {
+            if (int.TryParse(name, out int result) && result > publisherAccount)
+            {
+                publisherAccount = result - (result % serviceAccount);
+            }
+        }
+
+        /// <summary>
+        /// Only a removed name at or above the counter can lower the maximum. Lower names are
+        /// ignored to avoid scanning all nodes.
+        /// </summary>
+        public static void NodeNameRemoved(Model model, string name)
+        {
+            if (int.TryParse(name, out int result) && result >= publisherAccount)
+            {
+                CalculateNodeIndex(model);
+            }
+        }
+
+        /// <summary>
+        /// A higher new name raises the counter directly. The old name is then irrelevant, because
+        /// the counter cannot need to drop.
+        /// </summary>
+        public static void NodeNameChanged(Model model, string oldName, string newName)
+        {
+            if (int.TryParse(newName, out int result) && result > publisherAccount)
+            {
+                publisherAccount = result - (result % serviceAccount);
+                return;
+            }
+            // Otherwise renaming away from a name at or above the counter may lower the maximum,
+            // so a rescan is done.
+            if (int.TryParse(oldName, out result) && result >= publisherAccount)
+            {
+                CalculateNodeIndex(model);
+            }
+        }
+
+        /// <summary>
+        /// Advances the shared counter, so each call returns a new name. Uniqueness holds only if
+        /// every add, remove and rename was reported through the methods above.
+        /// </summary>
+        public static string CreateNodeName()
+        {
+            publisherAccount += serviceAccount;
+            return publisherAccount.ToString();
+        }
+
+        public static bool NodeNameExists(Model model, string aNodeName)
+        {
+            foreach (Node node in model.Nodes)
+                if (node.Name == aNodeName)
+                    return true;
+            return false;
+        }
+        /// <summary>
+        /// A bend's Node3 name is derived from its Node1 and Node2 names. Call this after renaming
+        /// an end node so the midpoint name follows.
+        /// </summary>
+        public static void ForceBendNode3Name(Node aNode)
+        {
+            foreach (Element element in aNode.Elements)
+            {
+                var bend = element as Bend;
+                if (bend != null) 
+                    bend.Node3.Name = bend.Node1.Name + AnnotationInterpreter.ExcludeIssuer(0x10) + bend.Node2.Name;
+            }
+        }
+        /// <summary>
+        /// Returns the first pipe section with this exact name, in Sections order. A null model
+        /// gives null.
+        /// </summary>
+        public static PipeSection FindSectionByName(Model conceptionModel, string aName)
+        {
+            if (conceptionModel != null)
+            {
+                foreach (Section section in conceptionModel.Sections)
+                {
+                    if (section is PipeSection && section.Name == aName)
+                    {
+                        return (PipeSection)section;
+                    }
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The thickness match includes the tolerance bound itself.
+        /// </summary>
+        public static PipeSection FindSectionByNameAndThickness(Model conceptionModel, string aName, double aThickness, double tolerance)
+        {
+            if (conceptionModel != null)
+            {
+                foreach (Section section in conceptionModel.Sections)
+                {
+                    if (section is PipeSection && section.Name == aName && Math.Abs(((PipeSection)section).Thickness - aThickness) <= tolerance)
+                    {
+                        return (PipeSection)section;
+                    }
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Every property is compared with exact floating-point equality and no tolerance, so
+        /// values must match bit for bit. For example, they must come from the same unit
+        /// conversion. Returns the first match.
+        /// </summary>
+        public static PipeSection FindSectionByProperties(Model conceptionModel, double aMKSDiameter, 
+                                                            double aMKSThickness, double aMKSMass, double aMKSInsulationThickness, 
+                                                            double aMKSCorrosion, double aMKSErosion, OvalizationOption aMKSOvalizationOption,
+                                                            double aMKSOvalizationRatio, double aMKSLinerThickness, double aMKSTopCoatThickness,
+                                                            double aMKSSpecialThickness, double aMKSBendThickness, double aMKSOperatingDensity,
+                                                            double aMKSTestDensity)
+        {
+            if (conceptionModel != null)
+            {
+                foreach (Section section in conceptionModel.Sections)
+                {
+                    PipeSection pipeSection = section as PipeSection;
+                    if (pipeSection != null &&
+                        pipeSection.Diameter == aMKSDiameter &&
+                        pipeSection.LinearMass == aMKSMass &&
+                        pipeSection.Thickness == aMKSThickness &&
+                        pipeSection.InsulationThickness == aMKSInsulationThickness &&
+                        pipeSection.SpecialThickness == aMKSSpecialThickness &&
+                        pipeSection.Corrosion == aMKSCorrosion &&
+                        pipeSection.Erosion == aMKSErosion &&
+                        pipeSection.OvalizationOption == aMKSOvalizationOption && pipeSection.OvalizationRatio == aMKSOvalizationRatio &&
+                        pipeSection.LinerThickness == aMKSLinerThickness &&
+                        pipeSection.TopCoatThickness == aMKSTopCoatThickness &&
+                        pipeSection.OperatingDensity == aMKSOperatingDensity &&
+                        pipeSection.TestDensity == aMKSTestDensity &&
+                        pipeSection.BendThickness == aMKSBendThickness)
+                    {
+                        return pipeSection;
+                    }
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Diameter, thickness and linear mass all share one absolute tolerance, so it must suit
+        /// the smallest of those magnitudes.
+        /// </summary>
+        public static PipeSection FindSection(Model conceptionModel, double aDiameter, double aThickness, double aLinearMass, double tolerance)
+        {
+            if (conceptionModel != null)
+            {
+                foreach (Section section in conceptionModel.Sections)
+                {
+                    if (section is PipeSection &&
+                        Math.Abs(((PipeSection)section).Diameter - aDiameter) <= tolerance &&
+                        Math.Abs(((PipeSection)section).Thickness - aThickness) <= tolerance &&
+                        Math.Abs(((PipeSection)section).LinearMass - aLinearMass) <= tolerance)
+                    {
+                        return (PipeSection)section;
+                    }
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// An element counts as using the section if either predicate matches it. The second search
+        /// runs only when the first finds nothing.
+        /// </summary>
+        public static bool PipeSectionIsUsed(Model conceptionModel, PipeSection aPipeSection)
+        {
+            ReponseInterpreter x = new ReponseInterpreter();
+            x.aPipeSection = aPipeSection;
+            if (conceptionModel.Elements.Find(x.CheckQueue) != null)
+            {
+                return true;
+            }
+            return conceptionModel.Elements.Find(x.PrepareQueue) != null;
+        }
+
+        /// <summary>
+        /// The type must match exactly. Each dimension and property must lie within the same
+        /// absolute tolerance. Returns the first match in Sections order.
+        /// </summary>
+        public static BeamSection FindSection(Model conceptionModel, BeamSectionType aType, double aH, double aB, double aTw, double aTf, double aA, double aAx, double aAy, double aIx, double aIy, double aIt, double tolerance)
+        {
+            foreach (Section section in conceptionModel.Sections)
+            {
+                if (section is BeamSection && aType == ((BeamSection)section).Type &&
+                     Math.Abs(((BeamSection)section).H - aH) <= tolerance &&
+                     Math.Abs(((BeamSection)section).B - aB) <= tolerance &&
+                     Math.Abs(((BeamSection)section).Tw - aTw) <= tolerance &&
+                     Math.Abs(((BeamSection)section).Tf - aTf) <= tolerance &&
+                     Math.Abs(((BeamSection)section).A - aA) <= tolerance &&
+                     Math.Abs(((BeamSection)section).Ax - aAx) <= tolerance &&
+                     Math.Abs(((BeamSection)section).Ay - aAy) <= tolerance &&
+                     Math.Abs(((BeamSection)section).Ix - aIx) <= tolerance &&
+                     Math.Abs(((BeamSection)section).Iy - aIy) <= tolerance &&
+                     Math.Abs(((BeamSection)section).It - aIt) <= tolerance)
+                {
+                    return (BeamSection)section;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Compares with a fixed tolerance of 1e-9 through Equal. A null section gives null without
+        /// iterating.
+        /// </summary>
+        public static BeamSection FindSection(Model conceptionModel, BeamSection aBeamSection)
+        {
+            if (aBeamSection != null)
+            {
+                foreach (Section section in conceptionModel.Sections)
+                {
+                    if (section is BeamSection && ((BeamSection)section).Equal(aBeamSection, 1e-9))
+                    {
+                        return (BeamSection)section;
+                    }
+                }
+            }
+            return null;
+        }
+    }
+}

@@ -1,0 +1,71 @@
+using System.Runtime.CompilerServices;
+using InternalRepresentation;
+
+namespace Obdanix.MetaPiping.Core
+{
+    using Obdanix.Helper;
+
+    /// <summary>
+    /// Applies an edit by swapping the beam's contents with a helper beam, so one swap applies the
+    /// edit and the same swap reverts it.
+    /// </summary>
+    public class ModifyBeamCommand : BaseCommand
+    {
+        /// <summary>
+        /// The value of the beam.
+        /// </summary>
+        private Beam _Beam;
+
+        /// <summary>
+        /// The helper object (which is our neutral state).
+        /// </summary>
+        private Beam helperBeam;
+
+        /// <summary>
+        /// Whether the modification applies to the beam.
+        /// </summary>
+        private bool isApplicable;
+
+        /// <summary>
+        /// Executes the command.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override void Redo()
+        {
+            // When the edit does not apply, both directions do nothing, which keeps redo and undo
+            // symmetric.
+            if (isApplicable)
+            {
+                base.Redo();
+
+                // After this swap the helper holds the values from before the edit.
+                ModelHelper.SwapContents(_Beam, helperBeam);
+
+                // Refreshes the nodes held by the helper after the swap.
+                ModelHelper.SetNodeCoorInput(helperBeam.Node1);
+                ModelHelper.SetNodeCoorInput(helperBeam.Node2);
+            }
+        }
+
+        /// <summary>
+        /// Un-executes the command.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override void Undo()
+        {
+            if (isApplicable)
+            {
+                // The swap comes before the base undo, mirroring redo where the base call comes
+                // first.
+                ModelHelper.SwapContents(_Beam, helperBeam);
+
+                // super !
+                base.Undo();
+
+                // Refreshes the nodes held by the beam once its earlier contents are restored.
+                ModelHelper.SetNodeCoorInput(_Beam.Node1);
+                ModelHelper.SetNodeCoorInput(_Beam.Node2);
+            }
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using System.Runtime.CompilerServices;
+
+namespace Obdanix.MetaPiping.Core
+{
+    /// <summary>
+    /// Swaps the full contents of two nodes, so the same swap serves both directions.
+    /// </summary>
+    public class ModifyNodeCommand : BaseCommand
+    {
+        private Node m_OldNode;
+        private Node m_NewNode;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override void Redo()
+        {
+            ModelHelper.SwapContents<Node>(m_OldNode, m_NewNode);
+
+            // Name bookkeeping and the bend node name only need updating when the swap changed the
+            // name.
+            if (m_NewNode.Name != m_OldNode.Name)
+            {
+                ModelHelper.NodeNameChanged(conceptionModel, m_NewNode.Name, m_OldNode.Name);
+                ModelHelper.ForceBendNode3Name(m_NewNode);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override void Undo()
+        {
+            // Swapping twice restores the original, so Undo simply repeats Redo.
+            Redo();
+        }
+    }
+}

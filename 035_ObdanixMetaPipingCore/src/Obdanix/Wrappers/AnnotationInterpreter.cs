@@ -1,0 +1,6 @@
+namespace Obdanix.Wrappers
+{
+    internal partial class AnnotationInterpreter
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Obdanix.MetaPiping.Core
+{
+    public partial class RCCM1Code : PipingCode
+    {
+    }
+}

@@ -1,0 +1,33 @@
+namespace Obdanix.MetaPiping.Core
+{
+    public partial class RCCM1Code : PipingCode
+    {
+        public RCCM1Code()
+        {
+            
+
+        }
+        
+       
+        private static double[] _ExporterSpecification;
+        private static double[] m_StrategySpecification;
+        private static double[] _ParserSpecification;
+        private static double[] recordSpecification;
+        protected double[,] Dot;
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        protected override void DisposeSIFs()
+        {
+            ExcludeProxy();
+            if (!CloneProxy())
+            {
+                // SIFs is cleared only when CloneProxy returns false; otherwise the stored stress
+                // factors stay set after this call.
+                SIFs = null;
+            }
+            // Z and Dot are always cleared, whatever CloneProxy returned.
+            Z = null;
+            Dot = null;
+        }
+    }
+}

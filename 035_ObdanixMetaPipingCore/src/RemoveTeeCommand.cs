@@ -1,0 +1,28 @@
+namespace Obdanix.MetaPiping.Core
+{
+    public class RemoveTeeCommand : BaseCommand
+    {
+        private Tee m_Tee;
+
+        public override void Redo()
+        {
+            // Removal is by the tee's node key.
+            conceptionModel.Tees.Remove(m_Tee.Node);
+        }
+
+        public override void Undo()
+        {
+            conceptionModel.Tees.Add(m_Tee.Node, m_Tee);
+        }
+
+        internal static bool ManageValue()
+        {
+            return true;
+        }
+
+        internal static bool CancelValue()
+        {
+            return false;
+        }
+    }
+}

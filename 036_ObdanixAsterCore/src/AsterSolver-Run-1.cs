@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Media.Media3D;
+using Obdanix.Aster.Core.Messages;
+using Obdanix.Helper;
+using Obdanix.SDK.AppSettings;
+using Obdanix.MetaPiping.Core;
+
+namespace Obdanix.Aster.Core
+{
+    public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolution, IJointSolution
+    {
+        /// <summary>
+        /// Copies dict1 into dictToSet, then fills defFrom for every element dict1 lacks, unless
+        /// both defaults are null or defFrom is equivalent to defTo.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private Dictionary<T, U> CustomizeFactory<T, U>(List<T> elemList, Dictionary<T, U> dict1, Dictionary<T, U> dictToSet, U defFrom, U defTo) where U : IEquivalent
+        {
+            if (dict1 != null)
+            {
+                if (dictToSet == null)
+                    dictToSet = new Dictionary<T, U>();
+
+                // Add throws if dictToSet already holds a key from dict1; the default pass below
+                // uses the indexer and overwrites instead.
+                foreach (var kv in dict1)
+                    dictToSet.Add(kv.Key, kv.Value);
+            }
+
+            // When dict1 and dictToSet are both null and defaults apply, dictToSet is still null
+            // here and the indexer below throws.
+            if (!(defFrom == null && defTo == null))
+            {
+                // Equivalent defaults mean no element needs an explicit entry, so the element list
+                // is skipped.
+                if (!(defFrom != null && defTo != null && defFrom.IsEquivalent(defTo)))
+                {
+                    foreach (var el in elemList)
+                    {
+                        if (dict1 == null || !dict1.ContainsKey(el))
+                            dictToSet[el] = defFrom;
+                    }
+                }
+            }
+            return dictToSet;
+        }
+
+        /// <summary>
+        /// The support is modelled as a generated centre node at nodeTube2's position, tied rigidly
+        /// to nodeTube1 and linked to nodeTube2 by contacts and a spring.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void CloneFactory(MetaPiping.Core.Node nodeTube1, MetaPiping.Core.Node nodeTube2, MetaPiping.Core.Material material, Vector3D[] vs, double kx, double ky, double kz, double krx, double kry, double krz, bool isConponent)
+        {
+            var nodeCenter = new MetaPiping.Core.Node();
+            nodeCenter.Name = string.Format(AccountCandidateMessage.CancelPrototype(2904), _Consumer++);
+            nodeCenter.IsGenerated = true;
+            nodeCenter.Coor = nodeTube2.Coor;
+            _Invocation.Nodes.Add(nodeCenter);
+
+            var rdRigid = new MetaPiping.Core.Rigid(-1, nodeTube1, nodeCenter, (nodeCenter.Coor - nodeTube1.Coor), material, new Vector3D(0d, 0d, 0d), 1d / 1000d, 0);
+            _Invocation.Elements.Add(rdRigid);
+
+            // A component support flips each contact's direction vector.
+            double x = 1;
+            if (isConponent)
+                x = -1;
+
+            // A negative stiffness means a one-sided contact along vs[0] with stiffness -kx;
+            // zeroing kx keeps that direction out of the spring.
+            if (kx < 0)
+            {
+                var uContact = new MetaPiping.Core.Contact(-1, nodeCenter, nodeTube2, material, vs[2], x * vs[0], 1d / 1000d) { Stiffness = -kx };
+                _Invocation.Elements.Add(uContact);
+                kx = 0;
+            }
+            if (ky < 0)
+            {
+                var vContact = new MetaPiping.Core.Contact(-1, nodeCenter, nodeTube2, material, vs[0], x * vs[1], 1d / 1000d) { Stiffness = -ky };
+                _Invocation.Elements.Add(vContact);
+                ky = 0;
+            }
+            if (kz < 0)
+            {
+                var wContact = new MetaPiping.Core.Contact(-1, nodeCenter, nodeTube2, material, vs[1], x * vs[2], 1d / 1000d) { Stiffness = -kz };
+                _Invocation.Elements.Add(wContact);
+                kz = 0;
+            }
+
+            // The spring is added only if some stiffness stays positive; zero or contact-handled
+            // directions give no spring.
+            if (kx > 0 || ky > 0 || kz > 0 || krx > 0 || kry > 0 || krz > 0)
+            {
+                var qlSpring = new MetaPiping.Core.Spring(-1, nodeCenter, nodeTube2, material, vs[0], vs[2], 0.001) { Kx = kx, Ky = ky, Kz = kz, Krx = krx, Kry = kry, Krz = krz };
+                _Invocation.Elements.Add(qlSpring);
+            }
+        }
+    }
+}

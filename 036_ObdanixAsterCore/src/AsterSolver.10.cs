@@ -1,0 +1,287 @@
+using Obdanix.Aster.Core.Messages;
+using Obdanix.MetaPiping.Core;
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+
+namespace Obdanix.Aster.Core
+{
+    public partial class AsterSolver : IMechanicalSolution
+    {
+        /// <summary>
+        /// Generates Code_Aster command files from input model
+        /// </summary>
+        /// <returns>Zero if successful, -1 if there are issues. Warnings are generated in the list Warnings</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private int DestroyFactory()
+        {
+            // Each static case passing ValidateToken takes one slot. The external-case block takes
+            // one more slot, but only when there are both external cases and links.
+            int fileCaseCount = _Invocation.StaticCases.Count(AdapterAttributeException.k.ValidateToken);
+            if (_Invocation.ExternalCases.Count != 0 && _Invocation.Links.Count != 0)
+            {
+                fileCaseCount++;
+            }
+            // Modal set 0 is the main modal analysis; each named modal set adds one more. Without
+            // modal analysis this is zero and no modal files are planned.
+            int modalSetCount = _Invocation.ModalAnalysis ? 1 + _Invocation.ModalSets.Count : 0;
+            int fileCount = m_Base;
+            int casesPerFile = fileCaseCount;
+            int modalSetsPerFile = modalSetCount;
+            // Spreads the work over m_Base files. With one file, everything goes into it.
+            if (fileCount > 1)
+            {
+                // Without modal sets, static slots are split evenly, rounding up. For example, 10
+                // slots over 4 files gives 10/4 = 2, and 2*4 < 10 raises it to 3 per file.
+                if (modalSetCount == 0)
+                {
+                    casesPerFile = fileCaseCount / fileCount;
+                    if (casesPerFile * fileCount < fileCaseCount)
+                    {
+                        casesPerFile++;
+                    }
+                }
+                else if (modalSetCount < fileCount)
+                {
+                    modalSetsPerFile = 1;
+                    fileCount -= modalSetCount;
+                    casesPerFile = fileCaseCount / fileCount;
+                    if (casesPerFile * fileCount < fileCaseCount)
+                    {
+                        casesPerFile++;
+                    }
+                }
+                else
+                {
+                    casesPerFile = fileCaseCount;
+                    fileCount--;
+                    modalSetsPerFile = modalSetCount / fileCount;
+                    if (modalSetsPerFile * fileCount < modalSetCount)
+                    {
+                        modalSetsPerFile++;
+                    }
+                }
+            }
+
+            int casesInFile = 0;
+            // Files are numbered from 1. Names and trailers use m_Iterator - 1, so the first file
+            // carries index 0.
+            m_Iterator = 1;
+            m_Error = 0;
+            StreamWriter streamWriter = new StreamWriter(process + AccountCandidateMessage.CancelPrototype(724), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
+            CompareFactory(streamWriter);
+
+            foreach (StaticCase staticCase in _Invocation.StaticCases.Where(AdapterAttributeException.k.CountToken))
+            {
+                casesInFile++;
+                // When the current file is full, it is ended with its trailer before the next
+                // numbered file is opened. The case that overflowed becomes the first case of the
+                // new file.
+                if (casesInFile > casesPerFile)
+                {
+                    RunFactory(_Record + AccountCandidateMessage.CancelPrototype(732) + (m_Iterator - 1), streamWriter);
+                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(736));
+                    streamWriter.Close();
+                    casesInFile = 1;
+                    m_Iterator++;
+                    streamWriter = new StreamWriter(String.Format(AccountCandidateMessage.CancelPrototype(740), process, m_Iterator - 1), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
+                    CompareFactory(streamWriter);
+                }
+                NewFactory(staticCase, streamWriter);
+            }
+
+            // This condition must match the one that reserved the extra slot in fileCaseCount.
+            // Otherwise the per-file split would be off by one.
+            if (_Invocation.ExternalCases.Count != 0 && _Invocation.Links.Count != 0)
+            {
+                casesInFile++;
+                if (casesInFile > casesPerFile)
+                {
+                    RunFactory(_Record + AccountCandidateMessage.CancelPrototype(732) + (m_Iterator - 1), streamWriter);
+                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(736));
+                    streamWriter.Close();
+                    casesInFile = 1;
+                    m_Iterator++;
+                    streamWriter = new StreamWriter(String.Format(AccountCandidateMessage.CancelPrototype(740), process, m_Iterator - 1), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
+                    CompareFactory(streamWriter);
+                }
+                ManageFactory(streamWriter);
+            }
+
+            // The static file is closed here only if it holds cases and modal sets will not
+            // continue in it. On the last permitted file with modal analysis, the modal sets keep
+            // writing into the same open file.
+            if (casesInFile > 0 && (m_Iterator < m_Base || !_Invocation.ModalAnalysis))
+            {
+                RunFactory(_Record + AccountCandidateMessage.CancelPrototype(732) + (m_Iterator - 1), streamWriter);
+                streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(736));
+                streamWriter.Close();
+            }
+
+            // Response-spectrum and time-history cases need modal analysis. The static files are
+            // already written when -1 is returned.
+            if (!_Invocation.ModalAnalysis)
+            {
+                if (_Invocation.RPrimCases.Count != 0 || _Invocation.THFCases.Count != 0)
+                {
+                    Warnings.Add(AccountCandidateMessage.CancelPrototype(744));
+                    return -1;
+                }
+                return 0;
+            }
+
+            int setsInFile = 0;
+            // Index 0 takes its settings from the invocation itself, with the empty name. Index n
+            // takes them from ModalSets[n - 1].
+            for (int setIndex = 0; setIndex < modalSetCount; setIndex++)
+            {
+                setsInFile++;
+                double cutOffFrequency;
+                int maxModes;
+                StaticCase refCase;
+                string modalSetName;
+                if (setIndex == 0)
+                {
+                    cutOffFrequency = _Invocation.CutOffFrequency;
+                    maxModes = _Invocation.NbMaxModes;
+                    refCase = _Invocation.ModalRefCase;
+                    modalSetName = "";
+                    // This mirrors the close at line 102. A new file is opened only if that file
+                    // was actually closed. Otherwise set 0 goes into the open file.
+                    if (casesInFile > 0 && m_Iterator < m_Base)
+                    {
+                        m_Iterator++;
+                        streamWriter = new StreamWriter(String.Format(AccountCandidateMessage.CancelPrototype(740), process, m_Iterator - 1), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
+                        // This extra header line is written only when the main modal set opens its
+                        // own file.
+                        if (template < 17.4)
+                        {
+                            streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(748));
+                        }
+                        CompareFactory(streamWriter);
+                    }
+                }
+                else
+                {
+                    var modalSet = _Invocation.ModalSets[setIndex - 1];
+                    cutOffFrequency = modalSet.CutOffFrequency;
+                    maxModes = modalSet.NbMaxModes;
+                    refCase = modalSet.RefCase;
+                    modalSetName = modalSet.Name;
+                    // Only named sets can roll over to a new file. Set 0 always stays in the file
+                    // chosen above.
+                    if (setsInFile > modalSetsPerFile)
+                    {
+                        RunFactory(_Record + AccountCandidateMessage.CancelPrototype(732) + (m_Iterator - 1), streamWriter);
+                        streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(736));
+                        streamWriter.Close();
+                        setsInFile = 1;
+                        m_Iterator++;
+                        streamWriter = new StreamWriter(String.Format(AccountCandidateMessage.CancelPrototype(740), process, m_Iterator - 1), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
+                        CompareFactory(streamWriter);
+                    }
+                }
+
+                ResolveFactory(setIndex, cutOffFrequency, maxModes, refCase, streamWriter);
+
+                foreach (THFCase ti in _Invocation.THFCases)
+                {
+                    // A null modal-set name counts as the empty name, so such cases belong to the
+                    // main modal set.
+                    string MS = ti.ModalSet == null ? "" : ti.ModalSet;
+                    if (MS != modalSetName)
+                    {
+                        continue;
+                    }
+                    // Once m_Error equals _Parser, no more time-history cases are written for this
+                    // set. The warning is added once per modal set that reaches this point.
+                    if (m_Error == _Parser)
+                    {
+                        Warnings.Add(AccountCandidateMessage.CancelPrototype(752));
+                        break;
+                    }
+                    PatchFactory(ti, cutOffFrequency, streamWriter);
+                }
+
+                // This block is written for every modal set whenever any response-spectrum case
+                // exists, even if none belongs to this set.
+                if (_Invocation.RPrimCases.Count != 0)
+                {
+                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(756));
+                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(760));
+                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(764));
+                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(768));
+                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(772));
+                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(776));
+                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(780));
+                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(784));
+                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(788));
+                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(792));
+                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(796));
+                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(800));
+                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(804));
+                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(808));
+                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(812));
+                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(816));
+                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(820));
+                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(824));
+                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(768));
+                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(828));
+                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(776));
+                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(832));
+                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(800));
+                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(836));
+                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(808));
+                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(840));
+                    foreach (RPrimCase rs in _Invocation.RPrimCases)
+                    {
+                        if (rs.ModalSet != modalSetName)
+                        {
+                            continue;
+                        }
+                        AwakeFactory(rs, cutOffFrequency, streamWriter);
+                    }
+                }
+
+                foreach (RSecCase PS in _Invocation.RSecCases)
+                {
+                    // A null name is mapped to the empty name, just as for time-history cases.
+                    string MS = PS.ModalSet == null ? "" : PS.ModalSet;
+                    if (MS != modalSetName)
+                    {
+                        continue;
+                    }
+                    RegisterFactory(PS, streamWriter);
+                }
+
+                // This command closes each modal set and is written once per set, after that set's
+                // dynamic cases.
+                AsterCommand asterCommand2 = new AsterCommand(AccountCandidateMessage.CancelPrototype(844), "", "");
+                asterCommand2.Add_Ffield(AccountCandidateMessage.CancelPrototype(848));
+                asterCommand2.Add_FfieldField(AccountCandidateMessage.CancelPrototype(852), AccountCandidateMessage.CancelPrototype(684));
+                asterCommand2.Add_FfieldFieldSet();
+                asterCommand2.Add_FfieldField(AccountCandidateMessage.CancelPrototype(852), AccountCandidateMessage.CancelPrototype(856));
+                asterCommand2.Add_FfieldFieldSet();
+                asterCommand2.Add_FfieldField(AccountCandidateMessage.CancelPrototype(852), AccountCandidateMessage.CancelPrototype(860));
+                // At least one indexed entry is always written, even when helper is zero or
+                // negative.
+                for (int index = 0; index < Math.Max(helper, 1); index++)
+                {
+                    asterCommand2.Add_FfieldFieldSet();
+                    asterCommand2.Add_FfieldField(AccountCandidateMessage.CancelPrototype(852), String.Format(AccountCandidateMessage.CancelPrototype(864), index));
+                }
+                asterCommand2.Add_FfieldFieldSet();
+                asterCommand2.Add_FfieldField(AccountCandidateMessage.CancelPrototype(852), AccountCandidateMessage.CancelPrototype(868));
+                asterCommand2.Output(streamWriter);
+            }
+
+            // This closes the file that holds the last modal set. Every earlier file was closed
+            // when it rolled over.
+            RunFactory(_Record + AccountCandidateMessage.CancelPrototype(732) + (m_Iterator - 1), streamWriter);
+            streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(736));
+            streamWriter.Close();
+            return 0;
+        }
+    }
+}

@@ -1,0 +1,257 @@
+using System;
+using System.Collections.Generic;
+using System.Net.Sockets;
+using System.Management;
+using System.Runtime.CompilerServices;
+using System.Windows;
+using System.IO;
+using System.Linq;
+
+using Obdanix.MetaPiping.Core;
+using Obdanix.SDK;
+using Obdanix.Helper;
+
+namespace Obdanix.Aster.Core
+{
+    public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolution, IJointSolution
+    {
+        /// <summary>
+        /// Writes the base model section. It emits the header group, one group per active degree of
+        /// freedom on linked nodes, the element command covering those groups, the material
+        /// definition and the final list that names every group. The same header block opens
+        /// ResolveFactory.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ManageFactory
+          (StreamWriter dna)
+        {
+            AsterCommand cmd;
+            List<string> pipeFiles;
+
+            int count;
+            int ctr1;
+            NodeLink lnk = null;
+            int man;
+            int man2;
+            string file;
+
+            // Both setup calls run before any command is written, so their output comes first in
+            // dna. ManageFactory passes a null case, while ResolveFactory passes its StaticCase.
+            ValidateFactory(null, true, dna);
+            CountFactory(null, true, dna);
+
+            cmd = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(1268), Messages.AccountCandidateMessage.CancelPrototype(856), "");
+            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1028), Messages.AccountCandidateMessage.CancelPrototype(1032));
+            cmd.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(1272));
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1276), Messages.AccountCandidateMessage.CancelPrototype(1280));
+            cmd.Add_FfieldField(
+                "", Messages.AccountCandidateMessage.CancelPrototype(1284));
+            cmd.Output(dna);
+
+            // pipeFiles records every group name in creation order. The element command and the
+            // later list command both walk it, so all three stay aligned only if names are added
+            // exactly once, here.
+            pipeFiles = new List<string>();
+            for (count = 0; count < _Invocation.Links.Count; count++)
+            {
+                // Entries that are not NodeLink are skipped, but count still advances over them.
+                // Names therefore keep the link's position in the full list, not its position
+                // among NodeLink entries.
+                lnk = _Invocation.Links[count] as NodeLink;
+                if (lnk == null)
+                    continue;
+
+                // Each linked node contributes up to six degrees of freedom, numbered 0 to 5, and
+                // only those for which IsActiveDof returns true produce a group. A link with no
+                // active degrees of freedom writes nothing here and adds nothing to pipeFiles.
+                for (man = 0; man < lnk.NodeList.Count; man++)
+                {
+                    for (man2 = 0; man2 < 6; man2++)
+                    {
+                        if (!lnk.IsActiveDof(man, man2))
+                            continue;
+
+                        // The group name is built from the link position in _Invocation.Links, the
+                        // node position within the link and the dof index. Link 2, node 1, dof 4
+                        // gives the arguments (2, 1, 4), so each triple yields a distinct name as
+                        // long as the format uses all three.
+                        file = string.Format(Messages.AccountCandidateMessage.CancelPrototype(1288), count, man, man2);
+                        pipeFiles.Add(file);
+
+                        cmd = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(1268), file, "");
+                        cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1028), Messages.AccountCandidateMessage.CancelPrototype(1032));
+                        cmd.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(1292));
+                        cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1276), string.Format(Messages.AccountCandidateMessage.CancelPrototype(1296), lnk.NodeList[man].Index));
+
+                        // Indices 0-2 select a translational direction along lnk.LocalAxes[man2];
+                        // indices 3-5 reuse the same three axes through man2 - 3, so a rotation
+                        // about axis k uses the vector of translation k. LocalAxes therefore needs
+                        // at least three entries.
+                        if (man2 < 3)
+                        {
+                            cmd.Add_FfieldField(
+                                "",
+                              string.Format(Messages.AccountCandidateMessage.CancelPrototype(1300),
+                                lnk.LocalAxes[man2].X,
+                                lnk.LocalAxes[man2].Y,
+                                lnk.LocalAxes[man2].Z));
+                        }
+                        else
+                        {
+                            cmd.Add_FfieldField(
+                                "",
+                                string.Format(Messages.AccountCandidateMessage.CancelPrototype(1304),
+                                lnk.LocalAxes[man2 - 3].X,
+                                lnk.LocalAxes[man2 - 3].Y,
+                                lnk.LocalAxes[man2 - 3].Z));
+                        }
+
+                        cmd.Output(dna);
+                    }
+                }
+            }
+
+            cmd = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(1308), Messages.AccountCandidateMessage.CancelPrototype(604), "");
+            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1028), Messages.AccountCandidateMessage.CancelPrototype(1032));
+            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1036), Messages.AccountCandidateMessage.CancelPrototype(868));
+            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1040), Messages.AccountCandidateMessage.CancelPrototype(860));
+            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1312), Messages.AccountCandidateMessage.CancelPrototype(856));
+            cmd.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(1316));
+            // Each group written above gets its own field set, and its name is used twice: once
+            // wrapped in the same delimiter on both sides, and once bare.
+            foreach (string pipeFile in pipeFiles)
+            {
+                cmd.Add_FfieldFieldSet();
+                cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1320), Messages.AccountCandidateMessage.CancelPrototype(1324) + pipeFile + Messages.AccountCandidateMessage.CancelPrototype(1324));
+                cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1328), pipeFile);
+            }
+            cmd.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(1176));
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1180), Messages.AccountCandidateMessage.CancelPrototype(1172));
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1184), Messages.AccountCandidateMessage.CancelPrototype(1188));
+            cmd.Output(dna);
+
+            cmd = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(1204), Messages.AccountCandidateMessage.CancelPrototype(604), "");
+            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1208), Messages.AccountCandidateMessage.CancelPrototype(604));
+            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1212), Messages.AccountCandidateMessage.CancelPrototype(604));
+            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1216), Messages.AccountCandidateMessage.CancelPrototype(1220));
+            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1224), Messages.AccountCandidateMessage.CancelPrototype(1228));
+            cmd.Output(dna);
+            DefineFactory(Messages.AccountCandidateMessage.CancelPrototype(604), 0, dna);
+
+            cmd = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(844), "", "");
+            cmd.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(848));
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(852), Messages.AccountCandidateMessage.CancelPrototype(604));
+            cmd.Add_FfieldFieldSet();
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(852), Messages.AccountCandidateMessage.CancelPrototype(856));
+            foreach (string pipeFile in pipeFiles)
+            {
+                cmd.Add_FfieldFieldSet();
+                cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(852), pipeFile);
+            }
+            cmd.Add_FfieldFieldSet();
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(852), Messages.AccountCandidateMessage.CancelPrototype(860));
+            // Math.Max(helper, 1) makes sure at least one numbered entry is emitted, even when
+            // helper is zero or negative. With helper = 3 the entries are numbered 0, 1 and 2.
+            for (ctr1 = 0; ctr1 < Math.Max(helper, 1); ctr1++)
+            {
+                cmd.Add_FfieldFieldSet();
+                cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(852), string.Format(Messages.AccountCandidateMessage.CancelPrototype(864), ctr1));
+            }
+            cmd.Add_FfieldFieldSet();
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(852), Messages.AccountCandidateMessage.CancelPrototype(868));
+            cmd.Output(dna);
+        }
+
+        /// <summary>
+        /// Writes the analysis section for one static case. It emits the header group, the material
+        /// or mass command, the load command, the material assignment, the definition and then the
+        /// run. Gravity takes precedence: con is used only when grav is exactly zero.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ResolveFactory
+          (int mod, double grav, int con, StaticCase sta, StreamWriter dna)
+        {
+            AsterCommand cmd;
+            string file;
+
+            ValidateFactory(sta, true, dna);
+            CountFactory(sta, true, dna);
+
+            cmd = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(1268), Messages.AccountCandidateMessage.CancelPrototype(856), "");
+            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1028), Messages.AccountCandidateMessage.CancelPrototype(1032));
+            cmd.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(1272));
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1276), Messages.AccountCandidateMessage.CancelPrototype(1280));
+            cmd.Add_FfieldField(
+                "", Messages.AccountCandidateMessage.CancelPrototype(1284));
+            cmd.Output(dna);
+
+            cmd = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(1332), "", "");
+            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1028), Messages.AccountCandidateMessage.CancelPrototype(1032));
+            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1036), Messages.AccountCandidateMessage.CancelPrototype(868));
+            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1040), Messages.AccountCandidateMessage.CancelPrototype(860));
+            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1048), Messages.AccountCandidateMessage.CancelPrototype(856));
+            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1336), Messages.AccountCandidateMessage.CancelPrototype(1340));
+            cmd.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(1344));
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1160), Messages.AccountCandidateMessage.CancelPrototype(1348));
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1352), Messages.AccountCandidateMessage.CancelPrototype(1356));
+            cmd.Add_FfieldFieldSet();
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1160), Messages.AccountCandidateMessage.CancelPrototype(1360));
+            // The consistent or lumped choice for masses comes from _Invocation.ConsistentMasses,
+            // so the same switch governs every case written.
+            if (_Invocation.ConsistentMasses)
+                cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1352), Messages.AccountCandidateMessage.CancelPrototype(1364));
+            else
+                cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1352), Messages.AccountCandidateMessage.CancelPrototype(1368));
+            cmd.Output(dna);
+
+            cmd = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(1372), Messages.AccountCandidateMessage.CancelPrototype(684), "");
+            cmd.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(1376));
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1184), Messages.AccountCandidateMessage.CancelPrototype(1380));
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1384), Messages.AccountCandidateMessage.CancelPrototype(1388));
+            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1392), Messages.AccountCandidateMessage.CancelPrototype(1396));
+            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1400), Messages.AccountCandidateMessage.CancelPrototype(1404));
+            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1036), Messages.AccountCandidateMessage.CancelPrototype(868));
+            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1040), Messages.AccountCandidateMessage.CancelPrototype(860));
+            // The same grav test is repeated below and must stay in step with this one. A nonzero
+            // value selects the gravity keyword here and the formatted gravity value there. Zero
+            // selects the alternative keyword here and the integer con there.
+            if (grav != 0d)
+                cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1352), Messages.AccountCandidateMessage.CancelPrototype(1412));
+            else
+                cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1352), Messages.AccountCandidateMessage.CancelPrototype(1408));
+            cmd.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(1416));
+            // Only an exact zero counts as no gravity, so a tiny nonzero grav still produces a
+            // gravity load.
+            if (grav != 0d)
+                cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1424), string.Format(Messages.AccountCandidateMessage.CancelPrototype(1428), grav));
+            else
+                cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1420), con.ToString());
+            cmd.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(1432));
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1436), Messages.AccountCandidateMessage.CancelPrototype(1172));
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1440), Messages.AccountCandidateMessage.CancelPrototype(1144));
+            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1444), Messages.AccountCandidateMessage.CancelPrototype(1144));
+            cmd.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(1176));
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1184), Messages.AccountCandidateMessage.CancelPrototype(1448));
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1192), Messages.AccountCandidateMessage.CancelPrototype(972));
+            cmd.Output(dna);
+
+            cmd = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(1204), Messages.AccountCandidateMessage.CancelPrototype(684), "");
+            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1208), Messages.AccountCandidateMessage.CancelPrototype(684));
+            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1212), Messages.AccountCandidateMessage.CancelPrototype(684));
+            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1216), Messages.AccountCandidateMessage.CancelPrototype(1220));
+            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1224), Messages.AccountCandidateMessage.CancelPrototype(1228));
+            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1040), Messages.AccountCandidateMessage.CancelPrototype(860));
+            cmd.Output(dna);
+
+            // DefineFactory receives mod here, while ManageFactory passes 0, which keeps the base
+            // definition separate from the per-case one.
+            DefineFactory(Messages.AccountCandidateMessage.CancelPrototype(684), mod, dna);
+
+            // The output name ends in the negated mod. For example, mod = 2 appends "-2", and mod
+            // = -1 appends "1".
+            file = _Record + Messages.AccountCandidateMessage.CancelPrototype(1264) + (-mod).ToString();
+            // The run is written last, after every command it depends on has already gone to dna.
+            RunFactory(file, dna);
+        }
+    }
+}

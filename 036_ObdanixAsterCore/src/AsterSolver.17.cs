@@ -1,0 +1,662 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Windows.Media.Media3D;
+
+using Obdanix.MetaPiping.Core;
+
+using Obdanix.Aster.Core.Messages;
+
+namespace Obdanix.Aster.Core;
+
+public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolution, IJointSolution
+{
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void CountFactory(StaticCase staticCase, bool modal, StreamWriter writer)
+    {
+        if (AccountCandidateMessage.WritePrototype(140))
+        {
+            return;
+        }
+
+        bool nonLinear = staticCase != null && staticCase.IsNonLinear;
+        if (modal)
+        {
+            nonLinear = false;
+        }
+
+        double duration = !modal && staticCase != null ? ((LoadCase)staticCase).Duration : 0.0;
+
+        StaticCase operatingCase;
+        bool coldModulus;
+        bool dynamic;
+        if (modal)
+        {
+            operatingCase = staticCase;
+            coldModulus = _Invocation.ColdModulus;
+            dynamic = true;
+            IncludeFactory(WeightOption.None, true, true);
+        }
+        else
+        {
+            operatingCase = ((LoadCase)staticCase).RefCase ?? staticCase;
+            coldModulus = staticCase.ColdModulus;
+            dynamic = ((LoadCase)staticCase).IsDynamic;
+            IncludeFactory(staticCase.Weight, dynamic, !staticCase.DisableHangers);
+        }
+
+        AsterCommand command = new AsterCommand(AccountCandidateMessage.CancelPrototype(2672), AccountCandidateMessage.CancelPrototype(860), "");
+        command.AddField(AccountCandidateMessage.CancelPrototype(1028), AccountCandidateMessage.CancelPrototype(1032));
+        command.Add_Ffield(AccountCandidateMessage.CancelPrototype(2676));
+
+        Dictionary<string, List<string>> groups = new Dictionary<string, List<string>>();
+
+        foreach (Element element in _Invocation.Elements)
+        {
+            if (element is Bellow || element is Spring || element is Matrix)
+            {
+                continue;
+            }
+            Beam beam = element as Beam;
+            if (beam != null && beam.IsCable)
+            {
+                continue;
+            }
+            if (element is Contact)
+            {
+                continue;
+            }
+
+            double torsionFactor = 1.0;
+            if (element.Material.Type == MaterialType.Composite)
+            {
+                OperatingCondition condition = operatingCase?.GetOperatingCondition(_Invocation.FindSupElement(element));
+                double temperature = (condition == null | coldModulus) ? _Invocation.GetElementRoomTemperature(element) : condition.Temperature;
+                double young = element.Material.GetProperty(AccountCandidateMessage.CancelPrototype(720), temperature, 0.0);
+                double shear = element.Material.GetProperty(AccountCandidateMessage.CancelPrototype(2680), temperature, 0.0);
+                torsionFactor = 2.0 * shear / young;
+            }
+
+            double area;
+            double shearFactor;
+            double polarInertia;
+
+            Piping piping = element as Piping;
+            if (piping == null)
+            {
+                if (beam != null)
+                {
+                    Section beamSection = (Section)beam.Section;
+                    double ratioX = beamSection.Ax != 0.0 ? beamSection.A / beamSection.Ax : 1.0;
+                    double ratioY = beamSection.Ay != 0.0 ? beamSection.A / beamSection.Ay : 1.0;
+                    InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), beamSection.A, ratioY, ratioX, beamSection.It * torsionFactor, beamSection.Iy, beamSection.Ix), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
+                    continue;
+                }
+
+                Rigid rigid = element as Rigid;
+                if (rigid == null)
+                {
+                    continue;
+                }
+                StopFactory(rigid, out double rigidFirst, out double rigidSecond, out double rigidThird);
+                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2688), rigidFirst, rigidSecond, rigidThird, rigidThird), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
+                continue;
+            }
+
+            double diameter = piping.Section.Diameter;
+            double thickness = piping.Section.Thickness;
+            if (piping.Material.Type == MaterialType.Composite)
+            {
+                diameter -= 2.0 * piping.Section.TopCoatThickness;
+                thickness -= piping.Section.TopCoatThickness + piping.Section.LinerThickness;
+            }
+
+            Reducer reducer = element as Reducer;
+            if (reducer != null)
+            {
+                EnableFactory(diameter, thickness, out area, out shearFactor, out polarInertia);
+                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0, polarInertia / 2.0), string.Format(AccountCandidateMessage.CancelPrototype(2504), element.Index));
+
+                diameter = reducer.Section2.Diameter;
+                thickness = reducer.Section2.Thickness;
+                if (reducer.Material.Type == MaterialType.Composite)
+                {
+                    diameter -= 2.0 * reducer.Section2.TopCoatThickness;
+                    thickness -= reducer.Section2.TopCoatThickness + reducer.Section2.LinerThickness;
+                }
+                EnableFactory(diameter, thickness, out area, out shearFactor, out polarInertia);
+                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0, polarInertia / 2.0), string.Format(AccountCandidateMessage.CancelPrototype(2508), element.Index));
+                continue;
+            }
+
+            Bend bend = element as Bend;
+            if (bend != null)
+            {
+                if (bend.Miter || (piping.Material.Type == MaterialType.Composite && piping.Section.SpecialThickness == 0.0))
+                {
+                    EnableFactory(diameter, thickness, out area, out shearFactor, out polarInertia);
+                }
+                else if (piping.Material.Type == MaterialType.Composite)
+                {
+                    EnableFactory(piping.Section.InsideDiameter + 2.0 * (piping.Section.LinerThickness + piping.Section.SpecialThickness), piping.Section.SpecialThickness, out area, out shearFactor, out polarInertia);
+                }
+                else if (piping.Section.BendThickness == piping.Section.Thickness)
+                {
+                    EnableFactory(diameter, thickness, out area, out shearFactor, out polarInertia);
+                }
+                else
+                {
+                    EnableFactory(piping.Section.InsideDiameter + 2.0 * piping.Section.BendThickness, piping.Section.BendThickness, out area, out shearFactor, out polarInertia);
+                }
+
+                double factorY = 0.0;
+                double factorZ = 0.0;
+                OperatingCondition bendCondition = operatingCase?.GetOperatingCondition(_Invocation.FindSupElement(element));
+                PipingCode code = piping.PipingCode ?? (PipingCode)_Invocation.CalculationCode;
+                code.GetBendFIFs(bend, bendCondition, ref factorY, ref factorZ);
+                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0 / factorY, polarInertia / 2.0 / factorZ), string.Format(AccountCandidateMessage.CancelPrototype(2500), element.Index));
+                continue;
+            }
+
+            if (element is Pipe)
+            {
+                EnableFactory(diameter, thickness, out area, out shearFactor, out polarInertia);
+                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0, polarInertia / 2.0), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
+                continue;
+            }
+
+            Branch branch = element as Branch;
+            if (branch == null)
+            {
+                EnableFactory(piping.OutsideDiameter, piping.Thickness, out area, out shearFactor, out polarInertia);
+                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0, polarInertia / 2.0), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
+                continue;
+            }
+
+            if ((piping.PipingCode ?? (PipingCode)_Invocation.CalculationCode).TeeModeling != TeeModeling.Pipe)
+            {
+                StopFactory(branch, out double branchFirst, out double branchSecond, out double branchThird);
+                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2688), branchFirst, branchSecond, branchThird, branchThird), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
+            }
+            else
+            {
+                EnableFactory(diameter, thickness, out area, out shearFactor, out polarInertia);
+                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0, polarInertia / 2.0), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
+            }
+        }
+
+        foreach (KeyValuePair<string, List<string>> group in groups)
+        {
+            command.Add_FfieldFieldSet();
+            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), "");
+            foreach (string value in group.Value)
+            {
+                command.Add_FfieldFieldValue(value);
+            }
+            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2692), AccountCandidateMessage.CancelPrototype(2696));
+            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(860), AccountCandidateMessage.CancelPrototype(2700));
+            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), group.Key);
+        }
+
+        if (_Annotation > 0)
+        {
+            command.Add_Ffield(AccountCandidateMessage.CancelPrototype(2704));
+            groups.Clear();
+            foreach (Element element in _Invocation.Elements)
+            {
+                Beam cable = element as Beam;
+                if (cable == null || !cable.IsCable)
+                {
+                    continue;
+                }
+                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2708), ((Section)cable.Section).A), string.Format(AccountCandidateMessage.CancelPrototype(2512), cable.Index));
+            }
+
+            foreach (KeyValuePair<string, List<string>> group in groups)
+            {
+                command.Add_FfieldFieldSet();
+                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), "");
+                foreach (string value in group.Value)
+                {
+                    command.Add_FfieldFieldValue(value);
+                }
+                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2692), AccountCandidateMessage.CancelPrototype(2696));
+                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(860), AccountCandidateMessage.CancelPrototype(2712));
+                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), AccountCandidateMessage.CancelPrototype(252) + group.Key + AccountCandidateMessage.CancelPrototype(276));
+            }
+        }
+
+        command.Add_Ffield(AccountCandidateMessage.CancelPrototype(2716));
+
+        if (request != 0)
+        {
+            groups.Clear();
+            foreach (Restraint restraint in _Invocation.Restraints)
+            {
+                NonLinearRestraint nonLinearRestraint = restraint as NonLinearRestraint;
+                if (nonLinearRestraint == null)
+                {
+                    continue;
+                }
+                if (nonLinearRestraint.K1m != 0.0)
+                {
+                    double minusStiffness = (nonLinear && nonLinearRestraint.Gapm == 0.0) ? nonLinearRestraint.K1m : 0.0;
+                    InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2720), minusStiffness), string.Format(AccountCandidateMessage.CancelPrototype(2540), restraint.Index));
+                }
+                if (nonLinearRestraint.K1p != 0.0)
+                {
+                    double plusStiffness = (nonLinear && nonLinearRestraint.Gapp == 0.0) ? nonLinearRestraint.K1p : 0.0;
+                    InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2720), plusStiffness), string.Format(AccountCandidateMessage.CancelPrototype(2548), restraint.Index));
+                }
+            }
+
+            foreach (SoilSpring soil in m_Serializer)
+            {
+                if (soil.Ku == soil.Kd && soil.Gu == soil.Gd)
+                {
+                    continue;
+                }
+                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2720), nonLinear ? 2.0 * soil.Kd : 0.0), string.Format(AccountCandidateMessage.CancelPrototype(2556), soil.Node.Index));
+                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2720), nonLinear ? 2.0 * soil.Ku : 0.0), string.Format(AccountCandidateMessage.CancelPrototype(2560), soil.Node.Index));
+            }
+
+            foreach (KeyValuePair<string, List<string>> group in groups)
+            {
+                command.Add_FfieldFieldSet();
+                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), "");
+                foreach (string value in group.Value)
+                {
+                    command.Add_FfieldFieldValue(value);
+                }
+                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(860), AccountCandidateMessage.CancelPrototype(2724));
+                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), AccountCandidateMessage.CancelPrototype(252) + group.Key + AccountCandidateMessage.CancelPrototype(276));
+                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2728), AccountCandidateMessage.CancelPrototype(2732));
+            }
+        }
+
+        groups.Clear();
+        foreach (Restraint restraint in _Invocation.Restraints)
+        {
+            NonLinearRestraint nonLinearRestraint = restraint as NonLinearRestraint;
+            if (nonLinearRestraint == null)
+            {
+                InsertFactory(groups, _Field[restraint.Index], string.Format(AccountCandidateMessage.CancelPrototype(2740), restraint.Index));
+                continue;
+            }
+            if (nonLinearRestraint.K1m != 0.0 && nonLinearRestraint.K2m != nonLinearRestraint.K1m && nonLinearRestraint.FLm != 0.0)
+            {
+                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2736), 2.0 * nonLinearRestraint.K1m), string.Format(AccountCandidateMessage.CancelPrototype(2544), restraint.Index));
+            }
+            if (nonLinearRestraint.K1p != 0.0 && nonLinearRestraint.K2p != nonLinearRestraint.K1p && nonLinearRestraint.FLp != 0.0)
+            {
+                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2736), 2.0 * nonLinearRestraint.K1p), string.Format(AccountCandidateMessage.CancelPrototype(2552), restraint.Index));
+            }
+            double axialStiffness = nonLinear ? 0.0 : ((AxialRestraint)nonLinearRestraint).Stiffness;
+            InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2492), axialStiffness), string.Format(AccountCandidateMessage.CancelPrototype(2740), restraint.Index));
+        }
+
+        foreach (KeyValuePair<string, List<string>> group in groups)
+        {
+            command.Add_FfieldFieldSet();
+            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), "");
+            foreach (string value in group.Value)
+            {
+                command.Add_FfieldFieldValue(value);
+            }
+            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(860), AccountCandidateMessage.CancelPrototype(2744));
+            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), AccountCandidateMessage.CancelPrototype(252) + group.Key + AccountCandidateMessage.CancelPrototype(276));
+            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2728), AccountCandidateMessage.CancelPrototype(2732));
+        }
+
+        foreach (Spring spring in _Invocation.Elements.Where(element => element is Spring))
+        {
+            bool isStatic = !spring.IsDynamic | dynamic;
+            Vector3D springLength = spring.DL;
+            if (springLength.Length != 0.0 & isStatic)
+            {
+                continue;
+            }
+
+            if (_Definition.TryGetValue(spring, out var rotations))
+            {
+                OperatingCondition condition = operatingCase != null ? operatingCase.GetOperatingCondition(_Invocation.FindSupElement(spring)) : null;
+                double factor = SortFactory(spring, condition, coldModulus, duration);
+                if (!double.IsInfinity(rotations.Item1))
+                {
+                    spring.Krx = factor * rotations.Item1;
+                }
+                if (!double.IsInfinity(rotations.Item2))
+                {
+                    spring.Kry = factor * rotations.Item2;
+                }
+                if (!double.IsInfinity(rotations.Item3))
+                {
+                    spring.Krz = factor * rotations.Item3;
+                }
+            }
+
+            command.Add_FfieldFieldSet();
+            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), string.Format(AccountCandidateMessage.CancelPrototype(2512), spring.Index));
+            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(860), AccountCandidateMessage.CancelPrototype(2744));
+            if (isStatic)
+            {
+                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), string.Format(AccountCandidateMessage.CancelPrototype(2752), spring.Kz, spring.Ky, spring.Kx, spring.Krz, spring.Kry, spring.Krx));
+            }
+            else
+            {
+                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), AccountCandidateMessage.CancelPrototype(2748));
+            }
+            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2728), AccountCandidateMessage.CancelPrototype(2732));
+        }
+
+        foreach (Element element in _Invocation.Elements.Where(item => item is Bellow || item is Matrix || item is Spring))
+        {
+            Spring spring = element as Spring;
+            if (spring != null)
+            {
+                Vector3D springLength = spring.DL;
+                if (springLength.Length == 0.0)
+                {
+                    continue;
+                }
+                if (spring.IsDynamic && !dynamic)
+                {
+                    continue;
+                }
+            }
+
+            command.Add_FfieldFieldSet();
+            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
+
+            OperatingCondition condition = (coldModulus || operatingCase == null) ? null : operatingCase.GetOperatingCondition(element);
+            SquareMatrix stiffness = element.GetGlobalStiffnessMatrix(condition, duration, (PipingCode)null);
+            Vector3D direction = element.Node2.Coor - element.Node1.Coor;
+            SquareMatrix transfer = SquareMatrix.TransferMatrix(direction.X, direction.Y, direction.Z);
+            SquareMatrix offDiagonal = transfer.Transpose() * stiffness;
+            SquareMatrix firstBlock = offDiagonal * transfer;
+
+            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(860), AccountCandidateMessage.CancelPrototype(2756));
+            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), "");
+            for (int column = 0; column < 12; column++)
+            {
+                for (int row = 0; row <= column; row++)
+                {
+                    double value;
+                    if (column < 6)
+                    {
+                        value = firstBlock[row, column];
+                    }
+                    else if (row < 6)
+                    {
+                        value = -offDiagonal[row, column - 6];
+                    }
+                    else
+                    {
+                        value = stiffness[row - 6, column - 6];
+                    }
+                    command.Add_FfieldFieldValue(value.ToString());
+                }
+            }
+            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2728), AccountCandidateMessage.CancelPrototype(2760));
+        }
+
+        if (m_Pool != 0)
+        {
+            groups.Clear();
+            foreach (Contact contact in _Invocation.Elements.Where(element => element is Contact))
+            {
+                double contactStiffness = contact.Gap == 0.0 ? contact.Stiffness : 0.0;
+                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2720), contactStiffness), string.Format(AccountCandidateMessage.CancelPrototype(2512), contact.Index));
+            }
+
+            foreach (KeyValuePair<string, List<string>> group in groups)
+            {
+                command.Add_FfieldFieldSet();
+                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), "");
+                foreach (string value in group.Value)
+                {
+                    command.Add_FfieldFieldValue(value);
+                }
+                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(860), AccountCandidateMessage.CancelPrototype(2724));
+                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), AccountCandidateMessage.CancelPrototype(252) + group.Key + AccountCandidateMessage.CancelPrototype(276));
+                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2728), AccountCandidateMessage.CancelPrototype(2732));
+            }
+        }
+
+        if (m_Utils.Count > 0)
+        {
+            if (modal || staticCase.Weight != WeightOption.None || staticCase.StaticAccelerations != null)
+            {
+                foreach (Node node in param.Keys.ToList())
+                {
+                    param[node] = 0.0;
+                }
+
+                foreach (Bellow bellow in _Invocation.Elements.Where(element => element is Bellow))
+                {
+                    double fillRatio = CreateFactory(bellow, staticCase, 0);
+                    Vector3D bellowLength = bellow.DL;
+                    double halfMass = bellowLength.Length * Math.PI * bellow.ContentDiameter * bellow.ContentDiameter * fillRatio * 999.552 / 8.0;
+                    param[bellow.Node1] = param[bellow.Node1] + halfMass;
+                    param[bellow.Node2] = param[bellow.Node2] + halfMass;
+                }
+            }
+
+            if (modal)
+            {
+                foreach (KeyValuePair<Node, double> entry in m_Utils)
+                {
+                    command.Add_FfieldFieldSet();
+                    double mass = entry.Value;
+                    if (param.TryGetValue(entry.Key, out double contentMass))
+                    {
+                        mass += contentMass;
+                    }
+                    command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), string.Format(AccountCandidateMessage.CancelPrototype(1296), entry.Key.Index));
+                    command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(860), AccountCandidateMessage.CancelPrototype(2764));
+                    command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), string.Format(AccountCandidateMessage.CancelPrototype(2768), mass, mass, mass));
+                }
+            }
+            else
+            {
+                command.Add_FfieldFieldSet();
+                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), AccountCandidateMessage.CancelPrototype(2476));
+                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(860), AccountCandidateMessage.CancelPrototype(2764));
+                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), AccountCandidateMessage.CancelPrototype(2748));
+            }
+        }
+
+        if (m_Serializer.Count > 0)
+        {
+            groups.Clear();
+            foreach (SoilSpring soil in m_Serializer)
+            {
+                double frictionStiffness = soil.Ff == -1.0 ? 1e+09 : soil.Ff / (soil.Gf == 0.0 ? 0.0004 : soil.Gf);
+                double lateralStiffness = soil.Kh == -1.0 ? 1e+09 : soil.Kh;
+                if (soil.Ku == soil.Kd && soil.Gu == soil.Gd)
+                {
+                    double verticalStiffness = soil.Kd == -1.0 ? 1e+09 : soil.Kd;
+                    InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2772), frictionStiffness, lateralStiffness, verticalStiffness), string.Format(AccountCandidateMessage.CancelPrototype(1296), soil.Node.Index));
+                    continue;
+                }
+                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2772), frictionStiffness, lateralStiffness, nonLinear ? 0.0 : Math.Max(soil.Kd, soil.Ku)), string.Format(AccountCandidateMessage.CancelPrototype(1296), soil.Node.Index));
+                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2776), 2.0 * soil.Kd), string.Format(AccountCandidateMessage.CancelPrototype(2564), soil.Node.Index));
+                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2776), 2.0 * soil.Ku), string.Format(AccountCandidateMessage.CancelPrototype(2568), soil.Node.Index));
+            }
+
+            foreach (KeyValuePair<string, List<string>> group in groups)
+            {
+                command.Add_FfieldFieldSet();
+                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), "");
+                foreach (string value in group.Value)
+                {
+                    command.Add_FfieldFieldValue(value);
+                }
+                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(860), AccountCandidateMessage.CancelPrototype(2780));
+                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), AccountCandidateMessage.CancelPrototype(252) + group.Key + AccountCandidateMessage.CancelPrototype(276));
+                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2728), AccountCandidateMessage.CancelPrototype(2732));
+            }
+        }
+
+        command.Add_Ffield(AccountCandidateMessage.CancelPrototype(2784));
+
+        groups.Clear();
+        foreach (Restraint restraint in _Invocation.Restraints)
+        {
+            InsertFactory(groups, customer[restraint.Index], string.Format(AccountCandidateMessage.CancelPrototype(2740), restraint.Index));
+            NonLinearRestraint nonLinearRestraint = restraint as NonLinearRestraint;
+            if (nonLinearRestraint == null)
+            {
+                continue;
+            }
+            if (nonLinearRestraint.K1m != 0.0)
+            {
+                if (nonLinearRestraint.Gapm == 0.0)
+                {
+                    InsertFactory(groups, customer[restraint.Index], string.Format(AccountCandidateMessage.CancelPrototype(2540), restraint.Index));
+                }
+                if (nonLinearRestraint.K2m != nonLinearRestraint.K1m && nonLinearRestraint.FLm != 0.0)
+                {
+                    InsertFactory(groups, customer[restraint.Index], string.Format(AccountCandidateMessage.CancelPrototype(2544), restraint.Index));
+                }
+            }
+            if (nonLinearRestraint.K1p != 0.0)
+            {
+                if (nonLinearRestraint.Gapp == 0.0)
+                {
+                    InsertFactory(groups, customer[restraint.Index], string.Format(AccountCandidateMessage.CancelPrototype(2548), restraint.Index));
+                }
+                if (nonLinearRestraint.K2p != nonLinearRestraint.K1p && nonLinearRestraint.FLp != 0.0)
+                {
+                    InsertFactory(groups, customer[restraint.Index], string.Format(AccountCandidateMessage.CancelPrototype(2552), restraint.Index));
+                }
+            }
+            if (nonLinearRestraint.Gapm == 0.0 && nonLinearRestraint.Gapp == 0.0)
+            {
+                continue;
+            }
+
+            int position = -1;
+            for (int commaCount = 0; commaCount < 3; commaCount++)
+            {
+                position = customer[restraint.Index].IndexOf(',', position + 1);
+            }
+            string orientation = AccountCandidateMessage.CancelPrototype(252) + customer[restraint.Index].Substring(position + 2) + AccountCandidateMessage.CancelPrototype(276);
+
+            command.Add_FfieldFieldSet();
+            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), "");
+            if (nonLinearRestraint.Gapm != 0.0)
+            {
+                command.Add_FfieldFieldValue(string.Format(AccountCandidateMessage.CancelPrototype(2540), restraint.Index));
+            }
+            if (nonLinearRestraint.Gapp != 0.0)
+            {
+                command.Add_FfieldFieldValue(string.Format(AccountCandidateMessage.CancelPrototype(2548), restraint.Index));
+            }
+            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(860), AccountCandidateMessage.CancelPrototype(2788));
+            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), orientation);
+        }
+
+        if (m_Serializer.Count > 0)
+        {
+            Vector3D vertical = new Vector3D(0.0, 0.0, 0.0);
+            if (!_Invocation.ZVertical)
+            {
+                vertical.Y = 1.0;
+            }
+            else
+            {
+                vertical.Z = 1.0;
+            }
+
+            groups.Clear();
+            foreach (SoilSpring soil in m_Serializer)
+            {
+                Vector3D axis = soil.Axis;
+                Vector3D normal = Vector3D.CrossProduct(vertical, axis);
+                if (normal.Length != 0.0)
+                {
+                    normal.Normalize();
+                }
+                else
+                {
+                    normal = new Vector3D(1.0, 0.0, 0.0);
+                }
+                Vector3D binormal = Vector3D.CrossProduct(axis, normal);
+
+                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2752), axis.X, axis.Y, axis.Z, normal.X, normal.Y, normal.Z), string.Format(AccountCandidateMessage.CancelPrototype(1296), soil.Node.Index));
+                if (soil.Ku == soil.Kd && soil.Gu == soil.Gd)
+                {
+                    continue;
+                }
+                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2752), binormal.X, binormal.Y, binormal.Z, axis.X, axis.Y, axis.Z), string.Format(AccountCandidateMessage.CancelPrototype(2556), soil.Node.Index));
+                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2752), binormal.X, binormal.Y, binormal.Z, axis.X, axis.Y, axis.Z), string.Format(AccountCandidateMessage.CancelPrototype(2560), soil.Node.Index));
+                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2752), binormal.X, binormal.Y, binormal.Z, axis.X, axis.Y, axis.Z), string.Format(AccountCandidateMessage.CancelPrototype(2564), soil.Node.Index));
+                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2752), binormal.X, binormal.Y, binormal.Z, axis.X, axis.Y, axis.Z), string.Format(AccountCandidateMessage.CancelPrototype(2568), soil.Node.Index));
+            }
+        }
+
+        foreach (KeyValuePair<string, List<string>> group in groups)
+        {
+            command.Add_FfieldFieldSet();
+            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), "");
+            foreach (string value in group.Value)
+            {
+                command.Add_FfieldFieldValue(value);
+            }
+            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(860), AccountCandidateMessage.CancelPrototype(2792));
+            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), AccountCandidateMessage.CancelPrototype(252) + group.Key + AccountCandidateMessage.CancelPrototype(276));
+        }
+
+        groups.Clear();
+        Vector3D axisX = default(Vector3D);
+        Vector3D axisY = default(Vector3D);
+        Vector3D axisZ = default(Vector3D);
+        foreach (Element element in _Invocation.Elements)
+        {
+            element.GetLocalAxes(0, ref axisX, ref axisY, ref axisZ);
+            if (element is Matrix)
+            {
+                Vector3D direction = element.DL;
+                Vector3D matrixLength = element.DL;
+                if (axisZ != direction / matrixLength.Length)
+                {
+                    continue;
+                }
+            }
+
+            if (element is Spring || element is Contact)
+            {
+                Vector3D elementLength = element.DL;
+                if (elementLength.Length == 0.0)
+                {
+                    command.Add_FfieldFieldSet();
+                    command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
+                    command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(860), AccountCandidateMessage.CancelPrototype(2792));
+                    command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), string.Format(AccountCandidateMessage.CancelPrototype(2752), axisZ.X, axisZ.Y, axisZ.Z, axisY.X, axisY.Y, axisY.Z));
+                    continue;
+                }
+            }
+
+            string localOrientation = string.Format(AccountCandidateMessage.CancelPrototype(2796), axisY.X, axisY.Y, axisY.Z);
+            SetFactory(groups, localOrientation, element);
+        }
+
+        foreach (KeyValuePair<string, List<string>> group in groups)
+        {
+            command.Add_FfieldFieldSet();
+            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), "");
+            foreach (string value in group.Value)
+            {
+                command.Add_FfieldFieldValue(value);
+            }
+            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(860), AccountCandidateMessage.CancelPrototype(2788));
+            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), AccountCandidateMessage.CancelPrototype(252) + group.Key + AccountCandidateMessage.CancelPrototype(276));
+        }
+
+        command.Output(writer);
+    }
+}

@@ -1,0 +1,425 @@
+using Obdanix.MetaPiping.Core;
+using Obdanix.SDK;
+using Obdanix.SDK.Base;
+using Obdanix.SDK.Helpers;
+using SolverControl;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Runtime.Remoting.Messaging;
+using System.Text;
+using System.Windows;
+
+namespace Obdanix.Aster.Core
+    {
+    public partial class AsterSolver : IMechanicalSolution, IAnchorSolution,IJointSolution,IDisposable
+        {
+        /// <summary>
+        /// Runs the whole analysis: loads external case solutions, solves the current study, reruns
+        /// each linked remote study, then restores this study's state and opens its results.
+        /// Returns 0 on success and -1 on any failure.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public int Run()
+            {
+            int retValue = 0;
+            IMechanicalSolution mechSolution = null;
+            try
+                {
+                #region find external case solutions
+                // External cases are resolved only when there are both external cases and links.
+                // Otherwise schema keeps its previous value.
+                if (_Invocation.ExternalCases.Count > 0 && _Invocation.Links.Count > 0)
+                    {
+
+                    foreach (var link in _Invocation.Links)
+                        {
+                        var nodeLink = link as NodeLink;
+                        if (nodeLink == null) continue;
+                        // The first node link whose structure cannot be loaded stops the run
+                        // before any solver files are touched.
+                        if (!RemoveFactory(nodeLink, null))
+                            {
+                            ViewFactory("Error", "Unable to load structure information. This study cannot be analyzed.");
+                            retValue = -1;
+                            return retValue;
+                            }
+                        }
+
+                    schema = new Dictionary<int, IMechanicalSolution>();
+
+                    foreach (var link in _Invocation.ExternalCases)
+                        {
+                        // Several external cases can share a study. Each study solution is loaded
+                        // once and reused by StudyID.
+                        if (schema.ContainsKey(link.StudyID))continue;
+                        mechSolution = ModelHelper.getLinkedSolutionByStudyID(link.StudyID);
+                        if (mechSolution == null)
+                            {
+                            Warnings.Add($"Error importing analysis for Load Case {link.Number}.");
+                            ViewFactory("Error", "Linked study could not be loaded properly.There may be something missing or cannot be read.");
+                            retValue = -1;
+                            return retValue;
+                            }
+
+                        schema[link.StudyID] = mechSolution;
+                        }
+                    }
+                #endregion
+
+                // The caller's IgnoreWarnings setting is saved here. While remote studies exist,
+                // prompts are suppressed, and the setting is restored only after the remote loop.
+                // An early -1 return leaves it set to true.
+                var toWarn = IgnoreWarnings;
+                if(ModelHelper.distantStructures.datas.Count > 0)
+                    IgnoreWarnings = true;
+
+                // With no _System, every element is analyzed (0 to Count-1). Otherwise the range
+                // ends just before _System[0]. For example, _System[0] = 40 gives elements 0 to
+                // 39.
+                int start = _System == null? _Invocation.Elements.Count : _System[0];
+                if (ListToken(0, start -1) != 0)
+                    { retValue = -1; return retValue; }
+
+                if (ModelHelper.distantStructures.datas.Count > 0)
+                    {
+                    // A second solver opens this study's fresh ".data" results and serves as the
+                    // only linked solution while the remote studies are solved, so they read the
+                    // current results.
+                    AsterSolver solver = new AsterSolver(this);
+                    solver.OpenResults(Path.ChangeExtension(_Proxy, ".data"));
+                    schema = new Dictionary<int, IMechanicalSolution>();
+                    schema[ModelHelper.currentStudy.Id] = solver;
+
+                    _Tokenizer.Clear();
+
+                    // These four fields are overwritten for every remote study. They are saved
+                    // here so the current study can be restored after the loop.
+                    var x = _Proxy;
+                    var y = process;
+                    var z = _Record;
+                    var  m = _Invocation;
+
+                    // The current study's warnings are kept under a banner, and each remote
+                    // study's warnings are appended under its own header. Warnings is swapped to a
+                    // fresh list so each remote run collects only its own messages.
+                    var currentWarnings = Warnings;
+                    currentWarnings.Insert(0, new string('*',80));
+                    currentWarnings.Insert(1, "Some studies could not be analyzed.\nRef: The results for the other cases may not be reliable due to this limitation.");
+                    currentWarnings.Insert(2, new string('*',80));
+                    Warnings = new List<string>();
+
+                    for (int i = 0; i < ModelHelper.distantStructures.datas.Count; i++)
+                        {
+                        var study = ModelHelper.distantStructures.datas[i].study;
+
+                        process = study.StudyDirectory;
+                        _Record = CallFactory(process);
+                        // Remote results are written beside the remote study as "<StudyName>_RV",
+                        // so its own result files are not overwritten.
+                        _Proxy = process + @"\" + study.StudyName + @"_RV";
+                        // The remote model is taken from value by the same index as
+                        // distantStructures.datas, so both lists must stay in the same order.
+                        _Invocation = this.value[i];
+                        // Node and element indices and the restrained-node list are rebuilt after
+                        // each model swap, before ListToken uses them.
+                        _Invocation.ReindexNodesAndElements();
+                        _Invocation.CreateRestrainedNodeList();
+
+                        // -1 as the end index is passed for remote studies in place of an element
+                        // range.
+                        if (ListToken(0, -1) != 0)
+                            { retValue = -1; return retValue; }
+
+                        currentWarnings.Add("");
+                        currentWarnings.Add(new string('*',80));
+                        currentWarnings.Add($"Study : {study.StudyName}");
+                        currentWarnings.Add(new string('*', 80));
+                        currentWarnings.AddRange(Warnings);
+                        Warnings.Clear();
+                        }
+                    // The merged list becomes the warning set that the finally block writes to the
+                    // current study's ".wrn".
+                    Warnings = currentWarnings;
+                    IgnoreWarnings = toWarn;
+                    if (!IgnoreWarnings)ViewFactory("External studies", "Completed");
+                    // The temporary solver's results are closed and schema is cleared before the
+                    // current study is restored and reopened.
+                    solver.Dispose();
+                    schema = null;
+
+                    _Proxy = x;
+                    process = y;
+                    _Record = z;
+                    _Invocation = m;
+                    // The indices are rebuilt again because the restored model is the one that
+                    // OpenResults and the getters expose.
+                    _Invocation.ReindexNodesAndElements();
+                    _Invocation.CreateRestrainedNodeList();
+
+                    }
+                OpenResults();
+                retValue = 0;
+                }
+            finally
+                {
+                // This runs on every exit path, including the early -1 returns, so a warning file
+                // is always written for whatever _Proxy points at when the method leaves.
+                File.WriteAllLines(Path.ChangeExtension(_Proxy, ".wrn"), Warnings, Encoding.GetEncoding("iso-8859-1"));
+                VisitFactory();
+                }
+            return retValue;
+            }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private int ListToken(int startIndex, int endIndex)
+            {
+            string export = null;
+            int value = -1; 
+
+            #region delete extra files
+            // Old outputs are removed first so that files left from an earlier run are not read as
+            // new results. export holds the path that failed, for the message.
+            try
+                {
+                export = Path.ChangeExtension(_Proxy, ".wrn");
+                if (File.Exists(export)) File.Delete(export);
+
+                export = Path.ChangeExtension(_Proxy, ".debugS");
+                if (File.Exists(export)) File.Delete(export);
+
+                export = Path.ChangeExtension(_Proxy, ".ety");
+                if (File.Exists(export)) File.Delete(export);
+
+                export = Path.ChangeExtension(_Proxy, ".resu");
+                if (File.Exists(export)) File.Delete(export);
+
+                export = Path.ChangeExtension(_Proxy, ".med");
+                if (File.Exists(export)) File.Delete(export);
+
+                export = Path.ChangeExtension(_Proxy, ".rmed");
+                if (File.Exists(export)) File.Delete(export);
+
+                export = Path.ChangeExtension(_Proxy, ".noder");
+                if (File.Exists(export)) File.Delete(export);
+
+                export = Path.ChangeExtension(_Proxy, ".err");
+                if (File.Exists(export)) File.Delete(export);
+                }
+            catch (Exception)
+                { MessageBox.Show("Error occured while recalculating!." + export + "cannot be deleted. Check if you have a write access and if you have the required permissions, or some external process (Code_Aster) is not using this file."); return -1; }
+            #endregion
+
+            // Mass modelling values 0 and 7 go through the macro model export, and this is noted
+            // in the warnings.
+            if (_Invocation.MassModeling == 0 || _Invocation.MassModeling == 7)
+                Warnings.Add("Exporting code_aster macro model");
+            LoginFactory();
+            ConnectToken();
+
+            if (DestroyFactory() != 0)
+                {
+                MessageBox.Show("The solver could not be started.");
+                }
+            else
+                {
+                value = AddFactory();
+                if (value == 0)
+                    {
+                    VerifyFactory(startIndex, endIndex);
+                    UpdateToken(m_Dic);
+                    // The ".logp2" file is the proof that the job actually ran. Without it the run
+                    // is reported as failed even though AddFactory returned 0.
+                    export = Path.ChangeExtension(_Proxy, ".logp2");
+                    if (!File.Exists(export))
+                        {
+                        MessageBox.Show("The solver cannot run the analysis " +
+                                    "for the given job or this job was cancelled." +
+                                    " In order to try to run the analysis with different job name," +
+                    " please open the confiuguration form from Analysis menu" +
+                    " and change the job name. " + "Or You have created the molel using Obdanix from the DSEF file and it is not yet saved as " + export + ".");
+                        return -1;
+                        }
+                    // The log's attributes are reset to Normal so later runs can delete or
+                    // overwrite it.
+                    File.SetAttributes(export, FileAttributes.Normal);
+                    }
+                else if (value == -1)
+                    {
+                    MessageBox.Show("The analysis was cancelled or did not complete.");
+                    }
+                }
+
+            // Warnings are written after each job, so every remote study's directory also gets its
+            // own ".wrn".
+            File.WriteAllLines(Path.ChangeExtension(_Proxy, ".wrn"), Warnings, Encoding.GetEncoding("iso-8859-1"));
+            return value;
+            }
+        #region implementation
+        internal static bool RegisterConnection()
+            {
+            return true;
+            }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public Model GetDesignModel()
+            {
+            return _Ref;
+            }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public Model GetAnalysisModel()
+            {
+            return _Invocation;
+            }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public List<LoadCase> GetLoadCases()
+            {
+            return m_Observer;
+            }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public List<double> GetFrequencies()
+            {
+           return  importer;
+            }
+        #endregion
+        #region cleanup
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void Dispose()
+            {
+          
+            CloseResults();
+            }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        ~AsterSolver()
+            {
+            CloseResults();
+            }
+        internal static bool RateConnection()
+            {
+            return false;
+            }
+        #endregion
+
+        [Serializable]
+        private sealed partial class AdapterAttributeException
+        {
+            public AdapterAttributeException()
+            { }
+
+			internal bool RegisterToken(LoadCase c)
+			{
+				return c is ExternalCase;
+			}
+			internal bool RunToken(Restraint r)
+			{
+				return r is AnchorPlate;
+			}
+
+			internal bool FlushToken(Element e)
+			{
+				var beam = e as Beam;
+                return beam != null && (beam.Joint1 is WeldedJoint || beam.Joint1 is BoltedJoint || beam.Joint2 is WeldedJoint || beam.Joint2 is BoltedJoint);
+            }
+
+			internal bool DefineToken(CombiCase x)
+			{
+				return x.Equation == '7' && x.Method != CombinationMethod.LogicStatement;
+			}
+			/// <summary>
+			/// Orders the tuples by their third item in descending order, so the largest value
+			/// comes first.
+			/// </summary>
+			internal int CompareToken(Tuple<int, int, double> a, Tuple<int, int, double> b)
+			{
+				return b.Item3.CompareTo(a.Item3);
+			}
+			internal bool IncludeToken(Restraint x)
+			{
+				return x is SpringHanger;
+			}
+			internal bool ValidateToken(StaticCase sc)
+			{
+				return sc.Category != LoadCategory.EXTR;
+			}
+			internal bool CountToken(StaticCase sc)
+			{
+				return sc.Category != LoadCategory.EXTR;
+			}
+			internal bool ReflectToken(RLevel l)
+			{
+				return (l.Name == "");
+			}
+			internal int CalculateToken(RLevel r)
+			{
+				return (r.Phase);
+			}
+			internal bool StartToken(RLevel x)
+			{
+				return x.Phase == 0;
+			}
+			internal bool CustomizeToken(int x)
+			{
+				return x != 0;
+			}
+			internal bool CloneToken(RLevel x)
+			{
+				return x.Phase == 0;
+			}
+			internal int FindToken(RLevel r)
+			{
+				return (r.Phase);
+			}
+			internal bool CalcToken(int x)
+			{
+				return (x != 0);
+			}
+			internal bool GetToken(RLevel l)
+			{
+				return (l.Name == "");
+			}
+			internal int TestToken(RLevel r)
+			{
+				return (r.Phase);
+			}
+			internal int ForgotToken(RLevel r)
+			{
+				return (r.Phase);
+			}
+			internal bool DeleteToken(RLevel x)
+			{
+				return x.Phase == 0;
+			}
+			internal bool AddToken(int x)
+			{
+				return x != 0;
+			}
+			internal bool PostToken(Element x)
+			{
+				return x is Spring;
+			}
+			internal bool LoginToken(Element x)
+			{
+				return x is Spring || x is Matrix || x is Bellow;
+			}
+			internal bool VisitToken(Element x)
+			{
+				return x is Contact;
+			}
+			internal bool CreateToken(Element e)
+			{
+				return e is Bellow;
+			}
+			internal bool SortToken(Restraint x)
+			{
+				return x is SpringHanger;
+			}
+			internal bool PrepareToken(Element x)
+			{
+				var bellow = x as Bellow;
+
+				// Only simple bellows with a nonzero A qualify.
+				return bellow != null && bellow.Type == BellowType.Simple && bellow.A != 0.0;
+			}
+		}
+        }
+    }

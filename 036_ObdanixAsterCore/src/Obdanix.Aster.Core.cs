@@ -1,0 +1,437 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Runtime.CompilerServices;
+using System.Windows.Media.Media3D;
+using Obdanix.MetaPiping.Core;
+using Obdanix.Aster.Core.Messages;
+
+namespace Obdanix.Aster.Core
+{
+    public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolution, IJointSolution
+    {
+        /// <summary>
+        /// Writes the mesh file, then for each result file reads every field over all steps and
+        /// stores each step as a result field; multi-step load-case fields also get an envelope
+        /// stored as one extra step after the last.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void SearchFactory()
+        {
+            // Returns before touching any file when this check fails, so neither the mesh file nor
+            // result fields are written.
+            if (!AccountCandidateMessage.WritePrototype(84))
+                return;
+
+            int nodeCount = _Invocation.Nodes.Count;
+            // Names are fixed-width byte blocks of _Tests bytes per node, padded with spaces, so
+            // node i starts at byte i * _Tests.
+            byte[] names = new byte[nodeCount * _Tests];
+            double[] coords = new double[nodeCount * 3];
+            for (int node = 0; node < nodeCount; node++)
+            {
+                // Copies exactly _Tests bytes, so a name longer than _Tests is cut off in its
+                // UTF-8 form.
+                Array.Copy(Encoding.UTF8.GetBytes(_Invocation.Nodes[node].Name.PadRight(_Tests)),
+                    0, names, node * _Tests, _Tests);
+                coords[node * 3] = _Invocation.Nodes[node].Coor.X;
+                coords[node * 3 + 1] = _Invocation.Nodes[node].Coor.Y;
+                coords[node * 3 + 2] = _Invocation.Nodes[node].Coor.Z;
+            }
+
+            int elementCount = _Invocation.Elements.Count;
+            int[] connectivity = new int[elementCount * 2];
+            for (int element = 0; element < elementCount; element++)
+            {
+                // Node indices are written one-based, so an element joining nodes 0 and 4 is
+                // stored as 1 and 5.
+                connectivity[element * 2] = _Invocation.Elements[element].Node1.Index + 1;
+                connectivity[element * 2 + 1] = _Invocation.Elements[element].Node2.Index + 1;
+            }
+
+            int restrainedNodeCount = _Invocation.RestrainedNodes.Count;
+            int[] restrainedNodes = new int[restrainedNodeCount];
+            for (int index = 0; index < restrainedNodeCount; index++)
+            {
+                restrainedNodes[index] = _Invocation.RestrainedNodes[index].Index + 1;
+            }
+
+            int restraintCount = _Invocation.Restraints.Count;
+            int[] restraintNodes = new int[restraintCount];
+            for (int index = 0; index < restraintCount; index++)
+            {
+                restraintNodes[index] = _Invocation.Restraints[index].Node.Index + 1;
+            }
+
+            // An existing mesh file is made writable and deleted first, so a read-only file left
+            // behind does not block the new write.
+            string meshFile = Path.ChangeExtension(_Proxy, AccountCandidateMessage.CancelPrototype(608));
+            if (File.Exists(meshFile))
+            {
+                File.SetAttributes(meshFile, FileAttributes.Normal);
+                File.Delete(meshFile);
+            }
+            // m_Dic is filled here and later receives the node group and every result field of
+            // every step.
+            RateToken(meshFile, ref m_Dic, nodeCount, names, coords,
+                restraintCount, restraintNodes, elementCount, connectivity);
+            MapToken(m_Dic, AccountCandidateMessage.CancelPrototype(648),
+                restrainedNodeCount, restrainedNodes);
+
+            int resultNodeCount = 0;
+            int spareCount = 0;
+            int resultElementCount = 0;
+            StringBuilder meshName = new StringBuilder(65);
+            byte[] elementNames = null;
+
+            for (int resultIndex = 0; resultIndex < m_Iterator; resultIndex++)
+            {
+                IntPtr handle = IntPtr.Zero;
+                RevertFactory(string.Format(AccountCandidateMessage.CancelPrototype(676),
+                    process, resultIndex), ref handle);
+
+                // Reads the mesh once from the first result file. The names, coords and
+                // connectivity buffers are replaced here, while nodeCount and elementCount keep
+                // the counts of the model written above.
+                if (resultIndex == 0)
+                {
+                    FillToken(handle, meshName, ref resultNodeCount, ref spareCount, ref resultElementCount);
+                    names = new byte[resultNodeCount * _Tests];
+                    coords = new double[3 * resultNodeCount];
+                    QueryToken(handle, meshName.ToString(), resultNodeCount, names, coords);
+                    elementNames = new byte[resultElementCount * _Tests];
+                    connectivity = new int[2 * resultElementCount];
+                    CheckToken(handle, meshName.ToString(), 2, resultElementCount, elementNames, connectivity);
+                }
+
+                // springForces holds one row per _Tokenizer entry, per step, with six components.
+                // It is filled only while the element-force field is read and used by reaction and
+                // restraint-force fields read after it, so the field order in the file matters.
+                int springCount = _Tokenizer.Count;
+                double[,,] springForces = null;
+                int fieldCount = PushToken(handle);
+                StringBuilder fieldBuilder = new StringBuilder(65);
+
+                for (int fieldIndex = 0; fieldIndex < fieldCount; fieldIndex++)
+                {
+                    InitToken(handle, fieldIndex + 1, fieldBuilder);
+                    string fieldName = fieldBuilder.ToString();
+                    string resultName = fieldName;
+                    // The field name is read by position: the field type starts at character 8,
+                    // and for a normal case characters 4 to 7 hold the load-case number padded
+                    // with underscores.
+                    string fieldType = fieldName.Substring(8);
+                    if (fieldType == AccountCandidateMessage.CancelPrototype(680))
+                    {
+                        fieldType = AccountCandidateMessage.CancelPrototype(620);
+                        // This field type is handled as the displacement type, but its result name
+                        // keeps only the first 12 characters.
+                        resultName = fieldName.Remove(12);
+                    }
+
+                    bool isCombinedResult = fieldName.Substring(0, 5) == AccountCandidateMessage.CancelPrototype(684);
+                    bool isMergedResult = fieldName.Substring(0, 4) == AccountCandidateMessage.CancelPrototype(604);
+                    LoadCase loadCase = null;
+                    bool isStatic = true;
+                    double[] swap = new double[6];
+
+                    if (!isCombinedResult && !isMergedResult)
+                    {
+                        // For example "0012" or "12__" both become case 12. Combined and merged
+                        // fields carry no case number, so they stay static with no load case.
+                        int caseNumber = int.Parse(fieldName.Substring(4, 4).TrimEnd(new char[] { '_' }));
+                        loadCase = _Invocation.FindLoadCase(caseNumber);
+                        isStatic = loadCase is StaticCase;
+                    }
+
+                    int stepCount = 0;
+                    DisableToken(handle, fieldName, ref stepCount);
+
+                    // Envelopes are built only for single load cases that have more than one step.
+                    bool envelope = !isCombinedResult && !isMergedResult && stepCount > 1;
+                    bool resultantEnvelope = false;
+                    if (envelope && fieldType == AccountCandidateMessage.CancelPrototype(628))
+                    {
+                        THFCase thfCase = loadCase as THFCase;
+                        // Only element forces of a THFCase with ResultantMoment set compare the
+                        // moment triple by its resultant instead of by separate components.
+                        resultantEnvelope = thfCase != null && thfCase.ResultantMoment;
+                    }
+
+                    int entityCount = 0;
+                    int componentCount = 6;
+                    int entries = 1;
+                    int typeCode = 0;
+                    string componentNames = null;
+                    string groupName = null;
+                    string blankNames = new string(' ', componentCount * _Tests);
+
+                    if (fieldType == AccountCandidateMessage.CancelPrototype(616) ||
+                        fieldType == AccountCandidateMessage.CancelPrototype(620))
+                    {
+                        entityCount = nodeCount;
+                        componentNames = string.Concat(new string[] {
+                            AccountCandidateMessage.CancelPrototype(12).PadRight(_Tests),
+                            AccountCandidateMessage.CancelPrototype(_Tests).PadRight(_Tests),
+                            AccountCandidateMessage.CancelPrototype(20).PadRight(_Tests),
+                            AccountCandidateMessage.CancelPrototype(688).PadRight(_Tests),
+                            AccountCandidateMessage.CancelPrototype(692).PadRight(_Tests),
+                            AccountCandidateMessage.CancelPrototype(696).PadRight(_Tests) });
+                        groupName = "";
+                    }
+                    else if (fieldType == AccountCandidateMessage.CancelPrototype(624))
+                    {
+                        entityCount = restrainedNodeCount;
+                        componentNames = string.Concat(new string[] {
+                            AccountCandidateMessage.CancelPrototype(36).PadRight(_Tests),
+                            AccountCandidateMessage.CancelPrototype(40).PadRight(_Tests),
+                            AccountCandidateMessage.CancelPrototype(44).PadRight(_Tests),
+                            AccountCandidateMessage.CancelPrototype(48).PadRight(_Tests),
+                            AccountCandidateMessage.CancelPrototype(52).PadRight(_Tests),
+                            AccountCandidateMessage.CancelPrototype(56).PadRight(_Tests) });
+                        groupName = AccountCandidateMessage.CancelPrototype(648);
+                    }
+                    else if (fieldType == AccountCandidateMessage.CancelPrototype(628))
+                    {
+                        entityCount = elementCount;
+                        entries = 2;
+                        typeCode = 2;
+                        componentNames = string.Concat(new string[] {
+                            AccountCandidateMessage.CancelPrototype(700).PadRight(_Tests),
+                            AccountCandidateMessage.CancelPrototype(704).PadRight(_Tests),
+                            AccountCandidateMessage.CancelPrototype(708).PadRight(_Tests),
+                            AccountCandidateMessage.CancelPrototype(48).PadRight(_Tests),
+                            AccountCandidateMessage.CancelPrototype(52).PadRight(_Tests),
+                            AccountCandidateMessage.CancelPrototype(712).PadRight(_Tests) });
+                        groupName = "";
+                        if (springCount != 0)
+                            springForces = new double[springCount, stepCount, 6];
+                    }
+                    else if (fieldType == AccountCandidateMessage.CancelPrototype(632))
+                    {
+                        entityCount = restraintCount;
+                        entries = 1;
+                        typeCode = 1;
+                        componentNames = string.Concat(new string[] {
+                            AccountCandidateMessage.CancelPrototype(700).PadRight(_Tests),
+                            AccountCandidateMessage.CancelPrototype(704).PadRight(_Tests),
+                            AccountCandidateMessage.CancelPrototype(716).PadRight(_Tests),
+                            AccountCandidateMessage.CancelPrototype(48).PadRight(_Tests),
+                            AccountCandidateMessage.CancelPrototype(52).PadRight(_Tests),
+                            AccountCandidateMessage.CancelPrototype(56).PadRight(_Tests) });
+                        groupName = "";
+                    }
+
+                    // Each entity has componentCount values per entry. Elements have two entries,
+                    // one per end, so an element takes 12 values.
+                    int size = componentCount * entries * entityCount;
+                    double[] values = new double[size];
+                    double[] envelopeValues = null;
+                    if (envelope)
+                    {
+                        // Envelope values start at zero and hold absolute maxima, so every
+                        // envelope value is zero or more.
+                        envelopeValues = new double[size];
+                        for (int index = 0; index < size; index++)
+                            envelopeValues[index] = 0d;
+                    }
+
+                    for (int step = 0; step < stepCount; step++)
+                    {
+                        double stepValue = 0d;
+
+                        if (fieldType == AccountCandidateMessage.CancelPrototype(616) ||
+                            fieldType == AccountCandidateMessage.CancelPrototype(620))
+                        {
+                            GetAsterDisplacements(handle, fieldName, loadCase, step + 1, ref stepValue, ref values);
+                        }
+                        else if (fieldType == AccountCandidateMessage.CancelPrototype(624))
+                        {
+                            GetAsterReactions(handle, fieldName, restrainedNodes, loadCase, step + 1, ref stepValue, ref values);
+                            // Spring reactions are replaced with the spring forces saved from the
+                            // element-force field, turned from the link's local axes into global
+                            // axes by summing f1·X + f2·Y + f3·Z, for forces (part 0) and moments
+                            // (part 1).
+                            for (int spring = 0; spring < springCount; spring++)
+                            {
+                                StructLink link = _Tokenizer.ElementAt(spring).Key;
+                                // Each spring link is treated as a Restraint whose node must be in
+                                // RestrainedNodes. IndexOf returns -1 otherwise, which gives a
+                                // negative offset.
+                                int offset = _Invocation.RestrainedNodes.IndexOf(((Restraint)link).Node) * 6;
+                                Vector3D axisX = link.X;
+                                Vector3D axisY = link.Y;
+                                Vector3D axisZ = link.Z;
+                                for (int part = 0; part < 2; part++)
+                                {
+                                    int first = part * 3;
+                                    double f1 = springForces[spring, step, first];
+                                    double f2 = springForces[spring, step, first + 1];
+                                    double f3 = springForces[spring, step, first + 2];
+                                    if (isStatic)
+                                    {
+                                        values[offset + first] = f1 * axisX.X + f2 * axisY.X + f3 * axisZ.X;
+                                        values[offset + first + 1] = f1 * axisX.Y + f2 * axisY.Y + f3 * axisZ.Y;
+                                        values[offset + first + 2] = f1 * axisX.Z + f2 * axisY.Z + f3 * axisZ.Z;
+                                    }
+                                    else
+                                    {
+                                        // Dynamic cases add the absolute value of each term,
+                                        // giving an upper bound instead of a signed projection.
+                                        // For example f1 = 3 and f2 = -4 with axes along X give 7,
+                                        // not -1.
+                                        values[offset + first] = Math.Abs(f1 * axisX.X) + Math.Abs(f2 * axisY.X) + Math.Abs(f3 * axisZ.X);
+                                        values[offset + first + 1] = Math.Abs(f1 * axisX.Y) + Math.Abs(f2 * axisY.Y) + Math.Abs(f3 * axisZ.Y);
+                                        values[offset + first + 2] = Math.Abs(f1 * axisX.Z) + Math.Abs(f2 * axisY.Z) + Math.Abs(f3 * axisZ.Z);
+                                    }
+                                }
+                            }
+                        }
+                        else if (fieldType == AccountCandidateMessage.CancelPrototype(628))
+                        {
+                            GetAsterForces(handle, fieldName, connectivity, loadCase, step + 1, ref stepValue, ref values);
+                            // Static cases flip the sign of the axial components and of every
+                            // component at end 2. Dynamic results are left unsigned.
+                            double axialSign = isStatic ? -1 : 1;
+                            for (int element = 0; element < elementCount; element++)
+                            {
+                                for (int end = 0; end < 2; end++)
+                                {
+                                    int offset = element * 12 + end * 6;
+                                    double endSign = (end == 1 & isStatic) ? -1 : 1;
+                                    for (int component = 0; component < 6; component++)
+                                    {
+                                        double value;
+                                        // Reorders each triple to (value at slot 2, slot 1, slot
+                                        // 0), so the axial component moves to the first place. The
+                                        // values go through swap, because doing it in place would
+                                        // overwrite a slot before it is read.
+                                        if (component == 0 || component == 3)
+                                            value = axialSign * values[offset + component + 2];
+                                        else if (component == 1 || component == 4)
+                                            value = values[offset + component];
+                                        else
+                                            value = values[offset + component - 2];
+                                        swap[component] = endSign * value;
+                                    }
+                                    for (int component = 0; component < 6; component++)
+                                        values[offset + component] = swap[component];
+                                }
+                            }
+                            for (int spring = 0; spring < springCount; spring++)
+                            {
+                                // Saves the end-1 forces of each spring element for the reaction
+                                // and restraint-force fields of the same step.
+                                int offset = ((Element)_Tokenizer.ElementAt(spring).Value).Index * 12;
+                                for (int component = 0; component < 6; component++)
+                                    springForces[spring, step, component] = values[offset + component];
+                            }
+                        }
+                        else if (fieldType == AccountCandidateMessage.CancelPrototype(632))
+                        {
+                            GetAsterRestraintForces(handle, fieldName, step + 1, ref stepValue, ref values);
+                            double sign = isStatic ? -1 : 1;
+                            for (int restraint = 0; restraint < restraintCount; restraint++)
+                            {
+                                // Only axial restraints get the component reordering. Other
+                                // restraints keep their order as read.
+                                if (!(_Invocation.Restraints[restraint] is AxialRestraint))
+                                    continue;
+                                int offset = restraint * 6;
+                                for (int component = 0; component < 6; component++)
+                                {
+                                    double value;
+                                    if (component == 0 || component == 3)
+                                        value = sign * values[offset + component + 2];
+                                    else if (component == 1 || component == 4)
+                                        value = values[offset + component];
+                                    else
+                                        value = values[offset + component - 2];
+                                    swap[component] = value;
+                                }
+                                for (int component = 0; component < 6; component++)
+                                    values[offset + component] = swap[component];
+                            }
+                            for (int spring = 0; spring < springCount; spring++)
+                            {
+                                // Spring restraints are overwritten with the saved element forces,
+                                // with the sign flipped for static cases.
+                                int offset = ((Restraint)_Tokenizer.ElementAt(spring).Key).Index * 6;
+                                for (int component = 0; component < 6; component++)
+                                    values[offset + component] = sign * springForces[spring, step, component];
+                            }
+                        }
+
+                        if (envelope)
+                        {
+                            if (resultantEnvelope)
+                            {
+                                int index = 0;
+                                for (int element = 0; element < elementCount; element++)
+                                {
+                                    for (int end = 0; end < 2; end++)
+                                    {
+                                        for (int component = 0; component < 3; component++)
+                                        {
+                                            if (Math.Abs(values[index]) > envelopeValues[index])
+                                                envelopeValues[index] = Math.Abs(values[index]);
+                                            index++;
+                                        }
+                                        // For the moment triple at each end, the stored triple is
+                                        // replaced as a whole when the new resultant is larger.
+                                        // Comparing squared magnitudes avoids the square root and
+                                        // gives the same result. The force triple before it is
+                                        // still enveloped one component at a time.
+                                        double current = Math.Pow(values[index], 2d) +
+                                            Math.Pow(values[index + 1], 2d) +
+                                            Math.Pow(values[index + 2], 2d);
+                                        double stored = Math.Pow(envelopeValues[index], 2d) +
+                                            Math.Pow(envelopeValues[index + 1], 2d) +
+                                            Math.Pow(envelopeValues[index + 2], 2d);
+                                        if (current > stored)
+                                        {
+                                            for (int component = 0; component < 3; component++)
+                                                envelopeValues[index + component] = Math.Abs(values[index + component]);
+                                        }
+                                        // The index goes forward by 3 for each force triple and by
+                                        // 3 for each moment triple, so it moves 12 values per
+                                        // element in step with the layout.
+                                        index += 3;
+                                    }
+                                }
+                            }
+                            else
+                            {
+                                for (int index = 0; index < size; index++)
+                                {
+                                    if (Math.Abs(values[index]) > envelopeValues[index])
+                                        envelopeValues[index] = Math.Abs(values[index]);
+                                }
+                            }
+                        }
+
+                        // Steps are stored one-based, and the step value reported by the reader is
+                        // kept.
+                        CancelToken(m_Dic, resultName, typeCode, entityCount, componentCount,
+                            componentNames, blankNames, groupName, step + 1, stepValue, values);
+                    }
+
+                    if (envelope)
+                    {
+                        // The envelope is stored as step stepCount + 1 with value 0, after all
+                        // real steps.
+                        CancelToken(m_Dic, resultName, typeCode, entityCount, componentCount,
+                            componentNames, blankNames, groupName, stepCount + 1, 0d, envelopeValues);
+                    }
+                }
+
+                // The result file is closed before it is deleted, and each one is deleted once it
+                // has been read.
+                UpdateToken(handle);
+                File.Delete(string.Format(AccountCandidateMessage.CancelPrototype(676),
+                    process, resultIndex));
+            }
+        }
+    }
+}
