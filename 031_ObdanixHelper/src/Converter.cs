@@ -14,12 +14,12 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return default;
+            return value is bool visible && visible ? Visibility.Visible : Visibility.Collapsed;
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return default;
+            return value is Visibility visibility && visibility == Visibility.Visible;
         }
     }
 
@@ -31,13 +31,13 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return default;
+            return value is bool visible && visible ? Visibility.Collapsed : Visibility.Visible;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return default;
+            return !(value is Visibility visibility && visibility == Visibility.Visible);
         }
     }
 
@@ -50,7 +50,13 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
-            return default;
+            // Visible when every bound value is true.
+            foreach (object value in values)
+            {
+                if (!(value is bool visible && visible))
+                    return Visibility.Collapsed;
+            }
+            return Visibility.Visible;
         }
 
         /// <summary>
@@ -59,7 +65,7 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
         {
-            return default;
+            return Array.ConvertAll(targetTypes, type => Binding.DoNothing);
         }
     }
 
@@ -71,13 +77,13 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return default;
+            return !(value is bool flag && flag);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return default;
+            return !(value is bool flag && flag);
         }
     }
 
@@ -89,13 +95,13 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return default;
+            return value != null && parameter != null && value.ToString() == parameter.ToString();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return default;
+            return value is bool check && check && parameter != null ? Enum.Parse(targetType, parameter.ToString()) : Binding.DoNothing;
         }
     }
 
@@ -108,13 +114,13 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return default;
+            return value is int number && number == 0 ? string.Empty : value?.ToString();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return default;
+            return int.TryParse(value as string, NumberStyles.Integer, culture, out int number) ? number : 0;
         }
     }
 }

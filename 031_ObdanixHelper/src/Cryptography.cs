@@ -17,7 +17,8 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static byte[] Encrypt(byte[] clearData, byte[] Key, byte[] IV)
         {
-            return default;
+            using (var rijndael = new RijndaelManaged { Key = Key, IV = IV })
+                return Transform(clearData, rijndael.CreateEncryptor());
         }
 
         /// <summary>
@@ -29,7 +30,8 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string Encrypt(string clearText, string Password)
         {
-            return default;
+            using (var rijndael = CreateFromPassword(Password))
+                return System.Convert.ToBase64String(Transform(System.Convert.FromBase64String(clearText), rijndael.CreateEncryptor()));
         }
 
         /// <summary>
@@ -42,7 +44,8 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static byte[] Decrypt(byte[] cipherData, byte[] Key, byte[] IV)
         {
-            return default;
+            using (var rijndael = new RijndaelManaged { Key = Key, IV = IV })
+                return Transform(cipherData, rijndael.CreateDecryptor());
         }
 
         /// <summary>
@@ -54,7 +57,28 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string Decrypt(string cipherText, string Password)
         {
-            return default;
+            using (var rijndael = CreateFromPassword(Password))
+                return System.Convert.ToBase64String(Transform(System.Convert.FromBase64String(cipherText), rijndael.CreateDecryptor()));
+        }
+
+        /// <summary>
+        /// Clé et vecteur AES 128 dérivés du mot de passe (PBKDF2).
+        /// </summary>
+        private static RijndaelManaged CreateFromPassword(string aPassword)
+        {
+            using (var derive = new Rfc2898DeriveBytes(aPassword, System.Text.Encoding.ASCII.GetBytes("Obdanix.Helper"), 1000))
+                return new RijndaelManaged { KeySize = 128, Key = derive.GetBytes(16), IV = derive.GetBytes(16) };
+        }
+
+        private static byte[] Transform(byte[] aData, ICryptoTransform aTransform)
+        {
+            using (aTransform)
+            using (var output = new System.IO.MemoryStream())
+            {
+                using (var stream = new CryptoStream(output, aTransform, CryptoStreamMode.Write))
+                    stream.Write(aData, 0, aData.Length);
+                return output.ToArray();
+            }
         }
     }
 }

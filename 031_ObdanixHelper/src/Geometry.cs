@@ -55,7 +55,8 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static double GetTrigonometricAngle(double dx, double dy)
         {
-            return default;
+            double angle = System.Math.Atan2(dy, dx);
+            return angle < 0 ? angle + 2 * System.Math.PI : angle;
         }
 
         /// <summary>
@@ -64,7 +65,7 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static double DegreeToRadian(double angle)
         {
-            return default;
+            return angle * System.Math.PI / 180.0;
         }
 
         /// <summary>
@@ -73,7 +74,7 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static double RadianToDegree(double angle)
         {
-            return default;
+            return angle * 180.0 / System.Math.PI;
         }
 
         /// <summary>
@@ -88,7 +89,11 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static double GetVectorsAngle(double Vec1x, double Vec1y, double Vec1z, double Vec2x, double Vec2y, double Vec2z)
         {
-            return default;
+            double lengths = System.Math.Sqrt((Vec1x * Vec1x + Vec1y * Vec1y + Vec1z * Vec1z) * (Vec2x * Vec2x + Vec2y * Vec2y + Vec2z * Vec2z));
+            if (lengths == 0)
+                return 0;
+            double cos = (Vec1x * Vec2x + Vec1y * Vec2y + Vec1z * Vec2z) / lengths;
+            return System.Math.Acos(System.Math.Max(-1.0, System.Math.Min(1.0, cos)));
         }
 
         /// <summary>
@@ -96,13 +101,14 @@ namespace Obdanix.Helper
         /// </summary>
         /// <param name="dir">Vecteur.</param>
         /// <param name="ZVertical">Si vrai, l'axe Z est vertical.</param>
-        /// <param name="aAzimuth">Sortie de l'azimut du vecteur en degré.</param>
-        /// <param name="aElevation">Sortie de l'élevation du vecteur en degré.</param>
+        /// <param name="aAzimuth">Sortie de l'azimut du vecteur en radian.</param>
+        /// <param name="aElevation">Sortie de l'élevation du vecteur en radian.</param>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void GetXDirToVectorAngles(Vector3D dir, bool ZVertical, out double aAzimuth, out double aElevation)
         {
-            aAzimuth = 0;
-            aElevation = 0;
+            double horizontal = ZVertical ? System.Math.Sqrt(dir.X * dir.X + dir.Y * dir.Y) : System.Math.Sqrt(dir.X * dir.X + dir.Z * dir.Z);
+            aAzimuth = ZVertical ? System.Math.Atan2(dir.Y, dir.X) : System.Math.Atan2(-dir.Z, dir.X);
+            aElevation = System.Math.Atan2(ZVertical ? dir.Z : dir.Y, horizontal);
         }
 
         /// <summary>
@@ -117,7 +123,7 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static double Distance(double x1, double y1, double z1, double x2, double y2, double z2)
         {
-            return default;
+            return System.Math.Sqrt((x2 - x1) * (x2 - x1) + (y2 - y1) * (y2 - y1) + (z2 - z1) * (z2 - z1));
         }
 
         /// <summary>
@@ -129,7 +135,7 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static double Distance(Point3D aPoint1, Point3D aPoint2)
         {
-            return default;
+            return Distance(aPoint1.X, aPoint1.Y, aPoint1.Z, aPoint2.X, aPoint2.Y, aPoint2.Z);
         }
 
         /// <summary>
@@ -146,7 +152,7 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool Equal(double x1, double y1, double z1, double x2, double y2, double z2, double tolerance)
         {
-            return true;
+            return Compare.Equal(x1, x2, tolerance) && Compare.Equal(y1, y2, tolerance) && Compare.Equal(z1, z2, tolerance);
         }
 
         /// <summary>
@@ -159,7 +165,7 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool Equal(Point3D aPoint1, Point3D aPoint2, double tolerance)
         {
-            return true;
+            return Equal(aPoint1.X, aPoint1.Y, aPoint1.Z, aPoint2.X, aPoint2.Y, aPoint2.Z, tolerance);
         }
 
         /// <summary>
@@ -171,7 +177,7 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool Equal(Vector3D aVector1, Vector3D aVector2, double tolerance)
         {
-            return true;
+            return Compare.Equal(aVector1, aVector2, tolerance);
         }
 
         /// <summary>
@@ -187,9 +193,10 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void RotateX(double xin, double yin, double zin, double angle_degrees, out double xout, out double yout, out double zout)
         {
-            xout = 0;
-            yout = 0;
-            zout = 0;
+            double angle = DegreeToRadian(angle_degrees);
+            xout = xin;
+            yout = yin * System.Math.Cos(angle) - zin * System.Math.Sin(angle);
+            zout = yin * System.Math.Sin(angle) + zin * System.Math.Cos(angle);
         }
 
         /// <summary>
@@ -205,9 +212,10 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void RotateY(double xin, double yin, double zin, double angle_degrees, out double xout, out double yout, out double zout)
         {
-            xout = 0;
-            yout = 0;
-            zout = 0;
+            double angle = DegreeToRadian(angle_degrees);
+            xout = xin * System.Math.Cos(angle) + zin * System.Math.Sin(angle);
+            yout = yin;
+            zout = -xin * System.Math.Sin(angle) + zin * System.Math.Cos(angle);
         }
 
         /// <summary>
@@ -223,9 +231,8 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void RotateZ(double xin, double yin, double zin, double angle_degrees, out double xout, out double yout, out double zout)
         {
-            xout = 0;
-            yout = 0;
-            zout = 0;
+            RotateZ(xin, yin, angle_degrees, out xout, out yout);
+            zout = zin;
         }
 
         /// <summary>
@@ -239,8 +246,9 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void RotateZ(double xin, double yin, double angle_degrees, out double xout, out double yout)
         {
-            xout = 0;
-            yout = 0;
+            double angle = DegreeToRadian(angle_degrees);
+            xout = xin * System.Math.Cos(angle) - yin * System.Math.Sin(angle);
+            yout = xin * System.Math.Sin(angle) + yin * System.Math.Cos(angle);
         }
 
         /// <summary>
@@ -258,10 +266,8 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void RotateZLine(double xin1, double yin1, double xin2, double yin2, double angle_degrees, out double xout1, out double yout1, out double xout2, out double yout2)
         {
-            xout1 = 0;
-            yout1 = 0;
-            xout2 = 0;
-            yout2 = 0;
+            RotateZ(xin1, yin1, angle_degrees, out xout1, out yout1);
+            RotateZ(xin2, yin2, angle_degrees, out xout2, out yout2);
         }
 
         /// <summary>
@@ -287,9 +293,10 @@ namespace Obdanix.Helper
                                             double angle_degrees,
                                             out double xout, out double yout, out double zout)
         {
-            xout = 0;
-            yout = 0;
-            zout = 0;
+            Vector3D rotated = RotateAroundAxis(new Vector3D(xin - a, yin - b, zin - c), new Vector3D(nu, nv, nw), angle_degrees);
+            xout = a + rotated.X;
+            yout = b + rotated.Y;
+            zout = c + rotated.Z;
         }
 
         /// <summary>
@@ -302,7 +309,12 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static Vector3D RotateAroundAxis(Vector3D aVector, Vector3D aAxis, double angle_degrees)
         {
-            return default;
+            // Rodrigues' rotation formula.
+            double angle = DegreeToRadian(angle_degrees);
+            Vector3D axis = aAxis;
+            axis.Normalize();
+            return aVector * System.Math.Cos(angle) + Vector3D.CrossProduct(axis, aVector) * System.Math.Sin(angle)
+                   + axis * (Vector3D.DotProduct(axis, aVector) * (1 - System.Math.Cos(angle)));
         }
 
         /// <summary>
@@ -322,7 +334,11 @@ namespace Obdanix.Helper
         public static Point3D IntersectionCoplanarLines(Point3D aPoint1, Vector3D aDirection1,
                                                         Point3D aPoint2, Vector3D aDirection2)
         {
-            return default;
+            Vector3D cross = Vector3D.CrossProduct(aDirection1, aDirection2);
+            if (cross.LengthSquared == 0)
+                return new Point3D(0, 0, 0);
+            double t = Vector3D.DotProduct(Vector3D.CrossProduct(aPoint2 - aPoint1, aDirection2), cross) / cross.LengthSquared;
+            return aPoint1 + aDirection1 * t;
         }
 
         /// <summary>
@@ -342,7 +358,7 @@ namespace Obdanix.Helper
         public static Point3D IntersectionCoplanarLines(Point3D aPoint1, Point3D aPoint2,
                                                         Point3D aPoint3, Point3D aPoint4)
         {
-            return default;
+            return IntersectionCoplanarLines(aPoint1, aPoint2 - aPoint1, aPoint3, aPoint4 - aPoint3);
         }
 
         /// <summary>
@@ -355,7 +371,9 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static Vector3D GetNormal(Point3D aPoint1, Point3D aPoint2, Point3D aPoint3)
         {
-            return default;
+            Vector3D normal = Vector3D.CrossProduct(aPoint2 - aPoint1, aPoint3 - aPoint1);
+            normal.Normalize();
+            return normal;
         }
 
         /// <summary>
@@ -374,10 +392,7 @@ namespace Obdanix.Helper
         public static bool Perpendicular(Point3D aPoint1, Point3D aPoint2, Point3D aPoint, double tolerance,
                                         out double aX, out double aY, out double aZ)
         {
-            aX = 0;
-            aY = 0;
-            aZ = 0;
-            return true;
+            return Perpendicular(aPoint1.X, aPoint1.Y, aPoint1.Z, aPoint2.X, aPoint2.Y, aPoint2.Z, aPoint.X, aPoint.Y, aPoint.Z, tolerance, out aX, out aY, out aZ);
         }
 
         /// <summary>
@@ -404,9 +419,19 @@ namespace Obdanix.Helper
                                          double aPointX, double aPointY, double aPointZ, double tolerance,
                                          out double aX, out double aY, out double aZ)
         {
-            aX = 0;
-            aY = 0;
-            aZ = 0;
+            double dx = aPoint2X - aPoint1X, dy = aPoint2Y - aPoint1Y, dz = aPoint2Z - aPoint1Z;
+            double length2 = dx * dx + dy * dy + dz * dz;
+            if (System.Math.Sqrt(length2) <= tolerance)
+            {
+                aX = aPoint1X;
+                aY = aPoint1Y;
+                aZ = aPoint1Z;
+                return false;
+            }
+            double t = ((aPointX - aPoint1X) * dx + (aPointY - aPoint1Y) * dy + (aPointZ - aPoint1Z) * dz) / length2;
+            aX = aPoint1X + t * dx;
+            aY = aPoint1Y + t * dy;
+            aZ = aPoint1Z + t * dz;
             return true;
         }
 
@@ -417,7 +442,12 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static (double, double, double, double) Parallel(double aX1, double aY1, double aX2, double aY2, double aDistance)
         {
-            return default;
+            // The line is shifted by aDistance to its left, seen from (aX1,aY1) towards (aX2,aY2).
+            double length = System.Math.Sqrt((aX2 - aX1) * (aX2 - aX1) + (aY2 - aY1) * (aY2 - aY1));
+            if (length == 0)
+                return (aX1, aY1, aX2, aY2);
+            double nx = -(aY2 - aY1) / length * aDistance, ny = (aX2 - aX1) / length * aDistance;
+            return (aX1 + nx, aY1 + ny, aX2 + nx, aY2 + ny);
         }
 
         /// <summary>
@@ -435,10 +465,12 @@ namespace Obdanix.Helper
         public static bool Mirror(Point3D aPoint1, Point3D aPoint2, Point3D aPoint, double tolerance,
                                   out double aX, out double aY, out double aZ)
         {
-            aX = 0;
-            aY = 0;
-            aZ = 0;
-            return true;
+            // Symmetric of aPoint through its projection on the line (aPoint1, aPoint2).
+            bool done = Perpendicular(aPoint1, aPoint2, aPoint, tolerance, out double footX, out double footY, out double footZ);
+            aX = done ? 2 * footX - aPoint.X : aPoint.X;
+            aY = done ? 2 * footY - aPoint.Y : aPoint.Y;
+            aZ = done ? 2 * footZ - aPoint.Z : aPoint.Z;
+            return done;
         }
 
         /// <summary>
@@ -462,9 +494,18 @@ namespace Obdanix.Helper
                                   double aNx, double aNy, double aNz, double aNd,
                                   out double aMirroredX, out double aMirroredY, out double aMirroredZ)
         {
-            aMirroredX = 0;
-            aMirroredY = 0;
-            aMirroredZ = 0;
+            double norm2 = aNx * aNx + aNy * aNy + aNz * aNz;
+            if (norm2 == 0)
+            {
+                aMirroredX = aX;
+                aMirroredY = aY;
+                aMirroredZ = aZ;
+                return false;
+            }
+            double k = 2 * (aNx * aX + aNy * aY + aNz * aZ + aNd) / norm2;
+            aMirroredX = aX - k * aNx;
+            aMirroredY = aY - k * aNy;
+            aMirroredZ = aZ - k * aNz;
             return true;
         }
 
@@ -474,7 +515,7 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool PtInSegment(Point3D aPoint, Point3D aPoint1, Point3D aPoint2, double tolerance)
         {
-            return true;
+            return PtInSegment(aPoint.X, aPoint.Y, aPoint.Z, aPoint1.X, aPoint1.Y, aPoint1.Z, aPoint2.X, aPoint2.Y, aPoint2.Z, tolerance);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -482,7 +523,12 @@ namespace Obdanix.Helper
                                        double aPoint1X, double aPoint1Y, double aPoint1Z,
                                        double aPoint2X, double aPoint2Y, double aPoint2Z, double tolerance)
         {
-            return true;
+            // True when the point lies within tolerance of the segment.
+            double dx = aPoint2X - aPoint1X, dy = aPoint2Y - aPoint1Y, dz = aPoint2Z - aPoint1Z;
+            double length2 = dx * dx + dy * dy + dz * dz;
+            double t = length2 == 0 ? 0 : ((aPointX - aPoint1X) * dx + (aPointY - aPoint1Y) * dy + (aPointZ - aPoint1Z) * dz) / length2;
+            t = System.Math.Max(0, System.Math.Min(1, t));
+            return Distance(aPointX, aPointY, aPointZ, aPoint1X + t * dx, aPoint1Y + t * dy, aPoint1Z + t * dz) <= tolerance;
         }
 
         /// <summary>
@@ -500,7 +546,15 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool LineInterPlan(Point3D aPoint1, Point3D aPoint2, double aA, double aB, double aC, double aD, double aTolerance, out Point3D aIntersection)
         {
-            aIntersection = default;
+            Vector3D direction = aPoint2 - aPoint1;
+            double denominator = aA * direction.X + aB * direction.Y + aC * direction.Z;
+            if (System.Math.Abs(denominator) <= aTolerance)
+            {
+                aIntersection = default;
+                return false;
+            }
+            double t = -(aA * aPoint1.X + aB * aPoint1.Y + aC * aPoint1.Z + aD) / denominator;
+            aIntersection = aPoint1 + direction * t;
             return true;
         }
 
@@ -515,7 +569,10 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static Vector3D NormalizeValues(double aX, double aY, double aZ, double aTolerance)
         {
-            return default;
+            double length = System.Math.Sqrt(aX * aX + aY * aY + aZ * aZ);
+            if (length <= aTolerance)
+                return new Vector3D(0, 0, 0);
+            return new Vector3D(aX / length, aY / length, aZ / length);
         }
 
         /// <summary>
@@ -531,7 +588,11 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool PointsColinear(Point3D aPoint1, Point3D aPoint2, Point3D aPoint3, double aAngleTolerance)
         {
-            return true;
+            Vector3D v1 = aPoint2 - aPoint1, v2 = aPoint3 - aPoint1;
+            if (v1.LengthSquared == 0 || v2.LengthSquared == 0)
+                return true;
+            double angle = GetVectorsAngle(v1.X, v1.Y, v1.Z, v2.X, v2.Y, v2.Z);
+            return angle <= aAngleTolerance || angle >= System.Math.PI - aAngleTolerance;
         }
 
         /// <summary>
@@ -548,7 +609,10 @@ namespace Obdanix.Helper
         public static bool PointsCoplanar(Point3D aPoint1, Point3D aPoint2, Point3D aPoint3, Point3D aPoint4,
                                           double aTolerance)
         {
-            return true;
+            Vector3D normal = Vector3D.CrossProduct(aPoint2 - aPoint1, aPoint3 - aPoint1);
+            if (normal.Length <= aTolerance)
+                return true;
+            return System.Math.Abs(Vector3D.DotProduct(normal, aPoint4 - aPoint1)) / normal.Length <= aTolerance;
         }
 
         /// <summary>
@@ -561,7 +625,7 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static double AngleInRadianBetween3Points(Point3D aPoint1, Point3D aPoint2, Point3D aPoint3)
         {
-            return default;
+            return AngleInRadianBetween3Points(aPoint1.X, aPoint1.Y, aPoint1.Z, aPoint2.X, aPoint2.Y, aPoint2.Z, aPoint3.X, aPoint3.Y, aPoint3.Z);
         }
 
         /// <summary>
@@ -582,7 +646,8 @@ namespace Obdanix.Helper
                                                          double aP2x, double aP2y, double aP2z,
                                                          double aP3x, double aP3y, double aP3z)
         {
-            return default;
+            // Angle at the second point, between the directions to the first and the third.
+            return GetVectorsAngle(aP1x - aP2x, aP1y - aP2y, aP1z - aP2z, aP3x - aP2x, aP3y - aP2y, aP3z - aP2z);
         }
 
         /// <summary>
@@ -598,9 +663,10 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void CartesianToPolarCoordinates(double dx, double dy, double dz, bool zVertical, out double length, out double azimuth, out double elevation)
         {
-            length = 0;
-            azimuth = 0;
-            elevation = 0;
+            length = System.Math.Sqrt(dx * dx + dy * dy + dz * dz);
+            GetXDirToVectorAngles(new Vector3D(dx, dy, dz), zVertical, out azimuth, out elevation);
+            azimuth = RadianToDegree(azimuth);
+            elevation = RadianToDegree(elevation);
         }
 
         /// <summary>
@@ -616,9 +682,11 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void PolarToCartesianCoordinates(double length, double azimuth, double elevation, bool zVertical, out double dx, out double dy, out double dz)
         {
-            dx = 0;
-            dy = 0;
-            dz = 0;
+            double az = DegreeToRadian(azimuth), el = DegreeToRadian(elevation);
+            double horizontal = length * System.Math.Cos(el);
+            dx = horizontal * System.Math.Cos(az);
+            dy = zVertical ? horizontal * System.Math.Sin(az) : length * System.Math.Sin(el);
+            dz = zVertical ? length * System.Math.Sin(el) : -horizontal * System.Math.Sin(az);
         }
 
         /// <summary>
@@ -628,7 +696,18 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static (double xCercle, double yCercle, double xStart, double yStart, double xEnd, double yEnd) ArcBetween2Segments(double x1, double y1, double x2, double y2, double x3, double y3, double radius, double tolerance)
         {
-            return default;
+            // Fillet of the given radius in the corner (x2,y2) between the segments 1-2 and 2-3.
+            double u1x = x1 - x2, u1y = y1 - y2, u2x = x3 - x2, u2y = y3 - y2;
+            double l1 = System.Math.Sqrt(u1x * u1x + u1y * u1y), l2 = System.Math.Sqrt(u2x * u2x + u2y * u2y);
+            if (l1 <= tolerance || l2 <= tolerance)
+                return default;
+            u1x /= l1; u1y /= l1; u2x /= l2; u2y /= l2;
+            double half = System.Math.Acos(System.Math.Max(-1.0, System.Math.Min(1.0, u1x * u2x + u1y * u2y))) / 2;
+            if (System.Math.Sin(half) <= tolerance || System.Math.Cos(half) <= tolerance)
+                return default;
+            double tangent = radius / System.Math.Tan(half), bisector = radius / System.Math.Sin(half);
+            double bx = u1x + u2x, by = u1y + u2y, bl = System.Math.Sqrt(bx * bx + by * by);
+            return (x2 + bx / bl * bisector, y2 + by / bl * bisector, x2 + u1x * tangent, y2 + u1y * tangent, x2 + u2x * tangent, y2 + u2y * tangent);
         }
     }
 }

@@ -22,53 +22,49 @@ namespace Obdanix.Helper
         /// </summary>
         public double X1
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get
             {
-                return default;
+                return m_Start.X;
             }
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set
             {
+                m_Start.X = value;
             }
         }
 
         public double Y1
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get
             {
-                return default;
+                return m_Start.Y;
             }
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set
             {
+                m_Start.Y = value;
             }
         }
 
         public double X2
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get
             {
-                return default;
+                return m_End.X;
             }
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set
             {
+                m_End.X = value;
             }
         }
 
         public double Y2
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get
             {
-                return default;
+                return m_End.Y;
             }
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set
             {
+                m_End.Y = value;
             }
         }
 
@@ -82,6 +78,8 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public Line2D(double aX1, double aY1, double aX2, double aY2)
         {
+            m_Start = new Point(aX1, aY1);
+            m_End = new Point(aX2, aY2);
         }
 
         /// <summary>
@@ -91,6 +89,16 @@ namespace Obdanix.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void Rotate(double aAngleInRadian)
         {
+            Point center = new Point((m_Start.X + m_End.X) / 2, (m_Start.Y + m_End.Y) / 2);
+            m_Start = RotateAround(m_Start, center, aAngleInRadian);
+            m_End = RotateAround(m_End, center, aAngleInRadian);
+        }
+
+        private static Point RotateAround(Point aPoint, Point aCenter, double aAngleInRadian)
+        {
+            double dx = aPoint.X - aCenter.X, dy = aPoint.Y - aCenter.Y;
+            return new Point(aCenter.X + dx * System.Math.Cos(aAngleInRadian) - dy * System.Math.Sin(aAngleInRadian),
+                             aCenter.Y + dx * System.Math.Sin(aAngleInRadian) + dy * System.Math.Cos(aAngleInRadian));
         }
     }
 }
