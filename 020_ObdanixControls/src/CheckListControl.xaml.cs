@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Obdanix.Helper;
-using Obdanix.SDK.Base.Interfaces;
-using Obdanix.Treeview.ViewModels;
 using System.Runtime.CompilerServices;
 
 namespace Obdanix.Controls

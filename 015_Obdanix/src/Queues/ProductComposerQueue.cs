@@ -8,6 +8,20 @@ namespace Obdanix.Queues
 {
     internal partial class ProductComposerQueue
     {
+        // Members the table reader uses and no file holds: the table starts empty and nothing here
+        // decodes it (the hidden-data rule of the build); the gate says false.
+        private static byte[] productWriter = new byte[0];
+
+        private static SymmetricAlgorithm ReadComparator()
+        {
+            return Aes.Create();
+        }
+
+        private static bool FlushSingleton()
+        {
+            return false;
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static String OrderComparator(int e)
         {

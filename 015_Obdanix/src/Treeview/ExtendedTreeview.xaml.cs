@@ -77,8 +77,8 @@ namespace Obdanix.Treeview
         /// </summary>
         Button DummyButton;
         /// <summary>
-        /// Placeholder position used by both the right-click and click handlers; nothing in this
-        /// class assigns it.
+        /// Placeholder position used by both the right-click and click handlers; the right-click
+        /// handler assigns it.
         /// </summary>
         InsertPosition candidate;
         bool m_Busy = false;
@@ -93,6 +93,7 @@ namespace Obdanix.Treeview
         public ExtendedTreeview()
         {
             InitializeComponent();
+            InitColumns();
             DummyButton = new Button();
             DummyButton.Visibility = Visibility.Hidden;
             DummyButton.Click += PrintComparator;
@@ -123,8 +124,9 @@ namespace Obdanix.Treeview
         }
 
         /// <summary>
-        /// Resets every column set to empty and selects set 1 with two columns of widths 30 and
-        /// 200. Columns10 is not recreated, so it keeps any earlier list or stays null.
+        /// Resets every column set to its first column alone, which the callers widen and follow
+        /// with their own columns, and selects set 1. Columns10 is not recreated, so it keeps any
+        /// earlier list or stays null.
         /// </summary>
         public void InitColumns()
         {
@@ -138,8 +140,8 @@ namespace Obdanix.Treeview
             Columns8 = new List<TreeviewColumn>();
             Columns9 = new List<TreeviewColumn>();
 
-            Columns1.Add(new TreeviewColumn("", 30));
-            Columns1.Add(new TreeviewColumn("", 200));
+            foreach (List<TreeviewColumn> columns in new[] { Columns1, Columns2, Columns3, Columns4, Columns5, Columns6, Columns7, Columns8, Columns9 })
+                columns.Add(new TreeviewColumn("", 200));
 
             currentColumns = ColumnsIndex.C1;
         }
@@ -166,6 +168,7 @@ namespace Obdanix.Treeview
         public void CheckBoxCheck(ExtendedTreeviewItem sender, CheckBox aCheckBox, string aItemName, int aColumnIndex) { if (OnCheckBoxCheck != null) OnCheckBoxCheck(sender, aCheckBox, aItemName, aColumnIndex); }
         public void DoubleClickTextBlock(ExtendedTreeviewItem sender, TextBlock aText, string aItemName, int aColumnIndex) { if (OnDoubleClickTextBlock != null) OnDoubleClickTextBlock(sender, aText, aItemName, aColumnIndex); }
         public void ExpandItem(ExtendedTreeviewItem sender, string aItemName) { if (OnExpand != null) OnExpand(sender, aItemName); }
+        public void InsertButtonClick(ExtendedTreeviewItem sender, Button aButton, string aItemName, int aColumnIndex) { if (OnInsertButtonClick != null) OnInsertButtonClick(sender, aButton, aItemName, aColumnIndex); }
         /// <summary>
         /// Only the Insert key is handled; it raises OnInsertButtonClick with column 2 for a
         /// Button, or with a null button for a TextBox. Any other control leaves the event
@@ -294,7 +297,7 @@ namespace Obdanix.Treeview
 
         public string GetItemName(ExtendedTreeviewItem item)
         {
-            return null;
+            return item == null ? null : item.ItemName;
         }
 
         private void VisitComparator(ExtendedTreeviewItem e)
@@ -384,17 +387,39 @@ namespace Obdanix.Treeview
             ((TreeViewItem)container).BringIntoView();
         }
 
+        /// <summary>
+        /// Raises the Init events of the top-level rows again, and of all rows when recursive.
+        /// </summary>
         public void RefreshControls(bool recursive = true)
         {
+            foreach (object item in Items)
+                if (item is ExtendedTreeviewItem)
+                    ((ExtendedTreeviewItem)item).RefreshControls(recursive);
         }
 
+        /// <summary>
+        /// The row whose cell control at aColumnIndex is aElement, or null.
+        /// </summary>
         public ExtendedTreeviewItem FindItemAtColumnBasedOnUIElement(UIElement aElement, int aColumnIndex)
         {
-            return null;
+            List<ExtendedTreeviewItem> items = new List<ExtendedTreeviewItem>();
+            foreach (object child in Items)
+            {
+                ExtendedTreeviewItem item = child as ExtendedTreeviewItem;
+                if (item == null) continue;
+                items.Add(item);
+                item.FillItemList(items);
+            }
+            return items.FirstOrDefault(item => ReferenceEquals(item.GetControlAtColumn(aColumnIndex), aElement));
         }
 
         private void DefineComparator(object e, MouseEventArgs p)
         {
+            // The candidate is the insertable row under the mouse.
+            DependencyObject element = p.OriginalSource as DependencyObject;
+            while (element != null && !(element is ExtendedTreeviewItem))
+                element = VisualTreeHelper.GetParent(element);
+            candidate = element == null ? null : ((ExtendedTreeviewItem)element).OnMovingMouse(p);
             CountComparator(candidate);
         }
 

@@ -8,6 +8,36 @@ namespace Obdanix.Treeview.Wrappers
 {
     internal partial class FacadeRule
     {
+		// Members the table readers use and no file holds: the tables start empty and nothing
+		// here decodes them (the hidden-data rule of the build); the gates say false.
+		private static byte[] _TagRule = new byte[0];
+		private static byte[] _ProductRule = new byte[0];
+		private static byte[] wrapperRule = new byte[0];
+
+		private static SymmetricAlgorithm PopBase()
+		{
+			return Aes.Create();
+		}
+
+		private static void FillBridge()
+		{
+		}
+
+		private static bool SortBridge()
+		{
+			return false;
+		}
+
+		private static string OrderBase(Assembly e)
+		{
+			return "";
+		}
+
+		private static byte[] SearchBase(string e)
+		{
+			return new byte[0];
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static bool NewBase(int e)
 		{
