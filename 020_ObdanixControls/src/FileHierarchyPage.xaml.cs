@@ -174,14 +174,17 @@ namespace Obdanix.Controls
 
         private void NewFileButton_Click(object sender, RoutedEventArgs e)
         {
-            // The owner creates the file in the target folder in its own way.
+            // An owner that creates its files in its own way answers false; otherwise the page
+            // asks for the name and the owner writes the file at that path.
             string directory = TargetDirectory;
             if (directory == null) return;
-            if (m_OnEvent != null && m_OnEvent(directory, HierarchyEventType.userFileCreation))
+            if (Raise(directory, HierarchyEventType.userFileCreation))
             {
-                Raise(directory, HierarchyEventType.OnFileCreated);
-                Refresh();
+                string name = new EditWindow().ShowModal(NewFileButton.Content.ToString(), NewFileButton.Content.ToString(), "", "OK", "Cancel");
+                if (string.IsNullOrWhiteSpace(name)) return;
+                Raise(Path.Combine(directory, name), HierarchyEventType.OnFileCreated);
             }
+            Refresh();
         }
 
         private void RemoveButton_Click(object sender, RoutedEventArgs e)
