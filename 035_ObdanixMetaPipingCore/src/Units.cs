@@ -129,6 +129,12 @@ namespace Obdanix.MetaPiping.Core
             }
         }
 
+        /// <summary>The unit label padded to aWidth characters, for report column titles.</summary>
+        public string GetUnitLabel(UNIT aUnit, int aWidth)
+        {
+            return GetUnitLabel(aUnit).PadRight(aWidth);
+        }
+
         public double ConvertFromMKS(UNIT aUnit, double aValue)
         {
             if (aUnit == UNIT.Temperature)
