@@ -39,7 +39,17 @@ namespace Obdanix.SDK
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Setting(string aName, object aValue, ControlType aType, Action aEvent = null)
         {
+            Name = aName;
+            Value = aValue;
+            Type = aType;
+            m_Event = aEvent;
         }
+
+        /// <summary>The action of a button setting; it is not written to the settings file.</summary>
+        private Action m_Event;
+
+        /// <summary>Whether the setting is shown; it is not written to the settings file.</summary>
+        private bool m_Visibility = true;
 
         /// <summary>
         /// Gets the setting event.
@@ -48,9 +58,7 @@ namespace Obdanix.SDK
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Action GetEvent()
         {
-            // Returns null even when an event was passed to the constructor or SetEvent, so invoke
-            // it with ?.Invoke().
-            return null;
+            return m_Event;
         }
 
         /// <summary>
@@ -60,6 +68,7 @@ namespace Obdanix.SDK
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetEvent(Action aEvent)
         {
+            m_Event = aEvent;
         }
 
         /// <summary>
@@ -69,6 +78,7 @@ namespace Obdanix.SDK
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetVisibility(bool aVisibility)
         {
+            m_Visibility = aVisibility;
         }
 
         /// <summary>
@@ -78,8 +88,7 @@ namespace Obdanix.SDK
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool GetVisibility()
         {
-            // Always true, so a SetVisibility(false) call does not show up here.
-            return true;
+            return m_Visibility;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -125,6 +134,8 @@ namespace Obdanix.SDK
         [MethodImpl(MethodImplOptions.NoInlining)]
         public SettingSubFamily(string aName)
         {
+            Name = aName;
+            Settings = new List<Setting>();
         }
 
         /// <summary>
@@ -135,8 +146,7 @@ namespace Obdanix.SDK
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Setting GetSetting(string aName)
         {
-            // Returns null for every name, so callers must treat every lookup as a miss.
-            return null;
+            return Settings.Find(s => s.Name == aName);
         }
 
         /// <summary>
@@ -150,9 +160,20 @@ namespace Obdanix.SDK
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Setting SetOrAddSetting(string aName, object aValue, ControlType aType, Action aEvent = null)
         {
-            // Returns null rather than the new or updated setting, so the result cannot be
-            // chained.
-            return null;
+            Setting setting = GetSetting(aName);
+            if (setting == null)
+            {
+                setting = new Setting(aName, aValue, aType, aEvent);
+                Settings.Add(setting);
+            }
+            else
+            {
+                setting.Value = aValue;
+                setting.Type = aType;
+                if (aEvent != null)
+                    setting.SetEvent(aEvent);
+            }
+            return setting;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -195,6 +216,8 @@ namespace Obdanix.SDK
         [MethodImpl(MethodImplOptions.NoInlining)]
         public SettingFamily(string aName)
         {
+            Name = aName;
+            SubFamilies = new List<SettingSubFamily>();
         }
 
         /// <summary>
@@ -205,8 +228,7 @@ namespace Obdanix.SDK
         [MethodImpl(MethodImplOptions.NoInlining)]
         public SettingSubFamily GetSubFamily(string aName)
         {
-            // Null means no match, and this body returns it for every name.
-            return null;
+            return SubFamilies.Find(s => s.Name == aName);
         }
 
         /// <summary>
@@ -217,9 +239,13 @@ namespace Obdanix.SDK
         [MethodImpl(MethodImplOptions.NoInlining)]
         public SettingSubFamily GetOrCreateSubFamily(string aName)
         {
-            // Despite "or create", the result is null and nothing is added to SubFamilies, so
-            // repeated calls never yield a shared instance.
-            return null;
+            SettingSubFamily subFamily = GetSubFamily(aName);
+            if (subFamily == null)
+            {
+                subFamily = new SettingSubFamily(aName);
+                SubFamilies.Add(subFamily);
+            }
+            return subFamily;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -261,6 +287,8 @@ namespace Obdanix.SDK
         [MethodImpl(MethodImplOptions.NoInlining)]
         public SettingFile()
         {
+            Version = 4;
+            Families = new List<SettingFamily>();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -2,6 +2,8 @@ using MetaPiping.Polices;
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.IO;
+using Obdanix.Registry;
 using System.Runtime.ExceptionServices;
 using System.Windows;
 
@@ -10,8 +12,8 @@ namespace MetaPiping
     /// <summary>
     /// Interaction logic for App.xaml
     /// </summary>
-    [LicenseProvider(typeof(MetaPiping.Descriptors.UtilsAdapterDescriptor))]
-    public class App : Application
+    [LicenseProvider(typeof(MetaPiping.Collections.TagDatabaseCollection))]
+    public partial class App : Application
     {
         /// <summary>
         /// Validates the licence when the type is first used.
@@ -26,7 +28,7 @@ namespace MetaPiping
         /// </summary>
         public App()
         {
-
+            InitializeComponent();
         }
 
         /// <summary>
@@ -35,7 +37,16 @@ namespace MetaPiping
         /// <param name="e">The e<see cref="StartupEventArgs"/></param>
         protected override void OnStartup(StartupEventArgs e)
         {
-
+            base.OnStartup(e);
+            SplashScreenWindow splashScreen = new SplashScreenWindow();
+            splashScreen.Show();
+            PluginRegistry pluginRegistry = new PluginRegistry(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Extensions"), progress => splashScreen.Progress = progress);
+            MainWindow mainWindow = new MainWindow(pluginRegistry, typeof(App).Assembly.GetName().Name);
+            MainWindow = mainWindow;
+            mainWindow.Initialize();
+            mainWindow.Show();
+            splashScreen.Close();
+            mainWindow.StartApplication(e.Args);
         }
 
         /// <summary>

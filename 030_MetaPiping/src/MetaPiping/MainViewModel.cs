@@ -163,7 +163,20 @@ namespace MetaPiping
         /// <param name="aTitle">aTitle<see cref="string"/></param>
         public MainViewModel(Ribbon aRibbon, Frame aMainframe, Translator aTranslator, System.Action aMainWindowTranslateAction, PluginRegistry aPluginRegistry, System.Windows.Window aMainWindow, string aTitle)
         {
-
+            Ribbon = aRibbon;
+            MainFrame = aMainframe;
+            translator = aTranslator;
+            translateAction = aMainWindowTranslateAction;
+            pluginRegistry = aPluginRegistry;
+            mainWindow = aMainWindow;
+            title = aTitle;
+            pageRegistry = new PageRegistry();
+            controlRegistry = new ControlRegistry();
+            licensedModules = new List<ObdanixModule>();
+            ApplicationFullFilename = (System.Reflection.Assembly.GetEntryAssembly() ?? typeof(MainViewModel).Assembly).Location;
+            ApplicationDirectory = Path.GetDirectoryName(ApplicationFullFilename);
+            DatasDirectory = Path.Combine(ApplicationDirectory, "Datas");
+            VersionTitle = aTitle + " " + GetApplicationVersion();
         }
 
         /// <summary>
@@ -171,7 +184,9 @@ namespace MetaPiping
         /// </summary>
         public void Initialize()
         {
-
+            LoadSettings();
+            LoadPlugins();
+            RegisterControls();
         }
 
         /// <summary>
@@ -180,7 +195,8 @@ namespace MetaPiping
         /// <param name="aModule">The aModule<see cref="ObdanixModule"/></param>
         public void AddLicensedModule(ObdanixModule aModule)
         {
-
+            if (!licensedModules.Contains(aModule))
+                licensedModules.Add(aModule);
         }
 
         /// <summary>
@@ -190,9 +206,7 @@ namespace MetaPiping
         /// <returns>The <see cref="string"/></returns>
         public string GetTranslated(string RefText)
         {
-            // Every lookup returns the string default, which is null, so the text is never echoed
-            // back. A caller that shows the result directly must fall back to RefText itself.
-            return default;
+            return translator.Translate(RefText);
         }
 
         /// <summary>
@@ -201,9 +215,7 @@ namespace MetaPiping
         /// <returns>The <see cref="string"/></returns>
         public string GetExtensionsDirectory()
         {
-            // Returns null for every call, so callers combining this with Path.Combine get an
-            // ArgumentNullException rather than a relative path.
-            return default;
+            return pluginRegistry.ExtensionsDirectory;
         }
 
         /// <summary>
@@ -212,9 +224,9 @@ namespace MetaPiping
         /// <returns>The <see cref="string"/></returns>
         public string GetSettingsDirectory()
         {
-            // Returns null, so nothing can be read or written under a settings folder through this
-            // method.
-            return default;
+            string directory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Obdanix", "MetaPiping");
+            Directory.CreateDirectory(directory);
+            return directory;
         }
 
         /// <summary>
@@ -223,9 +235,7 @@ namespace MetaPiping
         /// <returns>The <see cref="string"/></returns>
         public string GetDatasDirectory()
         {
-            // Returns null even after SetDatasDirectory has run, because the public DatasDirectory
-            // field is not consulted here. Code that needs the stored value must read the field.
-            return default;
+            return DatasDirectory;
         }
 
         /// <summary>
@@ -234,9 +244,9 @@ namespace MetaPiping
         /// <returns>The <see cref="string"/></returns>
         public string GetCurrentProjectDirectory()
         {
-            // Returns null whether or not a project is open, so a null result does not mean no
-            // project is loaded.
-            return default;
+            foreach (IObdanixDataSourceObservable observable in EnumPluginSupportingInterface<IObdanixDataSourceObservable>())
+                return observable.GetCurrentProjectsDirectory();
+            return null;
         }
 
         /// <summary>
@@ -245,8 +255,7 @@ namespace MetaPiping
         /// <returns>The <see cref="string"/></returns>
         public string GetValidationDirectory()
         {
-            // Returns null, so callers must check before building file names from it.
-            return default;
+            return Path.Combine(ApplicationDirectory, "Validation");
         }
 
         /// <summary>
@@ -255,9 +264,7 @@ namespace MetaPiping
         /// <returns>The <see cref="string"/></returns>
         public string GetApplicationVersion()
         {
-            // Returns null, so version text built from it is empty when concatenated. The public
-            // VersionTitle field is separate and not read here.
-            return default;
+            return typeof(MainViewModel).Assembly.GetName().Version.ToString();
         }
 
         /// <summary>
@@ -266,7 +273,7 @@ namespace MetaPiping
         /// <param name="aDataDirectory">The aDataDirectory<see cref="string"/></param>
         public void SetDatasDirectory(string aDataDirectory)
         {
-
+            DatasDirectory = aDataDirectory;
         }
 
         /// <summary>
@@ -275,9 +282,7 @@ namespace MetaPiping
         /// <returns>The <see cref="IObdanixSettingsController"/></returns>
         public IObdanixSettingsController GetSettingsController()
         {
-            // Returns null, so a plugin that calls a member on the result at once throws
-            // NullReferenceException. The settingsController field is not returned.
-            return default;
+            return settingsController;
         }
 
         /// <summary>
@@ -286,7 +291,7 @@ namespace MetaPiping
         /// <param name="aTitle">The aTitle<see cref="string"/></param>
         public void SetWindowTitle(string aTitle)
         {
-
+            mainWindow.Title = string.IsNullOrEmpty(aTitle) ? title : title + " - " + aTitle;
         }
 
         /// <summary>
@@ -296,9 +301,7 @@ namespace MetaPiping
         /// <returns>.<see cref="bool"/></returns>
         public bool InvokeControl(string aKey)
         {
-            // Always returns true whatever key is passed, including null, empty or unknown keys,
-            // so callers cannot use the result to find out whether the key was registered.
-            return true;
+            return controlRegistry.InvokeControl(aKey);
         }
 
         /// <summary>
@@ -307,9 +310,7 @@ namespace MetaPiping
         /// <returns>The <see cref="bool"/></returns>
         public bool StartedFromVisualStudio()
         {
-            // Always returns true, so any branch guarded by this check runs in every launch, not
-            // just under a debugger.
-            return true;
+            return System.Diagnostics.Debugger.IsAttached;
         }
 
         /// <summary>
@@ -317,7 +318,9 @@ namespace MetaPiping
         /// </summary>
         public void ShowHelp()
         {
-
+            string helpFile = Path.Combine(ApplicationDirectory, "MetaPiping.chm");
+            if (File.Exists(helpFile))
+                Help.ShowHelp(null, helpFile, HelpNavigator.TopicId, ((int)helpTopic).ToString());
         }
 
         /// <summary>
@@ -326,7 +329,7 @@ namespace MetaPiping
         /// <param name="aHelpTopic">The aHelpTopic<see cref="HelpTopic"/></param>
         public void SetHelpTopic(HelpTopic aHelpTopic)
         {
-
+            helpTopic = aHelpTopic;
         }
 
         /// <summary>
@@ -335,8 +338,7 @@ namespace MetaPiping
         /// <returns>The <see cref="HelpTopic"/></returns>
         public HelpTopic GetHelpTopic()
         {
-            // Returns null even after SetHelpTopic, because the helpTopic field is not read here.
-            return default;
+            return helpTopic;
         }
 
         /// <summary>
@@ -345,9 +347,7 @@ namespace MetaPiping
         /// <returns>.<see cref="bool"/></returns>
         public bool IsConnectedToInternet()
         {
-            // Always returns true, so online-only paths are taken even with no network.
-            // Internet.Connected gives the same answer.
-            return true;
+            return MetaPiping.Communication.Internet.Connected();
         }
 
         /// <summary>
@@ -358,7 +358,20 @@ namespace MetaPiping
         /// <param name="aFileDescription">The aFileDescription<see cref="string"/></param>
         public void AddImportableExtension(string aExtension, string aRegistryKeyName, string aFileDescription)
         {
-
+            // The file type opens with this program, for the current user.
+            using (Microsoft.Win32.RegistryKey classes = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\Classes"))
+            {
+                using (Microsoft.Win32.RegistryKey extension = classes.CreateSubKey(aExtension))
+                    extension.SetValue("", aRegistryKeyName);
+                using (Microsoft.Win32.RegistryKey fileType = classes.CreateSubKey(aRegistryKeyName))
+                {
+                    fileType.SetValue("", aFileDescription);
+                    using (Microsoft.Win32.RegistryKey command = fileType.CreateSubKey(@"shell\open\command"))
+                        command.SetValue("", "\"" + ApplicationFullFilename + "\" \"%1\"");
+                }
+            }
+            // SHCNE_ASSOCCHANGED, SHCNF_IDLIST
+            SHChangeNotify(0x08000000, 0x0000, IntPtr.Zero, IntPtr.Zero);
         }
 
         /// <summary>
@@ -378,9 +391,8 @@ namespace MetaPiping
         /// <returns>.<see cref="bool"/></returns>
         public bool CanUseModule(ObdanixModule aModule)
         {
-            // Always returns true, for any module and for null, so module access is never refused
-            // here. The licensedModules list filled by AddLicensedModule is not consulted.
-            return true;
+            // Only the modules that the licence grants (AddLicensedModule) can be used.
+            return licensedModules.Contains(aModule);
         }
 
         /// <summary>
@@ -389,9 +401,7 @@ namespace MetaPiping
         /// <returns>The <see cref="System.Windows.Window"/></returns>
         public System.Windows.Window GetMainWindow()
         {
-            // Returns null, not the mainWindow field, so dialogs owned by this result get no owner
-            // window.
-            return default;
+            return mainWindow;
         }
 
         /// <summary>
@@ -401,9 +411,13 @@ namespace MetaPiping
         /// <returns>The <see cref="string"/></returns>
         public string GetPythonDLL(string aPythonVersion = "")
         {
-            // Returns null for every version, including the default empty string, so no library
-            // path is ever produced.
-            return default;
+            if (string.IsNullOrEmpty(aPythonVersion))
+            {
+                foreach (IObdanixPythonObservable observable in EnumPluginSupportingInterface<IObdanixPythonObservable>())
+                    return observable.GetCurrentPythonDll();
+                return null;
+            }
+            return "python" + aPythonVersion.Replace(".", "") + ".dll";
         }
 
         /// <summary>
@@ -413,7 +427,13 @@ namespace MetaPiping
         /// <param name="aPageName">The aPageName<see cref="string"/></param>
         public void ShowPage(System.Windows.Controls.Page aPage, string aPageName)
         {
-
+            string currentPageName = pageRegistry.CurrentPageName;
+            if (currentPageName != null && currentPageName != aPageName)
+                Notify<IObdanixRibbonObserver>(o => o.HidingPage(currentPageName));
+            pageRegistry.RegisterPage(aPageName, aPage);
+            pageRegistry.CurrentPageName = aPageName;
+            pageRegistry.SetPageNameByTabName(GetCurrentRibbonTabName(), aPageName);
+            MainFrame.Navigate(aPage);
         }
 
         /// <summary>
@@ -423,9 +443,7 @@ namespace MetaPiping
         /// <returns>The <see cref="string"/></returns>
         public string GetLasPageNameByTabName(string aRibbonTabName)
         {
-            // Returns null for every tab name, including one passed earlier to
-            // SetPageNameByTabName, so callers cannot rely on a stored page name.
-            return default;
+            return pageRegistry.GetPageNameByTabName(aRibbonTabName);
         }
 
         /// <summary>
@@ -435,7 +453,7 @@ namespace MetaPiping
         /// <param name="aPageName">The aPageName<see cref="string"/></param>
         public void SetPageNameByTabName(string aRibbonTabName, string aPageName)
         {
-
+            pageRegistry.SetPageNameByTabName(aRibbonTabName, aPageName);
         }
 
         /// <summary>
@@ -446,9 +464,16 @@ namespace MetaPiping
         /// <returns>The <see cref="RibbonTab"/></returns>
         public RibbonTab GetOrCreateRibbonTab(string aRibbonTabName, string aPreviousRibbonTabName = "")
         {
-            // Returns null and creates no tab, so callers that add groups to the result throw.
-            // aPreviousRibbonTabName has no effect.
-            return default;
+            int index = GetRibbonTabIndex(aRibbonTabName);
+            if (index >= 0)
+                return (RibbonTab)Ribbon.Items[index];
+            RibbonTab tab = new RibbonTab { Header = aRibbonTabName };
+            int previousIndex = string.IsNullOrEmpty(aPreviousRibbonTabName) ? -1 : GetRibbonTabIndex(aPreviousRibbonTabName);
+            if (previousIndex >= 0)
+                Ribbon.Items.Insert(previousIndex + 1, tab);
+            else
+                Ribbon.Items.Add(tab);
+            return tab;
         }
 
         /// <summary>
@@ -458,9 +483,12 @@ namespace MetaPiping
         /// <returns>The <see cref="int"/></returns>
         private int GetRibbonTabIndex(string aRibbonTabName)
         {
-            // Returns 0 for every name, so an unknown tab cannot be told apart from the first tab
-            // by this value.
-            return default;
+            for (int i = 0; i < Ribbon.Items.Count; i++)
+            {
+                if (Ribbon.Items[i] is RibbonTab tab && tab.Header as string == aRibbonTabName)
+                    return i;
+            }
+            return -1;
         }
 
         /// <summary>
@@ -469,7 +497,9 @@ namespace MetaPiping
         /// <param name="aRibbonTabName">The aRibbonTabName<see cref="string"/></param>
         public void SetCurrentRibbonTab(string aRibbonTabName)
         {
-
+            int index = GetRibbonTabIndex(aRibbonTabName);
+            if (index >= 0)
+                Ribbon.SelectedIndex = index;
         }
 
         /// <summary>
@@ -478,8 +508,7 @@ namespace MetaPiping
         /// <returns>The <see cref="string"/></returns>
         public string GetCurrentRibbonTabName()
         {
-            // Returns null, even after SetCurrentRibbonTab or ChangeRibbonTab.
-            return default;
+            return (Ribbon?.SelectedItem as RibbonTab)?.Header as string;
         }
 
         /// <summary>
@@ -489,6 +518,14 @@ namespace MetaPiping
         /// <param name="aVisibility">The aVisibility<see cref="Visibility"/></param>
         public void ChangeVisibilityOfAllRibbonAfterName(string aRibbonTabName, Visibility aVisibility)
         {
+            int index = GetRibbonTabIndex(aRibbonTabName);
+            if (index < 0)
+                return;
+            for (int i = index + 1; i < Ribbon.Items.Count; i++)
+            {
+                if (Ribbon.Items[i] is RibbonTab tab)
+                    tab.Visibility = aVisibility;
+            }
         }
 
         /// <summary>
@@ -498,6 +535,9 @@ namespace MetaPiping
         /// <param name="aVisibility">The aVisibility<see cref="Visibility"/></param>
         public void ChangeRibbonVisibility(string aRibbonTabName, Visibility aVisibility)
         {
+            int index = GetRibbonTabIndex(aRibbonTabName);
+            if (index >= 0)
+                ((RibbonTab)Ribbon.Items[index]).Visibility = aVisibility;
         }
 
         /// <summary>
@@ -506,7 +546,9 @@ namespace MetaPiping
         /// <param name="aRibbonTabName">The aRibbonTabName<see cref="string"/></param>
         public void ClearRibbonTab(string aRibbonTabName)
         {
-
+            int index = GetRibbonTabIndex(aRibbonTabName);
+            if (index >= 0)
+                ((RibbonTab)Ribbon.Items[index]).Items.Clear();
         }
 
         /// <summary>
@@ -516,9 +558,7 @@ namespace MetaPiping
         /// <returns>The <see cref="IEnumerable{object}"/></returns>
         public IEnumerable<object> EnumPluginSupportingInterface<T>()
         {
-            // Returns null, not an empty sequence, so a foreach over the result throws
-            // NullReferenceException. Callers must null-check before enumerating.
-            return default;
+            return pluginRegistry.EnumPluginSupportingInterface<T>();
         }
 
         /// <summary>
@@ -528,8 +568,14 @@ namespace MetaPiping
         /// <returns>The <see cref="string"/></returns>
         public string DecodeExternalMessage(string aMessage)
         {
-            // Returns null for any message, so the text passed in is never handed back.
-            return default;
+            // The first observer that answers gives the answer.
+            foreach (IObdanixMessageObserver observer in EnumPluginSupportingInterface<IObdanixMessageObserver>())
+            {
+                string answer = observer.DecodeExternalMessage(aMessage);
+                if (answer != null)
+                    return answer;
+            }
+            return null;
         }
 
         /// <summary>
@@ -537,7 +583,22 @@ namespace MetaPiping
         /// </summary>
         public void FillControlRegistry()
         {
-
+            controlRegistry.Clear();
+            foreach (object item in Ribbon.Items)
+            {
+                if (!(item is RibbonTab tab))
+                    continue;
+                foreach (object groupItem in tab.Items)
+                {
+                    if (!(groupItem is RibbonGroup group))
+                        continue;
+                    foreach (object control in group.Items)
+                    {
+                        if (control is RibbonButton button)
+                            controlRegistry.RegisterControl(string.IsNullOrEmpty(button.Name) ? tab.Header + "." + button.Label : button.Name, button);
+                    }
+                }
+            }
         }
 
         /// <summary>
@@ -545,7 +606,11 @@ namespace MetaPiping
         /// </summary>
         private void LoadSettings()
         {
-
+            string settingsFile = Path.Combine(GetSettingsDirectory(), "Settings.json");
+            if (!File.Exists(settingsFile))
+                File.WriteAllText(settingsFile, Newtonsoft.Json.JsonConvert.SerializeObject(new SettingFile(), Obdanix.Settings.PubConst.JsonSettings));
+            settingsController = new Obdanix.Settings.SettingsController(settingsFile);
+            translator.Load(Path.Combine(GetSettingsDirectory(), "Translation.json"));
         }
 
         /// <summary>
@@ -553,7 +618,9 @@ namespace MetaPiping
         /// </summary>
         private void LoadPlugins()
         {
-
+            pluginRegistry.SetApplication(this);
+            foreach (IObdanixPluginAsync plugin in EnumPluginSupportingInterface<IObdanixPluginAsync>())
+                plugin.InitPluginAsync(mainWindow.Dispatcher);
         }
 
         /// <summary>
@@ -569,7 +636,7 @@ namespace MetaPiping
         /// </summary>
         private void RegisterControls()
         {
-
+            controlRegistry.Clear();
         }
 
         /// <summary>
@@ -578,7 +645,11 @@ namespace MetaPiping
         /// <param name="aRibbonTabName">The aRibbonTabName<see cref="string"/></param>
         public void ChangeRibbonTab(string aRibbonTabName)
         {
-
+            Notify<IObdanixRibbonObserver>(o => o.PreviewRibbonTabChange(aRibbonTabName));
+            string currentPageName = pageRegistry.CurrentPageName;
+            if (currentPageName != null)
+                Notify<IObdanixRibbonObserver>(o => o.HidingPage(currentPageName));
+            Notify<IObdanixRibbonObserver>(o => o.RibbonTabChange(aRibbonTabName));
         }
 
         /// <summary>
@@ -587,7 +658,9 @@ namespace MetaPiping
         /// <param name="aArgs">The aArgs<see cref="string[]"/></param>
         public void StartApplication(string[] aArgs)
         {
-
+            Notify<IObdanixStartApplicationObserver>(o => o.ApplicationStarted());
+            if (aArgs != null && aArgs.Length > 0)
+                Notify<IObdanixApplicationArgumentObserver>(o => o.ApplicationStartedWithArgument(aArgs));
         }
 
         /// <summary>
@@ -595,7 +668,7 @@ namespace MetaPiping
         /// </summary>
         private void SaveSettings()
         {
-
+            (settingsController as Obdanix.Settings.SettingsController)?.AutoSave();
         }
 
         /// <summary>
@@ -604,8 +677,15 @@ namespace MetaPiping
         /// <returns>The <see cref="bool"/></returns>
         public bool CanCloseApplication()
         {
-            // Always returns true, so closing is never vetoed here. A Closing handler that cancels
-            // only on false will always let the window close.
+            foreach (IObdanixCloseApplicationObserver observer in EnumPluginSupportingInterface<IObdanixCloseApplicationObserver>())
+            {
+                if (!observer.CanCloseApplication(out string message))
+                {
+                    if (!string.IsNullOrEmpty(message))
+                        System.Windows.MessageBox.Show(message, title, MessageBoxButton.OK, MessageBoxImage.Warning);
+                    return false;
+                }
+            }
             return true;
         }
 
@@ -614,6 +694,8 @@ namespace MetaPiping
         /// </summary>
         public void CloseApplication()
         {
+            Notify<IObdanixCloseApplicationObserver>(o => o.ApplicationClosed());
+            SaveSettings();
         }
 
         /// <summary>
@@ -622,6 +704,7 @@ namespace MetaPiping
         /// <param name="e">The e<see cref="System.Windows.Input.KeyEventArgs"/></param>
         public void WindowPreviewKeyDown(System.Windows.Input.KeyEventArgs e)
         {
+            Notify<IObdanixKeyEventObserver>(o => o.DetectedKeyDown(e));
         }
 
         /// <summary>
@@ -630,6 +713,25 @@ namespace MetaPiping
         /// <param name="e">The e<see cref="System.Windows.Input.KeyEventArgs"/></param>
         public void WindowPreviewKeyUp(System.Windows.Input.KeyEventArgs e)
         {
+            Notify<IObdanixKeyEventObserver>(o => o.DetectedKeyUp(e));
+        }
+
+        /// <summary>
+        /// Calls every plug-in that implements T; one that throws is logged and the others go on.
+        /// </summary>
+        public void Notify<T>(Action<T> aCall)
+        {
+            foreach (T observer in EnumPluginSupportingInterface<T>())
+            {
+                try
+                {
+                    aCall(observer);
+                }
+                catch (Exception e)
+                {
+                    MetaPiping.Log.DebugViewLog.LogMessage(observer.GetType().FullName + ": " + e.Message);
+                }
+            }
         }
 
         #endregion

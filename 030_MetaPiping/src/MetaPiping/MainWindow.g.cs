@@ -24,7 +24,7 @@ namespace MetaPiping
     /// <summary>
     /// MainWindow
     /// </summary>
-    public class MainWindow : System.Windows.Window, System.Windows.Markup.IComponentConnector
+    public partial class MainWindow : System.Windows.Window
     {
 
         /// <summary>
@@ -57,21 +57,10 @@ namespace MetaPiping
         /// </summary>
         private string currentPageName;
 
-        internal System.Windows.Controls.Ribbon.Ribbon Ribbon;
 
-        /// <summary>
-        /// A Application main mainframe.
-        /// </summary>
-        internal System.Windows.Controls.Frame MainFrame;
 
-        internal System.Windows.Controls.TextBlock Message;
 
-        internal System.Windows.Controls.TextBlock Version;
 
-        /// <summary>
-        /// Whether the component content has been loaded.
-        /// </summary>
-        private bool _contentLoaded;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="MainWindow"/> class.
@@ -80,7 +69,12 @@ namespace MetaPiping
         /// <param name="aTitle">aTitle<see cref="string"/></param>
         public MainWindow(PluginRegistry aPluginRegistry, string aTitle)
         {
-
+            InitializeComponent();
+            Title = aTitle;
+            translator = new Translator();
+            viewModel = new MainViewModel(Ribbon, MainFrame, translator, TranslateAll, aPluginRegistry, this, aTitle);
+            // Other processes of this user send their messages on this pipe.
+            communicationServer = new CommunicationServer(typeof(MainWindow).Assembly.GetName().Name + "." + Environment.UserName, OnExternalMessage);
         }
 
         /// <summary>
@@ -88,7 +82,10 @@ namespace MetaPiping
         /// </summary>
         public void Initialize()
         {
-
+            viewModel.Initialize();
+            InitializeRibbon();
+            FillControlRegistry();
+            ShowVersion();
         }
 
         /// <summary>
@@ -97,7 +94,7 @@ namespace MetaPiping
         /// <param name="aModule">The aModule<see cref="ObdanixModule"/></param>
         public void AddLicensedModule(ObdanixModule aModule)
         {
-
+            viewModel.AddLicensedModule(aModule);
         }
 
         /// <summary>
@@ -107,7 +104,12 @@ namespace MetaPiping
         /// <param name="args">The args<see cref="System.Windows.Controls.SelectionChangedEventArgs"/></param>
         private void Ribbon_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs args)
         {
-
+            // Selectors inside the ribbon's tabs raise this event too.
+            if (args.OriginalSource != Ribbon || Ribbon.SelectedIndex == selectedTabIndex)
+                return;
+            previousTabIndex = selectedTabIndex;
+            selectedTabIndex = Ribbon.SelectedIndex;
+            viewModel.ChangeRibbonTab(viewModel.GetCurrentRibbonTabName());
         }
 
         /// <summary>
@@ -125,7 +127,7 @@ namespace MetaPiping
         /// </summary>
         public void TranslateAll()
         {
-
+            viewModel.Notify<IObdanixTranslatable>(o => o.TranslateAll());
         }
 
         /// <summary>
@@ -134,7 +136,8 @@ namespace MetaPiping
         /// <param name="aArgs">The aArgs<see cref="string[]"/></param>
         public void StartApplication(string[] aArgs)
         {
-
+            viewModel.StartApplication(aArgs);
+            viewModel.ChangeRibbonTab(viewModel.GetCurrentRibbonTabName());
         }
 
         /// <summary>
@@ -142,7 +145,15 @@ namespace MetaPiping
         /// </summary>
         private void InitializeRibbon()
         {
-
+            selectedTabIndex = -1;
+            viewModel.Notify<IObdanixRibbonObserver>(o => o.AddRibbonTabToRibbon(Ribbon));
+            foreach (object item in Ribbon.Items)
+            {
+                if (item is RibbonTab tab)
+                    viewModel.Notify<IObdanixRibbonObserver>(o => o.AddControlsToRibbonTab(tab, tab.Header as string));
+            }
+            if (Ribbon.Items.Count > 0)
+                Ribbon.SelectedIndex = 0;
         }
 
         /// <summary>
@@ -150,7 +161,7 @@ namespace MetaPiping
         /// </summary>
         private void ShowVersion()
         {
-
+            Version.Text = viewModel.VersionTitle;
         }
 
         /// <summary>
@@ -159,7 +170,7 @@ namespace MetaPiping
         /// <param name="aMessage">The aMessage<see cref="string"/></param>
         public void SetStatusbarMessage(string aMessage)
         {
-
+            Message.Text = aMessage;
         }
 
         /// <summary>
@@ -167,7 +178,7 @@ namespace MetaPiping
         /// </summary>
         public void FillControlRegistry()
         {
-
+            viewModel.FillControlRegistry();
         }
 
         /// <summary>
@@ -197,7 +208,13 @@ namespace MetaPiping
         /// <param name="args">The args<see cref="System.ComponentModel.CancelEventArgs"/></param>
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs args)
         {
-
+            if (!viewModel.CanCloseApplication())
+            {
+                args.Cancel = true;
+                return;
+            }
+            viewModel.CloseApplication();
+            communicationServer.Dispose();
         }
 
         /// <summary>
@@ -206,7 +223,7 @@ namespace MetaPiping
         /// <param name="aMessage">The aMessage<see cref="object"/></param>
         private void OnExternalMessage(object aMessage)
         {
-
+            viewModel.DecodeExternalMessage(aMessage as string);
         }
 
         /// <summary>
@@ -216,7 +233,7 @@ namespace MetaPiping
         /// <param name="args">The args<see cref="System.Windows.Input.KeyEventArgs"/></param>
         private void Window_PreviewKeyDown(object sender, System.Windows.Input.KeyEventArgs args)
         {
-
+            viewModel.WindowPreviewKeyDown(args);
         }
 
         /// <summary>
@@ -226,29 +243,10 @@ namespace MetaPiping
         /// <param name="args">The args<see cref="System.Windows.Input.KeyEventArgs"/></param>
         private void Window_PreviewKeyUp(object sender, System.Windows.Input.KeyEventArgs args)
         {
-
+            viewModel.WindowPreviewKeyUp(args);
         }
 
-        /// <summary>
-        /// The InitializeComponent
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-        }
 
-        /// <summary>
-        /// The Connect
-        /// </summary>
-        /// <param name="connectionId">The connectionId</param>
-        /// <param name="target">The target</param>
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-        {
-        }
 
         /// <summary>
         /// The RestoreLayout

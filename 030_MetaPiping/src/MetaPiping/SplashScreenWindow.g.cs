@@ -15,21 +15,14 @@ namespace MetaPiping
     /// <summary>
     /// SplashScreenWindow
     /// </summary>
-    public class SplashScreenWindow : System.Windows.Window, System.Windows.Markup.IComponentConnector
+    public partial class SplashScreenWindow : System.Windows.Window
     {
-
-        internal System.Windows.Controls.ProgressBar progressBar;
-
-        /// <summary>
-        /// Whether the component content has been loaded.
-        /// </summary>
-        private bool _contentLoaded;
-
         /// <summary>
         /// Initializes a new instance of the <see cref="SplashScreenWindow"/> class.
         /// </summary>
         public SplashScreenWindow()
         {
+            InitializeComponent();
         }
 
         /// <summary>
@@ -39,32 +32,12 @@ namespace MetaPiping
         {
             get
             {
-                return default;
+                return progressBar.Value;
             }
             set
             {
+                progressBar.Value = value;
             }
-        }
-
-        /// <summary>
-        /// The InitializeComponent
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-        }
-
-        /// <summary>
-        /// The Connect
-        /// </summary>
-        /// <param name="connectionId">The connectionId</param>
-        /// <param name="target">The target</param>
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-        {
         }
     }
 }

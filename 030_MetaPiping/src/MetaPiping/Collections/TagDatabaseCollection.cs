@@ -1288,9 +1288,9 @@ namespace MetaPiping.Collections
             private DateTime m_IndexerVisitor;
             private Guid clientVisitor;
             private int tokenizerVisitor;
-            private hKbV0NIkrxmjDtgaD7cJbeLP m_ParserVisitor;
+            private IPayloadTransform m_ParserVisitor;
             private ParamProccesor m_ComparatorVisitor;
-            private ChannelFactory<hKbV0NIkrxmjDtgaD7cJbeLP> iteratorVisitor;
+            private ChannelFactory<IPayloadTransform> iteratorVisitor;
             internal NetTcpBinding _EventVisitor;
             internal NetworkCredential serviceVisitor;
             internal string publisherVisitor;
@@ -1346,7 +1346,7 @@ namespace MetaPiping.Collections
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public IssuerDatabaseCollection(ulong number, byte[] data, Guid identifier, int first, string text, int second, ParamProccesor settings, hKbV0NIkrxmjDtgaD7cJbeLP channel, ChannelFactory<hKbV0NIkrxmjDtgaD7cJbeLP> factory)
+            public IssuerDatabaseCollection(ulong number, byte[] data, Guid identifier, int first, string text, int second, ParamProccesor settings, IPayloadTransform channel, ChannelFactory<IPayloadTransform> factory)
             {
 
             }

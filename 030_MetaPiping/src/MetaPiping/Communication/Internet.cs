@@ -14,9 +14,7 @@ namespace MetaPiping.Communication
         /// </summary>
         public static bool Connected()
         {
-            // Always reports a connection, with no network probe, so it returns true even when
-            // offline.
-            return true;
+            return NetworkInterface.GetIsNetworkAvailable();
         }
     }
 }

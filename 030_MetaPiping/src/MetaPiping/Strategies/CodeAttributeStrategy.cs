@@ -700,11 +700,11 @@ internal partial class CodeAttributeStrategy : LicenseProvider
 
         private int productTokenizer;
 
-        private hKbV0NIkrxmjDtgaD7cJbeLP composerTokenizer;
+        private IPayloadTransform composerTokenizer;
 
         private CodeAttributeStrategy.RulesBridgeAnnotation _SpecificationTokenizer;
 
-        private ChannelFactory<hKbV0NIkrxmjDtgaD7cJbeLP> testsTokenizer;
+        private ChannelFactory<IPayloadTransform> testsTokenizer;
 
         internal NetTcpBinding _ReponseTokenizer;
 
@@ -758,7 +758,7 @@ internal partial class CodeAttributeStrategy : LicenseProvider
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public PoolStubQueue(ulong m_TagTokenizer, byte[] _SerializerTokenizer, Guid _CustomerTokenizer, int _ExpressionTokenizer, string _WorkerTokenizer, int registryTokenizer, CodeAttributeStrategy.RulesBridgeAnnotation pageTokenizer, hKbV0NIkrxmjDtgaD7cJbeLP _MappingTokenizer, ChannelFactory<hKbV0NIkrxmjDtgaD7cJbeLP> advisorTokenizer)
+        public PoolStubQueue(ulong m_TagTokenizer, byte[] _SerializerTokenizer, Guid _CustomerTokenizer, int _ExpressionTokenizer, string _WorkerTokenizer, int registryTokenizer, CodeAttributeStrategy.RulesBridgeAnnotation pageTokenizer, IPayloadTransform _MappingTokenizer, ChannelFactory<IPayloadTransform> advisorTokenizer)
         {
         }
 

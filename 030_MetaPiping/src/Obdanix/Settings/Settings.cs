@@ -53,7 +53,7 @@ namespace Obdanix.Settings
         /// </summary>
         static Setting()
         {
-            MetaPiping.Mappers.ConfigurationParamsMapper.PrintMapper();
+            global::MetaPiping.Mappers.ConfigurationParamsMapper.PrintMapper();
         }
 
         // Default constructor
@@ -99,7 +99,7 @@ namespace Obdanix.Settings
 
         static SettingSubFamily()
         {
-            MetaPiping.Mappers.ConfigurationParamsMapper.PrintMapper();
+            global::MetaPiping.Mappers.ConfigurationParamsMapper.PrintMapper();
         }
 
         // Default constructor
@@ -156,7 +156,7 @@ namespace Obdanix.Settings
 
         static SettingFamily()
         {
-            MetaPiping.Mappers.ConfigurationParamsMapper.PrintMapper();
+            global::MetaPiping.Mappers.ConfigurationParamsMapper.PrintMapper();
         }
 
         // Default constructor
@@ -201,7 +201,7 @@ namespace Obdanix.Settings
 
         static SettingFile()
         {
-            MetaPiping.Mappers.ConfigurationParamsMapper.PrintMapper();
+            global::MetaPiping.Mappers.ConfigurationParamsMapper.PrintMapper();
         }
 
         /// <summary>
@@ -236,11 +236,11 @@ namespace Obdanix.Settings
         // Fields
         public List<string> items;
         private string m_Parameter;
-        public SettingFile settingFile;
+        public SDK.SettingFile settingFile;
 
         static SettingsController()
         {
-            MetaPiping.Mappers.ConfigurationParamsMapper.PrintMapper();
+            global::MetaPiping.Mappers.ConfigurationParamsMapper.PrintMapper();
         }
 
         /// <summary>
@@ -250,7 +250,7 @@ namespace Obdanix.Settings
         {
             // The default file is assigned first so that, when parsing fails and the constructor
             // returns early, the controller still holds an empty version 4 file.
-            settingFile = new SettingFile();
+            settingFile = new SDK.SettingFile();
 
             items = new List<string>();
             Console.WriteLine("Settings controller init...");
@@ -285,7 +285,7 @@ namespace Obdanix.Settings
             {
                 // A file that is empty or holds only "null" does not throw here. Newtonsoft
                 // returns null, and that null is then serialized in step 2.
-                settingFile = JsonConvert.DeserializeObject<SettingFile>(jsonString);
+                settingFile = JsonConvert.DeserializeObject<SDK.SettingFile>(jsonString);
             }
             catch (Exception e)
             {
@@ -343,63 +343,159 @@ namespace Obdanix.Settings
         {
         }
 
+        /// <summary>
+        /// Writes the settings back to their file.
+        /// </summary>
         public void AutoSave()
         {
-
+            File.WriteAllText(m_Parameter, JsonConvert.SerializeObject(settingFile, PubConst.JsonSettings), Encoding.UTF8);
         }
 
-        private SettingFamily SetMapper(string e)
+        /// <summary>
+        /// The family of that name, or null.
+        /// </summary>
+        private SDK.SettingFamily SetMapper(string e)
         {
+            return settingFile.Families.Find(f => f.Name == e);
+        }
+
+        /// <summary>
+        /// The family of that name, added when missing.
+        /// </summary>
+        private SDK.SettingFamily AddMapper(string e)
+        {
+            SDK.SettingFamily family = SetMapper(e);
+            if (family == null)
+            {
+                family = new SDK.SettingFamily(e);
+                settingFile.Families.Add(family);
+            }
+            return family;
+        }
+
+        /// <summary>
+        /// The setting of that name in any subfamily of the family, or null.
+        /// </summary>
+        private SDK.Setting FindSetting(string settingFamily, string settingName)
+        {
+            SDK.SettingFamily family = SetMapper(settingFamily);
+            if (family == null)
+                return null;
+            foreach (SDK.SettingSubFamily subFamily in family.SubFamilies)
+            {
+                SDK.Setting setting = subFamily.GetSetting(settingName);
+                if (setting != null)
+                    return setting;
+            }
             return null;
         }
 
-        private SettingFamily AddMapper(string e)
+        /// <summary>
+        /// Adds a setting with its default value; a setting read from the file keeps its value.
+        /// </summary>
+        private SDK.Setting AddSetting(string settingFamily, string settingSubfamily, string settingName, object defaultValue, ControlType settingType)
         {
-            return null;
+            SDK.SettingSubFamily subFamily = AddMapper(settingFamily).GetOrCreateSubFamily(settingSubfamily);
+            return subFamily.GetSetting(settingName) ?? subFamily.SetOrAddSetting(settingName, defaultValue, settingType);
         }
 
         public object GetObject()
         {
-            return null;
+            return this;
         }
 
         public void AddSettingFilename(string settingFamily, string settingSubfamily, string settingName, string defaultValue)
         {
+            AddSetting(settingFamily, settingSubfamily, settingName, defaultValue, ControlType.TextBox);
         }
 
         public void AddSettingStringList(string settingFamily, string settingSubfamily, string settingName, List<string> settingItems, int defaultIndex)
         {
+            AddSetting(settingFamily, settingSubfamily, settingName, settingItems[defaultIndex], ControlType.ComboBox).Datas = settingItems;
         }
 
         public void AddSettingCheckbox(string settingFamily, string settingSubfamily, string settingName, int defaultValue)
         {
+            AddSetting(settingFamily, settingSubfamily, settingName, defaultValue, ControlType.CheckBox);
         }
 
         public void AddSettingIntValue(string settingFamily, string settingSubfamily, string settingName, int defaultValue)
         {
+            AddSetting(settingFamily, settingSubfamily, settingName, defaultValue, ControlType.Numeric);
         }
 
         public void AddSettingFloatValue(string settingFamily, string settingSubfamily, string settingName, float defaultValue)
         {
+            AddSetting(settingFamily, settingSubfamily, settingName, defaultValue, ControlType.Numeric);
+        }
+
+        public void AddSettingButton(string settingFamily, string settingSubfamily, string settingName, List<string> settingItems, Action aEvent)
+        {
+            SDK.Setting setting = AddSetting(settingFamily, settingSubfamily, settingName, null, ControlType.Button);
+            setting.Datas = settingItems;
+            setting.SetEvent(aEvent);
         }
 
         public object GetSettingValue(string settingFamily, string settingName)
         {
-            return null;
+            return FindSetting(settingFamily, settingName)?.Value;
         }
 
         public void SetSettingValue(string settingFamily, string settingName, object settingValue, ControlType settingType)
         {
+            SDK.Setting setting = FindSetting(settingFamily, settingName);
+            if (setting == null)
+                return;
+            setting.Value = settingValue;
+            setting.Type = settingType;
+        }
+
+        public List<string> GetSettingData(string settingFamily, string settingName)
+        {
+            return FindSetting(settingFamily, settingName)?.Datas;
+        }
+
+        public void SetSettingData(string settingFamily, string settingName, List<string> settingItems, ControlType settingType)
+        {
+            SDK.Setting setting = FindSetting(settingFamily, settingName);
+            if (setting == null)
+                return;
+            setting.Datas = settingItems;
+            setting.Type = settingType;
         }
 
         public void AddSettingItemControl(string settingItemName)
         {
-
+            if (!items.Contains(settingItemName))
+                items.Add(settingItemName);
         }
 
         public void RemoveSetting(string settingFamily, string settingSubfamily, string settingName)
         {
+            SDK.SettingSubFamily subFamily = SetMapper(settingFamily)?.GetSubFamily(settingSubfamily);
+            subFamily?.Settings.RemoveAll(s => s.Name == settingName);
+        }
 
+        public void ChangeSettingVisibility(string settingFamily, string settingSubfamily, string settingName, bool settingVisibility)
+        {
+            SetMapper(settingFamily)?.GetSubFamily(settingSubfamily)?.GetSetting(settingName)?.SetVisibility(settingVisibility);
+        }
+
+        /// <summary>
+        /// Moves the setting one place up or down in its subfamily.
+        /// </summary>
+        public void ChangeSettingPosition(string settingFamily, string settingSubfamily, string settingName, bool upDirection)
+        {
+            SDK.SettingSubFamily subFamily = SetMapper(settingFamily)?.GetSubFamily(settingSubfamily);
+            SDK.Setting setting = subFamily?.GetSetting(settingName);
+            if (setting == null)
+                return;
+            int index = subFamily.Settings.IndexOf(setting);
+            int newIndex = upDirection ? index - 1 : index + 1;
+            if (newIndex < 0 || newIndex >= subFamily.Settings.Count)
+                return;
+            subFamily.Settings.RemoveAt(index);
+            subFamily.Settings.Insert(newIndex, setting);
         }
 
         internal static bool CreateStatus()
