@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using InternalRepresentation;
 
 using Newtonsoft.Json;
 namespace Obdanix.MetaPiping.Core

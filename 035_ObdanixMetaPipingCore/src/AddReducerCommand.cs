@@ -12,7 +12,7 @@ namespace Obdanix.MetaPiping.Core
         private int m_Position;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public AddReducerCommand(Model aConceptionModel, Node aNode1, Node aNode2, double aDX, double aDY, double aDZ, double aNXX, double aNXY, double aNXZ, ICylindricalSection aCylindricalSection, CurrentPipingValues aCurrentPipingValues, int aPosition)
+        public AddReducerCommand(Model aConceptionModel, Node aNode1, Node aNode2, double aDX, double aDY, double aDZ, double aNXX, double aNXY, double aNXZ, PipeSection aCylindricalSection, CurrentPipingValues aCurrentPipingValues, int aPosition)
             : base(aConceptionModel)
         {
             this.Reducer = new Reducer(aConceptionModel, aNode1, aNode2, aDX, aDY, aDZ, aNXX, aNXY, aNXZ, aCylindricalSection, aCurrentPipingValues.SpecPipe, aCurrentPipingValues.Material);

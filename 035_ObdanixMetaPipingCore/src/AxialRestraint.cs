@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Media.Media3D;
-using Obdanix.Core;
-using Obdanix.Extensions;
 using Obdanix.Wrappers;
-using MetaPiping.Core;
 using Newtonsoft.Json;
 
 namespace Obdanix.MetaPiping.Core

@@ -1,4 +1,3 @@
-using Obdanix.Core.MetaPipingNamespace;
 
 namespace Obdanix.MetaPiping.Core
 {

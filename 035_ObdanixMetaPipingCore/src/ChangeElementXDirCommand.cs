@@ -1,5 +1,4 @@
 using System.Windows.Media.Media3D;
-using Obdanix.Core.MetaPipingNamespace;
 
 namespace Obdanix.MetaPiping.Core
 {

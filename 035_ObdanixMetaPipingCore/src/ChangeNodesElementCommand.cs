@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using Obdanix.SDK.Core;
-using Obdanix.SDK.Actions;
 
 namespace Obdanix.MetaPiping.Core
 {

@@ -25,6 +25,12 @@ namespace Obdanix.MetaPiping.Core
 
         public bool NeedToSaveModelAfterCommand;
 
+        public BaseCommand(Model aConceptionModel)
+        {
+            conceptionModel = aConceptionModel;
+            childCommands = new CommandList();
+        }
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public virtual void Redo()
         {

@@ -1,6 +1,5 @@
 using Obdanix.Helper;
 using MetaPiping;
-using Obdanix.MetaPiping.Plugin;
 using Obdanix.SDK;
 using Obdanix.Wrappers;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 
-using Obdanix.Maths;
 
 namespace Obdanix.MetaPiping.Core {
   /// <summary>
@@ -29,7 +28,13 @@ namespace Obdanix.MetaPiping.Core {
       get { return pagePage; }
     }
 
+    private CommandFactory() {
+      Initialize();
+    }
+
     public void Initialize() {
+      _StubPage = new Dictionary<string, Type>();
+      ReadStub();
     }
 
     /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Obdanix.Maths;
 
 namespace Obdanix.MetaPiping.Core {
   /// <summary>

@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Windows.Media.Media3D;
-using Obdanix.MetaPiping.Model;
-using Obdanix.SDK.Helpers;
 using Obdanix.Wrappers;
 using Newtonsoft.Json;
-using Obdanix.SDK.Core;
 
 namespace Obdanix.MetaPiping.Core
 {

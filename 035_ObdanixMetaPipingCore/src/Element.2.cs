@@ -1,5 +1,3 @@
-using Obdanix.SDK.Controls;
-using Obdanix.SDK.Helpers;
 using Obdanix.Wrappers;
 using System;
 using System.Collections.Generic;
@@ -8,11 +6,6 @@ using System.Windows;
 using System.Windows.Media.Media3D;
 namespace Obdanix.MetaPiping.Core
 {
-    public enum BeamExtremity
-    { EndRotationReleased, MidShearMomentReleased, Rigid, ReleasedRotationLimited }
-
-    public enum LTBModel
-    { Beam, StiffenedCompressionFlange, StiffenedTensionFlange }
     public class Beam : Element, IDuplicatable
     {
         BeamSection m_MockFacade;
@@ -143,15 +136,15 @@ namespace Obdanix.MetaPiping.Core
                 result.Add("bucklingY", BucklingY);
             if (BucklingZ != 1)
                 result.Add("bucklingZ", BucklingZ);
-            if (LTBmodel != LTBModel.Beam)
+            if (LTBmodel != LTBModel.None)
                 result.Add("LTBmodel", LTBmodel);
-            if (Extremity1 != BeamExtremity.EndRotationReleased)
+            if (Extremity1 != BeamExtremity.None)
                 result.Add("extremity1", Extremity1);
             // Referenced beams are saved by index, not by content. SetConnectivityProperties
             // restores them after all elements are loaded.
             if (Extremity1Beam != null)
                 result.Add("ext1Beam", aModel.Elements.IndexOf(Extremity1Beam));
-            if (Extremity2 != BeamExtremity.EndRotationReleased)
+            if (Extremity2 != BeamExtremity.None)
                 result.Add("extremity2", Extremity2);
             if (Extremity2Beam != null)
                 result.Add("ext2Beam", aModel.Elements.IndexOf(Extremity2Beam));
@@ -177,8 +170,8 @@ namespace Obdanix.MetaPiping.Core
             object val;
             // Each default below matches the value that GetProperties leaves out, so a value equal
             // to its default is written as nothing and read back unchanged: E 0, one division,
-            // buckling factors 1.0, and the first member of each enum (LTBModel.Beam,
-            // BeamExtremity.EndRotationReleased).
+            // buckling factors 1.0, and the first member of each enum (LTBModel.None,
+            // BeamExtremity.None).
             E = aProperties.TryGetValue("E", out val) ? (double)val : default;
             NbDivisions = aProperties.TryGetValue("nbDivision", out val) ? (int)val : 1;
             BucklingX = aProperties.TryGetValue("bucklingX", out val) ? (double)val : 1.0;

@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Media.Media3D;
-using Obdanix.SDK.Core;
-using Obdanix.SDK.Actions;
-using Obdanix.SDK.Settings;
-using Obdanix.SDK.Modules;
 
 namespace Obdanix.MetaPiping.Core
 {

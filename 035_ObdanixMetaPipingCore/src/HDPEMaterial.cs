@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using Obdanix.Helper;
-using static Obdanix.Helper.HelperFunctions;
 
 namespace Obdanix.MetaPiping.Core
 {
     public class HDPEMaterial : Material
     {
+        const string MainCategory = "Main";
         HDPESpec repositoryMap;
         [Category(MainCategory)]
         [DisplayName("Specification")]

@@ -1,4 +1,3 @@
-using Obdanix.Core.MetaPipingNamespace;
 using System.Windows.Media.Media3D;
 
 namespace Obdanix.MetaPiping.Core

@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Media.Media3D;
-using Obdanix.Core;
-using Obdanix.Extensions;
 using Obdanix.Wrappers;
-using MetaPiping.Core;
 using Newtonsoft.Json;
 
 namespace Obdanix.MetaPiping.Core

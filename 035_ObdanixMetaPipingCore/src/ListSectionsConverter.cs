@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Obdanix.MetaPiping.Core.Report;
 
 namespace Obdanix.MetaPiping.Core
 {

@@ -3,18 +3,9 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.Windows;
 
-using Obdanix.Collections;
-using Obdanix.Geometry;
-using Obdanix.MetaPiping.Commands;
-using Obdanix.MetaPiping.Parameters;
-using Obdanix.MetaPiping.Plugins;
 using Obdanix.Resolver;
-using Obdanix.ScriptRunner;
-using Obdanix.Text;
-using Obdanix.Windows.Input;
 using Obdanix.Wrappers;
 using Newtonsoft.Json;
-using SDK.Obdanix.MetaPiping.Plugins;
 
 namespace Obdanix.MetaPiping.Core
 {

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using Obdanix.MetaPiping.Core.Loads;
-using Obdanix.MetaPiping.Core.Properties;
 using Newtonsoft.Json;
 using Obdanix.Wrappers;
 

@@ -1,7 +1,5 @@
 using Obdanix.Controls;
 using Obdanix.SDK;
-using Obdanix.SDK.Modeler;
-using Obdanix.Toolkit;
 using Obdanix.Wrappers;
 using Newtonsoft.Json;
 using System;

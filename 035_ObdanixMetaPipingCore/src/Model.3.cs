@@ -7,7 +7,6 @@ using System.Text;
 using System.Windows.Media.Media3D;
 
 using Obdanix.Wrappers;
-using Obdanix.SDK.Helpers;
 
 namespace Obdanix.MetaPiping.Core
 {

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Documents;
-using static Obdanix.Common.AppGlobals;
 
 namespace Obdanix.MetaPiping.Core
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Obdanix.Helper;
-using Obdanix.MetaPiping.Core.Fre;
 
 namespace Obdanix.MetaPiping.Core
 {

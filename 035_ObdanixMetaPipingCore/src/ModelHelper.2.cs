@@ -6,7 +6,7 @@ using Obdanix.Helper;
 using Obdanix.Wrappers;
 
 namespace Obdanix.MetaPiping.Core; 
-public static class ModelHelper
+public static partial class ModelHelper
 {
     #region Public methods
     [MethodImpl( MethodImplOptions.NoInlining )]

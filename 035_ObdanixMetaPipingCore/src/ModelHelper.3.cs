@@ -2,9 +2,6 @@ using Obdanix.Helper;
 using System;
 using System.Linq;
 using System.Windows.Media.Media3D;
-using Obdanix.SDK.Helpers;
-using Obdanix.SDK.LinearAnalysis.Model;
-using Obdanix.SDK.LinearAnalysis.Model.Interfaces;
 
 namespace Obdanix.MetaPiping.Core
 {

@@ -1,7 +1,5 @@
 using Obdanix.Helper;
 using Obdanix.SDK;
-using Obdanix.SDK.API;
-using Obdanix.SDK.API.V1_3to5;
 using Obdanix.Wrappers;
 using Newtonsoft.Json;
 using System;

@@ -6,19 +6,10 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Runtime.CompilerServices;
 
-using static Obdanix.ActiveView2.ActiveViewDataModel;
 namespace Obdanix.MetaPiping.Core
 {
     public static partial class ModelHelper
     {
-        /// <summary>
-        /// Shared mutable state read by getLinkedModelAndFileByStudyID; it must be assigned before
-        /// that method runs, or the loop dereferences null.
-        /// </summary>
-        public static StudyLinks linkedModels;
-        public static StudyModel currentStudy;
-        public static Model currentModel;
-
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void getLinkedModelAndFileByStudyID(int aStudyID, out Model model, out String directory)
         {

@@ -3,13 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using Obdanix.MetaModel;
-using Obdanix.SDK.Studies;
-using Obdanix.SDK.Windows;
 using System.Windows.Media.Media3D;
 using System.Diagnostics;
 using Obdanix.Wrappers;
-using Obdanix.Plugins;
 
 namespace Obdanix.MetaPiping.Core
 {

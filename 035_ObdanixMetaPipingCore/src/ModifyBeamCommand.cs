@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using InternalRepresentation;
 
 namespace Obdanix.MetaPiping.Core
 {

@@ -1,4 +1,3 @@
-using Obdanix.SDK.Core;
 
 namespace Obdanix.MetaPiping.Core
 {

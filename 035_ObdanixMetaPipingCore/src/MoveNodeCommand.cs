@@ -1,6 +1,5 @@
 using System.Windows.Media.Media3D;
 
-using Obdanix.Maths;
 
 namespace Obdanix.MetaPiping.Core {
   /// <summary>

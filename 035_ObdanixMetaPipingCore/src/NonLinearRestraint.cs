@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Media.Media3D;
-using Obdanix.Core;
-using Obdanix.Extensions;
 using Obdanix.Wrappers;
-using MetaPiping.Core;
 
 namespace Obdanix.MetaPiping.Core
 {

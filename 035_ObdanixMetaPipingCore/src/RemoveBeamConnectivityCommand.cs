@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using System.Runtime.CompilerServices;
-using InternalRepresentation;
 
 namespace Obdanix.MetaPiping.Core
 {
@@ -18,13 +17,13 @@ namespace Obdanix.MetaPiping.Core
         /// For each beam, we remove the beam it was conneted to.
         /// We should keep all its removed connectivity to restore them later.
         /// </summary>
-        List<InternalRepresentation.Beam> m_ParentBeams;
+        List<Beam> m_ParentBeams;
 
         /// <summary>
         /// For each beam, another list that stores end number so that we know
         /// the beam was removed from the Extremity1 or Extremity2.
         /// </summary>
-        List<Dictionary<InternalRepresentation.Beam, int>> m_DetachedEnds;
+        List<Dictionary<Beam, int>> m_DetachedEnds;
 
 
         /// <summary>

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using Obdanix.Helper.Data;
 using Obdanix.MetaPiping;
 
 namespace Obdanix.MetaPiping.Core

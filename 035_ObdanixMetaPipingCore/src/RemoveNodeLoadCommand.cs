@@ -1,4 +1,3 @@
-using Obdanix.SDK.SDKCommads;
 using System;
 using System.Collections.Generic;
 

@@ -4,10 +4,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Media.Media3D;
-using Obdanix.Core;
-using Obdanix.Extensions;
 using Obdanix.Wrappers;
-using MetaPiping.Core;
 using Newtonsoft.Json;
 
 namespace Obdanix.MetaPiping.Core

@@ -1,11 +1,5 @@
 using System.Collections.Generic;
 
-using Obdanix.SDK.Geometries;
-using Obdanix.SDK.Geometries.Map;
-using Obdanix.SDK.Commands;
-using Obdanix.Controls.ViewModels;
-using Obdanix.SDK.Graphics;
-using Obdanix.SDK.Graphics.Ribbon;
 
 namespace Obdanix.MetaPiping.Core
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Windows.Controls;
-using Obdanix.Core.MetaPipingNamespace;
 
 namespace Obdanix.MetaPiping.Core
 {

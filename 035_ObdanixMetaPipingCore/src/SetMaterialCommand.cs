@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Obdanix.SDK.Commands;
-using Obdanix.Controls.ViewModels;
 
 namespace Obdanix.MetaPiping.Core
 {

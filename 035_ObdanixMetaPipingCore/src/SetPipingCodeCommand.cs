@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Obdanix.Core.MetaPipingNamespace;
 
 namespace Obdanix.MetaPiping.Core
 {

@@ -1,4 +1,3 @@
-using Obdanix.SDK.Core;
 using System;
 using System.Collections.Generic;
 using System.Linq;

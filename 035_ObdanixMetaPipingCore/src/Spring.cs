@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Media.Media3D;
 using System.Collections.Generic;
-using Obdanix.Helper.Contracts;
 using Obdanix.Wrappers;
 using Obdanix.Resolver;
 namespace Obdanix.MetaPiping.Core

@@ -21,6 +21,11 @@ namespace Obdanix.MetaPiping.Core {
     /// </summary>
     private BaseCommand m_ConfigPage;
 
+    public SubCommand(string aCommandName, object[] aCommandParams) {
+      m_VisitorPage = aCommandName;
+      _ParameterPage = aCommandParams;
+    }
+
     /// <summary>
     /// Sub commands：execute
     /// </summary>
