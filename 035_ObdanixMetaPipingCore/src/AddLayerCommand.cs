@@ -13,6 +13,14 @@ namespace Obdanix.MetaPiping.Core
 
         private OnChangeCurrentLayerMethod m_OnChangeCurrentLayer;
 
+        public AddLayerCommand(Model aConceptionModel, Layer aLayer, string aPreviousLayerName, OnChangeCurrentLayerMethod aOnChangeCurrentLayer)
+            : base(aConceptionModel)
+        {
+            m_Layer = aLayer;
+            m_PreviousLayerName = aPreviousLayerName;
+            m_OnChangeCurrentLayer = aOnChangeCurrentLayer;
+        }
+
         public override void Redo()
         {
             conceptionModel.Layers.Add(m_Layer);

@@ -12,6 +12,14 @@ namespace Obdanix.MetaPiping.Core
         private Vector3D _xAxis;
         private Vector3D _zAxis;
 
+        public AddLocalCoordinateSystemCommand(Model aConceptionModel, Node aNode, Vector3D aXAxis, Vector3D aZAxis)
+            : base(aConceptionModel)
+        {
+            _node = aNode;
+            _xAxis = aXAxis;
+            _zAxis = aZAxis;
+        }
+
         ///<inheritdoc/>
         public override void Redo()
         {

@@ -7,6 +7,12 @@ namespace Obdanix.MetaPiping.Core
     {
         private LumpedMass lumpedMass;
 
+        public AddLumpedMassCommand(Model aConceptionModel, Node aNode, double aMass)
+            : base(aConceptionModel)
+        {
+            lumpedMass = new LumpedMass { Node = aNode, Mass = aMass };
+        }
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override void Redo()
         {

@@ -7,6 +7,12 @@ namespace Obdanix.MetaPiping.Core
     {
         private UserSIF m_UserSIF;
 
+        public AddSifCommand(Model aConceptionModel, UserSIF aUserSIF)
+            : base(aConceptionModel)
+        {
+            m_UserSIF = aUserSIF;
+        }
+
         public override void Redo()
         {
             // Line is set to -1 on every insert, whatever value the SIF held before.

@@ -20,6 +20,13 @@ namespace Obdanix.MetaPiping.Core
         {
         }
 
+        public AxialRestraint(int line, Node node, CoordinateSystem lcs, string level, double stiffness, Vector3D direction)
+            : base(line, node, lcs, level)
+        {
+            Stiffness = stiffness;
+            Direction = direction;
+        }
+
         public override Dictionary<string, object> GetProperties(Model aModel)
         {
             var rtn = base.GetProperties(aModel);

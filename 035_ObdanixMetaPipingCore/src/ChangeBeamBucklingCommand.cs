@@ -57,6 +57,20 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         LTBModel m_NewLTBModel;
 
+        public ChangeBeamBucklingCommand(Model aConceptionModel, Beam aBeam, double aBucklingX, double aBucklingY, double aBucklingZ, LTBModel aLTBModel)
+            : base(aConceptionModel)
+        {
+            m_Beam = aBeam;
+            m_OldBucklingX = aBeam.BucklingX;
+            m_OldBucklingY = aBeam.BucklingY;
+            m_OldBucklingZ = aBeam.BucklingZ;
+            m_OldLTBModel = aBeam.LTBmodel;
+            m_NewBucklingX = aBucklingX;
+            m_NewBucklingY = aBucklingY;
+            m_NewBucklingZ = aBucklingZ;
+            m_NewLTBModel = aLTBModel;
+        }
+
         /// <summary>
         /// Executes the command.
         /// </summary>

@@ -25,6 +25,14 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         bool m_NewIsCable;
 
+        public ChangeBeamCableCommand(Model aConceptionModel, Beam aBeam, bool aIsCable)
+            : base(aConceptionModel)
+        {
+            m_Beam = aBeam;
+            m_OldIsCable = aBeam.IsCable;
+            m_NewIsCable = aIsCable;
+        }
+
 
         /// <summary>
         /// Executes the command.

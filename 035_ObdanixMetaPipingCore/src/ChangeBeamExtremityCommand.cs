@@ -51,6 +51,33 @@ namespace Obdanix.MetaPiping.Core
         double m_NewOffset;
 
         /// <summary>
+        /// aExtremityIndex is 1 or 2; aAdjacentBeamIndex picks the beam at that end as
+        /// Beam.GetAdjacentBeamByIndex does (0 for none), and aOffset is the new offset.
+        /// </summary>
+        public ChangeBeamExtremityCommand(Model aConceptionModel, Beam aBeam, int aExtremityIndex, BeamExtremity aExtremity, int aAdjacentBeamIndex, double aOffset)
+            : base(aConceptionModel)
+        {
+            m_Beam = aBeam;
+            m_ExtremityIndex = aExtremityIndex;
+            m_NewExtremity = aExtremity;
+            m_NewOffset = aOffset;
+            if (aExtremityIndex == 1)
+            {
+                m_OldExtremity = aBeam.Extremity1;
+                m_OldExtremityBeam = aBeam.Extremity1Beam;
+                m_OldOffset = aBeam.Offset1;
+                m_NewExtremityBeam = aBeam.GetAdjacentBeamByIndex(aBeam.Node1, aAdjacentBeamIndex);
+            }
+            else
+            {
+                m_OldExtremity = aBeam.Extremity2;
+                m_OldExtremityBeam = aBeam.Extremity2Beam;
+                m_OldOffset = aBeam.Offset2;
+                m_NewExtremityBeam = aBeam.GetAdjacentBeamByIndex(aBeam.Node2, aAdjacentBeamIndex);
+            }
+        }
+
+        /// <summary>
         /// Executes the command.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -9,6 +9,13 @@ namespace Obdanix.MetaPiping.Core
         public int oldIndex;
         public int newIndex;
 
+        public ChangeElementIndexCommand(Model aConceptionModel, Element aElement, int aNewIndex)
+            : base(aConceptionModel)
+        {
+            element = aElement;
+            newIndex = aNewIndex;
+        }
+
         public override void Redo()
         {
             // Redo records the current position before moving, so Undo puts the element back where

@@ -10,6 +10,14 @@ namespace Obdanix.MetaPiping.Core
         public string oldLabel;
         public string newLabel;
 
+        public ChangeElementLabelCommand(Model aConceptionModel, Element aElement, string aNewLabel)
+            : base(aConceptionModel)
+        {
+            element = aElement;
+            oldLabel = aElement.Label;
+            newLabel = aNewLabel;
+        }
+
         public override void Redo()
         {
             element.Label = newLabel;

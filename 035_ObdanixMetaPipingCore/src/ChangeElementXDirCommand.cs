@@ -11,6 +11,14 @@ namespace Obdanix.MetaPiping.Core
         public Vector3D oldDirX;
         public Vector3D newDirX;
 
+        public ChangeElementXDirCommand(Model aConceptionModel, Element aElement, Vector3D aNewDirX)
+            : base(aConceptionModel)
+        {
+            element = aElement;
+            oldDirX = aElement.XDir;
+            newDirX = aNewDirX;
+        }
+
         public override void Redo()
         {
             element.XDir = newDirX;

@@ -18,6 +18,26 @@ namespace Obdanix.MetaPiping.Core
 
         private OnChangeLayerTerminateMethod m_OnChangeLayerTerminate;
 
+        public ChangeLayerCommand(Model aConceptionModel, List<object> aObjects, Layer aNewLayer, OnChangeLayerOfObjectMethod aOnChangeLayerOfObject, OnChangeLayerTerminateMethod aOnChangeLayerTerminate)
+            : base(aConceptionModel)
+        {
+            m_Objects = aObjects;
+            m_NewLayer = aNewLayer;
+            m_OnChangeLayerOfObject = aOnChangeLayerOfObject;
+            m_OnChangeLayerTerminate = aOnChangeLayerTerminate;
+            // The layers before the change, one per object, for Undo.
+            m_OldLayers = new List<Layer>();
+            foreach (object current in aObjects)
+            {
+                if (current is Element element)
+                    m_OldLayers.Add(element.Layer);
+                else if (current is Restraint restraint)
+                    m_OldLayers.Add(restraint.Layer);
+                else
+                    m_OldLayers.Add(null);
+            }
+        }
+
         public override void Redo()
         {
             foreach (object current in m_Objects)

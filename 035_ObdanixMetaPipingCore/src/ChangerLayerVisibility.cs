@@ -13,6 +13,15 @@ namespace Obdanix.MetaPiping.Core
 
         private OnChangeLayerTerminateMethod m_OnChangeLayerTerminate;
 
+        public ChangerLayerVisibility(Model aConceptionModel, Layer aLayer, bool aVisible, OnChangeLayerTerminateMethod aOnChangeLayerTerminate)
+            : base(aConceptionModel)
+        {
+            m_Layer = aLayer;
+            m_OldVisible = aLayer.Visible;
+            m_NewVisible = aVisible;
+            m_OnChangeLayerTerminate = aOnChangeLayerTerminate;
+        }
+
         public override void Redo()
         {
             m_Layer.Visible = m_NewVisible;

@@ -94,7 +94,9 @@ namespace Obdanix.MetaPiping.Core
     {
         AtEnd = 0,
         MinimumAlways = 1,
-        MinimumForStress = 2
+        MinimumForStress = 2,
+        NoReducer = 0,
+        Small = 0
     }
 
     /// <summary>Type of MatrixType <code>Enumeration</code></summary>
@@ -341,7 +343,9 @@ namespace Obdanix.MetaPiping.Core
         PIPESTRESS_Center = 1,
         Optimized = 2,
         Optimized_Center = 3,
-        Simple = 4
+        Simple = 4,
+        Normal = 0,
+        Vector = 0
     }
 
     /// <summary>Type of MoveMode <code>Enumeration</code></summary>
@@ -365,7 +369,8 @@ namespace Obdanix.MetaPiping.Core
     {
         Circular = 0,
         Elliptical = 1,
-        Discontinuity = 2
+        Discontinuity = 2,
+        None = 0
     }
 
     /// <summary>Type of StiffenerConfiguration <code>Enumeration</code></summary>

@@ -153,6 +153,17 @@ namespace Obdanix.MetaPiping.Core
 
         public Element() { }
 
+        public Element(int line, Node node1, Node node2, Vector3D dl, Material material, Vector3D x, double diameter)
+            : base(line)
+        {
+            m_Node1 = node1;
+            m_Node2 = node2;
+            m_DL = dl;
+            m_Material = material;
+            m_XDir = x;
+            this.diameter = diameter;
+        }
+
         // Performs a shallow copy, i.e., objects that are references are not copied (except for Line)
         public void ShallowCopy(object other)
         {

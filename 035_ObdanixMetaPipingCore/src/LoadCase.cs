@@ -46,6 +46,14 @@ namespace Obdanix.MetaPiping.Core
         {
         }
 
+        public LoadCase(int line, int number, string title, char equation)
+            : base(line)
+        {
+            Number = number;
+            Title = title;
+            Equation = equation;
+        }
+
         #endregion
 
         #region IDeepClonable Members

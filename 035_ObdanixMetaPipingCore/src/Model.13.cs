@@ -1,5 +1,6 @@
 using Obdanix.Controls;
 using Obdanix.SDK;
+using Obdanix.SDK.Services.File;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -273,7 +274,7 @@ namespace Obdanix.MetaPiping.Core
 				}
 			}
 			// Patch for unconnected Element - caused by version error when trashing beam after load 19.3
-			if (Elements.Any(x => x.ResolveConfig() == FEPrimitive.ResolveErrorCode.UnconnectedElement))
+			if (Elements.Any(ManagerQueueException.cs.ResolveConfig))
 			{
 				// This relies on Elements[i] having been built from lar[i] in the same order, so
 				// the raw dictionary at index i belongs to the element at index i. Only beams get
@@ -309,7 +310,7 @@ namespace Obdanix.MetaPiping.Core
 					if (ld.TryGetValue(Marker.CaseRefCaseKey, out value))
 					{
 						// Reference case exists but not yet loaded try to find the reference case
-						StaticCases[i].RefCase = StaticCases.Find(x => x.Key == (int)value);
+						StaticCases[i].RefCase = StaticCases.Find(x => x.Number == (int)value);
 					}
 				}
 			}
@@ -512,7 +513,7 @@ namespace Obdanix.MetaPiping.Core
 					}
 					else
 					{
-						var lm = ModalSets.Find(m => m.Key == rs.ModalSet);
+						var lm = ModalSets.Find(m => m.Name == rs.ModalSet);
 						refcase = lm != null ? lm.RefCase : null;
 					}
 				}

@@ -2,15 +2,56 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using System.Xml.Schema;
+using Obdanix.SDK;
 
 namespace Obdanix.MetaPiping.Core
 {   
     public partial class Model {
+        public Model()
+        {
+            Nodes = new List<Node>();
+            LumpedMasses = new List<LumpedMass>();
+            Materials = new List<Material>();
+            Sections = new List<Section>();
+            Elements = new List<Element>();
+            Restraints = new List<Restraint>();
+            Joints = new List<Joint>();
+            DLCSs = new List<DLCS>();
+            Tees = new Dictionary<Node, Tee>();
+            StaticCases = new List<StaticCase>();
+            THFCases = new List<THFCase>();
+            RPrimCases = new List<RPrimCase>();
+            RSecCases = new List<RSecCase>();
+            CombiCases = new List<CombiCase>();
+            StressCases = new List<StressCase>();
+            RSpectra = new List<RSpectrum>();
+            ThermalCases = new List<ThermalCase>();
+            LoadSets = new List<LoadSet>();
+            ExternalCases = new List<ExternalCase>();
+            THFEvents = new List<THFEvent>();
+            PipingCodes = new List<PipingCode>();
+            DesignConditions = new List<OperatingCondition>();
+            UserSIFs = new List<UserSIF>();
+            Soils = new List<Soil>();
+            SubElements = new Dictionary<Element, List<Element>>();
+            SupElements = new Dictionary<Element, Element>();
+            RestrainedNodes = new List<Node>();
+            Layers = new List<Layer>();
+            Specifications = new List<string>();
+            Links = new List<Link>();
+            ModalSets = new List<ModalSet>();
+            DefaultDesignCondition = new OperatingCondition();
+            Units = new Units(UNITSYSTEM.Metric);
+            OutUnits = Units;
+        }
+
         /// <summary>
-        /// Only this list and Errors are created with the object; every other collection here stays
-        /// null until assigned, so code reading a fresh Model must check for null or fill them
-        /// first.
+        /// The module (kind of study) is not kept: no member of the model reads it.
         /// </summary>
+        public Model(ObdanixModule aModule) : this()
+        {
+        }
+
         public List < FreCard > Cards = new List < FreCard > ();
         public List < Node > Nodes;
         public List < LumpedMass > LumpedMasses;

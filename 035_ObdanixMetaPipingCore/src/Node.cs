@@ -91,6 +91,26 @@ namespace Obdanix.MetaPiping.Core
             set { this.m_TMax = value; }
         }
         public List<Element> Elements;
+
+        public Node()
+        {
+            Elements = new List<Element>();
+        }
+
+        public Node(string name) : this()
+        {
+            Name = name;
+        }
+
+        /// <summary>
+        /// A node at the given coordinates; a model point is a node whose coordinates were input.
+        /// The model and the coordinate index of the current values are not kept.
+        /// </summary>
+        public Node(Model model, double x, double y, double z, bool isModelPoint, int coordinate) : this()
+        {
+            Coor = new Point3D(x, y, z);
+            IsCoorInput = isModelPoint;
+        }
         public bool IsConstructionNode
         {
             get

@@ -9,6 +9,15 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public abstract class PSObject
     {
+        protected PSObject()
+        {
+        }
+
+        protected PSObject(int line)
+        {
+            Line = line;
+        }
+
         public virtual Dictionary<string, Object> GetProperties(Model aModel)
         {
             var dict = new Dictionary<string, Object>();

@@ -111,6 +111,12 @@ namespace Obdanix.MetaPiping.Core
         {
 
         }
+
+        public PipeSection(int line, string name, double diameter, double thickness)
+            : base(line, name)
+        {
+            SetGeometry(diameter, thickness);
+        }
         /// <inheritdoc />
         public override Dictionary<string, object> GetProperties(Model aModel)
         {

@@ -38,7 +38,6 @@ namespace Obdanix.MetaPiping.Core
             }
         }
 
-
         private LongWeldType utilsFacade;
         /// <summary>
         /// allows to call the member from a multi-wall section it doesn't belong to (when computing stresses with casing effect)
@@ -104,7 +103,6 @@ namespace Obdanix.MetaPiping.Core
                 resolverFacade = value;
             }
         }
-
 
         private bool listenerFacade;
         /// <summary>
@@ -271,6 +269,12 @@ namespace Obdanix.MetaPiping.Core
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Piping()
         {
+        }
+
+        public Piping(int line, Node node1, Node node2, Vector3D dl, Material material, Vector3D x, PipeSection section)
+            : base(line, node1, node2, dl, material, x, section != null ? section.Diameter : 0)
+        {
+            Section = section;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ShallowCopy(Object other)

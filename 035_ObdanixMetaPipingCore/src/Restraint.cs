@@ -39,6 +39,14 @@ namespace Obdanix.MetaPiping.Core
         {
         }
 
+        public Restraint(int line, Node node, CoordinateSystem lcs, string level)
+            : base(line)
+        {
+            Node = node;
+            LCS = lcs;
+            Level = level;
+        }
+
         /// <summary>
         /// Node, element and layer are stored as indices into the model lists, so those lists must
         /// keep their order between save and load.

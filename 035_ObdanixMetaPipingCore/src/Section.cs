@@ -59,6 +59,12 @@ namespace Obdanix.MetaPiping.Core
         public Section()
         {
         }
+
+        public Section(int line, string name)
+            : base(line)
+        {
+            Name = name;
+        }
         /// <inheritdoc />
         public override Dictionary<string, object> GetProperties(Model aModel)
         {

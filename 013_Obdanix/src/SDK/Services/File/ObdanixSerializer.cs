@@ -17,25 +17,23 @@ namespace Obdanix.SDK.Services.File
     public class ObdanixSerializer
     {
         /// <summary>
-        /// Assigned nowhere in the members shown, so it stays null for every instance.
+        /// The file that Serialize writes and Deserialize reads.
         /// </summary>
         private string m_Strategy;
 
-        /// <summary>
-        /// aFilename is not stored, so later Serialize and Deserialize calls have no file to work
-        /// on.
-        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ObdanixSerializer(string aFilename)
         {
+            m_Strategy = aFilename;
         }
 
         /// <summary>
-        /// Writes nothing; the dictionary is neither read nor kept.
+        /// Writes the dictionary, its nested dictionaries and lists as a JSON object.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Serialize(Dictionary<string, object> aObjectProperties)
         {
+            System.IO.File.WriteAllText(m_Strategy, JsonConvert.SerializeObject(aObjectProperties, Formatting.Indented));
         }
 
         /// <summary>
@@ -45,20 +43,41 @@ namespace Obdanix.SDK.Services.File
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Dictionary<string, object> Deserialize()
         {
-            // Returns null rather than an empty dictionary, so TryGetValue on the result throws.
-            return null;
+            return WriteRecord(m_Strategy);
         }
 
+        /// <summary>
+        /// Reads the JSON object of a file: objects come back as dictionaries, arrays as lists,
+        /// whole numbers as int (long when too large), other numbers as double.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private Dictionary<string, object> WriteRecord(string f)
         {
-            return null;
+            return CloneRecord(JObject.Parse(System.IO.File.ReadAllText(f)));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private Dictionary<string, object> CloneRecord(JObject f)
         {
-            return null;
+            var result = new Dictionary<string, object>();
+            foreach (var property in f.Properties())
+                result.Add(property.Name, ReadToken(property.Value));
+            return result;
+        }
+
+        private object ReadToken(JToken t)
+        {
+            switch (t.Type)
+            {
+                case JTokenType.Object: return CloneRecord((JObject)t);
+                case JTokenType.Array: return CallRecord((JArray)t);
+                case JTokenType.Integer:
+                    long l = t.Value<long>();
+                    return l >= int.MinValue && l <= int.MaxValue ? (object)(int)l : l;
+                case JTokenType.Float: return t.Value<double>();
+                case JTokenType.Null: return null;
+                default: return ((JValue)t).Value;
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -67,13 +86,13 @@ namespace Obdanix.SDK.Services.File
             return null;
         }
 
-        /// <summary>
-        /// Returns null for any array, empty ones included.
-        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private List<object> CallRecord(JArray f)
         {
-            return null;
+            var result = new List<object>();
+            foreach (var t in f)
+                result.Add(ReadToken(t));
+            return result;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
