@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using InternalRepresentation;
 
 namespace Obdanix.MetaPiping.Core
 {
@@ -25,6 +24,14 @@ namespace Obdanix.MetaPiping.Core
         /// The new flag.
         /// </summary>
         bool m_NewIsCable;
+
+        public ChangeBeamCableCommand(Model aConceptionModel, Beam aBeam, bool aIsCable)
+            : base(aConceptionModel)
+        {
+            m_Beam = aBeam;
+            m_OldIsCable = aBeam.IsCable;
+            m_NewIsCable = aIsCable;
+        }
 
 
         /// <summary>
