@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Obdanix.SDK;
-using Obdanix.SDK.Core;
 using Obdanix.MetaPiping.Core;
 using Obdanix;
 using Obdanix.Wrappers;

@@ -3,8 +3,6 @@ using Obdanix.Wrappers;
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using static Obdanix.MetaPiping.Core.IOManager;
-using static Obdanix.SDK.SDK;
 
 namespace Obdanix.MetaPiping.Core
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
 using Obdanix.Resolver;
-using static Obdanix.MetaPiping.Core.IOManager;
-using static Obdanix.SDK.SDK;
 
 namespace Obdanix.MetaPiping.Core
 {
@@ -36,7 +34,7 @@ namespace Obdanix.MetaPiping.Core
         [MethodImpl(MethodImplOptions.NoInlining)]
         public BoltModel()
         {
-            SingletonInterpreter.SLV0fFIsptsZtjvFft17();
+            SingletonInterpreter.Initialize();
 
         }
 

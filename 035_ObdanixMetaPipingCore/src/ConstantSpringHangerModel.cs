@@ -1,5 +1,4 @@
 using Obdanix.Helper;
-using Obdanix.SDK.Data;
 using Obdanix.Wrappers;
 
 namespace Obdanix.MetaPiping.Core

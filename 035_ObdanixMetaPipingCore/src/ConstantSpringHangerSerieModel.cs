@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Obdanix.Helper;
-using Obdanix.SDK.Data;
 
 namespace Obdanix.MetaPiping.Core
 {

@@ -5,7 +5,6 @@ using System.Runtime.CompilerServices;
 using Obdanix.Wrappers;
 using Obdanix.Controls;
 using Obdanix.SDK;
-using Obdanix.Solvers;
 
 namespace Obdanix.MetaPiping.Core
 {

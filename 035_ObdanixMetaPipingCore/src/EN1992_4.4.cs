@@ -1,10 +1,3 @@
-using Obdanix.MetaPiping.Controller.Configuration;
-using Obdanix.MetaPiping.Controller.DataElement;
-using Obdanix.MetaPiping.Controller.PathExpressions;
-using Obdanix.SDK.Analytics.GCL.Geometry;
-using Obdanix.SDK.Analytics.GCL.ModelInterpreter;
-using Obdanix.SDK.Analytics.GCL.Request;
-using Obdanix.SDK.Core.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,5 @@
 using Obdanix.Controls;
 using Obdanix.Helper;
-using Obdanix.MetaPiping.Core.Caching.Element;
 using Obdanix.Wrappers;
 using System;
 using System.Collections.Generic;

@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO.Compression;
 using System.Windows;
-using SDK = Obdanix.SDK.Services;
-using Obdanix.SDK.Services.Enums;
 using System.Windows.Controls;
-using Helper = Obdanix.Helper.Helper;
 using System.Xml.Serialization;
 using Obdanix.Helper;
 using System.Drawing.Imaging;
@@ -16,7 +13,6 @@ using Obdanix.Controls;
 using System.Windows.Forms;
 using Forms = System.Windows.Forms;
 using System.Windows.Controls.Primitives;
-using Obdanix.SDK.Services.Models.RevitData;
 
 namespace Obdanix.MetaPiping.Core
 {

@@ -35,7 +35,7 @@ namespace Obdanix.MetaPiping.Core {
 		}
 
 		public Flange() {
-			Resolver.SingletonInterpreter.SLV0fFIsptsZtjvFft17();
+			Resolver.SingletonInterpreter.Initialize();
 		}
 
 		public object ShallowClone() {	

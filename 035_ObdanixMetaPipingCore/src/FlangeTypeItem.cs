@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Serialization;
 using Obdanix.Helper;
-using Obdanix.SDK.Data;
 using Obdanix.Wrappers;
 
 namespace Obdanix.MetaPiping.Core

@@ -80,7 +80,7 @@ namespace Obdanix.MetaPiping.Core
 
         public Matrix()
         {
-            SingletonInterpreter.SLV0fFIsptsZtjvFft17();
+            SingletonInterpreter.Initialize();
         }
 
         public object ShallowClone()

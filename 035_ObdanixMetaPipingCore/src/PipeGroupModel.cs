@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Obdanix.SDK.Core;
 using Obdanix.Wrappers;
 
 namespace Obdanix.MetaPiping.Core

@@ -1,5 +1,4 @@
 using System;
-using Obdanix.SDK.Core;
 
 namespace Obdanix.MetaPiping.Core
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Obdanix.Finite_Element;
 using Obdanix.Wrappers;
 
 namespace Obdanix.MetaPiping.Core;

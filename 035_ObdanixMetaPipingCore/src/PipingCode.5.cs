@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using Obdanix.SDK;
 using Obdanix.Wrappers;
 using Newtonsoft.Json.Linq;
-using Utils = Obdanix.Helper.Utils;
 
 namespace Obdanix.MetaPiping.Core
 {

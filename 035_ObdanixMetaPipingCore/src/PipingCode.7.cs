@@ -1,13 +1,6 @@
 using System;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using Obdanix.Kernel;
-using Common = Obdanix.Kernel.Common;
-using Obdanix.Kernel.Material;
-using Obdanix.Kernel.Seismic;
-using Obdanix.Kernel.Temperature;
-using Obdanix.Kernel.Equipment;
-using Obdanix.Databox;
 using Obdanix.Wrappers;
 
 namespace Obdanix.MetaPiping.Core

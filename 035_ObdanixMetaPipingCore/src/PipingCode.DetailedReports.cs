@@ -2,7 +2,6 @@ using System;
 using System.Runtime.CompilerServices;
 using Obdanix.SDK;
 using Obdanix.Wrappers;
-using Obdanix.Helper.Measurement;
 
 namespace Obdanix.MetaPiping.Core
 {

@@ -9,7 +9,6 @@ using Microsoft.VisualBasic;
 using MiscUtil;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
-using Obdanix.Collections.Generic;
 
 namespace Obdanix.MetaPiping.Core
 {

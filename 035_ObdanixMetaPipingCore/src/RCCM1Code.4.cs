@@ -1,6 +1,5 @@
 using System;
 using Obdanix.Controls;
-using Obdanix.Graphics;
 using Obdanix.Wrappers;
 
 namespace Obdanix.MetaPiping.Core

@@ -349,17 +349,9 @@ namespace Obdanix.MetaPiping.Core
             TeeModeling = TeeModeling.Class1;
         }
 
-        private static double[] _ExporterSpecification;
-
-        private static double[] m_StrategySpecification;
-
-        private static double[] _ParserSpecification;
-
-        private static double[] recordSpecification;
-
         static RCCM1Code()
         {
-            SingletonInterpreter.SLV0fFIsptsZtjvFft17();
+            SingletonInterpreter.Initialize();
 
             // Built-in fatigue curves: each stress array pairs index for index with a cycles
             // array. Stresses rise as allowed cycles fall from 1.0e6 to 10, so all four arrays
@@ -413,13 +405,13 @@ namespace Obdanix.MetaPiping.Core
 
             static CandidateInterpreter()
             {
-                SingletonInterpreter.SLV0fFIsptsZtjvFft17();
+                SingletonInterpreter.Initialize();
 
                 ez = new CandidateInterpreter();
             }
 
 
-            public CandidateInterpreter() { SingletonInterpreter.SLV0fFIsptsZtjvFft17(); }
+            public CandidateInterpreter() { SingletonInterpreter.Initialize(); }
             internal bool RateFacade(Element e)
             {
                 // Element types accepted here: straight pipe, branch, bend and reducer.

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Media.Media3D;
-using Obdanix.SDK.UI;
 using Obdanix.Wrappers;
-using Obdanix.Core.Engine.Preprocess;
 
 namespace Obdanix.MetaPiping.Core
 {

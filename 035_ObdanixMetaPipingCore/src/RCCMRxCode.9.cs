@@ -295,15 +295,6 @@ namespace Obdanix.MetaPiping.Core
             return true;
         }
 
-        protected class StateTransition
-        {
-            public StateTransition() { }
-
-            public StaticCase StateFrom { get; set; }
-            public StaticCase StateTo { get; set; }
-            public int Number { get; set; }
-        }
-
         /// <summary>
         /// Determine transitions allowed for study:
         /// a pair of load set can be studied only if a 

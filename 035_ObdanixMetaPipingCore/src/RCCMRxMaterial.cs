@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Obdanix.SDK.ComputerAidedEngineering;
 using Obdanix.Helper;
 using Obdanix.Wrappers;
 using Interpolation = Obdanix.Helper.Interpolate.Interpolation;

@@ -16,7 +16,7 @@ namespace Obdanix.MetaPiping.Core
     public RemoveElementCommand(Model aConceptionModel, List<object> aList) : base(aConceptionModel)
     {
       // This runs before the elements are collected, so it comes ahead of Initialize.
-      Obdanix.Resolver.SingletonInterpreter.SLV0fFIsptsZtjvFft17();
+      Obdanix.Resolver.SingletonInterpreter.Initialize();
       var elements = new List<Element> { };
 
       // Entries that are not elements are skipped, and isolated nodes are always removed on this
@@ -35,7 +35,7 @@ namespace Obdanix.MetaPiping.Core
 
     public RemoveElementCommand(Model aConceptionModel, List<Element> aElementList, bool aRemoveIsolatedNodes = true) : base(aConceptionModel)
     {
-      Obdanix.Resolver.SingletonInterpreter.SLV0fFIsptsZtjvFft17();
+      Obdanix.Resolver.SingletonInterpreter.Initialize();
       this.Initialize(aElementList, aRemoveIsolatedNodes);
     }
 

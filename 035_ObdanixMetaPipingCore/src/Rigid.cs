@@ -21,7 +21,7 @@ namespace Obdanix.MetaPiping.Core {
 		}
 
 		public Rigid() {
-			Resolver.SingletonInterpreter.SLV0fFIsptsZtjvFft17();
+			Resolver.SingletonInterpreter.Initialize();
 		}
 
 		public object ShallowClone() {	

@@ -2,9 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 using System.Xml.Serialization;
-using Obdanix.MetaPiping.MetaPiping;
 using Obdanix.Helper;
-using Obdanix.MetaPiping.Models;
 using Obdanix;
 
 namespace Obdanix.MetaPiping.Core

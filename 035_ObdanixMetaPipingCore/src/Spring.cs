@@ -164,12 +164,12 @@ namespace Obdanix.MetaPiping.Core
 
         public Spring()
         {
-            SingletonInterpreter.SLV0fFIsptsZtjvFft17();
+            SingletonInterpreter.Initialize();
         }
 
         public Spring(int line, Node node1, Node node2, Vector3D dl, Material material, Vector3D x, double diameter) : base(line, node1, node2, dl, material, x, diameter)
         {
-            SingletonInterpreter.SLV0fFIsptsZtjvFft17();
+            SingletonInterpreter.Initialize();
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace Obdanix.MetaPiping.Core {
 		}
 
 		public Structural() {
-			Resolver.SingletonInterpreter.SLV0fFIsptsZtjvFft17();
+			Resolver.SingletonInterpreter.Initialize();
 		}
 
 		public object ShallowClone() {	

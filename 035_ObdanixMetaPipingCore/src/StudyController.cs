@@ -58,7 +58,7 @@ namespace Obdanix.MetaPiping.Core
         public StudyController()
         {
             // The static call runs on every construction, before any member is set.
-            Resolver.SingletonInterpreter.SLV0fFIsptsZtjvFft17();
+            Resolver.SingletonInterpreter.Initialize();
         }
 
         public void SetApplication(IObdanixApplication application)

@@ -9,7 +9,7 @@ namespace Obdanix.MetaPiping.Core
 		public SupportBaseModel()
 		{
 			// Runs on every construction before anything else in the object is used.
-			Obdanix.Resolver.SingletonInterpreter.SLV0fFIsptsZtjvFft17();
+			Obdanix.Resolver.SingletonInterpreter.Initialize();
 		}
 
 

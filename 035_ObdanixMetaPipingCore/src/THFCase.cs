@@ -25,13 +25,13 @@ namespace Obdanix.MetaPiping.Core
         public THFCase()
             : base()
         {
-            SingletonInterpreter.ThreadTable();
+            SingletonInterpreter.Initialize();
         }
 
         public THFCase(int line, int number, String title, char equation)
             : base(line, number, title, equation)
         {
-            SingletonInterpreter.ThreadTable();
+            SingletonInterpreter.Initialize();
         }
 
         /// <summary>

@@ -58,7 +58,7 @@ namespace Obdanix.MetaPiping.Core {
 		}
 
 		public Valve() {
-			Resolver.SingletonInterpreter.SLV0fFIsptsZtjvFft17();
+			Resolver.SingletonInterpreter.Initialize();
 		}
 
 		public object ShallowClone() {	

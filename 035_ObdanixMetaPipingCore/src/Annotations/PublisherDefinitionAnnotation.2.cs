@@ -118,6 +118,11 @@ namespace Obdanix.MetaPiping.Core.Annotations
             return objectAttr;
         }
 
+        // Hidden helpers that the callers use and no file holds: called signatures only, no decoding.
+        private static System.Security.Cryptography.SymmetricAlgorithm ResetCollection() { return null; }
+
+        private static byte[] PrintCollection(byte[] data) { return null; }
+
         private byte[] WriteCollection()
         {
             return null;
