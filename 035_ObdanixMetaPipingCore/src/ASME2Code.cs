@@ -7,6 +7,11 @@ namespace Obdanix.MetaPiping.Core
 {
   public class ASME2Code : PipingCode
   {
+    public ASME2Code(char code, int edition, bool pressureStiffening, TeeModeling branchModeling)
+        : base(code, edition, pressureStiffening, branchModeling)
+    {
+    }
+
     #region Protected Fields
 
     protected double[,] Dot;

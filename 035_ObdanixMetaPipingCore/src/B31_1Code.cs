@@ -8,6 +8,11 @@ namespace Obdanix.MetaPiping.Core
 {
     public class B31_1Code : PipingCode
     {
+        public B31_1Code(char code, int edition, bool pressureStiffening, TeeModeling branchModeling)
+            : base(code, edition, pressureStiffening, branchModeling)
+        {
+        }
+
         /// <summary>
         /// Kp pressure multiplier for each element end, filled together with Z.
         /// </summary>

@@ -10,6 +10,11 @@ namespace Obdanix.MetaPiping.Core
 {
     public class B31_1_B31JCode : PipingCode
     {
+        public B31_1_B31JCode(char code, int edition, bool pressureStiffening, TeeModeling branchModeling)
+            : base(code, edition, pressureStiffening, branchModeling)
+        {
+        }
+
         /// <summary>
         /// Cross-section area for each element end, indexed [element, end]. It is filled alongside
         /// Z so that a reducer can carry a different area at its second end.

@@ -11,6 +11,11 @@ namespace Obdanix.MetaPiping.Core
 	// Modeler class declaration for ASME B31.3
 	public class B31_3Code : PipingCode
 	{
+		public B31_3Code(char code, int edition, bool pressureStiffening, TeeModeling branchModeling)
+		    : base(code, edition, pressureStiffening, branchModeling)
+		{
+		}
+
 		private const int OutPlane = 0;
 		private const int InPlane = 1;
 		private const int Torsion = 2;

@@ -40,6 +40,11 @@ namespace Obdanix.MetaPiping.Core
     /// <summary>
     /// The Target of the code, either Stress, Elimination (non stress), or a combination.
     /// </summary>
+    protected BaseCode()
+    {
+      Warnings = new List<String>();
+    }
+
     public abstract CodeTarget Target { get; }
 
     /// <summary>

@@ -11,6 +11,11 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class EN13480Code : PipingCode
     {
+        public EN13480Code(char code, int edition, bool pressureStiffening, TeeModeling branchModeling)
+            : base(code, edition, pressureStiffening, branchModeling)
+        {
+        }
+
         #region Construction & Destruction (shared)
 
         const int recordAccount = 0;

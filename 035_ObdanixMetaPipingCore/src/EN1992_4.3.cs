@@ -46,49 +46,49 @@ namespace Obdanix.MetaPiping.Core
         private AnchorResult CalculateWithTolerances(double load1, double load2, double load3, double load4, double load5, double load6, double load7, double load8, double load9)
         {
             // Plate edge limits: half the plate width or height plus the projection on that side.
-            m_GetterConfig = -m_AdapterConfig.bp / 2 - m_AdapterConfig.p1l;
-            m_RepositoryConfig = m_AdapterConfig.bp / 2 + m_AdapterConfig.p1r;
-            m_RequestConfig = -m_AdapterConfig.hp / 2 - m_AdapterConfig.p2b;
-            _StateConfig = m_AdapterConfig.hp / 2 + m_AdapterConfig.p2t;
+            _value1 = -_anchorPlate.bp / 2 - _anchorPlate.p1l;
+            _value2 = _anchorPlate.bp / 2 + _anchorPlate.p1r;
+            _value3 = -_anchorPlate.hp / 2 - _anchorPlate.p2b;
+            _value4 = _anchorPlate.hp / 2 + _anchorPlate.p2t;
 
             // When a side's flag is set, that edge is unbounded, so it never limits the check.
-            m_WrapperConfig = m_AdapterConfig.v1l ? double.NegativeInfinity : -m_AdapterConfig.bp / 2 - m_AdapterConfig.p1l;
-            structConfig = m_AdapterConfig.v1r ? double.PositiveInfinity : m_AdapterConfig.bp / 2 + m_AdapterConfig.p1r;
-            _ObjectConfig = m_AdapterConfig.v2b ? double.NegativeInfinity : -m_AdapterConfig.hp / 2 - m_AdapterConfig.p2b;
-            identifierConfig = m_AdapterConfig.v2t ? double.PositiveInfinity : m_AdapterConfig.hp / 2 + m_AdapterConfig.p2t;
-            m_SpecificationFacade = 1;
-            m_InfoFacade = 1;
+            _value5 = _anchorPlate.v1l ? double.NegativeInfinity : -_anchorPlate.bp / 2 - _anchorPlate.p1l;
+            _value6 = _anchorPlate.v1r ? double.PositiveInfinity : _anchorPlate.bp / 2 + _anchorPlate.p1r;
+            _value7 = _anchorPlate.v2b ? double.NegativeInfinity : -_anchorPlate.hp / 2 - _anchorPlate.p2b;
+            _value8 = _anchorPlate.v2t ? double.PositiveInfinity : _anchorPlate.hp / 2 + _anchorPlate.p2t;
+            _value9 = 1;
+            _value10 = 1;
 
             // Ratio fyk/fuk; zero when fuk is zero. With k of zero, 1.05/k and 1/k become
             // infinity, so Math.Max yields infinity for those default factors.
-            double k = m_TokenizerConfig.fuk == 0 ? 0 : m_TokenizerConfig.fyk / m_TokenizerConfig.fuk;
+            double k = _fastener.fuk == 0 ? 0 : _fastener.fyk / _fastener.fuk;
 
             // Accidental design situations use lower default partial factors than normal ones. A
             // configured value of zero means the default is used.
-            if (m_FacadeFacade)
+            if (_flag1)
             {
-                _IssuerFacade = m_TokenizerConfig.TensionAccidentalYms == 0 ? Math.Max(1.05 / k, 1.25) : m_TokenizerConfig.TensionAccidentalYms;
-                valFacade = m_TokenizerConfig.ShearAccidentalYms == 0 ? (m_TokenizerConfig.fuk <= 800 && k <= 0.8 ? Math.Max(1 / k, 1.25) : 1.3) : m_TokenizerConfig.ShearAccidentalYms;
-                bridgeFacade = m_TokenizerConfig.AccidentalYmc == 0 ? 1.2 * m_TokenizerConfig.Yinst : m_TokenizerConfig.AccidentalYmc;
-                _AccountFacade = m_TokenizerConfig.AccidentalYmsp == 0 ? bridgeFacade : m_TokenizerConfig.AccidentalYmsp;
-                m_MapFacade = m_TokenizerConfig.AccidentalYmp == 0 ? bridgeFacade : m_TokenizerConfig.AccidentalYmp;
+                _value11 = _fastener.TensionAccidentalYms == 0 ? Math.Max(1.05 / k, 1.25) : _fastener.TensionAccidentalYms;
+                _value12 = _fastener.ShearAccidentalYms == 0 ? (_fastener.fuk <= 800 && k <= 0.8 ? Math.Max(1 / k, 1.25) : 1.3) : _fastener.ShearAccidentalYms;
+                _value13 = _fastener.AccidentalYmc == 0 ? 1.2 * _fastener.Yinst : _fastener.AccidentalYmc;
+                _value14 = _fastener.AccidentalYmsp == 0 ? _value13 : _fastener.AccidentalYmsp;
+                _value15 = _fastener.AccidentalYmp == 0 ? _value13 : _fastener.AccidentalYmp;
             }
             else
             {
-                _IssuerFacade = m_TokenizerConfig.TensionNormalYms == 0 ? Math.Max(1.2 / k, 1.4) : m_TokenizerConfig.TensionNormalYms;
-                valFacade = m_TokenizerConfig.ShearNormalYms == 0 ? (m_TokenizerConfig.fuk <= 800 && k <= 0.8 ? Math.Max(1 / k, 1.25) : 1.5) : m_TokenizerConfig.ShearNormalYms;
-                bridgeFacade = m_TokenizerConfig.NormalYmc == 0 ? 1.5 * m_TokenizerConfig.Yinst : m_TokenizerConfig.NormalYmc;
-                _AccountFacade = m_TokenizerConfig.NormalYmsp == 0 ? bridgeFacade : m_TokenizerConfig.NormalYmsp;
-                m_MapFacade = m_TokenizerConfig.NormalYmp == 0 ? bridgeFacade : m_TokenizerConfig.NormalYmp;
+                _value11 = _fastener.TensionNormalYms == 0 ? Math.Max(1.2 / k, 1.4) : _fastener.TensionNormalYms;
+                _value12 = _fastener.ShearNormalYms == 0 ? (_fastener.fuk <= 800 && k <= 0.8 ? Math.Max(1 / k, 1.25) : 1.5) : _fastener.ShearNormalYms;
+                _value13 = _fastener.NormalYmc == 0 ? 1.5 * _fastener.Yinst : _fastener.NormalYmc;
+                _value14 = _fastener.NormalYmsp == 0 ? _value13 : _fastener.NormalYmsp;
+                _value15 = _fastener.NormalYmp == 0 ? _value13 : _fastener.NormalYmp;
             }
 
-            _PoolFacade = m_TokenizerConfig.Hef;
-            _QueueFacade = databaseConfig.Strength;
+            _value16 = _fastener.Hef;
+            _value17 = _concrete.Strength;
 
-            _ManagerConfig.SetAnchorPlate(m_AdapterConfig);
+            _forceCalculator.SetAnchorPlate(_anchorPlate);
             // The second model is updated only when it is a distinct object, so a shared instance
             // is not set twice.
-            if (_TemplateConfig != _ManagerConfig) _TemplateConfig.SetAnchorPlate(m_AdapterConfig);
+            if (_secondaryForceCalculator != _forceCalculator) _secondaryForceCalculator.SetAnchorPlate(_anchorPlate);
 
             AnchorResult result = CancelStub(load1, load2, load3, load4, load5, load6, load7, load8, load9);
             if (result.error > 1)
@@ -98,7 +98,7 @@ namespace Obdanix.MetaPiping.Core
 
             // Tolerance layouts are checked only when tolerances are enabled and the nominal
             // layout gave no error.
-            if (m_AdapterConfig.Tolerance == 0 || result.error > 0)
+            if (_anchorPlate.Tolerance == 0 || result.error > 0)
             {
                 return result;
             }
@@ -107,11 +107,11 @@ namespace Obdanix.MetaPiping.Core
             // ratio.
             for (int tolerance = 1; ; tolerance++)
             {
-                List<Point> ps = m_AdapterConfig.GetFastenerPositions(tolerance);
+                List<Point> ps = _anchorPlate.GetFastenerPositions(tolerance);
                 if (ps == null) return result;
 
-                _ManagerConfig.UpdateFastenerPositions(ps);
-                if (_TemplateConfig != _ManagerConfig) _TemplateConfig.UpdateFastenerPositions(ps);
+                _forceCalculator.UpdateFastenerPositions(ps);
+                if (_secondaryForceCalculator != _forceCalculator) _secondaryForceCalculator.UpdateFastenerPositions(ps);
 
                 AnchorResult res = CancelStub(load1, load2, load3, load4, load5, load6, load7, load8, load9);
                 res.toleranceSet = tolerance;

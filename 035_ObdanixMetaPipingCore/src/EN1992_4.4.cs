@@ -18,50 +18,50 @@ namespace Obdanix.MetaPiping.Core
         private AnchorResult CancelStub(double shearX, double shearY, double axial, double momentX, double momentY, double torsion, double axialSus = 0, double momentXSus = 0, double momentYSus = 0)
         {
             var result = new AnchorResult();
-            bool regular = m_AdapterConfig.CheckRegular();
+            bool regular = _anchorPlate.CheckRegular();
             result.converged = true;
             double sustainedMax = -1;
             // The sustained-only case is solved first because the design solve below overwrites
             // the solver's Tensions, and only its peak tension is kept. sustainedMax stays at -1
             // when there is no sustained load, which later makes alphasus fall back to 1.
-            if (regular && m_TokenizerConfig.Type == FastenerType.Bonded)
+            if (regular && _fastener.Type == FastenerType.Bonded)
             {
                 if (axialSus != 0 || momentXSus != 0 || momentYSus != 0)
                 {
-                    result.converged = _ManagerConfig.Calculate(0, 0, axialSus, momentXSus, momentYSus, 0);
-                    sustainedMax = _ManagerConfig.Tensions.Max();
+                    result.converged = _forceCalculator.Calculate(0, 0, axialSus, momentXSus, momentYSus, 0);
+                    sustainedMax = _forceCalculator.Tensions.Max();
                 }
             }
             // With a shear lug the fasteners carry no shear or torsion, so the solve gets only
             // axial load and bending, and every per-fastener shear stays at whatever the solver
             // reports for zero shear.
-            if (!m_AdapterConfig.ShearLug) result.converged &= _ManagerConfig.Calculate(shearX, shearY, axial, momentX, momentY, torsion);
-            else result.converged &= _ManagerConfig.Calculate(0, 0, axial, momentX, momentY, 0);
+            if (!_anchorPlate.ShearLug) result.converged &= _forceCalculator.Calculate(shearX, shearY, axial, momentX, momentY, torsion);
+            else result.converged &= _forceCalculator.Calculate(0, 0, axial, momentX, momentY, 0);
             // A second, rigid solver is run only when it is a different object from the main one.
             // When both are the same instance the "R" fields below just mirror the main results,
             // and the flexibility correction further down is skipped.
-            if ((object)_TemplateConfig != (object)_ManagerConfig) result.converged &= _TemplateConfig.Calculate(0, 0, axial, momentX, momentY, 0);
-            result.Pm = _ManagerConfig.MaxPressure;
-            result.compression = _ManagerConfig.Compression;
-            result.tension = _ManagerConfig.Tension;
-            result.tensions = _ManagerConfig.Tensions;
-            result.compresCG = _ManagerConfig.CompresCG;
-            result.tensionCG = _ManagerConfig.TensionCG;
-            if (_ManagerConfig is Lescouarch lesc)
+            if ((object)_secondaryForceCalculator != (object)_forceCalculator) result.converged &= _secondaryForceCalculator.Calculate(0, 0, axial, momentX, momentY, 0);
+            result.Pm = _forceCalculator.MaxPressure;
+            result.compression = _forceCalculator.Compression;
+            result.tension = _forceCalculator.Tension;
+            result.tensions = _forceCalculator.Tensions;
+            result.compresCG = _forceCalculator.CompresCG;
+            result.tensionCG = _forceCalculator.TensionCG;
+            if (_forceCalculator is Lescouarch lesc)
             {
                 result.angle = lesc.Alpha;
                 result.d = lesc.D;
             }
-            result.shearxs = _ManagerConfig.Shearxs;
-            result.shearys = _ManagerConfig.Shearys;
-            result.torsionxs = _ManagerConfig.Torsionxs;
-            result.torsionys = _ManagerConfig.Torsionys;
-            result.PmR = _TemplateConfig.MaxPressure;
-            result.compressionR = _TemplateConfig.Compression;
-            result.tensionR = _TemplateConfig.Tension;
-            result.tensionsR = _TemplateConfig.Tensions;
-            result.compresCGR = _TemplateConfig.CompresCG;
-            result.tensionCGR = _TemplateConfig.TensionCG;
+            result.shearxs = _forceCalculator.Shearxs;
+            result.shearys = _forceCalculator.Shearys;
+            result.torsionxs = _forceCalculator.Torsionxs;
+            result.torsionys = _forceCalculator.Torsionys;
+            result.PmR = _secondaryForceCalculator.MaxPressure;
+            result.compressionR = _secondaryForceCalculator.Compression;
+            result.tensionR = _secondaryForceCalculator.Tension;
+            result.tensionsR = _secondaryForceCalculator.Tensions;
+            result.compresCGR = _secondaryForceCalculator.CompresCG;
+            result.tensionCGR = _secondaryForceCalculator.TensionCG;
             // Error 1 comes after the force fields are filled, so an irregular layout still
             // reports its load distribution but no capacity checks.
             if (!regular)
@@ -71,11 +71,11 @@ namespace Obdanix.MetaPiping.Core
             }
 
             RateStub();
-            result.hmin = m_TokenizerConfig.HminCr;
+            result.hmin = _fastener.HminCr;
             // The uncracked minimum thickness is used only when concrete is uncracked and a
             // nonzero value is given; otherwise the cracked minimum applies.
-            if (!databaseConfig.IsCracked && m_TokenizerConfig.HminUcr != 0) result.hmin = m_TokenizerConfig.HminUcr;
-            if (databaseConfig.Thickness < result.hmin)
+            if (!_concrete.IsCracked && _fastener.HminUcr != 0) result.hmin = _fastener.HminUcr;
+            if (_concrete.Thickness < result.hmin)
             {
                 result.error = 2;
                 return result;
@@ -87,9 +87,9 @@ namespace Obdanix.MetaPiping.Core
             // skipped when there is only one fastener in that direction.
             for (int direction = 0; direction < 2; direction++)
             {
-                double spacing = direction == 0 ? schemaConfig : m_AdvisorConfig;
-                double edge = direction == 0 ? Math.Min(valueConfig, m_ComposerConfig) : Math.Min(_ThreadConfig, _ProcConfig);
-                int count = direction == 0 ? m_AdapterConfig.n1 : m_AdapterConfig.n2;
+                double spacing = direction == 0 ? _value18 : _value19;
+                double edge = direction == 0 ? Math.Min(_value20, _value21) : Math.Min(_value22, _value23);
+                int count = direction == 0 ? _anchorPlate.n1 : _anchorPlate.n2;
                 if (edge < Math.Min(cmin1, cmin2))
                 {
                     result.error = 3;
@@ -118,12 +118,12 @@ namespace Obdanix.MetaPiping.Core
 
             result.NEdh = 0;
             int tensioned = 0;
-            // Only tensions above _ContainerFacade count as tensioned. That count picks the
+            // Only tensions above ConstantFactor count as tensioned. That count picks the
             // single-fastener or group factors later, and the largest tension together with its
             // index drives the steel check.
-            for (int idx = 0; idx < initializerConfig; idx++)
+            for (int idx = 0; idx < _count; idx++)
             {
-                if (result.tensions[idx] > _ContainerFacade)
+                if (result.tensions[idx] > ConstantFactor)
                 {
                     tensioned++;
                     if (result.tensions[idx] > result.NEdh)
@@ -136,9 +136,9 @@ namespace Obdanix.MetaPiping.Core
             result.VEdh = 0;
             // Per-fastener shear is the vector size of its x and y components; it is left at zero
             // when a shear lug takes the shear or when there is no shear or torsion at all.
-            if (!m_AdapterConfig.ShearLug && (shearX != 0 || shearY != 0 || torsion != 0))
+            if (!_anchorPlate.ShearLug && (shearX != 0 || shearY != 0 || torsion != 0))
             {
-                for (int idx = 0; idx < initializerConfig; idx++)
+                for (int idx = 0; idx < _count; idx++)
                 {
                     double shear = Math.Sqrt(Math.Pow(result.shearxs[idx], 2) + Math.Pow(result.shearys[idx], 2));
                     if (shear > result.VEdh)
@@ -150,45 +150,45 @@ namespace Obdanix.MetaPiping.Core
             }
 
             result.alphagap = 1;
-            // The annular-gap factor applies only when configFacade is set. An explicit product
+            // The annular-gap factor applies only when _flag2 is set. An explicit product
             // value wins; otherwise a hole equal to the fastener diameter gives 1 and any other
             // hole gives 0.5.
-            if (configFacade)
+            if (_flag2)
             {
-                if (m_TokenizerConfig.Alphagap != 0) result.alphagap = m_TokenizerConfig.Alphagap;
-                else result.alphagap = m_TokenizerConfig.D == m_AdapterConfig.Dh ? 1 : 0.5;
+                if (_fastener.Alphagap != 0) result.alphagap = _fastener.Alphagap;
+                else result.alphagap = _fastener.D == _anchorPlate.Dh ? 1 : 0.5;
             }
             result.alphaeqs = 1;
-            result.NRks = configFacade ? result.alphaeqs * m_TokenizerConfig.NRkseq : m_TokenizerConfig.NRks;
-            result.NRds = result.NRks / _IssuerFacade / m_SpecificationFacade;
+            result.NRks = _flag2 ? result.alphaeqs * _fastener.NRkseq : _fastener.NRks;
+            result.NRds = result.NRks / _value11 / _value9;
             result.ratioNs = result.NEdh / result.NRds;
             result.alphaeqVs = 1;
-            if (configFacade) result.alphaeqVs = initializerConfig == 1 ? 1 : 0.85;
-            result.k7 = initializerConfig == 1 ? 1 : m_TokenizerConfig.K7;
+            if (_flag2) result.alphaeqVs = _count == 1 ? 1 : 0.85;
+            result.k7 = _count == 1 ? 1 : _fastener.K7;
             // k7 is cut by 20% when the embedment-to-diameter ratio is below 5 and the strength
-            // value _QueueFacade is below 2e7, so shallow anchors in weak concrete lose steel
+            // value _value17 is below 2e7, so shallow anchors in weak concrete lose steel
             // shear capacity.
-            if (_PoolFacade / m_TokenizerConfig.D < 5 && _QueueFacade < 2e7) result.k7 *= 0.8;
-            result.VRks0 = configFacade ? m_TokenizerConfig.VRkseq : m_TokenizerConfig.VRks;
+            if (_value16 / _fastener.D < 5 && _value17 < 2e7) result.k7 *= 0.8;
+            result.VRks0 = _flag2 ? _fastener.VRkseq : _fastener.VRks;
             result.VRks = result.alphagap * result.alphaeqVs * result.k7 * result.VRks0;
-            result.VRds = result.VRks / valFacade / m_InfoFacade;
+            result.VRds = result.VRks / _value12 / _value10;
             result.ratioVs = result.VEdh / result.VRds;
 
             // The shear is treated as acting without a lever arm when there is no grout, or when
             // the grout is thin (at most half the diameter) and at least as strong as the concrete
             // and at least 3e7. Otherwise bending of the fastener over the lever arm la is
             // checked.
-            result.noLeverArm = m_AdapterConfig.tgrout == 0 || m_AdapterConfig.tgrout <= 0.5 * m_TokenizerConfig.D && m_AdapterConfig.fgrout >= _QueueFacade && m_AdapterConfig.fgrout >= 3e7;
+            result.noLeverArm = _anchorPlate.tgrout == 0 || _anchorPlate.tgrout <= 0.5 * _fastener.D && _anchorPlate.fgrout >= _value17 && _anchorPlate.fgrout >= 3e7;
             if (!result.noLeverArm)
             {
-                double plateOffset = m_AdapterConfig.tgrout + m_AdapterConfig.tp / 2d;
+                double plateOffset = _anchorPlate.tgrout + _anchorPlate.tp / 2d;
                 // The half-diameter term is dropped when a washer and nut clamp the plate, or when
                 // the grout is strong and thin.
-                double diameterOffset = m_AdapterConfig.WasherNut || m_AdapterConfig.fgrout >= 3e7 && m_AdapterConfig.tgrout <= 0.5 * m_TokenizerConfig.D ? 0 : 0.5 * m_TokenizerConfig.DNom;
+                double diameterOffset = _anchorPlate.WasherNut || _anchorPlate.fgrout >= 3e7 && _anchorPlate.tgrout <= 0.5 * _fastener.D ? 0 : 0.5 * _fastener.DNom;
                 result.la = diameterOffset + plateOffset;
                 // A plate that cannot rotate restrains the fastener, which doubles the bending
                 // capacity factor.
-                result.alphaM = m_AdapterConfig.CantRotate ? 2 : 1;
+                result.alphaM = _anchorPlate.CantRotate ? 2 : 1;
             }
 
             if (result.VEdh == 0)
@@ -198,17 +198,17 @@ namespace Obdanix.MetaPiping.Core
             }
             else
             {
-                // Shear interaction runs per fastener with exponent K15 for the configFacade case
+                // Shear interaction runs per fastener with exponent K15 for the _flag2 case
                 // and 2 otherwise. Where a lever arm exists, the ratio is the larger of the
                 // interaction sum and shear over the bending-limited resistance.
                 double shearTotal = Math.Sqrt(shearX * shearX + shearY * shearY);
-                double exponent = configFacade ? m_TokenizerConfig.K15 : 2;
+                double exponent = _flag2 ? _fastener.K15 : 2;
                 // minCos tracks the smallest cosine between each fastener's shear and the total
                 // applied shear. A value below 0.707, which is about 45°, marks fasteners loaded
                 // against the resultant, for example under torsion. With zero total shear it
                 // starts at -1, so the flag is always set.
                 double minCos = shearTotal == 0 ? -1 : 1;
-                for (int idx = 0; idx < initializerConfig; idx++)
+                for (int idx = 0; idx < _count; idx++)
                 {
                     double shear = Math.Sqrt(Math.Pow(result.shearxs[idx], 2) + Math.Pow(result.shearys[idx], 2));
                     double tension = Math.Abs(result.tensions[idx]);
@@ -221,9 +221,9 @@ namespace Obdanix.MetaPiping.Core
                         // The bending capacity falls linearly with the tension share and is
                         // floored at zero, so a fully used fastener in tension has no bending
                         // capacity left.
-                        moment = Math.Max(m_TokenizerConfig.MRks0 * (1 - tension / result.NRds), 0);
+                        moment = Math.Max(_fastener.MRks0 * (1 - tension / result.NRds), 0);
                         shearLever = result.alphagap * result.alphaeqVs * result.alphaM * moment / result.la;
-                        shearLeverDesign = Math.Min(shearLever / valFacade / m_InfoFacade, result.VRds);
+                        shearLeverDesign = Math.Min(shearLever / _value12 / _value10, result.VRds);
                         interaction = Math.Max(shear / shearLeverDesign, interaction);
                     }
                     if (interaction > result.ratioNVs)
@@ -243,33 +243,33 @@ namespace Obdanix.MetaPiping.Core
             }
 
             result.alphaeqc = 1;
-            if (configFacade)
+            if (_flag2)
             {
                 // Cast-in fasteners get 1 alone and 0.85 in a group; other types get 0.85 alone
                 // and 0.75 in a group.
-                if (m_TokenizerConfig.Type == FastenerType.CastIn) result.alphaeqc = tensioned == 1 ? 1 : 0.85;
+                if (_fastener.Type == FastenerType.CastIn) result.alphaeqc = tensioned == 1 ? 1 : 0.85;
                 else result.alphaeqc = tensioned == 1 ? 0.85 : 0.75;
             }
-            result.ccrN = m_TokenizerConfig.Ccrn;
-            result.hefN = _PoolFacade;
+            result.ccrN = _fastener.Ccrn;
+            result.hefN = _value16;
             CountStub(ref result.hefN, ref result.ccrN);
-            result.k1 = databaseConfig.IsCracked ? m_TokenizerConfig.K1Cr : m_TokenizerConfig.K1Ucr;
+            result.k1 = _concrete.IsCracked ? _fastener.K1Cr : _fastener.K1Ucr;
             // The unit factors turn metres and Pa into the mm and MPa of the empirical formula,
             // and the result is then taken as N. For example k1 = 7.7, a strength of 2.5e7 Pa (25
             // MPa) and an embedment of 0.1 m give 7.7·5·316 ≈ 12,170 N.
-            result.NRkc0 = result.k1 * Math.Sqrt(_QueueFacade * 0.000001) * Math.Pow(result.hefN * 1000, 1.5);
+            result.NRkc0 = result.k1 * Math.Sqrt(_value17 * 0.000001) * Math.Pow(result.hefN * 1000, 1.5);
             result.AcN0 = 4 * Math.Pow(result.ccrN, 2);
-            result.psireN = databaseConfig.DenseReinforcement ? Math.Min(0.5 + _PoolFacade * 5, 1) : 1;
+            result.psireN = _concrete.DenseReinforcement ? Math.Min(0.5 + _value16 * 5, 1) : 1;
             result.zN = 0;
             result.psiMN = 1;
             if (result.compression != 0 && result.tension != 0)
             {
                 result.zN = Math.Sqrt(Math.Pow(result.compresCG.X - result.tensionCG.X, 2) + Math.Pow(result.compresCG.Y - result.tensionCG.Y, 2));
-                double minEdge = Math.Min(Math.Min(valueConfig, m_ComposerConfig), Math.Min(_ThreadConfig, _ProcConfig));
+                double minEdge = Math.Min(Math.Min(_value20, _value21), Math.Min(_value22, _value23));
                 // The factor for a compression zone under the plate is 1 near an edge, when the
                 // compression/tension ratio is below 0.8, or when the lever arm is at least 1.5
                 // times the embedment. Otherwise it is 2 - z/(1.5·hef), capped at 1.
-                result.psiMN = minEdge < 1.5 * _PoolFacade || result.compression / result.tension < 0.8 || result.zN / _PoolFacade >= 1.5 ? 1 : Math.Min(2 - result.zN / (1.5 * _PoolFacade), 1);
+                result.psiMN = minEdge < 1.5 * _value16 || result.compression / result.tension < 0.8 || result.zN / _value16 >= 1.5 ? 1 : Math.Min(2 - result.zN / (1.5 * _value16), 1);
             }
 
             var groups = ResetStub(result.ccrN, result.tensions);
@@ -280,9 +280,9 @@ namespace Obdanix.MetaPiping.Core
             // negative flexCorrection records why it was not applied: -1 means no group has more
             // than 2 fasteners, -2 means the group counts differ, -3 means an unsupported layout,
             // and -4 means the factor was not positive.
-            if ((object)_TemplateConfig != (object)_ManagerConfig)
+            if ((object)_secondaryForceCalculator != (object)_forceCalculator)
             {
-                if (m_AdapterConfig.InternalFasteners || m_AdapterConfig.n1 <= 2 || m_AdapterConfig.n2 <= 2)
+                if (_anchorPlate.InternalFasteners || _anchorPlate.n1 <= 2 || _anchorPlate.n2 <= 2)
                 {
                     result.flexCorrection = -1;
                     foreach (var group in groups)
@@ -352,7 +352,7 @@ namespace Obdanix.MetaPiping.Core
                         if (result.tensions[group[idx]] > 0) groupTension += result.tensions[group[idx]];
                     }
                 }
-                double design = resistance / bridgeFacade / m_SpecificationFacade;
+                double design = resistance / _value13 / _value9;
                 double ratio = groupTension / design;
                 if (ratio > result.ratioNc)
                 {
@@ -370,15 +370,15 @@ namespace Obdanix.MetaPiping.Core
                 }
             }
 
-            result.psic = PatchStub(m_TokenizerConfig, databaseConfig);
-            double pullout = databaseConfig.IsCracked ? m_TokenizerConfig.NrkpCr * result.psic : m_TokenizerConfig.NrkpUcr * result.psic;
+            result.psic = PatchStub(_fastener, _concrete);
+            double pullout = _concrete.IsCracked ? _fastener.NrkpCr * result.psic : _fastener.NrkpUcr * result.psic;
             double bondStrength = 0;
-            if (m_TokenizerConfig.Type == FastenerType.Bonded)
-                bondStrength = databaseConfig.IsCracked ? m_TokenizerConfig.TauRkCr * result.psic : m_TokenizerConfig.TauRkUcr * result.psic;
-            if (configFacade)
+            if (_fastener.Type == FastenerType.Bonded)
+                bondStrength = _concrete.IsCracked ? _fastener.TauRkCr * result.psic : _fastener.TauRkUcr * result.psic;
+            if (_flag2)
             {
                 result.alphaeqp = tensioned == 1 ? 1 : 0.85;
-                result.NRkp = m_TokenizerConfig.NRkpeq;
+                result.NRkp = _fastener.NRkpeq;
             }
             else
             {
@@ -388,9 +388,9 @@ namespace Obdanix.MetaPiping.Core
             // A cast-in fastener with no pull-out value falls back to head bearing: 7.5 for
             // cracked concrete or 10.5 for uncracked, times the head area and the concrete
             // strength.
-            if (m_TokenizerConfig.Type == FastenerType.CastIn && result.NRkp == 0)
+            if (_fastener.Type == FastenerType.CastIn && result.NRkp == 0)
             {
-                pullout = (databaseConfig.IsCracked ? 7.5 : 10.5) * m_TokenizerConfig.Ah * _QueueFacade;
+                pullout = (_concrete.IsCracked ? 7.5 : 10.5) * _fastener.Ah * _value17;
                 result.NRkp = pullout;
             }
             result.NRkp *= result.alphaeqp;
@@ -398,41 +398,41 @@ namespace Obdanix.MetaPiping.Core
             // zero.
             if (result.NRkp != 0)
             {
-                result.NRdp = result.NRkp / m_MapFacade / m_SpecificationFacade;
+                result.NRdp = result.NRkp / _value15 / _value9;
                 result.ratioNp = result.NEdh / result.NRdp;
                 result.groupNp = result.groupNs;
             }
 
             double combinedPullout = 0;
-            if (m_TokenizerConfig.Type == FastenerType.Bonded && bondStrength != 0)
+            if (_fastener.Type == FastenerType.Bonded && bondStrength != 0)
             {
                 result.alphaeqpc = 1;
-                if (configFacade) result.alphaeqpc = tensioned == 1 ? 1 : 0.85;
+                if (_flag2) result.alphaeqpc = tensioned == 1 ? 1 : 0.85;
                 // The sustained share is the sustained peak over the design peak, capped at 1. Up
                 // to PsiSus0 the bond is unreduced; above it the bond drops one-for-one. For
                 // example, PsiSus0 = 0.6 and a share of 0.8 give 0.8.
                 result.alphasus = result.NEdh > 0 && sustainedMax >= 0 ? Math.Min(sustainedMax / result.NEdh, 1) : 1;
-                result.psisus = result.alphasus <= m_TokenizerConfig.PsiSus0 ? 1 : m_TokenizerConfig.PsiSus0 + 1 - result.alphasus;
-                double ccrLimit = 7.3 * m_TokenizerConfig.D * Math.Sqrt(result.psisus * m_TokenizerConfig.TauRkUcr * 1e-06);
+                result.psisus = result.alphasus <= _fastener.PsiSus0 ? 1 : _fastener.PsiSus0 + 1 - result.alphasus;
+                double ccrLimit = 7.3 * _fastener.D * Math.Sqrt(result.psisus * _fastener.TauRkUcr * 1e-06);
                 // The bond cone half-width is half the smaller of the bond-based distance and
                 // 3·hef. It is recomputed if CountStub reduced the embedment.
-                result.ccrNp = Math.Min(ccrLimit, 3 * _PoolFacade) / 2;
-                result.hefNp = _PoolFacade;
+                result.ccrNp = Math.Min(ccrLimit, 3 * _value16) / 2;
+                result.hefNp = _value16;
                 CountStub(ref result.hefNp, ref result.ccrNp);
-                if (result.hefNp != _PoolFacade) result.ccrNp = Math.Min(ccrLimit, 3 * result.hefNp) / 2;
-                combinedPullout = result.psisus * bondStrength * Math.PI * m_TokenizerConfig.D * result.hefNp;
-                result.tauRk = configFacade ? m_TokenizerConfig.TauRkeq : bondStrength;
-                result.NRkp0 = result.psisus * result.tauRk * Math.PI * m_TokenizerConfig.D * result.hefNp;
+                if (result.hefNp != _value16) result.ccrNp = Math.Min(ccrLimit, 3 * result.hefNp) / 2;
+                combinedPullout = result.psisus * bondStrength * Math.PI * _fastener.D * result.hefNp;
+                result.tauRk = _flag2 ? _fastener.TauRkeq : bondStrength;
+                result.NRkp0 = result.psisus * result.tauRk * Math.PI * _fastener.D * result.hefNp;
                 result.ApN0 = 4 * Math.Pow(result.ccrNp, 2);
                 result.sAvg = 0;
                 // sAvg is the spacing averaged over the gaps in both directions. For example, 3×2
                 // fasteners at 0.2 and 0.3 give (2·0.2 + 1·0.3)/3 ≈ 0.233.
-                if (initializerConfig > 1)
-                    result.sAvg = ((m_AdapterConfig.n1 - 1) * schemaConfig + (m_AdapterConfig.n2 - 1) * m_AdvisorConfig) / (m_AdapterConfig.n1 + m_AdapterConfig.n2 - 2);
-                result.k3 = databaseConfig.IsCracked ? 7.7 : 11;
+                if (_count > 1)
+                    result.sAvg = ((_anchorPlate.n1 - 1) * _value18 + (_anchorPlate.n2 - 1) * _value19) / (_anchorPlate.n1 + _anchorPlate.n2 - 2);
+                result.k3 = _concrete.IsCracked ? 7.7 : 11;
                 // This is the bond stress at which the concrete cone governs, converted back into
                 // the units of tauRk.
-                result.tauRkc = result.k3 * Math.Sqrt(result.hefNp * _QueueFacade * 0.001) / (Math.PI * m_TokenizerConfig.D) * 1000;
+                result.tauRkc = result.k3 * Math.Sqrt(result.hefNp * _value17 * 0.001) / (Math.PI * _fastener.D) * 1000;
 
                 foreach (var group in ResetStub(result.ccrNp, result.tensions))
                 {
@@ -441,7 +441,7 @@ namespace Obdanix.MetaPiping.Core
                     double psis = ListStub(edgeMin, result.ccrNp);
                     double psiec = PopStub(ecc1, result.ccrNp) * PopStub(ecc2, result.ccrNp);
                     double resistance = result.alphaeqpc * result.NRkp0 * area / result.ApN0 * psig * psis * result.psireN * psiec;
-                    double design = resistance / m_MapFacade / m_SpecificationFacade;
+                    double design = resistance / _value15 / _value9;
                     double ratio = groupTension / design;
                     if (ratio > result.ratioNpc)
                     {
@@ -461,20 +461,20 @@ namespace Obdanix.MetaPiping.Core
                 }
             }
 
-            if (!databaseConfig.SplittingReinforcement)
+            if (!_concrete.SplittingReinforcement)
             {
                 result.alphaeqsp = 1;
-                if (configFacade) result.alphaeqsp = tensioned == 1 ? 1 : 0.85;
+                if (_flag2) result.alphaeqsp = tensioned == 1 ? 1 : 0.85;
                 result.ccrNsp = FlushStub();
-                result.hefNsp = _PoolFacade;
+                result.hefNsp = _value16;
                 CountStub(ref result.hefNsp, ref result.ccrNsp);
-                result.NRksp0 = m_TokenizerConfig.NRksp0;
+                result.NRksp0 = _fastener.NRksp0;
                 // With no product splitting value, the basic splitting resistance falls back to
                 // the smaller of pull-out (or bond for bonded anchors) and the cone. If neither
                 // exists, the cone is used.
                 if (result.NRksp0 == 0)
                 {
-                    if (m_TokenizerConfig.Type == FastenerType.Bonded && combinedPullout != 0) result.NRksp0 = Math.Min(combinedPullout, result.NRkc0);
+                    if (_fastener.Type == FastenerType.Bonded && combinedPullout != 0) result.NRksp0 = Math.Min(combinedPullout, result.NRkc0);
                     else result.NRksp0 = pullout != 0 ? Math.Min(pullout, result.NRkc0) : result.NRkc0;
                 }
                 result.AcNsp0 = 4 * Math.Pow(result.ccrNsp, 2);
@@ -485,16 +485,16 @@ namespace Obdanix.MetaPiping.Core
                     double edgeFactor = count > 1 ? 1.2 : 1;
                     // A group whose edge is wide enough (1.2·ccr for groups, 1·ccr for single
                     // fasteners) and whose member is thick enough needs no splitting check.
-                    if (edgeMin >= edgeFactor * result.ccrNsp && databaseConfig.Thickness >= result.hmin) continue;
+                    if (edgeMin >= edgeFactor * result.ccrNsp && _concrete.Thickness >= result.hmin) continue;
                     double psis = ListStub(edgeMin, result.ccrNsp);
                     double psiec = PopStub(ecc1, result.ccrNsp) * PopStub(ecc2, result.ccrNsp);
                     // The thickness factor is (h/hmin)^(2/3), but it may not exceed the edge-based
                     // limit, which itself lies between 1 and 2.
-                    double psihLimit = Math.Max(1, Math.Pow((_PoolFacade + 1.5 * edgeMin) / result.hmin, 2d / 3d));
+                    double psihLimit = Math.Max(1, Math.Pow((_value16 + 1.5 * edgeMin) / result.hmin, 2d / 3d));
                     psihLimit = Math.Min(psihLimit, 2);
-                    double psih = Math.Min(Math.Pow(databaseConfig.Thickness / result.hmin, 2d / 3d), psihLimit);
+                    double psih = Math.Min(Math.Pow(_concrete.Thickness / result.hmin, 2d / 3d), psihLimit);
                     double resistance = result.alphaeqsp * result.NRksp0 * area / result.AcNsp0 * psis * result.psireN * psiec * psih;
-                    double design = resistance / _AccountFacade / m_SpecificationFacade;
+                    double design = resistance / _value14 / _value9;
                     double ratio = groupTension / design;
                     if (ratio > result.ratioNsp)
                     {
@@ -514,23 +514,23 @@ namespace Obdanix.MetaPiping.Core
                 }
             }
 
-            if (m_TokenizerConfig.Type == FastenerType.CastIn)
+            if (_fastener.Type == FastenerType.CastIn)
             {
                 result.alphaeqcb = 1;
-                if (configFacade) result.alphaeqcb = tensioned == 1 ? 1 : 0.85;
+                if (_flag2) result.alphaeqcb = tensioned == 1 ? 1 : 0.85;
                 for (int edgeIndex = 0; edgeIndex < 4; edgeIndex++)
                 {
-                    double edge = edgeIndex == 0 ? _ThreadConfig : edgeIndex == 1 ? _ProcConfig : edgeIndex == 2 ? valueConfig : m_ComposerConfig;
+                    double edge = edgeIndex == 0 ? _value22 : edgeIndex == 1 ? _value23 : edgeIndex == 2 ? _value20 : _value21;
                     // Blow-out is checked only against edges closer than half the embedment depth.
-                    if (edge > 0.5 * _PoolFacade) continue;
+                    if (edge > 0.5 * _value16) continue;
                     double otherEdge = SelectStub(edgeIndex);
-                    double depth = Math.Min(databaseConfig.Thickness - _PoolFacade, 2 * edge);
+                    double depth = Math.Min(_concrete.Thickness - _value16, 2 * edge);
                     foreach (var group in QueryStub(edgeIndex, 2 * edge, result.tensions))
                     {
                         UpdateStub(group, edgeIndex, edge, result.tensions, out int count, out double edge2, out double width, out double ecc, out double groupTension);
                         double area = width * (2 * edge + depth);
-                        result.k5 = databaseConfig.IsCracked ? 5.7 : 12.2;
-                        double basic = result.k5 * edge * 1000 * Math.Sqrt(m_TokenizerConfig.Ah * _QueueFacade);
+                        result.k5 = _concrete.IsCracked ? 5.7 : 12.2;
+                        double basic = result.k5 * edge * 1000 * Math.Sqrt(_fastener.Ah * _value17);
                         double area0 = 16 * Math.Pow(edge, 2);
                         double psis = ListStub(edge2, 2 * edge);
                         // The group factor runs from √n when the fasteners are tightly spaced down
@@ -539,7 +539,7 @@ namespace Obdanix.MetaPiping.Core
                         double psig = Math.Max(Math.Sqrt((double)count) + (1 - Math.Sqrt((double)count)) * Math.Min(otherEdge, 4 * edge) / (4 * edge), 1);
                         double psiec = PopStub(ecc, 2 * edge);
                         double resistance = result.alphaeqcb * basic * area / area0 * psis * psig * psiec;
-                        double design = resistance / bridgeFacade / m_SpecificationFacade;
+                        double design = resistance / _value13 / _value9;
                         double ratio = groupTension / design;
                         if (ratio > result.ratioNcb)
                         {
@@ -566,15 +566,15 @@ namespace Obdanix.MetaPiping.Core
             if (result.VEdh != 0)
             {
                 result.alphaeqVcp = 1;
-                if (configFacade)
+                if (_flag2)
                 {
-                    if (m_TokenizerConfig.Type == FastenerType.CastIn)
+                    if (_fastener.Type == FastenerType.CastIn)
                     {
-                        result.alphaeqVcp = initializerConfig == 1 ? 1 : 0.85;
+                        result.alphaeqVcp = _count == 1 ? 1 : 0.85;
                     }
                     else
                     {
-                        result.alphaeqVcp = initializerConfig == 1 ? 0.85 : 0.75;
+                        result.alphaeqVcp = _count == 1 ? 0.85 : 0.75;
                     }
                 }
                 double[] pryoutResist = new double[2];
@@ -584,17 +584,17 @@ namespace Obdanix.MetaPiping.Core
                 // reduction below. This relies on the fastener index being 0 or 1.
                 if (result.oppositeShear)
                 {
-                    for (int row = 0; row < m_AdapterConfig.n2; row++)
+                    for (int row = 0; row < _anchorPlate.n2; row++)
                     {
-                        for (int col = 0; col < m_AdapterConfig.n1; col++)
+                        for (int col = 0; col < _anchorPlate.n1; col++)
                         {
-                            int fastener = m_AdapterConfig.FastenerIndex(row, col);
+                            int fastener = _anchorPlate.FastenerIndex(row, col);
                             if (fastener == -1) continue;
                             for (int mode = 0; mode < 2; mode++)
                             {
                                 // Mode 1, the bond cone, runs only for bonded anchors that have a
                                 // bond resistance.
-                                if (mode == 1 && (m_TokenizerConfig.Type != FastenerType.Bonded || combinedPullout == 0)) break;
+                                if (mode == 1 && (_fastener.Type != FastenerType.Bonded || combinedPullout == 0)) break;
                                 double ccr = mode == 0 ? result.ccrN : result.ccrNp;
                                 ReflectStub(ccr, row, col, out double area, out double edgeMin);
                                 double psis = ListStub(edgeMin, ccr);
@@ -610,8 +610,8 @@ namespace Obdanix.MetaPiping.Core
                                     basic = combinedPullout;
                                     tensionResist = combinedPullout * area / result.ApN0 * psis * result.psireN;
                                 }
-                                double resistance = result.alphagap * result.alphaeqVcp * m_TokenizerConfig.K8 * tensionResist;
-                                double design = resistance / bridgeFacade / m_InfoFacade;
+                                double resistance = result.alphagap * result.alphaeqVcp * _fastener.K8 * tensionResist;
+                                double design = resistance / _value13 / _value10;
                                 double shear = Math.Sqrt(Math.Pow(result.shearxs[fastener], 2) + Math.Pow(result.shearys[fastener], 2));
                                 double ratio = shear / design;
                                 if (ratio > result.ratioVcp)
@@ -629,7 +629,7 @@ namespace Obdanix.MetaPiping.Core
                                     result.ratioVcp = ratio;
                                     result.groupVcp = new List<int>() { fastener };
                                 }
-                                if (initializerConfig == 2 && ratio > pryoutRatios[fastener])
+                                if (_count == 2 && ratio > pryoutRatios[fastener])
                                 {
                                     pryoutResist[fastener] = resistance;
                                     pryoutRatios[fastener] = ratio;
@@ -642,7 +642,7 @@ namespace Obdanix.MetaPiping.Core
                 {
                     for (int mode = 0; mode < 2; mode++)
                     {
-                        if (mode == 1 && (m_TokenizerConfig.Type != FastenerType.Bonded || combinedPullout == 0)) break;
+                        if (mode == 1 && (_fastener.Type != FastenerType.Bonded || combinedPullout == 0)) break;
                         double ccr = mode == 0 ? result.ccrN : result.ccrNp;
                         foreach (var group in ResetStub(ccr, null))
                         {
@@ -668,8 +668,8 @@ namespace Obdanix.MetaPiping.Core
                                 basic = combinedPullout;
                                 tensionResist = combinedPullout * area / result.ApN0 * psig * psis * result.psireN * psiec;
                             }
-                            double resistance = result.alphagap * result.alphaeqVcp * m_TokenizerConfig.K8 * tensionResist;
-                            double design = resistance / bridgeFacade / m_InfoFacade;
+                            double resistance = result.alphagap * result.alphaeqVcp * _fastener.K8 * tensionResist;
+                            double design = resistance / _value13 / _value10;
                             double ratio = groupShear / design;
                             if (ratio > result.ratioVcp)
                             {
@@ -692,15 +692,15 @@ namespace Obdanix.MetaPiping.Core
                 }
 
                 result.alphaeqVc = 1;
-                if (configFacade) result.alphaeqVc = initializerConfig == 1 ? 1 : 0.85;
+                if (_flag2) result.alphaeqVc = _count == 1 ? 1 : 0.85;
                 // Edges closer than this minimum are flagged with error -1 when a lever arm
                 // exists, but the check goes on.
-                result.cminShear = Math.Max(10 * _PoolFacade, 60 * m_TokenizerConfig.DNom);
-                result.k9 = databaseConfig.IsCracked ? 1.7 : 2.4;
-                result.lf = m_TokenizerConfig.Lf;
-                if (m_TokenizerConfig.DNom <= 0.024) result.lf = Math.Min(result.lf, 12 * m_TokenizerConfig.DNom);
-                else result.lf = Math.Min(result.lf, Math.Max(8 * m_TokenizerConfig.DNom, 0.3));
-                result.psireV = databaseConfig.IsCracked && databaseConfig.EdgeReinforcement ? 1.4 : 1;
+                result.cminShear = Math.Max(10 * _value16, 60 * _fastener.DNom);
+                result.k9 = _concrete.IsCracked ? 1.7 : 2.4;
+                result.lf = _fastener.Lf;
+                if (_fastener.DNom <= 0.024) result.lf = Math.Min(result.lf, 12 * _fastener.DNom);
+                else result.lf = Math.Min(result.lf, Math.Max(8 * _fastener.DNom, 0.3));
+                result.psireV = _concrete.IsCracked && _concrete.EdgeReinforcement ? 1.4 : 1;
                 double[] edgeResist = new double[2];
                 double[] edgeRatios = new double[2];
                 double[] edgeDistances = new double[2];
@@ -709,29 +709,29 @@ namespace Obdanix.MetaPiping.Core
                 double[] cornerRatios = new double[2];
                 for (int edgeIndex = 0; edgeIndex < 4; edgeIndex++)
                 {
-                    double edge = edgeIndex == 0 ? _ThreadConfig : edgeIndex == 1 ? _ProcConfig : edgeIndex == 2 ? valueConfig : m_ComposerConfig;
+                    double edge = edgeIndex == 0 ? _value22 : edgeIndex == 1 ? _value23 : edgeIndex == 2 ? _value20 : _value21;
                     // An infinite edge distance means there is no edge, so there is no edge
                     // failure there.
                     if (double.IsInfinity(edge)) continue;
                     double spacing = SelectStub(edgeIndex);
                     if (edge < result.cminShear && !result.noLeverArm) result.error = -1;
-                    if (spacing != 0 && spacing < 4 * m_TokenizerConfig.DNom)
+                    if (spacing != 0 && spacing < 4 * _fastener.DNom)
                     {
                         result.error = 6;
                         return result;
                     }
-                    double otherEdge = edgeIndex <= 1 ? Math.Max(valueConfig, m_ComposerConfig) : Math.Max(_ThreadConfig, _ProcConfig);
+                    double otherEdge = edgeIndex <= 1 ? Math.Max(_value20, _value21) : Math.Max(_value22, _value23);
                     // In narrow, thin members the edge distance used is raised to the largest of
                     // the other edge over 1.5, the thickness over 1.5, and the smaller of the
                     // spacing and 3c, divided by 3.
-                    if (otherEdge <= 1.5 * edge && databaseConfig.Thickness <= 1.5 * edge)
+                    if (otherEdge <= 1.5 * edge && _concrete.Thickness <= 1.5 * edge)
                     {
                         double reducedSpacing = Math.Min(spacing, 3 * edge);
-                        edge = Math.Max(otherEdge / 1.5, databaseConfig.Thickness / 1.5);
+                        edge = Math.Max(otherEdge / 1.5, _concrete.Thickness / 1.5);
                         if (reducedSpacing != 0) edge = Math.Max(edge, reducedSpacing / 3);
                     }
                     double area0 = 4.5 * edge * edge;
-                    double psih = Math.Max(Math.Sqrt(1.5 * edge / databaseConfig.Thickness), 1);
+                    double psih = Math.Max(Math.Sqrt(1.5 * edge / _concrete.Thickness), 1);
                     foreach (var group in QueryStub(edgeIndex, 1.5 * edge, null))
                     {
                         double width = 0;
@@ -742,10 +742,10 @@ namespace Obdanix.MetaPiping.Core
                         int corner = 0;
                         StopStub(group, edgeIndex, edge, result.cminShear, shearX, shearY, result.shearxs, result.shearys, result.torsionxs, result.torsionys, ref corner, ref edge2, ref width, ref ecc, ref shearPerp, ref shearPar);
                         if (shearPerp == 0 && shearPar == 0) continue;
-                        double alpha = _ContainerFacade * Math.Sqrt(result.lf / edge);
-                        double beta = _ContainerFacade * Math.Pow(m_TokenizerConfig.DNom / edge, 0.2);
-                        double basic = result.k9 * Math.Pow(m_TokenizerConfig.DNom * 1000, alpha) * Math.Pow(result.lf * 1000, beta) * Math.Sqrt(_QueueFacade * 1e-06) * Math.Pow(edge * 1000, 1.5);
-                        double area = width * Math.Min(1.5 * edge, databaseConfig.Thickness);
+                        double alpha = ConstantFactor * Math.Sqrt(result.lf / edge);
+                        double beta = ConstantFactor * Math.Pow(_fastener.DNom / edge, 0.2);
+                        double basic = result.k9 * Math.Pow(_fastener.DNom * 1000, alpha) * Math.Pow(result.lf * 1000, beta) * Math.Sqrt(_value17 * 1e-06) * Math.Pow(edge * 1000, 1.5);
+                        double area = width * Math.Min(1.5 * edge, _concrete.Thickness);
                         double psis = ListStub(edge2, 1.5 * edge);
                         double shear = Math.Sqrt(shearPerp * shearPerp + shearPar * shearPar);
                         // Perpendicular and parallel shear set the load angle. Pure parallel shear
@@ -757,7 +757,7 @@ namespace Obdanix.MetaPiping.Core
                         double psiec = PopStub(ecc, 1.5 * edge);
                         double psialpha = Math.Sqrt(1 / (cosAngle * cosAngle + 0.25 * sinAngle * sinAngle));
                         double resistance = result.alphagap * result.alphaeqVc * basic * area / area0 * psis * psih * psiec * psialpha * result.psireV;
-                        double design = resistance / bridgeFacade / m_InfoFacade;
+                        double design = resistance / _value13 / _value10;
                         double ratio = shear / design;
                         if (ratio > result.ratioVc)
                         {
@@ -784,10 +784,10 @@ namespace Obdanix.MetaPiping.Core
                         }
                         // Corner and side resistances are collected only for two fasteners with
                         // opposing shear, for the edge reduction below.
-                        if (initializerConfig != 2 || !result.oppositeShear) continue;
+                        if (_count != 2 || !result.oppositeShear) continue;
                         if (corner == 1)
                         {
-                            if (edgeIndex <= 1 && m_AdapterConfig.n1 == 1 || edgeIndex > 1 && m_AdapterConfig.n2 == 1)
+                            if (edgeIndex <= 1 && _anchorPlate.n1 == 1 || edgeIndex > 1 && _anchorPlate.n2 == 1)
                             {
                                 int fastener = group[0];
                                 cornerResist[fastener] = resistance;
@@ -809,7 +809,7 @@ namespace Obdanix.MetaPiping.Core
                 }
                 result.edgeStrengthReduction = false;
 
-                if (initializerConfig == 2 && result.oppositeShear)
+                if (_count == 2 && result.oppositeShear)
                 {
                     double firstResist = cornerResist[0] != 0 ? Math.Min(pryoutResist[0], cornerResist[0]) : pryoutResist[0];
                     double secondResist = cornerResist[1] != 0 ? Math.Min(pryoutResist[1], cornerResist[1]) : pryoutResist[1];
@@ -831,11 +831,11 @@ namespace Obdanix.MetaPiping.Core
                         // pry-out/corner resistance and the spacing is within the limit, the edge
                         // resistance is cut to 80%, so the ratio is divided by 0.8.
                         if (edgeResist[side] == 0 || !(edgeResist[side] / governingResist > 0.7)) continue;
-                        double spacingLimit = pryoutRatios[governing] > cornerRatios[governing] ? 1.5 * _PoolFacade + 1.5 * edgeDistances[side] : 1.5 * edgeDistances[side];
+                        double spacingLimit = pryoutRatios[governing] > cornerRatios[governing] ? 1.5 * _value16 + 1.5 * edgeDistances[side] : 1.5 * edgeDistances[side];
                         if (lastSpacing <= spacingLimit && edgeRatios[side] > result.ratioVc * 0.8)
                         {
                             result.VRkc = edgeResist[side] * 0.8;
-                            result.VRdc = result.VRkc / bridgeFacade / m_InfoFacade;
+                            result.VRdc = result.VRkc / _value13 / _value10;
                             result.ratioVc = edgeRatios[side] / 0.8;
                             result.edgeStrengthReduction = true;
                         }
@@ -850,9 +850,9 @@ namespace Obdanix.MetaPiping.Core
             if (result.ratioNcb > result.ratioNcMax) result.ratioNcMax = result.ratioNcb;
             result.ratioVcMax = result.ratioVcp;
             if (result.ratioVc > result.ratioVcMax) result.ratioVcMax = result.ratioVc;
-            // Concrete interaction uses exponent 1.5, or K15 in the configFacade case. ratioMax is
+            // Concrete interaction uses exponent 1.5, or K15 in the _flag2 case. ratioMax is
             // the worst of all the ratios and both interactions.
-            double interactionExponent = configFacade ? m_TokenizerConfig.K15 : 1.5;
+            double interactionExponent = _flag2 ? _fastener.K15 : 1.5;
             result.ratioNVc = Math.Pow(result.ratioNcMax, interactionExponent) + Math.Pow(result.ratioVcMax, interactionExponent);
             result.ratioMax = Math.Max(result.ratioNcMax, result.ratioVcMax);
             if (result.ratioNs > result.ratioMax) result.ratioMax = result.ratioNs;
@@ -860,22 +860,22 @@ namespace Obdanix.MetaPiping.Core
             if (result.ratioNVs > result.ratioMax) result.ratioMax = result.ratioNVs;
             if (result.ratioNVc > result.ratioMax) result.ratioMax = result.ratioNVc;
 
-            // The configFacade displacements scale a product value by the worst utilisation and
+            // The _flag2 displacements scale a product value by the worst utilisation and
             // report no long-term part. Otherwise short- and long-term values are stiffness times
             // peak load.
-            if (configFacade)
+            if (_flag2)
             {
-                result.deltaN0 = Math.Max(result.ratioNs, result.ratioNcMax) * m_TokenizerConfig.DeltaNeq;
-                result.deltaV0 = Math.Max(result.ratioVs, result.ratioVcMax) * m_TokenizerConfig.DeltaVeq;
+                result.deltaN0 = Math.Max(result.ratioNs, result.ratioNcMax) * _fastener.DeltaNeq;
+                result.deltaV0 = Math.Max(result.ratioVs, result.ratioVcMax) * _fastener.DeltaVeq;
                 result.deltaN8 = 0;
                 result.deltaV8 = 0;
             }
             else
             {
-                result.deltaN0 = (databaseConfig.IsCracked ? m_TokenizerConfig.DeltaN0Cr : m_TokenizerConfig.DeltaN0Ucr) * result.NEdh;
-                result.deltaV0 = (databaseConfig.IsCracked ? m_TokenizerConfig.DeltaV0Cr : m_TokenizerConfig.DeltaV0Ucr) * result.VEdh;
-                result.deltaN8 = (databaseConfig.IsCracked ? m_TokenizerConfig.DeltaNinfiniteCr : m_TokenizerConfig.DeltaNinfiniteUcr) * result.NEdh;
-                result.deltaV8 = (databaseConfig.IsCracked ? m_TokenizerConfig.DeltaVinfiniteCr : m_TokenizerConfig.DeltaVinfiniteUcr) * result.VEdh;
+                result.deltaN0 = (_concrete.IsCracked ? _fastener.DeltaN0Cr : _fastener.DeltaN0Ucr) * result.NEdh;
+                result.deltaV0 = (_concrete.IsCracked ? _fastener.DeltaV0Cr : _fastener.DeltaV0Ucr) * result.VEdh;
+                result.deltaN8 = (_concrete.IsCracked ? _fastener.DeltaNinfiniteCr : _fastener.DeltaNinfiniteUcr) * result.NEdh;
+                result.deltaV8 = (_concrete.IsCracked ? _fastener.DeltaVinfiniteCr : _fastener.DeltaVinfiniteUcr) * result.VEdh;
             }
             return result;
         }

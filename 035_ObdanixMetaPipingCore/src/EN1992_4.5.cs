@@ -17,25 +17,25 @@ namespace Obdanix.MetaPiping.Core
         void ForgotStub(out double smin, out double c, out double s, out double cmin)
         {
             if (AnnotationInterpreter.PrepareIssuer(528)) {
-                smin = m_TokenizerConfig.SminCr;
-                c = m_TokenizerConfig.CCr;
-                if (!databaseConfig.IsCracked && m_TokenizerConfig.SminUcr != 0)
+                smin = _fastener.SminCr;
+                c = _fastener.CCr;
+                if (!_concrete.IsCracked && _fastener.SminUcr != 0)
                 {
-                    smin = m_TokenizerConfig.SminUcr;
-                    c = m_TokenizerConfig.CUcr;
+                    smin = _fastener.SminUcr;
+                    c = _fastener.CUcr;
                 }
 
                 s = smin;
                 cmin = c;
                 // Without SCr, s and cmin simply repeat smin and c.
-                if (m_TokenizerConfig.SCr != 0)
+                if (_fastener.SCr != 0)
                 {
-                    s = m_TokenizerConfig.SCr;
-                    cmin = m_TokenizerConfig.CminCr;
-                    if (!databaseConfig.IsCracked && m_TokenizerConfig.SUcr != 0)
+                    s = _fastener.SCr;
+                    cmin = _fastener.CminCr;
+                    if (!_concrete.IsCracked && _fastener.SUcr != 0)
                     {
-                        s = m_TokenizerConfig.SUcr;
-                        cmin = m_TokenizerConfig.CminUcr;
+                        s = _fastener.SUcr;
+                        cmin = _fastener.CminUcr;
                     }
                 }
 
@@ -49,7 +49,7 @@ namespace Obdanix.MetaPiping.Core
         }
         /// <summary>
         /// Ccrsp takes precedence. For bonded fasteners, a thickness ratio between H1 and H2
-        /// interpolates linearly between Ccrsp1 and Ccrsp2 before scaling by _PoolFacade. Any other
+        /// interpolates linearly between Ccrsp1 and Ccrsp2 before scaling by _value16. Any other
         /// type with zero Ccrsp returns 0.
         /// </summary>
         double FlushStub()
@@ -57,37 +57,37 @@ namespace Obdanix.MetaPiping.Core
             double ccrsp, ratio;
             if (AnnotationInterpreter.PrepareIssuer(532))
             {
-                return m_TokenizerConfig.Ccrsp2 * _PoolFacade;
+                return _fastener.Ccrsp2 * _value16;
             }
 
-            ccrsp = m_TokenizerConfig.Ccrsp;
+            ccrsp = _fastener.Ccrsp;
             if (ccrsp != 0)
             {
                 return ccrsp;
             }
 
-            if (m_TokenizerConfig.Type == FastenerType.Bonded)
+            if (_fastener.Type == FastenerType.Bonded)
             {
-                ratio = databaseConfig.Thickness / _PoolFacade;
-                if (ratio <= m_TokenizerConfig.H1)
+                ratio = _concrete.Thickness / _value16;
+                if (ratio <= _fastener.H1)
                 {
-                    ccrsp = m_TokenizerConfig.Ccrsp1;
+                    ccrsp = _fastener.Ccrsp1;
                 }
-                else if (ratio >= m_TokenizerConfig.H2)
+                else if (ratio >= _fastener.H2)
                 {
-                    ccrsp = m_TokenizerConfig.Ccrsp2;
+                    ccrsp = _fastener.Ccrsp2;
                 }
                 else
                 {
-                    ccrsp = m_TokenizerConfig.Ccrsp1 + (ratio - m_TokenizerConfig.H1) / (m_TokenizerConfig.H2 - m_TokenizerConfig.H1) * (m_TokenizerConfig.Ccrsp2 - m_TokenizerConfig.Ccrsp1);
+                    ccrsp = _fastener.Ccrsp1 + (ratio - _fastener.H1) / (_fastener.H2 - _fastener.H1) * (_fastener.Ccrsp2 - _fastener.Ccrsp1);
                 }
 
-                ccrsp *= _PoolFacade;
+                ccrsp *= _value16;
 
             }
-            else if (m_TokenizerConfig.Type == FastenerType.CastIn)
+            else if (_fastener.Type == FastenerType.CastIn)
             {
-                ccrsp = 2 * _PoolFacade;
+                ccrsp = 2 * _value16;
             }
 
             return ccrsp;
@@ -153,7 +153,7 @@ namespace Obdanix.MetaPiping.Core
                 if (!psic.TryGetValue(cl, out value)) continue;
                 double param = Concrete.fck[cl];
                 if (value == 0) continue;
-                if (param <= _QueueFacade)
+                if (param <= _value17)
                 {
                     ret = value;
                     minPara = param;
@@ -166,7 +166,7 @@ namespace Obdanix.MetaPiping.Core
                 }
             }
             if (maxPara == 0) return ret;
-            return ret + (_QueueFacade - minPara) * (psiMax - ret) / (maxPara - minPara);
+            return ret + (_value17 - minPara) * (psiMax - ret) / (maxPara - minPara);
 
 
         }
@@ -183,33 +183,33 @@ namespace Obdanix.MetaPiping.Core
 
             if (AnnotationInterpreter.PrepareIssuer(540))
             {
-                return (0 - m_AdapterConfig.Positions[0].X) / (m_AdapterConfig.n1 - 1);
+                return (0 - _anchorPlate.Positions[0].X) / (_anchorPlate.n1 - 1);
             }
 
             //计算尺寸----无法适应锚栓交错、双排的情况
             if (anch == 0 || anch == 1)
             {
-                if (m_AdapterConfig.n1 > 1)
+                if (_anchorPlate.n1 > 1)
                 {
-                    row = anch == 0 ? 0 : m_AdapterConfig.n2 - 1;
-                    first = m_AdapterConfig.FastenerIndex(row, 0);
-                    last = m_AdapterConfig.FastenerIndex(row, m_AdapterConfig.n1 - 1);
-                    p1 = m_AdapterConfig.Positions[last];
-                    p2 = m_AdapterConfig.Positions[first];
-                    ret = (p1.X - p2.X) / (m_AdapterConfig.n1 - 1);
+                    row = anch == 0 ? 0 : _anchorPlate.n2 - 1;
+                    first = _anchorPlate.FastenerIndex(row, 0);
+                    last = _anchorPlate.FastenerIndex(row, _anchorPlate.n1 - 1);
+                    p1 = _anchorPlate.Positions[last];
+                    p2 = _anchorPlate.Positions[first];
+                    ret = (p1.X - p2.X) / (_anchorPlate.n1 - 1);
                     return ret;
                 }
             }
             else if (anch == 2 || anch == 3)
             {
-                if (m_AdapterConfig.n2 > 1)
+                if (_anchorPlate.n2 > 1)
                 {
-                    col = anch == 2 ? 0 : m_AdapterConfig.n1 - 1;
-                    first = m_AdapterConfig.FastenerIndex(0, col);
-                    last = m_AdapterConfig.FastenerIndex(m_AdapterConfig.n2 - 1, col);
-                    p1 = m_AdapterConfig.Positions[last];
-                    p2 = m_AdapterConfig.Positions[first];
-                    ret = (p1.Y - p2.Y) / (m_AdapterConfig.n2 - 1);
+                    col = anch == 2 ? 0 : _anchorPlate.n1 - 1;
+                    first = _anchorPlate.FastenerIndex(0, col);
+                    last = _anchorPlate.FastenerIndex(_anchorPlate.n2 - 1, col);
+                    p1 = _anchorPlate.Positions[last];
+                    p2 = _anchorPlate.Positions[first];
+                    ret = (p1.Y - p2.Y) / (_anchorPlate.n2 - 1);
                     return ret;
                 }
             }
@@ -226,43 +226,43 @@ namespace Obdanix.MetaPiping.Core
             int anchor, ind1, ind2;
 
             if (AnnotationInterpreter.PrepareIssuer(544)) {
-                schemaConfig = m_AdapterConfig.n1 <= 1 ? 0 : (SelectStub(0) + SelectStub(1)) / 2;
-                m_AdvisorConfig = m_AdapterConfig.n2 <= 1 ? 0 : (SelectStub(2) + SelectStub(3)) / 2;
+                _value18 = _anchorPlate.n1 <= 1 ? 0 : (SelectStub(0) + SelectStub(1)) / 2;
+                _value19 = _anchorPlate.n2 <= 1 ? 0 : (SelectStub(2) + SelectStub(3)) / 2;
 
-                stubFacade = Double.PositiveInfinity;
-                pageFacade = Double.PositiveInfinity;
-                visitorFacade = Double.PositiveInfinity;
-                parameterFacade = Double.PositiveInfinity;
+                _value24 = Double.PositiveInfinity;
+                _value25 = Double.PositiveInfinity;
+                _value26 = Double.PositiveInfinity;
+                _value27 = Double.PositiveInfinity;
 
                 anchor = 0;
-                while (anchor < m_AdapterConfig.n2)
+                while (anchor < _anchorPlate.n2)
                 {
-                    ind1 = m_AdapterConfig.FastenerIndex(anchor, 0);
-                    ind2 = m_AdapterConfig.FastenerIndex(anchor, m_AdapterConfig.n1 - 1);
+                    ind1 = _anchorPlate.FastenerIndex(anchor, 0);
+                    ind2 = _anchorPlate.FastenerIndex(anchor, _anchorPlate.n1 - 1);
 
-                    p = m_AdapterConfig.Positions[ind1];
-                    stubFacade = Math.Min(stubFacade, p.X - m_GetterConfig);
-                    p = m_AdapterConfig.Positions[ind2];
-                    pageFacade = Math.Min(pageFacade, m_RepositoryConfig - p.X);
+                    p = _anchorPlate.Positions[ind1];
+                    _value24 = Math.Min(_value24, p.X - _value1);
+                    p = _anchorPlate.Positions[ind2];
+                    _value25 = Math.Min(_value25, _value2 - p.X);
 
                     anchor++;
                 }
 
-                for (int i = 0; i < m_AdapterConfig.n1; i++)
+                for (int i = 0; i < _anchorPlate.n1; i++)
                 {
-                    ind1 = m_AdapterConfig.FastenerIndex(0, i);
-                    ind2 = m_AdapterConfig.FastenerIndex(m_AdapterConfig.n2 - 1, i);
+                    ind1 = _anchorPlate.FastenerIndex(0, i);
+                    ind2 = _anchorPlate.FastenerIndex(_anchorPlate.n2 - 1, i);
 
-                    p = m_AdapterConfig.Positions[ind1];
-                    visitorFacade = Math.Min(visitorFacade, p.Y - m_RequestConfig);
-                    p = m_AdapterConfig.Positions[ind2];
-                    parameterFacade = Math.Min(parameterFacade, _StateConfig - p.Y);
+                    p = _anchorPlate.Positions[ind1];
+                    _value26 = Math.Min(_value26, p.Y - _value3);
+                    p = _anchorPlate.Positions[ind2];
+                    _value27 = Math.Min(_value27, _value4 - p.Y);
                 }
 
-                valueConfig = m_AdapterConfig.v1l ? Double.PositiveInfinity : stubFacade;
-                m_ComposerConfig = m_AdapterConfig.v1r ? Double.PositiveInfinity : pageFacade;
-                _ThreadConfig = m_AdapterConfig.v2b ? Double.PositiveInfinity : visitorFacade;
-                _ProcConfig = m_AdapterConfig.v2t ? Double.PositiveInfinity : parameterFacade;
+                _value20 = _anchorPlate.v1l ? Double.PositiveInfinity : _value24;
+                _value21 = _anchorPlate.v1r ? Double.PositiveInfinity : _value25;
+                _value22 = _anchorPlate.v2b ? Double.PositiveInfinity : _value26;
+                _value23 = _anchorPlate.v2t ? Double.PositiveInfinity : _value27;
             }
         }
 
@@ -277,10 +277,10 @@ namespace Obdanix.MetaPiping.Core
             int edges;
             double cmax, smax, factor;
             if (AnnotationInterpreter.PrepareIssuer(548)) {
-                cxMax = Math.Max(valueConfig, m_ComposerConfig);
-                cyMax = Math.Max(_ThreadConfig, _ProcConfig);
-                cxMin = Math.Min(valueConfig, m_ComposerConfig);
-                cyMin = Math.Min(_ThreadConfig, _ProcConfig);
+                cxMax = Math.Max(_value20, _value21);
+                cyMax = Math.Max(_value22, _value23);
+                cxMin = Math.Min(_value20, _value21);
+                cyMin = Math.Min(_value22, _value23);
 
                 edges = 0;
                 cmax = 0;
@@ -290,7 +290,7 @@ namespace Obdanix.MetaPiping.Core
                 {
                     edges = 4;
                     cmax = Math.Max(cxMax, cyMax);
-                    smax = Math.Max(schemaConfig, m_AdvisorConfig);
+                    smax = Math.Max(_value18, _value19);
                 }
                 else if (cxMax < ccr)
                 {
@@ -298,7 +298,7 @@ namespace Obdanix.MetaPiping.Core
                     {
                         edges = 3;
                         cmax = Math.Max(cxMax, cyMin);
-                        smax = schemaConfig;
+                        smax = _value18;
                     }
                 }
                 else if (cyMax < ccr)
@@ -307,7 +307,7 @@ namespace Obdanix.MetaPiping.Core
                     {
                         edges = 3;
                         cmax = Math.Max(cyMax, cxMin);
-                        smax = m_AdvisorConfig;
+                        smax = _value19;
                     }
                 }
 
@@ -324,7 +324,7 @@ namespace Obdanix.MetaPiping.Core
         /// <summary>
         /// Groups fastener indices into connected clusters: two fasteners join when their X and Y
         /// differences are both at most 2R, and clusters merge transitively. Returns null when
-        /// PrepareIssuer(552) holds. Indices whose useFactor is at or below _ContainerFacade stay
+        /// PrepareIssuer(552) holds. Indices whose useFactor is at or below ConstantFactor stay
         /// unlabelled (0) and appear in no group.
         /// </summary>
         List<List<int>> ResetStub(double R, double[] useFactor)
@@ -338,16 +338,16 @@ namespace Obdanix.MetaPiping.Core
             int[] set;
             ds = 2 * R;
             cnt = 0;
-            set = new int[initializerConfig];
+            set = new int[_count];
 
-            for (i = 0; i < initializerConfig; ++i)
+            for (i = 0; i < _count; ++i)
             {
                 set[i] = 0;
                 if (useFactor != null)
                 {
-                    if (useFactor[i] <= _ContainerFacade) continue;
+                    if (useFactor[i] <= ConstantFactor) continue;
                 }
-                Point p = m_AdapterConfig.Positions[i];
+                Point p = _anchorPlate.Positions[i];
                 // Only earlier fasteners are scanned, so the test relies on p.X - q.X and p.Y -
                 // q.Y alone; a negative difference always passes, and the result depends on the
                 // order of Positions.
@@ -355,7 +355,7 @@ namespace Obdanix.MetaPiping.Core
                 {
                     if (set[j] == 0) continue;
 
-                    Point q = m_AdapterConfig.Positions[j];
+                    Point q = _anchorPlate.Positions[j];
                     if (p.X - q.X > ds || p.Y - q.Y > ds) continue;
 
 
@@ -391,7 +391,7 @@ namespace Obdanix.MetaPiping.Core
             for (i = 1; i <= cnt; i++)
             {
                 List<int> li = new List<int>();
-                for (j = 0; j < initializerConfig; j++)
+                for (j = 0; j < _count; j++)
                 {
                     if (set[j] == i)
                     {
@@ -408,8 +408,8 @@ namespace Obdanix.MetaPiping.Core
         }
 
         /// <summary>
-        /// Per group: fastener count, smallest distance to the bounds m_WrapperConfig,
-        /// structConfig, _ObjectConfig, identifierConfig, projected area, and the offset of the
+        /// Per group: fastener count, smallest distance to the bounds _value5,
+        /// _value6, _value7, _value8, projected area, and the offset of the
         /// useFactor-weighted centroid from the plain centroid. When PrepareIssuer(556) is false,
         /// all outputs are zero.
         /// </summary>
@@ -431,15 +431,15 @@ namespace Obdanix.MetaPiping.Core
                 foreach (int i in selected)
                 {
                     cnt++;
-                    var x = m_AdapterConfig.Positions[i].X;
-                    var y = m_AdapterConfig.Positions[i].Y;
+                    var x = _anchorPlate.Positions[i].X;
+                    var y = _anchorPlate.Positions[i].Y;
                     var e = useFactor[i];
                     _xa += x;
                     _ya += y;
                     _xea += x * e;
                     _yea += y * e;
                     sum_e += e;
-                    s_min = Math.Min(s_min, Math.Min(Math.Min(x - m_WrapperConfig, structConfig - x), Math.Min(y - _ObjectConfig, identifierConfig - y)));
+                    s_min = Math.Min(s_min, Math.Min(Math.Min(x - _value5, _value6 - x), Math.Min(y - _value7, _value8 - y)));
                 }
                 _xa /= cnt;
                 _ya /= cnt;
@@ -478,12 +478,12 @@ namespace Obdanix.MetaPiping.Core
             double Area = 0;
             foreach (int i in selected)
             {
-                var x = m_AdapterConfig.Positions[i].X;
-                var y = m_AdapterConfig.Positions[i].Y;
+                var x = _anchorPlate.Positions[i].X;
+                var y = _anchorPlate.Positions[i].Y;
 
-                // Each square is clipped to the edges m_GetterConfig, m_RepositoryConfig,
-                // m_RequestConfig and _StateConfig, so the edge-limited area is what gets summed.
-                Rect r = new Rect(Math.Max(x - R, m_GetterConfig), Math.Min(x + R, m_RepositoryConfig), Math.Max(y - R, m_RequestConfig), Math.Min(y + R, _StateConfig));
+                // Each square is clipped to the edges _value1, _value2,
+                // _value3 and _value4, so the edge-limited area is what gets summed.
+                Rect r = new Rect(Math.Max(x - R, _value1), Math.Min(x + R, _value2), Math.Max(y - R, _value3), Math.Min(y + R, _value4));
                 Area += r.Area;
                 // Iterates backwards over a copy-free list while appending; new entries land
                 // beyond j and are not revisited in this pass.
@@ -527,21 +527,21 @@ namespace Obdanix.MetaPiping.Core
             int cnt, index0, i, j = -1;
             if (dir <= 1)
             {
-                cnt = m_AdapterConfig.n1;
-                index0 = dir == 0 ? 0 : m_AdapterConfig.n2 - 1;
+                cnt = _anchorPlate.n1;
+                index0 = dir == 0 ? 0 : _anchorPlate.n2 - 1;
 
             }
             else
             {
-                cnt = m_AdapterConfig.n2;
-                index0 = dir == 2 ? 0 : m_AdapterConfig.n1 - 1;
+                cnt = _anchorPlate.n2;
+                index0 = dir == 2 ? 0 : _anchorPlate.n1 - 1;
             }
             for (i = 0; i < cnt; i++)
             {
-                int index = dir <= 1 ? m_AdapterConfig.FastenerIndex(index0, i) : m_AdapterConfig.FastenerIndex(i, index0);
+                int index = dir <= 1 ? _anchorPlate.FastenerIndex(index0, i) : _anchorPlate.FastenerIndex(i, index0);
                 // A null useFactor keeps every fastener; otherwise only those strictly above
-                // _ContainerFacade take part, so a NaN factor is skipped.
-                if (useFactor != null && !(useFactor[index] > _ContainerFacade)) continue;
+                // ConstantFactor take part, so a NaN factor is skipped.
+                if (useFactor != null && !(useFactor[index] > ConstantFactor)) continue;
                 if (j == -1)
                 {
                     li = new List<int>();
@@ -550,7 +550,7 @@ namespace Obdanix.MetaPiping.Core
                 }
                 else
                 {
-                    c = dir <= 1 ? m_AdapterConfig.Positions[index].X - m_AdapterConfig.Positions[j].X : m_AdapterConfig.Positions[index].Y - m_AdapterConfig.Positions[j].Y;
+                    c = dir <= 1 ? _anchorPlate.Positions[index].X - _anchorPlate.Positions[j].X : _anchorPlate.Positions[index].Y - _anchorPlate.Positions[j].Y;
 
                     // The gap is measured from the last kept fastener, so a skipped fastener does
                     // not break a run.
@@ -590,7 +590,7 @@ namespace Obdanix.MetaPiping.Core
                 foreach (int i in selected)
                 {
                     cnt++;
-                    var x = dir <= 1 ? m_AdapterConfig.Positions[i].X : m_AdapterConfig.Positions[i].Y;
+                    var x = dir <= 1 ? _anchorPlate.Positions[i].X : _anchorPlate.Positions[i].Y;
                     var e = useFactor[i];
                     _xa += x;
                     _xea += x * e;
@@ -605,21 +605,21 @@ namespace Obdanix.MetaPiping.Core
                 double dx0, dx1, t0, t1;
                 if (dir <= 1)
                 {
-                    x0 = m_AdapterConfig.Positions[s].X;
-                    x1 = m_AdapterConfig.Positions[e1].X;
-                    dx0 = x0 - m_GetterConfig;
-                    dx1 = m_RepositoryConfig - x1;
-                    t0 = x0 - m_WrapperConfig;
-                    t1 = structConfig - x1;
+                    x0 = _anchorPlate.Positions[s].X;
+                    x1 = _anchorPlate.Positions[e1].X;
+                    dx0 = x0 - _value1;
+                    dx1 = _value2 - x1;
+                    t0 = x0 - _value5;
+                    t1 = _value6 - x1;
                 }
                 else
                 {
-                    x0 = m_AdapterConfig.Positions[s].Y;
-                    x1 = m_AdapterConfig.Positions[e1].Y;
-                    dx0 = x0 - m_RequestConfig;
-                    dx1 = _StateConfig - x1;
-                    t0 = x0 - _ObjectConfig;
-                    t1 = identifierConfig - x1;
+                    x0 = _anchorPlate.Positions[s].Y;
+                    x1 = _anchorPlate.Positions[e1].Y;
+                    dx0 = x0 - _value3;
+                    dx1 = _value4 - x1;
+                    t0 = x0 - _value7;
+                    t1 = _value8 - x1;
                 }
                 // The real length is the span of the run plus, at each end, the edge distance
                 // capped at 2R. Example: span 200, edges 50 and 400, R 150 gives 200 + 50 + 300 =

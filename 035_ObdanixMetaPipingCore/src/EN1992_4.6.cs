@@ -24,14 +24,14 @@ namespace Obdanix.MetaPiping.Core
             foreach (int index in anchors)
             {
                 count += 1;
-                double x = m_AdapterConfig.Positions[index].X;
-                double y = m_AdapterConfig.Positions[index].Y;
+                double x = _anchorPlate.Positions[index].X;
+                double y = _anchorPlate.Positions[index].Y;
                 sumX += forcesX[index];
                 sumY += forcesY[index];
                 moment += -forcesX[index] * y + forcesY[index] * x;
                 centerX += x;
                 centerY += y;
-                minEdge = Math.Min(minEdge, Math.Min(Math.Min(x - m_WrapperConfig, structConfig - x), Math.Min(y - _ObjectConfig, identifierConfig - y)));
+                minEdge = Math.Min(minEdge, Math.Min(Math.Min(x - _value5, _value6 - x), Math.Min(y - _value7, _value8 - y)));
             }
             // An empty group leaves count at zero and the centroid becomes NaN; callers must pass
             // at least one anchor.
@@ -71,15 +71,15 @@ namespace Obdanix.MetaPiping.Core
             }
             else if (side <= 1)
             {
-                share /= m_AdapterConfig.n1;
+                share /= _anchorPlate.n1;
                 // An extra load pointing away from this side is dropped when there is more than
                 // one line of anchors across it.
-                if (share * sign < 0.0 && m_AdapterConfig.n2 > 1) share = 0.0;
+                if (share * sign < 0.0 && _anchorPlate.n2 > 1) share = 0.0;
             }
             else
             {
-                share /= m_AdapterConfig.n2;
-                if (share * sign < 0.0 && m_AdapterConfig.n1 > 1) share = 0.0;
+                share /= _anchorPlate.n2;
+                if (share * sign < 0.0 && _anchorPlate.n1 > 1) share = 0.0;
             }
             foreach (int index in anchors)
             {
@@ -90,13 +90,13 @@ namespace Obdanix.MetaPiping.Core
                 double load;
                 if (side <= 1)
                 {
-                    position = m_AdapterConfig.Positions[index].X;
+                    position = _anchorPlate.Positions[index].X;
                     sum += forcesX[index];
                     load = loadsX[index] + share;
                 }
                 else
                 {
-                    position = m_AdapterConfig.Positions[index].Y;
+                    position = _anchorPlate.Positions[index].Y;
                     sum += forcesY[index];
                     load = loadsY[index] + share;
                 }
@@ -131,21 +131,21 @@ namespace Obdanix.MetaPiping.Core
             double distanceEnd;
             if (side <= 1)
             {
-                start = m_AdapterConfig.Positions[first].X;
-                end = m_AdapterConfig.Positions[last].X;
-                edgeStart = start - m_GetterConfig;
-                edgeEnd = m_RepositoryConfig - end;
-                distanceStart = start - m_WrapperConfig;
-                distanceEnd = structConfig - end;
+                start = _anchorPlate.Positions[first].X;
+                end = _anchorPlate.Positions[last].X;
+                edgeStart = start - _value1;
+                edgeEnd = _value2 - end;
+                distanceStart = start - _value5;
+                distanceEnd = _value6 - end;
             }
             else
             {
-                start = m_AdapterConfig.Positions[first].Y;
-                end = m_AdapterConfig.Positions[last].Y;
-                edgeStart = start - m_RequestConfig;
-                edgeEnd = _StateConfig - end;
-                distanceStart = start - _ObjectConfig;
-                distanceEnd = identifierConfig - end;
+                start = _anchorPlate.Positions[first].Y;
+                end = _anchorPlate.Positions[last].Y;
+                edgeStart = start - _value3;
+                edgeEnd = _value4 - end;
+                distanceStart = start - _value7;
+                distanceEnd = _value8 - end;
             }
             // Each end of the width adds the edge distance up to 1.5 * hef; with ends 100 apart,
             // hef 80 and edges 50 and 200, the width is 100 + 50 + 120 = 270.
@@ -159,30 +159,30 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         void ReflectStub(double characteristicDistance, int row, int column, out double area, out double minEdge)
         {
-            double left = Math.Min(schemaConfig / 2, characteristicDistance);
+            double left = Math.Min(_value18 / 2, characteristicDistance);
             double right = left;
-            double bottom = Math.Min(m_AdvisorConfig / 2, characteristicDistance);
+            double bottom = Math.Min(_value19 / 2, characteristicDistance);
             double top = bottom;
             minEdge = double.PositiveInfinity;
             if (row == 0)
             {
-                bottom = Math.Min(visitorFacade, characteristicDistance);
-                minEdge = Math.Min(minEdge, _ThreadConfig);
+                bottom = Math.Min(_value26, characteristicDistance);
+                minEdge = Math.Min(minEdge, _value22);
             }
-            if (row == m_AdapterConfig.n2 - 1)
+            if (row == _anchorPlate.n2 - 1)
             {
-                top = Math.Min(parameterFacade, characteristicDistance);
-                minEdge = Math.Min(minEdge, _ProcConfig);
+                top = Math.Min(_value27, characteristicDistance);
+                minEdge = Math.Min(minEdge, _value23);
             }
             if (column == 0)
             {
-                left = Math.Min(stubFacade, characteristicDistance);
-                minEdge = Math.Min(minEdge, valueConfig);
+                left = Math.Min(_value24, characteristicDistance);
+                minEdge = Math.Min(minEdge, _value20);
             }
-            if (column == m_AdapterConfig.n1 - 1)
+            if (column == _anchorPlate.n1 - 1)
             {
-                right = Math.Min(pageFacade, characteristicDistance);
-                minEdge = Math.Min(minEdge, m_ComposerConfig);
+                right = Math.Min(_value25, characteristicDistance);
+                minEdge = Math.Min(minEdge, _value21);
             }
             area = (left + right) * (bottom + top);
         }
@@ -193,27 +193,27 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         double AwakeStub(double[] loads, double[] otherLoads)
         {
-            double hef = m_AdapterConfig.Fastener.Hef;
+            double hef = _anchorPlate.Fastener.Hef;
             double[] filteredLoads = new double[loads.Length];
             double[] filteredOtherLoads = new double[otherLoads.Length];
             for (int t = 0; t < loads.Length; t++)
             {
-                // Loads at or below _ContainerFacade count as zero; an anchor loaded only in loads
+                // Loads at or below ConstantFactor count as zero; an anchor loaded only in loads
                 // gets that floor value in otherLoads so the ratio in ManageStub never divides by
                 // zero.
-                filteredLoads[t] = (loads[t] <= _ContainerFacade) ? 0.0 : loads[t];
-                filteredOtherLoads[t] = (otherLoads[t] <= _ContainerFacade) ? 0.0 : otherLoads[t];
+                filteredLoads[t] = (loads[t] <= ConstantFactor) ? 0.0 : loads[t];
+                filteredOtherLoads[t] = (otherLoads[t] <= ConstantFactor) ? 0.0 : otherLoads[t];
                 if (filteredOtherLoads[t] == 0.0 && filteredLoads[t] > 0.0)
                 {
-                    filteredOtherLoads[t] = _ContainerFacade;
+                    filteredOtherLoads[t] = ConstantFactor;
                 }
             }
             // If no anchor is loaded the result stays double.MaxValue.
             double ratio = double.MaxValue;
             int index = -1;
-            for (int row = 0; row < m_AdapterConfig.n2; row++)
+            for (int row = 0; row < _anchorPlate.n2; row++)
             {
-                for (int column = 0; column < m_AdapterConfig.n1; column++)
+                for (int column = 0; column < _anchorPlate.n1; column++)
                 {
                     // index walks the grid row by row, so the neighbour below is index - n1 and
                     // the one above is index + n1.
@@ -233,51 +233,51 @@ namespace Obdanix.MetaPiping.Core
                     double otherTop;
                     if (column == 0)
                     {
-                        double edge = m_AdapterConfig.bp / 2 + m_AdapterConfig.p1l;
-                        left = Math.Min(edge + m_AdapterConfig.Positions[index].X, 1.5 * hef);
+                        double edge = _anchorPlate.bp / 2 + _anchorPlate.p1l;
+                        left = Math.Min(edge + _anchorPlate.Positions[index].X, 1.5 * hef);
                         otherLeft = left;
                     }
                     else
                     {
-                        spacing = m_AdapterConfig.Positions[index].X - m_AdapterConfig.Positions[index - 1].X;
+                        spacing = _anchorPlate.Positions[index].X - _anchorPlate.Positions[index - 1].X;
                         left = ManageStub(filteredLoads[index], filteredLoads[index - 1], spacing, hef);
                         otherLeft = ManageStub(filteredOtherLoads[index], filteredOtherLoads[index - 1], spacing, hef);
                     }
-                    if (column == m_AdapterConfig.n1 - 1)
+                    if (column == _anchorPlate.n1 - 1)
                     {
-                        double edge = m_AdapterConfig.bp / 2 + m_AdapterConfig.p1r;
-                        right = Math.Min(edge - m_AdapterConfig.Positions[index].X, 1.5 * hef);
+                        double edge = _anchorPlate.bp / 2 + _anchorPlate.p1r;
+                        right = Math.Min(edge - _anchorPlate.Positions[index].X, 1.5 * hef);
                         otherRight = right;
                     }
                     else
                     {
-                        spacing = m_AdapterConfig.Positions[index + 1].X - m_AdapterConfig.Positions[index].X;
+                        spacing = _anchorPlate.Positions[index + 1].X - _anchorPlate.Positions[index].X;
                         right = ManageStub(filteredLoads[index], filteredLoads[index + 1], spacing, hef);
                         otherRight = ManageStub(filteredOtherLoads[index], filteredOtherLoads[index + 1], spacing, hef);
                     }
                     if (row == 0)
                     {
-                        double edge = m_AdapterConfig.hp / 2 + m_AdapterConfig.p2b;
-                        bottom = Math.Min(edge + m_AdapterConfig.Positions[index].Y, 1.5 * hef);
+                        double edge = _anchorPlate.hp / 2 + _anchorPlate.p2b;
+                        bottom = Math.Min(edge + _anchorPlate.Positions[index].Y, 1.5 * hef);
                         otherBottom = bottom;
                     }
                     else
                     {
-                        spacing = m_AdapterConfig.Positions[index].Y - m_AdapterConfig.Positions[index - m_AdapterConfig.n1].Y;
-                        bottom = ManageStub(filteredLoads[index], filteredLoads[index - m_AdapterConfig.n1], spacing, hef);
-                        otherBottom = ManageStub(filteredOtherLoads[index], filteredOtherLoads[index - m_AdapterConfig.n1], spacing, hef);
+                        spacing = _anchorPlate.Positions[index].Y - _anchorPlate.Positions[index - _anchorPlate.n1].Y;
+                        bottom = ManageStub(filteredLoads[index], filteredLoads[index - _anchorPlate.n1], spacing, hef);
+                        otherBottom = ManageStub(filteredOtherLoads[index], filteredOtherLoads[index - _anchorPlate.n1], spacing, hef);
                     }
-                    if (row == m_AdapterConfig.n2 - 1)
+                    if (row == _anchorPlate.n2 - 1)
                     {
-                        double edge = m_AdapterConfig.hp / 2 + m_AdapterConfig.p2t;
-                        top = Math.Min(edge - m_AdapterConfig.Positions[index].Y, 1.5 * hef);
+                        double edge = _anchorPlate.hp / 2 + _anchorPlate.p2t;
+                        top = Math.Min(edge - _anchorPlate.Positions[index].Y, 1.5 * hef);
                         otherTop = top;
                     }
                     else
                     {
-                        spacing = m_AdapterConfig.Positions[index + m_AdapterConfig.n1].Y - m_AdapterConfig.Positions[index].Y;
-                        top = ManageStub(filteredLoads[index], filteredLoads[index + m_AdapterConfig.n1], spacing, hef);
-                        otherTop = ManageStub(filteredOtherLoads[index], filteredOtherLoads[index + m_AdapterConfig.n1], spacing, hef);
+                        spacing = _anchorPlate.Positions[index + _anchorPlate.n1].Y - _anchorPlate.Positions[index].Y;
+                        top = ManageStub(filteredLoads[index], filteredLoads[index + _anchorPlate.n1], spacing, hef);
+                        otherTop = ManageStub(filteredOtherLoads[index], filteredOtherLoads[index + _anchorPlate.n1], spacing, hef);
                     }
                     double area = (left + right) * (bottom + top);
                     ratio = Math.Min((otherLeft + otherRight) * (otherBottom + otherTop) / area, ratio);

@@ -7,6 +7,32 @@ namespace Obdanix.MetaPiping.Core
     public partial class PipingCode : CalculationCode
     {
 
+        public PipingCode()
+        {
+            SIFList = new List<String>();
+        }
+
+        public PipingCode(char code, int edition)
+            : this()
+        {
+            Code = code;
+            Edition = edition;
+            // Name and release date come from the code picker's table; a code or edition it
+            // doesn't list leaves them null.
+            CodeEditionsDef def = Defs.Find(d => d.Code == code);
+            if (def != null)
+            {
+                Name = def.Name;
+                def.Editions.TryGetValue(edition, out ReleaseDate);
+            }
+        }
+
+        public PipingCode(char code, int edition, bool pressureStiffening, TeeModeling branchModeling)
+            : this(code, edition)
+        {
+            SetGeneralOptions(pressureStiffening, branchModeling);
+        }
+
         public PipingClass Class { get; protected set; }
         public bool HotModulusAlways { get; protected set; }
         public bool EcEhCorrection { get; protected set; }

@@ -2,6 +2,11 @@ namespace Obdanix.MetaPiping.Core
 {
     public partial class RCCM1Code : PipingCode
     {
+        public RCCM1Code(char code, int edition, bool pressureStiffening, TeeModeling branchModeling)
+            : base(code, edition, pressureStiffening, branchModeling)
+        {
+        }
+
         public RCCM1Code()
         {
             

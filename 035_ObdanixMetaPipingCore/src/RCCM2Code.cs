@@ -13,6 +13,11 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class RCCM2Code : PipingCode
     {
+        public RCCM2Code(char code, int edition, bool pressureStiffening, TeeModeling branchModeling)
+            : base(code, edition, pressureStiffening, branchModeling)
+        {
+        }
+
         /// <summary>
         /// Pressure factor per element end, [element, end]. It multiplies the operating pressure to
         /// give the pressure stress term.

@@ -4,6 +4,11 @@ namespace Obdanix.MetaPiping.Core;
 
 public partial class RCCMRxCode : PipingCode
 {
+    public RCCMRxCode(char code, int edition, bool pressureStiffening, TeeModeling branchModeling)
+        : base(code, edition, pressureStiffening, branchModeling)
+    {
+    }
+
     private const int SpecificationIndex0 = 0;
     private const int SpecificationIndex1 = 1;
     private const int SpecificationIndex2 = 2;

@@ -23,6 +23,38 @@ namespace Obdanix.MetaPiping.Core
         private string m_RefInfo;
 
         /// <summary>
+        /// A report written to the given file, in the model's output units, with the model's code
+        /// in its page headers; linesPerPage of -1 never starts a new page, and the page count
+        /// goes on from page.
+        /// </summary>
+        public TextReport(string file, Model model, int linesPerPage, int page)
+            : this(new FileStream(file, FileMode.Create, FileAccess.ReadWrite), model.OutUnits, model.CalculationCode, linesPerPage, page, Path.GetFileName(file))
+        {
+        }
+
+        /// <summary>
+        /// A report on the given stream with the settings of another one, to be copied into it
+        /// with CopyTo.
+        /// </summary>
+        public TextReport(Stream stream, TextReport other)
+            : this(stream, other.candidateInfo, other.clientInfo, other._SetterInfo, other._ItemInfo, other.m_RefInfo)
+        {
+            _ServiceInfo.AddRange(other._ServiceInfo);
+        }
+
+        private TextReport(Stream stream, Units units, CalculationCode code, int linesPerPage, int page, string reference)
+        {
+            m_MessageInfo = new StreamWriter(stream);
+            candidateInfo = units;
+            clientInfo = code;
+            _SetterInfo = linesPerPage;
+            _ItemInfo = page;
+            m_RefInfo = reference;
+            _ServiceInfo = new List<string>();
+            reponseInfo = "";
+        }
+
+        /// <summary>
         /// Both writers are flushed so the copy holds every buffered line, and the page count goes
         /// with it so numbering goes on from there.
         /// </summary>
