@@ -79,7 +79,7 @@ namespace Obdanix.MetaPiping.Core
 
         public Matrix()
         {
-            SingletonInterpreter.SLV0fFIsptsZtjvFft17();
+            SingletonInterpreter.Initialize();
         }
 
         public object ShallowClone()
