@@ -107,6 +107,14 @@ namespace Obdanix.Treeview
                 case ControlType.Edit:
                 case ControlType.File:
                 case ControlType.Memo:
+                case ControlType.TextBox:
+                case ControlType.TEXTBOX:
+                case ControlType.Textbox:
+                case ControlType.InputTextBox:
+                case ControlType.TextBoxEditX:
+                case ControlType.Editable:
+                case ControlType.Decimal:
+                case ControlType.Numeric:
                     TextBox edit = new TextBox();
                     if (aType == ControlType.Memo)
                     {
@@ -119,21 +127,33 @@ namespace Obdanix.Treeview
                     edit.KeyDown += (sender, e) => ownerTreeview.KeyDown2(this, edit, e);
                     return edit;
                 case ControlType.Combo:
+                case ControlType.ComboBox:
+                case ControlType.COMBOBOX:
+                case ControlType.Combobox:
+                case ControlType.Combobox_Grade:
+                case ControlType.Combobox_Sync:
+                case ControlType.ColorList:
                     ComboBox combo = new ComboBox();
                     combo.SelectionChanged += (sender, e) => ownerTreeview.ComboBoxChanged(this, combo, ItemName, aColumnIndex);
                     return combo;
                 case ControlType.Button:
+                case ControlType.BUTTON:
                     Button button = new Button();
                     button.Click += (sender, e) => ownerTreeview.ButtonClick(this, button, ItemName, aColumnIndex);
                     button.KeyDown += (sender, e) => ownerTreeview.KeyDown2(this, button, e);
                     return button;
                 case ControlType.Checkbox:
+                case ControlType.CheckBox:
                     CheckBox check = new CheckBox();
                     check.Click += (sender, e) => ownerTreeview.CheckBoxCheck(this, check, ItemName, aColumnIndex);
                     return check;
                 case ControlType.Image:
+                case ControlType.IMAGE:
+                case ControlType.Pictogram:
+                case ControlType.RoleImage:
                     return new Image();
                 default:
+                    // Labels and the other kinds show a text.
                     TextBlock text = new TextBlock();
                     text.MouseLeftButtonDown += (sender, e) =>
                     {
