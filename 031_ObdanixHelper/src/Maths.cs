@@ -10,10 +10,10 @@ namespace Obdanix.Helper
         /// </summary>
         /// <param name="val1">Première valeur.</param>
         /// <param name="val2">Seconde valeur.</param>
-        /// <param name="tolerance">Tolérance de comparaison.</param>
+        /// <param name="tolerance">Tolérance de comparaison ; sans elle, 1e-9, celle que les appelants passent le plus.</param>
         /// <returns>Vrai si les valeurs sont égales.</returns>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public static bool Equal(double val1, double val2, double tolerance)
+        public static bool Equal(double val1, double val2, double tolerance = 1e-9)
         {
             return System.Math.Abs(val1 - val2) <= tolerance;
         }
@@ -25,7 +25,7 @@ namespace Obdanix.Helper
         /// <param name="val2">Second vercteur.</param>
         /// <param name="tolerance">Tolérance acceptée sur les composantes.</param>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public static bool Equal(System.Windows.Media.Media3D.Vector3D val1, System.Windows.Media.Media3D.Vector3D val2, double tolerance)
+        public static bool Equal(System.Windows.Media.Media3D.Vector3D val1, System.Windows.Media.Media3D.Vector3D val2, double tolerance = 1e-9)
         {
             return Equal(val1.X, val2.X, tolerance) && Equal(val1.Y, val2.Y, tolerance) && Equal(val1.Z, val2.Z, tolerance);
         }

@@ -23,6 +23,8 @@ namespace MetaPiping.Tests
             Assert.True(Geometry.Equal(new Point3D(1, 2, 3), new Point3D(1, 2, 3.0005), 0.001));
             Assert.False(Geometry.Equal(new Point3D(1, 2, 3), new Point3D(1, 2.01, 3), 0.001));
             Assert.False(Compare.Equal(new Vector3D(0, 0, 1), new Vector3D(0, 0, -1), 0.001));
+            Assert.True(Compare.Equal(0.1 + 0.2, 0.3));
+            Assert.False(Compare.Equal(1.0, 1.0 + 1e-6));
         }
 
         [Fact]
