@@ -26,6 +26,13 @@ namespace devDept.Eyeshot
             public DrawParams DrawParams { get; set; }
         }
 
+        /// <summary>What the scene's overlay drawing is given.</summary>
+        public class DrawSceneParams
+        {
+            public RenderContextBase RenderContext { get; set; }
+            public Viewport Viewport { get; set; }
+        }
+
         /// <summary>A picked item.</summary>
         public class SelectedItem : SelectedItemBase
         {

@@ -30,13 +30,6 @@ namespace devDept.Eyeshot
         public double ChordalErr { get; set; }
     }
 
-    /// <summary>What the scene's overlay drawing is given.</summary>
-    public class DrawSceneParams
-    {
-        public RenderContextBase RenderContext { get; set; }
-        public Viewport Viewport { get; set; }
-    }
-
     public class GfxAttributesWire
     {
     }
