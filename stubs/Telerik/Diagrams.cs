@@ -99,6 +99,8 @@ namespace Telerik.Windows.Controls.Diagrams
             Canvas.SetLeft(this, newPosition.X);
             Canvas.SetTop(this, newPosition.Y);
             Diagram?.RefreshConnections();
+            // A container's box encloses its children, so it is drawn again when one of them moves.
+            ((this as IShape)?.ParentContainer as UIElement)?.InvalidateVisual();
         }
 
         /// <summary>Moves the item to its visual state; subclasses add their own states after this.</summary>
@@ -112,12 +114,15 @@ namespace Telerik.Windows.Controls.Diagrams
             base.OnPropertyChanged(e);
             if (e.Property == BackgroundProperty || e.Property == BorderBrushProperty)
                 InvalidateVisual();
+            if (e.Property == VisibilityProperty)
+                ((this as IShape)?.ParentContainer as UIElement)?.InvalidateVisual();
         }
 
         protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo)
         {
             base.OnRenderSizeChanged(sizeInfo);
             Diagram?.RefreshConnections();
+            ((this as IShape)?.ParentContainer as UIElement)?.InvalidateVisual();
         }
     }
 

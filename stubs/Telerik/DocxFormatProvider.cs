@@ -54,10 +54,11 @@ namespace Telerik.Windows.Documents.Flow.FormatProviders.Docx
                         ApplySection(section, element);
                         continue;
                     }
-                    var block = ReadBlock(document, element);
-                    if (block == null)
+                    var blocks = ReadBlocks(document, element).ToList();
+                    if (blocks.Count == 0)
                         continue;
-                    section.Blocks.Add(block);
+                    foreach (var block in blocks)
+                        section.Blocks.Add(block);
                     // A paragraph carrying section properties ends its section.
                     var sectPr = element.Element(W + "pPr")?.Element(W + "sectPr");
                     if (sectPr != null)
@@ -189,20 +190,16 @@ namespace Telerik.Windows.Documents.Flow.FormatProviders.Docx
                     new XAttribute(W + "header", "708"), new XAttribute(W + "footer", "708"), new XAttribute(W + "gutter", "0")));
         }
 
-        /// <summary>A paragraph or a table; other body content (bookmarks, content controls) is kept as a raw paragraph child is not possible, so it is skipped.</summary>
-        private static BlockBase ReadBlock(RadFlowDocument document, XElement element)
+        /// <summary>A paragraph or a table, or the blocks inside a content control; other body content (bookmarks) is skipped.</summary>
+        private static IEnumerable<BlockBase> ReadBlocks(RadFlowDocument document, XElement element)
         {
             if (element.Name == W + "p")
-                return ReadParagraph(document, element);
+                return new BlockBase[] { ReadParagraph(document, element) };
             if (element.Name == W + "tbl")
-                return ReadTable(document, element);
+                return new BlockBase[] { ReadTable(document, element) };
             if (element.Name == W + "sdt")
-            {
-                // A content control around blocks: its first block stands for it.
-                var first = element.Element(W + "sdtContent")?.Elements().Select(e => ReadBlock(document, e)).FirstOrDefault(b => b != null);
-                return first;
-            }
-            return null;
+                return (element.Element(W + "sdtContent")?.Elements() ?? Enumerable.Empty<XElement>()).SelectMany(e => ReadBlocks(document, e));
+            return Enumerable.Empty<BlockBase>();
         }
 
         private static Paragraph ReadParagraph(RadFlowDocument document, XElement p)
@@ -291,12 +288,8 @@ namespace Telerik.Windows.Documents.Flow.FormatProviders.Docx
                             Twips(margins?.Element(W + "right") ?? margins?.Element(W + "end"), "w", defaultPadding.Right), 0)
                     };
                     row.Cells.Add(cell);
-                    foreach (var child in tc.Elements())
-                    {
-                        var block = ReadBlock(document, child);
-                        if (block != null)
-                            cell.Blocks.Add(block);
-                    }
+                    foreach (var block in tc.Elements().SelectMany(child => ReadBlocks(document, child)).ToList())
+                        cell.Blocks.Add(block);
                     column += span;
                 }
             }

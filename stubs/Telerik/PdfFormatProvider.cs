@@ -1,7 +1,8 @@
 // Stands in for Telerik's PDF export of flow documents: writes a real PDF through PDFsharp 6.2.4. The layout is
 // plain: each section on pages of its size and margins, paragraphs wrapped word by word (bold, italic, size and
 // alignment read from the Word properties), tables with their column widths and cell borders, and images at
-// their size. Content kept as read from a .docx without being taken apart (fields, template drawings) is not drawn.
+// their size. Content kept as read from a .docx without being taken apart gives only its text (template drawings
+// are not drawn).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -251,6 +252,13 @@ namespace Telerik.Windows.Documents.Flow.FormatProviders.Pdf
                             foreach (var word in SplitWords(parts[p]))
                                 Add(new Piece { Text = word, Font = font, Width = _gfx.MeasureString(word, font).Width, Height = font.GetHeight() });
                         }
+                    }
+                    else if (inline is RawInline raw)
+                    {
+                        // Content kept as read gives its visible text (a link's words, a field's last result).
+                        var text = string.Concat(XElement.Parse(raw.PropertiesXml).Descendants(DocxFormatProvider.W + "t").Select(t => t.Value));
+                        foreach (var word in SplitWords(text))
+                            Add(new Piece { Text = word, Font = defaultFont, Width = _gfx.MeasureString(word, defaultFont).Width, Height = defaultFont.GetHeight() });
                     }
                     else if (inline is ImageInline image && image.Image.ImageSource?.Data != null)
                     {
