@@ -92,9 +92,23 @@ namespace Telerik.Windows.Documents.Flow.FormatProviders.Docx
                 {
                     foreach (var block in sections[i].Blocks)
                         body.Add(writer.Block(block));
+                    var sectPr = sections[i].PropertiesXml != null ? XElement.Parse(sections[i].PropertiesXml) : SectionXml(sections[i]);
+                    if (i == sections.Count - 1)
+                    {
+                        body.Add(sectPr);
+                        continue;
+                    }
+                    // A section before the last ends with a paragraph that carries its properties.
+                    var end = body.Elements().LastOrDefault();
+                    if (end == null || end.Name != W + "p")
+                        body.Add(end = new XElement(W + "p"));
+                    var pPr = end.Element(W + "pPr");
+                    if (pPr == null)
+                        end.AddFirst(pPr = new XElement(W + "pPr"));
+                    pPr.Add(sectPr);
                 }
-                var last = sections.LastOrDefault();
-                body.Add(last?.PropertiesXml != null ? XElement.Parse(last.PropertiesXml) : SectionXml(last));
+                if (sections.Count == 0)
+                    body.Add(SectionXml(null));
                 Save(main, xml);
                 WriteStyles(document, main);
             }
@@ -206,7 +220,10 @@ namespace Telerik.Windows.Documents.Flow.FormatProviders.Docx
         {
             var paragraph = new Paragraph(document);
             var pPr = p.Element(W + "pPr");
-            paragraph.PropertiesXml = Xml(pPr);
+            // Section properties belong to the section, not to the paragraph that ends it.
+            var own = pPr == null ? null : new XElement(pPr);
+            own?.Elements(W + "sectPr").Remove();
+            paragraph.PropertiesXml = own != null && (own.HasElements || own.HasAttributes) ? Xml(own) : null;
             paragraph.StyleId = (string)pPr?.Element(W + "pStyle")?.Attribute(W + "val");
             foreach (var child in p.Elements())
             {
