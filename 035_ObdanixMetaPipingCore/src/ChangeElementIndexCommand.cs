@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Windows.Media.Media3D;
-using Obdanix.Core.MetaPipingNamespace;
 
 namespace Obdanix.MetaPiping.Core
 {
@@ -9,6 +8,13 @@ namespace Obdanix.MetaPiping.Core
         public Element element;
         public int oldIndex;
         public int newIndex;
+
+        public ChangeElementIndexCommand(Model aConceptionModel, Element aElement, int aNewIndex)
+            : base(aConceptionModel)
+        {
+            element = aElement;
+            newIndex = aNewIndex;
+        }
 
         public override void Redo()
         {

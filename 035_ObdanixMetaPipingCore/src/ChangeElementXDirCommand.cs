@@ -1,5 +1,4 @@
 using System.Windows.Media.Media3D;
-using Obdanix.Core.MetaPipingNamespace;
 
 namespace Obdanix.MetaPiping.Core
 {
@@ -11,6 +10,14 @@ namespace Obdanix.MetaPiping.Core
         public Element element;
         public Vector3D oldDirX;
         public Vector3D newDirX;
+
+        public ChangeElementXDirCommand(Model aConceptionModel, Element aElement, Vector3D aNewDirX)
+            : base(aConceptionModel)
+        {
+            element = aElement;
+            oldDirX = aElement.XDir;
+            newDirX = aNewDirX;
+        }
 
         public override void Redo()
         {
