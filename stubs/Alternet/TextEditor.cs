@@ -157,7 +157,7 @@ namespace Alternet.Editor.Wpf
         public DPoint ScreenToText(Point point)
         {
             Point p = TranslatePoint(point, view);
-            Measure();
+            EnsureMetrics();
             int line = firstLine + (int)Math.Floor(p.Y / lineHeight);
             int column = (int)Math.Round((p.X - TextLeft + offsetX) / charWidth);
             return Source.Clamp(new DPoint(column, line));
@@ -167,7 +167,7 @@ namespace Alternet.Editor.Wpf
         {
             get
             {
-                Measure();
+                EnsureMetrics();
                 double left = 4;
                 if (lineNumbersVisible)
                     left += Math.Max(3, Lines.Count.ToString(CultureInfo.InvariantCulture).Length) * charWidth + 8;
@@ -179,7 +179,7 @@ namespace Alternet.Editor.Wpf
 
         private int VisibleLines => Math.Max(1, (int)Math.Floor(view.ActualHeight / Math.Max(1, lineHeight)));
 
-        private void Measure()
+        private void EnsureMetrics()
         {
             if (typeface != null)
                 return;
@@ -233,7 +233,7 @@ namespace Alternet.Editor.Wpf
         {
             if (view == null)
                 return;
-            Measure();
+            EnsureMetrics();
             int visible = VisibleLines;
             vertical.Maximum = Math.Max(0, Lines.Count - visible);
             vertical.ViewportSize = visible;
@@ -249,7 +249,7 @@ namespace Alternet.Editor.Wpf
 
         private void EnsureVisible(DPoint p)
         {
-            Measure();
+            EnsureMetrics();
             int visible = VisibleLines;
             if (p.Y < firstLine)
                 vertical.Value = p.Y;
@@ -291,6 +291,9 @@ namespace Alternet.Editor.Wpf
         protected override void OnTextInput(TextCompositionEventArgs e)
         {
             base.OnTextInput(e);
+            // Ctrl with a key is a shortcut, not text (Ctrl+Alt is AltGr, which types text).
+            if ((Keyboard.Modifiers & (ModifierKeys.Control | ModifierKeys.Alt)) == ModifierKeys.Control)
+                return;
             string text = new string(e.Text.Where(c => !char.IsControl(c)).ToArray());
             if (text.Length == 0)
                 return;
@@ -541,7 +544,7 @@ namespace Alternet.Editor.Wpf
         /// <summary>Draws the visible lines, their styles, the selection, errors, margins and caret.</summary>
         internal void Render(DrawingContext dc, Size size)
         {
-            Measure();
+            EnsureMetrics();
             dc.DrawRectangle(Background ?? Brushes.White, null, new Rect(size));
             double left = TextLeft;
             int visible = VisibleLines + 1;

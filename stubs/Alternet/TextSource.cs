@@ -276,6 +276,7 @@ namespace Alternet.Editor.Wpf
             Modified = false;
             position = Point.Empty;
             Changed?.Invoke(this, EventArgs.Empty);
+            PositionChanged?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>After a change made through the line list: the history no longer fits.</summary>
