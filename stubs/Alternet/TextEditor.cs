@@ -78,9 +78,7 @@ namespace Alternet.Editor.Wpf
             Background = Brushes.White;
             Foreground = Brushes.Black;
             FontFamily = new FontFamily("Consolas, Courier New");
-            Cursor = Cursors.IBeam;
-
-            view = new TextView(this);
+            view = new TextView(this) { Cursor = Cursors.IBeam };
             var grid = new Grid();
             grid.ColumnDefinitions.Add(new ColumnDefinition());
             grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
