@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Media.Media3D;
-using Obdanix.Core;
-using Obdanix.Extensions;
 using Obdanix.Wrappers;
-using MetaPiping.Core;
 using Newtonsoft.Json;
 
 namespace Obdanix.MetaPiping.Core
@@ -21,6 +18,13 @@ namespace Obdanix.MetaPiping.Core
 
         public AxialRestraint()
         {
+        }
+
+        public AxialRestraint(int line, Node node, CoordinateSystem lcs, string level, double stiffness, Vector3D direction)
+            : base(line, node, lcs, level)
+        {
+            Stiffness = stiffness;
+            Direction = direction;
         }
 
         public override Dictionary<string, object> GetProperties(Model aModel)
