@@ -121,11 +121,11 @@ namespace MetaPiping.Mappers
         }
 
         /// <summary>
-        /// Always returns null.
+        /// Always returns the first source, Inbuilt.
         /// </summary>
         public InitializationResult GetFacade()
         {
-            return null;
+            return default;
         }
 
         public void RestartFacade(InitializationResult e)
