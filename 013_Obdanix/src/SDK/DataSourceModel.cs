@@ -41,6 +41,8 @@ namespace Obdanix.SDK
         [MethodImpl(MethodImplOptions.NoInlining)]
         public DataSourceModel()
         {
+            ProjectsDirectories = new List<string>();
+            DatasDirectories = new List<string>();
         }
 
         /// <summary>
@@ -50,6 +52,8 @@ namespace Obdanix.SDK
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void AddProjectDirectory(string aProjectDirectory)
         {
+            if (!ProjectsDirectories.Contains(aProjectDirectory))
+                ProjectsDirectories.Add(aProjectDirectory);
         }
 
         /// <summary>
@@ -60,9 +64,7 @@ namespace Obdanix.SDK
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool DeleteProjectDirectory(string aProjectDirectory)
         {
-            // Returns true even when the directory was never added, so true does not show that a
-            // removal happened.
-            return true;
+            return ProjectsDirectories.Remove(aProjectDirectory);
         }
 
         /// <summary>
@@ -72,6 +74,8 @@ namespace Obdanix.SDK
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void AddDatasDirectory(string aDatasDirectory)
         {
+            if (!DatasDirectories.Contains(aDatasDirectory))
+                DatasDirectories.Add(aDatasDirectory);
         }
 
         /// <summary>
@@ -82,8 +86,7 @@ namespace Obdanix.SDK
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool DeleteDatasDirectory(string aDatasDirectory)
         {
-            // Same as DeleteProjectDirectory: true for any input, null included.
-            return true;
+            return DatasDirectories.Remove(aDatasDirectory);
         }
 
         /// <summary>
@@ -93,6 +96,7 @@ namespace Obdanix.SDK
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetCurrentProjectDirectory(string aProjectDirectory)
         {
+            CurrentProjectsDirectory = aProjectDirectory;
         }
 
         /// <summary>
@@ -102,9 +106,7 @@ namespace Obdanix.SDK
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string GetCurrentProjectDirectory()
         {
-            // Returns null without reading CurrentProjectsDirectory, so this getter and the
-            // property can disagree.
-            return null;
+            return CurrentProjectsDirectory;
         }
 
         /// <summary>
@@ -114,6 +116,7 @@ namespace Obdanix.SDK
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetCurrentDatasDirectory(string aDatasDirectory)
         {
+            CurrentDatasDirectory = aDatasDirectory;
         }
 
         /// <summary>
@@ -123,9 +126,7 @@ namespace Obdanix.SDK
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string GetCurrentDatasDirectory()
         {
-            // Returns null without reading CurrentDatasDirectory, so a value set through the
-            // property does not come back here.
-            return null;
+            return CurrentDatasDirectory;
         }
 
         /// <summary>
