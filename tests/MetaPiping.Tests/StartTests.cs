@@ -60,6 +60,7 @@ namespace MetaPiping.Tests
     public class StartTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid());
+        private readonly string configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
 
         public StartTests()
         {
@@ -72,6 +73,7 @@ namespace MetaPiping.Tests
 
         public void Dispose()
         {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
             Directory.Delete(folder, true);
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using System.Windows;
 using System.Windows.Automation;
 using System.Windows.Controls;
@@ -145,13 +146,12 @@ namespace MetaPiping
         /// </summary>
         private void InitializeRibbon()
         {
-            selectedTabIndex = -1;
+            // The first tab is selected as it is added (selectedTabIndex stays 0): its change is
+            // told once the application has started.
             viewModel.Notify<IObdanixRibbonObserver>(o => o.AddRibbonTabToRibbon(Ribbon));
-            foreach (object item in Ribbon.Items)
-            {
-                if (item is RibbonTab tab)
-                    viewModel.Notify<IObdanixRibbonObserver>(o => o.AddControlsToRibbonTab(tab, tab.Header as string));
-            }
+            // A plug-in may add a tab while it fills one.
+            foreach (RibbonTab tab in Ribbon.Items.OfType<RibbonTab>().ToList())
+                viewModel.Notify<IObdanixRibbonObserver>(o => o.AddControlsToRibbonTab(tab, tab.Header as string));
             if (Ribbon.Items.Count > 0)
                 Ribbon.SelectedIndex = 0;
         }
