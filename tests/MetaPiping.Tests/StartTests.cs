@@ -31,9 +31,11 @@ namespace MetaPiping.Tests
         }
     }
 
-    public class StartObserverPlugin : IObdanixPlugin, IObdanixStartApplicationObserver
+    public class StartObserverPlugin : IObdanixPlugin, IObdanixStartApplicationObserver, IObdanixDatasObserver
     {
         public int Started;
+        public string DatasDirectory;
+        public void CurrentDataSourceChanged(string NewDataSourceDirectory) => DatasDirectory = NewDataSourceDirectory;
         public string Title => "Start";
         public string Description => "";
         public void SetApplication(IObdanixApplication application) { }
@@ -144,6 +146,17 @@ namespace MetaPiping.Tests
                 Assert.True(observer.Received.Wait(5000));
             }
             Assert.Equal(new[] { "open study A" }, observer.Messages);
+        }
+
+        [Fact]
+        public void DataFolderChangeReachesTheObservers()
+        {
+            MainViewModel host = StartHost(new PluginRegistry(Path.Combine(folder, "Extensions")));
+            StartObserverPlugin observer = host.EnumPluginSupportingInterface<IObdanixDatasObserver>().OfType<StartObserverPlugin>().Single();
+            string datas = Path.Combine(folder, "Datas");
+            host.SetDatasDirectory(datas);
+            Assert.Equal(datas, observer.DatasDirectory);
+            Assert.Equal(datas, host.GetDatasDirectory());
         }
     }
 }

@@ -11,7 +11,7 @@ namespace Obdanix.SDK
         /// <summary>
         /// Retourne le dll courant de python
         /// </summary>
-        string GetCurrentPythonDll();
+        string GetCurrentPythonDll(string aVersion = "37");
 
         /// <summary>
         /// Retourne toutes les versions de python enregistrées dans la réguste de Windows

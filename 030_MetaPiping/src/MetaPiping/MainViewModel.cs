@@ -274,6 +274,7 @@ namespace MetaPiping
         public void SetDatasDirectory(string aDataDirectory)
         {
             DatasDirectory = aDataDirectory;
+            Notify<IObdanixDatasObserver>(o => o.CurrentDataSourceChanged(aDataDirectory));
         }
 
         /// <summary>
@@ -411,13 +412,10 @@ namespace MetaPiping
         /// <returns>The <see cref="string"/></returns>
         public string GetPythonDLL(string aPythonVersion = "")
         {
-            if (string.IsNullOrEmpty(aPythonVersion))
-            {
-                foreach (IObdanixPythonObservable observable in EnumPluginSupportingInterface<IObdanixPythonObservable>())
-                    return observable.GetCurrentPythonDll();
-                return null;
-            }
-            return "python" + aPythonVersion.Replace(".", "") + ".dll";
+            // The Python plug-in knows the installed versions; with no version it gives its default.
+            foreach (IObdanixPythonObservable observable in EnumPluginSupportingInterface<IObdanixPythonObservable>())
+                return string.IsNullOrEmpty(aPythonVersion) ? observable.GetCurrentPythonDll() : observable.GetCurrentPythonDll(aPythonVersion);
+            return null;
         }
 
         /// <summary>
