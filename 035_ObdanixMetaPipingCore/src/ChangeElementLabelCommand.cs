@@ -1,4 +1,3 @@
-using Obdanix.Core.MetaPipingNamespace;
 
 namespace Obdanix.MetaPiping.Core
 {
@@ -10,6 +9,14 @@ namespace Obdanix.MetaPiping.Core
         public Element element;
         public string oldLabel;
         public string newLabel;
+
+        public ChangeElementLabelCommand(Model aConceptionModel, Element aElement, string aNewLabel)
+            : base(aConceptionModel)
+        {
+            element = aElement;
+            oldLabel = aElement.Label;
+            newLabel = aNewLabel;
+        }
 
         public override void Redo()
         {
