@@ -15,6 +15,22 @@ namespace Obdanix.MetaPiping.Core
         private Material m_Material;
         private bool m_AlreadyExists;
 
+        /// <summary>
+        /// Adds the material of the current values (SpecMaterial, in model units), or reuses the
+        /// model's material of that name.
+        /// </summary>
+        public AddMaterialCommand(Model aConceptionModel, CurrentPipingValues aCurrentPipingValues)
+            : base(aConceptionModel)
+        {
+            MaterialModel spec = aCurrentPipingValues.SpecMaterial;
+            Units units = aConceptionModel.Units;
+            Initialize(spec.Denomination, spec.Description, spec.MaterialType,
+                       units.ConvertTemperatureToMKS(spec.RefTemp), units.ConvertTemperatureToMKS(spec.MaxTemperature),
+                       spec.Properties.Count, units.ConvertToMKS(UNIT.Density, spec.RO), spec.SG,
+                       spec.GetProperties(units, true), units.ConvertToMKS(UNIT.ThermalExpansionCoefficient, spec.HDPE_EX),
+                       spec.HDPE_Spec, spec.RCCMRx_Spec);
+        }
+
         /// <inheritdoc />
         public Material Material
         {

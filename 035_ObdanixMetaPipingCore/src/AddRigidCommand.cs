@@ -6,6 +6,17 @@ namespace Obdanix.MetaPiping.Core
         public Rigid rigid;
         private int index;
 
+        public AddRigidCommand(Model aConceptionModel, Node aNode1, Node aNode2, double aDX, double aDY, double aDZ, double aXX, double aXY, double aXZ,
+                               double aDiameter, double aMass, CurrentPipingValues aCurrentPipingValues, int aIndex = -1)
+            : base(aConceptionModel)
+        {
+            rigid = new Rigid();
+            ElementCommandHelper.SetUpElement(this, aConceptionModel, rigid, aNode1, aNode2, aDX, aDY, aDZ, aXX, aXY, aXZ, aCurrentPipingValues);
+            rigid.Diameter = aDiameter;
+            rigid.Mass = aMass;
+            index = aIndex;
+        }
+
         public override void Redo()
         {
             base.Redo();

@@ -172,6 +172,44 @@ namespace Obdanix.MetaPiping.Core
         }
 
         /// <summary>
+        /// Gives a new element its nodes, DL, local X axis, layer and label, and the material and
+        /// (for a piping) the section of the current values, added by child commands of aCommand.
+        /// Without an end node, a new node at aNode1 + (aDX, aDY, aDZ) is added too.
+        /// </summary>
+        public static void SetUpElement(BaseCommand aCommand, Model aModel, Element aElement, Node aNode1, Node aNode2,
+                                        double aDX, double aDY, double aDZ, double aXX, double aXY, double aXZ, CurrentPipingValues aCurrentPipingValues)
+        {
+            if (aNode2 == null)
+            {
+                AddNodeCommand endNode = new AddNodeCommand(aModel, aNode1.Coor.X + aDX, aNode1.Coor.Y + aDY, aNode1.Coor.Z + aDZ, "", false, aCurrentPipingValues ?? new CurrentPipingValues(), -1);
+                aCommand.AddChild(endNode);
+                aNode2 = endNode.Node;
+            }
+            aElement.Node1 = aNode1;
+            aElement.Node2 = aNode2;
+            aElement.DL = new Vector3D(aDX, aDY, aDZ);
+            aElement.XDir = new Vector3D(aXX, aXY, aXZ);
+            if (aCurrentPipingValues == null)
+                return;
+            aElement.Layer = aCurrentPipingValues.Layer;
+            aElement.Label = aCurrentPipingValues.Label;
+            if (aCurrentPipingValues.SpecMaterial != null)
+            {
+                AddMaterialCommand material = new AddMaterialCommand(aModel, aCurrentPipingValues);
+                aCommand.AddChild(material);
+                aElement.Material = material.Material;
+            }
+            if (aElement is Piping piping && aCurrentPipingValues.SpecSection != null)
+            {
+                AddPipingSectionCommand section = new AddPipingSectionCommand(aModel, aCurrentPipingValues);
+                aCommand.AddChild(section);
+                piping.Section = section.Section;
+                piping.LongWeldType = aCurrentPipingValues.LongWeldType;
+                piping.LongWeldMismatch = aCurrentPipingValues.MKS_LongWeldMismatch;
+            }
+        }
+
+        /// <summary>
         /// When the element's material differs by name from the current specification, queues a new
         /// material and removes the element's old one; otherwise the existing material is returned
         /// and no child is added.

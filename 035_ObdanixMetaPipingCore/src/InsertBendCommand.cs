@@ -12,6 +12,12 @@ namespace Obdanix.MetaPiping.Core
 
         public int index;
 
+        public InsertBendCommand(Model aConceptionModel, Node aNode, CurrentPipingValues aCurrentValues)
+            : base(aConceptionModel)
+        {
+            BuildBend(aNode, aCurrentValues);
+        }
+
         public Bend Bend
         {
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

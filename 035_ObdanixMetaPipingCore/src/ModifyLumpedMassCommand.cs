@@ -12,6 +12,14 @@ namespace Obdanix.MetaPiping.Core
 
         private double newMass;
 
+        public ModifyLumpedMassCommand(Model aConceptionModel, LumpedMass aLumpedMass, double aMass)
+            : base(aConceptionModel)
+        {
+            lumpedMass = aLumpedMass;
+            oldMass = aLumpedMass.Mass;
+            newMass = aMass;
+        }
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override void Redo()
         {

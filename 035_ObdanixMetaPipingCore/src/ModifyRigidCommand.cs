@@ -1,3 +1,4 @@
+using System.Windows.Media.Media3D;
 
 namespace Obdanix.MetaPiping.Core
 {
@@ -5,6 +6,21 @@ namespace Obdanix.MetaPiping.Core
     {
         private Rigid rigid;
         private Rigid modifiedRigid;
+
+        public ModifyRigidCommand(Model aConceptionModel, Rigid aRigid, double aXX, double aXY, double aXZ, double aDiameter, double aMass, CurrentPipingValues aCurrentPipingValues)
+            : base(aConceptionModel)
+        {
+            rigid = aRigid;
+            modifiedRigid = (Rigid)rigid.ShallowClone();
+            modifiedRigid.XDir = new Vector3D(aXX, aXY, aXZ);
+            modifiedRigid.Diameter = aDiameter;
+            modifiedRigid.Mass = aMass;
+            if (aCurrentPipingValues != null && aCurrentPipingValues.SpecMaterial != null)
+            {
+                ElementCommandHelper.UpdateMaterial(this, aConceptionModel, aRigid, aCurrentPipingValues, out Material material);
+                modifiedRigid.Material = material;
+            }
+        }
 
         public override void Redo()
         {

@@ -9,6 +9,15 @@ namespace Obdanix.MetaPiping.Core
         Soil _ExporterConfig;
         Soil m_StrategyConfig;
         Soil parserConfig;
+
+        public ModifySoilCommand(Model aConceptionModel, Soil aSoil, Soil aModifiedSoil)
+            : base(aConceptionModel)
+        {
+            parserConfig = aSoil;
+            m_StrategyConfig = aModifiedSoil;
+            _ExporterConfig = (Soil)aSoil.ShallowClone();
+        }
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override void Redo()
         {

@@ -1,9 +1,30 @@
+using System.Windows.Media.Media3D;
 namespace Obdanix.MetaPiping.Core
 {
     public class ModifyStructuralCommand : BaseCommand
     {
         private Structural m_Structural;
         private Structural m_ModifiedStructural;
+
+        public ModifyStructuralCommand(Model aConceptionModel, Structural aStructural, double aXX, double aXY, double aXZ, double aMass, double aThicknessFactor, CurrentPipingValues aCurrentPipingValues)
+            : base(aConceptionModel)
+        {
+            m_Structural = aStructural;
+            m_ModifiedStructural = (Structural)m_Structural.ShallowClone();
+            m_ModifiedStructural.XDir = new Vector3D(aXX, aXY, aXZ);
+            m_ModifiedStructural.Mass = aMass;
+            m_ModifiedStructural.ThicknessFactor = aThicknessFactor;
+            if (aCurrentPipingValues != null && aCurrentPipingValues.SpecSection != null)
+            {
+                ElementCommandHelper.UpdatePipingSection(this, aConceptionModel, aStructural.Section, aStructural, aCurrentPipingValues, out PipeSection section);
+                m_ModifiedStructural.Section = section;
+            }
+            if (aCurrentPipingValues != null && aCurrentPipingValues.SpecMaterial != null)
+            {
+                ElementCommandHelper.UpdateMaterial(this, aConceptionModel, aStructural, aCurrentPipingValues, out Material material);
+                m_ModifiedStructural.Material = material;
+            }
+        }
 
         public override void Redo()
         {

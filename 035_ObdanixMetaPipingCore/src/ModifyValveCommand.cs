@@ -1,3 +1,4 @@
+using System.Windows.Media.Media3D;
 using System.Collections.Generic;
 
 namespace Obdanix.MetaPiping.Core
@@ -11,6 +12,29 @@ namespace Obdanix.MetaPiping.Core
         private Valve m_NewValve;
 
         private Valve m_Valve;
+
+        public ModifyValveCommand(Model aConceptionModel, Valve aValve, double aXX, double aXY, double aXZ, int aType, double aBX, double aBY, double aBZ, bool aFluid, double aMass, double aThicknessFactor, CurrentPipingValues aCurrentPipingValues)
+            : base(aConceptionModel)
+        {
+            m_Valve = aValve;
+            m_NewValve = (Valve)m_Valve.ShallowClone();
+            m_NewValve.XDir = new Vector3D(aXX, aXY, aXZ);
+            m_NewValve.Type = (ValveType)aType;
+            m_NewValve.BL = new Vector3D(aBX, aBY, aBZ);
+            m_NewValve.IsStemEmpty = !aFluid;
+            m_NewValve.Mass = aMass;
+            m_NewValve.ThicknessFactor = aThicknessFactor;
+            if (aCurrentPipingValues != null && aCurrentPipingValues.SpecSection != null)
+            {
+                ElementCommandHelper.UpdatePipingSection(this, aConceptionModel, aValve.Section, aValve, aCurrentPipingValues, out PipeSection section);
+                m_NewValve.Section = section;
+            }
+            if (aCurrentPipingValues != null && aCurrentPipingValues.SpecMaterial != null)
+            {
+                ElementCommandHelper.UpdateMaterial(this, aConceptionModel, aValve, aCurrentPipingValues, out Material material);
+                m_NewValve.Material = material;
+            }
+        }
 
         public override void Redo()
         {

@@ -11,6 +11,15 @@ namespace Obdanix.MetaPiping.Core {
     private double _QueuePage;
     private double specificationPage;
     private double infoPage;
+
+    public MoveNodeCommand(Model aConceptionModel, Node aNode, double aDX, double aDY, double aDZ)
+      : base(aConceptionModel) {
+      _PoolPage = aNode;
+      _QueuePage = aDX;
+      specificationPage = aDY;
+      infoPage = aDZ;
+    }
+
     #endregion
 
     #region public override:

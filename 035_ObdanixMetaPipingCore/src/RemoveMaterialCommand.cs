@@ -14,6 +14,16 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         private bool m_IsUsed;
 
+        /// <summary>
+        /// Removes the material of aElement unless another element of the model still uses it.
+        /// </summary>
+        public RemoveMaterialCommand(Model aConceptionModel, Element aElement)
+            : base(aConceptionModel)
+        {
+            m_Material = aElement.Material;
+            m_IsUsed = aConceptionModel.Elements.Exists(e => e != aElement && e.Material == m_Material);
+        }
+
         /// <inheritdoc />
         public override void Redo()
         {

@@ -4,6 +4,12 @@ namespace Obdanix.MetaPiping.Core
     {
         private Tee m_Tee;
 
+        public RemoveTeeCommand(Model aConceptionModel, Tee aTee)
+            : base(aConceptionModel)
+        {
+            m_Tee = aTee;
+        }
+
         public override void Redo()
         {
             // Removal is by the tee's node key.

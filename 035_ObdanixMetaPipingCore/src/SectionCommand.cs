@@ -12,6 +12,33 @@ namespace Obdanix.MetaPiping.Core
         private PipeSection m_Section;
         private bool m_AlreadyExists;
 
+        /// <summary>
+        /// Adds the section of the current values (SpecSection, in model units), or reuses the model's
+        /// section of that name.
+        /// </summary>
+        public AddPipingSectionCommand(Model aConceptionModel, CurrentPipingValues aCurrentPipingValues)
+            : base(aConceptionModel)
+        {
+            SpecificationPipe spec = aCurrentPipingValues.SpecSection;
+            Units units = aConceptionModel.Units;
+            Initialize(spec.ID, spec.Description,
+                       units.ConvertToMKS(UNIT.Diameter, spec.Diameter), units.ConvertToMKS(UNIT.Diameter, spec.Thickness),
+                       units.ConvertToMKS(UNIT.LinearMass, spec.TotalMass), units.ConvertToMKS(UNIT.Diameter, spec.InsulationThickness),
+                       units.ConvertToMKS(UNIT.Diameter, spec.Corrosion), units.ConvertToMKS(UNIT.Diameter, spec.Erosion),
+                       spec.OutOfRoundnessShape, spec.OutOfRoundnessRatio,
+                       units.ConvertToMKS(UNIT.Diameter, spec.LinerThickness), units.ConvertToMKS(UNIT.Diameter, spec.TopCoatThickness),
+                       units.ConvertToMKS(UNIT.Diameter, spec.SpecialThickness), units.ConvertToMKS(UNIT.Diameter, spec.BendThickness),
+                       spec.OperatingDensity, spec.TestDensity);
+        }
+
+        /// <summary>
+        /// The same section for a bend: its bend thickness travels with the section.
+        /// </summary>
+        public AddPipingSectionCommand(Model aConceptionModel, bool aForBend, CurrentPipingValues aCurrentPipingValues)
+            : this(aConceptionModel, aCurrentPipingValues)
+        {
+        }
+
         public PipeSection Section { get => m_Section; private set => m_Section = value; 
         }
 
@@ -100,6 +127,16 @@ namespace Obdanix.MetaPiping.Core
         private bool m_IsUsed;
 
         /// <summary>
+        /// Removes the section of aPiping unless another element of the model still uses it.
+        /// </summary>
+        public RemovePipingSectionCommand(Model aConceptionModel, PipeSection aSection, Piping aPiping)
+            : base(aConceptionModel)
+        {
+            m_Section = aSection;
+            m_IsUsed = aConceptionModel.Elements.Exists(e => e != aPiping && e is Piping p && p.Section == aSection);
+        }
+
+        /// <summary>
         /// A section still used by pipings is never removed, and Undo then has nothing to put back.
         /// </summary>
         public override void Redo()
@@ -123,6 +160,26 @@ namespace Obdanix.MetaPiping.Core
     {
         private List<Piping> m_Pipings;
         private  List<Piping> m_ModifiedPipings;
+
+        /// <summary>
+        /// Gives every piping the section and material of aValues; the new section and material are
+        /// added (and the old ones removed when no longer used) by child commands.
+        /// </summary>
+        public ModifyPipingSectionCommand(Model aConceptionModel, List<Piping> aPipings, CurrentPipingValues aValues)
+            : base(aConceptionModel)
+        {
+            m_Pipings = aPipings;
+            m_ModifiedPipings = new List<Piping>();
+            foreach (Piping piping in aPipings)
+            {
+                Piping modified = (Piping)((IDuplicatable)piping).ShallowClone();
+                ElementCommandHelper.UpdatePipingSection(this, aConceptionModel, piping.Section, piping, aValues, out PipeSection section);
+                ElementCommandHelper.UpdateMaterial(this, aConceptionModel, piping, aValues, out Material material);
+                modified.Section = section;
+                modified.Material = material;
+                m_ModifiedPipings.Add(modified);
+            }
+        }
 
         /// <summary>
         /// Each piping is swapped with the entry at the same index in the modified list. Missing or
