@@ -11,6 +11,13 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class AddBeamSectionCommand : BaseCommand
     {
+        public AddBeamSectionCommand(Model aConceptionModel, BeamSection aSection, bool aIsAssignOnly = false)
+            : base(aConceptionModel)
+        {
+            Section = aSection;
+            m_IsAssignOnly = aIsAssignOnly;
+        }
+
         /// <summary>
         /// The added section.
         /// </summary>

@@ -20,6 +20,20 @@ namespace Obdanix.MetaPiping.Core
         Node targetNode;
         bool updateLength;
         Vector3D originalXDir;
+
+        /// <summary>
+        /// Moves the end of aElement that stands at aNode to aNewNode; DL follows when aUpdateLength.
+        /// </summary>
+        public ChangeNodeElementCommand(Model aConceptionModel, Element aElement, Node aNode, Node aNewNode, bool aUpdateLength)
+            : base(aConceptionModel)
+        {
+            this.element = aElement;
+            this.nodeIndex = aElement.Node1 == aNode ? 1 : 2;
+            this.targetNode = aNewNode;
+            this.updateLength = aUpdateLength;
+            this.originalXDir = aElement.XDir;
+        }
+
         #endregion
 
         #region Execute

@@ -361,7 +361,8 @@ namespace Obdanix.MetaPiping.Core
     {
         Design = 0,
         DesignAndTest = 1,
-        DesignAndEmpty = 2
+        DesignAndEmpty = 2,
+        None = 3
     }
 
     /// <summary>Type of OvalizationOption <code>Enumeration</code></summary>

@@ -10,6 +10,33 @@ namespace Obdanix.MetaPiping.Core
     {
         private List<Anchor> anchors;
 
+        /// <summary>
+        /// Anchors with the given stiffnesses. One restraint per node; the attached element of node i is the i-th of the list.
+        /// </summary>
+        public CreateAnchorCommand(Model aConceptionModel, List<Node> aNodes, CoordinateSystem aCoordinateSystem, List<Element> aAttachedElements, string aLevel,
+            double aKx, double aKy, double aKz, double aKrx, double aKry, double aKrz, Layer aLayer, string aLabel)
+            : base(aConceptionModel)
+        {
+            anchors = new List<Anchor>();
+            for (int i = 0; i < aNodes.Count; i++)
+            {
+                var restraint = new Anchor();
+                restraint.Node = aNodes[i];
+                restraint.LCS = aCoordinateSystem;
+                restraint.Level = aLevel;
+                restraint.AttachedElement = aAttachedElements != null && i < aAttachedElements.Count ? aAttachedElements[i] : null;
+                restraint.Layer = aLayer;
+                restraint.Label = aLabel;
+                restraint.Kx = aKx;
+                restraint.Ky = aKy;
+                restraint.Kz = aKz;
+                restraint.Krx = aKrx;
+                restraint.Kry = aKry;
+                restraint.Krz = aKrz;
+                anchors.Add(restraint);
+            }
+        }
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override void Redo()
         {

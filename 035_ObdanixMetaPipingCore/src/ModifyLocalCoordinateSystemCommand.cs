@@ -18,6 +18,16 @@ namespace Obdanix.MetaPiping.Core
 
         private Vector3D newZ;
 
+        public ModifyLocalCoordinateSystemCommand(Model aConceptionModel, DLCS aDLCS, Vector3D aX, Vector3D aZ)
+            : base(aConceptionModel)
+        {
+            this.dlcs = aDLCS;
+            this.oldX = aDLCS.X;
+            this.oldZ = aDLCS.Z;
+            this.newX = aX;
+            this.newZ = aZ;
+        }
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override void Redo()
         {

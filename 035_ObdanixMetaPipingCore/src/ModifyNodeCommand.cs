@@ -10,6 +10,18 @@ namespace Obdanix.MetaPiping.Core
         private Node m_OldNode;
         private Node m_NewNode;
 
+        public ModifyNodeCommand(Model aConceptionModel, Node aNode, string aName, double aMismatch, double aFilletLength, double aTMax, JointType aJointType)
+            : base(aConceptionModel)
+        {
+            m_OldNode = aNode;
+            m_NewNode = (Node)aNode.ShallowClone();
+            m_NewNode.Name = aName;
+            m_NewNode.Mismatch = aMismatch;
+            m_NewNode.FilletLength = aFilletLength;
+            m_NewNode.TMax = aTMax;
+            m_NewNode.JointType = aJointType;
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Redo()
         {

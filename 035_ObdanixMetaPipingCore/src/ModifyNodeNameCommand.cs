@@ -8,6 +8,14 @@ namespace Obdanix.MetaPiping.Core
         private string m_OldName;
         private string m_NewName;
 
+        public ModifyNodeNameCommand(Model aConceptionModel, Node aNode, string aNewName)
+            : base(aConceptionModel)
+        {
+            m_Node = aNode;
+            m_OldName = aNode.Name;
+            m_NewName = aNewName;
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Redo()
         {

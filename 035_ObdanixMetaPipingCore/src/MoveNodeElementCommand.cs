@@ -19,6 +19,20 @@ namespace Obdanix.MetaPiping.Core
         double dx, dy, dz;
         Vector3D originalXDir;
 
+        /// <summary>
+        /// Moves the end of aElement that stands at aNode by (aDX, aDY, aDZ).
+        /// </summary>
+        public MoveNodeElementCommand(Model aConceptionModel, Element aElement, Node aNode, double aDX, double aDY, double aDZ)
+            : base(aConceptionModel)
+        {
+            this.element = aElement;
+            this.nodeIndex = aElement.Node1 == aNode ? 1 : 2;
+            this.dx = aDX;
+            this.dy = aDY;
+            this.dz = aDZ;
+            this.originalXDir = aElement.XDir;
+        }
+
         #endregion
 
         #region Execute

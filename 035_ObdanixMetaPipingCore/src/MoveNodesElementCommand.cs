@@ -17,6 +17,17 @@ namespace Obdanix.MetaPiping.Core
         Point3D oldNode1Coor, newNode1Coor, oldNode2Coor, newNode2Coor;
         Vector3D originalXDir;
 
+        public MoveNodesElementCommand(Model aConceptionModel, Element aElement, Point3D aNewNode1Coor, Point3D aNewNode2Coor)
+            : base(aConceptionModel)
+        {
+            this.element = aElement;
+            this.oldNode1Coor = aElement.Node1.Coor;
+            this.oldNode2Coor = aElement.Node2.Coor;
+            this.newNode1Coor = aNewNode1Coor;
+            this.newNode2Coor = aNewNode2Coor;
+            this.originalXDir = aElement.XDir;
+        }
+
 
         #endregion
 

@@ -22,6 +22,13 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         bool m_IsAssignOnly = false;
 
+        public RemoveBeamSectionCommand(Model aConceptionModel, BeamSection aSection, bool aIsAssignOnly = false)
+            : base(aConceptionModel)
+        {
+            m_Section = aSection;
+            m_IsAssignOnly = aIsAssignOnly;
+        }
+
         /// <summary>
         /// Executes the command.
         /// </summary>

@@ -10,6 +10,20 @@ namespace Obdanix.MetaPiping.Core
         private List<Node> m_List;
         private List<int> m_Position;
 
+        /// <summary>
+        /// Removes the given nodes; their places in the model's node list are kept for Undo.
+        /// </summary>
+        public RemoveEmptyNodeCommand(Model aConceptionModel, List<Node> aNodes)
+            : base(aConceptionModel)
+        {
+            m_List = aNodes;
+            m_Position = new List<int>();
+            foreach (var node in aNodes)
+            {
+                m_Position.Add(aConceptionModel.Nodes.IndexOf(node));
+            }
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Redo()
         {

@@ -11,6 +11,13 @@ namespace Obdanix.MetaPiping.Core
 
         private Point3D nodePosition;
 
+        public RemoveLocalCoordinateSystemCommand(Model aConceptionModel, DLCS aDLCS)
+            : base(aConceptionModel)
+        {
+            this.dlcs = aDLCS;
+            this.nodePosition = aDLCS.NodeAt.Coor;
+        }
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override void Redo()
         {

@@ -11,6 +11,13 @@ namespace Obdanix.MetaPiping.Core
 
         private Point3D nodePosition;
 
+        public RemoveLumpedMassCommand(Model aConceptionModel, LumpedMass aLumpedMass)
+            : base(aConceptionModel)
+        {
+            this.lumpedMass = aLumpedMass;
+            this.nodePosition = aLumpedMass.Node.Coor;
+        }
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override void Redo()
         {

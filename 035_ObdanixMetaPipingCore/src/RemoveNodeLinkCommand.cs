@@ -10,6 +10,12 @@ namespace Obdanix.MetaPiping.Core
     {
         private NodeLink m_NodeLink;
 
+        public RemoveNodeLinkCommand(Model aConceptionModel, NodeLink aNodeLink)
+            : base(aConceptionModel)
+        {
+            m_NodeLink = aNodeLink;
+        }
+
         public override void Redo()
         {
             conceptionModel.Links.Remove(m_NodeLink);

@@ -7,6 +7,12 @@ namespace Obdanix.MetaPiping.Core
     {
         private UserSIF m_UserSIF;
 
+        public RemoveSifCommand(Model aConceptionModel, UserSIF aUserSIF)
+            : base(aConceptionModel)
+        {
+            m_UserSIF = aUserSIF;
+        }
+
         public override void Redo()
         {
             conceptionModel.UserSIFs.Remove(m_UserSIF);

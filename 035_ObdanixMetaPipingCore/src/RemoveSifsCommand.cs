@@ -1,9 +1,27 @@
-using System.Windows.Media.Media3D;
+using System.Collections.Generic;
 
 namespace Obdanix.MetaPiping.Core
 {
     public class RemoveSifsCommand : BaseCommand
     {
+        /// <summary>
+        /// Removes, as child commands, the SIFs between the two nodes of a removed element and the
+        /// node SIFs at the nodes left without elements.
+        /// </summary>
+        public RemoveSifsCommand(Model aConceptionModel, List<Element> aElements, List<Node> aIsolatedNodes)
+            : base(aConceptionModel)
+        {
+            foreach (UserSIF sif in aConceptionModel.UserSIFs)
+            {
+                var matcher = new SifElementMatcher { sif = sif };
+                if ((sif.NodeAf != null && aElements.Exists(matcher.Matches))
+                    || (sif.NodeAf == null && aIsolatedNodes.Contains(sif.NodeAt)))
+                {
+                    AddChild(new RemoveSifCommand(aConceptionModel, sif));
+                }
+            }
+        }
+
         private sealed class SifElementMatcher
         {
             public UserSIF sif;

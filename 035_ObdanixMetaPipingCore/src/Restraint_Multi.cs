@@ -10,6 +10,33 @@ namespace Obdanix.MetaPiping.Core
     {
         private List<Restraint> m_RestraintList;
 
+        /// <summary>
+        /// Multi restraints with the given stiffnesses. One restraint per node; the attached element of node i is the i-th of the list.
+        /// </summary>
+        public CreateMultiRestraintCommand(Model aConceptionModel, List<Node> aNodes, CoordinateSystem aCoordinateSystem, List<Element> aAttachedElements, string aLevel,
+            double aDx, double aDy, double aDz, double aRx, double aRy, double aRz, Layer aLayer, string aLabel)
+            : base(aConceptionModel)
+        {
+            m_RestraintList = new List<Restraint>();
+            for (int i = 0; i < aNodes.Count; i++)
+            {
+                var restraint = new MultiRestraint();
+                restraint.Node = aNodes[i];
+                restraint.LCS = aCoordinateSystem;
+                restraint.Level = aLevel;
+                restraint.AttachedElement = aAttachedElements != null && i < aAttachedElements.Count ? aAttachedElements[i] : null;
+                restraint.Layer = aLayer;
+                restraint.Label = aLabel;
+                restraint.Kx = aDx;
+                restraint.Ky = aDy;
+                restraint.Kz = aDz;
+                restraint.Krx = aRx;
+                restraint.Kry = aRy;
+                restraint.Krz = aRz;
+                m_RestraintList.Add(restraint);
+            }
+        }
+
         public override void Redo()
         {
             foreach (Restraint item in m_RestraintList)

@@ -1,3 +1,4 @@
+using System.Windows.Media.Media3D;
 using System.Collections.Generic;
 
 
@@ -9,6 +10,31 @@ namespace Obdanix.MetaPiping.Core
     public class CreateRotationalRestraintCommand : BaseCommand
     {
         private List<Restraint> m_RestraintList;
+
+        /// <summary>
+        /// Rotational restraints about (aDx, aDy, aDz). One restraint per node; the attached element of node i is the i-th of the list.
+        /// </summary>
+        public CreateRotationalRestraintCommand(Model aConceptionModel, List<Node> aNodes, CoordinateSystem aCoordinateSystem, List<Element> aAttachedElements, string aLevel,
+            double aDx, double aDy, double aDz, double aStiffness, Layer aLayer, string aLabel)
+            : base(aConceptionModel)
+        {
+            m_RestraintList = new List<Restraint>();
+            for (int i = 0; i < aNodes.Count; i++)
+            {
+                var restraint = new LinearRestraint();
+                restraint.Node = aNodes[i];
+                restraint.LCS = aCoordinateSystem;
+                restraint.Level = aLevel;
+                restraint.AttachedElement = aAttachedElements != null && i < aAttachedElements.Count ? aAttachedElements[i] : null;
+                restraint.Layer = aLayer;
+                restraint.Label = aLabel;
+                restraint.Direction = new Vector3D(aDx, aDy, aDz);
+                restraint.Stiffness = aStiffness;
+                restraint.Type = LinearRestraintType.Rotational;
+                m_RestraintList.Add(restraint);
+            }
+        }
+
         public override void Redo()
         {
             foreach (Restraint item in this.m_RestraintList)
