@@ -3,8 +3,8 @@ using System.Runtime.CompilerServices;
 namespace Obdanix.MetaPiping.Core
 {
     /// <summary>
-    /// Adds one pipe built once in the constructor; its material, spec, bore and cap types are
-    /// copied from the current piping values at that moment.
+    /// Adds one pipe built once in the constructor; its material and section are those of the
+    /// current piping values at that moment, or the given ones.
     /// </summary>
     public class AddPipeCommand : BaseCommand
     {
@@ -15,14 +15,22 @@ namespace Obdanix.MetaPiping.Core
         public AddPipeCommand(Model aConceptionModel, Node aNode1, Node aNode2, double aDX, double aDY, double aDZ, double aNXX, double aNXY, double aNXZ, CurrentPipingValues aCurrentPipingValues, int aPosition)
             : base(aConceptionModel)
         {
-            this.Pipe = new Pipe(aConceptionModel, aNode1, aNode2, aDX, aDY, aDZ, aNXX, aNXY, aNXZ, aCurrentPipingValues.Material, aCurrentPipingValues.SpecPipe, aCurrentPipingValues.BoreType)
-            {
-                InletCapType = aCurrentPipingValues.InletCapType,
-                OutletCapType = aCurrentPipingValues.OutletCapType
-            };
+            this.Pipe = new Pipe();
+            ElementCommandHelper.SetUpElement(this, aConceptionModel, this.Pipe, aNode1, aNode2, aDX, aDY, aDZ, aNXX, aNXY, aNXZ, aCurrentPipingValues);
 
             // A position of -1 is passed on to the model helper, which decides where the pipe
             // goes.
+            m_Position = aPosition;
+        }
+
+        /// <summary>
+        /// A pipe of the given material and section, which are already in the model.
+        /// </summary>
+        public AddPipeCommand(Model aConceptionModel, Node aNode1, Node aNode2, double aDX, double aDY, double aDZ, double aNXX, double aNXY, double aNXZ, Material aMaterial, PipeSection aSection, CurrentPipingValues aCurrentPipingValues, int aPosition)
+            : base(aConceptionModel)
+        {
+            this.Pipe = new Pipe();
+            ElementCommandHelper.SetUpElement(this, aConceptionModel, this.Pipe, aNode1, aNode2, aDX, aDY, aDZ, aNXX, aNXY, aNXZ, aCurrentPipingValues, aMaterial, aSection);
             m_Position = aPosition;
         }
 

@@ -15,7 +15,10 @@ namespace Obdanix.MetaPiping.Core
         public AddReducerCommand(Model aConceptionModel, Node aNode1, Node aNode2, double aDX, double aDY, double aDZ, double aNXX, double aNXY, double aNXZ, PipeSection aCylindricalSection, CurrentPipingValues aCurrentPipingValues, int aPosition)
             : base(aConceptionModel)
         {
-            this.Reducer = new Reducer(aConceptionModel, aNode1, aNode2, aDX, aDY, aDZ, aNXX, aNXY, aNXZ, aCylindricalSection, aCurrentPipingValues.SpecPipe, aCurrentPipingValues.Material);
+            this.Reducer = new Reducer();
+            ElementCommandHelper.SetUpElement(this, aConceptionModel, this.Reducer, aNode1, aNode2, aDX, aDY, aDZ, aNXX, aNXY, aNXZ, aCurrentPipingValues);
+            this.Reducer.Section2 = this.Reducer.Section;
+            this.Reducer.Section = aCylindricalSection;
 
             m_Position = aPosition;
         }

@@ -9,6 +9,31 @@ namespace Obdanix.MetaPiping.Core
         private Vector3D m_OldRun1XDir;
         private Vector3D m_OldRun2XDir;
 
+        /// <summary>
+        /// Adds aTee at its node with the given values (MKS); the local axes of its pipes are kept for
+        /// Undo.
+        /// </summary>
+        public AddTeeCommand(Model aConceptionModel, Tee aTee, CurrentTeeValues aTeeValues)
+            : base(aConceptionModel)
+        {
+            m_Tee = aTee;
+            m_Tee.Type = aTeeValues.Type;
+            m_Tee.TN = aTeeValues.TN;
+            m_Tee.RP = aTeeValues.RP;
+            m_Tee.PD = aTeeValues.PD;
+            m_Tee.R2 = aTeeValues.R2;
+            m_Tee.RX = aTeeValues.RX;
+            m_Tee.RE = aTeeValues.RE;
+            m_Tee.L1 = aTeeValues.L1;
+            m_Tee.Taper = aTeeValues.VariableThickness;
+            if (aTee.Branch != null)
+                m_OldBranchXDir = aTee.Branch.XDir;
+            if (aTee.Run1 != null)
+                m_OldRun1XDir = aTee.Run1.XDir;
+            if (aTee.Run2 != null)
+                m_OldRun2XDir = aTee.Run2.XDir;
+        }
+
         public override void Redo()
         {
             // Tees are keyed by their node.

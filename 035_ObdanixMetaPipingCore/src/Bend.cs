@@ -148,6 +148,20 @@ namespace Obdanix.MetaPiping.Core
         {
         }
 
+        /// <summary>
+        /// A bend from node1 to node2 whose tangents meet at node1 + dl1 (the tip); node2 is at
+        /// the tip + dl2.
+        /// </summary>
+        public Bend(int line, Node node1, Node node2, bool miter, Vector3D dl1, Vector3D dl2, Material material, double radius, double angle, PipeSection section)
+            : base(line, node1, node2, dl1 + dl2, material, new Vector3D(), section)
+        {
+            Miter = miter;
+            DL1 = dl1;
+            DL2 = dl2;
+            Radius = radius;
+            Angle = angle;
+        }
+
         public object ShallowClone() => this.MemberwiseClone();
         /// <summary>
         /// Copies every field of this type after the base fields. Node3 is copied by reference, and

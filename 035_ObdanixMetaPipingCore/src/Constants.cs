@@ -64,7 +64,9 @@ namespace Obdanix.MetaPiping.Core
     {
         PT = 0,
         Film = 1,
-        UserDef = 2
+        UserDef = 2,
+        Steady = 3,
+        TR = 4
     }
 
     /// <summary>Type of LongWeldType <code>Enumeration</code></summary>
@@ -250,7 +252,9 @@ namespace Obdanix.MetaPiping.Core
         Operating = 1,
         Test = 2,
         Empty = 3,
-        Design = 4
+        Design = 4,
+        Erection = 5,
+        Dry = 6
     }
 
     /// <summary>Type of ModalCombination <code>Enumeration</code></summary>
@@ -382,7 +386,13 @@ namespace Obdanix.MetaPiping.Core
         Flange = 2,
         WebFlange = 3,
         Special = 4,
-        Complete = 5
+        Complete = 5,
+        LeftHorn = 6,
+        RightHorn = 7,
+        LeftRightHorn = 8,
+        LeftJackLeg = 9,
+        RightJackLeg = 10,
+        Unknown = -1
     }
 
     /// <summary>Type of StratificationType <code>Enumeration</code></summary>
@@ -393,7 +403,12 @@ namespace Obdanix.MetaPiping.Core
         HorizontalLaminar = 2,
         HorizontalGu = 3,
         Skewed = 4,
-        General = 5
+        General = 5,
+        // Ordered: the .fre writer compares them (Uniform < Constant < Gaussian <= Filled).
+        Uniform = 6,
+        Constant = 7,
+        Gaussian = 8,
+        Filled = 9
     }
 
     /// <summary>Type of MaterialLibraryType <code>Enumeration</code></summary>
@@ -459,7 +474,8 @@ namespace Obdanix.MetaPiping.Core
     {
         Translational = 0,
         Rotational = 1,
-        Snubber = 2
+        Snubber = 2,
+        Restraint = Translational
     }
 
     /// <summary>Type of WaterProperty <code>Enumeration</code></summary>

@@ -49,6 +49,10 @@ namespace Obdanix.MetaPiping.Core
         public double MKS_NodeFilletLength;
         public double MKS_NodeTMax;
         public string NextNodeName;
+        /// <summary>
+        /// Cycles 0, 1, 2 as nodes are added (AddNodeCommand).
+        /// </summary>
+        public int Coordinate;
 
          /// <summary>
          /// Long weld information

@@ -173,11 +173,13 @@ namespace Obdanix.MetaPiping.Core
 
         /// <summary>
         /// Gives a new element its nodes, DL, local X axis, layer and label, and the material and
-        /// (for a piping) the section of the current values, added by child commands of aCommand.
-        /// Without an end node, a new node at aNode1 + (aDX, aDY, aDZ) is added too.
+        /// (for a piping) the section of the current values, added by child commands of aCommand,
+        /// unless a material or section of the model is given. Without an end node, a new node at
+        /// aNode1 + (aDX, aDY, aDZ) is added too.
         /// </summary>
         public static void SetUpElement(BaseCommand aCommand, Model aModel, Element aElement, Node aNode1, Node aNode2,
-                                        double aDX, double aDY, double aDZ, double aXX, double aXY, double aXZ, CurrentPipingValues aCurrentPipingValues)
+                                        double aDX, double aDY, double aDZ, double aXX, double aXY, double aXZ, CurrentPipingValues aCurrentPipingValues,
+                                        Material aMaterial = null, PipeSection aSection = null)
         {
             if (aNode2 == null)
             {
@@ -193,17 +195,24 @@ namespace Obdanix.MetaPiping.Core
                 return;
             aElement.Layer = aCurrentPipingValues.Layer;
             aElement.Label = aCurrentPipingValues.Label;
-            if (aCurrentPipingValues.SpecMaterial != null)
+            if (aMaterial != null)
+                aElement.Material = aMaterial;
+            else if (aCurrentPipingValues.SpecMaterial != null)
             {
                 AddMaterialCommand material = new AddMaterialCommand(aModel, aCurrentPipingValues);
                 aCommand.AddChild(material);
                 aElement.Material = material.Material;
             }
-            if (aElement is Piping piping && aCurrentPipingValues.SpecSection != null)
+            if (aElement is Piping piping && (aSection != null || aCurrentPipingValues.SpecSection != null))
             {
-                AddPipingSectionCommand section = new AddPipingSectionCommand(aModel, aCurrentPipingValues);
-                aCommand.AddChild(section);
-                piping.Section = section.Section;
+                if (aSection != null)
+                    piping.Section = aSection;
+                else
+                {
+                    AddPipingSectionCommand section = new AddPipingSectionCommand(aModel, aCurrentPipingValues);
+                    aCommand.AddChild(section);
+                    piping.Section = section.Section;
+                }
                 piping.LongWeldType = aCurrentPipingValues.LongWeldType;
                 piping.LongWeldMismatch = aCurrentPipingValues.MKS_LongWeldMismatch;
             }

@@ -37,7 +37,9 @@ namespace Obdanix.MetaPiping.Core
         /// <summary>
         /// Element frame
         /// </summary>
-        Local
+        Local,
+        Private,
+        None = Global
     };
     
     public enum FastenerType

@@ -68,7 +68,7 @@ namespace Obdanix.MetaPiping.Core
                     card.SetFieldValue(ExcludeIssuer(2732), Units.ConvertFromMKS(UNIT.Temperature, conductionLoad.TR[0, 1]), 1d, collectionQueue, false, false);
                     // The expansion-coefficient unit depends on the calculation code. The pipe and
                     // air card always uses ThermalExpansionCoefficient.
-                    card.SetFieldValue(ExcludeIssuer(2716), Units.ConvertFromMKS(CalculationCode.Code == 'R' ? UNIT.ThermalExpansionCoefficient : UNIT.LinearExpansionCoefficient, conductionLoad.PipeRoomExpansionCoefficient), 1d, collectionQueue, false, false);
+                    card.SetFieldValue(ExcludeIssuer(2716), Units.ConvertFromMKS(CalculationCode.Code == 'R' ? UNIT.ThermalExpansionCoefficient : UNIT.LinearThermalExpansion, conductionLoad.PipeRoomExpansionCoefficient), 1d, collectionQueue, false, false);
                     card.SetFieldValue(ExcludeIssuer(2552), string.IsNullOrEmpty(conductionLoad.Label) ? "" : conductionLoad.Label, proccesorQueue);
                     conductionLoad.Line = m_TaskQueue.Count;
 

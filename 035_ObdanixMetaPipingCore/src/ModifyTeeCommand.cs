@@ -11,6 +11,25 @@ namespace Obdanix.MetaPiping.Core
         private Vector3D m_OldRun1XDir;
         private Vector3D m_OldRun2XDir;
 
+        public ModifyTeeCommand(Model aConceptionModel, Tee aTee, CurrentTeeValues aTeeValues)
+            : base(aConceptionModel)
+        {
+            m_Tee = aTee;
+            m_ModifiedTee = (Tee)aTee.ShallowClone();
+            m_ModifiedTee.Type = aTeeValues.Type;
+            m_ModifiedTee.TN = aTeeValues.TN;
+            m_ModifiedTee.RP = aTeeValues.RP;
+            m_ModifiedTee.PD = aTeeValues.PD;
+            m_ModifiedTee.R2 = aTeeValues.R2;
+            m_ModifiedTee.RX = aTeeValues.RX;
+            m_ModifiedTee.RE = aTeeValues.RE;
+            m_ModifiedTee.L1 = aTeeValues.L1;
+            m_ModifiedTee.Taper = aTeeValues.VariableThickness;
+            m_OldBranchXDir = aTee.Branch.XDir;
+            m_OldRun1XDir = aTee.Run1.XDir;
+            m_OldRun2XDir = aTee.Run2.XDir;
+        }
+
         public override void Redo()
         {
             // After the swap, m_Tee holds the new state and m_ModifiedTee holds the old one.
