@@ -1,3 +1,4 @@
+using System.Windows.Media.Media3D;
 using System.Runtime.CompilerServices;
 
 using Newtonsoft.Json;
@@ -11,6 +12,39 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class AddBeamCommand : BaseCommand
     {
+        /// <summary>
+        /// A beam of the section, material and beam values of the current values, from aNode1 to
+        /// aNode2 (a new node when null).
+        /// </summary>
+        public AddBeamCommand(Model aConceptionModel, Node aNode1, Node aNode2, double aDX, double aDY, double aDZ, MassModel aMassModel, double aMass,
+                              double aXX, double aXY, double aXZ, CurrentPipingValues aCurrentPipingValues, int aSystemId = -1)
+            : base(aConceptionModel)
+        {
+            Beam = new Beam();
+            ElementCommandHelper.SetUpElement(this, aConceptionModel, Beam, aNode1, aNode2, aDX, aDY, aDZ, aXX, aXY, aXZ, aCurrentPipingValues);
+            BeamSection section = aCurrentPipingValues.MKS_SpecBeamSection;
+            BeamSection modelSection = ModelHelper.FindSection(aConceptionModel, section);
+            if (modelSection == null)
+                AddChild(new AddBeamSectionCommand(aConceptionModel, section));
+            Beam.Section = modelSection ?? section;
+            Beam.MassModel = aMassModel;
+            Beam.Mass = aMass;
+            Beam.BucklingX = aCurrentPipingValues.BeamBucklingX;
+            Beam.BucklingY = aCurrentPipingValues.BeamBucklingY;
+            Beam.BucklingZ = aCurrentPipingValues.BeamBucklingZ;
+            Beam.LTBmodel = aCurrentPipingValues.BeamLTBModel;
+            Beam.Extremity1 = aCurrentPipingValues.BeamExtremity1;
+            Beam.Extremity2 = aCurrentPipingValues.BeamExtremity2;
+            Beam.Extremity1Beam = Beam.GetAdjacentBeamByIndex(Beam.Node1, aCurrentPipingValues.BeamIndexExtremity1);
+            Beam.Extremity2Beam = Beam.GetAdjacentBeamByIndex(Beam.Node2, aCurrentPipingValues.BeamIndexExtremity2);
+            Beam.Offset1 = aCurrentPipingValues.BeamOffset1;
+            Beam.Offset2 = aCurrentPipingValues.BeamOffset2;
+            Beam.Joint1 = aCurrentPipingValues.BeamJoint1;
+            Beam.Joint2 = aCurrentPipingValues.BeamJoint2;
+            Beam.IsCable = aCurrentPipingValues.BeamIsCable;
+            m_SystemId = aSystemId;
+        }
+
         /// <summary>
         /// The added beam.
         /// </summary>

@@ -1,3 +1,4 @@
+using System.Windows.Media.Media3D;
 using System.Runtime.CompilerServices;
 
 namespace Obdanix.MetaPiping.Core
@@ -18,6 +19,24 @@ namespace Obdanix.MetaPiping.Core
         /// The system (action) id in which the bellow has been assigned.
         /// </summary>
         int m_SystemId;
+
+        /// <summary>
+        /// A bellow of the given type and stiffnesses from aNode1 to aNode2 (a new node when null).
+        /// </summary>
+        public AddBellowCommand(Model aConceptionModel, Node aNode1, Node aNode2, double aDX, double aDY, double aDZ, double aXX, double aXY, double aXZ,
+                                BellowType aType, double aSA, double aSL, double aSB, double aST, double aA, CurrentPipingValues aCurrentPipingValues, int aSystemId = -1)
+            : base(aConceptionModel)
+        {
+            m_Bellow = new Bellow();
+            ElementCommandHelper.SetUpElement(this, aConceptionModel, m_Bellow, aNode1, aNode2, aDX, aDY, aDZ, aXX, aXY, aXZ, aCurrentPipingValues);
+            m_Bellow.Type = aType;
+            m_Bellow.SA = aSA;
+            m_Bellow.SL = aSL;
+            m_Bellow.SB = aSB;
+            m_Bellow.ST = aST;
+            m_Bellow.A = aA;
+            m_SystemId = aSystemId;
+        }
 
         /// <summary>
         /// Executes the command.

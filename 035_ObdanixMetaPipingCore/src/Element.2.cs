@@ -36,6 +36,18 @@ namespace Obdanix.MetaPiping.Core
         public Joint Joint1;
         public Joint Joint2;
         public bool IsCable;
+
+        public Beam()
+        {
+        }
+
+        public Beam(int line, Node node1, Node node2, Vector3D dl, Material material, Vector3D x, BeamSection section, MassModel massModel, double mass)
+            : base(line, node1, node2, dl, material, x, 0)
+        {
+            Section = section;
+            this.massModel = massModel;
+            this.mass = mass;
+        }
         double _FilterFacade;
         public double E
         {

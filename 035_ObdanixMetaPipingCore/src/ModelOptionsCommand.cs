@@ -13,6 +13,16 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         private Model _otherOptions;
 
+        /// <summary>
+        /// aOtherOptions holds the new options (a copy of the model with them set); Redo and Undo
+        /// swap them with the model's.
+        /// </summary>
+        public ModelOptionsCommand(Model aConceptionModel, Model aOtherOptions)
+            : base(aConceptionModel)
+        {
+            _otherOptions = aOtherOptions;
+        }
+
 
         ///<inheritdoc/>
         public override void Redo()

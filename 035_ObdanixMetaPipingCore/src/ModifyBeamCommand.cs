@@ -1,3 +1,4 @@
+using System.Windows.Media.Media3D;
 using System.Runtime.CompilerServices;
 
 namespace Obdanix.MetaPiping.Core
@@ -24,6 +25,53 @@ namespace Obdanix.MetaPiping.Core
         /// Whether the modification applies to the beam.
         /// </summary>
         private bool isApplicable;
+
+        /// <summary>
+        /// Gives aBeam the section, material and beam values of the current values.
+        /// </summary>
+        public ModifyBeamCommand(Model aConceptionModel, Beam aBeam, CurrentPipingValues aCurrentPipingValues)
+            : this(aConceptionModel, aBeam, aBeam.MassModel, aBeam.Mass, aBeam.XDir.X, aBeam.XDir.Y, aBeam.XDir.Z, aCurrentPipingValues)
+        {
+        }
+
+        public ModifyBeamCommand(Model aConceptionModel, Beam aBeam, MassModel aMassModel, double aMass, double aXX, double aXY, double aXZ, CurrentPipingValues aCurrentPipingValues)
+            : base(aConceptionModel)
+        {
+            _Beam = aBeam;
+            helperBeam = (Beam)aBeam.ShallowClone();
+            helperBeam.MassModel = aMassModel;
+            helperBeam.Mass = aMass;
+            helperBeam.XDir = new Vector3D(aXX, aXY, aXZ);
+            isApplicable = aCurrentPipingValues != null;
+            if (!isApplicable)
+                return;
+            if (aCurrentPipingValues.SpecMaterial != null)
+            {
+                ElementCommandHelper.UpdateMaterial(this, aConceptionModel, aBeam, aCurrentPipingValues, out Material material);
+                helperBeam.Material = material;
+            }
+            BeamSection section = aCurrentPipingValues.MKS_SpecBeamSection;
+            if (section != null)
+            {
+                BeamSection modelSection = ModelHelper.FindSection(aConceptionModel, section);
+                if (modelSection == null)
+                    AddChild(new AddBeamSectionCommand(aConceptionModel, section));
+                helperBeam.Section = modelSection ?? section;
+            }
+            helperBeam.BucklingX = aCurrentPipingValues.BeamBucklingX;
+            helperBeam.BucklingY = aCurrentPipingValues.BeamBucklingY;
+            helperBeam.BucklingZ = aCurrentPipingValues.BeamBucklingZ;
+            helperBeam.LTBmodel = aCurrentPipingValues.BeamLTBModel;
+            helperBeam.Extremity1 = aCurrentPipingValues.BeamExtremity1;
+            helperBeam.Extremity2 = aCurrentPipingValues.BeamExtremity2;
+            helperBeam.Extremity1Beam = helperBeam.GetAdjacentBeamByIndex(helperBeam.Node1, aCurrentPipingValues.BeamIndexExtremity1);
+            helperBeam.Extremity2Beam = helperBeam.GetAdjacentBeamByIndex(helperBeam.Node2, aCurrentPipingValues.BeamIndexExtremity2);
+            helperBeam.Offset1 = aCurrentPipingValues.BeamOffset1;
+            helperBeam.Offset2 = aCurrentPipingValues.BeamOffset2;
+            helperBeam.Joint1 = aCurrentPipingValues.BeamJoint1;
+            helperBeam.Joint2 = aCurrentPipingValues.BeamJoint2;
+            helperBeam.IsCable = aCurrentPipingValues.BeamIsCable;
+        }
 
         /// <summary>
         /// Executes the command.

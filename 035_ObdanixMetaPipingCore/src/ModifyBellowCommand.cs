@@ -20,6 +20,19 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         Bellow                                      _HelperBellow;
 
+        public ModifyBellowCommand(Model aConceptionModel, Bellow aBellow, BellowType aType, double aSA, double aSL, double aSB, double aST, double aA)
+            : base(aConceptionModel)
+        {
+            _Bellow = aBellow;
+            _HelperBellow = (Bellow)aBellow.ShallowClone();
+            _HelperBellow.Type = aType;
+            _HelperBellow.SA = aSA;
+            _HelperBellow.SL = aSL;
+            _HelperBellow.SB = aSB;
+            _HelperBellow.ST = aST;
+            _HelperBellow.A = aA;
+        }
+
         /// <summary>
         /// Executes the command.
         /// </summary>

@@ -11,6 +11,28 @@ namespace Obdanix.MetaPiping.Core
         private Pipe m_OldPipe;
         private Pipe m_NewPipe;
 
+        /// <summary>
+        /// Gives aPipe the section and material of the current values.
+        /// </summary>
+        public ModifyPipeCommand(Model aConceptionModel, Pipe aPipe, CurrentPipingValues aCurrentPipingValues)
+            : base(aConceptionModel)
+        {
+            m_OldPipe = aPipe;
+            m_NewPipe = (Pipe)aPipe.ShallowClone();
+            if (aCurrentPipingValues.SpecSection != null)
+            {
+                ElementCommandHelper.UpdatePipingSection(this, aConceptionModel, aPipe.Section, aPipe, aCurrentPipingValues, out PipeSection section);
+                m_NewPipe.Section = section;
+            }
+            if (aCurrentPipingValues.SpecMaterial != null)
+            {
+                ElementCommandHelper.UpdateMaterial(this, aConceptionModel, aPipe, aCurrentPipingValues, out Material material);
+                m_NewPipe.Material = material;
+            }
+            m_NewPipe.LongWeldType = aCurrentPipingValues.LongWeldType;
+            m_NewPipe.LongWeldMismatch = aCurrentPipingValues.MKS_LongWeldMismatch;
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Redo()
         {

@@ -25,6 +25,29 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         List<Dictionary<Beam, int>> m_DetachedEnds;
 
+        /// <summary>
+        /// Detaches every beam end of the model that refers to one of the given beams.
+        /// </summary>
+        public RemoveBeamConnectivityCommand(Model aConceptionModel, List<Element> aElements)
+            : base(aConceptionModel)
+        {
+            m_ParentBeams = new List<Beam>();
+            m_DetachedEnds = new List<Dictionary<Beam, int>>();
+            foreach (var parentBeam in aElements.OfType<Beam>())
+            {
+                var ends = new Dictionary<Beam, int>();
+                foreach (var oneBeam in aConceptionModel.Elements.OfType<Beam>())
+                {
+                    if (oneBeam.Extremity1Beam == parentBeam)
+                        ends[oneBeam] = 1;
+                    else if (oneBeam.Extremity2Beam == parentBeam)
+                        ends[oneBeam] = 2;
+                }
+                m_ParentBeams.Add(parentBeam);
+                m_DetachedEnds.Add(ends);
+            }
+        }
+
 
         /// <summary>
         /// Executes the command.

@@ -17,6 +17,19 @@ namespace Obdanix.MetaPiping.Core
 
         private OnChangeCurrentLayerMethod m_OnChangeCurrentLayer;
 
+        /// <summary>
+        /// Removes aLayer; its elements and restraints go to aNewLayer through a child
+        /// ChangeLayerCommand.
+        /// </summary>
+        public RemoveLayerCommand(Model aConceptionModel, Layer aLayer, Layer aNewLayer, OnChangeLayerOfObjectMethod aOnChangeLayerOfObject, OnChangeCurrentLayerMethod aOnChangeCurrentLayer)
+            : base(aConceptionModel)
+        {
+            m_Layer = aLayer;
+            m_LayerIndex = aConceptionModel.Layers.IndexOf(aLayer);
+            m_OnChangeCurrentLayer = aOnChangeCurrentLayer;
+            AddChangeLayerOfObjects(aLayer, aNewLayer, aOnChangeLayerOfObject);
+        }
+
         private void AddChangeLayerOfObjects(Layer aOldLayer, Layer aNewLayer, OnChangeLayerOfObjectMethod aOnChangeLayerOfObject)
         {
             // Takes a snapshot of the objects on the old layer when the child is built, so later

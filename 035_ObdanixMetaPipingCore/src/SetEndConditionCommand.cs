@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 
 namespace Obdanix.MetaPiping.Core
@@ -19,6 +20,20 @@ namespace Obdanix.MetaPiping.Core
         private List<double> _oldMismatches;
         private List<double> _oldFilletLengths;
         private List<double> _oldTMaxes;
+
+        public SetEndConditionCommand(Model aConceptionModel, JointType aJointType, double aMismatch, double aFilletLength, double aTMax, List<Node> aNodes)
+            : base(aConceptionModel)
+        {
+            _jointType = aJointType;
+            _mismatch = aMismatch;
+            _filletLength = aFilletLength;
+            _tMax = aTMax;
+            _nodes = aNodes;
+            _oldJointTypes = aNodes.Select(n => n.JointType).ToList();
+            _oldMismatches = aNodes.Select(n => n.Mismatch).ToList();
+            _oldFilletLengths = aNodes.Select(n => n.FilletLength).ToList();
+            _oldTMaxes = aNodes.Select(n => n.TMax).ToList();
+        }
 
         ///<inheritdoc/>
         public override void Redo()
