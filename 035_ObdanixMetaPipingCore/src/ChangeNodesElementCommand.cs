@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 
@@ -19,6 +20,35 @@ namespace Obdanix.MetaPiping.Core
         private Beam oldExtremity2Beam;
         private BeamExtremity oldExtremity1;
         private BeamExtremity oldExtremity2;
+
+        /// <summary>
+        /// Puts aElement between aNewNode1 and aNewNode2; a beam loses the end connections at a changed
+        /// node, and the beams connected to it lose theirs.
+        /// </summary>
+        public ChangeNodesElementCommand(Model aConceptionModel, Element aElement, Node aNewNode1, Node aNewNode2)
+            : base(aConceptionModel)
+        {
+            element = aElement;
+            oldNode1 = aElement.Node1;
+            oldNode2 = aElement.Node2;
+            newNode1 = aNewNode1;
+            newNode2 = aNewNode2;
+            connectedBeams = new Dictionary<Beam, int>();
+            if (aElement is Beam beam)
+            {
+                oldExtremity1Beam = beam.Extremity1Beam;
+                oldExtremity2Beam = beam.Extremity2Beam;
+                oldExtremity1 = beam.Extremity1;
+                oldExtremity2 = beam.Extremity2;
+                foreach (var other in aConceptionModel.Elements.OfType<Beam>())
+                {
+                    if (other.Extremity1Beam == beam)
+                        connectedBeams[other] = 1;
+                    else if (other.Extremity2Beam == beam)
+                        connectedBeams[other] = 2;
+                }
+            }
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Redo()

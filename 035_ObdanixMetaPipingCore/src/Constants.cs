@@ -357,7 +357,9 @@ namespace Obdanix.MetaPiping.Core
     {
         Translation = 0,
         Rotation = 1,
-        Mirror = 2
+        Mirror = 2,
+        Translate = Translation,
+        Rotate = Rotation
     }
 
     /// <summary>Type of PinnedCase <code>Enumeration</code></summary>

@@ -10,6 +10,15 @@ namespace Obdanix.MetaPiping.Core {
   public class CustomCommand : BaseCommand {
     #region private:
     private List<SubCommand> facadePage = new List<SubCommand>();
+
+    /// <summary>
+    /// A command made of sub-commands added by name (addSubCommand); aCommandName names it.
+    /// </summary>
+    public CustomCommand(Model aConceptionModel, string aCommandName)
+      : base(aConceptionModel) {
+      commandInfos = new CommandInfos { Name = aCommandName, Params = new Dictionary<string, string>() };
+    }
+
     #endregion
 
     #region public:

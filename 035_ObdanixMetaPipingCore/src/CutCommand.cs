@@ -12,6 +12,26 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class CutCommand : BaseCommand
     {
+        /// <summary>
+        /// Cuts aPipe in two at aDistance from its first node; the new node is named aName (a new
+        /// node name when empty) and the second part takes the pipe's place in a tee at its far end.
+        /// </summary>
+        public CutCommand(Model aConceptionModel, Pipe aPipe, double aDistance, string aName)
+            : base(aConceptionModel)
+        {
+            m_OriginalPipe = aPipe;
+            PipeAtNode = aPipe;
+            Vector3D direction = aPipe.DL;
+            direction.Normalize();
+            newNode = new Node(string.IsNullOrEmpty(aName) ? ModelHelper.CreateNodeName() : aName) { Coor = aPipe.Node1.Coor + direction * aDistance };
+            m_NewPipe = (Pipe)aPipe.ShallowClone();
+            m_NewPipe.Node1 = newNode;
+            m_NewPipe.DL = aPipe.Node2.Coor - newNode.Coor;
+            newNode.Elements.Add(aPipe);
+            newNode.Elements.Add(m_NewPipe);
+            m_Tee = ModelHelper.TeeAtPipeNode(aConceptionModel, aPipe, aPipe.Node2, out m_TeeMemberIndex);
+        }
+
         #region Properties
         public Pipe PipeAtNode { get; protected set; }
         #endregion

@@ -20,6 +20,38 @@ namespace Obdanix.MetaPiping.Core
         private List<Pipe> _newPipes;
         private List<Node> _newNodes;
 
+        /// <summary>
+        /// Cuts aPipe into aCount equal pipes; the last one takes the pipe's place in a tee at its far
+        /// end.
+        /// </summary>
+        public CutNCommand(Model aConceptionModel, Pipe aPipe, int aCount)
+            : base(aConceptionModel)
+        {
+            _pipe = aPipe;
+            _count = aCount;
+            _elementIndex = aConceptionModel.Elements.IndexOf(aPipe) + 1;
+            _tee = ModelHelper.TeeAtPipeNode(aConceptionModel, aPipe, aPipe.Node2, out _teeMember);
+            _newPipes = new List<Pipe> { aPipe };
+            _newNodes = new List<Node>();
+            Vector3D step = aPipe.DL / aCount;
+            // The new nodes, then the pipe's own far node last; pipe i + 1 runs from node i to node i + 1.
+            for (int i = 1; i < aCount; i++)
+            {
+                _newNodes.Add(new Node(ModelHelper.CreateNodeName()) { Coor = aPipe.Node1.Coor + step * i });
+            }
+            _newNodes.Add(aPipe.Node2);
+            for (int i = 0; i < aCount - 1; i++)
+            {
+                Pipe pipe = (Pipe)aPipe.ShallowClone();
+                pipe.Node1 = _newNodes[i];
+                pipe.Node2 = _newNodes[i + 1];
+                pipe.DL = step;
+                _newNodes[i].Elements.Add(_newPipes[i]);
+                _newNodes[i].Elements.Add(pipe);
+                _newPipes.Add(pipe);
+            }
+        }
+
         #region EditableGroup
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Redo()

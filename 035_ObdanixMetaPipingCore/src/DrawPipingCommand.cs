@@ -12,6 +12,12 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class DrawPipingCommand : BaseCommand
     {
+        public DrawPipingCommand(Model aConceptionModel, Node aNode1, Node aNode2, double aDX, double aDY, double aDZ, double aXX, double aXY, double aXZ, CurrentPipingValues aCurrentPipingValues)
+            : base(aConceptionModel)
+        {
+            DrawPiping(aNode1, aNode2, aDX, aDY, aDZ, aXX, aXY, aXZ, aCurrentPipingValues);
+        }
+
         /// <summary>
         /// Creates Reducer, Bend and Pipe elements that are needed to continue piping from a node
         /// </summary>

@@ -1,3 +1,4 @@
+using System.Linq;
 using System;
 using System.Collections.Generic;
 using System.Windows.Media.Media3D;
@@ -26,6 +27,77 @@ namespace Obdanix.MetaPiping.Core
 
         private List<Element> m_UpdatedElements;
         private Dictionary<Element, Vector3D> m_OldXDirections;
+
+        /// <summary>
+        /// Moves the nodes: a translation by (values[0], values[1], values[2]), a rotation about
+        /// the center (values[0..2]) around the axis values[3] (0 X, 1 Y, 2 Z) by values[4] degrees, or
+        /// a mirror in the plane values[0] x + values[1] y + values[2] z + values[3] = 0. The tips of
+        /// bends and the stem nodes of valves between two moved nodes move with them; with
+        /// aUpdateAttachedElements the elements on the nodes follow.
+        /// </summary>
+        public MoveNodesCommand(Model aConceptionModel, List<Node> aNodes, MoveMode aMoveMode, List<double> aValues, bool aUpdateAttachedElements)
+            : base(aConceptionModel)
+        {
+            m_MoveMode = aMoveMode;
+            m_Values = aValues;
+            m_Nodes = aNodes;
+            m_UpdateAttachedElements = aUpdateAttachedElements;
+            m_OldCoordinates = aNodes.Select(n => n.Coor).ToList();
+            m_NewCoordinates = aNodes.Select(n => TransformPoint(n.Coor)).ToList();
+            m_OldLinkedCoordinates = new Dictionary<Node, Point3D>();
+            m_NewLinkedCoordinates = new Dictionary<Node, Point3D>();
+            m_UpdatedElements = new List<Element>();
+            m_OldXDirections = new Dictionary<Element, Vector3D>();
+            foreach (var node in aNodes)
+            {
+                foreach (var element in node.Elements)
+                {
+                    m_OldXDirections[element] = element.XDir;
+                    if (!aNodes.Contains(element.Node1) || !aNodes.Contains(element.Node2))
+                        continue;
+                    var linked = new List<Node>();
+                    if (element is Bend bend)
+                        linked.Add(bend.Node3);
+                    if (element is Valve valve)
+                    {
+                        linked.Add(valve.PB);
+                        linked.Add(valve.PC);
+                    }
+                    foreach (var linkedNode in linked)
+                    {
+                        if (linkedNode != null && !aNodes.Contains(linkedNode) && !m_OldLinkedCoordinates.ContainsKey(linkedNode))
+                        {
+                            m_OldLinkedCoordinates[linkedNode] = linkedNode.Coor;
+                            m_NewLinkedCoordinates[linkedNode] = TransformPoint(linkedNode.Coor);
+                        }
+                    }
+                }
+            }
+        }
+
+        public MoveNodesCommand(Model aConceptionModel, List<Node> aNodes, double aDX, double aDY, double aDZ, bool aUpdateAttachedElements)
+            : this(aConceptionModel, aNodes, MoveMode.Translation, new List<double> { aDX, aDY, aDZ }, aUpdateAttachedElements)
+        {
+        }
+
+        private Point3D TransformPoint(Point3D point)
+        {
+            double x, y, z;
+            switch (m_MoveMode)
+            {
+                case MoveMode.Rotation:
+                    double axis = m_Values[3];
+                    Geometry.RotateAroundAxis(point.X, point.Y, point.Z, m_Values[0], m_Values[1], m_Values[2],
+                                              axis == 0.0 ? 1 : 0, axis == 1.0 ? 1 : 0, axis == 2.0 ? 1 : 0, m_Values[4], out x, out y, out z);
+                    return new Point3D(x, y, z);
+                case MoveMode.Mirror:
+                    Geometry.Mirror(point.X, point.Y, point.Z, m_Values[0], m_Values[1], m_Values[2], m_Values[3], out x, out y, out z);
+                    return new Point3D(x, y, z);
+                default:
+                    return new Point3D(point.X + m_Values[0], point.Y + m_Values[1], point.Z + m_Values[2]);
+            }
+        }
+
         #endregion Private Fields
 
         #region Public Methods

@@ -14,6 +14,17 @@ namespace Obdanix.MetaPiping.Core
         private Point3D m_OldPoint;
         private Point3D m_NewPoint;
 
+        /// <summary>
+        /// Moves the tip of aBend to aNewPoint and refits the bend and its neighbours.
+        /// </summary>
+        public UpdateBendCommand(Model aConceptionModel, Bend aBend, Point3D aNewPoint)
+            : base(aConceptionModel)
+        {
+            m_Bend = aBend;
+            m_OldPoint = aBend.Node3.Coor;
+            m_NewPoint = aNewPoint;
+        }
+
         /// <inheritdoc />
         public override void Redo()
         {
