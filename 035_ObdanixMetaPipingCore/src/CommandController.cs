@@ -25,6 +25,17 @@ namespace Obdanix.MetaPiping.Core
         private List<RibbonButton> m_RibbonButtons;
         public Model model;
 
+        /// <summary>
+        /// An empty history; the model plug-in (ModelController) creates the one instance at start
+        /// and hands it to every command observer.
+        /// </summary>
+        public CommandController()
+        {
+            m_CommandList = new CommandList();
+            m_CurrentIndex = -1;
+            m_RibbonButtons = new List<RibbonButton>();
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetApplication(IObdanixApplication application)
         {

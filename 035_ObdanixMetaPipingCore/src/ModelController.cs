@@ -27,6 +27,12 @@ namespace Obdanix.MetaPiping.Core
         private Model m_InterpreterIssuer;
 
         /// <summary>
+        /// The program's one undo/redo history, created at start and handed to every command
+        /// observer plug-in; it follows the model that LoadMetal loads.
+        /// </summary>
+        private CommandController m_CommandController;
+
+        /// <summary>
         /// Notifies every model observer plugin that the design model changed, passing the flag
         /// through unchanged.
         /// </summary>
@@ -174,6 +180,10 @@ namespace Obdanix.MetaPiping.Core
             // Node numbering must be set up before observers are notified, since they receive this
             // model.
             ModelHelper.InitializeNodeIndex(m_InterpreterIssuer, FLo, FHi);
+            if (m_CommandController != null)
+            {
+                m_CommandController.model = m_InterpreterIssuer;
+            }
             SelectParameter(true);
         }
 
@@ -185,7 +195,15 @@ namespace Obdanix.MetaPiping.Core
                 cws.AddSettingIntValue(AnnotationInterpreter.ExcludeIssuer(6764), AnnotationInterpreter.ExcludeIssuer(6776), AnnotationInterpreter.ExcludeIssuer(6768), 1);
                 cws.AddSettingIntValue(AnnotationInterpreter.ExcludeIssuer(6764), AnnotationInterpreter.ExcludeIssuer(6776), AnnotationInterpreter.ExcludeIssuer(6772), 1);
             }
-            
+
+            // Every plug-in is registered by now: the command history is created once and handed
+            // to each command observer.
+            m_CommandController = new CommandController();
+            m_CommandController.SetApplication(_ContainerIssuer);
+            foreach (var plugin in (_ContainerIssuer as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixCommandObserver>())
+            {
+                ((IObdanixCommandObserver)plugin).SetCommandController(m_CommandController);
+            }
         }
     }
 }
