@@ -314,6 +314,10 @@ namespace Obdanix.MetaPiping.Core
         sealed class ManagerQueueException
         {
             public static readonly ManagerQueueException cs = new ManagerQueueException();
+            public static Predicate<Material> dd;
+            public static Predicate<FreField> de, df, dg, dh, di;
+            public static Func<Section, bool> dj, dk;
+            public static Func<Element, bool> dm, dn, dp, dq;
 
             public ManagerQueueException()
             {
@@ -639,6 +643,87 @@ namespace Obdanix.MetaPiping.Core
             internal static bool InterruptAttribute() { return true; }
 
             internal static bool MapAttribute() { return false; }
+        }
+
+        /// <summary>Matches the node of a given name.</summary>
+        sealed class TagInterpreter
+        {
+            public string name;
+
+            internal bool ConcatFacade(Node n)
+            {
+                return n.Name == name;
+            }
+        }
+
+        /// <summary>Matches an element of a given material.</summary>
+        sealed class PredicateInterpreter
+        {
+            public Material mat;
+
+            internal bool InsertFacade(Element e)
+            {
+                return e.Material == mat;
+            }
+        }
+
+        /// <summary>Matches the level field (key 2348) that names a given spectrum level.</summary>
+        sealed class MapperInfoConnector
+        {
+            public RLevel lv;
+
+            internal bool ConnectFacade(FreField f)
+            {
+                return f.Name == AnnotationInterpreter.ExcludeIssuer(2348) && f.Value == lv.Name;
+            }
+        }
+
+        /// <summary>Matches the restraints, lumped mass, local coordinate system and node SIFs of a node.</summary>
+        sealed class BroadcasterInfoConnector
+        {
+            public Node node;
+
+            internal bool VisitFacade(Restraint r)
+            {
+                return r.Node == node;
+            }
+
+            internal bool InitFacade(LumpedMass m)
+            {
+                return m.Node == node;
+            }
+
+            internal bool DisableFacade(DLCS d)
+            {
+                return d.NodeAt == node;
+            }
+
+            internal bool RunFacade(UserSIF s)
+            {
+                return s.NodeAt == node;
+            }
+        }
+
+        /// <summary>Matches a piping of a given section.</summary>
+        sealed class MessageBridgeListener
+        {
+            public PipeSection section;
+
+            internal bool SortFacade(Element e)
+            {
+                return e is Piping p && p.Section == section;
+            }
+        }
+
+        /// <summary>Matches the local coordinate system at a node.</summary>
+        sealed class TokenParameterSerializer
+        {
+            public Node node;
+
+            internal bool RemoveFacade(DLCS d)
+            {
+                return d.NodeAt == node;
+            }
         }
     }
 

@@ -1717,7 +1717,7 @@ namespace Obdanix.MetaPiping.Core
 										}
 										else
 											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2372), AnnotationInterpreter.ExcludeIssuer(188), false);
-										if (beam.Section.Type == BeamType.Generic)
+										if (beam.Section.Type == BeamSectionType.NonStandard)
 											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2736), "", false);
 										else
 										{

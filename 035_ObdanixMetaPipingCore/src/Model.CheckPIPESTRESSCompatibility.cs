@@ -30,7 +30,7 @@ public partial class Model {
 		}
 
 		// Checks restraint movements
-		foreach (Restraint restraint in Restraints.Where(x => x.WriteNeeded())) {
+		foreach (Restraint restraint in Restraints.Where(ManagerQueueException.cs.WriteConfig)) {
 			foreach (StaticCase staticCase in StaticCases) {
 				if (staticCase.RestraintMovements != null && staticCase.RestraintMovements.ContainsKey(restraint)) {
 					VisitPage(G.RestraintMovement + restraint.Node.Name, 'w', -1);
@@ -67,7 +67,7 @@ public partial class Model {
 			}
 		}
 
-		foreach (Beam beam in Elements.Where(x => x.MassUpdate())) {
+		foreach (Beam beam in Elements.Where(ManagerQueueException.cs.UpdateConfig)) {
 			if (beam.Joint1 != null) {
 				// A mass-update joint must match an anchor: each translational stiffness equal to
 				// ANCH_TSTIFF and every rotational stiffness exactly 0. A null joint is not
@@ -313,8 +313,8 @@ public partial class Model {
 				}
 			}
 
-			// The exact-type test means a subclass of RefMat also warns.
-			if (Materials.Any(m => m.GetType() != typeof(RefMat))) {
+			// The exact-type test means a subclass of RegularMaterial also warns.
+			if (Materials.Any(m => m.GetType() != typeof(RegularMaterial))) {
 				VisitPage(G.MaterialIsNotAvailable, 'w', -1);
 			}
 			return;

@@ -287,5 +287,111 @@ namespace Obdanix.MetaPiping.Core
             }
             return null;
         }
+
+        /// <summary>Matches a piping of a given section (CheckQueue) or a reducer ending in it (PrepareQueue).</summary>
+        sealed class ReponseInterpreter
+        {
+            public PipeSection aPipeSection;
+
+            internal bool CheckQueue(Element e)
+            {
+                return e is Piping p && p.Section == aPipeSection;
+            }
+
+            internal bool PrepareQueue(Element e)
+            {
+                return e is Reducer r && r.Section2 == aPipeSection;
+            }
+        }
+
+        /// <summary>Matches the material of a given name.</summary>
+        sealed class CollectionVisitorManager
+        {
+            public string aMaterialName;
+
+            internal bool FindQueue(Material m)
+            {
+                return m.Name == aMaterialName;
+            }
+        }
+
+        /// <summary>Matches the material of a given description.</summary>
+        sealed class VisitorMapMessage
+        {
+            public string aMaterialDescription;
+
+            internal bool PrintQueue(Material m)
+            {
+                return m.Description == aMaterialDescription;
+            }
+        }
+
+        /// <summary>Matches what uses a material: an element (PostQueue), an element or its beam
+        /// joint plates (SetQueue), an anchor plate or its weld (ExcludeQueue).</summary>
+        sealed class SetterInterpreter
+        {
+            public Material material;
+
+            internal bool PostQueue(Element e)
+            {
+                return e.Material == material;
+            }
+
+            internal bool SetQueue(Element e)
+            {
+                return e.Material == material;
+            }
+
+            internal bool ExcludeQueue(Restraint r)
+            {
+                return r is AnchorPlate plate && (plate.PlateMaterial == material || plate.WeldMaterial == material);
+            }
+        }
+
+        /// <summary>Matches any other element than a given one.</summary>
+        sealed class PublisherInterpreter
+        {
+            public Element aElement;
+
+            internal bool CallQueue(Element e)
+            {
+                return e != aElement;
+            }
+        }
+
+        /// <summary>Matches the element between two nodes of given names, either way round.</summary>
+        sealed class ItemInterpreter
+        {
+            public string aNode1Name;
+            public string aNode2Name;
+
+            internal bool InvokeQueue(Element e)
+            {
+                return (e.Node1.Name == aNode1Name && e.Node2.Name == aNode2Name)
+                    || (e.Node1.Name == aNode2Name && e.Node2.Name == aNode1Name);
+            }
+        }
+
+        /// <summary>Matches the lumped mass at a node.</summary>
+        sealed class FilterValPolicy
+        {
+            public Node aNode;
+
+            internal bool MoveQueue(LumpedMass m)
+            {
+                return m.Node == aNode;
+            }
+        }
+
+        /// <summary>Matches the local coordinate system at a node.</summary>
+        sealed class AccountQueueDescriptor
+        {
+            public Node aNode;
+
+            internal bool ConnectQueue(DLCS d)
+            {
+                return d.NodeAt == aNode;
+            }
+        }
     }
 }
