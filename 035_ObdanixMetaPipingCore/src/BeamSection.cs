@@ -471,7 +471,7 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         public void ConvertToMKS(UNITSYSTEM aUserUnits)
         {
-            Helper.Units units = new Helper.Units(aUserUnits);
+            Units units = new Units(aUserUnits);
 
             this.Tw = units.ConvertToMKS(UNIT.Diameter, this.Tw);
             this.Tf = units.ConvertToMKS(UNIT.Diameter, this.Tf);
@@ -501,7 +501,7 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         public void ConvertFromMKS(UNITSYSTEM aUserUnits)
         {
-            Helper.Units units = new Helper.Units(aUserUnits);
+            Units units = new Units(aUserUnits);
 
             this.Tw = units.ConvertFromMKS(UNIT.Diameter, this.Tw);
             this.Tf = units.ConvertFromMKS(UNIT.Diameter, this.Tf);

@@ -299,6 +299,10 @@ namespace Obdanix.MetaPiping.Core
         {
         }
 
+        public HDPEMaterial(int line) : base(line)
+        {
+        }
+
         public HDPEMaterial DeepClone()
         {
             // The copy is shallow, so any reference-typed members are shared with the original.

@@ -9,6 +9,15 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public abstract class Material : PSObject, ISerializable
     {
+        protected Material()
+        {
+        }
+
+        protected Material(int line)
+            : base(line)
+        {
+        }
+
         /// <summary>
         /// Offset between Celsius and kelvin, e.g. 20 °C is 293.15 K.
         /// </summary>

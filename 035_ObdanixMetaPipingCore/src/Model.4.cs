@@ -99,6 +99,15 @@ namespace Obdanix.MetaPiping.Core
         card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(3412), code, false);
     }
 
+    /// <summary>
+    /// Reads the number (key 2736) and code (key 3412) fields of a card, as ConnectPage writes them.
+    /// </summary>
+    private void FindPage(FreCard card, out int number, out char code)
+    {
+      number = card.GetInteger(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2736), 0);
+      code = card.GetChar(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(3412), ' ');
+    }
+
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void InsertPage(Node node, bool detailed)
     {

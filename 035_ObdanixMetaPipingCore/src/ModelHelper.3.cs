@@ -321,7 +321,7 @@ namespace Obdanix.MetaPiping.Core
             // result keeps only the component of Node1→Node2 that lies along the run. An offset
             // reducer whose centre line shifts sideways therefore gets the axial part only; for
             // Node1 (0,0,0), Node2 (10,2,0) and direction (1,0,0) the result is (10,0,0).
-            Geometry.Perpendicular(aReducer.Node1.Coor, _pt, aReducer.Node2.Coor, 0.001, ref _x, ref _y, ref _z);
+            Geometry.Perpendicular(aReducer.Node1.Coor, _pt, aReducer.Node2.Coor, 0.001, out _x, out _y, out _z);
             return new Vector3D(_x - aReducer.Node1.Coor.X, _y - aReducer.Node1.Coor.Y, _z - aReducer.Node1.Coor.Z);
         }
 

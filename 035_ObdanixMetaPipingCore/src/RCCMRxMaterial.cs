@@ -10,6 +10,15 @@ namespace Obdanix.MetaPiping.Core
 {
     public class RCCMRxMaterial : Material
     {
+        public RCCMRxMaterial()
+        {
+        }
+
+        public RCCMRxMaterial(int line)
+            : base(line)
+        {
+        }
+
         public double CreepTemperature,
             EpsDpf1, EpsDpf3, KDp1, KDp2;
 

@@ -12,6 +12,15 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class RegularMaterial : Material
     {
+        public RegularMaterial()
+        {
+        }
+
+        public RegularMaterial(int line)
+            : base(line)
+        {
+        }
+
         /// <summary>
         /// Keys stay in ascending temperature order, so index i in Keys and Values refers to the
         /// same row, and lookups can stop at the first key above the target.
