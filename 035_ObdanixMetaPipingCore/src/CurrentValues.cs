@@ -49,6 +49,10 @@ namespace Obdanix.MetaPiping.Core
         public double MKS_NodeFilletLength;
         public double MKS_NodeTMax;
         public string NextNodeName;
+        /// <summary>
+        /// Cycles 0, 1, 2 as nodes are added (AddNodeCommand).
+        /// </summary>
+        public int Coordinate;
 
          /// <summary>
          /// Long weld information
@@ -271,6 +275,25 @@ namespace Obdanix.MetaPiping.Core
         public bool VariableThickness;
         public double CollectorSize;
         public double BranchSize;
+
+        public CurrentTeeValues()
+        {
+        }
+
+        public CurrentTeeValues(TeeType aType, double aTN, double aRP, double aPD, double aR2, double aRX, double aRE, double aL1, bool aVariableThickness, double aCollectorSize, double aBranchSize)
+        {
+            Type = aType;
+            TN = aTN;
+            RP = aRP;
+            PD = aPD;
+            R2 = aR2;
+            RX = aRX;
+            RE = aRE;
+            L1 = aL1;
+            VariableThickness = aVariableThickness;
+            CollectorSize = aCollectorSize;
+            BranchSize = aBranchSize;
+        }
 
         public CurrentTeeValues Clone()
         {
