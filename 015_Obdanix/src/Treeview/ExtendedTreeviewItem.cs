@@ -75,8 +75,8 @@ namespace Obdanix.Treeview
             Grid.SetColumn(m_InsertButton, Math.Max(0, columns.Count - 1));
             m_InsertButton.Click += (sender, e) => ownerTreeview.InsertButtonClick(this, m_InsertButton, ItemName, Grid.GetColumn(m_InsertButton));
             m_Grid.Children.Add(m_InsertButton);
-            this.MouseEnter += (sender, e) => m_InsertButton.Visibility = Insertable ? Visibility.Visible : Visibility.Hidden;
-            this.MouseLeave += (sender, e) => m_InsertButton.Visibility = Visibility.Hidden;
+            m_Grid.MouseEnter += (sender, e) => m_InsertButton.Visibility = Insertable ? Visibility.Visible : Visibility.Hidden;
+            m_Grid.MouseLeave += (sender, e) => m_InsertButton.Visibility = Visibility.Hidden;
             this.Header = m_Grid;
         }
 
