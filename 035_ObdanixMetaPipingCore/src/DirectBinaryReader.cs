@@ -15,6 +15,13 @@ namespace Obdanix.MetaPiping.Core
         private int _recordLength;
         private int _positionInRecord;
 
+        /// <summary>A reader of fixed-length records, standing on the first one.</summary>
+        public DirectBinaryReader(Stream input, int recordLength)
+            : base(input)
+        {
+            _recordLength = recordLength;
+        }
+
         public int CurrentRecord
         {
             get

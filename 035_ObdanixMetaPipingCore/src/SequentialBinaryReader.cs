@@ -10,6 +10,14 @@ namespace Obdanix.MetaPiping.Core
     private long _position;
     private long _length;
 
+    /// <summary>A reader of length-framed records, standing on the first one.</summary>
+    public SequentialBinaryReader(Stream input)
+      : base(input)
+    {
+      _length = input.Length;
+      GoToRecord(0);
+    }
+
     public void Skip(int length)
     {
       BaseStream.Seek((long) length, SeekOrigin.Current);

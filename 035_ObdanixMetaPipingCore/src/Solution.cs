@@ -18,6 +18,12 @@ namespace Obdanix.MetaPiping.Core
         IObdanixApplication _application = null;
         IMechanicalSolution _solution = null;
 
+        public Solution(IObdanixApplication application, IMechanicalSolution solution)
+        {
+            _application = application;
+            _solution = solution;
+        }
+
         /// <summary>
         /// Picks the first registered solver whose name matches exactly; returns false if none
         /// matches or the solver gives back no solution.

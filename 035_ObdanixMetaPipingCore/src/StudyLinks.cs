@@ -16,6 +16,17 @@ namespace Obdanix.MetaPiping.Core
         public Model model;
 
         /// <summary>
+        /// The linked study with the model saved in its folder, read as a study's controller
+        /// reads it (null when there is none).
+        /// </summary>
+        public StudyData(IObdanixApplication aApplication, StudyModel aStudy)
+        {
+            m_TagInfo = aApplication;
+            study = aStudy;
+            model = new StudyController { StudyDirectory = aStudy.StudyDirectory }.getFirstModelInStudyDirectory();
+        }
+
+        /// <summary>
         /// Each call builds and loads a new Solution, and returns null when loading fails.
         /// </summary>
         public IMechanicalSolution GetSolution()
@@ -28,11 +39,16 @@ namespace Obdanix.MetaPiping.Core
     }
 
     /// <summary>
-    /// Keeps the list of linked studies; the list must be assigned before any member is used.
+    /// Keeps the list of linked studies.
     /// </summary>
     public class StudyLinks
     {
         public List<StudyData> datas;
+
+        public StudyLinks()
+        {
+            datas = new List<StudyData>();
+        }
 
         public void Clear()
         {

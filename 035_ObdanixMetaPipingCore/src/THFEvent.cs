@@ -26,6 +26,11 @@ namespace Obdanix.MetaPiping.Core
 
         // The nodes that have dynamic node loads (force and/or moment)
         private Dictionary<Node, DynamicNodeLoad> m_NodeLoads;
+
+        public THFEvent()
+        {
+            m_NodeLoads = new Dictionary<Node, DynamicNodeLoad>();
+        }
         public Dictionary<Node, DynamicNodeLoad> NodeLoads { get { return m_NodeLoads; } set { m_NodeLoads = value; } }
 
         /// <summary>
