@@ -272,6 +272,21 @@ namespace Obdanix.MetaPiping.Core
         public double CollectorSize;
         public double BranchSize;
 
+        public CurrentTeeValues(TeeType aType, double aTN, double aRP, double aPD, double aR2, double aRX, double aRE, double aL1, bool aVariableThickness, double aCollectorSize, double aBranchSize)
+        {
+            Type = aType;
+            TN = aTN;
+            RP = aRP;
+            PD = aPD;
+            R2 = aR2;
+            RX = aRX;
+            RE = aRE;
+            L1 = aL1;
+            VariableThickness = aVariableThickness;
+            CollectorSize = aCollectorSize;
+            BranchSize = aBranchSize;
+        }
+
         public CurrentTeeValues Clone()
         {
             // The values are passed to a constructor declared in another part of this partial

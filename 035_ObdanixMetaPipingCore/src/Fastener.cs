@@ -10,6 +10,13 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public partial class Fastener : ISerializable
     {
+        public Fastener(string aName)
+        {
+            Name = aName;
+            PsicCr = new Dictionary<ConcreteClass, double>();
+            PsicUcr = new Dictionary<ConcreteClass, double>();
+        }
+
         /// <summary>
         /// Gets or sets the name.
         /// </summary>

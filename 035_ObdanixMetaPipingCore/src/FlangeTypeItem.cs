@@ -10,6 +10,11 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class FlangeTypeItem
     {
+        public FlangeTypeItem(FlangeType aType)
+        {
+            Type = aType;
+        }
+
         public string Description { get; set; } = AnnotationInterpreter.ExcludeIssuer(6885);
 
         public FlangeType Type { get; set; }

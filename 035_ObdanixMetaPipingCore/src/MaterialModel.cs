@@ -10,6 +10,13 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public partial class MaterialModel
     {
+        public MaterialModel(string aDenomination)
+        {
+            Denomination = aDenomination;
+            Properties = new List<MaterialProperties>();
+            FatigueCurve = new List<KeyValuePair<double, double>>();
+        }
+
         public string Denomination { get; set; }  
         public List<MaterialProperties> Properties { get; set; }
         public double MaxTemperature { get; set; } 

@@ -7,6 +7,11 @@ namespace Obdanix.MetaPiping.Core
 {
     public class PipeBend
     {
+        public PipeBend(string aDN)
+        {
+            DN = aDN;
+        }
+
         public string DN { get; set; } = AnnotationInterpreter.ExcludeIssuer(6880);
 
         /// <summary>

@@ -9,6 +9,17 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class FlangePressionItem
     {
+        public FlangePressionItem()
+        {
+            Types = new List<FlangeTypeItem>();
+        }
+
+        public FlangePressionItem(string aPN)
+            : this()
+        {
+            PN = aPN;
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool FlangeTypeExists(FlangeType aType)
         {
@@ -80,6 +91,12 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class PipeFlange
     {
+        public PipeFlange(string aDN)
+        {
+            DN = aDN;
+            Items = new List<FlangePressionItem>();
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Clone(PipeFlange aSource)
         {

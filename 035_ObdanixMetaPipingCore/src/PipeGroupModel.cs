@@ -8,6 +8,12 @@ namespace Obdanix.MetaPiping.Core
     // содержит массив с трубами для этого диаметра
     public class PipeGroupModel
     {
+        public PipeGroupModel(string aDN)
+        {
+            DN = aDN;
+            Pipes = new List<PipeModel>();
+        }
+
         // Properies
         private string _dn;
         public string DN

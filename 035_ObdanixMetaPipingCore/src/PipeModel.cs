@@ -6,6 +6,12 @@ namespace Obdanix.MetaPiping.Core
     // наружного и внутреннего диаметра 
     public partial class PipeModel
     {
+        public PipeModel(string aPN, string aDN)
+        {
+            PN = aPN;
+            DN = aDN;
+        }
+
         // Свойства класа
         private string _dn;
         public string DN // External diameter

@@ -7,6 +7,11 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class PipeReducer
     {
+        public PipeReducer(string aDN)
+        {
+            DN = aDN;
+        }
+
         private string m_DN;
 
         private List<PipeReducerItem> m_items = new List<PipeReducerItem>();

@@ -2,6 +2,11 @@ namespace Obdanix.MetaPiping.Core
 {
     public class PipeReducerItem
     {
+        public PipeReducerItem(string aDN)
+        {
+            DN = aDN;
+        }
+
         private string _dn;
         public string DN
         {

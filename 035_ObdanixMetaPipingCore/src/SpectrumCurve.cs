@@ -10,6 +10,12 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class SpectrumCurve
     {
+        public SpectrumCurve(CurveType type)
+        {
+            Type = type;
+            Points = new List<Point>();
+        }
+
         /// <summary>
         /// Axis of this curve
         /// </summary>

@@ -11,6 +11,17 @@ namespace Obdanix.MetaPiping.Core
     /// Matrix elements
     /// </summary>
     protected double[,] val;
+
+    /// <summary>A size by size matrix of the given type with every entry set to value.</summary>
+    public SquareMatrix(int size, MatrixType type, double value)
+    {
+      Size = size;
+      Type = type;
+      val = new double[size, size];
+      for (int i = 0; i < size; i++)
+        for (int j = 0; j < size; j++)
+          val[i, j] = value;
+    }
     #region Public Properties
     /// <summary>
     /// Order of the matrix

@@ -19,6 +19,22 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         protected double[] val;     // coordinate values
 
+        /// <summary>A vector of the given size with every coordinate set to value.</summary>
+        public Vector(int size, double value)
+        {
+            Size = size;
+            val = new double[size];
+            for (int i = 0; i < size; i++)
+                val[i] = value;
+        }
+
+        /// <summary>A copy of the given vector.</summary>
+        public Vector(Vector v)
+        {
+            Size = v.Size;
+            val = (double[])v.val.Clone();
+        }
+
         #region Getters-Setters
         /// <summary>
         /// The index is not checked against Size here. Only the bounds of val limit it.

@@ -50,6 +50,11 @@ namespace Obdanix.MetaPiping.Core
 
     public class WeldingTee
     {		
+        public WeldingTee(string aDN)
+        {
+            DN = aDN;
+        }
+
 		private string m_DN = "";
         private double m_Length = 0.0;	 
         private List <PipeBranchItem> m_Branches = new List <PipeBranchItem>();
