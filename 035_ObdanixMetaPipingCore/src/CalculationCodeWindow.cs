@@ -17,6 +17,18 @@ namespace Obdanix.MetaPiping.Core
         private List<char> _codes;
         private List<int> _editions;
 
+        public CalculationCodeWindow(IObdanixApplication application, ObdanixModule module, IObdanixSolver solver)
+        {
+            _application = application;
+            _module = module;
+            _solver = solver;
+            _codes = new List<char>();
+            _editions = new List<int>();
+            InitializeComponent();
+            TranslateAll();
+            InitializeWindow();
+        }
+
         public void InitializeWindow()
         {
             char code;

@@ -305,5 +305,66 @@ namespace Obdanix.MetaPiping.Core
 
 			return result;
 		}
+
+		// Conditions of the lookups above, held as the compiler holds a lambda's captured case.
+		private sealed class ParameterMapMessage
+		{
+			public StaticCase lc;
+
+			internal bool PublishQueue(LoadSet loadSet)
+			{
+				return loadSet.RefCase == lc;
+			}
+		}
+
+		private sealed class IteratorValPolicy
+		{
+			public StaticCase lc;
+
+			internal bool IncludeQueue(LoadSet loadSet)
+			{
+				return loadSet.PressureCase == lc;
+			}
+		}
+
+		private sealed class PolicyVisitorManager
+		{
+			public LoadCase lc;
+
+			internal bool AddQueue(LoadSet loadSet)
+			{
+				return loadSet.MomentCase == lc;
+			}
+		}
+
+		private sealed class AlgoIssuerStub
+		{
+			public static readonly AlgoIssuerStub gi = new AlgoIssuerStub();
+
+			// The branch's first and last pipes, which take the stresses of the branch end at
+			// the tee.
+			internal bool CloneQueue(Element element)
+			{
+				return element is Pipe;
+			}
+
+			internal bool CompareQueue(Element element)
+			{
+				return element is Pipe;
+			}
+
+			// The operating weight case gives the weight moments of the load sets.
+			internal bool AssetQueue(StaticCase staticCase)
+			{
+				return staticCase.Category == LoadCategory.OperatingWeight;
+			}
+
+			// Combinations without a fatigue flag are not part of the cycles, as load sets with
+			// flag 0 are not.
+			internal bool CalculateQueue(CombiCase combiCase)
+			{
+				return combiCase.Flag != 0;
+			}
+		}
 	}
 }

@@ -63,7 +63,7 @@ namespace Obdanix.MetaPiping.Core
                     continue;
                 // Material types above Cast are not evaluated by this code. They keep zero SIF, Z
                 // and Dot, which CalculateStresses treats as "flush and skip".
-                if (piping.Material.Type > MaterialTypes.Cast)
+                if (piping.Material.Type > MaterialType.Cast)
                 {
                     if (warned)
                         continue;
@@ -208,7 +208,7 @@ namespace Obdanix.MetaPiping.Core
                 // Non-standard tees keep whatever the element pass and the user-defined SIFs give.
                 if (tee.Type == TeeType.NonStandard)
                     continue;
-                if (tee.Branch.Material.Type > MaterialTypes.Cast)
+                if (tee.Branch.Material.Type > MaterialType.Cast)
                     continue;
                 if (tee.Branch.PipingCode != null && tee.Branch.PipingCode != this)
                     continue;
@@ -470,7 +470,7 @@ namespace Obdanix.MetaPiping.Core
             double fif = 0;
             if (!AnnotationInterpreter.PrepareIssuer(2036))
             {
-                if (piping.Material.Type > MaterialTypes.Cast)
+                if (piping.Material.Type > MaterialType.Cast)
                     return 0;
                 z = Z[piping.Index, end];
                 sif = SIFs[piping.Index, end, 0];
@@ -671,7 +671,7 @@ namespace Obdanix.MetaPiping.Core
                 Element element = model.Elements[index];
                 // Unchecked or unsupported elements still advance both indices through
                 // FlushElementStresses.
-                if (!IsElementChecked(element) || element.Material.Type > MaterialTypes.Cast)
+                if (!IsElementChecked(element) || element.Material.Type > MaterialType.Cast)
                 {
                     FlushElementStresses(element, 0, stresses, nbStresses, ref stressIndex, ref forceIndex);
                     FlushElementStresses(element, 1, stresses, nbStresses, ref stressIndex, ref forceIndex);

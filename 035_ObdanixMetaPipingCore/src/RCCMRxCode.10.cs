@@ -28,7 +28,7 @@ namespace Obdanix.MetaPiping.Core
     public void CalculateStrainWithRelaxation(RCCMRxMaterial material, double Thold, double rr, double duration,
       double PStress, double SStress, out double epsFl, out double WA)
     {
-      double E = material.GetProperty(PropertyNames.YoungModulus, Thold, 0);
+      double E = material.GetProperty(RCCMRxMaterial.YoungModulusId, Thold, 0);
       double sigR;
       double t0;
       double eps;

@@ -490,5 +490,12 @@ namespace Obdanix.MetaPiping.Core
 			// values per node.
 			ExtendBranchStresses(6, ref stresses, true);
 		}
+
+		// The reference case of the creep check is the operating weight case, whose primary
+		// stresses are read.
+		private bool IsReferenceCase(StaticCase staticCase)
+		{
+			return staticCase.Category == LoadCategory.OperatingWeight;
+		}
 	}
 }

@@ -21,7 +21,7 @@ namespace Obdanix.MetaPiping.Core
         private static string AusteniticCSpecId => AnnotationInterpreter.ExcludeIssuer(8844);
         private static string MartensiticSpecId => AnnotationInterpreter.ExcludeIssuer(8848);
 
-        private static string YoungModulusId => AnnotationInterpreter.ExcludeIssuer(1284);
+        internal static string YoungModulusId => AnnotationInterpreter.ExcludeIssuer(1284);
         private static string ConductivityId => AnnotationInterpreter.ExcludeIssuer(2712);
         private static string DesignStressId => AnnotationInterpreter.ExcludeIssuer(3464);
         private static string ExpansionCoefficientId => AnnotationInterpreter.ExcludeIssuer(2552);

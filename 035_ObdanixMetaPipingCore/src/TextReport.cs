@@ -22,6 +22,13 @@ namespace Obdanix.MetaPiping.Core
         private int _ItemInfo;
         private string m_RefInfo;
 
+        // Report titles that the code checks use and no file holds: like the report's other
+        // hidden texts, they stand empty here.
+        public static readonly string iReportSlashD2Title = "";
+        public static readonly string iReportStressesTitle = "";
+        public static readonly string iReportDotStressesTitle = "";
+        public static readonly string iCombinationConditionSummary = "";
+
         /// <summary>
         /// A report written to the given file, in the model's output units, with the model's code
         /// in its page headers; linesPerPage of -1 never starts a new page, and the page count
