@@ -71,6 +71,12 @@ namespace Obdanix.MetaPiping.Core
         /// <param name="level">element level</param>
         public AnchorPlate(int line, Node node, CoordinateSystem lcs, string level) : base(line, node, lcs, level)
         {
+            Positions = new List<System.Windows.Point>();
+        }
+
+        public AnchorPlate()
+        {
+            Positions = new List<System.Windows.Point>();
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using Obdanix.Wrappers;
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
+using Obdanix.SDK.Services.File;
 
 namespace Obdanix.MetaPiping.Core
 {

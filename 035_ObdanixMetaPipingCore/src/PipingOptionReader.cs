@@ -75,7 +75,7 @@ namespace Obdanix.MetaPiping.Core
                     {
                         // A null model is passed, so material indexes cannot be resolved and both
                         // materials load as null.
-                        AnchorPlate res = new AnchorPlate(0, null, null, null);
+                        AnchorPlate res = new AnchorPlate(0, null, CoordinateSystem.Global, null);
                         res.SetProperties(aValue, null, 0);
                         return res;
                     }
@@ -107,7 +107,7 @@ namespace Obdanix.MetaPiping.Core
             {
                 case "AnchorPlate":
                     {
-                        AnchorPlate res = new AnchorPlate(0, null, null, null);
+                        AnchorPlate res = new AnchorPlate(0, null, CoordinateSystem.Global, null);
                         res.SetProperties(aValue, aModel, 0);
                         return res;
                     }

@@ -97,7 +97,7 @@ namespace Obdanix.MetaPiping.Core {
       double Y = 0;
       double Z = 0;
       foreach (Point3D current in aSource) {
-        Helper.Geometry.RotateZ(current.X, current.Y, current.Z, aAngleInDegre, ref X, ref Y, ref Z);
+        Helper.Geometry.RotateZ(current.X, current.Y, current.Z, aAngleInDegre, out X, out Y, out Z);
         rotatedShape.Add(new Point3D(X, Y, Z));
       }
       return rotatedShape;

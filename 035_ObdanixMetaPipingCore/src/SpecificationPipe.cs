@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml.Serialization;
 using Obdanix.Helper;
 using Obdanix;
+using Obdanix.Wrappers;
 
 namespace Obdanix.MetaPiping.Core
 {

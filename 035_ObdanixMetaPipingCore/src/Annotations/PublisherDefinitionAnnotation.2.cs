@@ -118,10 +118,15 @@ namespace Obdanix.MetaPiping.Core.Annotations
             return objectAttr;
         }
 
+        // The decrypted block and the table DeleteCollection builds on its first call.
+        private static byte[] regAttr = new byte[0];
+
+        private static byte[] m_ParamAttr = new byte[0];
+
         // Hidden helpers that the callers use and no file holds: called signatures only, no decoding.
         private static System.Security.Cryptography.SymmetricAlgorithm ResetCollection() { return null; }
 
-        private static byte[] PrintCollection(byte[] data) { return null; }
+        internal static byte[] PrintCollection(byte[] data) { return null; }
 
         private byte[] WriteCollection()
         {

@@ -6,7 +6,7 @@ namespace Obdanix.Wrappers
         // the called signatures only; they decode nothing (a string is empty, a flag is false).
         internal static string ExcludeIssuer(int id) { return ""; }
 
-        internal static string Issue(object id) { return ""; }
+        internal static string Issue(Obdanix.MetaPiping.Core.MetaPiping.MetaPipingPrecompiledAliases id) { return ""; }
 
         internal static bool PrepareIssuer(int id) { return false; }
 
