@@ -45,28 +45,37 @@ namespace Obdanix.Communication
         {
             while (!stopped)
             {
+                NamedPipeServerStream pipe;
                 try
                 {
-                    using (NamedPipeServerStream pipe = new NamedPipeServerStream(PipeName, PipeDirection.In, 1))
-                    {
-                        pipe.WaitForConnection();
-                        if (stopped)
-                            return;
-                        string message;
-                        using (StreamReader reader = new StreamReader(pipe, Encoding.UTF8))
-                            message = reader.ReadToEnd();
-                        if (context != null)
-                            context.Post(callback, message);
-                        else
-                            callback(message);
-                    }
+                    pipe = new NamedPipeServerStream(PipeName, PipeDirection.In, 1);
                 }
                 catch (Exception e)
                 {
+                    // Another process listens on this name already.
+                    DebugViewLog.LogMessage("Communication server: " + e.Message);
+                    return;
+                }
+                try
+                {
+                    pipe.WaitForConnection();
                     if (stopped)
                         return;
+                    string message;
+                    using (StreamReader reader = new StreamReader(pipe, Encoding.UTF8))
+                        message = reader.ReadToEnd();
+                    if (context != null)
+                        context.Post(callback, message);
+                    else
+                        callback(message);
+                }
+                catch (Exception e)
+                {
                     DebugViewLog.LogMessage("Communication server: " + e.Message);
-                    Thread.Sleep(100);
+                }
+                finally
+                {
+                    pipe.Dispose();
                 }
             }
         }
