@@ -99,9 +99,9 @@ namespace MetaPiping.Tests
             {
                 bool creatable;
                 try { Activator.CreateInstance(type); creatable = true; } catch (Exception) { creatable = false; }
-                Assert.Equal(creatable, registry.Plugins.Any(p => p.GetType() == type));
+                Assert.Equal(creatable, registry.EnumPluginSupportingInterface<IObdanixPlugin>().Any(p => p.GetType() == type));
             }
-            Assert.DoesNotContain(registry.Plugins, p => p is UncreatablePlugin);
+            Assert.DoesNotContain(registry.EnumPluginSupportingInterface<IObdanixPlugin>(), p => p is UncreatablePlugin);
 
             MainViewModel host = StartHost(registry);
 

@@ -425,10 +425,6 @@ namespace MetaPiping
         /// <param name="aPageName">The aPageName<see cref="string"/></param>
         public void ShowPage(System.Windows.Controls.Page aPage, string aPageName)
         {
-            string currentPageName = pageRegistry.CurrentPageName;
-            if (currentPageName != null && currentPageName != aPageName)
-                Notify<IObdanixRibbonObserver>(o => o.HidingPage(currentPageName));
-            pageRegistry.RegisterPage(aPageName, aPage);
             pageRegistry.CurrentPageName = aPageName;
             pageRegistry.SetPageNameByTabName(GetCurrentRibbonTabName(), aPageName);
             MainFrame.Navigate(aPage);

@@ -26,11 +26,6 @@ namespace Obdanix.Registry
         public string ExtensionsDirectory { get; }
 
         /// <summary>
-        /// The plug-ins, in the order they were created.
-        /// </summary>
-        public IEnumerable<IObdanixPlugin> Plugins => plugins;
-
-        /// <summary>
         /// Creates every plug-in of the program and of the extensions folder.
         /// </summary>
         /// <param name="aExtensionsDirectory">The extensions folder; it may not exist.</param>
