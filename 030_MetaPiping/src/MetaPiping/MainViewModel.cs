@@ -381,8 +381,7 @@ namespace MetaPiping
         /// <returns>The <see cref="object"/></returns>
         public object CreateNewFileHierarchyPage()
         {
-            // Returns null, so no page object is created for the caller.
-            return default;
+            return new FileHierarchyPage();
         }
 
         /// <summary>
