@@ -3,12 +3,12 @@ using devDept.Geometry;
 
 namespace devDept.Eyeshot.Labels
 {
-    public class Label
+    public class ViewportLabel
     {
         public Point3D AnchorPoint { get; set; }
         public string Text { get; set; }
 
-        public Label(Point3D anchorPoint, string text)
+        public ViewportLabel(Point3D anchorPoint, string text)
         {
             AnchorPoint = anchorPoint;
             Text = text;

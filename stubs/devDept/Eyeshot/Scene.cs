@@ -26,10 +26,13 @@ namespace devDept.Eyeshot
         SelectByPick, SelectByBox, SelectVisibleByPick, SelectVisibleByBox, SelectVisibleByPickDynamic
     }
 
-    public enum orientationType
+    public enum textureMappingType
     {
-        UpAxisY,
-        UpAxisZ
+        Plate,
+        Flat,
+        Cubic,
+        Cylindrical,
+        Spherical
     }
 
     public enum regenType
@@ -203,12 +206,16 @@ namespace devDept.Eyeshot
     {
         protected override string GetKeyForItem(Layer item) => item.Name;
 
+        public void Add(string name) => Add(new Layer(name));
+
         public void Add(string name, System.Drawing.Color color) => Add(new Layer(name, color));
     }
 
     public class MaterialKeyedCollection : EyeshotKeyedCollection<Material>
     {
         protected override string GetKeyForItem(Material item) => item.Name;
+
+        public void Add(string name, System.Drawing.Bitmap textureImage) => Add(new Material(name, textureImage));
     }
 
     public class LineTypeKeyedCollection : EyeshotKeyedCollection<LineType>
@@ -299,7 +306,7 @@ namespace devDept.Eyeshot
         public RotateSettings Rotate { get; } = new RotateSettings();
         public List<Legend> Legends { get; } = new List<Legend> { new Legend() };
         public Legend Legend => Legends[0];
-        public bool IsCameraAnimating => false;
+        public bool IsCameraAnimating() => false;
     }
 
     public class DisplayModeSettings

@@ -6,13 +6,10 @@ using devDept.Geometry;
 
 namespace devDept.Graphics
 {
-    public enum textureMappingType
+    public enum orientationType
     {
-        Plate,
-        Flat,
-        Cubic,
-        Cylindrical,
-        Spherical
+        UpAxisY,
+        UpAxisZ
     }
 
     public enum textureFilteringFunctionType
@@ -133,7 +130,7 @@ namespace devDept.Graphics
         public TextureBase CurrentTexture { get; private set; }
         public shaderType CurrentShader { get; private set; }
 
-        public void SetColorWireframe(Color color, bool premultiply = true) => CurrentWireColor = color;
+        public void SetColorWireframe(Color color, bool drawVertices = true) => CurrentWireColor = color;
 
         public void SetLineSize(float size, bool smooth = false, bool always = false) => LineSize = size;
 
@@ -177,6 +174,9 @@ namespace devDept.Graphics
         public void DrawLine(Point3D start, Point3D end, Point2D textureCoordinates = null) { }
 
         public void DrawLines(IList<Point3D> points) { }
+
+        /// <summary>Lines with a texture coordinate per vertex.</summary>
+        public void DrawLines(IList<Point3D> points, float[] textureCoordinates) { }
 
         public void DrawLineLoop(IList<Point3D> points) { }
 

@@ -11,10 +11,14 @@ namespace devDept.Eyeshot.Entities
     /// <summary>A curve that can be drawn.</summary>
     public interface ICurve : IGCurve
     {
+        /// <summary>The solid swept by moving the closed curve along a vector.</summary>
+        Brep ExtrudeAsBrep(Vector3D direction, double draftAngle, double tolerance);
     }
 
     public class Line : GLine, ICurve
     {
+        public Brep ExtrudeAsBrep(Vector3D direction, double draftAngle = 0, double tolerance = 0) => new Region(this).ExtrudeAsBrep(direction);
+
         public Line(Point3D start, Point3D end) : base(start, end) { }
 
         public Line(double x1, double y1, double z1, double x2, double y2, double z2) : base(x1, y1, z1, x2, y2, z2) { }
@@ -24,6 +28,8 @@ namespace devDept.Eyeshot.Entities
 
     public class Arc : GArc, ICurve
     {
+        public Brep ExtrudeAsBrep(Vector3D direction, double draftAngle = 0, double tolerance = 0) => new Region(this).ExtrudeAsBrep(direction);
+
         public Arc(Point3D center, Point3D start, Point3D end) : base(center, start, end) { }
 
         /// <summary>An arc in the XY plane about a centre, angles in radians.</summary>
@@ -36,6 +42,8 @@ namespace devDept.Eyeshot.Entities
 
     public class Circle : GCircle, ICurve
     {
+        public Brep ExtrudeAsBrep(Vector3D direction, double draftAngle = 0, double tolerance = 0) => new Region(this).ExtrudeAsBrep(direction);
+
         public Circle(Plane plane, Point3D center, double radius) : base(plane, center, radius) { }
 
         public Circle(Point3D center, double radius) : base(center, radius) { }
@@ -44,6 +52,8 @@ namespace devDept.Eyeshot.Entities
     /// <summary>A polyline the viewport can draw.</summary>
     public class LinearPath : GLinearPath, ICurve
     {
+        public Brep ExtrudeAsBrep(Vector3D direction, double draftAngle = 0, double tolerance = 0) => new Region(this).ExtrudeAsBrep(direction);
+
         public LinearPath() { }
 
         public LinearPath(params Point3D[] vertices) : base(vertices) { }
@@ -55,6 +65,8 @@ namespace devDept.Eyeshot.Entities
 
     public class CompositeCurve : GCompositeCurve, ICurve
     {
+        public Brep ExtrudeAsBrep(Vector3D direction, double draftAngle = 0, double tolerance = 0) => new Region(this).ExtrudeAsBrep(direction);
+
         public CompositeCurve(params IGCurve[] curves) : base(curves) { }
 
         public CompositeCurve(IEnumerable<IGCurve> curves) : base(curves) { }
@@ -136,12 +148,12 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>The ruled surface between two curves.</summary>
-        public static Surface[] Ruled(ICurve first, ICurve second)
+        public static Surface Ruled(ICurve first, ICurve second)
         {
             Point3D[] a = first.GetPointsByLength(Math.Max(first.Length() / 32, 1e-9));
             Point3D[] b = second.GetPointsByLength(Math.Max(second.Length() / 32, 1e-9));
             int n = Math.Min(a.Length, b.Length);
-            return new[] { new Surface(new[] { a.Take(n).ToArray(), b.Take(n).ToArray() }) };
+            return new Surface(new[] { a.Take(n).ToArray(), b.Take(n).ToArray() });
         }
 
         public override object Clone() => CopyAttributesTo(new Surface(Grid.Select(r => Copy(r)).ToArray()));

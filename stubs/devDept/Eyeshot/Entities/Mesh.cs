@@ -69,6 +69,10 @@ namespace devDept.Eyeshot.Entities
         public static Mesh CreateCylinder(double radius, Point3D start, Point3D end, int slices, natureType nature = natureType.Smooth) =>
             CreateCone(radius, radius, start, end, slices, nature);
 
+        /// <summary>A cylinder standing on the XY plane about the Z axis.</summary>
+        public static Mesh CreateCylinder(double radius, double height, int slices, natureType nature = natureType.Smooth) =>
+            CreateCone(radius, radius, new Point3D(0, 0, 0), new Point3D(0, 0, height), slices, nature);
+
         /// <summary>A closed cone frustum along start-end, radius1 at the start and radius2 at the end.</summary>
         public static Mesh CreateCone(double radius1, double radius2, Point3D start, Point3D end, int slices, natureType nature = natureType.Smooth)
         {

@@ -106,7 +106,11 @@ namespace devDept.Geometry.Entities
             return a < 0 ? a + 2 * Math.PI : a;
         }
 
-        public Point3D Center => Plane.Origin;
+        public Point3D Center
+        {
+            get => Plane.Origin;
+            set => Plane.Origin = Copy(value);
+        }
 
         public Point3D PointAtAngle(double angle) => Plane.PointAt(Radius * Math.Cos(angle), Radius * Math.Sin(angle));
 
@@ -126,7 +130,6 @@ namespace devDept.Geometry.Entities
         {
             Plane.TransformBy(transform);
             // A uniform scaling changes the radius by the same factor.
-            Vector3D r = transform * new Vector3D(Radius, 0, 0);
             Vector3D s = transform * Vector3D.AxisX;
             Radius = Radius * s.Length;
             Invalidate = true;
