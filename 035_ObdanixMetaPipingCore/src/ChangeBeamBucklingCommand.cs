@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using InternalRepresentation;
 
 namespace Obdanix.MetaPiping.Core
 {
@@ -57,6 +56,20 @@ namespace Obdanix.MetaPiping.Core
         /// The new buckling type.
         /// </summary>
         LTBModel m_NewLTBModel;
+
+        public ChangeBeamBucklingCommand(Model aConceptionModel, Beam aBeam, double aBucklingX, double aBucklingY, double aBucklingZ, LTBModel aLTBModel)
+            : base(aConceptionModel)
+        {
+            m_Beam = aBeam;
+            m_OldBucklingX = aBeam.BucklingX;
+            m_OldBucklingY = aBeam.BucklingY;
+            m_OldBucklingZ = aBeam.BucklingZ;
+            m_OldLTBModel = aBeam.LTBmodel;
+            m_NewBucklingX = aBucklingX;
+            m_NewBucklingY = aBucklingY;
+            m_NewBucklingZ = aBucklingZ;
+            m_NewLTBModel = aLTBModel;
+        }
 
         /// <summary>
         /// Executes the command.

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Media.Media3D;
 using System.Collections.Generic;
-using Obdanix.Helper.Contracts;
 using Obdanix.Wrappers;
 using Obdanix.Resolver;
 namespace Obdanix.MetaPiping.Core
@@ -164,12 +163,12 @@ namespace Obdanix.MetaPiping.Core
 
         public Spring()
         {
-            SingletonInterpreter.SLV0fFIsptsZtjvFft17();
+            SingletonInterpreter.Initialize();
         }
 
         public Spring(int line, Node node1, Node node2, Vector3D dl, Material material, Vector3D x, double diameter) : base(line, node1, node2, dl, material, x, diameter)
         {
-            SingletonInterpreter.SLV0fFIsptsZtjvFft17();
+            SingletonInterpreter.Initialize();
         }
 
         /// <summary>
