@@ -182,8 +182,6 @@ namespace devDept.Eyeshot
         /// <summary>The item of that name, or null.</summary>
         public new T this[string key] => key != null && Contains(key) ? base[key] : null;
 
-        public new T this[int index] => base[index];
-
         public bool TryGetValue(string key, out T value)
         {
             value = this[key];
