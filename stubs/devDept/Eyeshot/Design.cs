@@ -74,7 +74,6 @@ namespace devDept.Eyeshot
         protected Workspace()
         {
             Focusable = true;
-            Layers.Add(new Layer("Default"));
         }
 
         public EntityList Entities { get; } = new EntityList();
@@ -110,7 +109,6 @@ namespace devDept.Eyeshot
             Materials.Clear();
             LineTypes.Clear();
             Layers.Clear();
-            Layers.Add(new Layer("Default"));
         }
 
         /// <summary>The bounding box of the visible entities.</summary>
@@ -241,7 +239,7 @@ namespace devDept.Eyeshot
             System.Windows.Point m = GetMousePosition(e);
             double x = m.X, y = ActualHeight - m.Y, r = PickBoxSize;
             Entity hit = null;
-            foreach (Entity entity in Entities.Where(en => en.Visible && en.Selectable))
+            foreach (Entity entity in Entities.Where(en => en.Visible && en.Selectable && (Layers[en.LayerName]?.Visible ?? true)))
             {
                 entity.Regen();
                 if (entity.BoxMin == null)

@@ -210,10 +210,29 @@ namespace devDept.Eyeshot.Entities
             }
         }
 
+        /// <summary>The outer contour as a closed polygon: line ends and polyline vertices as they are, arcs sampled; no point repeated.</summary>
         private Point3D[] OuterPoints()
         {
+            List<Point3D> points = new List<Point3D>();
+            void Add(IGCurve c)
+            {
+                IEnumerable<Point3D> p = c is GCompositeCurve cc ? null
+                    : c is GLine l ? new[] { l.StartPoint, l.EndPoint }
+                    : c is GLinearPath lp ? lp.Vertices
+                    : c.GetPointsByLength(Math.Max(c.Length() / 32, 1e-9));
+                if (p == null)
+                    ((GCompositeCurve)c).CurveList.ForEach(Add);
+                else
+                    foreach (Point3D q in p)
+                        if (points.Count == 0 || points[points.Count - 1].DistanceTo(q) > 1e-9)
+                            points.Add(q);
+            }
             IGCurve outer = ContourList.FirstOrDefault();
-            return outer == null ? new Point3D[0] : outer.GetPointsByLength(Math.Max(outer.Length() / 64, 1e-9));
+            if (outer != null)
+                Add(outer);
+            if (points.Count > 1 && points[0].DistanceTo(points[points.Count - 1]) <= 1e-9)
+                points.RemoveAt(points.Count - 1);
+            return points.ToArray();
         }
 
         protected override Point3D[] GeometryPoints => new Point3D[0];
@@ -233,15 +252,39 @@ namespace devDept.Eyeshot.Entities
             return new Region(new LinearPath(closed));
         }
 
-        /// <summary>The region fanned into triangles from its outer contour's points.</summary>
+        /// <summary>The region cut into triangles from its outer contour (ear clipping in the region's plane).</summary>
         public Mesh ConvertToMesh(double tolerance, GMesh.natureType nature)
         {
             Point3D[] p = OuterPoints();
-            if (p.Length > 1 && p[0] == p[p.Length - 1])
-                p = p.Take(p.Length - 1).ToArray();
+            Plane plane = Plane;
+            Point2D[] q = p.Select(x => { plane.Project(x, out double u, out double v); return new Point2D(u, v); }).ToArray();
+            double area = 0;
+            for (int i = 0; i < q.Length; i++)
+                area += q[i].X * q[(i + 1) % q.Length].Y - q[(i + 1) % q.Length].X * q[i].Y;
+            List<int> left = Enumerable.Range(0, q.Length).ToList();
+            if (area < 0)
+                left.Reverse();
+            double Cross(int a, int b, int c) => (q[b].X - q[a].X) * (q[c].Y - q[a].Y) - (q[b].Y - q[a].Y) * (q[c].X - q[a].X);
             List<IndexTriangle> triangles = new List<IndexTriangle>();
-            for (int i = 1; i + 1 < p.Length; i++)
-                triangles.Add(new SmoothTriangle(0, i, i + 1));
+            while (left.Count > 3)
+            {
+                int n = left.Count, ear = -1;
+                for (int i = 0; i < n && ear < 0; i++)
+                {
+                    int a = left[(i + n - 1) % n], b = left[i], c = left[(i + 1) % n];
+                    if (Cross(a, b, c) <= 0)
+                        continue;
+                    // An ear holds no other vertex of the polygon.
+                    if (!left.Any(k => k != a && k != b && k != c && Cross(a, b, k) >= 0 && Cross(b, c, k) >= 0 && Cross(c, a, k) >= 0))
+                        ear = i;
+                }
+                if (ear < 0)
+                    ear = 0;
+                triangles.Add(new SmoothTriangle(left[(ear + n - 1) % n], left[ear], left[(ear + 1) % n]));
+                left.RemoveAt(ear);
+            }
+            if (left.Count == 3)
+                triangles.Add(new SmoothTriangle(left[0], left[1], left[2]));
             return CopyAttributesTo(new Mesh(p, triangles, nature));
         }
 

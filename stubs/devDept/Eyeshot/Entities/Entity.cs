@@ -30,7 +30,7 @@ namespace devDept.Eyeshot.Entities
     {
         public System.Drawing.Color Color { get; set; } = System.Drawing.Color.Black;
         public colorMethodType ColorMethod { get; set; } = colorMethodType.byLayer;
-        public string LayerName { get; set; } = "Default";
+        public string LayerName { get; set; }
         public string MaterialName { get; set; }
         public string LineTypeName { get; set; }
         public colorMethodType LineTypeMethod { get; set; } = colorMethodType.byLayer;
