@@ -212,7 +212,7 @@ namespace devDept.Eyeshot.Translators
                 {
                     Point3D a = t * s[0], b = t * s[1];
                     int dirLine = directory.Count + 1, parLine = parameters.Count + 1;
-                    string record = string.Format(c, "110,{0:R},{1:R},{2:R},{3:R},{4:R},{5:R};", a.X, a.Y, a.Z, b.X, b.Y, b.Z);
+                    string record = "110," + string.Join(",", new[] { a.X, a.Y, a.Z, b.X, b.Y, b.Z }.Select(Real)) + ";";
                     List<string> chunks = Chunk(record, 64);
                     foreach (string chunk in chunks)
                         parameters.Add(chunk.PadRight(64) + dirLine.ToString().PadLeft(8));
@@ -238,11 +238,30 @@ namespace devDept.Eyeshot.Translators
 
         private static string Hollerith(string s) => s.Length + "H" + s;
 
+        /// <summary>A real number as IGES writes it: always with a point or an exponent.</summary>
+        private static string Real(double d)
+        {
+            string s = d.ToString("R", CultureInfo.InvariantCulture);
+            return s.Contains(".") || s.Contains("E") ? s : s + ".0";
+        }
+
+        /// <summary>Splits a record into lines of at most the given width, breaking only after a delimiter.</summary>
         private static List<string> Chunk(string s, int width)
         {
             List<string> chunks = new List<string>();
-            for (int i = 0; i < s.Length; i += width)
-                chunks.Add(s.Substring(i, Math.Min(width, s.Length - i)));
+            int start = 0;
+            while (start < s.Length)
+            {
+                int end = Math.Min(s.Length, start + width);
+                if (end < s.Length)
+                {
+                    int cut = s.LastIndexOfAny(new[] { ',', ';' }, end - 1, end - start);
+                    if (cut >= start)
+                        end = cut + 1;
+                }
+                chunks.Add(s.Substring(start, end - start));
+                start = end;
+            }
             return chunks;
         }
     }
