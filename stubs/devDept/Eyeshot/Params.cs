@@ -93,8 +93,6 @@ namespace devDept.Eyeshot
 
         public bool IsFlagSet(selectionStatusType flag) => (status & flag) != 0;
 
-        public void SetFlag(selectionStatusType flag) => status |= flag;
-
         public void UnsetFlag(selectionStatusType flag) => status &= ~flag;
     }
 

@@ -19,8 +19,6 @@ namespace devDept.Geometry
             -(AxisZ.X * Origin.X + AxisZ.Y * Origin.Y + AxisZ.Z * Origin.Z));
 
         public static Plane XY => new Plane(Point3D.Origin, Vector3D.AxisX, Vector3D.AxisY);
-        public static Plane XZ => new Plane(Point3D.Origin, Vector3D.AxisX, Vector3D.AxisZ);
-        public static Plane YZ => new Plane(Point3D.Origin, Vector3D.AxisY, Vector3D.AxisZ);
 
         public Plane() : this(Point3D.Origin, Vector3D.AxisX, Vector3D.AxisY) { }
 
@@ -84,8 +82,6 @@ namespace devDept.Geometry
             u = Vector3D.Dot(d, AxisX);
             v = Vector3D.Dot(d, AxisY);
         }
-
-        public double DistanceTo(Point3D p) => Vector3D.Dot(new Vector3D(Origin, p), AxisZ);
 
         public void Flip()
         {

@@ -18,12 +18,6 @@ namespace devDept.Geometry
             Y = y;
         }
 
-        public double DistanceTo(Point2D other)
-        {
-            double dx = other.X - X, dy = other.Y - Y;
-            return Math.Sqrt(dx * dx + dy * dy);
-        }
-
         public virtual object Clone() => new Point2D(X, Y);
 
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "{0}, {1}", X, Y);
@@ -93,14 +87,6 @@ namespace devDept.Geometry
 
         public double[] ToArray() => new[] { X, Y, Z };
 
-        public static Point3D Parse(string text)
-        {
-            string[] parts = text.Split(new[] { ',', ';', ' ' }, StringSplitOptions.RemoveEmptyEntries);
-            return new Point3D(double.Parse(parts[0], CultureInfo.InvariantCulture),
-                double.Parse(parts[1], CultureInfo.InvariantCulture),
-                parts.Length > 2 ? double.Parse(parts[2], CultureInfo.InvariantCulture) : 0);
-        }
-
         public static Point3D operator +(Point3D p, Vector3D v) => new Point3D(p.X + v.X, p.Y + v.Y, p.Z + v.Z);
         public static Point3D operator +(Point3D p, Point3D q) => new Point3D(p.X + q.X, p.Y + q.Y, p.Z + q.Z);
         public static Point3D operator -(Point3D p, Vector3D v) => new Point3D(p.X - v.X, p.Y - v.Y, p.Z - v.Z);
@@ -152,8 +138,6 @@ namespace devDept.Geometry
 
         public double LengthSquared => X * X + Y * Y + Z * Z;
 
-        public bool IsZero => X == 0 && Y == 0 && Z == 0;
-
         /// <summary>Makes the vector one long; a zero vector stays zero.</summary>
         public bool Normalize()
         {
@@ -187,8 +171,6 @@ namespace devDept.Geometry
             double c = Dot(a, b) / (la * lb);
             return Math.Acos(Math.Max(-1, Math.Min(1, c)));
         }
-
-        public bool IsParallelTo(Vector3D other, double tolerance = 1e-9) => Cross(this, other).Length <= tolerance * Length * other.Length;
 
         public override object Clone() => new Vector3D(X, Y, Z);
 

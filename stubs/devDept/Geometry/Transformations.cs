@@ -83,10 +83,6 @@ namespace devDept.Geometry
 
         public virtual object Clone() => new Transformation(Matrix);
 
-        public Point3D Apply(Point3D p) => this * p;
-
-        public Vector3D Apply(Vector3D v) => this * v;
-
         /// <summary>Moves a point (translation included).</summary>
         public static Point3D operator *(Transformation t, Point3D p)
         {

@@ -180,8 +180,6 @@ namespace devDept.Graphics
 
         public void DrawLineLoop(IList<Point3D> points) { }
 
-        public void DrawLineStrip(IList<Point3D> points) { }
-
         public void DrawQuad(RectangleF rectangle) { }
 
         public void EndDrawBufferedLines() { }
