@@ -210,8 +210,8 @@ namespace devDept.Eyeshot.Entities
             }
         }
 
-        /// <summary>The outer contour as a closed polygon: line ends and polyline vertices as they are, arcs sampled; no point repeated.</summary>
-        private Point3D[] OuterPoints()
+        /// <summary>A contour as a closed polygon: line ends and polyline vertices as they are, arcs sampled; no point repeated.</summary>
+        private static Point3D[] ContourPoints(IGCurve contour)
         {
             List<Point3D> points = new List<Point3D>();
             void Add(IGCurve c)
@@ -227,13 +227,14 @@ namespace devDept.Eyeshot.Entities
                         if (points.Count == 0 || points[points.Count - 1].DistanceTo(q) > 1e-9)
                             points.Add(q);
             }
-            IGCurve outer = ContourList.FirstOrDefault();
-            if (outer != null)
-                Add(outer);
+            if (contour != null)
+                Add(contour);
             if (points.Count > 1 && points[0].DistanceTo(points[points.Count - 1]) <= 1e-9)
                 points.RemoveAt(points.Count - 1);
             return points.ToArray();
         }
+
+        private Point3D[] OuterPoints() => ContourPoints(ContourList.FirstOrDefault());
 
         protected override Point3D[] GeometryPoints => new Point3D[0];
 
@@ -288,20 +289,27 @@ namespace devDept.Eyeshot.Entities
             return CopyAttributesTo(new Mesh(p, triangles, nature));
         }
 
-        /// <summary>The solid swept by moving the region along a vector; its faces are the contours' side walls.</summary>
+        /// <summary>The solid swept by moving the region along a vector: a bottom and a top face bounded by the contours, and one side face for each contour edge.</summary>
         public Brep ExtrudeAsBrep(Vector3D direction, double draftAngle = 0, double tolerance = 0)
         {
-            Brep brep = new Brep();
-            List<GBrep.Face> faces = new List<GBrep.Face>();
-            foreach (IGCurve contour in ContourList)
+            GBrep.Loop Loop(params Point3D[] p) => new GBrep.Loop
             {
-                Point3D a = contour.StartPoint, b = contour.EndPoint;
-                faces.Add(new GBrep.Face
+                Segments = Enumerable.Range(0, p.Length).Select(i => (IGCurve)new GLine(p[i], p[(i + 1) % p.Length])).ToArray()
+            };
+            Point3D[][] bottom = ContourList.Select(ContourPoints).Where(p => p.Length > 1).ToArray();
+            Point3D[][] top = bottom.Select(p => p.Select(x => x + direction).ToArray()).ToArray();
+            List<GBrep.Face> faces = new List<GBrep.Face>
+            {
+                new GBrep.Face { Loops = bottom.Select(p => Loop(p)).ToArray() },
+                new GBrep.Face { Loops = top.Select(p => Loop(p)).ToArray() }
+            };
+            for (int c = 0; c < bottom.Length; c++)
+                for (int i = 0; i < bottom[c].Length; i++)
                 {
-                    Loops = new[] { new GBrep.Loop { Segments = new IGCurve[] { new GLine(a, a + direction), new GLine(b, b + direction) } } }
-                });
-            }
-            brep.Faces = faces.ToArray();
+                    int j = (i + 1) % bottom[c].Length;
+                    faces.Add(new GBrep.Face { Loops = new[] { Loop(bottom[c][i], bottom[c][j], top[c][j], top[c][i]) } });
+                }
+            Brep brep = new Brep { Faces = faces.ToArray() };
             return CopyAttributesTo(brep);
         }
 
