@@ -31,9 +31,11 @@ namespace MetaPiping.Tests
         }
     }
 
-    public class StartObserverPlugin : IObdanixPlugin, IObdanixStartApplicationObserver
+    public class StartObserverPlugin : IObdanixPlugin, IObdanixStartApplicationObserver, IObdanixDatasObserver
     {
         public int Started;
+        public string DatasDirectory;
+        public void CurrentDataSourceChanged(string NewDataSourceDirectory) => DatasDirectory = NewDataSourceDirectory;
         public string Title => "Start";
         public string Description => "";
         public void SetApplication(IObdanixApplication application) { }
@@ -60,6 +62,7 @@ namespace MetaPiping.Tests
     public class StartTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid());
+        private readonly string configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
 
         public StartTests()
         {
@@ -72,6 +75,7 @@ namespace MetaPiping.Tests
 
         public void Dispose()
         {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
             Directory.Delete(folder, true);
         }
 
@@ -142,6 +146,17 @@ namespace MetaPiping.Tests
                 Assert.True(observer.Received.Wait(5000));
             }
             Assert.Equal(new[] { "open study A" }, observer.Messages);
+        }
+
+        [Fact]
+        public void DataFolderChangeReachesTheObservers()
+        {
+            MainViewModel host = StartHost(new PluginRegistry(Path.Combine(folder, "Extensions")));
+            StartObserverPlugin observer = host.EnumPluginSupportingInterface<IObdanixDatasObserver>().OfType<StartObserverPlugin>().Single();
+            string datas = Path.Combine(folder, "Datas");
+            host.SetDatasDirectory(datas);
+            Assert.Equal(datas, observer.DatasDirectory);
+            Assert.Equal(datas, host.GetDatasDirectory());
         }
     }
 }
