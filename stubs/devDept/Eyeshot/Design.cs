@@ -104,6 +104,7 @@ namespace devDept.Eyeshot
 
         public void Clear()
         {
+            selection.Clear();
             Entities.Clear();
             Blocks.Clear();
             Materials.Clear();
