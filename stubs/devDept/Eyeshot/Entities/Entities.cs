@@ -11,10 +11,14 @@ namespace devDept.Eyeshot.Entities
     /// <summary>A curve that can be drawn.</summary>
     public interface ICurve : IGCurve
     {
+        /// <summary>The solid swept by moving the closed curve along a vector.</summary>
+        Brep ExtrudeAsBrep(Vector3D direction, double draftAngle, double tolerance);
     }
 
     public class Line : GLine, ICurve
     {
+        public Brep ExtrudeAsBrep(Vector3D direction, double draftAngle = 0, double tolerance = 0) => new Region(this).ExtrudeAsBrep(direction);
+
         public Line(Point3D start, Point3D end) : base(start, end) { }
 
         public Line(double x1, double y1, double z1, double x2, double y2, double z2) : base(x1, y1, z1, x2, y2, z2) { }
@@ -24,6 +28,8 @@ namespace devDept.Eyeshot.Entities
 
     public class Arc : GArc, ICurve
     {
+        public Brep ExtrudeAsBrep(Vector3D direction, double draftAngle = 0, double tolerance = 0) => new Region(this).ExtrudeAsBrep(direction);
+
         public Arc(Point3D center, Point3D start, Point3D end) : base(center, start, end) { }
 
         /// <summary>An arc in the XY plane about a centre, angles in radians.</summary>
@@ -36,6 +42,8 @@ namespace devDept.Eyeshot.Entities
 
     public class Circle : GCircle, ICurve
     {
+        public Brep ExtrudeAsBrep(Vector3D direction, double draftAngle = 0, double tolerance = 0) => new Region(this).ExtrudeAsBrep(direction);
+
         public Circle(Plane plane, Point3D center, double radius) : base(plane, center, radius) { }
 
         public Circle(Point3D center, double radius) : base(center, radius) { }
@@ -44,6 +52,8 @@ namespace devDept.Eyeshot.Entities
     /// <summary>A polyline the viewport can draw.</summary>
     public class LinearPath : GLinearPath, ICurve
     {
+        public Brep ExtrudeAsBrep(Vector3D direction, double draftAngle = 0, double tolerance = 0) => new Region(this).ExtrudeAsBrep(direction);
+
         public LinearPath() { }
 
         public LinearPath(params Point3D[] vertices) : base(vertices) { }
@@ -55,6 +65,8 @@ namespace devDept.Eyeshot.Entities
 
     public class CompositeCurve : GCompositeCurve, ICurve
     {
+        public Brep ExtrudeAsBrep(Vector3D direction, double draftAngle = 0, double tolerance = 0) => new Region(this).ExtrudeAsBrep(direction);
+
         public CompositeCurve(params IGCurve[] curves) : base(curves) { }
 
         public CompositeCurve(IEnumerable<IGCurve> curves) : base(curves) { }
@@ -136,12 +148,12 @@ namespace devDept.Eyeshot.Entities
         }
 
         /// <summary>The ruled surface between two curves.</summary>
-        public static Surface[] Ruled(ICurve first, ICurve second)
+        public static Surface Ruled(ICurve first, ICurve second)
         {
             Point3D[] a = first.GetPointsByLength(Math.Max(first.Length() / 32, 1e-9));
             Point3D[] b = second.GetPointsByLength(Math.Max(second.Length() / 32, 1e-9));
             int n = Math.Min(a.Length, b.Length);
-            return new[] { new Surface(new[] { a.Take(n).ToArray(), b.Take(n).ToArray() }) };
+            return new Surface(new[] { a.Take(n).ToArray(), b.Take(n).ToArray() });
         }
 
         public override object Clone() => CopyAttributesTo(new Surface(Grid.Select(r => Copy(r)).ToArray()));
@@ -198,11 +210,31 @@ namespace devDept.Eyeshot.Entities
             }
         }
 
-        private Point3D[] OuterPoints()
+        /// <summary>A contour as a closed polygon: line ends and polyline vertices as they are, arcs sampled; no point repeated.</summary>
+        private static Point3D[] ContourPoints(IGCurve contour)
         {
-            IGCurve outer = ContourList.FirstOrDefault();
-            return outer == null ? new Point3D[0] : outer.GetPointsByLength(Math.Max(outer.Length() / 64, 1e-9));
+            List<Point3D> points = new List<Point3D>();
+            void Add(IGCurve c)
+            {
+                IEnumerable<Point3D> p = c is GCompositeCurve cc ? null
+                    : c is GLine l ? new[] { l.StartPoint, l.EndPoint }
+                    : c is GLinearPath lp ? lp.Vertices
+                    : c.GetPointsByLength(Math.Max(c.Length() / 32, 1e-9));
+                if (p == null)
+                    ((GCompositeCurve)c).CurveList.ForEach(Add);
+                else
+                    foreach (Point3D q in p)
+                        if (points.Count == 0 || points[points.Count - 1].DistanceTo(q) > 1e-9)
+                            points.Add(q);
+            }
+            if (contour != null)
+                Add(contour);
+            if (points.Count > 1 && points[0].DistanceTo(points[points.Count - 1]) <= 1e-9)
+                points.RemoveAt(points.Count - 1);
+            return points.ToArray();
         }
+
+        private Point3D[] OuterPoints() => ContourPoints(ContourList.FirstOrDefault());
 
         protected override Point3D[] GeometryPoints => new Point3D[0];
 
@@ -221,32 +253,63 @@ namespace devDept.Eyeshot.Entities
             return new Region(new LinearPath(closed));
         }
 
-        /// <summary>The region fanned into triangles from its outer contour's points.</summary>
+        /// <summary>The region cut into triangles from its outer contour (ear clipping in the region's plane).</summary>
         public Mesh ConvertToMesh(double tolerance, GMesh.natureType nature)
         {
             Point3D[] p = OuterPoints();
-            if (p.Length > 1 && p[0] == p[p.Length - 1])
-                p = p.Take(p.Length - 1).ToArray();
+            Plane plane = Plane;
+            Point2D[] q = p.Select(x => { plane.Project(x, out double u, out double v); return new Point2D(u, v); }).ToArray();
+            double area = 0;
+            for (int i = 0; i < q.Length; i++)
+                area += q[i].X * q[(i + 1) % q.Length].Y - q[(i + 1) % q.Length].X * q[i].Y;
+            List<int> left = Enumerable.Range(0, q.Length).ToList();
+            if (area < 0)
+                left.Reverse();
+            double Cross(int a, int b, int c) => (q[b].X - q[a].X) * (q[c].Y - q[a].Y) - (q[b].Y - q[a].Y) * (q[c].X - q[a].X);
             List<IndexTriangle> triangles = new List<IndexTriangle>();
-            for (int i = 1; i + 1 < p.Length; i++)
-                triangles.Add(new SmoothTriangle(0, i, i + 1));
+            while (left.Count > 3)
+            {
+                int n = left.Count, ear = -1;
+                for (int i = 0; i < n && ear < 0; i++)
+                {
+                    int a = left[(i + n - 1) % n], b = left[i], c = left[(i + 1) % n];
+                    if (Cross(a, b, c) <= 0)
+                        continue;
+                    // An ear holds no other vertex of the polygon.
+                    if (!left.Any(k => k != a && k != b && k != c && Cross(a, b, k) >= 0 && Cross(b, c, k) >= 0 && Cross(c, a, k) >= 0))
+                        ear = i;
+                }
+                if (ear < 0)
+                    ear = 0;
+                triangles.Add(new SmoothTriangle(left[(ear + n - 1) % n], left[ear], left[(ear + 1) % n]));
+                left.RemoveAt(ear);
+            }
+            if (left.Count == 3)
+                triangles.Add(new SmoothTriangle(left[0], left[1], left[2]));
             return CopyAttributesTo(new Mesh(p, triangles, nature));
         }
 
-        /// <summary>The solid swept by moving the region along a vector; its faces are the contours' side walls.</summary>
+        /// <summary>The solid swept by moving the region along a vector: a bottom and a top face bounded by the contours, and one side face for each contour edge.</summary>
         public Brep ExtrudeAsBrep(Vector3D direction, double draftAngle = 0, double tolerance = 0)
         {
-            Brep brep = new Brep();
-            List<GBrep.Face> faces = new List<GBrep.Face>();
-            foreach (IGCurve contour in ContourList)
+            GBrep.Loop Loop(params Point3D[] p) => new GBrep.Loop
             {
-                Point3D a = contour.StartPoint, b = contour.EndPoint;
-                faces.Add(new GBrep.Face
+                Segments = Enumerable.Range(0, p.Length).Select(i => (IGCurve)new GLine(p[i], p[(i + 1) % p.Length])).ToArray()
+            };
+            Point3D[][] bottom = ContourList.Select(ContourPoints).Where(p => p.Length > 1).ToArray();
+            Point3D[][] top = bottom.Select(p => p.Select(x => x + direction).ToArray()).ToArray();
+            List<GBrep.Face> faces = new List<GBrep.Face>
+            {
+                new GBrep.Face { Loops = bottom.Select(p => Loop(p)).ToArray() },
+                new GBrep.Face { Loops = top.Select(p => Loop(p)).ToArray() }
+            };
+            for (int c = 0; c < bottom.Length; c++)
+                for (int i = 0; i < bottom[c].Length; i++)
                 {
-                    Loops = new[] { new GBrep.Loop { Segments = new IGCurve[] { new GLine(a, a + direction), new GLine(b, b + direction) } } }
-                });
-            }
-            brep.Faces = faces.ToArray();
+                    int j = (i + 1) % bottom[c].Length;
+                    faces.Add(new GBrep.Face { Loops = new[] { Loop(bottom[c][i], bottom[c][j], top[c][j], top[c][i]) } });
+                }
+            Brep brep = new Brep { Faces = faces.ToArray() };
             return CopyAttributesTo(brep);
         }
 
