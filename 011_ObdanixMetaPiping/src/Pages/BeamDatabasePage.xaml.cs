@@ -15,6 +15,13 @@ namespace Obdanix.MetaPiping.Pages
     /// </summary>
     public partial class BeamDatabasePage : Page
     {
+        public BeamDatabasePage()
+        {
+            InitializeComponent();
+            hierarchyPage = new FileHierarchyPage();
+            propertyPage = new BeamPropertiesPage();
+        }
+
         IObdanixApplication app;
         string ptr;
 

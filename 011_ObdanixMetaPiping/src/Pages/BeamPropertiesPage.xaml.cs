@@ -20,6 +20,11 @@ namespace Obdanix.MetaPiping.Pages
     /// </summary>
     public partial class BeamPropertiesPage : Page
     {
+        public BeamPropertiesPage()
+        {
+            InitializeComponent();
+        }
+
         private IObdanixApplication m_Application;
 
         private string m_FilePath;

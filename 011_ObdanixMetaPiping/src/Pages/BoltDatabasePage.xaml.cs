@@ -11,6 +11,13 @@ namespace Obdanix.MetaPiping.Pages
     /// </summary>
     public partial class BoltDatabasePage : Page
     {
+        public BoltDatabasePage()
+        {
+            InitializeComponent();
+            hierarchyPage = new Controls.FileHierarchyPage();
+            boltPropertiesPage = new BoltPropertiesPage();
+        }
+
 
         private IObdanixApplication m_Application;
 

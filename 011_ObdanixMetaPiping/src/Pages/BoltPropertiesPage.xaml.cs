@@ -21,6 +21,11 @@ namespace Obdanix.MetaPiping.Pages
     /// </summary>
     public partial class BoltPropertiesPage : Page
     {
+        public BoltPropertiesPage()
+        {
+            InitializeComponent();
+        }
+
         private IObdanixApplication m_Application;
         private BoltLibraryModel m_BoltLibrary;
         private string m_FileName;
@@ -538,7 +543,7 @@ namespace Obdanix.MetaPiping.Pages
             }
         }
 
-        void TreeView_InsertButtonClick(ExtendedTreeviewItem aItem, System.Windows.Controls.Button aObject, string aTag)
+        void TreeView_InsertButtonClick(ExtendedTreeviewItem aItem, System.Windows.Controls.Button aObject, string aTag, int aColumnIndex)
         {
             if (m_Refreshing)
                 return;

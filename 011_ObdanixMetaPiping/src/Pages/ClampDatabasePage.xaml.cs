@@ -1,10 +1,5 @@
-using NumberFormatting;
-using Obdanix.Application;
 using Obdanix.Controls;
-using Obdanix.Controls.Models;
-using Obdanix.Constants;
 using Obdanix.MetaPiping.Core;
-using Obdanix.MetaPiping.Enums;
 using Obdanix.SDK;
 using System.IO;
 using System.Windows;
@@ -18,6 +13,13 @@ namespace Obdanix.MetaPiping.Pages
 	/// </summary>
 	public partial class ClampDatabasePage : Page
 	{
+		public ClampDatabasePage()
+		{
+			InitializeComponent();
+			hierarchyPage = new Obdanix.Controls.FileHierarchyPage();
+			clampPropertiesPage = new Obdanix.MetaPiping.Pages.ClampPropertiesPage();
+		}
+
 		Obdanix.SDK.IObdanixApplication _Application;
 
 		string _DirectoryPath;

@@ -20,6 +20,11 @@ namespace Obdanix.MetaPiping.Pages
   /// </summary>
   public partial class ClampPropertiesPage : Page
   {
+        public ClampPropertiesPage()
+        {
+            InitializeComponent();
+        }
+
     private IObdanixApplication application;
 
     private ClampLibraryModel clampModel;
@@ -792,7 +797,7 @@ namespace Obdanix.MetaPiping.Pages
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private void TreeView_OnInsertButtonClick(ExtendedTreeviewItem sender, Button control, string header)
+    private void TreeView_OnInsertButtonClick(ExtendedTreeviewItem sender, Button control, string header, int aColumnIndex)
     {
     }
 

@@ -15,6 +15,26 @@ namespace Obdanix.MetaPiping.Pages
     /// </summary>
     public partial class DatabasePage
     {
+        public DatabasePage()
+        {
+            InitializeComponent();
+            m_AlgoInstance = new FileHierarchyPage();
+            m_ItemInstance = new FileHierarchyPage();
+            m_PrototypeInstance = new FileHierarchyPage();
+            accountInstance = new FileHierarchyPage();
+            _DecoratorInstance = new FileHierarchyPage();
+            m_TestsInstance = new Obdanix.MetaPiping.Specification.MaterialPage();
+            m_PrinterInstance = new Obdanix.MetaPiping.Specification.PipingPage();
+            _RoleInstance = new Obdanix.MetaPiping.Specification.ComponentPage();
+            exceptionInstance = new Obdanix.MetaPiping.Specification.SupportPage();
+            creatorInstance = new Obdanix.MetaPiping.Specification.SpectraPage();
+            _ResolverInstance = new BeamDatabasePage();
+            m_PoolInstance = new FastenerDatabasePage();
+            _ObserverInstance = new BoltDatabasePage();
+            _IdentifierInstance = new RatingDatabasePage();
+            _ProxyInstance = new ClampDatabasePage();
+        }
+
         IObdanixApplication _ReaderInstance;
         Obdanix.MetaPiping.Specification.SpecificationLibraryViewModel _PolicyInstance;
         SolidColorBrush requestInstance;

@@ -10,6 +10,13 @@ namespace Obdanix.MetaPiping.Pages
 {
     public partial class FastenerDatabasePage : Page
     {
+        public FastenerDatabasePage()
+        {
+            InitializeComponent();
+            hierarchyPage = new FileHierarchyPage();
+            propertiesPage = new FastenerPropertiesPage();
+        }
+
         #region Fields
 
         private IObdanixApplication m_Application;

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Obdanix.MetaPiping.Class;
 using Obdanix.MetaPiping.Core;
 using Obdanix.SDK;
 using Obdanix.MetaPiping.Pages;

@@ -1,4 +1,5 @@
 using System.Windows.Controls;
+using Obdanix.Treeview;
 
 namespace Obdanix.MetaPiping.Pages
 {
@@ -7,5 +8,23 @@ namespace Obdanix.MetaPiping.Pages
     /// </summary>
     public partial class FastenerPropertiesPage : Page
     {
+        /// <summary>
+        /// Fills a label cell of the fastener tree: the first column shows the row's name,
+        /// translated. The other label cells keep the text the tree gives them.
+        /// </summary>
+        private void RunCode(ExtendedTreeviewItem i, TextBlock m, string s, int w)
+        {
+            if (s == null || w != 0)
+                return;
+            m.Text = invocationInstance.GetTranslated(s);
+        }
+
+        /// <summary>
+        /// Fills an editable cell of the fastener tree; its value is written back by ResetCode.
+        /// No cell holds a value before the user types one.
+        /// </summary>
+        private void InstantiateCode(ExtendedTreeviewItem i, TextBox m, string s, int w)
+        {
+        }
     }
 }

@@ -9,6 +9,13 @@ namespace Obdanix.MetaPiping.Pages
     /// </summary>
     public partial class RatingDatabasePage
     {
+        public RatingDatabasePage()
+        {
+            InitializeComponent();
+            hierarchyPage = new FileHierarchyPage();
+            propertiesPage = new RatingPropertiesPage();
+        }
+
         private IObdanixApplication m_Application;
         private string m_UserDirectory;
         public FileHierarchyPage hierarchyPage;

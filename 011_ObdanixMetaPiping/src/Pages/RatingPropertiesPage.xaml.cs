@@ -520,7 +520,7 @@ namespace Obdanix.MetaPiping.Pages
             }
         }
 
-        private void TreeView_InsertButtonClick(ExtendedTreeviewItem aItem, Button aButton, string aName)
+        private void TreeView_InsertButtonClick(ExtendedTreeviewItem aItem, Button aButton, string aName, int aColumnIndex)
         {
             RatingValue j = null;
             RatingGroup k = null;

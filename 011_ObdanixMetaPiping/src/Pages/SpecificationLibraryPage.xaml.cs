@@ -2,8 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Obdanix.Helper;
-using Obdanix.Infrastructure.Services;
-using Obdanix.Interfaces.Services;
 using Obdanix.MetaPiping.Core;
 using Obdanix.MetaPiping.Specification;
 using Obdanix.Treeview;
@@ -22,9 +20,9 @@ namespace Obdanix.MetaPiping.Pages
             SpecificationReducerItem z;
             SpecificationTeeItem aa;
 
-            // Edits are ignored until m_ProccesorInstance is set, so nothing is written or saved
+            // Edits are ignored until _isUpdating is set, so nothing is written or saved
             // before then.
-            if (!m_ProccesorInstance)
+            if (!_isUpdating)
             {
                 return;
             }
@@ -33,8 +31,8 @@ namespace Obdanix.MetaPiping.Pages
             // held in the tree item's Tag. Each branch saves the whole library after writing.
             if (s == TreeviewOutlineAddComponents.mPipeDesc)
             {
-                m_ParamsInstance.Description = m.Text;
-                _ImporterInstance.SaveLibrary(_IssuerInstance, m_ParamsInstance);
+                _specificationLibraryModel.Description = m.Text;
+                _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
             }
             else if (s == TreeviewOutlineAddComponents.PipeDensityAtcx)
             {
@@ -44,8 +42,8 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     x = 0;
                 }
-                m_ParamsInstance.MaxDesignTemperature = x;
-                _ImporterInstance.SaveLibrary(_IssuerInstance, m_ParamsInstance);
+                _specificationLibraryModel.MaxDesignTemperature = x;
+                _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
             }
             else if (s == TreeviewOutlineAddComponents.PipeDensityAtPD)
             {
@@ -53,8 +51,8 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     x = 0;
                 }
-                m_ParamsInstance.MaxDesignPressure = x;
-                _ImporterInstance.SaveLibrary(_IssuerInstance, m_ParamsInstance);
+                _specificationLibraryModel.MaxDesignPressure = x;
+                _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
             }
             else if (s == TreeviewOutlineAddComponents.PipeDesc)
             {
@@ -73,16 +71,16 @@ namespace Obdanix.MetaPiping.Pages
                     case 4:
                         // In imperial mode the TryParse result is discarded and the text is
                         // re-read as an imperial length into x; an unreadable entry becomes 0. In
-                        // SI mode, or when m_ReponseInstance is false, the plain TryParse value
+                        // SI mode, or when _isImperial is false, the plain TryParse value
                         // stands.
-                        if (m_ReponseInstance && !(m_ParamsInstance.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
+                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
                         {
                             x = 0;
                         }
                         y.Mismatch = x;
                         break;
                     case 6:
-                        if (m_ReponseInstance && !(m_ParamsInstance.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
+                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
                         {
                             x = 0;
                         }
@@ -94,21 +92,21 @@ namespace Obdanix.MetaPiping.Pages
                         y.TotalMass = x;
                         break;
                     case 8:
-                        if (m_ReponseInstance && !(m_ParamsInstance.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
+                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
                         {
                             x = 0;
                         }
                         y.InsulationThickness = x;
                         break;
                     case 9:
-                        if (m_ReponseInstance && !(m_ParamsInstance.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
+                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
                         {
                             x = 0;
                         }
                         y.Corrosion = x;
                         break;
                     case 10:
-                        if (m_ReponseInstance && !(m_ParamsInstance.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
+                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
                         {
                             x = 0;
                         }
@@ -118,28 +116,28 @@ namespace Obdanix.MetaPiping.Pages
                         y.OutOfRoundnessRatio = x;
                         break;
                     case 13:
-                        if (m_ReponseInstance && !(m_ParamsInstance.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
+                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
                         {
                             x = 0;
                         }
                         y.LinerThickness = x;
                         break;
                     case 14:
-                        if (m_ReponseInstance && !(m_ParamsInstance.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
+                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
                         {
                             x = 0;
                         }
                         y.TopCoatThickness = x;
                         break;
                     case 15:
-                        if (m_ReponseInstance && !(m_ParamsInstance.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
+                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
                         {
                             x = 0;
                         }
                         y.SpecialThickness = x;
                         break;
                     case 16:
-                        if (m_ReponseInstance && !(m_ParamsInstance.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
+                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
                         {
                             x = 0;
                         }
@@ -160,7 +158,7 @@ namespace Obdanix.MetaPiping.Pages
                     default:
                         break;
                 }
-                _ImporterInstance.SaveLibrary(_IssuerInstance, m_ParamsInstance);
+                _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
             }
             else if (s == TreeviewOutlineAddComponents.ReducerAngleA)
             {
@@ -179,14 +177,14 @@ namespace Obdanix.MetaPiping.Pages
                         z.Angle = x;
                         break;
                     case 4:
-                        if (m_ReponseInstance && !(m_ParamsInstance.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
+                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
                         {
                             x = 0;
                         }
                         z.MinR1R2 = x;
                         break;
                     case 5:
-                        if (m_ReponseInstance && !(m_ParamsInstance.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
+                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
                         {
                             x = 0;
                         }
@@ -195,16 +193,16 @@ namespace Obdanix.MetaPiping.Pages
                     default:
                         break;
                 }
-                _ImporterInstance.SaveLibrary(_IssuerInstance, m_ParamsInstance);
+                _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
             }
             else if (s == TreeviewOutlineAddComponents.TeeMinSeparatioZ)
             {
                 // The tee Tag must be a SpecificationTeeItem, or the cast throws before saving.
                 aa = (SpecificationTeeItem)i.Tag;
-                // Tee entries are read one way only: an imperial length when m_ReponseInstance is
+                // Tee entries are read one way only: an imperial length when _isImperial is
                 // set and units are not SI, otherwise a plain double. Every tee field, R2
                 // included, goes through the same length reading.
-                if (m_ReponseInstance && m_ParamsInstance.Units != UNITSYSTEM.Si)
+                if (_isImperial && _specificationLibraryModel.Units != UNITSYSTEM.Si)
                 {
                     if (!StrUtils.ReadImperialLength(m.Text, ref x, 1))
                     {
@@ -242,7 +240,7 @@ namespace Obdanix.MetaPiping.Pages
                     default:
                         break;
                 }
-                _ImporterInstance.SaveLibrary(_IssuerInstance, m_ParamsInstance);
+                _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
             }
         }
     }

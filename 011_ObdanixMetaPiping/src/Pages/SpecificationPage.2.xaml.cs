@@ -11,7 +11,7 @@ namespace Obdanix.MetaPiping.Pages
     public partial class SpecificationPage : Page
     {
         /// <summary>
-        /// Rebuilds the whole page for one specification. m_ProccesorInstance stays false from the
+        /// Rebuilds the whole page for one specification. _isUpdating stays false from the
         /// start of the rebuild until one of the three normal exits sets it back to true. If any
         /// step throws, it stays false.
         /// </summary>
@@ -25,43 +25,43 @@ namespace Obdanix.MetaPiping.Pages
 
             // Reset before anything else, so a rebuild that stops early never leaves rows or
             // objects from the previous specification.
-            m_ProccesorInstance = false;
-            m_InterpreterInstance = null;
-            m_MapperInstance = null;
-            publisherInstance = null;
-            _GetterInstance = null;
+            _isUpdating = false;
+            _secondComboBox = null;
+            _thirdComboBox = null;
+            _fourthComboBox = null;
+            _fifthComboBox = null;
             SpecificationTreeView.Clear();
 
             // An empty name means no specification. Everything is cleared, the tree stays empty
             // and no libraries are loaded.
             if (specificationName == "")
             {
-                m_ParamsInstance = null;
-                _IssuerInstance = "";
-                taskInstance = null;
-                m_ManagerInstance = null;
-                m_ProccesorInstance = true;
+                _specificationLibraryModel = null;
+                _currentLibraryName = "";
+                _materialLibraryModel = null;
+                _pipingLibraryModel = null;
+                _isUpdating = true;
                 return;
             }
 
             // Only the specification library is loaded here. The material and pipe libraries are
             // named inside it, so they can only be loaded once it exists.
-            m_ParamsInstance = SpecificationLibraryViewModel.LoadLibrary(_ImporterInstance.GetSpecificationDirectory(), specificationName);
+            _specificationLibraryModel = SpecificationLibraryViewModel.LoadLibrary(_specificationLibraryViewModel.GetSpecificationDirectory(), specificationName);
             // A name that does not load is handled like an empty name, and the requested name is
-            // not kept in _IssuerInstance.
-            if (m_ParamsInstance == null)
+            // not kept in _currentLibraryName.
+            if (_specificationLibraryModel == null)
             {
-                _IssuerInstance = "";
-                taskInstance = null;
-                m_ManagerInstance = null;
-                m_ProccesorInstance = true;
+                _currentLibraryName = "";
+                _materialLibraryModel = null;
+                _pipingLibraryModel = null;
+                _isUpdating = true;
                 return;
             }
 
             // The name is recorded only after the specification library has loaded.
-            _IssuerInstance = specificationName;
-            taskInstance = MaterialLibraryViewModel.LoadLibrary(_CollectionInstance.GetMaterialDirectory(), m_ParamsInstance.MaterialLibrary);
-            m_ManagerInstance = PipingLibraryViewModel.LoadLibrary(m_AttrInstance.GetPipingDirectory(), m_ParamsInstance.PipeLibrary);
+            _currentLibraryName = specificationName;
+            _materialLibraryModel = MaterialLibraryViewModel.LoadLibrary(_materialLibraryViewModel.GetMaterialDirectory(), _specificationLibraryModel.MaterialLibrary);
+            _pipingLibraryModel = PipingLibraryViewModel.LoadLibrary(_pipingLibraryViewModel.GetPipingDirectory(), _specificationLibraryModel.PipeLibrary);
 
             // Column layouts
             SpecificationTreeView.Columns1[0].Width = 150.0;
@@ -89,7 +89,7 @@ namespace Obdanix.MetaPiping.Pages
 
                 // These two become columns 11 and 12. For other specifications they are still
                 // created with zero width, so later column indexes keep the same positions.
-                if (m_ParamsInstance.IsClass1())
+                if (_specificationLibraryModel.IsClass1())
                 {
                     SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 110.0));
                     SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 70.0));
@@ -103,7 +103,7 @@ namespace Obdanix.MetaPiping.Pages
                 // Columns 13 to 15 are always present. They get width only for composite
                 // specifications, for the same reason. Example: with 1 + 10 + 2 + 3 + 5 columns
                 // the set has 21 columns, indexes 0 to 20.
-                double compositeWidth = m_ParamsInstance.IsComposite() ? 70.0 : 0.0;
+                double compositeWidth = _specificationLibraryModel.IsComposite() ? 70.0 : 0.0;
                 for (int n = 0; n < 3; n++)
                     SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), compositeWidth));
 
@@ -132,7 +132,7 @@ namespace Obdanix.MetaPiping.Pages
 
                 // Reducer rows set up columns 0 to 5, which need these two extra columns. Without
                 // them the set has only four columns.
-                if (m_ParamsInstance.IsClass1())
+                if (_specificationLibraryModel.IsClass1())
                 {
                     SpecificationTreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 110.0));
                     SpecificationTreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 110.0));
@@ -252,7 +252,7 @@ namespace Obdanix.MetaPiping.Pages
                 pipesUnitItem.SetControlType(column, ControlType.TextBlock);
             pipesItem.Items.Add(pipesUnitItem);
 
-            foreach (SpecificationPipe pipe in m_ParamsInstance.Pipes)
+            foreach (SpecificationPipe pipe in _specificationLibraryModel.Pipes)
             {
                 ExtendedTreeviewItem pipeItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(1352), 1);
                 // Each row keeps its pipe object, so editors on the row can reach the pipe it
@@ -287,7 +287,7 @@ namespace Obdanix.MetaPiping.Pages
                 bendsHeaderItem.SetControlType(column, ControlType.TextBlock);
             bendsItem.Items.Add(bendsHeaderItem);
 
-            foreach (SpecificationBend bend in m_ParamsInstance.Bends)
+            foreach (SpecificationBend bend in _specificationLibraryModel.Bends)
             {
                 ExtendedTreeviewItem bendItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(1364), 1);
                 bendItem.Tag = bend;
@@ -304,7 +304,7 @@ namespace Obdanix.MetaPiping.Pages
             reducersItem.SetControlType(0, ControlType.TextBlock);
             SpecificationTreeView.Items.Add(reducersItem);
 
-            foreach (SpecificationReducer reducer in m_ParamsInstance.Reducers)
+            foreach (SpecificationReducer reducer in _specificationLibraryModel.Reducers)
             {
                 // The set is switched back on every pass because the inner rows below change it to
                 // Six.
@@ -346,7 +346,7 @@ namespace Obdanix.MetaPiping.Pages
             teesItem.SetControlType(0, ControlType.TextBlock);
             SpecificationTreeView.Items.Add(teesItem);
 
-            foreach (SpecificationTee tee in m_ParamsInstance.Tees)
+            foreach (SpecificationTee tee in _specificationLibraryModel.Tees)
             {
                 SpecificationTreeView.currentColumns = ColumnsIndex.Four;
                 ExtendedTreeviewItem teeItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(28), 1);
@@ -399,7 +399,7 @@ namespace Obdanix.MetaPiping.Pages
                 flangesHeaderItem.SetControlType(column, ControlType.TextBlock);
             flangesItem.Items.Add(flangesHeaderItem);
 
-            foreach (SpecificationFlange flange in m_ParamsInstance.Flanges)
+            foreach (SpecificationFlange flange in _specificationLibraryModel.Flanges)
             {
                 ExtendedTreeviewItem flangeItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(1404), 1);
                 flangeItem.Tag = flange;
@@ -414,7 +414,7 @@ namespace Obdanix.MetaPiping.Pages
             }
 
             // Reached only after every section has been rebuilt.
-            m_ProccesorInstance = true;
+            _isUpdating = true;
         }
     }
 }

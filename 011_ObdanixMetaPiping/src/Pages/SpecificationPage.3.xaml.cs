@@ -63,7 +63,7 @@ namespace Obdanix.MetaPiping.Pages
                                 // is the flag is set and the unit system is not 0. In every other
                                 // case the raw number is printed with ToString, which uses the
                                 // current culture's decimal separator.
-                                if (m_ReponseInstance && m_ParamsInstance.Units != 0)
+                                if (_isImperial && _specificationLibraryModel.Units != 0)
                                 {
                                     // The same arguments 1.0 and 20 are passed at every imperial
                                     // length call in this method, so all length cells share one
@@ -77,7 +77,7 @@ namespace Obdanix.MetaPiping.Pages
                                 }
                                 break;
                             case 2:
-                                if (m_ReponseInstance && m_ParamsInstance.Units != 0)
+                                if (_isImperial && _specificationLibraryModel.Units != 0)
                                 {
                                     m.Text = StrUtils.WriteImperialLength(bend.SR, 1.0, 20);
                                 }
@@ -108,7 +108,7 @@ namespace Obdanix.MetaPiping.Pages
                     else if (s == MethodDispatcher.AddEvent(1340))
                     {
                         // Column 0 of this row is the bold header. Every other column gets the
-                        // highlight brush and the same strategyInstance text.
+                        // highlight brush and the same _selectedItemName text.
                         if (w == 0)
                         {
                             m.Text = MethodDispatcher.AddEvent(1340);
@@ -116,10 +116,10 @@ namespace Obdanix.MetaPiping.Pages
                         }
                         else
                         {
-                            // The cast assumes m_UtilsInstance holds a Brush. If it holds anything
+                            // The cast assumes _highlightBrush holds a Brush. If it holds anything
                             // else, InvalidCastException is thrown.
-                            m.Foreground = (Brush)m_UtilsInstance;
-                            m.Text = strategyInstance;
+                            m.Foreground = (Brush)_highlightBrush;
+                            m.Text = _selectedItemName;
                         }
                     }
                     else if (s == MethodDispatcher.AddEvent(68))
@@ -140,7 +140,7 @@ namespace Obdanix.MetaPiping.Pages
                                 m.Text = flange.DN;
                                 break;
                             case 3:
-                                if (m_ReponseInstance && m_ParamsInstance.Units != 0)
+                                if (_isImperial && _specificationLibraryModel.Units != 0)
                                 {
                                     // In imperial mode the flange length is written only when
                                     // LoginGlobal() returns false. When it returns true the cell
@@ -171,7 +171,7 @@ namespace Obdanix.MetaPiping.Pages
                         // LoginGlobal() returns true.
                         if (LoginGlobal())
                         {
-                            m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.LENGTH);
+                            m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
                         }
                     }
                     else if (s == MethodDispatcher.AddEvent(1320))
@@ -180,7 +180,7 @@ namespace Obdanix.MetaPiping.Pages
                         // displayed header is not s itself.
                         m.Text = MethodDispatcher.AddEvent(1416);
                         m.FontWeight = FontWeights.Bold;
-                        m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.CONDUCTIVITY);
+                        m.ToolTip = _model.Units.GetUnitLabel(UNIT.CONDUCTIVITY);
                     }
                     else if (s == MethodDispatcher.AddEvent(1372))
                     {
@@ -203,7 +203,7 @@ namespace Obdanix.MetaPiping.Pages
                                 // still filled. Hidden keeps the cell's layout space, so the
                                 // columns stay aligned.
                                 m.Visibility = ((teeItem.Type == TeeType.REDUCING) ? Visibility.Visible : Visibility.Hidden);
-                                if (m_ReponseInstance && m_ParamsInstance.Units != 0)
+                                if (_isImperial && _specificationLibraryModel.Units != 0)
                                 {
                                     m.Text = StrUtils.WriteImperialLength(teeItem.CollectorLength, 1.0, 20);
                                 }
@@ -214,7 +214,7 @@ namespace Obdanix.MetaPiping.Pages
                                 break;
                             case 11:
                                 m.Visibility = ((teeItem.Type == TeeType.REDUCING) ? Visibility.Visible : Visibility.Hidden);
-                                if (m_ReponseInstance && m_ParamsInstance.Units != 0)
+                                if (_isImperial && _specificationLibraryModel.Units != 0)
                                 {
                                     m.Text = StrUtils.WriteImperialLength(teeItem.BranchLength, 1.0, 20);
                                 }
@@ -241,7 +241,7 @@ namespace Obdanix.MetaPiping.Pages
                             // The highlight brush is set before the column switch, so even a
                             // column with no case (w above 12) turns highlighted while its text
                             // stays unchanged.
-                            m.Foreground = (Brush)m_UtilsInstance;
+                            m.Foreground = (Brush)_highlightBrush;
                             switch (w)
                             {
                                 case 0:
@@ -255,46 +255,46 @@ namespace Obdanix.MetaPiping.Pages
                                     break;
                                 case 2:
                                     m.Text = MethodDispatcher.AddEvent(1568);
-                                    m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.LENGTH);
+                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
                                     break;
                                 case 3:
                                     m.Text = MethodDispatcher.AddEvent(1572);
-                                    m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.LENGTH);
+                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
                                     break;
                                 case 4:
                                     m.Text = MethodDispatcher.AddEvent(1576);
-                                    m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.LENGTH);
+                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
                                     break;
                                 case 5:
                                     m.Text = MethodDispatcher.AddEvent(1580);
                                     break;
                                 case 6:
                                     m.Text = MethodDispatcher.AddEvent(1584);
-                                    m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.LENGTH);
+                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
                                     break;
                                 case 7:
                                     m.Text = MethodDispatcher.AddEvent(1588);
-                                    m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.LENGTH);
+                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
                                     break;
                                 case 8:
                                     m.Text = MethodDispatcher.AddEvent(1592);
-                                    m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.LENGTH);
+                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
                                     break;
                                 case 9:
                                     m.Text = MethodDispatcher.AddEvent(1596);
-                                    m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.LENGTH);
+                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
                                     break;
                                 case 10:
                                     m.Text = MethodDispatcher.AddEvent(1600);
-                                    m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.SMALL_LENGTH);
+                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.SMALL_LENGTH);
                                     break;
                                 case 11:
                                     m.Text = MethodDispatcher.AddEvent(1604);
-                                    m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.SMALL_LENGTH);
+                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.SMALL_LENGTH);
                                     break;
                                 case 12:
                                     m.Text = MethodDispatcher.AddEvent(1532);
-                                    m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.STRESS);
+                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.STRESS);
                                     break;
                             }
                         }
@@ -328,7 +328,7 @@ namespace Obdanix.MetaPiping.Pages
                     {
                         // This header row highlights all columns and labels columns 0 to 4, with
                         // unit tooltips where a column holds a measured value.
-                        m.Foreground = (Brush)m_UtilsInstance;
+                        m.Foreground = (Brush)_highlightBrush;
                         switch (w)
                         {
                             case 0:
@@ -336,19 +336,19 @@ namespace Obdanix.MetaPiping.Pages
                                 break;
                             case 1:
                                 m.Text = MethodDispatcher.AddEvent(1524);
-                                m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.SMALL_LENGTH);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.SMALL_LENGTH);
                                 break;
                             case 2:
                                 m.Text = MethodDispatcher.AddEvent(1528);
-                                m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.SMALL_LENGTH);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.SMALL_LENGTH);
                                 break;
                             case 3:
                                 m.Text = MethodDispatcher.AddEvent(1532);
-                                m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.STRESS);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.STRESS);
                                 break;
                             case 4:
                                 m.Text = MethodDispatcher.AddEvent(1536);
-                                m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.LENGTH);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
                                 break;
                         }
                     }
@@ -356,7 +356,7 @@ namespace Obdanix.MetaPiping.Pages
                     {
                         // This header row covers columns 0 to 19. Columns 11 and 12 share one
                         // label, and any w above 19 keeps the highlight colour but gets no text.
-                        m.Foreground = (Brush)m_UtilsInstance;
+                        m.Foreground = (Brush)_highlightBrush;
                         switch (w)
                         {
                             case 0:
@@ -373,30 +373,30 @@ namespace Obdanix.MetaPiping.Pages
                                 break;
                             case 4:
                                 m.Text = MethodDispatcher.AddEvent(1436);
-                                m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.LENGTH);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
                                 break;
                             case 5:
                                 m.Text = MethodDispatcher.AddEvent(1440);
                                 break;
                             case 6:
                                 m.Text = MethodDispatcher.AddEvent(1444);
-                                m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.LENGTH);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
                                 break;
                             case 7:
                                 m.Text = MethodDispatcher.AddEvent(1448);
-                                m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.MASS);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.MASS);
                                 break;
                             case 8:
                                 m.Text = MethodDispatcher.AddEvent(1452);
-                                m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.LENGTH);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
                                 break;
                             case 9:
                                 m.Text = MethodDispatcher.AddEvent(1456);
-                                m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.LENGTH);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
                                 break;
                             case 10:
                                 m.Text = MethodDispatcher.AddEvent(1460);
-                                m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.LENGTH);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
                                 break;
                             case 11:
                             case 12:
@@ -404,26 +404,26 @@ namespace Obdanix.MetaPiping.Pages
                                 break;
                             case 13:
                                 m.Text = MethodDispatcher.AddEvent(1468);
-                                m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.LENGTH);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
                                 break;
                             case 14:
                                 m.Text = MethodDispatcher.AddEvent(1472);
-                                m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.LENGTH);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
                                 // The length tooltip is set first and then replaced by the
                                 // small-length unit when LoginGlobal() returns true. Which unit
                                 // ends up in the tooltip depends on that check.
                                 if (LoginGlobal())
                                 {
-                                    m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.SMALL_LENGTH);
+                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.SMALL_LENGTH);
                                 }
                                 break;
                             case 15:
                                 m.Text = MethodDispatcher.AddEvent(1476);
-                                m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.LENGTH);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
                                 break;
                             case 16:
                                 m.Text = MethodDispatcher.AddEvent(1364);
-                                m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.LENGTH);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
                                 break;
                             case 17:
                                 m.Text = MethodDispatcher.AddEvent(1480);
@@ -449,7 +449,7 @@ namespace Obdanix.MetaPiping.Pages
                         m.FontWeight = FontWeights.Bold;
                         // The density-unit tooltip tells the user the unit of this header's
                         // values.
-                        m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.DENSITY);
+                        m.ToolTip = _model.Units.GetUnitLabel(UNIT.DENSITY);
                     }
                     else if (s == MethodDispatcher.AddEvent(1380))
                     {
@@ -462,7 +462,7 @@ namespace Obdanix.MetaPiping.Pages
                                 m.Text = reducerItem.DN;
                                 break;
                             case 1:
-                                if (m_ReponseInstance && m_ParamsInstance.Units != 0)
+                                if (_isImperial && _specificationLibraryModel.Units != 0)
                                 {
                                     m.Text = StrUtils.WriteImperialLength(reducerItem.Length, 1.0, 20);
                                 }
@@ -486,7 +486,7 @@ namespace Obdanix.MetaPiping.Pages
                         // Only the listed columns get a label. Columns 0 to 3 and 5 are
                         // highlighted but keep their old text. Several columns share one label: 8
                         // and 13 to 16 share one, and 17 and 18 share another.
-                        m.Foreground = (Brush)m_UtilsInstance;
+                        m.Foreground = (Brush)_highlightBrush;
                         switch (w)
                         {
                             case 4:
@@ -529,7 +529,7 @@ namespace Obdanix.MetaPiping.Pages
                     {
                         // This header row labels columns 0 to 4. Columns 3 and 4 carry the
                         // small-length and stress unit tooltips.
-                        m.Foreground = (Brush)m_UtilsInstance;
+                        m.Foreground = (Brush)_highlightBrush;
                         switch (w)
                         {
                             case 0:
@@ -543,11 +543,11 @@ namespace Obdanix.MetaPiping.Pages
                                 break;
                             case 3:
                                 m.Text = MethodDispatcher.AddEvent(1544);
-                                m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.SMALL_LENGTH);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.SMALL_LENGTH);
                                 break;
                             case 4:
                                 m.Text = MethodDispatcher.AddEvent(1532);
-                                m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.STRESS);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.STRESS);
                                 break;
                         }
                     }
@@ -563,7 +563,7 @@ namespace Obdanix.MetaPiping.Pages
                     {
                         // Columns 0 to 5 are labelled here. Column 3 is the only cell in this
                         // method with a temperature tooltip.
-                        m.Foreground = (Brush)m_UtilsInstance;
+                        m.Foreground = (Brush)_highlightBrush;
                         switch (w)
                         {
                             case 0:
@@ -571,23 +571,23 @@ namespace Obdanix.MetaPiping.Pages
                                 break;
                             case 1:
                                 m.Text = MethodDispatcher.AddEvent(1544);
-                                m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.SMALL_LENGTH);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.SMALL_LENGTH);
                                 break;
                             case 2:
                                 m.Text = MethodDispatcher.AddEvent(1532);
-                                m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.STRESS);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.STRESS);
                                 break;
                             case 3:
                                 m.Text = MethodDispatcher.AddEvent(1548);
-                                m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.TEMPERATURE);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.TEMPERATURE);
                                 break;
                             case 4:
                                 m.Text = MethodDispatcher.AddEvent(1552);
-                                m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.LENGTH);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
                                 break;
                             case 5:
                                 m.Text = MethodDispatcher.AddEvent(1556);
-                                m.ToolTip = m_CallbackInstance.Units.GetUnitLabel(UNIT.LENGTH);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
                                 break;
                         }
                     }

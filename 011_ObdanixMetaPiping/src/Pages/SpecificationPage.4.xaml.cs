@@ -30,15 +30,15 @@ namespace Obdanix.MetaPiping.Pages
             // unmatched key leaves textBox unchanged.
             if (key == MethodDispatcher.AddEvent(1308))
             {
-                textBox.Text = m_ParamsInstance.Description;
+                textBox.Text = _specificationLibraryModel.Description;
             }
             else if (key == MethodDispatcher.AddEvent(1320))
             {
-                textBox.Text = m_ParamsInstance.MaxDesignTemperature.ToString();
+                textBox.Text = _specificationLibraryModel.MaxDesignTemperature.ToString();
             }
             else if (key == MethodDispatcher.AddEvent(1324))
             {
-                textBox.Text = m_ParamsInstance.MaxDesignPressure.ToString();
+                textBox.Text = _specificationLibraryModel.MaxDesignPressure.ToString();
             }
             else if (key == MethodDispatcher.AddEvent(1352))
             {
@@ -58,12 +58,12 @@ namespace Obdanix.MetaPiping.Pages
         }
 
         /// <summary>
-        /// Lengths are shown in imperial form only when m_ReponseInstance is true and the parameter
+        /// Lengths are shown in imperial form only when _isImperial is true and the parameter
         /// units are not SI. Either condition alone keeps the plain ToString output.
         /// </summary>
         private bool UseImperialLengths()
         {
-            return m_ReponseInstance && m_ParamsInstance.Units != UNITSYSTEM.SI;
+            return _isImperial && _specificationLibraryModel.Units != UNITSYSTEM.SI;
         }
 
         /// <summary>
@@ -78,7 +78,7 @@ namespace Obdanix.MetaPiping.Pages
                     {
                         // Unlike column 6, this case does not check for a null material, so an
                         // unknown material description makes GetFamily throw here.
-                        MaterialModel material = taskInstance.GetMaterialByDescription(pipe.Material);
+                        MaterialModel material = _materialLibraryModel.GetMaterialByDescription(pipe.Material);
                         MaterialFamily family = material.GetFamily();
                         // The mismatch field stays editable if the connection and material family
                         // allow either a mismatch or a fillet.
@@ -90,7 +90,7 @@ namespace Obdanix.MetaPiping.Pages
                     {
                         // If no material matches the description, the case exits before changing
                         // textBox's IsEnabled or Text, and before changing the pipe.
-                        MaterialModel material = taskInstance.GetMaterialByDescription(pipe.Material);
+                        MaterialModel material = _materialLibraryModel.GetMaterialByDescription(pipe.Material);
                         if (material == null)
                         {
                             break;

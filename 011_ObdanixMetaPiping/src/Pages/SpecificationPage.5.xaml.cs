@@ -28,7 +28,7 @@ namespace Obdanix.MetaPiping.Pages
                 var task = (Core.SpecificationFlange)item.Tag;
                 if (column == 1)
                 {
-                    var list = m_ManagerInstance.GetFlangeNominalPressionBySize(task.DN);
+                    var list = _pipingLibraryModel.GetFlangeNominalPressionBySize(task.DN);
                     foreach (var i_local_string_item in list)
                     {
                         comboBox.Items.Add(i_local_string_item);
@@ -40,7 +40,7 @@ namespace Obdanix.MetaPiping.Pages
                 }
                 else if (column == 2)
                 {
-                    var flangeTypes = m_ManagerInstance.GetFlangeTypeBySizeAndNominalPression(task.DN, task.PN);
+                    var flangeTypes = _pipingLibraryModel.GetFlangeTypeBySizeAndNominalPression(task.DN, task.PN);
                     foreach (var flangeType in flangeTypes)
                     {
                         comboBox.Items.Add(Obdanix.MetaPiping.Specification.CommonMethods.ConvertFlangeTypeToString(flangeType));
@@ -54,22 +54,22 @@ namespace Obdanix.MetaPiping.Pages
             else if (key == Lists.MethodDispatcher.AddEvent(68))
             {
                 // Kept so the pipe row branch can lock the units box once pipes exist.
-                comparatorInstance = comboBox;
-                Obdanix.MetaPiping.Specification.CommonMethods.OnInitComboBox((int)m_ParamsInstance.Units, comboBox, key, column);
+                _firstComboBox = comboBox;
+                Obdanix.MetaPiping.Specification.CommonMethods.OnInitComboBox((int)_specificationLibraryModel.Units, comboBox, key, column);
             }
             else if (key == Lists.MethodDispatcher.AddEvent(1312))
             {
-                m_InterpreterInstance = comboBox;
-                Obdanix.MetaPiping.Specification.CommonMethods.OnInitComboBox(m_ParamsInstance.Code, comboBox, key, column);
+                _secondComboBox = comboBox;
+                Obdanix.MetaPiping.Specification.CommonMethods.OnInitComboBox(_specificationLibraryModel.Code, comboBox, key, column);
             }
             else if (key == Lists.MethodDispatcher.AddEvent(1336))
             {
                 // Kept so the pipe row branch can lock the pipe library box once pipes exist.
-                _GetterInstance = comboBox;
-                var libraries = Obdanix.MetaPiping.Specification.PipingLibraryViewModel.FindLibrariesByUnits(m_AttrInstance.GetPipingDirectory(), m_ParamsInstance.Units);
+                _fifthComboBox = comboBox;
+                var libraries = Obdanix.MetaPiping.Specification.PipingLibraryViewModel.FindLibrariesByUnits(_pipingLibraryViewModel.GetPipingDirectory(), _specificationLibraryModel.Units);
                 // With no library for the current units, the box becomes a read-only editable box.
                 // It shows a message and holds only the placeholder item. The return leaves
-                // m_ManagerInstance as it was.
+                // _pipingLibraryModel as it was.
                 if (libraries.Count <= 0)
                 {
                     comboBox.Focusable = false;
@@ -90,33 +90,33 @@ namespace Obdanix.MetaPiping.Pages
                     comboBox.Items.Add(library);
                 }
 
-                var index = comboBox.Items.IndexOf(m_ParamsInstance.PipeLibrary);
+                var index = comboBox.Items.IndexOf(_specificationLibraryModel.PipeLibrary);
                 // The saved library is not among those found for these units. Select the
                 // placeholder and drop the manager, which the flange and pipe PN lists read from.
                 if (index == -1)
                 {
                     comboBox.SelectedIndex = 0;
-                    m_ManagerInstance = null;
+                    _pipingLibraryModel = null;
                 }
                 else
                 {
                     comboBox.SelectedIndex = index;
-                    m_ManagerInstance = Obdanix.MetaPiping.Specification.PipingLibraryViewModel.LoadLibrary(m_AttrInstance.GetPipingDirectory(), m_ParamsInstance.PipeLibrary);
+                    _pipingLibraryModel = Obdanix.MetaPiping.Specification.PipingLibraryViewModel.LoadLibrary(_pipingLibraryViewModel.GetPipingDirectory(), _specificationLibraryModel.PipeLibrary);
                 }
             }
             else if (key == Lists.MethodDispatcher.AddEvent(1316))
             {
-                m_MapperInstance = comboBox;
+                _thirdComboBox = comboBox;
                 // The edition list depends on the chosen code, so the code's index takes the place
                 // of the column.
-                var codeIndex = Obdanix.MetaPiping.Specification.CommonMethods.CharCodeToComboboxIndex(m_ParamsInstance.Code);
-                Obdanix.MetaPiping.Specification.CommonMethods.OnInitComboBox(m_ParamsInstance.Edition, comboBox, key, codeIndex);
+                var codeIndex = Obdanix.MetaPiping.Specification.CommonMethods.CharCodeToComboboxIndex(_specificationLibraryModel.Code);
+                Obdanix.MetaPiping.Specification.CommonMethods.OnInitComboBox(_specificationLibraryModel.Edition, comboBox, key, codeIndex);
             }
             else if (key == Lists.MethodDispatcher.AddEvent(1332))
             {
                 // Kept so the pipe row branch can lock the material library box once pipes exist.
-                publisherInstance = comboBox;
-                var libraries = Obdanix.MetaPiping.Specification.MaterialLibraryViewModel.FindLibrariesByUnits(_CollectionInstance.GetMaterialDirectory(), m_ParamsInstance.Units, Core.MaterialLibraryType.Standard);
+                _fourthComboBox = comboBox;
+                var libraries = Obdanix.MetaPiping.Specification.MaterialLibraryViewModel.FindLibrariesByUnits(_materialLibraryViewModel.GetMaterialDirectory(), _specificationLibraryModel.Units, Core.MaterialLibraryType.Standard);
                 if (libraries.Count <= 0)
                 {
                     comboBox.Focusable = false;
@@ -136,18 +136,18 @@ namespace Obdanix.MetaPiping.Pages
                     comboBox.Items.Add(library);
                 }
 
-                var index = comboBox.Items.IndexOf(m_ParamsInstance.MaterialLibrary);
+                var index = comboBox.Items.IndexOf(_specificationLibraryModel.MaterialLibrary);
                 // The saved material library is not found. Select the placeholder and clear
-                // taskInstance, which the pipe material, connection and weld lists read from.
+                // _materialLibraryModel, which the pipe material, connection and weld lists read from.
                 if (index == -1)
                 {
                     comboBox.SelectedIndex = 0;
-                    taskInstance = null;
+                    _materialLibraryModel = null;
                 }
                 else
                 {
                     comboBox.SelectedIndex = index;
-                    taskInstance = Obdanix.MetaPiping.Specification.MaterialLibraryViewModel.LoadLibrary(_CollectionInstance.GetMaterialDirectory(), m_ParamsInstance.MaterialLibrary);
+                    _materialLibraryModel = Obdanix.MetaPiping.Specification.MaterialLibraryViewModel.LoadLibrary(_materialLibraryViewModel.GetMaterialDirectory(), _specificationLibraryModel.MaterialLibrary);
                 }
             }
             else if (key == Lists.MethodDispatcher.AddEvent(1352))
@@ -156,16 +156,16 @@ namespace Obdanix.MetaPiping.Pages
                 // specification has no pipes. This needs the combo box fields set by the units,
                 // material library and pipe library branches, so those boxes must be filled before
                 // any pipe row.
-                comparatorInstance.IsEnabled = m_ParamsInstance.Pipes.Count == 0;
-                publisherInstance.IsEnabled = m_ParamsInstance.Pipes.Count == 0;
-                _GetterInstance.IsEnabled = m_ParamsInstance.Pipes.Count == 0;
+                _firstComboBox.IsEnabled = _specificationLibraryModel.Pipes.Count == 0;
+                _fourthComboBox.IsEnabled = _specificationLibraryModel.Pipes.Count == 0;
+                _fifthComboBox.IsEnabled = _specificationLibraryModel.Pipes.Count == 0;
 
                 var pipe = (Core.SpecificationPipe)item.Tag;
                 switch (column)
                 {
                     case 5:
                         {
-                            var material = taskInstance.GetMaterialByDescription(pipe.Material);
+                            var material = _materialLibraryModel.GetMaterialByDescription(pipe.Material);
                             if (material == null)
                                 break;
                             // Plastic and composite pipes are forced to a straight long weld and
@@ -178,9 +178,9 @@ namespace Obdanix.MetaPiping.Pages
                             }
                             // The item order must match the LongWeldType values, because
                             // SelectedIndex is set from the enum cast.
-                            comboBox.Items.Add(serializerInstance.GetTranslated(Lists.MethodDispatcher.AddEvent(1624)));
-                            comboBox.Items.Add(serializerInstance.GetTranslated(Lists.MethodDispatcher.AddEvent(1628)));
-                            comboBox.Items.Add(serializerInstance.GetTranslated(Lists.MethodDispatcher.AddEvent(1632)));
+                            comboBox.Items.Add(_application.GetTranslated(Lists.MethodDispatcher.AddEvent(1624)));
+                            comboBox.Items.Add(_application.GetTranslated(Lists.MethodDispatcher.AddEvent(1628)));
+                            comboBox.Items.Add(_application.GetTranslated(Lists.MethodDispatcher.AddEvent(1632)));
                             // This also runs for plastic and composite pipes, so the locked box
                             // shows the forced straight type.
                             comboBox.SelectedIndex = (int)pipe.LongWeldType;
@@ -188,7 +188,7 @@ namespace Obdanix.MetaPiping.Pages
                         }
                     case 1:
                         {
-                            var list = m_ManagerInstance.GetAllPNOfGroup(pipe.DN);
+                            var list = _pipingLibraryModel.GetAllPNOfGroup(pipe.DN);
                             foreach (var i_local_string_item in list)
                             {
                                 comboBox.Items.Add(i_local_string_item);
@@ -200,7 +200,7 @@ namespace Obdanix.MetaPiping.Pages
                         }
                     case 2:
                         {
-                            var list3 = taskInstance.GetAllMaterialDescriptions();
+                            var list3 = _materialLibraryModel.GetAllMaterialDescriptions();
                             foreach (var i_local_string_item in list3)
                             {
                                 comboBox.Items.Add(i_local_string_item);
@@ -210,10 +210,10 @@ namespace Obdanix.MetaPiping.Pages
                         }
                     case 3:
                         {
-                            var material = taskInstance.GetMaterialByDescription(pipe.Material);
+                            var material = _materialLibraryModel.GetMaterialByDescription(pipe.Material);
                             if (material == null)
                                 break;
-                            var matFamilies = Core.ConnectionHelper.GetConnectionTypeTexts(serializerInstance, material.GetFamily(), false);
+                            var matFamilies = Core.ConnectionHelper.GetConnectionTypeTexts(_application, material.GetFamily(), false);
                             foreach (var s_local_type in matFamilies)
                             {
                                 comboBox.Items.Add(s_local_type);
@@ -221,17 +221,17 @@ namespace Obdanix.MetaPiping.Pages
                             // If the stored connection is not offered for this material family,
                             // welded is selected instead. If welded is not offered either, nothing
                             // is selected.
-                            comboBox.SelectedItem = Core.ConnectionHelper.GetConnectionTypeString(serializerInstance, pipe.Connection);
+                            comboBox.SelectedItem = Core.ConnectionHelper.GetConnectionTypeString(_application, pipe.Connection);
                             if (comboBox.SelectedItem == null)
-                                comboBox.SelectedItem = Core.ConnectionHelper.GetConnectionTypeString(serializerInstance, Core.JointType.Welded);
+                                comboBox.SelectedItem = Core.ConnectionHelper.GetConnectionTypeString(_application, Core.JointType.Welded);
                             break;
                         }
                     case 11:
                         // The item order must match the OutOfRoundnessShape values, because
                         // SelectedIndex is the enum cast.
-                        comboBox.Items.Add(serializerInstance.GetTranslated(Lists.MethodDispatcher.AddEvent(1636)));
-                        comboBox.Items.Add(serializerInstance.GetTranslated(Lists.MethodDispatcher.AddEvent(1640)));
-                        comboBox.Items.Add(serializerInstance.GetTranslated(Lists.MethodDispatcher.AddEvent(1644)));
+                        comboBox.Items.Add(_application.GetTranslated(Lists.MethodDispatcher.AddEvent(1636)));
+                        comboBox.Items.Add(_application.GetTranslated(Lists.MethodDispatcher.AddEvent(1640)));
+                        comboBox.Items.Add(_application.GetTranslated(Lists.MethodDispatcher.AddEvent(1644)));
                         comboBox.SelectedIndex = (int)pipe.OutOfRoundnessShape;
                         break;
                     default:
@@ -256,8 +256,8 @@ namespace Obdanix.MetaPiping.Pages
                         || tee.Type == Core.TeeType.Weldolet
                         ? Visibility.Visible
                         : Visibility.Hidden;
-                    comboBox.Items.Add(serializerInstance.GetTranslated(Lists.MethodDispatcher.AddEvent(1652)));
-                    comboBox.Items.Add(serializerInstance.GetTranslated(Lists.MethodDispatcher.AddEvent(1656)));
+                    comboBox.Items.Add(_application.GetTranslated(Lists.MethodDispatcher.AddEvent(1652)));
+                    comboBox.Items.Add(_application.GetTranslated(Lists.MethodDispatcher.AddEvent(1656)));
                     // ThicknessType is used directly as the index, so 0 and 1 map to the two items
                     // above.
                     comboBox.SelectedIndex = tee.ThicknessType;

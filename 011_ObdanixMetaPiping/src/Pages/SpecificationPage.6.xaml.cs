@@ -23,7 +23,7 @@ namespace Obdanix.MetaPiping.Pages
         {
             // Events raised while the page is still being populated are ignored, so the initial
             // filling of combo boxes never triggers a save.
-            if (!m_ProccesorInstance || s == null)
+            if (!_isUpdating || s == null)
                 return;
 
             if (s == MethodDispatcher.AddEvent(1392))
@@ -41,13 +41,13 @@ namespace Obdanix.MetaPiping.Pages
                     // defaults instead of stale welding lengths.
                     teeItem.InitProperties();
                     SetupCode(tee, teeItem);
-                    _ImporterInstance.SaveLibrary(_IssuerInstance, m_ParamsInstance);
-                    PrintCode(_IssuerInstance);
+                    _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
+                    PrintCode(_currentLibraryName);
                 }
                 else if (w == 5)
                 {
                     teeItem.ThicknessType = m.SelectedIndex;
-                    _ImporterInstance.SaveLibrary(_IssuerInstance, m_ParamsInstance);
+                    _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
                 }
             }
             else if (s == MethodDispatcher.AddEvent(1352))
@@ -61,7 +61,7 @@ namespace Obdanix.MetaPiping.Pages
                         pipe.PN = (string)m.SelectedItem;
                         // Requires a loaded pipe library; with no library selected the manager is
                         // null.
-                        Core.PipeModel pipeModelByNameAndSchedule = m_ManagerInstance.GetPipeModelByNameAndSchedule(pipe.DN, pipe.PN);
+                        Core.PipeModel pipeModelByNameAndSchedule = _pipingLibraryModel.GetPipeModelByNameAndSchedule(pipe.DN, pipe.PN);
                         pipe.BendThickness = pipeModelByNameAndSchedule.Thickness;
                         pipe.Diameter = pipeModelByNameAndSchedule.OutsideDiameter;
                         pipe.Thickness = pipeModelByNameAndSchedule.Thickness;
@@ -69,29 +69,29 @@ namespace Obdanix.MetaPiping.Pages
                         // Recalculation runs before saving so the stored specification holds the
                         // derived values.
                         ChangeCode();
-                        _ImporterInstance.SaveLibrary(_IssuerInstance, m_ParamsInstance);
-                        PrintCode(_IssuerInstance);
+                        _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
+                        PrintCode(_currentLibraryName);
                         break;
                     case 2:
                         pipe.Material = (string)m.SelectedItem;
                         ChangeCode();
-                        _ImporterInstance.SaveLibrary(_IssuerInstance, m_ParamsInstance);
-                        PrintCode(_IssuerInstance);
+                        _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
+                        PrintCode(_currentLibraryName);
                         break;
                     case 3:
-                        pipe.Connection = ConnectionHelper.GetConnectionTypeFromString(serializerInstance, (string)m.SelectedItem);
-                        _ImporterInstance.SaveLibrary(_IssuerInstance, m_ParamsInstance);
-                        PrintCode(_IssuerInstance);
+                        pipe.Connection = ConnectionHelper.GetConnectionTypeFromString(_application, (string)m.SelectedItem);
+                        _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
+                        PrintCode(_currentLibraryName);
                         break;
                     case 5:
                         pipe.LongWeldType = (LongWeldType)m.SelectedIndex;
-                        _ImporterInstance.SaveLibrary(_IssuerInstance, m_ParamsInstance);
-                        PrintCode(_IssuerInstance);
+                        _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
+                        PrintCode(_currentLibraryName);
                         break;
                     // Ovalization shape only saves; the display is not refreshed for this column.
                     case 11:
                         pipe.OutOfRoundnessShape = (OvalizationOption)m.SelectedIndex;
-                        _ImporterInstance.SaveLibrary(_IssuerInstance, m_ParamsInstance);
+                        _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
                         break;
                 }
             }
@@ -102,15 +102,15 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     flange.PN = (string)m.SelectedItem;
                     ChangeCode();
-                    _ImporterInstance.SaveLibrary(_IssuerInstance, m_ParamsInstance);
-                    PrintCode(_IssuerInstance);
+                    _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
+                    PrintCode(_currentLibraryName);
                 }
                 else if (w == 2)
                 {
                     flange.Type = CommonMethods.ConvertStringToFlangeType((string)m.SelectedItem);
                     ChangeCode();
-                    _ImporterInstance.SaveLibrary(_IssuerInstance, m_ParamsInstance);
-                    PrintCode(_IssuerInstance);
+                    _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
+                    PrintCode(_currentLibraryName);
                 }
             }
             else if (s == MethodDispatcher.AddEvent(1332))
@@ -119,46 +119,46 @@ namespace Obdanix.MetaPiping.Pages
                 // loaded material library.
                 if (m.SelectedIndex > 0)
                 {
-                    m_ParamsInstance.MaterialLibrary = (string)m.SelectedItem;
-                    taskInstance = MaterialLibraryViewModel.LoadLibrary(_CollectionInstance.GetMaterialDirectory(), m_ParamsInstance.MaterialLibrary);
+                    _specificationLibraryModel.MaterialLibrary = (string)m.SelectedItem;
+                    _materialLibraryModel = MaterialLibraryViewModel.LoadLibrary(_materialLibraryViewModel.GetMaterialDirectory(), _specificationLibraryModel.MaterialLibrary);
                 }
                 else
                 {
-                    m_ParamsInstance.MaterialLibrary = "";
-                    taskInstance = null;
+                    _specificationLibraryModel.MaterialLibrary = "";
+                    _materialLibraryModel = null;
                 }
-                _ImporterInstance.SaveLibrary(_IssuerInstance, m_ParamsInstance);
+                _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
             }
             else if (s == MethodDispatcher.AddEvent(1336))
             {
                 if (m.SelectedIndex > 0)
                 {
-                    m_ParamsInstance.PipeLibrary = (string)m.SelectedItem;
+                    _specificationLibraryModel.PipeLibrary = (string)m.SelectedItem;
                     // Replacing the pipe library replaces the manager used for every later
                     // dimension lookup.
-                    m_ManagerInstance = PipingLibraryViewModel.LoadLibrary(m_AttrInstance.GetPipingDirectory(), m_ParamsInstance.PipeLibrary);
+                    _pipingLibraryModel = PipingLibraryViewModel.LoadLibrary(_pipingLibraryViewModel.GetPipingDirectory(), _specificationLibraryModel.PipeLibrary);
                 }
                 else
                 {
-                    m_ParamsInstance.PipeLibrary = "";
-                    m_ManagerInstance = null;
+                    _specificationLibraryModel.PipeLibrary = "";
+                    _pipingLibraryModel = null;
                 }
-                _ImporterInstance.SaveLibrary(_IssuerInstance, m_ParamsInstance);
+                _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
             }
             else if (s == MethodDispatcher.AddEvent(1312))
             {
-                m_ParamsInstance.Code = (char)((ComboBoxItem)m.SelectedItem).Tag;
+                _specificationLibraryModel.Code = (char)((ComboBoxItem)m.SelectedItem).Tag;
                 // Editions belong to a code, so switching code resets the edition to 0 rather than
                 // keeping one that may not exist for the new code.
-                m_ParamsInstance.Edition = 0;
-                _ImporterInstance.SaveLibrary(_IssuerInstance, m_ParamsInstance);
-                PrintCode(_IssuerInstance);
+                _specificationLibraryModel.Edition = 0;
+                _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
+                PrintCode(_currentLibraryName);
             }
             else if (s == MethodDispatcher.AddEvent(1316))
             {
-                m_ParamsInstance.Edition = (int)((ComboBoxItem)m.SelectedItem).Tag;
-                _ImporterInstance.SaveLibrary(_IssuerInstance, m_ParamsInstance);
-                PrintCode(_IssuerInstance);
+                _specificationLibraryModel.Edition = (int)((ComboBoxItem)m.SelectedItem).Tag;
+                _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
+                PrintCode(_currentLibraryName);
             }
             else if (s == MethodDispatcher.AddEvent(68))
             {
@@ -166,23 +166,23 @@ namespace Obdanix.MetaPiping.Pages
                 UNITSYSTEM unitSystem = ((m.SelectedIndex == 0) ? UNITSYSTEM.IMPERIAL : UNITSYSTEM.METRIC);
                 // Reselecting the current system does nothing, which also stops the revert below
                 // from asking again.
-                if (unitSystem == m_ParamsInstance.Units)
+                if (unitSystem == _specificationLibraryModel.Units)
                     return;
 
                 if (MessageBox.Show(MethodDispatcher.AddEvent(260), MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.Yes)
                 {
-                    m_ParamsInstance.Units = unitSystem;
-                    _ImporterInstance.SaveLibrary(_IssuerInstance, m_ParamsInstance);
+                    _specificationLibraryModel.Units = unitSystem;
+                    _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
                     // Units are rebuilt after the save so the display converts with the new
                     // system.
-                    m_CallbackInstance.Units = new Units(m_ParamsInstance.Units);
-                    PrintCode(_IssuerInstance);
+                    _model.Units = new Units(_specificationLibraryModel.Units);
+                    PrintCode(_currentLibraryName);
                 }
                 else
                 {
                     // On refusal the combo is set back to the stored system; this raises another
                     // change that returns at the equality check above.
-                    m.SelectedIndex = m_ParamsInstance.Units == UNITSYSTEM.METRIC ? 1 : 0;
+                    m.SelectedIndex = _specificationLibraryModel.Units == UNITSYSTEM.METRIC ? 1 : 0;
                 }
             }
         }
@@ -196,17 +196,17 @@ namespace Obdanix.MetaPiping.Pages
             {
                 // Both libraries must exist, since the new pipe needs a material and dimensions
                 // from the pipe library.
-                if (!m_AttrInstance.LibraryExists(m_ParamsInstance.PipeLibrary) || !_CollectionInstance.LibraryExists(m_ParamsInstance.MaterialLibrary))
+                if (!_pipingLibraryViewModel.LibraryExists(_specificationLibraryModel.PipeLibrary) || !_materialLibraryViewModel.LibraryExists(_specificationLibraryModel.MaterialLibrary))
                 {
                     MessageBox.Show(MethodDispatcher.AddEvent(1664));
                     return;
                 }
 
-                string materialOfLastPipe = m_ParamsInstance.GetMaterialOfLastPipe();
+                string materialOfLastPipe = _specificationLibraryModel.GetMaterialOfLastPipe();
                 // An empty specification takes the first material of the material library; if that
                 // is empty too, no pipe is added.
                 if (materialOfLastPipe == "")
-                    materialOfLastPipe = taskInstance.GetDescriptionOfFirstMaterial();
+                    materialOfLastPipe = _materialLibraryModel.GetDescriptionOfFirstMaterial();
                 if (materialOfLastPipe == "")
                 {
                     MessageBox.Show(MethodDispatcher.AddEvent(1660));
@@ -214,7 +214,7 @@ namespace Obdanix.MetaPiping.Pages
                 }
 
                 List<string> diameters = new List<string>();
-                foreach (Core.PipeGroupModel pipeGroup in m_ManagerInstance.PipeGroups)
+                foreach (Core.PipeGroupModel pipeGroup in _pipingLibraryModel.PipeGroups)
                 {
                     // Only diameter groups that contain at least one pipe are offered, because
                     // line 201 reads Pipes[0].
@@ -230,8 +230,8 @@ namespace Obdanix.MetaPiping.Pages
                     return;
 
                 string selectedDN = diameters[index];
-                SpecificationPipe pipe = m_ParamsInstance.AddPipe(selectedDN);
-                pipe.PN = m_ManagerInstance.GetFirstPipeModelPNofGroup(selectedDN);
+                SpecificationPipe pipe = _specificationLibraryModel.AddPipe(selectedDN);
+                pipe.PN = _pipingLibraryModel.GetFirstPipeModelPNofGroup(selectedDN);
                 pipe.Material = materialOfLastPipe;
                 pipe.Connection = default(JointType);
                 pipe.Mismatch = 0d;
@@ -240,18 +240,18 @@ namespace Obdanix.MetaPiping.Pages
                 // Mass comes from the group's first pipe, while thickness and diameter come from
                 // the model matching the chosen PN; these agree only if the first PN belongs to
                 // that first pipe.
-                pipe.TotalMass = m_ManagerInstance.PipeGroups.First(g => g.DN == selectedDN).Pipes[0].LinearMass;
-                Core.PipeModel pipeModelByNameAndSchedule = m_ManagerInstance.GetPipeModelByNameAndSchedule(pipe.DN, pipe.PN);
+                pipe.TotalMass = _pipingLibraryModel.PipeGroups.First(g => g.DN == selectedDN).Pipes[0].LinearMass;
+                Core.PipeModel pipeModelByNameAndSchedule = _pipingLibraryModel.GetPipeModelByNameAndSchedule(pipe.DN, pipe.PN);
                 pipe.BendThickness = pipeModelByNameAndSchedule.Thickness;
                 pipe.Diameter = pipeModelByNameAndSchedule.OutsideDiameter;
                 pipe.Thickness = pipeModelByNameAndSchedule.Thickness;
                 ChangeCode();
-                _ImporterInstance.SaveLibrary(_IssuerInstance, m_ParamsInstance);
-                PrintCode(_IssuerInstance);
+                _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
+                PrintCode(_currentLibraryName);
                 // Once a pipe exists the library choices are locked, so pipes never refer to a
                 // different library.
-                publisherInstance.IsEnabled = false;
-                _GetterInstance.IsEnabled = false;
+                _fourthComboBox.IsEnabled = false;
+                _fifthComboBox.IsEnabled = false;
             }
             else if (s == MethodDispatcher.AddEvent(1352))
             {
@@ -259,13 +259,13 @@ namespace Obdanix.MetaPiping.Pages
                     return;
 
                 SpecificationPipe pipe = (SpecificationPipe)((FrameworkElement)i).Tag;
-                m_ParamsInstance.DeletePipe(pipe);
+                _specificationLibraryModel.DeletePipe(pipe);
                 ChangeCode();
-                _ImporterInstance.SaveLibrary(_IssuerInstance, m_ParamsInstance);
-                PrintCode(_IssuerInstance);
+                _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
+                PrintCode(_currentLibraryName);
                 // Library choices unlock again only when the last pipe is removed.
-                publisherInstance.IsEnabled = m_ParamsInstance.Pipes.Count == 0;
-                _GetterInstance.IsEnabled = m_ParamsInstance.Pipes.Count == 0;
+                _fourthComboBox.IsEnabled = _specificationLibraryModel.Pipes.Count == 0;
+                _fifthComboBox.IsEnabled = _specificationLibraryModel.Pipes.Count == 0;
             }
         }
 
@@ -273,7 +273,7 @@ namespace Obdanix.MetaPiping.Pages
         {
             // Lengths and mass are copied only for welding tees that the pipe library defines for
             // this pair of diameters; otherwise the item keeps its current values.
-            if (m.Type == TeeType.WELDING && m_ManagerInstance.WeldingTeeExists(i.DN, m.DN, out var cl, out var bL, out var mass))
+            if (m.Type == TeeType.WELDING && _pipingLibraryModel.WeldingTeeExists(i.DN, m.DN, out var cl, out var bL, out var mass))
             {
                 m.CollectorLength = cl;
                 m.BranchLength = bL;

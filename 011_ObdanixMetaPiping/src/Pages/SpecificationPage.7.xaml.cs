@@ -16,14 +16,14 @@ namespace Obdanix.MetaPiping.Pages
         /// <summary>
         /// Brings bends, reducers, tees and flanges back in line with the current pipe sizes. Stale
         /// entries are removed first, then kept entries are refreshed and missing ones added from
-        /// the catalogue held by m_ManagerInstance.
+        /// the catalogue held by _pipingLibraryModel.
         /// </summary>
         private void ChangeCode()
         {
             // Nothing is changed unless this call returns true.
             if (!(Obdanix.Lists.MethodDispatcher.DeleteEvent(228))) return;
 
-            List<string> ascendantSizes = m_ParamsInstance.GetAscendantPipeSizes(m_ManagerInstance, 99999999.0);
+            List<string> ascendantSizes = _specificationLibraryModel.GetAscendantPipeSizes(_pipingLibraryModel, 99999999.0);
             List<string> selectedSizes = new List<string>();
             // Reversing the list means selectedSizes holds the sizes in the opposite order to
             // ascendantSizes. The tee step below relies on this order.
@@ -34,21 +34,21 @@ namespace Obdanix.MetaPiping.Pages
 
             // Walking backwards keeps the remaining indices valid while entries are deleted during
             // the loop.
-            for (int y = m_ParamsInstance.Bends.Count - 1; y >= 0; y--)
+            for (int y = _specificationLibraryModel.Bends.Count - 1; y >= 0; y--)
             {
-                SpecificationBend specBend = m_ParamsInstance.Bends[y];
-                if (!(selectedSizes.Contains(specBend.DN))) m_ParamsInstance.DeleteBend(specBend);
+                SpecificationBend specBend = _specificationLibraryModel.Bends[y];
+                if (!(selectedSizes.Contains(specBend.DN))) _specificationLibraryModel.DeleteBend(specBend);
             }
 
             // Bends are looked up by pipe DN, so each pipe size gets at most one bend.
-            foreach (SpecificationPipe specPipe in m_ParamsInstance.Pipes)
+            foreach (SpecificationPipe specPipe in _specificationLibraryModel.Pipes)
             {
-                SpecificationBend specBend = m_ParamsInstance.GetBendByName(specPipe.DN);
+                SpecificationBend specBend = _specificationLibraryModel.GetBendByName(specPipe.DN);
 
                 if (specBend == null)
                 {
-                    PipeModel model = m_ManagerInstance.GetPipeModelByNameAndSchedule(specPipe.DN, specPipe.PN);
-                    PipeBend bend = m_ManagerInstance.GetPipeBendByName(specPipe.DN);
+                    PipeModel model = _pipingLibraryModel.GetPipeModelByNameAndSchedule(specPipe.DN, specPipe.PN);
+                    PipeBend bend = _pipingLibraryModel.GetPipeBendByName(specPipe.DN);
 
                     // A bend is only added when the catalogue has both a pipe model for this DN
                     // and schedule and a bend for this DN. Otherwise the size is left without a
@@ -57,14 +57,14 @@ namespace Obdanix.MetaPiping.Pages
                     {
                         specBend = new SpecificationBend();
                         specBend.Clone(bend, model, specPipe.Material);
-                        m_ParamsInstance.Bends.Add(specBend);
+                        _specificationLibraryModel.Bends.Add(specBend);
                     }
                 }
                 else
                 {
                     // An existing bend takes the current model's diameter and thickness and the
                     // pipe's material. If no model matches, the bend is left as it was.
-                    PipeModel model = m_ManagerInstance.GetPipeModelByNameAndSchedule(specPipe.DN, specPipe.PN);
+                    PipeModel model = _pipingLibraryModel.GetPipeModelByNameAndSchedule(specPipe.DN, specPipe.PN);
                     if (model != null)
                     {
                         specBend.Diameter = model.OutsideDiameter;
@@ -75,14 +75,14 @@ namespace Obdanix.MetaPiping.Pages
             }
 
             // Reducers need at least two pipe sizes. With fewer, every reducer is dropped.
-            if(m_ParamsInstance.Pipes.Count >= 2)
+            if(_specificationLibraryModel.Pipes.Count >= 2)
             {
-                for (int i = m_ParamsInstance.Reducers.Count - 1; i >= 0; i--)
+                for (int i = _specificationLibraryModel.Reducers.Count - 1; i >= 0; i--)
                 {
-                    SpecificationReducer reducer = m_ParamsInstance.Reducers[i];
+                    SpecificationReducer reducer = _specificationLibraryModel.Reducers[i];
                     if (!selectedSizes.Contains(reducer.DN))
                     {
-                        m_ParamsInstance.DeleteReducer(reducer);
+                        _specificationLibraryModel.DeleteReducer(reducer);
                     }
                     else
                     {
@@ -101,17 +101,17 @@ namespace Obdanix.MetaPiping.Pages
                     // A reducer left with no items is removed.
                     if (reducer.Items.Count == 0)
                     {
-                        m_ParamsInstance.DeleteReducer(reducer);
+                        _specificationLibraryModel.DeleteReducer(reducer);
                     }
                 }
 
-                foreach (SpecificationPipe main in m_ParamsInstance.Pipes)
+                foreach (SpecificationPipe main in _specificationLibraryModel.Pipes)
                 {
-                    PipeModel mainModel = m_ManagerInstance.GetPipeModelByNameAndSchedule(main.DN, main.PN);
-                    PipeReducer mainReducer = m_ManagerInstance.GetReducerByName(main.DN);
+                    PipeModel mainModel = _pipingLibraryModel.GetPipeModelByNameAndSchedule(main.DN, main.PN);
+                    PipeReducer mainReducer = _pipingLibraryModel.GetReducerByName(main.DN);
                     if (mainReducer != null)
                     {
-                        SpecificationReducer specReducer = m_ParamsInstance.GetReducerByName(main.DN);
+                        SpecificationReducer specReducer = _specificationLibraryModel.GetReducerByName(main.DN);
                         // The reducer itself is created only when the first selected item size
                         // turns up. This means a catalogue reducer with no selected item sizes
                         // adds nothing.
@@ -121,8 +121,8 @@ namespace Obdanix.MetaPiping.Pages
                             {
                                 if (!(selectedSizes.Contains(redItem.DN))) continue;
 
-                                SpecificationPipe subMain = m_ParamsInstance.GetPipeByName(redItem.DN);
-                                PipeModel subModel = m_ManagerInstance.GetFirstPipeModelByName(redItem.DN);
+                                SpecificationPipe subMain = _specificationLibraryModel.GetPipeByName(redItem.DN);
+                                PipeModel subModel = _pipingLibraryModel.GetFirstPipeModelByName(redItem.DN);
 
                                 if (specReducer == null)
                                 {
@@ -132,7 +132,7 @@ namespace Obdanix.MetaPiping.Pages
                                     // specification has one. Otherwise it comes from the main
                                     // pipe.
                                     specReducer.Material = subMain != null ? subMain.Material : main.Material;
-                                    m_ParamsInstance.Reducers.Add(specReducer);
+                                    _specificationLibraryModel.Reducers.Add(specReducer);
                                 }
 
                                 SpecificationReducerItem specReducerItem = new SpecificationReducerItem();
@@ -147,8 +147,8 @@ namespace Obdanix.MetaPiping.Pages
                             {
                                 if (!(selectedSizes.Contains(redItem.DN))) continue;
 
-                                SpecificationPipe subMain = m_ParamsInstance.GetPipeByName(redItem.DN);
-                                PipeModel subModel = m_ManagerInstance.GetFirstPipeModelByName(redItem.DN);
+                                SpecificationPipe subMain = _specificationLibraryModel.GetPipeByName(redItem.DN);
+                                PipeModel subModel = _pipingLibraryModel.GetFirstPipeModelByName(redItem.DN);
 
                                 // Items already present keep their data and only get their
                                 // material refreshed. Missing sizes are cloned from the catalogue.
@@ -170,17 +170,17 @@ namespace Obdanix.MetaPiping.Pages
             }
             else
             {
-                m_ParamsInstance.Reducers.Clear();
+                _specificationLibraryModel.Reducers.Clear();
             }
 
             // Same backward pruning as for reducers: drop tees of unused sizes, drop items of
             // unused sizes, then drop tees left empty.
-            for (int i = m_ParamsInstance.Tees.Count - 1; i >= 0; i--)
+            for (int i = _specificationLibraryModel.Tees.Count - 1; i >= 0; i--)
             {
-                SpecificationTee tee = m_ParamsInstance.Tees[i];
+                SpecificationTee tee = _specificationLibraryModel.Tees[i];
                 if (!selectedSizes.Contains(tee.DN))
                 {
-                    m_ParamsInstance.DeleteTee(tee);
+                    _specificationLibraryModel.DeleteTee(tee);
                 }
                 else
                 {
@@ -196,7 +196,7 @@ namespace Obdanix.MetaPiping.Pages
 
                 if (tee.Items.Count == 0)
                 {
-                    m_ParamsInstance.DeleteTee(tee);
+                    _specificationLibraryModel.DeleteTee(tee);
                 }
             }
 
@@ -205,7 +205,7 @@ namespace Obdanix.MetaPiping.Pages
             // tee c gets only c.
             for (int i = 0; i < selectedSizes.Count; i++)
             {
-                SpecificationTee tee = m_ParamsInstance.GetTeeByName(selectedSizes[i]);
+                SpecificationTee tee = _specificationLibraryModel.GetTeeByName(selectedSizes[i]);
                 if (tee == null)
                 {
                     tee = new SpecificationTee();
@@ -216,7 +216,7 @@ namespace Obdanix.MetaPiping.Pages
                         item.DN = selectedSizes[y];
                         tee.Items.Add(item);
                     }
-                    m_ParamsInstance.Tees.Add(tee);
+                    _specificationLibraryModel.Tees.Add(tee);
                 }
                 else
                 {
@@ -232,22 +232,22 @@ namespace Obdanix.MetaPiping.Pages
                 }
             }
 
-            for(int x = m_ParamsInstance.Flanges.Count - 1; x >= 0; x--)
+            for(int x = _specificationLibraryModel.Flanges.Count - 1; x >= 0; x--)
             {
-                SpecificationFlange specFlange = m_ParamsInstance.Flanges[x];
+                SpecificationFlange specFlange = _specificationLibraryModel.Flanges[x];
                 if (!selectedSizes.Contains(specFlange.DN))
                 {
-                    m_ParamsInstance.DeleteFlange(specFlange);
+                    _specificationLibraryModel.DeleteFlange(specFlange);
                 }
             }
 
             // Flanges are matched by pipe DN, so each pipe size gets at most one flange.
-            foreach (SpecificationPipe specPipe in m_ParamsInstance.Pipes)
+            foreach (SpecificationPipe specPipe in _specificationLibraryModel.Pipes)
             {
-                SpecificationFlange specFlange = m_ParamsInstance.GetFlangeByName(specPipe.DN);
+                SpecificationFlange specFlange = _specificationLibraryModel.GetFlangeByName(specPipe.DN);
                 if (specFlange != null)
                 {
-                    PipeFlange existingFlange = m_ManagerInstance.GetFlangeByName(specFlange.DN);
+                    PipeFlange existingFlange = _pipingLibraryModel.GetFlangeByName(specFlange.DN);
                     if (existingFlange == null) continue;
 
                     if (existingFlange.Items.Count == 0) continue;
@@ -255,7 +255,7 @@ namespace Obdanix.MetaPiping.Pages
                     // An existing flange is refreshed from the catalogue rating for its DN and PN.
                     // Sizes missing from the catalogue, or with no ratings or types, are left
                     // unchanged.
-                    FlangePressionItem rating = m_ManagerInstance.GetFlangeRatingBySizeAndNominalPression(specFlange.DN, specFlange.PN);
+                    FlangePressionItem rating = _pipingLibraryModel.GetFlangeRatingBySizeAndNominalPression(specFlange.DN, specFlange.PN);
                     if (rating.Types.Count == 0) continue;
 
                     FlangeTypeItem typeItem = rating.GetItemByType(specFlange.Type);
@@ -272,7 +272,7 @@ namespace Obdanix.MetaPiping.Pages
                     continue;
                 }
 
-                PipeFlange pipeFlange = m_ManagerInstance.GetFlangeByName(specPipe.DN);
+                PipeFlange pipeFlange = _pipingLibraryModel.GetFlangeByName(specPipe.DN);
                 if (pipeFlange == null) continue;
 
                 if (pipeFlange.Items.Count == 0) continue;
@@ -290,7 +290,7 @@ namespace Obdanix.MetaPiping.Pages
                 specificationFlange.Length = pipeType.Length;
                 specificationFlange.Mass = pipeType.Mass;
 
-                m_ParamsInstance.Flanges.Add(specificationFlange);
+                _specificationLibraryModel.Flanges.Add(specificationFlange);
             }
         }
     }

@@ -6,17 +6,12 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Xml.Serialization;
 using Obdanix.Controls;
-using Obdanix.Controls.PropertyGrid;
 using Obdanix.Helper;
-using Obdanix.MetaPiping.Specification.Utilities;
 using Obdanix.Treeview;
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using PipeSpecification;
-using Utilities;
 
 using Obdanix.MetaPiping.Core;
-using Comparators = Obdanix.MetaPiping.Specification.Comparators;
 using Obdanix.MetaPiping.Specification;
 using Obdanix.SDK;
 
@@ -48,6 +43,19 @@ namespace Obdanix.MetaPiping.Pages
         private PipingLibraryModel _pipingLibraryModel;
         private MaterialLibraryModel _materialLibraryModel;
         private bool _isLoaded;
+
+        public SpecificationPage()
+        {
+            InitializeComponent();
+            _highlightBrush = new SolidColorBrush(Colors.Blue);
+            _model = new Model();
+        }
+
+        // A flag the flange-length cell asks for; no file holds it (hidden-flag stand-in: false).
+        private static bool LoginGlobal()
+        {
+            return false;
+        }
 
         /// <summary>
         /// Wires the page to the application and the library view models, then reads the unit

@@ -9,5 +9,10 @@ namespace Obdanix.MetaPiping.Pages
     /// </summary>
     public partial class SpecificationRibbonPage : Page
     {
+        public SpecificationRibbonPage()
+        {
+            InitializeComponent();
+        }
+
     }
 }

@@ -16,6 +16,11 @@ namespace Obdanix.MetaPiping.Specification
 {
     public partial class ComponentPage : Page
     {
+        public ComponentPage()
+        {
+            InitializeComponent();
+        }
+
         private IObdanixApplication m_Application;
         private ComponentLibraryModel m_Library;
         private PipingLibraryModel m_PipingLibrary;

@@ -8,9 +8,7 @@ using Obdanix.Treeview;
 using Obdanix.Lists;
 using Obdanix.Helper;
 using System.Collections.Generic;
-using Obdanix.MetaPiping.Core.Settings;
 using System.Linq;
-using Obdanix.MetaPiping.Core.Classes;
 using Telerik.Windows.Controls;
 
 namespace Obdanix.MetaPiping.Specification
@@ -465,7 +463,7 @@ namespace Obdanix.MetaPiping.Specification
                         BeamSection beamSection = (BeamSection)treeItem.Tag;
                         // Beam section data is shown as read-only text in a taller box, 256 units
                         // high, so that the multi-line content fits.
-                        state.text.Text = LoginEvent(beamSection);
+                        state.text.Text = GetSectionProperties(beamSection);
                         state.text.IsReadOnly = true;
                         state.text.Height = 256;
                     }

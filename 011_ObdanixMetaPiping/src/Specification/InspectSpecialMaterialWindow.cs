@@ -19,6 +19,15 @@ namespace Obdanix.MetaPiping.Specification
     /// </summary>
     public partial class InspectSpecialMaterialWindow : Window
     {
+        public InspectSpecialMaterialWindow(Obdanix.SDK.IObdanixApplication aApplication, Obdanix.MetaPiping.Core.Model aModel, Material aMaterial)
+        {
+            InitializeComponent();
+            _obdanixApplication = aApplication;
+            _metaPipingModel = aModel;
+            _material = aMaterial;
+            FillMaterialProperties();
+        }
+
         private Obdanix.SDK.IObdanixApplication _obdanixApplication;
         private Material _material;
         private Obdanix.MetaPiping.Core.Model _metaPipingModel;
@@ -162,11 +171,11 @@ namespace Obdanix.MetaPiping.Specification
                     temperature = _metaPipingModel.Units.ConvertTemperatureToMKS(input1);
                     if (index == 7)
                     {
-                        material.GetMonotonicCoefficients(temperature, ref coefficient1, ref coefficient2);
+                        material.GetMonotonicCoefficients(temperature, out coefficient1, out coefficient2);
                     }
                     else
                     {
-                        material.GetCyclicCoefficients(temperature, ref coefficient1, ref coefficient2);
+                        material.GetCyclicCoefficients(temperature, out coefficient1, out coefficient2);
                     }
                     ResultTextBox.Text = _metaPipingModel.Units.ConvertFromMKSToString(UNIT.MKP, coefficient1, 20, false);
                     Result2TextBox.Text = StrUtils.SmartFormat(coefficient2, 20);
@@ -260,7 +269,7 @@ namespace Obdanix.MetaPiping.Specification
                 case 19:
                     _pointValid = false;
                     temperature = _metaPipingModel.Units.ConvertTemperatureToMKS(input1);
-                    material.GetPrimaryCreepCoefficients(temperature, ref coefficient1, ref coefficient2, ref coefficient3);
+                    material.GetPrimaryCreepCoefficients(temperature, out coefficient1, out coefficient2, out coefficient3);
                     ResultTextBox.Text = StrUtils.SmartFormat(coefficient1, 20);
                     Result2TextBox.Text = StrUtils.SmartFormat(coefficient2, 20);
                     Result3TextBox.Text = StrUtils.SmartFormat(coefficient3, 20);
@@ -271,7 +280,7 @@ namespace Obdanix.MetaPiping.Specification
                 case 20:
                     _pointValid = false;
                     temperature = _metaPipingModel.Units.ConvertTemperatureToMKS(input1);
-                    material.GetSecondaryCreepCoefficients(temperature, ref coefficient1, ref coefficient2);
+                    material.GetSecondaryCreepCoefficients(temperature, out coefficient1, out coefficient2);
                     ResultTextBox.Text = StrUtils.SmartFormat(coefficient1, 20);
                     Result2TextBox.Text = StrUtils.SmartFormat(coefficient2, 20);
                     UnitTextBlock.Text = "";
@@ -513,7 +522,7 @@ namespace Obdanix.MetaPiping.Specification
             var pointFactory = new FrameworkElementFactory(typeof(Ellipse));
             pointFactory.SetValue(FrameworkElement.WidthProperty, 12d);
             pointFactory.SetValue(FrameworkElement.HeightProperty, 12d);
-            pointFactory.SetValue(Shape.FillProperty, Brushes.Navy);
+            pointFactory.SetValue(System.Windows.Shapes.Shape.FillProperty, Brushes.Navy);
             pointSeries.PointTemplate = new DataTemplate() { VisualTree = pointFactory };
             Chart.Series.Add(pointSeries);
 

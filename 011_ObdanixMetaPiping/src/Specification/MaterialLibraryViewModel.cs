@@ -18,6 +18,12 @@ namespace Obdanix.MetaPiping.Specification
 
         private IObdanixApplication m_Application;
 
+        public MaterialLibraryViewModel(IObdanixApplication aApplication)
+        {
+            m_Application = aApplication;
+            MaterialDirectory = Path.Combine(Path.Combine(aApplication.GetDatasDirectory(), "libraries"), "Materials");
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string GetMaterialDirectory()
         {

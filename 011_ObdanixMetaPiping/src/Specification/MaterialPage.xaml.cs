@@ -18,6 +18,11 @@ namespace Obdanix.MetaPiping.Specification
     /// </summary>
     public partial class MaterialPage : Page
     {
+        public MaterialPage()
+        {
+            InitializeComponent();
+        }
+
         private IObdanixApplication m_Application;
         private MaterialLibraryModel m_MaterialLibraryModel;
         private SpecificationLibraryViewModel m_SpecificationLibraryViewModel;
@@ -1149,7 +1154,7 @@ namespace Obdanix.MetaPiping.Specification
         /// during a refresh.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void InsertButtonClick (ExtendedTreeviewItem aItem, Button aButton, string aName)
+        private void InsertButtonClick (ExtendedTreeviewItem aItem, Button aButton, string aName, int aColumnIndex)
         {
             if (m_Refreshing || !m_Editable)
             {

@@ -18,6 +18,12 @@ namespace Obdanix.MetaPiping.Specification
 
 		private IObdanixApplication m_Application;
 
+		public PipingLibraryViewModel(IObdanixApplication aApplication)
+		{
+			m_Application = aApplication;
+			PipingDirectory = Path.Combine(Path.Combine(aApplication.GetDatasDirectory(), "libraries"), "Piping");
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public string GetPipingDirectory()
 		{

@@ -14,6 +14,11 @@ namespace Obdanix.MetaPiping.Specification
 {
     public partial class PipingPage : Page
     {
+        public PipingPage()
+        {
+            InitializeComponent();
+        }
+
         private IObdanixApplication m_Application;
         private PipingLibraryModel m_PipingLibrary;
         private SpecificationLibraryViewModel m_SpecificationLibrary;
@@ -1346,7 +1351,7 @@ namespace Obdanix.MetaPiping.Specification
         private void TreeView_InsertButtonClick(
           ExtendedTreeviewItem aExtendedTreeviewItem,
           Button aButton,
-          string aGroup)
+          string aGroup, int aColumnIndex)
         {
             // Insert clicks during a build are ignored. Every insert saves the file and rebuilds
             // the tree.

@@ -6,6 +6,14 @@ namespace Obdanix.MetaPiping.Specification
 {
     public partial class SelectBeamSectionWindow
     {
+        public SelectBeamSectionWindow(Obdanix.SDK.IObdanixApplication aApplication)
+        {
+            InitializeComponent();
+            _BeamDatabasePage = new BeamDatabasePage();
+            _BeamDatabasePage.SetApplication(aApplication);
+            BeamDatabaseFrame.NavigationService.Navigate(_BeamDatabasePage);
+        }
+
 
         private BeamDatabasePage _BeamDatabasePage;
 

@@ -5,6 +5,14 @@ namespace Obdanix.MetaPiping.Specification
 {
     public partial class SelectBoltWindow
     {
+        public SelectBoltWindow(Obdanix.SDK.IObdanixApplication aApplication)
+        {
+            InitializeComponent();
+            _BoltDatabasePage = new BoltDatabasePage();
+            _BoltDatabasePage.SetApplication(aApplication);
+            BoltDatabaseFrame.NavigationService.Navigate(_BoltDatabasePage);
+        }
+
 
         private BoltDatabasePage _BoltDatabasePage;
 

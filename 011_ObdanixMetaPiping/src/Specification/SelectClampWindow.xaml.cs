@@ -6,6 +6,17 @@ namespace Obdanix.MetaPiping.Specification
 {
     public partial class SelectClampWindow
     {
+        public SelectClampWindow(IObdanixApplication aApplication, double aFilterValue, int aFilterIndex)
+        {
+            InitializeComponent();
+            _Application = aApplication;
+            _FilterValue = aFilterValue;
+            _FilterIndex = aFilterIndex;
+            _ClampDatabasePage = new ClampDatabasePage();
+            _ClampDatabasePage.SetApplication(aApplication);
+            ClampDatabaseFrame.NavigationService.Navigate(_ClampDatabasePage);
+        }
+
         private IObdanixApplication _Application;
         private ClampDatabasePage _ClampDatabasePage;
         private double _FilterValue;

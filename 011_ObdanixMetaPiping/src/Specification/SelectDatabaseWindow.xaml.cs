@@ -18,6 +18,21 @@ namespace Obdanix.MetaPiping.Specification
     /// </summary>
     public partial class SelectDatabaseWindow
     {
+        public SelectDatabaseWindow(IObdanixApplication aApplication, ComponentType aComponentType, string aPipingLibrary, string aPipeDN)
+        {
+            InitializeComponent();
+            m_TagState = aApplication;
+            connectionState = aComponentType;
+            _AdvisorState = aPipingLibrary;
+            _TemplateState = aPipeDN;
+            m_ValState = new Model();
+            _MappingState = new SolidColorBrush(Colors.Blue);
+            string directory = Path.Combine(Path.Combine(aApplication.GetDatasDirectory(), Obdanix.Lists.MethodDispatcher.AddEvent(0)), Obdanix.Lists.MethodDispatcher.AddEvent(544));
+            serverState = new FileHierarchyPage();
+            serverState.SetApplication(aApplication, directory, Obdanix.Lists.MethodDispatcher.AddEvent(544), OnEvent);
+            HierarchyFrame.NavigationService.Navigate(serverState);
+        }
+
         private IObdanixApplication m_TagState;
         private ComponentType connectionState;
         private string _TemplateState;

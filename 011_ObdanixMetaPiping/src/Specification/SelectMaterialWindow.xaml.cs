@@ -15,6 +15,12 @@ namespace Obdanix.MetaPiping.Specification
     /// </summary>
     public partial class SelectMaterialWindow : Window
     {
+        public SelectMaterialWindow(MaterialLibraryType aLibraryType)
+        {
+            InitializeComponent();
+            theLibraryType = aLibraryType;
+        }
+
         IObdanixApplication         theObdanixApplication;
         SpecController              theSpecController;
         List<string>                theLibraries;

@@ -12,6 +12,11 @@ namespace Obdanix.MetaPiping.Specification
     /// </summary>
     public partial class SelectPipeWindow : Window
     {
+        public SelectPipeWindow()
+        {
+            InitializeComponent();
+        }
+
         private IObdanixApplication m_InterpreterState = null;
         private SpecController _MapperState = null;
 

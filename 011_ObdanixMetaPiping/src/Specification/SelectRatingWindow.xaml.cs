@@ -9,6 +9,14 @@ namespace Obdanix.MetaPiping.Specification
     /// </summary>
     public partial class SelectRatingWindow : Window
     {
+        public SelectRatingWindow(Obdanix.SDK.IObdanixApplication aApplication)
+        {
+            InitializeComponent();
+            m_GetterState = new RatingDatabasePage();
+            m_GetterState.SetApplication(aApplication);
+            RatingDatabaseFrame.NavigationService.Navigate(m_GetterState);
+        }
+
         private RatingDatabasePage m_GetterState = null;
 
         #region InterfaceEntryPoints

@@ -14,6 +14,19 @@ namespace Obdanix.MetaPiping.Specification
 
     public partial class SelectSpectraWindow : Window
     {
+        public SelectSpectraWindow(IObdanixApplication aApplication)
+        {
+            InitializeComponent();
+            application = aApplication;
+            model = new Model();
+            highlightBrush = new SolidColorBrush(Colors.Blue);
+            secondaryBrush = new SolidColorBrush(Colors.Gray);
+            string directory = Path.Combine(Path.Combine(aApplication.GetDatasDirectory(), Obdanix.Lists.MethodDispatcher.AddEvent(0)), Obdanix.Lists.MethodDispatcher.AddEvent(536));
+            hierarchyPage = new FileHierarchyPage();
+            hierarchyPage.SetApplication(aApplication, directory, Obdanix.Lists.MethodDispatcher.AddEvent(536), OnEvent);
+            HierarchyFrame.NavigationService.Navigate(hierarchyPage);
+        }
+
         private IObdanixApplication application;
         private FileHierarchyPage hierarchyPage;
         private ExtendedTreeviewItem selectedItem;

@@ -16,6 +16,20 @@ namespace Obdanix.MetaPiping.Specification
     /// </summary>
     public partial class SelectSupportWindow : Window
     {
+        public SelectSupportWindow(IObdanixApplication aApplication, SupportType aSupportType)
+        {
+            InitializeComponent();
+            _ObdanixApplication = aApplication;
+            _SupportType = aSupportType;
+            _Model = new Model();
+            _activeValue = new SolidColorBrush(Colors.Black);
+            _inactiveValue = new SolidColorBrush(Colors.LightGray);
+            string directory = Path.Combine(Path.Combine(aApplication.GetDatasDirectory(), Obdanix.Lists.MethodDispatcher.AddEvent(0)), Obdanix.Lists.MethodDispatcher.AddEvent(548));
+            _FileHierarchyPage = new FileHierarchyPage();
+            _FileHierarchyPage.SetApplication(aApplication, directory, Obdanix.Lists.MethodDispatcher.AddEvent(548), OnEvent);
+            HierarchyFrame.NavigationService.Navigate(_FileHierarchyPage);
+        }
+
         private IObdanixApplication _ObdanixApplication;
         private SupportType _SupportType;
         private FileHierarchyPage _FileHierarchyPage;
@@ -37,7 +51,7 @@ namespace Obdanix.MetaPiping.Specification
             bool bRetVal = true;
             switch (aEventType)
             {
-                case HierarchyEventType.SelectedItemChanged:
+                case HierarchyEventType.isFileAuthorized:
                     {
                         string sPath = aPath;
                         if (File.Exists(sPath))

@@ -10,12 +10,13 @@ namespace Obdanix.MetaPiping.Specification
 	/// </summary>
 	public partial class ShowClampCurvesWindow : Window
 	{
-		private Clamp clamp;
-
-		public ShowClampCurvesWindow()
+		public ShowClampCurvesWindow(Clamp aClamp)
 		{
 			InitializeComponent();
+			clamp = aClamp;
 		}
+
+		private Clamp clamp;
 
 		private void OKButton_Click(object sender, RoutedEventArgs e)
 		{

@@ -20,7 +20,7 @@ namespace Obdanix.MetaPiping.Specification
             outofspecMaterialLibrary = null;
             outofspecBeamSectionLibrary = null;
             // This is set even when the method returns early below.
-            m_ProcInstance = true;
+            m_FirstModelLoad = true;
 
             // passing null indicates the controller the current to close the current study
             if (aStudyModel == null || !Directory.Exists(aWorkingDirectory))
@@ -138,7 +138,7 @@ namespace Obdanix.MetaPiping.Specification
         {
             // Preferences are reloaded on every call, so choices stored by an earlier run decide
             // between Replace and Add below.
-            _StateState = SpecificationPreferences.LoadFromFile(this);
+            m_Preferences = SpecificationPreferences.LoadFromFile(this);
 
             var specFilePath = System.IO.Path.Combine(this.currentWorkingDirectory, Global.SpecificationFilename);
             var specFiles = FileUtils.FindAllFilesWithExtensionInDirectory(this.currentWorkingDirectory, new List<string> { Global.SpecificationExtension }, true);
@@ -172,23 +172,23 @@ namespace Obdanix.MetaPiping.Specification
                 {
                     // A spec with no central counterpart is recorded as local without asking the
                     // user, because there is nothing to reconcile it with.
-                    _StateState.Add(specName, DatabaseType.Specification, this.currentWorkingDirectory);
+                    m_Preferences.Add(specName, DatabaseType.Specification, this.currentWorkingDirectory);
                     continue;
                 }
 
                 // An existing preference entry is replaced and a new one is added. Either way, the
                 // directory recorded is the central directory if the user accepts the copy, else
                 // the study directory.
-                if (_StateState.Exists(specName, DatabaseType.Specification))
+                if (m_Preferences.Exists(specName, DatabaseType.Specification))
                 {
                     if (MessageBox.Show(string.Format(global::Obdanix.MetaPiping.Core.Resources.SpecDBDelete, specName), global::Obdanix.MetaPiping.Core.Resources.ApplicationName, MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
                     {
                         CopySpecificationToCurrentStudy(specName);
-                        _StateState.Replace(specName, DatabaseType.Specification, this.GetSpecificationLibrariesDirectory());
+                        m_Preferences.Replace(specName, DatabaseType.Specification, this.GetSpecificationLibrariesDirectory());
                     }
                     else
                     {
-                        _StateState.Replace(specName, DatabaseType.Specification, this.currentWorkingDirectory);
+                        m_Preferences.Replace(specName, DatabaseType.Specification, this.currentWorkingDirectory);
                     }
                 }
                 else
@@ -196,16 +196,16 @@ namespace Obdanix.MetaPiping.Specification
                     if (MessageBox.Show(string.Format(global::Obdanix.MetaPiping.Core.Resources.SpecDBDelete, specName), global::Obdanix.MetaPiping.Core.Resources.ApplicationName, MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
                     {
                         CopySpecificationToCurrentStudy(specName);
-                        _StateState.Add(specName, DatabaseType.Specification, this.GetSpecificationLibrariesDirectory());
+                        m_Preferences.Add(specName, DatabaseType.Specification, this.GetSpecificationLibrariesDirectory());
                     }
                     else
                     {
-                        _StateState.Add(specName, DatabaseType.Specification, this.currentWorkingDirectory);
+                        m_Preferences.Add(specName, DatabaseType.Specification, this.currentWorkingDirectory);
                     }
                 }
                 // Preferences are saved after each changed spec, so answers already given survive
                 // if a later spec in the loop throws.
-                _StateState.SaveToFile();
+                m_Preferences.SaveToFile();
             }
         }
 
@@ -327,7 +327,7 @@ namespace Obdanix.MetaPiping.Specification
             Int32 x;
             // These are the same three conditions under which CalcState yields non-negative
             // results, so a true result here means CalcState will not bail out early.
-            return Int32.TryParse(aCode, out x) && x > m_ComposerInstance && instanceState.Count > 1;
+            return Int32.TryParse(aCode, out x) && x > m_LongDelay && m_SpecificationLibrary.Count > 1;
         }
 
         // Simple function to calculate the state of the machine
@@ -338,16 +338,16 @@ namespace Obdanix.MetaPiping.Specification
             Int32 x;
             if (!Int32.TryParse(aCode, out x))
                 return;
-            if (x <= m_ComposerInstance)
+            if (x <= m_LongDelay)
                 return;
-            if (instanceState.Count < 2)
+            if (m_SpecificationLibrary.Count < 2)
                 return;
-            // Both outputs stay -1 unless the code parses, exceeds m_ComposerInstance and
-            // instanceState has at least two entries. For example, with m_ComposerInstance 10,
-            // threadInstance 4 and code 19: aInstance = (19 - 10) / 4 = 2 by integer division, and
+            // Both outputs stay -1 unless the code parses, exceeds m_LongDelay and
+            // m_SpecificationLibrary has at least two entries. For example, with m_LongDelay 10,
+            // m_ShortDelay 4 and code 19: aInstance = (19 - 10) / 4 = 2 by integer division, and
             // aSubInstance = 19 % (10 + 2 * 4) - 1 = 19 % 18 - 1 = 0.
-            aInstance = (x - m_ComposerInstance) / threadInstance;
-            aSubInstance = x % (m_ComposerInstance + aInstance * threadInstance) - 1;
+            aInstance = (x - m_LongDelay) / m_ShortDelay;
+            aSubInstance = x % (m_LongDelay + aInstance * m_ShortDelay) - 1;
         }
     }
 }

@@ -216,7 +216,7 @@ namespace Obdanix.MetaPiping.Specification
                     // For a reducer the lookup uses its second section, not the first.
                     Section section = piping is Reducer red ? red.Section2 : piping.Section;
 
-                    pipe = outofspecSpecification.GetFirstPipeBySectionAndMaterialType(section, piping.Material.Type, outofspecMaterialLibrary);
+                    pipe = outofspecSpecification.GetFirstPipeBySectionAndMaterialType(section as PipeSection, piping.Material.Type, outofspecMaterialLibrary);
                 }
 
                 if (pipe == null)
@@ -243,14 +243,14 @@ namespace Obdanix.MetaPiping.Specification
 
                     // Joint types are reset only when the current one is incompatible with the new
                     // material's family. When they are reset, TMax is zeroed with them.
-                    if (ConnectionHelper.IsConnectionTypeCompatible(visitorInstance,
+                    if (ConnectionHelper.IsConnectionTypeCompatible(m_Application,
                             piping.Node1.JointType, GetMaterialFamily(piping.Material)) == false)
                     {
                         piping.Node1.JointType = pipe.Connection;
                         piping.Node1.TMax = 0;
                     }
 
-                    if (ConnectionHelper.IsConnectionTypeCompatible(visitorInstance,
+                    if (ConnectionHelper.IsConnectionTypeCompatible(m_Application,
                             piping.Node2.JointType, GetMaterialFamily(piping.Material)) == false)
                     {
                         piping.Node2.JointType = pipe.Connection;
@@ -309,14 +309,14 @@ namespace Obdanix.MetaPiping.Specification
 
                 piping.Material = materialNew;
 
-                if (ConnectionHelper.IsConnectionTypeCompatible(visitorInstance,
+                if (ConnectionHelper.IsConnectionTypeCompatible(m_Application,
                         piping.Node1.JointType, GetMaterialFamily(piping.Material)) == false)
                 {
                     piping.Node1.JointType = curVals.NodeJointType;
                     piping.Node1.TMax = 0;
                 }
 
-                if (ConnectionHelper.IsConnectionTypeCompatible(visitorInstance,
+                if (ConnectionHelper.IsConnectionTypeCompatible(m_Application,
                         piping.Node2.JointType, GetMaterialFamily(piping.Material)) == false)
                 {
                     piping.Node2.JointType = curVals.NodeJointType;
@@ -372,7 +372,7 @@ namespace Obdanix.MetaPiping.Specification
             }
 
             // Observers are told once, after the whole update, rather than per change.
-            foreach (IObdanixCommandObserver observer in (visitorInstance as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixCommandObserver>())
+            foreach (IObdanixCommandObserver observer in (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixCommandObserver>())
             {
                 observer.ModelChangedByCommand(model, null);
             }

@@ -88,23 +88,23 @@ namespace Obdanix.MetaPiping.Specification
       // the whole batch. The command argument is null because several commands ran.
       if (!flag)
         return;
-      foreach (object plugin in (this.visitorInstance as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixCommandObserver>())
+      foreach (object plugin in (this.m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixCommandObserver>())
         (plugin as IObdanixCommandObserver).ModelChangedByCommand(this.model, (BaseCommand) null);
     }
 
     public string GetMaterialLibrariesDirectory()
     {
-      return Path.Combine(Path.Combine(this.visitorInstance.GetDatasDirectory(), "libraries"), "Materials");
+      return Path.Combine(Path.Combine(this.m_Application.GetDatasDirectory(), "libraries"), "Materials");
     }
 
     public string GetPipingLibrariesDirectory()
     {
-      return Path.Combine(Path.Combine(this.visitorInstance.GetDatasDirectory(), "libraries"), "Piping");
+      return Path.Combine(Path.Combine(this.m_Application.GetDatasDirectory(), "libraries"), "Piping");
     }
 
     public string GetSpecificationLibrariesDirectory()
     {
-      return Path.Combine(this.visitorInstance.GetDatasDirectory(), "Specifications");
+      return Path.Combine(this.m_Application.GetDatasDirectory(), "Specifications");
     }
 
     public List<string> GetMaterialLibrariesName(MaterialLibraryType aModule)
@@ -130,32 +130,32 @@ namespace Obdanix.MetaPiping.Specification
 
     public MaterialLibraryModel LoadMaterialLibraryByName(string aMaterialLibraryShortName)
     {
-      return MaterialLibraryViewModel.LoadLibrary(this._StateState.GetDirectory(aMaterialLibraryShortName, DatabaseType.Material), aMaterialLibraryShortName);
+      return MaterialLibraryViewModel.LoadLibrary(this.m_Preferences.GetDirectory(aMaterialLibraryShortName, DatabaseType.Material), aMaterialLibraryShortName);
     }
 
     public PipingLibraryModel LoadPipingLibrary(string aPipingLibraryShortName)
     {
-      return PipingLibraryViewModel.LoadLibrary(this._StateState.GetDirectory(aPipingLibraryShortName, DatabaseType.Piping), aPipingLibraryShortName);
+      return PipingLibraryViewModel.LoadLibrary(this.m_Preferences.GetDirectory(aPipingLibraryShortName, DatabaseType.Piping), aPipingLibraryShortName);
     }
 
     public SpecificationLibraryModel LoadSpecificationLibraryByName(string aSpecificationShortName)
     {
-      return SpecificationLibraryViewModel.LoadLibrary(this._StateState.GetDirectory(aSpecificationShortName, DatabaseType.Specification), aSpecificationShortName);
+      return SpecificationLibraryViewModel.LoadLibrary(this.m_Preferences.GetDirectory(aSpecificationShortName, DatabaseType.Specification), aSpecificationShortName);
     }
 
     public string GetMaterialLibraryByName(string aMaterialLibraryShortName)
     {
-      return MaterialLibraryViewModel.GetLibraryFullPath(this._StateState.GetDirectory(aMaterialLibraryShortName, DatabaseType.Material), aMaterialLibraryShortName);
+      return MaterialLibraryViewModel.GetLibraryFullPath(this.m_Preferences.GetDirectory(aMaterialLibraryShortName, DatabaseType.Material), aMaterialLibraryShortName);
     }
 
     public string GetPipingLibraryByName(string aPipingLibraryShortName)
     {
-      return PipingLibraryViewModel.GetLibraryFullPath(this._StateState.GetDirectory(aPipingLibraryShortName, DatabaseType.Piping), aPipingLibraryShortName);
+      return PipingLibraryViewModel.GetLibraryFullPath(this.m_Preferences.GetDirectory(aPipingLibraryShortName, DatabaseType.Piping), aPipingLibraryShortName);
     }
 
     public string GetSpecificationLibraryByName(string aSpecificationShortName)
     {
-      return SpecificationLibraryViewModel.GetLibraryFullPath(this._StateState.GetDirectory(aSpecificationShortName, DatabaseType.Specification), aSpecificationShortName);
+      return SpecificationLibraryViewModel.GetLibraryFullPath(this.m_Preferences.GetDirectory(aSpecificationShortName, DatabaseType.Specification), aSpecificationShortName);
     }
 
     /// <summary>
@@ -286,7 +286,7 @@ namespace Obdanix.MetaPiping.Specification
       if (this.selectionSpecificationName == "Out Of Specification")
         return;
       // The out-of-spec entry uses the out-of-spec libraries and is not renumbered.
-      if (this.selectionSpecificationName == this._CodeState)
+      if (this.selectionSpecificationName == this.m_DefaultSpecificationName)
       {
         this.selectionMaterialLibrary = this.outofspecMaterialLibrary;
         this.selectionPipingLibrary = this.outofspecPipingLibrary;
@@ -305,7 +305,7 @@ namespace Obdanix.MetaPiping.Specification
 
     public void InitializeSpecificationCombobox()
     {
-      this.InitializeSpecificationCombobox(this.m_ModelInstance.CurrentSpecCombo, this.currentSpecificationName, false);
+      this.InitializeSpecificationCombobox(this.m_RibbonPage.CurrentSpecCombo, this.currentSpecificationName, false);
     }
 
     /// <summary>
@@ -314,11 +314,11 @@ namespace Obdanix.MetaPiping.Specification
     /// </summary>
     private void RestartState(object sender, SelectionChangedEventArgs e)
     {
-      if (this.m_ModelInstance.CurrentSpecCombo.SelectedItem == null || this.model == null)
+      if (this.m_RibbonPage.CurrentSpecCombo.SelectedItem == null || this.model == null)
         return;
-      this.currentSpecificationName = (string) ((ContentControl) this.m_ModelInstance.CurrentSpecCombo.SelectedItem).Content;
-      this.currentSpecification = (SpecificationLibraryModel) ((ComboBoxItem) this.m_ModelInstance.CurrentSpecCombo.SelectedItem).Tag;
-      if (this.currentSpecificationName == this._CodeState)
+      this.currentSpecificationName = (string) ((ContentControl) this.m_RibbonPage.CurrentSpecCombo.SelectedItem).Content;
+      this.currentSpecification = (SpecificationLibraryModel) ((ComboBoxItem) this.m_RibbonPage.CurrentSpecCombo.SelectedItem).Tag;
+      if (this.currentSpecificationName == this.m_DefaultSpecificationName)
       {
         this.currentMaterialLibrary = this.outofspecMaterialLibrary;
         this.currentPipingLibrary = this.outofspecPipingLibrary;
@@ -334,12 +334,12 @@ namespace Obdanix.MetaPiping.Specification
         int aStartId = 9000 + this.model.Specifications.IndexOf(this.currentSpecificationName) * 100;
         this.currentMaterialLibrary.RenameMaterialsWithUnicID(aStartId);
       }
-      this.PipeSectionCombobox_InitializeCombobox(this.m_ModelInstance.CurrentPipeCombo, this.currentSpecification);
+      this.PipeSectionCombobox_InitializeCombobox(this.m_RibbonPage.CurrentPipeCombo, this.currentSpecification);
     }
 
     public string GetOutOfSpecName()
     {
-      return this._CodeState;
+      return this.m_DefaultSpecificationName;
     }
   }
 }

@@ -27,9 +27,9 @@ namespace Obdanix.MetaPiping.Specification
             if (selection)
             {
                 // When the selection is a real specification, the bend comes from the
-                // specification itself; only the _CodeState case builds one from the piping
+                // specification itself; only the m_DefaultSpecificationName case builds one from the piping
                 // library.
-                if (selectionSpecificationName != _CodeState)
+                if (selectionSpecificationName != m_DefaultSpecificationName)
                 {
                     return selectionSpecification.GetBendByName(aPipeBendName);
                 }
@@ -50,7 +50,7 @@ namespace Obdanix.MetaPiping.Specification
             }
 
             // Use Pipe units
-            if (currentSpecificationName == _CodeState)
+            if (currentSpecificationName == m_DefaultSpecificationName)
             {
                 PipeBend lCurrentBend = currentPipingLibrary.GetPipeBendByName(aPipeBendName);
                 PipeModel lCurrentModel = currentPipingLibrary.GetPipeModelByNameAndSchedule(aPipeBendName, aPipeSchedule);
@@ -192,9 +192,9 @@ namespace Obdanix.MetaPiping.Specification
             if (selection)
             {
                 // The condition is the reverse of the one in GetPipeBendByName but the split is
-                // the same: _CodeState builds from the piping library, anything else asks the
+                // the same: m_DefaultSpecificationName builds from the piping library, anything else asks the
                 // specification.
-                if (selectionSpecificationName == _CodeState)
+                if (selectionSpecificationName == m_DefaultSpecificationName)
                 {
                     lCollector = selectionPipingLibrary.GetReducerByName(aPipeName);
                     lSourceModel = selectionPipingLibrary.GetPipeModelByNameAndSchedule(aPipeName, aPipeSchedule);
@@ -218,7 +218,7 @@ namespace Obdanix.MetaPiping.Specification
             }
 
             // Use currenthPipe units
-            if (currentSpecificationName == _CodeState)
+            if (currentSpecificationName == m_DefaultSpecificationName)
             {
                 lCollector = currentPipingLibrary.GetReducerByName(aPipeName);
                 lSourceModel = currentPipingLibrary.GetPipeModelByNameAndSchedule(aPipeName, aPipeSchedule);
@@ -250,10 +250,10 @@ namespace Obdanix.MetaPiping.Specification
         public double GetReducerLength(string aSourcePipeName, string aTargetPipeName)
         {
             // Use currentPipe units
-            if (currentSpecificationName == _CodeState)
+            if (currentSpecificationName == m_DefaultSpecificationName)
             {
                 // Unlike angle and minimums, length is still available from the piping library
-                // under _CodeState.
+                // under m_DefaultSpecificationName.
                 return currentPipingLibrary.GetReducerLength(aSourcePipeName, aTargetPipeName);
             }
 
@@ -271,7 +271,7 @@ namespace Obdanix.MetaPiping.Specification
         public double GetReducerAngle(string aSourcePipeName, string aTargetPipeName)
         {
             // Use currentPipe units
-            if (currentSpecificationName == _CodeState)
+            if (currentSpecificationName == m_DefaultSpecificationName)
             {
                 // Outside a real specification reducers carry no angle, so 0 is returned instead
                 // of asking currentPipingLibrary.
@@ -293,7 +293,7 @@ namespace Obdanix.MetaPiping.Specification
         public double GetReducerMinR1R2(string aSourcePipeName, string aTargetPipeName)
         {
             // Use currentPipe units
-            if (currentSpecificationName == _CodeState)
+            if (currentSpecificationName == m_DefaultSpecificationName)
             {
                 // No R1/R2 minimum exists without a real specification; 0 stands for no constraint
                 // here.
@@ -315,7 +315,7 @@ namespace Obdanix.MetaPiping.Specification
         public double GetReducerMinL1L2(string aSourcePipeName, string aTargetPipeName)
         {
             // Use currentPipe units
-            if (currentSpecificationName == _CodeState)
+            if (currentSpecificationName == m_DefaultSpecificationName)
             {
                 // No L1/L2 minimum exists without a real specification; 0 stands for no constraint
                 // here.
@@ -356,12 +356,12 @@ namespace Obdanix.MetaPiping.Specification
         public SpecificationTeeItem GetTeeByPipeNames(string aRunPipeName, string aBranchPipeName)
         {
             // Use Specification Units
-            if (currentSpecificationName != _CodeState)
+            if (currentSpecificationName != m_DefaultSpecificationName)
             {
                 return currentSpecification.GetTeeByPipeNames(aRunPipeName, aBranchPipeName);
             }
 
-            // Tees by pipe names exist only in a real specification; under _CodeState callers get
+            // Tees by pipe names exist only in a real specification; under m_DefaultSpecificationName callers get
             // null and can use WeldingTeeExists instead.
             return null;
         }
@@ -397,12 +397,12 @@ namespace Obdanix.MetaPiping.Specification
             }
 
             // Use Specification Units
-            if (currentSpecificationName != _CodeState)
+            if (currentSpecificationName != m_DefaultSpecificationName)
             {
                 return currentSpecification.GetFlangeByName(aPipeName);
             }
 
-            // Flanges exist only in a real specification, so null is returned under _CodeState.
+            // Flanges exist only in a real specification, so null is returned under m_DefaultSpecificationName.
             return null;
         }
 
@@ -486,7 +486,7 @@ namespace Obdanix.MetaPiping.Specification
         {
             // Clearing first makes this safe to call again when the model's specification list
             // changes; entries are rebuilt in the order of model.Specifications.
-            instanceState.Clear();
+            m_SpecificationLibrary.Clear();
             foreach (string lLibraryName in model.Specifications)
             {
                 SpecificationLibraryModel lSpecification = LoadSpecificationLibraryByName(lLibraryName);
@@ -495,19 +495,19 @@ namespace Obdanix.MetaPiping.Specification
                     MaterialLibraryModel lMaterialLibrary = LoadMaterialLibraryByName(lSpecification.MaterialLibrary);
                     PipingLibraryModel lPipingLibrary = LoadPipingLibrary(lSpecification.PipeLibrary);
                     // A specification whose material or piping library fails to load is skipped
-                    // entirely, so model.Specifications and instanceState need not line up index
+                    // entirely, so model.Specifications and m_SpecificationLibrary need not line up index
                     // for index.
                     if (lMaterialLibrary != null && lPipingLibrary != null)
                     {
                         SpecificationLibraries local = new SpecificationLibraries(lLibraryName, lSpecification, lPipingLibrary, lMaterialLibrary);
-                        this.instanceState.Add(local);
+                        this.m_SpecificationLibrary.Add(local);
                     }
                 }
             }
-            // The _CodeState entry is added after the loop so it is always last;
+            // The m_DefaultSpecificationName entry is added after the loop so it is always last;
             // GetSpecificationOfElement and GetSpecificationOfSection rely on that position.
-            SpecificationLibraries local2 = new SpecificationLibraries(_CodeState, outofspecSpecification, outofspecPipingLibrary, outofspecMaterialLibrary);
-            instanceState.Add(local2);
+            SpecificationLibraries local2 = new SpecificationLibraries(m_DefaultSpecificationName, outofspecSpecification, outofspecPipingLibrary, outofspecMaterialLibrary);
+            m_SpecificationLibrary.Add(local2);
         }
 
         /// <summary> 
@@ -520,31 +520,31 @@ namespace Obdanix.MetaPiping.Specification
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string GetSpecificationOfElement(Element aElement, SpecOptions aOptions = null, int aExtremity = 0)
         { 
-            // instanceState always ends with the entry named _CodeState, added last by
+            // m_SpecificationLibrary always ends with the entry named m_DefaultSpecificationName, added last by
             // InitializeSpecificationLibraries, so a count of one means no model specification
             // loaded and only that entry can match.
-            if (instanceState.Count == 1)
+            if (m_SpecificationLibrary.Count == 1)
             {
-                return _CodeState;
+                return m_DefaultSpecificationName;
             }
 
             CalcState(aElement.Material.Name, out int i, out int aRes);
-            // The last index is the _CodeState entry, so an index at or past Count - 1 is treated
-            // the same as not found (-1) and falls back to _CodeState.
-            if (i == -1 || i >= instanceState.Count - 1)
+            // The last index is the m_DefaultSpecificationName entry, so an index at or past Count - 1 is treated
+            // the same as not found (-1) and falls back to m_DefaultSpecificationName.
+            if (i == -1 || i >= m_SpecificationLibrary.Count - 1)
             {
-                return _CodeState;
+                return m_DefaultSpecificationName;
             }
 
-            SpecificationLibraries lState = instanceState[i];
+            SpecificationLibraries lState = m_SpecificationLibrary[i];
             // Finding a library by material name is not enough: the element must also satisfy the
             // specification's rules, checked against that entry's own piping and material
-            // libraries, or the result falls back to _CodeState.
+            // libraries, or the result falls back to m_DefaultSpecificationName.
             if (lState.specification.IsRespectedBy(aElement, model, lState.pipingLibrary, lState.materialLibrary, aOptions, aExtremity))
             {
                 return lState.specificationName;
             }
-            return _CodeState;
+            return m_DefaultSpecificationName;
         }
 
         /// <summary> 
@@ -573,14 +573,14 @@ namespace Obdanix.MetaPiping.Specification
             }
             CalcState(((Section)lPipeSection).Name, out int lStateIndex, out int aRes);
 
-            // Same bounds rule as GetSpecificationOfElement: -1 or the trailing _CodeState entry
-            // both yield _CodeState, but here no IsRespectedBy check follows, so a matching
+            // Same bounds rule as GetSpecificationOfElement: -1 or the trailing m_DefaultSpecificationName entry
+            // both yield m_DefaultSpecificationName, but here no IsRespectedBy check follows, so a matching
             // section name alone decides the specification.
-            if (lStateIndex == -1 || lStateIndex >= instanceState.Count - 1)
+            if (lStateIndex == -1 || lStateIndex >= m_SpecificationLibrary.Count - 1)
             {
-                return _CodeState;
+                return m_DefaultSpecificationName;
             }
-            return instanceState[lStateIndex].specificationName;
+            return m_SpecificationLibrary[lStateIndex].specificationName;
         }
 
     }

@@ -20,17 +20,17 @@ namespace Obdanix.MetaPiping.Specification
         /// <returns></returns>
         public string GetSpecificationOfTee(Obdanix.MetaPiping.Core.Tee aTee)
         {
-            // The result stays _CodeState unless every check below passes; each early return falls
+            // The result stays m_DefaultSpecificationName unless every check below passes; each early return falls
             // back to it rather than to a partial match.
-            string teeSpecification = _CodeState;
+            string teeSpecification = m_DefaultSpecificationName;
 
-            // With only one entry in instanceState no specification is resolved, so every tee
-            // reports _CodeState.
-            if (instanceState.Count == 1)
+            // With only one entry in m_SpecificationLibrary no specification is resolved, so every tee
+            // reports m_DefaultSpecificationName.
+            if (m_SpecificationLibrary.Count == 1)
                 return teeSpecification;
 
             string prefSpec = GetSpecificationOfElement(aTee.Run1, null);
-            if (prefSpec == _CodeState)
+            if (prefSpec == m_DefaultSpecificationName)
                 return teeSpecification;
 
             // Both runs and the branch must resolve to the same specification; a tee joining pipes
@@ -56,7 +56,7 @@ namespace Obdanix.MetaPiping.Specification
                 return teeSpecification;
 
             // The tee is looked up by run and branch DN, so a DN pair absent from the
-            // specification leaves the result at _CodeState.
+            // specification leaves the result at m_DefaultSpecificationName.
             SpecificationTeeItem teeResult = specification.GetTeeByPipeNames(run1PipeGroup.DN, brPipeGroup.DN);
             // Finding a matching entry is not enough; the tee's actual dimensions must also
             // satisfy it.
@@ -77,14 +77,14 @@ namespace Obdanix.MetaPiping.Specification
         {
 			// Follows the same fallback rule as for tees, but only the single piping object
 			// decides the preferred specification.
-			string endConditionSpecification = _CodeState;
+			string endConditionSpecification = m_DefaultSpecificationName;
 
-			// A single entry in instanceState means no specification is resolved here either.
-			if (instanceState.Count == 1)
+			// A single entry in m_SpecificationLibrary means no specification is resolved here either.
+			if (m_SpecificationLibrary.Count == 1)
 				return endConditionSpecification;
 
 			string prefSpec = GetSpecificationOfElement(aPiping, null);
-			if (prefSpec == _CodeState)
+			if (prefSpec == m_DefaultSpecificationName)
 				return endConditionSpecification;
 
 			SpecificationLibraryModel specification = GetSpecificationLibraryOfSpec(prefSpec);
@@ -111,7 +111,7 @@ namespace Obdanix.MetaPiping.Specification
             // The first entry whose name matches exactly is returned; duplicates after it are
             // never reached. The comparison is case-sensitive, and a null name matches only an
             // entry whose name is null.
-            foreach (SpecificationLibraries specLibraries in instanceState)
+            foreach (SpecificationLibraries specLibraries in m_SpecificationLibrary)
             {
 	            if ((aSpecificationName == specLibraries.specificationName))
                 {
@@ -129,7 +129,7 @@ namespace Obdanix.MetaPiping.Specification
         public SpecificationLibraryModel GetSpecificationLibraryOfSpec(string aSpecificationName)
         {
             // Same first-match, case-sensitive lookup; null when no entry carries the name.
-            foreach (SpecificationLibraries specLibraries in instanceState)
+            foreach (SpecificationLibraries specLibraries in m_SpecificationLibrary)
             {
 	            if ((aSpecificationName == specLibraries.specificationName))
                 {
@@ -147,7 +147,7 @@ namespace Obdanix.MetaPiping.Specification
         public Obdanix.MetaPiping.Core.MaterialLibraryModel GetMaterialLibraryOfSpec(string aSpecificationName)
         {
             // Same first-match lookup; the caller must handle null for an unknown name.
-            foreach (SpecificationLibraries specLibraries in instanceState)
+            foreach (SpecificationLibraries specLibraries in m_SpecificationLibrary)
             {
 	            if ((aSpecificationName == specLibraries.specificationName))
                 {
@@ -166,7 +166,7 @@ namespace Obdanix.MetaPiping.Specification
         {
             // Same first-match lookup; null for an unknown name, which makes the tee and
             // end-condition checks fall back.
-            foreach (SpecificationLibraries specLibraries in instanceState)
+            foreach (SpecificationLibraries specLibraries in m_SpecificationLibrary)
             {
 	            if ((aSpecificationName == specLibraries.specificationName))
                 {
@@ -247,14 +247,14 @@ namespace Obdanix.MetaPiping.Specification
             // The file is copied before the state entry is replaced and saved, so the saved state
             // refers to a file already in the study.
             CopySpecificationToCurrentStudy(aSpecificationName);
-            _StateState.Replace(aSpecificationName, DatabaseType.Specification, GetSpecificationLibrariesDirectory());
-            _StateState.SaveToFile();
+            m_Preferences.Replace(aSpecificationName, DatabaseType.Specification, GetSpecificationLibrariesDirectory());
+            m_Preferences.SaveToFile();
 		}
 
 		public Obdanix.MetaPiping.Core.ValveTypeItem SelectComponentValve(string aPipingLibrary, string aPipeDN, out Obdanix.MetaPiping.Core.UNITSYSTEM aLibraryUnits)
         {
-            SelectDatabaseWindow dlg = new SelectDatabaseWindow(visitorInstance, Obdanix.MetaPiping.Core.ComponentType.Valve, aPipingLibrary, aPipeDN);
-            dlg.Title = visitorInstance.GetTranslated(Properties.Resources.TitleValveSelection);
+            SelectDatabaseWindow dlg = new SelectDatabaseWindow(m_Application, Obdanix.MetaPiping.Core.ComponentType.Valve, aPipingLibrary, aPipeDN);
+            dlg.Title = m_Application.GetTranslated(Properties.Resources.TitleValveSelection);
             // The cast fails with an exception if the dialog returns an object of another type; a
             // null result passes through unchanged.
             var valveToSelect = (Obdanix.MetaPiping.Core.ValveTypeItem) dlg.ShowModal();
@@ -266,8 +266,8 @@ namespace Obdanix.MetaPiping.Specification
 
         public Obdanix.MetaPiping.Core.FlangeTypeItem SelectComponentFlange(string aPipingLibrary, string aPipeDN, out Obdanix.MetaPiping.Core.UNITSYSTEM aLibraryUnits)
         {
-            SelectDatabaseWindow dlg = new SelectDatabaseWindow(visitorInstance, Obdanix.MetaPiping.Core.ComponentType.Flange, aPipingLibrary, aPipeDN);
-            dlg.Title = visitorInstance.GetTranslated(Properties.Resources.TitleFlangeSelection);
+            SelectDatabaseWindow dlg = new SelectDatabaseWindow(m_Application, Obdanix.MetaPiping.Core.ComponentType.Flange, aPipingLibrary, aPipeDN);
+            dlg.Title = m_Application.GetTranslated(Properties.Resources.TitleFlangeSelection);
             var flangeToSelect = (Obdanix.MetaPiping.Core.FlangeTypeItem) dlg.ShowModal();
             aLibraryUnits = dlg.GetLibraryUnitSystem();
             return flangeToSelect;
@@ -275,8 +275,8 @@ namespace Obdanix.MetaPiping.Specification
 
         public Obdanix.MetaPiping.Core.BellowTypeItem SelectComponentBellow(string aPipingLibrary, string aPipeDN, out Obdanix.MetaPiping.Core.UNITSYSTEM aLibraryUnits)
         {
-            SelectDatabaseWindow dlg = new SelectDatabaseWindow(visitorInstance, Obdanix.MetaPiping.Core.ComponentType.Bellow, aPipingLibrary, aPipeDN);
-            dlg.Title = visitorInstance.GetTranslated(Properties.Resources.TitleBellowSelection);
+            SelectDatabaseWindow dlg = new SelectDatabaseWindow(m_Application, Obdanix.MetaPiping.Core.ComponentType.Bellow, aPipingLibrary, aPipeDN);
+            dlg.Title = m_Application.GetTranslated(Properties.Resources.TitleBellowSelection);
             var bellowToSelect = (Obdanix.MetaPiping.Core.BellowTypeItem) dlg.ShowModal();
             aLibraryUnits = dlg.GetLibraryUnitSystem();
             return bellowToSelect;
@@ -284,8 +284,8 @@ namespace Obdanix.MetaPiping.Specification
 
         public Obdanix.MetaPiping.Core.SocketTypeItem SelectComponentSocket(string aPipingLibrary, string aPipeDN, out Obdanix.MetaPiping.Core.UNITSYSTEM aLibraryUnits)
         {
-            SelectDatabaseWindow dlg = new SelectDatabaseWindow(visitorInstance, Obdanix.MetaPiping.Core.ComponentType.Socket, aPipingLibrary, aPipeDN);
-            dlg.Title = visitorInstance.GetTranslated(Properties.Resources.TitleSocketSelection);
+            SelectDatabaseWindow dlg = new SelectDatabaseWindow(m_Application, Obdanix.MetaPiping.Core.ComponentType.Socket, aPipingLibrary, aPipeDN);
+            dlg.Title = m_Application.GetTranslated(Properties.Resources.TitleSocketSelection);
             var socketToSelect = (Obdanix.MetaPiping.Core.SocketTypeItem) dlg.ShowModal();
             aLibraryUnits = dlg.GetLibraryUnitSystem();
             return socketToSelect;
@@ -293,8 +293,8 @@ namespace Obdanix.MetaPiping.Specification
 
         public Obdanix.MetaPiping.Core.SupportBaseModel SelectDatabaseSupport(Obdanix.MetaPiping.Core.SupportType aSupportType, out Obdanix.MetaPiping.Core.UNITSYSTEM aLibraryUnits)
         {
-            SelectSupportWindow dlg = new SelectSupportWindow(visitorInstance, aSupportType);
-            dlg.Title = visitorInstance.GetTranslated(Properties.Resources.TitleSupportSelection);
+            SelectSupportWindow dlg = new SelectSupportWindow(m_Application, aSupportType);
+            dlg.Title = m_Application.GetTranslated(Properties.Resources.TitleSupportSelection);
             var supportToSelect = (Obdanix.MetaPiping.Core.SupportBaseModel) dlg.ShowModal();
             aLibraryUnits = dlg.GetLibraryUnitSystem();
             return supportToSelect;
@@ -302,8 +302,8 @@ namespace Obdanix.MetaPiping.Specification
 
         public Obdanix.MetaPiping.Core.SpectrumDamping SelectDatabaseSpectrum(out double aDx, out double aDy, out double aDz, out Obdanix.MetaPiping.Core.UNITSYSTEM aLibraryUnits)
         {
-            SelectSpectraWindow dlg = new SelectSpectraWindow(visitorInstance);
-            dlg.Title = visitorInstance.GetTranslated(Properties.Resources.TitleSpectrumSelection);
+            SelectSpectraWindow dlg = new SelectSpectraWindow(m_Application);
+            dlg.Title = m_Application.GetTranslated(Properties.Resources.TitleSpectrumSelection);
             // The three damping values come back through the dialog's out parameters along with
             // the spectrum.
             var spectrumToSelect = dlg.ShowModal(out aDx,out aDy,out aDz);

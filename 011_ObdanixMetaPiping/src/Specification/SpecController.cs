@@ -6,9 +6,6 @@ using System.Windows.Controls;
 using Obdanix.MetaPiping.Pages;
 using Obdanix.MetaPiping.Core;
 using Obdanix.MetaPiping.Specification;
-using Obdanix.MetaPiping.UI.ParameterTableCreator;
-using Obdanix.MetaPiping.UI;
-using Obdanix.MetaPiping.CustomControls;
 using Obdanix.SDK;
 
 namespace Obdanix.MetaPiping.Specification
@@ -64,6 +61,19 @@ namespace Obdanix.MetaPiping.Specification
         private string m_DefaultSpecificationName;
 
         private SpecificationPreferences m_Preferences;
+
+        #endregion
+
+        #region Constructor
+
+        public SpecController()
+        {
+            m_SpecificationLibrary = new List<SpecificationLibraries>();
+            m_DefaultSpecificationName = "Out of specification";
+            m_RibbonPage = new SpecificationRibbonPage();
+            m_RibbonPage.CurrentSpecCombo.SelectionChanged += RestartState;
+            m_RibbonPage.CurrentPipeCombo.SelectionChanged += CurrentPipeCombo_SelectionChanged;
+        }
 
         #endregion
 

@@ -18,13 +18,6 @@ namespace Obdanix.MetaPiping.Specification
     /// </summary>
     public partial class SpecDatabaseWindow : Window
     {
-        #region Data member
-        private IObdanixApplication messageDispatcher;
-        private PipingLibraryModel m_RegistryDispatcher;
-        private bool _WorkerDispatcher = false;
-        private bool m_ProcessDispatcher = false;
-        #endregion
-
         #region Events
         /// <summary>
         /// Applies a drop-down change to the tree item's tagged entry. s selects the entry kind and

@@ -27,7 +27,7 @@ namespace Obdanix.MetaPiping.Specification
         /// Inserts a blank row directly after the row the clicked item stands for. Item.Tag and
         /// Tag2 must hold the types the chosen action casts them to, or the cast throws.
         /// </summary>
-        private void MoveEvent(ExtendedTreeviewItem item, Button button, string action)
+        private void MoveEvent(ExtendedTreeviewItem item, Button button, string action, int aColumnIndex)
         {
             // Ignored until the window has finished loading, so that building the tree does not
             // trigger edits.

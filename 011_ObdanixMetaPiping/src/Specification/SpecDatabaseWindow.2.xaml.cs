@@ -22,7 +22,7 @@ namespace Obdanix.MetaPiping.Specification
             ListMapper();
             RegisterEvent(i);
 
-            CompareEvent(i);
+            RefreshBeamSpecificationsTreeView();
             InvokeMapper();
 
             // ListMapper runs again here and its result decides whether the remaining steps run,
@@ -32,7 +32,7 @@ namespace Obdanix.MetaPiping.Specification
                 ListMapper();
                 ViewEvent(i);
 
-                ConcatEvent(i);
+                RefreshSectionTreeView();
 
                 LogoutEvent(i);
             }

@@ -1,6 +1,5 @@
 using Obdanix.Lists;
 using Obdanix.MetaPiping.Core;
-using Obdanix.MetaPiping.GlobalDefinition;
 using Obdanix.SDK;
 using Obdanix.Treeview;
 using System.Windows;

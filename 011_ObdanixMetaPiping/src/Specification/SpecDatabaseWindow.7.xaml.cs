@@ -1,8 +1,6 @@
 using Obdanix.Controls;
 using Obdanix.Lists;
 using Obdanix.MetaPiping.Core;
-using Obdanix.MetaPiping.Spool;
-using Obdanix.MetaPiping.Standards;
 using Obdanix.SDK;
 using Obdanix.SDK.General;
 using Obdanix.SDK.Helpers;

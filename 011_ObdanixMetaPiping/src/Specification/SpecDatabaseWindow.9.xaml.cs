@@ -5,7 +5,6 @@ using Obdanix.SDK.Modelling;
 using Obdanix.MetaPiping.Core;
 using Obdanix.SDK.Helpers;
 using System.Runtime.CompilerServices;
-using Obdanix.Controls.Buttons;
 using Obdanix.Controls;
 
 namespace Obdanix.MetaPiping.Specification

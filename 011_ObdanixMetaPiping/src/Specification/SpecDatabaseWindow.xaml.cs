@@ -7,7 +7,6 @@ using System.Windows.Media;
 using Obdanix.SDK;
 using Obdanix.MetaPiping.Core;
 using Obdanix.Treeview;
-using Obdanix.Helper.Controls;
 
 namespace Obdanix.MetaPiping.Specification
 {
@@ -49,6 +48,28 @@ namespace Obdanix.MetaPiping.Specification
         AdornerManager mockDispatcher;
 
         bool m_IteratorDispatcher;
+
+        public SpecDatabaseWindow(Model aModel, ObdanixModule aModule)
+        {
+            InitializeComponent();
+            _CustomerDispatcher = aModel;
+            m_DefinitionDispatcher = aModule;
+            _QueueDispatcher = new SolidColorBrush(Colors.Blue);
+            m_ListenerDispatcher = new SolidColorBrush(Colors.Gray);
+            clientDispatcher = new List<List<SpecificationPipe>>();
+            m_SystemDispatcher = new List<List<Beam>>();
+            m_ConfigurationDispatcher = new List<string>(aModel.Specifications);
+            // The dialog edits copies of the model's soils; each copy is mapped back to its original.
+            adapterDispatcher = new List<Soil>();
+            m_SchemaDispatcher = new Dictionary<Soil, Soil>();
+            foreach (Soil soil in aModel.Soils)
+            {
+                Soil copy = (Soil)soil.DeepClone();
+                adapterDispatcher.Add(copy);
+                m_SchemaDispatcher.Add(soil, copy);
+            }
+            mockDispatcher = new AdornerManager();
+        }
 
         public void ShowModal(IObdanixApplication aApplication, SpecController aSpecController, string title,
             string oktext)

@@ -26,6 +26,13 @@ namespace Obdanix.MetaPiping.Specification
         private SpecificationLibraryViewModel m_SpecificationLibraryViewModel;
         private SpecController m_SpecController;
 
+        public Specification()
+        {
+            m_DatabasePage = new DatabasePage();
+            m_SpecificationPage = new SpecificationPage();
+            m_SpecController = new SpecController();
+        }
+
         public string Title => "Specification";
         public string Description => "Set the different specification for a MetaPiping project";
 
@@ -58,15 +65,15 @@ namespace Obdanix.MetaPiping.Specification
         {
             if (settingItemName == Name)
             {
-                m_DatabasePage.UpdateImperial();
-                m_DatabasePage.UpdateAllListView();
-                contentFrame.NavigationService.Navigate(m_DatabasePage);
-            }
-            else if (settingItemName == DatabaseItemName)
-            {
                 m_SpecificationPage.UpdateImperial();
                 m_SpecificationPage.UpdateSpecificationListView();
                 contentFrame.NavigationService.Navigate(m_SpecificationPage);
+            }
+            else if (settingItemName == DatabaseItemName)
+            {
+                m_DatabasePage.UpdateImperial();
+                m_DatabasePage.UpdateAllListView();
+                contentFrame.NavigationService.Navigate(m_DatabasePage);
             }
         }
 
@@ -110,9 +117,9 @@ namespace Obdanix.MetaPiping.Specification
         /// </summary>
         public void ApplicationStarted()
         {
-            IEnumerable<IObdanixSpecificationObserver> specificationObservable =
+            IEnumerable<object> specificationObservable =
                 (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixSpecificationObserver>();
-            foreach (var specificationObserver in specificationObservable)
+            foreach (IObdanixSpecificationObserver specificationObserver in specificationObservable)
                 specificationObserver.SetSpecificationController(m_SpecController);
         }
 

@@ -11,5 +11,13 @@ namespace Obdanix.MetaPiping.Specification
         public SpecificationLibraryModel specification;
         public PipingLibraryModel pipingLibrary;
         public MaterialLibraryModel materialLibrary;
+
+        public SpecificationLibraries(string aSpecificationName, SpecificationLibraryModel aSpecification, PipingLibraryModel aPipingLibrary, MaterialLibraryModel aMaterialLibrary)
+        {
+            specificationName = aSpecificationName;
+            specification = aSpecification;
+            pipingLibrary = aPipingLibrary;
+            materialLibrary = aMaterialLibrary;
+        }
     }
 }

@@ -22,6 +22,12 @@ namespace Obdanix.MetaPiping.Specification
 
     private String m_SpecificationDirectory;
 
+    public SpecificationLibraryViewModel(Obdanix.SDK.IObdanixApplication aApplication)
+    {
+      m_Application = aApplication;
+      m_SpecificationDirectory = Path.Combine(aApplication.GetDatasDirectory(), "Specifications");
+    }
+
     #endregion
 
     #region - PUBLIC METHODS -

@@ -15,6 +15,18 @@ namespace Obdanix.MetaPiping.Specification
 
         public Dictionary<string, string> materialDatabaseDirectories { get; set; }
 
+        public SpecificationPreferences()
+        {
+            specificationDirectories = new Dictionary<string, string>();
+            pipingDatabaseDirectories = new Dictionary<string, string>();
+            materialDatabaseDirectories = new Dictionary<string, string>();
+        }
+
+        public SpecificationPreferences(SpecController aSpecController) : this()
+        {
+            _AttributeInstance = aSpecController;
+        }
+
         /// <summary>
         /// Reads specPreferences.json from the working folder; if the file is absent, a new
         /// instance is built and written out at once so later saves have a file to replace.

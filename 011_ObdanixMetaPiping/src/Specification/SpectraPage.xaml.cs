@@ -5,6 +5,11 @@ namespace Obdanix.MetaPiping.Specification
     /// </summary>
     public partial class SpectraPage : System.Windows.Controls.Page
     {
+        public SpectraPage()
+        {
+            InitializeComponent();
+        }
+
         #region Fields (7) 
 
         private Obdanix.SDK.IObdanixApplication _InfoState;
@@ -1302,7 +1307,7 @@ namespace Obdanix.MetaPiping.Specification
             }
         }
 
-        private void UpdateDispatcher(Obdanix.Treeview.ExtendedTreeviewItem aItem, System.Windows.Controls.Button aButton, string aTag)
+        private void UpdateDispatcher(Obdanix.Treeview.ExtendedTreeviewItem aItem, System.Windows.Controls.Button aButton, string aTag, int aColumnIndex)
         {
             if(_PolicyState)
             {

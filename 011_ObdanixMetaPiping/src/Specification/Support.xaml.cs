@@ -19,6 +19,11 @@ namespace Obdanix.MetaPiping.Specification
     /// </summary>
     public partial class SupportPage
     {
+        public SupportPage()
+        {
+            InitializeComponent();
+        }
+
         /// <summary>
         ///     The Obdanix application to use.
         /// </summary>

@@ -235,5 +235,22 @@ namespace Obdanix.MetaPiping.Specification.Properties
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
+    
+
+        // The strings below have no .resx in the project: the titles are given in plain form, and
+        // the specification file ending is the one the specification libraries use.
+        internal static string TitleValveSelection { get { return "Valve selection"; } }
+
+        internal static string TitleFlangeSelection { get { return "Flange selection"; } }
+
+        internal static string TitleBellowSelection { get { return "Bellow selection"; } }
+
+        internal static string TitleSocketSelection { get { return "Socket selection"; } }
+
+        internal static string TitleSupportSelection { get { return "Support selection"; } }
+
+        internal static string TitleSpectrumSelection { get { return "Spectrum selection"; } }
+
+        internal static string FileJustAppendixSpecification { get { return global::Obdanix.MetaPiping.Specification.Global.SpecificationExtension; } }
     }
 }

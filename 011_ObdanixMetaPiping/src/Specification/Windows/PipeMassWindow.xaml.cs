@@ -9,6 +9,19 @@ namespace Obdanix.MetaPiping.Specification.Windows
     /// </summary>
     public partial class PipeMassWindow : Window
     {
+        public PipeMassWindow(Obdanix.SDK.IObdanixApplication aApplication, SpecificationPipe aPipe, Model aModel, MaterialLibraryModel aMaterialLibrary)
+        {
+            InitializeComponent();
+            m_Pipe = aPipe;
+            m_Model = aModel;
+            DiameterTextBlock.Text = aPipe.Diameter.ToString();
+            ThicknessTextBlock.Text = aPipe.Thickness.ToString();
+            MaterialModel material = aMaterialLibrary != null ? aMaterialLibrary.GetMaterialByDenomination(aPipe.Material) : null;
+            if (material != null)
+                DensityTextBox.Text = material.RO.ToString();
+            InsulationThicknessTextBox.Text = aPipe.InsulationThickness.ToString();
+        }
+
         private SpecificationPipe m_Pipe;
         private Model m_Model;
 
