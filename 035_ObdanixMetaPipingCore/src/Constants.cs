@@ -468,7 +468,17 @@ namespace Obdanix.MetaPiping.Core
         Other = 9,
         Composite = 10,
         HDPE = 11,
-        RCCMRx = 100
+        RCCMRx = 100,
+        Af_SA_336 = 101,
+        Af_SA_182 = 102,
+        Af_SA_479 = 103,
+        Af_SA_105 = 104,
+        Af_SA_266 = 105,
+        Af_SA_516 = 106,
+        Af_SA_532 = 107,
+        Af_SA_572 = 108,
+        Af_RCC_M = 109,
+        Custom = 110
     }
 
     /// <summary>Type of LinearRestraintType <code>Enumeration</code></summary>

@@ -227,6 +227,7 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public enum FlangeType
     {
-        WELDINGNECK, SLIPON, LAPJOINT, THREADED, SOCKETWELDING, BLIND
+        WELDINGNECK, SLIPON, LAPJOINT, THREADED, SOCKETWELDING, BLIND,
+        Z, N, WN = WELDINGNECK, SO = SLIPON, LJ = LAPJOINT, BL = BLIND
     }
 }
