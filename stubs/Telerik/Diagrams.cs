@@ -228,13 +228,23 @@ namespace Telerik.Windows.Controls
     /// <summary>A shape that holds other shapes in Items; they move with it.</summary>
     public class RadDiagramContainerShape : RadDiagramShape, IContainerShape
     {
+        private const double HeaderHeight = 22;
+
         public RadDiagramContainerShape()
         {
             Items = new ObservableCollection<object>();
             Items.CollectionChanged += OnItemsChanged;
+            // The header (Content) is drawn as text above the children, not by a template.
+            Template = new ControlTemplate(typeof(RadDiagramContainerShape));
         }
 
         public ObservableCollection<object> Items { get; }
+
+        protected override void OnContentChanged(object oldContent, object newContent)
+        {
+            base.OnContentChanged(oldContent, newContent);
+            InvalidateVisual();
+        }
 
         private void OnItemsChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
@@ -271,13 +281,18 @@ namespace Telerik.Windows.Controls
 
         protected override void OnRender(DrawingContext dc)
         {
-            // The box encloses the header and every visible child.
+            // The box encloses every visible child, with a header band above them that shows Content.
             var bounds = new Rect(RenderSize);
             foreach (var child in Items.OfType<RadDiagramItem>().Where(c => c.Visibility == Visibility.Visible))
                 bounds.Union(new Rect(child.Position - (Vector)Position, child.RenderSize));
             bounds.Inflate(4, 4);
+            bounds = new Rect(bounds.X, bounds.Y - HeaderHeight, bounds.Width, bounds.Height + HeaderHeight);
             var pen = new Pen(IsSelected ? Brushes.DodgerBlue : (BorderBrush ?? Brushes.Gray), IsSelected ? 2 : 1);
             dc.DrawRoundedRectangle(Background ?? Brushes.Transparent, pen, bounds, 4, 4);
+            var header = new FormattedText(Content?.ToString() ?? "", System.Globalization.CultureInfo.CurrentCulture, FlowDirection.LeftToRight,
+                new Typeface(FontFamily, FontStyle, FontWeights.Bold, FontStretch), FontSize, Foreground ?? Brushes.Black,
+                VisualTreeHelper.GetDpi(this).PixelsPerDip) { MaxTextWidth = Math.Max(1, bounds.Width - 8), MaxLineCount = 1, Trimming = TextTrimming.CharacterEllipsis };
+            dc.DrawText(header, new Point(bounds.X + 4, bounds.Y + (HeaderHeight - header.Height) / 2));
         }
     }
 
