@@ -621,6 +621,9 @@ namespace Telerik.Windows.Controls
                 var delta = p - _dragStart;
                 if (delta.Length > 0)
                 {
+                    // What moves is what is selected, so Drag's listeners get the moved item.
+                    if (!_moved)
+                        SelectedItem = _dragged;
                     _dragged.Position += delta;
                     _dragStart = p;
                     _moved = true;
