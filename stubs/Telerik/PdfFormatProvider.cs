@@ -1,14 +1,14 @@
 // Stands in for Telerik's PDF export of flow documents: writes a real PDF through PDFsharp 6.2.4. The layout is
 // plain: each section on pages of its size and margins, paragraphs wrapped word by word (bold, italic, size and
 // alignment read from the Word properties), tables with their column widths and cell borders, and images at
-// their size. Content kept as read from a .docx without being taken apart gives only its text (template drawings
-// are not drawn).
+// their size. Content kept as read from a .docx without being taken apart gives its text and inline pictures.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using DocumentFormat.OpenXml.Packaging;
 using PdfSharp.Drawing;
 using PdfSharp.Fonts;
 using PdfSharp.Pdf;
@@ -255,8 +255,18 @@ namespace Telerik.Windows.Documents.Flow.FormatProviders.Pdf
                     }
                     else if (inline is RawInline raw)
                     {
-                        // Content kept as read gives its visible text (a link's words, a field's last result).
-                        var text = string.Concat(XElement.Parse(raw.PropertiesXml).Descendants(DocxFormatProvider.W + "t").Select(t => t.Value));
+                        // Content kept as read gives its pictures and its visible text (a link's words, a field's last result).
+                        var xml = XElement.Parse(raw.PropertiesXml);
+                        foreach (var picture in Pictures(raw, xml))
+                        {
+                            if (picture.Width > width)
+                            {
+                                picture.Height *= width / picture.Width;
+                                picture.Width = width;
+                            }
+                            Add(picture);
+                        }
+                        var text = string.Concat(xml.Descendants(DocxFormatProvider.W + "t").Select(t => t.Value));
                         foreach (var word in SplitWords(text))
                             Add(new Piece { Text = word, Font = defaultFont, Width = _gfx.MeasureString(word, defaultFont).Width, Height = defaultFont.GetHeight() });
                     }
@@ -284,6 +294,47 @@ namespace Telerik.Windows.Documents.Flow.FormatProviders.Pdf
                 foreach (var line in lines.Where(l => l.Height == 0))
                     line.Height = defaultFont.GetHeight();
                 return lines;
+            }
+
+            /// <summary>The inline pictures of a drawing read from a .docx, at their size, taken from the package it was read from.</summary>
+            private IEnumerable<Piece> Pictures(RawInline raw, XElement xml)
+            {
+                XNamespace wp = "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing";
+                XNamespace a = "http://schemas.openxmlformats.org/drawingml/2006/main";
+                XNamespace r = "http://schemas.openxmlformats.org/officeDocument/2006/relationships";
+                var package = raw.Origin?.SourcePackage;
+                if (package == null)
+                    yield break;
+                foreach (var drawing in xml.Descendants(wp + "inline").Concat(xml.Descendants(wp + "anchor")))
+                {
+                    var id = (string)drawing.Descendants(a + "blip").FirstOrDefault()?.Attribute(r + "embed");
+                    var extent = drawing.Element(wp + "extent");
+                    if (id == null || extent == null)
+                        continue;
+                    XImage picture = null;
+                    try
+                    {
+                        using (var document = WordprocessingDocument.Open(new MemoryStream(package), false))
+                        {
+                            if (document.MainDocumentPart.TryGetPartById(id, out var part))
+                            {
+                                var data = new MemoryStream();
+                                using (var stream = part.GetStream(FileMode.Open, FileAccess.Read))
+                                    stream.CopyTo(data);
+                                data.Position = 0;
+                                picture = XImage.FromStream(data);
+                            }
+                        }
+                    }
+                    catch (Exception)
+                    {
+                        // A picture format that PDFsharp can't read is left out.
+                    }
+                    if (picture == null)
+                        continue;
+                    // EMUs (1/914400 inch) to points.
+                    yield return new Piece { Image = picture, Width = (double)extent.Attribute("cx") / 12700, Height = (double)extent.Attribute("cy") / 12700 };
+                }
             }
 
             /// <summary>Words with the spaces before them, so that joined pieces give the text back.</summary>
