@@ -109,6 +109,11 @@ namespace Telerik.Windows.Documents.Flow.FormatProviders.Docx
                 }
                 if (sections.Count == 0)
                     body.Add(SectionXml(null));
+                // Drawings copied or added must not share ids; headers and footers keep their own, lower ones.
+                XNamespace wp = "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing";
+                var drawingId = 5000;
+                foreach (var docPr in body.Descendants(wp + "docPr"))
+                    docPr.SetAttributeValue("id", drawingId++);
                 Save(main, xml);
                 WriteStyles(document, main);
             }
