@@ -8,7 +8,6 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using Telerik.Windows.Controls.Diagrams;
@@ -384,11 +383,51 @@ namespace Telerik.Windows.Controls
             AddVisualChild(_surface);
         }
 
-        public event EventHandler<PositionChangedRoutedEventArgs> Pan;
-        public event EventHandler<DragRoutedEventArgs> Drag;
-        public event EventHandler<RadRoutedPropertyChangedEventArgs<double>> ZoomChanged;
-        public event EventHandler<ManipulationRoutedEventArgs> ConnectionManipulationCompleted;
-        public event SelectionChangedEventHandler SelectionChanged;
+        public static readonly RoutedEvent PanEvent = EventManager.RegisterRoutedEvent(
+            nameof(Pan), RoutingStrategy.Bubble, typeof(EventHandler<PositionChangedRoutedEventArgs>), typeof(RadDiagram));
+
+        public static readonly RoutedEvent DragEvent = EventManager.RegisterRoutedEvent(
+            nameof(Drag), RoutingStrategy.Bubble, typeof(EventHandler<DragRoutedEventArgs>), typeof(RadDiagram));
+
+        public static readonly RoutedEvent ZoomChangedEvent = EventManager.RegisterRoutedEvent(
+            nameof(ZoomChanged), RoutingStrategy.Bubble, typeof(EventHandler<RadRoutedPropertyChangedEventArgs<double>>), typeof(RadDiagram));
+
+        public static readonly RoutedEvent ConnectionManipulationCompletedEvent = EventManager.RegisterRoutedEvent(
+            nameof(ConnectionManipulationCompleted), RoutingStrategy.Bubble, typeof(EventHandler<ManipulationRoutedEventArgs>), typeof(RadDiagram));
+
+        public static readonly RoutedEvent SelectionChangedEvent = EventManager.RegisterRoutedEvent(
+            nameof(SelectionChanged), RoutingStrategy.Bubble, typeof(SelectionChangedEventHandler), typeof(RadDiagram));
+
+        public event EventHandler<PositionChangedRoutedEventArgs> Pan
+        {
+            add => AddHandler(PanEvent, value);
+            remove => RemoveHandler(PanEvent, value);
+        }
+
+        public event EventHandler<DragRoutedEventArgs> Drag
+        {
+            add => AddHandler(DragEvent, value);
+            remove => RemoveHandler(DragEvent, value);
+        }
+
+        public event EventHandler<RadRoutedPropertyChangedEventArgs<double>> ZoomChanged
+        {
+            add => AddHandler(ZoomChangedEvent, value);
+            remove => RemoveHandler(ZoomChangedEvent, value);
+        }
+
+        /// <summary>Raised when a link drawn from a connector is dropped on another; a handler that sets Handled discards the link.</summary>
+        public event EventHandler<ManipulationRoutedEventArgs> ConnectionManipulationCompleted
+        {
+            add => AddHandler(ConnectionManipulationCompletedEvent, value);
+            remove => RemoveHandler(ConnectionManipulationCompletedEvent, value);
+        }
+
+        public event SelectionChangedEventHandler SelectionChanged
+        {
+            add => AddHandler(SelectionChangedEvent, value);
+            remove => RemoveHandler(SelectionChangedEvent, value);
+        }
 
         public IEnumerable<IShape> Shapes => _shapes.AsReadOnly();
 
@@ -408,7 +447,7 @@ namespace Telerik.Windows.Controls
                 _selectedItem = value;
                 if (value is RadDiagramItem newItem)
                     newItem.IsSelected = true;
-                SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(Selector.SelectionChangedEvent, removed, added) { Source = this });
+                RaiseEvent(new SelectionChangedEventArgs(SelectionChangedEvent, removed, added));
             }
         }
 
@@ -423,7 +462,7 @@ namespace Telerik.Windows.Controls
                 var old = _zoom;
                 _zoom = value;
                 _scale.ScaleX = _scale.ScaleY = value;
-                ZoomChanged?.Invoke(this, new RadRoutedPropertyChangedEventArgs<double>(old, value) { Source = this });
+                RaiseEvent(new RadRoutedPropertyChangedEventArgs<double>(old, value) { RoutedEvent = ZoomChangedEvent });
             }
         }
 
@@ -439,7 +478,7 @@ namespace Telerik.Windows.Controls
                 _position = value;
                 _translate.X = value.X;
                 _translate.Y = value.Y;
-                Pan?.Invoke(this, new PositionChangedRoutedEventArgs(old, value) { Source = this });
+                RaiseEvent(new PositionChangedRoutedEventArgs(old, value) { RoutedEvent = PanEvent });
             }
         }
 
@@ -652,7 +691,7 @@ namespace Telerik.Windows.Controls
             else if (_dragged != null)
             {
                 if (_moved)
-                    Drag?.Invoke(this, new DragRoutedEventArgs(new IDiagramItem[] { _dragged }) { Source = this });
+                    RaiseEvent(new DragRoutedEventArgs(new IDiagramItem[] { _dragged }) { RoutedEvent = DragEvent });
             }
             else if (_panning && _moved)
             {
@@ -675,8 +714,8 @@ namespace Telerik.Windows.Controls
                 if (connector == null)
                     continue;
                 var connection = AddConnection(_linkSource, shape, _linkConnector.Name, connector.Name);
-                var args = new ManipulationRoutedEventArgs(connection, shape, connector) { Source = this };
-                ConnectionManipulationCompleted?.Invoke(this, args);
+                var args = new ManipulationRoutedEventArgs(connection, shape, connector) { RoutedEvent = ConnectionManipulationCompletedEvent };
+                RaiseEvent(args);
                 if (args.Handled)
                     RemoveConnection(connection, false);
                 return;
