@@ -8,7 +8,6 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using Telerik.Windows.Controls.Diagrams;
@@ -228,13 +227,23 @@ namespace Telerik.Windows.Controls
     /// <summary>A shape that holds other shapes in Items; they move with it.</summary>
     public class RadDiagramContainerShape : RadDiagramShape, IContainerShape
     {
+        private const double HeaderHeight = 22;
+
         public RadDiagramContainerShape()
         {
             Items = new ObservableCollection<object>();
             Items.CollectionChanged += OnItemsChanged;
+            // The header (Content) is drawn as text above the children, not by a template.
+            Template = new ControlTemplate(typeof(RadDiagramContainerShape));
         }
 
         public ObservableCollection<object> Items { get; }
+
+        protected override void OnContentChanged(object oldContent, object newContent)
+        {
+            base.OnContentChanged(oldContent, newContent);
+            InvalidateVisual();
+        }
 
         private void OnItemsChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
@@ -271,13 +280,18 @@ namespace Telerik.Windows.Controls
 
         protected override void OnRender(DrawingContext dc)
         {
-            // The box encloses the header and every visible child.
+            // The box encloses every visible child, with a header band above them that shows Content.
             var bounds = new Rect(RenderSize);
             foreach (var child in Items.OfType<RadDiagramItem>().Where(c => c.Visibility == Visibility.Visible))
                 bounds.Union(new Rect(child.Position - (Vector)Position, child.RenderSize));
             bounds.Inflate(4, 4);
+            bounds = new Rect(bounds.X, bounds.Y - HeaderHeight, bounds.Width, bounds.Height + HeaderHeight);
             var pen = new Pen(IsSelected ? Brushes.DodgerBlue : (BorderBrush ?? Brushes.Gray), IsSelected ? 2 : 1);
             dc.DrawRoundedRectangle(Background ?? Brushes.Transparent, pen, bounds, 4, 4);
+            var header = new FormattedText(Content?.ToString() ?? "", System.Globalization.CultureInfo.CurrentCulture, FlowDirection.LeftToRight,
+                new Typeface(FontFamily, FontStyle, FontWeights.Bold, FontStretch), FontSize, Foreground ?? Brushes.Black,
+                VisualTreeHelper.GetDpi(this).PixelsPerDip) { MaxTextWidth = Math.Max(1, bounds.Width - 8), MaxLineCount = 1, Trimming = TextTrimming.CharacterEllipsis };
+            dc.DrawText(header, new Point(bounds.X + 4, bounds.Y + (HeaderHeight - header.Height) / 2));
         }
     }
 
@@ -369,11 +383,51 @@ namespace Telerik.Windows.Controls
             AddVisualChild(_surface);
         }
 
-        public event EventHandler<PositionChangedRoutedEventArgs> Pan;
-        public event EventHandler<DragRoutedEventArgs> Drag;
-        public event EventHandler<RadRoutedPropertyChangedEventArgs<double>> ZoomChanged;
-        public event EventHandler<ManipulationRoutedEventArgs> ConnectionManipulationCompleted;
-        public event SelectionChangedEventHandler SelectionChanged;
+        public static readonly RoutedEvent PanEvent = EventManager.RegisterRoutedEvent(
+            nameof(Pan), RoutingStrategy.Bubble, typeof(EventHandler<PositionChangedRoutedEventArgs>), typeof(RadDiagram));
+
+        public static readonly RoutedEvent DragEvent = EventManager.RegisterRoutedEvent(
+            nameof(Drag), RoutingStrategy.Bubble, typeof(EventHandler<DragRoutedEventArgs>), typeof(RadDiagram));
+
+        public static readonly RoutedEvent ZoomChangedEvent = EventManager.RegisterRoutedEvent(
+            nameof(ZoomChanged), RoutingStrategy.Bubble, typeof(EventHandler<RadRoutedPropertyChangedEventArgs<double>>), typeof(RadDiagram));
+
+        public static readonly RoutedEvent ConnectionManipulationCompletedEvent = EventManager.RegisterRoutedEvent(
+            nameof(ConnectionManipulationCompleted), RoutingStrategy.Bubble, typeof(EventHandler<ManipulationRoutedEventArgs>), typeof(RadDiagram));
+
+        public static readonly RoutedEvent SelectionChangedEvent = EventManager.RegisterRoutedEvent(
+            nameof(SelectionChanged), RoutingStrategy.Bubble, typeof(SelectionChangedEventHandler), typeof(RadDiagram));
+
+        public event EventHandler<PositionChangedRoutedEventArgs> Pan
+        {
+            add => AddHandler(PanEvent, value);
+            remove => RemoveHandler(PanEvent, value);
+        }
+
+        public event EventHandler<DragRoutedEventArgs> Drag
+        {
+            add => AddHandler(DragEvent, value);
+            remove => RemoveHandler(DragEvent, value);
+        }
+
+        public event EventHandler<RadRoutedPropertyChangedEventArgs<double>> ZoomChanged
+        {
+            add => AddHandler(ZoomChangedEvent, value);
+            remove => RemoveHandler(ZoomChangedEvent, value);
+        }
+
+        /// <summary>Raised when a link drawn from a connector is dropped on another; a handler that sets Handled discards the link.</summary>
+        public event EventHandler<ManipulationRoutedEventArgs> ConnectionManipulationCompleted
+        {
+            add => AddHandler(ConnectionManipulationCompletedEvent, value);
+            remove => RemoveHandler(ConnectionManipulationCompletedEvent, value);
+        }
+
+        public event SelectionChangedEventHandler SelectionChanged
+        {
+            add => AddHandler(SelectionChangedEvent, value);
+            remove => RemoveHandler(SelectionChangedEvent, value);
+        }
 
         public IEnumerable<IShape> Shapes => _shapes.AsReadOnly();
 
@@ -393,7 +447,7 @@ namespace Telerik.Windows.Controls
                 _selectedItem = value;
                 if (value is RadDiagramItem newItem)
                     newItem.IsSelected = true;
-                SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(Selector.SelectionChangedEvent, removed, added) { Source = this });
+                RaiseEvent(new SelectionChangedEventArgs(SelectionChangedEvent, removed, added));
             }
         }
 
@@ -408,7 +462,7 @@ namespace Telerik.Windows.Controls
                 var old = _zoom;
                 _zoom = value;
                 _scale.ScaleX = _scale.ScaleY = value;
-                ZoomChanged?.Invoke(this, new RadRoutedPropertyChangedEventArgs<double>(old, value) { Source = this });
+                RaiseEvent(new RadRoutedPropertyChangedEventArgs<double>(old, value) { RoutedEvent = ZoomChangedEvent });
             }
         }
 
@@ -424,7 +478,7 @@ namespace Telerik.Windows.Controls
                 _position = value;
                 _translate.X = value.X;
                 _translate.Y = value.Y;
-                Pan?.Invoke(this, new PositionChangedRoutedEventArgs(old, value) { Source = this });
+                RaiseEvent(new PositionChangedRoutedEventArgs(old, value) { RoutedEvent = PanEvent });
             }
         }
 
@@ -606,6 +660,9 @@ namespace Telerik.Windows.Controls
                 var delta = p - _dragStart;
                 if (delta.Length > 0)
                 {
+                    // What moves is what is selected, so Drag's listeners get the moved item.
+                    if (!_moved)
+                        SelectedItem = _dragged;
                     _dragged.Position += delta;
                     _dragStart = p;
                     _moved = true;
@@ -634,7 +691,7 @@ namespace Telerik.Windows.Controls
             else if (_dragged != null)
             {
                 if (_moved)
-                    Drag?.Invoke(this, new DragRoutedEventArgs(new IDiagramItem[] { _dragged }) { Source = this });
+                    RaiseEvent(new DragRoutedEventArgs(new IDiagramItem[] { _dragged }) { RoutedEvent = DragEvent });
             }
             else if (_panning && _moved)
             {
@@ -657,8 +714,8 @@ namespace Telerik.Windows.Controls
                 if (connector == null)
                     continue;
                 var connection = AddConnection(_linkSource, shape, _linkConnector.Name, connector.Name);
-                var args = new ManipulationRoutedEventArgs(connection, shape, connector) { Source = this };
-                ConnectionManipulationCompleted?.Invoke(this, args);
+                var args = new ManipulationRoutedEventArgs(connection, shape, connector) { RoutedEvent = ConnectionManipulationCompletedEvent };
+                RaiseEvent(args);
                 if (args.Handled)
                     RemoveConnection(connection, false);
                 return;
