@@ -102,7 +102,7 @@ namespace Obdanix.MetaPiping.Core
         /// <summary>MKS value of one shown unit of aUnit; 1 for a quantity shown as stored.</summary>
         public double GetUnitMultiplier(UNIT aUnit)
         {
-            if (!Table.TryGetValue(aUnit, out var entry))
+            if (!Table.TryGetValue(Canonical(aUnit), out var entry))
                 return 1.0;
             switch (UnitSystem)
             {
@@ -121,11 +121,11 @@ namespace Obdanix.MetaPiping.Core
                 case UNITSYSTEM.Metric:
                 case UNITSYSTEM.USA:
                 case UNITSYSTEM.USA2:
-                    if (!Table.TryGetValue(aUnit, out var entry))
+                    if (!Table.TryGetValue(Canonical(aUnit), out var entry))
                         return "";
                     return UnitSystem == UNITSYSTEM.Metric ? entry.Item1 : UnitSystem == UNITSYSTEM.USA ? entry.Item3 : entry.Item5;
                 default:
-                    return MksLabels.TryGetValue(aUnit, out label) ? label : "";
+                    return MksLabels.TryGetValue(Canonical(aUnit), out label) ? label : "";
             }
         }
 
@@ -135,16 +135,33 @@ namespace Obdanix.MetaPiping.Core
             return GetUnitLabel(aUnit).PadRight(aWidth);
         }
 
+        /// <summary>
+        /// The quantity of the table that aUnit names: itself, or the member of the same name
+        /// written in other letter case or with underscores (LENGTH, LINEAR_MASS).
+        /// </summary>
+        static UNIT Canonical(UNIT aUnit)
+        {
+            if (Table.ContainsKey(aUnit))
+                return aUnit;
+            string name = (Enum.GetName(typeof(UNIT), aUnit) ?? "").Replace("_", "");
+            foreach (UNIT unit in Table.Keys)
+            {
+                if (string.Equals(unit.ToString(), name, StringComparison.OrdinalIgnoreCase))
+                    return unit;
+            }
+            return aUnit;
+        }
+
         public double ConvertFromMKS(UNIT aUnit, double aValue)
         {
-            if (aUnit == UNIT.Temperature)
+            if (Canonical(aUnit) == UNIT.Temperature)
                 return ConvertTemperatureFromMKS(aValue);
             return aValue / GetUnitMultiplier(aUnit);
         }
 
         public double ConvertToMKS(UNIT aUnit, double aValue)
         {
-            if (aUnit == UNIT.Temperature)
+            if (Canonical(aUnit) == UNIT.Temperature)
                 return ConvertTemperatureToMKS(aValue);
             return aValue * GetUnitMultiplier(aUnit);
         }
