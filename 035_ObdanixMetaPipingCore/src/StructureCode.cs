@@ -77,7 +77,7 @@ namespace Obdanix.MetaPiping.Core
         /// (zeros for other restraints). The first result of a plate is its fastener ratio;
         /// maxRatio and maxPlate give the largest.
         /// </summary>
-        public bool CalculateAnchorStresses(LoadCase lc, int loadset, int nbStresses, ref double[] stresses, out double maxRatio, out AnchorPlate maxPlate)
+        public bool CalculateAnchorStresses(LoadCase lc, int loadset, int nbStresses, ref double[] stresses, ref double maxRatio, ref AnchorPlate maxPlate)
         {
             maxRatio = 0.0;
             maxPlate = null;
