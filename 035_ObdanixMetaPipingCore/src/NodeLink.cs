@@ -319,9 +319,11 @@ namespace Obdanix.MetaPiping.Core
             base.SetProperties(aProperties, aModel, aVersion);
             object value;
             StudyID = aProperties.TryGetValue("StudyID", out value) ? Convert.ToInt32(value, CultureInfo.InvariantCulture) : 0;
-            // The node belongs to the linked study: it is found again by name when that study is
-            // loaded (UpdateExternalNodeWithCurrentModel).
+            // The node belongs to the linked study: it is found by name in that study when it is
+            // already loaded, else when it is (UpdateExternalNodeWithCurrentModel).
             ExternalNode = new Node { Name = aProperties.TryGetValue("ExternalNode", out value) ? Convert.ToString(value, CultureInfo.InvariantCulture) : "" };
+            if (ModelHelper.linkedModels != null && ModelHelper.currentStudy != null)
+                UpdateExternalNodeWithCurrentModel(ModelHelper.getLinkedModelByStudyID(StudyID));
             NodeList = new List<Node>();
             if (aProperties.TryGetValue("NodeList", out value))
             {
