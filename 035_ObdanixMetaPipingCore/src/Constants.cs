@@ -137,7 +137,8 @@ namespace Obdanix.MetaPiping.Core
         WeldedInContourInsert = 8,
         BranchWeldedOnFitting = 9,
         Lateral = 10,
-        PartialPenetration = 11
+        PartialPenetration = 11,
+        NewTee = 12
     }
 
     /// <summary>Type of PipingClass <code>Enumeration</code></summary>
@@ -307,7 +308,8 @@ namespace Obdanix.MetaPiping.Core
     {
         Absolute = 0,
         SRSS = 1,
-        Newmark = 2
+        Newmark = 2,
+        Rigid = Absolute
     }
 
     /// <summary>Type of LevelCombination <code>Enumeration</code></summary>
@@ -348,6 +350,7 @@ namespace Obdanix.MetaPiping.Core
         Optimized = 2,
         Optimized_Center = 3,
         Simple = 4,
+        PIPESTRESS_Branch = 5,
         Normal = 0,
         Vector = 0
     }
@@ -468,7 +471,14 @@ namespace Obdanix.MetaPiping.Core
         Other = 9,
         Composite = 10,
         HDPE = 11,
-        RCCMRx = 100
+        RCCMRx = 100,
+        Titanium = 7,
+        Cast = 8,
+        // The codes compare against these: a type above them is not metallic, not steel or not
+        // ferrous.
+        Metallic = Other,
+        Steel = Other,
+        Ferrous = AusteniticSteel
     }
 
     /// <summary>Type of LinearRestraintType <code>Enumeration</code></summary>
