@@ -20,6 +20,40 @@ namespace Obdanix.MetaPiping.Core
         private Point3D m_Point2;
         private Point3D m_Point1;
 
+        /// <summary>
+        /// Gives aElement the vector (aDX, aDY, aDZ) from its first node to its far end: the far node
+        /// moves, or, with aShift, every node beyond the first node moves. A bend next to the element is
+        /// refitted about its tip; another neighbour takes its new length.
+        /// </summary>
+        public ChangeDirectionCommand(Model aConceptionModel, Element aElement, double aDX, double aDY, double aDZ, bool aShift)
+            : base(aConceptionModel)
+        {
+            m_Element = aElement;
+            m_OldXDir = aElement.XDir;
+            m_Point1 = aElement.Node1.Coor;
+            m_Point2 = aElement.Node1.Coor + new Vector3D(aDX, aDY, aDZ);
+            Vector3D move = m_Point2 - aElement.Node2.Coor;
+            if (aShift)
+            {
+                m_Nodes = new System.Collections.Generic.List<Node>();
+                ModelHelper.FillNextNodes(aElement.Node1, aElement, m_Nodes, aElement.Node1);
+                m_Nodes.Remove(aElement.Node1);
+                AddChild(new MoveNodesCommand(aConceptionModel, m_Nodes, move.X, move.Y, move.Z, true));
+            }
+            else
+            {
+                AddChild(new MoveNodeElementCommand(aConceptionModel, aElement, aElement.Node2, move.X, move.Y, move.Z));
+                m_EndElement = ModelHelper.FindOppositeElement(aElement.Node2, aElement);
+                m_EndBend = m_EndElement as Bend;
+                if (m_EndBend != null)
+                    m_EndUpdateCommand = new UpdateBendCommand(aConceptionModel, m_EndBend, m_EndBend.Node3.Coor);
+            }
+            m_StartElement = ModelHelper.FindOppositeElement(aElement.Node1, aElement);
+            m_StartBend = m_StartElement as Bend;
+            if (m_StartBend != null)
+                m_StartUpdateCommand = new UpdateBendCommand(aConceptionModel, m_StartBend, m_StartBend.Node3.Coor);
+        }
+
         public override void Redo()
         {
             if (!AnnotationInterpreter.PrepareIssuer(84))

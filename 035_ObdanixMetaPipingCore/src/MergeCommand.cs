@@ -1,3 +1,4 @@
+using System.Linq;
 using System;
 using System.Collections.Generic;
 using System.Windows.Media.Media3D;
@@ -26,6 +27,39 @@ namespace Obdanix.MetaPiping.Core
     private Dictionary<Beam, int> m_ConnectedBeams;
     private Vector3D m_OldDL;
     private double m_OldAngle;
+
+    /// <summary>
+    /// Merges the two elements at aNode: the first is kept and reaches the far node of the second,
+    /// which leaves the model with aNode (a child command removes the node).
+    /// </summary>
+    public MergeCommand(Model aConceptionModel, Node aNode)
+      : base(aConceptionModel)
+    {
+      m_MergeNode = aNode;
+      m_KeptElement = aNode.Elements[0];
+      m_RemovedElement = aNode.Elements[1];
+      m_RemovedElementIndex = aConceptionModel.Elements.IndexOf(m_RemovedElement);
+      Node farNode = m_RemovedElement.Node1 == aNode ? m_RemovedElement.Node2 : m_RemovedElement.Node1;
+      if (m_RemovedElement is Pipe removedPipe)
+      {
+        m_Tee = ModelHelper.TeeAtPipeNode(aConceptionModel, removedPipe, farNode, out m_TeeMember);
+      }
+      m_Restraints = aConceptionModel.Restraints.FindAll(IsAttachedToRemovedElementNode2);
+      if (m_RemovedElement is Beam removedBeam)
+      {
+        m_ConnectedBeams = new Dictionary<Beam, int>();
+        foreach (Beam beam in aConceptionModel.Elements.OfType<Beam>())
+        {
+          if (beam == m_KeptElement)
+            continue;
+          if (beam.Extremity1Beam == removedBeam)
+            m_ConnectedBeams[beam] = 1;
+          else if (beam.Extremity2Beam == removedBeam)
+            m_ConnectedBeams[beam] = 2;
+        }
+      }
+      AddChild(new RemoveEmptyNodeCommand(aConceptionModel, new List<Node> { aNode }));
+    }
 
 
 
