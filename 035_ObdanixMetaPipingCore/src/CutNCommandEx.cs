@@ -1,3 +1,4 @@
+using Obdanix.Helper;
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -23,6 +24,103 @@ namespace Obdanix.MetaPiping.Core
         private int _count;
         private int _teeMember;
         private List<Restraint> _restraints;
+
+        /// <summary>
+        /// Cuts aElement into aCount equal parts: a straight element at equal steps along it, a bend
+        /// into aCount bends of equal angle around its centre, each with its own tip node. The last part
+        /// takes the element's place at its far node (tee, restraints attached there). The cut points are
+        /// equally spaced whether or not aIntersection is set.
+        /// </summary>
+        public CutNCommandEx(Model aConceptionModel, Element aElement, int aCount, bool aIntersection)
+            : base(aConceptionModel)
+        {
+            _element = aElement;
+            _count = aCount;
+            _elementIndex = aConceptionModel.Elements.IndexOf(aElement) + 1;
+            _restraints = aConceptionModel.Restraints.FindAll(r => r.Node == aElement.Node2 && r.AttachedElement == aElement);
+            if (aElement is Pipe pipe)
+                _tee = ModelHelper.TeeAtPipeNode(aConceptionModel, pipe, aElement.Node2, out _teeMember);
+            _newNodes = new List<Node>();
+            _newThirdNodes = new List<Node>();
+            Bend bend = aElement as Bend;
+            if (bend != null)
+            {
+                _oldThirdNode = bend.Node3;
+                _angle = bend.Angle / aCount;
+                _center = ModelHelper.CalculateBendCenter(bend);
+                _axis = Vector3D.CrossProduct(bend.DL1, _center - bend.Node1.Coor);
+                _axis.Normalize();
+            }
+            // The new nodes, then the element's own far node last.
+            for (int i = 1; i < aCount; i++)
+            {
+                Point3D point;
+                if (bend != null)
+                {
+                    Geometry.RotateAroundAxis(bend.Node1.Coor.X, bend.Node1.Coor.Y, bend.Node1.Coor.Z, _center.X, _center.Y, _center.Z,
+                                              _axis.X, _axis.Y, _axis.Z, Geometry.RadianToDegree(_angle * i), out double x, out double y, out double z);
+                    point = new Point3D(x, y, z);
+                }
+                else
+                {
+                    point = aElement.Node1.Coor + aElement.DL * i / aCount;
+                }
+                _newNodes.Add(new Node(ModelHelper.CreateNodeName()) { Coor = point });
+            }
+            _newNodes.Add(aElement.Node2);
+            _newElements = new List<Element> { aElement };
+            for (int i = 0; i < aCount - 1; i++)
+            {
+                Element part = (Element)((IDuplicatable)aElement).ShallowClone();
+                part.Node1 = _newNodes[i];
+                part.Node2 = _newNodes[i + 1];
+                part.DL = part.Node2.Coor - part.Node1.Coor;
+                if (part is Beam beamPart)
+                {
+                    beamPart.Extremity1 = BeamExtremity.None;
+                    beamPart.Extremity1Beam = null;
+                    beamPart.Joint1 = null;
+                    beamPart.Offset1 = 0;
+                    if (i < aCount - 2)
+                    {
+                        beamPart.Extremity2 = BeamExtremity.None;
+                        beamPart.Extremity2Beam = null;
+                        beamPart.Joint2 = null;
+                        beamPart.Offset2 = 0;
+                    }
+                }
+                _newNodes[i].Elements.Add(_newElements[i]);
+                _newNodes[i].Elements.Add(part);
+                _newElements.Add(part);
+            }
+            if (bend != null)
+            {
+                // One tip per part, where the tangents at its two ends meet.
+                double tangent = bend.Radius * Math.Tan(_angle / 2.0);
+                Node start = bend.Node1;
+                for (int i = 0; i < aCount; i++)
+                {
+                    Vector3D dl1 = ModelHelper.CalculateBendPointDL(_center, start.Coor, _axis);
+                    dl1.Normalize();
+                    dl1 *= tangent;
+                    Node tip = new Node(start.Name + AnnotationInterpreter.ExcludeIssuer(16) + _newNodes[i].Name) { Coor = start.Coor + dl1, JointType = JointType.None };
+                    _newThirdNodes.Add(tip);
+                    if (i > 0)
+                    {
+                        Bend part = (Bend)_newElements[i];
+                        Vector3D dl2 = ModelHelper.CalculateBendPointDL(_center, _newNodes[i].Coor, _axis);
+                        dl2.Normalize();
+                        dl2 *= tangent;
+                        part.DL1 = dl1;
+                        part.DL2 = dl2;
+                        part.DL = dl1 + dl2;
+                        part.Node3 = tip;
+                        part.Angle = _angle;
+                    }
+                    start = _newNodes[i];
+                }
+            }
+        }
 
         #region EditableGroup
         [MethodImpl(MethodImplOptions.NoInlining)]
