@@ -1,3 +1,5 @@
+using Obdanix.Helper;
+using System.Linq;
 using System;
 using System.Collections.Generic;
 using System.Windows.Media.Media3D;
@@ -11,6 +13,93 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class CutCommandEx : BaseCommand
     {
+        /// <summary>
+        /// Cuts aElement at aDistance from aNode (one of its ends; along the arc for a bend) with a new
+        /// node named aName (a new node name when empty). The second part takes the element's place at
+        /// its far node: tee, restraints and beam ends attached there, the SIF spanning the element
+        /// (copied onto the second part), the element's body SIF and the reverse SIF (shortened to the
+        /// new node). The cut point is the same whether or not aIntersection is set.
+        /// </summary>
+        public CutCommandEx(Model aConceptionModel, Element aElement, Node aNode, double aDistance, string aName, bool aIntersection)
+            : base(aConceptionModel)
+        {
+            m_OriginalElement = aElement;
+            ElementAtNode = aElement;
+            Node node1 = aElement.Node1;
+            Node node2 = aElement.Node2;
+            Point3D cut;
+            Bend bend = aElement as Bend;
+            if (bend != null)
+            {
+                m_OriginalNode3 = bend.Node3;
+                m_OriginalAngle = bend.Angle;
+                m_BendPoint = ModelHelper.CalculateBendCenter(bend);
+                m_BendDirection = Vector3D.CrossProduct(bend.DL1, m_BendPoint - node1.Coor);
+                m_BendDirection.Normalize();
+                m_NewAngle = aNode == node1 ? aDistance / bend.Radius : bend.Angle - aDistance / bend.Radius;
+                Geometry.RotateAroundAxis(node1.Coor.X, node1.Coor.Y, node1.Coor.Z, m_BendPoint.X, m_BendPoint.Y, m_BendPoint.Z,
+                                          m_BendDirection.X, m_BendDirection.Y, m_BendDirection.Z, Geometry.RadianToDegree(m_NewAngle), out double x, out double y, out double z);
+                cut = new Point3D(x, y, z);
+            }
+            else
+            {
+                Vector3D direction = aElement.DL;
+                direction.Normalize();
+                cut = aNode == node1 ? node1.Coor + direction * aDistance : node2.Coor - direction * aDistance;
+            }
+            newNode = new Node(string.IsNullOrEmpty(aName) ? ModelHelper.CreateNodeName() : aName) { Coor = cut };
+            m_NewElement = (Element)((IDuplicatable)aElement).ShallowClone();
+            m_NewElement.Node1 = newNode;
+            m_NewElement.DL = node2.Coor - cut;
+            newNode.Elements.Add(aElement);
+            newNode.Elements.Add(m_NewElement);
+            if (bend != null)
+            {
+                // The tips of the two parts, where the tangents at their ends meet.
+                double secondAngle = m_OriginalAngle - m_NewAngle;
+                Vector3D tangent1 = ModelHelper.CalculateBendPointDL(m_BendPoint, node1.Coor, m_BendDirection);
+                tangent1.Normalize();
+                Vector3D tangentCut = ModelHelper.CalculateBendPointDL(m_BendPoint, cut, m_BendDirection);
+                tangentCut.Normalize();
+                Vector3D tangent2 = ModelHelper.CalculateBendPointDL(m_BendPoint, node2.Coor, m_BendDirection);
+                tangent2.Normalize();
+                double offset2 = bend.Radius * Math.Tan(secondAngle / 2.0);
+                m_NewBendNodes = new List<Node>
+                {
+                    new Node(node1.Name + AnnotationInterpreter.ExcludeIssuer(16) + newNode.Name) { Coor = node1.Coor + tangent1 * bend.Radius * Math.Tan(m_NewAngle / 2.0), JointType = JointType.None },
+                    new Node(newNode.Name + AnnotationInterpreter.ExcludeIssuer(16) + node2.Name) { Coor = cut + tangentCut * offset2, JointType = JointType.None },
+                };
+                Bend secondBend = (Bend)m_NewElement;
+                secondBend.DL1 = tangentCut * offset2;
+                secondBend.DL2 = tangent2 * offset2;
+                secondBend.DL = secondBend.DL1 + secondBend.DL2;
+                secondBend.Node3 = m_NewBendNodes[1];
+                secondBend.Angle = secondAngle;
+            }
+            if (aElement is Beam beam)
+            {
+                m_AttachedBeams = new Dictionary<Beam, int>();
+                foreach (Beam other in node2.Elements.OfType<Beam>())
+                {
+                    if (other.Extremity1Beam == beam)
+                        m_AttachedBeams[other] = 1;
+                    else if (other.Extremity2Beam == beam)
+                        m_AttachedBeams[other] = 2;
+                }
+                Beam secondBeam = (Beam)m_NewElement;
+                secondBeam.Extremity1 = BeamExtremity.None;
+                secondBeam.Extremity1Beam = null;
+                secondBeam.Joint1 = null;
+                secondBeam.Offset1 = 0;
+            }
+            m_Restraints = aConceptionModel.Restraints.FindAll(IsRestraintAtCutNode);
+            if (aElement is Pipe pipe)
+                m_Tee = ModelHelper.TeeAtPipeNode(aConceptionModel, pipe, node2, out m_TeeMemberIndex);
+            m_SifAtNode = aConceptionModel.UserSIFs.Find(s => !s.IsBodySIF && s.NodeAt == node1 && s.NodeAf == node2);
+            m_EndSif = aConceptionModel.UserSIFs.Find(s => s.IsBodySIF && s.NodeAt == node1 && s.NodeAf == node2);
+            m_StartSif = aConceptionModel.UserSIFs.Find(s => s.NodeAt == node2 && s.NodeAf == node1);
+        }
+
        
         public Element ElementAtNode { get;protected set; }
         public override void Redo()

@@ -6,6 +6,20 @@ namespace Obdanix.MetaPiping.Core
 {
     public class UserSIF : PSObject, ISerializable
     {
+        public UserSIF()
+        {
+        }
+
+        /// <summary>A copy of another SIF: same nodes, kind and values.</summary>
+        public UserSIF(UserSIF other)
+            : base(other.Line)
+        {
+            nodeAt = other.nodeAt;
+            nodeAf = other.nodeAf;
+            isBodySIF = other.isBodySIF;
+            sifs = other.sifs != null ? new Dictionary<string, double>(other.sifs) : null;
+        }
+
         private Node nodeAt;
         public Node NodeAt
         {
