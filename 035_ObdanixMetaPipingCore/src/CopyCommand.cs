@@ -27,6 +27,118 @@ namespace Obdanix.MetaPiping.Core
         private List<List<UserSIF>>                   copiedUserSIFs;
 
         /// <summary>
+        /// Copies aElements aCount times, copy k being moved k times by the translation (parameters
+        /// 0 to 2), rotated k times about the centre (0 to 2) and axis (3: 0 X, 1 Y, 2 Z) by the angle
+        /// in degrees (4), or mirrored once in the plane (0 to 3). Their nodes, the restraints, tees,
+        /// lumped masses, local coordinate systems and SIFs at those nodes are copied too; a copied node
+        /// that lands on a node of the model takes that node's place.
+        /// </summary>
+        public CopyCommand(Model aConceptionModel, List<Element> aElements, CopyMode aMode, List<double> aParameters, int aCount)
+            : base(aConceptionModel)
+        {
+            originalElements = aElements;
+            originalNodes = new List<Node>();
+            foreach (Element element in aElements)
+            {
+                var ends = new List<Node> { element.Node1, element.Node2 };
+                if (element is Bend bend)
+                    ends.Add(bend.Node3);
+                foreach (Node node in ends.Where(n => n != null && !originalNodes.Contains(n)))
+                    originalNodes.Add(node);
+            }
+            copyCount = aCount;
+            copiedElements = new List<List<Element>>();
+            copiedNodes = new List<Dictionary<Node, Node>>();
+            mergedNodes = new List<Dictionary<Node, Node>>();
+            copiedNodeLists = new List<List<Node>>();
+            copiedRestraints = new List<List<Restraint>>();
+            copiedTees = new List<List<Tee>>();
+            copiedLumpedMasses = new List<List<LumpedMass>>();
+            copiedDLCSs = new List<List<DLCS>>();
+            copiedUserSIFs = new List<List<UserSIF>>();
+            for (int copy = 0; copy < aCount; copy++)
+            {
+                int index = copy + 1;
+                var nodes = new Dictionary<Node, Node>();
+                var merged = new Dictionary<Node, Node>();
+                foreach (Node node in originalNodes)
+                {
+                    Point3D p = node.Coor;
+                    double x = p.X + index * aParameters[0], y = p.Y + index * aParameters[1], z = p.Z + index * aParameters[2];
+                    if (aMode == CopyMode.Rotation)
+                        Geometry.RotateAroundAxis(p.X, p.Y, p.Z, aParameters[0], aParameters[1], aParameters[2], aParameters[3] == 0 ? 1 : 0,
+                                                  aParameters[3] == 1 ? 1 : 0, aParameters[3] == 2 ? 1 : 0, index * aParameters[4], out x, out y, out z);
+                    else if (aMode == CopyMode.Mirror)
+                        Geometry.Mirror(p.X, p.Y, p.Z, aParameters[0], aParameters[1], aParameters[2], aParameters[3], out x, out y, out z);
+                    Point3D position = new Point3D(x, y, z);
+                    Node newNode = new Node(ModelHelper.CreateNodeName()) { Coor = position, JointType = node.JointType, Mismatch = node.Mismatch, FilletLength = node.FilletLength, TMax = node.TMax };
+                    nodes[node] = newNode;
+                    nodeName = newNode.Name;
+                    Node existing = ModelHelper.FindNode(aConceptionModel, position.X, position.Y, position.Z, 0.001);
+                    if (existing != null && !originalNodes.Contains(existing))
+                        merged[newNode] = existing;
+                }
+                var elements = new List<Element>();
+                foreach (Element element in aElements)
+                {
+                    Element newElement = (Element)((IDuplicatable)element).ShallowClone();
+                    newElement.Node1 = nodes[element.Node1];
+                    newElement.Node2 = nodes[element.Node2];
+                    newElement.DL = GetTransformedVector(element.DL, aMode, aParameters, false, index);
+                    if (element.XDir.Length != 0)
+                        newElement.XDir = GetTransformedVector(element.XDir, aMode, aParameters, true, index);
+                    if (newElement is Bend newBend)
+                    {
+                        newBend.Node3 = nodes[newBend.Node3];
+                        newBend.DL1 = GetTransformedVector(newBend.DL1, aMode, aParameters, false, index);
+                        newBend.DL2 = GetTransformedVector(newBend.DL2, aMode, aParameters, false, index);
+                    }
+                    newElement.Node1.Elements.Add(newElement);
+                    newElement.Node2.Elements.Add(newElement);
+                    elements.Add(newElement);
+                }
+                Element Copied(Element e) => e != null && aElements.Contains(e) ? elements[aElements.IndexOf(e)] : e;
+                var restraints = new List<Restraint>();
+                foreach (Restraint restraint in aConceptionModel.Restraints.Where(r => originalNodes.Contains(r.Node) && r is IDuplicatable))
+                {
+                    Restraint newRestraint = (Restraint)((IDuplicatable)restraint).ShallowClone();
+                    newRestraint.Node = nodes[restraint.Node];
+                    newRestraint.AttachedElement = Copied(restraint.AttachedElement);
+                    restraints.Add(newRestraint);
+                }
+                var tees = new List<Tee>();
+                foreach (Tee tee in aConceptionModel.Tees.Values.Where(t => originalNodes.Contains(t.Node)
+                         && aElements.Contains(t.Run1) && aElements.Contains(t.Run2) && aElements.Contains(t.Branch)))
+                {
+                    Tee newTee = (Tee)tee.ShallowClone();
+                    newTee.Node = nodes[tee.Node];
+                    newTee.Run1 = (Pipe)Copied(tee.Run1);
+                    newTee.Run2 = (Pipe)Copied(tee.Run2);
+                    newTee.Branch = (Pipe)Copied(tee.Branch);
+                    tees.Add(newTee);
+                }
+                var masses = aConceptionModel.LumpedMasses.Where(m => originalNodes.Contains(m.Node))
+                             .Select(m => new LumpedMass { Node = nodes[m.Node], Mass = m.Mass }).ToList();
+                var systems = aConceptionModel.DLCSs.Where(d => originalNodes.Contains(d.NodeAt))
+                              .Select(d => new DLCS(0) { NodeAt = nodes[d.NodeAt], X = GetTransformedVector(d.X, aMode, aParameters, true, index), Z = GetTransformedVector(d.Z, aMode, aParameters, true, index) }).ToList();
+                var sifs = new List<UserSIF>();
+                foreach (UserSIF sif in aConceptionModel.UserSIFs.Where(s => originalNodes.Contains(s.NodeAt) && (s.NodeAf == null || originalNodes.Contains(s.NodeAf))))
+                {
+                    sifs.Add(new UserSIF(sif) { NodeAt = nodes[sif.NodeAt], NodeAf = sif.NodeAf != null ? nodes[sif.NodeAf] : null });
+                }
+                copiedNodes.Add(nodes);
+                mergedNodes.Add(merged);
+                copiedNodeLists.Add(nodes.Values.ToList());
+                copiedElements.Add(elements);
+                copiedRestraints.Add(restraints);
+                copiedTees.Add(tees);
+                copiedLumpedMasses.Add(masses);
+                copiedDLCSs.Add(systems);
+                copiedUserSIFs.Add(sifs);
+            }
+        }
+
+        /// <summary>
         /// Searches the copied nodes of every copy in copy order and returns the first one within
         /// tolerance of the point. Returns null when nothing matches, including when no copies
         /// exist.
