@@ -90,18 +90,18 @@ namespace Obdanix.MetaPiping.Core
 
     public class ModifyRestraintsToAnchorPlateCommand : BaseCommand
     {
-    /// <summary>
-    /// Replaces aRestraint by an anchor plate at its node (see CreateAnchorPlateCommand).
-    /// </summary>
-    public ModifyRestraintsToAnchorPlateCommand(Model aConceptionModel, Restraint aRestraint, CoordinateSystem aCoordinateSystem, Element aAttachedElement, string aLevel,
-        double aDx, double aDy, double aDz, double aRx, double aRy, double aRz, Layer aLayer, AnchorPlate aSourceAnchorPlate,
-        MaterialModel aPlateMaterial, MaterialModel aWeldMaterial)
-        : base(aConceptionModel)
-    {
-        AddChild(new RemoveRestraintCommand(aConceptionModel, new List<Restraint> { aRestraint }));
-        AddChild(new CreateAnchorPlateCommand(aConceptionModel, aRestraint.Node, aCoordinateSystem, aAttachedElement, aLevel, aDx, aDy, aDz, aRx, aRy, aRz,
-                                              aLayer, aSourceAnchorPlate, aPlateMaterial, aWeldMaterial));
-    }
+        /// <summary>
+        /// Replaces aRestraint by an anchor plate at its node (see CreateAnchorPlateCommand).
+        /// </summary>
+        public ModifyRestraintsToAnchorPlateCommand(Model aConceptionModel, Restraint aRestraint, CoordinateSystem aCoordinateSystem, Element aAttachedElement, string aLevel,
+            double aDx, double aDy, double aDz, double aRx, double aRy, double aRz, Layer aLayer, AnchorPlate aSourceAnchorPlate,
+            MaterialModel aPlateMaterial, MaterialModel aWeldMaterial)
+            : base(aConceptionModel)
+        {
+            AddChild(new RemoveRestraintCommand(aConceptionModel, new List<Restraint> { aRestraint }));
+            AddChild(new CreateAnchorPlateCommand(aConceptionModel, aRestraint.Node, aCoordinateSystem, aAttachedElement, aLevel, aDx, aDy, aDz, aRx, aRy, aRz,
+                                                  aLayer, aSourceAnchorPlate, aPlateMaterial, aWeldMaterial));
+        }
 
     }
 
