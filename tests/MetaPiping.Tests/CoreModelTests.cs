@@ -11,6 +11,10 @@ using Obdanix.SDK.Services.File;
 using Obdanix.Translation;
 using Xunit;
 
+// The host tests set the process-wide settings folder (XDG_CONFIG_HOME): their classes run one
+// after the other.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace MetaPiping.Tests
 {
     // The model, its file pages and the undoable commands of the core part, joined as the program
@@ -18,6 +22,7 @@ namespace MetaPiping.Tests
     public class CoreModelTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "core-" + Guid.NewGuid());
+        private readonly string configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
 
         public CoreModelTests()
         {
@@ -28,6 +33,7 @@ namespace MetaPiping.Tests
 
         public void Dispose()
         {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
             Directory.Delete(folder, true);
         }
 
