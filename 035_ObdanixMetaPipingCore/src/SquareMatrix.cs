@@ -268,6 +268,11 @@ namespace Obdanix.MetaPiping.Core
     {
       SquareMatrix result =
         new SquareMatrix(6, MatrixType.Transfer, 0.0);
+      // The inverse keeps the identity diagonal and negates the offset block.
+      for (int i = 0; i < 6; i++)
+      {
+        result.val[i, i] = 1;
+      }
       result.val[0, 4] = -val[0, 4];
       result.val[0, 5] = -val[0, 5];
       result.val[1, 3] = -val[1, 3];

@@ -99,5 +99,106 @@ namespace MetaPiping.Tests
             Assert.True(again.LoadFromFile(file));
             Assert.Equal("Start", again.Name);
         }
+
+        [Fact]
+        public void SymmetricMatrixIsInvertedAndANonPositiveOneGivesNull()
+        {
+            var m = new SquareMatrix(2, MatrixType.Symmetric, 0.0);
+            m[0, 0] = 4; m[0, 1] = 2; m[1, 1] = 3;
+            SquareMatrix inv = m.Invert();
+            Assert.Equal(3.0 / 8, inv[0, 0], 12);
+            Assert.Equal(-2.0 / 8, inv[0, 1], 12);
+            Assert.Equal(-2.0 / 8, inv[1, 0], 12);
+            Assert.Equal(4.0 / 8, inv[1, 1], 12);
+
+            var singular = new SquareMatrix(2, MatrixType.Symmetric, 1.0);
+            Assert.Null(singular.Invert());
+            Assert.Throws<Exception>(() => new SquareMatrix(2, MatrixType.General, 1.0).Invert());
+        }
+
+        [Fact]
+        public void TransferMatrixInverseUndoesTheTransfer()
+        {
+            SquareMatrix t = SquareMatrix.TransferMatrix(1.0, 2.0, 3.0);
+            SquareMatrix product = t * t.Invert();
+            for (int i = 0; i < 6; i++)
+                for (int j = 0; j < 6; j++)
+                    Assert.Equal(i == j ? 1.0 : 0.0, product[i, j], 12);
+        }
+
+        // One length-framed record: 4-byte length, data, 4-byte length.
+        private static void WriteRecord(BinaryWriter w, byte[] data)
+        {
+            w.Write(data.Length);
+            w.Write(data);
+            w.Write(data.Length);
+        }
+
+        [Fact]
+        public void SequentialRecordsAreReadInTurnAndTheEndIsFound()
+        {
+            var stream = new MemoryStream();
+            using (var w = new BinaryWriter(stream, System.Text.Encoding.ASCII, true))
+            {
+                WriteRecord(w, System.Text.Encoding.ASCII.GetBytes("HEADER01 extra"));
+                var second = new MemoryStream();
+                using (var w2 = new BinaryWriter(second)) { w2.Write(42); w2.Write(2.5); }
+                WriteRecord(w, second.ToArray());
+            }
+            stream.Position = 0;
+
+            var reader = new SequentialBinaryReader(stream);
+            Assert.Equal("HEADER01", reader.ReadString(8));
+            reader.NextRecord();
+            long start = reader.RecordStartPosition();
+            Assert.Equal(22, start);
+            Assert.Equal(42, reader.ReadInt32());
+            Assert.Equal(2.5, reader.ReadDouble());
+            reader.NextRecord();
+            Assert.True(reader.IsEndOfPipestressFile());
+
+            reader.GoToRecord(start);
+            Assert.Equal(42, reader.ReadInt32());
+        }
+
+        [Fact]
+        public void ReadingPastASequentialRecordIsAnError()
+        {
+            var stream = new MemoryStream();
+            using (var w = new BinaryWriter(stream, System.Text.Encoding.ASCII, true))
+            {
+                WriteRecord(w, new byte[] { 1, 2, 3, 4 });
+                WriteRecord(w, new byte[] { 5, 6, 7, 8 });
+            }
+            stream.Position = 0;
+
+            var reader = new SequentialBinaryReader(stream);
+            reader.ReadInt32();
+            reader.ReadInt32();
+            Assert.Throws<Exception>(() => reader.ReadInt32());
+        }
+
+        [Fact]
+        public void DirectRecordsAreReachedByNumber()
+        {
+            var stream = new MemoryStream();
+            using (var w = new BinaryWriter(stream, System.Text.Encoding.ASCII, true))
+                for (int record = 0; record < 3; record++)
+                {
+                    w.Write(record * 10);
+                    w.Write(new byte[12]);
+                }
+            stream.Position = 0;
+
+            var reader = new DirectBinaryReader(stream, 16);
+            Assert.Equal(0, reader.ReadInt32());
+            reader.GoToRecord(2);
+            Assert.Equal(20, reader.ReadInt32());
+            reader.GoToRecord(1);
+            Assert.Equal(10, reader.ReadInt32());
+            reader.NextRecord();
+            Assert.Equal(2, reader.CurrentRecord);
+            Assert.Equal(20, reader.ReadInt32());
+        }
     }
 }
