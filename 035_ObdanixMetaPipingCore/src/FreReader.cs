@@ -45,14 +45,16 @@ namespace Obdanix.MetaPiping.Core
         private static string GetParameterValue(string text, string key, bool quoted = false)
         {
             // The match ignores case and has no word boundary, so "CODE" also matches inside a
-            // longer key ending in CODE. Offsets below assume a key of exactly three characters:
-            // the value begins at index+3 and, when quoted, the opening quote sits at index+3.
+            // longer key ending in CODE. The value begins just after the '=' and, when quoted,
+            // the opening quote sits there.
             var index = text.IndexOf(key + "=", System.StringComparison.InvariantCultureIgnoreCase);
             if (index == -1)
             {
                 return "";
             }
-            else if (quoted)
+            // From here index + 3 is the first character after the '='.
+            index += key.Length - 2;
+            if (quoted)
             {
                 // For a quoted value the character at index+3 is used as the quote, and the value
                 // runs up to the next occurrence of that same character. An unterminated quote
@@ -139,21 +141,24 @@ namespace Obdanix.MetaPiping.Core
                         break;
                     }
                 }
-                var index = text.IndexOf("DELIM", System.StringComparison.InvariantCultureIgnoreCase);
-                // A fixed offset of 3 is used for every keyword, so the character taken is the one
-                // three positions after the match start, whatever the length of the keyword.
+                // Each value is the character just after the keyword and its '='; the index is
+                // moved so that the offsets below land there.
+                var index = text.IndexOf("DELIM=", System.StringComparison.InvariantCultureIgnoreCase);
+                if (index > -1) index += 3;
                 if (index > -1 && index < text.Length - 3)
                 {
                     delimitor = text[index + 3];
                 }
-                index = text.IndexOf("SYS_UNITS", System.StringComparison.InvariantCultureIgnoreCase);
+                index = text.IndexOf("SYS_UNITS=", System.StringComparison.InvariantCultureIgnoreCase);
+                if (index > -1) index += 7;
                 if (index > -1 && index < text.Length - 3)
                 {
                     // Only '0', '1' and '2' are recognised, and any other character falls back to
                     // 0.
                     units = (text[index + 3] == '0' ? 0 : (text[index + 3] == '1' ? 1 : (text[index + 3] == '2' ? 2 : 0)));
                 }
-                index = text.IndexOf("Z_AXIS", System.StringComparison.InvariantCultureIgnoreCase);
+                index = text.IndexOf("Z_AXIS=", System.StringComparison.InvariantCultureIgnoreCase);
+                if (index > -1) index += 3;
                 if (index > -1 && index < text.Length - 4)
                 {
                     axis = text[index + 4];
@@ -862,6 +867,7 @@ namespace Obdanix.MetaPiping.Core
                                 errors.Add(new FreError(new Point(fieldStart, lineNumber), keyword, "Cannot repeat usage.", 'e'));
                             }
                         }
+                        usedKeywords.Add(keyword);
                         bool valid = true;
                         int integerValue;
                         if (field.Type == 'i')
