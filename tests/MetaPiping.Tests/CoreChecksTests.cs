@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Obdanix.MetaPiping.Core;
 using Xunit;
 
@@ -53,6 +54,89 @@ namespace MetaPiping.Tests
             Assert.Equal("Node number", field.Description);
             Assert.Equal("YN", field.Function);
             Assert.Equal(new[] { "-", "mm" }, field.Units);
+        }
+
+        private void LoadPipeCardLibrary()
+        {
+            PSLibrary.Initialize(Write("pipe.lib", string.Join("\n",
+                "(ST)",
+                "[#]{0}",
+                "[PIPE Pipe run]",
+                "  PT=i\\t:Point",
+                "  OD=r\\t:Outside diameter",
+                "  #D=l\\t:Length along an axis",
+                "")));
+        }
+
+        [Fact]
+        public void FreCardsAreParsedWithTheirFieldsTitlesAndContinuations()
+        {
+            LoadPipeCardLibrary();
+            var lines = new List<string>
+            {
+                "* Header title",
+                "PIPE PT=10 OD=0.2",
+                "     XD=1.5 * run end",
+                "PIPE PT=20",
+            };
+            var cards = new List<FreCard>();
+            var errors = new List<FreError>();
+
+            FreReader.ReadCards("", lines, cards, errors, out int units, out char delimitor, out bool zVertical);
+
+            Assert.Empty(errors);
+            Assert.Equal(2, cards.Count);
+            Assert.Equal("PIPE", cards[0].Name);
+            Assert.Equal(new[] { "* Header title" }, cards[0].Titles);
+            Assert.Equal(new[] { "PT=10", "OD=0.2", "XD=1.5", "#= run end" },
+                cards[0].Fields.Select(f => f.Name + "=" + f.Value));
+            Assert.Equal(2, cards[0].Fields.Single(f => f.Name == "XD").Line);
+            Assert.Equal("20", cards[1].Fields.Single(f => f.Name == "PT").Value);
+        }
+
+        [Fact]
+        public void FreCardErrorsAreReported()
+        {
+            LoadPipeCardLibrary();
+            var lines = new List<string>
+            {
+                "BEAM AA=1",
+                "PIPE PT=x",
+                "PIPE QQ=1",
+                "PIPE PT=1 PT=2",
+                "PIPEPT=1",
+                "     OD=1",
+            };
+            var errors = new List<FreError>();
+
+            FreReader.CheckCards(lines, errors, out int units, out char delimitor);
+
+            Assert.Equal(new[] { "Unsupported card.", "Invalid value.", "Invalid keyword.", "Cannot repeat usage.", "Card and parameters must be seperated by space." },
+                errors.Select(e => e.Description));
+            Assert.Equal(new[] { "BEAM", "x", "QQ", "PT", "PIPE" }, errors.Select(e => e.Name));
+        }
+
+        [Fact]
+        public void FreIdentificationAndInfoCardsGiveTheStudySettings()
+        {
+            var lines = new List<string>
+            {
+                "IDEN CODE=F SYS_UNITS=1 Z-AXIS=false DELIM=/ Z_AXIS=Y PLANT='North Unit' ENGINEER='J Smith'",
+                "INFO EDITION=4",
+            };
+
+            FreReader.ReadInfo(lines, out char code, out int edition, out int units, out bool zVertical, out string plant, out string engineer);
+            Assert.Equal('F', code);
+            Assert.Equal(4, edition);
+            Assert.Equal(1, units);
+            Assert.False(zVertical);
+            Assert.Equal("North Unit", plant);
+            Assert.Equal("J Smith", engineer);
+
+            FreReader.ReadIDEN(lines, out int idenUnits, out char delimitor, out bool idenZVertical);
+            Assert.Equal(1, idenUnits);
+            Assert.Equal('/', delimitor);
+            Assert.False(idenZVertical);
         }
 
         [Fact]
