@@ -36,6 +36,11 @@ namespace Obdanix.MetaPiping.Core
         /// Project Studies (individual spectrum sessions)
         /// </summary>
         private List<StudyModel> m_ProjectStudies;
+
+        public ProjectModel()
+        {
+            m_ProjectStudies = new List<StudyModel>();
+        }
         public List<StudyModel> ProjectStudies
         {
             get { return m_ProjectStudies; }

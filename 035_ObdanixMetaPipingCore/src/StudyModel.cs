@@ -5,11 +5,18 @@ using System.IO;
 namespace Obdanix.MetaPiping.Core
 {
     /// <summary>
-    /// Plain holder for one study's settings. Links and StructureLinks start out null, so they must
-    /// be assigned before Clone is called.
+    /// Plain holder for one study's settings.
     /// </summary>
     public class StudyModel
     {
+        /// <summary>A study of the given module, linked to no other study yet.</summary>
+        public StudyModel(ObdanixModule type)
+        {
+            Type = type;
+            Links = new List<int>();
+            StructureLinks = new List<int>();
+        }
+
         private int _version;
 
         public int Version

@@ -185,6 +185,29 @@ namespace MetaPiping.Tests
         }
 
         [Fact]
+        public void ProjectIsSavedAndLoadedBackWithItsStudiesAndTheirFolders()
+        {
+            var project = new ProjectModel { ProjectDirectory = _dir, CurrentStudy = "Pump" };
+            var pump = new StudyModel(Obdanix.SDK.ObdanixModule.Piping) { StudyName = "Pump", Id = 3 };
+            pump.Links.Add(7);
+            project.ProjectStudies.Add(pump);
+            string outside = Directory.CreateDirectory(Path.Combine(_dir, "outside")).FullName;
+            project.ProjectStudies.Add(new StudyModel(Obdanix.SDK.ObdanixModule.Piping) { StudyName = "Rack", Id = 7, StudyDirectory = outside });
+
+            var loaded = Newtonsoft.Json.JsonConvert.DeserializeObject<ProjectModel>(Newtonsoft.Json.JsonConvert.SerializeObject(project));
+
+            Assert.Equal("Pump", loaded.GetCurrentStudy().StudyName);
+            Assert.Equal(new[] { 7 }, loaded.GetCurrentStudy().Links);
+            Assert.Equal(1, loaded.IndexOfStudy("Rack"));
+            Assert.Equal(-1, loaded.IndexOfStudy("None"));
+            Assert.Null(loaded.GetStudyByID(9));
+            Assert.Equal(Path.Combine(_dir, "Pump"), loaded.GetCurrentStudyDirectory());
+            Assert.Equal(outside, loaded.GetStudyDirectory(loaded.GetStudyByID(7)));
+            loaded.GetStudyByID(7).StudyDirectory = Path.Combine(_dir, "gone");
+            Assert.Equal(Path.Combine(_dir, "Rack"), loaded.GetStudyDirectory(loaded.GetStudyByID(7)));
+        }
+
+        [Fact]
         public void SymmetricMatrixIsInvertedAndANonPositiveOneGivesNull()
         {
             var m = new SquareMatrix(2, MatrixType.Symmetric, 0.0);
