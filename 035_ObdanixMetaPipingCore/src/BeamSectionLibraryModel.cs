@@ -11,6 +11,11 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class BeamSectionLibraryModel
     {
+        public BeamSectionLibraryModel()
+        {
+            m_Sections = new List<BeamSection>();
+        }
+
         private int m_Version;
         private UNITSYSTEM m_UserUnits;
         private List<BeamSection> m_Sections;

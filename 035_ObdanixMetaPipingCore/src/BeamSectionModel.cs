@@ -13,6 +13,11 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class BeamSectionModel
     {
+        public BeamSectionModel(string aName)
+        {
+            beamSection = new BeamSection(-1, aName);
+        }
+
         private int m_DispatcherSpecification;
         public int version { [MethodImpl(MethodImplOptions.NoInlining)] get => m_DispatcherSpecification; [MethodImpl(MethodImplOptions.NoInlining)] set => m_DispatcherSpecification = value; }
 

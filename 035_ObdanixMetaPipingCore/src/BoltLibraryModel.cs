@@ -11,6 +11,11 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class BoltLibraryModel
     {
+        public BoltLibraryModel()
+        {
+            m_Bolts = new List<BoltModel>();
+        }
+
         private int m_Version;
         private string m_Name;
         private UNITSYSTEM m_Units;

@@ -10,6 +10,11 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class ClampSizeModel
     {
+        public ClampSizeModel()
+        {
+            m_Clamps = new List<Clamp>();
+        }
+
         private string m_DN;
         private double m_Diameter;
         private List<Clamp> m_Clamps;
@@ -55,6 +60,11 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class ClampLibraryModel
     {
+        public ClampLibraryModel()
+        {
+            m_ClampSizes = new List<ClampSizeModel>();
+        }
+
         private int m_Version;
         private string m_Name;
         private string m_PipeLibrary;

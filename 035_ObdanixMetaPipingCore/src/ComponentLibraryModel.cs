@@ -7,6 +7,14 @@ namespace Obdanix.MetaPiping.Core
 {
     public class ComponentLibraryModel
     {
+        public ComponentLibraryModel()
+        {
+            Valves = new List<ValveModel>();
+            Flanges = new List<PipeFlange>();
+            Bellows = new List<BellowModel>();
+            Sockets = new List<SocketModel>();
+        }
+
         public int Version { get; set; }
         
         public string Name { get; set; }

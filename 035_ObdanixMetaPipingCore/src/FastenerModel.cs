@@ -13,6 +13,11 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class FastenerModel
     {
+        public FastenerModel(string aName)
+        {
+            fastener = new Fastener(aName);
+        }
+
         private int structSpecification;
         public int version { [MethodImpl(MethodImplOptions.NoInlining)] get => structSpecification; [MethodImpl(MethodImplOptions.NoInlining)] set => structSpecification = value; }
 

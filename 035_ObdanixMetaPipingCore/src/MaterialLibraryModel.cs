@@ -11,6 +11,12 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class MaterialLibraryModel
     {
+        public MaterialLibraryModel(string aStandard)
+        {
+            Standard = aStandard;
+            Materials = new List<MaterialModel>();
+        }
+
         private string _FileName;
 
         /// <summary>

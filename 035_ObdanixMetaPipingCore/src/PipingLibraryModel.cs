@@ -10,6 +10,16 @@ namespace Obdanix.MetaPiping.Core
 {
     public class PipingLibraryModel
     {
+        public PipingLibraryModel(string aStandard)
+        {
+            Standard = aStandard;
+            PipeGroups = new List<PipeGroupModel>();
+            PipeBends = new List<PipeBend>();
+            PipeReducers = new List<PipeReducer>();
+            WeldingTees = new List<WeldingTee>();
+            Flanges = new List<PipeFlange>();
+        }
+
         public int Version
         {
             get;

@@ -12,6 +12,11 @@ namespace Obdanix.MetaPiping.Core
         private UNITSYSTEM _units;
         private List<MaterialGroup> _materials;
 
+        public RatingCurveLibraryModel()
+        {
+            _materials = new List<MaterialGroup>();
+        }
+
         public int Version
         {
             get => _version;

@@ -12,6 +12,16 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class SpecificationLibraryModel
     {
+        public SpecificationLibraryModel()
+        {
+            pipes = new List<SpecificationPipe>();
+            bends = new List<SpecificationBend>();
+            reducers = new List<SpecificationReducer>();
+            tees = new List<SpecificationTee>();
+            flanges = new List<SpecificationFlange>();
+            beams = new List<BeamSpecificationModel>();
+        }
+
         private int version;
         private UNITSYSTEM units;
         private string description;

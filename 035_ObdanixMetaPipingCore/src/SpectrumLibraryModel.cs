@@ -11,6 +11,11 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class SpectrumLibraryModel
     {
+        public SpectrumLibraryModel()
+        {
+            Dampings = new List<SpectrumDamping>();
+        }
+
         /// <summary>
         /// Version number of document type
         /// </summary>

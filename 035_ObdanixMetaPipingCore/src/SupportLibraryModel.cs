@@ -10,6 +10,15 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class SupportLibraryModel
     {
+        public SupportLibraryModel()
+        {
+            RotationalRestraints = new List<RotationalRestraintModel>();
+            TranslationalRestraints = new List<TranslationalRestraintModel>();
+            Snubbers = new List<SnubberModel>();
+            VariableSpringHangerSeries = new List<VariableSpringHangerSerieModel>();
+            ConstantSpringHangerSeries = new List<ConstantSpringHangerSerieModel>();
+        }
+
         /// <summary>
         /// Version number of document type
         /// </summary>

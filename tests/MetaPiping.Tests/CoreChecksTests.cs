@@ -208,6 +208,22 @@ namespace MetaPiping.Tests
         }
 
         [Fact]
+        public void SpectrumCurvesFollowTheSpectrumType()
+        {
+            var first = new SpectrumCurve(CurveType.Y);
+            first.Points.Add(new System.Windows.Point(1.0, 0.5));
+            var damping = new SpectrumDamping { Curves = new List<SpectrumCurve> { first } };
+
+            damping.SetSpectrumType(SpectrumType.X_Y_Z);
+            Assert.Equal(new[] { CurveType.X, CurveType.Y, CurveType.Z }, damping.Curves.Select(c => c.Type));
+            Assert.Same(first, damping.Curves[0]);
+
+            damping.SetSpectrumType(SpectrumType.XYZ);
+            Assert.Equal(new[] { CurveType.XYZ }, damping.Curves.Select(c => c.Type));
+            Assert.Single(damping.Curves[0].Points);
+        }
+
+        [Fact]
         public void SymmetricMatrixIsInvertedAndANonPositiveOneGivesNull()
         {
             var m = new SquareMatrix(2, MatrixType.Symmetric, 0.0);
