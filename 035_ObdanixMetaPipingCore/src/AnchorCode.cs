@@ -46,7 +46,7 @@ namespace Obdanix.MetaPiping.Core
         /// <param name="MySust"></param>
         /// <param name="stresses"></param>
         /// <returns></returns>
-        public abstract int CalculateStresses(AnchorPlate plate, Model model, AnchorForceCalculator AFC, bool accidental, bool seismic, double Vx, double Vy, double N, double Mx, double My, double T, double NSust, double MxSust, double MySust, ref double[] stresses);
+        public abstract int CalculateStresses(AnchorPlate plate, Model model, AnchorForceCalculator AFC, bool accidental, bool seismic, double Vx, double Vy, double N, double Mx, double My, double T, double NSust, double MxSust, double MySust, out double[] stresses);
 
         /// <summary>
         /// Return the error message corresponding to the error code

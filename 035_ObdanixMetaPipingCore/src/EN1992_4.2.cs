@@ -23,7 +23,7 @@ namespace Obdanix.MetaPiping.Core
     /// the overall ratio first (the one callers read), then the checks' ratios in the order the
     /// result holds them, as the hidden ids can't tell theirs.
     /// </summary>
-    public override int CalculateStresses(AnchorPlate plate, Model model, AnchorForceCalculator AFC, bool accidental, bool seismic, double Vx, double Vy, double N, double Mx, double My, double T, double NSust, double MxSust, double MySust, ref double[] stresses)
+    public override int CalculateStresses(AnchorPlate plate, Model model, AnchorForceCalculator AFC, bool accidental, bool seismic, double Vx, double Vy, double N, double Mx, double My, double T, double NSust, double MxSust, double MySust, out double[] stresses)
     {
       _model = model;
       _anchorPlate = plate;
