@@ -81,7 +81,7 @@ namespace Obdanix.MetaPiping.Core
                     }
                 case "Node":
                     {
-                        Node res = new Node(null, null);
+                        Node res = new Node();
                         res.SetProperties(aValue, null, 0);
                         return res;
                     }
@@ -113,7 +113,7 @@ namespace Obdanix.MetaPiping.Core
                     }
                 case "Node":
                     {
-                        Node res = new Node(null, null);
+                        Node res = new Node();
                         res.SetProperties(aValue, aModel, 0);
                         return res;
                     }
