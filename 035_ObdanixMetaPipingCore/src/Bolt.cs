@@ -35,6 +35,20 @@ namespace Obdanix.MetaPiping.Core
     public double ResistantArea;
     #endregion
 
+    public Bolt()
+    {
+      Name = "";
+    }
+
+    public Bolt(string name, double diameter, double pitch, double resistantArea, Material material)
+    {
+      Name = name;
+      Diameter = diameter;
+      Pitch = pitch;
+      ResistantArea = resistantArea;
+      Material = material;
+    }
+
     #region Other
     /// <summary>
     /// Get a dictionary of bolt properties

@@ -16,6 +16,18 @@ namespace Obdanix.MetaPiping.Core
             m_Bolts = new List<BoltModel>();
         }
 
+        /// <summary>
+        /// A library of the one given bolt (held in MKS), in the user's unit system.
+        /// </summary>
+        public BoltLibraryModel(Bolt aMKSBolt, UNITSYSTEM aUserUnits)
+            : this()
+        {
+            Units = aUserUnits;
+            var bolt = new BoltModel { Name = aMKSBolt.Name, Diameter = aMKSBolt.Diameter, Pitch = aMKSBolt.Pitch, ResistantArea = aMKSBolt.ResistantArea };
+            bolt.ConvertFromMKS(aUserUnits);
+            Bolts.Add(bolt);
+        }
+
         private int m_Version;
         private string m_Name;
         private UNITSYSTEM m_Units;

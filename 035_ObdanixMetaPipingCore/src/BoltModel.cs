@@ -38,6 +38,19 @@ namespace Obdanix.MetaPiping.Core
 
         }
 
+        /// <summary>A copy of the given bolt, in its units.</summary>
+        public BoltModel(BoltModel source)
+            : this()
+        {
+            Name = source.Name;
+            Diameter = source.Diameter;
+            Pitch = source.Pitch;
+            ResistantArea = source.ResistantArea;
+            PitchDiameter = source.PitchDiameter;
+            NutDiameter = source.NutDiameter;
+            ThreadHalfAngle = source.ThreadHalfAngle;
+        }
+
         /// <summary>
         /// Converts in place, so calling it twice converts twice; pair each call with
         /// ConvertFromMKS.

@@ -65,6 +65,30 @@ namespace Obdanix.MetaPiping.Core
             m_ClampSizes = new List<ClampSizeModel>();
         }
 
+        /// <summary>
+        /// A library of the one given clamp (held in MKS) on a pipe of the given outside diameter,
+        /// in the user's unit system, with the clamp's level factors.
+        /// </summary>
+        public ClampLibraryModel(Clamp aMKSClamp, UNITSYSTEM aUserUnits, double aPipeMKSDiameter)
+            : this()
+        {
+            Units = aUserUnits;
+            LevelBFactor = aMKSClamp.LevelBFactor;
+            LevelCFactor = aMKSClamp.LevelCFactor;
+            LevelDFactor = aMKSClamp.LevelDFactor;
+            LevelTFactor = aMKSClamp.LevelTFactor;
+            var clamp = new Clamp
+            {
+                Name = aMKSClamp.Name, Fa = aMKSClamp.Fa, Fam = aMKSClamp.Fam, Fbm = aMKSClamp.Fbm, Fb = aMKSClamp.Fb,
+                LevelBFactor = aMKSClamp.LevelBFactor, LevelCFactor = aMKSClamp.LevelCFactor,
+                LevelDFactor = aMKSClamp.LevelDFactor, LevelTFactor = aMKSClamp.LevelTFactor
+            };
+            clamp.ConvertFromMKS(aUserUnits);
+            var size = new ClampSizeModel { Diameter = new Units(aUserUnits).ConvertFromMKS(UNIT.Diameter, aPipeMKSDiameter) };
+            size.Clamps.Add(clamp);
+            ClampSizes.Add(size);
+        }
+
         private int m_Version;
         private string m_Name;
         private string m_PipeLibrary;

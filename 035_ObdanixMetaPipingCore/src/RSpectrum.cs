@@ -22,6 +22,14 @@ namespace Obdanix.MetaPiping.Core {
 		public bool IsPeriodSpectrum { get; set; }
 		public double[,] CoorSystem { get; set; }
 
+		public RSpectrum() {
+			RLevels = new List<RLevel>();
+		}
+
+		public RSpectrum(int line) : base(line) {
+			RLevels = new List<RLevel>();
+		}
+
 		public object ShallowClone() {
 			return MemberwiseClone();
 		}
