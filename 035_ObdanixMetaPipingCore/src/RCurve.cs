@@ -11,6 +11,12 @@ namespace Obdanix.MetaPiping.Core
 	/// </summary>
 	public class RCurve
 	{
+		public RCurve()
+		{
+			X = new List<double>();
+			Y = new List<double>();
+		}
+
 		/// <summary>
 		/// The count comes from X only. AddPoint keeps X and Y the same length.
 		/// </summary>
