@@ -11,6 +11,12 @@ namespace Obdanix.Graph.Controls
         readonly object MyContainer;
         readonly ConnectorType Mytype;
 
+        public ConnectionEventArgs(object owner, ConnectorType type)
+        {
+            MyContainer = owner;
+            Mytype = type;
+        }
+
         public object Owner => MyContainer;
         public ConnectorType Connectortype => Mytype;
 

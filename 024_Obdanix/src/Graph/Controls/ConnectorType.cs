@@ -12,6 +12,11 @@ namespace Obdanix.Graph.Controls
 	public enum ConnectorType
 	{
         InputConnector,
-        OutputConnector
+        OutputConnector,
+        // Names the callers of other parts give the two kinds.
+        Input = InputConnector,
+        Output = OutputConnector,
+        Left = InputConnector,
+        Down = OutputConnector
 	}
 }

@@ -138,6 +138,14 @@ public partial class Graph : RadDiagram
 
     #region Method
 
+    public Graph()
+    {
+        InitializeComponent();
+        ConnectionManipulationCompleted += OnConnectionManipulationCompleted;
+        SelectionChanged += OnGraphSelectionChanged;
+        KeyDown += OnGraphKeyDown;
+    }
+
     /// <summary>
     /// Set the background color
     /// </summary>

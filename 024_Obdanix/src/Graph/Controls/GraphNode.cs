@@ -12,6 +12,11 @@ namespace Obdanix.Graph.Controls
         public event InitObjectHandler InitObject;
         public object SpecialTag;
 
+        public GraphNode()
+        {
+            InitializeComponent();
+        }
+
         public void OnInitObject(object source)
         {
             InitObject?.Invoke(source);

@@ -18,6 +18,12 @@ namespace Obdanix.Graph.Controls
         /// </summary>
         private readonly GraphNode _GraphNode;
 
+        public GraphNodeFrame(string aTitle, GraphNode aNode)
+        {
+            InitializeComponent();
+            _GraphNode = aNode;
+        }
+
         #region method OnInitObject
         /// <summary>
         /// Event to a client to be notified when this object is being Initialized

@@ -18,6 +18,13 @@ namespace Obdanix.Graph.Controls
         /// </summary>
         private readonly GraphNode _GraphNode;
 
+        public GraphNodeText(string aTitle, GraphNode aNode)
+        {
+            InitializeComponent();
+            _GraphNode = aNode;
+            Title.Text = aTitle;
+        }
+
         #region method OnInitObject
         /// <summary>
         /// Event to a client to be notified when this object is being Initialized

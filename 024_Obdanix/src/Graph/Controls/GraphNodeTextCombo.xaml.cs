@@ -11,7 +11,7 @@ namespace Obdanix.Graph.Controls
     /// <summary>
     /// GraphNodeTextCombo
     /// </summary>
-    public class GraphNodeTextCombo : global::Telerik.Windows.Controls.RadDiagramShape, global::System.Windows.Markup.IComponentConnector
+    public partial class GraphNodeTextCombo : global::Telerik.Windows.Controls.RadDiagramShape
     {
         #region Properties
         #endregion
@@ -74,69 +74,12 @@ private void ComboBox_SelectionChanged(object sender, System.Windows.Controls.Se
 
     readonly GraphNode _graphNode;
 
-    internal Telerik.Windows.Controls.Diagrams.RadDiagramConnector LeftConnector;
-
-    internal Telerik.Windows.Controls.Diagrams.RadDiagramConnector RightConnector;
-
-    internal System.Windows.Controls.TextBlock _Title;
-
-    internal System.Windows.Controls.ComboBox _ComboBox;
-
-    private bool _contentLoaded;
-
-    /// <summary>
-    /// InitializeComponent
-    /// </summary>
-    #pragma warning disable 1591
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-    [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-    public void InitializeComponent()
+    public GraphNodeTextCombo(string aTitle, GraphNode aNode)
     {
-        if (_contentLoaded)
-        {
-        return;
-        }
-        _contentLoaded = true;
-        System.Uri resourceLocater = new System.Uri("Obdanix.Graph;component/Generated%20Controls/GraphNodeTextCombo.xaml", System.UriKind.Relative);
-
-        #line 1 "..\..\..\Generated Controls\GraphNodeTextCombo.xaml"
-        System.Windows.Application.LoadComponent(this, resourceLocater);
-
-        #line default
+        InitializeComponent();
+        _graphNode = aNode;
+        Title.Text = aTitle;
     }
-
-    /// <summary>
-    /// Connect
-    /// </summary>
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-    [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-    void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-    {
-        switch (connectionId)
-        {
-        case 1:
-        this.LeftConnector = ((Telerik.Windows.Controls.Diagrams.RadDiagramConnector)(target));
-        return;
-        case 2:
-        this.RightConnector = ((Telerik.Windows.Controls.Diagrams.RadDiagramConnector)(target));
-        return;
-        case 3:
-        this._Title = ((System.Windows.Controls.TextBlock)(target));
-        return;
-        case 4:
-        this._ComboBox = ((System.Windows.Controls.ComboBox)(target));
-
-        #line 44 "..\..\..\Generated Controls\GraphNodeTextCombo.xaml"
-        this._ComboBox.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(this.ComboBox_SelectionChanged);
-
-        #line default
-        #line hidden
-        return;
-        }
-        this._contentLoaded = true;
-    }
-    #pragma warning restore 1591
     #endregion
     }
 }

@@ -13,6 +13,13 @@ namespace Obdanix.Graph.Controls
 
         private readonly GraphNode parentNode;
 
+        public GraphNodeTextEdit(string aTitle, GraphNode aNode)
+        {
+            InitializeComponent();
+            parentNode = aNode;
+            Title.Text = aTitle;
+        }
+
         public TextBlock Title => _Title;
         public TextBox Edit => _Edit;
 

@@ -11,7 +11,7 @@ namespace Obdanix.Graph.Controls
     /// <summary>
     /// GraphNodeTextList
     /// </summary>
-    public class GraphNodeTextList : global::Telerik.Windows.Controls.RadDiagramShape, global::System.Windows.Markup.IComponentConnector
+    public partial class GraphNodeTextList : global::Telerik.Windows.Controls.RadDiagramShape
     {
 
     #region Properties
@@ -84,66 +84,11 @@ System.Windows.Clipboard.SetText(chars.ToString());
 
     readonly GraphNode _graphNode;
 
-    internal Telerik.Windows.Controls.Diagrams.RadDiagramConnector LeftConnector;
-
-    internal Telerik.Windows.Controls.Diagrams.RadDiagramConnector RightConnector;
-
-    internal System.Windows.Controls.ListView _Listview;
-
-    private bool _contentLoaded;
-
-    /// <summary>
-    /// InitializeComponent
-    /// </summary>
-    #pragma warning disable 1591
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-    [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-    public void InitializeComponent()
+    public GraphNodeTextList(string aTitle, GraphNode aNode)
     {
-        if (_contentLoaded)
-        {
-            return;
-        }
-        _contentLoaded = true;
-        System.Uri resourceLocater = new System.Uri("Obdanix.Graph;component/Generated%20Controls/GraphNodeTextList.xaml", System.UriKind.Relative);
-
-        #line 1 "..\..\..\Generated Controls\GraphNodeTextList.xaml"
-        System.Windows.Application.LoadComponent(this, resourceLocater);
-
-        #line default
+        InitializeComponent();
+        _graphNode = aNode;
     }
-
-    /// <summary>
-    /// Connect
-    /// </summary>
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-    [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-    void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-    {
-        switch (connectionId)
-        {
-        case 1:
-        this.LeftConnector = ((Telerik.Windows.Controls.Diagrams.RadDiagramConnector)(target));
-        return;
-        case 2:
-        this.RightConnector = ((Telerik.Windows.Controls.Diagrams.RadDiagramConnector)(target));
-        return;
-        case 3:
-        this._Listview = ((System.Windows.Controls.ListView)(target));
-        return;
-        case 4:
-
-        #line 51 "..\..\..\Generated Controls\GraphNodeTextList.xaml"
-        ((System.Windows.Controls.Button)(target)).Click += new System.Windows.RoutedEventHandler(this.CopyButton_Click);
-
-        #line default
-        #line hidden
-        return;
-        }
-        this._contentLoaded = true;
-    }
-    #pragma warning restore 1591
     #endregion
     }
 }

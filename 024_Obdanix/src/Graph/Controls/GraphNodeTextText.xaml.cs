@@ -6,38 +6,16 @@ namespace Obdanix.Graph.Controls {
     /// <summary>
     /// GraphNodeTextText
     /// </summary>
-    public class GraphNodeTextText : Telerik.Windows.Controls.RadDiagramShape, System.Windows.Markup.IComponentConnector {
+    public partial class GraphNodeTextText : Telerik.Windows.Controls.RadDiagramShape {
         
         private readonly GraphNode _node;
         
-        #line 60 "..\..\..\..\Controls\GraphNodeTextText.xaml"
-        internal Telerik.Windows.Controls.Diagrams.RadDiagramConnector LeftConnector;
+        public GraphNodeTextText(string aTitle, GraphNode aNode) {
+            this.InitializeComponent();
+            this._node = aNode;
+            this._Title.Text = aTitle;
+        }
         
-        #line default
-        #line hidden
-        
-        
-        #line 69 "..\..\..\..\Controls\GraphNodeTextText.xaml"
-        internal Telerik.Windows.Controls.Diagrams.RadDiagramConnector RightConnector;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 107 "..\..\..\..\Controls\GraphNodeTextText.xaml"
-        internal System.Windows.Controls.TextBlock _Title;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 109 "..\..\..\..\Controls\GraphNodeTextText.xaml"
-        internal System.Windows.Controls.TextBlock _Text;
-        
-        #line default
-        #line hidden
-        
-        private bool _contentLoaded;
         public event InitObjectHandler InitObject;
         public System.Windows.Controls.TextBlock Title {
             get {
@@ -124,46 +102,6 @@ namespace Obdanix.Graph.Controls {
             
         }
         
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent() {
-            if (_contentLoaded) {
-                return;
-            }
-            _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri(global::Obdanix.Graph.Connections.FacadeManager.SelectInterpreter(60), System.UriKind.Relative);
-            
-            #line 1 "..\..\..\..\Controls\GraphNodeTextText.xaml"
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-            
-            #line default
-            #line hidden
-        }
-        
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-            switch (connectionId)
-            {
-            case 1:
-            this.LeftConnector = ((Telerik.Windows.Controls.Diagrams.RadDiagramConnector)(target));
-            return;
-            case 2:
-            this.RightConnector = ((Telerik.Windows.Controls.Diagrams.RadDiagramConnector)(target));
-            return;
-            case 3:
-            this._Title = ((System.Windows.Controls.TextBlock)(target));
-            return;
-            case 4:
-            this._Text = ((System.Windows.Controls.TextBlock)(target));
-            return;
-            }
-            this._contentLoaded = true;
-        }
         public delegate void InitObjectHandler(object source);
     }
 }
