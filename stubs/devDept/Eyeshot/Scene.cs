@@ -26,10 +26,13 @@ namespace devDept.Eyeshot
         SelectByPick, SelectByBox, SelectVisibleByPick, SelectVisibleByBox, SelectVisibleByPickDynamic
     }
 
-    public enum orientationType
+    public enum textureMappingType
     {
-        UpAxisY,
-        UpAxisZ
+        Plate,
+        Flat,
+        Cubic,
+        Cylindrical,
+        Spherical
     }
 
     public enum regenType
@@ -179,8 +182,6 @@ namespace devDept.Eyeshot
         /// <summary>The item of that name, or null.</summary>
         public new T this[string key] => key != null && Contains(key) ? base[key] : null;
 
-        public new T this[int index] => base[index];
-
         public bool TryGetValue(string key, out T value)
         {
             value = this[key];
@@ -203,12 +204,16 @@ namespace devDept.Eyeshot
     {
         protected override string GetKeyForItem(Layer item) => item.Name;
 
+        public void Add(string name) => Add(new Layer(name));
+
         public void Add(string name, System.Drawing.Color color) => Add(new Layer(name, color));
     }
 
     public class MaterialKeyedCollection : EyeshotKeyedCollection<Material>
     {
         protected override string GetKeyForItem(Material item) => item.Name;
+
+        public void Add(string name, System.Drawing.Bitmap textureImage) => Add(new Material(name, textureImage));
     }
 
     public class LineTypeKeyedCollection : EyeshotKeyedCollection<LineType>
@@ -299,7 +304,7 @@ namespace devDept.Eyeshot
         public RotateSettings Rotate { get; } = new RotateSettings();
         public List<Legend> Legends { get; } = new List<Legend> { new Legend() };
         public Legend Legend => Legends[0];
-        public bool IsCameraAnimating => false;
+        public bool IsCameraAnimating() => false;
     }
 
     public class DisplayModeSettings
