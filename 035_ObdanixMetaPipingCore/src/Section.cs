@@ -16,6 +16,14 @@ namespace Obdanix.MetaPiping.Core
         public string Name { get; set; }
 
         /// <summary>
+        /// True for a pipe section; the specification sync takes only these from the model.
+        /// </summary>
+        public bool IsPipingSection()
+        {
+            return this is PipeSection;
+        }
+
+        /// <summary>
         /// Cross sectional area 
         /// </summary>
         public double A { get; set; }
