@@ -42,7 +42,9 @@ namespace Obdanix.MetaPiping.Core
         ConcentricFabricatedReducer = 201,
         ThrustCollar = 202,
         ElectrofusionCoupling = 203,
-        HDPEBoltedFlange = 204
+        HDPEBoltedFlange = 204,
+        // Names 011 uses.
+        NONE = None, Welded = ButtWeldAsWelded
     }
 
     /// <summary>Type of Model <code>Enumeration</code></summary>
@@ -78,7 +80,9 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         None = 0,
         ButtWeldFlush = 1,
-        ButtWeldAsWelded = 2
+        ButtWeldAsWelded = 2,
+        // Names 011 uses: no weld (seamless, driven) and the welded kinds.
+        NONE = None, Seamless = None, DRIVEN_PILED = None, Welded = ButtWeldAsWelded, Straigth = ButtWeldFlush
     }
 
     /// <summary>Type of InsertMode <code>Enumeration</code></summary>
@@ -138,7 +142,12 @@ namespace Obdanix.MetaPiping.Core
         BranchWeldedOnFitting = 9,
         Lateral = 10,
         PartialPenetration = 11,
-        NewTee = 12
+        NewTee = 12,
+        // Names 011 uses: the welding tee, the non-standard and fabricated kinds under their other
+        // names; the kinds no member held get numbers of their own.
+        WELDING = WeldingTee, Welded = WeldingTee, Other = NonStandard, FabricatedBranch = Fabricated,
+        REDUCING = 13, StubIn = 14, ReinforcedStubIn = 15, FabricatedReinfXsBranch = 16, FabricatedSptBranch = 17,
+        FanType = 18, FabricatedOp = 19, OpenEnd = 20, Spare1 = 21
     }
 
     /// <summary>Type of PipingClass <code>Enumeration</code></summary>
@@ -219,7 +228,10 @@ namespace Obdanix.MetaPiping.Core
         USA = 1,
         USA2 = 2,
         MKS = 3,
-        Custom = 4
+        Custom = 4,
+        // Names 011 (and 009) use: SI is the MKS system, imperial the USA one, PREFERRED the user's.
+        SI = MKS, Si = MKS, UNITSYSTEM_SI = MKS, USI = MKS, METRIC = Metric, EN = USA, ENGLISH = USA,
+        IMPERIAL = USA, Imperial = USA, US = USA, NONE = Undefined, PREFERRED = Custom, User = Custom
     }
 
     /// <summary>Type of LoadCategory <code>Enumeration</code></summary>
@@ -300,7 +312,9 @@ namespace Obdanix.MetaPiping.Core
         X_YZ = 1,
         Y_XZ = 2,
         Z_XY = 3,
-        XYZ = 4
+        XYZ = 4,
+        // The spectrum sources of 011's Source combo, in the combo's order.
+        SDRS = X_Y_Z, TimeSeries = X_YZ, GroundAcceleration = Y_XZ, RRS = Z_XY, AbsoluteAcceleration = XYZ
     }
 
     /// <summary>Type of SpatialCombination <code>Enumeration</code></summary>
@@ -426,7 +440,9 @@ namespace Obdanix.MetaPiping.Core
         Piping,
         Structure,
         Bolting,
-        Welding
+        Welding,
+        // Names 011 uses: pipe and standard libraries are piping ones, flange libraries bolting ones.
+        Pipe = Piping, Standard = Piping, Flange = Bolting
     }
 
     /// <summary>Type of MaterialTarget <code>Enumeration</code></summary>
@@ -452,7 +468,11 @@ namespace Obdanix.MetaPiping.Core
         Steel = 1,
         Composite = 2,
         HDPE = 3,
-        RCCMRx = 4
+        RCCMRx = 4,
+        // Names 011 uses: carbon steel, composites (laminates, GRP), plastics and the special
+        // (RCC-MRx) family; NONSPECIFIE is the unspecified family.
+        NONSPECIFIE = 0, Carbon = Steel, CarbonSteel = Steel, GRP = Composite, PlasticFRP = Composite,
+        LAMINE = Composite, Plastic = HDPE, PLASTIQUE = HDPE, SPECIALE = RCCMRx
     }
 
     /// <summary>Type of MaterialType <code>Enumeration</code></summary>
@@ -488,7 +508,10 @@ namespace Obdanix.MetaPiping.Core
         Af_SA_532 = 107,
         Af_SA_572 = 108,
         Af_RCC_M = 109,
-        Custom = 110
+        Custom = 110,
+        // Names 011 uses for the plastic, laminate and special kinds and the two pipeline kinds.
+        PLASTIC = HDPE, TYPE_HDPE = HDPE, _11 = HDPE, LAMINAR = Composite, SPECIAL = RCCMRx, _100 = RCCMRx,
+        PIPELINE = 111, BUNDLE = 112
     }
 
     /// <summary>Type of LinearRestraintType <code>Enumeration</code></summary>
@@ -602,7 +625,10 @@ namespace Obdanix.MetaPiping.Core
         Restraint = 1,
         Snubber = 2,
         VariableSupportSpringHanger = 3,
-        ConstantSupportHanger = 4
+        ConstantSupportHanger = 4,
+        // Names 011's support selection switches on.
+        TranslationalRestraint = Restraint, Snubbers = Snubber, VariableSpring = VariableSupportSpringHanger,
+        ConstantSpring = ConstantSupportHanger
     }
 
     #endregion enumerations

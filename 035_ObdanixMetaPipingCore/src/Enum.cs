@@ -46,7 +46,9 @@ namespace Obdanix.MetaPiping.Core
     {
         Mechanical,
         Bonded,
-        CastIn
+        CastIn,
+        // Names 011 uses: a bolt is the mechanical fastener; studs and screws get numbers of their own.
+        Bolt = Mechanical, Stud = 3, Screw = 4
     }
      public enum CurveType
     {
@@ -157,7 +159,9 @@ namespace Obdanix.MetaPiping.Core
         Valve,
         Flange,
         Bellow,
-        Socket
+        Socket,
+        // Names 011 uses.
+        VALVE = Valve, FLANGE = Flange, BELLOW = Bellow, SOCKET = Socket, None = All
     }
 
     /// <summary>
@@ -213,14 +217,20 @@ namespace Obdanix.MetaPiping.Core
         EqualAngle,
         UnequalAngle,
         Round,
-        Plate
+        Plate,
+        // Names 011 uses for the same shapes; the shapes no member held get numbers of their own.
+        ISection = I, IBeam = I, CSection = Channel, C = Channel, LSection = EqualAngle, L = EqualAngle,
+        BoxSection = Rect, TubularSection = Round, Tube = Round, T_SectionOnFlange = Tee, RectangleSection = Plate,
+        UserDefinedSection = NonStandard, None = NonStandard, T_SectionOnWeb = 9, Bar = 10, H = 11, RBeam = 12
     }
 
     public enum BeamSectionFabrication
     {
         HotRolled,
         ColdRolled,
-        Welded
+        Welded,
+        // Names 011 switches on.
+        Standard = HotRolled, Imported = ColdRolled, Fabricated = Welded
     }
     /// <summary>
     /// Upper-case names, so ToString and Enum.Parse work with these exact spellings.

@@ -22,6 +22,10 @@ namespace Obdanix.MetaPiping.Core
         /// Offset between Celsius and kelvin, e.g. 20 °C is 293.15 K.
         /// </summary>
         protected const double Kelvin = 273.15;
+
+        // Property keys 011 reads from a material's property table.
+        public const string ALPHA = "ALPHA";
+        public const string POISSON = "POISSON";
         public abstract void SetProperty(string property, double value, double temperature, double duration = 0.0);
         public abstract void SetProperties(Dictionary<string, double> properties, double temperature, double duration = 0.0);
         public abstract double GetProperty(string property, double temperature, double duration = 0.0);
