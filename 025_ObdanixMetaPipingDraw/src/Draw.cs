@@ -14,6 +14,11 @@ namespace Obdanix.MetaPiping.Draw
         private IObdanixApplication m_Application;
         private DrawController m_DrawController;
 
+        public Draw()
+        {
+            m_DrawController = new DrawController();
+        }
+
         public string Title
         {
             [MethodImpl(MethodImplOptions.NoInlining)]

@@ -178,7 +178,7 @@ namespace Obdanix.MetaPiping.Draw
                 var thisEntity = _BaseExporter.Entities[i];
                 if (CollectSystem())
                     return;
-                if (!(thisEntity is GradientOverlayLine))
+                if (!(thisEntity is TexturedLine))
                     continue;
                 _BaseExporter.Entities.Remove(thisEntity);
             }
@@ -200,8 +200,8 @@ namespace Obdanix.MetaPiping.Draw
                 _BaseExporter.RenderContext.CreateTexture1D(new Color[] { thisLine.color1, thisLine.color2 }, 
                     textureFilteringFunctionType.Linear, textureFilteringFunctionType.Linear, false, false);
 
-                GradientOverlayLine newLine =
-                    new GradientOverlayLine(new Line(thisLine.pt1.X, thisLine.pt1.Y, thisLine.pt1.Z, thisLine.pt2.X, thisLine.pt2.Y, thisLine.pt2.Z),
+                TexturedLine newLine =
+                    new TexturedLine(new Line(thisLine.pt1.X, thisLine.pt1.Y, thisLine.pt1.Z, thisLine.pt2.X, thisLine.pt2.Y, thisLine.pt2.Z),
                     startDecal, enddecal);
                 // Lines are added both to the scene and to consumerExporter so the animation
                 // factor and the later clearing can reach them.
@@ -339,6 +339,17 @@ namespace Obdanix.MetaPiping.Draw
             if (checkSuperposition != SuperpositionMode.In_Only)
                 return true;
             return !superposedElements.Contains(aElement);
+        }
+
+        // Obfuscator flags that callers use and no file holds: they are false.
+        private static bool CollectSystem()
+        {
+            return false;
+        }
+
+        private static bool PopSystem()
+        {
+            return false;
         }
     }
 }

@@ -9,6 +9,7 @@ using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using devDept.Graphics;
+using Material = devDept.Graphics.Material;
 using Obdanix.MetaPiping.Core;
 using Vector3D = System.Windows.Media.Media3D.Vector3D;
 using Layer = Obdanix.MetaPiping.Core.Layer;
@@ -188,7 +189,7 @@ namespace Obdanix.MetaPiping.Draw
             string from = AddBitmapToScene(DL, DirectionImage);
 
             double XRotateAngle = 0, YRotateAngle = 0;
-            Obdanix.Helper.Geometry.GetXDirToVectorAngles(DL.DL, model.ZVertical, ref XRotateAngle, ref YRotateAngle);
+            Obdanix.Helper.Geometry.GetXDirToVectorAngles(DL.DL, model.ZVertical, out XRotateAngle, out YRotateAngle);
 
             if (model.ZVertical)
             {

@@ -1155,7 +1155,7 @@ namespace Obdanix.MetaPiping.Draw
                                     MediaPoint3D segEnd = new MediaPoint3D(segStart.X + segDir.X * endLength, segStart.Y + segDir.Y * endLength, segStart.Z + segDir.Z * endLength);
 
                                     double rx = 0, ry = 0, rz = 0;
-                                    Obdanix.Helper.Geometry.RotateAroundAxis(segDir.X, segDir.Y, segDir.Z, 0, 0, 0, normal.X, normal.Y, normal.Z, rotationDegrees, ref rx, ref ry, ref rz);
+                                    Obdanix.Helper.Geometry.RotateAroundAxis(segDir.X, segDir.Y, segDir.Z, 0, 0, 0, normal.X, normal.Y, normal.Z, rotationDegrees, out rx, out ry, out rz);
                                     Vector3D endDir = new Vector3D(rx, ry, rz);
                                     meshBend = MeshGenerator.CreateCylinderMesh(segStart, segEnd, segDir, elem.Diameter / 2, refModel.ZVertical, upwards, direction, startDir, endDir, 16);
 
@@ -1166,10 +1166,10 @@ namespace Obdanix.MetaPiping.Draw
                                     {
                                         startDir = endDir;
                                         segStart = segEnd;
-                                        Obdanix.Helper.Geometry.RotateAroundAxis(startDir.X, startDir.Y, startDir.Z, 0, 0, 0, normal.X, normal.Y, normal.Z, rotationDegrees, ref rx, ref ry, ref rz);
+                                        Obdanix.Helper.Geometry.RotateAroundAxis(startDir.X, startDir.Y, startDir.Z, 0, 0, 0, normal.X, normal.Y, normal.Z, rotationDegrees, out rx, out ry, out rz);
                                         segDir = new MediaVector3D(rx, ry, rz);
                                         segEnd = new MediaPoint3D(segStart.X + segDir.X * segmentLength, segStart.Y + segDir.Y * segmentLength, segStart.Z + segDir.Z * segmentLength);
-                                        Obdanix.Helper.Geometry.RotateAroundAxis(segDir.X, segDir.Y, segDir.Z, 0, 0, 0, normal.X, normal.Y, normal.Z, rotationDegrees, ref rx, ref ry, ref rz);
+                                        Obdanix.Helper.Geometry.RotateAroundAxis(segDir.X, segDir.Y, segDir.Z, 0, 0, 0, normal.X, normal.Y, normal.Z, rotationDegrees, out rx, out ry, out rz);
                                         endDir = new Vector3D(rx, ry, rz);
                                         Mesh meshSegment = MeshGenerator.CreateCylinderMesh(segStart, segEnd, segDir, elem.Diameter / 2, refModel.ZVertical, upwards, direction, startDir, endDir, 16);
                                         meshBend.MergeWith(meshSegment, true, true);
@@ -1177,7 +1177,7 @@ namespace Obdanix.MetaPiping.Draw
 
                                     startDir = endDir;
                                     segStart = segEnd;
-                                    Obdanix.Helper.Geometry.RotateAroundAxis(startDir.X, startDir.Y, startDir.Z, 0, 0, 0, normal.X, normal.Y, normal.Z, rotationDegrees, ref rx, ref ry, ref rz);
+                                    Obdanix.Helper.Geometry.RotateAroundAxis(startDir.X, startDir.Y, startDir.Z, 0, 0, 0, normal.X, normal.Y, normal.Z, rotationDegrees, out rx, out ry, out rz);
                                     segDir = new MediaVector3D(rx, ry, rz);
                                     // The last segment ends exactly at Node2 and uses the true end
                                     // tangent as its cut. Any rounding drift from the chained
@@ -1535,7 +1535,7 @@ namespace Obdanix.MetaPiping.Draw
                                             MediaVector3D localX = new MediaVector3D();
                                             MediaVector3D localY = new MediaVector3D();
                                             MediaVector3D localZ = new MediaVector3D();
-                                            refModel.GetLocalAxesAtRestraint(anchor, ref localX, ref localY, ref localZ);
+                                            refModel.GetLocalAxesAtRestraint(anchor, out localX, out localY, out localZ);
                                             MediaPoint3D anchorCoor = anchor.Node.Coor;
                                             plane1 = new Plane(new Point3D(anchorCoor.X, anchorCoor.Y, anchorCoor.Z), new Vector3D(localZ.X, localZ.Y, localZ.Z));
                                         }
@@ -1615,7 +1615,7 @@ namespace Obdanix.MetaPiping.Draw
                                             MediaVector3D localX = new MediaVector3D();
                                             MediaVector3D localY = new MediaVector3D();
                                             MediaVector3D localZ = new MediaVector3D();
-                                            refModel.GetLocalAxesAtRestraint(anchor, ref localX, ref localY, ref localZ);
+                                            refModel.GetLocalAxesAtRestraint(anchor, out localX, out localY, out localZ);
                                             MediaPoint3D anchorCoor = anchor.Node.Coor;
                                             plane2 = new Plane(new Point3D(anchorCoor.X, anchorCoor.Y, anchorCoor.Z), new Vector3D(localZ.X, localZ.Y, localZ.Z));
                                         }
@@ -1666,7 +1666,7 @@ namespace Obdanix.MetaPiping.Draw
 
                                 double angleXY = 0;
                                 double angleZ = 0;
-                                Obdanix.Helper.Geometry.GetXDirToVectorAngles(elem.DL, refModel.ZVertical, ref angleXY, ref angleZ);
+                                Obdanix.Helper.Geometry.GetXDirToVectorAngles(elem.DL, refModel.ZVertical, out angleXY, out angleZ);
 
                                 // Order matters: the mesh is turned so its axis lines up with a
                                 // fixed world axis, mapped cylindrically, then turned back in

@@ -109,7 +109,7 @@ namespace Obdanix.MetaPiping.Draw
             Media3D.Vector3D localX = new Media3D.Vector3D();
             Media3D.Vector3D localY = new Media3D.Vector3D();
             Media3D.Vector3D localZ = new Media3D.Vector3D();
-            m.GetLocalAxesAtRestraint(restraint, ref localX, ref localY, ref localZ);
+            m.GetLocalAxesAtRestraint(restraint, out localX, out localY, out localZ);
 
             string blockName = null;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Obdanix.MetaPiping.Core;
-using Obdanix.MetaPiping.Core.Helpers;
 using Obdanix.MetaPiping.Draw.Descriptors;
 using devDept.Geometry;
 using Color = System.Drawing.Color;
@@ -41,7 +40,7 @@ namespace Obdanix.MetaPiping.Draw
             var lLocalX = new Vector3D();
             var lLocalY = new Vector3D();
             var lLocalZ = new Vector3D();
-            aModel.GetLocalAxesAtRestraint(aAnchorPlate, ref lLocalX, ref lLocalY, ref lLocalZ);
+            aModel.GetLocalAxesAtRestraint(aAnchorPlate, out lLocalX, out lLocalY, out lLocalZ);
 
             // Only X and Y are normalised because only they span the anchor plate plane; local Z
             // is not used afterwards.
@@ -115,7 +114,7 @@ namespace Obdanix.MetaPiping.Draw
                 // so the projected shape can hold fewer points than the section outline.
                 if (Obdanix.Helper.Geometry.LineInterPlan(lLinePoint, lLinePointDirection,
                     lAPPlaneEq[0], lAPPlaneEq[1],
-                    lAPPlaneEq[2], lAPPlaneEq[3], 0.001, ref lLineInterPoint))
+                    lAPPlaneEq[2], lAPPlaneEq[3], 0.001, out lLineInterPoint))
                 {
                     lShapeProjectedPoints.Add(lLineInterPoint);
                 }
@@ -155,7 +154,7 @@ namespace Obdanix.MetaPiping.Draw
                         new MediaPoint3D(lPoint.X + lBeamZ.X, lPoint.Y + lBeamZ.Y, lPoint.Z + lBeamZ.Z);
                     if (Obdanix.Helper.Geometry.LineInterPlan(lLinePoint, lLinePointDirection,
                         lStiffenerPlaneEq[0], lStiffenerPlaneEq[1],
-                        lStiffenerPlaneEq[2], lStiffenerPlaneEq[3], 0.001, ref lStiffenerInterPoint))
+                        lStiffenerPlaneEq[2], lStiffenerPlaneEq[3], 0.001, out lStiffenerInterPoint))
                     {
                         lStiffenerProjectedPoints.Add(lStiffenerInterPoint);
                     }

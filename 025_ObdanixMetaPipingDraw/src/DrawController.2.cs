@@ -3,6 +3,7 @@ using devDept.Eyeshot.Entities;
 using devDept.Eyeshot.Translators;
 using devDept.Geometry;
 using devDept.Graphics;
+using Material = devDept.Graphics.Material;
 using System;
 using System.Collections.Generic;
 using Obdanix.MetaPiping.Core;

@@ -9,7 +9,6 @@ using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using Obdanix.MetaPiping.Core;
 using Brushes = System.Windows.Media.Brushes;
-using Panel = Obdanix.MetaPiping.Core.Panel;
 using Point = System.Windows.Point;
 using Shape = Obdanix.MetaPiping.Core.Shape;
 

@@ -11,11 +11,7 @@ using Obdanix.Engine3D;
 using Obdanix.Treeview;
 using System.Runtime.CompilerServices;
 using Obdanix.Helper;
-using Obdanix.Helper.Extensions;
 using Obdanix.MetaPiping.Core;
-using Obdanix.MetaPiping.ExportModel;
-using Obdanix.Helper.Preference.EnvironmentPreference;
-using Obdanix.MetaPiping.Draw.Preferences;
 using Point = System.Windows.Point;
 using Size = System.Windows.Size;
 using Viewport = devDept.Graphics.Rectangle;
@@ -23,8 +19,6 @@ using Point3D = devDept.Geometry.Point3D;
 using Vector3D = System.Windows.Media.Media3D.Vector3D;
 using Model = Obdanix.MetaPiping.Core.Model;
 using System.Linq;
-using Obdanix.CommonLib.Logger;
-using Obdanix.Engine3D.Setup;
 
 namespace Obdanix.MetaPiping.Draw {
     public partial class DrawController {
@@ -45,7 +39,7 @@ namespace Obdanix.MetaPiping.Draw {
             devDept.Geometry.Vector3D up = aModel.ZVertical ? devDept.Geometry.Vector3D.AxisZ : devDept.Geometry.Vector3D.AxisY;
             devDept.Geometry.Vector3D down = aModel.ZVertical ? devDept.Geometry.Vector3D.AxisMinusZ : devDept.Geometry.Vector3D.AxisMinusY;
             Vector3D A = new Vector3D (), B = new Vector3D (), C = new Vector3D ();
-            aModel.GetLocalAxesAtRestraint ( aAnchorPlate, ref A, ref B, ref C );
+            aModel.GetLocalAxesAtRestraint ( aAnchorPlate, out A, out B, out C );
             // Only A and B span the restraint plane, so C is not normalised.
             A.Normalize ();
             B.Normalize ();
@@ -196,7 +190,7 @@ namespace Obdanix.MetaPiping.Draw {
                 }
             }
 
-            foreach ( ICurve e1 in this.GetLocalBeamCurves ( aBeam.Section, aAnchorPlate.AttachCG.X, aAnchorPlate.AttachCG.Y, null, null ) ) {
+            foreach ( ICurve e1 in GetLocalBeamCurves ( aBeam.Section, aAnchorPlate.AttachCG.X, aAnchorPlate.AttachCG.Y, null, null ) ) {
                 if ( e1 is devDept.Eyeshot.Entities.Arc arc ) {
                     // Curve coordinates are shifted by AttachCG, the same offset that was passed
                     // to GetLocalBeamCurves.
@@ -214,7 +208,7 @@ namespace Obdanix.MetaPiping.Draw {
                         // Rotates the top point of the circle about the global Z origin, not about
                         // the arc centre, so the points lie on the circle only when the centre is
                         // at the origin.
-                        Obdanix.Helper.Geometry.RotateZ ( x, y + arc.Radius, 0.0, angle, ref rx, ref ry, ref rz );
+                        Obdanix.Helper.Geometry.RotateZ ( x, y + arc.Radius, 0.0, angle, out rx, out ry, out rz );
                         ResetIssuer ( aCanvas, scale, x3, y3, k, l, rx, ry, 4.0f * ScreenScale, aColor, CoordinateLabel ( rx, ry, true ) );
                     }
                 }

@@ -37,7 +37,7 @@ namespace Obdanix.MetaPiping.Draw
                 // Each segment is rotated about the section's own origin first and only then
                 // shifted by the centre, so the whole outline turns about its centre. The rotated
                 // ends are written into the shared x1..y2 locals on every call.
-                Obdanix.Helper.Geometry.RotateZLine(aX1, aY1, aX2, aY2, aAngle, ref x1, ref y1, ref x2, ref y2);
+                Obdanix.Helper.Geometry.RotateZLine(aX1, aY1, aX2, aY2, aAngle, out x1, out y1, out x2, out y2);
                 QueryDecorator(aCanvas, aScale, aOffsetX, aOffsetY, aOriginX, aOriginY, x1 + aCenterX, y1 + aCenterY, x2 + aCenterX, y2 + aCenterY, aColor, aLineThickness, aDash);
             }
 

@@ -334,7 +334,7 @@ namespace Obdanix.MetaPiping.Draw
       // Rotating the tip-to-base vector by 90 degrees gives a vector perpendicular to the shaft
       // with the same length. Each wing end is 0.4 of that vector to either side of the base, so
       // in the example above the wings start at (3, 0.4) and (3, -0.4).
-      Obdanix.Helper.Geometry.RotateZ(aXTo - dxMiddle, aYTo - dyMiddle, 0, 90, ref dxScaled, ref dyScaled, ref dzScaled);
+      Obdanix.Helper.Geometry.RotateZ(aXTo - dxMiddle, aYTo - dyMiddle, 0, 90, out dxScaled, out dyScaled, out dzScaled);
       QueryDecorator(aCanvas, aLocalUnitSize, aXMiddle, aYMiddle, aXMin, aYMin, dxMiddle + 0.4 * dxScaled, dyMiddle + 0.4 * dyScaled, aXTo, aYTo, aBrush, aThickness);
       QueryDecorator(aCanvas, aLocalUnitSize, aXMiddle, aYMiddle, aXMin, aYMin, dxMiddle - 0.4 * dxScaled, dyMiddle - 0.4 * dyScaled, aXTo, aYTo, aBrush, aThickness);
       // The label is anchored at the second wing end with a fixed font size of 14.

@@ -3,7 +3,6 @@ using devDept.Graphics;
 using devDept.Eyeshot;
 using Obdanix.Engine3D;
 using Obdanix.MetaPiping.Core;
-using Obdanix.MetaPiping.Core.FinPart;
 using System.Drawing;
 using devDept.Geometry;
 using System.Collections.Generic;
@@ -50,7 +49,7 @@ namespace Obdanix.MetaPiping.Draw
 
             // The head-to-barb-base vector in screen space, turned 90 degrees, gives the sideways
             // direction for the barbs.
-            Helper.Geometry.RotateZ(Head_pt.X - Mid_pt.X, Head_pt.Y - Mid_pt.Y, Head_pt.Z - Mid_pt.Z, 90, ref R0x, ref R0y, ref R0z);
+            Helper.Geometry.RotateZ(Head_pt.X - Mid_pt.X, Head_pt.Y - Mid_pt.Y, Head_pt.Z - Mid_pt.Z, 90, out R0x, out R0y, out R0z);
 
             // Each barb end sits 0.4 of that vector to either side, so a 20 px long head gives
             // barb ends 8 px off the shaft.
@@ -102,7 +101,7 @@ namespace Obdanix.MetaPiping.Draw
 
                 // The sideways offset is taken from the first chevron only, so both chevrons have
                 // the same width.
-                Helper.Geometry.RotateZ(Head_pt.X - Mid_pt.X, Head_pt.Y - Mid_pt.Y, Head_pt.Z - Mid_pt.Z, 90, ref R0x, ref R0y, ref R0z);
+                Helper.Geometry.RotateZ(Head_pt.X - Mid_pt.X, Head_pt.Y - Mid_pt.Y, Head_pt.Z - Mid_pt.Z, 90, out R0x, out R0y, out R0z);
 
                 devDept.Geometry.Point3D P1 = new devDept.Geometry.Point3D(Mid_pt.X - 0.4 * R0x, Mid_pt.Y - 0.4 * R0y, Mid_pt.Z - 0.4 * R0z);
                 devDept.Geometry.Point3D P2 = new devDept.Geometry.Point3D(Mid_pt.X + 0.4 * R0x, Mid_pt.Y + 0.4 * R0y, Mid_pt.Z + 0.4 * R0z);

@@ -243,7 +243,7 @@ namespace Obdanix.MetaPiping.Draw
                         break;
                 }
             }
-            Transformation translation = new Translation(x1, y1, z1);
+            Transformation translation = new devDept.Geometry.Translation(x1, y1, z1);
             // The rotations act first and the translation last, so the grid turns about its own
             // centre and is then moved to point 1.
             this._PrinterExporter = translation * rotationX * rotationY;
@@ -292,7 +292,7 @@ namespace Obdanix.MetaPiping.Draw
                 {
                     continue;
                 }
-                if (Geometry.Perpendicular(item.Node1.Coor, item.Node2.Coor, pt, 1E-3, ref x2, ref y2, ref z2))
+                if (Geometry.Perpendicular(item.Node1.Coor, item.Node2.Coor, pt, 1E-3, out x2, out y2, out z2))
                 {
                     // A foot that coincides with the query point within 1E-3 is skipped.
                     if (Geometry.Equal(x1, y1, z1, x2, y2, z2, 1E-3))

@@ -6,6 +6,7 @@ using System;
 using System.Drawing;
 using Point3D = devDept.Geometry.Point3D;
 using Vector3D = System.Windows.Media.Media3D.Vector3D;
+using DrawLineColor = Obdanix.MetaPiping.Conception.DrawLineColor;
 
 namespace Obdanix.MetaPiping.Draw
 {
@@ -202,7 +203,7 @@ namespace Obdanix.MetaPiping.Draw
                             if (Math.Abs(v.X - OverlayPoint.Coor.X) < 0.05)
                             {
                                 System.Windows.Media.Media3D.Point3D intersectionPoint = default(System.Windows.Media.Media3D.Point3D);
-                                if (Geometry.LineInterPlan(new System.Windows.Media.Media3D.Point3D(t.X, t.Y, t.Z), new System.Windows.Media.Media3D.Point3D(t.X + PipeDirection.X, t.Y + PipeDirection.Y, t.Z + PipeDirection.Z), 1, 0, 0, -OverlayPoint.Coor.X, 0.001, ref intersectionPoint))
+                                if (Geometry.LineInterPlan(new System.Windows.Media.Media3D.Point3D(t.X, t.Y, t.Z), new System.Windows.Media.Media3D.Point3D(t.X + PipeDirection.X, t.Y + PipeDirection.Y, t.Z + PipeDirection.Z), 1, 0, 0, -OverlayPoint.Coor.X, 0.001, out intersectionPoint))
                                 {
                                     objectExporter = true;
                                     v.X = intersectionPoint.X;
@@ -214,7 +215,7 @@ namespace Obdanix.MetaPiping.Draw
                             if (Math.Abs(v.Y - OverlayPoint.Coor.Y) < 0.05)
                             {
                                 System.Windows.Media.Media3D.Point3D intersectionPoint = default(System.Windows.Media.Media3D.Point3D);
-                                if (Geometry.LineInterPlan(new System.Windows.Media.Media3D.Point3D(t.X, t.Y, t.Z), new System.Windows.Media.Media3D.Point3D(t.X + PipeDirection.X, t.Y + PipeDirection.Y, t.Z + PipeDirection.Z), 0, 1, 0, -OverlayPoint.Coor.Y, 0.001, ref intersectionPoint))
+                                if (Geometry.LineInterPlan(new System.Windows.Media.Media3D.Point3D(t.X, t.Y, t.Z), new System.Windows.Media.Media3D.Point3D(t.X + PipeDirection.X, t.Y + PipeDirection.Y, t.Z + PipeDirection.Z), 0, 1, 0, -OverlayPoint.Coor.Y, 0.001, out intersectionPoint))
                                 {
                                     _StubExporter = true;
                                     v.X = intersectionPoint.X;
@@ -226,7 +227,7 @@ namespace Obdanix.MetaPiping.Draw
                             if (Math.Abs(v.Z - OverlayPoint.Coor.Z) < 0.05)
                             {
                                 System.Windows.Media.Media3D.Point3D intersectionPoint = default(System.Windows.Media.Media3D.Point3D);
-                                if (Geometry.LineInterPlan(new System.Windows.Media.Media3D.Point3D(t.X, t.Y, t.Z), new System.Windows.Media.Media3D.Point3D(t.X + PipeDirection.X, t.Y + PipeDirection.Y, t.Z + PipeDirection.Z), 0, 0, 1, -OverlayPoint.Coor.Z, 0.001, ref intersectionPoint))
+                                if (Geometry.LineInterPlan(new System.Windows.Media.Media3D.Point3D(t.X, t.Y, t.Z), new System.Windows.Media.Media3D.Point3D(t.X + PipeDirection.X, t.Y + PipeDirection.Y, t.Z + PipeDirection.Z), 0, 0, 1, -OverlayPoint.Coor.Z, 0.001, out intersectionPoint))
                                 {
                                     methodExporter = true;
                                     v.X = intersectionPoint.X;

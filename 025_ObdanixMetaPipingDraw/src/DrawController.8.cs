@@ -33,7 +33,7 @@ public partial class DrawController
             Point3D screenEnd = _BaseExporter.WorldToScreen(end.X, end.Y, end.Z);
 
             double footX = 0d, footY = 0d, footZ = 0d;
-            if (!HelperGeometry.Perpendicular(screenStart.X, screenStart.Y, 0d, screenEnd.X, screenEnd.Y, 0d, screenPoint.X, screenPoint.Y, 0d, 0.001, ref footX, ref footY, ref footZ))
+            if (!HelperGeometry.Perpendicular(screenStart.X, screenStart.Y, 0d, screenEnd.X, screenEnd.Y, 0d, screenPoint.X, screenPoint.Y, 0d, 0.001, out footX, out footY, out footZ))
                 continue;
 
             // Only the 2D distance on screen counts, within 40 pixels scaled by ScreenScale.

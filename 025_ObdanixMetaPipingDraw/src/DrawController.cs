@@ -1,6 +1,5 @@
 using Obdanix.Helper;
 using Obdanix.MetaPiping.Core;
-using Obdanix.Painting;
 using Obdanix.SDK;
 using Obdanix.Treeview;
 using devDept.Eyeshot;
@@ -8,6 +7,7 @@ using devDept.Eyeshot.Control;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using devDept.Graphics;
+using Material = devDept.Graphics.Material;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
@@ -15,21 +15,22 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using Point = System.Windows.Point;
+using DrawLineColor = Obdanix.MetaPiping.Conception.DrawLineColor;
 
 namespace Obdanix.MetaPiping.Draw
 {
     public partial class DrawController
     {
         #region Application Settings
-        IObdanixApplication m_Application;
+        IObdanixApplication m_ParamsExporter;
         #endregion
         public IObdanixApplication GetApplication()
         {
-            return m_Application;
+            return m_ParamsExporter;
         }
 
         #region Model
-        private Design DesignBase;
+        private Design _BaseExporter;
         public Model model;
         public System.Collections.Generic.List<object> coloredList;
         public System.Collections.Generic.List<ColoredNode> coloredNodes;
@@ -37,7 +38,7 @@ namespace Obdanix.MetaPiping.Draw
         public void SetModel(Model aModel, ModelType aModelType)
         {
             model = aModel;
-            ModelType = aModelType;
+            _AlgoExporter = aModelType;
         }
 
         public Model GetModel()
@@ -54,29 +55,32 @@ namespace Obdanix.MetaPiping.Draw
         #endregion
 
         #region Drawing state
-        private double m_FirstValue;
-        private double m_SecondValue;
-        private double m_ThirdValue;
-        private DrawLineColor m_LineColor;
+        private int resolverExporter;
+        private double m_ContainerExporter;
+        private double refExporter;
+        private DrawLineColor m_AuthenticationExporter;
         private string m_CurrentText;
-        private System.Collections.Generic.List<GradientOverlayLine> m_GradientOverlayLines;
+        private System.Collections.Generic.List<TexturedLine> consumerExporter;
         public DrawTool currentTool;
         public Plane horizontalPlane;
         public Plane verticalPlane;
         public PlaneDirection currentWorkplaneDirection;
-        private int m_FirstCounter;
-        private devDept.Eyeshot.Entities.Mesh m_Mesh;
-        private Transformation m_FirstTransformation;
-        private Transformation m_SecondTransformation;
-        private System.Collections.Generic.List<Point2D> m_Points;
-        private int m_SecondCounter;
-        private double m_FourthValue;
-        private double m_FifthValue;
-        private bool m_FirstFlag;
-        private bool m_SecondFlag;
-        private bool m_ThirdFlag;
-        private bool m_FourthFlag;
-        private bool m_FifthFlag;
+        private int m_MappingExporter;
+        private devDept.Eyeshot.Entities.Mesh messageExporter;
+        private Transformation _PrinterExporter;
+        private Transformation _ParameterExporter;
+        private System.Collections.Generic.List<Point2D> m_InitializerExporter;
+        private double m_ClassExporter;
+        private double dicExporter;
+        private double m_CollectionExporter;
+        private bool _ThreadExporter;
+        private bool _ProxyExporter;
+        private bool m_RepositoryExporter;
+        private bool objectExporter;
+        private bool methodExporter;
+        private bool _StubExporter;
+        private bool _SingletonExporter;
+        private bool _PrototypeExporter;
         public Node OverlayPoint;
         public System.Windows.Media.Media3D.Vector3D PipeDirection;
         public System.Windows.Media.Media3D.Vector3D AxisX;
@@ -94,7 +98,7 @@ namespace Obdanix.MetaPiping.Draw
         public Point3D axialIntersection;
         public System.Windows.Media.Media3D.Point3D copyPoint;
         public SnapType snapType;
-        private System.Collections.Generic.List<DataPoint> m_DataPoints;
+        private System.Collections.Generic.List<DataPoint> _IteratorExporter;
         public DataPoint extraPoint;
         public DataPoint selectablePoint;
         public double nodeProximity;
@@ -127,18 +131,45 @@ namespace Obdanix.MetaPiping.Draw
         public double labelFontSize;
         public System.Drawing.Color labelFontColor;
         public double restraintSizeFactor;
-        private System.Drawing.Bitmap cableBitmap;
-        private System.Drawing.Bitmap m_SecondBitmap;
+        private System.Drawing.Bitmap attrExporter;
+        private System.Drawing.Bitmap _WrapperExporter;
+        #endregion
+
+        #region Constructor
+        public DrawController()
+        {
+            coloredList = new List<object>();
+            coloredNodes = new List<ColoredNode>();
+            consumerExporter = new List<TexturedLine>();
+            _IteratorExporter = new List<DataPoint>();
+            m_InitializerExporter = new List<Point2D>();
+            defaultColors = new Dictionary<string, System.Drawing.Color>();
+            modelObjectColors = new Dictionary<string, System.Drawing.Color>();
+            modelObjectLineColors = new Dictionary<string, System.Drawing.Color>();
+            beamSectionColors = new Dictionary<string, System.Drawing.Color>();
+            superposedElements = new List<Element>();
+            innerElements = new List<Element>();
+            AxisX = new System.Windows.Media.Media3D.Vector3D(1, 0, 0);
+            AxisY = new System.Windows.Media.Media3D.Vector3D(0, 1, 0);
+            AxisZ = new System.Windows.Media.Media3D.Vector3D(0, 0, 1);
+            AxisMinusX = new System.Windows.Media.Media3D.Vector3D(-1, 0, 0);
+            AxisMinusY = new System.Windows.Media.Media3D.Vector3D(0, -1, 0);
+            AxisMinusZ = new System.Windows.Media.Media3D.Vector3D(0, 0, -1);
+            NullVector = new System.Windows.Media.Media3D.Vector3D(0, 0, 0);
+            ScreenScale = 1f;
+            restraintSizeFactor = 1;
+            Transparency = 255;
+        }
         #endregion
 
         #region Main Scene
-        private ModelType ModelType;
-        private Legend ProcessLegend;
+        private ModelType _AlgoExporter;
+        private Legend processExporter;
         private bool ZVertical;
 
         public void SetApplication(IObdanixApplication application)
         {
-            m_Application = application;
+            m_ParamsExporter = application;
 
             // Settings are registered only when the host exposes an IObdanixSettingsController;
             // InitModelObjectColors runs either way.
@@ -149,15 +180,15 @@ namespace Obdanix.MetaPiping.Draw
                 // dictionary; each entry becomes one formatted line with its key and RGB
                 // components, and alpha is not included.
                 foreach (KeyValuePair<string, System.Drawing.Color> iDefaultColor in defaultColors)
-                    stringList.Add(string.Format(Language.Send[41], iDefaultColor.Key, iDefaultColor.Value.R, iDefaultColor.Value.G, iDefaultColor.Value.B));
-                iSettingsController.AddSettingButton(Language.Send[11], Language.Send[2], Language.Send[9], stringList, DefinePipingColors);
+                    stringList.Add(string.Format(Descriptors.TokenizerProcessDescriptor.CompareExporter(41), iDefaultColor.Key, iDefaultColor.Value.R, iDefaultColor.Value.G, iDefaultColor.Value.B));
+                iSettingsController.AddSettingButton(Descriptors.TokenizerProcessDescriptor.CompareExporter(11), Descriptors.TokenizerProcessDescriptor.CompareExporter(2), Descriptors.TokenizerProcessDescriptor.CompareExporter(9), stringList, DefinePipingColors);
 
                 // Each transparency value is set just before its checkbox is registered, so both
                 // start at 50 whatever the settings controller does with the checkbox.
                 LinkTransparency = 50;
-                iSettingsController.AddSettingCheckbox(Language.Send[11], Language.Send[2], Language.Send[4], 0);
+                iSettingsController.AddSettingCheckbox(Descriptors.TokenizerProcessDescriptor.CompareExporter(11), Descriptors.TokenizerProcessDescriptor.CompareExporter(2), Descriptors.TokenizerProcessDescriptor.CompareExporter(4), 0);
                 DistantTransparency = 50;
-                iSettingsController.AddSettingCheckbox(Language.Send[11], Language.Send[2], Language.Send[18], 1);
+                iSettingsController.AddSettingCheckbox(Descriptors.TokenizerProcessDescriptor.CompareExporter(11), Descriptors.TokenizerProcessDescriptor.CompareExporter(2), Descriptors.TokenizerProcessDescriptor.CompareExporter(18), 1);
             }
 
             InitModelObjectColors();
@@ -165,16 +196,16 @@ namespace Obdanix.MetaPiping.Draw
 
         public void SetMainScene(Object aScene)
         {
-            DesignBase = (Design)aScene;
+            _BaseExporter = (Design)aScene;
             // Assumes the viewport already has at least one legend; the first one is kept as the
             // process legend and starts hidden.
-            ProcessLegend = DesignBase.ActiveViewport.Legends[0];
-            ProcessLegend.Visible = false;
+            processExporter = _BaseExporter.ActiveViewport.Legends[0];
+            processExporter.Visible = false;
         }
 
         public Design GetMainScene()
         {
-            return DesignBase;
+            return _BaseExporter;
         }
         #endregion
 
@@ -209,16 +240,16 @@ namespace Obdanix.MetaPiping.Draw
         public void InvalidateScene(bool aRegenEntities = false)
         {
             // Safe to call before SetMainScene; it then does nothing.
-            if (DesignBase != null)
+            if (_BaseExporter != null)
             {
                 // Regenerating every entity is costly, so it only happens when the caller asks for
                 // it.
                 if (aRegenEntities)
                 {
-                    DesignBase.Entities.Regen();
+                    _BaseExporter.Entities.Regen();
                 }
 
-                DesignBase.Invalidate();
+                _BaseExporter.Invalidate();
             }
         }
         #endregion
@@ -234,7 +265,7 @@ namespace Obdanix.MetaPiping.Draw
             // An element has a colour or texture exactly when a material exists under its unique
             // name, so this name must match the one used by AddBitmapToScene.
             string uniqueName = ModelHelper.GetElementUniqueName(aElement);
-            return (DesignBase.Materials.Contains(uniqueName));
+            return (_BaseExporter.Materials.Contains(uniqueName));
         }
 
         /// <summary>
@@ -248,7 +279,7 @@ namespace Obdanix.MetaPiping.Draw
             string bitmapName = ModelHelper.GetElementUniqueName(aElement);
             // Adding a second bitmap for the same element reuses the same name, so callers should
             // check ElementHasColorOrTexture first.
-            DesignBase.Materials.Add(bitmapName, aBitmap);
+            _BaseExporter.Materials.Add(bitmapName, aBitmap);
             return bitmapName;
         }
 
@@ -307,7 +338,7 @@ namespace Obdanix.MetaPiping.Draw
         {
             // Only two samples are stored; linear filtering lets the renderer blend them along the
             // texture coordinate.
-            return (DesignBase.RenderContext.CreateTexture1D(new System.Drawing.Color[] { aTopColor, aBottomColor }, textureFilteringFunctionType.Linear, textureFilteringFunctionType.Linear, false, false));
+            return (_BaseExporter.RenderContext.CreateTexture1D(new System.Drawing.Color[] { aTopColor, aBottomColor }, textureFilteringFunctionType.Linear, textureFilteringFunctionType.Linear, false, false));
         }
         #endregion
 
@@ -375,14 +406,14 @@ namespace Obdanix.MetaPiping.Draw
                     lLine.RegenMode = regenType.RegenAndCompile;
                     // The whole entity list is regenerated once per restored line, so restoring
                     // many lines is costly.
-                    DesignBase.Entities.Regen();
+                    _BaseExporter.Entities.Regen();
                 }
                 else if (lEntity is BlockReference lBlockReference)
                 {
                     // A block reference holds no geometry of its own; the lines are reset inside
                     // the block definition, which also affects every other reference to that
                     // block.
-                    if (DesignBase.Blocks.TryGetValue(lBlockReference.BlockName, out Block lBlock))
+                    if (_BaseExporter.Blocks.TryGetValue(lBlockReference.BlockName, out Block lBlock))
                     {
                         foreach (Entity iEntity in lBlock.Entities)
                         {
@@ -394,7 +425,7 @@ namespace Obdanix.MetaPiping.Draw
                             lBlockLine.Thickness = 1f;
                             lBlockLine.ColorMethod = colorMethodType.byLayer;
                             lBlockLine.RegenMode = regenType.RegenAndCompile;
-                            DesignBase.Entities.Regen();
+                            _BaseExporter.Entities.Regen();
                         }
                     }
                 }
@@ -404,21 +435,21 @@ namespace Obdanix.MetaPiping.Draw
                     // Elements drawn as surfaces get their texture rebuilt only if a material
                     // already exists for them; elements that were never textured are left as they
                     // are.
-                    if (DesignBase.Materials.TryGetValue(uniqueName, out Material lMaterial))
+                    if (_BaseExporter.Materials.TryGetValue(uniqueName, out Material lMaterial))
                     {
                         System.Drawing.Bitmap lBitmap;
                         Beam lBeam = lElement as Beam;
-                        // Cables keep their overlay pattern by laying cableBitmap over the
+                        // Cables keep their overlay pattern by laying attrExporter over the
                         // restored colour.
                         if (lBeam != null && lBeam.IsCable)
-                            lBitmap = WPFUtils.OverlayBitmaps(Get1DBitmapFrom1Color(ResetDecorator(lElement)), cableBitmap);
+                            lBitmap = WPFUtils.OverlayBitmaps(Get1DBitmapFrom1Color(ResetDecorator(lElement)), attrExporter);
                         else
                             lBitmap = Get1DBitmapFrom1Color(ResetDecorator(lElement));
 
                         lMaterial.TextureImage = lBitmap;
                         // The texture is reloaded into the render context so the new image reaches
                         // the GPU; changing TextureImage alone is not enough.
-                        lMaterial.LoadTexture(DesignBase.RenderContext);
+                        lMaterial.LoadTexture(_BaseExporter.RenderContext);
                     }
                 }
             }
@@ -428,8 +459,8 @@ namespace Obdanix.MetaPiping.Draw
             coloredList.Clear();
             coloredNodes.Clear();
 
-            if (DesignBase != null)
-                DesignBase.Invalidate();
+            if (_BaseExporter != null)
+                _BaseExporter.Invalidate();
         }
         #endregion
     }

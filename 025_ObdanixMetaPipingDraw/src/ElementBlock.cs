@@ -13,6 +13,22 @@ namespace Obdanix.MetaPiping.Draw
         private Vector3D m_Normal;
         private Plane m_SourcePlane;
 
+        public ElementBlock(string aBlockName, Obdanix.MetaPiping.Core.Element aElement, Vector3D aUpwards)
+            : base(aBlockName)
+        {
+            // The symbol lies in the plane of the element axis and its side vector, facing
+            // upwards; Draw turns that plane about the axis towards the camera.
+            m_InsertionPoint = new Point3D(aElement.Node1.Coor.X, aElement.Node1.Coor.Y, aElement.Node1.Coor.Z);
+            m_Axis = new Vector3D(aElement.Node2.Coor.X - aElement.Node1.Coor.X, aElement.Node2.Coor.Y - aElement.Node1.Coor.Y, aElement.Node2.Coor.Z - aElement.Node1.Coor.Z);
+            m_Axis.Normalize();
+            Vector3D side = Vector3D.Cross(aUpwards, m_Axis);
+            if (side.Length < 0.001)
+                side = Vector3D.Cross(aUpwards, Vector3D.AxisX);
+            m_Normal = Vector3D.Cross(m_Axis, side);
+            m_Normal.Normalize();
+            m_SourcePlane = new Plane(m_InsertionPoint, m_Axis, m_Normal);
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void Draw(Workspace.DrawEntitiesParams myParams, Workspace.drawCallback drawCall)
         {

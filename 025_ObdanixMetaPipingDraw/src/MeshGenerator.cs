@@ -40,7 +40,7 @@ namespace Obdanix.MetaPiping.Draw
             // pour transformer le cylindre en boite inclinée
             ///*********************************************************
             double zAngle = 0, yAngle = 0;
-            Obdanix.Helper.Geometry.GetXDirToVectorAngles(dir, ZVertical, ref zAngle, ref yAngle);
+            Obdanix.Helper.Geometry.GetXDirToVectorAngles(dir, ZVertical, out zAngle, out yAngle);
 
             Plane startPlane = null;
             if (startGlobalPlaneNormal != null)
@@ -126,7 +126,7 @@ namespace Obdanix.MetaPiping.Draw
             // pour transformer le cylindre en boite inclinée
             ///*********************************************************
             double zAngle = 0, yAngle = 0;
-            Obdanix.Helper.Geometry.GetXDirToVectorAngles(dir, ZVertical, ref zAngle, ref yAngle);
+            Obdanix.Helper.Geometry.GetXDirToVectorAngles(dir, ZVertical, out zAngle, out yAngle);
 
             Plane startPlane = null;
             // Unlike the cylinder, a zero-length normal is treated here like a missing one, and
@@ -379,7 +379,7 @@ namespace Obdanix.MetaPiping.Draw
                 Double lgxPoint = 0, lgyPoint = 0, lgzPoint = 0;
                 // Each point is rotated from the same starting radius point, so the spacing does
                 // not drift over the loop.
-                Obdanix.Helper.Geometry.RotateAroundAxis(lriPoint.X, lriPoint.Y, lriPoint.Z, aCenter.X, aCenter.Y, aCenter.Z, aDirection.X, aDirection.Y, aDirection.Z, lcounter * lNewAngle, ref lgxPoint, ref lgyPoint, ref lgzPoint);
+                Obdanix.Helper.Geometry.RotateAroundAxis(lriPoint.X, lriPoint.Y, lriPoint.Z, aCenter.X, aCenter.Y, aCenter.Z, aDirection.X, aDirection.Y, aDirection.Z, lcounter * lNewAngle, out lgxPoint, out lgyPoint, out lgzPoint);
                 lsurface.Add(new Media3D.Point3D(lgxPoint, lgyPoint, lgzPoint));
                 lcounter = lcounter + 1;
             }
@@ -395,7 +395,7 @@ namespace Obdanix.MetaPiping.Draw
             foreach (Media3D.Point3D lPoint in aShape)
             {
                 Double lxPoint = 0, lyPoint = 0, lzPoint = 0;
-                Obdanix.Helper.Geometry.RotateAroundAxis(lPoint.X, lPoint.Y, lPoint.Z, aCenter.X, aCenter.Y, aCenter.Z, aRotationAxis.X, aRotationAxis.Y, aRotationAxis.Z, aAngle, ref lxPoint, ref lyPoint, ref lzPoint);
+                Obdanix.Helper.Geometry.RotateAroundAxis(lPoint.X, lPoint.Y, lPoint.Z, aCenter.X, aCenter.Y, aCenter.Z, aRotationAxis.X, aRotationAxis.Y, aRotationAxis.Z, aAngle, out lxPoint, out lyPoint, out lzPoint);
                 lRotatedShape.Add(new Media3D.Point3D(lxPoint, lyPoint, lzPoint));
             }
             return lRotatedShape;

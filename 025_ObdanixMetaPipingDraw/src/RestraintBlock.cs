@@ -11,6 +11,17 @@ namespace Obdanix.MetaPiping.Draw
         private Vector3D m_Normal;
         private Plane m_SourcePlane;
 
+        public RestraintBlock(string aBlockName, Obdanix.MetaPiping.Core.Restraint aRestraint, Vector3D aBlockAxis, Vector3D aAlignmentAxis)
+            : base(aBlockName)
+        {
+            // The symbol is drawn about its block axis with the alignment axis as its normal;
+            // Draw turns that plane about the axis towards the camera.
+            m_InsertionPoint = new Point3D(aRestraint.Node.Coor.X, aRestraint.Node.Coor.Y, aRestraint.Node.Coor.Z);
+            m_Axis = aBlockAxis;
+            m_Normal = aAlignmentAxis;
+            m_SourcePlane = new Plane(m_InsertionPoint, m_Axis, m_Normal);
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void Draw(Workspace.DrawEntitiesParams myParams, Workspace.drawCallback drawCall)
         {

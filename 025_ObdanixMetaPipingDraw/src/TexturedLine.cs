@@ -33,6 +33,26 @@ namespace Obdanix.MetaPiping.Draw
             set => _thickness = value;
         }
 
+        public TexturedLine(double x1, double y1, double z1, double x2, double y2, double z2)
+            : base(new Point3D(x1, y1, z1), new Point3D(x2, y2, z2))
+        {
+            Init();
+        }
+
+        public TexturedLine(Line aLine, IList<Point3D> aPoints)
+            : base(aPoints)
+        {
+            Init();
+        }
+
+        public TexturedLine(Line aLine, Vector3D aStartOffset, Vector3D aEndOffset)
+            : base(aLine.StartPoint, aLine.EndPoint)
+        {
+            Init();
+            _startOffset = aStartOffset;
+            _endOffset = aEndOffset;
+        }
+
         private void Init()
         {
 

@@ -49,7 +49,12 @@ namespace Obdanix.MetaPiping.Core
     public enum ModelType
     {
         Design = 0,
-        Analysis = 1
+        Analysis = 1,
+        MetaPiping = 2,
+        LineOnly = 3,
+        // The model being edited, as the drawing and layer plug-ins name it.
+        CurrentModel = Design,
+        Create = Design
     }
 
     /// <summary>Type of SolutionState <code>Enumeration</code></summary>

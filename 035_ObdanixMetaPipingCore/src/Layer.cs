@@ -20,6 +20,12 @@ namespace Obdanix.MetaPiping.Core
         {
         }
 
+        public Layer(string aName, bool aVisible)
+        {
+            _name = aName;
+            _visible = aVisible;
+        }
+
         #region Define Properties
         public string Name 
         {

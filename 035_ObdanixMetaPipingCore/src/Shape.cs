@@ -41,6 +41,13 @@ namespace Obdanix.MetaPiping.Core {
 
     #region Public methods
 
+    public Shape() {
+    }
+
+    public Shape(string aName) {
+      this.m_Name = aName;
+    }
+
     [MethodImpl(MethodImplOptions.NoInlining)]
     static Shape() {
       // These three segment counts are cached once. CreateLocalCircleShape recomputes the tables

@@ -4,7 +4,6 @@ using Obdanix.Engine3D;
 using devDept.Eyeshot;
 using Obdanix.MetaPiping.Draw;
 using Obdanix.MetaPiping.Core;
-using Obdanix.MetaPiping.Draw.Entities;
 using devDept.Geometry;
 using System.Windows;
 using devDept.Eyeshot.Entities;
@@ -23,6 +22,11 @@ namespace Obdanix.MetaPiping.Selection
     {
         private IObdanixApplication _application;
         private SelectionController _selectionController;
+
+        public Selection()
+        {
+            _selectionController = new SelectionController();
+        }
 
         public string Title
         {
@@ -58,7 +62,7 @@ namespace Obdanix.MetaPiping.Selection
         {
             // The application is assumed to also implement the plugin registry; if it does not,
             // the cast yields null and the enumeration call throws.
-            IEnumerable<IObdanixSelectionObserver> observers = (_application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixSelectionObserver>();
+            IEnumerable<object> observers = (_application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixSelectionObserver>();
 
             foreach (IObdanixSelectionObserver observer in observers)
             {

@@ -77,6 +77,14 @@ namespace Obdanix.MetaPiping.Selection
         private Element m_PickedElement;
         private Restraint m_PickedRestraint;
 
+        public SelectionController()
+        {
+            selectedList = new List<object>();
+            m_EndNodes = new List<Node>();
+            ScreenScale = 1f;
+            m_SelectionWindow = new SelectionWindow(this);
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetApplication(IObdanixApplication application)
         {
@@ -528,7 +536,7 @@ namespace Obdanix.MetaPiping.Selection
                     System.Windows.Media.Media3D.Vector3D x = default(System.Windows.Media.Media3D.Vector3D);
                     System.Windows.Media.Media3D.Vector3D y = default(System.Windows.Media.Media3D.Vector3D);
                     System.Windows.Media.Media3D.Vector3D z = default(System.Windows.Media.Media3D.Vector3D);
-                    aModel.GetLocalAxesAtRestraint(restraint, ref x, ref y, ref z);
+                    aModel.GetLocalAxesAtRestraint(restraint, out x, out y, out z);
                     // Turns the local direction of the restraint into world space using the axes
                     // of the pipe at that node. The segment then runs 2 units of that vector each
                     // side of the node.

@@ -22,6 +22,12 @@ namespace Obdanix.MetaPiping.Selection
 
         DrawController _drawController;
 
+        public SelectionWindow(SelectionController aSelectionController)
+        {
+            InitializeComponent();
+            this._selectionController = aSelectionController;
+        }
+
         public void SetDrawController(DrawController aDrawController)
         {
             this._drawController = aDrawController;

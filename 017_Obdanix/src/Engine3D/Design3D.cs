@@ -46,6 +46,13 @@ namespace Obdanix.Engine3D
         bool m_ShouldPaintBackBuffer = true;
         DispatcherTimer m_MouseWheelTimer;
 
+        public Design3D()
+        {
+            m_MouseWheelTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(500) };
+            m_MouseWheelTimer.Tick += MouseWheelTimer_Tick;
+        }
+
+
         protected override void OnMouseDown(System.Windows.Input.MouseButtonEventArgs e)
         {
             try

@@ -29,6 +29,13 @@ namespace Obdanix.Engine3D
         public event EventHandler<CWMouseButtonEventArgs> OnDesign3DMouseUp;
         public event EventHandler OnDesign3Animating;
         DispatcherTimer _animationTimer;
+
+        public Engine3D()
+        {
+            InitializeComponent();
+            VisitField();
+        }
+
         /// <summary>
         /// Builds the timer and overlay forwarding; it has to run before StartEngineAnimation or
         /// StopEngineAnimation, because they dereference _animationTimer.

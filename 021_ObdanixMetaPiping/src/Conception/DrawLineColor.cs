@@ -15,6 +15,7 @@ namespace Obdanix.MetaPiping.Conception
         Red,
         Green,
         Blue,
-        Fuchsia
+        Fuchsia,
+        Yellow
     }
 }

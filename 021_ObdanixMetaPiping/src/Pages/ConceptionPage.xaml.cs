@@ -52,6 +52,9 @@ namespace Obdanix.MetaPiping.Pages
         public void SetApplication(IObdanixApplication application)
         {
             _application = application;
+            // The page's 3D view is the scene the drawing and selection plug-ins work on.
+            foreach (IObdanixEngine3DObserver observer in (application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixEngine3DObserver>())
+                observer.SetEngine3DScene(Engine.Scene());
         }
 
         // set the main selection plugin 

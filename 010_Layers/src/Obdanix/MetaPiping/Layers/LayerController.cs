@@ -36,6 +36,14 @@ namespace Obdanix.MetaPiping.Layers
             }
         }
 
+        public void SelectTab(Page aTabPage, Obdanix.SDK.ObdanixModule aStudyType)
+        {
+            // The layer page is not told of changes while its tab is hidden, so it reads the
+            // layers again when its tab is selected.
+            if (aTabPage is LayerEditorPage layerEditorPage)
+                layerEditorPage.RefreshLayers();
+        }
+
         public void SetDesignModel(Model aModel)
         {
             // Only the first created model sets the current layer; later models keep the earlier

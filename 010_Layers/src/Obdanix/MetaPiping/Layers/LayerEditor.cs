@@ -29,6 +29,14 @@ namespace Obdanix.MetaPiping.Layers
       , IObdanixCommandObserver
       , IObdanixStartApplicationObserver
     {
+        public LayerEditor()
+        {
+            this.m_LayerController = new LayerController(FillTabControlItem);
+            this.m_ViewModel = new LayerViewModel();
+            this.m_ViewModel.SetLayerController(this.m_LayerController);
+            this.m_Page = new LayerEditorPage(this.m_ViewModel);
+        }
+
         #region Localized properties
 
         public string Title
