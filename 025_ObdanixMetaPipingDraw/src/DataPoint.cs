@@ -2,19 +2,18 @@ using System.Collections.Generic;
 
 namespace Obdanix.MetaPiping.Draw
 {
-    /// <summary>
-    /// What a snap point stands on.
-    /// </summary>
+    /// <summary>What a snap point of the drawing tools lies on.</summary>
     public enum DataPointType
     {
         Point,
         Element,
-        OnBeam,
-        Perpendicular
+        Perpendicular,
+        OnBeam
     }
 
     /// <summary>
-    /// A point the smart drawing can snap to, with what it stands on and the objects it belongs to.
+    /// A point the drawing tools can snap to, with what it lies on and the model objects it
+    /// belongs to (Data).
     /// </summary>
     public class DataPoint
     {
@@ -24,12 +23,12 @@ namespace Obdanix.MetaPiping.Draw
         public DataPointType Type;
         public List<object> Data = new List<object>();
 
-        public DataPoint(double x, double y, double z, DataPointType type)
+        public DataPoint(double aX, double aY, double aZ, DataPointType aType)
         {
-            X = x;
-            Y = y;
-            Z = z;
-            Type = type;
+            X = aX;
+            Y = aY;
+            Z = aZ;
+            Type = aType;
         }
     }
 }
