@@ -1,3 +1,5 @@
+using Obdanix.MetaPiping.Core;
+using Obdanix.SDK;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -8,6 +10,22 @@ namespace Obdanix.Supervisor
     /// </summary>
     public partial class SelectSolverWindow : Window
     {
+        public SelectSolverWindow(IObdanixApplication aApplication, ObdanixModuleFilter aModuleFilter)
+        {
+            InitializeComponent();
+            // The first entry runs each study with the solver it last used.
+            SolverComboBox.Items.Add(Properties.Resources.DEFAULT);
+            if (aApplication is IObdanixPluginRegistry registry)
+            {
+                foreach (IObdanixSolver solver in registry.EnumPluginSupportingInterface<IObdanixSolver>())
+                {
+                    if (aModuleFilter == ObdanixModuleFilter.All || solver.IsCompatible((ObdanixModule)aModuleFilter))
+                        SolverComboBox.Items.Add(solver.GetSolverName());
+                }
+            }
+            SolverComboBox.SelectedIndex = 0;
+        }
+
         private void ValidateButton_Click(object sender, RoutedEventArgs e)
         {
             // Setting DialogResult tells the caller's ShowDialog that the user confirmed.

@@ -21,6 +21,16 @@ namespace Obdanix.Supervisor
         private ExtendedTreeviewItem _rootNode;
         private bool _isPopulating;
 
+        public SelectStudiesWindow(IObdanixApplication aApplication, ObdanixModuleFilter aModuleFilter, ProjectSelectionType aSelectionType, string aRootDirectory, List<string> aSelectedStudyDirectories, List<int> aSelectedStudyIDs)
+        {
+            InitializeComponent();
+            _application = aApplication;
+            _moduleFilter = aModuleFilter;
+            _rootDirectory = aRootDirectory;
+            _selectedStudyDirectories = aSelectedStudyDirectories ?? new List<string>();
+            ConnectTreeviewRoot();
+        }
+
         #region Event Handling
 
         private void OKButton_Click(object sender, RoutedEventArgs e)
@@ -325,7 +335,7 @@ namespace Obdanix.Supervisor
                 return true;
 
             else if (_moduleFilter == ObdanixModuleFilter.MetaPiping)
-                return model.Type == ObdanixModule.Metapiping;
+                return model.Type == ObdanixModule.MetaPiping;
 
             else if (_moduleFilter == ObdanixModuleFilter.MetaInformation)
                 return model.Type == ObdanixModule.Metainformation;

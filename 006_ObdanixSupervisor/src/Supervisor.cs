@@ -1,4 +1,3 @@
-using Obdanix.Controls.Tips;
 using Obdanix.Graph.Controls;
 using Obdanix.Helper;
 using Obdanix.MetaPiping.Core;
@@ -24,10 +23,6 @@ namespace Obdanix.Supervisor
     {
         IObdanixApplication mApplication = null;
 
-        /// <summary>
-        /// Nothing in this class assigns this field or mSupervisorSettingPage, so each must be set
-        /// before any callback that uses it runs.
-        /// </summary>
         SupervisorViewModel mSupervisorViewModel = null;
 
         /// <summary>
@@ -39,6 +34,12 @@ namespace Obdanix.Supervisor
         RibbonButton mRibbonButton = null;
 
         SupervisorSettingPage mSupervisorSettingPage = null;
+
+        public Supervisor()
+        {
+            mSupervisorViewModel = new SupervisorViewModel();
+            mSupervisorSettingPage = new SupervisorSettingPage();
+        }
 
         #region IObdanixPlugIn
 
@@ -74,7 +75,7 @@ namespace Obdanix.Supervisor
             // exist already.
             mSupervisorViewModel.SetApplication(aApplication);
 
-            mApplication.GetSettingsController();
+            mApplication.GetSettingsController().AddSettingItemControl(SetupMapping());
         }
 
         #endregion IObdanixPlugIn
@@ -249,6 +250,20 @@ namespace Obdanix.Supervisor
         #endregion Variables
 
         #region Methods
+
+        public StudyGraphNode(IObdanixApplication aApp, Func<string, string, string> aCombineName, Action<bool> aOnPropertyChanged, Action aUpdateNodeModel, GraphNodeModel aGraphNodeModel)
+        {
+            mApp = aApp;
+            mCombineName = aCombineName;
+            mOnPropertyChanged = aOnPropertyChanged;
+            mUpdateNodeModel = aUpdateNodeModel;
+            mGraphNodeModel = aGraphNodeModel;
+            studyNode = new GraphNode();
+            studyNode.SpecialTag = this;
+            studyNode.Tag = aGraphNodeModel.NodeTag;
+            studyNode.Name = aGraphNodeModel.NodeName;
+            studyNode.Position = new Point(aGraphNodeModel.NodeX, aGraphNodeModel.NodeY - 36);
+        }
 
         /// <summary>
         /// Builds or creates a node on the canvas.

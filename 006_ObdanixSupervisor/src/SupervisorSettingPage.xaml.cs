@@ -26,6 +26,8 @@ namespace Obdanix.Supervisor
         public SupervisorSettingPage()
         {
             InitializeComponent();
+            WorkflowDefinitionPage = new WorkflowDefinitionPage();
+            WorkflowHierarchyPage = new FileHierarchyPage();
         }
 
         /// <summary>
@@ -33,8 +35,6 @@ namespace Obdanix.Supervisor
         /// </summary>
         public void TranslateAll()
         {
-            // Both subpages are fields that nothing here assigns, so they must be set before any
-            // call uses them.
             WorkflowHierarchyPage.TranslateAll();
 
             WorkflowDefinitionPage.TranslateAll();

@@ -2,6 +2,7 @@ using Obdanix.SDK;
 using Obdanix.Script;
 using Obdanix.MetaPiping.Project;
 using Obdanix.MetaPiping.Core;
+using Obdanix.Supervisor.Properties;
 using System.IO;
 using System.Windows;
 
@@ -30,8 +31,8 @@ namespace Obdanix.Supervisor
             if (studyDirectory != "")
             {
                 SelectStudiesWindow ss_Dialog = new SelectStudiesWindow(
-                    _SchemaHelper, ObdanixModuleFilter.FILTER_PIPING, 
-                    ProjectSelectionType.MULTIPLE, studyDirectory, null, null);
+                    _SchemaHelper, ObdanixModuleFilter.MetaPiping, 
+                    ProjectSelectionType.AllStudies, studyDirectory, null, null);
                 var result = ss_Dialog.ShowDialog();
 
                 // Stops unless the study dialog was closed by its OK button.
@@ -41,7 +42,7 @@ namespace Obdanix.Supervisor
 
                     if (studyDirectories.Count > 0)
                     {
-                        SelectSolverWindow ps_Dialog = new SelectSolverWindow(_SchemaHelper, ObdanixModuleFilter.FILTER_PIPING);
+                        SelectSolverWindow ps_Dialog = new SelectSolverWindow(_SchemaHelper, ObdanixModuleFilter.MetaPiping);
                         result = ps_Dialog.ShowDialog();
 
                         if (result.Value)
@@ -62,7 +63,7 @@ namespace Obdanix.Supervisor
 
                                 if (selectedStudy != null)
                                 {
-                                    ScriptModel m_script = new ScriptModel(ScriptType.PIPING, ObdanixModule.Piping);
+                                    ScriptModel m_script = new ScriptModel(ScriptType.PIPING, ObdanixModule.MetaPiping);
                                     m_script.StudyDirectory = studyDirectory2;
                                     m_script.SetApplication(_SchemaHelper);
                                     // The default choice reuses the solver last stored on that

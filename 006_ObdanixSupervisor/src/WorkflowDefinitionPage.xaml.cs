@@ -28,6 +28,12 @@ namespace Obdanix.Supervisor
         #endregion
 
         #region Public Methods
+        public WorkflowDefinitionPage()
+        {
+            InitializeComponent();
+            InitializeGraphEvents();
+        }
+
         public void SetApplication(IObdanixApplication application)
         {
             this.Application = application;

@@ -126,5 +126,21 @@ namespace Obdanix.Supervisor.Properties {
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
+        
+        // The strings of the missing .resx, in plain form: the tab and group the Supervisor button
+        // joins are the Project plug-in's "Repository" tab and its "Solver" group.
+        internal static string Title => "Supervisor";
+        internal static string Description => "Solves several studies with one solver and edits workflow graphs";
+        internal static string TabRibbonText => "Repository";
+        internal static string RibbonGroupHeader => "Solver";
+        internal static string ButtonName => "Supervisor";
+        internal static string ButtonNewImage => "Resources/supervisor32x32.png";
+        internal static string IconImage => "Resources/supervisor32x32.png";
+        internal static string Hash => "#";
+        internal static string StudyGraphNodeText => "Study";
+        internal static string ProjectDirectory => "Supervisor";
+        internal static string Workflow => "Workflow";
+        internal static string DEFAULT => "DEFAULT";
+        internal static string SUPERVISOR_MESSAGE_NOMETAL => "No model found in {0}";
     }
 }
