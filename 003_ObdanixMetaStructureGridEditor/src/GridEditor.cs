@@ -8,6 +8,7 @@ using Obdanix.MetaPiping.Project;
 using Obdanix.MetaPiping.Core;
 using Obdanix.MetaPiping.Selection;
 using Obdanix.MetaPiping.Draw;
+using DrawController = Obdanix.MetaPiping.Draw.DrawController;
 using Obdanix.MetaPiping.Specification;
 using Obdanix.Helper;
 using Obdanix.MetaPiping.Conception;

@@ -1002,7 +1002,7 @@ namespace Obdanix.MetaStructure.GridEditor
         {
             // Ignored while this page is changing the selection itself, and while the mouse button
             // is still down in the view, so that only the final selection is mirrored.
-            if (changing || gridViewModel.selectionController.mouseButtonState == MouseState.MouseDown)
+            if (changing || gridViewModel.selectionController.mouseButtonState == MouseButtonState.Pressed)
                 return;
 
             if (gridViewModel.selectionController.selectedList.Count == 1)

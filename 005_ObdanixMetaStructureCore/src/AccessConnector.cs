@@ -33,7 +33,7 @@ namespace Obdanix.MetaStructure.Core
         {
             // This call runs before the table names are read, so it stays first in the static
             // constructor.
-            Dispatcher.RepositoryAlgoDispatcher.SLV0fFIsptsZtjvFft17();
+            Dispatcher.RepositoryAlgoDispatcher.EnsureInitialized();
 
             Materials = Obdanix.MetaStructure.Core.States.IdentifierValueState.RateInvocation(52);
             Sections = Obdanix.MetaStructure.Core.States.IdentifierValueState.RateInvocation(56);
@@ -63,6 +63,11 @@ namespace Obdanix.MetaStructure.Core
             // missing converter or a missing input file shows a message and returns an empty list
             // without starting any process.
             var lFile = Path.Combine(aApplication.GetExtensionsDirectory(), Obdanix.MetaStructure.Core.States.IdentifierValueState.RateInvocation(0));
+            // The converter's own name is hidden: the MetaStructure "Converter" setting names the
+            // BeamStress access program (a file in the extensions directory, or a full path).
+            var lConverter = aApplication.GetSettingsController()?.GetSettingValue("MetaStructure", "Converter") as string;
+            if (!string.IsNullOrEmpty(lConverter))
+                lFile = Path.Combine(aApplication.GetExtensionsDirectory(), lConverter);
             var vValue = new List<string>();
 
             if (!File.Exists(lFile))
@@ -81,7 +86,10 @@ namespace Obdanix.MetaStructure.Core
             lExcelProcess.StartInfo.FileName = lFile;
             // The input path and the table name are joined with a separator into one argument
             // string, so a path containing spaces arrives unquoted.
-            lExcelProcess.StartInfo.Arguments = aFilename + Obdanix.MetaStructure.Core.States.IdentifierValueState.RateInvocation(4) + aType;
+            // The hidden separator gives none here: the program then takes its two arguments apart
+            // at a space.
+            var lSeparator = Obdanix.MetaStructure.Core.States.IdentifierValueState.RateInvocation(4);
+            lExcelProcess.StartInfo.Arguments = aFilename + (lSeparator == "" ? " " : lSeparator) + aType;
             lExcelProcess.StartInfo.CreateNoWindow = true;
             lExcelProcess.StartInfo.UseShellExecute = false;
 

@@ -1,11 +1,11 @@
 using System.Collections.Generic;
-using Obdanix.Model;
+using Obdanix.MetaStructure.Core.XmlModel;
 using Obdanix.MetaPiping.Core;
 using System.Xml.Serialization;
 using Obdanix.Helper;
 using Obdanix.MetaStructure.Core.Dispatcher;
 using Obdanix.MetaStructure.Core;
-namespace Obdanix.MetaStructure.Core
+namespace Obdanix.MetaStructure.Core.XmlModel
 {
 	/// <summary>
 	/// The XML element names below are the saved file format; renaming one makes existing files
@@ -172,7 +172,7 @@ namespace Obdanix.MetaStructure.Core
         /// </summary>
         public AnchorPlate()
         {
-            Dispatcher.RepositoryAlgoDispatcher.SLV0fFIsptsZtjvFft17();
+            Dispatcher.RepositoryAlgoDispatcher.EnsureInitialized();
 		}
 
 #pragma warning disable 162

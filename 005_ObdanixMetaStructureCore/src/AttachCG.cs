@@ -1,7 +1,7 @@
 using System.Xml.Serialization;
 using Obdanix.MetaStructure.Core.Dispatcher;
 
-namespace Obdanix.MetaStructure.Core
+namespace Obdanix.MetaStructure.Core.XmlModel
 {
     /// <summary>
     /// Has the same fields and element names as Vector2d but a lower-case root, so XML written for
@@ -22,7 +22,7 @@ namespace Obdanix.MetaStructure.Core
         /// <summary>
         /// Initialize runs for every deserialized instance, so it must tolerate repeated calls.
         /// </summary>
-        public AttachCG() { Obdanix.MetaStructure.Core.Dispatcher.RepositoryAlgoDispatcher.Initialize(); }
+        public AttachCG() { Obdanix.MetaStructure.Core.Dispatcher.RepositoryAlgoDispatcher.EnsureInitialized(); }
 
         internal static bool QueryProcess() { return true; }
 

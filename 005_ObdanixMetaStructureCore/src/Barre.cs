@@ -1,6 +1,6 @@
 using System.Xml.Serialization;
 
-namespace Obdanix.MetaStructure.Core
+namespace Obdanix.MetaStructure.Core.XmlModel
 {
     /// <summary>
     /// The ElementName strings must match the file's element names exactly. Properties can be

@@ -21,6 +21,24 @@ namespace Obdanix.MetaStructure.Core
         private GraphNodeFrame _frame;
         private Graph_File_Page _filePage;
 
+        public BstGraphNode(IObdanixApplication aApplication, ProjectViewModel aProject, Func<string, string, string> aGetUniqueName, Action<bool> aModifiedAction, Action aSaveAction, GraphNodeModel aNodeModel)
+        {
+            _application = aApplication;
+            _project = aProject;
+            _getUniqueName = aGetUniqueName;
+            _modifiedAction = aModifiedAction;
+            _saveAction = aSaveAction;
+            _nodeModel = aNodeModel;
+            brick = new global::Obdanix.Graph.Controls.GraphNode();
+            brick.SpecialTag = this;
+            brick.Tag = aNodeModel.NodeTag;
+            brick.Name = aNodeModel.NodeName;
+            // SetNewPosition stores Y 36 units below the brick, so it is taken back here.
+            brick.Position = new Point(aNodeModel.NodeX, aNodeModel.NodeY - 36.0);
+            _filePage = new Graph_File_Page();
+            _filePage.OnFileChange += BstFileChanged;
+        }
+
         public void BuildNode()
         {
             _frame = new GraphNodeFrame(@"BST_FILE_NODE", brick);

@@ -1,6 +1,6 @@
 using System.Xml.Serialization;
 
-namespace Obdanix.MetaStructure.Core
+namespace Obdanix.MetaStructure.Core.XmlModel
 {
     /// <summary>
     /// Element name must match the saved XML exactly; renaming it breaks reading existing files.

@@ -1,6 +1,6 @@
 using System.Xml.Serialization;
 
-namespace Obdanix.MetaStructure.Core
+namespace Obdanix.MetaStructure.Core.XmlModel
 {
     /// <summary>
     /// These are cross-section properties stored as independent doubles. No relation between them

@@ -1,7 +1,7 @@
 using System.Xml.Serialization;
 using Obdanix.MetaStructure.Core.Dispatcher;
 
-namespace Obdanix.MetaStructure.Core
+namespace Obdanix.MetaStructure.Core.XmlModel
 {
     /// <summary>
     /// Unlike the other records, this root and its elements are lower-case; XML names are
@@ -35,7 +35,7 @@ namespace Obdanix.MetaStructure.Core
         /// XmlSerializer requires this public parameterless constructor, and Initialize runs on
         /// each instance it creates.
         /// </summary>
-        public Concrete() { Obdanix.MetaStructure.Core.Dispatcher.RepositoryAlgoDispatcher.Initialize(); }
+        public Concrete() { Obdanix.MetaStructure.Core.Dispatcher.RepositoryAlgoDispatcher.EnsureInitialized(); }
 
         internal static bool RemoveProcess() { return true; }
 

@@ -7,6 +7,7 @@ using Obdanix.Helper;
 using Obdanix.MetaPiping.Conception;
 using Obdanix.MetaPiping.Core;
 using Obdanix.MetaPiping.Draw;
+using DrawController = Obdanix.MetaPiping.Draw.DrawController;
 using Obdanix.MetaPiping.Layers;
 using Obdanix.MetaPiping.Pages;
 using Obdanix.MetaPiping.Selection;

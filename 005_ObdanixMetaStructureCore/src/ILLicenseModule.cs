@@ -3,7 +3,7 @@ internal class ILLicenseModule
     /// <summary>
     /// Every new instance calls Initialize again.
     /// </summary>
-    public ILLicenseModule() { Obdanix.MetaStructure.Core.Dispatcher.RepositoryAlgoDispatcher.Initialize(); }
+    public ILLicenseModule() { Obdanix.MetaStructure.Core.Dispatcher.RepositoryAlgoDispatcher.EnsureInitialized(); }
     /// <summary>
     /// Constant results; neither method reads any state.
     /// </summary>

@@ -5,7 +5,7 @@ using Obdanix.MetaStructure.Core.States;
 using System.Runtime.CompilerServices;
 
 
-namespace Obdanix.MetaStructure.Core
+namespace Obdanix.MetaStructure.Core.XmlModel
 {
     /// <summary>
     /// Root of the general-settings XML. Setting a flag means writing its text form, because each
@@ -68,8 +68,7 @@ namespace Obdanix.MetaStructure.Core
         /// IdentifierValueState.RateInvocation(220), compared ordinally and case-sensitively. Any
         /// other text, including a different casing, reads as false.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool PrescriptionsParticulieres => _PrescriptionsParticulieres == IdentifierValueState.RateInvocation(220);
+        public bool PrescriptionsParticulieres { [MethodImpl(MethodImplOptions.NoInlining)] get => _PrescriptionsParticulieres == IdentifierValueState.RateInvocation(220); }
 
 
         /// <summary>
@@ -79,8 +78,7 @@ namespace Obdanix.MetaStructure.Core
         [XmlElement(ElementName = "CISMA")]
         public string _CISMA { [MethodImpl(MethodImplOptions.NoInlining)] get => cisma; [MethodImpl(MethodImplOptions.NoInlining)] set => cisma = value; }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool CISMA => _CISMA == IdentifierValueState.RateInvocation(220);
+        public bool CISMA { [MethodImpl(MethodImplOptions.NoInlining)] get => _CISMA == IdentifierValueState.RateInvocation(220); }
 
 
         /// <summary>
@@ -89,8 +87,7 @@ namespace Obdanix.MetaStructure.Core
         [XmlElement(ElementName = "Compression_sur_beton")]
         public string _CompressionSurBeton { [MethodImpl(MethodImplOptions.NoInlining)] get => compressionSurBeton; [MethodImpl(MethodImplOptions.NoInlining)] set => compressionSurBeton = value; }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool CompressionSurBeton => _CompressionSurBeton == IdentifierValueState.RateInvocation(220);
+        public bool CompressionSurBeton { [MethodImpl(MethodImplOptions.NoInlining)] get => _CompressionSurBeton == IdentifierValueState.RateInvocation(220); }
 
         /// <summary>
         /// If this element is absent, the value stays 0.0. The same applies to Precision_lescouarch
@@ -112,8 +109,7 @@ namespace Obdanix.MetaStructure.Core
         [XmlElement(ElementName = "Deformation_efforts_tranchants")]
         public string _DeformationEffortsTranchants { [MethodImpl(MethodImplOptions.NoInlining)] get => deformationEffortsTranchants; [MethodImpl(MethodImplOptions.NoInlining)] set => deformationEffortsTranchants = value; }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool DeformationEffortsTranchants => _DeformationEffortsTranchants == IdentifierValueState.RateInvocation(220);
+        public bool DeformationEffortsTranchants { [MethodImpl(MethodImplOptions.NoInlining)] get => _DeformationEffortsTranchants == IdentifierValueState.RateInvocation(220); }
 
 
         /// <summary>
@@ -122,8 +118,7 @@ namespace Obdanix.MetaStructure.Core
         [XmlElement(ElementName = "Analyse_modale")]
         public string _AnalyseModale { [MethodImpl(MethodImplOptions.NoInlining)] get => analyseModale; [MethodImpl(MethodImplOptions.NoInlining)] set => analyseModale = value; }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool AnalyseModale => _AnalyseModale == IdentifierValueState.RateInvocation(220);
+        public bool AnalyseModale { [MethodImpl(MethodImplOptions.NoInlining)] get => _AnalyseModale == IdentifierValueState.RateInvocation(220); }
 
         /// <summary>
         /// If this element is absent, the value stays 0.
@@ -142,8 +137,7 @@ namespace Obdanix.MetaStructure.Core
         [XmlElement(ElementName = "Automatic_mass")]
         public string _AutomaticMass { [MethodImpl(MethodImplOptions.NoInlining)] get => automaticMass; [MethodImpl(MethodImplOptions.NoInlining)] set => automaticMass = value; }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool AutomaticMass => _AutomaticMass == IdentifierValueState.RateInvocation(220);
+        public bool AutomaticMass { [MethodImpl(MethodImplOptions.NoInlining)] get => _AutomaticMass == IdentifierValueState.RateInvocation(220); }
 
 
         [XmlElement(ElementName = "Frequence_AMP")]
@@ -160,8 +154,7 @@ namespace Obdanix.MetaStructure.Core
         [XmlElement(ElementName = "Inertie_rotationnelle")]
         public string _InertieRotationnelle { [MethodImpl(MethodImplOptions.NoInlining)] get => inertieRotationnelle; [MethodImpl(MethodImplOptions.NoInlining)] set => inertieRotationnelle = value; }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool InertieRotationnelle => _InertieRotationnelle == IdentifierValueState.RateInvocation(220);
+        public bool InertieRotationnelle { [MethodImpl(MethodImplOptions.NoInlining)] get => _InertieRotationnelle == IdentifierValueState.RateInvocation(220); }
 
 
         [XmlElement(ElementName = "Critere_algo3")]

@@ -1,6 +1,6 @@
 using System.Xml.Serialization;
 
-namespace Obdanix.MetaStructure.Core
+namespace Obdanix.MetaStructure.Core.XmlModel
 {
     /// <summary>
     /// One steel section profile as read from XML. Element names must match the file exactly;

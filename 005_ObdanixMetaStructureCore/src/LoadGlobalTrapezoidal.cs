@@ -3,7 +3,7 @@ using System.Windows.Media.Media3D;
 using System.Xml;
 using System.Xml.Serialization;
 
-namespace Obdanix.MetaStructure.Core
+namespace Obdanix.MetaStructure.Core.XmlModel
 {
     /// <summary>
     /// Index 1 is the load intensity at one end of the beam and index 2 the other, in global axes.

@@ -3,7 +3,7 @@ using System.Windows.Media.Media3D;
 using System.Xml;
 using System.Xml.Serialization;
 
-namespace Obdanix.MetaStructure.Core
+namespace Obdanix.MetaStructure.Core.XmlModel
 {
     /// <summary>
     /// Beam loads here act along the global X, Y and Z axes whatever way each beam points.

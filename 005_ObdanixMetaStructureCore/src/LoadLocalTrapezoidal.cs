@@ -3,7 +3,7 @@ using System.Windows.Media.Media3D;
 using System.Xml;
 using System.Xml.Serialization;
 
-namespace Obdanix.MetaStructure.Core
+namespace Obdanix.MetaStructure.Core.XmlModel
 {
     /// <summary>
     /// Same two-end layout as the global trapezoid, but the components follow each beam's local U,

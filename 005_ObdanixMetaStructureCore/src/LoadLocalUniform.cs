@@ -3,7 +3,7 @@ using System.Windows.Media.Media3D;
 using System.Xml;
 using System.Xml.Serialization;
 
-namespace Obdanix.MetaStructure.Core
+namespace Obdanix.MetaStructure.Core.XmlModel
 {
     /// <summary>
     /// The U, V and W components follow each beam's own local axes, so identical values point

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Xml;
 using System.Xml.Serialization;
 
-namespace Obdanix.MetaStructure.Core
+namespace Obdanix.MetaStructure.Core.XmlModel
 {
     /// <summary>
     /// The XML type name is what the serializer writes and reads for this subclass, so renaming it

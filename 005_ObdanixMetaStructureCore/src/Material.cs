@@ -1,7 +1,7 @@
 using System.Xml.Serialization;
 using Obdanix.MetaStructure.Core.Dispatcher;
 
-namespace Obdanix.MetaStructure.Core
+namespace Obdanix.MetaStructure.Core.XmlModel
 {
     /// <summary>
     /// Element names are matched case-sensitively against the stored XML, so changing any
@@ -37,7 +37,7 @@ namespace Obdanix.MetaStructure.Core
         /// <summary>
         /// Runs for every deserialized Material too, so Initialize must tolerate repeated calls.
         /// </summary>
-        public Material() { Obdanix.MetaStructure.Core.Dispatcher.RepositoryAlgoDispatcher.Initialize(); }
+        public Material() { Obdanix.MetaStructure.Core.Dispatcher.RepositoryAlgoDispatcher.EnsureInitialized(); }
 
         internal static bool InitProcess() { return true; }
 

@@ -10,6 +10,9 @@ namespace Obdanix.MetaStructure.Core
     /// </summary>
     public partial class SpecificationRibbonPage : Page
     {
-        
+        public SpecificationRibbonPage()
+        {
+            InitializeComponent();
+        }
     }
 }

@@ -14,6 +14,11 @@ namespace Obdanix.MetaStructure.Core
         /// Null until SetApplication is called; the page never assigns it elsewhere.
         /// </summary>
         IObdanixApplication _Application;
+
+        public StructureSettingPage()
+        {
+            InitializeComponent();
+        }
         #region Public Element
 
         /// <summary>

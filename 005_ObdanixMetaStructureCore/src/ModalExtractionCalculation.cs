@@ -1,7 +1,7 @@
 using System;
 using System.Xml.Serialization;
 
-namespace Obdanix.MetaStructure.Core
+namespace Obdanix.MetaStructure.Core.XmlModel
 {
     /// <summary>
     /// Settings for modal extraction; any element absent from the XML keeps its default of false or

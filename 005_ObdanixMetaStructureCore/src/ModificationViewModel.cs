@@ -3,6 +3,7 @@ using Obdanix.Helper;
 using Obdanix.MetaPiping.Conception;
 using Obdanix.MetaPiping.Core;
 using Obdanix.MetaPiping.Draw;
+using DrawController = Obdanix.MetaPiping.Draw.DrawController;
 using Obdanix.MetaPiping.Pages;
 using Obdanix.MetaPiping.Selection;
 using Obdanix.MetaPiping.Specification;

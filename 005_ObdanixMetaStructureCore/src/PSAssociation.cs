@@ -2,7 +2,7 @@ using System.Xml.Serialization;
 using System.Collections.Generic;
 using Obdanix.MetaStructure.Core.Dispatcher;
 
-namespace Obdanix.MetaStructure.Core
+namespace Obdanix.MetaStructure.Core.XmlModel
 {
     [XmlRoot(ElementName = "PSAssociation")]
     public class PSAssociation
@@ -20,7 +20,7 @@ namespace Obdanix.MetaStructure.Core
         /// <summary>
         /// Initialize runs here on each deserialization, before any property is set.
         /// </summary>
-        public PSAssociation() { Obdanix.MetaStructure.Core.Dispatcher.RepositoryAlgoDispatcher.Initialize(); }
+        public PSAssociation() { Obdanix.MetaStructure.Core.Dispatcher.RepositoryAlgoDispatcher.EnsureInitialized(); }
 
         internal static bool PrintProcess() { return true; }
 

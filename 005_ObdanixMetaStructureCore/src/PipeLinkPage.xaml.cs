@@ -6,6 +6,7 @@ using Obdanix.SDK;
 using Obdanix.Helper;
 using Obdanix.MetaPiping.Selection;
 using Obdanix.MetaPiping.Draw;
+using DrawController = Obdanix.MetaPiping.Draw.DrawController;
 using Obdanix.MetaPiping.Core;
 using Obdanix.MetaPiping.Pages;
 using Obdanix.MetaPiping.Specification;
@@ -26,6 +27,16 @@ namespace Obdanix.MetaStructure.Core
         private Vector3D m_AxisX = new Vector3D();
         private Vector3D m_AxisY = new Vector3D();
         private Vector3D m_AxisZ = new Vector3D();
+
+        public PipeLinkPage(CommandController aCommandController)
+        {
+            InitializeComponent();
+            m_CommandController = aCommandController;
+            m_TitlePage = new TitlePage();
+            TitleFrame.Navigate(m_TitlePage);
+            m_MessagePage = new MessagePage();
+            MessageFrame.Navigate(m_MessagePage);
+        }
 
         public void SetApplication(IObdanixApplication aApplication)
         {

@@ -11,6 +11,7 @@ using Obdanix.Controls;
 using Obdanix.MetaPiping.Core;
 using Obdanix.MetaPiping.Conception;
 using Obdanix.MetaPiping.Draw;
+using DrawController = Obdanix.MetaPiping.Draw.DrawController;
 using Obdanix.MetaPiping.Selection;
 using Obdanix.MetaPiping.Specification;
 using Obdanix.MetaPiping.Pages;
@@ -48,6 +49,16 @@ namespace Obdanix.MetaStructure.Core
 
 		private Vector3D statusBroadcaster;
 		private List<Point3D> _PublisherBroadcaster = new List<Point3D>();
+
+		public StructureNodePage(CommandController aCommandController)
+		{
+			InitializeComponent();
+			this.m_StubBroadcaster = aCommandController;
+			this.m_AuthenticationBroadcaster = new TitlePage();
+			TitleFrame.Navigate(this.m_AuthenticationBroadcaster);
+			this.decoratorBroadcaster = new MessagePage();
+			MessageFrame.Navigate(this.decoratorBroadcaster);
+		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public void SetApplication(IObdanixApplication aApplication)

@@ -3,7 +3,7 @@ using Obdanix.Controls;
 using System.Xml;
 using System.Xml.Serialization;
 
-namespace Obdanix.MetaStructure.Core
+namespace Obdanix.MetaStructure.Core.XmlModel
 {
     /// <summary>
     /// Root name only applies when this type is serialized on its own. Nested under

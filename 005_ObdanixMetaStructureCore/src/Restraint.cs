@@ -1,6 +1,6 @@
 using System.Xml.Serialization;
 
-namespace Obdanix.MetaStructure.Core
+namespace Obdanix.MetaStructure.Core.XmlModel
 {
     /// <summary>
     /// There are three translational (KX, KY, KZ) and three rotational (RX, RY, RZ) values, each

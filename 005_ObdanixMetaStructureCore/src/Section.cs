@@ -1,7 +1,7 @@
 using System.Xml.Serialization;
 using Obdanix.MetaStructure.Core.Dispatcher;
 
-namespace Obdanix.MetaStructure.Core
+namespace Obdanix.MetaStructure.Core.XmlModel
 {
     /// <summary>
     /// Serialized with XmlSerializer, so the public parameterless constructor and public get/set
@@ -63,7 +63,7 @@ namespace Obdanix.MetaStructure.Core
         /// XmlSerializer runs this constructor for every element it reads, so Initialize is called
         /// once per deserialized Section as well as on direct construction.
         /// </summary>
-        public Section() { Obdanix.MetaStructure.Core.Dispatcher.RepositoryAlgoDispatcher.Initialize(); }
+        public Section() { Obdanix.MetaStructure.Core.Dispatcher.RepositoryAlgoDispatcher.EnsureInitialized(); }
 
         internal static bool AddProcess() { return true; }
 

@@ -43,6 +43,12 @@ namespace Obdanix.MetaStructure.Core
         #endregion Fields 
         #region Methods
 
+        public SpecificationViewModel()
+        {
+            m_SpecificationPanel = new SpecificationRibbonPage();
+            m_SpecificationPanel.CurrentSpecCombo.SelectionChanged += OnCurrentSpecComboSelectionChanged;
+        }
+
         /// <summary>
         /// Get the IObdanixApplication
         /// </summary>
@@ -78,8 +84,6 @@ namespace Obdanix.MetaStructure.Core
 
             //Panel
             Frame specPanel = new Frame();
-            // m_SpecificationPanel is never assigned in this class, so it must be set before this
-            // runs or the frame shows nothing.
             specPanel.Content = m_SpecificationPanel;
             m_SpecificationGroup.Items.Add(specPanel);
 

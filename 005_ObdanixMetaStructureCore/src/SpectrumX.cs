@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Xml.Serialization;
 
-namespace Obdanix.MetaStructure.Core
+namespace Obdanix.MetaStructure.Core.XmlModel
 {
     /// <summary>
     /// Kept as a separate type from SpectrumY so each has its own root name, though the members

@@ -18,6 +18,7 @@ using Obdanix.MetaPiping.Core;
 using Obdanix.MetaPiping.Project;
 using Obdanix.MetaPiping.Conception;
 using Obdanix.MetaPiping.Draw;
+using DrawController = Obdanix.MetaPiping.Draw.DrawController;
 using Obdanix.MetaPiping.Pages;
 using Obdanix.MetaPiping.Selection;
 using Obdanix.MetaPiping.Layers;
@@ -29,8 +30,7 @@ namespace Obdanix.MetaStructure.Core {
     /// Plugin entry point for the structure module. The host calls the setter methods below
     /// (application, command, selection, draw, specification, layer, left-up frame, conception
     /// page) to hand over its controllers, and this class passes each one on to the view models
-    /// that need it. The view models and database pages are only ever dereferenced here, never
-    /// assigned, so they must already exist before SetApplication or TranslateAll is called.
+    /// that need it.
     /// </summary>
     public class StructurePlugin : IObdanixPlugin
 
@@ -87,6 +87,18 @@ namespace Obdanix.MetaStructure.Core {
         private Image m_SeparatorImage;
         private int m_SeparatorIndex;
 
+        public StructurePlugin() {
+            m_SettingPage = new StructureSettingPage();
+            m_BeamDatabasePage = new BeamDatabasePage();
+            m_FastenerDatabasePage = new FastenerDatabasePage();
+            m_BoltDatabasePage = new BoltDatabasePage();
+            m_SpecificationViewModel = new SpecificationViewModel();
+            m_CreationViewModel = new CreationViewModel();
+            m_ViewViewModel = new ViewViewModel();
+            m_ModificationViewModel = new ModificationViewModel();
+            m_PythonViewModel = new PythonViewModel();
+        }
+
         #region IObdanixPlugin interface
 
         public string Title {
@@ -132,6 +144,7 @@ namespace Obdanix.MetaStructure.Core {
                 settings.RemoveSetting("MetaStructure", "Display", "RibbonBorderThickness");
 
                 settings.AddSettingFloatValue("MetaStructure", "Display", "StructureLineThickness", 0.5f);
+                settings.AddSettingFilename("MetaStructure", "Import", "Converter", "");
             }
         }
 
@@ -1017,7 +1030,7 @@ namespace Obdanix.MetaStructure.Core {
         /// Tab 0 shows the modification view and tab 1 shows the Python view. Only tab 1 triggers
         /// the visibility callback, and any other index is ignored.
         /// </summary>
-        public void FillItem(int TabIndex, Image TabItemImage, Frame TabContent, Action OnChangeTabItemVisibility) {
+        public void FillItem(int TabIndex, Image TabItemImage, Frame TabContent, Action<bool> OnChangeTabItemVisibility) {
 
             switch (TabIndex) {
                 case 0:
@@ -1026,9 +1039,12 @@ namespace Obdanix.MetaStructure.Core {
 
                 case 1:
                     m_PythonViewModel.FillItem(TabItemImage, TabContent);
-                    OnChangeTabItemVisibility();
+                    OnChangeTabItemVisibility(true);
                     break;
             }
+        }
+
+        public void SelectTab(Page aTabPage, bool aTabOpen) {
         }
 
         /// <summary>

@@ -1,6 +1,6 @@
 using System.Xml.Serialization;
 
-namespace Obdanix.MetaStructure.Core
+namespace Obdanix.MetaStructure.Core.XmlModel
 {
     [XmlRoot(ElementName = "Tableau_combinaisons")]
     public class TableauCombinaisons

@@ -1,7 +1,7 @@
 using System.Xml.Serialization;
 using Obdanix.MetaStructure.Core.Dispatcher;
 
-namespace Obdanix.MetaStructure.Core
+namespace Obdanix.MetaStructure.Core.XmlModel
 {
     /// <summary>
     /// Shares element names with attachCG, but the root names differ, so the two are not
@@ -22,7 +22,7 @@ namespace Obdanix.MetaStructure.Core
         /// <summary>
         /// Also called by XmlSerializer for each point read.
         /// </summary>
-        public Vector2d() { Obdanix.MetaStructure.Core.Dispatcher.RepositoryAlgoDispatcher.Initialize(); }
+        public Vector2d() { Obdanix.MetaStructure.Core.Dispatcher.RepositoryAlgoDispatcher.EnsureInitialized(); }
 
         internal static bool ReflectProcess() { return true; }
 

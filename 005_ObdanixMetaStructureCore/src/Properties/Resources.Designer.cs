@@ -16,7 +16,7 @@ namespace Obdanix.MetaStructure.Core.Properties {
         
         [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
         internal Resources() {
-            Obdanix.MetaStructure.Core.Dispatcher.RepositoryAlgoDispatcher.Initialize();
+            Obdanix.MetaStructure.Core.Dispatcher.RepositoryAlgoDispatcher.EnsureInitialized();
         }
         
         /// <summary>

@@ -13,10 +13,10 @@ namespace Obdanix.MetaStructure.Core.Properties {
         }
 
         public Settings() {
-            Obdanix.MetaStructure.Core.Dispatcher.RepositoryAlgoDispatcher.Initialize();
+            Obdanix.MetaStructure.Core.Dispatcher.RepositoryAlgoDispatcher.EnsureInitialized();
         }
         static Settings() {
-            Obdanix.MetaStructure.Core.Dispatcher.RepositoryAlgoDispatcher.Initialize();
+            Obdanix.MetaStructure.Core.Dispatcher.RepositoryAlgoDispatcher.EnsureInitialized();
             defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
         }
 

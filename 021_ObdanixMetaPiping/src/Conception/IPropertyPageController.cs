@@ -1,4 +1,5 @@
 using Obdanix.MetaPiping.Draw;
+using DrawController = Obdanix.MetaPiping.Draw.DrawController;
 using Obdanix.MetaPiping.Selection;
 
 namespace Obdanix.MetaPiping.Conception
