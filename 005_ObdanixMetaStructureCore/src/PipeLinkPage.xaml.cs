@@ -214,7 +214,7 @@ namespace Obdanix.MetaStructure.Core
                             // are half the length of the vectors GetLocalAxes returns. m_AxisZ is
                             // also handed to AddNodeLinkCommand, so halving here changes the
                             // vector that command receives.
-                            p.GetLocalAxes(1, ref m_AxisX, ref m_AxisY, ref m_AxisZ);
+                            p.GetLocalAxes(1, out m_AxisX, out m_AxisY, out m_AxisZ);
                             m_AxisX /= 2.0;
                             m_AxisY /= 2.0;
                             m_AxisZ /= 2.0;
@@ -586,7 +586,7 @@ namespace Obdanix.MetaStructure.Core
 
             double.TryParse(DynamicTextbox.Text, out var dynamic_friction);
 
-            BaseCommand c = new AddNodeLinkCommand(m_SelectionController.model, m_StudyID, m_SelectedNode, m_AxisZ, RangeOfItems, static_friction, dynamic_friction, m_Clamp);
+            BaseCommand c = new AddNodeLinkCommand(m_SelectionController.model, m_StudyID, m_SelectedNode, RangeOfItems, static_friction, dynamic_friction, m_Clamp);
 
             m_CommandController.AddCommand(c);
 
@@ -665,7 +665,7 @@ namespace Obdanix.MetaStructure.Core
 
             foreach (Restraint R in aRestraintList)
             {
-                m_SelectionController.model.GetLocalAxesAtRestraint(R, ref a, ref b, ref c);
+                m_SelectionController.model.GetLocalAxesAtRestraint(R, out a, out b, out c);
 
                 // An Anchor holds every direction, so it counts for both transverse directions and
                 // also marks axial restraint.
