@@ -8,6 +8,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Media.Media3D;
+using Material = Obdanix.MetaPiping.Core.Material;
 
 namespace Obdanix.MetaPiping.Pcf
 {
@@ -67,7 +68,7 @@ namespace Obdanix.MetaPiping.Pcf
             }
 
             Model model = new Model(ObdanixModule.OBDANIX_PIPING);
-            var layer = new Layer(DatabaseValue.NewMerchant(0), true);
+            var layer = new Layer(DatabaseValue.WriteMerchant(0), true);
             model.Layers.Add(layer);
 
             Boolean error = false;
@@ -125,7 +126,7 @@ namespace Obdanix.MetaPiping.Pcf
 
                     if (createFre)
                     {
-                        String freFile = Path.ChangeExtension(outputFile, DatabaseValue.NewMerchant(4));
+                        String freFile = Path.ChangeExtension(outputFile, DatabaseValue.WriteMerchant(4));
                         model.WriteFreFile(freFile, null, 15, 2, true, false, true, true, true, false, null, null);
                     }
                 }
@@ -154,7 +155,7 @@ namespace Obdanix.MetaPiping.Pcf
             {
                 s = ReadNextLine();
             }
-            while (!s.Contains(DatabaseValue.NewMerchant(8)));
+            while (!s.Contains(DatabaseValue.WriteMerchant(8)));
 
             headerBegin = lineIndex;
 
@@ -162,7 +163,7 @@ namespace Obdanix.MetaPiping.Pcf
             {
                 s = ReadNextLine();
             }
-            while (!s.Contains(DatabaseValue.NewMerchant(12)));
+            while (!s.Contains(DatabaseValue.WriteMerchant(12)));
 
             headerEnd = lineIndex - 1;
             referenceBegin = lineIndex;
@@ -171,7 +172,7 @@ namespace Obdanix.MetaPiping.Pcf
             {
                 s = ReadNextLine();
             }
-            while (s.Substring(0, 4) == DatabaseValue.NewMerchant(16));
+            while (s.Substring(0, 4) == DatabaseValue.WriteMerchant(16));
 
             referenceEnd = lineIndex - 1;
             componentBegin = lineIndex;
@@ -180,7 +181,7 @@ namespace Obdanix.MetaPiping.Pcf
             {
                 s = ReadNextLine();
             }
-            while (!s.Contains(DatabaseValue.NewMerchant(20)) && lineIndex != lines.Count - 1);
+            while (!s.Contains(DatabaseValue.WriteMerchant(20)) && lineIndex != lines.Count - 1);
 
             // If the material marker was found, the components end just before it. If the scan
             // reached the last line, that line belongs to the components, and the material range
@@ -219,15 +220,15 @@ namespace Obdanix.MetaPiping.Pcf
 
             switch (t)
             {
-                case var @case when @case == DatabaseValue.NewMerchant(24):
+                case var @case when @case == DatabaseValue.WriteMerchant(24):
                     w = 1;
                     break;
 
-                case var case1 when case1 == DatabaseValue.NewMerchant(28):
+                case var case1 when case1 == DatabaseValue.WriteMerchant(28):
                     w = 2;
                     break;
 
-                case var case2 when case2 == DatabaseValue.NewMerchant(32):
+                case var case2 when case2 == DatabaseValue.WriteMerchant(32):
                     w = 3;
                     break;
             }
@@ -245,15 +246,15 @@ namespace Obdanix.MetaPiping.Pcf
 
             switch (t)
             {
-                case var @case when @case == DatabaseValue.NewMerchant(24):
+                case var @case when @case == DatabaseValue.WriteMerchant(24):
                     w = 1;
                     break;
 
-                case var case1 when case1 == DatabaseValue.NewMerchant(32):
+                case var case1 when case1 == DatabaseValue.WriteMerchant(32):
                     w = 2;
                     break;
 
-                case var case2 when case2 == DatabaseValue.NewMerchant(36):
+                case var case2 when case2 == DatabaseValue.WriteMerchant(36):
                     w = 3;
                     break;
             }
@@ -271,11 +272,11 @@ namespace Obdanix.MetaPiping.Pcf
 
             switch (t)
             {
-                case var @case when @case == DatabaseValue.NewMerchant(40):
+                case var @case when @case == DatabaseValue.WriteMerchant(40):
                     w = 1;
                     break;
 
-                case var case1 when case1 == DatabaseValue.NewMerchant(44):
+                case var case1 when case1 == DatabaseValue.WriteMerchant(44):
                     w = 2;
                     break;
             }
@@ -293,11 +294,11 @@ namespace Obdanix.MetaPiping.Pcf
 
             switch (t)
             {
-                case var @case when @case == DatabaseValue.NewMerchant(48):
+                case var @case when @case == DatabaseValue.WriteMerchant(48):
                     w = 1;
                     break;
 
-                case var case1 when case1 == DatabaseValue.NewMerchant(52):
+                case var case1 when case1 == DatabaseValue.WriteMerchant(52):
                     w = 2;
                     break;
             }
@@ -315,11 +316,11 @@ namespace Obdanix.MetaPiping.Pcf
 
             switch (t)
             {
-                case var @case when @case == DatabaseValue.NewMerchant(56):
+                case var @case when @case == DatabaseValue.WriteMerchant(56):
                     w = 1;
                     break;
 
-                case var case1 when case1 == DatabaseValue.NewMerchant(60):
+                case var case1 when case1 == DatabaseValue.WriteMerchant(60):
                     w = 2;
                     break;
             }
@@ -337,16 +338,16 @@ namespace Obdanix.MetaPiping.Pcf
 
             switch (t)
             {
-                case var @case when @case == DatabaseValue.NewMerchant(24):
+                case var @case when @case == DatabaseValue.WriteMerchant(24):
                     w = 1;
                     break;
 
-                case var case1 when case1 == DatabaseValue.NewMerchant(64):
-                case var case2 when case2 == DatabaseValue.NewMerchant(68):
+                case var case1 when case1 == DatabaseValue.WriteMerchant(64):
+                case var case2 when case2 == DatabaseValue.WriteMerchant(68):
                     w = 2;
                     break;
 
-                case var case3 when case3 == DatabaseValue.NewMerchant(72):
+                case var case3 when case3 == DatabaseValue.WriteMerchant(72):
                     w = 3;
                     break;
             }
@@ -355,32 +356,32 @@ namespace Obdanix.MetaPiping.Pcf
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         static Vector3D ParseDirection(Model s, String v)
         {
-            if (v == DatabaseValue.NewMerchant(76))
+            if (v == DatabaseValue.WriteMerchant(76))
             {
                 return new Vector3D(1, 0, 0);
             }
 
-            if (v == DatabaseValue.NewMerchant(80))
+            if (v == DatabaseValue.WriteMerchant(80))
             {
                 return new Vector3D(-1, 0, 0);
             }
 
-            if (v == DatabaseValue.NewMerchant(84))
+            if (v == DatabaseValue.WriteMerchant(84))
             {
                 return s.ZVertical ? new Vector3D(0, 1, 0) : new Vector3D(0, 0, 1);
             }
 
-            if (v == DatabaseValue.NewMerchant(88))
+            if (v == DatabaseValue.WriteMerchant(88))
             {
                 return s.ZVertical ? new Vector3D(0, -1, 0) : new Vector3D(0, 0, -1);
             }
 
-            if (v == DatabaseValue.NewMerchant(92))
+            if (v == DatabaseValue.WriteMerchant(92))
             {
                 return s.ZVertical ? new Vector3D(0, 0, 1) : new Vector3D(0, 1, 0);
             }
 
-            if (v == DatabaseValue.NewMerchant(96))
+            if (v == DatabaseValue.WriteMerchant(96))
             {
                 return s.ZVertical ? new Vector3D(0, 0, -1) : new Vector3D(0, -1, 0);
             }
@@ -398,7 +399,7 @@ namespace Obdanix.MetaPiping.Pcf
             Node node = ModelHelper.FindNode(s, point.X, point.Y, point.Z, 1e-3);
             if (node == null)
             {
-                node = new Node(String.Format(DatabaseValue.NewMerchant(112), s.Nodes.Count + 1));
+                node = new Node(String.Format(DatabaseValue.WriteMerchant(112), s.Nodes.Count + 1));
                 node.Coor = point;
                 s.Nodes.Add(node);
             }
@@ -412,7 +413,7 @@ namespace Obdanix.MetaPiping.Pcf
             PipeSection section = ModelHelper.FindSection(s, bore, defaultThickness, linearMass, 1e-4);
             if (section == null)
             {
-                String name = String.Format(DatabaseValue.NewMerchant(112), s.Sections.Count + 1);
+                String name = String.Format(DatabaseValue.WriteMerchant(112), s.Sections.Count + 1);
                 section = new PipeSection(-1, name, bore, defaultThickness);
                 section.LinearMass = linearMass;
                 s.Sections.Add(section);
@@ -449,7 +450,7 @@ namespace Obdanix.MetaPiping.Pcf
             Int32 id;
             if (materialIds.TryGetValue(key, out id))
             {
-                String materialName = String.Format(DatabaseValue.NewMerchant(112), id);
+                String materialName = String.Format(DatabaseValue.WriteMerchant(112), id);
                 w.Material = ModelHelper.FindMaterial(s, materialName);
                 return w.Material != null;
             }
@@ -459,7 +460,7 @@ namespace Obdanix.MetaPiping.Pcf
             id = s.Materials.Count + 100;
             Material material = new RegularMaterial();
             materialIds.Add(key, id);
-            material.Name = String.Format(DatabaseValue.NewMerchant(112), id);
+            material.Name = String.Format(DatabaseValue.WriteMerchant(112), id);
             material.Description = key;
             s.Materials.Add(material);
             w.Material = material;
@@ -479,14 +480,14 @@ namespace Obdanix.MetaPiping.Pcf
                 {
                     String tag = list[0];
 
-                    if (tag == DatabaseValue.NewMerchant(100) || tag == DatabaseValue.NewMerchant(104))
+                    if (tag == DatabaseValue.WriteMerchant(100) || tag == DatabaseValue.WriteMerchant(104))
                     {
                         if (!AssignMaterial(s, list[1], w))
                         {
                             return false;
                         }
                     }
-                    else if (tag == DatabaseValue.NewMerchant(108))
+                    else if (tag == DatabaseValue.WriteMerchant(108))
                     {
                         Single x, y, z;
                         if (!ParseCoordinates(s, list, out x, out y, out z))
@@ -516,7 +517,7 @@ namespace Obdanix.MetaPiping.Pcf
             // create that material.
             if (w.Material == null)
             {
-                w.Material = ModelHelper.FindMaterial(s, DatabaseValue.NewMerchant(116));
+                w.Material = ModelHelper.FindMaterial(s, DatabaseValue.WriteMerchant(116));
             }
 
             return true;
@@ -539,14 +540,14 @@ namespace Obdanix.MetaPiping.Pcf
 
                 String tag = list[0];
 
-                if (tag == DatabaseValue.NewMerchant(100) || tag == DatabaseValue.NewMerchant(104))
+                if (tag == DatabaseValue.WriteMerchant(100) || tag == DatabaseValue.WriteMerchant(104))
                 {
                     if (!AssignMaterial(s, list[1], w))
                     {
                         return false;
                     }
                 }
-                else if (tag == DatabaseValue.NewMerchant(108))
+                else if (tag == DatabaseValue.WriteMerchant(108))
                 {
                     Single x, y, z, bore;
                     if (!ParseEndPoint(s, list, out x, out y, out z, out bore))
@@ -585,7 +586,7 @@ namespace Obdanix.MetaPiping.Pcf
                         w.DL = w.Node2.Coor - w.Node1.Coor;
                     }
                 }
-                else if (tag == DatabaseValue.NewMerchant(120))
+                else if (tag == DatabaseValue.WriteMerchant(120))
                 {
                     Single x1, y1, z1;
                     if (!ParseCoordinates(s, list, out x1, out y1, out z1))
@@ -605,7 +606,7 @@ namespace Obdanix.MetaPiping.Pcf
                         ((Valve)w).PB = node3;
                     }
                 }
-                else if (tag == DatabaseValue.NewMerchant(124))
+                else if (tag == DatabaseValue.WriteMerchant(124))
                 {
                     // The angle tag is accepted only on a bend. On any other element it aborts the
                     // whole conversion, and so does the radius tag below.
@@ -614,7 +615,7 @@ namespace Obdanix.MetaPiping.Pcf
                         return false;
                     }
                 }
-                else if (tag == DatabaseValue.NewMerchant(128))
+                else if (tag == DatabaseValue.WriteMerchant(128))
                 {
                     Single radius;
                     if (!(w is Bend) || !ParseRadius(s, list[1], out radius))
@@ -623,16 +624,16 @@ namespace Obdanix.MetaPiping.Pcf
                     }
                     ((Bend)w).Radius = radius;
                 }
-                else if (tag == DatabaseValue.NewMerchant(136))
+                else if (tag == DatabaseValue.WriteMerchant(136))
                 {
                     ParseWeight(s, list[1], out _);
                 }
-                else if (tag == DatabaseValue.NewMerchant(132) || tag == DatabaseValue.NewMerchant(140))
+                else if (tag == DatabaseValue.WriteMerchant(132) || tag == DatabaseValue.WriteMerchant(140))
                 {
                     String label = String.Empty;
                     for (int i = 1; i < list.Count; i++)
                     {
-                        label += list[i] + DatabaseValue.NewMerchant(144);
+                        label += list[i] + DatabaseValue.WriteMerchant(144);
                     }
                     // Forward slashes become backslashes in the label.
                     label = label.Replace('/', '\\');
@@ -642,7 +643,7 @@ namespace Obdanix.MetaPiping.Pcf
 
             if (w.Material == null)
             {
-                w.Material = ModelHelper.FindMaterial(s, DatabaseValue.NewMerchant(116));
+                w.Material = ModelHelper.FindMaterial(s, DatabaseValue.WriteMerchant(116));
             }
 
             // Bend geometry comes from the two tangent legs. DL1 runs from the first end to the
@@ -710,7 +711,7 @@ namespace Obdanix.MetaPiping.Pcf
                 {
                     String tag = list[0];
 
-                    if (tag == DatabaseValue.NewMerchant(148))
+                    if (tag == DatabaseValue.WriteMerchant(148))
                     {
                         Single x, y, z;
                         if (!ParseEndPoint(s, list, out x, out y, out z, out _))
@@ -720,7 +721,7 @@ namespace Obdanix.MetaPiping.Pcf
                         node = new Point3D(x, y, z);
                         found = true;
                     }
-                    else if (tag == DatabaseValue.NewMerchant(156))
+                    else if (tag == DatabaseValue.WriteMerchant(156))
                     {
                         direction = ParseDirection(s, list[1]);
                         dof = true;
@@ -792,7 +793,7 @@ namespace Obdanix.MetaPiping.Pcf
 
                 String tag = list[0];
 
-                if (tag == DatabaseValue.NewMerchant(100) || tag == DatabaseValue.NewMerchant(104))
+                if (tag == DatabaseValue.WriteMerchant(100) || tag == DatabaseValue.WriteMerchant(104))
                 {
                     // Unlike AssignMaterial, an unknown material key here is skipped rather than
                     // created.
@@ -802,10 +803,10 @@ namespace Obdanix.MetaPiping.Pcf
                         continue;
                     }
 
-                    String materialName = String.Format(DatabaseValue.NewMerchant(112), count);
+                    String materialName = String.Format(DatabaseValue.WriteMerchant(112), count);
                     material = ModelHelper.FindMaterial(s, materialName);
                 }
-                else if (tag == DatabaseValue.NewMerchant(108))
+                else if (tag == DatabaseValue.WriteMerchant(108))
                 {
                     if (!ParseEndPoint(s, list, out x, out y, out z, out bore))
                     {
@@ -825,7 +826,7 @@ namespace Obdanix.MetaPiping.Pcf
                         rightbool = true;
                     }
                 }
-                else if (tag == DatabaseValue.NewMerchant(120))
+                else if (tag == DatabaseValue.WriteMerchant(120))
                 {
                     if (!ParseCoordinates(s, list, out x, out y, out z))
                     {
@@ -834,7 +835,7 @@ namespace Obdanix.MetaPiping.Pcf
                     branch = new Point3D(x, y, z);
                     branchbool = true;
                 }
-                else if (tag == DatabaseValue.NewMerchant(160))
+                else if (tag == DatabaseValue.WriteMerchant(160))
                 {
                     if (!ParseEndPoint(s, list, out x, out y, out z, out bore))
                     {
@@ -844,7 +845,7 @@ namespace Obdanix.MetaPiping.Pcf
                     b4bool = true;
                     section2 = FindOrCreateSection(s, bore);
                 }
-                else if (tag == DatabaseValue.NewMerchant(164))
+                else if (tag == DatabaseValue.WriteMerchant(164))
                 {
                     if (!ParseEndPoint(s, list, out x, out y, out z, out bore))
                     {
@@ -858,7 +859,7 @@ namespace Obdanix.MetaPiping.Pcf
 
             if (material == null)
             {
-                material = ModelHelper.FindMaterial(s, DatabaseValue.NewMerchant(116));
+                material = ModelHelper.FindMaterial(s, DatabaseValue.WriteMerchant(116));
             }
 
             // Both run ends, the centre and one branch end are present. The run is split at the
@@ -1135,11 +1136,11 @@ namespace Obdanix.MetaPiping.Pcf
 
                 String tag = list[0];
 
-                if (tag == DatabaseValue.NewMerchant(168))
+                if (tag == DatabaseValue.WriteMerchant(168))
                 {
                     ParseLengthUnit(s, list, ref boreUnit);
                 }
-                else if (tag == DatabaseValue.NewMerchant(172))
+                else if (tag == DatabaseValue.WriteMerchant(172))
                 {
                     ParseCoordinateUnit(s, list, ref coordinateUnit);
 
@@ -1148,40 +1149,40 @@ namespace Obdanix.MetaPiping.Pcf
                     // components are parsed.
                     if (coordinateUnit == 1)
                     {
-                        s.Units = new Units(UNITSYSTEM.IMPERIAL);
+                        s.Units = new Units(UNITSYSTEM.USA);
                         s.OutUnits = s.Units;
                         s.ZVertical = false;
                         tolerance = 0.01f;
                     }
                     else
                     {
-                        s.Units = new Units(UNITSYSTEM.SI);
+                        s.Units = new Units(UNITSYSTEM.Metric);
                         s.OutUnits = s.Units;
                         s.ZVertical = true;
                         tolerance = 0.025f;
                     }
                 }
-                else if (tag == DatabaseValue.NewMerchant(176))
+                else if (tag == DatabaseValue.WriteMerchant(176))
                 {
                     ParseLengthUnit(s, list, ref secondLengthUnit);
                 }
-                else if (tag == DatabaseValue.NewMerchant(180))
+                else if (tag == DatabaseValue.WriteMerchant(180))
                 {
                     ParseUnitSettingA(s, list, ref unitSettingA);
                 }
-                else if (tag == DatabaseValue.NewMerchant(184))
+                else if (tag == DatabaseValue.WriteMerchant(184))
                 {
                     ParseCoordinateUnit(s, list, ref secondCoordinateUnit);
                 }
-                else if (tag == DatabaseValue.NewMerchant(188))
+                else if (tag == DatabaseValue.WriteMerchant(188))
                 {
                     ParseUnitSettingB(s, list, ref unitSettingB);
                 }
-                else if (tag == DatabaseValue.NewMerchant(192))
+                else if (tag == DatabaseValue.WriteMerchant(192))
                 {
                     ParseWeightUnit(s, list, ref weightUnit);
                 }
-                else if (tag == DatabaseValue.NewMerchant(196))
+                else if (tag == DatabaseValue.WriteMerchant(196))
                 {
                     ParseUnitSettingC(s, list, ref unitSettingC);
                 }
@@ -1200,7 +1201,7 @@ namespace Obdanix.MetaPiping.Pcf
 
         static Boolean IsTag(String tag, params Int32[] ids)
         {
-            return ids.Any(id => tag == DatabaseValue.NewMerchant(id));
+            return ids.Any(id => tag == DatabaseValue.WriteMerchant(id));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -1218,7 +1219,7 @@ namespace Obdanix.MetaPiping.Pcf
 
                 // The Length check keeps Substring from throwing on lines shorter than four
                 // characters. Such lines are treated as unindented.
-                Boolean indented = line.Length > 3 && line.Substring(0, 4) == DatabaseValue.NewMerchant(16);
+                Boolean indented = line.Length > 3 && line.Substring(0, 4) == DatabaseValue.WriteMerchant(16);
 
                 List<String> list = SplitLine(line);
 
@@ -1350,7 +1351,7 @@ namespace Obdanix.MetaPiping.Pcf
             {
                 String line = lines[i];
 
-                Boolean on = line.Length > 3 && line.Substring(0, 4) == DatabaseValue.NewMerchant(16);
+                Boolean on = line.Length > 3 && line.Substring(0, 4) == DatabaseValue.WriteMerchant(16);
 
                 List<String> list = SplitLine(line);
 
@@ -1361,15 +1362,15 @@ namespace Obdanix.MetaPiping.Pcf
 
                 String tag = list[0];
 
-                if (tag == DatabaseValue.NewMerchant(104))
+                if (tag == DatabaseValue.WriteMerchant(104))
                 {
                     material = new RegularMaterial();
                     materialIds.Add(list[1], id);
-                    material.Name = String.Format(DatabaseValue.NewMerchant(112), id);
+                    material.Name = String.Format(DatabaseValue.WriteMerchant(112), id);
                     id++;
                     s.Materials.Add(material);
                 }
-                else if (tag == DatabaseValue.NewMerchant(100))
+                else if (tag == DatabaseValue.WriteMerchant(100))
                 {
                     // Indented lines with this tag are skipped. Only top-level ones define a
                     // material.
@@ -1380,17 +1381,17 @@ namespace Obdanix.MetaPiping.Pcf
 
                     material = new RegularMaterial();
                     materialIds.Add(list[1], id);
-                    material.Name = String.Format(DatabaseValue.NewMerchant(112), id);
+                    material.Name = String.Format(DatabaseValue.WriteMerchant(112), id);
                     material.Description = list[1];
                     id++;
                     s.Materials.Add(material);
                 }
-                else if (tag == DatabaseValue.NewMerchant(132) || tag == DatabaseValue.NewMerchant(140))
+                else if (tag == DatabaseValue.WriteMerchant(132) || tag == DatabaseValue.WriteMerchant(140))
                 {
                     String text = String.Empty;
                     for (Int32 index = 1; index < list.Count; index++)
                     {
-                        text = text + list[index] + DatabaseValue.NewMerchant(144);
+                        text = text + list[index] + DatabaseValue.WriteMerchant(144);
                     }
 
                     // Appends a suffix until the description is unique among materials, so no two
@@ -1398,7 +1399,7 @@ namespace Obdanix.MetaPiping.Pcf
                     // leaves material null here.
                     while (ModelHelper.FindMaterialByDescription(s, text) != null)
                     {
-                        text += DatabaseValue.NewMerchant(300);
+                        text += DatabaseValue.WriteMerchant(300);
                     }
 
                     material.Description = text;
@@ -1410,7 +1411,7 @@ namespace Obdanix.MetaPiping.Pcf
             if (s.Materials.Count == 0)
             {
                 material = new RegularMaterial();
-                material.Name = DatabaseValue.NewMerchant(116);
+                material.Name = DatabaseValue.WriteMerchant(116);
                 s.Materials.Add(material);
             }
         }

@@ -5,5 +5,8 @@ namespace Obdanix.MetaPiping.Core
     {
         /// <summary>A name made of the number alone, as the material renumbering gives.</summary>
         public const string EMPTY_STRING_FORMAT = "{0}";
+
+        /// <summary>Extension of a project archive, as the Repository exports it.</summary>
+        public const string MPC_OBDANIX_PROJECT_FORMAT_V_100_EXTENSION = ".zip";
     }
 }

@@ -12,6 +12,9 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class ProjectModel
     {
+        /// <summary>Tag of the Repository ribbon group that study-input plug-ins add their buttons to.</summary>
+        public const string TAG_RIBBON_CONTROL_GROUP = "Designer Script Group";
+
         /// <summary>
         /// Version to Study structure
         /// </summary>

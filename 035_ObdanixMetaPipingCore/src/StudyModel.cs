@@ -10,6 +10,25 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class StudyModel
     {
+        public StudyModel()
+        {
+        }
+
+        /// <summary>A new study of the given type, with no links yet.</summary>
+        public StudyModel(ObdanixModule aType)
+        {
+            Type = aType;
+            Links = new List<int>();
+            StructureLinks = new List<int>();
+        }
+
+        /// <summary>Forgets the study's links to other studies.</summary>
+        public void ClearElements()
+        {
+            Links?.Clear();
+            StructureLinks?.Clear();
+        }
+
         private int _version;
 
         public int Version

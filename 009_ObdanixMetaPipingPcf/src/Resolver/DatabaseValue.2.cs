@@ -20,9 +20,9 @@ namespace Obdanix.MetaPiping.Pcf.Resolver
 
             // s is the byte offset of a 4-byte little-endian length prefix. The text's UTF-16
             // bytes follow it directly.
-            int length = BitConverter.ToInt32(m_CustomerValue, s);
             try
             {
+                int length = BitConverter.ToInt32(m_CustomerValue, s);
                 byte[] array = new byte[length];
                 if (!ConnectInfo())
                 {
@@ -43,7 +43,11 @@ namespace Obdanix.MetaPiping.Pcf.Resolver
         private static void LoadValues(int s)
         {
             Assembly assembly = typeof(DatabaseValue).Assembly;
-            BinaryReader reader = new BinaryReader(assembly.GetManifestResourceStream("6516b10b-6d17-43ad-8468-2a25647cb437"));
+            Stream stream = assembly.GetManifestResourceStream("6516b10b-6d17-43ad-8468-2a25647cb437");
+            // Without its resource the table stays empty.
+            if (stream == null)
+                return;
+            BinaryReader reader = new BinaryReader(stream);
             reader.BaseStream.Position = 0L;
             byte[] data = reader.ReadBytes((int)reader.BaseStream.Length);
 

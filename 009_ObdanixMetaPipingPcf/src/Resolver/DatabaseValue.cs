@@ -25,10 +25,11 @@ internal partial class DatabaseValue
             System.Security.Cryptography.CryptoStream stream;
 
             // An empty table means it is not loaded yet, so decryption runs only once per process.
-            if (stateValue.Length == 0)
+            var resource = typeof(DatabaseValue).Assembly.GetManifestResourceStream("3eb3c7ac-6ded-4f19-be91-6d2e49b9dbd9");
+            // Without its resource the table stays empty, so no entry is granted.
+            if (stateValue.Length == 0 && resource != null)
             {
-                var assembly = typeof(DatabaseValue).Assembly;
-                br = new System.IO.BinaryReader(assembly.GetManifestResourceStream("3eb3c7ac-6ded-4f19-be91-6d2e49b9dbd9"));
+                br = new System.IO.BinaryReader(resource);
                 br.BaseStream.Position = 0;
                 cipherText = br.ReadBytes((int)br.BaseStream.Length);
 
@@ -103,4 +104,29 @@ internal partial class DatabaseValue
             return false;
         }
 
+    // Members the table readers use and no file holds: the tables start empty and nothing here
+    // decodes them (their resources are not in the project); the hidden flags say false.
+    private static byte[] stateValue = new byte[0];
+    private static byte[] m_CustomerValue = new byte[0];
+    private static byte[] _SingletonValue = new byte[0];
+
+    private static System.Security.Cryptography.SymmetricAlgorithm ChangeMerchant()
+    {
+        return System.Security.Cryptography.Aes.Create();
+    }
+
+    private static bool ConnectInfo()
+    {
+        return false;
+    }
+
+    private static object PrepareMerchant(System.Reflection.Assembly assembly)
+    {
+        return "";
+    }
+
+    private static byte[] AssetMerchant(string text)
+    {
+        return new byte[0];
+    }
 }

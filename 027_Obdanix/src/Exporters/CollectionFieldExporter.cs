@@ -16,6 +16,9 @@ namespace Obdanix.Exporters
             if (_AnnotationDispatcher.Length == 0)
             {
                 Stream resourceStream = typeof(CollectionFieldExporter).Assembly.GetManifestResourceStream("0d0e88ed-687d-4c28-a7b0-ebe5775b476a");
+                // Without its resource the table stays empty, so no entry is granted.
+                if (resourceStream == null)
+                    return false;
                 BinaryReader binaryReader = new BinaryReader(resourceStream);
                 binaryReader.BaseStream.Position = 0L;
                 byte[] encryptedData = binaryReader.ReadBytes((int)binaryReader.BaseStream.Length);
@@ -90,6 +93,31 @@ namespace Obdanix.Exporters
             {
             }
 
+            return false;
+        }
+    
+        // Members the flag reader uses and no file holds: the tables start empty and nothing here
+        // decodes them (the resource is not in the project); the hidden flags say false.
+        private static byte[] _AnnotationDispatcher = new byte[0];
+        private static byte[] m_FacadeDispatcher = new byte[0];
+
+        private static SymmetricAlgorithm FillDispatcher()
+        {
+            return Aes.Create();
+        }
+
+        private static object CalcDispatcher(System.Reflection.Assembly assembly)
+        {
+            return "";
+        }
+
+        private static byte[] DestroyDispatcher(string text)
+        {
+            return new byte[0];
+        }
+
+        private static bool UpdateBroadcaster()
+        {
             return false;
         }
     }

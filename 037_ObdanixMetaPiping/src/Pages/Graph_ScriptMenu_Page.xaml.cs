@@ -14,6 +14,11 @@ namespace Obdanix.MetaPiping.Pages
         public delegate void RunClickHander();
         public event RunClickHander OnRunClick;
 
+        public Graph_ScriptMenu_Page()
+        {
+            InitializeComponent();
+        }
+
         #region Private Methods
         /// <summary>
         /// Does nothing when no handler is attached; the subscribing host decides which script

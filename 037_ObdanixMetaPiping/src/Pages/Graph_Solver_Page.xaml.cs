@@ -19,6 +19,13 @@ namespace Obdanix.MetaPiping.Pages
         private ObdanixModuleFilter m_ModuleFilter;
         private ProjectViewModel m_ProjectViewModel;
 
+        public Graph_Solver_Page(IObdanixApplication aApplication, ProjectViewModel aProjectViewModel)
+        {
+            InitializeComponent();
+            m_ObdanixApplication = aApplication;
+            m_ProjectViewModel = aProjectViewModel;
+        }
+
         #region Public Methods
         public void SetProjectViewModel(ProjectViewModel aProjectViewModel)
         {

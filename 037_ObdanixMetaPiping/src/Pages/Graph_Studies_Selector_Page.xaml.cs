@@ -33,6 +33,13 @@ namespace Obdanix.MetaPiping.Pages
         List<string> names = new List<string>();
         List<int> ids = new List<int>();
 
+        public Graph_Studies_Selector_Page(IObdanixApplication aApplication, string aDirectory)
+        {
+            InitializeComponent();
+            dispatcher = aApplication;
+            directory = aDirectory ?? "";
+        }
+
         /// <summary>File or Id set change event, name list, id list</summary>
         public void InitializeFilesAndIds(List<string> aNames, List<int> aIDs)
         {

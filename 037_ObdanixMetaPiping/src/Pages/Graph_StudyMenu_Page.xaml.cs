@@ -15,6 +15,11 @@ namespace Obdanix.MetaPiping.Pages
         ///<summary>Edit click event</summary>
         public event EditClickHander? OnEditClick;
 
+        public Graph_StudyMenu_Page()
+        {
+            InitializeComponent();
+        }
+
         /// <summary>Button or confirmation press method</summary>
         /// <param name="sender">Control that triggered this call</param>
         /// <param name="e">Routed event args</param>

@@ -40,6 +40,12 @@ namespace Obdanix.MetaPiping.Pages
         string m_DistantProjectDirectory;
         DispatcherTimer m_DistantProjectCreatedTimer;
 
+        public ProjectWorkflowPage()
+        {
+            InitializeComponent();
+            RegisterGraphEvents();
+        }
+
         public void InitializeComponents(IObdanixApplication aApplication, ProjectViewModel aProjectsViewModel)
         {
             m_Application = aApplication;

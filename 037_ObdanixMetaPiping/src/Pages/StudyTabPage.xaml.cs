@@ -8,6 +8,11 @@ namespace Obdanix.MetaPiping.Pages
     /// </summary>
     public partial class StudyTabPage : Page
     {
+        public StudyTabPage()
+        {
+            InitializeComponent();
+        }
+
         /// <summary>Set page title method</summary>
         /// <param name="aTitle">Page title to display</param>
         public void SetTitle (string aTitle) 

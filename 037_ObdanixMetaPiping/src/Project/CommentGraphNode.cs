@@ -13,16 +13,33 @@ namespace Obdanix.MetaPiping.Project {
         private Obdanix.Graph.Controls.GraphNodeFrame _frame;
         private Obdanix.MetaPiping.Pages.Graph_Comment_Page _commentPage;
         private System.Boolean _isUpdatingPage;
+        public CommentGraphNode(Obdanix.SDK.IObdanixApplication aApplication, ProjectViewModel aViewModel, Func<string, string, string> aGetShapeName, Action<bool> aStatusChanged, Action aModelChanged, GraphNodeModel aModel)
+        {
+            _application = aApplication;
+            _projectViewModel = aViewModel;
+            _buildName = aGetShapeName;
+            _onModified = aStatusChanged;
+            _onChanged = aModelChanged;
+            _model = aModel;
+            commentNode = new GraphNode();
+            commentNode.Name = _model.NodeName;
+            commentNode.SpecialTag = this;
+            // The stored Y is 36 below the shown position (see SetNewPosition).
+            commentNode.Position = new System.Windows.Point(_model.NodeX, _model.NodeY - 36);
+            _commentPage = new Obdanix.MetaPiping.Pages.Graph_Comment_Page();
+            _commentPage.OnChanged += OnCommentChanged;
+        }
+
  public void BuildNode() {
-             _frame = new Obdanix.Graph.Controls.GraphNodeFrame(Obdanix.States.DescriptorSerializer.ValidateWrapper(644), commentNode);
-             _frame.Tag = Obdanix.States.DescriptorSerializer.ValidateWrapper(644);
-             _frame.Name = _buildName(commentNode.Name, Obdanix.States.DescriptorSerializer.ValidateWrapper(644));
+             _frame = new Obdanix.Graph.Controls.GraphNodeFrame(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(644), commentNode);
+             _frame.Tag = Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(644);
+             _frame.Name = _buildName(commentNode.Name, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(644));
              _frame.SetPage(_commentPage, 300d, 200d);
              commentNode.AddShape(_frame);
         }
         public override void OnInitializeObject(System.Object source) {
              if (source == commentNode) {
-                 commentNode.SetHeader(Obdanix.States.DescriptorSerializer.ValidateWrapper(640));
+                 commentNode.SetHeader(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(640));
              }
              else if (source == _frame) {
                  // Raised while loading saved values into the page so OnCommentChanged ignores the

@@ -1,3 +1,4 @@
+using Obdanix.MetaPiping.Project.Mappers;
 using Obdanix.Graph.Controls;
 using Obdanix.MetaPiping.Core;
 using Obdanix.MetaPiping.Pages;
@@ -28,34 +29,51 @@ namespace Obdanix.MetaPiping.Project
         private GraphNodeFrame _previewFrame;
         private Graph_StudyMenu_Page _studyMenuPage;
 
-        private static string ConceptionTag => DescriptorSerializer.ValidateWrapper(144);
-        private static string ResultSuffix => DescriptorSerializer.ValidateWrapper(148);
-        private static string DefaultResultName => DescriptorSerializer.ValidateWrapper(152);
-        private static string DefaultDesignName => DescriptorSerializer.ValidateWrapper(172);
-        private static string DesignName => DescriptorSerializer.ValidateWrapper(176);
-        private static string StructureName => DescriptorSerializer.ValidateWrapper(224);
-        private static string ClientName => DescriptorSerializer.ValidateWrapper(232);
-        private static string ProcessName => DescriptorSerializer.ValidateWrapper(648);
-        private static string ResponseCaption => DescriptorSerializer.ValidateWrapper(652);
-        private static string PipingCodeName => DescriptorSerializer.ValidateWrapper(656);
-        private static string PreviewStudyName => DescriptorSerializer.ValidateWrapper(660);
-        private static string ConceptionName => DescriptorSerializer.ValidateWrapper(664);
-        private static string HydraulicResponseName => DescriptorSerializer.ValidateWrapper(668);
-        private static string EmptyStructure => DescriptorSerializer.ValidateWrapper(672);
-        private static string SingleStructure => DescriptorSerializer.ValidateWrapper(676);
-        private static string MultipleStructure => DescriptorSerializer.ValidateWrapper(680);
-        private static string StudyClientUnspecified => DescriptorSerializer.ValidateWrapper(684);
-        private static string SingleClient => DescriptorSerializer.ValidateWrapper(688);
-        private static string MultipleClient => DescriptorSerializer.ValidateWrapper(692);
-        private static string PreviewName => DescriptorSerializer.ValidateWrapper(696);
-        private static string specProjectConceptionVariable2Text => DescriptorSerializer.ValidateWrapper(700);
-        private static string specProjectConceptionVariable1Text => DescriptorSerializer.ValidateWrapper(704);
-        private static string specSolverProblem05Text => DescriptorSerializer.ValidateWrapper(708);
-        private static string specSolverProblem06Text => DescriptorSerializer.ValidateWrapper(712);
-        private static string specSolverProblem07Text => DescriptorSerializer.ValidateWrapper(716);
-        private static string PipingRibbonTab => DescriptorSerializer.ValidateWrapper(720);
-        private static string StructureRibbonTab => DescriptorSerializer.ValidateWrapper(724);
-        private static string specProjectWriter5Text => DescriptorSerializer.ValidateWrapper(728);
+        private static string ConceptionTag => RepositoryInitializer.FillWriter(144);
+        private static string ResultSuffix => RepositoryInitializer.FillWriter(148);
+        private static string DefaultResultName => RepositoryInitializer.FillWriter(152);
+        private static string DefaultDesignName => RepositoryInitializer.FillWriter(172);
+        private static string DesignName => RepositoryInitializer.FillWriter(176);
+        private static string StructureName => RepositoryInitializer.FillWriter(224);
+        private static string ClientName => RepositoryInitializer.FillWriter(232);
+        private static string ProcessName => RepositoryInitializer.FillWriter(648);
+        private static string ResponseCaption => RepositoryInitializer.FillWriter(652);
+        private static string PipingCodeName => RepositoryInitializer.FillWriter(656);
+        private static string PreviewStudyName => RepositoryInitializer.FillWriter(660);
+        private static string ConceptionName => RepositoryInitializer.FillWriter(664);
+        private static string HydraulicResponseName => RepositoryInitializer.FillWriter(668);
+        private static string EmptyStructure => RepositoryInitializer.FillWriter(672);
+        private static string SingleStructure => RepositoryInitializer.FillWriter(676);
+        private static string MultipleStructure => RepositoryInitializer.FillWriter(680);
+        private static string StudyClientUnspecified => RepositoryInitializer.FillWriter(684);
+        private static string SingleClient => RepositoryInitializer.FillWriter(688);
+        private static string MultipleClient => RepositoryInitializer.FillWriter(692);
+        private static string PreviewName => RepositoryInitializer.FillWriter(696);
+        private static string specProjectConceptionVariable2Text => RepositoryInitializer.FillWriter(700);
+        private static string specProjectConceptionVariable1Text => RepositoryInitializer.FillWriter(704);
+        private static string specSolverProblem05Text => RepositoryInitializer.FillWriter(708);
+        private static string specSolverProblem06Text => RepositoryInitializer.FillWriter(712);
+        private static string specSolverProblem07Text => RepositoryInitializer.FillWriter(716);
+        private static string PipingRibbonTab => RepositoryInitializer.FillWriter(720);
+        private static string StructureRibbonTab => RepositoryInitializer.FillWriter(724);
+        private static string specProjectWriter5Text => RepositoryInitializer.FillWriter(728);
+
+        public ConceptionGraphNode(IObdanixApplication aApplication, ProjectViewModel aProject, Func<string, string, string> aBuildName,
+            Action aPositionChanged, GraphNodeModel aNodeModel)
+        {
+            _application = aApplication;
+            _project = aProject;
+            _buildName = aBuildName;
+            _positionChanged = aPositionChanged;
+            _nodeModel = aNodeModel;
+            conceptionNode = new GraphNode();
+            conceptionNode.Name = _nodeModel.NodeName;
+            conceptionNode.SpecialTag = this;
+            // The stored Y is 36 below the shown position (see SetNewPosition).
+            conceptionNode.Position = new Point(_nodeModel.NodeX, _nodeModel.NodeY - 36);
+            _studyMenuPage = new Graph_StudyMenu_Page();
+            _studyMenuPage.OnEditClick += EditStudyClick;
+        }
 
         /// <summary>
         /// Shapes are added in a fixed order: process, response, structure, an optional client,

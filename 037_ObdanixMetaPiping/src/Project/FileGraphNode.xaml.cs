@@ -1,3 +1,4 @@
+using Obdanix.MetaPiping.Project.Mappers;
 using Obdanix.Graph.Controls;
 using Obdanix.Helper;
 using Obdanix.MetaPiping.Pages;
@@ -28,12 +29,29 @@ namespace Obdanix.MetaPiping.Project
         private GraphNodeFrame _frame;
         private Graph_File_Page _page;
 
+        public FileGraphNode(IObdanixApplication aApplication, ProjectViewModel aViewModel, Func<string, string, string> aGetShapeName, Action<bool> aStatusChanged, Action aModelChanged, GraphNodeModel aModel)
+        {
+            _application = aApplication;
+            _viewModel = aViewModel;
+            _getShapeName = aGetShapeName;
+            _statusChanged = aStatusChanged;
+            _modelChanged = aModelChanged;
+            _model = aModel;
+            fileNode = new GraphNode();
+            fileNode.Name = _model.NodeName;
+            fileNode.SpecialTag = this;
+            // The stored Y is 36 below the shown position (see SetNewPosition).
+            fileNode.Position = new Point(_model.NodeX, _model.NodeY - 36);
+            _page = new Graph_File_Page();
+            _page.OnFileChange += OnFileChanged;
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void BuildNode()
         {
-            _frame = new GraphNodeFrame(DescriptorSerializer.ValidateWrapper(164), fileNode);
-            _frame.Tag = DescriptorSerializer.ValidateWrapper(164);
-            _frame.Name = _getShapeName(fileNode.Name, DescriptorSerializer.ValidateWrapper(164));
+            _frame = new GraphNodeFrame(RepositoryInitializer.FillWriter(164), fileNode);
+            _frame.Tag = RepositoryInitializer.FillWriter(164);
+            _frame.Name = _getShapeName(fileNode.Name, RepositoryInitializer.FillWriter(164));
             _frame.SetPage(_page, 290, 75);
             fileNode.AddShape(_frame);
         }
@@ -48,7 +66,7 @@ namespace Obdanix.MetaPiping.Project
 
             if (source == fileNode)
             {
-                fileNode.SetHeader(DescriptorSerializer.ValidateWrapper(732));
+                fileNode.SetHeader(RepositoryInitializer.FillWriter(732));
                 return;
             }
 
@@ -60,7 +78,7 @@ namespace Obdanix.MetaPiping.Project
             // Called once for the node itself and once for its frame; only the frame call fills
             // the page, so the page must already be set on the frame by BuildNode.
             _page.File.Text = _model.NodeDatas[0];
-            _page.Title.Text = DescriptorSerializer.ValidateWrapper(736);
+            _page.Title.Text = RepositoryInitializer.FillWriter(736);
             _page.Filter.Text = _model.NodeDatas[1];
             _frame.SetBackgroundColors(Color.FromRgb(100, 100, 100), Color.FromRgb(150, 150, 150));
             _frame.SetLeftConnectorVisibility(false);
@@ -129,13 +147,13 @@ namespace Obdanix.MetaPiping.Project
                 return;
             }
 
-            string filter = new EditWindow().ShowModal(DescriptorSerializer.ValidateWrapper(536), _application.GetTranslated(DescriptorSerializer.ValidateWrapper(740)), _model.NodeDatas[1], _application.GetTranslated(DescriptorSerializer.ValidateWrapper(544)), _application.GetTranslated(DescriptorSerializer.ValidateWrapper(548)));
+            string filter = new EditWindow().ShowModal(RepositoryInitializer.FillWriter(536), _application.GetTranslated(RepositoryInitializer.FillWriter(740)), _model.NodeDatas[1], _application.GetTranslated(RepositoryInitializer.FillWriter(544)), _application.GetTranslated(RepositoryInitializer.FillWriter(548)));
 
             // A filter that fails the pattern is rejected with a message and leaves both the model
             // and the page unchanged.
-            if (!Regex.IsMatch(filter, DescriptorSerializer.ValidateWrapper(744)))
+            if (!Regex.IsMatch(filter, RepositoryInitializer.FillWriter(744)))
             {
-                System.Windows.MessageBox.Show(_application.GetTranslated(DescriptorSerializer.ValidateWrapper(748)));
+                System.Windows.MessageBox.Show(_application.GetTranslated(RepositoryInitializer.FillWriter(748)));
                 return;
             }
 

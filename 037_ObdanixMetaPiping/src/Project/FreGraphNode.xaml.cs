@@ -1,3 +1,4 @@
+using Obdanix.MetaPiping.Project.Mappers;
 using Obdanix.Graph.Controls;
 using Obdanix.MetaPiping.Pages;
 using Obdanix.SDK;
@@ -30,9 +31,9 @@ namespace Obdanix.MetaPiping.Project
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void BuildNode()
         {
-            _frame = new GraphNodeFrame(DescriptorSerializer.ValidateWrapper(752), freNode);
-            _frame.Tag = DescriptorSerializer.ValidateWrapper(752);
-            _frame.Name = _getShapeName(freNode.Name, DescriptorSerializer.ValidateWrapper(752));
+            _frame = new GraphNodeFrame(RepositoryInitializer.FillWriter(752), freNode);
+            _frame.Tag = RepositoryInitializer.FillWriter(752);
+            _frame.Name = _getShapeName(freNode.Name, RepositoryInitializer.FillWriter(752));
             _frame.SetPage(_page, 290, 75);
             freNode.AddShape(_frame);
         }
@@ -47,7 +48,7 @@ namespace Obdanix.MetaPiping.Project
 
             if (source == freNode)
             {
-                freNode.SetHeader(DescriptorSerializer.ValidateWrapper(756));
+                freNode.SetHeader(RepositoryInitializer.FillWriter(756));
                 return;
             }
 
@@ -57,9 +58,9 @@ namespace Obdanix.MetaPiping.Project
             }
 
             _page.File.Text = _model.NodeDatas[0];
-            _page.Title.Text = DescriptorSerializer.ValidateWrapper(736);
+            _page.Title.Text = RepositoryInitializer.FillWriter(736);
             // The filter text here is fixed and not read from the model, unlike the file node.
-            _page.Filter.Text = DescriptorSerializer.ValidateWrapper(760);
+            _page.Filter.Text = RepositoryInitializer.FillWriter(760);
             _page.Filter.IsEnabled = false;
             _frame.SetBackgroundColors(Color.FromRgb(100, 100, 100), Color.FromRgb(150, 150, 150));
             _frame.SetLeftConnectorVisibility(false);

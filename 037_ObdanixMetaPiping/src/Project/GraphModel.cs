@@ -24,6 +24,11 @@ namespace Obdanix.MetaPiping.Project
         /// </summary>
         List<string> m_NodeDatas;
 
+        public GraphNodeModel()
+        {
+            m_NodeDatas = new List<string>();
+        }
+
         public string NodeName
         {
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -114,12 +119,16 @@ namespace Obdanix.MetaPiping.Project
         /// here.
         /// </summary>
         int m_Version;
-        /// <summary>
-        /// The node and link lists stay null until they are assigned, so code that reads them must
-        /// handle null.
-        /// </summary>
         List<GraphNodeModel> m_GraphNodes;
         List<GraphConnectionModel> m_GraphConnections;
+
+        /// <summary>An empty graph, shown at the default zoom.</summary>
+        public GraphModel()
+        {
+            m_GraphNodes = new List<GraphNodeModel>();
+            m_GraphConnections = new List<GraphConnectionModel>();
+            zoom = 1;
+        }
         public int Version
         {
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -9,6 +9,11 @@ namespace Obdanix.MetaPiping.Project
     {
         public GraphModel graphModel;
 
+        public GraphViewModel()
+        {
+            graphModel = new GraphModel();
+        }
+
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public void Clear()
         {

@@ -1,3 +1,4 @@
+using Obdanix.MetaPiping.Project.Mappers;
 using Obdanix.Graph.Controls;
 using Obdanix.MetaPiping.Core;
 using Obdanix.SDK;
@@ -25,12 +26,27 @@ namespace Obdanix.MetaPiping.Project
         public GraphNode linkNode;
         private GraphNodeTextCombo _combo;
 
+        public LinkGraphNode(IObdanixApplication aApplication, ProjectViewModel aViewModel, Func<string, string, string> aGetShapeName, Action<bool> aStatusChanged, Action aModelChanged, GraphNodeModel aModel)
+        {
+            _application = aApplication;
+            _viewModel = aViewModel;
+            _getShapeName = aGetShapeName;
+            _statusChanged = aStatusChanged;
+            _modelChanged = aModelChanged;
+            _model = aModel;
+            linkNode = new GraphNode();
+            linkNode.Name = _model.NodeName;
+            linkNode.SpecialTag = this;
+            // The stored Y is 36 below the shown position (see SetNewPosition).
+            linkNode.Position = new System.Windows.Point(_model.NodeX, _model.NodeY - 36);
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void BuildNode()
         {
-            _combo = new GraphNodeTextCombo(DescriptorSerializer.ValidateWrapper(220), linkNode);
-            _combo.Tag = DescriptorSerializer.ValidateWrapper(220);
-            _combo.Name = _getShapeName(linkNode.Name, DescriptorSerializer.ValidateWrapper(220));
+            _combo = new GraphNodeTextCombo(RepositoryInitializer.FillWriter(220), linkNode);
+            _combo.Tag = RepositoryInitializer.FillWriter(220);
+            _combo.Name = _getShapeName(linkNode.Name, RepositoryInitializer.FillWriter(220));
             linkNode.AddShape(_combo);
         }
 
@@ -44,7 +60,7 @@ namespace Obdanix.MetaPiping.Project
 
             if (source == linkNode)
             {
-                linkNode.SetHeader(DescriptorSerializer.ValidateWrapper(468));
+                linkNode.SetHeader(RepositoryInitializer.FillWriter(468));
                 return;
             }
 
@@ -59,7 +75,7 @@ namespace Obdanix.MetaPiping.Project
             // and is cleared below.
             int.TryParse(_model.NodeDatas[0], out studyId);
 
-            _combo.Title.Text = DescriptorSerializer.ValidateWrapper(764);
+            _combo.Title.Text = RepositoryInitializer.FillWriter(764);
             _combo.SetLeftConnectorVisibility(false);
             _combo.SetRightConnectorVisibility(true);
             // The handler is added on each frame initialization; adding it before the items are

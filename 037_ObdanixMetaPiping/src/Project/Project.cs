@@ -641,7 +641,7 @@ namespace Obdanix.MetaPiping.Project
                     try
                     {
                         // CASE-1: keep project and study with the right names, but empty the elements 
-                        foreach (StudyModel s in this._PredicateWrapper.GetCurrentProject().Studies)
+                        foreach (StudyModel s in this._PredicateWrapper.GetProjectModel().ProjectStudies)
                         {
                             // The elements of the existing studies are emptied before the import,
                             // so that nothing from the startup project remains mixed into the

@@ -1,9 +1,9 @@
+using Obdanix.MetaPiping.Project.Mappers;
 using System;
 using System.Collections.Generic;
 using System.Text;
 using System.IO;
 using Obdanix.MetaPiping.Core;
-using Obdanix.MetaPiping.Utilities;
 using Obdanix.SDK;
 using System.Windows;
 using System.Runtime.CompilerServices;
@@ -50,13 +50,13 @@ namespace Obdanix.MetaPiping.Project
         }
         /// <summary>
         /// The project file is named after the last segment of the project directory, with the
-        /// ValidateWrapper(324) extension.
+        /// FillWriter(324) extension.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void SaveProject(ProjectModel aProjectModel)
         {
             string NameOfDirectory = Path.GetFileNameWithoutExtension(aProjectModel.ProjectDirectory);
-            string filename = Path.Combine(aProjectModel.ProjectDirectory, NameOfDirectory + Obdanix.States.DescriptorSerializer.ValidateWrapper(324));
+            string filename = Path.Combine(aProjectModel.ProjectDirectory, NameOfDirectory + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(324));
 
             String fileContent = Newtonsoft.Json.JsonConvert.SerializeObject(aProjectModel);
             File.WriteAllText(filename, fileContent);
@@ -84,14 +84,14 @@ namespace Obdanix.MetaPiping.Project
             {
                 // Only access-denied errors are shown to the user; other IO failures pass to the
                 // caller.
-                System.Windows.MessageBox.Show(exception.Message + Obdanix.States.DescriptorSerializer.ValidateWrapper(892));
+                System.Windows.MessageBox.Show(exception.Message + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(892));
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void AutoSave()
         {
             string NameOfDirectory = Path.GetFileNameWithoutExtension(m_ProjectModel.ProjectDirectory);
-            string filename = Path.Combine(m_ProjectModel.ProjectDirectory, NameOfDirectory + Obdanix.States.DescriptorSerializer.ValidateWrapper(324));
+            string filename = Path.Combine(m_ProjectModel.ProjectDirectory, NameOfDirectory + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(324));
 
             SaveToFile(filename);
         }
@@ -104,7 +104,7 @@ namespace Obdanix.MetaPiping.Project
         public void OpenProject(string aProjectDirectory)
         {
             string NameOfDirectory = Path.GetFileNameWithoutExtension(aProjectDirectory);
-            string filename = Path.Combine(aProjectDirectory, NameOfDirectory + Obdanix.States.DescriptorSerializer.ValidateWrapper(324));
+            string filename = Path.Combine(aProjectDirectory, NameOfDirectory + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(324));
             LoadFromFile(filename);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -353,8 +353,8 @@ namespace Obdanix.MetaPiping.Project
             return m_ProjectModel.GetCurrentStudy().Specification;
         }
         /// <summary>
-        /// Recursive: keeps wrapping the candidate in the format built from ValidateWrapper(900)
-        /// until no study holds that name or its ValidateWrapper(896) form. When duplication is
+        /// Recursive: keeps wrapping the candidate in the format built from FillWriter(900)
+        /// until no study holds that name or its FillWriter(896) form. When duplication is
         /// false and the candidate is an integer, it increments the number instead, for example "3"
         /// taken tries "4", then "5". Recursion ends only when an unused name is found, so depth
         /// grows with the number of clashes.
@@ -366,10 +366,10 @@ namespace Obdanix.MetaPiping.Project
 
             foreach (StudyModel study in m_ProjectModel.ProjectStudies)
             {
-                // A study whose name is the candidate inside the ValidateWrapper(896) format
+                // A study whose name is the candidate inside the FillWriter(896) format
                 // counts as a clash, because purely numeric candidates are stored in that form
                 // (see the return further down).
-                if (study.StudyName == String.Format(Obdanix.States.DescriptorSerializer.ValidateWrapper(896), candidate))
+                if (study.StudyName == String.Format(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(896), candidate))
                 {
                     bCandidateFound = true;
                     break;
@@ -384,10 +384,10 @@ namespace Obdanix.MetaPiping.Project
             if (!bCandidateFound)
             {
                 // A numeric name is never returned bare; it is always wrapped in the
-                // ValidateWrapper(896) format.
+                // FillWriter(896) format.
                 if (Int32.TryParse(candidate, out _))
                 {
-                    return String.Format(Obdanix.States.DescriptorSerializer.ValidateWrapper(896), candidate);
+                    return String.Format(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(896), candidate);
                 }
                 return candidate;
             }
@@ -395,15 +395,15 @@ namespace Obdanix.MetaPiping.Project
             // When duplicating, numbers are not incremented; the name is always wrapped again.
             if (duplication)
             {
-                return GetValidStudyName(String.Format(Obdanix.States.DescriptorSerializer.ValidateWrapper(900), candidate), duplication);
+                return GetValidStudyName(String.Format(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(900), candidate), duplication);
             }
 
             if (Int32.TryParse(candidate, out int number))
             {
-                return GetValidStudyName(String.Format(Obdanix.States.DescriptorSerializer.ValidateWrapper(532), number + 1), duplication);
+                return GetValidStudyName(String.Format(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(532), number + 1), duplication);
             }
 
-            return GetValidStudyName(String.Format(Obdanix.States.DescriptorSerializer.ValidateWrapper(900), candidate), duplication);
+            return GetValidStudyName(String.Format(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(900), candidate), duplication);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool StudyNameExists(string aStudyName)
@@ -455,16 +455,16 @@ namespace Obdanix.MetaPiping.Project
             String fileName;
             String fileExtension;
 
-            // Files named after the old study, or named ValidateWrapper(12), are renamed to the
-            // new study name and keep their extension. The ValidateWrapper(832) name and the
-            // ValidateWrapper(904) extension are left as they are.
+            // Files named after the old study, or named FillWriter(12), are renamed to the
+            // new study name and keep their extension. The FillWriter(832) name and the
+            // FillWriter(904) extension are left as they are.
             foreach (String file in Obdanix.Helper.FileUtils.GetShortFilenamesInDirectory(newStudyDirectory))
             {
                 fileName = Path.GetFileNameWithoutExtension(file);
                 fileExtension = Path.GetExtension(file);
-                if ((fileName == Obdanix.States.DescriptorSerializer.ValidateWrapper(12) || fileName == oldName) && fileName != Obdanix.States.DescriptorSerializer.ValidateWrapper(832))
+                if ((fileName == Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(12) || fileName == oldName) && fileName != Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(832))
                 {
-                    if (fileExtension.ToUpper() != Obdanix.States.DescriptorSerializer.ValidateWrapper(904))
+                    if (fileExtension.ToUpper() != Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(904))
                     {
                         System.IO.File.Move(Path.Combine(newStudyDirectory, file), Path.Combine(newStudyDirectory, newName + fileExtension));
                     }
@@ -476,7 +476,7 @@ namespace Obdanix.MetaPiping.Project
 
             // StudyDirectory is rewritten only when the old and new folders share a parent. A
             // study kept in a folder outside the project keeps its stored path.
-            if (previousStudyDirectory != null && previousStudyDirectory != Obdanix.States.DescriptorSerializer.ValidateWrapper(20))
+            if (previousStudyDirectory != null && previousStudyDirectory != Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(20))
             {
                 if (Path.GetDirectoryName(previousStudyDirectory) == Path.GetDirectoryName(newStudyDirectory))
                 {
@@ -497,7 +497,7 @@ namespace Obdanix.MetaPiping.Project
         public void CreateNewProject(String NewProjectDirectory, Point GraphCenter, String aDefaultStudyDirectory, String aDefaultStudyName, ObdanixModule aModule)
         {
             string projectName = Path.GetFileName(NewProjectDirectory);
-            string projectFilename = Path.Combine(NewProjectDirectory, projectName + Obdanix.States.DescriptorSerializer.ValidateWrapper(324));
+            string projectFilename = Path.Combine(NewProjectDirectory, projectName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(324));
 
             if (m_ProjectModel == null)
             {
@@ -538,7 +538,7 @@ namespace Obdanix.MetaPiping.Project
 
             // Any existing folder at this path is deleted recursively before it is recreated, so
             // its contents are lost.
-            String defaultStudyParentDirectory = Path.Combine(aDefaultStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(908) + aDefaultStudyName + Obdanix.States.DescriptorSerializer.ValidateWrapper(908));
+            String defaultStudyParentDirectory = Path.Combine(aDefaultStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(908) + aDefaultStudyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(908));
             if (Directory.Exists(defaultStudyParentDirectory))
             {
                 Directory.Delete(defaultStudyParentDirectory, true);
@@ -559,7 +559,7 @@ namespace Obdanix.MetaPiping.Project
         {
             SetCurrentProjectDirectory(NewProjectDirectory);
             string projectDirectory = Path.GetFileNameWithoutExtension(NewProjectDirectory);
-            String filename = Path.Combine(NewProjectDirectory, projectDirectory + Obdanix.States.DescriptorSerializer.ValidateWrapper(324));
+            String filename = Path.Combine(NewProjectDirectory, projectDirectory + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(324));
             SaveToFile(filename);
         }
         /// <summary>
@@ -572,7 +572,7 @@ namespace Obdanix.MetaPiping.Project
         {
             StudyModel studyNode = new StudyModel(aType);
 
-            studyNode.StudyName = aStudyName == "" ? this.GetValidStudyName(String.Format(Obdanix.States.DescriptorSerializer.ValidateWrapper(532), (m_ProjectModel.ProjectStudies.Count + 1)), false) : this.GetValidStudyName(aStudyName, true);
+            studyNode.StudyName = aStudyName == "" ? this.GetValidStudyName(String.Format(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(532), (m_ProjectModel.ProjectStudies.Count + 1)), false) : this.GetValidStudyName(aStudyName, true);
             studyNode.Id = GenerateStudyId();
             m_ProjectModel.ProjectStudies.Add(studyNode);
             m_ProjectModel.CurrentStudy = studyNode.StudyName;
@@ -583,11 +583,11 @@ namespace Obdanix.MetaPiping.Project
             // Seeds a two-node graph: one node 150 left of the centre and one 350 right of it,
             // both at y 100, joined by one connection, and saves it as the study's graph file.
             GraphViewModel sg = new GraphViewModel();
-            sg.AddGraphNode(Obdanix.States.DescriptorSerializer.ValidateWrapper(84), Obdanix.States.DescriptorSerializer.ValidateWrapper(84), GraphCenter.X - 150, 100);
-            GraphNode n2 = sg.AddGraphNode(Obdanix.States.DescriptorSerializer.ValidateWrapper(88), Obdanix.States.DescriptorSerializer.ValidateWrapper(88), GraphCenter.X + 350, 100);
-            n2.NodeDatas.Add(Obdanix.States.DescriptorSerializer.ValidateWrapper(912));
-            string filename = Path.Combine(studyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(80));
-            sg.AddGraphConnection(Obdanix.States.DescriptorSerializer.ValidateWrapper(84), Obdanix.States.DescriptorSerializer.ValidateWrapper(916), Obdanix.States.DescriptorSerializer.ValidateWrapper(88), Obdanix.States.DescriptorSerializer.ValidateWrapper(920));
+            sg.AddGraphNode(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(84), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(84), GraphCenter.X - 150, 100);
+            GraphNodeModel n2 = sg.AddGraphNode(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(88), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(88), GraphCenter.X + 350, 100);
+            n2.NodeDatas.Add(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(912));
+            string filename = Path.Combine(studyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(80));
+            sg.AddGraphConnection(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(84), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(916), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(88), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(920));
 
             sg.SaveToFile(filename);
 
@@ -603,7 +603,7 @@ namespace Obdanix.MetaPiping.Project
         public void AddEmptyDistantStudy(Point GraphCenter, string aStudyDirectory, string aStudyName = "")
         {
             StudyModel studyNode = new StudyModel(ObdanixModule.Piping);
-            studyNode.StudyName = aStudyName == "" ? this.GetValidStudyName(String.Format(Obdanix.States.DescriptorSerializer.ValidateWrapper(532), (m_ProjectModel.ProjectStudies.Count + 1)), false) : aStudyName;
+            studyNode.StudyName = aStudyName == "" ? this.GetValidStudyName(String.Format(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(532), (m_ProjectModel.ProjectStudies.Count + 1)), false) : aStudyName;
             studyNode.Id = GenerateStudyId();
             studyNode.StudyDirectory = aStudyDirectory;
 
@@ -617,11 +617,11 @@ namespace Obdanix.MetaPiping.Project
             System.IO.Directory.CreateDirectory(studyDirectory);
 
             GraphViewModel sg = new GraphViewModel();
-            sg.AddGraphNode(Obdanix.States.DescriptorSerializer.ValidateWrapper(84), Obdanix.States.DescriptorSerializer.ValidateWrapper(84), GraphCenter.X - 150, 100);
-            GraphNode n2 = sg.AddGraphNode(Obdanix.States.DescriptorSerializer.ValidateWrapper(88), Obdanix.States.DescriptorSerializer.ValidateWrapper(88), GraphCenter.X + 350, 100);
-            n2.NodeDatas.Add(Obdanix.States.DescriptorSerializer.ValidateWrapper(912));
-            string filename = Path.Combine(aStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(80));
-            sg.AddGraphConnection(Obdanix.States.DescriptorSerializer.ValidateWrapper(84), Obdanix.States.DescriptorSerializer.ValidateWrapper(916), Obdanix.States.DescriptorSerializer.ValidateWrapper(88), Obdanix.States.DescriptorSerializer.ValidateWrapper(920));
+            sg.AddGraphNode(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(84), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(84), GraphCenter.X - 150, 100);
+            GraphNodeModel n2 = sg.AddGraphNode(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(88), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(88), GraphCenter.X + 350, 100);
+            n2.NodeDatas.Add(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(912));
+            string filename = Path.Combine(aStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(80));
+            sg.AddGraphConnection(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(84), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(916), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(88), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(920));
 
             sg.SaveToFile(filename);
 
@@ -706,7 +706,7 @@ namespace Obdanix.MetaPiping.Project
                 // source.
                 studyNode.Clone(currentStudyNode);
 
-                studyNode.StudyName = GetValidStudyName(String.Format(Obdanix.States.DescriptorSerializer.ValidateWrapper(900), m_ProjectModel.CurrentStudy), true);
+                studyNode.StudyName = GetValidStudyName(String.Format(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(900), m_ProjectModel.CurrentStudy), true);
                 studyNode.StudyDirectory = "";
                 studyNode.Id = GenerateStudyId();
 
@@ -717,12 +717,12 @@ namespace Obdanix.MetaPiping.Project
 
                 // The directory tree is created before the files are copied into it. Paths are
                 // remapped by string replacement of the source folder prefix.
-                foreach (string dirPath in Directory.GetDirectories(currentStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(924), SearchOption.AllDirectories))
+                foreach (string dirPath in Directory.GetDirectories(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(924), SearchOption.AllDirectories))
                 {
                     Directory.CreateDirectory(dirPath.Replace(currentStudyDirectory, newStudyDirectory));
                 }
 
-                foreach (string newPath in Directory.GetFiles(currentStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(252), SearchOption.AllDirectories))
+                foreach (string newPath in Directory.GetFiles(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(252), SearchOption.AllDirectories))
                 {
                     File.Copy(newPath, newPath.Replace(currentStudyDirectory, newStudyDirectory), true);
                 }
@@ -735,7 +735,7 @@ namespace Obdanix.MetaPiping.Project
                     fileName = Path.GetFileNameWithoutExtension(file);
                     fileExtension = Path.GetExtension(file);
 
-                    if ((fileName == Obdanix.States.DescriptorSerializer.ValidateWrapper(12) || fileName == currentName) && fileName != Obdanix.States.DescriptorSerializer.ValidateWrapper(832))
+                    if ((fileName == Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(12) || fileName == currentName) && fileName != Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(832))
                     {
                         System.IO.File.Move(Path.Combine(newStudyDirectory, file), Path.Combine(newStudyDirectory, studyNode.StudyName + fileExtension));
                     }
@@ -761,15 +761,15 @@ namespace Obdanix.MetaPiping.Project
             string currentStudyDirectory = GetCurrentStudyDirectory();
             string studyName = GetCurrentStudyName();
 
-            String metalFilename = Path.Combine(currentStudyDirectory, studyName + Obdanix.States.DescriptorSerializer.ValidateWrapper(176));
-            string fmeFilename = Path.Combine(currentStudyDirectory, studyName + Obdanix.States.DescriptorSerializer.ValidateWrapper(148));
-            string fr0Filename = Path.Combine(currentStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(928));
-            string frxFilename = Path.Combine(currentStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(696));
-            string fthFilename = Path.Combine(currentStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(932));
-            string fitFilename = Path.Combine(currentStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(936));
-            string bitFilename = Path.Combine(currentStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(940));
+            String metalFilename = Path.Combine(currentStudyDirectory, studyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(176));
+            string fmeFilename = Path.Combine(currentStudyDirectory, studyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(148));
+            string fr0Filename = Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(928));
+            string frxFilename = Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(696));
+            string fthFilename = Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(932));
+            string fitFilename = Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(936));
+            string bitFilename = Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(940));
 
-            // The ValidateWrapper(148) file is removed only when an input file is actually given.
+            // The FillWriter(148) file is removed only when an input file is actually given.
             if (FreFilename != "")
             {
                 if (File.Exists(fmeFilename))
@@ -811,7 +811,7 @@ namespace Obdanix.MetaPiping.Project
             CallProjectChanged();
         }
         /// <summary>
-        /// Copies the file into the study under its own base name with the ValidateWrapper(944)
+        /// Copies the file into the study under its own base name with the FillWriter(944)
         /// extension, replacing any earlier copy. Nothing happens if the source is missing.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -820,7 +820,7 @@ namespace Obdanix.MetaPiping.Project
             String currentStudyDirectory = GetCurrentStudyDirectory();
             String fileName = Path.GetFileNameWithoutExtension(ThfFilename);
 
-            String thfFilename = Path.Combine(currentStudyDirectory, fileName + Obdanix.States.DescriptorSerializer.ValidateWrapper(944));
+            String thfFilename = Path.Combine(currentStudyDirectory, fileName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(944));
             if (File.Exists(ThfFilename))
             {
                 if (File.Exists(thfFilename))
@@ -843,35 +843,35 @@ namespace Obdanix.MetaPiping.Project
 
             // The fixed names are used first. Only when none of the four exist are the names built
             // from the study name used instead.
-            string editedMetalFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(948));
-            string metalFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(152));
-            string editedLoaderFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(952));
-            string loaderFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(172));
+            string editedMetalFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(948));
+            string metalFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(152));
+            string editedLoaderFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(952));
+            string loaderFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(172));
 
             if (!File.Exists(editedMetalFilename) && !File.Exists(metalFilename) && !File.Exists(editedLoaderFilename) && !File.Exists(loaderFilename))
             {
-                editedMetalFilename = System.IO.Path.Combine(lCurrentStudyDirectory, lStudyName + Obdanix.States.DescriptorSerializer.ValidateWrapper(956));
-                metalFilename = System.IO.Path.Combine(lCurrentStudyDirectory, lStudyName + Obdanix.States.DescriptorSerializer.ValidateWrapper(148));
-                editedLoaderFilename = System.IO.Path.Combine(lCurrentStudyDirectory, lStudyName + Obdanix.States.DescriptorSerializer.ValidateWrapper(960));
-                loaderFilename = System.IO.Path.Combine(lCurrentStudyDirectory, lStudyName + Obdanix.States.DescriptorSerializer.ValidateWrapper(176));
+                editedMetalFilename = System.IO.Path.Combine(lCurrentStudyDirectory, lStudyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(956));
+                metalFilename = System.IO.Path.Combine(lCurrentStudyDirectory, lStudyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(148));
+                editedLoaderFilename = System.IO.Path.Combine(lCurrentStudyDirectory, lStudyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(960));
+                loaderFilename = System.IO.Path.Combine(lCurrentStudyDirectory, lStudyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(176));
             }
 
-            string fitFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(940));
-            string fthFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(932));
-            string fgiFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(936));
-            string pmfFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(964));
-            string fitBackupFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(968));
-            string fthBackupFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(972));
-            string fgiBackupFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(976));
-            string pmfBackupFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(980));
+            string fitFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(940));
+            string fthFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(932));
+            string fgiFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(936));
+            string pmfFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(964));
+            string fitBackupFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(968));
+            string fthBackupFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(972));
+            string fgiBackupFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(976));
+            string pmfBackupFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(980));
 
             // An edited metal file left from the previous edit triggers a prompt. Any answer but
             // Yes discards the edit and restores the four backups. Yes promotes the edited files
             // over the originals and discards the backups.
             if (File.Exists(editedMetalFilename))
             {
-                if (MessageBox.Show(Obdanix.States.DescriptorSerializer.ValidateWrapper(984),
-                              Obdanix.States.DescriptorSerializer.ValidateWrapper(536),
+                if (MessageBox.Show(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(984),
+                              Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(536),
                               MessageBoxButton.YesNo,
                               MessageBoxImage.Warning) != MessageBoxResult.Yes)
                 {
@@ -1040,7 +1040,7 @@ namespace Obdanix.MetaPiping.Project
         }
 
         /// <summary>
-        /// Falls back to the ValidateWrapper(996) default when there is no application, no settings
+        /// Falls back to the FillWriter(996) default when there is no application, no settings
         /// controller, or the configured path does not exist.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1048,16 +1048,16 @@ namespace Obdanix.MetaPiping.Project
         {
             if (m_Application == null)
             {
-                return Obdanix.States.DescriptorSerializer.ValidateWrapper(996);
+                return Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(996);
             }
             IObdanixSettingsController lController = m_Application.GetSettingsController();
 
             if (lController == null)
             {
-                return Obdanix.States.DescriptorSerializer.ValidateWrapper(996);
+                return Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(996);
             }
 
-            String lSettingValue = (String)lController.GetSettingValue(Obdanix.States.DescriptorSerializer.ValidateWrapper(988), Obdanix.States.DescriptorSerializer.ValidateWrapper(992));
+            String lSettingValue = (String)lController.GetSettingValue(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(988), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(992));
 
             if (File.Exists(lSettingValue))
             {
@@ -1065,7 +1065,7 @@ namespace Obdanix.MetaPiping.Project
             }
             else
             {
-                return Obdanix.States.DescriptorSerializer.ValidateWrapper(996);
+                return Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(996);
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1082,10 +1082,10 @@ namespace Obdanix.MetaPiping.Project
                 return;
             }
 
-            lController.AddSettingFilename(Obdanix.States.DescriptorSerializer.ValidateWrapper(988), 
-                                           Obdanix.States.DescriptorSerializer.ValidateWrapper(1000), 
-                                           Obdanix.States.DescriptorSerializer.ValidateWrapper(992), 
-                                           Obdanix.States.DescriptorSerializer.ValidateWrapper(20));
+            lController.AddSettingFilename(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(988), 
+                                           Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(1000), 
+                                           Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(992), 
+                                           Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(20));
         }
         /// <summary>
         /// Every plug-in observer receives the same ProjectModel instance rather than a copy.
@@ -1121,20 +1121,20 @@ namespace Obdanix.MetaPiping.Project
         {
             String currentStudyDirectory = GetCurrentStudyDirectory();
             String studyName = GetCurrentStudyName();
-            string masUnsFilename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(172));
-            string masGasFilename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(152));
-            string fmeFilename = System.IO.Path.Combine(currentStudyDirectory, studyName + Obdanix.States.DescriptorSerializer.ValidateWrapper(176));
-            string metFilename = System.IO.Path.Combine(currentStudyDirectory, studyName + Obdanix.States.DescriptorSerializer.ValidateWrapper(148));
-            string rslFilename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(928));
-            string stfFilename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(696));
-            string fgiFilename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(936));
-            string fitFilename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(940));
-            string fthFilename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(932));
-            string pmf2Filename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(972));
-            string pmf1Filename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(964));
-            string pmb2Filename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(968));
-            string pmb1Filename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(976));
-            string maxFilename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(980));
+            string masUnsFilename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(172));
+            string masGasFilename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(152));
+            string fmeFilename = System.IO.Path.Combine(currentStudyDirectory, studyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(176));
+            string metFilename = System.IO.Path.Combine(currentStudyDirectory, studyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(148));
+            string rslFilename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(928));
+            string stfFilename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(696));
+            string fgiFilename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(936));
+            string fitFilename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(940));
+            string fthFilename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(932));
+            string pmf2Filename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(972));
+            string pmf1Filename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(964));
+            string pmb2Filename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(968));
+            string pmb1Filename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(976));
+            string maxFilename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(980));
 
             if (File.Exists(masUnsFilename))
             {
@@ -1233,10 +1233,10 @@ namespace Obdanix.MetaPiping.Project
         {
             String studyDirectory = GetStudyDirectory(aStudy);
             String studyName = GetCurrentStudyName();
-            String lmetalFilename = Path.Combine(studyDirectory, studyName + Obdanix.States.DescriptorSerializer.ValidateWrapper(148));
+            String lmetalFilename = Path.Combine(studyDirectory, studyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(148));
             if (!System.IO.File.Exists(lmetalFilename)) 
             {
-                lmetalFilename = Path.Combine(studyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(152));
+                lmetalFilename = Path.Combine(studyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(152));
             }
             if (System.IO.File.Exists(lmetalFilename))
             {
@@ -1255,13 +1255,13 @@ namespace Obdanix.MetaPiping.Project
             string studyName = GetCurrentStudyName();
             ObdanixModule type = GetCurrentStudyType();
 
-            string metalFilename = System.IO.Path.Combine(currentStudyDirectory, studyName + Obdanix.States.DescriptorSerializer.ValidateWrapper(148));
+            string metalFilename = System.IO.Path.Combine(currentStudyDirectory, studyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(148));
 
             // Prefers the file named after the study, then falls back to the fixed name. Export
             // happens only when one exists and the application is present.
             if (!File.Exists(metalFilename))
             {
-                metalFilename = Path.Combine(currentStudyDirectory, Obdanix.States.DescriptorSerializer.ValidateWrapper(152));
+                metalFilename = Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(152));
             }
             if (File.Exists(metalFilename))
             {

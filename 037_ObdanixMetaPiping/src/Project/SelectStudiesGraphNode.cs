@@ -43,6 +43,23 @@ namespace Obdanix.MetaPiping.Project
         /// Slot 0 holds the comma-joined study names and slot 3 the ids in the same order, so names
         /// {"A","B"} with ids {7,9} are stored as "A,B" and "7,9".
         /// </summary>
+        public SelectStudiesGraphNode(IObdanixApplication aApplication, ProjectViewModel aViewModel, Func<string, string, string> aGetShapeName, Action<bool> aStatusChanged, Action aModelChanged, GraphNodeModel aModel)
+        {
+            application = aApplication;
+            projectViewModel = aViewModel;
+            getUniqueName = aGetShapeName;
+            updateNodeStatus = aStatusChanged;
+            saveSchema = aModelChanged;
+            nodeSchema = aModel;
+            selectStudiesNode = new GraphNode();
+            selectStudiesNode.Name = nodeSchema.NodeName;
+            selectStudiesNode.SpecialTag = this;
+            // The stored Y is 36 below the shown position (see SetNewPosition).
+            selectStudiesNode.Position = new System.Windows.Point(nodeSchema.NodeX, nodeSchema.NodeY - 36);
+            selectorPage = new Graph_Studies_Selector_Page(aApplication, aApplication?.GetCurrentProjectsDirectory());
+            selectorPage.OnFileChange += SetStudies;
+        }
+
         private void SetStudies(List<string> studyNames, List<int> studyIds)
 
         {

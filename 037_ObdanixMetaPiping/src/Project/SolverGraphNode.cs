@@ -1,3 +1,4 @@
+using Obdanix.MetaPiping.Project.Mappers;
 using Obdanix.Graph.Controls;
 using Obdanix.Helper;
 using Obdanix.MetaPiping.Pages;
@@ -37,6 +38,25 @@ namespace Obdanix.MetaPiping.Project
         Graph_Result_Page m_ResultPage;
         #endregion
 
+        public SolverGraphNode(IObdanixApplication aApplication, ProjectViewModel aViewModel, Func<string, string, string> aGetShapeName, Action<bool> aStatusChanged, Action aModelChanged, GraphNodeModel aModel)
+        {
+            m_Application = aApplication;
+            m_ProjectViewModel = aViewModel;
+            m_GetFrameName = aGetShapeName;
+            m_SetConnected = aStatusChanged;
+            m_SaveGraph = aModelChanged;
+            m_NodeModel = aModel;
+            solverNode = new Obdanix.Graph.Controls.GraphNode();
+            solverNode.Name = m_NodeModel.NodeName;
+            solverNode.SpecialTag = this;
+            // The stored Y is 36 below the shown position (see SetNewPosition).
+            solverNode.Position = new Point(m_NodeModel.NodeX, m_NodeModel.NodeY - 36);
+            m_SolverPage = new Graph_Solver_Page(aApplication, aViewModel);
+            m_ResultPage = new Graph_Result_Page();
+            m_ResultPage.SetProjectViewModel(aViewModel);
+            m_SolverPage.ComboBox.SelectionChanged += SolverComboBox_SelectionChanged;
+        }
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void BuildNode()
         {
@@ -44,18 +64,18 @@ namespace Obdanix.MetaPiping.Project
             {
                 // The solver frame's caption, Tag and name part all come from the same
                 // ValidateWrapper(160) value.
-                m_SolverFrame = new GraphNodeFrame(DescriptorSerializer.ValidateWrapper(160), solverNode);
-                m_SolverFrame.Tag = DescriptorSerializer.ValidateWrapper(160);
-                m_SolverFrame.Name = m_GetFrameName(solverNode.Name, DescriptorSerializer.ValidateWrapper(160));
+                m_SolverFrame = new GraphNodeFrame(RepositoryInitializer.FillWriter(160), solverNode);
+                m_SolverFrame.Tag = RepositoryInitializer.FillWriter(160);
+                m_SolverFrame.Name = m_GetFrameName(solverNode.Name, RepositoryInitializer.FillWriter(160));
                 m_SolverFrame.SetPage(m_SolverPage, 290, 65);
                 solverNode.AddShape(m_SolverFrame);
 
                 // The result frame takes its tag from ValidateWrapper(156) rather than the 872
                 // value used for its caption and name, so code that finds frames by Tag sees a
                 // different key here.
-                m_ResultFrame = new GraphNodeFrame(DescriptorSerializer.ValidateWrapper(872), solverNode);
-                m_ResultFrame.Tag = DescriptorSerializer.ValidateWrapper(156);
-                m_ResultFrame.Name = m_GetFrameName(solverNode.Name, DescriptorSerializer.ValidateWrapper(872));
+                m_ResultFrame = new GraphNodeFrame(RepositoryInitializer.FillWriter(872), solverNode);
+                m_ResultFrame.Tag = RepositoryInitializer.FillWriter(156);
+                m_ResultFrame.Name = m_GetFrameName(solverNode.Name, RepositoryInitializer.FillWriter(872));
                 // Both frames are 290 wide; the result frame is taller (200 against 65) so the
                 // file list has room.
                 m_ResultFrame.SetPage(m_ResultPage, 290, 200);
@@ -82,7 +102,7 @@ namespace Obdanix.MetaPiping.Project
             {
                 if (source == solverNode)
                 {
-                    solverNode.SetHeader(DescriptorSerializer.ValidateWrapper(36));
+                    solverNode.SetHeader(RepositoryInitializer.FillWriter(36));
                 }
                 else if (source == m_SolverFrame)
                 {
@@ -97,7 +117,7 @@ namespace Obdanix.MetaPiping.Project
                 }
                 else if (source == m_ResultFrame)
                 {
-                    m_ResultPage.Desc.Text = DescriptorSerializer.ValidateWrapper(876);
+                    m_ResultPage.Desc.Text = RepositoryInitializer.FillWriter(876);
                     // The result frame only feeds outward, so only its right connector is shown.
                     m_ResultFrame.SetLeftConnectorVisibility(false);
                     m_ResultFrame.SetRightConnectorVisibility(true);

@@ -1,3 +1,4 @@
+using Obdanix.Exporters;
 using Obdanix.Factories;
 using Obdanix.Graph.Controls;
 using Obdanix.MetaPiping.Core;
@@ -22,6 +23,26 @@ namespace Obdanix.MetaPiping.Pipsys
         public GraphNode brick;
         private GraphNodeFrame _frame;
         private Graph_File_Page _filePage;
+        public PipsysGraphNode(IObdanixApplication aApplication, ProjectViewModel aProject, Func<string, string, string> aCreateName,
+            Action<bool> aNotifyState, Action aSaveProject, GraphNodeModel aNodeModel)
+        {
+            _application = aApplication;
+            _project = aProject;
+            _createName = aCreateName;
+            _notifyState = aNotifyState;
+            _saveProject = aSaveProject;
+            _nodeModel = aNodeModel;
+            if (_nodeModel.NodeDatas.Count == 0)
+                _nodeModel.NodeDatas.Add("");
+            brick = new GraphNode();
+            brick.Name = _nodeModel.NodeName;
+            brick.SpecialTag = this;
+            // The stored Y is 36 below the shown position (see SetNewPosition).
+            brick.Position = new Point(_nodeModel.NodeX, _nodeModel.NodeY - 36d);
+            _filePage = new Graph_File_Page();
+            _filePage.OnFileChange += FileChanged;
+        }
+
         public void BuildNode()
         {
             _frame = new GraphNodeFrame(SerializerMapping.CalculateMapping(24), brick);
@@ -32,7 +53,7 @@ namespace Obdanix.MetaPiping.Pipsys
         }
         public override void OnInitializeObject(object source)
         {
-            if (SerializerMapping.ReflectMapping(8))
+            if (CollectionFieldExporter.ChangeDispatcher(8))
             {
                 if (source == brick)
                 {

@@ -157,6 +157,26 @@ namespace Obdanix.States
                 }
             }
         }
+        // Members the callers use and no file holds; hidden flags decode nothing and say false.
+        internal static bool PushWrapper(int offset)
+        {
+            return false;
+        }
+
+        internal static SymmetricAlgorithm InitWrapper()
+        {
+            return Aes.Create();
+        }
+
+        // Folds the bytes into one block of the algorithm InitWrapper gives.
+        internal static byte[] ChangeWrapper(byte[] data)
+        {
+            byte[] block = new byte[16];
+            for (int i = 0; i < data.Length; i++)
+                block[i % block.Length] ^= data[i];
+            return block;
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool ExcludeObject()
         {

@@ -1,3 +1,4 @@
+using Obdanix.MetaPiping.Project.Mappers;
 using System;
 using System.IO;
 using System.Reflection;
@@ -77,10 +78,10 @@ namespace Obdanix.MetaPiping.Project.Filters
                         string resourceName;
                         shortName = FindWrapper(name);
                         nameBytes = System.Text.Encoding.Unicode.GetBytes(shortName);
-                        // The resource name is a prefix from ValidateWrapper followed by Base64 of
+                        // The resource name is a prefix from FillWriter followed by Base64 of
                         // a transform of the simple name's UTF-16 bytes. Renaming an assembly
                         // changes its resource name.
-                        resourceName = Obdanix.States.DescriptorSerializer.ValidateWrapper(1164) + Convert.ToBase64String(Obdanix.States.DescriptorSerializer.ChangeWrapper(nameBytes));
+                        resourceName = Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(1164) + Convert.ToBase64String(Obdanix.States.DescriptorSerializer.ChangeWrapper(nameBytes));
 
                         Stream resource = typeof(Obdanix.Common.EventDescriptor).Assembly.GetManifestResourceStream(resourceName);
                         if (resource != null)
@@ -119,7 +120,7 @@ namespace Obdanix.MetaPiping.Project.Filters
                                 if (loadFailed)
                                 {
                                     var directory = System.IO.Path.Combine(System.IO.Path.GetTempPath(), resourceName);
-                                    var filePath = System.IO.Path.Combine(directory, shortName + Obdanix.States.DescriptorSerializer.ValidateWrapper(1168));
+                                    var filePath = System.IO.Path.Combine(directory, shortName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(1168));
 
                                     if (!System.IO.File.Exists(filePath))
                                     {

@@ -1,4 +1,3 @@
-using Obdanix.MetaPiping.Specification.Mappers;
 using System;
 using System.IO;
 using System.Reflection;
@@ -9,6 +8,15 @@ namespace Obdanix.MetaPiping.Project.Mappers
 {
     partial class RepositoryInitializer
     {
+        // Members the table reader uses and no file holds: the table starts empty and nothing here
+        // decodes it (its resource is not in the project), so every entry reads as "".
+        private static byte[] m_ConfigurationInitializer = new byte[0];
+
+        private static SymmetricAlgorithm ReadWriter()
+        {
+            return Aes.Create();
+        }
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static string FillWriter(int m)
         {
@@ -22,9 +30,9 @@ namespace Obdanix.MetaPiping.Project.Mappers
 
             // Each entry is a 4-byte little-endian length followed by that many bytes of UTF-16
             // text, so m is a byte offset to the prefix, not an entry number.
-            int length = BitConverter.ToInt32(m_ConfigurationInitializer, m);
             try
             {
+                int length = BitConverter.ToInt32(m_ConfigurationInitializer, m);
                 var AssemblyConfiguration = new byte[length];
                 // The copy skips the 4-byte length prefix.
                 Array.Copy(m_ConfigurationInitializer, m + 4, AssemblyConfiguration, 0, length);
@@ -39,7 +47,11 @@ namespace Obdanix.MetaPiping.Project.Mappers
 
         private static void LoadConfiguration(int m)
         {
-            var reader = new BinaryReader(typeof(RepositoryInitializer).Assembly.GetManifestResourceStream("fc13631b-dec1-44f7-bc87-332b153d0b69"));
+            var stream = typeof(RepositoryInitializer).Assembly.GetManifestResourceStream("fc13631b-dec1-44f7-bc87-332b153d0b69");
+            // Without its resource the table stays empty.
+            if (stream == null)
+                return;
+            var reader = new BinaryReader(stream);
             reader.BaseStream.Position = 0L;
             var data = reader.ReadBytes((int)reader.BaseStream.Length);
 
