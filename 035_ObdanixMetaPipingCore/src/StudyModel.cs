@@ -17,6 +17,13 @@ namespace Obdanix.MetaPiping.Core
             StructureLinks = new List<int>();
         }
 
+        /// <summary>Forgets the study's links to other studies.</summary>
+        public void ClearElements()
+        {
+            Links?.Clear();
+            StructureLinks?.Clear();
+        }
+
         private int _version;
 
         public int Version
