@@ -11,6 +11,19 @@ namespace Obdanix.PostProcessing
     /// </summary>
     public class FlangeCheck
     {
+        /// <summary>
+        /// Checks the flanges of a definition, writing to the given report: the definition's
+        /// flange code, edition and method choose the rules and sections.
+        /// </summary>
+        public FlangeCheck(PostModel aPostModel, TextReport aReport)
+        {
+            model = aPostModel.Model;
+            report = aReport;
+            testCode = aPostModel.FlangeCode;
+            attribute = aPostModel.FlangeEdition;
+            flangeGasket = aPostModel.FlangeMethod;
+        }
+
         #region Private Fields.
 
         /// <summary>

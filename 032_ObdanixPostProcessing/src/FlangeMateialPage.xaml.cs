@@ -8,6 +8,12 @@ namespace Obdanix.PostProcessing
     /// </summary>
     public partial class FlangeMaterialPage : Page
     {
+        public FlangeMaterialPage(PostViewModel aViewModel)
+        {
+            InitializeComponent();
+            _viewModel = aViewModel;
+        }
+
         
         /// <summary>
         /// Every handler dereferences this field, so it must be assigned before the page can raise

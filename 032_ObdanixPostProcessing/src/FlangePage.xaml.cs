@@ -8,6 +8,12 @@ namespace Obdanix.PostProcessing
     /// </summary>
     public partial class FlangePage : Page
     {
+        public FlangePage(PostViewModel aViewModel)
+        {
+            InitializeComponent();
+            _viewModel = aViewModel;
+        }
+
         
         /// <summary>
         /// Handlers call through this field without a null check, so it must be set before any

@@ -8,6 +8,12 @@ namespace Obdanix.PostProcessing
     /// </summary>
     public partial class FlangeRatingPage : Page
     {
+        public FlangeRatingPage(PostViewModel aViewModel)
+        {
+            InitializeComponent();
+            _viewModel = aViewModel;
+        }
+
         
         /// <summary>
         /// Every handler dereferences this field, so it must be assigned before the page can raise

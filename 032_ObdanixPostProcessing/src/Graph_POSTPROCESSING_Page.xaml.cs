@@ -17,6 +17,11 @@ namespace Obdanix.PostProcessing {
         private GraphNodeModel _InstanceEvent;
         private ProjectViewModel _CallbackEvent;
         private Action mockEvent;
+
+        public Graph_POSTPROCESSING_Page(IObdanixApplication aApplication) {
+            InitializeComponent();
+            errorEvent = aApplication;
+        }
         
         #endregion
         

@@ -4,11 +4,9 @@ using System.Windows.Input;
 using System.Windows.Controls;
 using Obdanix.MetaPiping.Specification;
 using Obdanix.MetaPiping.Project;
-using Obdanix.MetaPiping.Core.Values;
-using Obdanix.MetaPiping.Core.Integral;
+using Obdanix.SDK;
 using Microsoft.Win32;
 using System.Data.Common;
-using Obdanix.PostProcessing.Core;
 using Telerik.Windows.Annotations;
 
 namespace Obdanix.PostProcessing
@@ -18,6 +16,12 @@ namespace Obdanix.PostProcessing
     /// </summary>
     public partial class PostDefinition : Window
     {
+        public PostDefinition(IObdanixApplication aApplication, PostModel aPostModel)
+        {
+            InitializeComponent();
+            viewModel = new PostViewModel(aApplication, this, aPostModel);
+        }
+
         PostViewModel viewModel;
         private object editedGroup;
 

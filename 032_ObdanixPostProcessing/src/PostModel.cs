@@ -11,6 +11,21 @@ namespace Obdanix.PostProcessing
     /// <summary>UI data for a PostModel object.</summary>
     public class PostModel
     {
+        /// <summary>
+        /// An empty definition on the given pipe model.
+        /// </summary>
+        public PostModel(Model aModel)
+        {
+            Model = aModel;
+            Materials = new List<Material>();
+            RatingCurves = new List<RatingCurve>();
+            Nodes = new List<PostNode>();
+            Restraints = new List<PostRestraint>();
+            Elements = new List<PostElement>();
+            Flanges = new List<PostFlange>();
+            Groups = new List<PostGroup>();
+        }
+
         /// <summary>Pipe model.</summary>
         public Model Model;
 

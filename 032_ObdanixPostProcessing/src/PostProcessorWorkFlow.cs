@@ -259,13 +259,43 @@ namespace Obdanix.PostProcessing
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ExportBrickData(GraphNodeModel aNode, string aTargetDirectory)
         {
-           
+            // NodeDatas[0] and [2] hold the file names of the definition and of the result file,
+            // both in the study folder; each is copied once and an existing copy is kept.
+            if (m_ProjectWorkflowPage != null && aNode.NodeTag == ManageUtils(1624))
+            {
+                string studyDirectory = m_ProjectWorkflowPage.projectViewModel.GetCurrentStudyDirectory();
+                foreach (int index in new[] { 0, 2 })
+                {
+                    string name = aNode.NodeDatas.Count > index ? aNode.NodeDatas[index] : "";
+                    string sourcePath = System.IO.Path.Combine(studyDirectory, name);
+                    string targetPath = System.IO.Path.Combine(aTargetDirectory, name);
+                    if (name != "" && System.IO.File.Exists(sourcePath) && !System.IO.File.Exists(targetPath))
+                    {
+                        System.IO.File.Copy(sourcePath, targetPath);
+                    }
+                }
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ImportBrickData(GraphNodeModel aNode, string aSourceDirectory)
         {
-
+            // The definition and result files come back into the study folder under the same
+            // names, so the node's data stays as it is; a file already there is kept.
+            if (m_ProjectWorkflowPage != null && aNode.NodeTag == ManageUtils(1624))
+            {
+                string studyDirectory = m_ProjectWorkflowPage.projectViewModel.GetCurrentStudyDirectory();
+                foreach (int index in new[] { 0, 2 })
+                {
+                    string name = aNode.NodeDatas.Count > index ? aNode.NodeDatas[index] : "";
+                    string sourcePath = System.IO.Path.Combine(aSourceDirectory, name);
+                    string targetPath = System.IO.Path.Combine(studyDirectory, name);
+                    if (name != "" && System.IO.File.Exists(sourcePath) && !System.IO.File.Exists(targetPath))
+                    {
+                        System.IO.File.Copy(sourcePath, targetPath);
+                    }
+                }
+            }
         }
 
         #endregion
@@ -336,6 +366,31 @@ namespace Obdanix.PostProcessing
         public GraphNode brick;
         private GraphNodeFrame frame;
         private Graph_POSTPROCESSING_Page page;
+
+        /// <summary>
+        /// The brick of a post-processing node of the workflow graph: a graph node named after the
+        /// node model, at its stored position (Y stored 36 lower, see SetNewPosition), hosting the
+        /// page that edits and runs the definition.
+        /// </summary>
+        public PostProcessingGraphNode(IObdanixApplication aApplication, ProjectViewModel aProjectViewModel, Func<string, string, string> aGenerateName,
+            Action<bool> aUpdateGraph, Action aSaveGraph, GraphNodeModel aNodeModel)
+        {
+            m_ObdanixApplication = aApplication;
+            m_ProjectViewModel = aProjectViewModel;
+            m_GenerateName = aGenerateName;
+            m_UpdateGraph = aUpdateGraph;
+            m_SaveGraph = aSaveGraph;
+            m_NodeModel = aNodeModel;
+
+            brick = new GraphNode();
+            brick.Name = aNodeModel.NodeName;
+            brick.Position = new Point(aNodeModel.NodeX, aNodeModel.NodeY - 36);
+            brick.SpecialTag = this;
+
+            page = new Graph_POSTPROCESSING_Page(aApplication);
+            page.SetProjectViewModel(aProjectViewModel);
+            page.SetGraphNodeModel(aNodeModel, aSaveGraph);
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void BuildNode()

@@ -22,6 +22,55 @@ namespace Obdanix.PostProcessing
     /// </summary>
     public class PostViewModel
     {
+        /// <summary>
+        /// Drives the definition dialog on the given definition: the model's load cases, restraints,
+        /// nodes and elements fill the pick lists, then the definition fills the grids and lists.
+        /// </summary>
+        public PostViewModel(IObdanixApplication aApplication, PostDefinition aDefinition, PostModel aPostModel)
+        {
+            _application = aApplication;
+            _definition = aDefinition;
+            _postModel = aPostModel;
+            _groups = new ObservableCollection<GroupItem>();
+            _restraints = new ObservableCollection<RestraintItem>();
+            _nodes = new ObservableCollection<NodeItem>();
+            _elements = new ObservableCollection<ElementItem>();
+            _flanges = new ObservableCollection<FlangeItem>();
+            _ratings = new ObservableCollection<RatingItem>();
+            _materials = new ObservableCollection<MaterialItem>();
+            _loadCases = new ObservableCollection<ListItem>();
+            _restraintList = new ObservableCollection<ListItem>();
+            _elementList = new ObservableCollection<ListItem>();
+            _flangePage = new FlangePage(this);
+            _ratingPage = new FlangeRatingPage(this);
+            _materialPage = new FlangeMaterialPage(this);
+
+            Model model = aPostModel.Model;
+            foreach (LoadCase c in model.GetAllLoadCases())
+                _loadCases.Add(new ListItem { Name = $"{c.Number}", Description = c.Title, FontWeight = FontWeights.Bold });
+            _baseCaseCount = _loadCases.Count;
+            foreach (Restraint r in model.Restraints)
+                _restraintList.Add(new ListItem { Name = r.Node.Name, Description = r.Label, FontWeight = FontWeights.Normal });
+            foreach (Element e in model.Elements)
+                _elementList.Add(new ListItem { Name = e.Node1.Name + "-" + e.Node2.Name, Description = e.Label, FontWeight = FontWeights.Normal });
+            _modelFlanges = model.Elements.FindAll(e => e is Flange).ConvertAll(e => (Flange)e);
+            foreach (Flange f in _modelFlanges)
+                _flangePage.cbFlange.Items.Add(((Element)f).Node1.Name + "-" + ((Element)f).Node2.Name);
+
+            _definition.dgGroups.ItemsSource = _groups;
+            _definition.lbCases.ItemsSource = _loadCases;
+            _definition.dgRestraints.ItemsSource = _restraints;
+            _definition.lbRestraints.ItemsSource = _restraintList;
+            _definition.dgNodes.ItemsSource = _nodes;
+            _definition.lbNodes.ItemsSource = model.Nodes.ConvertAll(n => n.Name);
+            _definition.dgElements.ItemsSource = _elements;
+            _definition.lbElements.ItemsSource = _elementList;
+            _definition.lbFlanges.ItemsSource = _flanges;
+            _definition.lbRatings.ItemsSource = _ratings;
+            _definition.lbMaterials.ItemsSource = _materials;
+            LoadFromModel();
+        }
+
         private IObdanixApplication _application;
         private ObservableCollection<GroupItem> _groups;
         private ObservableCollection<RestraintItem> _restraints;

@@ -10,6 +10,15 @@ namespace Obdanix.MetaPiping.Load
     /// </summary>
     public class CombinationDefinition : Window, System.Windows.Markup.IComponentConnector
     {
+        public CombinationDefinition(SDK.IObdanixApplication aApplication, Model aModel, LoadCase aCase, int aCombiCaseCount, SDK.ObdanixModule aModule)
+        {
+            InitializeComponent();
+            config = aApplication;
+            currentModule = aModule;
+            _Parameter = new CombinationDefinitionViewModel(this, aModel, aCombiCaseCount);
+            _Parameter.SetCombination(aCase);
+        }
+
         private SDK.IObdanixApplication config;
         CombinationDefinitionViewModel _Parameter;
         public SDK.ObdanixModule currentModule;

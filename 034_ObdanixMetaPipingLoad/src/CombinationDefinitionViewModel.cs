@@ -11,6 +11,18 @@ namespace Obdanix.MetaPiping.Load
 {
     public class CombinationDefinitionViewModel
     {
+        public CombinationDefinitionViewModel(CombinationDefinition aView, Model aModel, int aCombiCaseCount)
+        {
+            view = aView;
+            model = aModel;
+            combiCaseCount = aCombiCaseCount;
+            equations = new List<string>();
+            options = new List<string>();
+            refCases = new List<StaticCase>();
+            components = new ObservableCollection<CombiComponent>();
+            cases = new ObservableCollection<CaseItem>();
+        }
+
         private CombinationDefinition view;
         private Model model;
         private int combiCaseCount;

@@ -8,6 +8,14 @@ namespace Obdanix.MetaPiping.Load
     /// </summary>
     public partial class CutoffCalculation : Window
     {
+        /// <summary>
+        /// Opens on the signals of the given THF event.
+        /// </summary>
+        public CutoffCalculation(Obdanix.MetaPiping.Core.THFEvent aEvent) : this()
+        {
+            _viewModel = new CutoffCalculationViewModel(this, new Obdanix.MetaPiping.Core.CutoffFrequency(aEvent));
+        }
+
         private CutoffCalculationViewModel _viewModel;
 
         public CutoffCalculation()

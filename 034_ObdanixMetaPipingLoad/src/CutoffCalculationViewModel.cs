@@ -19,6 +19,12 @@ namespace Obdanix.MetaPiping.Load
     /// </summary>
     public class CutoffCalculationViewModel
     {
+        public CutoffCalculationViewModel(CutoffCalculation aView, CutoffFrequency aCutoff)
+        {
+            _View = aView;
+            _Cutoff = aCutoff;
+        }
+
         #region Attributes
 
         private CutoffCalculation _View;
@@ -72,9 +78,9 @@ namespace Obdanix.MetaPiping.Load
                 ViewCurves();
             }
 
-            // Values come back through ref parameters; they start at 0 so labels show 0 if nothing
+            // Values come back through out parameters; they start at 0 so labels show 0 if nothing
             // is written.
-            _Cutoff.CalculateCutoff(tmpPrecision, ref ampli, ref correl, ref area);
+            _Cutoff.CalculateCutoff(tmpPrecision, out ampli, out correl, out area);
             _View.lblAmpli.Text = ampli.ToString();
             _View.lblCorrel.Text = correl.ToString();
             _View.lblArea.Text = area.ToString();

@@ -10,6 +10,17 @@ namespace Obdanix.MetaPiping.Load
     /// </summary>
     public partial class DensityPage : Page
     {
+        /// <summary>
+        /// Creates the page for the loading view model; the title page shows in the top frame.
+        /// </summary>
+        public DensityPage(LoadingViewModel aViewModel)
+        {
+            InitializeComponent();
+            m_ViewModel = aViewModel;
+            m_TitlePage = new LoadTitlePage();
+            TitleFrame.Navigate(m_TitlePage);
+        }
+
         #region Private Fields
 
         private LoadTitlePage m_TitlePage;

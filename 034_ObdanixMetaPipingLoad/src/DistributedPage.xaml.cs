@@ -16,6 +16,17 @@ namespace Obdanix.MetaPiping.Load
     /// </summary>
     public partial class DistributedPage : Page, IComponentConnector
     {
+        /// <summary>
+        /// Creates the page for the loading view model; the title page shows in the top frame.
+        /// </summary>
+        public DistributedPage(LoadingViewModel aViewModel)
+        {
+            InitializeComponent();
+            _viewModel = aViewModel;
+            _titlePage = new LoadTitlePage();
+            TitleFrame.Navigate(_titlePage);
+        }
+
         private LoadTitlePage _titlePage;
 
         private LoadingViewModel _viewModel;

@@ -10,6 +10,15 @@ namespace Obdanix.MetaPiping.Load
     /// </summary>
     public partial class DynForcePage : Page
     {
+        /// <summary>
+        /// Creates the page for the loading view model; the title page shows in the top frame.
+        /// </summary>
+        public DynForcePage(LoadingViewModel aViewModel) : this()
+        {
+            m_ViewModel = aViewModel;
+            TitleFrame.Navigate(m_TitlePage);
+        }
+
         LoadTitlePage m_TitlePage = new LoadTitlePage();
         LoadingViewModel m_ViewModel;
         Model m_Model;

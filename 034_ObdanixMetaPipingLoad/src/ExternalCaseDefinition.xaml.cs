@@ -13,6 +13,14 @@ namespace Obdanix.MetaPiping.Load
     /// </summary>
     public partial class ExternalCaseDefinition : Window
     {
+        public ExternalCaseDefinition(IObdanixApplication aApplication, Model aModel, ExternalCase aCase)
+        {
+            InitializeComponent();
+            broadcaster = aApplication;
+            collection = new ExternalCaseDefinitionViewModel(this, aModel);
+            collection.SetExternalCase(aCase);
+        }
+
         #region Internal Variables
 
         private IObdanixApplication broadcaster;

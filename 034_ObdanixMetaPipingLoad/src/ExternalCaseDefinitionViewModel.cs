@@ -14,10 +14,17 @@ namespace Obdanix.MetaPiping.Load
     /// </summary>
     public class ExternalCaseDefinitionViewModel
     {
+        public ExternalCaseDefinitionViewModel(ExternalCaseDefinition aView, Model aModel)
+        {
+            m_Comparator = aView;
+            writer = aModel;
+            _Product = new List<string>();
+        }
+
         #region Internal Variables
 
         private ExternalCaseDefinition m_Comparator;
-        private Model writer = MetaPipingAgent.model;
+        private Model writer;
         private ExternalCase _Tokenizer;
         private List<string> _Product;
 

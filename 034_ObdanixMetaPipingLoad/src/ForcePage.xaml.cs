@@ -8,6 +8,17 @@ namespace Obdanix.MetaPiping.Load
 
     public partial class ForcePage : Page
     {
+        /// <summary>
+        /// Creates the page for the loading view model; the title page shows in the top frame.
+        /// </summary>
+        public ForcePage(LoadingViewModel aViewModel)
+        {
+            InitializeComponent();
+            m_ViewModel = aViewModel;
+            m_TitlePage = new LoadTitlePage();
+            TitleFrame.Navigate(m_TitlePage);
+        }
+
 
         private LoadTitlePage m_TitlePage;
 

@@ -11,6 +11,14 @@ namespace Obdanix.MetaPiping.Load
 {
     public partial class LoadSetDefinition : System.Windows.Window
     {
+        public LoadSetDefinition(Obdanix.SDK.IObdanixApplication aApplication, Model aModel, Obdanix.MetaPiping.Core.LoadSet aLoadSet)
+        {
+            InitializeComponent();
+            _Proccesor = aApplication;
+            m_List = new LoadSetDefinitionViewModel(this, aModel);
+            m_List.SetLoadSet(aLoadSet);
+        }
+
         #region private members
 
         private Obdanix.SDK.IObdanixApplication _Proccesor;

@@ -19,6 +19,12 @@ namespace Obdanix.MetaPiping.Load
     /// </summary>
     public class LoadSetDefinitionViewModel
     {
+        public LoadSetDefinitionViewModel(LoadSetDefinition aView, Model aModel)
+        {
+            factory = aView;
+            m_Decorator = aModel;
+        }
+
         #region Private members
 
         private LoadSetDefinition factory;

@@ -5,6 +5,11 @@ namespace Obdanix.MetaPiping.Load
 
     public partial class LoadTitlePage : Page
     {
+        public LoadTitlePage()
+        {
+            InitializeComponent();
+        }
+
         /// <summary>
         /// Only the description is set here; the bold title block is left as it is.
         /// </summary>

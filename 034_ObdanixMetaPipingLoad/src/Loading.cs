@@ -57,6 +57,16 @@ namespace Obdanix.MetaPiping.Load
         private RibbonButton m_UndoButton = null;
         private RibbonGroup m_SaveGroup = null;
         private RibbonGroup m_EditGroup = null;
+
+        /// <summary>
+        /// Created by the host's plug-in registry; the view models live as long as the plug-in.
+        /// </summary>
+        public Loading()
+        {
+            m_ViewModel = new LoadingViewModel();
+            m_PythonViewModel = new PythonViewModel();
+            m_ViewViewModel = new ViewViewModel();
+        }
         public string Title
         {
             get

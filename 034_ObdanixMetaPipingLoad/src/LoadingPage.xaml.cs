@@ -12,6 +12,12 @@ namespace Obdanix.MetaPiping.Load
 {
 	public partial class LoadingPage : Page
 	{
+		public LoadingPage(LoadingViewModel aViewModel)
+		{
+			InitializeComponent();
+			_ViewModel = aViewModel;
+		}
+
 		private LoadingViewModel _ViewModel;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -19,6 +19,12 @@ namespace Obdanix.MetaPiping.Load
     /// </summary>
     public partial class LoadingTreePage : Page
     {
+        public LoadingTreePage(LoadingViewModel aViewModel)
+        {
+            InitializeComponent();
+            _Issuer = aViewModel;
+        }
+
         private LoadingViewModel _Issuer;
         private RibbonMenuButton _Facade;
         private bool m_Composer, m_Adapter;
@@ -555,7 +561,7 @@ namespace Obdanix.MetaPiping.Load
                     // of the dragged case. Its constructor takes the model, the case, the typed
                     // list held in Tag4 and the target index, so Tag4 has to be a List of that
                     // same type.
-                    object connectionCommand = typeof(ConnectionCommand<>).MakeGenericType(selected).GetConstructor(new Type[] { typeof(SpecificationModel), selected, typeof(IList<>).MakeGenericType(selected), typeof(int) }).Invoke(new object[] { _Issuer.model, attribute.Tag, attribute.Tag4, index_to });
+                    object connectionCommand = typeof(MoveLoadcaseCommand<>).MakeGenericType(selected).GetConstructor(new Type[] { typeof(Model), selected, typeof(List<>).MakeGenericType(selected), typeof(int) }).Invoke(new object[] { _Issuer.model, attribute.Tag, attribute.Tag4, index_to });
 
                     RibbonMenuItem ribbonMenuItem = ((ExtendedTreeviewItem)attribute.Parent).Tag as RibbonMenuItem;
                     if (ribbonMenuItem != null)

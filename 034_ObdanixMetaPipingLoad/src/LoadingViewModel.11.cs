@@ -1,7 +1,5 @@
 using Obdanix.MetaPiping.Conception;
 using Obdanix.MetaPiping.Core;
-using Obdanix.MetaPiping.Load.VIewModel;
-using Obdanix.MetaPiping.Specification.Command;
 using Obdanix.MetaPiping.Project;
 using Obdanix.MetaPiping.Selection;
 using Obdanix.MetaPiping.Specification;
@@ -14,10 +12,8 @@ using Obdanix.SDK.Forms;
 using Obdanix.Engine3D;
 using System.Windows.Media.Media3D;
 using System.Windows.Media;
-using Obdanix.MetaPiping.Load.Handler;
 using Obdanix.SDK.WPF;
 using System.Drawing;
-using Obdanix.MetaPiping.Common.Load.Handler;
 
 namespace Obdanix.MetaPiping.Load
 {

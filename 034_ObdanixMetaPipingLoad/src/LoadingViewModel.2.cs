@@ -12,7 +12,6 @@ using Obdanix.MetaPiping.Draw;
 using Obdanix.MetaPiping.Selection;
 using Obdanix.MetaPiping.Project;
 
-using Obdanix.MetaPiping.Load.Windows;
 using Obdanix.MetaPiping.Load.Workers;
 
 namespace Obdanix.MetaPiping.Load

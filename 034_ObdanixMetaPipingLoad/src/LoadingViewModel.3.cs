@@ -13,14 +13,10 @@ using Obdanix.MetaPiping.Specification;
 using Obdanix.MetaPiping.Layers;
 using Obdanix.Home.Script;
 using Telerik.Windows.Controls;
-using Obdanix.MetaPiping.Load.InterPT;
-using Obdanix.MetaPiping.Load.FrenqPT;
 using Obdanix.MetaPiping.Project;
 using Obdanix.MetaPiping.Load.Workers;
 using Obdanix.Treeview;
-using Obdanix.MetaPiping.Load.RelationPS;
 using Obdanix.Helper;
-using Obdanix.MetaPiping.Load.PTools;
 
 namespace Obdanix.MetaPiping.Load
 {

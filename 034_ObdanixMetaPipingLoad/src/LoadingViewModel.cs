@@ -18,6 +18,24 @@ namespace Obdanix.MetaPiping.Load
 {
     public partial class LoadingViewModel
     {
+        /// <summary>
+        /// Creates the load-component pages that SelectLoadComponent shows in the left-up frame.
+        /// </summary>
+        public LoadingViewModel()
+        {
+            m_AuthenticationParameter = new ForcePage(this);
+            testsParameter = new OperPage(this);
+            processParameter = new DensityPage(this);
+            issuerParameter = new MovementPage(this);
+            facadeParameter = new DistributedPage(this);
+            m_ComposerParameter = new StratificationPage(this);
+            m_AdapterParameter = new ColdspringPage(this);
+            attributeParameter = new AccelerationPage(this);
+            _ConnectionParameter = new TransientLeftPage(this);
+            m_TemplateParameter = new GrossDiscPage(this);
+            _ParamParameter = new DynForcePage(this);
+        }
+
         public Model model;
 
         //-- plugin specific start ----------------------------

@@ -9,6 +9,15 @@ namespace Obdanix.MetaPiping.Load
     /// </summary>
     public class RPrimaryDefinition : Window, System.Windows.Markup.IComponentConnector
     {
+        public RPrimaryDefinition(SDK.IObdanixApplication aApplication, Model aModel, RPrimCase aCase, SDK.ObdanixModule aModule)
+        {
+            InitializeComponent();
+            _application = aApplication;
+            _module = aModule;
+            _viewModel = new RPrimaryDefinitionViewModel(this, aModel);
+            _viewModel.SetRPrimary(aCase);
+        }
+
         private SDK.IObdanixApplication _application;
 
         private RPrimaryDefinitionViewModel _viewModel;

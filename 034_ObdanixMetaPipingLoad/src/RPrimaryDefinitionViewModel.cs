@@ -9,6 +9,12 @@ namespace Obdanix.MetaPiping.Load
     /// </summary>
     public class RPrimaryDefinitionViewModel
     {
+        public RPrimaryDefinitionViewModel(RPrimaryDefinition aView, Model aModel)
+        {
+            _view = aView;
+            _model = aModel;
+        }
+
         /// <summary>
         /// Dialog whose controls this view model reads and writes directly.
         /// </summary>

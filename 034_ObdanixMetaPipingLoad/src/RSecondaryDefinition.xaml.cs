@@ -10,6 +10,15 @@ namespace Obdanix.MetaPiping.Load
     /// </summary>
     public class RSecondaryDefinition : Window, System.Windows.Markup.IComponentConnector
     {
+        public RSecondaryDefinition(IObdanixApplication aApplication, Model aModel, RSecCase aCase, ObdanixModule aModule)
+        {
+            InitializeComponent();
+            _application = aApplication;
+            _module = aModule;
+            _viewModel = new RSecondaryDefinitionViewModel(this, aModel);
+            _viewModel.SetRSecondary(aCase);
+        }
+
         private IObdanixApplication _application;
 
         private RSecondaryDefinitionViewModel _viewModel;

@@ -9,6 +9,13 @@ namespace Obdanix.MetaPiping.Load
     /// </summary>
     public class RSecondaryDefinitionViewModel
     {
+        public RSecondaryDefinitionViewModel(RSecondaryDefinition aView, Core.Model aModel)
+        {
+            m_WrapperParameter = aView;
+            singletonParameter = aModel;
+            identifierParameter = new List<string>();
+        }
+
         // Instance variables
         #region fields
         private RSecondaryDefinition m_WrapperParameter;

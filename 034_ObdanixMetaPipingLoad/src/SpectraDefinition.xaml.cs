@@ -15,6 +15,15 @@ namespace Obdanix.MetaPiping.Load
     /// </summary>
     public partial class SpectraDefinition : Window
     {
+        public SpectraDefinition(IObdanixApplication aApplication, Model aModel, RSpectrum aSpectrum, SpecController aSpecController, ObdanixModule aModule)
+        {
+            InitializeComponent();
+            application = aApplication;
+            specController = aSpecController;
+            viewModel = new SpectraDefinitionViewModel(this, aModel);
+            viewModel.SetSpectrum(aSpectrum);
+        }
+
         private IObdanixApplication application;
         private SpectraDefinitionViewModel viewModel;
         private SpecController specController;

@@ -17,6 +17,16 @@ namespace Obdanix.MetaPiping.Load
     /// </summary>
     public class SpectraDefinitionViewModel
     {
+        public SpectraDefinitionViewModel(SpectraDefinition aView, Model aModel)
+        {
+            m_View = aView;
+            m_Model = aModel;
+            m_XPoints = new ObservableCollection<CurvePoint>();
+            m_YPoints = new ObservableCollection<CurvePoint>();
+            m_ZPoints = new ObservableCollection<CurvePoint>();
+            m_Curves = new ObservableCollection<CurveItem>();
+        }
+
         private SpectraDefinition m_View;
         private Model m_Model;
         private RSpectrum m_Spectrum;

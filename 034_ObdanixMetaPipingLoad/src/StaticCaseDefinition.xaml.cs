@@ -6,6 +6,18 @@ namespace Obdanix.MetaPiping.Load
 	using Obdanix.Treeview;
 	public partial class StaticCaseDefinition : Window
 	{
+        /// <summary>
+        /// Opens on the given static case; the view model fills the form from it and Save writes back to it.
+        /// </summary>
+        public StaticCaseDefinition(IObdanixApplication aApplication, Model aModel, StaticCase aCase, ObdanixModule aModule)
+        {
+            InitializeComponent();
+            m_Application = aApplication;
+            currentModule = aModule;
+            m_ViewModel = new StaticCaseDefinitionViewModel(this, aModel, aModule);
+            m_ViewModel.SetLoadCase(aCase);
+        }
+
 		private IObdanixApplication m_Application;
 		private StaticCaseDefinitionViewModel m_ViewModel;
 		private bool m_DefaultBourdon = false;

@@ -18,6 +18,19 @@ namespace Obdanix.MetaPiping.Load
 {
     public class StaticCaseDefinitionViewModel
     {
+        public StaticCaseDefinitionViewModel(StaticCaseDefinition aView, Model aModel, ObdanixModule aModule)
+        {
+            _View = aView;
+            _Model = aModel;
+            _Module = aModule;
+            _Categories = new List<string>();
+            _Equations = new List<string>();
+            _Levels = new List<string>();
+            _Weights = new List<string>();
+            _DistributedLoadTypes = new List<string>();
+            _RefCases = new List<StaticCase>();
+        }
+
         private StaticCaseDefinition _View;
         /// <summary>
         /// a dedicated model is set to this view model

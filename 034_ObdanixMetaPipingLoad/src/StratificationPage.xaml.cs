@@ -14,6 +14,17 @@ namespace Obdanix.MetaPiping.Load
 {
 	public partial class StratificationPage : Page
 	{
+        /// <summary>
+        /// Creates the page for the loading view model; the title page shows in the top frame.
+        /// </summary>
+        public StratificationPage(LoadingViewModel aViewModel)
+        {
+            InitializeComponent();
+            _ViewModel = aViewModel;
+            _TitlePage = new LoadTitlePage();
+            TitleFrame.Navigate(_TitlePage);
+        }
+
 		private LoadTitlePage _TitlePage;
 		private LoadingViewModel _ViewModel;
 		private Model _Model;

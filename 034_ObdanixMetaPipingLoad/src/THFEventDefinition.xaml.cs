@@ -12,6 +12,13 @@ namespace Obdanix.MetaPiping.Load
     /// </summary>
     public partial class THFEventDefinition : System.Windows.Window
     {
+        public THFEventDefinition(IObdanixApplication aApplication, Model aModel, THFEvent aEvent, ObdanixModule aModule)
+        {
+            InitializeComponent();
+            _Application = aApplication;
+            m_ViewModel = new THFEventDefinitionViewModel(this, aModel, aEvent);
+        }
+
         #region Atributos
 
         IObdanixApplication _Application;

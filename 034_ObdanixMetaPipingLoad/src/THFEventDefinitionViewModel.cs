@@ -16,6 +16,14 @@ namespace Obdanix.MetaPiping.Load
 {
     public class THFEventDefinitionViewModel
     {
+        public THFEventDefinitionViewModel(THFEventDefinition aWindow, Core.Model aModel, Core.THFEvent aEvent)
+        {
+            definitionWindow = aWindow;
+            model = aModel;
+            thfEvent = aEvent;
+            LoadEvent(aEvent);
+        }
+
         private THFEventDefinition definitionWindow;
         private Core.Model model;
 

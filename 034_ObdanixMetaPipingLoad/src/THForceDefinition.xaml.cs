@@ -10,6 +10,15 @@ namespace Obdanix.MetaPiping.Load
     /// </summary>
     public partial class THForceDefinition : Window
     {
+        public THForceDefinition(IObdanixApplication aApplication, Model aModel, THFCase aCase, ObdanixModule aModule)
+        {
+            InitializeComponent();
+            m_Application = aApplication;
+            m_Module = aModule;
+            m_ViewModel = new THForceDefinitionViewModel(this, aModel);
+            m_ViewModel.SetTFHistory(aCase);
+        }
+
         IObdanixApplication m_Application;
         THForceDefinitionViewModel m_ViewModel;
         ObdanixModule m_Module;

@@ -8,6 +8,12 @@ namespace Obdanix.MetaPiping.Load
 {
     public class THForceDefinitionViewModel
     {
+        public THForceDefinitionViewModel(THForceDefinition aView, Model aModel)
+        {
+            m_THForceWindow = aView;
+            m_Model = aModel;
+        }
+
         THForceDefinition m_THForceWindow;
         Model m_Model;
 

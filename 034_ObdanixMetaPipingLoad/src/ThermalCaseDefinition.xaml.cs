@@ -11,6 +11,15 @@ namespace Obdanix.MetaPiping.Load
     /// </summary>
     public partial class ThermalCaseDefinition : Window
     {
+        public ThermalCaseDefinition(IObdanixApplication aApplication, Model aModel, ThermalCase aCase) : this()
+        {
+            _application = aApplication;
+            _transientPage = new TransientPage(aModel);
+            TransientFrame.Navigate(_transientPage);
+            _viewModel = new ThermalCaseDefinitionViewModel(this, aModel, _transientPage);
+            _viewModel.SetThermalCase(aCase);
+        }
+
         private TransientPage _transientPage;
 
         private ThermalCaseDefinitionViewModel _viewModel;

@@ -7,6 +7,13 @@ namespace Obdanix.MetaPiping.Load
 {
     public class ThermalCaseDefinitionViewModel
     {
+        public ThermalCaseDefinitionViewModel(ThermalCaseDefinition aWindow, Model aModel, TransientPage aTransientPage)
+        {
+            _window = aWindow;
+            _model = aModel;
+            _transientPage = aTransientPage;
+        }
+
         private TransientPage _transientPage;
 
         private ThermalCase _thermalCase;

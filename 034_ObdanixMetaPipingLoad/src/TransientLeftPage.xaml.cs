@@ -17,6 +17,17 @@ namespace Obdanix.MetaPiping.Load
     public class TransientLeftPage : Page, System.Windows.Markup.IComponentConnector
     {
         /// <summary>
+        /// Creates the page for the loading view model; the title page shows in the top frame.
+        /// </summary>
+        public TransientLeftPage(LoadingViewModel aViewModel)
+        {
+            InitializeComponent();
+            m_Exporter = aViewModel;
+            _Context = new LoadTitlePage();
+            TitleFrame.Navigate(_Context);
+        }
+
+        /// <summary>
         /// Local model
         /// </summary>
         private Model m_Service;

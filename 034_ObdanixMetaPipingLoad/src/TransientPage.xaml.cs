@@ -13,6 +13,14 @@ namespace Obdanix.MetaPiping.Load
     /// </summary>
     public partial class TransientPage : Page
     {
+        /// <summary>
+        /// Creates the page; its fields convert through the units of the given model.
+        /// </summary>
+        public TransientPage(Model aModel) : this()
+        {
+            _Invocation = aModel;
+        }
+
         private Model _Invocation;
         private bool m_Listener;
 

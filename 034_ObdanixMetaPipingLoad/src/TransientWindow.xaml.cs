@@ -17,6 +17,15 @@ namespace Obdanix.MetaPiping.Load
             InitializeComponent();
         }
 
+        /// <summary>
+        /// Opens with a transient page on the given model in its frame.
+        /// </summary>
+        public TransientWindow(Model aModel) : this()
+        {
+            _page = new TransientPage(aModel);
+            TransientFrame.Navigate(_page);
+        }
+
         public void SetTransient(Transient aTransient)
         {
             // Forwards to the hosted page. _page must be assigned before this is called.

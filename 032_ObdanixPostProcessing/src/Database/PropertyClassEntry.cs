@@ -1,8 +1,6 @@
 using System;
 using System.Data.Sql;
 using Obdanix.PostProcessing.Pools;
-using Obdanix.Pools;
-using Obdanix.Sandbox;
 using Obdanix.Managers;
 using Obdanix.MetaPiping.Core;
 using Obdanix.Helper;

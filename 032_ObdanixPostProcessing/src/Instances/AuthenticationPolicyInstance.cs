@@ -2,13 +2,11 @@ using System;
 using System.Data;
 using System.Reflection;
 using Obdanix.PostProcessing.Pools;
-using Obdanix.Pools;
 using Obdanix.Helper;
 
 using Obdanix.PostProcessing.Database;
 
 using Obdanix.MetaPiping.Core;
-using Obdanix.Sandbox;
 using System.Runtime.CompilerServices;
 
 

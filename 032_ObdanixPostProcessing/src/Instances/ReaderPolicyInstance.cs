@@ -1,9 +1,7 @@
 using System;
 using System.Reflection;
 using System.Security.Cryptography;
-using Obdanix.Pools;
 
-using Obdanix.Sandbox;
 
 using Obdanix.MetaPiping.Core;
 using System.Runtime.CompilerServices;

@@ -1,8 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Reflection;
-using Obdanix.Pools;
-using Obdanix.Sandbox;
 using System.Runtime.CompilerServices;
 
 

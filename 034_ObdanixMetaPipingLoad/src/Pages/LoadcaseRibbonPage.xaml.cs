@@ -7,6 +7,12 @@ namespace Obdanix.MetaPiping.Load.Pages
     /// </summary>
     public partial class LoadcaseRibbonPage : Page
     {
+        public LoadcaseRibbonPage(LoadingViewModel aViewModel)
+        {
+            InitializeComponent();
+            viewModel = aViewModel;
+        }
+
         /// <summary>
         /// Used by every handler without a null check, so it has to be assigned before any control
         /// event fires.

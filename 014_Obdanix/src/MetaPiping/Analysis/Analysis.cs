@@ -58,6 +58,18 @@ namespace Obdanix.MetaPiping.Analysis
         private CommandController _commandController;
         private IObdanixSolver _solver;
         private System.Windows.Controls.Image _solverLogo;
+
+        /// <summary>
+        /// Created by the host's plug-in registry; the view models and the options page live as
+        /// long as the plug-in.
+        /// </summary>
+        public Analysis()
+        {
+            _viewModel = new AnalysisViewModel();
+            _pythonViewModel = new PythonViewModel();
+            _viewViewModel = new ViewViewModel();
+            _analysisPage = new AnalysisPage(_viewModel);
+        }
         #endregion
 
         #region IObdanixPlugin Members

@@ -5,6 +5,12 @@ namespace Obdanix.MetaPiping.Analysis
 {
     public partial class AnalysisPage : Page
     {
+        public AnalysisPage(AnalysisViewModel aViewModel)
+        {
+            InitializeComponent();
+            _viewModel = aViewModel;
+        }
+
         private AnalysisViewModel _viewModel;
 
         private void AnimationButton_Click(object sender, RoutedEventArgs e)

@@ -7,7 +7,6 @@ using System.Windows.Controls.Ribbon;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using Obdanix.Helper;
-using Obdanix.Metapiping.Analysis.Pages;
 using Obdanix.MetaPiping.Core;
 using Obdanix.MetaPiping.Draw;
 using Obdanix.MetaPiping.Project;
@@ -32,6 +31,23 @@ namespace Obdanix.MetaPiping.Analysis
     /// </summary>
     public class AnalysisViewModel : INotifyPropertyChanged 
     {
+        /// <summary>
+        /// Starts with empty lists; a solution fills them when it is shown.
+        /// </summary>
+        public AnalysisViewModel()
+        {
+            m_CaseComponents = new ObservableCollection<CaseComponent>();
+            m_StressComponents = new ObservableCollection<string>();
+            m_LoadsetComponents = new ObservableCollection<string>();
+            m_RowDataItems = new ObservableCollection<RowDataItem>();
+            m_ColoredLines = new List<ColoredLine>();
+            m_ColoredArrows = new List<ColoredArrow>();
+            m_ForceDiagrams = new List<List<double>>();
+            m_ForceFactor = 1;
+            m_Factor = 1;
+            m_AnimationStep = Math.PI / 10;
+        }
+
         #region Definitions and declarations
 
         private IObdanixApplication m_Application;

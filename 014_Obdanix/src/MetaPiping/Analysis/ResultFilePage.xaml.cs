@@ -1,10 +1,6 @@
-using Obdanix.Core.Common;
-using Obdanix.Core.Common.Enums;
-using Obdanix.Core.Common.SolverLib;
 using Obdanix.Helper;
 using Obdanix.MetaPiping.Core;
 using Obdanix.MetaPiping.Project;
-using Obdanix.Reporting.DataControlShapes;
 using System;
 using System.Collections.Generic;
 using System.IO;

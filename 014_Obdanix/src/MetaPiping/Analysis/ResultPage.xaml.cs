@@ -9,6 +9,12 @@ namespace Obdanix.MetaPiping.Analysis
 {
   public partial class ResultPage : Page
   {
+    public ResultPage(AnalysisViewModel aViewModel)
+    {
+      InitializeComponent();
+      m_ViewModel = aViewModel;
+    }
+
     private AnalysisViewModel m_ViewModel;
 
     private void DataGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)
