@@ -1,3 +1,5 @@
+using Obdanix.MetaPiping.Core;
+
 namespace Obdanix.PostProcessing
 {
     /// <summary>

@@ -2,6 +2,7 @@ namespace Obdanix.PostProcessing
 {
     using Obdanix.MetaPiping.Core;
     using Obdanix.SDK;
+    using Obdanix.SDK.Services.File;
     using System;
     using System.Collections.Generic;
     using System.IO;

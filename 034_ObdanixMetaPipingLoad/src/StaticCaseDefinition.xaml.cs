@@ -2,6 +2,7 @@ namespace Obdanix.MetaPiping.Load
 {
 	using System.Windows;
 	using System.Windows.Controls;
+	using Obdanix.MetaPiping.Core;
 	using Obdanix.SDK;
 	using Obdanix.Treeview;
 	public partial class StaticCaseDefinition : Window

@@ -1,4 +1,5 @@
 using Obdanix.Helper;
+using Obdanix.MetaPiping.Core;
 using Obdanix.SDK;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,0 +1,105 @@
+using Obdanix.MetaPiping.Core;
+
+namespace Obdanix.MetaPiping.Load
+{
+    public partial class LoadingViewModel
+    {
+        /// <summary>
+        /// Holds one load of the cold-spring grid (LoadingViewModel.8); its predicate finds the row that already
+        /// carries that same load, as the other row closures of LoadingViewModel.12 do.
+        /// </summary>
+        private sealed class ClientInterpreter
+        {
+            public ColdSpring coldspring;
+
+            internal bool RestartInterpreter(ModelParameter<Element, ColdSpring> x)
+            {
+                return x._InterpreterInterpreter == this.coldspring;
+            }
+        }
+
+        /// <summary>
+        /// Holds one load of the operating-condition grid (LoadingViewModel.6); its predicate finds the row that already
+        /// carries that same load, as the other row closures of LoadingViewModel.12 do.
+        /// </summary>
+        private sealed class ReponseWrapperService
+        {
+            public OperatingCondition oper;
+
+            internal bool CountInterpreter(ModelParameter<Element, OperatingCondition> x)
+            {
+                return x._InterpreterInterpreter == this.oper;
+            }
+        }
+
+        /// <summary>
+        /// Holds one load of the density grid (LoadingViewModel.6); its predicate finds the row that already
+        /// carries that same load, as the other row closures of LoadingViewModel.12 do.
+        /// </summary>
+        private sealed class IteratorGlobalConsumer
+        {
+            public ContentDensity density;
+
+            internal bool CustomizeInterpreter(ModelParameter<Element, ContentDensity> x)
+            {
+                return x._InterpreterInterpreter == this.density;
+            }
+        }
+
+        /// <summary>
+        /// Holds one load of the transient grid (LoadingViewModel.10); its predicate finds the row that already
+        /// carries that same load, as the other row closures of LoadingViewModel.12 do.
+        /// </summary>
+        private sealed class ErrorWrapperAuth
+        {
+            public Transient trans;
+
+            internal bool NewInterpreter(ModelParameter<Element, Transient> x)
+            {
+                return x._InterpreterInterpreter == this.trans;
+            }
+        }
+
+        /// <summary>
+        /// Holds one load of the gross-discontinuity grid (LoadingViewModel.10); its predicate finds the row that already
+        /// carries that same load, as the other row closures of LoadingViewModel.12 do.
+        /// </summary>
+        private sealed class AttributeTokenStrategy
+        {
+            public GrossDisc grossDisc;
+
+            internal bool MapInterpreter(ModelParameter<Node, GrossDisc> x)
+            {
+                return x._InterpreterInterpreter == this.grossDisc;
+            }
+        }
+
+        /// <summary>
+        /// Holds one load of the movement grid (LoadingViewModel.7); its predicate finds the row that already
+        /// carries that same load, as the other row closures of LoadingViewModel.12 do.
+        /// </summary>
+        private sealed class ListDicSpec
+        {
+            public RestraintMovement movement;
+
+            internal bool LogoutInterpreter(ModelParameter<Restraint, RestraintMovement> x)
+            {
+                return x._InterpreterInterpreter == this.movement;
+            }
+        }
+
+        /// <summary>
+        /// Holds one load of the dynamic-force grid (LoadingViewModel.12); its predicate finds the row that already
+        /// carries that same load, as the other row closures of LoadingViewModel.12 do.
+        /// </summary>
+        private sealed class ReaderInterpreter
+        {
+            public DynamicNodeLoad force;
+
+            internal bool CompareInterpreter(ModelParameter<Node, DynamicNodeLoad> x)
+            {
+                return x._InterpreterInterpreter == this.force;
+            }
+        }
+    }
+}
