@@ -2,6 +2,7 @@ namespace Obdanix.PostProcessing
 {
     using Obdanix.MetaPiping.Core;
     using Obdanix.SDK;
+    using Obdanix.SDK.Services.File;
     using System;
     using System.Collections.Generic;
     using System.IO;
@@ -11,6 +12,21 @@ namespace Obdanix.PostProcessing
     /// <summary>UI data for a PostModel object.</summary>
     public class PostModel
     {
+        /// <summary>
+        /// An empty definition on the given pipe model.
+        /// </summary>
+        public PostModel(Model aModel)
+        {
+            Model = aModel;
+            Materials = new List<Material>();
+            RatingCurves = new List<RatingCurve>();
+            Nodes = new List<PostNode>();
+            Restraints = new List<PostRestraint>();
+            Elements = new List<PostElement>();
+            Flanges = new List<PostFlange>();
+            Groups = new List<PostGroup>();
+        }
+
         /// <summary>Pipe model.</summary>
         public Model Model;
 

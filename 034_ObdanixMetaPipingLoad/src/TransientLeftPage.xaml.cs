@@ -14,8 +14,19 @@ namespace Obdanix.MetaPiping.Load
     /// <summary>
     /// Left Page of the Transient
     /// </summary>
-    public class TransientLeftPage : Page, System.Windows.Markup.IComponentConnector
+    public partial class TransientLeftPage : Page
     {
+        /// <summary>
+        /// Creates the page for the loading view model; the title page shows in the top frame.
+        /// </summary>
+        public TransientLeftPage(LoadingViewModel aViewModel)
+        {
+            InitializeComponent();
+            m_Exporter = aViewModel;
+            _Context = new LoadTitlePage();
+            TitleFrame.Navigate(_Context);
+        }
+
         /// <summary>
         /// Local model
         /// </summary>
@@ -253,207 +264,5 @@ namespace Obdanix.MetaPiping.Load
             }
         }
 
-        internal System.Windows.Controls.Frame TitleFrame;
-        
-        internal System.Windows.Controls.TextBlock TypeText;
-        
-        internal Telerik.Windows.Controls.RadCartesianChart chartTransient;
-        
-        internal System.Windows.Controls.WrapPanel LegendWater;
-        
-        internal System.Windows.Controls.TextBlock LegendTemperature;
-        
-        internal System.Windows.Controls.TextBlock LegendPression;
-        
-        internal System.Windows.Controls.TextBlock LegendFlow;
-        
-        internal System.Windows.Controls.TextBlock LegendState;
-        
-        internal System.Windows.Controls.ComboBox CurveType;
-        
-        internal System.Windows.Controls.Button btnEdit;
-        
-        internal System.Windows.Controls.Grid gridProperties1;
-        
-        internal System.Windows.Controls.TextBlock NameText;
-        
-        internal System.Windows.Controls.TextBox Name;
-        
-        internal System.Windows.Controls.TextBlock MaxTemperatureVariationText;
-        
-        internal System.Windows.Controls.TextBox MaxTemperatureVariation;
-        
-        internal System.Windows.Controls.TextBlock OutsideTemperatureText;
-        
-        internal System.Windows.Controls.TextBox OutsideTemperature;
-        
-        internal System.Windows.Controls.TextBlock OutsideFilmCoefficientText;
-        
-        internal System.Windows.Controls.TextBox OutsideFilmCoefficient;
-        
-        internal System.Windows.Controls.TextBlock PipeConductivityText;
-        
-        internal System.Windows.Controls.TextBox PipeConductivity;
-        
-        internal System.Windows.Controls.TextBlock PipeDiffusivityText;
-        
-        internal System.Windows.Controls.TextBox PipeDiffusivity;
-        
-        internal System.Windows.Controls.TextBlock PipeRoomExpansionCoefText;
-        
-        internal System.Windows.Controls.TextBox PipeRoomExpansionCoef;
-        
-        internal System.Windows.Controls.Grid gridProperties2;
-        
-        internal System.Windows.Controls.TextBox Name2;
-        
-        internal System.Windows.Controls.TextBox DT1;
-        
-        internal System.Windows.Controls.TextBox DT2;
-        
-        internal System.Windows.Controls.TextBlock lblPipeRoomExpansionCoef2;
-        
-        internal System.Windows.Controls.TextBox PipeRoomExpansionCoef2;
-        
-        internal System.Windows.Controls.Grid ButtonFrame;
-        
-        internal System.Windows.Controls.Button btnApply;
-        
-        internal System.Windows.Controls.Button btnRemove;
-        
-        private bool _Process;
-
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (_Process)
-            {
-                return;
-            }
-            _Process = true;
-            System.Uri resourceLocater = new System.Uri(StateIdentifierWorker.RunInterpreter(448), System.UriKind.Relative);
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-        }
-
-        [System.Diagnostics.DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    this.TitleFrame = ((System.Windows.Controls.Frame)(target));
-                    return;
-                case 2:
-                    this.TypeText = ((System.Windows.Controls.TextBlock)(target));
-                    return;
-                case 3:
-                    this.chartTransient = ((Telerik.Windows.Controls.RadCartesianChart)(target));
-                    return;
-                case 4:
-                    this.LegendWater = ((System.Windows.Controls.WrapPanel)(target));
-                    return;
-                case 5:
-                    this.LegendTemperature = ((System.Windows.Controls.TextBlock)(target));
-                    return;
-                case 6:
-                    this.LegendPression = ((System.Windows.Controls.TextBlock)(target));
-                    return;
-                case 7:
-                    this.LegendFlow = ((System.Windows.Controls.TextBlock)(target));
-                    return;
-                case 8:
-                    this.LegendState = ((System.Windows.Controls.TextBlock)(target));
-                    return;
-                case 9:
-                    this.CurveType = ((System.Windows.Controls.ComboBox)(target));
-                    this.CurveType.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(this.AssetConfig);
-                    return;
-                case 10:
-                    this.btnEdit = ((System.Windows.Controls.Button)(target));
-                    this.btnEdit.Click += new System.Windows.RoutedEventHandler(this.CalculateConfig);
-                    return;
-                case 11:
-                    this.gridProperties1 = ((System.Windows.Controls.Grid)(target));
-                    return;
-                case 12:
-                    this.NameText = ((System.Windows.Controls.TextBlock)(target));
-                    return;
-                case 13:
-                    this.Name = ((System.Windows.Controls.TextBox)(target));
-                    return;
-                case 14:
-                    this.MaxTemperatureVariationText = ((System.Windows.Controls.TextBlock)(target));
-                    return;
-                case 15:
-                    this.MaxTemperatureVariation = ((System.Windows.Controls.TextBox)(target));
-                    return;
-                case 16:
-                    this.OutsideTemperatureText = ((System.Windows.Controls.TextBlock)(target));
-                    return;
-                case 17:
-                    this.OutsideTemperature = ((System.Windows.Controls.TextBox)(target));
-                    return;
-                case 18:
-                    this.OutsideFilmCoefficientText = ((System.Windows.Controls.TextBlock)(target));
-                    return;
-                case 19:
-                    this.OutsideFilmCoefficient = ((System.Windows.Controls.TextBox)(target));
-                    return;
-                case 20:
-                    this.PipeConductivityText = ((System.Windows.Controls.TextBlock)(target));
-                    return;
-                case 21:
-                    this.PipeConductivity = ((System.Windows.Controls.TextBox)(target));
-                    return;
-                case 22:
-                    this.PipeDiffusivityText = ((System.Windows.Controls.TextBlock)(target));
-                    return;
-                case 23:
-                    this.PipeDiffusivity = ((System.Windows.Controls.TextBox)(target));
-                    return;
-                case 24:
-                    this.PipeRoomExpansionCoefText = ((System.Windows.Controls.TextBlock)(target));
-                    return;
-                case 25:
-                    this.PipeRoomExpansionCoef = ((System.Windows.Controls.TextBox)(target));
-                    return;
-                case 26:
-                    this.gridProperties2 = ((System.Windows.Controls.Grid)(target));
-                    return;
-                case 27:
-                    this.Name2 = ((System.Windows.Controls.TextBox)(target));
-                    return;
-                case 28:
-                    this.DT1 = ((System.Windows.Controls.TextBox)(target));
-                    return;
-                case 29:
-                    this.DT2 = ((System.Windows.Controls.TextBox)(target));
-                    return;
-                case 30:
-                    this.lblPipeRoomExpansionCoef2 = ((System.Windows.Controls.TextBlock)(target));
-                    return;
-                case 31:
-                    this.PipeRoomExpansionCoef2 = ((System.Windows.Controls.TextBox)(target));
-                    return;
-                case 32:
-                    this.ButtonFrame = ((System.Windows.Controls.Grid)(target));
-                    return;
-                case 33:
-                    this.btnApply = ((System.Windows.Controls.Button)(target));
-                    this.btnApply.Click += new System.Windows.RoutedEventHandler(this.PostConfig);
-                    return;
-                case 34:
-                    this.btnRemove = ((System.Windows.Controls.Button)(target));
-                    this.btnRemove.Click += new System.Windows.RoutedEventHandler(this.WriteConfig);
-                    return;
-            }
-            this._Process = true;
-        }
     }
 }
