@@ -87,6 +87,11 @@ namespace Obdanix.Python
             return target;
         }
 
+        public object GetCurrentPythonController()
+        {
+            return new PythonController(GetCurrentPythonDll());
+        }
+
         public List<string> GetInstalledPythonVersions()
         {
             List<string> lst = new List<string>();

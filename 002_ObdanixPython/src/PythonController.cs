@@ -10,8 +10,20 @@ namespace Obdanix.Python
         private string _pythonHome;
         private bool _isEnabled;
         private bool _isRunning;
-        
-        public bool ExecuteScript(string aScript, object aParameter, string aParameterName)
+
+        /// <summary>
+        /// Points the embedded engine at the given Python library; with none, pythonnet's own
+        /// setting (PYTHONNET_PYDLL) names it. Enabled when a library is known.
+        /// </summary>
+        public PythonController(string aPythonDll)
+        {
+            if (!string.IsNullOrEmpty(aPythonDll) && !PythonEngine.IsInitialized)
+                Runtime.PythonDLL = aPythonDll;
+            _pythonHome = System.IO.Path.GetDirectoryName(Runtime.PythonDLL ?? "");
+            _isEnabled = !string.IsNullOrEmpty(Runtime.PythonDLL);
+        }
+
+        public bool ExecuteScript(string aScript, object aParameter, string aScriptDirectory, string aParameterName, bool aKeepEngineRunning)
         {
             if (!_isEnabled)
                 return false;
@@ -33,6 +45,9 @@ namespace Obdanix.Python
                 {
                     try
                     {
+                        // The script's folder is searched first, so modules beside it import.
+                        if (!string.IsNullOrEmpty(aScriptDirectory))
+                            Py.Import("sys").GetAttr("path").InvokeMethod("insert", new PyInt(0), new PyString(aScriptDirectory));
                         scope.Set(aParameterName, aParameter.ToPython());
                         scope.Exec(aScript);
                     }
@@ -46,7 +61,8 @@ namespace Obdanix.Python
                 }
             }
 
-            PythonEngine.Shutdown();
+            if (!aKeepEngineRunning)
+                PythonEngine.Shutdown();
             _isRunning = false;
 
             return true;

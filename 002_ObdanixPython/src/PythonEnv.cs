@@ -26,6 +26,19 @@ namespace Obdanix.Python
         private string m_PackagesPath;
         private string m_InterpreterPath;
 
+        /// <summary>
+        /// Takes the runtime's library path; the runtime folder beside it holds the interpreter,
+        /// its standard library and its site packages.
+        /// </summary>
+        public PythonEnv(string aPythonDll)
+        {
+            m_PythonDirectory = string.IsNullOrEmpty(aPythonDll) ? "" : Path.GetDirectoryName(aPythonDll);
+            m_InterpreterPath = m_PythonDirectory;
+            m_PythonExecutable = Path.Combine(m_PythonDirectory, "python.exe");
+            m_LibraryPath = Path.Combine(m_PythonDirectory, "Lib");
+            m_PackagesPath = Path.Combine(m_LibraryPath, "site-packages");
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string RunProcess(string fileName, string arguments)
         {

@@ -95,7 +95,7 @@ namespace Obdanix.Agent
 
                 // For that engine the settings are deterministic (temperature and top-p at zero)
                 // and allow up to 1024 tokens instead of 256.
-                if( (string)_api.UsingEngine == SystemSpecificationDef.GetFactory(80) )
+                if( _api.Chat.DefaultChatRequestArgs.Model == SystemSpecificationDef.GetFactory(80) )
                 {
                     temperature      = 0.0;
                     maxTokens        = 1024;
@@ -123,7 +123,7 @@ namespace Obdanix.Agent
 				{    
 					// Each streamed chunk goes through HandleResult. Once Stop or Clear sets the
 					// run flag to false, later chunks are still received but never shown.
-					await _api.Chat.StreamCompletionAsync(chatRequest, HandleResult);
+					await _api.Chat.StreamChatAsync(chatRequest, HandleResult);
 					
 					// This notice is appended while the run flag is still true, so it appears
 					// before the flag is cleared below.
@@ -189,6 +189,9 @@ public class Agent : IObdanixPlugin, IObdanixScriptHelpObserver
 	public void SetApplication( IObdanixApplication application )
 	{
 		_application = application;
+		IObdanixSettingsController settings = application.GetSettingsController();
+		settings?.AddSettingFilename(ChatGPTController.SettingFamily, ChatGPTController.SettingFamily, ChatGPTController.KeySetting, "");
+		settings?.AddSettingFilename(ChatGPTController.SettingFamily, ChatGPTController.SettingFamily, ChatGPTController.EndpointSetting, "");
 	}
 
     [System.Runtime.CompilerServices.MethodImpl( System.Runtime.CompilerServices.MethodImplOptions.NoInlining )]

@@ -8,6 +8,11 @@ namespace Obdanix.Agent
     /// </summary>
     public partial class ChatGPTPage : Page
     {
+        public ChatGPTPage()
+        {
+            InitializeComponent();
+        }
+
         public delegate void SubmitHandler(string aInput);
 
 		public event SubmitHandler OnSubmit;

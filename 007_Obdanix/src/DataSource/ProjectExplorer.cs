@@ -6,13 +6,11 @@ using System.Windows.Controls.Ribbon;
 using System.IO;
 using System.ServiceModel;
 using System.Windows.Media.Imaging;
-using System.Windows.Input.Manipulations;
 using System.Windows.Controls;
 using Obdanix.MetaPiping.Pages;
 using System.Windows.Forms;
 using Obdanix.MetaPiping.Core;
 using Obdanix.Script;
-using Obdanix.MetaPiping.Models;
 namespace Obdanix.DataSource
 {
     /// <summary>

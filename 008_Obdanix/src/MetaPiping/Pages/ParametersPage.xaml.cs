@@ -6,6 +6,8 @@ using System.Windows.Controls;
 using System.ComponentModel;
 using Obdanix.Maps;
 
+using SettingsController = Obdanix.Settings.SettingsController;
+
 namespace Obdanix.MetaPiping.Pages
 {
     public partial class ParametersPage : Page

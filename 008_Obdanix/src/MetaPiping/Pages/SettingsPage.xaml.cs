@@ -6,6 +6,8 @@ using Obdanix.Controls;
 using Obdanix.SDK;
 using Obdanix.Treeview;
 
+using SettingsController = Obdanix.Settings.SettingsController;
+
 namespace Obdanix.MetaPiping.Pages
 {
     /// <summary>
