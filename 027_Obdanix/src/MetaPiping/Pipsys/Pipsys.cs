@@ -16,6 +16,11 @@ namespace Obdanix.MetaPiping.Pipsys
 {
 	public class Pipsys : IObdanixPlugin, IObdanixStartApplicationObserver, IObdanixProjectRibbonPlugable, IObdanixProjectModelObserver
 	{
+		/// <summary>Tags of the workflow connectors: a Pipsys brick and the design brick's model input
+		/// (an interface can't hold constants on .NET Framework).</summary>
+		private const string MODULE_TYPE_PIPSYS = "Pipsys";
+		private const string MODULE_TYPE_CONCEPTION = "input_meta_c";
+
       private IObdanixApplication m_Application;
       private ProjectWorkflowPage _WorkflowPage;
 	   private RibbonGroup m_GlobalGroup;
@@ -154,7 +159,7 @@ namespace Obdanix.MetaPiping.Pipsys
 
       public bool CheckConnectionCompatibility(object aSource, object aTarget)
       {
-			if (_WorkflowPage.CheckControlTag(aSource, IObdanixPlugin.MODULE_TYPE_PIPSYS) && _WorkflowPage.CheckControlTag(aTarget, IObdanixPlugin.MODULE_TYPE_CONCEPTION))
+			if (_WorkflowPage.CheckControlTag(aSource, MODULE_TYPE_PIPSYS) && _WorkflowPage.CheckControlTag(aTarget, MODULE_TYPE_CONCEPTION))
          {
             if (_WorkflowPage.GetControlParent(aSource).SpecialTag is PipsysGraphNode)
             {
@@ -168,7 +173,7 @@ namespace Obdanix.MetaPiping.Pipsys
 
       public bool OnNewConnection(object aSource, object aTarget, bool loading)
       {
-         if (_WorkflowPage.CheckControlTag(aSource, IObdanixPlugin.MODULE_TYPE_PIPSYS) && _WorkflowPage.CheckControlTag(aTarget, IObdanixPlugin.MODULE_TYPE_CONCEPTION))
+         if (_WorkflowPage.CheckControlTag(aSource, MODULE_TYPE_PIPSYS) && _WorkflowPage.CheckControlTag(aTarget, MODULE_TYPE_CONCEPTION))
          {
             string filename = ((PipsysGraphNode)_WorkflowPage.GetControlParent(aSource).SpecialTag).GetFilename(false);
             ((ConceptionGraphNode)_WorkflowPage.GetControlParent(aTarget).SpecialTag).SetConceptionTitle("Composantes: "+Path.GetFileName(filename));
@@ -186,7 +191,7 @@ namespace Obdanix.MetaPiping.Pipsys
 
 		public void TargetDeconnected(object aSource, object aTarget)
 		{
-			if (_WorkflowPage.CheckControlTag(aSource, IObdanixPlugin.MODULE_TYPE_PIPSYS) && _WorkflowPage.CheckControlTag(aTarget, IObdanixPlugin.MODULE_TYPE_CONCEPTION))
+			if (_WorkflowPage.CheckControlTag(aSource, MODULE_TYPE_PIPSYS) && _WorkflowPage.CheckControlTag(aTarget, MODULE_TYPE_CONCEPTION))
 			{
 					((PipsysGraphNode)_WorkflowPage.GetControlParent(aSource).SpecialTag).Connected(false);
 					_WorkflowPage.UpdateconceptionGraphNode();
@@ -195,9 +200,9 @@ namespace Obdanix.MetaPiping.Pipsys
 
       public void OnRemoveConnection(object aSource, object aTarget)
       {
-			if (_WorkflowPage.CheckControlTag(aSource, IObdanixPlugin.MODULE_TYPE_PIPSYS))
+			if (_WorkflowPage.CheckControlTag(aSource, MODULE_TYPE_PIPSYS))
          {
-				if (_WorkflowPage.CheckControlTag(aTarget, IObdanixPlugin.MODULE_TYPE_CONCEPTION))
+				if (_WorkflowPage.CheckControlTag(aTarget, MODULE_TYPE_CONCEPTION))
             {
  					((PipsysGraphNode)_WorkflowPage.GetControlParent(aSource).SpecialTag).Connected(false);
 					_WorkflowPage.UpdateconceptionGraphNode();
