@@ -15,7 +15,7 @@ namespace Obdanix.MetaPiping.Core
     /// study puts on the support are carried to the structure nodes, with friction in the free
     /// directions along a restrained one.
     /// </summary>
-    public class NodeLink : Link
+    public class NodeLink : Link, IDuplicatable
     {
         public int StudyID;
         public Node ExternalNode;
@@ -46,6 +46,45 @@ namespace Obdanix.MetaPiping.Core
             DynamicFriction = aDynamicFriction;
             Clamp = aClamp;
         }
+
+        #region IDuplicatable
+
+        public object ShallowClone()
+        {
+            return MemberwiseClone();
+        }
+
+        public object DeepClone()
+        {
+            NodeLink _local = (NodeLink)MemberwiseClone();
+            _local.NodeList = new List<Node>(NodeList);
+            _local.LocalAxes = (Vector3D[])LocalAxes.Clone();
+            _local.KStat = (double[])KStat.Clone();
+            _local.KDyn = (double[])KDyn.Clone();
+            _local.FSpring = (double[])FSpring.Clone();
+            _local.NodeIndices = (int[])NodeIndices.Clone();
+            _local.EnabledFrictions = (bool[])EnabledFrictions.Clone();
+            return _local;
+        }
+
+        public void ShallowCopy(object other)
+        {
+            NodeLink _local = (NodeLink)other;
+            StudyID = _local.StudyID;
+            ExternalNode = _local.ExternalNode;
+            NodeList = _local.NodeList;
+            StaticFriction = _local.StaticFriction;
+            DynamicFriction = _local.DynamicFriction;
+            Clamp = _local.Clamp;
+            LocalAxes = _local.LocalAxes;
+            KStat = _local.KStat;
+            KDyn = _local.KDyn;
+            FSpring = _local.FSpring;
+            NodeIndices = _local.NodeIndices;
+            EnabledFrictions = _local.EnabledFrictions;
+        }
+
+        #endregion
 
         #region Parameters
 

@@ -60,6 +60,90 @@ namespace Obdanix.MetaPiping.Core
         /// <summary>Allowable stress of a plate material at a temperature for a service level.</summary>
         protected abstract double GetPlateAllowable(Material material, double temperature, char level);
 
+        /// <summary>
+        /// Stresses in the welds of a beam end that is welded by its flanges and its web, from the
+        /// six end forces (N, Vy, Vz, Mt, My, Mz in the beam's axes; Mz bends about the strong axis).
+        /// Point 1 is the flange welds (throat af, on one or both faces of each flange), point 2 the
+        /// web welds (throat aw, both faces). For each point: a = normal stress on the throat of a
+        /// 45° fillet weld, b = shear along the weld, c = normal stress in the welded base metal,
+        /// d = shear in the base metal. Signed forces combine with their signs (the worse flange
+        /// governs); envelope forces add up as magnitudes. False when the section has no geometry
+        /// or a throat is zero.
+        /// </summary>
+        protected bool CalculateWeldStresses(WeldedJoint joint, Beam beam, int end, bool signed, double[] forces,
+            out double a1, out double b1, out double c1, out double d1,
+            out double a2, out double b2, out double c2, out double d2)
+        {
+            a1 = b1 = c1 = d1 = a2 = b2 = c2 = d2 = 0;
+            BeamSection section = beam?.Section;
+            if (joint == null || section == null || forces == null || forces.Length < 6)
+                return false;
+            double h = section.H, b = section.B, tw = section.Tw, tf = section.Tf;
+            double webHeight = h - 2 * tf;
+            if (h <= 0 || b <= 0 || tw <= 0 || tf <= 0 || webHeight <= 0 || joint.af <= 0 || joint.aw <= 0)
+                return false;
+            double flangeArea = b * tf, webArea = tw * webHeight, area = 2 * flangeArea + webArea;
+            double n = forces[0], vy = forces[1], vz = forces[2], my = forces[4], mz = forces[5];
+            double lever = h - tf;
+
+            // Flange force: its share of N and the couple of the strong-axis moment, plus the
+            // weak-axis moment taken half by each flange as a line moment over its width.
+            double flangeForce = signed
+                ? Math.Max(Math.Abs(n * flangeArea / area + mz / lever), Math.Abs(n * flangeArea / area - mz / lever))
+                : Math.Abs(n) * flangeArea / area + Math.Abs(mz) / lever;
+            double flangeLength = joint.DoubleFlangeWeld ? 2 * b : b;
+            double flangeLine = flangeForce / flangeLength + (Math.Abs(my) / 2) / (b * b / 6) / (joint.DoubleFlangeWeld ? 2 : 1);
+            a1 = flangeLine / joint.af / Math.Sqrt(2);
+            b1 = Math.Abs(vz) / 2 / (flangeLength * joint.af);
+            c1 = flangeForce / flangeArea + (Math.Abs(my) / 2) / (tf * b * b / 6);
+            d1 = Math.Abs(vz) / 2 / flangeArea;
+
+            double webForce = Math.Abs(n) * webArea / area;
+            double webLength = 2 * webHeight;
+            a2 = webForce / (webLength * joint.aw) / Math.Sqrt(2);
+            b2 = Math.Abs(vy) / (webLength * joint.aw);
+            c2 = webForce / webArea;
+            d2 = Math.Abs(vy) / webArea;
+            return true;
+        }
+
+        /// <summary>
+        /// Forces in the most loaded bolt of a bolted beam end, from the six end forces (N, Vy, Vz,
+        /// Mt, My, Mz). The bolts stand in a top row (nSup), a bottom row (nInf) and interior rows
+        /// (nInt) of a plate of height hp, the rows aSup and aInf from the plate edges; the strong-axis
+        /// moment is a couple between the outer rows, the weak-axis one a couple across sWeb, the
+        /// torsion a couple over the outer rows' lever. Signed forces combine with their signs;
+        /// envelope forces add up as magnitudes. The edge distance is the smaller of aSup and aInf.
+        /// False when there is no bolt or no bolt row.
+        /// </summary>
+        protected bool CalculateBoltForces(BoltedJoint joint, Beam beam, int end, bool signed, double[] forces,
+            out double tension, out double shear, out double edgeDistance)
+        {
+            tension = shear = edgeDistance = 0;
+            if (joint == null || joint.Bolt == null || forces == null || forces.Length < 6)
+                return false;
+            int count = joint.nSup + joint.nInf + joint.nInt;
+            if (count <= 0)
+                return false;
+            double n = forces[0], vy = forces[1], vz = forces[2], mt = forces[3], my = forces[4], mz = forces[5];
+            double lever = joint.hp - joint.aSup - joint.aInf;
+            int outerRow = Math.Max(1, Math.Min(joint.nSup > 0 ? joint.nSup : count, joint.nInf > 0 ? joint.nInf : count));
+
+            double fromMoment = lever > 0 ? mz / (lever * outerRow) : 0;
+            tension = signed
+                ? Math.Max(n / count + fromMoment, n / count - fromMoment)
+                : Math.Abs(n) / count + Math.Abs(fromMoment);
+            if (joint.sWeb > 0)
+                tension += Math.Abs(my) / (joint.sWeb * Math.Max(1, count / 2));
+            tension = Math.Max(0, tension);
+
+            shear = Math.Sqrt(vy * vy + vz * vz) / count;
+            if (lever > 0)
+                shear += Math.Abs(mt) / (lever * outerRow);
+            edgeDistance = Math.Min(joint.aSup, joint.aInf);
+            return true;
+        }
+
         /// <summary>The anchor code's result names when fasteners are checked; null otherwise.</summary>
         public List<string> GetAnchorStressIDList(char equation, bool checkFasteners)
         {
