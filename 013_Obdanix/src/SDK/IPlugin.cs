@@ -8,10 +8,6 @@ namespace Obdanix.SDK
     /// </summary>
     public interface IObdanixPlugin
     {
-        /// <summary>Tags of the workflow connectors: a Pipsys brick and the design brick's model input.</summary>
-        const string MODULE_TYPE_PIPSYS = "Pipsys";
-        const string MODULE_TYPE_CONCEPTION = "input_meta_c";
-
         /// <summary>
         /// Titre du Plugin
         /// </summary>

@@ -16,6 +16,10 @@ namespace Obdanix.MetaPiping.Pipsys
 {
 	public class Pipsys : IObdanixPlugin, IObdanixStartApplicationObserver, IObdanixProjectRibbonPlugable, IObdanixProjectModelObserver
 	{
+		// Connector tags the Pipsys brick is wired by: its own file frame and the design brick's model input.
+		private const string MODULE_TYPE_PIPSYS = "Pipsys";
+		private const string MODULE_TYPE_CONCEPTION = "input_meta_c";
+
       private IObdanixApplication m_Application;
       private ProjectWorkflowPage _WorkflowPage;
 	   private RibbonGroup m_GlobalGroup;
@@ -154,7 +158,7 @@ namespace Obdanix.MetaPiping.Pipsys
 
       public bool CheckConnectionCompatibility(object aSource, object aTarget)
       {
-			if (_WorkflowPage.CheckControlTag(aSource, IObdanixPlugin.MODULE_TYPE_PIPSYS) && _WorkflowPage.CheckControlTag(aTarget, IObdanixPlugin.MODULE_TYPE_CONCEPTION))
+			if (_WorkflowPage.CheckControlTag(aSource, MODULE_TYPE_PIPSYS) && _WorkflowPage.CheckControlTag(aTarget, MODULE_TYPE_CONCEPTION))
          {
             if (_WorkflowPage.GetControlParent(aSource).SpecialTag is PipsysGraphNode)
             {
@@ -168,7 +172,7 @@ namespace Obdanix.MetaPiping.Pipsys
 
       public bool OnNewConnection(object aSource, object aTarget, bool loading)
       {
-         if (_WorkflowPage.CheckControlTag(aSource, IObdanixPlugin.MODULE_TYPE_PIPSYS) && _WorkflowPage.CheckControlTag(aTarget, IObdanixPlugin.MODULE_TYPE_CONCEPTION))
+         if (_WorkflowPage.CheckControlTag(aSource, MODULE_TYPE_PIPSYS) && _WorkflowPage.CheckControlTag(aTarget, MODULE_TYPE_CONCEPTION))
          {
             string filename = ((PipsysGraphNode)_WorkflowPage.GetControlParent(aSource).SpecialTag).GetFilename(false);
             ((ConceptionGraphNode)_WorkflowPage.GetControlParent(aTarget).SpecialTag).SetConceptionTitle("Composantes: "+Path.GetFileName(filename));
@@ -186,7 +190,7 @@ namespace Obdanix.MetaPiping.Pipsys
 
 		public void TargetDeconnected(object aSource, object aTarget)
 		{
-			if (_WorkflowPage.CheckControlTag(aSource, IObdanixPlugin.MODULE_TYPE_PIPSYS) && _WorkflowPage.CheckControlTag(aTarget, IObdanixPlugin.MODULE_TYPE_CONCEPTION))
+			if (_WorkflowPage.CheckControlTag(aSource, MODULE_TYPE_PIPSYS) && _WorkflowPage.CheckControlTag(aTarget, MODULE_TYPE_CONCEPTION))
 			{
 					((PipsysGraphNode)_WorkflowPage.GetControlParent(aSource).SpecialTag).Connected(false);
 					_WorkflowPage.UpdateconceptionGraphNode();
@@ -195,9 +199,9 @@ namespace Obdanix.MetaPiping.Pipsys
 
       public void OnRemoveConnection(object aSource, object aTarget)
       {
-			if (_WorkflowPage.CheckControlTag(aSource, IObdanixPlugin.MODULE_TYPE_PIPSYS))
+			if (_WorkflowPage.CheckControlTag(aSource, MODULE_TYPE_PIPSYS))
          {
-				if (_WorkflowPage.CheckControlTag(aTarget, IObdanixPlugin.MODULE_TYPE_CONCEPTION))
+				if (_WorkflowPage.CheckControlTag(aTarget, MODULE_TYPE_CONCEPTION))
             {
  					((PipsysGraphNode)_WorkflowPage.GetControlParent(aSource).SpecialTag).Connected(false);
 					_WorkflowPage.UpdateconceptionGraphNode();
