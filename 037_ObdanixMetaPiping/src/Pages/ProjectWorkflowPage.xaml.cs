@@ -849,7 +849,7 @@ namespace Obdanix.MetaPiping.Pages
             {
                 ((SolverGraphNode)(((GraphNode)solverNode).SpecialTag)).UpdateResults();
             }
-            if (aState != SolutionState.SUCCEEDED)
+            if (aState != SolutionState.Computed)
             {
                 return;
             }

@@ -16,6 +16,13 @@ namespace Obdanix.MetaPiping.Project
     /// </summary>
     public class ProjectViewModel
     {
+        /// <summary>A view model with no project open yet; the text editor setting is registered with the host.</summary>
+        public ProjectViewModel(IObdanixApplication aApplication)
+        {
+            m_Application = aApplication;
+            RegisterTextEditorSetting();
+        }
+
         #region Project.cs Requested Method
         /// <summary>
         /// A missing file gets a default project written to it. A cast failure rewrites the file
