@@ -89,7 +89,7 @@ namespace Obdanix.MetaPiping.Project
             m_rootItem.Tag = Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(1032);
             m_rootItem.Tag2 = m_projectFilePath;
             m_rootItem.Tag3 = NodeType.Folder;
-            m_rootItem.SetControlType(0, ControlType.TextBlock);
+            m_rootItem.SetControlType(0, ControlType.TEXTBLOCK);
             TreeView.Items.Add(m_rootItem);
 
             // If the start path is itself a project folder, only that project is listed. Otherwise
@@ -137,7 +137,7 @@ namespace Obdanix.MetaPiping.Project
             }
             else
             {
-                i.SetControlType(0, ControlType.TextBlock);
+                i.SetControlType(0, ControlType.TEXTBLOCK);
             }
 
             parent.Items.Add(i);
@@ -192,7 +192,7 @@ namespace Obdanix.MetaPiping.Project
                     item.Tag2 = d;
                     item.Tag3 = NodeType.Folder;
 
-                    item.SetControlType(0, ControlType.TextBlock);
+                    item.SetControlType(0, ControlType.TEXTBLOCK);
 
                     parent.Items.Add(item);
                     AddFolderItems(item);
