@@ -16,8 +16,7 @@ namespace Obdanix.MetaPiping.Pipsys
 {
 	public class Pipsys : IObdanixPlugin, IObdanixStartApplicationObserver, IObdanixProjectRibbonPlugable, IObdanixProjectModelObserver
 	{
-		/// <summary>Tags of the workflow connectors: a Pipsys brick and the design brick's model input
-		/// (an interface can't hold constants on .NET Framework).</summary>
+		// Connector tags the Pipsys brick is wired by: its own file frame and the design brick's model input.
 		private const string MODULE_TYPE_PIPSYS = "Pipsys";
 		private const string MODULE_TYPE_CONCEPTION = "input_meta_c";
 
