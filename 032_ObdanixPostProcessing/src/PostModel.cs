@@ -18,6 +18,10 @@ namespace Obdanix.PostProcessing
         public PostModel(Model aModel)
         {
             Model = aModel;
+            Name = "";
+            Title = "";
+            Memo = "";
+            FlangeCode = ' ';
             Materials = new List<Material>();
             RatingCurves = new List<RatingCurve>();
             Nodes = new List<PostNode>();

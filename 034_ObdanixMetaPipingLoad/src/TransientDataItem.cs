@@ -7,6 +7,14 @@ namespace Obdanix.MetaPiping.Load
     /// </summary>
     public class TransientDataItem
     {
+        /// <summary>
+        /// One time step of the transient grid: the six columns of a Transient.TR row, all zero.
+        /// </summary>
+        public TransientDataItem()
+        {
+            _values = new List<double>(new double[6]);
+        }
+
         private IList<double> _values;
         public IList<double> Values
         {

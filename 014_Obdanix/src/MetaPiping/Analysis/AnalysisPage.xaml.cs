@@ -1,3 +1,4 @@
+using Obdanix.MetaPiping.Core;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -9,6 +10,20 @@ namespace Obdanix.MetaPiping.Analysis
         {
             InitializeComponent();
             _viewModel = aViewModel;
+            DataContext = aViewModel;
+        }
+
+        /// <summary>
+        /// Each result-type button shows its own kind of result.
+        /// </summary>
+        private void ResultTypeButton_Checked(object sender, RoutedEventArgs e)
+        {
+            if (sender == displ) _viewModel.ResultType = ResultType.Displacement;
+            else if (sender == force) _viewModel.ResultType = ResultType.Force;
+            else if (sender == react) _viewModel.ResultType = ResultType.Reaction;
+            else if (sender == stress) _viewModel.ResultType = ResultType.Stress;
+            else if (sender == anchor) _viewModel.ResultType = ResultType.Anchor;
+            else if (sender == joint) _viewModel.ResultType = ResultType.Joint;
         }
 
         private AnalysisViewModel _viewModel;
