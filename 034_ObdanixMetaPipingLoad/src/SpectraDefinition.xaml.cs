@@ -149,7 +149,7 @@ namespace Obdanix.MetaPiping.Load
             // Values left at zero and the default unit system are what the dialog keeps if nothing
             // is picked; a null result means no spectrum was chosen and the current level stays as
             // it is.
-            SpectrumDamping spectrumDamping = specController.SelectDatabaseSpectrum(ref levelDX, ref levelDY, ref levelDZ, ref unitSystem);
+            SpectrumDamping spectrumDamping = specController.SelectDatabaseSpectrum(out levelDX, out levelDY, out levelDZ, out unitSystem);
             if (spectrumDamping == null)
             {
                 return;
