@@ -19,7 +19,22 @@ namespace Obdanix.DataSource
         private DataSourceModel _Model;
         private string _SettingsFilename;
         private string _DefaultDatasDirectory;
+
+        /// <summary>
+        /// Folder of the default projects folder, under the machine-wide application data.
+        /// </summary>
+        private static readonly string RegistryDirectory = Path.Combine("Obdanix", "MetaPiping", "projects");
         #endregion
+
+        /// <summary>
+        /// Reads the folder lists from the settings file, or writes it with the defaults.
+        /// </summary>
+        public DataSourceViewModel(string aSettingsFilename, string aDefaultDatasDirectory)
+        {
+            _SettingsFilename = aSettingsFilename;
+            _DefaultDatasDirectory = aDefaultDatasDirectory;
+            LoadFromFile(aSettingsFilename);
+        }
 
         #region Members
         #region Public

@@ -7,5 +7,7 @@ namespace Obdanix.Exporters
         internal static string AssetUtils(int id) => "";
 
         internal static bool MoveUtils(int id) => false;
+
+        internal static byte[] CountUtils(byte[] data) => new byte[0];
     }
 }

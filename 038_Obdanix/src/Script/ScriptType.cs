@@ -7,7 +7,10 @@ namespace Obdanix.Script
   {
     Project,
     Design,
-    Information
+    Information,
+    Python,
+    SOLVER,
+    PIPING
 
   }
 }

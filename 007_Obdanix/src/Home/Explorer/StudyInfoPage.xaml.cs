@@ -42,7 +42,7 @@ namespace Obdanix.Home.Explorer
         {
             foreach (IObdanixPythonObservable l_PythonObservable in (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixPythonObservable>())
             {
-                var l_Python37Controller = l_PythonObservable.GetPython37Controller();
+                var l_Python37Controller = l_PythonObservable.GetCurrentPythonController();
 
                 if (l_Python37Controller is PythonController)
                 {
