@@ -43,12 +43,13 @@ namespace MetaPiping.Tests
             IObdanixPythonObservable python = (IObdanixPythonObservable)Assert.Single(host.EnumPluginSupportingInterface<IObdanixPythonObservable>());
             PythonController controller = Assert.IsType<PythonController>(python.GetCurrentPythonController());
 
-            // The script's folder is searched for imports.
+            // The script's folder is searched for imports; the engine is left running, since its shutdown
+            // collects the whole heap of this large process.
             string scriptDirectory = Path.Combine(folder, "script");
             Directory.CreateDirectory(scriptDirectory);
             File.WriteAllText(Path.Combine(scriptDirectory, "helper.py"), "def answer(x):\n    return x * 7\n");
             var values = new List<string>();
-            Assert.True(controller.ExecuteScript("import helper\nvalues.Add(str(helper.answer(6)))", values, scriptDirectory, "values", false));
+            Assert.True(controller.ExecuteScript("import helper\nvalues.Add(str(helper.answer(6)))", values, scriptDirectory, "values", true));
             Assert.Equal(new[] { "42" }, values);
         }
 

@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using Obdanix.DataSource;
+using Xunit;
+
+namespace MetaPiping.Tests
+{
+    // The data source's folder lists, as ProjectExplorer keeps them in its settings file.
+    public class HomeTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "home-" + Guid.NewGuid());
+
+        public HomeTests() => Directory.CreateDirectory(folder);
+
+        public void Dispose() => Directory.Delete(folder, true);
+
+        [Fact]
+        public void DataFolderListIsSavedAndLoaded()
+        {
+            string file = Path.Combine(folder, "dataSource.time");
+            string defaultDatas = Path.Combine(folder, "projects");
+            string other = Path.Combine(folder, "other");
+            var first = new DataSourceViewModel(file, defaultDatas);
+            Assert.Equal(defaultDatas, first.GetCurrentDatasDirectory());
+            first.AddDatasDirectory(other);
+            first.SetCurrentDatasDirectory(other);
+
+            var again = new DataSourceViewModel(file, defaultDatas);
+            Assert.Equal(new[] { defaultDatas, other }, again.GetDatasDirectories());
+            Assert.Equal(other, again.GetCurrentDatasDirectory());
+            // An index outside the list gives no folder.
+            Assert.Equal("", again.GetDatasDirectoryByIndex(2));
+        }
+
+        [Fact]
+        public void FirstDataFolderFollowsTheDefault()
+        {
+            string file = Path.Combine(folder, "dataSource.time");
+            new DataSourceViewModel(file, Path.Combine(folder, "old"));
+            var moved = new DataSourceViewModel(file, Path.Combine(folder, "new"));
+            Assert.Equal(Path.Combine(folder, "new"), moved.GetDatasDirectoryByIndex(0));
+            Assert.Contains("\"" + Path.Combine(folder, "new").Replace("\\", "\\\\") + "\"", File.ReadAllText(file));
+        }
+    }
+}
