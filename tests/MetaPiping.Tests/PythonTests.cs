@@ -38,18 +38,17 @@ namespace MetaPiping.Tests
         [Fact]
         public void ControllerRunsCodeAndTheScriptWritesBack()
         {
-            string library = Directory.GetFiles("/usr/lib", "libpython3.11.so.1.0", SearchOption.AllDirectories).First();
+            string library = Directory.GetDirectories("/usr/lib", "*-linux-gnu").Select(d => Path.Combine(d, "libpython3.11.so.1.0")).First(File.Exists);
             Environment.SetEnvironmentVariable("PYTHONNET_PYDLL", library);
             IObdanixPythonObservable python = (IObdanixPythonObservable)Assert.Single(host.EnumPluginSupportingInterface<IObdanixPythonObservable>());
             PythonController controller = Assert.IsType<PythonController>(python.GetCurrentPythonController());
 
-            // The script's folder is searched for imports; the engine is left running, since its shutdown
-            // collects the whole heap of this large process.
+            // The script's folder is searched for imports.
             string scriptDirectory = Path.Combine(folder, "script");
             Directory.CreateDirectory(scriptDirectory);
             File.WriteAllText(Path.Combine(scriptDirectory, "helper.py"), "def answer(x):\n    return x * 7\n");
             var values = new List<string>();
-            Assert.True(controller.ExecuteScript("import helper\nvalues.Add(str(helper.answer(6)))", values, scriptDirectory, "values", true));
+            Assert.True(controller.ExecuteScript("import helper\nvalues.Add(str(helper.answer(6)))", values, scriptDirectory, "values", false));
             Assert.Equal(new[] { "42" }, values);
         }
 
