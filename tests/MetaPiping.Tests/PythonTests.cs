@@ -10,6 +10,10 @@ using Obdanix.SDK;
 using Obdanix.Translation;
 using Xunit;
 
+// The host's settings folder follows XDG_CONFIG_HOME, one value for the whole process: the test
+// classes that start a host run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace MetaPiping.Tests
 {
     // The Python plug-in as the host registry creates it, running code in-process through pythonnet
@@ -38,7 +42,7 @@ namespace MetaPiping.Tests
         [Fact]
         public void ControllerRunsCodeAndTheScriptWritesBack()
         {
-            string library = Directory.GetFiles("/usr/lib", "libpython3.11.so.1.0", SearchOption.AllDirectories).First();
+            string library = Directory.GetDirectories("/usr/lib", "*-linux-gnu").Select(d => Path.Combine(d, "libpython3.11.so.1.0")).First(File.Exists);
             Environment.SetEnvironmentVariable("PYTHONNET_PYDLL", library);
             IObdanixPythonObservable python = (IObdanixPythonObservable)Assert.Single(host.EnumPluginSupportingInterface<IObdanixPythonObservable>());
             PythonController controller = Assert.IsType<PythonController>(python.GetCurrentPythonController());
