@@ -10,9 +10,6 @@ using Obdanix.SDK;
 using Obdanix.Translation;
 using Xunit;
 
-// The host's settings folder follows XDG_CONFIG_HOME, one value for the whole process: the test
-// classes that start a host run one after another.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace MetaPiping.Tests
 {
