@@ -22,7 +22,6 @@ namespace Alternet.Syntax.CodeCompletion
     {
         /// <summary>What asked for completion: a typed character, a key or the mouse.</summary>
         public CodeCompletionType CompletionType { get; set; }
-        public char KeyChar { get; set; }
         public ICodeCompletionProvider Provider { get; set; }
         public bool NeedShow { get; set; }
         /// <summary>The answer is shown as a tool tip rather than a list.</summary>

@@ -151,14 +151,21 @@ namespace Alternet.Editor.Wpf
             view.InvalidateVisual();
         }
 
-        /// <summary>The text position (X column, Y line) under a point given in this control's coordinates.</summary>
+        /// <summary>The text position (X column, Y line) of the character under a point given in this
+        /// control's coordinates; past the end of a line it is the line's length.</summary>
         public DPoint ScreenToText(Point point)
+        {
+            return HitTest(point, false);
+        }
+
+        /// <summary>The character under the point, or with nearestGap the caret place nearest to it.</summary>
+        private DPoint HitTest(Point point, bool nearestGap)
         {
             Point p = TranslatePoint(point, view);
             EnsureMetrics();
             int line = firstLine + (int)Math.Floor(p.Y / lineHeight);
-            int column = (int)Math.Round((p.X - TextLeft + offsetX) / charWidth);
-            return Source.Clamp(new DPoint(column, line));
+            double column = (p.X - TextLeft + offsetX) / charWidth;
+            return Source.Clamp(new DPoint((int)(nearestGap ? Math.Round(column) : Math.Floor(column)), line));
         }
 
         private double TextLeft
@@ -425,7 +432,7 @@ namespace Alternet.Editor.Wpf
             base.OnMouseLeftButtonDown(e);
             Focus();
             listPopup.IsOpen = false;
-            DPoint p = ScreenToText(e.GetPosition(this));
+            DPoint p = HitTest(e.GetPosition(this), true);
             if (e.ClickCount == 2 && Lines.Count > 0)
             {
                 // A double click selects the word under the mouse.
@@ -450,13 +457,12 @@ namespace Alternet.Editor.Wpf
         protected override void OnMouseMove(MouseEventArgs e)
         {
             base.OnMouseMove(e);
-            DPoint p = ScreenToText(e.GetPosition(this));
             if (dragging)
             {
-                MoveTo(p, true);
+                MoveTo(HitTest(e.GetPosition(this), true), true);
                 return;
             }
-            Complete(CodeCompletionType.QuickInfo, p, true);
+            Complete(CodeCompletionType.QuickInfo, ScreenToText(e.GetPosition(this)), true);
         }
 
         protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)

@@ -52,9 +52,6 @@ namespace Alternet.Editor.Wpf
         public event EventHandler Changed;
         public event EventHandler PositionChanged;
 
-        public bool CanUndo => undo.Count > 0;
-        public bool CanRedo => redo.Count > 0;
-
         public Point Clamp(Point p)
         {
             if (Lines.Items.Count == 0)
