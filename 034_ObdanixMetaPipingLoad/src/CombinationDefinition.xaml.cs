@@ -47,8 +47,5 @@ namespace Obdanix.MetaPiping.Load
 
             _Parameter.AddNewItem(e);
         }
-
-
-        }
     }
 }
