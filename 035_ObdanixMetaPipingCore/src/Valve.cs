@@ -61,6 +61,13 @@ namespace Obdanix.MetaPiping.Core {
 			Resolver.SingletonInterpreter.Initialize();
 		}
 
+		public Valve(int line, Node node1, Node node2, ValveType type, Vector3D dl, Material material, Vector3D x, PipeSection section, double mass, double thicknessFactor)
+			: base(line, node1, node2, dl, material, x, section) {
+			Type = type;
+			this.mass = mass;
+			ThicknessFactor = thicknessFactor;
+		}
+
 		public object ShallowClone() {	
 			return MemberwiseClone();
 		}

@@ -21,6 +21,16 @@ namespace Obdanix.PipeStress.Core
 
         private TextBlock[] _stageLabels;
 
+        /// <summary>Follows the run of the process whose outputs are named after baseName.</summary>
+        public ExecutionMonitor(Process process, string baseName)
+        {
+            InitializeComponent();
+            _process = process;
+            _baseName = baseName;
+            _process.OutputDataReceived += OnOutputDataReceived;
+            _process.BeginOutputReadLine();
+        }
+
         void OnOutputDataReceived(object sender, DataReceivedEventArgs e)
         {
             // Output events arrive on a worker thread; the control can only be touched on the UI

@@ -13,6 +13,18 @@ namespace Obdanix.PipeStress.Core
 {
     public class PipeStressSolver : IMechanicalSolution, IDisposable
     {
+        /// <summary>
+        /// A solver for the input file; its outputs are written in the input file's folder.
+        /// </summary>
+        public PipeStressSolver(string command, Model model, string inputFile, string thfFile)
+        {
+            m_Command = command;
+            m_Model = model;
+            m_InputFile = inputFile;
+            m_ThfFile = thfFile;
+            m_OutputDirectory = Path.GetDirectoryName(Path.GetFullPath(inputFile)) + Path.DirectorySeparatorChar;
+        }
+
         public int Run()
         {
             StreamWriter writer;

@@ -107,6 +107,24 @@ namespace Obdanix.PipeStress.Core
 
         #endregion // properties
 
+        /// <summary>
+        /// Reads the restart file of the model; results come in the model's output units and are
+        /// converted into its own units.
+        /// </summary>
+        public RestartReader(Model aModel, string aFileName)
+        {
+            Model = aModel;
+            lengthFactor = aModel.Units.GetConversionFactorFrom(aModel.OutUnits, UNIT.Length);
+            displacementFactor = aModel.Units.GetConversionFactorFrom(aModel.OutUnits, UNIT.Displacement);
+            forceFactor = aModel.Units.GetConversionFactorFrom(aModel.OutUnits, UNIT.Force);
+            momentFactor = aModel.Units.GetConversionFactorFrom(aModel.OutUnits, UNIT.Moment);
+            accelerationFactor = aModel.Units.GetConversionFactorFrom(aModel.OutUnits, UNIT.Acceleration);
+            // One millimetre in the model's length unit.
+            lengthTolerance = 0.001 / aModel.Units.GetUnitMultiplier(UNIT.Length);
+            reader = new SequentialBinaryReader(File.OpenRead(aFileName));
+            ReadFile();
+        }
+
         #region reading
 
         /// <summary>

@@ -54,6 +54,19 @@ namespace Obdanix.PipeStress.Core
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
+        /// <summary>
+        /// Reads the stress file of the analysis model; stresses come in its output units.
+        /// </summary>
+        public SPPReader(Obdanix.MetaPiping.Core.Model aModel, string aFileName)
+        {
+            AModel = aModel;
+            m_FileName = aFileName;
+            LoadCases = new List<LoadCase>();
+            m_PipingCode = aModel.CalculationCode as PipingCode;
+            m_ScaleFactor2 = aModel.Units.GetConversionFactorFrom(aModel.OutUnits, UNIT.Stress);
+            ParseSPP();
+        }
+
         public void ParseSPP()
         {
             m_Reader = new DirectBinaryReader(File.Open(m_FileName, FileMode.Open), 1200);
