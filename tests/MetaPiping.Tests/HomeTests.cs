@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using Obdanix.DataSource;
+using Obdanix.Script;
+using Obdanix.SDK;
 using Xunit;
 
 namespace MetaPiping.Tests
@@ -40,6 +42,28 @@ namespace MetaPiping.Tests
             var moved = new DataSourceViewModel(file, Path.Combine(folder, "new"));
             Assert.Equal(Path.Combine(folder, "new"), moved.GetDatasDirectoryByIndex(0));
             Assert.Contains("\"" + Path.Combine(folder, "new").Replace("\\", "\\\\") + "\"", File.ReadAllText(file));
+        }
+    
+        // A script's settings file, as the script page keeps it beside the script.
+        [Fact]
+        public void ScriptSettingsAreCreatedSavedAndLoaded()
+        {
+            string file = Path.Combine(folder, "script.json");
+            var script = new ScriptModel(ScriptType.Design, ObdanixModule.MetaPiping);
+            // A missing file is written from the current values and reported as not read.
+            Assert.False(script.LoadFromFile(file));
+            Assert.True(File.Exists(file));
+
+            script.Inputs.Add("model");
+            script.ButtonName = "Check";
+            script.SaveToFile(file);
+
+            var again = new ScriptModel(ScriptType.Project, ObdanixModule.Application);
+            Assert.True(again.LoadFromFile(file));
+            Assert.Equal(ScriptType.Design, again.Type);
+            Assert.Equal(new[] { "model" }, again.Inputs);
+            Assert.Equal("Check", again.ButtonName);
+            Assert.Equal(folder, again.getScriptDirectory());
         }
     }
 }

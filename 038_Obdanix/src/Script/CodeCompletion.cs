@@ -11,6 +11,15 @@ namespace Obdanix.Script
     {
         private RadSyntaxEditor m_ExpressionItem;
         private CodeDictionary proxyItem;
+
+        /// <summary>Offers the members of the dictionary's words after a period typed in the editor.</summary>
+        public CodeCompletion(RadSyntaxEditor anEditor, CodeDictionary aDictionary)
+        {
+            m_ExpressionItem = anEditor;
+            proxyItem = aDictionary;
+            m_ExpressionItem.PreviewSyntaxEditorKeyDown += QueryUtils;
+            m_ExpressionItem.IntelliPrompts.CompletionListWindow.CompletionListTextInserting += IncludeUtils;
+        }
         private void QueryUtils(object s, PreviewSyntaxEditorKeyEventArgs e)
         {
             CaretPosition FromPosition = default;

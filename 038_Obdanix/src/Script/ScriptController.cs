@@ -31,8 +31,7 @@ namespace Obdanix.Script
 		public void SetApplication(IObdanixApplication application)
 		{
 			this.application = application;
-			// mainPage is used here without being assigned in this class, so it must exist before
-			// the host calls SetApplication.
+			mainPage = new ScriptPage();
 			mainPage.SetApplication(this.application);
 			// Runs the directory setup immediately so path is set before ApplicationStarted reads
 			// it.

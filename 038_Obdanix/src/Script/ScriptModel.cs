@@ -42,6 +42,19 @@ namespace Obdanix.Script
             }
         }
 
+        public ScriptModel(ScriptType aType, ObdanixModule aModule)
+        {
+            Type = aType;
+            Module = aModule;
+            Inputs = new List<string>();
+            Outputs = new List<string>();
+            ButtonImage = "";
+            ButtonName = "";
+            ButtonDescription = "";
+            pythonVersion = "";
+            informations = new List<KeyValuePair<string, string>>();
+        }
+
         private IObdanixApplication application;
         private CommandController commandController;
         private string pythonVersion;

@@ -16,6 +16,12 @@ namespace Obdanix.Script
         public string scriptsDirectory;
         private IObdanixApplication _CodeItem;
 
+        public ScriptViewModel(IObdanixApplication anApplication, string aScriptsDirectory)
+        {
+            _CodeItem = anApplication;
+            scriptsDirectory = aScriptsDirectory;
+        }
+
         /// <summary>
         /// Writes the package file into the script folder; File.WriteAllText overwrites any file
         /// already there.

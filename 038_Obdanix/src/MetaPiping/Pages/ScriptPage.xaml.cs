@@ -35,6 +35,16 @@ namespace Obdanix.MetaPiping.Pages
         private Button _CreateButton;
         private Button _EditButton;
 
+        public ScriptPage()
+        {
+            InitializeComponent();
+            _CurrentScript = "";
+            _HierarchyPage = new FileHierarchyPage();
+            _CreateButton = new Button();
+            _EditButton = new Button();
+            InitializeCodeCompletion();
+        }
+
         public void SetApplication(IObdanixApplication application)
         {
             _Application = application;
@@ -1499,7 +1509,7 @@ namespace Obdanix.MetaPiping.Pages
                     }
                     break;
 
-                case HierarchyEventType.Selected:
+                case HierarchyEventType.isFile:
                     {
                         // Only folders that contain requirements.txt can be selected, so plain
                         // folders in the hierarchy cannot become the current script.
