@@ -11,6 +11,31 @@ namespace Obdanix.MetaPiping.Core
     {
         #region member variables
         #endregion
+
+        #region constructors
+        // The defaults that SetProperties restores for absent keys: no name, no forces, factors 1.
+        public Clamp()
+        {
+            Name = "";
+            LevelBFactor = 1;
+            LevelCFactor = 1;
+            LevelDFactor = 1;
+            LevelTFactor = 1;
+        }
+
+        public Clamp(Clamp aOther)
+        {
+            Name = aOther.Name;
+            Fa = aOther.Fa;
+            Fam = aOther.Fam;
+            Fbm = aOther.Fbm;
+            Fb = aOther.Fb;
+            LevelBFactor = aOther.LevelBFactor;
+            LevelCFactor = aOther.LevelCFactor;
+            LevelDFactor = aOther.LevelDFactor;
+            LevelTFactor = aOther.LevelTFactor;
+        }
+        #endregion
         #region properties
         public string Name { get; set; }
         public double Fa { get; set; }

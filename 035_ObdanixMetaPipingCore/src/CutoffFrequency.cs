@@ -19,6 +19,21 @@ namespace Obdanix.MetaPiping.Core
         public double[] Correls;
         public double[] NormAreas;
 
+        // The 200 frequencies the criteria are computed at, log-spaced from 0.1 Hz to 100 Hz (the
+        // chart's axis is logarithmic); the event's time histories hold time in column 0.
+        public CutoffFrequency(THFEvent aEvent)
+        {
+            proccesorInfo = aEvent.TimeHistories;
+            m_TaskInfo = aEvent.NbFunctions;
+            m_CollectionInfo = aEvent.NbTimeSteps;
+            Freqs = new double[200];
+            DynAmpls = new double[200];
+            Correls = new double[200];
+            NormAreas = new double[200];
+            for (int i = 0; i < 200; i++)
+                Freqs[i] = 0.1 * Math.Pow(1000.0, i / 199.0);
+        }
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void CalculateCutoff(double precision, out double dynAmplFreq, out double correlFreq, out double areaFreq)
         {

@@ -8,6 +8,20 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class CombiCase : LoadCase, IDuplicatable
     {
+        // SetProperties clears and refills Cases and Multipliers, so both start empty, not null.
+        public CombiCase()
+        {
+            Cases = new List<LoadCase>();
+            Multipliers = new List<double>();
+        }
+
+        public CombiCase(int aLineNumber, int aCaseNumber, string aTitle, char aEquation)
+            : base(aLineNumber, aCaseNumber, aTitle, aEquation)
+        {
+            Cases = new List<LoadCase>();
+            Multipliers = new List<double>();
+        }
+
         /// <summary>
         /// 하중 케이스 리스트를 가져오거나 설정합니다.
         /// </summary>
@@ -250,6 +264,20 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class StressCase : LoadCase, IDuplicatable
     {
+        // Three slots (A, B, C) that GetProperties and SetProperties address by index.
+        public StressCase()
+        {
+            Cases = new List<LoadCase> { null, null, null };
+            Multipliers = new List<double> { 0, 0, 0 };
+        }
+
+        public StressCase(int aLineNumber, int aCaseNumber, string aTitle, char aEquation)
+            : base(aLineNumber, aCaseNumber, aTitle, aEquation)
+        {
+            Cases = new List<LoadCase> { null, null, null };
+            Multipliers = new List<double> { 0, 0, 0 };
+        }
+
         /// <summary>
         /// 하중 케이스 리스트를 가져오거나 설정합니다.
         /// </summary>

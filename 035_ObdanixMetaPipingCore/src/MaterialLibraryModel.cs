@@ -17,6 +17,34 @@ namespace Obdanix.MetaPiping.Core
             Materials = new List<MaterialModel>();
         }
 
+        /// <summary>
+        /// A library holding one material, shown in the given units.
+        /// </summary>
+        public MaterialLibraryModel(MaterialModel aMaterial, UNITSYSTEM aUserUnits) : this(string.Empty)
+        {
+            Units = aUserUnits;
+            RefTemperature = aMaterial.RefTemp;
+            ThermalExpansionOption = aMaterial.ThermalExpansionOption;
+            MaterialModel newModel = new MaterialModel("");
+            newModel.Clone(aMaterial);
+            Materials.Add(newModel);
+        }
+
+        /// <summary>
+        /// A library holding one model material (stored in MKS), converted to the given units.
+        /// </summary>
+        public MaterialLibraryModel(Material aMaterial, UNITSYSTEM aUserUnits) : this(string.Empty)
+        {
+            Units = aUserUnits;
+            Model unitModel = new Model();
+            unitModel.Units = new Units(aUserUnits);
+            MaterialModel newModel = new MaterialModel("");
+            newModel.Clone(unitModel, aMaterial);
+            RefTemperature = newModel.RefTemp;
+            ThermalExpansionOption = newModel.ThermalExpansionOption;
+            Materials.Add(newModel);
+        }
+
         private string _FileName;
 
         /// <summary>

@@ -9,6 +9,17 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class SpectrumDamping
     {
+        // Kept for the JSON library reader, which fills Curves itself.
+        public SpectrumDamping()
+        {
+        }
+
+        public SpectrumDamping(SpectrumType aType)
+        {
+            m_Curves = new List<SpectrumCurve>();
+            SetSpectrumType(aType);
+        }
+
         /// <summary>
         ///     Damping Value
         /// </summary>

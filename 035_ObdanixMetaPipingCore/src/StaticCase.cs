@@ -4,6 +4,16 @@ namespace Obdanix.MetaPiping.Core
 {
     public class StaticCase : LoadCase, IDuplicatable
     {
+        // The per-element and per-node collections start null: the getters then use the defaults.
+        public StaticCase()
+        {
+        }
+
+        public StaticCase(int aLineNumber, int aCaseNumber, string aTitle, char aEquation)
+            : base(aLineNumber, aCaseNumber, aTitle, aEquation)
+        {
+        }
+
         #region general
 
         public LoadCategory Category { get; set; }
