@@ -274,7 +274,7 @@ namespace Obdanix.MetaPiping.Draw
 
                 switch (valve.Type)
                 {
-                    case ValveType.Pipe:
+                    case ValveType.Valve:
                         switch (drawStyle)
                         {
                             case DrawStyle.ColoredMesh:
@@ -336,7 +336,7 @@ namespace Obdanix.MetaPiping.Draw
                         }
                         break;
 
-                    case ValveType.Manual:
+                    case ValveType.ToCenter:
                         switch (drawStyle)
                         {
                             case DrawStyle.ColoredMesh:
@@ -389,7 +389,7 @@ namespace Obdanix.MetaPiping.Draw
                         }
                         break;
 
-                    case ValveType.CheckValve:
+                    case ValveType.FromCenter:
                         switch (drawStyle)
                         {
                             case DrawStyle.ColoredMesh:
@@ -441,7 +441,7 @@ namespace Obdanix.MetaPiping.Draw
                         }
                         break;
 
-                    case ValveType.Rounded:
+                    case ValveType.Stem:
                         switch (drawStyle)
                         {
                             case DrawStyle.ColoredMesh:
@@ -610,10 +610,10 @@ namespace Obdanix.MetaPiping.Draw
 
                                 Line l1, l2, l3, l4;
                                 // In line mode the mass model picks which end gets the wide tick.
-                                // RelatedToSurfaceArea puts the full-width tick at node2, with
+                                // AtEnd puts the full-width tick at node2, with
                                 // narrow sides of radius / 3 from node1. The other model reverses
                                 // this.
-                                if (flange.MassModel == MassModel.RelatedToSurfaceArea)
+                                if (flange.MassModel == MassModel.AtEnd)
                                 {
                                     l1 = new Line(0, 0, 0, x + radius * vPerpendic.X / 3, y + radius * vPerpendic.Y / 3, z + radius * vPerpendic.Z / 3);
                                     l2 = new Line(0, 0, 0, x - radius * vPerpendic.X / 3, y - radius * vPerpendic.Y / 3, z - radius * vPerpendic.Z / 3);
@@ -679,7 +679,7 @@ namespace Obdanix.MetaPiping.Draw
                                 double z = coor2.Z - coor1.Z;
 
                                 Line l1, l2, l3, l4;
-                                if (flange.MassModel == MassModel.RelatedToSurfaceArea)
+                                if (flange.MassModel == MassModel.AtEnd)
                                 {
                                     l1 = new Line(0, 0, 0, x + radius * vPerpendic.X / 3, y + radius * vPerpendic.Y / 3, z + radius * vPerpendic.Z / 3);
                                     l2 = new Line(0, 0, 0, x - radius * vPerpendic.X / 3, y - radius * vPerpendic.Y / 3, z - radius * vPerpendic.Z / 3);
@@ -729,10 +729,10 @@ namespace Obdanix.MetaPiping.Draw
                 // radius and a typical face radius.
                 double hubRadius = (flange.Diameter + 0.5 * ratio * elemDL.Length) / 2;
 
-                // The mass model decides which end carries the face. RelatedToSurfaceArea builds
+                // The mass model decides which end carries the face. AtEnd builds
                 // neck, hub and face from node1 to node2. The other model builds face, hub and
                 // neck from node1, so the face sits at node1.
-                if (flange.MassModel == MassModel.RelatedToSurfaceArea)
+                if (flange.MassModel == MassModel.AtEnd)
                 {
                     switch (drawStyle)
                     {
@@ -1307,7 +1307,7 @@ namespace Obdanix.MetaPiping.Draw
                                 }
 
                                 // Plates on angle sections are turned 45° about the local Z axis.
-                                if (beam.Section.Type == BeamSectionType.Angle || beam.Section.Type == BeamSectionType.UnequalAngle)
+                                if (beam.Section.Type == BeamSectionType.EqualAngle || beam.Section.Type == BeamSectionType.UnequalAngle)
                                     plate1.Rotate(-Math.PI / 4, Vector3D.AxisZ);
                             }
                             else
@@ -1332,7 +1332,7 @@ namespace Obdanix.MetaPiping.Draw
                                     plate2.MergeWith(bolt, true, true);
                                 }
 
-                                if (beam.Section.Type == BeamSectionType.Angle || beam.Section.Type == BeamSectionType.UnequalAngle)
+                                if (beam.Section.Type == BeamSectionType.EqualAngle || beam.Section.Type == BeamSectionType.UnequalAngle)
                                     plate2.Rotate(-Math.PI / 4, Vector3D.AxisZ);
                             }
                             else
@@ -1363,7 +1363,7 @@ namespace Obdanix.MetaPiping.Draw
                                     weld.Rotate(Math.PI / 2, Vector3D.AxisZ);
                                     if (beam.Section.Type == BeamSectionType.Channel)
                                         weld.Rotate(Math.PI, Vector3D.AxisZ);
-                                    if (beam.Section.Type == BeamSectionType.Angle || beam.Section.Type == BeamSectionType.UnequalAngle)
+                                    if (beam.Section.Type == BeamSectionType.EqualAngle || beam.Section.Type == BeamSectionType.UnequalAngle)
                                         weld.Rotate(-Math.PI / 2, Vector3D.AxisZ);
 
                                     if (welds1 == null)
@@ -1380,7 +1380,7 @@ namespace Obdanix.MetaPiping.Draw
                                     weld.Rotate(Math.PI / 2, Vector3D.AxisZ);
                                     if (beam.Section.Type == BeamSectionType.Channel)
                                         weld.Rotate(Math.PI, Vector3D.AxisZ);
-                                    if (beam.Section.Type == BeamSectionType.Angle || beam.Section.Type == BeamSectionType.UnequalAngle)
+                                    if (beam.Section.Type == BeamSectionType.EqualAngle || beam.Section.Type == BeamSectionType.UnequalAngle)
                                         weld.Rotate(-Math.PI / 2, Vector3D.AxisZ);
 
                                     if (welds1 == null)
@@ -1398,7 +1398,7 @@ namespace Obdanix.MetaPiping.Draw
                                     Mesh weld = MeshGenerator.CreateLocalWeld(weldPosition, welded2.aw);
                                     weld.Translate(0, 0, -offset2 - beam.Offset2);
                                     weld.Rotate(Math.PI / 2, Vector3D.AxisZ);
-                                    if (beam.Section.Type == BeamSectionType.Angle || beam.Section.Type == BeamSectionType.UnequalAngle)
+                                    if (beam.Section.Type == BeamSectionType.EqualAngle || beam.Section.Type == BeamSectionType.UnequalAngle)
                                     {
                                         // At end 2 the welds on angle sections are mirrored in X
                                         // as well as turned. The flip about X used at end 1 is not
@@ -1418,7 +1418,7 @@ namespace Obdanix.MetaPiping.Draw
                                     Mesh weld = MeshGenerator.CreateLocalWeld(weldPosition, welded2.af);
                                     weld.Translate(0, 0, -offset2 - beam.Offset2);
                                     weld.Rotate(Math.PI / 2, Vector3D.AxisZ);
-                                    if (beam.Section.Type == BeamSectionType.Angle || beam.Section.Type == BeamSectionType.UnequalAngle)
+                                    if (beam.Section.Type == BeamSectionType.EqualAngle || beam.Section.Type == BeamSectionType.UnequalAngle)
                                     {
                                         weld.Scale(-1, 1, 1);
                                         weld.Rotate(-Math.PI / 2, Vector3D.AxisZ);
@@ -1443,7 +1443,7 @@ namespace Obdanix.MetaPiping.Draw
 
                             switch (beam.Extremity1)
                             {
-                                case BeamExtremity.Trimmed:
+                                case BeamExtremity.Back:
                                     {
                                         Beam other = beam.Extremity1Beam;
                                         if (other != null)
@@ -1475,7 +1475,7 @@ namespace Obdanix.MetaPiping.Draw
                                     }
                                     break;
 
-                                case BeamExtremity.Extended:
+                                case BeamExtremity.Front:
                                     {
                                         Beam other = beam.Extremity1Beam;
                                         if (other != null)
@@ -1499,7 +1499,7 @@ namespace Obdanix.MetaPiping.Draw
                                     }
                                     break;
 
-                                case BeamExtremity.Mitered:
+                                case BeamExtremity.Miter:
                                     {
                                         Beam other = beam.Extremity1Beam;
                                         if (other != null)
@@ -1523,7 +1523,7 @@ namespace Obdanix.MetaPiping.Draw
                                     }
                                     break;
 
-                                case BeamExtremity.AnchorPlate:
+                                case BeamExtremity.Plate:
                                     {
                                         // The cut lies on the first anchor plate found within
                                         // 0.001 of the node, and its normal is the restraint's
@@ -1545,7 +1545,7 @@ namespace Obdanix.MetaPiping.Draw
 
                             switch (beam.Extremity2)
                             {
-                                case BeamExtremity.Trimmed:
+                                case BeamExtremity.Back:
                                     {
                                         Beam other = beam.Extremity2Beam;
                                         if (other != null)
@@ -1567,7 +1567,7 @@ namespace Obdanix.MetaPiping.Draw
                                     }
                                     break;
 
-                                case BeamExtremity.Extended:
+                                case BeamExtremity.Front:
                                     {
                                         Beam other = beam.Extremity2Beam;
                                         if (other != null)
@@ -1589,7 +1589,7 @@ namespace Obdanix.MetaPiping.Draw
                                     }
                                     break;
 
-                                case BeamExtremity.Mitered:
+                                case BeamExtremity.Miter:
                                     {
                                         Beam other = beam.Extremity2Beam;
                                         if (other != null)
@@ -1607,7 +1607,7 @@ namespace Obdanix.MetaPiping.Draw
                                     }
                                     break;
 
-                                case BeamExtremity.AnchorPlate:
+                                case BeamExtremity.Plate:
                                     {
                                         AnchorPlate anchor = ModelHelper.FindFirstAnchorPlateOnNode(refModel, elem.Node2, 0.001);
                                         if (anchor != null)

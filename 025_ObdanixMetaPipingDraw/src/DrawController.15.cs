@@ -155,7 +155,7 @@ namespace Obdanix.MetaPiping.Draw
                 {
                     switch (linearRestraint.Type)
                     {
-                        case MetaPipingEntities.LinearRestraintType.Translation:
+                        case MetaPipingEntities.LinearRestraintType.Translational:
                             {
                                 restraint.DefaultColor = System.Drawing.Color.Aquamarine;
                                 if (layerName != "")
@@ -173,7 +173,7 @@ namespace Obdanix.MetaPiping.Draw
                                 }
                                 return;
                             }
-                        case MetaPipingEntities.LinearRestraintType.Rotation:
+                        case MetaPipingEntities.LinearRestraintType.Rotational:
                             {
                                 restraint.DefaultColor = System.Drawing.Color.Red;
                                 if (layerName != "")

@@ -36,8 +36,8 @@ namespace Obdanix.MetaPiping.Draw
             axesIndex = (aExtremity == 1) ? 0 : 1;
             switch (kind)
             {
-                case BeamExtremity.Intermediary:
-                case BeamExtremity.Free:
+                case BeamExtremity.Front:
+                case BeamExtremity.Back:
                     neighborBeam = (aExtremity == 1) ? aBeam.Extremity1Beam : aBeam.Extremity2Beam;
                     if (neighborBeam == null)
                     {
@@ -48,9 +48,9 @@ namespace Obdanix.MetaPiping.Draw
                     aBeam.GetLocalAxes(axesIndex, out vbx, out vby, out vbz);
                     neighborBeam.GetLocalAxes(axesIndex, out vx, out vy, out vz);
 
-                    if (aBeam.Section.Type == BeamSectionType.Rectangle || aBeam.Section.Type == BeamSectionType.Pipe)
+                    if (aBeam.Section.Type == BeamSectionType.Plate || aBeam.Section.Type == BeamSectionType.Round)
                     {
-                        // Rectangle and Pipe sections have their local X and Y turned 45° about
+                        // Plate and Round sections have their local X and Y turned 45° about
                         // the beam axis before they are compared with the neighbour's axes.
                         vbx = Geometry.RotateAroundAxis(vbx, vbz, 45.0);
                         vby = Geometry.RotateAroundAxis(vby, vbz, 45.0);
@@ -86,7 +86,7 @@ namespace Obdanix.MetaPiping.Draw
                     }
                     break;
 
-                case BeamExtremity.EndConnection:
+                case BeamExtremity.Miter:
                     neighborBeam = (aExtremity == 1) ? aBeam.Extremity1Beam : aBeam.Extremity2Beam;
                     if (neighborBeam == null)
                     {

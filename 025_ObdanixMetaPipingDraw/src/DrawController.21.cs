@@ -27,13 +27,13 @@ namespace Obdanix.MetaPiping.Draw {
             string CoordinateLabel ( double x, double y, bool round ) {
                 // Coordinates are held in MKS and converted to the model's coordinate unit only
                 // for display.
-                double cx = aModel.Units.ConvertFromMKS ( UNIT.COORDINATE, x );
-                double cy = aModel.Units.ConvertFromMKS ( UNIT.COORDINATE, y );
+                double cx = aModel.Units.ConvertFromMKS ( UNIT.Length, x );
+                double cy = aModel.Units.ConvertFromMKS ( UNIT.Length, y );
                 if ( round ) {
                     cx = Math.Round ( cx, 4 );
                     cy = Math.Round ( cy, 4 );
                 }
-                return String.Format ( "X: {0}, Y: {1} ({2})", cx, cy, aModel.Units.GetUnitLabel ( UNIT.COORDINATE ) );
+                return String.Format ( "X: {0}, Y: {1} ({2})", cx, cy, aModel.Units.GetUnitLabel ( UNIT.Length ) );
             }
 
             devDept.Geometry.Vector3D up = aModel.ZVertical ? devDept.Geometry.Vector3D.AxisZ : devDept.Geometry.Vector3D.AxisY;

@@ -24,7 +24,7 @@ namespace Obdanix.MetaPiping.Draw
             double halfWidth = aSection.B * aWidthFactor / 2d;
             double flange = aSection.Tf * aHeightFactor;
             double web = aSection.Tw * aWidthFactor;
-            if (aSection.Type == BeamSectionType.Angle || aSection.Type == BeamSectionType.LBeam)
+            if (aSection.Type == BeamSectionType.EqualAngle || aSection.Type == BeamSectionType.UnequalAngle)
             {
                 // For angle sections the vertical leg's drawn thickness comes from Tf, not Tw. The
                 // same flange thickness is used for both legs, scaled by the width factor on this
@@ -57,7 +57,7 @@ namespace Obdanix.MetaPiping.Draw
                     DrawLine(-web / 2d, -halfHeight + flange, -halfWidth, -halfHeight + flange);
                     DrawLine(-halfWidth, -halfHeight + flange, -halfWidth, -halfHeight);
                     break;
-                case BeamSectionType.UBeam:
+                case BeamSectionType.Channel:
                     DrawLine(-halfWidth, -halfHeight, halfWidth, -halfHeight);
                     DrawLine(halfWidth, -halfHeight, halfWidth, -halfHeight + flange);
                     DrawLine(halfWidth, -halfHeight + flange, -halfWidth + web, -halfHeight + flange);
@@ -67,7 +67,7 @@ namespace Obdanix.MetaPiping.Draw
                     DrawLine(halfWidth, halfHeight, -halfWidth, halfHeight);
                     DrawLine(-halfWidth, halfHeight, -halfWidth, -halfHeight);
                     break;
-                case BeamSectionType.Box:
+                case BeamSectionType.Rect:
                     DrawLine(-halfWidth, -halfHeight, halfWidth, -halfHeight);
                     DrawLine(halfWidth, -halfHeight, halfWidth, halfHeight);
                     DrawLine(halfWidth, halfHeight, -halfWidth, halfHeight);
@@ -79,7 +79,7 @@ namespace Obdanix.MetaPiping.Draw
                     DrawLine(halfWidth - flange, halfHeight - flange, -halfWidth + flange, halfHeight - flange);
                     DrawLine(-halfWidth + flange, halfHeight - flange, -halfWidth + flange, -halfHeight + flange);
                     break;
-                case BeamSectionType.TBeam:
+                case BeamSectionType.Tee:
                     DrawLine(-web / 2d, -halfHeight, web / 2d, -halfHeight);
                     DrawLine(web / 2d, -halfHeight, web / 2d, halfHeight - flange);
                     DrawLine(web / 2d, halfHeight - flange, halfWidth, halfHeight - flange);
@@ -89,8 +89,8 @@ namespace Obdanix.MetaPiping.Draw
                     DrawLine(-halfWidth, halfHeight - flange, -web / 2d, halfHeight - flange);
                     DrawLine(-web / 2d, halfHeight - flange, -web / 2d, -halfHeight);
                     break;
-                case BeamSectionType.Angle:
-                case BeamSectionType.LBeam:
+                case BeamSectionType.EqualAngle:
+                case BeamSectionType.UnequalAngle:
                     DrawLine(-halfWidth, -halfHeight, halfWidth, -halfHeight);
                     DrawLine(halfWidth, -halfHeight, halfWidth, -halfHeight + flange);
                     DrawLine(halfWidth, -halfHeight + flange, -halfWidth + web, -halfHeight + flange);
@@ -98,14 +98,14 @@ namespace Obdanix.MetaPiping.Draw
                     DrawLine(-halfWidth + web, halfHeight, -halfWidth, halfHeight);
                     DrawLine(-halfWidth, halfHeight, -halfWidth, -halfHeight);
                     break;
-                case BeamSectionType.Pipe:
+                case BeamSectionType.Round:
                     // Pipe is drawn as two concentric circles, outer radius H/2 and inner radius
                     // H/2 - Tf. They are not rotated and the width factor has no effect, so only
                     // the height factor sizes a tube.
                     SearchDecorator(aCanvas, aScale, aOffsetX, aOffsetY, aOriginX, aOriginY, aCenterX, aCenterY, halfHeight, aColor, aLineThickness, aDash);
                     SearchDecorator(aCanvas, aScale, aOffsetX, aOffsetY, aOriginX, aOriginY, aCenterX, aCenterY, halfHeight - flange, aColor, aLineThickness, aDash);
                     break;
-                case BeamSectionType.Rectangular:
+                case BeamSectionType.Plate:
                     DrawLine(-halfWidth, -halfHeight, halfWidth, -halfHeight);
                     DrawLine(halfWidth, -halfHeight, halfWidth, halfHeight);
                     DrawLine(halfWidth, halfHeight, -halfWidth, halfHeight);

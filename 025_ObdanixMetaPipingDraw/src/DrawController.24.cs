@@ -36,7 +36,7 @@ namespace Obdanix.MetaPiping.Draw
       List<ICurve> linesList = new List<ICurve>();
       switch (aSection.Type)
       {
-        case BeamSectionType.W:
+        case BeamSectionType.I:
 
           // Each flange is drawn as two half lines that meet at y = 0, where the web line also
           // ends, so all segments share a common point at the web.
@@ -131,7 +131,7 @@ namespace Obdanix.MetaPiping.Draw
 
           break;
 
-        case BeamSectionType.Tr:
+        case BeamSectionType.Tee:
           // This draws a closed rectangle on the wall centerlines. The corners are shared, so each
           // segment starts where the previous one ends.
           var trLine = new Line(-H + tf, -B + tw, 0, H - tf, -B + tw, 0);
@@ -172,7 +172,7 @@ namespace Obdanix.MetaPiping.Draw
 
           break;
 
-        case BeamSectionType.HSS_RC:
+        case BeamSectionType.Rect:
           // Only one flange line and a web line reaching the outer face at -H are drawn, so the
           // profile is open on the -H side.
           var rhssLine = new Line(H - tf, -B, 0, H - tf, 0, 0);
@@ -204,7 +204,7 @@ namespace Obdanix.MetaPiping.Draw
 
           break;
 
-        case BeamSectionType.HSS_RF:
+        case BeamSectionType.Plate:
           // This section is reduced to a single line along X through the origin, spanning the full
           // height.
           var hssrfLine = new Line(-H, 0, 0, H, 0, 0);
@@ -218,7 +218,7 @@ namespace Obdanix.MetaPiping.Draw
 
           break;
 
-        case BeamSectionType.Pipe:
+        case BeamSectionType.Round:
           // The pipe is drawn as four quarter arcs at the mean wall radius H - tf. For example, an
           // outer diameter of 200 with a wall of 10 gives a radius of 100 - 5 = 95. Splitting it
           // into quarters keeps the quadrant points as arc ends after the transformations.
@@ -261,7 +261,7 @@ namespace Obdanix.MetaPiping.Draw
           break;
 
         case BeamSectionType.L:
-        case BeamSectionType.Bx:
+        case BeamSectionType.UnequalAngle:
           // The angle legs lie on the centerlines, at -H + tf and -B + tf. The rotation of 45
           // degrees about Z is done before the caller's transformations, so it stays in the local
           // frame.

@@ -107,9 +107,9 @@ namespace Obdanix.MetaPiping.Draw
                     // taking precedence; otherwise the valve's own mass model over its two end
                     // nodes is used.
                     if (valve.PC != null)
-                        this.NewDecorator(e, s, t, MassModel.Lumped, valve.Mass, valve.PC, (Core.Node)null);
+                        this.NewDecorator(e, s, t, MassModel.AtStart, valve.Mass, valve.PC, (Core.Node)null);
                     else if (valve.PB != null)
-                        this.NewDecorator(e, s, t, MassModel.Lumped, valve.Mass, valve.PB, (Core.Node)null);
+                        this.NewDecorator(e, s, t, MassModel.AtStart, valve.Mass, valve.PB, (Core.Node)null);
                     else
                         this.NewDecorator(e, s, t, valve.MassModel, valve.Mass, valve.Node1, valve.Node2);
                     continue;

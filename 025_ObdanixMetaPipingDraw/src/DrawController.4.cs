@@ -20,11 +20,11 @@ namespace Obdanix.MetaPiping.Draw
             if (outerDiameter == 0)
                 return;
 
-            string temp = model.Units.ConvertFromMKSToString(UNIT.LENGTH, outerDiameter, 20) + "OD" + model.Units.GetUnitLabel(UNIT.LENGTH);
+            string temp = model.Units.ConvertFromMKSToString(UNIT.Length, outerDiameter, 20) + "OD" + model.Units.GetUnitLabel(UNIT.Length);
 
-            // Which node gets a marker depends on the mass model: CoOrientation marks Node2,
-            // Cylindrical marks Node1, and Spherical marks both.
-            if (massModel == MassModel.CoOrientation)
+            // Which node gets a marker depends on the mass model: AtEnd marks Node2,
+            // AtStart marks Node1, and HalfAtBoth marks both.
+            if (massModel == MassModel.AtEnd)
             {
                 if (ModelHelper.IsNodeLayeredVisible(node2, model))
                 {
@@ -41,7 +41,7 @@ namespace Obdanix.MetaPiping.Draw
                     }
                 }
             }
-            if (massModel == MassModel.Cylindrical)
+            if (massModel == MassModel.AtStart)
             {
                 if (ModelHelper.IsNodeLayeredVisible(node1, model))
                 {
@@ -53,7 +53,7 @@ namespace Obdanix.MetaPiping.Draw
                     }
                 }
             }
-            if (massModel == MassModel.Spherical)
+            if (massModel == MassModel.HalfAtBoth)
             {
                 if (ModelHelper.IsNodeLayeredVisible(node1, model))
                 {

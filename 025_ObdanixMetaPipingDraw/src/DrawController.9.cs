@@ -141,7 +141,7 @@ namespace Obdanix.MetaPiping.Draw
                         if (this.snapType == SnapType.OnNode)
                         {
                             double distance = Obdanix.Helper.Geometry.Distance(startPoint.X, startPoint.Y, startPoint.Z, this.OverlayPoint.Coor.X, this.OverlayPoint.Coor.Y, this.OverlayPoint.Coor.Z);
-                            distance = model.Units.ConvertFromMKS(UNIT.DIMENSION, distance);
+                            distance = model.Units.ConvertFromMKS(UNIT.Length, distance);
                             if (distance > 0)
                             {
                                 tb.Text = string.Format(TokenizerProcessDescriptor.CompareExporter(108), distance);
@@ -187,7 +187,7 @@ namespace Obdanix.MetaPiping.Draw
                             // The distance runs from the start point to the axial intersection,
                             // not to the node.
                             double distance = Obdanix.Helper.Geometry.Distance(startPoint.X, startPoint.Y, startPoint.Z, this.axialIntersection.X, this.axialIntersection.Y, this.axialIntersection.Z);
-                            distance = model.Units.ConvertFromMKS(UNIT.DIMENSION, distance);
+                            distance = model.Units.ConvertFromMKS(UNIT.Length, distance);
                             if (distance > 0)
                             {
                                 tb.Text = string.Format(TokenizerProcessDescriptor.CompareExporter(108), distance);
@@ -216,7 +216,7 @@ namespace Obdanix.MetaPiping.Draw
                             // For example, a start X of 1 and a node X of 4 give 3, whatever the Y
                             // and Z of either point.
                             double distance = Obdanix.Helper.Geometry.Distance(startPoint.X, startPoint.Y, startPoint.Z, this.OverlayPoint.Coor.X, startPoint.Y, startPoint.Z);
-                            distance = model.Units.ConvertFromMKS(UNIT.DIMENSION, distance);
+                            distance = model.Units.ConvertFromMKS(UNIT.Length, distance);
                             if (distance > 0)
                             {
                                 tb.Text = string.Format(TokenizerProcessDescriptor.CompareExporter(108), distance);
@@ -243,7 +243,7 @@ namespace Obdanix.MetaPiping.Draw
 
                             // Only Y differs from the start point, so this is the Y offset alone.
                             double distance = Obdanix.Helper.Geometry.Distance(startPoint.X, startPoint.Y, startPoint.Z, startPoint.X, this.OverlayPoint.Coor.Y, startPoint.Z);
-                            distance = model.Units.ConvertFromMKS(UNIT.DIMENSION, distance);
+                            distance = model.Units.ConvertFromMKS(UNIT.Length, distance);
                             if (distance > 0)
                             {
                                 tb.Text = string.Format(TokenizerProcessDescriptor.CompareExporter(108), distance);
@@ -270,7 +270,7 @@ namespace Obdanix.MetaPiping.Draw
 
                             // Only Z differs from the start point, so this is the Z offset alone.
                             double distance = Obdanix.Helper.Geometry.Distance(startPoint.X, startPoint.Y, startPoint.Z, startPoint.X, startPoint.Y, this.OverlayPoint.Coor.Z);
-                            distance = model.Units.ConvertFromMKS(UNIT.DIMENSION, distance);
+                            distance = model.Units.ConvertFromMKS(UNIT.Length, distance);
                             if (distance > 0)
                             {
                                 tb.Text = string.Format(TokenizerProcessDescriptor.CompareExporter(108), distance);
@@ -298,7 +298,7 @@ namespace Obdanix.MetaPiping.Draw
                             // Keeps the start Z, so this is the distance within the XY plane. For
                             // example, offsets of 3 in X and 4 in Y give 5.
                             double distance = Obdanix.Helper.Geometry.Distance(startPoint.X, startPoint.Y, startPoint.Z, this.OverlayPoint.Coor.X, this.OverlayPoint.Coor.Y, startPoint.Z);
-                            distance = model.Units.ConvertFromMKS(UNIT.DIMENSION, distance);
+                            distance = model.Units.ConvertFromMKS(UNIT.Length, distance);
                             if (distance > 0)
                             {
                                 tb.Text = string.Format(TokenizerProcessDescriptor.CompareExporter(108), distance);
@@ -325,7 +325,7 @@ namespace Obdanix.MetaPiping.Draw
 
                             // Keeps the start Y, so this is the distance within the XZ plane.
                             double distance = Obdanix.Helper.Geometry.Distance(startPoint.X, startPoint.Y, startPoint.Z, this.OverlayPoint.Coor.X, startPoint.Y, this.OverlayPoint.Coor.Z);
-                            distance = model.Units.ConvertFromMKS(UNIT.DIMENSION, distance);
+                            distance = model.Units.ConvertFromMKS(UNIT.Length, distance);
                             if (distance > 0)
                             {
                                 tb.Text = string.Format(TokenizerProcessDescriptor.CompareExporter(108), distance);
@@ -352,7 +352,7 @@ namespace Obdanix.MetaPiping.Draw
 
                             // Keeps the start X, so this is the distance within the YZ plane.
                             double distance = Obdanix.Helper.Geometry.Distance(startPoint.X, startPoint.Y, startPoint.Z, startPoint.X, this.OverlayPoint.Coor.Y, this.OverlayPoint.Coor.Z);
-                            distance = model.Units.ConvertFromMKS(UNIT.DIMENSION, distance);
+                            distance = model.Units.ConvertFromMKS(UNIT.Length, distance);
                             if (distance > 0)
                             {
                                 tb.Text = string.Format(TokenizerProcessDescriptor.CompareExporter(108), distance);
@@ -374,7 +374,7 @@ namespace Obdanix.MetaPiping.Draw
                         TextBox tb = (TextBox)focusedControl;
 
                         double distance = Obdanix.Helper.Geometry.Distance(startPoint.X, startPoint.Y, startPoint.Z, extraPoint.X, extraPoint.Y, extraPoint.Z);
-                        distance = model.Units.ConvertFromMKS(UNIT.DIMENSION, distance);
+                        distance = model.Units.ConvertFromMKS(UNIT.Length, distance);
                         if (distance > 0)
                         {
                             tb.Text = string.Format(TokenizerProcessDescriptor.CompareExporter(108), distance);

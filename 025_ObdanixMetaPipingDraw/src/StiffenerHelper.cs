@@ -67,7 +67,7 @@ namespace Obdanix.MetaPiping.Draw
                             case BeamSectionType.H:
                                 AppendTopStiffenerShapesForHSection(resultShapeList, aAnchorPlate, h, b, tf, tw, rw, rf, ow, of, oAdjX, oAdjY, aFor2DDrawing);
                                 break;
-                            case BeamSectionType.T:
+                            case BeamSectionType.Tee:
                                 AppendTopStiffenerShapesForTSection(resultShapeList, aAnchorPlate, h, b, tf, tw, rw, rf, ow, of, oAdjX, oAdjY, aFor2DDrawing);
                                 break;
                             case BeamSectionType.Channel:
@@ -84,7 +84,7 @@ namespace Obdanix.MetaPiping.Draw
                             case BeamSectionType.H:
                                 AppendBottomStiffenerShapesForHSection(resultShapeList, aAnchorPlate, h, b, tf, tw, rw, rf, ow, of, oAdjX, oAdjY, aFor2DDrawing);
                                 break;
-                            case BeamSectionType.T:
+                            case BeamSectionType.Tee:
                                 AppendBottomStiffenerShapesForTSection(resultShapeList, aAnchorPlate, h, b, tf, tw, rw, rf, ow, of, oAdjX, oAdjY, aFor2DDrawing);
                                 break;
                             case BeamSectionType.Channel:
@@ -105,7 +105,7 @@ namespace Obdanix.MetaPiping.Draw
                                 AppendTopStiffenerShapesForHSection(resultShapeList, aAnchorPlate, h, b, tf, tw, rw, rf, ow, of, oAdjX, oAdjY, aFor2DDrawing);
                                 AppendBottomStiffenerShapesForHSection(resultShapeList, aAnchorPlate, h, b, tf, tw, rw, rf, ow, of, oAdjX, oAdjY, aFor2DDrawing);
                                 break;
-                            case BeamSectionType.T:
+                            case BeamSectionType.Tee:
                                 AppendTopStiffenerShapesForTSection(resultShapeList, aAnchorPlate, h, b, tf, tw, rw, rf, ow, of, oAdjX, oAdjY, aFor2DDrawing);
                                 AppendBottomStiffenerShapesForTSection(resultShapeList, aAnchorPlate, h, b, tf, tw, rw, rf, ow, of, oAdjX, oAdjY, aFor2DDrawing);
                                 break;

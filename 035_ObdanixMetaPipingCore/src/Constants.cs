@@ -416,7 +416,13 @@ namespace Obdanix.MetaPiping.Core
         LeftRightHorn = 8,
         LeftJackLeg = 9,
         RightJackLeg = 10,
-        Unknown = -1
+        Unknown = -1,
+        // The stiffener layouts the anchor-plate drawing (025 StiffenerHelper) builds.
+        TOP_ONLY = 11,
+        BOTTOM_ONLY = 12,
+        BOTH = 13,
+        MIDDLE = 14,
+        MIDDLE_WITH_EXTRA = 15
     }
 
     /// <summary>Type of StratificationType <code>Enumeration</code></summary>
