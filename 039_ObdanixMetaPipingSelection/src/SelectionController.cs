@@ -82,13 +82,14 @@ namespace Obdanix.MetaPiping.Selection
             selectedList = new List<object>();
             m_EndNodes = new List<Node>();
             ScreenScale = 1f;
-            m_SelectionWindow = new SelectionWindow(this);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetApplication(IObdanixApplication application)
         {
             m_Application = application;
+            // The select-by-ID dialog belongs to the application's main window.
+            m_SelectionWindow = new SelectionWindow(this);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -169,7 +170,8 @@ namespace Obdanix.MetaPiping.Selection
         {
             if (m_SelectionType != aSelectionType)
             {
-                m_Design.ActionMode = actionType.None;
+                if (m_Design != null)
+                    m_Design.ActionMode = actionType.None;
                 UnselectList();
                 m_SelectionType = aSelectionType;
             }
