@@ -95,7 +95,7 @@ namespace MetaPiping.Tests
         {
             Beam beam = Join(new Beam(), node1, node2);
             beam.XDir = new Vector3D(0, 0, 1);
-            beam.Section = new BeamSection { Type = BeamSectionType.I, H = 0.3, B = 0.15, Tf = 0.01, Tw = 0.007, Description = "IPE300" };
+            beam.Section = new BeamSection(-1, "IPE300") { Type = BeamSectionType.I, H = 0.3, B = 0.15, Tf = 0.01, Tw = 0.007, Description = "IPE300" };
             beam.Material = new RegularMaterial { Description = "S235" };
             return beam;
         }
@@ -154,7 +154,7 @@ namespace MetaPiping.Tests
         [Fact]
         public void SectionOutlineFollowsTheSectionType()
         {
-            BeamSection section = new BeamSection { Type = BeamSectionType.I, H = 0.3, B = 0.2, Tf = 0.02, Tw = 0.01 };
+            BeamSection section = new BeamSection(-1, "I") { Type = BeamSectionType.I, H = 0.3, B = 0.2, Tf = 0.02, Tw = 0.01 };
             List<ICurve> curves = DrawController.GetLocalBeamCurves(section, 1, 2, null, null);
             Assert.Equal(6, curves.Count);
             // Half sizes: the flanges' mid-lines lie at x = ±(0.15 - 0.01), moved by the offset.
