@@ -17,6 +17,7 @@ using Obdanix.MetaPiping.Draw;
 using System.Windows.Controls.Primitives;
 using MenuItem = System.Windows.Controls.Ribbon.RibbonMenuItem;
 using Obdanix.Engine3D;
+using DrawController = Obdanix.MetaPiping.Draw.DrawController;
 
 namespace Obdanix.MetaPiping.Load
 {

@@ -163,7 +163,7 @@ namespace Obdanix.MetaPiping.Conception
                 RoomTText.Text = m_Model.Units.ConvertTemperatureFromMKSToString(m_Model.DefaultRoomTemperature, 20);
                 RoomTText.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Temperature);
                 SteelConcreteRatioText.Text = m_Model.SteelToConcreteRatio.ToString();
-                SteelConcreteRatioText.ToolTip = m_Model.Units.GetUnitLabel(UNIT.SteelConcreteRatio);
+                SteelConcreteRatioText.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Dimensionless);
             }
 
             if (m_Model.ZVertical)

@@ -22,8 +22,8 @@ namespace Obdanix.MetaPiping.Conception
     public class ModificationViewModel : IPropertyPageController
     {
         private IObdanixApplication m_oApplication;
-        private DrawController m_oDrawController;
-        public DrawController drawController;
+        private Obdanix.MetaPiping.Draw.DrawController m_oDrawController;
+        public Obdanix.MetaPiping.Draw.DrawController drawController;
         public SelectionController selectionController;
         private CommandController m_oCommandController;
         private RibbonPageController m_oRibbonPageController;
@@ -619,7 +619,7 @@ namespace Obdanix.MetaPiping.Conception
         /// The page set receiving the draw controller differs from the one in DrawOverlay; the
         /// measure page gets it per call instead.
         /// </summary>
-        public void SetDrawController(DrawController aDrawController)
+        public void SetDrawController(Obdanix.MetaPiping.Draw.DrawController aDrawController)
         {
             this.drawController = aDrawController;
             m_oCutPage.SetDrawController(aDrawController);
@@ -731,7 +731,7 @@ namespace Obdanix.MetaPiping.Conception
             return this.selectionController;
         }
 
-        public DrawController GetDrawController()
+        public Obdanix.MetaPiping.Draw.DrawController GetDrawController()
         {
             return this.drawController;
         }

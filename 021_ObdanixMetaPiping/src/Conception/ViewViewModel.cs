@@ -35,7 +35,7 @@ namespace Obdanix.MetaPiping.Conception
 
 		SelectionController _AdapterDecorator;
 
-		DrawController _PolicyDecorator = null;
+		Obdanix.MetaPiping.Draw.DrawController _PolicyDecorator = null;
 
 
 		// Toggle
@@ -86,7 +86,7 @@ namespace Obdanix.MetaPiping.Conception
 		public ViewViewModel()
 		{
 			// Runs once for every instance, before any controller or application is set.
-			ValDatabaseConfig.ValidateReponse();
+			ValDatabaseConfig.EnsureInitialized();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -98,7 +98,7 @@ namespace Obdanix.MetaPiping.Conception
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void SetDrawController(DrawController aDrawController)
+		public void SetDrawController(Obdanix.MetaPiping.Draw.DrawController aDrawController)
 		{
 			// This must be set before any handler or UpdateToggleButtons runs, because they use it
 			// without a null check.

@@ -43,7 +43,7 @@ namespace Obdanix.MetaPiping.Pages
 
         public AnchorPage(CommandController aCommandController, Action<CoordinateSystem, int> aOnLocalCoordinateChange)
         {
-            ValDatabaseConfig.SLV0fFIsptsZtjvFft17();
+            ValDatabaseConfig.EnsureInitialized();
             m_CommandController = aCommandController;
 
             InitializeComponent();
@@ -146,17 +146,17 @@ namespace Obdanix.MetaPiping.Pages
             m_LabelPage.InitializePage();
 
             KX.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            KX.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.eTrStiffness);
+            KX.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.TranslationStiffness);
             KY.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            KY.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.eTrStiffness);
+            KY.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.TranslationStiffness);
             KZ.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            KZ.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.eTrStiffness);
+            KZ.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.TranslationStiffness);
             MX.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            MX.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.eRoStiffness);
+            MX.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.RotationStiffness);
             MY.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            MY.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.eRoStiffness);
+            MY.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.RotationStiffness);
             MZ.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            MZ.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.eRoStiffness);
+            MZ.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.RotationStiffness);
 
             // AnchorPlate is tested before Anchor because the plate is read through Anchor casts
             // below. If the order were swapped, a plate would take the plain-anchor branch.

@@ -69,31 +69,31 @@ namespace Obdanix.MetaPiping.Pages
 
             // Each length box shows the unit label as its tooltip, even when the box is disabled.
             WidthTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            WidthTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+            WidthTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
             HeightTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            HeightTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+            HeightTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
             ThicknessTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            ThicknessTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+            ThicknessTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
             CenterXTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            CenterXTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+            CenterXTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
             CenterYTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            CenterYTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+            CenterYTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
             HoleDiameterTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            HoleDiameterTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+            HoleDiameterTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
             ToleranceTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            ToleranceTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+            ToleranceTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
             LDistTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            LDistTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+            LDistTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
             RDistTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            RDistTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+            RDistTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
             TDistTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            TDistTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+            TDistTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
             BDistTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            BDistTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+            BDistTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
             ConcreteThicknessTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            ConcreteThicknessTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+            ConcreteThicknessTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
             GroutingThicknessTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            GroutingThicknessTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+            GroutingThicknessTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
 
             // Items are added in a fixed order because OKButton_Click casts the selected index
             // straight to ConcreteClass; this order must match the enum order.
@@ -110,19 +110,19 @@ namespace Obdanix.MetaPiping.Pages
             ClassCombobox.SelectedIndex = 0;
 
             GroutingStrengthTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            GroutingStrengthTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.STRESS);
+            GroutingStrengthTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Stress);
             WeldFlangeTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            WeldFlangeTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+            WeldFlangeTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
             WeldWebTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            WeldWebTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+            WeldWebTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
             HorizSpaceTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            HorizSpaceTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+            HorizSpaceTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
             VerticSpaceTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            VerticSpaceTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+            VerticSpaceTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
             EccentricityXTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            EccentricityXTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+            EccentricityXTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
             EccentricityYTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            EccentricityYTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+            EccentricityYTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
 
             // Only configurations the plate allows for this model are listed, so a saved
             // configuration that is not allowed finds no item and leaves the selection empty.
@@ -136,35 +136,35 @@ namespace Obdanix.MetaPiping.Pages
             }
 
             WebStiffenerThicknessTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            WebStiffenerThicknessTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+            WebStiffenerThicknessTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
             StiffenerHeightTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            StiffenerHeightTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+            StiffenerHeightTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
             FlangeStiffenerThicknessTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            FlangeStiffenerThicknessTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+            FlangeStiffenerThicknessTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
             WebPositiveXBottomLengthTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            WebPositiveXBottomLengthTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+            WebPositiveXBottomLengthTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
             FlangePositiveYBottomLengthTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            FlangePositiveYBottomLengthTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+            FlangePositiveYBottomLengthTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
             WebPositiveXTopLengthTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            WebPositiveXTopLengthTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+            WebPositiveXTopLengthTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
             FlangePositiveYTopLengthTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            FlangePositiveYTopLengthTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+            FlangePositiveYTopLengthTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
             WebNegativeXBottomLengthTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            WebNegativeXBottomLengthTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+            WebNegativeXBottomLengthTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
             FlangeNegativeYBottomLengthTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            FlangeNegativeYBottomLengthTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+            FlangeNegativeYBottomLengthTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
             WebNegativeXTopLengthTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            WebNegativeXTopLengthTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+            WebNegativeXTopLengthTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
             FlangeNegativeYTopLengthTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            FlangeNegativeYTopLengthTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+            FlangeNegativeYTopLengthTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
             WebBottomHeightTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            WebBottomHeightTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+            WebBottomHeightTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
             FlangeBottomHeightTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            FlangeBottomHeightTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+            FlangeBottomHeightTextbox.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
 
             // The beam outline projected onto the plate gives the default plate size.
             List<Shape> shapes = null;
-            var bounds = _drawController.GetBeamShapeProjectedOnAnchorPlate(_model, anchorPlate, _beam, ref shapes).CalculateBounds();
+            var bounds = _drawController.GetBeamShapeProjectedOnAnchorPlate(_model, anchorPlate, _beam, out shapes).CalculateBounds();
             double beamWidth = bounds.Right - bounds.Left;
             double beamHeight = bounds.Top - bounds.Bottom;
             // A zero extent falls back to 0.3 in MKS length units, so the plate never defaults to
@@ -196,19 +196,19 @@ namespace Obdanix.MetaPiping.Pages
             if (anchorPlate.Fastener != null)
                 FastenerTextbox.Text = anchorPlate.Fastener.Name;
 
-            WidthTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.bp, 20, false);
-            HeightTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.hp, 20, false);
-            ThicknessTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.tp, 20, false);
-            CenterXTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.AttachCG.X, 20, false);
-            CenterYTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.AttachCG.Y, 20, false);
-            HoleDiameterTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.Dh, 20, false);
-            ToleranceTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.Tolerance, 20, false);
+            WidthTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.bp, 20, false);
+            HeightTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.hp, 20, false);
+            ThicknessTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.tp, 20, false);
+            CenterXTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.AttachCG.X, 20, false);
+            CenterYTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.AttachCG.Y, 20, false);
+            HoleDiameterTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.Dh, 20, false);
+            ToleranceTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.Tolerance, 20, false);
             // A missing edge distance is stored as positive infinity and shown as an empty box;
             // PlateGeometry_Changed maps an empty box back to infinity.
-            LDistTextbox.Text = anchorPlate.p1l == double.PositiveInfinity ? "" : _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.p1l, 20, false);
-            RDistTextbox.Text = anchorPlate.p1r == double.PositiveInfinity ? "" : _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.p1r, 20, false);
-            TDistTextbox.Text = anchorPlate.p2t == double.PositiveInfinity ? "" : _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.p2t, 20, false);
-            BDistTextbox.Text = anchorPlate.p2b == double.PositiveInfinity ? "" : _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.p2b, 20, false);
+            LDistTextbox.Text = anchorPlate.p1l == double.PositiveInfinity ? "" : _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.p1l, 20, false);
+            RDistTextbox.Text = anchorPlate.p1r == double.PositiveInfinity ? "" : _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.p1r, 20, false);
+            TDistTextbox.Text = anchorPlate.p2t == double.PositiveInfinity ? "" : _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.p2t, 20, false);
+            BDistTextbox.Text = anchorPlate.p2b == double.PositiveInfinity ? "" : _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.p2b, 20, false);
             LVirtualCheckbox.IsChecked = anchorPlate.v1l;
             RVirtualCheckbox.IsChecked = anchorPlate.v1r;
             TVirtualCheckbox.IsChecked = anchorPlate.v2t;
@@ -217,40 +217,40 @@ namespace Obdanix.MetaPiping.Pages
             // rule as the list filled above.
             ClassCombobox.SelectedIndex = (int)anchorPlate.Concrete.Class;
             CrackedCheckbox.IsChecked = anchorPlate.Concrete.IsCracked;
-            ConcreteThicknessTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.Concrete.Thickness, 20, false);
+            ConcreteThicknessTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.Concrete.Thickness, 20, false);
             DenseCheckbox.IsChecked = anchorPlate.Concrete.DenseReinforcement;
             SplittingCheckbox.IsChecked = anchorPlate.Concrete.SplittingReinforcement;
             EdgeCheckbox.IsChecked = anchorPlate.Concrete.EdgeReinforcement;
-            GroutingThicknessTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.tgrout, 20, false);
+            GroutingThicknessTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.tgrout, 20, false);
             ShearlugCheckbox.IsChecked = anchorPlate.ShearLug;
             WashernutCheckbox.IsChecked = anchorPlate.WasherNut;
             CantrotateCheckbox.IsChecked = anchorPlate.CantRotate;
-            GroutingStrengthTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.STRESS, anchorPlate.fgrout, 20, false);
-            WeldFlangeTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.af, 20, false);
-            WeldWebTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.aw, 20, false);
+            GroutingStrengthTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.Stress, anchorPlate.fgrout, 20, false);
+            WeldFlangeTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.af, 20, false);
+            WeldWebTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.aw, 20, false);
             WeldFlangeCheckbox.IsChecked = anchorPlate.DoubleFlangeWeld;
             RegularCheckbox.IsChecked = anchorPlate.IsRegular;
             // Counts are written as plain integers, without unit conversion.
             NbHorizTextbox.Text = anchorPlate.n1.ToString();
             NbVerticTextbox.Text = anchorPlate.n2.ToString();
-            HorizSpaceTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.s1, 20, false);
-            VerticSpaceTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.s2, 20, false);
-            EccentricityXTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.e1, 20, false);
-            EccentricityYTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.e2, 20, false);
+            HorizSpaceTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.s1, 20, false);
+            VerticSpaceTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.s2, 20, false);
+            EccentricityXTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.e1, 20, false);
+            EccentricityYTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.e2, 20, false);
             InternalCheckbox.IsChecked = anchorPlate.InternalFasteners;
-            WebStiffenerThicknessTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.Stiffener.WebThickness, 20, false);
-            StiffenerHeightTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.Stiffener.Height, 20, false);
-            FlangeStiffenerThicknessTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.Stiffener.FlangeThickness, 20, false);
-            WebPositiveXBottomLengthTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.Stiffener.WebPositiveXBottomLength, 20, false);
-            FlangePositiveYBottomLengthTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.Stiffener.FlangePositiveYBottomLength, 20, false);
-            WebPositiveXTopLengthTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.Stiffener.WebPositiveXTopLength, 20, false);
-            FlangePositiveYTopLengthTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.Stiffener.FlangePositiveYTopLength, 20, false);
-            WebNegativeXBottomLengthTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.Stiffener.WebNegativeXBottomLength, 20, false);
-            FlangeNegativeYBottomLengthTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.Stiffener.FlangeNegativeYBottomLength, 20, false);
-            WebNegativeXTopLengthTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.Stiffener.WebNegativeXTopLength, 20, false);
-            FlangeNegativeYTopLengthTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.Stiffener.FlangeNegativeYTopLength, 20, false);
-            WebBottomHeightTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.Stiffener.WebBottomHeight, 20, false);
-            FlangeBottomHeightTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.Stiffener.FlangeBottomHeight, 20, false);
+            WebStiffenerThicknessTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.Stiffener.WebThickness, 20, false);
+            StiffenerHeightTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.Stiffener.Height, 20, false);
+            FlangeStiffenerThicknessTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.Stiffener.FlangeThickness, 20, false);
+            WebPositiveXBottomLengthTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.Stiffener.WebPositiveXBottomLength, 20, false);
+            FlangePositiveYBottomLengthTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.Stiffener.FlangePositiveYBottomLength, 20, false);
+            WebPositiveXTopLengthTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.Stiffener.WebPositiveXTopLength, 20, false);
+            FlangePositiveYTopLengthTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.Stiffener.FlangePositiveYTopLength, 20, false);
+            WebNegativeXBottomLengthTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.Stiffener.WebNegativeXBottomLength, 20, false);
+            FlangeNegativeYBottomLengthTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.Stiffener.FlangeNegativeYBottomLength, 20, false);
+            WebNegativeXTopLengthTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.Stiffener.WebNegativeXTopLength, 20, false);
+            FlangeNegativeYTopLengthTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.Stiffener.FlangeNegativeYTopLength, 20, false);
+            WebBottomHeightTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.Stiffener.WebBottomHeight, 20, false);
+            FlangeBottomHeightTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.Stiffener.FlangeBottomHeight, 20, false);
 
             // Drawn while still loading so the plan view matches the loaded values before any
             // handler runs.
@@ -288,7 +288,7 @@ namespace Obdanix.MetaPiping.Pages
             Boolean HasStiffener = anchorPlate.Stiffener.Configuration != StiffenerConfiguration.None;
             // The stiffener height is read from its box here, not from
             // anchorPlate.Stiffener.Height.
-            double StiffenerHeight = _model.Units.ConvertToMKS(UNIT.LENGTH, StiffenerHeightTextbox.Text);
+            double StiffenerHeight = _model.Units.ConvertToMKS(UNIT.Length, StiffenerHeightTextbox.Text);
             if (HasStiffener)
             {
                 if (StiffenerHeight <= 0d)
@@ -304,12 +304,12 @@ namespace Obdanix.MetaPiping.Pages
                 Boolean IsHasFlangeStiffenerConfig = anchorPlate.Stiffener.Configuration == StiffenerConfiguration.Flange
                     || anchorPlate.Stiffener.Configuration == StiffenerConfiguration.WebAndFlange
                     || anchorPlate.Stiffener.Configuration == StiffenerConfiguration.Double;
-                Double WebStiffenerThickness = _model.Units.ConvertToMKS(UNIT.LENGTH, WebStiffenerThicknessTextbox.Text);
-                Double WebPositiveXBottomLength = _model.Units.ConvertToMKS(UNIT.LENGTH, WebPositiveXBottomLengthTextbox.Text);
-                Double WebNegativeXBottomLength = _model.Units.ConvertToMKS(UNIT.LENGTH, WebNegativeXBottomLengthTextbox.Text);
-                Double FlangeStiffenerThickness = _model.Units.ConvertToMKS(UNIT.LENGTH, FlangeStiffenerThicknessTextbox.Text);
-                Double FlangePositiveYBottomLength = _model.Units.ConvertToMKS(UNIT.LENGTH, FlangePositiveYBottomLengthTextbox.Text);
-                Double FlangeNegativeYBottomLength = _model.Units.ConvertToMKS(UNIT.LENGTH, FlangeNegativeYBottomLengthTextbox.Text);
+                Double WebStiffenerThickness = _model.Units.ConvertToMKS(UNIT.Length, WebStiffenerThicknessTextbox.Text);
+                Double WebPositiveXBottomLength = _model.Units.ConvertToMKS(UNIT.Length, WebPositiveXBottomLengthTextbox.Text);
+                Double WebNegativeXBottomLength = _model.Units.ConvertToMKS(UNIT.Length, WebNegativeXBottomLengthTextbox.Text);
+                Double FlangeStiffenerThickness = _model.Units.ConvertToMKS(UNIT.Length, FlangeStiffenerThicknessTextbox.Text);
+                Double FlangePositiveYBottomLength = _model.Units.ConvertToMKS(UNIT.Length, FlangePositiveYBottomLengthTextbox.Text);
+                Double FlangeNegativeYBottomLength = _model.Units.ConvertToMKS(UNIT.Length, FlangeNegativeYBottomLengthTextbox.Text);
                 // Only the thickness and bottom lengths are required; the top lengths and bottom
                 // heights may be zero.
                 if (HasWebStiffener && (WebStiffenerThickness == 0d || WebPositiveXBottomLength == 0d || WebNegativeXBottomLength == 0d))
@@ -328,17 +328,17 @@ namespace Obdanix.MetaPiping.Pages
             // into the plate only here, after all checks pass.
             anchorPlate.Concrete.Class = (ConcreteClass)ClassCombobox.SelectedIndex;
             anchorPlate.Concrete.IsCracked = CrackedCheckbox.IsChecked ?? false;
-            anchorPlate.Concrete.Thickness = _model.Units.ConvertToMKS(UNIT.LENGTH, ConcreteThicknessTextbox.Text);
+            anchorPlate.Concrete.Thickness = _model.Units.ConvertToMKS(UNIT.Length, ConcreteThicknessTextbox.Text);
             anchorPlate.Concrete.DenseReinforcement = DenseCheckbox.IsChecked ?? false;
             anchorPlate.Concrete.SplittingReinforcement = SplittingCheckbox.IsChecked ?? false;
             anchorPlate.Concrete.EdgeReinforcement = EdgeCheckbox.IsChecked ?? false;
-            anchorPlate.tgrout = _model.Units.ConvertToMKS(UNIT.LENGTH, GroutingThicknessTextbox.Text);
+            anchorPlate.tgrout = _model.Units.ConvertToMKS(UNIT.Length, GroutingThicknessTextbox.Text);
             anchorPlate.ShearLug = ShearlugCheckbox.IsChecked ?? false;
             anchorPlate.WasherNut = WashernutCheckbox.IsChecked ?? false;
             anchorPlate.CantRotate = CantrotateCheckbox.IsChecked ?? false;
-            anchorPlate.fgrout = _model.Units.ConvertToMKS(UNIT.STRESS, GroutingStrengthTextbox.Text);
-            anchorPlate.af = _model.Units.ConvertToMKS(UNIT.LENGTH, WeldFlangeTextbox.Text);
-            anchorPlate.aw = _model.Units.ConvertToMKS(UNIT.LENGTH, WeldWebTextbox.Text);
+            anchorPlate.fgrout = _model.Units.ConvertToMKS(UNIT.Stress, GroutingStrengthTextbox.Text);
+            anchorPlate.af = _model.Units.ConvertToMKS(UNIT.Length, WeldFlangeTextbox.Text);
+            anchorPlate.aw = _model.Units.ConvertToMKS(UNIT.Length, WeldWebTextbox.Text);
             anchorPlate.DoubleFlangeWeld = WeldFlangeCheckbox.IsChecked ?? false;
             anchorPlate.IsRegular = RegularCheckbox.IsChecked ?? false;
             // Setting DialogResult on a modal window closes it and makes ShowDialog return true.
@@ -404,7 +404,7 @@ namespace Obdanix.MetaPiping.Pages
             anchorPlate.Fastener = f;
             FastenerTextbox.Text = anchorPlate.Fastener.Name;
             // The hole diameter box is filled from the fastener's D.
-            HoleDiameterTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.LENGTH, anchorPlate.Fastener.D, 20, false);
+            HoleDiameterTextbox.Text = _model.Units.ConvertFromMKSToString(UNIT.Length, anchorPlate.Fastener.D, 20, false);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -441,10 +441,10 @@ namespace Obdanix.MetaPiping.Pages
             // argument when it fails.
             int.TryParse(NbHorizTextbox.Text, out anchorPlate.n1);
             int.TryParse(NbVerticTextbox.Text, out anchorPlate.n2);
-            anchorPlate.s1 = _model.Units.ConvertToMKS(UNIT.LENGTH, HorizSpaceTextbox.Text);
-            anchorPlate.s2 = _model.Units.ConvertToMKS(UNIT.LENGTH, VerticSpaceTextbox.Text);
-            anchorPlate.e1 = _model.Units.ConvertToMKS(UNIT.LENGTH, EccentricityXTextbox.Text);
-            anchorPlate.e2 = _model.Units.ConvertToMKS(UNIT.LENGTH, EccentricityYTextbox.Text);
+            anchorPlate.s1 = _model.Units.ConvertToMKS(UNIT.Length, HorizSpaceTextbox.Text);
+            anchorPlate.s2 = _model.Units.ConvertToMKS(UNIT.Length, VerticSpaceTextbox.Text);
+            anchorPlate.e1 = _model.Units.ConvertToMKS(UNIT.Length, EccentricityXTextbox.Text);
+            anchorPlate.e2 = _model.Units.ConvertToMKS(UNIT.Length, EccentricityYTextbox.Text);
             anchorPlate.InternalFasteners = InternalCheckbox.IsChecked ?? false;
             anchorPlate.GeneratePositions();
             DrawPlate();
@@ -458,20 +458,20 @@ namespace Obdanix.MetaPiping.Pages
                 return;
             }
             Double l, t;
-            anchorPlate.bp = _model.Units.ConvertToMKS(UNIT.LENGTH, WidthTextbox.Text);
-            anchorPlate.hp = _model.Units.ConvertToMKS(UNIT.LENGTH, HeightTextbox.Text);
-            anchorPlate.tp = _model.Units.ConvertToMKS(UNIT.LENGTH, ThicknessTextbox.Text);
-            l = _model.Units.ConvertToMKS(UNIT.LENGTH, CenterXTextbox.Text);
-            t = _model.Units.ConvertToMKS(UNIT.LENGTH, CenterYTextbox.Text);
+            anchorPlate.bp = _model.Units.ConvertToMKS(UNIT.Length, WidthTextbox.Text);
+            anchorPlate.hp = _model.Units.ConvertToMKS(UNIT.Length, HeightTextbox.Text);
+            anchorPlate.tp = _model.Units.ConvertToMKS(UNIT.Length, ThicknessTextbox.Text);
+            l = _model.Units.ConvertToMKS(UNIT.Length, CenterXTextbox.Text);
+            t = _model.Units.ConvertToMKS(UNIT.Length, CenterYTextbox.Text);
             anchorPlate.AttachCG = new System.Windows.Point(l, t);
-            anchorPlate.Dh = _model.Units.ConvertToMKS(UNIT.LENGTH, HoleDiameterTextbox.Text);
-            anchorPlate.Tolerance = _model.Units.ConvertToMKS(UNIT.LENGTH, ToleranceTextbox.Text);
+            anchorPlate.Dh = _model.Units.ConvertToMKS(UNIT.Length, HoleDiameterTextbox.Text);
+            anchorPlate.Tolerance = _model.Units.ConvertToMKS(UNIT.Length, ToleranceTextbox.Text);
             // An empty box means no edge distance, stored as positive infinity to match
             // LoadValues.
-            anchorPlate.p1l = LDistTextbox.Text == "" ? double.PositiveInfinity : _model.Units.ConvertToMKS(UNIT.LENGTH, LDistTextbox.Text);
-            anchorPlate.p1r = RDistTextbox.Text == "" ? double.PositiveInfinity : _model.Units.ConvertToMKS(UNIT.LENGTH, RDistTextbox.Text);
-            anchorPlate.p2t = TDistTextbox.Text == "" ? double.PositiveInfinity : _model.Units.ConvertToMKS(UNIT.LENGTH, TDistTextbox.Text);
-            anchorPlate.p2b = BDistTextbox.Text == "" ? double.PositiveInfinity : _model.Units.ConvertToMKS(UNIT.LENGTH, BDistTextbox.Text);
+            anchorPlate.p1l = LDistTextbox.Text == "" ? double.PositiveInfinity : _model.Units.ConvertToMKS(UNIT.Length, LDistTextbox.Text);
+            anchorPlate.p1r = RDistTextbox.Text == "" ? double.PositiveInfinity : _model.Units.ConvertToMKS(UNIT.Length, RDistTextbox.Text);
+            anchorPlate.p2t = TDistTextbox.Text == "" ? double.PositiveInfinity : _model.Units.ConvertToMKS(UNIT.Length, TDistTextbox.Text);
+            anchorPlate.p2b = BDistTextbox.Text == "" ? double.PositiveInfinity : _model.Units.ConvertToMKS(UNIT.Length, BDistTextbox.Text);
             anchorPlate.v1l = LVirtualCheckbox.IsChecked.Value;
             anchorPlate.v1r = RVirtualCheckbox.IsChecked.Value;
             anchorPlate.v2t = TVirtualCheckbox.IsChecked.Value;
@@ -551,19 +551,19 @@ namespace Obdanix.MetaPiping.Pages
             {
                 return;
             }
-            anchorPlate.Stiffener.Height = _model.Units.ConvertToMKS(UNIT.LENGTH, StiffenerHeightTextbox.Text);
-            anchorPlate.Stiffener.WebThickness = _model.Units.ConvertToMKS(UNIT.LENGTH, WebStiffenerThicknessTextbox.Text);
-            anchorPlate.Stiffener.WebPositiveXBottomLength = _model.Units.ConvertToMKS(UNIT.LENGTH, WebPositiveXBottomLengthTextbox.Text);
-            anchorPlate.Stiffener.WebPositiveXTopLength = _model.Units.ConvertToMKS(UNIT.LENGTH, WebPositiveXTopLengthTextbox.Text);
-            anchorPlate.Stiffener.WebNegativeXBottomLength = _model.Units.ConvertToMKS(UNIT.LENGTH, WebNegativeXBottomLengthTextbox.Text);
-            anchorPlate.Stiffener.WebNegativeXTopLength = _model.Units.ConvertToMKS(UNIT.LENGTH, WebNegativeXTopLengthTextbox.Text);
-            anchorPlate.Stiffener.WebBottomHeight = _model.Units.ConvertToMKS(UNIT.LENGTH, WebBottomHeightTextbox.Text);
-            anchorPlate.Stiffener.FlangeThickness = _model.Units.ConvertToMKS(UNIT.LENGTH, FlangeStiffenerThicknessTextbox.Text);
-            anchorPlate.Stiffener.FlangePositiveYBottomLength = _model.Units.ConvertToMKS(UNIT.LENGTH, FlangePositiveYBottomLengthTextbox.Text);
-            anchorPlate.Stiffener.FlangePositiveYTopLength = _model.Units.ConvertToMKS(UNIT.LENGTH, FlangePositiveYTopLengthTextbox.Text);
-            anchorPlate.Stiffener.FlangeNegativeYBottomLength = _model.Units.ConvertToMKS(UNIT.LENGTH, FlangeNegativeYBottomLengthTextbox.Text);
-            anchorPlate.Stiffener.FlangeNegativeYTopLength = _model.Units.ConvertToMKS(UNIT.LENGTH, FlangeNegativeYTopLengthTextbox.Text);
-            anchorPlate.Stiffener.FlangeBottomHeight = _model.Units.ConvertToMKS(UNIT.LENGTH, FlangeBottomHeightTextbox.Text);
+            anchorPlate.Stiffener.Height = _model.Units.ConvertToMKS(UNIT.Length, StiffenerHeightTextbox.Text);
+            anchorPlate.Stiffener.WebThickness = _model.Units.ConvertToMKS(UNIT.Length, WebStiffenerThicknessTextbox.Text);
+            anchorPlate.Stiffener.WebPositiveXBottomLength = _model.Units.ConvertToMKS(UNIT.Length, WebPositiveXBottomLengthTextbox.Text);
+            anchorPlate.Stiffener.WebPositiveXTopLength = _model.Units.ConvertToMKS(UNIT.Length, WebPositiveXTopLengthTextbox.Text);
+            anchorPlate.Stiffener.WebNegativeXBottomLength = _model.Units.ConvertToMKS(UNIT.Length, WebNegativeXBottomLengthTextbox.Text);
+            anchorPlate.Stiffener.WebNegativeXTopLength = _model.Units.ConvertToMKS(UNIT.Length, WebNegativeXTopLengthTextbox.Text);
+            anchorPlate.Stiffener.WebBottomHeight = _model.Units.ConvertToMKS(UNIT.Length, WebBottomHeightTextbox.Text);
+            anchorPlate.Stiffener.FlangeThickness = _model.Units.ConvertToMKS(UNIT.Length, FlangeStiffenerThicknessTextbox.Text);
+            anchorPlate.Stiffener.FlangePositiveYBottomLength = _model.Units.ConvertToMKS(UNIT.Length, FlangePositiveYBottomLengthTextbox.Text);
+            anchorPlate.Stiffener.FlangePositiveYTopLength = _model.Units.ConvertToMKS(UNIT.Length, FlangePositiveYTopLengthTextbox.Text);
+            anchorPlate.Stiffener.FlangeNegativeYBottomLength = _model.Units.ConvertToMKS(UNIT.Length, FlangeNegativeYBottomLengthTextbox.Text);
+            anchorPlate.Stiffener.FlangeNegativeYTopLength = _model.Units.ConvertToMKS(UNIT.Length, FlangeNegativeYTopLengthTextbox.Text);
+            anchorPlate.Stiffener.FlangeBottomHeight = _model.Units.ConvertToMKS(UNIT.Length, FlangeBottomHeightTextbox.Text);
             DrawPlate();
         }
 

@@ -179,11 +179,11 @@ namespace Obdanix.MetaPiping.Pages
                         break;
                     case 1:
                         aTextBlock.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1776));
-                        aTextBlock.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.LENGTH);
+                        aTextBlock.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.Length);
                         break;
                     case 2:
                         aTextBlock.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1780));
-                        aTextBlock.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.LENGTH);
+                        aTextBlock.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.Length);
                         break;
                     default:
                         break;
@@ -209,10 +209,10 @@ namespace Obdanix.MetaPiping.Pages
                     case 1:
                         // The coordinate is converted from MKS into the model's length unit for
                         // display; the change handler converts back with ConvertToMKS.
-                        aTextBox.Text = this.m_Model.Units.ConvertFromMKSToString(UNIT.LENGTH, lOffsetHolePosition.X, 20, false);
+                        aTextBox.Text = this.m_Model.Units.ConvertFromMKSToString(UNIT.Length, lOffsetHolePosition.X, 20, false);
                         break;
                     case 2:
-                        aTextBox.Text = this.m_Model.Units.ConvertFromMKSToString(UNIT.LENGTH, lOffsetHolePosition.Y, 20, false);
+                        aTextBox.Text = this.m_Model.Units.ConvertFromMKSToString(UNIT.Length, lOffsetHolePosition.Y, 20, false);
                         break;
                 }
             }
@@ -273,10 +273,10 @@ namespace Obdanix.MetaPiping.Pages
                 switch (aColumnID)
                 {
                     case 1:
-                        lNewPoint.X = m_Model.Units.ConvertToMKS(UNIT.LENGTH, i);
+                        lNewPoint.X = m_Model.Units.ConvertToMKS(UNIT.Length, i);
                         break;
                     case 2:
-                        lNewPoint.Y = m_Model.Units.ConvertToMKS(UNIT.LENGTH, i);
+                        lNewPoint.Y = m_Model.Units.ConvertToMKS(UNIT.Length, i);
                         break;
                 }
 

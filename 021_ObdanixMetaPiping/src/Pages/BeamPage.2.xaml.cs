@@ -62,32 +62,32 @@ namespace Obdanix.MetaPiping.Pages
 
             // Units   
             // Scantling units
-            Length.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_FORMAT_CUSTOM);
-            E.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_FORCE);
-            D1.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_SLENGTH);
-            D2.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_SLENGTH);
-            D3.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_ANGLE);
+            Length.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Length);
+            E.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Force);
+            D1.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Diameter);
+            D2.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Diameter);
+            D3.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Angle);
 
-            HT.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_LENGTH);
-            TW.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_LENGTH);
-            BF.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_LENGTH);
-            TF.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_LENGTH);
+            HT.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Diameter);
+            TW.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Diameter);
+            BF.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Diameter);
+            TF.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Diameter);
 
-            AR.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_SAREA);
-            XS.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_SAREA);
-            YS.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_SAREA);
-            IX.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_SINERTIA);
-            IY.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_SINERTIA);
-            IT.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_SINERTIA);
+            AR.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.SectionArea);
+            XS.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.SectionArea);
+            YS.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.SectionArea);
+            IX.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.SectionInertia);
+            IY.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.SectionInertia);
+            IT.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.SectionInertia);
 
-            HTextbox.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_LENGTH);
-            BTextbox.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_LENGTH);
-            TWTextbox.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_LENGTH);
-            TFTextbox.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_LENGTH);
+            HTextbox.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Diameter);
+            BTextbox.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Diameter);
+            TWTextbox.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Diameter);
+            TFTextbox.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Diameter);
 
             // Offset value is in LENGTH
-            Offset1Textbox.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_LENGTH);
-            Offset2Textbox.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.U_LENGTH);
+            Offset1Textbox.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Diameter);
+            Offset2Textbox.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Diameter);
 
             // Ensures that the unit is shown even when the field is disabled
             Length.SetValue(ToolTipService.ShowOnDisabledProperty, true);

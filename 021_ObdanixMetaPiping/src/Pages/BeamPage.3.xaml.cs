@@ -1,14 +1,8 @@
-using Obdanix.MetaPiping.Controller;
 using Obdanix.MetaPiping.Conception;
-using Obdanix.MetaPiping.Conception.Utils;
 using Obdanix.MetaPiping.Conception.Configurations;
-using Obdanix.MetaPiping.Conception.Helpers;
 using Obdanix.MetaPiping.Core;
-using Obdanix.MetaPiping.DynamicSettings.Controls;
-using Obdanix.MetaPiping.Elements;
 using Obdanix.MetaPiping.Selection;
 using Obdanix.SDK;
-using DynamicSettings.Controls;
 using System;
 using System.Runtime.CompilerServices;
 using System.Windows;
@@ -175,10 +169,10 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     SectionCombobox.SelectedItem = _PrototypePrototype.currentPipingValues.MKS_SpecBeamSection.Description;
                     SectionCombobox.IsEnabled = false;
-                    HTextbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Section, _PrototypePrototype.currentPipingValues.MKS_SpecBeamSection.H);
-                    BTextbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Section, _PrototypePrototype.currentPipingValues.MKS_SpecBeamSection.B);
-                    TWTextbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Section, _PrototypePrototype.currentPipingValues.MKS_SpecBeamSection.Tw);
-                    TFTextbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Section, _PrototypePrototype.currentPipingValues.MKS_SpecBeamSection.Tf);
+                    HTextbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Diameter, _PrototypePrototype.currentPipingValues.MKS_SpecBeamSection.H);
+                    BTextbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Diameter, _PrototypePrototype.currentPipingValues.MKS_SpecBeamSection.B);
+                    TWTextbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Diameter, _PrototypePrototype.currentPipingValues.MKS_SpecBeamSection.Tw);
+                    TFTextbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Diameter, _PrototypePrototype.currentPipingValues.MKS_SpecBeamSection.Tf);
                     SectionCanvas.Children.Clear();
                     procSingleton.DrawBeamSectionOnCanvas(_PrototypePrototype.currentPipingValues.MKS_SpecBeamSection, SectionCanvas);
                 }
@@ -236,19 +230,19 @@ namespace Obdanix.MetaPiping.Pages
 
             if (BeamType.SelectedIndex == 0)
             {
-                AR.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Effort, beam.Section.A);
-                XS.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Effort, beam.Section.Ax);
-                YS.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Effort, beam.Section.Ay);
-                IX.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Strain, beam.Section.Ix);
-                IY.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Strain, beam.Section.Iy);
-                IT.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Strain, beam.Section.It);
+                AR.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Force, beam.Section.A);
+                XS.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Force, beam.Section.Ax);
+                YS.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Force, beam.Section.Ay);
+                IX.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.SectionInertia, beam.Section.Ix);
+                IY.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.SectionInertia, beam.Section.Iy);
+                IT.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.SectionInertia, beam.Section.It);
             }
             else
             {
-                HT.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Section, beam.Section.H);
-                BF.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Section, beam.Section.B);
-                TW.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Section, beam.Section.Tw);
-                TF.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Section, beam.Section.Tf);
+                HT.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Diameter, beam.Section.H);
+                BF.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Diameter, beam.Section.B);
+                TW.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Diameter, beam.Section.Tw);
+                TF.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Diameter, beam.Section.Tf);
             }
 
             E.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Density, beam.E);
@@ -262,12 +256,12 @@ namespace Obdanix.MetaPiping.Pages
             {
                 case MassModel.Cylindrical:
                     Radio1.IsChecked = true;
-                    D1.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.LinearDensity, beam.Mass);
+                    D1.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.LinearMass, beam.Mass);
                     D1.IsEnabled = true;
                     break;
                 case MassModel.Distributed:
                     Radio2.IsChecked = true;
-                    D2.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.LinearDensity, beam.Mass);
+                    D2.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.LinearMass, beam.Mass);
                     D2.IsEnabled = true;
                     break;
                 case MassModel.Refined:
@@ -277,8 +271,8 @@ namespace Obdanix.MetaPiping.Pages
                     break;
             }
 
-            Offset1Textbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Section, beam.Offset1);
-            Offset2Textbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Section, beam.Offset2);
+            Offset1Textbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Diameter, beam.Offset1);
+            Offset2Textbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Diameter, beam.Offset2);
             // Maps the joint to its combo index: no joint is 0, bolted is 2, welded is 3, and any
             // other joint kind is 1. This order must match the combo items.
             Joint1Combo.SelectedIndex = (beam.Joint1 == null) ? 0 : (beam.Joint1 is BoltedJoint) ? 2 : (beam.Joint1 is WeldedJoint) ? 3 : 1;
@@ -288,10 +282,10 @@ namespace Obdanix.MetaPiping.Pages
 
             SectionCombobox.SelectedItem = beam.Section.Description;
             SectionCombobox.IsEnabled = true;
-            HTextbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Section, beam.Section.H);
-            BTextbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Section, beam.Section.B);
-            TWTextbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Section, beam.Section.Tw);
-            TFTextbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Section, beam.Section.Tf);
+            HTextbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Diameter, beam.Section.H);
+            BTextbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Diameter, beam.Section.B);
+            TWTextbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Diameter, beam.Section.Tw);
+            TFTextbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Diameter, beam.Section.Tf);
 
             // Update section 2D drawing
             SectionCanvas.Children.Clear();

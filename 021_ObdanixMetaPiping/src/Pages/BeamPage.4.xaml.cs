@@ -271,7 +271,7 @@ namespace Obdanix.MetaPiping.Pages
                 if (double.TryParse(D1.Text, out _density))
                 { }
                 else _density = 0;
-                _density = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.DENSITY, _density);
+                _density = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.Density, _density);
                 MT = MassModel.Density;
             }
             else if (Radio2.IsChecked.Value)
@@ -279,7 +279,7 @@ namespace Obdanix.MetaPiping.Pages
                 if (double.TryParse(D2.Text, out _density))
                 { }
                 else _density = 0;
-                _density = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.DENSITY, _density);
+                _density = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.Density, _density);
                 MT = MassModel.FullMass;
             }
             else
@@ -287,23 +287,23 @@ namespace Obdanix.MetaPiping.Pages
                 if (double.TryParse(D3.Text, out _density))
                 { }
                 else _density = 0;
-                _density = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.LINEARMASS, _density);
+                _density = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.LinearMass, _density);
                 MT = MassModel.LinearMass;
             }
 
             // Conversion happens after parsing, so the fields are read in display units. Section
             // moduli use the area unit, and inertias use the fourth-power length unit.
-            modulus = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.MODULUS, modulus);
-            area = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.AREA, area);
-            xs = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.AREA, xs);
-            ys = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.AREA, ys);
-            ix = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.MOMENT4, ix);
-            iy = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.MOMENT4, iy);
-            it = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.MOMENT4, it);
-            ht = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.LENGTH, ht);
-            bf = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.LENGTH, bf);
-            tw = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.LENGTH, tw);
-            tf = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.LENGTH, tf);
+            modulus = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.YoungModulus, modulus);
+            area = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.SectionArea, area);
+            xs = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.SectionArea, xs);
+            ys = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.SectionArea, ys);
+            ix = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.SectionInertia, ix);
+            iy = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.SectionInertia, iy);
+            it = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.SectionInertia, it);
+            ht = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.Length, ht);
+            bf = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.Length, bf);
+            tw = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.Length, tw);
+            tf = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.Length, tf);
 
             // The beam type is the list position, and it is -1 when nothing is selected.
             type = BeamType.SelectedIndex;

@@ -104,8 +104,8 @@ namespace Obdanix.MetaPiping.Pages
 
 								// Offsets are entered in small-length display units and stored in
 								// MKS.
-								_PrototypePrototype.currentPipingValues.BeamOffset1 = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.SMALL_LENGTH, Offset1Textbox.Text);
-								_PrototypePrototype.currentPipingValues.BeamOffset2 = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.SMALL_LENGTH, Offset2Textbox.Text);
+								_PrototypePrototype.currentPipingValues.BeamOffset1 = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.Diameter, Offset1Textbox.Text);
+								_PrototypePrototype.currentPipingValues.BeamOffset2 = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.Diameter, Offset2Textbox.Text);
 
 								_PrototypePrototype.currentPipingValues.BeamJoint1 = _ConsumerPrototype;
 								_PrototypePrototype.currentPipingValues.BeamJoint2 = merchantPrototype;
@@ -260,7 +260,7 @@ namespace Obdanix.MetaPiping.Pages
 
 					node = (Node)m_FieldPrototype.selectedList[0];
 
-					var length = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.LENGTH, Length.Text);
+					var length = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
 
 					// Written as a negation so that NaN from an unparsable length is also rejected
 					// along with zero and negative values. This message is shown untranslated,

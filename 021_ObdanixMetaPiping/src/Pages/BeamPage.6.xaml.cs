@@ -99,7 +99,7 @@ namespace Obdanix.MetaPiping.Pages
                             // Between the ends, the distance from Node1 is shown with the model
                             // length unit, so a cursor 1.5 from Node1 shows 1.5 and the length
                             // label.
-                            Info = string.Format(ParamsDatabaseConfig.DeleteReponse(344), _ComparatorPrototype) + m_FieldPrototype.model.Units.GetUnitLabel(UNIT.LENGTH);
+                            Info = string.Format(ParamsDatabaseConfig.DeleteReponse(344), _ComparatorPrototype) + m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Length);
 
                             procSingleton.DrawSquareOverlay(m_StructPrototype.X, m_StructPrototype.Y, m_StructPrototype.Z, 10, Color.Black);
                             procSingleton.DrawTextOverlay(m_StructPrototype.X + _TestsPrototype.X, m_StructPrototype.Y + _TestsPrototype.Y, m_StructPrototype.Z + _TestsPrototype.Z, Info, 8, Color.Black);
@@ -168,7 +168,7 @@ namespace Obdanix.MetaPiping.Pages
                 }
                 else
                 {
-                    InfoValue = String.Format(ParamsDatabaseConfig.DeleteReponse(344), distance) + m_FieldPrototype.model.Units.GetUnitLabel(UNIT.LENGTH);
+                    InfoValue = String.Format(ParamsDatabaseConfig.DeleteReponse(344), distance) + m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Length);
 
                     procSingleton.DrawSquareOverlay(procSingleton.extraPoint.X, procSingleton.extraPoint.Y, procSingleton.extraPoint.Z, 10, Color.Black);
                     procSingleton.DrawTextOverlay(procSingleton.extraPoint.X + _TestsPrototype.X, procSingleton.extraPoint.Y + _TestsPrototype.Y, procSingleton.extraPoint.Z + _TestsPrototype.Z, InfoValue, 8, Color.Black);

@@ -74,7 +74,7 @@ namespace Obdanix.MetaPiping.Pages
                     m_VisitorPrototype.SetActive(false);
                     // The length text is converted to MKS before it is passed to the insertion
                     // panel.
-                    double rLength = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.DISTNACE, Length.Text);
+                    double rLength = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
                     this.InsertionFrame.Height = m_RulesPrototype;
                     _ReponsePrototype.InitializePage(_FacadePrototype, rLength);
                     _ReponsePrototype.SetActive(true);

@@ -10,6 +10,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Point3D = devDept.Geometry.Point3D;
 using Vector3D = System.Windows.Media.Media3D.Vector3D;
+using DrawController = Obdanix.MetaPiping.Draw.DrawController;
 
 namespace Obdanix.MetaPiping.Pages
 {

@@ -13,6 +13,7 @@ using Obdanix.MetaPiping.Selection;
 using Obdanix.MetaPiping.Draw;
 using Obdanix.MetaPiping.Conception;
 using Obdanix.MetaPiping.Conception.Configurations;
+using DrawController = Obdanix.MetaPiping.Draw.DrawController;
 
 
 namespace Obdanix.MetaPiping.Pages

@@ -105,25 +105,25 @@ namespace Obdanix.MetaPiping.Pages {
             // ShowOnDisabled keeps the unit tooltip visible when Length is disabled, as it is for
             // existing bellows and for junction nodes.
             Length.SetValue(System.Windows.Controls.ToolTipService.ShowOnDisabledProperty, true);
-            Length.ToolTip = m_SelectionController.model.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.LENGTH);
+            Length.ToolTip = m_SelectionController.model.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.Length);
 
             SA.SetValue(System.Windows.Controls.ToolTipService.ShowOnDisabledProperty, true);
-            SA.ToolTip = m_SelectionController.model.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.STIFFNESS);
+            SA.ToolTip = m_SelectionController.model.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.TranslationStiffness);
 
             SL.SetValue(System.Windows.Controls.ToolTipService.ShowOnDisabledProperty, true);
-            SL.ToolTip = m_SelectionController.model.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.STIFFNESS);
+            SL.ToolTip = m_SelectionController.model.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.TranslationStiffness);
 
             SB.SetValue(System.Windows.Controls.ToolTipService.ShowOnDisabledProperty, true);
-            SB.ToolTip = m_SelectionController.model.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.SPRING);
+            SB.ToolTip = m_SelectionController.model.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.RotationStiffness);
 
             ST.SetValue(System.Windows.Controls.ToolTipService.ShowOnDisabledProperty, true);
-            ST.ToolTip = m_SelectionController.model.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.SPRING);
+            ST.ToolTip = m_SelectionController.model.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.RotationStiffness);
 
             Mass.SetValue(System.Windows.Controls.ToolTipService.ShowOnDisabledProperty, true);
-            Mass.ToolTip = m_SelectionController.model.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.MASS);
+            Mass.ToolTip = m_SelectionController.model.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.Mass);
 
             A.SetValue(System.Windows.Controls.ToolTipService.ShowOnDisabledProperty, true); 
-            A.ToolTip = m_SelectionController.model.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.AREA);
+            A.ToolTip = m_SelectionController.model.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.Area);
         }
 
         /// <summary>
@@ -256,7 +256,7 @@ namespace Obdanix.MetaPiping.Pages {
             }
             else if (((System.Collections.Generic.List<object>)m_SelectionController.selectedList)[0] is Obdanix.MetaPiping.Core.Bellow) {
                 Obdanix.MetaPiping.Core.Bellow bellow = (Obdanix.MetaPiping.Core.Bellow)((System.Collections.Generic.List<object>)m_SelectionController.selectedList)[0];
-                Length.Text = m_SelectionController.model.Units.ConvertFromMKSToString(Obdanix.MetaPiping.Core.UNIT.LENGTH, bellow.DL.Length, 20, false);
+                Length.Text = m_SelectionController.model.Units.ConvertFromMKSToString(Obdanix.MetaPiping.Core.UNIT.Length, bellow.DL.Length, 20, false);
                 Length.IsEnabled = false;
                 ButtonFrame.Height = 55;
                 // The combo index is the enum value minus one, so Type 1 shows item 0. This relies
@@ -264,12 +264,12 @@ namespace Obdanix.MetaPiping.Pages {
                 BellowType.SelectedIndex = (int)bellow.Type - 1;
                 m_LocalXPage.SetValues(bellow.XDir.X, bellow.XDir.Y, bellow.XDir.Z, bellow);
                 SectionFrame.Height = m_SectionFrameHeight;
-                SA.Text = m_SelectionController.model.Units.ConvertFromMKSToString(Obdanix.MetaPiping.Core.UNIT.STIFFNESS, bellow.SA, 20, false);
-                SL.Text = m_SelectionController.model.Units.ConvertFromMKSToString(Obdanix.MetaPiping.Core.UNIT.STIFFNESS, bellow.SL, 20, false);
-                SB.Text = m_SelectionController.model.Units.ConvertFromMKSToString(Obdanix.MetaPiping.Core.UNIT.SPRING, bellow.SB, 20, false);
-                ST.Text = m_SelectionController.model.Units.ConvertFromMKSToString(Obdanix.MetaPiping.Core.UNIT.SPRING, bellow.ST, 20, false);
-                A.Text = m_SelectionController.model.Units.ConvertFromMKSToString(Obdanix.MetaPiping.Core.UNIT.AREA, bellow.A, 20, false);
-                Mass.Text = m_SelectionController.model.Units.ConvertFromMKSToString(Obdanix.MetaPiping.Core.UNIT.MASS, bellow.Mass, 20, false);
+                SA.Text = m_SelectionController.model.Units.ConvertFromMKSToString(Obdanix.MetaPiping.Core.UNIT.TranslationStiffness, bellow.SA, 20, false);
+                SL.Text = m_SelectionController.model.Units.ConvertFromMKSToString(Obdanix.MetaPiping.Core.UNIT.TranslationStiffness, bellow.SL, 20, false);
+                SB.Text = m_SelectionController.model.Units.ConvertFromMKSToString(Obdanix.MetaPiping.Core.UNIT.RotationStiffness, bellow.SB, 20, false);
+                ST.Text = m_SelectionController.model.Units.ConvertFromMKSToString(Obdanix.MetaPiping.Core.UNIT.RotationStiffness, bellow.ST, 20, false);
+                A.Text = m_SelectionController.model.Units.ConvertFromMKSToString(Obdanix.MetaPiping.Core.UNIT.Area, bellow.A, 20, false);
+                Mass.Text = m_SelectionController.model.Units.ConvertFromMKSToString(Obdanix.MetaPiping.Core.UNIT.Mass, bellow.Mass, 20, false);
                 m_LabelPage.SetLabel(bellow.Label);
                 Modify.Visibility = System.Windows.Visibility.Visible;
                 Remove.Visibility = System.Windows.Visibility.Visible;
@@ -293,12 +293,12 @@ namespace Obdanix.MetaPiping.Pages {
             if (!double.TryParse(Mass.Text, out mass)) {
                 mass = 0;
             }
-            sa = m_SelectionController.model.Units.ConvertToMKS(Obdanix.MetaPiping.Core.UNIT.STIFFNESS, SA.Text);
-            sl = m_SelectionController.model.Units.ConvertToMKS(Obdanix.MetaPiping.Core.UNIT.STIFFNESS, SL.Text);
-            sb = m_SelectionController.model.Units.ConvertToMKS(Obdanix.MetaPiping.Core.UNIT.SPRING, SB.Text);
-            st = m_SelectionController.model.Units.ConvertToMKS(Obdanix.MetaPiping.Core.UNIT.SPRING, ST.Text);
-            area = m_SelectionController.model.Units.ConvertToMKS(Obdanix.MetaPiping.Core.UNIT.AREA, area);
-            mass = m_SelectionController.model.Units.ConvertToMKS(Obdanix.MetaPiping.Core.UNIT.MASS, mass);
+            sa = m_SelectionController.model.Units.ConvertToMKS(Obdanix.MetaPiping.Core.UNIT.TranslationStiffness, SA.Text);
+            sl = m_SelectionController.model.Units.ConvertToMKS(Obdanix.MetaPiping.Core.UNIT.TranslationStiffness, SL.Text);
+            sb = m_SelectionController.model.Units.ConvertToMKS(Obdanix.MetaPiping.Core.UNIT.RotationStiffness, SB.Text);
+            st = m_SelectionController.model.Units.ConvertToMKS(Obdanix.MetaPiping.Core.UNIT.RotationStiffness, ST.Text);
+            area = m_SelectionController.model.Units.ConvertToMKS(Obdanix.MetaPiping.Core.UNIT.Area, area);
+            mass = m_SelectionController.model.Units.ConvertToMKS(Obdanix.MetaPiping.Core.UNIT.Mass, mass);
             // This is the inverse of the mapping in SelectionChanged: index 2 becomes type 3. With
             // no selection (-1) the result is type 0.
             type = (Obdanix.MetaPiping.Core.BellowType)(BellowType.SelectedIndex + 1);
@@ -355,7 +355,7 @@ namespace Obdanix.MetaPiping.Pages {
             if (m_SpecController.currentPipingValues.SpecSection == null || m_SpecController.currentPipingValues.SpecPipe == null || m_SpecController.currentPipingValues.SpecMaterial == null) {
                 return;
             }
-            double length = m_SelectionController.model.Units.ConvertToMKS(Obdanix.MetaPiping.Core.UNIT.LENGTH, Length.Text);
+            double length = m_SelectionController.model.Units.ConvertToMKS(Obdanix.MetaPiping.Core.UNIT.Length, Length.Text);
             // Written as !(length > 0) so that a NaN from unparsable text is rejected along with
             // zero and negative values.
             if (!(length > 0)) {
@@ -396,7 +396,7 @@ namespace Obdanix.MetaPiping.Pages {
             if (m_SpecController.currentPipingValues.SpecSection == null || m_SpecController.currentPipingValues.SpecPipe == null || m_SpecController.currentPipingValues.SpecMaterial == null) {
                 return;
             }
-            double length = m_SelectionController.model.Units.ConvertToMKS(Obdanix.MetaPiping.Core.UNIT.LENGTH, Length.Text);
+            double length = m_SelectionController.model.Units.ConvertToMKS(Obdanix.MetaPiping.Core.UNIT.Length, Length.Text);
             if (!(length > 0)) {
                 System.Windows.MessageBox.Show(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(332));
                 return;
@@ -468,7 +468,7 @@ namespace Obdanix.MetaPiping.Pages {
         private void Length_SelectionChanged(object sender, System.Windows.RoutedEventArgs e) {
             // This fires on every text selection or caret change, not only on edits. It refreshes
             // the insertion preview only for a node between two elements.
-            double length = m_SelectionController.model.Units.ConvertToMKS(Obdanix.MetaPiping.Core.UNIT.LENGTH, Length.Text);
+            double length = m_SelectionController.model.Units.ConvertToMKS(Obdanix.MetaPiping.Core.UNIT.Length, Length.Text);
             if (((System.Collections.Generic.List<object>)m_SelectionController.selectedList).Count != 1) {
                 return;
             }
@@ -501,7 +501,7 @@ namespace Obdanix.MetaPiping.Pages {
             if (section == null) {
                 // If the page has no section, a fallback is built from the current spec pipe's
                 // outside diameter and thickness, both converted to MKS.
-                section = new Obdanix.MetaPiping.Core.PipeSection(-1, "", m_SelectionController.model.Units.ConvertToMKS(Obdanix.MetaPiping.Core.UNIT.DIAMETER, m_SpecController.currentPipingValues.SpecPipe.OutsideDiameter), m_SelectionController.model.Units.ConvertToMKS(Obdanix.MetaPiping.Core.UNIT.DIAMETER, m_SpecController.currentPipingValues.SpecPipe.Thickness));
+                section = new Obdanix.MetaPiping.Core.PipeSection(-1, "", m_SelectionController.model.Units.ConvertToMKS(Obdanix.MetaPiping.Core.UNIT.Diameter, m_SpecController.currentPipingValues.SpecPipe.OutsideDiameter), m_SelectionController.model.Units.ConvertToMKS(Obdanix.MetaPiping.Core.UNIT.Diameter, m_SpecController.currentPipingValues.SpecPipe.Thickness));
             }
             m_OrientationPage.DrawOverlay(aScene, section, m_LocalXPage.GetXDir());
             m_InsertionPage.DrawOverlay(aScene);
@@ -612,7 +612,7 @@ namespace Obdanix.MetaPiping.Pages {
             }
             Obdanix.MetaPiping.Core.UNITSYSTEM unitSystem = default(Obdanix.MetaPiping.Core.UNITSYSTEM);
             // The unit system is filled by reference but is not read afterwards.
-            Obdanix.MetaPiping.Core.BellowTypeItem bellowTypeItem = m_SpecController.SelectComponentBellow(pipingLibraryOfSpec.Standard, dn, ref unitSystem);
+            Obdanix.MetaPiping.Core.BellowTypeItem bellowTypeItem = m_SpecController.SelectComponentBellow(pipingLibraryOfSpec.Standard, dn, out unitSystem);
             if (bellowTypeItem == null) {
                 return;
             }

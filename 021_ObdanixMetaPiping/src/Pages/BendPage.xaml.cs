@@ -82,7 +82,7 @@ namespace Obdanix.MetaPiping.Pages
             MiterType.SelectedIndex = (m_SpecController.currentPipingValues.MKS_BendSpacing != 0.0) ? 1 : 0;
             Spacing.Text = m_SpecController.model.Units.ConvertFromMKSToString(UNIT.Length, m_SpecController.currentPipingValues.MKS_BendSpacing, 20, false);
             Flange.SelectedIndex = m_SpecController.currentPipingValues.MKS_BendFlange;
-            Flexibility.Text = m_SpecController.model.Units.ConvertFromMKSToString(UNIT.NoType, m_SpecController.currentPipingValues.MKS_BendFlex, 20, false);
+            Flexibility.Text = m_SpecController.model.Units.ConvertFromMKSToString(UNIT.Dimensionless, m_SpecController.currentPipingValues.MKS_BendFlex, 20, false);
             SRadius.SetValue(ToolTipService.ShowOnDisabledProperty, true);
             SRadius.ToolTip = m_SpecController.model.Units.GetUnitLabel(UNIT.Length);
             LRadius.SetValue(ToolTipService.ShowOnDisabledProperty, true);
@@ -523,7 +523,7 @@ namespace Obdanix.MetaPiping.Pages
                 flexibility = 0.0;
             }
 
-            aCurrentPipingValues.MKS_BendFlex = m_SpecController.model.Units.ConvertToMKS(UNIT.NoType, flexibility);
+            aCurrentPipingValues.MKS_BendFlex = m_SpecController.model.Units.ConvertToMKS(UNIT.Dimensionless, flexibility);
         }
 
         public void SetAngle(double aAngle)

@@ -13,6 +13,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Media3D;
 using static Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig;
+using DrawController = Obdanix.MetaPiping.Draw.DrawController;
 
 namespace Obdanix.MetaPiping.Pages
 {
@@ -238,16 +239,16 @@ namespace Obdanix.MetaPiping.Pages
                 }
             }
 
-            TextValue.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.LENGTH, length, 20) + DeleteReponse(184) + selectionController.model.Units.GetUnitLabel(UNIT.LENGTH);
-            tbLength.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.LENGTH, length, 20);
+            TextValue.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Length, length, 20) + DeleteReponse(184) + selectionController.model.Units.GetUnitLabel(UNIT.Length);
+            tbLength.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Length, length, 20);
             // Both shift boxes are reset to checked on every refresh.
             cbShift1.IsChecked = true;
             l1 = d.X;
             l2 = d.Y;
             l3 = d.Z;
-            tbDX.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.LENGTH, l1, 20);
-            tbDY.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.LENGTH, l2, 20);
-            tbDZ.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.LENGTH, l3, 20);
+            tbDX.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Length, l1, 20);
+            tbDY.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Length, l2, 20);
+            tbDZ.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Length, l3, 20);
             cbShift2.IsChecked = true;
         }
 
@@ -294,7 +295,7 @@ namespace Obdanix.MetaPiping.Pages
             if (element == null)
                 return;
 
-            ed = selectionController.model.Units.ConvertToMKS(UNIT.LENGTH, tbLength.Text);
+            ed = selectionController.model.Units.ConvertToMKS(UNIT.Length, tbLength.Text);
             // The negated test also rejects NaN from unparsable text, not only negative values.
             if (!(ed >= 0))
             {
@@ -400,7 +401,7 @@ namespace Obdanix.MetaPiping.Pages
             if (useAngle)
             {
                 reducer = (Reducer)element;
-                length = selectionController.model.Units.ConvertToMKS(UNIT.LENGTH, tbLength.Text);
+                length = selectionController.model.Units.ConvertToMKS(UNIT.Length, tbLength.Text);
                 // Unlike the plain length change, zero is rejected here as well.
                 if (!(length > 0))
                 {
@@ -438,9 +439,9 @@ namespace Obdanix.MetaPiping.Pages
             }
             else
             {
-                dx = selectionController.model.Units.ConvertToMKS(UNIT.LENGTH, tbDX.Text);
-                dy = selectionController.model.Units.ConvertToMKS(UNIT.LENGTH, tbDY.Text);
-                dz = selectionController.model.Units.ConvertToMKS(UNIT.LENGTH, tbDZ.Text);
+                dx = selectionController.model.Units.ConvertToMKS(UNIT.Length, tbDX.Text);
+                dy = selectionController.model.Units.ConvertToMKS(UNIT.Length, tbDY.Text);
+                dz = selectionController.model.Units.ConvertToMKS(UNIT.Length, tbDZ.Text);
             }
 
             // A direction vector that is almost zero in all three components is rejected, because
@@ -596,15 +597,15 @@ namespace Obdanix.MetaPiping.Pages
                 direction = ModelHelper.CalculateReducerDirection(h);
                 sj = direction.Length;
             }
-            TextValue.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.LENGTH, sj, 20) + DeleteReponse(184) + selectionController.model.Units.GetUnitLabel(UNIT.LENGTH);
-            tbLength.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.LENGTH, sj, 20);
+            TextValue.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Length, sj, 20) + DeleteReponse(184) + selectionController.model.Units.GetUnitLabel(UNIT.Length);
+            tbLength.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Length, sj, 20);
             cbShift1.IsChecked = true;
             wh = d.X;
             ey = d.Y;
             fe = d.Z;
-            tbDX.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.LENGTH, wh, 20);
-            tbDY.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.LENGTH, ey, 20);
-            tbDZ.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.LENGTH, fe, 20);
+            tbDX.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Length, wh, 20);
+            tbDY.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Length, ey, 20);
+            tbDZ.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Length, fe, 20);
             cbShift2.IsChecked = true;
             // Redraw so that the overlay arrow follows the refreshed span.
             drawController.InvalidateScene(false);

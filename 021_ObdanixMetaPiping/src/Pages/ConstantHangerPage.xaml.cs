@@ -89,7 +89,7 @@ namespace Obdanix.MetaPiping.Pages
             DY.SetValue(ToolTipService.ShowOnDisabledProperty, true); // To enable tooltips on disabled textboxes
             DZ.SetValue(ToolTipService.ShowOnDisabledProperty, true); // To enable tooltips on disabled textboxes
             FO.SetValue(ToolTipService.ShowOnDisabledProperty, true); // To enable tooltips on disabled textboxes
-            FO.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.FORCE);
+            FO.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Force);
 
             // Type index 6 is treated as an existing constant hanger: its values are loaded and
             // the item is cast to SpringHanger, so any item with that index must be a
@@ -103,7 +103,7 @@ namespace Obdanix.MetaPiping.Pages
                 SP.Text = Configurations.ParamsDatabaseConfig.DeleteReponse(140);
                 Level.Text = spring.Level;
                 // The stored force is in MKS and is shown in the model's force unit.
-                FO.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.FORCE, spring.Force, 20);
+                FO.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Force, spring.Force, 20);
                 m_LabelPage.SetLabel(spring.Label);
                 CreateRestraint.Visibility = Visibility.Hidden;
                 ModifyRestraint.Visibility = Visibility.Visible;
@@ -157,8 +157,8 @@ namespace Obdanix.MetaPiping.Pages
             double movement = 0;
             // The force is typed in display units and converted to MKS before it reaches the
             // command; the page shows it again with ConvertFromMKSToString, so both directions
-            // must use UNIT.FORCE.
-            force = m_SelectionController.model.Units.ConvertToMKS(UNIT.FORCE, force);
+            // must use UNIT.Force.
+            force = m_SelectionController.model.Units.ConvertToMKS(UNIT.Force, force);
             string label = m_LabelPage != null ? m_LabelPage.GetLabel() : "";
             // The selection is cast to Node twice, once for the nodes and once for the
             // attached-element lookup, so both lists come from the same selection in the same
@@ -184,7 +184,7 @@ namespace Obdanix.MetaPiping.Pages
             }
             double movement = double.TryParse(SP.Text, out double sp) ? sp : 0;
             double force = double.TryParse(FO.Text, out double fo) ? fo : 0;
-            force = m_SelectionController.model.Units.ConvertToMKS(UNIT.FORCE, force);
+            force = m_SelectionController.model.Units.ConvertToMKS(UNIT.Force, force);
 
             string label = m_LabelPage != null ? m_LabelPage.GetLabel() : "";
 

@@ -18,6 +18,7 @@ namespace Obdanix.MetaPiping.Pages
     using Obdanix.SDK;
     using devDept.Eyeshot.Entities;
     using devDept.Geometry;
+    using DrawController = Obdanix.MetaPiping.Draw.DrawController;
 
     public partial class CopyPage : Page, IObdanixLeftPage
     {
@@ -119,16 +120,16 @@ namespace Obdanix.MetaPiping.Pages
                     this.SelectionChanged();
                     // The tooltips show the model's length or angle unit. ShowOnDisabled keeps
                     // them visible while a field is disabled.
-                    this.YCTextBox.ToolTip = this.selectionController.model.Units.GetUnitLabel(UNIT.LENGTH);
-                    this.ZCTextBox.ToolTip = this.selectionController.model.Units.GetUnitLabel(UNIT.LENGTH);
-                    this.XPTextBox.ToolTip = this.selectionController.model.Units.GetUnitLabel(UNIT.LENGTH);
-                    this.YPTextBox.ToolTip = this.selectionController.model.Units.GetUnitLabel(UNIT.LENGTH);
-                    this.ZPTextBox.ToolTip = this.selectionController.model.Units.GetUnitLabel(UNIT.LENGTH);
-                    this.XCTextBox.ToolTip = this.selectionController.model.Units.GetUnitLabel(UNIT.LENGTH);
-                    this.AngleTextBox.ToolTip = this.selectionController.model.Units.GetUnitLabel(UNIT.ANGLE);
-                    this.DXTextBox.ToolTip = this.selectionController.model.Units.GetUnitLabel(UNIT.LENGTH);
-                    this.DYTextBox.ToolTip = this.selectionController.model.Units.GetUnitLabel(UNIT.LENGTH);
-                    this.DZTextBox.ToolTip = this.selectionController.model.Units.GetUnitLabel(UNIT.LENGTH);
+                    this.YCTextBox.ToolTip = this.selectionController.model.Units.GetUnitLabel(UNIT.Length);
+                    this.ZCTextBox.ToolTip = this.selectionController.model.Units.GetUnitLabel(UNIT.Length);
+                    this.XPTextBox.ToolTip = this.selectionController.model.Units.GetUnitLabel(UNIT.Length);
+                    this.YPTextBox.ToolTip = this.selectionController.model.Units.GetUnitLabel(UNIT.Length);
+                    this.ZPTextBox.ToolTip = this.selectionController.model.Units.GetUnitLabel(UNIT.Length);
+                    this.XCTextBox.ToolTip = this.selectionController.model.Units.GetUnitLabel(UNIT.Length);
+                    this.AngleTextBox.ToolTip = this.selectionController.model.Units.GetUnitLabel(UNIT.Angle);
+                    this.DXTextBox.ToolTip = this.selectionController.model.Units.GetUnitLabel(UNIT.Length);
+                    this.DYTextBox.ToolTip = this.selectionController.model.Units.GetUnitLabel(UNIT.Length);
+                    this.DZTextBox.ToolTip = this.selectionController.model.Units.GetUnitLabel(UNIT.Length);
                     this.AngleTextBox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
                     this.DXTextBox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
                     this.DYTextBox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
@@ -516,11 +517,11 @@ namespace Obdanix.MetaPiping.Pages
                                         // add up. When repeats times angle makes a full turn, the
                                         // last copy sits on the original and the overlap check
                                         // flags it.
-                                        Obdanix.Helper.Geometry.RotateAroundAxis(bendCenter.X, bendCenter.Y, bendCenter.Z, centerX, centerY, centerZ, axisX, axisY, axisZ, index * angle, ref resultX, ref resultY, ref resultZ);
+                                        Obdanix.Helper.Geometry.RotateAroundAxis(bendCenter.X, bendCenter.Y, bendCenter.Z, centerX, centerY, centerZ, axisX, axisY, axisZ, index * angle, out resultX, out resultY, out resultZ);
                                         Point3D arcCenter = new Point3D(resultX, resultY, resultZ);
-                                        Obdanix.Helper.Geometry.RotateAroundAxis(element.Node1.Coor.X, element.Node1.Coor.Y, element.Node1.Coor.Z, centerX, centerY, centerZ, axisX, axisY, axisZ, index * angle, ref resultX, ref resultY, ref resultZ);
+                                        Obdanix.Helper.Geometry.RotateAroundAxis(element.Node1.Coor.X, element.Node1.Coor.Y, element.Node1.Coor.Z, centerX, centerY, centerZ, axisX, axisY, axisZ, index * angle, out resultX, out resultY, out resultZ);
                                         Point3D arcStart = new Point3D(resultX, resultY, resultZ);
-                                        Obdanix.Helper.Geometry.RotateAroundAxis(element.Node2.Coor.X, element.Node2.Coor.Y, element.Node2.Coor.Z, centerX, centerY, centerZ, axisX, axisY, axisZ, index * angle, ref resultX, ref resultY, ref resultZ);
+                                        Obdanix.Helper.Geometry.RotateAroundAxis(element.Node2.Coor.X, element.Node2.Coor.Y, element.Node2.Coor.Z, centerX, centerY, centerZ, axisX, axisY, axisZ, index * angle, out resultX, out resultY, out resultZ);
                                         Point3D arcEnd = new Point3D(resultX, resultY, resultZ);
                                         Arc arc = new Arc(arcCenter, arcStart, arcEnd);
                                         this.previewEntities.Add(arc);
@@ -531,9 +532,9 @@ namespace Obdanix.MetaPiping.Pages
                                     }
                                     else
                                     {
-                                        Obdanix.Helper.Geometry.RotateAroundAxis(element.Node1.Coor.X, element.Node1.Coor.Y, element.Node1.Coor.Z, centerX, centerY, centerZ, axisX, axisY, axisZ, index * angle, ref resultX, ref resultY, ref resultZ);
+                                        Obdanix.Helper.Geometry.RotateAroundAxis(element.Node1.Coor.X, element.Node1.Coor.Y, element.Node1.Coor.Z, centerX, centerY, centerZ, axisX, axisY, axisZ, index * angle, out resultX, out resultY, out resultZ);
                                         Point3D lineStart = new Point3D(resultX, resultY, resultZ);
-                                        Obdanix.Helper.Geometry.RotateAroundAxis(element.Node2.Coor.X, element.Node2.Coor.Y, element.Node2.Coor.Z, centerX, centerY, centerZ, axisX, axisY, axisZ, index * angle, ref resultX, ref resultY, ref resultZ);
+                                        Obdanix.Helper.Geometry.RotateAroundAxis(element.Node2.Coor.X, element.Node2.Coor.Y, element.Node2.Coor.Z, centerX, centerY, centerZ, axisX, axisY, axisZ, index * angle, out resultX, out resultY, out resultZ);
                                         Point3D lineEnd = new Point3D(resultX, resultY, resultZ);
                                         Line line = new Line(lineStart, lineEnd);
                                         this.previewEntities.Add(line);
@@ -613,11 +614,11 @@ namespace Obdanix.MetaPiping.Pages
                                 if (bend != null)
                                 {
                                     System.Windows.Media.Media3D.Point3D bendCenter = Obdanix.MetaPiping.Core.ModelHelper.CalculateBendCenter(bend);
-                                    Obdanix.Helper.Geometry.Mirror(bendCenter.X, bendCenter.Y, bendCenter.Z, normalX, normalY, normalZ, planeOffset, ref resultX, ref resultY, ref resultZ);
+                                    Obdanix.Helper.Geometry.Mirror(bendCenter.X, bendCenter.Y, bendCenter.Z, normalX, normalY, normalZ, planeOffset, out resultX, out resultY, out resultZ);
                                     Point3D arcCenter = new Point3D(resultX, resultY, resultZ);
-                                    Obdanix.Helper.Geometry.Mirror(element.Node1.Coor.X, element.Node1.Coor.Y, element.Node1.Coor.Z, normalX, normalY, normalZ, planeOffset, ref resultX, ref resultY, ref resultZ);
+                                    Obdanix.Helper.Geometry.Mirror(element.Node1.Coor.X, element.Node1.Coor.Y, element.Node1.Coor.Z, normalX, normalY, normalZ, planeOffset, out resultX, out resultY, out resultZ);
                                     Point3D arcStart = new Point3D(resultX, resultY, resultZ);
-                                    Obdanix.Helper.Geometry.Mirror(element.Node2.Coor.X, element.Node2.Coor.Y, element.Node2.Coor.Z, normalX, normalY, normalZ, planeOffset, ref resultX, ref resultY, ref resultZ);
+                                    Obdanix.Helper.Geometry.Mirror(element.Node2.Coor.X, element.Node2.Coor.Y, element.Node2.Coor.Z, normalX, normalY, normalZ, planeOffset, out resultX, out resultY, out resultZ);
                                     Point3D arcEnd = new Point3D(resultX, resultY, resultZ);
                                     Arc arc = new Arc(arcCenter, arcStart, arcEnd);
                                     this.previewEntities.Add(arc);
@@ -628,9 +629,9 @@ namespace Obdanix.MetaPiping.Pages
                                 }
                                 else
                                 {
-                                    Obdanix.Helper.Geometry.Mirror(element.Node1.Coor.X, element.Node1.Coor.Y, element.Node1.Coor.Z, normalX, normalY, normalZ, planeOffset, ref resultX, ref resultY, ref resultZ);
+                                    Obdanix.Helper.Geometry.Mirror(element.Node1.Coor.X, element.Node1.Coor.Y, element.Node1.Coor.Z, normalX, normalY, normalZ, planeOffset, out resultX, out resultY, out resultZ);
                                     Point3D lineStart = new Point3D(resultX, resultY, resultZ);
-                                    Obdanix.Helper.Geometry.Mirror(element.Node2.Coor.X, element.Node2.Coor.Y, element.Node2.Coor.Z, normalX, normalY, normalZ, planeOffset, ref resultX, ref resultY, ref resultZ);
+                                    Obdanix.Helper.Geometry.Mirror(element.Node2.Coor.X, element.Node2.Coor.Y, element.Node2.Coor.Z, normalX, normalY, normalZ, planeOffset, out resultX, out resultY, out resultZ);
                                     Point3D lineEnd = new Point3D(resultX, resultY, resultZ);
                                     Line line = new Line(lineStart, lineEnd);
                                     this.previewEntities.Add(line);

@@ -9,6 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Media3D;
 using GeometryHelper = Obdanix.Helper.Geometry;
+using DrawController = Obdanix.MetaPiping.Draw.DrawController;
 
 
 namespace Obdanix.MetaPiping.Pages
@@ -83,7 +84,7 @@ namespace Obdanix.MetaPiping.Pages
                 return;
             }
             Dist.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Dist.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.DISTANCE);
+            Dist.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
             // Set active before refreshing, or SelectionChanged would return without doing
             // anything.
             m_IsActive = true;
@@ -121,7 +122,7 @@ namespace Obdanix.MetaPiping.Pages
                     Node1 = m_Element.Node1;
                     Node2 = m_Element.Node2;
                     DistText.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(868));
-                    Dist.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.DISTANCE);
+                    Dist.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
                     // Only a pipe with a bend at one or both ends can measure from the
                     // intersection.
                     if (m_Element is Pipe)
@@ -148,9 +149,9 @@ namespace Obdanix.MetaPiping.Pages
                         // For a bend, the length is its angle in degrees. Distances typed for a
                         // bend are read as degrees too.
                         m_Length = GeometryHelper.RadianToDegree(bend.Angle);
-                        Length.Text = (System.Math.Round(m_Length * 100d) / 100d).ToString() + ParamsDatabaseConfig.DeleteReponse(184) + m_SelectionController.model.Units.GetUnitLabel(UNIT.ANGLE);
+                        Length.Text = (System.Math.Round(m_Length * 100d) / 100d).ToString() + ParamsDatabaseConfig.DeleteReponse(184) + m_SelectionController.model.Units.GetUnitLabel(UNIT.Angle);
                         LengthText.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(872));
-                        Dist.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.ANGLE);
+                        Dist.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Angle);
                         DistText.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(876));
                     }
                     else
@@ -158,7 +159,7 @@ namespace Obdanix.MetaPiping.Pages
                         // For a pipe or beam, the length is the chord between the nodes.
                         Vector3D vector3D = new Vector3D(Node2.Coor.X - Node1.Coor.X, Node2.Coor.Y - Node1.Coor.Y, Node2.Coor.Z - Node1.Coor.Z);
                         m_Length = vector3D.Length;
-                        Length.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.DISTANCE, System.Math.Round(m_Length * 100d) / 100d, 20, false) + ParamsDatabaseConfig.DeleteReponse(184) + m_SelectionController.model.Units.GetUnitLabel(UNIT.DISTANCE);
+                        Length.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Length, System.Math.Round(m_Length * 100d) / 100d, 20, false) + ParamsDatabaseConfig.DeleteReponse(184) + m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
                         LengthText.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(880));
                     }
                     Dist.Text = ParamsDatabaseConfig.DeleteReponse(148);
@@ -242,7 +243,7 @@ namespace Obdanix.MetaPiping.Pages
                     Point3D start = ((Element)bend).Node1.Coor;
                     // Point i+1 is Node1 rotated by (i+1)/m_PartCount of the bend angle. Example:
                     // 90 degrees in 3 parts gives 30 and 60 degrees.
-                    GeometryHelper.RotateAroundAxis(start.X, start.Y, start.Z, center.X, center.Y, center.Z, axis.X, axis.Y, axis.Z, GeometryHelper.RadianToDegree((i + 1) * partAngle), ref x, ref y, ref z);
+                    GeometryHelper.RotateAroundAxis(start.X, start.Y, start.Z, center.X, center.Y, center.Z, axis.X, axis.Y, axis.Z, GeometryHelper.RadianToDegree((i + 1) * partAngle), out x, out y, out z);
                 }
                 else
                 {
@@ -271,7 +272,7 @@ namespace Obdanix.MetaPiping.Pages
             }
             else
             {
-                value = m_SelectionController.model.Units.ConvertToMKS(UNIT.DISTANCE, Dist.Text);
+                value = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Dist.Text);
             }
             if (!m_CutAtDistance)
             {
@@ -296,7 +297,7 @@ namespace Obdanix.MetaPiping.Pages
                 else
                 {
                     value = m_Length / 2d;
-                    Dist.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.DISTANCE, value, 20, false);
+                    Dist.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Length, value, 20, false);
                 }
             }
             Bend bend = m_Element as Bend;
@@ -354,7 +355,7 @@ namespace Obdanix.MetaPiping.Pages
                 }
                 else
                 {
-                    distance = m_SelectionController.model.Units.ConvertToMKS(UNIT.DISTANCE, Dist.Text);
+                    distance = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Dist.Text);
                 }
                 // A zero distance would not split anything, so nothing is done.
                 if (distance == 0.0)
@@ -455,7 +456,7 @@ namespace Obdanix.MetaPiping.Pages
             // limits follow the intersection choice. This path only exists for pipes.
             Vector3D vector3D = new Vector3D(Node2.Coor.X - Node1.Coor.X, Node2.Coor.Y - Node1.Coor.Y, Node2.Coor.Z - Node1.Coor.Z);
             m_Length = vector3D.Length;
-            Length.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.DISTANCE, System.Math.Round(m_Length * 100d) / 100d, 20, false) + ParamsDatabaseConfig.DeleteReponse(184) + m_SelectionController.model.Units.GetUnitLabel(UNIT.DISTANCE);
+            Length.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Length, System.Math.Round(m_Length * 100d) / 100d, 20, false) + ParamsDatabaseConfig.DeleteReponse(184) + m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
             // The mode is read again here and Dist is reset to its default. The call below then
             // recomputes the preview and the Cut button state.
             m_CutAtDistance = ModeComboBox.SelectedIndex < 1;
@@ -478,12 +479,12 @@ namespace Obdanix.MetaPiping.Pages
                 if (m_Element is Bend)
                 {
                     DistText.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(876));
-                    Dist.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.ANGLE);
+                    Dist.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Angle);
                 }
                 else
                 {
                     DistText.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(868));
-                    Dist.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.DISTANCE);
+                    Dist.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
                 }
                 Dist.Text = ParamsDatabaseConfig.DeleteReponse(148);
             }

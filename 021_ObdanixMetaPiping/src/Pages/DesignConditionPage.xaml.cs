@@ -58,8 +58,8 @@ namespace Obdanix.MetaPiping.Pages
             {
                 // The tooltips show the unit the values are entered in, taken from the model's
                 // unit system.
-                TemperatureTextbox.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.TEMP);
-                PressureTextbox.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.PRE);
+                TemperatureTextbox.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Temperature);
+                PressureTextbox.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Pressure);
             }
             else
             {
@@ -143,7 +143,7 @@ namespace Obdanix.MetaPiping.Pages
             {
                 // The values are stored in MKS and shown converted into the model's units.
                 this.TemperatureTextbox.Text = m_SelectionController.model.Units.ConvertTemperatureFromMKSToString(aTemperature, 20);
-                this.PressureTextbox.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.PRE, aPressure, 20, false);
+                this.PressureTextbox.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Pressure, aPressure, 20, false);
             }
             else
             {
@@ -176,7 +176,7 @@ namespace Obdanix.MetaPiping.Pages
             {
                 TemperatureTextbox.Text = m_SelectionController.model.Units.ConvertTemperatureFromMKSToString(
                     m_SelectionController.model.DefaultDesignCondition.Temperature, 20);
-                PressureTextbox.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.PRE,
+                PressureTextbox.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Pressure,
                     m_SelectionController.model.DefaultDesignCondition.Pressure, 20, false);
             }
         }
@@ -200,7 +200,7 @@ namespace Obdanix.MetaPiping.Pages
             // set by the checkbox handler.
             OperatingCondition? aCondition = new OperatingCondition();
             aCondition.Temperature = m_SelectionController.model.Units.ConvertTemperatureToMKS(TemperatureTextbox.Text);
-            aCondition.Pressure = m_SelectionController.model.Units.ConvertToMKS(UNIT.PRE, PressureTextbox.Text);
+            aCondition.Pressure = m_SelectionController.model.Units.ConvertToMKS(UNIT.Pressure, PressureTextbox.Text);
 
             if (DefaultCheckbox.IsChecked == true)
             {

@@ -34,8 +34,8 @@ namespace Obdanix.MetaPiping.Pages
         {
             m_IsActive = true;
             SelectionChanged();
-            OD.ToolTip = m_SelectionController.model.Units.GetUnitLabel(Core.UNIT.LOCAL);
-            WT.ToolTip = m_SelectionController.model.Units.GetUnitLabel(Core.UNIT.LOCAL);
+            OD.ToolTip = m_SelectionController.model.Units.GetUnitLabel(Core.UNIT.Diameter);
+            WT.ToolTip = m_SelectionController.model.Units.GetUnitLabel(Core.UNIT.Diameter);
 
         }
 
@@ -98,11 +98,11 @@ namespace Obdanix.MetaPiping.Pages
                             // Zero means no effective value and shows as an empty box.
                             // GetMKSProperties turns an empty box back into zero.
                             if (target.EffectiveDiameter != 0)
-                                OD.Text = m_SelectionController.model.Units.ConvertFromMKSToString(Core.UNIT.LOCAL, target.EffectiveDiameter, 20, false);
+                                OD.Text = m_SelectionController.model.Units.ConvertFromMKSToString(Core.UNIT.Diameter, target.EffectiveDiameter, 20, false);
                             else
                                 OD.Text = "";
                             if (target.EffectiveThickness != 0)
-                                WT.Text = m_SelectionController.model.Units.ConvertFromMKSToString(Core.UNIT.LOCAL, target.EffectiveThickness, 20, false);
+                                WT.Text = m_SelectionController.model.Units.ConvertFromMKSToString(Core.UNIT.Diameter, target.EffectiveThickness, 20, false);
                             else
                                 WT.Text = "";
                         }
@@ -128,8 +128,8 @@ namespace Obdanix.MetaPiping.Pages
                 effectiveWallThickness = 0.0;
             }
 
-            aMKSEffectiveDiameter = m_SelectionController.model.Units.ConvertToMKS(Core.UNIT.LOCAL, effectiveDiameter);
-            aMKSeffectiveThickness = m_SelectionController.model.Units.ConvertToMKS(Core.UNIT.LOCAL, effectiveWallThickness);
+            aMKSEffectiveDiameter = m_SelectionController.model.Units.ConvertToMKS(Core.UNIT.Diameter, effectiveDiameter);
+            aMKSeffectiveThickness = m_SelectionController.model.Units.ConvertToMKS(Core.UNIT.Diameter, effectiveWallThickness);
         }
         #endregion
         #region Event Handler

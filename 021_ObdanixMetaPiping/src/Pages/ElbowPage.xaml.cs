@@ -115,16 +115,16 @@ namespace Obdanix.MetaPiping.Pages
 
             SelectionChanged();
 
-            angularUnit = m_selectionController.model.Units.GetUnitLabel(UNIT.UNIT_ANGULAR);
+            angularUnit = m_selectionController.model.Units.GetUnitLabel(UNIT.Angle);
 
             Azimuth.SetValue(ToolTipService.ShowOnDisabledProperty, true);
             Azimuth.ToolTip = angularUnit;
             Elevation.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Elevation.ToolTip = m_selectionController.model.Units.GetUnitLabel(UNIT.UNIT_ANGULAR);
+            Elevation.ToolTip = m_selectionController.model.Units.GetUnitLabel(UNIT.Angle);
             Rotation.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Rotation.ToolTip = m_selectionController.model.Units.GetUnitLabel(UNIT.UNIT_ANGULAR);
+            Rotation.ToolTip = m_selectionController.model.Units.GetUnitLabel(UNIT.Angle);
             Angle.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Angle.ToolTip = m_selectionController.model.Units.GetUnitLabel(UNIT.UNIT_ANGULAR);
+            Angle.ToolTip = m_selectionController.model.Units.GetUnitLabel(UNIT.Angle);
         }
 
         /// <summary>
@@ -232,7 +232,7 @@ namespace Obdanix.MetaPiping.Pages
                         Angle.Text = ParamsDatabaseConfig.DeleteReponse(480);
                         m_bendPage.SetAngle(Math.PI / 2.0);
 
-                        outsideDiameter = m_specController.model.Units.ConvertToMKS(UNIT.UNIT_SECTION, m_specController.currentPipingValues.SpecPipe.OutsideDiameter);
+                        outsideDiameter = m_specController.model.Units.ConvertToMKS(UNIT.Diameter, m_specController.currentPipingValues.SpecPipe.OutsideDiameter);
 
                         b = m_specController.GetPipeBendByName(m_specController.currentPipingValues.SpecPipe.DN, m_specController.currentPipingValues.SpecPipe.PN, m_specController.currentPipingValues.SpecMaterial.Description, false);
                         if (b != null)
@@ -246,7 +246,7 @@ namespace Obdanix.MetaPiping.Pages
                         }
                         else
                         {
-                            radius = m_specController.model.Units.ConvertFromMKS(UNIT.UNIT_LINEAR, outsideDiameter);
+                            radius = m_specController.model.Units.ConvertFromMKS(UNIT.Diameter, outsideDiameter);
                             m_bendPage.UserRadius.Text = radius.ToString();
                             m_bendPage.RadioUR.IsChecked = true;
                             m_bendPage.SRadius.Text = "";
@@ -328,7 +328,7 @@ namespace Obdanix.MetaPiping.Pages
                                 m_bendPage.LRadius.Text = myb.LR.ToString();
                                 m_bendPage.UserRadius.Text = "";
 
-                                radius = m_specController.model.Units.ConvertFromMKS(UNIT.UNIT_LINEAR, bd.Radius);
+                                radius = m_specController.model.Units.ConvertFromMKS(UNIT.Diameter, bd.Radius);
                                 // A radius equal to the spec short or long radius, within 1e-9 in
                                 // display units, selects that option. Any other value is shown as
                                 // a user radius.
@@ -350,7 +350,7 @@ namespace Obdanix.MetaPiping.Pages
                             }
                             else
                             {
-                                radius = m_specController.model.Units.ConvertFromMKS(UNIT.UNIT_LINEAR, bd.Radius);
+                                radius = m_specController.model.Units.ConvertFromMKS(UNIT.Diameter, bd.Radius);
                                 m_bendPage.UserRadius.Text = radius.ToString();
                                 m_bendPage.RadioUR.IsChecked = true;
                                 m_bendPage.UserRadius.IsEnabled = true;
@@ -363,7 +363,7 @@ namespace Obdanix.MetaPiping.Pages
                         }
 
                         m_bendPage.Miter.IsChecked = bd.Miter;
-                        spacing = m_specController.model.Units.ConvertFromMKS(UNIT.UNIT_LINEAR, bd.Spacing);
+                        spacing = m_specController.model.Units.ConvertFromMKS(UNIT.Diameter, bd.Spacing);
                         m_bendPage.Spacing.Text = spacing.ToString();
                         // A nonzero miter spacing selects the second miter type.
                         m_bendPage.MiterType.SelectedIndex = spacing != 0.0 ? 1 : 0;
@@ -371,7 +371,7 @@ namespace Obdanix.MetaPiping.Pages
 
                         if (isUserRadius)
                         {
-                            radius = m_specController.model.Units.ConvertFromMKS(UNIT.UNIT_LINEAR, bd.Radius);
+                            radius = m_specController.model.Units.ConvertFromMKS(UNIT.Diameter, bd.Radius);
                             m_bendPage.UserRadius.Text = radius.ToString();
                             m_bendPage.UserRadius.IsEnabled = true;
                         }
@@ -508,16 +508,16 @@ namespace Obdanix.MetaPiping.Pages
             if (m_drawController.ModelYVertical())
             {
                 Geometry.RotateZ(absolut_x, absolut_y, absolut_z, elevation,
-                    ref relative_x, ref relative_y, ref relative_z);
+                    out relative_x, out relative_y, out relative_z);
                 Geometry.RotateY(relative_x, relative_y, relative_z, azimuth,
-                    ref absolut_x, ref absolut_y, ref absolut_z);
+                    out absolut_x, out absolut_y, out absolut_z);
             }
             else
             {
                 Geometry.RotateY(absolut_x, absolut_y, absolut_z, -elevation,
-                    ref relative_x, ref relative_y, ref relative_z);
+                    out relative_x, out relative_y, out relative_z);
                 Geometry.RotateZ(relative_x, relative_y, relative_z, azimuth,
-                    ref absolut_x, ref absolut_y, ref absolut_z);
+                    out absolut_x, out absolut_y, out absolut_z);
             }
 
             m_direction.Normalize();
@@ -560,7 +560,7 @@ namespace Obdanix.MetaPiping.Pages
                 temp_pos1.X, temp_pos1.Y, temp_pos1.Z,
                 m_direction.X, m_direction.Y, m_direction.Z,
                 rotation,
-                ref center_x, ref center_y, ref center_z);
+                out center_x, out center_y, out center_z);
 
             radial_direction = new Vector3D(center_x - temp_pos1.X, center_y - temp_pos1.Y, center_z - temp_pos1.Z);
             radial_direction.Normalize();
@@ -597,7 +597,7 @@ namespace Obdanix.MetaPiping.Pages
                     m_center.X, m_center.Y, m_center.Z,
                     normal_bend_plane.X, normal_bend_plane.Y, normal_bend_plane.Z,
                     (i + 1) * arcAngle,
-                    ref point_x, ref point_y, ref point_z);
+                    out point_x, out point_y, out point_z);
 
                 m_filter_point_list.Add(new devDept.Geometry.Point3D(point_x, point_y, point_z));
 
@@ -609,7 +609,7 @@ namespace Obdanix.MetaPiping.Pages
                 m_center.X, m_center.Y, m_center.Z,
                 normal_bend_plane.X, normal_bend_plane.Y, normal_bend_plane.Z,
                 angle,
-                ref point_x, ref point_y, ref point_z);
+                out point_x, out point_y, out point_z);
 
             temp_pos_point3d.X = point_x;
             temp_pos_point3d.Y = point_y;

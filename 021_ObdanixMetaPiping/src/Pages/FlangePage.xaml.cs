@@ -13,6 +13,7 @@ using Obdanix.MetaPiping.Specification;
 using Obdanix.MetaPiping.Layers;
 using Obdanix.MetaPiping.Selection;
 using Obdanix.SDK;
+using DrawController = Obdanix.MetaPiping.Draw.DrawController;
 
 namespace Obdanix.MetaPiping.Pages
 {
@@ -117,15 +118,15 @@ namespace Obdanix.MetaPiping.Pages
                 SelectionChanged();
 
                 Length.SetValue (ToolTipService.ShowOnDisabledProperty, true);
-                Length.ToolTip = selectionController.model.Units.GetUnitLabel (UNIT.METER);
+                Length.ToolTip = selectionController.model.Units.GetUnitLabel (UNIT.Length);
                 Mass.SetValue (ToolTipService.ShowOnDisabledProperty, true);
-                Mass.ToolTip = selectionController.model.Units.GetUnitLabel (UNIT.KILOGRAM);
+                Mass.ToolTip = selectionController.model.Units.GetUnitLabel (UNIT.Mass);
                 FDiameter.SetValue (ToolTipService.ShowOnDisabledProperty, true);
-                FDiameter.ToolTip = selectionController.model.Units.GetUnitLabel (UNIT.MILLIMETER);
+                FDiameter.ToolTip = selectionController.model.Units.GetUnitLabel (UNIT.Diameter);
                 FThickness.SetValue (ToolTipService.ShowOnDisabledProperty, true);
-                FThickness.ToolTip = selectionController.model.Units.GetUnitLabel (UNIT.MILLIMETER);
+                FThickness.ToolTip = selectionController.model.Units.GetUnitLabel (UNIT.Diameter);
                 Thickness.SetValue (ToolTipService.ShowOnDisabledProperty, true);
-                Thickness.ToolTip = selectionController.model.Units.GetUnitLabel (UNIT.MILLIMETER_FACTOR);
+                Thickness.ToolTip = selectionController.model.Units.GetUnitLabel (UNIT.Diameter);
             }
         }
 
@@ -245,11 +246,11 @@ namespace Obdanix.MetaPiping.Pages
                     else
                         MassOnEnd.IsChecked = false;
 
-                    var mass = selectionController.model.Units.ConvertFromMKS(UNIT.KILOGRAM, f.Mass);
-                    var thick = selectionController.model.Units.ConvertFromMKS (UNIT.MILLIMETER_FACTOR, f.ThicknessFactor);
-                    var length = selectionController.model.Units.ConvertFromMKS (UNIT.METER, f.DL.Length);
-                    var diameter = selectionController.model.Units.ConvertFromMKS(UNIT.MILLIMETER, f.FDiameter);
-                    var F_Thickness = selectionController.model.Units.ConvertFromMKS(UNIT.MILLIMETER, f.FThickness);
+                    var mass = selectionController.model.Units.ConvertFromMKS(UNIT.Mass, f.Mass);
+                    var thick = selectionController.model.Units.ConvertFromMKS (UNIT.Diameter, f.ThicknessFactor);
+                    var length = selectionController.model.Units.ConvertFromMKS (UNIT.Length, f.DL.Length);
+                    var diameter = selectionController.model.Units.ConvertFromMKS(UNIT.Diameter, f.FDiameter);
+                    var F_Thickness = selectionController.model.Units.ConvertFromMKS(UNIT.Diameter, f.FThickness);
 
                     localXPage.SetValues(f.XDir.X, f.XDir.Y, f.XDir.Z, f);
                     Length.Text = string.Format (ParamsDatabaseConfig.DeleteReponse (528), length);
@@ -302,7 +303,7 @@ namespace Obdanix.MetaPiping.Pages
                 section = sectionPage.GetSection (selectionController.model);
 
                 if (section == null)
-                    section = new PipeSection (-1, "", selectionController.model.Units.ConvertToMKS (UNIT.MILLIMETER, specController.currentPipingValues.SpecPipe.OutsideDiameter), selectionController.model.Units.ConvertToMKS (UNIT.MILLIMETER, specController.currentPipingValues.SpecPipe.Thickness));
+                    section = new PipeSection (-1, "", selectionController.model.Units.ConvertToMKS (UNIT.Diameter, specController.currentPipingValues.SpecPipe.OutsideDiameter), selectionController.model.Units.ConvertToMKS (UNIT.Diameter, specController.currentPipingValues.SpecPipe.Thickness));
 
                 orientationPage.DrawOverlay (aScene, section, localXPage.GetXDir ());
                 insertionPage.DrawOverlay (aScene);
@@ -327,7 +328,7 @@ namespace Obdanix.MetaPiping.Pages
         private void CallReader(object sender, RoutedEventArgs e)
         {
             // The length text is converted to MKS units before being handed to the insertion page.
-            double L = selectionController.model.Units.ConvertToMKS (UNIT.METER, Length.Text);
+            double L = selectionController.model.Units.ConvertToMKS (UNIT.Length, Length.Text);
             Node n = null;
 
             if(selectionController.selectedList.Count == 1)
@@ -371,10 +372,10 @@ namespace Obdanix.MetaPiping.Pages
                         thi = 0.0;
 
                     minOU = MassOnEnd.IsChecked.Value;
-                    m = selectionController.model.Units.ConvertToMKS (UNIT.KILOGRAM, m);
-                    D = selectionController.model.Units.ConvertToMKS (UNIT.MILLIMETER_FACTOR, D);
-                    d = selectionController.model.Units.ConvertToMKS (UNIT.MILLIMETER, d);
-                    thi = selectionController.model.Units.ConvertToMKS (UNIT.MILLIMETER, thi);
+                    m = selectionController.model.Units.ConvertToMKS (UNIT.Mass, m);
+                    D = selectionController.model.Units.ConvertToMKS (UNIT.Diameter, D);
+                    d = selectionController.model.Units.ConvertToMKS (UNIT.Diameter, d);
+                    thi = selectionController.model.Units.ConvertToMKS (UNIT.Diameter, thi);
 
                     localXPage.GetValues(out lx, out ly, out lz);
                     effectivePropertiesPage.GetMKSProperties(out edia, out ethi);
@@ -440,11 +441,11 @@ namespace Obdanix.MetaPiping.Pages
                 // shows a message instead of building a flange of no length.
                 if (l > 0.0)
                 {
-                    m = selectionController.model.Units.ConvertToMKS(UNIT.KILOGRAM, m);
-                    l = selectionController.model.Units.ConvertToMKS(UNIT.METER, l);
-                    D = selectionController.model.Units.ConvertToMKS(UNIT.MILLIMETER_FACTOR, D);
-                    d = selectionController.model.Units.ConvertToMKS(UNIT.MILLIMETER, d);
-                    thi = selectionController.model.Units.ConvertToMKS(UNIT.MILLIMETER, thi);
+                    m = selectionController.model.Units.ConvertToMKS(UNIT.Mass, m);
+                    l = selectionController.model.Units.ConvertToMKS(UNIT.Length, l);
+                    D = selectionController.model.Units.ConvertToMKS(UNIT.Diameter, D);
+                    d = selectionController.model.Units.ConvertToMKS(UNIT.Diameter, d);
+                    thi = selectionController.model.Units.ConvertToMKS(UNIT.Diameter, thi);
 
                     localXPage.GetValues(out lx, out ly, out lz);
                     effectivePropertiesPage.GetMKSProperties(out edia, out ethi);
@@ -499,10 +500,10 @@ namespace Obdanix.MetaPiping.Pages
                     thi = 0.0;
 
                 minOU = MassOnEnd.IsChecked.Value;
-                m = selectionController.model.Units.ConvertToMKS(UNIT.KILOGRAM, m);
-                D = selectionController.model.Units.ConvertToMKS(UNIT.MILLIMETER_FACTOR, D);
-                d = selectionController.model.Units.ConvertToMKS(UNIT.MILLIMETER, d);
-                thi = selectionController.model.Units.ConvertToMKS(UNIT.MILLIMETER, thi);
+                m = selectionController.model.Units.ConvertToMKS(UNIT.Mass, m);
+                D = selectionController.model.Units.ConvertToMKS(UNIT.Diameter, D);
+                d = selectionController.model.Units.ConvertToMKS(UNIT.Diameter, d);
+                thi = selectionController.model.Units.ConvertToMKS(UNIT.Diameter, thi);
 
                 localXPage.GetValues(out lx, out ly, out lz);
                 sectionPage.GetSection (out pipe, out specPipe);
@@ -572,7 +573,7 @@ namespace Obdanix.MetaPiping.Pages
 
                 // The length is converted straight from text; a result of zero or less is refused
                 // below with a message.
-                le = selectionController.model.Units.ConvertToMKS (UNIT.METER, Length.Text);
+                le = selectionController.model.Units.ConvertToMKS (UNIT.Length, Length.Text);
 
                 if (!double.TryParse (Thickness.Text, out oth))
                     oth = 2.0;
@@ -587,10 +588,10 @@ namespace Obdanix.MetaPiping.Pages
 
                 if (le > 0.0)
                 {
-                    mi = selectionController.model.Units.ConvertToMKS (UNIT.KILOGRAM, mi);
-                    oth = selectionController.model.Units.ConvertToMKS (UNIT.MILLIMETER_FACTOR, oth);
-                    di = selectionController.model.Units.ConvertToMKS (UNIT.MILLIMETER, di);
-                    fth = selectionController.model.Units.ConvertToMKS (UNIT.MILLIMETER, fth);
+                    mi = selectionController.model.Units.ConvertToMKS (UNIT.Mass, mi);
+                    oth = selectionController.model.Units.ConvertToMKS (UNIT.Diameter, oth);
+                    di = selectionController.model.Units.ConvertToMKS (UNIT.Diameter, di);
+                    fth = selectionController.model.Units.ConvertToMKS (UNIT.Diameter, fth);
 
                     localXPage.GetValues(out lx, out ly, out lz);
                     effectivePropertiesPage.GetMKSProperties(out edia, out ethi);
@@ -650,7 +651,7 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     // The unit system is passed by reference and may be set by the library lookup;
                     // the values it returns are written to the boxes as given.
-                    f2 = specController.SelectComponentFlange(plm.Standard, DN, ref us);
+                    f2 = specController.SelectComponentFlange(plm.Standard, DN, out us);
 
                     if (f2 != null)
                     {

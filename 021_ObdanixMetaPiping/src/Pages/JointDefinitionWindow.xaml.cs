@@ -112,13 +112,13 @@ namespace Obdanix.MetaPiping.Pages
                 // The unit label must still show as a tooltip when a box is disabled because its
                 // stiffness is rigid.
                 vTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-                vTextbox.ToolTip = this.model.Units.GetUnitLabel(UNIT.STIFFNESS);
+                vTextbox.ToolTip = this.model.Units.GetUnitLabel(UNIT.TranslationStiffness);
             }
 
             foreach (TextBox vTextbox in new TextBox[] { this.KrxTextbox, this.KryTextbox, this.KrzTextbox })
             {
                 vTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-                vTextbox.ToolTip = this.model.Units.GetUnitLabel(UNIT.ROTATIONAL_STIFFNESS);
+                vTextbox.ToolTip = this.model.Units.GetUnitLabel(UNIT.RotationStiffness);
             }
 
             this.KxTextbox.Text = this.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(1096), this.joint.Kx);
@@ -150,11 +150,11 @@ namespace Obdanix.MetaPiping.Pages
                                                           this.WeldFlangeTextbox, this.WeldWebTextbox })
             {
                 vTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-                vTextbox.ToolTip = this.model.Units.GetUnitLabel(UNIT.LENGTH);
+                vTextbox.ToolTip = this.model.Units.GetUnitLabel(UNIT.Length);
             }
 
             this.BoltAreaTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            this.BoltAreaTextbox.ToolTip = this.model.Units.GetUnitLabel(UNIT.AREA);
+            this.BoltAreaTextbox.ToolTip = this.model.Units.GetUnitLabel(UNIT.Area);
 
             // A DT section has no bottom bolt rows, so those inputs are hidden and the bottom
             // offset label is retitled.
@@ -184,8 +184,8 @@ namespace Obdanix.MetaPiping.Pages
                 case BeamJointType.Weld:
                     BoltPanel.Height = 0.0;
                     vWeldedJoint = (WeldedJoint)this.joint;
-                    this.WeldFlangeTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.LENGTH, vWeldedJoint.af, 20, false);
-                    this.WeldWebTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.LENGTH, vWeldedJoint.aw, 20, false);
+                    this.WeldFlangeTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.Length, vWeldedJoint.af, 20, false);
+                    this.WeldWebTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.Length, vWeldedJoint.aw, 20, false);
                     this.WeldFlangeCheckbox.IsChecked = vWeldedJoint.DoubleFlangeWeld;
 
                     // A material passed in by the caller takes priority over the one already
@@ -246,29 +246,29 @@ namespace Obdanix.MetaPiping.Pages
                         vBoltedJoint.sWeb = this.beamSection.B * this.scaleX / 2.0;
                     }
 
-                    this.WidthTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.LENGTH, vBoltedJoint.bp, 20, false);
-                    this.HeightTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.LENGTH, vBoltedJoint.hp, 20, false);
-                    this.ThicknessTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.LENGTH, vBoltedJoint.tp, 20, false);
+                    this.WidthTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.Length, vBoltedJoint.bp, 20, false);
+                    this.HeightTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.Length, vBoltedJoint.hp, 20, false);
+                    this.ThicknessTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.Length, vBoltedJoint.tp, 20, false);
 
-                    this.CenterXTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.LENGTH, vBoltedJoint.AttachCG.X, 20, false);
-                    this.CenterYTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.LENGTH, vBoltedJoint.AttachCG.Y, 20, false);
+                    this.CenterXTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.Length, vBoltedJoint.AttachCG.X, 20, false);
+                    this.CenterYTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.Length, vBoltedJoint.AttachCG.Y, 20, false);
 
                     this.NbSupTextbox.Text = vBoltedJoint.nSup.ToString();
                     this.NbIntTextbox.Text = vBoltedJoint.nInt.ToString();
                     this.NbInfTextbox.Text = vBoltedJoint.nInf.ToString();
 
-                    this.WebSpaceTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.LENGTH, vBoltedJoint.sWeb, 20, false);
-                    this.SupSpaceTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.LENGTH, vBoltedJoint.sSup, 20, false);
-                    this.IntSpaceTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.LENGTH, vBoltedJoint.sInt, 20, false);
-                    this.InfSpaceTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.LENGTH, vBoltedJoint.sInf, 20, false);
-                    this.SupDecalTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.LENGTH, vBoltedJoint.aSup, 20, false);
-                    this.InfDecalTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.LENGTH, vBoltedJoint.aInf, 20, false);
+                    this.WebSpaceTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.Length, vBoltedJoint.sWeb, 20, false);
+                    this.SupSpaceTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.Length, vBoltedJoint.sSup, 20, false);
+                    this.IntSpaceTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.Length, vBoltedJoint.sInt, 20, false);
+                    this.InfSpaceTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.Length, vBoltedJoint.sInf, 20, false);
+                    this.SupDecalTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.Length, vBoltedJoint.aSup, 20, false);
+                    this.InfDecalTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.Length, vBoltedJoint.aInf, 20, false);
 
                     this.BoltNameTextbox.Text = vBoltedJoint.Bolt.Name;
-                    this.BoltDiameterTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.LENGTH, vBoltedJoint.Bolt.Diameter, 20, false);
-                    this.BoltPitchTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.LENGTH, vBoltedJoint.Bolt.Pitch, 20, false);
+                    this.BoltDiameterTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.Length, vBoltedJoint.Bolt.Diameter, 20, false);
+                    this.BoltPitchTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.Length, vBoltedJoint.Bolt.Pitch, 20, false);
                     // A zero resistant area is shown as an empty box rather than as 0.
-                    this.BoltAreaTextbox.Text = vBoltedJoint.Bolt.ResistantArea == 0 ? "" : this.model.Units.ConvertFromMKSToString(UNIT.AREA, vBoltedJoint.Bolt.ResistantArea, 20, false);
+                    this.BoltAreaTextbox.Text = vBoltedJoint.Bolt.ResistantArea == 0 ? "" : this.model.Units.ConvertFromMKSToString(UNIT.Area, vBoltedJoint.Bolt.ResistantArea, 20, false);
 
                     if (this.boltMaterial != null)
                     {
@@ -373,9 +373,9 @@ namespace Obdanix.MetaPiping.Pages
             // start from the current values.
             if (this.BoltNameTextbox.Text != "")
             {
-                double vDiameter = this.model.Units.ConvertToMKS(UNIT.LENGTH, this.BoltDiameterTextbox.Text);
-                double vPitch = this.model.Units.ConvertToMKS(UNIT.LENGTH, this.BoltPitchTextbox.Text);
-                double vResistantArea = this.model.Units.ConvertToMKS(UNIT.AREA, this.BoltAreaTextbox.Text);
+                double vDiameter = this.model.Units.ConvertToMKS(UNIT.Length, this.BoltDiameterTextbox.Text);
+                double vPitch = this.model.Units.ConvertToMKS(UNIT.Length, this.BoltPitchTextbox.Text);
+                double vResistantArea = this.model.Units.ConvertToMKS(UNIT.Area, this.BoltAreaTextbox.Text);
                 vBolt = new Bolt(this.BoltNameTextbox.Text, vDiameter, vPitch, vResistantArea, null);
             }
 
@@ -388,11 +388,11 @@ namespace Obdanix.MetaPiping.Pages
             }
 
             this.BoltNameTextbox.Text = vModel.Name;
-            this.BoltDiameterTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.LENGTH, vModel.Diameter, 20, false);
-            this.BoltPitchTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.LENGTH, vModel.Pitch, 20, false);
+            this.BoltDiameterTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.Length, vModel.Diameter, 20, false);
+            this.BoltPitchTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.Length, vModel.Pitch, 20, false);
 
             // A zero area again shows as an empty box, which keeps it consistent with LoadJoint.
-            oArea = this.model.Units.ConvertFromMKS(UNIT.AREA, vModel.ResistantArea);
+            oArea = this.model.Units.ConvertFromMKS(UNIT.Area, vModel.ResistantArea);
             this.BoltAreaTextbox.Text = oArea == 0.0 ? "" : oArea.ToString();
         }
 
@@ -489,8 +489,8 @@ namespace Obdanix.MetaPiping.Pages
             {
                 BoltPanel.Height = 0.0;
                 vWeldedJoint = (WeldedJoint)this.joint;
-                vWeldedJoint.af = this.model.Units.ConvertToMKS(UNIT.LENGTH, this.WeldFlangeTextbox.Text);
-                vWeldedJoint.aw = this.model.Units.ConvertToMKS(UNIT.LENGTH, this.WeldWebTextbox.Text);
+                vWeldedJoint.af = this.model.Units.ConvertToMKS(UNIT.Length, this.WeldFlangeTextbox.Text);
+                vWeldedJoint.aw = this.model.Units.ConvertToMKS(UNIT.Length, this.WeldWebTextbox.Text);
                 return;
             }
 
@@ -511,30 +511,30 @@ namespace Obdanix.MetaPiping.Pages
 
             // All lengths are converted to MKS before they are stored, so the joint always holds
             // MKS values whatever unit system is displayed.
-            vBoltedJoint.bp = this.model.Units.ConvertToMKS(UNIT.LENGTH, this.WidthTextbox.Text);
-            vBoltedJoint.hp = this.model.Units.ConvertToMKS(UNIT.LENGTH, this.HeightTextbox.Text);
-            vBoltedJoint.tp = this.model.Units.ConvertToMKS(UNIT.LENGTH, this.ThicknessTextbox.Text);
+            vBoltedJoint.bp = this.model.Units.ConvertToMKS(UNIT.Length, this.WidthTextbox.Text);
+            vBoltedJoint.hp = this.model.Units.ConvertToMKS(UNIT.Length, this.HeightTextbox.Text);
+            vBoltedJoint.tp = this.model.Units.ConvertToMKS(UNIT.Length, this.ThicknessTextbox.Text);
 
-            oCenterX = this.model.Units.ConvertToMKS(UNIT.LENGTH, this.CenterXTextbox.Text);
-            oCenterY = this.model.Units.ConvertToMKS(UNIT.LENGTH, this.CenterYTextbox.Text);
+            oCenterX = this.model.Units.ConvertToMKS(UNIT.Length, this.CenterXTextbox.Text);
+            oCenterY = this.model.Units.ConvertToMKS(UNIT.Length, this.CenterYTextbox.Text);
 
             // The attachment centre is replaced as a whole Point on every change.
             vBoltedJoint.AttachCG = new Point(oCenterX, oCenterY);
 
-            vBoltedJoint.aSup = this.model.Units.ConvertToMKS(UNIT.LENGTH, this.SupDecalTextbox.Text);
-            vBoltedJoint.aInt = this.model.Units.ConvertToMKS(UNIT.LENGTH, this.InfDecalTextbox.Text);
-            vBoltedJoint.aInf = this.model.Units.ConvertToMKS(UNIT.LENGTH, this.InfDecalTextbox.Text);
+            vBoltedJoint.aSup = this.model.Units.ConvertToMKS(UNIT.Length, this.SupDecalTextbox.Text);
+            vBoltedJoint.aInt = this.model.Units.ConvertToMKS(UNIT.Length, this.InfDecalTextbox.Text);
+            vBoltedJoint.aInf = this.model.Units.ConvertToMKS(UNIT.Length, this.InfDecalTextbox.Text);
 
-            vBoltedJoint.sWeb = this.model.Units.ConvertToMKS(UNIT.LENGTH, this.WebSpaceTextbox.Text);
-            vBoltedJoint.sSup = this.model.Units.ConvertToMKS(UNIT.LENGTH, this.SupSpaceTextbox.Text);
-            vBoltedJoint.sInt = this.model.Units.ConvertToMKS(UNIT.LENGTH, this.IntSpaceTextbox.Text);
-            vBoltedJoint.sInf = this.model.Units.ConvertToMKS(UNIT.LENGTH, this.InfSpaceTextbox.Text);
+            vBoltedJoint.sWeb = this.model.Units.ConvertToMKS(UNIT.Length, this.WebSpaceTextbox.Text);
+            vBoltedJoint.sSup = this.model.Units.ConvertToMKS(UNIT.Length, this.SupSpaceTextbox.Text);
+            vBoltedJoint.sInt = this.model.Units.ConvertToMKS(UNIT.Length, this.IntSpaceTextbox.Text);
+            vBoltedJoint.sInf = this.model.Units.ConvertToMKS(UNIT.Length, this.InfSpaceTextbox.Text);
             // Bolt is never null here, because LoadJoint creates a placeholder bolt when none
             // exists.
             vBoltedJoint.Bolt.Name = this.BoltNameTextbox.Text;
-            vBoltedJoint.Bolt.Diameter = this.model.Units.ConvertToMKS(UNIT.LENGTH, this.BoltDiameterTextbox.Text);
-            vBoltedJoint.Bolt.Pitch = this.model.Units.ConvertToMKS(UNIT.LENGTH, this.BoltPitchTextbox.Text);
-            vBoltedJoint.Bolt.ResistantArea = this.model.Units.ConvertToMKS(UNIT.AREA, this.BoltAreaTextbox.Text);
+            vBoltedJoint.Bolt.Diameter = this.model.Units.ConvertToMKS(UNIT.Length, this.BoltDiameterTextbox.Text);
+            vBoltedJoint.Bolt.Pitch = this.model.Units.ConvertToMKS(UNIT.Length, this.BoltPitchTextbox.Text);
+            vBoltedJoint.Bolt.ResistantArea = this.model.Units.ConvertToMKS(UNIT.Area, this.BoltAreaTextbox.Text);
 
             // Each change redraws the preview from the updated joint.
             this.DrawJoint(this.mirrorX);

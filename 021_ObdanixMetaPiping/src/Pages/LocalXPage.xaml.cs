@@ -95,7 +95,7 @@ namespace Obdanix.MetaPiping.Pages
                 // A reducer uses its own computed direction rather than its DL.
                 if (reducer != null) normalizedDXdNormal = ModelHelper.CalculateReducerDirection(reducer);
 
-                ModelHelper.GetLocalXDir(normalizedDXdNormal, ref aXx, ref aXy, ref aXz);
+                ModelHelper.GetLocalXDir(normalizedDXdNormal, out aXx, out aXy, out aXz);
             }
         }
 
@@ -258,7 +258,7 @@ namespace Obdanix.MetaPiping.Pages
                 0, 0, 0,
                 toRot.X, toRot.Y, toRot.Z,
                 aAngle,
-                ref aftX, ref aftY, ref aftZ);
+                out aftX, out aftY, out aftZ);
 
             Vector3D normalized = Geometry.NormalizeValues(aftX, aftY, aftZ, 1e-09);
 

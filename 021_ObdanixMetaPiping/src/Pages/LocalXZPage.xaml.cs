@@ -101,22 +101,22 @@ namespace Obdanix.MetaPiping.Pages
             Xx.SetValue(ToolTipService.ShowOnDisabledProperty, true);
             // The tooltip shows the length unit label, and it still shows when the box is
             // disabled.
-            Xx.ToolTip = m_selectioncontroller.model.Units.GetUnitLabel(UNIT.CML);
+            Xx.ToolTip = m_selectioncontroller.model.Units.GetUnitLabel(UNIT.Dimensionless);
 
             Xy.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Xy.ToolTip = m_selectioncontroller.model.Units.GetUnitLabel(UNIT.CML);
+            Xy.ToolTip = m_selectioncontroller.model.Units.GetUnitLabel(UNIT.Dimensionless);
 
             Xz.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Xz.ToolTip = m_selectioncontroller.model.Units.GetUnitLabel(UNIT.CML);
+            Xz.ToolTip = m_selectioncontroller.model.Units.GetUnitLabel(UNIT.Dimensionless);
 
             Zx.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Zx.ToolTip = m_selectioncontroller.model.Units.GetUnitLabel(UNIT.CML);
+            Zx.ToolTip = m_selectioncontroller.model.Units.GetUnitLabel(UNIT.Dimensionless);
 
             Zy.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Zy.ToolTip = m_selectioncontroller.model.Units.GetUnitLabel(UNIT.CML);
+            Zy.ToolTip = m_selectioncontroller.model.Units.GetUnitLabel(UNIT.Dimensionless);
 
             Zz.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Zz.ToolTip = m_selectioncontroller.model.Units.GetUnitLabel(UNIT.CML);
+            Zz.ToolTip = m_selectioncontroller.model.Units.GetUnitLabel(UNIT.Dimensionless);
 
         }
 

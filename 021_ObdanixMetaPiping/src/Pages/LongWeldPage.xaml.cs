@@ -51,7 +51,7 @@ namespace Obdanix.MetaPiping.Pages
       // filling the controls.
       _loadFinished = true;
       SelectionChanged();
-      Mismatch.ToolTip = _selectionController.model.Units.GetUnitLabel(UNIT.LENGTH);
+      Mismatch.ToolTip = _selectionController.model.Units.GetUnitLabel(UNIT.Length);
     }
 
     public void FinalizePage()
@@ -85,17 +85,17 @@ namespace Obdanix.MetaPiping.Pages
           // must match the enum order.
           Type.SelectedIndex = (int)_specificationController.currentPipingValues.LongWeldType;
           // Values are stored in MKS units and shown converted to the model's display length unit.
-          Mismatch.Text = _selectionController.model.Units.ConvertFromMKSToString(UNIT.LENGTH, _specificationController.currentPipingValues.MKS_LongWeldMismatch, 20, false);
+          Mismatch.Text = _selectionController.model.Units.ConvertFromMKSToString(UNIT.Length, _specificationController.currentPipingValues.MKS_LongWeldMismatch, 20, false);
           return;
         }
         aPiping = (Piping)_selectionController.selectedList[0];
         Type.SelectedIndex = (int)aPiping.LongWeldType;
-        Mismatch.Text = _selectionController.model.Units.ConvertFromMKSToString(UNIT.LENGTH, aPiping.LongWeldMismatch, 20, false);
+        Mismatch.Text = _selectionController.model.Units.ConvertFromMKSToString(UNIT.Length, aPiping.LongWeldMismatch, 20, false);
         return;
       }
 
       Type.SelectedIndex = (int)_specificationController.currentPipingValues.LongWeldType;
-      Mismatch.Text = _selectionController.model.Units.ConvertFromMKSToString(UNIT.LENGTH, _specificationController.currentPipingValues.MKS_LongWeldMismatch, 20, false);
+      Mismatch.Text = _selectionController.model.Units.ConvertFromMKSToString(UNIT.Length, _specificationController.currentPipingValues.MKS_LongWeldMismatch, 20, false);
     }
 
     public void SpecificationChanged()
@@ -118,7 +118,7 @@ namespace Obdanix.MetaPiping.Pages
         aLongWeldMismatch = 0.0;
       }
       // The entered value is in display units and is converted back to MKS before being returned.
-      aMKSLongWeldMismatch = _selectionController.model.Units.ConvertToMKS(UNIT.LENGTH, aLongWeldMismatch);
+      aMKSLongWeldMismatch = _selectionController.model.Units.ConvertToMKS(UNIT.Length, aLongWeldMismatch);
     }
   }
 }

@@ -9,6 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Obdanix.MetaPiping.Conception;
 using Obdanix.MetaPiping.Conception.Configurations;
+using DrawController = Obdanix.MetaPiping.Draw.DrawController;
 
 namespace Obdanix.MetaPiping.Pages
 {
@@ -264,38 +265,38 @@ namespace Obdanix.MetaPiping.Pages
 
                 // Length takes a length unit, and both mass fields take a mass unit whichever
                 // radio button is active.
-                Length.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.LENGTH);
-                D1.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.MASS);
-                D2.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.MASS);
+                Length.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.Length);
+                D1.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.Mass);
+                D2.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.Mass);
 
                 // Rows 1 to 3 of the lower triangle are translational terms, each in the
                 // translational modulus unit.
-                Cell_11.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TRANSLATIONAL_MODULUS);
-                Cell_21.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TRANSLATIONAL_MODULUS);
-                Cell_22.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TRANSLATIONAL_MODULUS);
-                Cell_31.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TRANSLATIONAL_MODULUS);
-                Cell_32.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TRANSLATIONAL_MODULUS);
-                Cell_33.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TRANSLATIONAL_MODULUS);
+                Cell_11.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TranslationStiffness);
+                Cell_21.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TranslationStiffness);
+                Cell_22.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TranslationStiffness);
+                Cell_31.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TranslationStiffness);
+                Cell_32.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TranslationStiffness);
+                Cell_33.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TranslationStiffness);
 
                 // Rows 4 to 6 mix units: columns 1 to 3 are translation-rotation coupling terms,
                 // and columns 4 to 6 are rotational stiffness terms.
-                Cell_41.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TRANSLATIONAL_COUPLING);
-                Cell_42.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TRANSLATIONAL_COUPLING);
-                Cell_43.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TRANSLATIONAL_COUPLING);
-                Cell_44.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.ROTATIONAL_STIFFNESS);
+                Cell_41.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TranRotStiffness);
+                Cell_42.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TranRotStiffness);
+                Cell_43.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TranRotStiffness);
+                Cell_44.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.RotationStiffness);
 
-                Cell_51.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TRANSLATIONAL_COUPLING);
-                Cell_52.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TRANSLATIONAL_COUPLING);
-                Cell_53.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TRANSLATIONAL_COUPLING);
-                Cell_54.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.ROTATIONAL_STIFFNESS);
-                Cell_55.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.ROTATIONAL_STIFFNESS);
+                Cell_51.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TranRotStiffness);
+                Cell_52.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TranRotStiffness);
+                Cell_53.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TranRotStiffness);
+                Cell_54.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.RotationStiffness);
+                Cell_55.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.RotationStiffness);
 
-                Cell_61.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TRANSLATIONAL_COUPLING);
-                Cell_62.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TRANSLATIONAL_COUPLING);
-                Cell_63.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TRANSLATIONAL_COUPLING);
-                Cell_64.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.ROTATIONAL_STIFFNESS);
-                Cell_65.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.ROTATIONAL_STIFFNESS);
-                Cell_66.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.ROTATIONAL_STIFFNESS);
+                Cell_61.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TranRotStiffness);
+                Cell_62.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TranRotStiffness);
+                Cell_63.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TranRotStiffness);
+                Cell_64.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.RotationStiffness);
+                Cell_65.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.RotationStiffness);
+                Cell_66.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.RotationStiffness);
             }
         }
         #endregion InitializePage Methods
@@ -479,32 +480,32 @@ namespace Obdanix.MetaPiping.Pages
                     Remove.Visibility = Visibility.Visible;
 
                     //Load matrix information
-                    length = selectionController.model.Units.ConvertFromMKS(UNIT.LENGTH, basket.DL.Length);
+                    length = selectionController.model.Units.ConvertFromMKS(UNIT.Length, basket.DL.Length);
                     Length.Text = string.Format(ParamsDatabaseConfig.DeleteReponse(528), length);
 
                     // Cell_ij maps to Stiffness[i-1, j-1], so only the lower triangle is loaded,
                     // from [0,0] through [5,5].
-                    Cell_11.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TRANSLATIONAL_MODULUS, basket.Stiffness[0, 0], 20, false);
-                    Cell_21.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TRANSLATIONAL_MODULUS, basket.Stiffness[1, 0], 20, false);
-                    Cell_22.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TRANSLATIONAL_MODULUS, basket.Stiffness[1, 1], 20, false);
-                    Cell_31.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TRANSLATIONAL_MODULUS, basket.Stiffness[2, 0], 20, false);
-                    Cell_32.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TRANSLATIONAL_MODULUS, basket.Stiffness[2, 1], 20, false);
-                    Cell_33.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TRANSLATIONAL_MODULUS, basket.Stiffness[2, 2], 20, false);
-                    Cell_41.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TRANSLATIONAL_COUPLING, basket.Stiffness[3, 0], 20, false);
-                    Cell_42.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TRANSLATIONAL_COUPLING, basket.Stiffness[3, 1], 20, false);
-                    Cell_43.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TRANSLATIONAL_COUPLING, basket.Stiffness[3, 2], 20, false);
-                    Cell_44.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.ROTATIONAL_STIFFNESS, basket.Stiffness[3, 3], 20, false);
-                    Cell_51.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TRANSLATIONAL_COUPLING, basket.Stiffness[4, 0], 20, false);
-                    Cell_52.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TRANSLATIONAL_COUPLING, basket.Stiffness[4, 1], 20, false);
-                    Cell_53.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TRANSLATIONAL_COUPLING, basket.Stiffness[4, 2], 20, false);
-                    Cell_54.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.ROTATIONAL_STIFFNESS, basket.Stiffness[4, 3], 20, false);
-                    Cell_55.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.ROTATIONAL_STIFFNESS, basket.Stiffness[4, 4], 20, false);
-                    Cell_61.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TRANSLATIONAL_COUPLING, basket.Stiffness[5, 0], 20, false);
-                    Cell_62.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TRANSLATIONAL_COUPLING, basket.Stiffness[5, 1], 20, false);
-                    Cell_63.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TRANSLATIONAL_COUPLING, basket.Stiffness[5, 2], 20, false);
-                    Cell_64.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.ROTATIONAL_STIFFNESS, basket.Stiffness[5, 3], 20, false);
-                    Cell_65.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.ROTATIONAL_STIFFNESS, basket.Stiffness[5, 4], 20, false);
-                    Cell_66.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.ROTATIONAL_STIFFNESS, basket.Stiffness[5, 5], 20, false);
+                    Cell_11.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranslationStiffness, basket.Stiffness[0, 0], 20, false);
+                    Cell_21.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranslationStiffness, basket.Stiffness[1, 0], 20, false);
+                    Cell_22.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranslationStiffness, basket.Stiffness[1, 1], 20, false);
+                    Cell_31.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranslationStiffness, basket.Stiffness[2, 0], 20, false);
+                    Cell_32.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranslationStiffness, basket.Stiffness[2, 1], 20, false);
+                    Cell_33.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranslationStiffness, basket.Stiffness[2, 2], 20, false);
+                    Cell_41.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranRotStiffness, basket.Stiffness[3, 0], 20, false);
+                    Cell_42.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranRotStiffness, basket.Stiffness[3, 1], 20, false);
+                    Cell_43.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranRotStiffness, basket.Stiffness[3, 2], 20, false);
+                    Cell_44.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.RotationStiffness, basket.Stiffness[3, 3], 20, false);
+                    Cell_51.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranRotStiffness, basket.Stiffness[4, 0], 20, false);
+                    Cell_52.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranRotStiffness, basket.Stiffness[4, 1], 20, false);
+                    Cell_53.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranRotStiffness, basket.Stiffness[4, 2], 20, false);
+                    Cell_54.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.RotationStiffness, basket.Stiffness[4, 3], 20, false);
+                    Cell_55.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.RotationStiffness, basket.Stiffness[4, 4], 20, false);
+                    Cell_61.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranRotStiffness, basket.Stiffness[5, 0], 20, false);
+                    Cell_62.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranRotStiffness, basket.Stiffness[5, 1], 20, false);
+                    Cell_63.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranRotStiffness, basket.Stiffness[5, 2], 20, false);
+                    Cell_64.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.RotationStiffness, basket.Stiffness[5, 3], 20, false);
+                    Cell_65.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.RotationStiffness, basket.Stiffness[5, 4], 20, false);
+                    Cell_66.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.RotationStiffness, basket.Stiffness[5, 5], 20, false);
 
                     // The element's local X and Z directions go back into the local XZ page, so
                     // Modify sends them back unchanged unless the user edits them.
@@ -517,14 +518,14 @@ namespace Obdanix.MetaPiping.Pages
                     if (massModel == MassModel.HOMOLOGATED_CURVE)
                     {
                         Radio2.IsChecked = true;
-                        D2.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.MASS, basket.Mass, 20, false);
+                        D2.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Mass, basket.Mass, 20, false);
                         D2.IsEnabled = true;
                         D1.IsEnabled = false;
                     }
                     else if (massModel == MassModel.NOHOMOLOGATED_CURVE)
                     {
                         Radio1.IsChecked = true;
-                        D1.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.MASS, basket.Mass, 20, false);
+                        D1.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Mass, basket.Mass, 20, false);
                         D1.IsEnabled = true;
                         D2.IsEnabled = false;
                     }
@@ -618,33 +619,33 @@ namespace Obdanix.MetaPiping.Pages
 
             // Each text is parsed in the display unit and converted to MKS; the unit per cell
             // matches the tooltips set in InitializePage.
-            k11 = selectionController.model.Units.ConvertToMKS(UNIT.TRANSLATIONAL_MODULUS, Cell_11.Text);
-            k21 = selectionController.model.Units.ConvertToMKS(UNIT.TRANSLATIONAL_MODULUS, Cell_21.Text);
-            k22 = selectionController.model.Units.ConvertToMKS(UNIT.TRANSLATIONAL_MODULUS, Cell_22.Text);
-            k31 = selectionController.model.Units.ConvertToMKS(UNIT.TRANSLATIONAL_MODULUS, Cell_31.Text);
-            k32 = selectionController.model.Units.ConvertToMKS(UNIT.TRANSLATIONAL_MODULUS, Cell_32.Text);
-            k33 = selectionController.model.Units.ConvertToMKS(UNIT.TRANSLATIONAL_MODULUS, Cell_33.Text);
-            k41 = selectionController.model.Units.ConvertToMKS(UNIT.TRANSLATIONAL_COUPLING, Cell_41.Text);
-            k42 = selectionController.model.Units.ConvertToMKS(UNIT.TRANSLATIONAL_COUPLING, Cell_42.Text);
-            k43 = selectionController.model.Units.ConvertToMKS(UNIT.TRANSLATIONAL_COUPLING, Cell_43.Text);
-            k44 = selectionController.model.Units.ConvertToMKS(UNIT.ROTATIONAL_STIFFNESS, Cell_44.Text);
-            k51 = selectionController.model.Units.ConvertToMKS(UNIT.TRANSLATIONAL_COUPLING, Cell_51.Text);
-            k52 = selectionController.model.Units.ConvertToMKS(UNIT.TRANSLATIONAL_COUPLING, Cell_52.Text);
-            k53 = selectionController.model.Units.ConvertToMKS(UNIT.TRANSLATIONAL_COUPLING, Cell_53.Text);
-            k54 = selectionController.model.Units.ConvertToMKS(UNIT.ROTATIONAL_STIFFNESS, Cell_54.Text);
-            k55 = selectionController.model.Units.ConvertToMKS(UNIT.ROTATIONAL_STIFFNESS, Cell_55.Text);
-            k61 = selectionController.model.Units.ConvertToMKS(UNIT.TRANSLATIONAL_COUPLING, Cell_61.Text);
-            k62 = selectionController.model.Units.ConvertToMKS(UNIT.TRANSLATIONAL_COUPLING, Cell_62.Text);
-            k63 = selectionController.model.Units.ConvertToMKS(UNIT.TRANSLATIONAL_COUPLING, Cell_63.Text);
-            k64 = selectionController.model.Units.ConvertToMKS(UNIT.ROTATIONAL_STIFFNESS, Cell_64.Text);
-            k65 = selectionController.model.Units.ConvertToMKS(UNIT.ROTATIONAL_STIFFNESS, Cell_65.Text);
-            k66 = selectionController.model.Units.ConvertToMKS(UNIT.ROTATIONAL_STIFFNESS, Cell_66.Text);
+            k11 = selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, Cell_11.Text);
+            k21 = selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, Cell_21.Text);
+            k22 = selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, Cell_22.Text);
+            k31 = selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, Cell_31.Text);
+            k32 = selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, Cell_32.Text);
+            k33 = selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, Cell_33.Text);
+            k41 = selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, Cell_41.Text);
+            k42 = selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, Cell_42.Text);
+            k43 = selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, Cell_43.Text);
+            k44 = selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, Cell_44.Text);
+            k51 = selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, Cell_51.Text);
+            k52 = selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, Cell_52.Text);
+            k53 = selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, Cell_53.Text);
+            k54 = selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, Cell_54.Text);
+            k55 = selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, Cell_55.Text);
+            k61 = selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, Cell_61.Text);
+            k62 = selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, Cell_62.Text);
+            k63 = selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, Cell_63.Text);
+            k64 = selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, Cell_64.Text);
+            k65 = selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, Cell_65.Text);
+            k66 = selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, Cell_66.Text);
             factor = 0.01;
             // Radio1 selects the non-homologated model with mass from D1; otherwise the
             // homologated model uses D2.
             massModel = (Radio1.IsChecked.Value) ? MassModel.NOHOMOLOGATED_CURVE : MassModel.HOMOLOGATED_CURVE;
-            mass = (Radio1.IsChecked.Value) ? selectionController.model.Units.ConvertToMKS(UNIT.MASS, D1.Text)
-                                            : selectionController.model.Units.ConvertToMKS(UNIT.MASS, D2.Text);
+            mass = (Radio1.IsChecked.Value) ? selectionController.model.Units.ConvertToMKS(UNIT.Mass, D1.Text)
+                                            : selectionController.model.Units.ConvertToMKS(UNIT.Mass, D2.Text);
         }
 
         /// <summary>
@@ -849,7 +850,7 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     // A length of zero or less, including a value that converts to zero, shows the
                     // message below and creates nothing.
-                    length = selectionController.model.Units.ConvertToMKS(UNIT.LENGTH, Length.Text);
+                    length = selectionController.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
 
                     localXZPage.GetValues(out kOne, out kTwo, out kThree, out kFour, out kFive, out kSix);
 
@@ -905,7 +906,7 @@ namespace Obdanix.MetaPiping.Pages
 
             // The length is converted first, but it is only used when a two-element node is
             // selected.
-            kOne = selectionController.model.Units.ConvertToMKS(UNIT.LENGTH, Length.Text);
+            kOne = selectionController.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
 
             if (((List<object>)selectionController.selectedList).Count == 1)
             {
@@ -1084,7 +1085,7 @@ namespace Obdanix.MetaPiping.Pages
                         return;
                     }
 
-                    kLength = selectionController.model.Units.ConvertToMKS(UNIT.LENGTH, Length.Text);
+                    kLength = selectionController.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
 
                     // A zero or negative length shows a message and adds nothing.
                     if (kLength > 0)

@@ -127,25 +127,25 @@ namespace Obdanix.MetaPiping.Pages
             MeasureFrame.Height = m_MeasureHeight;
 
             NodeName1Text.Text = ParamsDatabaseConfig.DeleteReponse(116) + lNodeFrom.Name;
-            X1Text.Text = StrUtils.Format(m_SelectionController.model.Units.ConvertFromMKS(UNIT.DISTANCE, lNodeFrom.Coor.X), 1, 3);
-            Y1Text.Text = StrUtils.Format(m_SelectionController.model.Units.ConvertFromMKS(UNIT.DISTANCE, lNodeFrom.Coor.Y), 1, 3);
-            Z1Text.Text = StrUtils.Format(m_SelectionController.model.Units.ConvertFromMKS(UNIT.DISTANCE, lNodeFrom.Coor.Z), 1, 3);
+            X1Text.Text = StrUtils.Format(m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, lNodeFrom.Coor.X), 1, 3);
+            Y1Text.Text = StrUtils.Format(m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, lNodeFrom.Coor.Y), 1, 3);
+            Z1Text.Text = StrUtils.Format(m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, lNodeFrom.Coor.Z), 1, 3);
 
             NodeName2Text.Text = ParamsDatabaseConfig.DeleteReponse(120) + m_NodeTo.Name;
-            X2Text.Text = StrUtils.Format(m_SelectionController.model.Units.ConvertFromMKS(UNIT.DISTANCE, m_NodeTo.Coor.X), 1, 3);
-            Y2Text.Text = StrUtils.Format(m_SelectionController.model.Units.ConvertFromMKS(UNIT.DISTANCE, m_NodeTo.Coor.Y), 1, 3);
-            Z2Text.Text = StrUtils.Format(m_SelectionController.model.Units.ConvertFromMKS(UNIT.DISTANCE, m_NodeTo.Coor.Z), 1, 3);
+            X2Text.Text = StrUtils.Format(m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, m_NodeTo.Coor.X), 1, 3);
+            Y2Text.Text = StrUtils.Format(m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, m_NodeTo.Coor.Y), 1, 3);
+            Z2Text.Text = StrUtils.Format(m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, m_NodeTo.Coor.Z), 1, 3);
 
             // Differences are taken in MKS and then converted, so each delta is in display units.
             // For From (0,0,0) m and To (3,4,0) m shown in metres, DX=3, DY=4 and Dist=5.
-            Double dx = m_SelectionController.model.Units.ConvertFromMKS(UNIT.DISTANCE, m_NodeTo.Coor.X - lNodeFrom.Coor.X);
-            Double dy = m_SelectionController.model.Units.ConvertFromMKS(UNIT.DISTANCE, m_NodeTo.Coor.Y - lNodeFrom.Coor.Y);
-            Double dz = m_SelectionController.model.Units.ConvertFromMKS(UNIT.DISTANCE, m_NodeTo.Coor.Z - lNodeFrom.Coor.Z);
+            Double dx = m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, m_NodeTo.Coor.X - lNodeFrom.Coor.X);
+            Double dy = m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, m_NodeTo.Coor.Y - lNodeFrom.Coor.Y);
+            Double dz = m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, m_NodeTo.Coor.Z - lNodeFrom.Coor.Z);
             // The straight-line distance comes from the converted deltas, so it is in the same
             // unit as the axis values.
             Double lDist = Math.Sqrt(dx * dx + dy * dy + dz * dz);
 
-            lUnitLabelString = m_SelectionController.model.Units.GetUnitLabel(UNIT.DISTANCE);
+            lUnitLabelString = m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
             DX.Text = String.Format(ParamsDatabaseConfig.DeleteReponse(124), Math.Round(dx, digit), lUnitLabelString);
             DY.Text = String.Format(ParamsDatabaseConfig.DeleteReponse(124), Math.Round(dy, digit), lUnitLabelString);
             DZ.Text = String.Format(ParamsDatabaseConfig.DeleteReponse(124), Math.Round(dz, digit), lUnitLabelString);

@@ -327,7 +327,7 @@ namespace Obdanix.MetaPiping.Pages
                             var lList = new List<Node>(((List<object>)this.m_SelectionController.selectedList).Cast<Node>());
                             foreach (var lNode in lList)
                             {
-                                Obdanix.Helper.Geometry.RotateAroundAxis(lNode.Coor.X, lNode.Coor.Y, lNode.Coor.Z, lCx, lCy, lCz, lIsAxisX, lIsAxisY, lIsAxisZ, lAngle, ref lX, ref lY, ref lZ);
+                                Obdanix.Helper.Geometry.RotateAroundAxis(lNode.Coor.X, lNode.Coor.Y, lNode.Coor.Z, lCx, lCy, lCz, lIsAxisX, lIsAxisY, lIsAxisZ, lAngle, out lX, out lY, out lZ);
                                 this.m_PreviewPoints.Add(new Point3D(lX, lY, lZ));
                             }
                             // The axis is drawn one model unit long from the center along the
@@ -373,7 +373,7 @@ namespace Obdanix.MetaPiping.Pages
                         var lList = new List<Node>(((List<object>)this.m_SelectionController.selectedList).Cast<Node>());
                         foreach (var lNode in lList)
                         {
-                            Obdanix.Helper.Geometry.Mirror(lNode.Coor.X, lNode.Coor.Y, lNode.Coor.Z, lNormalX, lNormalY, lNormalZ, lNegatedParameter, ref lX, ref lY, ref lZ);
+                            Obdanix.Helper.Geometry.Mirror(lNode.Coor.X, lNode.Coor.Y, lNode.Coor.Z, lNormalX, lNormalY, lNormalZ, lNegatedParameter, out lX, out lY, out lZ);
                             this.m_PreviewPoints.Add(new Point3D(lX, lY, lZ));
                         }
 

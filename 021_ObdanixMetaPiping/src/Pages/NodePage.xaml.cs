@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Media3D;
+using DrawController = Obdanix.MetaPiping.Draw.DrawController;
 
 namespace Obdanix.MetaPiping.Pages
 {
@@ -106,19 +107,19 @@ namespace Obdanix.MetaPiping.Pages
             SelectionChanged();
 
             X.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            X.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.LENGTH);
+            X.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.Length);
             Y.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Y.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.LENGTH);
+            Y.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.Length);
             Z.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Z.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.LENGTH);
+            Z.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.Length);
             Mismatch.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Mismatch.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.FORCE);
+            Mismatch.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.Force);
             Fillet.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Fillet.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.FORCE);
+            Fillet.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.Force);
             TMax.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            TMax.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.FORCE);
+            TMax.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.Force);
             Mass.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Mass.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.MASS);
+            Mass.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.Mass);
         }
 
         [System.Diagnostics.CodeAnalysis.SuppressMessage("Usage", "CA1031:Do not catch general exception types", Justification = "Unhandled exception: Contact developer")]
@@ -224,9 +225,9 @@ namespace Obdanix.MetaPiping.Pages
             // its own values overwrite them further down.
             JointCombo.SelectedItem = ConnectionHelper.GetConnectionTypeString(application, specController.currentPipingValues.NodeJointType);
 
-            Mismatch.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.FORCE, specController.currentPipingValues.MKS_NodeMismatch, 20);
-            Fillet.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.FORCE, specController.currentPipingValues.MKS_NodeFilletLength, 20);
-            TMax.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.FORCE, specController.currentPipingValues.MKS_NodeTMax, 20);
+            Mismatch.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Force, specController.currentPipingValues.MKS_NodeMismatch, 20);
+            Fillet.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Force, specController.currentPipingValues.MKS_NodeFilletLength, 20);
+            TMax.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Force, specController.currentPipingValues.MKS_NodeTMax, 20);
 
             if (selectionController.selectedList.Count == 0)
             {
@@ -288,9 +289,9 @@ namespace Obdanix.MetaPiping.Pages
                 NameText.Visibility = Visibility.Visible;
             }
 
-            Mismatch.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.FORCE, currentNode.Mismatch, 20);
-            Fillet.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.FORCE, currentNode.FilletLength, 20);
-            TMax.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.FORCE, currentNode.TMax, 20);
+            Mismatch.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Force, currentNode.Mismatch, 20);
+            Fillet.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Force, currentNode.FilletLength, 20);
+            TMax.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Force, currentNode.TMax, 20);
             JointCombo.SelectedItem = ConnectionHelper.GetConnectionTypeString(application, currentNode.JointType);
 
             if (selectMode)
@@ -321,7 +322,7 @@ namespace Obdanix.MetaPiping.Pages
 
             if (currentLumpedMass != null)
             {
-                Mass.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.MASS, currentLumpedMass.Mass, 20);
+                Mass.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Mass, currentLumpedMass.Mass, 20);
 
                 CreateMassButton.Visibility = Visibility.Hidden;
                 ModifyMassButton.Visibility = Visibility.Visible;
@@ -341,9 +342,9 @@ namespace Obdanix.MetaPiping.Pages
                 return;
             }
 
-            x = selectionController.model.Units.ConvertToMKS(UNIT.LENGTH, X.Text);
-            y = selectionController.model.Units.ConvertToMKS(UNIT.LENGTH, Y.Text);
-            z = selectionController.model.Units.ConvertToMKS(UNIT.LENGTH, Z.Text);
+            x = selectionController.model.Units.ConvertToMKS(UNIT.Length, X.Text);
+            y = selectionController.model.Units.ConvertToMKS(UNIT.Length, Y.Text);
+            z = selectionController.model.Units.ConvertToMKS(UNIT.Length, Z.Text);
 
             // Works on a clone, so copying the reference node's joint values below leaves the
             // spec's current piping values unchanged.
@@ -465,9 +466,9 @@ namespace Obdanix.MetaPiping.Pages
             }
             else
             {
-                Double mismatch = selectionController.model.Units.ConvertToMKS(UNIT.FORCE, Mismatch.Text);
-                Double fillet = selectionController.model.Units.ConvertToMKS(UNIT.FORCE, Fillet.Text);
-                Double tmax = selectionController.model.Units.ConvertToMKS(UNIT.FORCE, TMax.Text);
+                Double mismatch = selectionController.model.Units.ConvertToMKS(UNIT.Force, Mismatch.Text);
+                Double fillet = selectionController.model.Units.ConvertToMKS(UNIT.Force, Fillet.Text);
+                Double tmax = selectionController.model.Units.ConvertToMKS(UNIT.Force, TMax.Text);
                 // A null SelectedItem, when no joint matches, is passed on to the conversion as
                 // is.
                 JointType jointType = ConnectionHelper.GetConnectionTypeFromString(application, (String)JointCombo.SelectedItem);
@@ -495,7 +496,7 @@ namespace Obdanix.MetaPiping.Pages
             }
 
             // The typed text is converted from display units to MKS before it is stored.
-            mass = selectionController.model.Units.ConvertToMKS(UNIT.MASS, Mass.Text);
+            mass = selectionController.model.Units.ConvertToMKS(UNIT.Mass, Mass.Text);
 
             lastCommand = new AddLumpedMassCommand(selectionController.model, currentNode, mass);
 
@@ -517,7 +518,7 @@ namespace Obdanix.MetaPiping.Pages
                 return;
             }
 
-            mass = selectionController.model.Units.ConvertToMKS(UNIT.MASS, Mass.Text);
+            mass = selectionController.model.Units.ConvertToMKS(UNIT.Mass, Mass.Text);
 
             lastCommand = new ModifyLumpedMassCommand(selectionController.model, currentLumpedMass, mass);
 

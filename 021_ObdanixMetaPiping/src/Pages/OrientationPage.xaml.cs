@@ -11,6 +11,7 @@ using Obdanix.MetaPiping.Selection;
 using Obdanix.Helper;
 using G3 = devDept.Geometry;
 using Obdanix.MetaPiping.Conception.Configurations;
+using Section = Obdanix.MetaPiping.Core.Section;
     
 
 namespace Obdanix.MetaPiping.Pages
@@ -155,25 +156,25 @@ namespace Obdanix.MetaPiping.Pages
             _DrawController.SetStartPoint(aX, aY, aZ);
 
             AbsoluteXTextBox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            AbsoluteXTextBox.ToolTip = _SelectionController.model.Units.GetUnitLabel(UNIT.DISTANCE);
+            AbsoluteXTextBox.ToolTip = _SelectionController.model.Units.GetUnitLabel(UNIT.Length);
             AbsoluteYTextBox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            AbsoluteYTextBox.ToolTip = _SelectionController.model.Units.GetUnitLabel(UNIT.DISTANCE);
+            AbsoluteYTextBox.ToolTip = _SelectionController.model.Units.GetUnitLabel(UNIT.Length);
             AbsoluteZTextBox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            AbsoluteZTextBox.ToolTip = _SelectionController.model.Units.GetUnitLabel(UNIT.DISTANCE);
+            AbsoluteZTextBox.ToolTip = _SelectionController.model.Units.GetUnitLabel(UNIT.Length);
             XTextBox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            XTextBox.ToolTip = _SelectionController.model.Units.GetUnitLabel(UNIT.DISTANCE);
+            XTextBox.ToolTip = _SelectionController.model.Units.GetUnitLabel(UNIT.Length);
             YTextBox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            YTextBox.ToolTip = _SelectionController.model.Units.GetUnitLabel(UNIT.DISTANCE);
+            YTextBox.ToolTip = _SelectionController.model.Units.GetUnitLabel(UNIT.Length);
             ZTextBox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            ZTextBox.ToolTip = _SelectionController.model.Units.GetUnitLabel(UNIT.DISTANCE);
+            ZTextBox.ToolTip = _SelectionController.model.Units.GetUnitLabel(UNIT.Length);
             DistTextBox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            DistTextBox.ToolTip = _SelectionController.model.Units.GetUnitLabel(UNIT.DISTANCE);
+            DistTextBox.ToolTip = _SelectionController.model.Units.GetUnitLabel(UNIT.Length);
             RXTextBox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            RXTextBox.ToolTip = _SelectionController.model.Units.GetUnitLabel(UNIT.ANGLE);
+            RXTextBox.ToolTip = _SelectionController.model.Units.GetUnitLabel(UNIT.Angle);
             RYTextBox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            RYTextBox.ToolTip = _SelectionController.model.Units.GetUnitLabel(UNIT.ANGLE);
+            RYTextBox.ToolTip = _SelectionController.model.Units.GetUnitLabel(UNIT.Angle);
             DistanceTextBox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            DistanceTextBox.ToolTip = _SelectionController.model.Units.GetUnitLabel(UNIT.DISTANCE);
+            DistanceTextBox.ToolTip = _SelectionController.model.Units.GetUnitLabel(UNIT.Length);
 
             _ReducerMode = aReducerMode;
 
@@ -195,7 +196,7 @@ namespace Obdanix.MetaPiping.Pages
             AngleTextBox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
             AngleTextBox.ToolTip = ParamsDatabaseConfig.DeleteReponse(144);
             ReducerDistTextBox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            ReducerDistTextBox.ToolTip = _SelectionController.model.Units.GetUnitLabel(UNIT.DISTANCE);
+            ReducerDistTextBox.ToolTip = _SelectionController.model.Units.GetUnitLabel(UNIT.Length);
         }
 
         public void FinalizePage()
@@ -416,9 +417,9 @@ namespace Obdanix.MetaPiping.Pages
                 return;
 
             double vx, vy, vz;
-            vx = _SelectionController.model.Units.ConvertToMKS(UNIT.DISTANCE, XTextBox.Text);
-            vy = _SelectionController.model.Units.ConvertToMKS(UNIT.DISTANCE, YTextBox.Text);
-            vz = _SelectionController.model.Units.ConvertToMKS(UNIT.DISTANCE, ZTextBox.Text);
+            vx = _SelectionController.model.Units.ConvertToMKS(UNIT.Length, XTextBox.Text);
+            vy = _SelectionController.model.Units.ConvertToMKS(UNIT.Length, YTextBox.Text);
+            vz = _SelectionController.model.Units.ConvertToMKS(UNIT.Length, ZTextBox.Text);
 
             if(vx != 0 || vy != 0 || vz != 0)
                 _CreateElementAction(vx, vy, vz, null);
@@ -473,7 +474,7 @@ namespace Obdanix.MetaPiping.Pages
             if(_CreateElementAction == null)
                 return;
 
-            double vd = _SelectionController.model.Units.ConvertToMKS(UNIT.DISTANCE, DistanceTextBox.Text);
+            double vd = _SelectionController.model.Units.ConvertToMKS(UNIT.Length, DistanceTextBox.Text);
 
             // Nothing is created without a positive distance and an active snap, because the
             // direction comes from the snapped point.
@@ -552,7 +553,7 @@ namespace Obdanix.MetaPiping.Pages
             if(_CreateElementAction == null)
                 return;
 
-            double r = _SelectionController.model.Units.ConvertToMKS(UNIT.DISTANCE, DistTextBox.Text);
+            double r = _SelectionController.model.Units.ConvertToMKS(UNIT.Length, DistTextBox.Text);
             double angleX, angleY;
             // Angles are parsed as plain numbers in the current culture, with no unit conversion.
             // Unreadable text counts as 0.
@@ -566,16 +567,16 @@ namespace Obdanix.MetaPiping.Pages
 
             if(_DrawController.ModelYVertical())
             {
-                Obdanix.Helper.Geometry.RotateZ(x, y, z, angleY, ref vNormX, ref vNormY, ref vNormZ);
-                Obdanix.Helper.Geometry.RotateY(vNormX, vNormY, vNormZ, angleX, ref x, ref y, ref z);
+                Obdanix.Helper.Geometry.RotateZ(x, y, z, angleY, out vNormX, out vNormY, out vNormZ);
+                Obdanix.Helper.Geometry.RotateY(vNormX, vNormY, vNormZ, angleX, out x, out y, out z);
             }
             else
             {
                 // With Z vertical, the first rotation is about Y, and the sign of angleY is
                 // flipped so that a positive value still means the same sense as in the Y-vertical
                 // branch.
-                Obdanix.Helper.Geometry.RotateY(x, y, z, -angleY, ref vNormX, ref vNormY, ref vNormZ);
-                Obdanix.Helper.Geometry.RotateZ(vNormX, vNormY, vNormZ, angleX, ref x, ref y, ref z);
+                Obdanix.Helper.Geometry.RotateY(x, y, z, -angleY, out vNormX, out vNormY, out vNormZ);
+                Obdanix.Helper.Geometry.RotateZ(vNormX, vNormY, vNormZ, angleX, out x, out y, out z);
             }
 
             // A zero-length result creates nothing, but the boxes are cleared either way.
@@ -608,9 +609,9 @@ namespace Obdanix.MetaPiping.Pages
                 return;
 
             double x, y, z;
-            x = _SelectionController.model.Units.ConvertToMKS(UNIT.DISTANCE, XTextBox.Text);
-            y = _SelectionController.model.Units.ConvertToMKS(UNIT.DISTANCE, YTextBox.Text);
-            z = _SelectionController.model.Units.ConvertToMKS(UNIT.DISTANCE, ZTextBox.Text);
+            x = _SelectionController.model.Units.ConvertToMKS(UNIT.Length, XTextBox.Text);
+            y = _SelectionController.model.Units.ConvertToMKS(UNIT.Length, YTextBox.Text);
+            z = _SelectionController.model.Units.ConvertToMKS(UNIT.Length, ZTextBox.Text);
 
             _EndPoint.X = _StartPoint.X + x;
             _EndPoint.Y = _StartPoint.Y + y;
@@ -633,7 +634,7 @@ namespace Obdanix.MetaPiping.Pages
             if(!_IsActive || _StartPoint == null)
                 return;
 
-            double r = _SelectionController.model.Units.ConvertToMKS(UNIT.DISTANCE, ReducerDistTextBox.Text);
+            double r = _SelectionController.model.Units.ConvertToMKS(UNIT.Length, ReducerDistTextBox.Text);
             double a;
             if(!double.TryParse(AngleTextBox.Text, out a))
                 a = 0;
@@ -757,9 +758,9 @@ namespace Obdanix.MetaPiping.Pages
             if(!_IsActive || _StartPoint == null)
                 return;
 
-            _EndPoint.X = _SelectionController.model.Units.ConvertToMKS(UNIT.DISTANCE, AbsoluteXTextBox.Text);
-            _EndPoint.Y = _SelectionController.model.Units.ConvertToMKS(UNIT.DISTANCE, AbsoluteYTextBox.Text);
-            _EndPoint.Z = _SelectionController.model.Units.ConvertToMKS(UNIT.DISTANCE, AbsoluteZTextBox.Text);
+            _EndPoint.X = _SelectionController.model.Units.ConvertToMKS(UNIT.Length, AbsoluteXTextBox.Text);
+            _EndPoint.Y = _SelectionController.model.Units.ConvertToMKS(UNIT.Length, AbsoluteYTextBox.Text);
+            _EndPoint.Z = _SelectionController.model.Units.ConvertToMKS(UNIT.Length, AbsoluteZTextBox.Text);
             _DrawController.currentPoint = _EndPoint;
             _DrawController.InvalidateScene(false);
         }
@@ -772,9 +773,9 @@ namespace Obdanix.MetaPiping.Pages
                 return;
 
             double x, y, z;
-            x = _SelectionController.model.Units.ConvertToMKS(UNIT.DISTANCE, AbsoluteXTextBox.Text);
-            y = _SelectionController.model.Units.ConvertToMKS(UNIT.DISTANCE, AbsoluteYTextBox.Text);
-            z = _SelectionController.model.Units.ConvertToMKS(UNIT.DISTANCE, AbsoluteZTextBox.Text);
+            x = _SelectionController.model.Units.ConvertToMKS(UNIT.Length, AbsoluteXTextBox.Text);
+            y = _SelectionController.model.Units.ConvertToMKS(UNIT.Length, AbsoluteYTextBox.Text);
+            z = _SelectionController.model.Units.ConvertToMKS(UNIT.Length, AbsoluteZTextBox.Text);
 
             // The caller always receives an offset, so the absolute point is converted relative to
             // _StartPoint here.
@@ -806,7 +807,7 @@ namespace Obdanix.MetaPiping.Pages
             if(!_IsActive || _StartPoint == null)
                 return;
 
-            double r = _SelectionController.model.Units.ConvertToMKS(UNIT.DISTANCE, DistTextBox.Text);
+            double r = _SelectionController.model.Units.ConvertToMKS(UNIT.Length, DistTextBox.Text);
             double angleX, angleY;
             if(!double.TryParse(RXTextBox.Text, out angleX))
                 angleX = 0;
@@ -817,12 +818,12 @@ namespace Obdanix.MetaPiping.Pages
 
             if(_DrawController.ModelYVertical())
             {
-                Obdanix.Helper.Geometry.RotateZ(r, 0, 0, angleY, ref x, ref y, ref z);
+                Obdanix.Helper.Geometry.RotateZ(r, 0, 0, angleY, out x, out y, out z);
                 Obdanix.Helper.Geometry.RotateY(x, y, z, angleX, ref _EndPoint.X, ref _EndPoint.Y, ref _EndPoint.Z);
             }
             else
             {
-                Obdanix.Helper.Geometry.RotateY(r, 0, 0, -angleY, ref x, ref y, ref z);
+                Obdanix.Helper.Geometry.RotateY(r, 0, 0, -angleY, out x, out y, out z);
                 Obdanix.Helper.Geometry.RotateZ(x, y, z, angleX, ref _EndPoint.X, ref _EndPoint.Y, ref _EndPoint.Z);
             }
 

@@ -207,8 +207,8 @@ namespace Obdanix.MetaPiping.Pages
             // name.
             if (userPipeSection == null && specController != null && selectionController.model != null && specController.currentPipingValues.SpecPipe != null)
             {
-                userPipeSection = new Core.PipeSection(-1, "", selectionController.model.Units.ConvertToMKS(Core.UNIT.THICKNESS, specController.currentPipingValues.SpecPipe.OutsideDiameter),
-                    selectionController.model.Units.ConvertToMKS(Core.UNIT.THICKNESS, specController.currentPipingValues.SpecPipe.Thickness));
+                userPipeSection = new Core.PipeSection(-1, "", selectionController.model.Units.ConvertToMKS(Core.UNIT.Diameter, specController.currentPipingValues.SpecPipe.OutsideDiameter),
+                    selectionController.model.Units.ConvertToMKS(Core.UNIT.Diameter, specController.currentPipingValues.SpecPipe.Thickness));
             }
 
             orientationPage.DrawOverlay(aScene, userPipeSection, localXPage.GetXDir());
@@ -441,10 +441,10 @@ namespace Obdanix.MetaPiping.Pages
 
                     PipeDiameterTextBox.Text = specController.currentPipingValues.SpecPipe.OutsideDiameter.ToString();
                     PipeDiameterTextBox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-                    PipeDiameterTextBox.ToolTip = selectionController.model.Units.GetUnitLabel(Core.UNIT.THICKNESS);
+                    PipeDiameterTextBox.ToolTip = selectionController.model.Units.GetUnitLabel(Core.UNIT.Diameter);
                     PipeThicknessTextBox.Text = specController.currentPipingValues.SpecPipe.Thickness.ToString();
                     PipeThicknessTextBox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-                    PipeThicknessTextBox.ToolTip = selectionController.model.Units.GetUnitLabel(Core.UNIT.THICKNESS);
+                    PipeThicknessTextBox.ToolTip = selectionController.model.Units.GetUnitLabel(Core.UNIT.Diameter);
 
                     if (specController.currentPipingValues.SpecMaterial.GetFamily() == Core.MaterialFamily.Plastic)
                         GlueFrame.Height = glueFrameHeight;
@@ -477,7 +477,7 @@ namespace Obdanix.MetaPiping.Pages
                             aPipeGroup = specController.GetPipeGroupByDimensions(aDN, aThickness, false);
                             aPipeModel = specController.GetPipeModelByDimensions(aDN, aThickness, aLinearMass, false);
 
-                            aSpecDiameterInMetres = specController.model.Units.ConvertToMKS(Core.UNIT.THICKNESS, specController.currentPipingValues.SpecPipe.OutsideDiameter);
+                            aSpecDiameterInMetres = specController.model.Units.ConvertToMKS(Core.UNIT.Diameter, specController.currentPipingValues.SpecPipe.OutsideDiameter);
                             aName = specController.currentPipingValues.SpecPipe.DN;
 
                             // Diameters are compared within 1e-9 in MKS units, so a
@@ -497,10 +497,10 @@ namespace Obdanix.MetaPiping.Pages
 
                                 // The spec returns length and R1R2/L1L2 in model units; the
                                 // current values store MKS. The angle is stored unconverted.
-                                specController.currentPipingValues.MKS_ReducerLength = specController.model.Units.ConvertToMKS(Core.UNIT.LENGTH, ReducerLength);
+                                specController.currentPipingValues.MKS_ReducerLength = specController.model.Units.ConvertToMKS(Core.UNIT.Length, ReducerLength);
                                 specController.currentPipingValues.MKS_ReducerAngle = ReducerAngle;
-                                specController.currentPipingValues.MKS_ReducerR12 = specController.model.Units.ConvertToMKS(Core.UNIT.THICKNESS, ReducerMinR12);
-                                specController.currentPipingValues.MKS_ReducerL12 = specController.model.Units.ConvertToMKS(Core.UNIT.LENGTH, ReducerMinL12);
+                                specController.currentPipingValues.MKS_ReducerR12 = specController.model.Units.ConvertToMKS(Core.UNIT.Diameter, ReducerMinR12);
+                                specController.currentPipingValues.MKS_ReducerL12 = specController.model.Units.ConvertToMKS(Core.UNIT.Length, ReducerMinL12);
 
                                 // The reducer page text boxes show model units, not the MKS values
                                 // stored above.
@@ -540,7 +540,7 @@ namespace Obdanix.MetaPiping.Pages
                                 // With no spec bend for this DN, PN and material, only a user
                                 // radius can be picked. It starts at the spec diameter, converted
                                 // from MKS into model length units.
-                                bendPage.UserRadius.Text = specController.model.Units.ConvertFromMKSToString(Core.UNIT.LENGTH, aSpecDiameterInMetres, 20, false);
+                                bendPage.UserRadius.Text = specController.model.Units.ConvertFromMKSToString(Core.UNIT.Length, aSpecDiameterInMetres, 20, false);
                                 bendPage.UserRadius2.Text = bendPage.UserRadius.Text;
                                 bendPage.RadioUR.IsChecked = true;
 

@@ -9,6 +9,7 @@ using devDept.Geometry;
 using System;
 using System.Drawing.Imaging;
 using System.Windows.Controls;
+using DrawController = Obdanix.MetaPiping.Draw.DrawController;
 namespace Obdanix.MetaPiping.Pages
 {
     /// <summary>

@@ -591,9 +591,9 @@ namespace Obdanix.MetaPiping.Pages
 
       Obdanix.Helper.WPFUtils.AddDatagridColoredColumn(this.dataGrid, "", Configurations.ParamsDatabaseConfig.DeleteReponse(1588), 50);
       Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1656), Configurations.ParamsDatabaseConfig.DeleteReponse(1660), 200, FontWeights.Regular, "");
-      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1664) + _OperationManager.Units.GetUnitLabel(UNIT.Distance) + Configurations.ParamsDatabaseConfig.DeleteReponse(1632), Configurations.ParamsDatabaseConfig.DeleteReponse(1668), 60, FontWeights.Regular, "");
-      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1672) + _OperationManager.Units.GetUnitLabel(UNIT.Distance) + Configurations.ParamsDatabaseConfig.DeleteReponse(1632), Configurations.ParamsDatabaseConfig.DeleteReponse(1676), 45, FontWeights.Regular, "");
-      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1680) + _OperationManager.Units.GetUnitLabel(UNIT.Distance) + Configurations.ParamsDatabaseConfig.DeleteReponse(1632), Configurations.ParamsDatabaseConfig.DeleteReponse(1684), 45, FontWeights.Regular, "");
+      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1664) + _OperationManager.Units.GetUnitLabel(UNIT.Length) + Configurations.ParamsDatabaseConfig.DeleteReponse(1632), Configurations.ParamsDatabaseConfig.DeleteReponse(1668), 60, FontWeights.Regular, "");
+      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1672) + _OperationManager.Units.GetUnitLabel(UNIT.Length) + Configurations.ParamsDatabaseConfig.DeleteReponse(1632), Configurations.ParamsDatabaseConfig.DeleteReponse(1676), 45, FontWeights.Regular, "");
+      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1680) + _OperationManager.Units.GetUnitLabel(UNIT.Length) + Configurations.ParamsDatabaseConfig.DeleteReponse(1632), Configurations.ParamsDatabaseConfig.DeleteReponse(1684), 45, FontWeights.Regular, "");
 
       var _EndConditionProperties = new List<EndConditionProperty>();
       int i;
@@ -613,9 +613,9 @@ namespace Obdanix.MetaPiping.Pages
         jointType = ConnectionHelper.GetConnectionTypeString(m_Application, _Node.JointType);
         // Values are converted into display units and then rounded, so nodes whose values differ
         // only below the precision fall into the same row.
-        _Mismatch = Math.Round(_OperationManager.Units.ConvertFromMKS(UNIT.Distance, _Node.Mismatch), m_Precision);
-        _Fillet = Math.Round(_OperationManager.Units.ConvertFromMKS(UNIT.Distance, _Node.FilletLength), m_Precision);
-        _TMax = Math.Round(_OperationManager.Units.ConvertFromMKS(UNIT.Distance, _Node.TMax), m_Precision);
+        _Mismatch = Math.Round(_OperationManager.Units.ConvertFromMKS(UNIT.Length, _Node.Mismatch), m_Precision);
+        _Fillet = Math.Round(_OperationManager.Units.ConvertFromMKS(UNIT.Length, _Node.FilletLength), m_Precision);
+        _TMax = Math.Round(_OperationManager.Units.ConvertFromMKS(UNIT.Length, _Node.TMax), m_Precision);
 
         if (EndConditionProperty.Exists(_EndConditionProperties, jointType, _Mismatch, _Fillet, _TMax))
         {
@@ -641,9 +641,9 @@ namespace Obdanix.MetaPiping.Pages
         }
 
         jointType = ConnectionHelper.GetConnectionTypeString(m_Application, _Node.JointType);
-        _Mismatch = Math.Round(_OperationManager.Units.ConvertFromMKS(UNIT.Distance, _Node.Mismatch), m_Precision);
-        _Fillet = Math.Round(_OperationManager.Units.ConvertFromMKS(UNIT.Distance, _Node.FilletLength), m_Precision);
-        _TMax = Math.Round(_OperationManager.Units.ConvertFromMKS(UNIT.Distance, _Node.TMax), m_Precision);
+        _Mismatch = Math.Round(_OperationManager.Units.ConvertFromMKS(UNIT.Length, _Node.Mismatch), m_Precision);
+        _Fillet = Math.Round(_OperationManager.Units.ConvertFromMKS(UNIT.Length, _Node.FilletLength), m_Precision);
+        _TMax = Math.Round(_OperationManager.Units.ConvertFromMKS(UNIT.Length, _Node.TMax), m_Precision);
 
         // The key must be built exactly as in the first pass, or the lookup will not find the
         // node's row.
@@ -922,9 +922,9 @@ namespace Obdanix.MetaPiping.Pages
                     jointType = _EndConditionProperty.JointType;
                     // Row values are converted back to MKS and rounded. The node values are
                     // rounded in MKS and are not converted.
-                    _Mismatch = Math.Round(_Model.Units.ConvertToMKS(UNIT.Distance, _EndConditionProperty.Mismatch), m_Precision);
-                    _Fillet = Math.Round(_Model.Units.ConvertToMKS(UNIT.Distance, _EndConditionProperty.Fillet), m_Precision);
-                    _TMax = Math.Round(_Model.Units.ConvertToMKS(UNIT.Distance, _EndConditionProperty.TMax), m_Precision);
+                    _Mismatch = Math.Round(_Model.Units.ConvertToMKS(UNIT.Length, _EndConditionProperty.Mismatch), m_Precision);
+                    _Fillet = Math.Round(_Model.Units.ConvertToMKS(UNIT.Length, _EndConditionProperty.Fillet), m_Precision);
+                    _TMax = Math.Round(_Model.Units.ConvertToMKS(UNIT.Length, _EndConditionProperty.TMax), m_Precision);
 
                     foreach (Node _Node in _Model.Nodes)
                     {

@@ -15,6 +15,7 @@ using Obdanix.SDK;
 using Obdanix.Helper;
 using Obdanix.MetaPiping.Conception;
 using Obdanix.MetaPiping.Conception.Configurations;
+using DrawController = Obdanix.MetaPiping.Draw.DrawController;
 
 
 namespace Obdanix.MetaPiping.Pages

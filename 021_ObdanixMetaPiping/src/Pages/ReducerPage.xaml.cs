@@ -75,19 +75,19 @@ namespace Obdanix.MetaPiping.Pages
                 L12.SetValue(ToolTipService.ShowOnDisabledProperty, true);
                 Flexibility.SetValue(ToolTipService.ShowOnDisabledProperty, true);
 
-                UserLength.ToolTip = m_SpecController.model.Units.GetUnitLabel(UNIT.LENGTH);
+                UserLength.ToolTip = m_SpecController.model.Units.GetUnitLabel(UNIT.Length);
 
                 // The cached length is held in display units, converted from the MKS value, while
                 // the cached angle below is copied unchanged; code reading the two fields has to
                 // allow for the difference.
-                currentReducerLength = m_SpecController.model.Units.ConvertFromMKS(UNIT.LENGTH,
+                currentReducerLength = m_SpecController.model.Units.ConvertFromMKS(UNIT.Length,
                     m_SpecController.currentPipingValues.MKS_ReducerLength);
 
-                R12.ToolTip = m_SpecController.model.Units.GetUnitLabel(UNIT.SMALLLENGTH);
+                R12.ToolTip = m_SpecController.model.Units.GetUnitLabel(UNIT.Diameter);
 
-                L12.ToolTip = m_SpecController.model.Units.GetUnitLabel(UNIT.LENGTH);
+                L12.ToolTip = m_SpecController.model.Units.GetUnitLabel(UNIT.Length);
 
-                Flexibility.ToolTip = m_SpecController.model.Units.GetUnitLabel(UNIT.FORCEMOMENT);
+                Flexibility.ToolTip = m_SpecController.model.Units.GetUnitLabel(UNIT.Moment);
 
                 currentReducerAngle = m_SpecController.currentPipingValues.MKS_ReducerAngle;
                 // The angle has no unit label, so its tooltip is cleared rather than set from the
@@ -123,29 +123,29 @@ namespace Obdanix.MetaPiping.Pages
         {
             // The length is computed from the reducer rather than read from a stored field, and
             // the box is then disabled; nothing on this page enables it again.
-            UserLength.Text = m_SpecController.model.Units.ConvertFromMKSToString(UNIT.LENGTH,
+            UserLength.Text = m_SpecController.model.Units.ConvertFromMKSToString(UNIT.Length,
                 ModelHelper.CalculateReducerLength(aReducer), 20, false);
 
             UserLength.IsEnabled = false;
 
-            R12.Text = m_SpecController.model.Units.ConvertFromMKSToString(UNIT.SMALLLENGTH,
+            R12.Text = m_SpecController.model.Units.ConvertFromMKSToString(UNIT.Diameter,
                 aReducer.R12, 20, false);
 
-            L12.Text = m_SpecController.model.Units.ConvertFromMKSToString(UNIT.LENGTH,
+            L12.Text = m_SpecController.model.Units.ConvertFromMKSToString(UNIT.Length,
                 aReducer.L12, 20, false);
 
             // The angle is shown without unit conversion, matching GetcurrentMKSReducerAngle,
             // which returns the parsed text as is.
             Angle.Text = aReducer.Angle.ToString();
 
-            Flexibility.Text = m_SpecController.model.Units.ConvertFromMKSToString(UNIT.FORCEMOMENT,
+            Flexibility.Text = m_SpecController.model.Units.ConvertFromMKSToString(UNIT.Moment,
                 aReducer.FF, 20, false);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void CurrentPipingValuesChanged()
         {
-            UserLength.Text = m_SpecController.model.Units.ConvertFromMKSToString(UNIT.LENGTH,
+            UserLength.Text = m_SpecController.model.Units.ConvertFromMKSToString(UNIT.Length,
                     m_SpecController.currentPipingValues.MKS_ReducerLength, 20, false);
 
             Angle.Text = m_SpecController.currentPipingValues.MKS_ReducerAngle.ToString();
@@ -165,7 +165,7 @@ namespace Obdanix.MetaPiping.Pages
         {
             // Hands the raw text to the units converter, unlike R12 and flexibility, which are
             // parsed here with 0 as the fallback.
-            return m_SpecController.model.Units.ConvertToMKS(UNIT.LENGTH, UserLength.Text);
+            return m_SpecController.model.Units.ConvertToMKS(UNIT.Length, UserLength.Text);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -189,13 +189,13 @@ namespace Obdanix.MetaPiping.Pages
             if (!double.TryParse(R12.Text, out aValue))
                 aValue = 0.0;
 
-            return m_SpecController.model.Units.ConvertToMKS(UNIT.SMALLLENGTH, aValue);
+            return m_SpecController.model.Units.ConvertToMKS(UNIT.Diameter, aValue);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public double GetcurrentMKSReducerL12()
         {
-            return m_SpecController.model.Units.ConvertToMKS(UNIT.LENGTH, L12.Text);
+            return m_SpecController.model.Units.ConvertToMKS(UNIT.Length, L12.Text);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -206,7 +206,7 @@ namespace Obdanix.MetaPiping.Pages
             if (!double.TryParse(Flexibility.Text, out aValue))
                 aValue = 0.0;
 
-            return m_SpecController.model.Units.ConvertToMKS(UNIT.FORCEMOMENT, aValue);
+            return m_SpecController.model.Units.ConvertToMKS(UNIT.Moment, aValue);
         }
 
         #endregion Events

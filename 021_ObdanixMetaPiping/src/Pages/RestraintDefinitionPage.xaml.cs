@@ -11,6 +11,7 @@ using Obdanix.MetaPiping.Draw;
 using Obdanix.MetaPiping.Conception;
 using System.Windows.Media.Media3D;
 using Obdanix.MetaPiping.Conception.Configurations;
+using DrawController = Obdanix.MetaPiping.Draw.DrawController;
 
 namespace Obdanix.MetaPiping.Pages
 {
@@ -507,7 +508,7 @@ namespace Obdanix.MetaPiping.Pages
                             continue;
                         if (m_focusedCom >= boundaryNode.Elements.Count)
                             continue;
-                        boundaryNode.Elements[m_focusedCom].GetLocalAxes(0, ref dlcsX, ref dlcsY, ref dlcsZ);
+                        boundaryNode.Elements[m_focusedCom].GetLocalAxes(0, out dlcsX, out dlcsY, out dlcsZ);
                         pDrawer.DrawAxisFromPoint(boundaryNode.Coor.X, boundaryNode.Coor.Y, boundaryNode.Coor.Z, dlcsX.X, dlcsX.Y, dlcsX.Z, dlcsY.X, dlcsY.Y, dlcsY.Z, dlcsZ.X, dlcsZ.Y, dlcsZ.Z);
                         break;
                     case Obdanix.MetaPiping.Core.CoordinateSystem.LOCAL_AXES_ONE_OF_NODE1:
@@ -515,16 +516,16 @@ namespace Obdanix.MetaPiping.Pages
                         // that element. Otherwise argument 0 is used on Elements[1]. The next case
                         // swaps the two choices.
                         if (boundaryNode.Elements[0].Node2 == boundaryNode)
-                            boundaryNode.Elements[0].GetLocalAxes(1, ref dlcsX, ref dlcsY, ref dlcsZ);
+                            boundaryNode.Elements[0].GetLocalAxes(1, out dlcsX, out dlcsY, out dlcsZ);
                         else
-                            boundaryNode.Elements[1].GetLocalAxes(0, ref dlcsX, ref dlcsY, ref dlcsZ);
+                            boundaryNode.Elements[1].GetLocalAxes(0, out dlcsX, out dlcsY, out dlcsZ);
                         pDrawer.DrawAxisFromPoint(boundaryNode.Coor.X, boundaryNode.Coor.Y, boundaryNode.Coor.Z, dlcsX.X, dlcsX.Y, dlcsX.Z, dlcsY.X, dlcsY.Y, dlcsY.Z, dlcsZ.X, dlcsZ.Y, dlcsZ.Z);
                         break;
                     case Obdanix.MetaPiping.Core.CoordinateSystem.LOCAL_AXES_ONE_OF_NODE2:
                         if (boundaryNode.Elements[0].Node2 != boundaryNode)
-                            boundaryNode.Elements[0].GetLocalAxes(1, ref dlcsX, ref dlcsY, ref dlcsZ);
+                            boundaryNode.Elements[0].GetLocalAxes(1, out dlcsX, out dlcsY, out dlcsZ);
                         else
-                            boundaryNode.Elements[1].GetLocalAxes(0, ref dlcsX, ref dlcsY, ref dlcsZ);
+                            boundaryNode.Elements[1].GetLocalAxes(0, out dlcsX, out dlcsY, out dlcsZ);
                         pDrawer.DrawAxisFromPoint(boundaryNode.Coor.X, boundaryNode.Coor.Y, boundaryNode.Coor.Z, dlcsX.X, dlcsX.Y, dlcsX.Z, dlcsY.X, dlcsY.Y, dlcsY.Z, dlcsZ.X, dlcsZ.Y, dlcsZ.Z);
                         break;
                     case Obdanix.MetaPiping.Core.CoordinateSystem.PCS_AXES:
@@ -555,7 +556,7 @@ namespace Obdanix.MetaPiping.Pages
             // value 0 and index 6 to value 4. This ties the list order set in TranslateAll to the
             // SupportType order. Indices 0 and 1 would give negative values, which is why the
             // database button is shown only for indices 2 to 6.
-            selectedSupport = pSpecController.SelectDatabaseSupport((Obdanix.MetaPiping.Core.SupportType)(RestraintlList.SelectedIndex - 2), ref currentUnit);
+            selectedSupport = pSpecController.SelectDatabaseSupport((Obdanix.MetaPiping.Core.SupportType)(RestraintlList.SelectedIndex - 2), out currentUnit);
             if (selectedSupport == null)
                 return;
 

@@ -123,15 +123,15 @@ namespace Obdanix.MetaPiping.Pages
             // Each tooltip shows the unit label the model currently uses for that field. It is
             // refreshed on every initialization, so a change of units is picked up the next time
             // the page is filled.
-            K2mTextBox.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.STIFFNESS);
-            K2pTextBox.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.STIFFNESS);
-            SP.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.STIFFNESS);
-            GapmTextBox.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.LENGTH);
-            K1mTextBox.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.STIFFNESS);
-            FLmTextBox.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.FORCE);
-            GappTextBox.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.LENGTH);
-            K1pTextBox.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.STIFFNESS);
-            FLpTextBox.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.FORCE);
+            K2mTextBox.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TranslationStiffness);
+            K2pTextBox.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TranslationStiffness);
+            SP.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TranslationStiffness);
+            GapmTextBox.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.Length);
+            K1mTextBox.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TranslationStiffness);
+            FLmTextBox.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.Force);
+            GappTextBox.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.Length);
+            K1pTextBox.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.TranslationStiffness);
+            FLpTextBox.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.Force);
 
             if (!aNonLinearRestraint)
             {
@@ -175,14 +175,14 @@ namespace Obdanix.MetaPiping.Pages
                 SP.Text = selectionController.model.ConvertTrStiffnessFromMKS("kgf/mm", restraint.Stiffness);
                 Level.Text = restraint.Level;
                 labelPage.SetLabel(restraint.Label);
-                GapmTextBox.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.LENGTH, restraint.Gapm, 20, false);
+                GapmTextBox.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Length, restraint.Gapm, 20, false);
                 K1mTextBox.Text = selectionController.model.ConvertTrStiffnessFromMKS("kgf/mm", restraint.K1m);
                 K2mTextBox.Text = selectionController.model.ConvertTrStiffnessFromMKS("kgf/mm", restraint.K2m);
-                FLmTextBox.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.FORCE, restraint.FLm, 20, false);
-                GappTextBox.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.LENGTH, restraint.Gapp, 20, false);
+                FLmTextBox.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Force, restraint.FLm, 20, false);
+                GappTextBox.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Length, restraint.Gapp, 20, false);
                 K1pTextBox.Text = selectionController.model.ConvertTrStiffnessFromMKS("kgf/mm", restraint.K1p);
                 K2pTextBox.Text = selectionController.model.ConvertTrStiffnessFromMKS("kgf/mm", restraint.K2p);
-                FLpTextBox.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.FORCE, restraint.FLp, 20, false);
+                FLpTextBox.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Force, restraint.FLp, 20, false);
                 MuTextBox.Text = restraint.Mu.ToString();
                 CreateRestraint.Visibility = System.Windows.Visibility.Hidden;
                 ModifyRestraint.Visibility = System.Windows.Visibility.Visible;
@@ -261,16 +261,16 @@ namespace Obdanix.MetaPiping.Pages
             }
             else
             {
-                var gapm = selectionController.model.Units.ConvertToMKS(UNIT.LENGTH, GapmTextBox.Text);
+                var gapm = selectionController.model.Units.ConvertToMKS(UNIT.Length, GapmTextBox.Text);
                 // An empty stiffness box is taken as 0 directly, without calling the unit
                 // conversion. The gap and force boxes have no such check and always go through
                 // ConvertToMKS.
                 var K1m = K1mTextBox.Text == "" ? 0 : selectionController.model.ConvertTrStiffnessToMKS("kgf/mm", K1mTextBox.Text); ;
-                var FLm = selectionController.model.Units.ConvertToMKS(UNIT.FORCE, FLmTextBox.Text);
-                var gapp = selectionController.model.Units.ConvertToMKS(UNIT.LENGTH, GappTextBox.Text);
+                var FLm = selectionController.model.Units.ConvertToMKS(UNIT.Force, FLmTextBox.Text);
+                var gapp = selectionController.model.Units.ConvertToMKS(UNIT.Length, GappTextBox.Text);
                 var K2m = K2mTextBox.Text == "" ? 0 : selectionController.model.ConvertTrStiffnessToMKS("kgf/mm", K2mTextBox.Text); ;
                 var K1p = K1pTextBox.Text == "" ? 0 : selectionController.model.ConvertTrStiffnessToMKS("kgf/mm", K1pTextBox.Text); ;
-                var FLp = selectionController.model.Units.ConvertToMKS(UNIT.FORCE, FLpTextBox.Text);
+                var FLp = selectionController.model.Units.ConvertToMKS(UNIT.Force, FLpTextBox.Text);
                 var K2p = K2pTextBox.Text == "" ? 0 : selectionController.model.ConvertTrStiffnessToMKS("kgf/mm", K2pTextBox.Text); ;
                 double mu;
                 // Mu becomes 0 when the text is empty or not a number.
@@ -362,13 +362,13 @@ namespace Obdanix.MetaPiping.Pages
             // one.
             if (nonLinearRestraint)
             {
-                gapm = selectionController.model.Units.ConvertToMKS(UNIT.LENGTH, GapmTextBox.Text);
+                gapm = selectionController.model.Units.ConvertToMKS(UNIT.Length, GapmTextBox.Text);
                 K1m = K1mTextBox.Text == "" ? 0 : selectionController.model.ConvertTrStiffnessToMKS("kgf/mm", K1mTextBox.Text);
-                FLm = selectionController.model.Units.ConvertToMKS(UNIT.FORCE, FLmTextBox.Text);
-                gapp = selectionController.model.Units.ConvertToMKS(UNIT.LENGTH, GappTextBox.Text);
+                FLm = selectionController.model.Units.ConvertToMKS(UNIT.Force, FLmTextBox.Text);
+                gapp = selectionController.model.Units.ConvertToMKS(UNIT.Length, GappTextBox.Text);
                 K2m = K2mTextBox.Text == "" ? 0 : selectionController.model.ConvertTrStiffnessToMKS("kgf/mm", K2mTextBox.Text);
                 K1p = K1pTextBox.Text == "" ? 0 : selectionController.model.ConvertTrStiffnessToMKS("kgf/mm", K1pTextBox.Text);
-                FLp = selectionController.model.Units.ConvertToMKS(UNIT.FORCE, FLpTextBox.Text);
+                FLp = selectionController.model.Units.ConvertToMKS(UNIT.Force, FLpTextBox.Text);
                 K2p = K2pTextBox.Text == "" ? 0 : selectionController.model.ConvertTrStiffnessToMKS("kgf/mm", K2pTextBox.Text);
                 Double.TryParse(MuTextBox.Text, out mu);
 

@@ -119,9 +119,9 @@ namespace Obdanix.MetaPiping.Pages
             // The length box is often disabled, so its unit tooltip is set to show while it is
             // disabled.
             Length.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Length.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.LENGTH);
+            Length.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
             Mass.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Mass.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.WEIGHT);
+            Mass.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Mass);
         }
 
         /// <summary>
@@ -238,8 +238,8 @@ namespace Obdanix.MetaPiping.Pages
                             Remove.Visibility = System.Windows.Visibility.Visible;
                             // Values are stored in MKS units and converted to display units.
                             // Modify_Click converts them back with ConvertToMKS.
-                            double mass = m_SelectionController.model.Units.ConvertFromMKS(UNIT.WEIGHT, rigid.Mass);
-                            double length = m_SelectionController.model.Units.ConvertFromMKS(UNIT.LENGTH, rigid.DL.Length);
+                            double mass = m_SelectionController.model.Units.ConvertFromMKS(UNIT.Mass, rigid.Mass);
+                            double length = m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, rigid.DL.Length);
                             m_LocalXPage.SetValues(rigid.XDir.X, rigid.XDir.Y, rigid.XDir.Z, rigid);
                             // The length box only shows the length. Modify_Click never reads it,
                             // so the rigid's length cannot be changed this way.
@@ -336,7 +336,7 @@ namespace Obdanix.MetaPiping.Pages
             if (node == null) return;
             // ConvertToMKS takes the raw text. What happens with empty or invalid text depends on
             // the units helper.
-            double resizedMass = m_SelectionController.model.Units.ConvertToMKS(UNIT.WEIGHT, Mass.Text);
+            double resizedMass = m_SelectionController.model.Units.ConvertToMKS(UNIT.Mass, Mass.Text);
             m_LocalXPage.GetValues(out double localX, out double localY, out double localZ);
             m_SpecController.currentPipingValues.Layer = m_LayerController.CurrentLayer;
             m_SpecController.currentPipingValues.Label = m_LabelPage.GetLabel();
@@ -375,8 +375,8 @@ namespace Obdanix.MetaPiping.Pages
             if (m_SelectionController.selectedList.Count != 1) return;
             var node = m_SelectionController.selectedList[0] as Node;
             if (node == null || m_SpecController.currentPipingValues.SpecMaterial == null) return;
-            double length = m_SelectionController.model.Units.ConvertToMKS(UNIT.LENGTH, Length.Text);
-            double resizedMass = m_SelectionController.model.Units.ConvertToMKS(UNIT.WEIGHT, Mass.Text);
+            double length = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
+            double resizedMass = m_SelectionController.model.Units.ConvertToMKS(UNIT.Mass, Mass.Text);
             m_LocalXPage.GetValues(out double localX, out double localY, out double localZ);
             // Written as !(length > 0) so that NaN is rejected along with zero and negative
             // lengths.
@@ -432,7 +432,7 @@ namespace Obdanix.MetaPiping.Pages
         /// </summary>
         void Length_SelectionChanged(object sender, RoutedEventArgs e)
         {
-            double length = m_SelectionController.model.Units.ConvertToMKS(UNIT.LENGTH, Length.Text);
+            double length = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
 
             if (m_SelectionController.selectedList.Count == 1)
             {
@@ -486,13 +486,13 @@ namespace Obdanix.MetaPiping.Pages
                 MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(328)));
                 return;
             }
-            double length = m_SelectionController.model.Units.ConvertToMKS(UNIT.LENGTH, Length.Text);
+            double length = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
             if (!(length > 0))
             {
                 MessageBox.Show(ParamsDatabaseConfig.DeleteReponse(332));
                 return;
             }
-            double resizedMass = m_SelectionController.model.Units.ConvertToMKS(UNIT.WEIGHT, Mass.Text);
+            double resizedMass = m_SelectionController.model.Units.ConvertToMKS(UNIT.Mass, Mass.Text);
             m_LocalXPage.GetValues(out double localX, out double localY, out double localZ);
             m_SpecController.currentPipingValues.Layer = m_LayerController.CurrentLayer;
             m_SpecController.currentPipingValues.Label = m_LabelPage.GetLabel();
@@ -526,7 +526,7 @@ namespace Obdanix.MetaPiping.Pages
             var rigid = m_SelectionController.selectedList[0] as Rigid;
             if (rigid != null)
             {
-                double resizedMass = m_SelectionController.model.Units.ConvertToMKS(UNIT.WEIGHT, Mass.Text);
+                double resizedMass = m_SelectionController.model.Units.ConvertToMKS(UNIT.Mass, Mass.Text);
                 m_LocalXPage.GetValues(out double localX, out double localY, out double localZ);
                 // A fresh values object is built here, so the specification's current values are
                 // never changed by a modify.

@@ -94,7 +94,7 @@ namespace Obdanix.MetaPiping.Pages
             SP.SetValue(ToolTipService.ShowOnDisabledProperty, true);
             // The tooltip shows the model's current unit for rotational stiffness, which is the
             // unit the user types in.
-            SP.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.PhysicalPipingRotationalStiffness);
+            SP.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.RotationStiffness);
 
             if (ModelHelper.GetRestraintTypeIndex(m_SelectionController.selectedList[0]) == 2)
             {

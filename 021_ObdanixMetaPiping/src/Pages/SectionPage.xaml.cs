@@ -31,7 +31,7 @@ namespace Obdanix.MetaPiping.Pages
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public SectionPage(Action<int> aOnChangeEvent = null)
         {
-            ValDatabaseConfig.SLV0fFIsptsZtjvFft17();
+            ValDatabaseConfig.EnsureInitialized();
 
             m_OnChangeEvent = aOnChangeEvent;
             InitializeComponent();
@@ -214,13 +214,13 @@ namespace Obdanix.MetaPiping.Pages
 				TextBlock textBlock = new TextBlock()
 				{
 					Foreground = Brushes.Gray,
-					Text = ParamsDatabaseConfig.DeleteReponse(180) + m_PipeModel.OutsideDiameter.ToString() + ParamsDatabaseConfig.DeleteReponse(184) + m_SpecController.model.Units.GetUnitLabel(UNIT.LENGTH)
+					Text = ParamsDatabaseConfig.DeleteReponse(180) + m_PipeModel.OutsideDiameter.ToString() + ParamsDatabaseConfig.DeleteReponse(184) + m_SpecController.model.Units.GetUnitLabel(UNIT.Length)
 				};
 				stackPanel.Children.Add(textBlock);
 				TextBlock textBlock1 = new TextBlock()
 				{
 					Foreground = Brushes.Gray,
-					Text = ParamsDatabaseConfig.DeleteReponse(188) + m_PipeModel.Thickness.ToString() + ParamsDatabaseConfig.DeleteReponse(184) + m_SpecController.model.Units.GetUnitLabel(UNIT.LENGTH)
+					Text = ParamsDatabaseConfig.DeleteReponse(188) + m_PipeModel.Thickness.ToString() + ParamsDatabaseConfig.DeleteReponse(184) + m_SpecController.model.Units.GetUnitLabel(UNIT.Length)
 				};
 				stackPanel.Children.Add(textBlock1);
 				TextBlock textBlock2 = new TextBlock()
@@ -286,7 +286,7 @@ namespace Obdanix.MetaPiping.Pages
             // The id is -1 with an empty name, and the diameter and thickness are converted from
             // the model's display length unit to MKS; null when no section is chosen.
             if (null != m_PipeModel)
-                return new PipeSection(-1, "", aModel.Units.ConvertToMKS(UNIT.LENGTH, m_PipeModel.OutsideDiameter), aModel.Units.ConvertToMKS(UNIT.LENGTH, m_PipeModel.Thickness));
+                return new PipeSection(-1, "", aModel.Units.ConvertToMKS(UNIT.Length, m_PipeModel.OutsideDiameter), aModel.Units.ConvertToMKS(UNIT.Length, m_PipeModel.Thickness));
             else
 				return null;
         }

@@ -9,6 +9,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Control = System.Windows.Controls.Control;
+using DrawController = Obdanix.MetaPiping.Draw.DrawController;
 
 namespace Obdanix.MetaPiping.Pages
 {

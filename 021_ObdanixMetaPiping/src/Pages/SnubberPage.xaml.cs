@@ -27,7 +27,7 @@ namespace Obdanix.MetaPiping.Pages
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public SnubberPage(CommandController aCommandController, Action<CoordinateSystem, int> aOnLocalCoordinateChange)
         {
-            ValDatabaseConfig.SLV0fFIsptsZtjvFft17();
+            ValDatabaseConfig.EnsureInitialized();
             m_CommandController = aCommandController;
 
             InitializeComponent();
@@ -95,7 +95,7 @@ namespace Obdanix.MetaPiping.Pages
                 DZ.SetValue(ToolTipService.ShowOnDisabledProperty, true);
                 SP.SetValue(ToolTipService.ShowOnDisabledProperty, true);
 
-                SP.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.SPRING_STIFFNESS);
+                SP.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.TranslationStiffness);
 
                 if (ModelHelper.GetRestraintTypeIndex(m_SelectionController.selectedList[0]) == 4)
                 {

@@ -14,6 +14,7 @@ using Obdanix.MetaPiping.Conception;
 using Obdanix.MetaPiping.Project;
 using Obdanix.MetaPiping.Layers;
 using Obdanix.SDK;
+using DrawController = Obdanix.MetaPiping.Draw.DrawController;
 
 namespace Obdanix.MetaPiping.Pages
 {
@@ -131,11 +132,11 @@ namespace Obdanix.MetaPiping.Pages
             // Unit labels are shown as tooltips even while a box is disabled, so a locked length
             // still shows its unit.
             Length.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Length.ToolTip = aSelectionController.model.Units.GetUnitLabel(UNIT.LENGTH);
+            Length.ToolTip = aSelectionController.model.Units.GetUnitLabel(UNIT.Length);
             Mass.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Mass.ToolTip = aSelectionController.model.Units.GetUnitLabel(UNIT.MASS);
+            Mass.ToolTip = aSelectionController.model.Units.GetUnitLabel(UNIT.Mass);
             Thickness.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Thickness.ToolTip = aSelectionController.model.Units.GetUnitLabel(UNIT.THICKNESS);
+            Thickness.ToolTip = aSelectionController.model.Units.GetUnitLabel(UNIT.Diameter);
         }
 
         public void FinalizePage()
@@ -272,18 +273,18 @@ namespace Obdanix.MetaPiping.Pages
                 Socket socket = (Socket)selectedList[0];
                 // An existing socket's length is fixed. It is shown converted from MKS but
                 // disabled, and ModifySocketCommand takes no length.
-                Length.Text = aSelectionController.model.Units.ConvertFromMKSToString(UNIT.LENGTH, socket.DL.Length, 20, false);
+                Length.Text = aSelectionController.model.Units.ConvertFromMKSToString(UNIT.Length, socket.DL.Length, 20, false);
                 Length.IsEnabled = false;
                 ButtonFrame.Height = 55.0;
                 aLocalXPageHolder.SetValues(socket.XDir.X, socket.XDir.Y, socket.XDir.Z, socket);
                 SectionFrame.Height = sectionPageHolder;
-                Mass.Text = aSelectionController.model.Units.ConvertFromMKSToString(UNIT.MASS, socket.Mass, 20, false);
+                Mass.Text = aSelectionController.model.Units.ConvertFromMKSToString(UNIT.Mass, socket.Mass, 20, false);
                 // A ThicknessFactor of exactly 2.0 is shown as an empty box, matching the create
                 // and modify paths, where an empty box is stored as 2.0. Changing one side without
                 // the other breaks this round trip.
                 if (socket.ThicknessFactor != 2.0)
                 {
-                    Thickness.Text = aSelectionController.model.Units.ConvertFromMKSToString(UNIT.THICKNESS, socket.ThicknessFactor, 20, false);
+                    Thickness.Text = aSelectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, socket.ThicknessFactor, 20, false);
                 }
                 else
                 {
@@ -324,7 +325,7 @@ namespace Obdanix.MetaPiping.Pages
                 return;
             }
 
-            double mass = aSelectionController.model.Units.ConvertToMKS(UNIT.MASS, Mass.Text);
+            double mass = aSelectionController.model.Units.ConvertToMKS(UNIT.Mass, Mass.Text);
             double thickness;
             // An empty Thickness box stands for the value 2.0, so clearing the field and applying
             // stores 2.0 rather than converting an empty string.
@@ -334,7 +335,7 @@ namespace Obdanix.MetaPiping.Pages
             }
             else
             {
-                thickness = aSelectionController.model.Units.ConvertToMKS(UNIT.THICKNESS, Thickness.Text);
+                thickness = aSelectionController.model.Units.ConvertToMKS(UNIT.Diameter, Thickness.Text);
             }
 
             double xDirX, xDirY, xDirZ;
@@ -393,7 +394,7 @@ namespace Obdanix.MetaPiping.Pages
                 return;
             }
 
-            double length = aSelectionController.model.Units.ConvertToMKS(UNIT.LENGTH, Length.Text);
+            double length = aSelectionController.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
             // The negated test also rejects NaN, as well as zero and negative lengths, if the
             // conversion returns NaN for text it cannot parse.
             if (!(length > 0.0))
@@ -402,7 +403,7 @@ namespace Obdanix.MetaPiping.Pages
                 return;
             }
 
-            double mass = aSelectionController.model.Units.ConvertToMKS(UNIT.MASS, Mass.Text);
+            double mass = aSelectionController.model.Units.ConvertToMKS(UNIT.Mass, Mass.Text);
             double thickness;
             if (Thickness.Text == "")
             {
@@ -410,7 +411,7 @@ namespace Obdanix.MetaPiping.Pages
             }
             else
             {
-                thickness = aSelectionController.model.Units.ConvertToMKS(UNIT.THICKNESS, Thickness.Text);
+                thickness = aSelectionController.model.Units.ConvertToMKS(UNIT.Diameter, Thickness.Text);
             }
 
             double xDirX, xDirY, xDirZ;
@@ -466,14 +467,14 @@ namespace Obdanix.MetaPiping.Pages
                 return;
             }
 
-            double length = aSelectionController.model.Units.ConvertToMKS(UNIT.LENGTH, Length.Text);
+            double length = aSelectionController.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
             if (!(length > 0.0))
             {
                 MessageBox.Show(ParamsDatabaseConfig.DeleteReponse(332));
                 return;
             }
 
-            double mass = aSelectionController.model.Units.ConvertToMKS(UNIT.MASS, Mass.Text);
+            double mass = aSelectionController.model.Units.ConvertToMKS(UNIT.Mass, Mass.Text);
             double thickness;
             if (Thickness.Text == "")
             {
@@ -481,7 +482,7 @@ namespace Obdanix.MetaPiping.Pages
             }
             else
             {
-                thickness = aSelectionController.model.Units.ConvertToMKS(UNIT.THICKNESS, Thickness.Text);
+                thickness = aSelectionController.model.Units.ConvertToMKS(UNIT.Diameter, Thickness.Text);
             }
 
             double xDirX, xDirY, xDirZ;
@@ -522,7 +523,7 @@ namespace Obdanix.MetaPiping.Pages
             }
             Socket socket = (Socket)selectedList[0];
 
-            double mass = aSelectionController.model.Units.ConvertToMKS(UNIT.MASS, Mass.Text);
+            double mass = aSelectionController.model.Units.ConvertToMKS(UNIT.Mass, Mass.Text);
             double thickness;
             if (Thickness.Text == "")
             {
@@ -530,7 +531,7 @@ namespace Obdanix.MetaPiping.Pages
             }
             else
             {
-                thickness = aSelectionController.model.Units.ConvertToMKS(UNIT.THICKNESS, Thickness.Text);
+                thickness = aSelectionController.model.Units.ConvertToMKS(UNIT.Diameter, Thickness.Text);
             }
 
             double xDirX, xDirY, xDirZ;
@@ -590,7 +591,7 @@ namespace Obdanix.MetaPiping.Pages
         /// </summary>
         private void Length_SelectionChanged(object sender, RoutedEventArgs e)
         {
-            double length = aSelectionController.model.Units.ConvertToMKS(UNIT.LENGTH, Length.Text);
+            double length = aSelectionController.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
             List<object> selectedList = (List<object>)aSelectionController.selectedList;
             if (selectedList.Count != 1)
             {
@@ -633,8 +634,8 @@ namespace Obdanix.MetaPiping.Pages
             if (section == null)
             {
                 section = new PipeSection(-1, "",
-                    aSelectionController.model.Units.ConvertToMKS(UNIT.DIAMETER, aSpecController.currentPipingValues.SpecPipe.OutsideDiameter),
-                    aSelectionController.model.Units.ConvertToMKS(UNIT.DIAMETER, aSpecController.currentPipingValues.SpecPipe.Thickness));
+                    aSelectionController.model.Units.ConvertToMKS(UNIT.Diameter, aSpecController.currentPipingValues.SpecPipe.OutsideDiameter),
+                    aSelectionController.model.Units.ConvertToMKS(UNIT.Diameter, aSpecController.currentPipingValues.SpecPipe.Thickness));
             }
             aOrientationPage.DrawOverlay(aScene, section, aLocalXPageHolder.GetXDir());
             aInsertionPage.DrawOverlay(aScene);
@@ -699,7 +700,7 @@ namespace Obdanix.MetaPiping.Pages
             }
 
             UNITSYSTEM uNITSYSTEM = default(UNITSYSTEM);
-            SocketTypeItem curSocket = aSpecController.SelectComponentSocket(specLibrary.Standard, dN, ref uNITSYSTEM);
+            SocketTypeItem curSocket = aSpecController.SelectComponentSocket(specLibrary.Standard, dN, out uNITSYSTEM);
             if (curSocket == null)
             {
                 return;

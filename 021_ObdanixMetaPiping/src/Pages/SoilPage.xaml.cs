@@ -447,11 +447,11 @@ namespace Obdanix.MetaPiping.Pages
                         // Each tooltip is built from the unit label of the current unit system,
                         // then the separator from DeleteReponse(1464), then the translated
                         // description.
-                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.DIMENSIONLESS) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1468));
+                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Dimensionless) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1468));
                         break;
                     case 2:
                         view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1472));
-                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.DIMENSIONLESS) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1476));
+                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Dimensionless) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1476));
                         break;
                     case 3:
                         view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1480));
@@ -471,19 +471,19 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     case 1:
                         view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1496));
-                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.KILOGRAM_PER_CUBIC_METER) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1500));
+                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Density) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1500));
                         break;
                     case 2:
                         view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1504));
-                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.KILOGRAM_PER_CUBIC_METER) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1508));
+                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Density) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1508));
                         break;
                     case 3:
                         view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1512));
-                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.KILOGRAM_PER_CUBIC_METER) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1516));
+                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Density) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1516));
                         break;
                     case 4:
                         view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1520));
-                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.POWER) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1524));
+                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.LinearFrictionForce) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1524));
                         break;
                     default:
                         return;
@@ -495,19 +495,19 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     case 1:
                         view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1528));
-                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.DENSITY_MKS) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1532));
+                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Density) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1532));
                         break;
                     case 2:
                         view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1536));
-                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.DENSITY_MKS) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1540));
+                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Density) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1540));
                         break;
                     case 3:
                         view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1544));
-                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.DENSITY_MKS) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1548));
+                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Density) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1548));
                         break;
                     case 4:
                         view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1552));
-                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.DENSITY_MKS) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1556));
+                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Density) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1556));
                         break;
                     default:
                         return;
@@ -519,12 +519,12 @@ namespace Obdanix.MetaPiping.Pages
                 if (column == 1)
                 {
                     view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1560));
-                    view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.DIMENSIONLESS) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1564));
+                    view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Dimensionless) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1564));
                 }
                 else if (column == 2)
                 {
                     view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1568));
-                    view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.DIMENSIONLESS) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1572));
+                    view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Dimensionless) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1572));
                 }
             }
         }
@@ -550,9 +550,9 @@ namespace Obdanix.MetaPiping.Pages
                     // Values are shown converted from the MKS values held in the soil into the
                     // model's display units. Nk and Nf are written as plain integers without unit
                     // conversion, and the same holds when they are read back.
-                    case 1: view.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.DIMENSIONLESS, m_ModifiedSoil.Lk, 20, false);
+                    case 1: view.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Dimensionless, m_ModifiedSoil.Lk, 20, false);
                         break;
-                    case 2: view.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.DIMENSIONLESS, m_ModifiedSoil.Lf, 20, false);
+                    case 2: view.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Dimensionless, m_ModifiedSoil.Lf, 20, false);
                         break;
                     case 3: view.Text = m_ModifiedSoil.Nk.ToString();
                         break;
@@ -564,13 +564,13 @@ namespace Obdanix.MetaPiping.Pages
             {
                 switch (column)
                 {
-                    case 1: view.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.KILOGRAM_PER_CUBIC_METER, m_ModifiedSoil.Kh, 20, false);
+                    case 1: view.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Density, m_ModifiedSoil.Kh, 20, false);
                         break;
-                    case 2: view.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.KILOGRAM_PER_CUBIC_METER, m_ModifiedSoil.Ku, 20, false);
+                    case 2: view.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Density, m_ModifiedSoil.Ku, 20, false);
                         break;
-                    case 3: view.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.KILOGRAM_PER_CUBIC_METER, m_ModifiedSoil.Kd, 20, false);
+                    case 3: view.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Density, m_ModifiedSoil.Kd, 20, false);
                         break;
-                    case 4: view.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.POWER, m_ModifiedSoil.Ff, 20, false);
+                    case 4: view.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.LinearFrictionForce, m_ModifiedSoil.Ff, 20, false);
                         break;
                 }
             }
@@ -578,13 +578,13 @@ namespace Obdanix.MetaPiping.Pages
             {
                 switch (column)
                 {
-                    case 1: view.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.DENSITY_MKS, m_ModifiedSoil.Gh, 20, false);
+                    case 1: view.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Density, m_ModifiedSoil.Gh, 20, false);
                         break;
-                    case 2: view.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.DENSITY_MKS, m_ModifiedSoil.Gu, 20, false);
+                    case 2: view.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Density, m_ModifiedSoil.Gu, 20, false);
                         break;
-                    case 3: view.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.DENSITY_MKS, m_ModifiedSoil.Gd, 20, false);
+                    case 3: view.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Density, m_ModifiedSoil.Gd, 20, false);
                         break;
-                    case 4: view.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.DENSITY_MKS, m_ModifiedSoil.Gf, 20, false);
+                    case 4: view.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Density, m_ModifiedSoil.Gf, 20, false);
                         break;
                 }
             }
@@ -592,9 +592,9 @@ namespace Obdanix.MetaPiping.Pages
             {
                 // Dm and Db are edited in the only two input columns of the Columns4 row.
                 if (column == 1)
-                    view.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.DIMENSIONLESS, m_ModifiedSoil.Dm, 20, false);
+                    view.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Dimensionless, m_ModifiedSoil.Dm, 20, false);
                 else if (column == 2)
-                    view.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.DIMENSIONLESS, m_ModifiedSoil.Db, 20, false);
+                    view.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Dimensionless, m_ModifiedSoil.Db, 20, false);
             }
         }
 
@@ -626,9 +626,9 @@ namespace Obdanix.MetaPiping.Pages
                     scale = 0;
                 switch (column)
                 {
-                    case 1: m_ModifiedSoil.Lk = m_SelectionController.model.Units.ConvertToMKS(UNIT.DIMENSIONLESS, dscale);
+                    case 1: m_ModifiedSoil.Lk = m_SelectionController.model.Units.ConvertToMKS(UNIT.Dimensionless, dscale);
                         break;
-                    case 2: m_ModifiedSoil.Lf = m_SelectionController.model.Units.ConvertToMKS(UNIT.DIMENSIONLESS, dscale);
+                    case 2: m_ModifiedSoil.Lf = m_SelectionController.model.Units.ConvertToMKS(UNIT.Dimensionless, dscale);
                         break;
                     case 3: m_ModifiedSoil.Nk = scale;
                         break;
@@ -645,13 +645,13 @@ namespace Obdanix.MetaPiping.Pages
                     dscale = 0;
                 switch (column)
                 {
-                    case 1: m_ModifiedSoil.Kh = m_SelectionController.model.Units.ConvertToMKS(UNIT.KILOGRAM_PER_CUBIC_METER, dscale);
+                    case 1: m_ModifiedSoil.Kh = m_SelectionController.model.Units.ConvertToMKS(UNIT.Density, dscale);
                         break;
-                    case 2: m_ModifiedSoil.Ku = m_SelectionController.model.Units.ConvertToMKS(UNIT.KILOGRAM_PER_CUBIC_METER, dscale);
+                    case 2: m_ModifiedSoil.Ku = m_SelectionController.model.Units.ConvertToMKS(UNIT.Density, dscale);
                         break;
-                    case 3: m_ModifiedSoil.Kd = m_SelectionController.model.Units.ConvertToMKS(UNIT.KILOGRAM_PER_CUBIC_METER, dscale);
+                    case 3: m_ModifiedSoil.Kd = m_SelectionController.model.Units.ConvertToMKS(UNIT.Density, dscale);
                         break;
-                    case 4: m_ModifiedSoil.Ff = m_SelectionController.model.Units.ConvertToMKS(UNIT.POWER, dscale);
+                    case 4: m_ModifiedSoil.Ff = m_SelectionController.model.Units.ConvertToMKS(UNIT.LinearFrictionForce, dscale);
                         break;
                 }
             }
@@ -661,13 +661,13 @@ namespace Obdanix.MetaPiping.Pages
                     dscale = 0;
                 switch (column)
                 {
-                    case 1: m_ModifiedSoil.Gh = m_SelectionController.model.Units.ConvertToMKS(UNIT.DENSITY_MKS, dscale);
+                    case 1: m_ModifiedSoil.Gh = m_SelectionController.model.Units.ConvertToMKS(UNIT.Density, dscale);
                         break;
-                    case 2: m_ModifiedSoil.Gu = m_SelectionController.model.Units.ConvertToMKS(UNIT.DENSITY_MKS, dscale);
+                    case 2: m_ModifiedSoil.Gu = m_SelectionController.model.Units.ConvertToMKS(UNIT.Density, dscale);
                         break;
-                    case 3: m_ModifiedSoil.Gd = m_SelectionController.model.Units.ConvertToMKS(UNIT.DENSITY_MKS, dscale);
+                    case 3: m_ModifiedSoil.Gd = m_SelectionController.model.Units.ConvertToMKS(UNIT.Density, dscale);
                         break;
-                    case 4: m_ModifiedSoil.Gf = m_SelectionController.model.Units.ConvertToMKS(UNIT.DENSITY_MKS, dscale);
+                    case 4: m_ModifiedSoil.Gf = m_SelectionController.model.Units.ConvertToMKS(UNIT.Density, dscale);
                         break;
                 }
             }
@@ -677,9 +677,9 @@ namespace Obdanix.MetaPiping.Pages
                     dscale = 0;
                 // Other columns of this row carry no value and are ignored.
                 if (column == 1)
-                    m_ModifiedSoil.Dm = m_SelectionController.model.Units.ConvertToMKS(UNIT.DIMENSIONLESS, dscale);
+                    m_ModifiedSoil.Dm = m_SelectionController.model.Units.ConvertToMKS(UNIT.Dimensionless, dscale);
                 else if (column == 2)
-                    m_ModifiedSoil.Db = m_SelectionController.model.Units.ConvertToMKS(UNIT.DIMENSIONLESS, dscale);
+                    m_ModifiedSoil.Db = m_SelectionController.model.Units.ConvertToMKS(UNIT.Dimensionless, dscale);
             }
         }
     }

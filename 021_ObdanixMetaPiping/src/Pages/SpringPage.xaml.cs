@@ -13,6 +13,7 @@ using Obdanix.MetaPiping.Specification;
 using Obdanix.SDK;
 using devDept.Geometry;
 using System.Drawing;
+using DrawController = Obdanix.MetaPiping.Draw.DrawController;
 
 namespace Obdanix.MetaPiping.Pages
 {
@@ -137,19 +138,19 @@ namespace Obdanix.MetaPiping.Pages
             // Tooltips show the unit labels of the model. ShowOnDisabled keeps them visible while
             // the box is disabled.
             Length.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Length.ToolTip = _selectionController.model.Units.GetUnitLabel(UNIT.LENGTH);
+            Length.ToolTip = _selectionController.model.Units.GetUnitLabel(UNIT.Length);
             Kx.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Kx.ToolTip = _selectionController.model.Units.GetUnitLabel(UNIT.TRSTIFF);
+            Kx.ToolTip = _selectionController.model.Units.GetUnitLabel(UNIT.TranslationStiffness);
             Ky.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Ky.ToolTip = _selectionController.model.Units.GetUnitLabel(UNIT.TRSTIFF);
+            Ky.ToolTip = _selectionController.model.Units.GetUnitLabel(UNIT.TranslationStiffness);
             Kz.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Kz.ToolTip = _selectionController.model.Units.GetUnitLabel(UNIT.TRSTIFF);
+            Kz.ToolTip = _selectionController.model.Units.GetUnitLabel(UNIT.TranslationStiffness);
             Krx.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Krx.ToolTip = _selectionController.model.Units.GetUnitLabel(UNIT.ROSTIFF);
+            Krx.ToolTip = _selectionController.model.Units.GetUnitLabel(UNIT.RotationStiffness);
             Kry.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Kry.ToolTip = _selectionController.model.Units.GetUnitLabel(UNIT.ROSTIFF);
+            Kry.ToolTip = _selectionController.model.Units.GetUnitLabel(UNIT.RotationStiffness);
             Krz.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Krz.ToolTip = _selectionController.model.Units.GetUnitLabel(UNIT.ROSTIFF);
+            Krz.ToolTip = _selectionController.model.Units.GetUnitLabel(UNIT.RotationStiffness);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -282,7 +283,7 @@ namespace Obdanix.MetaPiping.Pages
                         Remove.Visibility = Visibility.Visible;
                         // The displayed length is the length of the spring's DL vector, converted
                         // from MKS to the model's length unit.
-                        Length.Text = this._selectionController.model.Units.ConvertFromMKSToString(UNIT.LENGTH, currentSpring.DL.Length, 20, false);
+                        Length.Text = this._selectionController.model.Units.ConvertFromMKSToString(UNIT.Length, currentSpring.DL.Length, 20, false);
                         Length.IsEnabled = false;
                         ButtonFrame.Height = 55;
                         this._localXPage.SetValues(currentSpring.XDir.X, currentSpring.XDir.Y, currentSpring.XDir.Z, currentSpring);
@@ -412,7 +413,7 @@ namespace Obdanix.MetaPiping.Pages
             Node currentNode;
             // The text is converted before the selection is checked, so an empty selection still
             // parses the Length box.
-            distanceValues = this._selectionController.model.Units.ConvertToMKS(UNIT.LENGTH, this.Length.Text);
+            distanceValues = this._selectionController.model.Units.ConvertToMKS(UNIT.Length, this.Length.Text);
             if (((List<Object>)this._selectionController.selectedList).Count == 1)
             {
                 currentNode = ((List<Object>)this._selectionController.selectedList)[0] as Node;
@@ -534,7 +535,7 @@ namespace Obdanix.MetaPiping.Pages
                 System.Windows.MessageBox.Show(_application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(328)));
                 return;
             }
-            distanceValues = this._selectionController.model.Units.ConvertToMKS(UNIT.LENGTH, this.Length.Text);
+            distanceValues = this._selectionController.model.Units.ConvertToMKS(UNIT.Length, this.Length.Text);
             // Zero or negative lengths are rejected. The length sets the distance to the second
             // spring node.
             if (distanceValues > 0)

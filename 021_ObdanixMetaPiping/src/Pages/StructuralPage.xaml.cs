@@ -10,6 +10,7 @@ using Obdanix.SDK;
 using Obdanix.MetaPiping.Specification;
 using Obdanix.MetaPiping.Conception;
 using Obdanix.MetaPiping.Conception.Configurations;
+using DrawController = Obdanix.MetaPiping.Draw.DrawController;
 
 namespace Obdanix.MetaPiping.Pages
 {
@@ -125,11 +126,11 @@ namespace Obdanix.MetaPiping.Pages
                 // The unit label is shown as a tooltip even on disabled boxes, since Length is
                 // disabled for some selections.
                 Length.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-                Length.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.LENGTH);
+                Length.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
                 Mass.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-                Mass.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.MASS);
+                Mass.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Mass);
                 Thickness.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-                Thickness.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.THICKNESS);
+                Thickness.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Diameter);
             }
         }
 
@@ -255,18 +256,18 @@ namespace Obdanix.MetaPiping.Pages
                 else if (m_SelectionController.selectedList[0] is Structural)
                 {
                     Structural structuralInstance = (Structural)m_SelectionController.selectedList[0];
-                    Length.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.LENGTH, structuralInstance.DL.Length);
+                    Length.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Length, structuralInstance.DL.Length);
                     Length.IsEnabled = false;
                     ButtonFrame.Height = 55;
                     SectionFrame.Height = m_SectionFrameHeight;
                     m_LocalXPage.SetValues(structuralInstance.XDir.X, structuralInstance.XDir.Y, structuralInstance.XDir.Z, structuralInstance);
-                    Length.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.LENGTH, structuralInstance.DL.Length);
-                    Mass.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.MASS, structuralInstance.Mass);
+                    Length.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Length, structuralInstance.DL.Length);
+                    Mass.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Mass, structuralInstance.Mass);
                     // A thickness factor of exactly 1 is the default and is shown as an empty box;
                     // AddStructural, Create, Insert and Modify read an empty box back as 1.
                     if (structuralInstance.ThicknessFactor != 1)
                     {
-                        Thickness.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.THICKNESS, structuralInstance.ThicknessFactor);
+                        Thickness.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, structuralInstance.ThicknessFactor);
                     }
                     else
                     {
@@ -324,7 +325,7 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     if (m_SpecController.currentPipingValues.SpecSection != null && m_SpecController.currentPipingValues.SpecPipe != null && m_SpecController.currentPipingValues.SpecMaterial != null)
                     {
-                        mass = m_SelectionController.model.Units.ConvertToMKS(UNIT.MASS, Mass.Text);
+                        mass = m_SelectionController.model.Units.ConvertToMKS(UNIT.Mass, Mass.Text);
                         // An empty thickness box means a factor of 1, matching how
                         // SelectionChanged shows a factor of 1.
                         if (Thickness.Text == "")
@@ -333,7 +334,7 @@ namespace Obdanix.MetaPiping.Pages
                         }
                         else
                         {
-                            thickness = m_SelectionController.model.Units.ConvertToMKS(UNIT.THICKNESS, Thickness.Text);
+                            thickness = m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, Thickness.Text);
                         }
                         m_LocalXPage.GetValues(out x, out y, out z);
                         m_EffectivePropertiesPage.GetMKSProperties(out diameter, out thk);
@@ -385,7 +386,7 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     if (m_SpecController.currentPipingValues.SpecSection != null && m_SpecController.currentPipingValues.SpecPipe != null && m_SpecController.currentPipingValues.SpecMaterial != null)
                     {
-                        length = m_SelectionController.model.Units.ConvertToMKS(UNIT.LENGTH, Length.Text);
+                        length = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
                         // A zero or negative length is refused with a message and nothing is
                         // added.
                         if (length <= 0)
@@ -394,14 +395,14 @@ namespace Obdanix.MetaPiping.Pages
                         }
                         else
                         {
-                            mass = m_SelectionController.model.Units.ConvertToMKS(UNIT.MASS, Mass.Text);
+                            mass = m_SelectionController.model.Units.ConvertToMKS(UNIT.Mass, Mass.Text);
                             if (Thickness.Text == "")
                             {
                                 thickness = 1;
                             }
                             else
                             {
-                                thickness = m_SelectionController.model.Units.ConvertToMKS(UNIT.THICKNESS, Thickness.Text);
+                                thickness = m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, Thickness.Text);
                             }
                             m_LocalXPage.GetValues(out x, out y, out z);
                             m_EffectivePropertiesPage.GetMKSProperties(out diameter, out thk);
@@ -460,21 +461,21 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     if (m_SpecController.currentPipingValues.SpecSection != null && m_SpecController.currentPipingValues.SpecPipe != null && m_SpecController.currentPipingValues.SpecMaterial != null)
                     {
-                        length = m_SelectionController.model.Units.ConvertToMKS(UNIT.LENGTH, Length.Text);
+                        length = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
                         if (length <= 0)
                         {
                             MessageBox.Show(ParamsDatabaseConfig.DeleteReponse(332));
                         }
                         else
                         {
-                            mass = m_SelectionController.model.Units.ConvertToMKS(UNIT.MASS, Mass.Text);
+                            mass = m_SelectionController.model.Units.ConvertToMKS(UNIT.Mass, Mass.Text);
                             if (Thickness.Text == "")
                             {
                                 thickness = 1;
                             }
                             else
                             {
-                                thickness = m_SelectionController.model.Units.ConvertToMKS(UNIT.THICKNESS, Thickness.Text);
+                                thickness = m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, Thickness.Text);
                             }
                             m_LocalXPage.GetValues(out x, out y, out z);
                             m_EffectivePropertiesPage.GetMKSProperties(out diameter, out thk);
@@ -532,14 +533,14 @@ namespace Obdanix.MetaPiping.Pages
                 if (m_SelectionController.selectedList[0] is Structural)
                 {
                     structReference = (Structural)m_SelectionController.selectedList[0];
-                    mass = m_SelectionController.model.Units.ConvertToMKS(UNIT.MASS, Mass.Text);
+                    mass = m_SelectionController.model.Units.ConvertToMKS(UNIT.Mass, Mass.Text);
                     if (Thickness.Text == "")
                     {
                         thickness = 1;
                     }
                     else
                     {
-                        thickness = m_SelectionController.model.Units.ConvertToMKS(UNIT.THICKNESS, Thickness.Text);
+                        thickness = m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, Thickness.Text);
                     }
                     m_LocalXPage.GetValues(out x, out y, out z);
                     m_EffectivePropertiesPage.GetMKSProperties(out diameter, out thk);
@@ -602,7 +603,7 @@ namespace Obdanix.MetaPiping.Pages
             Node node;
             // The length is converted before the selection is checked, so it runs on every caret
             // or text selection change.
-            Distance = m_SelectionController.model.Units.ConvertToMKS(UNIT.LENGTH, Length.Text);
+            Distance = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
             if (m_SelectionController.selectedList.Count == 1)
             {
                 node = m_SelectionController.selectedList[0] as Node;
@@ -637,7 +638,7 @@ namespace Obdanix.MetaPiping.Pages
                     // used with no null check.
                     if (section == null && m_SpecController != null)
                     {
-                        section = new PipeSection(-1, "", m_SelectionController.model.Units.ConvertToMKS(UNIT.DIAMETER, m_SpecController.currentPipingValues.SpecPipe.OutsideDiameter), m_SelectionController.model.Units.ConvertToMKS(UNIT.DIAMETER, m_SpecController.currentPipingValues.SpecPipe.Thickness));
+                        section = new PipeSection(-1, "", m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, m_SpecController.currentPipingValues.SpecPipe.OutsideDiameter), m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, m_SpecController.currentPipingValues.SpecPipe.Thickness));
                     }
                     m_OrientationPage.DrawOverlay(aScene, section, m_LocalXPage.GetXDir());
                     m_InsertionPage.DrawOverlay(aScene);

@@ -58,23 +58,23 @@ namespace Obdanix.MetaPiping.Pages
                 // Tooltips show the unit label and stay visible when the box is disabled. CL and
                 // BL use length units, and the others use diameter units.
                 this.TN.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-                this.TN.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.DIAMETER);
+                this.TN.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Diameter);
                 this.RP.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-                this.RP.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.DIAMETER);
+                this.RP.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Diameter);
                 this.PD.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-                this.PD.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.DIAMETER);
+                this.PD.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Diameter);
                 this.R2.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-                this.R2.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.DIAMETER);
+                this.R2.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Diameter);
                 this.RX.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-                this.RX.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.DIAMETER);
+                this.RX.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Diameter);
                 this.RE.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-                this.RE.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.DIAMETER);
+                this.RE.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Diameter);
                 this.CL.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-                this.CL.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.LENGTH);
+                this.CL.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
                 this.BL.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-                this.BL.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.LENGTH);
+                this.BL.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
                 this.L1.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-                this.L1.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.DIAMETER);
+                this.L1.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Diameter);
             }
         }
 
@@ -112,7 +112,7 @@ namespace Obdanix.MetaPiping.Pages
             Node node = m_SelectionController.selectedList[0] as Node;
             if (node == null) return;
 
-            NodeTeeStatus = ModelHelper.GetNodeTeeStatus(m_SelectionController.model, node, ref Tee);
+            NodeTeeStatus = ModelHelper.GetNodeTeeStatus(m_SelectionController.model, node, out Tee);
 
             // The list has to be rebuilt for this tee's material before CollectPool computes an
             // index into it.
@@ -125,15 +125,15 @@ namespace Obdanix.MetaPiping.Pages
                 TeeType.SelectedIndex = CollectPool(Tee, Tee.Type);
 
                 // Model values are stored in base units and converted to display units here.
-                TN.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.DIAMETER, Tee.TN, 20, false);
-                RP.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.DIAMETER, Tee.RP, 20, false);
-                PD.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.DIAMETER, Tee.PD, 20, false);
-                R2.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.DIAMETER, Tee.R2, 20, false);
-                RX.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.DIAMETER, Tee.RX, 20, false);
-                RE.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.DIAMETER, Tee.RE, 20, false);
-                L1.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.DIAMETER, Tee.L1, 20, false);
-                CL.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.LENGTH, Tee.Run1.DL.Length, 20, false);
-                BL.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.LENGTH, Tee.Branch.DL.Length, 20, false);
+                TN.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, Tee.TN, 20, false);
+                RP.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, Tee.RP, 20, false);
+                PD.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, Tee.PD, 20, false);
+                R2.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, Tee.R2, 20, false);
+                RX.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, Tee.RX, 20, false);
+                RE.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, Tee.RE, 20, false);
+                L1.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, Tee.L1, 20, false);
+                CL.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Length, Tee.Run1.DL.Length, 20, false);
+                BL.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Length, Tee.Branch.DL.Length, 20, false);
 
                 ChkVar.IsChecked = Tee.Taper;
 
@@ -190,7 +190,7 @@ namespace Obdanix.MetaPiping.Pages
 
                                 // With no matching tee item, a welded-tee entry in the
                                 // specification gives the collector and branch lengths.
-                                if (m_SpecificationController.WeldingTeeExists(dn, dn2, ref collectorLength, ref branchLength, ref limitLength))
+                                if (m_SpecificationController.WeldingTeeExists(dn, dn2, out collectorLength, out branchLength, out limitLength))
                                 {
                                     TeeType.SelectedIndex = CollectPool(Tee, Obdanix.MetaPiping.Core.TeeType.WeldedTee);
                                     CL.Text = collectorLength.ToString();
@@ -339,7 +339,7 @@ namespace Obdanix.MetaPiping.Pages
                 Node node = m_SelectionController.selectedList[0] as Node;
                 if (node != null)
                 {
-                    NodeTeeStatus = ModelHelper.GetNodeTeeStatus(m_SelectionController.model, node, ref Tee);
+                    NodeTeeStatus = ModelHelper.GetNodeTeeStatus(m_SelectionController.model, node, out Tee);
                     pairMaterial = ModelHelper.GetTeeMaterialType(Tee, m_SpecificationController.currentPipingValues.SpecMaterial);
                 }
             }
@@ -487,17 +487,17 @@ namespace Obdanix.MetaPiping.Pages
 
             bool taper = ChkVar.IsChecked.Value;
 
-            tn = m_SelectionController.model.Units.ConvertToMKS(UNIT.DIAMETER, tn);
-            rp = m_SelectionController.model.Units.ConvertToMKS(UNIT.DIAMETER, rp);
-            pd = m_SelectionController.model.Units.ConvertToMKS(UNIT.DIAMETER, pd);
-            r2 = m_SelectionController.model.Units.ConvertToMKS(UNIT.DIAMETER, r2);
-            rX = m_SelectionController.model.Units.ConvertToMKS(UNIT.DIAMETER, rX);
-            re = m_SelectionController.model.Units.ConvertToMKS(UNIT.DIAMETER, re);
-            l1 = m_SelectionController.model.Units.ConvertToMKS(UNIT.DIAMETER, l1);
+            tn = m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, tn);
+            rp = m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, rp);
+            pd = m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, pd);
+            r2 = m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, r2);
+            rX = m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, rX);
+            re = m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, re);
+            l1 = m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, l1);
 
             // CL and BL are passed to the unit conversion as raw text, not parsed here.
-            double cl = m_SelectionController.model.Units.ConvertToMKS(UNIT.LENGTH, CL.Text);
-            double bl = m_SelectionController.model.Units.ConvertToMKS(UNIT.LENGTH, BL.Text);
+            double cl = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, CL.Text);
+            double bl = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, BL.Text);
 
             return new CurrentTeeValues(Type, tn, rp, pd, r2, rX, re, l1, taper, cl, bl);
         }

@@ -12,6 +12,7 @@ using Obdanix.MetaPiping.Specification;
 using Obdanix.SDK;
 using Obdanix.MetaPiping.Conception;
 using Obdanix.MetaPiping.Conception.Configurations;
+using DrawController = Obdanix.MetaPiping.Draw.DrawController;
 
 namespace Obdanix.MetaPiping.Pages
 {
@@ -150,17 +151,17 @@ namespace Obdanix.MetaPiping.Pages
             // SelectionChanged must come after the child pages are initialized.
             SelectionChanged();
             Length.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Length.ToolTip = (m_SelectionController.model.Units.GetUnitLabel(UNIT.X));
+            Length.ToolTip = (m_SelectionController.model.Units.GetUnitLabel(UNIT.Length));
             Mass.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Mass.ToolTip = (m_SelectionController.model.Units.GetUnitLabel(UNIT.MASS));
+            Mass.ToolTip = (m_SelectionController.model.Units.GetUnitLabel(UNIT.Mass));
             Thickness.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Thickness.ToolTip = (m_SelectionController.model.Units.GetUnitLabel(UNIT.THICKNESS));
+            Thickness.ToolTip = (m_SelectionController.model.Units.GetUnitLabel(UNIT.Diameter));
             Bx.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Bx.ToolTip = (m_SelectionController.model.Units.GetUnitLabel(UNIT.X));
+            Bx.ToolTip = (m_SelectionController.model.Units.GetUnitLabel(UNIT.Length));
             By.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            By.ToolTip = (m_SelectionController.model.Units.GetUnitLabel(UNIT.X));
+            By.ToolTip = (m_SelectionController.model.Units.GetUnitLabel(UNIT.Length));
             Bz.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Bz.ToolTip = (m_SelectionController.model.Units.GetUnitLabel(UNIT.X));
+            Bz.ToolTip = (m_SelectionController.model.Units.GetUnitLabel(UNIT.Length));
         }
 
         /// <summary>
@@ -471,14 +472,14 @@ namespace Obdanix.MetaPiping.Pages
                     // The stored thickness factor is converted back to display units. A value of 3
                     // is the default and is shown as an empty field. This matches the fallback of
                     // 3 used in AddValve, InsertValve and Modify_Click.
-                    double lThickness = m_SelectionController.model.Units.ConvertFromMKS(UNIT.THICKNESS, lValve.ThicknessFactor);
+                    double lThickness = m_SelectionController.model.Units.ConvertFromMKS(UNIT.Diameter, lValve.ThicknessFactor);
                     m_LocalXPage.SetValues(lValve.XDir.X, lValve.XDir.Y, lValve.XDir.Z, lValve);
-                    Length.Text = String.Format(ParamsDatabaseConfig.DeleteReponse(528), m_SelectionController.model.Units.ConvertFromMKS(UNIT.X, lValve.DL.Length));
-                    Mass.Text = String.Format(ParamsDatabaseConfig.DeleteReponse(528), m_SelectionController.model.Units.ConvertFromMKS(UNIT.MASS, lValve.Mass));
+                    Length.Text = String.Format(ParamsDatabaseConfig.DeleteReponse(528), m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, lValve.DL.Length));
+                    Mass.Text = String.Format(ParamsDatabaseConfig.DeleteReponse(528), m_SelectionController.model.Units.ConvertFromMKS(UNIT.Mass, lValve.Mass));
                     Thickness.Text = lThickness == 3.00 ? "" : String.Format(ParamsDatabaseConfig.DeleteReponse(528), lThickness);
-                    Bx.Text = String.Format(ParamsDatabaseConfig.DeleteReponse(528), m_SelectionController.model.Units.ConvertFromMKS(UNIT.X, lValve.BL.X));
-                    By.Text = String.Format(ParamsDatabaseConfig.DeleteReponse(528), m_SelectionController.model.Units.ConvertFromMKS(UNIT.X, lValve.BL.Y));
-                    Bz.Text = String.Format(ParamsDatabaseConfig.DeleteReponse(528), m_SelectionController.model.Units.ConvertFromMKS(UNIT.X, lValve.BL.Z));
+                    Bx.Text = String.Format(ParamsDatabaseConfig.DeleteReponse(528), m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, lValve.BL.X));
+                    By.Text = String.Format(ParamsDatabaseConfig.DeleteReponse(528), m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, lValve.BL.Y));
+                    Bz.Text = String.Format(ParamsDatabaseConfig.DeleteReponse(528), m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, lValve.BL.Z));
                     Fluid.IsChecked = !lValve.IsStemEmpty;
                     SectionFrame.Height = m_SectionHeight;
                     m_LabelPage.SetLabel(lValve.Label);
@@ -579,10 +580,10 @@ namespace Obdanix.MetaPiping.Pages
                 return;
             }
 
-            Mass = m_SelectionController.model.Units.ConvertToMKS(UNIT.MASS, this.Mass.Text);
-            X = m_SelectionController.model.Units.ConvertToMKS(UNIT.X, Bx.Text);
-            Y = m_SelectionController.model.Units.ConvertToMKS(UNIT.X, By.Text);
-            Z = m_SelectionController.model.Units.ConvertToMKS(UNIT.X, Bz.Text);
+            Mass = m_SelectionController.model.Units.ConvertToMKS(UNIT.Mass, this.Mass.Text);
+            X = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Bx.Text);
+            Y = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, By.Text);
+            Z = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Bz.Text);
             // An unparsable or empty thickness falls back to 3, and then goes through the same
             // unit conversion as typed values. InsertValve and Modify_Click instead use a raw 3
             // for an empty field without converting it.
@@ -590,7 +591,7 @@ namespace Obdanix.MetaPiping.Pages
             {
                 Thickness = 3;
             }
-            Thickness = m_SelectionController.model.Units.ConvertToMKS(UNIT.THICKNESS, Thickness);
+            Thickness = m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, Thickness);
 
             m_LocalXPage.GetValues(out xDirX, out xDirY, out xDirZ);
 
@@ -660,18 +661,18 @@ namespace Obdanix.MetaPiping.Pages
             #region "PopulateAndValidate"
 
             lNode = (Node)m_SelectionController.selectedList[0];
-            length = m_SelectionController.model.Units.ConvertToMKS(UNIT.X, Length.Text);
+            length = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
             if (!IsValidValve(length))
             {
                 MessageBox.Show(ParamsDatabaseConfig.DeleteReponse(332));
                 return;
             }
 
-            Mass = m_SelectionController.model.Units.ConvertToMKS(UNIT.MASS, this.Mass.Text);
-            X = m_SelectionController.model.Units.ConvertToMKS(UNIT.X, Bx.Text);
-            Y = m_SelectionController.model.Units.ConvertToMKS(UNIT.X, By.Text);
-            Z = m_SelectionController.model.Units.ConvertToMKS(UNIT.X, Bz.Text);
-            Thickness = this.Thickness.Text == "" ? 3 : m_SelectionController.model.Units.ConvertToMKS(UNIT.THICKNESS, this.Thickness.Text);
+            Mass = m_SelectionController.model.Units.ConvertToMKS(UNIT.Mass, this.Mass.Text);
+            X = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Bx.Text);
+            Y = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, By.Text);
+            Z = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Bz.Text);
+            Thickness = this.Thickness.Text == "" ? 3 : m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, this.Thickness.Text);
 
             m_LocalXPage.GetValues(out dx, out dy, out dz);
             #endregion
@@ -713,7 +714,7 @@ namespace Obdanix.MetaPiping.Pages
         /// </summary>
         void Create_Click (object sender, RoutedEventArgs e)
         {
-            double lLength = m_SelectionController.model.Units.ConvertToMKS(UNIT.X, Length.Text);
+            double lLength = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
             if (lLength > 0 && m_Direction.Length > 0)
             {
                 AddValve(lLength * m_Direction.X, lLength * m_Direction.Y, lLength * m_Direction.Z, null);
@@ -740,17 +741,17 @@ namespace Obdanix.MetaPiping.Pages
             }
 
             Valve lValve = (Valve)m_SelectionController.selectedList[0];
-            double lLength = m_SelectionController.model.Units.ConvertToMKS(UNIT.X, Length.Text);
+            double lLength = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
             if (!IsValidValve(lLength))
             {
                 MessageBox.Show(ParamsDatabaseConfig.DeleteReponse(332));
                 return;
             }
-            double lMass = m_SelectionController.model.Units.ConvertToMKS(UNIT.MASS, Mass.Text);
-            double lX = m_SelectionController.model.Units.ConvertToMKS(UNIT.X, Bx.Text);
-            double lY = m_SelectionController.model.Units.ConvertToMKS(UNIT.X, By.Text);
-            double lZ = m_SelectionController.model.Units.ConvertToMKS(UNIT.X, Bz.Text);
-            double lThickness = Thickness.Text == "" ? 3 : m_SelectionController.model.Units.ConvertToMKS(UNIT.THICKNESS, Thickness.Text);
+            double lMass = m_SelectionController.model.Units.ConvertToMKS(UNIT.Mass, Mass.Text);
+            double lX = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Bx.Text);
+            double lY = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, By.Text);
+            double lZ = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Bz.Text);
+            double lThickness = Thickness.Text == "" ? 3 : m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, Thickness.Text);
 
             double lXDirX, lXDirY, lXDirZ;
             m_LocalXPage.GetValues(out lXDirX, out lXDirY, out lXDirZ);
@@ -844,7 +845,7 @@ namespace Obdanix.MetaPiping.Pages
             lBody = m_SectionPage.GetSection(m_SelectionController.model);
             if (lBody == null)
             {
-                lBody = new PipeSection(-1, "", m_SelectionController.model.Units.ConvertToMKS(UNIT.DIAMETER, m_SpecController.currentPipingValues.SpecPipe.OutsideDiameter), m_SelectionController.model.Units.ConvertToMKS(UNIT.DIAMETER, m_SpecController.currentPipingValues.SpecPipe.Thickness));
+                lBody = new PipeSection(-1, "", m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, m_SpecController.currentPipingValues.SpecPipe.OutsideDiameter), m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, m_SpecController.currentPipingValues.SpecPipe.Thickness));
             }
             m_OrientationPage.DrawOverlay(aScene, lBody, m_LocalXPage.GetXDir());
             m_InsertionPage.DrawOverlay(aScene);
@@ -876,7 +877,7 @@ namespace Obdanix.MetaPiping.Pages
             double lLength;
             Node lNode;
 
-            lLength = m_SelectionController.model.Units.ConvertToMKS(UNIT.X, Length.Text);
+            lLength = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
             if (m_SelectionController.selectedList.Count == 1 && m_SelectionController.selectedList[0] is Node)
             {
                 lNode = (Node)m_SelectionController.selectedList[0];
@@ -902,9 +903,9 @@ namespace Obdanix.MetaPiping.Pages
             double X = 0, Y = 0, Z = 0;
             if (!ParamsDatabaseConfig.InvokeReponse(1168))
             {
-                X = m_SelectionController.model.Units.ConvertToMKS(UNIT.X, Bx.Text);
-                Y = m_SelectionController.model.Units.ConvertToMKS(UNIT.X, By.Text);
-                Z = m_SelectionController.model.Units.ConvertToMKS(UNIT.X, Bz.Text);
+                X = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Bx.Text);
+                Y = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, By.Text);
+                Z = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Bz.Text);
                 if (!(distance > 0))
                 {
                     return false;
@@ -957,7 +958,7 @@ namespace Obdanix.MetaPiping.Pages
             }
 
             UNITSYSTEM lUnitType = new UNITSYSTEM();
-            ValveTypeItem valveValue = m_SpecController.SelectComponentValve(lSpecPipe.Standard, lDN, ref lUnitType);
+            ValveTypeItem valveValue = m_SpecController.SelectComponentValve(lSpecPipe.Standard, lDN, out lUnitType);
 
             if (valveValue == null)
             {

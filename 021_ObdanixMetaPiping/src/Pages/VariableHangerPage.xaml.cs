@@ -28,7 +28,7 @@ namespace Obdanix.MetaPiping.Pages
         public VariableHangerPage(CommandController aCommandController,
                                   Action<CoordinateSystem, int> aOnLocalCoordinateChange)
         {
-            ValDatabaseConfig.SLV0fFIsptsZtjvFft17();
+            ValDatabaseConfig.EnsureInitialized();
             m_CommandController = aCommandController;
 
             // InitializeComponent must run before the sub-page is created, because LOFrame is null
@@ -84,9 +84,9 @@ namespace Obdanix.MetaPiping.Pages
             DY.SetValue(ToolTipService.ShowOnDisabledProperty, true);
             DZ.SetValue(ToolTipService.ShowOnDisabledProperty, true);
             FO.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            FO.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.FORCE);
+            FO.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Force);
             SP.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            SP.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.STIFFNESS);
+            SP.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.TranslationStiffness);
             // Type index 5 is the one that allows the cast to SpringHanger below; any other
             // restraint type leaves the fields at their defaults. selectedList must hold at least
             // one item, or indexing [0] throws.
@@ -101,7 +101,7 @@ namespace Obdanix.MetaPiping.Pages
                 // before use.
                 SP.Text = m_SelectionController.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(1356),
                     springHanger.Stiffness);
-                FO.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.FORCE, springHanger.Force, 20, false);
+                FO.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Force, springHanger.Force, 20, false);
                 Level.Text = springHanger.Level;
                 m_LabelPage.SetLabel(springHanger.Label);
                 CreateRestraint.Visibility = Visibility.Hidden;
@@ -162,7 +162,7 @@ namespace Obdanix.MetaPiping.Pages
                 if (!double.TryParse(FO.Text, out force))
                     force = 0.0;
                 double stiffness = m_SelectionController.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.DeleteReponse(1356), SP.Text);
-                force = m_SelectionController.model.Units.ConvertToMKS(UNIT.FORCE, force);
+                force = m_SelectionController.model.Units.ConvertToMKS(UNIT.Force, force);
                 string label;
                 if (m_LabelPage == null)
                     label = "";
@@ -218,7 +218,7 @@ namespace Obdanix.MetaPiping.Pages
                 if (!double.TryParse(FO.Text, out force))
                     force = 0.0;
                 double stiffness = m_SelectionController.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.DeleteReponse(1356), SP.Text);
-                force = m_SelectionController.model.Units.ConvertToMKS(UNIT.FORCE, force);
+                force = m_SelectionController.model.Units.ConvertToMKS(UNIT.Force, force);
                 string label;
                 if (m_LabelPage == null)
                     label = "";

@@ -21,6 +21,7 @@ namespace Obdanix.MetaPiping.Revision
     using Obdanix.SDK;
     using Obdanix.Engine3D;
     using Obdanix.MetaPiping.Project;
+    using DrawController = Obdanix.MetaPiping.Draw.DrawController;
 
     /// <summary>
     /// Review plug-in: it builds the review ribbon tab, shows data tables in the property tab, runs

@@ -15,6 +15,7 @@ using Obdanix.Resolver;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using DrawController = Obdanix.MetaPiping.Draw.DrawController;
 
 namespace Obdanix.MetaPiping.Analysis
 {

@@ -406,6 +406,23 @@ namespace Obdanix.MetaPiping.Conception.Configurations
             return false;
         }
 
+
+        // The hidden-string table, its cipher and its caches are not in the project: the string
+        // method has the called signature only and gives the empty string (nothing is decoded).
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static string DeleteReponse(int id)
+        {
+            return "";
+        }
+
+        static SymmetricAlgorithm RunReponse() { return null; }
+
+        internal static byte[] RateReponse(byte[] data) { return null; }
+
+        static byte[] getterDecorator = new byte[0];
+
+        static byte[] methodDecorator = new byte[0];
+
         #endregion
 
         /// <summary>

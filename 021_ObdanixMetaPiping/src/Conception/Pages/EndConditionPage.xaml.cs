@@ -90,9 +90,9 @@ namespace Obdanix.MetaPiping.Conception.Pages
 
                 // Each textbox tooltip shows the current length unit label, so entries are read in
                 // model display units.
-                MismatchTextbox.ToolTip = m_Selections.model.Units.GetUnitLabel(UNIT.LENGTH);
-                FilletTextbox.ToolTip = m_Selections.model.Units.GetUnitLabel(UNIT.LENGTH);
-                TMaxTextbox.ToolTip = m_Selections.model.Units.GetUnitLabel(UNIT.LENGTH);
+                MismatchTextbox.ToolTip = m_Selections.model.Units.GetUnitLabel(UNIT.Length);
+                FilletTextbox.ToolTip = m_Selections.model.Units.GetUnitLabel(UNIT.Length);
+                TMaxTextbox.ToolTip = m_Selections.model.Units.GetUnitLabel(UNIT.Length);
 
                 // The placeholder entry is always the first combo item, so a mixed joint type can
                 // still be selected and shown.
@@ -149,9 +149,9 @@ namespace Obdanix.MetaPiping.Conception.Pages
                     // Values are converted from MKS to display units and rounded to m_Decimals
                     // before comparing, so nodes that differ only beyond the shown precision count
                     // as equal.
-                    double mismatch = Math.Round(m_Selections.model.Units.ConvertFromMKS(UNIT.LENGTH, firstNode.Mismatch), m_Decimals);
-                    double filletLength = Math.Round(m_Selections.model.Units.ConvertFromMKS(UNIT.LENGTH, firstNode.FilletLength), m_Decimals);
-                    double tMax = Math.Round(m_Selections.model.Units.ConvertFromMKS(UNIT.LENGTH, firstNode.TMax), m_Decimals);
+                    double mismatch = Math.Round(m_Selections.model.Units.ConvertFromMKS(UNIT.Length, firstNode.Mismatch), m_Decimals);
+                    double filletLength = Math.Round(m_Selections.model.Units.ConvertFromMKS(UNIT.Length, firstNode.FilletLength), m_Decimals);
+                    double tMax = Math.Round(m_Selections.model.Units.ConvertFromMKS(UNIT.Length, firstNode.TMax), m_Decimals);
 
                     bool jointTypeSame = true;
                     bool mismatchSame = true;
@@ -164,9 +164,9 @@ namespace Obdanix.MetaPiping.Conception.Pages
                         // Get node values
 
                         string currentNodeJointType = ConnectionHelper.GetConnectionTypeString(m_Context, node.JointType);
-                        double currentNodeMismatch = Math.Round(m_Selections.model.Units.ConvertFromMKS(UNIT.LENGTH, node.Mismatch), m_Decimals);
-                        double currentNodeFilletLength = Math.Round(m_Selections.model.Units.ConvertFromMKS(UNIT.LENGTH, node.FilletLength), m_Decimals);
-                        double currentNodeTMax = Math.Round(m_Selections.model.Units.ConvertFromMKS(UNIT.LENGTH, node.TMax), m_Decimals);
+                        double currentNodeMismatch = Math.Round(m_Selections.model.Units.ConvertFromMKS(UNIT.Length, node.Mismatch), m_Decimals);
+                        double currentNodeFilletLength = Math.Round(m_Selections.model.Units.ConvertFromMKS(UNIT.Length, node.FilletLength), m_Decimals);
+                        double currentNodeTMax = Math.Round(m_Selections.model.Units.ConvertFromMKS(UNIT.Length, node.TMax), m_Decimals);
 
                         // Compare joint types
                         if (currentNodeJointType != jointType)
@@ -225,9 +225,9 @@ namespace Obdanix.MetaPiping.Conception.Pages
 
                     // Text is converted to MKS and then rounded to m_Decimals, so the rounding
                     // applies to the stored MKS value rather than the displayed one.
-                    double mismatch = Math.Round(m_Selections.model.Units.ConvertToMKS(UNIT.LENGTH, MismatchTextbox.Text), m_Decimals);
-                    double fillet = Math.Round(m_Selections.model.Units.ConvertToMKS(UNIT.LENGTH, FilletTextbox.Text), m_Decimals);
-                    double tMax = Math.Round(m_Selections.model.Units.ConvertToMKS(UNIT.LENGTH, TMaxTextbox.Text), m_Decimals);
+                    double mismatch = Math.Round(m_Selections.model.Units.ConvertToMKS(UNIT.Length, MismatchTextbox.Text), m_Decimals);
+                    double fillet = Math.Round(m_Selections.model.Units.ConvertToMKS(UNIT.Length, FilletTextbox.Text), m_Decimals);
+                    double tMax = Math.Round(m_Selections.model.Units.ConvertToMKS(UNIT.Length, TMaxTextbox.Text), m_Decimals);
 
                     // Execute command
                     SetEndConditionCommand endCondition = new SetEndConditionCommand(m_Selections.model, jointType, mismatch, fillet, tMax, m_Nodes);

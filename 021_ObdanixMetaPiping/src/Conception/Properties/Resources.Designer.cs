@@ -17,7 +17,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
 
         [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
         internal Resources() {
-            Obdanix.MetaPiping.Conception.Configurations.ValDatabaseConfig.SLV0fFIsptsZtjvFft17();
+            Obdanix.MetaPiping.Conception.Configurations.ValDatabaseConfig.EnsureInitialized();
         }
         
         /// <summary>

@@ -13,11 +13,11 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         }
 
         public Settings() {
-            ValDatabaseConfig.SCValEngineReponse();
+            ValDatabaseConfig.EnsureInitialized();
         }
 
         static Settings() {
-            ValDatabaseConfig.SCValEngineReponse();
+            ValDatabaseConfig.EnsureInitialized();
             defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
         }
 
