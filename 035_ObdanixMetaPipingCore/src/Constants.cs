@@ -152,7 +152,10 @@ namespace Obdanix.MetaPiping.Core
         // names; the kinds no member held get numbers of their own.
         WELDING = WeldingTee, Welded = WeldingTee, Other = NonStandard, FabricatedBranch = Fabricated,
         REDUCING = 13, StubIn = 14, ReinforcedStubIn = 15, FabricatedReinfXsBranch = 16, FabricatedSptBranch = 17,
-        FanType = 18, FabricatedOp = 19, OpenEnd = 20, Spare1 = 21
+        FanType = 18, FabricatedOp = 19, OpenEnd = 20, Spare1 = 21,
+        // Tee types the tee page (021) lists.
+        ForgedTee,
+        SocketWeldTee
     }
 
     /// <summary>Type of PipingClass <code>Enumeration</code></summary>
@@ -218,7 +221,10 @@ namespace Obdanix.MetaPiping.Core
         LinearAtEnd = 5,
         Linear = 6,
         Density = 7,
-        MaterialDensity = 8
+        MaterialDensity = 8,
+        // Mass given by a homologated curve or not (021 matrix page).
+        HOMOLOGATED_CURVE,
+        NOHOMOLOGATED_CURVE
     }
 
     /// <summary>Type of UNITSYSTEM <code>Enumeration</code></summary>

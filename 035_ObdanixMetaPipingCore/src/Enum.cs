@@ -205,7 +205,17 @@ namespace Obdanix.MetaPiping.Core
         Front,
         Back,
         Miter,
-        Plate
+        Plate,
+        // End shapes and end states the beam page (021) offers.
+        Straight,
+        Notched,
+        Extended,
+        GROUND,
+        LMiter,
+        TJoint,
+        RemoveDoubleEnd,
+        RemoveSingleEnd,
+        FreeEnd
     }
     public enum BeamSectionType
     {

@@ -13,7 +13,7 @@ namespace Obdanix.MetaPiping.Conception
 
         SelectionController GetSelectionController();
 
-        DrawController GetDrawController();
+        Obdanix.MetaPiping.Draw.DrawController GetDrawController();
 
         void FillProperties(PropertyType PropertyType);
 

@@ -175,11 +175,11 @@ namespace Obdanix.MetaPiping.Conception
                 rbY.IsChecked = true;
             }
 
-            if (m_Model.Units.UnitSystem == UNITSYSTEM.IS)
+            if (m_Model.Units.UnitSystem == UNITSYSTEM.SI)
             {
                 rbIU0.IsChecked = true;
             }
-            else if (m_Model.Units.UnitSystem == UNITSYSTEM.English)
+            else if (m_Model.Units.UnitSystem == UNITSYSTEM.ENGLISH)
             {
                 rbIU1.IsChecked = true;
             }
@@ -188,11 +188,11 @@ namespace Obdanix.MetaPiping.Conception
                 rbIU2.IsChecked = true;
             }
 
-            if (m_Model.OutUnits.UnitSystem == UNITSYSTEM.IS)
+            if (m_Model.OutUnits.UnitSystem == UNITSYSTEM.SI)
             {
                 rbOU0.IsChecked = true;
             }
-            else if (m_Model.OutUnits.UnitSystem == UNITSYSTEM.English)
+            else if (m_Model.OutUnits.UnitSystem == UNITSYSTEM.ENGLISH)
             {
                 rbOU1.IsChecked = true;
             }
@@ -375,8 +375,8 @@ namespace Obdanix.MetaPiping.Conception
             m_StudyModel.Engineer = txtEngineer.Text;
 
             // If neither IS nor English is checked, the choice falls through to MKS.
-            UNITSYSTEM inputSystem = rbIU0.IsChecked.Value ? UNITSYSTEM.IS : (rbIU1.IsChecked.Value ? UNITSYSTEM.English : UNITSYSTEM.MKS);
-            UNITSYSTEM outputSystem = rbOU0.IsChecked.Value ? UNITSYSTEM.IS : (rbOU1.IsChecked.Value ? UNITSYSTEM.English : UNITSYSTEM.MKS);
+            UNITSYSTEM inputSystem = rbIU0.IsChecked.Value ? UNITSYSTEM.SI : (rbIU1.IsChecked.Value ? UNITSYSTEM.ENGLISH : UNITSYSTEM.MKS);
+            UNITSYSTEM outputSystem = rbOU0.IsChecked.Value ? UNITSYSTEM.SI : (rbOU1.IsChecked.Value ? UNITSYSTEM.ENGLISH : UNITSYSTEM.MKS);
             // A new Units object is created only when the system changes, so an unchanged system
             // keeps its existing instance.
             if (m_Model.Units.UnitSystem != inputSystem)

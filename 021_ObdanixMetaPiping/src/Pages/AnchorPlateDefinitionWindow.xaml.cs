@@ -302,8 +302,8 @@ namespace Obdanix.MetaPiping.Pages
                 // These three configurations must stay in step with the flange visibility switch
                 // in StiffenerType_SelectionChanged, or a hidden box could block OK.
                 Boolean IsHasFlangeStiffenerConfig = anchorPlate.Stiffener.Configuration == StiffenerConfiguration.Flange
-                    || anchorPlate.Stiffener.Configuration == StiffenerConfiguration.WebAndFlange
-                    || anchorPlate.Stiffener.Configuration == StiffenerConfiguration.Double;
+                    || anchorPlate.Stiffener.Configuration == StiffenerConfiguration.WebFlange
+                    || anchorPlate.Stiffener.Configuration == StiffenerConfiguration.Complete;
                 Double WebStiffenerThickness = _model.Units.ConvertToMKS(UNIT.Length, WebStiffenerThicknessTextbox.Text);
                 Double WebPositiveXBottomLength = _model.Units.ConvertToMKS(UNIT.Length, WebPositiveXBottomLengthTextbox.Text);
                 Double WebNegativeXBottomLength = _model.Units.ConvertToMKS(UNIT.Length, WebNegativeXBottomLengthTextbox.Text);
@@ -367,7 +367,7 @@ namespace Obdanix.MetaPiping.Pages
         {
             // Closing the picker without a choice leaves material null, and the current material
             // is kept.
-            SelectMaterialWindow r = new SelectMaterialWindow(MaterialLibraryType.PLATE);
+            SelectMaterialWindow r = new SelectMaterialWindow(MaterialLibraryType.Structure);
             r.ShowModal(_application, _specController);
             if (r.material != null)
             {
@@ -379,7 +379,7 @@ namespace Obdanix.MetaPiping.Pages
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void SelectWeldMaterialButton_Click(Object sender, RoutedEventArgs e)
         {
-            SelectMaterialWindow materialWindow = new SelectMaterialWindow(MaterialLibraryType.WELD);
+            SelectMaterialWindow materialWindow = new SelectMaterialWindow(MaterialLibraryType.Welding);
             materialWindow.ShowModal(_application, _specController);
             if (materialWindow.material != null)
             {
@@ -506,8 +506,8 @@ namespace Obdanix.MetaPiping.Pages
             switch (anchorPlate.Stiffener.Configuration)
             {
                 case StiffenerConfiguration.Flange:
-                case StiffenerConfiguration.WebAndFlange:
-                case StiffenerConfiguration.Double:
+                case StiffenerConfiguration.WebFlange:
+                case StiffenerConfiguration.Complete:
                     flangeStiffenerConfig = Visibility.Visible;
                     break;
                 default:

@@ -85,11 +85,11 @@ namespace Obdanix.MetaPiping.Pages
 								if (Extremity1Combo.SelectedItem != null)
 									_PrototypePrototype.currentPipingValues.BeamExtremity1 = (BeamExtremity)((ComboBoxItem)Extremity1Combo.SelectedItem).Tag;
 								else
-									_PrototypePrototype.currentPipingValues.BeamExtremity1 = BeamExtremity.NONE;
+									_PrototypePrototype.currentPipingValues.BeamExtremity1 = BeamExtremity.None;
 								if (Extremity2Combo.SelectedItem != null)
 									_PrototypePrototype.currentPipingValues.BeamExtremity2 = (BeamExtremity)((ComboBoxItem)Extremity2Combo.SelectedItem).Tag;
 								else
-									_PrototypePrototype.currentPipingValues.BeamExtremity2 = BeamExtremity.NONE;
+									_PrototypePrototype.currentPipingValues.BeamExtremity2 = BeamExtremity.None;
 								// The Content of the combo item is unboxed straight to int, so
 								// every item placed in Beam1Combo and Beam2Combo must hold a boxed
 								// int, or this throws.
@@ -132,12 +132,12 @@ namespace Obdanix.MetaPiping.Pages
 
 								// An end with no connection or tied to ground has no beam to refer
 								// to, so any index picked in the combo is reset to 0.
-								if (_PrototypePrototype.currentPipingValues.BeamExtremity1 == BeamExtremity.NONE
+								if (_PrototypePrototype.currentPipingValues.BeamExtremity1 == BeamExtremity.None
 									|| _PrototypePrototype.currentPipingValues.BeamExtremity1 == BeamExtremity.GROUND)
 								{
 									_PrototypePrototype.currentPipingValues.BeamIndexExtremity1 = 0;
 								}
-								if (_PrototypePrototype.currentPipingValues.BeamExtremity2 == BeamExtremity.NONE
+								if (_PrototypePrototype.currentPipingValues.BeamExtremity2 == BeamExtremity.None
 									|| _PrototypePrototype.currentPipingValues.BeamExtremity2 == BeamExtremity.GROUND)
 								{
 									_PrototypePrototype.currentPipingValues.BeamIndexExtremity2 = 0;
@@ -200,8 +200,8 @@ namespace Obdanix.MetaPiping.Pages
 								_PrototypePrototype.currentPipingValues.Layer = m_SingletonPrototype.CurrentLayer;
 								_PrototypePrototype.currentPipingValues.Label = m_ValuePrototype.GetLabel();
 								// Dimension-based beams are always created with both ends free.
-								_PrototypePrototype.currentPipingValues.BeamExtremity1 = BeamExtremity.NONE;
-								_PrototypePrototype.currentPipingValues.BeamExtremity2 = BeamExtremity.NONE;
+								_PrototypePrototype.currentPipingValues.BeamExtremity1 = BeamExtremity.None;
+								_PrototypePrototype.currentPipingValues.BeamExtremity2 = BeamExtremity.None;
 								_PrototypePrototype.currentPipingValues.BeamIsCable = chkCable.IsChecked.Value;
 								beamProfile = "";
 

@@ -260,7 +260,7 @@ namespace Obdanix.MetaPiping.Pages
             // have only one parent, so one instance cannot be added to both lists.
             Extremity1Combo.Items.Add(new ComboBoxItem() { Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(76)), Tag = BeamExtremity.None });
             Extremity1Combo.Items.Add(new ComboBoxItem() { Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(256)), Tag = BeamExtremity.Straight });
-            Extremity1Combo.Items.Add(new ComboBoxItem() { Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(260)), Tag = BeamExtremity.Mitered });
+            Extremity1Combo.Items.Add(new ComboBoxItem() { Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(260)), Tag = BeamExtremity.Miter });
             Extremity1Combo.Items.Add(new ComboBoxItem() { Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(264)), Tag = BeamExtremity.Notched });
             Extremity1Combo.Items.Add(new ComboBoxItem() { Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(252)), Tag = BeamExtremity.Extended });
 
@@ -269,7 +269,7 @@ namespace Obdanix.MetaPiping.Pages
             Extremity2Combo.Items.Clear();
             Extremity2Combo.Items.Add(new ComboBoxItem() { Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(76)), Tag = BeamExtremity.None });
             Extremity2Combo.Items.Add(new ComboBoxItem() { Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(256)), Tag = BeamExtremity.Straight });
-            Extremity2Combo.Items.Add(new ComboBoxItem() { Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(260)), Tag = BeamExtremity.Mitered });
+            Extremity2Combo.Items.Add(new ComboBoxItem() { Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(260)), Tag = BeamExtremity.Miter });
             Extremity2Combo.Items.Add(new ComboBoxItem() { Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(264)), Tag = BeamExtremity.Notched });
             Extremity2Combo.Items.Add(new ComboBoxItem() { Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(252)), Tag = BeamExtremity.Extended });
 

@@ -158,11 +158,11 @@ namespace Obdanix.MetaPiping.Pages
 					// The tee frame must evaluate the new selection before NodeTeeStatus is read,
 					// because every branch below depends on that status.
 					m_TeeFrame.SelectionChanged();
-					if (m_TeeFrame.NodeTeeStatus == NodeTeeStatus.ToModify)
+					if (m_TeeFrame.NodeTeeStatus == NodeTeeStatus.Tee)
 					{
 						Modify.Visibility = Visibility.Visible;
 					}
-					else if (m_TeeFrame.NodeTeeStatus == NodeTeeStatus.ToCreate || m_TeeFrame.NodeTeeStatus == NodeTeeStatus.ToConvert)
+					else if (m_TeeFrame.NodeTeeStatus == NodeTeeStatus.ThreePipesRegular || m_TeeFrame.NodeTeeStatus == NodeTeeStatus.TwoPipesRegular)
 					{
 						// Restores the height stored for the orientation frame. It is set to zero
 						// above whenever the frame is not in use.
@@ -172,7 +172,7 @@ namespace Obdanix.MetaPiping.Pages
 						m_OrientationFrame.SetActive(true);
 						NextNodeFrame.Height = m_NextNodeFrameHeight;
 					}
-					else if (m_TeeFrame.NodeTeeStatus == NodeTeeStatus.Unavailable)
+					else if (m_TeeFrame.NodeTeeStatus == NodeTeeStatus.ThreePipesNonRegular)
 					{
 						if (m_Application != null)
 						{
@@ -280,7 +280,7 @@ namespace Obdanix.MetaPiping.Pages
 					addcomm = new AddTeeCommand(m_SelectionController.model, m_TeeFrame.Tee, currentTeeValues);
 					m_CommandController.AddCommand(addcomm);
 					break;
-				case NodeTeeStatus.ToModify:
+				case NodeTeeStatus.Tee:
 					ModifyTeeCommand modifcomm = null;
 					modifcomm = new ModifyTeeCommand(m_SelectionController.model, m_TeeFrame.Tee, currentTeeValues);
 					m_CommandController.AddCommand(modifcomm);

@@ -317,7 +317,7 @@ namespace Obdanix.MetaPiping.Pages
                         copyParameters.Add(deltaX);
                         copyParameters.Add(deltaY);
                         copyParameters.Add(deltaZ);
-                        CopyCommand translationCommand = new CopyCommand(this.selectionController.model, this.elementsToCopy, CopyMode.TRANSLATION, copyParameters, repetitions);
+                        CopyCommand translationCommand = new CopyCommand(this.selectionController.model, this.elementsToCopy, CopyMode.Translation, copyParameters, repetitions);
                         this.commandController.AddCommand(translationCommand);
                         // The selection is cleared only after the command is queued. The plugins
                         // are then told, so that pages showing the selection refresh.
@@ -347,7 +347,7 @@ namespace Obdanix.MetaPiping.Pages
                         // CopyCommand reads them by position.
                         copyParameters.Add(this.AxisComboBox.SelectedIndex);
                         copyParameters.Add(angle);
-                        CopyCommand rotationCommand = new CopyCommand(this.selectionController.model, this.elementsToCopy, CopyMode.ROTATION, copyParameters, repetitions);
+                        CopyCommand rotationCommand = new CopyCommand(this.selectionController.model, this.elementsToCopy, CopyMode.Rotation, copyParameters, repetitions);
                         this.commandController.AddCommand(rotationCommand);
                         this.selectionController.UnselectList();
                         this.selectionController.NotifyAllPluginsFromSelectionChanged();
@@ -387,7 +387,7 @@ namespace Obdanix.MetaPiping.Pages
                         copyParameters.Add(normalZ);
                         copyParameters.Add(planeOffset);
                         // A mirror is always made once, whatever the repeat fields hold.
-                        CopyCommand mirrorCommand = new CopyCommand(this.selectionController.model, this.elementsToCopy, CopyMode.MIRROR, copyParameters, 1);
+                        CopyCommand mirrorCommand = new CopyCommand(this.selectionController.model, this.elementsToCopy, CopyMode.Mirror, copyParameters, 1);
                         this.commandController.AddCommand(mirrorCommand);
                         this.selectionController.UnselectList();
                         this.selectionController.NotifyAllPluginsFromSelectionChanged();

@@ -75,7 +75,7 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     // A node shows the page for Class1 but leaves both boxes empty, since only
                     // piping elements carry effective values.
-                    if (pCode.Class == Core.PipingClass.Class1)
+                    if (pCode.Class == Core.PipingClass.C1)
                     {
                         m_Frame.Height = 50;
                         expander.IsExpanded = true;
@@ -91,7 +91,7 @@ namespace Obdanix.MetaPiping.Pages
                             pCode = target.PipingCode;
                         }
 
-                        if (pCode.Class == Core.PipingClass.Class1)
+                        if (pCode.Class == Core.PipingClass.C1)
                         {
                             m_Frame.Height = 50;
                             expander.IsExpanded = true;

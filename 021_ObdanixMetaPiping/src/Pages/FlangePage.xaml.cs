@@ -241,7 +241,7 @@ namespace Obdanix.MetaPiping.Pages
                 }
                 else if (selectionController.selectedList[0] is Flange f)
                 {
-                    if (f.MassModel == MassModel.END)
+                    if (f.MassModel == MassModel.AtEnd)
                         MassOnEnd.IsChecked = true;
                     else
                         MassOnEnd.IsChecked = false;

@@ -46,15 +46,15 @@ namespace Obdanix.MetaPiping.Pages
             {
                 switch(aJointType)
                 {
-                    case BeamJointType.Weld:
+                    case BeamJointType.WeldedJoint:
                         this.joint = new WeldedJoint();
                         break;
 
-                    case BeamJointType.Bolt:
+                    case BeamJointType.BoltedJoint:
                         this.joint = new BoltedJoint();
                         break;
 
-                    case BeamJointType.Hinge:
+                    case BeamJointType.Joint:
                         this.joint = new Joint();
                         break;
                 }
@@ -64,15 +64,15 @@ namespace Obdanix.MetaPiping.Pages
             // layout needs the tall form, and a hinge shows only the stiffness grid.
             switch (aJointType)
             {
-                case BeamJointType.Weld:
+                case BeamJointType.WeldedJoint:
                     this.Height = 260;
                     break;
 
-                case BeamJointType.Bolt:
+                case BeamJointType.BoltedJoint:
                     this.Height = 640;
                     break;
 
-                case BeamJointType.Hinge:
+                case BeamJointType.Joint:
                     this.Height = 180;
                     break;
             }
@@ -160,7 +160,7 @@ namespace Obdanix.MetaPiping.Pages
             // offset label is retitled.
             switch (this.beamSection.Type)
             {
-                case BeamSectionType.DT:
+                case BeamSectionType.I:
                     this.NbInfTextblock.Visibility = Visibility.Collapsed;
                     this.NbInfTextbox.Visibility = Visibility.Collapsed;
                     this.InfSpaceTextblock.Visibility = Visibility.Collapsed;
@@ -173,7 +173,7 @@ namespace Obdanix.MetaPiping.Pages
 
             switch (vType)
             {
-                case BeamJointType.Hinge:
+                case BeamJointType.Joint:
                     // A height of zero hides a panel of fields that does not apply to this joint
                     // type. The panel keeps its controls, so the handlers can still reference
                     // them.
@@ -181,7 +181,7 @@ namespace Obdanix.MetaPiping.Pages
                     WeldPanel.Height = 0.0;
                     break;
 
-                case BeamJointType.Weld:
+                case BeamJointType.WeldedJoint:
                     BoltPanel.Height = 0.0;
                     vWeldedJoint = (WeldedJoint)this.joint;
                     this.WeldFlangeTextbox.Text = this.model.Units.ConvertFromMKSToString(UNIT.Length, vWeldedJoint.af, 20, false);
@@ -200,7 +200,7 @@ namespace Obdanix.MetaPiping.Pages
                     }
                     break;
 
-                case BeamJointType.Bolt:
+                case BeamJointType.BoltedJoint:
                     vBoltedJoint = (BoltedJoint)this.joint;
                     WeldPanel.Height = 0.0;
 
@@ -304,7 +304,7 @@ namespace Obdanix.MetaPiping.Pages
             // The dialog then stays open.
             BeamJointType vType = joint.GetJoinType();
 
-            if (vType == BeamJointType.Bolt)
+            if (vType == BeamJointType.BoltedJoint)
             {
                 BoltedJoint vBoltedJoint = (BoltedJoint)this.joint;
                 if (this.BoltMaterialTextbox.Text == T.T1424)
@@ -313,7 +313,7 @@ namespace Obdanix.MetaPiping.Pages
                     return;
                 }
             }
-            else if (vType == BeamJointType.Weld)
+            else if (vType == BeamJointType.WeldedJoint)
             {
                 ((WeldedJoint)this.joint).DoubleFlangeWeld = WeldFlangeCheckbox.IsChecked.Value;
             }
@@ -457,7 +457,7 @@ namespace Obdanix.MetaPiping.Pages
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void SelectWeldMaterialButton_Click(object sender, RoutedEventArgs e)
         {
-            SelectMaterialWindow vMaterialWindow = new SelectMaterialWindow(MaterialLibraryType.Weld);
+            SelectMaterialWindow vMaterialWindow = new SelectMaterialWindow(MaterialLibraryType.Welding);
 
             vMaterialWindow.ShowModal(this.application, this.specController);
             if (vMaterialWindow.material != null)
@@ -485,7 +485,7 @@ namespace Obdanix.MetaPiping.Pages
 
             // A welded joint only takes its two weld throat sizes from the form; no preview is
             // drawn.
-            if (vType == BeamJointType.Weld)
+            if (vType == BeamJointType.WeldedJoint)
             {
                 BoltPanel.Height = 0.0;
                 vWeldedJoint = (WeldedJoint)this.joint;
@@ -495,7 +495,7 @@ namespace Obdanix.MetaPiping.Pages
             }
 
             // A hinge has no parameters beyond the stiffnesses, which are read on OK.
-            if(vType != BeamJointType.Bolt)
+            if(vType != BeamJointType.BoltedJoint)
             {
                 return;
             }
@@ -543,7 +543,7 @@ namespace Obdanix.MetaPiping.Pages
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void SelectBoltMaterialButton_Click(object sender, RoutedEventArgs e)
         {
-            SelectMaterialWindow vMaterialWindow = new SelectMaterialWindow(MaterialLibraryType.Bolt);
+            SelectMaterialWindow vMaterialWindow = new SelectMaterialWindow(MaterialLibraryType.Bolting);
 
             vMaterialWindow.ShowModal(this.application, this.specController);
 

@@ -207,7 +207,7 @@ namespace Obdanix.MetaPiping.Pages
                 newItem = new ComboBoxItem
                 {
                     Content = m_DLCSText,
-                    Tag = CoordinateSystem.DLCS
+                    Tag = CoordinateSystem.Local
                 };
                 LO.Items.Add(newItem);
             }

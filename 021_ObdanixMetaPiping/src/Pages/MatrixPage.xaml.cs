@@ -1032,7 +1032,7 @@ namespace Obdanix.MetaPiping.Pages
                 // Only the lower triangle is filled; whether Invert treats the Stiffness type as
                 // symmetric is left to SquareMatrix. A null result means the matrix cannot be
                 // inverted.
-                if (new SquareMatrix(6, MatrixType.Stiffness, 0)
+                if (new SquareMatrix(6, MatrixType.Symmetric, 0)
                 {
                     [0, 0] = k11,
                     [1, 0] = k21, [1, 1] = k22,

@@ -208,7 +208,7 @@ namespace Obdanix.MetaPiping.Pages
             IEnumerable<String> connectionJointTexts;
             if (specController.currentPipingValues.SpecMaterial == null)
             {
-                connectionJointTexts = ConnectionHelper.GetConnectionTypeTexts(application, MaterialFamily.Metal, true);
+                connectionJointTexts = ConnectionHelper.GetConnectionTypeTexts(application, MaterialFamily.Steel, true);
             }
             else
             {
@@ -576,7 +576,7 @@ namespace Obdanix.MetaPiping.Pages
             // The material family comes first from the spec (Metal when the spec has no material),
             // then from the node's first element if there is one. This matches the order used to
             // fill the joint list in SelectionChanged.
-            MaterialFamily materialFamily = MaterialFamily.Unknown;
+            MaterialFamily materialFamily = MaterialFamily.NONSPECIFIE;
 
             if (ParamsDatabaseConfig.InvokeReponse(928))
             {
@@ -589,7 +589,7 @@ namespace Obdanix.MetaPiping.Pages
             }
             else
             {
-                materialFamily = MaterialFamily.Metal;
+                materialFamily = MaterialFamily.Steel;
             }
 
             if (currentNode != null && currentNode.Elements.Count > 0)

@@ -555,7 +555,7 @@ namespace Obdanix.MetaPiping.Pages
                     else if (aNode.Elements.Count > 1)
                     {
                         teePage.SelectionChanged();
-                        if (teePage.NodeTeeStatus == Obdanix.MetaPiping.Core.NodeTeeStatus.Tie || teePage.NodeTeeStatus == Obdanix.MetaPiping.Core.NodeTeeStatus.Begin)
+                        if (teePage.NodeTeeStatus == Obdanix.MetaPiping.Core.NodeTeeStatus.TwoPipesRegular || teePage.NodeTeeStatus == Obdanix.MetaPiping.Core.NodeTeeStatus.ThreePipesRegular)
                         {
                             TeeFrame.Height = teeFrameHeight;
                             isBranchMode = true;

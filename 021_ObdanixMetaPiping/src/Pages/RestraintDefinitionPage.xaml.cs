@@ -161,7 +161,7 @@ namespace Obdanix.MetaPiping.Pages
 
                 switch (coorSystem)
                 {
-                    case CoordinateSystem.LOCAL_AXES_ALL:
+                    case CoordinateSystem.Local:
                         // This continue leaves the switch and goes on to the next selected object.
                         // A negative focused component colours nothing.
                         if (m_focusedCom < 0)
@@ -170,7 +170,7 @@ namespace Obdanix.MetaPiping.Pages
                         if (m_focusedCom < node.Elements.Count)
                             pDrawer.AddElementToColorList(node.Elements[m_focusedCom], System.Drawing.Color.LightYellow);
                         break;
-                    case CoordinateSystem.LOCAL_AXES_ONE_OF_NODE1:
+                    case CoordinateSystem.LocalToPrecedingElement:
                         // The node is expected to lie between two elements. The element colour
                         // depends on whether Elements[0] ends at this node. The else branch needs
                         // a second element.
@@ -181,7 +181,7 @@ namespace Obdanix.MetaPiping.Pages
                         break;
                     // This is the mirror of the case above: the other of the two elements is
                     // coloured.
-                    case CoordinateSystem.LOCAL_AXES_ONE_OF_NODE2:
+                    case CoordinateSystem.LocalToFollowingElement:
                         if (node.Elements[0].Node2 != node)
                             pDrawer.AddElementToColorList(node.Elements[0], System.Drawing.Color.LightYellow);
                         else
@@ -334,11 +334,11 @@ namespace Obdanix.MetaPiping.Pages
                 // the translational page (3).
                 switch (((LinearRestraint)(pInspector.selectedList[0])).Type)
                 {
-                    case LinearRestraintType.eTranslationalRestraint:
+                    case LinearRestraintType.Translational:
                         return 3;
-                    case LinearRestraintType.eRotationalRestraint:
+                    case LinearRestraintType.Rotational:
                         return 2;
-                    case LinearRestraintType.eSnubberRestraint:
+                    case LinearRestraintType.Snubber:
                         return 4;
                     default:
                         return 3;
@@ -497,11 +497,11 @@ namespace Obdanix.MetaPiping.Pages
 
                 switch (coorSystem)
                 {
-                    case Obdanix.MetaPiping.Core.CoordinateSystem.GLOBAL_AXES:
+                    case Obdanix.MetaPiping.Core.CoordinateSystem.Global:
                         // Global axes are the identity directions at the node position.
                         pDrawer.DrawAxisFromPoint(boundaryNode.Coor.X, boundaryNode.Coor.Y, boundaryNode.Coor.Z, 1, 0, 0, 0, 1, 0, 0, 0, 1);
                         break;
-                    case Obdanix.MetaPiping.Core.CoordinateSystem.LOCAL_AXES_ALL:
+                    case Obdanix.MetaPiping.Core.CoordinateSystem.Local:
                         // A focused component that is negative or beyond this node's elements
                         // draws no axes for that node.
                         if (m_focusedCom < 0)
@@ -511,7 +511,7 @@ namespace Obdanix.MetaPiping.Pages
                         boundaryNode.Elements[m_focusedCom].GetLocalAxes(0, out dlcsX, out dlcsY, out dlcsZ);
                         pDrawer.DrawAxisFromPoint(boundaryNode.Coor.X, boundaryNode.Coor.Y, boundaryNode.Coor.Z, dlcsX.X, dlcsX.Y, dlcsX.Z, dlcsY.X, dlcsY.Y, dlcsY.Z, dlcsZ.X, dlcsZ.Y, dlcsZ.Z);
                         break;
-                    case Obdanix.MetaPiping.Core.CoordinateSystem.LOCAL_AXES_ONE_OF_NODE1:
+                    case Obdanix.MetaPiping.Core.CoordinateSystem.LocalToPrecedingElement:
                         // When the node is Node2 of Elements[0], axes are taken with argument 1 on
                         // that element. Otherwise argument 0 is used on Elements[1]. The next case
                         // swaps the two choices.
@@ -521,14 +521,14 @@ namespace Obdanix.MetaPiping.Pages
                             boundaryNode.Elements[1].GetLocalAxes(0, out dlcsX, out dlcsY, out dlcsZ);
                         pDrawer.DrawAxisFromPoint(boundaryNode.Coor.X, boundaryNode.Coor.Y, boundaryNode.Coor.Z, dlcsX.X, dlcsX.Y, dlcsX.Z, dlcsY.X, dlcsY.Y, dlcsY.Z, dlcsZ.X, dlcsZ.Y, dlcsZ.Z);
                         break;
-                    case Obdanix.MetaPiping.Core.CoordinateSystem.LOCAL_AXES_ONE_OF_NODE2:
+                    case Obdanix.MetaPiping.Core.CoordinateSystem.LocalToFollowingElement:
                         if (boundaryNode.Elements[0].Node2 != boundaryNode)
                             boundaryNode.Elements[0].GetLocalAxes(1, out dlcsX, out dlcsY, out dlcsZ);
                         else
                             boundaryNode.Elements[1].GetLocalAxes(0, out dlcsX, out dlcsY, out dlcsZ);
                         pDrawer.DrawAxisFromPoint(boundaryNode.Coor.X, boundaryNode.Coor.Y, boundaryNode.Coor.Z, dlcsX.X, dlcsX.Y, dlcsX.Z, dlcsY.X, dlcsY.Y, dlcsY.Z, dlcsZ.X, dlcsZ.Y, dlcsZ.Z);
                         break;
-                    case Obdanix.MetaPiping.Core.CoordinateSystem.PCS_AXES:
+                    case Obdanix.MetaPiping.Core.CoordinateSystem.LocalToConnectedElement:
                         // A node without a DLCS is skipped.
                         DLCS dlcs = ModelHelper.FindDLCSWithNode(pInspector.model, boundaryNode);
                         if (dlcs == null)

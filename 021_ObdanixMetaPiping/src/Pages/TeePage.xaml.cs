@@ -97,7 +97,7 @@ namespace Obdanix.MetaPiping.Pages
 
             // Status and Tee are cleared before the loaded check, so no stale tee survives while
             // the page is not loaded.
-            NodeTeeStatus = NodeTeeStatus.NotATee;
+            NodeTeeStatus = NodeTeeStatus.Other;
             Tee = null;
 
             if (m_SelectionController == null || m_PageIsLoaded == false) return;
@@ -118,7 +118,7 @@ namespace Obdanix.MetaPiping.Pages
             // index into it.
             SortPool(Tee);
 
-            if (NodeTeeStatus == NodeTeeStatus.TeeExists)
+            if (NodeTeeStatus == NodeTeeStatus.Tee)
             {
                 // SelectedIndex is set before the text boxes are filled, because the change
                 // handler clears them.
@@ -138,9 +138,9 @@ namespace Obdanix.MetaPiping.Pages
                 ChkVar.IsChecked = Tee.Taper;
 
                 // An existing tee's type can be changed only when the node reports BothWeldEnd.
-                TeeType.IsEnabled = (ModelHelper.GetNodeTeeStatus(m_SelectionController.model, node) == NodeTeeStatus.BothWeldEnd);
+                TeeType.IsEnabled = (ModelHelper.GetNodeTeeStatus(m_SelectionController.model, node) == NodeTeeStatus.ThreePipesRegular);
             }
-            else if (NodeTeeStatus == NodeTeeStatus.TeeToCreate)
+            else if (NodeTeeStatus == NodeTeeStatus.ThreePipesRegular)
             {
                 // A new tee defaults to a welding tee.
                 TeeType.SelectedIndex = CollectPool(Tee, Obdanix.MetaPiping.Core.TeeType.WeldingTee);
@@ -192,7 +192,7 @@ namespace Obdanix.MetaPiping.Pages
                                 // specification gives the collector and branch lengths.
                                 if (m_SpecificationController.WeldingTeeExists(dn, dn2, out collectorLength, out branchLength, out limitLength))
                                 {
-                                    TeeType.SelectedIndex = CollectPool(Tee, Obdanix.MetaPiping.Core.TeeType.WeldedTee);
+                                    TeeType.SelectedIndex = CollectPool(Tee, Obdanix.MetaPiping.Core.TeeType.WeldingTee);
                                     CL.Text = collectorLength.ToString();
                                     BL.Text = branchLength.ToString();
                                     ChkVar.IsChecked = false;
@@ -202,12 +202,12 @@ namespace Obdanix.MetaPiping.Pages
                     }
                 }
             }
-            else if (NodeTeeStatus != NodeTeeStatus.NotATee)
+            else if (NodeTeeStatus != NodeTeeStatus.Other)
             {
                 // Other tee statuses default to an unreinforced fabricated tee. The type can be
                 // changed only when both ends are weld ends.
-                TeeType.SelectedIndex = CollectPool(Tee, Obdanix.MetaPiping.Core.TeeType.UnreinforcedFabricatedTee);
-                TeeType.IsEnabled = (NodeTeeStatus == NodeTeeStatus.BothWeldEnd);
+                TeeType.SelectedIndex = CollectPool(Tee, Obdanix.MetaPiping.Core.TeeType.Fabricated);
+                TeeType.IsEnabled = (NodeTeeStatus == NodeTeeStatus.ThreePipesRegular);
             }
         }
 
@@ -234,27 +234,27 @@ namespace Obdanix.MetaPiping.Pages
 
             // Polyethylene gets only two entries: WeldingTee at index 0 and
             // UnreinforcedFabricatedTee at index 1.
-            if (pairMaterial == MaterialType.polyethylene)
+            if (pairMaterial == MaterialType.HDPE)
             {
-                AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.UnreinforcedFabricatedTee);
+                AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.Fabricated);
                 return;
             }
 
-            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.WeldedTee);
-            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.UnreinforcedFabricatedTee);
-            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.ReinforcedFabricatedTee);
-            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.ExtrudedTee);
+            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.WeldingTee);
+            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.Fabricated);
+            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.FabricatedReinfXsBranch);
+            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.ExtrudedOutlet);
 
             // GRP stops after ExtrudedTee, so its list holds indexes 0 to 4.
-            if (pairMaterial == MaterialType.grp)
+            if (pairMaterial == MaterialType.Composite)
             {
                 return;
             }
 
             AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.Weldolet);
-            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.Sweepolet);
+            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.SweepoletFlush);
             AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.BranchConnection);
-            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.ContourInsert);
+            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.WeldedInContourInsert);
             AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.ExtrudedOutlet);
             AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.ForgedTee);
             AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.SocketWeldTee);
@@ -274,7 +274,7 @@ namespace Obdanix.MetaPiping.Pages
         {
             MaterialType pairMaterial = ModelHelper.GetTeeMaterialType(tee, m_SpecificationController.currentPipingValues.SpecMaterial);
 
-            if (pairMaterial == MaterialType.polyethylene)
+            if (pairMaterial == MaterialType.HDPE)
             {
                 return (reference != Obdanix.MetaPiping.Core.TeeType.WeldingTee) ? 1 : 0;
             }
@@ -332,7 +332,7 @@ namespace Obdanix.MetaPiping.Pages
             ChkVar.IsChecked = false;
 
             // Carbon steel is the fallback when the selection is not a single node.
-            MaterialType pairMaterial = MaterialType.carbon_steel;
+            MaterialType pairMaterial = MaterialType.CarbonSteel;
 
             if (m_SelectionController.selectedList.Count == 1)
             {
@@ -346,7 +346,7 @@ namespace Obdanix.MetaPiping.Pages
 
             // For polyethylene and GRP, indexes 0 to 3 stand for different types or none at all,
             // so the non-special field sets are skipped.
-            bool isSpecialMaterial = pairMaterial == MaterialType.polyethylene || pairMaterial == MaterialType.grp;
+            bool isSpecialMaterial = pairMaterial == MaterialType.HDPE || pairMaterial == MaterialType.Composite;
 
             switch (TeeType.SelectedIndex)
             {
@@ -389,7 +389,7 @@ namespace Obdanix.MetaPiping.Pages
                     break;
                 // Index 4 is shown only for GRP.
                 case 4:
-                    if (pairMaterial == MaterialType.grp)
+                    if (pairMaterial == MaterialType.Composite)
                     {
                         RPText.Visibility = Visibility.Visible;
                         RP.Visibility = Visibility.Visible;

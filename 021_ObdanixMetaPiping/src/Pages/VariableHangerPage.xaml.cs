@@ -177,7 +177,7 @@ namespace Obdanix.MetaPiping.Pages
                                              m_CoordinatePage.GetSelectedCoordinateSystem(),
                                              m_CoordinatePage.GetSelectedAttachedElements(m_SelectionController.selectedList.Cast<Node>().ToList()),
                                              Level.Text, dx, dy, dz, stiffness, force,
-                                             PinnedCase.SUSTAIN, m_LayerController.CurrentLayer, label);
+                                             PinnedCase.Design, m_LayerController.CurrentLayer, label);
                 // The command is queued before the selection is cleared, because it captured the
                 // selected nodes when it was constructed. Clearing first would hand it an empty
                 // list.
@@ -243,7 +243,7 @@ namespace Obdanix.MetaPiping.Pages
                                                          m_CoordinatePage.GetSelectedCoordinateSystem(),
                                                          m_CoordinatePage.GetSelectedAttachedElements(lAttachedElements),
                                                          Level.Text, tx, ty, tz,
-                                                         stiffness, force, PinnedCase.SUSTAIN,
+                                                         stiffness, force, PinnedCase.Design,
                                                          m_LayerController.CurrentLayer, label);
                 m_CommandController.AddCommand(lCommand);
                 m_SelectionController.UnselectList();

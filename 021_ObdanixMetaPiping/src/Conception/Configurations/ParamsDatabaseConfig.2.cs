@@ -423,6 +423,32 @@ namespace Obdanix.MetaPiping.Conception.Configurations
 
         static byte[] methodDecorator = new byte[0];
 
+        // Hidden strings the pages read by name; their text is not in the project.
+        internal static readonly string Beam_Section = "";
+        internal static readonly string Consistent = "";
+        internal static readonly string DefaultUnitsConfig = "";
+        internal static readonly string EnableRngBlkEdge = "";
+        internal static readonly string PreventOpacity = "";
+        internal static readonly string ScriptStarting = "";
+        internal static readonly string SomeLightSettingsConfig = "";
+        internal static readonly string argument_range = "";
+        internal static readonly string database = "";
+        internal static readonly string defaultDecSize2 = "";
+        internal static readonly string directionUp = "";
+        internal static readonly string eggPointsRectangular = "";
+        internal static readonly string eggPointsSpherical = "";
+        internal static readonly string error = "";
+        internal static readonly string evariableSpringRate = "";
+        internal static readonly string fileCaptionsLabel = "";
+        internal static readonly string localname = "";
+        internal static readonly string lowerWindowWidth = "";
+        internal static readonly string message = "";
+        internal static readonly string no1stOpacity = "";
+        internal static readonly string normalSettingsConfig = "";
+        internal static readonly string number = "";
+        internal static readonly string someDarksettings = "";
+        internal static readonly string subdomainunit = "";
+
         #endregion
 
         /// <summary>

@@ -109,7 +109,7 @@ namespace Obdanix.MetaPiping.Conception.Pages
                 }
                 else
                 {
-                    connectionTypes = ConnectionHelper.GetConnectionTypeTexts(m_Context, MaterialFamily.STEEL, true);
+                    connectionTypes = ConnectionHelper.GetConnectionTypeTexts(m_Context, MaterialFamily.Steel, true);
                 }
 
                 // Fill connection combobox
@@ -275,7 +275,7 @@ namespace Obdanix.MetaPiping.Conception.Pages
                     }
                     else
                     {
-                        materialFamily = MaterialFamily.STEEL;
+                        materialFamily = MaterialFamily.Steel;
                     }
 
                     // The first node's element material takes precedence over the spec material,
