@@ -33,6 +33,15 @@ namespace Obdanix.MetaPiping.Core
             m_NewPipe.LongWeldMismatch = aCurrentPipingValues.MKS_LongWeldMismatch;
         }
 
+        /// <summary>
+        /// As above, with the local X axis the pipe page gives (021).
+        /// </summary>
+        public ModifyPipeCommand(Model aConceptionModel, Pipe aPipe, double aXX, double aXY, double aXZ, CurrentPipingValues aCurrentPipingValues)
+            : this(aConceptionModel, aPipe, aCurrentPipingValues)
+        {
+            m_NewPipe.XDir = new System.Windows.Media.Media3D.Vector3D(aXX, aXY, aXZ);
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Redo()
         {

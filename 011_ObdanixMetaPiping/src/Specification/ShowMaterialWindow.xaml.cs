@@ -25,6 +25,17 @@ namespace Obdanix.MetaPiping.Specification
 			MaterialFrame.NavigationService.Navigate(materialPage);
 		}
 
+		/// <summary>Shows one material in the user's units (the anchor-plate and joint windows of 021).</summary>
+		public ShowMaterialWindow(IObdanixApplication app, Obdanix.MetaPiping.Core.Material aMaterial, Obdanix.MetaPiping.Core.UNITSYSTEM aUserUnits) : this(app)
+		{
+			materialPage.ShowOneMaterial(aMaterial, aUserUnits);
+		}
+
+		public ShowMaterialWindow(IObdanixApplication app, Obdanix.MetaPiping.Core.MaterialModel aMaterial, Obdanix.MetaPiping.Core.UNITSYSTEM aUserUnits) : this(app)
+		{
+			materialPage.ShowOneMaterial(aMaterial, aUserUnits);
+		}
+
 		private void OKButton_Click(object sender, RoutedEventArgs e)
 		{
 			// DialogResult is never set here, so ShowDialog returns false even when OK is pressed.

@@ -1,3 +1,4 @@
+using Obdanix.SDK;
 using Obdanix.MetaPiping.Conception;
 using Obdanix.MetaPiping.Core;
 using Obdanix.MetaPiping.Layers;
@@ -27,6 +28,24 @@ namespace Obdanix.MetaPiping.Conception
         private Frame m_PythonFrame;
 
         private PythonPage m_PythonPage;
+
+        /// <summary>
+        /// The object handed to a script: the program's controllers, the frame that shows the
+        /// script's text, and the script, study and solver the run belongs to.
+        /// </summary>
+        public DesignController(IObdanixApplication aApplication, SelectionController aSelectionController, CommandController aCommandController, LayerController aLayerController, SpecController aSpecController, Frame aPythonFrame, string aScriptDirectory, string aStudyDirectory, string aSolverName)
+        {
+            SetApplication(aApplication);
+            SetCommandController(aCommandController);
+            m_SelectionController = aSelectionController;
+            m_LayerController = aLayerController;
+            m_SpecController = aSpecController;
+            m_PythonFrame = aPythonFrame;
+            ScriptDirectory = aScriptDirectory;
+            StudyDirectory = aStudyDirectory;
+            SolverName = aSolverName;
+        }
+
         public List<object> selectedList { get { return m_SelectionController.selectedList; } }
 
         public string getType(object aObject)

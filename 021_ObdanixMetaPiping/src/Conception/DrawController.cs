@@ -29,6 +29,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Image = System.Windows.Controls.Image;
 using devDept.Graphics;
+using Resources = Obdanix.MetaPiping.Conception.Properties.Resources;
 
 namespace Obdanix.MetaPiping.Conception
 { 
@@ -393,7 +394,7 @@ namespace Obdanix.MetaPiping.Conception
                 currentRotation = new Rotation(angle, Vector3D.AxisY);
             }
 
-            translation = new Translation(x1, y1, z1);
+            translation = new devDept.Geometry.Translation(x1, y1, z1);
 
             // Order matters: rotate to the pipe heading about the plane normal, then tilt to the
             // working plane, then move to the start point. Swapping the factors would rotate

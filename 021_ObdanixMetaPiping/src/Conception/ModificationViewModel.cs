@@ -22,7 +22,7 @@ namespace Obdanix.MetaPiping.Conception
     public class ModificationViewModel : IPropertyPageController
     {
         private IObdanixApplication m_oApplication;
-        private Obdanix.MetaPiping.Draw.DrawController m_oDrawController;
+        private DrawController m_oDrawController;
         public Obdanix.MetaPiping.Draw.DrawController drawController;
         public SelectionController selectionController;
         private CommandController m_oCommandController;

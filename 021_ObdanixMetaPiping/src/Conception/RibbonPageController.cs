@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using Obdanix.SDK;
 using System.Windows.Media;
@@ -78,7 +79,7 @@ namespace Obdanix.MetaPiping.Conception
                 {
                     lButtonTag = Convert.ToInt32(lCustomTag);
                     IEnumerable<RibbonButtonObserver> lButtonObserversList =
-                        (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<RibbonButtonObserver>();
+                        (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<RibbonButtonObserver>().Cast<RibbonButtonObserver>();
                     foreach (var item in lButtonObserversList)
                     {
                         item.RibbonButtonPressed(lButtonTag);
@@ -101,7 +102,7 @@ namespace Obdanix.MetaPiping.Conception
                 // Observers receive -1 to mean no button is selected; this happens only when a
                 // button was selected.
                 IEnumerable<RibbonButtonObserver> lButtonObserversList =
-                    (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<RibbonButtonObserver>();
+                    (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<RibbonButtonObserver>().Cast<RibbonButtonObserver>();
                 foreach (var item in lButtonObserversList)
                 {
                     // notify -1 (no button selected)

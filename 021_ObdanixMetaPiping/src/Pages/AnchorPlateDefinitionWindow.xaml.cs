@@ -36,6 +36,13 @@ namespace Obdanix.MetaPiping.Pages
 
         public MaterialModel weldMaterial;
 
+        public AnchorPlateDefinitionWindow(SpecController aSpecController, DrawController aDrawController)
+        {
+            InitializeComponent();
+            _specController = aSpecController;
+            _drawController = aDrawController;
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool ShowModal(IObdanixApplication aApplication, Model aModel, AnchorPlate aAnchorPlate, Beam aBeam, MaterialModel aPlateMaterial, MaterialModel aWeldMaterial)
         {
@@ -391,7 +398,7 @@ namespace Obdanix.MetaPiping.Pages
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void SelectFastenerButton_Click(Object sender, RoutedEventArgs e)
         {
-            SelectFastenerWindow r = new SelectFastenerWindow(_application);
+            SelectFastenerWindow r = new SelectFastenerWindow();
             // The picker gets a copy, so edits made in it are not applied to the plate unless a
             // fastener is returned.
             Fastener _Fastener = anchorPlate.Fastener?.DeepClone();

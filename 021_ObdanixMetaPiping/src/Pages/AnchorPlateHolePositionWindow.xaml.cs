@@ -28,6 +28,12 @@ namespace Obdanix.MetaPiping.Pages
         private Point m_SelectedPosition;
         private bool m_HasSelectedPosition = false;
 
+        public AnchorPlateHolePositionWindow(DrawController aDrawController)
+        {
+            InitializeComponent();
+            m_DrawController = aDrawController;
+        }
+
         public bool ShowModal(IObdanixApplication aApplication, Model aModel, AnchorPlate aAnchorPlate, Beam aBeam)
         {
             this.m_Application = aApplication;

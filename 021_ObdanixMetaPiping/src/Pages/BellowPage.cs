@@ -331,7 +331,7 @@ namespace Obdanix.MetaPiping.Pages {
             // BELLOW_SELECTION before the selection is cleared and plugins are notified. The page
             // then reopens showing the bellow prompt.
             m_SelectionController.SetSelectionType(Obdanix.MetaPiping.Selection.SelectionType.NONE);
-            Obdanix.MetaPiping.Core.AddBellowCommand command = new Obdanix.MetaPiping.Core.AddBellowCommand(m_SelectionController.model, node, nextNode, dx, dy, dz, type, mass, area, sa, sl, sb, st, localX, localY, localZ, m_SpecController.currentPipingValues, -1);
+            Obdanix.MetaPiping.Core.AddBellowCommand command = new Obdanix.MetaPiping.Core.AddBellowCommand(m_SelectionController.model, node, nextNode, dx, dy, dz, localX, localY, localZ, type, sa, sl, sb, st, area, m_SpecController.currentPipingValues, -1);
             m_CommandController.AddCommand(command);
             m_SelectionController.SetSelectionType(Obdanix.MetaPiping.Selection.SelectionType.BELLOW_SELECTION);
             m_SelectionController.UnselectList();
@@ -374,7 +374,7 @@ namespace Obdanix.MetaPiping.Pages {
             // The new segment runs from the node along the end direction, scaled by the entered
             // length. For example, direction (0,0,1) with length 0.5 gives the offset (0,0,0.5) in
             // MKS units.
-            Obdanix.MetaPiping.Core.AddBellowCommand command = new Obdanix.MetaPiping.Core.AddBellowCommand(m_SelectionController.model, node, null, m_Direction.X * length, m_Direction.Y * length, m_Direction.Z * length, type, mass, area, sa, sl, sb, st, localX, localY, localZ, m_SpecController.currentPipingValues, -1);
+            Obdanix.MetaPiping.Core.AddBellowCommand command = new Obdanix.MetaPiping.Core.AddBellowCommand(m_SelectionController.model, node, null, m_Direction.X * length, m_Direction.Y * length, m_Direction.Z * length, localX, localY, localZ, type, sa, sl, sb, st, area, m_SpecController.currentPipingValues, -1);
             m_CommandController.AddCommand(command);
             m_SelectionController.SetSelectionType(Obdanix.MetaPiping.Selection.SelectionType.BELLOW_SELECTION);
             m_SelectionController.UnselectList();
@@ -411,7 +411,7 @@ namespace Obdanix.MetaPiping.Pages {
             }
             // Unlike Create, the selection type is left unchanged here. Mode comes from the
             // caller, and the length is passed through as given, not turned into an offset.
-            Obdanix.MetaPiping.Core.InsertBellowCommand command = new Obdanix.MetaPiping.Core.InsertBellowCommand(m_SelectionController.model, node, length, mode, type, mass, area, sa, sl, sb, st, localX, localY, localZ, m_SpecController.currentPipingValues);
+            Obdanix.MetaPiping.Core.InsertBellowCommand command = new Obdanix.MetaPiping.Core.InsertBellowCommand(m_SelectionController.model, node, length, mode, localX, localY, localZ, type, sa, sl, sb, st, area, m_SpecController.currentPipingValues);
             m_CommandController.AddCommand(command);
             m_SelectionController.UnselectList();
             m_SelectionController.NotifyAllPluginsFromSelectionChanged();
@@ -441,7 +441,7 @@ namespace Obdanix.MetaPiping.Pages {
             currentPipingValues.SpecMaterial = material;
             currentPipingValues.MKS_EffectiveDiameter = effectiveDiameter;
             currentPipingValues.MKS_EffectiveThickness = effectiveThickness;
-            Obdanix.MetaPiping.Core.ModifyBellowCommand command = new Obdanix.MetaPiping.Core.ModifyBellowCommand(m_SelectionController.model, bellow, type, mass, area, sa, sl, sb, st, localX, localY, localZ, currentPipingValues);
+            Obdanix.MetaPiping.Core.ModifyBellowCommand command = new Obdanix.MetaPiping.Core.ModifyBellowCommand(m_SelectionController.model, bellow, type, sa, sl, sb, st, area);
             m_CommandController.AddCommand(command);
             m_SelectionController.UnselectList();
             m_SelectionController.NotifyAllPluginsFromSelectionChanged();

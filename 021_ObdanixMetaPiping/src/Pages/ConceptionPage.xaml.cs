@@ -249,7 +249,7 @@ namespace Obdanix.MetaPiping.Pages
 
                 aTabItem.Content = frame;
 
-                _layerController.FillTabControlItem(image, frame, OnChangeTabItemVisibility);
+                _layerController.FillTabControlItem(image, frame, () => OnChangeTabItemVisibility());
 
                 RightTabControl.Items.Add(aTabItem);
 

@@ -313,7 +313,8 @@ namespace Obdanix.MetaPiping.Pages
                 // entered rotates 60 degrees from Node1.
                 double angle = fromStart ? value : bendAngle - value;
                 Point3D start = ((Element)bend).Node1.Coor;
-                GeometryHelper.RotateAroundAxis(start.X, start.Y, start.Z, center.X, center.Y, center.Z, axis.X, axis.Y, axis.Z, angle, ref m_contextPoint.X, ref m_contextPoint.Y, ref m_contextPoint.Z);
+                GeometryHelper.RotateAroundAxis(start.X, start.Y, start.Z, center.X, center.Y, center.Z, axis.X, axis.Y, axis.Z, angle, out double lX, out double lY, out double lZ);
+                m_contextPoint.X = lX; m_contextPoint.Y = lY; m_contextPoint.Z = lZ;
             }
             else if (fromStart)
             {

@@ -307,7 +307,7 @@ namespace Obdanix.MetaPiping.Pages
             if (vType == BeamJointType.BoltedJoint)
             {
                 BoltedJoint vBoltedJoint = (BoltedJoint)this.joint;
-                if (this.BoltMaterialTextbox.Text == T.T1424)
+                if (this.BoltMaterialTextbox.Text == ParamsDatabaseConfig.DeleteReponse(1424))
                 {
                     MessageBox.Show(this.application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1856)));
                     return;

@@ -819,12 +819,14 @@ namespace Obdanix.MetaPiping.Pages
             if(_DrawController.ModelYVertical())
             {
                 Obdanix.Helper.Geometry.RotateZ(r, 0, 0, angleY, out x, out y, out z);
-                Obdanix.Helper.Geometry.RotateY(x, y, z, angleX, ref _EndPoint.X, ref _EndPoint.Y, ref _EndPoint.Z);
+                Obdanix.Helper.Geometry.RotateY(x, y, z, angleX, out double lX, out double lY, out double lZ);
+                _EndPoint.X = lX; _EndPoint.Y = lY; _EndPoint.Z = lZ;
             }
             else
             {
                 Obdanix.Helper.Geometry.RotateY(r, 0, 0, -angleY, out x, out y, out z);
-                Obdanix.Helper.Geometry.RotateZ(x, y, z, angleX, ref _EndPoint.X, ref _EndPoint.Y, ref _EndPoint.Z);
+                Obdanix.Helper.Geometry.RotateZ(x, y, z, angleX, out double lX, out double lY, out double lZ);
+                _EndPoint.X = lX; _EndPoint.Y = lY; _EndPoint.Z = lZ;
             }
 
             // The rotation writes a vector relative to the start point. Adding _StartPoint turns

@@ -7,5 +7,11 @@ namespace Obdanix.MetaPiping.Pages
     {
         public string SifName { get; set; }
         public string SifValue { get; set; }
+
+        public SifData(string aSifName, string aSifValue)
+        {
+            SifName = aSifName;
+            SifValue = aSifValue;
+        }
     }
 }

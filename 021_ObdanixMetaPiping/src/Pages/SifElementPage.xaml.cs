@@ -27,6 +27,12 @@ namespace Obdanix.MetaPiping.Pages
         private Node m_Node = null;
         private List<SifData> m_ParamList = new List<SifData>();
 
+        public SifElementPage(CommandController aCommandController)
+        {
+            InitializeComponent();
+            m_CommandController = aCommandController;
+        }
+
         public void SetApplication(IObdanixApplication application)
         {
             m_Application = application;
@@ -71,17 +77,17 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     // Falls back to the model's calculation code when the piping defines none, so
                     // the list of SIF names can differ from one element to the next.
-                    pipingCode = m_SelectedPiping.PipingCode ?? m_CommandController.model.CalculationCode;
+                    pipingCode = m_SelectedPiping.PipingCode ?? m_CommandController.model.CalculationCode as PipingCode;
                 }
                 else
                 {
-                    pipingCode = m_CommandController.model.CalculationCode;
+                    pipingCode = m_CommandController.model.CalculationCode as PipingCode;
                 }
             }
             else if (m_SelectedPiping is Pipe || m_SelectedPiping is Bend || m_SelectedPiping is Reducer)
             {
                 m_EventState = true;
-                pipingCode = m_SelectedPiping.PipingCode ?? m_CommandController.model.CalculationCode;
+                pipingCode = m_SelectedPiping.PipingCode ?? m_CommandController.model.CalculationCode as PipingCode;
             }
 
             if (pipingCode != null)

@@ -175,12 +175,12 @@ namespace Obdanix.MetaPiping.Pages
             if (m_ShowArrow)
             {
                 m_ShowArrow = false;
-                m_DrawController.InvalidateScene(keepSelection : false);
+                m_DrawController.InvalidateScene(false);
             }
             if (m_ShowNodeNames)
             {
                 m_ShowNodeNames = false;
-                m_DrawController.InvalidateScene(keepSelection : false);
+                m_DrawController.InvalidateScene(false);
             }
             m_LabelPage.FinalizePage();
             m_NextNodePage.FinalizePage();
@@ -487,7 +487,7 @@ namespace Obdanix.MetaPiping.Pages
                 }
             }
             // Redraws so that the arrow and node-name flags set above take effect.
-            m_DrawController.InvalidateScene(keepSelection : false);
+            m_DrawController.InvalidateScene(false);
         }
 
         /// <summary>
@@ -543,7 +543,7 @@ namespace Obdanix.MetaPiping.Pages
             }
 
             Length_SelectionChanged(null, null);
-            m_DrawController.InvalidateScene(keepSelection : false);
+            m_DrawController.InvalidateScene(false);
         }
 
         /// <summary>

@@ -885,5 +885,15 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         internal static bool PostDefinition() {
             return false;
         }
+    
+        // Entries the workplane drawing reads (material, fonts, stage caption); their resource
+        // data is not in the project, so each is the empty string.
+        internal static string me_black { get { return ""; } }
+
+        internal static string fo_dimension { get { return ""; } }
+
+        internal static string fo_ez { get { return ""; } }
+
+        internal static string te_StageFormat { get { return ""; } }
     }
 }
