@@ -350,7 +350,7 @@ namespace Obdanix.MetaPiping.Pages
                             // unused by this section type show no tooltip.
                             if (textblock.Text != "")
                             {
-                                textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Meter);
+                                textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
                             }
                             break;
                         case 2:
@@ -358,7 +358,7 @@ namespace Obdanix.MetaPiping.Pages
                             textblock.Text = ModelHelper.GetDimension(m_BeamSectionModel.beamSection, "B");
                             if (textblock.Text != "")
                             {
-                                textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Meter);
+                                textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
                             }
                             break;
                         case 3:
@@ -366,7 +366,7 @@ namespace Obdanix.MetaPiping.Pages
                             textblock.Text = ModelHelper.GetDimension(m_BeamSectionModel.beamSection, "TW");
                             if (textblock.Text != "")
                             {
-                                textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Meter);
+                                textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
                             }
                             break;
                         case 4:
@@ -374,7 +374,7 @@ namespace Obdanix.MetaPiping.Pages
                             textblock.Text = ModelHelper.GetDimension(m_BeamSectionModel.beamSection, "TF");
                             if (textblock.Text != "")
                             {
-                                textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Meter);
+                                textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
                             }
                             break;
                     }
@@ -391,7 +391,7 @@ namespace Obdanix.MetaPiping.Pages
                             textblock.Text = ModelHelper.GetDimension(m_BeamSectionModel.beamSection, "Y0");
                             if (textblock.Text != "")
                             {
-                                textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Meter);
+                                textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
                             }
                             break;
                         case 2:
@@ -399,7 +399,7 @@ namespace Obdanix.MetaPiping.Pages
                             textblock.Text = ModelHelper.GetDimension(m_BeamSectionModel.beamSection, "X0");
                             if (textblock.Text != "")
                             {
-                                textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Meter);
+                                textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
                             }
                             break;
                     }
@@ -416,32 +416,32 @@ namespace Obdanix.MetaPiping.Pages
                             textblock.Text = m_Application.GetTranslated("A");
                             // Area-type properties use the AccelMeterSqr unit label, and inertias
                             // use MeterPerFourth.
-                            textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.AccelMeterSqr);
+                            textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.SectionArea);
                             break;
                         case 2:
                             textblock.Foreground = m_ValueBrush;
                             textblock.Text = m_Application.GetTranslated("Ax");
-                            textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.AccelMeterSqr);
+                            textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.SectionArea);
                             break;
                         case 3:
                             textblock.Foreground = m_ValueBrush;
                             textblock.Text = m_Application.GetTranslated("Ay");
-                            textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.AccelMeterSqr);
+                            textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.SectionArea);
                             break;
                         case 4:
                             textblock.Foreground = m_ValueBrush;
                             textblock.Text = m_Application.GetTranslated("It");
-                            textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.MeterPerFourth);
+                            textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.SectionInertia);
                             break;
                         case 5:
                             textblock.Foreground = m_ValueBrush;
                             textblock.Text = m_Application.GetTranslated("Ix");
-                            textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.MeterPerFourth);
+                            textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.SectionInertia);
                             break;
                         case 6:
                             textblock.Foreground = m_ValueBrush;
                             textblock.Text = m_Application.GetTranslated("Iy");
-                            textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.MeterPerFourth);
+                            textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.SectionInertia);
                             break;
                     }
                     break;
@@ -457,42 +457,42 @@ namespace Obdanix.MetaPiping.Pages
                             textblock.Text = m_Application.GetTranslated("Wy");
                             // Wy and Wx use the AccelMeterSqr label like the areas. The elastic
                             // and plastic moduli use MeterToThird, and Iw uses MeterToSixth.
-                            textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.AccelMeterSqr);
+                            textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.SectionArea);
                             break;
                         case 2:
                             textblock.Foreground = m_ValueBrush;
                             textblock.Text = m_Application.GetTranslated("Wx");
-                            textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.AccelMeterSqr);
+                            textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.SectionArea);
                             break;
                         case 3:
                             textblock.Foreground = m_ValueBrush;
                             textblock.Text = m_Application.GetTranslated("WT");
-                            textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.MeterToThird);
+                            textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.SectionModulus);
                             break;
                         case 4:
                             textblock.Foreground = m_ValueBrush;
                             textblock.Text = m_Application.GetTranslated("WEly");
-                            textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.MeterToThird);
+                            textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.SectionModulus);
                             break;
                         case 5:
                             textblock.Foreground = m_ValueBrush;
                             textblock.Text = m_Application.GetTranslated("WElx");
-                            textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.MeterToThird);
+                            textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.SectionModulus);
                             break;
                         case 6:
                             textblock.Foreground = m_ValueBrush;
                             textblock.Text = m_Application.GetTranslated("WPly");
-                            textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.MeterToThird);
+                            textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.SectionModulus);
                             break;
                         case 7:
                             textblock.Foreground = m_ValueBrush;
                             textblock.Text = m_Application.GetTranslated("WPlx");
-                            textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.MeterToThird);
+                            textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.SectionModulus);
                             break;
                         case 8:
                             textblock.Foreground = m_ValueBrush;
                             textblock.Text = m_Application.GetTranslated("Iw");
-                            textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.MeterToSixth);
+                            textblock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.SectionWarping);
                             break;
                     }
                     break;
@@ -929,9 +929,9 @@ namespace Obdanix.MetaPiping.Pages
                 Math.Round(beamSection.WElx, 5), Math.Round(beamSection.WEly, 5), Math.Round(beamSection.WPlx, 5),
                 Math.Round(beamSection.WPly, 5), Math.Round(beamSection.Iw, 5), Math.Round(beamSection.X0, 5),
                 Math.Round(beamSection.Y0, 5),
-                m_Model.Units.GetUnitLabel(UNIT.AccelMeterSqr), m_Model.Units.GetUnitLabel(UNIT.MeterPerFourth),
-                m_Model.Units.GetUnitLabel(UNIT.MeterToThird), m_Model.Units.GetUnitLabel(UNIT.MeterToSixth),
-                m_Model.Units.GetUnitLabel(UNIT.Meter)) + MethodDispatcher.AddEvent(272);
+                m_Model.Units.GetUnitLabel(UNIT.SectionArea), m_Model.Units.GetUnitLabel(UNIT.SectionInertia),
+                m_Model.Units.GetUnitLabel(UNIT.SectionModulus), m_Model.Units.GetUnitLabel(UNIT.SectionWarping),
+                m_Model.Units.GetUnitLabel(UNIT.Length)) + MethodDispatcher.AddEvent(272);
             if (MessageBox.Show(message, MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
             {
                 return;

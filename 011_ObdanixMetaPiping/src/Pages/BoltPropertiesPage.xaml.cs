@@ -285,32 +285,32 @@ namespace Obdanix.MetaPiping.Pages
 
                     case 1:
                         aObject.Text = m_Application.GetTranslated(Lists.MethodDispatcher.AddEvent(304)) + Lists.MethodDispatcher.AddEvent(308);
-                        aObject.ToolTip = m_Model.Units.GetUnitLabel(UNIT.LENGTH);
+                        aObject.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
                         break;
 
                     case 2:
                         aObject.Text = m_Application.GetTranslated(Lists.MethodDispatcher.AddEvent(312)) + Lists.MethodDispatcher.AddEvent(316);
-                        aObject.ToolTip = m_Model.Units.GetUnitLabel(UNIT.LENGTH);
+                        aObject.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
                         break;
 
                     case 3:
                         aObject.Text = m_Application.GetTranslated(Lists.MethodDispatcher.AddEvent(320));
-                        aObject.ToolTip = m_Model.Units.GetUnitLabel(UNIT.AREA);
+                        aObject.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Area);
                         break;
 
                     case 4:
                         aObject.Text = m_Application.GetTranslated(Lists.MethodDispatcher.AddEvent(324)) + Lists.MethodDispatcher.AddEvent(328);
-                        aObject.ToolTip = m_Model.Units.GetUnitLabel(UNIT.LENGTH);
+                        aObject.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
                         break;
 
                     case 5:
                         aObject.Text = m_Application.GetTranslated(Lists.MethodDispatcher.AddEvent(332));
-                        aObject.ToolTip = m_Model.Units.GetUnitLabel(UNIT.LENGTH);
+                        aObject.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
                         break;
 
                     case 6:
                         aObject.Text = m_Application.GetTranslated(Lists.MethodDispatcher.AddEvent(336));
-                        aObject.ToolTip = m_Model.Units.GetUnitLabel(UNIT.ANGLE);
+                        aObject.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Angle);
                         break;
                 }
             }

@@ -293,7 +293,7 @@ namespace Obdanix.MetaPiping.Pages
         {
           // The stored size diameter is in library units, so it is converted before it is compared
           // with the MKS diameter.
-          double sizeDiameter = this.units.Units.ConvertToMKS(UNIT.LENGTH, size.Diameter);
+          double sizeDiameter = this.units.Units.ConvertToMKS(UNIT.Length, size.Diameter);
           // In editable mode every size is listed. Otherwise only the size whose diameter,
           // converted to MKS, matches the preset pipe diameter within 0.0011 is listed. For
           // example, 0.1143 and 0.1150 match, while 0.1143 and 0.1160 do not.
@@ -377,7 +377,7 @@ namespace Obdanix.MetaPiping.Pages
             }
             else if (index == 1)
             {
-              control.Text = "Ø " + size.Diameter.ToString() + " " + this.units.Units.GetUnitLabel(UNIT.LENGTH);
+              control.Text = "Ø " + size.Diameter.ToString() + " " + this.units.Units.GetUnitLabel(UNIT.Length);
             }
 
             break;
@@ -436,27 +436,27 @@ namespace Obdanix.MetaPiping.Pages
 
             case 3:
               control.Text = this.application.GetTranslated("-Fa fixed-");
-              control.ToolTip = this.units.Units.GetUnitLabel(UNIT.FORCE) + " - " + this.application.GetTranslated("-Fa fixed tooltip-");
+              control.ToolTip = this.units.Units.GetUnitLabel(UNIT.Force) + " - " + this.application.GetTranslated("-Fa fixed tooltip-");
               break;
 
             case 4:
               control.Text = this.application.GetTranslated("-Fa-");
-              control.ToolTip = this.units.Units.GetUnitLabel(UNIT.FORCE) + " - " + this.application.GetTranslated("-Fa tooltip-");
+              control.ToolTip = this.units.Units.GetUnitLabel(UNIT.Force) + " - " + this.application.GetTranslated("-Fa tooltip-");
               break;
 
             case 5:
               control.Text = this.application.GetTranslated("-Fam-");
-              control.ToolTip = this.units.Units.GetUnitLabel(UNIT.FORCE) + " - " + this.application.GetTranslated("-Fam tooltip-");
+              control.ToolTip = this.units.Units.GetUnitLabel(UNIT.Force) + " - " + this.application.GetTranslated("-Fam tooltip-");
               break;
 
             case 6:
               control.Text = this.application.GetTranslated("-Fbm-");
-              control.ToolTip = this.units.Units.GetUnitLabel(UNIT.FORCE) + " - " + this.application.GetTranslated("-Fbm tooltip-");
+              control.ToolTip = this.units.Units.GetUnitLabel(UNIT.Force) + " - " + this.application.GetTranslated("-Fbm tooltip-");
               break;
 
             case 7:
               control.Text = this.application.GetTranslated("-Fb-");
-              control.ToolTip = this.units.Units.GetUnitLabel(UNIT.FORCE) + " - " + this.application.GetTranslated("-Fb tooltip-");
+              control.ToolTip = this.units.Units.GetUnitLabel(UNIT.Force) + " - " + this.application.GetTranslated("-Fb tooltip-");
               break;
           }
 

@@ -266,11 +266,11 @@ namespace Obdanix.MetaPiping.Pages
                             break;
                         case 1:
                             aTextBlock.Text = m_Application.GetTranslated("Temperature");
-                            aTextBlock.ToolTip = m_Annotation.Units.GetUnitLabel(UNIT.TEMPERATURE);
+                            aTextBlock.ToolTip = m_Annotation.Units.GetUnitLabel(UNIT.Temperature);
                             break;
                         case 2:
                             aTextBlock.Text = m_Application.GetTranslated("Pressure");
-                            aTextBlock.ToolTip = m_Annotation.Units.GetUnitLabel(UNIT.PRESSURE);
+                            aTextBlock.ToolTip = m_Annotation.Units.GetUnitLabel(UNIT.Pressure);
                             break;
                     }
                     break;

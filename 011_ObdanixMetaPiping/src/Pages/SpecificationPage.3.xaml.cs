@@ -171,7 +171,7 @@ namespace Obdanix.MetaPiping.Pages
                         // LoginGlobal() returns true.
                         if (LoginGlobal())
                         {
-                            m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+                            m.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                         }
                     }
                     else if (s == MethodDispatcher.AddEvent(1320))
@@ -180,7 +180,7 @@ namespace Obdanix.MetaPiping.Pages
                         // displayed header is not s itself.
                         m.Text = MethodDispatcher.AddEvent(1416);
                         m.FontWeight = FontWeights.Bold;
-                        m.ToolTip = _model.Units.GetUnitLabel(UNIT.CONDUCTIVITY);
+                        m.ToolTip = _model.Units.GetUnitLabel(UNIT.ThermalConductivity);
                     }
                     else if (s == MethodDispatcher.AddEvent(1372))
                     {
@@ -255,46 +255,46 @@ namespace Obdanix.MetaPiping.Pages
                                     break;
                                 case 2:
                                     m.Text = MethodDispatcher.AddEvent(1568);
-                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                     break;
                                 case 3:
                                     m.Text = MethodDispatcher.AddEvent(1572);
-                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                     break;
                                 case 4:
                                     m.Text = MethodDispatcher.AddEvent(1576);
-                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                     break;
                                 case 5:
                                     m.Text = MethodDispatcher.AddEvent(1580);
                                     break;
                                 case 6:
                                     m.Text = MethodDispatcher.AddEvent(1584);
-                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                     break;
                                 case 7:
                                     m.Text = MethodDispatcher.AddEvent(1588);
-                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                     break;
                                 case 8:
                                     m.Text = MethodDispatcher.AddEvent(1592);
-                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                     break;
                                 case 9:
                                     m.Text = MethodDispatcher.AddEvent(1596);
-                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                     break;
                                 case 10:
                                     m.Text = MethodDispatcher.AddEvent(1600);
-                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.SMALL_LENGTH);
+                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.Diameter);
                                     break;
                                 case 11:
                                     m.Text = MethodDispatcher.AddEvent(1604);
-                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.SMALL_LENGTH);
+                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.Diameter);
                                     break;
                                 case 12:
                                     m.Text = MethodDispatcher.AddEvent(1532);
-                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.STRESS);
+                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.Stress);
                                     break;
                             }
                         }
@@ -336,19 +336,19 @@ namespace Obdanix.MetaPiping.Pages
                                 break;
                             case 1:
                                 m.Text = MethodDispatcher.AddEvent(1524);
-                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.SMALL_LENGTH);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.Diameter);
                                 break;
                             case 2:
                                 m.Text = MethodDispatcher.AddEvent(1528);
-                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.SMALL_LENGTH);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.Diameter);
                                 break;
                             case 3:
                                 m.Text = MethodDispatcher.AddEvent(1532);
-                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.STRESS);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.Stress);
                                 break;
                             case 4:
                                 m.Text = MethodDispatcher.AddEvent(1536);
-                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                 break;
                         }
                     }
@@ -373,30 +373,30 @@ namespace Obdanix.MetaPiping.Pages
                                 break;
                             case 4:
                                 m.Text = MethodDispatcher.AddEvent(1436);
-                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                 break;
                             case 5:
                                 m.Text = MethodDispatcher.AddEvent(1440);
                                 break;
                             case 6:
                                 m.Text = MethodDispatcher.AddEvent(1444);
-                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                 break;
                             case 7:
                                 m.Text = MethodDispatcher.AddEvent(1448);
-                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.MASS);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.Mass);
                                 break;
                             case 8:
                                 m.Text = MethodDispatcher.AddEvent(1452);
-                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                 break;
                             case 9:
                                 m.Text = MethodDispatcher.AddEvent(1456);
-                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                 break;
                             case 10:
                                 m.Text = MethodDispatcher.AddEvent(1460);
-                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                 break;
                             case 11:
                             case 12:
@@ -404,26 +404,26 @@ namespace Obdanix.MetaPiping.Pages
                                 break;
                             case 13:
                                 m.Text = MethodDispatcher.AddEvent(1468);
-                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                 break;
                             case 14:
                                 m.Text = MethodDispatcher.AddEvent(1472);
-                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                 // The length tooltip is set first and then replaced by the
                                 // small-length unit when LoginGlobal() returns true. Which unit
                                 // ends up in the tooltip depends on that check.
                                 if (LoginGlobal())
                                 {
-                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.SMALL_LENGTH);
+                                    m.ToolTip = _model.Units.GetUnitLabel(UNIT.Diameter);
                                 }
                                 break;
                             case 15:
                                 m.Text = MethodDispatcher.AddEvent(1476);
-                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                 break;
                             case 16:
                                 m.Text = MethodDispatcher.AddEvent(1364);
-                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                 break;
                             case 17:
                                 m.Text = MethodDispatcher.AddEvent(1480);
@@ -449,7 +449,7 @@ namespace Obdanix.MetaPiping.Pages
                         m.FontWeight = FontWeights.Bold;
                         // The density-unit tooltip tells the user the unit of this header's
                         // values.
-                        m.ToolTip = _model.Units.GetUnitLabel(UNIT.DENSITY);
+                        m.ToolTip = _model.Units.GetUnitLabel(UNIT.Density);
                     }
                     else if (s == MethodDispatcher.AddEvent(1380))
                     {
@@ -543,11 +543,11 @@ namespace Obdanix.MetaPiping.Pages
                                 break;
                             case 3:
                                 m.Text = MethodDispatcher.AddEvent(1544);
-                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.SMALL_LENGTH);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.Diameter);
                                 break;
                             case 4:
                                 m.Text = MethodDispatcher.AddEvent(1532);
-                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.STRESS);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.Stress);
                                 break;
                         }
                     }
@@ -571,23 +571,23 @@ namespace Obdanix.MetaPiping.Pages
                                 break;
                             case 1:
                                 m.Text = MethodDispatcher.AddEvent(1544);
-                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.SMALL_LENGTH);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.Diameter);
                                 break;
                             case 2:
                                 m.Text = MethodDispatcher.AddEvent(1532);
-                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.STRESS);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.Stress);
                                 break;
                             case 3:
                                 m.Text = MethodDispatcher.AddEvent(1548);
-                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.TEMPERATURE);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.Temperature);
                                 break;
                             case 4:
                                 m.Text = MethodDispatcher.AddEvent(1552);
-                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                 break;
                             case 5:
                                 m.Text = MethodDispatcher.AddEvent(1556);
-                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.LENGTH);
+                                m.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                 break;
                         }
                     }

@@ -722,11 +722,11 @@ namespace Obdanix.MetaPiping.Specification
                         break;
                     case 5:
                         textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2044));
-                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.SmallLength);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 6:
                         textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2048));
-                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.SmallLength);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 7:
                         textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(1308));
@@ -741,34 +741,34 @@ namespace Obdanix.MetaPiping.Specification
                 {
                     case 2:
                         textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(116));
-                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.SmallLength);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 3:
                         textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2052));
-                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.SmallLength);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 4:
                         textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2056));
-                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.SmallLength);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 5:
                         textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2060));
                         break;
                     case 6:
                         textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2064));
-                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.SmallLength);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 7:
                         textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2068));
-                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.SmallLength);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 8:
                         textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2072));
-                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.SmallLength);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 9:
                         textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2076));
-                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.SmallLength);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                 }
             }
@@ -794,19 +794,19 @@ namespace Obdanix.MetaPiping.Specification
                         break;
                     case 5:
                         textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2084));
-                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stiffness);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.TranslationStiffness);
                         break;
                     case 6:
                         textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2088));
-                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stiffness);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.TranslationStiffness);
                         break;
                     case 7:
                         textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2092));
-                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.RotationalStiffness);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.RotationStiffness);
                         break;
                     case 8:
                         textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2096));
-                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.RotationalStiffness);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.RotationStiffness);
                         break;
                     case 9:
                         textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(1308));

@@ -56,7 +56,7 @@ namespace Obdanix.MetaPiping.Specification
                                 state.text.Text = localModel.HDPE_EX.ToString();
                                 // The tooltip carries the current stress unit label, because the
                                 // value is shown without a unit.
-                                state.text.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.STRESS);
+                                state.text.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Stress);
                             }
                             break;
                         case 'R':
@@ -65,7 +65,7 @@ namespace Obdanix.MetaPiping.Specification
                                 MaterialModel localModel = (MaterialModel)treeItem.Tag;
                                 state.text.Text = localModel.RO.ToString();
                                 // The tooltip shows the current density unit label.
-                                state.text.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.DENSITY);
+                                state.text.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Density);
                             }
                             break;
                         case 'S':
@@ -270,7 +270,7 @@ namespace Obdanix.MetaPiping.Specification
                                 // The maximum and reference temperatures carry the temperature
                                 // unit label as a tooltip.
                                 state.text.Text = localModel.MaxTemperature.ToString();
-                                state.text.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.TEMPERATURE);
+                                state.text.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Temperature);
                             }
                             break;
                         case 'R':
@@ -278,7 +278,7 @@ namespace Obdanix.MetaPiping.Specification
                             {
                                 MaterialModel localModel = (MaterialModel)treeItem.Tag;
                                 state.text.Text = localModel.RefTemp.ToString();
-                                state.text.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.TEMPERATURE);
+                                state.text.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Temperature);
                             }
                             break;
                     }
@@ -358,10 +358,10 @@ namespace Obdanix.MetaPiping.Specification
                                         // Soil lengths are converted from MKS through the unit
                                         // settings to 20 digits, whether or not the imperial flag
                                         // above is set.
-                                        state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.LENGTH, soil.Lk, 20, false);
+                                        state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.Length, soil.Lk, 20, false);
                                         break;
                                     case 2:
-                                        state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.LENGTH, soil.Lf, 20, false);
+                                        state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.Length, soil.Lf, 20, false);
                                         break;
                                     case 3:
                                         state.text.Text = soil.Nk.ToString();
@@ -381,16 +381,16 @@ namespace Obdanix.MetaPiping.Specification
                                     case 1:
                                         // Subgrade moduli use their own unit, and the friction
                                         // value in column 4 uses force per length.
-                                        state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.MODULE_OF_SUBGRADE_REACTION, soil.Kh, 20, false);
+                                        state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.SurficialForce, soil.Kh, 20, false);
                                         break;
                                     case 2:
-                                        state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.MODULE_OF_SUBGRADE_REACTION, soil.Ku, 20, false);
+                                        state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.SurficialForce, soil.Ku, 20, false);
                                         break;
                                     case 3:
-                                        state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.MODULE_OF_SUBGRADE_REACTION, soil.Kd, 20, false);
+                                        state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.SurficialForce, soil.Kd, 20, false);
                                         break;
                                     case 4:
-                                        state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.FORCE_PER_LENGTH, soil.Ff, 20, false);
+                                        state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.LinearFrictionForce, soil.Ff, 20, false);
                                         break;
                                 }
                             }
@@ -402,18 +402,16 @@ namespace Obdanix.MetaPiping.Specification
                                 switch (column)
                                 {
                                     case 1:
-                                        // All four soil densities here are converted as relative
-                                        // density.
-                                        state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.RELATIVE_DENSITY, soil.Gh, 20, false);
+                                        state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.Pressure, soil.Gh, 20, false);
                                         break;
                                     case 2:
-                                        state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.RELATIVE_DENSITY, soil.Gu, 20, false);
+                                        state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.Pressure, soil.Gu, 20, false);
                                         break;
                                     case 3:
-                                        state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.RELATIVE_DENSITY, soil.Gd, 20, false);
+                                        state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.Pressure, soil.Gd, 20, false);
                                         break;
                                     case 4:
-                                        state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.RELATIVE_DENSITY, soil.Gf, 20, false);
+                                        state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.Pressure, soil.Gf, 20, false);
                                         break;
                                 }
                             }
@@ -424,11 +422,11 @@ namespace Obdanix.MetaPiping.Specification
                                 Soil soil = (Soil)treeItem.Tag;
                                 if (column == 1)
                                 {
-                                    state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.LENGTH, soil.Dm, 20, false);
+                                    state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.Length, soil.Dm, 20, false);
                                 }
                                 else if (column == 2)
                                 {
-                                    state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.LENGTH, soil.Db, 20, false);
+                                    state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.Length, soil.Db, 20, false);
                                 }
                             }
                             break;

@@ -56,10 +56,10 @@ namespace Obdanix.MetaPiping.Specification
             SpecificationTextBlock.Text = RCCMRxMaterial.SupportedSpecDescriptions[RCCMRxMaterial.SupportedSpecIDs.IndexOf(material.Spec)];
             DescriptionTextBlock.Text = material.Description;
             TypeTextBlock.Text = CommonMethods.MaterialTypeToString(material.SubType);
-            DensityTextBlock.Text = _metaPipingModel.Units.ConvertFromMKSToString(UNIT.MKG, material.Density, 20, false) + " " + _metaPipingModel.Units.GetUnitLabel(UNIT.MKG);
+            DensityTextBlock.Text = _metaPipingModel.Units.ConvertFromMKSToString(UNIT.Density, material.Density, 20, false) + " " + _metaPipingModel.Units.GetUnitLabel(UNIT.Density);
             PoissonTextBlock.Text = StrUtils.SmartFormat(material.Poisson, 20);
-            MaxTempTextBlock.Text = _metaPipingModel.Units.ConvertTemperatureFromMKSToString(material.MaxTemperature, 20) + " " + _metaPipingModel.Units.GetUnitLabel(UNIT.TUS);
-            CreepTempTextBlock.Text = _metaPipingModel.Units.ConvertTemperatureFromMKSToString(material.CreepTemperature, 20) + " " + _metaPipingModel.Units.GetUnitLabel(UNIT.TUS);
+            MaxTempTextBlock.Text = _metaPipingModel.Units.ConvertTemperatureFromMKSToString(material.MaxTemperature, 20) + " " + _metaPipingModel.Units.GetUnitLabel(UNIT.Temperature);
+            CreepTempTextBlock.Text = _metaPipingModel.Units.ConvertTemperatureFromMKSToString(material.CreepTemperature, 20) + " " + _metaPipingModel.Units.GetUnitLabel(UNIT.Temperature);
             edpf1TextBlock.Text = StrUtils.SmartFormat(material.EpsDpf1 * 100, 20);
             edpf3TextBlock.Text = StrUtils.SmartFormat(material.EpsDpf3 * 100, 20);
             Kdp1TextBlock.Text = StrUtils.SmartFormat(material.KDp1, 20);
@@ -177,9 +177,9 @@ namespace Obdanix.MetaPiping.Specification
                     {
                         material.GetCyclicCoefficients(temperature, out coefficient1, out coefficient2);
                     }
-                    ResultTextBox.Text = _metaPipingModel.Units.ConvertFromMKSToString(UNIT.MKP, coefficient1, 20, false);
+                    ResultTextBox.Text = _metaPipingModel.Units.ConvertFromMKSToString(UNIT.Stress, coefficient1, 20, false);
                     Result2TextBox.Text = StrUtils.SmartFormat(coefficient2, 20);
-                    UnitTextBlock.Text = _metaPipingModel.Units.GetUnitLabel(UNIT.MKP);
+                    UnitTextBlock.Text = _metaPipingModel.Units.GetUnitLabel(UNIT.Stress);
                     Unit2TextBlock.Text = "";
                     break;
                 case 8:
@@ -193,9 +193,9 @@ namespace Obdanix.MetaPiping.Specification
                     // X is kept in percent to match the chart's strain axis, which plots strain *
                     // 100.
                     _parameter.X = input2;
-                    _parameter.Y = _metaPipingModel.Units.ConvertFromMKS(UNIT.MKP, stress);
+                    _parameter.Y = _metaPipingModel.Units.ConvertFromMKS(UNIT.Stress, stress);
                     ResultTextBox.Text = StrUtils.SmartFormat(_parameter.Y, 20);
-                    UnitTextBlock.Text = _metaPipingModel.Units.GetUnitLabel(UNIT.MKP);
+                    UnitTextBlock.Text = _metaPipingModel.Units.GetUnitLabel(UNIT.Stress);
                     break;
                 case 11:
                 case 12:
@@ -203,7 +203,7 @@ namespace Obdanix.MetaPiping.Specification
                     // The stress is entered in the user unit. Only the value passed to the
                     // material is converted to MKS. X stays in the user unit to match the chart's
                     // horizontal axis.
-                    stress = _metaPipingModel.Units.ConvertToMKS(UNIT.MKP, input2);
+                    stress = _metaPipingModel.Units.ConvertToMKS(UNIT.Stress, input2);
                     _parameter.X = input2;
                     _parameter.Y = index == 11
                         ? material.GetKe(temperature, stress)
@@ -243,7 +243,7 @@ namespace Obdanix.MetaPiping.Specification
                     _parameter.X = input1;
                     _parameter.Y = _metaPipingModel.Units.ConvertTemperatureFromMKS(temperature);
                     ResultTextBox.Text = StrUtils.SmartFormat(_parameter.Y, 20);
-                    UnitTextBlock.Text = _metaPipingModel.Units.GetUnitLabel(UNIT.TUS);
+                    UnitTextBlock.Text = _metaPipingModel.Units.GetUnitLabel(UNIT.Temperature);
                     break;
                 case 17:
                 case 18:
@@ -257,9 +257,9 @@ namespace Obdanix.MetaPiping.Specification
                             ? material.GeStStress(temperature, input2, _metaPipingModel.ExtrapolateCreepCurves)
                             : material.GeSrStress(temperature, input2, _metaPipingModel.ExtrapolateCreepCurves);
                         _parameter.X = input2;
-                        _parameter.Y = _metaPipingModel.Units.ConvertFromMKS(UNIT.MKP, stress);
+                        _parameter.Y = _metaPipingModel.Units.ConvertFromMKS(UNIT.Stress, stress);
                         ResultTextBox.Text = StrUtils.SmartFormat(_parameter.Y, 20);
-                        UnitTextBlock.Text = _metaPipingModel.Units.GetUnitLabel(UNIT.MKP);
+                        UnitTextBlock.Text = _metaPipingModel.Units.GetUnitLabel(UNIT.Stress);
                     }
                     else
                     {
@@ -305,7 +305,7 @@ namespace Obdanix.MetaPiping.Specification
                 case 22:
                 case 23:
                     temperature = _metaPipingModel.Units.ConvertTemperatureToMKS(input1);
-                    stress = _metaPipingModel.Units.ConvertToMKS(UNIT.MKP, input2);
+                    stress = _metaPipingModel.Units.ConvertToMKS(UNIT.Stress, input2);
                     _parameter.X = input2;
                     _parameter.Y = index == 22
                         ? material.GeStDuration(temperature, stress, _metaPipingModel.ExtrapolateCreepCurves)
@@ -342,7 +342,7 @@ namespace Obdanix.MetaPiping.Specification
         {
             var material = _material as RCCMRxMaterial;
 
-            Input1TextBlock.Text = _obdanixApplication.GetTranslated("Identification.Temperature") + _metaPipingModel.Units.GetUnitLabel(UNIT.TUS);
+            Input1TextBlock.Text = _obdanixApplication.GetTranslated("Identification.Temperature") + _metaPipingModel.Units.GetUnitLabel(UNIT.Temperature);
             Input1TextBlock.Visibility = Visibility.Visible;
             Input1TextBox.Text = "";
             Input1TextBox.Visibility = Visibility.Visible;
@@ -390,7 +390,7 @@ namespace Obdanix.MetaPiping.Specification
                 case 11:
                 case 12:
                     Input2TextBlock.Text = _obdanixApplication.GetTranslated("")
-                        + _metaPipingModel.Units.GetUnitLabel(UNIT.MKP);
+                        + _metaPipingModel.Units.GetUnitLabel(UNIT.Stress);
                     Input2TextBlock.Visibility = Visibility.Visible;
                     Input2TextBox.Text = "";
                     Input2TextBox.Visibility = Visibility.Visible;
@@ -465,7 +465,7 @@ namespace Obdanix.MetaPiping.Specification
                         Input1TextBox.Text = _metaPipingModel.Units.ConvertTemperatureFromMKSToString(material.CreepTemperature, 20);
                     }
                     Input2TextBlock.Text = _obdanixApplication.GetTranslated("Identification.Stress")
-                        + _metaPipingModel.Units.GetUnitLabel(UNIT.MKP);
+                        + _metaPipingModel.Units.GetUnitLabel(UNIT.Stress);
                     Input2TextBlock.Visibility = Visibility.Visible;
                     Input2TextBox.Text = "";
                     Input2TextBox.Visibility = Visibility.Visible;
@@ -500,7 +500,7 @@ namespace Obdanix.MetaPiping.Specification
             // Without this reset, those axes would carry over to the next entry.
             Chart.HorizontalAxis = new LinearAxis();
             Chart.VerticalAxis = new LinearAxis();
-            Chart.HorizontalAxis.Title = "Identification.Temperature" + _metaPipingModel.Units.GetUnitLabel(UNIT.TUS);
+            Chart.HorizontalAxis.Title = "Identification.Temperature" + _metaPipingModel.Units.GetUnitLabel(UNIT.Temperature);
             Chart.VerticalAxis.Title = "";
 
             var series = new ScatterLineSeries();
@@ -573,7 +573,7 @@ namespace Obdanix.MetaPiping.Specification
                         // plotted from 0 to 10 percent.
                         int count = (int)Math.Round(0.1 / step) + 1;
                         Chart.HorizontalAxis.Title = "Identification.Strain";
-                        Chart.VerticalAxis.Title = "Identification.Stress" + _metaPipingModel.Units.GetUnitLabel(UNIT.MKP);
+                        Chart.VerticalAxis.Title = "Identification.Stress" + _metaPipingModel.Units.GetUnitLabel(UNIT.Stress);
                         // The curve temperature is read from the text box rather than from the
                         // last compute, so the plot follows whatever is currently typed.
                         temperature = _metaPipingModel.Units.ConvertTemperatureToMKS(Input1TextBox.Text);
@@ -583,7 +583,7 @@ namespace Obdanix.MetaPiping.Specification
                             double stress = index == 8
                                 ? material.GetTensileStress(temperature, strain)
                                 : material.GetCyclicStress(temperature, strain);
-                            AddPoint(series, strain * 100, _metaPipingModel.Units.ConvertFromMKS(UNIT.MKP, stress));
+                            AddPoint(series, strain * 100, _metaPipingModel.Units.ConvertFromMKS(UNIT.Stress, stress));
                         }
                         // AddTemperatureAnnotation reads the last point. That is always there
                         // here, because count is at least 1.
@@ -597,7 +597,7 @@ namespace Obdanix.MetaPiping.Specification
                         // Stress runs from 0 to 1.5e9 in the MKS unit in steps of 5e7, which gives
                         // 31 points.
                         int count = (int)Math.Round(1.5e9 / step) + 1;
-                        Chart.HorizontalAxis.Title = "" + _metaPipingModel.Units.GetUnitLabel(UNIT.MKP);
+                        Chart.HorizontalAxis.Title = "" + _metaPipingModel.Units.GetUnitLabel(UNIT.Stress);
                         Chart.VerticalAxis.Title = "";
                         temperature = _metaPipingModel.Units.ConvertTemperatureToMKS(Input1TextBox.Text);
                         for (int i = 0; i < count; i++)
@@ -606,7 +606,7 @@ namespace Obdanix.MetaPiping.Specification
                             double factor = index == 11
                                 ? material.GetKe(temperature, stress)
                                 : material.GetKn(temperature, stress);
-                            AddPoint(series, _metaPipingModel.Units.ConvertFromMKS(UNIT.MKP, stress), factor);
+                            AddPoint(series, _metaPipingModel.Units.ConvertFromMKS(UNIT.Stress, stress), factor);
                         }
                         AddTemperatureAnnotation(series, Brushes.DodgerBlue);
                         break;
@@ -680,7 +680,7 @@ namespace Obdanix.MetaPiping.Specification
                     {
                         Chart.HorizontalAxis = new LogarithmicAxis();
                         Chart.HorizontalAxis.Title = "Identification.Time";
-                        Chart.VerticalAxis.Title = "Identification.Temperature" + _metaPipingModel.Units.GetUnitLabel(UNIT.TUS);
+                        Chart.VerticalAxis.Title = "Identification.Temperature" + _metaPipingModel.Units.GetUnitLabel(UNIT.Temperature);
                         int step = 0;
                         // Time goes 1.5^n from 1 up to 300000, which gives 32 points (n = 0 to
                         // 31). The last point is about 2.9e5 hours of whatever unit the material
@@ -698,7 +698,7 @@ namespace Obdanix.MetaPiping.Specification
                         Chart.HorizontalAxis = new LogarithmicAxis();
                         Chart.VerticalAxis = new LogarithmicAxis();
                         Chart.HorizontalAxis.Title = "Identification.Time";
-                        Chart.VerticalAxis.Title = "Identification.Stress" + _metaPipingModel.Units.GetUnitLabel(UNIT.MKP);
+                        Chart.VerticalAxis.Title = "Identification.Stress" + _metaPipingModel.Units.GetUnitLabel(UNIT.Stress);
                         temperature = _metaPipingModel.Units.ConvertTemperatureToMKS(Input1TextBox.Text);
                         // Outside the creep range the main curve is left empty. PlotMultiCurves
                         // still runs, so the per-temperature curves can be drawn anyway.
@@ -710,7 +710,7 @@ namespace Obdanix.MetaPiping.Specification
                                 double stress = index == 17
                                     ? material.GeStStress(temperature, time, _metaPipingModel.ExtrapolateCreepCurves)
                                     : material.GeSrStress(temperature, time, _metaPipingModel.ExtrapolateCreepCurves);
-                                stress = _metaPipingModel.Units.ConvertFromMKS(UNIT.MKP, stress);
+                                stress = _metaPipingModel.Units.ConvertFromMKS(UNIT.Stress, stress);
                                 if (stress > 0)
                                 {
                                     AddPoint(series, time, stress);
@@ -751,7 +751,7 @@ namespace Obdanix.MetaPiping.Specification
                         double factor = index == 22 ? 1.5 : 1.2;
                         Chart.HorizontalAxis = new LogarithmicAxis();
                         Chart.VerticalAxis = new LogarithmicAxis();
-                        Chart.HorizontalAxis.Title = "Identification.Stress" + _metaPipingModel.Units.GetUnitLabel(UNIT.MKP);
+                        Chart.HorizontalAxis.Title = "Identification.Stress" + _metaPipingModel.Units.GetUnitLabel(UNIT.Stress);
                         Chart.VerticalAxis.Title = "Identification.Time";
                         temperature = _metaPipingModel.Units.ConvertTemperatureToMKS(Input1TextBox.Text);
                         int step = 0;
@@ -764,7 +764,7 @@ namespace Obdanix.MetaPiping.Specification
                             // keeps the logarithmic time axis within a usable range.
                             if (duration > 0 && duration < 1e8)
                             {
-                                AddPoint(series, _metaPipingModel.Units.ConvertFromMKS(UNIT.MKP, stress), duration);
+                                AddPoint(series, _metaPipingModel.Units.ConvertFromMKS(UNIT.Stress, stress), duration);
                             }
                         }
                         // The annotation needs at least two points here, so a lone point gets no
@@ -838,7 +838,7 @@ namespace Obdanix.MetaPiping.Specification
 
         /// <summary>
         /// Maps the mechanical entries 0 to 6 to the unit of their value. Any other index gives
-        /// UNIT.NONE and a null property name, so only entries 0 to 6 may pass here.
+        /// UNIT.Dimensionless and a null property name, so only entries 0 to 6 may pass here.
         /// </summary>
         private static UNIT GetPropertyUnit(int index, out string propertyName)
         {
@@ -846,24 +846,24 @@ namespace Obdanix.MetaPiping.Specification
             {
                 case 0:
                     propertyName = "";
-                    return UNIT.MODULUS;
+                    return UNIT.YoungModulus;
                 case 1:
                     propertyName = "";
-                    return UNIT.ALPHA;
+                    return UNIT.ThermalExpansionCoefficient;
                 case 2:
                     propertyName = "";
-                    return UNIT.CONDUCTIVITY;
+                    return UNIT.ThermalConductivity;
                 case 3:
                     propertyName = "";
-                    return UNIT.DIFFUSIVITY;
+                    return UNIT.ThermalDiffusivity;
                 case 4:
                 case 5:
                 case 6:
                     propertyName = "";
-                    return UNIT.MKP;
+                    return UNIT.Stress;
                 default:
                     propertyName = null;
-                    return UNIT.NONE;
+                    return UNIT.Dimensionless;
             }
         }
 
@@ -883,7 +883,7 @@ namespace Obdanix.MetaPiping.Specification
             {
                 HorizontalValue = lastPoint.XValue,
                 VerticalValue = lastPoint.YValue,
-                Content = Input1TextBox.Text + " " + _metaPipingModel.Units.GetUnitLabel(UNIT.TUS),
+                Content = Input1TextBox.Text + " " + _metaPipingModel.Units.GetUnitLabel(UNIT.Temperature),
                 Foreground = foreground,
                 FontSize = 14
             };
@@ -925,7 +925,7 @@ namespace Obdanix.MetaPiping.Specification
                             double stress = index == 17
                                 ? material.GeStStress(temp, time, _metaPipingModel.ExtrapolateCreepCurves)
                                 : material.GeSrStress(temp, time, _metaPipingModel.ExtrapolateCreepCurves);
-                            stress = _metaPipingModel.Units.ConvertFromMKS(UNIT.MKP, stress);
+                            stress = _metaPipingModel.Units.ConvertFromMKS(UNIT.Stress, stress);
                             if (stress > 0)
                             {
                                 AddPoint(scatterLineSeries, time, stress);
@@ -943,7 +943,7 @@ namespace Obdanix.MetaPiping.Specification
                             double duration = index == 22
                                 ? material.GeStDuration(temp, stress, _metaPipingModel.ExtrapolateCreepCurves)
                                 : material.GeSrDuration(temp, stress, _metaPipingModel.ExtrapolateCreepCurves);
-                            double stressValue = _metaPipingModel.Units.ConvertFromMKS(UNIT.MKP, stress);
+                            double stressValue = _metaPipingModel.Units.ConvertFromMKS(UNIT.Stress, stress);
                             if (duration > 0 && duration < 1e+8)
                             {
                                 AddPoint(scatterLineSeries, stressValue, duration);
@@ -964,7 +964,7 @@ namespace Obdanix.MetaPiping.Specification
                 {
                     HorizontalValue = lastPoint.XValue,
                     VerticalValue = lastPoint.YValue,
-                    Content = temperatureText + " " + _metaPipingModel.Units.GetUnitLabel(UNIT.TUS),
+                    Content = temperatureText + " " + _metaPipingModel.Units.GetUnitLabel(UNIT.Temperature),
                     Foreground = stroke,
                     FontSize = 14
                 };

@@ -542,12 +542,12 @@ namespace Obdanix.MetaPiping.Specification
                         aTextBlock.Text = MethodDispatcher.AddEvent(1276);
                         // Each header column shows its unit only as a tooltip, in the unit system
                         // held by m_Model.
-                        aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.TEMPERATURE);
+                        aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Temperature);
                         break;
 
                     case 1:
                         aTextBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2200), MethodDispatcher.AddEvent(2204));
-                        aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.ELASTICITY);
+                        aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.YoungModulus);
                         break;
 
                     case 2:
@@ -559,57 +559,57 @@ namespace Obdanix.MetaPiping.Specification
                         int tOption = tModel.ThermalExpansionOption;
                         if (tOption == 0)
                         {
-                            aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.EXPANSION_COEFFICIENT);
+                            aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.ThermalExpansionCoefficient);
                         }
                         else if (tOption == 1 || tOption == 2)
                         {
-                            aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.EXPANSION);
+                            aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.LinearThermalExpansion);
                         }
                         break;
 
                     case 3:
                         aTextBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2208), MethodDispatcher.AddEvent(2204));
-                        aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.STRESS);
+                        aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress);
                         break;
 
                     case 4:
                         aTextBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(1900), MethodDispatcher.AddEvent(2204));
-                        aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.STRESS);
+                        aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress);
                         break;
 
                     case 5:
                         aTextBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(1896), MethodDispatcher.AddEvent(2204));
-                        aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.STRESS);
+                        aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress);
                         break;
 
                     case 6:
                         aTextBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2212), MethodDispatcher.AddEvent(2204));
-                        aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.STRESS);
+                        aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress);
                         break;
 
                     case 7:
                         aTextBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(1904), MethodDispatcher.AddEvent(2204));
-                        aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.STRESS);
+                        aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress);
                         break;
 
                     case 8:
                         aTextBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2216), MethodDispatcher.AddEvent(2204));
-                        aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.ELASTICITY);
+                        aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.YoungModulus);
                         break;
 
                     case 9:
                         aTextBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2220), MethodDispatcher.AddEvent(2204));
-                        aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.ELASTICITY);
+                        aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.YoungModulus);
                         break;
 
                     case 10:
                         aTextBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2224), MethodDispatcher.AddEvent(2204));
-                        aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.CONDUCTIVITY);
+                        aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.ThermalConductivity);
                         break;
 
                     case 11:
                         aTextBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2228), MethodDispatcher.AddEvent(2204));
-                        aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.DIFFUSIVITY);
+                        aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.ThermalDiffusivity);
                         break;
                 }
             }
@@ -640,7 +640,7 @@ namespace Obdanix.MetaPiping.Specification
             {
                 tModel = (MaterialModel)aItem.Tag;
                 aTextBox.Text = tModel.HDPE_EX.ToString();
-                aTextBox.ToolTip = m_Model.Units.GetUnitLabel(UNIT.EXPANSION);
+                aTextBox.ToolTip = m_Model.Units.GetUnitLabel(UNIT.LinearThermalExpansion);
                 // The HDPE expansion value is display-only, even in editable mode.
                 aTextBox.IsEnabled = false;
             }
@@ -648,7 +648,7 @@ namespace Obdanix.MetaPiping.Specification
             {
                 tModel = (MaterialModel)aItem.Tag;
                 aTextBox.Text = tModel.RO.ToString();
-                aTextBox.ToolTip = m_Model.Units.GetUnitLabel(UNIT.DENSITY);
+                aTextBox.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Density);
             }
             else if (aName == MethodDispatcher.AddEvent(1724))
             {
@@ -667,12 +667,12 @@ namespace Obdanix.MetaPiping.Specification
             {
                 tModel = (MaterialModel)aItem.Tag;
                 aTextBox.Text = tModel.MaxTemperature.ToString();
-                aTextBox.ToolTip = m_Model.Units.GetUnitLabel(UNIT.TEMPERATURE);
+                aTextBox.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Temperature);
             }
             else if (aName == MethodDispatcher.AddEvent(2140))
             {
                 aTextBox.Text = m_MaterialLibraryModel.RefTemperature.ToString();
-                aTextBox.ToolTip = m_Model.Units.GetUnitLabel(UNIT.TEMPERATURE);
+                aTextBox.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Temperature);
             }
             else if (aName == MethodDispatcher.AddEvent(1308))
             {

@@ -518,11 +518,11 @@ namespace Obdanix.MetaPiping.Specification
                         break;
                     case 2:
                         aTextBlock.Text = MethodDispatcher.AddEvent(2348);
-                        aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Dimension);
+                        aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 3:
                         aTextBlock.Text = MethodDispatcher.AddEvent(1536);
-                        aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Dimension);
+                        aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 4:
                         aTextBlock.Text = MethodDispatcher.AddEvent(1448);
@@ -615,7 +615,7 @@ namespace Obdanix.MetaPiping.Specification
                         break;
                     case 3:
                         aTextBlock.Text = MethodDispatcher.AddEvent(2356);
-                        aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Dimension);
+                        aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 4:
                         aTextBlock.Text = MethodDispatcher.AddEvent(1532);

@@ -482,11 +482,11 @@ namespace Obdanix.MetaPiping.Specification
                             block.Text = this.m_TagState.GetTranslated("MetaPiping.Simple.Length");
                             // Unit labels come from the model's unit system and appear as
                             // tooltips, not in the header text.
-                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.LENGTH);
+                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.Length);
                             break;
                         case 3:
                             block.Text = this.m_TagState.GetTranslated("MetaPiping.Simple.Mass");
-                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.KILOGRAMS);
+                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.Mass);
                             break;
                         case 4:
                             block.Text = this.m_TagState.GetTranslated("MetaPiping.Special.ThicknessFactor");
@@ -565,22 +565,22 @@ namespace Obdanix.MetaPiping.Specification
                             break;
                         case 2:
                             block.Text = this.m_TagState.GetTranslated("MetaPiping.Simple.Length");
-                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.LENGTH);
+                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.Length);
                             break;
                         case 3:
                             block.Text = this.m_TagState.GetTranslated("MetaPiping.Simple.Mass");
-                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.KILOGRAMS);
+                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.Mass);
                             break;
                         case 4:
                             block.Text = this.m_TagState.GetTranslated("MetaPiping.Special.ThicknessFactor");
                             break;
                         case 5:
                             block.Text = this.m_TagState.GetTranslated("MetaPiping.Special.OutsideDiameter");
-                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.DIAMETER);
+                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.Diameter);
                             break;
                         case 6:
                             block.Text = this.m_TagState.GetTranslated("MetaPiping.Special.Thickness");
-                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.DIAMETER);
+                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.Diameter);
                             break;
                         case 7:
                             block.Text = this.m_TagState.GetTranslated("Standard.TextBox.Description");
@@ -634,31 +634,31 @@ namespace Obdanix.MetaPiping.Specification
                             break;
                         case 2:
                             block.Text = this.m_TagState.GetTranslated("MetaPiping.Simple.Length");
-                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.LENGTH);
+                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.Length);
                             break;
                         case 3:
                             block.Text = this.m_TagState.GetTranslated("MetaPiping.Simple.Mass");
-                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.KILOGRAMS);
+                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.Mass);
                             break;
                         case 4:
                             block.Text = this.m_TagState.GetTranslated("MetaPiping.Special.PressureArea");
-                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.PRESSUREAREA);
+                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.Area);
                             break;
                         case 5:
                             block.Text = this.m_TagState.GetTranslated("MetaPiping.Special.AxialStiffness");
-                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.LINEARSTIFFNESS);
+                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.TranslationStiffness);
                             break;
                         case 6:
                             block.Text = this.m_TagState.GetTranslated("MetaPiping.Special.LateralStiffness");
-                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.LINEARSTIFFNESS);
+                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.TranslationStiffness);
                             break;
                         case 7:
                             block.Text = this.m_TagState.GetTranslated("MetaPiping.Special.AngularStiffness");
-                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.ROTATIONALSTIFFNESS);
+                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.RotationStiffness);
                             break;
                         case 8:
                             block.Text = this.m_TagState.GetTranslated("MetaPiping.Special.TorsionalStiffness");
-                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.ROTATIONALSTIFFNESS);
+                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.RotationStiffness);
                             break;
                         case 9:
                             block.Text = this.m_TagState.GetTranslated("Standard.TextBox.Description");
@@ -716,11 +716,11 @@ namespace Obdanix.MetaPiping.Specification
                         // column sits one lower than in the other headers.
                         case 1:
                             block.Text = this.m_TagState.GetTranslated("MetaPiping.Simple.Length");
-                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.LENGTH);
+                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.Length);
                             break;
                         case 2:
                             block.Text = this.m_TagState.GetTranslated("MetaPiping.Simple.Mass");
-                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.KILOGRAMS);
+                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.Mass);
                             break;
                         case 3:
                             block.Text = this.m_TagState.GetTranslated("MetaPiping.Special.ThicknessFactor");

@@ -196,7 +196,7 @@ namespace Obdanix.MetaPiping.Specification
                         m.ToolTip =
                             this.application.GetTranslated(MethodDispatcher.AddEvent(2040)) +
                             MethodDispatcher.AddEvent(1688)                                 +
-                            this.model.Units.GetUnitLabel(UNIT.UNIT_MM);
+                            this.model.Units.GetUnitLabel(UNIT.Diameter);
                         return;
                     case 2:
                         m.Foreground = this.highlightBrush;
@@ -204,7 +204,7 @@ namespace Obdanix.MetaPiping.Specification
                         m.ToolTip =
                             this.application.GetTranslated(MethodDispatcher.AddEvent(2040)) +
                             MethodDispatcher.AddEvent(1688)                                 +
-                            this.model.Units.GetUnitLabel(UNIT.UNIT_MM);
+                            this.model.Units.GetUnitLabel(UNIT.Diameter);
                         return;
                     case 3:
                         m.Foreground = this.highlightBrush;
@@ -212,7 +212,7 @@ namespace Obdanix.MetaPiping.Specification
                         m.ToolTip =
                             this.application.GetTranslated(MethodDispatcher.AddEvent(2040)) +
                             MethodDispatcher.AddEvent(1688)                                 +
-                            this.model.Units.GetUnitLabel(UNIT.UNIT_MM);
+                            this.model.Units.GetUnitLabel(UNIT.Diameter);
                         return;
                 }
                 return;

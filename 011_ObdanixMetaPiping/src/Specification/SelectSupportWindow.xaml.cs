@@ -404,19 +404,19 @@ namespace Obdanix.MetaPiping.Specification
                     {
                         case 1:
                             Control.Text = _ObdanixApplication.GetTranslated("648");
-                            Control.ToolTip = _Model.Units.GetUnitLabel(UNIT.ROTATIONALSTIFFNESS);
+                            Control.ToolTip = _Model.Units.GetUnitLabel(UNIT.RotationStiffness);
                             break;
                         case 2:
                             Control.Text = _ObdanixApplication.GetTranslated("2604");
-                            Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.MOMENT);
+                            Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.Moment);
                             break;
                         case 3:
                             Control.Text = _ObdanixApplication.GetTranslated("400");
-                            Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.LENGTH);
+                            Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.Length);
                             break;
                         case 4:
                             Control.Text = _ObdanixApplication.GetTranslated("1532");
-                            Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.MASS);
+                            Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.Mass);
                             break;
                         case 5:
                             Control.Text = _ObdanixApplication.GetTranslated("1308");
@@ -464,19 +464,19 @@ namespace Obdanix.MetaPiping.Specification
                     {
                         case 1:
                             Control.Text = _ObdanixApplication.GetTranslated("648");
-                            Control.ToolTip = _Model.Units.GetUnitLabel(UNIT.STIFFNESS);
+                            Control.ToolTip = _Model.Units.GetUnitLabel(UNIT.TranslationStiffness);
                             break;
                         case 2:
                             Control.Text = _ObdanixApplication.GetTranslated("2612");
-                            Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.FORCE);
+                            Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.Force);
                             break;
                         case 3:
                             Control.Text = _ObdanixApplication.GetTranslated("400");
-                            Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.LENGTH);
+                            Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.Length);
                             break;
                         case 4:
                             Control.Text = _ObdanixApplication.GetTranslated("1532");
-                            Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.MASS);
+                            Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.Mass);
                             break;
                         case 5:
                             Control.Text = _ObdanixApplication.GetTranslated("1308");
@@ -523,19 +523,19 @@ namespace Obdanix.MetaPiping.Specification
                     {
                         case 1:
                             Control.Text = _ObdanixApplication.GetTranslated("648");
-                            Control.ToolTip = _Model.Units.GetUnitLabel(UNIT.STIFFNESS);
+                            Control.ToolTip = _Model.Units.GetUnitLabel(UNIT.TranslationStiffness);
                             break;
                         case 2:
                             Control.Text = _ObdanixApplication.GetTranslated("2612");
-                            Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.FORCE);
+                            Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.Force);
                             break;
                         case 3:
                             Control.Text = _ObdanixApplication.GetTranslated("400");
-                            Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.LENGTH);
+                            Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.Length);
                             break;
                         case 4:
                             Control.Text = _ObdanixApplication.GetTranslated("1532");
-                            Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.MASS);
+                            Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.Mass);
                             break;
                         case 5:
                             Control.Text = _ObdanixApplication.GetTranslated("1308");
@@ -579,12 +579,12 @@ namespace Obdanix.MetaPiping.Specification
                     if (Lane == 1)
                     {
                         Control.Text = _ObdanixApplication.GetTranslated("2620");
-                        Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.FORCE);
+                        Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.Force);
                     }
                     else if (Lane == 2)
                     {
                         Control.Text = _ObdanixApplication.GetTranslated("2612");
-                        Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.FORCE);
+                        Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.Force);
                     }
                     break;
                 case "2576":
@@ -617,19 +617,19 @@ namespace Obdanix.MetaPiping.Specification
                     {
                         case 1:
                             Control.Text = _ObdanixApplication.GetTranslated("648");
-                            Control.ToolTip = _Model.Units.GetUnitLabel(UNIT.STIFFNESS);
+                            Control.ToolTip = _Model.Units.GetUnitLabel(UNIT.TranslationStiffness);
                             break;
                         case 2:
                             Control.Text = _ObdanixApplication.GetTranslated("2628");
-                            Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.LENGTH);
+                            Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.Length);
                             break;
                         case 3:
                             Control.Text = _ObdanixApplication.GetTranslated("2632");
-                            Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.LENGTH);
+                            Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.Length);
                             break;
                         case 4:
                             Control.Text = _ObdanixApplication.GetTranslated("1532");
-                            Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.MASS);
+                            Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.Mass);
                             break;
                         case 5:
                             Control.Text = _ObdanixApplication.GetTranslated("1308");
@@ -648,12 +648,12 @@ namespace Obdanix.MetaPiping.Specification
                     if (Lane == 1)
                     {
                         Control.Text = _ObdanixApplication.GetTranslated("2620");
-                        Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.FORCE);
+                        Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.Force);
                     }
                     else if (Lane == 2)
                     {
                         Control.Text = _ObdanixApplication.GetTranslated("2612");
-                        Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.FORCE);
+                        Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.Force);
                     }
                     break;
                 case "2592":
@@ -684,19 +684,19 @@ namespace Obdanix.MetaPiping.Specification
                     {
                         case 1:
                             Control.Text = _ObdanixApplication.GetTranslated("2640");
-                            Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.LENGTH);
+                            Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.Length);
                             break;
                         case 2:
                             Control.Text = _ObdanixApplication.GetTranslated("2628");
-                            Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.LENGTH);
+                            Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.Length);
                             break;
                         case 3:
                             Control.Text = _ObdanixApplication.GetTranslated("2632");
-                            Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.LENGTH);
+                            Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.Length);
                             break;
                         case 4:
                             Control.Text = _ObdanixApplication.GetTranslated("1532");
-                            Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.MASS);
+                            Control.ToolTip = _ObdanixApplication.GetTranslated("670") + "(" + _Model.Units.GetUnitLabel(UNIT.Mass);
                             break;
                         case 5:
                             Control.Text = _ObdanixApplication.GetTranslated("1308");

@@ -247,7 +247,7 @@ namespace Obdanix.MetaPiping.Specification
                 // is reused.
                 PipeGroupModel lPipeGroup = outofspecPipingLibrary.GetPipeGroupByDimensions(lPipeSection.Diameter, lPipeSection.Thickness, model);
                 if (lPipeGroup == null) {
-                    var lPipeGroupName = PipeGroupModel.BuildDenomination(model.Units.ConvertFromMKS(UNIT.LENGTH, lPipeSection.Diameter), 4);
+                    var lPipeGroupName = PipeGroupModel.BuildDenomination(model.Units.ConvertFromMKS(UNIT.Length, lPipeSection.Diameter), 4);
                     var lSpecPipeGroup = outofspecPipingLibrary.GetPipeGroupByName(lPipeGroupName);
                     if (lSpecPipeGroup == null) {
                         lSpecPipeGroup = outofspecPipingLibrary.AddPipeGroup(lPipeGroupName);
@@ -258,9 +258,9 @@ namespace Obdanix.MetaPiping.Specification
 
                 // Library values are stored in the model's units, so MKS values are converted
                 // before lookup and storage.
-                double lDiamter = model.Units.ConvertFromMKS(UNIT.LENGTH, lPipeSection.Diameter);
-                double lThickness = model.Units.ConvertFromMKS(UNIT.LENGTH, lPipeSection.Thickness);
-                double lMass = model.Units.ConvertFromMKS(UNIT.LINEARMASS, lPipeSection.LinearMass);
+                double lDiamter = model.Units.ConvertFromMKS(UNIT.Length, lPipeSection.Diameter);
+                double lThickness = model.Units.ConvertFromMKS(UNIT.Length, lPipeSection.Thickness);
+                double lMass = model.Units.ConvertFromMKS(UNIT.LinearMass, lPipeSection.LinearMass);
 
                 String lSectionGroupNameForOutofSpecification = PipeGroupModel.BuildDenomination(lDiamter, 4);
                 // For example, a thickness of 0.0063 in model units gives the denomination

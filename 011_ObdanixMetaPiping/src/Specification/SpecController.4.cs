@@ -75,7 +75,7 @@ namespace Obdanix.MetaPiping.Specification
                         // Model values are stored in MKS. The specification holds them in the
                         // model's user units, so each dimension is converted on the way in.
                         aSpecificationElement.LongWeldMismatch
-                                  = model.Units.ConvertFromMKS(UNIT.DIMENSION, s.LongWeldMismatch);
+                                  = model.Units.ConvertFromMKS(UNIT.Diameter, s.LongWeldMismatch);
 
                         PrepareState(aSpecificationElement, pipesection);
                         outofspecSpecification.Pipes.Add(aSpecificationElement);
@@ -105,7 +105,7 @@ namespace Obdanix.MetaPiping.Specification
                             aSpecificationElement.PN = pipeModel.PN;
                             aSpecificationElement.Connection = s.Node2.JointType;
                             aSpecificationElement.LongWeldType = s.LongWeldType;
-                            aSpecificationElement.LongWeldMismatch = model.Units.ConvertFromMKS(UNIT.DIMENSION, s.LongWeldMismatch);
+                            aSpecificationElement.LongWeldMismatch = model.Units.ConvertFromMKS(UNIT.Diameter, s.LongWeldMismatch);
 
                             PrepareState(aSpecificationElement, pipesection);
                             outofspecSpecification.Pipes.Add(aSpecificationElement);
@@ -204,19 +204,19 @@ namespace Obdanix.MetaPiping.Specification
         {
             // All thickness-like values and the diameter are converted from MKS to the model's
             // user units. The ratios and densities are copied unchanged.
-            pipe.Corrosion = model.Units.ConvertFromMKS(UNIT.DIMENSION, section.Corrosion);
-            pipe.Erosion = model.Units.ConvertFromMKS(UNIT.DIMENSION, section.Erosion);
-            pipe.LinerThickness  = model.Units.ConvertFromMKS(UNIT.DIMENSION, section.LinerThickness);
-            pipe.InsulationThickness = model.Units.ConvertFromMKS(UNIT.DIMENSION, section.InsulationThickness);
-            pipe.TopCoatThickness = model.Units.ConvertFromMKS(UNIT.DIMENSION, section.TopCoatThickness);
-            pipe.SpecialThickness = model.Units.ConvertFromMKS(UNIT.DIMENSION, section.SpecialThickness);
+            pipe.Corrosion = model.Units.ConvertFromMKS(UNIT.Diameter, section.Corrosion);
+            pipe.Erosion = model.Units.ConvertFromMKS(UNIT.Diameter, section.Erosion);
+            pipe.LinerThickness  = model.Units.ConvertFromMKS(UNIT.Diameter, section.LinerThickness);
+            pipe.InsulationThickness = model.Units.ConvertFromMKS(UNIT.Diameter, section.InsulationThickness);
+            pipe.TopCoatThickness = model.Units.ConvertFromMKS(UNIT.Diameter, section.TopCoatThickness);
+            pipe.SpecialThickness = model.Units.ConvertFromMKS(UNIT.Diameter, section.SpecialThickness);
             pipe.OutOfRoundnessShape = section.OvalizationOption;
             pipe.OutOfRoundnessRatio = section.OvalizationRatio;
             // The linear mass uses the LINEARMASS unit rather than DIMENSION.
-            pipe.TotalMass = model.Units.ConvertFromMKS(UNIT.LINEARMASS, section.LinearMass);
-            pipe.BendThickness = model.Units.ConvertFromMKS(UNIT.DIMENSION, section.BendThickness);
-            pipe.Diameter = model.Units.ConvertFromMKS(UNIT.DIMENSION, section.Diameter);
-            pipe.Thickness = model.Units.ConvertFromMKS(UNIT.DIMENSION, section.Thickness);
+            pipe.TotalMass = model.Units.ConvertFromMKS(UNIT.LinearMass, section.LinearMass);
+            pipe.BendThickness = model.Units.ConvertFromMKS(UNIT.Diameter, section.BendThickness);
+            pipe.Diameter = model.Units.ConvertFromMKS(UNIT.Diameter, section.Diameter);
+            pipe.Thickness = model.Units.ConvertFromMKS(UNIT.Diameter, section.Thickness);
             pipe.OperatingDensity = section.OperatingDensity;
             pipe.TestDensity = section.TestDensity;
         }
@@ -337,9 +337,9 @@ namespace Obdanix.MetaPiping.Specification
             if (aSection == null)
             {
                 aSectionName = ModelHelper.CreateNewSectionName(model);
-                aSectionDiameter = model.Units.ConvertToMKS(UNIT.DIMENSION, this.currentPipingValues.SpecPipe.OutsideDiameter);
-                aSectionThickness = model.Units.ConvertToMKS(UNIT.DIMENSION, this.currentPipingValues.SpecPipe.Thickness);
-                aSectionMass = model.Units.ConvertToMKS(UNIT.LINEARMASS, currentPipingValues.SpecPipe.LinearMass);
+                aSectionDiameter = model.Units.ConvertToMKS(UNIT.Diameter, this.currentPipingValues.SpecPipe.OutsideDiameter);
+                aSectionThickness = model.Units.ConvertToMKS(UNIT.Diameter, this.currentPipingValues.SpecPipe.Thickness);
+                aSectionMass = model.Units.ConvertToMKS(UNIT.LinearMass, currentPipingValues.SpecPipe.LinearMass);
             }
             else
             {

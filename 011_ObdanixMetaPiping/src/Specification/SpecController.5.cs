@@ -91,7 +91,7 @@ namespace Obdanix.MetaPiping.Specification
                 material.RefTemperature = model.Units.ConvertTemperatureToMKS(modelMaterial.RefTemp);
                 material.MaxTemperature = model.Units.ConvertTemperatureToMKS(modelMaterial.MaxTemperature);
                 material.ThermalExpansionOption = modelMaterial.ThermalExpansionOption;
-                material.Density = model.Units.ConvertToMKS(UNIT.DENSITY, modelMaterial.RO);
+                material.Density = model.Units.ConvertToMKS(UNIT.Density, modelMaterial.RO);
                 material.Poisson = modelMaterial.SG;
 
                 //Regular material contains the most part of the material properties
@@ -134,7 +134,7 @@ namespace Obdanix.MetaPiping.Specification
                         regularMaterial.FatigueCurve = new SortedList<double, double>();
                         foreach (KeyValuePair<double, double> item in modelMaterial.FatigueCurve)
                         {
-                            regularMaterial.FatigueCurve.Add(model.Units.ConvertToMKS(UNIT.CYCLIC_SIG_SIZE, item.Key), item.Value);
+                            regularMaterial.FatigueCurve.Add(model.Units.ConvertToMKS(UNIT.Stress, item.Key), item.Value);
                         }
                     }
                 }
@@ -143,7 +143,7 @@ namespace Obdanix.MetaPiping.Specification
                     //Hdpe Material
                     if (material is HDPEMaterial hdpeMaterial)
                     {
-                        hdpeMaterial.EX = model.Units.ConvertToMKS(UNIT.YOUNGS_MODULUS, modelMaterial.HDPE_EX);
+                        hdpeMaterial.EX = model.Units.ConvertToMKS(UNIT.YoungModulus, modelMaterial.HDPE_EX);
                         hdpeMaterial.Spec = modelMaterial.HDPE_Spec;
                     }
                     else //RCCMR Material
@@ -178,20 +178,20 @@ namespace Obdanix.MetaPiping.Specification
                     continue;
                 }
 
-                double od = model.Units.ConvertToMKS(UNIT.PIPING_SMALL_LENGTH, pipeModel.OutsideDiameter);
-                var thickness = model.Units.ConvertToMKS(UNIT.PIPING_SMALL_LENGTH, pipeModel.Thickness);
+                double od = model.Units.ConvertToMKS(UNIT.Diameter, pipeModel.OutsideDiameter);
+                var thickness = model.Units.ConvertToMKS(UNIT.Diameter, pipeModel.Thickness);
                 section.SetGeometry(od, thickness);
 
-                section.LinearMass = model.Units.ConvertToMKS(UNIT.LINEAR_MASS, pipe.TotalMass);
-                section.InsulationThickness = model.Units.ConvertToMKS(UNIT.PIPING_SMALL_LENGTH, pipe.InsulationThickness);
-                section.Corrosion = model.Units.ConvertToMKS(UNIT.PIPING_SMALL_LENGTH, pipe.Corrosion);
-                section.Erosion = model.Units.ConvertToMKS(UNIT.PIPING_SMALL_LENGTH, pipe.Erosion);
+                section.LinearMass = model.Units.ConvertToMKS(UNIT.LinearMass, pipe.TotalMass);
+                section.InsulationThickness = model.Units.ConvertToMKS(UNIT.Diameter, pipe.InsulationThickness);
+                section.Corrosion = model.Units.ConvertToMKS(UNIT.Diameter, pipe.Corrosion);
+                section.Erosion = model.Units.ConvertToMKS(UNIT.Diameter, pipe.Erosion);
                 section.OvalizationOption = pipe.OutOfRoundnessShape;
                 section.OvalizationRatio = pipe.OutOfRoundnessRatio;
-                section.BendThickness = model.Units.ConvertToMKS(UNIT.PIPING_SMALL_LENGTH, pipe.BendThickness);
-                section.LinerThickness = model.Units.ConvertToMKS(UNIT.PIPING_SMALL_LENGTH, pipe.LinerThickness);
-                section.TopCoatThickness = model.Units.ConvertToMKS(UNIT.PIPING_SMALL_LENGTH, pipe.TopCoatThickness);
-                section.SpecialThickness = model.Units.ConvertToMKS(UNIT.PIPING_SMALL_LENGTH, pipe.SpecialThickness);
+                section.BendThickness = model.Units.ConvertToMKS(UNIT.Diameter, pipe.BendThickness);
+                section.LinerThickness = model.Units.ConvertToMKS(UNIT.Diameter, pipe.LinerThickness);
+                section.TopCoatThickness = model.Units.ConvertToMKS(UNIT.Diameter, pipe.TopCoatThickness);
+                section.SpecialThickness = model.Units.ConvertToMKS(UNIT.Diameter, pipe.SpecialThickness);
                 section.Description = pipe.Description;
                 section.OperatingDensity = pipe.OperatingDensity;
                 section.TestDensity = pipe.TestDensity;

@@ -305,7 +305,7 @@ namespace Obdanix.MetaPiping.Specification
 
     public void InitializeSpecificationCombobox()
     {
-      this.InitializeSpecificationCombobox(this.m_RibbonPage.CurrentSpecCombo, this.currentSpecificationName, false);
+      this.InitializeSpecificationCombobox(this.RibbonPage.CurrentSpecCombo, this.currentSpecificationName, false);
     }
 
     /// <summary>
@@ -314,10 +314,10 @@ namespace Obdanix.MetaPiping.Specification
     /// </summary>
     private void RestartState(object sender, SelectionChangedEventArgs e)
     {
-      if (this.m_RibbonPage.CurrentSpecCombo.SelectedItem == null || this.model == null)
+      if (this.RibbonPage.CurrentSpecCombo.SelectedItem == null || this.model == null)
         return;
-      this.currentSpecificationName = (string) ((ContentControl) this.m_RibbonPage.CurrentSpecCombo.SelectedItem).Content;
-      this.currentSpecification = (SpecificationLibraryModel) ((ComboBoxItem) this.m_RibbonPage.CurrentSpecCombo.SelectedItem).Tag;
+      this.currentSpecificationName = (string) ((ContentControl) this.RibbonPage.CurrentSpecCombo.SelectedItem).Content;
+      this.currentSpecification = (SpecificationLibraryModel) ((ComboBoxItem) this.RibbonPage.CurrentSpecCombo.SelectedItem).Tag;
       if (this.currentSpecificationName == this.m_DefaultSpecificationName)
       {
         this.currentMaterialLibrary = this.outofspecMaterialLibrary;
@@ -334,7 +334,7 @@ namespace Obdanix.MetaPiping.Specification
         int aStartId = 9000 + this.model.Specifications.IndexOf(this.currentSpecificationName) * 100;
         this.currentMaterialLibrary.RenameMaterialsWithUnicID(aStartId);
       }
-      this.PipeSectionCombobox_InitializeCombobox(this.m_RibbonPage.CurrentPipeCombo, this.currentSpecification);
+      this.PipeSectionCombobox_InitializeCombobox(this.RibbonPage.CurrentPipeCombo, this.currentSpecification);
     }
 
     public string GetOutOfSpecName()

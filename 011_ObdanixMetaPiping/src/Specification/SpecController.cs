@@ -70,9 +70,23 @@ namespace Obdanix.MetaPiping.Specification
         {
             m_SpecificationLibrary = new List<SpecificationLibraries>();
             m_DefaultSpecificationName = "Out of specification";
-            m_RibbonPage = new SpecificationRibbonPage();
-            m_RibbonPage.CurrentSpecCombo.SelectionChanged += RestartState;
-            m_RibbonPage.CurrentPipeCombo.SelectionChanged += CurrentPipeCombo_SelectionChanged;
+        }
+
+        /// <summary>
+        /// The ribbon page of the current specification and pipe, made on first use (on the UI thread).
+        /// </summary>
+        private SpecificationRibbonPage RibbonPage
+        {
+            get
+            {
+                if (m_RibbonPage == null)
+                {
+                    m_RibbonPage = new SpecificationRibbonPage();
+                    m_RibbonPage.CurrentSpecCombo.SelectionChanged += RestartState;
+                    m_RibbonPage.CurrentPipeCombo.SelectionChanged += CurrentPipeCombo_SelectionChanged;
+                }
+                return m_RibbonPage;
+            }
         }
 
         #endregion
@@ -154,13 +168,13 @@ namespace Obdanix.MetaPiping.Specification
                 {
                     // Clearing the items raises this handler with no selection; those events, and
                     // events before a model is set, are ignored.
-                    if (m_RibbonPage.CurrentPipeCombo.SelectedItem == null)
+                    if (RibbonPage.CurrentPipeCombo.SelectedItem == null)
                         return;
 
                     if (model == null)
                         return;
 
-                    SpecificationPipe aSelectedPipe = (SpecificationPipe)((ComboBoxItem)m_RibbonPage.CurrentPipeCombo.SelectedItem).Tag;
+                    SpecificationPipe aSelectedPipe = (SpecificationPipe)((ComboBoxItem)RibbonPage.CurrentPipeCombo.SelectedItem).Tag;
 
                     currentPipingValues.SpecMaterial = GetMaterialWithSpecPipe(aSelectedPipe, false);
                     if (currentPipingValues.SpecMaterial != null)
@@ -172,18 +186,18 @@ namespace Obdanix.MetaPiping.Specification
 
                     // Values stored in currentPipingValues are kept in MKS units, converted here
                     // from the model's length unit.
-                    currentPipingValues.MKS_NodeMismatch = model.Units.ConvertToMKS(UNIT.LENGTH, GetNodeMismatchWithSpecPipe(aSelectedPipe));
-                    currentPipingValues.MKS_NodeFilletLength = model.Units.ConvertToMKS(UNIT.LENGTH, GetNodeFilletLengthWithSpecPipe(aSelectedPipe));
+                    currentPipingValues.MKS_NodeMismatch = model.Units.ConvertToMKS(UNIT.Length, GetNodeMismatchWithSpecPipe(aSelectedPipe));
+                    currentPipingValues.MKS_NodeFilletLength = model.Units.ConvertToMKS(UNIT.Length, GetNodeFilletLengthWithSpecPipe(aSelectedPipe));
                     // The node's maximum thickness always starts at zero whatever pipe is picked.
-                    currentPipingValues.MKS_NodeTMax = model.Units.ConvertToMKS(UNIT.LENGTH, 0);
+                    currentPipingValues.MKS_NodeTMax = model.Units.ConvertToMKS(UNIT.Length, 0);
 
                     currentPipingValues.LongWeldType = aSelectedPipe.LongWeldType;
-                    currentPipingValues.MKS_LongWeldMismatch = model.Units.ConvertToMKS(UNIT.LENGTH, aSelectedPipe.LongWeldMismatch);
+                    currentPipingValues.MKS_LongWeldMismatch = model.Units.ConvertToMKS(UNIT.Length, aSelectedPipe.LongWeldMismatch);
 
                     if (currentPipingValues.SpecMaterial != null)
-                        m_RibbonPage.MaterialName.Text = currentPipingValues.SpecMaterial.Denomination + " - " + currentPipingValues.SpecMaterial.Description;
+                        RibbonPage.MaterialName.Text = currentPipingValues.SpecMaterial.Denomination + " - " + currentPipingValues.SpecMaterial.Description;
                     else
-                        m_RibbonPage.MaterialName.Text = "";
+                        RibbonPage.MaterialName.Text = "";
 
                     // The spec entry is stored even when no pipe model below matches it.
                     currentPipingValues.SpecSection = aSelectedPipe;
@@ -200,9 +214,9 @@ namespace Obdanix.MetaPiping.Specification
                             {
                                 currentPipingValues.SpecPipe = aPipeModel;
                                 // The results of these three conversions are not stored.
-                                model.Units.ConvertToMKS(UNIT.LENGTH, aPipeModel.OutsideDiameter);
-                                model.Units.ConvertToMKS(UNIT.LENGTH, aPipeModel.Thickness);
-                                model.Units.ConvertToMKS(UNIT.LINEARMASS, aPipeModel.LinearMass);
+                                model.Units.ConvertToMKS(UNIT.Length, aPipeModel.OutsideDiameter);
+                                model.Units.ConvertToMKS(UNIT.Length, aPipeModel.Thickness);
+                                model.Units.ConvertToMKS(UNIT.LinearMass, aPipeModel.LinearMass);
 
                                 // Set only when both the DN group and the PN model are found;
                                 // otherwise the previous name stays.
@@ -216,7 +230,7 @@ namespace Obdanix.MetaPiping.Specification
                         if (currentPipingValues.SpecBend != null)
                         {
                             // The bend radius is converted as a distance, not a length.
-                            currentPipingValues.MKS_BendRadius = model.Units.ConvertToMKS(UNIT.DISTANCE, currentPipingValues.SpecBend.LR);
+                            currentPipingValues.MKS_BendRadius = model.Units.ConvertToMKS(UNIT.Length, currentPipingValues.SpecBend.LR);
                         }
 
                         currentPipingValues.SpecReducer = GetReducerByName(aSelectedPipe.DN, aSelectedPipe.PN, aSelectedPipe.Material, false);
@@ -388,8 +402,8 @@ namespace Obdanix.MetaPiping.Specification
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Page AddSpecRibbonPage(Frame aFrame)
         {
-            aFrame.Content = m_RibbonPage;
-            return m_RibbonPage;
+            aFrame.Content = RibbonPage;
+            return RibbonPage;
         }
 
         #endregion

@@ -356,16 +356,16 @@ namespace Obdanix.MetaPiping.Specification
 					case 1:
 						// Soil values are entered in display units and stored converted to MKS.
 						// Most other entries in this method store the parsed number unconverted.
-						soil.Kh = _CustomerDispatcher.Units.ConvertToMKS(UNIT.PIPE_STIFFNESS, value);
+						soil.Kh = _CustomerDispatcher.Units.ConvertToMKS(UNIT.SurficialForce, value);
 						break;
 					case 2:
-						soil.Ku = _CustomerDispatcher.Units.ConvertToMKS(UNIT.PIPE_STIFFNESS, value);
+						soil.Ku = _CustomerDispatcher.Units.ConvertToMKS(UNIT.SurficialForce, value);
 						break;
 					case 3:
-						soil.Kd = _CustomerDispatcher.Units.ConvertToMKS(UNIT.PIPE_STIFFNESS, value);
+						soil.Kd = _CustomerDispatcher.Units.ConvertToMKS(UNIT.SurficialForce, value);
 						break;
 					case 4:
-						soil.Ff = _CustomerDispatcher.Units.ConvertToMKS(UNIT.FORCE_PER_LENGTH, value);
+						soil.Ff = _CustomerDispatcher.Units.ConvertToMKS(UNIT.LinearFrictionForce, value);
 						break;
 					default:
 						break;
@@ -378,16 +378,16 @@ namespace Obdanix.MetaPiping.Specification
 				switch (w)
 				{
 					case 1:
-						soil.Gh = _CustomerDispatcher.Units.ConvertToMKS(UNIT.PRESSURE, value);
+						soil.Gh = _CustomerDispatcher.Units.ConvertToMKS(UNIT.Pressure, value);
 						break;
 					case 2:
-						soil.Gu = _CustomerDispatcher.Units.ConvertToMKS(UNIT.PRESSURE, value);
+						soil.Gu = _CustomerDispatcher.Units.ConvertToMKS(UNIT.Pressure, value);
 						break;
 					case 3:
-						soil.Gd = _CustomerDispatcher.Units.ConvertToMKS(UNIT.PRESSURE, value);
+						soil.Gd = _CustomerDispatcher.Units.ConvertToMKS(UNIT.Pressure, value);
 						break;
 					case 4:
-						soil.Gf = _CustomerDispatcher.Units.ConvertToMKS(UNIT.PRESSURE, value);
+						soil.Gf = _CustomerDispatcher.Units.ConvertToMKS(UNIT.Pressure, value);
 						break;
 					default:
 						break;
@@ -405,10 +405,10 @@ namespace Obdanix.MetaPiping.Specification
 				switch (w)
 				{
 					case 1:
-						soil.Lk = _CustomerDispatcher.Units.ConvertToMKS(UNIT.LENGTH, length);
+						soil.Lk = _CustomerDispatcher.Units.ConvertToMKS(UNIT.Length, length);
 						break;
 					case 2:
-						soil.Lf = _CustomerDispatcher.Units.ConvertToMKS(UNIT.LENGTH, length);
+						soil.Lf = _CustomerDispatcher.Units.ConvertToMKS(UNIT.Length, length);
 						break;
 					case 3:
 						soil.Nk = count;
@@ -425,9 +425,9 @@ namespace Obdanix.MetaPiping.Specification
 				Soil soil = (Soil)i.Tag;
 				double.TryParse(m.Text, out value);
 				if (w == 1)
-					soil.Dm = _CustomerDispatcher.Units.ConvertToMKS(UNIT.LENGTH, value);
+					soil.Dm = _CustomerDispatcher.Units.ConvertToMKS(UNIT.Length, value);
 				else if (w == 2)
-					soil.Db = _CustomerDispatcher.Units.ConvertToMKS(UNIT.LENGTH, value);
+					soil.Db = _CustomerDispatcher.Units.ConvertToMKS(UNIT.Length, value);
 			}
 			else if (s == MethodDispatcher.AddEvent(1380))
 			{

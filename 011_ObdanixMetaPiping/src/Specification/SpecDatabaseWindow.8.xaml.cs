@@ -270,30 +270,30 @@ namespace Obdanix.MetaPiping.Specification
                         textBlock.Text = MethodDispatcher.AddEvent(1436);
                         // The tooltip holds only the unit label, looked up on each call. A change
                         // to the unit set shows the next time the cell is filled.
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.diameter);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 5:
                         textBlock.Text = MethodDispatcher.AddEvent(1440);
                         break;
                     case 6:
                         textBlock.Text = MethodDispatcher.AddEvent(1444);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.diameter);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 7:
                         textBlock.Text = MethodDispatcher.AddEvent(1448);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.linear_weight);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.LinearMass);
                         break;
                     case 8:
                         textBlock.Text = MethodDispatcher.AddEvent(1452);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.diameter);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 9:
                         textBlock.Text = MethodDispatcher.AddEvent(1456);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.diameter);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 10:
                         textBlock.Text = MethodDispatcher.AddEvent(1460);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.diameter);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 11:
                         // Columns 11 and 12 both show the same text.
@@ -304,19 +304,19 @@ namespace Obdanix.MetaPiping.Specification
                         break;
                     case 13:
                         textBlock.Text = MethodDispatcher.AddEvent(1468);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.diameter);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 14:
                         textBlock.Text = MethodDispatcher.AddEvent(1472);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.diameter);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 15:
                         textBlock.Text = MethodDispatcher.AddEvent(1476);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.diameter);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 16:
                         textBlock.Text = MethodDispatcher.AddEvent(1364);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.diameter);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 17:
                         textBlock.Text = MethodDispatcher.AddEvent(1480);
@@ -351,11 +351,11 @@ namespace Obdanix.MetaPiping.Specification
                         break;
                     case 4:
                         textBlock.Text = MethodDispatcher.AddEvent(3076);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.temperature);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Temperature);
                         break;
                     case 5:
                         textBlock.Text = MethodDispatcher.AddEvent(3080);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.pressure);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Pressure);
                         break;
                     case 6:
                         textBlock.Text = MethodDispatcher.AddEvent(3084);
@@ -434,19 +434,19 @@ namespace Obdanix.MetaPiping.Specification
                         // The tooltip is built as the unit label, then a fixed separator, then a
                         // translated description. For example, with a unit label "MPa" and a
                         // separator " - ", the result starts "MPa - ".
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.stress) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3164));
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Stress) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3164));
                         break;
                     case 2:
                         textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3168));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.stress) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3172));
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Stress) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3172));
                         break;
                     case 3:
                         textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3176));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.stress) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3180));
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Stress) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3180));
                         break;
                     case 4:
                         textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3184));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.percentage) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3188));
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Dimensionless) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3188));
                         break;
                 }
             }
@@ -460,11 +460,11 @@ namespace Obdanix.MetaPiping.Specification
                         break;
                     case 1:
                         textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3124));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.length) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3128));
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Length) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3128));
                         break;
                     case 2:
                         textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3132));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.length) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3136));
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Length) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3136));
                         break;
                     case 3:
                         textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3140));
@@ -488,19 +488,19 @@ namespace Obdanix.MetaPiping.Specification
                         break;
                     case 1:
                         textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3196));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.diameter) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3200));
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Diameter) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3200));
                         break;
                     case 2:
                         textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3204));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.diameter) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3208));
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Diameter) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3208));
                         break;
                     case 3:
                         textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3212));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.diameter) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3216));
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Diameter) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3216));
                         break;
                     case 4:
                         textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3220));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.diameter) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3224));
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Diameter) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3224));
                         break;
                 }
             }
@@ -519,11 +519,11 @@ namespace Obdanix.MetaPiping.Specification
                         break;
                     case 1:
                         textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3232));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.length) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3236));
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Length) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3236));
                         break;
                     case 2:
                         textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3240));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.length) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3244));
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Length) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3244));
                         break;
                 }
             }
@@ -571,15 +571,15 @@ namespace Obdanix.MetaPiping.Specification
                         break;
                     case 1:
                         textBlock.Text = MethodDispatcher.AddEvent(1524);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.length);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Length);
                         break;
                     case 2:
                         textBlock.Text = MethodDispatcher.AddEvent(1528);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.length);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Length);
                         break;
                     case 3:
                         textBlock.Text = MethodDispatcher.AddEvent(1532);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.mass);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Mass);
                         break;
                 }
             }
@@ -598,15 +598,15 @@ namespace Obdanix.MetaPiping.Specification
                         break;
                     case 2:
                         textBlock.Text = MethodDispatcher.AddEvent(2348);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.diameter);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 3:
                         textBlock.Text = MethodDispatcher.AddEvent(1536);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.diameter);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 4:
                         textBlock.Text = MethodDispatcher.AddEvent(1448);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.linear_weight);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.LinearMass);
                         break;
                 }
             }
@@ -641,13 +641,13 @@ namespace Obdanix.MetaPiping.Specification
                 {
                     case 0:
                         textBlock.Text = MethodDispatcher.AddEvent(1276);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.temperature);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Temperature);
                         break;
                     case 1:
                         // Every material column uses the same second argument; only the first
                         // argument varies from column to column.
                         textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2200), MethodDispatcher.AddEvent(2204));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.modulus);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.YoungModulus);
                         break;
                     case 2:
                         {
@@ -661,49 +661,49 @@ namespace Obdanix.MetaPiping.Specification
                             int option = materialModel.ThermalExpansionOption;
                             if (option == 0)
                             {
-                                textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.expansion_coefficient);
+                                textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.ThermalExpansionCoefficient);
                             }
                             else if (option == 1 || option == 2)
                             {
-                                textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.thermal_expansion);
+                                textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.LinearThermalExpansion);
                             }
                             break;
                         }
                     case 3:
                         textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2208), MethodDispatcher.AddEvent(2204));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.stress);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Stress);
                         break;
                     case 4:
                         textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(1900), MethodDispatcher.AddEvent(2204));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.stress);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Stress);
                         break;
                     case 5:
                         textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(1896), MethodDispatcher.AddEvent(2204));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.stress);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Stress);
                         break;
                     case 6:
                         textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2212), MethodDispatcher.AddEvent(2204));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.stress);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Stress);
                         break;
                     case 7:
                         textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(1904), MethodDispatcher.AddEvent(2204));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.stress);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Stress);
                         break;
                     case 8:
                         textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2216), MethodDispatcher.AddEvent(2204));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.modulus);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.YoungModulus);
                         break;
                     case 9:
                         textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2220), MethodDispatcher.AddEvent(2204));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.modulus);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.YoungModulus);
                         break;
                     case 10:
                         textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2224), MethodDispatcher.AddEvent(2204));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.density);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Density);
                         break;
                     case 11:
                         textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2228), MethodDispatcher.AddEvent(2204));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.conductivity);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.ThermalConductivity);
                         break;
                 }
             }
@@ -713,7 +713,7 @@ namespace Obdanix.MetaPiping.Specification
                 // and length tooltip.
                 textBlock.Foreground = _QueueDispatcher;
                 textBlock.Text = MethodDispatcher.AddEvent(1544);
-                textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.length);
+                textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Length);
             }
             else if (key == MethodDispatcher.AddEvent(2320))
             {
@@ -727,11 +727,11 @@ namespace Obdanix.MetaPiping.Specification
                         break;
                     case 1:
                         textBlock.Text = MethodDispatcher.AddEvent(1544);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.length);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Length);
                         break;
                     case 2:
                         textBlock.Text = MethodDispatcher.AddEvent(1532);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.mass);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Mass);
                         break;
                 }
             }
@@ -745,11 +745,11 @@ namespace Obdanix.MetaPiping.Specification
                         break;
                     case 1:
                         textBlock.Text = MethodDispatcher.AddEvent(1544);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.length);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Length);
                         break;
                     case 2:
                         textBlock.Text = MethodDispatcher.AddEvent(1532);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.mass);
+                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Mass);
                         break;
                 }
             }
@@ -762,7 +762,7 @@ namespace Obdanix.MetaPiping.Specification
                 {
                     textBlock.Text = MethodDispatcher.AddEvent(3092);
                     // Only column 0 carries a unit tooltip here.
-                    textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.stress);
+                    textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Stress);
                 }
                 else if (column == 1)
                 {

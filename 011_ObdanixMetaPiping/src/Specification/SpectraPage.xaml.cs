@@ -376,7 +376,7 @@ namespace Obdanix.MetaPiping.Specification
                         {
                             aText.Foreground = requestState;
                             aText.Text = _InfoState.GetTranslated("ID_spectra_page_157");
-                            aText.ToolTip = _InfoState.GetTranslated("ID_spectra_page_166") + " " + m_RefState.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.Coordinate);
+                            aText.ToolTip = _InfoState.GetTranslated("ID_spectra_page_166") + " " + m_RefState.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.Length);
                         }
                         break;
 
@@ -384,7 +384,7 @@ namespace Obdanix.MetaPiping.Specification
                         {
                             aText.Foreground = requestState;
                             aText.Text = _InfoState.GetTranslated("ID_spectra_page_160");
-                            aText.ToolTip = _InfoState.GetTranslated("ID_spectra_page_166") + " " + m_RefState.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.Coordinate);
+                            aText.ToolTip = _InfoState.GetTranslated("ID_spectra_page_166") + " " + m_RefState.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.Length);
                         }
                         break;
 
@@ -392,7 +392,7 @@ namespace Obdanix.MetaPiping.Specification
                         {
                             aText.Foreground = requestState;
                             aText.Text = _InfoState.GetTranslated("ID_spectra_page_163");
-                            aText.ToolTip = _InfoState.GetTranslated("ID_spectra_page_166") + " " + m_RefState.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.Coordinate);
+                            aText.ToolTip = _InfoState.GetTranslated("ID_spectra_page_166") + " " + m_RefState.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.Length);
                         }
                         break;
                     }

@@ -558,22 +558,22 @@ namespace Obdanix.MetaPiping.Specification
                             m.Text = _application.GetTranslated("STIFFNESS");
                             // m_Model is used here without a null check; it is expected to be set
                             // by the unit combo box initializer before these rows are drawn.
-                            m.ToolTip = m_Model.Units.GetUnitLabel(UNIT.SPRING_STIFFNESS);
+                            m.ToolTip = m_Model.Units.GetUnitLabel(UNIT.TranslationStiffness);
                             break;
 
                         case 2:
                             m.Text = _application.GetTranslated("MAX_FORCE");
-                            m.ToolTip = _application.GetTranslated("DESCRIPTION") + ": " + m_Model.Units.GetUnitLabel(UNIT.FORCE);
+                            m.ToolTip = _application.GetTranslated("DESCRIPTION") + ": " + m_Model.Units.GetUnitLabel(UNIT.Force);
                             break;
 
                         case 3:
                             m.Text = _application.GetTranslated("SIZE");
-                            m.ToolTip = _application.GetTranslated("DESCRIPTION") + ": " + m_Model.Units.GetUnitLabel(UNIT.DISPLACEMENT);
+                            m.ToolTip = _application.GetTranslated("DESCRIPTION") + ": " + m_Model.Units.GetUnitLabel(UNIT.Displacement);
                             break;
 
                         case 4:
                             m.Text = _application.GetTranslated("MASS");
-                            m.ToolTip = _application.GetTranslated("DESCRIPTION") + ": " + m_Model.Units.GetUnitLabel(UNIT.MASS);
+                            m.ToolTip = _application.GetTranslated("DESCRIPTION") + ": " + m_Model.Units.GetUnitLabel(UNIT.Mass);
                             break;
 
                         case 5:
@@ -592,22 +592,22 @@ namespace Obdanix.MetaPiping.Specification
                     {
                         case 1:
                             m.Text = _application.GetTranslated("STIFFNESS");
-                            m.ToolTip = m_Model.Units.GetUnitLabel(UNIT.ROTATIONAL_STIFFNESS);
+                            m.ToolTip = m_Model.Units.GetUnitLabel(UNIT.RotationStiffness);
                             break;
 
                         case 2:
                             m.Text = _application.GetTranslated("MAX_MOMENT");
-                            m.ToolTip = _application.GetTranslated("DESCRIPTION") + ": " + m_Model.Units.GetUnitLabel(UNIT.MOMENT);
+                            m.ToolTip = _application.GetTranslated("DESCRIPTION") + ": " + m_Model.Units.GetUnitLabel(UNIT.Moment);
                             break;
 
                         case 3:
                             m.Text = _application.GetTranslated("SIZE");
-                            m.ToolTip = _application.GetTranslated("DESCRIPTION") + ": " + m_Model.Units.GetUnitLabel(UNIT.DISPLACEMENT);
+                            m.ToolTip = _application.GetTranslated("DESCRIPTION") + ": " + m_Model.Units.GetUnitLabel(UNIT.Displacement);
                             break;
 
                         case 4:
                             m.Text = _application.GetTranslated("MASS");
-                            m.ToolTip = _application.GetTranslated("DESCRIPTION") + ": " + m_Model.Units.GetUnitLabel(UNIT.MASS);
+                            m.ToolTip = _application.GetTranslated("DESCRIPTION") + ": " + m_Model.Units.GetUnitLabel(UNIT.Mass);
                             break;
 
                         case 5:
@@ -626,22 +626,22 @@ namespace Obdanix.MetaPiping.Specification
                     {
                         case 1:
                             m.Text = _application.GetTranslated("STIFFNESS");
-                            m.ToolTip = m_Model.Units.GetUnitLabel(UNIT.SPRING_STIFFNESS);
+                            m.ToolTip = m_Model.Units.GetUnitLabel(UNIT.TranslationStiffness);
                             break;
 
                         case 2:
                             m.Text = _application.GetTranslated("HANGER_SIZE");
-                            m.ToolTip = _application.GetTranslated("DESCRIPTION") + ": " + m_Model.Units.GetUnitLabel(UNIT.DISPLACEMENT);
+                            m.ToolTip = _application.GetTranslated("DESCRIPTION") + ": " + m_Model.Units.GetUnitLabel(UNIT.Displacement);
                             break;
 
                         case 3:
                             m.Text = _application.GetTranslated("CAN_SIZE");
-                            m.ToolTip = _application.GetTranslated("DESCRIPTION") + ": " + m_Model.Units.GetUnitLabel(UNIT.DISPLACEMENT);
+                            m.ToolTip = _application.GetTranslated("DESCRIPTION") + ": " + m_Model.Units.GetUnitLabel(UNIT.Displacement);
                             break;
 
                         case 4:
                             m.Text = _application.GetTranslated("MASS");
-                            m.ToolTip = _application.GetTranslated("DESCRIPTION") + ": " + m_Model.Units.GetUnitLabel(UNIT.MASS);
+                            m.ToolTip = _application.GetTranslated("DESCRIPTION") + ": " + m_Model.Units.GetUnitLabel(UNIT.Mass);
                             break;
 
                         case 5:
@@ -660,22 +660,22 @@ namespace Obdanix.MetaPiping.Specification
                     {
                         case 1:
                             m.Text = _application.GetTranslated("MAX_DISPLACEMENT");
-                            m.ToolTip = _application.GetTranslated("DESCRIPTION") + ": " + m_Model.Units.GetUnitLabel(UNIT.DISPLACEMENT);
+                            m.ToolTip = _application.GetTranslated("DESCRIPTION") + ": " + m_Model.Units.GetUnitLabel(UNIT.Displacement);
                             break;
 
                         case 2:
                             m.Text = _application.GetTranslated("HANGER_SIZE");
-                            m.ToolTip = _application.GetTranslated("DESCRIPTION") + ": " + m_Model.Units.GetUnitLabel(UNIT.DISPLACEMENT);
+                            m.ToolTip = _application.GetTranslated("DESCRIPTION") + ": " + m_Model.Units.GetUnitLabel(UNIT.Displacement);
                             break;
 
                         case 3:
                             m.Text = _application.GetTranslated("CAN_SIZE");
-                            m.ToolTip = _application.GetTranslated("DESCRIPTION") + ": " + m_Model.Units.GetUnitLabel(UNIT.DISPLACEMENT);
+                            m.ToolTip = _application.GetTranslated("DESCRIPTION") + ": " + m_Model.Units.GetUnitLabel(UNIT.Displacement);
                             break;
 
                         case 4:
                             m.Text = _application.GetTranslated("MASS");
-                            m.ToolTip = _application.GetTranslated("DESCRIPTION") + ": " + m_Model.Units.GetUnitLabel(UNIT.MASS);
+                            m.ToolTip = _application.GetTranslated("DESCRIPTION") + ": " + m_Model.Units.GetUnitLabel(UNIT.Mass);
                             break;
 
                         case 5:
@@ -695,12 +695,12 @@ namespace Obdanix.MetaPiping.Specification
                     {
                         case 1:
                             m.Text = _application.GetTranslated("MIN_FORCE");
-                            m.ToolTip = _application.GetTranslated("DESCRIPTION") + ": " + m_Model.Units.GetUnitLabel(UNIT.FORCE);
+                            m.ToolTip = _application.GetTranslated("DESCRIPTION") + ": " + m_Model.Units.GetUnitLabel(UNIT.Force);
                             break;
 
                         case 2:
                             m.Text = _application.GetTranslated("MAX_FORCE");
-                            m.ToolTip = _application.GetTranslated("DESCRIPTION") + ": " + m_Model.Units.GetUnitLabel(UNIT.FORCE);
+                            m.ToolTip = _application.GetTranslated("DESCRIPTION") + ": " + m_Model.Units.GetUnitLabel(UNIT.Force);
                             break;
                     }
 
