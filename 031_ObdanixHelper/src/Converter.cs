@@ -123,4 +123,21 @@ namespace Obdanix.Helper
             return int.TryParse(value as string, NumberStyles.Integer, culture, out int number) ? number : 0;
         }
     }
+
+    /// <summary>
+    /// A double converter for display: zero shows as an empty cell, and an empty or unreadable
+    /// entry reads back as zero.
+    /// </summary>
+    public class BlankZeroDoubleConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value is double number && number == 0 ? string.Empty : value?.ToString();
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return double.TryParse(value as string, NumberStyles.Float, culture, out double number) ? number : 0.0;
+        }
+    }
 }

@@ -348,7 +348,7 @@ namespace Obdanix.PostProcessing
                     // The neck pipe is looked for at the node on the side the mass model points
                     // away from: Node1 for NegativeHalf and Node2 otherwise. If no Pipe is found
                     // there, the flange element's own material is used.
-                    var neck = (((Element)pFlange.Flange).MassModel == MassModel.NegativeHalf ? ((Element)pFlange.Flange).Node1 : ((Element)pFlange.Flange).Node2).Elements.Find(el => el is Pipe);
+                    var neck = (((Element)pFlange.Flange).MassModel == MassModel.AtStart ? ((Element)pFlange.Flange).Node1 : ((Element)pFlange.Flange).Node2).Elements.Find(el => el is Pipe);
                     neckMaterial = neck != null ? neck.Material : ((Element)pFlange.Flange).Material;
                 }
                 else
@@ -410,7 +410,7 @@ namespace Obdanix.PostProcessing
                         if (HL < 0) { warnings.Add(ProcessMapping.ManageUtils(228)); }
                         // Hub thicknesses are required only when there is a hub, because G0 and G1
                         // appear as divisors only on the hubbed path.
-                        if (flangeType == FlangeType.WeldNeck || HL > 0)
+                        if (flangeType == FlangeType.Integral || HL > 0)
                         {
                             if (G0 <= 0) { warnings.Add(ProcessMapping.ManageUtils(232)); }
                             if (G1 <= 0 || G1 < G0) { warnings.Add(ProcessMapping.ManageUtils(236)); }
@@ -489,12 +489,12 @@ namespace Obdanix.PostProcessing
                         }
 
                         // Flange properties.
-                        report.WritePropertyLine(ProcessMapping.ManageUtils(272), 40, designPressure, UNIT.PRESSURE, ProcessMapping.ManageUtils(276));
+                        report.WritePropertyLine(ProcessMapping.ManageUtils(272), 40, designPressure, UNIT.Pressure, ProcessMapping.ManageUtils(276));
                         report.WriteTemperatureLine(ProcessMapping.ManageUtils(280), 40, designTemperature, ProcessMapping.ManageUtils(276));
-                        report.WritePropertyLine(ProcessMapping.ManageUtils(284), 40, DG, UNIT.LINEARDISTANCE, ProcessMapping.ManageUtils(276));
+                        report.WritePropertyLine(ProcessMapping.ManageUtils(284), 40, DG, UNIT.Length, ProcessMapping.ManageUtils(276));
                         if (testCode == 'F')
                         {
-                            report.WritePropertyLine(ProcessMapping.ManageUtils(288), 40, BC, UNIT.LINEARDISTANCE, ProcessMapping.ManageUtils(276));
+                            report.WritePropertyLine(ProcessMapping.ManageUtils(288), 40, BC, UNIT.Length, ProcessMapping.ManageUtils(276));
                         }
                         report.WriteLine('-', 132);
 
@@ -513,21 +513,21 @@ namespace Obdanix.PostProcessing
                         foreach (var result in results)
                         {
                             report.AddCell(string.Format(ProcessMapping.ManageUtils(312), result.PostGroup.Number, result.PostGroup.Level));
-                            report.AddCell(result.P, UNIT.PRESSURE, ProcessMapping.ManageUtils(316));
+                            report.AddCell(result.P, UNIT.Pressure, ProcessMapping.ManageUtils(316));
                             report.AddCell(model.OutUnits.ConvertTemperatureFromMKS(result.T), ProcessMapping.ManageUtils(320));
                             if (testCode == 'A')
                             {
-                                report.AddCell(Math.Max(result.Mf, result.To), UNIT.MOMENT, ProcessMapping.ManageUtils(324));
+                                report.AddCell(Math.Max(result.Mf, result.To), UNIT.Moment, ProcessMapping.ManageUtils(324));
                                 report.AddCell(result.PostGroup.IsDynamic ? ProcessMapping.ManageUtils(328) : ProcessMapping.ManageUtils(300));
-                                report.AddCell(result.Pprime, UNIT.PRESSURE, ProcessMapping.ManageUtils(276));
+                                report.AddCell(result.Pprime, UNIT.Pressure, ProcessMapping.ManageUtils(276));
                             }
                             else
                             {
-                                report.AddCell(result.Fax, UNIT.FORCE, ProcessMapping.ManageUtils(324));
-                                report.AddCell(result.Mf, UNIT.MOMENT, ProcessMapping.ManageUtils(324));
-                                report.AddCell(result.Pprime, UNIT.PRESSURE, ProcessMapping.ManageUtils(316));
+                                report.AddCell(result.Fax, UNIT.Force, ProcessMapping.ManageUtils(324));
+                                report.AddCell(result.Mf, UNIT.Moment, ProcessMapping.ManageUtils(324));
+                                report.AddCell(result.Pprime, UNIT.Pressure, ProcessMapping.ManageUtils(316));
                             }
-                            report.AddCell(result.PM, UNIT.PRESSURE, ProcessMapping.ManageUtils(332));
+                            report.AddCell(result.PM, UNIT.Pressure, ProcessMapping.ManageUtils(332));
                             report.AddCell(result.Ratio_PR, ProcessMapping.ManageUtils(4));
                             report.WriteCells();
                         }
@@ -575,10 +575,10 @@ namespace Obdanix.PostProcessing
                         }
 
                         // Flange properties.
-                        report.WritePropertyLine(ProcessMapping.ManageUtils(272), 40, designPressure, UNIT.PRESSURE, ProcessMapping.ManageUtils(276));
+                        report.WritePropertyLine(ProcessMapping.ManageUtils(272), 40, designPressure, UNIT.Pressure, ProcessMapping.ManageUtils(276));
                         report.WriteTemperatureLine(ProcessMapping.ManageUtils(280), 40, designTemperature, ProcessMapping.ManageUtils(276));
-                        report.WritePropertyLine(ProcessMapping.ManageUtils(356), 40, AB, UNIT.AREA, ProcessMapping.ManageUtils(276));
-                        report.WritePropertyLine(ProcessMapping.ManageUtils(288), 40, BC, UNIT.LINEARDISTANCE, ProcessMapping.ManageUtils(276));
+                        report.WritePropertyLine(ProcessMapping.ManageUtils(356), 40, AB, UNIT.Area, ProcessMapping.ManageUtils(276));
+                        report.WritePropertyLine(ProcessMapping.ManageUtils(288), 40, BC, UNIT.Length, ProcessMapping.ManageUtils(276));
                         report.WriteLine('-', 132);
 
                         // Calculated Stress.
@@ -588,11 +588,11 @@ namespace Obdanix.PostProcessing
                         foreach (var result in results)
                         {
                             report.AddCell(string.Format(ProcessMapping.ManageUtils(312), result.PostGroup.Number, result.PostGroup.Level));
-                            report.AddCell(result.P, UNIT.PRESSURE, ProcessMapping.ManageUtils(316));
+                            report.AddCell(result.P, UNIT.Pressure, ProcessMapping.ManageUtils(316));
                             report.AddCell(model.OutUnits.ConvertTemperatureFromMKS(result.T), ProcessMapping.ManageUtils(320));
-                            report.AddCell(Math.Max(result.Mf, result.To), UNIT.MOMENT, ProcessMapping.ManageUtils(324));
+                            report.AddCell(Math.Max(result.Mf, result.To), UNIT.Moment, ProcessMapping.ManageUtils(324));
                             report.AddCell(testCode == 'A' && result.PostGroup.IsDynamic ? ProcessMapping.ManageUtils(328) : ProcessMapping.ManageUtils(300));
-                            report.AddCell(result.Sb, UNIT.FORCEPERAREA, ProcessMapping.ManageUtils(320));
+                            report.AddCell(result.Sb, UNIT.Stress, ProcessMapping.ManageUtils(320));
                             report.AddCell(result.Ratio_MF, ProcessMapping.ManageUtils(4));
                             report.WriteCells();
                         }
@@ -712,11 +712,11 @@ namespace Obdanix.PostProcessing
                         }
 
                         // Flange properties.
-                        report.WritePropertyLine(ProcessMapping.ManageUtils(272), 40, designPressure, UNIT.PRESSURE, ProcessMapping.ManageUtils(276));
+                        report.WritePropertyLine(ProcessMapping.ManageUtils(272), 40, designPressure, UNIT.Pressure, ProcessMapping.ManageUtils(276));
                         report.WriteTemperatureLine(ProcessMapping.ManageUtils(280), 40, designTemperature, ProcessMapping.ManageUtils(276));
-                        report.WritePropertyLine(ProcessMapping.ManageUtils(356), 40, AB, UNIT.AREA, ProcessMapping.ManageUtils(276));
-                        report.WritePropertyLine(ProcessMapping.ManageUtils(288), 40, BC, UNIT.LINEARDISTANCE, ProcessMapping.ManageUtils(276));
-                        report.WritePropertyLine(ProcessMapping.ManageUtils(380), 40, DR, UNIT.LINEARDISTANCE, ProcessMapping.ManageUtils(276));
+                        report.WritePropertyLine(ProcessMapping.ManageUtils(356), 40, AB, UNIT.Area, ProcessMapping.ManageUtils(276));
+                        report.WritePropertyLine(ProcessMapping.ManageUtils(288), 40, BC, UNIT.Length, ProcessMapping.ManageUtils(276));
+                        report.WritePropertyLine(ProcessMapping.ManageUtils(380), 40, DR, UNIT.Length, ProcessMapping.ManageUtils(276));
                         report.WriteLine('-', 132);
 
                         // Calculated Stress.
@@ -725,19 +725,19 @@ namespace Obdanix.PostProcessing
                         foreach (var result in results)
                         {
                             report.AddCell(string.Format(ProcessMapping.ManageUtils(312), result.PostGroup.Number, result.PostGroup.Level));
-                            report.AddCell(result.P, UNIT.PRESSURE, ProcessMapping.ManageUtils(316));
+                            report.AddCell(result.P, UNIT.Pressure, ProcessMapping.ManageUtils(316));
                             report.AddCell(model.OutUnits.ConvertTemperatureFromMKS(result.T), ProcessMapping.ManageUtils(320));
-                            report.AddCell(Math.Max(result.Mf, result.To), UNIT.MOMENT, ProcessMapping.ManageUtils(324));
+                            report.AddCell(Math.Max(result.Mf, result.To), UNIT.Moment, ProcessMapping.ManageUtils(324));
                             report.AddCell(result.PostGroup.IsDynamic ? ProcessMapping.ManageUtils(328) : ProcessMapping.ManageUtils(300));
                             if (testCode == 'A')
                             {
-                                report.AddCell(result.PM, UNIT.PRESSURE, ProcessMapping.ManageUtils(320));
+                                report.AddCell(result.PM, UNIT.Pressure, ProcessMapping.ManageUtils(320));
                             }
                             else
                             {
                                 report.AddCell(13);
                             }
-                            report.AddCell(result.SyF, UNIT.FORCEPERAREA, ProcessMapping.ManageUtils(392));
+                            report.AddCell(result.SyF, UNIT.Stress, ProcessMapping.ManageUtils(392));
                             if (testCode == 'A')
                             {
                                 report.AddCell(result.Ratio_PR, ProcessMapping.ManageUtils(396));
@@ -960,7 +960,7 @@ namespace Obdanix.PostProcessing
             double[] SA = new double[2];
 
             // No Hub
-            if (flangeType != FlangeType.WeldNeck && HL == 0)
+            if (flangeType != FlangeType.Integral && HL == 0)
             {
                 for (int i = 0; i < 2; i++)
                 {
@@ -1082,13 +1082,13 @@ namespace Obdanix.PostProcessing
 
             WriteFlangeProperties();
 
-            report.WritePropertyLine(ProcessMapping.ManageUtils(416), 40, S_BoltsAmbient, UNIT.FORCEPERAREA, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(420), 40, S_Bolts, UNIT.FORCEPERAREA, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(424), 40, Sb, UNIT.FORCEPERAREA, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(428), 40, S_FA, UNIT.FORCEPERAREA, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(432), 40, S_FO, UNIT.FORCEPERAREA, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(436), 40, SM_FA, UNIT.FORCEPERAREA, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(440), 40, SM_FO, UNIT.FORCEPERAREA, ProcessMapping.ManageUtils(276));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(416), 40, S_BoltsAmbient, UNIT.Stress, ProcessMapping.ManageUtils(276));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(420), 40, S_Bolts, UNIT.Stress, ProcessMapping.ManageUtils(276));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(424), 40, Sb, UNIT.Stress, ProcessMapping.ManageUtils(276));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(428), 40, S_FA, UNIT.Stress, ProcessMapping.ManageUtils(276));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(432), 40, S_FO, UNIT.Stress, ProcessMapping.ManageUtils(276));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(436), 40, SM_FA, UNIT.Stress, ProcessMapping.ManageUtils(276));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(440), 40, SM_FO, UNIT.Stress, ProcessMapping.ManageUtils(276));
             report.WriteLine('-', 132);
 
             if (testCode == 'A')
@@ -1105,19 +1105,19 @@ namespace Obdanix.PostProcessing
             foreach (var result in groups)
             {
                 report.AddCell(string.Format(ProcessMapping.ManageUtils(312), result.PostGroup.Number, result.PostGroup.Level));
-                report.AddCell(result.P, UNIT.PRESSURE, ProcessMapping.ManageUtils(316));
+                report.AddCell(result.P, UNIT.Pressure, ProcessMapping.ManageUtils(316));
                 report.AddCell(model.OutUnits.ConvertTemperatureFromMKS(result.T), ProcessMapping.ManageUtils(320));
                 if (testCode == 'A')
                 {
-                    report.AddCell(Math.Max(result.Mf, result.To), UNIT.MOMENT, ProcessMapping.ManageUtils(324));
+                    report.AddCell(Math.Max(result.Mf, result.To), UNIT.Moment, ProcessMapping.ManageUtils(324));
                     report.AddCell(result.PostGroup.IsDynamic ? ProcessMapping.ManageUtils(328) : ProcessMapping.ManageUtils(300));
-                    report.AddCell(result.Pprime, UNIT.PRESSURE, ProcessMapping.ManageUtils(276));
+                    report.AddCell(result.Pprime, UNIT.Pressure, ProcessMapping.ManageUtils(276));
                 }
                 else
                 {
-                    report.AddCell(result.Fax, UNIT.FORCE, ProcessMapping.ManageUtils(324));
-                    report.AddCell(result.Mf, UNIT.MOMENT, ProcessMapping.ManageUtils(324));
-                    report.AddCell(result.Pprime, UNIT.PRESSURE, ProcessMapping.ManageUtils(316));
+                    report.AddCell(result.Fax, UNIT.Force, ProcessMapping.ManageUtils(324));
+                    report.AddCell(result.Mf, UNIT.Moment, ProcessMapping.ManageUtils(324));
+                    report.AddCell(result.Pprime, UNIT.Pressure, ProcessMapping.ManageUtils(316));
                 }
 
                 report.WriteCells();
@@ -1131,10 +1131,10 @@ namespace Obdanix.PostProcessing
 
             report.WriteLine('-', 132);
             report.WriteLine(ProcessMapping.ManageUtils(452));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(456), 40, F[0], UNIT.FORCE, ProcessMapping.ManageUtils(8));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(460), 40, F[1], UNIT.FORCE, ProcessMapping.ManageUtils(8));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(456), 40, F[0], UNIT.Force, ProcessMapping.ManageUtils(8));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(460), 40, F[1], UNIT.Force, ProcessMapping.ManageUtils(8));
             report.WriteLine(ProcessMapping.ManageUtils(464));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(468), 40, A_Bolt_Required, UNIT.AREA, ProcessMapping.ManageUtils(472));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(468), 40, A_Bolt_Required, UNIT.Area, ProcessMapping.ManageUtils(472));
             report.WriteLine(string.Format(ProcessMapping.ManageUtils(476), RATIO_Bolt));
             report.WriteLine('-', 132);
 
@@ -1147,7 +1147,7 @@ namespace Obdanix.PostProcessing
             }
 
             report.WriteLine(ProcessMapping.ManageUtils(484));
-            if (flangeType == FlangeType.WeldNeck || HL > 0)
+            if (flangeType == FlangeType.Integral || HL > 0)
             {
                 report.WriteLine(string.Format(ProcessMapping.ManageUtils(488), factorF));
                 report.WriteLine(string.Format(ProcessMapping.ManageUtils(492), factorV));
@@ -1157,13 +1157,13 @@ namespace Obdanix.PostProcessing
 
             report.WriteLine(string.Format(ProcessMapping.ManageUtils(504), factorY));
             report.WriteLine(string.Format(ProcessMapping.ManageUtils(508), factorZ));
-            if (flangeType == FlangeType.WeldNeck || HL > 0)
+            if (flangeType == FlangeType.Integral || HL > 0)
             {
-                report.WritePropertyLine(ProcessMapping.ManageUtils(512), 40, factorB1, UNIT.LINEARDISTANCE, ProcessMapping.ManageUtils(276));
+                report.WritePropertyLine(ProcessMapping.ManageUtils(512), 40, factorB1, UNIT.Length, ProcessMapping.ManageUtils(276));
             }
-            report.WritePropertyLine(ProcessMapping.ManageUtils(516), 40, hD, UNIT.LINEARDISTANCE, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(520), 40, hG, UNIT.LINEARDISTANCE, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(524), 40, hT, UNIT.LINEARDISTANCE, ProcessMapping.ManageUtils(276));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(516), 40, hD, UNIT.Length, ProcessMapping.ManageUtils(276));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(520), 40, hG, UNIT.Length, ProcessMapping.ManageUtils(276));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(524), 40, hT, UNIT.Length, ProcessMapping.ManageUtils(276));
             if (testCode == 'F')
             {
                 report.WriteLine(string.Format(ProcessMapping.ManageUtils(528), mx));
@@ -1172,11 +1172,11 @@ namespace Obdanix.PostProcessing
 
             report.WriteLine('-', 132);
             report.WriteLine(ProcessMapping.ManageUtils(536));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(540), 40, W[0], UNIT.FORCE, ProcessMapping.ManageUtils(8));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(544), 40, W[1], UNIT.FORCE, ProcessMapping.ManageUtils(8));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(540), 40, W[0], UNIT.Force, ProcessMapping.ManageUtils(8));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(544), 40, W[1], UNIT.Force, ProcessMapping.ManageUtils(8));
             report.WriteLine(ProcessMapping.ManageUtils(548));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(552), 40, Mo[0], UNIT.MOMENT, ProcessMapping.ManageUtils(8));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(556), 40, Mo[1], UNIT.MOMENT, ProcessMapping.ManageUtils(8));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(552), 40, Mo[0], UNIT.Moment, ProcessMapping.ManageUtils(8));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(556), 40, Mo[1], UNIT.Moment, ProcessMapping.ManageUtils(8));
             report.WriteLine('-', 132);
             report.WriteLine(ProcessMapping.ManageUtils(560));
             report.WriteLine(ProcessMapping.ManageUtils(564) + descriptionLabel);
@@ -1192,36 +1192,36 @@ namespace Obdanix.PostProcessing
                 }
 
                 report.AddCell(ProcessMapping.ManageUtils(576));
-                report.AddCell(SH[i], UNIT.FORCEPERAREA, ProcessMapping.ManageUtils(276));
-                report.AddCell(fAllow[0, i], UNIT.FORCEPERAREA, ProcessMapping.ManageUtils(276));
+                report.AddCell(SH[i], UNIT.Stress, ProcessMapping.ManageUtils(276));
+                report.AddCell(fAllow[0, i], UNIT.Stress, ProcessMapping.ManageUtils(276));
                 report.AddCell(RATIO[0, i], ProcessMapping.ManageUtils(4));
                 report.WriteCells();
                 report.AddCell(ProcessMapping.ManageUtils(580));
-                report.AddCell(SR[i], UNIT.FORCEPERAREA, ProcessMapping.ManageUtils(276));
-                report.AddCell(fAllow[1, i], UNIT.FORCEPERAREA, ProcessMapping.ManageUtils(276));
+                report.AddCell(SR[i], UNIT.Stress, ProcessMapping.ManageUtils(276));
+                report.AddCell(fAllow[1, i], UNIT.Stress, ProcessMapping.ManageUtils(276));
                 report.AddCell(RATIO[1, i], ProcessMapping.ManageUtils(4));
                 report.WriteCells();
                 report.AddCell(ProcessMapping.ManageUtils(584));
-                report.AddCell(ST[i], UNIT.FORCEPERAREA, ProcessMapping.ManageUtils(276));
-                report.AddCell(fAllow[1, i], UNIT.FORCEPERAREA, ProcessMapping.ManageUtils(276));
+                report.AddCell(ST[i], UNIT.Stress, ProcessMapping.ManageUtils(276));
+                report.AddCell(fAllow[1, i], UNIT.Stress, ProcessMapping.ManageUtils(276));
                 report.AddCell(RATIO[2, i], ProcessMapping.ManageUtils(4));
                 report.WriteCells();
                 report.AddCell(ProcessMapping.ManageUtils(588));
-                report.AddCell(SA[i], UNIT.FORCEPERAREA, ProcessMapping.ManageUtils(276));
-                report.AddCell(fAllow[1, i], UNIT.FORCEPERAREA, ProcessMapping.ManageUtils(276));
+                report.AddCell(SA[i], UNIT.Stress, ProcessMapping.ManageUtils(276));
+                report.AddCell(fAllow[1, i], UNIT.Stress, ProcessMapping.ManageUtils(276));
                 report.AddCell(RATIO[3, i], ProcessMapping.ManageUtils(4));
                 report.WriteCells();
             }
 
             report.WriteLine('-', 132);
             report.WriteLine(ProcessMapping.ManageUtils(592));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(596), 40, F[0] / NB, UNIT.FORCE, ProcessMapping.ManageUtils(8));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(600), 40, F[1] / NB, UNIT.FORCE, ProcessMapping.ManageUtils(8));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(596), 40, F[0] / NB, UNIT.Force, ProcessMapping.ManageUtils(8));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(600), 40, F[1] / NB, UNIT.Force, ProcessMapping.ManageUtils(8));
             report.WriteLine(ProcessMapping.ManageUtils(604));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(608), 40, WM1, UNIT.FORCE, ProcessMapping.ManageUtils(8));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(612), 40, WM2, UNIT.FORCE, ProcessMapping.ManageUtils(8));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(616), 40, Wmax[0], UNIT.FORCE, ProcessMapping.ManageUtils(8));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(620), 40, Wmax[1], UNIT.FORCE, ProcessMapping.ManageUtils(8));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(608), 40, WM1, UNIT.Force, ProcessMapping.ManageUtils(8));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(612), 40, WM2, UNIT.Force, ProcessMapping.ManageUtils(8));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(616), 40, Wmax[0], UNIT.Force, ProcessMapping.ManageUtils(8));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(620), 40, Wmax[1], UNIT.Force, ProcessMapping.ManageUtils(8));
             report.WriteLine();
             report.WriteLine(ProcessMapping.ManageUtils(624));
             report.WriteLine(ProcessMapping.ManageUtils(564) + mandatoryLabel + ProcessMapping.ManageUtils(628) + inputLabel);
@@ -1237,10 +1237,10 @@ namespace Obdanix.PostProcessing
                     report.AddCell(ProcessMapping.ManageUtils(636));
                 }
 
-                report.AddCell(Tmin[i], UNIT.MOMENT, ProcessMapping.ManageUtils(8));
-                report.AddCell(Tmax[i], UNIT.MOMENT, ProcessMapping.ManageUtils(8));
-                report.AddCell(WM0, UNIT.FORCE, ProcessMapping.ManageUtils(8));
-                report.AddCell(Math.Min(Wmax[i], WMmin), UNIT.FORCE, ProcessMapping.ManageUtils(8));
+                report.AddCell(Tmin[i], UNIT.Moment, ProcessMapping.ManageUtils(8));
+                report.AddCell(Tmax[i], UNIT.Moment, ProcessMapping.ManageUtils(8));
+                report.AddCell(WM0, UNIT.Force, ProcessMapping.ManageUtils(8));
+                report.AddCell(Math.Min(Wmax[i], WMmin), UNIT.Force, ProcessMapping.ManageUtils(8));
                 report.WriteCells();
             }
 
@@ -1250,10 +1250,10 @@ namespace Obdanix.PostProcessing
             if (Math.Max(Tmin[0], Tmin[1]) <= Math.Min(Tmax[0], Tmax[1]))
             {
                 report.AddCell(ProcessMapping.ManageUtils(640));
-                report.AddCell(Math.Max(Tmin[0], Tmin[1]), UNIT.MOMENT, ProcessMapping.ManageUtils(8));
-                report.AddCell(Math.Min(Tmax[0], Tmax[1]), UNIT.MOMENT, ProcessMapping.ManageUtils(8));
-                report.AddCell(WM0, UNIT.FORCE, ProcessMapping.ManageUtils(8));
-                report.AddCell(Math.Min(Math.Min(Wmax[0], Wmax[1]), WMmin), UNIT.FORCE, ProcessMapping.ManageUtils(8));
+                report.AddCell(Math.Max(Tmin[0], Tmin[1]), UNIT.Moment, ProcessMapping.ManageUtils(8));
+                report.AddCell(Math.Min(Tmax[0], Tmax[1]), UNIT.Moment, ProcessMapping.ManageUtils(8));
+                report.AddCell(WM0, UNIT.Force, ProcessMapping.ManageUtils(8));
+                report.AddCell(Math.Min(Math.Min(Wmax[0], Wmax[1]), WMmin), UNIT.Force, ProcessMapping.ManageUtils(8));
                 report.WriteCells();
             }
             else
@@ -1410,7 +1410,7 @@ namespace Obdanix.PostProcessing
             // Design stresses.
             double hubFactor = 0, hubPressureStress = 0, radialFactor = 0, tangentialFactor = 0, averageFactor = 0;
             double ST, SH, SR, SA;
-            if (flangeType != FlangeType.WeldNeck && HL == 0)
+            if (flangeType != FlangeType.Integral && HL == 0)
             {
                 // Flange with no hubs.
                 ST = Math.Abs(factorY * M_P / Math.Pow(TF, 2) / DI);
@@ -1473,7 +1473,7 @@ namespace Obdanix.PostProcessing
                 result.MO = ((result.HD * hD) + ((result.W - result.H) * hG) + (result.HT * hT)) * momentFactor;
                 result.MA = result.W * hG * momentFactor;
 
-                if (flangeType != FlangeType.WeldNeck && HL == 0)
+                if (flangeType != FlangeType.Integral && HL == 0)
                 {
                     // Flange with no hubs.
                     result.SHO = 0;
@@ -1677,7 +1677,7 @@ namespace Obdanix.PostProcessing
             report.WriteLine();
             report.WriteLine(ProcessMapping.ManageUtils(684));
             report.WriteLine();
-            if (flangeType == FlangeType.WeldNeck || HL > 0)
+            if (flangeType == FlangeType.Integral || HL > 0)
             {
                 report.WriteLine(string.Format(ProcessMapping.ManageUtils(688), factorF));
                 report.WriteLine(string.Format(ProcessMapping.ManageUtils(692), factorV));
@@ -1687,14 +1687,14 @@ namespace Obdanix.PostProcessing
 
             report.WriteLine(string.Format(ProcessMapping.ManageUtils(704), factorY));
             report.WriteLine(string.Format(ProcessMapping.ManageUtils(708), factorZ));
-            if (flangeType == FlangeType.WeldNeck || HL > 0)
+            if (flangeType == FlangeType.Integral || HL > 0)
             {
-                report.WritePropertyLine(ProcessMapping.ManageUtils(712), 40, factorB1, UNIT.LINEARDISTANCE, ProcessMapping.ManageUtils(276));
+                report.WritePropertyLine(ProcessMapping.ManageUtils(712), 40, factorB1, UNIT.Length, ProcessMapping.ManageUtils(276));
             }
 
-            report.WritePropertyLine(ProcessMapping.ManageUtils(716), 40, hD, UNIT.LINEARDISTANCE, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(720), 40, hG, UNIT.LINEARDISTANCE, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(724), 40, hT, UNIT.LINEARDISTANCE, ProcessMapping.ManageUtils(276));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(716), 40, hD, UNIT.Length, ProcessMapping.ManageUtils(276));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(720), 40, hG, UNIT.Length, ProcessMapping.ManageUtils(276));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(724), 40, hT, UNIT.Length, ProcessMapping.ManageUtils(276));
             report.WriteLine(string.Format(ProcessMapping.ManageUtils(728), momentFactor));
             report.WriteLine();
             report.WriteLine(ProcessMapping.ManageUtils(732));
@@ -1703,22 +1703,22 @@ namespace Obdanix.PostProcessing
             report.WriteLine(ProcessMapping.ManageUtils(736));
             report.WriteLine(ProcessMapping.ManageUtils(296) + qualifierLabel + ProcessMapping.ManageUtils(300) + reportLabel + inputLabel + ProcessMapping.ManageUtils(628) + mandatoryLabel + ProcessMapping.ManageUtils(628) + qualifierLabel + inputLabel + ProcessMapping.ManageUtils(740) + inputLabel);
             report.AddCell(ProcessMapping.ManageUtils(744));
-            report.AddCell(designPressure, UNIT.PRESSURE, ProcessMapping.ManageUtils(276));
+            report.AddCell(designPressure, UNIT.Pressure, ProcessMapping.ManageUtils(276));
             report.AddCell(model.OutUnits.ConvertTemperatureFromMKS(designTemperature), ProcessMapping.ManageUtils(320));
             report.AddCell(50);
-            report.AddCell(FS, UNIT.FORCE, ProcessMapping.ManageUtils(8));
+            report.AddCell(FS, UNIT.Force, ProcessMapping.ManageUtils(8));
             report.WriteCells();
             report.AddCell(ProcessMapping.ManageUtils(748));
             report.AddCell(10);
             report.AddCell(model.OutUnits.ConvertTemperatureFromMKS(roomTemperature), ProcessMapping.ManageUtils(320));
             report.AddCell(80);
-            report.AddCell(seatingLoad, UNIT.FORCE, ProcessMapping.ManageUtils(8));
+            report.AddCell(seatingLoad, UNIT.Force, ProcessMapping.ManageUtils(8));
             report.WriteCells();
 
             foreach (var result in groups)
             {
                 report.AddCell(string.Format(ProcessMapping.ManageUtils(312), result.PostGroup.Number, result.PostGroup.Level));
-                report.AddCell(result.P, UNIT.PRESSURE, ProcessMapping.ManageUtils(316));
+                report.AddCell(result.P, UNIT.Pressure, ProcessMapping.ManageUtils(316));
                 report.AddCell(model.OutUnits.ConvertTemperatureFromMKS(result.T), ProcessMapping.ManageUtils(320));
                 if (result.PostGroup.Level == 'T')
                 {
@@ -1726,25 +1726,25 @@ namespace Obdanix.PostProcessing
                 }
                 else
                 {
-                    report.AddCell(result.Fv, UNIT.FORCE, ProcessMapping.ManageUtils(8));
-                    report.AddCell(result.Fax, UNIT.FORCE, ProcessMapping.ManageUtils(8));
-                    report.AddCell(result.Mf, UNIT.MOMENT, ProcessMapping.ManageUtils(8));
-                    report.AddCell(result.To, UNIT.MOMENT, ProcessMapping.ManageUtils(8));
-                    report.AddCell(result.Pprime, UNIT.PRESSURE, ProcessMapping.ManageUtils(276));
+                    report.AddCell(result.Fv, UNIT.Force, ProcessMapping.ManageUtils(8));
+                    report.AddCell(result.Fax, UNIT.Force, ProcessMapping.ManageUtils(8));
+                    report.AddCell(result.Mf, UNIT.Moment, ProcessMapping.ManageUtils(8));
+                    report.AddCell(result.To, UNIT.Moment, ProcessMapping.ManageUtils(8));
+                    report.AddCell(result.Pprime, UNIT.Pressure, ProcessMapping.ManageUtils(276));
                 }
 
-                report.AddCell(result.FS, UNIT.FORCE, ProcessMapping.ManageUtils(8));
+                report.AddCell(result.FS, UNIT.Force, ProcessMapping.ManageUtils(8));
                 if (result.PostGroup.Level == 'T')
                 {
                     if (!changedAfterTest)
                     {
                         report.AddCell(20);
-                        report.AddCell(result.FS, UNIT.FORCE, ProcessMapping.ManageUtils(8));
+                        report.AddCell(result.FS, UNIT.Force, ProcessMapping.ManageUtils(8));
                     }
                 }
                 else
                 {
-                    report.AddCell(result.FSp, UNIT.FORCE, ProcessMapping.ManageUtils(8));
+                    report.AddCell(result.FSp, UNIT.Force, ProcessMapping.ManageUtils(8));
                     report.AddCell(M / result.Eh, ProcessMapping.ManageUtils(4));
                     report.AddCell(Math.Max(result.FSo, result.FSpo), ProcessMapping.ManageUtils(8));
                 }
@@ -1754,7 +1754,7 @@ namespace Obdanix.PostProcessing
 
             report.WriteLine('-', 132);
             report.WriteLine(ProcessMapping.ManageUtils(752));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(756), 40, A_BoltsMax, UNIT.FORCE, ProcessMapping.ManageUtils(8));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(756), 40, A_BoltsMax, UNIT.Force, ProcessMapping.ManageUtils(8));
 
             // Required bolt area.
             report.WriteLine();
@@ -1763,9 +1763,9 @@ namespace Obdanix.PostProcessing
             report.WriteLine(ProcessMapping.ManageUtils(764));
             report.WriteLine(ProcessMapping.ManageUtils(296) + inputLabel + ProcessMapping.ManageUtils(388) + descriptionLabel + ProcessMapping.ManageUtils(388) + identifierLabel);
             report.AddCell(ProcessMapping.ManageUtils(768));
-            report.AddCell(FS, UNIT.FORCE, ProcessMapping.ManageUtils(772));
-            report.AddCell(Sb, UNIT.FORCEPERAREA, ProcessMapping.ManageUtils(392));
-            report.AddCell(Abm, UNIT.AREA, ProcessMapping.ManageUtils(776));
+            report.AddCell(FS, UNIT.Force, ProcessMapping.ManageUtils(772));
+            report.AddCell(Sb, UNIT.Stress, ProcessMapping.ManageUtils(392));
+            report.AddCell(Abm, UNIT.Area, ProcessMapping.ManageUtils(776));
             report.AddCell(Ab_reqd, ProcessMapping.ManageUtils(780));
             report.WriteCells();
             foreach (var result in groups)
@@ -1773,15 +1773,15 @@ namespace Obdanix.PostProcessing
                 if (result.PostGroup.Level != 'T' || changedAfterTest)
                 {
                     report.AddCell(string.Format(ProcessMapping.ManageUtils(784), result.PostGroup.Number));
-                    report.AddCell(result.PostGroup.Level == 'T' ? result.FS : A_BoltsMax * result.Eh / M, UNIT.FORCE, ProcessMapping.ManageUtils(772));
-                    report.AddCell(result.Sb, UNIT.FORCEPERAREA, ProcessMapping.ManageUtils(392));
-                    report.AddCell(result.Am, UNIT.AREA, ProcessMapping.ManageUtils(776));
+                    report.AddCell(result.PostGroup.Level == 'T' ? result.FS : A_BoltsMax * result.Eh / M, UNIT.Force, ProcessMapping.ManageUtils(772));
+                    report.AddCell(result.Sb, UNIT.Stress, ProcessMapping.ManageUtils(392));
+                    report.AddCell(result.Am, UNIT.Area, ProcessMapping.ManageUtils(776));
                     report.AddCell(result.Ratio_Bolt, ProcessMapping.ManageUtils(780));
                     report.WriteCells();
                 }
             }
             report.WriteLine('-', 132);
-            report.WritePropertyLine(ProcessMapping.ManageUtils(788), 40, AbCheck, UNIT.AREA, ProcessMapping.ManageUtils(472));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(788), 40, AbCheck, UNIT.Area, ProcessMapping.ManageUtils(472));
             report.WriteLine(ProcessMapping.ManageUtils(792));
             report.WriteLine(ProcessMapping.ManageUtils(796));
             if (MaxRATIO_Bolt > 1)
@@ -1794,14 +1794,14 @@ namespace Obdanix.PostProcessing
             report.WriteLine();
             report.WriteLine(ProcessMapping.ManageUtils(800));
             report.WriteLine();
-            report.WritePropertyLine(ProcessMapping.ManageUtils(804), 40, H_D, UNIT.FORCE, ProcessMapping.ManageUtils(8));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(804), 40, H_D, UNIT.Force, ProcessMapping.ManageUtils(8));
             if (WS < 1)
             {
-                report.WritePropertyLine(ProcessMapping.ManageUtils(808), 40, boltLoad, UNIT.FORCE, ProcessMapping.ManageUtils(8));
+                report.WritePropertyLine(ProcessMapping.ManageUtils(808), 40, boltLoad, UNIT.Force, ProcessMapping.ManageUtils(8));
             }
             else
             {
-                report.WritePropertyLine(ProcessMapping.ManageUtils(812), 40, boltLoad, UNIT.FORCE, ProcessMapping.ManageUtils(8));
+                report.WritePropertyLine(ProcessMapping.ManageUtils(812), 40, boltLoad, UNIT.Force, ProcessMapping.ManageUtils(8));
             }
 
             report.WriteLine(ProcessMapping.ManageUtils(816));
@@ -1815,13 +1815,13 @@ namespace Obdanix.PostProcessing
             report.WriteLine(ProcessMapping.ManageUtils(832));
             report.WriteLine(ProcessMapping.ManageUtils(836) + descriptionLabel + inputLabel + mandatoryLabel + ProcessMapping.ManageUtils(840) + descriptionLabel);
             report.AddCell(ProcessMapping.ManageUtils(768));
-            report.AddCell(S_F, UNIT.FORCEPERAREA, ProcessMapping.ManageUtils(316));
-            report.AddCell(H_D, UNIT.FORCE, ProcessMapping.ManageUtils(8));
-            report.AddCell(M_P, UNIT.MOMENT, ProcessMapping.ManageUtils(8));
+            report.AddCell(S_F, UNIT.Stress, ProcessMapping.ManageUtils(316));
+            report.AddCell(H_D, UNIT.Force, ProcessMapping.ManageUtils(8));
+            report.AddCell(M_P, UNIT.Moment, ProcessMapping.ManageUtils(8));
             report.AddCell(10);
-            report.AddCell(SH, UNIT.FORCEPERAREA, ProcessMapping.ManageUtils(844));
-            report.AddCell(SR, UNIT.FORCEPERAREA, ProcessMapping.ManageUtils(276));
-            report.AddCell(ST, UNIT.FORCEPERAREA, ProcessMapping.ManageUtils(276));
+            report.AddCell(SH, UNIT.Stress, ProcessMapping.ManageUtils(844));
+            report.AddCell(SR, UNIT.Stress, ProcessMapping.ManageUtils(276));
+            report.AddCell(ST, UNIT.Stress, ProcessMapping.ManageUtils(276));
             report.AddCell(Ratio_SH, ProcessMapping.ManageUtils(848));
             report.AddCell(Ratio_SR, ProcessMapping.ManageUtils(4));
             report.AddCell(Ratio_ST, ProcessMapping.ManageUtils(4));
@@ -1832,13 +1832,13 @@ namespace Obdanix.PostProcessing
                 if (result.PostGroup.Level != 'T' || changedAfterTest)
                 {
                     report.AddCell(string.Format(ProcessMapping.ManageUtils(312), result.PostGroup.Number, result.PostGroup.Level));
-                    report.AddCell(result.PostGroup.Level == 'T' ? result.SyF : result.ShF, UNIT.FORCEPERAREA, ProcessMapping.ManageUtils(844));
-                    report.AddCell(result.W, UNIT.FORCE, ProcessMapping.ManageUtils(8));
-                    report.AddCell(result.MO, UNIT.MOMENT, ProcessMapping.ManageUtils(8));
-                    report.AddCell(result.MA, UNIT.MOMENT, ProcessMapping.ManageUtils(8));
-                    report.AddCell(Math.Max(result.SHO, result.SHA), UNIT.FORCEPERAREA, ProcessMapping.ManageUtils(844));
-                    report.AddCell(Math.Max(result.SRO, result.SRA), UNIT.FORCEPERAREA, ProcessMapping.ManageUtils(276));
-                    report.AddCell(Math.Max(result.STO, result.STA), UNIT.FORCEPERAREA, ProcessMapping.ManageUtils(276));
+                    report.AddCell(result.PostGroup.Level == 'T' ? result.SyF : result.ShF, UNIT.Stress, ProcessMapping.ManageUtils(844));
+                    report.AddCell(result.W, UNIT.Force, ProcessMapping.ManageUtils(8));
+                    report.AddCell(result.MO, UNIT.Moment, ProcessMapping.ManageUtils(8));
+                    report.AddCell(result.MA, UNIT.Moment, ProcessMapping.ManageUtils(8));
+                    report.AddCell(Math.Max(result.SHO, result.SHA), UNIT.Stress, ProcessMapping.ManageUtils(844));
+                    report.AddCell(Math.Max(result.SRO, result.SRA), UNIT.Stress, ProcessMapping.ManageUtils(276));
+                    report.AddCell(Math.Max(result.STO, result.STA), UNIT.Stress, ProcessMapping.ManageUtils(276));
                     report.AddCell(Math.Max(result.Ratio_SHO, result.Ratio_SHA), ProcessMapping.ManageUtils(848));
                     report.AddCell(Math.Max(result.Ratio_SRO, result.Ratio_SRA), ProcessMapping.ManageUtils(4));
                     report.AddCell(Math.Max(result.Ratio_STO, result.Ratio_STA), ProcessMapping.ManageUtils(4));
@@ -1859,16 +1859,16 @@ namespace Obdanix.PostProcessing
                 if (result.PostGroup.Level != 'T' || changedAfterTest)
                 {
                     report.AddCell(string.Format(ProcessMapping.ManageUtils(876), result.PostGroup.Number));
-                    report.AddCell(result.Wmin, UNIT.FORCE, ProcessMapping.ManageUtils(772));
-                    report.AddCell(result.WmaxFlange, UNIT.FORCE, ProcessMapping.ManageUtils(8));
-                    report.AddCell(result.Wmax[0], UNIT.FORCE, ProcessMapping.ManageUtils(880));
-                    report.AddCell(Math.Min(result.WmaxFlange, result.Wmax[0]), UNIT.FORCE, ProcessMapping.ManageUtils(8));
-                    report.AddCell(result.Tmin[0], UNIT.MOMENT, ProcessMapping.ManageUtils(8));
-                    report.AddCell(result.Tmax[0], UNIT.MOMENT, ProcessMapping.ManageUtils(8));
-                    report.AddCell(result.Wmax[1], UNIT.FORCE, ProcessMapping.ManageUtils(324));
-                    report.AddCell(Math.Min(result.WmaxFlange, result.Wmax[1]), UNIT.FORCE, ProcessMapping.ManageUtils(8));
-                    report.AddCell(result.Tmin[1], UNIT.MOMENT, ProcessMapping.ManageUtils(8));
-                    report.AddCell(result.Tmax[1], UNIT.MOMENT, ProcessMapping.ManageUtils(8));
+                    report.AddCell(result.Wmin, UNIT.Force, ProcessMapping.ManageUtils(772));
+                    report.AddCell(result.WmaxFlange, UNIT.Force, ProcessMapping.ManageUtils(8));
+                    report.AddCell(result.Wmax[0], UNIT.Force, ProcessMapping.ManageUtils(880));
+                    report.AddCell(Math.Min(result.WmaxFlange, result.Wmax[0]), UNIT.Force, ProcessMapping.ManageUtils(8));
+                    report.AddCell(result.Tmin[0], UNIT.Moment, ProcessMapping.ManageUtils(8));
+                    report.AddCell(result.Tmax[0], UNIT.Moment, ProcessMapping.ManageUtils(8));
+                    report.AddCell(result.Wmax[1], UNIT.Force, ProcessMapping.ManageUtils(324));
+                    report.AddCell(Math.Min(result.WmaxFlange, result.Wmax[1]), UNIT.Force, ProcessMapping.ManageUtils(8));
+                    report.AddCell(result.Tmin[1], UNIT.Moment, ProcessMapping.ManageUtils(8));
+                    report.AddCell(result.Tmax[1], UNIT.Moment, ProcessMapping.ManageUtils(8));
                     report.WriteCells();
                 }
             }
@@ -1885,10 +1885,10 @@ namespace Obdanix.PostProcessing
                 report.WriteLine(ProcessMapping.ManageUtils(900) + mandatoryLabel + ProcessMapping.ManageUtils(628) + inputLabel);
                 report.AddCell(ProcessMapping.ManageUtils(904));
                 report.AddCell(25);
-                report.AddCell(MaxTmin_A, UNIT.MOMENT, ProcessMapping.ManageUtils(8));
-                report.AddCell(MinTmax_A, UNIT.MOMENT, ProcessMapping.ManageUtils(8));
-                report.AddCell(MaxWmin_A, UNIT.FORCE, ProcessMapping.ManageUtils(8));
-                report.AddCell(MinWmax_A, UNIT.FORCE, ProcessMapping.ManageUtils(8));
+                report.AddCell(MaxTmin_A, UNIT.Moment, ProcessMapping.ManageUtils(8));
+                report.AddCell(MinTmax_A, UNIT.Moment, ProcessMapping.ManageUtils(8));
+                report.AddCell(MaxWmin_A, UNIT.Force, ProcessMapping.ManageUtils(8));
+                report.AddCell(MinWmax_A, UNIT.Force, ProcessMapping.ManageUtils(8));
                 report.WriteCells();
             }
             else
@@ -1900,10 +1900,10 @@ namespace Obdanix.PostProcessing
             {
                 report.AddCell(ProcessMapping.ManageUtils(912));
                 report.AddCell(13);
-                report.AddCell(MaxTmin_B, UNIT.MOMENT, ProcessMapping.ManageUtils(8));
-                report.AddCell(MinTmax_B, UNIT.MOMENT, ProcessMapping.ManageUtils(8));
-                report.AddCell(MaxWmin_B, UNIT.FORCE, ProcessMapping.ManageUtils(8));
-                report.AddCell(MinWmax_B, UNIT.FORCE, ProcessMapping.ManageUtils(8));
+                report.AddCell(MaxTmin_B, UNIT.Moment, ProcessMapping.ManageUtils(8));
+                report.AddCell(MinTmax_B, UNIT.Moment, ProcessMapping.ManageUtils(8));
+                report.AddCell(MaxWmin_B, UNIT.Force, ProcessMapping.ManageUtils(8));
+                report.AddCell(MinWmax_B, UNIT.Force, ProcessMapping.ManageUtils(8));
                 report.WriteCells();
             }
 
@@ -1952,11 +1952,11 @@ namespace Obdanix.PostProcessing
             // A weld-neck flange measures hD from the bolt circle to the middle of the hub's large
             // end. Any other type measures it to the bore. With the example above, a weld neck
             // gets 30 + 10 = 40 and any other type gets 50.
-            hD = flangeType == FlangeType.WeldNeck ? hubOffset + (0.5 * G1) : (BC - DI) / 2;
+            hD = flangeType == FlangeType.Integral ? hubOffset + (0.5 * G1) : (BC - DI) / 2;
             hG = (BC - DG) / 2;
             // hT has three rules. A weld neck averages the hub-face distance and hG. Loose and
             // Optional types average hD and hG. Every other type uses hG alone.
-            hT = flangeType == FlangeType.WeldNeck ? (hubOffset + G1 + hG) / 2 : (flangeType == FlangeType.Loose || flangeType == FlangeType.Optional ? (hD + hG) / 2 : hG);
+            hT = flangeType == FlangeType.Integral ? (hubOffset + G1 + hG) / 2 : (flangeType == FlangeType.Loose || flangeType == FlangeType.Optional ? (hD + hG) / 2 : hG);
 
             // K is the ratio of the flange's outer hub diameter to the bore. K must be above 1,
             // because T, U, Y and Z all divide by K − 1 or K² − 1, and K = 1 would make them
@@ -1969,7 +1969,7 @@ namespace Obdanix.PostProcessing
             factorY = (1 / (K - 1)) * (0.66845 + (5.7169 * Math.Pow(K, 2) * Math.Log10(K) / (Math.Pow(K, 2) - 1)));
             factorZ = (Math.Pow(K, 2) + 1) / (Math.Pow(K, 2) - 1);
 
-            if (flangeType == FlangeType.WeldNeck || HL > 0)
+            if (flangeType == FlangeType.Integral || HL > 0)
             {
                 // A zero hub length with a hub present would make C zero, and ComputeHubFactors
                 // divides by C. The 0.001 floor keeps the hub factors finite. It also overwrites
@@ -2075,7 +2075,7 @@ namespace Obdanix.PostProcessing
 
             // Weld necks use the full solution (e4, e5) and a correction f of at least 1. Every
             // other hubbed type uses only the c18, c21 and c24 terms, with f fixed at 1.
-            if (type == FlangeType.WeldNeck)
+            if (type == FlangeType.Integral)
             {
                 F = -e5 / (Math.Pow(C / 2.73, 0.25) * Math.Pow(1 + A, 3) / C);
                 V = e4 / (Math.Pow(2.73 / C, 0.25) * Math.Pow(1 + A, 3));
@@ -2198,37 +2198,37 @@ namespace Obdanix.PostProcessing
                 return;
             }
 
-            report.WritePropertyLine(ProcessMapping.ManageUtils(272), 40, designPressure, UNIT.PRESSURE, ProcessMapping.ManageUtils(276));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(272), 40, designPressure, UNIT.Pressure, ProcessMapping.ManageUtils(276));
             report.WriteTemperatureLine(ProcessMapping.ManageUtils(280), 40, designTemperature, ProcessMapping.ManageUtils(276));
             report.WriteTemperatureLine(ProcessMapping.ManageUtils(1008), 40, roomTemperature, ProcessMapping.ManageUtils(276));
             report.WriteLine(string.Format(ProcessMapping.ManageUtils(1012), flangeType));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(1016), 40, TF, UNIT.LINEARDISTANCE, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(1020), 40, DF, UNIT.LINEARDISTANCE, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(1024), 40, DI, UNIT.LINEARDISTANCE, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(1028), 40, HL, UNIT.LINEARDISTANCE, ProcessMapping.ManageUtils(276));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(1016), 40, TF, UNIT.Length, ProcessMapping.ManageUtils(276));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(1020), 40, DF, UNIT.Length, ProcessMapping.ManageUtils(276));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(1024), 40, DI, UNIT.Length, ProcessMapping.ManageUtils(276));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(1028), 40, HL, UNIT.Length, ProcessMapping.ManageUtils(276));
             // G0 and G1 are printed only when positive. A zero means no hub.
             if (G0 > 0)
             {
-                report.WritePropertyLine(ProcessMapping.ManageUtils(1032), 40, G0, UNIT.LINEARDISTANCE, ProcessMapping.ManageUtils(276));
+                report.WritePropertyLine(ProcessMapping.ManageUtils(1032), 40, G0, UNIT.Length, ProcessMapping.ManageUtils(276));
             }
 
             if (G1 > 0)
             {
-                report.WritePropertyLine(ProcessMapping.ManageUtils(1036), 40, G1, UNIT.LINEARDISTANCE, ProcessMapping.ManageUtils(276));
+                report.WritePropertyLine(ProcessMapping.ManageUtils(1036), 40, G1, UNIT.Length, ProcessMapping.ManageUtils(276));
             }
 
-            report.WritePropertyLine(ProcessMapping.ManageUtils(288), 40, BC, UNIT.LINEARDISTANCE, ProcessMapping.ManageUtils(276));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(288), 40, BC, UNIT.Length, ProcessMapping.ManageUtils(276));
             report.WriteLine(string.Format(ProcessMapping.ManageUtils(1040), NB));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(284), 40, DG, UNIT.LINEARDISTANCE, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(1044), 40, BG, UNIT.LINEARDISTANCE, ProcessMapping.ManageUtils(276));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(284), 40, DG, UNIT.Length, ProcessMapping.ManageUtils(276));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(1044), 40, BG, UNIT.Length, ProcessMapping.ManageUtils(276));
             report.WriteLine(string.Format(ProcessMapping.ManageUtils(1048), MG));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(1052), 40, YG, UNIT.FORCEPERAREA, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(1056), 40, DB, UNIT.LINEARDISTANCE, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(356), 40, AB, UNIT.AREA, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(1060), 40, DH, UNIT.LINEARDISTANCE, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(1064), 40, PC, UNIT.LINEARDISTANCE, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(1068), 40, DP, UNIT.LINEARDISTANCE, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(1072), 40, DN, UNIT.LINEARDISTANCE, ProcessMapping.ManageUtils(276));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(1052), 40, YG, UNIT.Stress, ProcessMapping.ManageUtils(276));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(1056), 40, DB, UNIT.Length, ProcessMapping.ManageUtils(276));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(356), 40, AB, UNIT.Area, ProcessMapping.ManageUtils(276));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(1060), 40, DH, UNIT.Length, ProcessMapping.ManageUtils(276));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(1064), 40, PC, UNIT.Length, ProcessMapping.ManageUtils(276));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(1068), 40, DP, UNIT.Length, ProcessMapping.ManageUtils(276));
+            report.WritePropertyLine(ProcessMapping.ManageUtils(1072), 40, DN, UNIT.Length, ProcessMapping.ManageUtils(276));
             report.WriteLine(string.Format(ProcessMapping.ManageUtils(1076), BE));
             report.WriteLine(string.Format(ProcessMapping.ManageUtils(1080), B1));
             report.WriteLine(string.Format(ProcessMapping.ManageUtils(1084), B2));

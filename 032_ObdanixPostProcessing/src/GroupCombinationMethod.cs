@@ -23,4 +23,16 @@ namespace Obdanix.PostProcessing
         Unsigned,
         Range
     }
+
+    /// <summary>
+    /// The ASME design type of a post-processed flange, in the order of the POST.R TYPE numbers
+    /// 1..4 (PostModel.ImportPOSTR). A weld-neck library flange is an integral one (PostViewModel).
+    /// </summary>
+    public enum FlangeType
+    {
+        Integral,
+        Loose,
+        Optional,
+        Lap
+    }
 }

@@ -362,7 +362,7 @@ namespace Obdanix.PostProcessing
                             // scaled by the material property at the operating temperature divided
                             // by the property at room temperature. For example, a property of 180
                             // at operating and 200 at room temperature gives a factor of 0.9.
-                            bool bCorrection = m_Model.EcEhCorrection(aLoadCase, ref aStaticCase);
+                            bool bCorrection = m_Model.EcEhCorrection(aLoadCase, out aStaticCase);
                             m_MechanicalSolution.GetForces(iCase, 0, ref aForces);
 
                             for (int k = 0; k < m_PostModel.Elements.Count; k++)
@@ -379,7 +379,7 @@ namespace Obdanix.PostProcessing
                                 }
                                 // Forces are stored 12 per sub-element, with 6 for each extremity.
                                 // Extremity 0 or 1 selects the block.
-                                m_Model.FindSubElement(m_PostModel.Elements[k].Element, m_PostModel.Elements[k].Extremity, ref aSubElement);
+                                m_Model.FindSubElement(m_PostModel.Elements[k].Element, m_PostModel.Elements[k].Extremity, out aSubElement);
                                 int offset = 12 * aSubElement.Index + 6 * m_PostModel.Elements[k].Extremity;
                                 for (int c = 0; c < 6; c++)
                                 {
@@ -706,7 +706,7 @@ namespace Obdanix.PostProcessing
             Vector3D xAxis = new Vector3D();
             Vector3D yAxis = new Vector3D();
             Vector3D zAxis = new Vector3D();
-            pElement.Element.GetLocalAxes(pElement.Extremity, ref xAxis, ref yAxis, ref zAxis);
+            pElement.Element.GetLocalAxes(pElement.Extremity, out xAxis, out yAxis, out zAxis);
             m_Report.WriteLine(ProcessMapping.ManageUtils(72));
             m_Report.WriteLine();
             m_Report.WriteLine(string.Format(ProcessMapping.ManageUtils(76), xAxis.X, xAxis.Y, xAxis.Z));
@@ -757,7 +757,7 @@ namespace Obdanix.PostProcessing
             {
                 Restraint pRestraint = aRestraints[iRestraint];
                 string label = pRestraint.Label == null ? "" : pRestraint.Label;
-                m_Model.GetLocalAxesAtRestraint(pRestraint, ref xAxis, ref yAxis, ref zAxis);
+                m_Model.GetLocalAxesAtRestraint(pRestraint, out xAxis, out yAxis, out zAxis);
 
                 if (pRestraint is Anchor)
                 {

@@ -561,7 +561,7 @@ namespace Obdanix.PostProcessing
                             {
                                 // Values is a sorted list keyed by temperature, so a repeated TEMP
                                 // overwrites the earlier factor.
-                                rating.Values[temp] = u.ConvertToMKS(UNIT.DIMENSIONLESS, ff.Value);
+                                rating.Values[temp] = u.ConvertToMKS(UNIT.Dimensionless, ff.Value);
                             }
                         }
 
@@ -572,7 +572,7 @@ namespace Obdanix.PostProcessing
                         RegularMaterial m = new RegularMaterial();
                         m.Name = c.GetString("FLCD");
                         char mt = c.GetChar("TRGT", ' ');
-                        m.Target = mt == 'B' ? MaterialTarget.BOLT : MaterialTarget.REGULAR;
+                        m.Target = mt == 'B' ? MaterialTarget.Bolting : MaterialTarget.Piping;
                         m.Description = c.GetString("MEMO");
                         temp = double.NaN;
                         foreach (FreField ff in c.Fields)
@@ -583,11 +583,11 @@ namespace Obdanix.PostProcessing
                             }
                             else if (ff.Name == "EMOD")
                             {
-                                m.SetProperty("EMOD", u.ConvertToMKS(UNIT.PRESSURE, ff.Value), temp, 0.0);
+                                m.SetProperty("EMOD", u.ConvertToMKS(UNIT.Pressure, ff.Value), temp, 0.0);
                             }
                             else if (ff.Name == "EYLD" || ff.Name == "EOUT")
                             {
-                                m.SetProperty(ff.Name, u.ConvertToMKS(UNIT.FORCE, ff.Value), temp, 0.0);
+                                m.SetProperty(ff.Name, u.ConvertToMKS(UNIT.Force, ff.Value), temp, 0.0);
                             }
                         }
 
@@ -649,7 +649,7 @@ namespace Obdanix.PostProcessing
                         {
                             if (this.Materials.Count != 0)
                             {
-                                pf.FlangeMaterial = this.Materials.Find(mat => mat.Target == MaterialTarget.REGULAR);
+                                pf.FlangeMaterial = this.Materials.Find(mat => mat.Target == MaterialTarget.Piping);
                             }
                         }
                         else
@@ -673,7 +673,7 @@ namespace Obdanix.PostProcessing
                         {
                             if (this.Materials.Count != 0)
                             {
-                                pf.BoltMaterial = this.Materials.Find(mat => mat.Target == MaterialTarget.BOLT);
+                                pf.BoltMaterial = this.Materials.Find(mat => mat.Target == MaterialTarget.Bolting);
                             }
                         }
                         else
@@ -681,35 +681,35 @@ namespace Obdanix.PostProcessing
                             pf.BoltMaterial = this.Materials.Find(mat => mat.Name == mb);
                         }
 
-                        pf.DG = u.ConvertToMKS(UNIT.LOCATION, c.GetString("DG"));
-                        pf.BC = u.ConvertToMKS(UNIT.LOCATION, c.GetString("BC"));
-                        pf.DR = u.ConvertToMKS(UNIT.LOCATION, c.GetString("DR"));
-                        pf.TF = u.ConvertToMKS(UNIT.LOCATION, c.GetString("TF"));
-                        pf.DH = u.ConvertToMKS(UNIT.LOCATION, c.GetString("DH"));
-                        pf.DF = u.ConvertToMKS(UNIT.LOCATION, c.GetString("DF"));
-                        pf.DI = u.ConvertToMKS(UNIT.LOCATION, c.GetString("DI"));
-                        pf.HL = u.ConvertToMKS(UNIT.LOCATION, c.GetString("HL"));
+                        pf.DG = u.ConvertToMKS(UNIT.Length, c.GetString("DG"));
+                        pf.BC = u.ConvertToMKS(UNIT.Length, c.GetString("BC"));
+                        pf.DR = u.ConvertToMKS(UNIT.Length, c.GetString("DR"));
+                        pf.TF = u.ConvertToMKS(UNIT.Length, c.GetString("TF"));
+                        pf.DH = u.ConvertToMKS(UNIT.Length, c.GetString("DH"));
+                        pf.DF = u.ConvertToMKS(UNIT.Length, c.GetString("DF"));
+                        pf.DI = u.ConvertToMKS(UNIT.Length, c.GetString("DI"));
+                        pf.HL = u.ConvertToMKS(UNIT.Length, c.GetString("HL"));
                         // DG0 is the inside diameter plus twice ET; e.g. DI = 100 mm and ET = 6 mm
                         // give DG0 = 112 mm.
-                        pf.DG0 = pf.DI + 2.0 * u.ConvertToMKS(UNIT.LOCATION, c.GetString("ET"));
+                        pf.DG0 = pf.DI + 2.0 * u.ConvertToMKS(UNIT.Length, c.GetString("ET"));
                         if (pf.HL > 0)
                         {
-                            double EN = u.ConvertToMKS(UNIT.LOCATION, c.GetString("EN"));
+                            double EN = u.ConvertToMKS(UNIT.Length, c.GetString("EN"));
                             // With HL > 0, DG1 is DI + 2·EN, or DG0 when EN is zero; e.g. DI = 100
                             // mm and EN = 10 mm give 120 mm.
                             pf.DG1 = EN == 0.0 ? pf.DG0 : pf.DI + 2.0 * EN;
                         }
 
-                        pf.BG = u.ConvertToMKS(UNIT.LOCATION, c.GetString("BG"));
+                        pf.BG = u.ConvertToMKS(UNIT.Length, c.GetString("BG"));
                         pf.MG = c.GetReal("MG", 0.0, 1.0, false);
-                        pf.YG = u.ConvertToMKS(UNIT.FORCE, c.GetString("YG"));
+                        pf.YG = u.ConvertToMKS(UNIT.Force, c.GetString("YG"));
                         pf.MU = c.GetReal("MU", 0.0, 1.0, false);
                         pf.NB = c.GetInteger("NB", 0);
-                        pf.DB = u.ConvertToMKS(UNIT.LOCATION, c.GetString("DB"));
-                        pf.AB = u.ConvertToMKS(UNIT.AREA, c.GetString("AB"));
-                        pf.PC = u.ConvertToMKS(UNIT.LOCATION, c.GetString("PC"));
-                        pf.DP = u.ConvertToMKS(UNIT.LOCATION, c.GetString("DP"));
-                        pf.DN = u.ConvertToMKS(UNIT.LOCATION, c.GetString("DN"));
+                        pf.DB = u.ConvertToMKS(UNIT.Length, c.GetString("DB"));
+                        pf.AB = u.ConvertToMKS(UNIT.Area, c.GetString("AB"));
+                        pf.PC = u.ConvertToMKS(UNIT.Length, c.GetString("PC"));
+                        pf.DP = u.ConvertToMKS(UNIT.Length, c.GetString("DP"));
+                        pf.DN = u.ConvertToMKS(UNIT.Length, c.GetString("DN"));
                         pf.BE = c.GetReal("BE", 0.0, 1.0, false);
                         pf.B1 = c.GetReal("B1", 0.0, 1.0, false);
                         pf.B2 = c.GetReal("B2", 0.0, 1.0, false);

@@ -233,7 +233,7 @@ namespace Obdanix.PostProcessing
                     Dictionary<string, double> dm = k.Value;
                     double value;
                     // A property missing from the material's table loads as 0.
-                    ma.Eh = dm.TryGetValue("E", out value) ? units.ConvertFromMKS(UNIT.ModulusOfElasticity, value) : 0d;
+                    ma.Eh = dm.TryGetValue("E", out value) ? units.ConvertFromMKS(UNIT.YoungModulus, value) : 0d;
                     ma.Sh = dm.TryGetValue("SH", out value) ? units.ConvertFromMKS(UNIT.Stress, value) : 0d;
                     ma.Sy = dm.TryGetValue("SY", out value) ? units.ConvertFromMKS(UNIT.Stress, value) : 0d;
                     ms.ValuesUI.Add(ma);
@@ -277,7 +277,7 @@ namespace Obdanix.PostProcessing
                 item2.MU = flange.MU;
                 item2.NB = flange.NB;
                 item2.DB = flange.DB / mu;
-                item2.AB = units.ConvertFromMKS(UNIT.Length2, flange.AB);
+                item2.AB = units.ConvertFromMKS(UNIT.Area, flange.AB);
                 item2.PC = flange.PC / mu;
                 item2.DN = flange.DN / mu;
                 item2.B1 = flange.B1;
@@ -586,7 +586,7 @@ namespace Obdanix.PostProcessing
                 foreach (MaterialValueItem value in material.ValuesUI)
                 {
                     Dictionary<string, double> properties = new Dictionary<string, double>();
-                    properties["E"] = mu.ConvertToMKS(UNIT.ModulusOfElasticity, value.Eh);
+                    properties["E"] = mu.ConvertToMKS(UNIT.YoungModulus, value.Eh);
                     properties["SH"] = mu.ConvertToMKS(UNIT.Stress, value.Sh);
                     properties["SY"] = mu.ConvertToMKS(UNIT.Stress, value.Sy);
                     regular.SetProperties(properties, mu.ConvertTemperatureToMKS(value.T), 0d);
@@ -629,7 +629,7 @@ namespace Obdanix.PostProcessing
                 flange.MU = item.MU;
                 flange.NB = item.NB;
                 flange.DB = item.DB * cf;
-                flange.AB = mu.ConvertToMKS(UNIT.Length2, item.AB);
+                flange.AB = mu.ConvertToMKS(UNIT.Area, item.AB);
                 flange.PC = item.PC * cf;
                 flange.DN = item.DN * cf;
                 flange.B1 = item.B1;
@@ -858,12 +858,12 @@ namespace Obdanix.PostProcessing
             {
                 // General materials are offered for flange and neck, Bolt materials only for
                 // bolts. Any other target appears in none of these lists.
-                if (m.Target == MaterialTarget.General)
+                if (m.Target == MaterialTarget.Piping)
                 {
                     _flangePage.cbFlangeMaterial.Items.Add(m.Name);
                     _flangePage.cbNeckMaterial.Items.Add(m.Name);
                 }
-                else if (m.Target == MaterialTarget.Bolt)
+                else if (m.Target == MaterialTarget.Bolting)
                 {
                     _flangePage.cbBoltMaterial.Items.Add(m.Name);
                 }
@@ -1129,7 +1129,7 @@ namespace Obdanix.PostProcessing
             w.Title = m.Description;
             // A weld-neck library type becomes an integral flange using the pipe inside diameter.
             // Lap stays lap, and every other type becomes loose.
-            if (m.Type == Obdanix.MetaPiping.Core.FlangeType.WeldNeck)
+            if (m.Type == Obdanix.MetaPiping.Core.FlangeType.WELDINGNECK)
             {
                 w.PipeInsideDiameter = true;
                 w.Type = FlangeType.Integral;
@@ -1137,7 +1137,7 @@ namespace Obdanix.PostProcessing
             else
             {
                 w.PipeInsideDiameter = false;
-                if (m.Type == Obdanix.MetaPiping.Core.FlangeType.Lap)
+                if (m.Type == Obdanix.MetaPiping.Core.FlangeType.LAPJOINT)
                     w.Type = FlangeType.Lap;
                 else
                     w.Type = FlangeType.Loose;
@@ -1161,7 +1161,7 @@ namespace Obdanix.PostProcessing
             w1.DB = u.ConvertFrom(u1, UNIT.Length, m.Diameter);
             w1.PC = u.ConvertFrom(u1, UNIT.Length, m.Pitch);
             w1.DP = u.ConvertFrom(u1, UNIT.Length, m.PitchDiameter);
-            w1.AB = u.ConvertFrom(u1, UNIT.Length2, m.ResistantArea);
+            w1.AB = u.ConvertFrom(u1, UNIT.Area, m.ResistantArea);
             w1.DN = u.ConvertFrom(u1, UNIT.Length, m.NutDiameter);
             w1.BE = m.ThreadHalfAngle;
             _flangePage.DataContext = null;
@@ -1211,7 +1211,7 @@ namespace Obdanix.PostProcessing
             foreach (MaterialProperties v in m.Properties)
             {
                 double t = u.ConvertTemperatureFrom(u1, v.TE);
-                double eh = u.ConvertFrom(u1, UNIT.ModulusOfElasticity, v.EH);
+                double eh = u.ConvertFrom(u1, UNIT.YoungModulus, v.EH);
                 double sh = u.ConvertFrom(u1, UNIT.Stress, v.SH);
                 double sy = u.ConvertFrom(u1, UNIT.Stress, v.SY);
                 w1.ValuesUI.Add(new MaterialValueItem { T = t, Eh = eh, Sh = sh, Sy = sy });

@@ -41,7 +41,7 @@ namespace Obdanix.MetaPiping.Load
         {
             m_Model = aModel;
 
-            GX.ToolTip = m_Model.Units.GetUnitLabel(UNIT.DESIGNACCELERATION);
+            GX.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Acceleration);
             GY.ToolTip = GX.ToolTip;
             GZ.ToolTip = GX.ToolTip;
         }
@@ -55,9 +55,9 @@ namespace Obdanix.MetaPiping.Load
         {
             // A null acceleration clears all three boxes. Otherwise the stored MKS values are
             // shown in display units.
-            GX.Text = (aAcceleration != null ? m_Model.Units.ConvertFromMKSToString(UNIT.DESIGNACCELERATION, aAcceleration.Acceleration.X, 20, false) : "");
-            GY.Text = (aAcceleration != null ? m_Model.Units.ConvertFromMKSToString(UNIT.DESIGNACCELERATION, aAcceleration.Acceleration.Y, 20, false) : "");
-            GZ.Text = (aAcceleration != null ? m_Model.Units.ConvertFromMKSToString(UNIT.DESIGNACCELERATION, aAcceleration.Acceleration.Z, 20, false) : "");
+            GX.Text = (aAcceleration != null ? m_Model.Units.ConvertFromMKSToString(UNIT.Acceleration, aAcceleration.Acceleration.X, 20, false) : "");
+            GY.Text = (aAcceleration != null ? m_Model.Units.ConvertFromMKSToString(UNIT.Acceleration, aAcceleration.Acceleration.Y, 20, false) : "");
+            GZ.Text = (aAcceleration != null ? m_Model.Units.ConvertFromMKSToString(UNIT.Acceleration, aAcceleration.Acceleration.Z, 20, false) : "");
         }
 
         #endregion Public Methods
@@ -80,7 +80,7 @@ namespace Obdanix.MetaPiping.Load
             double.TryParse(GZ.Text, out z);
 
             // Scales the display-unit entries back to MKS before the load is built.
-            multiplier = m_Model.Units.GetUnitMultiplier(UNIT.DESIGNACCELERATION);
+            multiplier = m_Model.Units.GetUnitMultiplier(UNIT.Acceleration);
             x *= multiplier;
             y *= multiplier;
             z *= multiplier;

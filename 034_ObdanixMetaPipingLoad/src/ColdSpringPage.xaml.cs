@@ -40,13 +40,13 @@ namespace Obdanix.MetaPiping.Load
         {
             _Model = aModel;
 
-            Delta.ToolTip = _Model.Units.GetUnitLabel(UNIT.DESIGNTEMPERATURE);
+            Delta.ToolTip = _Model.Units.GetUnitLabel(UNIT.Length);
         }
 
         public void SetColdspring(Obdanix.MetaPiping.Core.ColdSpring aColdspring)
         {
             // A null cold spring clears the box.
-            Delta.Text = (aColdspring != null ? _Model.Units.ConvertFromMKSToString(UNIT.DESIGNTEMPERATURE, aColdspring.LengthChange, 20, false) : "");
+            Delta.Text = (aColdspring != null ? _Model.Units.ConvertFromMKSToString(UNIT.Length, aColdspring.LengthChange, 20, false) : "");
         }
 
         public void SetTitleDescription(string aValue)
@@ -63,7 +63,7 @@ namespace Obdanix.MetaPiping.Load
 
             // The raw text goes straight to the unit converter in display units, so blank or bad
             // text is handled there.
-            x = _Model.Units.ConvertToMKS(UNIT.DESIGNTEMPERATURE, Delta.Text);
+            x = _Model.Units.ConvertToMKS(UNIT.Length, Delta.Text);
 
             // Each apply builds a new cold spring with id -1 rather than editing the shown one.
             ColdSpring spring = new ColdSpring(-1, x);

@@ -39,7 +39,7 @@ namespace Obdanix.MetaPiping.Load
         public void SetDesignModel(Model aModel)
         {
             _model = aModel;
-            P.ToolTip = _model.Units.GetUnitLabel(UNIT.PIPE_LENGTH);
+            P.ToolTip = _model.Units.GetUnitLabel(UNIT.LinearForce);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -56,11 +56,11 @@ namespace Obdanix.MetaPiping.Load
             // Both total types fill P from the vector's length, so a PipingLoadTotal stored as (0,
             // 0, -5) shows 5. Only WindTotal fills X, Y and Z; other types leave those fields as
             // they were.
-            if (aType == DistributedLoadType.WindTotal || aType == DistributedLoadType.PipingLoadTotal)
+            if (aType == DistributedLoadType.WIND || aType == DistributedLoadType.SNOW)
             {
                 double length = (aDistributed != null) ? aDistributed.Load.Length : 0.0;
-                P.Text = ((aDistributed != null) ? _model.Units.ConvertFromMKSToString(UNIT.PIPE_LENGTH, length, 20) : "");
-                if (aType == DistributedLoadType.WindTotal)
+                P.Text = ((aDistributed != null) ? _model.Units.ConvertFromMKSToString(UNIT.LinearForce, length, 20) : "");
+                if (aType == DistributedLoadType.WIND)
                 {
                     // Shows the load per unit length: the stored vector is divided by its length,
                     // so a stored (0, 30, 40) with length 50 shows X 0, Y 0.6, Z 0.8. A zero
@@ -70,11 +70,11 @@ namespace Obdanix.MetaPiping.Load
                     Z.Text = ((aDistributed != null) && (length != 0.0) ? (aDistributed.Load.Z / length).ToString() : "");
                 }
             }
-            else if (aType == DistributedLoadType.WindUnitArea)
+            else if (aType == DistributedLoadType.FDIS)
             {
-                X.Text = ((aDistributed != null) ? _model.Units.ConvertFromMKSToString(UNIT.FORCE_PER_LENGTH, aDistributed.Load.X, 20) : "");
-                Y.Text = ((aDistributed != null) ? _model.Units.ConvertFromMKSToString(UNIT.FORCE_PER_LENGTH, aDistributed.Load.Y, 20) : "");
-                Z.Text = ((aDistributed != null) ? _model.Units.ConvertFromMKSToString(UNIT.FORCE_PER_LENGTH, aDistributed.Load.Z, 20) : "");
+                X.Text = ((aDistributed != null) ? _model.Units.ConvertFromMKSToString(UNIT.LinearForce, aDistributed.Load.X, 20) : "");
+                Y.Text = ((aDistributed != null) ? _model.Units.ConvertFromMKSToString(UNIT.LinearForce, aDistributed.Load.Y, 20) : "");
+                Z.Text = ((aDistributed != null) ? _model.Units.ConvertFromMKSToString(UNIT.LinearForce, aDistributed.Load.Z, 20) : "");
             }
         }
 
@@ -114,14 +114,14 @@ namespace Obdanix.MetaPiping.Load
             // shown; an unlisted type stores a zero vector.
             switch (_type)
             {
-                case DistributedLoadType.WindTotal:
+                case DistributedLoadType.WIND:
                     // A field that fails to parse, including an empty one, leaves its value at 0
                     // with no message.
                     double.TryParse(P.Text, out value);
                     double.TryParse(X.Text, out x);
                     double.TryParse(Y.Text, out y);
                     double.TryParse(Z.Text, out z);
-                    value *= _model.Units.GetUnitMultiplier(UNIT.PIPE_LENGTH);
+                    value *= _model.Units.GetUnitMultiplier(UNIT.LinearForce);
                     // Scales the entered direction by the converted magnitude, so the stored
                     // vector's length equals P only when X, Y, Z form a unit vector. Entering 0,
                     // 3, 4 with P 10 stores (0, 30, 40), length 50.
@@ -129,9 +129,9 @@ namespace Obdanix.MetaPiping.Load
                     y *= value;
                     z *= value;
                     break;
-                case DistributedLoadType.PipingLoadTotal:
+                case DistributedLoadType.SNOW:
                     double.TryParse(P.Text, out value);
-                    value *= _model.Units.GetUnitMultiplier(UNIT.PIPE_LENGTH);
+                    value *= _model.Units.GetUnitMultiplier(UNIT.LinearForce);
                     // The downward total goes on whichever axis the model treats as vertical, with
                     // a negative sign; X stays 0.
                     if (_model.ZVertical)
@@ -143,11 +143,11 @@ namespace Obdanix.MetaPiping.Load
                         y = -value;
                     }
                     break;
-                case DistributedLoadType.WindUnitArea:
+                case DistributedLoadType.FDIS:
                     double.TryParse(X.Text, out x);
                     double.TryParse(Y.Text, out y);
                     double.TryParse(Z.Text, out z);
-                    double multiplier = _model.Units.GetUnitMultiplier(UNIT.FORCE_PER_LENGTH);
+                    double multiplier = _model.Units.GetUnitMultiplier(UNIT.LinearForce);
                     x *= multiplier;
                     y *= multiplier;
                     z *= multiplier;

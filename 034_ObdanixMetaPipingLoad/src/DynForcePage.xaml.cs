@@ -35,10 +35,10 @@ namespace Obdanix.MetaPiping.Load
         public void SetDesignModel(Model aModel)
         {
             m_Model = aModel;
-            FX.ToolTip = m_Model.Units.GetUnitLabel(UNIT.FORCE);
+            FX.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Force);
             FY.ToolTip = FX.ToolTip;
             FZ.ToolTip = FX.ToolTip;
-            MX.ToolTip = m_Model.Units.GetUnitLabel(UNIT.MOMENT);
+            MX.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Moment);
             MY.ToolTip = MX.ToolTip;
             MZ.ToolTip = MX.ToolTip;
         }
@@ -68,24 +68,24 @@ namespace Obdanix.MetaPiping.Load
         {
             // A null load blanks all six fields and leaves both combos unselected (-1). A non-null
             // load needs SetDesignModel to have run first.
-            FX.Text = ((aForce != null) ? m_Model.Units.ConvertFromMKSToString(UNIT.FORCE, aForce.Force.X, 20, false) : "");
-            FY.Text = ((aForce != null) ? m_Model.Units.ConvertFromMKSToString(UNIT.FORCE, aForce.Force.Y, 20, false) : "");
-            FZ.Text = ((aForce != null) ? m_Model.Units.ConvertFromMKSToString(UNIT.FORCE, aForce.Force.Z, 20, false) : "");
-            MX.Text = ((aForce != null) ? m_Model.Units.ConvertFromMKSToString(UNIT.MOMENT, aForce.Moment.X, 20, false) : "");
-            MY.Text = ((aForce != null) ? m_Model.Units.ConvertFromMKSToString(UNIT.MOMENT, aForce.Moment.Y, 20, false) : "");
-            MZ.Text = ((aForce != null) ? m_Model.Units.ConvertFromMKSToString(UNIT.MOMENT, aForce.Moment.Z, 20, false) : "");
+            FX.Text = ((aForce != null) ? m_Model.Units.ConvertFromMKSToString(UNIT.Force, aForce.Force.X, 20, false) : "");
+            FY.Text = ((aForce != null) ? m_Model.Units.ConvertFromMKSToString(UNIT.Force, aForce.Force.Y, 20, false) : "");
+            FZ.Text = ((aForce != null) ? m_Model.Units.ConvertFromMKSToString(UNIT.Force, aForce.Force.Z, 20, false) : "");
+            MX.Text = ((aForce != null) ? m_Model.Units.ConvertFromMKSToString(UNIT.Moment, aForce.Moment.X, 20, false) : "");
+            MY.Text = ((aForce != null) ? m_Model.Units.ConvertFromMKSToString(UNIT.Moment, aForce.Moment.Y, 20, false) : "");
+            MZ.Text = ((aForce != null) ? m_Model.Units.ConvertFromMKSToString(UNIT.Moment, aForce.Moment.Z, 20, false) : "");
             ForceFunction.SelectedIndex = ((aForce != null) ? aForce.ForceFunction : -1);
             MomentFunction.SelectedIndex = ((aForce != null) ? aForce.MomentFunction : -1);
         }
 
         private void btnApply_Click(object sender, RoutedEventArgs e)
         {
-            double fx = m_Model.Units.ConvertToMKS(UNIT.FORCE, FX.Text);
-            double fy = m_Model.Units.ConvertToMKS(UNIT.FORCE, FY.Text);
-            double fz = m_Model.Units.ConvertToMKS(UNIT.FORCE, FZ.Text);
-            double mx = m_Model.Units.ConvertToMKS(UNIT.MOMENT, MX.Text);
-            double my = m_Model.Units.ConvertToMKS(UNIT.MOMENT, MY.Text);
-            double mz = m_Model.Units.ConvertToMKS(UNIT.MOMENT, MZ.Text);
+            double fx = m_Model.Units.ConvertToMKS(UNIT.Force, FX.Text);
+            double fy = m_Model.Units.ConvertToMKS(UNIT.Force, FY.Text);
+            double fz = m_Model.Units.ConvertToMKS(UNIT.Force, FZ.Text);
+            double mx = m_Model.Units.ConvertToMKS(UNIT.Moment, MX.Text);
+            double my = m_Model.Units.ConvertToMKS(UNIT.Moment, MY.Text);
+            double mz = m_Model.Units.ConvertToMKS(UNIT.Moment, MZ.Text);
 
             // SelectedIndex <= 0 covers both no selection (-1) and "Nodal" (0). Any nonzero force
             // component therefore needs a real time function. An all-zero force is accepted with

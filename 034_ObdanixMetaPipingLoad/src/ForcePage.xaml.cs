@@ -34,10 +34,10 @@ namespace Obdanix.MetaPiping.Load
         public void SetDesignModel(Model aModel)
         {
             m_Model = aModel;
-            FX.ToolTip = m_Model.Units.GetUnitLabel(UNIT.FORCE);
+            FX.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Force);
             FY.ToolTip = FX.ToolTip;
             FZ.ToolTip = FX.ToolTip;
-            MX.ToolTip = m_Model.Units.GetUnitLabel(UNIT.MOMENT);
+            MX.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Moment);
             MY.ToolTip = MX.ToolTip;
             MZ.ToolTip = MX.ToolTip;
         }
@@ -63,12 +63,12 @@ namespace Obdanix.MetaPiping.Load
             this.LO.IsChecked = new bool?(aForce?.Local ?? false);
             // Stored values are in MKS and are converted to the user's force unit for display; 20
             // and false are passed the same way for all six fields.
-            this.FX.Text = aForce != null ? m_Model.Units.ConvertFromMKSToString(UNIT.FORCE, aForce.Force.X, 20, false) : "";
-            this.FY.Text = aForce != null ? m_Model.Units.ConvertFromMKSToString(UNIT.FORCE, aForce.Force.Y, 20, false) : "";
-            this.FZ.Text = aForce != null ? m_Model.Units.ConvertFromMKSToString(UNIT.FORCE, aForce.Force.Z, 20, false) : "";
-            this.MX.Text = aForce != null ? m_Model.Units.ConvertFromMKSToString(UNIT.MOMENT, aForce.Moment.X, 20, false) : "";
-            this.MY.Text = aForce != null ? m_Model.Units.ConvertFromMKSToString(UNIT.MOMENT, aForce.Moment.Y, 20, false) : "";
-            this.MZ.Text = aForce != null ? m_Model.Units.ConvertFromMKSToString(UNIT.MOMENT, aForce.Moment.Z, 20, false) : "";
+            this.FX.Text = aForce != null ? m_Model.Units.ConvertFromMKSToString(UNIT.Force, aForce.Force.X, 20, false) : "";
+            this.FY.Text = aForce != null ? m_Model.Units.ConvertFromMKSToString(UNIT.Force, aForce.Force.Y, 20, false) : "";
+            this.FZ.Text = aForce != null ? m_Model.Units.ConvertFromMKSToString(UNIT.Force, aForce.Force.Z, 20, false) : "";
+            this.MX.Text = aForce != null ? m_Model.Units.ConvertFromMKSToString(UNIT.Moment, aForce.Moment.X, 20, false) : "";
+            this.MY.Text = aForce != null ? m_Model.Units.ConvertFromMKSToString(UNIT.Moment, aForce.Moment.Y, 20, false) : "";
+            this.MZ.Text = aForce != null ? m_Model.Units.ConvertFromMKSToString(UNIT.Moment, aForce.Moment.Z, 20, false) : "";
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -82,12 +82,12 @@ namespace Obdanix.MetaPiping.Load
 
             // Each field is read back from the user's units into MKS, mirroring SetForce, so a
             // value shown and applied unchanged round-trips.
-            double fx = m_Model.Units.ConvertToMKS(UNIT.FORCE, FX.Text);
-            double fy = m_Model.Units.ConvertToMKS(UNIT.FORCE, FY.Text);
-            double fz = m_Model.Units.ConvertToMKS(UNIT.FORCE, FZ.Text);
-            double mx = m_Model.Units.ConvertToMKS(UNIT.MOMENT, MX.Text);
-            double my = m_Model.Units.ConvertToMKS(UNIT.MOMENT, MY.Text);
-            double mz = m_Model.Units.ConvertToMKS(UNIT.MOMENT, MZ.Text);
+            double fx = m_Model.Units.ConvertToMKS(UNIT.Force, FX.Text);
+            double fy = m_Model.Units.ConvertToMKS(UNIT.Force, FY.Text);
+            double fz = m_Model.Units.ConvertToMKS(UNIT.Force, FZ.Text);
+            double mx = m_Model.Units.ConvertToMKS(UNIT.Moment, MX.Text);
+            double my = m_Model.Units.ConvertToMKS(UNIT.Moment, MY.Text);
+            double mz = m_Model.Units.ConvertToMKS(UNIT.Moment, MZ.Text);
             // Local is read from the checkbox at apply time rather than kept from the last
             // SetForce call.
             bool local = LO.IsChecked.Value;

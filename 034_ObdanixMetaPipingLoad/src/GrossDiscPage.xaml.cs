@@ -36,20 +36,20 @@ namespace Obdanix.MetaPiping.Load
         public void SetDesignModel(Model aModel)
         {
             m_Model = aModel;
-            txtStress.ToolTip = m_Model.Units.GetUnitLabel(UNIT.FORCEPERAREA);
+            txtStress.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress);
         }
 
         public void SetGrossDisc(GrossDisc aGrossDisc)
         {
             // A null entry blanks the field. Otherwise the MKS stress is shown in display units.
-            txtStress.Text = ((aGrossDisc != null) ? m_Model.Units.ConvertFromMKSToString(UNIT.FORCEPERAREA, aGrossDisc.Stress, 20, false) : "");
+            txtStress.Text = ((aGrossDisc != null) ? m_Model.Units.ConvertFromMKSToString(UNIT.Stress, aGrossDisc.Stress, 20, false) : "");
         }
 
         private void btnApply_Click(object sender, RoutedEventArgs e)
         {
             // The typed text is read in display units and converted back to MKS before it is
             // stored.
-            double s = m_Model.Units.ConvertToMKS(UNIT.FORCEPERAREA, txtStress.Text);
+            double s = m_Model.Units.ConvertToMKS(UNIT.Stress, txtStress.Text);
             GrossDisc aGen = new GrossDisc(-1, s);
             m_ViewModel.CreateGrossDisc(aGen);
         }

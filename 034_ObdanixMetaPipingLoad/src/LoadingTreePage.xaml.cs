@@ -480,7 +480,7 @@ namespace Obdanix.MetaPiping.Load
             }
         }
 
-        private void RestartConfig(ExtendedTreeviewItem aCase, Button btControl, string groupTag)
+        private void RestartConfig(ExtendedTreeviewItem aCase, Button btControl, string groupTag, int aColumnIndex)
         {
             if (m_Composer)
                 return;

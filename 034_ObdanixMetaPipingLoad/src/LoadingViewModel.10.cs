@@ -143,7 +143,7 @@ namespace Obdanix.MetaPiping.Load
             if (StateIdentifierWorker.DefineInterpreter(564))
             {
                 unit = StateIdentifierWorker.RunInterpreter(488) +
-                        model.Units.GetUnitLabel(UNIT.bar) + StateIdentifierWorker.RunInterpreter(492);
+                        model.Units.GetUnitLabel(UNIT.Pressure) + StateIdentifierWorker.RunInterpreter(492);
 
                 _RecordParameter.ClearDataGrid();
                 _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(988), StateIdentifierWorker.RunInterpreter(992),
@@ -171,7 +171,7 @@ namespace Obdanix.MetaPiping.Load
                 // Stored stress is divided by the bar multiplier so it shows in the model's bar
                 // unit. For example, with a multiplier of 100000, a stored 200000 shows as 2.
                 unitConvert = 1d / model.Units.GetUnitMultiplier(
-                                                    UNIT.bar);
+                                                    UNIT.Pressure);
 
                 foreach (ModelParameter<Node, GrossDisc> parameter in cases)
                 {

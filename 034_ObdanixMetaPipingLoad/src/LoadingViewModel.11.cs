@@ -40,8 +40,8 @@ namespace Obdanix.MetaPiping.Load
                 // Reset before the loop so the maximum reflects only the rows of this case; it
                 // stays 0 when no link matches.
                 _ImporterParameter = 0;
-                unitLabel = string.Concat("[", this.model.Units.GetUnitLabel(UNIT.N), "]");
-                unitLabel2 = string.Concat("[", this.model.Units.GetUnitLabel(UNIT.NM), "]");
+                unitLabel = string.Concat("[", this.model.Units.GetUnitLabel(UNIT.Force), "]");
+                unitLabel2 = string.Concat("[", this.model.Units.GetUnitLabel(UNIT.Moment), "]");
 
                 // Columns are rebuilt on every call so their headers follow the current unit
                 // labels.
@@ -105,8 +105,8 @@ namespace Obdanix.MetaPiping.Load
                 }
                 // Converts stored values into display units, e.g. a multiplier of 1000 turns 2500
                 // into 2.5.
-                double num1 = 1.0 / this.model.Units.GetUnitMultiplier(UNIT.N);
-                double num2 = 1.0 / this.model.Units.GetUnitMultiplier(UNIT.NM);
+                double num1 = 1.0 / this.model.Units.GetUnitMultiplier(UNIT.Force);
+                double num2 = 1.0 / this.model.Units.GetUnitMultiplier(UNIT.Moment);
 
                 foreach (ModelParameter<Node, NodeLoad> i in resultsReaction)
                 {
@@ -161,12 +161,12 @@ namespace Obdanix.MetaPiping.Load
                             // The label divides by the unit multiplier again on top of the
                             // conversion done when the grid was filled, and rounds to three
                             // decimals.
-                            this._PrototypeParameter.DrawTextOverlay(node.Coor.X + i.F1 * this.mappingParameter, node.Coor.Y + i.F2 * this.mappingParameter, node.Coor.Z + i.F3 * this.mappingParameter, Math.Round(force.Length / this.model.Units.GetUnitMultiplier(UNIT.N), 3).ToString() + this.model.Units.GetUnitLabel(UNIT.N), 10f, System.Drawing.Color.Chocolate, 10f, 10f);
+                            this._PrototypeParameter.DrawTextOverlay(node.Coor.X + i.F1 * this.mappingParameter, node.Coor.Y + i.F2 * this.mappingParameter, node.Coor.Z + i.F3 * this.mappingParameter, Math.Round(force.Length / this.model.Units.GetUnitMultiplier(UNIT.Force), 3).ToString() + this.model.Units.GetUnitLabel(UNIT.Force), 10f, System.Drawing.Color.Chocolate, 10f, 10f);
                         }
 
                         if (moment.LengthSquared > 0)
                         {
-                            this._PrototypeParameter.DrawTextOverlay(node.Coor.X + i.F4 * this.mappingParameter, node.Coor.Y + i.F5 * this.mappingParameter, node.Coor.Z + i.F6 * this.mappingParameter, Math.Round(moment.Length / this.model.Units.GetUnitMultiplier(UNIT.NM), 3).ToString() + this.model.Units.GetUnitLabel(UNIT.NM), 10f, System.Drawing.Color.Chocolate, 10f, 10f);
+                            this._PrototypeParameter.DrawTextOverlay(node.Coor.X + i.F4 * this.mappingParameter, node.Coor.Y + i.F5 * this.mappingParameter, node.Coor.Z + i.F6 * this.mappingParameter, Math.Round(moment.Length / this.model.Units.GetUnitMultiplier(UNIT.Moment), 3).ToString() + this.model.Units.GetUnitLabel(UNIT.Moment), 10f, System.Drawing.Color.Chocolate, 10f, 10f);
                         }
                     }
                 }

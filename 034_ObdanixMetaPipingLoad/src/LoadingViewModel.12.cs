@@ -33,8 +33,8 @@ namespace Obdanix.MetaPiping.Load
             // reset here because the loop below only ever raises it.
             managerParameter = 0;
 
-            string mix0Parameter = StateIdentifierWorker.RunInterpreter(488) + model.Units.GetUnitLabel(UNIT.FORCE) + StateIdentifierWorker.RunInterpreter(492);
-            string mix1Parameter = StateIdentifierWorker.RunInterpreter(488) + model.Units.GetUnitLabel(UNIT.TORQUE) + StateIdentifierWorker.RunInterpreter(492);
+            string mix0Parameter = StateIdentifierWorker.RunInterpreter(488) + model.Units.GetUnitLabel(UNIT.Force) + StateIdentifierWorker.RunInterpreter(492);
+            string mix1Parameter = StateIdentifierWorker.RunInterpreter(488) + model.Units.GetUnitLabel(UNIT.Moment) + StateIdentifierWorker.RunInterpreter(492);
 
             // The grid is rebuilt from scratch on every call, so columns must be cleared before
             // they are added again.
@@ -80,8 +80,8 @@ namespace Obdanix.MetaPiping.Load
 
             // Stored values are divided by the unit multiplier to get user units. For example,
             // with a multiplier of 1000, a stored 5000 shows as 5.
-            double forceFactor = 1.0 / model.Units.GetUnitMultiplier(UNIT.FORCE);
-            double torqueFactor = 1.0 / model.Units.GetUnitMultiplier(UNIT.TORQUE);
+            double forceFactor = 1.0 / model.Units.GetUnitMultiplier(UNIT.Force);
+            double torqueFactor = 1.0 / model.Units.GetUnitMultiplier(UNIT.Moment);
 
             foreach (ModelParameter<Node, DynamicNodeLoad> item in rules)
             {
@@ -146,8 +146,8 @@ namespace Obdanix.MetaPiping.Load
             // This local shadows the field of the same name. It is a drawing scale, not the
             // running maximum. Dividing by the unit multiplier makes arrow length follow the
             // displayed value rather than the stored one.
-            double managerParameter = this.mappingParameter / this.model.Units.GetUnitMultiplier(UNIT.FORCE);
-            double schemaParameter = this.mappingParameter / this.model.Units.GetUnitMultiplier(UNIT.TORQUE);
+            double managerParameter = this.mappingParameter / this.model.Units.GetUnitMultiplier(UNIT.Force);
+            double schemaParameter = this.mappingParameter / this.model.Units.GetUnitMultiplier(UNIT.Moment);
             Vector3D task_parameter = new Vector3D();
             Vector3D strategyParameter = new Vector3D();
             Point3D resource_range;
@@ -171,15 +171,15 @@ namespace Obdanix.MetaPiping.Load
                 {
                     // Rounded to three decimals in user units. For example, 1234.56789 shows as
                     // 1234.568 followed by the unit label.
-                    double procParameter = Math.Round(pair.Value.Force.Length / model.Units.GetUnitMultiplier(UNIT.FORCE), 3);
-                    this._PrototypeParameter.DrawTextOverlay(resource_range.X + task_parameter.X * managerParameter, resource_range.Y + task_parameter.Y * managerParameter, resource_range.Z + task_parameter.Z * managerParameter, procParameter.ToString() + this.model.Units.GetUnitLabel(UNIT.FORCE), 10f, System.Drawing.Color.Chocolate, 10f, 10f);
+                    double procParameter = Math.Round(pair.Value.Force.Length / model.Units.GetUnitMultiplier(UNIT.Force), 3);
+                    this._PrototypeParameter.DrawTextOverlay(resource_range.X + task_parameter.X * managerParameter, resource_range.Y + task_parameter.Y * managerParameter, resource_range.Z + task_parameter.Z * managerParameter, procParameter.ToString() + this.model.Units.GetUnitLabel(UNIT.Force), 10f, System.Drawing.Color.Chocolate, 10f, 10f);
                 }
 
                 // A moment label is placed the same way, using the torque scale and unit.
                 if (strategyParameter.LengthSquared > 0)
                 {
-                    double procParameter = Math.Round(pair.Value.Moment.Length / model.Units.GetUnitMultiplier(UNIT.TORQUE), 3);
-                    this._PrototypeParameter.DrawTextOverlay(resource_range.X + strategyParameter.X * schemaParameter, resource_range.Y + strategyParameter.Y * schemaParameter, resource_range.Z + strategyParameter.Z * schemaParameter, procParameter.ToString() + this.model.Units.GetUnitLabel(UNIT.TORQUE), 10f, System.Drawing.Color.Chocolate, 10f, 10f);
+                    double procParameter = Math.Round(pair.Value.Moment.Length / model.Units.GetUnitMultiplier(UNIT.Moment), 3);
+                    this._PrototypeParameter.DrawTextOverlay(resource_range.X + strategyParameter.X * schemaParameter, resource_range.Y + strategyParameter.Y * schemaParameter, resource_range.Z + strategyParameter.Z * schemaParameter, procParameter.ToString() + this.model.Units.GetUnitLabel(UNIT.Moment), 10f, System.Drawing.Color.Chocolate, 10f, 10f);
                 }
             }
         }

@@ -222,7 +222,7 @@ namespace Obdanix.MetaPiping.Load
                         // the tooltips as they were.
                         switch (loadcase.DistributedLoadType)
                         {
-                            case DistributedLoadType.Uniform:
+                            case DistributedLoadType.WIND:
                                 _InvocationParameter[4].Label = Identifier.Temperature;
 
                                 facadeParameter.gridP.Visibility = Visibility.Visible;
@@ -233,20 +233,20 @@ namespace Obdanix.MetaPiping.Load
                                 facadeParameter.Z.ToolTip = null;
                                 break;
 
-                            case DistributedLoadType.Unidirectional:
+                            case DistributedLoadType.SNOW:
                                 _InvocationParameter[4].Label = Identifier.Unidirectional;
 
                                 facadeParameter.gridP.Visibility = Visibility.Visible;
                                 facadeParameter.gridD.Visibility = Visibility.Collapsed;
                                 break;
 
-                            case DistributedLoadType.Varying:
+                            case DistributedLoadType.FDIS:
                                 _InvocationParameter[4].Label = Identifier.Varying;
 
                                 facadeParameter.gridP.Visibility = Visibility.Collapsed;
                                 facadeParameter.gridD.Visibility = Visibility.Visible;
 
-                                facadeParameter.X.ToolTip = model.Units.GetUnitLabel(UNIT.ForcePerLength);
+                                facadeParameter.X.ToolTip = model.Units.GetUnitLabel(UNIT.LinearForce);
                                 facadeParameter.Y.ToolTip = facadeParameter.X.ToolTip;
                                 facadeParameter.Z.ToolTip = facadeParameter.X.ToolTip;
                                 break;

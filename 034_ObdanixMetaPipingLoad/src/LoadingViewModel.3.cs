@@ -180,11 +180,11 @@ namespace Obdanix.MetaPiping.Load
                     if (_RepositoryParameter == ObdanixModule.InterPT_LTM)
                         staticCase.Category = LoadCategory.LTMLive;
                     else
-                        staticCase.Category = LoadCategory.General;
+                        staticCase.Category = LoadCategory.UserDefined;
 
                     if (_RepositoryParameter == ObdanixModule.InterPT_LTM)
                     {
-                        staticCase.Weight = WeightOption.Included;
+                        staticCase.Weight = WeightOption.Operating;
                         staticCase.Equation = '2';
                     }
                     else
@@ -213,10 +213,10 @@ namespace Obdanix.MetaPiping.Load
                     // a factor of 1.0 in each direction.
                     RPrimCase readResponseCase = new RPrimCase(-1, 0, "", '1'){
                         ModalCombination = ModalCombination.SRSS,
-                        LevelCombination = LevelCombination.ABS,
-                        SpatialCombination = SpatialCombination.ABS,
-                        CombinationOrder = CombinationOrder.Second,
-                        RigidCorrection = RigidCorrection.Nothing,
+                        LevelCombination = LevelCombination.AbsoluteWithoutPhase,
+                        SpatialCombination = SpatialCombination.Absolute,
+                        CombinationOrder = CombinationOrder.LevelSpatialModal,
+                        RigidCorrection = RigidCorrection.None,
                     FX = 1.0, FY = 1.0, FZ = 1.0};
 
                     RPrimaryDefinition dialog2 = new RPrimaryDefinition(this.exporterParameter, this.model, readResponseCase, _RepositoryParameter);
@@ -229,7 +229,7 @@ namespace Obdanix.MetaPiping.Load
                     // A new secondary response case is marked as secondary, combines by SUM, and
                     // starts with a factor of 1.0 in each direction.
                     RSecCase readResponseCase3 = new RSecCase(-1, 0, "", '1'){
-                        SecondaryCombination = SecondaryCombination.SUM,
+                        SecondaryCombination = SecondaryCombination.Absolute,
                     IsSecondary = true, FX = 1.0, FY = 1.0, FZ = 1.0};
 
                     RSecondaryDefinition dialog3 = new RSecondaryDefinition(this.exporterParameter, this.model, readResponseCase3, _RepositoryParameter);

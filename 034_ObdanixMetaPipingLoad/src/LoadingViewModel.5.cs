@@ -197,7 +197,7 @@ namespace Obdanix.MetaPiping.Load
                 // before drawing.
                 if (c.Value.Local)
                 {
-                    model.GetLocalAxesAtNode(surface, ref X, ref Y, ref Z);
+                    model.GetLocalAxesAtNode(surface, out X, out Y, out Z);
                     f = f.X * X + f.Y * Y + f.Z * Z;
                     m = m.X * X + m.Y * Y + m.Z * Z;
                 }
@@ -243,8 +243,8 @@ namespace Obdanix.MetaPiping.Load
             foreach (var nd in _ListenerParameter.selectedList.Cast<Node>().ToList())
             {
                 // Nodes without a DLCS entry get no axes.
-                if (model.DLCSs.Find(dlcs => dlcs.Node == nd) is null) continue;
-                model.GetLocalAxesAtNode(nd, ref head, ref tail, ref body);
+                if (model.DLCSs.Find(dlcs => dlcs.NodeAt == nd) is null) continue;
+                model.GetLocalAxesAtNode(nd, out head, out tail, out body);
                 _PrototypeParameter.DrawAxisFromPoint(nd.Coor.X, nd.Coor.Y, nd.Coor.Z,
                         head.X, head.Y, head.Z,
                         tail.X, tail.Y, tail.Z,
@@ -259,7 +259,7 @@ namespace Obdanix.MetaPiping.Load
         {
             foreach (var node in _ListenerParameter.selectedList.Cast<Node>().ToList())
             {
-                if (model.DLCSs.Find(dlcs => dlcs.Node == node) is null)
+                if (model.DLCSs.Find(dlcs => dlcs.NodeAt == node) is null)
                     return false;
             }
 

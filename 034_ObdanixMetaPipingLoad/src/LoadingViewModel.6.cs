@@ -38,8 +38,8 @@ namespace Obdanix.MetaPiping.Load
 			{
 				return;
 			}
-			string layer = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 488 ) + model.Units.GetUnitLabel(UNIT.TEMPERATURE) + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 492 );
-			string length = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 488 ) + model.Units.GetUnitLabel(UNIT.PRESSURE) + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 492 );
+			string layer = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 488 ) + model.Units.GetUnitLabel(UNIT.Temperature) + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 492 );
+			string length = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 488 ) + model.Units.GetUnitLabel(UNIT.Pressure) + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 492 );
 			_RecordParameter.ClearDataGrid();
 			_RecordParameter.AddColoredColumn("", Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1064 ), 50);
 			_RecordParameter.AddColumn(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1068 ), Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 992 ), 50, "");
@@ -93,7 +93,7 @@ namespace Obdanix.MetaPiping.Load
 				// Temperature and pressure are stored in MKS and converted to display units here,
 				// so the colour scale and sort work on the values the grid shows.
 				listener.F1 = model.Units.ConvertTemperatureFromMKS(listener._InterpreterInterpreter.Temperature);
-				listener.F2 = model.Units.ConvertFromMKS(UNIT.PRESSURE, listener._InterpreterInterpreter.Pressure);
+				listener.F2 = model.Units.ConvertFromMKS(UNIT.Pressure, listener._InterpreterInterpreter.Pressure);
 			}
 			PushParameter(2);
 		}

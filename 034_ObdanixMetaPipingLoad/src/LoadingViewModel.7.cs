@@ -45,7 +45,7 @@ namespace Obdanix.MetaPiping.Load
                 new GenericLoadCommand<Element, ContentDensity>(
                     model,
                     _ListenerParameter.selectedList.Cast<Element>().ToList(),
-                    model.StaticCases[currentCase].ContentDensities));
+                    model.StaticCases[currentCase].ContentDensities, null));
         }
 
         private void ConcatParameter()
@@ -67,7 +67,7 @@ namespace Obdanix.MetaPiping.Load
             string rotationUnit = "Rotation";
 
             string moveUnit = string.Format(
-                "Movement [{0}]", model.Units.GetUnitLabel(UNIT.LENGTH));
+                "Movement [{0}]", model.Units.GetUnitLabel(UNIT.Length));
 
             // The grid is cleared and its columns are rebuilt on every call, so the length unit
             // label follows the current unit setting.
@@ -121,7 +121,7 @@ namespace Obdanix.MetaPiping.Load
             // Stored translations are divided by the length unit multiplier for display. With a
             // multiplier of 1000, a stored 2000 is shown as 2.
             double translationUnitMultiplier = 1.0 / model.Units.GetUnitMultiplier(
-                        UNIT.LENGTH);
+                        UNIT.Length);
             // Rotations are shown as stored, with no unit conversion.
             double rotationUnitMultiplier = 1.0;
 
@@ -188,7 +188,7 @@ namespace Obdanix.MetaPiping.Load
                 new GenericLoadCommand<Restraint, RestraintMovement>(
                     model,
                     _ListenerParameter.selectedList.Cast<Restraint>().ToList(),
-                    model.StaticCases[currentCase].RestraintMovements));
+                    model.StaticCases[currentCase].RestraintMovements, null));
         }
 
         private void AwakeParameter()
@@ -196,7 +196,7 @@ namespace Obdanix.MetaPiping.Load
             // Translation arrows are scaled from model units to display length by the set scale,
             // and rotation arrows by 1000 times that scale.
             double loadFactor = _SetterParameter / model.Units.GetUnitMultiplier(
-                        UNIT.LENGTH);
+                        UNIT.Length);
 
             double resizeFactor = 1000 * _SetterParameter;
 
@@ -216,7 +216,7 @@ namespace Obdanix.MetaPiping.Load
                 // drawing, so arrows and labels use global directions.
                 if (viewModelParameter.Value.Local)
                 {
-                    model.GetLocalAxesAtNode(node, ref localX, ref localY, ref localZ);
+                    model.GetLocalAxesAtNode(node, out localX, out localY, out localZ);
 
                     trans = trans.X * localX + trans.Y * localY + trans.Z * localZ;
 
@@ -254,8 +254,8 @@ namespace Obdanix.MetaPiping.Load
                         node.Coor.Y + trans.Y * loadFactor,
                         node.Coor.Z + trans.Z * loadFactor,
                         System.Math.Round(trans.Length / model.Units.GetUnitMultiplier(
-                    UNIT.LENGTH), 3).ToString() + model.Units.GetUnitLabel(
-                    UNIT.LENGTH),
+                    UNIT.Length), 3).ToString() + model.Units.GetUnitLabel(
+                    UNIT.Length),
                    10.0f,
                         System.Drawing.Color.Chocolate,
                         10, 10
@@ -272,7 +272,7 @@ namespace Obdanix.MetaPiping.Load
                       node.Coor.Y + rot.Y * resizeFactor,
                       node.Coor.Z + rot.Z * resizeFactor,
                       System.Math.Round(rot.Length, 3).ToString() + model.Units.GetUnitLabel(
-                    UNIT.MOMENT),
+                    UNIT.Moment),
                       10.0f,
                       System.Drawing.Color.Chocolate,
                       10, 10

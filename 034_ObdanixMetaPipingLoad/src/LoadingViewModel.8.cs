@@ -26,8 +26,8 @@ namespace Obdanix.MetaPiping.Load
             if (!StateIdentifierWorker.DefineInterpreter(532))
                 return;
 
-            unit = StateIdentifierWorker.RunInterpreter(488) + model.Units.GetUnitLabel(UNIT.ANGLE) + StateIdentifierWorker.RunInterpreter(492);
-            header = StateIdentifierWorker.RunInterpreter(488) + model.Units.GetUnitLabel(UNIT.TEMPERATURE) + StateIdentifierWorker.RunInterpreter(1124) + model.Units.GetUnitLabel(UNIT.TEMPERATURE_GRADIENT) + StateIdentifierWorker.RunInterpreter(492);
+            unit = StateIdentifierWorker.RunInterpreter(488) + model.Units.GetUnitLabel(UNIT.Angle) + StateIdentifierWorker.RunInterpreter(492);
+            header = StateIdentifierWorker.RunInterpreter(488) + model.Units.GetUnitLabel(UNIT.Temperature) + StateIdentifierWorker.RunInterpreter(1124) + model.Units.GetUnitLabel(UNIT.TemperatureGradient) + StateIdentifierWorker.RunInterpreter(492);
             // The grid is cleared and its columns rebuilt on every call, so unit labels follow the
             // current unit settings.
             _RecordParameter.ClearDataGrid();
@@ -54,24 +54,24 @@ namespace Obdanix.MetaPiping.Load
                     parameter = new ModelParameter<Element, Stratification>();
                     stratificationItems.Add(parameter);
                     parameter._InterpreterInterpreter = client.stratification;
-                    parameter.F1 = model.Units.ConvertFromMKS(UNIT.ANGLE, client.stratification.Alpha);
+                    parameter.F1 = model.Units.ConvertFromMKS(UNIT.Angle, client.stratification.Alpha);
                     // BiGradient shows two gradients, Gradient shows one, and the other types show
                     // two temperatures, so F3 stays unset for Gradient.
-                    if (client.stratification.Type == StratificationType.BiGradient)
+                    if (client.stratification.Type == StratificationType.Skewed)
                     {
                         parameter.Text = StateIdentifierWorker.RunInterpreter(1144);
-                        parameter.F2 = model.Units.ConvertFromMKS(UNIT.TEMPERATURE_GRADIENT, client.stratification.Gu);
-                        parameter.F3 = model.Units.ConvertFromMKS(UNIT.TEMPERATURE_GRADIENT, client.stratification.Gv);
+                        parameter.F2 = model.Units.ConvertFromMKS(UNIT.TemperatureGradient, client.stratification.Gu);
+                        parameter.F3 = model.Units.ConvertFromMKS(UNIT.TemperatureGradient, client.stratification.Gv);
                     }
                     else
                     {
-                        parameter.Text = client.stratification.Type == StratificationType.TopBottom ? StateIdentifierWorker.RunInterpreter(1160)
-                            : client.stratification.Type == StratificationType.Step ? StateIdentifierWorker.RunInterpreter(1156)
-                            : client.stratification.Type == StratificationType.Linear ? StateIdentifierWorker.RunInterpreter(1152)
+                        parameter.Text = client.stratification.Type == StratificationType.HorizontalLinear ? StateIdentifierWorker.RunInterpreter(1160)
+                            : client.stratification.Type == StratificationType.HorizontalStep ? StateIdentifierWorker.RunInterpreter(1156)
+                            : client.stratification.Type == StratificationType.HorizontalLaminar ? StateIdentifierWorker.RunInterpreter(1152)
                             : StateIdentifierWorker.RunInterpreter(1148);
-                        if (client.stratification.Type == StratificationType.Gradient)
+                        if (client.stratification.Type == StratificationType.HorizontalGu)
                         {
-                            parameter.F2 = model.Units.ConvertFromMKS(UNIT.TEMPERATURE_GRADIENT, client.stratification.Gu);
+                            parameter.F2 = model.Units.ConvertFromMKS(UNIT.TemperatureGradient, client.stratification.Gu);
                         }
                         else
                         {
@@ -123,7 +123,7 @@ namespace Obdanix.MetaPiping.Load
             if (m_InterceptorParameter != null && aStratification.IsEquivalent(m_InterceptorParameter))
                 return;
 
-            if (aStratification.Type == StratificationType.Step || aStratification.Type == StratificationType.Linear)
+            if (aStratification.Type == StratificationType.HorizontalStep || aStratification.Type == StratificationType.HorizontalLaminar)
             {
                 double level1 = aStratification.V1;
                 double level2 = aStratification.V2;
@@ -146,7 +146,7 @@ namespace Obdanix.MetaPiping.Load
                     }
                     // Step uses only the first level, so the second level and the ordering check
                     // apply to Linear alone.
-                    if (aStratification.Type != StratificationType.Linear)
+                    if (aStratification.Type != StratificationType.HorizontalLaminar)
                         continue;
 
                     if (level2 < -radius || level2 > radius)
@@ -200,7 +200,7 @@ namespace Obdanix.MetaPiping.Load
             if (!StateIdentifierWorker.DefineInterpreter(540))
                 return;
 
-            unit = StateIdentifierWorker.RunInterpreter(488) + model.Units.GetUnitLabel(UNIT.LENGTH) + StateIdentifierWorker.RunInterpreter(492);
+            unit = StateIdentifierWorker.RunInterpreter(488) + model.Units.GetUnitLabel(UNIT.Length) + StateIdentifierWorker.RunInterpreter(492);
             _RecordParameter.ClearDataGrid();
             _RecordParameter.AddColoredColumn("", StateIdentifierWorker.RunInterpreter(1064), 50);
             _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1068), StateIdentifierWorker.RunInterpreter(992), 50, "");
@@ -220,7 +220,7 @@ namespace Obdanix.MetaPiping.Load
                     parameter = new ModelParameter<Element, ColdSpring>();
                     coldspringItems.Add(parameter);
                     parameter._InterpreterInterpreter = client.coldspring;
-                    parameter.F1 = model.Units.ConvertFromMKS(UNIT.LENGTH, client.coldspring.LengthChange);
+                    parameter.F1 = model.Units.ConvertFromMKS(UNIT.Length, client.coldspring.LengthChange);
                 }
                 parameter.m_GlobalInterpreter.Add(element);
             }

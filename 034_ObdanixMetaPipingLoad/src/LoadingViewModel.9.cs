@@ -21,10 +21,10 @@ namespace Obdanix.MetaPiping.Load
             if (!StateIdentifierWorker.DefineInterpreter(544)) return;
             // Assigning a cold spring equivalent to the one already shared by the selection would
             // only add an empty undo step, so it is skipped.
-            if (m_InterceptorParameter != null && ((PSObject)aColdspring).IsEquivalent(m_InterceptorParameter)) return;
+            if (m_InterceptorParameter != null && aColdspring.IsEquivalent(m_InterceptorParameter)) return;
             // The whole assignment is refused with a message if any selected element fails the
             // check. Nothing is applied to the others.
-            if (_ListenerParameter.selectedList.Any(PropertyIndexerCandidate.ac.ValidateInterpreter))
+            if (_ListenerParameter.selectedList.Any(PropertyIndexerCandidate.Instance.ValidateInterpreter))
             {
                 MessageBox.Show(StateIdentifierWorker.RunInterpreter(1180));
                 return;
@@ -65,7 +65,7 @@ namespace Obdanix.MetaPiping.Load
 
             _ObjectParameter = 0;
 
-            label = StateIdentifierWorker.RunInterpreter(488) + model.Units.GetUnitLabel(UNIT.ACCELERATION) + StateIdentifierWorker.RunInterpreter(492);
+            label = StateIdentifierWorker.RunInterpreter(488) + model.Units.GetUnitLabel(UNIT.Acceleration) + StateIdentifierWorker.RunInterpreter(492);
             _RecordParameter.ClearDataGrid();
             _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1068), StateIdentifierWorker.RunInterpreter(992), 50, "");
             _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1184) + label, StateIdentifierWorker.RunInterpreter(1000), 50, "");
@@ -102,7 +102,7 @@ namespace Obdanix.MetaPiping.Load
 
             // Grid values are shown in display units. A multiplier of 1000 turns a stored 9.81
             // into 0.00981 on screen.
-            scale = 1 / model.Units.GetUnitMultiplier(UNIT.ACCELERATION);
+            scale = 1 / model.Units.GetUnitMultiplier(UNIT.Acceleration);
             foreach (ModelParameter<Element, StaticAcceleration> item in scaleList)
             {
                 // Only groups built from elements are renamed, using the first and last element's
@@ -145,7 +145,7 @@ namespace Obdanix.MetaPiping.Load
             if(!StateIdentifierWorker.DefineInterpreter(552)) return;
             // The arrow length combines the display factor with the unit conversion, so drawn
             // offsets follow the display units and not the stored magnitude.
-            scale = m_RoleParameter / model.Units.GetUnitMultiplier(UNIT.ACCELERATION);
+            scale = m_RoleParameter / model.Units.GetUnitMultiplier(UNIT.Acceleration);
             foreach (Element element in model.Elements)
             {
                 StaticAcceleration acceleration = model.StaticCases[currentCase].GetStaticAcceleration(element);
@@ -167,7 +167,7 @@ namespace Obdanix.MetaPiping.Load
                 // text would overlap the element.
                 if (acceleration.Acceleration.LengthSquared > 0)
                     _PrototypeParameter.DrawTextOverlay((node1.Coor.X + node2.Coor.X) / 2 + acceleration.Acceleration.X * scale, (node1.Coor.Y + node2.Coor.Y) / 2 + acceleration.Acceleration.Y * scale, (node1.Coor.Z + node2.Coor.Z) / 2 + acceleration.Acceleration.Z * scale,
-                        Math.Round(acceleration.Acceleration.Length, 3) + model.Units.GetUnitLabel(UNIT.ACCELERATION), 10, System.Drawing.Color.Chocolate, 10, 10);
+                        Math.Round(acceleration.Acceleration.Length, 3) + model.Units.GetUnitLabel(UNIT.Acceleration), 10, System.Drawing.Color.Chocolate, 10, 10);
             }
         }
 

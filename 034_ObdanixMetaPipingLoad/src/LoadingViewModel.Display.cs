@@ -15,8 +15,8 @@ namespace Obdanix.MetaPiping.Load
             // Reset here so the maximum reflects only the rows of the current case.
             _ObserverParameter = 0;
 
-            string unitString_Linear = " (" + model.Units.GetUnitLabel(UNIT.Load) + ")";
-            string unitString_Uniform = " (" + model.Units.GetUnitLabel(UNIT.LoadArea) + ")";
+            string unitString_Linear = " (" + model.Units.GetUnitLabel(UNIT.LinearForce) + ")";
+            string unitString_Uniform = " (" + model.Units.GetUnitLabel(UNIT.SurficialForce) + ")";
 
             _RecordParameter.ClearDataGrid();
             _RecordParameter.AddColumn("Name", "Name", 50, "");
@@ -27,16 +27,16 @@ namespace Obdanix.MetaPiping.Load
 
             switch (type)
             {
-                case DistributedLoadType.Linear:
+                case DistributedLoadType.WIND:
                     _RecordParameter.AddColumn("Load" + unitString_Linear, "F1", 50, "");
                     _RecordParameter.AddColumn("Load X", "F2", 50, "");
                     _RecordParameter.AddColumn("Load Y", "F3", 50, "");
                     _RecordParameter.AddColumn("Load Z", "F4", 50, "");
                     break;
-                case DistributedLoadType.Force:
+                case DistributedLoadType.SNOW:
                     _RecordParameter.AddColumn("Load" + unitString_Linear, "F1", 50, "");
                     break;
-                case DistributedLoadType.Uniform:
+                case DistributedLoadType.FDIS:
                     _RecordParameter.AddColumn("Load X" + unitString_Uniform, "F1", 50, "");
                     _RecordParameter.AddColumn("Load Y" + unitString_Uniform, "F2", 50, "");
                     _RecordParameter.AddColumn("Load Z" + unitString_Uniform, "F3", 50, "");
@@ -78,16 +78,16 @@ namespace Obdanix.MetaPiping.Load
 
             double factor;
 
-            if (kase.DistributedLoadType == DistributedLoadType.Uniform)
+            if (kase.DistributedLoadType == DistributedLoadType.FDIS)
             {
                 // Display values are the stored values divided by the unit multiplier. Uniform
                 // loads use the load-per-area unit and the other types use the linear load unit,
                 // matching the column headers built above.
-                factor = 1 / model.Units.GetUnitMultiplier(UNIT.LoadArea);
+                factor = 1 / model.Units.GetUnitMultiplier(UNIT.SurficialForce);
             }
             else
             {
-                factor = 1 / model.Units.GetUnitMultiplier(UNIT.Load);
+                factor = 1 / model.Units.GetUnitMultiplier(UNIT.LinearForce);
             }
 
             foreach (ModelParameter<Element, DistributedLoad> distributed in distributedLoads)
@@ -106,7 +106,7 @@ namespace Obdanix.MetaPiping.Load
 
                 type = kase.DistributedLoadType;
 
-                if (type == DistributedLoadType.Linear || type == DistributedLoadType.Force)
+                if (type == DistributedLoadType.WIND || type == DistributedLoadType.SNOW)
                 {
                     double length = distributed._InterpreterInterpreter.Load.Length;
                     // Linear and Force rows show the magnitude in F1. For Linear, F2 to F4 are the
@@ -114,14 +114,14 @@ namespace Obdanix.MetaPiping.Load
                     // 0.6, 0, 0.8. A zero load gives cosines of 0 rather than dividing by zero.
                     distributed.F1 = length * factor;
 
-                    if (kase.DistributedLoadType == DistributedLoadType.Linear)
+                    if (kase.DistributedLoadType == DistributedLoadType.WIND)
                     {
                         distributed.F2 = length != 0 ? distributed._InterpreterInterpreter.Load.X / length : 0;
                         distributed.F3 = length != 0 ? distributed._InterpreterInterpreter.Load.Y / length : 0;
                         distributed.F4 = length != 0 ? distributed._InterpreterInterpreter.Load.Z / length : 0;
                     }
                 }
-                else if (type == DistributedLoadType.Uniform)
+                else if (type == DistributedLoadType.FDIS)
                 {
                     distributed.F1 = distributed._InterpreterInterpreter.Load.X * factor;
                     distributed.F2 = distributed._InterpreterInterpreter.Load.Y * factor;
@@ -167,8 +167,8 @@ namespace Obdanix.MetaPiping.Load
             // Arrow length is the load in display units times m_PropertyParameter. Arrow tails sit
             // at each node offset by the scaled load vector and point back to the node, and a line
             // joins the two tails.
-            double f = m_PropertyParameter / (kase.DistributedLoadType == DistributedLoadType.Uniform ? model.Units.GetUnitMultiplier(UNIT.LoadArea) : model.Units.GetUnitMultiplier(UNIT.Load));
-            string unitLabel = kase.DistributedLoadType == DistributedLoadType.Uniform ? model.Units.GetUnitLabel(UNIT.LoadArea) : model.Units.GetUnitLabel(UNIT.Load);
+            double f = m_PropertyParameter / (kase.DistributedLoadType == DistributedLoadType.FDIS ? model.Units.GetUnitMultiplier(UNIT.SurficialForce) : model.Units.GetUnitMultiplier(UNIT.LinearForce));
+            string unitLabel = kase.DistributedLoadType == DistributedLoadType.FDIS ? model.Units.GetUnitLabel(UNIT.SurficialForce) : model.Units.GetUnitLabel(UNIT.LinearForce);
 
             foreach (Element e in model.Elements)
             {

@@ -32,9 +32,9 @@ namespace Obdanix.MetaPiping.Load
         public void SetDesignModel(Model aModel)
         {
             this.m_Model = aModel;
-            this.DX.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.LENGTH);
-            this.DY.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.LENGTH);
-            this.DZ.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.LENGTH);
+            this.DX.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.Length);
+            this.DY.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.Length);
+            this.DZ.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.Length);
             this.RX.ToolTip = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(684);
             this.RY.ToolTip = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(684);
             this.RZ.ToolTip = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(684);
@@ -55,9 +55,9 @@ namespace Obdanix.MetaPiping.Load
             {
                 this.LO.IsChecked = new bool?(aMovement?.Local ?? false);
                 // Translations go through the length unit, like the DX to DZ tooltips.
-                this.DX.Text = aMovement != null ? this.m_Model.Units.ConvertFromMKSToString(UNIT.LENGTH, aMovement.Translation.X, 20, false) : "";
-                this.DY.Text = aMovement != null ? this.m_Model.Units.ConvertFromMKSToString(UNIT.LENGTH, aMovement.Translation.Y, 20, false) : "";
-                this.DZ.Text = aMovement != null ? this.m_Model.Units.ConvertFromMKSToString(UNIT.LENGTH, aMovement.Translation.Z, 20, false) : "";
+                this.DX.Text = aMovement != null ? this.m_Model.Units.ConvertFromMKSToString(UNIT.Length, aMovement.Translation.X, 20, false) : "";
+                this.DY.Text = aMovement != null ? this.m_Model.Units.ConvertFromMKSToString(UNIT.Length, aMovement.Translation.Y, 20, false) : "";
+                this.DZ.Text = aMovement != null ? this.m_Model.Units.ConvertFromMKSToString(UNIT.Length, aMovement.Translation.Z, 20, false) : "";
                 // Rotations are shown as raw stored numbers with no unit conversion, unlike the
                 // translations.
                 this.RX.Text = aMovement != null ? aMovement.Rotation.X.ToString() : "";
@@ -76,9 +76,9 @@ namespace Obdanix.MetaPiping.Load
                 return;
             }
 
-            double dx = this.m_Model.Units.ConvertToMKS(UNIT.LENGTH, this.DX.Text);
-            double dy = this.m_Model.Units.ConvertToMKS(UNIT.LENGTH, this.DY.Text);
-            double dz = this.m_Model.Units.ConvertToMKS(UNIT.LENGTH, this.DZ.Text);
+            double dx = this.m_Model.Units.ConvertToMKS(UNIT.Length, this.DX.Text);
+            double dy = this.m_Model.Units.ConvertToMKS(UNIT.Length, this.DY.Text);
+            double dz = this.m_Model.Units.ConvertToMKS(UNIT.Length, this.DZ.Text);
             // The result of double.TryParse is ignored, so empty or unparsable rotation text
             // becomes 0 rather than an error.
             double.TryParse(this.RX.Text, out double rx);

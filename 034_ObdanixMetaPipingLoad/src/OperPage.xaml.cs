@@ -37,8 +37,8 @@ namespace Obdanix.MetaPiping.Load
         public void SetDesignModel(Model aModel)
         {
             _model = aModel;
-            T.ToolTip = _model.Units.GetUnitLabel(UNIT.TEMPERATURE);
-            P.ToolTip = _model.Units.GetUnitLabel(UNIT.PRESSURE);
+            T.ToolTip = _model.Units.GetUnitLabel(UNIT.Temperature);
+            P.ToolTip = _model.Units.GetUnitLabel(UNIT.Pressure);
             // Uses _viewModel, so it must be set before this runs. Pressure is shown only for HSE
             // and hidden for MetaPiping; any other module leaves the visibility unchanged.
             ObdanixModule module = _viewModel.GetCurrentModule();
@@ -64,8 +64,8 @@ namespace Obdanix.MetaPiping.Load
         public void SetOper(OperatingCondition aOper)
         {
             // Uses _model, so SetDesignModel must run first. A null condition clears both fields.
-            T.Text = ((aOper != null) ? _model.Units.ConvertFromMKSToString(UNIT.TEMPERATURE, aOper.Temperature, 20) : "");
-            P.Text = ((aOper != null) ? _model.Units.ConvertFromMKSToString(UNIT.PRESSURE, aOper.Pressure, 20) : "");
+            T.Text = ((aOper != null) ? _model.Units.ConvertFromMKSToString(UNIT.Temperature, aOper.Temperature, 20) : "");
+            P.Text = ((aOper != null) ? _model.Units.ConvertFromMKSToString(UNIT.Pressure, aOper.Pressure, 20) : "");
         }
 
         /**
@@ -77,7 +77,7 @@ namespace Obdanix.MetaPiping.Load
             // An empty temperature field falls back to the model's default room temperature;
             // pressure has no such fallback and is converted from the text as entered.
             double temperature = (T.Text != "") ? _model.Units.ConvertTemperatureToMKS(T.Text) : _model.DefaultRoomTemperature;
-            double pressure = _model.Units.ConvertToMKS(UNIT.PRESSURE, P.Text);
+            double pressure = _model.Units.ConvertToMKS(UNIT.Pressure, P.Text);
             // An id of -1 is passed for every new condition; the view model receives it as built.
             OperatingCondition oper = new OperatingCondition(-1, temperature, pressure);
             _viewModel.CreateOper(oper);

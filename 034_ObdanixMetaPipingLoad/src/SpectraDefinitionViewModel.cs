@@ -636,7 +636,7 @@ namespace Obdanix.MetaPiping.Load
                     {
                         // The XCurve object is filled in place, so any Y or Z already sharing it
                         // also takes these points.
-                        case CurveType.ACCELERATION:
+                        case CurveType.X:
                             activeLevel.XCurve.X.Clear();
                             activeLevel.XCurve.Y.Clear();
                             foreach (System.Windows.Point item in curve.Points)
@@ -644,7 +644,7 @@ namespace Obdanix.MetaPiping.Load
                                 activeLevel.XCurve.AddPoint(item.X, item.Y);
                             }
                             break;
-                        case CurveType.DISPLACEMENT:
+                        case CurveType.Y:
                             // A fresh RCurve breaks any sharing with X before the points are
                             // filled.
                             activeLevel.YCurve = new RCurve();
@@ -655,7 +655,7 @@ namespace Obdanix.MetaPiping.Load
                                 activeLevel.YCurve.AddPoint(item.X, item.Y);
                             }
                             break;
-                        case CurveType.VELOCITY:
+                        case CurveType.Z:
                             activeLevel.ZCurve = new RCurve();
                             activeLevel.ZCurve.X.Clear();
                             activeLevel.ZCurve.Y.Clear();
@@ -664,7 +664,7 @@ namespace Obdanix.MetaPiping.Load
                                 activeLevel.ZCurve.AddPoint(item.X, item.Y);
                             }
                             break;
-                        case CurveType.ACCELERATION_DISPLACEMENT:
+                        case CurveType.XY:
                             activeLevel.XCurve.X.Clear();
                             activeLevel.XCurve.Y.Clear();
                             foreach (System.Windows.Point item in curve.Points)
@@ -675,7 +675,7 @@ namespace Obdanix.MetaPiping.Load
                             // apply to all of them.
                             activeLevel.YCurve = activeLevel.XCurve;
                             break;
-                        case CurveType.ACCELERATION_VELOCITY:
+                        case CurveType.XZ:
                             activeLevel.XCurve.X.Clear();
                             activeLevel.XCurve.Y.Clear();
                             foreach (System.Windows.Point item in curve.Points)
@@ -684,7 +684,7 @@ namespace Obdanix.MetaPiping.Load
                             }
                             activeLevel.ZCurve = activeLevel.XCurve;
                             break;
-                        case CurveType.VELOCITY_DISPLACEMENT:
+                        case CurveType.YZ:
                             activeLevel.YCurve = new RCurve();
                             activeLevel.YCurve.X.Clear();
                             activeLevel.YCurve.Y.Clear();
@@ -694,7 +694,7 @@ namespace Obdanix.MetaPiping.Load
                             }
                             activeLevel.ZCurve = activeLevel.YCurve;
                             break;
-                        case CurveType.ACCELERATION_VELOCITY_DISPLACEMENT:
+                        case CurveType.XYZ:
                             activeLevel.XCurve.X.Clear();
                             activeLevel.XCurve.Y.Clear();
                             foreach (System.Windows.Point item in curve.Points)

@@ -165,7 +165,7 @@ namespace Obdanix.MetaPiping.Load
             if (scase.DefaultOperatingCondition != null)
             {
                 _View.chkDefaultOperatingCondition.IsChecked = true;
-                _View.txtDefaultPressure.Text = _Model.Units.ConvertFromMKSToString(UNIT.PRESSURE, scase.DefaultOperatingCondition.Pressure, 20, false);
+                _View.txtDefaultPressure.Text = _Model.Units.ConvertFromMKSToString(UNIT.Pressure, scase.DefaultOperatingCondition.Pressure, 20, false);
                 _View.txtDefaultTemperature.Text = _Model.Units.ConvertTemperatureFromMKSToString(scase.DefaultOperatingCondition.Temperature, 20);
             }
 
@@ -182,9 +182,9 @@ namespace Obdanix.MetaPiping.Load
             if (scase.DefaultStaticAcceleration != null)
             {
                 _View.chkDefaultAcceleration.IsChecked = true;
-                _View.txtDefaultGX.Text = _Model.Units.ConvertFromMKSToString(UNIT.ACCELERATION, scase.DefaultStaticAcceleration.Acceleration.X, 20, false);
-                _View.txtDefaultGY.Text = _Model.Units.ConvertFromMKSToString(UNIT.ACCELERATION, scase.DefaultStaticAcceleration.Acceleration.Y, 20, false);
-                _View.txtDefaultGZ.Text = _Model.Units.ConvertFromMKSToString(UNIT.ACCELERATION, scase.DefaultStaticAcceleration.Acceleration.Z, 20, false);
+                _View.txtDefaultGX.Text = _Model.Units.ConvertFromMKSToString(UNIT.Acceleration, scase.DefaultStaticAcceleration.Acceleration.X, 20, false);
+                _View.txtDefaultGY.Text = _Model.Units.ConvertFromMKSToString(UNIT.Acceleration, scase.DefaultStaticAcceleration.Acceleration.Y, 20, false);
+                _View.txtDefaultGZ.Text = _Model.Units.ConvertFromMKSToString(UNIT.Acceleration, scase.DefaultStaticAcceleration.Acceleration.Z, 20, false);
             }
 
             _View.chkDistributedLoads.IsChecked = scase.DistributedLoads != null;
@@ -203,8 +203,8 @@ namespace Obdanix.MetaPiping.Load
 
                 switch (scase.DistributedLoadType)
                 {
-                    case DistributedLoadType.Wind:
-                        _View.txtDefaultWindPressure.Text = _Model.Units.ConvertFromMKSToString(UNIT.SURFACE_LOAD, l, 20, false);
+                    case DistributedLoadType.WIND:
+                        _View.txtDefaultWindPressure.Text = _Model.Units.ConvertFromMKSToString(UNIT.SurficialForce, l, 20, false);
                         // A zero load would divide by zero, so a length of 1 is used and the
                         // direction shows as zeros.
                         if (l == 0)
@@ -213,13 +213,13 @@ namespace Obdanix.MetaPiping.Load
                         _View.txtDefaultWindDY.Text = (scase.DefaultDistributedLoad.Load.Y / l).ToString();
                         _View.txtDefaultWindDZ.Text = (scase.DefaultDistributedLoad.Load.Z / l).ToString();
                         break;
-                    case DistributedLoadType.Snow:
-                        _View.txtDefaultSnowPressure.Text = _Model.Units.ConvertFromMKSToString(UNIT.SURFACE_LOAD, l, 20, false);
+                    case DistributedLoadType.SNOW:
+                        _View.txtDefaultSnowPressure.Text = _Model.Units.ConvertFromMKSToString(UNIT.SurficialForce, l, 20, false);
                         break;
-                    case DistributedLoadType.Self:
-                        _View.txtDefaultFX.Text = _Model.Units.ConvertFromMKSToString(UNIT.FORCE_PER_LENGTH, scase.DefaultDistributedLoad.Load.X, 20, false);
-                        _View.txtDefaultFY.Text = _Model.Units.ConvertFromMKSToString(UNIT.FORCE_PER_LENGTH, scase.DefaultDistributedLoad.Load.Y, 20, false);
-                        _View.txtDefaultFZ.Text = _Model.Units.ConvertFromMKSToString(UNIT.FORCE_PER_LENGTH, scase.DefaultDistributedLoad.Load.Z, 20, false);
+                    case DistributedLoadType.FDIS:
+                        _View.txtDefaultFX.Text = _Model.Units.ConvertFromMKSToString(UNIT.LinearForce, scase.DefaultDistributedLoad.Load.X, 20, false);
+                        _View.txtDefaultFY.Text = _Model.Units.ConvertFromMKSToString(UNIT.LinearForce, scase.DefaultDistributedLoad.Load.Y, 20, false);
+                        _View.txtDefaultFZ.Text = _Model.Units.ConvertFromMKSToString(UNIT.LinearForce, scase.DefaultDistributedLoad.Load.Z, 20, false);
                         break;
                 }
             }
@@ -233,7 +233,7 @@ namespace Obdanix.MetaPiping.Load
             {
                 _View.DurationTextBox.Text = scase.Duration.ToString();
                 _View.RelPrecision.Text = scase.RelPrecision.ToString();
-                _View.AbsPrecision.Text = _Model.Units.ConvertFromMKSToString(UNIT.FORCE, scase.AbsPrecision, 20, false);
+                _View.AbsPrecision.Text = _Model.Units.ConvertFromMKSToString(UNIT.Force, scase.AbsPrecision, 20, false);
             }
 
             _View.chkIsNonLinear.IsChecked = scase.IsNonLinear;
@@ -307,7 +307,7 @@ namespace Obdanix.MetaPiping.Load
             if (_Module == ObdanixModule.Piping)
                 _StaticCase.Weight = _View.chkWeight.IsChecked == true ? (WeightOption)(_View.cbWeight.SelectedIndex + 1) : WeightOption.None;
             else if (_Module == ObdanixModule.Basic)
-                _StaticCase.Weight = _View.chkWeight.IsChecked == true ? WeightOption.Standard : WeightOption.None;
+                _StaticCase.Weight = _View.chkWeight.IsChecked == true ? WeightOption.Operating : WeightOption.None;
 
             _StaticCase.ThermalExpansion = _View.chkThermal.IsChecked == true;
             _StaticCase.PressureElongation = _View.chkBourdon.IsChecked == true;
@@ -327,7 +327,7 @@ namespace Obdanix.MetaPiping.Load
             if (!double.TryParse(_View.AbsPrecision.Text, out Precision))
                 _StaticCase.AbsPrecision = 0.01;
             else
-                _StaticCase.AbsPrecision = _Model.Units.ConvertToMKS(UNIT.FORCE, Precision);
+                _StaticCase.AbsPrecision = _Model.Units.ConvertToMKS(UNIT.Force, Precision);
 
             // The line of the old default is kept in Number before the default is cleared, so a
             // rebuilt default keeps the same line, or -1 when there was none. The same pattern
@@ -345,7 +345,7 @@ namespace Obdanix.MetaPiping.Load
                 if (_View.chkDefaultOperatingCondition.IsChecked == true)
                 {
                     double Temperature = _Model.Units.ConvertTemperatureToMKS(_View.txtDefaultTemperature.Text);
-                    double Pressure = _Model.Units.ConvertToMKS(UNIT.PRESSURE, _View.txtDefaultPressure.Text);
+                    double Pressure = _Model.Units.ConvertToMKS(UNIT.Pressure, _View.txtDefaultPressure.Text);
                     _StaticCase.DefaultOperatingCondition = new OperatingCondition(Number, Temperature, Pressure);
                 }
             }
@@ -392,9 +392,9 @@ namespace Obdanix.MetaPiping.Load
                 {
                     double GX, GY, GZ;
 
-                    GX = _Model.Units.ConvertToMKS(UNIT.ACCELERATION, _View.txtDefaultGX.Text);
-                    GY = _Model.Units.ConvertToMKS(UNIT.ACCELERATION, _View.txtDefaultGY.Text);
-                    GZ = _Model.Units.ConvertToMKS(UNIT.ACCELERATION, _View.txtDefaultGZ.Text);
+                    GX = _Model.Units.ConvertToMKS(UNIT.Acceleration, _View.txtDefaultGX.Text);
+                    GY = _Model.Units.ConvertToMKS(UNIT.Acceleration, _View.txtDefaultGY.Text);
+                    GZ = _Model.Units.ConvertToMKS(UNIT.Acceleration, _View.txtDefaultGZ.Text);
 
                     _StaticCase.DefaultStaticAcceleration = new StaticAcceleration(Number, new Vector3D(GX, GY, GZ));
                 }
@@ -421,8 +421,8 @@ namespace Obdanix.MetaPiping.Load
 
                     switch (_StaticCase.DistributedLoadType)
                     {
-                        case DistributedLoadType.Wind:
-                            l = _Model.Units.ConvertToMKS(UNIT.SURFACE_LOAD, _View.txtDefaultWindPressure.Text);
+                        case DistributedLoadType.WIND:
+                            l = _Model.Units.ConvertToMKS(UNIT.SurficialForce, _View.txtDefaultWindPressure.Text);
                             // A failed parse leaves the direction component at zero. The direction
                             // is scaled by the pressure, e.g. pressure 500 and direction (0, 0.6,
                             // 0.8) give (0, 300, 400).
@@ -433,18 +433,18 @@ namespace Obdanix.MetaPiping.Load
                             Y *= l;
                             Z *= l;
                             break;
-                        case DistributedLoadType.Snow:
-                            l = _Model.Units.ConvertToMKS(UNIT.SURFACE_LOAD, _View.txtDefaultSnowPressure.Text);
+                        case DistributedLoadType.SNOW:
+                            l = _Model.Units.ConvertToMKS(UNIT.SurficialForce, _View.txtDefaultSnowPressure.Text);
                             // Snow acts downward along the model's vertical axis, which is Z or Y.
                             if (_Model.ZVertical)
                                 Z = -l;
                             else
                                 Y = -l;
                             break;
-                        case DistributedLoadType.Self:
-                            X = _Model.Units.ConvertToMKS(UNIT.FORCE_PER_LENGTH, _View.txtDefaultFX.Text);
-                            Y = _Model.Units.ConvertToMKS(UNIT.FORCE_PER_LENGTH, _View.txtDefaultFY.Text);
-                            Z = _Model.Units.ConvertToMKS(UNIT.FORCE_PER_LENGTH, _View.txtDefaultFZ.Text);
+                        case DistributedLoadType.FDIS:
+                            X = _Model.Units.ConvertToMKS(UNIT.LinearForce, _View.txtDefaultFX.Text);
+                            Y = _Model.Units.ConvertToMKS(UNIT.LinearForce, _View.txtDefaultFY.Text);
+                            Z = _Model.Units.ConvertToMKS(UNIT.LinearForce, _View.txtDefaultFZ.Text);
                             break;
                     }
 

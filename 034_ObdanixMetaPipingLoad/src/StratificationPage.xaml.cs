@@ -37,10 +37,10 @@ namespace Obdanix.MetaPiping.Load
 			T2.ToolTip = T1.ToolTip;
 			V1.ToolTip = _Model.Units.GetUnitLabel(UNIT.Length);
 			V2.ToolTip = V1.ToolTip;
-			Gu.ToolTip = _Model.Units.GetUnitLabel(UNIT.JOULE);
+			Gu.ToolTip = _Model.Units.GetUnitLabel(UNIT.TemperatureGradient);
 			GvX.ToolTip = Gu.ToolTip;
 			GuX.ToolTip = Gu.ToolTip;
-			Alpha.ToolTip = _Model.Units.GetUnitLabel(UNIT.AXIAL_STRESS);
+			Alpha.ToolTip = _Model.Units.GetUnitLabel(UNIT.Stress);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -67,11 +67,11 @@ namespace Obdanix.MetaPiping.Load
 			T2.Text = aStratification != null ? _Model.Units.ConvertTemperatureFromMKSToString(aStratification.T2,20) : "";
 			V1.Text = aStratification != null ? _Model.Units.ConvertFromMKSToString(UNIT.Length,aStratification.V1,20,false) : "";
 			V2.Text = aStratification != null ? _Model.Units.ConvertFromMKSToString(UNIT.Length,aStratification.V2,20,false) : "";
-			Gu.Text = aStratification != null ? _Model.Units.ConvertFromMKSToString(UNIT.JOULE,aStratification.Gu,20,false) : "";
+			Gu.Text = aStratification != null ? _Model.Units.ConvertFromMKSToString(UNIT.TemperatureGradient,aStratification.Gu,20,false) : "";
 			// Methods 3 and 4 share the stored Gu value, so both gradient boxes show it.
 			GuX.Text = Gu.Text;
-			GvX.Text = aStratification != null ? _Model.Units.ConvertFromMKSToString(UNIT.JOULE,aStratification.Gv,20,false) : "";
-			Alpha.Text = aStratification != null ? _Model.Units.ConvertFromMKSToString(UNIT.AXIAL_STRESS,aStratification.Alpha,20,false) : "";
+			GvX.Text = aStratification != null ? _Model.Units.ConvertFromMKSToString(UNIT.TemperatureGradient,aStratification.Gv,20,false) : "";
+			Alpha.Text = aStratification != null ? _Model.Units.ConvertFromMKSToString(UNIT.Stress,aStratification.Alpha,20,false) : "";
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -122,7 +122,7 @@ namespace Obdanix.MetaPiping.Load
 			var Gu = 0.0;
 			var Gv = 0.0;
 			// Alpha is read for every method, including an unselected one.
-			var alpha = _Model.Units.ConvertToMKS(UNIT.AXIAL_STRESS, this.Alpha.Text);
+			var alpha = _Model.Units.ConvertToMKS(UNIT.Stress, this.Alpha.Text);
 			
 			switch (config)
 			{
@@ -136,12 +136,12 @@ namespace Obdanix.MetaPiping.Load
 					break;
 
 				case 3:
-					Gu = _Model.Units.ConvertToMKS(UNIT.JOULE, this.Gu.Text);
+					Gu = _Model.Units.ConvertToMKS(UNIT.TemperatureGradient, this.Gu.Text);
 					break;
 
 				case 4:
-					Gu = _Model.Units.ConvertToMKS(UNIT.JOULE, this.GuX.Text);
-					Gv = _Model.Units.ConvertToMKS(UNIT.JOULE, this.GvX.Text);
+					Gu = _Model.Units.ConvertToMKS(UNIT.TemperatureGradient, this.GuX.Text);
+					Gv = _Model.Units.ConvertToMKS(UNIT.TemperatureGradient, this.GvX.Text);
 					break;
 
 				default:

@@ -63,15 +63,15 @@ namespace Obdanix.MetaPiping.Load
         public void SetDesignModel(Obdanix.MetaPiping.Core.Model aModel)
         {
             this.m_Service = aModel;
-            this.PipeConductivity.ToolTip = this.m_Service.Units.GetUnitLabel(UNIT.FROM30);
-            this.PipeDiffusivity.ToolTip = this.m_Service.Units.GetUnitLabel(UNIT.FROM31);
-            this.PipeRoomExpansionCoef.ToolTip = this.m_Service.Units.GetUnitLabel(UNIT.FROM25);
-            this.OutsideFilmCoefficient.ToolTip = this.m_Service.Units.GetUnitLabel(UNIT.FROM29);
-            this.MaxTemperatureVariation.ToolTip = this.m_Service.Units.GetUnitLabel(UNIT.FROM22);
-            this.DT1.ToolTip = this.m_Service.Units.GetUnitLabel(UNIT.FROM22);
-            this.DT2.ToolTip = this.m_Service.Units.GetUnitLabel(UNIT.FROM22);
-            this.OutsideTemperature.ToolTip = this.m_Service.Units.GetUnitLabel(UNIT.FROM22);
-            this.PipeRoomExpansionCoef2.ToolTip = this.m_Service.Units.GetUnitLabel(this.m_Service.CalculationCode.Code == 'R' ? UNIT.FROM17 : UNIT.FROM25);
+            this.PipeConductivity.ToolTip = this.m_Service.Units.GetUnitLabel(UNIT.ThermalConductivity);
+            this.PipeDiffusivity.ToolTip = this.m_Service.Units.GetUnitLabel(UNIT.ThermalDiffusivity);
+            this.PipeRoomExpansionCoef.ToolTip = this.m_Service.Units.GetUnitLabel(UNIT.ThermalExpansionCoefficient);
+            this.OutsideFilmCoefficient.ToolTip = this.m_Service.Units.GetUnitLabel(UNIT.FilmCoefficient);
+            this.MaxTemperatureVariation.ToolTip = this.m_Service.Units.GetUnitLabel(UNIT.Temperature);
+            this.DT1.ToolTip = this.m_Service.Units.GetUnitLabel(UNIT.Temperature);
+            this.DT2.ToolTip = this.m_Service.Units.GetUnitLabel(UNIT.Temperature);
+            this.OutsideTemperature.ToolTip = this.m_Service.Units.GetUnitLabel(UNIT.Temperature);
+            this.PipeRoomExpansionCoef2.ToolTip = this.m_Service.Units.GetUnitLabel(this.m_Service.CalculationCode.Code == 'R' ? UNIT.LinearThermalExpansion : UNIT.ThermalExpansionCoefficient);
             if (this.m_Service.CalculationCode.Code == 'R')
             {
                 lblPipeRoomExpansionCoef2.Text = StateIdentifierWorker.RunInterpreter(412);
@@ -124,28 +124,28 @@ namespace Obdanix.MetaPiping.Load
                 return;
             }
 
-            if (authentication.Type == TransientType.Independant)
+            if (authentication.Type == TransientType.UserDef)
             {
                 gridProperties2.Visibility = System.Windows.Visibility.Visible;
                 Name2.Text = authentication.Label;
-                DT1.Text = this.m_Service.Units.ConvertFromMKSToString(UNIT.FROM22, authentication.TR[0, 0]);
-                DT2.Text = this.m_Service.Units.ConvertFromMKSToString(UNIT.FROM22, authentication.TR[0, 1]);
-                PipeRoomExpansionCoef2.Text = this.m_Service.Units.ConvertFromMKSToString(this.m_Service.CalculationCode.Code == 'R' ? UNIT.FROM17 : UNIT.FROM25, authentication.PipeRoomExpansionCoefficient);
+                DT1.Text = this.m_Service.Units.ConvertFromMKSToString(UNIT.Temperature, authentication.TR[0, 0]);
+                DT2.Text = this.m_Service.Units.ConvertFromMKSToString(UNIT.Temperature, authentication.TR[0, 1]);
+                PipeRoomExpansionCoef2.Text = this.m_Service.Units.ConvertFromMKSToString(this.m_Service.CalculationCode.Code == 'R' ? UNIT.LinearThermalExpansion : UNIT.ThermalExpansionCoefficient, authentication.PipeRoomExpansionCoefficient);
                 TransientUtils.DrawTransientCurve(this.chartTransient, null, TransientCurveType.Temperature, this.m_Service.Units);
                 return;
             }
 
             gridProperties1.Visibility = System.Windows.Visibility.Visible;
             Name.Text = authentication.Label;
-            MaxTemperatureVariation.Text = this.m_Service.Units.ConvertFromMKSToString(UNIT.FROM22, authentication.MaxTemperatureVariation);
-            OutsideFilmCoefficient.Text = this.m_Service.Units.ConvertFromMKSToString(UNIT.FROM29, authentication.OutsideFilmCoefficient);
+            MaxTemperatureVariation.Text = this.m_Service.Units.ConvertFromMKSToString(UNIT.Temperature, authentication.MaxTemperatureVariation);
+            OutsideFilmCoefficient.Text = this.m_Service.Units.ConvertFromMKSToString(UNIT.FilmCoefficient, authentication.OutsideFilmCoefficient);
             OutsideTemperature.Text = this.m_Service.Units.ConvertTemperatureFromMKSToString(authentication.OutsideTemperature);
-            PipeConductivity.Text = this.m_Service.Units.ConvertFromMKSToString(UNIT.FROM30, authentication.PipeConductivity);
-            PipeDiffusivity.Text = this.m_Service.Units.ConvertFromMKSToString(UNIT.FROM31, authentication.PipeDiffusivity);
-            PipeRoomExpansionCoef.Text = this.m_Service.Units.ConvertFromMKSToString(UNIT.FROM25, authentication.PipeRoomExpansionCoefficient);
+            PipeConductivity.Text = this.m_Service.Units.ConvertFromMKSToString(UNIT.ThermalConductivity, authentication.PipeConductivity);
+            PipeDiffusivity.Text = this.m_Service.Units.ConvertFromMKSToString(UNIT.ThermalDiffusivity, authentication.PipeDiffusivity);
+            PipeRoomExpansionCoef.Text = this.m_Service.Units.ConvertFromMKSToString(UNIT.ThermalExpansionCoefficient, authentication.PipeRoomExpansionCoefficient);
             TransientUtils.ConvertTransientToList(aTransient, this.m_Service.Units, this._Tests);
 
-            if (authentication.Type == TransientType.Heating)
+            if (authentication.Type == TransientType.PT)
             {
                 this.TypeText.Text = StateIdentifierWorker.RunInterpreter(416);
                 this.CurveType.Items.Add(StateIdentifierWorker.RunInterpreter(132));
@@ -206,7 +206,7 @@ namespace Obdanix.MetaPiping.Load
             {
                 return;
             }
-            int _Index = authentication.Type == TransientType.Cooling ? this.CurveType.SelectedIndex + 5 : this.CurveType.SelectedIndex;
+            int _Index = authentication.Type == TransientType.Film ? this.CurveType.SelectedIndex + 5 : this.CurveType.SelectedIndex;
             switch (_Index)
             {
                 case 0:

@@ -55,24 +55,24 @@ namespace Obdanix.MetaPiping.Load
             Name.Text = aTransient.Label;
             // Stress transients keep only the two temperature differences and the expansion
             // coefficient, and they have no history table.
-            if (aTransient.Type == TransientType.Stress)
+            if (aTransient.Type == TransientType.UserDef)
             {
-                DT1.Text = _Invocation.Units.ConvertFromMKSToString(UNIT.temperature, aTransient.TR[0, 0], 20, false);
-                DT2.Text = _Invocation.Units.ConvertFromMKSToString(UNIT.temperature, aTransient.TR[0, 1], 20, false);
+                DT1.Text = _Invocation.Units.ConvertFromMKSToString(UNIT.Temperature, aTransient.TR[0, 0], 20, false);
+                DT2.Text = _Invocation.Units.ConvertFromMKSToString(UNIT.Temperature, aTransient.TR[0, 1], 20, false);
                 // When the calculation code is 'R', this coefficient is shown in angular expansion
                 // units. Otherwise it uses linear expansion units. GetTransient applies the same
                 // rule when reading the value back.
-                PipeRoomExpansionCoef2.Text = _Invocation.Units.ConvertFromMKSToString((_Invocation.CalculationCode.Code=='R')?UNIT.angularexpansion: UNIT.linearexpansion, aTransient.PipeRoomExpansionCoefficient, 20, false);
+                PipeRoomExpansionCoef2.Text = _Invocation.Units.ConvertFromMKSToString((_Invocation.CalculationCode.Code=='R')?UNIT.LinearThermalExpansion: UNIT.ThermalExpansionCoefficient, aTransient.PipeRoomExpansionCoefficient, 20, false);
                 transientDataItems.Clear();
                 TypeCombo.SelectedIndex = 2;
                 return;
             }
-            MaxTemperatureVariation.Text = _Invocation.Units.ConvertFromMKSToString(UNIT.temperature, aTransient.MaxTemperatureVariation, 20, false);
-            OutsideFilmCoefficient.Text = _Invocation.Units.ConvertFromMKSToString(UNIT.htc, aTransient.OutsideFilmCoefficient, 20, false);
+            MaxTemperatureVariation.Text = _Invocation.Units.ConvertFromMKSToString(UNIT.Temperature, aTransient.MaxTemperatureVariation, 20, false);
+            OutsideFilmCoefficient.Text = _Invocation.Units.ConvertFromMKSToString(UNIT.FilmCoefficient, aTransient.OutsideFilmCoefficient, 20, false);
             OutsideTemperature.Text = _Invocation.Units.ConvertTemperatureFromMKSToString(aTransient.OutsideTemperature, 20);
-            PipeConductivity.Text = _Invocation.Units.ConvertFromMKSToString(UNIT.pipeconductivity, aTransient.PipeConductivity, 20, false);
-            PipeDiffusivity.Text = _Invocation.Units.ConvertFromMKSToString(UNIT.pipediffusivity, aTransient.PipeDiffusivity, 20, false);
-            PipeRoomExpansionCoef.Text = _Invocation.Units.ConvertFromMKSToString(UNIT.linearexpansion, aTransient.PipeRoomExpansionCoefficient, 20, false);
+            PipeConductivity.Text = _Invocation.Units.ConvertFromMKSToString(UNIT.ThermalConductivity, aTransient.PipeConductivity, 20, false);
+            PipeDiffusivity.Text = _Invocation.Units.ConvertFromMKSToString(UNIT.ThermalDiffusivity, aTransient.PipeDiffusivity, 20, false);
+            PipeRoomExpansionCoef.Text = _Invocation.Units.ConvertFromMKSToString(UNIT.ThermalExpansionCoefficient, aTransient.PipeRoomExpansionCoefficient, 20, false);
             // Fills the history rows, converted to display units, before the type index changes,
             // so the redraw triggered below plots the new rows.
             TransientUtils.ConvertTransientToList(aTransient, _Invocation.Units, transientDataItems);
@@ -92,22 +92,22 @@ namespace Obdanix.MetaPiping.Load
             var aTransient = new Transient();
             aTransient.Label = Name.Text;
             aTransient.Type = (TransientType)TypeCombo.SelectedIndex;
-            if (aTransient.Type == TransientType.Stress)
+            if (aTransient.Type == TransientType.UserDef)
             {
                 // TR has six columns, but only the first two receive values here. The other
                 // columns stay at zero.
                 aTransient.TR = new double[1,6];
-                aTransient.TR[0, 0] = _Invocation.Units.ConvertToMKS(UNIT.temperature, DT1.Text);
-                aTransient.TR[0, 1] = _Invocation.Units.ConvertToMKS(UNIT.temperature, DT2.Text);
-                aTransient.PipeRoomExpansionCoefficient = _Invocation.Units.ConvertToMKS((_Invocation.CalculationCode.Code == 'R') ? UNIT.angularexpansion : UNIT.linearexpansion, PipeRoomExpansionCoef2.Text);
+                aTransient.TR[0, 0] = _Invocation.Units.ConvertToMKS(UNIT.Temperature, DT1.Text);
+                aTransient.TR[0, 1] = _Invocation.Units.ConvertToMKS(UNIT.Temperature, DT2.Text);
+                aTransient.PipeRoomExpansionCoefficient = _Invocation.Units.ConvertToMKS((_Invocation.CalculationCode.Code == 'R') ? UNIT.LinearThermalExpansion : UNIT.ThermalExpansionCoefficient, PipeRoomExpansionCoef2.Text);
                 return aTransient;
             }
-            aTransient.MaxTemperatureVariation = _Invocation.Units.ConvertToMKS(UNIT.temperature, MaxTemperatureVariation.Text);
-            aTransient.OutsideFilmCoefficient = _Invocation.Units.ConvertToMKS(UNIT.htc, OutsideFilmCoefficient.Text);
+            aTransient.MaxTemperatureVariation = _Invocation.Units.ConvertToMKS(UNIT.Temperature, MaxTemperatureVariation.Text);
+            aTransient.OutsideFilmCoefficient = _Invocation.Units.ConvertToMKS(UNIT.FilmCoefficient, OutsideFilmCoefficient.Text);
             aTransient.OutsideTemperature = _Invocation.Units.ConvertTemperatureToMKS(OutsideTemperature.Text);
-            aTransient.PipeConductivity = _Invocation.Units.ConvertToMKS(UNIT.pipeconductivity, PipeConductivity.Text);
-            aTransient.PipeDiffusivity = _Invocation.Units.ConvertToMKS(UNIT.pipediffusivity, PipeDiffusivity.Text);
-            aTransient.PipeRoomExpansionCoefficient = _Invocation.Units.ConvertToMKS(UNIT.linearexpansion,  PipeRoomExpansionCoef.Text);
+            aTransient.PipeConductivity = _Invocation.Units.ConvertToMKS(UNIT.ThermalConductivity, PipeConductivity.Text);
+            aTransient.PipeDiffusivity = _Invocation.Units.ConvertToMKS(UNIT.ThermalDiffusivity, PipeDiffusivity.Text);
+            aTransient.PipeRoomExpansionCoefficient = _Invocation.Units.ConvertToMKS(UNIT.ThermalExpansionCoefficient,  PipeRoomExpansionCoef.Text);
             TransientUtils.ConvertListToTransient(transientDataItems, _Invocation.Units, aTransient);
             return aTransient;
         }
@@ -154,11 +154,11 @@ namespace Obdanix.MetaPiping.Load
 
             // Column headers carry the current unit labels, so the columns are rebuilt each time
             // the type changes.
-            string pressureLabel = " (" + _Invocation.Units.GetUnitLabel(UNIT.pressure) + ")";
+            string pressureLabel = " (" + _Invocation.Units.GetUnitLabel(UNIT.Pressure) + ")";
             Helper.WPFUtils.AddDatagridColumn(dgHistory, "Heat Pressure Reference" + pressureLabel, "PressureReference", 50, FontWeights.Regular, "");
             Helper.WPFUtils.AddDatagridColumn(dgHistory, "Heat Axial Force Reference" + pressureLabel, "AxialForceReference", 50, FontWeights.Regular, doubleConverter);
 
-            string tempaLabel = " (" + _Invocation.Units.GetUnitLabel(UNIT.temperature) + ")";
+            string tempaLabel = " (" + _Invocation.Units.GetUnitLabel(UNIT.Temperature) + ")";
             Helper.WPFUtils.AddDatagridColumn(dgHistory, "Temperature" + tempaLabel, "TemperatureReference", 50, FontWeights.Regular, doubleConverter);
 
             // Index 0 (Fluid) adds film, flow and state columns and five curve choices. Index 1
@@ -166,8 +166,8 @@ namespace Obdanix.MetaPiping.Load
             int invokeType = TypeCombo.SelectedIndex;
             if (invokeType == 0)
             {
-                string filmLabel = " (" + _Invocation.Units.GetUnitLabel(UNIT.filmcoefficient) + ")";
-                string flowLabel = " (" + _Invocation.Units.GetUnitLabel(UNIT.flowrate) + ")";
+                string filmLabel = " (" + _Invocation.Units.GetUnitLabel(UNIT.FilmCoefficient) + ")";
+                string flowLabel = " (" + _Invocation.Units.GetUnitLabel(UNIT.FlowRate) + ")";
                 Helper.WPFUtils.AddDatagridColumn(dgHistory, "Heat Film Coefficient" + filmLabel, "FilmCoefficientReference", 50, FontWeights.Regular, doubleConverter);
                 Helper.WPFUtils.AddDatagridColumn(dgHistory, "Flow Rate" + flowLabel, "FlowReference", 50, FontWeights.Regular, doubleConverter);
                 Helper.WPFUtils.AddDatagridColumn(dgHistory, "State", "State", 50, FontWeights.Regular, "ChangeState");
@@ -180,7 +180,7 @@ namespace Obdanix.MetaPiping.Load
             }
             else if (invokeType == 1)
             {
-                string outsideFilmLabel = " (" + _Invocation.Units.GetUnitLabel(UNIT.htc) + ")";
+                string outsideFilmLabel = " (" + _Invocation.Units.GetUnitLabel(UNIT.FilmCoefficient) + ")";
                 Helper.WPFUtils.AddDatagridColumn(dgHistory, "Outside Film Coefficient Reference" + outsideFilmLabel, "FilmCoefficientReference", 50, FontWeights.Regular, doubleConverter);
 
                 CurveCombo.Items.Add("Temperature");

@@ -96,27 +96,27 @@ namespace Obdanix.MetaPiping.Load
                 return;
             }
 
-            aChart.HorizontalAxis.Title = "Time (" + aUnits.GetUnitLabel(UNIT.time) + ")";
+            aChart.HorizontalAxis.Title = "Time (" + aUnits.GetUnitLabel(UNIT.Time) + ")";
 
             switch (aCurveType)
             {
                 case TransientCurveType.Temperature:
                     {
-                        aChart.VerticalAxis.Title = "Temperature (" + aUnits.GetUnitLabel(UNIT.temperature) + ")";
+                        aChart.VerticalAxis.Title = "Temperature (" + aUnits.GetUnitLabel(UNIT.Temperature) + ")";
                         ScatterLineSeries TR = CreateSeries(aTransient, 2);
                         aChart.Series.Add(TR);
                         break;
                     }
                 case TransientCurveType.Pressure:
                     {
-                        aChart.VerticalAxis.Title = "Pressure (" + aUnits.GetUnitLabel(UNIT.pressure) + ")";
+                        aChart.VerticalAxis.Title = "Pressure (" + aUnits.GetUnitLabel(UNIT.Pressure) + ")";
                         ScatterLineSeries TP = CreateSeries(aTransient, 3);
                         aChart.Series.Add(TP);
                         break;
                     }
                 case TransientCurveType.Flowrate:
                     {
-                        aChart.VerticalAxis.Title = "Flowrate (" + aUnits.GetUnitLabel(UNIT.massflow) + ")";
+                        aChart.VerticalAxis.Title = "Flowrate (" + aUnits.GetUnitLabel(UNIT.FlowRate) + ")";
                         ScatterLineSeries MF = CreateSeries(aTransient, 4);
                         aChart.Series.Add(MF);
                         break;
@@ -130,7 +130,7 @@ namespace Obdanix.MetaPiping.Load
                     }
                 case TransientCurveType.FilmCoefficient:
                     {
-                        aChart.VerticalAxis.Title = "Coefficient (" + aUnits.GetUnitLabel(UNIT.HeatTransferCoefficient) + ")";
+                        aChart.VerticalAxis.Title = "Coefficient (" + aUnits.GetUnitLabel(UNIT.FilmCoefficient) + ")";
                         // Film-coefficient rows keep the coefficient in column 3, the same slot
                         // that holds pressure in steam-water rows.
                         ScatterLineSeries TP = CreateSeries(aTransient, 3);
@@ -203,19 +203,19 @@ namespace Obdanix.MetaPiping.Load
             for (int i = 0; i < transient.TR.GetLength(0); i++)
             {
                 TransientDataItem item = new TransientDataItem();
-                item.Values[0] = units.ConvertFromMKS(UNIT.time, transient.TR[i, 0]);
-                item.Values[1] = units.ConvertFromMKS(UNIT.time, transient.TR[i, 1]);
+                item.Values[0] = units.ConvertFromMKS(UNIT.Time, transient.TR[i, 0]);
+                item.Values[1] = units.ConvertFromMKS(UNIT.Time, transient.TR[i, 1]);
                 item.Values[2] = units.ConvertTemperatureFromMKS(transient.TR[i, 2]);
-                if (transient.Type == TransientType.SteamWater)
+                if (transient.Type == TransientType.PT)
                 {
-                    item.Values[3] = units.ConvertFromMKS(UNIT.pressure, transient.TR[i, 3]);
-                    item.Values[4] = units.ConvertFromMKS(UNIT.massflow, transient.TR[i, 4]);
+                    item.Values[3] = units.ConvertFromMKS(UNIT.Pressure, transient.TR[i, 3]);
+                    item.Values[4] = units.ConvertFromMKS(UNIT.FlowRate, transient.TR[i, 4]);
                     // Phase is truncated to an integer, so a fractional phase is dropped on load.
                     item.Values[5] = (int)transient.TR[i, 5];
                 }
                 else
                 {
-                    item.Values[3] = units.ConvertFromMKS(UNIT.HeatTransferCoefficient, transient.TR[i, 3]);
+                    item.Values[3] = units.ConvertFromMKS(UNIT.FilmCoefficient, transient.TR[i, 3]);
                 }
                 transientData.Add(item);
             }
@@ -236,21 +236,21 @@ namespace Obdanix.MetaPiping.Load
             for (int i = 0; i < transientData.Count; i++)
             {
                 TransientDataItem item = transientData[i];
-                transient.TR[i, 0] = units.ConvertToMKS(UNIT.time, item.Values[0]);
-                transient.TR[i, 1] = units.ConvertToMKS(UNIT.time, item.Values[1]);
+                transient.TR[i, 0] = units.ConvertToMKS(UNIT.Time, item.Values[0]);
+                transient.TR[i, 1] = units.ConvertToMKS(UNIT.Time, item.Values[1]);
                 // Zero means "no value" to the plotting gap logic. It is kept as zero rather than
                 // converted, because a non-MKS temperature unit could otherwise shift it to a
                 // non-zero value.
                 transient.TR[i, 2] = (item.Values[2] != 0) ? units.ConvertTemperatureToMKS(item.Values[2]) : 0;
-                if (transient.Type == TransientType.SteamWater)
+                if (transient.Type == TransientType.PT)
                 {
-                    transient.TR[i, 3] = units.ConvertToMKS(UNIT.pressure, item.Values[3]);
-                    transient.TR[i, 4] = units.ConvertToMKS(UNIT.massflow, item.Values[4]);
+                    transient.TR[i, 3] = units.ConvertToMKS(UNIT.Pressure, item.Values[3]);
+                    transient.TR[i, 4] = units.ConvertToMKS(UNIT.FlowRate, item.Values[4]);
                     transient.TR[i, 5] = item.Values[5];
                 }
                 else
                 {
-                    transient.TR[i, 3] = units.ConvertToMKS(UNIT.HeatTransferCoefficient, item.Values[3]);
+                    transient.TR[i, 3] = units.ConvertToMKS(UNIT.FilmCoefficient, item.Values[3]);
                 }
             }
         }
@@ -266,7 +266,7 @@ namespace Obdanix.MetaPiping.Load
                 return false;
             }
 
-            if (aTransient.Type == TransientType.Custom)
+            if (aTransient.Type == TransientType.UserDef)
             {
                 return true;
             }

@@ -11,6 +11,7 @@ namespace Obdanix.MetaPiping.Core
       public double LengthChange;
 
         public ColdSpring() : base(){}
+        public ColdSpring(int line, double aLengthChange) : base(line) { LengthChange = aLengthChange; }
         
             /// <summary>
             /// The cast fails on any other type; the same instance is equivalent without a

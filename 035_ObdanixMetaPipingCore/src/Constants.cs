@@ -255,7 +255,10 @@ namespace Obdanix.MetaPiping.Core
         Settlement = 10,
         ColdSpring = 11,
         Dummy = 12,
-        UserDefined = 13
+        UserDefined = 13,
+        // Names the loads part (034) uses: live load cases of the LTM module and fastener cases.
+        LTMLive = 14,
+        Fastener = 15
     }
 
     /// <summary>Type of WeightOption <code>Enumeration</code></summary>

@@ -19,6 +19,25 @@ namespace Obdanix.MetaPiping.Core
         public double[] Correls;
         public double[] NormAreas;
 
+        /// <summary>
+        /// Works on the event's time histories (time in column 0, one column per function). The
+        /// 200 criteria frequencies run evenly up to the Nyquist frequency of the first time step.
+        /// </summary>
+        public CutoffFrequency(THFEvent aEvent)
+        {
+            proccesorInfo = aEvent.TimeHistories;
+            m_TaskInfo = aEvent.NbFunctions;
+            m_CollectionInfo = aEvent.NbTimeSteps;
+            Freqs = new double[200];
+            DynAmpls = new double[200];
+            Correls = new double[200];
+            NormAreas = new double[200];
+            double step = m_CollectionInfo > 1 ? proccesorInfo[1, 0] - proccesorInfo[0, 0] : 0;
+            double nyquist = step > 0 ? 0.5 / step : 0;
+            for (int i = 0; i < 200; i++)
+                Freqs[i] = nyquist * (i + 1) / 200;
+        }
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void CalculateCutoff(double precision, out double dynAmplFreq, out double correlFreq, out double areaFreq)
         {

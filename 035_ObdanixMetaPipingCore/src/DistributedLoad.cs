@@ -12,6 +12,7 @@ namespace Obdanix.MetaPiping.Core
       public DistributedLoadType Type;
       public Vector3D Load;
       public DistributedLoad() : base(){}
+      public DistributedLoad(int line, DistributedLoadType aType, Vector3D aLoad) : base(line) { Type = aType; Load = aLoad; }
       
       /// <summary>
       /// Type must match exactly while Load is compared through Helper.Compare.Equal.

@@ -25,6 +25,12 @@ namespace Obdanix.MetaPiping.Core
         {
         }
 
+        public OperatingCondition(int line, double aTemperature, double aPressure) : base(line)
+        {
+            Temperature = aTemperature;
+            Pressure = aPressure;
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool IsEquivalent(object other)
         {
@@ -72,6 +78,11 @@ namespace Obdanix.MetaPiping.Core
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ContentDensity() : base()
         {
+        }
+
+        public ContentDensity(int line, double aDensity) : base(line)
+        {
+            Density = aDensity;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

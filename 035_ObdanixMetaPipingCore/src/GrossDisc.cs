@@ -11,6 +11,7 @@ namespace Obdanix.MetaPiping.Core
         public double Stress;
         [MethodImpl(MethodImplOptions.NoInlining)]
         public GrossDisc() { }
+        public GrossDisc(int line, double aStress) : base(line) { Stress = aStress; }
         /// <summary>
         /// Exact comparison with no tolerance, unlike Transient.
         /// </summary>

@@ -8,6 +8,18 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class CombiCase : LoadCase, IDuplicatable
     {
+        public CombiCase()
+        {
+            Cases = new List<LoadCase>();
+            Multipliers = new List<double>();
+        }
+
+        public CombiCase(int line, int number, string title, char equation) : base(line, number, title, equation)
+        {
+            Cases = new List<LoadCase>();
+            Multipliers = new List<double>();
+        }
+
         /// <summary>
         /// 하중 케이스 리스트를 가져오거나 설정합니다.
         /// </summary>
@@ -250,6 +262,19 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class StressCase : LoadCase, IDuplicatable
     {
+        /// <summary>A stress case has three component slots (A, B, C), empty until set.</summary>
+        public StressCase()
+        {
+            Cases = new List<LoadCase> { null, null, null };
+            Multipliers = new List<double> { 1.0, 1.0, 1.0 };
+        }
+
+        public StressCase(int line, int number, string title, char equation) : base(line, number, title, equation)
+        {
+            Cases = new List<LoadCase> { null, null, null };
+            Multipliers = new List<double> { 1.0, 1.0, 1.0 };
+        }
+
         /// <summary>
         /// 하중 케이스 리스트를 가져오거나 설정합니다.
         /// </summary>

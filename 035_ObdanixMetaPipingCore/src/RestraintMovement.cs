@@ -15,6 +15,10 @@ namespace Obdanix.MetaPiping.Core
       public RestraintMovement() : base(){}
 
       public RestraintMovement(int line) : base(line){}
+      public RestraintMovement(int line, Vector3D aTranslation, Vector3D aRotation, bool aLocal) : base(line)
+      {
+          Translation = aTranslation; Rotation = aRotation; Local = aLocal;
+      }
       
       /// <summary>
       /// Matches only when both vectors compare equal and Local agrees; a different type throws

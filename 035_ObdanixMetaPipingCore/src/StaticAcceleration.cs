@@ -12,6 +12,7 @@ namespace Obdanix.MetaPiping.Core
       
       
         public StaticAcceleration() : base(){}
+        public StaticAcceleration(int line, Vector3D aAcceleration) : base(line) { Acceleration = aAcceleration; }
     
 
         /// <summary>

@@ -4,6 +4,10 @@ namespace Obdanix.MetaPiping.Core
 {
     public class StaticCase : LoadCase, IDuplicatable
     {
+        public StaticCase() { }
+
+        public StaticCase(int line, int number, string title, char equation) : base(line, number, title, equation) { }
+
         #region general
 
         public LoadCategory Category { get; set; }

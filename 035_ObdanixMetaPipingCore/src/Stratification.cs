@@ -17,6 +17,7 @@ namespace Obdanix.MetaPiping.Core
       
     
         public Stratification() : base(){}
+        public Stratification(int line) : base(line){}
         
 
         public bool IsEquivalent(object other) {

@@ -10,6 +10,18 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class ThermalCase : PSObject, ISerializable, IDuplicatable
     {
+        public ThermalCase() : base()
+        {
+            m_Transients = new Dictionary<Element, Transient>();
+        }
+
+        public ThermalCase(int line, int number, string title) : base(line)
+        {
+            m_Number = number;
+            m_Title = title;
+            m_Transients = new Dictionary<Element, Transient>();
+        }
+
         private int m_Number;
         private string m_Title;
         private Transient m_DefaultTransient;

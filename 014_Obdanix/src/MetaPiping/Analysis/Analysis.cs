@@ -244,7 +244,7 @@ namespace Obdanix.MetaPiping.Analysis
         public void ModelChanged(Model aModel, ModelType aModelType, bool aLoading = false)
         {
             if (_solver == null) { return; }
-            if (aModel != null && aModelType == ModelType.M_PIPE)
+            if (aModel != null && aModelType == ModelType.Design)
             {
                 _viewModel.SetDesignModel(aModel);
                 return;
@@ -540,7 +540,7 @@ namespace Obdanix.MetaPiping.Analysis
                             _selectionController.SetLinkVisibility(false);
                             // The result type is cleared here. A later ELEMENT_RESULT_TYPE entry
                             // can set it again.
-                            _viewModel.ResultType = Obdanix.MetaPiping.Core.ResultType.NONE;
+                            _viewModel.ResultType = Obdanix.MetaPiping.Core.ResultType.None;
                         }
                         break;
                     case Obdanix.Reporting.ReportingProperty.ELEMENT_STRESS_TYPE:

@@ -18,12 +18,12 @@ namespace Obdanix.MetaPiping.Analysis
         /// </summary>
         private void ResultTypeButton_Checked(object sender, RoutedEventArgs e)
         {
-            if (sender == displ) _viewModel.ResultType = ResultType.Displacement;
-            else if (sender == force) _viewModel.ResultType = ResultType.Force;
-            else if (sender == react) _viewModel.ResultType = ResultType.Reaction;
-            else if (sender == stress) _viewModel.ResultType = ResultType.Stress;
-            else if (sender == anchor) _viewModel.ResultType = ResultType.Anchor;
-            else if (sender == joint) _viewModel.ResultType = ResultType.Joint;
+            if (sender == displ) _viewModel.ResultType = ResultType.Displacements;
+            else if (sender == force) _viewModel.ResultType = ResultType.Forces;
+            else if (sender == react) _viewModel.ResultType = ResultType.Reactions;
+            else if (sender == stress) _viewModel.ResultType = ResultType.Stresses;
+            else if (sender == anchor) _viewModel.ResultType = ResultType.Anchors;
+            else if (sender == joint) _viewModel.ResultType = ResultType.Joints;
         }
 
         private AnalysisViewModel _viewModel;

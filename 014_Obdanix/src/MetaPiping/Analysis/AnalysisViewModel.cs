@@ -158,10 +158,10 @@ namespace Obdanix.MetaPiping.Analysis
                         analysisPage.displ.IsEnabled = true;
                         analysisPage.loadset.Visibility = Visibility.Collapsed;
 
-                        if (ResultType == ResultType.Displacement)
+                        if (ResultType == ResultType.Displacements)
                             ShowResults();
                         else
-                            ResultType = ResultType.Displacement;
+                            ResultType = ResultType.Displacements;
                     }
                     else
                     {
@@ -193,9 +193,9 @@ namespace Obdanix.MetaPiping.Analysis
                             // The total and sustained cases have no displacement or force results,
                             // so they are switched to stresses.
                             if (m_CurrentCaseId <= 0)
-                                ResultType = ResultType.Stress;
+                                ResultType = ResultType.Stresses;
 
-                            if (ResultType == ResultType.Stress)
+                            if (ResultType == ResultType.Stresses)
                             {
                                 // Setting CurrentStressId calls ShowResults from inside its setter
                                 // when the value changes, so the refresh at the end is skipped to
@@ -229,7 +229,7 @@ namespace Obdanix.MetaPiping.Analysis
                 OnPropertyChanged();
                 m_DrawController.GetMainScene().Focus();
 
-                foreach (var plugin in (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixAnalysisObserver>())
+                foreach (IObdanixAnalysisObserver plugin in (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixAnalysisObserver>())
                 {
                     plugin.ModeOrLoadCaseValueChanged(m_CurrentCaseId);
                 }
@@ -247,7 +247,7 @@ namespace Obdanix.MetaPiping.Analysis
                 m_CurrentStressId = value;
                 // The over-stress toggle only makes sense for the first stress component, which is
                 // treated as a ratio where values above 1 are overstressed.
-                analysisPage.showOverStress.Visibility = m_ResultType == ResultType.Stress && m_CurrentStressId == 0 ? Visibility.Visible : Visibility.Collapsed;
+                analysisPage.showOverStress.Visibility = m_ResultType == ResultType.Stresses && m_CurrentStressId == 0 ? Visibility.Visible : Visibility.Collapsed;
 
                 if (m_CurrentStressId != 0)
                     analysisPage.showOverStress.IsChecked = false;
@@ -255,7 +255,7 @@ namespace Obdanix.MetaPiping.Analysis
                 ShowResults();
                 OnPropertyChanged();
 
-                foreach (var plugin in (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixAnalysisObserver>())
+                foreach (IObdanixAnalysisObserver plugin in (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixAnalysisObserver>())
                 {
                     plugin.StressIdChanged(m_CurrentStressId);
                 }
@@ -344,18 +344,18 @@ namespace Obdanix.MetaPiping.Analysis
                 // be reloaded.
                 resultLoaded = false;
 
-                analysisPage.slider.Visibility = m_ResultType == ResultType.Displacement || m_ResultType == ResultType.Reaction ? Visibility.Visible : Visibility.Collapsed;
-                analysisPage.AnimationButton.Visibility = m_ResultType == ResultType.Displacement ? Visibility.Visible : Visibility.Collapsed;
-                analysisPage.showOverStress.Visibility = m_ResultType == ResultType.Stress && m_CurrentStressId == 0 ? Visibility.Visible : Visibility.Collapsed;
+                analysisPage.slider.Visibility = m_ResultType == ResultType.Displacements || m_ResultType == ResultType.Reactions ? Visibility.Visible : Visibility.Collapsed;
+                analysisPage.AnimationButton.Visibility = m_ResultType == ResultType.Displacements ? Visibility.Visible : Visibility.Collapsed;
+                analysisPage.showOverStress.Visibility = m_ResultType == ResultType.Stresses && m_CurrentStressId == 0 ? Visibility.Visible : Visibility.Collapsed;
 
                 StopAnimatingDeflection();
 
-                analysisPage.ForcePanel.Visibility = m_ResultType == ResultType.Force ? Visibility.Visible : Visibility.Collapsed;
+                analysisPage.ForcePanel.Visibility = m_ResultType == ResultType.Forces ? Visibility.Visible : Visibility.Collapsed;
                 FillLoadsetCombobox();
 
                 switch (value)
                 {
-                    case ResultType.Stress:
+                    case ResultType.Stresses:
                         // Selects the first stress component when there is one, otherwise -1,
                         // which ShowResults treats as no stress to display.
                         int stressId = StressComponents.Count > 0 ? 0 : -1;
@@ -367,23 +367,23 @@ namespace Obdanix.MetaPiping.Analysis
                             ShowResults();
                         m_SelectionController.SetSelectionType(SelectionType.Element);
                         break;
-                    case ResultType.Force:
+                    case ResultType.Forces:
                         ShowResults();
                         m_SelectionController.SetSelectionType(SelectionType.Element);
                         break;
-                    case ResultType.Joint:
+                    case ResultType.Joints:
                         ShowResults();
                         m_SelectionController.SetSelectionType(SelectionType.Element);
                         break;
-                    case ResultType.Reaction:
+                    case ResultType.Reactions:
                         ShowResults();
                         m_SelectionController.SetSelectionType(SelectionType.Restraint);
                         break;
-                    case ResultType.Anchor:
+                    case ResultType.Anchors:
                         ShowResults();
                         m_SelectionController.SetSelectionType(SelectionType.Restraint);
                         break;
-                    case ResultType.Displacement:
+                    case ResultType.Displacements:
                         ShowResults();
                         m_SelectionController.SetSelectionType(SelectionType.Node);
                         break;
@@ -393,7 +393,7 @@ namespace Obdanix.MetaPiping.Analysis
 
                 OnPropertyChanged();
 
-                foreach (var plugin in (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixAnalysisObserver>())
+                foreach (IObdanixAnalysisObserver plugin in (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixAnalysisObserver>())
                 {
                     plugin.ResultTypeChanged(m_ResultType);
                 }
@@ -420,7 +420,7 @@ namespace Obdanix.MetaPiping.Analysis
                 }
                 OnPropertyChanged();
 
-                foreach (var plugin in (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixAnalysisObserver>())
+                foreach (IObdanixAnalysisObserver plugin in (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixAnalysisObserver>())
                 {
                     plugin.LoadsetChanged(loadset);
                 }
@@ -520,7 +520,7 @@ namespace Obdanix.MetaPiping.Analysis
         {
             ClearSolution();
             if (m_Solver.LoadSolution(m_DesignModel, m_WorkingDirectory))
-                ShowSolution(SolutionState.New);
+                ShowSolution(SolutionState.Computed);
         }
         public void DisposeSolution()
         {
@@ -611,11 +611,11 @@ namespace Obdanix.MetaPiping.Analysis
 
             // The total and sustained entries are added only for Normal-class piping codes solved
             // by that named solver.
-            if (code == null || code.Class != PipingClass.Normal || m_Solver.GetSolverName() != "CWAN STRUCT NG")
+            if (code == null || code.Class != PipingClass.NC || m_Solver.GetSolverName() != "CWAN STRUCT NG")
                 return;
 
             // Add the static load case results if available
-            if (m_DesignModel.LoadSets.Count > 0 && m_Solver.Solution.GetNumberOfLoadsets(0, ResultType.Stress) != 0)
+            if (m_DesignModel.LoadSets.Count > 0 && m_Solver.Solution.GetNumberOfLoadsets(0, ResultType.Stresses) != 0)
                 CaseComponents.Add(new CaseComponent() { Id = 0, Title = "Total - Operational load" });
 
             // The sustained entry (case -1) is added only for the piping code 'R'.
@@ -623,7 +623,7 @@ namespace Obdanix.MetaPiping.Analysis
                 return;
 
             // Add the sustained load case results if available
-            if (m_Solver.Solution.GetNumberOfLoadsets(-1, ResultType.Stress) != 0)
+            if (m_Solver.Solution.GetNumberOfLoadsets(-1, ResultType.Stresses) != 0)
             {
                 CaseComponents.Add(new CaseComponent() { Id = -1, Title = "Sustained load" });
             }
@@ -651,7 +651,7 @@ namespace Obdanix.MetaPiping.Analysis
 
             if (m_Solver.Run(m_DesignModel, m_WorkingDirectory, m_THFFilename))
             {
-                ShowSolution(SolutionState.Done);
+                ShowSolution(SolutionState.Loaded);
             }
             else FillResultFiles();
         }
@@ -662,16 +662,16 @@ namespace Obdanix.MetaPiping.Analysis
 
             m_AnalysisModel = m_Solver.Solution.GetAnalysisModel();
 
-            foreach (var plugin in (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixModelObserver>())
+            foreach (IObdanixModelObserver plugin in (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixModelObserver>())
             {
                 plugin.ModelChanged(m_AnalysisModel, ModelType.Analysis, false);
             }
         }
         public void SwitchToDesignModel()
         {
-            foreach (var plugin in (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixModelObserver>())
+            foreach (IObdanixModelObserver plugin in (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixModelObserver>())
             {
-                plugin.ModelChanged(m_DesignModel, ModelType.Input, false);
+                plugin.ModelChanged(m_DesignModel, ModelType.Design, false);
             }
         }
 
@@ -688,12 +688,12 @@ namespace Obdanix.MetaPiping.Analysis
         {
             m_AnalysisModel = m_Solver.Solution.GetAnalysisModel();
 
-            foreach (var plugin in (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixModelObserver>())
+            foreach (IObdanixModelObserver plugin in (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixModelObserver>())
             {
                 plugin.ModelChanged(m_AnalysisModel, ModelType.Analysis, false);
             }
 
-            foreach (var plugin in (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixMechanicalSolutionObserver>())
+            foreach (IObdanixMechanicalSolutionObserver plugin in (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixMechanicalSolutionObserver>())
             {
                 plugin.MechanicalSolutionChanged(m_Solver.Solution, state);
             }
@@ -708,7 +708,7 @@ namespace Obdanix.MetaPiping.Analysis
                 // Selects the first case and the displacement view. The ResultType setter triggers
                 // the first draw.
                 CurrentModeOrLoadCaseIndex = 0;
-                ResultType = ResultType.Displacement;
+                ResultType = ResultType.Displacements;
                 m_ForceFactor = 1;
             }
 
@@ -749,7 +749,7 @@ namespace Obdanix.MetaPiping.Analysis
             int frequencyCount = m_Solver.Solution.GetFrequencies().Count;
 
             // Only the deformed shape is available for a mode
-            if (CurrentModeOrLoadCaseIndex < frequencyCount && ResultType != ResultType.Displacement)
+            if (CurrentModeOrLoadCaseIndex < frequencyCount && ResultType != ResultType.Displacements)
             {
                 ResetTabPage();
                 return;
@@ -763,7 +763,7 @@ namespace Obdanix.MetaPiping.Analysis
 
             switch (ResultType)
             {
-                case ResultType.Displacement:
+                case ResultType.Displacements:
                     {
                         bool isMode = CurrentModeOrLoadCaseIndex < frequencyCount;
                         double displacementMultiplier;
@@ -939,7 +939,7 @@ namespace Obdanix.MetaPiping.Analysis
                     }
                     break;
 
-                case ResultType.Force:
+                case ResultType.Forces:
                     // Forces depend only on case and loadset, so a cached load skips all work. The
                     // diagrams are drawn from m_ForceDiagrams in DrawOverlay.
                     if (resultLoaded)
@@ -1067,7 +1067,7 @@ namespace Obdanix.MetaPiping.Analysis
                     }
                     break;
 
-                case ResultType.Stress:
+                case ResultType.Stresses:
                     {
                         m_DrawController.DefineAllColorsAndTextures();
                         List<string> stressIds = m_Solver.Solution.GetStressIDList(m_CurrentCaseId);
@@ -1248,7 +1248,7 @@ namespace Obdanix.MetaPiping.Analysis
                     }
                     break;
 
-                case ResultType.Joint:
+                case ResultType.Joints:
                     if (resultLoaded)
                         break;
                     {
@@ -1302,7 +1302,7 @@ namespace Obdanix.MetaPiping.Analysis
                     }
                     break;
 
-                case ResultType.Anchor:
+                case ResultType.Anchors:
                     if (resultLoaded)
                         break;
                     {
@@ -1353,7 +1353,7 @@ namespace Obdanix.MetaPiping.Analysis
                     }
                     break;
 
-                case ResultType.Reaction:
+                case ResultType.Reactions:
                     {
                         string forceUnit = m_AnalysisModel.Units.GetUnitLabel(UNIT.Force);
                         string momentUnit = m_AnalysisModel.Units.GetUnitLabel(UNIT.Moment);
@@ -1472,14 +1472,14 @@ namespace Obdanix.MetaPiping.Analysis
         {
             ResultType resultType = ResultType;
 
-            if (resultType == ResultType.Reaction)
+            if (resultType == ResultType.Reactions)
             {
                 if (m_ColoredArrows != null)
                     m_DrawController.DrawColoredArrowsOverlay(m_ColoredArrows, 3f, 0.25);
                 return;
             }
 
-            if (resultType != ResultType.Force)
+            if (resultType != ResultType.Forces)
                 return;
             if (m_ForceDiagrams == null || m_AnalysisModel == null || m_CurrentForceId < 1)
                 return;
@@ -1592,18 +1592,18 @@ namespace Obdanix.MetaPiping.Analysis
 
             switch (ResultType)
             {
-                case ResultType.Displacement:
+                case ResultType.Displacements:
                     m_SelectionController.AddNodeToSelection((Node)selectedRowData.Item);
                     break;
-                case ResultType.Stress:
-                case ResultType.Force:
-                case ResultType.Joint:
+                case ResultType.Stresses:
+                case ResultType.Forces:
+                case ResultType.Joints:
                     m_SelectionController.AddElementToSelection((Element)selectedRowData.Item);
                     break;
-                case ResultType.Anchor:
+                case ResultType.Anchors:
                     m_SelectionController.AddRestraintToSelection((Restraint)selectedRowData.Item);
                     break;
-                case ResultType.Reaction:
+                case ResultType.Reactions:
                     {
                         Node node = (Node)selectedRowData.Item;
 
@@ -1642,7 +1642,7 @@ namespace Obdanix.MetaPiping.Analysis
 
             var selectedObject = m_SelectionController.selectedList[0];
 
-            if (ResultType == ResultType.Reaction)
+            if (ResultType == ResultType.Reactions)
             {
                 // In reaction view the scene selects restraints while the rows hold nodes, so the
                 // restraint is mapped to its node.
@@ -1710,7 +1710,7 @@ namespace Obdanix.MetaPiping.Analysis
         }
         public void AnimateDeflection()
         {
-            if (ResultType != ResultType.Displacement)
+            if (ResultType != ResultType.Displacements)
                 return;
 
             m_AnimationPhase += m_AnimationStep;

@@ -254,7 +254,7 @@ namespace Obdanix.MetaPiping.Analysis
                     //Create a new page by sectionalizing the blocks 
                     if (paragraph != null && m_pages.IndexOf(item) < m_pages.Count - 1)
                     {
-                        Section sec = new Section();
+                        System.Windows.Documents.Section sec = new System.Windows.Documents.Section();
                         sec.BreakPageBefore = true;
                         document.Blocks.Add(sec);
                     }

@@ -1,0 +1,13 @@
+// Labels of the distributed-load button (LoadingViewModel.2), a table the project does not hold:
+// like the part's hidden strings (StateIdentifierWorker), each returns "".
+namespace Obdanix.MetaPiping.Load
+{
+    internal static class Identifier
+    {
+        internal static string Temperature => "";
+
+        internal static string Unidirectional => "";
+
+        internal static string Varying => "";
+    }
+}
