@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel;
 using MetaPiping;
 using Obdanix.MetaPiping.Core;
 using Obdanix.MetaPiping.Load;
