@@ -130,7 +130,7 @@ namespace Obdanix.MetaStructure.GridEditor
 			if (selectedType == "Beam")
 			{
 				command = new AddBeamCommand(gridViewModel.model, element.Node1, element.Node2, xdiff, ydiff,
-					zdiff, MassModel.LUMPED_EQ_TOTAL_MASS, 0, element.XDir.X, element.XDir.Y, element.XDir.Z, currentPipingValues);
+					zdiff, MassModel.HalfAtBoth, 0, element.XDir.X, element.XDir.Y, element.XDir.Z, currentPipingValues);
 				currentCommand.AddChild(command);
 				var newElement = ((AddBeamCommand)command).Beam;
 				command = new ChangeElementIndexCommand(gridViewModel.model, newElement, index);
@@ -171,30 +171,30 @@ namespace Obdanix.MetaStructure.GridEditor
 				Zdiff.Normalize();
 				// Every stiffness term is converted from an empty string, so the matrix starts
 				// from those defaults and not from the old element's values.
-				var Kxx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_STIFFNESS, "");
-				var Kxy = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_STIFFNESS, "");
-				var Kxz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_STIFFNESS, "");
-				var Kxrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_STIFFNESS, "");
-				var Kxry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_STIFFNESS, "");
-				var Kxrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_STIFFNESS, "");
-				var Kyy = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-				var Kyz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-				var Kyrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-				var Kyry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RO_STIFFNESS, "");
-				var Kyrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-				var Kzz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-				var Kzrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-				var Kzry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RO_STIFFNESS, "");
-				var Kzrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RO_STIFFNESS, "");
-				var Krxrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-				var Krxry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-				var Krxrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-				var Kryry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RO_STIFFNESS, "");
-				var Kryrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RO_STIFFNESS, "");
-				var Krzrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RO_STIFFNESS, "");
+				var Kxx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, "");
+				var Kxy = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, "");
+				var Kxz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, "");
+				var Kxrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, "");
+				var Kxry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, "");
+				var Kxrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, "");
+				var Kyy = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+				var Kyz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+				var Kyrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+				var Kyry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
+				var Kyrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+				var Kzz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+				var Kzrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+				var Kzry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
+				var Kzrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
+				var Krxrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+				var Krxry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+				var Krxrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+				var Kryry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
+				var Kryrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
+				var Krzrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
 				command = new AddMatrixCommand(gridViewModel.model, element.Node1, element.Node2, xdiff, ydiff,
 					zdiff, element.XDir.X, element.XDir.Y, element.XDir.Z, Zdiff.X, Zdiff.Y, Zdiff.Z, Kxx, Kxy, Kxz, Kxrx, Kxry, Kxrz, Kyy, Kyz, Kyrx, Kyry, Kyrz, Kzz, Kzrx, Kzry, Kzrz, Krxrx, Krxry, Krxrz, Kryry, Kryrz, Krzrz, 0.01, 
-					MassModel.LUMPED_EQ_TOTAL_MASS, 0, currentPipingValues);
+					MassModel.HalfAtBoth, 0, currentPipingValues);
 				currentCommand.AddChild(command);
 				var newElement = ((AddMatrixCommand)command).matrix;
 				command = new ChangeElementIndexCommand(gridViewModel.model, newElement, index);
@@ -800,8 +800,8 @@ namespace Obdanix.MetaStructure.GridEditor
 
 								// newType - 1 maps the list position to BeamJointType. Example:
 								// Bolted at index 2 maps to enum value 1. GetBeamJointType gives
-								// NONE for a detailed joint, so this mapping assumes NONE is 0,
-								// BOLTED 1 and WELDED 2.
+								// Joint for a detailed joint, so this mapping assumes Joint is 0,
+								// BoltedJoint 1 and WeldedJoint 2.
 								if (GetBeamJointType(joint) != (BeamJointType)(newType - 1))
 									joint = null;
 
@@ -930,7 +930,7 @@ namespace Obdanix.MetaStructure.GridEditor
 					{
 						case "Beam":
 							currentCommand = new AddBeamCommand(gridViewModel.model, node1, node2, xdiff, ydiff,
-								zdiff, MassModel.LUMPED_EQ_TOTAL_MASS, 0, XDir.X, XDir.Y, XDir.Z, currentPipingValues, index);
+								zdiff, MassModel.HalfAtBoth, 0, XDir.X, XDir.Y, XDir.Z, currentPipingValues, index);
 							break;
 						case "Rigid":
 							currentCommand = new AddRigidCommand(gridViewModel.model, node1, node2, xdiff, ydiff,
@@ -947,30 +947,30 @@ namespace Obdanix.MetaStructure.GridEditor
 								zdiff, XDir.X, XDir.Y, XDir.Z, Kx, Ky, Kz, Krx, Kry, Krz, currentPipingValues, index);
 							break;
 						case "Matrix":
-							var Kxx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_STIFFNESS, "");
-							var Kxy = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_STIFFNESS, "");
-							var Kxz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_STIFFNESS, "");
-							var Kxrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_STIFFNESS, "");
-							var Kxry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_STIFFNESS, "");
-							var Kxrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_STIFFNESS, "");
-							var Kyy = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-							var Kyz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-							var Kyrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-							var Kyry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RO_STIFFNESS, "");
-							var Kyrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-							var Kzz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-							var Kzrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-							var Kzry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RO_STIFFNESS, "");
-							var Kzrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RO_STIFFNESS, "");
-							var Krxrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-							var Krxry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-							var Krxrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-							var Kryry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RO_STIFFNESS, "");
-							var Kryrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RO_STIFFNESS, "");
-							var Krzrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RO_STIFFNESS, "");
+							var Kxx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, "");
+							var Kxy = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, "");
+							var Kxz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, "");
+							var Kxrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, "");
+							var Kxry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, "");
+							var Kxrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, "");
+							var Kyy = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+							var Kyz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+							var Kyrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+							var Kyry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
+							var Kyrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+							var Kzz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+							var Kzrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+							var Kzry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
+							var Kzrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
+							var Krxrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+							var Krxry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+							var Krxrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+							var Kryry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
+							var Kryrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
+							var Krzrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
 							currentCommand = new AddMatrixCommand(gridViewModel.model, node1, node2, xdiff, ydiff,
 								zdiff, XDir.X, XDir.Y, XDir.Z, ZDir.X, ZDir.Y, ZDir.Z, Kxx, Kxy, Kxz, Kxrx, Kxry, Kxrz, Kyy, Kyz, Kyrx, Kyry, Kyrz, Kzz, Kzrx, Kzry, Kzrz, Krxrx, Krxry, Krxrz, Kryry, Kryrz, Krzrz,
-								0.01, MassModel.LUMPED_EQ_TOTAL_MASS, 0, currentPipingValues, index);
+								0.01, MassModel.HalfAtBoth, 0, currentPipingValues, index);
 							break;
 					}
 					// currentCommand stays null if newElement matches no case, and that null is
@@ -2025,7 +2025,7 @@ namespace Obdanix.MetaStructure.GridEditor
 							if (type == "Beam")
 							{
 								command5 = new AddBeamCommand(gridViewModel.model, curElement.Node1, curElement.Node2, xdiff, ydiff,
-									zdiff, MassModel.LUMPED_EQ_TOTAL_MASS, 0, curElement.XDir.X, curElement.XDir.Y, curElement.XDir.Z, currentpipingValues);
+									zdiff, MassModel.HalfAtBoth, 0, curElement.XDir.X, curElement.XDir.Y, curElement.XDir.Z, currentpipingValues);
 								currentCommand.AddChild(command5);
 								var newElement = ((AddBeamCommand)command5).Beam;
 								command5 = new ChangeElementIndexCommand(gridViewModel.model, newElement, index1);
@@ -2057,32 +2057,32 @@ namespace Obdanix.MetaStructure.GridEditor
 							}
 							else if (type == "Matrix")
 							{
-								var Kxx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_STIFFNESS, "");
-								var Kxy = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_STIFFNESS, "");
-								var Kxz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_STIFFNESS, "");
-								var Kxrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_STIFFNESS, "");
-								var Kxry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_STIFFNESS, "");
-								var Kxrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_STIFFNESS, "");
-								var Kyy = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-								var Kyz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-								var Kyrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-								var Kyry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RO_STIFFNESS, "");
-								var Kyrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-								var Kzz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-								var Kzrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-								var Kzry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RO_STIFFNESS, "");
-								var Kzrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RO_STIFFNESS, "");
-								var Krxrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-								var Krxry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-								var Krxrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-								var Kryry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RO_STIFFNESS, "");
-								var Kryrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RO_STIFFNESS, "");
-								var Krzrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RO_STIFFNESS, "");
+								var Kxx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, "");
+								var Kxy = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, "");
+								var Kxz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, "");
+								var Kxrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, "");
+								var Kxry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, "");
+								var Kxrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, "");
+								var Kyy = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+								var Kyz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+								var Kyrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+								var Kyry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
+								var Kyrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+								var Kzz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+								var Kzrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+								var Kzry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
+								var Kzrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
+								var Krxrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+								var Krxry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+								var Krxrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+								var Kryry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
+								var Kryrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
+								var Krzrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
 								// This path passes fixed XDir (1,0,0) and ZDir (0,0,1) instead of
 								// the old element's axes.
 								command5 = new AddMatrixCommand(gridViewModel.model, curElement.Node1, curElement.Node2, xdiff, ydiff,
 									zdiff, 1, 0, 0, 0, 0, 1, Kxx, Kxy, Kxz, Kxrx, Kxry, Kxrz, Kyy, Kyz, Kyrx, Kyry, Kyrz, Kzz, Kzrx, Kzry, Kzrz, Krxrx, Krxry, Krxrz, Kryry, Kryrz, Krzrz,
-									0.01, MassModel.LUMPED_EQ_TOTAL_MASS, 0, currentpipingValues);
+									0.01, MassModel.HalfAtBoth, 0, currentpipingValues);
 								currentCommand.AddChild(command5);
 								var newElement = ((AddMatrixCommand)command5).matrix;
 								command5 = new ChangeElementIndexCommand(gridViewModel.model, newElement, index1);
@@ -2232,7 +2232,7 @@ namespace Obdanix.MetaStructure.GridEditor
 							{
 								case "Beam":
 									currentCommand = new AddBeamCommand(gridViewModel.model, node1, node2, xdiff, ydiff,
-										zdiff, MassModel.LUMPED_EQ_TOTAL_MASS, 0, XDir.X, XDir.Y, XDir.Z, currentPipingValues);
+										zdiff, MassModel.HalfAtBoth, 0, XDir.X, XDir.Y, XDir.Z, currentPipingValues);
 									break;
 								case "Rigid":
 									currentCommand = new AddRigidCommand(gridViewModel.model, node1, node2, xdiff, ydiff,
@@ -2249,30 +2249,30 @@ namespace Obdanix.MetaStructure.GridEditor
 										zdiff, XDir.X, XDir.Y, XDir.Z, Kx, Ky, Kz, Krx, Kry, Krz, currentPipingValues);
 									break;
 								case "Matrix":
-									var Kxx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_STIFFNESS, "");
-									var Kxy = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_STIFFNESS, "");
-									var Kxz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_STIFFNESS, "");
-									var Kxrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_STIFFNESS, "");
-									var Kxry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_STIFFNESS, "");
-									var Kxrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_STIFFNESS, "");
-									var Kyy = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-									var Kyz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-									var Kyrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-									var Kyry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RO_STIFFNESS, "");
-									var Kyrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-									var Kzz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-									var Kzrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-									var Kzry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RO_STIFFNESS, "");
-									var Kzrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RO_STIFFNESS, "");
-									var Krxrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-									var Krxry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-									var Krxrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-									var Kryry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RO_STIFFNESS, "");
-									var Kryrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RO_STIFFNESS, "");
-									var Krzrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RO_STIFFNESS, "");
+									var Kxx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, "");
+									var Kxy = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, "");
+									var Kxz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, "");
+									var Kxrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, "");
+									var Kxry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, "");
+									var Kxrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, "");
+									var Kyy = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+									var Kyz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+									var Kyrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+									var Kyry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
+									var Kyrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+									var Kzz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+									var Kzrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+									var Kzry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
+									var Kzrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
+									var Krxrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+									var Krxry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+									var Krxrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+									var Kryry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
+									var Kryrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
+									var Krzrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
 									currentCommand = new AddMatrixCommand(gridViewModel.model, node1, node2, xdiff, ydiff,
 										zdiff, XDir.X, XDir.Y, XDir.Z, 0, 0, 1, Kxx, Kxy, Kxz, Kxrx, Kxry, Kxrz, Kyy, Kyz, Kyrx, Kyry, Kyrz, Kzz, Kzrx, Kzry, Kzrz, Krxrx, Krxry, Krxrz, Kryry, Kryrz, Krzrz,
-										0.01, MassModel.LUMPED_EQ_TOTAL_MASS, 0, currentPipingValues);
+										0.01, MassModel.HalfAtBoth, 0, currentPipingValues);
 									
 									break;
 							}
@@ -2494,7 +2494,7 @@ namespace Obdanix.MetaStructure.GridEditor
 					{
 						case "Beam":
 							currentCommand = new AddBeamCommand(gridViewModel.model, node1, node2, xdiff, ydiff,
-								zdiff, MassModel.LUMPED_EQ_TOTAL_MASS, 0, XDir.X, XDir.Y, XDir.Z, currentpipingValues, index0);
+								zdiff, MassModel.HalfAtBoth, 0, XDir.X, XDir.Y, XDir.Z, currentpipingValues, index0);
 							break;
 						case "Rigid":
 							currentCommand = new AddRigidCommand(gridViewModel.model, node1, node2, xdiff, ydiff,
@@ -2511,30 +2511,30 @@ namespace Obdanix.MetaStructure.GridEditor
 								zdiff, XDir.X, XDir.Y, XDir.Z, Kx, Ky, Kz, Krx, Kry, Krz, currentpipingValues, index0);
 							break;
 						case "Matrix":
-							var Kxx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_STIFFNESS, "");
-							var Kxy = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_STIFFNESS, "");
-							var Kxz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_STIFFNESS, "");
-							var Kxrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_STIFFNESS, "");
-							var Kxry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_STIFFNESS, "");
-							var Kxrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_STIFFNESS, "");
-							var Kyy = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-							var Kyz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-							var Kyrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-							var Kyry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RO_STIFFNESS, "");
-							var Kyrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-							var Kzz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-							var Kzrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-							var Kzry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RO_STIFFNESS, "");
-							var Kzrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RO_STIFFNESS, "");
-							var Krxrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-							var Krxry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-							var Krxrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TR_TR_STIFFNESS, "");
-							var Kryry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RO_STIFFNESS, "");
-							var Kryrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RO_STIFFNESS, "");
-							var Krzrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RO_STIFFNESS, "");
+							var Kxx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, "");
+							var Kxy = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, "");
+							var Kxz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, "");
+							var Kxrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, "");
+							var Kxry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, "");
+							var Kxrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranslationStiffness, "");
+							var Kyy = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+							var Kyz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+							var Kyrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+							var Kyry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
+							var Kyrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+							var Kzz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+							var Kzrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+							var Kzry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
+							var Kzrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
+							var Krxrx = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+							var Krxry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+							var Krxrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.TranRotStiffness, "");
+							var Kryry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
+							var Kryrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
+							var Krzrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
 							currentCommand = new AddMatrixCommand(gridViewModel.model, node1, node2, xdiff, ydiff,
 								zdiff, XDir.X, XDir.Y, XDir.Z, 0, 0, 1, Kxx, Kxy, Kxz, Kxrx, Kxry, Kxrz, Kyy, Kyz, Kyrx, Kyry, Kyrz, Kzz, Kzrx, Kzry, Kzrz, Krxrx, Krxry, Krxrz, Kryry, Kryrz, Krzrz,
-								0.01, MassModel.LUMPED_EQ_TOTAL_MASS, 0, currentpipingValues, index0);
+								0.01, MassModel.HalfAtBoth, 0, currentpipingValues, index0);
 							break;
 					}
 					gridViewModel.commandController.AddCommand(currentCommand);
@@ -2665,16 +2665,16 @@ namespace Obdanix.MetaStructure.GridEditor
 			var result = gridViewModel.application.GetTranslated("None");
 			switch (aBeamExtremity)
 			{
-				case BeamExtremity.FRONT:
+				case BeamExtremity.Front:
 					result = gridViewModel.application.GetTranslated("Front");
 					break;
-				case BeamExtremity.BACK:
+				case BeamExtremity.Back:
 					result = gridViewModel.application.GetTranslated("Back");
 					break;
-				case BeamExtremity.MITER:
+				case BeamExtremity.Miter:
 					result = gridViewModel.application.GetTranslated("Miter");
 					break;
-				case BeamExtremity.PLATE:
+				case BeamExtremity.Plate:
 					result = gridViewModel.application.GetTranslated("Plate");
 					break;
 			}
@@ -2695,16 +2695,16 @@ namespace Obdanix.MetaStructure.GridEditor
 		}
 
 		/// <summary>
-		/// Detailed joints, neither bolted nor welded, come back as NONE, which matches the
+		/// Detailed joints, neither bolted nor welded, come back as Joint, which matches the
 		/// Detailed choice at newType - 1 = 0.
 		/// </summary>
 		BeamJointType GetBeamJointType(Joint aJoint)
 		{
 			if (aJoint is BoltedJoint)
-				return BeamJointType.BOLTED;
+				return BeamJointType.BoltedJoint;
 			if (aJoint is WeldedJoint)
-				return BeamJointType.WELDED;
-			return BeamJointType.NONE;
+				return BeamJointType.WeldedJoint;
+			return BeamJointType.Joint;
 		}
 
 		/// <summary>

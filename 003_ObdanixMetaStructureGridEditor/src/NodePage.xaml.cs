@@ -173,7 +173,7 @@ namespace Obdanix.MetaStructure.GridEditor
                     // The text is converted from display units to metres, and the move command
                     // takes a delta, so for a node at X = 2.0 m and an entered 3.5 m the move is
                     // +1.5 m along X only.
-                    dval = gridViewModel.model.Units.ConvertToMKS(UNIT.Meter, value);
+                    dval = gridViewModel.model.Units.ConvertToMKS(UNIT.Length, value);
                     // An unchanged value creates no command, so leaving a cell without editing it
                     // adds nothing to the undo history.
                     if (node.Coor.X != dval)
@@ -183,7 +183,7 @@ namespace Obdanix.MetaStructure.GridEditor
                     }
                     break;
                 case "Y":
-                    dval = gridViewModel.model.Units.ConvertToMKS(UNIT.Meter, value);
+                    dval = gridViewModel.model.Units.ConvertToMKS(UNIT.Length, value);
                     if (node.Coor.Y != dval)
                     {
                         currentCommand = new MoveNodesCommand(gridViewModel.model, new List<Node>() { node }, 0, dval - node.Coor.Y, 0, true);
@@ -191,7 +191,7 @@ namespace Obdanix.MetaStructure.GridEditor
                     }
                     break;
                 case "Z":
-                    dval = gridViewModel.model.Units.ConvertToMKS(UNIT.Meter, value);
+                    dval = gridViewModel.model.Units.ConvertToMKS(UNIT.Length, value);
                     if (node.Coor.Z != dval)
                     {
                         currentCommand = new MoveNodesCommand(gridViewModel.model, new List<Node>() { node }, 0, 0, dval - node.Coor.Z, true);
@@ -199,7 +199,7 @@ namespace Obdanix.MetaStructure.GridEditor
                     }
                     break;
                 case "Mass":
-                    dval = gridViewModel.model.Units.ConvertToMKS(UNIT.MassKg, value);
+                    dval = gridViewModel.model.Units.ConvertToMKS(UNIT.Mass, value);
                     LumpedMass lumpedMass = ModelHelper.FindLumpMassWithNode(gridViewModel.model, node);
                     // A mass of zero means no lumped mass: an existing one is removed, and when
                     // there is none nothing happens.
@@ -210,7 +210,7 @@ namespace Obdanix.MetaStructure.GridEditor
                             // The comparison is on the formatted display string, so a mass that
                             // shows the same text as before counts as unchanged and takes the add
                             // branch instead of the modify branch.
-                            if (gridViewModel.model.Units.ConvertFromMKSToString(UNIT.MassKg, lumpedMass.Mass) != value)
+                            if (gridViewModel.model.Units.ConvertFromMKSToString(UNIT.Mass, lumpedMass.Mass) != value)
                                 currentCommand = new ModifyLumpedMassCommand(gridViewModel.model, lumpedMass, dval);
                             else
                                 currentCommand = new AddLumpedMassCommand(gridViewModel.model, node, dval);
@@ -552,13 +552,13 @@ namespace Obdanix.MetaStructure.GridEditor
                     // The second argument is false only for the last node.
                     ItemNode item = new ItemNode(node, index != count);
                     item.Name = node.Name;
-                    item.X = gridViewModel.model.Units.ConvertFromMKSToString(UNIT.Meter, node.Coor.X);
-                    item.Y = gridViewModel.model.Units.ConvertFromMKSToString(UNIT.Meter, node.Coor.Y);
-                    item.Z = gridViewModel.model.Units.ConvertFromMKSToString(UNIT.Meter, node.Coor.Z);
+                    item.X = gridViewModel.model.Units.ConvertFromMKSToString(UNIT.Length, node.Coor.X);
+                    item.Y = gridViewModel.model.Units.ConvertFromMKSToString(UNIT.Length, node.Coor.Y);
+                    item.Z = gridViewModel.model.Units.ConvertFromMKSToString(UNIT.Length, node.Coor.Z);
                     LumpedMass lumpedMass = ModelHelper.FindLumpMassWithNode(gridViewModel.model, node);
                     // A node without a lumped mass shows an empty mass cell, matching the rule
                     // that zero or empty means no mass.
-                    item.Mass = lumpedMass != null ? gridViewModel.model.Units.ConvertFromMKSToString(UNIT.MassKg, lumpedMass.Mass) : "";
+                    item.Mass = lumpedMass != null ? gridViewModel.model.Units.ConvertFromMKSToString(UNIT.Mass, lumpedMass.Mass) : "";
                     Restraint restraint = ModelHelper.FindFirstRestraintOnNode(gridViewModel.model, node);
                     // AnchorPlate is tested before the general case, so plate restraints read as
                     // "Anchor plate" and any other restraint as "Anchor".
@@ -592,7 +592,7 @@ namespace Obdanix.MetaStructure.GridEditor
                         text.FontWeight = FontWeights.Bold;
                         break;
                     case 4:
-                        text.Text = gridViewModel.application.GetTranslated("Mass (") + gridViewModel.model.Units.GetUnitLabel(UNIT.MassKg) + ")";
+                        text.Text = gridViewModel.application.GetTranslated("Mass (") + gridViewModel.model.Units.GetUnitLabel(UNIT.Mass) + ")";
                         text.FontWeight = FontWeights.Bold;
                         break;
                     case 5:
@@ -625,17 +625,17 @@ namespace Obdanix.MetaStructure.GridEditor
                         text.Text = node.Name;
                         break;
                     case 1:
-                        text.Text = gridViewModel.model.Units.ConvertFromMKS(UNIT.Meter, node.Coor.X).ToString("F3");
+                        text.Text = gridViewModel.model.Units.ConvertFromMKS(UNIT.Length, node.Coor.X).ToString("F3");
                         break;
                     case 2:
-                        text.Text = gridViewModel.model.Units.ConvertFromMKS(UNIT.Meter, node.Coor.Y).ToString("F3");
+                        text.Text = gridViewModel.model.Units.ConvertFromMKS(UNIT.Length, node.Coor.Y).ToString("F3");
                         break;
                     case 3:
-                        text.Text = gridViewModel.model.Units.ConvertFromMKS(UNIT.Meter, node.Coor.Z).ToString("F3");
+                        text.Text = gridViewModel.model.Units.ConvertFromMKS(UNIT.Length, node.Coor.Z).ToString("F3");
                         break;
                     case 4:
                         LumpedMass lumpedMass = ModelHelper.FindLumpMassWithNode(gridViewModel.model, node);
-                        text.Text = lumpedMass != null ? gridViewModel.model.Units.ConvertFromMKSToString(UNIT.MassKg, lumpedMass.Mass) : "";
+                        text.Text = lumpedMass != null ? gridViewModel.model.Units.ConvertFromMKSToString(UNIT.Mass, lumpedMass.Mass) : "";
                         break;
                 }
             }
@@ -814,7 +814,7 @@ namespace Obdanix.MetaStructure.GridEditor
                     case 1:
                         // The entered value is in display units and is converted to metres; the
                         // move command gets only the difference along this axis.
-                        double value = gridViewModel.model.Units.ConvertToMKS(UNIT.Meter, textBox.Text);
+                        double value = gridViewModel.model.Units.ConvertToMKS(UNIT.Length, textBox.Text);
                         if (node.Coor.X != value)
                         {
                             currentCommand = new MoveNodesCommand(gridViewModel.model, new List<Node> { node }, value - node.Coor.X, 0, 0, true);
@@ -828,10 +828,10 @@ namespace Obdanix.MetaStructure.GridEditor
                         }
                         break;
                     case 2:
-                        value = gridViewModel.model.Units.ConvertToMKS(UNIT.Meter, textBox.Text);
+                        value = gridViewModel.model.Units.ConvertToMKS(UNIT.Length, textBox.Text);
                         if (node.Coor.Y != value)
                         {
-                            value = gridViewModel.model.Units.ConvertToMKS(UNIT.Meter, textBox.Text);
+                            value = gridViewModel.model.Units.ConvertToMKS(UNIT.Length, textBox.Text);
                             currentCommand = new MoveNodesCommand(gridViewModel.model, new List<Node> { node }, 0, value - node.Coor.Y, 0, true);
                             if (!currentTextBoxChanged)
                             {
@@ -843,10 +843,10 @@ namespace Obdanix.MetaStructure.GridEditor
                         }
                         break;
                     case 3:
-                        value = gridViewModel.model.Units.ConvertToMKS(UNIT.Meter, textBox.Text);
+                        value = gridViewModel.model.Units.ConvertToMKS(UNIT.Length, textBox.Text);
                         if (node.Coor.Z != value)
                         {
-                            value = gridViewModel.model.Units.ConvertToMKS(UNIT.Meter, textBox.Text);
+                            value = gridViewModel.model.Units.ConvertToMKS(UNIT.Length, textBox.Text);
                             currentCommand = new MoveNodesCommand(gridViewModel.model, new List<Node> { node }, 0, 0, value - node.Coor.Z, true);
                             if (!currentTextBoxChanged)
                             {
@@ -858,13 +858,13 @@ namespace Obdanix.MetaStructure.GridEditor
                         }
                         break;
                     case 4:
-                        value = gridViewModel.model.Units.ConvertToMKS(UNIT.MassKg, textBox.Text);
+                        value = gridViewModel.model.Units.ConvertToMKS(UNIT.Mass, textBox.Text);
                         LumpedMass lumpedMass = ModelHelper.FindLumpMassWithNode(gridViewModel.model, node);
                         if (value != 0)
                         {
                             if (lumpedMass != null)
                             {
-                                if (gridViewModel.model.Units.ConvertFromMKSToString(UNIT.MassKg, lumpedMass.Mass) != textBox.Text)
+                                if (gridViewModel.model.Units.ConvertFromMKSToString(UNIT.Mass, lumpedMass.Mass) != textBox.Text)
                                     currentCommand = new ModifyLumpedMassCommand(gridViewModel.model, lumpedMass, value);
                                 else
                                     currentCommand = new AddLumpedMassCommand(gridViewModel.model, node, value);

@@ -64,16 +64,16 @@ namespace Obdanix.MetaStructure.GridEditor
 				this.Extremity1Combo.SelectedIndex = GetExtremityComboIndex(beam.Extremity1);
 				// Converts from MKS for display; GetUserValues converts the text back, so the
 				// edited value is in MKS.
-				this.Offset1Textbox.Text = model.Units.ConvertFromMKSToString(UNIT.DISTANCE, beam.Offset1, 20, false);
-				this.Offset1Textbox.ToolTip = model.Units.GetUnitLabel(UNIT.DISTANCE);
+				this.Offset1Textbox.Text = model.Units.ConvertFromMKSToString(UNIT.Length, beam.Offset1, 20, false);
+				this.Offset1Textbox.ToolTip = model.Units.GetUnitLabel(UNIT.Length);
 			}
 			else
 			{
 				FillCombos(beam.Node2, beam.Extremity2Beam);
 
 				this.Extremity1Combo.SelectedIndex = GetExtremityComboIndex(beam.Extremity2);
-				this.Offset1Textbox.Text = model.Units.ConvertFromMKSToString(UNIT.DISTANCE, beam.Offset2, 20, false);
-				this.Offset1Textbox.ToolTip = model.Units.GetUnitLabel(UNIT.DISTANCE);
+				this.Offset1Textbox.Text = model.Units.ConvertFromMKSToString(UNIT.Length, beam.Offset2, 20, false);
+				this.Offset1Textbox.ToolTip = model.Units.GetUnitLabel(UNIT.Length);
 			}
 
 			return this.ShowDialog().Value;
@@ -97,7 +97,7 @@ namespace Obdanix.MetaStructure.GridEditor
 			// 0 means no adjacent beam was selected.
 			aBeamIndexExtremity = (Beam1Combo.SelectedItem == null ? 0 : (int)item.Content);
 
-			aBeamOffset = model.Units.ConvertToMKS(UNIT.DISTANCE, Offset1Textbox.Text);
+			aBeamOffset = model.Units.ConvertToMKS(UNIT.Length, Offset1Textbox.Text);
 		}
 
 		/// <summary>
@@ -121,19 +121,19 @@ namespace Obdanix.MetaStructure.GridEditor
 
 			// Extremity1Combo is not cleared, unlike Beam1Combo, so FillCombos runs once per
 			// window.
-			Extremity1Combo.Items.Add(new ComboBoxItem() { Content = application.GetTranslated("None"), Tag = BeamExtremity.NONE });
+			Extremity1Combo.Items.Add(new ComboBoxItem() { Content = application.GetTranslated("None"), Tag = BeamExtremity.None });
 			// Front, Back and Miter need an adjacent beam to connect to, so they are only offered
 			// when there is one.
 			if (beams.Count > 0)
 			{
-				Extremity1Combo.Items.Add(new ComboBoxItem() { Content = application.GetTranslated("Front"), Tag = BeamExtremity.FRONT });
-				Extremity1Combo.Items.Add(new ComboBoxItem() { Content = application.GetTranslated("Back"), Tag = BeamExtremity.BACK });
-				Extremity1Combo.Items.Add(new ComboBoxItem() { Content = application.GetTranslated("Miter"), Tag = BeamExtremity.MITER });
+				Extremity1Combo.Items.Add(new ComboBoxItem() { Content = application.GetTranslated("Front"), Tag = BeamExtremity.Front });
+				Extremity1Combo.Items.Add(new ComboBoxItem() { Content = application.GetTranslated("Back"), Tag = BeamExtremity.Back });
+				Extremity1Combo.Items.Add(new ComboBoxItem() { Content = application.GetTranslated("Miter"), Tag = BeamExtremity.Miter });
 			}
 			// The plate search uses a 0.001 tolerance, in the model's MKS unit.
 			if (ModelHelper.FindFirstAnchorPlateOnNode(model, aNode, 0.001) != null)
 			{
-				Extremity1Combo.Items.Add(new ComboBoxItem() { Content = application.GetTranslated("Plate"), Tag = BeamExtremity.PLATE });
+				Extremity1Combo.Items.Add(new ComboBoxItem() { Content = application.GetTranslated("Plate"), Tag = BeamExtremity.Plate });
 			}
 
 			if (aExtremityBeam != null)

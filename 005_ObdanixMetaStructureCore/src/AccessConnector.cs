@@ -128,7 +128,7 @@ namespace Obdanix.MetaStructure.Core
             if (lType != 10 && lType != 20 && lType != 30 && lType != 40 && lType != 50 && lType != 60 && lType != 80)
                 return null;
 
-            lValue = new BeamSection(string.Empty, true);
+            lValue = new BeamSection(-1, string.Empty);
             ((Section)lValue).Name = aAccessFields[0];
 
             switch (lType)
@@ -184,9 +184,9 @@ namespace Obdanix.MetaStructure.Core
             lValue.X0 = ConvertStringToDouble(aAccessFields[23]);
 
             // When column 26 matches the stored marker, an empty column 28 means UnSpecified and
-            // any other text means Rolled; when it does not match, the section is always Welded.
+            // any other text means HotRolled; when it does not match, the section is always Welded.
             if (aAccessFields[26] == Obdanix.MetaStructure.Core.States.IdentifierValueState.RateInvocation(12))
-                lValue.Fabrication = ConvertStringToBoolean(aAccessFields[28]) ? BeamSectionFabrication.UnSpecified : BeamSectionFabrication.Rolled;
+                lValue.Fabrication = ConvertStringToBoolean(aAccessFields[28]) ? BeamSectionFabrication.UnSpecified : BeamSectionFabrication.HotRolled;
             else
                 lValue.Fabrication = BeamSectionFabrication.Welded;
 
@@ -337,55 +337,55 @@ namespace Obdanix.MetaStructure.Core
             // of the dictionary rather than storing 0.
             lValue = ConvertStringToDouble(aAccessFields[37]);
             if (lValue != 0.0)
-                lFastener.PsicCr.Add(ConcreteClass.C16_20, lValue);
+                lFastener.PsicCr.Add(ConcreteClass.C16, lValue);
             lValue = ConvertStringToDouble(aAccessFields[38]);
             if (lValue != 0.0)
-                lFastener.PsicCr.Add(ConcreteClass.C20_25, lValue);
+                lFastener.PsicCr.Add(ConcreteClass.C20, lValue);
             lValue = ConvertStringToDouble(aAccessFields[39]);
             if (lValue != 0.0)
-                lFastener.PsicCr.Add(ConcreteClass.C25_30, lValue);
+                lFastener.PsicCr.Add(ConcreteClass.C25, lValue);
             lValue = ConvertStringToDouble(aAccessFields[40]);
             if (lValue != 0.0)
-                lFastener.PsicCr.Add(ConcreteClass.C30_37, lValue);
+                lFastener.PsicCr.Add(ConcreteClass.C30, lValue);
             lValue = ConvertStringToDouble(aAccessFields[41]);
             if (lValue != 0.0)
-                lFastener.PsicCr.Add(ConcreteClass.C35_45, lValue);
+                lFastener.PsicCr.Add(ConcreteClass.C35, lValue);
             lValue = ConvertStringToDouble(aAccessFields[42]);
             if (lValue != 0.0)
-                lFastener.PsicCr.Add(ConcreteClass.C40_50, lValue);
+                lFastener.PsicCr.Add(ConcreteClass.C40, lValue);
             lValue = ConvertStringToDouble(aAccessFields[43]);
             if (lValue != 0.0)
-                lFastener.PsicCr.Add(ConcreteClass.C45_55, lValue);
+                lFastener.PsicCr.Add(ConcreteClass.C45, lValue);
             lValue = ConvertStringToDouble(aAccessFields[44]);
             if (lValue != 0.0)
-                lFastener.PsicCr.Add(ConcreteClass.C50_60, lValue);
+                lFastener.PsicCr.Add(ConcreteClass.C50, lValue);
 
             // Columns 45 to 52 repeat the same eight concrete classes for uncracked concrete, with
             // the same rule that zero means no entry.
             lValue = ConvertStringToDouble(aAccessFields[45]);
             if (lValue != 0.0)
-                lFastener.PsicUcr.Add(ConcreteClass.C16_20, lValue);
+                lFastener.PsicUcr.Add(ConcreteClass.C16, lValue);
             lValue = ConvertStringToDouble(aAccessFields[46]);
             if (lValue != 0.0)
-                lFastener.PsicUcr.Add(ConcreteClass.C20_25, lValue);
+                lFastener.PsicUcr.Add(ConcreteClass.C20, lValue);
             lValue = ConvertStringToDouble(aAccessFields[47]);
             if (lValue != 0.0)
-                lFastener.PsicUcr.Add(ConcreteClass.C25_30, lValue);
+                lFastener.PsicUcr.Add(ConcreteClass.C25, lValue);
             lValue = ConvertStringToDouble(aAccessFields[48]);
             if (lValue != 0.0)
-                lFastener.PsicUcr.Add(ConcreteClass.C30_37, lValue);
+                lFastener.PsicUcr.Add(ConcreteClass.C30, lValue);
             lValue = ConvertStringToDouble(aAccessFields[49]);
             if (lValue != 0.0)
-                lFastener.PsicUcr.Add(ConcreteClass.C35_45, lValue);
+                lFastener.PsicUcr.Add(ConcreteClass.C35, lValue);
             lValue = ConvertStringToDouble(aAccessFields[50]);
             if (lValue != 0.0)
-                lFastener.PsicUcr.Add(ConcreteClass.C40_50, lValue);
+                lFastener.PsicUcr.Add(ConcreteClass.C40, lValue);
             lValue = ConvertStringToDouble(aAccessFields[51]);
             if (lValue != 0.0)
-                lFastener.PsicUcr.Add(ConcreteClass.C45_55, lValue);
+                lFastener.PsicUcr.Add(ConcreteClass.C45, lValue);
             lValue = ConvertStringToDouble(aAccessFields[52]);
             if (lValue != 0.0)
-                lFastener.PsicUcr.Add(ConcreteClass.C50_60, lValue);
+                lFastener.PsicUcr.Add(ConcreteClass.C50, lValue);
 
             lFastener.PsiSus0 = ConvertStringToDouble(aAccessFields[53]);
             lFastener.TauRkCr = ConvertStringToDouble(aAccessFields[54]);

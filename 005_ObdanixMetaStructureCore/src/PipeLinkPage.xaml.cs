@@ -32,7 +32,7 @@ namespace Obdanix.MetaStructure.Core
         {
             InitializeComponent();
             m_CommandController = aCommandController;
-            m_TitlePage = new TitlePage();
+            m_TitlePage = new TitlePage(string.Empty, string.Empty);
             TitleFrame.Navigate(m_TitlePage);
             m_MessagePage = new MessagePage();
             MessageFrame.Navigate(m_MessagePage);
@@ -163,9 +163,9 @@ namespace Obdanix.MetaStructure.Core
                 d = Convert.ToDouble(settingCtrl.GetSettingValue(IdentifierValueState.RateInvocation(236), IdentifierValueState.RateInvocation(252)));
             }
 
-            double a = m_SelectionController.model.Units.ConvertFromMKS(UNIT.LINEAR, d);
+            double a = m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, d);
 
-            DistanceValue.Text = a.ToString() + IdentifierValueState.RateInvocation(4) + m_SelectionController.model.Units.GetUnitLabel(UNIT.LINEAR);
+            DistanceValue.Text = a.ToString() + IdentifierValueState.RateInvocation(4) + m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
 
             // Only a single selected Node is handled. Multiple selections, or a selection that is
             // not a node, leave the page in its empty state.

@@ -54,7 +54,7 @@ namespace Obdanix.MetaStructure.Core
 		{
 			InitializeComponent();
 			this.m_StubBroadcaster = aCommandController;
-			this.m_AuthenticationBroadcaster = new TitlePage();
+			this.m_AuthenticationBroadcaster = new TitlePage(string.Empty, string.Empty);
 			TitleFrame.Navigate(this.m_AuthenticationBroadcaster);
 			this.decoratorBroadcaster = new MessagePage();
 			MessageFrame.Navigate(this.decoratorBroadcaster);
@@ -106,10 +106,10 @@ namespace Obdanix.MetaStructure.Core
 
 			// Each tooltip shows the model's length unit, since the distances are read in that
 			// unit.
-			TopTextBox.ToolTip = m_ListenerBroadcaster.model.Units.GetUnitLabel(UNIT.L);
-			BottomTextBox.ToolTip = m_ListenerBroadcaster.model.Units.GetUnitLabel(UNIT.L);
-			LeftTextBox.ToolTip = m_ListenerBroadcaster.model.Units.GetUnitLabel(UNIT.L);
-			RightTextBox.ToolTip = m_ListenerBroadcaster.model.Units.GetUnitLabel(UNIT.L);
+			TopTextBox.ToolTip = m_ListenerBroadcaster.model.Units.GetUnitLabel(UNIT.Length);
+			BottomTextBox.ToolTip = m_ListenerBroadcaster.model.Units.GetUnitLabel(UNIT.Length);
+			LeftTextBox.ToolTip = m_ListenerBroadcaster.model.Units.GetUnitLabel(UNIT.Length);
+			RightTextBox.ToolTip = m_ListenerBroadcaster.model.Units.GetUnitLabel(UNIT.Length);
 
 			TopTextBox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
 			BottomTextBox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
@@ -219,7 +219,7 @@ namespace Obdanix.MetaStructure.Core
 
 			// This runs for both valid and invalid selections. After a reset the radius shown is
 			// 0.
-			RayTextBlock.Text = String.Format("TRANS_STRUCTNODE_RAY", m_ConfigBroadcaster) + m_ListenerBroadcaster.model.Units.GetUnitLabel(UNIT.L);
+			RayTextBlock.Text = String.Format("TRANS_STRUCTNODE_RAY", m_ConfigBroadcaster) + m_ListenerBroadcaster.model.Units.GetUnitLabel(UNIT.Length);
 
 			_StateBroadcaster.InvalidateScene(false);
 		}

@@ -400,7 +400,7 @@ namespace Obdanix.MetaStructure.Core {
                                         if (FileUtils.IsValidFilename(mySection.Name, false)) {
                                             string mySectionName = System.IO.Path.Combine(mySubDirectory, mySection.Name + ".sec");
 
-                                            BeamSectionModel mySectionModel = new BeamSectionModel("") { beamSection = mySection, userUnits = UNITSYSTEM.METRA };
+                                            BeamSectionModel mySectionModel = new BeamSectionModel("") { beamSection = mySection, userUnits = UNITSYSTEM.Metric };
 
                                             mySectionModel.SaveToFile(mySectionName);
                                         }
@@ -472,7 +472,7 @@ namespace Obdanix.MetaStructure.Core {
                                         {
                                             string mySubDirectory = System.IO.Path.Combine(myPathname, myfastener.Name + ".fas");
 
-                                            new FastenerModel("") { fastener = myfastener, userUnits = UNITSYSTEM.METRA }.SaveToFile(mySubDirectory);
+                                            new FastenerModel("") { fastener = myfastener, userUnits = UNITSYSTEM.Metric }.SaveToFile(mySubDirectory);
                                         }
                                     }
                                 }

@@ -740,9 +740,9 @@ namespace Obdanix.MetaPiping.Pcf
             {
                 LinearRestraint res = new LinearRestraint();
                 res.Node = node1;
-                res.LCS = CoordinateSystem.ACS;
+                res.LCS = CoordinateSystem.Global;
                 res.Direction = direction;
-                res.Type = LinearRestraintType.Rod;
+                res.Type = LinearRestraintType.Translational;
                 res.Level = String.Empty;
                 s.Restraints.Add(res);
             }
@@ -750,7 +750,7 @@ namespace Obdanix.MetaPiping.Pcf
             {
                 Anchor res = new Anchor();
                 res.Node = node1;
-                res.LCS = CoordinateSystem.ACS;
+                res.LCS = CoordinateSystem.Global;
                 res.Level = String.Empty;
                 s.Restraints.Add(res);
             }
@@ -881,7 +881,7 @@ namespace Obdanix.MetaPiping.Pcf
                 tee.Run1 = pipe1;
                 tee.Run2 = pipe2;
                 tee.Branch = pipe3;
-                tee.Type = TeeType.Welding;
+                tee.Type = TeeType.WeldingTee;
                 tee.Angle = ModelHelper.CalculateAngle(tee.Branch, tee.Run1, false);
 
                 // Only the first tee at a node is kept. A later one at the same node is discarded,
@@ -914,7 +914,7 @@ namespace Obdanix.MetaPiping.Pcf
                     tee.Run1 = pipe1;
                     tee.Run2 = pipe2;
                     tee.Branch = pipe3;
-                    tee.Type = TeeType.Welding;
+                    tee.Type = TeeType.WeldingTee;
 
                     if (tee.Run1 != null)
                     {
@@ -952,7 +952,7 @@ namespace Obdanix.MetaPiping.Pcf
                 tee.Run1 = pipe1;
                 tee.Run2 = pipe2;
                 tee.Branch = pipe3;
-                tee.Type = TeeType.Welding;
+                tee.Type = TeeType.WeldingTee;
 
                 if (!s.Tees.TryGetValue(n3, out _))
                 {
@@ -1007,7 +1007,7 @@ namespace Obdanix.MetaPiping.Pcf
                 if (!s.ZVertical)
                 {
                     Double xx = 0, yy = 0, zz = 0;
-                    Geometry.RotateX(x, y, z, 90, ref xx, ref yy, ref zz);
+                    Geometry.RotateX(x, y, z, 90, out xx, out yy, out zz);
                     x = (Single)xx;
                     y = (Single)yy;
                     z = (Single)zz;
@@ -1317,7 +1317,7 @@ namespace Obdanix.MetaPiping.Pcf
                 else if (IsTag(tag, 256))
                 {
                     Valve valve = new Valve();
-                    valve.Type = ValveType.Gate;
+                    valve.Type = ValveType.Valve;
                     if (!ReadPiping(s, pair.Value, valve))
                     {
                         return false;
@@ -1429,7 +1429,7 @@ namespace Obdanix.MetaPiping.Pcf
                 // A restraint is kept as it is when an element already ends at its node. Otherwise
                 // it is placed on a pipe that passes through the node, or removed if there is
                 // none.
-                r.AttachedElement = ModelHelper.FindAttachedElementOnNode(r.Node, CoordinateSystem.ACS);
+                r.AttachedElement = ModelHelper.FindAttachedElementOnNode(r.Node, CoordinateSystem.Global);
 
                 if (r.AttachedElement != null)
                 {
@@ -1447,7 +1447,7 @@ namespace Obdanix.MetaPiping.Pcf
                 // runs from the restraint node to the old far end, and the original is shortened
                 // to end at the restraint node. Both halves share the original's section and
                 // material through the copy.
-                Pipe newpipe = new Pipe(pipe);
+                Pipe newpipe = (Pipe)pipe.ShallowClone();
                 newpipe.Node1 = r.Node;
                 newpipe.DL = pipe.Node2.Coor - r.Node.Coor;
                 s.Elements.Add(newpipe);

@@ -447,7 +447,9 @@ namespace Obdanix.MetaPiping.Core
         Bolting,
         Welding,
         // Names 011 uses: pipe and standard libraries are piping ones, flange libraries bolting ones.
-        Pipe = Piping, Standard = Piping, Flange = Bolting
+        Pipe = Piping, Standard = Piping, Flange = Bolting,
+        // A library imported from a user's catalogue (005); after the four that match MaterialTarget.
+        User = 4
     }
 
     /// <summary>Type of MaterialTarget <code>Enumeration</code></summary>
@@ -516,7 +518,9 @@ namespace Obdanix.MetaPiping.Core
         Custom = 110,
         // Names 011 uses for the plastic, laminate and special kinds and the two pipeline kinds.
         PLASTIC = HDPE, TYPE_HDPE = HDPE, _11 = HDPE, LAMINAR = Composite, SPECIAL = RCCMRx, _100 = RCCMRx,
-        PIPELINE = 111, BUNDLE = 112
+        PIPELINE = 111, BUNDLE = 112,
+        // The kind 005's structure catalogue import gives its materials.
+        Isotropic = 113
     }
 
     /// <summary>Type of LinearRestraintType <code>Enumeration</code></summary>
@@ -525,7 +529,9 @@ namespace Obdanix.MetaPiping.Core
         Translational = 0,
         Rotational = 1,
         Snubber = 2,
-        Restraint = Translational
+        Restraint = Translational,
+        // A friction restraint, which 005's pipe link counts as one transverse direction.
+        ALLOWABLE_FRICTION = 3
     }
 
     /// <summary>Type of WaterProperty <code>Enumeration</code></summary>

@@ -189,7 +189,9 @@ namespace Obdanix.MetaPiping.Core
         C45,
         C50,
         C55,
-        C60
+        C60,
+        // C16/20, the first class of 005's fastener catalogue; last, so stored numbers keep.
+        C16
     }
 
 
@@ -221,7 +223,10 @@ namespace Obdanix.MetaPiping.Core
         // Names 011 uses for the same shapes; the shapes no member held get numbers of their own.
         ISection = I, IBeam = I, CSection = Channel, C = Channel, LSection = EqualAngle, L = EqualAngle,
         BoxSection = Rect, TubularSection = Round, Tube = Round, T_SectionOnFlange = Tee, RectangleSection = Plate,
-        UserDefinedSection = NonStandard, None = NonStandard, T_SectionOnWeb = 9, Bar = 10, H = 11, RBeam = 12
+        UserDefinedSection = NonStandard, None = NonStandard, T_SectionOnWeb = 9, Bar = 10, H = 11, RBeam = 12,
+        // The section families of 005's catalogue import (AccessConnector), each listed apart.
+        PipeSerieRect = 13, UniformI = 14, RoundRods = 15, PipeSerieAuto = 16, PipeSerieStd = 17, EuropeDPN = 18,
+        PipeSerieXTraAuto = 19, PipeSerieXTra = 20, PipeSerieCar = 21
     }
 
     public enum BeamSectionFabrication
@@ -230,7 +235,9 @@ namespace Obdanix.MetaPiping.Core
         ColdRolled,
         Welded,
         // Names 011 switches on.
-        Standard = HotRolled, Imported = ColdRolled, Fabricated = Welded
+        Standard = HotRolled, Imported = ColdRolled, Fabricated = Welded,
+        // A catalogue section (005) whose rolling is not given.
+        UnSpecified = 3
     }
     /// <summary>
     /// Upper-case names, so ToString and Enum.Parse work with these exact spellings.

@@ -56,9 +56,9 @@ namespace Obdanix.MetaStructure.GridEditor.Windows
 			{
 				// Invalid or empty coordinate text goes to ConvertToMKS as is; the result is not
 				// checked here.
-				x = model.Units.ConvertToMKS(UNIT.LENGTH, this.XTextbox.Text);
-				y = model.Units.ConvertToMKS(UNIT.LENGTH, this.YTextbox.Text);
-				z = model.Units.ConvertToMKS(UNIT.LENGTH, this.ZTextbox.Text);
+				x = model.Units.ConvertToMKS(UNIT.Length, this.XTextbox.Text);
+				y = model.Units.ConvertToMKS(UNIT.Length, this.YTextbox.Text);
+				z = model.Units.ConvertToMKS(UNIT.Length, this.ZTextbox.Text);
 
 				// A node within 0.001 MKS of the entered point counts as a duplicate, so
 				// near-coincident nodes are rejected.
@@ -89,9 +89,9 @@ namespace Obdanix.MetaStructure.GridEditor.Windows
 			aName = this.NameTextbox.Text;
 			// The conversion is done again on the text box contents, so the returned values match
 			// those checked in OKClick only if the text is unchanged.
-			aX = model.Units.ConvertToMKS(UNIT.LENGTH, this.XTextbox.Text);
-			aY = model.Units.ConvertToMKS(UNIT.LENGTH, this.YTextbox.Text);
-			aZ = model.Units.ConvertToMKS(UNIT.LENGTH, this.ZTextbox.Text);
+			aX = model.Units.ConvertToMKS(UNIT.Length, this.XTextbox.Text);
+			aY = model.Units.ConvertToMKS(UNIT.Length, this.YTextbox.Text);
+			aZ = model.Units.ConvertToMKS(UNIT.Length, this.ZTextbox.Text);
 		}
 
 		/// <summary>

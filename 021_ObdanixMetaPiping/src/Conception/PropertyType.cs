@@ -23,7 +23,9 @@ namespace Obdanix.MetaPiping.Conception
         Soil,
         Stress,
         Section,
-        EndConditions
+        EndConditions,
+        // The structure's inertia data (005's property menu).
+        InertiaData
     }
     
 

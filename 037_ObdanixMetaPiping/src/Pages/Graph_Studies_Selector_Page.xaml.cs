@@ -29,7 +29,7 @@ namespace Obdanix.MetaPiping.Pages
         /// </summary>
         string directory = "";
         public ObdanixModuleFilter filter = ObdanixModuleFilter.None;
-        public ProjectSelectionType selectionType = ProjectSelectionType.Study;
+        public ProjectSelectionType selectionType = ProjectSelectionType.OneStudy;
         List<string> names = new List<string>();
         List<int> ids = new List<int>();
 

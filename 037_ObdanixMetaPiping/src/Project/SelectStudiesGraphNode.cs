@@ -56,7 +56,7 @@ namespace Obdanix.MetaPiping.Project
             selectStudiesNode.SpecialTag = this;
             // The stored Y is 36 below the shown position (see SetNewPosition).
             selectStudiesNode.Position = new System.Windows.Point(nodeSchema.NodeX, nodeSchema.NodeY - 36);
-            selectorPage = new Graph_Studies_Selector_Page(aApplication, aApplication?.GetCurrentProjectsDirectory());
+            selectorPage = new Graph_Studies_Selector_Page(aApplication, aApplication?.GetCurrentProjectDirectory());
             selectorPage.OnFileChange += SetStudies;
         }
 
