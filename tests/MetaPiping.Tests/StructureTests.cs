@@ -42,18 +42,18 @@ namespace MetaPiping.Tests
                 Path.GetFileNameWithoutExtension(typeof(AccessContoller).Assembly.Location));
         }
 
-        private string MaterialCatalogue(params string[] values)
+        // A one-row catalogue table in the SQLite file that the Jet stand-in opens; columns not given are "0".
+        private string Catalogue(string table, System.Collections.Generic.List<string> fields, params string[] values)
         {
             var file = Path.Combine(folder, "catalogue.db");
-            var fields = AccessContoller.GetMaterialTableFields();
             using (var connection = new SqliteConnection("Data Source=" + file))
             {
                 connection.Open();
                 var create = connection.CreateCommand();
-                create.CommandText = $"CREATE TABLE MATERIAU ({string.Join(",", fields.Select(f => "\"" + f + "\" TEXT"))})";
+                create.CommandText = $"CREATE TABLE {table} ({string.Join(",", fields.Select(f => "\"" + f + "\" TEXT"))})";
                 create.ExecuteNonQuery();
                 var insert = connection.CreateCommand();
-                insert.CommandText = $"INSERT INTO MATERIAU VALUES ({string.Join(",", fields.Select((f, i) => "$p" + i))})";
+                insert.CommandText = $"INSERT INTO {table} VALUES ({string.Join(",", fields.Select((f, i) => "$p" + i))})";
                 for (int i = 0; i < fields.Count; i++)
                     insert.Parameters.AddWithValue("$p" + i, i < values.Length ? values[i] : "0");
                 insert.ExecuteNonQuery();
@@ -61,6 +61,8 @@ namespace MetaPiping.Tests
             SqliteConnection.ClearAllPools();
             return file;
         }
+
+        private string MaterialCatalogue(params string[] values) => Catalogue("MATERIAU", AccessContoller.GetMaterialTableFields(), values);
 
         private MainViewModel Host()
         {
@@ -87,6 +89,57 @@ namespace MetaPiping.Tests
             Assert.Equal(235.0, material.Properties[0].SY);
             Assert.Equal(360.0, material.Properties[0].SU);
             Assert.Equal(140.0, material.Properties[0].SH);
+        }
+
+        [Fact]
+        public void ImportsSectionsThroughTheBeamStressProgram()
+        {
+            MainViewModel host = Host();
+            host.GetSettingsController().AddSettingFilename("MetaStructure", "Import", "Converter", BeamStressProgram());
+            AccessConnector.Sections = "Sections";
+            // A rectangular hollow series (code 10) with equal sides, areas in mm2 and moduli in mm3.
+            var file = Catalogue("OTUA", AccessContoller.GetSectionTableFields(),
+                "SHS 100x5", "10", "100", "100", "5", "5", "0", "1840", "920", "920", "5550", "5550", "0", "2770000", "2770000");
+
+            var rows = AccessConnector.Import(host, file, AccessConnector.Sections);
+
+            var section = AccessConnector.CreateSection(Assert.Single(rows).Split(';'));
+            Assert.Equal("SHS 100x5", section.Name);
+            Assert.Equal(Obdanix.MetaPiping.Core.BeamSectionType.PipeSerieXTra, section.Type);
+            Assert.Equal(18.4, section.A, 9);
+            Assert.Equal(55.5, section.Wy, 9);
+            Assert.Equal(2770000.0, section.Ix);
+        }
+
+        [Fact]
+        public void ImportsFastenersThroughTheBeamStressProgram()
+        {
+            MainViewModel host = Host();
+            host.GetSettingsController().AddSettingFilename("MetaStructure", "Import", "Converter", BeamStressProgram());
+            AccessConnector.Fasteners = "Fasteners";
+            var values = Enumerable.Repeat("0", 82).ToArray();
+            values[0] = "M12 anchor";
+            values[1] = "ETA-01/0001";
+            values[20] = "12000";   // NRks, N
+            values[27] = "85000000"; // MRks0, Nmm
+            values[37] = "1.1";     // cracked concrete factor of C16/20
+            values[45] = "1.3";     // uncracked, C16/20
+            values[46] = "1.4";     // uncracked, C20/25
+            values[66] = "0.05";    // DeltaN0Cr, m
+            var file = Catalogue("CHEVILLES", AccessContoller.GetFastenerTableFields(), values);
+
+            var rows = AccessConnector.Import(host, file, AccessConnector.Fasteners);
+
+            var fastener = AccessConnector.CreateFastener(Assert.Single(rows).Split(';'));
+            Assert.Equal("M12 anchor", fastener.Name);
+            Assert.Equal(12.0, fastener.NRks);
+            Assert.Equal(85.0, fastener.MRks0);
+            Assert.Equal(50.0, fastener.DeltaN0Cr, 9);
+            // A zero factor leaves its concrete class out.
+            Assert.Equal(1.1, Assert.Single(fastener.PsicCr, p => p.Key == Obdanix.MetaPiping.Core.ConcreteClass.C16).Value);
+            Assert.Single(fastener.PsicCr);
+            Assert.Equal(1.4, fastener.PsicUcr[Obdanix.MetaPiping.Core.ConcreteClass.C20]);
+            Assert.Equal(2, fastener.PsicUcr.Count);
         }
 
         [Fact]
