@@ -1,7 +1,14 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
+using System.Windows;
+using MetaPiping;
+using Obdanix.MetaPiping.Core;
 using Obdanix.MetaPiping.Project;
+using Obdanix.Registry;
+using Obdanix.SDK;
+using Obdanix.Translation;
 using Xunit;
 
 namespace MetaPiping.Tests
@@ -13,6 +20,8 @@ namespace MetaPiping.Tests
     public class ProjectTests : IDisposable
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "ProjectTests_" + Guid.NewGuid().ToString("N"));
+        private readonly string _workingDirectory = Directory.GetCurrentDirectory();
+        private readonly string _configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
 
         static ProjectTests()
         {
@@ -27,7 +36,83 @@ namespace MetaPiping.Tests
 
         public void Dispose()
         {
+            // Renaming and deleting studies move the working directory into the project.
+            Directory.SetCurrentDirectory(_workingDirectory);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _configHome);
             Directory.Delete(_dir, true);
+        }
+
+        // The study view model as the Repository plug-in makes it: on the started host.
+        private ProjectViewModel StudyViewModel()
+        {
+            Directory.CreateDirectory(Path.Combine(_dir, "Extensions"));
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_dir, "config"));
+            MainViewModel host = new MainViewModel(null, null, new Translator(), null, new PluginRegistry(Path.Combine(_dir, "Extensions")), null, "MetaPiping");
+            host.Initialize();
+            return new ProjectViewModel(host);
+        }
+
+        [Fact]
+        public void StudiesAreCreatedRenamedAndDeletedOnDisk()
+        {
+            string project = Path.Combine(_dir, "Plant");
+            ProjectViewModel studies = StudyViewModel();
+            studies.CreateNewProject(project, new Point(0, 0), "", "Line1", ObdanixModule.Piping);
+            studies.AddEmptyStudy(new Point(0, 0), ObdanixModule.Piping, "Line2");
+            Assert.Equal("Line2", studies.GetCurrentStudyName());
+            Assert.True(Directory.Exists(Path.Combine(project, "Line1")));
+            File.WriteAllText(Path.Combine(project, "Line2", "Line2.meta_l"), "{}");
+
+            studies.RenameCurrentStudy("Line3");
+
+            Assert.False(Directory.Exists(Path.Combine(project, "Line2")));
+            Assert.True(File.Exists(Path.Combine(project, "Line3", "Line3.meta_l")));
+            Assert.Equal(new[] { "Line1", "Line3" }, studies.GetStudies().Select(s => s.StudyName));
+
+            studies.DeleteCurrentStudy();
+
+            Assert.False(Directory.Exists(Path.Combine(project, "Line3")));
+            Assert.Equal("Line1", studies.GetCurrentStudyName());
+            // The last study of a project is kept.
+            studies.DeleteCurrentStudy();
+            Assert.Equal("Line1", Assert.Single(studies.GetStudies()).StudyName);
+
+            // The project file holds the studies and the id counter; ids are not reused.
+            ProjectViewModel reopened = StudyViewModel();
+            reopened.OpenProject(project);
+            Assert.Equal(1, Assert.Single(reopened.GetStudies()).Id);
+            reopened.AddEmptyStudy(new Point(0, 0), ObdanixModule.Piping, "Line4");
+            Assert.Equal(3, reopened.GetStudy("Line4").Id);
+        }
+
+        [Fact]
+        public void StudiesWithoutAnIdGetFreshOnesWhenTheProjectIsRead()
+        {
+            string project = Path.Combine(_dir, "Old");
+            Directory.CreateDirectory(project);
+            ProjectModel model = new ProjectModel { ProjectDirectory = project, MaxStudyId = 4 };
+            model.ProjectStudies.Add(new StudyModel(ObdanixModule.Piping) { StudyName = "A", Id = 0 });
+            model.ProjectStudies.Add(new StudyModel(ObdanixModule.Piping) { StudyName = "B", Id = 2 });
+            string file = Path.Combine(_dir, "old.json");
+            File.WriteAllText(file, Newtonsoft.Json.JsonConvert.SerializeObject(model));
+
+            ProjectViewModel studies = new ProjectViewModel(null);
+            Assert.True(studies.LoadFromFile(file));
+
+            Assert.Equal(new[] { 5, 2 }, studies.GetStudies().Select(s => s.Id));
+            Assert.Equal("B", studies.GetStudy(2).StudyName);
+        }
+
+        [Fact]
+        public void AMissingProjectFileIsWrittenEmpty()
+        {
+            string file = Path.Combine(_dir, "none.json");
+            ProjectViewModel studies = new ProjectViewModel(null);
+
+            Assert.False(studies.LoadFromFile(file));
+
+            Assert.True(File.Exists(file));
+            Assert.Empty(studies.GetStudies());
         }
 
         [Fact]
