@@ -1,6 +1,5 @@
 using Obdanix.Reporting.Composer;
 using Obdanix.Reporting.Consumers;
-using Obdanix.Reporting.Surrogate;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,7 +19,7 @@ namespace Obdanix.Reporting
         /// a single null when no solution is loaded, and the stress key can also yield null
         /// mid-sequence, so callers must skip null entries.
         /// </summary>
-        private IEnumerable<BlockBase> FillBlocks(BlockBase aBlock, ReportSection aReportSection, PlaceholderParser aPlaceHolder)
+        private IEnumerable<BlockBase> FillBlocks(BlockBase aBlock, ReportSection aReportSection, PlaceHolder aPlaceHolder)
         {
             BlockBase copyBlock;
             switch (aReportSection)

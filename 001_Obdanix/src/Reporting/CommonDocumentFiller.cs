@@ -5,7 +5,6 @@ using Telerik.Windows.Documents.Flow.Model.Styles;
 using Obdanix.MetaPiping.Selection;
 using Obdanix.MetaPiping.Core;
 using Obdanix.MetaPiping.Project;
-using Obdanix.Controls.ReportSetting;
 using devDept.Geometry;
 using devDept.Eyeshot;
 using Obdanix.MetaPiping.Draw;

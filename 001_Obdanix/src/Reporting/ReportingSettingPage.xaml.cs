@@ -1,7 +1,6 @@
 using Obdanix.Common;
 using Obdanix.Reporting.Composer;
 using Obdanix.Reporting.Consumers;
-using Obdanix.Reporting.Processors;
 using System;
 using System.Diagnostics;
 using System.IO;

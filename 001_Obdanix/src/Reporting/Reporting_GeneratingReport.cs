@@ -234,7 +234,7 @@ namespace Obdanix.Reporting
     public class ReportingViewModel 
     {
         private string m_WorkingDirectory; 
-        private ReportingModel m_Model; 
+        private ReportingModel m_Model = new ReportingModel();
 
 
         //Set working directory where saving the files 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using Obdanix.Managers;
+using Obdanix.Common;
 
 namespace Obdanix.Templates
 {
@@ -17,7 +17,7 @@ namespace Obdanix.Templates
         {
             // Runs before the comparer can be used, so every instance triggers this call once on
             // creation.
-            ClientOrderManager.SLV0fFIsptsZtjvFft17();
+            ProcessFactory.Bootstrap();
         }
 
         #endregion

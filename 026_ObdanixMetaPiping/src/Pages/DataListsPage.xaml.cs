@@ -15,6 +15,12 @@ namespace Obdanix.MetaPiping.Pages
 
         int _dataType;
 
+        public DataListsPage(InputDataViewModel aViewModel)
+        {
+            InitializeComponent();
+            _viewModel = aViewModel;
+        }
+
         public void ShowGrid(ReviewDataType aReviewDataType)
         {
             // The enum is stored as its integer value, so the switch cases must stay in step with

@@ -44,7 +44,7 @@ namespace Obdanix.MetaPiping.Revision
         public void ColumnHeaderClick(int column)
         {
             // End-condition data takes no action on a header click.
-            if (_TagClass == ReviewDataType.EndConditions)
+            if (m_ReviewDataType == ReviewDataType.EndConditions)
             {
                 return;
             }
@@ -52,19 +52,19 @@ namespace Obdanix.MetaPiping.Revision
 
         public void DrawOverlay(object aScene)
         {
-            broadcasterClass.DrawOverlay(aScene, drawController);
+            m_MeasurePage.DrawOverlay(aScene, drawController);
         }
 
         private bool OrderTest(Obdanix.MetaPiping.Core.CodeEditionsDef e)
         {
             // True only when the edition's Code equals the model's calculation code; the cast
             // throws if CalculationCode is not a BaseCode.
-            return e.Code == ((Obdanix.MetaPiping.Core.BaseCode)m_ConfigClass.CalculationCode).Code;
+            return e.Code == ((Obdanix.MetaPiping.Core.BaseCode)m_Model.CalculationCode).Code;
         }
 
         private bool CalcTest(Obdanix.MetaPiping.Core.CodeEditionsDef e)
         {
-            return e.Code == ((Obdanix.MetaPiping.Core.BaseCode)m_ConfigClass.CalculationCode).Code;
+            return e.Code == ((Obdanix.MetaPiping.Core.BaseCode)m_Model.CalculationCode).Code;
         }
     }
 }

@@ -23,7 +23,7 @@ namespace Obdanix.MetaPiping.Revision
             // Node links use no custom legend. Clearing it keeps an earlier Soils or PipingCodes
             // legend from staying on screen.
             drawController.customLegend = null;
-            _TagClass = ReviewDataType.NodeLinks;
+            m_ReviewDataType = ReviewDataType.NodeLinks;
             // Columns
             Helper.WPFUtils.AddDatagridColoredColumn(dataGrid, "", Listeners.ProccesorPolicyListener.CallTest(444), 50);
             Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.CallTest(1020), Listeners.ProccesorPolicyListener.CallTest(504), 50, FontWeights.Regular, "");
@@ -40,12 +40,12 @@ namespace Obdanix.MetaPiping.Revision
             // Only NodeLink entries are listed, but the colour ratio divides by the count of all
             // links. With 4 links the rows get 0, 0.25, 0.5 and 0.75.
             foreach (var nodeLink in
-                m_ConfigClass.Links.Select(nodeLink => nodeLink as NodeLink)
+                m_Model.Links.Select(nodeLink => nodeLink as NodeLink)
                     .Where(nodeLinkTemp => nodeLinkTemp != null))
             {
                 var nodeBased = new NodeLinkBased
                 {
-                    Brush = new SolidColorBrush(Helper.WPFUtils._GetMapColor(index / (double)m_ConfigClass.Links.Count)),
+                    Brush = new SolidColorBrush(Helper.WPFUtils._GetMapColor(index / (double)m_Model.Links.Count)),
                     //this point is external not in the link
                     ExternalPoint = nodeLink.ExternalNode.Coor
                 };
@@ -63,14 +63,14 @@ namespace Obdanix.MetaPiping.Revision
                 // swatch and the model nodes match.
                 foreach (var connectedNode in nodeBased.ConnectedNodes)
                 {
-                    drawController.AddNodeToColorList(connectedNode, (WPFUtils.GetMapColor((double)(index) / m_ConfigClass.Links.Count)), _PageClass);
+                    drawController.AddNodeToColorList(connectedNode, (WPFUtils.GetMapColor((double)(index) / m_Model.Links.Count)), m_NodeSymbolSize);
                 }
                 // The index advances only for NodeLink entries, so skipped links leave no gap in
                 // the colours.
                 ++index;
             }
             // The colours apply to nodes, so node selection is switched on.
-            m_StateClass.SetSelectionType(SelectionType.NODE);
+            m_SelectionController.SetSelectionType(SelectionType.NODE);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -80,7 +80,7 @@ namespace Obdanix.MetaPiping.Revision
 
             drawController.customLegend = new CustomLegend();
             drawController.customLegend.fontSize = 30;
-            _TagClass = ReviewDataType.Soils;
+            m_ReviewDataType = ReviewDataType.Soils;
             // Columns
             Helper.WPFUtils.AddDatagridColoredColumn(dataGrid, "", Listeners.ProccesorPolicyListener.CallTest(444), 50); 
             Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.CallTest(588), Listeners.ProccesorPolicyListener.CallTest(588), 150, FontWeights.Regular, ""); 
@@ -89,16 +89,16 @@ namespace Obdanix.MetaPiping.Revision
             int index = 0;
             // One extra colour slot is kept at index 0 for elements without a soil. With 3 soils
             // the ratios are 0, 0.25, 0.5 and 0.75.
-            int colorCount = m_ConfigClass.Soils.Count + 1;
+            int colorCount = m_Model.Soils.Count + 1;
             dataGrid.Items.Add(new SoilBased()
             {
-                Label = _FactoryClass.GetTranslated(Listeners.ProccesorPolicyListener.CallTest(368)),
+                Label = m_Application.GetTranslated(Listeners.ProccesorPolicyListener.CallTest(368)),
                 Brush = new SolidColorBrush(Helper.WPFUtils._GetMapColor(index / (double)colorCount))
             });
             // The first legend line is the no-soil entry and uses ratio 0.
-            drawController.customLegend.legendLines.Add(_FactoryClass.GetTranslated(Listeners.ProccesorPolicyListener.CallTest(368)), Helper.WPFUtils.GetMapColor(index / (double)colorCount));
+            drawController.customLegend.legendLines.Add(m_Application.GetTranslated(Listeners.ProccesorPolicyListener.CallTest(368)), Helper.WPFUtils.GetMapColor(index / (double)colorCount));
             index++;
-            foreach (var soil in m_ConfigClass.Soils)
+            foreach (var soil in m_Model.Soils)
             {
                 // A null label becomes an empty string so it can serve as a legend key.
                 string label = soil.Label == null ? "" : soil.Label;
@@ -114,14 +114,14 @@ namespace Obdanix.MetaPiping.Revision
                 }
                 index++;
             }
-            foreach (var element in m_ConfigClass.Elements)
+            foreach (var element in m_Model.Elements)
             {
                 var soil = (element as Piping);
                 if (soil == null) continue;
                 // The +1 shifts past the no-soil slot so each element matches its soil's grid row.
                 // A soil that is not in the list gives IndexOf -1, so it lands on slot 0 like a
                 // missing soil.
-                index = soil.Soil != null ? m_ConfigClass.Soils.IndexOf(soil.Soil) + 1 : 0;
+                index = soil.Soil != null ? m_Model.Soils.IndexOf(soil.Soil) + 1 : 0;
                 drawController.AddElementToColorList(element, (WPFUtils.GetMapColor(index / (double)colorCount)));
             }
         }
@@ -134,7 +134,7 @@ namespace Obdanix.MetaPiping.Revision
 
             drawController.customLegend = new CustomLegend();
             drawController.customLegend.fontSize = 30;
-            _TagClass = ReviewDataType.PipingCodes;
+            m_ReviewDataType = ReviewDataType.PipingCodes;
             // Columns
             Helper.WPFUtils.AddDatagridColoredColumn(dataGrid, "", Listeners.ProccesorPolicyListener.CallTest(444), 50);
             Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.CallTest(1072), Listeners.ProccesorPolicyListener.CallTest(1072), 150, FontWeights.Regular, "");
@@ -148,7 +148,7 @@ namespace Obdanix.MetaPiping.Revision
             if (currentCalculationCode != null)
             {
                 calculationCodeName = currentCalculationCode.Name;
-                if (currentCalculationCode.Editions.TryGetValue(m_ConfigClass.CalculationCode.Edition, out string editionName))
+                if (currentCalculationCode.Editions.TryGetValue(m_Model.CalculationCode.Edition, out string editionName))
                 {
                     calculationCodeEditionName = editionName;
                 }
@@ -157,9 +157,9 @@ namespace Obdanix.MetaPiping.Revision
             // The legend key is the code name, the separator from CallTest(1080) and the edition.
             drawController.customLegend.legendLines.Add(calculationCodeName + Listeners.ProccesorPolicyListener.CallTest(1080) + calculationCodeEditionName, WPFUtils.GetMapColor(0));
 
-            for (int index = 0; index < m_ConfigClass.PipingCodes.Count; index++)
+            for (int index = 0; index < m_Model.PipingCodes.Count; index++)
             {
-                var pipingCode = m_ConfigClass.PipingCodes[index];
+                var pipingCode = m_Model.PipingCodes[index];
                 currentCalculationCode = PipingCode.Defs.Find(x => x.Name == pipingCode.Name);
                 if (currentCalculationCode != null)
                 {
@@ -171,17 +171,17 @@ namespace Obdanix.MetaPiping.Revision
                 }
                 // Piping codes start at ratio 1/Count. With 3 codes the ratios are 1/3, 2/3 and 1,
                 // so none of them shares the calculation code's ratio 0.
-                dataGrid.Items.Add(new PipingCodeElement() { Brush = new SolidColorBrush(WPFUtils._GetMapColor((index + 1) / (double)m_ConfigClass.PipingCodes.Count)), Code = calculationCodeName, Edition = calculationCodeEditionName });
+                dataGrid.Items.Add(new PipingCodeElement() { Brush = new SolidColorBrush(WPFUtils._GetMapColor((index + 1) / (double)m_Model.PipingCodes.Count)), Code = calculationCodeName, Edition = calculationCodeEditionName });
 
                 // This skips codes whose name and edition are already in the legend, including one
                 // equal to the calculation code. That entry keeps its first colour.
                 if (!drawController.customLegend.legendLines.ContainsKey(calculationCodeName + Listeners.ProccesorPolicyListener.CallTest(1080) + calculationCodeEditionName))
                 {
-                    drawController.customLegend.legendLines.Add(calculationCodeName + Listeners.ProccesorPolicyListener.CallTest(1080) + calculationCodeEditionName, WPFUtils.GetMapColor((index + 1) / (double)m_ConfigClass.PipingCodes.Count));
+                    drawController.customLegend.legendLines.Add(calculationCodeName + Listeners.ProccesorPolicyListener.CallTest(1080) + calculationCodeEditionName, WPFUtils.GetMapColor((index + 1) / (double)m_Model.PipingCodes.Count));
                 }
             }
 
-            foreach (var element in m_ConfigClass.Elements)
+            foreach (var element in m_Model.Elements)
             {
                 Piping pipe = (element as Piping);
                 if (pipe == null) continue;
@@ -189,10 +189,10 @@ namespace Obdanix.MetaPiping.Revision
                 int index1 = 0;
                 // Elements without a piping code use ratio 0, the calculation code's colour. The
                 // +1 matches the row offset above.
-                if (pipe.PipingCode != null) index1 = (m_ConfigClass.PipingCodes.IndexOf(pipe.PipingCode)) + 1;
+                if (pipe.PipingCode != null) index1 = (m_Model.PipingCodes.IndexOf(pipe.PipingCode)) + 1;
                 // When there are no piping codes, the ratio would be 0/0.0, which is NaN. These
                 // elements fall back to ratio 0 instead.
-                if (m_ConfigClass.PipingCodes.Count > 0) drawController.AddElementToColorList(element, WPFUtils.GetMapColor(index1 / (double)m_ConfigClass.PipingCodes.Count));
+                if (m_Model.PipingCodes.Count > 0) drawController.AddElementToColorList(element, WPFUtils.GetMapColor(index1 / (double)m_Model.PipingCodes.Count));
                 else drawController.AddElementToColorList(element, WPFUtils.GetMapColor(0));
             }
         }

@@ -30,28 +30,28 @@ namespace Obdanix.MetaPiping.Revision
             drawController.customLegend = new CustomLegend();
             drawController.customLegend.fontSize = 30;
 
-            _TagClass = ReviewDataType.RoomTemperatures;
+            m_ReviewDataType = ReviewDataType.RoomTemperatures;
             //Add datagrid column//
             WPFUtils.AddDatagridColoredColumn(dataGrid, "", ProccesorPolicyListener.CallTest(444), 50);
-            WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(1084) + m_ConfigClass.Units.GetUnitLabel(UNIT.TEMPERATURE) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(1088), 150, FontWeights.Regular, "");
+            WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(1084) + m_Model.Units.GetUnitLabel(UNIT.TEMPERATURE) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(1088), 150, FontWeights.Regular, "");
 
             //Build up list of unique temperatures
             temperatures = new List<Double>();
-            celsiusRoomTemperature = m_ConfigClass.Units.ConvertTemperatureFromMKS(m_ConfigClass.DefaultRoomTemperature);
+            celsiusRoomTemperature = m_Model.Units.ConvertTemperatureFromMKS(m_Model.DefaultRoomTemperature);
             // The default room temperature always goes in first, so index 0 and color 0 mean the
             // default. Elements with no room temperature fall back to that color in the loop
             // below.
             temperatures.Add(celsiusRoomTemperature);
             temperature = 0;
 
-            foreach (Element element in m_ConfigClass.Elements)
+            foreach (Element element in m_Model.Elements)
             {
                 Nullable<Double> elementTemperature = element.RoomTemperature;
 
                 if (elementTemperature == null)
                     continue;
 
-                temperature = m_ConfigClass.Units.ConvertTemperatureFromMKS((Double)elementTemperature);
+                temperature = m_Model.Units.ConvertTemperatureFromMKS((Double)elementTemperature);
 
                 // The lookup uses exact double equality on the converted values. Two stored
                 // temperatures that convert to slightly different doubles get separate rows and
@@ -78,7 +78,7 @@ namespace Obdanix.MetaPiping.Revision
             }
 
             //Iterate over elements.  Elements without a room temperature will use the default room temperature color.
-            foreach (Element element in m_ConfigClass.Elements)
+            foreach (Element element in m_Model.Elements)
             {
                 // Index 0 stays in place for elements with no room temperature, so they take the
                 // default room temperature color.
@@ -87,7 +87,7 @@ namespace Obdanix.MetaPiping.Revision
 
                 if (elementTemperature != null)
                 {
-                    temperature = m_ConfigClass.Units.ConvertTemperatureFromMKS((Double)elementTemperature);
+                    temperature = m_Model.Units.ConvertTemperatureFromMKS((Double)elementTemperature);
                     // The value is converted the same way as when the list was built, so it
                     // matches an existing entry. The color fraction is index / Count, which stays
                     // in [0, 1). For example, with 4 temperatures the fractions are 0, 0.25, 0.5
@@ -124,16 +124,16 @@ namespace Obdanix.MetaPiping.Revision
             drawController.customLegend = new CustomLegend();
             drawController.customLegend.fontSize = 30;
 
-            _TagClass = ReviewDataType.DesignConditions;
+            m_ReviewDataType = ReviewDataType.DesignConditions;
             WPFUtils.AddDatagridColoredColumn(dataGrid, "", ProccesorPolicyListener.CallTest(444), 50);
-            WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(1092) + m_ConfigClass.Units.GetUnitLabel(UNIT.TEMPERATURE) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(1096), 150, FontWeights.Regular, "");
-            WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(1100) + m_ConfigClass.Units.GetUnitLabel(UNIT.PRESSURE) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(1104), 150, FontWeights.Regular, "");
+            WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(1092) + m_Model.Units.GetUnitLabel(UNIT.TEMPERATURE) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(1096), 150, FontWeights.Regular, "");
+            WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(1100) + m_Model.Units.GetUnitLabel(UNIT.PRESSURE) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(1104), 150, FontWeights.Regular, "");
 
             //Build up list of unique operating conditions//
 
             //Include the system default design condition first
-            defaultTemperature = m_ConfigClass.Units.ConvertTemperatureFromMKS(m_ConfigClass.DefaultDesignCondition.Temperature);
-            defaultPressure = m_ConfigClass.Units.ConvertFromMKS(UNIT.PRESSURE, m_ConfigClass.DefaultDesignCondition.Pressure);
+            defaultTemperature = m_Model.Units.ConvertTemperatureFromMKS(m_Model.DefaultDesignCondition.Temperature);
+            defaultPressure = m_Model.Units.ConvertFromMKS(UNIT.PRESSURE, m_Model.DefaultDesignCondition.Pressure);
             dataGrid.Items.Add(new DesignConditionElement()
             {
 
@@ -144,7 +144,7 @@ namespace Obdanix.MetaPiping.Revision
                 ,
 
             });
-            label = string.Format(ProccesorPolicyListener.CallTest(1108), defaultTemperature, m_ConfigClass.Units.GetUnitLabel(UNIT.TEMPERATURE), defaultPressure, m_ConfigClass.Units.GetUnitLabel(UNIT.PRESSURE));
+            label = string.Format(ProccesorPolicyListener.CallTest(1108), defaultTemperature, m_Model.Units.GetUnitLabel(UNIT.TEMPERATURE), defaultPressure, m_Model.Units.GetUnitLabel(UNIT.PRESSURE));
             // The legend was just recreated, so the default label cannot already be present and is
             // added without a check.
             drawController.customLegend.legendLines.Add(label, WPFUtils.GetMapColor(0));
@@ -152,32 +152,32 @@ namespace Obdanix.MetaPiping.Revision
             // Design conditions are shifted by one because slot 0 holds the default. The fraction
             // (i + 1) / Count runs up to 1.0. For example, with 3 conditions the default gets 0
             // and the others get 1/3, 2/3 and 1.
-            for (int i = 0; i < m_ConfigClass.DesignConditions.Count; i++)
+            for (int i = 0; i < m_Model.DesignConditions.Count; i++)
             {
-                designCondition = m_ConfigClass.DesignConditions[i];
-                temperature = m_ConfigClass.Units.ConvertTemperatureFromMKS(designCondition.Temperature);
-                pressure = m_ConfigClass.Units.ConvertFromMKS(UNIT.PRESSURE, designCondition.Pressure);
+                designCondition = m_Model.DesignConditions[i];
+                temperature = m_Model.Units.ConvertTemperatureFromMKS(designCondition.Temperature);
+                pressure = m_Model.Units.ConvertFromMKS(UNIT.PRESSURE, designCondition.Pressure);
 
                 dataGrid.Items.Add(new DesignConditionElement()
                 {
-                    Brush = new System.Windows.Media.SolidColorBrush(WPFUtils._GetMapColor((i + 1) / (double)m_ConfigClass.DesignConditions.Count)),
+                    Brush = new System.Windows.Media.SolidColorBrush(WPFUtils._GetMapColor((i + 1) / (double)m_Model.DesignConditions.Count)),
                     Temperature = temperature,
                     Pressure = pressure
 
                 });
 
                 //Only add label if it's not already in the legend
-                label = string.Format(ProccesorPolicyListener.CallTest(1108), temperature, m_ConfigClass.Units.GetUnitLabel(UNIT.TEMPERATURE), pressure, m_ConfigClass.Units.GetUnitLabel(UNIT.PRESSURE));
+                label = string.Format(ProccesorPolicyListener.CallTest(1108), temperature, m_Model.Units.GetUnitLabel(UNIT.TEMPERATURE), pressure, m_Model.Units.GetUnitLabel(UNIT.PRESSURE));
                 // Different conditions can print the same label. In that case the legend keeps the
                 // first color, even though the grid row and the elements use their own.
                 if (!drawController.customLegend.legendLines.ContainsKey(label))
                 {
-                    drawController.customLegend.legendLines.Add(label, WPFUtils.GetMapColor((i + 1) / (Double)m_ConfigClass.DesignConditions.Count));
+                    drawController.customLegend.legendLines.Add(label, WPFUtils.GetMapColor((i + 1) / (Double)m_Model.DesignConditions.Count));
                 }
             }
 
             //Iterate over elements.  Elements without a design condition, will use the system default design condition.
-            foreach (Element element in m_ConfigClass.Elements)
+            foreach (Element element in m_Model.Elements)
             {
                 // Only Piping elements carry a design condition, so elements of other types get no
                 // entry in the color list here.
@@ -191,14 +191,14 @@ namespace Obdanix.MetaPiping.Revision
                     {
                         // IndexOf returns -1 for a condition that is not in the list. Adding one
                         // turns that into 0, so such an element gets the default color.
-                        index = m_ConfigClass.DesignConditions.IndexOf(((Piping)element).DesignCondition) + 1;
+                        index = m_Model.DesignConditions.IndexOf(((Piping)element).DesignCondition) + 1;
                     }
 
                     // With no design conditions the division would be by zero and give NaN or
                     // infinity instead of a fraction. Every element then uses the default color.
-                    if (m_ConfigClass.DesignConditions.Count > 0)
+                    if (m_Model.DesignConditions.Count > 0)
                     {
-                        drawController.AddElementToColorList(element, WPFUtils.GetMapColor(index / (Double)m_ConfigClass.DesignConditions.Count));
+                        drawController.AddElementToColorList(element, WPFUtils.GetMapColor(index / (Double)m_Model.DesignConditions.Count));
                     }
                     else
                     {

@@ -28,16 +28,16 @@ namespace Obdanix.MetaPiping.Revision
         {
             if (!ProccesorPolicyListener.GetTest(128))
                 return;
-            if (m_StateClass == null)
+            if (m_SelectionController == null)
                 return;
             // For these node-based tables the table is not synced while the mouse button is
             // released. It is synced only while the button is not in the released state.
-            if ((_TagClass == ReviewDataType.NodesCoordinates
-                 || _TagClass == ReviewDataType.EndConditions
-                 || _TagClass == ReviewDataType.LumpedMasses
-                 || _TagClass == ReviewDataType.LocalCoordinates
-                 || _TagClass == ReviewDataType.Sif)
-                && m_StateClass.mouseButtonState == MouseButtonState.Released)
+            if ((m_ReviewDataType == ReviewDataType.NodesCoordinates
+                 || m_ReviewDataType == ReviewDataType.EndConditions
+                 || m_ReviewDataType == ReviewDataType.LumpedMasses
+                 || m_ReviewDataType == ReviewDataType.LocalCoordinates
+                 || m_ReviewDataType == ReviewDataType.Sif)
+                && m_SelectionController.mouseButtonState == MouseButtonState.Released)
                 return;
 
             // The flag stays set while rows are being selected, so ClearSelection returns early
@@ -45,10 +45,10 @@ namespace Obdanix.MetaPiping.Revision
             // only at the end, so an exception in a branch would leave it set.
             algoClass = true;
             dataGrid.SelectedItems.Clear();
-            switch (_TagClass)
+            switch (m_ReviewDataType)
             {
                 case ReviewDataType.NodesCoordinates:
-                    foreach (object selected in m_StateClass.selectedList)
+                    foreach (object selected in m_SelectionController.selectedList)
                     {
                         Node node = selected as Node;
                         if (node == null)
@@ -67,7 +67,7 @@ namespace Obdanix.MetaPiping.Revision
                     }
                     break;
                 case ReviewDataType.LumpedMasses:
-                    foreach (object selected in m_StateClass.selectedList)
+                    foreach (object selected in m_SelectionController.selectedList)
                     {
                         Node node = selected as Node;
                         if (node == null)
@@ -83,7 +83,7 @@ namespace Obdanix.MetaPiping.Revision
                     }
                     break;
                 case ReviewDataType.Elements:
-                    foreach (object selected in m_StateClass.selectedList)
+                    foreach (object selected in m_SelectionController.selectedList)
                     {
                         Element element = selected as Element;
                         if (element == null)
@@ -100,7 +100,7 @@ namespace Obdanix.MetaPiping.Revision
                     break;
                 case ReviewDataType.Sections:
                     RemoveTest();
-                    foreach (object selected in m_StateClass.selectedList)
+                    foreach (object selected in m_SelectionController.selectedList)
                     {
                         Piping piping = selected as Piping;
                         if (piping != null)
@@ -142,7 +142,7 @@ namespace Obdanix.MetaPiping.Revision
                     break;
                 case ReviewDataType.Materials:
                     CollectTest();
-                    foreach (object selected in m_StateClass.selectedList)
+                    foreach (object selected in m_SelectionController.selectedList)
                     {
                         Element element = selected as Element;
                         if (element == null)
@@ -161,7 +161,7 @@ namespace Obdanix.MetaPiping.Revision
                     }
                     break;
                 case ReviewDataType.LocalCoordinates:
-                    foreach (object selected in m_StateClass.selectedList)
+                    foreach (object selected in m_SelectionController.selectedList)
                     {
                         Node node = selected as Node;
                         if (node == null)
@@ -179,7 +179,7 @@ namespace Obdanix.MetaPiping.Revision
                 case ReviewDataType.EndConditions:
                     // This branch iterates a snapshot of the selection list, so it is unaffected
                     // if the list changes while rows are being selected.
-                    List<object> selectedCopy = new List<object>(m_StateClass.selectedList);
+                    List<object> selectedCopy = new List<object>(m_SelectionController.selectedList);
                     foreach (object selected in selectedCopy)
                     {
                         Node node = selected as Node;
@@ -196,7 +196,7 @@ namespace Obdanix.MetaPiping.Revision
                     }
                     break;
                 case ReviewDataType.Tees:
-                    foreach (object selected in m_StateClass.selectedList)
+                    foreach (object selected in m_SelectionController.selectedList)
                     {
                         Node node = selected as Node;
                         if (node == null)
@@ -212,7 +212,7 @@ namespace Obdanix.MetaPiping.Revision
                     }
                     break;
                 case ReviewDataType.Restraints:
-                    foreach (object selected in m_StateClass.selectedList)
+                    foreach (object selected in m_SelectionController.selectedList)
                     {
                         Restraint restraint = selected as Restraint;
                         if (restraint == null)
@@ -231,7 +231,7 @@ namespace Obdanix.MetaPiping.Revision
                     // Clears the colour list before rows are selected. No colours are added back
                     // in this branch.
                     drawController.UncolorList();
-                    foreach (object selected in m_StateClass.selectedList)
+                    foreach (object selected in m_SelectionController.selectedList)
                     {
                         Node node = selected as Node;
                         if (node == null)
@@ -249,7 +249,7 @@ namespace Obdanix.MetaPiping.Revision
                     }
                     break;
                 case ReviewDataType.StressOnOff:
-                    foreach (object selected in m_StateClass.selectedList)
+                    foreach (object selected in m_SelectionController.selectedList)
                     {
                         Element element = selected as Element;
                         if (element == null)
@@ -266,7 +266,7 @@ namespace Obdanix.MetaPiping.Revision
                     // Every piping element in the model is recoloured, not only the selected ones.
                     // Elements with stress off are red and the rest are green. Non-piping elements
                     // keep their colour.
-                    foreach (Element element in m_ConfigClass.Elements)
+                    foreach (Element element in m_Model.Elements)
                     {
                         if (!(element is Piping))
                             continue;
@@ -279,8 +279,8 @@ namespace Obdanix.MetaPiping.Revision
                 // The measuring table has no rows to select. The selection is forwarded to the
                 // measuring page, and the frame holding it is kept visible.
                 case ReviewDataType.Measure:
-                    broadcasterClass.SelectionChanged();
-                    _TemplateClass.Visibility = Visibility.Visible;
+                    m_MeasurePage.SelectionChanged();
+                    m_Frame.Visibility = Visibility.Visible;
                     break;
             }
             algoClass = false;
@@ -295,13 +295,13 @@ namespace Obdanix.MetaPiping.Revision
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void MeasureDistance()
         {
-            _TagClass = ReviewDataType.Measure;
-            m_StateClass.UnselectList();
-            m_StateClass.SetSelectionType(SelectionType.Element);
+            m_ReviewDataType = ReviewDataType.Measure;
+            m_SelectionController.UnselectList();
+            m_SelectionController.SetSelectionType(SelectionType.Element);
             ClearDataGrid();
-            _TemplateClass.NavigationService.Navigate(broadcasterClass);
-            _TemplateClass.Visibility = Visibility.Visible;
-            broadcasterClass.InitializePage();
+            m_Frame.NavigationService.Navigate(m_MeasurePage);
+            m_Frame.Visibility = Visibility.Visible;
+            m_MeasurePage.InitializePage();
         }
 
         /// <summary>
@@ -311,8 +311,8 @@ namespace Obdanix.MetaPiping.Revision
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void HideLeftFrame()
         {
-            _TemplateClass.Visibility = Visibility.Hidden;
-            broadcasterClass.FinalizePage();
+            m_Frame.Visibility = Visibility.Hidden;
+            m_MeasurePage.FinalizePage();
             if (drawController != null)
                 drawController.InvalidateScene(false);
         }
@@ -320,13 +320,13 @@ namespace Obdanix.MetaPiping.Revision
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void TranslateAll()
         {
-            broadcasterClass.TranslateAll();
+            m_MeasurePage.TranslateAll();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void NotifyAllPluginsFromSelectionChanged()
         {
-            m_StateClass.NotifyAllPluginsFromSelectionChanged();
+            m_SelectionController.NotifyAllPluginsFromSelectionChanged();
         }
 
         /// <summary>
@@ -338,7 +338,7 @@ namespace Obdanix.MetaPiping.Revision
         {
             if (algoClass)
                 return;
-            m_StateClass.UnselectList();
+            m_SelectionController.UnselectList();
             drawController.InvalidateScene(false);
         }
 
@@ -348,13 +348,13 @@ namespace Obdanix.MetaPiping.Revision
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void AddToSelection(object aObject)
         {
-            m_StateClass.selectedList.Add(aObject);
+            m_SelectionController.selectedList.Add(aObject);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetLeftUpFrame(Frame aLeftUpFrame)
         {
-            _TemplateClass = aLeftUpFrame;
+            m_Frame = aLeftUpFrame;
         }
 
         /// <summary>

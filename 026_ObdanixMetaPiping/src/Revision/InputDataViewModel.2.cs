@@ -31,41 +31,41 @@ namespace Obdanix.MetaPiping.Revision
             if (rowObject == null)
             {
                 drawController.UncolorList();
-                m_StateClass.UnselectList();
-                m_StateClass.NotifyAllPluginsFromSelectionChanged();
+                m_SelectionController.UnselectList();
+                m_SelectionController.NotifyAllPluginsFromSelectionChanged();
             }
             else if (rowObject is NodeEndConditions cOnditions)
             {
-                this.m_StateClass.AddNodeToSelection(cOnditions.node);
+                this.m_SelectionController.AddNodeToSelection(cOnditions.node);
                 if (aCenterViewToSelectedAndInvalidate)
                 {
                     // Nodes, elements and restraints join the current selection without clearing
                     // it first, so repeated calls build up a multi-selection.
-                    this.drawController.CenterViewToSelected(this.m_StateClass.selectedList, true, false);
+                    this.drawController.CenterViewToSelected(this.m_SelectionController.selectedList, true, false);
                 }
             }
             else if (rowObject is NodeBased node3)
             {
-                this.m_StateClass.AddNodeToSelection(node3.node);
+                this.m_SelectionController.AddNodeToSelection(node3.node);
                 if (aCenterViewToSelectedAndInvalidate)
                 {
-                    drawController.CenterViewToSelected(this.m_StateClass.selectedList, true, false);
+                    drawController.CenterViewToSelected(this.m_SelectionController.selectedList, true, false);
                 }
             }
             else if (rowObject is ElementBased elementBased)
             {
-                this.m_StateClass.AddElementToSelection(elementBased.element);
+                this.m_SelectionController.AddElementToSelection(elementBased.element);
                 if (aCenterViewToSelectedAndInvalidate)
                 {
-                    this.drawController.CenterViewToSelected(this.m_StateClass.selectedList, true, false);
+                    this.drawController.CenterViewToSelected(this.m_SelectionController.selectedList, true, false);
                 }
             }
             else if (rowObject is RestraintBased think)
             {
-                m_StateClass.AddRestraintToSelection(think.restraint);
+                m_SelectionController.AddRestraintToSelection(think.restraint);
                 if (aCenterViewToSelectedAndInvalidate)
                 {
-                    this.drawController.CenterViewToSelected(this.m_StateClass.selectedList, true, false);
+                    this.drawController.CenterViewToSelected(this.m_SelectionController.selectedList, true, false);
                 }
             }
             else if (rowObject is SifBased sifBased)
@@ -73,41 +73,41 @@ namespace Obdanix.MetaPiping.Revision
                 // A SIF row replaces whatever was selected or coloured before, unlike the plain
                 // node and element rows above.
                 drawController.UncolorList();
-                this.m_StateClass.UnselectList();
+                this.m_SelectionController.UnselectList();
                 if (sifBased.Sif.IsBodySIF)
                 {
                     // For a body SIF only the first configured element attached to NodeAt is
                     // highlighted; if none is found nothing is selected or centred.
-                    Obdanix.MetaPiping.Core.Element bodyElement = m_ConfigClass.Elements.FirstOrDefault(x => sifBased.Sif.NodeAt.Elements.Contains(x));
+                    Obdanix.MetaPiping.Core.Element bodyElement = m_Model.Elements.FirstOrDefault(x => sifBased.Sif.NodeAt.Elements.Contains(x));
                     if (bodyElement != null)
                     {
                         drawController.AddElementToColorList(bodyElement, System.Drawing.Color.Fuchsia);
-                        m_StateClass.AddElementToSelection(bodyElement);
+                        m_SelectionController.AddElementToSelection(bodyElement);
                         if (aCenterViewToSelectedAndInvalidate)
                         {
-                            this.drawController.CenterViewToSelected(this.m_StateClass.selectedList, true, false);
+                            this.drawController.CenterViewToSelected(this.m_SelectionController.selectedList, true, false);
                         }
                     }
                 }
                 else if (sifBased.Sif.NodeAf != null)
                 {
-                    m_StateClass.AddNodeToSelection(sifBased.Sif.NodeAt);
+                    m_SelectionController.AddNodeToSelection(sifBased.Sif.NodeAt);
                     // With a second node, the highlighted element is the first one shared by
                     // NodeAt and NodeAf, i.e. the element between the two nodes.
-                    Obdanix.MetaPiping.Core.Element linkedElement = m_ConfigClass.Elements.FirstOrDefault(x => sifBased.Sif.NodeAt.Elements.Contains(x) && sifBased.Sif.NodeAf.Elements.Contains(x));
+                    Obdanix.MetaPiping.Core.Element linkedElement = m_Model.Elements.FirstOrDefault(x => sifBased.Sif.NodeAt.Elements.Contains(x) && sifBased.Sif.NodeAf.Elements.Contains(x));
                     if (linkedElement != null)
                     {
                         drawController.AddElementToColorList(linkedElement, System.Drawing.Color.LightYellow);
                     }
-                    m_StateClass.AddNodeToSelection(sifBased.Sif.NodeAt);
+                    m_SelectionController.AddNodeToSelection(sifBased.Sif.NodeAt);
                     if (aCenterViewToSelectedAndInvalidate)
                     {
-                        this.drawController.CenterViewToSelected(this.m_StateClass.selectedList, true, false);
+                        this.drawController.CenterViewToSelected(this.m_SelectionController.selectedList, true, false);
                     }
                 }
                 else
                 {
-                    m_StateClass.AddNodeToSelection(sifBased.Sif.NodeAt);
+                    m_SelectionController.AddNodeToSelection(sifBased.Sif.NodeAt);
                     foreach (Obdanix.MetaPiping.Core.Element element in sifBased.Sif.NodeAt.Elements)
                     {
                         // Only pipes, bends and reducers at the node are tinted; other element
@@ -117,27 +117,27 @@ namespace Obdanix.MetaPiping.Revision
                             drawController.AddElementToColorList(element, System.Drawing.Color.LightYellow);
                         }
                     }
-                    m_StateClass.AddNodeToSelection(sifBased.Sif.NodeAt);
+                    m_SelectionController.AddNodeToSelection(sifBased.Sif.NodeAt);
                     if (aCenterViewToSelectedAndInvalidate)
                     {
-                        this.drawController.CenterViewToSelected(this.m_StateClass.selectedList, true, false);
+                        this.drawController.CenterViewToSelected(this.m_SelectionController.selectedList, true, false);
                     }
                 }
             }
             else if (rowObject is BaseSectionBased baseSection)
             {
-                m_StateClass.UnselectList();
+                m_SelectionController.UnselectList();
                 List<Obdanix.MetaPiping.Core.Section> OrderedSections = new List<Obdanix.MetaPiping.Core.Section>();
-                foreach (Obdanix.MetaPiping.Core.Section section in m_ConfigClass.Sections)
+                foreach (Obdanix.MetaPiping.Core.Section section in m_Model.Sections)
                 {
                     // In the piping module only pipe sections are ranked; in the structure module
                     // every section is. With any other module value the list stays empty, count is
                     // 0 and no element gets a map colour.
-                    if (m_MapperClass == Obdanix.SDK.ObdanixModule.MetaPiping && section is Obdanix.MetaPiping.Core.PipeSection)
+                    if (m_CurrentModule == Obdanix.SDK.ObdanixModule.MetaPiping && section is Obdanix.MetaPiping.Core.PipeSection)
                     {
                         OrderedSections.Add(section);
                     }
-                    else if (m_MapperClass == Obdanix.SDK.ObdanixModule.MetaStructure)
+                    else if (m_CurrentModule == Obdanix.SDK.ObdanixModule.MetaStructure)
                     {
                         OrderedSections.Add(section);
                     }
@@ -146,7 +146,7 @@ namespace Obdanix.MetaPiping.Revision
                 // configuration order. With 4 sections, index 2 maps to 2 / 4 = 0.5.
                 OrderedSections = OrderedSections.OrderBy(x => x.Name).ToList();
                 int count = OrderedSections.Count;
-                foreach (Obdanix.MetaPiping.Core.Element element in m_ConfigClass.Elements)
+                foreach (Obdanix.MetaPiping.Core.Element element in m_Model.Elements)
                 {
                     Obdanix.MetaPiping.Core.Piping pipe = element as Obdanix.MetaPiping.Core.Piping;
                     if (pipe != null)
@@ -198,11 +198,11 @@ namespace Obdanix.MetaPiping.Revision
             }
             else if (rowObject is MaterialBased material)
             {
-                m_StateClass.UnselectList();
-                List<Obdanix.MetaPiping.Core.Material> materials = m_ConfigClass.Materials;
+                m_SelectionController.UnselectList();
+                List<Obdanix.MetaPiping.Core.Material> materials = m_Model.Materials;
                 materials = materials.OrderBy(x => x.Name).ToList();
                 int count = materials.Count;
-                foreach (Obdanix.MetaPiping.Core.Element element in m_ConfigClass.Elements)
+                foreach (Obdanix.MetaPiping.Core.Element element in m_Model.Elements)
                 {
                     if (element.Material.Name == material.Name)
                     {
@@ -223,7 +223,7 @@ namespace Obdanix.MetaPiping.Revision
             {
                 this.drawController.UncolorList();
                 int linkIndex = 0;
-                foreach (Obdanix.MetaPiping.Core.Link link in this.m_ConfigClass.Links)
+                foreach (Obdanix.MetaPiping.Core.Link link in this.m_Model.Links)
                 {
                     Obdanix.MetaPiping.Core.NodeLink nodeLink = link as Obdanix.MetaPiping.Core.NodeLink;
                     if (nodeLink != null)
@@ -235,13 +235,13 @@ namespace Obdanix.MetaPiping.Revision
                             // fuchsia.
                             if (linkBased.ExternalPoint == nodeLink.ExternalNode.Coor)
                             {
-                                this.drawController.AddNodeToColorList(node, System.Drawing.Color.Fuchsia, this._PageClass);
+                                this.drawController.AddNodeToColorList(node, System.Drawing.Color.Fuchsia, this.m_NodeSymbolSize);
                                 continue;
                             }
                             // linkIndex only counts node links, but the divisor is the count of
                             // all links, so the map values stay below 1 whenever other link types
                             // exist.
-                            this.drawController.AddNodeToColorList(node, Obdanix.Helper.WPFUtils.GetMapColor((double)linkIndex / (double)this.m_ConfigClass.Links.Count), this._PageClass);
+                            this.drawController.AddNodeToColorList(node, Obdanix.Helper.WPFUtils.GetMapColor((double)linkIndex / (double)this.m_Model.Links.Count), this.m_NodeSymbolSize);
                         }
                         linkIndex++;
                     }
@@ -260,12 +260,12 @@ namespace Obdanix.MetaPiping.Revision
                 {
                     defaultCode = def2.Name;
                     string label2;
-                    if (def2.Editions.TryGetValue(((Obdanix.MetaPiping.Core.BaseCode)m_ConfigClass.CalculationCode).Edition, out label2))
+                    if (def2.Editions.TryGetValue(((Obdanix.MetaPiping.Core.BaseCode)m_Model.CalculationCode).Edition, out label2))
                     {
                         defaultEdition = label2;
                     }
                 }
-                foreach (Obdanix.MetaPiping.Core.Element element in this.m_ConfigClass.Elements)
+                foreach (Obdanix.MetaPiping.Core.Element element in this.m_Model.Elements)
                 {
                     Obdanix.MetaPiping.Core.Piping piping = element as Obdanix.MetaPiping.Core.Piping;
                     if (piping == null)
@@ -296,13 +296,13 @@ namespace Obdanix.MetaPiping.Revision
                     }
                     // Index 0 is reserved for the default code, so explicit codes start at 1. With
                     // 3 codes, the second maps to 2 / 3; the last reaches 3 / 3 = 1.
-                    int index = piping.PipingCode == null ? 0 : this.m_ConfigClass.PipingCodes.IndexOf(piping.PipingCode) + 1;
+                    int index = piping.PipingCode == null ? 0 : this.m_Model.PipingCodes.IndexOf(piping.PipingCode) + 1;
                     if (label == prop.Code && key2 == prop.Edition)
                     {
                         this.drawController.AddElementToColorList(element, System.Drawing.Color.Fuchsia);
                         continue;
                     }
-                    this.drawController.AddElementToColorList(element, Obdanix.Helper.WPFUtils.GetMapColor((double)index / (double)this.m_ConfigClass.PipingCodes.Count));
+                    this.drawController.AddElementToColorList(element, Obdanix.Helper.WPFUtils.GetMapColor((double)index / (double)this.m_Model.PipingCodes.Count));
                 }
                 if (aCenterViewToSelectedAndInvalidate)
                 {
@@ -315,13 +315,13 @@ namespace Obdanix.MetaPiping.Revision
                 List<double> doubles = new List<double>();
                 // Slot 0 always holds the default room temperature, and elements with no own value
                 // also use index 0, so they share its colour.
-                doubles.Add(m_ConfigClass.Units.ConvertTemperatureFromMKS(m_ConfigClass.DefaultRoomTemperature));
+                doubles.Add(m_Model.Units.ConvertTemperatureFromMKS(m_Model.DefaultRoomTemperature));
                 double current_temperature_mks = 0;
-                foreach (Obdanix.MetaPiping.Core.Element element in this.m_ConfigClass.Elements)
+                foreach (Obdanix.MetaPiping.Core.Element element in this.m_Model.Elements)
                 {
                     if (element.RoomTemperature.HasValue)
                     {
-                        current_temperature_mks = m_ConfigClass.Units.ConvertTemperatureFromMKS(element.RoomTemperature.Value);
+                        current_temperature_mks = m_Model.Units.ConvertTemperatureFromMKS(element.RoomTemperature.Value);
                         // Temperatures are compared as converted doubles with exact equality, so
                         // values that differ only by rounding in the conversion get separate
                         // entries.
@@ -334,12 +334,12 @@ namespace Obdanix.MetaPiping.Revision
                 // If the row's temperature is not in the list, selected_temperature is -1 and no
                 // element is highlighted.
                 int selected_temperature = doubles.IndexOf(temperatureElement.RoomTemperature);
-                foreach (Obdanix.MetaPiping.Core.Element element in m_ConfigClass.Elements)
+                foreach (Obdanix.MetaPiping.Core.Element element in m_Model.Elements)
                 {
                     int current_temperature = 0;
                     if (element.RoomTemperature.HasValue)
                     {
-                        current_temperature = doubles.IndexOf(m_ConfigClass.Units.ConvertTemperatureFromMKS(element.RoomTemperature.Value));
+                        current_temperature = doubles.IndexOf(m_Model.Units.ConvertTemperatureFromMKS(element.RoomTemperature.Value));
                     }
                     if (current_temperature == selected_temperature)
                     {
@@ -360,8 +360,8 @@ namespace Obdanix.MetaPiping.Revision
                 // below must come from the same format and precision, here 20.
                 string label = string.Format(ProccesorPolicyListener.CallTest(360), conditionElement.Temperature, conditionElement.Pressure);
                 this.drawController.UncolorList();
-                string default_label = this.m_ConfigClass.Units.ConvertTemperatureFromMKSToString(this.m_ConfigClass.DefaultDesignCondition.Temperature, 20) + ProccesorPolicyListener.CallTest(364) + this.m_ConfigClass.Units.ConvertFromMKSToString(Obdanix.MetaPiping.Core.UNIT.PRESSURE, this.m_ConfigClass.DefaultDesignCondition.Pressure, 20, false);
-                foreach (Obdanix.MetaPiping.Core.Element element in this.m_ConfigClass.Elements)
+                string default_label = this.m_Model.Units.ConvertTemperatureFromMKSToString(this.m_Model.DefaultDesignCondition.Temperature, 20) + ProccesorPolicyListener.CallTest(364) + this.m_Model.Units.ConvertFromMKSToString(Obdanix.MetaPiping.Core.UNIT.PRESSURE, this.m_Model.DefaultDesignCondition.Pressure, 20, false);
+                foreach (Obdanix.MetaPiping.Core.Element element in this.m_Model.Elements)
                 {
                     if (element is Obdanix.MetaPiping.Core.Piping pipe)
                     {
@@ -372,18 +372,18 @@ namespace Obdanix.MetaPiping.Revision
                         }
                         else
                         {
-                            pipe_label = this.m_ConfigClass.Units.ConvertTemperatureFromMKSToString(pipe.DesignCondition.Temperature, 20) + ProccesorPolicyListener.CallTest(364) + this.m_ConfigClass.Units.ConvertFromMKSToString(Obdanix.MetaPiping.Core.UNIT.PRESSURE, pipe.DesignCondition.Pressure, 20, false);
+                            pipe_label = this.m_Model.Units.ConvertTemperatureFromMKSToString(pipe.DesignCondition.Temperature, 20) + ProccesorPolicyListener.CallTest(364) + this.m_Model.Units.ConvertFromMKSToString(Obdanix.MetaPiping.Core.UNIT.PRESSURE, pipe.DesignCondition.Pressure, 20, false);
                         }
                         // Index 0 stands for the default design condition and explicit ones start
                         // at 1. The divisor is the count of explicit conditions, so the last one
                         // maps to exactly 1.
-                        int design_index = pipe.DesignCondition == null ? 0 : this.m_ConfigClass.DesignConditions.IndexOf(pipe.DesignCondition) + 1;
+                        int design_index = pipe.DesignCondition == null ? 0 : this.m_Model.DesignConditions.IndexOf(pipe.DesignCondition) + 1;
                         if (pipe_label == label)
                         {
                             this.drawController.AddElementToColorList(element, System.Drawing.Color.Fuchsia);
                             continue;
                         }
-                        this.drawController.AddElementToColorList(element, Obdanix.Helper.WPFUtils.GetMapColor((double)design_index / (double)this.m_ConfigClass.DesignConditions.Count));
+                        this.drawController.AddElementToColorList(element, Obdanix.Helper.WPFUtils.GetMapColor((double)design_index / (double)this.m_Model.DesignConditions.Count));
                     }
                 }
                 if (aCenterViewToSelectedAndInvalidate) { drawController.CenterViewToSelected(this.drawController.coloredList, true, true); }
@@ -391,16 +391,16 @@ namespace Obdanix.MetaPiping.Revision
             else if (rowObject is SoilBased soil)
             {
                 this.drawController.UncolorList();
-                string label = _FactoryClass.GetTranslated(ProccesorPolicyListener.CallTest(368));
+                string label = m_Application.GetTranslated(ProccesorPolicyListener.CallTest(368));
                 // The divisor is Soils.Count + 1, so the values stay below 1. With 2 soils, no
                 // soil gives 0, and the two soils give 1 / 3 and 2 / 3.
-                int label_index = this.m_ConfigClass.Soils.Count + 1;
-                foreach (Obdanix.MetaPiping.Core.Element element in this.m_ConfigClass.Elements)
+                int label_index = this.m_Model.Soils.Count + 1;
+                foreach (Obdanix.MetaPiping.Core.Element element in this.m_Model.Elements)
                 {
                     Obdanix.MetaPiping.Core.Piping piping = element as Obdanix.MetaPiping.Core.Piping;
                     if (piping != null)
                     {
-                        int index = piping.Soil == null ? 0 : this.m_ConfigClass.Soils.IndexOf(piping.Soil) + 1;
+                        int index = piping.Soil == null ? 0 : this.m_Model.Soils.IndexOf(piping.Soil) + 1;
                         // Pipes without a soil use the translated default label, so selecting that
                         // row highlights them.
                         string soil_label = piping.Soil == null ? label : piping.Soil.Label;

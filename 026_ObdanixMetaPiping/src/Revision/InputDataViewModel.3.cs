@@ -20,12 +20,12 @@ namespace Obdanix.MetaPiping.Revision
             // Previous colouring is cleared first so elements no longer matched do not keep an old
             // colour.
             drawController.UncolorList();
-            List<Material> materials = m_ConfigClass.Materials;
+            List<Material> materials = m_Model.Materials;
             // Sorting by name gives each material the same colour regardless of the order it was
             // defined in.
             materials = materials.OrderBy(material => material.Name).ToList();
             int max = materials.Count;
-            foreach (Element element in m_ConfigClass.Elements)
+            foreach (Element element in m_Model.Elements)
             {
                 // IndexOf compares against the name-sorted copy, so the colour follows the
                 // material's alphabetical rank; an element whose material is absent gets index -1
@@ -42,18 +42,18 @@ namespace Obdanix.MetaPiping.Revision
         {
             drawController.UncolorList();
             List<Section> config = new List<Section>();
-            foreach (Section section in m_ConfigClass.Sections)
+            foreach (Section section in m_Model.Sections)
             {
-                // When m_MapperClass is 0 only pipe sections are ranked; for Streamline3D every
+                // When m_CurrentModule is 0 only pipe sections are ranked; for Streamline3D every
                 // section is; any other value leaves the list empty and nothing gets coloured.
-                if (m_MapperClass == 0)
+                if (m_CurrentModule == 0)
                 {
                     if (section is PipeSection)
                     {
                         config.Add(section);
                     }
                 }
-                else if (m_MapperClass == ObdanixModule.Streamline3D)
+                else if (m_CurrentModule == ObdanixModule.Streamline3D)
                 {
                     config.Add(section);
                 }
@@ -62,7 +62,7 @@ namespace Obdanix.MetaPiping.Revision
             // max is the count of ranked sections, so with an empty list no element reaches the
             // division below.
             int max = config.Count;
-            foreach (Element element in m_ConfigClass.Elements)
+            foreach (Element element in m_Model.Elements)
             {
                 // Only piping and beam elements carry a section here; other element kinds are left
                 // uncoloured.
@@ -118,26 +118,26 @@ namespace Obdanix.MetaPiping.Revision
             }
             drawController.customLegend = null;
             // The data type is recorded so FillGrid can rebuild this same view later.
-            _TagClass = ReviewDataType.NodesCoordinates;
+            m_ReviewDataType = ReviewDataType.NodesCoordinates;
             AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(372), ProccesorPolicyListener.CallTest(376), 50);
             // Headers embed the current length unit label so they match the converted values
             // below.
-            AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(380) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(388), 50);
-            AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(392) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(396), 50);
-            AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(400) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(404), 50);
-            foreach (Node node in m_ConfigClass.Nodes)
+            AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(380) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(388), 50);
+            AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(392) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(396), 50);
+            AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(400) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(404), 50);
+            foreach (Node node in m_Model.Nodes)
             {
                 dataGrid.Items.Add(new NodeCoordinates
                 {
                     node = node,
                     Name = node.Name,
-                    X = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, node.Coor.X), proccesorClass),
-                    Y = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, node.Coor.Y), proccesorClass),
-                    Z = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, node.Coor.Z), proccesorClass)
+                    X = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, node.Coor.X), proccesorClass),
+                    Y = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, node.Coor.Y), proccesorClass),
+                    Z = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, node.Coor.Z), proccesorClass)
                 });
             }
             // Switching to node selection lets grid rows map to nodes picked in the 3D view.
-            m_StateClass.SetSelectionType(SelectionType.Node);
+            m_SelectionController.SetSelectionType(SelectionType.Node);
         }
 
         private void FillGrid()
@@ -145,7 +145,7 @@ namespace Obdanix.MetaPiping.Revision
             // Lumped masses are hidden by default; only FillLumpedMasses turns them back on, so
             // every other view starts without them.
             drawController.SetShowLumpMasses(false);
-            switch (_TagClass)
+            switch (m_ReviewDataType)
             {
                 case ReviewDataType.Materials:
                     FillMaterials();
@@ -201,23 +201,23 @@ namespace Obdanix.MetaPiping.Revision
             drawController.customLegend = null;
             // Masses are shown in the view while this grid is active, after FillGrid hid them.
             drawController.SetShowLumpMasses(true);
-            _TagClass = ReviewDataType.LumpedMasses;
+            m_ReviewDataType = ReviewDataType.LumpedMasses;
             AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(372), ProccesorPolicyListener.CallTest(376), 50);
-            AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(408) + m_ConfigClass.Units.GetUnitLabel(UNIT.Mass) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(412), 50);
+            AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(408) + m_Model.Units.GetUnitLabel(UNIT.Mass) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(412), 50);
             AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(416), ProccesorPolicyListener.CallTest(416), 100);
 
-            foreach (LumpedMass loader in m_ConfigClass.LumpedMasses)
+            foreach (LumpedMass loader in m_Model.LumpedMasses)
             {
                 dataGrid.Items.Add(new NodeLumpedMass
                 {
                     node = loader.Node,
                     Name = loader.Node.Name,
-                    Mass = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Mass, loader.Mass), proccesorClass),
+                    Mass = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Mass, loader.Mass), proccesorClass),
                     Description = ""
                 });
             }
 
-            foreach (Element expectation in m_ConfigClass.Elements)
+            foreach (Element expectation in m_Model.Elements)
             {
                 Valve valve = expectation as Valve;
                 if (valve != null)
@@ -277,7 +277,7 @@ namespace Obdanix.MetaPiping.Revision
                 }
             }
 
-            m_StateClass.SetSelectionType(SelectionType.Node);
+            m_SelectionController.SetSelectionType(SelectionType.Node);
         }
 
     }

@@ -31,7 +31,7 @@ namespace Obdanix.MetaPiping.Revision
                     {
                         node = node2,
                         Name = node2.Name,
-                        Mass = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Mass, num), proccesorClass),
+                        Mass = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Mass, num), proccesorClass),
                         Description = text
                     });
                     return;
@@ -40,7 +40,7 @@ namespace Obdanix.MetaPiping.Revision
                     {
                         node = node1,
                         Name = node1.Name,
-                        Mass = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Mass, num), proccesorClass),
+                        Mass = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Mass, num), proccesorClass),
                         Description = text
                     });
                     return;
@@ -49,14 +49,14 @@ namespace Obdanix.MetaPiping.Revision
                     {
                         node = node1,
                         Name = node1.Name,
-                        Mass = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Mass, num / 2.0), proccesorClass),
+                        Mass = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Mass, num / 2.0), proccesorClass),
                         Description = text
                     });
                     dataGrid.Items.Add(new NodeLumpedMass
                     {
                         node = node2,
                         Name = node2.Name,
-                        Mass = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Mass, num / 2.0), proccesorClass),
+                        Mass = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Mass, num / 2.0), proccesorClass),
                         Description = text
                     });
                     return;
@@ -73,7 +73,7 @@ namespace Obdanix.MetaPiping.Revision
 
             // Local coordinates use no legend, so any legend left by an earlier review is dropped.
             drawController.customLegend = null;
-            _TagClass = ReviewDataType.LocalCoordinates;
+            m_ReviewDataType = ReviewDataType.LocalCoordinates;
             FillTest(dataGrid, ProccesorPolicyListener.CallTest(372), ProccesorPolicyListener.CallTest(376), 50);
             FillTest(dataGrid, ProccesorPolicyListener.CallTest(420), ProccesorPolicyListener.CallTest(420), 50);
             FillTest(dataGrid, ProccesorPolicyListener.CallTest(424), ProccesorPolicyListener.CallTest(424), 50);
@@ -83,7 +83,7 @@ namespace Obdanix.MetaPiping.Revision
             FillTest(dataGrid, ProccesorPolicyListener.CallTest(440), ProccesorPolicyListener.CallTest(440), 50);
 
             // Each local system is shown by its X and Z axis components; Y is not listed.
-            foreach (DLCS dlcs in m_ConfigClass.DLCSs)
+            foreach (DLCS dlcs in m_Model.DLCSs)
             {
                 dataGrid.Items.Add(new NodeLocalCoordinates
                 {
@@ -100,7 +100,7 @@ namespace Obdanix.MetaPiping.Revision
 
             // Rows in these grids are tied to nodes, so picking in the 3D view is set to node
             // selection.
-            m_StateClass.SetSelectionType(SelectionType.Node);
+            m_SelectionController.SetSelectionType(SelectionType.Node);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -115,17 +115,17 @@ namespace Obdanix.MetaPiping.Revision
             // exist before that call.
             drawController.customLegend = new CustomLegend();
             drawController.customLegend.fontSize = 30;
-            _TagClass = ReviewDataType.EndConditions;
+            m_ReviewDataType = ReviewDataType.EndConditions;
             AddColoredColumn("", ProccesorPolicyListener.CallTest(444), 30);
             AddColumn(ProccesorPolicyListener.CallTest(372), ProccesorPolicyListener.CallTest(376), 40);
             AddColumn(ProccesorPolicyListener.CallTest(448), ProccesorPolicyListener.CallTest(452), 200);
-            AddColumn(ProccesorPolicyListener.CallTest(456) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(460), 60);
-            AddColumn(ProccesorPolicyListener.CallTest(464) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(468), 45);
-            AddColumn(ProccesorPolicyListener.CallTest(472) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(476), 45);
+            AddColumn(ProccesorPolicyListener.CallTest(456) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(460), 60);
+            AddColumn(ProccesorPolicyListener.CallTest(464) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(468), 45);
+            AddColumn(ProccesorPolicyListener.CallTest(472) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(476), 45);
             // Groups the end conditions and fills the rows after the columns have been defined,
             // since the rows are matched to these columns.
             VerifyTest(1);
-            m_StateClass.SetSelectionType(SelectionType.Node);
+            m_SelectionController.SetSelectionType(SelectionType.Node);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -141,23 +141,23 @@ namespace Obdanix.MetaPiping.Revision
             // First pass: collect the distinct end conditions. Values are converted and rounded
             // before comparing, so nodes whose raw values differ only below the display precision
             // fall into the same group.
-            foreach (Node node in m_ConfigClass.Nodes)
+            foreach (Node node in m_Model.Nodes)
             {
                 // Bend and valve special nodes are left out in both passes, so they are never
                 // listed or coloured.
-                if (ModelHelper.IsNodeABendNode3(m_ConfigClass, node) != null)
+                if (ModelHelper.IsNodeABendNode3(m_Model, node) != null)
                     continue;
-                if (ModelHelper.IsNodeaValveSpecialNode(m_ConfigClass, node) != null)
+                if (ModelHelper.IsNodeaValveSpecialNode(m_Model, node) != null)
                     continue;
                 // Nodes with joint type 0 carry no end condition and get no row, no legend entry
                 // and no colour.
                 if (node.JointType == 0)
                     continue;
 
-                string jointType = ConnectionHelper.GetConnectionTypeString(_FactoryClass, node.JointType);
-                double mismatch = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, node.Mismatch), proccesorClass);
-                double filletLength = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, node.FilletLength), proccesorClass);
-                double tMax = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, node.TMax), proccesorClass);
+                string jointType = ConnectionHelper.GetConnectionTypeString(m_Application, node.JointType);
+                double mismatch = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, node.Mismatch), proccesorClass);
+                double filletLength = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, node.FilletLength), proccesorClass);
+                double tMax = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, node.TMax), proccesorClass);
 
                 if (!EndConditionProperty.Exists(list, jointType, mismatch, filletLength, tMax))
                 {
@@ -195,22 +195,22 @@ namespace Obdanix.MetaPiping.Revision
                 drawController.customLegend.legendLines.Add(jointType, WPFUtils.GetMapColor((double)index / (double)list.Count));
             }
 
-            foreach (Node node in m_ConfigClass.Nodes)
+            foreach (Node node in m_Model.Nodes)
             {
-                if (ModelHelper.IsNodeABendNode3(m_ConfigClass, node) != null)
+                if (ModelHelper.IsNodeABendNode3(m_Model, node) != null)
                     continue;
-                if (ModelHelper.IsNodeaValveSpecialNode(m_ConfigClass, node) != null)
+                if (ModelHelper.IsNodeaValveSpecialNode(m_Model, node) != null)
                     continue;
                 if (node.JointType == 0)
                     continue;
 
-                string jointType = ConnectionHelper.GetConnectionTypeString(_FactoryClass, node.JointType);
+                string jointType = ConnectionHelper.GetConnectionTypeString(m_Application, node.JointType);
                 // These conversions and the skip rules above must stay identical to the first
                 // pass; otherwise IndexOf would be looking for a combination that was never added
                 // to the list.
-                double mismatch = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, node.Mismatch), proccesorClass);
-                double filletLength = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, node.FilletLength), proccesorClass);
-                double tMax = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, node.TMax), proccesorClass);
+                double mismatch = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, node.Mismatch), proccesorClass);
+                double filletLength = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, node.FilletLength), proccesorClass);
+                double tMax = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, node.TMax), proccesorClass);
                 int index = EndConditionProperty.IndexOf(list, jointType, mismatch, filletLength, tMax);
 
                 dataGrid.Items.Add(new NodeEndConditions
@@ -223,7 +223,7 @@ namespace Obdanix.MetaPiping.Revision
                     FilletLength = filletLength,
                     TMax = tMax
                 });
-                drawController.AddNodeToColorList(node, WPFUtils.GetMapColor((double)index / (double)list.Count), _PageClass);
+                drawController.AddNodeToColorList(node, WPFUtils.GetMapColor((double)index / (double)list.Count), m_NodeSymbolSize);
             }
         }
 

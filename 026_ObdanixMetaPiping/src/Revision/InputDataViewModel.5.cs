@@ -23,29 +23,29 @@ namespace Obdanix.MetaPiping.Revision
 			}
 
 			drawController.customLegend = null;
-			_TagClass = ReviewDataType.Elements;
+			m_ReviewDataType = ReviewDataType.Elements;
 
 			FillTest(dataGrid, ProccesorPolicyListener.CallTest(492), ProccesorPolicyListener.CallTest(496), 100);
 			FillTest(dataGrid, ProccesorPolicyListener.CallTest(500), ProccesorPolicyListener.CallTest(504), 50);
 			FillTest(dataGrid, ProccesorPolicyListener.CallTest(508), ProccesorPolicyListener.CallTest(512), 50);
 			// Length headers embed the current unit label, so they show the units the row values
 			// are converted to.
-			FillTest(dataGrid, ProccesorPolicyListener.CallTest(516) + m_ConfigClass.Units.GetUnitLabel(UNIT.LENGTH) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(520), 50);
-			FillTest(dataGrid, ProccesorPolicyListener.CallTest(524) + m_ConfigClass.Units.GetUnitLabel(UNIT.LENGTH) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(528), 50);
-			FillTest(dataGrid, ProccesorPolicyListener.CallTest(532) + m_ConfigClass.Units.GetUnitLabel(UNIT.LENGTH) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(536), 50);
-			FillTest(dataGrid, ProccesorPolicyListener.CallTest(540) + m_ConfigClass.Units.GetUnitLabel(UNIT.LENGTH) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(544), 50);
+			FillTest(dataGrid, ProccesorPolicyListener.CallTest(516) + m_Model.Units.GetUnitLabel(UNIT.LENGTH) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(520), 50);
+			FillTest(dataGrid, ProccesorPolicyListener.CallTest(524) + m_Model.Units.GetUnitLabel(UNIT.LENGTH) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(528), 50);
+			FillTest(dataGrid, ProccesorPolicyListener.CallTest(532) + m_Model.Units.GetUnitLabel(UNIT.LENGTH) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(536), 50);
+			FillTest(dataGrid, ProccesorPolicyListener.CallTest(540) + m_Model.Units.GetUnitLabel(UNIT.LENGTH) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(544), 50);
 
 			// The same module value decides the extra columns here and the selection mode at the
 			// end, so rows and columns stay aligned only if both branches use matching module
 			// cases.
-			ObdanixModule module = m_MapperClass;
+			ObdanixModule module = m_CurrentModule;
 			if (module == ObdanixModule.STRESS)
 			{
-				FillTest(dataGrid, ProccesorPolicyListener.CallTest(548) + m_ConfigClass.Units.GetUnitLabel(UNIT.MASS) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(552), 60);
-				FillTest(dataGrid, ProccesorPolicyListener.CallTest(556) + m_ConfigClass.Units.GetUnitLabel(UNIT.MASS) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(560), 60);
+				FillTest(dataGrid, ProccesorPolicyListener.CallTest(548) + m_Model.Units.GetUnitLabel(UNIT.MASS) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(552), 60);
+				FillTest(dataGrid, ProccesorPolicyListener.CallTest(556) + m_Model.Units.GetUnitLabel(UNIT.MASS) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(560), 60);
 				FillTest(dataGrid, ProccesorPolicyListener.CallTest(564), ProccesorPolicyListener.CallTest(568), 80);
 				FillTest(dataGrid, ProccesorPolicyListener.CallTest(572), ProccesorPolicyListener.CallTest(576), 80);
-				FillTest(dataGrid, ProccesorPolicyListener.CallTest(580) + m_ConfigClass.Units.GetUnitLabel(UNIT.LENGTH) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(584), 60);
+				FillTest(dataGrid, ProccesorPolicyListener.CallTest(580) + m_Model.Units.GetUnitLabel(UNIT.LENGTH) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(584), 60);
 				FillTest(dataGrid, ProccesorPolicyListener.CallTest(588), ProccesorPolicyListener.CallTest(588), 100);
 			}
 			else if (module == ObdanixModule.FLEXIBILITY)
@@ -55,7 +55,7 @@ namespace Obdanix.MetaPiping.Revision
 				FillTest(dataGrid, ProccesorPolicyListener.CallTest(588), ProccesorPolicyListener.CallTest(588), 100);
 			}
 
-			foreach (Element element in m_ConfigClass.Elements)
+			foreach (Element element in m_Model.Elements)
 			{
 				Piping piping = element as Piping;
 				if (piping != null)
@@ -107,12 +107,12 @@ namespace Obdanix.MetaPiping.Revision
 						Type = InitTest(element),
 						Node1 = element.Node1.Name,
 						Node2 = element.Node2.Name,
-						DX = System.Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.X), proccesorClass),
-						DY = System.Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.Y), proccesorClass),
-						DZ = System.Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.Z), proccesorClass),
-						L = System.Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.LENGTH, length), proccesorClass),
-						Diameter = System.Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.MASS, diameter), proccesorClass),
-						Thickness = System.Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.MASS, thickness), proccesorClass),
+						DX = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.X), proccesorClass),
+						DY = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.Y), proccesorClass),
+						DZ = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.Z), proccesorClass),
+						L = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.LENGTH, length), proccesorClass),
+						Diameter = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.MASS, diameter), proccesorClass),
+						Thickness = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.MASS, thickness), proccesorClass),
 						OperatingDensity = operatingDensity,
 						TestDensity = testDensity,
 						Label = element.Label
@@ -120,7 +120,7 @@ namespace Obdanix.MetaPiping.Revision
 					// Only bends get a bend radius; other piping gets an empty string.
 					bend = element as Bend;
 					((PipingElement)item).BendRadius = (bend != null
-						? Helper.StrUtils.Format(m_ConfigClass.Units.ConvertFromMKS(UNIT.LENGTH, bend.Radius), 1, proccesorClass)
+						? Helper.StrUtils.Format(m_Model.Units.ConvertFromMKS(UNIT.LENGTH, bend.Radius), 1, proccesorClass)
 						: "");
 					dataGrid.Items.Add(item);
 					// Piping is handled fully here, so it never reaches the beam or
@@ -137,10 +137,10 @@ namespace Obdanix.MetaPiping.Revision
 						Type = InitTest(element),
 						Node1 = element.Node1.Name,
 						Node2 = element.Node2.Name,
-						DX = System.Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.X), proccesorClass),
-						DY = System.Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.Y), proccesorClass),
-						DZ = System.Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.Z), proccesorClass),
-						L = System.Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.Length), proccesorClass),
+						DX = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.X), proccesorClass),
+						DY = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.Y), proccesorClass),
+						DZ = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.Z), proccesorClass),
+						L = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.Length), proccesorClass),
 						Section = beam.Section.Description,
 						MaterialName = beam.Material.Name,
 						Label = element.Label
@@ -159,10 +159,10 @@ namespace Obdanix.MetaPiping.Revision
 						Type = InitTest(element),
 						Node1 = element.Node1.Name,
 						Node2 = element.Node2.Name,
-						DX = System.Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.X), proccesorClass),
-						DY = System.Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.Y), proccesorClass),
-						DZ = System.Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.Z), proccesorClass),
-						L = System.Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.Length), proccesorClass),
+						DX = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.X), proccesorClass),
+						DY = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.Y), proccesorClass),
+						DZ = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.Z), proccesorClass),
+						L = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.Length), proccesorClass),
 						Section = "",
 						MaterialName = element.Material.Name,
 						Label = element.Label
@@ -172,11 +172,11 @@ namespace Obdanix.MetaPiping.Revision
 			}
 
 			// Modules other than STRESS and FLEXIBILITY leave the selection type as it was.
-			module = m_MapperClass;
+			module = m_CurrentModule;
 			if (module == ObdanixModule.STRESS)
-				m_StateClass.SetSelectionType(SelectionType.Selectable);
+				m_SelectionController.SetSelectionType(SelectionType.Selectable);
 			else if (module == ObdanixModule.FLEXIBILITY)
-				m_StateClass.SetSelectionType(SelectionType.Node);
+				m_SelectionController.SetSelectionType(SelectionType.Node);
 		}
 	}
 }

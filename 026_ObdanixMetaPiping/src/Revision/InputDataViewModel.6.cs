@@ -39,61 +39,61 @@ namespace Obdanix.MetaPiping.Revision
             // over.
             drawController.customLegend = new CustomLegend();
             drawController.customLegend.fontSize = 30;
-            _TagClass = ReviewDataType.Sections;
+            m_ReviewDataType = ReviewDataType.Sections;
 
             // Each module gets its own column set. In metaPipingCore the first columns are the
             // colour, the name and then the pipe properties. In metaPipingCad the name and
             // description come first, followed by beam geometry, inertia and area columns.
-            if (m_MapperClass == ObdanixModule.metaPipingCore)
+            if (m_CurrentModule == ObdanixModule.metaPipingCore)
             {
                 WPFUtils.AddDatagridColoredColumn(dataGrid, "", ProccesorPolicyListener.CallTest(444), 50);
                 WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(376), ProccesorPolicyListener.CallTest(376), 40, FontWeights.Regular, "");
                 // Unit labels are read from the current unit system when the columns are built, so
                 // headers match the converted values below.
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(548) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(552), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(556) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(560), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(604) + m_ConfigClass.Units.GetUnitLabel(UNIT.Force) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(608), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(612) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(616), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(548) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(552), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(556) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(560), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(604) + m_Model.Units.GetUnitLabel(UNIT.Force) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(608), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(612) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(616), 60, FontWeights.Regular, "");
                 WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(568), ProccesorPolicyListener.CallTest(568), 60, FontWeights.Regular, "");
                 WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(576), ProccesorPolicyListener.CallTest(576), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(620) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(624), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(628) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(632), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(636) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(640), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(644) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(648), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(620) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(624), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(628) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(632), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(636) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(640), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(644) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(648), 60, FontWeights.Regular, "");
                 WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(652), ProccesorPolicyListener.CallTest(652), 60, FontWeights.Regular, "");
                 WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(656), ProccesorPolicyListener.CallTest(656), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(660) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(664), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(668) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(672), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(676) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(680), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(684) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(688), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(660) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(664), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(668) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(672), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(676) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(680), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(684) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(688), 60, FontWeights.Regular, "");
                 WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(416), ProccesorPolicyListener.CallTest(416), 80, FontWeights.Regular, "");
             }
-            else if (m_MapperClass == ObdanixModule.metaPipingCad)
+            else if (m_CurrentModule == ObdanixModule.metaPipingCad)
             {
                 WPFUtils.AddDatagridColoredColumn(dataGrid, "", ProccesorPolicyListener.CallTest(444), 50);
                 WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(376), ProccesorPolicyListener.CallTest(376), 40, FontWeights.Regular, "");
                 WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(416), ProccesorPolicyListener.CallTest(416), 80, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(692) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(696), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(700) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(704), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(708) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(712), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(716) + m_ConfigClass.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(720), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(724) + m_ConfigClass.Units.GetUnitLabel(UNIT.InertiaMom) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(728), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(732) + m_ConfigClass.Units.GetUnitLabel(UNIT.InertiaMom) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(736), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(740) + m_ConfigClass.Units.GetUnitLabel(UNIT.InertiaMom) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(352), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(744) + m_ConfigClass.Units.GetUnitLabel(UNIT.Area) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(748), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(752) + m_ConfigClass.Units.GetUnitLabel(UNIT.Area) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(756), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(760) + m_ConfigClass.Units.GetUnitLabel(UNIT.Area) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(764), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(692) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(696), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(700) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(704), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(708) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(712), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(716) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(720), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(724) + m_Model.Units.GetUnitLabel(UNIT.InertiaMom) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(728), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(732) + m_Model.Units.GetUnitLabel(UNIT.InertiaMom) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(736), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(740) + m_Model.Units.GetUnitLabel(UNIT.InertiaMom) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(352), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(744) + m_Model.Units.GetUnitLabel(UNIT.Area) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(748), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(752) + m_Model.Units.GetUnitLabel(UNIT.Area) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(756), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(760) + m_Model.Units.GetUnitLabel(UNIT.Area) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(764), 60, FontWeights.Regular, "");
             }
 
             // The counter starts at -1 because it is incremented before use, so the first row gets
             // index 0.
             int colorIndex = -1;
             List<Section> tempSectionList = new List<Section>();
-            foreach (Section section in m_ConfigClass.Sections)
+            foreach (Section section in m_Model.Sections)
             {
                 // metaPipingCore lists only pipe sections. metaPipingCad lists every section, but
                 // only pipe and beam sections get a row below.
-                if ((m_MapperClass == ObdanixModule.metaPipingCore && section is PipeSection) || m_MapperClass == ObdanixModule.metaPipingCad)
+                if ((m_CurrentModule == ObdanixModule.metaPipingCore && section is PipeSection) || m_CurrentModule == ObdanixModule.metaPipingCad)
                 {
                     tempSectionList.Add(section);
                 }
@@ -121,22 +121,22 @@ namespace Obdanix.MetaPiping.Revision
                     {
                         Brush = new SolidColorBrush(WPFUtils._GetMapColor(colorIndex / (double)max)),
                         Name = s.Name,
-                        Diameter = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, piping.Diameter), proccesorClass),
-                        Thickness = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, piping.Thickness), proccesorClass),
-                        LinearMass = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Force, s.LinearMass), proccesorClass),
-                        InsideDiameter = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, piping.InsideDiameter), proccesorClass),
+                        Diameter = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.Diameter), proccesorClass),
+                        Thickness = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.Thickness), proccesorClass),
+                        LinearMass = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Force, s.LinearMass), proccesorClass),
+                        InsideDiameter = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.InsideDiameter), proccesorClass),
                         OperatingDensity = piping.OperatingDensity == -1 ? "" : piping.OperatingDensity.ToString(),
                         TestDensity = piping.TestDensity == -1 ? "" : piping.TestDensity.ToString(),
-                        InsulationThickness = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, piping.InsulationThickness), proccesorClass),
-                        Corrosion = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, piping.Corrosion), proccesorClass),
-                        Erosion = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, piping.Erosion), proccesorClass),
-                        MillTolerance = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, piping.MillTolerance), proccesorClass),
-                        QualityFactor = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.None, piping.QualityFactor), proccesorClass),
-                        OvalizationRatio = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.None, piping.OvalizationRatio), proccesorClass),
-                        LinerThickness = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, piping.LinerThickness), proccesorClass),
-                        TopCoatThickness = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, piping.TopCoatThickness), proccesorClass),
-                        SpecialThickness = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, piping.SpecialThickness), proccesorClass),
-                        BendThickness = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, piping.BendThickness), proccesorClass),
+                        InsulationThickness = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.InsulationThickness), proccesorClass),
+                        Corrosion = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.Corrosion), proccesorClass),
+                        Erosion = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.Erosion), proccesorClass),
+                        MillTolerance = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.MillTolerance), proccesorClass),
+                        QualityFactor = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.None, piping.QualityFactor), proccesorClass),
+                        OvalizationRatio = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.None, piping.OvalizationRatio), proccesorClass),
+                        LinerThickness = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.LinerThickness), proccesorClass),
+                        TopCoatThickness = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.TopCoatThickness), proccesorClass),
+                        SpecialThickness = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.SpecialThickness), proccesorClass),
+                        BendThickness = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.BendThickness), proccesorClass),
                         Description = s.Description
                     });
                     // Legend keys are section names. When two sections share a name, only the
@@ -153,7 +153,7 @@ namespace Obdanix.MetaPiping.Revision
                 BeamSection beamSection = s as BeamSection;
                 // Beam rows are added only in metaPipingCad. Sections that are neither pipes nor
                 // beams add no row and do not advance the counter.
-                if (beamSection == null || m_MapperClass != ObdanixModule.metaPipingCad)
+                if (beamSection == null || m_CurrentModule != ObdanixModule.metaPipingCad)
                 {
                     continue;
                 }
@@ -164,16 +164,16 @@ namespace Obdanix.MetaPiping.Revision
                     Brush = new SolidColorBrush(WPFUtils._GetMapColor(colorIndex / (double)max)),
                     Name = s.Name,
                     Description = s.Description,
-                    H = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, beamSection.H), proccesorClass),
-                    B = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, beamSection.B), proccesorClass),
-                    Tw = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, beamSection.Tw), proccesorClass),
-                    Tf = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Length, beamSection.Tf), proccesorClass),
-                    Ix = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.InertiaMom, s.Ix), proccesorClass),
-                    Iy = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.InertiaMom, s.Iy), proccesorClass),
-                    It = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.InertiaMom, s.It), proccesorClass),
-                    A = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Area, s.A), proccesorClass),
-                    Ax = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Area, s.Ax), proccesorClass),
-                    Ay = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT.Area, s.Ay), proccesorClass),
+                    H = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, beamSection.H), proccesorClass),
+                    B = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, beamSection.B), proccesorClass),
+                    Tw = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, beamSection.Tw), proccesorClass),
+                    Tf = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, beamSection.Tf), proccesorClass),
+                    Ix = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.InertiaMom, s.Ix), proccesorClass),
+                    Iy = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.InertiaMom, s.Iy), proccesorClass),
+                    It = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.InertiaMom, s.It), proccesorClass),
+                    A = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Area, s.A), proccesorClass),
+                    Ax = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Area, s.Ax), proccesorClass),
+                    Ay = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Area, s.Ay), proccesorClass),
                 });
                 if (!drawController.customLegend.legendLines.ContainsKey(s.Name))
                 {
@@ -182,7 +182,7 @@ namespace Obdanix.MetaPiping.Revision
             }
 
             // Every element is given a colour, whether or not its section appears in the grid.
-            foreach (Element element in m_ConfigClass.Elements)
+            foreach (Element element in m_Model.Elements)
             {
                 int idx = -1;
                 Piping piping = element as Piping;
@@ -205,7 +205,7 @@ namespace Obdanix.MetaPiping.Revision
                     Beam beam = element as Beam;
                     // Beams are coloured by section only in metaPipingCad. In metaPipingCore their
                     // sections are not in the list, so they fall through to grey.
-                    if (beam != null && m_MapperClass == ObdanixModule.metaPipingCad)
+                    if (beam != null && m_CurrentModule == ObdanixModule.metaPipingCad)
                     {
                         idx = tempSectionList.IndexOf(beam.Section);
                     }
@@ -227,13 +227,13 @@ namespace Obdanix.MetaPiping.Revision
 
             // The selection mode follows the module, so picking in metaPipingCore targets piping
             // and in metaPipingCad targets any element.
-            if (m_MapperClass == ObdanixModule.metaPipingCore)
+            if (m_CurrentModule == ObdanixModule.metaPipingCore)
             {
-                m_StateClass.SetSelectionType(SelectionType.SelectPiping);
+                m_SelectionController.SetSelectionType(SelectionType.SelectPiping);
             }
-            else if (m_MapperClass == ObdanixModule.metaPipingCad)
+            else if (m_CurrentModule == ObdanixModule.metaPipingCad)
             {
-                m_StateClass.SetSelectionType(SelectionType.SelectElement);
+                m_SelectionController.SetSelectionType(SelectionType.SelectElement);
             }
         }
     }

@@ -37,19 +37,19 @@ public partial class InputDataViewModel
         // The tee view clears it instead.
         this.drawController.customLegend = new CustomLegend();
         this.drawController.customLegend.fontSize = 30;
-        this._TagClass = ReviewDataType.Materials;
+        this.m_ReviewDataType = ReviewDataType.Materials;
 
         WPFUtils.AddDatagridColoredColumn(this.dataGrid, "", CallTest(444), 50);
         WPFUtils.AddDatagridColumn(this.dataGrid, CallTest(376), CallTest(376), 40, FontWeights.Regular, "");
-        WPFUtils.AddDatagridColumn(this.dataGrid, CallTest(768) + this.m_ConfigClass.Units.GetUnitLabel(UNIT.TEMPERATURE) + CallTest(384), CallTest(772), 60, FontWeights.Regular, "");
-        WPFUtils.AddDatagridColumn(this.dataGrid, CallTest(776) + this.m_ConfigClass.Units.GetUnitLabel(UNIT.TEMPERATURE) + CallTest(384), CallTest(780), 60, FontWeights.Regular, "");
+        WPFUtils.AddDatagridColumn(this.dataGrid, CallTest(768) + this.m_Model.Units.GetUnitLabel(UNIT.TEMPERATURE) + CallTest(384), CallTest(772), 60, FontWeights.Regular, "");
+        WPFUtils.AddDatagridColumn(this.dataGrid, CallTest(776) + this.m_Model.Units.GetUnitLabel(UNIT.TEMPERATURE) + CallTest(384), CallTest(780), 60, FontWeights.Regular, "");
         WPFUtils.AddDatagridColumn(this.dataGrid, CallTest(784), CallTest(788), 80, FontWeights.Regular, "");
-        WPFUtils.AddDatagridColumn(this.dataGrid, CallTest(792) + this.m_ConfigClass.Units.GetUnitLabel(UNIT.DENSITY) + CallTest(384), CallTest(796), 80, FontWeights.Regular, "");
+        WPFUtils.AddDatagridColumn(this.dataGrid, CallTest(792) + this.m_Model.Units.GetUnitLabel(UNIT.DENSITY) + CallTest(384), CallTest(796), 80, FontWeights.Regular, "");
         WPFUtils.AddDatagridColumn(this.dataGrid, CallTest(800), CallTest(800), 80, FontWeights.Regular, "");
         WPFUtils.AddDatagridColumn(this.dataGrid, CallTest(416), CallTest(416), 80, FontWeights.Regular, "");
 
         int e = -1;
-        List<Material> s = this.m_ConfigClass.Materials;
+        List<Material> s = this.m_Model.Materials;
         // Sorting by name fixes both the row order and the colour index, so the table, legend and
         // element colours all come from one ordering.
         s = s.OrderBy(p => p.Name).ToList();
@@ -60,19 +60,19 @@ public partial class InputDataViewModel
             // colour slot. Colours therefore depend on a material's position among all materials,
             // not among the listed ones, and stay the same as usage changes.
             e++;
-            if (!ModelHelper.IsMaterialUsed(this.m_ConfigClass, y.Name, false))
+            if (!ModelHelper.IsMaterialUsed(this.m_Model, y.Name, false))
             {
                 continue;
             }
 
             this.dataGrid.Items.Add(new MaterialBased
             {
-                Brush = new SolidColorBrush(WPFUtils._GetMapColor((double)e / (double)this.m_ConfigClass.Materials.Count)),
+                Brush = new SolidColorBrush(WPFUtils._GetMapColor((double)e / (double)this.m_Model.Materials.Count)),
                 Name = y.Name,
-                RefTemperature = this.m_ConfigClass.Units.ConvertTemperatureFromMKS(y.RefTemperature),
-                MaxTemperature = this.m_ConfigClass.Units.ConvertTemperatureFromMKS(y.MaxTemperature),
+                RefTemperature = this.m_Model.Units.ConvertTemperatureFromMKS(y.RefTemperature),
+                MaxTemperature = this.m_Model.Units.ConvertTemperatureFromMKS(y.MaxTemperature),
                 ThermalExpansionOption = y.ThermalExpansionOption,
-                Density = this.m_ConfigClass.Units.ConvertFromMKS(UNIT.DENSITY, y.Density),
+                Density = this.m_Model.Units.ConvertFromMKS(UNIT.DENSITY, y.Density),
                 Poisson = y.Poisson,
                 Description = y.Description
             });
@@ -81,29 +81,29 @@ public partial class InputDataViewModel
             // first one's colour rather than throwing on a duplicate key.
             if (!this.drawController.customLegend.legendLines.ContainsKey(y.Name))
             {
-                this.drawController.customLegend.legendLines.Add(y.Name, WPFUtils.GetMapColor((double)e / (double)this.m_ConfigClass.Materials.Count));
+                this.drawController.customLegend.legendLines.Add(y.Name, WPFUtils.GetMapColor((double)e / (double)this.m_Model.Materials.Count));
             }
         }
 
-        foreach (Element aa in this.m_ConfigClass.Elements)
+        foreach (Element aa in this.m_Model.Elements)
         {
             // IndexOf compares against the sorted list, so each element gets the same colour
             // fraction as its material's row and legend entry. A material absent from the list
             // gives -1, a negative fraction.
             int w = s.IndexOf(aa.Material);
-            this.drawController.AddElementToColorList(aa, WPFUtils.GetMapColor((double)w / (double)this.m_ConfigClass.Materials.Count));
+            this.drawController.AddElementToColorList(aa, WPFUtils.GetMapColor((double)w / (double)this.m_Model.Materials.Count));
         }
 
         // Only the CE and MD modules change the selection type. Any other module keeps its current
         // mode.
-        ObdanixModule ab = this.m_MapperClass;
+        ObdanixModule ab = this.m_CurrentModule;
         if (ab == ObdanixModule.CE)
         {
-            this.m_StateClass.SetSelectionType(SelectionType.Element);
+            this.m_SelectionController.SetSelectionType(SelectionType.Element);
         }
         else if (ab == ObdanixModule.MD)
         {
-            this.m_StateClass.SetSelectionType(SelectionType.Line);
+            this.m_SelectionController.SetSelectionType(SelectionType.Line);
         }
     }
 
@@ -120,23 +120,23 @@ public partial class InputDataViewModel
         }
 
         this.drawController.customLegend = null;
-        this._TagClass = ReviewDataType.Tees;
+        this.m_ReviewDataType = ReviewDataType.Tees;
 
         FillTest(this.dataGrid, CallTest(372), CallTest(376), 50);
         FillTest(this.dataGrid, CallTest(496), CallTest(496), 250);
-        FillTest(this.dataGrid, CallTest(804) + this.m_ConfigClass.Units.GetUnitLabel(UNIT.DISTANCE) + CallTest(384), CallTest(808), 50);
-        FillTest(this.dataGrid, CallTest(812) + this.m_ConfigClass.Units.GetUnitLabel(UNIT.DISTANCE) + CallTest(384), CallTest(816), 50);
-        FillTest(this.dataGrid, CallTest(820) + this.m_ConfigClass.Units.GetUnitLabel(UNIT.DISTANCE) + CallTest(384), CallTest(824), 50);
-        FillTest(this.dataGrid, CallTest(828) + this.m_ConfigClass.Units.GetUnitLabel(UNIT.DISTANCE) + CallTest(384), CallTest(832), 50);
-        FillTest(this.dataGrid, CallTest(836) + this.m_ConfigClass.Units.GetUnitLabel(UNIT.DISTANCE) + CallTest(384), CallTest(840), 50);
-        FillTest(this.dataGrid, CallTest(844) + this.m_ConfigClass.Units.GetUnitLabel(UNIT.ANGLE) + CallTest(384), CallTest(848), 50);
-        FillTest(this.dataGrid, CallTest(852) + this.m_ConfigClass.Units.GetUnitLabel(UNIT.DISTANCE) + CallTest(384), CallTest(856), 50);
+        FillTest(this.dataGrid, CallTest(804) + this.m_Model.Units.GetUnitLabel(UNIT.DISTANCE) + CallTest(384), CallTest(808), 50);
+        FillTest(this.dataGrid, CallTest(812) + this.m_Model.Units.GetUnitLabel(UNIT.DISTANCE) + CallTest(384), CallTest(816), 50);
+        FillTest(this.dataGrid, CallTest(820) + this.m_Model.Units.GetUnitLabel(UNIT.DISTANCE) + CallTest(384), CallTest(824), 50);
+        FillTest(this.dataGrid, CallTest(828) + this.m_Model.Units.GetUnitLabel(UNIT.DISTANCE) + CallTest(384), CallTest(832), 50);
+        FillTest(this.dataGrid, CallTest(836) + this.m_Model.Units.GetUnitLabel(UNIT.DISTANCE) + CallTest(384), CallTest(840), 50);
+        FillTest(this.dataGrid, CallTest(844) + this.m_Model.Units.GetUnitLabel(UNIT.ANGLE) + CallTest(384), CallTest(848), 50);
+        FillTest(this.dataGrid, CallTest(852) + this.m_Model.Units.GetUnitLabel(UNIT.DISTANCE) + CallTest(384), CallTest(856), 50);
 
-        foreach (Node i in this.m_ConfigClass.Tees.Keys)
+        foreach (Node i in this.m_Model.Tees.Keys)
         {
             // Every key comes from the same dictionary, so this lookup is expected to succeed. A
             // miss only skips that node's row.
-            if (!this.m_ConfigClass.Tees.TryGetValue(i, out Tee s))
+            if (!this.m_Model.Tees.TryGetValue(i, out Tee s))
             {
                 continue;
             }
@@ -148,18 +148,18 @@ public partial class InputDataViewModel
             {
                 node = i,
                 Name = i.Name,
-                Type = ModelHelper.GetTeeTypeTranslatedText(this._FactoryClass, w, s.Type),
-                TN = System.Math.Round(this.m_ConfigClass.Units.ConvertFromMKS(UNIT.DISTANCE, s.TN), proccesorClass),
-                RP = System.Math.Round(this.m_ConfigClass.Units.ConvertFromMKS(UNIT.DISTANCE, s.RP), proccesorClass),
-                PD = System.Math.Round(this.m_ConfigClass.Units.ConvertFromMKS(UNIT.DISTANCE, s.PD), proccesorClass),
-                R2 = System.Math.Round(this.m_ConfigClass.Units.ConvertFromMKS(UNIT.DISTANCE, s.R2), proccesorClass),
-                RX = System.Math.Round(this.m_ConfigClass.Units.ConvertFromMKS(UNIT.DISTANCE, s.RX), proccesorClass),
-                Angle = System.Math.Round(this.m_ConfigClass.Units.ConvertFromMKS(UNIT.ANGLE, s.Angle), proccesorClass),
-                L1 = System.Math.Round(this.m_ConfigClass.Units.ConvertFromMKS(UNIT.DISTANCE, s.L1), proccesorClass)
+                Type = ModelHelper.GetTeeTypeTranslatedText(this.m_Application, w, s.Type),
+                TN = System.Math.Round(this.m_Model.Units.ConvertFromMKS(UNIT.DISTANCE, s.TN), proccesorClass),
+                RP = System.Math.Round(this.m_Model.Units.ConvertFromMKS(UNIT.DISTANCE, s.RP), proccesorClass),
+                PD = System.Math.Round(this.m_Model.Units.ConvertFromMKS(UNIT.DISTANCE, s.PD), proccesorClass),
+                R2 = System.Math.Round(this.m_Model.Units.ConvertFromMKS(UNIT.DISTANCE, s.R2), proccesorClass),
+                RX = System.Math.Round(this.m_Model.Units.ConvertFromMKS(UNIT.DISTANCE, s.RX), proccesorClass),
+                Angle = System.Math.Round(this.m_Model.Units.ConvertFromMKS(UNIT.ANGLE, s.Angle), proccesorClass),
+                L1 = System.Math.Round(this.m_Model.Units.ConvertFromMKS(UNIT.DISTANCE, s.L1), proccesorClass)
             });
         }
 
-        this.m_StateClass.SetSelectionType(SelectionType.Tee);
+        this.m_SelectionController.SetSelectionType(SelectionType.Tee);
     }
     #endregion
 }

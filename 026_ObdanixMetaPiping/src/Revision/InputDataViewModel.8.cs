@@ -23,7 +23,7 @@ namespace Obdanix.MetaPiping.Revision
             // previous review.
             drawController.customLegend = null;
             drawController.SetShowSupports(true);
-            _TagClass = ReviewDataType.Restraints;
+            m_ReviewDataType = ReviewDataType.Restraints;
 
             // Columns are added in display order; each call passes a header, a bound name and a
             // width in pixels.
@@ -32,20 +32,20 @@ namespace Obdanix.MetaPiping.Revision
             FillTest(dataGrid, CallTest(872), CallTest(872), 50);
             // Unit-dependent headers are built by inserting the current unit label between two
             // fixed pieces, so they follow the model's unit settings at the time of filling.
-            FillTest(dataGrid, string.Concat(CallTest(380), m_ConfigClass.Units.GetUnitLabel(UNIT._LENGTH), CallTest(384)), CallTest(388), 50);
-            FillTest(dataGrid, string.Concat(CallTest(392), m_ConfigClass.Units.GetUnitLabel(UNIT._LENGTH), CallTest(384)), CallTest(396), 50);
-            FillTest(dataGrid, string.Concat(CallTest(400), m_ConfigClass.Units.GetUnitLabel(UNIT._LENGTH), CallTest(384)), CallTest(404), 50);
+            FillTest(dataGrid, string.Concat(CallTest(380), m_Model.Units.GetUnitLabel(UNIT._LENGTH), CallTest(384)), CallTest(388), 50);
+            FillTest(dataGrid, string.Concat(CallTest(392), m_Model.Units.GetUnitLabel(UNIT._LENGTH), CallTest(384)), CallTest(396), 50);
+            FillTest(dataGrid, string.Concat(CallTest(400), m_Model.Units.GetUnitLabel(UNIT._LENGTH), CallTest(384)), CallTest(404), 50);
             FillTest(dataGrid, CallTest(588), CallTest(588), 100);
-            FillTest(dataGrid, string.Concat(CallTest(876), m_ConfigClass.Units.GetUnitLabel(UNIT._TR_STIFFNESS), CallTest(384)), CallTest(880), 70);
-            FillTest(dataGrid, string.Concat(CallTest(884), m_ConfigClass.Units.GetUnitLabel(UNIT._TR_STIFFNESS), CallTest(384)), CallTest(888), 70);
-            FillTest(dataGrid, string.Concat(CallTest(892), m_ConfigClass.Units.GetUnitLabel(UNIT._TR_STIFFNESS), CallTest(384)), CallTest(896), 70);
-            FillTest(dataGrid, string.Concat(CallTest(900), m_ConfigClass.Units.GetUnitLabel(UNIT._RO_STIFFNESS), CallTest(384)), CallTest(904), 70);
-            FillTest(dataGrid, string.Concat(CallTest(908), m_ConfigClass.Units.GetUnitLabel(UNIT._RO_STIFFNESS), CallTest(384)), CallTest(912), 70);
-            FillTest(dataGrid, string.Concat(CallTest(916), m_ConfigClass.Units.GetUnitLabel(UNIT._RO_STIFFNESS), CallTest(384)), CallTest(920), 70);
-            FillTest(dataGrid, string.Concat(CallTest(924), m_ConfigClass.Units.GetUnitLabel(UNIT._TR_STIFFNESS), CallTest(384)), CallTest(928), 70);
-            FillTest(dataGrid, string.Concat(CallTest(932), m_ConfigClass.Units.GetUnitLabel(UNIT._FORCE), CallTest(384)), CallTest(936), 70);
+            FillTest(dataGrid, string.Concat(CallTest(876), m_Model.Units.GetUnitLabel(UNIT._TR_STIFFNESS), CallTest(384)), CallTest(880), 70);
+            FillTest(dataGrid, string.Concat(CallTest(884), m_Model.Units.GetUnitLabel(UNIT._TR_STIFFNESS), CallTest(384)), CallTest(888), 70);
+            FillTest(dataGrid, string.Concat(CallTest(892), m_Model.Units.GetUnitLabel(UNIT._TR_STIFFNESS), CallTest(384)), CallTest(896), 70);
+            FillTest(dataGrid, string.Concat(CallTest(900), m_Model.Units.GetUnitLabel(UNIT._RO_STIFFNESS), CallTest(384)), CallTest(904), 70);
+            FillTest(dataGrid, string.Concat(CallTest(908), m_Model.Units.GetUnitLabel(UNIT._RO_STIFFNESS), CallTest(384)), CallTest(912), 70);
+            FillTest(dataGrid, string.Concat(CallTest(916), m_Model.Units.GetUnitLabel(UNIT._RO_STIFFNESS), CallTest(384)), CallTest(920), 70);
+            FillTest(dataGrid, string.Concat(CallTest(924), m_Model.Units.GetUnitLabel(UNIT._TR_STIFFNESS), CallTest(384)), CallTest(928), 70);
+            FillTest(dataGrid, string.Concat(CallTest(932), m_Model.Units.GetUnitLabel(UNIT._FORCE), CallTest(384)), CallTest(936), 70);
 
-            foreach (Restraint r in m_ConfigClass.Restraints)
+            foreach (Restraint r in m_Model.Restraints)
             {
                 // Every value starts empty so a support type that does not set a column shows a
                 // blank cell rather than a value from the previous row.
@@ -61,7 +61,7 @@ namespace Obdanix.MetaPiping.Revision
                 // The support's stiffness is given in its local axes; these vectors let it be
                 // expressed in global X, Y and Z.
                 Vector3D localX = default(Vector3D), localY = default(Vector3D), localZ = default(Vector3D);
-                m_ConfigClass.GetLocalAxesAtRestraint(r, ref localX, ref localY, ref localZ);
+                m_Model.GetLocalAxesAtRestraint(r, ref localX, ref localY, ref localZ);
 
                 Vector3D stiffnessVector;
                 Anchor anchor = r as Anchor;
@@ -73,14 +73,14 @@ namespace Obdanix.MetaPiping.Revision
                     stiffnessVector = anchor.Kx * localX + anchor.Ky * localY + anchor.Kz * localZ;
                     // The absolute value is taken because a rotated local axis can give negative
                     // components, and a stiffness is shown as a magnitude.
-                    kx = m_ConfigClass.ConvertTrStiffnessFromMKS(CallTest(940), Math.Abs(stiffnessVector.X));
-                    ky = m_ConfigClass.ConvertTrStiffnessFromMKS(CallTest(940), Math.Abs(stiffnessVector.Y));
-                    kz = m_ConfigClass.ConvertTrStiffnessFromMKS(CallTest(940), Math.Abs(stiffnessVector.Z));
+                    kx = m_Model.ConvertTrStiffnessFromMKS(CallTest(940), Math.Abs(stiffnessVector.X));
+                    ky = m_Model.ConvertTrStiffnessFromMKS(CallTest(940), Math.Abs(stiffnessVector.Y));
+                    kz = m_Model.ConvertTrStiffnessFromMKS(CallTest(940), Math.Abs(stiffnessVector.Z));
 
                     stiffnessVector = anchor.Krx * localX + anchor.Kry * localY + anchor.Krz * localZ;
-                    krx = m_ConfigClass.ConvertRoStiffnessFromMKS(CallTest(940), Math.Abs(stiffnessVector.X));
-                    kry = m_ConfigClass.ConvertRoStiffnessFromMKS(CallTest(940), Math.Abs(stiffnessVector.Y));
-                    krz = m_ConfigClass.ConvertRoStiffnessFromMKS(CallTest(940), Math.Abs(stiffnessVector.Z));
+                    krx = m_Model.ConvertRoStiffnessFromMKS(CallTest(940), Math.Abs(stiffnessVector.X));
+                    kry = m_Model.ConvertRoStiffnessFromMKS(CallTest(940), Math.Abs(stiffnessVector.Y));
+                    krz = m_Model.ConvertRoStiffnessFromMKS(CallTest(940), Math.Abs(stiffnessVector.Z));
                 }
                 else
                 {
@@ -91,14 +91,14 @@ namespace Obdanix.MetaPiping.Revision
                         // For a multi restraint the converted number is not shown; the cell holds
                         // a fixed text only when the conversion returns an empty string, and stays
                         // empty otherwise.
-                        kx = m_ConfigClass.ConvertTrStiffnessFromMKS(CallTest(944), Math.Abs(stiffnessVector.X)) == "" ? CallTest(948) : "";
-                        ky = m_ConfigClass.ConvertTrStiffnessFromMKS(CallTest(944), Math.Abs(stiffnessVector.Y)) == "" ? CallTest(948) : "";
-                        kz = m_ConfigClass.ConvertTrStiffnessFromMKS(CallTest(944), Math.Abs(stiffnessVector.Z)) == "" ? CallTest(948) : "";
+                        kx = m_Model.ConvertTrStiffnessFromMKS(CallTest(944), Math.Abs(stiffnessVector.X)) == "" ? CallTest(948) : "";
+                        ky = m_Model.ConvertTrStiffnessFromMKS(CallTest(944), Math.Abs(stiffnessVector.Y)) == "" ? CallTest(948) : "";
+                        kz = m_Model.ConvertTrStiffnessFromMKS(CallTest(944), Math.Abs(stiffnessVector.Z)) == "" ? CallTest(948) : "";
 
                         stiffnessVector = multi.Krx * localX + multi.Kry * localY + multi.Krz * localZ;
-                        krx = m_ConfigClass.ConvertRoStiffnessFromMKS(CallTest(944), Math.Abs(stiffnessVector.X)) == "" ? CallTest(948) : "";
-                        kry = m_ConfigClass.ConvertRoStiffnessFromMKS(CallTest(944), Math.Abs(stiffnessVector.Y)) == "" ? CallTest(948) : "";
-                        krz = m_ConfigClass.ConvertRoStiffnessFromMKS(CallTest(944), Math.Abs(stiffnessVector.Z)) == "" ? CallTest(948) : "";
+                        krx = m_Model.ConvertRoStiffnessFromMKS(CallTest(944), Math.Abs(stiffnessVector.X)) == "" ? CallTest(948) : "";
+                        kry = m_Model.ConvertRoStiffnessFromMKS(CallTest(944), Math.Abs(stiffnessVector.Y)) == "" ? CallTest(948) : "";
+                        krz = m_Model.ConvertRoStiffnessFromMKS(CallTest(944), Math.Abs(stiffnessVector.Z)) == "" ? CallTest(948) : "";
                     }
                     else
                     {
@@ -110,15 +110,15 @@ namespace Obdanix.MetaPiping.Revision
                                 case LinearRestraintType.Translational:
                                     // All linear kinds are read through the AxialRestraint cast,
                                     // so each must derive from it or the cast throws at run time.
-                                    stiffness = m_ConfigClass.ConvertTrStiffnessFromMKS(CallTest(952), ((AxialRestraint)linear).Stiffness);
+                                    stiffness = m_Model.ConvertTrStiffnessFromMKS(CallTest(952), ((AxialRestraint)linear).Stiffness);
                                     break;
                                 case LinearRestraintType.Rotational:
-                                    stiffness = m_ConfigClass.ConvertRoStiffnessFromMKS(CallTest(956), ((AxialRestraint)linear).Stiffness);
+                                    stiffness = m_Model.ConvertRoStiffnessFromMKS(CallTest(956), ((AxialRestraint)linear).Stiffness);
                                     break;
                                 // Lateral uses the translational conversion, since it acts along a
                                 // direction as a translational stiffness does.
                                 case LinearRestraintType.Lateral:
-                                    stiffness = m_ConfigClass.ConvertTrStiffnessFromMKS(CallTest(960), ((AxialRestraint)linear).Stiffness);
+                                    stiffness = m_Model.ConvertTrStiffnessFromMKS(CallTest(960), ((AxialRestraint)linear).Stiffness);
                                     break;
                             }
                         }
@@ -127,17 +127,17 @@ namespace Obdanix.MetaPiping.Revision
                             NonLinearRestraint nonLinear = r as NonLinearRestraint;
                             if (nonLinear != null)
                             {
-                                stiffness = m_ConfigClass.ConvertTrStiffnessFromMKS(CallTest(952), ((AxialRestraint)nonLinear).Stiffness);
+                                stiffness = m_Model.ConvertTrStiffnessFromMKS(CallTest(952), ((AxialRestraint)nonLinear).Stiffness);
                             }
                             else
                             {
                                 SpringHanger hanger = r as SpringHanger;
                                 if (hanger != null)
                                 {
-                                    stiffness = m_ConfigClass.ConvertTrStiffnessFromMKS(CallTest(964), ((AxialRestraint)hanger).Stiffness);
+                                    stiffness = m_Model.ConvertTrStiffnessFromMKS(CallTest(964), ((AxialRestraint)hanger).Stiffness);
                                     // Only spring hangers fill the force column; the value is
                                     // converted from MKS into the current force unit.
-                                    force = m_ConfigClass.Units.ConvertFromMKSToString(UNIT._FORCE, hanger.Force, 20, false);
+                                    force = m_Model.Units.ConvertFromMKSToString(UNIT._FORCE, hanger.Force, 20, false);
                                 }
                             }
                         }
@@ -156,9 +156,9 @@ namespace Obdanix.MetaPiping.Revision
                     NodeName = r.Node.Name,
                     ClassName = r.GetType().Name,
                     Level = r.Level,
-                    X = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT._LENGTH, r.Node.Coor.X), proccesorClass),
-                    Y = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT._LENGTH, r.Node.Coor.Y), proccesorClass),
-                    Z = Math.Round(m_ConfigClass.Units.ConvertFromMKS(UNIT._LENGTH, r.Node.Coor.Z), proccesorClass),
+                    X = Math.Round(m_Model.Units.ConvertFromMKS(UNIT._LENGTH, r.Node.Coor.X), proccesorClass),
+                    Y = Math.Round(m_Model.Units.ConvertFromMKS(UNIT._LENGTH, r.Node.Coor.Y), proccesorClass),
+                    Z = Math.Round(m_Model.Units.ConvertFromMKS(UNIT._LENGTH, r.Node.Coor.Z), proccesorClass),
                     Label = r.Label,
                     KX = kx, KY = ky, KZ = kz, KRX = krx, KRY = kry, KRZ = krz,
                     Stiffness = stiffness,
@@ -168,7 +168,7 @@ namespace Obdanix.MetaPiping.Revision
 
             // The selection mode is switched last so picks in the 3D view act on restraints once
             // the grid holds them.
-            m_StateClass.SetSelectionType(SelectionType.RestraintInput);
+            m_SelectionController.SetSelectionType(SelectionType.RestraintInput);
         }
     }
 }

@@ -35,34 +35,34 @@ namespace Obdanix.MetaPiping.Revision
             }
             drawController.customLegend = new CustomLegend();
             drawController.customLegend.fontSize = 30;
-            _TagClass = ReviewDataType.Specifications;
+            m_ReviewDataType = ReviewDataType.Specifications;
             WPFUtils.AddDatagridColoredColumn(dataGrid, "", ProccesorPolicyListener.CallTest(444), 50);
             WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(184), ProccesorPolicyListener.CallTest(972), 150);
             WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(416), ProccesorPolicyListener.CallTest(976), 250);
             int legend = 0;
             // The extra slot for out-of-spec keeps every ratio below 1, and with an empty list
             // count is 1, so there is no division by zero.
-            int count = m_ConfigClass.Specifications.Count + 1;
+            int count = m_Model.Specifications.Count + 1;
             dataGrid.Items.Add(new SpecificationBased
             {
-                SpecificationName = _ObserverClass.GetOutOfSpecName(),
+                SpecificationName = m_SpecController.GetOutOfSpecName(),
                 Brush = new System.Windows.Media.SolidColorBrush(WPFUtils._GetMapColor((double)legend / (double)count))
             });
             // The out-of-spec line goes in first so it always takes the zero colour in the legend.
-            drawController.customLegend.legendLines.Add(_ObserverClass.GetOutOfSpecName(), WPFUtils.GetMapColor((double)legend / (double)count));
+            drawController.customLegend.legendLines.Add(m_SpecController.GetOutOfSpecName(), WPFUtils.GetMapColor((double)legend / (double)count));
             ++legend;
             // legend advances even for skipped or unused specifications, so each colour stays tied
             // to the specification's position in the list rather than to its grid row.
-            foreach (string specification in m_ConfigClass.Specifications)
+            foreach (string specification in m_Model.Specifications)
             {
-                SpecificationLibraryModel specificationLibraryModel = _ObserverClass.LoadSpecificationLibraryByName(specification);
+                SpecificationLibraryModel specificationLibraryModel = m_SpecController.LoadSpecificationLibraryByName(specification);
                 if (specificationLibraryModel == null)
                 {
                     continue;
                 }
                 // Only specifications in use get a grid row, but every loaded one still gets a
                 // legend line.
-                if (_ObserverClass.IsSpecificationNameUsed(specification))
+                if (m_SpecController.IsSpecificationNameUsed(specification))
                 {
                     dataGrid.Items.Add(new SpecificationBased
                     {
@@ -79,45 +79,45 @@ namespace Obdanix.MetaPiping.Revision
                 }
                 ++legend;
             }
-            _ObserverClass.InitializeSpecificationLibraries();
-            foreach (Element item in m_ConfigClass.Elements)
+            m_SpecController.InitializeSpecificationLibraries();
+            foreach (Element item in m_Model.Elements)
             {
-                string specification = _ObserverClass.GetSpecificationOfElement(item);
+                string specification = m_SpecController.GetSpecificationOfElement(item);
                 // IndexOf returns -1 for a name not in the list, so an unknown or out-of-spec
                 // element lands on 0, the out-of-spec colour.
-                legend = m_ConfigClass.Specifications.IndexOf(specification) + 1;
+                legend = m_Model.Specifications.IndexOf(specification) + 1;
                 drawController.AddElementToColorList(item, WPFUtils.GetMapColor((double)legend / (double)count));
             }
             // One colour index per node. Tees and pipe ends can both touch a node; once any of
             // them reports out-of-spec (0), that value wins and is never overwritten by a later
             // in-spec value.
             Dictionary<Node, int> dictionary = new Dictionary<Node, int>();
-            foreach (Node node in m_ConfigClass.Tees.Keys)
+            foreach (Node node in m_Model.Tees.Keys)
             {
-                if (!m_ConfigClass.Tees.TryGetValue(node, out Tee tee))
+                if (!m_Model.Tees.TryGetValue(node, out Tee tee))
                 {
                     continue;
                 }
                 // The selection specification is initialised for each run before its section is
                 // looked up; the tee is dropped if either run has no matching pipe group.
-                _ObserverClass.InitializeSelectionSpecificationOfElement(tee.Run1);
+                m_SpecController.InitializeSelectionSpecificationOfElement(tee.Run1);
                 // Run1 and Run2 are cast straight to Piping, so a tee whose runs are not Piping
                 // throws here.
-                PipeGroupModel section = _ObserverClass.GetPipeGroupByDimensions(((Piping)tee.Run1).Section.Diameter, ((Piping)tee.Run1).Section.Thickness, true);
+                PipeGroupModel section = m_SpecController.GetPipeGroupByDimensions(((Piping)tee.Run1).Section.Diameter, ((Piping)tee.Run1).Section.Thickness, true);
                 if (section == null)
                 {
                     continue;
                 }
                 _ = section.DN;
-                _ObserverClass.InitializeSelectionSpecificationOfElement(tee.Run2);
-                section = _ObserverClass.GetPipeGroupByDimensions(((Piping)tee.Run2).Section.Diameter, ((Piping)tee.Run2).Section.Thickness, true);
+                m_SpecController.InitializeSelectionSpecificationOfElement(tee.Run2);
+                section = m_SpecController.GetPipeGroupByDimensions(((Piping)tee.Run2).Section.Diameter, ((Piping)tee.Run2).Section.Thickness, true);
                 if (section == null)
                 {
                     continue;
                 }
                 _ = section.DN;
-                string specification = _ObserverClass.GetSpecificationOfTee(tee);
-                legend = m_ConfigClass.Specifications.IndexOf(specification) + 1;
+                string specification = m_SpecController.GetSpecificationOfTee(tee);
+                legend = m_Model.Specifications.IndexOf(specification) + 1;
                 if (!dictionary.ContainsKey(node))
                 {
                     dictionary.Add(node, legend);
@@ -127,7 +127,7 @@ namespace Obdanix.MetaPiping.Revision
                     dictionary[node] = legend;
                 }
             }
-            foreach (Element item in m_ConfigClass.Elements)
+            foreach (Element item in m_Model.Elements)
             {
                 Piping piping = item as Piping;
                 if (piping == null)
@@ -137,8 +137,8 @@ namespace Obdanix.MetaPiping.Revision
                 // Each pipe end is judged on its own, and the pipe is also passed in, so the same
                 // node can get different answers from different pipes; the out-of-spec rule above
                 // merges them.
-                string specification = _ObserverClass.GetSpecificationOfEndCondition(piping, piping.Node1, m_ConfigClass);
-                legend = m_ConfigClass.Specifications.IndexOf(specification) + 1;
+                string specification = m_SpecController.GetSpecificationOfEndCondition(piping, piping.Node1, m_Model);
+                legend = m_Model.Specifications.IndexOf(specification) + 1;
                 if (!dictionary.ContainsKey(piping.Node1))
                 {
                     dictionary.Add(piping.Node1, legend);
@@ -147,8 +147,8 @@ namespace Obdanix.MetaPiping.Revision
                 {
                     dictionary[piping.Node1] = legend;
                 }
-                specification = _ObserverClass.GetSpecificationOfEndCondition(piping, piping.Node2, m_ConfigClass);
-                legend = m_ConfigClass.Specifications.IndexOf(specification) + 1;
+                specification = m_SpecController.GetSpecificationOfEndCondition(piping, piping.Node2, m_Model);
+                legend = m_Model.Specifications.IndexOf(specification) + 1;
                 if (!dictionary.ContainsKey(piping.Node2))
                 {
                     dictionary.Add(piping.Node2, legend);
@@ -161,7 +161,7 @@ namespace Obdanix.MetaPiping.Revision
             foreach (KeyValuePair<Node, int> item2 in dictionary)
             {
                 // Node colours use the same ratio as elements so nodes and pipes share one scale.
-                drawController.AddNodeToColorList(item2.Key, WPFUtils.GetMapColor((double)item2.Value / (double)count), _PageClass);
+                drawController.AddNodeToColorList(item2.Key, WPFUtils.GetMapColor((double)item2.Value / (double)count), m_NodeSymbolSize);
             }
         }
 
@@ -181,15 +181,15 @@ namespace Obdanix.MetaPiping.Revision
             }
             // No legend in this view; the previous one is cleared so it does not stay on screen.
             drawController.customLegend = null;
-            _TagClass = ReviewDataType.Sif;
+            m_ReviewDataType = ReviewDataType.Sif;
             WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(980), ProccesorPolicyListener.CallTest(984), 40);
             WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(988), ProccesorPolicyListener.CallTest(992), 40);
             WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(996), ProccesorPolicyListener.CallTest(1000), 40);
-            foreach (string s in ((PipingCode)m_ConfigClass.CalculationCode).SIFList)
+            foreach (string s in ((PipingCode)m_Model.CalculationCode).SIFList)
             {
                 WPFUtils.AddDatagridColumn(dataGrid, s, s, 40);
             }
-            foreach (UserSIF userSIF in m_ConfigClass.UserSIFs)
+            foreach (UserSIF userSIF in m_Model.UserSIFs)
             {
                 dataGrid.Items.Add(new SifBased
                 {
@@ -200,7 +200,7 @@ namespace Obdanix.MetaPiping.Revision
                     SIFs = new Dictionary<string, double>(userSIF.SIFs)
                 });
             }
-            m_StateClass.SetSelectionType(SelectionType.Sif);
+            m_SelectionController.SetSelectionType(SelectionType.Sif);
         }
 
         /// <summary>
@@ -219,7 +219,7 @@ namespace Obdanix.MetaPiping.Revision
             }
             drawController.customLegend = new CustomLegend();
             drawController.customLegend.fontSize = 30;
-            _TagClass = ReviewDataType.StressOnOff;
+            m_ReviewDataType = ReviewDataType.StressOnOff;
             WPFUtils.AddDatagridColoredColumn(dataGrid, "", ProccesorPolicyListener.CallTest(444), 50);
             WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(492), ProccesorPolicyListener.CallTest(496), 100);
             WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(500), ProccesorPolicyListener.CallTest(504), 50);
@@ -228,7 +228,7 @@ namespace Obdanix.MetaPiping.Revision
             // Legend colours must match the ones used per pipe below.
             drawController.customLegend.legendLines.Add(ProccesorPolicyListener.CallTest(1016), System.Drawing.Color.FromArgb(255, 0, 255, 0));
             drawController.customLegend.legendLines.Add(ProccesorPolicyListener.CallTest(1008), System.Drawing.Color.FromArgb(255, 255, 0, 0));
-            foreach (Element item2 in m_ConfigClass.Elements)
+            foreach (Element item2 in m_Model.Elements)
             {
                 Piping piping = item2 as Piping;
                 if (piping == null)
@@ -260,7 +260,7 @@ namespace Obdanix.MetaPiping.Revision
                 });
                 drawController.AddElementToColorList(item2, color);
             }
-            m_StateClass.SetSelectionType(SelectionType.StressOff);
+            m_SelectionController.SetSelectionType(SelectionType.StressOff);
         }
     }
 }

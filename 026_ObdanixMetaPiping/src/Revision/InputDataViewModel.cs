@@ -24,6 +24,15 @@ namespace Obdanix.MetaPiping.Revision
         #endregion variables
 
         #region methods
+        /// <summary>
+        /// The measure page lives as long as the view model; its application and selection
+        /// controller are handed on by the setters below.
+        /// </summary>
+        public InputDataViewModel()
+        {
+            m_MeasurePage = new Obdanix.MetaPiping.Pages.MeasurePage();
+        }
+
         public void SetDesignModel(Obdanix.MetaPiping.Core.Model aModel)
         {
             m_Model = aModel;

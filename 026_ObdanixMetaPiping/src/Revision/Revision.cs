@@ -74,6 +74,18 @@ namespace Obdanix.MetaPiping.Revision
 
         #endregion Member Variables
 
+        /// <summary>
+        /// Created by the host's plug-in registry: the review view model with its data-list page,
+        /// and the view and Python controls the review tab hosts.
+        /// </summary>
+        public Revision()
+        {
+            inputDataViewModel = new InputDataViewModel();
+            propertyDataList = new Obdanix.MetaPiping.Pages.DataListsPage(inputDataViewModel);
+            analysisViewModel = new PythonViewModel();
+            outputDataViewModel = new ViewViewModel();
+        }
+
         #region IObdanixPlugin
 
         [MethodImpl(MethodImplOptions.NoInlining)]        
@@ -1025,12 +1037,12 @@ namespace Obdanix.MetaPiping.Revision
             {
                 switch (item.Key)
                 {
-                    case ReportingProperty.ReportingViewType:
+                    case ReportingProperty.ViewType:
 
                         // Only this key sets reporte. Every later case reads it, so those cases
-                        // act only when the ReportingViewType entry is enumerated before them in
+                        // act only when the ViewType entry is enumerated before them in
                         // the dictionary.
-                        reporte = (item.Value is ReportingViewType) && ((ReportingViewType)item.Value) == ReportingViewType.ReportsForm;
+                        reporte = (item.Value is ReportingViewType) && ((ReportingViewType)item.Value) == ReportingViewType.Review;
 
                         if (reporte)
                         {
@@ -1053,7 +1065,7 @@ namespace Obdanix.MetaPiping.Revision
 
                         break;
 
-                    case ReportingProperty.ReviewingDataType:
+                    case ReportingProperty.ReviewType:
                         if (reporte)
                         {
                             // A ReviewingDataType value of another type is ignored, and the scene
@@ -1078,7 +1090,7 @@ namespace Obdanix.MetaPiping.Revision
                                         propertyDataList.ShowGrid(ReviewDataType.Specifications);
                                         break;
 
-                                    case ReportingReviewType.StressOnOff:
+                                    case ReportingReviewType.StressOff:
                                         propertyDataList.ShowGrid(ReviewDataType.StressOnOff);
                                         break;
 
@@ -1086,7 +1098,7 @@ namespace Obdanix.MetaPiping.Revision
                                         propertyDataList.ShowGrid(ReviewDataType.Soils);
                                         break;
 
-                                    case ReportingReviewType.PipingCodes:
+                                    case ReportingReviewType.Codes:
                                         propertyDataList.ShowGrid(ReviewDataType.PipingCodes);
                                         break;
 
@@ -1108,7 +1120,7 @@ namespace Obdanix.MetaPiping.Revision
                         }
                         break;
 
-                    case ReportingProperty.DescriptionVisible500:
+                    case ReportingProperty.VisibleLayers:
                         if (reporte)
                         {
                             // The value must be a List<string>; any other type throws
@@ -1147,7 +1159,7 @@ namespace Obdanix.MetaPiping.Revision
                         }
                         break;
 
-                    case ReportingProperty.DescriptionVisible1000:
+                    case ReportingProperty.ShowNodes:
                         if (reporte)
                         {
                             // The value is unboxed as int, so it must be a boxed int, not a long
@@ -1159,7 +1171,7 @@ namespace Obdanix.MetaPiping.Revision
                         }
                         break;
 
-                    case ReportingProperty.Axis:
+                    case ReportingProperty.ShowOrigin:
                         if (reporte)
                         {
                             // Only exactly 1 shows the origin symbol; 0, 2 or any other value
@@ -1168,7 +1180,7 @@ namespace Obdanix.MetaPiping.Revision
                         }
                         break;
 
-                    case ReportingProperty.Coordinates:
+                    case ReportingProperty.ShowAxis:
                         if (reporte)
                         {
                             // Same rule as the axis: only 1 shows the coordinate-system icon.
@@ -1176,7 +1188,7 @@ namespace Obdanix.MetaPiping.Revision
                         }
                         break;
 
-                    case ReportingProperty.AllShowed:
+                    case ReportingProperty.ShowLabels:
                         if (reporte)
                         {
                             // Labels are shown only for the value 1.

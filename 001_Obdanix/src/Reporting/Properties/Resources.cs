@@ -29,7 +29,7 @@ namespace Obdanix.Reporting.Properties
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal Resources()
         {
-            ProcessFactory.SLV0fFIsptsZtjvFft17();
+            ProcessFactory.Bootstrap();
         }
         #endregion Constructor
         #region ResourceManager

@@ -29,14 +29,14 @@ namespace Obdanix.Reporting.Properties
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Settings()
         {
-            ProcessFactory.SLV0fFIsptsZtjvFft17();
+            ProcessFactory.Bootstrap();
         }
         #endregion Constructor
         #region Static Constructor
         [MethodImpl(MethodImplOptions.NoInlining)]
         static Settings()
         {
-            ProcessFactory.SLV0fFIsptsZtjvFft17();
+            ProcessFactory.Bootstrap();
             defaultInstance = (Settings)(ApplicationSettingsBase.Synchronized(new Settings()));
         }
         #endregion Static Constructor
