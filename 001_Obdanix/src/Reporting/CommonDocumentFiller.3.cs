@@ -269,8 +269,8 @@ namespace Obdanix.Reporting
                     yield break;
                 // num1 and num2 undo the result-unit scaling before converting to MKS. For
                 // example, a multiplier of 1000 turns a raw 2500 into 2.5 before the conversion.
-                var num1 = 1.0 / m_TemplateAlgo.Units.GetUnitMultiplier(UNIT.FORCE_RESULT);
-                var num2 = 1.0 / m_TemplateAlgo.Units.GetUnitMultiplier(UNIT.MOMENT_RESULT);
+                var num1 = 1.0 / m_TemplateAlgo.Units.GetUnitMultiplier(UNIT.RForce);
+                var num2 = 1.0 / m_TemplateAlgo.Units.GetUnitMultiplier(UNIT.RMoment);
                 var externalCases = m_TemplateAlgo.ExternalCases;
                 foreach (var externalCase in externalCases)
                 {
@@ -304,12 +304,12 @@ namespace Obdanix.Reporting
                         // The load is attached to the first node of the link and is always given
                         // in global axes.
                         reportLoadForceMoment.node = nodeLink.NodeList[0];
-                        reportLoadForceMoment.fx = m_TemplateAlgo.Units.ConvertToMKS(UNIT.FORCE, vector.X * num1);
-                        reportLoadForceMoment.fy = m_TemplateAlgo.Units.ConvertToMKS(UNIT.FORCE, vector.Y * num1);
-                        reportLoadForceMoment.fz = m_TemplateAlgo.Units.ConvertToMKS(UNIT.FORCE, vector.Z * num1);
-                        reportLoadForceMoment.mx = m_TemplateAlgo.Units.ConvertToMKS(UNIT.MOMENT, v.X * num2);
-                        reportLoadForceMoment.my = m_TemplateAlgo.Units.ConvertToMKS(UNIT.MOMENT, v.Y * num2);
-                        reportLoadForceMoment.mz = m_TemplateAlgo.Units.ConvertToMKS(UNIT.MOMENT, v.Z * num2);
+                        reportLoadForceMoment.fx = m_TemplateAlgo.Units.ConvertToMKS(UNIT.Force, vector.X * num1);
+                        reportLoadForceMoment.fy = m_TemplateAlgo.Units.ConvertToMKS(UNIT.Force, vector.Y * num1);
+                        reportLoadForceMoment.fz = m_TemplateAlgo.Units.ConvertToMKS(UNIT.Force, vector.Z * num1);
+                        reportLoadForceMoment.mx = m_TemplateAlgo.Units.ConvertToMKS(UNIT.Moment, v.X * num2);
+                        reportLoadForceMoment.my = m_TemplateAlgo.Units.ConvertToMKS(UNIT.Moment, v.Y * num2);
+                        reportLoadForceMoment.mz = m_TemplateAlgo.Units.ConvertToMKS(UNIT.Moment, v.Z * num2);
                         reportLoadForceMoment.local = false;
                         var obj = reportLoadForceMoment;
                         copyBlock = DuplicateBlock(aBlock);
@@ -489,7 +489,7 @@ namespace Obdanix.Reporting
                 {
                     // Uniform loads are reported as raw components with p fixed at 1, so x, y and
                     // z already carry the magnitude.
-                    if (staticCase.DefaultDistributedLoad != null && staticCase.DefaultDistributedLoad.Type == DistributedLoadType.UNIFORM)
+                    if (staticCase.DefaultDistributedLoad != null && staticCase.DefaultDistributedLoad.Type == DistributedLoadType.FDIS)
                     {
                         var reportDistributedForce1 = new ReportDistributedForce();
                         reportDistributedForce1.loadId = staticCase.Number;
@@ -513,7 +513,7 @@ namespace Obdanix.Reporting
                         continue;
                     foreach (var distributedLoad in staticCase.DistributedLoads)
                     {
-                        if (distributedLoad.Value.Type != DistributedLoadType.UNIFORM)
+                        if (distributedLoad.Value.Type != DistributedLoadType.FDIS)
                             continue;
                         var reportDistributedForce1 = new ReportDistributedForce();
                         reportDistributedForce1.loadId = staticCase.Number;
@@ -539,7 +539,7 @@ namespace Obdanix.Reporting
                 var staticCases = m_TemplateAlgo.StaticCases;
                 foreach (var staticCase in staticCases)
                 {
-                    if (staticCase.DefaultDistributedLoad != null && staticCase.DefaultDistributedLoad.Type == DistributedLoadType.LINEAR)
+                    if (staticCase.DefaultDistributedLoad != null && staticCase.DefaultDistributedLoad.Type == DistributedLoadType.WIND)
                     {
                         // Linear loads are split into a magnitude p and a unit direction. For
                         // example, a load of (3, 0, 4) gives p = 5, x = 0.6, y = 0 and z = 0.8. A
@@ -568,7 +568,7 @@ namespace Obdanix.Reporting
                         continue;
                     foreach (var distributedLoad in staticCase.DistributedLoads)
                     {
-                        if (distributedLoad.Value.Type != DistributedLoadType.LINEAR)
+                        if (distributedLoad.Value.Type != DistributedLoadType.WIND)
                             continue;
                         var num = distributedLoad.Value.Load.Length;
                         var reportDistributedForce1 = new ReportDistributedForce();
@@ -595,7 +595,7 @@ namespace Obdanix.Reporting
                 var staticCases = m_TemplateAlgo.StaticCases;
                 foreach (var staticCase in staticCases)
                 {
-                    if (staticCase.DefaultDistributedLoad != null && staticCase.DefaultDistributedLoad.Type == DistributedLoadType.PARTIAL)
+                    if (staticCase.DefaultDistributedLoad != null && staticCase.DefaultDistributedLoad.Type == DistributedLoadType.SNOW)
                     {
                         // Partial loads report only the magnitude p and leave the direction fields
                         // unset.
@@ -619,7 +619,7 @@ namespace Obdanix.Reporting
                         continue;
                     foreach (var distributedLoad in staticCase.DistributedLoads)
                     {
-                        if (distributedLoad.Value.Type != DistributedLoadType.PARTIAL)
+                        if (distributedLoad.Value.Type != DistributedLoadType.SNOW)
                             continue;
                         var num = distributedLoad.Value.Load.Length;
                         var reportDistributedForce3 = new ReportDistributedForce();

@@ -542,6 +542,11 @@ namespace Obdanix.Reporting
 			}
 		}
 
+		public void UpdateSettings()
+		{
+			m_SettingPage.Update();
+		}
+
 		public BitmapImage GetSettingItem32x32BitmapImage(string aSettingItemName)
 		{
 			if (aSettingItemName == SettingItemName)

@@ -10,6 +10,7 @@ using System.Windows.Navigation;
 using System.Windows.Shapes;
 using Obdanix.SDK;
 using Obdanix.Controls;
+using Path = System.IO.Path;
 
 namespace Obdanix.Reporting
 {
@@ -24,6 +25,17 @@ namespace Obdanix.Reporting
         public String documentFilename = "";
         public FileHierarchyPage templateHierarchyPage = null;
         public FileHierarchyPage tableHierarchyPage = null;
+
+        /// <summary>
+        /// The settings item shows both libraries; the select-document dialog shows the one it
+        /// picks from.
+        /// </summary>
+        public ReportingSettingPage(HierarchyVisiblePage aVisiblePage = HierarchyVisiblePage.All)
+        {
+            InitializeComponent();
+            if (aVisiblePage != HierarchyVisiblePage.Table) templateHierarchyPage = new FileHierarchyPage();
+            if (aVisiblePage != HierarchyVisiblePage.Template) tableHierarchyPage = new FileHierarchyPage();
+        }
 
         public void SetApplication(IObdanixApplication aApplication)
         {

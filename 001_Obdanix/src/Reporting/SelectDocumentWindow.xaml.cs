@@ -12,9 +12,12 @@ namespace Obdanix.Reporting
     {
         private ReportingSettingPage m_SettingPage; 
 
-        public SelectDocumentWindow() {
+        public SelectDocumentWindow(Obdanix.SDK.IObdanixApplication aApplication, HierarchyVisiblePage aVisiblePage) {
             
             InitializeComponent(); 
+            m_SettingPage = new ReportingSettingPage(aVisiblePage);
+            m_SettingPage.SetApplication(aApplication);
+            ReportingSettingFrame.Navigate(m_SettingPage);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public string ShowModal() {

@@ -20,6 +20,14 @@ namespace Obdanix.Reporting
         /// </summary>
         public string TemplateFilename;
         public string TableFilename;
+
+        public SelectTemplatesWindow(IObdanixApplication aApplication)
+        {
+            InitializeComponent();
+            m_Application = aApplication;
+            TemplateFilename = "";
+            TableFilename = "";
+        }
         #region TemplateBrowseButton_Click
         /// <summary>
         /// Lets the user pick the template document

@@ -32,6 +32,14 @@ namespace Obdanix.MetaPiping.Metal
     private DrawController drawController;
     private bool tabActive;
 
+    /// <summary>
+    /// Created by the host's plug-in registry with its editor page.
+    /// </summary>
+    public Metal()
+    {
+      editorPage = new MetalEditorPage();
+    }
+
     public string Title
     {
       get => Templates.MappingValueTemplate.CallError(204);
@@ -343,7 +351,7 @@ namespace Obdanix.MetaPiping.Metal
       }
       if (aModel != null)
       {
-        if (aModelType != ModelType.Designlayout)
+        if (aModelType != ModelType.Design)
         {
           return;
         }

@@ -46,6 +46,7 @@ namespace Obdanix.MetaPiping.Pages
         public Frame leftUpFrame;
         public MetalEditorPage()
         {
+            InitializeComponent();
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void InitializeComponents(IObdanixApplication aApplication)
@@ -270,7 +271,7 @@ namespace Obdanix.MetaPiping.Pages
                 }
                 e.Handled = true;
             }
-            FreReader.ReadCurrentCard(y, this.Editor.Strings, ref freCard, ref iDENLength, ref to, ref flag, ref firstLine, ref lastLine);
+            FreReader.ReadCurrentCard(y, this.Editor.Strings, out freCard, out iDENLength, out to, out flag, out firstLine, out lastLine);
             if (freCard == null || freCard.Name == MappingValueTemplate.CallError(36))
             {
                 System.Windows.Forms.MessageBox.Show(MappingValueTemplate.CallError(40));
@@ -359,7 +360,7 @@ namespace Obdanix.MetaPiping.Pages
             bool flag = false;
             int num = 0;
             int num1 = 0;
-            FreReader.ReadCurrentCard(this.Editor.Position.Y, this.Editor.Strings, ref freCard, ref iDENLength, ref to, ref flag, ref num, ref num1);
+            FreReader.ReadCurrentCard(this.Editor.Position.Y, this.Editor.Strings, out freCard, out iDENLength, out to, out flag, out num, out num1);
             if (freCard != null)
             {
                 PSLibrary.ShowHelp(freCard.Name, "");
@@ -432,7 +433,7 @@ namespace Obdanix.MetaPiping.Pages
                 int iDENLength = 0;
                 char to = '\0';
                 bool flag = false;
-                FreReader.ReadIDEN(this.Editor.Strings, ref iDENLength, ref to, ref flag);
+                FreReader.ReadIDEN(this.Editor.Strings, out iDENLength, out to, out flag);
                 CardEditor cardEditor = new CardEditor(freCard, iDENLength, to);
                 if (cardEditor.ShowDialog().GetValueOrDefault())
                 {
@@ -726,7 +727,7 @@ namespace Obdanix.MetaPiping.Pages
             int lastLine = 0;
             this.ClearHighlight();
             int y = this.Editor.Position.Y;
-            FreReader.ReadCurrentCard(y, this.Editor.Strings, ref freCard, ref iDENLength, ref to, ref flag, ref firstLine, ref lastLine);
+            FreReader.ReadCurrentCard(y, this.Editor.Strings, out freCard, out iDENLength, out to, out flag, out firstLine, out lastLine);
             if (freCard == null)
             {
                 return;
@@ -741,7 +742,7 @@ namespace Obdanix.MetaPiping.Pages
             {
                 // Walks back card by card from the line above the current card until a card has
                 // one of the three named fields or no card is found; previousCard is then null.
-                FreReader.ReadCurrentCard(previousFirstLine - 1, this.Editor.Strings, ref previousCard, ref previousIDENLength, ref previousTo, ref previousFlag, ref previousFirstLine, ref previousLastLine);
+                FreReader.ReadCurrentCard(previousFirstLine - 1, this.Editor.Strings, out previousCard, out previousIDENLength, out previousTo, out previousFlag, out previousFirstLine, out previousLastLine);
             }
             while (previousCard != null && previousCard.Fields.Find(x => x.Name == MappingValueTemplate.CallError(368) || x.Name == MappingValueTemplate.CallError(372) || x.Name == MappingValueTemplate.CallError(376)) == null);
             this.SetHighlight(y);
@@ -772,7 +773,7 @@ namespace Obdanix.MetaPiping.Pages
             int lastLine = 0;
             this.ClearHighlight();
             int y = this.Editor.Position.Y;
-            FreReader.ReadCurrentCard(y, this.Editor.Strings, ref freCard, ref iDENLength, ref to, ref flag, ref firstLine, ref lastLine);
+            FreReader.ReadCurrentCard(y, this.Editor.Strings, out freCard, out iDENLength, out to, out flag, out firstLine, out lastLine);
             if (freCard == null)
             {
                 return;
@@ -787,7 +788,7 @@ namespace Obdanix.MetaPiping.Pages
             }
             switch (type.Type)
             {
-                case CardType.ELEMENT:
+                case CardType.Members:
                     {
                         // Matching uses the BaseLine of the model card against the card read from
                         // the text, so text edited since the last refresh may find no match.
@@ -801,7 +802,7 @@ namespace Obdanix.MetaPiping.Pages
                         this.selectionController.AddElementToSelection(element);
                         break;
                     }
-                case CardType.RESTRAINT:
+                case CardType.Restraints:
                     {
                         Restraint restraint = this.model.Restraints.Find((Restraint x) => { return this.model.Cards[x.Line].BaseLine == freCard.BaseLine; });
                         if (restraint == null)

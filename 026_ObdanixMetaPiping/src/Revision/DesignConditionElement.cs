@@ -9,7 +9,7 @@ namespace Obdanix.MetaPiping.Revision
         public DesignConditionElement()
         {
             // Runs before any property is set, on every construction.
-            Obdanix.Managers.TokenClassManager.SLV0fFIsptsZtjvFft17();
+            Obdanix.Managers.TokenClassManager.WarmUp();
         }
 
         public System.Windows.Media.SolidColorBrush Brush { get; set; }

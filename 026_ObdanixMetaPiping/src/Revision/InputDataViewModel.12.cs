@@ -43,7 +43,7 @@ namespace Obdanix.MetaPiping.Revision
             // The flag stays set while rows are being selected, so ClearSelection returns early
             // and the 3D selection is not wiped by the table's own selection events. It is reset
             // only at the end, so an exception in a branch would leave it set.
-            algoClass = true;
+            m_Flag = true;
             dataGrid.SelectedItems.Clear();
             switch (m_ReviewDataType)
             {
@@ -99,7 +99,7 @@ namespace Obdanix.MetaPiping.Revision
                     }
                     break;
                 case ReviewDataType.Sections:
-                    RemoveTest();
+                    ColorElementsBySection();
                     foreach (object selected in m_SelectionController.selectedList)
                     {
                         Piping piping = selected as Piping;
@@ -141,7 +141,7 @@ namespace Obdanix.MetaPiping.Revision
                     }
                     break;
                 case ReviewDataType.Materials:
-                    CollectTest();
+                    ColorElementsByMaterial();
                     foreach (object selected in m_SelectionController.selectedList)
                     {
                         Element element = selected as Element;
@@ -283,7 +283,7 @@ namespace Obdanix.MetaPiping.Revision
                     m_Frame.Visibility = Visibility.Visible;
                     break;
             }
-            algoClass = false;
+            m_Flag = false;
         }
 
         /// <summary>
@@ -336,7 +336,7 @@ namespace Obdanix.MetaPiping.Revision
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ClearSelection()
         {
-            if (algoClass)
+            if (m_Flag)
                 return;
             m_SelectionController.UnselectList();
             drawController.InvalidateScene(false);

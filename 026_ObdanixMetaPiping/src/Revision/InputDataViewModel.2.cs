@@ -22,9 +22,9 @@ namespace Obdanix.MetaPiping.Revision
         /// </summary>
         public void GridRowSelection(object rowObject, bool aCenterViewToSelectedAndInvalidate = true)
         {
-            // While algoClass is set, row selection is ignored entirely, so no selection,
+            // While m_Flag is set, row selection is ignored entirely, so no selection,
             // colouring or redraw happens.
-            if (algoClass)
+            if (m_Flag)
             {
                 return;
             }
@@ -276,7 +276,7 @@ namespace Obdanix.MetaPiping.Revision
                     string key2 = "";
                     if (piping.PipingCode != null)
                     {
-                        Obdanix.MetaPiping.Core.CodeEditionsDef codeDef = Obdanix.MetaPiping.Core.PipingCode.Defs.Find((Obdanix.MetaPiping.Core.CodeEditionsDef x) => x.Name == piping.PipingCode.Code);
+                        Obdanix.MetaPiping.Core.CodeEditionsDef codeDef = Obdanix.MetaPiping.Core.PipingCode.Defs.Find((Obdanix.MetaPiping.Core.CodeEditionsDef x) => x.Code == piping.PipingCode.Code);
                         if (codeDef != null)
                         {
                             label = codeDef.Name;
@@ -360,7 +360,7 @@ namespace Obdanix.MetaPiping.Revision
                 // below must come from the same format and precision, here 20.
                 string label = string.Format(ProccesorPolicyListener.CallTest(360), conditionElement.Temperature, conditionElement.Pressure);
                 this.drawController.UncolorList();
-                string default_label = this.m_Model.Units.ConvertTemperatureFromMKSToString(this.m_Model.DefaultDesignCondition.Temperature, 20) + ProccesorPolicyListener.CallTest(364) + this.m_Model.Units.ConvertFromMKSToString(Obdanix.MetaPiping.Core.UNIT.PRESSURE, this.m_Model.DefaultDesignCondition.Pressure, 20, false);
+                string default_label = this.m_Model.Units.ConvertTemperatureFromMKSToString(this.m_Model.DefaultDesignCondition.Temperature, 20) + ProccesorPolicyListener.CallTest(364) + this.m_Model.Units.ConvertFromMKSToString(Obdanix.MetaPiping.Core.UNIT.Pressure, this.m_Model.DefaultDesignCondition.Pressure, 20, false);
                 foreach (Obdanix.MetaPiping.Core.Element element in this.m_Model.Elements)
                 {
                     if (element is Obdanix.MetaPiping.Core.Piping pipe)
@@ -372,7 +372,7 @@ namespace Obdanix.MetaPiping.Revision
                         }
                         else
                         {
-                            pipe_label = this.m_Model.Units.ConvertTemperatureFromMKSToString(pipe.DesignCondition.Temperature, 20) + ProccesorPolicyListener.CallTest(364) + this.m_Model.Units.ConvertFromMKSToString(Obdanix.MetaPiping.Core.UNIT.PRESSURE, pipe.DesignCondition.Pressure, 20, false);
+                            pipe_label = this.m_Model.Units.ConvertTemperatureFromMKSToString(pipe.DesignCondition.Temperature, 20) + ProccesorPolicyListener.CallTest(364) + this.m_Model.Units.ConvertFromMKSToString(Obdanix.MetaPiping.Core.UNIT.Pressure, pipe.DesignCondition.Pressure, 20, false);
                         }
                         // Index 0 stands for the default design condition and explicit ones start
                         // at 1. The divisor is the count of explicit conditions, so the last one

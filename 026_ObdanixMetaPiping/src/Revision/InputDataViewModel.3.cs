@@ -131,9 +131,9 @@ namespace Obdanix.MetaPiping.Revision
                 {
                     node = node,
                     Name = node.Name,
-                    X = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, node.Coor.X), proccesorClass),
-                    Y = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, node.Coor.Y), proccesorClass),
-                    Z = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, node.Coor.Z), proccesorClass)
+                    X = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, node.Coor.X), m_Counter),
+                    Y = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, node.Coor.Y), m_Counter),
+                    Z = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, node.Coor.Z), m_Counter)
                 });
             }
             // Switching to node selection lets grid rows map to nodes picked in the 3D view.
@@ -212,7 +212,7 @@ namespace Obdanix.MetaPiping.Revision
                 {
                     node = loader.Node,
                     Name = loader.Node.Name,
-                    Mass = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Mass, loader.Mass), proccesorClass),
+                    Mass = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Mass, loader.Mass), m_Counter),
                     Description = ""
                 });
             }
@@ -226,11 +226,11 @@ namespace Obdanix.MetaPiping.Revision
                     // taking priority; otherwise its own mass model over both end nodes is used.
                     if (valve.PC != null)
                     {
-                        InstantiateTest(MassModel.NodesAndPointLumpMass, valve.Mass, valve.PC, null, valve.Label);
+                        InstantiateTest(MassModel.AtStart, valve.Mass, valve.PC, null, valve.Label);
                     }
                     else if (valve.PB != null)
                     {
-                        InstantiateTest(MassModel.NodesAndPointLumpMass, valve.Mass, valve.PB, null, valve.Label);
+                        InstantiateTest(MassModel.AtStart, valve.Mass, valve.PB, null, valve.Label);
                     }
                     else
                     {

@@ -26,37 +26,37 @@ namespace Obdanix.MetaPiping.Revision
             // mass of 10 in MKS is entered as 5 on node1 and 5 on node2 before unit conversion.
             switch (massModel)
             {
-                case MassModel.One:
+                case MassModel.AtEnd:
                     dataGrid.Items.Add(new NodeLumpedMass
                     {
                         node = node2,
                         Name = node2.Name,
-                        Mass = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Mass, num), proccesorClass),
+                        Mass = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Mass, num), m_Counter),
                         Description = text
                     });
                     return;
-                case MassModel.Two:
+                case MassModel.AtStart:
                     dataGrid.Items.Add(new NodeLumpedMass
                     {
                         node = node1,
                         Name = node1.Name,
-                        Mass = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Mass, num), proccesorClass),
+                        Mass = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Mass, num), m_Counter),
                         Description = text
                     });
                     return;
-                case MassModel.Three:
+                case MassModel.HalfAtBoth:
                     dataGrid.Items.Add(new NodeLumpedMass
                     {
                         node = node1,
                         Name = node1.Name,
-                        Mass = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Mass, num / 2.0), proccesorClass),
+                        Mass = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Mass, num / 2.0), m_Counter),
                         Description = text
                     });
                     dataGrid.Items.Add(new NodeLumpedMass
                     {
                         node = node2,
                         Name = node2.Name,
-                        Mass = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Mass, num / 2.0), proccesorClass),
+                        Mass = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Mass, num / 2.0), m_Counter),
                         Description = text
                     });
                     return;
@@ -74,13 +74,13 @@ namespace Obdanix.MetaPiping.Revision
             // Local coordinates use no legend, so any legend left by an earlier review is dropped.
             drawController.customLegend = null;
             m_ReviewDataType = ReviewDataType.LocalCoordinates;
-            FillTest(dataGrid, ProccesorPolicyListener.CallTest(372), ProccesorPolicyListener.CallTest(376), 50);
-            FillTest(dataGrid, ProccesorPolicyListener.CallTest(420), ProccesorPolicyListener.CallTest(420), 50);
-            FillTest(dataGrid, ProccesorPolicyListener.CallTest(424), ProccesorPolicyListener.CallTest(424), 50);
-            FillTest(dataGrid, ProccesorPolicyListener.CallTest(428), ProccesorPolicyListener.CallTest(428), 50);
-            FillTest(dataGrid, ProccesorPolicyListener.CallTest(432), ProccesorPolicyListener.CallTest(432), 50);
-            FillTest(dataGrid, ProccesorPolicyListener.CallTest(436), ProccesorPolicyListener.CallTest(436), 50);
-            FillTest(dataGrid, ProccesorPolicyListener.CallTest(440), ProccesorPolicyListener.CallTest(440), 50);
+            AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(372), ProccesorPolicyListener.CallTest(376), 50);
+            AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(420), ProccesorPolicyListener.CallTest(420), 50);
+            AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(424), ProccesorPolicyListener.CallTest(424), 50);
+            AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(428), ProccesorPolicyListener.CallTest(428), 50);
+            AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(432), ProccesorPolicyListener.CallTest(432), 50);
+            AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(436), ProccesorPolicyListener.CallTest(436), 50);
+            AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(440), ProccesorPolicyListener.CallTest(440), 50);
 
             // Each local system is shown by its X and Z axis components; Y is not listed.
             foreach (DLCS dlcs in m_Model.DLCSs)
@@ -155,9 +155,9 @@ namespace Obdanix.MetaPiping.Revision
                     continue;
 
                 string jointType = ConnectionHelper.GetConnectionTypeString(m_Application, node.JointType);
-                double mismatch = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, node.Mismatch), proccesorClass);
-                double filletLength = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, node.FilletLength), proccesorClass);
-                double tMax = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, node.TMax), proccesorClass);
+                double mismatch = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, node.Mismatch), m_Counter);
+                double filletLength = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, node.FilletLength), m_Counter);
+                double tMax = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, node.TMax), m_Counter);
 
                 if (!EndConditionProperty.Exists(list, jointType, mismatch, filletLength, tMax))
                 {
@@ -208,9 +208,9 @@ namespace Obdanix.MetaPiping.Revision
                 // These conversions and the skip rules above must stay identical to the first
                 // pass; otherwise IndexOf would be looking for a combination that was never added
                 // to the list.
-                double mismatch = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, node.Mismatch), proccesorClass);
-                double filletLength = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, node.FilletLength), proccesorClass);
-                double tMax = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, node.TMax), proccesorClass);
+                double mismatch = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, node.Mismatch), m_Counter);
+                double filletLength = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, node.FilletLength), m_Counter);
+                double tMax = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, node.TMax), m_Counter);
                 int index = EndConditionProperty.IndexOf(list, jointType, mismatch, filletLength, tMax);
 
                 dataGrid.Items.Add(new NodeEndConditions

@@ -25,15 +25,15 @@ namespace Obdanix.MetaPiping.Revision
 			drawController.customLegend = null;
 			m_ReviewDataType = ReviewDataType.Elements;
 
-			FillTest(dataGrid, ProccesorPolicyListener.CallTest(492), ProccesorPolicyListener.CallTest(496), 100);
-			FillTest(dataGrid, ProccesorPolicyListener.CallTest(500), ProccesorPolicyListener.CallTest(504), 50);
-			FillTest(dataGrid, ProccesorPolicyListener.CallTest(508), ProccesorPolicyListener.CallTest(512), 50);
+			AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(492), ProccesorPolicyListener.CallTest(496), 100);
+			AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(500), ProccesorPolicyListener.CallTest(504), 50);
+			AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(508), ProccesorPolicyListener.CallTest(512), 50);
 			// Length headers embed the current unit label, so they show the units the row values
 			// are converted to.
-			FillTest(dataGrid, ProccesorPolicyListener.CallTest(516) + m_Model.Units.GetUnitLabel(UNIT.LENGTH) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(520), 50);
-			FillTest(dataGrid, ProccesorPolicyListener.CallTest(524) + m_Model.Units.GetUnitLabel(UNIT.LENGTH) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(528), 50);
-			FillTest(dataGrid, ProccesorPolicyListener.CallTest(532) + m_Model.Units.GetUnitLabel(UNIT.LENGTH) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(536), 50);
-			FillTest(dataGrid, ProccesorPolicyListener.CallTest(540) + m_Model.Units.GetUnitLabel(UNIT.LENGTH) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(544), 50);
+			AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(516) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(520), 50);
+			AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(524) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(528), 50);
+			AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(532) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(536), 50);
+			AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(540) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(544), 50);
 
 			// The same module value decides the extra columns here and the selection mode at the
 			// end, so rows and columns stay aligned only if both branches use matching module
@@ -41,18 +41,18 @@ namespace Obdanix.MetaPiping.Revision
 			ObdanixModule module = m_CurrentModule;
 			if (module == ObdanixModule.STRESS)
 			{
-				FillTest(dataGrid, ProccesorPolicyListener.CallTest(548) + m_Model.Units.GetUnitLabel(UNIT.MASS) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(552), 60);
-				FillTest(dataGrid, ProccesorPolicyListener.CallTest(556) + m_Model.Units.GetUnitLabel(UNIT.MASS) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(560), 60);
-				FillTest(dataGrid, ProccesorPolicyListener.CallTest(564), ProccesorPolicyListener.CallTest(568), 80);
-				FillTest(dataGrid, ProccesorPolicyListener.CallTest(572), ProccesorPolicyListener.CallTest(576), 80);
-				FillTest(dataGrid, ProccesorPolicyListener.CallTest(580) + m_Model.Units.GetUnitLabel(UNIT.LENGTH) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(584), 60);
-				FillTest(dataGrid, ProccesorPolicyListener.CallTest(588), ProccesorPolicyListener.CallTest(588), 100);
+				AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(548) + m_Model.Units.GetUnitLabel(UNIT.Diameter) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(552), 60);
+				AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(556) + m_Model.Units.GetUnitLabel(UNIT.Diameter) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(560), 60);
+				AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(564), ProccesorPolicyListener.CallTest(568), 80);
+				AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(572), ProccesorPolicyListener.CallTest(576), 80);
+				AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(580) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(584), 60);
+				AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(588), ProccesorPolicyListener.CallTest(588), 100);
 			}
 			else if (module == ObdanixModule.FLEXIBILITY)
 			{
-				FillTest(dataGrid, ProccesorPolicyListener.CallTest(592), ProccesorPolicyListener.CallTest(592), 100);
-				FillTest(dataGrid, ProccesorPolicyListener.CallTest(596), ProccesorPolicyListener.CallTest(600), 100);
-				FillTest(dataGrid, ProccesorPolicyListener.CallTest(588), ProccesorPolicyListener.CallTest(588), 100);
+				AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(592), ProccesorPolicyListener.CallTest(592), 100);
+				AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(596), ProccesorPolicyListener.CallTest(600), 100);
+				AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(588), ProccesorPolicyListener.CallTest(588), 100);
 			}
 
 			foreach (Element element in m_Model.Elements)
@@ -99,20 +99,20 @@ namespace Obdanix.MetaPiping.Revision
 					else
 						length = element.DL.Length;
 
-					// Offsets and length are converted from MKS and rounded to proccesorClass
+					// Offsets and length are converted from MKS and rounded to m_Counter
 					// decimals, so the grid holds display values rather than model values.
-					BeamElement item = new PipingElement
+					PipingElement item = new PipingElement
 					{
 						element = element,
 						Type = InitTest(element),
 						Node1 = element.Node1.Name,
 						Node2 = element.Node2.Name,
-						DX = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.X), proccesorClass),
-						DY = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.Y), proccesorClass),
-						DZ = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.Z), proccesorClass),
-						L = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.LENGTH, length), proccesorClass),
-						Diameter = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.MASS, diameter), proccesorClass),
-						Thickness = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.MASS, thickness), proccesorClass),
+						DX = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, element.DL.X), m_Counter),
+						DY = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, element.DL.Y), m_Counter),
+						DZ = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, element.DL.Z), m_Counter),
+						L = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, length), m_Counter),
+						Diameter = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Diameter, diameter), m_Counter),
+						Thickness = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Diameter, thickness), m_Counter),
 						OperatingDensity = operatingDensity,
 						TestDensity = testDensity,
 						Label = element.Label
@@ -120,7 +120,7 @@ namespace Obdanix.MetaPiping.Revision
 					// Only bends get a bend radius; other piping gets an empty string.
 					bend = element as Bend;
 					((PipingElement)item).BendRadius = (bend != null
-						? Helper.StrUtils.Format(m_Model.Units.ConvertFromMKS(UNIT.LENGTH, bend.Radius), 1, proccesorClass)
+						? Helper.StrUtils.Format(m_Model.Units.ConvertFromMKS(UNIT.Length, bend.Radius), 1, m_Counter)
 						: "");
 					dataGrid.Items.Add(item);
 					// Piping is handled fully here, so it never reaches the beam or
@@ -137,10 +137,10 @@ namespace Obdanix.MetaPiping.Revision
 						Type = InitTest(element),
 						Node1 = element.Node1.Name,
 						Node2 = element.Node2.Name,
-						DX = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.X), proccesorClass),
-						DY = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.Y), proccesorClass),
-						DZ = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.Z), proccesorClass),
-						L = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.Length), proccesorClass),
+						DX = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, element.DL.X), m_Counter),
+						DY = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, element.DL.Y), m_Counter),
+						DZ = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, element.DL.Z), m_Counter),
+						L = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, element.DL.Length), m_Counter),
 						Section = beam.Section.Description,
 						MaterialName = beam.Material.Name,
 						Label = element.Label
@@ -159,10 +159,10 @@ namespace Obdanix.MetaPiping.Revision
 						Type = InitTest(element),
 						Node1 = element.Node1.Name,
 						Node2 = element.Node2.Name,
-						DX = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.X), proccesorClass),
-						DY = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.Y), proccesorClass),
-						DZ = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.Z), proccesorClass),
-						L = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.LENGTH, element.DL.Length), proccesorClass),
+						DX = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, element.DL.X), m_Counter),
+						DY = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, element.DL.Y), m_Counter),
+						DZ = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, element.DL.Z), m_Counter),
+						L = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, element.DL.Length), m_Counter),
 						Section = "",
 						MaterialName = element.Material.Name,
 						Label = element.Label

@@ -77,9 +77,9 @@ namespace Obdanix.MetaPiping.Revision
                 WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(700) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(704), 60, FontWeights.Regular, "");
                 WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(708) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(712), 60, FontWeights.Regular, "");
                 WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(716) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(720), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(724) + m_Model.Units.GetUnitLabel(UNIT.InertiaMom) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(728), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(732) + m_Model.Units.GetUnitLabel(UNIT.InertiaMom) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(736), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(740) + m_Model.Units.GetUnitLabel(UNIT.InertiaMom) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(352), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(724) + m_Model.Units.GetUnitLabel(UNIT.Inertia) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(728), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(732) + m_Model.Units.GetUnitLabel(UNIT.Inertia) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(736), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(740) + m_Model.Units.GetUnitLabel(UNIT.Inertia) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(352), 60, FontWeights.Regular, "");
                 WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(744) + m_Model.Units.GetUnitLabel(UNIT.Area) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(748), 60, FontWeights.Regular, "");
                 WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(752) + m_Model.Units.GetUnitLabel(UNIT.Area) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(756), 60, FontWeights.Regular, "");
                 WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(760) + m_Model.Units.GetUnitLabel(UNIT.Area) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(764), 60, FontWeights.Regular, "");
@@ -116,27 +116,27 @@ namespace Obdanix.MetaPiping.Revision
                     colorIndex++;
                     PipeSection piping = (PipeSection)s;
                     // Values are stored in MKS, converted to the display units, then rounded to
-                    // proccesorClass decimal places.
+                    // m_Counter decimal places.
                     dataGrid.Items.Add(new SectionBased
                     {
                         Brush = new SolidColorBrush(WPFUtils._GetMapColor(colorIndex / (double)max)),
                         Name = s.Name,
-                        Diameter = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.Diameter), proccesorClass),
-                        Thickness = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.Thickness), proccesorClass),
-                        LinearMass = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Force, s.LinearMass), proccesorClass),
-                        InsideDiameter = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.InsideDiameter), proccesorClass),
+                        Diameter = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.Diameter), m_Counter),
+                        Thickness = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.Thickness), m_Counter),
+                        LinearMass = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Force, s.LinearMass), m_Counter),
+                        InsideDiameter = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.InsideDiameter), m_Counter),
                         OperatingDensity = piping.OperatingDensity == -1 ? "" : piping.OperatingDensity.ToString(),
                         TestDensity = piping.TestDensity == -1 ? "" : piping.TestDensity.ToString(),
-                        InsulationThickness = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.InsulationThickness), proccesorClass),
-                        Corrosion = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.Corrosion), proccesorClass),
-                        Erosion = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.Erosion), proccesorClass),
-                        MillTolerance = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.MillTolerance), proccesorClass),
-                        QualityFactor = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.None, piping.QualityFactor), proccesorClass),
-                        OvalizationRatio = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.None, piping.OvalizationRatio), proccesorClass),
-                        LinerThickness = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.LinerThickness), proccesorClass),
-                        TopCoatThickness = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.TopCoatThickness), proccesorClass),
-                        SpecialThickness = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.SpecialThickness), proccesorClass),
-                        BendThickness = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.BendThickness), proccesorClass),
+                        InsulationThickness = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.InsulationThickness), m_Counter),
+                        Corrosion = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.Corrosion), m_Counter),
+                        Erosion = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.Erosion), m_Counter),
+                        MillTolerance = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.MillTolerance), m_Counter),
+                        QualityFactor = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Dimensionless, piping.QualityFactor), m_Counter),
+                        OvalizationRatio = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Dimensionless, piping.OvalizationRatio), m_Counter),
+                        LinerThickness = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.LinerThickness), m_Counter),
+                        TopCoatThickness = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.TopCoatThickness), m_Counter),
+                        SpecialThickness = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.SpecialThickness), m_Counter),
+                        BendThickness = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.BendThickness), m_Counter),
                         Description = s.Description
                     });
                     // Legend keys are section names. When two sections share a name, only the
@@ -164,16 +164,16 @@ namespace Obdanix.MetaPiping.Revision
                     Brush = new SolidColorBrush(WPFUtils._GetMapColor(colorIndex / (double)max)),
                     Name = s.Name,
                     Description = s.Description,
-                    H = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, beamSection.H), proccesorClass),
-                    B = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, beamSection.B), proccesorClass),
-                    Tw = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, beamSection.Tw), proccesorClass),
-                    Tf = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, beamSection.Tf), proccesorClass),
-                    Ix = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.InertiaMom, s.Ix), proccesorClass),
-                    Iy = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.InertiaMom, s.Iy), proccesorClass),
-                    It = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.InertiaMom, s.It), proccesorClass),
-                    A = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Area, s.A), proccesorClass),
-                    Ax = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Area, s.Ax), proccesorClass),
-                    Ay = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Area, s.Ay), proccesorClass),
+                    H = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, beamSection.H), m_Counter),
+                    B = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, beamSection.B), m_Counter),
+                    Tw = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, beamSection.Tw), m_Counter),
+                    Tf = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, beamSection.Tf), m_Counter),
+                    Ix = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Inertia, s.Ix), m_Counter),
+                    Iy = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Inertia, s.Iy), m_Counter),
+                    It = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Inertia, s.It), m_Counter),
+                    A = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Area, s.A), m_Counter),
+                    Ax = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Area, s.Ax), m_Counter),
+                    Ay = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Area, s.Ay), m_Counter),
                 });
                 if (!drawController.customLegend.legendLines.ContainsKey(s.Name))
                 {

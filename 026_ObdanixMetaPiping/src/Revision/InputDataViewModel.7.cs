@@ -41,10 +41,10 @@ public partial class InputDataViewModel
 
         WPFUtils.AddDatagridColoredColumn(this.dataGrid, "", CallTest(444), 50);
         WPFUtils.AddDatagridColumn(this.dataGrid, CallTest(376), CallTest(376), 40, FontWeights.Regular, "");
-        WPFUtils.AddDatagridColumn(this.dataGrid, CallTest(768) + this.m_Model.Units.GetUnitLabel(UNIT.TEMPERATURE) + CallTest(384), CallTest(772), 60, FontWeights.Regular, "");
-        WPFUtils.AddDatagridColumn(this.dataGrid, CallTest(776) + this.m_Model.Units.GetUnitLabel(UNIT.TEMPERATURE) + CallTest(384), CallTest(780), 60, FontWeights.Regular, "");
+        WPFUtils.AddDatagridColumn(this.dataGrid, CallTest(768) + this.m_Model.Units.GetUnitLabel(UNIT.Temperature) + CallTest(384), CallTest(772), 60, FontWeights.Regular, "");
+        WPFUtils.AddDatagridColumn(this.dataGrid, CallTest(776) + this.m_Model.Units.GetUnitLabel(UNIT.Temperature) + CallTest(384), CallTest(780), 60, FontWeights.Regular, "");
         WPFUtils.AddDatagridColumn(this.dataGrid, CallTest(784), CallTest(788), 80, FontWeights.Regular, "");
-        WPFUtils.AddDatagridColumn(this.dataGrid, CallTest(792) + this.m_Model.Units.GetUnitLabel(UNIT.DENSITY) + CallTest(384), CallTest(796), 80, FontWeights.Regular, "");
+        WPFUtils.AddDatagridColumn(this.dataGrid, CallTest(792) + this.m_Model.Units.GetUnitLabel(UNIT.Density) + CallTest(384), CallTest(796), 80, FontWeights.Regular, "");
         WPFUtils.AddDatagridColumn(this.dataGrid, CallTest(800), CallTest(800), 80, FontWeights.Regular, "");
         WPFUtils.AddDatagridColumn(this.dataGrid, CallTest(416), CallTest(416), 80, FontWeights.Regular, "");
 
@@ -72,7 +72,7 @@ public partial class InputDataViewModel
                 RefTemperature = this.m_Model.Units.ConvertTemperatureFromMKS(y.RefTemperature),
                 MaxTemperature = this.m_Model.Units.ConvertTemperatureFromMKS(y.MaxTemperature),
                 ThermalExpansionOption = y.ThermalExpansionOption,
-                Density = this.m_Model.Units.ConvertFromMKS(UNIT.DENSITY, y.Density),
+                Density = this.m_Model.Units.ConvertFromMKS(UNIT.Density, y.Density),
                 Poisson = y.Poisson,
                 Description = y.Description
             });
@@ -122,15 +122,15 @@ public partial class InputDataViewModel
         this.drawController.customLegend = null;
         this.m_ReviewDataType = ReviewDataType.Tees;
 
-        FillTest(this.dataGrid, CallTest(372), CallTest(376), 50);
-        FillTest(this.dataGrid, CallTest(496), CallTest(496), 250);
-        FillTest(this.dataGrid, CallTest(804) + this.m_Model.Units.GetUnitLabel(UNIT.DISTANCE) + CallTest(384), CallTest(808), 50);
-        FillTest(this.dataGrid, CallTest(812) + this.m_Model.Units.GetUnitLabel(UNIT.DISTANCE) + CallTest(384), CallTest(816), 50);
-        FillTest(this.dataGrid, CallTest(820) + this.m_Model.Units.GetUnitLabel(UNIT.DISTANCE) + CallTest(384), CallTest(824), 50);
-        FillTest(this.dataGrid, CallTest(828) + this.m_Model.Units.GetUnitLabel(UNIT.DISTANCE) + CallTest(384), CallTest(832), 50);
-        FillTest(this.dataGrid, CallTest(836) + this.m_Model.Units.GetUnitLabel(UNIT.DISTANCE) + CallTest(384), CallTest(840), 50);
-        FillTest(this.dataGrid, CallTest(844) + this.m_Model.Units.GetUnitLabel(UNIT.ANGLE) + CallTest(384), CallTest(848), 50);
-        FillTest(this.dataGrid, CallTest(852) + this.m_Model.Units.GetUnitLabel(UNIT.DISTANCE) + CallTest(384), CallTest(856), 50);
+        AddTextColumn(this.dataGrid, CallTest(372), CallTest(376), 50);
+        AddTextColumn(this.dataGrid, CallTest(496), CallTest(496), 250);
+        AddTextColumn(this.dataGrid, CallTest(804) + this.m_Model.Units.GetUnitLabel(UNIT.Length) + CallTest(384), CallTest(808), 50);
+        AddTextColumn(this.dataGrid, CallTest(812) + this.m_Model.Units.GetUnitLabel(UNIT.Length) + CallTest(384), CallTest(816), 50);
+        AddTextColumn(this.dataGrid, CallTest(820) + this.m_Model.Units.GetUnitLabel(UNIT.Length) + CallTest(384), CallTest(824), 50);
+        AddTextColumn(this.dataGrid, CallTest(828) + this.m_Model.Units.GetUnitLabel(UNIT.Length) + CallTest(384), CallTest(832), 50);
+        AddTextColumn(this.dataGrid, CallTest(836) + this.m_Model.Units.GetUnitLabel(UNIT.Length) + CallTest(384), CallTest(840), 50);
+        AddTextColumn(this.dataGrid, CallTest(844) + this.m_Model.Units.GetUnitLabel(UNIT.Angle) + CallTest(384), CallTest(848), 50);
+        AddTextColumn(this.dataGrid, CallTest(852) + this.m_Model.Units.GetUnitLabel(UNIT.Length) + CallTest(384), CallTest(856), 50);
 
         foreach (Node i in this.m_Model.Tees.Keys)
         {
@@ -149,13 +149,13 @@ public partial class InputDataViewModel
                 node = i,
                 Name = i.Name,
                 Type = ModelHelper.GetTeeTypeTranslatedText(this.m_Application, w, s.Type),
-                TN = System.Math.Round(this.m_Model.Units.ConvertFromMKS(UNIT.DISTANCE, s.TN), proccesorClass),
-                RP = System.Math.Round(this.m_Model.Units.ConvertFromMKS(UNIT.DISTANCE, s.RP), proccesorClass),
-                PD = System.Math.Round(this.m_Model.Units.ConvertFromMKS(UNIT.DISTANCE, s.PD), proccesorClass),
-                R2 = System.Math.Round(this.m_Model.Units.ConvertFromMKS(UNIT.DISTANCE, s.R2), proccesorClass),
-                RX = System.Math.Round(this.m_Model.Units.ConvertFromMKS(UNIT.DISTANCE, s.RX), proccesorClass),
-                Angle = System.Math.Round(this.m_Model.Units.ConvertFromMKS(UNIT.ANGLE, s.Angle), proccesorClass),
-                L1 = System.Math.Round(this.m_Model.Units.ConvertFromMKS(UNIT.DISTANCE, s.L1), proccesorClass)
+                TN = System.Math.Round(this.m_Model.Units.ConvertFromMKS(UNIT.Length, s.TN), m_Counter),
+                RP = System.Math.Round(this.m_Model.Units.ConvertFromMKS(UNIT.Length, s.RP), m_Counter),
+                PD = System.Math.Round(this.m_Model.Units.ConvertFromMKS(UNIT.Length, s.PD), m_Counter),
+                R2 = System.Math.Round(this.m_Model.Units.ConvertFromMKS(UNIT.Length, s.R2), m_Counter),
+                RX = System.Math.Round(this.m_Model.Units.ConvertFromMKS(UNIT.Length, s.RX), m_Counter),
+                Angle = System.Math.Round(this.m_Model.Units.ConvertFromMKS(UNIT.Angle, s.Angle), m_Counter),
+                L1 = System.Math.Round(this.m_Model.Units.ConvertFromMKS(UNIT.Length, s.L1), m_Counter)
             });
         }
 

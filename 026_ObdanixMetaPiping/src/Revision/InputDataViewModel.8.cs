@@ -27,23 +27,23 @@ namespace Obdanix.MetaPiping.Revision
 
             // Columns are added in display order; each call passes a header, a bound name and a
             // width in pixels.
-            FillTest(dataGrid, CallTest(372), CallTest(860), 50);
-            FillTest(dataGrid, CallTest(864), CallTest(868), 120);
-            FillTest(dataGrid, CallTest(872), CallTest(872), 50);
+            AddTextColumn(dataGrid, CallTest(372), CallTest(860), 50);
+            AddTextColumn(dataGrid, CallTest(864), CallTest(868), 120);
+            AddTextColumn(dataGrid, CallTest(872), CallTest(872), 50);
             // Unit-dependent headers are built by inserting the current unit label between two
             // fixed pieces, so they follow the model's unit settings at the time of filling.
-            FillTest(dataGrid, string.Concat(CallTest(380), m_Model.Units.GetUnitLabel(UNIT._LENGTH), CallTest(384)), CallTest(388), 50);
-            FillTest(dataGrid, string.Concat(CallTest(392), m_Model.Units.GetUnitLabel(UNIT._LENGTH), CallTest(384)), CallTest(396), 50);
-            FillTest(dataGrid, string.Concat(CallTest(400), m_Model.Units.GetUnitLabel(UNIT._LENGTH), CallTest(384)), CallTest(404), 50);
-            FillTest(dataGrid, CallTest(588), CallTest(588), 100);
-            FillTest(dataGrid, string.Concat(CallTest(876), m_Model.Units.GetUnitLabel(UNIT._TR_STIFFNESS), CallTest(384)), CallTest(880), 70);
-            FillTest(dataGrid, string.Concat(CallTest(884), m_Model.Units.GetUnitLabel(UNIT._TR_STIFFNESS), CallTest(384)), CallTest(888), 70);
-            FillTest(dataGrid, string.Concat(CallTest(892), m_Model.Units.GetUnitLabel(UNIT._TR_STIFFNESS), CallTest(384)), CallTest(896), 70);
-            FillTest(dataGrid, string.Concat(CallTest(900), m_Model.Units.GetUnitLabel(UNIT._RO_STIFFNESS), CallTest(384)), CallTest(904), 70);
-            FillTest(dataGrid, string.Concat(CallTest(908), m_Model.Units.GetUnitLabel(UNIT._RO_STIFFNESS), CallTest(384)), CallTest(912), 70);
-            FillTest(dataGrid, string.Concat(CallTest(916), m_Model.Units.GetUnitLabel(UNIT._RO_STIFFNESS), CallTest(384)), CallTest(920), 70);
-            FillTest(dataGrid, string.Concat(CallTest(924), m_Model.Units.GetUnitLabel(UNIT._TR_STIFFNESS), CallTest(384)), CallTest(928), 70);
-            FillTest(dataGrid, string.Concat(CallTest(932), m_Model.Units.GetUnitLabel(UNIT._FORCE), CallTest(384)), CallTest(936), 70);
+            AddTextColumn(dataGrid, string.Concat(CallTest(380), m_Model.Units.GetUnitLabel(UNIT.Length), CallTest(384)), CallTest(388), 50);
+            AddTextColumn(dataGrid, string.Concat(CallTest(392), m_Model.Units.GetUnitLabel(UNIT.Length), CallTest(384)), CallTest(396), 50);
+            AddTextColumn(dataGrid, string.Concat(CallTest(400), m_Model.Units.GetUnitLabel(UNIT.Length), CallTest(384)), CallTest(404), 50);
+            AddTextColumn(dataGrid, CallTest(588), CallTest(588), 100);
+            AddTextColumn(dataGrid, string.Concat(CallTest(876), m_Model.Units.GetUnitLabel(UNIT.TranslationStiffness), CallTest(384)), CallTest(880), 70);
+            AddTextColumn(dataGrid, string.Concat(CallTest(884), m_Model.Units.GetUnitLabel(UNIT.TranslationStiffness), CallTest(384)), CallTest(888), 70);
+            AddTextColumn(dataGrid, string.Concat(CallTest(892), m_Model.Units.GetUnitLabel(UNIT.TranslationStiffness), CallTest(384)), CallTest(896), 70);
+            AddTextColumn(dataGrid, string.Concat(CallTest(900), m_Model.Units.GetUnitLabel(UNIT.RotationStiffness), CallTest(384)), CallTest(904), 70);
+            AddTextColumn(dataGrid, string.Concat(CallTest(908), m_Model.Units.GetUnitLabel(UNIT.RotationStiffness), CallTest(384)), CallTest(912), 70);
+            AddTextColumn(dataGrid, string.Concat(CallTest(916), m_Model.Units.GetUnitLabel(UNIT.RotationStiffness), CallTest(384)), CallTest(920), 70);
+            AddTextColumn(dataGrid, string.Concat(CallTest(924), m_Model.Units.GetUnitLabel(UNIT.TranslationStiffness), CallTest(384)), CallTest(928), 70);
+            AddTextColumn(dataGrid, string.Concat(CallTest(932), m_Model.Units.GetUnitLabel(UNIT.Force), CallTest(384)), CallTest(936), 70);
 
             foreach (Restraint r in m_Model.Restraints)
             {
@@ -61,7 +61,7 @@ namespace Obdanix.MetaPiping.Revision
                 // The support's stiffness is given in its local axes; these vectors let it be
                 // expressed in global X, Y and Z.
                 Vector3D localX = default(Vector3D), localY = default(Vector3D), localZ = default(Vector3D);
-                m_Model.GetLocalAxesAtRestraint(r, ref localX, ref localY, ref localZ);
+                m_Model.GetLocalAxesAtRestraint(r, out localX, out localY, out localZ);
 
                 Vector3D stiffnessVector;
                 Anchor anchor = r as Anchor;
@@ -115,9 +115,9 @@ namespace Obdanix.MetaPiping.Revision
                                 case LinearRestraintType.Rotational:
                                     stiffness = m_Model.ConvertRoStiffnessFromMKS(CallTest(956), ((AxialRestraint)linear).Stiffness);
                                     break;
-                                // Lateral uses the translational conversion, since it acts along a
+                                // A snubber uses the translational conversion, since it acts along a
                                 // direction as a translational stiffness does.
-                                case LinearRestraintType.Lateral:
+                                case LinearRestraintType.Snubber:
                                     stiffness = m_Model.ConvertTrStiffnessFromMKS(CallTest(960), ((AxialRestraint)linear).Stiffness);
                                     break;
                             }
@@ -137,7 +137,7 @@ namespace Obdanix.MetaPiping.Revision
                                     stiffness = m_Model.ConvertTrStiffnessFromMKS(CallTest(964), ((AxialRestraint)hanger).Stiffness);
                                     // Only spring hangers fill the force column; the value is
                                     // converted from MKS into the current force unit.
-                                    force = m_Model.Units.ConvertFromMKSToString(UNIT._FORCE, hanger.Force, 20, false);
+                                    force = m_Model.Units.ConvertFromMKSToString(UNIT.Force, hanger.Force, 20, false);
                                 }
                             }
                         }
@@ -149,16 +149,16 @@ namespace Obdanix.MetaPiping.Revision
                     stiffness = "";
 
                 // Coordinates are converted from MKS to the current length unit and rounded to the
-                // digit count held in proccesorClass.
+                // digit count held in m_Counter.
                 dataGrid.Items.Add(new RestraintBased
                 {
                     restraint = r,
                     NodeName = r.Node.Name,
                     ClassName = r.GetType().Name,
                     Level = r.Level,
-                    X = Math.Round(m_Model.Units.ConvertFromMKS(UNIT._LENGTH, r.Node.Coor.X), proccesorClass),
-                    Y = Math.Round(m_Model.Units.ConvertFromMKS(UNIT._LENGTH, r.Node.Coor.Y), proccesorClass),
-                    Z = Math.Round(m_Model.Units.ConvertFromMKS(UNIT._LENGTH, r.Node.Coor.Z), proccesorClass),
+                    X = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, r.Node.Coor.X), m_Counter),
+                    Y = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, r.Node.Coor.Y), m_Counter),
+                    Z = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, r.Node.Coor.Z), m_Counter),
                     Label = r.Label,
                     KX = kx, KY = ky, KZ = kz, KRX = krx, KRY = kry, KRZ = krz,
                     Stiffness = stiffness,

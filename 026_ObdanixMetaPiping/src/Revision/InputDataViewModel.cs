@@ -182,6 +182,11 @@ namespace Obdanix.MetaPiping.Revision
                 drawController.InvalidateScene(false);
             }
         }
+
+        // Hidden flags of the review table that no file holds: the called signatures only, false.
+        private bool SearchDescriptor() => false;
+
+        private bool FindDescriptor() => false;
         #endregion methods
     }
 }

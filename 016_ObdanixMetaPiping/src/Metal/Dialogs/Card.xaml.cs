@@ -37,6 +37,19 @@ namespace Obdanix.MetaPiping.Metal.Dialogs
         /// Show all card fields or only those that have non-empty values
         bool showAll;
 
+        public CardEditor(FreCard aCard, int aUnitsIndex, char aDelimiter)
+        {
+            InitializeComponent();
+            card = aCard;
+            unitsIndex = aUnitsIndex;
+            delimiter = aDelimiter;
+            // A card the library does not describe is edited with its own fields only.
+            if (PSLibrary.PSCards == null || !PSLibrary.PSCards.TryGetValue(card.Name, out advisorCard))
+                advisorCard = new PSCard();
+            Title.Text = card.Name + " " + advisorCard.Description;
+            LoadFields();
+        }
+
         public bool ShowAll
         {
             get

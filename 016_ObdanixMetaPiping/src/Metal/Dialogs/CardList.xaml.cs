@@ -19,6 +19,19 @@ namespace Obdanix.MetaPiping.Metal.Dialogs
         private FreCard m_Card;
 
         /// <summary>
+        /// Lists the cards of the library; the chosen name is written into aCard.
+        /// </summary>
+        public CardList(FreCard aCard)
+        {
+            InitializeComponent();
+            m_Card = aCard;
+            if (PSLibrary.PSCards != null)
+                foreach (KeyValuePair<string, PSCard> item in PSLibrary.PSCards)
+                    m_Cards.Add(new Card { Name = item.Key, Type = item.Value.Type, Description = item.Value.Description });
+            lvCards.ItemsSource = m_Cards;
+        }
+
+        /// <summary>
         /// Writes the chosen card's name into m_Card; with nothing selected the name becomes an
         /// empty string rather than keeping its old value.
         /// </summary>

@@ -2,7 +2,9 @@ using Alternet.Syntax;
 using System.Windows;
 using System.Windows.Media;
 using Obdanix.MetaPiping.Pages;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using Obdanix.MetaPiping.Core;
 
 namespace Obdanix.MetaPiping.Metal.Dialogs
 {
@@ -11,6 +13,19 @@ namespace Obdanix.MetaPiping.Metal.Dialogs
             private ObservableCollection<CWarning> m_Warnings;
 
             private MetalEditorPage m_EditorPage;
+
+            /// <summary>
+            /// Lists the model's errors; positions are counted from 0 in the model, from 1 here.
+            /// </summary>
+            public CardWarnings(MetalEditorPage aEditorPage, List<FreError> aErrors)
+            {
+                InitializeComponent();
+                m_EditorPage = aEditorPage;
+                m_Warnings = new ObservableCollection<CWarning>();
+                foreach (FreError error in aErrors)
+                    m_Warnings.Add(new CWarning { Severity = error.Type.ToString(), Line = error.Position.Y + 1, Column = error.Position.X + 1, Description = error.Name + " " + error.Description });
+                dataGrid.ItemsSource = m_Warnings;
+            }
 
             private void dataGrid_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
             {

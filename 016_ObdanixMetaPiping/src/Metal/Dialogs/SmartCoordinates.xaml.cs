@@ -4,6 +4,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Obdanix.Helper;
 using Obdanix.MetaPiping.Core;
+using Geometry = Obdanix.Helper.Geometry;
 
 
 namespace Obdanix.MetaPiping.Metal.Dialogs
@@ -14,6 +15,30 @@ namespace Obdanix.MetaPiping.Metal.Dialogs
 
         private bool m_Global = false; //是否直接是全局坐标
         private int m_Decimals = 3; //小数点后保留位数
+
+        /// <summary>
+        /// Shows the card's DX, DY and DZ with the same offset in polar form, and the direction of
+        /// the previous card that has an offset, for reuse.
+        /// </summary>
+        public SmartCoordinates(FreCard aCard, FreCard aPreviousCard, int aUnits, bool aZVertical, int aDecimals)
+        {
+            InitializeComponent();
+            m_Card = aCard;
+            m_Global = aZVertical;
+            m_Decimals = aDecimals;
+            txtDX.Text = aCard.GetString("DX");
+            txtDY.Text = aCard.GetString("DY");
+            txtDZ.Text = aCard.GetString("DZ");
+            Cartesian_KeyUp(null, null);
+            if (aPreviousCard != null)
+            {
+                double length, azimuth, elevation;
+                Geometry.CartesianToPolarCoordinates(aPreviousCard.GetReal("DX"), aPreviousCard.GetReal("DY"), aPreviousCard.GetReal("DZ"), m_Global, out length, out azimuth, out elevation);
+                txtLengthPrev.Text = StrUtils.SmartFormat(length, m_Decimals);
+                txtAzimuthPrev.Text = StrUtils.SmartFormat(azimuth, m_Decimals);
+                txtElevationPrev.Text = StrUtils.SmartFormat(elevation, m_Decimals);
+            }
+        }
 
         private void Cartesian_KeyUp(object sender, KeyEventArgs e)
         {
@@ -28,7 +53,7 @@ namespace Obdanix.MetaPiping.Metal.Dialogs
 
             // Empty or invalid text parses as 0, so a half-typed value converts as zero instead of
             // failing.
-            Geometry.CartesianToPolarCoordinates(dx, dy, dz, m_Global, ref length, ref azimuth, ref elevation);
+            Geometry.CartesianToPolarCoordinates(dx, dy, dz, m_Global, out length, out azimuth, out elevation);
 
             // Each keystroke in one set rewrites the other set, rounded to m_Decimals places, so
             // the two always show the same offset.
@@ -50,7 +75,7 @@ namespace Obdanix.MetaPiping.Metal.Dialogs
             
             // m_Global is passed to both conversions so polar and cartesian values use the same
             // reference.
-            Geometry.PolarToCartesianCoordinates(length, azimuth, elevation, m_Global, ref dx, ref dy, ref dz);
+            Geometry.PolarToCartesianCoordinates(length, azimuth, elevation, m_Global, out dx, out dy, out dz);
 
             txtDX.Text = StrUtils.SmartFormat(dx, m_Decimals);
             txtDY.Text = StrUtils.SmartFormat(dy, m_Decimals);

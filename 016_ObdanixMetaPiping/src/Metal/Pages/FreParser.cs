@@ -92,7 +92,7 @@ public class FreParser : SyntaxParser
         List<FreError> freErrors = new List<FreError>();
         // Runs the card check over all lines, which also updates the card check state and the
         // string delimiter that the lexer then uses.
-        FreReader.CheckCards(Strings, freErrors, ref cardCheckState, ref
+        FreReader.CheckCards(Strings, freErrors, out cardCheckState, out
             stringDelimiter);
         // The string lexer is re-registered on '/' plus the delimiter reported by the card check,
         // so string values end on whichever delimiter the file currently uses.
