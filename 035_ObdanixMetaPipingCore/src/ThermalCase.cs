@@ -27,17 +27,6 @@ namespace Obdanix.MetaPiping.Core
         private Transient m_DefaultTransient;
         private Dictionary<Element, Transient> m_Transients;
         private Dictionary<Node, GrossDisc> m_GrossDiscs;
-        // Transients must not be null (GetTransient, GetProperties); GrossDiscs may be.
-        public ThermalCase()
-        {
-            m_Transients = new Dictionary<Element, Transient>();
-        }
-        public ThermalCase(int line, int aNumber, string aTitle) : base(line)
-        {
-            m_Number = aNumber;
-            m_Title = aTitle;
-            m_Transients = new Dictionary<Element, Transient>();
-        }
         public int Number
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
