@@ -10,6 +10,9 @@ namespace Obdanix.MetaPiping.Core
     public ASME2Code(char code, int edition, bool pressureStiffening, TeeModeling branchModeling)
         : base(code, edition, pressureStiffening, branchModeling)
     {
+        // The SIF slots, in the order CalculateSIFs fills them: the SIF, the pressure and bending
+        // factors, and the two further slots CalculateSIFs fills (default 1).
+        SIFList.AddRange(new[] { "i", "B1", "B2", "i3", "i4" });
     }
 
     #region Protected Fields

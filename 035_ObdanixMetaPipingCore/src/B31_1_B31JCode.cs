@@ -13,6 +13,9 @@ namespace Obdanix.MetaPiping.Core
         public B31_1_B31JCode(char code, int edition, bool pressureStiffening, TeeModeling branchModeling)
             : base(code, edition, pressureStiffening, branchModeling)
         {
+            // The SIF slots, in the order CalculateSIFs fills them: out-plane, in-plane, torsion
+            // and axial (3 repeats 1), then the sustained ones (7 the pressure factor).
+            SIFList.AddRange(new[] { "io", "ii", "it", "ia", "ioS", "iiS", "itS", "iaS" });
         }
 
         /// <summary>

@@ -14,6 +14,9 @@ namespace Obdanix.MetaPiping.Core
 		public B31_3Code(char code, int edition, bool pressureStiffening, TeeModeling branchModeling)
 		    : base(code, edition, pressureStiffening, branchModeling)
 		{
+		    // The SIF slots, in the order CalculateSIFs fills them: out-plane, in-plane, torsion
+		    // and axial, then the same four for sustained stresses (the class constants).
+		    SIFList.AddRange(new[] { "io", "ii", "it", "ia", "ioS", "iiS", "itS", "iaS" });
 		}
 
 		private const int OutPlane = 0;

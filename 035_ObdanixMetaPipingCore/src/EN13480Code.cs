@@ -14,6 +14,8 @@ namespace Obdanix.MetaPiping.Core
         public EN13480Code(char code, int edition, bool pressureStiffening, TeeModeling branchModeling)
             : base(code, edition, pressureStiffening, branchModeling)
         {
+            // The SIF slots, in the order CalculateSIFs fills them: in-plane and out-of-plane.
+            SIFList.AddRange(new[] { "ii", "io" });
         }
 
         #region Construction & Destruction (shared)

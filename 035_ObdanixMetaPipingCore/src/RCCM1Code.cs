@@ -5,6 +5,9 @@ namespace Obdanix.MetaPiping.Core
         public RCCM1Code(char code, int edition, bool pressureStiffening, TeeModeling branchModeling)
             : base(code, edition, pressureStiffening, branchModeling)
         {
+            // The SIF slots, in the order CalculateSIFs fills them: the Class 1 indices in the
+            // order ConvertSPPStressesCl1 takes them.
+            SIFList.AddRange(new[] { "B1", "C1", "K1", "B2", "C2", "K2", "C3", "K3", "C3p" });
         }
 
         public RCCM1Code()

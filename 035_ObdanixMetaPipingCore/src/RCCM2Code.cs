@@ -16,6 +16,8 @@ namespace Obdanix.MetaPiping.Core
         public RCCM2Code(char code, int edition, bool pressureStiffening, TeeModeling branchModeling)
             : base(code, edition, pressureStiffening, branchModeling)
         {
+            // The SIF slots, in the order CalculateSIFs fills them: one factor, slot 0.
+            SIFList.AddRange(new[] { "i" });
         }
 
         /// <summary>

@@ -7,6 +7,9 @@ public partial class RCCMRxCode : PipingCode
     public RCCMRxCode(char code, int edition, bool pressureStiffening, TeeModeling branchModeling)
         : base(code, edition, pressureStiffening, branchModeling)
     {
+        // The SIF slots, in the order CalculateSIFs fills them: the Class 1 indices, then the
+        // pressure factor and the three moment factors of the secondary checks (slots 8 to 11).
+        SIFList.AddRange(new[] { "B1", "C1", "K1", "B2", "C2", "K2", "C3", "K3", "Bs", "i1", "i2", "i3" });
     }
 
     private const int SpecificationIndex0 = 0;

@@ -1,0 +1,147 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Media.Media3D;
+using Obdanix.MetaPiping.Core;
+using Xunit;
+
+namespace MetaPiping.Tests
+{
+    // Core (035): the piping code stress check as the solver runs it (the code the study names,
+    // InitCalculation, a report, CalculateStresses over the solver's end forces), and the THF
+    // event files.
+    public class CoreCodeTests : IDisposable
+    {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "corecode-" + Guid.NewGuid().ToString("N"));
+
+        public CoreCodeTests() => Directory.CreateDirectory(_dir);
+
+        public void Dispose() => Directory.Delete(_dir, true);
+
+        // The solver's side: end forces of each element, six per end, for every case.
+        private sealed class EndForces : IMechanicalSolution
+        {
+            private readonly Dictionary<int, double[]> _forces;
+            public EndForces(Dictionary<int, double[]> forces) => _forces = forces;
+            public void GetForces(int caseNumber, int loadset, ref double[] forces) => Array.Copy(_forces[caseNumber], forces, forces.Length);
+            public Model GetDesignModel() => null;
+            public Model GetAnalysisModel() => null;
+            public List<LoadCase> GetLoadCases() => null;
+            public List<double> GetFrequencies() => null;
+            public int GetNumberOfLoadsets(int caseNumber, ResultType type) => 1;
+            public List<double> GetTimeSteps(int caseNumber, ResultType type) => null;
+            public void GetDisplacements(int caseNumber, int loadset, ref double[] displacements) { }
+            public void GetAccelerations(int caseNumber, int loadset, ref double[] accelerations) { }
+            public void GetReactions(int caseNumber, int loadset, ref double[] reactions) { }
+            public void GetRestraintForces(int caseNumber, int loadset, ref double[] forces) { }
+            public void GetModeShape(int mode, ref double[] modeShape) { }
+            public void GetStresses(int caseNumber, int loadset, int stressIndex, ref double[] stresses) { }
+            public void GetAllStresses(int caseNumber, int loadset, ref double[] stresses) { }
+            public double GetMaxStressRatio(bool includeTermal = false) => 0;
+            public List<string> GetStressIDList(int caseNumber) => null;
+            public List<UNIT> GetStressUnitList(int caseNumber) => null;
+            public void Dispose() { }
+        }
+
+        // One straight carbon-steel pipe, 0.2 m x 0.01 m, 1 m long along X, allowable 138 MPa.
+        private static Model OnePipe()
+        {
+            Model model = new Model();
+            model.Layers.Add(new Layer());
+            Node n1 = new Node("10") { Coor = new Point3D(0, 0, 0) };
+            Node n2 = new Node("20") { Coor = new Point3D(1, 0, 0) };
+            model.Nodes.Add(n1);
+            model.Nodes.Add(n2);
+            RegularMaterial steel = new RegularMaterial(-1) { Name = "A106B", Type = MaterialType.CarbonSteel };
+            // The property names are hidden texts (empty here), so one row serves every property.
+            steel.Properties.Add(20.0, new Dictionary<string, double> { { "", 1.38e8 } });
+            steel.Properties.Add(400.0, new Dictionary<string, double> { { "", 1.38e8 } });
+            PipeSection section = new PipeSection(-1, "8in", 0.2, 0.01);
+            model.Materials.Add(steel);
+            model.Elements.Add(new Pipe(-1, n1, n2, new Vector3D(1, 0, 0), steel, new Vector3D(0, 1, 0), section));
+            model.DefaultRoomTemperature = 20;
+            model.DefaultDesignCondition = new OperatingCondition(-1, 20, 0);
+            model.ReindexNodesAndElements();
+            return model;
+        }
+
+        private PipingCode Run(Model model, LoadCase lc, Dictionary<int, double[]> forces, out double[] stresses, out double maxRatio, out bool done)
+        {
+            // The study's code, as the code picker sets it on the model.
+            PipingCode code = PipingCode.GetPipingCode('4', 2016, false, TeeModeling.Pipe);
+            model.CalculationCode = code;
+            string input = Path.Combine(_dir, "study.fre");
+            code.InitCalculation(model, new EndForces(forces), input, 0, -1);
+            code.Output = new TextReport(Path.Combine(_dir, "study.out"), model, 50, 0);
+            int nb = code.GetNbStresses(lc.Equation);
+            stresses = new double[model.Elements.Count * 2 * nb];
+            done = code.CalculateStresses(lc, 0, nb, ref stresses, out maxRatio, out Element maxElem);
+            code.EndCalculation();
+            return code;
+        }
+
+        [Fact]
+        public void SustainedStressOfAStraightPipeIsItsMomentOverTheSectionModulus()
+        {
+            Model model = OnePipe();
+            StaticCase weight = new StaticCase(-1, 1, "Weight", '2');
+            // A bending moment of 10 kN.m at both ends.
+            double[] f = { 0, 0, 0, 10000, 0, 0, 0, 0, 0, 10000, 0, 0 };
+            Run(model, weight, new Dictionary<int, double[]> { { 1, f } }, out double[] stresses, out double maxRatio, out bool done);
+
+            double z = Math.PI * (Math.Pow(0.2, 4) - Math.Pow(0.18, 4)) / (32 * 0.2);
+            Assert.True(done);
+            Assert.Equal(10000 / z, stresses[1], 3);
+            Assert.Equal(10000 / z / 1.38e8, maxRatio, 6);
+        }
+
+        [Fact]
+        public void EquationsThatNeedACombinationOrASingleCaseRefuseTheOther()
+        {
+            double[] f = { 0, 0, 0, 10000, 0, 0, 0, 0, 0, 10000, 0, 0 };
+            var forces = new Dictionary<int, double[]> { { 1, f }, { 2, f } };
+
+            // Equation 8 combines sustained and expansion results: one static case is refused.
+            PipingCode code = Run(OnePipe(), new StaticCase(-1, 1, "Expansion", '8'), forces, out _, out _, out bool done);
+            Assert.False(done);
+            Assert.Single(code.Warnings);
+
+            // Equation 3 takes its sustained and occasional cases in slots A and B, not C.
+            StaticCase weight = new StaticCase(-1, 1, "Weight", '2');
+            StaticCase wind = new StaticCase(-1, 2, "Wind", '1');
+            StressCase occasional = new StressCase(-1, 3, "Occasional", '3');
+            occasional.Cases[0] = weight;
+            occasional.Cases[2] = wind;
+            occasional.Multipliers[0] = occasional.Multipliers[2] = 1;
+            code = Run(OnePipe(), occasional, forces, out _, out _, out done);
+            Assert.False(done);
+            Assert.Single(code.Warnings);
+        }
+
+        [Fact]
+        public void ThfEventIsSavedAndLoadedBackWithItsLoadsAndHistories()
+        {
+            Model model = OnePipe();
+            THFEvent written = new THFEvent { Name = "EQ1", Title = "Seismic event" };
+            written.NbFunctions = 2;
+            written.NbTimeSteps = 3;
+            written.FunctionIDs = new[] { "F1", "F2" };
+            written.TimeHistories = new double[,] { { 0, 0, 0 }, { 0.01, 1.5, -2 }, { 0.02, 3, 0.5 } };
+            written.NodeLoads[model.Nodes[1]] = new DynamicNodeLoad { Force = new Vector3D(100, 0, -50), ForceFunction = 1, Moment = new Vector3D(0, 20, 0), MomentFunction = 2 };
+            string file = Path.Combine(_dir, "EQ1.thf");
+            written.SaveToFile(file);
+
+            THFEvent read = new THFEvent();
+            Assert.True(read.LoadFromFile(file, model));
+            Assert.Equal("EQ1", read.Name);
+            Assert.Equal("Seismic event", read.Title);
+            Assert.Equal(new[] { "F1", "F2" }, read.FunctionIDs);
+            Assert.Equal(written.TimeHistories, read.TimeHistories);
+            DynamicNodeLoad load = Assert.Single(read.NodeLoads, l => l.Key == model.Nodes[1]).Value;
+            Assert.Equal(new Vector3D(100, 0, -50), load.Force);
+            Assert.Equal(new Vector3D(0, 20, 0), load.Moment);
+            Assert.Equal(1, load.ForceFunction);
+            Assert.Equal(2, load.MomentFunction);
+        }
+    }
+}
