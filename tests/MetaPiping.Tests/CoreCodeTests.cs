@@ -143,5 +143,61 @@ namespace MetaPiping.Tests
             Assert.Equal(1, load.ForceFunction);
             Assert.Equal(2, load.MomentFunction);
         }
+
+        // One 2 m I-beam (A = 5.38e-3 m2) along X, yield and tensile strength 235 MPa.
+        private static Model OneBeam(bool withStrength)
+        {
+            Model model = new Model();
+            model.Layers.Add(new Layer());
+            Node n1 = new Node("1") { Coor = new Point3D(0, 0, 0) };
+            Node n2 = new Node("2") { Coor = new Point3D(2, 0, 0) };
+            model.Nodes.Add(n1);
+            model.Nodes.Add(n2);
+            RegularMaterial s235 = new RegularMaterial(-1) { Name = "S235", Type = MaterialType.CarbonSteel };
+            if (withStrength)
+                s235.Properties.Add(20.0, new Dictionary<string, double> { { "", 2.35e8 } });
+            BeamSection ipe = new BeamSection(-1, "IPE300") { Type = BeamSectionType.I, H = 0.3, B = 0.15, Tw = 0.0071, Tf = 0.0107,
+                A = 5.38e-3, Ix = 8.356e-5, Iy = 6.04e-6, WElx = 5.57e-4, WEly = 8.05e-5, WPlx = 6.28e-4, WPly = 1.25e-4, Wx = 2.1e-3, Wy = 3.2e-3, WT = 2.0e-5 };
+            model.Materials.Add(s235);
+            model.Elements.Add(new Beam(-1, n1, n2, new Vector3D(2, 0, 0), s235, new Vector3D(0, 1, 0), ipe, MassModel.None, 0));
+            model.DefaultRoomTemperature = 20;
+            model.ReindexNodesAndElements();
+            return model;
+        }
+
+        private StructureCode RunMembers(Model model, out double[] stresses, out bool done)
+        {
+            StructureCode code = StructureCode.GetStructureCode('A', 1);
+            model.CalculationCode = code;
+            code.InitCalculation(model, new EndForces(new Dictionary<int, double[]> { { 1, new double[] { 0, 0, 100000, 0, 0, 0, 0, 0, -100000, 0, 0, 0 } } }),
+                Path.Combine(_dir, "study.fre"), 0, -1);
+            code.Output = new TextReport(Path.Combine(_dir, "members.out"), model, 50, 0);
+            StaticCase lc = new StaticCase(-1, 1, "Tension", '2');
+            int nb = code.GetNbStresses('2');
+            stresses = new double[2 * nb];
+            done = code.CalculateStresses(lc, 0, nb, ref stresses, out _, out _);
+            return code;
+        }
+
+        [Fact]
+        public void BeamInTensionIsCheckedAgainstTheTensionAllowable()
+        {
+            RunMembers(OneBeam(true), out double[] stresses, out bool done);
+
+            double fa = 100000 / 5.38e-3;
+            double ft = Math.Min(0.6 * 2.35e8, 0.5 * 2.35e8);
+            Assert.True(done);
+            Assert.Equal(fa, stresses[8], 3);
+            Assert.Equal(ft, stresses[9], 3);
+            Assert.Equal(fa / ft, stresses[1], 9);
+        }
+
+        [Fact]
+        public void BeamWhoseMaterialHasNoStrengthIsNotChecked()
+        {
+            StructureCode code = RunMembers(OneBeam(false), out _, out bool done);
+            Assert.False(done);
+            Assert.Single(code.Warnings);
+        }
     }
 }
