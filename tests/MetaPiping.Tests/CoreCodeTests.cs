@@ -199,5 +199,41 @@ namespace MetaPiping.Tests
             Assert.False(done);
             Assert.Single(code.Warnings);
         }
+
+        // The anchor-plate check shares the plate's shear and torsion among its fasteners as the
+        // structure code sets its calculator up (CalculateAnchorStresses).
+        private static AnchorForceCalculator Shear(AnchorPlate plate, double vx, double vy, double t)
+        {
+            AnchorForceCalculator calculator = new AnchorForceCalculator();
+            calculator.SetModel(new Model());
+            calculator.SetAnchorPlate(plate);
+            calculator.CalculateShear(vx, vy, t);
+            return calculator;
+        }
+
+        [Fact]
+        public void PlateShearAndTorsionAreSharedAmongTheFasteners()
+        {
+            AnchorPlate plate = new AnchorPlate();
+            plate.Positions.AddRange(new[] { new System.Windows.Point(0.1, 0.1), new System.Windows.Point(-0.1, 0.1),
+                new System.Windows.Point(-0.1, -0.1), new System.Windows.Point(0.1, -0.1) });
+            AnchorForceCalculator calculator = Shear(plate, 10000, 0, 400);
+
+            // Polar moment 4 x (0.1² + 0.1²) = 0.08: torsion 400 gives 500 per fastener and axis.
+            Assert.Equal(new[] { 2000.0, 2000, 3000, 3000 }, calculator.Shearxs, new DoubleComparer());
+            Assert.Equal(new[] { 500.0, -500, -500, 500 }, calculator.Shearys, new DoubleComparer());
+
+            // Fasteners on one point can't take a moment: their share is marked as impossible.
+            plate.Positions.Clear();
+            plate.Positions.AddRange(new[] { new System.Windows.Point(0, 0), new System.Windows.Point(0, 0) });
+            calculator = Shear(plate, 1000, 0, 400);
+            Assert.All(calculator.Torsionys, t => Assert.Equal(double.MaxValue, t));
+        }
+
+        private sealed class DoubleComparer : IEqualityComparer<double>
+        {
+            public bool Equals(double a, double b) => Math.Abs(a - b) < 1e-6;
+            public int GetHashCode(double d) => 0;
+        }
     }
 }
