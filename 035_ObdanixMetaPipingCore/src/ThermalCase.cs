@@ -10,22 +10,23 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class ThermalCase : PSObject, ISerializable, IDuplicatable
     {
+        public ThermalCase() : base()
+        {
+            m_Transients = new Dictionary<Element, Transient>();
+        }
+
+        public ThermalCase(int line, int number, string title) : base(line)
+        {
+            m_Number = number;
+            m_Title = title;
+            m_Transients = new Dictionary<Element, Transient>();
+        }
+
         private int m_Number;
         private string m_Title;
         private Transient m_DefaultTransient;
         private Dictionary<Element, Transient> m_Transients;
         private Dictionary<Node, GrossDisc> m_GrossDiscs;
-        // Transients must not be null (GetTransient, GetProperties); GrossDiscs may be.
-        public ThermalCase()
-        {
-            m_Transients = new Dictionary<Element, Transient>();
-        }
-        public ThermalCase(int line, int aNumber, string aTitle) : base(line)
-        {
-            m_Number = aNumber;
-            m_Title = aTitle;
-            m_Transients = new Dictionary<Element, Transient>();
-        }
         public int Number
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
