@@ -11,6 +11,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Ribbon;
+using DrawController = Obdanix.MetaPiping.Draw.DrawController;
 
 namespace Obdanix.MetaPiping.Metal
 {
@@ -31,6 +32,14 @@ namespace Obdanix.MetaPiping.Metal
     private bool updatingSpecification;
     private DrawController drawController;
     private bool tabActive;
+
+    /// <summary>
+    /// Created by the host's plug-in registry with its editor page.
+    /// </summary>
+    public Metal()
+    {
+      editorPage = new MetalEditorPage();
+    }
 
     public string Title
     {
@@ -343,7 +352,7 @@ namespace Obdanix.MetaPiping.Metal
       }
       if (aModel != null)
       {
-        if (aModelType != ModelType.Designlayout)
+        if (aModelType != ModelType.Design)
         {
           return;
         }
