@@ -152,6 +152,33 @@ namespace MetaPiping.Tests
         }
 
         [Fact]
+        public void TopStiffenersOfAnIBeamStandOnItsWeb()
+        {
+            Beam beam = BeamOf(At("10", 0, 0, 0), At("20", 0, 0, 1));
+            AnchorPlate plate = new AnchorPlate();
+            Assert.Empty(StiffenerHelper.CreateStiffenerShapesLocalToBeam(plate, beam, false));
+
+            plate.Stiffener = new Stiffener
+            {
+                Configuration = StiffenerConfiguration.TOP_ONLY, Height = 0.2, WebThickness = 0.008,
+                WebNegativeXBottomLength = 0.1, WebNegativeXTopLength = 0.05, WebPositiveXBottomLength = 0.1, WebPositiveXTopLength = 0.05
+            };
+            List<Shape> shapes = StiffenerHelper.CreateStiffenerShapesLocalToBeam(plate, beam, false);
+            Assert.Equal(new[] { DrawResources.DrawStiffenerWebNegativeXBottomShapeName, DrawResources.DrawStiffenerWebNegativeXTopShapeName,
+                DrawResources.DrawStiffenerWebPositiveXBottomShapeName, DrawResources.DrawStiffenerWebPositiveXTopShapeName }, shapes.Select(sh => sh.Name));
+            // From the flange at half the height (0.15) out by the bottom length, the web's
+            // stiffener thickness wide, at the foot of the stiffener.
+            Assert.Equal(0.15, shapes[0].Min(p => p.X), 9);
+            Assert.Equal(0.25, shapes[0].Max(p => p.X), 9);
+            Assert.Equal(0.008, shapes[0].Max(p => p.Y) - shapes[0].Min(p => p.Y), 9);
+            Assert.All(shapes[1], p => Assert.Equal(0.2, p.Z, 9));
+
+            // A layout the section has no stiffeners for gives no shapes.
+            beam.Section.Type = BeamSectionType.Round;
+            Assert.Empty(StiffenerHelper.CreateStiffenerShapesLocalToBeam(plate, beam, false));
+        }
+
+        [Fact]
         public void SectionOutlineFollowsTheSectionType()
         {
             BeamSection section = new BeamSection(-1, "I") { Type = BeamSectionType.I, H = 0.3, B = 0.2, Tf = 0.02, Tw = 0.01 };
