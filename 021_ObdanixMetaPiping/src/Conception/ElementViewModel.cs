@@ -69,6 +69,35 @@ namespace Obdanix.MetaPiping.Conception
         private RibbonPageController _ribbonPageController;
 
         /// <summary>
+        /// Creates the element and restraint pages shown in the left frame of the design page. Every
+        /// page issues its commands through the one command controller; the pipe page also moves
+        /// the workplane's start point.
+        /// </summary>
+        public ElementViewModel(Frame aFrame, CommandController aCommandController, DrawController aAuxiliaryDrawController)
+        {
+            _frame = aFrame;
+            _commandController = aCommandController;
+            _auxiliaryDrawController = aAuxiliaryDrawController;
+            _names = new List<string>();
+
+            _nodePage = new NodePage(aCommandController, StartPipeAt, ObdanixModule.CONCEPTION);
+            _pipePage = new PipePage(aCommandController, aAuxiliaryDrawController);
+            _flangePage = new FlangePage(aCommandController);
+            _valvePage = new ValvePage(aCommandController);
+            _restraintPage = new RestraintDefinitionPage(aCommandController, ObdanixModule.CONCEPTION);
+            _rigidPage = new RigidPage(aCommandController, ObdanixModule.CONCEPTION);
+            _springPage = new SpringPage(aCommandController, ObdanixModule.CONCEPTION);
+            _bellowPage = new BellowPage(aCommandController);
+            _beamPage = new BeamPage(aCommandController, ObdanixModule.CONCEPTION);
+            _elbowPage = new ElbowPage(aCommandController);
+            _branchPage = new BranchPage(aCommandController);
+            _socketPage = new SocketPage(aCommandController);
+            _structuralPage = new StructuralPage(aCommandController);
+            _reducerPage = new ReducerGlobalPage(aCommandController);
+            _matrixPage = new MatrixPage(aCommandController, ObdanixModule.CONCEPTION);
+        }
+
+        /// <summary>
         /// Passes the application to every page. All the page fields must be set before this is
         /// called, because each one is dereferenced. The application is also kept for TranslateAll.
         /// </summary>

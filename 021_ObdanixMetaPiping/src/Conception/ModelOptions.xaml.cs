@@ -26,6 +26,24 @@ namespace Obdanix.MetaPiping.Conception
         private List<int> m_ModalRefCases;
         private int m_CurrentModal;
 
+        /// <summary>
+        /// The options of the model being edited (a copy the caller keeps for undo), for the
+        /// study's code and the solver that offers the codes. The caller hands no application, so
+        /// no help topic is set from here.
+        /// </summary>
+        public ModelOptions(Model aModel, StudyModel aStudyModel, IObdanixSolver aSolver)
+        {
+            InitializeComponent();
+            m_Model = aModel;
+            m_StudyModel = aStudyModel;
+            m_Solver = aSolver;
+            m_Codes = new List<char>();
+            m_AnchorCodes = new List<char>();
+            m_Editions = new List<int>();
+            m_AnchorEditions = new List<int>();
+            LoadOptions();
+        }
+
         private void LoadOptions()
         {
             char code = m_Model.CalculationCode != null ? ((BaseCode)m_Model.CalculationCode).Code : m_StudyModel.Code;
@@ -35,7 +53,7 @@ namespace Obdanix.MetaPiping.Conception
             ObdanixModule type = m_StudyModel.Type;
             if (type == ObdanixModule.Piping)
             {
-                m_Application.SetHelpTopic(HelpTopic.PipingModelOptions);
+                m_Application?.SetHelpTopic(HelpTopic.PipingModelOptions);
                 AnchorCodeText.Visibility = Visibility.Hidden;
                 cbAnchorCode.Visibility = Visibility.Hidden;
                 AnchorEditionText.Visibility = Visibility.Hidden;
@@ -106,7 +124,7 @@ namespace Obdanix.MetaPiping.Conception
             }
             else if (type == ObdanixModule.Structure)
             {
-                m_Application.SetHelpTopic(HelpTopic.StructureModelOptions);
+                m_Application?.SetHelpTopic(HelpTopic.StructureModelOptions);
                 PipingAnalysisTab.Visibility = Visibility.Collapsed;
                 Class1Tab.Visibility = Visibility.Collapsed;
 

@@ -56,6 +56,25 @@ namespace Obdanix.MetaPiping.Conception
         public TabItem controlTabItem;
 
         /// <summary>
+        /// Creates the modification pages of the left frame and the property tab; the workplane
+        /// aid tells whether a selection is taken while drawing.
+        /// </summary>
+        public ModificationViewModel(Frame aFrame, CommandController aCommandController, DrawController aConceptionDrawController)
+        {
+            m_oFrame = aFrame;
+            m_oCommandController = aCommandController;
+            m_oDrawController = aConceptionDrawController;
+            m_oMeasurePage = new MeasurePage();
+            m_oCutPage = new CutPage(aCommandController);
+            m_oSifPage = new SifPage(aCommandController);
+            m_oMoveNodesPage = new MoveNodesPage(aCommandController);
+            m_oChangeLengthPage = new ChangeLengthPage(aCommandController);
+            m_oCopyPage = new CopyPage(aCommandController);
+            propertyTabPage = new PropertyTabPage(this);
+            propertyPage = new PropertyPage(aCommandController, this);
+        }
+
+        /// <summary>
         /// Every side page receives the same application, and it must be set before
         /// AddControlsToRibbonTab, which uses it to translate the menu entries.
         /// </summary>

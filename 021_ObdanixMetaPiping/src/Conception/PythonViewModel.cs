@@ -41,6 +41,16 @@ namespace Obdanix.MetaPiping.Conception
         private PythonTabPage m_PythonTabPage;
         public TabItem controlTabItem;
         private PythonController m_PythonController;
+
+        /// <summary>
+        /// The Python tab of the design page (the pages that reuse it show the same scripts).
+        /// </summary>
+        public PythonViewModel()
+        {
+            m_ScriptType = ScriptType.Python;
+            m_ButtonLocation = ButtonLocation.Design;
+            m_PythonTabPage = new PythonTabPage(this);
+        }
         #endregion
 
         #region Set Application

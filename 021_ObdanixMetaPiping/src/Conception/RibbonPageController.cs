@@ -20,6 +20,12 @@ namespace Obdanix.MetaPiping.Conception
         private IObdanixLeftPage m_CurrentPage;
 
         private Frame m_Frame;
+
+        public RibbonPageController(Frame aFrame)
+        {
+            m_Frame = aFrame;
+        }
+
         public void SetApplication(IObdanixApplication aApplication)
         {
             m_Application = aApplication;

@@ -41,6 +41,12 @@ namespace Obdanix.MetaPiping.Pages
              InitializeComponent();
         }
 
+        public BeamSectionPage(CommandController aCommandController, IPropertyPageController aPropertyPageController) : this()
+        {
+            m_commandCtrl = aCommandController;
+            m_propertyPage = aPropertyPageController;
+        }
+
         public void SetApplication(IObdanixApplication application)
         {
             this.m_app = application;

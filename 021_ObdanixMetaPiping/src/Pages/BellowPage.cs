@@ -1,6 +1,30 @@
 namespace Obdanix.MetaPiping.Pages {
     public partial class BellowPage : System.Windows.Controls.Page, Obdanix.MetaPiping.Conception.IObdanixLeftPage {
 
+        public BellowPage(Obdanix.MetaPiping.Core.CommandController aCommandController)
+        {
+            InitializeComponent();
+            m_CommandController = aCommandController;
+            m_TitlePage = new TitlePage("", "");
+            TitleFrame.NavigationService.Navigate(m_TitlePage);
+            m_MessagePage = new MessagePage();
+            MessageFrame.NavigationService.Navigate(m_MessagePage);
+            m_LocalXPage = new LocalXPage();
+            LocalXFrame.NavigationService.Navigate(m_LocalXPage);
+            m_SectionPage = new SectionPage();
+            SectionFrame.NavigationService.Navigate(m_SectionPage);
+            m_OrientationPage = new OrientationPage(AddBellow);
+            OrientationFrame.NavigationService.Navigate(m_OrientationPage);
+            m_InsertionPage = new InsertionPage(InsertBellow);
+            InsertionFrame.NavigationService.Navigate(m_InsertionPage);
+            m_EffectivePropertiesPage = new EffectivePropertiesPage();
+            Class1Frame.NavigationService.Navigate(m_EffectivePropertiesPage);
+            m_NextNodePage = new NextNodePage();
+            NextNodeFrame.NavigationService.Navigate(m_NextNodePage);
+            m_LabelPage = new LabelPage();
+            LabelFrame.NavigationService.Navigate(m_LabelPage);
+        }
+
         private Obdanix.SDK.IObdanixApplication m_Application;
         private Obdanix.MetaPiping.Core.CommandController m_CommandController;
         private Obdanix.MetaPiping.Draw.DrawController m_DrawController;

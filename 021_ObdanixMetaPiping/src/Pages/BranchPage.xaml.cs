@@ -17,6 +17,22 @@ namespace Obdanix.MetaPiping.Pages
 	/// </summary>
 	public partial class BranchPage : Page, Conception.IObdanixLeftPage
 	{
+
+        public BranchPage(CommandController aCommandController)
+        {
+            InitializeComponent();
+            m_CommandController = aCommandController;
+            m_TitleFrame = new TitlePage("", "");
+            TitleFrame.NavigationService.Navigate(m_TitleFrame);
+            m_MessageFrame = new MessagePage();
+            MessageFrame.NavigationService.Navigate(m_MessageFrame);
+            m_TeeFrame = new TeePage();
+            TeeFrame.NavigationService.Navigate(m_TeeFrame);
+            m_NextNodeFrame = new NextNodePage();
+            NextNodeFrame.NavigationService.Navigate(m_NextNodeFrame);
+            m_OrientationFrame = new OrientationPage(AddBranch);
+            OrientationFrame.NavigationService.Navigate(m_OrientationFrame);
+        }
 		private IObdanixApplication m_Application { get; set; }
 
 		private CommandController m_CommandController { get; set; }

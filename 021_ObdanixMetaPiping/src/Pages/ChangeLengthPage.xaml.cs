@@ -22,6 +22,16 @@ namespace Obdanix.MetaPiping.Pages
     /// </summary>
     public partial class ChangeLengthPage : Page, IObdanixLeftPage
     {
+
+        public ChangeLengthPage(CommandController aCommandController)
+        {
+            InitializeComponent();
+            commandController = aCommandController;
+            titlePage = new TitlePage("", "");
+            TitleFrame.NavigationService.Navigate(titlePage);
+            messagePage = new MessagePage();
+            MessageFrame.NavigationService.Navigate(messagePage);
+        }
         private IObdanixApplication application;
         private CommandController commandController;
         private SelectionController selectionController;

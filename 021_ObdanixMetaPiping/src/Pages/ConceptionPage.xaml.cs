@@ -47,6 +47,16 @@ namespace Obdanix.MetaPiping.Pages
         private ProjectModel _currentProject = null;
         private Ribbon _ribbon;
 
+        /// <summary>
+        /// The 3D design page; the workplane aid follows the pointer over its scene.
+        /// </summary>
+        public ConceptionPage(Obdanix.MetaPiping.Conception.DrawController aConceptionDrawController)
+        {
+            InitializeComponent();
+            _conceptionDrawController = aConceptionDrawController;
+            _tabPreferences = new Dictionary<string, TabItem>();
+        }
+
         #region SetApplication, SetSelectionController, SetDrawController, SetLayerController
         // set the main application plugin to "_application" using the selected application interface 
         public void SetApplication(IObdanixApplication application)

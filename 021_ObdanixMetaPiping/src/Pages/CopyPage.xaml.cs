@@ -22,6 +22,16 @@ namespace Obdanix.MetaPiping.Pages
 
     public partial class CopyPage : Page, IObdanixLeftPage
     {
+
+        public CopyPage(CommandController aCommandController)
+        {
+            InitializeComponent();
+            commandController = aCommandController;
+            titlePage = new TitlePage("", "");
+            TitleFrame.NavigationService.Navigate(titlePage);
+            messagePage = new MessagePage();
+            MessageFrame.NavigationService.Navigate(messagePage);
+        }
         private IObdanixApplication application;
 
         private CommandController commandController;

@@ -19,6 +19,16 @@ namespace Obdanix.MetaPiping.Pages
     /// </summary>
     public partial class CutPage : Page, IObdanixLeftPage
     {
+
+        public CutPage(CommandController aCommandController)
+        {
+            InitializeComponent();
+            m_CommandController = aCommandController;
+            titlePage = new TitlePage("", "");
+            TitleFrame.NavigationService.Navigate(titlePage);
+            messagePage = new MessagePage();
+            MessageFrame.NavigationService.Navigate(messagePage);
+        }
         /// <summary>
         /// Page state: m_Element is the single selected pipe, beam or bend, or null. Node1 and
         /// Node2 are the ends used for measuring, and they can differ from the element's own nodes

@@ -27,6 +27,12 @@ namespace Obdanix.MetaPiping.Pages
         {
             InitializeComponent();
         }
+
+        public DesignConditionPage(CommandController aCommandController, IPropertyPageController aPropertyPageController) : this()
+        {
+            m_CommandController = aCommandController;
+            m_PropertyPageController = aPropertyPageController;
+        }
         /// <summary>
         /// Sets the application used for translations.
         /// </summary>

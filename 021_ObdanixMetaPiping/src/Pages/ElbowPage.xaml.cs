@@ -15,6 +15,26 @@ namespace Obdanix.MetaPiping.Pages
 {
     public partial class ElbowPage : System.Windows.Controls.Page, Obdanix.MetaPiping.Conception.IObdanixLeftPage
     {
+
+        public ElbowPage(CommandController aCommandController)
+        {
+            InitializeComponent();
+            m_commandController = aCommandController;
+            m_titlePage = new TitlePage("", "");
+            TitleFrame.NavigationService.Navigate(m_titlePage);
+            m_messagePage = new MessagePage();
+            MessageFrame.NavigationService.Navigate(m_messagePage);
+            m_bendPage = new BendPage(PublishReader);
+            ElbowFrame.NavigationService.Navigate(m_bendPage);
+            m_sectionPage = new SectionPage(ResolveReader);
+            SectionFrame.NavigationService.Navigate(m_sectionPage);
+            m_longWeldPage = new LongWeldPage();
+            LongWeldFrame.NavigationService.Navigate(m_longWeldPage);
+            m_nextNodePage = new NextNodePage();
+            NextNodeFrame.NavigationService.Navigate(m_nextNodePage);
+            m_labelPage = new LabelPage();
+            LabelFrame.NavigationService.Navigate(m_labelPage);
+        }
         private IObdanixApplication m_application;
         private CommandController m_commandController;
         private DrawController m_drawController;

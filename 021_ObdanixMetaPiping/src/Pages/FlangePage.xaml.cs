@@ -23,6 +23,30 @@ namespace Obdanix.MetaPiping.Pages
     /// 
     public partial class FlangePage : Page, IObdanixLeftPage
     {
+
+        public FlangePage(CommandController aCommandController)
+        {
+            InitializeComponent();
+            commandController = aCommandController;
+            titlePage = new TitlePage("", "");
+            TitleFrame.NavigationService.Navigate(titlePage);
+            messagePage = new MessagePage();
+            MessageFrame.NavigationService.Navigate(messagePage);
+            orientationPage = new OrientationPage(null);
+            OrientationFrame.NavigationService.Navigate(orientationPage);
+            insertionPage = new InsertionPage(RegisterReader);
+            InsertionFrame.NavigationService.Navigate(insertionPage);
+            localXPage = new LocalXPage();
+            LocalXFrame.NavigationService.Navigate(localXPage);
+            sectionPage = new SectionPage();
+            SectionFrame.NavigationService.Navigate(sectionPage);
+            effectivePropertiesPage = new EffectivePropertiesPage();
+            Class1Frame.NavigationService.Navigate(effectivePropertiesPage);
+            nextNodePage = new NextNodePage();
+            NextNodeFrame.NavigationService.Navigate(nextNodePage);
+            labelPage = new LabelPage();
+            LabelFrame.NavigationService.Navigate(labelPage);
+        }
         private IObdanixApplication application;
         private CommandController commandController;
         private DrawController drawController;

@@ -16,6 +16,13 @@ namespace Obdanix.MetaPiping.Pages
     /// </summary>
     public partial class JointDefinitionWindow : Window
     {
+        public JointDefinitionWindow(SpecController aSpecController, DrawController aDrawController)
+        {
+            InitializeComponent();
+            specController = aSpecController;
+            drawController = aDrawController;
+        }
+
         private IObdanixApplication application;
         public Joint joint;
         private SpecController specController;

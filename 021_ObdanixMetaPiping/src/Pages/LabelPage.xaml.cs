@@ -8,6 +8,11 @@ namespace Obdanix.MetaPiping.Pages
     /// </summary>
     public partial class LabelPage : Page
     {
+
+        public LabelPage()
+        {
+            InitializeComponent();
+        }
         /// <summary>
         /// Función para traducir los textos
         /// </summary>

@@ -16,6 +16,11 @@ namespace Obdanix.MetaPiping.Pages
     /// </summary>
     public partial class LocalXPage : Page
     {
+
+        public LocalXPage()
+        {
+            InitializeComponent();
+        }
         IObdanixApplication m_Application;
         DrawController _DrawController;
 

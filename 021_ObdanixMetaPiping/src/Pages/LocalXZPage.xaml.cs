@@ -14,6 +14,12 @@ namespace Obdanix.MetaPiping.Pages
 {
     public partial class LocalXZPage : System.Windows.Controls.Page
     {
+
+        public LocalXZPage(CommandController aCommandController)
+        {
+            InitializeComponent();
+            m_commandcontroller = aCommandController;
+        }
         IObdanixApplication m_application;
         CommandController m_commandcontroller;
         DrawController m_drawcontroller;

@@ -12,6 +12,11 @@ namespace Obdanix.MetaPiping.Pages
   /// </summary>
   public partial class LongWeldPage : Page
   {
+
+        public LongWeldPage()
+        {
+            InitializeComponent();
+        }
     /// <summary>
     /// The page shows nothing until InitializePage runs and both controllers are set;
     /// SelectionChanged returns early otherwise.

@@ -11,6 +11,11 @@ namespace Obdanix.MetaPiping.Pages
   /// </summary>
   public partial class MaterialPage : Page
   {
+
+        public MaterialPage()
+        {
+            InitializeComponent();
+        }
     IObdanixApplication? _application;
     SpecController ? _specificationController;
 

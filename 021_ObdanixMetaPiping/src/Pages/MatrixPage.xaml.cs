@@ -20,6 +20,29 @@ namespace Obdanix.MetaPiping.Pages
     /// <seealso cref="System.Windows.Controls.Page" />
     public partial class MatrixPage : Page, IObdanixLeftPage
     {
+
+        public MatrixPage(CommandController aCommandController, ObdanixModule aModule)
+        {
+            InitializeComponent();
+            commandController = aCommandController;
+            currentModule = aModule;
+            titlePage = new TitlePage("", "");
+            TitleFrame.NavigationService.Navigate(titlePage);
+            messagePage = new MessagePage();
+            MessageFrame.NavigationService.Navigate(messagePage);
+            orientationPage = new OrientationPage(AddMatrix);
+            OrientationFrame.NavigationService.Navigate(orientationPage);
+            insertionPage = new InsertionPage(InsertMatrix);
+            InsertionFrame.NavigationService.Navigate(insertionPage);
+            localXZPage = new LocalXZPage(aCommandController);
+            LocalXFrame.NavigationService.Navigate(localXZPage);
+            materialPage = new MaterialPage();
+            MaterialFrame.NavigationService.Navigate(materialPage);
+            nextNodePage = new NextNodePage();
+            NextNodeFrame.NavigationService.Navigate(nextNodePage);
+            labelPage = new LabelPage();
+            LabelFrame.NavigationService.Navigate(labelPage);
+        }
         #region Global Variables
         #region Page Variables
 

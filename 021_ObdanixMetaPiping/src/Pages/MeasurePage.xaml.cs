@@ -16,6 +16,15 @@ namespace Obdanix.MetaPiping.Pages
     /// </summary>
     public partial class MeasurePage : Page, Conception.IObdanixLeftPage
     {
+
+        public MeasurePage()
+        {
+            InitializeComponent();
+            m_TitlePageRef = new TitlePage("", "");
+            TitleFrame.NavigationService.Navigate(m_TitlePageRef);
+            m_MessagePageRef = new MessagePage();
+            MessageFrame.NavigationService.Navigate(m_MessagePageRef);
+        }
         IObdanixApplication m_MPApplicationRef;
         SelectionController m_SelectionController;
 

@@ -8,6 +8,11 @@ namespace Obdanix.MetaPiping.Pages
     /// </summary>
     public partial class MessagePage : Page
     {
+
+        public MessagePage()
+        {
+            InitializeComponent();
+        }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetMessage(string aMessage)
         {

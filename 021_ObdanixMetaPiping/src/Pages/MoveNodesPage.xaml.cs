@@ -22,6 +22,16 @@ namespace Obdanix.MetaPiping.Pages
     /// </summary>
     public partial class MoveNodesPage : Page, Conception.IObdanixLeftPage
     {
+
+        public MoveNodesPage(CommandController aCommandController)
+        {
+            InitializeComponent();
+            m_CommandController = aCommandController;
+            m_TitlePage = new TitlePage("", "");
+            TitleFrame.NavigationService.Navigate(m_TitlePage);
+            m_MessagePage = new MessagePage();
+            MessageFrame.NavigationService.Navigate(m_MessagePage);
+        }
         private IObdanixApplication m_Application; //application;
         private CommandController m_CommandController;
         private DrawController m_DrawController;

@@ -9,6 +9,11 @@ namespace Obdanix.MetaPiping.Pages
     /// </summary>
     public partial class NextNodePage : System.Windows.Controls.Page, System.Windows.Markup.IComponentConnector
     {
+
+        public NextNodePage()
+        {
+            InitializeComponent();
+        }
         IObdanixApplication m_MPApplicationRef;
 
         public void SetApplication(IObdanixApplication application)

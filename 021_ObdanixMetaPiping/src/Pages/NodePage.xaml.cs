@@ -20,6 +20,20 @@ namespace Obdanix.MetaPiping.Pages
 
     public partial class NodePage : Page, IObdanixLeftPage
     {
+
+        public NodePage(CommandController aCommandController, Action<double, double, double, string> aNodeAddedAction, ObdanixModule aModule)
+        {
+            InitializeComponent();
+            commandController = aCommandController;
+            nodeAddedAction = aNodeAddedAction;
+            module = aModule;
+            messagePage = new MessagePage();
+            MessageFrame.NavigationService.Navigate(messagePage);
+            titlePage = new TitlePage("", "");
+            TitleFrame.NavigationService.Navigate(titlePage);
+            localXZPage = new LocalXZPage(aCommandController);
+            LocalXZFrame.NavigationService.Navigate(localXZPage);
+        }
         private CommandController commandController;
 
         private DrawController drawController;

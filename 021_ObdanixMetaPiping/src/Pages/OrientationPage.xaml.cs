@@ -21,6 +21,17 @@ namespace Obdanix.MetaPiping.Pages
     /// </summary>
     public partial class OrientationPage : Page
     {
+
+        /// <summary>
+        /// The page that creates an element calls back with the chosen direction and next node;
+        /// the pipe page is also told of each snap.
+        /// </summary>
+        public OrientationPage(Action<double, double, double, Node> aCreateElementAction, Action<SnapType, object> aSnapAction = null)
+        {
+            InitializeComponent();
+            _CreateElementAction = aCreateElementAction;
+            _SnapAction = aSnapAction;
+        }
         private IObdanixApplication _Application;
         private DrawController _DrawController;
         private SelectionController _SelectionController;

@@ -16,6 +16,37 @@ namespace Obdanix.MetaPiping.Pages
     /// 
     public partial class PipePage : Page, IObdanixLeftPage
     {
+
+        public PipePage(CommandController aCommandController, Obdanix.MetaPiping.Conception.DrawController aConceptionDrawController)
+        {
+            InitializeComponent();
+            commandController = aCommandController;
+            conceptionDrawController = aConceptionDrawController;
+            titlePage = new TitlePage("", "");
+            TitleFrame.NavigationService.Navigate(titlePage);
+            messagePage = new MessagePage();
+            MessageFrame.NavigationService.Navigate(messagePage);
+            bendPage = new BendPage();
+            BendFrame.NavigationService.Navigate(bendPage);
+            teePage = new TeePage();
+            TeeFrame.NavigationService.Navigate(teePage);
+            reducerPage = new ReducerPage();
+            ReducerFrame.NavigationService.Navigate(reducerPage);
+            orientationPage = new OrientationPage(NextNodeSelected, SnapChanged);
+            OrientationFrame.NavigationService.Navigate(orientationPage);
+            sectionPage = new SectionPage();
+            SectionFrame.NavigationService.Navigate(sectionPage);
+            localXPage = new LocalXPage();
+            LocalXFrame.NavigationService.Navigate(localXPage);
+            longWeldPage = new LongWeldPage();
+            LongWeldFrame.NavigationService.Navigate(longWeldPage);
+            nextNodePage = new NextNodePage();
+            NextNodeFrame.NavigationService.Navigate(nextNodePage);
+            labelPage = new LabelPage();
+            LabelFrame.NavigationService.Navigate(labelPage);
+            gluePage = new GluePage();
+            GlueFrame.NavigationService.Navigate(gluePage);
+        }
         Obdanix.SDK.IObdanixApplication obdanixApplication;
         Obdanix.MetaPiping.Core.CommandController commandController;
         Obdanix.MetaPiping.Conception.DrawController conceptionDrawController;

@@ -9,6 +9,13 @@ namespace Obdanix.MetaPiping.Pages {
 #pragma warning disable
 
     public partial class PipingCodePage {
+
+        public PipingCodePage(CommandController aCommandController, IPropertyPageController aPropertyPageController)
+        {
+            InitializeComponent();
+            m_CommandController = aCommandController;
+            m_PropertyPageController = aPropertyPageController;
+        }
         private IObdanixApplication m_Application;
         private IObdanixSolver m_Solver;
         private CommandController m_CommandController;

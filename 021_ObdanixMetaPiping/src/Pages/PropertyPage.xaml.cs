@@ -17,6 +17,29 @@ namespace Obdanix.MetaPiping.Pages
     /// </summary>
     public partial class PropertyPage : Page, IObdanixLeftPage
     {
+
+        /// <summary>
+        /// The host page of the property pages (one per property type, shown in the main frame);
+        /// each issues its command and tells the controller to refresh the property tab.
+        /// </summary>
+        public PropertyPage(CommandController aCommandController, Conception.IPropertyPageController aPropertyPageController)
+        {
+            InitializeComponent();
+            m_CommandController = aCommandController;
+            m_PropertyPageController = aPropertyPageController;
+            m_TitlePage = new TitlePage("", "");
+            TitleFrame.NavigationService.Navigate(m_TitlePage);
+            m_MessagePage = new MessagePage();
+            MessageFrame.NavigationService.Navigate(m_MessagePage);
+            m_ProcessorPage = new RoomTemperaturePage(aCommandController, aPropertyPageController);
+            m_DesignConditionPage = new DesignConditionPage(aCommandController, aPropertyPageController);
+            m_PipingCodePage = new PipingCodePage(aCommandController, aPropertyPageController);
+            m_SoilPage = new SoilPage(aCommandController, aPropertyPageController);
+            m_StressPage = new StressPage(aCommandController, aPropertyPageController);
+            m_SectionPage = new PropertySectionPage(aCommandController, aPropertyPageController);
+            m_EndConditionPage = new Obdanix.MetaPiping.Conception.Pages.EndConditionPage(aCommandController, aPropertyPageController);
+            m_BeamSectionPage = new BeamSectionPage(aCommandController, aPropertyPageController);
+        }
         private IObdanixApplication mApp;
         private CommandController m_CommandController;
         private SelectionController m_SelectionController;

@@ -10,6 +10,15 @@ namespace Obdanix.MetaPiping.Pages
 {
     public partial class PropertySectionPage : Page
     {
+
+        public PropertySectionPage(CommandController aCommandController, Obdanix.MetaPiping.Conception.IPropertyPageController aPropertyPageController)
+        {
+            InitializeComponent();
+            m_CommandController = aCommandController;
+            m_PropertyPageController = aPropertyPageController;
+            m_SectionPage = new SectionPage();
+            SectionFrame.NavigationService.Navigate(m_SectionPage);
+        }
         private CommandController m_CommandController;
 
         private IObdanixApplication m_Application;

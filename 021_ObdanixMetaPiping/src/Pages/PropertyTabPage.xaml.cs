@@ -29,6 +29,11 @@ namespace Obdanix.MetaPiping.Pages
       InitializeComponent();
     }
 
+    public PropertyTabPage(IPropertyPageController aController) : this()
+    {
+      m_Controller = aController;
+    }
+
     #endregion
 
     #region Application

@@ -6,5 +6,10 @@ namespace Obdanix.MetaPiping.Pages
     public partial class PythonPage
     {
 
+        public PythonPage()
+        {
+            InitializeComponent();
+        }
+
     }
 }

@@ -20,6 +20,12 @@ namespace Obdanix.MetaPiping.Pages
         private Obdanix.SDK.IObdanixApplication _Application;
 
         private PythonViewModel _ViewModel;
+
+        public PythonTabPage(PythonViewModel aViewModel)
+        {
+            InitializeComponent();
+            _ViewModel = aViewModel;
+        }
         #endregion
 
         #region public properties

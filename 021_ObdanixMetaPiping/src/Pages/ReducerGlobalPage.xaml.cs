@@ -25,6 +25,34 @@ namespace Obdanix.MetaPiping.Pages
     /// </summary>
     public partial class ReducerGlobalPage : Page, IObdanixLeftPage
     {
+
+        public ReducerGlobalPage(CommandController aCommandController)
+        {
+            InitializeComponent();
+            attributeCommandController = aCommandController;
+            m_TitlePage = new TitlePage("", "");
+            TitleFrame.NavigationService.Navigate(m_TitlePage);
+            m_MessagePage = new MessagePage();
+            MessageFrame.NavigationService.Navigate(m_MessagePage);
+            m_LocalXPage = new LocalXPage();
+            LocalXFrame.NavigationService.Navigate(m_LocalXPage);
+            m_Section1Page = new SectionPage();
+            SectionFrame1.NavigationService.Navigate(m_Section1Page);
+            m_Section2Page = new SectionPage();
+            SectionFrame2.NavigationService.Navigate(m_Section2Page);
+            m_LongWeldPage = new LongWeldPage();
+            LongWeldFrame.NavigationService.Navigate(m_LongWeldPage);
+            m_NextNodePage = new NextNodePage();
+            NextNodeFrame.NavigationService.Navigate(m_NextNodePage);
+            m_LabelPage = new LabelPage();
+            LabelFrame.NavigationService.Navigate(m_LabelPage);
+            m_OrientationPage = new OrientationPage(AddReducer);
+            OrientationFrame.NavigationService.Navigate(m_OrientationPage);
+            m_InsertionPage = new InsertionPage(InsertReducer);
+            InsertionFrame.NavigationService.Navigate(m_InsertionPage);
+            m_ReducerPage = new ReducerPage();
+            ReducerFrame.NavigationService.Navigate(m_ReducerPage);
+        }
         #region attributes
 
         private IObdanixApplication attributeApplication;

@@ -17,6 +17,11 @@ namespace Obdanix.MetaPiping.Pages
     /// </summary>
     public partial class ReducerPage : Page
     {
+
+        public ReducerPage()
+        {
+            InitializeComponent();
+        }
         #region Variables
         /// <summary>
         /// Application reference

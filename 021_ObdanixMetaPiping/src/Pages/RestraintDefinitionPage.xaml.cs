@@ -20,6 +20,26 @@ namespace Obdanix.MetaPiping.Pages
     /// </summary>
     public partial class RestraintDefinitionPage : Page, IObdanixLeftPage
     {
+
+        public RestraintDefinitionPage(CommandController aCommandController, ObdanixModule aModule)
+        {
+            InitializeComponent();
+            pCommander = aCommandController;
+            m_moduleSelected = aModule;
+            titlePage = new TitlePage("", "");
+            TitleFrame.NavigationService.Navigate(titlePage);
+            messagePage = new MessagePage();
+            MessageFrame.NavigationService.Navigate(messagePage);
+            labelPage = new LabelPage();
+            LabelFrame.NavigationService.Navigate(labelPage);
+            anchorPage = new AnchorPage(aCommandController, RevertStatus);
+            multiRestraintPage = new MultiRestraintPage(aCommandController, RevertStatus);
+            rotationalPage = new RotationalRestraintPage(aCommandController, RevertStatus);
+            restraintPage = new RestraintPage(aCommandController, RevertStatus);
+            snubberPage = new SnubberPage(aCommandController, RevertStatus);
+            hvarHangerPage = new VariableHangerPage(aCommandController, RevertStatus);
+            hconHangerPage = new ConstantHangerPage(aCommandController, RevertStatus);
+        }
         IObdanixApplication pApp;
         CommandController pCommander;
         SelectionController pInspector;

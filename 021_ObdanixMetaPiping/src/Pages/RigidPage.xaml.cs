@@ -15,6 +15,29 @@ namespace Obdanix.MetaPiping.Pages
     /// </summary>
     public partial class RigidPage : Page, IObdanixLeftPage
     {
+
+        public RigidPage(CommandController aCommandController, ObdanixModule aModule)
+        {
+            InitializeComponent();
+            m_CommandController = aCommandController;
+            m_ObdanixModule = aModule;
+            m_TitlePage = new TitlePage("", "");
+            TitleFrame.NavigationService.Navigate(m_TitlePage);
+            m_MessagePage = new MessagePage();
+            MessageFrame.NavigationService.Navigate(m_MessagePage);
+            m_OrientationPage = new OrientationPage(AddRigid);
+            OrientationFrame.NavigationService.Navigate(m_OrientationPage);
+            m_InsertionPage = new InsertionPage(InsertRigid);
+            InsertionFrame.NavigationService.Navigate(m_InsertionPage);
+            m_LocalXPage = new LocalXPage();
+            LocalXFrame.NavigationService.Navigate(m_LocalXPage);
+            m_MaterialPage = new MaterialPage();
+            MaterialFrame.NavigationService.Navigate(m_MaterialPage);
+            m_NextNodePage = new NextNodePage();
+            NextNodeFrame.NavigationService.Navigate(m_NextNodePage);
+            m_LabelPage = new LabelPage();
+            LabelFrame.NavigationService.Navigate(m_LabelPage);
+        }
         #region Private Members
 
         private IObdanixApplication m_Application;

@@ -11,6 +11,13 @@ namespace Obdanix.MetaPiping.Pages
 {
     public partial class RoomTemperaturePage : Page
     {
+
+        public RoomTemperaturePage(CommandController aCommandController, IPropertyPageController aPropertyPageController)
+        {
+            InitializeComponent();
+            m_CommandController = aCommandController;
+            m_PropertyPageController = aPropertyPageController;
+        }
         private IObdanixApplication m_Application;
 
         private IPropertyPageController m_PropertyPageController;

@@ -17,6 +17,16 @@ namespace Obdanix.MetaPiping.Pages
     /// </summary>
     public partial class SifPage : Page, Obdanix.MetaPiping.Conception.IObdanixLeftPage 
     {
+
+        public SifPage(CommandController aCommandController)
+        {
+            InitializeComponent();
+            _commandController = aCommandController;
+            m_TitlePage = new TitlePage("", "");
+            TitleFrame.NavigationService.Navigate(m_TitlePage);
+            m_MessagePage = new MessagePage();
+            MessageFrame.NavigationService.Navigate(m_MessagePage);
+        }
         private Obdanix.SDK.IObdanixApplication m_Application;
         private CommandController _commandController;
         private Obdanix.MetaPiping.Draw.DrawController _DrawController;

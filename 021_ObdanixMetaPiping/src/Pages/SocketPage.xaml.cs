@@ -23,6 +23,30 @@ namespace Obdanix.MetaPiping.Pages
     /// </summary>
     public partial class SocketPage : Page, IObdanixLeftPage
     {
+
+        public SocketPage(CommandController aCommandController)
+        {
+            InitializeComponent();
+            aCommandController = aCommandController;
+            aTitlePage = new TitlePage("", "");
+            TitleFrame.NavigationService.Navigate(aTitlePage);
+            aMessagePage = new MessagePage();
+            MessageFrame.NavigationService.Navigate(aMessagePage);
+            aLocalXPageHolder = new LocalXPage();
+            LocalXFrame.NavigationService.Navigate(aLocalXPageHolder);
+            aTagPage = new SectionPage();
+            SectionFrame.NavigationService.Navigate(aTagPage);
+            aOrientationPage = new OrientationPage(CreateSocket);
+            OrientationFrame.NavigationService.Navigate(aOrientationPage);
+            aInsertionPage = new InsertionPage(InsertSocket);
+            InsertionFrame.NavigationService.Navigate(aInsertionPage);
+            aEffectivePropertiesPage = new EffectivePropertiesPage();
+            EffectivePropertiesFrame.NavigationService.Navigate(aEffectivePropertiesPage);
+            aNextNodePage = new NextNodePage();
+            NextNodeFrame.NavigationService.Navigate(aNextNodePage);
+            aThreadPage = new LabelPage();
+            LabelFrame.NavigationService.Navigate(aThreadPage);
+        }
         IObdanixApplication application = null;
         CommandController aCommandController;
         DrawController aDrawController;

@@ -14,6 +14,13 @@ namespace Obdanix.MetaPiping.Pages
 {
     public partial class SoilPage : Page
     {
+
+        public SoilPage(CommandController aCommandController, IPropertyPageController aPropertyPageController)
+        {
+            InitializeComponent();
+            m_CommandController = aCommandController;
+            m_PropertyPageController = aPropertyPageController;
+        }
         /// <summary>
         /// Defines a shadow of the applications interface after its initialisation
         /// </summary>

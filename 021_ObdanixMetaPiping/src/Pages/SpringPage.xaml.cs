@@ -19,6 +19,29 @@ namespace Obdanix.MetaPiping.Pages
 {
     public partial class SpringPage : Page, IObdanixLeftPage
     {
+
+        public SpringPage(CommandController aCommandController, ObdanixModule aModule)
+        {
+            InitializeComponent();
+            _commandController = aCommandController;
+            _module = aModule;
+            _titlePage = new TitlePage("", "");
+            TitleFrame.NavigationService.Navigate(_titlePage);
+            _messagePage = new MessagePage();
+            MessageFrame.NavigationService.Navigate(_messagePage);
+            _localXPage = new LocalXPage();
+            LocalXFrame.NavigationService.Navigate(_localXPage);
+            _orientationPage = new OrientationPage(null);
+            OrientationFrame.NavigationService.Navigate(_orientationPage);
+            _insertionPage = new InsertionPage(null);
+            InsertionFrame.NavigationService.Navigate(_insertionPage);
+            _materialPage = new MaterialPage();
+            MaterialFrame.NavigationService.Navigate(_materialPage);
+            _nextNodePage = new NextNodePage();
+            NextNodeFrame.NavigationService.Navigate(_nextNodePage);
+            _labelPage = new LabelPage();
+            LabelFrame.NavigationService.Navigate(_labelPage);
+        }
         /// <summary>
         /// Side panel for creating, modifying and removing a spring at the selected node. Child
         /// pages are forwarded the same controllers, so every setter must run before

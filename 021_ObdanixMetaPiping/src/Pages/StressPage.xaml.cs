@@ -14,6 +14,15 @@ namespace Obdanix.MetaPiping.Pages
     /// </summary>
     public partial class StressPage : Page
     {
+
+        public StressPage(CommandController aCommandController, IPropertyPageController aPropertyPageController)
+        {
+            InitializeComponent();
+            m_commandController = aCommandController;
+            m_propertyPageController = aPropertyPageController;
+            m_messagePage = new MessagePage();
+            MessageFrame.NavigationService.Navigate(m_messagePage);
+        }
         private IObdanixApplication m_application;
         private CommandController m_commandController;
         private SelectionController m_selectionController;

@@ -16,6 +16,30 @@ namespace Obdanix.MetaPiping.Pages
 {
     public partial class StructuralPage : Page, IObdanixLeftPage
     {
+
+        public StructuralPage(CommandController aCommandController)
+        {
+            InitializeComponent();
+            m_CommandController = aCommandController;
+            m_TitlePage = new TitlePage("", "");
+            TitleFrame.NavigationService.Navigate(m_TitlePage);
+            m_MessagePage = new MessagePage();
+            MessageFrame.NavigationService.Navigate(m_MessagePage);
+            m_LocalXPage = new LocalXPage();
+            LocalXFrame.NavigationService.Navigate(m_LocalXPage);
+            m_SectionPage = new SectionPage();
+            SectionFrame.NavigationService.Navigate(m_SectionPage);
+            m_OrientationPage = new OrientationPage(AddStructural);
+            OrientationFrame.NavigationService.Navigate(m_OrientationPage);
+            m_InsertionPage = new InsertionPage(InsertStructural);
+            InsertionFrame.NavigationService.Navigate(m_InsertionPage);
+            m_EffectivePropertiesPage = new EffectivePropertiesPage();
+            Class1Frame.NavigationService.Navigate(m_EffectivePropertiesPage);
+            m_NextNodePage = new NextNodePage();
+            NextNodeFrame.NavigationService.Navigate(m_NextNodePage);
+            m_LabelPage = new LabelPage();
+            LabelFrame.NavigationService.Navigate(m_LabelPage);
+        }
         private IObdanixApplication m_Application;
         private CommandController m_CommandController;
         private DrawController m_DrawController;

@@ -13,6 +13,11 @@ namespace Obdanix.MetaPiping.Pages
     /// </summary>
     public partial class TeePage : Page
     {
+
+        public TeePage()
+        {
+            InitializeComponent();
+        }
         IObdanixApplication m_Application;
 
         SpecController m_SpecificationController;

@@ -21,6 +21,30 @@ namespace Obdanix.MetaPiping.Pages
     /// </summary>
     public partial class ValvePage : Page, IObdanixLeftPage
     {
+
+        public ValvePage(CommandController aCommandController)
+        {
+            InitializeComponent();
+            m_CommandController = aCommandController;
+            m_TitlePage = new TitlePage("", "");
+            TitleFrame.NavigationService.Navigate(m_TitlePage);
+            m_MessagePage = new MessagePage();
+            MessageFrame.NavigationService.Navigate(m_MessagePage);
+            m_OrientationPage = new OrientationPage(AddValve);
+            OrientationFrame.NavigationService.Navigate(m_OrientationPage);
+            m_InsertionPage = new InsertionPage(InsertValve);
+            InsertionFrame.NavigationService.Navigate(m_InsertionPage);
+            m_LocalXPage = new LocalXPage();
+            LocalXFrame.NavigationService.Navigate(m_LocalXPage);
+            m_SectionPage = new SectionPage();
+            SectionFrame.NavigationService.Navigate(m_SectionPage);
+            m_EffectivePropertiesPage = new EffectivePropertiesPage();
+            Class1Frame.NavigationService.Navigate(m_EffectivePropertiesPage);
+            m_NextNodePage = new NextNodePage();
+            NextNodeFrame.NavigationService.Navigate(m_NextNodePage);
+            m_LabelPage = new LabelPage();
+            LabelFrame.NavigationService.Navigate(m_LabelPage);
+        }
         /// <summary>
         /// Host application; used for translated strings. Null until SetApplication runs, so
         /// message updates check it before use.

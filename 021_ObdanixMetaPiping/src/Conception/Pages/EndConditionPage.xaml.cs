@@ -38,6 +38,12 @@ namespace Obdanix.MetaPiping.Conception.Pages
             InitializeComponent();
         }
 
+        public EndConditionPage(CommandController aCommandController, IPropertyPageController aPropertyPageController) : this()
+        {
+            m_Controller = aCommandController;
+            m_Callback = aPropertyPageController;
+        }
+
         /// <summary>
         /// Sets a reference to the application.
         /// </summary>
