@@ -10,6 +10,7 @@ using devDept.Geometry;
 using devDept.Graphics;
 using System.Windows.Controls;
 using System.Windows.Media.Media3D;
+using Vector3D = System.Windows.Media.Media3D.Vector3D;
 using static Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig;
 
 
@@ -28,66 +29,66 @@ namespace Obdanix.MetaPiping.Pages
                 return;
             }
 
-            // Every step below reads m_FieldPrototype.model, so nothing can be filled without it.
-            if (m_FieldPrototype == null)
+            // Every step below reads selectionController.model, so nothing can be filled without it.
+            if (selectionController == null)
             {
                 return;
             }
 
             // Set here and cleared first in FinalizePage, so it is true only between opening and
             // closing.
-            schemaPrototype = true;
+            m_HasValues = true;
 
             // Small offset of 0.1 along whichever axis the model treats as vertical, giving (0, 0,
             // 0.1) when ZVertical is set and (0, 0.1, 0) otherwise.
-            _TestsPrototype = m_FieldPrototype.model.ZVertical ? new Vector3D(0, 0, 0.1) : new Vector3D(0, 0.1, 0);
+            localizedPos = selectionController.model.ZVertical ? new Vector3D(0, 0, 0.1) : new Vector3D(0, 0.1, 0);
 
             // Clear section list
             SectionCombobox.Items.Clear();
 
             // The list is cleared before being refilled, so opening the page again does not add
             // the same sections twice. Items follow the order of the specification's beam list.
-            foreach (BeamSpecificationModel i in _PrototypePrototype.outofspecSpecification.Beams)
+            foreach (BeamSpecificationModel i in specController.outofspecSpecification.Beams)
             {
                 SectionCombobox.Items.Add(i.SectionName);
             }
-            _StubPrototype.InitializePage();
+            nextNodePage.InitializePage();
             // Labels
             #region LABELS
 
-            m_ValuePrototype.InitializePage();
+            labelPage.InitializePage();
             // Runs after the sub-page has been initialized, so the selection is applied to a ready
             // sub-page.
             SelectionChanged();
 
             // Units   
             // Scantling units
-            Length.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Length);
-            E.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Force);
-            D1.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Diameter);
-            D2.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Diameter);
-            D3.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Angle);
+            Length.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.Length);
+            E.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.Force);
+            D1.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.Diameter);
+            D2.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.Diameter);
+            D3.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.Angle);
 
-            HT.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Diameter);
-            TW.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Diameter);
-            BF.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Diameter);
-            TF.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Diameter);
+            HT.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.Diameter);
+            TW.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.Diameter);
+            BF.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.Diameter);
+            TF.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.Diameter);
 
-            AR.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.SectionArea);
-            XS.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.SectionArea);
-            YS.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.SectionArea);
-            IX.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.SectionInertia);
-            IY.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.SectionInertia);
-            IT.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.SectionInertia);
+            AR.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.SectionArea);
+            XS.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.SectionArea);
+            YS.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.SectionArea);
+            IX.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.SectionInertia);
+            IY.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.SectionInertia);
+            IT.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.SectionInertia);
 
-            HTextbox.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Diameter);
-            BTextbox.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Diameter);
-            TWTextbox.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Diameter);
-            TFTextbox.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Diameter);
+            HTextbox.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.Diameter);
+            BTextbox.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.Diameter);
+            TWTextbox.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.Diameter);
+            TFTextbox.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.Diameter);
 
             // Offset value is in LENGTH
-            Offset1Textbox.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Diameter);
-            Offset2Textbox.ToolTip = m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Diameter);
+            Offset1Textbox.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.Diameter);
+            Offset2Textbox.ToolTip = selectionController.model.Units.GetUnitLabel(UNIT.Diameter);
 
             // Ensures that the unit is shown even when the field is disabled
             Length.SetValue(ToolTipService.ShowOnDisabledProperty, true);
@@ -123,35 +124,35 @@ namespace Obdanix.MetaPiping.Pages
 
         public void FinalizePage()
         {
-            schemaPrototype = false;
+            m_HasValues = false;
 
             // The flag is cleared before the refresh, so each pending change causes one scene
             // invalidation and a second close does none.
-            if (producerPrototype)
+            if (m_HasChanged)
             {
-                producerPrototype = false;
-                procSingleton.InvalidateScene(false);
+                m_HasChanged = false;
+                drawController.InvalidateScene(false);
             }
 
             // Close the sub pages
-            m_ValuePrototype.FinalizePage();
-            _StubPrototype.FinalizePage();
-            m_VisitorPrototype.FinalizePage();
-            _ReponsePrototype.FinalizePage();
+            labelPage.FinalizePage();
+            nextNodePage.FinalizePage();
+            orientationPage.FinalizePage();
+            insertionPage.FinalizePage();
 
-            if (m_FieldPrototype == null)
+            if (selectionController == null)
             {
                 return;
             }
 
-            // The comparison runs only when nothing is selected, servicePrototype is null, the
-            // left mouse button is recorded, _ComparatorPrototype is non-zero and
-            // m_StructPrototype exists.
-            if (m_FieldPrototype.selectedList.Count == 0
-                && servicePrototype == null
-                && m_FieldPrototype.mouseButton == FenceMouseButton.Left
-                && _ComparatorPrototype != 0
-                && m_StructPrototype != null)
+            // The comparison runs only when nothing is selected, selectedSection is null, the
+            // left mouse button is recorded, regionBF is non-zero and
+            // LocalBetaData exists.
+            if (selectionController.selectedList.Count == 0
+                && selectedSection == null
+                && selectionController.mouseButton == System.Windows.Input.MouseButton.Left
+                && regionBF != 0
+                && LocalBetaData != null)
             {
                 CompareSingleton();
             }

@@ -27,38 +27,38 @@ namespace Obdanix.MetaPiping.Pages
                 return;
 
             // Case of selection change before displaying the page
-            if (m_FieldPrototype == null)
+            if (selectionController == null)
                 return;
-            if (!schemaPrototype)
+            if (!m_HasValues)
                 return;
 
             // The cached node, beam and positions are cleared first, so a branch that returns
             // early never leaves values from the previous selection behind.
-            _FacadePrototype = null;
-            servicePrototype = null;
-            producerPrototype = false;
-            _IdentifierPrototype.X = _IdentifierPrototype.Y = _IdentifierPrototype.Z = 0;
-            errorPrototype.X = errorPrototype.Y = errorPrototype.Z = 0;
+            selectedNode = null;
+            selectedSection = null;
+            m_HasChanged = false;
+            shareSect.X = shareSect.Y = shareSect.Z = 0;
+            localizedRot.X = localizedRot.Y = localizedRot.Z = 0;
             ButtonFrame.Height = 0;
             NextNodeFrame.Height = 0;
             AddSingleton(false);
 
             // Any selection other than exactly one item shows a message and hides the properties.
             // An empty selection and a multiple selection both land here.
-            if (m_FieldPrototype.selectedList.Count != 1)
+            if (selectionController.selectedList.Count != 1)
             {
-                if (_BroadcasterSingleton != null)
+                if (m_Broadcaster != null)
                 {
-                    if (m_FieldPrototype.GetSelectionType() == SelectionType.ElementSelection)
-                        m_StatusPrototype.Message.Text = _BroadcasterSingleton.GetTranslated(ParamsDatabaseConfig.DeleteReponse(316));
+                    if (selectionController.GetSelectionType() == SelectionType.ElementSelection)
+                        messagePage.Message.Text = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(316));
                     else
-                        m_StatusPrototype.Message.Text = _BroadcasterSingleton.GetTranslated(ParamsDatabaseConfig.DeleteReponse(320));
+                        messagePage.Message.Text = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(320));
                 }
                 MessageFrame.Height = 40;
                 BeamProperties.Visibility = Visibility.Hidden;
                 BeamPanel.Height = 0;
                 StructurePanel.Height = 0;
-                procSingleton.InvalidateScene(false);
+                drawController.InvalidateScene(false);
                 return;
             }
 
@@ -66,11 +66,11 @@ namespace Obdanix.MetaPiping.Pages
             BeamProperties.Visibility = Visibility.Visible;
             // The beam panel is used only in the Plant3D module and the structure panel only in
             // the Structure3D module. A height of 0 collapses the panel that is not in use.
-            BeamPanel.Visibility = m_ClientPrototype == ObdanixModule.Plant3D ? Visibility.Visible : Visibility.Hidden;
-            BeamPanel.Height = m_ClientPrototype == ObdanixModule.Plant3D ? m_InitializerPrototype : 0;
-            StructurePanel.Visibility = m_ClientPrototype == ObdanixModule.Structure3D ? Visibility.Visible : Visibility.Hidden;
-            StructurePanel.Height = m_ClientPrototype == ObdanixModule.Structure3D ? _ConfigurationPrototype : 0;
-            _PoolPrototype.SetValues(0, 0, 0, null);
+            BeamPanel.Visibility = projectRemote == ObdanixModule.Plant3D ? Visibility.Visible : Visibility.Hidden;
+            BeamPanel.Height = projectRemote == ObdanixModule.Plant3D ? sectionHeigth : 0;
+            StructurePanel.Visibility = projectRemote == ObdanixModule.Structure3D ? Visibility.Visible : Visibility.Hidden;
+            StructurePanel.Height = projectRemote == ObdanixModule.Structure3D ? regionHT : 0;
+            localXPage.SetValues(0, 0, 0, null);
 
             // All fields are reset to defaults before the node or beam branch fills them. A field
             // the branch does not touch therefore shows its default and not the last beam's value.
@@ -88,23 +88,23 @@ namespace Obdanix.MetaPiping.Pages
             D3.Text = ParamsDatabaseConfig.DeleteReponse(140);
             D3.IsEnabled = false;
             OrientationFrame.Height = 0;
-            m_VisitorPrototype.SetActive(false);
+            orientationPage.SetActive(false);
             InsertionFrame.Height = 0;
-            GraphicalEndingGrid.Height = _AnnotationPrototype;
+            GraphicalEndingGrid.Height = regionTW;
             Extremity1Combo.SelectedIndex = 0;
             Extremity2Combo.SelectedIndex = 0;
             Offset1Textbox.Text = ParamsDatabaseConfig.DeleteReponse(140);
             Offset2Textbox.Text = ParamsDatabaseConfig.DeleteReponse(140);
             Joint1Combo.SelectedIndex = -1;
             Joint2Combo.SelectedIndex = -1;
-            _ConsumerPrototype = null;
-            merchantPrototype = null;
-            _UtilsPrototype = null;
-            m_IssuerPrototype = null;
-            connectionPrototype = null;
-            _ImporterPrototype = null;
-            m_IteratorPrototype = null;
-            _RefPrototype = null;
+            beamJoint1 = null;
+            beamJoint2 = null;
+            materialBase = null;
+            materialR1 = null;
+            materialL = null;
+            materialT = null;
+            materialR2 = null;
+            materialTT = null;
             BucklingXTextbox.Text = ParamsDatabaseConfig.DeleteReponse(312);
             BucklingYTextbox.Text = ParamsDatabaseConfig.DeleteReponse(312);
             BucklingZTextbox.Text = ParamsDatabaseConfig.DeleteReponse(312);
@@ -112,31 +112,31 @@ namespace Obdanix.MetaPiping.Pages
 
             // A node selection prepares a new beam from the current specification rather than
             // showing an existing one.
-            Node node = m_FieldPrototype.selectedList[0] as Node;
+            Node node = selectionController.selectedList[0] as Node;
 
             if (node != null)
             {
-                _FacadePrototype = node;
-                if (_PrototypePrototype.currentPipingValues.MKS_SpecBeamSection != null)
+                selectedNode = node;
+                if (specController.currentPipingValues.MKS_SpecBeamSection != null)
                 {
                     // The specification section is deep-cloned so that edits on this page do not
                     // change the specification itself.
-                    m_InstancePrototype = _PrototypePrototype.currentPipingValues.MKS_SpecBeamSection.DeepClone();
-                    callbackPrototype = _PrototypePrototype.currentPipingValues.SpecMaterial;
+                    sectionSelected = specController.currentPipingValues.MKS_SpecBeamSection.DeepClone();
+                    beamMaterial = specController.currentPipingValues.SpecMaterial;
                 }
                 else
                 {
-                    m_InstancePrototype = null;
-                    callbackPrototype = null;
+                    sectionSelected = null;
+                    beamMaterial = null;
                 }
 
                 GraphicalEndingGrid.Height = 0;
-                m_VisitorPrototype.InitializePage(node.Coor.X, node.Coor.Y, node.Coor.Z, false);
-                _IdentifierPrototype.X = node.Coor.X;
-                _IdentifierPrototype.Y = node.Coor.Y;
-                _IdentifierPrototype.Z = node.Coor.Z;
+                orientationPage.InitializePage(node.Coor.X, node.Coor.Y, node.Coor.Z, false);
+                shareSect.X = node.Coor.X;
+                shareSect.Y = node.Coor.Y;
+                shareSect.Z = node.Coor.Z;
 
-                Obdanix.MetaPiping.Core.ModelHelper.CalculateDirection(node, ref errorPrototype);
+                Obdanix.MetaPiping.Core.ModelHelper.CalculateDirection(node, ref localizedRot);
 
                 if (BeamType.SelectedIndex == -1)
                     BeamType.SelectedIndex = 0;
@@ -145,8 +145,8 @@ namespace Obdanix.MetaPiping.Pages
                 // other case insertion is switched off.
                 if (node.Elements.Count == 1)
                 {
-                    OrientationFrame.Height = _DatabasePrototype;
-                    m_VisitorPrototype.SetActive(true);
+                    OrientationFrame.Height = sectionAxisG;
+                    orientationPage.SetActive(true);
                 }
                 else
                 {
@@ -165,87 +165,87 @@ namespace Obdanix.MetaPiping.Pages
 
                 // With a specification section the section is fixed: the combo is disabled and
                 // only the specification's dimensions are shown.
-                if (_PrototypePrototype.currentPipingValues.MKS_SpecBeamSection != null)
+                if (specController.currentPipingValues.MKS_SpecBeamSection != null)
                 {
-                    SectionCombobox.SelectedItem = _PrototypePrototype.currentPipingValues.MKS_SpecBeamSection.Description;
+                    SectionCombobox.SelectedItem = specController.currentPipingValues.MKS_SpecBeamSection.Description;
                     SectionCombobox.IsEnabled = false;
-                    HTextbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Diameter, _PrototypePrototype.currentPipingValues.MKS_SpecBeamSection.H);
-                    BTextbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Diameter, _PrototypePrototype.currentPipingValues.MKS_SpecBeamSection.B);
-                    TWTextbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Diameter, _PrototypePrototype.currentPipingValues.MKS_SpecBeamSection.Tw);
-                    TFTextbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Diameter, _PrototypePrototype.currentPipingValues.MKS_SpecBeamSection.Tf);
+                    HTextbox.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, specController.currentPipingValues.MKS_SpecBeamSection.H);
+                    BTextbox.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, specController.currentPipingValues.MKS_SpecBeamSection.B);
+                    TWTextbox.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, specController.currentPipingValues.MKS_SpecBeamSection.Tw);
+                    TFTextbox.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, specController.currentPipingValues.MKS_SpecBeamSection.Tf);
                     SectionCanvas.Children.Clear();
-                    procSingleton.DrawBeamSectionOnCanvas(_PrototypePrototype.currentPipingValues.MKS_SpecBeamSection, SectionCanvas);
+                    drawController.DrawBeamSectionOnCanvas(specController.currentPipingValues.MKS_SpecBeamSection, SectionCanvas, System.Windows.Media.Brushes.White, 1);
                 }
 
-                m_DecoratorPrototype.SetCurrentMaterial(_PrototypePrototype.currentPipingValues.SpecMaterial);
-                m_DecoratorPrototype.SelectionChanged(m_FieldPrototype.model);
-                NextNodeFrame.Height = m_BridgePrototype;
-                procSingleton.InvalidateScene(false);
+                materialPage.SetCurrentMaterial(specController.currentPipingValues.SpecMaterial);
+                materialPage.SelectionChanged(selectionController.model);
+                NextNodeFrame.Height = regionW;
+                drawController.InvalidateScene(false);
                 return;
             }
 
             // A selection that is neither a node nor a beam hides the properties without any
             // message.
-            Beam beam = m_FieldPrototype.selectedList[0] as Beam;
+            Beam beam = selectionController.selectedList[0] as Beam;
             if (beam == null)
             {
                 MessageFrame.Height = 0;
                 BeamProperties.Visibility = Visibility.Hidden;
-                procSingleton.InvalidateScene(false);
+                drawController.InvalidateScene(false);
                 return;
             }
 
-            servicePrototype = beam;
+            selectedSection = beam;
             // A beam that is not part of the current model is not shown for editing. The material
             // control is still refreshed.
-            if (!Obdanix.MetaPiping.Core.ModelHelper.IsSelectedFromModel(servicePrototype, m_FieldPrototype.model))
+            if (!Obdanix.MetaPiping.Core.ModelHelper.IsSelectedFromModel(selectedSection, selectionController.model))
             {
                 MessageFrame.Height = 0;
                 BeamProperties.Visibility = Visibility.Hidden;
-                m_DecoratorPrototype.SelectionChanged(m_FieldPrototype.model);
-                procSingleton.InvalidateScene(false);
+                materialPage.SelectionChanged(selectionController.model);
+                drawController.InvalidateScene(false);
                 return;
             }
 
             // The section and material are edited as copies, so the beam keeps its values until
             // the changes are applied.
-            m_InstancePrototype = beam.Section.DeepClone();
-            callbackPrototype = new MaterialModel("");
-            callbackPrototype.Clone(m_FieldPrototype.model, beam.Material);
+            sectionSelected = beam.Section.DeepClone();
+            beamMaterial = new MaterialModel("");
+            beamMaterial.Clone(selectionController.model, beam.Material);
 
-            Length.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Length, beam.DL.Length);
+            Length.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Length, beam.DL.Length);
             Length.IsEnabled = false;
             chkCable.IsChecked = beam.IsCable;
 
             // Only an existing beam shows the apply buttons.
             ButtonFrame.Height = 55;
-            producerPrototype = true;
+            m_HasChanged = true;
             ExcludeSingleton();
             // The section type selects the panel. Index 0 shows the area and inertia fields, and
             // other types show the height, flange and thickness fields.
             BeamType.SelectedIndex = (int)beam.Section.Type;
 
             // The direction is set before the panel fields are filled.
-            _PoolPrototype.SetValues(beam.XDir.X, beam.XDir.Y, beam.XDir.Z, beam);
+            localXPage.SetValues(beam.XDir.X, beam.XDir.Y, beam.XDir.Z, beam);
 
             if (BeamType.SelectedIndex == 0)
             {
-                AR.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Force, beam.Section.A);
-                XS.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Force, beam.Section.Ax);
-                YS.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Force, beam.Section.Ay);
-                IX.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.SectionInertia, beam.Section.Ix);
-                IY.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.SectionInertia, beam.Section.Iy);
-                IT.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.SectionInertia, beam.Section.It);
+                AR.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Force, beam.Section.A);
+                XS.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Force, beam.Section.Ax);
+                YS.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Force, beam.Section.Ay);
+                IX.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.SectionInertia, beam.Section.Ix);
+                IY.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.SectionInertia, beam.Section.Iy);
+                IT.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.SectionInertia, beam.Section.It);
             }
             else
             {
-                HT.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Diameter, beam.Section.H);
-                BF.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Diameter, beam.Section.B);
-                TW.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Diameter, beam.Section.Tw);
-                TF.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Diameter, beam.Section.Tf);
+                HT.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, beam.Section.H);
+                BF.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, beam.Section.B);
+                TW.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, beam.Section.Tw);
+                TF.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, beam.Section.Tf);
             }
 
-            E.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Density, beam.E);
+            E.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Density, beam.E);
             R1.IsChecked = beam.Joint1 != null;
             R2.IsChecked = beam.Joint2 != null;
 
@@ -254,25 +254,25 @@ namespace Obdanix.MetaPiping.Pages
             // model outside these three leaves the reset defaults in place.
             switch (beam.MassModel)
             {
-                case MassModel.Cylindrical:
+                case MassModel.Density:
                     Radio1.IsChecked = true;
-                    D1.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.LinearMass, beam.Mass);
+                    D1.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.LinearMass, beam.Mass);
                     D1.IsEnabled = true;
                     break;
-                case MassModel.Distributed:
+                case MassModel.MaterialDensity:
                     Radio2.IsChecked = true;
-                    D2.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.LinearMass, beam.Mass);
+                    D2.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.LinearMass, beam.Mass);
                     D2.IsEnabled = true;
                     break;
-                case MassModel.Refined:
+                case MassModel.Linear:
                     Radio3.IsChecked = true;
-                    D3.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Mass, beam.Mass);
+                    D3.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Mass, beam.Mass);
                     D3.IsEnabled = true;
                     break;
             }
 
-            Offset1Textbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Diameter, beam.Offset1);
-            Offset2Textbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Diameter, beam.Offset2);
+            Offset1Textbox.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, beam.Offset1);
+            Offset2Textbox.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, beam.Offset2);
             // Maps the joint to its combo index: no joint is 0, bolted is 2, welded is 3, and any
             // other joint kind is 1. This order must match the combo items.
             Joint1Combo.SelectedIndex = (beam.Joint1 == null) ? 0 : (beam.Joint1 is BoltedJoint) ? 2 : (beam.Joint1 is WeldedJoint) ? 3 : 1;
@@ -282,22 +282,22 @@ namespace Obdanix.MetaPiping.Pages
 
             SectionCombobox.SelectedItem = beam.Section.Description;
             SectionCombobox.IsEnabled = true;
-            HTextbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Diameter, beam.Section.H);
-            BTextbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Diameter, beam.Section.B);
-            TWTextbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Diameter, beam.Section.Tw);
-            TFTextbox.Text = m_FieldPrototype.model.Units.ConvertFromMKSToString(UNIT.Diameter, beam.Section.Tf);
+            HTextbox.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, beam.Section.H);
+            BTextbox.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, beam.Section.B);
+            TWTextbox.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, beam.Section.Tw);
+            TFTextbox.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, beam.Section.Tf);
 
             // Update section 2D drawing
             SectionCanvas.Children.Clear();
-            procSingleton.DrawBeamSectionOnCanvas(beam.Section, SectionCanvas);
+            drawController.DrawBeamSectionOnCanvas(beam.Section, SectionCanvas, System.Windows.Media.Brushes.White, 1);
 
             // Joints are deep-cloned so that edits stay local until they are applied. A missing
             // joint leaves the field null, as set by the reset above.
             if (beam.Joint1 != null)
-                _ConsumerPrototype = Joint.DeepClone(beam.Joint1);
+                beamJoint1 = Joint.DeepClone(beam.Joint1);
 
             if (beam.Joint2 != null)
-                merchantPrototype = Joint.DeepClone(beam.Joint2);
+                beamJoint2 = Joint.DeepClone(beam.Joint2);
 
             BucklingXTextbox.Text = StrUtils.SmartFormat(beam.BucklingX);
             BucklingYTextbox.Text = StrUtils.SmartFormat(beam.BucklingY);
@@ -305,11 +305,11 @@ namespace Obdanix.MetaPiping.Pages
 
             LTBCombobox.SelectedIndex = (int)beam.LTBmodel;
 
-            m_DecoratorPrototype.SetCurrentMaterial(m_FieldPrototype.model, beam.Material);
-            m_ValuePrototype.SetLabel(beam.Label);
-            m_DecoratorPrototype.SelectionChanged(m_FieldPrototype.model);
+            materialPage.SetCurrentMaterial(selectionController.model, beam.Material);
+            labelPage.SetLabel(beam.Label);
+            materialPage.SelectionChanged(selectionController.model);
 
-            procSingleton.InvalidateScene(false);
+            drawController.InvalidateScene(false);
         }
         #endregion
 

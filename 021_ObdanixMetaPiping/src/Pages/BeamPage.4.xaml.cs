@@ -28,13 +28,13 @@ namespace Obdanix.MetaPiping.Pages
             Extremity1Combo.Items.Clear();
             Extremity1Combo.Items.Add(new ComboBoxItem
             {
-                Content = _BroadcasterSingleton.GetTranslated("L-Miter"),
+                Content = m_Broadcaster.GetTranslated("L-Miter"),
                 Tag = BeamExtremity.LMiter
             });
             Extremity2Combo.Items.Clear();
             Extremity2Combo.Items.Add(new ComboBoxItem
             {
-                Content = _BroadcasterSingleton.GetTranslated("L-Miter"),
+                Content = m_Broadcaster.GetTranslated("L-Miter"),
                 Tag = BeamExtremity.LMiter
             });
             Extremity1Combo.Visibility = Visibility.Hidden;
@@ -47,8 +47,8 @@ namespace Obdanix.MetaPiping.Pages
             Beam2Text.Visibility = Visibility.Hidden;
             // Each edit-joint button shows only when its joint object exists. This holds whether
             // or not a beam is being edited.
-            EditJoint1.Visibility = (_ConsumerPrototype != null) ? Visibility.Visible : Visibility.Hidden;
-            EditJoint2.Visibility = (merchantPrototype != null) ? Visibility.Visible : Visibility.Hidden;
+            EditJoint1.Visibility = (beamJoint1 != null) ? Visibility.Visible : Visibility.Hidden;
+            EditJoint2.Visibility = (beamJoint2 != null) ? Visibility.Visible : Visibility.Hidden;
             Joint1Text.Visibility = Visibility.Visible;
             Joint1Combo.Visibility = Visibility.Visible;
             Joint2Text.Visibility = Visibility.Visible;
@@ -60,7 +60,7 @@ namespace Obdanix.MetaPiping.Pages
 
             // Without a beam there are no nodes to query, so the end, beam and offset controls
             // stay hidden.
-            if (servicePrototype == null)
+            if (selectedSection == null)
                 return;
 
             Extremity1Combo.Visibility = Visibility.Visible;
@@ -85,7 +85,7 @@ namespace Obdanix.MetaPiping.Pages
             Beam1Combo.Items.Clear();
             // Neighbours are shown as 1, 2, 3… in the order GetAdjacentBeams returns them. The
             // beam object itself is kept in Tag.
-            var adjBeamsOnTheNode1 = servicePrototype.GetAdjacentBeams(servicePrototype.Node1);
+            var adjBeamsOnTheNode1 = selectedSection.GetAdjacentBeams(selectedSection.Node1);
             foreach (var item in adjBeamsOnTheNode1)
             {
                 var newComboBoxItem = new ComboBoxItem { Content = i, Tag = item };
@@ -97,35 +97,35 @@ namespace Obdanix.MetaPiping.Pages
             {
                 Extremity1Combo.Items.Add(new ComboBoxItem
                 {
-                    Content = _BroadcasterSingleton.GetTranslated("T-Joint"),
+                    Content = m_Broadcaster.GetTranslated("T-Joint"),
                     Tag = BeamExtremity.TJoint
                 });
                 Extremity1Combo.Items.Add(new ComboBoxItem
                 {
-                    Content = _BroadcasterSingleton.GetTranslated(ParamsDatabaseConfig.DeleteReponse(260)),
+                    Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(260)),
                     Tag = BeamExtremity.RemoveDoubleEnd
                 });
                 Extremity1Combo.Items.Add(new ComboBoxItem
                 {
-                    Content = _BroadcasterSingleton.GetTranslated("Remove Single End"),
+                    Content = m_Broadcaster.GetTranslated("Remove Single End"),
                     Tag = BeamExtremity.RemoveSingleEnd
                 });
             }
             // Free End is offered only when an anchor plate lies within 0.001 of the node.
-            if (ModelHelper.FindFirstAnchorPlateOnNode(m_FieldPrototype.model, servicePrototype.Node1, 0.001) != null)
+            if (ModelHelper.FindFirstAnchorPlateOnNode(selectionController.model, selectedSection.Node1, 0.001) != null)
                 Extremity1Combo.Items.Add(new ComboBoxItem
                 {
-                    Content = _BroadcasterSingleton.GetTranslated("Free End"),
+                    Content = m_Broadcaster.GetTranslated("Free End"),
                     Tag = BeamExtremity.FreeEnd
                 });
 
             // The match uses reference equality on Tag, so the stored beam must be the same
             // instance GetAdjacentBeams returned. If none matches, nothing is selected.
-            if (servicePrototype.Extremity1Beam != null)
+            if (selectedSection.Extremity1Beam != null)
             {
                 foreach (ComboBoxItem ci in Beam1Combo.Items)
                 {
-                    if (ci.Tag == servicePrototype.Extremity1Beam)
+                    if (ci.Tag == selectedSection.Extremity1Beam)
                     {
                         Beam1Combo.SelectedItem = ci;
                         break;
@@ -142,7 +142,7 @@ namespace Obdanix.MetaPiping.Pages
             i = 1;
             Beam2Combo.Items.Clear();
             // Same steps as for the first node, applied to Node2.
-            var adjBeamsOnTheNode2 = servicePrototype.GetAdjacentBeams(servicePrototype.Node2);
+            var adjBeamsOnTheNode2 = selectedSection.GetAdjacentBeams(selectedSection.Node2);
             foreach (var item in adjBeamsOnTheNode2)
             {
                 var newComboBoxItem = new ComboBoxItem { Content = i, Tag = item };
@@ -153,32 +153,32 @@ namespace Obdanix.MetaPiping.Pages
             {
                 Extremity2Combo.Items.Add(new ComboBoxItem
                 {
-                    Content = _BroadcasterSingleton.GetTranslated("T-Joint"),
+                    Content = m_Broadcaster.GetTranslated("T-Joint"),
                     Tag = BeamExtremity.TJoint
                 });
                 Extremity2Combo.Items.Add(new ComboBoxItem
                 {
-                    Content = _BroadcasterSingleton.GetTranslated(ParamsDatabaseConfig.DeleteReponse(260)),
+                    Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(260)),
                     Tag = BeamExtremity.RemoveDoubleEnd
                 });
                 Extremity2Combo.Items.Add(new ComboBoxItem
                 {
-                    Content = _BroadcasterSingleton.GetTranslated("Remove Single End"),
+                    Content = m_Broadcaster.GetTranslated("Remove Single End"),
                     Tag = BeamExtremity.RemoveSingleEnd
                 });
             }
-            if (ModelHelper.FindFirstAnchorPlateOnNode(m_FieldPrototype.model, servicePrototype.Node2, 0.001) != null)
+            if (ModelHelper.FindFirstAnchorPlateOnNode(selectionController.model, selectedSection.Node2, 0.001) != null)
                 Extremity2Combo.Items.Add(new ComboBoxItem
                 {
-                    Content = _BroadcasterSingleton.GetTranslated("Free End"),
+                    Content = m_Broadcaster.GetTranslated("Free End"),
                     Tag = BeamExtremity.FreeEnd
                 });
 
-            if (servicePrototype.Extremity2Beam != null)
+            if (selectedSection.Extremity2Beam != null)
             {
                 foreach (ComboBoxItem ci in Beam2Combo.Items)
                 {
-                    if (ci.Tag == servicePrototype.Extremity2Beam)
+                    if (ci.Tag == selectedSection.Extremity2Beam)
                     {
                         Beam2Combo.SelectedItem = ci;
                         break;
@@ -203,12 +203,12 @@ namespace Obdanix.MetaPiping.Pages
             , out double _density)
         {
             // An all-zero orientation counts as undefined and gets a default below.
-            _PoolPrototype.GetValues(out scX, out scY, out scZ);
+            localXPage.GetValues(out scX, out scY, out scZ);
 
             // Without a defined orientation, use the vertical axis unless the beam itself is vertical
             if (scX == 0 && scY == 0 && scZ == 0)
             {
-                if (m_FieldPrototype.model.ZVertical)
+                if (selectionController.model.ZVertical)
                 {
                     // For a Z-vertical model, a beam with any X or Y component gets Z as its
                     // orientation. A purely vertical beam such as (0,0,5) gets X instead, so the
@@ -271,7 +271,7 @@ namespace Obdanix.MetaPiping.Pages
                 if (double.TryParse(D1.Text, out _density))
                 { }
                 else _density = 0;
-                _density = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.Density, _density);
+                _density = selectionController.model.Units.ConvertToMKS(UNIT.Density, _density);
                 MT = MassModel.Density;
             }
             else if (Radio2.IsChecked.Value)
@@ -279,37 +279,37 @@ namespace Obdanix.MetaPiping.Pages
                 if (double.TryParse(D2.Text, out _density))
                 { }
                 else _density = 0;
-                _density = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.Density, _density);
-                MT = MassModel.FullMass;
+                _density = selectionController.model.Units.ConvertToMKS(UNIT.Density, _density);
+                MT = MassModel.MaterialDensity;
             }
             else
             {
                 if (double.TryParse(D3.Text, out _density))
                 { }
                 else _density = 0;
-                _density = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.LinearMass, _density);
-                MT = MassModel.LinearMass;
+                _density = selectionController.model.Units.ConvertToMKS(UNIT.LinearMass, _density);
+                MT = MassModel.Linear;
             }
 
             // Conversion happens after parsing, so the fields are read in display units. Section
             // moduli use the area unit, and inertias use the fourth-power length unit.
-            modulus = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.YoungModulus, modulus);
-            area = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.SectionArea, area);
-            xs = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.SectionArea, xs);
-            ys = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.SectionArea, ys);
-            ix = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.SectionInertia, ix);
-            iy = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.SectionInertia, iy);
-            it = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.SectionInertia, it);
-            ht = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.Length, ht);
-            bf = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.Length, bf);
-            tw = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.Length, tw);
-            tf = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.Length, tf);
+            modulus = selectionController.model.Units.ConvertToMKS(UNIT.YoungModulus, modulus);
+            area = selectionController.model.Units.ConvertToMKS(UNIT.SectionArea, area);
+            xs = selectionController.model.Units.ConvertToMKS(UNIT.SectionArea, xs);
+            ys = selectionController.model.Units.ConvertToMKS(UNIT.SectionArea, ys);
+            ix = selectionController.model.Units.ConvertToMKS(UNIT.SectionInertia, ix);
+            iy = selectionController.model.Units.ConvertToMKS(UNIT.SectionInertia, iy);
+            it = selectionController.model.Units.ConvertToMKS(UNIT.SectionInertia, it);
+            ht = selectionController.model.Units.ConvertToMKS(UNIT.Length, ht);
+            bf = selectionController.model.Units.ConvertToMKS(UNIT.Length, bf);
+            tw = selectionController.model.Units.ConvertToMKS(UNIT.Length, tw);
+            tf = selectionController.model.Units.ConvertToMKS(UNIT.Length, tf);
 
             // The beam type is the list position, and it is -1 when nothing is selected.
             type = BeamType.SelectedIndex;
 
             // The local X direction must not be parallel to the beam axis
-            Vector3D d2 = _PoolPrototype.GetXDir();
+            Vector3D d2 = localXPage.GetXDir();
             // Both vectors are normalized so that only direction counts. For example, (0,0,2) and
             // (0,0,-5) become opposite unit vectors and are rejected.
             d2.Normalize();
@@ -328,21 +328,21 @@ namespace Obdanix.MetaPiping.Pages
         /// </summary>
         void CompareSingleton()
         {
-            if (m_StructPrototype == null)
+            if (LocalBetaData == null)
                 return;
             // Assumes Data is a list whose first entry is an Element. Only that first entry is
             // cut.
-            var item = (Element)((List<Object>)m_StructPrototype.Data)[0];
-            var c1 = new CutCommandEx(m_FieldPrototype.model, item, item.Node1, _ComparatorPrototype, "", false);
+            var item = (Element)((List<Object>)LocalBetaData.Data)[0];
+            var c1 = new CutCommandEx(selectionController.model, item, item.Node1, regionBF, "", false);
             // The cut goes through the command list rather than being applied directly.
-            _ParamSingleton.AddCommand(c1);
+            m_CommandController.AddCommand(c1);
             // The previous selection is cleared before the new node is selected, so only the cut
             // node ends up selected.
-            m_FieldPrototype.UnselectList();
-            m_FieldPrototype.AddNodeToSelection(c1.newNode);
+            selectionController.UnselectList();
+            selectionController.AddNodeToSelection(c1.newNode);
             // Plugins are told about the changed selection before the tool and page are reset.
-            m_FieldPrototype.NotifyAllPluginsFromSelectionChanged();
-            procSingleton.currentTool = DrawTool.Point;
+            selectionController.NotifyAllPluginsFromSelectionChanged();
+            drawController.currentTool = DrawTool.Point;
             // The page is rebuilt last so it reflects the model after the cut.
             InitializePage();
         }

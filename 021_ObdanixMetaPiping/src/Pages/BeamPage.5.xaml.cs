@@ -56,110 +56,110 @@ namespace Obdanix.MetaPiping.Pages
 			if (!ParamsDatabaseConfig.InvokeReponse(240)) return;
 			// Exactly one selected item is required; an empty or multiple selection does nothing
 			// and shows no message.
-			if (m_FieldPrototype.selectedList.Count != 1) return;
+			if (selectionController.selectedList.Count != 1) return;
 
-			t_Node = m_FieldPrototype.selectedList[0] as Node;
+			t_Node = selectionController.selectedList[0] as Node;
 			if (t_Node != null)
 			{
-				if (_PrototypePrototype.currentPipingValues.SpecMaterial != null)
+				if (specController.currentPipingValues.SpecMaterial != null)
 				{
 					// When the section cannot be defined, the user gets message 324 and nothing is
 					// changed.
 					if (DefineSingleton(p_X, p_Y, p_Z, out x, out y, out v, out sectionType, out A, out isUShape, out isZShape, out flangeThickness, out webThickness,
 						out webHeight, out flangeWidth, out bottomFlangeWidth, out dimA, out dimB, out dimC, out alpha1, out alpha2, out ID, out mass))
 					{
-						module = m_ClientPrototype;
+						module = projectRemote;
 						switch (module)
 						{
 							case ObdanixModule.SPECIFICATION_BROWSER:
-								if (_PrototypePrototype.currentPipingValues.SpecMaterial == null
-									|| _PrototypePrototype.currentPipingValues.MKS_SpecBeamSection == null)
+								if (specController.currentPipingValues.SpecMaterial == null
+									|| specController.currentPipingValues.MKS_SpecBeamSection == null)
 								{
-									System.Windows.MessageBox.Show(_BroadcasterSingleton.GetTranslated(ParamsDatabaseConfig.DeleteReponse(336)));
+									System.Windows.MessageBox.Show(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(336)));
 									return;
 								}
 
-								_PrototypePrototype.currentPipingValues.Layer = m_SingletonPrototype.CurrentLayer;
-								_PrototypePrototype.currentPipingValues.Label = m_ValuePrototype.GetLabel();
+								specController.currentPipingValues.Layer = layerController.CurrentLayer;
+								specController.currentPipingValues.Label = labelPage.GetLabel();
 
 								if (Extremity1Combo.SelectedItem != null)
-									_PrototypePrototype.currentPipingValues.BeamExtremity1 = (BeamExtremity)((ComboBoxItem)Extremity1Combo.SelectedItem).Tag;
+									specController.currentPipingValues.BeamExtremity1 = (BeamExtremity)((ComboBoxItem)Extremity1Combo.SelectedItem).Tag;
 								else
-									_PrototypePrototype.currentPipingValues.BeamExtremity1 = BeamExtremity.None;
+									specController.currentPipingValues.BeamExtremity1 = BeamExtremity.None;
 								if (Extremity2Combo.SelectedItem != null)
-									_PrototypePrototype.currentPipingValues.BeamExtremity2 = (BeamExtremity)((ComboBoxItem)Extremity2Combo.SelectedItem).Tag;
+									specController.currentPipingValues.BeamExtremity2 = (BeamExtremity)((ComboBoxItem)Extremity2Combo.SelectedItem).Tag;
 								else
-									_PrototypePrototype.currentPipingValues.BeamExtremity2 = BeamExtremity.None;
+									specController.currentPipingValues.BeamExtremity2 = BeamExtremity.None;
 								// The Content of the combo item is unboxed straight to int, so
 								// every item placed in Beam1Combo and Beam2Combo must hold a boxed
 								// int, or this throws.
 								if (Beam1Combo.SelectedItem != null)
-									_PrototypePrototype.currentPipingValues.BeamIndexExtremity1 = (int)((ComboBoxItem)Beam1Combo.SelectedItem).Content;
+									specController.currentPipingValues.BeamIndexExtremity1 = (int)((ComboBoxItem)Beam1Combo.SelectedItem).Content;
 								else
-									_PrototypePrototype.currentPipingValues.BeamIndexExtremity1 = 0;
+									specController.currentPipingValues.BeamIndexExtremity1 = 0;
 								if (Beam2Combo.SelectedItem != null)
-									_PrototypePrototype.currentPipingValues.BeamIndexExtremity2 = (int)((ComboBoxItem)Beam2Combo.SelectedItem).Content;
+									specController.currentPipingValues.BeamIndexExtremity2 = (int)((ComboBoxItem)Beam2Combo.SelectedItem).Content;
 								else
-									_PrototypePrototype.currentPipingValues.BeamIndexExtremity2 = 0;
+									specController.currentPipingValues.BeamIndexExtremity2 = 0;
 
 								// Offsets are entered in small-length display units and stored in
 								// MKS.
-								_PrototypePrototype.currentPipingValues.BeamOffset1 = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.Diameter, Offset1Textbox.Text);
-								_PrototypePrototype.currentPipingValues.BeamOffset2 = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.Diameter, Offset2Textbox.Text);
+								specController.currentPipingValues.BeamOffset1 = selectionController.model.Units.ConvertToMKS(UNIT.Diameter, Offset1Textbox.Text);
+								specController.currentPipingValues.BeamOffset2 = selectionController.model.Units.ConvertToMKS(UNIT.Diameter, Offset2Textbox.Text);
 
-								_PrototypePrototype.currentPipingValues.BeamJoint1 = _ConsumerPrototype;
-								_PrototypePrototype.currentPipingValues.BeamJoint2 = merchantPrototype;
-								_PrototypePrototype.currentPipingValues.Joint1PlateMaterial = _UtilsPrototype;
-								_PrototypePrototype.currentPipingValues.Joint1BoltMaterial = m_IssuerPrototype;
-								_PrototypePrototype.currentPipingValues.Joint1WeldMaterial = m_IteratorPrototype;
-								_PrototypePrototype.currentPipingValues.Joint2PlateMaterial = connectionPrototype;
-								_PrototypePrototype.currentPipingValues.Joint2BoltMaterial = _ImporterPrototype;
-								_PrototypePrototype.currentPipingValues.Joint2WeldMaterial = _RefPrototype;
+								specController.currentPipingValues.BeamJoint1 = beamJoint1;
+								specController.currentPipingValues.BeamJoint2 = beamJoint2;
+								specController.currentPipingValues.Joint1PlateMaterial = materialBase;
+								specController.currentPipingValues.Joint1BoltMaterial = materialR1;
+								specController.currentPipingValues.Joint1WeldMaterial = materialR2;
+								specController.currentPipingValues.Joint2PlateMaterial = materialL;
+								specController.currentPipingValues.Joint2BoltMaterial = materialT;
+								specController.currentPipingValues.Joint2WeldMaterial = materialTT;
 
 								// A buckling factor that does not parse falls back to 1, so the
 								// beam is still added.
-								if (!double.TryParse(BucklingXTextbox.Text, out _PrototypePrototype.currentPipingValues.BeamBucklingX))
-									_PrototypePrototype.currentPipingValues.BeamBucklingX = 1;
-								if (!double.TryParse(BucklingYTextbox.Text, out _PrototypePrototype.currentPipingValues.BeamBucklingY))
-									_PrototypePrototype.currentPipingValues.BeamBucklingY = 1;
-								if (!double.TryParse(BucklingZTextbox.Text, out _PrototypePrototype.currentPipingValues.BeamBucklingZ))
-									_PrototypePrototype.currentPipingValues.BeamBucklingZ = 1;
+								if (!double.TryParse(BucklingXTextbox.Text, out specController.currentPipingValues.BeamBucklingX))
+									specController.currentPipingValues.BeamBucklingX = 1;
+								if (!double.TryParse(BucklingYTextbox.Text, out specController.currentPipingValues.BeamBucklingY))
+									specController.currentPipingValues.BeamBucklingY = 1;
+								if (!double.TryParse(BucklingZTextbox.Text, out specController.currentPipingValues.BeamBucklingZ))
+									specController.currentPipingValues.BeamBucklingZ = 1;
 
 								// The combobox order must match the LTBModel values, because the
 								// selected index is cast directly to the enum.
-								_PrototypePrototype.currentPipingValues.BeamLTBModel = (LTBModel)LTBCombobox.SelectedIndex;
-								_PrototypePrototype.currentPipingValues.BeamIsCable = chkCable.IsChecked.Value;
+								specController.currentPipingValues.BeamLTBModel = (LTBModel)LTBCombobox.SelectedIndex;
+								specController.currentPipingValues.BeamIsCable = chkCable.IsChecked.Value;
 
 								// An end with no connection or tied to ground has no beam to refer
 								// to, so any index picked in the combo is reset to 0.
-								if (_PrototypePrototype.currentPipingValues.BeamExtremity1 == BeamExtremity.None
-									|| _PrototypePrototype.currentPipingValues.BeamExtremity1 == BeamExtremity.GROUND)
+								if (specController.currentPipingValues.BeamExtremity1 == BeamExtremity.None
+									|| specController.currentPipingValues.BeamExtremity1 == BeamExtremity.GROUND)
 								{
-									_PrototypePrototype.currentPipingValues.BeamIndexExtremity1 = 0;
+									specController.currentPipingValues.BeamIndexExtremity1 = 0;
 								}
-								if (_PrototypePrototype.currentPipingValues.BeamExtremity2 == BeamExtremity.None
-									|| _PrototypePrototype.currentPipingValues.BeamExtremity2 == BeamExtremity.GROUND)
+								if (specController.currentPipingValues.BeamExtremity2 == BeamExtremity.None
+									|| specController.currentPipingValues.BeamExtremity2 == BeamExtremity.GROUND)
 								{
-									_PrototypePrototype.currentPipingValues.BeamIndexExtremity2 = 0;
+									specController.currentPipingValues.BeamIndexExtremity2 = 0;
 								}
 
 								// When the properties are rejected, the method leaves before any
 								// command is built, and the selection type is left unchanged.
-								if (!_StubPrototype.SetPropertiesToCurrentPipingValues(m_FieldPrototype.model, _PrototypePrototype.currentPipingValues))
+								if (!nextNodePage.SetPropertiesToCurrentPipingValues(selectionController.model, specController.currentPipingValues))
 									return;
 
 								// Selection is switched off while the command runs and is then set
 								// back to nodes.
-								m_FieldPrototype.SetSelectionType(SelectionType.NONE);
-								t_AddBeamCommand = new AddBeamCommand(m_FieldPrototype.model, t_Node, p_Node, p_X, p_Y, p_Z, MassModel.SPECIFICATION, mass, x, y, v,
-													_PrototypePrototype.currentPipingValues, -1);
-								_ParamSingleton.AddCommand(t_AddBeamCommand);
-								m_FieldPrototype.SetSelectionType(SelectionType.NODE);
+								selectionController.SetSelectionType(SelectionType.NONE);
+								t_AddBeamCommand = new AddBeamCommand(selectionController.model, t_Node, p_Node, p_X, p_Y, p_Z, MassModel.MaterialDensity, mass, x, y, v,
+													specController.currentPipingValues, -1);
+								m_CommandController.AddCommand(t_AddBeamCommand);
+								selectionController.SetSelectionType(SelectionType.NODE);
 								break;
 							case ObdanixModule.CONCEPTION:
-								if (_PrototypePrototype.currentPipingValues.SpecMaterial == null)
+								if (specController.currentPipingValues.SpecMaterial == null)
 								{
-									System.Windows.MessageBox.Show(_BroadcasterSingleton.GetTranslated(ParamsDatabaseConfig.DeleteReponse(328)));
+									System.Windows.MessageBox.Show(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(328)));
 									return;
 								}
 
@@ -184,57 +184,54 @@ namespace Obdanix.MetaPiping.Pages
 								}
 								if (!isValid)
 								{
-									System.Windows.MessageBox.Show(_BroadcasterSingleton.GetTranslated(ParamsDatabaseConfig.DeleteReponse(332)));
+									System.Windows.MessageBox.Show(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(332)));
 									return;
 								}
 
 								// The material picked on the page replaces the specification
 								// material only when one is picked; otherwise the current one is
 								// kept.
-								material = m_DecoratorPrototype.GetSelectedMaterial();
+								material = materialPage.GetSelectedMaterial();
 								if (material != null)
 								{
-									_PrototypePrototype.currentPipingValues.SpecMaterial = material;
+									specController.currentPipingValues.SpecMaterial = material;
 								}
 
-								_PrototypePrototype.currentPipingValues.Layer = m_SingletonPrototype.CurrentLayer;
-								_PrototypePrototype.currentPipingValues.Label = m_ValuePrototype.GetLabel();
+								specController.currentPipingValues.Layer = layerController.CurrentLayer;
+								specController.currentPipingValues.Label = labelPage.GetLabel();
 								// Dimension-based beams are always created with both ends free.
-								_PrototypePrototype.currentPipingValues.BeamExtremity1 = BeamExtremity.None;
-								_PrototypePrototype.currentPipingValues.BeamExtremity2 = BeamExtremity.None;
-								_PrototypePrototype.currentPipingValues.BeamIsCable = chkCable.IsChecked.Value;
+								specController.currentPipingValues.BeamExtremity1 = BeamExtremity.None;
+								specController.currentPipingValues.BeamExtremity2 = BeamExtremity.None;
+								specController.currentPipingValues.BeamIsCable = chkCable.IsChecked.Value;
 								beamProfile = "";
 
-								if (!_StubPrototype.SetPropertiesToCurrentPipingValues(m_FieldPrototype.model, _PrototypePrototype.currentPipingValues))
+								if (!nextNodePage.SetPropertiesToCurrentPipingValues(selectionController.model, specController.currentPipingValues))
 									return;
 
-								t_AddBeamCommand = new AddBeamCommand(m_FieldPrototype.model, t_Node, p_Node, p_X, p_Y, p_Z, A, isUShape, isZShape, ID, mass, x, y, v,
-													(BeamSectionType)sectionType, beamProfile,
-													flangeThickness, webThickness, webHeight, flangeWidth, bottomFlangeWidth, dimA, dimB, dimC, alpha1, alpha2,
-													_PrototypePrototype.currentPipingValues, -1);
-								_ParamSingleton.AddCommand(t_AddBeamCommand);
+								t_AddBeamCommand = new AddBeamCommand(selectionController.model, t_Node, p_Node, p_X, p_Y, p_Z, ID, mass, x, y, v, specController.currentPipingValues, -1);
+								m_CommandController.AddCommand(t_AddBeamCommand);
 								break;
 							default:
 								return;
 						}
 
-						m_FieldPrototype.UnselectList();
+						selectionController.UnselectList();
 						// This selects the node at the new beam's far end, found within a 0.001
 						// tolerance of the start coordinates plus the offset. For example, a start
 						// at (1, 2, 0) with an offset of (0, 0, 3) searches at (1, 2, 3).
-						oldNode = m_FieldPrototype.model.FindNodeByCoordinates(t_Node.Coor.X + p_X, t_Node.Coor.Y + p_Y, t_Node.Coor.Z + p_Z, 0.001);
+						oldNode = selectionController.model.FindNodeByCoordinates(t_Node.Coor.X + p_X, t_Node.Coor.Y + p_Y, t_Node.Coor.Z + p_Z, 0.001);
 						if (oldNode != null)
 						{
-							m_FieldPrototype.AddNodeToSelection(oldNode);
+							selectionController.AddNodeToSelection(oldNode);
 						}
-						m_FieldPrototype.NotifyAllPluginsFromSelectionChanged();
+						selectionController.NotifyAllPluginsFromSelectionChanged();
 						// Piping values are reset once the command is queued, so the next beam
 						// starts from initial values.
-						_StubPrototype.InitializeCurrentPipingValues(_PrototypePrototype.currentPipingValues);
+						nextNodePage.InitializeCurrentPipingValues(specController.currentPipingValues);
 					}
 					else
 					{
-						System.Windows.MessageBox.Show(_BroadcasterSingleton.GetTranslated(ParamsDatabaseConfig.DeleteReponse(324)));
+						System.Windows.MessageBox.Show(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(324)));
 						return;
 					}
 				}
@@ -252,15 +249,15 @@ namespace Obdanix.MetaPiping.Pages
 
 			if (ParamsDatabaseConfig.InvokeReponse(244)) return;
 
-			if (m_FieldPrototype.selectedList.Count == 1)
+			if (selectionController.selectedList.Count == 1)
 			{
-				if (m_FieldPrototype.selectedList[0] is Node)
+				if (selectionController.selectedList[0] is Node)
 				{
-					if (_PrototypePrototype.currentPipingValues.SpecMaterial == null) return;
+					if (specController.currentPipingValues.SpecMaterial == null) return;
 
-					node = (Node)m_FieldPrototype.selectedList[0];
+					node = (Node)selectionController.selectedList[0];
 
-					var length = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
+					var length = selectionController.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
 
 					// Written as a negation so that NaN from an unparsable length is also rejected
 					// along with zero and negative values. This message is shown untranslated,
@@ -296,13 +293,13 @@ namespace Obdanix.MetaPiping.Pages
 					string beamProfile;
 					bool isValid;
 
-					// The definition uses the stored errorPrototype coordinates, not coordinates
+					// The definition uses the stored localizedRot coordinates, not coordinates
 					// passed in, and its outputs go into the end and area values.
-					if (DefineSingleton(errorPrototype.X, errorPrototype.Y, errorPrototype.Z, out endX, out endY, out endZ, out sectionType,
+					if (DefineSingleton(localizedRot.X, localizedRot.Y, localizedRot.Z, out endX, out endY, out endZ, out sectionType,
 						out endA, out isUShape, out isZShape, out flangeThickness, out webThickness,
 						out webHeight, out flangeWidth, out bottomFlangeWidth, out dimA, out dimB, out dimC, out alpha1, out alpha2, out ID, out mass))
 					{
-						module = m_ClientPrototype;
+						module = projectRemote;
 						if (module != ObdanixModule.CONCEPTION) return;
 
 						if (sectionType == 0)
@@ -323,38 +320,34 @@ namespace Obdanix.MetaPiping.Pages
 						}
 						if (!isValid)
 						{
-							System.Windows.MessageBox.Show(_BroadcasterSingleton.GetTranslated(ParamsDatabaseConfig.DeleteReponse(332)));
+							System.Windows.MessageBox.Show(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(332)));
 							return;
 						}
 
-						material = m_DecoratorPrototype.GetSelectedMaterial();
+						material = materialPage.GetSelectedMaterial();
 						if (material != null)
 						{
-							_PrototypePrototype.currentPipingValues.SpecMaterial = material;
+							specController.currentPipingValues.SpecMaterial = material;
 						}
-						_PrototypePrototype.currentPipingValues.Layer = m_SingletonPrototype.CurrentLayer;
-						_PrototypePrototype.currentPipingValues.Label = m_ValuePrototype.GetLabel();
-						_PrototypePrototype.currentPipingValues.BeamIsCable = chkCable.IsChecked.Value;
+						specController.currentPipingValues.Layer = layerController.CurrentLayer;
+						specController.currentPipingValues.Label = labelPage.GetLabel();
+						specController.currentPipingValues.BeamIsCable = chkCable.IsChecked.Value;
 						beamProfile = "";
 
-						if (_StubPrototype.SetPropertiesToCurrentPipingValues(m_FieldPrototype.model, _PrototypePrototype.currentPipingValues))
+						if (nextNodePage.SetPropertiesToCurrentPipingValues(selectionController.model, specController.currentPipingValues))
 						{
-							var command = new InsertBeamCommand(m_FieldPrototype.model, node, length, p_InsertMode, endA, isUShape, isZShape,
-																ID, mass,
-																endX, endY, endZ, (BeamSectionType)sectionType, beamProfile,
-																flangeThickness, webThickness, webHeight, flangeWidth, bottomFlangeWidth, dimA, dimB, dimC, alpha1, alpha2,
-																_PrototypePrototype.currentPipingValues);
-							_ParamSingleton.AddCommand(command);
+							var command = new InsertBeamCommand(selectionController.model, node, length, p_InsertMode, ID, mass, endX, endY, endZ, specController.currentPipingValues);
+							m_CommandController.AddCommand(command);
 
 							// Unlike adding, inserting leaves nothing selected afterwards.
-							m_FieldPrototype.UnselectList();
-							m_FieldPrototype.NotifyAllPluginsFromSelectionChanged();
-							_StubPrototype.InitializeCurrentPipingValues(_PrototypePrototype.currentPipingValues);
+							selectionController.UnselectList();
+							selectionController.NotifyAllPluginsFromSelectionChanged();
+							nextNodePage.InitializeCurrentPipingValues(specController.currentPipingValues);
 						}
 					}
 					else
 					{
-						MessageBox.Show(_BroadcasterSingleton.GetTranslated(ParamsDatabaseConfig.DeleteReponse(324)));
+						MessageBox.Show(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(324)));
 						return;
 					}
 				}

@@ -36,36 +36,36 @@ namespace Obdanix.MetaPiping.Pages
             Element el;
 
             // Nothing is drawn until the page is active and the drawing helper exists.
-            if (procSingleton == null || !schemaPrototype)
+            if (drawController == null || !m_HasValues)
             {
                 return;
             }
 
             // Remove selectable point
-            procSingleton.selectablePoint = null;
+            drawController.selectablePoint = null;
 
             // The hover hint on existing beams is shown only in conception mode with nothing
             // selected; otherwise the regular overlays are drawn.
-            if (((List<object>)m_FieldPrototype.selectedList).Count == 0 && m_ClientPrototype == ObdanixModule.CONCEPTION)
+            if (((List<object>)selectionController.selectedList).Count == 0 && projectRemote == ObdanixModule.CONCEPTION)
             {
-                _ComparatorPrototype = 0;
-                m_StructPrototype = procSingleton.TryToFindPointOnExistingBeam();
+                regionBF = 0;
+                LocalBetaData = drawController.TryToFindPointOnExistingBeam();
 
-                if (m_StructPrototype == null)
+                if (LocalBetaData == null)
                 {
                     return;
                 }
 
                 // The hovered element is taken as the first entry of the point's data list, which
                 // is expected to hold at least one element.
-                el = (Element)(((List<object>)m_StructPrototype.Data))[0];
+                el = (Element)(((List<object>)LocalBetaData.Data))[0];
 
                 // Distance from the first node along the beam, used to tell whether the cursor is
                 // on an end or in between.
-                _ComparatorPrototype = Obdanix.Helper.Geometry.Distance(m_StructPrototype.X, m_StructPrototype.Y, m_StructPrototype.Z, el.Node1.Coor.X, el.Node1.Coor.Y, el.Node1.Coor.Z);
+                regionBF = Obdanix.Helper.Geometry.Distance(LocalBetaData.X, LocalBetaData.Y, LocalBetaData.Z, el.Node1.Coor.X, el.Node1.Coor.Y, el.Node1.Coor.Z);
 
                 Info = "";
-                pickedType = m_StructPrototype.Type;
+                pickedType = LocalBetaData.Type;
 
                 switch (pickedType)
                 {
@@ -73,36 +73,36 @@ namespace Obdanix.MetaPiping.Pages
 
                         Info = ParamsDatabaseConfig.DeleteReponse(340);
 
-                        Info = _BroadcasterSingleton.GetTranslated(Info);
+                        Info = m_Broadcaster.GetTranslated(Info);
 
                         // Highlight node
-                        procSingleton.DrawSquareOverlay(m_StructPrototype.X, m_StructPrototype.Y, m_StructPrototype.Z, 10, Color.Orange);
+                        drawController.DrawSquareOverlay(LocalBetaData.X, LocalBetaData.Y, LocalBetaData.Z, 10, Color.Orange, 1f);
 
                         // Show tooltip
-                        procSingleton.DrawTextOverlay(m_StructPrototype.X + _TestsPrototype.X, m_StructPrototype.Y + _TestsPrototype.Y, m_StructPrototype.Z + _TestsPrototype.Z, Info, 8, Color.Black);
+                        drawController.DrawTextOverlay(LocalBetaData.X + localizedPos.X, LocalBetaData.Y + localizedPos.Y, LocalBetaData.Z + localizedPos.Z, Info, 8, Color.Black);
                         break;
                     case DataPointType.Element:
                         // Highlight beam
 
-                        if (Compare.Equal(_ComparatorPrototype, 0, procSingleton.nodeProximity))
+                        if (Compare.Equal(regionBF, 0, drawController.nodeProximity))
                         {
-                            procSingleton.DrawSquareOverlay(el.Node1.Coor.X, el.Node1.Coor.Y, el.Node1.Coor.Z, 10, Color.Green);
-                            procSingleton.selectablePoint = new DataPoint(el.Node1.Coor.X, el.Node1.Coor.Y, el.Node1.Coor.Z, DataPointType.Element);
+                            drawController.DrawSquareOverlay(el.Node1.Coor.X, el.Node1.Coor.Y, el.Node1.Coor.Z, 10, Color.Green, 1f);
+                            drawController.selectablePoint = new DataPoint(el.Node1.Coor.X, el.Node1.Coor.Y, el.Node1.Coor.Z, DataPointType.Element);
                         }
-                        else if (Compare.Equal(_ComparatorPrototype, el.DL.Length, procSingleton.nodeProximity))
+                        else if (Compare.Equal(regionBF, el.DL.Length, drawController.nodeProximity))
                         {
-                            procSingleton.DrawSquareOverlay(el.Node2.Coor.X, el.Node2.Coor.Y, el.Node2.Coor.Z, 10, Color.Green);
-                            procSingleton.selectablePoint = new DataPoint(el.Node2.Coor.X, el.Node2.Coor.Y, el.Node2.Coor.Z, DataPointType.Element);
+                            drawController.DrawSquareOverlay(el.Node2.Coor.X, el.Node2.Coor.Y, el.Node2.Coor.Z, 10, Color.Green, 1f);
+                            drawController.selectablePoint = new DataPoint(el.Node2.Coor.X, el.Node2.Coor.Y, el.Node2.Coor.Z, DataPointType.Element);
                         }
                         else
                         {
                             // Between the ends, the distance from Node1 is shown with the model
                             // length unit, so a cursor 1.5 from Node1 shows 1.5 and the length
                             // label.
-                            Info = string.Format(ParamsDatabaseConfig.DeleteReponse(344), _ComparatorPrototype) + m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Length);
+                            Info = string.Format(ParamsDatabaseConfig.DeleteReponse(344), regionBF) + selectionController.model.Units.GetUnitLabel(UNIT.Length);
 
-                            procSingleton.DrawSquareOverlay(m_StructPrototype.X, m_StructPrototype.Y, m_StructPrototype.Z, 10, Color.Black);
-                            procSingleton.DrawTextOverlay(m_StructPrototype.X + _TestsPrototype.X, m_StructPrototype.Y + _TestsPrototype.Y, m_StructPrototype.Z + _TestsPrototype.Z, Info, 8, Color.Black);
+                            drawController.DrawSquareOverlay(LocalBetaData.X, LocalBetaData.Y, LocalBetaData.Z, 10, Color.Black, 1f);
+                            drawController.DrawTextOverlay(LocalBetaData.X + localizedPos.X, LocalBetaData.Y + localizedPos.Y, LocalBetaData.Z + localizedPos.Z, Info, 8, Color.Black);
                         }
 
                         break;
@@ -113,65 +113,65 @@ namespace Obdanix.MetaPiping.Pages
 
             // The hover state is reset so a stale point or distance from the conception hint is
             // not used outside it.
-            m_StructPrototype = null;
+            LocalBetaData = null;
 
-            _ComparatorPrototype = 0;
-            m_VisitorPrototype.DrawOverlay(aScene, m_ClientPrototype == ObdanixModule.NONE ? null : m_InstancePrototype, _PoolPrototype.GetXDir());
+            regionBF = 0;
+            orientationPage.DrawOverlay(aScene, projectRemote == ObdanixModule.NONE ? null : sectionSelected, localXPage.GetXDir());
 
-            _ReponsePrototype.DrawOverlay(aScene);
-            _PoolPrototype.DrawOverlay(aScene);
+            insertionPage.DrawOverlay(aScene);
+            localXPage.DrawOverlay(aScene);
 
             // Beam neighbours are drawn only while the flag is set and a beam is being edited.
-            if (producerPrototype && servicePrototype != null)
+            if (m_HasChanged && selectedSection != null)
             {
-                procSingleton.DrawBeamNeighbors(servicePrototype);
+                drawController.DrawBeamNeighbors(selectedSection);
             }
 
             // The origin marker for extraPoint is drawn only in conception mode.
-            if (procSingleton.extraPoint == null || m_ClientPrototype != ObdanixModule.CONCEPTION)
+            if (drawController.extraPoint == null || projectRemote != ObdanixModule.CONCEPTION)
             {
                 return;
             }
 
             // Draw origin selection
-            procSingleton.DrawSquareOverlay(procSingleton.extraPoint.X, procSingleton.extraPoint.Y, procSingleton.extraPoint.Z, 10, Color.Black);
+            drawController.DrawSquareOverlay(drawController.extraPoint.X, drawController.extraPoint.Y, drawController.extraPoint.Z, 10, Color.Black, 1f);
 
             InfoValue = "";
-            pickedType = procSingleton.extraPoint.Type;
+            pickedType = drawController.extraPoint.Type;
 
             if (pickedType == DataPointType.Point)
             {
-                InfoValue = _BroadcasterSingleton.GetTranslated(ParamsDatabaseConfig.DeleteReponse(340));
+                InfoValue = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(340));
 
                 // The orange square drawn over the black one marks a free point; the text position
-                // is offset by _TestsPrototype so the hint sits beside the marker.
-                procSingleton.DrawSquareOverlay(procSingleton.extraPoint.X, procSingleton.extraPoint.Y, procSingleton.extraPoint.Z, 10, Color.Orange);
-                procSingleton.DrawTextOverlay(procSingleton.extraPoint.X + _TestsPrototype.X, procSingleton.extraPoint.Y + _TestsPrototype.Y, procSingleton.extraPoint.Z + _TestsPrototype.Z, InfoValue, 8, Color.Black);
+                // is offset by localizedPos so the hint sits beside the marker.
+                drawController.DrawSquareOverlay(drawController.extraPoint.X, drawController.extraPoint.Y, drawController.extraPoint.Z, 10, Color.Orange, 1f);
+                drawController.DrawTextOverlay(drawController.extraPoint.X + localizedPos.X, drawController.extraPoint.Y + localizedPos.Y, drawController.extraPoint.Z + localizedPos.Z, InfoValue, 8, Color.Black);
             }
             else if (pickedType == DataPointType.Element)
             {
-                Element toConnect = (Element)(((List<object>)procSingleton.extraPoint.Data))[0];
+                Element toConnect = (Element)(((List<object>)drawController.extraPoint.Data))[0];
 
-                distance = Obdanix.Helper.Geometry.Distance(procSingleton.extraPoint.X, procSingleton.extraPoint.Y, procSingleton.extraPoint.Z, toConnect.Node1.Coor.X, toConnect.Node1.Coor.Y, toConnect.Node1.Coor.Z);
+                distance = Obdanix.Helper.Geometry.Distance(drawController.extraPoint.X, drawController.extraPoint.Y, drawController.extraPoint.Z, toConnect.Node1.Coor.X, toConnect.Node1.Coor.Y, toConnect.Node1.Coor.Z);
 
                 // The same end test as for hovering: an end gets a green square, and any other
                 // spot gets black with the distance from Node1.
-                if (Compare.Equal(distance, 0, procSingleton.nodeProximity))
+                if (Compare.Equal(distance, 0, drawController.nodeProximity))
                 {
                     // Highlight first node selection
-                    procSingleton.DrawSquareOverlay(procSingleton.extraPoint.X, procSingleton.extraPoint.Y, procSingleton.extraPoint.Z, 10, Color.Green);
+                    drawController.DrawSquareOverlay(drawController.extraPoint.X, drawController.extraPoint.Y, drawController.extraPoint.Z, 10, Color.Green, 1f);
                 }
-                else if (Compare.Equal(distance, toConnect.DL.Length, procSingleton.nodeProximity))
+                else if (Compare.Equal(distance, toConnect.DL.Length, drawController.nodeProximity))
                 {
                     // Highlight second node selection
-                    procSingleton.DrawSquareOverlay(procSingleton.extraPoint.X, procSingleton.extraPoint.Y, procSingleton.extraPoint.Z, 10, Color.Green);
+                    drawController.DrawSquareOverlay(drawController.extraPoint.X, drawController.extraPoint.Y, drawController.extraPoint.Z, 10, Color.Green, 1f);
                 }
                 else
                 {
-                    InfoValue = String.Format(ParamsDatabaseConfig.DeleteReponse(344), distance) + m_FieldPrototype.model.Units.GetUnitLabel(UNIT.Length);
+                    InfoValue = String.Format(ParamsDatabaseConfig.DeleteReponse(344), distance) + selectionController.model.Units.GetUnitLabel(UNIT.Length);
 
-                    procSingleton.DrawSquareOverlay(procSingleton.extraPoint.X, procSingleton.extraPoint.Y, procSingleton.extraPoint.Z, 10, Color.Black);
-                    procSingleton.DrawTextOverlay(procSingleton.extraPoint.X + _TestsPrototype.X, procSingleton.extraPoint.Y + _TestsPrototype.Y, procSingleton.extraPoint.Z + _TestsPrototype.Z, InfoValue, 8, Color.Black);
+                    drawController.DrawSquareOverlay(drawController.extraPoint.X, drawController.extraPoint.Y, drawController.extraPoint.Z, 10, Color.Black, 1f);
+                    drawController.DrawTextOverlay(drawController.extraPoint.X + localizedPos.X, drawController.extraPoint.Y + localizedPos.Y, drawController.extraPoint.Z + localizedPos.Z, InfoValue, 8, Color.Black);
                 }
             }
         }
@@ -179,7 +179,7 @@ namespace Obdanix.MetaPiping.Pages
         [MethodImpl(MethodImplOptions.NoInlining)]
         void ValidateSingleton(object sender, SelectionChangedEventArgs e)
         {
-            if (!schemaPrototype)
+            if (!m_HasValues)
             {
                 return;
             }
@@ -214,16 +214,16 @@ namespace Obdanix.MetaPiping.Pages
         [MethodImpl(MethodImplOptions.NoInlining)]
         BeamJointType SelectSingleton(ComboBox combo)
         {
-            BeamJointType jointType = BeamJointType.NONE;
+            BeamJointType jointType = BeamJointType.Joint;
 
             int indexJoint = combo.SelectedIndex;
 
             // Combo indices map to joint types as 0 none, 1 plain joint, 2 bolted, 3 welded;
             // indices 0 and 1 both return NONE here.
             if (indexJoint == 2)
-                jointType = BeamJointType.BOLTED;
+                jointType = BeamJointType.BoltedJoint;
             else if (indexJoint == 3)
-                jointType = BeamJointType.WELDED;
+                jointType = BeamJointType.WeldedJoint;
 
             return jointType;
         }
@@ -238,27 +238,27 @@ namespace Obdanix.MetaPiping.Pages
 
             JointDefinitionWindow jD;
 
-            if (servicePrototype != null)
+            if (this.selectedSection != null)
             {
-                selectedSection = servicePrototype.Section;
+                selectedSection = this.selectedSection.Section;
 
                 // Extremity 1 is measured on the edited beam; the dialog gets its section and the
                 // Z scale range at that end.
-                procSingleton.FindBeamExtremityScales(servicePrototype, 1, m_FieldPrototype.model.ZVertical, ref patchPositionZ0, ref patchPositionZMax);
+                drawController.FindBeamExtremityScales(this.selectedSection, 1, selectionController.model.ZVertical, out patchPositionZ0, out patchPositionZMax);
             }
             else
             {
-                selectedSection = _PrototypePrototype.currentPipingValues.MKS_SpecBeamSection;
+                selectedSection = specController.currentPipingValues.MKS_SpecBeamSection;
             }
 
-            jD = new JointDefinitionWindow(_PrototypePrototype, procSingleton);
+            jD = new JointDefinitionWindow(specController, drawController);
 
-            if (jD.ShowModal(_BroadcasterSingleton, m_FieldPrototype.model, selectedSection, SelectSingleton(Joint1Combo), _ConsumerPrototype, _UtilsPrototype, m_IssuerPrototype, m_IteratorPrototype, patchPositionZ0, patchPositionZMax, true))
+            if (jD.ShowModal(m_Broadcaster, selectionController.model, selectedSection, SelectSingleton(Joint1Combo), beamJoint1, materialBase, materialR1, materialR2, patchPositionZ0, patchPositionZMax, true))
             {
-                _ConsumerPrototype = Joint.DeepClone(jD.joint);
-                _UtilsPrototype = jD.plateMaterial;
-                m_IssuerPrototype = jD.boltMaterial;
-                m_IteratorPrototype = jD.weldMaterial;
+                beamJoint1 = Joint.DeepClone(jD.joint);
+                materialBase = jD.plateMaterial;
+                materialR1 = jD.boltMaterial;
+                materialR2 = jD.weldMaterial;
             }
         }
 
@@ -270,27 +270,27 @@ namespace Obdanix.MetaPiping.Pages
 
             JointDefinitionWindow jD;
 
-            if (servicePrototype != null)
+            if (this.selectedSection != null)
             {
-                selectedSection = servicePrototype.Section;
+                selectedSection = this.selectedSection.Section;
 
                 // Same as the first end, but it measures extremity 2 and passes false as the last
                 // dialog argument.
-                procSingleton.FindBeamExtremityScales(servicePrototype, 2, m_FieldPrototype.model.ZVertical, ref patchPositionZ0, ref patchPositionZMax);
+                drawController.FindBeamExtremityScales(this.selectedSection, 2, selectionController.model.ZVertical, out patchPositionZ0, out patchPositionZMax);
             }
             else
             {
-                selectedSection = _PrototypePrototype.currentPipingValues.MKS_SpecBeamSection;
+                selectedSection = specController.currentPipingValues.MKS_SpecBeamSection;
             }
 
-            jD = new JointDefinitionWindow(_PrototypePrototype, procSingleton);
+            jD = new JointDefinitionWindow(specController, drawController);
 
-            if (jD.ShowModal(_BroadcasterSingleton, m_FieldPrototype.model, selectedSection, SelectSingleton(Joint2Combo), merchantPrototype, connectionPrototype, _ImporterPrototype, _RefPrototype, patchPositionZ0, patchPositionZMax, false))
+            if (jD.ShowModal(m_Broadcaster, selectionController.model, selectedSection, SelectSingleton(Joint2Combo), beamJoint2, materialL, materialT, materialTT, patchPositionZ0, patchPositionZMax, false))
             {
-                merchantPrototype = Joint.DeepClone(jD.joint);
-                connectionPrototype = jD.plateMaterial;
-                _ImporterPrototype = jD.boltMaterial;
-                _RefPrototype = jD.weldMaterial;
+                beamJoint2 = Joint.DeepClone(jD.joint);
+                materialL = jD.plateMaterial;
+                materialT = jD.boltMaterial;
+                materialTT = jD.weldMaterial;
             }
         }
 
@@ -302,12 +302,12 @@ namespace Obdanix.MetaPiping.Pages
 
             int extremity1Value = 0, extremity2Value = 0;
 
-            if (servicePrototype != null)
+            if (selectedSection != null)
             {
-                section = servicePrototype.Section;
+                section = selectedSection.Section;
             }
             else
-            { section = _PrototypePrototype.currentPipingValues.MKS_SpecBeamSection; }
+            { section = specController.currentPipingValues.MKS_SpecBeamSection; }
 
             // With no section on the beam and none in the current specification, joint changes are
             // ignored and the joint state stays as it was.
@@ -320,31 +320,31 @@ namespace Obdanix.MetaPiping.Pages
             {
                 // Plate, bolt and weld materials belong to the previous joint type, so they are
                 // cleared on every change of the first end joint.
-                _UtilsPrototype = null;
-                m_IssuerPrototype = null;
-                m_IteratorPrototype = null;
+                materialBase = null;
+                materialR1 = null;
+                materialR2 = null;
 
                 if (Joint1Combo.SelectedIndex > 0)
                 {
                     // The old joint is cloned before it is replaced so its stiffness can be
                     // carried over to the new joint type; index 0 means no joint, so nothing is
                     // kept.
-                    previousJoint = _ConsumerPrototype != null ? Joint.DeepClone(_ConsumerPrototype) : null;
+                    previousJoint = beamJoint1 != null ? Joint.DeepClone(beamJoint1) : null;
                 }
 
                 switch (Joint1Combo.SelectedIndex)
                 {
                     case 0:
-                        _ConsumerPrototype = null;
+                        beamJoint1 = null;
                         break;
                     case 1:
-                        _ConsumerPrototype = new Joint();
+                        beamJoint1 = new Joint();
                         break;
                     case 2:
-                        _ConsumerPrototype = new BoltedJoint();
+                        beamJoint1 = new BoltedJoint();
                         break;
                     case 3:
-                        _ConsumerPrototype = new WeldedJoint();
+                        beamJoint1 = new WeldedJoint();
                         break;
                     default:
                         break;
@@ -352,49 +352,49 @@ namespace Obdanix.MetaPiping.Pages
 
                 // Stiffness is copied only when both an old and a new joint exist; switching to
                 // index 0 leaves the joint null and drops the old values.
-                if (_ConsumerPrototype != null && previousJoint != null)
+                if (beamJoint1 != null && previousJoint != null)
                 {
-                    previousJoint.CopyStiffnessTo(_ConsumerPrototype);
+                    previousJoint.CopyStiffnessTo(beamJoint1);
                 }
             }
             else
             {
                 // Same reset for the second end: its plate, bolt and weld materials are cleared
                 // whenever its joint type changes.
-                connectionPrototype = null;
-                _ImporterPrototype = null;
-                _RefPrototype = null;
+                materialL = null;
+                materialT = null;
+                materialTT = null;
 
                 if (Joint2Combo.SelectedIndex > 0)
                 {
-                    previousJoint = merchantPrototype != null ? Joint.DeepClone(merchantPrototype) : null;
+                    previousJoint = beamJoint2 != null ? Joint.DeepClone(beamJoint2) : null;
                 }
 
                 switch (Joint2Combo.SelectedIndex)
                 {
                     case 0:
-                        merchantPrototype = null;
+                        beamJoint2 = null;
                         break;
                     case 1:
-                        merchantPrototype = new Joint();
+                        beamJoint2 = new Joint();
                         break;
                     case 2:
-                        merchantPrototype = new BoltedJoint();
+                        beamJoint2 = new BoltedJoint();
                         break;
                     case 3:
-                        merchantPrototype = new WeldedJoint();
+                        beamJoint2 = new WeldedJoint();
                         break;
                     default:
                         break;
                 }
 
-                if (merchantPrototype != null && previousJoint != null)
+                if (beamJoint2 != null && previousJoint != null)
                 {
-                    previousJoint.CopyStiffnessTo(merchantPrototype);
+                    previousJoint.CopyStiffnessTo(beamJoint2);
                 }
             }
 
-            if (servicePrototype != null)
+            if (selectedSection != null)
             {
                 extremity1Value = Extremity1Combo.SelectedIndex;
                 extremity2Value = Extremity2Combo.SelectedIndex;
@@ -404,7 +404,7 @@ namespace Obdanix.MetaPiping.Pages
             // the call and put back after it when an existing beam is being edited.
             ExcludeSingleton();
 
-            if (servicePrototype != null)
+            if (selectedSection != null)
             {
                 Extremity1Combo.SelectedIndex = extremity1Value;
                 Extremity2Combo.SelectedIndex = extremity2Value;
@@ -413,11 +413,11 @@ namespace Obdanix.MetaPiping.Pages
             // Bolted joints (index 2) are refused on TUBE and PIPE sections: the combo is reset to
             // no joint, which re-enters this handler through SelectionChanged and clears the joint
             // object.
-            if (((ComboBox)sender).SelectedIndex == 2 && (section.Type == BeamSectionType.TUBE || section.Type == BeamSectionType.PIPE))
+            if (((ComboBox)sender).SelectedIndex == 2 && (section.Type == BeamSectionType.Tube || section.Type == BeamSectionType.TubularSection))
             {
                 ((ComboBox)sender).SelectedIndex = 0;
                 System.Windows.MessageBox.Show(ParamsDatabaseConfig.DeleteReponse(348));
-                tokenPrototype = null;
+                copyJoint = null;
             }
         }
     }

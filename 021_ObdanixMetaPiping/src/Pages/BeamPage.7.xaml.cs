@@ -15,7 +15,7 @@ namespace Obdanix.MetaPiping.Pages
     {
         private void CreateSingleton(object aSender, System.Windows.RoutedEventArgs e)
         {
-            if (schemaPrototype)
+            if (m_HasValues)
             {
                 // All three dimension fields are reset to the same text and disabled first, then
                 // only the one matching the clicked radio button is enabled; any sender other than
@@ -52,7 +52,7 @@ namespace Obdanix.MetaPiping.Pages
 
         void PrintSingleton(object aSender, System.Windows.RoutedEventArgs e)
         {
-            if (_FacadePrototype != null)
+            if (selectedNode != null)
             {
                 bool? aChk = this.ChkInsert.IsChecked;
                 // Reading Value assumes the checkbox is never in the indeterminate state; a null
@@ -61,24 +61,24 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     // Unchecked shows the orientation panel at its stored height and collapses the
                     // insertion panel to 0, so only one sub-panel is active at a time.
-                    m_VisitorPrototype.InitializePage(_FacadePrototype.Coor.X, _FacadePrototype.Coor.Y, _FacadePrototype.Coor.Z, false);
-                    this.OrientationFrame.Height = _DatabasePrototype;
-                    m_VisitorPrototype.SetActive(true);
+                    orientationPage.InitializePage(selectedNode.Coor.X, selectedNode.Coor.Y, selectedNode.Coor.Z, false);
+                    this.OrientationFrame.Height = sectionAxisG;
+                    orientationPage.SetActive(true);
                     this.InsertionFrame.Height = 0;
-                    _ReponsePrototype.SetActive(false);
-                    producerPrototype = false;
+                    insertionPage.SetActive(false);
+                    m_HasChanged = false;
                 }
                 else
                 {
                     this.OrientationFrame.Height = 0;
-                    m_VisitorPrototype.SetActive(false);
+                    orientationPage.SetActive(false);
                     // The length text is converted to MKS before it is passed to the insertion
                     // panel.
-                    double rLength = m_FieldPrototype.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
-                    this.InsertionFrame.Height = m_RulesPrototype;
-                    _ReponsePrototype.InitializePage(_FacadePrototype, rLength);
-                    _ReponsePrototype.SetActive(true);
-                    producerPrototype = true;
+                    double rLength = selectionController.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
+                    this.InsertionFrame.Height = sectionDiam;
+                    insertionPage.InitializePage(selectedNode, rLength);
+                    insertionPage.SetActive(true);
+                    m_HasChanged = true;
                 }
             }
         }
@@ -92,18 +92,18 @@ namespace Obdanix.MetaPiping.Pages
         {
             // Opening another study clears only the copied joint; the other copied settings are
             // kept.
-            this.tokenPrototype = null;
+            this.copyJoint = null;
         }
 
         void QuerySingleton(object aSender, System.Windows.RoutedEventArgs e)
         {
             // Copies end 1's joint as a deep clone so later edits to end 1 do not change the
             // clipboard; a missing joint is copied as null, which pasting maps to combo index 0.
-            tokenPrototype = this._ConsumerPrototype != null ? Core.Joint.DeepClone(_ConsumerPrototype) : null;
-            m_ModelPrototype = _UtilsPrototype;
-            this._ExpressionPrototype = m_IssuerPrototype;
-            this.m_GlobalPrototype = m_IteratorPrototype;
-            System.Windows.MessageBox.Show(_BroadcasterSingleton.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(352)));
+            copyJoint = this.beamJoint1 != null ? Core.Joint.DeepClone(beamJoint1) : null;
+            copyMaterial = materialBase;
+            this.nodeMaterial = materialR1;
+            this.tempBeamMaterial = materialR2;
+            System.Windows.MessageBox.Show(m_Broadcaster.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(352)));
         }
 
         void ResetSingleton(object aSender, System.Windows.RoutedEventArgs e)
@@ -111,42 +111,42 @@ namespace Obdanix.MetaPiping.Pages
             // Combo index is derived from the copied joint's type: no joint gives 0, a bolted
             // joint 2, a welded joint 3, and any other joint 1. BoltedJoint is tested before
             // WeldedJoint, so a type matching both picks 2.
-            this.Joint1Combo.SelectedIndex = tokenPrototype == null ? 0 : tokenPrototype is Core.BoltedJoint ? 2 : tokenPrototype is Core.WeldedJoint ? 3 : 1;
+            this.Joint1Combo.SelectedIndex = copyJoint == null ? 0 : copyJoint is Core.BoltedJoint ? 2 : copyJoint is Core.WeldedJoint ? 3 : 1;
             // Pastes a deep clone rather than the clipboard joint itself, so the same copied joint
             // can be pasted onto both ends without the ends sharing one instance.
-            this._ConsumerPrototype = tokenPrototype != null ? Core.Joint.DeepClone(tokenPrototype): null;
-            this._UtilsPrototype = m_ModelPrototype;
-            this.m_IssuerPrototype = _ExpressionPrototype;
-            this.m_IteratorPrototype = m_GlobalPrototype;
-            System.Windows.MessageBox.Show(_BroadcasterSingleton.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(356)));
+            this.beamJoint1 = copyJoint != null ? Core.Joint.DeepClone(copyJoint): null;
+            this.materialBase = copyMaterial;
+            this.materialR1 = nodeMaterial;
+            this.materialR2 = tempBeamMaterial;
+            System.Windows.MessageBox.Show(m_Broadcaster.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(356)));
         }
 
         void UpdateSingleton(object aSender, System.Windows.RoutedEventArgs e)
         {
             // Same copy as for end 1 but from end 2's joint and settings; the same message is then
             // shown.
-            this.tokenPrototype = merchantPrototype != null ? Core.Joint.DeepClone(merchantPrototype) : null;
-            this.m_ModelPrototype = connectionPrototype;
-            this._ExpressionPrototype = _ImporterPrototype;
-            this.m_GlobalPrototype = _RefPrototype;
-            System.Windows.MessageBox.Show(_BroadcasterSingleton.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(352)));
+            this.copyJoint = beamJoint2 != null ? Core.Joint.DeepClone(beamJoint2) : null;
+            this.copyMaterial = materialL;
+            this.nodeMaterial = materialT;
+            this.tempBeamMaterial = materialTT;
+            System.Windows.MessageBox.Show(m_Broadcaster.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(352)));
         }
 
         void PopSingleton(object aSender, System.Windows.RoutedEventArgs e)
         {
             // Pastes the clipboard onto end 2 using the same type-to-index mapping as for end 1.
-            this.Joint2Combo.SelectedIndex = tokenPrototype == null ? 0 : tokenPrototype is Core.BoltedJoint ? 2 : tokenPrototype is Core.WeldedJoint ? 3 : 1;
-            this.merchantPrototype = tokenPrototype != null ? Core.Joint.DeepClone(tokenPrototype):null;
-            this.connectionPrototype = m_ModelPrototype;
-            this._ImporterPrototype = _ExpressionPrototype;
-            this._RefPrototype = m_GlobalPrototype;
-            System.Windows.MessageBox.Show(_BroadcasterSingleton.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(356)));
+            this.Joint2Combo.SelectedIndex = copyJoint == null ? 0 : copyJoint is Core.BoltedJoint ? 2 : copyJoint is Core.WeldedJoint ? 3 : 1;
+            this.beamJoint2 = copyJoint != null ? Core.Joint.DeepClone(copyJoint):null;
+            this.materialL = copyMaterial;
+            this.materialT = nodeMaterial;
+            this.materialTT = tempBeamMaterial;
+            System.Windows.MessageBox.Show(m_Broadcaster.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(356)));
         }
 
 
         public void MouseDownWithSelection(object aSelectedObject)
         {
-            if(schemaPrototype) m_VisitorPrototype.MouseDownWithSelection(aSelectedObject);
+            if(m_HasValues) orientationPage.MouseDownWithSelection(aSelectedObject);
         }
     }
 }

@@ -74,100 +74,39 @@ namespace Obdanix.MetaPiping.Pages
 
         private DataPoint LocalBetaData;
 
-        internal Frame TitleFrame;
-        internal Frame MessageFrame;
-        internal StackPanel BeamProperties;
-        internal StackPanel BeamPanel;
-        internal ComboBox BeamType;
-        internal TextBlock LengthText;
-        internal TextBlock EText;
-        internal TextBox Length;
-        internal TextBox E;
-        internal TextBlock R1Text;
-        internal TextBlock R2Text;
-        internal CheckBox R1;
-        internal CheckBox R2;
-        internal TextBlock D1Text;
-        internal TextBox D1;
-        internal RadioButton Radio1;
-        internal TextBlock D2Text;
-        internal TextBox D2;
-        internal RadioButton Radio2;
-        internal TextBlock D3Text;
-        internal TextBox D3;
-        internal RadioButton Radio3;
-        internal Frame MaterialFrame;
-        internal Grid AllTypeGrid;
-        internal TextBlock HTText;
-        internal TextBlock TWText;
-        internal TextBox HT;
-        internal TextBox TW;
-        internal TextBlock BFText;
-        internal TextBlock TFText;
-        internal TextBox BF;
-        internal TextBox TF;
-        internal Grid Type0Grid;
-        internal TextBlock ARText;
-        internal TextBox AR;
-        internal TextBlock XSText;
-        internal TextBox XS;
-        internal TextBlock YSText;
-        internal TextBox YS;
-        internal TextBlock IXText;
-        internal TextBox IX;
-        internal TextBlock IYText;
-        internal TextBox IY;
-        internal TextBlock ITText;
-        internal TextBox IT;
-        internal TextBlock InsertText;
-        internal CheckBox ChkInsert;
-        internal StackPanel StructurePanel;
-        internal ComboBox SectionCombobox;
-        internal TextBox HTextbox;
-        internal TextBox BTextbox;
-        internal TextBox TWTextbox;
-        internal TextBox TFTextbox;
-        internal CheckBox chkCable;
-        internal Canvas SectionCanvas;
-        internal Grid GraphicalEndingGrid;
-        internal TextBlock Extremity1Text;
-        internal ComboBox Extremity1Combo;
-        internal TextBlock Extremity2Text;
-        internal ComboBox Extremity2Combo;
-        internal TextBlock Beam1Text;
-        internal ComboBox Beam1Combo;
-        internal TextBlock Beam2Text;
-        internal ComboBox Beam2Combo;
-        internal TextBlock Offset1Text;
-        internal TextBox Offset1Textbox;
-        internal TextBlock Offset2Text;
-        internal TextBox Offset2Textbox;
-        internal TextBlock Joint1Text;
-        internal ComboBox Joint1Combo;
-        internal TextBlock Joint2Text;
-        internal ComboBox Joint2Combo;
-        internal Button EditJoint1;
-        internal Button EditJoint2;
-        internal Button CopyJoint1;
-        internal Button PasteJoint1;
-        internal Button CopyJoint2;
-        internal Button PasteJoint2;
-        internal TextBlock BucklingXText;
-        internal TextBox BucklingXTextbox;
-        internal TextBlock BucklingYText;
-        internal TextBox BucklingYTextbox;
-        internal TextBlock BucklingZ;
-        internal TextBox BucklingZTextbox;
-        internal TextBlock LTBText;
-        internal ComboBox LTBCombobox;
-        internal Frame LabelFrame;
-        internal Frame LocalXFrame;
-        internal Frame NextNodeFrame;
-        internal Frame OrientationFrame;
-        internal StackPanel ButtonFrame;
-        internal Button Modify;
-        internal Button Remove;
-        internal Frame InsertionFrame;
+        /// <summary>
+        /// The beam page: its controls come from BeamPage.xaml, its sub-pages are shown in their
+        /// frames, and the orientation and insertion pages call back to create or insert a beam.
+        /// </summary>
+        public BeamPage(CommandController aCommandController, ObdanixModule aModule)
+        {
+            InitializeComponent();
+            m_CommandController = aCommandController;
+            projectRemote = aModule;
+            titlePage = new TitlePage("", "");
+            TitleFrame.NavigationService.Navigate(titlePage);
+            messagePage = new MessagePage();
+            MessageFrame.NavigationService.Navigate(messagePage);
+            localXPage = new LocalXPage();
+            LocalXFrame.NavigationService.Navigate(localXPage);
+            orientationPage = new OrientationPage(InterruptSingleton);
+            OrientationFrame.NavigationService.Navigate(orientationPage);
+            insertionPage = new InsertionPage(SearchSingleton);
+            InsertionFrame.NavigationService.Navigate(insertionPage);
+            materialPage = new MaterialPage();
+            MaterialFrame.NavigationService.Navigate(materialPage);
+            nextNodePage = new NextNodePage();
+            NextNodeFrame.NavigationService.Navigate(nextNodePage);
+            labelPage = new LabelPage();
+            LabelFrame.NavigationService.Navigate(labelPage);
+            // The designed heights, restored when the panels are shown again.
+            sectionAxisG = OrientationFrame.Height;
+            sectionDiam = InsertionFrame.Height;
+            sectionHeigth = BeamPanel.Height;
+            regionW = NextNodeFrame.Height;
+            regionHT = StructurePanel.Height;
+            regionTW = GraphicalEndingGrid.Height;
+        }
 
         /// <summary>
         /// Stores the application before forwarding it, because TranslateAll reads m_Broadcaster
@@ -303,6 +242,65 @@ namespace Obdanix.MetaPiping.Pages
 
             // The label page is translated last, after this page's own lists have been filled.
             labelPage.TranslateAll();
+        }
+
+        /// <summary>
+        /// Each change in the length box restarts the insertion preview with the new length, for
+        /// a node between two elements.
+        /// </summary>
+        private void ForgotSingleton(object sender, RoutedEventArgs e)
+        {
+            if (selectionController == null || selectionController.selectedList.Count != 1)
+                return;
+            Node node = selectionController.selectedList[0] as Node;
+            if (node != null && node.Elements.Count == 2)
+            {
+                double length = selectionController.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
+                insertionPage.InitializePage(node, length);
+            }
+        }
+
+        /// <summary>
+        /// The section picked in the list (structure panel) is the one the next beam is made with.
+        /// </summary>
+        private void ComputeSingleton(object sender, SelectionChangedEventArgs e)
+        {
+            if (specController == null || SectionCombobox.SelectedItem == null)
+                return;
+            specController.currentPipingValues.SectionName = SectionCombobox.SelectedItem.ToString();
+        }
+
+        /// <summary>
+        /// Modify: the selected beam takes the local X axis, layer, label and current values.
+        /// </summary>
+        private void FillSingleton(object sender, RoutedEventArgs e)
+        {
+            if (selectionController.selectedList.Count != 1)
+                return;
+            Beam beam = selectionController.selectedList[0] as Beam;
+            if (beam == null)
+                return;
+            localXPage.GetValues(out double localX, out double localY, out double localZ);
+            specController.currentPipingValues.Layer = layerController.CurrentLayer;
+            specController.currentPipingValues.Label = labelPage.GetLabel();
+            m_CommandController.AddCommand(new ModifyBeamCommand(selectionController.model, beam, beam.MassModel, beam.Mass, localX, localY, localZ, specController.currentPipingValues));
+            selectionController.UnselectList();
+            selectionController.NotifyAllPluginsFromSelectionChanged();
+        }
+
+        /// <summary>
+        /// Remove: the selected beam is removed with its isolated nodes.
+        /// </summary>
+        private void AwakeSingleton(object sender, RoutedEventArgs e)
+        {
+            if (selectionController.selectedList.Count != 1)
+                return;
+            Beam beam = selectionController.selectedList[0] as Beam;
+            if (beam == null)
+                return;
+            m_CommandController.AddCommand(new RemoveElementCommand(selectionController.model, new System.Collections.Generic.List<Element>() { beam }, true));
+            selectionController.UnselectList();
+            selectionController.NotifyAllPluginsFromSelectionChanged();
         }
     }
 }
