@@ -132,6 +132,9 @@ namespace Obdanix.MetaPiping.Specification
                 }
                 outofspecMaterialLibrary.SaveToFile(materialLibraryFilePath);
             }
+
+            // The study's library preferences (specPreferences.json) and its local specifications.
+            CheckLocalSpecifications();
         }
 
         public void CheckLocalSpecifications()
@@ -181,7 +184,7 @@ namespace Obdanix.MetaPiping.Specification
                 // the study directory.
                 if (m_Preferences.Exists(specName, DatabaseType.Specification))
                 {
-                    if (MessageBox.Show(string.Format(global::Obdanix.MetaPiping.Core.Resources.SpecDBDelete, specName), global::Obdanix.MetaPiping.Core.Resources.ApplicationName, MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
+                    if (MessageBox.Show(string.Format(global::Obdanix.MetaPiping.Core.Resource.SpecDBDelete, specName), global::Obdanix.MetaPiping.Core.Resource.ApplicationName, MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
                     {
                         CopySpecificationToCurrentStudy(specName);
                         m_Preferences.Replace(specName, DatabaseType.Specification, this.GetSpecificationLibrariesDirectory());
@@ -193,7 +196,7 @@ namespace Obdanix.MetaPiping.Specification
                 }
                 else
                 {
-                    if (MessageBox.Show(string.Format(global::Obdanix.MetaPiping.Core.Resources.SpecDBDelete, specName), global::Obdanix.MetaPiping.Core.Resources.ApplicationName, MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
+                    if (MessageBox.Show(string.Format(global::Obdanix.MetaPiping.Core.Resource.SpecDBDelete, specName), global::Obdanix.MetaPiping.Core.Resource.ApplicationName, MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
                     {
                         CopySpecificationToCurrentStudy(specName);
                         m_Preferences.Add(specName, DatabaseType.Specification, this.GetSpecificationLibrariesDirectory());

@@ -70,6 +70,7 @@ namespace Obdanix.MetaPiping.Specification
         {
             m_SpecificationLibrary = new List<SpecificationLibraries>();
             m_DefaultSpecificationName = "Out of specification";
+            m_Preferences = new SpecificationPreferences(this);
         }
 
         /// <summary>

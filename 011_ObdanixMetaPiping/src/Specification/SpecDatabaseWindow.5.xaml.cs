@@ -76,7 +76,7 @@ namespace Obdanix.MetaPiping.Specification
                 {
                     // Tag carries the beam so the shared handlers can resolve which beam a control
                     // belongs to.
-                    ExtendedTreeviewItem cTreeViewItem = new ExtendedTreeviewItem(BeamSpecificationsTreeView, beam.Nickname, 1);
+                    ExtendedTreeviewItem cTreeViewItem = new ExtendedTreeviewItem(BeamSpecificationsTreeView, beam.Description, 1);
                     cTreeViewItem.Tag = beam;
                     cTreeViewItem.SetControlType(0, ControlType.Nonselected);
                     // Six cells here match the Second layout: the first column plus the five added
@@ -138,7 +138,7 @@ namespace Obdanix.MetaPiping.Specification
                     // layout; without resetting, the second and later section rows would be built
                     // with three-column Third widths.
                     SectionTreeView.currentColumns = ColumnsIndex.Second;
-                    ExtendedTreeviewItem cTreeViewItem = new ExtendedTreeviewItem(SectionTreeView, section.Nickname, 1);
+                    ExtendedTreeviewItem cTreeViewItem = new ExtendedTreeviewItem(SectionTreeView, section.Description, 1);
                     cTreeViewItem.Tag = section;
                     cTreeViewItem.SetControlType(0, ControlType.Nonselected);
                     cTreeViewItem.SetControlType(1, ControlType.Nonselected);
