@@ -152,7 +152,10 @@ namespace Obdanix.MetaPiping.Core
         // names; the kinds no member held get numbers of their own.
         WELDING = WeldingTee, Welded = WeldingTee, Other = NonStandard, FabricatedBranch = Fabricated,
         REDUCING = 13, StubIn = 14, ReinforcedStubIn = 15, FabricatedReinfXsBranch = 16, FabricatedSptBranch = 17,
-        FanType = 18, FabricatedOp = 19, OpenEnd = 20, Spare1 = 21
+        FanType = 18, FabricatedOp = 19, OpenEnd = 20, Spare1 = 21,
+        // Tee types the tee page (021) lists.
+        ForgedTee,
+        SocketWeldTee
     }
 
     /// <summary>Type of PipingClass <code>Enumeration</code></summary>
@@ -218,7 +221,10 @@ namespace Obdanix.MetaPiping.Core
         LinearAtEnd = 5,
         Linear = 6,
         Density = 7,
-        MaterialDensity = 8
+        MaterialDensity = 8,
+        // Mass given by a homologated curve or not (021 matrix page).
+        HOMOLOGATED_CURVE,
+        NOHOMOLOGATED_CURVE
     }
 
     /// <summary>Type of UNITSYSTEM <code>Enumeration</code></summary>
@@ -255,7 +261,10 @@ namespace Obdanix.MetaPiping.Core
         Settlement = 10,
         ColdSpring = 11,
         Dummy = 12,
-        UserDefined = 13
+        UserDefined = 13,
+        // Names the loads part (034) uses: live load cases of the LTM module and fastener cases.
+        LTMLive = 14,
+        Fastener = 15
     }
 
     /// <summary>Type of WeightOption <code>Enumeration</code></summary>
@@ -416,7 +425,13 @@ namespace Obdanix.MetaPiping.Core
         LeftRightHorn = 8,
         LeftJackLeg = 9,
         RightJackLeg = 10,
-        Unknown = -1
+        Unknown = -1,
+        // The stiffener layouts the anchor-plate drawing (025 StiffenerHelper) builds.
+        TOP_ONLY = 11,
+        BOTTOM_ONLY = 12,
+        BOTH = 13,
+        MIDDLE = 14,
+        MIDDLE_WITH_EXTRA = 15
     }
 
     /// <summary>Type of StratificationType <code>Enumeration</code></summary>
@@ -447,7 +462,9 @@ namespace Obdanix.MetaPiping.Core
         Bolting,
         Welding,
         // Names 011 uses: pipe and standard libraries are piping ones, flange libraries bolting ones.
-        Pipe = Piping, Standard = Piping, Flange = Bolting
+        Pipe = Piping, Standard = Piping, Flange = Bolting,
+        // A library imported from a user's catalogue (005); after the four that match MaterialTarget.
+        User = 4
     }
 
     /// <summary>Type of MaterialTarget <code>Enumeration</code></summary>
@@ -516,7 +533,9 @@ namespace Obdanix.MetaPiping.Core
         Custom = 110,
         // Names 011 uses for the plastic, laminate and special kinds and the two pipeline kinds.
         PLASTIC = HDPE, TYPE_HDPE = HDPE, _11 = HDPE, LAMINAR = Composite, SPECIAL = RCCMRx, _100 = RCCMRx,
-        PIPELINE = 111, BUNDLE = 112
+        PIPELINE = 111, BUNDLE = 112,
+        // The kind 005's structure catalogue import gives its materials.
+        Isotropic = 113
     }
 
     /// <summary>Type of LinearRestraintType <code>Enumeration</code></summary>
@@ -525,7 +544,9 @@ namespace Obdanix.MetaPiping.Core
         Translational = 0,
         Rotational = 1,
         Snubber = 2,
-        Restraint = Translational
+        Restraint = Translational,
+        // A friction restraint, which 005's pipe link counts as one transverse direction.
+        ALLOWABLE_FRICTION = 3
     }
 
     /// <summary>Type of WaterProperty <code>Enumeration</code></summary>
