@@ -152,7 +152,9 @@ namespace Obdanix.MetaPiping.Core
         // names; the kinds no member held get numbers of their own.
         WELDING = WeldingTee, Welded = WeldingTee, Other = NonStandard, FabricatedBranch = Fabricated,
         REDUCING = 13, StubIn = 14, ReinforcedStubIn = 15, FabricatedReinfXsBranch = 16, FabricatedSptBranch = 17,
-        FanType = 18, FabricatedOp = 19, OpenEnd = 20, Spare1 = 21
+        FanType = 18, FabricatedOp = 19, OpenEnd = 20, Spare1 = 21,
+        None = 22,
+        Equal = 23
     }
 
     /// <summary>Type of PipingClass <code>Enumeration</code></summary>
@@ -170,7 +172,9 @@ namespace Obdanix.MetaPiping.Core
         Rigid = 0,
         Pipe = 1,
         Class1 = 2,
-        B31J = 3
+        B31J = 3,
+        Flexible = 4,
+        BeamWithPropertyMatchingAtJntie = 5
     }
 
     /// <summary>Type of LTBModel <code>Enumeration</code></summary>
@@ -255,7 +259,10 @@ namespace Obdanix.MetaPiping.Core
         Settlement = 10,
         ColdSpring = 11,
         Dummy = 12,
-        UserDefined = 13
+        UserDefined = 13,
+        Modal = 14,
+        EXTR = 15,
+        superElement = 16
     }
 
     /// <summary>Type of WeightOption <code>Enumeration</code></summary>
@@ -272,7 +279,13 @@ namespace Obdanix.MetaPiping.Core
         Empty = 3,
         Design = 4,
         Erection = 5,
-        Dry = 6
+        Dry = 6,
+        InitialOnly = 7,
+        ColdSpringsOnly = 8,
+        NoColdSpringsOnly = 9,
+        Unknowns = 10,
+        IGNORED = 11,
+        Filled = 12
     }
 
     /// <summary>Type of ModalCombination <code>Enumeration</code></summary>
@@ -358,7 +371,10 @@ namespace Obdanix.MetaPiping.Core
         Stresses = 4,
         Anchors = 5,
         Joints = 6,
-        Accelerations = 7
+        Accelerations = 7,
+        Sif = 8,
+        Plastic = 9,
+        TemperatureChange = 10
     }
 
     /// <summary>Type of ResidualRunMoment <code>Enumeration</code></summary>
@@ -390,7 +406,11 @@ namespace Obdanix.MetaPiping.Core
         Design = 0,
         DesignAndTest = 1,
         DesignAndEmpty = 2,
-        None = 3
+        None = 3,
+        Weight = 4,
+        Operating = 5,
+        Filled = 6,
+        Empty = 7
     }
 
     /// <summary>Type of OvalizationOption <code>Enumeration</code></summary>
@@ -432,7 +452,10 @@ namespace Obdanix.MetaPiping.Core
         Uniform = 6,
         Constant = 7,
         Gaussian = 8,
-        Filled = 9
+        Filled = 9,
+        Transient = 10,
+        Equivalent = 11,
+        Gradient = 12
     }
 
     /// <summary>Type of MaterialLibraryType <code>Enumeration</code></summary>
@@ -516,7 +539,9 @@ namespace Obdanix.MetaPiping.Core
         Custom = 110,
         // Names 011 uses for the plastic, laminate and special kinds and the two pipeline kinds.
         PLASTIC = HDPE, TYPE_HDPE = HDPE, _11 = HDPE, LAMINAR = Composite, SPECIAL = RCCMRx, _100 = RCCMRx,
-        PIPELINE = 111, BUNDLE = 112
+        PIPELINE = 111, BUNDLE = 112,
+        Bimetal = 113,
+        THERMAL_EXPANSION = 114
     }
 
     /// <summary>Type of LinearRestraintType <code>Enumeration</code></summary>

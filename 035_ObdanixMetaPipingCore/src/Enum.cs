@@ -76,7 +76,9 @@ namespace Obdanix.MetaPiping.Core
         None,
         WIND,
         SNOW,
-        FDIS
+        FDIS,
+        Arm,
+        Force
     }
 
     /// <summary>
@@ -128,7 +130,10 @@ namespace Obdanix.MetaPiping.Core
         /// <summary>
         /// Range of result components : MAX( (S1+S2)², |(S1-S2)² + 4(SL1+SL2)²| )
         /// </summary>
-        StressRange
+        StressRange,
+        Envelope,
+        SignedSrss,
+        LogicStatement
     }
 
     /// <summary>
@@ -173,7 +178,8 @@ namespace Obdanix.MetaPiping.Core
         LateralSingle,
         LateralAll,
         AngularSingle,
-        AngularAll
+        AngularAll,
+        Simple
     }
 
     /// <summary>

@@ -24,6 +24,12 @@ namespace Obdanix.MetaPiping.Core {
 			Resolver.SingletonInterpreter.Initialize();
 		}
 
+		public Rigid(int line, Node node1, Node node2, System.Windows.Media.Media3D.Vector3D dl, Material material, System.Windows.Media.Media3D.Vector3D x, double diameter, double mass)
+			: base(line, node1, node2, dl, material, x, diameter) {
+			Resolver.SingletonInterpreter.Initialize();
+			Mass = mass;
+		}
+
 		public object ShallowClone() {	
 			return MemberwiseClone();
 		}

@@ -7,7 +7,7 @@ using System.Runtime.CompilerServices;
 
 namespace Obdanix.Aster.Core
 {
-    using MetaPiping.Core;
+    using Obdanix.MetaPiping.Core;
     using Messages;
 
     public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolution, IJointSolution
@@ -31,8 +31,8 @@ namespace Obdanix.Aster.Core
                 // Links only carry load that comes from external cases. With no external case,
                 // linkCount is forced to zero, and every combination then takes the plain
                 // combination path at the top of the loop.
-                int linkCount = bc._Invocation.Links.Count;
-                if (bc._Invocation.ExternalCases.Count == 0)
+                int linkCount = bc._solvedModel.Links.Count;
+                if (bc._solvedModel.ExternalCases.Count == 0)
                     linkCount = 0;
                 TextReport linkReport = null;
                 string caseNumber;
@@ -47,18 +47,18 @@ namespace Obdanix.Aster.Core
                     // Layout per result type is 6 values per node, restrained node or restraint,
                     // and 12 per element (6 at each end). Every copy and accumulation loop below
                     // relies on these sizes.
-                    intDisplacements = new double[bc._Invocation.Nodes.Count * 6];
-                    intReactions = new double[bc._Invocation.RestrainedNodes.Count * 6];
-                    intForces = new double[bc._Invocation.Elements.Count * 12];
-                    intRestraintForces = new double[bc._Invocation.Restraints.Count * 6];
-                    lsetDisplacements = new double[bc._Invocation.Nodes.Count * 6];
-                    lsetReactions = new double[bc._Invocation.RestrainedNodes.Count * 6];
-                    lsetForces = new double[bc._Invocation.Elements.Count * 12];
-                    lsetRestraintForces = new double[bc._Invocation.Restraints.Count * 6];
-                    envDisplacements = new double[bc._Invocation.Nodes.Count * 6];
-                    envReactions = new double[bc._Invocation.RestrainedNodes.Count * 6];
-                    envForces = new double[bc._Invocation.Elements.Count * 12];
-                    envRestraintForces = new double[bc._Invocation.Restraints.Count * 6];
+                    intDisplacements = new double[bc._solvedModel.Nodes.Count * 6];
+                    intReactions = new double[bc._solvedModel.RestrainedNodes.Count * 6];
+                    intForces = new double[bc._solvedModel.Elements.Count * 12];
+                    intRestraintForces = new double[bc._solvedModel.Restraints.Count * 6];
+                    lsetDisplacements = new double[bc._solvedModel.Nodes.Count * 6];
+                    lsetReactions = new double[bc._solvedModel.RestrainedNodes.Count * 6];
+                    lsetForces = new double[bc._solvedModel.Elements.Count * 12];
+                    lsetRestraintForces = new double[bc._solvedModel.Restraints.Count * 6];
+                    envDisplacements = new double[bc._solvedModel.Nodes.Count * 6];
+                    envReactions = new double[bc._solvedModel.RestrainedNodes.Count * 6];
+                    envForces = new double[bc._solvedModel.Elements.Count * 12];
+                    envRestraintForces = new double[bc._solvedModel.Restraints.Count * 6];
                     // The last index is 0 for the signed bound and 1 for the unsigned-positive
                     // bound of each link force component. A loadset sign later picks one of the
                     // two.
@@ -80,7 +80,7 @@ namespace Obdanix.Aster.Core
                     int flexDof = 0;
                     for (int i = 0; i < linkCount; i++)
                     {
-                        NodeLink link = bc._Invocation.Links[i] as NodeLink;
+                        NodeLink link = bc._solvedModel.Links[i] as NodeLink;
                         if (link == null)
                             continue;
                         // Only translational DOFs (k < 3) with friction enabled get a flexibility.
@@ -102,7 +102,7 @@ namespace Obdanix.Aster.Core
                                 // This fetches the displacements caused by a unit load on this
                                 // link DOF. Projecting the node translation onto local axis k
                                 // gives the flexibility that the friction work check uses.
-                                bc.OrderFactory(0, flexDof, ref displacements);
+                                bc.ReadGlobalField(0, flexDof, ref displacements);
                                 flexibilities[i][j, k] = displacements[nodeDof] * link.LocalAxes[k].X + displacements[nodeDof + 1] * link.LocalAxes[k].Y + displacements[nodeDof + 2] * link.LocalAxes[k].Z;
                             }
                         }
@@ -115,7 +115,7 @@ namespace Obdanix.Aster.Core
                     double[] studyRestraintForces = null;
                     int studyID = -1;
                     double[] linkSolution = null;
-                    foreach (ExternalCase extCase in bc._Invocation.ExternalCases)
+                    foreach (ExternalCase extCase in bc._solvedModel.ExternalCases)
                     {
                         double[][] solutions = new double[linkCount][];
                         linkSolutions[extCase] = solutions;
@@ -124,7 +124,7 @@ namespace Obdanix.Aster.Core
                         if (extCase.StudyID != studyID)
                         {
                             studyID = extCase.StudyID;
-                            study = bc.schema[extCase.StudyID];
+                            study = bc._solutions[extCase.StudyID];
                             model = study.GetAnalysisModel();
                             studyDisplacements = new double[model.Nodes.Count * 6];
                             studyRestraintForces = new double[model.Restraints.Count * 6];
@@ -139,7 +139,7 @@ namespace Obdanix.Aster.Core
                         study.GetDisplacements(extCase.CaseID, 0, ref studyDisplacements);
                         for (int i = 0; i < linkCount; i++)
                         {
-                            NodeLink link = bc._Invocation.Links[i] as NodeLink;
+                            NodeLink link = bc._solvedModel.Links[i] as NodeLink;
                             // A link only takes a solution from its own study. In other cases its
                             // slot stays null and is skipped during combination.
                             if (link == null || link.StudyID != extCase.StudyID)
@@ -152,13 +152,13 @@ namespace Obdanix.Aster.Core
                         }
                     }
 
-                    linkReport = new TextReport(Path.ChangeExtension(bc._Proxy, AccountCandidateMessage.CancelPrototype(3416)), bc._Invocation, 50, 0);
+                    linkReport = new TextReport(Path.ChangeExtension(bc._Proxy, AccountCandidateMessage.CancelPrototype(3416)), bc._solvedModel, 50, 0);
                     bc.WriteLinkData(linkReport, flexibilities, linkSolutions);
                 }
 
                 monDispatcher.BeginInvoke(updateProgress, new object[] { AccountCandidateMessage.CancelPrototype(3472) });
-                ((BaseCode)bc._Invocation.CalculationCode).Warnings = bc.Warnings;
-                bc._Invocation.CalculationCode.InitCalculation(bc._Invocation, bc, bc._Proxy, firstElem, lastElem);
+                ((BaseCode)bc._solvedModel.CalculationCode).Warnings = bc.Warnings;
+                bc._solvedModel.CalculationCode.InitCalculation(bc._solvedModel, bc, bc._Proxy, firstElem, lastElem);
                 // 96 blanks match the six 16-character header columns.
                 string blanks = new string(' ', 96);
                 string[] headers = new string[]
@@ -169,7 +169,7 @@ namespace Obdanix.Aster.Core
                     string.Concat(AccountCandidateMessage.CancelPrototype(700).PadRight(16), AccountCandidateMessage.CancelPrototype(704).PadRight(16), AccountCandidateMessage.CancelPrototype(708).PadRight(16), AccountCandidateMessage.CancelPrototype(48).PadRight(16), AccountCandidateMessage.CancelPrototype(52).PadRight(16), AccountCandidateMessage.CancelPrototype(712).PadRight(16))
                 };
 
-                foreach (CombiCase combi in bc._Invocation.CombiCases)
+                foreach (CombiCase combi in bc._solvedModel.CombiCases)
                 {
                     caseNumber = combi.Number.ToString();
                     // This pads the case number to four characters with underscores. A number of
@@ -193,7 +193,7 @@ namespace Obdanix.Aster.Core
                             {
                                 suffix = AccountCandidateMessage.CancelPrototype(616);
                                 type = 0;
-                                count = bc._Invocation.Nodes.Count;
+                                count = bc._solvedModel.Nodes.Count;
                                 factor = 1;
                                 extra = "";
                                 results = displacements;
@@ -202,7 +202,7 @@ namespace Obdanix.Aster.Core
                             {
                                 suffix = AccountCandidateMessage.CancelPrototype(624);
                                 type = 0;
-                                count = bc._Invocation.RestrainedNodes.Count;
+                                count = bc._solvedModel.RestrainedNodes.Count;
                                 factor = 1;
                                 extra = AccountCandidateMessage.CancelPrototype(648);
                                 results = reactions;
@@ -211,7 +211,7 @@ namespace Obdanix.Aster.Core
                             {
                                 suffix = AccountCandidateMessage.CancelPrototype(628);
                                 type = 2;
-                                count = bc._Invocation.Elements.Count;
+                                count = bc._solvedModel.Elements.Count;
                                 factor = 2;
                                 extra = "";
                                 results = forces;
@@ -220,7 +220,7 @@ namespace Obdanix.Aster.Core
                             {
                                 suffix = AccountCandidateMessage.CancelPrototype(632);
                                 type = 1;
-                                count = bc._Invocation.Restraints.Count;
+                                count = bc._solvedModel.Restraints.Count;
                                 factor = 1;
                                 extra = "";
                                 results = restraintForces;
@@ -230,7 +230,7 @@ namespace Obdanix.Aster.Core
                             {
                                 // Envelope, Srss and SignedSrss each have their own combination
                                 // routine. Any other method falls through to RateFactory.
-                                bc.InvokeFactory(kind, combi, count, factor, components, ref results);
+                                bc.AsterMethod(kind, combi, count, factor, components, ref results);
                             }
                             else if (combi.Method == CombinationMethod.Range)
                             {
@@ -238,20 +238,20 @@ namespace Obdanix.Aster.Core
                                 // switched to Maximum and then to Minimum so that RateFactory
                                 // picks the matching rule. It is restored to Range afterwards, so
                                 // other code still sees the combination's real method.
-                                combi.Method = CombinationMethod.Maximum;
+                                combi.Method = CombinationMethod.MaxAlgebraic;
                                 bc.RateFactory(kind, combi, count, factor, components, ref results);
                                 // A fresh buffer is needed here because results already holds the
                                 // maximums.
                                 double[] minimums = new double[count * factor * components];
-                                combi.Method = CombinationMethod.Minimum;
+                                combi.Method = CombinationMethod.MinAlgebraic;
                                 bc.RateFactory(kind, combi, count, factor, components, ref minimums);
                                 combi.Method = CombinationMethod.Range;
                                 for (int i = 0; i < results.Length; i++)
                                     results[i] -= minimums[i];
                             }
-                            else if (combi.Method == CombinationMethod.Srss)
+                            else if (combi.Method == CombinationMethod.SRSS)
                             {
-                                bc.AssetFactory(kind, combi, count, factor, components, ref results);
+                                bc.ListAsterDataMethod(kind, combi, count, factor, components, ref results);
                             }
                             else if (combi.Method == CombinationMethod.SignedSrss)
                             {
@@ -260,7 +260,7 @@ namespace Obdanix.Aster.Core
                                 if (kind == 2)
                                     bc.WriteFactory(kind, combi, count, factor, components, ref results);
                                 else
-                                    bc.AssetFactory(kind, combi, count, factor, components, ref results);
+                                    bc.ListAsterDataMethod(kind, combi, count, factor, components, ref results);
                             }
                             else
                             {
@@ -268,28 +268,28 @@ namespace Obdanix.Aster.Core
                             }
 
                             // Loadset index 1 marks the single result set of this combination.
-                            AsterSolver.CancelToken(bc.m_Dic, string.Concat(title, suffix), type, count, components, headers[kind], blanks, extra, 1, 0d, results);
+                            AsterSolver.WriteFieldValues(bc._medFile, string.Concat(title, suffix), type, count, components, headers[kind], blanks, extra, 1, 0d, results);
                         }
                         continue;
                     }
 
                     // The per-combination accumulators are reset before summing, because they are
                     // shared by all combinations.
-                    for (int i = 0; i < bc._Invocation.Nodes.Count * 6; i++)
+                    for (int i = 0; i < bc._solvedModel.Nodes.Count * 6; i++)
                         intDisplacements[i] = 0d;
-                    for (int i = 0; i < bc._Invocation.RestrainedNodes.Count * 6; i++)
+                    for (int i = 0; i < bc._solvedModel.RestrainedNodes.Count * 6; i++)
                         intReactions[i] = 0d;
-                    for (int i = 0; i < bc._Invocation.Elements.Count * 12; i++)
+                    for (int i = 0; i < bc._solvedModel.Elements.Count * 12; i++)
                         intForces[i] = 0d;
-                    for (int i = 0; i < bc._Invocation.Restraints.Count * 6; i++)
+                    for (int i = 0; i < bc._solvedModel.Restraints.Count * 6; i++)
                         intRestraintForces[i] = 0d;
-                    for (int i = 0; i < bc._Invocation.Nodes.Count * 6; i++)
+                    for (int i = 0; i < bc._solvedModel.Nodes.Count * 6; i++)
                         envDisplacements[i] = 0d;
-                    for (int i = 0; i < bc._Invocation.RestrainedNodes.Count * 6; i++)
+                    for (int i = 0; i < bc._solvedModel.RestrainedNodes.Count * 6; i++)
                         envReactions[i] = 0d;
-                    for (int i = 0; i < bc._Invocation.Elements.Count * 12; i++)
+                    for (int i = 0; i < bc._solvedModel.Elements.Count * 12; i++)
                         envForces[i] = 0d;
-                    for (int i = 0; i < bc._Invocation.Restraints.Count * 6; i++)
+                    for (int i = 0; i < bc._solvedModel.Restraints.Count * 6; i++)
                         envRestraintForces[i] = 0d;
                     for (int i = 0; i < linkCount; i++)
                     {
@@ -344,13 +344,13 @@ namespace Obdanix.Aster.Core
                             bc.GetReactions(subCase.Number, 0, ref reactions);
                             bc.GetForces(subCase.Number, 0, ref forces);
                             bc.GetRestraintForces(subCase.Number, 0, ref restraintForces);
-                            for (int i = 0; i < bc._Invocation.Nodes.Count * 6; i++)
+                            for (int i = 0; i < bc._solvedModel.Nodes.Count * 6; i++)
                                 intDisplacements[i] += displacements[i] * multiplier;
-                            for (int i = 0; i < bc._Invocation.RestrainedNodes.Count * 6; i++)
+                            for (int i = 0; i < bc._solvedModel.RestrainedNodes.Count * 6; i++)
                                 intReactions[i] += reactions[i] * multiplier;
-                            for (int i = 0; i < bc._Invocation.Elements.Count * 12; i++)
+                            for (int i = 0; i < bc._solvedModel.Elements.Count * 12; i++)
                                 intForces[i] += forces[i] * multiplier;
-                            for (int i = 0; i < bc._Invocation.Restraints.Count * 6; i++)
+                            for (int i = 0; i < bc._solvedModel.Restraints.Count * 6; i++)
                                 intRestraintForces[i] += restraintForces[i] * multiplier;
                         }
                     }
@@ -366,7 +366,7 @@ namespace Obdanix.Aster.Core
                         nbLinkForceComponents[i] = 0;
                         nbLinkFrictionComponents[i] = 0;
                         sameLinkForceComponents[i] = true;
-                        NodeLink link = bc._Invocation.Links[i] as NodeLink;
+                        NodeLink link = bc._solvedModel.Links[i] as NodeLink;
                         if (link == null)
                             continue;
                         for (int j = 0; j < 6; j++)
@@ -415,13 +415,13 @@ namespace Obdanix.Aster.Core
                         bc.WriteLinkCaseLoadsetIndex(linkReport, loadset);
                         // Each loadset starts from the same internal-case base. Link contributions
                         // are then added onto these copies.
-                        for (int i = 0; i < bc._Invocation.Nodes.Count * 6; i++)
+                        for (int i = 0; i < bc._solvedModel.Nodes.Count * 6; i++)
                             lsetDisplacements[i] = intDisplacements[i];
-                        for (int i = 0; i < bc._Invocation.RestrainedNodes.Count * 6; i++)
+                        for (int i = 0; i < bc._solvedModel.RestrainedNodes.Count * 6; i++)
                             lsetReactions[i] = intReactions[i];
-                        for (int i = 0; i < bc._Invocation.Elements.Count * 12; i++)
+                        for (int i = 0; i < bc._solvedModel.Elements.Count * 12; i++)
                             lsetForces[i] = intForces[i];
-                        for (int i = 0; i < bc._Invocation.Restraints.Count * 6; i++)
+                        for (int i = 0; i < bc._solvedModel.Restraints.Count * 6; i++)
                             lsetRestraintForces[i] = intRestraintForces[i];
                         // MapFactory fills one 0/1 sign per varying component for this loadset
                         // index. The components are consumed below in the same order they were
@@ -434,7 +434,7 @@ namespace Obdanix.Aster.Core
                         int dof = 0;
                         for (int i = 0; i < linkCount; i++)
                         {
-                            NodeLink link = bc._Invocation.Links[i] as NodeLink;
+                            NodeLink link = bc._solvedModel.Links[i] as NodeLink;
                             if (link == null)
                                 continue;
                             // An unloaded link still takes up its active DOFs in the unit-load
@@ -543,17 +543,17 @@ namespace Obdanix.Aster.Core
                                     // fetches.
                                     if (weight == 0d)
                                         continue;
-                                    bc.OrderFactory(0, dof, ref displacements);
-                                    bc.OrderFactory(1, dof, ref reactions);
-                                    bc.OrderFactory(2, dof, ref forces);
-                                    bc.OrderFactory(3, dof, ref restraintForces);
-                                    for (int n = 0; n < bc._Invocation.Nodes.Count * 6; n++)
+                                    bc.ReadGlobalField(0, dof, ref displacements);
+                                    bc.ReadGlobalField(1, dof, ref reactions);
+                                    bc.ReadGlobalField(2, dof, ref forces);
+                                    bc.ReadGlobalField(3, dof, ref restraintForces);
+                                    for (int n = 0; n < bc._solvedModel.Nodes.Count * 6; n++)
                                         lsetDisplacements[n] += displacements[n] * weight;
-                                    for (int n = 0; n < bc._Invocation.RestrainedNodes.Count * 6; n++)
+                                    for (int n = 0; n < bc._solvedModel.RestrainedNodes.Count * 6; n++)
                                         lsetReactions[n] += reactions[n] * weight;
-                                    for (int n = 0; n < bc._Invocation.Elements.Count * 12; n++)
+                                    for (int n = 0; n < bc._solvedModel.Elements.Count * 12; n++)
                                         lsetForces[n] += forces[n] * weight;
-                                    for (int n = 0; n < bc._Invocation.Restraints.Count * 6; n++)
+                                    for (int n = 0; n < bc._solvedModel.Restraints.Count * 6; n++)
                                         lsetRestraintForces[n] += restraintForces[n] * weight;
                                 }
                             }
@@ -561,33 +561,33 @@ namespace Obdanix.Aster.Core
 
                         // Loadsets are written with 1-based indices. The envelope then takes index
                         // nbLoadsets + 1.
-                        AsterSolver.CancelToken(bc.m_Dic, string.Concat(title, AccountCandidateMessage.CancelPrototype(616)), 0, bc._Invocation.Nodes.Count, 6, headers[0], blanks, "", loadset + 1, 0d, lsetDisplacements);
-                        AsterSolver.CancelToken(bc.m_Dic, string.Concat(title, AccountCandidateMessage.CancelPrototype(624)), 0, bc._Invocation.RestrainedNodes.Count, 6, headers[1], blanks, AccountCandidateMessage.CancelPrototype(648), loadset + 1, 0d, lsetReactions);
-                        AsterSolver.CancelToken(bc.m_Dic, string.Concat(title, AccountCandidateMessage.CancelPrototype(628)), 2, bc._Invocation.Elements.Count, 6, headers[2], blanks, "", loadset + 1, 0d, lsetForces);
-                        AsterSolver.CancelToken(bc.m_Dic, string.Concat(title, AccountCandidateMessage.CancelPrototype(632)), 1, bc._Invocation.Restraints.Count, 6, headers[3], blanks, "", loadset + 1, 0d, lsetRestraintForces);
+                        AsterSolver.WriteFieldValues(bc._medFile, string.Concat(title, AccountCandidateMessage.CancelPrototype(616)), 0, bc._solvedModel.Nodes.Count, 6, headers[0], blanks, "", loadset + 1, 0d, lsetDisplacements);
+                        AsterSolver.WriteFieldValues(bc._medFile, string.Concat(title, AccountCandidateMessage.CancelPrototype(624)), 0, bc._solvedModel.RestrainedNodes.Count, 6, headers[1], blanks, AccountCandidateMessage.CancelPrototype(648), loadset + 1, 0d, lsetReactions);
+                        AsterSolver.WriteFieldValues(bc._medFile, string.Concat(title, AccountCandidateMessage.CancelPrototype(628)), 2, bc._solvedModel.Elements.Count, 6, headers[2], blanks, "", loadset + 1, 0d, lsetForces);
+                        AsterSolver.WriteFieldValues(bc._medFile, string.Concat(title, AccountCandidateMessage.CancelPrototype(632)), 1, bc._solvedModel.Restraints.Count, 6, headers[3], blanks, "", loadset + 1, 0d, lsetRestraintForces);
 
                         // With a single loadset, the loadset result already is the final result,
                         // so no envelope is kept.
                         if (nbLoadsets <= 1)
                             continue;
-                        for (int i = 0; i < bc._Invocation.Nodes.Count * 6; i++)
+                        for (int i = 0; i < bc._solvedModel.Nodes.Count * 6; i++)
                         {
                             // The envelope keeps the value with the largest magnitude and its
                             // sign, not the algebraic maximum.
                             if (Math.Abs(lsetDisplacements[i]) > Math.Abs(envDisplacements[i]))
                                 envDisplacements[i] = lsetDisplacements[i];
                         }
-                        for (int i = 0; i < bc._Invocation.RestrainedNodes.Count * 6; i++)
+                        for (int i = 0; i < bc._solvedModel.RestrainedNodes.Count * 6; i++)
                         {
                             if (Math.Abs(lsetReactions[i]) > Math.Abs(envReactions[i]))
                                 envReactions[i] = lsetReactions[i];
                         }
-                        for (int i = 0; i < bc._Invocation.Elements.Count * 12; i++)
+                        for (int i = 0; i < bc._solvedModel.Elements.Count * 12; i++)
                         {
                             if (Math.Abs(lsetForces[i]) > Math.Abs(envForces[i]))
                                 envForces[i] = lsetForces[i];
                         }
-                        for (int i = 0; i < bc._Invocation.Restraints.Count * 6; i++)
+                        for (int i = 0; i < bc._solvedModel.Restraints.Count * 6; i++)
                         {
                             if (Math.Abs(lsetRestraintForces[i]) > Math.Abs(envRestraintForces[i]))
                                 envRestraintForces[i] = lsetRestraintForces[i];
@@ -596,14 +596,14 @@ namespace Obdanix.Aster.Core
 
                     if (nbLoadsets <= 1)
                         continue;
-                    AsterSolver.CancelToken(bc.m_Dic, string.Concat(title, AccountCandidateMessage.CancelPrototype(616)), 0, bc._Invocation.Nodes.Count, 6, headers[0], blanks, "", nbLoadsets + 1, 0d, envDisplacements);
-                    AsterSolver.CancelToken(bc.m_Dic, string.Concat(title, AccountCandidateMessage.CancelPrototype(624)), 0, bc._Invocation.RestrainedNodes.Count, 6, headers[1], blanks, AccountCandidateMessage.CancelPrototype(648), nbLoadsets + 1, 0d, envReactions);
-                    AsterSolver.CancelToken(bc.m_Dic, string.Concat(title, AccountCandidateMessage.CancelPrototype(628)), 2, bc._Invocation.Elements.Count, 6, headers[2], blanks, "", nbLoadsets + 1, 0d, envForces);
-                    AsterSolver.CancelToken(bc.m_Dic, string.Concat(title, AccountCandidateMessage.CancelPrototype(632)), 1, bc._Invocation.Restraints.Count, 6, headers[3], blanks, "", nbLoadsets + 1, 0d, envRestraintForces);
+                    AsterSolver.WriteFieldValues(bc._medFile, string.Concat(title, AccountCandidateMessage.CancelPrototype(616)), 0, bc._solvedModel.Nodes.Count, 6, headers[0], blanks, "", nbLoadsets + 1, 0d, envDisplacements);
+                    AsterSolver.WriteFieldValues(bc._medFile, string.Concat(title, AccountCandidateMessage.CancelPrototype(624)), 0, bc._solvedModel.RestrainedNodes.Count, 6, headers[1], blanks, AccountCandidateMessage.CancelPrototype(648), nbLoadsets + 1, 0d, envReactions);
+                    AsterSolver.WriteFieldValues(bc._medFile, string.Concat(title, AccountCandidateMessage.CancelPrototype(628)), 2, bc._solvedModel.Elements.Count, 6, headers[2], blanks, "", nbLoadsets + 1, 0d, envForces);
+                    AsterSolver.WriteFieldValues(bc._medFile, string.Concat(title, AccountCandidateMessage.CancelPrototype(632)), 1, bc._solvedModel.Restraints.Count, 6, headers[3], blanks, "", nbLoadsets + 1, 0d, envRestraintForces);
                 }
 
-                TextReport report = new TextReport(Path.ChangeExtension(bc._Proxy, AccountCandidateMessage.CancelPrototype(3400)), bc._Invocation, 50, 0);
-                ((BaseCode)bc._Invocation.CalculationCode).Output = report;
+                TextReport report = new TextReport(Path.ChangeExtension(bc._Proxy, AccountCandidateMessage.CancelPrototype(3400)), bc._solvedModel, 50, 0);
+                ((BaseCode)bc._solvedModel.CalculationCode).Output = report;
                 // Per-loadset stress output goes to in-memory reports. Only the report of the
                 // governing loadset is copied into the main report.
                 TextReport tempReport = null;
@@ -611,25 +611,25 @@ namespace Obdanix.Aster.Core
                 StructureCode structureCode = null;
                 bool checkAnchors = false;
                 bool checkJoints = false;
-                if (bc._Invocation.CalculationCode is StructureCode)
+                if (bc._solvedModel.CalculationCode is StructureCode)
                 {
-                    structureCode = (StructureCode)bc._Invocation.CalculationCode;
+                    structureCode = (StructureCode)bc._solvedModel.CalculationCode;
                     // Anchor checks need an anchor code. Without one, a warning is added and the
                     // check is turned off.
-                    checkAnchors = bc._Invocation.Restraints.Any(AsterSolver.AdapterAttributeException.k.RunToken);
+                    checkAnchors = bc._solvedModel.Restraints.Any(AsterSolver.AdapterAttributeException.k.RunToken);
                     if (checkAnchors && structureCode.AnchorCode == null)
                     {
                         bc.Warnings.Add(AccountCandidateMessage.CancelPrototype(3476));
                         checkAnchors = false;
                     }
-                    checkJoints = bc._Invocation.Elements.Any(AsterSolver.AdapterAttributeException.k.FlushToken);
+                    checkJoints = bc._solvedModel.Elements.Any(AsterSolver.AdapterAttributeException.k.FlushToken);
                 }
-                else if (((PipingCode)bc._Invocation.CalculationCode).Class != PipingClass.Class1)
+                else if (((PipingCode)bc._solvedModel.CalculationCode).Class != PipingClass.C1)
                 {
                     // For these combinations the cycle count becomes the largest cycle count found
                     // among their static cases and sub-combinations. A single sub-combination that
                     // carries per-element cycles passes its array through unchanged.
-                    foreach (CombiCase cyclesCombi in bc._Invocation.CombiCases.Where(AsterSolver.AdapterAttributeException.k.DefineToken))
+                    foreach (CombiCase cyclesCombi in bc._solvedModel.CombiCases.Where(AsterSolver.AdapterAttributeException.k.DefineToken))
                     {
                         int[] cycles = null;
                         foreach (LoadCase cyclesCase in cyclesCombi.Cases)
@@ -667,7 +667,7 @@ namespace Obdanix.Aster.Core
                     AnchorPlate anchorPlate = null;
                     // Any exception in the stress pass ends the whole pass with a warning, and the
                     // main report is still disposed in finally.
-                    foreach (LoadCase loadCase in bc._Invocation.GetAllLoadCases())
+                    foreach (LoadCase loadCase in bc._solvedModel.GetAllLoadCases())
                     {
                         monDispatcher.BeginInvoke(updateProgress, new object[] { string.Format(AccountCandidateMessage.CancelPrototype(3480), loadCase.Number, loadCase.Title) });
                         // External and modal cases have no stresses of their own here.
@@ -693,11 +693,11 @@ namespace Obdanix.Aster.Core
                         }
                         caseNumber = loadCase.Number.ToString();
 
-                        List<string> ids = bc._Invocation.CalculationCode.GetStressIDList(loadCase.Equation);
+                        List<string> ids = bc._solvedModel.CalculationCode.GetStressIDList(loadCase.Equation);
                         int nbIds = ids != null ? ids.Count : 0;
                         if (nbIds != 0)
                         {
-                            double[] stresses = new double[bc._Invocation.Elements.Count * 2 * nbIds];
+                            double[] stresses = new double[bc._solvedModel.Elements.Count * 2 * nbIds];
                             // The same four-character case-number padding rule applies to all
                             // stress titles.
                             title = string.Concat(AccountCandidateMessage.CancelPrototype(612), caseNumber, new string('_', 4 - caseNumber.Length), AccountCandidateMessage.CancelPrototype(636));
@@ -712,25 +712,25 @@ namespace Obdanix.Aster.Core
                             // evaluated at loadset 0.
                             if (caseLoadsets == 1 || !(loadCase is CombiCase))
                             {
-                                done = bc._Invocation.CalculationCode.CalculateStresses(loadCase, 0, nbIds, ref stresses, ref maxRatio, ref maxElement);
+                                done = bc._solvedModel.CalculationCode.CalculateStresses(loadCase, 0, nbIds, ref stresses, out maxRatio, out maxElement);
                                 if (done)
-                                    AsterSolver.CancelToken(bc.m_Dic, title, 2, bc._Invocation.Elements.Count, nbIds, idHeader, idBlanks, "", 1, 0d, stresses);
+                                    AsterSolver.WriteFieldValues(bc._medFile, title, 2, bc._solvedModel.Elements.Count, nbIds, idHeader, idBlanks, "", 1, 0d, stresses);
                             }
                             else
                             {
                                 done = true;
-                                double[] envelope = new double[bc._Invocation.Elements.Count * 2 * nbIds];
+                                double[] envelope = new double[bc._solvedModel.Elements.Count * 2 * nbIds];
                                 // Combination loadsets start at 1. Index 0 is not evaluated here,
                                 // and the envelope is written at index caseLoadsets.
                                 for (int loadset = 1; loadset < caseLoadsets; loadset++)
                                 {
                                     tempReport = new TextReport(new MemoryStream(), report);
-                                    ((BaseCode)bc._Invocation.CalculationCode).Output = tempReport;
-                                    if (bc._Invocation.CalculationCode.CalculateStresses(loadCase, loadset, nbIds, ref stresses, ref ratio, ref element))
+                                    ((BaseCode)bc._solvedModel.CalculationCode).Output = tempReport;
+                                    if (bc._solvedModel.CalculationCode.CalculateStresses(loadCase, loadset, nbIds, ref stresses, out ratio, out element))
                                     {
-                                        AsterSolver.CancelToken(bc.m_Dic, title, 2, bc._Invocation.Elements.Count, nbIds, idHeader, idBlanks, "", loadset, 0d, stresses);
+                                        AsterSolver.WriteFieldValues(bc._medFile, title, 2, bc._solvedModel.Elements.Count, nbIds, idHeader, idBlanks, "", loadset, 0d, stresses);
                                         int index = 0;
-                                        for (int i = 0; i < bc._Invocation.Elements.Count * 2; i++)
+                                        for (int i = 0; i < bc._solvedModel.Elements.Count * 2; i++)
                                         {
                                             // A row is taken over whole when its first stress
                                             // exceeds the envelope, so all ids in the envelope row
@@ -772,13 +772,13 @@ namespace Obdanix.Aster.Core
                                 }
                                 if (done)
                                 {
-                                    AsterSolver.CancelToken(bc.m_Dic, title, 2, bc._Invocation.Elements.Count, nbIds, idHeader, idBlanks, "", caseLoadsets, 0d, envelope);
+                                    AsterSolver.WriteFieldValues(bc._medFile, title, 2, bc._solvedModel.Elements.Count, nbIds, idHeader, idBlanks, "", caseLoadsets, 0d, envelope);
                                     // This runs only after at least one loadset succeeded, which
                                     // relies on caseLoadsets being at least 2 on this path.
                                     bestReport.CopyTo(report);
                                     bestReport.Dispose();
                                 }
-                                ((BaseCode)bc._Invocation.CalculationCode).Output = report;
+                                ((BaseCode)bc._solvedModel.CalculationCode).Output = report;
                             }
                             // The governing stress ratio is tracked across all cases. Ties move it
                             // to the later case.
@@ -798,7 +798,7 @@ namespace Obdanix.Aster.Core
                             nbIds = ids != null ? ids.Count : 0;
                             if (nbIds != 0)
                             {
-                                double[] stresses = new double[bc._Invocation.Elements.Count * 2 * nbIds];
+                                double[] stresses = new double[bc._solvedModel.Elements.Count * 2 * nbIds];
                                 title = string.Concat(AccountCandidateMessage.CancelPrototype(612), caseNumber, new string('_', 4 - caseNumber.Length), AccountCandidateMessage.CancelPrototype(644));
                                 idBlanks = new string(' ', nbIds * 16);
                                 idHeader = "";
@@ -809,23 +809,23 @@ namespace Obdanix.Aster.Core
                                 bool done;
                                 if (caseLoadsets == 1 || !(loadCase is CombiCase))
                                 {
-                                    done = structureCode.CalculateJointStresses(loadCase, 0, nbIds, ref stresses, ref maxRatio, ref maxElement);
+                                    done = structureCode.CalculateJointStresses(loadCase, 0, nbIds, ref stresses, out maxRatio, out maxElement);
                                     if (done)
-                                        AsterSolver.CancelToken(bc.m_Dic, title, 2, bc._Invocation.Elements.Count, nbIds, idHeader, idBlanks, "", 1, 0d, stresses);
+                                        AsterSolver.WriteFieldValues(bc._medFile, title, 2, bc._solvedModel.Elements.Count, nbIds, idHeader, idBlanks, "", 1, 0d, stresses);
                                 }
                                 else
                                 {
                                     done = true;
-                                    double[] envelope = new double[bc._Invocation.Elements.Count * 2 * nbIds];
+                                    double[] envelope = new double[bc._solvedModel.Elements.Count * 2 * nbIds];
                                     for (int loadset = 1; loadset < caseLoadsets; loadset++)
                                     {
                                         tempReport = new TextReport(new MemoryStream(), report);
-                                        ((BaseCode)bc._Invocation.CalculationCode).Output = tempReport;
-                                        if (structureCode.CalculateJointStresses(loadCase, loadset, nbIds, ref stresses, ref jointRatio, ref jointElement))
+                                        ((BaseCode)bc._solvedModel.CalculationCode).Output = tempReport;
+                                        if (structureCode.CalculateJointStresses(loadCase, loadset, nbIds, ref stresses, out jointRatio, out jointElement))
                                         {
-                                            AsterSolver.CancelToken(bc.m_Dic, title, 2, bc._Invocation.Elements.Count, nbIds, idHeader, idBlanks, "", loadset, 0d, stresses);
+                                            AsterSolver.WriteFieldValues(bc._medFile, title, 2, bc._solvedModel.Elements.Count, nbIds, idHeader, idBlanks, "", loadset, 0d, stresses);
                                             int index = 0;
-                                            for (int i = 0; i < bc._Invocation.Elements.Count * 2; i++)
+                                            for (int i = 0; i < bc._solvedModel.Elements.Count * 2; i++)
                                             {
                                                 if (stresses[index] > envelope[index])
                                                 {
@@ -858,11 +858,11 @@ namespace Obdanix.Aster.Core
                                     }
                                     if (done)
                                     {
-                                        AsterSolver.CancelToken(bc.m_Dic, title, 2, bc._Invocation.Elements.Count, nbIds, idHeader, idBlanks, "", caseLoadsets, 0d, envelope);
+                                        AsterSolver.WriteFieldValues(bc._medFile, title, 2, bc._solvedModel.Elements.Count, nbIds, idHeader, idBlanks, "", caseLoadsets, 0d, envelope);
                                         bestReport.CopyTo(report);
                                         bestReport.Dispose();
                                     }
-                                    ((BaseCode)bc._Invocation.CalculationCode).Output = report;
+                                    ((BaseCode)bc._solvedModel.CalculationCode).Output = report;
                                 }
                                 if (done && maxRatio >= maxJointRatio)
                                 {
@@ -879,7 +879,7 @@ namespace Obdanix.Aster.Core
                             nbIds = ids != null ? ids.Count : 0;
                             if (nbIds != 0)
                             {
-                                double[] stresses = new double[bc._Invocation.Restraints.Count * nbIds];
+                                double[] stresses = new double[bc._solvedModel.Restraints.Count * nbIds];
                                 title = string.Concat(AccountCandidateMessage.CancelPrototype(612), caseNumber, new string('_', 4 - caseNumber.Length), AccountCandidateMessage.CancelPrototype(640));
                                 idBlanks = new string(' ', nbIds * 16);
                                 idHeader = "";
@@ -897,19 +897,19 @@ namespace Obdanix.Aster.Core
                                 if (caseLoadsets == 1 || !(loadCase is CombiCase))
                                 {
                                     structureCode.CalculateAnchorStresses(loadCase, 0, nbIds, ref stresses, ref maxRatio, ref maxPlate);
-                                    AsterSolver.CancelToken(bc.m_Dic, title, 1, bc._Invocation.Restraints.Count, nbIds, idHeader, idBlanks, "", 1, 0d, stresses);
+                                    AsterSolver.WriteFieldValues(bc._medFile, title, 1, bc._solvedModel.Restraints.Count, nbIds, idHeader, idBlanks, "", 1, 0d, stresses);
                                 }
                                 else
                                 {
-                                    double[] envelope = new double[bc._Invocation.Restraints.Count * nbIds];
+                                    double[] envelope = new double[bc._solvedModel.Restraints.Count * nbIds];
                                     for (int loadset = 1; loadset < caseLoadsets; loadset++)
                                     {
                                         tempReport = new TextReport(new MemoryStream(), report);
-                                        ((BaseCode)bc._Invocation.CalculationCode).Output = tempReport;
+                                        ((BaseCode)bc._solvedModel.CalculationCode).Output = tempReport;
                                         structureCode.CalculateAnchorStresses(loadCase, loadset, nbIds, ref stresses, ref anchorRatio, ref anchorPlate);
-                                        AsterSolver.CancelToken(bc.m_Dic, title, 1, bc._Invocation.Restraints.Count, nbIds, idHeader, idBlanks, "", loadset, 0d, stresses);
+                                        AsterSolver.WriteFieldValues(bc._medFile, title, 1, bc._solvedModel.Restraints.Count, nbIds, idHeader, idBlanks, "", loadset, 0d, stresses);
                                         int index = 0;
-                                        for (int i = 0; i < bc._Invocation.Restraints.Count; i++)
+                                        for (int i = 0; i < bc._solvedModel.Restraints.Count; i++)
                                         {
                                             if (stresses[index] > envelope[index])
                                             {
@@ -931,10 +931,10 @@ namespace Obdanix.Aster.Core
                                             tempReport.Dispose();
                                         }
                                     }
-                                    AsterSolver.CancelToken(bc.m_Dic, title, 1, bc._Invocation.Restraints.Count, nbIds, idHeader, idBlanks, "", caseLoadsets, 0d, envelope);
+                                    AsterSolver.WriteFieldValues(bc._medFile, title, 1, bc._solvedModel.Restraints.Count, nbIds, idHeader, idBlanks, "", caseLoadsets, 0d, envelope);
                                     bestReport.CopyTo(report);
                                     bestReport.Dispose();
-                                    ((BaseCode)bc._Invocation.CalculationCode).Output = report;
+                                    ((BaseCode)bc._solvedModel.CalculationCode).Output = report;
                                 }
                                 if (maxRatio >= maxAnchorRatio)
                                 {
@@ -957,14 +957,14 @@ namespace Obdanix.Aster.Core
                     report.Dispose();
                 }
 
-                PipingCode pipingCode = bc._Invocation.CalculationCode as PipingCode;
+                PipingCode pipingCode = bc._solvedModel.CalculationCode as PipingCode;
                 if (pipingCode != null)
                 {
                     // The per-element cycles set up for these codes are cleared once stresses are
                     // done, so they do not carry over into later runs.
-                    if (pipingCode.Class != PipingClass.Class1)
+                    if (pipingCode.Class != PipingClass.C1)
                     {
-                        foreach (CombiCase c in bc._Invocation.CombiCases)
+                        foreach (CombiCase c in bc._solvedModel.CombiCases)
                             c.ElementCycles = null;
                     }
                     else
@@ -977,32 +977,32 @@ namespace Obdanix.Aster.Core
                             monDispatcher.BeginInvoke(updateProgress, new object[] { AccountCandidateMessage.CancelPrototype(3488) });
                             List<string> creepIds = ((CalculationCode)pipingCode).GetStressIDList('#');
                             int nbCreepIds = creepIds.Count;
-                            double[] creep = new double[bc._Invocation.Elements.Count * 2 * nbCreepIds];
-                            rccmrxCode.ProcessPrimaryCreep(ref creep, ref maxCreepRatio, ref maxCreepElem);
+                            double[] creep = new double[bc._solvedModel.Elements.Count * 2 * nbCreepIds];
+                            rccmrxCode.ProcessPrimaryCreep(ref creep, out maxCreepRatio, out maxCreepElem);
                             title = AccountCandidateMessage.CancelPrototype(3492);
                             idBlanks = new string(' ', nbCreepIds * 16);
                             idHeader = "";
                             foreach (string id in creepIds)
                                 idHeader += id.PadRight(16);
-                            AsterSolver.CancelToken(bc.m_Dic, title, 2, bc._Invocation.Elements.Count, nbCreepIds, idHeader, idBlanks, "", 1, 0d, creep);
+                            AsterSolver.WriteFieldValues(bc._medFile, title, 2, bc._solvedModel.Elements.Count, nbCreepIds, idHeader, idBlanks, "", 1, 0d, creep);
                         }
 
                         // Fatigue is evaluated only when load sets are defined, and its table is
                         // written only when the calculation reports success.
-                        if (bc._Invocation.LoadSets.Count != 0)
+                        if (bc._solvedModel.LoadSets.Count != 0)
                         {
                             monDispatcher.BeginInvoke(updateProgress, new object[] { AccountCandidateMessage.CancelPrototype(3496) });
                             List<string> fatigueIds = ((CalculationCode)pipingCode).GetStressIDList('*');
                             int nbFatigueIds = fatigueIds.Count;
-                            double[] fatigue = new double[bc._Invocation.Elements.Count * 2 * nbFatigueIds];
-                            if (pipingCode.CalculateFatigue(ref fatigue, ref maxFatigueRatio, ref maxFatigueElem))
+                            double[] fatigue = new double[bc._solvedModel.Elements.Count * 2 * nbFatigueIds];
+                            if (pipingCode.CalculateFatigue(ref fatigue, out maxFatigueRatio, out maxFatigueElem))
                             {
                                 title = AccountCandidateMessage.CancelPrototype(3500);
                                 idBlanks = new string(' ', nbFatigueIds * 16);
                                 idHeader = "";
                                 foreach (string id in fatigueIds)
                                     idHeader += id.PadRight(16);
-                                AsterSolver.CancelToken(bc.m_Dic, title, 2, bc._Invocation.Elements.Count, nbFatigueIds, idHeader, idBlanks, "", 1, 0d, fatigue);
+                                AsterSolver.WriteFieldValues(bc._medFile, title, 2, bc._solvedModel.Elements.Count, nbFatigueIds, idHeader, idBlanks, "", 1, 0d, fatigue);
                             }
                         }
                     }
@@ -1010,8 +1010,8 @@ namespace Obdanix.Aster.Core
 
                 // EndCalculation runs after creep and fatigue, because those still use the
                 // calculation code.
-                bc._Invocation.CalculationCode.EndCalculation();
-                if (bc._Invocation.ModalAnalysis)
+                bc._solvedModel.CalculationCode.EndCalculation();
+                if (bc._solvedModel.ModalAnalysis)
                     bc.WriteModalSolution();
                 // The link report exists only when links were processed, so it is disposed under
                 // the same condition.

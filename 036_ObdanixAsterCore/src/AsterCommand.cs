@@ -15,6 +15,19 @@ namespace Obdanix.Aster.Core
         private PageCallbackWorker _Identifier;
         private string specification;
 
+        /// <summary>
+        /// A command named <paramref name="name"/>, its result given to <paramref name="result"/>
+        /// when that is not empty, each line written after <paramref name="prefix"/>.
+        /// </summary>
+        public AsterCommand(string name, string result, string prefix)
+        {
+            list = name;
+            attribute = result;
+            specification = prefix;
+            m_Reg = new List<PageCallbackWorker>();
+            m_Mapper = new List<Creator>();
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void AddField(string name, string value = "")
         {
@@ -172,6 +185,16 @@ namespace Obdanix.Aster.Core
             public string m_Test;
             public List<string> m_Page;
 
+            public PageCallbackWorker(string name, string value)
+            {
+                m_Test = name;
+                m_Page = new List<string>();
+                if (value != "")
+                {
+                    m_Page.Add(value);
+                }
+            }
+
             [MethodImpl(MethodImplOptions.NoInlining)]
             public void ManageToken(string value)
             {
@@ -195,6 +218,12 @@ namespace Obdanix.Aster.Core
             public List<List<PageCallbackWorker>> connection;
             public List<PageCallbackWorker> interpreter;
             public PageCallbackWorker reponse;
+
+            public Creator(string name)
+            {
+                _Service = name;
+                connection = new List<List<PageCallbackWorker>>();
+            }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             public void ResolveToken()

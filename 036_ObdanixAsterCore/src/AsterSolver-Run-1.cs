@@ -51,16 +51,16 @@ namespace Obdanix.Aster.Core
         /// to nodeTube1 and linked to nodeTube2 by contacts and a spring.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void CloneFactory(MetaPiping.Core.Node nodeTube1, MetaPiping.Core.Node nodeTube2, MetaPiping.Core.Material material, Vector3D[] vs, double kx, double ky, double kz, double krx, double kry, double krz, bool isConponent)
+        private void CloneFactory(Obdanix.MetaPiping.Core.Node nodeTube1, Obdanix.MetaPiping.Core.Node nodeTube2, Obdanix.MetaPiping.Core.Material material, Vector3D[] vs, double kx, double ky, double kz, double krx, double kry, double krz, bool isConponent)
         {
-            var nodeCenter = new MetaPiping.Core.Node();
+            var nodeCenter = new Obdanix.MetaPiping.Core.Node();
             nodeCenter.Name = string.Format(AccountCandidateMessage.CancelPrototype(2904), _Consumer++);
             nodeCenter.IsGenerated = true;
             nodeCenter.Coor = nodeTube2.Coor;
-            _Invocation.Nodes.Add(nodeCenter);
+            _solvedModel.Nodes.Add(nodeCenter);
 
-            var rdRigid = new MetaPiping.Core.Rigid(-1, nodeTube1, nodeCenter, (nodeCenter.Coor - nodeTube1.Coor), material, new Vector3D(0d, 0d, 0d), 1d / 1000d, 0);
-            _Invocation.Elements.Add(rdRigid);
+            var rdRigid = new Obdanix.MetaPiping.Core.Rigid(-1, nodeTube1, nodeCenter, (nodeCenter.Coor - nodeTube1.Coor), material, new Vector3D(0d, 0d, 0d), 1d / 1000d, 0);
+            _solvedModel.Elements.Add(rdRigid);
 
             // A component support flips each contact's direction vector.
             double x = 1;
@@ -71,20 +71,20 @@ namespace Obdanix.Aster.Core
             // zeroing kx keeps that direction out of the spring.
             if (kx < 0)
             {
-                var uContact = new MetaPiping.Core.Contact(-1, nodeCenter, nodeTube2, material, vs[2], x * vs[0], 1d / 1000d) { Stiffness = -kx };
-                _Invocation.Elements.Add(uContact);
+                var uContact = new Obdanix.MetaPiping.Core.Contact(-1, nodeCenter, nodeTube2, vs[2], material, x * vs[0], 1d / 1000d) { Stiffness = -kx };
+                _solvedModel.Elements.Add(uContact);
                 kx = 0;
             }
             if (ky < 0)
             {
-                var vContact = new MetaPiping.Core.Contact(-1, nodeCenter, nodeTube2, material, vs[0], x * vs[1], 1d / 1000d) { Stiffness = -ky };
-                _Invocation.Elements.Add(vContact);
+                var vContact = new Obdanix.MetaPiping.Core.Contact(-1, nodeCenter, nodeTube2, vs[0], material, x * vs[1], 1d / 1000d) { Stiffness = -ky };
+                _solvedModel.Elements.Add(vContact);
                 ky = 0;
             }
             if (kz < 0)
             {
-                var wContact = new MetaPiping.Core.Contact(-1, nodeCenter, nodeTube2, material, vs[1], x * vs[2], 1d / 1000d) { Stiffness = -kz };
-                _Invocation.Elements.Add(wContact);
+                var wContact = new Obdanix.MetaPiping.Core.Contact(-1, nodeCenter, nodeTube2, vs[1], material, x * vs[2], 1d / 1000d) { Stiffness = -kz };
+                _solvedModel.Elements.Add(wContact);
                 kz = 0;
             }
 
@@ -92,8 +92,8 @@ namespace Obdanix.Aster.Core
             // directions give no spring.
             if (kx > 0 || ky > 0 || kz > 0 || krx > 0 || kry > 0 || krz > 0)
             {
-                var qlSpring = new MetaPiping.Core.Spring(-1, nodeCenter, nodeTube2, material, vs[0], vs[2], 0.001) { Kx = kx, Ky = ky, Kz = kz, Krx = krx, Kry = kry, Krz = krz };
-                _Invocation.Elements.Add(qlSpring);
+                var qlSpring = new Obdanix.MetaPiping.Core.Spring(-1, nodeCenter, nodeTube2, vs[0], material, vs[2], 0.001) { Kx = kx, Ky = ky, Kz = kz, Krx = krx, Kry = kry, Krz = krz };
+                _solvedModel.Elements.Add(qlSpring);
             }
         }
     }

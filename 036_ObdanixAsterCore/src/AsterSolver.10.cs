@@ -18,14 +18,14 @@ namespace Obdanix.Aster.Core
         {
             // Each static case passing ValidateToken takes one slot. The external-case block takes
             // one more slot, but only when there are both external cases and links.
-            int fileCaseCount = _Invocation.StaticCases.Count(AdapterAttributeException.k.ValidateToken);
-            if (_Invocation.ExternalCases.Count != 0 && _Invocation.Links.Count != 0)
+            int fileCaseCount = _solvedModel.StaticCases.Count(AdapterAttributeException.k.ValidateToken);
+            if (_solvedModel.ExternalCases.Count != 0 && _solvedModel.Links.Count != 0)
             {
                 fileCaseCount++;
             }
             // Modal set 0 is the main modal analysis; each named modal set adds one more. Without
             // modal analysis this is zero and no modal files are planned.
-            int modalSetCount = _Invocation.ModalAnalysis ? 1 + _Invocation.ModalSets.Count : 0;
+            int modalSetCount = _solvedModel.ModalAnalysis ? 1 + _solvedModel.ModalSets.Count : 0;
             int fileCount = m_Base;
             int casesPerFile = fileCaseCount;
             int modalSetsPerFile = modalSetCount;
@@ -69,10 +69,10 @@ namespace Obdanix.Aster.Core
             // carries index 0.
             m_Iterator = 1;
             m_Error = 0;
-            StreamWriter streamWriter = new StreamWriter(process + AccountCandidateMessage.CancelPrototype(724), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
+            StreamWriter streamWriter = new StreamWriter(_workingDirectory + AccountCandidateMessage.CancelPrototype(724), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
             CompareFactory(streamWriter);
 
-            foreach (StaticCase staticCase in _Invocation.StaticCases.Where(AdapterAttributeException.k.CountToken))
+            foreach (StaticCase staticCase in _solvedModel.StaticCases.Where(AdapterAttributeException.k.CountToken))
             {
                 casesInFile++;
                 // When the current file is full, it is ended with its trailer before the next
@@ -85,7 +85,7 @@ namespace Obdanix.Aster.Core
                     streamWriter.Close();
                     casesInFile = 1;
                     m_Iterator++;
-                    streamWriter = new StreamWriter(String.Format(AccountCandidateMessage.CancelPrototype(740), process, m_Iterator - 1), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
+                    streamWriter = new StreamWriter(String.Format(AccountCandidateMessage.CancelPrototype(740), _workingDirectory, m_Iterator - 1), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
                     CompareFactory(streamWriter);
                 }
                 NewFactory(staticCase, streamWriter);
@@ -93,7 +93,7 @@ namespace Obdanix.Aster.Core
 
             // This condition must match the one that reserved the extra slot in fileCaseCount.
             // Otherwise the per-file split would be off by one.
-            if (_Invocation.ExternalCases.Count != 0 && _Invocation.Links.Count != 0)
+            if (_solvedModel.ExternalCases.Count != 0 && _solvedModel.Links.Count != 0)
             {
                 casesInFile++;
                 if (casesInFile > casesPerFile)
@@ -103,7 +103,7 @@ namespace Obdanix.Aster.Core
                     streamWriter.Close();
                     casesInFile = 1;
                     m_Iterator++;
-                    streamWriter = new StreamWriter(String.Format(AccountCandidateMessage.CancelPrototype(740), process, m_Iterator - 1), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
+                    streamWriter = new StreamWriter(String.Format(AccountCandidateMessage.CancelPrototype(740), _workingDirectory, m_Iterator - 1), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
                     CompareFactory(streamWriter);
                 }
                 ManageFactory(streamWriter);
@@ -112,7 +112,7 @@ namespace Obdanix.Aster.Core
             // The static file is closed here only if it holds cases and modal sets will not
             // continue in it. On the last permitted file with modal analysis, the modal sets keep
             // writing into the same open file.
-            if (casesInFile > 0 && (m_Iterator < m_Base || !_Invocation.ModalAnalysis))
+            if (casesInFile > 0 && (m_Iterator < m_Base || !_solvedModel.ModalAnalysis))
             {
                 RunFactory(_Record + AccountCandidateMessage.CancelPrototype(732) + (m_Iterator - 1), streamWriter);
                 streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(736));
@@ -121,9 +121,9 @@ namespace Obdanix.Aster.Core
 
             // Response-spectrum and time-history cases need modal analysis. The static files are
             // already written when -1 is returned.
-            if (!_Invocation.ModalAnalysis)
+            if (!_solvedModel.ModalAnalysis)
             {
-                if (_Invocation.RPrimCases.Count != 0 || _Invocation.THFCases.Count != 0)
+                if (_solvedModel.RPrimCases.Count != 0 || _solvedModel.THFCases.Count != 0)
                 {
                     Warnings.Add(AccountCandidateMessage.CancelPrototype(744));
                     return -1;
@@ -143,16 +143,16 @@ namespace Obdanix.Aster.Core
                 string modalSetName;
                 if (setIndex == 0)
                 {
-                    cutOffFrequency = _Invocation.CutOffFrequency;
-                    maxModes = _Invocation.NbMaxModes;
-                    refCase = _Invocation.ModalRefCase;
+                    cutOffFrequency = _solvedModel.CutOffFrequency;
+                    maxModes = _solvedModel.NbMaxModes;
+                    refCase = _solvedModel.ModalRefCase;
                     modalSetName = "";
                     // This mirrors the close at line 102. A new file is opened only if that file
                     // was actually closed. Otherwise set 0 goes into the open file.
                     if (casesInFile > 0 && m_Iterator < m_Base)
                     {
                         m_Iterator++;
-                        streamWriter = new StreamWriter(String.Format(AccountCandidateMessage.CancelPrototype(740), process, m_Iterator - 1), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
+                        streamWriter = new StreamWriter(String.Format(AccountCandidateMessage.CancelPrototype(740), _workingDirectory, m_Iterator - 1), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
                         // This extra header line is written only when the main modal set opens its
                         // own file.
                         if (template < 17.4)
@@ -164,7 +164,7 @@ namespace Obdanix.Aster.Core
                 }
                 else
                 {
-                    var modalSet = _Invocation.ModalSets[setIndex - 1];
+                    var modalSet = _solvedModel.ModalSets[setIndex - 1];
                     cutOffFrequency = modalSet.CutOffFrequency;
                     maxModes = modalSet.NbMaxModes;
                     refCase = modalSet.RefCase;
@@ -178,14 +178,14 @@ namespace Obdanix.Aster.Core
                         streamWriter.Close();
                         setsInFile = 1;
                         m_Iterator++;
-                        streamWriter = new StreamWriter(String.Format(AccountCandidateMessage.CancelPrototype(740), process, m_Iterator - 1), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
+                        streamWriter = new StreamWriter(String.Format(AccountCandidateMessage.CancelPrototype(740), _workingDirectory, m_Iterator - 1), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
                         CompareFactory(streamWriter);
                     }
                 }
 
                 ResolveFactory(setIndex, cutOffFrequency, maxModes, refCase, streamWriter);
 
-                foreach (THFCase ti in _Invocation.THFCases)
+                foreach (THFCase ti in _solvedModel.THFCases)
                 {
                     // A null modal-set name counts as the empty name, so such cases belong to the
                     // main modal set.
@@ -194,9 +194,9 @@ namespace Obdanix.Aster.Core
                     {
                         continue;
                     }
-                    // Once m_Error equals _Parser, no more time-history cases are written for this
+                    // Once m_Error equals DefaultCount, no more time-history cases are written for this
                     // set. The warning is added once per modal set that reaches this point.
-                    if (m_Error == _Parser)
+                    if (m_Error == DefaultCount)
                     {
                         Warnings.Add(AccountCandidateMessage.CancelPrototype(752));
                         break;
@@ -206,7 +206,7 @@ namespace Obdanix.Aster.Core
 
                 // This block is written for every modal set whenever any response-spectrum case
                 // exists, even if none belongs to this set.
-                if (_Invocation.RPrimCases.Count != 0)
+                if (_solvedModel.RPrimCases.Count != 0)
                 {
                     streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(756));
                     streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(760));
@@ -234,7 +234,7 @@ namespace Obdanix.Aster.Core
                     streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(836));
                     streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(808));
                     streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(840));
-                    foreach (RPrimCase rs in _Invocation.RPrimCases)
+                    foreach (RPrimCase rs in _solvedModel.RPrimCases)
                     {
                         if (rs.ModalSet != modalSetName)
                         {
@@ -244,7 +244,7 @@ namespace Obdanix.Aster.Core
                     }
                 }
 
-                foreach (RSecCase PS in _Invocation.RSecCases)
+                foreach (RSecCase PS in _solvedModel.RSecCases)
                 {
                     // A null name is mapped to the empty name, just as for time-history cases.
                     string MS = PS.ModalSet == null ? "" : PS.ModalSet;

@@ -52,12 +52,12 @@ namespace Obdanix.Aster.Core
             // later list command both walk it, so all three stay aligned only if names are added
             // exactly once, here.
             pipeFiles = new List<string>();
-            for (count = 0; count < _Invocation.Links.Count; count++)
+            for (count = 0; count < _solvedModel.Links.Count; count++)
             {
                 // Entries that are not NodeLink are skipped, but count still advances over them.
                 // Names therefore keep the link's position in the full list, not its position
                 // among NodeLink entries.
-                lnk = _Invocation.Links[count] as NodeLink;
+                lnk = _solvedModel.Links[count] as NodeLink;
                 if (lnk == null)
                     continue;
 
@@ -71,7 +71,7 @@ namespace Obdanix.Aster.Core
                         if (!lnk.IsActiveDof(man, man2))
                             continue;
 
-                        // The group name is built from the link position in _Invocation.Links, the
+                        // The group name is built from the link position in _solvedModel.Links, the
                         // node position within the link and the dof index. Link 2, node 1, dof 4
                         // gives the arguments (2, 1, 4), so each triple yields a distinct name as
                         // long as the format uses all three.
@@ -196,9 +196,9 @@ namespace Obdanix.Aster.Core
             cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1352), Messages.AccountCandidateMessage.CancelPrototype(1356));
             cmd.Add_FfieldFieldSet();
             cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1160), Messages.AccountCandidateMessage.CancelPrototype(1360));
-            // The consistent or lumped choice for masses comes from _Invocation.ConsistentMasses,
+            // The consistent or lumped choice for masses comes from _solvedModel.ConsistentMasses,
             // so the same switch governs every case written.
-            if (_Invocation.ConsistentMasses)
+            if (_solvedModel.ConsistentMasses)
                 cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1352), Messages.AccountCandidateMessage.CancelPrototype(1364));
             else
                 cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1352), Messages.AccountCandidateMessage.CancelPrototype(1368));

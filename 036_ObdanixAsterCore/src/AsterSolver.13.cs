@@ -2,7 +2,7 @@ using System;
 
 namespace Obdanix.Aster.Core
 {
-    public partial class AsterSolver : MetaPiping.Core.IMechanicalSolution, IDisposable, MetaPiping.Core.IAnchorSolution, MetaPiping.Core.IJointSolution
+    public partial class AsterSolver : Obdanix.MetaPiping.Core.IMechanicalSolution, IDisposable, Obdanix.MetaPiping.Core.IAnchorSolution, Obdanix.MetaPiping.Core.IJointSolution
     {
     }
 }

@@ -35,7 +35,7 @@ namespace Obdanix.Aster.Core
 
             // The spectrum is matched through the predicate on the printer that carries this case.
             // If none matches, a warning is added and no command block is written.
-            RSpectrum m_Scar = _Invocation.RSpectra.Find(new Predicate<RSpectrum>(printer.MoveToken));
+            RSpectrum m_Scar = _solvedModel.RSpectra.Find(new Predicate<RSpectrum>(printer.MoveToken));
             if (m_Scar == null)
             {
                 Warnings.Add(string.Format(AccountCandidateMessage.CancelPrototype(2216), printer.rcase.Event, ((LoadCase)printer.rcase).Number));
@@ -164,7 +164,7 @@ namespace Obdanix.Aster.Core
                             component = AccountCandidateMessage.CancelPrototype(12);
                             break;
                         case 1:
-                            component = AccountCandidateMessage.CancelPrototype(_Tests);
+                            component = AccountCandidateMessage.CancelPrototype(MedNameSize);
                             break;
                         default:
                             component = AccountCandidateMessage.CancelPrototype(20);
@@ -345,7 +345,7 @@ namespace Obdanix.Aster.Core
                     // The DX, DY and DZ values go into the three components through the same
                     // format string, so all three use the same precision.
                     cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(12), string.Format(AccountCandidateMessage.CancelPrototype(1484), cur.DX));
-                    cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(_Tests), string.Format(AccountCandidateMessage.CancelPrototype(1484), cur.DY));
+                    cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(MedNameSize), string.Format(AccountCandidateMessage.CancelPrototype(1484), cur.DY));
                     cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(20), string.Format(AccountCandidateMessage.CancelPrototype(1484), cur.DZ));
                 }
 

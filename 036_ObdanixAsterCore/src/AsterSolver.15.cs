@@ -40,8 +40,8 @@ namespace Obdanix.Aster.Core
             // skips the input-name check in CheckInput.
             if (AccountCandidateMessage.WritePrototype(124))
             {
-                this.RateConnection();
-                if (this.RegisterConnection())
+                RateConnection();
+                if (RegisterConnection())
                 {
                     return;
                 }
@@ -78,10 +78,10 @@ namespace Obdanix.Aster.Core
                     case DefineStep.Header:
                         asterCmd = new AsterCommand(AccountCandidateMessage.CancelPrototype(2304), "", "");
                         asterCmd.AddField(AccountCandidateMessage.CancelPrototype(2308), AccountCandidateMessage.CancelPrototype(2364));
-                        // The number is _Parser plus the load case, passed through the format
-                        // string at 1484. For example, if _Parser is 10 and the load case is 3,
+                        // The number is DefaultCount plus the load case, passed through the format
+                        // string at 1484. For example, if DefaultCount is 10 and the load case is 3,
                         // the value formatted is 13.
-                        asterCmd.AddField(AccountCandidateMessage.CancelPrototype(1480), string.Format(AccountCandidateMessage.CancelPrototype(1484), _Parser + ii_SalesTax));
+                        asterCmd.AddField(AccountCandidateMessage.CancelPrototype(1480), string.Format(AccountCandidateMessage.CancelPrototype(1484), DefaultCount + ii_SalesTax));
                         asterCmd.Add_Ffield(AccountCandidateMessage.CancelPrototype(612));
                         asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1212), if_InputFileName);
                         asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1820), AccountCandidateMessage.CancelPrototype(1172));
@@ -95,7 +95,7 @@ namespace Obdanix.Aster.Core
                         asterCmd.Output(of_Writer);
                         // Output has already been called here. Body keeps adding fields to this
                         // same asterCmd and calls Output on it again at 126.
-                        step = this.RegisterConnection() ? DefineStep.Tail : DefineStep.Body;
+                        step = RegisterConnection() ? DefineStep.Tail : DefineStep.Body;
                         break;
 
                     case DefineStep.Body:
@@ -132,7 +132,7 @@ namespace Obdanix.Aster.Core
                             resultFilePart = if_InputFileName + new string('_', 8 - if_InputFileName.Length) + AccountCandidateMessage.CancelPrototype(632);
                             asterCmd.Add_FfieldFieldSet();
                         }
-                        while (this.RateConnection());
+                        while (RateConnection());
 
                         asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1212), if_InputFileName);
                         if (ii_SalesTax > 0)
@@ -156,7 +156,7 @@ namespace Obdanix.Aster.Core
                         // This starts a new command, so fields from an earlier pass through
                         // Section are not carried into this one.
                         asterCmd = new AsterCommand(AccountCandidateMessage.CancelPrototype(2304), "", "");
-                        step = this.RegisterConnection() ? DefineStep.Section : DefineStep.Closing;
+                        step = RegisterConnection() ? DefineStep.Section : DefineStep.Closing;
                         break;
 
                     case DefineStep.Section:
@@ -177,7 +177,7 @@ namespace Obdanix.Aster.Core
                             break;
                         }
 
-                        if (!this.RegisterConnection())
+                        if (!RegisterConnection())
                         {
                             step = DefineStep.Totals;
                             break;
@@ -188,7 +188,7 @@ namespace Obdanix.Aster.Core
                             asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2320), ii_SalesTax.ToString());
                             // This exit to Rebuild happens after the load case field is added, but
                             // Rebuild replaces the whole command, so that field is dropped.
-                            if (!this.RegisterConnection())
+                            if (!RegisterConnection())
                             {
                                 step = DefineStep.Rebuild;
                                 break;
@@ -199,7 +199,7 @@ namespace Obdanix.Aster.Core
                         asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1276), AccountCandidateMessage.CancelPrototype(2328));
                         // While RateConnection returns true, Section runs again on the same
                         // command and adds the same fields again.
-                        if (this.RateConnection())
+                        if (RateConnection())
                         {
                             step = DefineStep.Section;
                             break;
@@ -218,7 +218,7 @@ namespace Obdanix.Aster.Core
                         {
                             asterCmd.Add_Ffield(AccountCandidateMessage.CancelPrototype(2396));
                         }
-                        while (this.RateConnection());
+                        while (RateConnection());
 
                         asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2032), AccountCandidateMessage.CancelPrototype(1144));
                         asterCmd.Output(of_Writer);
@@ -246,7 +246,7 @@ namespace Obdanix.Aster.Core
             AsterCommand asterCmd = null;
             CompareStep step;
 
-            if (this.RateConnection())
+            if (RateConnection())
             {
                 step = CompareStep.Restart;
             }
@@ -265,7 +265,7 @@ namespace Obdanix.Aster.Core
                 asterCmd.AddField(AccountCandidateMessage.CancelPrototype(2308), AccountCandidateMessage.CancelPrototype(2428));
                 asterCmd.Output(of_Writer);
 
-                if (this.RateConnection())
+                if (RateConnection())
                 {
                     step = CompareStep.Reset;
                 }
@@ -314,7 +314,7 @@ namespace Obdanix.Aster.Core
                         {
                             step = CompareStep.Summary;
                         }
-                        else if (this.RateConnection())
+                        else if (RateConnection())
                         {
                             step = CompareStep.Usage;
                         }
@@ -352,7 +352,7 @@ namespace Obdanix.Aster.Core
                         while (this.m_Pool > 0)
                         {
                             asterCmd.Add_FfieldFieldValue(AccountCandidateMessage.CancelPrototype(1120));
-                            if (!this.RateConnection())
+                            if (!RateConnection())
                             {
                                 break;
                             }
@@ -373,7 +373,7 @@ namespace Obdanix.Aster.Core
 
                     case CompareStep.Write:
                         asterCmd.Output(of_Writer);
-                        if (this.RegisterConnection())
+                        if (RegisterConnection())
                         {
                             return;
                         }
@@ -391,7 +391,7 @@ namespace Obdanix.Aster.Core
                             asterCmd.Add_FfieldFieldSet();
                             // Going back to Write here outputs the command before the queue fields
                             // are added.
-                            if (this.RateConnection())
+                            if (RateConnection())
                             {
                                 step = CompareStep.Write;
                                 break;
@@ -399,7 +399,7 @@ namespace Obdanix.Aster.Core
 
                             asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), AccountCandidateMessage.CancelPrototype(2440));
                             asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2444), AccountCandidateMessage.CancelPrototype(2448));
-                            if (!this.RegisterConnection())
+                            if (!RegisterConnection())
                             {
                                 step = CompareStep.Close;
                                 break;
@@ -415,7 +415,7 @@ namespace Obdanix.Aster.Core
                         if (_Dispatcher > 0)
                         {
                             asterCmd.Add_FfieldFieldSet();
-                            if (this.RateConnection())
+                            if (RateConnection())
                             {
                                 step = CompareStep.Utilization;
                                 break;
@@ -440,8 +440,8 @@ namespace Obdanix.Aster.Core
 
                         // The return value is not used, but this call still runs before
                         // RateConnection, and the order of the two calls is kept.
-                        this.RegisterConnection();
-                        step = this.RateConnection() ? CompareStep.Final : CompareStep.Reset;
+                        RegisterConnection();
+                        step = RateConnection() ? CompareStep.Final : CompareStep.Reset;
                         break;
                 }
             }

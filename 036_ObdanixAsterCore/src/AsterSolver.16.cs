@@ -47,7 +47,7 @@ namespace Obdanix.Aster.Core
             double alphaEnd = 0.0;
 
             #region Element characteristics
-            foreach (var item in _Invocation.Elements)
+            foreach (var item in _solvedModel.Elements)
             {
                 // These element types are excluded from the beam property groups.
                 if (item is CMP.Core.Spring || item is CMP.Core.Matrix ||
@@ -68,14 +68,14 @@ namespace Obdanix.Aster.Core
                 {
                     var branch = (CMP.Core.Branch)item;
                     CMP.Core.PipingCode pipingCode = branch.PipingCode ??
-                        (CMP.Core.PipingCode)_Invocation.CalculationCode;
+                        (CMP.Core.PipingCode)_solvedModel.CalculationCode;
 
                     useRigidModulus = pipingCode.TeeModeling != CMP.Core.TeeModeling.BeamWithPropertyMatchingAtJntie;
                 }
 
                 if (useRigidModulus)
                 {
-                    modulus = broadcaster;
+                    modulus = DefaultYoungModulus;
                 }
                 else
                 {
@@ -91,7 +91,7 @@ namespace Obdanix.Aster.Core
                         CMP.Core.OperatingCondition condition = null;
 
                         if (refCase != null)
-                            condition = refCase.GetOperatingCondition(_Invocation.FindSupElement(item));
+                            condition = refCase.GetOperatingCondition(_solvedModel.FindSupElement(item));
 
                         modulus = SortFactory(item, condition, coldModulus, duration);
                     }
@@ -211,7 +211,7 @@ namespace Obdanix.Aster.Core
             if (isNonLinear)
             {
                 #region Element Nonlinearities
-                foreach (var restraint in _Invocation.Restraints)
+                foreach (var restraint in _solvedModel.Restraints)
                 {
                     var nonLinear = restraint as CMP.Core.NonLinearRestraint;
                     if (nonLinear == null)
@@ -307,9 +307,9 @@ namespace Obdanix.Aster.Core
                 #endregion
 
                 #region Soil Nodes
-                if (m_Serializer.Count != 0)
+                if (_soilSprings.Count != 0)
                 {
-                    foreach (var soil in m_Serializer)
+                    foreach (var soil in _soilSprings)
                     {
                         // A node with all three values set to -1 defines no soil law and is
                         // skipped entirely.
@@ -416,7 +416,7 @@ namespace Obdanix.Aster.Core
                 #region Gaps
                 if (m_Pool != 0)
                 {
-                    foreach (var element in _Invocation.Elements)
+                    foreach (var element in _solvedModel.Elements)
                     {
                         var contact = element as CMP.Core.Contact;
                         if (contact == null)

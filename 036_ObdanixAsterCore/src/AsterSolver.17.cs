@@ -36,7 +36,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
         if (modal)
         {
             operatingCase = staticCase;
-            coldModulus = _Invocation.ColdModulus;
+            coldModulus = _solvedModel.ColdModulus;
             dynamic = true;
             IncludeFactory(WeightOption.None, true, true);
         }
@@ -54,7 +54,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
 
         Dictionary<string, List<string>> groups = new Dictionary<string, List<string>>();
 
-        foreach (Element element in _Invocation.Elements)
+        foreach (Element element in _solvedModel.Elements)
         {
             if (element is Bellow || element is Spring || element is Matrix)
             {
@@ -73,8 +73,8 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
             double torsionFactor = 1.0;
             if (element.Material.Type == MaterialType.Composite)
             {
-                OperatingCondition condition = operatingCase?.GetOperatingCondition(_Invocation.FindSupElement(element));
-                double temperature = (condition == null | coldModulus) ? _Invocation.GetElementRoomTemperature(element) : condition.Temperature;
+                OperatingCondition condition = operatingCase?.GetOperatingCondition(_solvedModel.FindSupElement(element));
+                double temperature = (condition == null | coldModulus) ? _solvedModel.GetElementRoomTemperature(element) : condition.Temperature;
                 double young = element.Material.GetProperty(AccountCandidateMessage.CancelPrototype(720), temperature, 0.0);
                 double shear = element.Material.GetProperty(AccountCandidateMessage.CancelPrototype(2680), temperature, 0.0);
                 torsionFactor = 2.0 * shear / young;
@@ -154,8 +154,8 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
 
                 double factorY = 0.0;
                 double factorZ = 0.0;
-                OperatingCondition bendCondition = operatingCase?.GetOperatingCondition(_Invocation.FindSupElement(element));
-                PipingCode code = piping.PipingCode ?? (PipingCode)_Invocation.CalculationCode;
+                OperatingCondition bendCondition = operatingCase?.GetOperatingCondition(_solvedModel.FindSupElement(element));
+                PipingCode code = piping.PipingCode ?? (PipingCode)_solvedModel.CalculationCode;
                 code.GetBendFIFs(bend, bendCondition, ref factorY, ref factorZ);
                 InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0 / factorY, polarInertia / 2.0 / factorZ), string.Format(AccountCandidateMessage.CancelPrototype(2500), element.Index));
                 continue;
@@ -176,7 +176,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
                 continue;
             }
 
-            if ((piping.PipingCode ?? (PipingCode)_Invocation.CalculationCode).TeeModeling != TeeModeling.Pipe)
+            if ((piping.PipingCode ?? (PipingCode)_solvedModel.CalculationCode).TeeModeling != TeeModeling.Pipe)
             {
                 StopFactory(branch, out double branchFirst, out double branchSecond, out double branchThird);
                 InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2688), branchFirst, branchSecond, branchThird, branchThird), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
@@ -205,7 +205,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
         {
             command.Add_Ffield(AccountCandidateMessage.CancelPrototype(2704));
             groups.Clear();
-            foreach (Element element in _Invocation.Elements)
+            foreach (Element element in _solvedModel.Elements)
             {
                 Beam cable = element as Beam;
                 if (cable == null || !cable.IsCable)
@@ -234,7 +234,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
         if (request != 0)
         {
             groups.Clear();
-            foreach (Restraint restraint in _Invocation.Restraints)
+            foreach (Restraint restraint in _solvedModel.Restraints)
             {
                 NonLinearRestraint nonLinearRestraint = restraint as NonLinearRestraint;
                 if (nonLinearRestraint == null)
@@ -253,7 +253,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
                 }
             }
 
-            foreach (SoilSpring soil in m_Serializer)
+            foreach (SoilSpring soil in _soilSprings)
             {
                 if (soil.Ku == soil.Kd && soil.Gu == soil.Gd)
                 {
@@ -278,7 +278,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
         }
 
         groups.Clear();
-        foreach (Restraint restraint in _Invocation.Restraints)
+        foreach (Restraint restraint in _solvedModel.Restraints)
         {
             NonLinearRestraint nonLinearRestraint = restraint as NonLinearRestraint;
             if (nonLinearRestraint == null)
@@ -311,7 +311,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
             command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2728), AccountCandidateMessage.CancelPrototype(2732));
         }
 
-        foreach (Spring spring in _Invocation.Elements.Where(element => element is Spring))
+        foreach (Spring spring in _solvedModel.Elements.Where(element => element is Spring))
         {
             bool isStatic = !spring.IsDynamic | dynamic;
             Vector3D springLength = spring.DL;
@@ -320,9 +320,9 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
                 continue;
             }
 
-            if (_Definition.TryGetValue(spring, out var rotations))
+            if (_springStiffnesses.TryGetValue(spring, out var rotations))
             {
-                OperatingCondition condition = operatingCase != null ? operatingCase.GetOperatingCondition(_Invocation.FindSupElement(spring)) : null;
+                OperatingCondition condition = operatingCase != null ? operatingCase.GetOperatingCondition(_solvedModel.FindSupElement(spring)) : null;
                 double factor = SortFactory(spring, condition, coldModulus, duration);
                 if (!double.IsInfinity(rotations.Item1))
                 {
@@ -352,7 +352,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
             command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2728), AccountCandidateMessage.CancelPrototype(2732));
         }
 
-        foreach (Element element in _Invocation.Elements.Where(item => item is Bellow || item is Matrix || item is Spring))
+        foreach (Element element in _solvedModel.Elements.Where(item => item is Bellow || item is Matrix || item is Spring))
         {
             Spring spring = element as Spring;
             if (spring != null)
@@ -406,7 +406,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
         if (m_Pool != 0)
         {
             groups.Clear();
-            foreach (Contact contact in _Invocation.Elements.Where(element => element is Contact))
+            foreach (Contact contact in _solvedModel.Elements.Where(element => element is Contact))
             {
                 double contactStiffness = contact.Gap == 0.0 ? contact.Stiffness : 0.0;
                 InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2720), contactStiffness), string.Format(AccountCandidateMessage.CancelPrototype(2512), contact.Index));
@@ -435,7 +435,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
                     param[node] = 0.0;
                 }
 
-                foreach (Bellow bellow in _Invocation.Elements.Where(element => element is Bellow))
+                foreach (Bellow bellow in _solvedModel.Elements.Where(element => element is Bellow))
                 {
                     double fillRatio = CreateFactory(bellow, staticCase, 0);
                     Vector3D bellowLength = bellow.DL;
@@ -469,10 +469,10 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
             }
         }
 
-        if (m_Serializer.Count > 0)
+        if (_soilSprings.Count > 0)
         {
             groups.Clear();
-            foreach (SoilSpring soil in m_Serializer)
+            foreach (SoilSpring soil in _soilSprings)
             {
                 double frictionStiffness = soil.Ff == -1.0 ? 1e+09 : soil.Ff / (soil.Gf == 0.0 ? 0.0004 : soil.Gf);
                 double lateralStiffness = soil.Kh == -1.0 ? 1e+09 : soil.Kh;
@@ -504,7 +504,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
         command.Add_Ffield(AccountCandidateMessage.CancelPrototype(2784));
 
         groups.Clear();
-        foreach (Restraint restraint in _Invocation.Restraints)
+        foreach (Restraint restraint in _solvedModel.Restraints)
         {
             InsertFactory(groups, customer[restraint.Index], string.Format(AccountCandidateMessage.CancelPrototype(2740), restraint.Index));
             NonLinearRestraint nonLinearRestraint = restraint as NonLinearRestraint;
@@ -560,10 +560,10 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
             command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), orientation);
         }
 
-        if (m_Serializer.Count > 0)
+        if (_soilSprings.Count > 0)
         {
             Vector3D vertical = new Vector3D(0.0, 0.0, 0.0);
-            if (!_Invocation.ZVertical)
+            if (!_solvedModel.ZVertical)
             {
                 vertical.Y = 1.0;
             }
@@ -573,7 +573,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
             }
 
             groups.Clear();
-            foreach (SoilSpring soil in m_Serializer)
+            foreach (SoilSpring soil in _soilSprings)
             {
                 Vector3D axis = soil.Axis;
                 Vector3D normal = Vector3D.CrossProduct(vertical, axis);
@@ -615,9 +615,9 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
         Vector3D axisX = default(Vector3D);
         Vector3D axisY = default(Vector3D);
         Vector3D axisZ = default(Vector3D);
-        foreach (Element element in _Invocation.Elements)
+        foreach (Element element in _solvedModel.Elements)
         {
-            element.GetLocalAxes(0, ref axisX, ref axisY, ref axisZ);
+            element.GetLocalAxes(0, out axisX, out axisY, out axisZ);
             if (element is Matrix)
             {
                 Vector3D direction = element.DL;

@@ -65,7 +65,7 @@ namespace Obdanix.Aster.Core
                     // overwritten by each call.
                     if (restraint.Value.Local)
                     {
-                        _Invocation.GetLocalAxesAtNode(restraint.Key, ref left, ref centerPartitionVector, ref expansion);
+                        _solvedModel.GetLocalAxesAtNode(restraint.Key, out left, out centerPartitionVector, out expansion);
                         force = force.X * left + force.Y * centerPartitionVector + force.Z * expansion;
                         moment = moment.X * left + moment.Y * centerPartitionVector + moment.Z * expansion;
                     }
@@ -80,9 +80,9 @@ namespace Obdanix.Aster.Core
 
             // Hanger preload forces apply whenever weight is on, except for the initial-only
             // option. The two skips below drop hangers pinned for the other cold-spring option.
-            if (loadCase.Weight != WeightOption.NoWeight && loadCase.Weight != WeightOption.InitialOnly)
+            if (loadCase.Weight != WeightOption.None && loadCase.Weight != WeightOption.InitialOnly)
             {
-                foreach (SpringHanger hanger in _Invocation.Restraints.Where(o => o is SpringHanger))
+                foreach (SpringHanger hanger in _solvedModel.Restraints.Where(o => o is SpringHanger))
                 {
                     if (hanger.PinnedCase == PinnedCase.Weight && loadCase.Weight == WeightOption.ColdSpringsOnly)
                         continue;
@@ -109,9 +109,9 @@ namespace Obdanix.Aster.Core
             // Pressure thrust, area times pressure, is applied only while weight is active. It
             // acts along the Node1→Node2 axis, scaled by the length of DL rather than by the
             // length of the node-to-node vector.
-            if (loadCase.Weight != WeightOption.NoWeight && staticCase.OperatingConditions != null)
+            if (loadCase.Weight != WeightOption.None && staticCase.OperatingConditions != null)
             {
-                foreach (Bellow element in _Invocation.Elements.Where(o => o is Bellow))
+                foreach (Bellow element in _solvedModel.Elements.Where(o => o is Bellow))
                 {
                     var vector = element.Node2.Coor - element.Node1.Coor;
                     var op = staticCase.GetOperatingCondition(element);
@@ -142,14 +142,14 @@ namespace Obdanix.Aster.Core
                 }
             }
 
-            if (loadCase.Weight != WeightOption.NoWeight || loadCase.StaticAccelerations != null)
+            if (loadCase.Weight != WeightOption.None || loadCase.StaticAccelerations != null)
             {
                 // Gravity is a unit vector along the vertical axis, negative Z or negative Y. It
                 // is multiplied below by mass and 9.80665, so the units are mass × m/s².
                 var gravity = new Vector3D(0.0, 0.0, 0.0);
-                if (loadCase.Weight != WeightOption.NoWeight)
+                if (loadCase.Weight != WeightOption.None)
                 {
-                    if (_Invocation.ZVertical)
+                    if (_solvedModel.ZVertical)
                         gravity.Z = -1.0;
                     else
                         gravity.Y = -1.0;
@@ -189,7 +189,7 @@ namespace Obdanix.Aster.Core
                     FodderVector[2] = FodderVector[2] + acceleration.Z * mass * 9.80665;
                 }
 
-                foreach (var element in _Invocation.Elements)
+                foreach (var element in _solvedModel.Elements)
                 {
                     // Element masses go to element loads, not nodal loads. The rotational part
                     // fills slots 3-5 only when it is non-zero, and the output later writes those
@@ -201,7 +201,7 @@ namespace Obdanix.Aster.Core
                     var acceleration = gravity;
                     if (loadCase.StaticAccelerations != null)
                     {
-                        var staticAcceleration = loadCase.GetStaticAcceleration(_Invocation.FindSupElement(element));
+                        var staticAcceleration = loadCase.GetStaticAcceleration(_solvedModel.FindSupElement(element));
                         if (staticAcceleration != null)
                             acceleration += staticAcceleration.Acceleration;
                     }
@@ -227,7 +227,7 @@ namespace Obdanix.Aster.Core
 
             if (loadCase.ThermalExpansion && staticCase.OperatingConditions != null)
             {
-                foreach (var element in _Invocation.Elements.Where(o => o is Bellow))
+                foreach (var element in _solvedModel.Elements.Where(o => o is Bellow))
                 {
                     // Thermal bellows loads come back as full six-component vectors. A vector that
                     // is non-zero is stored directly when the node has no entry yet, so later
@@ -251,12 +251,12 @@ namespace Obdanix.Aster.Core
 
             if (loadCase.DistributedLoads != null)
             {
-                foreach (var element in _Invocation.Elements)
+                foreach (var element in _solvedModel.Elements)
                 {
                     // Contact elements never receive distributed load.
                     if (element is Contact)
                         continue;
-                    var distributedLoad = loadCase.GetDistributedLoad(_Invocation.FindSupElement(element));
+                    var distributedLoad = loadCase.GetDistributedLoad(_solvedModel.FindSupElement(element));
                     if (distributedLoad == null)
                         continue;
 
@@ -378,9 +378,9 @@ namespace Obdanix.Aster.Core
             // Every restraint gets an imposed-movement entry, zero when the case defines none for
             // it, so each restraint is always listed. Values in local axes are converted to global
             // axes first.
-            foreach (var restraint in _Invocation.Restraints)
+            foreach (var restraint in _solvedModel.Restraints)
             {
-                _Invocation.GetLocalAxesAtNode(restraint.Node, ref ratio, ref valMotorIndex, ref recvFlag);
+                _solvedModel.GetLocalAxesAtNode(restraint.Node, out ratio, out valMotorIndex, out recvFlag);
                 var outAttribute2 = new Vector3D(0.0, 0.0, 0.0);
                 var delta2 = new Vector3D(0.0, 0.0, 0.0);
                 if (loadCase.RestraintMovements != null && loadCase.RestraintMovements.TryGetValue(restraint, out var outAttribute))
@@ -428,7 +428,7 @@ namespace Obdanix.Aster.Core
             var elConteof = new Dictionary<Element, double[]>();
             if (staticCase.OperatingConditions != null)
             {
-                foreach (var el in _Invocation.Elements)
+                foreach (var el in _solvedModel.Elements)
                 {
                     // Bellows, springs, matrices and contacts get no thermal or pressure
                     // elongation.
@@ -441,7 +441,7 @@ namespace Obdanix.Aster.Core
                     if (el is Contact)
                         continue;
 
-                    var op = staticCase.GetOperatingCondition(_Invocation.FindSupElement(el));
+                    var op = staticCase.GetOperatingCondition(_solvedModel.FindSupElement(el));
                     double deltaT = 0;
 
                     if (loadCase.ThermalExpansion)
@@ -484,7 +484,7 @@ namespace Obdanix.Aster.Core
             {
                 // The stratification reference direction is the vertical axis, +Z or +Y.
                 Vector3D refConfSubB;
-                if (_Invocation.ZVertical)
+                if (_solvedModel.ZVertical)
                 {
                     refConfSubB = new Vector3D(0, 0, 1);
                 }
@@ -493,7 +493,7 @@ namespace Obdanix.Aster.Core
                     refConfSubB = new Vector3D(0, 1, 0);
                 }
 
-                foreach (var el in _Invocation.Elements)
+                foreach (var el in _solvedModel.Elements)
                 {
                     if (!(el is Piping))
                         continue;
@@ -501,7 +501,7 @@ namespace Obdanix.Aster.Core
                         continue;
                     if (el is Branch)
                         continue;
-                    if (!loadCase.Stratifications.TryGetValue(_Invocation.FindSupElement(el), out var stratification))
+                    if (!loadCase.Stratifications.TryGetValue(_solvedModel.FindSupElement(el), out var stratification))
                         continue;
 
                     PublishFactory((Piping)el, stratification, refConfSubB, out var gradient1, out var gradient2);
@@ -573,7 +573,7 @@ namespace Obdanix.Aster.Core
             command.AddField(Messages.AccountCandidateMessage.CancelPrototype(1028), Messages.AccountCandidateMessage.CancelPrototype(1032));
             command.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(1292));
             var frictionCount = 0;
-            foreach (var restraint in _Invocation.Restraints)
+            foreach (var restraint in _solvedModel.Restraints)
             {
                 var nonLinearRestraint = restraint as NonLinearRestraint;
                 if (nonLinearRestraint == null)

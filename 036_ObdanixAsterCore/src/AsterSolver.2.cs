@@ -40,7 +40,7 @@ namespace Obdanix.Aster.Core
         {
             if (WritePrototype(24)) return;
 
-            PipingCode code = _Invocation.CalculationCode as PipingCode;
+            PipingCode code = _solvedModel.CalculationCode as PipingCode;
             if (code == null) return;
 
             double[] results = new double[elementCount * nodeCount * componentCount];
@@ -67,7 +67,7 @@ namespace Obdanix.Aster.Core
                 {
                     int number = combiCase.Cases[caseIndex].Number;
                     double multiplier = combiCase.Multipliers[caseIndex];
-                    ListFactory(resultType, number, ref results);
+                    ReadCaseField(resultType, number, ref results);
 
                     // Results for all elements come back in one array, so reading starts at this
                     // block's first element.
@@ -82,7 +82,7 @@ namespace Obdanix.Aster.Core
 
                 for (int element = 0; element < last - first; element++)
                 {
-                    Element item = _Invocation.Elements[first + element];
+                    Element item = _solvedModel.Elements[first + element];
                     Piping piping = null;
 
                     if (item is Pipe || item is Branch || item is Bend || item is Reducer)
@@ -122,7 +122,7 @@ namespace Obdanix.Aster.Core
 
                         // After sorting, the first pair is taken as the governing range, and the
                         // later pairs use up cycles in the order of the sort.
-                        Array.Sort(pairs, CompareToken);
+                        Array.Sort(pairs, AdapterAttributeException.k.CompareToken);
 
                         int topFirst = pairs[0].Item1, topSecond = pairs[0].Item2;
                         // Same rule as factor above: a self-pair gives the absolute values of the
@@ -200,7 +200,7 @@ namespace Obdanix.Aster.Core
             double multiplier = combiCase.Multipliers[0];
             // The first case starts the accumulator directly, so each method must put it in the
             // same form the later cases build on.
-            ListFactory(resultType, number, ref combined);
+            ReadCaseField(resultType, number, ref combined);
 
             if (multiplier != 1d)
             {
@@ -222,11 +222,11 @@ namespace Obdanix.Aster.Core
                     break;
                 // Maximum and Minimum clamp the first case against zero, so the envelope always
                 // takes in the unloaded state. With Maximum, values -2 and -5 give 0.
-                case CombinationMethod.Maximum:
+                case CombinationMethod.MaxAlgebraic:
                     for (int i = 0; i < size; i++)
                         combined[i] = Max(combined[i], 0d);
                     break;
-                case CombinationMethod.Minimum:
+                case CombinationMethod.MinAlgebraic:
                     for (int i = 0; i < size; i++)
                         combined[i] = Min(combined[i], 0d);
                     break;
@@ -238,7 +238,7 @@ namespace Obdanix.Aster.Core
             {
                 number = combiCase.Cases[caseIndex].Number;
                 multiplier = combiCase.Multipliers[caseIndex];
-                ListFactory(resultType, number, ref results);
+                ReadCaseField(resultType, number, ref results);
 
                 if (multiplier != 1d)
                 {
@@ -282,11 +282,11 @@ namespace Obdanix.Aster.Core
                             }
                         }
                         break;
-                    case CombinationMethod.Maximum:
+                    case CombinationMethod.MaxAlgebraic:
                         for (int i = 0; i < size; i++)
                             if (results[i] > combined[i]) combined[i] = results[i];
                         break;
-                    case CombinationMethod.Minimum:
+                    case CombinationMethod.MinAlgebraic:
                         for (int i = 0; i < size; i++)
                             if (results[i] < combined[i]) combined[i] = results[i];
                         break;

@@ -376,7 +376,7 @@ namespace Obdanix.Aster.Core
                         // PB and PC are cleared on the pieces so that they are not split again.
                         newValve.PB = null;
                         newValve.PC = null;
-                        newValve.Type = ValveType.FirstHalf;
+                        newValve.Type = ValveType.ToCenter;
                         newValve.DL = valve.DL / 2;
                         valves.Add(newValve);
                         newModel.Elements.Add(newValve);
@@ -407,7 +407,7 @@ namespace Obdanix.Aster.Core
                         newValve.Node2 = finish;
                         newValve.PB = null;
                         newValve.PC = null;
-                        newValve.Type = ValveType.SecondHalf;
+                        newValve.Type = ValveType.FromCenter;
                         newValve.DL = valve.DL / 2;
                         newValve.Mass = 0;
                         valves.Add(newValve);
@@ -549,11 +549,11 @@ namespace Obdanix.Aster.Core
                                 // reach this point use the length-based split.
                                 if (!bend.Miter && bend.Soil != null && (bend.Soil.Lk != 0 || bend.Soil.Lf != 0))
                                 {
-                                    DeleteFactory(bend, out bendElements, out bendNodes);
+                                    DivideBuriedBend(bend, out bendElements, out bendNodes);
                                 }
                                 else
                                 {
-                                    ForgotFactory(bend, maxLength, out bendElements, out bendNodes);
+                                    DivideBend(bend, maxLength, out bendElements, out bendNodes);
                                 }
 
                                 if (bendElements.Count > 1)
@@ -598,7 +598,7 @@ namespace Obdanix.Aster.Core
                                     // changing the input model. The local axes are read once and
                                     // shared by both springs.
                                     beam = (Beam)beam.ShallowClone();
-                                    beam.GetLocalAxes(0, ref localX, ref localY, ref localZ);
+                                    beam.GetLocalAxes(0, out localX, out localY, out localZ);
 
                                     if (flexibleJoint1)
                                     {
@@ -611,7 +611,7 @@ namespace Obdanix.Aster.Core
                                         };
                                         newModel.Nodes.Add(joint1Node);
 
-                                        spring1 = new Spring(beam.Line, beam.Node1, joint1Node, beam.Material, localX, localZ, beam.Diameter)
+                                        spring1 = new Spring(beam.Line, beam.Node1, joint1Node, localX, beam.Material, localZ, beam.Diameter)
                                         {
                                             Kx = beam.Joint1.Kx,
                                             Ky = beam.Joint1.Ky,
@@ -657,7 +657,7 @@ namespace Obdanix.Aster.Core
                                     {
                                         newModel.Nodes.Add(beam.Node2);
 
-                                        spring2 = new Spring(beam.Line, beam.Node2, finish, beam.Material, localX, localZ, beam.Diameter)
+                                        spring2 = new Spring(beam.Line, beam.Node2, finish, localX, beam.Material, localZ, beam.Diameter)
                                         {
                                             Kx = beam.Joint2.Kx,
                                             Ky = beam.Joint2.Ky,
@@ -737,14 +737,14 @@ namespace Obdanix.Aster.Core
                         // pieces.
                         if (i != firstIndex)
                         {
-                            subBeam.Extremity1 = BeamExtremity.Free;
+                            subBeam.Extremity1 = BeamExtremity.None;
                             subBeam.Extremity1Beam = null;
                             subBeam.Joint1 = null;
                         }
 
                         if (i != lastIndex)
                         {
-                            subBeam.Extremity2 = BeamExtremity.Free;
+                            subBeam.Extremity2 = BeamExtremity.None;
                             subBeam.Extremity2Beam = null;
                             subBeam.Joint2 = null;
                         }

@@ -199,9 +199,9 @@ namespace Obdanix.Aster.Core
         {
             generated = new List<Element>();
             nodes = new List<Node>();
-            // A zero Nk or Nf falls back to _Parser as the divisor.
-            int lateralCount = member.Soil.Nk != 0 ? member.Soil.Nk : _Parser;
-            int axialCount = member.Soil.Nf != 0 ? member.Soil.Nf : _Parser;
+            // A zero Nk or Nf falls back to DefaultCount as the divisor.
+            int lateralCount = member.Soil.Nk != 0 ? member.Soil.Nk : DefaultCount;
+            int axialCount = member.Soil.Nf != 0 ? member.Soil.Nf : DefaultCount;
             double lateralStep = member.Soil.Lk / lateralCount;
             double axialStep = member.Soil.Lf / axialCount;
             Vector3D vector3D = member.DL;
@@ -366,7 +366,7 @@ namespace Obdanix.Aster.Core
                     spring.Ff = -1.0;
                 }
 
-                m_Serializer.Add(spring);
+                _soilSprings.Add(spring);
             }
         }
     }

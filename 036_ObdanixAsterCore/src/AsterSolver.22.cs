@@ -149,12 +149,12 @@ namespace Obdanix.Aster.Core
 
 				#region Set the soil spring length.
 				if ((stiffnessDivisions = ((Piping)bend).Soil.Nk) == 0)
-					stiffnessDivisions = _Parser;
+					stiffnessDivisions = DefaultCount;
 
 				if ((frictionDivisions = ((Piping)bend).Soil.Nf) == 0)
-					frictionDivisions = _Parser;
+					frictionDivisions = DefaultCount;
 
-				// A zero count falls back to _Parser before dividing.
+				// A zero count falls back to DefaultCount before dividing.
 				stiffnessLength = ((Piping)bend).Soil.Lk / stiffnessDivisions;
 
 				frictionLength = ((Piping)bend).Soil.Lf / frictionDivisions;
@@ -282,7 +282,7 @@ namespace Obdanix.Aster.Core
 						#endregion
 
 						// Springs are collected separately from the returned elements.
-						m_Serializer.Add(soilSpring);
+						_soilSprings.Add(soilSpring);
 						#endregion
 					}
 				}
@@ -400,15 +400,15 @@ namespace Obdanix.Aster.Core
 					aModel.Nodes.Add(node2);
 
 					Spring newSpring;
-                    newSpring = new Spring(branch.Line, node, node2, ((Element)branch).Material, ((Element)tee.Run1).DL, ((Element)branch).DL, ((Element)branch).Diameter)
+                    newSpring = new Spring(branch.Line, node, node2, ((Element)tee.Run1).DL, ((Element)branch).Material, ((Element)branch).DL, ((Element)branch).Diameter)
                     {
-                        Kx = m_Object,
-                        Ky = m_Object,
-                        Kz = m_Object,
+                        Kx = Model.ANCH_TSTIFF,
+                        Ky = Model.ANCH_TSTIFF,
+                        Kz = Model.ANCH_TSTIFF,
 
-                        Krx = setter,
-                        Kry = setter,
-                        Krz = setter,
+                        Krx = Model.ANCH_RSTIFF,
+                        Kry = Model.ANCH_RSTIFF,
+                        Krz = Model.ANCH_RSTIFF,
                     };
 
                     newSpring.RoomTemperature = ((Element)branch).RoomTemperature;
@@ -419,7 +419,7 @@ namespace Obdanix.Aster.Core
 
                     // The factors are stored as (fif2, fif1, fif3) and keyed by the spring
                     // instance.
-                    this._Definition[springElement] = new Tuple<double, double, double>(fif2, fif1, fif3);
+                    this._springStiffnesses[springElement] = new Tuple<double, double, double>(fif2, fif1, fif3);
 
 					elementList.Add(springElement);
 					aModel.Elements.Add(springElement);
@@ -484,15 +484,15 @@ namespace Obdanix.Aster.Core
 					Spring newSpring;
                     // Unlike the branch spring, the first reference direction here is the tee
                     // branch DL.
-                    newSpring = new Spring(run.Line, node1, node2, ((Element)run).Material, ((Element)tee.Branch).DL, ((Element)run).DL, ((Element)run).Diameter)
+                    newSpring = new Spring(run.Line, node1, node2, ((Element)tee.Branch).DL, ((Element)run).Material, ((Element)run).DL, ((Element)run).Diameter)
                     {
-                        Kx = m_Object,
-                        Ky = m_Object,
-                        Kz = m_Object,
+                        Kx = Model.ANCH_TSTIFF,
+                        Ky = Model.ANCH_TSTIFF,
+                        Kz = Model.ANCH_TSTIFF,
 
-                        Krx = setter,
-                        Kry = setter,
-                        Krz = setter
+                        Krx = Model.ANCH_RSTIFF,
+                        Kry = Model.ANCH_RSTIFF,
+                        Krz = Model.ANCH_RSTIFF
                     };
 
                     newSpring.RoomTemperature = ((Element)run).RoomTemperature;
@@ -501,7 +501,7 @@ namespace Obdanix.Aster.Core
 
                     Spring springElement = newSpring;
 
-                    this._Definition[springElement] = new Tuple<double, double, double>(fif2, fif1, fif3);
+                    this._springStiffnesses[springElement] = new Tuple<double, double, double>(fif2, fif1, fif3);
 
 					elementList.Add(springElement);
 					aModel.Elements.Add(springElement);

@@ -4,8 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media.Media3D;
-using Obdanix.MetaPiping.Helpers;
-using Obdanix.Helpers;
 namespace Obdanix.Aster.Core
 {
     public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolution, IJointSolution
@@ -59,7 +57,7 @@ namespace Obdanix.Aster.Core
                     {
                         // Assumes the calculation code is a PipingCode; any other type throws an
                         // invalid cast here.
-                        code = (PipingCode)_Invocation.CalculationCode;
+                        code = (PipingCode)_solvedModel.CalculationCode;
                     }
                     rigid = code.TeeModeling != TeeModeling.Flexible;
                 }
@@ -67,7 +65,7 @@ namespace Obdanix.Aster.Core
                 if (rigid)
                 {
                     //rigid
-                    mkv_f = m_Object * factor * element.DL.Length;
+                    mkv_f = Model.ANCH_TSTIFF * factor * element.DL.Length;
                 }
                 else if ((pipe = element as Piping) != null)
                 {
@@ -108,7 +106,7 @@ namespace Obdanix.Aster.Core
             innerDiameter = ((Piping)pipe).Section.Diameter - 2 * ((Piping)pipe).Section.Thickness; //the inner diameter
             // For FRP the top coat and liner carry no pressure, so they are removed from the
             // diameters.
-            if (pipe.Material.Type == MaterialType.FRP)
+            if (pipe.Material.Type == MaterialType.Composite)
             {
                 outerDiameter -= 2 * ((Piping)pipe).Section.TopCoatThickness;
                 innerDiameter += 2 * ((Piping)pipe).Section.LinerThickness;
@@ -131,7 +129,7 @@ namespace Obdanix.Aster.Core
             List<Element> subElements;
             // A pipe split into sub-elements takes the cold spring on its first Pipe part, so
             // strain uses that part's length; Find returning null would throw on the next line.
-            if (_Invocation.SubElements.TryGetValue(pipe, out subElements))
+            if (_solvedModel.SubElements.TryGetValue(pipe, out subElements))
             {
                 pipe = (Pipe)subElements.Find((x) => x is Pipe);
             }
@@ -249,7 +247,7 @@ namespace Obdanix.Aster.Core
                 // and y. If V is parallel to the axis, side normalizes to NaN.
                 if (!(pipe is Bend) && (stratify.V.X != 0 || stratify.V.Y != 0 || stratify.V.Z != 0))
                 {
-                    ((Element)pipe).GetLocalAxes(0, ref localX, ref localY, ref localZ);
+                    ((Element)pipe).GetLocalAxes(0, out localX, out localY, out localZ);
                     Vector3D side = Vector3D.CrossProduct(stratify.V, localZ);
                     side.Normalize();
                     Vector3D normal = Vector3D.CrossProduct(localZ, side);
@@ -308,12 +306,12 @@ namespace Obdanix.Aster.Core
                 double innerRadius = outerRadius - thickness;
                 switch (stratify.Type)
                 {
-                    case StratificationType.Linear:
+                    case StratificationType.HorizontalLinear:
                         // Linear gives the temperature difference spread over the outer diameter,
                         // e.g. 50 degrees over 0.5 gives 100 per unit length.
                         ratio = (t2 - t1) / diameter;
                         break;
-                    case StratificationType.Step:
+                    case StratificationType.HorizontalStep:
                         // Step is the first moment of the stepped temperature over the annulus,
                         // divided by I = pi(Ro^4 - Ri^4)/4; v1 must lie within the inner radius,
                         // or the power of a negative base gives NaN.
@@ -363,7 +361,7 @@ namespace Obdanix.Aster.Core
                 }
             }
 
-            ((Element)pipe).GetLocalAxes(0, ref localX, ref localY, ref localZ);
+            ((Element)pipe).GetLocalAxes(0, out localX, out localY, out localZ);
             // The gradient acts along stretch, so bending is about stretch x z, projected onto
             // local y and x.
             Vector3D axis = Vector3D.CrossProduct(stretch, localZ);
@@ -450,11 +448,11 @@ namespace Obdanix.Aster.Core
         private void StopFactory(Element element, out double axial, out double torsional, out double bending)
         {
             double length = element.DL.Length;
-            axial = m_Object * length / broadcaster;
+            axial = Model.ANCH_TSTIFF * length / DefaultYoungModulus;
             // Bending takes the larger of the L^3/3 cantilever term and a linear term, so the
             // cubic dominates for long elements.
-            bending = Math.Max(m_Object * Math.Pow(length, 3d) / broadcaster / 3d, setter * length / broadcaster);
-            torsional = 2.938e10 * length / broadcaster;
+            bending = Math.Max(Model.ANCH_TSTIFF * Math.Pow(length, 3d) / DefaultYoungModulus / 3d, Model.ANCH_RSTIFF * length / DefaultYoungModulus);
+            torsional = 2.938e10 * length / DefaultYoungModulus;
         }
     }
 }

@@ -2,7 +2,6 @@ using Obdanix.MetaPiping.Core;
 using Obdanix.SDK;
 using Obdanix.SDK.Base;
 using Obdanix.SDK.Helpers;
-using SolverControl;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -30,11 +29,11 @@ namespace Obdanix.Aster.Core
                 {
                 #region find external case solutions
                 // External cases are resolved only when there are both external cases and links.
-                // Otherwise schema keeps its previous value.
-                if (_Invocation.ExternalCases.Count > 0 && _Invocation.Links.Count > 0)
+                // Otherwise _solutions keeps its previous value.
+                if (_solvedModel.ExternalCases.Count > 0 && _solvedModel.Links.Count > 0)
                     {
 
-                    foreach (var link in _Invocation.Links)
+                    foreach (var link in _solvedModel.Links)
                         {
                         var nodeLink = link as NodeLink;
                         if (nodeLink == null) continue;
@@ -48,13 +47,13 @@ namespace Obdanix.Aster.Core
                             }
                         }
 
-                    schema = new Dictionary<int, IMechanicalSolution>();
+                    _solutions = new Dictionary<int, IMechanicalSolution>();
 
-                    foreach (var link in _Invocation.ExternalCases)
+                    foreach (var link in _solvedModel.ExternalCases)
                         {
                         // Several external cases can share a study. Each study solution is loaded
                         // once and reused by StudyID.
-                        if (schema.ContainsKey(link.StudyID))continue;
+                        if (_solutions.ContainsKey(link.StudyID))continue;
                         mechSolution = ModelHelper.getLinkedSolutionByStudyID(link.StudyID);
                         if (mechSolution == null)
                             {
@@ -64,7 +63,7 @@ namespace Obdanix.Aster.Core
                             return retValue;
                             }
 
-                        schema[link.StudyID] = mechSolution;
+                        _solutions[link.StudyID] = mechSolution;
                         }
                     }
                 #endregion
@@ -76,10 +75,10 @@ namespace Obdanix.Aster.Core
                 if(ModelHelper.distantStructures.datas.Count > 0)
                     IgnoreWarnings = true;
 
-                // With no _System, every element is analyzed (0 to Count-1). Otherwise the range
-                // ends just before _System[0]. For example, _System[0] = 40 gives elements 0 to
+                // With no _elementIndexes, every element is analyzed (0 to Count-1). Otherwise the range
+                // ends just before _elementIndexes[0]. For example, _elementIndexes[0] = 40 gives elements 0 to
                 // 39.
-                int start = _System == null? _Invocation.Elements.Count : _System[0];
+                int start = _elementIndexes == null? _solvedModel.Elements.Count : _elementIndexes[0];
                 if (ListToken(0, start -1) != 0)
                     { retValue = -1; return retValue; }
 
@@ -90,17 +89,17 @@ namespace Obdanix.Aster.Core
                     // current results.
                     AsterSolver solver = new AsterSolver(this);
                     solver.OpenResults(Path.ChangeExtension(_Proxy, ".data"));
-                    schema = new Dictionary<int, IMechanicalSolution>();
-                    schema[ModelHelper.currentStudy.Id] = solver;
+                    _solutions = new Dictionary<int, IMechanicalSolution>();
+                    _solutions[ModelHelper.currentStudy.Id] = solver;
 
-                    _Tokenizer.Clear();
+                    _linkSprings.Clear();
 
                     // These four fields are overwritten for every remote study. They are saved
                     // here so the current study can be restored after the loop.
                     var x = _Proxy;
-                    var y = process;
+                    var y = _workingDirectory;
                     var z = _Record;
-                    var  m = _Invocation;
+                    var  m = _solvedModel;
 
                     // The current study's warnings are kept under a banner, and each remote
                     // study's warnings are appended under its own header. Warnings is swapped to a
@@ -115,18 +114,18 @@ namespace Obdanix.Aster.Core
                         {
                         var study = ModelHelper.distantStructures.datas[i].study;
 
-                        process = study.StudyDirectory;
-                        _Record = CallFactory(process);
+                        _workingDirectory = study.StudyDirectory;
+                        _Record = CallFactory(_workingDirectory);
                         // Remote results are written beside the remote study as "<StudyName>_RV",
                         // so its own result files are not overwritten.
-                        _Proxy = process + @"\" + study.StudyName + @"_RV";
+                        _Proxy = _workingDirectory + @"\" + study.StudyName + @"_RV";
                         // The remote model is taken from value by the same index as
                         // distantStructures.datas, so both lists must stay in the same order.
-                        _Invocation = this.value[i];
+                        _solvedModel = this._models[i];
                         // Node and element indices and the restrained-node list are rebuilt after
                         // each model swap, before ListToken uses them.
-                        _Invocation.ReindexNodesAndElements();
-                        _Invocation.CreateRestrainedNodeList();
+                        _solvedModel.ReindexNodesAndElements();
+                        _solvedModel.CreateRestrainedNodeList();
 
                         // -1 as the end index is passed for remote studies in place of an element
                         // range.
@@ -145,19 +144,19 @@ namespace Obdanix.Aster.Core
                     Warnings = currentWarnings;
                     IgnoreWarnings = toWarn;
                     if (!IgnoreWarnings)ViewFactory("External studies", "Completed");
-                    // The temporary solver's results are closed and schema is cleared before the
+                    // The temporary solver's results are closed and _solutions is cleared before the
                     // current study is restored and reopened.
                     solver.Dispose();
-                    schema = null;
+                    _solutions = null;
 
                     _Proxy = x;
-                    process = y;
+                    _workingDirectory = y;
                     _Record = z;
-                    _Invocation = m;
+                    _solvedModel = m;
                     // The indices are rebuilt again because the restored model is the one that
                     // OpenResults and the getters expose.
-                    _Invocation.ReindexNodesAndElements();
-                    _Invocation.CreateRestrainedNodeList();
+                    _solvedModel.ReindexNodesAndElements();
+                    _solvedModel.CreateRestrainedNodeList();
 
                     }
                 OpenResults();
@@ -213,7 +212,7 @@ namespace Obdanix.Aster.Core
 
             // Mass modelling values 0 and 7 go through the macro model export, and this is noted
             // in the warnings.
-            if (_Invocation.MassModeling == 0 || _Invocation.MassModeling == 7)
+            if (_solvedModel.MassModeling == 0 || _solvedModel.MassModeling == 7)
                 Warnings.Add("Exporting code_aster macro model");
             LoginFactory();
             ConnectToken();
@@ -228,7 +227,7 @@ namespace Obdanix.Aster.Core
                 if (value == 0)
                     {
                     VerifyFactory(startIndex, endIndex);
-                    UpdateToken(m_Dic);
+                    CloseMED(_medFile);
                     // The ".logp2" file is the proof that the job actually ran. Without it the run
                     // is reported as failed even though AddFactory returned 0.
                     export = Path.ChangeExtension(_Proxy, ".logp2");
@@ -264,22 +263,22 @@ namespace Obdanix.Aster.Core
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public Model GetDesignModel()
             {
-            return _Ref;
+            return _model;
             }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public Model GetAnalysisModel()
             {
-            return _Invocation;
+            return _solvedModel;
             }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public List<LoadCase> GetLoadCases()
             {
-            return m_Observer;
+            return _loadCases;
             }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public List<double> GetFrequencies()
             {
-           return  importer;
+           return  _times;
             }
         #endregion
         #region cleanup

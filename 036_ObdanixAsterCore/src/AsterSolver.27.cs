@@ -10,6 +10,9 @@ namespace Obdanix.Aster.Core
 	{
 		private sealed partial class AdapterAttributeException
 		{
+			/// <summary>The one instance whose predicates the solver's queries use.</summary>
+			internal static readonly AdapterAttributeException k = new AdapterAttributeException();
+
 			/// <summary>
 			/// Predicate over elements. It accepts bellows, matrix elements and springs that are
 			/// not dynamic. A dynamic spring is rejected, and so is any other element type.
@@ -66,7 +69,7 @@ namespace Obdanix.Aster.Core
 			{
 				// Elements whose mass model is noMass are excluded, so only elements carrying mass
 				// pass.
-				return x.MassModel != MassModel.noMass;
+				return x.MassModel != MassModel.None;
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]

@@ -23,7 +23,7 @@ namespace Obdanix.Aster.Core
         {
             // Writes the report for one load case in four parts: node results, element end forces,
             // reactions with totals, then loads at supports tied to distant structures when
-            // _Tokenizer has entries.
+            // _linkSprings has entries.
             string lengthLabel;
             string angleLabel;
             string accelLabel;
@@ -31,21 +31,21 @@ namespace Obdanix.Aster.Core
             string momentLabel;
 
             // Unit labels
-            lengthLabel = string.Concat(Messages.Local.UnitOpen, _Invocation.OutUnits.GetUnitLabel(UNIT.LENGTH), Messages.Local.UnitClose).PadLeft(_Parser);
-            angleLabel = string.Concat(Messages.Local.UnitOpen, _Invocation.OutUnits.GetUnitLabel(UNIT.ANGLE), Messages.Local.UnitClose).PadLeft(_Parser);
-            accelLabel = string.Concat(Messages.Local.UnitOpen, _Invocation.OutUnits.GetUnitLabel(UNIT.ACCELERATION), Messages.Local.UnitClose).PadLeft(_Parser);
-            forceLabel = string.Concat(Messages.Local.UnitOpen, _Invocation.OutUnits.GetUnitLabel(UNIT.FORCE), Messages.Local.UnitClose).PadLeft(_Parser);
-            momentLabel = string.Concat(Messages.Local.UnitOpen, _Invocation.OutUnits.GetUnitLabel(UNIT.MOMENT), Messages.Local.UnitClose).PadLeft(_Parser);
+            lengthLabel = string.Concat(Messages.Local.UnitOpen, _solvedModel.OutUnits.GetUnitLabel(UNIT.Length), Messages.Local.UnitClose).PadLeft(DefaultCount);
+            angleLabel = string.Concat(Messages.Local.UnitOpen, _solvedModel.OutUnits.GetUnitLabel(UNIT.Angle), Messages.Local.UnitClose).PadLeft(DefaultCount);
+            accelLabel = string.Concat(Messages.Local.UnitOpen, _solvedModel.OutUnits.GetUnitLabel(UNIT.Acceleration), Messages.Local.UnitClose).PadLeft(DefaultCount);
+            forceLabel = string.Concat(Messages.Local.UnitOpen, _solvedModel.OutUnits.GetUnitLabel(UNIT.Force), Messages.Local.UnitClose).PadLeft(DefaultCount);
+            momentLabel = string.Concat(Messages.Local.UnitOpen, _solvedModel.OutUnits.GetUnitLabel(UNIT.Moment), Messages.Local.UnitClose).PadLeft(DefaultCount);
 
             // Flat result buffers with six components per node (three translations, three
             // rotations) and twelve per element, six for each end.
-            double[] displacement = new double[_Invocation.Nodes.Count * 6];
+            double[] displacement = new double[_solvedModel.Nodes.Count * 6];
             // Only THFCase and RPrimCase carry accelerations; every other case leaves the array
             // null and adds no acceleration columns.
             bool withAcceleration = lc is THFCase || lc is RPrimCase;
-            double[] acceleration = withAcceleration ? new double[_Invocation.Nodes.Count * 6] : null;
-            double[] reaction = new double[_Invocation.RestrainedNodes.Count * 6];
-            double[] force = new double[_Invocation.Elements.Count * 12];
+            double[] acceleration = withAcceleration ? new double[_solvedModel.Nodes.Count * 6] : null;
+            double[] reaction = new double[_solvedModel.RestrainedNodes.Count * 6];
+            double[] force = new double[_solvedModel.Elements.Count * 12];
 
             // Clears any leftover titles so this load case starts its own block of headers.
             output.RemoveTiles(0);
@@ -90,11 +90,11 @@ namespace Obdanix.Aster.Core
                     GetAccelerations(lc.Number, -1, ref acceleration);
 
                 int i_structure = 0;
-                // publisher lists, in ascending order, the first node index of each distant
+                // _nodeIndexes lists, in ascending order, the first node index of each distant
                 // structure; null means none, and nextStart is then pushed past the last node so
                 // no separator is written.
-                int nextStart = publisher == null ? _Invocation.Nodes.Count : publisher[0];
-                for (int i_node = 0; i_node < _Invocation.Nodes.Count; i_node++)
+                int nextStart = _nodeIndexes == null ? _solvedModel.Nodes.Count : _nodeIndexes[0];
+                for (int i_node = 0; i_node < _solvedModel.Nodes.Count; i_node++)
                 {
                     // Distant Structure
                     if (i_node == nextStart)
@@ -104,20 +104,20 @@ namespace Obdanix.Aster.Core
                         output.WriteLine(Messages.Local.SeparatorLine);
                         i_structure++;
                         // After the last structure nextStart moves past the final index, so no
-                        // further separators appear. The i_structure-th publisher entry is matched
+                        // further separators appear. The i_structure-th _nodeIndexes entry is matched
                         // with the i_structure-th entry of distantStructures.datas.
-                        nextStart = i_structure == publisher.Length ? _Invocation.Nodes.Count : publisher[i_structure];
+                        nextStart = i_structure == _nodeIndexes.Length ? _solvedModel.Nodes.Count : _nodeIndexes[i_structure];
                     }
 
-                    Node node = _Invocation.Nodes[i_node];
+                    Node node = _solvedModel.Nodes[i_node];
                     output.AddCell(node.Name, Messages.Local.NodeCellFormat);
                     for (int i = 0; i < 3; i++)
-                        output.AddCell(displacement[i_node * 6 + i], UNIT.LENGTH, Messages.Local.DisplacementCellFormat);
+                        output.AddCell(displacement[i_node * 6 + i], UNIT.Length, Messages.Local.DisplacementCellFormat);
 
                     // Blank gap between the translation and rotation columns.
                     output.AddCell(2);
                     for (int i = 3; i < 6; i++)
-                        output.AddCell(displacement[i_node * 6 + i], UNIT.ANGLE, Messages.Local.DisplacementCellFormat);
+                        output.AddCell(displacement[i_node * 6 + i], UNIT.Angle, Messages.Local.DisplacementCellFormat);
 
                     if (withAcceleration)
                     {
@@ -125,7 +125,7 @@ namespace Obdanix.Aster.Core
                         // Only the three translational accelerations are printed; components 3 to
                         // 5 of each node are read but not shown.
                         for (int i = 0; i < 3; i++)
-                            output.AddCell(acceleration[i_node * 6 + i], UNIT.ACCELERATION, Messages.Local.DisplacementCellFormat);
+                            output.AddCell(acceleration[i_node * 6 + i], UNIT.Acceleration, Messages.Local.DisplacementCellFormat);
                     }
 
                     output.WriteCells();
@@ -141,7 +141,7 @@ namespace Obdanix.Aster.Core
                 // When EcEhCorrection returns true, a note is added saying the forces include that
                 // correction for this load case.
                 StaticCase staticcase = null;
-                if (_Invocation.EcEhCorrection(lc, ref staticcase))
+                if (_solvedModel.EcEhCorrection(lc, out staticcase))
                     output.AddTitle(Messages.Local.EcEhCorrectionNote);
                 output.AddTitle();
                 output.AddTitle(Messages.Local.ForceColumns);
@@ -155,10 +155,10 @@ namespace Obdanix.Aster.Core
                 GetForces(lc.Number, -1, ref force);
 
                 int i_structure = 0;
-                // Same idea as the node loop, but _System holds the first element index of each
+                // Same idea as the node loop, but _elementIndexes holds the first element index of each
                 // distant structure.
-                int nextStart = _System == null ? _Invocation.Elements.Count : _System[0];
-                for (int i_element = 0; i_element < _Invocation.Elements.Count; i_element++)
+                int nextStart = _elementIndexes == null ? _solvedModel.Elements.Count : _elementIndexes[0];
+                for (int i_element = 0; i_element < _solvedModel.Elements.Count; i_element++)
                 {
                     // Distant Structure
                     if (i_element == nextStart)
@@ -167,10 +167,10 @@ namespace Obdanix.Aster.Core
                         output.WriteLine("Distant Structure: " + ModelHelper.distantStructures.datas[i_structure].study.StudyName);
                         output.WriteLine(Messages.Local.SeparatorLine);
                         i_structure++;
-                        nextStart = i_structure == _System.Length ? _Invocation.Elements.Count : _System[i_structure];
+                        nextStart = i_structure == _elementIndexes.Length ? _solvedModel.Elements.Count : _elementIndexes[i_structure];
                     }
 
-                    Element element = _Invocation.Elements[i_element];
+                    Element element = _solvedModel.Elements[i_element];
 
                     // Member force
                     for (int i_segment = 0; i_segment < 2; i_segment++)
@@ -182,11 +182,11 @@ namespace Obdanix.Aster.Core
 
                         int offset = i_segment == 0 ? 0 : 6;
                         for (int j_force = 0; j_force < 3; j_force++)
-                            output.AddCell(force[i_element * 12 + offset + j_force], UNIT.FORCE, Messages.Local.ForceCellFormat);
+                            output.AddCell(force[i_element * 12 + offset + j_force], UNIT.Force, Messages.Local.ForceCellFormat);
 
                         output.AddCell(2);
                         for (int j_force = 3; j_force < 6; j_force++)
-                            output.AddCell(force[i_element * 12 + offset + j_force], UNIT.MOMENT, Messages.Local.ForceCellFormat);
+                            output.AddCell(force[i_element * 12 + offset + j_force], UNIT.Moment, Messages.Local.ForceCellFormat);
 
                         output.WriteCells();
                     }
@@ -214,16 +214,16 @@ namespace Obdanix.Aster.Core
                 // Reaction rows come from RestrainedNodes, so boundaries are checked against
                 // node.Index with >= rather than ==. A skipped or missing restrained node at the
                 // exact start index would otherwise hide the separator.
-                int nextStart = publisher == null ? _Invocation.Nodes.Count : publisher[0];
-                for (int i_restrained = 0; i_restrained < _Invocation.RestrainedNodes.Count; i_restrained++)
+                int nextStart = _nodeIndexes == null ? _solvedModel.Nodes.Count : _nodeIndexes[0];
+                for (int i_restrained = 0; i_restrained < _solvedModel.RestrainedNodes.Count; i_restrained++)
                 {
-                    Node node = _Invocation.RestrainedNodes[i_restrained];
+                    Node node = _solvedModel.RestrainedNodes[i_restrained];
 
                     ConnectionTokenMap tokenMap = new ConnectionTokenMap();
                     tokenMap.node = node;
-                    // Supports matched in _Tokenizer are left out here and also kept out of the
+                    // Supports matched in _linkSprings are left out here and also kept out of the
                     // totals. They are reported in the distant-structure section below.
-                    if (_Tokenizer.Count > 0 && _Tokenizer.Keys.FirstOrDefault(tokenMap.ResetToken) != null)
+                    if (_linkSprings.Count > 0 && _linkSprings.Keys.FirstOrDefault(tokenMap.ResetToken) != null)
                         continue;
 
                     // Distant Structure
@@ -233,7 +233,7 @@ namespace Obdanix.Aster.Core
                         output.WriteLine("Distant Structure: " + ModelHelper.distantStructures.datas[i_structure].study.StudyName);
                         output.WriteLine(Messages.Local.SeparatorLine);
                         i_structure++;
-                        nextStart = i_structure == publisher.Length ? _Invocation.Nodes.Count : publisher[i_structure];
+                        nextStart = i_structure == _nodeIndexes.Length ? _solvedModel.Nodes.Count : _nodeIndexes[i_structure];
                     }
 
                     output.AddCell(node.Name, Messages.Local.RestraintCellFormat);
@@ -246,7 +246,7 @@ namespace Obdanix.Aster.Core
                         // magf and magm give the resultant size of force and moment. For example,
                         // Fx = 3 and Fy = 4 with Fz = 0 give a magnitude of 5.
                         magf += Math.Pow(value, 2);
-                        output.AddCell(value, UNIT.FORCE, Messages.Local.ForceCellFormat);
+                        output.AddCell(value, UNIT.Force, Messages.Local.ForceCellFormat);
                         // Totals are added before the value is written. Every reaction reaches
                         // here, except the skipped ones, and each adds to the balance.
                         total[i] += value;
@@ -258,23 +258,23 @@ namespace Obdanix.Aster.Core
                     {
                         double value = reaction[i_restrained * 6 + i];
                         magm += Math.Pow(value, 2);
-                        output.AddCell(value, UNIT.MOMENT, Messages.Local.ForceCellFormat);
+                        output.AddCell(value, UNIT.Moment, Messages.Local.ForceCellFormat);
                     }
 
-                    output.AddCell(Math.Sqrt(magf), UNIT.FORCE, Messages.Local.MagnitudeCellFormat);
-                    output.AddCell(Math.Sqrt(magm), UNIT.MOMENT, Messages.Local.MagnitudeCellFormat);
+                    output.AddCell(Math.Sqrt(magf), UNIT.Force, Messages.Local.MagnitudeCellFormat);
+                    output.AddCell(Math.Sqrt(magm), UNIT.Moment, Messages.Local.MagnitudeCellFormat);
                     output.WriteCells();
                 }
 
                 output.WriteLine();
                 output.AddCell(Messages.Local.ReactionTotal);
                 for (int i = 0; i < 3; i++)
-                    output.AddCell(total[i], UNIT.FORCE, Messages.Local.ForceCellFormat);
+                    output.AddCell(total[i], UNIT.Force, Messages.Local.ForceCellFormat);
                 output.WriteCells();
             }
 
             // Distant Structure
-            if (_Tokenizer.Count > 0)
+            if (_linkSprings.Count > 0)
             {
                 output.RemoveTiles(2);
                 output.AddTitle(Messages.Local.DistantStructureTitle);
@@ -285,13 +285,13 @@ namespace Obdanix.Aster.Core
                 output.AddTitle();
                 output.WriteTitles();
 
-                foreach (Restraint restraint in _Tokenizer.Keys)
+                foreach (Restraint restraint in _linkSprings.Keys)
                 {
                     Node node = restraint.Node;
                     // The reaction array is reused from the section above, so GetReactions must
                     // already have run. IndexOf returns -1 when the node is not restrained, so
                     // each tokenized restraint's node must be in RestrainedNodes.
-                    int index = _Invocation.RestrainedNodes.IndexOf(node);
+                    int index = _solvedModel.RestrainedNodes.IndexOf(node);
 
                     output.AddCell(node.Name, Messages.Local.RestraintCellFormat);
 
@@ -301,7 +301,7 @@ namespace Obdanix.Aster.Core
                         double value = reaction[index * 6 + i_force];
                         magf += Math.Pow(value, 2);
 
-                        output.AddCell(value, UNIT.FORCE, Messages.Local.ForceCellFormat);
+                        output.AddCell(value, UNIT.Force, Messages.Local.ForceCellFormat);
                     }
 
                     output.AddCell(2);
@@ -311,12 +311,12 @@ namespace Obdanix.Aster.Core
                         double value = reaction[index * 6 + i_point];
                         mag += Math.Pow(value, 2);
 
-                        output.AddCell(value, UNIT.MOMENT, Messages.Local.ForceCellFormat);
+                        output.AddCell(value, UNIT.Moment, Messages.Local.ForceCellFormat);
                     }
 
                     // These loads are not added to the reaction totals printed above.
-                    output.AddCell(Math.Sqrt(magf), UNIT.FORCE, Messages.Local.MagnitudeCellFormat);
-                    output.AddCell(Math.Sqrt(mag), UNIT.MOMENT, Messages.Local.MagnitudeCellFormat);
+                    output.AddCell(Math.Sqrt(magf), UNIT.Force, Messages.Local.MagnitudeCellFormat);
+                    output.AddCell(Math.Sqrt(mag), UNIT.Moment, Messages.Local.MagnitudeCellFormat);
                     output.WriteCells();
                 }
             }

@@ -23,23 +23,23 @@ namespace Obdanix.Aster.Core
             if (!AccountCandidateMessage.WritePrototype(40))
             {
                 // Links are taken by position i. flexibilities[i] and each solution row displ[i]
-                // use the same index, so those arrays must line up with _Invocation.Links,
+                // use the same index, so those arrays must line up with _solvedModel.Links,
                 // including entries that are not NodeLink.
-                int linkCount = this._Invocation.Links.Count;
+                int linkCount = this._solvedModel.Links.Count;
                 linkOutput.AddTitle(
                     String.Concat(AccountCandidateMessage.CancelPrototype(444),
-                            this._Invocation.OutUnits.GetUnitLabel(UNIT.Force),
+                            this._solvedModel.OutUnits.GetUnitLabel(UNIT.Force),
                             AccountCandidateMessage.CancelPrototype(448),
-                            this._Invocation.OutUnits.GetUnitLabel(UNIT.Moment),
+                            this._solvedModel.OutUnits.GetUnitLabel(UNIT.Moment),
                             AccountCandidateMessage.CancelPrototype(452),
-                            this._Invocation.OutUnits.GetUnitLabel(UNIT.Displacement),
+                            this._solvedModel.OutUnits.GetUnitLabel(UNIT.Displacement),
                             AccountCandidateMessage.CancelPrototype(456),
-                            this._Invocation.OutUnits.GetUnitLabel(UNIT.Flexibility)
+                            this._solvedModel.OutUnits.GetUnitLabel(UNIT.TranslationFlexibility)
                             ));
                 linkOutput.AddTitle();
                 for(int i = 0; i < linkCount; i++)
                 {
-                    NodeLink link = this._Invocation.Links[i] as NodeLink;
+                    NodeLink link = this._solvedModel.Links[i] as NodeLink;
                     if(link != null)
                     {
                         string s = ModelHelper.getLinkedStudyNameByStudyID(link.StudyID);
@@ -80,7 +80,7 @@ namespace Obdanix.Aster.Core
                                 // A zero flexibility is not printed as a number; a blank cell of
                                 // width 10 is written instead.
                                 if(flexibilities[i][n, k] != 0)
-                                    linkOutput.AddCell(flexibilities[i][n, k], UNIT.Flexibility, AccountCandidateMessage.CancelPrototype(500));
+                                    linkOutput.AddCell(flexibilities[i][n, k], UNIT.TranslationFlexibility, AccountCandidateMessage.CancelPrototype(500));
                                 else
                                     linkOutput.AddCell(10);
                             }
@@ -92,7 +92,7 @@ namespace Obdanix.Aster.Core
                         linkOutput.WriteLine(AccountCandidateMessage.CancelPrototype(504));
                         linkOutput.WriteLine();
                         linkOutput.WriteLine(AccountCandidateMessage.CancelPrototype(508));
-                        foreach(ExternalCase externalCase in this._Invocation.ExternalCases)
+                        foreach(ExternalCase externalCase in this._solvedModel.ExternalCases)
                         {
                             linkOutput.AddCell(externalCase.Number,AccountCandidateMessage.CancelPrototype(512));
                             // Solution values are filled in only for cases of the link's own
@@ -124,14 +124,14 @@ namespace Obdanix.Aster.Core
 
             // The report is written next to _Proxy with a changed extension. Its 50 and 0
             // arguments stay as given.
-            TextReport mySolutionReport = new TextReport(Path.ChangeExtension(_Proxy, AccountCandidateMessage.CancelPrototype(396)), this._Invocation, 50, 0);
-            string massUnits = String.Concat(AccountCandidateMessage.CancelPrototype(252), this._Invocation.OutUnits.GetUnitLabel(UNIT.Mass), AccountCandidateMessage.CancelPrototype(276)).PadLeft(12);
+            TextReport mySolutionReport = new TextReport(Path.ChangeExtension(_Proxy, AccountCandidateMessage.CancelPrototype(396)), this._solvedModel, 50, 0);
+            string massUnits = String.Concat(AccountCandidateMessage.CancelPrototype(252), this._solvedModel.OutUnits.GetUnitLabel(UNIT.Mass), AccountCandidateMessage.CancelPrototype(276)).PadLeft(12);
             string frequencyUnits = AccountCandidateMessage.CancelPrototype(400).PadLeft(12);
 
             // Set 0 is the default modal set and sets 1..Count are the named ModalSets, so the
             // loop runs Count + 1 times. The first missing file ends the loop, so later sets are
             // skipped and not reported.
-            for(int modalSet = 0; modalSet < 1 + this._Invocation.ModalSets.Count; modalSet++)
+            for(int modalSet = 0; modalSet < 1 + this._solvedModel.ModalSets.Count; modalSet++)
             {
                 List<double> freq = new List<double>();
                 List<double> massX = new List<double>();
@@ -142,7 +142,7 @@ namespace Obdanix.Aster.Core
                 int line2skip;
 
                 // Total mass
-                string totalMassFile = String.Concat(process, AccountCandidateMessage.CancelPrototype(404));
+                string totalMassFile = String.Concat(_workingDirectory, AccountCandidateMessage.CancelPrototype(404));
                 // Set 0 reads the bare file name and set n reads the name with n appended.
                 if(modalSet > 0)
                     totalMassFile += modalSet.ToString();
@@ -164,7 +164,7 @@ namespace Obdanix.Aster.Core
                 sr.Close();
 
                 // Modal summary
-                string summaryFile = String.Concat(process, AccountCandidateMessage.CancelPrototype(408));
+                string summaryFile = String.Concat(_workingDirectory, AccountCandidateMessage.CancelPrototype(408));
                 if(modalSet > 0)
                     summaryFile += modalSet.ToString();
                 if(!File.Exists(summaryFile))
@@ -217,7 +217,7 @@ namespace Obdanix.Aster.Core
                 {
                     // modalSet is offset by one here because index 0 is the default set and has no
                     // entry in ModalSets.
-                    mySolutionReport.AddTitle(String.Concat(AccountCandidateMessage.CancelPrototype(420), this._Invocation.ModalSets[modalSet - 1].Name));
+                    mySolutionReport.AddTitle(String.Concat(AccountCandidateMessage.CancelPrototype(420), this._solvedModel.ModalSets[modalSet - 1].Name));
                     mySolutionReport.AddTitle(AccountCandidateMessage.CancelPrototype(424));
                 }
                 mySolutionReport.AddTitle();
@@ -234,7 +234,7 @@ namespace Obdanix.Aster.Core
                 double totalMassZ = 0;
                 for(int k = 0; k < freq.Count; k++)
                 {
-                    mySolutionReport.AddCell((k + 1).ToString().PadRight(_Parser));
+                    mySolutionReport.AddCell((k + 1).ToString().PadRight(DefaultCount));
                     mySolutionReport.AddCell(freq[k], AccountCandidateMessage.CancelPrototype(432));
                     mySolutionReport.AddCell(massX[k], UNIT.Mass, AccountCandidateMessage.CancelPrototype(432));
                     mySolutionReport.AddCell(massY[k], UNIT.Mass, AccountCandidateMessage.CancelPrototype(432));
@@ -253,7 +253,7 @@ namespace Obdanix.Aster.Core
                 mySolutionReport.WriteLine();
                 // The file's total mass is converted from MKS here. The per-mode values pass
                 // UNIT.Mass to AddCell instead.
-                mySolutionReport.WriteLine(String.Format(AccountCandidateMessage.CancelPrototype(440), this._Invocation.OutUnits.ConvertFromMKS(UNIT.Mass, totalMass), this._Invocation.OutUnits.GetUnitLabel(UNIT.Mass)));
+                mySolutionReport.WriteLine(String.Format(AccountCandidateMessage.CancelPrototype(440), this._solvedModel.OutUnits.ConvertFromMKS(UNIT.Mass, totalMass), this._solvedModel.OutUnits.GetUnitLabel(UNIT.Mass)));
             }
             // Dispose is not in a finally block, so an exception while reading leaves the report
             // open.
@@ -265,7 +265,7 @@ namespace Obdanix.Aster.Core
         {
             if(AccountCandidateMessage.WritePrototype(44))
             {
-                int linkCount = this._Invocation.Links.Count;
+                int linkCount = this._solvedModel.Links.Count;
                 // Titles are cleared again so each combination case gets its own header.
                 linkOutput.RemoveTiles(2);
                 linkOutput.AddTitle(String.Format(AccountCandidateMessage.CancelPrototype(516), ccase.Number));
@@ -277,7 +277,7 @@ namespace Obdanix.Aster.Core
                 linkOutput.WriteLine(AccountCandidateMessage.CancelPrototype(528));
                 for(int i = 0; i < linkCount; i++)
                 {
-                    NodeLink link = this._Invocation.Links[i] as NodeLink;
+                    NodeLink link = this._solvedModel.Links[i] as NodeLink;
                     if(link != null)
                     {
                         string s = ModelHelper.getLinkedStudyNameByStudyID(link.StudyID);
@@ -288,9 +288,9 @@ namespace Obdanix.Aster.Core
                             if(j == 0)
                             {
                                 linkOutput.AddCell(link.ExternalNode.Name, AccountCandidateMessage.CancelPrototype(496));
-                                // The study name is cut to _Parser characters so it fits its
+                                // The study name is cut to DefaultCount characters so it fits its
                                 // column.
-                                linkOutput.AddCell(s.Length <= _Parser ? s : s.Substring(0, _Parser), AccountCandidateMessage.CancelPrototype(324));
+                                linkOutput.AddCell(s.Length <= DefaultCount ? s : s.Substring(0, DefaultCount), AccountCandidateMessage.CancelPrototype(324));
                                 linkOutput.AddCell(AccountCandidateMessage.CancelPrototype(532));
                             }
                             else

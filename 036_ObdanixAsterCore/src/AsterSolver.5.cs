@@ -53,11 +53,11 @@ namespace Obdanix.Aster.Core
             // localForces must hold at least six values.
             for (int i = 0; i < 3; i++)
             {
-                linkOutput.AddCell(localForces[i], UNIT.N, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(356));
+                linkOutput.AddCell(localForces[i], UNIT.Force, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(356));
             }
             for (int i = 3; i < 6; i++)
             {
-                linkOutput.AddCell(localForces[i], UNIT.Nm, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(356));
+                linkOutput.AddCell(localForces[i], UNIT.Moment, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(356));
             }
             linkOutput.WriteCells();
             linkOutput.WriteLine();
@@ -76,11 +76,11 @@ namespace Obdanix.Aster.Core
                 linkOutput.AddCell(nl.NodeList[H].Name, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(496));
                 for (int mis = 0; mis < 3; mis++)
                 {
-                    linkOutput.AddCell(linkNodeForces[H, mis], UNIT.N, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(356));
+                    linkOutput.AddCell(linkNodeForces[H, mis], UNIT.Force, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(356));
                 }
                 for (int mis = 3; mis < 6; mis++)
                 {
-                    linkOutput.AddCell(linkNodeForces[H, mis], UNIT.Nm, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(356));
+                    linkOutput.AddCell(linkNodeForces[H, mis], UNIT.Moment, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(356));
                 }
                 linkOutput.WriteCells();
             }
@@ -164,32 +164,32 @@ namespace Obdanix.Aster.Core
             // Set before opening so CloseResults releases the file handle even if the scan below
             // throws.
             _Authentication = true;
-            RevertFactory(medfile, ref m_Dic);
+            OpenMED(medfile, ref _medFile);
 
-            m_Observer = new List<LoadCase>();
-            importer = new List<double>();
+            _loadCases = new List<LoadCase>();
+            _times = new List<double>();
             HashSet<int> presentAttendance = new HashSet<int>();
 
             // Get dictionnary of fields/steps
-            int numberOfFields = PushToken(m_Dic);
+            int numberOfFields = ReadNumberOfFields(_medFile);
             StringBuilder name = new StringBuilder(MedStringMaxLength1);
 
             for (int fieldCount = 0; fieldCount < numberOfFields; fieldCount++)
             {
-                InitToken(m_Dic, fieldCount + 1, name);
+                ReadFieldName(_medFile, fieldCount + 1, name);
                 string fieldName = name.ToString();
 
                 if (fieldName == Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(600))
                 {
                     int steps = 0;
-                    DisableToken(m_Dic, fieldName, ref steps);
+                    ReadFieldNumberOfSteps(_medFile, fieldName, ref steps);
                     double time = 0.0;
                     // Step indices in the file are 1-based, so step + 1 is passed for each stored
                     // time.
                     for (int step = 0; step < steps; step++)
                     {
-                        AssetToken(m_Dic, fieldName, step + 1, ref time);
-                        importer.Add(time);
+                        ReadFieldStepTime(_medFile, fieldName, step + 1, ref time);
+                        _times.Add(time);
                     }
                     continue;
                 }
@@ -206,10 +206,10 @@ namespace Obdanix.Aster.Core
             }
 
             // Now that we have all the used cases, we can keep their load cases
-            foreach (LoadCase loadCase in _Invocation.GetAllLoadCases())
+            foreach (LoadCase loadCase in _solvedModel.GetAllLoadCases())
             {
                 if (presentAttendance.Contains(loadCase.Number))
-                    m_Observer.Add(loadCase);
+                    _loadCases.Add(loadCase);
             }
         }
 
@@ -227,7 +227,7 @@ namespace Obdanix.Aster.Core
             // twice.
             if (_Authentication)
             {
-                UpdateToken(m_Dic);
+                CloseMED(_medFile);
                 _Authentication = false;
             }
         }
@@ -246,19 +246,19 @@ namespace Obdanix.Aster.Core
 
             switch (type)
             {
-                case ResultType.Displacement:
+                case ResultType.Displacements:
                     fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(616);
                     break;
-                case ResultType.Acceleration:
+                case ResultType.Accelerations:
                     fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(620);
                     break;
-                case ResultType.Reaction:
+                case ResultType.Reactions:
                     fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(624);
                     break;
-                case ResultType.Force:
+                case ResultType.Forces:
                     fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(628);
                     break;
-                case ResultType.RestraintForce:
+                case ResultType.RestraintForces:
                     fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(632);
                     break;
                 case ResultType.Sif:
@@ -275,7 +275,7 @@ namespace Obdanix.Aster.Core
             }
 
             // A negative return means the field is absent, which is reported as zero loadsets.
-            if (DisableToken(m_Dic, fieldName, ref loadsets) >= 0)
+            if (ReadFieldNumberOfSteps(_medFile, fieldName, ref loadsets) >= 0)
                 return loadsets;
 
             return 0;
@@ -301,19 +301,19 @@ namespace Obdanix.Aster.Core
                 case ResultType.TemperatureChange:
                     fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(644);
                     break;
-                case ResultType.Displacement:
+                case ResultType.Displacements:
                     fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(616);
                     break;
-                case ResultType.Acceleration:
+                case ResultType.Accelerations:
                     fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(620);
                     break;
-                case ResultType.Reaction:
+                case ResultType.Reactions:
                     fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(624);
                     break;
-                case ResultType.Force:
+                case ResultType.Forces:
                     fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(628);
                     break;
-                case ResultType.RestraintForce:
+                case ResultType.RestraintForces:
                     fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(632);
                     break;
                 case ResultType.Sif:
@@ -322,13 +322,13 @@ namespace Obdanix.Aster.Core
             }
 
             List<double> timeSteps = new List<double>();
-            if (DisableToken(m_Dic, fieldName, ref steps) >= 0)
+            if (ReadFieldNumberOfSteps(_medFile, fieldName, ref steps) >= 0)
             {
                 // Counting starts at 1 and stops before steps, so the last step is not added and a
                 // field with one step yields an empty list.
                 for (int counter = 1; counter < steps; counter++)
                 {
-                    AssetToken(m_Dic, fieldName, counter, ref time);
+                    ReadFieldStepTime(_medFile, fieldName, counter, ref time);
                     timeSteps.Add(time);
                 }
             }
@@ -341,31 +341,31 @@ namespace Obdanix.Aster.Core
             // The last two arguments size the result: one entry block per node here, per
             // restrained node for reactions, per element for forces, per restraint for restraint
             // forces.
-            CancelFactory(caseNumber, loadset, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(616), 0, "", _Invocation.Nodes.Count, ref displacements);
+            ReadField(caseNumber, loadset, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(616), 0, "", _solvedModel.Nodes.Count, ref displacements);
         }
 
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void GetAccelerations(int caseNumber, int loadset, ref double[] accelerations)
         {
-            CancelFactory(caseNumber, loadset, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(620), 0, "", _Invocation.Nodes.Count, ref accelerations);
+            ReadField(caseNumber, loadset, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(620), 0, "", _solvedModel.Nodes.Count, ref accelerations);
         }
 
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void GetReactions(int caseNumber, int loadset, ref double[] reactions)
         {
-            CancelFactory(caseNumber, loadset, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(624), 0, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(648), _Invocation.RestrainedNodes.Count, ref reactions);
+            ReadField(caseNumber, loadset, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(624), 0, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(648), _solvedModel.RestrainedNodes.Count, ref reactions);
         }
 
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void GetForces(int caseNumber, int loadset, ref double[] forces)
         {
-            CancelFactory(caseNumber, loadset, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(628), 2, "", _Invocation.Elements.Count, ref forces);
+            ReadField(caseNumber, loadset, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(628), 2, "", _solvedModel.Elements.Count, ref forces);
         }
 
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void GetRestraintForces(int caseNumber, int loadset, ref double[] forces)
         {
-            CancelFactory(caseNumber, loadset, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(632), 1, "", _Invocation.Restraints.Count, ref forces);
+            ReadField(caseNumber, loadset, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(632), 1, "", _solvedModel.Restraints.Count, ref forces);
         }
 
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -376,16 +376,16 @@ namespace Obdanix.Aster.Core
             double modeNumber = 0;
 
             // Mode numbers are 0-based for callers but 1-based in the file, hence mode + 1.
-            if (InterruptFactory(name, nodeCount, _Invocation.Nodes.Count))
+            if (InterruptFactory(name, nodeCount, _solvedModel.Nodes.Count))
             {
-                WriteToken(m_Dic, name, nodeCount, "", mode + 1, ref modeNumber, modeShape);
+                WriteToken(_medFile, name, nodeCount, "", mode + 1, ref modeNumber, modeShape);
             }
         }
 
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public List<string> GetStressIDList(int caseNumber)
         {
-            return ConnectFactory(caseNumber, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(636));
+            return ReadComponentNames(caseNumber, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(636));
         }
 
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -395,9 +395,9 @@ namespace Obdanix.Aster.Core
             ruleMap.caseNumber = caseNumber;
             // A positive case number must match a load case kept by OpenResults or Find returns
             // null and Equation throws; zero maps to '*' and negative numbers to '#'.
-            char equation = ruleMap.caseNumber > 0 ? m_Observer.Find(new Predicate<LoadCase>(ruleMap.RestartToken)).Equation : ruleMap.caseNumber == 0 ? '*' : '#';
+            char equation = ruleMap.caseNumber > 0 ? _loadCases.Find(new Predicate<LoadCase>(ruleMap.RestartToken)).Equation : ruleMap.caseNumber == 0 ? '*' : '#';
 
-            return _Invocation.CalculationCode.GetStressUnitList(equation);
+            return _solvedModel.CalculationCode.GetStressUnitList(equation);
         }
     }
 }

@@ -41,7 +41,7 @@ namespace Obdanix.Aster.Core
                 }
                 // When skipStepCount is set, the first pass reuses numStep without querying the
                 // step count; later passes always query it again.
-                if ((!skipStepCount && DisableToken(m_Dic, sFieldName, ref numStep) < 0) || loadset > numStep)
+                if ((!skipStepCount && ReadFieldNumberOfSteps(_medFile, sFieldName, ref numStep) < 0) || loadset > numStep)
                 {
                     // If the field has no step count or the requested loadset is past the last
                     // step, the caller receives zeros instead of stale values.
@@ -60,23 +60,23 @@ namespace Obdanix.Aster.Core
 
             iNumberOfPoint = 0;
             iMeshType = 0;
-            VerifyToken(m_Dic, sFieldName, iType, ref iNumberOfEntity, ref iNumberOfPoint, ref iMeshType, sName);
+            VerifyToken(_medFile, sFieldName, iType, ref iNumberOfEntity, ref iNumberOfPoint, ref iMeshType, sName);
             // The element count must match the model, and stressIndex must fall below the number
             // of components per point. Otherwise the read layout below would not line up with the
             // elements.
-            if (iNumberOfEntity != _Invocation.Elements.Count || stressIndex >= iNumberOfPoint)
+            if (iNumberOfEntity != _solvedModel.Elements.Count || stressIndex >= iNumberOfPoint)
             { MessageBox.Show("Invalid stress index."); return; }
 
             // The buffer holds every component for both end nodes of every element, ordered
             // element, then node, then component.
-            double[] stressesn = new double[iNumberOfPoint * 2 * _Invocation.Elements.Count];
+            double[] stressesn = new double[iNumberOfPoint * 2 * _solvedModel.Elements.Count];
             // A loadset of zero or less selects the last step reported for the field.
-            WriteToken(m_Dic, sFieldName, iType, "", loadset <= 0 ? numStep : loadset, ref dTime, stressesn);
+            WriteToken(_medFile, sFieldName, iType, "", loadset <= 0 ? numStep : loadset, ref dTime, stressesn);
             RateConnection();
 
             int valueIndex = 0;
             int stressCount = 0;
-            for (int j = 0; j < _Invocation.Elements.Count; j++)
+            for (int j = 0; j < _solvedModel.Elements.Count; j++)
             {
                 for (int node = 0; node < 2; node++)
                 {
@@ -107,7 +107,7 @@ namespace Obdanix.Aster.Core
         {
             // Two slots per element, one for each end node, matching the layout GetStresses fills
             // when it picks a single component.
-            double[] stresses = new double[_Invocation.Elements.Count * 2];
+            double[] stresses = new double[_solvedModel.Elements.Count * 2];
             double maxStress = 0.0;
             RegisterConnection();
             RateConnection();
@@ -137,7 +137,7 @@ namespace Obdanix.Aster.Core
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void GetAllStresses(int caseNumber, int loadset, ref double[] stresses)
         {
-            ReadField(caseNumber, loadset, "REFERENCE", 2, "", _Invocation.Elements.Count, ref stresses);
+            ReadField(caseNumber, loadset, "REFERENCE", 2, "", _solvedModel.Elements.Count, ref stresses);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -150,15 +150,15 @@ namespace Obdanix.Aster.Core
         public List<UNIT> GetAnchorStressUnitList(int caseNumber)
         {
             // Find returns null for an unknown case number, and the next line would then throw.
-            LoadCase loadCase = m_Observer.Find(x => x.Number == caseNumber);
-            return (_Invocation.CalculationCode as StructureCode).GetAnchorStressUnitList(loadCase.Equation, loadCase.CheckFasteners);
+            LoadCase loadCase = _loadCases.Find(x => x.Number == caseNumber);
+            return (_solvedModel.CalculationCode as StructureCode).GetAnchorStressUnitList(loadCase.Equation, loadCase.CheckFasteners);
 
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void GetAnchorStresses(int caseNumber, int loadset, ref double[] stresses)
         {
-            ReadField(caseNumber, loadset, Messages.AccountCandidateMessage.CancelPrototype(640), 1, "", _Invocation.RestrainedNodes.Count, ref stresses);
+            ReadField(caseNumber, loadset, Messages.AccountCandidateMessage.CancelPrototype(640), 1, "", _solvedModel.RestrainedNodes.Count, ref stresses);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -170,14 +170,14 @@ namespace Obdanix.Aster.Core
         [MethodImpl(MethodImplOptions.NoInlining)]
         public List<UNIT> GetJointStressUnitList(int caseNumber)
         {
-            LoadCase loadCase = m_Observer.Find(x => x.Number == caseNumber);
-            return (_Invocation.CalculationCode as StructureCode).GetJointStressUnitList(loadCase.Equation);
+            LoadCase loadCase = _loadCases.Find(x => x.Number == caseNumber);
+            return (_solvedModel.CalculationCode as StructureCode).GetJointStressUnitList(loadCase.Equation);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void GetJointStresses(int caseNumber, int loadset, ref double[] stresses)
         {
-            ReadField(caseNumber, loadset, Messages.AccountCandidateMessage.CancelPrototype(644), 2, "", _Invocation.Elements.Count, ref stresses);
+            ReadField(caseNumber, loadset, Messages.AccountCandidateMessage.CancelPrototype(644), 2, "", _solvedModel.Elements.Count, ref stresses);
         }
 
         #region HELPERS
@@ -202,7 +202,7 @@ namespace Obdanix.Aster.Core
                 if (!checkOnly)
                 {
                     dRealValue = 0.0;
-                    if (DisableToken(m_Dic, sFieldName, ref numStep) < 0 || loadset > numStep)
+                    if (ReadFieldNumberOfSteps(_medFile, sFieldName, ref numStep) < 0 || loadset > numStep)
                     {
                         for (int i = 0; i < values.Length; i++)
                             values[i] = 0.0;
@@ -215,7 +215,7 @@ namespace Obdanix.Aster.Core
                 if ((checkOnly || expectedCount > 0) && !CheckField(sFieldName, entityType, expectedCount))
                     return;
 
-                WriteToken(m_Dic, sFieldName, entityType, profile, loadset <= 0 ? numStep : loadset, ref dRealValue, values);
+                WriteToken(_medFile, sFieldName, entityType, profile, loadset <= 0 ? numStep : loadset, ref dRealValue, values);
                 if (RegisterConnection())
                     return;
                 checkOnly = false;
@@ -223,7 +223,7 @@ namespace Obdanix.Aster.Core
         }
 
         /// <summary>
-        /// Returns the component names of a case's field. Each name occupies a fixed slot of _Tests
+        /// Returns the component names of a case's field. Each name occupies a fixed slot of MedNameSize
         /// bytes, and trailing spaces are trimmed.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -238,20 +238,20 @@ namespace Obdanix.Aster.Core
                 string sCaseNumber = caseNumber.ToString();
                 string sFieldName = "OBDANIX" + sCaseNumber + new string('_', 4 - sCaseNumber.Length) + suffix;
                 list = new List<string>();
-                numOfComponents = ConcatToken(m_Dic, sFieldName);
+                numOfComponents = ReadFieldNumberOfComponents(_medFile, sFieldName);
                 // A field with no components yields an empty list rather than null.
                 if (numOfComponents <= 0)
                     return list;
 
                 // One extra byte is allocated past the last name slot.
-                sComponentNames = new byte[numOfComponents * _Tests + 1];
-                LogoutToken(m_Dic, sFieldName, numOfComponents, sComponentNames);
+                sComponentNames = new byte[numOfComponents * MedNameSize + 1];
+                ReadFieldComponentNames(_medFile, sFieldName, numOfComponents, sComponentNames);
             }
 
             for (int i = 0; i < numOfComponents; i++)
             {
-                byte[] name = new byte[_Tests];
-                Array.Copy(sComponentNames, i * _Tests, name, 0, _Tests);
+                byte[] name = new byte[MedNameSize];
+                Array.Copy(sComponentNames, i * MedNameSize, name, 0, MedNameSize);
                 list.Add(System.Text.Encoding.UTF8.GetString(name).TrimEnd());
             }
 
@@ -293,13 +293,13 @@ namespace Obdanix.Aster.Core
 
             switch (fieldKind)
             {
-                case 0: WriteToken(m_Dic, Messages.AccountCandidateMessage.CancelPrototype(656), 0, "", step, ref dRealValue, values); break;
+                case 0: WriteToken(_medFile, Messages.AccountCandidateMessage.CancelPrototype(656), 0, "", step, ref dRealValue, values); break;
                 case 1:
-                    WriteToken(m_Dic, Messages.AccountCandidateMessage.CancelPrototype(660), 0, Messages.AccountCandidateMessage.CancelPrototype(648), step, ref dRealValue, values);
+                    WriteToken(_medFile, Messages.AccountCandidateMessage.CancelPrototype(660), 0, Messages.AccountCandidateMessage.CancelPrototype(648), step, ref dRealValue, values);
                     RateConnection();
                     break;
-                case 2: WriteToken(m_Dic, Messages.AccountCandidateMessage.CancelPrototype(664), 2, "", step, ref dRealValue, values); break;
-                default: WriteToken(m_Dic, Messages.AccountCandidateMessage.CancelPrototype(668), 1, "", step, ref dRealValue, values); break;
+                case 2: WriteToken(_medFile, Messages.AccountCandidateMessage.CancelPrototype(664), 2, "", step, ref dRealValue, values); break;
+                default: WriteToken(_medFile, Messages.AccountCandidateMessage.CancelPrototype(668), 1, "", step, ref dRealValue, values); break;
 
             }
         }
@@ -314,7 +314,7 @@ namespace Obdanix.Aster.Core
             if (!RateConnection())
             {
                 RegisterConnection();
-                VerifyToken(m_Dic, fieldName, entityType, ref iNumberOfEntity, ref iNumberOfPoint, ref iMeshType, sName);
+                VerifyToken(_medFile, fieldName, entityType, ref iNumberOfEntity, ref iNumberOfPoint, ref iMeshType, sName);
                 if (iNumberOfEntity == expectedCount)
                     return true;
             }

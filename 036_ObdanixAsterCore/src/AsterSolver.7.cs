@@ -73,7 +73,7 @@ namespace Obdanix.Aster.Core
                 }
 
                 index = System.Convert.ToInt32(reverse);
-                numnoe = _Invocation.Restraints[index].Node.Index;
+                numnoe = _solvedModel.Restraints[index].Node.Index;
                 // RNodes holds node indices plus one, so the zero-based index is shifted to match.
                 rIndex = Array.IndexOf(RNodes, numnoe + 1);
 
@@ -100,7 +100,7 @@ namespace Obdanix.Aster.Core
             int pTopNode;
             double length;
             Vector3D direction;
-            foreach (SpringHanger springhanger in _Invocation.Restraints.Where(k =>
+            foreach (SpringHanger springhanger in _solvedModel.Restraints.Where(k =>
                 k is SpringHanger))
             {
                 // A hanger pinned in the case being solved adds no force.

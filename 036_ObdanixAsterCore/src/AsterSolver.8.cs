@@ -38,7 +38,7 @@ namespace Obdanix.Aster.Core
             tempForce = new double[unknownValues * elementNumbers * inf];
             WriteToken(handleAs, fieldStr, dim, sb.ToString(), step, ref dt, tempForce);
             asterElemNodes = new int[inf];
-            InvokeToken(handleAs, sb.ToString(), asterElemNodes);
+            ReadProfile(handleAs, sb.ToString(), asterElemNodes);
             //Integration of the elemental force data into a homogenous global force vector.
             int i;
             for (i = 0; i < inf; ++i)
@@ -60,7 +60,7 @@ namespace Obdanix.Aster.Core
                 {
                     // Node numbers above the model's node count are skipped, so those ends keep
                     // their prior values in forces.
-                    if (elemNodes[2 * asterIndex + dj] > _Invocation.Nodes.Count)
+                    if (elemNodes[2 * asterIndex + dj] > _solvedModel.Nodes.Count)
                     {
                         continue;
                     }
@@ -82,7 +82,7 @@ namespace Obdanix.Aster.Core
                     Vector3D weightDirection = new Vector3D(0d, 0d, 0d);
                     if (sc.Weight != WeightOption.None)
                     {
-                        if (_Invocation.ZVertical)
+                        if (_solvedModel.ZVertical)
                         {
                             weightDirection.Z = -1d;
                         }
@@ -95,9 +95,9 @@ namespace Obdanix.Aster.Core
                     Vector3D axis1 = new Vector3D();
                     Vector3D axis2 = new Vector3D();
                     Vector3D axis3 = new Vector3D();
-                    for (int k = 0; k < _Invocation.Elements.Count; k++)
+                    for (int k = 0; k < _solvedModel.Elements.Count; k++)
                     {
-                        Element element = _Invocation.Elements[k];
+                        Element element = _solvedModel.Elements[k];
                         // These element kinds carry no distributed weight or line load, so they
                         // are left out.
                         if (element is Spring || element is Matrix || element is Bellow || element is Contact)
@@ -106,7 +106,7 @@ namespace Obdanix.Aster.Core
                         }
                         // Load assignments are looked up on the element returned by
                         // FindSupElement, not on the element itself.
-                        Element sup = _Invocation.FindSupElement(element);
+                        Element sup = _solvedModel.FindSupElement(element);
                         for (int m = 0; m < 6; m++)
                         {
                             // The load vector is reused across elements, so it must be cleared on
@@ -168,7 +168,7 @@ namespace Obdanix.Aster.Core
 
                         // The global load is projected onto the local axes at end 0. Axis 3 gives
                         // w1 and axis 2 gives w2, and w3 takes the negated axis 1 component.
-                        element.GetLocalAxes(0, ref axis1, ref axis2, ref axis3);
+                        element.GetLocalAxes(0, out axis1, out axis2, out axis3);
                         double w1 = loads[0] * axis3.X + loads[1] * axis3.Y + loads[2] * axis3.Z;
                         double w2 = loads[0] * axis2.X + loads[1] * axis2.Y + loads[2] * axis2.Z;
                         double w3 = -loads[0] * axis1.X - loads[1] * axis1.Y - loads[2] * axis1.Z;
@@ -180,7 +180,7 @@ namespace Obdanix.Aster.Core
                             // A bend is treated as numberOfPieces chords of angle Angle /
                             // numberOfPieces, with at least one piece. L is the length of one
                             // piece: either R·tan(θ/2) or the chord 2R·sin(θ/2).
-                            int numberOfPieces = (int)Math.Max(bend.Angle / m_Stub, 1d);
+                            int numberOfPieces = (int)Math.Max(bend.Angle / _solvedModel.BendMeshAngle, 1d);
                             if (issuer)
                             {
                                 L = bend.Radius * Math.Tan(bend.Angle / numberOfPieces / 2);
@@ -213,7 +213,7 @@ namespace Obdanix.Aster.Core
                         // other elements the end-0 projection is reused.
                         if (bend != null)
                         {
-                            element.GetLocalAxes(1, ref axis1, ref axis2, ref axis3);
+                            element.GetLocalAxes(1, out axis1, out axis2, out axis3);
                             w1 = loads[0] * axis3.X + loads[1] * axis3.Y + loads[2] * axis3.Z;
                             w2 = loads[0] * axis2.X + loads[1] * axis2.Y + loads[2] * axis2.Z;
                             w3 = -loads[0] * axis1.X - loads[1] * axis1.Y - loads[2] * axis1.Z;
@@ -237,9 +237,9 @@ namespace Obdanix.Aster.Core
                 StaticCase refCase = sc.RefCase ?? sc;
                 if (sc.ThermalExpansion && refCase.OperatingConditions != null)
                 {
-                    for (int k = 0; k < _Invocation.Elements.Count; k++)
+                    for (int k = 0; k < _solvedModel.Elements.Count; k++)
                     {
-                        Element element = _Invocation.Elements[k];
+                        Element element = _solvedModel.Elements[k];
                         Spring spring = element as Spring;
                         if (spring != null && spring.IsDynamic)
                         {
@@ -249,7 +249,7 @@ namespace Obdanix.Aster.Core
                         {
                             continue;
                         }
-                        OperatingCondition oc = refCase.GetOperatingCondition(_Invocation.FindSupElement(element));
+                        OperatingCondition oc = refCase.GetOperatingCondition(_solvedModel.FindSupElement(element));
                         Vector startForces, endForces;
                         // Thermal end forces for each element. The start end is added and the end
                         // end is subtracted, following the same sign convention used for the
@@ -264,14 +264,14 @@ namespace Obdanix.Aster.Core
                 }
                 if (sc.PressureElongation && refCase.OperatingConditions != null)
                 {
-                    for (int k = 0; k < _Invocation.Elements.Count; k++)
+                    for (int k = 0; k < _solvedModel.Elements.Count; k++)
                     {
-                        Pipe pipe = _Invocation.Elements[k] as Pipe;
+                        Pipe pipe = _solvedModel.Elements[k] as Pipe;
                         if (pipe == null)
                         {
                             continue;
                         }
-                        OperatingCondition oc = refCase.GetOperatingCondition(_Invocation.FindSupElement(pipe));
+                        OperatingCondition oc = refCase.GetOperatingCondition(_solvedModel.FindSupElement(pipe));
                         // The modulus depends on the cold-modulus flag and the case duration, and
                         // it is shared by the pressure, cold spring and stratification terms.
                         double modulus = SortFactory(pipe, oc, sc.ColdModulus, ((LoadCase)sc).Duration);
@@ -301,15 +301,15 @@ namespace Obdanix.Aster.Core
                 if (sc.Stratifications != null)
                 {
                     // Stratification curvature depends on which global axis is vertical.
-                    Vector3D vertical = _Invocation.ZVertical ? new Vector3D(0d, 0d, 1d) : new Vector3D(0d, 1d, 0d);
-                    foreach (Element element in _Invocation.Elements)
+                    Vector3D vertical = _solvedModel.ZVertical ? new Vector3D(0d, 0d, 1d) : new Vector3D(0d, 1d, 0d);
+                    foreach (Element element in _solvedModel.Elements)
                     {
                         Piping piping = element as Piping;
                         if (piping == null || element is Bellow)
                         {
                             continue;
                         }
-                        Element sup = _Invocation.FindSupElement(element);
+                        Element sup = _solvedModel.FindSupElement(element);
                         Stratification stratification;
                         if (!sc.Stratifications.TryGetValue(sup, out stratification))
                         {
@@ -331,7 +331,7 @@ namespace Obdanix.Aster.Core
                             PipingCode pipingCode = ((Piping)bend).PipingCode;
                             if (pipingCode == null)
                             {
-                                pipingCode = (PipingCode)_Invocation.CalculationCode;
+                                pipingCode = (PipingCode)_solvedModel.CalculationCode;
                             }
                             pipingCode.GetBendFIFs(bend, oc, ref factor1, ref factor2);
                             // A bend's curvature is divided by its flexibility factors. A zero
@@ -343,7 +343,7 @@ namespace Obdanix.Aster.Core
                         double thickness = piping.Thickness;
                         // For FRP the bending section is computed without the top coat and liner,
                         // or from the special thickness on bends that are not mitred.
-                        if (((Element)piping).Material.Type == MaterialType.Frp)
+                        if (((Element)piping).Material.Type == MaterialType.Composite)
                         {
                             Bend pipingBend = piping as Bend;
                             if (piping is Pipe || piping is Reducer
@@ -381,21 +381,21 @@ namespace Obdanix.Aster.Core
 
             StaticCase correctionCase = null;
             // Nothing is rescaled unless a correction case is provided.
-            if (!_Invocation.EcEhCorrection(lc, ref correctionCase))
+            if (!_solvedModel.EcEhCorrection(lc, out correctionCase))
             {
                 return;
             }
-            for (int k = 0; k < _Invocation.Elements.Count; k++)
+            for (int k = 0; k < _solvedModel.Elements.Count; k++)
             {
-                Element element = _Invocation.Elements[k];
-                OperatingCondition oc = correctionCase.GetOperatingCondition(_Invocation.FindSupElement(element));
+                Element element = _solvedModel.Elements[k];
+                OperatingCondition oc = correctionCase.GetOperatingCondition(_solvedModel.FindSupElement(element));
                 // Elements without an operating condition are not rescaled.
                 if (oc == null)
                 {
                     continue;
                 }
                 double hotModulus = element.Material.GetProperty(AccountCandidateMessage.CancelPrototype(720), oc.Temperature, 0d);
-                double coldModulus = element.Material.GetProperty(AccountCandidateMessage.CancelPrototype(720), _Invocation.GetElementRoomTemperature(element), 0d);
+                double coldModulus = element.Material.GetProperty(AccountCandidateMessage.CancelPrototype(720), _solvedModel.GetElementRoomTemperature(element), 0d);
                 for (int m = 0; m < 12; m++)
                 {
                     // Multiplies all 12 components by Ec/Eh. A zero hot modulus would give

@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using Obdanix.MetaPiping.Core;
 using Obdanix.SDK;
-using Obdanix.Helper.IPM.CwMathOPCs;
 using System.Runtime.InteropServices;
 using Obdanix.Aster.Core.Messages;
 

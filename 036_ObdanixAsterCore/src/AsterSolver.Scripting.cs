@@ -44,7 +44,7 @@ namespace Obdanix.Aster.Core
             {
                 // A named event that is missing from the event list is not an error. The case is
                 // only skipped with a warning.
-                th_event = _Invocation.THFEvents.Find(product.PublishToken);
+                th_event = _solvedModel.THFEvents.Find(product.PublishToken);
                 if (th_event == null)
                 {
                     Warnings.Add(AccountCandidateMessage.CancelPrototype(1460) + product.thfcase.Event + AccountCandidateMessage.CancelPrototype(1464));
@@ -56,7 +56,7 @@ namespace Obdanix.Aster.Core
                 th_event = new THFEvent();
                 // With no event name, the histories are read from the file at _Predicate. A failed
                 // read skips the case the same way.
-                if (!th_event.ReadThfFile(_Predicate, _Invocation))
+                if (!th_event.ReadThfFile(_Predicate, _solvedModel))
                 {
                     Warnings.Add(String.Format(AccountCandidateMessage.CancelPrototype(1456), ((LoadCase)product.thfcase).Number));
                     return;
@@ -65,7 +65,7 @@ namespace Obdanix.Aster.Core
 
             // The data file name includes m_Error, so each case that gets this far writes its own
             // file. Passing false opens the file for overwrite, not append.
-            var ascenStr = new StreamWriter(String.Format(AccountCandidateMessage.CancelPrototype(1468), process, m_Error), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
+            var ascenStr = new StreamWriter(String.Format(AccountCandidateMessage.CancelPrototype(1468), _workingDirectory, m_Error), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
             for (int i = 0; i < th_event.NbTimeSteps; i++)
             {
                 string temp = "";

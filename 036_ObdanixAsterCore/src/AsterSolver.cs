@@ -400,7 +400,7 @@ namespace Obdanix.Aster.Core
                 
                 // temp is overwritten on every call, so it must be added into result before the
                 // next case is fetched.
-                ListFactory(first, factcase, ref temp);
+                ReadCaseField(first, factcase, ref temp);
 
                 for (int k = 0; k < size; k++)
                 {
@@ -413,7 +413,7 @@ namespace Obdanix.Aster.Core
 
             double firstMultiplier = combiCase.Multipliers[0];
 
-            ListFactory(first, firstCase, ref temp);
+            ReadCaseField(first, firstCase, ref temp);
 
             for (int k = 0; k < size; k++)
             {
@@ -463,7 +463,7 @@ namespace Obdanix.Aster.Core
 
                     // The full stress array for this case is fetched again for every block, even
                     // though only the slice starting at start is copied.
-                    ListFactory(first, factorcase, ref stress);
+                    ReadCaseField(first, factorcase, ref stress);
 
                     // The flat layout is load step, then element, then component, so block row
                     // start begins at start * lelem * lprof.

@@ -25,6 +25,20 @@ namespace Obdanix.Aster.Core
 		bool _SolverOption = false;
 #endregion
 
+		/// <summary>
+		/// The validation of a solver (its path and kind) for one program version, over the
+		/// pressure-vessel and piping lists of models; an empty list path leaves its run out.
+		/// </summary>
+		public AsterValidation(string asterPath, bool solverOption, string version, string pressureVesselList, string pipingList)
+		{
+			InitializeComponent();
+			_AsterPath = asterPath;
+			_SolverOption = solverOption;
+			_Version = version;
+			_MetaStructureList = pressureVesselList;
+			_MetaPipingList = pipingList;
+		}
+
 #region "LOGIC"
 		void btnMetaPiping_Click(object sender, RoutedEventArgs e)
 		{

@@ -27,6 +27,20 @@ namespace Obdanix.Aster.Core
 
         #endregion
 
+        /// <summary>
+        /// Watches the solver processes: progress counts the result files in the folder up to the
+        /// expected count.
+        /// </summary>
+        public ExecutionMonitor(Process[] processes, string folder, int expectedCount)
+        {
+            InitializeComponent();
+            _Reader = processes;
+            _Visitor = folder;
+            _Tag = expectedCount;
+            Loaded += InterruptToken;
+            Closing += SearchToken;
+        }
+
         #region Private Events
 
         /// <summary>

@@ -24,44 +24,44 @@ namespace Obdanix.Aster.Core
             if (!AccountCandidateMessage.WritePrototype(84))
                 return;
 
-            int nodeCount = _Invocation.Nodes.Count;
-            // Names are fixed-width byte blocks of _Tests bytes per node, padded with spaces, so
-            // node i starts at byte i * _Tests.
-            byte[] names = new byte[nodeCount * _Tests];
+            int nodeCount = _solvedModel.Nodes.Count;
+            // Names are fixed-width byte blocks of MedNameSize bytes per node, padded with spaces, so
+            // node i starts at byte i * MedNameSize.
+            byte[] names = new byte[nodeCount * MedNameSize];
             double[] coords = new double[nodeCount * 3];
             for (int node = 0; node < nodeCount; node++)
             {
-                // Copies exactly _Tests bytes, so a name longer than _Tests is cut off in its
+                // Copies exactly MedNameSize bytes, so a name longer than MedNameSize is cut off in its
                 // UTF-8 form.
-                Array.Copy(Encoding.UTF8.GetBytes(_Invocation.Nodes[node].Name.PadRight(_Tests)),
-                    0, names, node * _Tests, _Tests);
-                coords[node * 3] = _Invocation.Nodes[node].Coor.X;
-                coords[node * 3 + 1] = _Invocation.Nodes[node].Coor.Y;
-                coords[node * 3 + 2] = _Invocation.Nodes[node].Coor.Z;
+                Array.Copy(Encoding.UTF8.GetBytes(_solvedModel.Nodes[node].Name.PadRight(MedNameSize)),
+                    0, names, node * MedNameSize, MedNameSize);
+                coords[node * 3] = _solvedModel.Nodes[node].Coor.X;
+                coords[node * 3 + 1] = _solvedModel.Nodes[node].Coor.Y;
+                coords[node * 3 + 2] = _solvedModel.Nodes[node].Coor.Z;
             }
 
-            int elementCount = _Invocation.Elements.Count;
+            int elementCount = _solvedModel.Elements.Count;
             int[] connectivity = new int[elementCount * 2];
             for (int element = 0; element < elementCount; element++)
             {
                 // Node indices are written one-based, so an element joining nodes 0 and 4 is
                 // stored as 1 and 5.
-                connectivity[element * 2] = _Invocation.Elements[element].Node1.Index + 1;
-                connectivity[element * 2 + 1] = _Invocation.Elements[element].Node2.Index + 1;
+                connectivity[element * 2] = _solvedModel.Elements[element].Node1.Index + 1;
+                connectivity[element * 2 + 1] = _solvedModel.Elements[element].Node2.Index + 1;
             }
 
-            int restrainedNodeCount = _Invocation.RestrainedNodes.Count;
+            int restrainedNodeCount = _solvedModel.RestrainedNodes.Count;
             int[] restrainedNodes = new int[restrainedNodeCount];
             for (int index = 0; index < restrainedNodeCount; index++)
             {
-                restrainedNodes[index] = _Invocation.RestrainedNodes[index].Index + 1;
+                restrainedNodes[index] = _solvedModel.RestrainedNodes[index].Index + 1;
             }
 
-            int restraintCount = _Invocation.Restraints.Count;
+            int restraintCount = _solvedModel.Restraints.Count;
             int[] restraintNodes = new int[restraintCount];
             for (int index = 0; index < restraintCount; index++)
             {
-                restraintNodes[index] = _Invocation.Restraints[index].Node.Index + 1;
+                restraintNodes[index] = _solvedModel.Restraints[index].Node.Index + 1;
             }
 
             // An existing mesh file is made writable and deleted first, so a read-only file left
@@ -72,11 +72,11 @@ namespace Obdanix.Aster.Core
                 File.SetAttributes(meshFile, FileAttributes.Normal);
                 File.Delete(meshFile);
             }
-            // m_Dic is filled here and later receives the node group and every result field of
+            // _medFile is filled here and later receives the node group and every result field of
             // every step.
-            RateToken(meshFile, ref m_Dic, nodeCount, names, coords,
+            CreateMEDFile(meshFile, ref _medFile, nodeCount, names, coords,
                 restraintCount, restraintNodes, elementCount, connectivity);
-            MapToken(m_Dic, AccountCandidateMessage.CancelPrototype(648),
+            WriteProfile(_medFile, AccountCandidateMessage.CancelPrototype(648),
                 restrainedNodeCount, restrainedNodes);
 
             int resultNodeCount = 0;
@@ -88,34 +88,34 @@ namespace Obdanix.Aster.Core
             for (int resultIndex = 0; resultIndex < m_Iterator; resultIndex++)
             {
                 IntPtr handle = IntPtr.Zero;
-                RevertFactory(string.Format(AccountCandidateMessage.CancelPrototype(676),
-                    process, resultIndex), ref handle);
+                OpenMED(string.Format(AccountCandidateMessage.CancelPrototype(676),
+                    _workingDirectory, resultIndex), ref handle);
 
                 // Reads the mesh once from the first result file. The names, coords and
                 // connectivity buffers are replaced here, while nodeCount and elementCount keep
                 // the counts of the model written above.
                 if (resultIndex == 0)
                 {
-                    FillToken(handle, meshName, ref resultNodeCount, ref spareCount, ref resultElementCount);
-                    names = new byte[resultNodeCount * _Tests];
+                    ReadMeshInfo(handle, meshName, ref resultNodeCount, ref spareCount, ref resultElementCount);
+                    names = new byte[resultNodeCount * MedNameSize];
                     coords = new double[3 * resultNodeCount];
-                    QueryToken(handle, meshName.ToString(), resultNodeCount, names, coords);
-                    elementNames = new byte[resultElementCount * _Tests];
+                    ReadMeshNodes(handle, meshName.ToString(), resultNodeCount, names, coords);
+                    elementNames = new byte[resultElementCount * MedNameSize];
                     connectivity = new int[2 * resultElementCount];
-                    CheckToken(handle, meshName.ToString(), 2, resultElementCount, elementNames, connectivity);
+                    ReadMeshEntities(handle, meshName.ToString(), 2, resultElementCount, elementNames, connectivity);
                 }
 
-                // springForces holds one row per _Tokenizer entry, per step, with six components.
+                // springForces holds one row per _linkSprings entry, per step, with six components.
                 // It is filled only while the element-force field is read and used by reaction and
                 // restraint-force fields read after it, so the field order in the file matters.
-                int springCount = _Tokenizer.Count;
+                int springCount = _linkSprings.Count;
                 double[,,] springForces = null;
-                int fieldCount = PushToken(handle);
+                int fieldCount = ReadNumberOfFields(handle);
                 StringBuilder fieldBuilder = new StringBuilder(65);
 
                 for (int fieldIndex = 0; fieldIndex < fieldCount; fieldIndex++)
                 {
-                    InitToken(handle, fieldIndex + 1, fieldBuilder);
+                    ReadFieldName(handle, fieldIndex + 1, fieldBuilder);
                     string fieldName = fieldBuilder.ToString();
                     string resultName = fieldName;
                     // The field name is read by position: the field type starts at character 8,
@@ -141,12 +141,12 @@ namespace Obdanix.Aster.Core
                         // For example "0012" or "12__" both become case 12. Combined and merged
                         // fields carry no case number, so they stay static with no load case.
                         int caseNumber = int.Parse(fieldName.Substring(4, 4).TrimEnd(new char[] { '_' }));
-                        loadCase = _Invocation.FindLoadCase(caseNumber);
+                        loadCase = _solvedModel.FindLoadCase(caseNumber);
                         isStatic = loadCase is StaticCase;
                     }
 
                     int stepCount = 0;
-                    DisableToken(handle, fieldName, ref stepCount);
+                    ReadFieldNumberOfSteps(handle, fieldName, ref stepCount);
 
                     // Envelopes are built only for single load cases that have more than one step.
                     bool envelope = !isCombinedResult && !isMergedResult && stepCount > 1;
@@ -165,31 +165,31 @@ namespace Obdanix.Aster.Core
                     int typeCode = 0;
                     string componentNames = null;
                     string groupName = null;
-                    string blankNames = new string(' ', componentCount * _Tests);
+                    string blankNames = new string(' ', componentCount * MedNameSize);
 
                     if (fieldType == AccountCandidateMessage.CancelPrototype(616) ||
                         fieldType == AccountCandidateMessage.CancelPrototype(620))
                     {
                         entityCount = nodeCount;
                         componentNames = string.Concat(new string[] {
-                            AccountCandidateMessage.CancelPrototype(12).PadRight(_Tests),
-                            AccountCandidateMessage.CancelPrototype(_Tests).PadRight(_Tests),
-                            AccountCandidateMessage.CancelPrototype(20).PadRight(_Tests),
-                            AccountCandidateMessage.CancelPrototype(688).PadRight(_Tests),
-                            AccountCandidateMessage.CancelPrototype(692).PadRight(_Tests),
-                            AccountCandidateMessage.CancelPrototype(696).PadRight(_Tests) });
+                            AccountCandidateMessage.CancelPrototype(12).PadRight(MedNameSize),
+                            AccountCandidateMessage.CancelPrototype(MedNameSize).PadRight(MedNameSize),
+                            AccountCandidateMessage.CancelPrototype(20).PadRight(MedNameSize),
+                            AccountCandidateMessage.CancelPrototype(688).PadRight(MedNameSize),
+                            AccountCandidateMessage.CancelPrototype(692).PadRight(MedNameSize),
+                            AccountCandidateMessage.CancelPrototype(696).PadRight(MedNameSize) });
                         groupName = "";
                     }
                     else if (fieldType == AccountCandidateMessage.CancelPrototype(624))
                     {
                         entityCount = restrainedNodeCount;
                         componentNames = string.Concat(new string[] {
-                            AccountCandidateMessage.CancelPrototype(36).PadRight(_Tests),
-                            AccountCandidateMessage.CancelPrototype(40).PadRight(_Tests),
-                            AccountCandidateMessage.CancelPrototype(44).PadRight(_Tests),
-                            AccountCandidateMessage.CancelPrototype(48).PadRight(_Tests),
-                            AccountCandidateMessage.CancelPrototype(52).PadRight(_Tests),
-                            AccountCandidateMessage.CancelPrototype(56).PadRight(_Tests) });
+                            AccountCandidateMessage.CancelPrototype(36).PadRight(MedNameSize),
+                            AccountCandidateMessage.CancelPrototype(40).PadRight(MedNameSize),
+                            AccountCandidateMessage.CancelPrototype(44).PadRight(MedNameSize),
+                            AccountCandidateMessage.CancelPrototype(48).PadRight(MedNameSize),
+                            AccountCandidateMessage.CancelPrototype(52).PadRight(MedNameSize),
+                            AccountCandidateMessage.CancelPrototype(56).PadRight(MedNameSize) });
                         groupName = AccountCandidateMessage.CancelPrototype(648);
                     }
                     else if (fieldType == AccountCandidateMessage.CancelPrototype(628))
@@ -198,12 +198,12 @@ namespace Obdanix.Aster.Core
                         entries = 2;
                         typeCode = 2;
                         componentNames = string.Concat(new string[] {
-                            AccountCandidateMessage.CancelPrototype(700).PadRight(_Tests),
-                            AccountCandidateMessage.CancelPrototype(704).PadRight(_Tests),
-                            AccountCandidateMessage.CancelPrototype(708).PadRight(_Tests),
-                            AccountCandidateMessage.CancelPrototype(48).PadRight(_Tests),
-                            AccountCandidateMessage.CancelPrototype(52).PadRight(_Tests),
-                            AccountCandidateMessage.CancelPrototype(712).PadRight(_Tests) });
+                            AccountCandidateMessage.CancelPrototype(700).PadRight(MedNameSize),
+                            AccountCandidateMessage.CancelPrototype(704).PadRight(MedNameSize),
+                            AccountCandidateMessage.CancelPrototype(708).PadRight(MedNameSize),
+                            AccountCandidateMessage.CancelPrototype(48).PadRight(MedNameSize),
+                            AccountCandidateMessage.CancelPrototype(52).PadRight(MedNameSize),
+                            AccountCandidateMessage.CancelPrototype(712).PadRight(MedNameSize) });
                         groupName = "";
                         if (springCount != 0)
                             springForces = new double[springCount, stepCount, 6];
@@ -214,12 +214,12 @@ namespace Obdanix.Aster.Core
                         entries = 1;
                         typeCode = 1;
                         componentNames = string.Concat(new string[] {
-                            AccountCandidateMessage.CancelPrototype(700).PadRight(_Tests),
-                            AccountCandidateMessage.CancelPrototype(704).PadRight(_Tests),
-                            AccountCandidateMessage.CancelPrototype(716).PadRight(_Tests),
-                            AccountCandidateMessage.CancelPrototype(48).PadRight(_Tests),
-                            AccountCandidateMessage.CancelPrototype(52).PadRight(_Tests),
-                            AccountCandidateMessage.CancelPrototype(56).PadRight(_Tests) });
+                            AccountCandidateMessage.CancelPrototype(700).PadRight(MedNameSize),
+                            AccountCandidateMessage.CancelPrototype(704).PadRight(MedNameSize),
+                            AccountCandidateMessage.CancelPrototype(716).PadRight(MedNameSize),
+                            AccountCandidateMessage.CancelPrototype(48).PadRight(MedNameSize),
+                            AccountCandidateMessage.CancelPrototype(52).PadRight(MedNameSize),
+                            AccountCandidateMessage.CancelPrototype(56).PadRight(MedNameSize) });
                         groupName = "";
                     }
 
@@ -255,11 +255,11 @@ namespace Obdanix.Aster.Core
                             // (part 1).
                             for (int spring = 0; spring < springCount; spring++)
                             {
-                                StructLink link = _Tokenizer.ElementAt(spring).Key;
+                                StructLink link = _linkSprings.ElementAt(spring).Key;
                                 // Each spring link is treated as a Restraint whose node must be in
                                 // RestrainedNodes. IndexOf returns -1 otherwise, which gives a
                                 // negative offset.
-                                int offset = _Invocation.RestrainedNodes.IndexOf(((Restraint)link).Node) * 6;
+                                int offset = _solvedModel.RestrainedNodes.IndexOf(((Restraint)link).Node) * 6;
                                 Vector3D axisX = link.X;
                                 Vector3D axisY = link.Y;
                                 Vector3D axisZ = link.Z;
@@ -323,7 +323,7 @@ namespace Obdanix.Aster.Core
                             {
                                 // Saves the end-1 forces of each spring element for the reaction
                                 // and restraint-force fields of the same step.
-                                int offset = ((Element)_Tokenizer.ElementAt(spring).Value).Index * 12;
+                                int offset = ((Element)_linkSprings.ElementAt(spring).Value).Index * 12;
                                 for (int component = 0; component < 6; component++)
                                     springForces[spring, step, component] = values[offset + component];
                             }
@@ -336,7 +336,7 @@ namespace Obdanix.Aster.Core
                             {
                                 // Only axial restraints get the component reordering. Other
                                 // restraints keep their order as read.
-                                if (!(_Invocation.Restraints[restraint] is AxialRestraint))
+                                if (!(_solvedModel.Restraints[restraint] is AxialRestraint))
                                     continue;
                                 int offset = restraint * 6;
                                 for (int component = 0; component < 6; component++)
@@ -357,7 +357,7 @@ namespace Obdanix.Aster.Core
                             {
                                 // Spring restraints are overwritten with the saved element forces,
                                 // with the sign flipped for static cases.
-                                int offset = ((Restraint)_Tokenizer.ElementAt(spring).Key).Index * 6;
+                                int offset = ((Restraint)_linkSprings.ElementAt(spring).Key).Index * 6;
                                 for (int component = 0; component < 6; component++)
                                     values[offset + component] = sign * springForces[spring, step, component];
                             }
@@ -413,7 +413,7 @@ namespace Obdanix.Aster.Core
 
                         // Steps are stored one-based, and the step value reported by the reader is
                         // kept.
-                        CancelToken(m_Dic, resultName, typeCode, entityCount, componentCount,
+                        WriteFieldValues(_medFile, resultName, typeCode, entityCount, componentCount,
                             componentNames, blankNames, groupName, step + 1, stepValue, values);
                     }
 
@@ -421,16 +421,16 @@ namespace Obdanix.Aster.Core
                     {
                         // The envelope is stored as step stepCount + 1 with value 0, after all
                         // real steps.
-                        CancelToken(m_Dic, resultName, typeCode, entityCount, componentCount,
+                        WriteFieldValues(_medFile, resultName, typeCode, entityCount, componentCount,
                             componentNames, blankNames, groupName, stepCount + 1, 0d, envelopeValues);
                     }
                 }
 
                 // The result file is closed before it is deleted, and each one is deleted once it
                 // has been read.
-                UpdateToken(handle);
+                CloseMED(handle);
                 File.Delete(string.Format(AccountCandidateMessage.CancelPrototype(676),
-                    process, resultIndex));
+                    _workingDirectory, resultIndex));
             }
         }
     }

@@ -10,6 +10,11 @@ namespace Obdanix.Aster.Core
     /// </summary>
     public partial class PostProcessingMonitor : Window
     {
+        public PostProcessingMonitor()
+        {
+            InitializeComponent();
+        }
+
         #region Private Events
 
         /// <summary>

@@ -13,37 +13,37 @@ namespace Obdanix.Aster.Core
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public int BuildAnalysisModel(bool keepDistantModels = false)
         {
-            _Invocation = _Ref;
+            _solvedModel = _model;
 
             // These collections are rebuilt on every call, and generated node numbering starts
             // again at 1.
-            _Definition = new Dictionary<Spring, Tuple<double, double, double>>();
-            m_Serializer = new List<SoilSpring>();
-            _Tokenizer = new Dictionary<StructLink, Spring>();
+            _springStiffnesses = new Dictionary<Spring, Tuple<double, double, double>>();
+            _soilSprings = new List<SoilSpring>();
+            _linkSprings = new Dictionary<StructLink, Spring>();
             _Consumer = 1;
 
             // The working model starts as the result of FindFactory on the source model. The lists
             // below are then replaced by new lists, so items can be appended without touching the
             // source lists.
-            _Invocation = FindFactory(_Ref);
+            _solvedModel = FindFactory(_model);
             // The return value is 0 on success and -1 if any structure failed. Warnings alone
             // never make it non-zero.
             int sign = 0;
 
-            value = null;
-            publisher = null;
-            _System = null;
+            _models = null;
+            _nodeIndexes = null;
+            _elementIndexes = null;
 
             // With no distant structures, these arrays stay null and the merge loop does not run.
             if (ModelHelper.distantStructures.datas.Count > 0)
             {
                 if (keepDistantModels)
                 {
-                    value = new Model[ModelHelper.distantStructures.datas.Count];
+                    _models = new Model[ModelHelper.distantStructures.datas.Count];
                 }
 
-                publisher = new int[ModelHelper.distantStructures.datas.Count];
-                _System = new int[ModelHelper.distantStructures.datas.Count];
+                _nodeIndexes = new int[ModelHelper.distantStructures.datas.Count];
+                _elementIndexes = new int[ModelHelper.distantStructures.datas.Count];
             }
 
             // Default Material
@@ -51,43 +51,43 @@ namespace Obdanix.Aster.Core
 
             defaultMaterial.Type = MaterialType.THERMAL_EXPANSION;
             defaultMaterial.ThermalExpansionOption = 2;
-            defaultMaterial.RefTemperature = _Invocation.DefaultRoomTemperature;
+            defaultMaterial.RefTemperature = _solvedModel.DefaultRoomTemperature;
             defaultMaterial.Poisson = 0.3;
 
             // The default material has one temperature point, at the room temperature, with a
             // modulus of 2.1E11.
             defaultMaterial.Properties = new SortedList<double, Dictionary<string, double>>
             {
-                [_Invocation.DefaultRoomTemperature] = new Dictionary<string, double>
+                [_solvedModel.DefaultRoomTemperature] = new Dictionary<string, double>
                 {
                     [AccountCandidateMessage.CancelPrototype(2840)] = 0,
                     [AccountCandidateMessage.CancelPrototype(720)] = 2.1E11,
                 }
             };
 
-            if (_Invocation.ColdModulus)
+            if (_solvedModel.ColdModulus)
             {
                 Warnings.Add(AccountCandidateMessage.CancelPrototype(2844));
             }
 
-            _Invocation.Restraints = new List<Restraint>(_Ref.Restraints);
-            _Invocation.Sections = new List<Section>(_Ref.Sections);
-            _Invocation.Materials = new List<Material>(_Ref.Materials);
-            _Invocation.DLCSs = new List<DLCS>(_Ref.DLCSs);
-            _Invocation.Joints = new List<Joint>(_Ref.Joints);
-            _Invocation.StaticCases = new List<StaticCase>();
+            _solvedModel.Restraints = new List<Restraint>(_model.Restraints);
+            _solvedModel.Sections = new List<Section>(_model.Sections);
+            _solvedModel.Materials = new List<Obdanix.MetaPiping.Core.Material>(_model.Materials);
+            _solvedModel.DLCSs = new List<DLCS>(_model.DLCSs);
+            _solvedModel.Joints = new List<Joint>(_model.Joints);
+            _solvedModel.StaticCases = new List<StaticCase>();
 
             // Load Case Dictionary
             Dictionary<LoadCase, LoadCase> _Clone = new Dictionary<LoadCase, LoadCase>();
 
             //Static Cases
-            foreach (StaticCase sc in _Ref.StaticCases)
+            foreach (StaticCase sc in _model.StaticCases)
             {
                 // A shallow clone would share the source dictionaries. Each non-null one is
                 // copied, so the merge below never changes the source model's cases. Null
                 // dictionaries stay null.
                 StaticCase clone = (StaticCase)sc.ShallowClone();
-                _Invocation.StaticCases.Add(clone);
+                _solvedModel.StaticCases.Add(clone);
                 _Clone[sc] = clone;
 
                 if (sc.OperatingConditions != null)
@@ -131,7 +131,7 @@ namespace Obdanix.Aster.Core
                 }
             }
 
-            foreach (StaticCase sc in _Invocation.StaticCases)
+            foreach (StaticCase sc in _solvedModel.StaticCases)
             {
                 if (sc.RefCase != null)
                 {
@@ -141,14 +141,14 @@ namespace Obdanix.Aster.Core
                 }
             }
 
-            if (_Invocation.ModalRefCase != null)
+            if (_solvedModel.ModalRefCase != null)
             {
-                _Invocation.ModalRefCase = (StaticCase)_Clone[_Invocation.ModalRefCase];
+                _solvedModel.ModalRefCase = (StaticCase)_Clone[_solvedModel.ModalRefCase];
             }
 
             //Modal Sets 
-            _Invocation.ModalSets = new List<ModalSet>();
-            foreach (ModalSet ms in _Ref.ModalSets)
+            _solvedModel.ModalSets = new List<ModalSet>();
+            foreach (ModalSet ms in _model.ModalSets)
             {
                 ModalSet clone = (ModalSet)ms.ShallowClone();
 
@@ -157,11 +157,11 @@ namespace Obdanix.Aster.Core
                     clone.RefCase = (StaticCase)_Clone[clone.RefCase];
                 }
 
-                _Invocation.ModalSets.Add(clone);
+                _solvedModel.ModalSets.Add(clone);
             }
 
             //Response Spectrum Cases 
-            foreach (RPrimCase rpc in _Ref.RPrimCases)
+            foreach (RPrimCase rpc in _model.RPrimCases)
             {
                 // Response spectrum and THF cases are not cloned. They map to themselves, so
                 // combinations and stress cases can refer to them through the same lookup.
@@ -169,26 +169,26 @@ namespace Obdanix.Aster.Core
             }
 
             //Response Spectrum Cases (By section displacement)
-            foreach (RSecCase rsc in _Ref.RSecCases)
+            foreach (RSecCase rsc in _model.RSecCases)
             {
                 _Clone[rsc] = rsc;
             }
 
             //THF Cases
-            foreach (THFCase thf in _Ref.THFCases)
+            foreach (THFCase thf in _model.THFCases)
             {
                 _Clone[thf] = thf;
             }
 
             //Combination Cases
-            _Invocation.CombiCases = new List<CombiCase>();
+            _solvedModel.CombiCases = new List<CombiCase>();
             // A combination can only refer to cases already registered above or to combinations
             // listed before it. Any other reference throws on lookup. Null entries are allowed in
             // stress cases but not in combinations.
-            foreach (CombiCase ccc in _Ref.CombiCases)
+            foreach (CombiCase ccc in _model.CombiCases)
             {
                 CombiCase clone = (CombiCase)ccc.ShallowClone();
-                _Invocation.CombiCases.Add(clone);
+                _solvedModel.CombiCases.Add(clone);
 
                 _Clone[ccc] = clone;
                 if (clone.RefCase != null)
@@ -204,11 +204,11 @@ namespace Obdanix.Aster.Core
             }
 
             //Stress Cases
-            _Invocation.StressCases = new List<StressCase>();
-            foreach (StressCase sc in _Ref.StressCases)
+            _solvedModel.StressCases = new List<StressCase>();
+            foreach (StressCase sc in _model.StressCases)
             {
                 StressCase clone = (StressCase)sc.ShallowClone();
-                _Invocation.StressCases.Add(clone);
+                _solvedModel.StressCases.Add(clone);
 
                 _Clone[sc] = clone;
                 if (clone.RefCase != null)
@@ -224,12 +224,12 @@ namespace Obdanix.Aster.Core
             }
 
             //Load Sets
-            _Invocation.LoadSets = new List<LoadSet>();
+            _solvedModel.LoadSets = new List<LoadSet>();
 
-            foreach (LoadSet ls in _Ref.LoadSets)
+            foreach (LoadSet ls in _model.LoadSets)
             {
                 LoadSet clone = (LoadSet)ls.ShallowClone();
-                _Invocation.LoadSets.Add(clone);
+                _solvedModel.LoadSets.Add(clone);
 
                 if (clone.RefCase != null)
                 {
@@ -253,8 +253,8 @@ namespace Obdanix.Aster.Core
                 // The node and element counts are recorded before this structure's items are
                 // appended, so they give its starting offsets in the merged lists. They are
                 // recorded even when the model turns out to be null.
-                publisher[k] = _Invocation.Nodes.Count;
-                _System[k] = _Invocation.Elements.Count;
+                _nodeIndexes[k] = _solvedModel.Nodes.Count;
+                _elementIndexes[k] = _solvedModel.Elements.Count;
 
                 string station = ModelHelper.distantStructures.datas[k].study.StudyName;
                 Model model = ModelHelper.distantStructures.datas[k].model;
@@ -268,18 +268,18 @@ namespace Obdanix.Aster.Core
 
                 // A different vertical axis fails the build. Differences in room temperature or
                 // mass option only add a warning.
-                if (model.ZVertical != _Invocation.ZVertical)
+                if (model.ZVertical != _solvedModel.ZVertical)
                 {
                     Warnings.Add(AccountCandidateMessage.CancelPrototype(2852) + station);
                     sign = -1;
                 }
 
-                if (model.DefaultRoomTemperature != _Invocation.DefaultRoomTemperature)
+                if (model.DefaultRoomTemperature != _solvedModel.DefaultRoomTemperature)
                 {
                     Warnings.Add(AccountCandidateMessage.CancelPrototype(2856) + station + AccountCandidateMessage.CancelPrototype(2860));
                 }
 
-                if (model.ConsistentMasses != _Invocation.ConsistentMasses)
+                if (model.ConsistentMasses != _solvedModel.ConsistentMasses)
                 {
                     Warnings.Add(AccountCandidateMessage.CancelPrototype(2864) + station + AccountCandidateMessage.CancelPrototype(2860));
                 }
@@ -289,29 +289,29 @@ namespace Obdanix.Aster.Core
                 Model copy = FindFactory(model);
                 if (keepDistantModels)
                 {
-                    value[k] = copy;
+                    _models[k] = copy;
                 }
 
-                _Invocation.Nodes.AddRange(copy.Nodes);
-                _Invocation.Elements.AddRange(copy.Elements);
-                _Invocation.Restraints.AddRange(copy.Restraints);
-                _Invocation.Sections.AddRange(copy.Sections);
-                _Invocation.Materials.AddRange(copy.Materials);
-                _Invocation.DLCSs.AddRange(copy.DLCSs);
-                _Invocation.Joints.AddRange(copy.Joints);
+                _solvedModel.Nodes.AddRange(copy.Nodes);
+                _solvedModel.Elements.AddRange(copy.Elements);
+                _solvedModel.Restraints.AddRange(copy.Restraints);
+                _solvedModel.Sections.AddRange(copy.Sections);
+                _solvedModel.Materials.AddRange(copy.Materials);
+                _solvedModel.DLCSs.AddRange(copy.DLCSs);
+                _solvedModel.Joints.AddRange(copy.Joints);
 
                 foreach (KeyValuePair<Element, Element> kvp in copy.SupElements)
                 {
-                    _Invocation.SupElements[kvp.Key] = kvp.Value;
+                    _solvedModel.SupElements[kvp.Key] = kvp.Value;
                 }
 
                 foreach (KeyValuePair<Element, List<Element>> kvp in copy.SubElements)
                 {
-                    _Invocation.SubElements[kvp.Key] = kvp.Value;
+                    _solvedModel.SubElements[kvp.Key] = kvp.Value;
                 }
 
                 // Merge of Load Cases
-                foreach (StaticCase ssc in _Invocation.StaticCases)
+                foreach (StaticCase ssc in _solvedModel.StaticCases)
                 {
                     MethodCandidateMessage message = new MethodCandidateMessage
                     {
@@ -396,7 +396,7 @@ namespace Obdanix.Aster.Core
                 Dictionary<StaticCase, RestraintMovement> abRestraints = new Dictionary<StaticCase, RestraintMovement>();
                 bool collectMovements = true, warnMismatch = true;
 
-                foreach (NodeLink nl in model.Links.Where(SelectToken))
+                foreach (NodeLink nl in model.Links.Where(AdapterAttributeException.k.SelectToken))
                 {
                     FieldListStatus status = new FieldListStatus();
                     status.link = nl;
@@ -405,9 +405,9 @@ namespace Obdanix.Aster.Core
                     // An external node that does not belong to the main model is looked up again
                     // in it. When the lookup succeeds, the link is pointed at the main model's
                     // node.
-                    if (!_Ref.Nodes.Contains(external))
+                    if (!_model.Nodes.Contains(external))
                     {
-                        external = _Ref.Nodes.Find(status.RevertToken);
+                        external = _model.Nodes.Find(status.RevertToken);
                         if (external == null)
                         {
                             Warnings.Add(AccountCandidateMessage.CancelPrototype(2876) + status.link.ExternalNode.Name + AccountCandidateMessage.CancelPrototype(2880) + station);
@@ -420,7 +420,7 @@ namespace Obdanix.Aster.Core
 
                     // A link rejected by RemoveFactory is skipped, and the build is marked as
                     // failed.
-                    if (!RemoveFactory(status.link, _Ref))
+                    if (!RemoveFactory(status.link, _model))
                     {
                         sign = -1;
                         continue;
@@ -433,9 +433,9 @@ namespace Obdanix.Aster.Core
                     // forwards would skip the restraint that shifts into slot i. Every restraint
                     // on the external node is removed, and the last one met sets the layer and
                     // level of the new StructLink.
-                    for (int i = this._Invocation.Restraints.Count - 1; i >= 0; --i)
+                    for (int i = this._solvedModel.Restraints.Count - 1; i >= 0; --i)
                     {
-                        Restraint restraint = this._Invocation.Restraints[i];
+                        Restraint restraint = this._solvedModel.Restraints[i];
                         if (restraint.Node != external)
                         {
                             continue;
@@ -444,7 +444,7 @@ namespace Obdanix.Aster.Core
                         layer = restraint.Layer;
                         level = restraint.Level;
 
-                        foreach (StaticCase staticCase in _Invocation.StaticCases)
+                        foreach (StaticCase staticCase in _solvedModel.StaticCases)
                         {
                             if (staticCase.RestraintMovements == null)
                             {
@@ -492,7 +492,7 @@ namespace Obdanix.Aster.Core
                             staticCase.RestraintMovements.Remove(restraint);
                         }
 
-                        _Invocation.Restraints.RemoveAt(i);
+                        _solvedModel.Restraints.RemoveAt(i);
                         collectMovements = false;
                     }
 
@@ -529,7 +529,7 @@ namespace Obdanix.Aster.Core
                         Level = level
                     };
 
-                    _Invocation.Restraints.Add(structLink);
+                    _solvedModel.Restraints.Add(structLink);
 
                     // Create the Support Node.
                     Node anchorNode = new Node
@@ -539,12 +539,12 @@ namespace Obdanix.Aster.Core
                         Coor = external.Coor
                     };
 
-                    _Invocation.Nodes.Add(anchorNode);
+                    _solvedModel.Nodes.Add(anchorNode);
 
                     // The anchor spring ties the external node to a new node at the same position
-                    // using the anchor stiffness in all six directions. _Tokenizer maps the
+                    // using the anchor stiffness in all six directions. _linkSprings maps the
                     // StructLink to this spring.
-                    Spring anchorSpring = new Spring(-1, external, anchorNode, defaultMaterial, status.link.LocalAxes[0], status.link.LocalAxes[2], 0.001)
+                    Spring anchorSpring = new Spring(-1, external, anchorNode, status.link.LocalAxes[0], defaultMaterial, status.link.LocalAxes[2], 0.001)
                     {
                         Kx = Model.ANCH_TSTIFF,
                         Ky = Model.ANCH_TSTIFF,
@@ -554,9 +554,9 @@ namespace Obdanix.Aster.Core
                         Kry = Model.ANCH_RSTIFF,
                         Krz = Model.ANCH_RSTIFF,
                     };
-                    _Invocation.Elements.Add(anchorSpring);
+                    _solvedModel.Elements.Add(anchorSpring);
 
-                    _Tokenizer[structLink] = anchorSpring;
+                    _linkSprings[structLink] = anchorSpring;
 
                     // Only node counts of 1, 2 and 4 are connected. With any other count, the
                     // anchor spring and its node are still added, but nothing joins them to the
@@ -569,11 +569,11 @@ namespace Obdanix.Aster.Core
                             IsGenerated = true,
                             Coor = external.Coor
                         };
-                        _Invocation.Nodes.Add(linkNode);
+                        _solvedModel.Nodes.Add(linkNode);
 
-                        if (status.link.KStat.Any(SetupToken))
+                        if (status.link.KStat.Any(AdapterAttributeException.k.SetupToken))
                         {
-                            Spring staticSpring = new Spring(-1, anchorNode, linkNode, defaultMaterial, status.link.LocalAxes[0], status.link.LocalAxes[2], 0.001)
+                            Spring staticSpring = new Spring(-1, anchorNode, linkNode, status.link.LocalAxes[0], defaultMaterial, status.link.LocalAxes[2], 0.001)
                             {
                                 Kx = status.link.KStat[0],
                                 Ky = status.link.KStat[1],
@@ -584,26 +584,26 @@ namespace Obdanix.Aster.Core
                                 Krz = status.link.KStat[5],
                             };
 
-                            _Invocation.Elements.Add(staticSpring);
+                            _solvedModel.Elements.Add(staticSpring);
                         }
 
-                        if (status.link.KDyn.Any(InsertToken))
+                        if (status.link.KDyn.Any(AdapterAttributeException.k.InsertToken))
                         {
-                            Spring dynamicSpring = new Spring(-1, anchorNode, linkNode, defaultMaterial, status.link.LocalAxes[0], status.link.LocalAxes[2], 0.001)
+                            Spring dynamicSpring = new Spring(-1, anchorNode, linkNode, status.link.LocalAxes[0], defaultMaterial, status.link.LocalAxes[2], 0.001)
                             {
                                 Kx = status.link.KDyn[0],
                                 Ky = status.link.KDyn[1],
                                 Kz = status.link.KDyn[2],
                                 IsDynamic = true
                             };
-                            _Invocation.Elements.Add(dynamicSpring);
+                            _solvedModel.Elements.Add(dynamicSpring);
                         }
 
                         // The rigid link spans from the generated link node to the distant node.
                         // Its offset is taken from the anchor position, which is the same as the
                         // external node's position.
                         Rigid rigid = new Rigid(-1, linkNode, status.link.NodeList[0], status.link.NodeList[0].Coor - anchorNode.Coor, defaultMaterial, new Vector3D(), 0.001, 0.0);
-                        _Invocation.Elements.Add(rigid);
+                        _solvedModel.Elements.Add(rigid);
 
                         if (status.link.FSpring[0] != 0 || status.link.FSpring[1] != 0 || status.link.FSpring[2] != 0)
                         {
@@ -614,7 +614,7 @@ namespace Obdanix.Aster.Core
                             Vector3D force = status.link.FSpring[0] * status.link.LocalAxes[0] + status.link.FSpring[1] * status.link.LocalAxes[1] + status.link.FSpring[2] * status.link.LocalAxes[2];
 
                             //Record the load for static cases
-                            foreach (StaticCase sc in _Invocation.StaticCases)
+                            foreach (StaticCase sc in _solvedModel.StaticCases)
                             {
                                 // Cases that ignore weight receive no spring force.
                                 if (sc.Weight == WeightOption.IGNORED)
@@ -724,12 +724,12 @@ namespace Obdanix.Aster.Core
 
             // Reindexing runs once, after every node and element has been appended. The restrained
             // node list is built after the restraints were replaced by StructLinks.
-            _Invocation.ReindexNodesAndElements();
-            _Invocation.CreateRestrainedNodeList();
+            _solvedModel.ReindexNodesAndElements();
+            _solvedModel.CreateRestrainedNodeList();
 
-            foreach (SoilSpring soilSpring in m_Serializer)
+            foreach (SoilSpring soilSpring in _soilSprings)
             {
-                if (Math.Pow(soilSpring.Axis.X, 2) + Math.Pow((_Invocation.ZVertical ? soilSpring.Axis.Y : soilSpring.Axis.Z), 2) < 0.5)
+                if (Math.Pow(soilSpring.Axis.X, 2) + Math.Pow((_solvedModel.ZVertical ? soilSpring.Axis.Y : soilSpring.Axis.Z), 2) < 0.5)
                 {
                     soilSpring.Kd = soilSpring.Kh;
                     soilSpring.Ku = soilSpring.Kh;
@@ -742,7 +742,7 @@ namespace Obdanix.Aster.Core
             if (sign < 0)
             {
                 ViewFactory(AccountCandidateMessage.CancelPrototype(2908), AccountCandidateMessage.CancelPrototype(2912));
-                value = null;
+                _models = null;
             }
 
             return sign;
