@@ -15,8 +15,8 @@ namespace Obdanix.MetaPiping.Core
         static int publisherAccount = 0;
         public static IObdanixApplication application;
         public static ProjectModel currentProjectModel;
-        public static StudyLinks linkedModels;
-        public static StudyLinks distantStructures;
+        public static StudyLinks linkedModels = new StudyLinks();
+        public static StudyLinks distantStructures = new StudyLinks();
         public static StudyModel currentStudy;
         public static Model currentModel;
         /// <summary>
