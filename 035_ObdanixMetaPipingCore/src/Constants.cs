@@ -153,8 +153,11 @@ namespace Obdanix.MetaPiping.Core
         WELDING = WeldingTee, Welded = WeldingTee, Other = NonStandard, FabricatedBranch = Fabricated,
         REDUCING = 13, StubIn = 14, ReinforcedStubIn = 15, FabricatedReinfXsBranch = 16, FabricatedSptBranch = 17,
         FanType = 18, FabricatedOp = 19, OpenEnd = 20, Spare1 = 21,
-        None = 22,
-        Equal = 23
+        // Tee types the tee page (021) lists.
+        ForgedTee,
+        SocketWeldTee,
+        None = 24,
+        Equal = 25
     }
 
     /// <summary>Type of PipingClass <code>Enumeration</code></summary>
@@ -222,7 +225,10 @@ namespace Obdanix.MetaPiping.Core
         LinearAtEnd = 5,
         Linear = 6,
         Density = 7,
-        MaterialDensity = 8
+        MaterialDensity = 8,
+        // Mass given by a homologated curve or not (021 matrix page).
+        HOMOLOGATED_CURVE,
+        NOHOMOLOGATED_CURVE
     }
 
     /// <summary>Type of UNITSYSTEM <code>Enumeration</code></summary>
@@ -260,9 +266,12 @@ namespace Obdanix.MetaPiping.Core
         ColdSpring = 11,
         Dummy = 12,
         UserDefined = 13,
-        Modal = 14,
-        EXTR = 15,
-        superElement = 16
+        // Names the loads part (034) uses: live load cases of the LTM module and fastener cases.
+        LTMLive = 14,
+        Fastener = 15,
+        Modal = 16,
+        EXTR = 17,
+        superElement = 18
     }
 
     /// <summary>Type of WeightOption <code>Enumeration</code></summary>
@@ -436,7 +445,13 @@ namespace Obdanix.MetaPiping.Core
         LeftRightHorn = 8,
         LeftJackLeg = 9,
         RightJackLeg = 10,
-        Unknown = -1
+        Unknown = -1,
+        // The stiffener layouts the anchor-plate drawing (025 StiffenerHelper) builds.
+        TOP_ONLY = 11,
+        BOTTOM_ONLY = 12,
+        BOTH = 13,
+        MIDDLE = 14,
+        MIDDLE_WITH_EXTRA = 15
     }
 
     /// <summary>Type of StratificationType <code>Enumeration</code></summary>
@@ -470,7 +485,9 @@ namespace Obdanix.MetaPiping.Core
         Bolting,
         Welding,
         // Names 011 uses: pipe and standard libraries are piping ones, flange libraries bolting ones.
-        Pipe = Piping, Standard = Piping, Flange = Bolting
+        Pipe = Piping, Standard = Piping, Flange = Bolting,
+        // A library imported from a user's catalogue (005); after the four that match MaterialTarget.
+        User = 4
     }
 
     /// <summary>Type of MaterialTarget <code>Enumeration</code></summary>
@@ -540,8 +557,10 @@ namespace Obdanix.MetaPiping.Core
         // Names 011 uses for the plastic, laminate and special kinds and the two pipeline kinds.
         PLASTIC = HDPE, TYPE_HDPE = HDPE, _11 = HDPE, LAMINAR = Composite, SPECIAL = RCCMRx, _100 = RCCMRx,
         PIPELINE = 111, BUNDLE = 112,
-        Bimetal = 113,
-        THERMAL_EXPANSION = 114
+        // The kind 005's structure catalogue import gives its materials.
+        Isotropic = 113,
+        Bimetal = 114,
+        THERMAL_EXPANSION = 115
     }
 
     /// <summary>Type of LinearRestraintType <code>Enumeration</code></summary>
@@ -550,7 +569,9 @@ namespace Obdanix.MetaPiping.Core
         Translational = 0,
         Rotational = 1,
         Snubber = 2,
-        Restraint = Translational
+        Restraint = Translational,
+        // A friction restraint, which 005's pipe link counts as one transverse direction.
+        ALLOWABLE_FRICTION = 3
     }
 
     /// <summary>Type of WaterProperty <code>Enumeration</code></summary>
