@@ -18,6 +18,12 @@ namespace Obdanix.FEA
         {
             InitializeComponent();
         }
+
+        /// <summary>Watches one solver run; its working folder holds the files it writes.</summary>
+        public ExecutionMonitor(System.Diagnostics.Process aProcess) : this()
+        {
+            m_Process = aProcess;
+        }
     [MethodImpl(MethodImplOptions.NoInlining)]
 
         private void Window_Loaded(object sender, RoutedEventArgs e)

@@ -21,9 +21,9 @@ namespace Obdanix.FEA
 				return string.Concat(owner.selectionController.model.Units.ConvertFromMKSToString(Obdanix.MetaPiping.Core.UNIT.Length, value, 20, false), StrategyVisitorWrapper.LogoutModel(1076), owner.selectionController.model.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.Length));
 			}
 
-			double stiffenerHeight = iteratorWrapper.Stiffener.Configuration != Obdanix.MetaPiping.Core.StiffenerConfiguration.None ? iteratorWrapper.Stiffener.Height : 0.0;
+			double stiffenerHeight = m_AnchorPlate.Stiffener.Configuration != Obdanix.MetaPiping.Core.StiffenerConfiguration.None ? m_AnchorPlate.Stiffener.Height : 0.0;
 			double plateHeight;
-			double.TryParse(queueWrapper.HeightTextbox.Text, out plateHeight);
+			double.TryParse(m_PropertiesPage.HeightTextbox.Text, out plateHeight);
 			// A height that fails to parse stays 0, so it is rejected here too. The beam stub must
 			// have a positive length above the stiffener, because its extrusion length is
 			// plateHeight minus stiffenerHeight.
@@ -42,9 +42,9 @@ namespace Obdanix.FEA
 			// Later passes reuse what the first pass recorded.
 			if (aFirstPass)
 			{
-				m_ServiceWrapper.Clear();
-				callbackWrapper.Clear();
-				m_ParameterWrapper = null;
+				m_LoadCaseValues1.Clear();
+				m_LoadCaseValues2.Clear();
+				m_Geo = null;
 				// The center line is 0.02 long on the first pass and 0.001 on later passes.
 				centerLineLength = 0.02;
 			}
@@ -54,7 +54,7 @@ namespace Obdanix.FEA
 			}
 
 			var properties = new Dictionary<string, string>();
-			var restraint = (Obdanix.MetaPiping.Core.Restraint)iteratorWrapper;
+			var restraint = (Obdanix.MetaPiping.Core.Restraint)m_AnchorPlate;
 			var beam = (Obdanix.MetaPiping.Core.Beam)(object)restraint.AttachedElement;
 
 			// ZVertical chooses whether the beam runs along Z or along Y, and the up vector is the
@@ -86,14 +86,14 @@ namespace Obdanix.FEA
 				new Point3D(node.X + localY.X, node.Y + localY.Y, node.Z + localY.Z));
 			Transformation alignFromRestraint = new Align3D(restraintPlane, xyPlane);
 			Transformation alignToBeam = new Align3D(xyPlane, beamPlane);
-			// Z is scaled by -_ProcessWrapper after aligning from the restraint plane, so
-			// _ProcessWrapper 1.0 flips Z and -1.0 keeps it.
-			alignFromRestraint = new Scaling(1, 1, -_ProcessWrapper) * alignFromRestraint;
+			// Z is scaled by -m_Value1 after aligning from the restraint plane, so
+			// m_Value1 1.0 flips Z and -1.0 keeps it.
+			alignFromRestraint = new Scaling(1, 1, -m_Value1) * alignFromRestraint;
 
 			// The stub runs toward -Z when the restraint sits on the beam's Node1 or when
-			// _ProcessWrapper is 1.0, and toward +Z otherwise. Every extrusion and stiffener Z
+			// m_Value1 is 1.0, and toward +Z otherwise. Every extrusion and stiffener Z
 			// below is multiplied by this sign.
-			double direction = restraint.Node == ((Obdanix.MetaPiping.Core.Element)beam).Node1 || _ProcessWrapper == 1.0 ? -1 : 1;
+			double direction = restraint.Node == ((Obdanix.MetaPiping.Core.Element)beam).Node1 || m_Value1 == 1.0 ? -1 : 1;
 
 			var beamExtrusion = new Point3D(0, 0, direction * (plateHeight - stiffenerHeight));
 			beamExtrusion.TransformBy(alignToBeam);
@@ -109,14 +109,14 @@ namespace Obdanix.FEA
 			// Colors are picked as k / colorCount. With n stiffener plates, the last index used, 7
 			// + plateIndex, reaches 8 + n, which gives exactly 1.0. For example, with n = 2 the
 			// plate colors are 6/10 and 7/10, and the axis line is 10/10.
-			int colorCount = 8 + iteratorWrapper.Stiffener.StiffenerPlates.Count;
+			int colorCount = 8 + m_AnchorPlate.Stiffener.StiffenerPlates.Count;
 			int groupId = 1;
 			int entityId = 1;
 
-			var corner1 = new Point3D(-iteratorWrapper.bp / 2.0, -iteratorWrapper.hp / 2.0, 0);
-			var corner2 = new Point3D(iteratorWrapper.bp / 2.0, -iteratorWrapper.hp / 2.0, 0);
-			var corner3 = new Point3D(iteratorWrapper.bp / 2.0, iteratorWrapper.hp / 2.0, 0);
-			var corner4 = new Point3D(-iteratorWrapper.bp / 2.0, iteratorWrapper.hp / 2.0, 0);
+			var corner1 = new Point3D(-m_AnchorPlate.bp / 2.0, -m_AnchorPlate.hp / 2.0, 0);
+			var corner2 = new Point3D(m_AnchorPlate.bp / 2.0, -m_AnchorPlate.hp / 2.0, 0);
+			var corner3 = new Point3D(m_AnchorPlate.bp / 2.0, m_AnchorPlate.hp / 2.0, 0);
+			var corner4 = new Point3D(-m_AnchorPlate.bp / 2.0, m_AnchorPlate.hp / 2.0, 0);
 			GLine edge1 = FEAGraphic.CreateGLine(entityId, corner1.X, corner1.Y, corner1.Z, corner2.X, corner2.Y, corner2.Z);
 			entityId++;
 			GLine edge2 = FEAGraphic.CreateGLine(entityId, corner2.X, corner2.Y, corner2.Z, corner3.X, corner3.Y, corner3.Z);
@@ -128,16 +128,16 @@ namespace Obdanix.FEA
 
 			var outline = new CompositeCurve(new IGCurve[] { edge1, edge2, edge3, edge4 });
 			var plateCurves = new List<IGCurve> { outline.Primitive };
-			foreach (System.Windows.Point hole in m_ParamWrapper)
+			foreach (System.Windows.Point hole in m_Points)
 			{
-				GCircle circle = FEAGraphic.CreateGCircle(entityId, Plane.XY, hole.X, hole.Y, 0, iteratorWrapper.Dh / 2.0);
+				GCircle circle = FEAGraphic.CreateGCircle(entityId, Plane.XY, hole.X, hole.Y, 0, m_AnchorPlate.Dh / 2.0);
 				entityId++;
 				plateCurves.Add(circle);
 				if (aFirstPass)
 				{
 					// Each hole is stored as x, y, z = 0 and radius. The second pass matches mesh
 					// circles against these values within 0.0001.
-					m_ServiceWrapper.Add(new List<double> { hole.X, hole.Y, 0, iteratorWrapper.Dh / 2.0 });
+					m_LoadCaseValues1.Add(new List<double> { hole.X, hole.Y, 0, m_AnchorPlate.Dh / 2.0 });
 				}
 			}
 			Region plate = FEAGraphic.CreateRegion(groupId, plateCurves.ToArray());
@@ -169,7 +169,7 @@ namespace Obdanix.FEA
 				entityId += 4;
 			}
 
-			foreach (ICurve curve in FEAGraphic.GetLocalBeamCurves(beam.Section, iteratorWrapper.AttachCG.X, iteratorWrapper.AttachCG.Y, alignToBeam, alignFromRestraint))
+			foreach (ICurve curve in FEAGraphic.GetLocalBeamCurves(beam.Section, m_AnchorPlate.AttachCG.X, m_AnchorPlate.AttachCG.Y, alignToBeam, alignFromRestraint))
 			{
 				string name = StrategyVisitorWrapper.LogoutModel(92);
 				if (curve is Arc arc)
@@ -216,7 +216,7 @@ namespace Obdanix.FEA
 					// The first value is 0 for a line and 1 for an arc. The endpoints are moved to
 					// the far end of the stub. The second pass reads this same layout to find the
 					// meshed edge ids.
-					callbackWrapper.Add(new List<double> { curve is Line ? 0.0 : 1.0, start.X, start.Y, start.Z, end.X, end.Y, end.Z });
+					m_LoadCaseValues2.Add(new List<double> { curve is Line ? 0.0 : 1.0, start.X, start.Y, start.Z, end.X, end.Y, end.Z });
 				}
 
 				if (beamExtrusion.X != 0 || beamExtrusion.Y != 0)
@@ -243,10 +243,10 @@ namespace Obdanix.FEA
 
 			int plateIndex = 1;
 			var shapes = Obdanix.MetaPiping.Draw.StiffenerHelper.TransformStiffenerShapesToExtrudableOnes(
-				Obdanix.MetaPiping.Draw.StiffenerHelper.CreateStiffenerShapesLocalToBeam(iteratorWrapper, beam, true, true),
-				iteratorWrapper.Stiffener.WebBottomHeight,
-				iteratorWrapper.Stiffener.FlangeBottomHeight,
-				iteratorWrapper.Stiffener.GetCommonPlatesBottomHeight(),
+				Obdanix.MetaPiping.Draw.StiffenerHelper.CreateStiffenerShapesLocalToBeam(m_AnchorPlate, beam, true, true),
+				m_AnchorPlate.Stiffener.WebBottomHeight,
+				m_AnchorPlate.Stiffener.FlangeBottomHeight,
+				m_AnchorPlate.Stiffener.GetCommonPlatesBottomHeight(),
 				0, 0);
 			foreach (Obdanix.MetaPiping.Core.Shape shape in shapes)
 			{
@@ -280,11 +280,11 @@ namespace Obdanix.FEA
 				// or flange thickness. Plate shapes get half their own thickness, but the loop
 				// below does not apply that offset to plates.
 				normal *= shape.Name.Contains(StrategyVisitorWrapper.LogoutModel(1092))
-					? iteratorWrapper.Stiffener.WebThickness / 2
-					: shape.Name.Contains(StrategyVisitorWrapper.LogoutModel(1096)) ? halfThickness : iteratorWrapper.Stiffener.FlangeThickness / 2;
+					? m_AnchorPlate.Stiffener.WebThickness / 2
+					: shape.Name.Contains(StrategyVisitorWrapper.LogoutModel(1096)) ? halfThickness : m_AnchorPlate.Stiffener.FlangeThickness / 2;
 
 				bool isPlate = shape.Name.Contains(StrategyVisitorWrapper.LogoutModel(1096));
-				var cgOffset = new Translation(iteratorWrapper.AttachCG.X, iteratorWrapper.AttachCG.Y, 0);
+				var cgOffset = new Translation(m_AnchorPlate.AttachCG.X, m_AnchorPlate.AttachCG.Y, 0);
 				for (int i = 0; i < shape.Count; i++)
 				{
 					// The last vertex connects back to the first, which closes the contour.
@@ -322,12 +322,12 @@ namespace Obdanix.FEA
 				if (name == StrategyVisitorWrapper.LogoutModel(1108))
 				{
 					owner.design.Entities.Add(FEAGraphic.CreateRegion(groupId, new IGCurve[] { contour.Primitive }), WPFUtils.GetMapColor(4.0 / colorCount));
-					thickness = FormatLength(iteratorWrapper.Stiffener.WebThickness);
+					thickness = FormatLength(m_AnchorPlate.Stiffener.WebThickness);
 				}
 				else if (name == StrategyVisitorWrapper.LogoutModel(1100))
 				{
 					owner.design.Entities.Add(FEAGraphic.CreateRegion(groupId, new IGCurve[] { contour.Primitive }), WPFUtils.GetMapColor(5.0 / colorCount));
-					thickness = FormatLength(iteratorWrapper.Stiffener.FlangeThickness);
+					thickness = FormatLength(m_AnchorPlate.Stiffener.FlangeThickness);
 				}
 				else
 				{
@@ -336,7 +336,7 @@ namespace Obdanix.FEA
 					plateIndex++;
 				}
 				properties.Add(owner.application.GetTranslated(StrategyVisitorWrapper.LogoutModel(1080)), thickness);
-				properties.Add(owner.application.GetTranslated(StrategyVisitorWrapper.LogoutModel(1084)), iteratorWrapper.PlateMaterial.Name);
+				properties.Add(owner.application.GetTranslated(StrategyVisitorWrapper.LogoutModel(1084)), m_AnchorPlate.PlateMaterial.Name);
 				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), name, properties, new int[] { groupId });
 				groupId++;
 			}
@@ -344,24 +344,24 @@ namespace Obdanix.FEA
 			// This is the reference point at the far end of the beam stub on the beam axis. It
 			// combines the attach CG shift with the full stub and stiffener extrusion, as the
 			// recorded edges do.
-			m_HelperWrapper = new Point3D(0, 0, 0);
-			m_HelperWrapper.TransformBy(alignToBeam);
-			m_HelperWrapper.TransformBy(alignFromRestraint);
-			m_HelperWrapper.TransformBy(new Translation(iteratorWrapper.AttachCG.X, iteratorWrapper.AttachCG.Y, 0));
-			m_HelperWrapper.TransformBy(new Translation(beamExtrusion.X + stiffenerExtrusion.X, beamExtrusion.Y + stiffenerExtrusion.Y, beamExtrusion.Z + stiffenerExtrusion.Z));
+			m_Point = new Point3D(0, 0, 0);
+			m_Point.TransformBy(alignToBeam);
+			m_Point.TransformBy(alignFromRestraint);
+			m_Point.TransformBy(new Translation(m_AnchorPlate.AttachCG.X, m_AnchorPlate.AttachCG.Y, 0));
+			m_Point.TransformBy(new Translation(beamExtrusion.X + stiffenerExtrusion.X, beamExtrusion.Y + stiffenerExtrusion.Y, beamExtrusion.Z + stiffenerExtrusion.Z));
 
 			var centerLine = new Point3D(0, 0, direction * centerLineLength);
 			centerLine.TransformBy(alignToBeam);
 			centerLine.TransformBy(alignFromRestraint);
 
-			Line axisLine = FEAGraphic.CreateLine(entityId, m_HelperWrapper.X, m_HelperWrapper.Y, m_HelperWrapper.Z, m_HelperWrapper.X + centerLine.X, m_HelperWrapper.Y + centerLine.Y, m_HelperWrapper.Z + centerLine.Z);
+			Line axisLine = FEAGraphic.CreateLine(entityId, m_Point.X, m_Point.Y, m_Point.Z, m_Point.X + centerLine.X, m_Point.Y + centerLine.Y, m_Point.Z + centerLine.Z);
 			owner.design.Entities.Add(axisLine, WPFUtils.GetMapColor((double)(7 + plateIndex) / colorCount));
 			properties.Clear();
 			AddGroup(StrategyVisitorWrapper.LogoutModel(1112), StrategyVisitorWrapper.LogoutModel(1116), properties, new int[] { entityId });
 			entityId++;
 
 			int index = 0;
-			foreach (System.Windows.Point hole in m_ParamWrapper)
+			foreach (System.Windows.Point hole in m_Points)
 			{
 				// Bolt lines start on the plate plane at z = 0 and run along the same center-line
 				// vector as the axis line.
@@ -375,12 +375,12 @@ namespace Obdanix.FEA
 
 			// These keep the last entity id and the last group id that were used, so later ids
 			// continue after them.
-			classWrapper = entityId - 1;
-			m_StatusWrapper = groupId - 1;
+			m_Count2 = entityId - 1;
+			m_Count1 = groupId - 1;
 
 			properties.Clear();
-			properties.Add(owner.application.GetTranslated(StrategyVisitorWrapper.LogoutModel(1080)), FormatLength(iteratorWrapper.tp));
-			properties.Add(owner.application.GetTranslated(StrategyVisitorWrapper.LogoutModel(1084)), iteratorWrapper.PlateMaterial.Name);
+			properties.Add(owner.application.GetTranslated(StrategyVisitorWrapper.LogoutModel(1080)), FormatLength(m_AnchorPlate.tp));
+			properties.Add(owner.application.GetTranslated(StrategyVisitorWrapper.LogoutModel(1084)), m_AnchorPlate.PlateMaterial.Name);
 
 			// With no closed surfaces, the plate group points at region 1, which is the plate
 			// created first. Otherwise one group is added after the last group id, plus one more
@@ -392,7 +392,7 @@ namespace Obdanix.FEA
 			}
 			else
 			{
-				groupId = m_StatusWrapper + 1;
+				groupId = m_Count1 + 1;
 				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(1124), properties, new int[] { groupId });
 				groupId++;
 				for (int i = 0; i < surfaceCount; i++)
@@ -403,19 +403,19 @@ namespace Obdanix.FEA
 			}
 
 			// Holes and edges can only be mapped to mesh ids once an earlier pass has left a mesh
-			// in m_ParameterWrapper.
-			if (aFirstPass || m_ParameterWrapper == null)
+			// in m_Geo.
+			if (aFirstPass || m_Geo == null)
 			{
 				return true;
 			}
 
 			properties.Clear();
 			index = 0;
-			foreach (List<double> hole in m_ServiceWrapper)
+			foreach (List<double> hole in m_LoadCaseValues1)
 			{
 				// A hole with no matching circle (-1) adds no group, but its index still advances
 				// so names stay tied to hole order.
-				int circleId = m_ParameterWrapper.FindCircleId(hole[0], hole[1], hole[2], hole[3], 0.0001);
+				int circleId = m_Geo.FindCircleId(hole[0], hole[1], hole[2], hole[3], 0.0001);
 				if (circleId != -1)
 				{
 					AddGroup(StrategyVisitorWrapper.LogoutModel(1112), string.Concat(StrategyVisitorWrapper.LogoutModel(1128), index.ToString()), properties, new int[] { circleId });
@@ -423,11 +423,11 @@ namespace Obdanix.FEA
 				index++;
 			}
 
-			foreach (List<double> edge in callbackWrapper)
+			foreach (List<double> edge in m_LoadCaseValues2)
 			{
 				int edgeId = (int)edge[0] != 0
-					? m_ParameterWrapper.FindArcId(edge[1], edge[2], edge[3], edge[4], edge[5], edge[6], 0.0001)
-					: m_ParameterWrapper.FindLineId(edge[1], edge[2], edge[3], edge[4], edge[5], edge[6], 0.0001);
+					? m_Geo.FindArcId(edge[1], edge[2], edge[3], edge[4], edge[5], edge[6], 0.0001)
+					: m_Geo.FindLineId(edge[1], edge[2], edge[3], edge[4], edge[5], edge[6], 0.0001);
 				if (edgeId != -1)
 				{
 					AddGroup(StrategyVisitorWrapper.LogoutModel(1112), StrategyVisitorWrapper.LogoutModel(1132), properties, new int[] { edgeId });

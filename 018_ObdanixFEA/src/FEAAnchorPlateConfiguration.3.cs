@@ -31,22 +31,22 @@ namespace Obdanix.FEA
             }
             else if (aBeam.Section.Type == BeamSectionType.BisymmetricI)
             {
-                if (iteratorWrapper.Stiffener.Configuration == StiffenerConfiguration.With2StiffenersWithFillingSheets)
+                if (m_AnchorPlate.Stiffener.Configuration == StiffenerConfiguration.With2StiffenersWithFillingSheets)
                 {
                     return 2;
                 }
-                if (iteratorWrapper.Stiffener.Configuration == StiffenerConfiguration.With3StiffenersWithFillingSheets)
+                if (m_AnchorPlate.Stiffener.Configuration == StiffenerConfiguration.With3StiffenersWithFillingSheets)
                 {
                     return 2;
                 }
             }
             else if (aBeam.Section.Type == BeamSectionType.Channel)
             {
-                if (iteratorWrapper.Stiffener.Configuration == StiffenerConfiguration.With2StiffenersWithFillingSheets)
+                if (m_AnchorPlate.Stiffener.Configuration == StiffenerConfiguration.With2StiffenersWithFillingSheets)
                 {
                     return 1;
                 }
-                if (iteratorWrapper.Stiffener.Configuration == StiffenerConfiguration.With3StiffenersWithFillingSheets)
+                if (m_AnchorPlate.Stiffener.Configuration == StiffenerConfiguration.With3StiffenersWithFillingSheets)
                 {
                     return 1;
                 }
@@ -102,9 +102,9 @@ namespace Obdanix.FEA
 
             // Width dimension along the bottom edge (y = -hp/2), drawn 0.1 below the plate.
             LinearDim BaseLengthDouble = new LinearDim(Plane.XY,
-                                         new Point3D(-iteratorWrapper.bp / 2, -iteratorWrapper.hp / 2, 0),
-                                         new Point3D( iteratorWrapper.bp / 2, -iteratorWrapper.hp / 2, 0),
-                                         new Point3D(0, -iteratorWrapper.hp / 2 - lDimensionOffset, 0),
+                                         new Point3D(-m_AnchorPlate.bp / 2, -m_AnchorPlate.hp / 2, 0),
+                                         new Point3D( m_AnchorPlate.bp / 2, -m_AnchorPlate.hp / 2, 0),
+                                         new Point3D(0, -m_AnchorPlate.hp / 2 - lDimensionOffset, 0),
                                          lDimensionOffset2_5);
             aEntityList.Add(BaseLengthDouble);
 
@@ -113,9 +113,9 @@ namespace Obdanix.FEA
             LinearDim BaseLengthLeft = new LinearDim(
                                        new Plane(Point3D.Origin, -1 * Vector3D.AxisY,
                                        Vector3D.AxisX),
-                                       new Point3D(-iteratorWrapper.bp / 2, -iteratorWrapper.hp / 2, 0),
-                                       new Point3D(-iteratorWrapper.bp / 2, iteratorWrapper.hp / 2, 0),
-                                       new Point3D(-iteratorWrapper.bp / 2 - lDimensionOffset, 0, 0),
+                                       new Point3D(-m_AnchorPlate.bp / 2, -m_AnchorPlate.hp / 2, 0),
+                                       new Point3D(-m_AnchorPlate.bp / 2, m_AnchorPlate.hp / 2, 0),
+                                       new Point3D(-m_AnchorPlate.bp / 2 - lDimensionOffset, 0, 0),
                                        lDimensionOffset2_5);
             aEntityList.Add(BaseLengthLeft);
         }
@@ -127,7 +127,7 @@ namespace Obdanix.FEA
 
             // Marker 0.1 left of the plate's left edge at y = 0. It is a 0.001-long segment along
             // Z, so it is nearly a point when seen from above.
-            P1 = new Point3D((-iteratorWrapper.bp) / 2 - 0.1, 0, 0);
+            P1 = new Point3D((-m_AnchorPlate.bp) / 2 - 0.1, 0, 0);
             P2 = new Point3D(P1.X, P1.Y, P1.Z + 0.001);
             lLine2 = new Line(P1, P2);
             aEntityList.Add(lLine2);
@@ -163,7 +163,7 @@ namespace Obdanix.FEA
 
             // If the text does not parse, aMeshSize is 0, so the check below rejects it as well as
             // negative or zero input.
-            double.TryParse(m_SerializerWrapper.SizeTextbox.Text, out aMeshSize);
+            double.TryParse(m_MeshDefinitionPage.SizeTextbox.Text, out aMeshSize);
             if (aMeshSize <= 0)
             {
                 MessageBox.Show(owner.application.GetTranslated(StrategyVisitorWrapper.LogoutModel(1164)));
@@ -173,12 +173,12 @@ namespace Obdanix.FEA
             // Same file name DestroyVisitor gave fileDestroy in the first pass. It is read with a
             // 0.001 scale factor.
             previousGeoFilename = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.LogoutModel(1140));
-            m_ParameterWrapper = new FEAGeo();
-            m_ParameterWrapper.LoadFromFile(previousGeoFilename, 0.001);
+            m_Geo = new FEAGeo();
+            m_Geo.LoadFromFile(previousGeoFilename, 0.001);
             // The highest surface id is read before the file is deleted. The group rewrite below
             // depends on it.
-            surfacesNumber = m_ParameterWrapper.FindSurfaceMaxId();
-            m_ParameterWrapper.FindCurveMaxId();
+            surfacesNumber = m_Geo.FindSurfaceMaxId();
+            m_Geo.FindCurveMaxId();
             if (File.Exists(previousGeoFilename))
             {
                 File.Delete(previousGeoFilename);
@@ -247,13 +247,13 @@ namespace Obdanix.FEA
                 strGroupItems = string.Join(StrategyVisitorWrapper.LogoutModel(1248), curFEA.elements);
 
                 // For this one group, when the read-back file has more surfaces than
-                // m_StatusWrapper, the built element list is replaced by the ids m_StatusWrapper+1
-                // through surfacesNumber. For example, m_StatusWrapper = 3 and surfacesNumber = 6
+                // m_Count1, the built element list is replaced by the ids m_Count1+1
+                // through surfacesNumber. For example, m_Count1 = 3 and surfacesNumber = 6
                 // gives 4, 5, 6.
-                if ((curFEA.name == StrategyVisitorWrapper.LogoutModel(1124)) && (surfacesNumber > m_StatusWrapper))
+                if ((curFEA.name == StrategyVisitorWrapper.LogoutModel(1124)) && (surfacesNumber > m_Count1))
                 {
                     curveAux = new List<int>();
-                    curvesNumber = m_StatusWrapper;
+                    curvesNumber = m_Count1;
                     while (curvesNumber < surfacesNumber)
                     {
                         curveAux.Add(curvesNumber + 1);
@@ -289,11 +289,11 @@ namespace Obdanix.FEA
         /// </summary>
         public override void SetSolutionAndLoadCase(IMechanicalSolution aSolution, int aModeOrLoadCaseValue)
         {
-            _IssuerWrapper = aSolution;
-            m_GlobalWrapper = aModeOrLoadCaseValue;
-            _SetterWrapper = aSolution.GetAnalysisModel();
-            _PolicyWrapper = ((StructureCode)_SetterWrapper.CalculationCode).AnchorCode;
-            stubWrapper = _SetterWrapper.FindLoadCase(m_GlobalWrapper);
+            m_Solution = aSolution;
+            m_Count3 = aModeOrLoadCaseValue;
+            m_Model = aSolution.GetAnalysisModel();
+            m_AnchorCode = ((StructureCode)m_Model.CalculationCode).AnchorCode;
+            m_LoadCase = m_Model.FindLoadCase(m_Count3);
         }
     }
 }

@@ -45,9 +45,9 @@ namespace Obdanix.FEA
 
             // Multiplier turning solver lengths in metres into the model small-distance unit;
             // 0.001 times the reciprocal of that unit multiplier.
-            gapMultiplier = 0.001 / _SetterWrapper.Units.GetUnitMultiplier(UNIT.SMALLDISTANCE);
+            gapMultiplier = 0.001 / m_Model.Units.GetUnitMultiplier(UNIT.Displacement);
             // Solver stresses are converted with 1e6 divided by the high-stress unit multiplier.
-            stressScale = 1000000.0000 / _SetterWrapper.Units.GetUnitMultiplier(UNIT.HIGHSTRESS);
+            stressScale = 1000000.0000 / m_Model.Units.GetUnitMultiplier(UNIT.Stress);
             fileH = IntPtr.Zero;
 
             FEABaseConfiguration.OpenMED(aMEDFile, ref fileH);
@@ -100,14 +100,14 @@ namespace Obdanix.FEA
             stream.Close();
 
             // Text that does not parse as a number is reported as 0.
-            double.TryParse(queueWrapper.HeightTextbox.Text, out height);
-            double.TryParse(m_SerializerWrapper.SizeTextbox.Text, out meshSize);
+            double.TryParse(m_PropertiesPage.HeightTextbox.Text, out height);
+            double.TryParse(m_MeshDefinitionPage.SizeTextbox.Text, out meshSize);
             results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(120), owner.analyseName);
             results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(124), owner.studyName);
             results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(136), name);
             results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(148), height.ToString());
             results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(892), meshSize.ToString());
-            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(152), iteratorWrapper.Node.Name);
+            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(152), m_AnchorPlate.Node.Name);
             results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(160), owner.currentModeOrLoadCaseIndex.ToString());
             // The equilibrium error is a fraction and is shown as a percentage with one decimal.
             results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(140), StrUtils.Format(staticEquilibrium * 100, 1, 1));
@@ -115,15 +115,35 @@ namespace Obdanix.FEA
             results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(128), StrUtils.Format(maxStress, 1, 2));
             results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(132), StrUtils.Format(maxStrain, 1, 2));
             results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(144), StrUtils.Format(maxFastener, 1, 2));
-            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(232), roleWrapper);
-            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(236), _RuleWrapper);
-            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(240), _WorkerWrapper);
+            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(232), m_ReportTemplateFilename);
+            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(236), m_ReportTableDefinitionFilename);
+            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(240), m_ReportFilename);
 
-            m_InitializerWrapper.tbStaticEquilibrium.Text = StrUtils.Format(staticEquilibrium * 100, 1, 1);
-            m_InitializerWrapper.tbMaxDisplacement.Text = StrUtils.Format(maxDisplacement, 1, 2);
-            m_InitializerWrapper.tbMaxStress.Text = StrUtils.Format(maxStress, 1, 2);
-            m_InitializerWrapper.tbMaxStrain.Text = StrUtils.Format(maxStrain, 1, 2);
-            m_InitializerWrapper.tbMaxFastener.Text = StrUtils.Format(maxFastener, 1, 2);
+            m_ResultPage.tbStaticEquilibrium.Text = StrUtils.Format(staticEquilibrium * 100, 1, 1);
+            m_ResultPage.tbMaxDisplacement.Text = StrUtils.Format(maxDisplacement, 1, 2);
+            m_ResultPage.tbMaxStress.Text = StrUtils.Format(maxStress, 1, 2);
+            m_ResultPage.tbMaxStrain.Text = StrUtils.Format(maxStrain, 1, 2);
+            m_ResultPage.tbMaxFastener.Text = StrUtils.Format(maxFastener, 1, 2);
+        }
+
+        /// <summary>
+        /// Writes the plate's command file, its restraint forces as the load (moments by 1000, as
+        /// the shell models write them), and the solver's export file beside it.
+        /// </summary>
+        private bool CreateVisitor(string aFilename)
+        {
+            using (StreamWriter sw = new StreamWriter(aFilename, false))
+            {
+                Obdanix.Aster.Core.AsterCommand aData = new Obdanix.Aster.Core.AsterCommand(StrategyVisitorWrapper.LogoutModel(560), StrategyVisitorWrapper.LogoutModel(612), "");
+                aData.AddField(StrategyVisitorWrapper.LogoutModel(504), StrategyVisitorWrapper.LogoutModel(416));
+                aData.Add_Ffield(StrategyVisitorWrapper.LogoutModel(616));
+                aData.Add_FfieldField(StrategyVisitorWrapper.LogoutModel(572), StrategyVisitorWrapper.LogoutModel(396));
+                aData.Add_FfieldField("", string.Format(StrategyVisitorWrapper.LogoutModel(620), m_Value2, m_Value3, m_Value4, m_Value5 * 1000, m_Value6 * 1000, m_Value7 * 1000));
+                aData.Output(sw);
+                sw.WriteLine(StrategyVisitorWrapper.LogoutModel(884));
+            }
+            WriteExportFile(aFilename, Path.ChangeExtension(aFilename, StrategyVisitorWrapper.LogoutModel(888)), aFilename + StrategyVisitorWrapper.LogoutModel(1168));
+            return true;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -144,7 +164,7 @@ namespace Obdanix.FEA
             AnchorForceCalculator calculator;
             double[] stressResults = null;
 
-            oldFilename = Path.Combine(owner.workingDirectory, _WorkerWrapper);
+            oldFilename = Path.Combine(owner.workingDirectory, m_ReportFilename);
 
             // A stale result file from an earlier run is removed first; a failed delete is ignored
             // so the analysis can still go on.
@@ -156,36 +176,36 @@ namespace Obdanix.FEA
 
             SetReportFilename("");
 
-            _IssuerWrapper = solution;
-            m_GlobalWrapper = modeOrLoadCaseValue;
-            _SetterWrapper = solution.GetAnalysisModel();
-            _PolicyWrapper = ((StructureCode)_SetterWrapper.CalculationCode).AnchorCode;
-            stubWrapper = _SetterWrapper.FindLoadCase(modeOrLoadCaseValue);
-            if (stubWrapper == null)
+            m_Solution = solution;
+            m_Count3 = modeOrLoadCaseValue;
+            m_Model = solution.GetAnalysisModel();
+            m_AnchorCode = ((StructureCode)m_Model.CalculationCode).AnchorCode;
+            m_LoadCase = m_Model.FindLoadCase(modeOrLoadCaseValue);
+            if (m_LoadCase == null)
             {
                 MessageBox.Show(string.Format(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(2060), modeOrLoadCaseValue));
                 return false;
             }
 
-            restraintForces = new double[_SetterWrapper.Restraints.Count * 6];
+            restraintForces = new double[m_Model.Restraints.Count * 6];
             solution.GetRestraintForces(modeOrLoadCaseValue, 0, ref restraintForces);
             // The plate restraint must belong to the analysis model; otherwise there is no slot
             // for its reactions and the analysis stops.
-            if (_SetterWrapper.Restraints.IndexOf(iteratorWrapper) == -1)
+            if (m_Model.Restraints.IndexOf(m_AnchorPlate) == -1)
             {
-                MessageBox.Show(string.Concat(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(2064), iteratorWrapper.Node.Name, Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(2068)));
+                MessageBox.Show(string.Concat(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(2064), m_AnchorPlate.Node.Name, Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(2068)));
                 return false;
             }
 
             // Each restraint owns six consecutive values in the reaction array, three forces then
             // three moments, so the restraint index times 6 gives its first value.
-            offset = _SetterWrapper.Restraints.IndexOf(iteratorWrapper) * 6;
-            m_DescriptorWrapper = restraintForces[offset];
-            collectionWrapper = restraintForces[offset + 1];
-            m_DefinitionWrapper = restraintForces[offset + 2];
-            m_RequestWrapper = restraintForces[offset + 3];
-            eventWrapper = restraintForces[offset + 4];
-            m_RegistryWrapper = restraintForces[offset + 5];
+            offset = m_Model.Restraints.IndexOf(m_AnchorPlate) * 6;
+            m_Value2 = restraintForces[offset];
+            m_Value3 = restraintForces[offset + 1];
+            m_Value4 = restraintForces[offset + 2];
+            m_Value5 = restraintForces[offset + 3];
+            m_Value6 = restraintForces[offset + 4];
+            m_Value7 = restraintForces[offset + 5];
 
             filename = Path.Combine(workingDirectory, string.Concat(analysisName, Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(2072)));
             if (!CreateVisitor(filename))
@@ -195,11 +215,11 @@ namespace Obdanix.FEA
 
             filename = Path.Combine(workingDirectory, string.Concat(analysisName, Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(2076)));
             reader = new System.IO.StreamReader(filename);
-            fastenerTensions = new double[iteratorWrapper.NbFasteners];
+            fastenerTensions = new double[m_AnchorPlate.NbFasteners];
             // The solver output holds one line per fastener with tension, x and y; these lines
             // must come before the compression and tension summary lines, so the count here has to
             // equal the fastener count the model was written with.
-            for (i = 0; i < iteratorWrapper.NbFasteners; i++)
+            for (i = 0; i < m_AnchorPlate.NbFasteners; i++)
             {
                 string[] fastenerValues = reader.ReadLine().Split(new char[] { ',' });
                 double.TryParse(fastenerValues[0], out fastenerTensions[i]);
@@ -228,12 +248,12 @@ namespace Obdanix.FEA
             // The sign applied to the restraint reactions flips only when the process factor is
             // exactly 1.0 and the load case is not signed; it must agree with the sign used for
             // the code check further down.
-            sign = (_ProcessWrapper != 1.0 || stubWrapper.IsSigned) ? 1 : -1;
-            axialForce = m_DefinitionWrapper * sign;
+            sign = (m_Value1 != 1.0 || m_LoadCase.IsSigned) ? 1 : -1;
+            axialForce = m_Value4 * sign;
             // Moments are moved from the restraint point to the attachment centre of gravity,
             // using the axial force times the lever arm in each direction.
-            momentX = m_RequestWrapper * sign + axialForce * iteratorWrapper.AttachCG.Y;
-            momentY = eventWrapper * sign - axialForce * iteratorWrapper.AttachCG.X;
+            momentX = m_Value5 * sign + axialForce * m_AnchorPlate.AttachCG.Y;
+            momentY = m_Value6 * sign - axialForce * m_AnchorPlate.AttachCG.X;
 
             equilibriumError = 0.0;
             // The axial check is skipped when the force magnitude is 10 or less, so tiny loads do
@@ -241,37 +261,37 @@ namespace Obdanix.FEA
             // threshold the error stays 0. Example: compression 120, tension 20, process factor 1
             // and axial force -100 give |(120 - 20 - 100) / -100| = 0.
             if (Math.Abs(axialForce) > 10.0)
-                equilibriumError = Math.Abs((compressionForce - tensionForce + _ProcessWrapper * axialForce) / axialForce);
+                equilibriumError = Math.Abs((compressionForce - tensionForce + m_Value1 * axialForce) / axialForce);
             // Each moment check only runs above the same threshold, and the equilibrium error kept
             // is the largest relative residual of the three checks.
             if (Math.Abs(momentX) > 10.0)
-                equilibriumError = Math.Max(equilibriumError, Math.Abs((compressionForce * compressionCenter.Y - tensionForce * tensionCenter.Y + _ProcessWrapper * momentX) / momentX));
+                equilibriumError = Math.Max(equilibriumError, Math.Abs((compressionForce * compressionCenter.Y - tensionForce * tensionCenter.Y + m_Value1 * momentX) / momentX));
             if (Math.Abs(momentY) > 10.0)
-                equilibriumError = Math.Max(equilibriumError, Math.Abs((-compressionForce * compressionCenter.X + tensionForce * tensionCenter.X + _ProcessWrapper * momentY) / momentY));
+                equilibriumError = Math.Max(equilibriumError, Math.Abs((-compressionForce * compressionCenter.X + tensionForce * tensionCenter.X + m_Value1 * momentY) / momentY));
 
             fastenerRatio = 0.0;
 
-            if (_PolicyWrapper != null)
+            if (m_AnchorCode != null)
             {
                 filename = Path.Combine(workingDirectory, string.Concat(analysisName, Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(2080)));
-                _PolicyWrapper.Output = new TextReport(filename, _SetterWrapper, -1, 0);
-                _PolicyWrapper.Output.AddTitle(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(2084));
-                _PolicyWrapper.Output.AddTitle(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(2088));
-                _PolicyWrapper.Output.AddTitle("");
-                _PolicyWrapper.Output.WriteTitles();
+                m_AnchorCode.Output = new TextReport(filename, m_Model, -1, 0);
+                m_AnchorCode.Output.AddTitle(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(2084));
+                m_AnchorCode.Output.AddTitle(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(2088));
+                m_AnchorCode.Output.AddTitle("");
+                m_AnchorCode.Output.WriteTitles();
 
                 // The code check works on a deep copy so that the changed tolerance and positions
                 // do not alter the plate in the model.
-                plate = iteratorWrapper.DeepClone();
+                plate = m_AnchorPlate.DeepClone();
                 plate.Tolerance = 0.0;
-                plate.Positions = m_ParamWrapper;
+                plate.Positions = m_Points;
 
-                isLevelCD = stubWrapper.Level == 'C' || stubWrapper.Level == 'D';
-                isDynamic = stubWrapper.IsDynamic;
+                isLevelCD = m_LoadCase.Level == 'C' || m_LoadCase.Level == 'D';
+                isDynamic = m_LoadCase.IsDynamic;
 
                 calculator = new AnchorForceCalculator();
                 calculator.SetAnchorPlate(plate);
-                calculator.CalculateShear(m_DescriptorWrapper, collectionWrapper, m_RegistryWrapper);
+                calculator.CalculateShear(m_Value2, m_Value3, m_Value7);
                 // Tension value is scaled by 1e6 before being passed to the calculator, matching
                 // the stress scale used when results are loaded.
                 calculator.SetTensionResults(tensionValue * 1000000.0, tensionForce, compressionForce, fastenerTensions, tensionCenter, compressionCenter);
@@ -279,9 +299,9 @@ namespace Obdanix.FEA
                 // This sign is the opposite rule from the equilibrium sign: it is -1 only when the
                 // process factor is 1.0 and the case is signed, so the code check receives
                 // reactions in its own convention.
-                sign = (_ProcessWrapper == 1.0 && stubWrapper.IsSigned) ? -1 : 1;
-                _PolicyWrapper.CalculateStresses(plate, _SetterWrapper, calculator, isLevelCD, isDynamic, m_DescriptorWrapper, collectionWrapper, m_DefinitionWrapper * sign, m_RequestWrapper * sign, eventWrapper * sign, m_RegistryWrapper, 0.0, 0.0, 0.0, ref stressResults);
-                _PolicyWrapper.Output.Dispose();
+                sign = (m_Value1 == 1.0 && m_LoadCase.IsSigned) ? -1 : 1;
+                m_AnchorCode.CalculateStresses(plate, m_Model, calculator, isLevelCD, isDynamic, m_Value2, m_Value3, m_Value4 * sign, m_Value5 * sign, m_Value6 * sign, m_Value7, 0.0, 0.0, 0.0, ref stressResults);
+                m_AnchorCode.Output.Dispose();
                 // Only the first entry of the code check results is kept, as the fastener ratio;
                 // without an anchor code the ratio stays 0.
                 fastenerRatio = stressResults[0];
@@ -309,7 +329,7 @@ namespace Obdanix.FEA
         {
             // Z inversion is only asked for when a plate is set and the process factor is exactly
             // 1.0.
-            return (iteratorWrapper != null) && (_ProcessWrapper == 1.0);
+            return (m_AnchorPlate != null) && (m_Value1 == 1.0);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -329,19 +349,19 @@ namespace Obdanix.FEA
             // These entries are updated or added so that saving again after loading never raises a
             // duplicate key error.
             if (results.ContainsKey(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(232)))
-                results[Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(232)] = roleWrapper;
+                results[Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(232)] = m_ReportTemplateFilename;
             else
-                results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(232), roleWrapper);
+                results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(232), m_ReportTemplateFilename);
 
             if (results.ContainsKey(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(236)))
-                results[Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(236)] = _RuleWrapper;
+                results[Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(236)] = m_ReportTableDefinitionFilename;
             else
-                results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(236), _RuleWrapper);
+                results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(236), m_ReportTableDefinitionFilename);
 
             if (results.ContainsKey(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(240)))
-                results[Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(240)] = _WorkerWrapper;
+                results[Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(240)] = m_ReportFilename;
             else
-                results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(240), _WorkerWrapper);
+                results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(240), m_ReportFilename);
 
             string debugStr = Newtonsoft.Json.JsonConvert.SerializeObject(results);
             File.WriteAllText(s, debugStr);
@@ -355,7 +375,7 @@ namespace Obdanix.FEA
 
             if (Obdanix.Wrappers.StrategyVisitorWrapper.CreateModel(132))
             {
-                roleWrapper = results[Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(232)];
+                m_ReportTemplateFilename = results[Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(232)];
             }
             else
             {
@@ -375,13 +395,13 @@ namespace Obdanix.FEA
                 loaded = true;
 
                 if (results.ContainsKey(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(232)))
-                    roleWrapper = results[Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(232)];
+                    m_ReportTemplateFilename = results[Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(232)];
             }
 
             if (results.ContainsKey(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(236)))
-                _RuleWrapper = results[Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(236)];
+                m_ReportTableDefinitionFilename = results[Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(236)];
             if (results.ContainsKey(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(240)))
-                _WorkerWrapper = results[Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(240)];
+                m_ReportFilename = results[Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(240)];
 
             return true;
         }
@@ -395,7 +415,7 @@ namespace Obdanix.FEA
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override Dictionary<string, string> GetReportMeshSizeProperties()
         {
-            return m_SerializerWrapper.GetReportMeshSizeProperties();
+            return m_MeshDefinitionPage.GetReportMeshSizeProperties();
         }
 
         internal static bool StopGetter()

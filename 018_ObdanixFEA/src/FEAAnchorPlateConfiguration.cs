@@ -51,6 +51,34 @@ namespace Obdanix.FEA
         {
         }
 
+        /// <summary>A configuration that reads back the saved data of the template's analysis.</summary>
+        public FEAAnchorPlateConfiguration(FEABaseTemplate aTemplate)
+          : this(aTemplate, "")
+        {
+        }
+
+        /// <summary>
+        /// The plate with its fasteners centred, or pushed outwards or inwards by the tolerance,
+        /// its pages joined to the window's callbacks. The plate keeps the restraint's Z.
+        /// </summary>
+        public FEAAnchorPlateConfiguration(FEABaseTemplate aTemplate, string aName, AnchorPlate aAnchorPlate, HolePositionOffset aHolePositionOffset)
+          : base(aTemplate, aName)
+        {
+            m_AnchorPlate = aAnchorPlate;
+            m_HolePositionOffset = aHolePositionOffset;
+            int side = aHolePositionOffset == HolePositionOffset.External ? 1 : aHolePositionOffset == HolePositionOffset.Internal ? -1 : 0;
+            m_Points = aAnchorPlate.GetFastenerPositions(-side, -side, side, side);
+            m_LoadCaseValues1 = new LoadCaseList();
+            m_LoadCaseValues2 = new LoadCaseList();
+            m_Value1 = -1.0;
+            m_Model = aTemplate.selectionController.model;
+            m_PropertiesPage = new FEAAnchorPlatePropertiesPage(aTemplate.onPropertyChanged);
+            m_MeshDefinitionPage = new FEASimpleMeshDefinitionPage(aTemplate.onMeshing, aAnchorPlate.tp);
+            m_AnalysisPage = new FEAAnalysisPage(aTemplate.onAnalyzing);
+            m_ResultPage = new FEAAnchorPlateResultPage(aTemplate.application, m_Model, aTemplate.onResultChanged, aTemplate.workingDirectory);
+            m_ReportingPage = new FEAReportingPage(aTemplate.application, aTemplate.workingDirectory, aTemplate.OnReporting);
+        }
+
         /// <summary>
         /// The page getters return the stored page fields as they are, with no creation on demand,
         /// so each one is null until that field is assigned.

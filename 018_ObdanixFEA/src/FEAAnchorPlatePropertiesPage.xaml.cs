@@ -22,6 +22,12 @@ namespace Obdanix.FEA
             InitializeComponent();
         }
 
+        /// <summary>The plate's values; Ok hands them to the window.</summary>
+        public FEAAnchorPlatePropertiesPage(Action aOnOkClickedAction) : this()
+        {
+            m_OnOkClickedAction = aOnOkClickedAction;
+        }
+
         /// <summary>
         /// Ok button event method
         /// </summary>

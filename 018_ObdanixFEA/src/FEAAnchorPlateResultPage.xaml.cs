@@ -77,8 +77,8 @@ namespace Obdanix.FEA
         /// <param name="aShowDimensions">Whether or not to show model dimensions</param>
         public void InitializeResultPage(PlotMode aPlotMode, double aFactor, bool aShowDimensions)
         {
-            tbMaxDisplacement.ToolTip = m_Model.Units.GetUnitLabel(UNIT.DISPLACEMENT);
-            tbMaxStress.ToolTip = m_Model.Units.GetUnitLabel(UNIT.STRESS);
+            tbMaxDisplacement.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Displacement);
+            tbMaxStress.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress);
             tbMaxStrain.ToolTip = "mm/m";
 
             // This is stored before the combos are changed, so the notification raised by the

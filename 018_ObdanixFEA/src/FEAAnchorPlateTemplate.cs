@@ -14,6 +14,14 @@ namespace Obdanix.FEA
     /// </summary>
     public class FEAAnchorPlateTemplate : FEABaseTemplate
     {
+        /// <summary>The template's data-file extension, its title, and no configuration yet.</summary>
+        public FEAAnchorPlateTemplate()
+        {
+            fileExtension = ".fap";
+            description = "Anchor plate (shell)";
+            configurations = new List<FEABaseConfiguration>();
+        }
+
         /// <summary>
         /// Set by either IsValid overload. Initialize builds configurations only when this holds a
         /// plate, so IsValid must run first.

@@ -18,6 +18,13 @@ namespace Obdanix.FEA
         private double _DefaultExtend = 0;
         private double _Extend = 0;
 
+        /// <summary>The bend's extension length; a change is handed to the window.</summary>
+        public FEABendPropertiesPage(Action aOnPropertyChanged)
+        {
+            InitializeComponent();
+            _OnPropertyChanged = aOnPropertyChanged;
+        }
+
         #endregion
 
         #region FEA BendPropertiesPage Functions

@@ -27,6 +27,13 @@ namespace Obdanix.FEA
             ;
         }
 
+        /// <summary>A solid model of a bend.</summary>
+        public FEABrickBendConfiguration(FEABaseTemplate aTemplate, string aName, Bend aBend) : base(aTemplate, aName)
+        {
+            m_Bend = aBend;
+            CreatePages(new FEABendPropertiesPage(aTemplate.onPropertyChanged), new FEABrickMeshDefinitionPage(aTemplate.onMeshing));
+        }
+
         /// <summary>Builds all necessary geometrical data for the FEA model</summary>
         public override bool Build(bool aFirstPass)
         {

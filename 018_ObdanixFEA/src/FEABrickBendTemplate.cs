@@ -15,6 +15,14 @@ namespace Obdanix.FEA
     /// </summary>
     public class FEABrickBendTemplate : FEABaseTemplate
     {
+        /// <summary>The template's data-file extension, its title, and no configuration yet.</summary>
+        public FEABrickBendTemplate()
+        {
+            fileExtension = ".fbb";
+            description = "Bend (solid)";
+            configurations = new List<FEABaseConfiguration>();
+        }
+
         #region Private Fields
 
         private Bend _SelectedBend;

@@ -21,6 +21,17 @@ namespace Obdanix.FEA
 		private double extend;
 		private double lineLength;
 
+		public FEABrickPipeConfiguration(FEABaseTemplate aTemplate, string aName) : base(aTemplate, aName)
+		{
+		}
+
+		/// <summary>A solid model of a pipe.</summary>
+		public FEABrickPipeConfiguration(FEABaseTemplate aTemplate, string aName, MetaPiping.Core.Pipe aPipe) : base(aTemplate, aName)
+		{
+			pipe = aPipe;
+			CreatePages(new FEAPipePropertiesPage(aTemplate.onPropertyChanged), new FEABrickMeshDefinitionPage(aTemplate.onMeshing));
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override bool Build(bool aFirstPass)
 		{

@@ -15,6 +15,14 @@ namespace Obdanix.FEA
     /// </summary>
     public class FEABrickPipeTemplate : FEABaseTemplate
     {
+        /// <summary>The template's data-file extension, its title, and no configuration yet.</summary>
+        public FEABrickPipeTemplate()
+        {
+            fileExtension = ".fbp";
+            description = "Pipe (solid)";
+            configurations = new List<FEABaseConfiguration>();
+        }
+
         private Pipe _Pipe;
 
         public override FEABaseTemplate Clone()

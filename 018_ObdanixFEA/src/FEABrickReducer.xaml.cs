@@ -18,11 +18,18 @@ namespace Obdanix.FEA
     public partial class FEABrickReducerPropertiesPage : Page
     {
         /// <summary>
-        /// Fields stay null until assigned elsewhere; the click handler tolerates a missing
-        /// callback.
+        /// Set by the constructor; the click handler tolerates a missing callback.
         /// </summary>
         private IObdanixApplication? mObdanixApplication;
         private Action? mOnResultChanged;
+
+        /// <summary>The reducer's lengths and radii; a change is handed to the window.</summary>
+        public FEABrickReducerPropertiesPage(IObdanixApplication aApplication, Action aOnResultChanged)
+        {
+            InitializeComponent();
+            mObdanixApplication = aApplication;
+            mOnResultChanged = aOnResultChanged;
+        }
 
         /// <summary>
         /// Defaults substitute for any entry that is not a positive number.

@@ -16,6 +16,14 @@ namespace Obdanix.FEA
 {
     public class FEABrickReducerTemplate : FEABaseTemplate
     {
+        /// <summary>The template's data-file extension, its title, and no configuration yet.</summary>
+        public FEABrickReducerTemplate()
+        {
+            fileExtension = ".fbr";
+            description = "Reducer (solid)";
+            configurations = new List<FEABaseConfiguration>();
+        }
+
         private Reducer? mReducer;
 
         /// <summary>

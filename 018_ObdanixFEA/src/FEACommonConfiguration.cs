@@ -41,6 +41,19 @@ namespace Obdanix.FEA
         {
         }
 
+        /// <summary>
+        /// The pages of a configuration of an element: its properties and mesh pages, then the
+        /// analysis, result and report pages, each joined to the window's callbacks.
+        /// </summary>
+        protected void CreatePages(Page aPropertiesPage, Page aMeshDefinitionPage)
+        {
+            propertiesPage = aPropertiesPage;
+            meshDefinitionPage = aMeshDefinitionPage;
+            analysisPage = new FEAAnalysisPage(owner.onAnalyzing);
+            resultPage = new FEADetailedResultPage(owner.application, owner.selectionController.model, owner.onResultChanged, owner.workingDirectory, owner.acceptCompression);
+            reportPage = new FEAReportingPage(owner.application, owner.workingDirectory, owner.OnReporting);
+        }
+
         public override Page GetPropertiesPage()
         {
             return propertiesPage;
@@ -589,8 +602,8 @@ namespace Obdanix.FEA
             double aStaticEquilibrium = 0;
             // The display factors turn solver output into model units. Displacements are scaled by
             // 0.001 and stresses by 1e6, each divided by the model's unit multiplier.
-            double aDisplacementFactor = 0.001 / model.Units.GetUnitMultiplier(UNIT.DISPLACEMENT);
-            double aStressFactor = 1.0e+6 / model.Units.GetUnitMultiplier(UNIT.STRESS);
+            double aDisplacementFactor = 0.001 / model.Units.GetUnitMultiplier(UNIT.Displacement);
+            double aStressFactor = 1.0e+6 / model.Units.GetUnitMultiplier(UNIT.Stress);
 
             IntPtr med = IntPtr.Zero;
             // The element count is read from the companion file with the changed extension. The
@@ -955,6 +968,46 @@ namespace Obdanix.FEA
         }
 
         /// <summary>
+        /// Writes the output command of the shell model: displacements, stresses and strains, and
+        /// with aCompression the compression field, to the results file.
+        /// </summary>
+        protected void Output2DResults(StreamWriter sw, bool aCompression)
+        {
+            AsterCommand aData = new AsterCommand(LogoutModel(976), "", "");
+            aData.AddField(LogoutModel(296), LogoutModel(300));
+            aData.AddField(LogoutModel(288), LogoutModel(980));
+            aData.Add_Ffield(LogoutModel(984));
+            aData.Add_FfieldField(LogoutModel(312), LogoutModel(308));
+            aData.Add_FfieldField(LogoutModel(948), LogoutModel(752));
+            aData.Add_FfieldField(LogoutModel(988), LogoutModel(992));
+            aData.Add_FfieldFieldSet();
+            aData.Add_FfieldField(LogoutModel(312), LogoutModel(308));
+            aData.Add_FfieldField(LogoutModel(948), LogoutModel(752));
+            aData.Add_FfieldField(LogoutModel(988), LogoutModel(1004));
+            aData.Add_FfieldFieldSet();
+            aData.Add_FfieldField(LogoutModel(312), LogoutModel(308));
+            aData.Add_FfieldField(LogoutModel(948), LogoutModel(752));
+            aData.Add_FfieldField(LogoutModel(988), LogoutModel(1008));
+            if (aCompression)
+            {
+                aData.Add_FfieldFieldSet();
+                aData.Add_FfieldField(LogoutModel(312), LogoutModel(308));
+                aData.Add_FfieldField(LogoutModel(948), LogoutModel(752));
+                aData.Add_FfieldField(LogoutModel(988), LogoutModel(1016));
+            }
+            aData.Output(sw);
+        }
+
+        /// <summary>
+        /// Writes the solver's export file beside the command file: the command file, the mesh
+        /// gmsh wrote and the results file the window reads back.
+        /// </summary>
+        protected void CreateExportFile(string aFilename)
+        {
+            WriteExportFile(aFilename, Path.ChangeExtension(aFilename, LogoutModel(888)), aFilename + LogoutModel(1168));
+        }
+
+        /// <summary>
         /// Reads the results of the solid model. Displacements, stress and strain are placed by the
         /// node number taken from each node name, then summarized.
         /// </summary>
@@ -972,8 +1025,8 @@ namespace Obdanix.FEA
             results.Clear();
 
             double aStaticEquilibrium = 0;
-            double aDisplacementFactor = 0.001 / model.Units.GetUnitMultiplier(UNIT.DISPLACEMENT);
-            double aStressFactor = 1.0e+6 / model.Units.GetUnitMultiplier(UNIT.STRESS);
+            double aDisplacementFactor = 0.001 / model.Units.GetUnitMultiplier(UNIT.Displacement);
+            double aStressFactor = 1.0e+6 / model.Units.GetUnitMultiplier(UNIT.Stress);
 
             IntPtr med = IntPtr.Zero;
             FEABaseConfiguration.OpenMED(Path.ChangeExtension(aMEDFile, LogoutModel(888)), ref med);

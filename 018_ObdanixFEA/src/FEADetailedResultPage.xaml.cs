@@ -68,8 +68,8 @@ namespace Obdanix.FEA
             FactorCombobox.SelectedIndex = PlotModeHelper.ConvertFactorToComboIndex(aFactor);
 
             tbStaticEquilibrium.ToolTip = StrategyVisitorWrapper.LogoutModel(2100);
-            tbMaxDisplacement.ToolTip = m_Model.Units.GetUnitLabel(UNIT.LENGTH);
-            tbMaxStress.ToolTip = m_Model.Units.GetUnitLabel(UNIT.PRESSURE);
+            tbMaxDisplacement.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
+            tbMaxStress.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Pressure);
             tbMaxStrain.ToolTip = StrategyVisitorWrapper.LogoutModel(2100);
             // The text boxes are disabled, so their tooltips would not show without
             // ShowOnDisabled.

@@ -27,6 +27,17 @@ namespace Obdanix.FEA
 
         private FEAGeo geo;
 
+        public FEAMeshBendConfiguration(FEABaseTemplate aTemplate, string aName) : base(aTemplate, aName)
+        {
+        }
+
+        /// <summary>A shell model of a bend; the mesh size starts at the wall thickness.</summary>
+        public FEAMeshBendConfiguration(FEABaseTemplate aTemplate, string aName, Bend aBend) : base(aTemplate, aName)
+        {
+            bend = aBend;
+            CreatePages(new FEABendPropertiesPage(aTemplate.onPropertyChanged), new FEASimpleMeshDefinitionPage(aTemplate.onMeshing, aBend.Thickness));
+        }
+
         public override bool Build(bool aFirstPass)
         {
             owner.design.Focus();

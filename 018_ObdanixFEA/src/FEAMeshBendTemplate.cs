@@ -13,6 +13,14 @@ namespace Obdanix.FEA
     /// </summary>
     public class FEAMeshBendTemplate : FEABaseTemplate
     {
+        /// <summary>The template's data-file extension, its title, and no configuration yet.</summary>
+        public FEAMeshBendTemplate()
+        {
+            fileExtension = ".fmb";
+            description = "Bend (shell)";
+            configurations = new List<FEABaseConfiguration>();
+        }
+
         private Bend mBend;
 
         /// <summary>

@@ -19,6 +19,17 @@ namespace Obdanix.FEA
         double m_Extend;
         double m_LineLength;
 
+        public FEAMeshPipeConfiguration(FEABaseTemplate aTemplate, string aName) : base(aTemplate, aName)
+        {
+        }
+
+        /// <summary>A shell model of a pipe; the mesh size starts at the wall thickness.</summary>
+        public FEAMeshPipeConfiguration(FEABaseTemplate aTemplate, string aName, Pipe aPipe) : base(aTemplate, aName)
+        {
+            m_Pipe = aPipe;
+            CreatePages(new FEAPipePropertiesPage(aTemplate.onPropertyChanged), new FEASimpleMeshDefinitionPage(aTemplate.onMeshing, aPipe.Thickness));
+        }
+
         // Methods
 
         public override bool Build(bool aFirstPass)
@@ -59,7 +70,7 @@ namespace Obdanix.FEA
             item.EntityData = entityIndex;
             owner.design.Entities.Add(item, Helper.WPFUtils.GetMapColor(mapValue));
 
-            string thickness = owner.selectionController.model.Units.ConvertFromMKSToString(UNIT.LENGTH, m_Pipe.Thickness, 20, false) + StrategyVisitorWrapper.LogoutModel(1076) + owner.selectionController.model.Units.GetUnitLabel(UNIT.LENGTH);
+            string thickness = owner.selectionController.model.Units.ConvertFromMKSToString(UNIT.Length, m_Pipe.Thickness, 20, false) + StrategyVisitorWrapper.LogoutModel(1076) + owner.selectionController.model.Units.GetUnitLabel(UNIT.Length);
             props.Add(owner.application.GetTranslated(StrategyVisitorWrapper.LogoutModel(1080)), thickness);
             props.Add(owner.application.GetTranslated(StrategyVisitorWrapper.LogoutModel(1084)), m_Pipe.Material.Name);
             // Element numbers in every group are fixed ids of the exported topology; they only

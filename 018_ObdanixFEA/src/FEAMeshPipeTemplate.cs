@@ -17,6 +17,14 @@ namespace Obdanix.FEA
     /// </summary>
     public class FEAMeshPipeTemplate : FEABaseTemplate
     {
+        /// <summary>The template's data-file extension, its title, and no configuration yet.</summary>
+        public FEAMeshPipeTemplate()
+        {
+            fileExtension = ".fmp";
+            description = "Pipe (shell)";
+            configurations = new List<FEABaseConfiguration>();
+        }
+
         Pipe m_Pipe = null;
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override FEABaseTemplate Clone()

@@ -51,6 +51,19 @@ namespace Obdanix.FEA
         {
         }
 
+        /// <summary>
+        /// A shell model of a reducer (it has no properties page); the mesh size starts at the
+        /// wall thickness.
+        /// </summary>
+        public FEAMeshReducerConfiguration(FEABaseTemplate aTemplate, string aName, Reducer aReducer) : base(aTemplate, aName)
+        {
+            reducer = aReducer;
+            meshDefinitionPage = new FEASimpleMeshDefinitionPage(aTemplate.onMeshing, aReducer.Thickness);
+            analysisPage = new FEAAnalysisPage(aTemplate.onAnalyzing);
+            resultPage = new FEADetailedResultPage(aTemplate.application, aTemplate.selectionController.model, aTemplate.onResultChanged, aTemplate.workingDirectory, aTemplate.acceptCompression);
+            reportingPage = new FEAReportingPage(aTemplate.application, aTemplate.workingDirectory, aTemplate.OnReporting);
+        }
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override Page GetPropertiesPage()
         {
@@ -222,7 +235,7 @@ namespace Obdanix.FEA
             // different colours.
             elementColor += 0.1;
 
-            string thicknessStr = owner.selectionController.model.Units.ConvertFromMKSToString(UNIT.thickness, ((Piping)reducer).Thickness, 20, false) + ModelVisitor.GetVersion() + owner.selectionController.model.Units.GetUnitLabel(UNIT.thickness);
+            string thicknessStr = owner.selectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, ((Piping)reducer).Thickness, 20, false) + ModelVisitor.GetVersion() + owner.selectionController.model.Units.GetUnitLabel(UNIT.Diameter);
 
             // Only the first group carries thickness and material; the groups after it are written
             // with an empty property set.

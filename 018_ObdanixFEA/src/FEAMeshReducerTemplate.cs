@@ -22,8 +22,12 @@ namespace Obdanix.FEA
     {
         Reducer m_Reducer;
 
+        /// <summary>The template's data-file extension, its title, and no configuration yet.</summary>
         public FEAMeshReducerTemplate()
         {
+            fileExtension = ".fmr";
+            description = "Reducer (shell)";
+            configurations = new List<FEABaseConfiguration>();
         }
     [MethodImpl(MethodImplOptions.NoInlining)]
 

@@ -15,6 +15,13 @@ namespace Obdanix.FEA
         private double mTmpExtend;
         private double mExtend;
 
+        /// <summary>The pipe's extension length; a change is handed to the window.</summary>
+        public FEAPipePropertiesPage(Action aChangedMethod)
+        {
+            InitializeComponent();
+            mChangedMethod = aChangedMethod;
+        }
+
         public void SetValues(double aExtend)
         {
             ExtendTextbox.Text = aExtend.ToString();

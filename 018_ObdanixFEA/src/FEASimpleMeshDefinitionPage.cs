@@ -17,6 +17,16 @@ namespace Obdanix.FEA
         private double m_DefaultMeshSize;
         private double m_MeshSize;
 
+        /// <summary>The mesh size, starting at the default; a change remeshes.</summary>
+        public FEASimpleMeshDefinitionPage(Action aOnMeshSizeChanged, double aDefaultMeshSize)
+        {
+            InitializeComponent();
+            m_OnMeshSizeChanged = aOnMeshSizeChanged;
+            m_DefaultMeshSize = aDefaultMeshSize;
+            m_MeshSize = aDefaultMeshSize;
+            SizeTextbox.Text = aDefaultMeshSize.ToString();
+        }
+
         /// <summary>
         /// TryParse sets m_MeshSize to 0 on unparseable text, and 0 is kept because only negatives
         /// fall back; "abc" gives 0, "-2" gives the default.

@@ -11,6 +11,21 @@ namespace Obdanix.FEA
         /// extension.
         /// </summary>
         private List<FEABaseTemplate> m_Templates;
+
+        /// <summary>Every template of the part, shells first.</summary>
+        public FEATemplateFactory()
+        {
+            m_Templates = new List<FEABaseTemplate>
+            {
+                new FEAAnchorPlateTemplate(),
+                new FEAMeshPipeTemplate(),
+                new FEAMeshBendTemplate(),
+                new FEAMeshReducerTemplate(),
+                new FEABrickPipeTemplate(),
+                new FEABrickBendTemplate(),
+                new FEABrickReducerTemplate()
+            };
+        }
         
         
         

@@ -60,6 +60,60 @@ namespace Obdanix.FEA
         private bool externalMode = false;
         private bool keepOnlyReport = false;
         private string studyDirectory = null;
+        /// <summary>Result values of a scripted analysis, kept when the window closes.</summary>
+        private Dictionary<string, string> externalResults = new Dictionary<string, string>();
+
+        /// <summary>
+        /// The window of one analysis of a template: its callbacks join the template's pages to
+        /// the mesh, the solver run, the results and the report. The mesher is gmsh beside the
+        /// program (else on the path), the solver the one the Aster plug-in's settings name.
+        /// </summary>
+        public FEAWindow(IObdanixApplication aApplication, ObdanixModule aModule, IMechanicalSolution aSolution, int aModeOrLoadCaseValue,
+            SelectionController aSelectionController, DrawController aDrawController, ReportController aReportController,
+            FEABaseTemplate aTemplate, string aStudyName, string aAnalyseName, string aWorkingDirectory)
+        {
+            InitializeComponent();
+            application = aApplication;
+            module = aModule;
+            solution = aSolution;
+            analysisMode = aModeOrLoadCaseValue;
+            selectionController = aSelectionController;
+            drawController = aDrawController;
+            reportController = aReportController;
+            template = aTemplate;
+            studyName = aStudyName;
+            analyseName = aAnalyseName;
+            workingDirectory = aWorkingDirectory;
+            gmsh = FindProgram("gmsh");
+            IObdanixSettingsController settings = application?.GetSettingsController();
+            if (settings != null)
+            {
+                bool custom = settings.GetSettingValue(Obdanix.Aster.MetaPiping.Annotations.EXE_NAP_4F495F69, Obdanix.Aster.MetaPiping.Annotations.PRICE_NAP_4839695A) as string == Obdanix.Aster.MetaPiping.Annotations.EXE_NAP_3F404B75;
+                aster = settings.GetSettingValue(Obdanix.Aster.MetaPiping.Annotations.EXE_NAP_4F495F69, custom ? Obdanix.Aster.MetaPiping.Annotations.PRICE_NAP_5E6B7040 : Obdanix.Aster.MetaPiping.Annotations.PRICE_NAP_05595C5B) as string ?? "";
+            }
+            template.Initialize(application, Engine.Scene(), workingDirectory, studyName, analyseName, analysisMode, selectionController, drawController,
+                RebuildConfiguration, BuildMesh, RunAnalysis, ResultChanged, DoReporting);
+            InitializeConfigurations();
+        }
+
+        /// <summary>A program beside this one (name.exe), else the first on the path, else "".</summary>
+        private static string FindProgram(string aName)
+        {
+            string local = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, aName + ".exe");
+            if (File.Exists(local))
+            {
+                return local;
+            }
+            foreach (string folder in (Environment.GetEnvironmentVariable("PATH") ?? "").Split(Path.PathSeparator))
+            {
+                string candidate = Path.Combine(folder, aName);
+                if (folder != "" && File.Exists(candidate))
+                {
+                    return candidate;
+                }
+            }
+            return "";
+        }
 
         private void OnWindowClosing(object sender, CancelEventArgs e)
         {
@@ -88,7 +142,7 @@ namespace Obdanix.FEA
             e.Cancel = false;
         }
 
-        public void ShowDialog(string aStudyDirectory, Dictionary<string, string> aOptions, bool aKeepOnlyReport)
+        public Dictionary<string, string> ShowDialog(string aStudyDirectory, Dictionary<string, string> aOptions, bool aKeepOnlyReport)
         {
             externalMode = true;
             studyDirectory = aStudyDirectory;
@@ -97,6 +151,7 @@ namespace Obdanix.FEA
             externalOptions = (aOptions != null) ? new Dictionary<string, string>(aOptions) : new Dictionary<string, string>();
             keepOnlyReport = aKeepOnlyReport;
             base.ShowDialog();
+            return externalResults;
         }
 
         public void ShowLegend(string aTitle, string aSubTitle, double aMin, double aMax)
@@ -424,8 +479,8 @@ namespace Obdanix.FEA
             design.Clear();
             design.ActiveViewport.DisplayMode = displayType.Flat;
             mesh.BuildEntity(design.Entities, design.Blocks, plotMode, plotFactor, System.Windows.Media.Colors.LightGray);
-            // Group and None plots carry no scalar field, so they show no legend.
-            if (plotMode == PlotMode.None || plotMode == PlotMode.Group)
+            // Group and Mesh plots carry no scalar field, so they show no legend.
+            if (plotMode == PlotMode.Mesh || plotMode == PlotMode.Group)
             {
                 HideLegend();
             }
@@ -480,13 +535,13 @@ namespace Obdanix.FEA
             {
                 case PlotMode.Displacement:
                 case PlotMode.IsoDisplacement:
-                    message = selectionController.model.Units.GetUnitLabel(UNIT.DISTANCE_MILLIMETERS);
+                    message = selectionController.model.Units.GetUnitLabel(UNIT.Displacement);
                     break;
                 case PlotMode.Stress:
                 case PlotMode.Compression:
                 case PlotMode.IsoStress:
                 case PlotMode.IsoCompression:
-                    message = selectionController.model.Units.GetUnitLabel(UNIT.PRESSURE_MILLIBAR);
+                    message = selectionController.model.Units.GetUnitLabel(UNIT.Stress);
                     break;
                 case PlotMode.Strain:
                 case PlotMode.IsoStrain:
@@ -746,6 +801,7 @@ namespace Obdanix.FEA
             externalOptions = null;
             BuildMesh();
             RunAnalysis();
+            externalResults = new Dictionary<string, string>(configuration.GetReportValues());
             // If the template or table file is missing, no report is made. The window then closes
             // right away, after optionally removing the working directory.
             configuration.GetAllReportFilenames(out _, out string aTemplatefilename, out string aTabledefinitionfilename);

@@ -442,7 +442,7 @@ namespace Obdanix.FEA
         /// Opens the analysis window for a model other than the one being edited. The working
         /// directory is created if it is missing.
         /// </summary>
-        public void ShowWindow(
+        public Dictionary<string, string> ShowWindow(
             ObdanixModule aModule, 
             Obdanix.MetaPiping.Core.Model aModel, 
             IMechanicalSolution aSolution, 
@@ -470,7 +470,7 @@ namespace Obdanix.FEA
 
                 FEAWindow feaWindow = new FEAWindow(m_ObdanixApplication, aModule, aSolution, aModeOrLoadCaseValue, m_SelectionController, m_DrawController, m_ReportController, (FEABaseTemplate)aFEATemplate, aStudyName, aAnalyzeName, aWorkingDirectory);
                 feaWindow.TranslateAll();
-                feaWindow.ShowDialog(aStudyDirectory, aOptions, aKeepOnlyReport);
+                return feaWindow.ShowDialog(aStudyDirectory, aOptions, aKeepOnlyReport);
             }
             finally
             {
@@ -514,6 +514,13 @@ namespace Obdanix.FEA
         public int id = 0;
         public int point1id = 0;
         public int point2id = 0;
+
+        public FEAGeoLine(int aId, int aPoint1Id, int aPoint2Id)
+        {
+            id = aId;
+            point1id = aPoint1Id;
+            point2id = aPoint2Id;
+        }
     }
 
     public class FEAGeoArc
@@ -521,15 +528,33 @@ namespace Obdanix.FEA
         public int id = 0;
         public int point1id = 0;
         public int point2id = 0;
+
+        public FEAGeoArc(int aId, int aPoint1Id, int aPoint2Id)
+        {
+            id = aId;
+            point1id = aPoint1Id;
+            point2id = aPoint2Id;
+        }
     }
 
     public class FEAGeoSpline
     {
         public int id = 0;
         public int pointid = 0;
+
+        public FEAGeoSpline(int aId, int aPointId)
+        {
+            id = aId;
+            pointid = aPointId;
+        }
     }
     public class FEAGeoSurface
     {
         public int id = 0;
+
+        public FEAGeoSurface(int aId)
+        {
+            id = aId;
+        }
     }
 }

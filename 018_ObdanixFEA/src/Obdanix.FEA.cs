@@ -35,6 +35,23 @@ namespace Obdanix.FEA
 
         private double m_StressFactor;
 
+        /// <summary>
+        /// Fills the report of one analysis from its configuration and mesh; lengths and
+        /// displacements (in metres) are shown in the model's units, stresses as read.
+        /// </summary>
+        public FEADocumentFiller(System.Windows.Threading.Dispatcher aDispatcher, string aStudyName, string aAnalysisName, FEABaseConfiguration aConfiguration, ShellMesh aMesh)
+        {
+            dispatcher = aDispatcher;
+            studyName = aStudyName;
+            analysisName = aAnalysisName;
+            m_Configuration = aConfiguration;
+            m_Mesh = aMesh;
+            Units units = aConfiguration.owner.selectionController.model.Units;
+            m_LengthFactor = 1d / units.GetUnitMultiplier(UNIT.Length);
+            m_DisplacementFactor = 1d / units.GetUnitMultiplier(UNIT.Displacement);
+            m_StressFactor = 1d;
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Dispose()
         {

@@ -18,6 +18,16 @@ namespace Obdanix.FEA
         {
             InitializeComponent();
         }
+
+        /// <summary>The earlier analyses to choose from, one list item each, carrying its template.</summary>
+        public SelectAnalysisWindow(Obdanix.SDK.IObdanixApplication aApplication, List<FEABaseTemplate> aTemplates) : this()
+        {
+            OKButton.IsEnabled = false;
+            foreach (FEABaseTemplate template in aTemplates)
+            {
+                lbAnalysis.Items.Add(new ListBoxItem { Content = template.analyseName, Tag = template });
+            }
+        }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public FEABaseTemplate GetSelectedTemplate()
         {

@@ -23,6 +23,15 @@ namespace Obdanix.FEA
 
         public ShellGroup group = null;
 
+        /// <summary>A shell of two to four nodes (a line, a triangle or a quadrangle).</summary>
+        public Shell(ShellNode aNode1, ShellNode aNode2, ShellNode aNode3, ShellNode aNode4)
+        {
+            node1 = aNode1;
+            node2 = aNode2;
+            node3 = aNode3;
+            node4 = aNode4;
+        }
+
         #region build entity
 
         [MethodImpl(MethodImplOptions.NoInlining)]

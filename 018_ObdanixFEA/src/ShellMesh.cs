@@ -29,6 +29,14 @@ namespace Obdanix.FEA
         public double min;
         public double max;
 
+        public ShellMesh(String aName)
+        {
+            name = aName;
+            nodes = new List<ShellNode>();
+            shells = new List<Shell>();
+            groups = new List<ShellGroup>();
+        }
+
         #region Private Methods
         private void ComputeColors(PlotMode aPlotMode, Color aDefaultColor)
         {

@@ -25,6 +25,12 @@ namespace Obdanix.FEA
     public double Compression;
     public double currentResult;
 
+    public ShellNode(int aId, double aX, double aY, double aZ)
+    {
+      id = aId;
+      coor = new System.Windows.Media.Media3D.Point3D(aX, aY, aZ);
+    }
+
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void ComputeColor(double aMinValue, double aMaxValue, PlotMode aPlotMode)
     {

@@ -19,6 +19,12 @@ namespace Obdanix.FEA
             InitializeComponent();
         }
 
+        /// <summary>The analysis button, which runs the solver through the window.</summary>
+        public FEAAnalysisPage(Action aOnAnalysisButtonClick) : this()
+        {
+            OnAnalysisButtonClick = aOnAnalysisButtonClick;
+        }
+
         /// <summary>
         /// Invokes the analysis callback
         /// </summary>

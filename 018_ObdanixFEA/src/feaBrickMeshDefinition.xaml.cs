@@ -27,6 +27,12 @@ namespace Obdanix.FEA
             InitializeComponent();
         }
 
+        /// <summary>The brick mesh's sizes and layers; a change remeshes.</summary>
+        public FEABrickMeshDefinitionPage(Action aOnPropertyChange) : this()
+        {
+            OnPropertyChange = aOnPropertyChange;
+        }
+
         /// <summary>
         /// Select button click event
         /// </summary>
