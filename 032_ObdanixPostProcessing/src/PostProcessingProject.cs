@@ -139,6 +139,11 @@ namespace Obdanix.PostProcessing
 
     public class RatingCurve
     {
+		public RatingCurve()
+		{
+			this.Values = new SortedList<double, double>();
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public Dictionary<string, object> GetProperties()
 		{

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.ComponentModel;
 using MetaPiping;
 using Obdanix.MetaPiping.Core;
@@ -54,6 +56,42 @@ namespace MetaPiping.Tests
             Assert.False(TransientUtils.TransientHasAscendantTimeStep(Steps(0, 9, 5)));
             Assert.False(TransientUtils.TransientHasAscendantTimeStep(Steps(1, 2)));
             Assert.False(TransientUtils.TransientHasAscendantTimeStep(new Transient()));
+        }
+
+        [Fact]
+        public void ThfEventTextFileGivesTheFunctionsTimeStepsAndNodeLoads()
+        {
+            Model model = new Model();
+            model.Nodes.Add(new Node("10"));
+            string file = Path.Combine(Path.GetTempPath(), "thf-" + Guid.NewGuid() + ".txt");
+            File.WriteAllLines(file, new[]
+            {
+                "EV1",
+                "Water hammer",
+                "2 3 1",
+                "F1 F2",
+                "10 100 0 0 1 0 0 5 2",
+                "0 0 0",
+                "0.1 1 -1",
+                "0.2 0.5\t0.25"
+            });
+            THFEvent thf = new THFEvent();
+            try
+            {
+                Assert.True(thf.LoadFromFile(file, model));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+
+            Assert.Equal(new[] { "F1", "F2" }, thf.FunctionIDs);
+            Assert.Equal(3, thf.NbTimeSteps);
+            Assert.Equal(0.25, thf.TimeHistories[2, 2]);
+            DynamicNodeLoad load = thf.NodeLoads[model.Nodes[0]];
+            Assert.Equal(100, load.Force.X);
+            Assert.Equal(1, load.ForceFunction);
+            Assert.Equal(2, load.MomentFunction);
         }
     }
 }

@@ -53,6 +53,21 @@ namespace MetaPiping.Tests
             Assert.Equal(2, errors.Count);
         }
 
+        // The flange check reads the allowed pressure off a rating curve, as the definition
+        // dialog stores it (temperature, pressure).
+        [Fact]
+        public void RatingCurveIsInterpolatedAndHeldAtItsEnds()
+        {
+            RatingCurve curve = new RatingCurve();
+            curve.Values.Add(20, 1.0e7);
+            curve.Values.Add(200, 0.8e7);
+
+            Assert.Equal(0.9e7, curve.GetRatedPressure(110), 6);
+            Assert.Equal(1.0e7, curve.GetRatedPressure(-10));
+            Assert.Equal(0.8e7, curve.GetRatedPressure(500));
+            Assert.True(double.IsNaN(new RatingCurve().GetRatedPressure(100)));
+        }
+
         [Fact]
         public void PostRImportOfAMissingFileFails()
         {
