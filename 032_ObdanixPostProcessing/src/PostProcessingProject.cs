@@ -9,6 +9,13 @@ using Obdanix.PostProcessing.Connections;
 namespace Obdanix.PostProcessing
 {
     public class PostGroup {
+		/// <summary>Six case or group slots with their factors, empty (0) until set.</summary>
+		public PostGroup()
+		{
+			this.Groups = new int[6];
+			this.Multipliers = new double[6];
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public Dictionary<string, object> GetProperties()
 		{

@@ -68,6 +68,64 @@ namespace MetaPiping.Tests
             Assert.True(double.IsNaN(new RatingCurve().GetRatedPressure(100)));
         }
 
+        // The solver's results of two cases at node 20: x displacements of 1 mm and -3 mm.
+        private class TwoCaseSolution : IMechanicalSolution
+        {
+            public Model Model;
+            public Model GetAnalysisModel() => Model;
+            public void GetDisplacements(int caseNumber, int loadset, ref double[] displacements)
+            {
+                Array.Clear(displacements, 0, displacements.Length);
+                displacements[6 * Model.Nodes[1].Index] = caseNumber == 1 ? 0.001 : -0.003;
+            }
+            public Model GetDesignModel() => throw new NotSupportedException();
+            public List<LoadCase> GetLoadCases() => throw new NotSupportedException();
+            public List<double> GetFrequencies() => throw new NotSupportedException();
+            public int GetNumberOfLoadsets(int caseNumber, ResultType type) => throw new NotSupportedException();
+            public List<double> GetTimeSteps(int caseNumber, ResultType type) => throw new NotSupportedException();
+            public void GetAccelerations(int caseNumber, int loadset, ref double[] accelerations) => throw new NotSupportedException();
+            public void GetReactions(int caseNumber, int loadset, ref double[] reactions) => throw new NotSupportedException();
+            public void GetForces(int caseNumber, int loadset, ref double[] forces) => throw new NotSupportedException();
+            public void GetRestraintForces(int caseNumber, int loadset, ref double[] forces) => throw new NotSupportedException();
+            public void GetModeShape(int mode, ref double[] modeShape) => throw new NotSupportedException();
+            public void GetStresses(int caseNumber, int loadset, int stressIndex, ref double[] stresses) => throw new NotSupportedException();
+            public void GetAllStresses(int caseNumber, int loadset, ref double[] stresses) => throw new NotSupportedException();
+            public double GetMaxStressRatio(bool includeTermal = false) => throw new NotSupportedException();
+            public List<string> GetStressIDList(int caseNumber) => throw new NotSupportedException();
+            public List<UNIT> GetStressUnitList(int caseNumber) => throw new NotSupportedException();
+            public void Dispose() { }
+        }
+
+        [Fact]
+        public void PostAnalysisCombinesTheGroupsAndWritesTheReport()
+        {
+            Model model = new Model();
+            model.Nodes.Add(new Node("10"));
+            model.Nodes.Add(new Node("20"));
+            ModelHelper.InitializeNodeIndex(model);
+            model.StaticCases.Add(new StaticCase(-1, 1, "Weight", '1'));
+            model.StaticCases.Add(new StaticCase(-1, 2, "Seismic", '1') { IsDynamic = true });
+            PostModel post = new PostModel(model);
+            post.Nodes.Add(new PostNode { Node = model.Nodes[1] });
+            // Group 101 doubles the static case 1; group 102 adds the dynamic (unsigned) case 2 to it.
+            PostGroup doubled = new PostGroup { Number = 101, Method = GroupCombinationMethod.Algebraic };
+            doubled.Groups[0] = 1;
+            doubled.Multipliers[0] = 2;
+            PostGroup mixed = new PostGroup { Number = 102, Method = GroupCombinationMethod.Algebraic };
+            mixed.Groups[0] = 101;
+            mixed.Groups[1] = 2;
+            post.Groups.Add(doubled);
+            post.Groups.Add(mixed);
+            string report = Path.Combine(folder, "P1.txt");
+
+            Assert.True(new PostAnalysis().Calculate(post, new Solution(null, new TwoCaseSolution { Model = model }), report));
+
+            Assert.Equal(GroupType.Signed, doubled.Type);
+            Assert.Equal(GroupType.Range, mixed.Type);
+            Assert.True(mixed.IsDynamic);
+            Assert.True(File.Exists(report));
+        }
+
         [Fact]
         public void PostRImportOfAMissingFileFails()
         {
