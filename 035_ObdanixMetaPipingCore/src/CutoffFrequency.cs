@@ -19,10 +19,8 @@ namespace Obdanix.MetaPiping.Core
         public double[] Correls;
         public double[] NormAreas;
 
-        /// <summary>
-        /// Works on the event's time histories (time in column 0, one column per function). The
-        /// 200 criteria frequencies run evenly up to the Nyquist frequency of the first time step.
-        /// </summary>
+        // The 200 frequencies the criteria are computed at, log-spaced from 0.1 Hz to 100 Hz (the
+        // chart's axis is logarithmic); the event's time histories hold time in column 0.
         public CutoffFrequency(THFEvent aEvent)
         {
             proccesorInfo = aEvent.TimeHistories;
@@ -32,10 +30,8 @@ namespace Obdanix.MetaPiping.Core
             DynAmpls = new double[200];
             Correls = new double[200];
             NormAreas = new double[200];
-            double step = m_CollectionInfo > 1 ? proccesorInfo[1, 0] - proccesorInfo[0, 0] : 0;
-            double nyquist = step > 0 ? 0.5 / step : 0;
             for (int i = 0; i < 200; i++)
-                Freqs[i] = nyquist * (i + 1) / 200;
+                Freqs[i] = 0.1 * Math.Pow(1000.0, i / 199.0);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

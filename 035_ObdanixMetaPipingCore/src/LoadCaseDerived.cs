@@ -8,13 +8,15 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class CombiCase : LoadCase, IDuplicatable
     {
+        // SetProperties clears and refills Cases and Multipliers, so both start empty, not null.
         public CombiCase()
         {
             Cases = new List<LoadCase>();
             Multipliers = new List<double>();
         }
 
-        public CombiCase(int line, int number, string title, char equation) : base(line, number, title, equation)
+        public CombiCase(int aLineNumber, int aCaseNumber, string aTitle, char aEquation)
+            : base(aLineNumber, aCaseNumber, aTitle, aEquation)
         {
             Cases = new List<LoadCase>();
             Multipliers = new List<double>();
@@ -262,17 +264,18 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class StressCase : LoadCase, IDuplicatable
     {
-        /// <summary>A stress case has three component slots (A, B, C), empty until set.</summary>
+        // Three slots (A, B, C) that GetProperties and SetProperties address by index.
         public StressCase()
         {
             Cases = new List<LoadCase> { null, null, null };
-            Multipliers = new List<double> { 1.0, 1.0, 1.0 };
+            Multipliers = new List<double> { 0, 0, 0 };
         }
 
-        public StressCase(int line, int number, string title, char equation) : base(line, number, title, equation)
+        public StressCase(int aLineNumber, int aCaseNumber, string aTitle, char aEquation)
+            : base(aLineNumber, aCaseNumber, aTitle, aEquation)
         {
             Cases = new List<LoadCase> { null, null, null };
-            Multipliers = new List<double> { 1.0, 1.0, 1.0 };
+            Multipliers = new List<double> { 0, 0, 0 };
         }
 
         /// <summary>

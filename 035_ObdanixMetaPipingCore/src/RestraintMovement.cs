@@ -17,7 +17,9 @@ namespace Obdanix.MetaPiping.Core
       public RestraintMovement(int line) : base(line){}
       public RestraintMovement(int line, Vector3D aTranslation, Vector3D aRotation, bool aLocal) : base(line)
       {
-          Translation = aTranslation; Rotation = aRotation; Local = aLocal;
+          Translation = aTranslation;
+          Rotation = aRotation;
+          Local = aLocal;
       }
       
       /// <summary>

@@ -4,9 +4,15 @@ namespace Obdanix.MetaPiping.Core
 {
     public class StaticCase : LoadCase, IDuplicatable
     {
-        public StaticCase() { }
+        // The per-element and per-node collections start null: the getters then use the defaults.
+        public StaticCase()
+        {
+        }
 
-        public StaticCase(int line, int number, string title, char equation) : base(line, number, title, equation) { }
+        public StaticCase(int aLineNumber, int aCaseNumber, string aTitle, char aEquation)
+            : base(aLineNumber, aCaseNumber, aTitle, aEquation)
+        {
+        }
 
         #region general
 

@@ -58,23 +58,23 @@ namespace Obdanix.MetaPiping.Pages
                 // Tooltips show the unit label and stay visible when the box is disabled. CL and
                 // BL use length units, and the others use diameter units.
                 this.TN.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-                this.TN.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.DIAMETER);
+                this.TN.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Diameter);
                 this.RP.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-                this.RP.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.DIAMETER);
+                this.RP.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Diameter);
                 this.PD.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-                this.PD.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.DIAMETER);
+                this.PD.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Diameter);
                 this.R2.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-                this.R2.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.DIAMETER);
+                this.R2.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Diameter);
                 this.RX.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-                this.RX.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.DIAMETER);
+                this.RX.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Diameter);
                 this.RE.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-                this.RE.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.DIAMETER);
+                this.RE.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Diameter);
                 this.CL.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-                this.CL.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.LENGTH);
+                this.CL.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
                 this.BL.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-                this.BL.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.LENGTH);
+                this.BL.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
                 this.L1.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-                this.L1.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.DIAMETER);
+                this.L1.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Diameter);
             }
         }
 
@@ -97,7 +97,7 @@ namespace Obdanix.MetaPiping.Pages
 
             // Status and Tee are cleared before the loaded check, so no stale tee survives while
             // the page is not loaded.
-            NodeTeeStatus = NodeTeeStatus.NotATee;
+            NodeTeeStatus = NodeTeeStatus.Other;
             Tee = null;
 
             if (m_SelectionController == null || m_PageIsLoaded == false) return;
@@ -112,35 +112,35 @@ namespace Obdanix.MetaPiping.Pages
             Node node = m_SelectionController.selectedList[0] as Node;
             if (node == null) return;
 
-            NodeTeeStatus = ModelHelper.GetNodeTeeStatus(m_SelectionController.model, node, ref Tee);
+            NodeTeeStatus = ModelHelper.GetNodeTeeStatus(m_SelectionController.model, node, out Tee);
 
             // The list has to be rebuilt for this tee's material before CollectPool computes an
             // index into it.
             SortPool(Tee);
 
-            if (NodeTeeStatus == NodeTeeStatus.TeeExists)
+            if (NodeTeeStatus == NodeTeeStatus.Tee)
             {
                 // SelectedIndex is set before the text boxes are filled, because the change
                 // handler clears them.
                 TeeType.SelectedIndex = CollectPool(Tee, Tee.Type);
 
                 // Model values are stored in base units and converted to display units here.
-                TN.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.DIAMETER, Tee.TN, 20, false);
-                RP.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.DIAMETER, Tee.RP, 20, false);
-                PD.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.DIAMETER, Tee.PD, 20, false);
-                R2.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.DIAMETER, Tee.R2, 20, false);
-                RX.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.DIAMETER, Tee.RX, 20, false);
-                RE.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.DIAMETER, Tee.RE, 20, false);
-                L1.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.DIAMETER, Tee.L1, 20, false);
-                CL.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.LENGTH, Tee.Run1.DL.Length, 20, false);
-                BL.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.LENGTH, Tee.Branch.DL.Length, 20, false);
+                TN.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, Tee.TN, 20, false);
+                RP.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, Tee.RP, 20, false);
+                PD.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, Tee.PD, 20, false);
+                R2.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, Tee.R2, 20, false);
+                RX.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, Tee.RX, 20, false);
+                RE.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, Tee.RE, 20, false);
+                L1.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, Tee.L1, 20, false);
+                CL.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Length, Tee.Run1.DL.Length, 20, false);
+                BL.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Length, Tee.Branch.DL.Length, 20, false);
 
                 ChkVar.IsChecked = Tee.Taper;
 
                 // An existing tee's type can be changed only when the node reports BothWeldEnd.
-                TeeType.IsEnabled = (ModelHelper.GetNodeTeeStatus(m_SelectionController.model, node) == NodeTeeStatus.BothWeldEnd);
+                TeeType.IsEnabled = (ModelHelper.GetNodeTeeStatus(m_SelectionController.model, node) == NodeTeeStatus.ThreePipesRegular);
             }
-            else if (NodeTeeStatus == NodeTeeStatus.TeeToCreate)
+            else if (NodeTeeStatus == NodeTeeStatus.ThreePipesRegular)
             {
                 // A new tee defaults to a welding tee.
                 TeeType.SelectedIndex = CollectPool(Tee, Obdanix.MetaPiping.Core.TeeType.WeldingTee);
@@ -190,9 +190,9 @@ namespace Obdanix.MetaPiping.Pages
 
                                 // With no matching tee item, a welded-tee entry in the
                                 // specification gives the collector and branch lengths.
-                                if (m_SpecificationController.WeldingTeeExists(dn, dn2, ref collectorLength, ref branchLength, ref limitLength))
+                                if (m_SpecificationController.WeldingTeeExists(dn, dn2, out collectorLength, out branchLength, out limitLength))
                                 {
-                                    TeeType.SelectedIndex = CollectPool(Tee, Obdanix.MetaPiping.Core.TeeType.WeldedTee);
+                                    TeeType.SelectedIndex = CollectPool(Tee, Obdanix.MetaPiping.Core.TeeType.WeldingTee);
                                     CL.Text = collectorLength.ToString();
                                     BL.Text = branchLength.ToString();
                                     ChkVar.IsChecked = false;
@@ -202,12 +202,12 @@ namespace Obdanix.MetaPiping.Pages
                     }
                 }
             }
-            else if (NodeTeeStatus != NodeTeeStatus.NotATee)
+            else if (NodeTeeStatus != NodeTeeStatus.Other)
             {
                 // Other tee statuses default to an unreinforced fabricated tee. The type can be
                 // changed only when both ends are weld ends.
-                TeeType.SelectedIndex = CollectPool(Tee, Obdanix.MetaPiping.Core.TeeType.UnreinforcedFabricatedTee);
-                TeeType.IsEnabled = (NodeTeeStatus == NodeTeeStatus.BothWeldEnd);
+                TeeType.SelectedIndex = CollectPool(Tee, Obdanix.MetaPiping.Core.TeeType.Fabricated);
+                TeeType.IsEnabled = (NodeTeeStatus == NodeTeeStatus.ThreePipesRegular);
             }
         }
 
@@ -234,27 +234,27 @@ namespace Obdanix.MetaPiping.Pages
 
             // Polyethylene gets only two entries: WeldingTee at index 0 and
             // UnreinforcedFabricatedTee at index 1.
-            if (pairMaterial == MaterialType.polyethylene)
+            if (pairMaterial == MaterialType.HDPE)
             {
-                AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.UnreinforcedFabricatedTee);
+                AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.Fabricated);
                 return;
             }
 
-            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.WeldedTee);
-            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.UnreinforcedFabricatedTee);
-            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.ReinforcedFabricatedTee);
-            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.ExtrudedTee);
+            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.WeldingTee);
+            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.Fabricated);
+            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.FabricatedReinfXsBranch);
+            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.ExtrudedOutlet);
 
             // GRP stops after ExtrudedTee, so its list holds indexes 0 to 4.
-            if (pairMaterial == MaterialType.grp)
+            if (pairMaterial == MaterialType.Composite)
             {
                 return;
             }
 
             AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.Weldolet);
-            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.Sweepolet);
+            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.SweepoletFlush);
             AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.BranchConnection);
-            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.ContourInsert);
+            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.WeldedInContourInsert);
             AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.ExtrudedOutlet);
             AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.ForgedTee);
             AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.SocketWeldTee);
@@ -274,7 +274,7 @@ namespace Obdanix.MetaPiping.Pages
         {
             MaterialType pairMaterial = ModelHelper.GetTeeMaterialType(tee, m_SpecificationController.currentPipingValues.SpecMaterial);
 
-            if (pairMaterial == MaterialType.polyethylene)
+            if (pairMaterial == MaterialType.HDPE)
             {
                 return (reference != Obdanix.MetaPiping.Core.TeeType.WeldingTee) ? 1 : 0;
             }
@@ -332,21 +332,21 @@ namespace Obdanix.MetaPiping.Pages
             ChkVar.IsChecked = false;
 
             // Carbon steel is the fallback when the selection is not a single node.
-            MaterialType pairMaterial = MaterialType.carbon_steel;
+            MaterialType pairMaterial = MaterialType.CarbonSteel;
 
             if (m_SelectionController.selectedList.Count == 1)
             {
                 Node node = m_SelectionController.selectedList[0] as Node;
                 if (node != null)
                 {
-                    NodeTeeStatus = ModelHelper.GetNodeTeeStatus(m_SelectionController.model, node, ref Tee);
+                    NodeTeeStatus = ModelHelper.GetNodeTeeStatus(m_SelectionController.model, node, out Tee);
                     pairMaterial = ModelHelper.GetTeeMaterialType(Tee, m_SpecificationController.currentPipingValues.SpecMaterial);
                 }
             }
 
             // For polyethylene and GRP, indexes 0 to 3 stand for different types or none at all,
             // so the non-special field sets are skipped.
-            bool isSpecialMaterial = pairMaterial == MaterialType.polyethylene || pairMaterial == MaterialType.grp;
+            bool isSpecialMaterial = pairMaterial == MaterialType.HDPE || pairMaterial == MaterialType.Composite;
 
             switch (TeeType.SelectedIndex)
             {
@@ -389,7 +389,7 @@ namespace Obdanix.MetaPiping.Pages
                     break;
                 // Index 4 is shown only for GRP.
                 case 4:
-                    if (pairMaterial == MaterialType.grp)
+                    if (pairMaterial == MaterialType.Composite)
                     {
                         RPText.Visibility = Visibility.Visible;
                         RP.Visibility = Visibility.Visible;
@@ -487,17 +487,17 @@ namespace Obdanix.MetaPiping.Pages
 
             bool taper = ChkVar.IsChecked.Value;
 
-            tn = m_SelectionController.model.Units.ConvertToMKS(UNIT.DIAMETER, tn);
-            rp = m_SelectionController.model.Units.ConvertToMKS(UNIT.DIAMETER, rp);
-            pd = m_SelectionController.model.Units.ConvertToMKS(UNIT.DIAMETER, pd);
-            r2 = m_SelectionController.model.Units.ConvertToMKS(UNIT.DIAMETER, r2);
-            rX = m_SelectionController.model.Units.ConvertToMKS(UNIT.DIAMETER, rX);
-            re = m_SelectionController.model.Units.ConvertToMKS(UNIT.DIAMETER, re);
-            l1 = m_SelectionController.model.Units.ConvertToMKS(UNIT.DIAMETER, l1);
+            tn = m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, tn);
+            rp = m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, rp);
+            pd = m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, pd);
+            r2 = m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, r2);
+            rX = m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, rX);
+            re = m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, re);
+            l1 = m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, l1);
 
             // CL and BL are passed to the unit conversion as raw text, not parsed here.
-            double cl = m_SelectionController.model.Units.ConvertToMKS(UNIT.LENGTH, CL.Text);
-            double bl = m_SelectionController.model.Units.ConvertToMKS(UNIT.LENGTH, BL.Text);
+            double cl = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, CL.Text);
+            double bl = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, BL.Text);
 
             return new CurrentTeeValues(Type, tn, rp, pd, r2, rX, re, l1, taper, cl, bl);
         }
