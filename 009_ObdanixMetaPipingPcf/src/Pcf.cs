@@ -53,7 +53,7 @@ namespace Obdanix.MetaPiping.Pcf
         {
             // The button is shown only for piping studies. Switching to any other study type
             // removes it.
-            if (aNewProject.GetCurrentStudy().Type == Obdanix.SDK.ObdanixModule.Pipng)
+            if (aNewProject.GetCurrentStudy().Type == Obdanix.SDK.ObdanixModule.Piping)
             {
                 if (!_ribbonGroup.Items.Contains(_pcfButton))
                 {

@@ -67,7 +67,7 @@ namespace Obdanix.MetaPiping.Pcf
                 return;
             }
 
-            Model model = new Model(ObdanixModule.OBDANIX_PIPING);
+            Model model = new Model(ObdanixModule.Piping);
             var layer = new Layer(DatabaseValue.WriteMerchant(0), true);
             model.Layers.Add(layer);
 

@@ -117,7 +117,7 @@ namespace Obdanix.MetaPiping.Pcf
                 PcfConverter.ConvertToMetal(GetFilename(), metaFilename, true);
                 if (File.Exists(metaFilename))
                 {
-                    Model model = new Model(ObdanixModule.OBDANIX_PIPING);
+                    Model model = new Model(ObdanixModule.Piping);
                     model.LoadFromFile(metaFilename);
                     _project.SetCurrentStudyGravity(model.ZVertical ? 1 : 0);
                     _project.SetCurrentStudyUnities((int)model.Units.UnitSystem);

@@ -85,7 +85,7 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     StudyModel study = (StudyModel)tab.Tag;
                     StudyTabPage header = (StudyTabPage)headerFrame.Content;
-                    header.Image.Source = study.Type == ObdanixModule.PIPING ? icon0 : icon1;
+                    header.Image.Source = study.Type == ObdanixModule.Piping ? icon0 : icon1;
                     header.Title.Foreground = new SolidColorBrush(Colors.Black);
                 }
             }
@@ -101,7 +101,7 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     StudyModel addedStudy = (StudyModel)addedTabItem.Tag;
                     currentPage = (StudyTabPage)addedFrame.Content;
-                    currentPage.Image.Source = addedStudy.Type == ObdanixModule.PIPING ? icon0B : icon1B;
+                    currentPage.Image.Source = addedStudy.Type == ObdanixModule.Piping ? icon0B : icon1B;
                     currentPage.Title.Foreground = new SolidColorBrush(Colors.White);
                     projectViewModel.SetCurrentStudy(addedStudy.StudyName);
                     UpdateGraph(false);
@@ -376,7 +376,7 @@ namespace Obdanix.MetaPiping.Pages
                 StudyTabPage pageTitle = new StudyTabPage();
                 pageTitle.Name = String.Format("HeadStudyPage{0}", i);
                 pageTitle.Title.Text = studyModel.StudyName;
-                pageTitle.Image.Source = studyModel.Type == ObdanixModule.PIPING ? icon0 : icon1;
+                pageTitle.Image.Source = studyModel.Type == ObdanixModule.Piping ? icon0 : icon1;
                 Frame headFrame = new Frame();
                 headFrame.Name = String.Format("HeadFrame{0}", i);
                 headFrame.NavigationService.Navigate(pageTitle);
@@ -387,7 +387,7 @@ namespace Obdanix.MetaPiping.Pages
                 StudiesTabControl.Items.Add(tab);
                 if (projectViewModel.GetCurrentStudyName() == studyModel.StudyName)
                 {
-                    pageTitle.Image.Source = studyModel.Type == ObdanixModule.PIPING ? icon0B : icon1B;
+                    pageTitle.Image.Source = studyModel.Type == ObdanixModule.Piping ? icon0B : icon1B;
                     pageTitle.Title.Foreground = new SolidColorBrush(Colors.White);
                     StudiesTabControl.SelectedItem = tab;
                     currentPage = pageTitle;
@@ -488,9 +488,9 @@ namespace Obdanix.MetaPiping.Pages
                         }
                         if (File.Exists(freFilename))
                         {
-                            Obdanix.MetaPiping.Core.Model conceptionModel = new Obdanix.MetaPiping.Core.Model(ObdanixModule.PIPING);
+                            Obdanix.MetaPiping.Core.Model conceptionModel = new Obdanix.MetaPiping.Core.Model(ObdanixModule.Piping);
                             conceptionModel.LoadFromFile(freFilename);
-                            if (projectViewModel.GetCurrentStudyType() == ObdanixModule.PIPING)
+                            if (projectViewModel.GetCurrentStudyType() == ObdanixModule.Piping)
                             {
                                 int freVersion = 15;
                                 int exportLink = 0;
@@ -659,9 +659,9 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     return false;
                 }
-                Obdanix.MetaPiping.Core.Model model = new Obdanix.MetaPiping.Core.Model(ObdanixModule.PIPING);
+                Obdanix.MetaPiping.Core.Model model = new Obdanix.MetaPiping.Core.Model(ObdanixModule.Piping);
                 model.LoadFromFile(tFile);
-                ObdanixModule fileType = model.CalculationCode is PipingCode ? ObdanixModule.PIPING : ObdanixModule.STRUCTURE;
+                ObdanixModule fileType = model.CalculationCode is PipingCode ? ObdanixModule.Piping : ObdanixModule.STRUCTURE;
                 if (projectViewModel.GetCurrentStudyType() != fileType)
                 {
                     MessageBox.Show(m_Application.GetTranslated("Type mismatch. Please select a solver that fits to selected spec"));
@@ -1075,7 +1075,7 @@ namespace Obdanix.MetaPiping.Pages
                 }
                 if (File.Exists(solutionCopyName))
                 {
-                    Obdanix.MetaPiping.Core.Model aPipingModel = new Obdanix.MetaPiping.Core.Model(ObdanixModule.PIPING);
+                    Obdanix.MetaPiping.Core.Model aPipingModel = new Obdanix.MetaPiping.Core.Model(ObdanixModule.Piping);
                     aPipingModel.LoadFromFile(solutionCopyName);
                     foreach (string specName in aPipingModel.Specifications)
                     {
@@ -1426,7 +1426,7 @@ namespace Obdanix.MetaPiping.Pages
                         if (existingProjectDirectory == "")
                         {
                             string newProjectDirectory = Path.Combine(aFolderDirectory, newProjectName);
-                            projectViewModel.CreateNewProject(newProjectDirectory, GraphCenter, "", "", ObdanixModule.PIPING);
+                            projectViewModel.CreateNewProject(newProjectDirectory, GraphCenter, "", "", ObdanixModule.Piping);
                             projectViewModel.NeedToRelocateNewProject = false;
                             FileUtils.EmptyDirectory(newProjectDirectory);
                             string projectFile = Path.Combine(exportDirectory, newProjectName + ".proj");
