@@ -152,7 +152,10 @@ namespace Obdanix.MetaPiping.Core
         // names; the kinds no member held get numbers of their own.
         WELDING = WeldingTee, Welded = WeldingTee, Other = NonStandard, FabricatedBranch = Fabricated,
         REDUCING = 13, StubIn = 14, ReinforcedStubIn = 15, FabricatedReinfXsBranch = 16, FabricatedSptBranch = 17,
-        FanType = 18, FabricatedOp = 19, OpenEnd = 20, Spare1 = 21
+        FanType = 18, FabricatedOp = 19, OpenEnd = 20, Spare1 = 21,
+        // Tee types the tee page (021) lists.
+        ForgedTee,
+        SocketWeldTee
     }
 
     /// <summary>Type of PipingClass <code>Enumeration</code></summary>
@@ -218,7 +221,10 @@ namespace Obdanix.MetaPiping.Core
         LinearAtEnd = 5,
         Linear = 6,
         Density = 7,
-        MaterialDensity = 8
+        MaterialDensity = 8,
+        // Mass given by a homologated curve or not (021 matrix page).
+        HOMOLOGATED_CURVE,
+        NOHOMOLOGATED_CURVE
     }
 
     /// <summary>Type of UNITSYSTEM <code>Enumeration</code></summary>
@@ -255,7 +261,10 @@ namespace Obdanix.MetaPiping.Core
         Settlement = 10,
         ColdSpring = 11,
         Dummy = 12,
-        UserDefined = 13
+        UserDefined = 13,
+        // Names the loads part (034) uses: live load cases of the LTM module and fastener cases.
+        LTMLive = 14,
+        Fastener = 15
     }
 
     /// <summary>Type of WeightOption <code>Enumeration</code></summary>
@@ -416,7 +425,13 @@ namespace Obdanix.MetaPiping.Core
         LeftRightHorn = 8,
         LeftJackLeg = 9,
         RightJackLeg = 10,
-        Unknown = -1
+        Unknown = -1,
+        // The stiffener layouts the anchor-plate drawing (025 StiffenerHelper) builds.
+        TOP_ONLY = 11,
+        BOTTOM_ONLY = 12,
+        BOTH = 13,
+        MIDDLE = 14,
+        MIDDLE_WITH_EXTRA = 15
     }
 
     /// <summary>Type of StratificationType <code>Enumeration</code></summary>
