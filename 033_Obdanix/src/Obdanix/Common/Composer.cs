@@ -7,6 +7,14 @@ namespace Obdanix.Common
 {
     internal partial class Composer
     {
+        /// <summary>
+        /// Start-up hook that the licence runtime's static constructors call; its table is not in
+        /// the project, so there is nothing to prepare.
+        /// </summary>
+        internal static void InitConsumer()
+        {
+        }
+
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static string MoveConsumer(string encoded)
         {

@@ -45,7 +45,7 @@ namespace Obdanix.Consumers
         [MethodImpl(MethodImplOptions.NoInlining)]
         static TestFieldConsumer()
         {
-            Composer.InitConsumer();
+            Common.Composer.InitConsumer();
             ItemPageLicense.SLV0fFIsptsZtjvFft17();
             m_IdentifierPage = new byte[0];
         }

@@ -30,7 +30,7 @@ namespace Obdanix.Licensing.Pools
         /// </summary>
         static UtilsPage()
         {
-            Composer.InitConsumer();
+            Common.Composer.InitConsumer();
         }
     }
 }

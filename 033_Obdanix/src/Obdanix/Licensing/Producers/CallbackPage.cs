@@ -42,7 +42,7 @@ namespace Obdanix.Licensing.Producers
         [MethodImpl(MethodImplOptions.NoInlining)]
         static CallbackPage()
         {
-            Composer.InitConsumer();
+            Common.Composer.InitConsumer();
             ItemPageLicense.SLV0fFIsptsZtjvFft17();
             _TokenPage = "";
         }
