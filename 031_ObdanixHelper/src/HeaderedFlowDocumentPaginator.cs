@@ -6,49 +6,53 @@ using System.Windows.Media;
 namespace Obdanix.Helper
 {
     /// <summary>
-    /// Prints a flow document with a header line (a title and the page number) in the top margin
-    /// of every page.
+    /// Prints a flow document page by page with the title in a header band and the page number in a
+    /// footer band (ResultFilePage and MetalEditorPage print through it).
     /// </summary>
     public class HeaderedFlowDocumentPaginator : DocumentPaginator
     {
         private readonly DocumentPaginator m_Paginator;
-        private readonly string m_Header;
-        private readonly double m_Left;
-        private readonly double m_Top;
+        private readonly string m_Title;
+        private readonly double m_HeaderHeight;
+        private readonly double m_FooterHeight;
 
-        public HeaderedFlowDocumentPaginator(FlowDocument aDocument, string aHeader, double aLeft, double aTop)
+        public HeaderedFlowDocumentPaginator(FlowDocument aDocument, string aTitle, double aHeaderHeight, double aFooterHeight)
         {
             m_Paginator = ((IDocumentPaginatorSource)aDocument).DocumentPaginator;
-            m_Header = aHeader;
-            m_Left = aLeft;
-            m_Top = aTop;
+            m_Title = aTitle;
+            m_HeaderHeight = aHeaderHeight;
+            m_FooterHeight = aFooterHeight;
         }
 
         public override DocumentPage GetPage(int pageNumber)
         {
             DocumentPage page = m_Paginator.GetPage(pageNumber);
-            DrawingVisual header = new DrawingVisual();
-            using (DrawingContext context = header.RenderOpen())
-            {
-                FormattedText text = new FormattedText(m_Header + "    " + (pageNumber + 1), CultureInfo.CurrentCulture,
-                    FlowDirection.LeftToRight, new Typeface("Courier New"), 10, Brushes.Black);
-                context.DrawText(text, new Point(m_Left, m_Top - text.Height));
-            }
             ContainerVisual visual = new ContainerVisual();
+            DrawingVisual bands = new DrawingVisual();
+            using (DrawingContext context = bands.RenderOpen())
+            {
+                Typeface typeface = new Typeface("Arial");
+                context.DrawText(Text(m_Title, typeface), new Point(60, m_HeaderHeight / 2));
+                context.DrawText(Text((pageNumber + 1).ToString(CultureInfo.InvariantCulture), typeface),
+                    new Point(page.Size.Width / 2, page.Size.Height - m_FooterHeight / 2));
+            }
             visual.Children.Add(page.Visual);
-            visual.Children.Add(header);
+            visual.Children.Add(bands);
             return new DocumentPage(visual, page.Size, page.BleedBox, page.ContentBox);
+        }
+
+        private static FormattedText Text(string aText, Typeface aTypeface)
+        {
+#pragma warning disable CS0618
+            return new FormattedText(aText ?? "", CultureInfo.CurrentCulture, FlowDirection.LeftToRight, aTypeface, 10, Brushes.Black);
+#pragma warning restore CS0618
         }
 
         public override bool IsPageCountValid => m_Paginator.IsPageCountValid;
 
         public override int PageCount => m_Paginator.PageCount;
 
-        public override Size PageSize
-        {
-            get { return m_Paginator.PageSize; }
-            set { m_Paginator.PageSize = value; }
-        }
+        public override Size PageSize { get => m_Paginator.PageSize; set => m_Paginator.PageSize = value; }
 
         public override IDocumentPaginatorSource Source => m_Paginator.Source;
     }

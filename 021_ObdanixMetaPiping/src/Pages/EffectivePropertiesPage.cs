@@ -34,8 +34,8 @@ namespace Obdanix.MetaPiping.Pages
         {
             m_IsActive = true;
             SelectionChanged();
-            OD.ToolTip = m_SelectionController.model.Units.GetUnitLabel(Core.UNIT.LOCAL);
-            WT.ToolTip = m_SelectionController.model.Units.GetUnitLabel(Core.UNIT.LOCAL);
+            OD.ToolTip = m_SelectionController.model.Units.GetUnitLabel(Core.UNIT.Diameter);
+            WT.ToolTip = m_SelectionController.model.Units.GetUnitLabel(Core.UNIT.Diameter);
 
         }
 
@@ -75,7 +75,7 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     // A node shows the page for Class1 but leaves both boxes empty, since only
                     // piping elements carry effective values.
-                    if (pCode.Class == Core.PipingClass.Class1)
+                    if (pCode.Class == Core.PipingClass.C1)
                     {
                         m_Frame.Height = 50;
                         expander.IsExpanded = true;
@@ -91,18 +91,18 @@ namespace Obdanix.MetaPiping.Pages
                             pCode = target.PipingCode;
                         }
 
-                        if (pCode.Class == Core.PipingClass.Class1)
+                        if (pCode.Class == Core.PipingClass.C1)
                         {
                             m_Frame.Height = 50;
                             expander.IsExpanded = true;
                             // Zero means no effective value and shows as an empty box.
                             // GetMKSProperties turns an empty box back into zero.
                             if (target.EffectiveDiameter != 0)
-                                OD.Text = m_SelectionController.model.Units.ConvertFromMKSToString(Core.UNIT.LOCAL, target.EffectiveDiameter, 20, false);
+                                OD.Text = m_SelectionController.model.Units.ConvertFromMKSToString(Core.UNIT.Diameter, target.EffectiveDiameter, 20, false);
                             else
                                 OD.Text = "";
                             if (target.EffectiveThickness != 0)
-                                WT.Text = m_SelectionController.model.Units.ConvertFromMKSToString(Core.UNIT.LOCAL, target.EffectiveThickness, 20, false);
+                                WT.Text = m_SelectionController.model.Units.ConvertFromMKSToString(Core.UNIT.Diameter, target.EffectiveThickness, 20, false);
                             else
                                 WT.Text = "";
                         }
@@ -128,8 +128,8 @@ namespace Obdanix.MetaPiping.Pages
                 effectiveWallThickness = 0.0;
             }
 
-            aMKSEffectiveDiameter = m_SelectionController.model.Units.ConvertToMKS(Core.UNIT.LOCAL, effectiveDiameter);
-            aMKSeffectiveThickness = m_SelectionController.model.Units.ConvertToMKS(Core.UNIT.LOCAL, effectiveWallThickness);
+            aMKSEffectiveDiameter = m_SelectionController.model.Units.ConvertToMKS(Core.UNIT.Diameter, effectiveDiameter);
+            aMKSeffectiveThickness = m_SelectionController.model.Units.ConvertToMKS(Core.UNIT.Diameter, effectiveWallThickness);
         }
         #endregion
         #region Event Handler
