@@ -17,7 +17,7 @@ namespace Obdanix.MetaPiping.Revision
 
         public Point3D ExternalPoint { get; set; }
 
-        public List<Node> ConnectedNodes { get; set; }
+        public List<Node> ConnectedNodes { get; set; } = new List<Node>();
 
         public double StaticFriction { get; set; }
 
