@@ -8,6 +8,8 @@ namespace Obdanix.MetaPiping.Project {
         {
 		}
 
+		public bool IsInitialized { get; set; }
+
         public virtual void OnInitializeObject(object source)
         {
         }

@@ -30,6 +30,23 @@ namespace Obdanix.PipeStress.MetaPiping
         GraphNodeFrame _nodeFrame;
         Graph_File_Page page;
         #endregion
+        public FreGraphNode(IObdanixApplication aApplication, ProjectViewModel aViewModel, Func<string, string, string> aGetNextDefaultNodeName, Action<bool> aProgressUpdate, Action aTriggerConnectionCreated, GraphNodeModel aModel)
+        {
+            _application = aApplication;
+            _projectViewModel = aViewModel;
+            _getNextDefaultNodeNameFunc = aGetNextDefaultNodeName;
+            _progressUpdateAction = aProgressUpdate;
+            _triggerConnectionCreated = aTriggerConnectionCreated;
+            nodeModel = aModel;
+            brick = new GraphNode();
+            brick.Name = nodeModel.NodeName;
+            brick.SpecialTag = this;
+            // The stored Y is 36 below the shown position (see SetNewPosition).
+            brick.Position = new System.Windows.Point(nodeModel.NodeX, nodeModel.NodeY - 36);
+            page = new Graph_File_Page();
+            page.OnFileChange += FreFileChanged;
+        }
+
 
         #region Method
         /// <summary>

@@ -33,6 +33,25 @@ namespace Obdanix.PipeStress.MetaPiping
         GraphNodeFrame _nodeFrame;
         Graph_POS_Page page; 
         #endregion
+        public PosGraphNode(IObdanixApplication aApplication, ProjectViewModel aViewModel, Func<string, string, string> aGetNextDefaultNodeName, Action<bool> aProgressUpdate, Action aTriggerConnectionCreated, GraphNodeModel aModel)
+        {
+            _application = aApplication;
+            _projectViewModel = aViewModel;
+            _getNextDefaultNodeNameFunc = aGetNextDefaultNodeName;
+            _progressUpdateAction = aProgressUpdate;
+            _triggerConnectionCreated = aTriggerConnectionCreated;
+            nodeModel = aModel;
+            brick = new GraphNode();
+            brick.Name = nodeModel.NodeName;
+            brick.SpecialTag = this;
+            // The stored Y is 36 below the shown position (see SetNewPosition).
+            brick.Position = new System.Windows.Point(nodeModel.NodeX, nodeModel.NodeY - 36);
+            page = new Graph_POS_Page();
+            if (_projectViewModel != null)
+                page.SetCurrentStudyDirectory(_projectViewModel.GetCurrentStudyDirectory());
+            page.OnFileChange += FileChanged;
+        }
+
 
         #region Method
 

@@ -2,6 +2,7 @@ using Obdanix.Graph.Controls;
 using Obdanix.MetaPiping.Pages;
 using Obdanix.MetaPiping.Project;
 using Obdanix.SDK;
+using Obdanix.SDK.Types.Attribution;
 using System;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -29,6 +30,23 @@ namespace Obdanix.PipeStress.MetaPiping
         GraphNodeFrame _nodeFrame;
         Graph_File_Page page;
         #endregion
+        public ThfGraphNode(IObdanixApplication aApplication, ProjectViewModel aViewModel, Func<string, string, string> aGetNextDefaultNodeName, Action<bool> aProgressUpdate, Action aTriggerConnectionCreated, GraphNodeModel aModel)
+        {
+            _application = aApplication;
+            _projectViewModel = aViewModel;
+            _getNextDefaultNodeNameFunc = aGetNextDefaultNodeName;
+            _progressUpdateAction = aProgressUpdate;
+            _triggerConnectionCreated = aTriggerConnectionCreated;
+            nodeModel = aModel;
+            brick = new GraphNode();
+            brick.Name = nodeModel.NodeName;
+            brick.SpecialTag = this;
+            // The stored Y is 36 below the shown position (see SetNewPosition).
+            brick.Position = new System.Windows.Point(nodeModel.NodeX, nodeModel.NodeY - 36);
+            page = new Graph_File_Page();
+            page.OnFileChange += ThfFileChanged;
+        }
+
 
         #region Method
         /// <summary>

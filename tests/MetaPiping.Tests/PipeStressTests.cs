@@ -1,0 +1,57 @@
+using System;
+using System.IO;
+using System.ComponentModel;
+using System.Linq;
+using MetaPiping;
+using Obdanix.MetaPiping.Core;
+using Obdanix.MetaPiping.Project;
+using Obdanix.Registry;
+using Obdanix.SDK;
+using Obdanix.Translation;
+using Xunit;
+
+namespace MetaPiping.Tests
+{
+    // The PipeStress solver plug-in as the host registry creates it: the one solver for PipeStress
+    // studies, and the piping codes and editions it accepts.
+    public class PipeStressTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "pipestress-" + Guid.NewGuid());
+        private readonly string configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+
+        public PipeStressTests()
+        {
+            LicenseManager.Validate(typeof(MainWindow));
+            Directory.CreateDirectory(folder);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(folder, "config"));
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void HostHandsOneSolverForPipeStressStudiesWithItsCodeEditions()
+        {
+            MainViewModel host = new MainViewModel(null, null, new Translator(), null, new PluginRegistry(null), null, "MetaPiping");
+            host.Initialize();
+
+            // Its workflow nodes make it a project ribbon plug-in as well.
+            IObdanixSolver solver = Assert.Single(host.EnumPluginSupportingInterface<IObdanixProjectRibbonPlugable>().OfType<IObdanixSolver>(),
+                s => s.IsCompatible(ObdanixModule.PipeStress));
+            var codes = (IObdanixPipingCodeObserver)solver;
+
+            // Code '1' runs from edition -9 to 27, and edition 0 is never one.
+            Assert.True(codes.SupportPipingCode('1', -9));
+            Assert.True(codes.SupportPipingCode('1', 27));
+            Assert.False(codes.SupportPipingCode('1', 0));
+            Assert.False(codes.SupportPipingCode('1', 28));
+            Assert.False(codes.SupportPipingCode('Z', 1));
+            Assert.Equal(36, codes.GetSupportedPipingCodeEditions('1').Count);
+            Assert.DoesNotContain(0, codes.GetSupportedPipingCodeEditions('0'));
+            Assert.Null(codes.GetSupportedPipingCodeEditions('Z'));
+        }
+    }
+}
