@@ -7,9 +7,9 @@ using Xunit;
 
 namespace MetaPiping.Tests
 {
-    // Core (035): the piping code stress check as the solver runs it (the code the study names,
-    // InitCalculation, a report, CalculateStresses over the solver's end forces), and the THF
-    // event files.
+    // Core (035): the piping, structure and anchor checks as the solver runs them (the code the
+    // study names, InitCalculation, a report, CalculateStresses over the solver's end forces), the
+    // comparison of two solutions and the THF event files.
     public class CoreCodeTests : IDisposable
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "corecode-" + Guid.NewGuid().ToString("N"));
@@ -18,19 +18,22 @@ namespace MetaPiping.Tests
 
         public void Dispose() => Directory.Delete(_dir, true);
 
-        // The solver's side: end forces of each element, six per end, for every case.
-        private sealed class EndForces : IMechanicalSolution
+        // The solver's side: the analysis model, its displacements and the end forces of each
+        // element (six per end) for every case.
+        private sealed class SolverResults : IMechanicalSolution
         {
             private readonly Dictionary<int, double[]> _forces;
-            public EndForces(Dictionary<int, double[]> forces) => _forces = forces;
+            public Model Model;
+            public double[] Displacements;
+            public SolverResults(Dictionary<int, double[]> forces) => _forces = forces;
             public void GetForces(int caseNumber, int loadset, ref double[] forces) => Array.Copy(_forces[caseNumber], forces, forces.Length);
-            public Model GetDesignModel() => null;
-            public Model GetAnalysisModel() => null;
+            public Model GetDesignModel() => Model;
+            public Model GetAnalysisModel() => Model;
             public List<LoadCase> GetLoadCases() => null;
             public List<double> GetFrequencies() => null;
             public int GetNumberOfLoadsets(int caseNumber, ResultType type) => 1;
             public List<double> GetTimeSteps(int caseNumber, ResultType type) => null;
-            public void GetDisplacements(int caseNumber, int loadset, ref double[] displacements) { }
+            public void GetDisplacements(int caseNumber, int loadset, ref double[] displacements) => Array.Copy(Displacements, displacements, displacements.Length);
             public void GetAccelerations(int caseNumber, int loadset, ref double[] accelerations) { }
             public void GetReactions(int caseNumber, int loadset, ref double[] reactions) { }
             public void GetRestraintForces(int caseNumber, int loadset, ref double[] forces) { }
@@ -38,7 +41,7 @@ namespace MetaPiping.Tests
             public void GetStresses(int caseNumber, int loadset, int stressIndex, ref double[] stresses) { }
             public void GetAllStresses(int caseNumber, int loadset, ref double[] stresses) { }
             public double GetMaxStressRatio(bool includeTermal = false) => 0;
-            public List<string> GetStressIDList(int caseNumber) => null;
+            public List<string> GetStressIDList(int caseNumber) => new List<string>();
             public List<UNIT> GetStressUnitList(int caseNumber) => null;
             public void Dispose() { }
         }
@@ -71,7 +74,7 @@ namespace MetaPiping.Tests
             PipingCode code = PipingCode.GetPipingCode('4', 2016, false, TeeModeling.Pipe);
             model.CalculationCode = code;
             string input = Path.Combine(_dir, "study.fre");
-            code.InitCalculation(model, new EndForces(forces), input, 0, -1);
+            code.InitCalculation(model, new SolverResults(forces), input, 0, -1);
             code.Output = new TextReport(Path.Combine(_dir, "study.out"), model, 50, 0);
             int nb = code.GetNbStresses(lc.Equation);
             stresses = new double[model.Elements.Count * 2 * nb];
@@ -169,7 +172,7 @@ namespace MetaPiping.Tests
         {
             StructureCode code = StructureCode.GetStructureCode('A', 1);
             model.CalculationCode = code;
-            code.InitCalculation(model, new EndForces(new Dictionary<int, double[]> { { 1, new double[] { 0, 0, 100000, 0, 0, 0, 0, 0, -100000, 0, 0, 0 } } }),
+            code.InitCalculation(model, new SolverResults(new Dictionary<int, double[]> { { 1, new double[] { 0, 0, 100000, 0, 0, 0, 0, 0, -100000, 0, 0, 0 } } }),
                 Path.Combine(_dir, "study.fre"), 0, -1);
             code.Output = new TextReport(Path.Combine(_dir, "members.out"), model, 50, 0);
             StaticCase lc = new StaticCase(-1, 1, "Tension", '2');
@@ -234,6 +237,33 @@ namespace MetaPiping.Tests
         {
             public bool Equals(double a, double b) => Math.Abs(a - b) < 1e-6;
             public int GetHashCode(double d) => 0;
+        }
+
+        [Fact]
+        public void TwoSolutionsAreComparedWithinTheirTolerances()
+        {
+            Model model = OnePipe();
+            double[] f = { 0, 0, 0, 10000, 0, 0, 0, 0, 0, 10000, 0, 0 };
+            SolverResults first = new SolverResults(new Dictionary<int, double[]> { { 1, f } }) { Model = model, Displacements = new double[12] };
+            SolverResults second = new SolverResults(new Dictionary<int, double[]> { { 1, f } }) { Model = model, Displacements = new double[12] };
+            first.Displacements[6] = 0.0100;
+            second.Displacements[6] = 0.0101;
+            ResultsComparator comparator = new ResultsComparator();
+            comparator.SetSolutions(first, second, new HashSet<Node>(), new HashSet<Element>(), new HashSet<Node>());
+            StaticCase lc = new StaticCase(-1, 1, "Weight", '2');
+
+            // 1 % apart: within 2 %, not within 0.5 % (both tolerances must be exceeded).
+            comparator.SetTolerances(0.02, 1e-5, 1, 1, 0, 1);
+            Assert.Equal(0, comparator.CompareLoadCase(lc));
+            comparator.SetTolerances(0.005, 1e-5, 1, 1, 0, 1);
+            Assert.Equal(-1, comparator.CompareLoadCase(lc));
+            Assert.Equal("20", comparator.nodeMaxD);
+            Assert.Equal(0.0001, comparator.epsAbsMaxD, 9);
+
+            // A second model whose nodes are not the first one's can't be compared.
+            second.Model = OnePipe();
+            comparator.SetSolutions(first, second, new HashSet<Node>(), new HashSet<Element>(), new HashSet<Node>());
+            Assert.Equal(1, comparator.CompareLoadCase(lc));
         }
     }
 }
