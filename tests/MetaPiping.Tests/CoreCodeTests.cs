@@ -265,5 +265,24 @@ namespace MetaPiping.Tests
             comparator.SetSolutions(first, second, new HashSet<Node>(), new HashSet<Element>(), new HashSet<Node>());
             Assert.Equal(1, comparator.CompareLoadCase(lc));
         }
+
+        [Fact]
+        public void SolverResultsAreReadInTheModelUnits()
+        {
+            Model model = OnePipe();
+            model.Units = new Units(UNITSYSTEM.Metric);
+            double[] f = { 0, 0, 5000, 10000, 0, 0, 0, 0, -5000, 10000, 0, 0 };
+            SolverResults results = new SolverResults(new Dictionary<int, double[]> { { 1, f } }) { Model = model, Displacements = new double[12] };
+            results.Displacements[6] = 0.01;
+            results.Displacements[11] = 0.002;
+            Solution solution = new Solution(null, results);
+
+            (Vector3D translation, Vector3D rotation) = solution.getDisplacements(1)[1];
+            Assert.Equal(new Vector3D(10, 0, 0), translation);
+            Assert.Equal(new Vector3D(0, 0, 0.002), rotation);
+            (Vector3D force, Vector3D moment) = solution.getForces(1)[0];
+            Assert.Equal(new Vector3D(0, 0, 5), force);
+            Assert.Equal(new Vector3D(10, 0, 0), moment);
+        }
     }
 }
