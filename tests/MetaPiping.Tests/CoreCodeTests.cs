@@ -61,7 +61,7 @@ namespace MetaPiping.Tests
             steel.Properties.Add(400.0, new Dictionary<string, double> { { "", 1.38e8 } });
             PipeSection section = new PipeSection(-1, "8in", 0.2, 0.01);
             model.Materials.Add(steel);
-            model.Elements.Add(new Pipe(-1, n1, n2, new Vector3D(1, 0, 0), steel, new Vector3D(0, 1, 0), section));
+            ModelHelper.AddElementToModel(model, new Pipe(-1, n1, n2, new Vector3D(1, 0, 0), steel, new Vector3D(0, 1, 0), section));
             model.DefaultRoomTemperature = 20;
             model.DefaultDesignCondition = new OperatingCondition(-1, 20, 0);
             model.ReindexNodesAndElements();
@@ -162,7 +162,7 @@ namespace MetaPiping.Tests
             BeamSection ipe = new BeamSection(-1, "IPE300") { Type = BeamSectionType.I, H = 0.3, B = 0.15, Tw = 0.0071, Tf = 0.0107,
                 A = 5.38e-3, Ix = 8.356e-5, Iy = 6.04e-6, WElx = 5.57e-4, WEly = 8.05e-5, WPlx = 6.28e-4, WPly = 1.25e-4, Wx = 2.1e-3, Wy = 3.2e-3, WT = 2.0e-5 };
             model.Materials.Add(s235);
-            model.Elements.Add(new Beam(-1, n1, n2, new Vector3D(2, 0, 0), s235, new Vector3D(0, 1, 0), ipe, MassModel.None, 0));
+            ModelHelper.AddElementToModel(model, new Beam(-1, n1, n2, new Vector3D(2, 0, 0), s235, new Vector3D(0, 1, 0), ipe, MassModel.None, 0));
             model.DefaultRoomTemperature = 20;
             model.ReindexNodesAndElements();
             return model;
@@ -283,6 +283,21 @@ namespace MetaPiping.Tests
             (Vector3D force, Vector3D moment) = solution.getForces(1)[0];
             Assert.Equal(new Vector3D(0, 0, 5), force);
             Assert.Equal(new Vector3D(10, 0, 0), moment);
+        }
+
+        [Fact]
+        public void PipestressCompatibilityFlagsNodeNamesLongerThanFourCharacters()
+        {
+            Model model = OnePipe();
+            model.CalculationCode = PipingCode.GetPipingCode('4', 2016, false, TeeModeling.Pipe);
+            model.CheckPIPESTRESSCompatibility();
+            Assert.Empty(model.Errors);
+
+            model.Nodes[1].Name = "12345";
+            model.CheckPIPESTRESSCompatibility();
+            FreError warning = Assert.Single(model.Errors);
+            Assert.Equal('w', warning.Type);
+            Assert.Contains("12345", warning.Description);
         }
     }
 }
