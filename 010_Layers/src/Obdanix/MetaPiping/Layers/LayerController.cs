@@ -38,10 +38,9 @@ namespace Obdanix.MetaPiping.Layers
 
         public void SelectTab(Page aTabPage, Obdanix.SDK.ObdanixModule aStudyType)
         {
-            // The layer page is not told of changes while its tab is hidden, so it reads the
-            // layers again when its tab is selected.
-            if (aTabPage is LayerEditorPage layerEditorPage)
-                layerEditorPage.RefreshLayers();
+            // The conception page calls this for every side tab it shows. Nothing in the part tells
+            // what the choice of tab changes for the current layer; the layer page itself is
+            // refreshed by the model and selection notifications of LayerEditor.
         }
 
         public void SetDesignModel(Model aModel)
