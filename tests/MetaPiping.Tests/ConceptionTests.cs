@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Media.Media3D;
+using MetaPiping;
+using Obdanix.MetaPiping.Conception;
+using Obdanix.MetaPiping.Core;
+using Obdanix.MetaPiping.Selection;
+using Obdanix.Registry;
+using Obdanix.Translation;
+using Xunit;
+using WorkplaneController = Obdanix.MetaPiping.Conception.DrawController;
+
+namespace MetaPiping.Tests
+{
+    // The design part (021) under its screens: the object handed to Python scripts, the workplane
+    // aid that starts a pipe at a node, and the SIF and restraint commands its pages issue, on the
+    // history and selection that the start creates.
+    public class ConceptionTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "conception-" + Guid.NewGuid());
+        private readonly string configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+        private readonly Model model = new Model();
+        private readonly CommandController commands = new CommandController();
+        private readonly SelectionController selection = new SelectionController();
+
+        public ConceptionTests()
+        {
+            Directory.CreateDirectory(folder);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(folder, "config"));
+            MainViewModel host = new MainViewModel(null, null, new Translator(), null, new PluginRegistry(null), null, "MetaPiping");
+            host.Initialize();
+            model.Layers.Add(new Layer());
+            model.Nodes.Add(new Node("10") { Coor = new Point3D(0, 0, 0) });
+            model.Nodes.Add(new Node("20") { Coor = new Point3D(2, 0, 0) });
+            ModelHelper.InitializeNodeIndex(model);
+            commands.SetApplication(host);
+            commands.model = model;
+            selection.SetApplication(host);
+            selection.model = model;
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
+            Directory.Delete(folder, true);
+        }
+
+        private Pipe PipeFrom10To20()
+        {
+            Pipe pipe = new Pipe { Node1 = model.Nodes[0], Node2 = model.Nodes[1], DL = new Vector3D(2, 0, 0) };
+            model.Nodes[0].Elements.Add(pipe);
+            model.Nodes[1].Elements.Add(pipe);
+            model.Elements.Add(pipe);
+            return pipe;
+        }
+
+        private DesignController ScriptApi()
+        {
+            return new DesignController(null, selection, commands, null, null, null, folder, folder, "PipeStress");
+        }
+
+        [Fact]
+        public void ScriptApiRunsItsCommandsThroughTheUndoHistory()
+        {
+            DesignController api = ScriptApi();
+            Pipe pipe = PipeFrom10To20();
+            UserSIF sif = new UserSIF { NodeAt = pipe.Node1, NodeAf = pipe.Node2, IsBodySIF = true };
+
+            api.executeCommand(new AddSifCommand(api.getMetal(), sif));
+            Assert.Same(model, api.getMetal());
+            Assert.Contains(sif, model.UserSIFs);
+
+            commands.UndoLastCommand();
+            Assert.Empty(model.UserSIFs);
+            Assert.Equal(folder, api.getScriptDirectory());
+        }
+
+        [Fact]
+        public void ScriptApiTellsTypesByTheirNamesAndBaseClasses()
+        {
+            DesignController api = ScriptApi();
+            Pipe pipe = PipeFrom10To20();
+            Assert.Equal("Pipe", api.getType(pipe));
+            Assert.True(api.isType(pipe, "Piping"));
+            Assert.True(api.isType(pipe, "Element"));
+            Assert.False(api.isType(pipe, "Node"));
+        }
+
+        [Fact]
+        public void ScriptApiGivesTheVerticalOfTheModel()
+        {
+            DesignController api = ScriptApi();
+            model.ZVertical = true;
+            Assert.Equal(new Vector3D(0, 0, 1), api.getVerticalVector());
+            model.ZVertical = false;
+            Assert.Equal(new Vector3D(0, 1, 0), api.getVerticalVector());
+        }
+
+        [Fact]
+        public void PipeStartedAtANodeTakesTheDirectionOfThePipeThere()
+        {
+            Pipe pipe = PipeFrom10To20();
+            WorkplaneController workplane = new WorkplaneController();
+            workplane.SetModel(model);
+            workplane.SetSelectionController(selection);
+
+            workplane.SetStartPoint(2, 0, 0);
+            Assert.Equal(2, workplane.startPoint.X);
+            Assert.Equal(new[] { (object)model.Nodes[1] }, selection.selectedList);
+            Assert.Equal(1, workplane.currentPipingValues.PipeDirection.X);
+            Assert.Equal(0, workplane.currentPipingValues.PipeDirection.Y);
+
+            // Away from every node the start point moves, but nothing is picked and the run has
+            // no direction.
+            workplane.SetStartPoint(5, 5, 0);
+            Assert.Equal(5, workplane.startPoint.Y);
+            Assert.Empty(selection.selectedList);
+            Assert.Null(workplane.currentPipingValues.PipeDirection);
+        }
+
+        [Fact]
+        public void SifPageAppliesNewAndChangedSifsAsOneStep()
+        {
+            Pipe pipe = PipeFrom10To20();
+            UserSIF existing = new UserSIF { NodeAt = pipe.Node1, IsBodySIF = false, SIFs = new Dictionary<string, double> { { "I", 1.5 } } };
+            model.UserSIFs.Add(existing);
+            UserSIF added = new UserSIF { NodeAt = pipe.Node1, NodeAf = pipe.Node2, IsBodySIF = true, SIFs = new Dictionary<string, double> { { "I", 2.0 } } };
+
+            commands.AddCommand(new ApplySifsCommand(model, new List<SifParameters>
+            {
+                new SifParameters(existing, new Dictionary<string, double> { { "I", 3.0 } }),
+                new SifParameters(added, null),
+            }));
+            Assert.Equal(3.0, existing.SIFs["I"]);
+            Assert.Contains(added, model.UserSIFs);
+
+            commands.UndoLastCommand();
+            Assert.Equal(1.5, existing.SIFs["I"]);
+            Assert.Equal(new[] { existing }, model.UserSIFs);
+        }
+
+        [Fact]
+        public void RestraintPageTurnsARestraintNonLinearOnItsNode()
+        {
+            LinearRestraint restraint = new LinearRestraint { Node = model.Nodes[0], Type = LinearRestraintType.Translational };
+            model.Restraints.Add(restraint);
+
+            commands.AddCommand(new ModifyRestraintToNonLinearRestraintCommand(model, new List<Restraint> { restraint },
+                CoordinateSystem.Global, null, "", 0, 0, 1, 1e6, 0.001, 1e6, 0, 0, 0.002, 2e6, 0, 0, 0.3, model.Layers[0], "NL"));
+            NonLinearRestraint nonLinear = Assert.IsType<NonLinearRestraint>(Assert.Single(model.Restraints));
+            Assert.Same(model.Nodes[0], nonLinear.Node);
+            Assert.Equal(0.002, nonLinear.Gapp);
+            Assert.Equal(new Vector3D(0, 0, 1), nonLinear.Direction);
+
+            commands.UndoLastCommand();
+            Assert.Same(restraint, Assert.Single(model.Restraints));
+        }
+    }
+}
