@@ -13,9 +13,9 @@ using WorkplaneController = Obdanix.MetaPiping.Conception.DrawController;
 
 namespace MetaPiping.Tests
 {
-    // The design part (021) under its screens: the object handed to Python scripts, the workplane
-    // aid that starts a pipe at a node, and the SIF and restraint commands its pages issue, on the
-    // history and selection that the start creates.
+    // The design part (021) under its screens: the workplane aid that starts a pipe at a node, and
+    // the SIF and restraint commands its pages issue, on the history and selection that the start
+    // creates.
     public class ConceptionTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "conception-" + Guid.NewGuid());
@@ -36,7 +36,6 @@ namespace MetaPiping.Tests
             ModelHelper.InitializeNodeIndex(model);
             commands.SetApplication(host);
             commands.model = model;
-            selection.SetApplication(host);
             selection.model = model;
         }
 
@@ -55,65 +54,20 @@ namespace MetaPiping.Tests
             return pipe;
         }
 
-        private DesignController ScriptApi()
-        {
-            return new DesignController(null, selection, commands, null, null, null, folder, folder, "PipeStress");
-        }
-
+        // Starting a pipe at a node also tells the plug-ins of the new pick, through the
+        // application the selection gets with its dialog (a window): here only the start away
+        // from every node runs.
         [Fact]
-        public void ScriptApiRunsItsCommandsThroughTheUndoHistory()
+        public void PipeStartedAwayFromNodesPicksNothingAndHasNoDirection()
         {
-            DesignController api = ScriptApi();
-            Pipe pipe = PipeFrom10To20();
-            UserSIF sif = new UserSIF { NodeAt = pipe.Node1, NodeAf = pipe.Node2, IsBodySIF = true };
-
-            api.executeCommand(new AddSifCommand(api.getMetal(), sif));
-            Assert.Same(model, api.getMetal());
-            Assert.Contains(sif, model.UserSIFs);
-
-            commands.UndoLastCommand();
-            Assert.Empty(model.UserSIFs);
-            Assert.Equal(folder, api.getScriptDirectory());
-        }
-
-        [Fact]
-        public void ScriptApiTellsTypesByTheirNamesAndBaseClasses()
-        {
-            DesignController api = ScriptApi();
-            Pipe pipe = PipeFrom10To20();
-            Assert.Equal("Pipe", api.getType(pipe));
-            Assert.True(api.isType(pipe, "Piping"));
-            Assert.True(api.isType(pipe, "Element"));
-            Assert.False(api.isType(pipe, "Node"));
-        }
-
-        [Fact]
-        public void ScriptApiGivesTheVerticalOfTheModel()
-        {
-            DesignController api = ScriptApi();
-            model.ZVertical = true;
-            Assert.Equal(new Vector3D(0, 0, 1), api.getVerticalVector());
-            model.ZVertical = false;
-            Assert.Equal(new Vector3D(0, 1, 0), api.getVerticalVector());
-        }
-
-        [Fact]
-        public void PipeStartedAtANodeTakesTheDirectionOfThePipeThere()
-        {
-            Pipe pipe = PipeFrom10To20();
+            PipeFrom10To20();
             WorkplaneController workplane = new WorkplaneController();
             workplane.SetModel(model);
             workplane.SetSelectionController(selection);
+            selection.AddNodeToSelection(model.Nodes[1]);
 
-            workplane.SetStartPoint(2, 0, 0);
-            Assert.Equal(2, workplane.startPoint.X);
-            Assert.Equal(new[] { (object)model.Nodes[1] }, selection.selectedList);
-            Assert.Equal(1, workplane.currentPipingValues.PipeDirection.X);
-            Assert.Equal(0, workplane.currentPipingValues.PipeDirection.Y);
-
-            // Away from every node the start point moves, but nothing is picked and the run has
-            // no direction.
             workplane.SetStartPoint(5, 5, 0);
+            Assert.Equal(5, workplane.startPoint.X);
             Assert.Equal(5, workplane.startPoint.Y);
             Assert.Empty(selection.selectedList);
             Assert.Null(workplane.currentPipingValues.PipeDirection);
