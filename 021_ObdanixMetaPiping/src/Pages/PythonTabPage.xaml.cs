@@ -75,7 +75,7 @@ namespace Obdanix.MetaPiping.Pages
                 var scriptFile = System.IO.Path.Combine(dir, ParamsDatabaseConfig.DeleteReponse(1692));
                 // The module passed here is only the starting value; LoadFromFile runs before
                 // Type, ButtonLocation and Module are compared.
-                ScriptModel script = new ScriptModel { Type = ScriptType.Python, Module = Obdanix.SDK.ObdanixModule.PIPERELIEFVALVE18TH };
+                ScriptModel script = new ScriptModel(ScriptType.Python, Obdanix.SDK.ObdanixModule.PIPERELIEFVALVE18TH);
                 if (File.Exists(scriptFile))
                 {
                     script.LoadFromFile(scriptFile);
