@@ -54,6 +54,35 @@ namespace MetaPiping.Tests
             return pipe;
         }
 
+        [Fact]
+        public void WorkplaneLiesThroughTheStartPointAndFollowsThePipe()
+        {
+            model.ZVertical = true;
+            WorkplaneController workplane = new WorkplaneController();
+            workplane.SetModel(model);
+            workplane.Initialize(!model.ZVertical);
+
+            workplane.SetCurrentWorkplane(1, 2, 3, PlaneDirection.Horizontal);
+            Assert.Equal(new[] { 1.0, 2.0, 3.0 }, new[] { workplane.workPlane.Origin.X, workplane.workPlane.Origin.Y, workplane.workPlane.Origin.Z });
+            Assert.Equal(1, Math.Abs(workplane.workPlane.AxisZ.Z), 9);
+            Assert.Equal(1, Math.Abs(workplane.verticalPlane.AxisZ.Y), 9);
+
+            // With a pipe running along Y the vertical plane turns to hold it.
+            workplane.currentPipingValues.PipeDirection = new devDept.Geometry.Vector3D(0, 1, 0);
+            workplane.SetCurrentWorkplane(1, 2, 3, PlaneDirection.Horizontal);
+            Assert.Equal(1, Math.Abs(workplane.verticalPlane.AxisZ.X), 9);
+        }
+
+        [Fact]
+        public void WorkplaneStaysWhereItWasUntilInitialized()
+        {
+            WorkplaneController workplane = new WorkplaneController();
+            workplane.SetModel(model);
+            workplane.SetCurrentWorkplane(1, 2, 3, PlaneDirection.Horizontal);
+            Assert.Equal(0, workplane.workPlane.Origin.X);
+            Assert.Equal(PlaneDirection.NoPlane, workplane.currentWorkplaneDirection);
+        }
+
         // Starting a pipe at a node also tells the plug-ins of the new pick, through the
         // application the selection gets with its dialog (a window): here only the start away
         // from every node runs.

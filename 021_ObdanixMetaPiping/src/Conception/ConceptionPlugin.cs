@@ -171,6 +171,8 @@ namespace Obdanix.MetaPiping.Conception
                 m_ConceptionPage.InitializeTabControl();
             }
             m_ConceptionPage.currentRibbonTabName = aRibbonTabName;
+            // The workplane aid follows the pointer and the selection only on the design tab.
+            m_WorkplaneController.Active = aRibbonTabName == ConceptionTabName;
             if (aRibbonTabName == ConceptionTabName)
             {
                 m_IsConceptionTabActive = true;
@@ -259,6 +261,7 @@ namespace Obdanix.MetaPiping.Conception
             if (aModelType != ModelType.Design || aModel == null)
                 return;
             m_WorkplaneController.SetModel(aModel);
+            m_WorkplaneController.Initialize(!aModel.ZVertical);
             m_PipelineViewModel.SetModel(aModel);
         }
 
