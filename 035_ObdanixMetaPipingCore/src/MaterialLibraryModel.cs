@@ -11,6 +11,7 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class MaterialLibraryModel
     {
+        [JsonConstructor]
         public MaterialLibraryModel(string aStandard)
         {
             Standard = aStandard;

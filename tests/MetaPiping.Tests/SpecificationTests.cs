@@ -130,6 +130,26 @@ namespace MetaPiping.Tests
         }
 
         [Fact]
+        public void ElementOfNoLoadedSpecificationTakesTheStudyLibraries()
+        {
+            SpecController controller = StartController();
+            Model model = new Model();
+            model.Specifications.Add("SPEC-GONE");
+            controller.model = model;
+            controller.SetCurrentStudy(study, Study(""));
+            controller.outofspecPipingLibrary.AddPipeGroup("DN100");
+            controller.InitializeSpecificationLibraries();
+
+            // A specification the data source does not hold is not loaded, so 9001 names none.
+            Pipe pipe = new Pipe { Section = new PipeSection(0, "9001", 0.1143, 0.00602) };
+            Assert.Equal(controller.GetOutOfSpecName(), controller.InitializeSelectionSpecificationOfSection(pipe));
+            Assert.Same(controller.outofspecPipingLibrary, controller.selectionPipingLibrary);
+            Assert.NotNull(controller.GetPipeGroupByName("DN100", true));
+            Assert.Null(controller.GetPipeGroupByName("DN150", true));
+            Assert.True(controller.IsSpecificationCompatible(model));
+        }
+
+        [Fact]
         public void PreferencesKeepEachLibraryFolder()
         {
             SpecController controller = StartController();
