@@ -14,7 +14,7 @@ namespace Obdanix.MetaPiping.Specification
     /// available, the database page. It loads the libraries for the current data source and passes
     /// its SpecController to other plugins.
     /// </summary>
-    public class Specification : IObdanixPlugin, IObdanixSettingItemObserver, IObdanixTranslatable, IObdanixStartApplicationObserver, IObdanixDatasObserver, IObdanixCommandObserver
+    public class Specification : IObdanixPlugin, IObdanixSettingItemObserver, IObdanixTranslatable, IObdanixStartApplicationObserver, IObdanixDatasObserver, IObdanixCommandObserver, IObdanixModelObserver
     {
         private const string m_SpecificationName = "Specification";
         private const string m_DatabaseName = "Database";
@@ -157,6 +157,16 @@ namespace Obdanix.MetaPiping.Specification
 
         public void ModelChangedByCommand(Model aModel, BaseCommand aCommand)
         {
+        }
+
+        /// <summary>
+        /// Hands the model being edited to the SpecController, which the editors read it from once
+        /// the model observers have run (MetalEditorPage).
+        /// </summary>
+        public void ModelChanged(Model aModel, ModelType aModelType, bool aLoading = false)
+        {
+            if (aModelType == ModelType.CurrentModel)
+                m_SpecController.SetModel(aModel);
         }
     }
 }
