@@ -155,7 +155,9 @@ namespace Obdanix.MetaPiping.Core
         FanType = 18, FabricatedOp = 19, OpenEnd = 20, Spare1 = 21,
         // Tee types the tee page (021) lists.
         ForgedTee,
-        SocketWeldTee
+        SocketWeldTee,
+        None = 24,
+        Equal = 25
     }
 
     /// <summary>Type of PipingClass <code>Enumeration</code></summary>
@@ -173,7 +175,9 @@ namespace Obdanix.MetaPiping.Core
         Rigid = 0,
         Pipe = 1,
         Class1 = 2,
-        B31J = 3
+        B31J = 3,
+        Flexible = 4,
+        BeamWithPropertyMatchingAtJntie = 5
     }
 
     /// <summary>Type of LTBModel <code>Enumeration</code></summary>
@@ -264,7 +268,10 @@ namespace Obdanix.MetaPiping.Core
         UserDefined = 13,
         // Names the loads part (034) uses: live load cases of the LTM module and fastener cases.
         LTMLive = 14,
-        Fastener = 15
+        Fastener = 15,
+        Modal = 16,
+        EXTR = 17,
+        superElement = 18
     }
 
     /// <summary>Type of WeightOption <code>Enumeration</code></summary>
@@ -281,7 +288,13 @@ namespace Obdanix.MetaPiping.Core
         Empty = 3,
         Design = 4,
         Erection = 5,
-        Dry = 6
+        Dry = 6,
+        InitialOnly = 7,
+        ColdSpringsOnly = 8,
+        NoColdSpringsOnly = 9,
+        Unknowns = 10,
+        IGNORED = 11,
+        Filled = 12
     }
 
     /// <summary>Type of ModalCombination <code>Enumeration</code></summary>
@@ -367,7 +380,10 @@ namespace Obdanix.MetaPiping.Core
         Stresses = 4,
         Anchors = 5,
         Joints = 6,
-        Accelerations = 7
+        Accelerations = 7,
+        Sif = 8,
+        Plastic = 9,
+        TemperatureChange = 10
     }
 
     /// <summary>Type of ResidualRunMoment <code>Enumeration</code></summary>
@@ -399,7 +415,11 @@ namespace Obdanix.MetaPiping.Core
         Design = 0,
         DesignAndTest = 1,
         DesignAndEmpty = 2,
-        None = 3
+        None = 3,
+        Weight = 4,
+        Operating = 5,
+        Filled = 6,
+        Empty = 7
     }
 
     /// <summary>Type of OvalizationOption <code>Enumeration</code></summary>
@@ -447,7 +467,10 @@ namespace Obdanix.MetaPiping.Core
         Uniform = 6,
         Constant = 7,
         Gaussian = 8,
-        Filled = 9
+        Filled = 9,
+        Transient = 10,
+        Equivalent = 11,
+        Gradient = 12
     }
 
     /// <summary>Type of MaterialLibraryType <code>Enumeration</code></summary>
@@ -535,7 +558,9 @@ namespace Obdanix.MetaPiping.Core
         PLASTIC = HDPE, TYPE_HDPE = HDPE, _11 = HDPE, LAMINAR = Composite, SPECIAL = RCCMRx, _100 = RCCMRx,
         PIPELINE = 111, BUNDLE = 112,
         // The kind 005's structure catalogue import gives its materials.
-        Isotropic = 113
+        Isotropic = 113,
+        Bimetal = 114,
+        THERMAL_EXPANSION = 115
     }
 
     /// <summary>Type of LinearRestraintType <code>Enumeration</code></summary>
