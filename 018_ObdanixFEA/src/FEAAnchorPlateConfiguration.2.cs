@@ -65,7 +65,7 @@ namespace Obdanix.FEA
 			var localX = new Media3D.Vector3D();
 			var localY = new Media3D.Vector3D();
 			var localZ = new Media3D.Vector3D();
-			owner.selectionController.model.GetLocalAxesAtRestraint(restraint, ref localX, ref localY, ref localZ);
+			owner.selectionController.model.GetLocalAxesAtRestraint(restraint, out localX, out localY, out localZ);
 			// Both axes are normalized so the plane's defining points sit one unit from the node.
 			localX.Normalize();
 			localY.Normalize();
@@ -210,7 +210,7 @@ namespace Obdanix.FEA
 				{
 					var start = (Point3D)curve.StartPoint.Clone();
 					var end = (Point3D)curve.EndPoint.Clone();
-					var offset = new Translation(beamExtrusion.X + stiffenerExtrusion.X, beamExtrusion.Y + stiffenerExtrusion.Y, beamExtrusion.Z + stiffenerExtrusion.Z);
+					var offset = new devDept.Geometry.Translation(beamExtrusion.X + stiffenerExtrusion.X, beamExtrusion.Y + stiffenerExtrusion.Y, beamExtrusion.Z + stiffenerExtrusion.Z);
 					start.TransformBy(offset);
 					end.TransformBy(offset);
 					// The first value is 0 for a line and 1 for an arc. The endpoints are moved to
@@ -284,7 +284,7 @@ namespace Obdanix.FEA
 					: shape.Name.Contains(StrategyVisitorWrapper.LogoutModel(1096)) ? halfThickness : m_AnchorPlate.Stiffener.FlangeThickness / 2;
 
 				bool isPlate = shape.Name.Contains(StrategyVisitorWrapper.LogoutModel(1096));
-				var cgOffset = new Translation(m_AnchorPlate.AttachCG.X, m_AnchorPlate.AttachCG.Y, 0);
+				var cgOffset = new devDept.Geometry.Translation(m_AnchorPlate.AttachCG.X, m_AnchorPlate.AttachCG.Y, 0);
 				for (int i = 0; i < shape.Count; i++)
 				{
 					// The last vertex connects back to the first, which closes the contour.
@@ -347,8 +347,8 @@ namespace Obdanix.FEA
 			m_Point = new Point3D(0, 0, 0);
 			m_Point.TransformBy(alignToBeam);
 			m_Point.TransformBy(alignFromRestraint);
-			m_Point.TransformBy(new Translation(m_AnchorPlate.AttachCG.X, m_AnchorPlate.AttachCG.Y, 0));
-			m_Point.TransformBy(new Translation(beamExtrusion.X + stiffenerExtrusion.X, beamExtrusion.Y + stiffenerExtrusion.Y, beamExtrusion.Z + stiffenerExtrusion.Z));
+			m_Point.TransformBy(new devDept.Geometry.Translation(m_AnchorPlate.AttachCG.X, m_AnchorPlate.AttachCG.Y, 0));
+			m_Point.TransformBy(new devDept.Geometry.Translation(beamExtrusion.X + stiffenerExtrusion.X, beamExtrusion.Y + stiffenerExtrusion.Y, beamExtrusion.Z + stiffenerExtrusion.Z));
 
 			var centerLine = new Point3D(0, 0, direction * centerLineLength);
 			centerLine.TransformBy(alignToBeam);

@@ -21,15 +21,15 @@ namespace Obdanix.FEA
 
         public int ComputeNumberOfPlateClosedSurfaces(Beam aBeam)
         {
-            if (aBeam.Section.Type == BeamSectionType.Rectangle)
+            if (aBeam.Section.Type == BeamSectionType.Rect)
             {
                 return 1;
             }
-            else if (aBeam.Section.Type == BeamSectionType.RoundPipe)
+            else if (aBeam.Section.Type == BeamSectionType.Round)
             {
                 return 1;
             }
-            else if (aBeam.Section.Type == BeamSectionType.BisymmetricI)
+            else if (aBeam.Section.Type == BeamSectionType.I)
             {
                 if (m_AnchorPlate.Stiffener.Configuration == StiffenerConfiguration.With2StiffenersWithFillingSheets)
                 {

@@ -300,7 +300,7 @@ namespace Obdanix.FEA
                 // process factor is 1.0 and the case is signed, so the code check receives
                 // reactions in its own convention.
                 sign = (m_Value1 == 1.0 && m_LoadCase.IsSigned) ? -1 : 1;
-                m_AnchorCode.CalculateStresses(plate, m_Model, calculator, isLevelCD, isDynamic, m_Value2, m_Value3, m_Value4 * sign, m_Value5 * sign, m_Value6 * sign, m_Value7, 0.0, 0.0, 0.0, ref stressResults);
+                m_AnchorCode.CalculateStresses(plate, m_Model, calculator, isLevelCD, isDynamic, m_Value2, m_Value3, m_Value4 * sign, m_Value5 * sign, m_Value6 * sign, m_Value7, 0.0, 0.0, 0.0, out stressResults);
                 m_AnchorCode.Output.Dispose();
                 // Only the first entry of the code check results is kept, as the fastener ratio;
                 // without an anchor code the ratio stays 0.

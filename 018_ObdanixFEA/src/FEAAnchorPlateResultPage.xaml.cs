@@ -89,7 +89,7 @@ namespace Obdanix.FEA
             // index equals the current one. While the factor combo is still -1, the handler skips
             // the notification.
             ResultCombobox.SelectedIndex = -1;
-            ResultCombobox.SelectedIndex = PlotModeHelper.ConvertPlotModeToComboIndex(aPlotMode, isFEAPlot: true);
+            ResultCombobox.SelectedIndex = PlotModeHelper.ConvertPlotModeToComboIndex(aPlotMode, aAcceptCompression: true);
             // The delegate is notified only once, here, because both combos then hold a valid
             // index.
             FactorCombobox.SelectedIndex = -1;
@@ -123,7 +123,7 @@ namespace Obdanix.FEA
                 // selection is made. No plot mode or factor can be derived from it.
                 if (ResultCombobox.SelectedIndex > -1 && FactorCombobox.SelectedIndex > -1)
                 {
-                    m_OnResultChangedAction(PlotModeHelper.ConvertComboboxToPlotMode(ResultCombobox.SelectedIndex, isFEAPlot: true),
+                    m_OnResultChangedAction(PlotModeHelper.ConvertComboboxToPlotMode(ResultCombobox.SelectedIndex, aAcceptCompression: true),
                         PlotModeHelper.ConvertComboboxToFactor(FactorCombobox.SelectedIndex), m_ShowDimensions);
                 }
             }

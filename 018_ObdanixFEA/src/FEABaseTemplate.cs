@@ -1,9 +1,7 @@
 using Obdanix.MetaPiping.Draw;
 using Obdanix.MetaPiping.Project;
-using Obdanix.MetaPiping.Project.Tickets;
 using Obdanix.MetaPiping.Selection;
 using Obdanix.SDK;
-using Obdanix.Reporting.Helper;
 using devDept.Eyeshot;
 using System;
 using System.Collections.Generic;

@@ -6,6 +6,7 @@ using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
 using devDept.Eyeshot.Translators;
 using devDept.Geometry;
+using devDept.Geometry.Entities;
 using Obdanix.Helper;
 using Obdanix.MetaPiping.Core;
 using Obdanix.Wrappers;

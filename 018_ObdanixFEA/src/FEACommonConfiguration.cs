@@ -353,8 +353,8 @@ namespace Obdanix.FEA
             var mz = -aForces[index + 11];
             Vector3D axis1Start = new Vector3D(), axis2Start = new Vector3D(), axis3Start = new Vector3D();
             Vector3D axis1End = new Vector3D(), axis2End = new Vector3D(), axis3End = new Vector3D();
-            piping.GetLocalAxes(0, ref axis1Start, ref axis2Start, ref axis3Start);
-            piping.GetLocalAxes(1, ref axis1End, ref axis2End, ref axis3End);
+            piping.GetLocalAxes(0, out axis1Start, out axis2Start, out axis3Start);
+            piping.GetLocalAxes(1, out axis1End, out axis2End, out axis3End);
             // Moves the end moments out by 'extend' along the element axis, the same distance by
             // which the mesh is lengthened past Node2. For example, fy = 100, fx = 0 and extend =
             // 0.5 give mxShifted = mx - 50.
@@ -728,8 +728,8 @@ namespace Obdanix.FEA
             var mz = -aForces[index + 11];
             Vector3D axis1Start = new Vector3D(), axis2Start = new Vector3D(), axis3Start = new Vector3D();
             Vector3D axis1End = new Vector3D(), axis2End = new Vector3D(), axis3End = new Vector3D();
-            piping.GetLocalAxes(0, ref axis1Start, ref axis2Start, ref axis3Start);
-            piping.GetLocalAxes(1, ref axis1End, ref axis2End, ref axis3End);
+            piping.GetLocalAxes(0, out axis1Start, out axis2Start, out axis3Start);
+            piping.GetLocalAxes(1, out axis1End, out axis2End, out axis3End);
             var mxShifted = mx - fy * extend;
             my += fx * extend;
             // End thrust over the bore area. For an inside diameter of 0.2 and a pressure of 1e6,

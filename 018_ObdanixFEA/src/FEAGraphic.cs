@@ -100,7 +100,7 @@ namespace Obdanix.FEA
             {
                 // Each flange is drawn as two half lines that meet at Y = 0, so the web line
                 // shares an end point with both halves.
-                case BeamSectionType.I_Beam:
+                case BeamSectionType.I:
                     Line line = new Line(-height + tf, -width, 0, -height + tf, 0, 0);
                     // The two EntityData codes tell flange lines (88) apart from web lines (92),
                     // and the same split is used for every section type.
@@ -157,7 +157,7 @@ namespace Obdanix.FEA
 
                 // The web sits at -width + tw, half a web thickness in from the back edge, and
                 // both flanges end on it.
-                case BeamSectionType.C_Beam:
+                case BeamSectionType.Channel:
                     line = new Line(-height + tf, -width + tw, 0, -height + tf, width, 0);
                     line.EntityData = StrategyVisitorWrapper.LogoutModel(88);
                     if (aTransformation1 != null) line.TransformBy(aTransformation1);
@@ -186,7 +186,7 @@ namespace Obdanix.FEA
 
                 // The four lines meet end to end and form a closed rectangle through the wall
                 // centres.
-                case BeamSectionType.Box:
+                case BeamSectionType.Rect:
                     line = new Line(-height + tf, -width + tw, 0, height - tf, -width + tw, 0);
                     line.EntityData = StrategyVisitorWrapper.LogoutModel(92);
                     if (aTransformation1 != null) line.TransformBy(aTransformation1);
@@ -223,7 +223,7 @@ namespace Obdanix.FEA
 
                 // The single flange is at -height + tf, and the web runs out to the full +height
                 // with no flange at that end.
-                case BeamSectionType.T_Beam:
+                case BeamSectionType.Tee:
                     line = new Line(-height + tf, -width, 0, -height + tf, 0, 0);
                     line.EntityData = StrategyVisitorWrapper.LogoutModel(88);
                     if (aTransformation1 != null) line.TransformBy(aTransformation1);
@@ -250,11 +250,11 @@ namespace Obdanix.FEA
 
                     break;
 
-                // L and Z share one outline of two legs. Each line is rotated by 45 degrees about
+                // Equal and unequal angles share one outline of two legs. Each line is rotated by 45 degrees about
                 // Z before the transformations. The legs are inset by tf in both directions, so Tf
                 // sets the inset on the width side as well.
-                case BeamSectionType.L_Beam:
-                case BeamSectionType.Z_Beam:
+                case BeamSectionType.EqualAngle:
+                case BeamSectionType.UnequalAngle:
                     line = new Line(height - tf, width, 0, height - tf, -width + tf, 0);
                     line.Rotate(Math.PI / 4, new Vector3D(0, 0, 1));
                     line.EntityData = StrategyVisitorWrapper.LogoutModel(92);
@@ -275,7 +275,7 @@ namespace Obdanix.FEA
 
                     break;
 
-                case BeamSectionType.Pipe:
+                case BeamSectionType.Round:
                     // The pipe centre line is a circle of radius H/2 - Tf/2, built as four quarter
                     // arcs so that nodes fall at 0, 90, 180 and 270 degrees. For H = 100 and Tf =
                     // 4 the radius is 48.
@@ -313,7 +313,7 @@ namespace Obdanix.FEA
 
                     break;
 
-                case BeamSectionType.Rod:
+                case BeamSectionType.Bar:
                     // A solid rod has no wall, so it is drawn as a single line across its full
                     // depth.
                     line = new Line(-height, 0, 0, height, 0, 0);

@@ -32,7 +32,7 @@ namespace Obdanix.FEA
             string templateSource, templateCopy; // word template doc from analysis folder; doc in runtime
 
             // search specific template document
-            templateSource = new SelectDocumentWindow(m_Application, HierarchyVisiblePage.WordTemplate).ShowModal();
+            templateSource = new SelectDocumentWindow(m_Application, HierarchyVisiblePage.Template).ShowModal();
             if (templateSource == "") return; // cancelled
 
             // The copy keeps the source file name, so picking a different template with the same
@@ -66,7 +66,7 @@ namespace Obdanix.FEA
         private void SelectTableButton_Click(object sender, RoutedEventArgs e)
         {
             // search data template document
-            string tablePath = new SelectDocumentWindow(m_Application, HierarchyVisiblePage.TableTemplate).ShowModal();
+            string tablePath = new SelectDocumentWindow(m_Application, HierarchyVisiblePage.Table).ShowModal();
             if (tablePath == "") return; // Data table template hasn't been selected.
 
             TableTextbox.Text = Path.GetFileName(tablePath);

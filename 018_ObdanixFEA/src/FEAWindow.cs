@@ -24,7 +24,7 @@ namespace Obdanix.FEA
     public partial class FEAWindow : Window
     {
         private IObdanixApplication application = null;
-        private ObdanixModule module = null;
+        private ObdanixModule? module = null;
         private IMechanicalSolution solution = null;
         private ReportController reportController = null;
 

@@ -194,7 +194,7 @@ namespace Obdanix.FEA
             _stressId = aStressId;
         }
 
-        private ResultType _resultType = ResultType.Stress;
+        private ResultType _resultType = ResultType.Stresses;
         public void ResultTypeChanged(ResultType aResultType)
         {
             _resultType = aResultType;

@@ -76,7 +76,7 @@ namespace Obdanix.FEA
                     }
 
                     break;
-                case ReportSection.Body:
+                case ReportSection.Content:
                     switch (aPlaceHolder.Key)
                     {
                         case Tags.rPath:
@@ -104,7 +104,7 @@ namespace Obdanix.FEA
 
                         case Tags.aConfig:
                             {
-                                ResultParams resultParams = aPlaceHolder.Deserialize<ResultParams>();
+                                ResultParams resultParams = aPlaceHolder.Deserialize<ResultParams>(0);
                                 // With no result parameters, the nodes of every mesh group are
                                 // listed.
                                 List<string> list = (resultParams != null) ? resultParams.Groups : new List<string>(m_Mesh.groups.Select(g => g.name).ToList());
@@ -243,7 +243,7 @@ namespace Obdanix.FEA
 
                 case "DContinuousPlot":
                     {
-                        PictureParams pictureParams = aPlaceHolder.Deserialize<PictureParams>();
+                        PictureParams pictureParams = aPlaceHolder.Deserialize<PictureParams>(0);
                         try
                         {
                             PlotMode plotMode = PlotMode.Displacement;
@@ -294,7 +294,7 @@ namespace Obdanix.FEA
                                 // Outside a cell the width is the page width minus the side
                                 // margins and 10. If the parent is neither a cell nor a section,
                                 // the bitmap's own pixel size is used.
-                                Section section = aParagraph.Parent as Section;
+                                Telerik.Windows.Documents.Flow.Model.Section section = aParagraph.Parent as Telerik.Windows.Documents.Flow.Model.Section;
                                 if (section != null)
                                 {
                                     System.Windows.Size pageSize = section.PageSize;
@@ -340,7 +340,7 @@ namespace Obdanix.FEA
                             }
                             else
                             {
-                                Section section = aParagraph.Parent as Section;
+                                Telerik.Windows.Documents.Flow.Model.Section section = aParagraph.Parent as Telerik.Windows.Documents.Flow.Model.Section;
                                 if (section != null)
                                 {
                                     System.Windows.Size pageSize = section.PageSize;

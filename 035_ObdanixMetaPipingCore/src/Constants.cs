@@ -451,7 +451,10 @@ namespace Obdanix.MetaPiping.Core
         BOTTOM_ONLY = 12,
         BOTH = 13,
         MIDDLE = 14,
-        MIDDLE_WITH_EXTRA = 15
+        MIDDLE_WITH_EXTRA = 15,
+        // The layouts with filling sheets of the FEA anchor-plate model (018).
+        With2StiffenersWithFillingSheets = 16,
+        With3StiffenersWithFillingSheets = 17
     }
 
     /// <summary>Type of StratificationType <code>Enumeration</code></summary>

@@ -1,7 +1,7 @@
 namespace Obdanix.Composer
 {
     /// <summary>
-    /// Holds no state that is ever used; both methods are empty, so calling them has no effect.
+    /// Holds no state that is ever used; its methods are empty, so calling them has no effect.
     /// </summary>
     class StateVisitor
     {
@@ -10,6 +10,10 @@ namespace Obdanix.Composer
         {
         }
         internal static void PatchModel(string value)
+        {
+        }
+        /// <summary>Start-up hook of the obfuscator that the resources and settings call.</summary>
+        internal static void SLV0fFIsptsZtjvFft17()
         {
         }
     }
