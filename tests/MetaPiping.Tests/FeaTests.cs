@@ -1,0 +1,100 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Media.Media3D;
+using Obdanix.FEA;
+using Xunit;
+
+namespace MetaPiping.Tests
+{
+    // The FEA part's logic under its window: the mesh the mesher writes, read back into shells,
+    // and the result choices of the result pages. The window, its pages and configurations are
+    // screens (they wait for the selection and drawing controllers of other parts).
+    public class FeaTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "fea-" + Guid.NewGuid());
+
+        public FeaTests()
+        {
+            Directory.CreateDirectory(folder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(folder, true);
+        }
+
+        // One block of four nodes (millimetres; id 3 given twice, the first kept), then one block
+        // of triangles in no group: one good, one on a node the mesh lacks, one with two corners
+        // at one place.
+        private const string Mesh = @"$coordnodesub
+1 5 1 4
+2 1 0 5
+1
+2
+3
+3
+4
+0 0 0
+1000 0 0
+0 2000 0
+5 5 5
+0 0 0
+$end_nodsub
+$mesh_elem
+1 3 1 3
+5 1 2 3
+1 1 2 3
+2 1 2 9
+3 1 4 3
+$end_meshsub";
+
+        [Fact]
+        public void MeshIsReadBackIntoNodesAndShells()
+        {
+            string file = Path.Combine(folder, "analysis.msh");
+            File.WriteAllText(file, Mesh);
+            var mesh = new ShellMesh("analysis");
+
+            mesh.LoadFromMSH(file);
+
+            Assert.Equal(new[] { 1, 2, 3, 4 }, mesh.nodes.Select(n => n.id));
+            Assert.Equal(new Point3D(1, 0, 0), mesh.nodes[1].coor);
+            Assert.Equal(new Point3D(0, 2, 0), mesh.nodes[2].coor);
+            Shell shell = Assert.Single(mesh.shells);
+            Assert.Equal(new[] { 1, 2, 3 }, new[] { shell.node1.id, shell.node2.id, shell.node3.id });
+            Assert.Null(shell.node4);
+        }
+
+        [Fact]
+        public void MissingMeshFileLeavesTheMeshEmpty()
+        {
+            var mesh = new ShellMesh("analysis");
+
+            mesh.LoadFromMSH(Path.Combine(folder, "none.msh"));
+
+            Assert.Empty(mesh.nodes);
+            Assert.Empty(mesh.shells);
+        }
+
+        // The result list holds a compression entry only where the analysis gives one, so the
+        // iso entries move by one; any other entry shows the groups.
+        [Fact]
+        public void ResultChoicesMapToPlotModesBothWays()
+        {
+            foreach (bool compression in new[] { true, false })
+            {
+                foreach (PlotMode mode in new[] { PlotMode.Displacement, PlotMode.Stress, PlotMode.Strain, PlotMode.IsoDisplacement, PlotMode.IsoStress, PlotMode.IsoStrain })
+                {
+                    int index = PlotModeHelper.ConvertPlotModeToComboIndex(mode, compression);
+                    Assert.Equal(mode, PlotModeHelper.ConvertComboboxToPlotMode(index, compression));
+                }
+            }
+            Assert.Equal(PlotMode.Compression, PlotModeHelper.ConvertComboboxToPlotMode(4, true));
+            Assert.Equal(PlotMode.IsoDisplacement, PlotModeHelper.ConvertComboboxToPlotMode(4, false));
+            Assert.Equal(PlotMode.Group, PlotModeHelper.ConvertComboboxToPlotMode(0, true));
+            Assert.Equal(PlotMode.Group, PlotModeHelper.ConvertComboboxToPlotMode(-1, false));
+            Assert.Equal(0, PlotModeHelper.ConvertPlotModeToComboIndex(PlotMode.Mesh, true));
+        }
+    }
+}
