@@ -1,0 +1,239 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Media.Media3D;
+using Obdanix.MetaPiping.Core;
+using Xunit;
+
+namespace MetaPiping.Tests
+{
+    // Core (035): the piping code stress check as the solver runs it (the code the study names,
+    // InitCalculation, a report, CalculateStresses over the solver's end forces), and the THF
+    // event files.
+    public class CoreCodeTests : IDisposable
+    {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "corecode-" + Guid.NewGuid().ToString("N"));
+
+        public CoreCodeTests() => Directory.CreateDirectory(_dir);
+
+        public void Dispose() => Directory.Delete(_dir, true);
+
+        // The solver's side: end forces of each element, six per end, for every case.
+        private sealed class EndForces : IMechanicalSolution
+        {
+            private readonly Dictionary<int, double[]> _forces;
+            public EndForces(Dictionary<int, double[]> forces) => _forces = forces;
+            public void GetForces(int caseNumber, int loadset, ref double[] forces) => Array.Copy(_forces[caseNumber], forces, forces.Length);
+            public Model GetDesignModel() => null;
+            public Model GetAnalysisModel() => null;
+            public List<LoadCase> GetLoadCases() => null;
+            public List<double> GetFrequencies() => null;
+            public int GetNumberOfLoadsets(int caseNumber, ResultType type) => 1;
+            public List<double> GetTimeSteps(int caseNumber, ResultType type) => null;
+            public void GetDisplacements(int caseNumber, int loadset, ref double[] displacements) { }
+            public void GetAccelerations(int caseNumber, int loadset, ref double[] accelerations) { }
+            public void GetReactions(int caseNumber, int loadset, ref double[] reactions) { }
+            public void GetRestraintForces(int caseNumber, int loadset, ref double[] forces) { }
+            public void GetModeShape(int mode, ref double[] modeShape) { }
+            public void GetStresses(int caseNumber, int loadset, int stressIndex, ref double[] stresses) { }
+            public void GetAllStresses(int caseNumber, int loadset, ref double[] stresses) { }
+            public double GetMaxStressRatio(bool includeTermal = false) => 0;
+            public List<string> GetStressIDList(int caseNumber) => null;
+            public List<UNIT> GetStressUnitList(int caseNumber) => null;
+            public void Dispose() { }
+        }
+
+        // One straight carbon-steel pipe, 0.2 m x 0.01 m, 1 m long along X, allowable 138 MPa.
+        private static Model OnePipe()
+        {
+            Model model = new Model();
+            model.Layers.Add(new Layer());
+            Node n1 = new Node("10") { Coor = new Point3D(0, 0, 0) };
+            Node n2 = new Node("20") { Coor = new Point3D(1, 0, 0) };
+            model.Nodes.Add(n1);
+            model.Nodes.Add(n2);
+            RegularMaterial steel = new RegularMaterial(-1) { Name = "A106B", Type = MaterialType.CarbonSteel };
+            // The property names are hidden texts (empty here), so one row serves every property.
+            steel.Properties.Add(20.0, new Dictionary<string, double> { { "", 1.38e8 } });
+            steel.Properties.Add(400.0, new Dictionary<string, double> { { "", 1.38e8 } });
+            PipeSection section = new PipeSection(-1, "8in", 0.2, 0.01);
+            model.Materials.Add(steel);
+            model.Elements.Add(new Pipe(-1, n1, n2, new Vector3D(1, 0, 0), steel, new Vector3D(0, 1, 0), section));
+            model.DefaultRoomTemperature = 20;
+            model.DefaultDesignCondition = new OperatingCondition(-1, 20, 0);
+            model.ReindexNodesAndElements();
+            return model;
+        }
+
+        private PipingCode Run(Model model, LoadCase lc, Dictionary<int, double[]> forces, out double[] stresses, out double maxRatio, out bool done)
+        {
+            // The study's code, as the code picker sets it on the model.
+            PipingCode code = PipingCode.GetPipingCode('4', 2016, false, TeeModeling.Pipe);
+            model.CalculationCode = code;
+            string input = Path.Combine(_dir, "study.fre");
+            code.InitCalculation(model, new EndForces(forces), input, 0, -1);
+            code.Output = new TextReport(Path.Combine(_dir, "study.out"), model, 50, 0);
+            int nb = code.GetNbStresses(lc.Equation);
+            stresses = new double[model.Elements.Count * 2 * nb];
+            done = code.CalculateStresses(lc, 0, nb, ref stresses, out maxRatio, out Element maxElem);
+            code.EndCalculation();
+            return code;
+        }
+
+        [Fact]
+        public void SustainedStressOfAStraightPipeIsItsMomentOverTheSectionModulus()
+        {
+            Model model = OnePipe();
+            StaticCase weight = new StaticCase(-1, 1, "Weight", '2');
+            // A bending moment of 10 kN.m at both ends.
+            double[] f = { 0, 0, 0, 10000, 0, 0, 0, 0, 0, 10000, 0, 0 };
+            Run(model, weight, new Dictionary<int, double[]> { { 1, f } }, out double[] stresses, out double maxRatio, out bool done);
+
+            double z = Math.PI * (Math.Pow(0.2, 4) - Math.Pow(0.18, 4)) / (32 * 0.2);
+            Assert.True(done);
+            Assert.Equal(10000 / z, stresses[1], 3);
+            Assert.Equal(10000 / z / 1.38e8, maxRatio, 6);
+        }
+
+        [Fact]
+        public void EquationsThatNeedACombinationOrASingleCaseRefuseTheOther()
+        {
+            double[] f = { 0, 0, 0, 10000, 0, 0, 0, 0, 0, 10000, 0, 0 };
+            var forces = new Dictionary<int, double[]> { { 1, f }, { 2, f } };
+
+            // Equation 8 combines sustained and expansion results: one static case is refused.
+            PipingCode code = Run(OnePipe(), new StaticCase(-1, 1, "Expansion", '8'), forces, out _, out _, out bool done);
+            Assert.False(done);
+            Assert.Single(code.Warnings);
+
+            // Equation 3 takes its sustained and occasional cases in slots A and B, not C.
+            StaticCase weight = new StaticCase(-1, 1, "Weight", '2');
+            StaticCase wind = new StaticCase(-1, 2, "Wind", '1');
+            StressCase occasional = new StressCase(-1, 3, "Occasional", '3');
+            occasional.Cases[0] = weight;
+            occasional.Cases[2] = wind;
+            occasional.Multipliers[0] = occasional.Multipliers[2] = 1;
+            code = Run(OnePipe(), occasional, forces, out _, out _, out done);
+            Assert.False(done);
+            Assert.Single(code.Warnings);
+        }
+
+        [Fact]
+        public void ThfEventIsSavedAndLoadedBackWithItsLoadsAndHistories()
+        {
+            Model model = OnePipe();
+            THFEvent written = new THFEvent { Name = "EQ1", Title = "Seismic event" };
+            written.NbFunctions = 2;
+            written.NbTimeSteps = 3;
+            written.FunctionIDs = new[] { "F1", "F2" };
+            written.TimeHistories = new double[,] { { 0, 0, 0 }, { 0.01, 1.5, -2 }, { 0.02, 3, 0.5 } };
+            written.NodeLoads[model.Nodes[1]] = new DynamicNodeLoad { Force = new Vector3D(100, 0, -50), ForceFunction = 1, Moment = new Vector3D(0, 20, 0), MomentFunction = 2 };
+            string file = Path.Combine(_dir, "EQ1.thf");
+            written.SaveToFile(file);
+
+            THFEvent read = new THFEvent();
+            Assert.True(read.LoadFromFile(file, model));
+            Assert.Equal("EQ1", read.Name);
+            Assert.Equal("Seismic event", read.Title);
+            Assert.Equal(new[] { "F1", "F2" }, read.FunctionIDs);
+            Assert.Equal(written.TimeHistories, read.TimeHistories);
+            DynamicNodeLoad load = Assert.Single(read.NodeLoads, l => l.Key == model.Nodes[1]).Value;
+            Assert.Equal(new Vector3D(100, 0, -50), load.Force);
+            Assert.Equal(new Vector3D(0, 20, 0), load.Moment);
+            Assert.Equal(1, load.ForceFunction);
+            Assert.Equal(2, load.MomentFunction);
+        }
+
+        // One 2 m I-beam (A = 5.38e-3 m2) along X, yield and tensile strength 235 MPa.
+        private static Model OneBeam(bool withStrength)
+        {
+            Model model = new Model();
+            model.Layers.Add(new Layer());
+            Node n1 = new Node("1") { Coor = new Point3D(0, 0, 0) };
+            Node n2 = new Node("2") { Coor = new Point3D(2, 0, 0) };
+            model.Nodes.Add(n1);
+            model.Nodes.Add(n2);
+            RegularMaterial s235 = new RegularMaterial(-1) { Name = "S235", Type = MaterialType.CarbonSteel };
+            if (withStrength)
+                s235.Properties.Add(20.0, new Dictionary<string, double> { { "", 2.35e8 } });
+            BeamSection ipe = new BeamSection(-1, "IPE300") { Type = BeamSectionType.I, H = 0.3, B = 0.15, Tw = 0.0071, Tf = 0.0107,
+                A = 5.38e-3, Ix = 8.356e-5, Iy = 6.04e-6, WElx = 5.57e-4, WEly = 8.05e-5, WPlx = 6.28e-4, WPly = 1.25e-4, Wx = 2.1e-3, Wy = 3.2e-3, WT = 2.0e-5 };
+            model.Materials.Add(s235);
+            model.Elements.Add(new Beam(-1, n1, n2, new Vector3D(2, 0, 0), s235, new Vector3D(0, 1, 0), ipe, MassModel.None, 0));
+            model.DefaultRoomTemperature = 20;
+            model.ReindexNodesAndElements();
+            return model;
+        }
+
+        private StructureCode RunMembers(Model model, out double[] stresses, out bool done)
+        {
+            StructureCode code = StructureCode.GetStructureCode('A', 1);
+            model.CalculationCode = code;
+            code.InitCalculation(model, new EndForces(new Dictionary<int, double[]> { { 1, new double[] { 0, 0, 100000, 0, 0, 0, 0, 0, -100000, 0, 0, 0 } } }),
+                Path.Combine(_dir, "study.fre"), 0, -1);
+            code.Output = new TextReport(Path.Combine(_dir, "members.out"), model, 50, 0);
+            StaticCase lc = new StaticCase(-1, 1, "Tension", '2');
+            int nb = code.GetNbStresses('2');
+            stresses = new double[2 * nb];
+            done = code.CalculateStresses(lc, 0, nb, ref stresses, out _, out _);
+            return code;
+        }
+
+        [Fact]
+        public void BeamInTensionIsCheckedAgainstTheTensionAllowable()
+        {
+            RunMembers(OneBeam(true), out double[] stresses, out bool done);
+
+            double fa = 100000 / 5.38e-3;
+            double ft = Math.Min(0.6 * 2.35e8, 0.5 * 2.35e8);
+            Assert.True(done);
+            Assert.Equal(fa, stresses[8], 3);
+            Assert.Equal(ft, stresses[9], 3);
+            Assert.Equal(fa / ft, stresses[1], 9);
+        }
+
+        [Fact]
+        public void BeamWhoseMaterialHasNoStrengthIsNotChecked()
+        {
+            StructureCode code = RunMembers(OneBeam(false), out _, out bool done);
+            Assert.False(done);
+            Assert.Single(code.Warnings);
+        }
+
+        // The anchor-plate check shares the plate's shear and torsion among its fasteners as the
+        // structure code sets its calculator up (CalculateAnchorStresses).
+        private static AnchorForceCalculator Shear(AnchorPlate plate, double vx, double vy, double t)
+        {
+            AnchorForceCalculator calculator = new AnchorForceCalculator();
+            calculator.SetModel(new Model());
+            calculator.SetAnchorPlate(plate);
+            calculator.CalculateShear(vx, vy, t);
+            return calculator;
+        }
+
+        [Fact]
+        public void PlateShearAndTorsionAreSharedAmongTheFasteners()
+        {
+            AnchorPlate plate = new AnchorPlate();
+            plate.Positions.AddRange(new[] { new System.Windows.Point(0.1, 0.1), new System.Windows.Point(-0.1, 0.1),
+                new System.Windows.Point(-0.1, -0.1), new System.Windows.Point(0.1, -0.1) });
+            AnchorForceCalculator calculator = Shear(plate, 10000, 0, 400);
+
+            // Polar moment 4 x (0.1² + 0.1²) = 0.08: torsion 400 gives 500 per fastener and axis.
+            Assert.Equal(new[] { 2000.0, 2000, 3000, 3000 }, calculator.Shearxs, new DoubleComparer());
+            Assert.Equal(new[] { 500.0, -500, -500, 500 }, calculator.Shearys, new DoubleComparer());
+
+            // Fasteners on one point can't take a moment: their share is marked as impossible.
+            plate.Positions.Clear();
+            plate.Positions.AddRange(new[] { new System.Windows.Point(0, 0), new System.Windows.Point(0, 0) });
+            calculator = Shear(plate, 1000, 0, 400);
+            Assert.All(calculator.Torsionys, t => Assert.Equal(double.MaxValue, t));
+        }
+
+        private sealed class DoubleComparer : IEqualityComparer<double>
+        {
+            public bool Equals(double a, double b) => Math.Abs(a - b) < 1e-6;
+            public int GetHashCode(double d) => 0;
+        }
+    }
+}
