@@ -71,6 +71,19 @@ namespace MetaPiping.Tests
             Assert.Empty(aster.GetSupportedAnchorCodeEditions('A'));
         }
 
+        // Results are reloaded only when a results file newer than the study's input stands in
+        // the study folder; an empty folder gives no solution.
+        [Fact]
+        public void NoResultsToReloadGiveNoSolution()
+        {
+            var aster = new AsterController();
+            string study = Path.Combine(folder, "Pump1");
+            Directory.CreateDirectory(study);
+
+            Assert.False(aster.LoadSolution(new Model(), study));
+            Assert.Null(aster.Solution);
+        }
+
         // A command named ABC with the result AB, one plain field and a group of two field sets:
         // every set closes at the group's indent (name, result and group widths plus their
         // separators), the group and the command close after.
