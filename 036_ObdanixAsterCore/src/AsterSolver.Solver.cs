@@ -210,12 +210,21 @@ namespace Obdanix.Aster.Core
             ReflectFactory(staticCase, writer, false, staticCase.IsNonLinear);
         }
 
-        /// <summary>Writes the commands of one primary seismic case of a modal set.</summary>
+        /// <summary>
+        /// Writes the command of one primary seismic case of a modal set, under the result name of
+        /// its number, with the cut-off frequency. Its response spectrum is the one of its event;
+        /// without one the case is left out with a warning, as secondary cases are.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void AwakeFactory(RPrimCase primaryCase, double cutOffFrequency, StreamWriter writer)
         {
-            AsterCommand command = new AsterCommand(AccountCandidateMessage.CancelPrototype(844), "", "");
-            command.AddField(AccountCandidateMessage.CancelPrototype(1480), string.Format(AccountCandidateMessage.CancelPrototype(1484), primaryCase.Number));
+            DecoratorListStatus match = new DecoratorListStatus { rcase = primaryCase };
+            if (_solvedModel.RSpectra.Find(match.EnableToken) == null)
+            {
+                Warnings.Add(string.Format(AccountCandidateMessage.CancelPrototype(2216), primaryCase.Event, ((LoadCase)primaryCase).Number));
+                return;
+            }
+            AsterCommand command = new AsterCommand(AccountCandidateMessage.CancelPrototype(1204), AccountCandidateMessage.CancelPrototype(612) + ((LoadCase)primaryCase).Number, "");
             command.AddField(AccountCandidateMessage.CancelPrototype(1092), string.Format(AccountCandidateMessage.CancelPrototype(1484), cutOffFrequency));
             command.Output(writer);
         }

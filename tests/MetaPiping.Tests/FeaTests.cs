@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.ComponentModel;
 using System.Windows.Media.Media3D;
+using MetaPiping;
 using Obdanix.FEA;
 using Xunit;
 
@@ -16,6 +18,7 @@ namespace MetaPiping.Tests
 
         public FeaTests()
         {
+            LicenseManager.Validate(typeof(MainWindow));
             Directory.CreateDirectory(folder);
         }
 
