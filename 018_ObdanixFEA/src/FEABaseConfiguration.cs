@@ -200,11 +200,6 @@ namespace Obdanix.FEA
             {
                 return -1;
             }
-            if (owner?.application == null)
-            {
-                process.WaitForExit();
-                return process.ExitCode == 0 ? 0 : -1;
-            }
             ExecutionMonitor monitor = new ExecutionMonitor(process);
             return monitor.ShowDialog() == true ? 0 : -1;
         }

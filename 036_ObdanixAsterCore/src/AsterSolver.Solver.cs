@@ -148,14 +148,6 @@ namespace Obdanix.Aster.Core
                 }
             }
             _processes = processes.ToArray();
-            if (IgnoreWarnings)
-            {
-                foreach (Process process in _processes)
-                {
-                    process.WaitForExit();
-                }
-                return _processes.All(p => p.ExitCode == 0) ? 0 : -1;
-            }
             var monitor = new ExecutionMonitor(_processes, _workingDirectory, m_Iterator);
             return monitor.ShowDialog() == true ? 0 : -1;
         }
@@ -164,22 +156,6 @@ namespace Obdanix.Aster.Core
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void VerifyFactory(int firstElement, int lastElement)
         {
-            if (IgnoreWarnings)
-            {
-                var connector = new WriterMapperConnector
-                {
-                    bc = this,
-                    displacements = new double[_solvedModel.Nodes.Count * 6],
-                    reactions = new double[_solvedModel.RestrainedNodes.Count * 6],
-                    forces = new double[_solvedModel.Elements.Count * 12],
-                    restraintForces = new double[_solvedModel.Restraints.Count * 6],
-                    firstElem = firstElement,
-                    lastElem = lastElement
-                };
-                var args = new System.ComponentModel.DoWorkEventArgs(null);
-                connector.UpdatePrototype(this, args);
-                return;
-            }
             setAsterData(firstElement, lastElement);
         }
 
@@ -295,8 +271,8 @@ namespace Obdanix.Aster.Core
         }
 
         /// <summary>
-        /// With expansion set, the two ends' thermal factors of an element (none without a case);
-        /// else its translational and rotational mass.
+        /// With expansion set, the temperature change of an element at both ends in a case (none
+        /// without a case); else its translational and rotational mass.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ComputeFactory(Element element, StaticCase staticCase, bool expansion, out double first, out double second)
@@ -311,12 +287,15 @@ namespace Obdanix.Aster.Core
             second = 0d;
         }
 
-        /// <summary>Fill ratio of a piping element's content in a case (1 when it holds content).</summary>
+        /// <summary>
+        /// Density of a piping element's content in a case (relative to water: 0 when empty), which
+        /// the callers turn into a mass per volume.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private double CreateFactory(Piping piping, StaticCase staticCase, int index)
         {
             ContentDensity density = staticCase?.GetContentDensity((Element)piping);
-            return density == null || density.Density == 0d ? 0d : 1d;
+            return density == null ? 0d : density.Density;
         }
 
         /// <summary>End loads of a bellows from its thermal elongation.</summary>
