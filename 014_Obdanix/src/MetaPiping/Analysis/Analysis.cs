@@ -505,7 +505,7 @@ namespace Obdanix.MetaPiping.Analysis
         }
         /// <summary>
         /// Applies saved report view settings in dictionary order. The flexibility flag is set only
-        /// by ELEMENT_FIELD_STATE. Entries handled before it in the enumeration see false and are
+        /// by the ViewType entry. Entries handled before it in the enumeration see false and are
         /// skipped. If no flexibility view results, shown results are disposed and the design model
         /// is restored.
         /// </summary>
@@ -520,10 +520,10 @@ namespace Obdanix.MetaPiping.Analysis
             {
                 switch (pair.Key)
                 {
-                    case Obdanix.Reporting.ReportingProperty.ELEMENT_FIELD_STATE:
+                    case Obdanix.Reporting.ReportingProperty.ViewType:
                         // Any value that is not a ReportingViewType gives false.
                         loFlexibilityView = (pair.Value is Obdanix.Reporting.ReportingViewType
-                            && (Obdanix.Reporting.ReportingViewType)pair.Value == Obdanix.Reporting.ReportingViewType.VIEW_FLEXIBILITY) ? true : false;
+                            && (Obdanix.Reporting.ReportingViewType)pair.Value == Obdanix.Reporting.ReportingViewType.Analysis) ? true : false;
                         if (loFlexibilityView)
                         {
                             // Loads the solution on the first use. Afterwards it only switches the
@@ -539,12 +539,12 @@ namespace Obdanix.MetaPiping.Analysis
                             _resultShown = true;
                             _drawController.SetStudyLinkVisibility(false);
                             _selectionController.SetLinkVisibility(false);
-                            // The result type is cleared here. A later ELEMENT_RESULT_TYPE entry
+                            // The result type is cleared here. A later ResultType entry
                             // can set it again.
                             _viewModel.ResultType = Obdanix.MetaPiping.Core.ResultType.None;
                         }
                         break;
-                    case Obdanix.Reporting.ReportingProperty.ELEMENT_STRESS_TYPE:
+                    case Obdanix.Reporting.ReportingProperty.LoadCase:
                         if (loFlexibilityView)
                         {
                             // An index outside 0 to CaseComponents.Count - 1 is ignored and leaves
@@ -552,7 +552,7 @@ namespace Obdanix.MetaPiping.Analysis
                             if ((int)pair.Value >= 0 && (int)pair.Value < _viewModel.CaseComponents.Count) _viewModel.CurrentModeOrLoadCaseIndex = (int)pair.Value;
                         }
                         break;
-                    case Obdanix.Reporting.ReportingProperty.ELEMENT_RESULT_TYPE:
+                    case Obdanix.Reporting.ReportingProperty.ResultType:
                         if (loFlexibilityView)
                         {
                             if (pair.Value is Obdanix.MetaPiping.Core.ResultType)
@@ -563,7 +563,7 @@ namespace Obdanix.MetaPiping.Analysis
                         }
 
                         break;
-                    case Obdanix.Reporting.ReportingProperty.ELEMENT_SCALED_DEFORM_LOG_FACTOR:
+                    case Obdanix.Reporting.ReportingProperty.Factor:
                         if (loFlexibilityView)
                         {
                             if (pair.Value is double)
@@ -578,7 +578,7 @@ namespace Obdanix.MetaPiping.Analysis
                             }
                         }
                         break;
-                    case Obdanix.Reporting.ReportingProperty.ELEMENT_STRESS_ID:
+                    case Obdanix.Reporting.ReportingProperty.StressType:
                         if (loFlexibilityView)
                         {
                             if (pair.Value is int)
@@ -589,9 +589,7 @@ namespace Obdanix.MetaPiping.Analysis
                             }
                         }
                         break;
-                    case Obdanix.Reporting.ReportingProperty.ELEMENT_INPUT_LIST:
-                        break;
-                    case Obdanix.Reporting.ReportingProperty.ELEMENT_HIDDEN_LAYER:
+                    case Obdanix.Reporting.ReportingProperty.VisibleLayers:
                         if (loFlexibilityView)
                         {
                             System.Collections.Generic.List<string> hiddenLayers = ((System.Collections.Generic.List<string>)(pair.Value));
@@ -632,7 +630,7 @@ namespace Obdanix.MetaPiping.Analysis
                             _viewModel.Refresh();
                         }
                         break;
-                    case Obdanix.Reporting.ReportingProperty.ELEMENT_NODE_NAME:
+                    case Obdanix.Reporting.ReportingProperty.ShowNodes:
                         if (loFlexibilityView)
                         {
                             _drawController.SetShowNodeName((int)pair.Value);
@@ -640,7 +638,7 @@ namespace Obdanix.MetaPiping.Analysis
                             _drawController.SetShowNodePoint(((int)pair.Value > 0));
                         }
                         break;
-                    case Obdanix.Reporting.ReportingProperty.ELEMENT_ORIGIN_INDICATOR:
+                    case Obdanix.Reporting.ReportingProperty.ShowOrigin:
                         if (loFlexibilityView)
                         {
                             // Only the value 1 turns these viewport symbols on; any other integer
@@ -649,26 +647,18 @@ namespace Obdanix.MetaPiping.Analysis
                                 ((int)pair.Value == 1) ? true : false;
                         }
                         break;
-                    case Obdanix.Reporting.ReportingProperty.ELEMENT_COORD_SYSTEM_ICON:
+                    case Obdanix.Reporting.ReportingProperty.ShowAxis:
                         if (loFlexibilityView)
                         {
                             _drawController.GetMainScene().ActiveViewport.CoordinateSystemIcon.Visible =
                                 ((int)pair.Value == 1) ? true : false;
                         }
                         break;
-                    case Obdanix.Reporting.ReportingProperty.ELEMENT_NODE_NUMBER:
+                    case Obdanix.Reporting.ReportingProperty.ShowLabels:
                         if (loFlexibilityView)
                         {
                             _drawController.SetShowLabels(((int)pair.Value == 1) ? true : false);
                         }
-                        break;
-                    case Obdanix.Reporting.ReportingProperty.ELEMENT_BALL_JOINT_SCALE:
-                        break;
-                    case Obdanix.Reporting.ReportingProperty.ELEMENT_VANE_FACTOR:
-                        break;
-                    case Obdanix.Reporting.ReportingProperty.ELEMENT_GUSSET_SCALE:
-                        break;
-                    case Obdanix.Reporting.ReportingProperty.ELEMENT_EXPAND_JOINT_DIRECTION:
                         break;
                 }
             }
