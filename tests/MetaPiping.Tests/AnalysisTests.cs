@@ -77,5 +77,19 @@ namespace MetaPiping.Tests
             Assert.Contains("7.13 Hz", viewModel.CaseComponents[1].Title);
             Assert.Equal("4 - Thermal", viewModel.CaseComponents[3].Title);
         }
+
+        [Fact]
+        public void CodeTextNamesTheStudysPipingCodeAndEdition()
+        {
+            AnalysisViewModel viewModel = new AnalysisViewModel();
+            Assert.Equal("", viewModel.GetModelACodeAndEdition());
+
+            viewModel.SetDesignModel(new Model { CalculationCode = new PipingCode('0', 2) });
+            Assert.Equal("ASME B31.1- 1977", viewModel.GetModelACodeAndEdition());
+
+            // An edition the table does not list leaves the code's name alone.
+            viewModel.SetDesignModel(new Model { CalculationCode = new PipingCode('0', 99) });
+            Assert.Equal("ASME ", viewModel.GetModelACodeAndEdition());
+        }
     }
 }
