@@ -317,9 +317,9 @@ namespace Obdanix.PostProcessing
             {
                 if (m_ProjectWorkflowPage != null)
                 {
-                    // mapper and mapped start at 0, so if no node is found under this name and the
-                    // call leaves them unchanged, the new node is placed at (400, 50).
-                    m_ProjectWorkflowPage.graphViewModel.GetGraphNodePosition(ManageUtils(1644), ref mapper, ref mapped);
+                    // A name with no node gives the layout's default position (100, 100), so the
+                    // new node is placed at (500, 150).
+                    m_ProjectWorkflowPage.graphViewModel.GetGraphNodePosition(ManageUtils(1644), out mapper, out mapped);
 
                     graph = m_ProjectWorkflowPage.graphViewModel.AddGraphNode(m_ProjectWorkflowPage.GenerateNodeName(ManageUtils(1624)), ManageUtils(1624), mapper + 400D, mapped + 50);
                     // Three empty entries are added so OnInitializeObject can read NodeDatas[0]

@@ -1195,7 +1195,7 @@ namespace Obdanix.PostProcessing
         {
             MaterialItem w1 = (MaterialItem)_materialPage.DataContext;
             // The selection window is limited to the current item's material target.
-            SelectMaterialWindow w = new SelectMaterialWindow(w1.Target);
+            SelectMaterialWindow w = new SelectMaterialWindow((MaterialLibraryType)w1.Target);
             w.ShowModal(_application, (SpecController)null);
             // Anything other than an explicit OK leaves the item unchanged.
             if (w.DialogResult != true)
