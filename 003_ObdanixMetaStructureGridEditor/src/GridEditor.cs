@@ -200,7 +200,7 @@ namespace Obdanix.MetaStructure.GridEditor
                     gridViewModel.drawController.InvalidateScene(false);
                     gridViewModel.drawController.EnableBeamIntersectionPointDetection = true;
                 }
-                else if (currentModule == ObdanixModule.MetaStructure && aTabPage == gridEditorPage)
+                else if (currentModule == ObdanixModule.Structure && aTabPage == gridEditorPage)
                 {
                     Active = true;
                     // The previous selection is dropped and every plugin is told, so the grids and

@@ -144,7 +144,7 @@ namespace Obdanix.MetaStructure.Core
                 {
                     if (File.Exists(path))
                     {
-                        global::Obdanix.MetaPiping.Core.Model baseModel = new global::Obdanix.MetaPiping.Core.Model(ObdanixModule.MetaStructure);
+                        global::Obdanix.MetaPiping.Core.Model baseModel = new global::Obdanix.MetaPiping.Core.Model(ObdanixModule.Structure);
                         baseModel.LoadFromFile(path);
                         // ZVertical maps to gravity 1; otherwise gravity is 0.
                         _project.SetCurrentStudyGravity(baseModel.ZVertical ? 1 : 0);

@@ -491,15 +491,15 @@ namespace Obdanix.MetaStructure.Core
           m_Command = aCommandController;
           // Every call builds a new set of pages and drops the previous ones. Each page is
           // finalized straight away so none starts active.
-          this.m_LeftUpFramePage_NodeForm = new NodePage(this.m_Command, new Action<double, double, double, string>(this.CollectNode), ObdanixModule.STRUCTURE);
+          this.m_LeftUpFramePage_NodeForm = new NodePage(this.m_Command, new Action<double, double, double, string>(this.CollectNode), ObdanixModule.Structure);
           this.m_LeftUpFramePage_NodeForm.FinalizePage();
-          this.m_LeftUpFramePage_Beam = new BeamPage(this.m_Command, ObdanixModule.STRUCTURE);
+          this.m_LeftUpFramePage_Beam = new BeamPage(this.m_Command, ObdanixModule.Structure);
           this.m_LeftUpFramePage_Beam.FinalizePage();
-          this.m_LeftUpFramePage_RestraintDefinition = new RestraintDefinitionPage(this.m_Command, ObdanixModule.STRUCTURE);
+          this.m_LeftUpFramePage_RestraintDefinition = new RestraintDefinitionPage(this.m_Command, ObdanixModule.Structure);
           this.m_LeftUpFramePage_RestraintDefinition.FinalizePage();
-          this.m_LeftUpFramePage_Rigid = new RigidPage(this.m_Command, ObdanixModule.STRUCTURE);
+          this.m_LeftUpFramePage_Rigid = new RigidPage(this.m_Command, ObdanixModule.Structure);
           this.m_LeftUpFramePage_Rigid.FinalizePage();
-          this.m_LeftUpFramePage_Spring = new SpringPage(this.m_Command, ObdanixModule.STRUCTURE);
+          this.m_LeftUpFramePage_Spring = new SpringPage(this.m_Command, ObdanixModule.Structure);
           this.m_LeftUpFramePage_Spring.FinalizePage();
           this.m_LeftUpFramePage_PipeLink = new PipeLinkPage(this.m_Command);
           this.m_LeftUpFramePage_PipeLink.FinalizePage();

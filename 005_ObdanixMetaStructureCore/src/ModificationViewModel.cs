@@ -187,7 +187,7 @@ namespace Obdanix.MetaStructure.Core
             // sits first in the group, ahead of the buttons created in AddControlsToRibbonTab.
             // This only works if AddControlsToRibbonTab has already run, because m_RibbonGroup is
             // dereferenced here.
-            m_SelectionRibbonButton = m_SelectionController.AddSelectionRibbonButton(m_RibbonGroup, ObdanixModule.MetaStructure);
+            m_SelectionRibbonButton = m_SelectionController.AddSelectionRibbonButton(m_RibbonGroup, ObdanixModule.Structure);
             m_RibbonGroup.Items.Remove(m_SelectionRibbonButton);
             m_RibbonGroup.Items.Insert(0, m_SelectionRibbonButton);
         }
@@ -588,7 +588,7 @@ namespace Obdanix.MetaStructure.Core
             propertyTabPage.FillProperties(propertyPage.propertyType);
             m_LeftUpFrame.NavigationService.Navigate(propertyPage);
             m_LeftUpFrame.Visibility = Visibility.Visible;
-            if (m_DrawController.currentModule == ObdanixModule.MetaPiping)
+            if (m_DrawController.currentModule == ObdanixModule.Piping)
             {
                 m_SelectionController.SetSelectionType(SelectionType.Pipe);
             }
@@ -622,7 +622,7 @@ namespace Obdanix.MetaStructure.Core
                 return;
             if (m_DrawController == null)
                 return;
-            if (m_DrawController.currentModule == ObdanixModule.MetaStructure)
+            if (m_DrawController.currentModule == ObdanixModule.Structure)
             {
                 m_DrawController.UncolorList();
                 propertyTabPage.ClearGrid();

@@ -188,7 +188,7 @@ namespace Obdanix.MetaStructure.Core
 
                 // The node may be null here if the positional search found a model but no node at
                 // that point.
-                if (m_LinkedModel != null && node != null && ModelHelper.getLinkedModelType(m_LinkedModel) == ObdanixModule.PIPING)
+                if (m_LinkedModel != null && node != null && ModelHelper.getLinkedModelType(m_LinkedModel) == ObdanixModule.Piping)
                 {
                     List<Restraint> r = ModelHelper.GetValidRestraintOnNode(node, m_LinkedModel);
                     Piping p = ModelHelper.FindFirstPipingOnNode(node);

@@ -169,9 +169,8 @@ namespace Obdanix.MetaStructure.Core
 			if((m_ListenerBroadcaster.selectedList.Count == 1) && ((b = m_ListenerBroadcaster.selectedList[0] as Node) != null))
 			{
 				m_ParamsBroadcaster = ModelHelper.getLinkedModelWithSelection(b);
-				// Only nodes whose linked model is managed by the geometric model module are
-				// accepted.
-				if(m_ParamsBroadcaster != null && ModelHelper.getLinkedModelType(m_ParamsBroadcaster) == ObdanixModule.GeometricModelManager)
+				// Only nodes whose linked model is a piping study are accepted.
+				if(m_ParamsBroadcaster != null && ModelHelper.getLinkedModelType(m_ParamsBroadcaster) == ObdanixModule.Piping)
 				{
 					List<Restraint> validRestraintOnNode = ModelHelper.GetValidRestraintOnNode(b, m_ParamsBroadcaster);
 					Piping pipingOnNode = ModelHelper.FindFirstPipingOnNode(b);

@@ -299,7 +299,7 @@ namespace Obdanix.MetaStructure.Core {
                                 // This model is created only to read DefaultRoomTemperature, which
                                 // becomes both the library reference temperature and each
                                 // material's first property temperature.
-                                Model myModel = new Model(ObdanixModule.META_PIPING);
+                                Model myModel = new Model(ObdanixModule.Piping);
 
                                 MaterialLibraryModel myLibrary = new MaterialLibraryModel(myValue);
 
@@ -506,7 +506,7 @@ namespace Obdanix.MetaStructure.Core {
 
             StudyModel myStudy = aNewProject.GetCurrentStudy();
 
-            if (myStudy.Type == ObdanixModule.META_STRUCTURE) {
+            if (myStudy.Type == ObdanixModule.Structure) {
 
                 // The Contains check keeps the separator and button from being inserted twice when
                 // consecutive projects are both structure studies. The insert positions rely on
@@ -823,7 +823,7 @@ namespace Obdanix.MetaStructure.Core {
                 // For structure studies the tab with this translated name is hidden again after
                 // all tabs from it onward were made visible. It is matched by its translated name,
                 // as in AddRibbonTabToRibbon.
-                if (m_CurrentProject != null && m_CurrentProject.GetCurrentStudy().Type == ObdanixModule.META_STRUCTURE) {
+                if (m_CurrentProject != null && m_CurrentProject.GetCurrentStudy().Type == ObdanixModule.Structure) {
                     (m_Application as IObdanixRibbonObservable).ChangeRibbonVisibility(m_Application.GetTranslated("META STRUCTURE"), Visibility.Hidden);
                 }
 
@@ -832,7 +832,7 @@ namespace Obdanix.MetaStructure.Core {
                 m_ViewViewModel.UpdateToggleButtons();
 
                 if (m_DrawController != null) {
-                    m_ViewViewModel.ShowConcreteButton(m_DrawController.currentModule == ObdanixModule.META_STRUCTURE);
+                    m_ViewViewModel.ShowConcreteButton(m_DrawController.currentModule == ObdanixModule.Structure);
                 }
 
                 if (m_DrawController != null && m_DrawController.currentTool == DrawTool.IDLE) {
@@ -848,7 +848,7 @@ namespace Obdanix.MetaStructure.Core {
                 m_ModificationViewModel.ShowPropertyTab(false);
                 m_ConceptionPage.OnChangeTabItemVisibility();
 
-                if (m_DrawController != null && m_CurrentProject != null && m_CurrentProject.GetCurrentStudy().Type == ObdanixModule.META_STRUCTURE) {
+                if (m_DrawController != null && m_CurrentProject != null && m_CurrentProject.GetCurrentStudy().Type == ObdanixModule.Structure) {
                     m_DrawController.currentTool = DrawTool.IDLE;
                 }
 

@@ -661,7 +661,7 @@ namespace Obdanix.MetaPiping.Pages
                 }
                 Obdanix.MetaPiping.Core.Model model = new Obdanix.MetaPiping.Core.Model(ObdanixModule.Piping);
                 model.LoadFromFile(tFile);
-                ObdanixModule fileType = model.CalculationCode is PipingCode ? ObdanixModule.Piping : ObdanixModule.STRUCTURE;
+                ObdanixModule fileType = model.CalculationCode is PipingCode ? ObdanixModule.Piping : ObdanixModule.Structure;
                 if (projectViewModel.GetCurrentStudyType() != fileType)
                 {
                     MessageBox.Show(m_Application.GetTranslated("Type mismatch. Please select a solver that fits to selected spec"));
