@@ -3,12 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Windows;
-using MetaPiping;
 using Obdanix.MetaPiping.Core;
 using Obdanix.MetaPiping.Project;
-using Obdanix.Registry;
 using Obdanix.SDK;
-using Obdanix.Translation;
 using Xunit;
 
 namespace MetaPiping.Tests
@@ -21,7 +18,6 @@ namespace MetaPiping.Tests
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "ProjectTests_" + Guid.NewGuid().ToString("N"));
         private readonly string _workingDirectory = Directory.GetCurrentDirectory();
-        private readonly string _configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
 
         static ProjectTests()
         {
@@ -38,19 +34,13 @@ namespace MetaPiping.Tests
         {
             // Renaming and deleting studies move the working directory into the project.
             Directory.SetCurrentDirectory(_workingDirectory);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _configHome);
             Directory.Delete(_dir, true);
         }
 
-        // The study view model as the Repository plug-in makes it: on the started host.
-        private ProjectViewModel StudyViewModel()
-        {
-            Directory.CreateDirectory(Path.Combine(_dir, "Extensions"));
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_dir, "config"));
-            MainViewModel host = new MainViewModel(null, null, new Translator(), null, new PluginRegistry(Path.Combine(_dir, "Extensions")), null, "MetaPiping");
-            host.Initialize();
-            return new ProjectViewModel(host);
-        }
+        // The study view model as the Repository plug-in makes it, without a host: on a started host
+        // every study change also reaches the plug-ins' ribbon buttons (WPF controls, which can't be
+        // made here).
+        private static ProjectViewModel StudyViewModel() => new ProjectViewModel(null);
 
         [Fact]
         public void StudiesAreCreatedRenamedAndDeletedOnDisk()
