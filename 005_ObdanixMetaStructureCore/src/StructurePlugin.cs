@@ -305,7 +305,7 @@ namespace Obdanix.MetaStructure.Core {
 
                                 UIServices.SetBusyState();
 
-                                myLibrary.Target = MaterialLibraryType.User;
+                                myLibrary.Target = MaterialLibraryType.Structure;
                                 myLibrary.RefTemperature = myModel.DefaultRoomTemperature;
 
                                 foreach (var myLine in myTarget)

@@ -485,9 +485,7 @@ namespace Obdanix.MetaPiping.Core
         Bolting,
         Welding,
         // Names 011 uses: pipe and standard libraries are piping ones, flange libraries bolting ones.
-        Pipe = Piping, Standard = Piping, Flange = Bolting,
-        // A library imported from a user's catalogue (005); after the four that match MaterialTarget.
-        User = 4
+        Pipe = Piping, Standard = Piping, Flange = Bolting
     }
 
     /// <summary>Type of MaterialTarget <code>Enumeration</code></summary>
