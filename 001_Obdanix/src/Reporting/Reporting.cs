@@ -73,7 +73,7 @@ namespace Obdanix.Reporting
 
 		bool m_SavedShowNodePoint = false;
 
-		bool m_SavedShowNodeName = false;
+		int m_SavedShowNodeName = 0;
 
 		bool m_SavedOriginSymbolVisible = false;
 
