@@ -1,11 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using MetaPiping;
+using Obdanix.MetaPiping.Core;
+using Obdanix.MetaPiping.Draw;
 using Obdanix.Registry;
 using Obdanix.Reporting;
 using Obdanix.Translation;
+using Telerik.Windows.Documents.Flow.Model;
 using Xunit;
 
 namespace MetaPiping.Tests
@@ -103,6 +108,32 @@ namespace MetaPiping.Tests
             Assert.Null(placeHolder.Deserialize<ScreenshotParams>(0));
             Assert.Null(placeHolder.Deserialize<ScreenshotParams>(1));
             Assert.Null(placeHolder.Deserialize<ScreenshotParams>(-1));
+        }
+
+        [Fact]
+        public void TheFillerCopiesOneTableBlockPerSectionWithItsValues()
+        {
+            Model model = new Model();
+            model.Sections.Add(new PipeSection(-1, "P2", 0.2, 0.01));
+            model.Sections.Add(new PipeSection(-1, "P1", 0.1, 0.005));
+            DrawController draw = new DrawController();
+            draw.SetModel(model, ModelType.Design);
+            // No solver: the model's tables only.
+            CommonDocumentFiller filler = new CommonDocumentFiller(null, "Study1", "report", study, null, draw);
+
+            RadFlowDocument table = new RadFlowDocument();
+            Paragraph row = new Paragraph(table);
+            row.Inlines.Add(new Run(table) { Text = "@Name@ @Diameter@ @Unknown@" });
+            // The table keys are hidden strings (empty here): an empty key is the sections' table.
+            List<string> rows = filler.FillBlock(row, new PlaceHolder(""), ReportSection.Content)
+                .Select(block => ((Run)((Paragraph)block).Inlines[0]).Text).ToList();
+            Assert.Equal(new[] { "P1 " + 0.1.ToString(CultureInfo.CurrentCulture) + " @Unknown@", "P2 " + 0.2.ToString(CultureInfo.CurrentCulture) + " @Unknown@" }, rows);
+            Assert.Equal("@Name@ @Diameter@ @Unknown@", ((Run)row.Inlines[0]).Text);
+
+            // Header and footer blocks come once, with no row written into them.
+            BlockBase header = Assert.Single(filler.FillBlock(row, new PlaceHolder(""), ReportSection.Header));
+            Assert.Equal("@Name@ @Diameter@ @Unknown@", ((Run)((Paragraph)header).Inlines[0]).Text);
+            Assert.Empty(filler.FillBlock(row, new PlaceHolder("NO TABLE"), ReportSection.Content));
         }
 
         [Fact]
