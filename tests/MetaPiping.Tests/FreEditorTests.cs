@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Alternet.Common;
 using Alternet.Syntax;
+using Alternet.Syntax.CodeCompletion;
 using Obdanix.MetaPiping.Core;
 using Obdanix.MetaPiping.Metal.Pages;
 using Xunit;
@@ -19,12 +20,18 @@ namespace MetaPiping.Tests
         {
             File.WriteAllLines(library, new[]
             {
+                "(TY)",
+                "[Anchor]{A}",
+                "[Guide]{G}",
+                "(ST)",
                 "[COOR Coordinates of a node]",
                 "PT=s\\t:Point name",
                 "DX=r\\t:Offset along X\\u:m|ft",
                 "DY=r\\t:Offset along Y\\u:m|ft",
                 "[RIGI Rigid element]",
                 "PT=s\\t:Point name",
+                "[REST Restraint]",
+                "TY=s\\t:Restraint type\\f:TY",
             });
             PSLibrary.Initialize(library);
         }
@@ -66,6 +73,31 @@ namespace MetaPiping.Tests
             // Everything after '*' is comment.
             Assert.Equal(unknown[12].TextStyle, unknown[16].TextStyle);
             Assert.NotEqual(unknown[5].TextStyle, unknown[12].TextStyle);
+        }
+
+        [Fact]
+        public void CompletionListsTheCardsAndTheValuesOfAField()
+        {
+            FreParser parser = Parser("REST PT=1", "     TY=");
+            CodeCompletionArgs cards = new CodeCompletionArgs { CompletionType = CodeCompletionType.ListMembers };
+            parser.CodeCompletion("", new StringItemInfo[0], new System.Drawing.Point(0, 2), cards);
+            IListMembers list = (IListMembers)cards.Provider;
+            Assert.True(cards.NeedShow);
+            Assert.Equal(new[] { "COOR", "RIGI", "REST" }, new[] { list[0].InsertText, list[1].InsertText, list[2].InsertText });
+
+            // After "TY=" on the card's continuation line: the values of the field's list.
+            CodeCompletionArgs values = new CodeCompletionArgs { CompletionType = CodeCompletionType.CompleteWord };
+            parser.CodeCompletion("     TY=", parser.ParseText("     TY="), new System.Drawing.Point(8, 1), values);
+            list = (IListMembers)values.Provider;
+            Assert.Equal(("A", "G - Guide"), (list[0].InsertText, list[1].Name));
+
+            // A field without a value list, or a card list asked for inside a line, shows nothing.
+            CodeCompletionArgs none = new CodeCompletionArgs { CompletionType = CodeCompletionType.CompleteWord };
+            parser.CodeCompletion("REST PT=", parser.ParseText("REST PT="), new System.Drawing.Point(8, 0), none);
+            Assert.False(none.NeedShow);
+            CodeCompletionArgs inside = new CodeCompletionArgs { CompletionType = CodeCompletionType.ListMembers };
+            parser.CodeCompletion("REST", new StringItemInfo[0], new System.Drawing.Point(2, 0), inside);
+            Assert.False(inside.NeedShow);
         }
 
         [Fact]
