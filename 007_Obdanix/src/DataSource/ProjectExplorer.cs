@@ -56,6 +56,7 @@ namespace Obdanix.DataSource
             obdanix_Application = application;
 
             projectExplorer_Page = new ProjectExplorerPage(application);
+            dataSource_Page = new DataSourcePage();
             string clientDataDirectory = obdanix_Application.GetSettingsDirectory();
             string clientDataFile = Path.Combine(clientDataDirectory,TempDsLicenseFileName);
             // Projects live in a "projects" folder beside the settings directory, under the same

@@ -33,6 +33,12 @@ namespace Obdanix.Home.Explorer
 
         private StudyModel m_Study;
 
+        public StudyInfoPage(IObdanixApplication aApplication)
+        {
+            InitializeComponent();
+            m_Application = aApplication;
+        }
+
         /// <summary>
         /// Keeps the first plugin controller that is a PythonController and ignores the rest. If
         /// there is none, the user is warned, and the script button will later return data without
@@ -83,8 +89,8 @@ namespace Obdanix.Home.Explorer
 
             Name.Text = m_Study.StudyName;
             Solver.Text = m_Study.SolverName;
-            Gravity.Text = m_Study.Gravity == StudyModel.EGravity.ESTATIC ? StringDefinitions.STR02104 : StringDefinitions.STR02105;
-            Units.Text = m_Study.Units == StudyModel.EUnits.IPS ? StringDefinitions.STR02108 : StringDefinitions.STR02109;
+            Gravity.Text = m_Study.Gravity == 0 ? StringDefinitions.STR02104 : StringDefinitions.STR02105;
+            Units.Text = m_Study.Units == (int)UNITSYSTEM.USA ? StringDefinitions.STR02108 : StringDefinitions.STR02109;
             Plant.Text = m_Study.Plant;
             Engineer.Text = m_Study.Engineer;
             Code.Text = "";

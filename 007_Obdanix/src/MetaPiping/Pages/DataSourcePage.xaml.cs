@@ -28,6 +28,11 @@ namespace Obdanix.MetaPiping.Pages
         #endregion
 
         #region "Methods"
+        public DataSourcePage()
+        {
+            InitializeComponent();
+        }
+
         /// <summary>
         /// Called once per page with the application and the view model; everything else on the
         /// page reads from these two fields. The two cached indices are filled before the tree is
@@ -486,8 +491,8 @@ namespace Obdanix.MetaPiping.Pages
                     // Plugins are told only after the new folder has passed the test and been
                     // stored. The application is cast to the plugin registry to find every plugin
                     // that implements the project observer interface.
-                    System.Collections.Generic.ICollection<IObdanixProjectObserver> observers = (m_ConfigurationFilter as Obdanix.SDK.IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixProjectObserver>();
-                    foreach (var observer in observers)
+                    var observers = (m_ConfigurationFilter as Obdanix.SDK.IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixProjectObserver>();
+                    foreach (IObdanixProjectObserver observer in observers)
                         observer.CurrentProjectDataSourceChanged(comboBox.SelectedItem as string);
                 }
                 catch (System.UnauthorizedAccessException)

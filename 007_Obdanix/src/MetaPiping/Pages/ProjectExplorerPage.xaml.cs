@@ -47,6 +47,14 @@ namespace Obdanix.MetaPiping.Pages
         /// </summary>
         private Boolean m_EditProjectInfo = false;
 
+        public ProjectExplorerPage(IObdanixApplication aApplication)
+        {
+            InitializeComponent();
+            m_Application = aApplication;
+            m_StudyInfoPage = new StudyInfoPage(aApplication);
+            DistantStudies = new List<String>();
+        }
+
         private void EditProject_Click(object sender, RoutedEventArgs e)
         {
             EditCurrentProject(m_CurrentProjectDirectory, "");
