@@ -28,10 +28,10 @@ namespace Obdanix.MetaPiping.Core
         object GetTemplateByFileExtension(string aFileExtension);
         bool IsObjectValidForTemplate(object aFEATemplate, object aObject);
         /// <summary>
-        /// Opens the analysis window (the analyzer, 018, returns nothing, and the script caller
-        /// reads nothing). aKeepOnlyReport asks the analyzer to keep only the report output.
+        /// Returns key/value results produced by the analysis window. aKeepOnlyReport asks the
+        /// analyzer to keep only the report output.
         /// </summary>
-        void ShowWindow(ObdanixModule aModule, Model aModel, IMechanicalSolution aSolution, int aModeOrLoadCaseValue, object aFEATemplate, int aConfigurationIndex, string aStudyName, string aStudyDirectory, string aAnalyzeName, string aWorkingDirectory, Dictionary<string, string> aOptions, bool aKeepOnlyReport);
+        Dictionary<string, string> ShowWindow(ObdanixModule aModule, Model aModel, IMechanicalSolution aSolution, int aModeOrLoadCaseValue, object aFEATemplate, int aConfigurationIndex, string aStudyName, string aStudyDirectory, string aAnalyzeName, string aWorkingDirectory, Dictionary<string, string> aOptions, bool aKeepOnlyReport);
     }
 
     public interface IObdanixMechanicalSolutionObserver
