@@ -130,5 +130,33 @@ namespace MetaPiping.Tests
             Assert.StartsWith("*    X", lines[1]);
             Assert.All(lines, l => Assert.True(l.Length <= FreCard.LineWidth));
         }
+
+        [Fact]
+        public void AStudyMadeFromTheExplorerIsAPipingStudyThatThePipeStressSolverTakes()
+        {
+            System.ComponentModel.LicenseManager.Validate(typeof(MainWindow));
+            string folder = Path.Combine(Path.GetTempPath(), "studytype-" + Guid.NewGuid());
+            string configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(folder, "config"));
+            try
+            {
+                // The explorer's first menu item makes a project for MetaPiping_Core.
+                string project = Path.Combine(folder, "Line");
+                new Obdanix.MetaPiping.Project.ProjectViewModel(null).CreateNewProject(project, new System.Windows.Point(0, 0), "", "Line1", Obdanix.SDK.ObdanixModule.MetaPiping_Core);
+
+                var host = new MainViewModel(null, null, new Obdanix.Translation.Translator(), null, new Obdanix.Registry.PluginRegistry(null), null, "MetaPiping");
+                host.Initialize();
+                var studies = new Obdanix.MetaPiping.Project.ProjectViewModel(host);
+                studies.OpenProject(project);
+                Assert.Equal("Line1", studies.GetCurrentStudyName());
+                // Aster takes every study, PipeStress the piping ones.
+                Assert.Equal(2, studies.GetSolvers().Count);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
+                Directory.Delete(folder, true);
+            }
+        }
     }
 }

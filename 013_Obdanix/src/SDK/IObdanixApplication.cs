@@ -160,86 +160,68 @@ namespace Obdanix.SDK
         MetaStructure,
 
         // Names the parts use.
-        ALL,
-        AllModules,
-        FILTER_PIPING,
         MekometerModule,
-        MetaInformation,
         None,
         SpecialCasesModule,
-        kPiping,
         kPipingSystem,
+
+        // The same filters under the names the parts use.
+        ALL = All, AllModules = All,
+        FILTER_PIPING = MetaPiping, kPiping = MetaPiping,
+        MetaInformation = MetaStructure,
     }
+    /// <summary>
+    /// A study is a piping study (MetaPiping) or a structure study (MetaStructure); these two
+    /// numbers are saved in the project files. The other spellings that the parts use for the
+    /// same study types are aliases of them.
+    /// </summary>
     public enum ObdanixModule
     {
         MetaPiping,
         MetaStructure,
 
-        // Names the parts use.
+        // Names the parts use, each a meaning of its own.
         Application,
-        BaseTechnology,
         Basic,
-        Beam,
         CE,
-        CONCEPTION,
         Composite,
-        Concrete,
-        CwMetaPiping,
         Dynamic,
         Editor,
         FLEXIBILITY,
         GeometricModelManager,
         HSE,
-        ILineSubmodel,
         InterPT_LTM,
         MD,
-        METAPIPING,
-        META_PIPING,
-        META_STRUCTURE,
-        MP_PIPINGMODEL,
         MekometerModule,
         MetaPipingProjectGeneration,
         MetaPipingTypical,
-        MetaPiping_AdjustPipingInstance,
-        MetaPiping_Core,
-        MetaPiping_Project,
-        Metainformation,
-        Metapiping,
         NONE,
-        None,
-        OBDANIX_PIPING,
         PIPERELIEFVALVE18TH,
-        PIPING,
-        Pipe,
-        PipeStress,
-        Pipeline,
-        Piping,
-        PipingAnalysis,
-        Pipng,
-        Pipsys,
-        Plant3D,
         PressureVessel,
-        ProjectRepository,
-        Python,
-        SPECIFICATION_BROWSER,
-        STRESS,
-        STRUCTURE,
         Spec3D,
         SpecialCasesModule,
-        Specification,
-        Streamline3D,
-        Stress,
-        Structure,
-        Structure3D,
         Unknown,
         eHull,
         eLoads,
-        eMetaPiping,
         kAster,
-        kPiping,
         kPipingSystem,
-        metaPipingCad,
-        metaPipingCore,
+
+        // The piping study: the conception, project and solver plug-ins (PCF, PipeStress,
+        // Pipsys) test for it, and Core hands it for a model that is linked to no study.
+        Piping = MetaPiping, PIPING = MetaPiping, METAPIPING = MetaPiping, META_PIPING = MetaPiping,
+        Metapiping = MetaPiping, OBDANIX_PIPING = MetaPiping, Pipng = MetaPiping, eMetaPiping = MetaPiping,
+        PipingAnalysis = MetaPiping, CONCEPTION = MetaPiping, ProjectRepository = MetaPiping,
+        MetaPiping_Core = MetaPiping, None = MetaPiping, MP_PIPINGMODEL = MetaPiping,
+        metaPipingCore = MetaPiping, CwMetaPiping = MetaPiping, MetaPiping_AdjustPipingInstance = MetaPiping,
+        BaseTechnology = MetaPiping, Plant3D = MetaPiping, Pipe = MetaPiping, Stress = MetaPiping,
+        STRESS = MetaPiping, PipeStress = MetaPiping, Pipsys = MetaPiping, kPiping = MetaPiping,
+
+        // The structure study.
+        Structure = MetaStructure, STRUCTURE = MetaStructure, META_STRUCTURE = MetaStructure,
+        Structure3D = MetaStructure, metaPipingCad = MetaStructure, Pipeline = MetaStructure,
+        MetaPiping_Project = MetaStructure, Python = MetaStructure, Streamline3D = MetaStructure,
+        ILineSubmodel = MetaStructure, Concrete = MetaStructure, SPECIFICATION_BROWSER = MetaStructure,
+        Beam = MetaStructure, Specification = MetaStructure, Metainformation = MetaStructure,
     }
 
     /// <summary>
