@@ -346,7 +346,6 @@ namespace Obdanix.MetaPiping.Conception
         public void ProjectChanged(ProjectModel aNewProject)
         {
             m_CurrentProject = aNewProject;
-            m_ConceptionPage.ProjectChanged(aNewProject);
             StudyModel study = aNewProject.GetCurrentStudy();
             if (study != null)
             {
@@ -356,6 +355,8 @@ namespace Obdanix.MetaPiping.Conception
             m_PythonViewModel.SetStudyDirectory(aNewProject.GetCurrentStudyDirectory());
             m_PythonViewModel.UpdateControlsInRibbonTab();
             SetCurrentStudy();
+            // Last: the page's panel width sits behind a hidden gate.
+            m_ConceptionPage.ProjectChanged(aNewProject);
         }
 
         private void SetCurrentStudy()
