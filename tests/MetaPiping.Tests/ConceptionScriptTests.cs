@@ -94,5 +94,17 @@ namespace MetaPiping.Tests
             model.ZVertical = false;
             Assert.Equal(new Vector3D(0, 1, 0), api.getVerticalVector());
         }
+
+        [Fact]
+        public void ScriptApiFindsTheModelOfAPickedObject()
+        {
+            DesignController api = ScriptApi();
+            Pipe pipe = PipeFrom10To20();
+            Assert.Same(model, api.getMetalWithSelection(pipe));
+            Assert.Same(model, api.getMetalWithSelection(model.Nodes[0]));
+
+            // An object of no model (and no linked study) has none.
+            Assert.Null(api.getMetalWithSelection(new Node("99")));
+        }
     }
 }
