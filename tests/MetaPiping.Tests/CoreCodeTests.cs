@@ -7,9 +7,9 @@ using Xunit;
 
 namespace MetaPiping.Tests
 {
-    // Core (035): the piping code stress check as the solver runs it (the code the study names,
-    // InitCalculation, a report, CalculateStresses over the solver's end forces), and the THF
-    // event files.
+    // Core (035): the piping, structure and anchor checks as the solver runs them (the code the
+    // study names, InitCalculation, a report, CalculateStresses over the solver's end forces), the
+    // comparison of two solutions and the THF event files.
     public class CoreCodeTests : IDisposable
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "corecode-" + Guid.NewGuid().ToString("N"));
@@ -18,19 +18,22 @@ namespace MetaPiping.Tests
 
         public void Dispose() => Directory.Delete(_dir, true);
 
-        // The solver's side: end forces of each element, six per end, for every case.
-        private sealed class EndForces : IMechanicalSolution
+        // The solver's side: the analysis model, its displacements and the end forces of each
+        // element (six per end) for every case.
+        private sealed class SolverResults : IMechanicalSolution
         {
             private readonly Dictionary<int, double[]> _forces;
-            public EndForces(Dictionary<int, double[]> forces) => _forces = forces;
+            public Model Model;
+            public double[] Displacements;
+            public SolverResults(Dictionary<int, double[]> forces) => _forces = forces;
             public void GetForces(int caseNumber, int loadset, ref double[] forces) => Array.Copy(_forces[caseNumber], forces, forces.Length);
-            public Model GetDesignModel() => null;
-            public Model GetAnalysisModel() => null;
+            public Model GetDesignModel() => Model;
+            public Model GetAnalysisModel() => Model;
             public List<LoadCase> GetLoadCases() => null;
             public List<double> GetFrequencies() => null;
             public int GetNumberOfLoadsets(int caseNumber, ResultType type) => 1;
             public List<double> GetTimeSteps(int caseNumber, ResultType type) => null;
-            public void GetDisplacements(int caseNumber, int loadset, ref double[] displacements) { }
+            public void GetDisplacements(int caseNumber, int loadset, ref double[] displacements) => Array.Copy(Displacements, displacements, displacements.Length);
             public void GetAccelerations(int caseNumber, int loadset, ref double[] accelerations) { }
             public void GetReactions(int caseNumber, int loadset, ref double[] reactions) { }
             public void GetRestraintForces(int caseNumber, int loadset, ref double[] forces) { }
@@ -38,7 +41,7 @@ namespace MetaPiping.Tests
             public void GetStresses(int caseNumber, int loadset, int stressIndex, ref double[] stresses) { }
             public void GetAllStresses(int caseNumber, int loadset, ref double[] stresses) { }
             public double GetMaxStressRatio(bool includeTermal = false) => 0;
-            public List<string> GetStressIDList(int caseNumber) => null;
+            public List<string> GetStressIDList(int caseNumber) => new List<string>();
             public List<UNIT> GetStressUnitList(int caseNumber) => null;
             public void Dispose() { }
         }
@@ -58,7 +61,7 @@ namespace MetaPiping.Tests
             steel.Properties.Add(400.0, new Dictionary<string, double> { { "", 1.38e8 } });
             PipeSection section = new PipeSection(-1, "8in", 0.2, 0.01);
             model.Materials.Add(steel);
-            model.Elements.Add(new Pipe(-1, n1, n2, new Vector3D(1, 0, 0), steel, new Vector3D(0, 1, 0), section));
+            ModelHelper.AddElementToModel(model, new Pipe(-1, n1, n2, new Vector3D(1, 0, 0), steel, new Vector3D(0, 1, 0), section));
             model.DefaultRoomTemperature = 20;
             model.DefaultDesignCondition = new OperatingCondition(-1, 20, 0);
             model.ReindexNodesAndElements();
@@ -71,7 +74,7 @@ namespace MetaPiping.Tests
             PipingCode code = PipingCode.GetPipingCode('4', 2016, false, TeeModeling.Pipe);
             model.CalculationCode = code;
             string input = Path.Combine(_dir, "study.fre");
-            code.InitCalculation(model, new EndForces(forces), input, 0, -1);
+            code.InitCalculation(model, new SolverResults(forces), input, 0, -1);
             code.Output = new TextReport(Path.Combine(_dir, "study.out"), model, 50, 0);
             int nb = code.GetNbStresses(lc.Equation);
             stresses = new double[model.Elements.Count * 2 * nb];
@@ -159,7 +162,7 @@ namespace MetaPiping.Tests
             BeamSection ipe = new BeamSection(-1, "IPE300") { Type = BeamSectionType.I, H = 0.3, B = 0.15, Tw = 0.0071, Tf = 0.0107,
                 A = 5.38e-3, Ix = 8.356e-5, Iy = 6.04e-6, WElx = 5.57e-4, WEly = 8.05e-5, WPlx = 6.28e-4, WPly = 1.25e-4, Wx = 2.1e-3, Wy = 3.2e-3, WT = 2.0e-5 };
             model.Materials.Add(s235);
-            model.Elements.Add(new Beam(-1, n1, n2, new Vector3D(2, 0, 0), s235, new Vector3D(0, 1, 0), ipe, MassModel.None, 0));
+            ModelHelper.AddElementToModel(model, new Beam(-1, n1, n2, new Vector3D(2, 0, 0), s235, new Vector3D(0, 1, 0), ipe, MassModel.None, 0));
             model.DefaultRoomTemperature = 20;
             model.ReindexNodesAndElements();
             return model;
@@ -169,7 +172,7 @@ namespace MetaPiping.Tests
         {
             StructureCode code = StructureCode.GetStructureCode('A', 1);
             model.CalculationCode = code;
-            code.InitCalculation(model, new EndForces(new Dictionary<int, double[]> { { 1, new double[] { 0, 0, 100000, 0, 0, 0, 0, 0, -100000, 0, 0, 0 } } }),
+            code.InitCalculation(model, new SolverResults(new Dictionary<int, double[]> { { 1, new double[] { 0, 0, 100000, 0, 0, 0, 0, 0, -100000, 0, 0, 0 } } }),
                 Path.Combine(_dir, "study.fre"), 0, -1);
             code.Output = new TextReport(Path.Combine(_dir, "members.out"), model, 50, 0);
             StaticCase lc = new StaticCase(-1, 1, "Tension", '2');
@@ -234,6 +237,67 @@ namespace MetaPiping.Tests
         {
             public bool Equals(double a, double b) => Math.Abs(a - b) < 1e-6;
             public int GetHashCode(double d) => 0;
+        }
+
+        [Fact]
+        public void TwoSolutionsAreComparedWithinTheirTolerances()
+        {
+            Model model = OnePipe();
+            double[] f = { 0, 0, 0, 10000, 0, 0, 0, 0, 0, 10000, 0, 0 };
+            SolverResults first = new SolverResults(new Dictionary<int, double[]> { { 1, f } }) { Model = model, Displacements = new double[12] };
+            SolverResults second = new SolverResults(new Dictionary<int, double[]> { { 1, f } }) { Model = model, Displacements = new double[12] };
+            first.Displacements[6] = 0.0100;
+            second.Displacements[6] = 0.0101;
+            ResultsComparator comparator = new ResultsComparator();
+            comparator.SetSolutions(first, second, new HashSet<Node>(), new HashSet<Element>(), new HashSet<Node>());
+            StaticCase lc = new StaticCase(-1, 1, "Weight", '2');
+
+            // 1 % apart: within 2 %, not within 0.5 % (both tolerances must be exceeded).
+            comparator.SetTolerances(0.02, 1e-5, 1, 1, 0, 1);
+            Assert.Equal(0, comparator.CompareLoadCase(lc));
+            comparator.SetTolerances(0.005, 1e-5, 1, 1, 0, 1);
+            Assert.Equal(-1, comparator.CompareLoadCase(lc));
+            Assert.Equal("20", comparator.nodeMaxD);
+            Assert.Equal(0.0001, comparator.epsAbsMaxD, 9);
+
+            // A second model whose nodes are not the first one's can't be compared.
+            second.Model = OnePipe();
+            comparator.SetSolutions(first, second, new HashSet<Node>(), new HashSet<Element>(), new HashSet<Node>());
+            Assert.Equal(1, comparator.CompareLoadCase(lc));
+        }
+
+        [Fact]
+        public void SolverResultsAreReadInTheModelUnits()
+        {
+            Model model = OnePipe();
+            model.Units = new Units(UNITSYSTEM.Metric);
+            double[] f = { 0, 0, 5000, 10000, 0, 0, 0, 0, -5000, 10000, 0, 0 };
+            SolverResults results = new SolverResults(new Dictionary<int, double[]> { { 1, f } }) { Model = model, Displacements = new double[12] };
+            results.Displacements[6] = 0.01;
+            results.Displacements[11] = 0.002;
+            Solution solution = new Solution(null, results);
+
+            (Vector3D translation, Vector3D rotation) = solution.getDisplacements(1)[1];
+            Assert.Equal(new Vector3D(10, 0, 0), translation);
+            Assert.Equal(new Vector3D(0, 0, 0.002), rotation);
+            (Vector3D force, Vector3D moment) = solution.getForces(1)[0];
+            Assert.Equal(new Vector3D(0, 0, 5), force);
+            Assert.Equal(new Vector3D(10, 0, 0), moment);
+        }
+
+        [Fact]
+        public void PipestressCompatibilityFlagsNodeNamesLongerThanFourCharacters()
+        {
+            Model model = OnePipe();
+            model.CalculationCode = PipingCode.GetPipingCode('4', 2016, false, TeeModeling.Pipe);
+            model.CheckPIPESTRESSCompatibility();
+            Assert.Empty(model.Errors);
+
+            model.Nodes[1].Name = "12345";
+            model.CheckPIPESTRESSCompatibility();
+            FreError warning = Assert.Single(model.Errors);
+            Assert.Equal('w', warning.Type);
+            Assert.Contains("12345", warning.Description);
         }
     }
 }
