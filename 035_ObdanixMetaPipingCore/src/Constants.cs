@@ -451,7 +451,10 @@ namespace Obdanix.MetaPiping.Core
         BOTTOM_ONLY = 12,
         BOTH = 13,
         MIDDLE = 14,
-        MIDDLE_WITH_EXTRA = 15
+        MIDDLE_WITH_EXTRA = 15,
+        // The layouts with filling sheets of the FEA anchor-plate model (018).
+        With2StiffenersWithFillingSheets = 16,
+        With3StiffenersWithFillingSheets = 17
     }
 
     /// <summary>Type of StratificationType <code>Enumeration</code></summary>
@@ -485,9 +488,7 @@ namespace Obdanix.MetaPiping.Core
         Bolting,
         Welding,
         // Names 011 uses: pipe and standard libraries are piping ones, flange libraries bolting ones.
-        Pipe = Piping, Standard = Piping, Flange = Bolting,
-        // A library imported from a user's catalogue (005); after the four that match MaterialTarget.
-        User = 4
+        Pipe = Piping, Standard = Piping, Flange = Bolting
     }
 
     /// <summary>Type of MaterialTarget <code>Enumeration</code></summary>
