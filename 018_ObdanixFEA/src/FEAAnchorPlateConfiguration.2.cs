@@ -72,7 +72,7 @@ namespace Obdanix.FEA
 
 			var beamAxisX = new Media3D.Vector3D();
 			var beamAxisY = new Media3D.Vector3D();
-			owner.drawController.GetGlobalAxis((Obdanix.MetaPiping.Core.Element)beam, beamAxis, beamUp, ref beamAxisX, ref beamAxisY);
+			owner.drawController.GetGlobalAxis((Obdanix.MetaPiping.Core.Element)beam, beamAxis, beamUp, out beamAxisX, out beamAxisY);
 
 			var xyPlane = new Plane(new Point3D(0, 0, 0), new Point3D(1, 0, 0), new Point3D(0, 1, 0));
 			Media3D.Point3D node = restraint.Node.Coor;
