@@ -171,6 +171,8 @@ namespace Obdanix.MetaPiping.Conception
                 m_ConceptionPage.InitializeTabControl();
             }
             m_ConceptionPage.currentRibbonTabName = aRibbonTabName;
+            // The workplane aid follows the pointer and the selection only on the design tab.
+            m_WorkplaneController.Active = aRibbonTabName == ConceptionTabName;
             if (aRibbonTabName == ConceptionTabName)
             {
                 m_IsConceptionTabActive = true;
@@ -259,6 +261,7 @@ namespace Obdanix.MetaPiping.Conception
             if (aModelType != ModelType.Design || aModel == null)
                 return;
             m_WorkplaneController.SetModel(aModel);
+            m_WorkplaneController.Initialize(!aModel.ZVertical);
             m_PipelineViewModel.SetModel(aModel);
         }
 
@@ -343,7 +346,6 @@ namespace Obdanix.MetaPiping.Conception
         public void ProjectChanged(ProjectModel aNewProject)
         {
             m_CurrentProject = aNewProject;
-            m_ConceptionPage.ProjectChanged(aNewProject);
             StudyModel study = aNewProject.GetCurrentStudy();
             if (study != null)
             {
@@ -353,6 +355,8 @@ namespace Obdanix.MetaPiping.Conception
             m_PythonViewModel.SetStudyDirectory(aNewProject.GetCurrentStudyDirectory());
             m_PythonViewModel.UpdateControlsInRibbonTab();
             SetCurrentStudy();
+            // Last: the page's panel width sits behind a hidden gate.
+            m_ConceptionPage.ProjectChanged(aNewProject);
         }
 
         private void SetCurrentStudy()
