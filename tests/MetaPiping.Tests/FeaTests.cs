@@ -5,6 +5,9 @@ using System.ComponentModel;
 using System.Windows.Media.Media3D;
 using MetaPiping;
 using Obdanix.FEA;
+using Obdanix.MetaPiping.Core;
+using Obdanix.Registry;
+using Obdanix.Translation;
 using Xunit;
 
 namespace MetaPiping.Tests
@@ -15,16 +18,36 @@ namespace MetaPiping.Tests
     public class FeaTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "fea-" + Guid.NewGuid());
+        private readonly string configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
 
         public FeaTests()
         {
             LicenseManager.Validate(typeof(MainWindow));
             Directory.CreateDirectory(folder);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(folder, "config"));
         }
 
         public void Dispose()
         {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
             Directory.Delete(folder, true);
+        }
+
+        // A script (038) finds the FEA plug-in through the host's registry, a template by the
+        // extension of its data file, and asks whether an element fits it.
+        [Fact]
+        public void ScriptFindsTemplateByExtensionAndChecksTheElement()
+        {
+            MainViewModel host = new MainViewModel(null, null, new Translator(), null, new PluginRegistry(null), null, "MetaPiping");
+            host.Initialize();
+            IObdanixFEAAnalyzer fea = Assert.Single(host.EnumPluginSupportingInterface<IObdanixFEAAnalyzer>().OfType<IObdanixFEAAnalyzer>());
+
+            object template = fea.GetTemplateByFileExtension(".fmp");
+
+            Assert.IsType<FEAMeshPipeTemplate>(template);
+            Assert.True(fea.IsObjectValidForTemplate(template, new Pipe()));
+            Assert.False(fea.IsObjectValidForTemplate(template, new Rigid()));
+            Assert.Null(fea.GetTemplateByFileExtension(".xyz"));
         }
 
         // One block of four nodes (millimetres; id 3 given twice, the first kept), then one block
