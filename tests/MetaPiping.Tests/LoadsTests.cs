@@ -50,6 +50,24 @@ namespace MetaPiping.Tests
         }
 
         [Fact]
+        public void SteamWaterRowsCarryPressureFlowAndWholePhase()
+        {
+            Units units = new Units(UNITSYSTEM.Metric);
+            Transient transient = Steps(0, 10);
+            transient.Type = TransientType.PT;
+            transient.TR[1, 3] = 2e5;
+            transient.TR[1, 4] = 3;
+            transient.TR[1, 5] = 1.7;
+            List<TransientDataItem> rows = new List<TransientDataItem>();
+
+            TransientUtils.ConvertTransientToList(transient, units, rows);
+
+            Assert.Equal(2, rows[1].Values[3], 9);
+            Assert.Equal(3, rows[1].Values[4]);
+            Assert.Equal(1, rows[1].Values[5]);
+        }
+
+        [Fact]
         public void TimeStepsMustStartAtZeroAndNeverGoBack()
         {
             Assert.True(TransientUtils.TransientHasAscendantTimeStep(Steps(0, 5, 5, 9)));
