@@ -589,6 +589,8 @@ namespace Obdanix.MetaPiping.Analysis
                             }
                         }
                         break;
+                    case Obdanix.Reporting.ReportingProperty.InputList:
+                        break;
                     case Obdanix.Reporting.ReportingProperty.VisibleLayers:
                         if (loFlexibilityView)
                         {
@@ -659,6 +661,14 @@ namespace Obdanix.MetaPiping.Analysis
                         {
                             _drawController.SetShowLabels(((int)pair.Value == 1) ? true : false);
                         }
+                        break;
+                    case Obdanix.Reporting.ReportingProperty.BallJointScale:
+                        break;
+                    case Obdanix.Reporting.ReportingProperty.VaneFactor:
+                        break;
+                    case Obdanix.Reporting.ReportingProperty.GussetScale:
+                        break;
+                    case Obdanix.Reporting.ReportingProperty.ExpandJointDirection:
                         break;
                 }
             }
