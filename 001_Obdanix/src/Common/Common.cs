@@ -332,13 +332,7 @@ namespace Obdanix.Reporting
 		ResultType = 30,
 		Factor,
 		StressType,
-		StressMax,
-		// Settings the analysis view receives and leaves as they are.
-		InputList,
-		BallJointScale,
-		VaneFactor,
-		GussetScale,
-		ExpandJointDirection
+		StressMax
 	}
 	public enum ReportingReviewType
 	{
