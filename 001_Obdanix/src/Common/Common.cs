@@ -332,7 +332,13 @@ namespace Obdanix.Reporting
 		ResultType = 30,
 		Factor,
 		StressType,
-		StressMax
+		StressMax,
+		// Settings the analysis view receives and leaves as they are.
+		InputList,
+		BallJointScale,
+		VaneFactor,
+		GussetScale,
+		ExpandJointDirection
 	}
 	public enum ReportingReviewType
 	{
