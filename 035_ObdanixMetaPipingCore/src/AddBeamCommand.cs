@@ -22,26 +22,9 @@ namespace Obdanix.MetaPiping.Core
         {
             Beam = new Beam();
             ElementCommandHelper.SetUpElement(this, aConceptionModel, Beam, aNode1, aNode2, aDX, aDY, aDZ, aXX, aXY, aXZ, aCurrentPipingValues);
-            BeamSection section = aCurrentPipingValues.MKS_SpecBeamSection;
-            BeamSection modelSection = ModelHelper.FindSection(aConceptionModel, section);
-            if (modelSection == null)
-                AddChild(new AddBeamSectionCommand(aConceptionModel, section));
-            Beam.Section = modelSection ?? section;
             Beam.MassModel = aMassModel;
             Beam.Mass = aMass;
-            Beam.BucklingX = aCurrentPipingValues.BeamBucklingX;
-            Beam.BucklingY = aCurrentPipingValues.BeamBucklingY;
-            Beam.BucklingZ = aCurrentPipingValues.BeamBucklingZ;
-            Beam.LTBmodel = aCurrentPipingValues.BeamLTBModel;
-            Beam.Extremity1 = aCurrentPipingValues.BeamExtremity1;
-            Beam.Extremity2 = aCurrentPipingValues.BeamExtremity2;
-            Beam.Extremity1Beam = Beam.GetAdjacentBeamByIndex(Beam.Node1, aCurrentPipingValues.BeamIndexExtremity1);
-            Beam.Extremity2Beam = Beam.GetAdjacentBeamByIndex(Beam.Node2, aCurrentPipingValues.BeamIndexExtremity2);
-            Beam.Offset1 = aCurrentPipingValues.BeamOffset1;
-            Beam.Offset2 = aCurrentPipingValues.BeamOffset2;
-            Beam.Joint1 = aCurrentPipingValues.BeamJoint1;
-            Beam.Joint2 = aCurrentPipingValues.BeamJoint2;
-            Beam.IsCable = aCurrentPipingValues.BeamIsCable;
+            ElementCommandHelper.SetBeamValues(this, aConceptionModel, Beam, aCurrentPipingValues);
             m_SystemId = aSystemId;
         }
 

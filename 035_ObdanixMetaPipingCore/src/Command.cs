@@ -57,5 +57,22 @@ namespace Obdanix.MetaPiping.Core
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public virtual CommandInfos GetInfos() => commandInfos;
+
+        /// <summary>
+        /// One restraint per node, in the given frame, level, layer and label, the rest set by aSet; the attached element of node i is the i-th of the list.
+        /// </summary>
+        protected static List<T> CreateRestraints<T>(List<Node> aNodes, CoordinateSystem aCoordinateSystem, List<Element> aAttachedElements, string aLevel,
+            Layer aLayer, string aLabel, System.Action<T> aSet) where T : Restraint, new()
+        {
+            var restraints = new List<T>();
+            for (int i = 0; i < aNodes.Count; i++)
+            {
+                var restraint = new T { Node = aNodes[i], LCS = aCoordinateSystem, Level = aLevel, Layer = aLayer, Label = aLabel,
+                    AttachedElement = aAttachedElements != null && i < aAttachedElements.Count ? aAttachedElements[i] : null };
+                aSet(restraint);
+                restraints.Add(restraint);
+            }
+            return restraints;
+        }
     }
 }

@@ -17,24 +17,15 @@ namespace Obdanix.MetaPiping.Core
             double aKx, double aKy, double aKz, double aKrx, double aKry, double aKrz, Layer aLayer, string aLabel)
             : base(aConceptionModel)
         {
-            anchors = new List<Anchor>();
-            for (int i = 0; i < aNodes.Count; i++)
+            anchors = CreateRestraints<Anchor>(aNodes, aCoordinateSystem, aAttachedElements, aLevel, aLayer, aLabel, r =>
             {
-                var restraint = new Anchor();
-                restraint.Node = aNodes[i];
-                restraint.LCS = aCoordinateSystem;
-                restraint.Level = aLevel;
-                restraint.AttachedElement = aAttachedElements != null && i < aAttachedElements.Count ? aAttachedElements[i] : null;
-                restraint.Layer = aLayer;
-                restraint.Label = aLabel;
-                restraint.Kx = aKx;
-                restraint.Ky = aKy;
-                restraint.Kz = aKz;
-                restraint.Krx = aKrx;
-                restraint.Kry = aKry;
-                restraint.Krz = aKrz;
-                anchors.Add(restraint);
-            }
+                r.Kx = aKx;
+                r.Ky = aKy;
+                r.Kz = aKz;
+                r.Krx = aKrx;
+                r.Kry = aKry;
+                r.Krz = aKrz;
+            });
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

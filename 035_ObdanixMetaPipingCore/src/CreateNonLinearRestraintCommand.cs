@@ -18,29 +18,20 @@ namespace Obdanix.MetaPiping.Core
             double aDx, double aDy, double aDz, double aStiffness, double aGapm, double aK1m, double aK2m, double aFLm, double aGapp, double aK1p, double aK2p, double aFLp, double aMu, Layer aLayer, string aLabel)
             : base(aConceptionModel)
         {
-            m_RestraintList = new List<NonLinearRestraint>();
-            for (int i = 0; i < aNodes.Count; i++)
+            m_RestraintList = CreateRestraints<NonLinearRestraint>(aNodes, aCoordinateSystem, aAttachedElements, aLevel, aLayer, aLabel, r =>
             {
-                var restraint = new NonLinearRestraint();
-                restraint.Node = aNodes[i];
-                restraint.LCS = aCoordinateSystem;
-                restraint.Level = aLevel;
-                restraint.AttachedElement = aAttachedElements != null && i < aAttachedElements.Count ? aAttachedElements[i] : null;
-                restraint.Layer = aLayer;
-                restraint.Label = aLabel;
-                restraint.Direction = new Vector3D(aDx, aDy, aDz);
-                restraint.Stiffness = aStiffness;
-                restraint.Gapm = aGapm;
-                restraint.K1m = aK1m;
-                restraint.K2m = aK2m;
-                restraint.FLm = aFLm;
-                restraint.Gapp = aGapp;
-                restraint.K1p = aK1p;
-                restraint.K2p = aK2p;
-                restraint.FLp = aFLp;
-                restraint.Mu = aMu;
-                m_RestraintList.Add(restraint);
-            }
+                r.Direction = new Vector3D(aDx, aDy, aDz);
+                r.Stiffness = aStiffness;
+                r.Gapm = aGapm;
+                r.K1m = aK1m;
+                r.K2m = aK2m;
+                r.FLm = aFLm;
+                r.Gapp = aGapp;
+                r.K1p = aK1p;
+                r.K2p = aK2p;
+                r.FLp = aFLp;
+                r.Mu = aMu;
+            });
         }
 
         public override void Redo()

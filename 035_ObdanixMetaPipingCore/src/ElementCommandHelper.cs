@@ -219,6 +219,35 @@ namespace Obdanix.MetaPiping.Core
         }
 
         /// <summary>
+        /// Gives a beam the section (added by a child command of aCommand unless the model holds it)
+        /// and the buckling, extremity, offset, joint and cable values of the current values.
+        /// </summary>
+        public static void SetBeamValues(BaseCommand aCommand, Model aModel, Beam aBeam, CurrentPipingValues aCurrentPipingValues)
+        {
+            BeamSection section = aCurrentPipingValues.MKS_SpecBeamSection;
+            if (section != null)
+            {
+                BeamSection modelSection = ModelHelper.FindSection(aModel, section);
+                if (modelSection == null)
+                    aCommand.AddChild(new AddBeamSectionCommand(aModel, section));
+                aBeam.Section = modelSection ?? section;
+            }
+            aBeam.BucklingX = aCurrentPipingValues.BeamBucklingX;
+            aBeam.BucklingY = aCurrentPipingValues.BeamBucklingY;
+            aBeam.BucklingZ = aCurrentPipingValues.BeamBucklingZ;
+            aBeam.LTBmodel = aCurrentPipingValues.BeamLTBModel;
+            aBeam.Extremity1 = aCurrentPipingValues.BeamExtremity1;
+            aBeam.Extremity2 = aCurrentPipingValues.BeamExtremity2;
+            aBeam.Extremity1Beam = aBeam.GetAdjacentBeamByIndex(aBeam.Node1, aCurrentPipingValues.BeamIndexExtremity1);
+            aBeam.Extremity2Beam = aBeam.GetAdjacentBeamByIndex(aBeam.Node2, aCurrentPipingValues.BeamIndexExtremity2);
+            aBeam.Offset1 = aCurrentPipingValues.BeamOffset1;
+            aBeam.Offset2 = aCurrentPipingValues.BeamOffset2;
+            aBeam.Joint1 = aCurrentPipingValues.BeamJoint1;
+            aBeam.Joint2 = aCurrentPipingValues.BeamJoint2;
+            aBeam.IsCable = aCurrentPipingValues.BeamIsCable;
+        }
+
+        /// <summary>
         /// When the element's material differs by name from the current specification, queues a new
         /// material and removes the element's old one; otherwise the existing material is returned
         /// and no child is added.

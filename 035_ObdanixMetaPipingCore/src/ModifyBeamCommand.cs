@@ -50,27 +50,7 @@ namespace Obdanix.MetaPiping.Core
                 ElementCommandHelper.UpdateMaterial(this, aConceptionModel, aBeam, aCurrentPipingValues, out Material material);
                 helperBeam.Material = material;
             }
-            BeamSection section = aCurrentPipingValues.MKS_SpecBeamSection;
-            if (section != null)
-            {
-                BeamSection modelSection = ModelHelper.FindSection(aConceptionModel, section);
-                if (modelSection == null)
-                    AddChild(new AddBeamSectionCommand(aConceptionModel, section));
-                helperBeam.Section = modelSection ?? section;
-            }
-            helperBeam.BucklingX = aCurrentPipingValues.BeamBucklingX;
-            helperBeam.BucklingY = aCurrentPipingValues.BeamBucklingY;
-            helperBeam.BucklingZ = aCurrentPipingValues.BeamBucklingZ;
-            helperBeam.LTBmodel = aCurrentPipingValues.BeamLTBModel;
-            helperBeam.Extremity1 = aCurrentPipingValues.BeamExtremity1;
-            helperBeam.Extremity2 = aCurrentPipingValues.BeamExtremity2;
-            helperBeam.Extremity1Beam = helperBeam.GetAdjacentBeamByIndex(helperBeam.Node1, aCurrentPipingValues.BeamIndexExtremity1);
-            helperBeam.Extremity2Beam = helperBeam.GetAdjacentBeamByIndex(helperBeam.Node2, aCurrentPipingValues.BeamIndexExtremity2);
-            helperBeam.Offset1 = aCurrentPipingValues.BeamOffset1;
-            helperBeam.Offset2 = aCurrentPipingValues.BeamOffset2;
-            helperBeam.Joint1 = aCurrentPipingValues.BeamJoint1;
-            helperBeam.Joint2 = aCurrentPipingValues.BeamJoint2;
-            helperBeam.IsCable = aCurrentPipingValues.BeamIsCable;
+            ElementCommandHelper.SetBeamValues(this, aConceptionModel, helperBeam, aCurrentPipingValues);
         }
 
         /// <summary>

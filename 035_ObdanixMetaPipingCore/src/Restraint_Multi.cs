@@ -17,24 +17,15 @@ namespace Obdanix.MetaPiping.Core
             double aDx, double aDy, double aDz, double aRx, double aRy, double aRz, Layer aLayer, string aLabel)
             : base(aConceptionModel)
         {
-            m_RestraintList = new List<Restraint>();
-            for (int i = 0; i < aNodes.Count; i++)
+            m_RestraintList = new List<Restraint>(CreateRestraints<MultiRestraint>(aNodes, aCoordinateSystem, aAttachedElements, aLevel, aLayer, aLabel, r =>
             {
-                var restraint = new MultiRestraint();
-                restraint.Node = aNodes[i];
-                restraint.LCS = aCoordinateSystem;
-                restraint.Level = aLevel;
-                restraint.AttachedElement = aAttachedElements != null && i < aAttachedElements.Count ? aAttachedElements[i] : null;
-                restraint.Layer = aLayer;
-                restraint.Label = aLabel;
-                restraint.Kx = aDx;
-                restraint.Ky = aDy;
-                restraint.Kz = aDz;
-                restraint.Krx = aRx;
-                restraint.Kry = aRy;
-                restraint.Krz = aRz;
-                m_RestraintList.Add(restraint);
-            }
+                r.Kx = aDx;
+                r.Ky = aDy;
+                r.Kz = aDz;
+                r.Krx = aRx;
+                r.Kry = aRy;
+                r.Krz = aRz;
+            }));
         }
 
         public override void Redo()

@@ -18,22 +18,13 @@ namespace Obdanix.MetaPiping.Core
             double aDx, double aDy, double aDz, double aStiffness, double aForce, PinnedCase aPinned, Layer aLayer, string aLabel)
             : base(aConceptionModel)
         {
-            m_RestraintList = new List<Restraint>();
-            for (int i = 0; i < aNodes.Count; i++)
+            m_RestraintList = new List<Restraint>(CreateRestraints<SpringHanger>(aNodes, aCoordinateSystem, aAttachedElements, aLevel, aLayer, aLabel, r =>
             {
-                var restraint = new SpringHanger();
-                restraint.Node = aNodes[i];
-                restraint.LCS = aCoordinateSystem;
-                restraint.Level = aLevel;
-                restraint.AttachedElement = aAttachedElements != null && i < aAttachedElements.Count ? aAttachedElements[i] : null;
-                restraint.Layer = aLayer;
-                restraint.Label = aLabel;
-                restraint.Direction = new Vector3D(aDx, aDy, aDz);
-                restraint.Stiffness = aStiffness;
-                restraint.Force = aForce;
-                restraint.PinnedCase = aPinned;
-                m_RestraintList.Add(restraint);
-            }
+                r.Direction = new Vector3D(aDx, aDy, aDz);
+                r.Stiffness = aStiffness;
+                r.Force = aForce;
+                r.PinnedCase = aPinned;
+            }));
         }
 
         public override void Redo()

@@ -19,25 +19,14 @@ namespace MetaPiping.Tests
 {
     // The chat agent's client, made from its settings as the chat page's controller makes it, asking
     // the local chat stand-in server that the test starts.
-    public class AgentTests : IDisposable
+    public class AgentTests : TestHost
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "agent-" + Guid.NewGuid());
-        private readonly string configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
         private readonly MainViewModel host;
 
-        public AgentTests()
+        public AgentTests() : base("agent")
         {
-            LicenseManager.Validate(typeof(MainWindow));
-            Directory.CreateDirectory(Path.Combine(folder, "config"));
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(folder, "config"));
-            host = new MainViewModel(null, null, new Translator(), null, new PluginRegistry(null), null, "MetaPiping");
+            host = NewHost();
             host.Initialize();
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
-            Directory.Delete(folder, true);
         }
 
         [Fact]

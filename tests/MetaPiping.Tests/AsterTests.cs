@@ -18,22 +18,10 @@ namespace MetaPiping.Tests
     // The Aster solver plug-in as the host registry creates it, and the Aster core under it: the
     // command builder, the analysis model, the supported codes. The solver's keywords are hidden
     // strings (empty here), so the command files keep only their layout.
-    public class AsterTests : IDisposable
+    public class AsterTests : TestHost
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "aster-" + Guid.NewGuid());
-        private readonly string configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-
-        public AsterTests()
+        public AsterTests() : base("aster")
         {
-            LicenseManager.Validate(typeof(MainWindow));
-            Directory.CreateDirectory(folder);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(folder, "config"));
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
-            Directory.Delete(folder, true);
         }
 
         private static string Output(AsterCommand command)
@@ -47,7 +35,7 @@ namespace MetaPiping.Tests
         [Fact]
         public void HostHandsTheSolverToAnalysisAndValidation()
         {
-            MainViewModel host = new MainViewModel(null, null, new Translator(), null, new PluginRegistry(null), null, "MetaPiping");
+            MainViewModel host = NewHost();
             host.Initialize();
 
             IObdanixSolver solver = Assert.Single(host.EnumPluginSupportingInterface<IObdanixSolver>().OfType<AsterController>());

@@ -15,44 +15,8 @@ namespace MetaPiping.Tests
 {
     // The object the design part (021) hands to Python scripts, on the history and selection that
     // the start creates.
-    public class ConceptionScriptTests : IDisposable
+    public class ConceptionScriptTests : ConceptionHost
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "conception-" + Guid.NewGuid());
-        private readonly string configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-        private readonly Model model = new Model();
-        private readonly CommandController commands = new CommandController();
-        private readonly SelectionController selection = new SelectionController();
-
-        public ConceptionScriptTests()
-        {
-            Directory.CreateDirectory(folder);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(folder, "config"));
-            MainViewModel host = new MainViewModel(null, null, new Translator(), null, new PluginRegistry(null), null, "MetaPiping");
-            host.Initialize();
-            model.Layers.Add(new Layer());
-            model.Nodes.Add(new Node("10") { Coor = new Point3D(0, 0, 0) });
-            model.Nodes.Add(new Node("20") { Coor = new Point3D(2, 0, 0) });
-            ModelHelper.InitializeNodeIndex(model);
-            commands.SetApplication(host);
-            commands.model = model;
-            selection.model = model;
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
-            Directory.Delete(folder, true);
-        }
-
-        private Pipe PipeFrom10To20()
-        {
-            Pipe pipe = new Pipe { Node1 = model.Nodes[0], Node2 = model.Nodes[1], DL = new Vector3D(2, 0, 0) };
-            model.Nodes[0].Elements.Add(pipe);
-            model.Nodes[1].Elements.Add(pipe);
-            model.Elements.Add(pipe);
-            return pipe;
-        }
-
         private DesignController ScriptApi()
         {
             return new DesignController(null, selection, commands, null, null, null, folder, folder, "PipeStress");

@@ -19,22 +19,10 @@ namespace MetaPiping.Tests
 {
     // The model, its file pages and the undoable commands of the core part, joined as the program
     // joins them: the command history answers to the host that the start creates.
-    public class CoreModelTests : IDisposable
+    public class CoreModelTests : TestHost
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "core-" + Guid.NewGuid());
-        private readonly string configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-
-        public CoreModelTests()
+        public CoreModelTests() : base("core")
         {
-            LicenseManager.Validate(typeof(MainWindow));
-            Directory.CreateDirectory(folder);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(folder, "config"));
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
-            Directory.Delete(folder, true);
         }
 
         // The history the model plug-in creates at start, answering to the host, on a model whose
@@ -42,7 +30,7 @@ namespace MetaPiping.Tests
         private static CommandController StartCommands(Model model)
         {
             ModelHelper.InitializeNodeIndex(model);
-            MainViewModel host = new MainViewModel(null, null, new Translator(), null, new PluginRegistry(null), null, "MetaPiping");
+            MainViewModel host = NewHost();
             host.Initialize();
             CommandController commands = new CommandController();
             commands.SetApplication(host);

@@ -13,22 +13,10 @@ namespace MetaPiping.Tests
 {
     // The current layer and the layer editing of the layer plug-in, joined as LayerEditor joins them:
     // its LayerController in the view model, the core layer commands answering to the host.
-    public class LayerTests : IDisposable
+    public class LayerTests : TestHost
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "layers-" + Guid.NewGuid());
-        private readonly string configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-
-        public LayerTests()
+        public LayerTests() : base("layers")
         {
-            LicenseManager.Validate(typeof(MainWindow));
-            Directory.CreateDirectory(folder);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(folder, "config"));
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
-            Directory.Delete(folder, true);
         }
 
         private static Model TwoLayerModel()
@@ -41,7 +29,7 @@ namespace MetaPiping.Tests
 
         private static LayerViewModel StartLayers(Model model)
         {
-            MainViewModel host = new MainViewModel(null, null, new Translator(), null, new PluginRegistry(null), null, "MetaPiping");
+            MainViewModel host = NewHost();
             host.Initialize();
             CommandController commands = new CommandController();
             commands.SetApplication(host);

@@ -14,28 +14,16 @@ namespace MetaPiping.Tests
 {
     // The PipeStress solver plug-in as the host registry creates it: the one solver for PipeStress
     // studies, and the piping codes and editions it accepts.
-    public class PipeStressTests : IDisposable
+    public class PipeStressTests : TestHost
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "pipestress-" + Guid.NewGuid());
-        private readonly string configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-
-        public PipeStressTests()
+        public PipeStressTests() : base("pipestress")
         {
-            LicenseManager.Validate(typeof(MainWindow));
-            Directory.CreateDirectory(folder);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(folder, "config"));
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
-            Directory.Delete(folder, true);
         }
 
         [Fact]
         public void HostHandsOneSolverForPipeStressStudiesWithItsCodeEditions()
         {
-            MainViewModel host = new MainViewModel(null, null, new Translator(), null, new PluginRegistry(null), null, "MetaPiping");
+            MainViewModel host = NewHost();
             host.Initialize();
 
             // Its workflow nodes make it a project ribbon plug-in as well.

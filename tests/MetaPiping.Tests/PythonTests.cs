@@ -15,25 +15,14 @@ namespace MetaPiping.Tests
 {
     // The Python plug-in as the host registry creates it, running code in-process through pythonnet
     // on the machine's libpython (pythonnet's PYTHONNET_PYDLL setting names it).
-    public class PythonTests : IDisposable
+    public class PythonTests : TestHost
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "python-" + Guid.NewGuid());
-        private readonly string configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
         private readonly MainViewModel host;
 
-        public PythonTests()
+        public PythonTests() : base("python")
         {
-            LicenseManager.Validate(typeof(MainWindow));
-            Directory.CreateDirectory(Path.Combine(folder, "config"));
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(folder, "config"));
-            host = new MainViewModel(null, null, new Translator(), null, new PluginRegistry(null), null, "MetaPiping");
+            host = NewHost();
             host.Initialize();
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
-            Directory.Delete(folder, true);
         }
 
         [Fact]

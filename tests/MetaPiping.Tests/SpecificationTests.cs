@@ -16,29 +16,18 @@ namespace MetaPiping.Tests
     // The Specification part's runtime service (SpecController) and the library view models behind
     // its settings pages, on a data source and a study folder of this machine, joined to the host as
     // the plug-in joins them after the start (Specification.CurrentDataSourceChanged).
-    public class SpecificationTests : IDisposable
+    public class SpecificationTests : TestHost
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "spec-" + Guid.NewGuid());
-        private readonly string configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
         private readonly MainViewModel host;
         private readonly string study;
 
-        public SpecificationTests()
+        public SpecificationTests() : base("spec")
         {
-            LicenseManager.Validate(typeof(MainWindow));
-            Directory.CreateDirectory(Path.Combine(folder, "config"));
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(folder, "config"));
-            host = new MainViewModel(null, null, new Translator(), null, new PluginRegistry(null), null, "MetaPiping");
+            host = NewHost();
             host.Initialize();
             host.SetDatasDirectory(Path.Combine(folder, "Datas"));
             study = Path.Combine(folder, "Project", "Study1");
             Directory.CreateDirectory(study);
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
-            Directory.Delete(folder, true);
         }
 
         private SpecController StartController()
