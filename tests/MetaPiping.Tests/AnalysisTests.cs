@@ -21,27 +21,12 @@ namespace MetaPiping.Tests
         }
 
         // A solution of two modes and two static cases.
-        private class TwoCaseSolution : IMechanicalSolution
+        private class TwoCaseSolution : SolutionStub
         {
             public List<LoadCase> Cases;
-            public List<double> GetFrequencies() => new List<double> { 2.5, 7.125 };
-            public List<LoadCase> GetLoadCases() => Cases;
-            public int GetNumberOfLoadsets(int caseNumber, ResultType type) => 1;
-            public Model GetDesignModel() => throw new NotSupportedException();
-            public Model GetAnalysisModel() => throw new NotSupportedException();
-            public List<double> GetTimeSteps(int caseNumber, ResultType type) => throw new NotSupportedException();
-            public void GetDisplacements(int caseNumber, int loadset, ref double[] displacements) => throw new NotSupportedException();
-            public void GetAccelerations(int caseNumber, int loadset, ref double[] accelerations) => throw new NotSupportedException();
-            public void GetReactions(int caseNumber, int loadset, ref double[] reactions) => throw new NotSupportedException();
-            public void GetForces(int caseNumber, int loadset, ref double[] forces) => throw new NotSupportedException();
-            public void GetRestraintForces(int caseNumber, int loadset, ref double[] forces) => throw new NotSupportedException();
-            public void GetModeShape(int mode, ref double[] modeShape) => throw new NotSupportedException();
-            public void GetStresses(int caseNumber, int loadset, int stressIndex, ref double[] stresses) => throw new NotSupportedException();
-            public void GetAllStresses(int caseNumber, int loadset, ref double[] stresses) => throw new NotSupportedException();
-            public double GetMaxStressRatio(bool includeTermal = false) => throw new NotSupportedException();
-            public List<string> GetStressIDList(int caseNumber) => throw new NotSupportedException();
-            public List<UNIT> GetStressUnitList(int caseNumber) => throw new NotSupportedException();
-            public void Dispose() { }
+            public override List<double> GetFrequencies() => new List<double> { 2.5, 7.125 };
+            public override List<LoadCase> GetLoadCases() => Cases;
+            public override int GetNumberOfLoadsets(int caseNumber, ResultType type) => 1;
         }
 
         // A solver whose current solution is the one given.

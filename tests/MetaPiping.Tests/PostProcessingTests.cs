@@ -69,31 +69,15 @@ namespace MetaPiping.Tests
         }
 
         // The solver's results of two cases at node 20: x displacements of 1 mm and -3 mm.
-        private class TwoCaseSolution : IMechanicalSolution
+        private class TwoCaseSolution : SolutionStub
         {
             public Model Model;
-            public Model GetAnalysisModel() => Model;
-            public void GetDisplacements(int caseNumber, int loadset, ref double[] displacements)
+            public override Model GetAnalysisModel() => Model;
+            public override void GetDisplacements(int caseNumber, int loadset, ref double[] displacements)
             {
                 Array.Clear(displacements, 0, displacements.Length);
                 displacements[6 * Model.Nodes[1].Index] = caseNumber == 1 ? 0.001 : -0.003;
             }
-            public Model GetDesignModel() => throw new NotSupportedException();
-            public List<LoadCase> GetLoadCases() => throw new NotSupportedException();
-            public List<double> GetFrequencies() => throw new NotSupportedException();
-            public int GetNumberOfLoadsets(int caseNumber, ResultType type) => throw new NotSupportedException();
-            public List<double> GetTimeSteps(int caseNumber, ResultType type) => throw new NotSupportedException();
-            public void GetAccelerations(int caseNumber, int loadset, ref double[] accelerations) => throw new NotSupportedException();
-            public void GetReactions(int caseNumber, int loadset, ref double[] reactions) => throw new NotSupportedException();
-            public void GetForces(int caseNumber, int loadset, ref double[] forces) => throw new NotSupportedException();
-            public void GetRestraintForces(int caseNumber, int loadset, ref double[] forces) => throw new NotSupportedException();
-            public void GetModeShape(int mode, ref double[] modeShape) => throw new NotSupportedException();
-            public void GetStresses(int caseNumber, int loadset, int stressIndex, ref double[] stresses) => throw new NotSupportedException();
-            public void GetAllStresses(int caseNumber, int loadset, ref double[] stresses) => throw new NotSupportedException();
-            public double GetMaxStressRatio(bool includeTermal = false) => throw new NotSupportedException();
-            public List<string> GetStressIDList(int caseNumber) => throw new NotSupportedException();
-            public List<UNIT> GetStressUnitList(int caseNumber) => throw new NotSupportedException();
-            public void Dispose() { }
         }
 
         [Fact]

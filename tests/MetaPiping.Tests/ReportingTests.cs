@@ -17,24 +17,14 @@ namespace MetaPiping.Tests
 {
     // The Reporting plug-in's logic under its ribbon tab: the per-study reporting settings, the
     // placeholder values the report filler reads, and the report engine's library look-up and save.
-    public class ReportingTests : IDisposable
+    public class ReportingTests : TestHost
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "reporting-" + Guid.NewGuid());
         private readonly string study;
-        private readonly string configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
 
-        public ReportingTests()
+        public ReportingTests() : base("reporting")
         {
-            LicenseManager.Validate(typeof(MainWindow));
             study = Path.Combine(folder, "Study1");
             Directory.CreateDirectory(study);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(folder, "config"));
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
-            Directory.Delete(folder, true);
         }
 
         [Fact]
@@ -139,7 +129,7 @@ namespace MetaPiping.Tests
         [Fact]
         public void TemplatesAndTablesAreFoundInTheDataFolder()
         {
-            MainViewModel host = new MainViewModel(null, null, new Translator(), null, new PluginRegistry(null), null, "MetaPiping");
+            MainViewModel host = NewHost();
             string datas = Path.Combine(folder, "Datas");
             Directory.CreateDirectory(Path.Combine(datas, "Company", "Piping"));
             File.WriteAllText(Path.Combine(datas, "Company", "Piping", "Stress.docx"), "t");

@@ -59,24 +59,12 @@ namespace MetaPiping.Tests
     }
 
     // The start after the licence check, as App.OnStartup and MainWindow join it, without a window.
-    public class StartTests : IDisposable
+    public class StartTests : TestHost
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid());
-        private readonly string configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-
-        public StartTests()
+        public StartTests() : base("start")
         {
-            LicenseManager.Validate(typeof(MainWindow));
             Directory.CreateDirectory(Path.Combine(folder, "Extensions"));
             File.Copy(typeof(StartTests).Assembly.Location, Path.Combine(folder, "Extensions", "Plugins.dll"));
-            // The settings folder lies under the user's application data.
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(folder, "config"));
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
-            Directory.Delete(folder, true);
         }
 
         private MainViewModel StartHost(PluginRegistry registry)

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Windows.Media.Media3D;
 using MetaPiping;
+using System.Collections.Generic;
 using Obdanix.MetaPiping.Core;
 using Obdanix.MetaPiping.Selection;
 using Obdanix.Registry;
@@ -64,5 +65,29 @@ namespace MetaPiping.Tests
             model.Elements.Add(pipe);
             return pipe;
         }
+    }
+
+    // A solver's solution for the tests: each test's own overrides give its results; what a test
+    // does not override is not asked for.
+    public abstract class SolutionStub : IMechanicalSolution
+    {
+        public virtual Model GetDesignModel() => throw new NotSupportedException();
+        public virtual Model GetAnalysisModel() => throw new NotSupportedException();
+        public virtual List<LoadCase> GetLoadCases() => throw new NotSupportedException();
+        public virtual List<double> GetFrequencies() => throw new NotSupportedException();
+        public virtual int GetNumberOfLoadsets(int caseNumber, ResultType type) => throw new NotSupportedException();
+        public virtual List<double> GetTimeSteps(int caseNumber, ResultType type) => throw new NotSupportedException();
+        public virtual void GetDisplacements(int caseNumber, int loadset, ref double[] displacements) => throw new NotSupportedException();
+        public virtual void GetAccelerations(int caseNumber, int loadset, ref double[] accelerations) => throw new NotSupportedException();
+        public virtual void GetReactions(int caseNumber, int loadset, ref double[] reactions) => throw new NotSupportedException();
+        public virtual void GetForces(int caseNumber, int loadset, ref double[] forces) => throw new NotSupportedException();
+        public virtual void GetRestraintForces(int caseNumber, int loadset, ref double[] forces) => throw new NotSupportedException();
+        public virtual void GetModeShape(int mode, ref double[] modeShape) => throw new NotSupportedException();
+        public virtual void GetStresses(int caseNumber, int loadset, int stressIndex, ref double[] stresses) => throw new NotSupportedException();
+        public virtual void GetAllStresses(int caseNumber, int loadset, ref double[] stresses) => throw new NotSupportedException();
+        public virtual double GetMaxStressRatio(bool includeTermal = false) => throw new NotSupportedException();
+        public virtual List<string> GetStressIDList(int caseNumber) => throw new NotSupportedException();
+        public virtual List<UNIT> GetStressUnitList(int caseNumber) => throw new NotSupportedException();
+        public void Dispose() { }
     }
 }
