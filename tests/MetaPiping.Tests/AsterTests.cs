@@ -8,9 +8,7 @@ using MetaPiping;
 using Obdanix.Aster.Core;
 using Obdanix.Aster.MetaPiping;
 using Obdanix.MetaPiping.Core;
-using Obdanix.Registry;
 using Obdanix.SDK;
-using Obdanix.Translation;
 using Xunit;
 
 namespace MetaPiping.Tests

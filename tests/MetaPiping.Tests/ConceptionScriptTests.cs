@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows.Media.Media3D;
-using MetaPiping;
 using Obdanix.MetaPiping.Conception;
 using Obdanix.MetaPiping.Core;
 using Obdanix.MetaPiping.Selection;
-using Obdanix.Registry;
-using Obdanix.Translation;
 using Xunit;
 using WorkplaneController = Obdanix.MetaPiping.Conception.DrawController;
 

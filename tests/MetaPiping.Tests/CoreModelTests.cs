@@ -6,9 +6,7 @@ using System.Linq;
 using System.Windows.Media.Media3D;
 using MetaPiping;
 using Obdanix.MetaPiping.Core;
-using Obdanix.Registry;
 using Obdanix.SDK.Services.File;
-using Obdanix.Translation;
 using Xunit;
 
 // The host tests set the process-wide settings folder (XDG_CONFIG_HOME): their classes run one

@@ -5,8 +5,6 @@ using System.Windows.Media.Media3D;
 using MetaPiping;
 using Obdanix.MetaPiping.Core;
 using Obdanix.MetaPiping.Layers;
-using Obdanix.Registry;
-using Obdanix.Translation;
 using Xunit;
 
 namespace MetaPiping.Tests

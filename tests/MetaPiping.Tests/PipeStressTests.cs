@@ -5,9 +5,7 @@ using System.Linq;
 using MetaPiping;
 using Obdanix.MetaPiping.Core;
 using Obdanix.MetaPiping.Project;
-using Obdanix.Registry;
 using Obdanix.SDK;
-using Obdanix.Translation;
 using Xunit;
 
 namespace MetaPiping.Tests

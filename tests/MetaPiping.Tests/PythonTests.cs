@@ -5,9 +5,7 @@ using System.IO;
 using System.Linq;
 using MetaPiping;
 using Obdanix.Python;
-using Obdanix.Registry;
 using Obdanix.SDK;
-using Obdanix.Translation;
 using Xunit;
 
 

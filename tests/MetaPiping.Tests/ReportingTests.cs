@@ -7,9 +7,7 @@ using System.Linq;
 using MetaPiping;
 using Obdanix.MetaPiping.Core;
 using Obdanix.MetaPiping.Draw;
-using Obdanix.Registry;
 using Obdanix.Reporting;
-using Obdanix.Translation;
 using Telerik.Windows.Documents.Flow.Model;
 using Xunit;
 

@@ -6,9 +6,7 @@ using MetaPiping;
 using Newtonsoft.Json.Linq;
 using Obdanix.MetaPiping.Core;
 using Obdanix.MetaPiping.Specification;
-using Obdanix.Registry;
 using Obdanix.SDK;
-using Obdanix.Translation;
 using Xunit;
 
 namespace MetaPiping.Tests
