@@ -1,13 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.ComponentModel;
 using System.Windows.Media.Media3D;
 using MetaPiping;
 using Obdanix.FEA;
 using Obdanix.MetaPiping.Core;
-using Obdanix.Registry;
-using Obdanix.Translation;
 using Xunit;
 
 namespace MetaPiping.Tests
@@ -15,22 +12,10 @@ namespace MetaPiping.Tests
     // The FEA part's logic under its window: the mesh the mesher writes, read back into shells,
     // and the result choices of the result pages. The window, its pages and configurations are
     // screens (they wait for the selection and drawing controllers of other parts).
-    public class FeaTests : IDisposable
+    public class FeaTests : TestHost
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "fea-" + Guid.NewGuid());
-        private readonly string configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-
-        public FeaTests()
+        public FeaTests() : base("fea")
         {
-            LicenseManager.Validate(typeof(MainWindow));
-            Directory.CreateDirectory(folder);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(folder, "config"));
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
-            Directory.Delete(folder, true);
         }
 
         // A script (038) finds the FEA plug-in through the host's registry, a template by the
@@ -38,7 +23,7 @@ namespace MetaPiping.Tests
         [Fact]
         public void ScriptFindsTemplateByExtensionAndChecksTheElement()
         {
-            MainViewModel host = new MainViewModel(null, null, new Translator(), null, new PluginRegistry(null), null, "MetaPiping");
+            MainViewModel host = NewHost();
             host.Initialize();
             IObdanixFEAAnalyzer fea = Assert.Single(host.EnumPluginSupportingInterface<IObdanixFEAAnalyzer>().OfType<IObdanixFEAAnalyzer>());
 

@@ -130,33 +130,29 @@ namespace MetaPiping.Tests
             Assert.StartsWith("*    X", lines[1]);
             Assert.All(lines, l => Assert.True(l.Length <= FreCard.LineWidth));
         }
+    }
+
+    // Study types as the project part stores them, seen by the solvers on the started host.
+    public class StudyTypeTests : TestHost
+    {
+        public StudyTypeTests() : base("studytype")
+        {
+        }
 
         [Fact]
         public void AStudyMadeFromTheExplorerIsAPipingStudyThatThePipeStressSolverTakes()
         {
-            System.ComponentModel.LicenseManager.Validate(typeof(MainWindow));
-            string folder = Path.Combine(Path.GetTempPath(), "studytype-" + Guid.NewGuid());
-            string configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(folder, "config"));
-            try
-            {
-                // The explorer's first menu item makes a project for MetaPiping_Core.
-                string project = Path.Combine(folder, "Line");
-                new Obdanix.MetaPiping.Project.ProjectViewModel(null).CreateNewProject(project, new System.Windows.Point(0, 0), "", "Line1", Obdanix.SDK.ObdanixModule.MetaPiping_Core);
+            // The explorer's first menu item makes a project for MetaPiping_Core.
+            string project = Path.Combine(folder, "Line");
+            new Obdanix.MetaPiping.Project.ProjectViewModel(null).CreateNewProject(project, new System.Windows.Point(0, 0), "", "Line1", Obdanix.SDK.ObdanixModule.MetaPiping_Core);
 
-                var host = new MainViewModel(null, null, new Obdanix.Translation.Translator(), null, new Obdanix.Registry.PluginRegistry(null), null, "MetaPiping");
-                host.Initialize();
-                var studies = new Obdanix.MetaPiping.Project.ProjectViewModel(host);
-                studies.OpenProject(project);
-                Assert.Equal("Line1", studies.GetCurrentStudyName());
-                // Aster takes every study, PipeStress the piping ones.
-                Assert.Equal(2, studies.GetSolvers().Count);
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
-                Directory.Delete(folder, true);
-            }
+            var host = NewHost();
+            host.Initialize();
+            var studies = new Obdanix.MetaPiping.Project.ProjectViewModel(host);
+            studies.OpenProject(project);
+            Assert.Equal("Line1", studies.GetCurrentStudyName());
+            // Aster takes every study, PipeStress the piping ones.
+            Assert.Equal(2, studies.GetSolvers().Count);
         }
     }
 }

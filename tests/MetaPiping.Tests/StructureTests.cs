@@ -15,21 +15,11 @@ namespace MetaPiping.Tests
     // Catalogue import of the structure plug-in (005): AccessConnector runs the BeamStress access
     // program (012), named by the MetaStructure/Import/Converter setting, and turns its rows into
     // library objects.
-    public class StructureTests : IDisposable
+    public class StructureTests : TestHost
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "structure-" + Guid.NewGuid());
-        private readonly string configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-
-        public StructureTests()
+        public StructureTests() : base("structure")
         {
             Directory.CreateDirectory(Path.Combine(folder, "Extensions"));
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(folder, "config"));
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
-            Directory.Delete(folder, true);
         }
 
         // The BeamStress program as built beside this repository's other projects.
@@ -66,6 +56,7 @@ namespace MetaPiping.Tests
 
         private MainViewModel Host()
         {
+            // The converter is looked up in the host's extensions folder.
             MainViewModel host = new MainViewModel(null, null, new Translator(), null, new PluginRegistry(Path.Combine(folder, "Extensions")), null, "MetaPiping");
             host.Initialize();
             return host;
