@@ -22,10 +22,6 @@ namespace Obdanix.Home.Settings
     public class SettingController : IObdanixPlugin, IObdanixTranslatable, IObdanixRibbonObserver, IObdanixSettingItemObserver, IObdanixStartApplicationObserver
     {
         private IObdanixApplication mApplication;
-        /// <summary>
-        /// m_SettingsPage and m_ParametersPage are dereferenced in SetApplication without being
-        /// assigned here, so they have to be set before it is called.
-        /// </summary>
         private SettingsPage m_SettingsPage;
         private ParametersPage m_ParametersPage;
         private RibbonGroup ribbonGroup1;
@@ -47,6 +43,12 @@ namespace Obdanix.Home.Settings
             {
                 return Maps.MapMapping.SetAccount(44);
             }
+        }
+
+        public SettingController()
+        {
+            this.m_SettingsPage = new SettingsPage();
+            this.m_ParametersPage = new ParametersPage();
         }
 
         public void SetApplication(IObdanixApplication application)

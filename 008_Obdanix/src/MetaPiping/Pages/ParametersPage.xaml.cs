@@ -28,6 +28,11 @@ namespace Obdanix.MetaPiping.Pages
         /// </summary>
         private SettingsController settingsController;
 
+        public ParametersPage()
+        {
+            InitializeComponent();
+        }
+
         /// <summary>
         /// This must be called before the page shows any settings, because the tree is built here.
         /// </summary>

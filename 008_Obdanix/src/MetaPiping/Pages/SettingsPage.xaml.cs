@@ -21,6 +21,11 @@ namespace Obdanix.MetaPiping.Pages
         /// </summary>
         private IObdanixApplication mApplication;
 
+        public SettingsPage()
+        {
+            InitializeComponent();
+        }
+
         public void SetApplication(IObdanixApplication application)
         {
             this.mApplication = application;
