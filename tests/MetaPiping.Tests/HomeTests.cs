@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Obdanix.DataSource;
 using Obdanix.Script;
@@ -44,6 +45,19 @@ namespace MetaPiping.Tests
             Assert.Contains("\"" + Path.Combine(folder, "new").Replace("\\", "\\\\") + "\"", File.ReadAllText(file));
         }
     
+        // The script page's completion list: a word gives its methods, each with its first description.
+        [Fact]
+        public void CompletionDictionaryGivesAWordsMethods()
+        {
+            var dict = new CodeDictionary();
+            dict.AddWord("Script");
+            dict.AddMethod("Script", "OnSave", "Script");
+            dict.AddMethod("Script", "OnSave", "Python");
+            dict.AddMethod("Other", "Close", "Script");
+            Assert.Equal(new Dictionary<string, string> { ["OnSave"] = "Script" }, dict.GetMethods("Script"));
+            Assert.Null(dict.GetMethods("Other"));
+        }
+
         // A script's settings file, as the script page keeps it beside the script.
         [Fact]
         public void ScriptSettingsAreCreatedSavedAndLoaded()

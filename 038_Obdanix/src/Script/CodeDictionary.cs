@@ -5,7 +5,7 @@ namespace Obdanix.Script
     // the dictionary class where words and corresponding methods are added
     public class CodeDictionary
     {
-        private Dictionary<string, Dictionary<string, string>> _RecordItem;
+        private Dictionary<string, Dictionary<string, string>> _RecordItem = new Dictionary<string, Dictionary<string, string>>();
 
         public void AddWord(string aWord)
         {
