@@ -15,6 +15,13 @@ using Xunit;
 namespace MetaPiping.Tests
 {
     // Plug-ins of an extension assembly: the tests copy this assembly into the extensions folder.
+    public class UnstartablePlugin : IObdanixPlugin
+    {
+        public string Title => "";
+        public string Description => "";
+        public void SetApplication(IObdanixApplication application) => throw new InvalidOperationException("no page here");
+    }
+
     public class MessageObserverPlugin : IObdanixPlugin, IObdanixMessageObserver
     {
         public IObdanixApplication Application;
@@ -48,14 +55,6 @@ namespace MetaPiping.Tests
         public string Title => "";
         public string Description => "";
         public void SetApplication(IObdanixApplication application) { }
-    }
-
-    public class UnstartablePlugin : IObdanixPlugin, IObdanixMessageObserver
-    {
-        public string Title => "";
-        public string Description => "";
-        public void SetApplication(IObdanixApplication application) => throw new InvalidOperationException("no page here");
-        public string DecodeExternalMessage(string aMessage) => "wrong";
     }
 
     // The start after the licence check, as App.OnStartup and MainWindow join it, without a window.
@@ -95,7 +94,9 @@ namespace MetaPiping.Tests
 
             MessageObserverPlugin messages = Assert.Single(host.EnumPluginSupportingInterface<IObdanixMessageObserver>().OfType<MessageObserverPlugin>());
             Assert.Same(host, messages.Application);
-            Assert.DoesNotContain(host.EnumPluginSupportingInterface<IObdanixMessageObserver>(), p => p is UnstartablePlugin || p is StartObserverPlugin);
+            // A plug-in whose SetApplication throws stays registered; the ones after it are started.
+            Assert.Single(host.EnumPluginSupportingInterface<IObdanixPlugin>().OfType<UnstartablePlugin>());
+            Assert.DoesNotContain(host.EnumPluginSupportingInterface<IObdanixMessageObserver>(), p => p is StartObserverPlugin);
             StartObserverPlugin start = Assert.Single(host.EnumPluginSupportingInterface<IObdanixStartApplicationObserver>().OfType<StartObserverPlugin>());
             Assert.All(host.EnumPluginSupportingInterface<IObdanixStartApplicationObserver>(), p => Assert.IsAssignableFrom<IObdanixStartApplicationObserver>(p));
 

@@ -10,8 +10,8 @@ namespace Obdanix.Registry
 {
     /// <summary>
     /// The plug-ins of the program: every class of the program that implements IObdanixPlugin,
-    /// and those of the assemblies in the extensions folder. A plug-in that can't be created or
-    /// started is left out and logged; the others go on.
+    /// and those of the assemblies in the extensions folder. A plug-in that can't be created is
+    /// left out, one that can't be started is kept; both are logged and the others go on.
     /// </summary>
     public class PluginRegistry
     {
@@ -86,11 +86,11 @@ namespace Obdanix.Registry
         }
 
         /// <summary>
-        /// Hands the application to every plug-in; a plug-in that fails is dropped.
+        /// Hands the application to every plug-in; a plug-in that fails stays registered.
         /// </summary>
         public void SetApplication(IObdanixApplication aApplication)
         {
-            foreach (IObdanixPlugin plugin in plugins.ToList())
+            foreach (IObdanixPlugin plugin in plugins)
             {
                 try
                 {
@@ -99,7 +99,6 @@ namespace Obdanix.Registry
                 catch (Exception e)
                 {
                     DebugViewLog.LogMessage("Plug-in " + plugin.GetType().FullName + " not started: " + e.Message);
-                    plugins.Remove(plugin);
                 }
             }
         }
