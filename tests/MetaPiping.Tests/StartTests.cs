@@ -105,6 +105,15 @@ namespace MetaPiping.Tests
         }
 
         [Fact]
+        public void HiddenImportableExtensionRegistersNothing()
+        {
+            // PCF's extension, key and description are hidden strings, "" here.
+            Obdanix.MetaPiping.Pcf.Pcf pcf = new Obdanix.MetaPiping.Pcf.Pcf();
+            pcf.SetApplication(StartHost(new PluginRegistry(null)));
+            pcf.ApplicationStarted();
+        }
+
+        [Fact]
         public void SettingsAreReadAndWrittenBack()
         {
             MainViewModel host = StartHost(new PluginRegistry(null));

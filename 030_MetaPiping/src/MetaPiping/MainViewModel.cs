@@ -359,6 +359,9 @@ namespace MetaPiping
         /// <param name="aFileDescription">The aFileDescription<see cref="string"/></param>
         public void AddImportableExtension(string aExtension, string aRegistryKeyName, string aFileDescription)
         {
+            // An empty extension or key name would write into Software\Classes itself.
+            if (string.IsNullOrEmpty(aExtension) || string.IsNullOrEmpty(aRegistryKeyName))
+                return;
             // The file type opens with this program, for the current user.
             using (Microsoft.Win32.RegistryKey classes = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\Classes"))
             {
