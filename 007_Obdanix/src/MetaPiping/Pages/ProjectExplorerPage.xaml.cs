@@ -869,15 +869,15 @@ namespace Obdanix.MetaPiping.Pages
             // The menus are shared resources fetched by key, so removing items here changes them
             // for every node that uses that menu. This is meant to run once, after the tree is
             // built.
-            if (!m_Application.CanUseModule(ObdanixModule.MetaPiping_Core))
-            {
-                lRootContextMenu.Items.RemoveAt(0);
-                lContextFolderContextMenu.Items.RemoveAt(0);
-            }
             if (!m_Application.CanUseModule(ObdanixModule.MetaPiping_Project))
             {
                 lRootContextMenu.Items.RemoveAt(1);
                 lContextFolderContextMenu.Items.RemoveAt(1);
+            }
+            if (!m_Application.CanUseModule(ObdanixModule.MetaPiping_Core))
+            {
+                lRootContextMenu.Items.RemoveAt(0);
+                lContextFolderContextMenu.Items.RemoveAt(0);
             }
         }
 
