@@ -100,5 +100,14 @@ namespace MetaPiping.Tests
             commands.UndoLastCommand();
             Assert.Same(restraint, Assert.Single(model.Restraints));
         }
+
+        // The design tab's view-button refresh is gated by a hidden flag whose table is not in the
+        // project: it reads false, so the refresh stops there instead of throwing.
+        [Fact]
+        public void DesignTabRefreshStopsAtItsHiddenFlag()
+        {
+            ViewViewModel view = new ViewViewModel();
+            view.UpdateToggleButtons();
+        }
     }
 }

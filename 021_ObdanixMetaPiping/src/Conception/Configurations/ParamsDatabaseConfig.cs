@@ -15,7 +15,11 @@ namespace Obdanix.MetaPiping.Conception.Configurations
             if (getterDecorator.Length == 0)
             {
                 Assembly assembly = typeof(ParamsDatabaseConfig).Assembly;
-                BinaryReader reader = new BinaryReader(assembly.GetManifestResourceStream("97e8f9dc-fcf6-4fdd-be8f-193f114dbd33"));
+                Stream stream = assembly.GetManifestResourceStream("97e8f9dc-fcf6-4fdd-be8f-193f114dbd33");
+                // Without its resource the table stays empty, so no entry is granted.
+                if (stream == null)
+                    return false;
+                BinaryReader reader = new BinaryReader(stream);
                 reader.BaseStream.Position = 0L;
                 byte[] encrypted = reader.ReadBytes((int)reader.BaseStream.Length);
 

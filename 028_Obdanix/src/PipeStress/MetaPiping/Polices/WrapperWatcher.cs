@@ -21,8 +21,12 @@ namespace Obdanix.PipeStress.MetaPiping.Polices
             {
                 Type t = typeof(WrapperWatcher);
                 Assembly ab = t.Assembly;
-                BinaryReader rb = new BinaryReader(ab.
-                       GetManifestResourceStream("ed5c63c7-b37c-4651-bf10-661d00afb5c0"));
+                Stream sr = ab.
+                       GetManifestResourceStream("ed5c63c7-b37c-4651-bf10-661d00afb5c0");
+                // Without its resource the table stays empty, so no entry is granted.
+                if (sr == null)
+                    return false;
+                BinaryReader rb = new BinaryReader(sr);
                 rb.BaseStream.Position = 0L;
                 byte[] bf = rb.ReadBytes
                     (
