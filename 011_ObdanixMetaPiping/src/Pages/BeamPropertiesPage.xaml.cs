@@ -31,17 +31,17 @@ namespace Obdanix.MetaPiping.Pages
 
         private bool m_Refreshing;
 
-        private SolidColorBrush m_ValueBrush;
+        private SolidColorBrush m_ValueBrush = ResourceHelper.CreateColorBrush(ResourceHelper.BaseColors.Accent);
 
         private SolidColorBrush m_HighlightBrush;
 
-        private Model m_Model;
+        private Model m_Model = new Model();
 
         private BeamSectionModel m_BeamSectionModel;
 
         private Dictionary<string, BeamSectionType> m_SectionTypes;
 
-        private bool m_Editable;
+        private bool m_Editable = true;
 
         private UNITSYSTEM m_UnitSystem;
 

@@ -30,9 +30,9 @@ namespace Obdanix.MetaPiping.Pages
         private BoltLibraryModel m_BoltLibrary;
         private string m_FileName;
         private bool m_Refreshing;
-        private SolidColorBrush m_HeaderBrush;
-        private Model m_Model;
-        private bool m_Editable;
+        private SolidColorBrush m_HeaderBrush = ResourceHelper.CreateColorBrush(ResourceHelper.BaseColors.Accent);
+        private Model m_Model = new Model();
+        private bool m_Editable = true;
         private BoltModel m_SelectedBolt;
         private bool m_SingleBolt;
 

@@ -35,13 +35,13 @@ namespace Obdanix.MetaPiping.Pages
 
     private bool updating;
 
-    private bool editable;
+    private bool editable = true;
 
     private bool loading;
 
-    private SolidColorBrush noteColor;
+    private SolidColorBrush noteColor = ResourceHelper.CreateColorBrush(ResourceHelper.BaseColors.Accent);
 
-    private Model units;
+    private Model units = new Model();
 
     private Clamp property;
 
@@ -841,6 +841,7 @@ namespace Obdanix.MetaPiping.Pages
     public void SetSelected(UNITSYSTEM aUserUnits, Clamp aMKSClamp, double aPipeMKSDiameter)
     {
       this.clampModel = new ClampLibraryModel(aMKSClamp, aUserUnits, aPipeMKSDiameter);
+      this.diameter = aPipeMKSDiameter;
       this.information = true;
       this.Refresh();
     }

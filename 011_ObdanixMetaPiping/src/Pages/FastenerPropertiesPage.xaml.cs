@@ -26,10 +26,10 @@ namespace Obdanix.MetaPiping.Pages
 		private bool _InterceptorInstance;
 		private SolidColorBrush m_RegInstance;
 		private SolidColorBrush m_ClassInstance;
-		Models containerInstance;
+		Models containerInstance = new Models();
 		private FastenerModel m_ExpressionInstance;
 		private Dictionary<string, FastenerType> m_BroadcasterInstance;
-		private bool m_TokenizerInstance;
+		private bool m_TokenizerInstance = true;
 		UNITSYSTEM m_StatusInstance;
 		private bool tagInstance;
 		#endregion

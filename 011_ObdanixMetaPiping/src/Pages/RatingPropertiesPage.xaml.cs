@@ -31,13 +31,13 @@ namespace Obdanix.MetaPiping.Pages
         /// True only during the Refresh that follows loading a library from a single click.
         /// </summary>
         private bool m_IsCandidate;
-        private SolidColorBrush m_MetricForeground;
-        private Model m_Annotation;
+        private SolidColorBrush m_MetricForeground = ResourceHelper.CreateColorBrush(ResourceHelper.BaseColors.Accent);
+        private Model m_Annotation = new Model();
         /// <summary>
         /// Gates every text box, combo box and button, and also controls whether value rows are
         /// built.
         /// </summary>
-        private bool m_AllowChangeTemperature;
+        private bool m_AllowChangeTemperature = true;
         /// <summary>
         /// Last rating group pressed in the tree, as returned by GetSelected.
         /// </summary>

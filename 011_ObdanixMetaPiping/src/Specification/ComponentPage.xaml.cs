@@ -27,8 +27,8 @@ namespace Obdanix.MetaPiping.Specification
         private string m_FilePath;
         private bool m_Building;
         private bool m_Loading;
-        private SolidColorBrush m_HeaderBrush;
-        private Model m_Model;
+        private SolidColorBrush m_HeaderBrush = ResourceHelper.CreateColorBrush(ResourceHelper.BaseColors.Accent);
+        private Model m_Model = new Model();
         private MaterialFamily m_MaterialFamily;
 
         public void SetApplication(IObdanixApplication aApplication)

@@ -31,7 +31,8 @@ namespace Obdanix.MetaPiping.Specification
         private Obdanix.SDK.IObdanixApplication _obdanixApplication;
         private Material _material;
         private Obdanix.MetaPiping.Core.Model _metaPipingModel;
-        List<string> parameterCollection;
+        // The 25 entry names are hidden texts (empty here, like GetPropertyUnit's property names).
+        List<string> parameterCollection = Enumerable.Repeat("", 25).ToList();
         bool _pointValid;
         Point _parameter;
 

@@ -25,9 +25,9 @@ namespace Obdanix.MetaPiping.Specification
         private string m_FileName;
         private bool m_IsBuilding;
         private bool m_IsLoading;
-        private SolidColorBrush m_HeaderBrush;
+        private SolidColorBrush m_HeaderBrush = ResourceHelper.CreateColorBrush(ResourceHelper.BaseColors.Accent);
         private SolidColorBrush m_SecondBrush;
-        private Model m_Model;
+        private Model m_Model = new Model();
         private bool m_UseImperialFormat;
 
         public void SetApplication(

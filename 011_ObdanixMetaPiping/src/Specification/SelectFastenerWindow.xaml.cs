@@ -13,9 +13,12 @@ namespace Obdanix.MetaPiping.Specification
     {
         FastenerDatabasePage m_vRightPage;
 
-        public SelectFastenerWindow()
+        public SelectFastenerWindow(Obdanix.SDK.IObdanixApplication aApplication)
         {
             InitializeComponent();
+            m_vRightPage = new FastenerDatabasePage();
+            m_vRightPage.SetApplication(aApplication);
+            FastenerDatabaseFrame.NavigationService.Navigate(m_vRightPage);
         }
 
         /// <summary>

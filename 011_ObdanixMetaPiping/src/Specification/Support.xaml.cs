@@ -34,7 +34,7 @@ namespace Obdanix.MetaPiping.Specification
         private bool _isRefreshing;
         private SolidColorBrush m_ForegroundBrush = ResourceHelper.CreateColorBrush(ResourceHelper.BaseColors.Accent);
         private SolidColorBrush m_BackgroundBrush = ResourceHelper.CreateColorBrush(ResourceHelper.BaseColors.Focus);
-        private Model m_Model = null;
+        private Model m_Model = new Model();
 
         /// <summary>
         ///     SetApplication initializes the Obdanix application.
@@ -556,8 +556,6 @@ namespace Obdanix.MetaPiping.Specification
                     {
                         case 1:
                             m.Text = _application.GetTranslated("STIFFNESS");
-                            // m_Model is used here without a null check; it is expected to be set
-                            // by the unit combo box initializer before these rows are drawn.
                             m.ToolTip = m_Model.Units.GetUnitLabel(UNIT.TranslationStiffness);
                             break;
 

@@ -398,7 +398,7 @@ namespace Obdanix.MetaPiping.Pages
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void SelectFastenerButton_Click(Object sender, RoutedEventArgs e)
         {
-            SelectFastenerWindow r = new SelectFastenerWindow();
+            SelectFastenerWindow r = new SelectFastenerWindow(_application);
             // The picker gets a copy, so edits made in it are not applied to the plate unless a
             // fastener is returned.
             Fastener _Fastener = anchorPlate.Fastener?.DeepClone();
