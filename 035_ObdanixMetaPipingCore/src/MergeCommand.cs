@@ -91,6 +91,7 @@ namespace Obdanix.MetaPiping.Core
           // the same as on the removed element
           if (keptBeam.Node1 == m_MergeNode)
           {
+            m_OldJoint = keptBeam.Joint1;
             if (removedBeam.Node1 == m_MergeNode)
             {
               keptBeam.Extremity1 = removedBeam.Extremity2;
@@ -108,6 +109,7 @@ namespace Obdanix.MetaPiping.Core
           }
           else
           {
+            m_OldJoint = keptBeam.Joint2;
             if (removedBeam.Node1 == m_MergeNode)
             {
               keptBeam.Extremity2 = removedBeam.Extremity2;
