@@ -18,11 +18,17 @@ namespace Obdanix.MetaPiping.Pages {
             m_InsertionPage = new InsertionPage(InsertBellow);
             InsertionFrame.NavigationService.Navigate(m_InsertionPage);
             m_EffectivePropertiesPage = new EffectivePropertiesPage();
+            m_EffectivePropertiesPage.SetFrame(Class1Frame);
             Class1Frame.NavigationService.Navigate(m_EffectivePropertiesPage);
             m_NextNodePage = new NextNodePage();
             NextNodeFrame.NavigationService.Navigate(m_NextNodePage);
             m_LabelPage = new LabelPage();
             LabelFrame.NavigationService.Navigate(m_LabelPage);
+            m_OrientationFrameHeight = OrientationFrame.Height;
+            m_InsertionFrameHeight = InsertionFrame.Height;
+            m_LocalXFrameHeight = LocalXFrame.Height;
+            m_SectionFrameHeight = SectionFrame.Height;
+            m_NextNodeFrameHeight = NextNodeFrame.Height;
         }
 
         private Obdanix.SDK.IObdanixApplication m_Application;
@@ -40,7 +46,7 @@ namespace Obdanix.MetaPiping.Pages {
         private Obdanix.MetaPiping.Pages.EffectivePropertiesPage m_EffectivePropertiesPage;
         private Obdanix.MetaPiping.Pages.NextNodePage m_NextNodePage;
         private Obdanix.MetaPiping.Pages.LabelPage m_LabelPage;
-        private devDept.Geometry.Point3D m_Position;
+        private devDept.Geometry.Point3D m_Position = new devDept.Geometry.Point3D();
         private System.Windows.Media.Media3D.Vector3D m_Direction;
         private bool m_InsertMode;
         private double m_OrientationFrameHeight;

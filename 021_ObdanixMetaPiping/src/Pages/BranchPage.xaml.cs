@@ -32,6 +32,8 @@ namespace Obdanix.MetaPiping.Pages
             NextNodeFrame.NavigationService.Navigate(m_NextNodeFrame);
             m_OrientationFrame = new OrientationPage(AddBranch);
             OrientationFrame.NavigationService.Navigate(m_OrientationFrame);
+            m_OrientationFrameHeight = OrientationFrame.Height;
+            m_NextNodeFrameHeight = NextNodeFrame.Height;
         }
 		private IObdanixApplication m_Application { get; set; }
 

@@ -31,6 +31,8 @@ namespace Obdanix.MetaPiping.Pages
             TitleFrame.NavigationService.Navigate(titlePage);
             messagePage = new MessagePage();
             MessageFrame.NavigationService.Navigate(messagePage);
+            lengthPanelHeight = LengthPanel.Height;
+            directionPanelHeight = DirectionPanel.Height;
         }
         private IObdanixApplication application;
         private CommandController commandController;

@@ -55,13 +55,13 @@ namespace Obdanix.MetaPiping.Pages
         /// <summary>
         /// The Element items of the current selection, rebuilt on each selection change.
         /// </summary>
-        private List<Element> elementsToCopy;
+        private List<Element> elementsToCopy = new List<Element>();
 
         /// <summary>
         /// Lines and arcs drawn as the overlay. The colour of a line tells DrawOverlay how to draw
         /// it.
         /// </summary>
-        private List<Entity> previewEntities;
+        private List<Entity> previewEntities = new List<Entity>();
 
         /// <summary>
         /// The model geometry used for overlap tests, refreshed on selection change.

@@ -44,7 +44,7 @@ namespace Obdanix.MetaPiping.Pages
         /// Preview point for a cut at a distance. Dist_SelectionChanged sets it and DrawOverlay
         /// reads it.
         /// </summary>
-        devDept.Geometry.Point3D m_contextPoint;
+        devDept.Geometry.Point3D m_contextPoint = new devDept.Geometry.Point3D();
         Element m_Element;
         bool m_IsActive;
         bool m_CutAtDistance;

@@ -26,6 +26,11 @@ namespace Obdanix.MetaPiping.Pages
         {
             m_SelectionController = aSelectionController;
         }
+
+        public void SetFrame(System.Windows.Controls.Frame aFrame)
+        {
+            m_Frame = aFrame;
+        }
         public void TranslateAll()
         {
 

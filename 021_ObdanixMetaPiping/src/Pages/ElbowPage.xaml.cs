@@ -34,6 +34,11 @@ namespace Obdanix.MetaPiping.Pages
             NextNodeFrame.NavigationService.Navigate(m_nextNodePage);
             m_labelPage = new LabelPage();
             LabelFrame.NavigationService.Navigate(m_labelPage);
+            m_orientationPanelHeight = OrientationPanel.Height;
+            m_anglePanelHeight = AnglePanel.Height;
+            m_centerPanelHeight = CenterPanel.Height;
+            m_sectionFrameHeight = SectionFrame.Height;
+            m_nextNodeFrameHeight = NextNodeFrame.Height;
         }
         private IObdanixApplication m_application;
         private CommandController m_commandController;
@@ -61,7 +66,7 @@ namespace Obdanix.MetaPiping.Pages
         private Vector3D m_direction;
         private double temp_bend_length;
         private bool m_drawBendPreview;
-        private List<devDept.Geometry.Point3D> m_filter_point_list;
+        private List<devDept.Geometry.Point3D> m_filter_point_list = new List<devDept.Geometry.Point3D>();
         private bool m_initialized;
 
         public void SetApplication(IObdanixApplication application)

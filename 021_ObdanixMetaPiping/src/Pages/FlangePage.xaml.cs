@@ -41,11 +41,16 @@ namespace Obdanix.MetaPiping.Pages
             sectionPage = new SectionPage();
             SectionFrame.NavigationService.Navigate(sectionPage);
             effectivePropertiesPage = new EffectivePropertiesPage();
+            effectivePropertiesPage.SetFrame(Class1Frame);
             Class1Frame.NavigationService.Navigate(effectivePropertiesPage);
             nextNodePage = new NextNodePage();
             NextNodeFrame.NavigationService.Navigate(nextNodePage);
             labelPage = new LabelPage();
             LabelFrame.NavigationService.Navigate(labelPage);
+            orientationHeight = OrientationFrame.Height;
+            insertionHeight = InsertionFrame.Height;
+            sectionHeight = SectionFrame.Height;
+            nextNodeHeight = NextNodeFrame.Height;
         }
         private IObdanixApplication application;
         private CommandController commandController;

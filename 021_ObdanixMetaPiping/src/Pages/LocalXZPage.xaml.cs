@@ -28,7 +28,7 @@ namespace Obdanix.MetaPiping.Pages
         Node m_node;
         DLCS m_dlcs;
 
-        private devDept.Geometry.Point3D cop;
+        private devDept.Geometry.Point3D cop = new devDept.Geometry.Point3D();
         private Vector3D _XDir;
 
         private bool bDefine;

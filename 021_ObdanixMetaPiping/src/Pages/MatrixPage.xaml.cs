@@ -42,6 +42,9 @@ namespace Obdanix.MetaPiping.Pages
             NextNodeFrame.NavigationService.Navigate(nextNodePage);
             labelPage = new LabelPage();
             LabelFrame.NavigationService.Navigate(labelPage);
+            orientationHeight = OrientationFrame.Height;
+            nextNodeHeight = NextNodeFrame.Height;
+            insertionHeight = InsertionFrame.Height;
         }
         #region Global Variables
         #region Page Variables
@@ -105,7 +108,7 @@ namespace Obdanix.MetaPiping.Pages
         /// <summary>
         /// The origin of the direction arrow
         /// </summary>
-        private devDept.Geometry.Point3D arrowOrigin;
+        private devDept.Geometry.Point3D arrowOrigin = new devDept.Geometry.Point3D();
         /// <summary>
         /// The direction
         /// </summary>

@@ -24,6 +24,7 @@ namespace Obdanix.MetaPiping.Pages
             TitleFrame.NavigationService.Navigate(m_TitlePageRef);
             m_MessagePageRef = new MessagePage();
             MessageFrame.NavigationService.Navigate(m_MessagePageRef);
+            m_MeasureHeight = MeasureFrame.Height;
         }
         IObdanixApplication m_MPApplicationRef;
         SelectionController m_SelectionController;

@@ -41,7 +41,7 @@ namespace Obdanix.MetaPiping.Pages
         private MessagePage m_MessagePage;
 
         private bool m_isPageLoaded;
-        private List<Point3D> m_PreviewPoints;
+        private List<Point3D> m_PreviewPoints = new List<Point3D>();
         private Line m_FirstPlaneLine;
         private Line m_SecondPlaneLine;
         private Line m_AxisLine;

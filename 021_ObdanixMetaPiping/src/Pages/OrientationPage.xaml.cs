@@ -39,7 +39,7 @@ namespace Obdanix.MetaPiping.Pages
         private bool _ShowSmartLines;
         private bool _ShowPreviewLine;
         private G3.Point3D _StartPoint;
-        private G3.Point3D _EndPoint;
+        private G3.Point3D _EndPoint = new G3.Point3D();
         /// <summary>
         /// Receives the offset from _StartPoint in model units and an optional snapped node.
         /// </summary>

@@ -46,6 +46,13 @@ namespace Obdanix.MetaPiping.Pages
             LabelFrame.NavigationService.Navigate(labelPage);
             gluePage = new GluePage();
             GlueFrame.NavigationService.Navigate(gluePage);
+            bendFrameHeight = BendFrame.Height;
+            teeFrameHeight = TeeFrame.Height;
+            orientationFrameHeight = OrientationFrame.Height;
+            reducerFrameHeight = ReducerFrame.Height;
+            nextNodeFrameHeight = NextNodeFrame.Height;
+            glueFrameHeight = GlueFrame.Height;
+            localXHeight = localXPage.Height;
         }
         Obdanix.SDK.IObdanixApplication obdanixApplication;
         Obdanix.MetaPiping.Core.CommandController commandController;

@@ -52,6 +52,10 @@ namespace Obdanix.MetaPiping.Pages
             InsertionFrame.NavigationService.Navigate(m_InsertionPage);
             m_ReducerPage = new ReducerPage();
             ReducerFrame.NavigationService.Navigate(m_ReducerPage);
+            attributeOrientationFrameHeightMemory = OrientationFrame.Height;
+            attributeInsertionFrameHeightMemory = InsertionFrame.Height;
+            attributeSection1FrameHeightMemory = SectionFrame1.Height;
+            attributeNextNodeFrameHeightMemory = NextNodeFrame.Height;
         }
         #region attributes
 

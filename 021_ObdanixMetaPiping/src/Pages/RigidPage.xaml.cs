@@ -37,6 +37,9 @@ namespace Obdanix.MetaPiping.Pages
             NextNodeFrame.NavigationService.Navigate(m_NextNodePage);
             m_LabelPage = new LabelPage();
             LabelFrame.NavigationService.Navigate(m_LabelPage);
+            m_OrientationFrameDefaultHeight = OrientationFrame.Height;
+            m_NextNodeFrameDefaultHeight = NextNodeFrame.Height;
+            m_InsertionFrameDefaultHeight = InsertionFrame.Height;
         }
         #region Private Members
 
@@ -54,7 +57,7 @@ namespace Obdanix.MetaPiping.Pages
         private MaterialPage m_MaterialPage;
         private NextNodePage m_NextNodePage;
         private LabelPage m_LabelPage;
-        private Point3D m_To;
+        private Point3D m_To = new Point3D();
         private System.Windows.Media.Media3D.Vector3D m_Direction;
         private bool m_DirectionNew;
         private double m_OrientationFrameDefaultHeight;

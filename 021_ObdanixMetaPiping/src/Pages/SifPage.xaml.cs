@@ -35,7 +35,7 @@ namespace Obdanix.MetaPiping.Pages
         private MessagePage m_MessagePage;
         private bool _IsDisplayed;
         private Obdanix.MetaPiping.Core.Node _SelectedNode;
-        private List<SifElementPage> m_PagesList;
+        private List<SifElementPage> m_PagesList = new List<SifElementPage>();
 
         /// <summary>
         /// pour passer l'application

@@ -27,7 +27,7 @@ namespace Obdanix.MetaPiping.Pages
         public SocketPage(CommandController aCommandController)
         {
             InitializeComponent();
-            aCommandController = aCommandController;
+            this.aCommandController = aCommandController;
             aTitlePage = new TitlePage("", "");
             TitleFrame.NavigationService.Navigate(aTitlePage);
             aMessagePage = new MessagePage();
@@ -41,11 +41,16 @@ namespace Obdanix.MetaPiping.Pages
             aInsertionPage = new InsertionPage(InsertSocket);
             InsertionFrame.NavigationService.Navigate(aInsertionPage);
             aEffectivePropertiesPage = new EffectivePropertiesPage();
+            aEffectivePropertiesPage.SetFrame(EffectivePropertiesFrame);
             EffectivePropertiesFrame.NavigationService.Navigate(aEffectivePropertiesPage);
             aNextNodePage = new NextNodePage();
             NextNodeFrame.NavigationService.Navigate(aNextNodePage);
             aThreadPage = new LabelPage();
             LabelFrame.NavigationService.Navigate(aThreadPage);
+            orientationHolder = OrientationFrame.Height;
+            insertionHolder = InsertionFrame.Height;
+            sectionPageHolder = SectionFrame.Height;
+            nextNodeHolder = NextNodeFrame.Height;
         }
         IObdanixApplication application = null;
         CommandController aCommandController;
@@ -62,7 +67,7 @@ namespace Obdanix.MetaPiping.Pages
         EffectivePropertiesPage aEffectivePropertiesPage;
         NextNodePage aNextNodePage;
         LabelPage aThreadPage;
-        devDept.Geometry.Point3D aLocalXPoint;
+        devDept.Geometry.Point3D aLocalXPoint = new devDept.Geometry.Point3D();
         Vector3D localXvaluesVector;
         bool isCreatingMode = false;
 

@@ -40,7 +40,7 @@ namespace Obdanix.MetaPiping.Pages
         /// <summary>
         /// Define the currently selected pipings
         /// </summary>
-        private List<Piping> m_Pipings;
+        private List<Piping> m_Pipings = new List<Piping>();
         /// <summary>
         /// Define a soil that can be modified on the proxy
         /// </summary>

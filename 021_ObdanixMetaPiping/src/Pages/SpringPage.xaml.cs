@@ -41,6 +41,9 @@ namespace Obdanix.MetaPiping.Pages
             NextNodeFrame.NavigationService.Navigate(_nextNodePage);
             _labelPage = new LabelPage();
             LabelFrame.NavigationService.Navigate(_labelPage);
+            _orientationFrameHeight = OrientationFrame.Height;
+            _insertionFrameHeight = InsertionFrame.Height;
+            _nextNodeFrameHeight = NextNodeFrame.Height;
         }
         /// <summary>
         /// Side panel for creating, modifying and removing a spring at the selected node. Child
@@ -66,7 +69,7 @@ namespace Obdanix.MetaPiping.Pages
         /// The arrow preview is stored as an origin plus a direction. It is rebuilt on every
         /// SelectionChanged and drawn only while _showArrow is true.
         /// </summary>
-        private Point3D _arrowOrigin;
+        private Point3D _arrowOrigin = new Point3D();
         private System.Windows.Media.Media3D.Vector3D _arrowDirection;
         private Boolean _showArrow;
         private Double _orientationFrameHeight;

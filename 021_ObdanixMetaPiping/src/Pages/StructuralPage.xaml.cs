@@ -34,11 +34,17 @@ namespace Obdanix.MetaPiping.Pages
             m_InsertionPage = new InsertionPage(InsertStructural);
             InsertionFrame.NavigationService.Navigate(m_InsertionPage);
             m_EffectivePropertiesPage = new EffectivePropertiesPage();
+            m_EffectivePropertiesPage.SetFrame(Class1Frame);
             Class1Frame.NavigationService.Navigate(m_EffectivePropertiesPage);
             m_NextNodePage = new NextNodePage();
             NextNodeFrame.NavigationService.Navigate(m_NextNodePage);
             m_LabelPage = new LabelPage();
             LabelFrame.NavigationService.Navigate(m_LabelPage);
+            m_OrientationFrameHeight = OrientationFrame.Height;
+            // The insertion frame is laid out closed (height 0); open, it takes its page's height.
+            m_InsertionFrameHeight = double.NaN;
+            m_SectionFrameHeight = SectionFrame.Height;
+            m_NextNodeFrameHeight = NextNodeFrame.Height;
         }
         private IObdanixApplication m_Application;
         private CommandController m_CommandController;
@@ -55,7 +61,7 @@ namespace Obdanix.MetaPiping.Pages
         private EffectivePropertiesPage m_EffectivePropertiesPage;
         private NextNodePage m_NextNodePage;
         private LabelPage m_LabelPage;
-        private devDept.Geometry.Point3D m_Origin;
+        private devDept.Geometry.Point3D m_Origin = new devDept.Geometry.Point3D();
         private Vector3D m_Direction;
         private bool m_ShowPreview;
         private double m_FrameHeight;

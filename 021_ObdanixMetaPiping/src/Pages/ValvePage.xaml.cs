@@ -39,11 +39,16 @@ namespace Obdanix.MetaPiping.Pages
             m_SectionPage = new SectionPage();
             SectionFrame.NavigationService.Navigate(m_SectionPage);
             m_EffectivePropertiesPage = new EffectivePropertiesPage();
+            m_EffectivePropertiesPage.SetFrame(Class1Frame);
             Class1Frame.NavigationService.Navigate(m_EffectivePropertiesPage);
             m_NextNodePage = new NextNodePage();
             NextNodeFrame.NavigationService.Navigate(m_NextNodePage);
             m_LabelPage = new LabelPage();
             LabelFrame.NavigationService.Navigate(m_LabelPage);
+            m_OrientationHeight = OrientationFrame.Height;
+            m_InsertionHeight = InsertionFrame.Height;
+            m_SectionHeight = SectionFrame.Height;
+            m_NextNodeHeight = NextNodeFrame.Height;
         }
         /// <summary>
         /// Host application; used for translated strings. Null until SetApplication runs, so
