@@ -216,7 +216,7 @@ namespace Obdanix.MetaPiping.Load
             /// The list is filled in enumeration order. The first and last entries form the row's
             /// name.
             /// </summary>
-            public List<T> m_GlobalInterpreter;
+            public List<T> m_GlobalInterpreter = new List<T>();
             public U _InterpreterInterpreter;
 
             public string Name

@@ -54,7 +54,7 @@ namespace Obdanix.MetaPiping.Load
         /// <summary>
         /// Tests
         /// </summary>
-        private List<TransientDataItem> _Tests;
+        private List<TransientDataItem> _Tests = new List<TransientDataItem>();
 
         /// <summary>
         /// Set parameters
