@@ -1,6 +1,7 @@
 using Obdanix.Graph.Controls;
 using Obdanix.MetaPiping.Pages;
 using Obdanix.MetaPiping.Project;
+using Obdanix.PipeStress.MetaPiping.Messages;
 using Obdanix.SDK;
 using Obdanix.SDK.Types.Attribution;
 using Microsoft.Win32;
@@ -48,7 +49,15 @@ namespace Obdanix.PipeStress.MetaPiping
             brick.Position = new System.Windows.Point(nodeModel.NodeX, nodeModel.NodeY - 36);
             page = new Graph_POS_Page();
             if (_projectViewModel != null)
+            {
                 page.SetCurrentStudyDirectory(_projectViewModel.GetCurrentStudyDirectory());
+                page.SetTextEditor(_projectViewModel.GetTextEditorFilename());
+            }
+            // POSTR is the companion program beside the solver program (see OnAddPosNodeClick).
+            IObdanixSettingsController sc = _application.GetSettingsController();
+            string executablePath = sc != null ? (string)sc.GetSettingValue(ClassIssuerMessage.CollectAlgo(76), ClassIssuerMessage.CollectAlgo(84)) : null;
+            if (!string.IsNullOrEmpty(executablePath))
+                page.SetPOSTR(Path.Combine(Path.GetDirectoryName(executablePath), ClassIssuerMessage.CollectAlgo(296)));
             page.OnFileChange += FileChanged;
         }
 
