@@ -66,6 +66,7 @@ namespace Obdanix.FEA
         {
             m_AnchorPlate = aAnchorPlate;
             m_HolePositionOffset = aHolePositionOffset;
+            twopassbuild = true;
             int side = aHolePositionOffset == HolePositionOffset.External ? 1 : aHolePositionOffset == HolePositionOffset.Internal ? -1 : 0;
             m_Points = aAnchorPlate.GetFastenerPositions(-side, -side, side, side);
             m_LoadCaseValues1 = new LoadCaseList();

@@ -29,6 +29,7 @@ namespace Obdanix.FEA
 		public FEABrickPipeConfiguration(FEABaseTemplate aTemplate, string aName, MetaPiping.Core.Pipe aPipe) : base(aTemplate, aName)
 		{
 			pipe = aPipe;
+			lineLength = 0.02;
 			CreatePages(new FEAPipePropertiesPage(aTemplate.onPropertyChanged), new FEABrickMeshDefinitionPage(aTemplate.onMeshing));
 		}
 

@@ -1004,7 +1004,7 @@ namespace Obdanix.FEA
         /// </summary>
         protected void CreateExportFile(string aFilename)
         {
-            WriteExportFile(aFilename, Path.ChangeExtension(aFilename, LogoutModel(888)), aFilename + LogoutModel(1168));
+            WriteExportFile(Path.ChangeExtension(aFilename, LogoutModel(252)), Path.ChangeExtension(aFilename, LogoutModel(888)), aFilename + LogoutModel(1168));
         }
 
         /// <summary>

@@ -16,6 +16,16 @@ namespace Obdanix.FEA
         public List<FEAGeoSurface> surfaces;
         public double scalefactor;
 
+        /// <summary>An empty geometry, filled by LoadFromFile.</summary>
+        public FEAGeo()
+        {
+            points = new Dictionary<int, Point3D>();
+            lines = new List<FEAGeoLine>();
+            arcs = new List<FEAGeoArc>();
+            splines = new List<FEAGeoSpline>();
+            surfaces = new List<FEAGeoSurface>();
+        }
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void Clear()
         {

@@ -35,6 +35,8 @@ namespace Obdanix.FEA
         public FEAMeshBendConfiguration(FEABaseTemplate aTemplate, string aName, Bend aBend) : base(aTemplate, aName)
         {
             bend = aBend;
+            twopassbuild = true;
+            lineLength = 0.02;
             CreatePages(new FEABendPropertiesPage(aTemplate.onPropertyChanged), new FEASimpleMeshDefinitionPage(aTemplate.onMeshing, aBend.Thickness));
         }
 

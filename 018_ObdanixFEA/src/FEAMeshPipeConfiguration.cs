@@ -27,6 +27,7 @@ namespace Obdanix.FEA
         public FEAMeshPipeConfiguration(FEABaseTemplate aTemplate, string aName, Pipe aPipe) : base(aTemplate, aName)
         {
             m_Pipe = aPipe;
+            m_LineLength = 0.02;
             CreatePages(new FEAPipePropertiesPage(aTemplate.onPropertyChanged), new FEASimpleMeshDefinitionPage(aTemplate.onMeshing, aPipe.Thickness));
         }
 

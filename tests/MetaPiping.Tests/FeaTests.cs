@@ -88,6 +88,41 @@ $end_meshsub";
             Assert.Empty(mesh.shells);
         }
 
+        // The second mesh pass of the bend and the anchor plate reads back the geometry file gmsh
+        // saved (millimetres, read at 0.001) and looks up its ids. The markers and patterns it reads
+        // by are hidden strings of the part, empty here, so no line is taken: the lookups find none.
+        [Fact]
+        public void SecondMeshPassReadsTheGeometryFileBack()
+        {
+            string file = Path.Combine(folder, "analysis.geo_unrolled");
+            File.WriteAllText(file, "Point(1) = {0, 0, 0, 1.0};\nPoint(2) = {20, 0, 0, 1.0};\nLine(3) = {1, 2};\nPlane Surface(4) = {1};\n");
+            var geo = new FEAGeo();
+
+            geo.LoadFromFile(file, 0.001);
+
+            Assert.Empty(geo.points);
+            Assert.Equal(-999, geo.FindCurveMaxId());
+            Assert.Equal(-999, geo.FindSurfaceMaxId());
+        }
+
+        // The solver's export file names the file the commands were written to: the analysis
+        // path with the command file's extension (a hidden string, empty here).
+        [Fact]
+        public void ExportFileNamesTheCommandFile()
+        {
+            string file = Path.Combine(folder, "analysis");
+
+            new Exporter().Export(file);
+
+            Assert.Contains("F comm " + Path.ChangeExtension(file, "") + " D 1", File.ReadAllLines(file + ".export"));
+        }
+
+        private class Exporter : FEACommonConfiguration
+        {
+            public Exporter() : base(null, "") { }
+            public void Export(string aFilename) => CreateExportFile(aFilename);
+        }
+
         // The result list holds a compression entry only where the analysis gives one, so the
         // iso entries move by one; any other entry shows the groups.
         [Fact]
