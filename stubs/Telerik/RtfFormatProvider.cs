@@ -272,7 +272,8 @@ namespace Telerik.Windows.Documents.Flow.FormatProviders.Rtf
                     var size = (string)rPr?.Element(W + "sz")?.Attribute(W + "val");
                     if (size != null)
                         _rtf.Append(@"\fs").Append(size);
-                    _rtf.Append(' ');
+                    if (_rtf[_rtf.Length - 1] != '{')
+                        _rtf.Append(' ');
                     Text(run.Text);
                     _rtf.Append('}');
                 }
