@@ -11,7 +11,6 @@ namespace Alternet.Editor.Wpf
     [Flags]
     public enum LineStyleOptions
     {
-        None = 0,
         /// <summary>The background fills the line past its end.</summary>
         BeyondEol = 1,
     }

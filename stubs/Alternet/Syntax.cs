@@ -21,7 +21,6 @@ namespace Alternet.Syntax
     {
         Point Position { get; }
         string Name { get; }
-        string Description { get; }
     }
 
     public class SyntaxError : ISyntaxError

@@ -13,7 +13,6 @@ namespace Alternet.Editor.Wpf
     {
         /// <summary>Tab inserts spaces up to the next tab stop instead of a tab character.</summary>
         bool UseSpaces { get; set; }
-        int TabSize { get; set; }
     }
 
     public class TextLines : IList<string>, ITabulation

@@ -17,9 +17,7 @@ namespace Telerik.Windows.Diagrams.Core
 {
     public enum ConnectionType
     {
-        Polyline,
-        Bezier,
-        Spline
+        Bezier = 1
     }
 
     public interface IDiagramItem

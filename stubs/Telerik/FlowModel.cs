@@ -38,8 +38,6 @@ namespace Telerik.Windows.Documents.Flow.Model
         internal string PropertiesXml { get; set; }
 
         internal abstract DocumentElementBase CloneTo(RadFlowDocument document);
-
-        internal void SetDocument(RadFlowDocument document) => _document = document;
     }
 
     /// <summary>Children of one element; adding sets their Parent, removing clears it.</summary>
@@ -506,12 +504,6 @@ namespace Telerik.Windows.Documents.Media
                 stream.CopyTo(copy);
                 Data = copy.ToArray();
             }
-            Extension = (extension ?? "").TrimStart('.').ToLowerInvariant();
-        }
-
-        public ImageSource(byte[] data, string extension)
-        {
-            Data = data;
             Extension = (extension ?? "").TrimStart('.').ToLowerInvariant();
         }
 

@@ -80,10 +80,7 @@ namespace Telerik.Windows.SyntaxEditor.Core.Text
         }
 
         public string Text { get; }
-        public int Length => Text.Length;
         public IEnumerable<TextSnapshotLine> Lines { get; }
-
-        public string GetText() => Text;
     }
 
     public class TextDocument
@@ -100,10 +97,6 @@ namespace Telerik.Windows.SyntaxEditor.Core.Text
         }
 
         public TextDocument(TextReader reader) : this(reader.ReadToEnd())
-        {
-        }
-
-        public TextDocument(Stream stream) : this(new StreamReader(stream, true).ReadToEnd())
         {
         }
 
@@ -174,7 +167,6 @@ namespace Telerik.Windows.SyntaxEditor.Core.Tagging
 
     public interface ITagger<T> where T : ITag
     {
-        IEnumerable<TagSpan<T>> GetTags(TextSnapshot snapshot);
     }
 
     /// <summary>Base of a tagger bound to one editor.</summary>
@@ -235,10 +227,6 @@ namespace Telerik.Windows.SyntaxEditor.Core.Tagging
             if (!_taggers.Contains(tagger))
                 _taggers.Add(tagger);
         }
-
-        public void UnregisterTagger<T>(ITagger<T> tagger) where T : ITag => _taggers.Remove(tagger);
-
-        public IEnumerable<ITagger<T>> GetTaggers<T>() where T : ITag => _taggers.OfType<ITagger<T>>();
     }
 }
 
@@ -286,12 +274,6 @@ namespace Telerik.Windows.Controls.SyntaxEditor.UI
         public void AddLast(ClassificationType classificationType, TextFormatDefinition definition)
         {
             _definitions.Add(new KeyValuePair<ClassificationType, TextFormatDefinition>(classificationType, definition));
-        }
-
-        /// <summary>The last definition added for the type, or null.</summary>
-        public TextFormatDefinition GetTextFormatDefinition(ClassificationType classificationType)
-        {
-            return _definitions.LastOrDefault(d => d.Key == classificationType).Value;
         }
     }
 
@@ -409,8 +391,6 @@ namespace Telerik.Windows.Controls.SyntaxEditor.UI.IntelliPrompt.Completion
         public event EventHandler<CompletionListTextInsertingEventArgs> CompletionListTextInserting;
 
         public CompletionListPresenter Presenter { get; } = new CompletionListPresenter();
-
-        public bool IsOpen => _popup.IsOpen;
 
         public void Close() => _popup.IsOpen = false;
 

@@ -3,10 +3,8 @@ namespace devDept.Serialization
 {
     public enum contentType
     {
-        Geometry,
-        GeometryAndTessellation,
-        Tessellation,
-        ThreeDFaces
+        GeometryAndTessellation = 1,
+        ThreeDFaces = 3
     }
 
     public enum serializationType

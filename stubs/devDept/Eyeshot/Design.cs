@@ -29,18 +29,12 @@ namespace devDept.Eyeshot
         /// <summary>What the scene's overlay drawing is given.</summary>
         public class DrawSceneParams
         {
-            public RenderContextBase RenderContext { get; set; }
-            public Viewport Viewport { get; set; }
         }
 
         /// <summary>A picked item.</summary>
         public class SelectedItem : SelectedItemBase
         {
-            public SelectedItem() { }
-
             public SelectedItem(ISelectableItem item) : base(item) { }
-
-            public SelectedItem(Stack<BlockReference> parents, ISelectableItem item) : base(parents, item) { }
         }
 
         public class SelectionChangedEventArgs : EventArgs

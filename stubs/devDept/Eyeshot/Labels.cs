@@ -1,27 +1,9 @@
-// Stands in for the devDept Eyeshot label and node namespaces that the program imports: a label is a text the viewport shows at a model point; nothing is drawn here.
-using devDept.Geometry;
-
+// Stands in for the devDept Eyeshot label namespace that the program imports but takes nothing from: it
+// holds one empty marker type only so that the namespace exists for the using directives.
 namespace devDept.Eyeshot.Labels
 {
-    public class ViewportLabel
+    /// <summary>Marks the namespace; nothing in the program uses it.</summary>
+    public static class LabelsNamespace
     {
-        public Point3D AnchorPoint { get; set; }
-        public string Text { get; set; }
-
-        public ViewportLabel(Point3D anchorPoint, string text)
-        {
-            AnchorPoint = anchorPoint;
-            Text = text;
-        }
-    }
-}
-
-namespace devDept.Eyeshot.Nodes
-{
-    /// <summary>A node of the scene tree: an entity and the nodes under it.</summary>
-    public class SceneNode
-    {
-        public devDept.Eyeshot.Entities.Entity Entity { get; set; }
-        public System.Collections.Generic.List<SceneNode> Children { get; } = new System.Collections.Generic.List<SceneNode>();
     }
 }

@@ -25,11 +25,6 @@ namespace devDept.Eyeshot
         public RenderContextBase RenderContext { get; set; }
     }
 
-    public class RegenParams
-    {
-        public double ChordalErr { get; set; }
-    }
-
     public class GfxAttributesWire
     {
     }
@@ -40,12 +35,6 @@ namespace devDept.Eyeshot
 
     public class ErrorOccurredEventArgs : EventArgs
     {
-        public Exception Error { get; }
-
-        public ErrorOccurredEventArgs(Exception error)
-        {
-            Error = error;
-        }
     }
 
     public class CameraMoveEventArgs : EventArgs
@@ -55,7 +44,6 @@ namespace devDept.Eyeshot
     /// <summary>Something the user can pick.</summary>
     public interface ISelectableItem
     {
-        bool Selected { get; set; }
     }
 
     /// <summary>An item whose parts (faces, edges, vertices) can be picked one by one.</summary>
@@ -75,8 +63,6 @@ namespace devDept.Eyeshot
     [Flags]
     public enum selectionStatusType
     {
-        None = 0,
-        Selected = 1,
         Temporary = 2
     }
 
@@ -85,11 +71,6 @@ namespace devDept.Eyeshot
     {
         internal selectionFilterType selectionFilter_;
         private selectionStatusType status;
-
-        public SelectionInfo(selectionFilterType filter)
-        {
-            selectionFilter_ = filter;
-        }
 
         public bool IsFlagSet(selectionStatusType flag) => (status & flag) != 0;
 

@@ -23,37 +23,31 @@ namespace devDept.Eyeshot
     public enum actionType
     {
         None, Rotate, Pan, Zoom, ZoomWindow,
-        SelectByPick, SelectByBox, SelectVisibleByPick, SelectVisibleByBox, SelectVisibleByPickDynamic
+        SelectByBox, SelectVisibleByPick, SelectVisibleByPickDynamic
     }
 
     public enum textureMappingType
     {
-        Plate,
         Flat,
         Cubic,
-        Cylindrical,
-        Spherical
+        Cylindrical
     }
 
     public enum regenType
     {
-        None,
         CompileOnly,
         RegenAndCompile
     }
 
     public enum cursorType
     {
-        Default, Pick, Rotate, Pan, Zoom,
-        UserEyeshot1, UserEyeshot2, UserEyeshot3
+        UserEyeshot1
     }
 
     public enum displayType
     {
-        Wireframe,
         Flat,
         HiddenLines,
-        Shaded,
         Rendered
     }
 
@@ -69,9 +63,6 @@ namespace devDept.Eyeshot
         public string Name { get; set; }
         public System.Drawing.Color Color { get; set; } = System.Drawing.Color.Black;
         public bool Visible { get; set; } = true;
-        public float LineWeight { get; set; } = 1;
-
-        public Layer() : this("Default") { }
 
         public Layer(string name)
         {
@@ -81,11 +72,6 @@ namespace devDept.Eyeshot
         public Layer(string name, System.Drawing.Color color) : this(name)
         {
             Color = color;
-        }
-
-        public Layer(string name, bool visible) : this(name)
-        {
-            Visible = visible;
         }
     }
 
@@ -109,8 +95,6 @@ namespace devDept.Eyeshot
         public Point3D BasePoint { get; set; }
         public EntityList Entities { get; } = new EntityList();
 
-        public Block(string name) : this(name, 0, 0, 0) { }
-
         public Block(string name, Point3D basePoint)
         {
             Name = name;
@@ -125,16 +109,12 @@ namespace devDept.Eyeshot
     public class EyeshotCollection<T> : List<T>
     {
         public EyeshotCollection() { }
-
-        public EyeshotCollection(IEnumerable<T> items) : base(items) { }
     }
 
     /// <summary>A list of entities.</summary>
     public class EntityList : EyeshotCollection<Entity>
     {
         public EntityList() { }
-
-        public EntityList(IEnumerable<Entity> entities) : base(entities) { }
 
         public void Add(Entity entity, System.Drawing.Color color)
         {
@@ -166,12 +146,6 @@ namespace devDept.Eyeshot
             foreach (Entity e in this)
                 e.Scale(sx, sy, sz);
         }
-
-        public void Translate(double dx, double dy, double dz)
-        {
-            foreach (Entity e in this)
-                e.Translate(dx, dy, dz);
-        }
     }
 
     /// <summary>A collection of items kept in order and found by name.</summary>
@@ -186,12 +160,6 @@ namespace devDept.Eyeshot
         {
             value = this[key];
             return value != null;
-        }
-
-        public void AddRange(IEnumerable<T> items)
-        {
-            foreach (T item in items)
-                Add(item);
         }
     }
 

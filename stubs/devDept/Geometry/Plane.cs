@@ -12,8 +12,6 @@ namespace devDept.Geometry
         public Vector3D AxisY { get; private set; }
         public Vector3D AxisZ { get; private set; }
 
-        public Vector3D Normal => AxisZ;
-
         /// <summary>The plane's equation a·x + b·y + c·z + d = 0, (a, b, c) being the unit normal.</summary>
         public Point4D Equation => new Point4D(AxisZ.X, AxisZ.Y, AxisZ.Z,
             -(AxisZ.X * Origin.X + AxisZ.Y * Origin.Y + AxisZ.Z * Origin.Z));
@@ -98,11 +96,7 @@ namespace devDept.Geometry
 
         public void Translate(double dx, double dy, double dz) => TransformBy(new Translation(dx, dy, dz));
 
-        public void Translate(Vector3D v) => TransformBy(new Translation(v));
-
         public void Rotate(double angle, Vector3D axis) => TransformBy(new Rotation(angle, axis));
-
-        public void Rotate(double angle, Vector3D axis, Point3D center) => TransformBy(new Rotation(angle, axis, center));
 
         public object Clone() => new Plane(Origin, AxisX, AxisY);
 
@@ -115,8 +109,6 @@ namespace devDept.Geometry
         public Point3D P0 { get; set; }
         public Point3D P1 { get; set; }
 
-        public Segment3D() { }
-
         public Segment3D(Point3D p0, Point3D p1)
         {
             P0 = p0;
@@ -125,8 +117,6 @@ namespace devDept.Geometry
 
         public Segment3D(double x0, double y0, double z0, double x1, double y1, double z1)
             : this(new Point3D(x0, y0, z0), new Point3D(x1, y1, z1)) { }
-
-        public double Length => P0.DistanceTo(P1);
     }
 
     /// <summary>A triangle given by three vertex indices.</summary>
@@ -135,8 +125,6 @@ namespace devDept.Geometry
         public int V1 { get; set; }
         public int V2 { get; set; }
         public int V3 { get; set; }
-
-        public IndexTriangle() { }
 
         public IndexTriangle(int v1, int v2, int v3)
         {
@@ -151,25 +139,8 @@ namespace devDept.Geometry
     /// <summary>A triangle whose shading is smoothed across its neighbours.</summary>
     public class SmoothTriangle : IndexTriangle
     {
-        public SmoothTriangle() { }
-
         public SmoothTriangle(int v1, int v2, int v3) : base(v1, v2, v3) { }
 
         public override object Clone() => new SmoothTriangle(V1, V2, V3);
-    }
-
-    /// <summary>A line between two vertex indices.</summary>
-    public class IndexLine
-    {
-        public int V1 { get; set; }
-        public int V2 { get; set; }
-
-        public IndexLine() { }
-
-        public IndexLine(int v1, int v2)
-        {
-            V1 = v1;
-            V2 = v2;
-        }
     }
 }

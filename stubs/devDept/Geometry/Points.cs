@@ -10,8 +10,6 @@ namespace devDept.Geometry
         public double X { get; set; }
         public double Y { get; set; }
 
-        public Point2D() { }
-
         public Point2D(double x, double y)
         {
             X = x;
@@ -39,11 +37,7 @@ namespace devDept.Geometry
             Z = z;
         }
 
-        public Point3D(double x, double y) : this(x, y, 0) { }
-
         public static Point3D Origin => new Point3D(0, 0, 0);
-        public static Point3D MinValue => new Point3D(double.MinValue, double.MinValue, double.MinValue);
-        public static Point3D MaxValue => new Point3D(double.MaxValue, double.MaxValue, double.MaxValue);
 
         public double this[int index]
         {
@@ -60,9 +54,6 @@ namespace devDept.Geometry
             double dx = b.X - a.X, dy = b.Y - a.Y, dz = b.Z - a.Z;
             return dx * dx + dy * dy + dz * dz;
         }
-
-        /// <summary>The vector from b to a.</summary>
-        public static Vector3D Subtract(Point3D a, Point3D b) => new Vector3D(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
 
         public virtual void TransformBy(Transformation t)
         {
@@ -85,15 +76,9 @@ namespace devDept.Geometry
 
         public virtual object Clone() => new Point3D(X, Y, Z);
 
-        public double[] ToArray() => new[] { X, Y, Z };
-
         public static Point3D operator +(Point3D p, Vector3D v) => new Point3D(p.X + v.X, p.Y + v.Y, p.Z + v.Z);
         public static Point3D operator +(Point3D p, Point3D q) => new Point3D(p.X + q.X, p.Y + q.Y, p.Z + q.Z);
-        public static Point3D operator -(Point3D p, Vector3D v) => new Point3D(p.X - v.X, p.Y - v.Y, p.Z - v.Z);
-        public static Point3D operator -(Point3D p, Point3D q) => new Point3D(p.X - q.X, p.Y - q.Y, p.Z - q.Z);
-        public static Point3D operator -(Point3D p) => new Point3D(-p.X, -p.Y, -p.Z);
         public static Point3D operator *(Point3D p, double s) => new Point3D(p.X * s, p.Y * s, p.Z * s);
-        public static Point3D operator *(double s, Point3D p) => new Point3D(p.X * s, p.Y * s, p.Z * s);
         public static Point3D operator /(Point3D p, double s) => new Point3D(p.X / s, p.Y / s, p.Z / s);
 
         public static bool operator ==(Point3D a, Point3D b)
@@ -117,11 +102,7 @@ namespace devDept.Geometry
     /// <summary>A vector in space; a point that stands for a direction.</summary>
     public class Vector3D : Point3D
     {
-        public Vector3D() { }
-
         public Vector3D(double x, double y, double z) : base(x, y, z) { }
-
-        public Vector3D(double x, double y) : base(x, y, 0) { }
 
         /// <summary>The vector from one point to another.</summary>
         public Vector3D(Point3D from, Point3D to) : base(to.X - from.X, to.Y - from.Y, to.Z - from.Z) { }
@@ -132,7 +113,6 @@ namespace devDept.Geometry
         public static Vector3D AxisMinusX => new Vector3D(-1, 0, 0);
         public static Vector3D AxisMinusY => new Vector3D(0, -1, 0);
         public static Vector3D AxisMinusZ => new Vector3D(0, 0, -1);
-        public new static Vector3D Origin => new Vector3D(0, 0, 0);
 
         public double Length => Math.Sqrt(LengthSquared);
 
@@ -148,13 +128,6 @@ namespace devDept.Geometry
             Y /= l;
             Z /= l;
             return true;
-        }
-
-        public void Negate()
-        {
-            X = -X;
-            Y = -Y;
-            Z = -Z;
         }
 
         public static Vector3D Cross(Vector3D a, Vector3D b) =>
@@ -183,12 +156,9 @@ namespace devDept.Geometry
             Z = v.Z;
         }
 
-        public static Vector3D operator +(Vector3D a, Vector3D b) => new Vector3D(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
-        public static Vector3D operator -(Vector3D a, Vector3D b) => new Vector3D(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         public static Vector3D operator -(Vector3D a) => new Vector3D(-a.X, -a.Y, -a.Z);
         public static Vector3D operator *(Vector3D a, double s) => new Vector3D(a.X * s, a.Y * s, a.Z * s);
         public static Vector3D operator *(double s, Vector3D a) => new Vector3D(a.X * s, a.Y * s, a.Z * s);
-        public static double operator *(Vector3D a, Vector3D b) => Dot(a, b);
         public static Vector3D operator /(Vector3D a, double s) => new Vector3D(a.X / s, a.Y / s, a.Z / s);
     }
 
@@ -199,8 +169,6 @@ namespace devDept.Geometry
         public double Y { get; set; }
         public double Z { get; set; }
         public double W { get; set; }
-
-        public Point4D() { }
 
         public Point4D(double x, double y, double z, double w)
         {
@@ -221,8 +189,6 @@ namespace devDept.Geometry
         public byte R { get; set; }
         public byte G { get; set; }
         public byte B { get; set; }
-
-        public PointRGB() { }
 
         public PointRGB(double x, double y, double z, byte r, byte g, byte b) : base(x, y, z)
         {

@@ -18,26 +18,11 @@ namespace devDept.Geometry
             Matrix = (double[,])matrix.Clone();
         }
 
-        public double this[int row, int column]
-        {
-            get => Matrix[row, column];
-            set => Matrix[row, column] = value;
-        }
-
         public void Identity()
         {
             Matrix = new double[4, 4];
             for (int i = 0; i < 4; i++)
                 Matrix[i, i] = 1;
-        }
-
-        public bool IsIdentity()
-        {
-            for (int i = 0; i < 4; i++)
-                for (int j = 0; j < 4; j++)
-                    if (Math.Abs(Matrix[i, j] - (i == j ? 1 : 0)) > 1e-12)
-                        return false;
-            return true;
         }
 
         /// <summary>Turns this into its inverse (Gauss-Jordan with partial pivoting).</summary>
@@ -181,8 +166,6 @@ namespace devDept.Geometry
             Matrix[1, 3] = dy;
             Matrix[2, 3] = dz;
         }
-
-        public Translation(Vector3D v) : this(v.X, v.Y, v.Z) { }
     }
 
     /// <summary>A rotation by an angle in radians about an axis, through the origin or a given point.</summary>
@@ -206,17 +189,6 @@ namespace devDept.Geometry
             Matrix[0, 0] = sx;
             Matrix[1, 1] = sy;
             Matrix[2, 2] = sz;
-        }
-
-        public Scaling(double factor) : this(factor, factor, factor) { }
-
-        public Scaling(Point3D center, double factor) : this(center, factor, factor, factor) { }
-
-        public Scaling(Point3D center, double sx, double sy, double sz) : this(sx, sy, sz)
-        {
-            Matrix[0, 3] = center.X * (1 - sx);
-            Matrix[1, 3] = center.Y * (1 - sy);
-            Matrix[2, 3] = center.Z * (1 - sz);
         }
     }
 

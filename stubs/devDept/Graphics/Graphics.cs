@@ -14,19 +14,14 @@ namespace devDept.Graphics
 
     public enum textureFilteringFunctionType
     {
-        Nearest,
-        Linear,
-        Mipmaps,
-        AnisotropicMipmaps
+        Linear
     }
 
     public enum depthStencilStateType
     {
         Default,
         DepthStencilNone,
-        DepthTestOff,
-        DepthTestEqual,
-        DepthTestAlways
+        DepthTestOff
     }
 
     public enum shadowType
@@ -37,8 +32,6 @@ namespace devDept.Graphics
 
     public enum shaderType
     {
-        NoLights,
-        Standard,
         Gradient1DH,
         DepthPeeling
     }
@@ -46,23 +39,7 @@ namespace devDept.Graphics
     public enum backgroundStyleType
     {
         Solid,
-        LinearGradient,
-        CubicGradient,
-        Image
-    }
-
-    public enum rasterizerPolygonDrawingType
-    {
-        Fill,
-        WireframeFrontAndBack,
-        PointsFrontAndBack
-    }
-
-    public enum rasterizerCullFaceType
-    {
-        Disabled,
-        Front,
-        Back
+        LinearGradient
     }
 
     /// <summary>A texture on the graphics card; here it keeps its colours.</summary>
@@ -92,19 +69,12 @@ namespace devDept.Graphics
         public string Name { get; set; }
         public Bitmap TextureImage { get; set; }
         public Bitmap AlphaMapImage { get; set; }
-        public Color Diffuse { get; set; } = Color.White;
         public TextureBase Texture { get; private set; }
 
         public Material(string name, Bitmap textureImage)
         {
             Name = name;
             TextureImage = textureImage;
-        }
-
-        public Material(string name, Color diffuse)
-        {
-            Name = name;
-            Diffuse = diffuse;
         }
 
         /// <summary>Makes the texture from the image on the given context.</summary>
@@ -146,16 +116,6 @@ namespace devDept.Graphics
 
         public void SetShader(shaderType shader, object parameters = null, bool selected = false) => CurrentShader = shader;
 
-        public void PushShader() { }
-
-        public void PopShader() { }
-
-        public void SetRasterizerState(rasterizerPolygonDrawingType polygons, rasterizerCullFaceType cull) { }
-
-        public void PushRasterizerState() { }
-
-        public void PopRasterizerState() { }
-
         public void SetTexture(TextureBase texture) => CurrentTexture = texture;
 
         public void CloseTexture(bool mipmaps) => CurrentTexture = null;
@@ -193,9 +153,6 @@ namespace devDept.Graphics
 
         public static Color ConvertColor(System.Windows.Media.Brush brush) =>
             brush is System.Windows.Media.SolidColorBrush s ? Color.FromArgb(s.Color.A, s.Color.R, s.Color.G, s.Color.B) : Color.Black;
-
-        public static Color[] ConvertColorTable(System.Windows.Media.Brush[] brushes) =>
-            Array.ConvertAll(brushes, ConvertColor);
     }
 }
 
@@ -204,14 +161,5 @@ namespace devDept.Graphics
     /// <summary>A rectangle on the screen, in pixels.</summary>
     public struct Rectangle
     {
-        public int X, Y, Width, Height;
-
-        public Rectangle(int x, int y, int width, int height)
-        {
-            X = x;
-            Y = y;
-            Width = width;
-            Height = height;
-        }
     }
 }

@@ -28,11 +28,6 @@ namespace devDept.Eyeshot.Translators
             ExplodeBlocks = explodeBlocks;
         }
 
-        public WriteParams(IList<Entity> entities)
-        {
-            Entities = entities;
-        }
-
         /// <summary>The entities to write, each with the transformation that places it.</summary>
         internal IEnumerable<(Entity, Transformation)> Flatten()
         {
@@ -82,8 +77,6 @@ namespace devDept.Eyeshot.Translators
             Params = data;
             FileName = fileName;
         }
-
-        public abstract void DoWork();
     }
 
     /// <summary>Writes the meshes as STL, text or binary.</summary>
@@ -96,7 +89,7 @@ namespace devDept.Eyeshot.Translators
             this.ascii = ascii;
         }
 
-        public override void DoWork()
+        public void DoWork()
         {
             List<Point3D[]> facets = new List<Point3D[]>();
             foreach ((Entity entity, Transformation t) in Params.Flatten())
@@ -196,7 +189,7 @@ namespace devDept.Eyeshot.Translators
             }
         }
 
-        public override void DoWork()
+        public void DoWork()
         {
             CultureInfo c = CultureInfo.InvariantCulture;
             List<string> start = new List<string> { "Written by the Eyeshot stand-in." };

@@ -9,8 +9,6 @@ namespace devDept.Eyeshot.Entities
         public string BlockName { get; set; }
         public Transformation Transformation { get; set; } = new Identity();
 
-        protected BlockReference() { }
-
         public BlockReference(string blockName)
         {
             BlockName = blockName;
@@ -53,9 +51,6 @@ namespace devDept.Eyeshot.Entities
         public bool ShowExtLine2 { get; set; } = true;
         public elementPositionType ArrowsLocation { get; set; } = elementPositionType.Inside;
         public bool TrimLeader { get; set; }
-
-        /// <summary>The measured value.</summary>
-        public abstract double Value { get; }
     }
 
     /// <summary>The distance between two points along the plane's X axis.</summary>
@@ -72,8 +67,6 @@ namespace devDept.Eyeshot.Entities
             TextLocation = Copy(textLocation);
             TextHeight = textHeight;
         }
-
-        public override double Value => System.Math.Abs(Vector3D.Dot(new Vector3D(Point1, Point2), Plane.AxisX));
 
         protected override Point3D[] GeometryPoints => new[] { Point1, Point2, TextLocation };
 
@@ -95,8 +88,6 @@ namespace devDept.Eyeshot.Entities
             TextHeight = textHeight;
         }
 
-        public override double Value => Vector3D.AngleBetween(new Vector3D(Plane.Origin, Point1), new Vector3D(Plane.Origin, Point2));
-
         protected override Point3D[] GeometryPoints => new[] { Point1, Point2, TextLocation };
 
         public override object Clone() => CopyAttributesTo(new AngularDim((Plane)Plane.Clone(), Point1, Point2, TextLocation, TextHeight));
@@ -114,8 +105,6 @@ namespace devDept.Eyeshot.Entities
             TextLocation = Copy(textLocation);
             TextHeight = textHeight;
         }
-
-        public override double Value => Arc.Radius;
 
         protected override Point3D[] GeometryPoints => new[] { TextLocation };
 

@@ -35,8 +35,6 @@ namespace devDept.Eyeshot.Entities
         /// <summary>An arc in the XY plane about a centre, angles in radians.</summary>
         public Arc(Point3D center, double radius, double startAngle, double endAngle) : base(center, radius, startAngle, endAngle) { }
 
-        public Arc(Plane plane, Point2D center, double radius, double startAngle, double endAngle) : base(plane, center, radius, startAngle, endAngle) { }
-
         public Arc(Plane plane, Point3D center, double radius, Point3D start, Point3D end, bool flip) : base(plane, center, radius, start, end, flip) { }
     }
 
@@ -45,16 +43,12 @@ namespace devDept.Eyeshot.Entities
         public Brep ExtrudeAsBrep(Vector3D direction, double draftAngle = 0, double tolerance = 0) => new Region(this).ExtrudeAsBrep(direction);
 
         public Circle(Plane plane, Point3D center, double radius) : base(plane, center, radius) { }
-
-        public Circle(Point3D center, double radius) : base(center, radius) { }
     }
 
     /// <summary>A polyline the viewport can draw.</summary>
     public class LinearPath : GLinearPath, ICurve
     {
         public Brep ExtrudeAsBrep(Vector3D direction, double draftAngle = 0, double tolerance = 0) => new Region(this).ExtrudeAsBrep(direction);
-
-        public LinearPath() { }
 
         public LinearPath(params Point3D[] vertices) : base(vertices) { }
 
@@ -87,7 +81,6 @@ namespace devDept.Eyeshot.Entities
 
     public enum sweepMethodType
     {
-        Frenet,
         RotationMinimizing,
         RotationMinimizingDirectionFrame
     }

@@ -8,15 +8,11 @@ namespace devDept.Eyeshot.Entities
     public enum colorMethodType
     {
         byLayer,
-        byEntity,
-        byParent
+        byEntity
     }
 
     public enum entityNatureType
     {
-        Wire,
-        Polygon,
-        Text
     }
 
     public enum elementPositionType
@@ -60,18 +56,12 @@ namespace devDept.Eyeshot.Entities
 
         public void Translate(double dx, double dy, double dz = 0) => TransformBy(new Translation(dx, dy, dz));
 
-        public void Translate(Vector3D delta) => TransformBy(new Translation(delta));
-
         /// <summary>Turns the entity by an angle in radians about an axis through the origin.</summary>
         public void Rotate(double angle, Vector3D axis) => TransformBy(new Rotation(angle, axis));
 
         public void Rotate(double angle, Vector3D axis, Point3D center) => TransformBy(new Rotation(angle, axis, center));
 
         public void Scale(double sx, double sy, double sz) => TransformBy(new Scaling(sx, sy, sz));
-
-        public void Scale(double factor) => TransformBy(new Scaling(factor));
-
-        public void Scale(Point3D center, double factor) => TransformBy(new Scaling(center, factor));
 
         /// <summary>Works out the bounding box from the geometry points.</summary>
         public virtual void Regen(double chordalErr = 0)
@@ -89,8 +79,6 @@ namespace devDept.Eyeshot.Entities
             BoxMin = min;
             BoxMax = max;
         }
-
-        public virtual void Regen(RegenParams data) => Regen(data?.ChordalErr ?? 0);
 
         public virtual void Compile(CompileParams data) { }
 

@@ -14,11 +14,7 @@ namespace devDept.Eyeshot.Entities
         public double TextureScaleU { get; private set; } = 1;
         public double TextureScaleV { get; private set; } = 1;
 
-        public Mesh() { }
-
         public Mesh(natureType nature) : base(nature) { }
-
-        public Mesh(int vertexCount, int triangleCount, natureType nature) : base(vertexCount, triangleCount, nature) { }
 
         public Mesh(IList<Point3D> vertices, IList<IndexTriangle> triangles, natureType nature = natureType.Smooth) : base(vertices, triangles, nature) { }
 

@@ -162,16 +162,12 @@ namespace devDept.Geometry.Entities
         {
             Plane.Origin = Copy(center);
         }
-
-        public GCircle(Point3D center, double radius) : base(center, radius, 0, 2 * Math.PI) { }
     }
 
     /// <summary>A polyline through its vertices.</summary>
     public class GLinearPath : Entity, IGCurve
     {
         public Point3D[] Vertices { get; set; } = new Point3D[0];
-
-        public GLinearPath() { }
 
         public GLinearPath(params Point3D[] vertices)
         {
@@ -214,8 +210,6 @@ namespace devDept.Geometry.Entities
     public class GCompositeCurve : Entity, IGCurve
     {
         public List<IGCurve> CurveList { get; set; } = new List<IGCurve>();
-
-        public GCompositeCurve() { }
 
         public GCompositeCurve(params IGCurve[] curves)
         {

@@ -13,24 +13,12 @@ namespace devDept.Geometry.Entities
         {
             Plain,
             Smooth,
-            Flat,
-            RichPlain,
             RichSmooth,
-            ColorPlain,
-            ColorSmooth,
-            MulticolorPlain,
-            MulticolorSmooth,
-            Shaded,
-            Plastic,
-            LightWeight,
-            QualitySimple,
-            QualityColorByEntity
+            ColorSmooth
         }
 
         public enum normalAveragingType
         {
-            None,
-            Averaged,
             AveragedByAngle
         }
 
@@ -39,17 +27,9 @@ namespace devDept.Geometry.Entities
         public natureType MeshNature { get; set; }
         public normalAveragingType NormalAveragingMode { get; set; }
 
-        public GMesh() : this(natureType.Smooth) { }
-
         public GMesh(natureType nature)
         {
             MeshNature = nature;
-        }
-
-        public GMesh(int vertexCount, int triangleCount, natureType nature) : this(nature)
-        {
-            Vertices = new Point3D[vertexCount];
-            Triangles = new IndexTriangle[triangleCount];
         }
 
         public GMesh(IList<Point3D> vertices, IList<IndexTriangle> triangles, natureType nature = natureType.Smooth) : this(nature)
@@ -59,17 +39,6 @@ namespace devDept.Geometry.Entities
         }
 
         protected override Point3D[] GeometryPoints => Vertices;
-
-        /// <summary>Each triangle's unit normal, by the right-hand rule on its vertex order.</summary>
-        public Vector3D[] ComputeNormalPerTriangle()
-        {
-            return Triangles.Select(t =>
-            {
-                Vector3D n = Vector3D.Cross(new Vector3D(Vertices[t.V1], Vertices[t.V2]), new Vector3D(Vertices[t.V1], Vertices[t.V3]));
-                n.Normalize();
-                return n;
-            }).ToArray();
-        }
 
         public override object Clone()
         {
