@@ -1,8 +1,8 @@
 // Stands in for the OpenAI chat-completion service that 029's agent (through the OpenAI_API 1.11
 // client) calls, which can't be reached from here. It listens on 127.0.0.1 on the port given as
 // `--port N` (or the CHAT_SERVER_PORT variable; 5057 otherwise) and answers
-// POST {version}/chat/completions, plain or streamed as server-sent events ("stream": true), with a
-// reply that says it is a stand-in and repeats the last user message. It is no language model.
+// POST {version}/chat/completions streamed as server-sent events ("stream": true, as the agent asks),
+// with a reply that says it is a stand-in and repeats the last user message. It is no language model.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -86,7 +86,7 @@ namespace ChatServer
                 if (stream)
                     await WriteStream(response, id, created, model, reply);
                 else
-                    await WriteCompletion(response, id, created, model, reply, messages);
+                    await WriteError(response, 400, "invalid_request_error", "The stand-in answers only streamed requests (\"stream\": true).");
             }
             catch (Exception e)
             {
@@ -120,34 +120,6 @@ namespace ChatServer
             if (content is JsonArray parts)
                 return string.Join("\n", parts.Where(p => (string)p?["type"] == "text").Select(p => (string)p["text"]));
             return content is JsonValue value && value.TryGetValue(out string text) ? text : "";
-        }
-
-        private static int Tokens(string text) => text.Split((char[])null, StringSplitOptions.RemoveEmptyEntries).Length;
-
-        private static async Task WriteCompletion(HttpListenerResponse response, string id, long created, string model, string reply, JsonArray messages)
-        {
-            int prompt = messages.Sum(m => Tokens(TextOf(m?["content"])));
-            int completion = Tokens(reply);
-            var answer = new JsonObject
-            {
-                ["id"] = id,
-                ["object"] = "chat.completion",
-                ["created"] = created,
-                ["model"] = model,
-                ["choices"] = new JsonArray(new JsonObject
-                {
-                    ["index"] = 0,
-                    ["message"] = new JsonObject { ["role"] = "assistant", ["content"] = reply },
-                    ["finish_reason"] = "stop",
-                }),
-                ["usage"] = new JsonObject
-                {
-                    ["prompt_tokens"] = prompt,
-                    ["completion_tokens"] = completion,
-                    ["total_tokens"] = prompt + completion,
-                },
-            };
-            await WriteJson(response, 200, answer);
         }
 
         /// <summary>Sends the reply word by word as chat.completion.chunk events, then [DONE].</summary>
