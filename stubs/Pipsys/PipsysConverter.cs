@@ -1,12 +1,10 @@
+// Stands in for the outside Pipsys converter: the Pipsys file format is read by no served package and
+// is not rebuilt here, so a conversion says so through an IOException, which the Pipsys brick reports
+// as a failed conversion.
 using System.IO;
 
 namespace Obdanix.MetaPiping.Pipsys
 {
-    /// <summary>
-    /// Stand-in for the outside Pipsys converter: the Pipsys file format is read by no served
-    /// package and is not rebuilt here, so a conversion says so through an IOException, which the
-    /// Pipsys brick reports as a failed conversion.
-    /// </summary>
     public static class PipsysConverter
     {
         public static void ConvertToFre(string pipsysFilename, string freFilename, bool createModel, bool verbose)
