@@ -300,6 +300,8 @@ namespace Obdanix.MetaPiping.Load
         public TransientPage()
         {
             InitializeComponent();
+            transientDataItems = new ObservableCollection<TransientDataItem>();
+            dgHistory.ItemsSource = transientDataItems;
         }
         #endregion
     }

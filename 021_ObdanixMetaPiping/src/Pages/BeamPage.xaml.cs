@@ -35,7 +35,7 @@ namespace Obdanix.MetaPiping.Pages
         private NextNodePage nextNodePage;
         private LabelPage labelPage;
 
-        private Point3D shareSect;
+        private Point3D shareSect = new Point3D();
         private Vector3D localizedPos;
         private Vector3D localizedRot;
 
