@@ -77,6 +77,7 @@ namespace Obdanix.Reporting
                         if (screenshot != null)
                         {
                             var imageStream = BaseDocumentFiller.ConvertBitmapToStream(screenshot);
+                            imageStream.Position = 0;
 
                             var imageInline = new ImageInline(aParagraph.Document);
                             imageInline.Image.ImageSource = new Telerik.Windows.Documents.Media.ImageSource(imageStream, ReportingExtension.png);
