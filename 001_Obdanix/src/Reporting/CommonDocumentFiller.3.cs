@@ -1194,7 +1194,7 @@ namespace Obdanix.Reporting
                                     else
                                     {
                                         double sortKey = Math.Pow(reportReaction2.fx, 2.0) + Math.Pow(reportReaction2.fy, 2.0) + Math.Pow(reportReaction2.fz, 2.0);
-                                        for (; dictionary3.ContainsKey(sortKey); sortKey += 1E-06)
+                                        for (; dictionary3.ContainsKey(sortKey); sortKey = sortKey + 1E-06 > sortKey ? sortKey + 1E-06 : BitConverter.Int64BitsToDouble(BitConverter.DoubleToInt64Bits(sortKey) + 1))
                                         {
                                         }
                                         dictionary3.Add(sortKey, reportReaction2);
