@@ -441,13 +441,13 @@ namespace Obdanix.Reporting
                                 // allowable stress. That cell is highlighted below. The scale is
                                 // 1, or for B31J the larger of 1 and 1.25Sc + 0.25Sh. With
                                 // allowable 20000, scale 1 and keys 10000, 25000 and 30000, key
-                                // 25000 is picked. First throws InvalidOperationException if
-                                // Details is empty or no key is large enough.
+                                // 25000 is picked. If Details is empty or no key is large
+                                // enough, nothing is picked and no cell is highlighted.
                                 var pair1 = pair.Value.Details.OrderBy(invert => invert.Key)
-                                    .First(invert => pair.Value.source.AllowableStress <
+                                    .Where(invert => pair.Value.source.AllowableStress <
                                                   invert.Key * (pair.Key.Category == CaseCategory.B31J
                                                       ? Math.Max(1d, pair.Value.source._1_25SC + .25d * pair.Value.source.SH) 
-                                                      : 1d));
+                                                      : 1d)).Take(1).ToList();
 
                                 // Each detail entry becomes its own row. The load, element,
                                 // stress, allowable and ratio columns repeat on every row.
@@ -458,7 +458,7 @@ namespace Obdanix.Reporting
 
                                     // Keys are compared for equality, so if two details share the
                                     // chosen key, both are highlighted.
-                                    if (pair1.Key == keyValuePair.Key) cell.Background = valueHighlightColor;
+                                    if (pair1.Any(invert => invert.Key == keyValuePair.Key)) cell.Background = valueHighlightColor;
 
                                     var cells = new List<TableCell>
                                     {
