@@ -370,11 +370,13 @@ namespace Obdanix.Reporting
             foreach (var filled in m_DocumentFiller.FillBlock(imported, aPlaceHolder, ReportSection.Header))
             {
               if (filled != null)
+              {
                 container.Blocks.Insert(insertIndex + offset, filled);
-              // The offset advances even for null results, so a null leaves one position unused.
-              // Example: results A, null, B at insertIndex 5 put A at 5 and B at 6, because the
-              // null takes no list slot.
-              offset++;
+                // The offset advances only for non-null results.
+                // Example: results A, null, B at insertIndex 5 put A at 5 and B at 6, because the
+                // null takes no list slot.
+                offset++;
+              }
             }
           }
 
@@ -385,8 +387,10 @@ namespace Obdanix.Reporting
             foreach (var filled in m_DocumentFiller.FillBlock(imported, aPlaceHolder, ReportSection.Content))
             {
               if (filled != null)
+              {
                 container.Blocks.Insert(insertIndex + offset, filled);
-              offset++;
+                offset++;
+              }
             }
           }
 
@@ -397,8 +401,10 @@ namespace Obdanix.Reporting
             foreach (var filled in m_DocumentFiller.FillBlock(imported, aPlaceHolder, ReportSection.Footer))
             {
               if (filled != null)
+              {
                 container.Blocks.Insert(insertIndex + offset, filled);
-              offset++;
+                offset++;
+              }
             }
           }
         }
