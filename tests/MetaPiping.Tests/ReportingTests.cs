@@ -75,6 +75,16 @@ namespace MetaPiping.Tests
         }
 
         [Fact]
+        public void ABrokenSettingsFileGivesNoNames()
+        {
+            File.WriteAllText(Path.Combine(study, "Study1" + ReportingConstant.JSON_FILE), "{\"TemplateFilename\":");
+            ReportingViewModel viewModel = new ReportingViewModel();
+            viewModel.InitializeWorkingDirectory(study);
+            viewModel.GetReportingFiles(out string template, out string table, out string report);
+            Assert.Equal(("", "", ""), (template, table, report));
+        }
+
+        [Fact]
         public void PlaceholderValuesAreReadAsJson()
         {
             PlaceHolder screenshot = new PlaceHolder(ReportingKey.Key_SCREENSHOT,

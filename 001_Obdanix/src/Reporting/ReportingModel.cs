@@ -48,9 +48,13 @@ namespace Obdanix.Reporting
                 var data = JsonConvert.DeserializeObject<ReportingModel>(File.ReadAllText(aFilename));
                 // The loaded values are copied into this instance, so references held to it see
                 // the new values.
+                if (data == null)
+                {
+                    return false;
+                }
                 Clone(data);
             }
-            catch (InvalidCastException)
+            catch (Exception e) when (e is InvalidCastException || e is JsonException)
             {
                 return false;
             }
