@@ -39,6 +39,8 @@ namespace Obdanix.Python
             // between scripts.
             PythonEngine.Initialize();
 
+            try
+            {
             using (Py.GIL())
             {
                 using (PyModule scope = Py.CreateScope())
@@ -53,17 +55,21 @@ namespace Obdanix.Python
                     }
                     catch (PythonException ex)
                     {
-                        // Only Python errors are caught; any other exception skips Shutdown and
-                        // leaves _isRunning set, which blocks later calls.
+                        // Only Python errors are caught here; any other exception propagates after
+                        // the engine is shut down and _isRunning is cleared.
                         if(ex.Message != "")
                             MessageBox.Show(ex.Message);
                     }
                 }
             }
 
-            if (!aKeepEngineRunning)
-                PythonEngine.Shutdown();
-            _isRunning = false;
+            }
+            finally
+            {
+                if (!aKeepEngineRunning)
+                    PythonEngine.Shutdown();
+                _isRunning = false;
+            }
 
             return true;
         }
