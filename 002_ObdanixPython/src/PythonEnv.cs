@@ -289,10 +289,14 @@ namespace Obdanix.Python
             logger.AddSpace();
 
             object returnValue;
+            string venvDir = null;
+            string[] dirs = null;
+            string previousPath = null;
+            string previousEnginePath = null;
             try
             {
                 string code;
-                string venvDir = Path.Combine(aProjectDirectory, ValueRecordImporter.WriteTask(48));
+                venvDir = Path.Combine(aProjectDirectory, ValueRecordImporter.WriteTask(48));
                 logger.Add(ValueRecordImporter.WriteTask(144) + scriptPath);
                 logger.Add(ValueRecordImporter.WriteTask(148) + m_PythonDirectory);
                 logger.Add(ValueRecordImporter.WriteTask(152) + m_InterpreterPath);
@@ -305,7 +309,7 @@ namespace Obdanix.Python
                 // Top-level folders of the project are copied into the environment so the embedded
                 // engine can import them; the two excluded names keep the environment folder from
                 // being copied into itself and skip the cache folder.
-                string[] dirs = Directory.GetDirectories(aProjectDirectory, ValueRecordImporter.WriteTask(172),
+                dirs = Directory.GetDirectories(aProjectDirectory, ValueRecordImporter.WriteTask(172),
                     SearchOption.TopDirectoryOnly);
                 foreach (string directory in dirs)
                 {
@@ -335,10 +339,10 @@ namespace Obdanix.Python
 
                 // A trailing separator is trimmed so appending the environment path does not leave
                 // an empty entry; a null variable is treated as empty.
-                string previousPath = (Environment.GetEnvironmentVariable(ValueRecordImporter.WriteTask(208)) ?? "")
+                previousPath = (Environment.GetEnvironmentVariable(ValueRecordImporter.WriteTask(208)) ?? "")
                     .TrimEnd(Path.PathSeparator);
                 // The engine path is saved here so it can be restored after the run.
-                string previousEnginePath = PythonEngine.PythonPath;
+                previousEnginePath = PythonEngine.PythonPath;
                 string path = string.IsNullOrEmpty(previousPath)
                     ? venvDir
                     : previousPath + Path.PathSeparator + venvDir;
@@ -532,20 +536,7 @@ namespace Obdanix.Python
                 logger.Add(ValueRecordImporter.WriteTask(372) + PythonEngine.PythonPath);
                 // Copies made before the run are removed by the same name test so the environment
                 // is left as found; a folder the copy step skipped is skipped here too.
-                foreach (string directory in dirs)
-                {
-                    string folderName = Path.GetFileName(directory);
-                    if (folderName != ValueRecordImporter.WriteTask(48) &&
-                        folderName != ValueRecordImporter.WriteTask(176))
-                    {
-                        string targetDir = Path.Combine(venvDir, ValueRecordImporter.WriteTask(180));
-                        targetDir = Path.Combine(targetDir, folderName);
-                        if (Directory.Exists(targetDir))
-                        {
-                            Directory.Delete(targetDir, true);
-                        }
-                    }
-                }
+                RemoveCopiedFolders(dirs, venvDir);
 
                 string cacheDir = Path.Combine(aProjectDirectory, ValueRecordImporter.WriteTask(176));
                 if (Directory.Exists(cacheDir))
@@ -580,9 +571,50 @@ namespace Obdanix.Python
                 // result, so callers cannot tell it from a string produced by the script.
                 logger.Save();
                 returnValue = ex.Message;
+                try
+                {
+                    if (previousEnginePath != null)
+                    {
+                        PythonEngine.PythonPath = previousEnginePath;
+                        if (PythonEngine.IsInitialized)
+                        {
+                            PythonEngine.Shutdown();
+                        }
+                    }
+
+                    if (previousPath != null)
+                    {
+                        Environment.SetEnvironmentVariable(ValueRecordImporter.WriteTask(208), previousPath,
+                            EnvironmentVariableTarget.Process);
+                    }
+
+                    if (dirs != null)
+                        RemoveCopiedFolders(dirs, venvDir);
+                }
+                catch (Exception)
+                {
+                }
             }
 
             return returnValue;
+        }
+
+        private static void RemoveCopiedFolders(string[] dirs, string venvDir)
+        {
+            foreach (string directory in dirs)
+            {
+                string folderName = Path.GetFileName(directory);
+                if (folderName != ValueRecordImporter.WriteTask(48) &&
+                    folderName != ValueRecordImporter.WriteTask(176))
+                {
+                    string targetDir = Path.Combine(venvDir, ValueRecordImporter.WriteTask(180));
+                    targetDir = Path.Combine(targetDir, folderName);
+                    if (Directory.Exists(targetDir))
+                    {
+                        Directory.Delete(targetDir, true);
+                    }
+                }
+            }
         }
     }
 }
