@@ -2078,10 +2078,13 @@ namespace Obdanix.MetaStructure.GridEditor
 								var Kryry = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
 								var Kryrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
 								var Krzrz = gridViewModel.selectionController.model.Units.ConvertToMKS(UNIT.RotationStiffness, "");
-								// This path passes fixed XDir (1,0,0) and ZDir (0,0,1) instead of
-								// the old element's axes.
+								// The old element's XDir is kept, and ZDir is built from it and
+								// the element direction.
+								var matrixXDir = GetElementXDir(curElement);
+								var matrixZDir = Vector3D.CrossProduct(matrixXDir, curElement.DL);
+								matrixZDir.Normalize();
 								command5 = new AddMatrixCommand(gridViewModel.model, curElement.Node1, curElement.Node2, xdiff, ydiff,
-									zdiff, 1, 0, 0, 0, 0, 1, Kxx, Kxy, Kxz, Kxrx, Kxry, Kxrz, Kyy, Kyz, Kyrx, Kyry, Kyrz, Kzz, Kzrx, Kzry, Kzrz, Krxrx, Krxry, Krxrz, Kryry, Kryrz, Krzrz,
+									zdiff, matrixXDir.X, matrixXDir.Y, matrixXDir.Z, matrixZDir.X, matrixZDir.Y, matrixZDir.Z, Kxx, Kxy, Kxz, Kxrx, Kxry, Kxrz, Kyy, Kyz, Kyrx, Kyry, Kyrz, Kzz, Kzrx, Kzry, Kzrz, Krxrx, Krxry, Krxrz, Kryry, Kryrz, Krzrz,
 									0.01, MassModel.HalfAtBoth, 0, currentpipingValues);
 								currentCommand.AddChild(command5);
 								var newElement = ((AddMatrixCommand)command5).matrix;
