@@ -149,6 +149,11 @@ namespace Obdanix.MetaStructure.GridEditor
             // the user cannot see.
             if (controlTabItem.Visibility == Visibility.Collapsed)
             {
+                if (Active)
+                {
+                    gridViewModel.drawController.UncolorList();
+                    gridViewModel.drawController.EnableBeamIntersectionPointDetection = true;
+                }
                 Active = false;
             }
 
