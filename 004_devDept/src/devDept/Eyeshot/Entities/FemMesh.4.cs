@@ -613,7 +613,7 @@ namespace devDept.Eyeshot.Entities
 
         public override void Dispose()
 		{
-			this.texture.Dispose();
+			this.texture?.Dispose();
 
 			base.Dispose();
 		}
