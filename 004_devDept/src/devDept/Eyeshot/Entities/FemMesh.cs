@@ -129,7 +129,7 @@ namespace devDept.Eyeshot.Entities
                 _prevPlane = _clippingPlane;
                 _clippingPlane = value;
                 // Old slices are discarded because they were cut by the previous plane.
-                _elementsSlices.Clear();
+                ClearClipping();
 
                 // Element clipping changes which elements make the skin, so a full regen is
                 // required; planar clipping only needs recompiling unless a stronger regen is
@@ -693,9 +693,9 @@ namespace devDept.Eyeshot.Entities
                     ClearClipping();
             }            
             
-            // Only beam studies rebuild section geometry, with the regen deviation as tessellation
-            // tolerance.
-            if (IsBeamStudy)
+            // Only beam studies, 3D or 2D, rebuild section geometry, with the regen deviation as
+            // tessellation tolerance.
+            if (IsBeamStudy || IsBeam2DStudy)
             {
                 foreach (Element elem in elements)
                     UpdateTubePrimitive(elem, data.Deviation);
