@@ -242,6 +242,7 @@ namespace devDept.Eyeshot.Translators
                             mesh.Normals = normals.ToArray();
                         entList.Add(mesh);
                         pnts.Clear(); // Clear the list for the next solid
+                        normals.Clear();
                         mesh = new Mesh(meshNature);
                         break;
 
