@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using devDept.Eyeshot.Entities;
@@ -75,9 +76,8 @@ namespace devDept.Eyeshot.Translators
                // index i, i+1, i+2, so ColorArray is assumed to use the same stride of 3.
                for (int i = 0; i < fastPointCloud.PointArray.Length; i+=3)
                {
-                   // Coordinates use the current culture's ToString, so with a comma decimal
-                   // separator and ',' as the separator the columns become ambiguous.
-                   string line = fastPointCloud.PointArray[i].ToString() + separator + fastPointCloud.PointArray[i + 1] + separator + fastPointCloud.PointArray[i + 2];
+                   // Coordinates use the invariant culture so the decimal mark is always '.'.
+                   string line = fastPointCloud.PointArray[i].ToString(CultureInfo.InvariantCulture) + separator + fastPointCloud.PointArray[i + 1].ToString(CultureInfo.InvariantCulture) + separator + fastPointCloud.PointArray[i + 2].ToString(CultureInfo.InvariantCulture);
                    if (fastPointCloud.ColorArray != null)
                        line += separator + fastPointCloud.ColorArray[i].ToString() + separator + fastPointCloud.ColorArray[i + 1] + separator + fastPointCloud.ColorArray[i + 2];
                    writer.WriteLine(line);
