@@ -158,7 +158,7 @@ namespace Obdanix.MetaStructure.Core
                     flag = true;
                 }
             }
-            catch (IOException)
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
             {
                 MessageBox.Show(@"Certaines classes métier empêche la sauvegarde du projet structure. 
 Vérifiez les droits d'accès.");
