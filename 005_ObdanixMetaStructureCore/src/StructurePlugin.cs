@@ -513,8 +513,8 @@ namespace Obdanix.MetaStructure.Core {
                 // m_SeparatorIndex, which is set in AddRibbonControlToGroup, so the DXF group must
                 // have been filled before this method runs.
                 if (!m_DxfGroup.Items.Contains(m_StructureBrickButton)) {
-                    m_DxfGroup.Items.Insert(m_SeparatorIndex + 1, m_SeparatorImage);
-                    m_DxfGroup.Items.Insert(m_SeparatorIndex + 2, m_StructureBrickButton);
+                    m_DxfGroup.Items.Insert(m_SeparatorIndex, m_SeparatorImage);
+                    m_DxfGroup.Items.Insert(m_SeparatorIndex + 1, m_StructureBrickButton);
                 }
             }
             else {
@@ -623,9 +623,8 @@ namespace Obdanix.MetaStructure.Core {
         }
         /// <summary>
         /// Nothing is done if the stored path still exists. Otherwise the file of the same name is
-        /// copied from aSourceDirectory into that directory's parent. The node is repointed to the
-        /// copy only when a new copy was actually made; if the target file already exists, the node
-        /// keeps its old path.
+        /// copied from aSourceDirectory into that directory's parent, unless it is already there, and
+        /// the node is repointed to that file.
         /// </summary>
         public void ImportBrickData(GraphNodeModel aNode, string aSourceDirectory) {
 
@@ -650,8 +649,8 @@ namespace Obdanix.MetaStructure.Core {
                     if (!System.IO.File.Exists(myTargetPath)) {
 
                         System.IO.File.Copy(mySourcePath, myTargetPath);
-                        aNode.NodeDatas[0] = myTargetPath;
                     }
+                    aNode.NodeDatas[0] = myTargetPath;
                 }
             }
         }
