@@ -253,7 +253,7 @@ namespace Obdanix.Supervisor
             for (int i = 0; i < files.Length; i++)
             {
                 #region Process Filename Validation
-                string filename = Path.GetFileNameWithoutExtension(files[i]);
+                string filename = Path.GetFileNameWithoutExtension(Path.GetFileNameWithoutExtension(files[i]));
 
                 // Validate the project file folder name
                 if (directory == filename)
