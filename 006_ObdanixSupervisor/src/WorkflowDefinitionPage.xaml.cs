@@ -102,6 +102,8 @@ namespace Obdanix.Supervisor
                         if (File.Exists(fileName))
                         {
                             MessageBox.Show(Application.GetTranslated(PropertyVisitorWrapper.ReflectMapping(44)));
+                            graphModel = new GraphViewModel();
+                            graphModel.LoadFromFile(fileName);
                         }
                         else
                         {
