@@ -85,6 +85,10 @@ namespace Obdanix.DataSource
                 {
                     return false;
                 }
+                catch (JsonException)
+                {
+                    return false;
+                }
             }
             else
             {
