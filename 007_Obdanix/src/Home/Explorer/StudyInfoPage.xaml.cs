@@ -84,6 +84,7 @@ namespace Obdanix.Home.Explorer
 
             if (!Directory.Exists(m_StudyDirectory))
             {
+                ScriptButton.Visibility = Visibility.Hidden;
                 return;
             }
 
