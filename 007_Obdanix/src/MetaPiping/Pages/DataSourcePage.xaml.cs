@@ -503,6 +503,7 @@ namespace Obdanix.MetaPiping.Pages
                 catch (System.IO.IOException)
                 {
                     MessageBox.Show(newProjectsDirectory + " is a read-only directory\nROLLING BACK change.");
+                    comboBox.SelectedItem = m_SystemFilter.GetCurrentProjectsDirectory();
                 }
             }
             else if (tagType == "DataDirectory")
@@ -535,6 +536,7 @@ namespace Obdanix.MetaPiping.Pages
                 catch (System.IO.IOException)
                 {
                     MessageBox.Show(newDataFileDirectory + " is a read-only directory\nROLLING BACK change.");
+                    comboBox.SelectedItem = m_SystemFilter.GetCurrentDatasDirectory();
                 }
             }
         }
