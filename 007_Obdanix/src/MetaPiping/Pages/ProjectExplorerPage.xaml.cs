@@ -986,7 +986,7 @@ namespace Obdanix.MetaPiping.Pages
                         .EnumPluginSupportingInterface<IObdanixSolver>())
                         lSolver.DisposeSolution();
 
-                    string lStudyFileName = lStudyName + ".mpz";
+                    string lStudyFileName = lStudyName + ".*";
                     foreach (string fichierSource in Directory.GetFiles(lProjectDirectory, lStudyFileName, SearchOption.AllDirectories).ToList())
                     {
                         if (Path.GetExtension(fichierSource) != ".mpz")
