@@ -67,7 +67,8 @@ namespace Obdanix.MetaPiping.Pages
             this.TreeView.Items.Clear();
 
             this.TreeView.Columns[0].Width = 300;
-            this.TreeView.Columns.Add(new TreeviewColumn(MapMapping.SetAccount(0), 500));
+            if (this.TreeView.Columns.Count < 2)
+                this.TreeView.Columns.Add(new TreeviewColumn(MapMapping.SetAccount(0), 500));
 
             // Removing each handler first keeps the number of subscriptions at one. A repeated
             // call would otherwise fire every handler, and every AutoSave, once more each time.
