@@ -57,11 +57,11 @@ namespace Obdanix.MetaPiping.Pcf
             {
                 if (!_ribbonGroup.Items.Contains(_pcfButton))
                 {
-                    // The button goes back one slot past the index recorded when it was first
-                    // added. This requires the group to hold at least _pcfButtonIndex + 1 items,
-                    // or Insert throws. It also requires AddRibbonControlToGroup to have run
-                    // first, since _ribbonGroup and _pcfButton are only set there.
-                    _ribbonGroup.Items.Insert(_pcfButtonIndex + 1, _pcfButton);
+                    // The button goes back at the index recorded when it was first added, or at
+                    // the end of the group when it is shorter than that. It also
+                    // requires AddRibbonControlToGroup to have run first, since _ribbonGroup and
+                    // _pcfButton are only set there.
+                    _ribbonGroup.Items.Insert(Math.Min(_pcfButtonIndex, _ribbonGroup.Items.Count), _pcfButton);
                 }
             }
             else
@@ -177,11 +177,10 @@ namespace Obdanix.MetaPiping.Pcf
                         if (!File.Exists(targetPath))
                         {
                             File.Copy(sourceFilename, targetPath);
-                            // The node is repointed to the copied file only when this call made
-                            // the copy. If the target already exists, NodeDatas[0] keeps its old
-                            // path.
-                            aNode.NodeDatas[0] = targetPath;
                         }
+                        // The node is repointed to the file in the project directory, whether
+                        // this call made the copy or the target already existed.
+                        aNode.NodeDatas[0] = targetPath;
                     }
                 }
             }
