@@ -42,12 +42,12 @@ namespace MetaPiping.Tests
         }
 
         [Fact]
-        public void FirstModelGivesTheCurrentLayer()
+        public void NewModelGivesTheCurrentLayer()
         {
             Model model = TwoLayerModel();
             LayerController layers = new LayerController(null);
-            layers.SetDesignModel(model);
             layers.SetDesignModel(TwoLayerModel());
+            layers.SetDesignModel(model);
             Assert.Same(model.Layers[0], layers.CurrentLayer);
             Assert.Equal("Base", layers.CurrentLayerName);
         }

@@ -45,11 +45,12 @@ namespace Obdanix.MetaPiping.Layers
 
         public void SetDesignModel(Model aModel)
         {
-            // Only the first created model sets the current layer; later models keep the earlier
-            // choice because the index is no longer -1. Assumes the model has at least one layer,
-            // else indexing layer 0 throws.
-            if (this.CurrentLayerIndex == -1)
+            // The first created model, and each later different model, sets the current layer to
+            // its first layer; setting the same model again keeps the earlier choice. Assumes the
+            // model has at least one layer, else indexing layer 0 throws.
+            if (this.CurrentLayerIndex == -1 || !object.ReferenceEquals(this.m_DesignModel, aModel))
             {
+                this.m_DesignModel = aModel;
                 this.CurrentLayerIndex = 0;
                 this.CurrentLayer = aModel.Layers[this.CurrentLayerIndex];
                 this.CurrentLayerName = this.CurrentLayer.Name;
@@ -67,6 +68,8 @@ namespace Obdanix.MetaPiping.Layers
         private string m_CurrentLayerName;
 
         private System.Action<Image, Frame, System.Action> m_OnFillTabControl;
+
+        private Model m_DesignModel;
 
         #endregion
 

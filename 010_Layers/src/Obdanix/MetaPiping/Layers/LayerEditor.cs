@@ -182,8 +182,8 @@ namespace Obdanix.MetaPiping.Layers
             {
                 this.m_ViewModel.SetDesignModel(aModel);
                 this.m_Page.SetDesignModel(aModel);
-                // The controller keeps the first model's current layer; the view model and page
-                // always take the newest model.
+                // The controller, like the view model and page, follows the newest model and
+                // makes its first layer current.
                 this.m_LayerController.SetDesignModel(aModel);
             }
         }
