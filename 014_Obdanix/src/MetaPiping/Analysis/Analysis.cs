@@ -277,9 +277,8 @@ namespace Obdanix.MetaPiping.Analysis
             _runButton.IsEnabled = false;
 
             StudyModel loStudy = _project.GetCurrentStudy();
-            // loStudy.Type is read here before the null checks below, so a null study fails at
-            // this line. The checks after it never prevent that.
-            _currentModule = loStudy.Type;
+            // A null study gives the default module.
+            _currentModule = (loStudy != null) ? loStudy.Type : default(ObdanixModule);
             _viewModel.SetCurrentModule(_currentModule);
             _drawController.currentModule = _currentModule;
 
@@ -311,8 +310,11 @@ namespace Obdanix.MetaPiping.Analysis
 
             _pythonViewModel.SetCurrentModule(_currentModule);
             _pythonViewModel.SetStudyDirectory(loStudyDirectory);
-            // loStudy.SolverName is read again outside the null-guarded block.
-            _pythonViewModel.SetSolverName(loStudy.SolverName);
+            // loStudy.SolverName is read again outside the block above, so it is guarded here too.
+            if (loStudy != null)
+            {
+                _pythonViewModel.SetSolverName(loStudy.SolverName);
+            }
             _pythonViewModel.UpdateControlsInRibbonTab();
             _viewViewModel.ShowConcreteButton(_drawController.currentModule == ObdanixModule.ILineSubmodel);
         }
@@ -678,7 +680,10 @@ namespace Obdanix.MetaPiping.Analysis
                 {
                     // Disposal runs only when results were shown, so repeated non-flexibility
                     // settings do not reset the view again.
-                    _solver.DisposeSolution();
+                    if (_solver != null)
+                    {
+                        _solver.DisposeSolution();
+                    }
                     _viewModel.ResetView();
                     _viewModel.ResetTabPage();
                     _viewModel.ResetFileTabPage();
