@@ -198,9 +198,9 @@ namespace Obdanix.MetaPiping.Analysis
                             if (ResultType == ResultType.Stresses)
                             {
                                 // Setting CurrentStressId calls ShowResults from inside its setter
-                                // when the value changes, so the refresh at the end is skipped to
-                                // avoid drawing twice.
-                                refresh = false;
+                                // when the value changes, so in that case the refresh at the end is
+                                // skipped to avoid drawing twice.
+                                refresh = CurrentStressId == 0;
                                 CurrentStressId = 0;
                             }
                         }
@@ -457,7 +457,10 @@ namespace Obdanix.MetaPiping.Analysis
 
             int length = m_Solver.Solution.GetNumberOfLoadsets(m_CurrentCaseId, m_ResultType);
             if (length <= 1)
+            {
+                Loadset = 0;
                 return;
+            }
 
             analysisPage.loadset.Visibility = Visibility.Visible;
             // Loadset 0 is always the "Functional" entry. Entries 1 to length-1 follow, labelled
@@ -466,7 +469,7 @@ namespace Obdanix.MetaPiping.Analysis
 
             // For a time-history case, loadset i is labelled with timeSteps[i - 1], because the
             // time steps start at loadset 1.
-            if (m_Solver.Solution.GetLoadCases()[CurrentModeOrLoadCaseIndex - offset] is THFCase)
+            if (CurrentModeOrLoadCaseIndex - offset < m_Solver.Solution.GetLoadCases().Count && m_Solver.Solution.GetLoadCases()[CurrentModeOrLoadCaseIndex - offset] is THFCase)
             {
                 var timeSteps = m_Solver.Solution.GetTimeSteps(m_CurrentCaseId, m_ResultType);
                 for (int i = 1; i < length; i++)
@@ -1293,7 +1296,7 @@ namespace Obdanix.MetaPiping.Analysis
                                     Item = element,
                                     Name = end == 0 ? element.Description : "",
                                     Text = end == 0 ? element.Node1.Name : element.Node2.Name,
-                                    Brush = values[0] > 1.0 ? Brushes.Red : Brushes.Black,
+                                    Brush = values.Length > 0 && values[0] > 1.0 ? Brushes.Red : Brushes.Black,
                                     Values = values
                                 });
                                 offset += stressCount;
@@ -1345,7 +1348,7 @@ namespace Obdanix.MetaPiping.Analysis
                                 Item = restraint,
                                 Name = restraint.Description,
                                 Text = restraint.Node.Name,
-                                Brush = values[0] > 1.0 ? Brushes.Red : Brushes.Black,
+                                Brush = values.Length > 0 && values[0] > 1.0 ? Brushes.Red : Brushes.Black,
                                 Values = values
                             });
                             offset += stressCount;
@@ -1448,7 +1451,7 @@ namespace Obdanix.MetaPiping.Analysis
                         }
 
                         string legendUnit = forceUnit != "" ? "" + forceUnit + "" + momentUnit + "" : "";
-                        m_DrawController.ShowLegend(24, 0d, m_MaxValue / forceMultiplier, "" + legendUnit, CaseComponents[CurrentModeOrLoadCaseIndex].Title);
+                        m_DrawController.ShowLegend(24, 0d, m_MaxValue, "" + legendUnit, CaseComponents[CurrentModeOrLoadCaseIndex].Title);
                     }
                     break;
 
