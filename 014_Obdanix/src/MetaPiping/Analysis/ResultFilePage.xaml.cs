@@ -104,10 +104,9 @@ namespace Obdanix.MetaPiping.Analysis
         private int m_currentPage;
 
         /// <summary>
-        /// Starts at 0 because it is never set elsewhere, so the first zoom in goes to 0.05, not to
-        /// 1.05.
+        /// Starts at 1, the editor's unscaled zoom, so the first zoom in goes to 1.05.
         /// </summary>
-        private double m_zoom;
+        private double m_zoom = 1.0;
         #endregion
 
         #region Callbacks
@@ -225,8 +224,8 @@ namespace Obdanix.MetaPiping.Analysis
                 document.ColumnWidth = (printDialog.PrintableAreaWidth - 120);
                 document.IsColumnWidthFlexible = false;
                 document.PagePadding = new Thickness(60, 90, 30, 60);
-                // Scales the print font by the current zoom; while m_zoom is still 0 this gives a
-                // font size of 0.
+                // Scales the print font by the current zoom; before any zooming m_zoom is 1, so the
+                // editor's font size is used as is.
                 document.FontSize = (this.FileEditor.FontSize * m_zoom);
                 document.FontFamily = new FontFamily(Strings.DocFontFamily);
 
