@@ -30,6 +30,7 @@ namespace Obdanix.Treeview
         }
         protected override void OnRender(DrawingContext dc)
         {
+            base.OnRender(dc);
             Pen pen = new Pen(Brushes.Gray, 1);
 
             // Each line is placed at that column's own width plus the left margin, not at a
