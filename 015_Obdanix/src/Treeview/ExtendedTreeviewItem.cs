@@ -246,6 +246,7 @@ namespace Obdanix.Treeview
         {
             if (e.Key == Key.Delete)
             {
+                e.Handled = true;
                 // A top-level item's Parent is the tree itself; any deeper item's Parent is
                 // assumed to be another ExtendedTreeviewItem.
                 if (ReferenceEquals(this.Parent, ownerTreeview))
