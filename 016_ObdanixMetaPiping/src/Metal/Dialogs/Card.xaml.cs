@@ -103,7 +103,7 @@ namespace Obdanix.MetaPiping.Metal.Dialogs
 
                 //get values for fields from advisor library, if possible
                 advisorCard.PSFields.TryGetValue(n.Name, out ps);
-                if (ps == null)
+                if (ps == null && n.Name.Length > 1)
                 {
                     isAxisField = true;
                     // Names not in the advisor library are tried as axis fields. The axis letter
@@ -151,7 +151,7 @@ namespace Obdanix.MetaPiping.Metal.Dialogs
                         name = compname;
                         CField existingCField = fields.FirstOrDefault(x => x.Name == compname);
                         if (existingCField == null)
-                            value = "*";
+                            value = @",\n,\n";
                         else
                             value = existingCField.Value;
                         // Combined axis values have the form "x,\ny,\nz", with a literal backslash
@@ -299,6 +299,8 @@ namespace Obdanix.MetaPiping.Metal.Dialogs
                         else
                             key = v.Name[0] + axis;
                         string val = vals[m].Trim();
+                        if (val.StartsWith(@"\n"))
+                            val = val.Substring(2).Trim();
                         // The per-axis rows are kept in the list so that the removal pass below
                         // finds them and does not delete those card fields.
                         fields.Insert(idx + m + 1, new CField() { Name = key, Value = val });
