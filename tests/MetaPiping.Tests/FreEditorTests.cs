@@ -101,6 +101,15 @@ namespace MetaPiping.Tests
         }
 
         [Fact]
+        public void AnEqualsSignAtTheLineStartCompletesNothing()
+        {
+            FreParser parser = Parser("=    TY");
+            CodeCompletionArgs args = new CodeCompletionArgs { CompletionType = CodeCompletionType.CompleteWord };
+            parser.CodeCompletion("=    TY", parser.ParseText("=    TY"), new System.Drawing.Point(1, 0), args);
+            Assert.False(args.NeedShow);
+        }
+
+        [Fact]
         public void ACardWithContinuationLinesFolds()
         {
             FreParser parser = Parser("COOR PT=10 DX=1.0", "* comment", "     DY=2.0", "RIGI PT=20", "COOR PT=30");

@@ -275,7 +275,7 @@ public class FreParser : SyntaxParser
                     // A field not found under its full name is retried under one letter next to an
                     // X, Y or Z; for "XA" that is "A", for "DX" it is "D".
                     int descriptionLine = leftString.IndexOfAny(new[]{'X', 'Y', 'Z'});
-                    if (descriptionLine == -1)
+                    if (descriptionLine == -1 || leftString.Length < 2)
                         return;
 
                     string fieldTag;
@@ -560,7 +560,7 @@ public class FreParser : SyntaxParser
         lastSlashLive = startIndex;
         startIndex--;
         // There must be a letter or digit right before '='; "A =" gives no field.
-        if (!char.IsLetterOrDigit(line[startIndex]))
+        if (startIndex < 0 || !char.IsLetterOrDigit(line[startIndex]))
             return false;
 
         int lastNonDigitOrLetterStartIndex = startIndex;
