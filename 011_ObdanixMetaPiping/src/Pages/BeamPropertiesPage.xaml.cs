@@ -94,15 +94,16 @@ namespace Obdanix.MetaPiping.Pages
                     string fileName = Path.GetFileName(aPath);
                     // A created section is stored under the hierarchy path plus the .pip_sbeam
                     // extension. The model is named after the last path segment.
-                    m_FilePath = aPath + ".pip_sbeam";
+                    string filePath = aPath + ".pip_sbeam";
                     // An existing file is never overwritten. In that case the previous model and
-                    // path are kept, apart from m_FilePath, which now points at the existing file.
-                    if (File.Exists(m_FilePath))
+                    // path are kept.
+                    if (File.Exists(filePath))
                     {
                         MessageBox.Show(m_Application.GetTranslated("ERROR_GEOMETRY"));
                     }
                     else
                     {
+                        m_FilePath = filePath;
                         m_BeamSectionModel = new BeamSectionModel(fileName);
                         // A new section is written to disk at once, so the file exists before any
                         // edit is saved.
