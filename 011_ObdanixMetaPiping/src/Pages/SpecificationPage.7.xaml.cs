@@ -256,7 +256,7 @@ namespace Obdanix.MetaPiping.Pages
                     // Sizes missing from the catalogue, or with no ratings or types, are left
                     // unchanged.
                     FlangePressionItem rating = _pipingLibraryModel.GetFlangeRatingBySizeAndNominalPression(specFlange.DN, specFlange.PN);
-                    if (rating.Types.Count == 0) continue;
+                    if (rating == null || rating.Types.Count == 0) continue;
 
                     FlangeTypeItem typeItem = rating.GetItemByType(specFlange.Type);
                     // If the stored type is no longer offered for this rating, the first available
