@@ -1346,6 +1346,7 @@ namespace Obdanix.MetaPiping.Specification
             // Reads IsChecked.Value, which assumes a two-state box. An indeterminate state would
             // throw here.
             valveType.FilledStem = checkBox.IsChecked.Value;
+            m_Library.SaveToFile(m_FilePath);
         }
 
         /// <summary>
