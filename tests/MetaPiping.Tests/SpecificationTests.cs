@@ -183,5 +183,11 @@ namespace MetaPiping.Tests
             materials.DeleteLibrary("M1");
             Assert.False(File.Exists(Path.Combine(sub, "M1.mat")));
         }
+
+        [Fact]
+        public void CreepStepsStopAtTheMaximumTemperature()
+        {
+            Assert.Equal(new List<int> { 537, 550, 600, 650, 700, 750, 790 }, InspectSpecialMaterialWindow.GenerateSteps(537, 790));
+        }
     }
 }

@@ -900,6 +900,7 @@ namespace Obdanix.MetaPiping.Specification
         {
             return Enumerable.Range(0, (max - min) / 50 + 1)
                 .Select(index => (min + 49) / 50 * 50 + index * 50)
+                .Where(step => step <= max)
                 .Prepend(min).Append(max)
                 .Distinct().OrderBy(i => i).ToList();
         }
