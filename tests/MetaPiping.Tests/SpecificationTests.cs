@@ -189,5 +189,17 @@ namespace MetaPiping.Tests
         {
             Assert.Equal(new List<int> { 537, 550, 600, 650, 700, 750, 790 }, InspectSpecialMaterialWindow.GenerateSteps(537, 790));
         }
+
+        [Fact]
+        public void MaterialLibrariesSkipFilesThatAreNoLibrary()
+        {
+            var materials = new MaterialLibraryViewModel(host);
+            Directory.CreateDirectory(materials.GetMaterialDirectory());
+            materials.AddLibrary("M1");
+            File.WriteAllText(Path.Combine(materials.GetMaterialDirectory(), "notes.txt"), "not a library");
+            MaterialLibraryModel library = MaterialLibraryViewModel.LoadLibrary(materials.GetMaterialDirectory(), "M1");
+
+            Assert.Equal(new List<string> { "M1" }, MaterialLibraryViewModel.FindLibraries(materials.GetMaterialDirectory(), library.Target));
+        }
     }
 }

@@ -115,15 +115,15 @@ namespace Obdanix.MetaPiping.Specification
             List<string> results = new List<string>();
             MaterialLibraryModel library;
             List<string> files = new List<string>();
-            // Every file in the tree is loaded to read its units and target, whatever its
-            // extension, so the cost grows with the number of files.
+            // Every ".mat" file in the tree is loaded to read its units and target, so the cost
+            // grows with the number of files.
             FileUtils.RecursiveSearchSubDirectories(aMaterialDirectory, ref files);
             foreach (string filename in files)
             {
                 string libName = Path.GetFileNameWithoutExtension(filename);
                 // A file name made only of an extension, such as ".mat", gives an empty name and
                 // is skipped.
-                if (!(libName != ""))
+                if (!(libName != "") || Path.GetExtension(filename) != ".mat")
                 {
                     continue;
                 }
@@ -148,7 +148,7 @@ namespace Obdanix.MetaPiping.Specification
             foreach (string file in files)
             {
                 string libName = Path.GetFileNameWithoutExtension(file);
-                if (!(libName != ""))
+                if (!(libName != "") || Path.GetExtension(file) != ".mat")
                 {
                     continue;
                 }
