@@ -75,6 +75,7 @@ namespace Obdanix.MetaPiping.Specification
                 m_MaterialLibraryModel = new MaterialLibraryModel("");
                 m_MaterialLibraryModel.LoadFromFile (m_Path);
                 m_SingleMaterial = false;
+                m_Editable = true;
                 FillTreeview();
                 m_ResetExpands = false;
                 return tReturnState;
@@ -87,12 +88,12 @@ namespace Obdanix.MetaPiping.Specification
                 case HierarchyEventType.HierarchyEventCreate:
                     // The library file path is the folder path plus a fixed suffix. The library
                     // name is the last path segment of aPath.
-                    m_Path = aPath + MethodDispatcher.AddEvent(2120);
+                    string tNewPath = aPath + MethodDispatcher.AddEvent(2120);
                     var tFilename = Path.GetFileName (aPath);
 
                     // An existing library file is never overwritten. The user is told and the
                     // event still returns true.
-                    if (File.Exists (m_Path))
+                    if (File.Exists (tNewPath))
                     {
                         System.Windows.MessageBox.Show (m_Application.GetTranslated (MethodDispatcher.AddEvent(292)));
                         break;
@@ -100,7 +101,7 @@ namespace Obdanix.MetaPiping.Specification
 
                     // Writes an empty library to disk only. m_MaterialLibraryModel is left as it
                     // was, so the page does not switch to the new library.
-                    new MaterialLibraryModel (tFilename).SaveToFile (m_Path);
+                    new MaterialLibraryModel (tFilename).SaveToFile (tNewPath);
                     break;
 
                 case HierarchyEventType.HierarchyEventUpdate:
@@ -116,7 +117,9 @@ namespace Obdanix.MetaPiping.Specification
                     {
                         m_MaterialLibraryModel = new MaterialLibraryModel("");
                         m_MaterialLibraryModel.LoadFromFile (m_Path);
+                        m_Model.Units = new Units ((m_MaterialLibraryModel.Units == UNITSYSTEM.EN) ? UNITSYSTEM.EN : UNITSYSTEM.US);
                         m_SingleMaterial = false;
+                        m_Editable = true;
                     }
 
                     FillTreeview();
@@ -1089,7 +1092,7 @@ namespace Obdanix.MetaPiping.Specification
                 }
 
                 string tNewName = m_MaterialLibraryModel.CreateNewMaterialName ();
-                if (m_MaterialLibraryModel.MaterialDenominationExists (tNewName))
+                if (m_MaterialLibraryModel.MaterialDenominationExists (tDenomination))
                 {
                     System.Windows.MessageBox.Show (MethodDispatcher.AddEvent(2260));
                     return;
@@ -1185,6 +1188,7 @@ namespace Obdanix.MetaPiping.Specification
         public void ShowOneMaterial (Material aMaterial, UNITSYSTEM aUserUnits)
         {
             m_SingleMaterial = true;
+            m_Editable = false;
             m_ResetExpands = true;
             m_MaterialLibraryModel = new MaterialLibraryModel (aMaterial, aUserUnits);
             FillTreeview();
@@ -1198,6 +1202,7 @@ namespace Obdanix.MetaPiping.Specification
         public void ShowOneMaterial (MaterialModel aMaterial, UNITSYSTEM aUserUnits)
         {
             m_SingleMaterial = true;
+            m_Editable = false;
             m_ResetExpands = true;
             m_MaterialLibraryModel = new MaterialLibraryModel (aMaterial, aUserUnits);
             FillTreeview();
