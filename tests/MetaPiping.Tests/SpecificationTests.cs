@@ -201,5 +201,17 @@ namespace MetaPiping.Tests
 
             Assert.Equal(new List<string> { "M1" }, MaterialLibraryViewModel.FindLibraries(materials.GetMaterialDirectory(), library.Target));
         }
+
+        [Fact]
+        public void PipingLibrariesSkipFilesThatAreNoLibrary()
+        {
+            var piping = new PipingLibraryViewModel(host);
+            Directory.CreateDirectory(piping.GetPipingDirectory());
+            piping.AddLibrary("P1");
+            File.WriteAllText(Path.Combine(piping.GetPipingDirectory(), "notes.txt"), "not a library");
+            UNITSYSTEM units = PipingLibraryViewModel.LoadLibrary(piping.GetPipingDirectory(), "P1").Units;
+
+            Assert.Equal(new List<string> { "P1" }, PipingLibraryViewModel.FindLibrariesByUnits(piping.GetPipingDirectory(), units));
+        }
     }
 }

@@ -111,7 +111,7 @@ namespace Obdanix.MetaPiping.Specification
 			foreach (string item in files)
 			{
 				string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(item);
-				if (!(fileNameWithoutExtension != ""))
+				if (!(fileNameWithoutExtension != "") || Path.GetExtension(item) != ".psg")
 				{
 					continue;
 				}
@@ -133,13 +133,13 @@ namespace Obdanix.MetaPiping.Specification
 		{
 			List<string> list = new List<string>();
 			List<string> files = new List<string>();
-			// Loads every file in the tree to compare its unit system; a file with an empty name
+			// Loads every ".psg" file in the tree to compare its unit system; a file with an empty name
 			// is skipped.
 			FileUtils.RecursiveSearchSubDirectories(aPipingDirectory, ref files);
 			foreach (string item in files)
 			{
 				string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(item);
-				if (!(fileNameWithoutExtension != ""))
+				if (!(fileNameWithoutExtension != "") || Path.GetExtension(item) != ".psg")
 				{
 					continue;
 				}
