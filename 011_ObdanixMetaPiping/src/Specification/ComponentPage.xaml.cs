@@ -57,11 +57,11 @@ namespace Obdanix.MetaPiping.Specification
                 case HierarchyEventType.Create:
                     // The new file path is the given path plus a fixed suffix. An existing file is
                     // never overwritten: the user gets a message and the file stays as it is.
-                    m_FilePath = aPath + MethodDispatcher.AddEvent(1920);
-                    if (File.Exists(m_FilePath))
+                    string filePath = aPath + MethodDispatcher.AddEvent(1920);
+                    if (File.Exists(filePath))
                         MessageBox.Show(m_Application.GetTranslated(MethodDispatcher.AddEvent(292)));
                     else
-                        new ComponentLibraryModel().SaveToFile(m_FilePath);
+                        new ComponentLibraryModel().SaveToFile(filePath);
                     return true;
                 case HierarchyEventType.Exists:
                     m_Library = null;

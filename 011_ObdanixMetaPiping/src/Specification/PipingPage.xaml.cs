@@ -58,9 +58,9 @@ namespace Obdanix.MetaPiping.Specification
                     // The new library file path is the hierarchy path with a suffix appended. If
                     // that file already exists, a message is shown and the existing file is left
                     // untouched.
-                    m_FileName = aPath + MethodDispatcher.AddEvent(2280);
+                    string lFileName = aPath + MethodDispatcher.AddEvent(2280);
                     string lName = System.IO.Path.GetFileName(aPath);
-                    if (System.IO.File.Exists(m_FileName))
+                    if (System.IO.File.Exists(lFileName))
                     {
                         MessageBox.Show(m_Application.GetTranslated(MethodDispatcher.AddEvent(292)));
                         return true;
@@ -68,7 +68,7 @@ namespace Obdanix.MetaPiping.Specification
                     // The new library is named after the last segment of the path and written
                     // straight to disk. It is not loaded into the page; that happens on a later
                     // Selected event.
-                    new PipingLibraryModel(lName).SaveToFile(m_FileName);
+                    new PipingLibraryModel(lName).SaveToFile(lFileName);
                     return true;
                 case HierarchyEventType.Deleted:
                     m_PipingLibrary = null;
