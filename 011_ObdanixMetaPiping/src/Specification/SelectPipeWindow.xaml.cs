@@ -49,7 +49,12 @@ namespace Obdanix.MetaPiping.Specification
                 ComboLibrary.SelectedIndex = 0;
             }
 
-            ShowDialog();
+            if (ShowDialog() != true)
+            {
+                library = null;
+                group = null;
+                pipe = null;
+            }
         }
 
         #endregion InterfaceEntryPoints
