@@ -47,7 +47,7 @@ namespace Obdanix.MetaPiping.Specification
 					int index = spectrum.Curves.IndexOf(curve);
 
 					ScatterLineSeries part = new ScatterLineSeries();
-					part.Stroke = curveBrushes[index];
+					part.Stroke = curveBrushes[index % curveBrushes.Length];
 
 					chartSpectra.Series.Add(part);
 
