@@ -115,7 +115,7 @@ namespace Obdanix.MetaPiping.Specification
 
                                 if (item.Key == Material.ALPHA)
                                 {
-                                    regularMaterial.Density = item.Value;
+                                    regularMaterial.Density = model.Units.ConvertToMKS(UNIT.Density, modelMaterial.RO);
                                 }
 
                                 if (item.Key == Material.POISSON)
