@@ -235,7 +235,7 @@ namespace Obdanix.MetaPiping.Specification
         comboBoxItem.Content = (object) "Out Of Specification";
         aSpecificationComboBox.Items.Add((object) comboBoxItem);
       }
-      // Each specification that loads gets a block of 100 ids: 9000, 9100, 9200 and so on. This is
+      // Each specification in the model list gets a block of 100 ids: 9000, 9100, 9200 and so on. This is
       // the same numbering the renaming above uses.
       int startId = 9000;
       foreach (string specificationName in this.model.Specifications)
@@ -249,11 +249,10 @@ namespace Obdanix.MetaPiping.Specification
           comboBoxItem.Tag = (object) specification;
           comboBoxItem.ToolTip = (object) specification.Description;
           aSpecificationComboBox.Items.Add((object) comboBoxItem);
-          // The id advances only for specifications that load, so after a failed load the blocks
-          // no longer match each specification's index in the model list. The selection handlers
-          // use that index.
-          startId += 100;
         }
+        // The id advances for every specification, loaded or not, so each block matches the
+        // specification's index in the model list. The selection handlers use that index.
+        startId += 100;
       }
       comboBoxItem = new ComboBoxItem();
       comboBoxItem.Content = (object) "<unreadable>";
@@ -295,6 +294,8 @@ namespace Obdanix.MetaPiping.Specification
       {
         this.selectionMaterialLibrary = this.GetMaterialLibraryOfSpec(this.selectionSpecificationName);
         this.selectionPipingLibrary = this.GetPipingLibraryOfSpec(this.selectionSpecificationName);
+        if (this.selectionMaterialLibrary == null)
+          return;
         // Materials are renumbered into the block for this specification's index: the third
         // specification gives 9200. A name not in the list gives index -1, which starts at 8900.
         int startId = 9000 + this.model.Specifications.IndexOf(this.selectionSpecificationName) * 100;
