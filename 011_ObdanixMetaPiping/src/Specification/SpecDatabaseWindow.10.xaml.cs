@@ -88,9 +88,9 @@ namespace Obdanix.MetaPiping.Specification
 					case 8:
 						if (m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
 							value = 0;
-						// This runs after the imperial read, so the comparison is against the
-						// converted value, not the number typed.
-						if (m.Text != value.ToString())
+						// The comparison is skipped after an imperial read, since the converted
+						// value cannot match the number typed.
+						if (!(m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
 							return;
 						lsp = PublishEvent(pipe);
 						if (lsp == null)
@@ -107,7 +107,7 @@ namespace Obdanix.MetaPiping.Specification
 					case 9:     //Corrosion
 						if (m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
 							value = 0;
-						if (m.Text != value.ToString())
+						if (!(m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
 							return;
 						lsp = PublishEvent(pipe);
 						if (lsp == null)
@@ -124,7 +124,7 @@ namespace Obdanix.MetaPiping.Specification
 					case 10: // ErosionThickness
 						if (m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
 							value = 0;
-						if (m.Text != value.ToString())
+						if (!(m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
 							return;
 						lsp = PublishEvent(pipe);
 						if (lsp == null)
@@ -156,7 +156,7 @@ namespace Obdanix.MetaPiping.Specification
 					case 13:
 						if (m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
 							value = 0;
-						if (m.Text != value.ToString())
+						if (!(m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
 							return;
 						lsp = PublishEvent(pipe);
 						if (lsp == null)
@@ -173,7 +173,7 @@ namespace Obdanix.MetaPiping.Specification
 					case 14:     //TopCoatThickness
 						if (m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
 							value = 0;
-						if (m.Text != value.ToString())
+						if (!(m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
 							return;
 						lsp = PublishEvent(pipe);
 						if (lsp == null)
@@ -190,7 +190,7 @@ namespace Obdanix.MetaPiping.Specification
 					case 15:
 						if (m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
 							value = 0;
-						if (m.Text != value.ToString())
+						if (!(m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
 							return;
 						lsp = PublishEvent(pipe);
 						if (lsp == null)
@@ -207,7 +207,7 @@ namespace Obdanix.MetaPiping.Specification
 					case 16:     //Bend Thickness
 						if (m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
 							value = 0;
-						if (m.Text != value.ToString())
+						if (!(m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
 							return;
 						lsp = PublishEvent(pipe);
 						if (lsp == null)
