@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Windows.Documents;
@@ -246,7 +247,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 float value;
                 // If parsing fails, the value is 0, so every unparsable ID falls into group 0.
-                float.TryParse(pipe.ID, out value);
+                float.TryParse(pipe.ID, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
                 int id = (int)Math.Floor(value);
 
                 // The store records every pipe already placed, so that each pipe is put in at most
@@ -260,7 +261,7 @@ namespace Obdanix.MetaPiping.Specification
                     SpecificationPipe other = specificationDispatcher.Pipes[i];
 
                     float otherValue;
-                    float.TryParse(other.ID, out otherValue);
+                    float.TryParse(other.ID, NumberStyles.Float, CultureInfo.InvariantCulture, out otherValue);
                     int otherId = (int)Math.Floor(otherValue);
 
                     if (id != otherId)
