@@ -16,6 +16,7 @@ namespace Obdanix.MetaPiping.Specification
             // The box is reused across rows, so earlier choices are cleared; a property name
             // matching no branch leaves it empty.
             comboBox.Items.Clear();
+            comboBox.IsEnabled = true;
 
             if (propertyName == MethodDispatcher.AddEvent(2988))
             {
