@@ -55,9 +55,9 @@ namespace Obdanix.MetaPiping.Specification
                     // On Save, the file is named Spectra.cws inside aPath. An existing file is
                     // never overwritten; the user gets a message, and only a missing file is
                     // created from a new, empty model.
-                    _ReaderState = aPath + "/" + "Spectra.cws";
+                    string lPath = aPath + "/" + "Spectra.cws";
 
-                    if (System.IO.File.Exists(_ReaderState))
+                    if (System.IO.File.Exists(lPath))
                     {
                         System.Windows.MessageBox.Show(_InfoState.GetTranslated("ID_spectra_page_652"));
                     }
@@ -67,7 +67,7 @@ namespace Obdanix.MetaPiping.Specification
 
                         // A library is written out here but not loaded, so the page keeps showing
                         // whatever it showed before.
-                        lModel.SaveToFile(_ReaderState);
+                        lModel.SaveToFile(lPath);
                     }
                 }
                 break;
