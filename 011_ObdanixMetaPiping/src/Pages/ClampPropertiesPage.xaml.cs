@@ -79,10 +79,10 @@ namespace Obdanix.MetaPiping.Pages
         case HierarchyEventType.CreateItem:
           // A new library is written only when no file exists there, so an existing library is
           // never overwritten by an empty one.
-          this.libraryFile = aPath + "\\Library\\Hangers\\ClampLibrary.json";
-          if (!File.Exists(this.libraryFile))
+          string newLibraryFile = aPath + "\\Library\\Hangers\\ClampLibrary.json";
+          if (!File.Exists(newLibraryFile))
           {
-            new ClampLibraryModel().SaveToFile(this.libraryFile);
+            new ClampLibraryModel().SaveToFile(newLibraryFile);
           }
           else
           {
