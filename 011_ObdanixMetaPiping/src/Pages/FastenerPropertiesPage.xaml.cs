@@ -103,10 +103,11 @@ namespace Obdanix.MetaPiping.Pages
 					{
 						var fileName = Path.GetFileName(aPath);
 						// The suffix is appended to the new name to form the definition file path.
-						_BaseInstance = aPath + Obdanix.Lists.MethodDispatcher.AddEvent(636);
+						var filePath = aPath + Obdanix.Lists.MethodDispatcher.AddEvent(636);
 						// An existing file is never overwritten; the user gets a message instead.
-						if (!File.Exists(_BaseInstance))
+						if (!File.Exists(filePath))
 						{
+							_BaseInstance = filePath;
 							m_ExpressionInstance = new FastenerModel(fileName);
 							m_ExpressionInstance.SaveToFile(_BaseInstance);
 						}
