@@ -268,7 +268,7 @@ namespace Obdanix.FEA
             swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1152));
             swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1268));
             // The mesh size is written here and applies to the whole model.
-            swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1272) + aMeshSize.ToString() + StrategyVisitorWrapper.LogoutModel(1276));
+            swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1272) + aMeshSize.ToString(System.Globalization.CultureInfo.InvariantCulture) + StrategyVisitorWrapper.LogoutModel(1276));
             swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1280));
             swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1284));
             swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1288));
