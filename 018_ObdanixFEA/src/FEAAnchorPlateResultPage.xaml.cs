@@ -181,7 +181,14 @@ namespace Obdanix.FEA
 
             // The quotes keep a path that contains spaces as a single argument for the report
             // writer.
-            Process.Start(InitializeReportWriterApplication(), "\"" + filepath + "\"");
+            try
+            {
+                Process.Start(InitializeReportWriterApplication(), "\"" + filepath + "\"");
+            }
+            catch (System.ComponentModel.Win32Exception)
+            {
+                // The report writer could not be started; the click does nothing.
+            }
         }
 
         /// <summary>
