@@ -113,10 +113,10 @@ namespace Obdanix.FEA
             owner.design.Entities.Add(lBrep4, WPFUtils.GetMapColor(lValue));
 
             // Straight extensions at the start of the bend
-            Brep lExtBrep1 = lRegion1.ExtrudeAsBrep(-m_Extend, 0, 0);
-            Brep lExtBrep2 = lRegion2.ExtrudeAsBrep(-m_Extend, 0, 0);
-            Brep lExtBrep3 = lRegion3.ExtrudeAsBrep(-m_Extend, 0, 0);
-            Brep lExtBrep4 = lRegion4.ExtrudeAsBrep(-m_Extend, 0, 0);
+            Brep lExtBrep1 = lRegion1.ExtrudeAsBrep(lStartNormal.X * m_Extend, lStartNormal.Y * m_Extend, lStartNormal.Z * m_Extend);
+            Brep lExtBrep2 = lRegion2.ExtrudeAsBrep(lStartNormal.X * m_Extend, lStartNormal.Y * m_Extend, lStartNormal.Z * m_Extend);
+            Brep lExtBrep3 = lRegion3.ExtrudeAsBrep(lStartNormal.X * m_Extend, lStartNormal.Y * m_Extend, lStartNormal.Z * m_Extend);
+            Brep lExtBrep4 = lRegion4.ExtrudeAsBrep(lStartNormal.X * m_Extend, lStartNormal.Y * m_Extend, lStartNormal.Z * m_Extend);
 
             lExtBrep1.EntityData = 1;
             owner.design.Entities.Add(lExtBrep1, WPFUtils.GetMapColor(lValue));
