@@ -78,7 +78,7 @@ namespace Obdanix.FEA
 			var quarters = new[] { quarter1, quarter2, quarter3, quarter4 };
 			foreach (Region quarter in quarters)
 			{
-				Brep solid = quarter.ExtrudeAsBrep(pipe.DL.Length, 0, 0);
+				Brep solid = quarter.ExtrudeAsBrep(dl.X, dl.Y, dl.Z);
 				solid.EntityData = 1;
 				owner.design.Entities.Add(solid, WPFUtils.GetMapColor(colorIndex));
 			}
@@ -88,7 +88,7 @@ namespace Obdanix.FEA
 				var startExtensions = new List<Brep>();
 				foreach (Region quarter in quarters)
 				{
-					Brep extension = quarter.ExtrudeAsBrep(-extend, 0, 0);
+					Brep extension = quarter.ExtrudeAsBrep(-extend * direction.X, -extend * direction.Y, -extend * direction.Z);
 					extension.EntityData = 1;
 					owner.design.Entities.Add(extension, WPFUtils.GetMapColor(colorIndex));
 					startExtensions.Add(extension);
