@@ -1127,7 +1127,7 @@ namespace Obdanix.FEA
             FEABaseConfiguration.ReadFieldValues(med, Nom, 0, "", 1, ref dt, localCoordinates);
             double aMaxStrain = 0;
 
-            for (int i = 0; i < MaxRow; i++)
+            for (int i = 0; i < NbNodes; i++)
             {
                 int j = anOrder[i];
                 // Negative strains are clamped to 0 and values are shown as percentages. For
