@@ -438,7 +438,7 @@ namespace Obdanix.FEA
 
             lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(2756) + lCircumferentialNumber.ToString() + StrategyVisitorWrapper.LogoutModel(1276));
             lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(2760) + lBendNumber.ToString() + StrategyVisitorWrapper.LogoutModel(1276));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(2764) + lExtendNumber.ToString() + StrategyVisitorWrapper.LogoutModel(2768) + lBiasMultiplier.ToString() + StrategyVisitorWrapper.LogoutModel(1276));
+            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(2764) + lExtendNumber.ToString() + StrategyVisitorWrapper.LogoutModel(2768) + lBiasMultiplier.ToString(System.Globalization.CultureInfo.InvariantCulture) + StrategyVisitorWrapper.LogoutModel(1276));
             // The count is one more than the value from the page. This presumably turns a number
             // of layers into a number of nodes through the thickness, but the shown code does not
             // confirm that.

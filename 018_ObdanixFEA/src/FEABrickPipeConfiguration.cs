@@ -393,7 +393,7 @@ namespace Obdanix.FEA
 				{
 					writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2912) + circumferenceSegments.ToString() + StrategyVisitorWrapper.LogoutModel(1276));
 					writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2916) + lengthSegments.ToString() + StrategyVisitorWrapper.LogoutModel(1276));
-					writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2920) + extendSegments.ToString() + StrategyVisitorWrapper.LogoutModel(2768) + ratio.ToString() + StrategyVisitorWrapper.LogoutModel(1276));
+					writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2920) + extendSegments.ToString() + StrategyVisitorWrapper.LogoutModel(2768) + ratio.ToString(System.Globalization.CultureInfo.InvariantCulture) + StrategyVisitorWrapper.LogoutModel(1276));
 					// One more than the thickness count is written, so 2 through the wall becomes
 					// 3.
 					writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2924) + (thicknessNumber + 1).ToString() + StrategyVisitorWrapper.LogoutModel(1276));

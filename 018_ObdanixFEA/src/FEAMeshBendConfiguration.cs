@@ -443,9 +443,9 @@ namespace Obdanix.FEA
 
             file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(2832) + circumferenceDivisions.ToString() + Wrappers.StrategyVisitorWrapper.LogoutModel(1276));
             file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(2836) + bendDivisions.ToString() + Wrappers.StrategyVisitorWrapper.LogoutModel(1276));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(2840) + extendDivisions.ToString() + Wrappers.StrategyVisitorWrapper.LogoutModel(2768) + progression.ToString() + Wrappers.StrategyVisitorWrapper.LogoutModel(1276));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(2840) + extendDivisions.ToString() + Wrappers.StrategyVisitorWrapper.LogoutModel(2768) + progression.ToString(System.Globalization.CultureInfo.InvariantCulture) + Wrappers.StrategyVisitorWrapper.LogoutModel(1276));
             file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(2844));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1272) + meshSize.ToString() + Wrappers.StrategyVisitorWrapper.LogoutModel(1276));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1272) + meshSize.ToString(System.Globalization.CultureInfo.InvariantCulture) + Wrappers.StrategyVisitorWrapper.LogoutModel(1276));
             file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1280));
             file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1284));
             file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1288));

@@ -8,6 +8,7 @@ using devDept.Geometry.Entities;
 using devDept.Serialization;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Windows;
 
@@ -301,7 +302,7 @@ namespace Obdanix.FEA
             {
                 writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2960) + circumferentialCount.ToString() + StrategyVisitorWrapper.LogoutModel(1276));
                 writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2964) + axialCount.ToString() + StrategyVisitorWrapper.LogoutModel(1276));
-                writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2968) + extendCount.ToString() + StrategyVisitorWrapper.LogoutModel(2768) + ratio.ToString() + StrategyVisitorWrapper.LogoutModel(1276));
+                writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2968) + extendCount.ToString(CultureInfo.InvariantCulture) + StrategyVisitorWrapper.LogoutModel(2768) + ratio.ToString(CultureInfo.InvariantCulture) + StrategyVisitorWrapper.LogoutModel(1276));
             }
             else
             {
@@ -310,7 +311,7 @@ namespace Obdanix.FEA
             }
 
             writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2844));
-            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1272) + meshSize.ToString() + StrategyVisitorWrapper.LogoutModel(1276));
+            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1272) + meshSize.ToString(CultureInfo.InvariantCulture) + StrategyVisitorWrapper.LogoutModel(1276));
             writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1280));
             writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1284));
             writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1288));
