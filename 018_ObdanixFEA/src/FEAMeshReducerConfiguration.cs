@@ -176,6 +176,7 @@ namespace Obdanix.FEA
             else if ((elementAtNode2 = ModelHelper.FindOppositeElement(reducer.Node2, reducer)) != null)
             {
                 elementAtNode1Direction = ModelHelper.CalculateExtremityDirection(reducer.Node2, elementAtNode2);
+                elementAtNode1Direction.Negate();
             }
             else
             {
@@ -442,9 +443,9 @@ namespace Obdanix.FEA
             }
             sw.WriteLine(ModelVisitor.GetVersion());
 
-            // The number is formatted with the current culture, so a comma decimal separator would
-            // appear in the script.
-            sw.WriteLine(string.Format("__domain.setMeshSize(\"surface\", {0});", size));
+            // The number is formatted with the invariant culture, so the script always gets a
+            // point as the decimal separator.
+            sw.WriteLine(string.Format(System.Globalization.CultureInfo.InvariantCulture, "__domain.setMeshSize(\"surface\", {0});", size));
 
             sw.WriteLine(ModelVisitor.GetVersion());
             sw.WriteLine(ModelVisitor.GetVersion());
