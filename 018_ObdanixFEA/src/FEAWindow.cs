@@ -807,7 +807,7 @@ namespace Obdanix.FEA
             configuration.GetAllReportFilenames(out _, out string aTemplatefilename, out string aTabledefinitionfilename);
             aTemplatefilename = Path.Combine(workingDirectory, aTemplatefilename);
             aTabledefinitionfilename = reportController.SearchTableFilename(application, aTabledefinitionfilename);
-            if (File.Exists(aTemplatefilename) && File.Exists(aTabledefinitionfilename))
+            if (mesh != null && File.Exists(aTemplatefilename) && File.Exists(aTabledefinitionfilename))
             {
                 // The window stays open while the report fills. OnReportCompleted closes it in
                 // external mode.
