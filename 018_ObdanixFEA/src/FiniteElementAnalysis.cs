@@ -138,6 +138,8 @@ namespace Obdanix.FEA
         {
             // The button is disabled first, so it also stays disabled for any selection made while
             // the tab is not active.
+            if (m_Load == null)
+                return;
             m_Load.IsEnabled = false;
             if (m_TabExists)
             {

@@ -5,6 +5,7 @@ using System.Windows.Media.Media3D;
 using MetaPiping;
 using Obdanix.FEA;
 using Obdanix.MetaPiping.Core;
+using Obdanix.MetaPiping.Selection;
 using Xunit;
 
 namespace MetaPiping.Tests
@@ -103,6 +104,18 @@ $end_meshsub";
             Assert.Empty(geo.points);
             Assert.Equal(-999, geo.FindCurveMaxId());
             Assert.Equal(-999, geo.FindSurfaceMaxId());
+        }
+
+        // The host tells every selection observer of a selection change, also when the problems
+        // tab never got the FEA group: there is then no button to enable.
+        [Fact]
+        public void SelectionChangeWithoutTheRibbonButtonDoesNothing()
+        {
+            MainViewModel host = NewHost();
+            host.Initialize();
+            FiniteElementAnalysis fea = Assert.Single(host.EnumPluginSupportingInterface<IObdanixSelectionObserver>().OfType<FiniteElementAnalysis>());
+
+            fea.SelectionChanged();
         }
 
         // The solver's export file names the file the commands were written to: the analysis
