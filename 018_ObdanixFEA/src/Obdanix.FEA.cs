@@ -370,14 +370,16 @@ namespace Obdanix.FEA
             // already set or still null.
             dispatcher.Invoke(DispatcherPriority.Background, new ThreadStart(() =>
             {
-                // An empty group list means every group is shown. In that branch
-                // UpdateGroupVisibility is not called.
+                // An empty group list means every group is shown. Both branches call
+                // UpdateGroupVisibility.
                 if (aVisibleGroupList.Count == 0)
                 {
                     foreach (ShellGroup group in m_Mesh.groups)
                     {
                         group.visible = true;
                     }
+
+                    m_Mesh.UpdateGroupVisibility();
                 }
                 else
                 {
