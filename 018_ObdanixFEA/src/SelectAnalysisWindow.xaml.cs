@@ -54,7 +54,7 @@ namespace Obdanix.FEA
 
             // Each list item carries its template in Tag; an item without a Tag leaves the results
             // list empty.
-            m_SelectedTemplate = (FEABaseTemplate)((ListBoxItem)this.lbAnalysis.SelectedItem).Tag;
+            m_SelectedTemplate = (FEABaseTemplate)((ListBoxItem)this.lbAnalysis.SelectedItem)?.Tag;
 
             lbResults.Items.Clear();
 
