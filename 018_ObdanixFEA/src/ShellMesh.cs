@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Media;
 using System.Linq;
 using System.IO;
+using System.Globalization;
 
 using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
@@ -617,7 +618,7 @@ namespace Obdanix.FEA
                 if (s != "")
                 {
                     double cord;
-                    double.TryParse(s, out cord);
+                    double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out cord);
                     coordnodos.Add(cord);
                 }
             }
@@ -654,7 +655,12 @@ namespace Obdanix.FEA
         {
             if (StrategyVisitorWrapper.CreateModel(56))
             {
-                return !HelperGeometry.Equal(s.coor, s4.coor, tolerance)
+                if (s == null || s2 == null || s3 == null || s4 == null)
+                    return false;
+
+                return !HelperGeometry.Equal(s.coor, s2.coor, tolerance)
+                    && !HelperGeometry.Equal(s.coor, s3.coor, tolerance)
+                    && !HelperGeometry.Equal(s.coor, s4.coor, tolerance)
                     && !HelperGeometry.Equal(s2.coor, s3.coor, tolerance)
                     && !HelperGeometry.Equal(s2.coor, s4.coor, tolerance)
                     && !HelperGeometry.Equal(s3.coor, s4.coor, tolerance);

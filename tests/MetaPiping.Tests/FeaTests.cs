@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Media.Media3D;
@@ -76,6 +77,31 @@ $end_meshsub";
             Shell shell = Assert.Single(mesh.shells);
             Assert.Equal(new[] { 1, 2, 3 }, new[] { shell.node1.id, shell.node2.id, shell.node3.id });
             Assert.Null(shell.node4);
+        }
+
+        // The mesher writes its numbers with a point, whatever the user's culture: a decimal
+        // coordinate reads the same under a culture whose decimal separator is a comma.
+        [Fact]
+        public void MeshIsReadTheSameUnderACommaCulture()
+        {
+            string file = Path.Combine(folder, "analysis.msh");
+            File.WriteAllText(file, Mesh.Replace("1000 0 0", "1000.5 0 0"));
+            var mesh = new ShellMesh("analysis");
+            CultureInfo culture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            culture.NumberFormat.NumberDecimalSeparator = ",";
+            culture.NumberFormat.NumberGroupSeparator = ".";
+            CultureInfo current = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = culture;
+            try
+            {
+                mesh.LoadFromMSH(file);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = current;
+            }
+
+            Assert.Equal(1.0005, mesh.nodes[1].coor.X, 9);
         }
 
         [Fact]
