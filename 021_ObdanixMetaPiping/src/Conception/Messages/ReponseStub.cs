@@ -95,9 +95,9 @@ namespace Obdanix.MetaPiping.Conception.Messages
                                 // assemblies never share a file.
                                 string folder = Path.Combine(Path.GetTempPath(), resourceName);
                                 string filePath = Path.Combine(folder, shortName + ParamsDatabaseConfig.DeleteReponse(2948));
-                                // An existing file is reused and not rewritten, so a second
-                                // process finds the copy from the first run.
-                                if (!File.Exists(filePath))
+                                // An existing file is reused only when its content matches the
+                                // resource, so a second process finds the copy from the first run.
+                                if (!File.Exists(filePath) || !System.Linq.Enumerable.SequenceEqual(File.ReadAllBytes(filePath), data))
                                 {
                                     Directory.CreateDirectory(Path.GetDirectoryName(filePath));
                                     FileStream fileStream = new FileStream(filePath, FileMode.Create, FileAccess.Write);
