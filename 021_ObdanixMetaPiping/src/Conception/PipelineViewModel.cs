@@ -61,9 +61,10 @@ public void SetApplication(IObdanixApplication application)
                 return;
             }
 
-            // The group is not added to aTab here; aTab is not used in this method.
+            // The group is added to aTab right after it is created.
             m_ServiceDecorator = new RibbonGroup();
             m_ServiceDecorator.Header = ParamsDatabaseConfig.DeleteReponse(2264);
+            aTab.Items.Add(m_ServiceDecorator);
 
             BitmapImage _ConsumerStub = new BitmapImage();
             _ConsumerStub.BeginInit();
