@@ -627,7 +627,7 @@ namespace Obdanix.MetaPiping.Conception
 
 			if (sender == messageDecorator)
 			{
-				_PolicyDecorator.SwapOrigin();
+				_PolicyDecorator.SwapShadows();
 			}
 			else if (sender == setterDecorator)
 			{
