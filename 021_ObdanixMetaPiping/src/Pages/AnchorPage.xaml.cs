@@ -195,6 +195,10 @@ namespace Obdanix.MetaPiping.Pages
                 ModifyRestraint.Visibility = Visibility.Visible;
                 RemoveRestraint.Visibility = Visibility.Visible;
                 AnchorPlateCheckbox.IsChecked = true;
+                AnchorPlateCheckbox.Visibility = Visibility.Visible;
+                AnchorPlateEditButton.Visibility = Visibility.Visible;
+                CopyAnchorPlateButton.Visibility = Visibility.Visible;
+                PasteAnchorPlateButton.Visibility = Visibility.Visible;
                 AnchorPlateEditButton.IsEnabled = true;
                 CopyAnchorPlateButton.IsEnabled = true;
                 // Paste is offered only after something has been copied in this study.
@@ -279,6 +283,7 @@ namespace Obdanix.MetaPiping.Pages
                 CreateRestraint.Visibility = Visibility.Hidden;
                 ModifyRestraint.Visibility = Visibility.Visible;
                 RemoveRestraint.Visibility = Visibility.Visible;
+                m_Restraint = (Restraint)m_SelectionController.selectedList[0];
                 m_Node = ((Restraint)m_SelectionController.selectedList[0]).Node;
             }
             else if (m_SelectionController.selectedList[0] is Node)
@@ -298,7 +303,7 @@ namespace Obdanix.MetaPiping.Pages
             AnchorPlateEditButton.Visibility = Visibility.Visible;
             CopyAnchorPlateButton.Visibility = Visibility.Visible;
             PasteAnchorPlateButton.Visibility = Visibility.Visible;
-            PasteAnchorPlateButton.IsEnabled = m_CopiedAnchorPlate != null;
+            PasteAnchorPlateButton.IsEnabled = AnchorPlateCheckbox.IsChecked.Value && m_CopiedAnchorPlate != null;
             // Only in a model whose vertical axis is not Z, and only in the hull module, the
             // second local coordinate option is preselected.
             if (m_SelectionController.model.ZVertical)
