@@ -396,6 +396,7 @@ namespace Obdanix.MetaPiping.Pages
         
         public AnchorPlateHolePositionWindow()
         {
+            this.m_DrawController = new DrawController();
             this.InitializeComponent();
         }
 
