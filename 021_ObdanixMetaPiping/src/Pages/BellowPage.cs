@@ -628,7 +628,7 @@ namespace Obdanix.MetaPiping.Pages {
             if (((System.Collections.Generic.List<object>)m_SelectionController.selectedList).Count != 1) {
                 return;
             }
-            string dn = m_SpecController.currentPipingValues.SpecSection.DN;
+            string dn = m_SpecController.currentPipingValues.SpecSection?.DN;
             string currentSpecificationName = m_SpecController.currentSpecificationName;
             Obdanix.MetaPiping.Core.PipingLibraryModel pipingLibraryOfSpec = m_SpecController.GetPipingLibraryOfSpec(currentSpecificationName);
             // For a selected bellow, the DN is taken from the section shown on the page rather
@@ -637,7 +637,7 @@ namespace Obdanix.MetaPiping.Pages {
                 m_SectionPage.GetSection(out Obdanix.MetaPiping.Core.PipeModel _, out Obdanix.MetaPiping.Core.SpecificationPipe aSpecificationPipe);
                 dn = aSpecificationPipe.DN;
             }
-            if (pipingLibraryOfSpec == null) {
+            if (pipingLibraryOfSpec == null || dn == null) {
                 return;
             }
             Obdanix.MetaPiping.Core.UNITSYSTEM unitSystem = default(Obdanix.MetaPiping.Core.UNITSYSTEM);
