@@ -296,10 +296,11 @@ namespace Obdanix.MetaPiping.Pages
 
                 if (elements == 1)
                 {
-                    // SpecPipe is dereferenced without a null check here, unlike the matching path
-                    // in MiterType_SelectionChanged.
-                    double outsideDiameter = m_SpecController.model.Units.ConvertToMKS(UNIT.Diameter, m_SpecController.currentPipingValues.SpecPipe.OutsideDiameter);
-                    double thickness = m_SpecController.model.Units.ConvertToMKS(UNIT.Diameter, m_SpecController.currentPipingValues.SpecPipe.Thickness);
+                    // Without a pipe the radius keeps its previous value, as in
+                    // MiterType_SelectionChanged.
+                    bool hasPipe = m_SpecController.currentPipingValues.SpecPipe != null;
+                    double outsideDiameter = hasPipe ? m_SpecController.model.Units.ConvertToMKS(UNIT.Diameter, m_SpecController.currentPipingValues.SpecPipe.OutsideDiameter) : 0.0;
+                    double thickness = hasPipe ? m_SpecController.model.Units.ConvertToMKS(UNIT.Diameter, m_SpecController.currentPipingValues.SpecPipe.Thickness) : 0.0;
                     double meanRadius = (outsideDiameter - thickness) / 2.0;
                     MiterType.Visibility = Visibility.Hidden;
                     Spacing.Text = ParamsDatabaseConfig.DeleteReponse(140);
@@ -307,7 +308,10 @@ namespace Obdanix.MetaPiping.Pages
                     // 0.5·r·(1 + cot(angle/2)). Example: r = 50, angle = π/2 gives 0.5·50·(1 + 1)
                     // = 50. With angle still 0 the cotangent is infinite, and the visibility
                     // checks below hide the radius and spacing boxes.
-                    m_DefaultRadius = 0.5 * meanRadius * (1.0 + 1.0 / Math.Tan(angle / 2.0));
+                    if (hasPipe)
+                    {
+                        m_DefaultRadius = m_SpecController.model.Units.ConvertFromMKS(UNIT.Length, 0.5 * meanRadius * (1.0 + 1.0 / Math.Tan(angle / 2.0)));
+                    }
                     // A single-element mitre forces the user-radius choice and locks every radius
                     // and spacing input, so the computed value is the only one used.
                     RadioUR.IsChecked = true;
@@ -318,7 +322,10 @@ namespace Obdanix.MetaPiping.Pages
                     RadioLR.IsEnabled = false;
                     UserRadius.Text = m_DefaultRadius.ToString();
                     UserRadius2.Text = m_DefaultRadius.ToString();
-                    m_DefaultRadius = 0.5 * meanRadius * (1.0 + 1.0 / Math.Tan(angle / 2.0));
+                    if (hasPipe)
+                    {
+                        m_DefaultRadius = m_SpecController.model.Units.ConvertFromMKS(UNIT.Length, 0.5 * meanRadius * (1.0 + 1.0 / Math.Tan(angle / 2.0)));
+                    }
                     UserRadius.Text = m_DefaultRadius.ToString();
                     UserRadius2.Text = m_DefaultRadius.ToString();
                 }
@@ -432,7 +439,7 @@ namespace Obdanix.MetaPiping.Pages
                     double outsideDiameter = m_SpecController.model.Units.ConvertToMKS(UNIT.Diameter, m_SpecController.currentPipingValues.SpecPipe.OutsideDiameter);
                     double thickness = m_SpecController.model.Units.ConvertToMKS(UNIT.Diameter, m_SpecController.currentPipingValues.SpecPipe.Thickness);
                     double meanRadius = (outsideDiameter - thickness) / 2.0;
-                    m_DefaultRadius = 0.5 * meanRadius * (1.0 + 1.0 / Math.Tan(angle / 2.0));
+                    m_DefaultRadius = m_SpecController.model.Units.ConvertFromMKS(UNIT.Length, 0.5 * meanRadius * (1.0 + 1.0 / Math.Tan(angle / 2.0)));
                 }
 
                 UserRadius.Text = m_DefaultRadius.ToString();
@@ -490,13 +497,13 @@ namespace Obdanix.MetaPiping.Pages
             aCurrentPipingValues.MKS_BendMiter = Miter.IsChecked.Value;
             // Recomputes the single-element mitre radius from this values object's pipe rather
             // than the spec controller's current one.
-            if (elements == 1 && aCurrentPipingValues.MKS_BendMiter)
+            if (elements == 1 && aCurrentPipingValues.MKS_BendMiter && aCurrentPipingValues.SpecPipe != null)
             {
                 double outsideDiameter = m_SpecController.model.Units.ConvertToMKS(UNIT.Diameter, aCurrentPipingValues.SpecPipe.OutsideDiameter);
                 double thickness = m_SpecController.model.Units.ConvertToMKS(UNIT.Diameter, aCurrentPipingValues.SpecPipe.Thickness);
                 double meanRadius = (outsideDiameter - thickness) / 2.0;
                 Spacing.Text = ParamsDatabaseConfig.DeleteReponse(140);
-                m_DefaultRadius = 0.5 * meanRadius * (1.0 + 1.0 / Math.Tan(angle / 2.0));
+                m_DefaultRadius = m_SpecController.model.Units.ConvertFromMKS(UNIT.Length, 0.5 * meanRadius * (1.0 + 1.0 / Math.Tan(angle / 2.0)));
             }
 
             double spacing;
