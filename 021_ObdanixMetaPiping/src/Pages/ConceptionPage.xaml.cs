@@ -306,15 +306,20 @@ namespace Obdanix.MetaPiping.Pages
         {
             TabItem aClickedTabItem;
 
-            // Only clicks on a tab header image count. The cast below depends on that image being
-            // the direct content of a TabItem, which is how the header is built when the tabs are
-            // made.
+            // Only clicks on a tab header image count. A header image is the direct content of a
+            // TabItem, which is how the header is built when the tabs are made; any other image
+            // is ignored.
             if (!(q.Source is Image))
             {
                 return;
             }
 
-            aClickedTabItem = (TabItem)((Image)q.Source).Parent;
+            aClickedTabItem = ((Image)q.Source).Parent as TabItem;
+
+            if (aClickedTabItem == null)
+            {
+                return;
+            }
 
             if (_floatingWindow != null)
             {
