@@ -274,10 +274,10 @@ namespace Obdanix.MetaPiping.Pages
                 return;
             }
             double value;
-            if (m_Element is Bend)
+            if (m_Element is Bend || !m_CutAtDistance)
             {
-                // A bend value is taken as plain degrees with no unit conversion. If the text
-                // cannot be parsed, the value is 0.
+                // A bend value (plain degrees) or a part count is taken with no unit conversion.
+                // If the text cannot be parsed, the value is 0.
                 double.TryParse(Dist.Text, out value);
             }
             else
