@@ -222,7 +222,7 @@ namespace Obdanix.MetaPiping.Pages
             }
             ModifyRestraintsToMultiRestraintCommand aRestraint = new ModifyRestraintsToMultiRestraintCommand(
                     m_selectionController.model,
-                    m_selectionController.selectedList.Cast<Restraint>().ToList(),
+                    m_selectionController.selectedList.OfType<Restraint>().ToList(),
                     m_localCoordinatePage.GetSelectedCoordinateSystem(),
                     m_localCoordinatePage.GetSelectedAttachedElements(nodeList),
                     this.Level.Text,
