@@ -159,19 +159,23 @@ namespace Obdanix.MetaPiping.Pages {
         private void ModifyButton_Click(object sender, System.Windows.RoutedEventArgs e) {
             // Index 0 is the placeholder, so there is no real code to apply and the user is told
             // instead.
-            if (CodeCombobox.SelectedIndex == 0)
+            if (CodeCombobox.SelectedIndex == 0
+                || (!DefaultCheckbox.IsChecked.Value && (CodeCombobox.SelectedIndex < 0 || EditionCombobox.SelectedIndex < 0)))
             {
                 System.Windows.MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(156)));
                 return;
             }
 
-            char anyCode = supportPipingCodes[(CodeCombobox.SelectedIndex)];
-            // The edition index maps through supportPipingCodeEditions, which is parallel to
-            // EditionCombobox.Items.
-            int anyEdition = supportPipingCodeEditions[(EditionCombobox.SelectedIndex)];
             Model anyModel = m_SelectionController.model;
+            PipingCode pipingCode = null;
+            if (CodeCombobox.SelectedIndex > 0 && EditionCombobox.SelectedIndex >= 0) {
+                char anyCode = supportPipingCodes[(CodeCombobox.SelectedIndex)];
+                // The edition index maps through supportPipingCodeEditions, which is parallel to
+                // EditionCombobox.Items.
+                int anyEdition = supportPipingCodeEditions[(EditionCombobox.SelectedIndex)];
 
-            PipingCode pipingCode = PipingCode.GetPipingCode(anyCode, anyEdition, anyModel.PressureStiffening, anyModel.BranchModeling);
+                pipingCode = PipingCode.GetPipingCode(anyCode, anyEdition, anyModel.PressureStiffening, anyModel.BranchModeling);
+            }
 
             bool? onPressed = DefaultCheckbox.IsChecked;
             if (onPressed.Value) {
