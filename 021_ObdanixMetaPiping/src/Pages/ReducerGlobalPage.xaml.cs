@@ -412,6 +412,19 @@ namespace Obdanix.MetaPiping.Pages
                                     lReducer2Thickness,
                                     false);
 
+                                if ((lGroup1 == null) || (lGroup2 == null))
+                                {
+                                    if (attributeApplication != null)
+                                        m_MessagePage.Message.Text =
+                                            attributeApplication.GetTranslated(
+                                                ParamsDatabaseConfig.DeleteReponse(600));
+
+                                    MessageFrame.Height = 40;
+                                    ReducerPanel.Visibility = Visibility.Hidden;
+                                    attributeDrawController.InvalidateScene(false);
+                                    return;
+                                }
+
                                 double lReducerLength =
                                     attributeSpecificationController.GetReducerLength(
                                         lGroup1.DN,
