@@ -133,7 +133,7 @@ namespace Obdanix.MetaPiping.Pages
                 return;
             }
 
-            double defaultTemperature = m_SelectionController.model.Units.ConvertTemperatureFromMKS(m_SelectionController.model.DefaultRoomTemperature);
+            double defaultTemperature = m_SelectionController.model.DefaultRoomTemperature;
             double? temperature = m_SelectionController.model.Units.ConvertTemperatureToMKS(TemperatureTextbox.Text);
             // Both a checked default and an entered value equal to the default are stored as null,
             // which keeps the element tied to the model default if that default changes later. For
