@@ -146,7 +146,7 @@ namespace Obdanix.MetaPiping.Pages
 			foreach (object element in m_SelectionController.selectedList)
 			{
 				Element aElement = element as Element;
-				if (aElement is null) continue;
+				if (aElement is null || ReferenceEquals(element, m_SelectionController.selectedList[0])) continue;
 				// Other elements are always compared on section index 0, whatever index was passed
 				// to SelectionChanged.
 				if (m_SpecController.InitializeSelectionSpecificationOfSection(aElement, 0) != aCurrentSpecification) return true;
