@@ -98,7 +98,7 @@ namespace Obdanix.MetaPiping.Pages
                 CreateButton.Visibility = Visibility.Hidden;
                 ModifyButton.Visibility = Visibility.Hidden;
                 RemoveButton.Visibility = Visibility.Hidden;
-                m_ParamList.Clear();
+                m_ParamList = new List<SifData>();
                 // One row per SIF name of the code, with existing values filled in; names stored
                 // on the UserSIF that the code does not list are not shown and are dropped by a
                 // later Modify.
@@ -113,8 +113,13 @@ namespace Obdanix.MetaPiping.Pages
                     SifData sifData = new SifData(key, SIFValue);
                     m_ParamList.Add(sifData);
                 }
-                // The same list instance is assigned again after Clear, so the ListView may keep
-                // showing the old rows unless the binding picks up the reassignment.
+                // A new list instance is assigned on every refresh, so the ListView rebuilds its
+                // rows.
+                SIFS.ItemsSource = m_ParamList;
+            }
+            else
+            {
+                m_ParamList = new List<SifData>();
                 SIFS.ItemsSource = m_ParamList;
             }
 
