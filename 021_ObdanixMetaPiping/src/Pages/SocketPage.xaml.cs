@@ -711,9 +711,8 @@ namespace Obdanix.MetaPiping.Pages
                 return;
             }
 
-            // This reads SpecSection before any null check, so a section must already be set when
-            // this runs.
-            string dN = aSpecController.currentPipingValues.SpecSection.DN;
+            // Without a chosen section, the size must come from the tag page of a selected socket.
+            string dN = aSpecController.currentPipingValues.SpecSection != null ? aSpecController.currentPipingValues.SpecSection.DN : null;
             string specName = aSpecController.currentSpecificationName;
             PipingLibraryModel specLibrary = aSpecController.GetPipingLibraryOfSpec(specName);
             if (selectedList[0] is Socket)
@@ -722,6 +721,10 @@ namespace Obdanix.MetaPiping.Pages
                 SpecificationPipe specificationPipe;
                 aTagPage.GetSection(out pipe, out specificationPipe);
                 dN = specificationPipe.DN;
+            }
+            if (dN == null)
+            {
+                return;
             }
             if (specLibrary == null)
             {
