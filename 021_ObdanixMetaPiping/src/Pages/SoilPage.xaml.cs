@@ -112,7 +112,10 @@ namespace Obdanix.MetaPiping.Pages
             }
 
             if (m_Pipings.Count <= 0)
+            {
+                ModifySoilButton.Visibility = Visibility.Hidden;
                 return;
+            }
 
             List<Soil> soils = GetSelectedSoils();
             // The mixed-soil entry is only offered when the pipings disagree on their soil.
