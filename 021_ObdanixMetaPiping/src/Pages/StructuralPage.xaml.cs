@@ -578,10 +578,13 @@ namespace Obdanix.MetaPiping.Pages
                     m_SectionPage.GetSection(out pipe, out section);
                     m_SectionPage.GetMaterial(out material, out modelMaterial);
                     values = CurrentPipingValues.CreateCurrentPipingValuesFromPiping(m_SelectionController.model, structReference);
-                    values.SpecSection = section;
-                    // section is dereferenced here, so a section has to be chosen in the section
-                    // page.
-                    values.SectionName = section.ID;
+                    // Without a section chosen in the section page, the member keeps its own
+                    // section.
+                    if (section != null)
+                    {
+                        values.SpecSection = section;
+                        values.SectionName = section.ID;
+                    }
                     values.SpecPipe = pipe;
                     values.MaterialName = material;
                     values.SpecMaterial = modelMaterial;
@@ -664,9 +667,9 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     section = m_SectionPage.GetSection(m_SelectionController.model);
                     // Without a section chosen on the page, the preview falls back to the current
-                    // spec pipe's outside diameter and thickness converted to MKS; SpecPipe is
-                    // used with no null check.
-                    if (section == null && m_SpecController != null)
+                    // spec pipe's outside diameter and thickness converted to MKS, when a spec
+                    // pipe is chosen.
+                    if (section == null && m_SpecController != null && m_SpecController.currentPipingValues.SpecPipe != null)
                     {
                         section = new PipeSection(-1, "", m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, m_SpecController.currentPipingValues.SpecPipe.OutsideDiameter), m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, m_SpecController.currentPipingValues.SpecPipe.Thickness));
                     }
