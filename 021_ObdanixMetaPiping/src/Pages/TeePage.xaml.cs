@@ -165,6 +165,7 @@ namespace Obdanix.MetaPiping.Pages
                         // section.
                         if (dn == dn2)
                         {
+                            m_SpecificationController.InitializeSelectionSpecificationOfElement(Tee.Branch, null, 0);
                             dn2 = m_SpecificationController.currentPipingValues.SpecSection.DN;
 
                             SpecificationTeeItem existingTee = m_SpecificationController.GetTeeByPipeNames(dn, dn2);
