@@ -664,7 +664,7 @@ namespace Obdanix.MetaPiping.Pages
 
             if (selectionController.selectedList.Count == 1)
             {
-                DN = specController.currentPipingValues.SpecSection.DN;
+                DN = specController.currentPipingValues.SpecSection?.DN;
                 spec = specController.currentSpecificationName;
                 plm = specController.GetPipingLibraryOfSpec(spec);
 
@@ -676,7 +676,7 @@ namespace Obdanix.MetaPiping.Pages
                     DN = specPipe.DN;
                 }
 
-                if (plm != null)
+                if (plm != null && DN != null)
                 {
                     // The unit system is passed by reference and may be set by the library lookup;
                     // the values it returns are written to the boxes as given.
