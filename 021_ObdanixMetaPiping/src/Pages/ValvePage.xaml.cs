@@ -973,7 +973,7 @@ namespace Obdanix.MetaPiping.Pages
                 return;
             }
 
-            string lDN = m_SpecController.currentPipingValues.SpecSection.DN;
+            string lDN = m_SpecController.currentPipingValues.SpecSection?.DN;
             string lSpecName = m_SpecController.currentSpecificationName;
             PipingLibraryModel lSpecPipe = m_SpecController.GetPipingLibraryOfSpec(lSpecName);
             if (m_SelectionController.selectedList[0] is Valve)
@@ -981,7 +981,7 @@ namespace Obdanix.MetaPiping.Pages
                 m_SectionPage.GetSection(out PipeModel pipe, out SpecificationPipe section);
                 lDN = section.DN;
             }
-            if (lSpecPipe == null)
+            if (lSpecPipe == null || lDN == null)
             {
                 return;
             }
