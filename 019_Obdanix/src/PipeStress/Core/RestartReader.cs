@@ -804,10 +804,10 @@ namespace Obdanix.PipeStress.Core
                         for (int j = 0; j < 6; j++)
                             forces[elementIndex * 12 + 6 + j] = endForces[j];
 
-                        elementIndex++;
                         // After the last element no next element exists to open.
-                        if (elementIndex < AModel.Elements.Count)
+                        if (elementIndex < AModel.Elements.Count - 1)
                         {
+                            elementIndex++;
                             for (int j = 0; j < 6; j++)
                                 forces[elementIndex * 12 + j] = startForces[j];
                         }
@@ -1132,14 +1132,22 @@ namespace Obdanix.PipeStress.Core
             {
                 int node = modalNodeIndices[i];
                 for (int j = 0; j < 3; j++)
-                    modeShape[node * 6 + j] = binaryReader.ReadDouble();
+                {
+                    double value = binaryReader.ReadDouble();
+                    if (node != -1)
+                        modeShape[node * 6 + j] = value;
+                }
             }
 
             for (int i = 0; i < modalNodeCount; i++)
             {
                 int node = modalNodeIndices[i];
                 for (int j = 3; j < 6; j++)
-                    modeShape[node * 6 + j] = binaryReader.ReadDouble();
+                {
+                    double value = binaryReader.ReadDouble();
+                    if (node != -1)
+                        modeShape[node * 6 + j] = value;
+                }
             }
 
             // normalizes on the largest translation
