@@ -69,7 +69,7 @@ namespace Obdanix.PipeStress.Core
 
         public void ParseSPP()
         {
-            m_Reader = new DirectBinaryReader(File.Open(m_FileName, FileMode.Open), 1200);
+            m_Reader = new DirectBinaryReader(File.Open(m_FileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite), 1200);
             m_Reader.Skip(64);
             m_Reader.ReadInt32();
             m_Reader.Skip(4);
