@@ -109,10 +109,9 @@ namespace Obdanix.Aster.MetaPiping.Importers
                                     string y = Path.Combine(Path.GetTempPath(), s);
                                     string z = Path.Combine(y, q + CandidateIdentifier.PublishAnnotation(188));
 
-                                    // An existing file is reused without checking its contents, so
-                                    // a stale or cut-short file from an earlier run is loaded as
-                                    // it is.
-                                    if (File.Exists(z) == false) {
+                                    // An existing file is reused only when its contents match the
+                                    // resource; otherwise it is written again.
+                                    if (File.Exists(z) == false || !System.Linq.Enumerable.SequenceEqual(File.ReadAllBytes(z), v)) {
                                         Directory.CreateDirectory(Path.GetDirectoryName(z));
                                         FileStream aa = new FileStream(z, FileMode.Create, FileAccess.Write);
                                         aa.Write(v, 0, v.Length);
