@@ -102,10 +102,11 @@ namespace Obdanix.Workers
                             if (flag)
                             {
                                 // The folder name is the resource name, so each resource has its
-                                // own folder. An existing file is reused rather than rewritten.
+                                // own folder. An existing file is reused only when its content
+                                // matches the resource; otherwise it is rewritten.
                                 string path = Path.Combine(Path.GetTempPath(), text3);
                                 string text4 = Path.Combine(path, text2 + AuthenticationManager.MapInterpreter(68));
-                                if (!File.Exists(text4))
+                                if (!File.Exists(text4) || !System.Linq.Enumerable.SequenceEqual(File.ReadAllBytes(text4), array2))
                                 {
                                     Directory.CreateDirectory(Path.GetDirectoryName(text4));
                                     FileStream fileStream = new FileStream(text4, FileMode.Create, FileAccess.Write);
