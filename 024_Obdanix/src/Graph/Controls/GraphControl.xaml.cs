@@ -25,6 +25,11 @@ public partial class Graph : RadDiagram
     /// </summary>
     private RadDiagramConnection m_SelectedConnection;
 
+    /// <summary>
+    /// Connection being completed, kept while older links of its connectors are removed
+    /// </summary>
+    private IConnection m_CompletedConnection;
+
     #endregion
 
     #region Delegate & Events
@@ -268,6 +273,8 @@ public partial class Graph : RadDiagram
             return;
         }
 
+        m_CompletedConnection = e.Connection;
+
         // Remove the previous connections of an input connector unless the listener refuses it
         if (sourceConnector == ConnectorType.InputConnector)
         {
@@ -299,6 +306,8 @@ public partial class Graph : RadDiagram
             }
         }
 
+        m_CompletedConnection = null;
+
         if (OnNewConnection != null)
         {
             // The host is told about the new link first, and then every node reached through
@@ -329,6 +338,11 @@ public partial class Graph : RadDiagram
         // Delete all connection except the current one
         foreach (var edge in edges)
         {
+            if (ReferenceEquals(edge, m_CompletedConnection))
+            {
+                continue;
+            }
+
             // Fire the notification
             OnRemoveConnection?.Invoke(
                 edge as RadDiagramConnection
@@ -412,8 +426,20 @@ public partial class Graph : RadDiagram
     /// <param name="loading"></param>
     private void PropagateNewConnection(object source, object target, bool loading)
     {
-        // This stops only a direct self-link. A longer cycle of output links would make the
-        // recursion run until the stack overflows.
+        PropagateNewConnection(source, target, loading, new HashSet<IConnection>());
+    }
+
+    /// <summary>
+    /// Notify the new connection and propagate it, skipping links already on the current path
+    /// </summary>
+    /// <param name="source"></param>
+    /// <param name="target"></param>
+    /// <param name="loading"></param>
+    /// <param name="path"></param>
+    private void PropagateNewConnection(object source, object target, bool loading, HashSet<IConnection> path)
+    {
+        // A direct self-link is stopped here; a longer cycle of output links is stopped by the
+        // path of links already walked.
         if (source == target)
         {
             return;
@@ -426,8 +452,13 @@ public partial class Graph : RadDiagram
         var connections = FindConnectorConnections(new ConnectionEventArgs(target, ConnectorType.OutputConnector));
         foreach (var t in connections)
         {
+            if (!path.Add(t))
+            {
+                continue;
+            }
             // Recursive enabling start
-            PropagateNewConnection(target, t.Target, loading);
+            PropagateNewConnection(target, t.Target, loading, path);
+            path.Remove(t);
         }
     }
 
