@@ -175,11 +175,11 @@ namespace Obdanix.MetaPiping.Draw
         private void PatchDecorator(Model model, Element DL, devDept.Geometry.Vector3D AxisDirectionNormal, devDept.Geometry.Vector3D XDirectionNormal, Mesh Mi, Color color)
         {
             // A colour that is not fully opaque gets no texture. The mesh takes the plain colour
-            // and is coloured by layer, so the alpha is not lost in a bitmap material.
+            // and is coloured by entity, so the alpha is not lost in a bitmap material.
             if (color.A < 255)
             {
                 Mi.Color = color;
-                Mi.ColorMethod = colorMethodType.byLayer;
+                Mi.ColorMethod = colorMethodType.byEntity;
                 return;
             }
 
