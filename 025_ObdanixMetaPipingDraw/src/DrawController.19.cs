@@ -205,6 +205,10 @@ namespace Obdanix.MetaPiping.Draw
                 aCurrentPoint.Z - aStartPoint.Z);
             // If the start and current points coincide, the direction has zero length and cannot
             // give a valid Z axis.
+            if (lZDir.LengthSquared == 0)
+            {
+                return;
+            }
             lZDir.Normalize();
 
             // without an X direction, the vertical axis is used unless it is parallel to the drawing direction
