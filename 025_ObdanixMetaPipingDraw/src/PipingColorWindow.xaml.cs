@@ -25,9 +25,9 @@ namespace Obdanix.MetaPiping.Draw
         public PipingColorWindow(List<string> aColorList, List<string> aDefaultColorList)
         {
             InitializeComponent();
-            // The caller's list itself is kept, so edits made through the colour picker change it
-            // in place even when the dialog is cancelled.
-            this.m_ColorList = aColorList;
+            // A copy of the caller's list is kept, so edits made through the colour picker reach
+            // the caller only through the list returned on OK.
+            this.m_ColorList = new List<string>(aColorList);
             this._DefaultColorList = aDefaultColorList;
 
             SetupTreeView();
