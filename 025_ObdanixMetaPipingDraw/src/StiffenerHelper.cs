@@ -1096,7 +1096,7 @@ namespace Obdanix.MetaPiping.Draw
                 aShapeList.Add(lRectFlaniteNegativeYLeft);
 
                 // Flange Lower Left
-                lRectFlaniteNegativeYLeft = Shape.CreateLocalRectangle(-h + lXAdjust - lZAdjust, -b + lYAdjust, -h + lXAdjust - lZAdjust + rf, -b - aAnchorPlate.Stiffener.FlangeNegativeYTopLength, aAnchorPlate.Stiffener.Height, false);
+                lRectFlaniteNegativeYLeft = Shape.CreateLocalRectangle(-h + lXAdjust - lZAdjust, -b + lYAdjust, -h + lXAdjust - lZAdjust + rf, -b + lYAdjust - aAnchorPlate.Stiffener.FlangeNegativeYTopLength, aAnchorPlate.Stiffener.Height, false);
                 lRectFlaniteNegativeYLeft.Name = DrawResources.DrawStiffenerFlangeNegativeYLeftTopShapeName;
                 aShapeList.Add(lRectFlaniteNegativeYLeft);
 
@@ -1106,7 +1106,7 @@ namespace Obdanix.MetaPiping.Draw
                 aShapeList.Add(lRectFlaniteNegativeYRight);
 
                 // Flange Lower Right
-                lRectFlaniteNegativeYRight = Shape.CreateLocalRectangle(h - lXAdjust + lZAdjust - rf, -b + lYAdjust, h - lXAdjust + lZAdjust, -b - aAnchorPlate.Stiffener.FlangeNegativeYTopLength, aAnchorPlate.Stiffener.Height, false);
+                lRectFlaniteNegativeYRight = Shape.CreateLocalRectangle(h - lXAdjust + lZAdjust - rf, -b + lYAdjust, h - lXAdjust + lZAdjust, -b + lYAdjust - aAnchorPlate.Stiffener.FlangeNegativeYTopLength, aAnchorPlate.Stiffener.Height, false);
                 lRectFlaniteNegativeYRight.Name = DrawResources.DrawStiffenerFlangeNegativeYRightTopShapeName;
                 aShapeList.Add(lRectFlaniteNegativeYRight);
             }

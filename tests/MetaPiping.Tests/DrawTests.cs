@@ -179,6 +179,28 @@ namespace MetaPiping.Tests
         }
 
         [Fact]
+        public void ExtraFlangeStiffenersOfAnHBeamDrawnIn2DHaveTheirTopLength()
+        {
+            Beam beam = BeamOf(At("10", 0, 0, 0), At("20", 0, 0, 1));
+            beam.Section.Type = BeamSectionType.H;
+            AnchorPlate plate = new AnchorPlate();
+            plate.Stiffener = new Stiffener
+            {
+                Configuration = StiffenerConfiguration.MIDDLE_WITH_EXTRA, Height = 0.2, WebThickness = 0.008, FlangeThickness = 0.01,
+                FlangePositiveYTopLength = 0.05, FlangeNegativeYTopLength = 0.05
+            };
+            // Drawn in 2D and extended to the beam axis: every top outline, upper and lower, is as
+            // long as the set top length.
+            List<Shape> shapes = StiffenerHelper.CreateStiffenerShapesLocalToBeam(plate, beam, true, true);
+            foreach (string name in new[] { DrawResources.DrawStiffenerFlangePositiveYLeftTopShapeName, DrawResources.DrawStiffenerFlangeNegativeYLeftTopShapeName,
+                DrawResources.DrawStiffenerFlangeNegativeYRightTopShapeName })
+            {
+                Shape top = shapes.Single(sh => sh.Name == name);
+                Assert.Equal(0.05, top.Max(p => p.Y) - top.Min(p => p.Y), 9);
+            }
+        }
+
+        [Fact]
         public void SectionOutlineFollowsTheSectionType()
         {
             BeamSection section = new BeamSection(-1, "I") { Type = BeamSectionType.I, H = 0.3, B = 0.2, Tf = 0.02, Tw = 0.01 };
