@@ -1198,9 +1198,10 @@ namespace Obdanix.MetaPiping.Revision
                         break;
                 }
             }
-            // Leaving the report form while review was active clears the grid and restores the
-            // legend and study-link state saved at 960. isReviewActive is reset so this runs once.
-            if (!reporte && isReviewActive)
+            // Leaving the report form that entered review (legend flag set above) clears the grid
+            // and restores the legend and study-link state saved at 960. isReviewActive is reset
+            // so this runs once; review entered through the tab alone is left as it is.
+            if (!reporte && isReviewActive && drawController.showCustomLegend)
             {
                 inputDataViewModel.ClearDataGrid();
 
