@@ -65,10 +65,10 @@ namespace Obdanix.MetaPiping.Pipsys
          {
             if (!m_GlobalGroup.Items.Contains(m_StartPipsys))
 				{
-               // The button goes back just after the slot recorded when it was first added, so it
+               // The button goes back at the slot recorded when it was first added, so it
                // keeps its place among the group's other controls; if items were removed from the
                // group since, this index may exceed the count and Insert would throw.
-               m_GlobalGroup.Items.Insert(m_AddPipsysButton + 1, m_StartPipsys);
+               m_GlobalGroup.Items.Insert(m_AddPipsysButton, m_StartPipsys);
 				}
          }
       }
@@ -150,8 +150,9 @@ namespace Obdanix.MetaPiping.Pipsys
                if (File.Exists(sourceFile) && !File.Exists(targetFile))
                {
                   File.Copy(sourceFile, targetFile);
-                  aNode.NodeDatas[0] = targetFile;
                }
+               if (File.Exists(targetFile))
+                  aNode.NodeDatas[0] = targetFile;
             }
          }
       }
