@@ -48,7 +48,7 @@ namespace Obdanix.MetaPiping.Pages
 
                 // Skips the copy when the chosen file already sits in the study folder, since
                 // deleting it first would remove the source itself.
-                if (dialog.FileName != fullname)
+                if (!string.Equals(Path.GetFullPath(dialog.FileName), Path.GetFullPath(fullname), System.StringComparison.OrdinalIgnoreCase))
                 {
                     if (System.IO.File.Exists(fullname))
                         System.IO.File.Delete(fullname);
