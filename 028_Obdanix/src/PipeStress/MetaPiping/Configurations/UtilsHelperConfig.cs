@@ -294,16 +294,16 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
                 // enough.
                 if (!_nodesGroup.Items.Contains(_freButton))
                 {
-                    // Insertion goes just after the index recorded when the group was built. If
+                    // Insertion goes at the index recorded when the group was built. If
                     // the group has since shrunk below that position, the controls are appended
                     // instead.
                     if (_nodesGroup.Items.Count >= _separatorIndex + 1)
                     {
-                        _nodesGroup.Items.Insert(_separatorIndex + 1, _separatorImage);
-                        _nodesGroup.Items.Insert(_separatorIndex + 2, _freButton);
-                        _nodesGroup.Items.Insert(_separatorIndex + 3, _thfButton);
-                        _nodesGroup.Items.Insert(_separatorIndex + 4, _posButton);
-                        _nodesGroup.Items.Insert(_separatorIndex + 5, _importButton);
+                        _nodesGroup.Items.Insert(_separatorIndex, _separatorImage);
+                        _nodesGroup.Items.Insert(_separatorIndex + 1, _freButton);
+                        _nodesGroup.Items.Insert(_separatorIndex + 2, _thfButton);
+                        _nodesGroup.Items.Insert(_separatorIndex + 3, _posButton);
+                        _nodesGroup.Items.Insert(_separatorIndex + 4, _importButton);
                     }
                     else
                     {
@@ -317,11 +317,11 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
 
                 if (!_exportGroup.Items.Contains(_exportButton))
                 {
-                    // Same rule for the export button: insert at its recorded position plus one
-                    // when the group is long enough, otherwise append.
+                    // Same rule for the export button: insert at its recorded position when the
+                    // group is long enough, otherwise append.
                     if (_exportGroup.Items.Count >= _exportButtonIndex + 1)
                     {
-                        _exportGroup.Items.Insert(_exportButtonIndex + 1, _exportButton);
+                        _exportGroup.Items.Insert(_exportButtonIndex, _exportButton);
                     }
                     else
                     {
@@ -488,7 +488,7 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
             }
 
             // Imported files are placed one level above the import directory. The node path is
-            // redirected only when a copy actually happens.
+            // redirected to the file there, copied now or already present.
             var parentDirectory = Directory.GetParent(aDirectory).FullName;
             var originalFilename = aNode.NodeDatas[0];
             // A node whose original file still exists keeps its path, and nothing is copied.
@@ -503,8 +503,9 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
             if (File.Exists(importedFilename) && !File.Exists(targetFilename))
             {
                 File.Copy(importedFilename, targetFilename);
-                aNode.NodeDatas[0] = targetFilename;
             }
+            if (File.Exists(targetFilename))
+                aNode.NodeDatas[0] = targetFilename;
         }
 
         // Connection handling
@@ -922,7 +923,7 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
 
             var searchPattern = aStudyName + ClassIssuerMessage.CollectAlgo(364);
             // The search recurses through aDirectory, so files already under resultDirectory can
-            // match and be copied onto themselves.
+            // match. Those are left in place rather than copied onto themselves.
             var files = Directory.GetFiles(aDirectory, searchPattern, SearchOption.AllDirectories).ToList();
 
             foreach (var file in files)
@@ -936,7 +937,10 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
                 }
 
                 var targetFilename = Path.Combine(resultDirectory, Path.GetFileName(file));
-                File.Copy(file, targetFilename, true);
+                if (!string.Equals(Path.GetFullPath(file), Path.GetFullPath(targetFilename), StringComparison.OrdinalIgnoreCase))
+                {
+                    File.Copy(file, targetFilename, true);
+                }
                 // The timestamp is set to now so that copied results are newer than the input file
                 // imported just before. Otherwise the staleness check in GetSolution could reject
                 // them and hide the results.
