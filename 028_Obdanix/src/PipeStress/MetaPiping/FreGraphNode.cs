@@ -167,9 +167,11 @@ namespace Obdanix.PipeStress.MetaPiping
         /// <returns></returns>
         public bool ConvertFRE_To_MetaL()
         {
-            // The conversion result is not passed back; the caller always gets false.
-            _projectViewModel.ConvertFreToMetal(GetFreFilename());
-            return false;
+            // The study model returns nothing and converts the file only when it exists, so that
+            // is the result passed back to the caller.
+            var freFilename = GetFreFilename();
+            _projectViewModel.ConvertFreToMetal(freFilename);
+            return File.Exists(freFilename);
         }
         #endregion
     }
