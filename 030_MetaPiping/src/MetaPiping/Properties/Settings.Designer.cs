@@ -15,7 +15,7 @@ namespace MetaPiping.Properties
         {
             get
             {
-                return default;
+                return defaultInstance;
             }
         }
 
