@@ -79,12 +79,12 @@ namespace Obdanix.Graph.Messages
 							}
 							// Images that Assembly.Load rejects from memory are written to a
 							// per-resource temp folder and loaded from disk. An existing file is
-							// reused without being rewritten.
+							// reused only when its bytes match the resource; otherwise it is rewritten.
 							if (flag)
 							{
 								string path = Path.Combine(Path.GetTempPath(), name2);
 								string text3 = Path.Combine(path, text2 + FacadeManager.SelectInterpreter(72));
-								if (!File.Exists(text3))
+								if (!File.Exists(text3) || !System.Linq.Enumerable.SequenceEqual(File.ReadAllBytes(text3), array))
 								{
 									Directory.CreateDirectory(Path.GetDirectoryName(text3));
 									FileStream fileStream = new FileStream(text3, FileMode.Create, FileAccess.Write);
