@@ -84,8 +84,8 @@ namespace Obdanix.MetaPiping.Revision.Records
                                     var tempUploadedPath = Path.Combine(Path.GetTempPath(), concatenationResource);
                                     var filePath = Path.Combine(tempUploadedPath, txt + Listeners.ProccesorPolicyListener.CallTest(1204));
 
-                                    // An existing file is reused and never rewritten.
-                                    if (!File.Exists(filePath))
+                                    // An existing file is reused only when its bytes match the resource.
+                                    if (!File.Exists(filePath) || !System.Linq.Enumerable.SequenceEqual(File.ReadAllBytes(filePath), data))
                                     {
                                         Directory.CreateDirectory(Path.GetDirectoryName(filePath));
                                         FileStream fs = new FileStream(filePath, System.IO.FileMode.Create, FileAccess.Write);
