@@ -81,8 +81,8 @@ namespace Obdanix.PipeStress.MetaPiping.Records
 								{
 									string tempDirectory = System.IO.Path.Combine(System.IO.Path.GetTempPath(), resourceName);
 									string tempFile = System.IO.Path.Combine(tempDirectory, shortName + Obdanix.PipeStress.MetaPiping.Messages.ClassIssuerMessage.CollectAlgo(424));
-									// An existing temp file is reused rather than overwritten.
-									if (!(System.IO.File.Exists(tempFile)))
+									// An existing temp file is reused only when its bytes match the resource.
+									if (!(System.IO.File.Exists(tempFile)) || !System.Linq.Enumerable.SequenceEqual(System.IO.File.ReadAllBytes(tempFile), data))
 									{
 										System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(tempFile));
 										System.IO.FileStream fileStream = new System.IO.FileStream(tempFile, System.IO.FileMode.Create, System.IO.FileAccess.Write);
