@@ -403,7 +403,7 @@ namespace Obdanix.PostProcessing
                     // DF / DI as K.
                     case 4:
                         if (TF <= 0) { warnings.Add(ProcessMapping.ManageUtils(216)); }
-                        if (DI < 0) { warnings.Add(ProcessMapping.ManageUtils(220)); }
+                        if (DI <= 0) { warnings.Add(ProcessMapping.ManageUtils(220)); }
                         if (DG <= 0 || DG < DI) { warnings.Add(ProcessMapping.ManageUtils(196)); }
                         if (BC <= 0 || BC <= DG) { warnings.Add(ProcessMapping.ManageUtils(200)); }
                         if (DF <= 0 || DF <= BC) { warnings.Add(ProcessMapping.ManageUtils(224)); }
