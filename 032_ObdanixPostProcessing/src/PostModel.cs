@@ -341,6 +341,12 @@ namespace Obdanix.PostProcessing
                 {
                     // An FPRM line carries more fields for the card read just before it. If it
                     // comes before any other card, c is still null.
+                    if (c is null)
+                    {
+                        errors.Add($"Error at baseline {n}: continuation card without a preceding card.");
+                        continue;
+                    }
+
                     DisableMapping(c, sd, errors);
                 }
                 else
@@ -371,6 +377,12 @@ namespace Obdanix.PostProcessing
             for (int i = 0; i < cards.Count; i++)
             {
                 c = cards[i];
+                if ((c.Name == "GSET" || c.Name == "GLAB" || c.Name == "GMEM") && this.Groups.Count == 0)
+                {
+                    errors.Add($"No group defined before card '{c.Name}'; {c.BaseLine}.");
+                    continue;
+                }
+
                 switch (c.Name)
                 {
                     case "OPTN":
@@ -530,8 +542,8 @@ namespace Obdanix.PostProcessing
                         break;
 
                     case "GSET":
-                        // GSET, GLAB and GMEM attach to the most recent group; if no FGST card
-                        // came before, Groups is empty and this index is out of range.
+                        // GSET, GLAB and GMEM attach to the most recent group; such cards with no
+                        // FGST card before them are rejected before the switch.
                         this.Groups[this.Groups.Count - 1].AddLines += "EUR=NAN\n";
                         break;
 

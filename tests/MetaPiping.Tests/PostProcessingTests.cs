@@ -53,6 +53,25 @@ namespace MetaPiping.Tests
             Assert.Equal(2, errors.Count);
         }
 
+        [Fact]
+        public void PostRImportListsContinuationAndGroupCardsWithNothingBeforeThem()
+        {
+            string file = Path.Combine(folder, "POST.R");
+            File.WriteAllLines(file, new[]
+            {
+                "FPRM MN=1",
+                "GSET",
+                "FGST MN=3 C1=2"
+            });
+            PostModel post = new PostModel(new Model());
+            List<string> errors = new List<string>();
+
+            Assert.True(post.ImportPOSTR(file, errors));
+
+            Assert.Single(post.Groups);
+            Assert.Equal(2, errors.Count);
+        }
+
         // The flange check reads the allowed pressure off a rating curve, as the definition
         // dialog stores it (temperature, pressure).
         [Fact]
