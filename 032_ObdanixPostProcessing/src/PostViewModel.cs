@@ -477,8 +477,9 @@ namespace Obdanix.PostProcessing
                 if (!string.IsNullOrEmpty(flange.FlangeID))
                 {
                     // Unlike elements, the flange id is compared exactly, with no trimming,
-                    // against "Node1-Node2". The matched element is cast to Flange.
-                    Flange item = (Flange)_postModel.Model.Elements.Find(e => flange.FlangeID == e.Node1.Name + "-" + e.Node2.Name);
+                    // against "Node1-Node2". A matched element that is not a Flange counts as
+                    // not found.
+                    Flange item = _postModel.Model.Elements.Find(e => flange.FlangeID == e.Node1.Name + "-" + e.Node2.Name) as Flange;
                     if (item != null)
                         flange.Flange = item;
                 }
