@@ -126,11 +126,12 @@ namespace Obdanix.MetaPiping.Load
             int result;
             // A number passes if it is positive and either unchanged or not used by another case.
             if (int.TryParse(this.m_Comparator.txtNumber.Text, out result) && result > 0
-                && (result == this._Tokenizer.Number || !this.writer.IsCaseNumberUsed(result)))
+                && (result == this._Tokenizer.Number || !this.writer.IsCaseNumberUsed(result))
+                && this.m_Comparator.cbStudy.SelectedItem != null && this.m_Comparator.cbCase.SelectedItem != null)
             {
                 this._Tokenizer.Number = result;
                 this._Tokenizer.Title = this.m_Comparator.txtTitle.Text;
-                // Throws if no study or case is selected, since both casts assume a selected item.
+                // Both casts assume a selected item, which the condition above ensures.
                 this._Tokenizer.StudyID = (int)((ComboBoxItem)this.m_Comparator.cbStudy.SelectedItem).Tag;
                 this._Tokenizer.CaseID = (int)((ComboBoxItem)this.m_Comparator.cbCase.SelectedItem).Tag;
                 // Only the first character of the level and equation is kept; with no selection
