@@ -534,12 +534,12 @@ namespace Obdanix.MetaPiping.Load
             // A drop is allowed only on another case row with the same category parent. Category
             // rows and the dragged row itself refuse the drop. The event is marked handled only
             // when the drop is refused.
-            if (extendedTreeviewItem == null || !(extendedTreeviewItem.Tag2 is RibbonMenuItem) || extendedTreeviewItem == attribute || attribute.Parent != extendedTreeviewItem.Parent)
+            if (extendedTreeviewItem == null || attribute == null || !(extendedTreeviewItem.Tag2 is RibbonMenuItem) || extendedTreeviewItem == attribute || attribute.Parent != extendedTreeviewItem.Parent)
                 e.Effects = DragDropEffects.None;
             else
                 e.Effects = DragDropEffects.Move;
-            // attribute is set by the mouse-down handler before the drag starts, so it is expected
-            // to be set whenever a drag is in progress.
+            // attribute is set by the mouse-down handler before a drag from this tree starts; a drag
+            // from elsewhere leaves it null and is refused.
             e.Handled = e.Effects == DragDropEffects.None;
         }
 
