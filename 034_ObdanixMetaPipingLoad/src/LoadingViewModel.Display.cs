@@ -215,7 +215,7 @@ namespace Obdanix.MetaPiping.Load
                 _PrototypeParameter.DrawTextOverlay(0.5 * (node1.Coor.X + node2.Coor.X) + d.Load.X * f,
                     0.5 * (node1.Coor.Y + node2.Coor.Y) + d.Load.Y * f,
                     0.5 * (node1.Coor.Z + node2.Coor.Z) + d.Load.Z * f,
-                    Math.Round(d.Load.Length, 3).ToString() + unitLabel, 10f, System.Drawing.Color.Chocolate, 10f, 10f);
+                    Math.Round(d.Load.Length / (kase.DistributedLoadType == DistributedLoadType.FDIS ? model.Units.GetUnitMultiplier(UNIT.SurficialForce) : model.Units.GetUnitMultiplier(UNIT.LinearForce)), 3).ToString() + unitLabel, 10f, System.Drawing.Color.Chocolate, 10f, 10f);
             }
         }
 
