@@ -250,8 +250,9 @@ namespace Obdanix.MetaPiping.Load
             // becomes a blank.
             currentCase.Level = (view.cbLevel.SelectedIndex != -1) ? view.cbLevel.Text[0] : ' ';
             // Only the first character of the equation text is stored, matching the eq[0] lookup
-            // in SetCombination; with no selection it falls back to '1'.
-            currentCase.Equation = (view.cbEquations.SelectedIndex != -1) ? view.cbEquations.Text[0] : '1';
+            // in SetCombination; an unlisted equation keeps its text, and an empty combo falls
+            // back to '1'.
+            currentCase.Equation = (view.cbEquations.SelectedIndex != -1 || !string.IsNullOrEmpty(view.cbEquations.Text)) ? view.cbEquations.Text[0] : '1';
             // No selection is saved as method 0.
             int method = view.cbMethod.SelectedIndex;
             if (method == -1)

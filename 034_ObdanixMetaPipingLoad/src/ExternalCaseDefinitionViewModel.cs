@@ -135,9 +135,9 @@ namespace Obdanix.MetaPiping.Load
                 this._Tokenizer.StudyID = (int)((ComboBoxItem)this.m_Comparator.cbStudy.SelectedItem).Tag;
                 this._Tokenizer.CaseID = (int)((ComboBoxItem)this.m_Comparator.cbCase.SelectedItem).Tag;
                 // Only the first character of the level and equation is kept; with no selection
-                // they fall back to a space and '1'.
+                // they fall back to a space and, for an empty equation combo, '1'.
                 this._Tokenizer.Level = this.m_Comparator.cbLevel.SelectedIndex != -1 ? this.m_Comparator.cbLevel.Text[0] : ' ';
-                this._Tokenizer.Equation = this.m_Comparator.cbEquations.SelectedIndex != -1 ? this.m_Comparator.cbEquations.Text[0] : '1';
+                this._Tokenizer.Equation = this.m_Comparator.cbEquations.SelectedIndex != -1 || !string.IsNullOrEmpty(this.m_Comparator.cbEquations.Text) ? this.m_Comparator.cbEquations.Text[0] : '1';
                 this._Tokenizer.CheckFasteners = this.m_Comparator.chkFastener.IsChecked.Value;
                 flag = true;
             }

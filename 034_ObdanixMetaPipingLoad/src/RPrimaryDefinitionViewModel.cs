@@ -124,7 +124,7 @@ namespace Obdanix.MetaPiping.Load
             ((DynamicCase)_rprim).ModalSet = _view.cbModal.Text;
 
             ((LoadCase)_rprim).Level = ((_view.cbLevel.SelectedIndex != -1) ? _view.cbLevel.Text[0] : ' ');
-            ((LoadCase)_rprim).Equation = ((_view.cbEquations.SelectedIndex != -1) ? _view.cbEquations.Text[0] : '1');
+            ((LoadCase)_rprim).Equation = ((_view.cbEquations.SelectedIndex != -1 || !string.IsNullOrEmpty(_view.cbEquations.Text)) ? _view.cbEquations.Text[0] : '1');
             _rprim.ModalCombination = (ModalCombination)((_view.cbIntermodal.SelectedIndex != -1) ? _view.cbIntermodal.SelectedIndex + 1 : 0);
             _rprim.LevelCombination = (LevelCombination)((_view.cbInterlevel.SelectedIndex != -1) ? _view.cbInterlevel.SelectedIndex : 0);
             // With no selection, spatial combination falls back to 1, unlike the other

@@ -124,7 +124,7 @@ namespace Obdanix.MetaPiping.Load
                 ((Core.LoadCase)m_StubParameter).Level = m_WrapperParameter.cbLevel.SelectedIndex != -1 ?
                    m_WrapperParameter.cbLevel.Text[0] : ' ';
 
-                ((Core.LoadCase)m_StubParameter).Equation = m_WrapperParameter.cbEquations.SelectedIndex != -1 ?
+                ((Core.LoadCase)m_StubParameter).Equation = m_WrapperParameter.cbEquations.SelectedIndex != -1 || !string.IsNullOrEmpty(m_WrapperParameter.cbEquations.Text) ?
                     m_WrapperParameter.cbEquations.Text[0] : '1';
 
                 m_StubParameter.SecondaryCombination = (Core.SecondaryCombination)

@@ -111,10 +111,10 @@ namespace Obdanix.MetaPiping.Load
 
             m_thist.Event = m_THForceWindow.cbEVent.Text;
 
-            // An unselected level is stored as a space and an unselected equation as '1';
+            // An unselected level is stored as a space and an empty equation combo as '1';
             // otherwise only the first character of the combo text is kept.
             m_thist.Level = m_THForceWindow.cbLevel.SelectedIndex != -1 ? m_THForceWindow.cbLevel.Text[0] : ' ';
-            m_thist.Equation = m_THForceWindow.cbEquations.SelectedIndex != -1 ? m_THForceWindow.cbEquations.Text[0] : '1';
+            m_thist.Equation = m_THForceWindow.cbEquations.SelectedIndex != -1 || !string.IsNullOrEmpty(m_THForceWindow.cbEquations.Text) ? m_THForceWindow.cbEquations.Text[0] : '1';
 
             double dResult;
 
