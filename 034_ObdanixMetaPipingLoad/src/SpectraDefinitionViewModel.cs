@@ -728,6 +728,8 @@ namespace Obdanix.MetaPiping.Load
             if (m_CurrentLevel <= -1 || m_CurrentLevel >= m_Spectrum.RLevels.Count)
                 return;
 
+            SaveLevel(m_CurrentLevel);
+
             RLevel lv = m_Spectrum.RLevels[m_CurrentLevel];
 
             // The pasted points go into the model curve. If that curve is shared, the other axes
