@@ -75,6 +75,7 @@ namespace Obdanix.MetaPiping.Load
 			chkSupportMovements.IsEnabled = categoryIndex == 13;
 			// Re-enabled on every change because category 12 disables it.
 			chkIsNonLinear.IsEnabled = true;
+			chkColdModulus.IsEnabled = true;
 			switch (categoryIndex)
 			{
 				case 0:
