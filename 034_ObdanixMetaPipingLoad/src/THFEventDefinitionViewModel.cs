@@ -341,6 +341,11 @@ namespace Obdanix.MetaPiping.Load
         public bool Save()
         {
             //save
+            if (!TimesAreValid())
+            {
+                return false;
+            }
+
             if (!StateIdentifierWorker.DefineInterpreter(396))
             {
                 var nameMatcher = new NameMatcher();
@@ -392,33 +397,47 @@ namespace Obdanix.MetaPiping.Load
             if (thfEvent.NbTimeSteps > 0)
             {
                 thfEvent.TimeHistories = new double[thfEvent.NbTimeSteps, thfEvent.NbFunctions + 1];
-                // The first time value is the reference for the ordering check below. It must be
-                // exactly zero or nothing is written past this point.
-                double x = rows[0].Values[0];
-                if (x != 0)
-                {
-                    //X must be zero
-                    MessageBox.Show(StateIdentifierWorker.RunInterpreter(952));
-                    return false;
-                }
-
-                // Times may repeat but may never decrease. Rows 0, 0.1, 0.1, 0.2 pass, while 0,
-                // 0.2, 0.1 stops at row 3, reported 1-based. On a stop, the array sized above is
-                // already assigned to the event and is only partly filled.
+                // The times were checked by TimesAreValid before anything was assigned.
                 for (int i = 0; i < thfEvent.NbTimeSteps; i++)
                 {
-                    if (rows[i].Values[0] < x)
-                    {
-                        MessageBox.Show(string.Format(StateIdentifierWorker.RunInterpreter(956), i + 1));
-                        return false;
-                    }
-
-                    x = rows[i].Values[0];
                     for (int j = 0; j <= thfEvent.NbFunctions; j++)
                     {
                         thfEvent.TimeHistories[i, j] = rows[i].Values[j];
                     }
                 }
+            }
+
+            return true;
+        }
+
+        private bool TimesAreValid()
+        {
+            if (rows.Count == 0)
+            {
+                return true;
+            }
+
+            // The first time value is the reference for the ordering check below. It must be
+            // exactly zero.
+            double x = rows[0].Values[0];
+            if (x != 0)
+            {
+                //X must be zero
+                MessageBox.Show(StateIdentifierWorker.RunInterpreter(952));
+                return false;
+            }
+
+            // Times may repeat but may never decrease. Rows 0, 0.1, 0.1, 0.2 pass, while 0,
+            // 0.2, 0.1 stops at row 3, reported 1-based.
+            for (int i = 0; i < rows.Count; i++)
+            {
+                if (rows[i].Values[0] < x)
+                {
+                    MessageBox.Show(string.Format(StateIdentifierWorker.RunInterpreter(956), i + 1));
+                    return false;
+                }
+
+                x = rows[i].Values[0];
             }
 
             return true;
