@@ -23,21 +23,21 @@ namespace Obdanix.MetaPiping.Load
         private Model _model;
         public void DefaultClick(bool aChecked)
         {
-            // Checking reuses an existing default transient or creates an empty one; unchecking
-            // discards it, so checking again starts from an empty one.
+            // Checking shows the case's default transient or an empty one; unchecking only hides
+            // the tab, and the case itself changes on Save.
             if (aChecked)
             {
                 this._window.DefaultTab.Visibility = Visibility.Visible;
-                if (this._thermalCase.DefaultTransient == null)
+                Transient transient = this._thermalCase.DefaultTransient;
+                if (transient == null)
                 {
-                    this._thermalCase.DefaultTransient = new Transient();
+                    transient = new Transient();
                 }
-                this._transientPage.SetTransient(this._thermalCase.DefaultTransient);
+                this._transientPage.SetTransient(transient);
             }
             else
             {
                 this._window.DefaultTab.Visibility = Visibility.Hidden;
-                this._thermalCase.DefaultTransient = null;
             }
         }
 
