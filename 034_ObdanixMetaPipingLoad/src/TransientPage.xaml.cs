@@ -79,7 +79,10 @@ namespace Obdanix.MetaPiping.Load
 
             // Maps Fluid (0) to index 0 and any other non-stress type to index 1, which is the
             // Outside Film layout.
-            TypeCombo.SelectedIndex = (int)aTransient.Type == 0 ? 0 : 1;
+            int typeIndex = (int)aTransient.Type == 0 ? 0 : 1;
+            if (TypeCombo.SelectedIndex == typeIndex)
+                CustomizeConfig();
+            TypeCombo.SelectedIndex = typeIndex;
         }
 
         /// <summary>
