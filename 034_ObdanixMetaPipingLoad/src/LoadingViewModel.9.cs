@@ -167,7 +167,7 @@ namespace Obdanix.MetaPiping.Load
                 // text would overlap the element.
                 if (acceleration.Acceleration.LengthSquared > 0)
                     _PrototypeParameter.DrawTextOverlay((node1.Coor.X + node2.Coor.X) / 2 + acceleration.Acceleration.X * scale, (node1.Coor.Y + node2.Coor.Y) / 2 + acceleration.Acceleration.Y * scale, (node1.Coor.Z + node2.Coor.Z) / 2 + acceleration.Acceleration.Z * scale,
-                        Math.Round(acceleration.Acceleration.Length, 3) + model.Units.GetUnitLabel(UNIT.Acceleration), 10, System.Drawing.Color.Chocolate, 10, 10);
+                        Math.Round(acceleration.Acceleration.Length / model.Units.GetUnitMultiplier(UNIT.Acceleration), 3) + model.Units.GetUnitLabel(UNIT.Acceleration), 10, System.Drawing.Color.Chocolate, 10, 10);
             }
         }
 
