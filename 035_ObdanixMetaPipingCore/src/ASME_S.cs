@@ -523,7 +523,7 @@ namespace Obdanix.MetaPiping.Core
                     break;
 
                 case BeamSectionType.Round:
-                    Fby = 0.66 * Fy;
+                    Fby = d / tf <= 3300 / Fy ? 0.66 * Fy : 0.6 * Fy;
                     Fbx = Fby;
                     Lc = 0;
                     compactness = '-';
