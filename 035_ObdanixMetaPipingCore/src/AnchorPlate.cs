@@ -236,6 +236,7 @@ namespace Obdanix.MetaPiping.Core
             CantRotate = aProperties.TryGetValue(nameof(CantRotate), out tmpValue);
             tgrout = aProperties.TryGetValue(nameof(tgrout), out tmpValue) ? (double)tmpValue : 0;
             fgrout = aProperties.TryGetValue(nameof(fgrout), out tmpValue) ? (double)tmpValue : 0;
+            AttachCG = new System.Windows.Point();
             if (aProperties.TryGetValue(nameof(AttachCG), out tmpValue))
             {
                 // Same two accepted forms as Positions: a point string, or an object with X and Y
