@@ -454,12 +454,13 @@ namespace Obdanix.MetaPiping.Core
 			double ioMid = SIFs[piping.Index, 2, OutPlane];
 			double iiMid = SIFs[piping.Index, 2, InPlane];
 			double iaMid = SIFs[piping.Index, 2, Axial];
+			double itMid = SIFs[piping.Index, 2, Torsion];
 
 			// The thermal stress is the larger of the end and mid values. A zero in-plane SIF
 			// disables either one.
 			double s1 = ii == 0 ? 0 : CombinedStress(z, area, ia, ii, io, it, forces[2], forces[3], forces[4], forces[5], out _, out _, out _);
 
-			double s3 = iiMid == 0 ? 0 : CombinedStress(z, area, iaMid, iiMid, ioMid, it, forces[2], forces[3], forces[4], forces[5], out _, out _, out _);
+			double s3 = iiMid == 0 ? 0 : CombinedStress(z, area, iaMid, iiMid, ioMid, itMid, forces[2], forces[3], forces[4], forces[5], out _, out _, out _);
 
 			return Math.Max(s1, s3);
 		}
