@@ -331,7 +331,7 @@ namespace Obdanix.MetaPiping.Core
                     properties.Add("X0", this.X0);
                 if (Iw != 0)
                     properties.Add("IW", this.Iw);
-                properties.Add("T", this.WT);
+                properties.Add("WT", this.WT);
                 properties.Add("WY", this.Wy);
                 properties.Add("WX", this.Wx);
                 properties.Add("EY", this.WEly);
@@ -387,7 +387,7 @@ namespace Obdanix.MetaPiping.Core
                 this.Y0 = aProperties.ContainsKey("Y0") ? (double)aProperties["Y0"] : 0;
                 this.X0 = aProperties.ContainsKey("X0") ? (double)aProperties["X0"] : 0;
                 this.Iw = aProperties.ContainsKey("IW") ? (double)aProperties["IW"] : 0;
-                this.WT = (double)aProperties["T"];
+                this.WT = (double)aProperties["WT"];
                 this.Wy = (double)aProperties["WY"];
                 this.Wx = (double)aProperties["WX"];
                 this.WEly = (double)aProperties["EY"];

@@ -261,6 +261,22 @@ namespace MetaPiping.Tests
         }
 
         [Fact]
+        public void BeamSectionWithStructurePropertiesIsSavedAndLoadedBack()
+        {
+            Model model = new Model();
+            BeamSection written = new BeamSection(-1, "HEA100") { Type = BeamSectionType.I, StructureProperties = true,
+                A = 2.12e-3, Ax = 1e-3, Ay = 2e-3, Ix = 3.49e-6, Iy = 1.34e-6, It = 5.2e-8, WT = 1.5e-5, Wx = 7e-4, Wy = 8e-4, WElx = 7.3e-5, WEly = 2.7e-5 };
+
+            Dictionary<string, object> properties = written.GetProperties(model);
+            BeamSection read = new BeamSection(-1, "");
+            read.SetProperties(properties, model, Model.Version);
+
+            Assert.Equal(BeamSectionType.I, read.Type);
+            Assert.Equal(1.5e-5, read.WT);
+            Assert.Equal(7.3e-5, read.WElx);
+        }
+
+        [Fact]
         public void UnknownCommandNameIsRefused()
         {
             Assert.ThrowsAny<Exception>(() => CommandFactory.Instance.Create("NoSuchCommand"));
