@@ -48,7 +48,7 @@ namespace Obdanix.MetaPiping.Core
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return string.Format("恰巴牂蓴:	%1 (%2, %3, %4)", this.Node1.Name, this.Node1.Coor.X, this.Node1.Coor.Y, this.Node1.Coor.Z) + System.Environment.NewLine + string.Format("恰巴牂蓴:	%1 (%2, %3, %4)", this.Node2.Name, this.Node2.Coor.X, this.Node2.Coor.Y,this.Node2.Coor.Z) + System.Environment.NewLine + string.Format("恰巴牂蓴:	%1", this.DL.Length) + System.Environment.NewLine + string.Format("恰巴牂蓴:	%1", this.Diameter);
+				return string.Format("恰巴牂蓴:	{0} ({1}, {2}, {3})", this.Node1.Name, this.Node1.Coor.X, this.Node1.Coor.Y, this.Node1.Coor.Z) + System.Environment.NewLine + string.Format("恰巴牂蓴:	{0} ({1}, {2}, {3})", this.Node2.Name, this.Node2.Coor.X, this.Node2.Coor.Y,this.Node2.Coor.Z) + System.Environment.NewLine + string.Format("恰巴牂蓴:	{0}", this.DL.Length) + System.Environment.NewLine + string.Format("恰巴牂蓴:	{0}", this.Diameter);
 			}
 		}
 
