@@ -275,9 +275,10 @@ namespace Obdanix.MetaPiping.Core
             string backupPath = Path.Combine(l_Directory, fileName + ".mpsmodel");
             string reloadBackupPath = Path.Combine(l_Directory, fileName + ".Reload.mpsmodel");
 
-            // Same fallback rule as in CommitModelFiles: study-named files take precedence, and
-            // the fixed "instance" names apply only when none of the four study-named files exist.
-            if (!File.Exists(backupPath) && !File.Exists(reloadBackupPath) && !File.Exists(unloadedPath) && !File.Exists(reloadedPath))
+            // Same fallback rule as in CommitModelFiles: a pending fixed-name model file takes
+            // precedence, and otherwise the fixed "instance" names apply only when none of the four
+            // study-named files exist.
+            if (File.Exists(Path.Combine(l_Directory, "instance.mpsmodel")) || (!File.Exists(backupPath) && !File.Exists(reloadBackupPath) && !File.Exists(unloadedPath) && !File.Exists(reloadedPath)))
             {
                 backupPath = Path.Combine(l_Directory, "instance.mpsmodel");
                 reloadBackupPath = Path.Combine(l_Directory, "Reload.instance.mpsmodel");
@@ -400,10 +401,10 @@ namespace Obdanix.MetaPiping.Core
             string reloadBackupPath = Path.Combine(l_Directory, fileName + ".Reload.mpsmodel");
             string reloadedPath = Path.Combine(l_Directory, fileName + ".Reloaded");
 
-            // When no study-named file of any of the four kinds exists, the fixed "instance" names
-            // are used instead. This must choose the same set that SetModel, SaveClick and
-            // IsModelSaved detected.
-            if (!File.Exists(backupPath) && !File.Exists(unloadedPath) && !File.Exists(reloadBackupPath) && !File.Exists(reloadedPath))
+            // When the fixed-name pending model file exists, or no study-named file of any of the
+            // four kinds exists, the fixed "instance" names are used instead. This must choose the
+            // same set that SetModel, SaveClick and IsModelSaved detected.
+            if (File.Exists(Path.Combine(l_Directory, "instance.mpsmodel")) || (!File.Exists(backupPath) && !File.Exists(unloadedPath) && !File.Exists(reloadBackupPath) && !File.Exists(reloadedPath)))
             {
                 backupPath = Path.Combine(l_Directory, "instance.mpsmodel");
                 unloadedPath = Path.Combine(l_Directory, AnnotationInterpreter.ExcludeIssuer(168));
