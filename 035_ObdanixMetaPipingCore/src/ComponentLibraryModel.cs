@@ -55,6 +55,10 @@ namespace Obdanix.MetaPiping.Core
                 try
                 {
                     ComponentLibraryModel sourceModel = JsonConvert.DeserializeObject<ComponentLibraryModel>(File.ReadAllText(aFilename));
+                    if (sourceModel == null)
+                    {
+                        return false;
+                    }
 
                     // Clone is called only after deserialization finishes, so a load that throws
                     // leaves every property of this model unchanged.
@@ -62,6 +66,10 @@ namespace Obdanix.MetaPiping.Core
                     return true;
                 }
                 catch (InvalidCastException)
+                {
+                    return false;
+                }
+                catch (JsonException)
                 {
                     return false;
                 }

@@ -185,6 +185,14 @@ namespace MetaPiping.Tests
         }
 
         [Fact]
+        public void ComponentLibraryFileHoldingNullIsReportedFalse()
+        {
+            string file = Write("components.json", "null");
+
+            Assert.False(new ComponentLibraryModel().LoadFromFile(file));
+        }
+
+        [Fact]
         public void ProjectIsSavedAndLoadedBackWithItsStudiesAndTheirFolders()
         {
             var project = new ProjectModel { ProjectDirectory = _dir, CurrentStudy = "Pump" };
