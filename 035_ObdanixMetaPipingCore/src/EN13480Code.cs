@@ -160,7 +160,7 @@ namespace Obdanix.MetaPiping.Core
                             areaC[1] = Math.PI * (Math.Pow(odc, 2.0) - Math.Pow(idc, 2.0)) / 4;
                             insideArea[1] = Math.PI * Math.Pow(id, 2.0) / 4;
                             insideAreaC[1] = Math.PI * Math.Pow(idc, 2.0) / 4;
-                            pressureFactor[1] = model.SimplePressureStress ? od / t / 4 : id * id / (od * od - id * id);
+                            pressureFactor[1] = model.SimplePressureStress ? od / t / 4 : id * id / (od * od - id * id) + 0.5;
                         }
                     }
 
