@@ -240,12 +240,13 @@ namespace Obdanix.MetaPiping.Core
 								allowEquivalent = S;
 							}
 						}
+					}
 
 						AssetParameter(section, lengthZ, Sy, out compactFlange, out maxUnbracedLength, out unbracedOk);
 
 						// Cc is the slenderness that separates inelastic from elastic buckling; it
-						// needs E and Sy at the same temperature, so it is recomputed whenever
-						// material, temperature or section changes.
+						// needs E and Sy at the same temperature. The buckling values are
+						// recomputed for each beam, since its buckling lengths are its own.
 						double Cc = Math.PI * Math.Sqrt(2 * E / Sy);
 						double radiusY = Math.Sqrt(section.Iy / section.A);
 						double radiusX = Math.Sqrt(section.Ix / section.A);
@@ -271,7 +272,6 @@ namespace Obdanix.MetaPiping.Core
 						{
 							allowCompression = Math.Min(eulerY, eulerX);
 						}
-					}
 				}
 
 				for (int end = 0; end < 2; end++)
@@ -350,7 +350,8 @@ namespace Obdanix.MetaPiping.Core
 					// Slots 14 and 15 are written out of numeric order; the order of the stress ID
 					// list decides what each slot means.
 					elemStresses[15] = equivalent;
-					elemStresses[14] = equivalentRatio;
+					elemStresses[14] = allowBendingY;
+					elemStresses[16] = allowEquivalent;
 					Array.Copy(elemStresses, 0, stresses, stressOffset, nbStresses);
 					stressOffset += nbStresses;
 					forceOffset += 6;

@@ -168,9 +168,9 @@ namespace MetaPiping.Tests
             return model;
         }
 
-        private StructureCode RunMembers(Model model, out double[] stresses, out bool done)
+        private StructureCode RunMembers(Model model, out double[] stresses, out bool done, char codeName = 'A')
         {
-            StructureCode code = StructureCode.GetStructureCode('A', 1);
+            StructureCode code = StructureCode.GetStructureCode(codeName, 1);
             model.CalculationCode = code;
             code.InitCalculation(model, new SolverResults(new Dictionary<int, double[]> { { 1, new double[] { 0, 0, 100000, 0, 0, 0, 0, 0, -100000, 0, 0, 0 } } }),
                 Path.Combine(_dir, "study.fre"), 0, -1);
@@ -193,6 +193,18 @@ namespace MetaPiping.Tests
             Assert.Equal(fa, stresses[8], 3);
             Assert.Equal(ft, stresses[9], 3);
             Assert.Equal(fa / ft, stresses[1], 9);
+        }
+
+        [Fact]
+        public void En13480MemberCheckReportsTheBendingAndEquivalentAllowables()
+        {
+            RunMembers(OneBeam(true), out double[] stresses, out bool done, 'F');
+
+            // S = min(Sy / 1.5, Su / 2.4), the level A allowable of both.
+            double s = Math.Min(2.35e8 / 1.5, 2.35e8 / 2.4);
+            Assert.True(done);
+            Assert.Equal(s, stresses[14], 3);
+            Assert.Equal(s, stresses[16], 3);
         }
 
         [Fact]
