@@ -91,7 +91,7 @@ namespace Obdanix.MetaPiping.Core
             if (_secondaryForceCalculator != _forceCalculator) _secondaryForceCalculator.SetAnchorPlate(_anchorPlate);
 
             AnchorResult result = CancelStub(load1, load2, load3, load4, load5, load6, load7, load8, load9);
-            if (result.error > 1)
+            if (result.error > 0)
             {
                 result.ratioMax = double.PositiveInfinity;
             }
