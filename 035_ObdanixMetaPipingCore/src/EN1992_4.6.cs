@@ -63,11 +63,11 @@ namespace Obdanix.MetaPiping.Core
             double center = 0.0;
             int sign = (side == 0 || side == 2) ? -1 : 1;
             double share = (side <= 1) ? loadX : loadY;
-            // Once hef reaches the limit the extra load is shared over count; below it, it is
-            // shared over the anchors of one row or column.
+            // Once hef reaches the limit the extra load is shared over all anchors passed in; below
+            // it, it is shared over the anchors of one row or column.
             if (hef >= limit)
             {
-                share /= count;
+                share /= anchors.Count;
             }
             else if (side <= 1)
             {
