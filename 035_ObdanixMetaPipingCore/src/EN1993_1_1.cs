@@ -990,7 +990,7 @@ namespace Obdanix.MetaPiping.Core
 					if (sectionClass >= 3)
 					{
 						reducedModulusY = (inertiaY - rhoX * tw * Math.Pow(h, 3.0) / 12.0) / (h / 2.0);
-						reducedModulusX = (inertiaY - rhoY * tf * Math.Pow(b - tw, 3.0) / 6.0) / (b / 2.0);
+						reducedModulusX = (inertiaX - rhoY * tf * Math.Pow(b - tw, 3.0) / 6.0) / (b / 2.0);
 					}
 					else
 					{
@@ -1003,7 +1003,7 @@ namespace Obdanix.MetaPiping.Core
 					if (sectionClass >= 3)
 					{
 						reducedModulusY = (inertiaY - rhoX * tw * Math.Pow(h - 2.0 * tf, 3.0) / 6.0) / (h / 2.0);
-						reducedModulusX = (inertiaY - rhoY * tf * Math.Pow(b - 2.0 * tw, 3.0) / 6.0) / (b / 2.0);
+						reducedModulusX = (inertiaX - rhoY * tf * Math.Pow(b - 2.0 * tw, 3.0) / 6.0) / (b / 2.0);
 					}
 					else
 					{
@@ -1331,9 +1331,9 @@ namespace Obdanix.MetaPiping.Core
 								// alpha b is the least of the end distance term, the pitch term,
 								// fub / fu and 1.
 								double alphaB = Math.Min(Math.Min(edgeDistance / 3.0 / holeDiameter, spacing / 3.0 / holeDiameter - 0.25), Math.Min(boltUltimate / plateUltimate, 1.0));
-								// k1 is capped at 2.5; bearing resistance is k1 alpha b fub d t /
+								// k1 is capped at 2.5; bearing resistance is k1 alpha b fu d t /
 								// gamma M2.
-								bearingResistance = Math.Min(2.8 * edgeDistance / holeDiameter - 1.7, Math.Min(1.4 * spacing / holeDiameter - 1.7, 2.5)) * alphaB * boltUltimate * diameter * bolted.tp / GammaM2;
+								bearingResistance = Math.Min(2.8 * edgeDistance / holeDiameter - 1.7, Math.Min(1.4 * spacing / holeDiameter - 1.7, 2.5)) * alphaB * plateUltimate * diameter * bolted.tp / GammaM2;
 								bearingRatio = shear / bearingResistance;
 								if (bearingRatio > ratio) ratio = bearingRatio;
 							}
