@@ -1241,35 +1241,35 @@ namespace Obdanix.MetaPiping.Core
                 switch (_2nd_char)
                 {
                     case '2':
-                        if (aStr == "C80/95")
+                        if (aStr == "C20")
                             _concreteClass = ConcreteClass.C20;
-                        else if (aStr == "C12/15")
+                        else if (aStr == "C25")
                             _concreteClass = ConcreteClass.C25;
                         break;
 
                     case '3':
-                        if (aStr == "C40/50")
+                        if (aStr == "C30")
                             _concreteClass = ConcreteClass.C30;
-                        else if (aStr == "C50/60")
+                        else if (aStr == "C35")
                             _concreteClass = ConcreteClass.C35;
                         break;
 
                     case '4':
-                        if (aStr == "C60/76")
+                        if (aStr == "C40")
                             _concreteClass = ConcreteClass.C40;
-                        else if (aStr == "C16/20")
+                        else if (aStr == "C45")
                             _concreteClass = ConcreteClass.C45;
                         break;
 
                     case '5':
-                        if (aStr == "C90/105")
+                        if (aStr == "C50")
                             _concreteClass = ConcreteClass.C50;
-                        else if (aStr == "C20/25")
+                        else if (aStr == "C55")
                             _concreteClass = ConcreteClass.C55;
                         break;
 
                     case '6':
-                        if (aStr == "C30/37")
+                        if (aStr == "C60")
                             _concreteClass = ConcreteClass.C60;
                         break;
 

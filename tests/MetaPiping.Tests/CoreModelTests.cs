@@ -277,6 +277,23 @@ namespace MetaPiping.Tests
         }
 
         [Fact]
+        public void FastenerConcreteFactorsAreSavedAndLoadedBackPerClass()
+        {
+            Model model = new Model();
+            Fastener written = new Fastener("M12");
+            written.PsicCr.Add(ConcreteClass.C20, 1.0);
+            written.PsicCr.Add(ConcreteClass.C25, 1.1);
+            string file = Path.Combine(folder, "fastener.json");
+            new ObdanixSerializer(file).Serialize(written.GetProperties(model));
+
+            Fastener read = new Fastener("");
+            read.SetProperties(new ObdanixSerializer(file).Deserialize(), model, Model.Version);
+
+            Assert.Equal(1.0, read.PsicCr[ConcreteClass.C20]);
+            Assert.Equal(1.1, read.PsicCr[ConcreteClass.C25]);
+        }
+
+        [Fact]
         public void UnknownCommandNameIsRefused()
         {
             Assert.ThrowsAny<Exception>(() => CommandFactory.Instance.Create("NoSuchCommand"));
