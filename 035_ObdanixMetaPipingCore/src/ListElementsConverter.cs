@@ -14,7 +14,7 @@ namespace Obdanix.MetaPiping.Core
     public class ListElementsConverter : JsonConverter
     {
 
-        private int _ProccesorAccount = 0;
+        private int _ProccesorAccount = 1;
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
@@ -59,6 +59,7 @@ namespace Obdanix.MetaPiping.Core
               foreach (JObject obj in JArray.Load(reader))
             {
                 string type = (string)obj[ExcludeIssuer(7052)];
+                el = null;
                 // The type name is read before the version check, and the name decides which
                 // concrete class the data entry becomes.
                 if ((int)obj[ExcludeIssuer(7056)] == 1)
