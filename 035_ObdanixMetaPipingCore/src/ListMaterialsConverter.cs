@@ -13,7 +13,7 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class ListMaterialsConverter : JsonConverter
     {
-        private int refAccount = 0;
+        private int refAccount = 1;
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
@@ -57,6 +57,7 @@ namespace Obdanix.MetaPiping.Core
             foreach (JObject obj in JArray.Load(reader))
             {
                 string type = (string)obj[ExcludeIssuer(7052)];
+                mat = null;
           
                 // Only entries whose version marker equals 1 are rebuilt from their data.
                 if ((int)obj[ExcludeIssuer(7056)] == 1)
