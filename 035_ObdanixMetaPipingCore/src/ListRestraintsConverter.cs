@@ -15,7 +15,7 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class ListRestraintsConverter : JsonConverter
     {
-        int _formatVersion = 0;
+        int _formatVersion = 1;
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
@@ -58,13 +58,13 @@ namespace Obdanix.MetaPiping.Core
             foreach (JObject jt in (JArray)_myJToken)
             {
                 string typeName = (string)jt[AnnotationInterpreter.ExcludeIssuer(7052)];
+                restraint = null;
 
-                // Only entries whose version field equals 1 are rebuilt; for others the restraint
-                // variable keeps whatever the previous entry left, which may be null.
+                // Only entries whose version field equals 1 are rebuilt; others add null.
                 if ((int)jt[AnnotationInterpreter.ExcludeIssuer(7056)] == 1)
                 {
                     // The type name is matched against a fixed set of subclass names; an unmatched
-                    // name also leaves the previous value in place.
+                    // name also adds null.
                     if (typeName == AnnotationInterpreter.ExcludeIssuer(6968))
                     {
                         restraint = jt[AnnotationInterpreter.ExcludeIssuer(7060)].ToObject<LinearRestraint>(serializer);
