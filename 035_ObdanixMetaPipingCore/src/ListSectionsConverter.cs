@@ -11,7 +11,7 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class ListSectionsConverter : JsonConverter
     {
-        private int m_SectionTag;
+        private int m_SectionTag = 1;
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
             List<Section> sections = (List<Section>)value;
@@ -24,7 +24,7 @@ namespace Obdanix.MetaPiping.Core
                 obj = new JObject();
                 obj.Add(Strings.IdTypeName, sectionType.Name);
 
-                // The tag is never assigned here, so every section is written with 0.
+                // Every section is written with tag 1, the tag the reader deserializes.
                 obj.Add(Strings.IdSectionTag, m_SectionTag);
                 obj.Add(Strings.IdCatalogSection, JToken.FromObject(section, serializer));
 
@@ -48,9 +48,9 @@ namespace Obdanix.MetaPiping.Core
             foreach (JObject obj in JArray.Load(reader))
             {
                 string type = (string)obj[Strings.IdTypeName];
+                section = null;
 
-                // Only entries tagged 1 are deserialized; others, and unknown type names, add the
-                // section from the previous entry, or null if there is none.
+                // Only entries tagged 1 are deserialized; others, and unknown type names, add null.
                 if ((int)obj[Strings.IdSectionTag] == 1)
                 {
                     if (type == Strings.IdPipeSection)

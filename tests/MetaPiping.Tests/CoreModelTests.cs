@@ -277,6 +277,19 @@ namespace MetaPiping.Tests
         }
 
         [Fact]
+        public void SectionListIsSavedAndLoadedBackThroughItsConverter()
+        {
+            List<Section> written = new List<Section> { new PipeSection(-1, "4in", 0.1143, 0.006), new PipeSection(-1, "8in", 0.2191, 0.008) };
+            ListSectionsConverter converter = new ListSectionsConverter();
+
+            string json = Newtonsoft.Json.JsonConvert.SerializeObject(written, converter);
+            List<Section> read = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Section>>(json, converter);
+
+            Assert.All(read, x => Assert.IsType<PipeSection>(x));
+            Assert.Equal(new[] { "4in", "8in" }, read.Select(x => x.Name));
+        }
+
+        [Fact]
         public void FastenerConcreteFactorsAreSavedAndLoadedBackPerClass()
         {
             Model model = new Model();
