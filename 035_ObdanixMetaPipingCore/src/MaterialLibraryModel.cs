@@ -79,12 +79,13 @@ namespace Obdanix.MetaPiping.Core
             {
                 // Clone copies every field and rebuilds Materials from the file's list. If the
                 // file holds no "Materials" key or is the JSON null literal, source or its list is
-                // null and Clone throws NullReferenceException, which the catch below does not
-                // handle.
+                // null and false is returned without changing the current materials.
                 MaterialLibraryModel source = JsonConvert.DeserializeObject<MaterialLibraryModel>(File.ReadAllText(aFilename));
+                if (source == null || source.Materials == null)
+                    return false;
                 Clone(source);
             }
-            catch (InvalidCastException)
+            catch (Exception)
             {
                 // If loading the JSON material file causes an error, still the material per default will be loaded.
                 return false;
