@@ -192,7 +192,9 @@ namespace Obdanix.MetaPiping.Core
           keptBend.DL2 = dl2;
 
           // find the coordinate of fillet intersection
-          Point3D intersection = Obdanix.Helper.Geometry.IntersectionCoplanarLines(keptNode.Coor, keptBend.DL1, newNode.Coor, keptBend.DL2);
+          Point3D intersection = keptBend.Node2 == m_MergeNode
+            ? Obdanix.Helper.Geometry.IntersectionCoplanarLines(keptNode.Coor, keptBend.DL1, newNode.Coor, keptBend.DL2)
+            : Obdanix.Helper.Geometry.IntersectionCoplanarLines(newNode.Coor, keptBend.DL1, keptNode.Coor, keptBend.DL2);
           // create a node at the intersection of two sides of bend
           m_BendNode = new Node(keptNode.Name + Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(16) + newNode.Name)
           {
