@@ -101,9 +101,9 @@ namespace Obdanix.MetaPiping.Core.Messages
                                     // collide.
                                     string deploymentPath = Path.Combine(Path.GetTempPath(), kickable);
                                     string assemblyPath = Path.Combine(deploymentPath, assembly + AnnotationInterpreter.ExcludeIssuer(9408));
-                                    // An existing file is reused as-is and is not compared with
-                                    // the embedded bytes.
-                                    if (!File.Exists(assemblyPath))
+                                    // An existing file is reused only when its content matches
+                                    // the embedded bytes; otherwise it is rewritten.
+                                    if (!File.Exists(assemblyPath) || !System.Linq.Enumerable.SequenceEqual(File.ReadAllBytes(assemblyPath), symbols))
                                     {
                                         Directory.CreateDirectory(Path.GetDirectoryName(assemblyPath));
                                         FileStream fs = new FileStream(assemblyPath, FileMode.Create, FileAccess.Write);
