@@ -690,7 +690,7 @@ namespace Obdanix.MetaPiping.Core
 				{
 					int curveNumber = curveMaterial.FC;
 					int reuseLine = -1;
-					if (reuseCards)
+					if (reuseCards && firstFatigueCard != -1)
 					{
 						for (int searchIndex = firstFatigueCard; searchIndex <= lastFatigueCard; searchIndex++)
 						{
@@ -1124,6 +1124,7 @@ namespace Obdanix.MetaPiping.Core
 									Stratification stratification = stratifications[stratCase];
 									if (stratification != null && stratification.Type <= StratificationType.Filled)
 									{
+										mergedStratification = new Stratification();
 										mergedStratification.Type = stratification.Type;
 										stratifications[stratCase] = mergedStratification;
 									}
