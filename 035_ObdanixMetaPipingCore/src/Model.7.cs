@@ -86,8 +86,8 @@ namespace Obdanix.MetaPiping.Core
             tFreCard.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2736), AnnotationInterpreter.ExcludeIssuer(3432), false);
             // The bend card keeps the same inner diameter as the straight pipe. OD is therefore
             // shifted by twice the wall difference. Example: OD 100, WT 6, bend WT 8 gives OD 100
-            // + 2*(6-8) = 96.
-            tFreCard.SetFieldValue("MATERIAL.OD", aMSLS.section.Diameter + 2 * (aMSLS.section.Thickness - aMSLS.section.BendThickness), tokenQueue, collectionQueue, false, false);
+            // + 2*(8-6) = 104.
+            tFreCard.SetFieldValue("MATERIAL.OD", aMSLS.section.Diameter + 2 * (aMSLS.section.BendThickness - aMSLS.section.Thickness), tokenQueue, collectionQueue, false, false);
             tFreCard.SetFieldValue("MATERIAL.WT", aMSLS.section.BendThickness, tokenQueue, collectionQueue, false, false);
             // This is the ring area pi*(OD-t)*t for the bend wall, where OD is the adjusted
             // outside diameter from the line above. (D - 2*T + Tb) equals (bend OD - Tb).
