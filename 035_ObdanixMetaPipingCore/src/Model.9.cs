@@ -194,6 +194,8 @@ namespace Obdanix.MetaPiping.Core
                         // starts. It is decreased on each removal and increased on each insertion,
                         // so it keeps pointing at the same following field.
                         int index = card.Fields.FindIndex(m => m.Name == ExcludeIssuer(2676));
+                        if (index == -1)
+                            index = card.Fields.FindIndex(m => m.Name == ExcludeIssuer(2680));
                         FreField DTMAXRecord;
                         if ((DTMAXRecord = card.Fields.Find(m => m.Name == ExcludeIssuer(2676))) != null)
                         {
