@@ -68,9 +68,9 @@ namespace Obdanix.MetaPiping.Core
                 // After this swap the helper holds the values from before the edit.
                 ModelHelper.SwapContents(_Beam, helperBeam);
 
-                // Refreshes the nodes held by the helper after the swap.
-                ModelHelper.SetNodeCoorInput(helperBeam.Node1);
-                ModelHelper.SetNodeCoorInput(helperBeam.Node2);
+                // Refreshes the nodes held by the beam after the swap.
+                ModelHelper.SetNodeCoorInput(_Beam.Node1);
+                ModelHelper.SetNodeCoorInput(_Beam.Node2);
             }
         }
 
