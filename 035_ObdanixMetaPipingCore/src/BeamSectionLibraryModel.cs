@@ -65,14 +65,13 @@ namespace Obdanix.MetaPiping.Core
             {
                 try
                 {
-                    // Only InvalidCastException is caught; malformed JSON or read errors propagate
-                    // to the caller.
+                    // Any failure (malformed JSON, read error, an empty file) returns false.
                     BeamSectionLibraryModel lData = JsonConvert.DeserializeObject<BeamSectionLibraryModel>(File.ReadAllText(aFilename));
                     // Copies into this instance instead of replacing it, so references held
                     // elsewhere see the loaded data. Sections must already be non-null here.
                     Clone(lData);
                 }
-                catch (InvalidCastException)
+                catch (Exception)
                 {
                     return false;
                 }
@@ -89,15 +88,21 @@ namespace Obdanix.MetaPiping.Core
             // Every save stamps version 1, whatever value was loaded.
             int nbVersion = 1;
             Version = nbVersion;
-            // Any failure while writing is swallowed, so a save can silently leave no file.
+            // Any failure while writing is swallowed; an existing file is kept until the new
+            // content is fully written.
             try
             {
                 string lData = JsonConvert.SerializeObject(this);
+                string lTempFilename = aFilename + ".tmp";
+                File.WriteAllText(lTempFilename, lData);
                 if (File.Exists(aFilename))
                 {
-                    File.Delete(aFilename);
+                    File.Replace(lTempFilename, aFilename, null);
                 }
-                File.WriteAllText(aFilename, lData);
+                else
+                {
+                    File.Move(lTempFilename, aFilename);
+                }
             }
             catch (Exception)
             {
