@@ -90,7 +90,7 @@ namespace Obdanix.MetaPiping.Core
 
         /// <summary>
         /// True only when an existing file was read; a missing file is created from the current
-        /// state and false is returned. Only InvalidCastException is caught.
+        /// state and false is returned.
         /// </summary>
         public bool LoadFromFile(string aFilename)
         {
@@ -101,7 +101,7 @@ namespace Obdanix.MetaPiping.Core
                     BoltLibraryModel lData = JsonConvert.DeserializeObject<BoltLibraryModel>(File.ReadAllText(aFilename));
                     Clone(lData);
                 }
-                catch (InvalidCastException)
+                catch (Exception)
                 {
                     return false;
                 }
