@@ -228,7 +228,7 @@ namespace Obdanix.MetaPiping.Core
                     ClampLibraryModel lData = JsonConvert.DeserializeObject<ClampLibraryModel>(File.ReadAllText(aFilename));
                     Clone(lData);
                 }
-                catch (InvalidCastException)
+                catch (Exception)
                 {
                     return false;
                 }
