@@ -208,11 +208,12 @@ namespace Obdanix.MetaPiping.Core
 
             try
             {
-                // A file holding the JSON literal null gives a null result, and Clone then throws.
+                // A file holding the JSON literal null gives a null result; Clone then throws, and
+                // false is returned.
                 var xRefLibrary = JsonConvert.DeserializeObject<PipingLibraryModel>(File.ReadAllText(aFilename));
                 this.Clone(xRefLibrary);
             }
-            catch (InvalidCastException)
+            catch (Exception)
             {
                 return false;
             }
