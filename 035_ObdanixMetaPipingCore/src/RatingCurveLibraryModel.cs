@@ -61,12 +61,11 @@ namespace Obdanix.MetaPiping.Core
                 {
                     var loadedData =
             JsonConvert.DeserializeObject<RatingCurveLibraryModel>(File.ReadAllText(aFilename));
-                    // Json.NET yields null for an empty file, and Clone then throws
-                    // NullReferenceException, which the InvalidCastException handler does not
-                    // catch.
+                    // Json.NET yields null for an empty file; Clone then throws and false is
+                    // returned.
                     this.Clone(loadedData);
                 }
-                catch (InvalidCastException)
+                catch (Exception)
                 {
                     return false;
                 }
