@@ -564,7 +564,7 @@ namespace Obdanix.MetaPiping.Core
                     SpecificationLibraryModel newSpecificationLibrary = Newtonsoft.Json.JsonConvert.DeserializeObject<SpecificationLibraryModel>(File.ReadAllText(aFilename));
                     Clone(newSpecificationLibrary);
                 }
-                catch (InvalidCastException)
+                catch (Exception)
                 {
                     return false;
                 }
