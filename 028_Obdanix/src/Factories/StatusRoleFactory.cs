@@ -357,11 +357,11 @@ namespace Obdanix.Factories
                 {
                     // The five items are re-inserted as a consecutive block, in the same order
                     // that AddRibbonControlToGroup created them.
-                    m_StressGroup.Items.Insert(m_SeparatorIndex + 1, m_Separator);
-                    m_StressGroup.Items.Insert(m_SeparatorIndex + 2, m_FreButton);
-                    m_StressGroup.Items.Insert(m_SeparatorIndex + 3, m_ThfButton);
-                    m_StressGroup.Items.Insert(m_SeparatorIndex + 4, m_PosButton);
-                    m_StressGroup.Items.Insert(m_SeparatorIndex + 5, m_ImportButton);
+                    m_StressGroup.Items.Insert(m_SeparatorIndex, m_Separator);
+                    m_StressGroup.Items.Insert(m_SeparatorIndex + 1, m_FreButton);
+                    m_StressGroup.Items.Insert(m_SeparatorIndex + 2, m_ThfButton);
+                    m_StressGroup.Items.Insert(m_SeparatorIndex + 3, m_PosButton);
+                    m_StressGroup.Items.Insert(m_SeparatorIndex + 4, m_ImportButton);
                 }
                 return;
             }
@@ -505,13 +505,14 @@ namespace Obdanix.Factories
             string absolutePath_input = Path.Combine(aTargetDirectory, filenameWithoutPath);
             string absolutePath_exist = Path.Combine(absolutePath_study, filenameWithoutPath);
 
-            // An existing file in the study directory is not overwritten. In that case the node
-            // keeps its old, missing path.
+            // An existing file in the study directory is not overwritten; the node is pointed at
+            // it as at a new copy.
             if (File.Exists(absolutePath_input) && !File.Exists(absolutePath_exist))
             {
                 File.Copy(absolutePath_input, absolutePath_exist);
-                aNode.NodeDatas[0] = absolutePath_exist;
             }
+            if (File.Exists(absolutePath_exist))
+                aNode.NodeDatas[0] = absolutePath_exist;
         }
 
         /// <summary>
