@@ -1258,8 +1258,9 @@ namespace Obdanix.MetaPiping.Pages
                                 if (File.Exists(source) && !File.Exists(destination))
                                 {
                                     File.Copy(source, destination);
-                                    node.NodeDatas[0] = destination;
                                 }
+                                if (File.Exists(destination))
+                                    node.NodeDatas[0] = destination;
                             }
                         }
                         else
