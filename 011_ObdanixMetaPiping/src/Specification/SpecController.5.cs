@@ -113,11 +113,6 @@ namespace Obdanix.MetaPiping.Specification
                             {
                                 regularMaterial.SetProperty(item.Key, item.Value, refTemp, 0);
 
-                                if (item.Key == Material.ALPHA)
-                                {
-                                    regularMaterial.Density = model.Units.ConvertToMKS(UNIT.Density, modelMaterial.RO);
-                                }
-
                                 if (item.Key == Material.POISSON)
                                 {
                                     regularMaterial.Poisson = item.Value;
