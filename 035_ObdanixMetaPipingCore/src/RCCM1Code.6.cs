@@ -244,7 +244,7 @@ namespace Obdanix.MetaPiping.Core
                 // pair that uses the second set then gets 0 and is skipped.
                 if (minimum == 0)
                 {
-                    minimum = Math.Min(NS[BEGIN], NS[END]);
+                    minimum = Math.Max(0, Math.Min(NS[BEGIN], NS[END]));
                 }
 
                 // Pairs with no cycles left add nothing to the usage and print no row.
