@@ -399,7 +399,7 @@ namespace Obdanix.MetaPiping.Core
                             double mismatch2 = reducer.Node2.Mismatch != 0d ? reducer.Node2.Mismatch : 0.00079375;
                             SRF[2, 2] = Math.Max(1.2 - (0.2 * lengthRatio), 1d);
                             if (largeThickness > 0.005 && smallThickness > 0.005 &&
-                                mismatch1 / largeThickness < 0.1 && mismatch2 / smallThickness < 0.1)
+                                mismatch1 / reducer.Section.Thickness < 0.1 && mismatch2 / reducer.Section2.Thickness < 0.1)
                             {
                                 SRF[2, 5] = Math.Max(1.8 - (0.8 * lengthRatio), 1d);
                             }
