@@ -142,11 +142,11 @@ namespace Obdanix.MetaPiping.Core
                                         // positive.
                                         if (primaryForces[index] >= 0)
                                         {
-                                            primaryForces[index] += multiplier * addedForces[index];
+                                            primaryForces[index] += Math.Abs(multiplier * addedForces[index]);
                                         }
                                         else
                                         {
-                                            primaryForces[index] -= multiplier * addedForces[index];
+                                            primaryForces[index] -= Math.Abs(multiplier * addedForces[index]);
                                         }
                                     }
 
