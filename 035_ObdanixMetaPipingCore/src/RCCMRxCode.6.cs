@@ -217,7 +217,7 @@ namespace Obdanix.MetaPiping.Core
                         Output.AddCell(f[elementIndex, side, 0], AnnotationInterpreter.ExcludeIssuer(5792));
                         Output.AddCell(f[elementIndex, side, 1], AnnotationInterpreter.ExcludeIssuer(5824));
                         int pair = (int)f[elementIndex, side, 2];
-                        Output.AddCell(pairDamage[pair, 0], AnnotationInterpreter.ExcludeIssuer(5824));
+                        Output.AddCell(pair < pairCount ? pairDamage[pair, 0] : 0.0, AnnotationInterpreter.ExcludeIssuer(5824));
                         int firstLoadSet = 0;
                         int secondLoadSet = 0;
                         int pairEnd = 0;
