@@ -213,7 +213,7 @@ namespace Obdanix.MetaPiping.Core
                     Output.AddCell(nb1, Strings.Separator); Output.AddCell(nb2, Strings.Separator); Output.AddCell(cyc, Strings.Separator);
                     Output.AddCell(FormatCycle(currentImp)); Output.AddCell(cyc / currentImp, Strings.Separator);
 
-                    if (j != 2)
+                    if (j != 2 && thermalKey != null)
                     {
                         Output.AddCell(thermalKey.Number, Strings.Separator);
                         // The thermal case duration is split evenly over its original cycle count
