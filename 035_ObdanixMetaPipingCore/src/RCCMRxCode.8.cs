@@ -15,7 +15,7 @@ namespace Obdanix.MetaPiping.Core
 	{
 		/// <summary>
 		/// Computes creep usage for sustained level A cases, writes three report tables and fills
-		/// six usage values per element node into stresses, starting at firstElem*6. maxElem stays
+		/// six usage values per element node into stresses, starting at firstElem*12. maxElem stays
 		/// null and maxRatio zero when no checked RCC-MRx node has a positive total.
 		/// </summary>
 		public void ProcessPrimaryCreep(ref double[] stresses, out double maxRatio, out Element maxElem)
@@ -443,7 +443,7 @@ namespace Obdanix.MetaPiping.Core
 			// Six slots per node: 0 is the total, 1 to 5 are the component usage factors. n
 			// advances for every node, including unchecked ones, so that slots stay aligned by
 			// element index.
-			int n = firstElem*6;
+			int n = firstElem*12;
 			for (int i = firstElem; i <= lastElem; i++)
 			{
 				Element elem = model.Elements[i];
