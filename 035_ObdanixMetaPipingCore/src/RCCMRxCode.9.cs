@@ -111,7 +111,7 @@ namespace Obdanix.MetaPiping.Core
 
             // epsA and epsB are two strain estimates built from the elastic strains de1 and de2,
             // each scaled by 2(1+ν)/(3E), plus the Ke and Kn corrections and param3.
-            epsA = de2 + (Ke1 - 1) * de1 + (Kn - 1) * de1 + param3;
+            epsA = de2 + (Ke1 - 1) * de2 + (Kn - 1) * de1 + param3;
             epsB = de1 - de2 + (Ke2 - 1) * de1 + (Kn - 1) * de1 + param3;
             sigmaA = material.GetCyclicStress(Tmax, epsA);
             SA = Ks * (sigmaA - DP);
