@@ -209,6 +209,7 @@ namespace Obdanix.MetaPiping.Core
         {
 			base.SetProperties(aProperties, aModel, aVersion);
 
+            Properties.Clear();
             foreach (Dictionary<string, object> row in (List<object>)aProperties["Values"])
             {
                 double temperature = 0.0;
@@ -334,9 +335,15 @@ namespace Obdanix.MetaPiping.Core
 		[MethodImpl(MethodImplOptions.NoInlining)]
         public RegularMaterial DeepClone()
         {
-            // MemberwiseClone copies the fields, including the Properties and FatigueCurve
-            // references.
-            return (RegularMaterial)MemberwiseClone();
+            // MemberwiseClone copies the fields, then the Properties rows and FatigueCurve are
+            // copied into new collections.
+            RegularMaterial clone = (RegularMaterial)MemberwiseClone();
+            clone._properties = new SortedList<double, Dictionary<string, double>>();
+            foreach (KeyValuePair<double, Dictionary<string, double>> row in Properties)
+                clone._properties.Add(row.Key, new Dictionary<string, double>(row.Value));
+            if (FatigueCurve != null)
+                clone._fatigueCurve = new SortedList<double, double>(FatigueCurve);
+            return clone;
         }
     }
 }
