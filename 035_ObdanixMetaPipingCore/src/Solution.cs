@@ -75,8 +75,8 @@ namespace Obdanix.MetaPiping.Core
         }
 
         /// <summary>
-        /// Three values per node; unlike displacements, accelerations are multiplied by their unit
-        /// multiplier, not divided.
+        /// Three values per node; like displacements, accelerations are divided by their unit
+        /// multiplier.
         /// </summary>
         public List<Vector3D> getAccelerations(int caseNumber)
         {
@@ -91,7 +91,7 @@ namespace Obdanix.MetaPiping.Core
 
             for (int nodeNo = 0; nodeNo < nOfNodes; nodeNo++)
             {
-                Vector3D accn = new Vector3D(accelerations[nodeNo * 3] * unit, accelerations[nodeNo * 3 + 1] * unit, accelerations[nodeNo * 3 + 2] * unit);
+                Vector3D accn = new Vector3D(accelerations[nodeNo * 3] / unit, accelerations[nodeNo * 3 + 1] / unit, accelerations[nodeNo * 3 + 2] / unit);
 
                 accnsList.Add(accn);
             }
