@@ -289,7 +289,8 @@ namespace Obdanix.MetaPiping.Core
         {
             if (Material != aPiping.Material.Description)
                 return false;
-            return IsSectionRespectedBy(aPiping.Section, aModel, aPipingLibraryModel, aMaterialLibraryModel);
+            Reducer aReducer = aPiping as Reducer;
+            return IsSectionRespectedBy(aReducer == null ? aPiping.Section : aReducer.Section2, aModel, aPipingLibraryModel, aMaterialLibraryModel);
         }
 
         public bool IsSectionRespectedBy(PipeSection aSection, Model aModel, PipingLibraryModel aPipingLibraryModel, MaterialLibraryModel aMaterialLibraryModel)
