@@ -99,13 +99,13 @@ namespace Obdanix.MetaPiping.Core
             {
                 try
                 {
-                    // A file holding only "null" deserializes to null, and Clone then throws
-                    // NullReferenceException, which the catch below does not handle.
+                    // A file holding only "null" deserializes to null; Clone then throws and false
+                    // is returned.
                     SpectrumLibraryModel lModel = JsonConvert.DeserializeObject<SpectrumLibraryModel>(System.IO.File.ReadAllText(aFilename));
                     Clone(lModel);
                     return true;
                 }
-                catch (InvalidCastException)
+                catch (Exception)
                 {
                     return false;
                 }
