@@ -479,7 +479,7 @@ namespace Obdanix.MetaPiping.Core
         {
           for (int k = 0; k < 3; k++)
           {
-            xform[i, j] += T.val[i, k] * val[k + 3, j];
+            xform[i, j] += T.val[i, k + 3] * val[k + 3, j];
           }
         }
       }
@@ -494,7 +494,7 @@ namespace Obdanix.MetaPiping.Core
           {
             for (int k = 0; k < 3; k++)
             {
-              result.val[i, j] += xform[i, k + 3] * T.val[j, k];
+              result.val[i, j] += xform[i, k + 3] * T.val[j, k + 3];
             }
           }
         }
