@@ -90,7 +90,7 @@ namespace Obdanix.MetaPiping.Core
             string name;
             string filename;
             Model model;
-            if (StudyDirectory != "")
+            if (!string.IsNullOrEmpty(StudyDirectory))
             {
                 name = System.IO.Path.GetFileName(StudyDirectory);
                 // The file named after the folder is tried first, and the fixed name is the
