@@ -87,7 +87,7 @@ namespace Obdanix.MetaPiping.Core
                     Clone(lModel);
                     return true;
                 }
-                catch (InvalidCastException)
+                catch (Exception)
                 {
                     return false;
                 }
