@@ -352,7 +352,7 @@ namespace Obdanix.MetaPiping.Core
 
             // Divides the dot product by both lengths to get the cosine, so the result lies in
             // radians between 0 and pi. For example, (1,0) and (0,1) give acos(0) = pi/2.
-            return Math.Acos(this * v2 / dispMag / disp2Mag);	// Calculates the angle by using arc-cosinus formula.
+            return Math.Acos(Math.Max(-1.0, Math.Min(1.0, this * v2 / dispMag / disp2Mag)));	// Calculates the angle by using arc-cosinus formula.
         }
         #endregion
 
