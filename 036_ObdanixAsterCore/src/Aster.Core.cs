@@ -936,7 +936,7 @@ namespace Obdanix.Aster.Core
                                     bestReport.Dispose();
                                     ((BaseCode)bc._solvedModel.CalculationCode).Output = report;
                                 }
-                                if (maxRatio >= maxAnchorRatio)
+                                if (maxPlate != null && maxRatio >= maxAnchorRatio)
                                 {
                                     maxAnchorRatio = maxRatio;
                                     // maxPlate is cast to Restraint to get the node at which the
