@@ -28,14 +28,16 @@ namespace Obdanix.Aster.Core
                     dictToSet.Add(kv.Key, kv.Value);
             }
 
-            // When dict1 and dictToSet are both null and defaults apply, dictToSet is still null
-            // here and the indexer below throws.
+            // When dict1 and dictToSet are both null and defaults apply, dictToSet is created
+            // before the default pass below.
             if (!(defFrom == null && defTo == null))
             {
                 // Equivalent defaults mean no element needs an explicit entry, so the element list
                 // is skipped.
                 if (!(defFrom != null && defTo != null && defFrom.IsEquivalent(defTo)))
                 {
+                    if (dictToSet == null)
+                        dictToSet = new Dictionary<T, U>();
                     foreach (var el in elemList)
                     {
                         if (dict1 == null || !dict1.ContainsKey(el))
