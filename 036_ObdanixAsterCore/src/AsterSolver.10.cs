@@ -236,7 +236,7 @@ namespace Obdanix.Aster.Core
                     streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(840));
                     foreach (RPrimCase rs in _solvedModel.RPrimCases)
                     {
-                        if (rs.ModalSet != modalSetName)
+                        if ((rs.ModalSet == null ? "" : rs.ModalSet) != modalSetName)
                         {
                             continue;
                         }
