@@ -328,6 +328,7 @@ namespace Obdanix.Aster.Core
                 SoilSpring spring = new SoilSpring() { Node = node, Axis = axis };
                 if (lateralSpring | axialSpring)
                 {
+                    bool lateralApplied = lateralSpring;
                     if (lateralSpring)
                     {
                         lateralSpring = false;
@@ -348,7 +349,7 @@ namespace Obdanix.Aster.Core
                         spring.Gf = member.Soil.Gf;
                         // An axial-only spring gets -1 lateral stiffnesses, the same marker used
                         // for a node that carries no spring.
-                        if (!lateralInRange)
+                        if (!lateralApplied)
                         {
                             spring.Kh = -1.0;
                             spring.Kd = -1.0;
