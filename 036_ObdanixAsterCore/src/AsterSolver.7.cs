@@ -28,8 +28,10 @@ namespace Obdanix.Aster.Core
 
             // Only six components per point are copied, so displacements must hold at least num_pt
             // * 6 values; any extra components in values are dropped.
-            Array.Copy(values, 0, displacements, 0,
-               num_pt * 6);
+            for (int i = 0; i < num_pt; ++i)
+            {
+                Array.Copy(values, i * num_cmp, displacements, i * 6, 6);
+            }
         }
         #endregion
         #region Reaction Force
@@ -80,7 +82,7 @@ namespace Obdanix.Aster.Core
                 for (int m = 0; m < 6; ++m)
                 {
                     // Several restraints on one node sum into that node's six slots.
-                    reactions[rIndex * 6 + m] += values[i * 6 + m];
+                    reactions[rIndex * 6 + m] += values[i * num_cmp + m];
                 }
             }
 
