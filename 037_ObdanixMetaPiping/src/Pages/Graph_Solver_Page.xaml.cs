@@ -124,7 +124,6 @@ namespace Obdanix.MetaPiping.Pages
             switch (ComboBox.SelectedIndex)
             {
                 case -1:
-                case 2:
                 {
                     // These guards stop a cleared or disabled box from overwriting the study's
                     // solver, e.g. when Items.Clear resets the selection to -1.
@@ -137,8 +136,7 @@ namespace Obdanix.MetaPiping.Pages
                     m_ProjectViewModel.SetCurrentStudyPipingSolver("");
                     break;
                 }
-                case 0:
-                case 1:
+                default:
                 {
                     // Every item is a ComboBoxItem with string Content, as InitializeCombobox
                     // builds them.
@@ -150,11 +148,8 @@ namespace Obdanix.MetaPiping.Pages
                         return;
                     }
 
-                    if (aSolverName == "C3DRunExplode")
-                    {
-                        if (m_ProjectViewModel != null)
-                            m_ProjectViewModel.SetCurrentStudyPipingSolver("C3DRunExplode");
-                    }
+                    if (m_ProjectViewModel != null)
+                        m_ProjectViewModel.SetCurrentStudyPipingSolver(aSolverName);
                     break;
                 }
             }
