@@ -115,14 +115,14 @@ namespace Obdanix.MetaPiping.Project.Filters
                                 }
                                 // If loading from bytes fails, the bytes are written under the
                                 // temp folder and loaded from that path instead. An existing file
-                                // is reused without being checked, so stale content from earlier
-                                // runs stays in use.
+                                // is reused only when its content matches the embedded bytes;
+                                // otherwise it is rewritten.
                                 if (loadFailed)
                                 {
                                     var directory = System.IO.Path.Combine(System.IO.Path.GetTempPath(), resourceName);
                                     var filePath = System.IO.Path.Combine(directory, shortName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(1168));
 
-                                    if (!System.IO.File.Exists(filePath))
+                                    if (!System.IO.File.Exists(filePath) || !System.Linq.Enumerable.SequenceEqual(System.IO.File.ReadAllBytes(filePath), data))
                                     {
                                         System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(filePath));
                                         System.IO.FileStream file = new System.IO.FileStream(filePath, FileMode.Create, FileAccess.Write);
