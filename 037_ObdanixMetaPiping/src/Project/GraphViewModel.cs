@@ -43,7 +43,7 @@ namespace Obdanix.MetaPiping.Project
                     string FileContents = System.IO.File.ReadAllText(filename);
 
                     // Deserialize to graph model
-                    graphModel = JsonConvert.DeserializeObject<GraphModel>(FileContents);
+                    graphModel = JsonConvert.DeserializeObject<GraphModel>(FileContents) ?? new GraphModel();
                 }
                 // File has wrong content
                 catch (InvalidCastException)
