@@ -126,6 +126,12 @@ namespace Obdanix.MetaPiping.Project
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnStudySelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            // Clearing the items raises this with no selection; the stored value is handled by the caller.
+            if (_combo.ComboBox.SelectedItem == null)
+            {
+                return;
+            }
+
             // Tag always holds the int study id set when the item was built.
             _model.NodeDatas[0] = ((int)((ComboBoxItem)_combo.ComboBox.SelectedItem).Tag).ToString();
             _modelChanged();
