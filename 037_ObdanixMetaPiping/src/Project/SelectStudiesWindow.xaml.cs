@@ -289,10 +289,11 @@ namespace Obdanix.MetaPiping.Project
             {
                 if (m_SelectedStudyDirPaths.Contains(dirPath))
                 {
-                    m_SelectedStudyDirPaths.Remove(dirPath);
-                    // List.Remove drops the first equal ID, so with several project nodes that all
-                    // use -1 the IDs can lose their match to the paths.
-                    m_SelectedStudyIDs.Remove(studyID);
+                    // The ID is removed at the same position as the path, so both lists stay
+                    // aligned even when several entries share an ID.
+                    int index = m_SelectedStudyDirPaths.IndexOf(dirPath);
+                    m_SelectedStudyDirPaths.RemoveAt(index);
+                    m_SelectedStudyIDs.RemoveAt(index);
                 }
             }
 
@@ -304,7 +305,7 @@ namespace Obdanix.MetaPiping.Project
 
             if (singleSelection)
             {
-                if (m_StudyCheckBox != null)
+                if (m_StudyCheckBox != null && m_StudyCheckBox != checkbox)
                 {
                     // Unchecking the old box raises this handler again with IsChecked false. That
                     // only removes its path, because the new path has already replaced the list
