@@ -1346,6 +1346,7 @@ namespace Obdanix.MetaPiping.Pages
             // A null selection and a folder node, which has no Tag, both clear the editor and show
             // an empty image viewer.
             var item = ( TreeViewItem )n.NewValue;
+            CheckChanges();
             if ( item == null )
             {
                 FileEditor.Document = new TextDocument();
@@ -1353,6 +1354,7 @@ namespace Obdanix.MetaPiping.Pages
                 FileEditor.Visibility = Visibility.Hidden;
                 ImageViewer.Visibility = Visibility.Visible;
                 Image.Source = null;
+                _IsModified = false;
                 return;
             }
 
@@ -1370,8 +1372,8 @@ namespace Obdanix.MetaPiping.Pages
                 Image.Source = null;
             }
 
-            // Changing the selection always clears the modified flag. Edits not yet saved are not
-            // prompted for here.
+            // Changing the selection always clears the modified flag. Edits not yet saved were
+            // offered for saving above.
             _IsModified = false;
         }
 
@@ -1434,6 +1436,9 @@ namespace Obdanix.MetaPiping.Pages
 
         private void ClearScript()
         {
+            // The script is gone, so its unsaved edits are dropped before clearing the explorer
+            // would offer to save them.
+            _IsModified = false;
             explorerTreeView.Items.Clear();
             scriptTreeView.Items.Clear();
             requirementsEditor.Document = new TextDocument();
