@@ -38,6 +38,8 @@ namespace Obdanix.Script
             FromPosition = new CaretPosition(m_ExpressionItem.CaretPosition);
             ToPosition = new CaretPosition(FromPosition);
             FromPosition.MoveToPreviousWord();
+            if (FromPosition.LineNumber != ToPosition.LineNumber)
+                return;
 
             // the word is the text from the previous word start to the caret, on one line, e.g.
             // "obj" starting at column 4 with caret at 7 gives Substring(4, 3)
