@@ -122,7 +122,7 @@ namespace Obdanix.MetaPiping.Selection
             {
                 BitmapImage largeImageSource = new BitmapImage();
                 largeImageSource.BeginInit();
-                largeImageSource.UriSource = new Uri("pack://application:,,,/Images/SelectionController_Large.ico", UriKind.Relative);
+                largeImageSource.UriSource = new Uri("pack://application:,,,/Images/SelectionController_Large.ico", UriKind.Absolute);
                 largeImageSource.EndInit();
 
                 button = new RibbonButton();
@@ -519,8 +519,8 @@ namespace Obdanix.MetaPiping.Selection
         [MethodImpl(MethodImplOptions.NoInlining)]
         private Restraint FindRestraintAt(Model aModel, Point3D realMousePoint)
         {
-            // With ScreenScale 1 this limit is 80. The axial case compares a squared distance,
-            // about 8.9 pixels, while the other case compares a plain distance of 80 pixels.
+            // With ScreenScale 1 this limit is 80 pixels, and both cases compare a plain
+            // distance against it.
             double threshold = 40 * ScreenScale * 2;
             Restraint result = null;
             double minDistance = 999999999.0;
@@ -545,7 +545,7 @@ namespace Obdanix.MetaPiping.Selection
                     System.Windows.Media.Media3D.Vector3D direction3D = axialRestraint.Direction.X * x + axialRestraint.Direction.Y * y + axialRestraint.Direction.Z * z;
                     Point3D screenNodePointPIECE1 = m_Design.WorldToScreen(restraint.Node.Coor.X - 2 * direction3D.X, restraint.Node.Coor.Y - 2 * direction3D.Y, restraint.Node.Coor.Z - 2 * direction3D.Z);
                     Point3D screenNodePointPIECE2 = m_Design.WorldToScreen(restraint.Node.Coor.X + 2 * direction3D.X, restraint.Node.Coor.Y + 2 * direction3D.Y, restraint.Node.Coor.Z + 2 * direction3D.Z);
-                    distance = SquaredDistanceToSegment(realMousePoint, screenNodePointPIECE1, screenNodePointPIECE2);
+                    distance = Math.Sqrt(SquaredDistanceToSegment(realMousePoint, screenNodePointPIECE1, screenNodePointPIECE2));
                 }
                 else
                 {
