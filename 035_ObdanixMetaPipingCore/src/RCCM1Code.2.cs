@@ -341,7 +341,7 @@ namespace Obdanix.MetaPiping.Core
                         double mismatch2 = reducer.Node2.Mismatch != 0.0 ? reducer.Node2.Mismatch : 0.00079375;
                         b[2, 2] = Math.Max(1.2 - 0.2 * lengthRatio, 1.0);
                         if (largeThickness > 0.006 && smallThickness > 0.006 &&
-                            mismatch1 / largeThickness <= 0.1 && mismatch2 / smallThickness <= 0.1)
+                            mismatch1 / reducer.Section.Thickness <= 0.1 && mismatch2 / reducer.Section2.Thickness <= 0.1)
                         {
                             b[2, 5] = Math.Max(1.8 - 0.8 * lengthRatio, 1.0);
                         }
