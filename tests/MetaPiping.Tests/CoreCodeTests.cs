@@ -68,10 +68,10 @@ namespace MetaPiping.Tests
             return model;
         }
 
-        private PipingCode Run(Model model, LoadCase lc, Dictionary<int, double[]> forces, out double[] stresses, out double maxRatio, out bool done)
+        private PipingCode Run(Model model, LoadCase lc, Dictionary<int, double[]> forces, out double[] stresses, out double maxRatio, out bool done, char codeName = '4')
         {
             // The study's code, as the code picker sets it on the model.
-            PipingCode code = PipingCode.GetPipingCode('4', 2016, false, TeeModeling.Pipe);
+            PipingCode code = PipingCode.GetPipingCode(codeName, 2016, false, TeeModeling.Pipe);
             model.CalculationCode = code;
             string input = Path.Combine(_dir, "study.fre");
             code.InitCalculation(model, new SolverResults(forces), input, 0, -1);
@@ -96,6 +96,58 @@ namespace MetaPiping.Tests
             Assert.True(done);
             Assert.Equal(10000 / z, stresses[1], 3);
             Assert.Equal(10000 / z / 1.38e8, maxRatio, 6);
+        }
+
+        [Fact]
+        public void RccmRxSeismicSubCaseGrowsTheMomentWhateverItsSign()
+        {
+            // Weight gives 10 kN.m; the seismic sub-case is added away from zero, so -4 kN.m
+            // counts as much as +4 kN.m.
+            double[] Seismic(double moment)
+            {
+                Model model = OnePipe();
+                model.Elements[0].Material = new RCCMRxMaterial(-1) { Name = "Rx", Type = MaterialType.RCCMRx };
+                StressCase combination = new StressCase(-1, 3, "Weight + seismic", '2') { Method = CombinationMethod.Seismic };
+                combination.Cases[0] = new StaticCase(-1, 1, "Weight", '2');
+                combination.Cases[1] = new StaticCase(-1, 2, "Seismic", '1');
+                combination.Multipliers[0] = combination.Multipliers[1] = 1;
+                var forces = new Dictionary<int, double[]> {
+                    { 1, new double[] { 0, 0, 0, 10000, 0, 0, 0, 0, 0, 10000, 0, 0 } },
+                    { 2, new double[] { 0, 0, 0, moment, 0, 0, 0, 0, 0, moment, 0, 0 } } };
+                Run(model, combination, forces, out double[] stresses, out _, out bool done, 'R');
+                Assert.True(done);
+                return stresses;
+            }
+
+            Assert.Equal(Seismic(4000), Seismic(-4000));
+        }
+
+        [Fact]
+        public void RccmRxReducerMismatchIsTakenOverTheWallOfItsOwnEnd()
+        {
+            // Node1 sits on the small end (t = 8 mm) with a 1.6 mm mismatch, 20 % of its own wall,
+            // so the as-welded body K2 is 2.5 - 1.5 L/sqrt(Dt): 2.5 with no transition length.
+            Model model = new Model();
+            model.Layers.Add(new Layer());
+            Node n1 = new Node("10") { Coor = new Point3D(0, 0, 0), JointType = JointType.ButtWeldAsWelded, Mismatch = 0.0016 };
+            Node n2 = new Node("20") { Coor = new Point3D(0.2, 0, 0) };
+            model.Nodes.Add(n1);
+            model.Nodes.Add(n2);
+            RCCMRxMaterial rx = new RCCMRxMaterial(-1) { Name = "Rx", Type = MaterialType.RCCMRx };
+            model.Materials.Add(rx);
+            Reducer reducer = new Reducer { Node1 = n1, Node2 = n2, DL = new Vector3D(0.2, 0, 0), XDir = new Vector3D(0, 1, 0), Material = rx,
+                Section = new PipeSection(-1, "4in", 0.1, 0.008), Section2 = new PipeSection(-1, "8in", 0.2, 0.02) };
+            ModelHelper.AddElementToModel(model, reducer);
+            model.DefaultRoomTemperature = 20;
+            model.DefaultDesignCondition = new OperatingCondition(-1, 20, 0);
+            model.ReindexNodesAndElements();
+            PipingCode code = PipingCode.GetPipingCode('R', 2016, false, TeeModeling.Pipe);
+            model.CalculationCode = code;
+            code.InitCalculation(model, new SolverResults(new Dictionary<int, double[]>()), Path.Combine(_dir, "study.fre"), 0, -1);
+
+            double[] sif = new double[code.SIFList.Count];
+            code.GetSIFs(reducer, 2, null, ref sif);
+            Assert.Equal(2.5, sif[5], 9);
         }
 
         [Fact]
