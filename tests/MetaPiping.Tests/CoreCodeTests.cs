@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows.Media.Media3D;
 using Obdanix.MetaPiping.Core;
 using Xunit;
@@ -197,6 +198,52 @@ namespace MetaPiping.Tests
             Assert.Equal(new Vector3D(0, 20, 0), load.Moment);
             Assert.Equal(1, load.ForceFunction);
             Assert.Equal(2, load.MomentFunction);
+        }
+
+        [Fact]
+        public void CreepUsageOfAnElementRangeLandsInThatElementsSlots()
+        {
+            // Two RCC-MRx pipes at 500 C under 5 MPa for 1e6 h; the study checks the second one only.
+            Model model = new Model();
+            model.Layers.Add(new Layer());
+            Node n1 = new Node("10") { Coor = new Point3D(0, 0, 0) };
+            Node n2 = new Node("20") { Coor = new Point3D(1, 0, 0) };
+            Node n3 = new Node("30") { Coor = new Point3D(2, 0, 0) };
+            model.Nodes.Add(n1);
+            model.Nodes.Add(n2);
+            model.Nodes.Add(n3);
+            RCCMRxMaterial steel = new RCCMRxMaterial(-1) { Name = "RCCMRx", Type = MaterialType.RCCMRx, Spec = "" };
+            PipeSection section = new PipeSection(-1, "8in", 0.2, 0.01);
+            model.Materials.Add(steel);
+            ModelHelper.AddElementToModel(model, new Pipe(-1, n1, n2, new Vector3D(1, 0, 0), steel, new Vector3D(0, 1, 0), section));
+            ModelHelper.AddElementToModel(model, new Pipe(-1, n2, n3, new Vector3D(1, 0, 0), steel, new Vector3D(0, 1, 0), section));
+            model.DefaultRoomTemperature = 20;
+            model.DefaultDesignCondition = new OperatingCondition(-1, 500, 5e6);
+            model.ReindexNodesAndElements();
+            StaticCase weight = new StaticCase(-1, 1, "Weight", '2') { Level = 'A', Duration = 1e6,
+                OperatingConditions = new Dictionary<Element, OperatingCondition>(), DefaultOperatingCondition = new OperatingCondition(-1, 500, 5e6) };
+            StaticCase hot = new StaticCase(-1, 2, "Operating", '2') { Level = 'A', Duration = 1e6, ThermalExpansion = true,
+                OperatingConditions = new Dictionary<Element, OperatingCondition>(), DefaultOperatingCondition = new OperatingCondition(-1, 500, 5e6) };
+            model.StaticCases.Add(weight);
+            model.StaticCases.Add(hot);
+            double[] f = new double[24];
+            var forces = new Dictionary<int, double[]> { { 1, f }, { 2, f } };
+
+            RCCMRxCode code = (RCCMRxCode)PipingCode.GetPipingCode('R', 2018, false, TeeModeling.Pipe);
+            model.CalculationCode = code;
+            code.InitCalculation(model, new SolverResults(forces), Path.Combine(_dir, "study.fre"), 1, 1);
+            code.Output = new TextReport(Path.Combine(_dir, "study.out"), model, 50, 0);
+            int nb = code.GetNbStresses('2');
+            double[] stresses = new double[model.Elements.Count * 2 * nb];
+            code.CalculateStresses(weight, 0, nb, ref stresses, out _, out _);
+            double[] creep = new double[model.Elements.Count * 2 * 6];
+            code.ProcessPrimaryCreep(ref creep, out double maxCreepRatio, out Element maxCreepElem);
+
+            // Six values per node: the second pipe's first node starts at slot 12, its total first.
+            Assert.Same(model.Elements[1], maxCreepElem);
+            Assert.True(maxCreepRatio > 0);
+            Assert.Equal(maxCreepRatio, creep[12]);
+            Assert.All(creep.Take(12), v => Assert.Equal(0, v));
         }
 
         // One 2 m I-beam (A = 5.38e-3 m2) along X, yield and tensile strength 235 MPa.
