@@ -125,12 +125,10 @@ public static partial class ModelHelper
         vector2.Normalize();
         double num = ( vector.X * vector2.X ) + ( vector.Y * vector2.Y ) + ( vector.Z * vector2.Z );
 
-        // Rounding after normalizing can push the dot product just above 1, where Math.Acos
-        // returns NaN; the clamp keeps in-line segments at angle 0. Only the upper bound is
-        // clamped.
-        if ( num > 1d ) {
-            num = 1d;
-        }
+        // Rounding after normalizing can push the dot product just beyond 1 or -1, where
+        // Math.Acos returns NaN; the clamp keeps in-line segments at angle 0 and doubled-back
+        // segments at pi.
+        num = Math.Max( -1d, Math.Min( 1d, num ) );
 
         double angle = Math.Acos( num );
         // Returns pi minus the angle between the two segment directions, so a straight run (same
