@@ -35,7 +35,8 @@ namespace MetaPiping.Tests
             public int GetNumberOfLoadsets(int caseNumber, ResultType type) => 1;
             public List<double> GetTimeSteps(int caseNumber, ResultType type) => null;
             public void GetDisplacements(int caseNumber, int loadset, ref double[] displacements) => Array.Copy(Displacements, displacements, displacements.Length);
-            public void GetAccelerations(int caseNumber, int loadset, ref double[] accelerations) { }
+            public double[] Accelerations;
+            public void GetAccelerations(int caseNumber, int loadset, ref double[] accelerations) => Array.Copy(Accelerations, accelerations, accelerations.Length);
             public void GetReactions(int caseNumber, int loadset, ref double[] reactions) { }
             public void GetRestraintForces(int caseNumber, int loadset, ref double[] forces) { }
             public void GetModeShape(int mode, ref double[] modeShape) { }
@@ -394,6 +395,18 @@ namespace MetaPiping.Tests
             (Vector3D force, Vector3D moment) = solution.getForces(1)[0];
             Assert.Equal(new Vector3D(0, 0, 5), force);
             Assert.Equal(new Vector3D(10, 0, 0), moment);
+        }
+
+        [Fact]
+        public void AccelerationsAreReadInTheModelUnits()
+        {
+            Model model = OnePipe();
+            model.Units = new Units(UNITSYSTEM.USA);
+            SolverResults results = new SolverResults(null) { Model = model, Accelerations = new double[6] };
+            // 2 ft/s² along X at node 20, as the solver gives it in m/s².
+            results.Accelerations[3] = 2 * 0.3048;
+
+            Assert.Equal(2, new Solution(null, results).getAccelerations(1)[1].X, 9);
         }
 
         [Fact]
