@@ -105,10 +105,10 @@ namespace Obdanix.Common
 								if (flag)
 								{
 									// Each resource gets its own folder under the temp path; an
-									// existing file is reused and never rewritten.
+									// existing file is reused only when its content matches the resource.
 									string text3 = Path.Combine(Path.GetTempPath(), name);
 									string path = Path.Combine(text3, text2 + RepositoryMockConsumer.OrderTokenizer(1104));
-									if (!File.Exists(path))
+									if (!File.Exists(path) || !System.Linq.Enumerable.SequenceEqual(File.ReadAllBytes(path), array))
 									{
 										Directory.CreateDirectory(Path.GetDirectoryName(path));
 										FileStream fileStream = new FileStream(path, FileMode.Create, FileAccess.Write);
