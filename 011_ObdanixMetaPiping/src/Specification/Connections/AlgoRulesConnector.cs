@@ -101,7 +101,7 @@ namespace Obdanix.MetaPiping.Specification.Connections
 
                                 // Loading from bytes failed. The bytes are written to a file under
                                 // the temp path and loaded by path instead. An existing file is
-                                // reused, not overwritten.
+                                // reused only when its content matches the resource.
                                 if (fileLoadException)
                                 {
                                     // The folder is named after the resource name, so different
@@ -109,7 +109,7 @@ namespace Obdanix.MetaPiping.Specification.Connections
                                     var tempPath = Path.Combine(Path.GetTempPath(), x);
                                     var tempFilePath = Path.Combine(tempPath, w + MethodDispatcher.AddEvent(3460));
 
-                                    if (!File.Exists(tempFilePath))
+                                    if (!File.Exists(tempFilePath) || !System.Linq.Enumerable.SequenceEqual(File.ReadAllBytes(tempFilePath), buffer))
                                     {
                                         Directory.CreateDirectory(Path.GetDirectoryName(tempFilePath));
 
