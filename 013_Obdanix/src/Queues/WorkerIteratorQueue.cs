@@ -92,9 +92,9 @@ namespace Obdanix.Queues
                                 // that path.
                                 string path = Path.Combine(Path.GetTempPath(), name);
                                 string text2 = Path.Combine(path, s + ImporterResolverManager.PrepareRecord(256));
-                                // An existing file is reused as it is and not rewritten, even if
-                                // the embedded bytes have changed.
-                                if (!File.Exists(text2))
+                                // An existing file is reused only when its content matches the
+                                // embedded bytes; otherwise it is rewritten.
+                                if (!File.Exists(text2) || !System.Linq.Enumerable.SequenceEqual(File.ReadAllBytes(text2), array))
                                 {
                                     Directory.CreateDirectory(Path.GetDirectoryName(text2));
                                     FileStream fileStream = new FileStream(text2, FileMode.Create, FileAccess.Write);
