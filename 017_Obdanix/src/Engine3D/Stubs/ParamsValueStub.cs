@@ -101,8 +101,8 @@ namespace Obdanix.Engine3D.Stubs
                         // the simple name plus the GetField(16) suffix.
                         string text4 = Path.Combine(Path.GetTempPath(), text3);
                         string text5 = Path.Combine(text4, text2 + TestFactoryTemplate.GetField(16));
-                        // An existing file is reused as it stands and is not rewritten.
-                        if (!File.Exists(text5))
+                        // An existing file is reused only when its content matches the resource.
+                        if (!File.Exists(text5) || !System.Linq.Enumerable.SequenceEqual(File.ReadAllBytes(text5), array))
                         {
                             Directory.CreateDirectory(Path.GetDirectoryName(text5));
                             Stream stream = new FileStream(text5, FileMode.Create, FileAccess.Write);
