@@ -90,9 +90,9 @@ namespace Obdanix.Exporters
                                 //  Create temp folder
                                 string tempFolder = Path.Combine(Path.GetTempPath(), resourceName);
                                 string tempFile = Path.Combine(tempFolder, shortName + StrategyVisitorWrapper.LogoutModel(3320));
-                                // An existing temp file is reused as it is and not rewritten, so a
-                                // stale copy with the same name would be loaded.
-                                if (!File.Exists(tempFile))
+                                // An existing temp file is reused only when its content matches
+                                // the resource; otherwise it is rewritten.
+                                if (!File.Exists(tempFile) || !File.ReadAllBytes(tempFile).SequenceEqual(rawAssembly))
                                 {
                                     Directory.CreateDirectory(Path.GetDirectoryName(tempFile));
                                     //  Write assembly into temp location
