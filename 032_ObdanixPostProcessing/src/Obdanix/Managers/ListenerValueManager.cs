@@ -128,13 +128,13 @@ namespace Obdanix.Managers
 
 							// If loading from bytes fails, the data is written to a per-resource
 							// folder under the temp path and loaded from there; an existing file
-							// is reused, not rewritten.
+							// is reused only when its content matches the resource.
 							if (loadFailed == true)
 							{
 								String directory = Path.Combine(Path.GetTempPath(), resourceName);
 								String filePath = Path.Combine(directory, shortName + AuthenticationPolicyInstance.InterruptReg(1688));
 
-								if (!File.Exists(filePath))
+								if (!File.Exists(filePath) || !System.Linq.Enumerable.SequenceEqual(File.ReadAllBytes(filePath), data))
 								{
 									Directory.CreateDirectory(Path.GetDirectoryName(filePath));
 									FileStream file = new FileStream(filePath, FileMode.Create, FileAccess.Write);
