@@ -94,9 +94,9 @@ namespace Obdanix.Definitions
                                     String stubAttr = System.IO.Path.Combine(System.IO.Path.GetTempPath(), valueAttr);
                                     // The file path is the temp directory, then the resource name,
                                     // then the simple name plus a suffix. An existing file is
-                                    // reused and not overwritten.
+                                    // reused only when its content matches the resource.
                                     String _ObserverAttr = System.IO.Path.Combine(stubAttr, scopeAttr + Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(8768));
-                                    if (File.Exists(_ObserverAttr) == false)
+                                    if (File.Exists(_ObserverAttr) == false || !System.Linq.Enumerable.SequenceEqual(File.ReadAllBytes(_ObserverAttr), eventAttr))
                                     {
                                         Directory.CreateDirectory(System.IO.Path.GetDirectoryName(_ObserverAttr));
                                         FileStream ifStatAttacked = new FileStream(_ObserverAttr, FileMode.Create, FileAccess.Write);
