@@ -129,8 +129,8 @@ namespace Obdanix.Managers
               {
                 string path = Path.Combine(Path.GetTempPath(), text3);
                 string text4 = Path.Combine(path, text2 + RecordReponseExporter.AssetUtils(1008));
-                // An existing file is reused as it is and is not rewritten.
-                if (!File.Exists(text4))
+                // An existing file is reused only when its content matches the resource.
+                if (!File.Exists(text4) || !System.Linq.Enumerable.SequenceEqual(File.ReadAllBytes(text4), array))
                 {
                   Directory.CreateDirectory(Path.GetDirectoryName(text4));
                   FileStream fileStream = new FileStream(text4, FileMode.Create, FileAccess.Write);
