@@ -193,6 +193,14 @@ namespace MetaPiping.Tests
         }
 
         [Fact]
+        public void SupportLibraryFileThatIsNotJsonIsReportedFalse()
+        {
+            string file = Write("supports.json", "{ not json");
+
+            Assert.False(new SupportLibraryModel().LoadFromFile(file));
+        }
+
+        [Fact]
         public void ProjectIsSavedAndLoadedBackWithItsStudiesAndTheirFolders()
         {
             var project = new ProjectModel { ProjectDirectory = _dir, CurrentStudy = "Pump" };

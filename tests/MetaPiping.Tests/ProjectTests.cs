@@ -161,6 +161,16 @@ namespace MetaPiping.Tests
         }
 
         [Fact]
+        public void AnEmptyGraphFileLoadsAsAnEmptyGraph()
+        {
+            string file = Path.Combine(_dir, "graphViewModel.json");
+            File.WriteAllText(file, "");
+            GraphViewModel graph = new GraphViewModel();
+            Assert.True(graph.LoadFromFile(file));
+            Assert.Empty(graph.graphModel.GraphNodes);
+        }
+
+        [Fact]
         public void ConnectionsAndBricksAreEditedOneAtATime()
         {
             GraphViewModel graph = new GraphViewModel();
