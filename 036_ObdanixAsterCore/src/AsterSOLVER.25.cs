@@ -1,9 +1,0 @@
-using System;
-using Obdanix.MetaPiping.Core;
-
-namespace Obdanix.Aster.Core
-{
-    public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolution, IJointSolution
-    {
-    }
-}
