@@ -229,22 +229,22 @@ namespace Obdanix.Aster.Core
                             if (combi.Method == CombinationMethod.Envelope)
                             {
                                 // Envelope, Srss and SignedSrss each have their own combination
-                                // routine. Any other method falls through to RateFactory.
+                                // routine. Any other method falls through to CombineCaseResults.
                                 bc.AsterMethod(kind, combi, count, factor, components, ref results);
                             }
                             else if (combi.Method == CombinationMethod.Range)
                             {
                                 // Range is computed as maximum minus minimum. combi.Method is
-                                // switched to Maximum and then to Minimum so that RateFactory
+                                // switched to Maximum and then to Minimum so that CombineCaseResults
                                 // picks the matching rule. It is restored to Range afterwards, so
                                 // other code still sees the combination's real method.
                                 combi.Method = CombinationMethod.MaxAlgebraic;
-                                bc.RateFactory(kind, combi, count, factor, components, ref results);
+                                bc.CombineCaseResults(kind, combi, count, factor, components, ref results);
                                 // A fresh buffer is needed here because results already holds the
                                 // maximums.
                                 double[] minimums = new double[count * factor * components];
                                 combi.Method = CombinationMethod.MinAlgebraic;
-                                bc.RateFactory(kind, combi, count, factor, components, ref minimums);
+                                bc.CombineCaseResults(kind, combi, count, factor, components, ref minimums);
                                 combi.Method = CombinationMethod.Range;
                                 for (int i = 0; i < results.Length; i++)
                                     results[i] -= minimums[i];
@@ -258,13 +258,13 @@ namespace Obdanix.Aster.Core
                                 // Only element forces use the signed routine. Other result kinds
                                 // use plain Srss under SignedSrss.
                                 if (kind == 2)
-                                    bc.WriteFactory(kind, combi, count, factor, components, ref results);
+                                    bc.CombineStressRanges(kind, combi, count, factor, components, ref results);
                                 else
                                     bc.ListAsterDataMethod(kind, combi, count, factor, components, ref results);
                             }
                             else
                             {
-                                bc.RateFactory(kind, combi, count, factor, components, ref results);
+                                bc.CombineCaseResults(kind, combi, count, factor, components, ref results);
                             }
 
                             // Loadset index 1 marks the single result set of this combination.
@@ -423,12 +423,12 @@ namespace Obdanix.Aster.Core
                             lsetForces[i] = intForces[i];
                         for (int i = 0; i < bc._solvedModel.Restraints.Count * 6; i++)
                             lsetRestraintForces[i] = intRestraintForces[i];
-                        // MapFactory fills one 0/1 sign per varying component for this loadset
+                        // SplitBits fills one 0/1 sign per varying component for this loadset
                         // index. The components are consumed below in the same order they were
                         // counted: force components of a link, then its friction DOFs, link by
                         // link.
                         if (nbComponents != 0)
-                            bc.MapFactory(nbComponents, loadset, ref signs);
+                            bc.SplitBits(nbComponents, loadset, ref signs);
 
                         int component = 0;
                         int dof = 0;

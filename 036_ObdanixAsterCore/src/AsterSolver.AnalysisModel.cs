@@ -17,7 +17,7 @@ namespace Obdanix.Aster.Core
         /// returned model owns the new element and node lists.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private Model FindFactory(Model model)
+        private Model CreateAnalysisModel(Model model)
         {
             Model newModel;
             Node start, finish;
@@ -73,7 +73,7 @@ namespace Obdanix.Aster.Core
             int firstIndex, lastIndex, i;
             Beam subBeam;
 
-            CalcFactory(model);
+            CheckCodeAndTees(model);
 
             newModel = model.CloneWithoutGeometry();
 
@@ -284,7 +284,7 @@ namespace Obdanix.Aster.Core
                         newPipe.XDir = xDir;
 
                         // A run pipe between two active tees gets at least two divisions, unless
-                        // it is on soil, where TestFactory does the splitting.
+                        // it is on soil, where DivideBuriedPipe does the splitting.
                         forceDivisions = startTee != null && endTee != null && pipe != startTee.Branch && pipe != endTee.Branch;
 
                         if (pipe.Soil != null && (pipe.Soil.Lk != 0 || pipe.Soil.Lf != 0))
@@ -292,7 +292,7 @@ namespace Obdanix.Aster.Core
                             // The soil array is indexed by the original element position n, so it
                             // has to stay in step with model.Elements. It is only built when the
                             // model has soils (line 84).
-                            TestFactory(newPipe, soil[n, 0], soil[n, 1], soil[n, 2], soil[n, 3], out factories, out factoryNodes);
+                            DivideBuriedPipe(newPipe, soil[n, 0], soil[n, 1], soil[n, 2], soil[n, 3], out factories, out factoryNodes);
                         }
                         else
                         {
@@ -300,7 +300,7 @@ namespace Obdanix.Aster.Core
                             {
                                 newPipe.NbDivisions = 2;
                             }
-                            GetFactory(newPipe, maxLength, out factories, out factoryNodes);
+                            DivideElement(newPipe, maxLength, out factories, out factoryNodes);
                         }
 
                         subPipes.AddRange(factories);
@@ -335,11 +335,11 @@ namespace Obdanix.Aster.Core
                     {
                         if (pipe.Soil != null && (pipe.Soil.Lk != 0 || pipe.Soil.Lf != 0))
                         {
-                            TestFactory(pipe, soil[n, 0], soil[n, 1], soil[n, 2], soil[n, 3], out pipes, out nodes);
+                            DivideBuriedPipe(pipe, soil[n, 0], soil[n, 1], soil[n, 2], soil[n, 3], out pipes, out nodes);
                         }
                         else
                         {
-                            GetFactory(pipe, maxLength, out pipes, out nodes);
+                            DivideElement(pipe, maxLength, out pipes, out nodes);
                         }
 
                         newModel.Elements.AddRange(pipes);
@@ -647,7 +647,7 @@ namespace Obdanix.Aster.Core
                                         beam.Node2 = joint2Node;
                                     }
 
-                                    GetFactory(beam, maxLength, out jointElements, out beamNodes);
+                                    DivideElement(beam, maxLength, out jointElements, out beamNodes);
 
                                     beamElements.AddRange(jointElements);
                                     newModel.Elements.AddRange(jointElements);
@@ -677,7 +677,7 @@ namespace Obdanix.Aster.Core
                                 }
                                 else
                                 {
-                                    GetFactory(beam, maxLength, out beamElements, out beamNodes);
+                                    DivideElement(beam, maxLength, out beamElements, out beamNodes);
 
                                     if (beamElements.Count > 1)
                                     {

@@ -149,7 +149,7 @@ namespace Obdanix.Aster.Core
                             {
                                 Vector3D loadDirection;
                                 double forceValue, momentValue;
-                                ExcludeFactory(element, distributedLoad, out loadDirection, out forceValue, out momentValue);
+                                GetLoadVector(element, distributedLoad, out loadDirection, out forceValue, out momentValue);
                                 loads[0] += loadDirection.X * forceValue;
                                 loads[1] += loadDirection.Y * forceValue;
                                 loads[2] += loadDirection.Z * forceValue;
@@ -275,7 +275,7 @@ namespace Obdanix.Aster.Core
                         // The modulus depends on the cold-modulus flag and the case duration, and
                         // it is shared by the pressure, cold spring and stratification terms.
                         double modulus = SortFactory(pipe, oc, sc.ColdModulus, ((LoadCase)sc).Duration);
-                        double elongation = RestartFactory(pipe, oc.Pressure, modulus);
+                        double elongation = GetPressureStrainFactor(pipe, oc.Pressure, modulus);
                         // Axial force is modulus times strain times the value from ReadFactory. It
                         // is subtracted from component 0 at both ends.
                         double force = modulus * elongation * ReadFactory(pipe);
@@ -289,7 +289,7 @@ namespace Obdanix.Aster.Core
                     {
                         Pipe pipe;
                         double shortening;
-                        InstantiateFactory(pair, out pipe, out shortening);
+                        InstantiateColdSpring(pair, out pipe, out shortening);
                         OperatingCondition oc = refCase.GetOperatingCondition(pair.Key);
                         double force = SortFactory(pipe, oc, sc.ColdModulus, ((LoadCase)sc).Duration) * shortening * ReadFactory(pipe);
                         // Cold springs are indexed by pipe.Index rather than by loop position, so
@@ -316,7 +316,7 @@ namespace Obdanix.Aster.Core
                             continue;
                         }
                         double curvature1, curvature2;
-                        PublishFactory(piping, stratification, vertical, out curvature1, out curvature2);
+                        GetStratificationBending(piping, stratification, vertical, out curvature1, out curvature2);
                         if (curvature1 == 0d && curvature2 == 0d)
                         {
                             continue;

@@ -27,7 +27,7 @@ namespace Obdanix.Aster.Core
 
     public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolution, IJointSolution
     {
-        #region WriteFactory
+        #region CombineStressRanges
 
         /// <summary>
         /// Pairs every load case with every other case and with itself at each element end, keeps
@@ -35,7 +35,7 @@ namespace Obdanix.Aster.Core
         /// range.
         /// </summary>
         [Qualify(Elevate.NoInlining)]
-        void WriteFactory(int resultType, CombiCase combiCase, int elementCount,
+        void CombineStressRanges(int resultType, CombiCase combiCase, int elementCount,
             int nodeCount, int componentCount, ref double[] ranges)
         {
             if (WritePrototype(24)) return;
@@ -179,16 +179,16 @@ namespace Obdanix.Aster.Core
             }
         }
 
-        #endregion WriteFactory
+        #endregion CombineStressRanges
 
-        #region RateFactory
+        #region CombineCaseResults
 
         /// <summary>
         /// Combines the load cases of combiCase into combined by its method, applying each case's
         /// multiplier first.
         /// </summary>
         [Qualify(Elevate.NoInlining)]
-        void RateFactory(int resultType, CombiCase combiCase, int elementCount,
+        void CombineCaseResults(int resultType, CombiCase combiCase, int elementCount,
             int nodeCount, int componentCount, ref double[] combined)
         {
             if (WritePrototype(28)) return;
@@ -301,16 +301,16 @@ namespace Obdanix.Aster.Core
             }
         }
 
-        #endregion RateFactory
+        #endregion CombineCaseResults
 
-        #region MapFactory
+        #region SplitBits
 
         /// <summary>
         /// Writes the low count bits of value, least significant bit first: count 4 and value 6
         /// give 0, 1, 1, 0. Higher bits are dropped, and bits must hold at least count entries.
         /// </summary>
         [Qualify(Elevate.NoInlining)]
-        void MapFactory(int count, int value, ref int[] bits)
+        void SplitBits(int count, int value, ref int[] bits)
         {
             for (int i = 0; i < count; i++)
             {
@@ -319,6 +319,6 @@ namespace Obdanix.Aster.Core
             }
         }
 
-        #endregion MapFactory
+        #endregion SplitBits
     }
 }

@@ -14,7 +14,7 @@ namespace Obdanix.Aster.Core
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
 
-        private void RunFactory(string if_InputFileName, StreamWriter of_Writer)
+        private void WriteFileTrailer(string if_InputFileName, StreamWriter of_Writer)
         {
             of_Writer.WriteLine(AccountCandidateMessage.CancelPrototype(2284) + if_InputFileName + AccountCandidateMessage.CancelPrototype(2288));
             of_Writer.WriteLine(AccountCandidateMessage.CancelPrototype(2292));
@@ -241,7 +241,7 @@ namespace Obdanix.Aster.Core
 
         [MethodImpl(MethodImplOptions.NoInlining)]
 
-        private void CompareFactory(StreamWriter of_Writer)
+        private void WriteFileHeader(StreamWriter of_Writer)
         {
             AsterCommand asterCmd = null;
             CompareStep step;

@@ -14,7 +14,7 @@ namespace Obdanix.Aster.Core
         /// </summary>
         /// <returns>Zero if successful, -1 if there are issues. Warnings are generated in the list Warnings</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private int DestroyFactory()
+        private int WriteCommandFiles()
         {
             // Each static case passing ValidateToken takes one slot. The external-case block takes
             // one more slot, but only when there are both external cases and links.
@@ -70,7 +70,7 @@ namespace Obdanix.Aster.Core
             m_Iterator = 1;
             m_Error = 0;
             StreamWriter streamWriter = new StreamWriter(_workingDirectory + AccountCandidateMessage.CancelPrototype(724), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
-            CompareFactory(streamWriter);
+            WriteFileHeader(streamWriter);
 
             foreach (StaticCase staticCase in _solvedModel.StaticCases.Where(AdapterAttributeException.k.CountToken))
             {
@@ -80,13 +80,13 @@ namespace Obdanix.Aster.Core
                 // new file.
                 if (casesInFile > casesPerFile)
                 {
-                    RunFactory(_Record + AccountCandidateMessage.CancelPrototype(732) + (m_Iterator - 1), streamWriter);
+                    WriteFileTrailer(_Record + AccountCandidateMessage.CancelPrototype(732) + (m_Iterator - 1), streamWriter);
                     streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(736));
                     streamWriter.Close();
                     casesInFile = 1;
                     m_Iterator++;
                     streamWriter = new StreamWriter(String.Format(AccountCandidateMessage.CancelPrototype(740), _workingDirectory, m_Iterator - 1), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
-                    CompareFactory(streamWriter);
+                    WriteFileHeader(streamWriter);
                 }
                 NewFactory(staticCase, streamWriter);
             }
@@ -98,15 +98,15 @@ namespace Obdanix.Aster.Core
                 casesInFile++;
                 if (casesInFile > casesPerFile)
                 {
-                    RunFactory(_Record + AccountCandidateMessage.CancelPrototype(732) + (m_Iterator - 1), streamWriter);
+                    WriteFileTrailer(_Record + AccountCandidateMessage.CancelPrototype(732) + (m_Iterator - 1), streamWriter);
                     streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(736));
                     streamWriter.Close();
                     casesInFile = 1;
                     m_Iterator++;
                     streamWriter = new StreamWriter(String.Format(AccountCandidateMessage.CancelPrototype(740), _workingDirectory, m_Iterator - 1), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
-                    CompareFactory(streamWriter);
+                    WriteFileHeader(streamWriter);
                 }
-                ManageFactory(streamWriter);
+                WriteExternalCases(streamWriter);
             }
 
             // The static file is closed here only if it holds cases and modal sets will not
@@ -114,7 +114,7 @@ namespace Obdanix.Aster.Core
             // writing into the same open file.
             if (casesInFile > 0 && (m_Iterator < m_Base || !_solvedModel.ModalAnalysis))
             {
-                RunFactory(_Record + AccountCandidateMessage.CancelPrototype(732) + (m_Iterator - 1), streamWriter);
+                WriteFileTrailer(_Record + AccountCandidateMessage.CancelPrototype(732) + (m_Iterator - 1), streamWriter);
                 streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(736));
                 streamWriter.Close();
             }
@@ -159,7 +159,7 @@ namespace Obdanix.Aster.Core
                         {
                             streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(748));
                         }
-                        CompareFactory(streamWriter);
+                        WriteFileHeader(streamWriter);
                     }
                 }
                 else
@@ -173,17 +173,17 @@ namespace Obdanix.Aster.Core
                     // chosen above.
                     if (setsInFile > modalSetsPerFile)
                     {
-                        RunFactory(_Record + AccountCandidateMessage.CancelPrototype(732) + (m_Iterator - 1), streamWriter);
+                        WriteFileTrailer(_Record + AccountCandidateMessage.CancelPrototype(732) + (m_Iterator - 1), streamWriter);
                         streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(736));
                         streamWriter.Close();
                         setsInFile = 1;
                         m_Iterator++;
                         streamWriter = new StreamWriter(String.Format(AccountCandidateMessage.CancelPrototype(740), _workingDirectory, m_Iterator - 1), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
-                        CompareFactory(streamWriter);
+                        WriteFileHeader(streamWriter);
                     }
                 }
 
-                ResolveFactory(setIndex, cutOffFrequency, maxModes, refCase, streamWriter);
+                WriteModalSet(setIndex, cutOffFrequency, maxModes, refCase, streamWriter);
 
                 foreach (THFCase ti in _solvedModel.THFCases)
                 {
@@ -252,7 +252,7 @@ namespace Obdanix.Aster.Core
                     {
                         continue;
                     }
-                    RegisterFactory(PS, streamWriter);
+                    WriteSpectrumCase(PS, streamWriter);
                 }
 
                 // This command closes each modal set and is written once per set, after that set's
@@ -278,7 +278,7 @@ namespace Obdanix.Aster.Core
 
             // This closes the file that holds the last modal set. Every earlier file was closed
             // when it rolled over.
-            RunFactory(_Record + AccountCandidateMessage.CancelPrototype(732) + (m_Iterator - 1), streamWriter);
+            WriteFileTrailer(_Record + AccountCandidateMessage.CancelPrototype(732) + (m_Iterator - 1), streamWriter);
             streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(736));
             streamWriter.Close();
             return 0;

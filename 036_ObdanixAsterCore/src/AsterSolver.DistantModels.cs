@@ -15,7 +15,7 @@ namespace Obdanix.Aster.Core
         /// both defaults are null or defFrom is equivalent to defTo.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private Dictionary<T, U> CustomizeFactory<T, U>(List<T> elemList, Dictionary<T, U> dict1, Dictionary<T, U> dictToSet, U defFrom, U defTo) where U : IEquivalent
+        private Dictionary<T, U> MergeWithDefaults<T, U>(List<T> elemList, Dictionary<T, U> dict1, Dictionary<T, U> dictToSet, U defFrom, U defTo) where U : IEquivalent
         {
             if (dict1 != null)
             {
@@ -53,7 +53,7 @@ namespace Obdanix.Aster.Core
         /// to nodeTube1 and linked to nodeTube2 by contacts and a spring.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void CloneFactory(Obdanix.MetaPiping.Core.Node nodeTube1, Obdanix.MetaPiping.Core.Node nodeTube2, Obdanix.MetaPiping.Core.Material material, Vector3D[] vs, double kx, double ky, double kz, double krx, double kry, double krz, bool isConponent)
+        private void AddLinkSupport(Obdanix.MetaPiping.Core.Node nodeTube1, Obdanix.MetaPiping.Core.Node nodeTube2, Obdanix.MetaPiping.Core.Material material, Vector3D[] vs, double kx, double ky, double kz, double krx, double kry, double krz, bool isConponent)
         {
             var nodeCenter = new Obdanix.MetaPiping.Core.Node();
             nodeCenter.Name = string.Format(AccountCandidateMessage.CancelPrototype(2904), _Consumer++);

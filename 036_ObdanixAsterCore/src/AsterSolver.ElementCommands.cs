@@ -15,7 +15,7 @@ namespace Obdanix.Aster.Core
         /// Writes the element groups and, for nonlinear cases, the restraint, soil and gap laws
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void ValidateFactory(CMP.Core.StaticCase staticCase, bool useComputedFactors, StreamWriter output)
+        private void WriteElementGroups(CMP.Core.StaticCase staticCase, bool useComputedFactors, StreamWriter output)
         {
             // Nothing at all is written when this check fails.
             if (!Messages.AccountCandidateMessage.WritePrototype(136))

@@ -99,7 +99,7 @@ namespace Obdanix.Aster.Core
         /// <param name="modulus">elasticity modulus</param>
         /// <returns>(1 - 2 * poisson) * pressure / modulus * Di^2 / (Do^2 - Di^2)</returns>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private double RestartFactory(Pipe pipe, double pressure, double modulus)
+        private double GetPressureStrainFactor(Pipe pipe, double pressure, double modulus)
         {
             double outerDiameter, innerDiameter;
             outerDiameter = ((Piping)pipe).Section.Diameter;
@@ -123,7 +123,7 @@ namespace Obdanix.Aster.Core
         /// <param name="pipe">output pipe</param>
         /// <param name="spring">spring length changed</param>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void InstantiateFactory(KeyValuePair<Element, ColdSpring> source, out Pipe pipe, out double spring)
+        private void InstantiateColdSpring(KeyValuePair<Element, ColdSpring> source, out Pipe pipe, out double spring)
         {
             pipe = (Pipe)source.Key;
             List<Element> subElements;
@@ -147,7 +147,7 @@ namespace Obdanix.Aster.Core
         /// <param name="width">exposed width of the element</param>
         /// <param name="secondWidth">exposed width at the second end of a reducer</param>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void ExcludeFactory(Element element, DistributedLoad load, out Vector3D force, out double width, out double secondWidth)
+        private void GetLoadVector(Element element, DistributedLoad load, out Vector3D force, out double width, out double secondWidth)
         {
             Piping pipe;
             Vector3D direction;
@@ -217,7 +217,7 @@ namespace Obdanix.Aster.Core
         /// <param name="firstComponent">first bending component</param>
         /// <param name="secondComponent">second bending component</param>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void PublishFactory(Piping pipe, Stratification stratify, Vector3D stretch, out double firstComponent, out double secondComponent)
+        private void GetStratificationBending(Piping pipe, Stratification stratify, Vector3D stretch, out double firstComponent, out double secondComponent)
         {
             double inclination, ratio = 0;
             Vector3D localX = default(Vector3D), localY = default(Vector3D), localZ = default(Vector3D);
@@ -378,7 +378,7 @@ namespace Obdanix.Aster.Core
         /// <param name="factor">factor interpolated from the inner to outer radius ratio</param>
         /// <param name="inertia">polar moment of inertia</param>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void EnableFactory(double diameter, double thickness, out double svg, out double factor, out double inertia)
+        private void GetSectionProperties(double diameter, double thickness, out double svg, out double factor, out double inertia)
         {
             double outerRadius, innerRadius, ratio;
 
@@ -445,7 +445,7 @@ namespace Obdanix.Aster.Core
         /// <param name="torsional">torsional coefficient</param>
         /// <param name="bending">bending coefficient</param>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void StopFactory(Element element, out double axial, out double torsional, out double bending)
+        private void GetLengthCoefficients(Element element, out double axial, out double torsional, out double bending)
         {
             double length = element.DL.Length;
             axial = Model.ANCH_TSTIFF * length / DefaultYoungModulus;

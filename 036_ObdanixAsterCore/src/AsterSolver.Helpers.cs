@@ -7,14 +7,14 @@ namespace Obdanix.Aster.Core
     public partial class AsterSolver : IMechanicalSolution, System.IDisposable, IAnchorSolution, IJointSolution
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string MoveFactory(RLevel level)
+        private string GetLevelName(RLevel level)
         {
             // Only an empty name gets the stock name; a null name is returned unchanged.
             return level.Name != "" ? level.Name : Messages.AccountCandidateMessage.CancelPrototype(1808);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool RemoveFactory(NodeLink link, Model model = null)
+        private bool InitializeLink(NodeLink link, Model model = null)
         {
             // The linked model is looked up by study ID only when RateConnection() is false and no
             // model was passed in.
@@ -58,7 +58,7 @@ namespace Obdanix.Aster.Core
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ViewFactory(string title, string text)
+        private void ShowWarnings(string title, string text)
         {
             // ShowDialog blocks until the window is closed. The list shows the live Warnings
             // collection.

@@ -19,10 +19,10 @@ namespace Obdanix.Aster.Core
         /// Writes the base model section. It emits the header group, one group per active degree of
         /// freedom on linked nodes, the element command covering those groups, the material
         /// definition and the final list that names every group. The same header block opens
-        /// ResolveFactory.
+        /// WriteModalSet.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ManageFactory
+        private void WriteExternalCases
           (StreamWriter dna)
         {
             AsterCommand cmd;
@@ -36,9 +36,9 @@ namespace Obdanix.Aster.Core
             string file;
 
             // Both setup calls run before any command is written, so their output comes first in
-            // dna. ManageFactory passes a null case, while ResolveFactory passes its StaticCase.
-            ValidateFactory(null, true, dna);
-            CountFactory(null, true, dna);
+            // dna. WriteExternalCases passes a null case, while WriteModalSet passes its StaticCase.
+            WriteElementGroups(null, true, dna);
+            WriteSectionCharacteristics(null, true, dna);
 
             cmd = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(1268), Messages.AccountCandidateMessage.CancelPrototype(856), "");
             cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1028), Messages.AccountCandidateMessage.CancelPrototype(1032));
@@ -168,14 +168,14 @@ namespace Obdanix.Aster.Core
         /// run. Gravity takes precedence: con is used only when grav is exactly zero.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ResolveFactory
+        private void WriteModalSet
           (int mod, double grav, int con, StaticCase sta, StreamWriter dna)
         {
             AsterCommand cmd;
             string file;
 
-            ValidateFactory(sta, true, dna);
-            CountFactory(sta, true, dna);
+            WriteElementGroups(sta, true, dna);
+            WriteSectionCharacteristics(sta, true, dna);
 
             cmd = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(1268), Messages.AccountCandidateMessage.CancelPrototype(856), "");
             cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1028), Messages.AccountCandidateMessage.CancelPrototype(1032));
@@ -243,7 +243,7 @@ namespace Obdanix.Aster.Core
             cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1040), Messages.AccountCandidateMessage.CancelPrototype(860));
             cmd.Output(dna);
 
-            // DefineFactory receives mod here, while ManageFactory passes 0, which keeps the base
+            // DefineFactory receives mod here, while WriteExternalCases passes 0, which keeps the base
             // definition separate from the per-case one.
             DefineFactory(Messages.AccountCandidateMessage.CancelPrototype(684), mod, dna);
 
@@ -251,7 +251,7 @@ namespace Obdanix.Aster.Core
             // = -1 appends "1".
             file = _Record + Messages.AccountCandidateMessage.CancelPrototype(1264) + (-mod).ToString();
             // The run is written last, after every command it depends on has already gone to dna.
-            RunFactory(file, dna);
+            WriteFileTrailer(file, dna);
         }
     }
 }

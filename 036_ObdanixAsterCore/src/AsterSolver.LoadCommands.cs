@@ -16,7 +16,7 @@ namespace Obdanix.Aster.Core
         /// set. When cancel is set, a further command carries friction forces, and it is written
         /// only if at least one restraint produces one.
         /// </summary>
-        private void ReflectFactory(StaticCase loadCase, StreamWriter stream, bool renew, bool cancel)
+        private void WriteLoads(StaticCase loadCase, StreamWriter stream, bool renew, bool cancel)
         {
             // Returns before anything is written to the stream, so a caller that relies on this
             // method to add commands gets none in that case.
@@ -260,7 +260,7 @@ namespace Obdanix.Aster.Core
                     if (distributedLoad == null)
                         continue;
 
-                    ExcludeFactory(element, distributedLoad, out var distribudedLoadLoadFxyz, out var distributedForce, out var distributedMoment);
+                    GetLoadVector(element, distributedLoad, out var distribudedLoadLoadFxyz, out var distributedForce, out var distributedMoment);
                     if (distributedForce == 0.0 && distributedMoment == 0.0)
                         continue;
 
@@ -452,7 +452,7 @@ namespace Obdanix.Aster.Core
                         var pressureRatio = SortFactory(pipe, op, loadCase.ColdModulus, loadCase.Duration);
                         // The pressure elongation is added to the thermal term in the same slot,
                         // so the two reach the solver as one combined value.
-                        deltaT += RestartFactory(pipe, op.Pressure, pressureRatio);
+                        deltaT += GetPressureStrainFactor(pipe, op.Pressure, pressureRatio);
                     }
 
                     if (deltaT == 0)
@@ -467,7 +467,7 @@ namespace Obdanix.Aster.Core
             {
                 foreach (var item in loadCase.ColdSprings)
                 {
-                    InstantiateFactory(item, out var springPipe, out var delta_l);
+                    InstantiateColdSpring(item, out var springPipe, out var delta_l);
 
                     // A cold spring adds to an existing elongation rather than replacing it.
                     if (elConteof.TryGetValue(springPipe, out var elConteofSpring))
@@ -504,7 +504,7 @@ namespace Obdanix.Aster.Core
                     if (!loadCase.Stratifications.TryGetValue(_solvedModel.FindSupElement(el), out var stratification))
                         continue;
 
-                    PublishFactory((Piping)el, stratification, refConfSubB, out var gradient1, out var gradient2);
+                    GetStratificationBending((Piping)el, stratification, refConfSubB, out var gradient1, out var gradient2);
                     if (gradient1 == 0 && gradient2 == 0)
                         continue;
 

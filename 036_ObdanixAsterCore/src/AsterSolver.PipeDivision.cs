@@ -13,7 +13,7 @@ namespace Obdanix.Aster.Core
         /// Checks the cold modulus against the piping code and computes the angles of the tees
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void CalcFactory(Model rvt)
+        private void CheckCodeAndTees(Model rvt)
         {
             if (AccountCandidateMessage.WritePrototype(160))
                 return;
@@ -80,7 +80,7 @@ namespace Obdanix.Aster.Core
         /// Get children of Pipe or Beam elements based on their length
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void GetFactory(Element element, double maximumLength, out List<Element> children, out List<Node> nodes)
+        private void DivideElement(Element element, double maximumLength, out List<Element> children, out List<Node> nodes)
         {
             children = null;
             nodes = null;
@@ -189,7 +189,7 @@ namespace Obdanix.Aster.Core
         /// Splits a buried pipe and generates its soil springs based on the supplied parameters
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void TestFactory(Pipe member,
+        private void DivideBuriedPipe(Pipe member,
                                             double lateralStartLength,
                                             double lateralEndLength,
                                             double axialStartLength,

@@ -39,9 +39,9 @@ namespace Obdanix.Aster.Core
                         if (nodeLink == null) continue;
                         // The first node link whose structure cannot be loaded stops the run
                         // before any solver files are touched.
-                        if (!RemoveFactory(nodeLink, null))
+                        if (!InitializeLink(nodeLink, null))
                             {
-                            ViewFactory("Error", "Unable to load structure information. This study cannot be analyzed.");
+                            ShowWarnings("Error", "Unable to load structure information. This study cannot be analyzed.");
                             retValue = -1;
                             return retValue;
                             }
@@ -58,7 +58,7 @@ namespace Obdanix.Aster.Core
                         if (mechSolution == null)
                             {
                             Warnings.Add($"Error importing analysis for Load Case {link.Number}.");
-                            ViewFactory("Error", "Linked study could not be loaded properly.There may be something missing or cannot be read.");
+                            ShowWarnings("Error", "Linked study could not be loaded properly.There may be something missing or cannot be read.");
                             retValue = -1;
                             return retValue;
                             }
@@ -143,7 +143,7 @@ namespace Obdanix.Aster.Core
                     // current study's ".wrn".
                     Warnings = currentWarnings;
                     IgnoreWarnings = toWarn;
-                    if (!IgnoreWarnings)ViewFactory("External studies", "Completed");
+                    if (!IgnoreWarnings)ShowWarnings("External studies", "Completed");
                     // The temporary solver's results are closed and _solutions is cleared before the
                     // current study is restored and reopened.
                     solver.Dispose();
@@ -217,7 +217,7 @@ namespace Obdanix.Aster.Core
             LoginFactory();
             ConnectToken();
 
-            if (DestroyFactory() != 0)
+            if (WriteCommandFiles() != 0)
                 {
                 MessageBox.Show("The solver could not be started.");
                 }

@@ -414,7 +414,7 @@ namespace Obdanix.Aster.Core
 
             // The label combines _Record with the load case number, so each case gets its own
             // label.
-            RunFactory(_Record + AccountCandidateMessage.CancelPrototype(1264) + ((LoadCase)product.thfcase).Number, stream);
+            WriteFileTrailer(_Record + AccountCandidateMessage.CancelPrototype(1264) + ((LoadCase)product.thfcase).Number, stream);
         }
 
     }

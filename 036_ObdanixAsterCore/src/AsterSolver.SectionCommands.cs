@@ -15,7 +15,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
 {
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void CountFactory(StaticCase staticCase, bool modal, StreamWriter writer)
+    private void WriteSectionCharacteristics(StaticCase staticCase, bool modal, StreamWriter writer)
     {
         if (AccountCandidateMessage.WritePrototype(140))
         {
@@ -101,7 +101,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
                 {
                     continue;
                 }
-                StopFactory(rigid, out double rigidFirst, out double rigidSecond, out double rigidThird);
+                GetLengthCoefficients(rigid, out double rigidFirst, out double rigidSecond, out double rigidThird);
                 InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2688), rigidFirst, rigidSecond, rigidThird, rigidThird), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
                 continue;
             }
@@ -117,7 +117,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
             Reducer reducer = element as Reducer;
             if (reducer != null)
             {
-                EnableFactory(diameter, thickness, out area, out shearFactor, out polarInertia);
+                GetSectionProperties(diameter, thickness, out area, out shearFactor, out polarInertia);
                 InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0, polarInertia / 2.0), string.Format(AccountCandidateMessage.CancelPrototype(2504), element.Index));
 
                 diameter = reducer.Section2.Diameter;
@@ -127,7 +127,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
                     diameter -= 2.0 * reducer.Section2.TopCoatThickness;
                     thickness -= reducer.Section2.TopCoatThickness + reducer.Section2.LinerThickness;
                 }
-                EnableFactory(diameter, thickness, out area, out shearFactor, out polarInertia);
+                GetSectionProperties(diameter, thickness, out area, out shearFactor, out polarInertia);
                 InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0, polarInertia / 2.0), string.Format(AccountCandidateMessage.CancelPrototype(2508), element.Index));
                 continue;
             }
@@ -137,19 +137,19 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
             {
                 if (bend.Miter || (piping.Material.Type == MaterialType.Composite && piping.Section.SpecialThickness == 0.0))
                 {
-                    EnableFactory(diameter, thickness, out area, out shearFactor, out polarInertia);
+                    GetSectionProperties(diameter, thickness, out area, out shearFactor, out polarInertia);
                 }
                 else if (piping.Material.Type == MaterialType.Composite)
                 {
-                    EnableFactory(piping.Section.InsideDiameter + 2.0 * (piping.Section.LinerThickness + piping.Section.SpecialThickness), piping.Section.SpecialThickness, out area, out shearFactor, out polarInertia);
+                    GetSectionProperties(piping.Section.InsideDiameter + 2.0 * (piping.Section.LinerThickness + piping.Section.SpecialThickness), piping.Section.SpecialThickness, out area, out shearFactor, out polarInertia);
                 }
                 else if (piping.Section.BendThickness == piping.Section.Thickness)
                 {
-                    EnableFactory(diameter, thickness, out area, out shearFactor, out polarInertia);
+                    GetSectionProperties(diameter, thickness, out area, out shearFactor, out polarInertia);
                 }
                 else
                 {
-                    EnableFactory(piping.Section.InsideDiameter + 2.0 * piping.Section.BendThickness, piping.Section.BendThickness, out area, out shearFactor, out polarInertia);
+                    GetSectionProperties(piping.Section.InsideDiameter + 2.0 * piping.Section.BendThickness, piping.Section.BendThickness, out area, out shearFactor, out polarInertia);
                 }
 
                 double factorY = 0.0;
@@ -163,7 +163,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
 
             if (element is Pipe)
             {
-                EnableFactory(diameter, thickness, out area, out shearFactor, out polarInertia);
+                GetSectionProperties(diameter, thickness, out area, out shearFactor, out polarInertia);
                 InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0, polarInertia / 2.0), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
                 continue;
             }
@@ -171,19 +171,19 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
             Branch branch = element as Branch;
             if (branch == null)
             {
-                EnableFactory(piping.OutsideDiameter, piping.Thickness, out area, out shearFactor, out polarInertia);
+                GetSectionProperties(piping.OutsideDiameter, piping.Thickness, out area, out shearFactor, out polarInertia);
                 InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0, polarInertia / 2.0), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
                 continue;
             }
 
             if ((piping.PipingCode ?? (PipingCode)_solvedModel.CalculationCode).TeeModeling != TeeModeling.Pipe)
             {
-                StopFactory(branch, out double branchFirst, out double branchSecond, out double branchThird);
+                GetLengthCoefficients(branch, out double branchFirst, out double branchSecond, out double branchThird);
                 InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2688), branchFirst, branchSecond, branchThird, branchThird), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
             }
             else
             {
-                EnableFactory(diameter, thickness, out area, out shearFactor, out polarInertia);
+                GetSectionProperties(diameter, thickness, out area, out shearFactor, out polarInertia);
                 InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0, polarInertia / 2.0), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
             }
         }

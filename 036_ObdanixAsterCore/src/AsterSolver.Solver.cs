@@ -26,7 +26,7 @@ namespace Obdanix.Aster.Core
         private bool _Order;
         /// <summary>The solver program the settings name.</summary>
         private string _solverPath;
-        /// <summary>Command files written by DestroyFactory, and files the run is split over.</summary>
+        /// <summary>Command files written by WriteCommandFiles, and files the run is split over.</summary>
         private int m_Iterator;
         private int m_Base = 1;
         /// <summary>Time-history files written so far in the current command file.</summary>
@@ -41,7 +41,7 @@ namespace Obdanix.Aster.Core
         private bool _Authentication;
         /// <summary>Hidden-flag index of the stress reader.</summary>
         private int m_Global;
-        /// <summary>Counts of the model's items written by ValidateFactory and CountFactory.</summary>
+        /// <summary>Counts of the model's items written by WriteElementGroups and WriteSectionCharacteristics.</summary>
         private int request, rules, m_Database, _Annotation, m_Pool, _Queue, _Dispatcher, helper, _Rule;
         private int code, strategy, _Wrapper, _Getter, m_Collection, m_Facade;
         /// <summary>Lumped masses of the nodes, and the content masses added to them.</summary>
@@ -181,9 +181,9 @@ namespace Obdanix.Aster.Core
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void NewFactory(StaticCase staticCase, StreamWriter writer)
         {
-            ValidateFactory(staticCase, false, writer);
-            CountFactory(staticCase, false, writer);
-            ReflectFactory(staticCase, writer, false, staticCase.IsNonLinear);
+            WriteElementGroups(staticCase, false, writer);
+            WriteSectionCharacteristics(staticCase, false, writer);
+            WriteLoads(staticCase, writer, false, staticCase.IsNonLinear);
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace Obdanix.Aster.Core
         /// Kept out of inlining so this method always runs as its own call frame.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void RegisterFactory(RSecCase rcase, StreamWriter m_hOut)
+        private void WriteSpectrumCase(RSecCase rcase, StreamWriter m_hOut)
         {
             // Early exit before any lookup; when it returns, nothing is written for this case and
             // no warning is added.
@@ -104,7 +104,7 @@ namespace Obdanix.Aster.Core
             foreach (RLevel cur in m_Radiant)
             {
                 cmd.Add_FfieldFieldSet();
-                cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1276), AccountCandidateMessage.CancelPrototype(1916) + MoveFactory(cur) + AccountCandidateMessage.CancelPrototype(1324));
+                cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1276), AccountCandidateMessage.CancelPrototype(1916) + GetLevelName(cur) + AccountCandidateMessage.CancelPrototype(1324));
                 cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1908), AccountCandidateMessage.CancelPrototype(1912));
             }
 
@@ -132,7 +132,7 @@ namespace Obdanix.Aster.Core
                 {
                     cmd.Add_FfieldFieldSet();
                     if (m_Radiant.Count > 1)
-                        cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1276), AccountCandidateMessage.CancelPrototype(1916) + MoveFactory(cur) + AccountCandidateMessage.CancelPrototype(1324));
+                        cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1276), AccountCandidateMessage.CancelPrototype(1916) + GetLevelName(cur) + AccountCandidateMessage.CancelPrototype(1324));
                     cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1984), AccountCandidateMessage.CancelPrototype(1144));
                     cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1988), AccountCandidateMessage.CancelPrototype(2236));
                 }
@@ -143,7 +143,7 @@ namespace Obdanix.Aster.Core
                 foreach (RLevel cur in m_Radiant)
                 {
                     cmd.Add_FfieldFieldSet();
-                    cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1276), AccountCandidateMessage.CancelPrototype(1916) + MoveFactory(cur) + AccountCandidateMessage.CancelPrototype(1324));
+                    cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1276), AccountCandidateMessage.CancelPrototype(1916) + GetLevelName(cur) + AccountCandidateMessage.CancelPrototype(1324));
                 }
 
                 cmd.Add_Ffield(AccountCandidateMessage.CancelPrototype(2120));
@@ -187,7 +187,7 @@ namespace Obdanix.Aster.Core
                         cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1320), string.Format(AccountCandidateMessage.CancelPrototype(2240), index));
                         cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2244), index.ToString());
                         cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1948), AccountCandidateMessage.CancelPrototype(1892));
-                        cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1276), AccountCandidateMessage.CancelPrototype(1916) + MoveFactory(cur) + AccountCandidateMessage.CancelPrototype(1324));
+                        cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1276), AccountCandidateMessage.CancelPrototype(1916) + GetLevelName(cur) + AccountCandidateMessage.CancelPrototype(1324));
                         cmd.Add_FfieldField(component, value.ToString());
                     }
                 }
@@ -201,7 +201,7 @@ namespace Obdanix.Aster.Core
                 cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2244), residual.ToString());
                 cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1948), AccountCandidateMessage.CancelPrototype(1892));
                 // The residual entry is tied to the first level only.
-                cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1276), AccountCandidateMessage.CancelPrototype(1916) + MoveFactory(m_Radiant.First()) + AccountCandidateMessage.CancelPrototype(1324));
+                cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1276), AccountCandidateMessage.CancelPrototype(1916) + GetLevelName(m_Radiant.First()) + AccountCandidateMessage.CancelPrototype(1324));
                 cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(12), AccountCandidateMessage.CancelPrototype(1532));
 
                 if (printer.rcase.SecondaryCombination == 0)
@@ -288,8 +288,8 @@ namespace Obdanix.Aster.Core
                 foreach (RLevel cur in m_Radiant)
                 {
                     cmd.Add_FfieldFieldSet();
-                    cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1276), AccountCandidateMessage.CancelPrototype(1916) + MoveFactory(cur) + AccountCandidateMessage.CancelPrototype(1324));
-                    cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(852), AccountCandidateMessage.CancelPrototype(1928) + MoveFactory(cur) + AccountCandidateMessage.CancelPrototype(1324));
+                    cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1276), AccountCandidateMessage.CancelPrototype(1916) + GetLevelName(cur) + AccountCandidateMessage.CancelPrototype(1324));
+                    cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(852), AccountCandidateMessage.CancelPrototype(1928) + GetLevelName(cur) + AccountCandidateMessage.CancelPrototype(1324));
                 }
 
                 cmd.Add_Ffield(AccountCandidateMessage.CancelPrototype(2060));
@@ -299,7 +299,7 @@ namespace Obdanix.Aster.Core
                 foreach (RLevel cur in m_Radiant)
                 {
                     cmd.Add_FfieldFieldSet();
-                    string sect = MoveFactory(cur);
+                    string sect = GetLevelName(cur);
                     cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2064), AccountCandidateMessage.CancelPrototype(2276));
                     cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1988), AccountCandidateMessage.CancelPrototype(2224));
                     cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1924), AccountCandidateMessage.CancelPrototype(1928) + sect + AccountCandidateMessage.CancelPrototype(1324));
@@ -314,8 +314,8 @@ namespace Obdanix.Aster.Core
                 foreach (RLevel cur in m_Radiant.Where(lev => lev.Phase == 0))
                 {
                     cmd.Add_FfieldFieldSet();
-                    cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(852), AccountCandidateMessage.CancelPrototype(2104) + MoveFactory(cur) + AccountCandidateMessage.CancelPrototype(1324));
-                    cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2100), AccountCandidateMessage.CancelPrototype(1928) + MoveFactory(cur) + AccountCandidateMessage.CancelPrototype(1324));
+                    cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(852), AccountCandidateMessage.CancelPrototype(2104) + GetLevelName(cur) + AccountCandidateMessage.CancelPrototype(1324));
+                    cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2100), AccountCandidateMessage.CancelPrototype(1928) + GetLevelName(cur) + AccountCandidateMessage.CancelPrototype(1324));
                 }
 
                 // Each nonzero phase forms one group, whose values list the motions of all its
@@ -331,7 +331,7 @@ namespace Obdanix.Aster.Core
                         if (cur.Phase != phase)
                             continue;
 
-                        cmd.Add_FfieldFieldValue(AccountCandidateMessage.CancelPrototype(1928) + MoveFactory(cur) + AccountCandidateMessage.CancelPrototype(1324));
+                        cmd.Add_FfieldFieldValue(AccountCandidateMessage.CancelPrototype(1928) + GetLevelName(cur) + AccountCandidateMessage.CancelPrototype(1324));
                     }
                 }
 
@@ -340,7 +340,7 @@ namespace Obdanix.Aster.Core
                 foreach (RLevel cur in m_Radiant)
                 {
                     cmd.Add_FfieldFieldSet();
-                    cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1924), AccountCandidateMessage.CancelPrototype(1928) + MoveFactory(cur) + AccountCandidateMessage.CancelPrototype(1324));
+                    cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1924), AccountCandidateMessage.CancelPrototype(1928) + GetLevelName(cur) + AccountCandidateMessage.CancelPrototype(1324));
                     cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1948), AccountCandidateMessage.CancelPrototype(1892));
                     // The DX, DY and DZ values go into the three components through the same
                     // format string, so all three use the same precision.
@@ -386,7 +386,7 @@ namespace Obdanix.Aster.Core
 
             // The run name joins the record prefix and the load case number, matching the per-case
             // set name.
-            RunFactory(_Record + AccountCandidateMessage.CancelPrototype(1264) + ((LoadCase)printer.rcase).Number.ToString(), m_hOut);
+            WriteFileTrailer(_Record + AccountCandidateMessage.CancelPrototype(1264) + ((LoadCase)printer.rcase).Number.ToString(), m_hOut);
         }
         #endregion
     }

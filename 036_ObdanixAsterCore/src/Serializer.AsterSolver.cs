@@ -22,10 +22,10 @@ namespace Obdanix.Aster.Core
             _linkSprings = new Dictionary<StructLink, Spring>();
             _Consumer = 1;
 
-            // The working model starts as the result of FindFactory on the source model. The lists
+            // The working model starts as the result of CreateAnalysisModel on the source model. The lists
             // below are then replaced by new lists, so items can be appended without touching the
             // source lists.
-            _solvedModel = FindFactory(_model);
+            _solvedModel = CreateAnalysisModel(_model);
             // The return value is 0 on success and -1 if any structure failed. Warnings alone
             // never make it non-zero.
             int sign = 0;
@@ -286,7 +286,7 @@ namespace Obdanix.Aster.Core
 
                 // The working copy is merged rather than the source model. Its lists, restraints
                 // and elements are appended here.
-                Model copy = FindFactory(model);
+                Model copy = CreateAnalysisModel(model);
                 if (keepDistantModels)
                 {
                     _models[k] = copy;
@@ -369,7 +369,7 @@ namespace Obdanix.Aster.Core
                         }
                     }
 
-                    message.lc0.OperatingConditions = CustomizeFactory(model.Elements, distantCase.OperatingConditions, message.lc0.OperatingConditions, distantCase.DefaultOperatingCondition, message.lc0.DefaultOperatingCondition);
+                    message.lc0.OperatingConditions = MergeWithDefaults(model.Elements, distantCase.OperatingConditions, message.lc0.OperatingConditions, distantCase.DefaultOperatingCondition, message.lc0.DefaultOperatingCondition);
                     // Distributed loads of different types are not merged. The case keeps its own
                     // loads and the build is marked as failed.
                     if (distantCase.DistributedLoads != null && message.lc0.DistributedLoads != null && message.lc0.DistributedLoadType != distantCase.DistributedLoadType)
@@ -379,12 +379,12 @@ namespace Obdanix.Aster.Core
                     }
                     else
                     {
-                        message.lc0.DistributedLoads = CustomizeFactory(model.Elements, distantCase.DistributedLoads, message.lc0.DistributedLoads, distantCase.DefaultDistributedLoad, message.lc0.DefaultDistributedLoad);
+                        message.lc0.DistributedLoads = MergeWithDefaults(model.Elements, distantCase.DistributedLoads, message.lc0.DistributedLoads, distantCase.DefaultDistributedLoad, message.lc0.DefaultDistributedLoad);
                     }
 
-                    message.lc0.StaticAccelerations = CustomizeFactory(model.Elements, distantCase.StaticAccelerations, message.lc0.StaticAccelerations, distantCase.DefaultStaticAcceleration, message.lc0.DefaultStaticAcceleration);
-                    message.lc0.NodeLoads = CustomizeFactory(model.Nodes, distantCase.NodeLoads, message.lc0.NodeLoads, null, null);
-                    message.lc0.RestraintMovements = CustomizeFactory(model.Restraints, distantCase.RestraintMovements, message.lc0.RestraintMovements, null, null);
+                    message.lc0.StaticAccelerations = MergeWithDefaults(model.Elements, distantCase.StaticAccelerations, message.lc0.StaticAccelerations, distantCase.DefaultStaticAcceleration, message.lc0.DefaultStaticAcceleration);
+                    message.lc0.NodeLoads = MergeWithDefaults(model.Nodes, distantCase.NodeLoads, message.lc0.NodeLoads, null, null);
+                    message.lc0.RestraintMovements = MergeWithDefaults(model.Restraints, distantCase.RestraintMovements, message.lc0.RestraintMovements, null, null);
                 }
 
                 if (model.Links.Count <= 0)
@@ -418,9 +418,9 @@ namespace Obdanix.Aster.Core
                         status.link.ExternalNode = external;
                     }
 
-                    // A link rejected by RemoveFactory is skipped, and the build is marked as
+                    // A link rejected by InitializeLink is skipped, and the build is marked as
                     // failed.
-                    if (!RemoveFactory(status.link, _model))
+                    if (!InitializeLink(status.link, _model))
                     {
                         sign = -1;
                         continue;
@@ -641,8 +641,8 @@ namespace Obdanix.Aster.Core
                         double kz = status.link.KStat[2] == 0.0 ? 0.0 : Model.ANCH_TSTIFF;
                         double krx = status.link.KStat[3] == 0.0 ? 0.0 : Model.ANCH_RSTIFF;
 
-                        CloneFactory(anchorNode, status.link.NodeList[0], defaultMaterial, status.link.LocalAxes, kx, ky, kz, krx, 0.0, 0.0, true);
-                        CloneFactory(anchorNode, status.link.NodeList[1], defaultMaterial, status.link.LocalAxes, kx, ky, kz, krx, 0.0, 0.0, false);
+                        AddLinkSupport(anchorNode, status.link.NodeList[0], defaultMaterial, status.link.LocalAxes, kx, ky, kz, krx, 0.0, 0.0, true);
+                        AddLinkSupport(anchorNode, status.link.NodeList[1], defaultMaterial, status.link.LocalAxes, kx, ky, kz, krx, 0.0, 0.0, false);
                     }
                     else if (status.link.NodeList.Count == 4)
                     {
@@ -713,11 +713,11 @@ namespace Obdanix.Aster.Core
                         // NodeIndices reorders NodeList, so pairs are formed by index and not by
                         // list position. In each pair, the first call passes true and the second
                         // false.
-                        CloneFactory(anchorNode, status.link.NodeList[status.link.NodeIndices[0]], defaultMaterial, status.link.LocalAxes, kx1, ky1, kz1, 0.0, 0.0, 0.0, true);
-                        CloneFactory(anchorNode, status.link.NodeList[status.link.NodeIndices[1]], defaultMaterial, status.link.LocalAxes, kx1, ky1, kz1, 0.0, 0.0, 0.0, false);
+                        AddLinkSupport(anchorNode, status.link.NodeList[status.link.NodeIndices[0]], defaultMaterial, status.link.LocalAxes, kx1, ky1, kz1, 0.0, 0.0, 0.0, true);
+                        AddLinkSupport(anchorNode, status.link.NodeList[status.link.NodeIndices[1]], defaultMaterial, status.link.LocalAxes, kx1, ky1, kz1, 0.0, 0.0, 0.0, false);
 
-                        CloneFactory(anchorNode, status.link.NodeList[status.link.NodeIndices[2]], defaultMaterial, status.link.LocalAxes, kx2, ky2, kz2, 0.0, 0.0, 0.0, true);
-                        CloneFactory(anchorNode, status.link.NodeList[status.link.NodeIndices[3]], defaultMaterial, status.link.LocalAxes, kx2, ky2, kz2, 0.0, 0.0, 0.0, false);
+                        AddLinkSupport(anchorNode, status.link.NodeList[status.link.NodeIndices[2]], defaultMaterial, status.link.LocalAxes, kx2, ky2, kz2, 0.0, 0.0, 0.0, true);
+                        AddLinkSupport(anchorNode, status.link.NodeList[status.link.NodeIndices[3]], defaultMaterial, status.link.LocalAxes, kx2, ky2, kz2, 0.0, 0.0, 0.0, false);
                     }
                 }
             }
@@ -741,7 +741,7 @@ namespace Obdanix.Aster.Core
             // On failure, kept distant models are discarded, but the working model stays as built.
             if (sign < 0)
             {
-                ViewFactory(AccountCandidateMessage.CancelPrototype(2908), AccountCandidateMessage.CancelPrototype(2912));
+                ShowWarnings(AccountCandidateMessage.CancelPrototype(2908), AccountCandidateMessage.CancelPrototype(2912));
                 _models = null;
             }
 
