@@ -152,13 +152,13 @@ namespace Obdanix.Aster.Core
                         }
                     }
 
-                    linkReport = new TextReport(Path.ChangeExtension(bc._Proxy, AccountCandidateMessage.CancelPrototype(3416)), bc._solvedModel, 50, 0);
+                    linkReport = new TextReport(Path.ChangeExtension(bc._studyFile, AccountCandidateMessage.CancelPrototype(3416)), bc._solvedModel, 50, 0);
                     bc.WriteLinkData(linkReport, flexibilities, linkSolutions);
                 }
 
                 monDispatcher.BeginInvoke(updateProgress, new object[] { AccountCandidateMessage.CancelPrototype(3472) });
                 ((BaseCode)bc._solvedModel.CalculationCode).Warnings = bc.Warnings;
-                bc._solvedModel.CalculationCode.InitCalculation(bc._solvedModel, bc, bc._Proxy, firstElem, lastElem);
+                bc._solvedModel.CalculationCode.InitCalculation(bc._solvedModel, bc, bc._studyFile, firstElem, lastElem);
                 // 96 blanks match the six 16-character header columns.
                 string blanks = new string(' ', 96);
                 string[] headers = new string[]
@@ -602,7 +602,7 @@ namespace Obdanix.Aster.Core
                     AsterSolver.WriteFieldValues(bc._medFile, string.Concat(title, AccountCandidateMessage.CancelPrototype(632)), 1, bc._solvedModel.Restraints.Count, 6, headers[3], blanks, "", nbLoadsets + 1, 0d, envRestraintForces);
                 }
 
-                TextReport report = new TextReport(Path.ChangeExtension(bc._Proxy, AccountCandidateMessage.CancelPrototype(3400)), bc._solvedModel, 50, 0);
+                TextReport report = new TextReport(Path.ChangeExtension(bc._studyFile, AccountCandidateMessage.CancelPrototype(3400)), bc._solvedModel, 50, 0);
                 ((BaseCode)bc._solvedModel.CalculationCode).Output = report;
                 // Per-loadset stress output goes to in-memory reports. Only the report of the
                 // governing loadset is copied into the main report.

@@ -181,7 +181,7 @@ namespace Obdanix.Aster.Core
                             // numberOfPieces, with at least one piece. L is the length of one
                             // piece: either R·tan(θ/2) or the chord 2R·sin(θ/2).
                             int numberOfPieces = (int)Math.Max(bend.Angle / _solvedModel.BendMeshAngle, 1d);
-                            if (issuer)
+                            if (_chordBends)
                             {
                                 L = bend.Radius * Math.Tan(bend.Angle / numberOfPieces / 2);
                             }

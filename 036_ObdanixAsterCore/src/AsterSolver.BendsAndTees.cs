@@ -81,7 +81,7 @@ namespace Obdanix.Aster.Core
 					{
 						#region create intermediate node
 						Node intermediateNode = new Node();
-						intermediateNode.Name = string.Format(AccountCandidateMessage.CancelPrototype(2904), _Consumer++);
+						intermediateNode.Name = string.Format(AccountCandidateMessage.CancelPrototype(2904), _nextNodeNumber++);
 						intermediateNode.IsGenerated = true;
 						// The tangent intersection lies at previous + dl1, so adding dl2 lands on
 						// the arc end.
@@ -225,7 +225,7 @@ namespace Obdanix.Aster.Core
 					{
 						#region Soil Node
 						Node soilNode = new Node();
-						soilNode.Name = string.Format(AccountCandidateMessage.CancelPrototype(2904), _Consumer++);
+						soilNode.Name = string.Format(AccountCandidateMessage.CancelPrototype(2904), _nextNodeNumber++);
 						soilNode.IsGenerated = true;
 						// previous + t·d1 is the tangent intersection; adding t·d2 reaches the
 						// arc.

@@ -307,10 +307,10 @@ namespace Obdanix.Aster.Core
                     case CompareStep.Utilization:
                         asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2452), AccountCandidateMessage.CancelPrototype(2472));
 
-                        // The branches are checked in order. Any entry in m_Utils or a positive
+                        // The branches are checked in order. Any entry in _nodeMasses or a positive
                         // request goes to Summary before RateConnection is called, so
                         // RateConnection is not called on that path.
-                        if (this.m_Utils.Count > 0 || this.request > 0)
+                        if (this._nodeMasses.Count > 0 || this.request > 0)
                         {
                             step = CompareStep.Summary;
                         }
@@ -336,7 +336,7 @@ namespace Obdanix.Aster.Core
                         // positive, the field stays empty.
                         asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), "");
 
-                        if (this.m_Utils.Count > 0)
+                        if (this._nodeMasses.Count > 0)
                         {
                             asterCmd.Add_FfieldFieldValue(AccountCandidateMessage.CancelPrototype(2476));
                         }

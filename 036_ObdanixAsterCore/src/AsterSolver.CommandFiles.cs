@@ -26,10 +26,10 @@ namespace Obdanix.Aster.Core
             // Modal set 0 is the main modal analysis; each named modal set adds one more. Without
             // modal analysis this is zero and no modal files are planned.
             int modalSetCount = _solvedModel.ModalAnalysis ? 1 + _solvedModel.ModalSets.Count : 0;
-            int fileCount = m_Base;
+            int fileCount = _commandFileLimit;
             int casesPerFile = fileCaseCount;
             int modalSetsPerFile = modalSetCount;
-            // Spreads the work over m_Base files. With one file, everything goes into it.
+            // Spreads the work over _commandFileLimit files. With one file, everything goes into it.
             if (fileCount > 1)
             {
                 // Without modal sets, static slots are split evenly, rounding up. For example, 10
@@ -65,10 +65,10 @@ namespace Obdanix.Aster.Core
             }
 
             int casesInFile = 0;
-            // Files are numbered from 1. Names and trailers use m_Iterator - 1, so the first file
+            // Files are numbered from 1. Names and trailers use _commandFileCount - 1, so the first file
             // carries index 0.
-            m_Iterator = 1;
-            m_Error = 0;
+            _commandFileCount = 1;
+            _timeHistoryFileCount = 0;
             StreamWriter streamWriter = new StreamWriter(_workingDirectory + AccountCandidateMessage.CancelPrototype(724), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
             WriteFileHeader(streamWriter);
 
@@ -80,12 +80,12 @@ namespace Obdanix.Aster.Core
                 // new file.
                 if (casesInFile > casesPerFile)
                 {
-                    WriteFileTrailer(_Record + AccountCandidateMessage.CancelPrototype(732) + (m_Iterator - 1), streamWriter);
+                    WriteFileTrailer(_solverStudyPath + AccountCandidateMessage.CancelPrototype(732) + (_commandFileCount - 1), streamWriter);
                     streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(736));
                     streamWriter.Close();
                     casesInFile = 1;
-                    m_Iterator++;
-                    streamWriter = new StreamWriter(String.Format(AccountCandidateMessage.CancelPrototype(740), _workingDirectory, m_Iterator - 1), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
+                    _commandFileCount++;
+                    streamWriter = new StreamWriter(String.Format(AccountCandidateMessage.CancelPrototype(740), _workingDirectory, _commandFileCount - 1), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
                     WriteFileHeader(streamWriter);
                 }
                 NewFactory(staticCase, streamWriter);
@@ -98,12 +98,12 @@ namespace Obdanix.Aster.Core
                 casesInFile++;
                 if (casesInFile > casesPerFile)
                 {
-                    WriteFileTrailer(_Record + AccountCandidateMessage.CancelPrototype(732) + (m_Iterator - 1), streamWriter);
+                    WriteFileTrailer(_solverStudyPath + AccountCandidateMessage.CancelPrototype(732) + (_commandFileCount - 1), streamWriter);
                     streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(736));
                     streamWriter.Close();
                     casesInFile = 1;
-                    m_Iterator++;
-                    streamWriter = new StreamWriter(String.Format(AccountCandidateMessage.CancelPrototype(740), _workingDirectory, m_Iterator - 1), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
+                    _commandFileCount++;
+                    streamWriter = new StreamWriter(String.Format(AccountCandidateMessage.CancelPrototype(740), _workingDirectory, _commandFileCount - 1), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
                     WriteFileHeader(streamWriter);
                 }
                 WriteExternalCases(streamWriter);
@@ -112,9 +112,9 @@ namespace Obdanix.Aster.Core
             // The static file is closed here only if it holds cases and modal sets will not
             // continue in it. On the last permitted file with modal analysis, the modal sets keep
             // writing into the same open file.
-            if (casesInFile > 0 && (m_Iterator < m_Base || !_solvedModel.ModalAnalysis))
+            if (casesInFile > 0 && (_commandFileCount < _commandFileLimit || !_solvedModel.ModalAnalysis))
             {
-                WriteFileTrailer(_Record + AccountCandidateMessage.CancelPrototype(732) + (m_Iterator - 1), streamWriter);
+                WriteFileTrailer(_solverStudyPath + AccountCandidateMessage.CancelPrototype(732) + (_commandFileCount - 1), streamWriter);
                 streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(736));
                 streamWriter.Close();
             }
@@ -149,13 +149,13 @@ namespace Obdanix.Aster.Core
                     modalSetName = "";
                     // This mirrors the close at line 102. A new file is opened only if that file
                     // was actually closed. Otherwise set 0 goes into the open file.
-                    if (casesInFile > 0 && m_Iterator < m_Base)
+                    if (casesInFile > 0 && _commandFileCount < _commandFileLimit)
                     {
-                        m_Iterator++;
-                        streamWriter = new StreamWriter(String.Format(AccountCandidateMessage.CancelPrototype(740), _workingDirectory, m_Iterator - 1), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
+                        _commandFileCount++;
+                        streamWriter = new StreamWriter(String.Format(AccountCandidateMessage.CancelPrototype(740), _workingDirectory, _commandFileCount - 1), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
                         // This extra header line is written only when the main modal set opens its
                         // own file.
-                        if (template < 17.4)
+                        if (_commandVersion < 17.4)
                         {
                             streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(748));
                         }
@@ -173,12 +173,12 @@ namespace Obdanix.Aster.Core
                     // chosen above.
                     if (setsInFile > modalSetsPerFile)
                     {
-                        WriteFileTrailer(_Record + AccountCandidateMessage.CancelPrototype(732) + (m_Iterator - 1), streamWriter);
+                        WriteFileTrailer(_solverStudyPath + AccountCandidateMessage.CancelPrototype(732) + (_commandFileCount - 1), streamWriter);
                         streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(736));
                         streamWriter.Close();
                         setsInFile = 1;
-                        m_Iterator++;
-                        streamWriter = new StreamWriter(String.Format(AccountCandidateMessage.CancelPrototype(740), _workingDirectory, m_Iterator - 1), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
+                        _commandFileCount++;
+                        streamWriter = new StreamWriter(String.Format(AccountCandidateMessage.CancelPrototype(740), _workingDirectory, _commandFileCount - 1), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
                         WriteFileHeader(streamWriter);
                     }
                 }
@@ -194,9 +194,9 @@ namespace Obdanix.Aster.Core
                     {
                         continue;
                     }
-                    // Once m_Error equals DefaultCount, no more time-history cases are written for this
+                    // Once _timeHistoryFileCount equals DefaultCount, no more time-history cases are written for this
                     // set. The warning is added once per modal set that reaches this point.
-                    if (m_Error == DefaultCount)
+                    if (_timeHistoryFileCount == DefaultCount)
                     {
                         Warnings.Add(AccountCandidateMessage.CancelPrototype(752));
                         break;
@@ -278,7 +278,7 @@ namespace Obdanix.Aster.Core
 
             // This closes the file that holds the last modal set. Every earlier file was closed
             // when it rolled over.
-            WriteFileTrailer(_Record + AccountCandidateMessage.CancelPrototype(732) + (m_Iterator - 1), streamWriter);
+            WriteFileTrailer(_solverStudyPath + AccountCandidateMessage.CancelPrototype(732) + (_commandFileCount - 1), streamWriter);
             streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(736));
             streamWriter.Close();
             return 0;

@@ -43,7 +43,7 @@ namespace Obdanix.Aster.Core
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string CallFactory(string path)
         {
-            if (_Order)
+            if (_isPosixSolver)
             {
                 // Drops the second character, the drive colon, and lowercases the first. For
                 // example, "C:\a\b" gives "c/a/b" between the two messages. The path needs at

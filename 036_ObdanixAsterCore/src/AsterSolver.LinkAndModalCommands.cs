@@ -249,7 +249,7 @@ namespace Obdanix.Aster.Core
 
             // The output name ends in the negated mod. For example, mod = 2 appends "-2", and mod
             // = -1 appends "1".
-            file = _Record + Messages.AccountCandidateMessage.CancelPrototype(1264) + (-mod).ToString();
+            file = _solverStudyPath + Messages.AccountCandidateMessage.CancelPrototype(1264) + (-mod).ToString();
             // The run is written last, after every command it depends on has already gone to dna.
             WriteFileTrailer(file, dna);
         }

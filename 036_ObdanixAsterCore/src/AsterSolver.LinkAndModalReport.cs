@@ -122,9 +122,9 @@ namespace Obdanix.Aster.Core
             if(!AccountCandidateMessage.WritePrototype(36))
                 return;
 
-            // The report is written next to _Proxy with a changed extension. Its 50 and 0
+            // The report is written next to _studyFile with a changed extension. Its 50 and 0
             // arguments stay as given.
-            TextReport mySolutionReport = new TextReport(Path.ChangeExtension(_Proxy, AccountCandidateMessage.CancelPrototype(396)), this._solvedModel, 50, 0);
+            TextReport mySolutionReport = new TextReport(Path.ChangeExtension(_studyFile, AccountCandidateMessage.CancelPrototype(396)), this._solvedModel, 50, 0);
             string massUnits = String.Concat(AccountCandidateMessage.CancelPrototype(252), this._solvedModel.OutUnits.GetUnitLabel(UNIT.Mass), AccountCandidateMessage.CancelPrototype(276)).PadLeft(12);
             string frequencyUnits = AccountCandidateMessage.CancelPrototype(400).PadLeft(12);
 
@@ -149,10 +149,10 @@ namespace Obdanix.Aster.Core
                 if(!File.Exists(totalMassFile))
                     break;
                 StreamReader sr = new StreamReader(totalMassFile);
-                // The total-mass file has a header whose length depends on the template value: 7
+                // The total-mass file has a header whose length depends on the command version: 7
                 // lines below 17.4, 6 from 17.4 up. The next line holds the value; an empty file
                 // makes ReadLine return null and Trim throw.
-                line2skip = template < 17.4 ? 7 : 6;
+                line2skip = _commandVersion < 17.4 ? 7 : 6;
                 for(int i = 0; i < line2skip; i++)
                     sr.ReadLine();
                 bufferLine = sr.ReadLine().Trim();
@@ -170,10 +170,10 @@ namespace Obdanix.Aster.Core
                 if(!File.Exists(summaryFile))
                     break;
                 sr = new StreamReader(summaryFile);
-                // The summary header is 7 lines below template 17.4 and 8 from 17.4 up, one more
+                // The summary header is 7 lines below command version 17.4 and 8 from 17.4 up, one more
                 // than the total-mass file in newer templates. Getting this wrong makes header
                 // text parse as mode rows.
-                line2skip = template < 17.4 ? 7 : 8;
+                line2skip = _commandVersion < 17.4 ? 7 : 8;
                 for(int i = 0; i < line2skip; i++)
                     sr.ReadLine();
                 while((bufferLine = sr.ReadLine()) != null)

@@ -155,10 +155,10 @@ namespace Obdanix.Aster.Core
                         gravity.Y = -1.0;
                 }
 
-                // Lumped node masses, plus any extra entry in param for the same node, are turned
+                // Lumped node masses, plus any extra entry in _contentMasses for the same node, are turned
                 // into nodal forces. A node whose total acceleration is exactly zero is skipped
                 // and gets no entry.
-                foreach (var nodeMass in m_Utils)
+                foreach (var nodeMass in _nodeMasses)
                 {
                     var acceleration = gravity;
                     if (loadCase.StaticAccelerations != null)
@@ -180,7 +180,7 @@ namespace Obdanix.Aster.Core
                         nodeLoadVectors[nodeMass.Key] = FodderVector;
                     }
                     var mass = nodeMass.Value;
-                    if (param.TryGetValue(nodeMass.Key, out var additionalMass))
+                    if (_contentMasses.TryGetValue(nodeMass.Key, out var additionalMass))
                         mass += additionalMass;
 
                     // Example: a mass of 10 with acceleration (0,0,-1) gives FZ = -98.0665.

@@ -152,9 +152,9 @@ namespace Obdanix.Aster.Core
                 else
                 {
                     Node node3 = new Node();
-                    // Generated nodes are numbered from the shared _Consumer counter, which keeps
+                    // Generated nodes are numbered from the shared _nextNodeNumber counter, which keeps
                     // their names unique across elements.
-                    node3.Name = string.Format(AccountCandidateMessage.CancelPrototype(2904), _Consumer++);
+                    node3.Name = string.Format(AccountCandidateMessage.CancelPrototype(2904), _nextNodeNumber++);
                     node3.IsGenerated = true;
                     // Each generated node is offset from the previous node by one piece, which
                     // chains the nodes along the element.
@@ -307,7 +307,7 @@ namespace Obdanix.Aster.Core
 
                 Vector3D offset = (position - previous) * axis;
                 Node node = new Node();
-                node.Name = string.Format(AccountCandidateMessage.CancelPrototype(2904), _Consumer++);
+                node.Name = string.Format(AccountCandidateMessage.CancelPrototype(2904), _nextNodeNumber++);
                 node.IsGenerated = true;
                 node.Coor = startNode.Coor + offset;
                 node.Elements = new List<Element>()

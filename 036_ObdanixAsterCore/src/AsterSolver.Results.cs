@@ -163,7 +163,7 @@ namespace Obdanix.Aster.Core
         {
             // Set before opening so CloseResults releases the file handle even if the scan below
             // throws.
-            _Authentication = true;
+            _isResultsOpen = true;
             OpenMED(medfile, ref _medFile);
 
             _loadCases = new List<LoadCase>();
@@ -216,7 +216,7 @@ namespace Obdanix.Aster.Core
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public bool OpenResults()
         {
-            OpenResults(Path.ChangeExtension(_Proxy, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(608)));
+            OpenResults(Path.ChangeExtension(_studyFile, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(608)));
             return true;
         }
 
@@ -225,10 +225,10 @@ namespace Obdanix.Aster.Core
         {
             // Guarded so a second close, or a close without an open, does not release the handle
             // twice.
-            if (_Authentication)
+            if (_isResultsOpen)
             {
                 CloseMED(_medFile);
-                _Authentication = false;
+                _isResultsOpen = false;
             }
         }
 

@@ -88,7 +88,7 @@ namespace Obdanix.Aster.Core
                     // only linked solution while the remote studies are solved, so they read the
                     // current results.
                     AsterSolver solver = new AsterSolver(this);
-                    solver.OpenResults(Path.ChangeExtension(_Proxy, ".data"));
+                    solver.OpenResults(Path.ChangeExtension(_studyFile, ".data"));
                     _solutions = new Dictionary<int, IMechanicalSolution>();
                     _solutions[ModelHelper.currentStudy.Id] = solver;
 
@@ -96,9 +96,9 @@ namespace Obdanix.Aster.Core
 
                     // These four fields are overwritten for every remote study. They are saved
                     // here so the current study can be restored after the loop.
-                    var x = _Proxy;
+                    var x = _studyFile;
                     var y = _workingDirectory;
-                    var z = _Record;
+                    var z = _solverStudyPath;
                     var  m = _solvedModel;
 
                     // The current study's warnings are kept under a banner, and each remote
@@ -115,10 +115,10 @@ namespace Obdanix.Aster.Core
                         var study = ModelHelper.distantStructures.datas[i].study;
 
                         _workingDirectory = study.StudyDirectory;
-                        _Record = CallFactory(_workingDirectory);
+                        _solverStudyPath = CallFactory(_workingDirectory);
                         // Remote results are written beside the remote study as "<StudyName>_RV",
                         // so its own result files are not overwritten.
-                        _Proxy = _workingDirectory + @"\" + study.StudyName + @"_RV";
+                        _studyFile = _workingDirectory + @"\" + study.StudyName + @"_RV";
                         // The remote model is taken from value by the same index as
                         // distantStructures.datas, so both lists must stay in the same order.
                         _solvedModel = this._models[i];
@@ -149,9 +149,9 @@ namespace Obdanix.Aster.Core
                     solver.Dispose();
                     _solutions = null;
 
-                    _Proxy = x;
+                    _studyFile = x;
                     _workingDirectory = y;
-                    _Record = z;
+                    _solverStudyPath = z;
                     _solvedModel = m;
                     // The indices are rebuilt again because the restored model is the one that
                     // OpenResults and the getters expose.
@@ -165,8 +165,8 @@ namespace Obdanix.Aster.Core
             finally
                 {
                 // This runs on every exit path, including the early -1 returns, so a warning file
-                // is always written for whatever _Proxy points at when the method leaves.
-                File.WriteAllLines(Path.ChangeExtension(_Proxy, ".wrn"), Warnings, Encoding.GetEncoding("iso-8859-1"));
+                // is always written for whatever _studyFile points at when the method leaves.
+                File.WriteAllLines(Path.ChangeExtension(_studyFile, ".wrn"), Warnings, Encoding.GetEncoding("iso-8859-1"));
                 VisitFactory();
                 }
             return retValue;
@@ -182,28 +182,28 @@ namespace Obdanix.Aster.Core
             // new results. export holds the path that failed, for the message.
             try
                 {
-                export = Path.ChangeExtension(_Proxy, ".wrn");
+                export = Path.ChangeExtension(_studyFile, ".wrn");
                 if (File.Exists(export)) File.Delete(export);
 
-                export = Path.ChangeExtension(_Proxy, ".debugS");
+                export = Path.ChangeExtension(_studyFile, ".debugS");
                 if (File.Exists(export)) File.Delete(export);
 
-                export = Path.ChangeExtension(_Proxy, ".ety");
+                export = Path.ChangeExtension(_studyFile, ".ety");
                 if (File.Exists(export)) File.Delete(export);
 
-                export = Path.ChangeExtension(_Proxy, ".resu");
+                export = Path.ChangeExtension(_studyFile, ".resu");
                 if (File.Exists(export)) File.Delete(export);
 
-                export = Path.ChangeExtension(_Proxy, ".med");
+                export = Path.ChangeExtension(_studyFile, ".med");
                 if (File.Exists(export)) File.Delete(export);
 
-                export = Path.ChangeExtension(_Proxy, ".rmed");
+                export = Path.ChangeExtension(_studyFile, ".rmed");
                 if (File.Exists(export)) File.Delete(export);
 
-                export = Path.ChangeExtension(_Proxy, ".noder");
+                export = Path.ChangeExtension(_studyFile, ".noder");
                 if (File.Exists(export)) File.Delete(export);
 
-                export = Path.ChangeExtension(_Proxy, ".err");
+                export = Path.ChangeExtension(_studyFile, ".err");
                 if (File.Exists(export)) File.Delete(export);
                 }
             catch (Exception)
@@ -230,7 +230,7 @@ namespace Obdanix.Aster.Core
                     CloseMED(_medFile);
                     // The ".logp2" file is the proof that the job actually ran. Without it the run
                     // is reported as failed even though AddFactory returned 0.
-                    export = Path.ChangeExtension(_Proxy, ".logp2");
+                    export = Path.ChangeExtension(_studyFile, ".logp2");
                     if (!File.Exists(export))
                         {
                         MessageBox.Show("The solver cannot run the analysis " +
@@ -252,7 +252,7 @@ namespace Obdanix.Aster.Core
 
             // Warnings are written after each job, so every remote study's directory also gets its
             // own ".wrn".
-            File.WriteAllLines(Path.ChangeExtension(_Proxy, ".wrn"), Warnings, Encoding.GetEncoding("iso-8859-1"));
+            File.WriteAllLines(Path.ChangeExtension(_studyFile, ".wrn"), Warnings, Encoding.GetEncoding("iso-8859-1"));
             return value;
             }
         #region implementation

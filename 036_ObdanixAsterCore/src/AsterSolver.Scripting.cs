@@ -31,9 +31,9 @@ namespace Obdanix.Aster.Core
             var convert = AccountCandidateMessage.CancelPrototype(612) + ((LoadCase)product.thfcase).Number;
 
             // The time histories come either from the named event or from the file path in
-            // _Predicate. With neither, the case is skipped with a warning and nothing is written
+            // _timeHistoryFile. With neither, the case is skipped with a warning and nothing is written
             // to the stream.
-            if (string.IsNullOrEmpty(product.thfcase.Event) && _Predicate == "")
+            if (string.IsNullOrEmpty(product.thfcase.Event) && _timeHistoryFile == "")
             {
                 Warnings.Add(String.Format(AccountCandidateMessage.CancelPrototype(1452), ((LoadCase)product.thfcase).Number));
                 return;
@@ -54,18 +54,18 @@ namespace Obdanix.Aster.Core
             else
             {
                 th_event = new THFEvent();
-                // With no event name, the histories are read from the file at _Predicate. A failed
+                // With no event name, the histories are read from the file at _timeHistoryFile. A failed
                 // read skips the case the same way.
-                if (!th_event.ReadThfFile(_Predicate, _solvedModel))
+                if (!th_event.ReadThfFile(_timeHistoryFile, _solvedModel))
                 {
                     Warnings.Add(String.Format(AccountCandidateMessage.CancelPrototype(1456), ((LoadCase)product.thfcase).Number));
                     return;
                 }
             }
 
-            // The data file name includes m_Error, so each case that gets this far writes its own
+            // The data file name includes _timeHistoryFileCount, so each case that gets this far writes its own
             // file. Passing false opens the file for overwrite, not append.
-            var ascenStr = new StreamWriter(String.Format(AccountCandidateMessage.CancelPrototype(1468), _workingDirectory, m_Error), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
+            var ascenStr = new StreamWriter(String.Format(AccountCandidateMessage.CancelPrototype(1468), _workingDirectory, _timeHistoryFileCount), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
             for (int i = 0; i < th_event.NbTimeSteps; i++)
             {
                 string temp = "";
@@ -85,9 +85,9 @@ namespace Obdanix.Aster.Core
             for (int j = 0; j < th_event.NbFunctions; j++)
             {
                 command = new AsterCommand(AccountCandidateMessage.CancelPrototype(1476), String.Format(AccountCandidateMessage.CancelPrototype(1260), j), "");
-                // The unit number 90 + m_Error pairs each function with the data file written just
+                // The unit number 90 + _timeHistoryFileCount pairs each function with the data file written just
                 // above for this case.
-                command.AddField(AccountCandidateMessage.CancelPrototype(1480), String.Format(AccountCandidateMessage.CancelPrototype(1484), 90 + m_Error));
+                command.AddField(AccountCandidateMessage.CancelPrototype(1480), String.Format(AccountCandidateMessage.CancelPrototype(1484), 90 + _timeHistoryFileCount));
                 command.AddField(AccountCandidateMessage.CancelPrototype(1488), AccountCandidateMessage.CancelPrototype(1492));
                 command.AddField(AccountCandidateMessage.CancelPrototype(1496), AccountCandidateMessage.CancelPrototype(1500));
                 // The file columns are counted from 1 and column 1 is the time, so function j sits
@@ -98,7 +98,7 @@ namespace Obdanix.Aster.Core
             }
             // Increments only after both the file and the function commands use the current value.
             // The next case then gets a new file name and a new unit.
-            m_Error++;
+            _timeHistoryFileCount++;
 
             // The last time in the history sets the end of the integration. This assumes the event
             // has at least one time step.
@@ -412,9 +412,9 @@ namespace Obdanix.Aster.Core
             command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(852), AccountCandidateMessage.CancelPrototype(1736));
             command.Output(stream);
 
-            // The label combines _Record with the load case number, so each case gets its own
+            // The label combines _solverStudyPath with the load case number, so each case gets its own
             // label.
-            WriteFileTrailer(_Record + AccountCandidateMessage.CancelPrototype(1264) + ((LoadCase)product.thfcase).Number, stream);
+            WriteFileTrailer(_solverStudyPath + AccountCandidateMessage.CancelPrototype(1264) + ((LoadCase)product.thfcase).Number, stream);
         }
 
     }

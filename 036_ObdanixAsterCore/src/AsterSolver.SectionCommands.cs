@@ -426,13 +426,13 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
             }
         }
 
-        if (m_Utils.Count > 0)
+        if (_nodeMasses.Count > 0)
         {
             if (modal || staticCase.Weight != WeightOption.None || staticCase.StaticAccelerations != null)
             {
-                foreach (Node node in param.Keys.ToList())
+                foreach (Node node in _contentMasses.Keys.ToList())
                 {
-                    param[node] = 0.0;
+                    _contentMasses[node] = 0.0;
                 }
 
                 foreach (Bellow bellow in _solvedModel.Elements.Where(element => element is Bellow))
@@ -440,18 +440,18 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
                     double fillRatio = CreateFactory(bellow, staticCase, 0);
                     Vector3D bellowLength = bellow.DL;
                     double halfMass = bellowLength.Length * Math.PI * bellow.ContentDiameter * bellow.ContentDiameter * fillRatio * 999.552 / 8.0;
-                    param[bellow.Node1] = param[bellow.Node1] + halfMass;
-                    param[bellow.Node2] = param[bellow.Node2] + halfMass;
+                    _contentMasses[bellow.Node1] = _contentMasses[bellow.Node1] + halfMass;
+                    _contentMasses[bellow.Node2] = _contentMasses[bellow.Node2] + halfMass;
                 }
             }
 
             if (modal)
             {
-                foreach (KeyValuePair<Node, double> entry in m_Utils)
+                foreach (KeyValuePair<Node, double> entry in _nodeMasses)
                 {
                     command.Add_FfieldFieldSet();
                     double mass = entry.Value;
-                    if (param.TryGetValue(entry.Key, out double contentMass))
+                    if (_contentMasses.TryGetValue(entry.Key, out double contentMass))
                     {
                         mass += contentMass;
                     }

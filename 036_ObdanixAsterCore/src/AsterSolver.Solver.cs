@@ -17,36 +17,36 @@ namespace Obdanix.Aster.Core
     public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolution, IJointSolution
     {
         /// <summary>Study file of the run; the command, result and warning files sit beside it.</summary>
-        private string _Proxy;
+        private string _studyFile;
         /// <summary>Study path as the solver reads it (see CallFactory).</summary>
-        private string _Record;
+        private string _solverStudyPath;
         /// <summary>Time-history file of the run, empty when the cases give the events.</summary>
-        private string _Predicate;
+        private string _timeHistoryFile;
         /// <summary>Set when the solver is a POSIX-style launcher (custom solver).</summary>
-        private bool _Order;
+        private bool _isPosixSolver;
         /// <summary>The solver program the settings name.</summary>
         private string _solverPath;
         /// <summary>Command files written by WriteCommandFiles, and files the run is split over.</summary>
-        private int m_Iterator;
-        private int m_Base = 1;
+        private int _commandFileCount;
+        private int _commandFileLimit = 1;
         /// <summary>Time-history files written so far in the current command file.</summary>
-        private int m_Error;
+        private int _timeHistoryFileCount;
         /// <summary>Next number of a generated node.</summary>
-        private int _Consumer;
+        private int _nextNodeNumber;
         /// <summary>Version of the solver's command syntax.</summary>
-        private double template;
+        private double _commandVersion;
         /// <summary>Bends are cut into chords rather than tangent lengths.</summary>
-        private bool issuer;
+        private bool _chordBends;
         /// <summary>Set while the results file is open for reading.</summary>
-        private bool _Authentication;
+        private bool _isResultsOpen;
         /// <summary>Hidden-flag index of the stress reader.</summary>
         private int m_Global;
         /// <summary>Counts of the model's items written by WriteElementGroups and WriteSectionCharacteristics.</summary>
         private int request, rules, m_Database, _Annotation, m_Pool, _Queue, _Dispatcher, helper, _Rule;
         private int code, strategy, _Wrapper, _Getter, m_Collection, m_Facade;
         /// <summary>Lumped masses of the nodes, and the content masses added to them.</summary>
-        private Dictionary<Node, double> m_Utils = new Dictionary<Node, double>();
-        private Dictionary<Node, double> param = new Dictionary<Node, double>();
+        private Dictionary<Node, double> _nodeMasses = new Dictionary<Node, double>();
+        private Dictionary<Node, double> _contentMasses = new Dictionary<Node, double>();
         /// <summary>Group keys of the restraints (linear and non-linear).</summary>
         private string[] _Field = new string[0];
         private string[] customer = new string[0];
@@ -67,11 +67,11 @@ namespace Obdanix.Aster.Core
             _solverPath = solverPath ?? "";
             _model = model;
             _solvedModel = model;
-            _Proxy = studyFile ?? "";
-            _Predicate = thfFile ?? "";
-            _Order = useCustomSolver;
-            _workingDirectory = Path.GetDirectoryName(_Proxy) ?? "";
-            _Record = CallFactory(_workingDirectory);
+            _studyFile = studyFile ?? "";
+            _timeHistoryFile = thfFile ?? "";
+            _isPosixSolver = useCustomSolver;
+            _workingDirectory = Path.GetDirectoryName(_studyFile) ?? "";
+            _solverStudyPath = CallFactory(_workingDirectory);
             Warnings = new List<string>();
             _loadCases = new List<LoadCase>();
             _times = new List<double>();
@@ -80,17 +80,17 @@ namespace Obdanix.Aster.Core
             _springStiffnesses = new Dictionary<Spring, Tuple<double, double, double>>();
             _soilSprings = new List<SoilSpring>();
             _medFile = IntPtr.Zero;
-            _Consumer = 1;
+            _nextNodeNumber = 1;
         }
 
         /// <summary>A solver over the same study and settings as another, with its own results.</summary>
         public AsterSolver(AsterSolver other)
-            : this(other._solverPath, other._model, other._Proxy, other._Predicate, other._Order)
+            : this(other._solverPath, other._model, other._studyFile, other._timeHistoryFile, other._isPosixSolver)
         {
             _solvedModel = other._solvedModel;
             IgnoreWarnings = other.IgnoreWarnings;
-            m_Base = other.m_Base;
-            template = other.template;
+            _commandFileLimit = other._commandFileLimit;
+            _commandVersion = other._commandVersion;
         }
 
         /// <summary>Readies the tables of one run: restraint group keys and node masses.</summary>
@@ -100,8 +100,8 @@ namespace Obdanix.Aster.Core
             int restraintCount = _solvedModel.Restraints.Count == 0 ? 0 : _solvedModel.Restraints.Max(r => r.Index) + 1;
             _Field = Enumerable.Repeat("", restraintCount).ToArray();
             customer = Enumerable.Repeat("", restraintCount).ToArray();
-            m_Utils = new Dictionary<Node, double>();
-            param = new Dictionary<Node, double>();
+            _nodeMasses = new Dictionary<Node, double>();
+            _contentMasses = new Dictionary<Node, double>();
             _isCancelled = false;
         }
 
@@ -121,17 +121,17 @@ namespace Obdanix.Aster.Core
         [MethodImpl(MethodImplOptions.NoInlining)]
         private int AddFactory()
         {
-            if (_solverPath == "" || (!_Order && !File.Exists(_solverPath)))
+            if (_solverPath == "" || (!_isPosixSolver && !File.Exists(_solverPath)))
             {
                 Warnings.Add("The solver " + _solverPath + " cannot be found.");
                 return -1;
             }
             var processes = new List<Process>();
-            for (int index = 0; index < m_Iterator; index++)
+            for (int index = 0; index < _commandFileCount; index++)
             {
                 string commandFile = index == 0 ? _workingDirectory + AccountCandidateMessage.CancelPrototype(724)
                     : string.Format(AccountCandidateMessage.CancelPrototype(740), _workingDirectory, index);
-                var start = new ProcessStartInfo(_solverPath, "\"" + (_Order ? CallFactory(commandFile) : commandFile) + "\"")
+                var start = new ProcessStartInfo(_solverPath, "\"" + (_isPosixSolver ? CallFactory(commandFile) : commandFile) + "\"")
                 {
                     WorkingDirectory = _workingDirectory,
                     UseShellExecute = false,
@@ -148,7 +148,7 @@ namespace Obdanix.Aster.Core
                 }
             }
             _processes = processes.ToArray();
-            var monitor = new ExecutionMonitor(_processes, _workingDirectory, m_Iterator);
+            var monitor = new ExecutionMonitor(_processes, _workingDirectory, _commandFileCount);
             return monitor.ShowDialog() == true ? 0 : -1;
         }
 

@@ -124,7 +124,7 @@ namespace Obdanix.Aster.Core
             // Solvers older than 17.4 need the per-direction support motions and combination
             // groups spelled out by hand. Newer versions take the grouped form written in the else
             // branch.
-            if (template < 17.4)
+            if (_commandVersion < 17.4)
             {
                 cmd.Add_Ffield(AccountCandidateMessage.CancelPrototype(1044));
 
@@ -386,7 +386,7 @@ namespace Obdanix.Aster.Core
 
             // The run name joins the record prefix and the load case number, matching the per-case
             // set name.
-            WriteFileTrailer(_Record + AccountCandidateMessage.CancelPrototype(1264) + ((LoadCase)printer.rcase).Number.ToString(), m_hOut);
+            WriteFileTrailer(_solverStudyPath + AccountCandidateMessage.CancelPrototype(1264) + ((LoadCase)printer.rcase).Number.ToString(), m_hOut);
         }
         #endregion
     }

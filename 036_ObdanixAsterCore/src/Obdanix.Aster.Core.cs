@@ -66,7 +66,7 @@ namespace Obdanix.Aster.Core
 
             // An existing mesh file is made writable and deleted first, so a read-only file left
             // behind does not block the new write.
-            string meshFile = Path.ChangeExtension(_Proxy, AccountCandidateMessage.CancelPrototype(608));
+            string meshFile = Path.ChangeExtension(_studyFile, AccountCandidateMessage.CancelPrototype(608));
             if (File.Exists(meshFile))
             {
                 File.SetAttributes(meshFile, FileAttributes.Normal);
@@ -85,7 +85,7 @@ namespace Obdanix.Aster.Core
             StringBuilder meshName = new StringBuilder(65);
             byte[] elementNames = null;
 
-            for (int resultIndex = 0; resultIndex < m_Iterator; resultIndex++)
+            for (int resultIndex = 0; resultIndex < _commandFileCount; resultIndex++)
             {
                 IntPtr handle = IntPtr.Zero;
                 OpenMED(string.Format(AccountCandidateMessage.CancelPrototype(676),

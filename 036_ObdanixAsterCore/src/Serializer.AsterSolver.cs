@@ -20,7 +20,7 @@ namespace Obdanix.Aster.Core
             _springStiffnesses = new Dictionary<Spring, Tuple<double, double, double>>();
             _soilSprings = new List<SoilSpring>();
             _linkSprings = new Dictionary<StructLink, Spring>();
-            _Consumer = 1;
+            _nextNodeNumber = 1;
 
             // The working model starts as the result of CreateAnalysisModel on the source model. The lists
             // below are then replaced by new lists, so items can be appended without touching the
@@ -534,7 +534,7 @@ namespace Obdanix.Aster.Core
                     // Create the Support Node.
                     Node anchorNode = new Node
                     {
-                        Name = string.Format(AccountCandidateMessage.CancelPrototype(2904), _Consumer++),
+                        Name = string.Format(AccountCandidateMessage.CancelPrototype(2904), _nextNodeNumber++),
                         IsGenerated = true,
                         Coor = external.Coor
                     };
@@ -565,7 +565,7 @@ namespace Obdanix.Aster.Core
                     {
                         Node linkNode = new Node
                         {
-                            Name = string.Format(AccountCandidateMessage.CancelPrototype(2904), _Consumer++),
+                            Name = string.Format(AccountCandidateMessage.CancelPrototype(2904), _nextNodeNumber++),
                             IsGenerated = true,
                             Coor = external.Coor
                         };
