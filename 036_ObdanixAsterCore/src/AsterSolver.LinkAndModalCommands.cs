@@ -23,22 +23,22 @@ namespace Obdanix.Aster.Core
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void WriteExternalCases
-          (StreamWriter dna)
+          (StreamWriter writer)
         {
             AsterCommand cmd;
-            List<string> pipeFiles;
+            List<string> groupNames;
 
-            int count;
-            int ctr1;
-            NodeLink lnk = null;
-            int man;
-            int man2;
-            string file;
+            int linkIndex;
+            int index;
+            NodeLink link = null;
+            int nodeIndex;
+            int dof;
+            string groupName;
 
             // Both setup calls run before any command is written, so their output comes first in
-            // dna. WriteExternalCases passes a null case, while WriteModalSet passes its StaticCase.
-            WriteElementGroups(null, true, dna);
-            WriteSectionCharacteristics(null, true, dna);
+            // writer. WriteExternalCases passes a null case, while WriteModalSet passes its StaticCase.
+            WriteElementGroups(null, true, writer);
+            WriteSectionCharacteristics(null, true, writer);
 
             cmd = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(1268), Messages.AccountCandidateMessage.CancelPrototype(856), "");
             cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1028), Messages.AccountCandidateMessage.CancelPrototype(1032));
@@ -46,67 +46,67 @@ namespace Obdanix.Aster.Core
             cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1276), Messages.AccountCandidateMessage.CancelPrototype(1280));
             cmd.Add_FfieldField(
                 "", Messages.AccountCandidateMessage.CancelPrototype(1284));
-            cmd.Output(dna);
+            cmd.Output(writer);
 
-            // pipeFiles records every group name in creation order. The element command and the
+            // groupNames records every group name in creation order. The element command and the
             // later list command both walk it, so all three stay aligned only if names are added
             // exactly once, here.
-            pipeFiles = new List<string>();
-            for (count = 0; count < _solvedModel.Links.Count; count++)
+            groupNames = new List<string>();
+            for (linkIndex = 0; linkIndex < _solvedModel.Links.Count; linkIndex++)
             {
-                // Entries that are not NodeLink are skipped, but count still advances over them.
+                // Entries that are not NodeLink are skipped, but linkIndex still advances over them.
                 // Names therefore keep the link's position in the full list, not its position
                 // among NodeLink entries.
-                lnk = _solvedModel.Links[count] as NodeLink;
-                if (lnk == null)
+                link = _solvedModel.Links[linkIndex] as NodeLink;
+                if (link == null)
                     continue;
 
                 // Each linked node contributes up to six degrees of freedom, numbered 0 to 5, and
                 // only those for which IsActiveDof returns true produce a group. A link with no
-                // active degrees of freedom writes nothing here and adds nothing to pipeFiles.
-                for (man = 0; man < lnk.NodeList.Count; man++)
+                // active degrees of freedom writes nothing here and adds nothing to groupNames.
+                for (nodeIndex = 0; nodeIndex < link.NodeList.Count; nodeIndex++)
                 {
-                    for (man2 = 0; man2 < 6; man2++)
+                    for (dof = 0; dof < 6; dof++)
                     {
-                        if (!lnk.IsActiveDof(man, man2))
+                        if (!link.IsActiveDof(nodeIndex, dof))
                             continue;
 
                         // The group name is built from the link position in _solvedModel.Links, the
                         // node position within the link and the dof index. Link 2, node 1, dof 4
                         // gives the arguments (2, 1, 4), so each triple yields a distinct name as
                         // long as the format uses all three.
-                        file = string.Format(Messages.AccountCandidateMessage.CancelPrototype(1288), count, man, man2);
-                        pipeFiles.Add(file);
+                        groupName = string.Format(Messages.AccountCandidateMessage.CancelPrototype(1288), linkIndex, nodeIndex, dof);
+                        groupNames.Add(groupName);
 
-                        cmd = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(1268), file, "");
+                        cmd = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(1268), groupName, "");
                         cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1028), Messages.AccountCandidateMessage.CancelPrototype(1032));
                         cmd.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(1292));
-                        cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1276), string.Format(Messages.AccountCandidateMessage.CancelPrototype(1296), lnk.NodeList[man].Index));
+                        cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1276), string.Format(Messages.AccountCandidateMessage.CancelPrototype(1296), link.NodeList[nodeIndex].Index));
 
-                        // Indices 0-2 select a translational direction along lnk.LocalAxes[man2];
-                        // indices 3-5 reuse the same three axes through man2 - 3, so a rotation
+                        // Indices 0-2 select a translational direction along link.LocalAxes[dof];
+                        // indices 3-5 reuse the same three axes through dof - 3, so a rotation
                         // about axis k uses the vector of translation k. LocalAxes therefore needs
                         // at least three entries.
-                        if (man2 < 3)
+                        if (dof < 3)
                         {
                             cmd.Add_FfieldField(
                                 "",
                               string.Format(Messages.AccountCandidateMessage.CancelPrototype(1300),
-                                lnk.LocalAxes[man2].X,
-                                lnk.LocalAxes[man2].Y,
-                                lnk.LocalAxes[man2].Z));
+                                link.LocalAxes[dof].X,
+                                link.LocalAxes[dof].Y,
+                                link.LocalAxes[dof].Z));
                         }
                         else
                         {
                             cmd.Add_FfieldField(
                                 "",
                                 string.Format(Messages.AccountCandidateMessage.CancelPrototype(1304),
-                                lnk.LocalAxes[man2 - 3].X,
-                                lnk.LocalAxes[man2 - 3].Y,
-                                lnk.LocalAxes[man2 - 3].Z));
+                                link.LocalAxes[dof - 3].X,
+                                link.LocalAxes[dof - 3].Y,
+                                link.LocalAxes[dof - 3].Z));
                         }
 
-                        cmd.Output(dna);
+                        cmd.Output(writer);
                     }
                 }
             }
@@ -119,63 +119,63 @@ namespace Obdanix.Aster.Core
             cmd.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(1316));
             // Each group written above gets its own field set, and its name is used twice: once
             // wrapped in the same delimiter on both sides, and once bare.
-            foreach (string pipeFile in pipeFiles)
+            foreach (string name in groupNames)
             {
                 cmd.Add_FfieldFieldSet();
-                cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1320), Messages.AccountCandidateMessage.CancelPrototype(1324) + pipeFile + Messages.AccountCandidateMessage.CancelPrototype(1324));
-                cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1328), pipeFile);
+                cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1320), Messages.AccountCandidateMessage.CancelPrototype(1324) + name + Messages.AccountCandidateMessage.CancelPrototype(1324));
+                cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1328), name);
             }
             cmd.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(1176));
             cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1180), Messages.AccountCandidateMessage.CancelPrototype(1172));
             cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1184), Messages.AccountCandidateMessage.CancelPrototype(1188));
-            cmd.Output(dna);
+            cmd.Output(writer);
 
             cmd = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(1204), Messages.AccountCandidateMessage.CancelPrototype(604), "");
             cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1208), Messages.AccountCandidateMessage.CancelPrototype(604));
             cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1212), Messages.AccountCandidateMessage.CancelPrototype(604));
             cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1216), Messages.AccountCandidateMessage.CancelPrototype(1220));
             cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1224), Messages.AccountCandidateMessage.CancelPrototype(1228));
-            cmd.Output(dna);
-            DefineFactory(Messages.AccountCandidateMessage.CancelPrototype(604), 0, dna);
+            cmd.Output(writer);
+            DefineFactory(Messages.AccountCandidateMessage.CancelPrototype(604), 0, writer);
 
             cmd = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(844), "", "");
             cmd.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(848));
             cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(852), Messages.AccountCandidateMessage.CancelPrototype(604));
             cmd.Add_FfieldFieldSet();
             cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(852), Messages.AccountCandidateMessage.CancelPrototype(856));
-            foreach (string pipeFile in pipeFiles)
+            foreach (string name in groupNames)
             {
                 cmd.Add_FfieldFieldSet();
-                cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(852), pipeFile);
+                cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(852), name);
             }
             cmd.Add_FfieldFieldSet();
             cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(852), Messages.AccountCandidateMessage.CancelPrototype(860));
             // Math.Max(helper, 1) makes sure at least one numbered entry is emitted, even when
             // helper is zero or negative. With helper = 3 the entries are numbered 0, 1 and 2.
-            for (ctr1 = 0; ctr1 < Math.Max(helper, 1); ctr1++)
+            for (index = 0; index < Math.Max(helper, 1); index++)
             {
                 cmd.Add_FfieldFieldSet();
-                cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(852), string.Format(Messages.AccountCandidateMessage.CancelPrototype(864), ctr1));
+                cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(852), string.Format(Messages.AccountCandidateMessage.CancelPrototype(864), index));
             }
             cmd.Add_FfieldFieldSet();
             cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(852), Messages.AccountCandidateMessage.CancelPrototype(868));
-            cmd.Output(dna);
+            cmd.Output(writer);
         }
 
         /// <summary>
-        /// Writes the analysis section for one static case. It emits the header group, the material
+        /// Writes the analysis section for one modal set. It emits the header group, the material
         /// or mass command, the load command, the material assignment, the definition and then the
-        /// run. Gravity takes precedence: con is used only when grav is exactly zero.
+        /// run. The cut-off frequency takes precedence: maxModes is used only when cutOffFrequency is exactly zero.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void WriteModalSet
-          (int mod, double grav, int con, StaticCase sta, StreamWriter dna)
+          (int setIndex, double cutOffFrequency, int maxModes, StaticCase refCase, StreamWriter writer)
         {
             AsterCommand cmd;
             string file;
 
-            WriteElementGroups(sta, true, dna);
-            WriteSectionCharacteristics(sta, true, dna);
+            WriteElementGroups(refCase, true, writer);
+            WriteSectionCharacteristics(refCase, true, writer);
 
             cmd = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(1268), Messages.AccountCandidateMessage.CancelPrototype(856), "");
             cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1028), Messages.AccountCandidateMessage.CancelPrototype(1032));
@@ -183,7 +183,7 @@ namespace Obdanix.Aster.Core
             cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1276), Messages.AccountCandidateMessage.CancelPrototype(1280));
             cmd.Add_FfieldField(
                 "", Messages.AccountCandidateMessage.CancelPrototype(1284));
-            cmd.Output(dna);
+            cmd.Output(writer);
 
             cmd = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(1332), "", "");
             cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1028), Messages.AccountCandidateMessage.CancelPrototype(1032));
@@ -202,7 +202,7 @@ namespace Obdanix.Aster.Core
                 cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1352), Messages.AccountCandidateMessage.CancelPrototype(1364));
             else
                 cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1352), Messages.AccountCandidateMessage.CancelPrototype(1368));
-            cmd.Output(dna);
+            cmd.Output(writer);
 
             cmd = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(1372), Messages.AccountCandidateMessage.CancelPrototype(684), "");
             cmd.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(1376));
@@ -212,20 +212,20 @@ namespace Obdanix.Aster.Core
             cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1400), Messages.AccountCandidateMessage.CancelPrototype(1404));
             cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1036), Messages.AccountCandidateMessage.CancelPrototype(868));
             cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1040), Messages.AccountCandidateMessage.CancelPrototype(860));
-            // The same grav test is repeated below and must stay in step with this one. A nonzero
-            // value selects the gravity keyword here and the formatted gravity value there. Zero
-            // selects the alternative keyword here and the integer con there.
-            if (grav != 0d)
+            // The same cutOffFrequency test is repeated below and must stay in step with this one. A nonzero
+            // value selects the frequency keyword here and the formatted frequency there. Zero
+            // selects the alternative keyword here and the integer maxModes there.
+            if (cutOffFrequency != 0d)
                 cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1352), Messages.AccountCandidateMessage.CancelPrototype(1412));
             else
                 cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1352), Messages.AccountCandidateMessage.CancelPrototype(1408));
             cmd.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(1416));
-            // Only an exact zero counts as no gravity, so a tiny nonzero grav still produces a
-            // gravity load.
-            if (grav != 0d)
-                cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1424), string.Format(Messages.AccountCandidateMessage.CancelPrototype(1428), grav));
+            // Only an exact zero counts as no cut-off frequency, so a tiny nonzero cutOffFrequency still selects the
+            // frequency band.
+            if (cutOffFrequency != 0d)
+                cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1424), string.Format(Messages.AccountCandidateMessage.CancelPrototype(1428), cutOffFrequency));
             else
-                cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1420), con.ToString());
+                cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1420), maxModes.ToString());
             cmd.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(1432));
             cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1436), Messages.AccountCandidateMessage.CancelPrototype(1172));
             cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1440), Messages.AccountCandidateMessage.CancelPrototype(1144));
@@ -233,7 +233,7 @@ namespace Obdanix.Aster.Core
             cmd.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(1176));
             cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1184), Messages.AccountCandidateMessage.CancelPrototype(1448));
             cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1192), Messages.AccountCandidateMessage.CancelPrototype(972));
-            cmd.Output(dna);
+            cmd.Output(writer);
 
             cmd = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(1204), Messages.AccountCandidateMessage.CancelPrototype(684), "");
             cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1208), Messages.AccountCandidateMessage.CancelPrototype(684));
@@ -241,17 +241,17 @@ namespace Obdanix.Aster.Core
             cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1216), Messages.AccountCandidateMessage.CancelPrototype(1220));
             cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1224), Messages.AccountCandidateMessage.CancelPrototype(1228));
             cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1040), Messages.AccountCandidateMessage.CancelPrototype(860));
-            cmd.Output(dna);
+            cmd.Output(writer);
 
-            // DefineFactory receives mod here, while WriteExternalCases passes 0, which keeps the base
+            // DefineFactory receives setIndex here, while WriteExternalCases passes 0, which keeps the base
             // definition separate from the per-case one.
-            DefineFactory(Messages.AccountCandidateMessage.CancelPrototype(684), mod, dna);
+            DefineFactory(Messages.AccountCandidateMessage.CancelPrototype(684), setIndex, writer);
 
-            // The output name ends in the negated mod. For example, mod = 2 appends "-2", and mod
+            // The output name ends in the negated setIndex. For example, setIndex = 2 appends "-2", and setIndex
             // = -1 appends "1".
-            file = _solverStudyPath + Messages.AccountCandidateMessage.CancelPrototype(1264) + (-mod).ToString();
-            // The run is written last, after every command it depends on has already gone to dna.
-            WriteFileTrailer(file, dna);
+            file = _solverStudyPath + Messages.AccountCandidateMessage.CancelPrototype(1264) + (-setIndex).ToString();
+            // The run is written last, after every command it depends on has already gone to writer.
+            WriteFileTrailer(file, writer);
         }
     }
 }

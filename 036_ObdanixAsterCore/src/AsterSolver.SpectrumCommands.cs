@@ -19,7 +19,7 @@ namespace Obdanix.Aster.Core
         /// Kept out of inlining so this method always runs as its own call frame.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void WriteSpectrumCase(RSecCase rcase, StreamWriter m_hOut)
+        private void WriteSpectrumCase(RSecCase rcase, StreamWriter writer)
         {
             // Early exit before any lookup; when it returns, nothing is written for this case and
             // no warning is added.
@@ -31,19 +31,19 @@ namespace Obdanix.Aster.Core
 
             // The set name ends with the load case number, so each case gets its own result name
             // and later cases cannot overwrite earlier ones.
-            string m_strSet = AccountCandidateMessage.CancelPrototype(612) + ((LoadCase)printer.rcase).Number.ToString();
+            string resultName = AccountCandidateMessage.CancelPrototype(612) + ((LoadCase)printer.rcase).Number.ToString();
 
             // The spectrum is matched through the predicate on the printer that carries this case.
             // If none matches, a warning is added and no command block is written.
-            RSpectrum m_Scar = _solvedModel.RSpectra.Find(new Predicate<RSpectrum>(printer.MoveToken));
-            if (m_Scar == null)
+            RSpectrum spectrum = _solvedModel.RSpectra.Find(new Predicate<RSpectrum>(printer.MoveToken));
+            if (spectrum == null)
             {
                 Warnings.Add(string.Format(AccountCandidateMessage.CancelPrototype(2216), printer.rcase.Event, ((LoadCase)printer.rcase).Number));
                 return;
             }
 
-            List<RLevel> m_Radiant = new List<RLevel>();
-            bool det = false;
+            List<RLevel> levels = new List<RLevel>();
+            bool failed = false;
 
             // Every role has to resolve to a level. The first one that fails stops the loop, and
             // the whole case is dropped, so a partial level list is never written.
@@ -52,29 +52,29 @@ namespace Obdanix.Aster.Core
                 Context context = new Context();
                 context.lv = role;
 
-                RLevel j1 = m_Scar.RLevels.Find(new Predicate<RLevel>(context.RemoveToken));
+                RLevel level = spectrum.RLevels.Find(new Predicate<RLevel>(context.RemoveToken));
 
                 // The fallback lookup applies to one role only. Every other role fails on its
                 // first miss.
-                if (j1 == null && context.lv == AccountCandidateMessage.CancelPrototype(1808))
-                    j1 = m_Scar.RLevels.Find(AdapterAttributeException.k.GetToken);
+                if (level == null && context.lv == AccountCandidateMessage.CancelPrototype(1808))
+                    level = spectrum.RLevels.Find(AdapterAttributeException.k.GetToken);
 
-                if (j1 == null)
+                if (level == null)
                 {
-                    det = true;
+                    failed = true;
                     Warnings.Add(string.Format(AccountCandidateMessage.CancelPrototype(1832), context.lv, printer.rcase.Event, ((LoadCase)printer.rcase).Number));
                     break;
                 }
 
-                m_Radiant.Add(j1);
+                levels.Add(level);
             }
 
-            if (det)
+            if (failed)
                 return;
 
             // A single resolved level is reported as a warning and nothing is emitted. Past this
             // point the list always holds two or more levels.
-            if (m_Radiant.Count == 1)
+            if (levels.Count == 1)
             {
                 Warnings.Add(string.Format(AccountCandidateMessage.CancelPrototype(2220), ((LoadCase)printer.rcase).Number));
                 return;
@@ -91,7 +91,7 @@ namespace Obdanix.Aster.Core
             cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), "");
             cmd.Add_FfieldFieldValue(AccountCandidateMessage.CancelPrototype(2228));
             cmd.Add_FfieldFieldValue(AccountCandidateMessage.CancelPrototype(2232));
-            cmd.Output(m_hOut);
+            cmd.Output(writer);
 
             // One entry per level, in list order. The solver-version branches below walk the list
             // in the same order.
@@ -101,23 +101,23 @@ namespace Obdanix.Aster.Core
             cmd.AddField(AccountCandidateMessage.CancelPrototype(1040), AccountCandidateMessage.CancelPrototype(860));
             cmd.Add_Ffield(AccountCandidateMessage.CancelPrototype(1948));
 
-            foreach (RLevel cur in m_Radiant)
+            foreach (RLevel cur in levels)
             {
                 cmd.Add_FfieldFieldSet();
                 cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1276), AccountCandidateMessage.CancelPrototype(1916) + GetLevelName(cur) + AccountCandidateMessage.CancelPrototype(1324));
                 cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1908), AccountCandidateMessage.CancelPrototype(1912));
             }
 
-            cmd.Output(m_hOut);
+            cmd.Output(writer);
 
             cmd = new AsterCommand(AccountCandidateMessage.CancelPrototype(1204), AccountCandidateMessage.CancelPrototype(1892), "");
             cmd.AddField(AccountCandidateMessage.CancelPrototype(1208), AccountCandidateMessage.CancelPrototype(1892));
             cmd.AddField(AccountCandidateMessage.CancelPrototype(1212), AccountCandidateMessage.CancelPrototype(1892));
             cmd.AddField(AccountCandidateMessage.CancelPrototype(1216), AccountCandidateMessage.CancelPrototype(1220));
             cmd.AddField(AccountCandidateMessage.CancelPrototype(1224), AccountCandidateMessage.CancelPrototype(1228));
-            cmd.Output(m_hOut);
+            cmd.Output(writer);
 
-            cmd = new AsterCommand(AccountCandidateMessage.CancelPrototype(1952), m_strSet, "");
+            cmd = new AsterCommand(AccountCandidateMessage.CancelPrototype(1952), resultName, "");
             cmd.AddField(AccountCandidateMessage.CancelPrototype(1768), AccountCandidateMessage.CancelPrototype(1532));
             cmd.AddField(AccountCandidateMessage.CancelPrototype(1672), AccountCandidateMessage.CancelPrototype(684));
 
@@ -128,10 +128,10 @@ namespace Obdanix.Aster.Core
             {
                 cmd.Add_Ffield(AccountCandidateMessage.CancelPrototype(1044));
 
-                foreach (RLevel cur in m_Radiant)
+                foreach (RLevel cur in levels)
                 {
                     cmd.Add_FfieldFieldSet();
-                    if (m_Radiant.Count > 1)
+                    if (levels.Count > 1)
                         cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1276), AccountCandidateMessage.CancelPrototype(1916) + GetLevelName(cur) + AccountCandidateMessage.CancelPrototype(1324));
                     cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1984), AccountCandidateMessage.CancelPrototype(1144));
                     cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1988), AccountCandidateMessage.CancelPrototype(2236));
@@ -140,7 +140,7 @@ namespace Obdanix.Aster.Core
                 cmd.AddField(AccountCandidateMessage.CancelPrototype(2020), AccountCandidateMessage.CancelPrototype(2044));
                 cmd.Add_Ffield(AccountCandidateMessage.CancelPrototype(2048));
 
-                foreach (RLevel cur in m_Radiant)
+                foreach (RLevel cur in levels)
                 {
                     cmd.Add_FfieldFieldSet();
                     cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1276), AccountCandidateMessage.CancelPrototype(1916) + GetLevelName(cur) + AccountCandidateMessage.CancelPrototype(1324));
@@ -171,7 +171,7 @@ namespace Obdanix.Aster.Core
                             break;
                     }
 
-                    foreach (RLevel cur in m_Radiant)
+                    foreach (RLevel cur in levels)
                     {
                         index++;
 
@@ -201,7 +201,7 @@ namespace Obdanix.Aster.Core
                 cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2244), residual.ToString());
                 cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1948), AccountCandidateMessage.CancelPrototype(1892));
                 // The residual entry is tied to the first level only.
-                cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1276), AccountCandidateMessage.CancelPrototype(1916) + GetLevelName(m_Radiant.First()) + AccountCandidateMessage.CancelPrototype(1324));
+                cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1276), AccountCandidateMessage.CancelPrototype(1916) + GetLevelName(levels.First()) + AccountCandidateMessage.CancelPrototype(1324));
                 cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(12), AccountCandidateMessage.CancelPrototype(1532));
 
                 if (printer.rcase.SecondaryCombination == 0)
@@ -211,7 +211,7 @@ namespace Obdanix.Aster.Core
 
                 // The distinct phases keep their first-seen order. A phase of 0 means each level
                 // is combined on its own; any other phase gathers its levels into one group.
-                List<int> m_IndexSet = m_Radiant.Select(lev => lev.Phase).Distinct().ToList();
+                List<int> m_IndexSet = levels.Select(lev => lev.Phase).Distinct().ToList();
                 int hard = 0;
 
                 foreach (int phase in m_IndexSet)
@@ -234,7 +234,7 @@ namespace Obdanix.Aster.Core
                             cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2260), "");
                         }
 
-                        foreach (RLevel cur in m_Radiant)
+                        foreach (RLevel cur in levels)
                         {
                             index++;
 
@@ -271,12 +271,12 @@ namespace Obdanix.Aster.Core
                 }
 
                 cmd.AddField(AccountCandidateMessage.CancelPrototype(1352), AccountCandidateMessage.CancelPrototype(2272));
-                cmd.Output(m_hOut);
+                cmd.Output(writer);
 
                 // The count passed on is 200 plus the number of groups written. For example, with
                 // 3 levels and phases 0, 1, 1: phase 0 gives 3 groups (one per direction), phase 1
                 // gives 3, so 206 is passed.
-                DefineFactory(m_strSet, 200 + hard, m_hOut);
+                DefineFactory(resultName, 200 + hard, writer);
             }
             else
             {
@@ -285,7 +285,7 @@ namespace Obdanix.Aster.Core
                 cmd.AddField(AccountCandidateMessage.CancelPrototype(2052), AccountCandidateMessage.CancelPrototype(2084));
                 cmd.Add_Ffield(AccountCandidateMessage.CancelPrototype(2088));
 
-                foreach (RLevel cur in m_Radiant)
+                foreach (RLevel cur in levels)
                 {
                     cmd.Add_FfieldFieldSet();
                     cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1276), AccountCandidateMessage.CancelPrototype(1916) + GetLevelName(cur) + AccountCandidateMessage.CancelPrototype(1324));
@@ -296,7 +296,7 @@ namespace Obdanix.Aster.Core
 
                 // Each level gets its own named motion, built from the same section name as above,
                 // so the later references line up.
-                foreach (RLevel cur in m_Radiant)
+                foreach (RLevel cur in levels)
                 {
                     cmd.Add_FfieldFieldSet();
                     string sect = GetLevelName(cur);
@@ -306,12 +306,12 @@ namespace Obdanix.Aster.Core
                 }
 
                 // Phases are taken in first-seen order, as in the older branch.
-                List<int> m_IndexSet = m_Radiant.Select(lev => lev.Phase).Distinct().ToList();
+                List<int> m_IndexSet = levels.Select(lev => lev.Phase).Distinct().ToList();
 
                 cmd.Add_Ffield(AccountCandidateMessage.CancelPrototype(2092));
 
                 // Levels with phase 0 each form a group of their own.
-                foreach (RLevel cur in m_Radiant.Where(lev => lev.Phase == 0))
+                foreach (RLevel cur in levels.Where(lev => lev.Phase == 0))
                 {
                     cmd.Add_FfieldFieldSet();
                     cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(852), AccountCandidateMessage.CancelPrototype(2104) + GetLevelName(cur) + AccountCandidateMessage.CancelPrototype(1324));
@@ -326,7 +326,7 @@ namespace Obdanix.Aster.Core
                     cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(852), string.Format(AccountCandidateMessage.CancelPrototype(2108), phase));
                     cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2100), "");
 
-                    foreach (RLevel cur in m_Radiant)
+                    foreach (RLevel cur in levels)
                     {
                         if (cur.Phase != phase)
                             continue;
@@ -337,7 +337,7 @@ namespace Obdanix.Aster.Core
 
                 cmd.Add_Ffield(AccountCandidateMessage.CancelPrototype(2112));
 
-                foreach (RLevel cur in m_Radiant)
+                foreach (RLevel cur in levels)
                 {
                     cmd.Add_FfieldFieldSet();
                     cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1924), AccountCandidateMessage.CancelPrototype(1928) + GetLevelName(cur) + AccountCandidateMessage.CancelPrototype(1324));
@@ -367,26 +367,26 @@ namespace Obdanix.Aster.Core
                 cmd.Add_Ffield(AccountCandidateMessage.CancelPrototype(1628));
                 cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2132), AccountCandidateMessage.CancelPrototype(2212));
                 cmd.AddField(AccountCandidateMessage.CancelPrototype(1352), AccountCandidateMessage.CancelPrototype(2272));
-                cmd.Output(m_hOut);
+                cmd.Output(writer);
 
                 // The newer format passes 0 where the older one passes its 200-plus group count.
-                DefineFactory(m_strSet, 0, m_hOut);
+                DefineFactory(resultName, 0, writer);
             }
 
             // Written after either branch. It lists the case result set together with the two
             // shared names built earlier, so those names have to exist by this point.
             cmd = new AsterCommand(AccountCandidateMessage.CancelPrototype(844), "", "");
             cmd.Add_Ffield(AccountCandidateMessage.CancelPrototype(848));
-            cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(852), m_strSet);
+            cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(852), resultName);
             cmd.Add_FfieldFieldSet();
             cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(852), AccountCandidateMessage.CancelPrototype(2224));
             cmd.Add_FfieldFieldSet();
             cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(852), AccountCandidateMessage.CancelPrototype(1892));
-            cmd.Output(m_hOut);
+            cmd.Output(writer);
 
             // The run name joins the record prefix and the load case number, matching the per-case
             // set name.
-            WriteFileTrailer(_solverStudyPath + AccountCandidateMessage.CancelPrototype(1264) + ((LoadCase)printer.rcase).Number.ToString(), m_hOut);
+            WriteFileTrailer(_solverStudyPath + AccountCandidateMessage.CancelPrototype(1264) + ((LoadCase)printer.rcase).Number.ToString(), writer);
         }
         #endregion
     }
