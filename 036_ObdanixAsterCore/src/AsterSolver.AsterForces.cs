@@ -49,7 +49,7 @@ namespace Obdanix.Aster.Core
                 // The leading character is dropped and any suffix from '_' onward is cut, leaving
                 // the element index. For example, "E12_3" gives 12. Convert.ToInt32 throws if what
                 // remains is not numeric.
-                string idStr = _Instance[i].Substring(1);
+                string idStr = _elementGroupNames[i].Substring(1);
                 int idLoc = idStr.IndexOf('_');
                 if (idLoc > 0)
                 {
@@ -75,7 +75,7 @@ namespace Obdanix.Aster.Core
             {
                 // Weight, accelerations and distributed loads are only balanced here for nonlinear
                 // cases under these flags, and only when the case applies at least one of them.
-                if (sc.IsNonLinear && (rules != 0 || request != 0 || m_Database != 0)
+                if (sc.IsNonLinear && (rules != 0 || _nonLinearRestraintCount != 0 || m_Database != 0)
                     && (sc.Weight != WeightOption.None || sc.StaticAccelerations != null || sc.DistributedLoads != null))
                 {
                     double gravity = 9.80665;

@@ -44,7 +44,7 @@ namespace Obdanix.Aster.Core
             {
                 // Drop the first character and keep the text before any underscore. Text that is
                 // not numeric makes Convert.ToInt32 throw FormatException.
-                string grpName = m_Manager[il].Substring(1);
+                string grpName = _restraintForceGroupNames[il].Substring(1);
 
                 int underscore = grpName.IndexOf('_');
                 if (underscore > 0)

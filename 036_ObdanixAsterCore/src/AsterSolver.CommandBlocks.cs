@@ -308,9 +308,9 @@ namespace Obdanix.Aster.Core
                         asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2452), AccountCandidateMessage.CancelPrototype(2472));
 
                         // The branches are checked in order. Any entry in _nodeMasses or a positive
-                        // request goes to Summary before RateConnection is called, so
+                        // _nonLinearRestraintCount goes to Summary before RateConnection is called, so
                         // RateConnection is not called on that path.
-                        if (this._nodeMasses.Count > 0 || this.request > 0)
+                        if (this._nodeMasses.Count > 0 || this._nonLinearRestraintCount > 0)
                         {
                             step = CompareStep.Summary;
                         }
@@ -318,7 +318,7 @@ namespace Obdanix.Aster.Core
                         {
                             step = CompareStep.Usage;
                         }
-                        else if (this.m_Pool <= 0)
+                        else if (this._contactCount <= 0)
                         {
                             step = CompareStep.Write;
                         }
@@ -341,15 +341,15 @@ namespace Obdanix.Aster.Core
                             asterCmd.Add_FfieldFieldValue(AccountCandidateMessage.CancelPrototype(2476));
                         }
 
-                        if (this.request > 0)
+                        if (this._nonLinearRestraintCount > 0)
                         {
                             asterCmd.Add_FfieldFieldValue(AccountCandidateMessage.CancelPrototype(1116));
                         }
 
-                        // While m_Pool is positive, one value is added on each pass, and the loop
+                        // While _contactCount is positive, one value is added on each pass, and the loop
                         // stops as soon as RateConnection returns false. Nothing inside the loop
-                        // changes m_Pool, so RateConnection alone ends it.
-                        while (this.m_Pool > 0)
+                        // changes _contactCount, so RateConnection alone ends it.
+                        while (this._contactCount > 0)
                         {
                             asterCmd.Add_FfieldFieldValue(AccountCandidateMessage.CancelPrototype(1120));
                             if (!RateConnection())
@@ -430,9 +430,9 @@ namespace Obdanix.Aster.Core
                         break;
 
                     case CompareStep.Annotate:
-                        // A zero or negative _Annotation sends the loop back to Refresh, which
+                        // A zero or negative _cableCount sends the loop back to Refresh, which
                         // starts a new field set on the same command.
-                        if (_Annotation <= 0)
+                        if (_cableCount <= 0)
                         {
                             step = CompareStep.Refresh;
                             break;

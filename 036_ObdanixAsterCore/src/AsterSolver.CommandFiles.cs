@@ -264,9 +264,9 @@ namespace Obdanix.Aster.Core
                 asterCommand2.Add_FfieldField(AccountCandidateMessage.CancelPrototype(852), AccountCandidateMessage.CancelPrototype(856));
                 asterCommand2.Add_FfieldFieldSet();
                 asterCommand2.Add_FfieldField(AccountCandidateMessage.CancelPrototype(852), AccountCandidateMessage.CancelPrototype(860));
-                // At least one indexed entry is always written, even when helper is zero or
+                // At least one indexed entry is always written, even when _beamCount is zero or
                 // negative.
-                for (int index = 0; index < Math.Max(helper, 1); index++)
+                for (int index = 0; index < Math.Max(_beamCount, 1); index++)
                 {
                     asterCommand2.Add_FfieldFieldSet();
                     asterCommand2.Add_FfieldField(AccountCandidateMessage.CancelPrototype(852), String.Format(AccountCandidateMessage.CancelPrototype(864), index));

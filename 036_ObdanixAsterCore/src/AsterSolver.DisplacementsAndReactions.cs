@@ -61,23 +61,23 @@ namespace Obdanix.Aster.Core
                 reactions[r] = 0;
             }
 
-            string reverse;
-            int pos, numnoe, rIndex;
+            string pointName;
+            int pos, nodeIndex, rIndex;
             for (int i = 0; i < num_pt; ++i)
             {
                 // The point name loses its first character and is cut at its first underscore, and
                 // the rest must parse as a restraint index: "R12_3" gives 12.
-                reverse = interceptor[i].Substring(1);
-                pos = reverse.IndexOf('_');
+                pointName = _reactionGroupNames[i].Substring(1);
+                pos = pointName.IndexOf('_');
                 if (pos > 0)
                 {
-                    reverse = reverse.Substring(0, pos);
+                    pointName = pointName.Substring(0, pos);
                 }
 
-                index = System.Convert.ToInt32(reverse);
-                numnoe = _solvedModel.Restraints[index].Node.Index;
+                index = System.Convert.ToInt32(pointName);
+                nodeIndex = _solvedModel.Restraints[index].Node.Index;
                 // RNodes holds node indices plus one, so the zero-based index is shifted to match.
-                rIndex = Array.IndexOf(RNodes, numnoe + 1);
+                rIndex = Array.IndexOf(RNodes, nodeIndex + 1);
 
                 for (int m = 0; m < 6; ++m)
                 {

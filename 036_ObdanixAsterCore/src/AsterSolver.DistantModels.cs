@@ -61,8 +61,8 @@ namespace Obdanix.Aster.Core
             nodeCenter.Coor = nodeTube2.Coor;
             _solvedModel.Nodes.Add(nodeCenter);
 
-            var rdRigid = new Obdanix.MetaPiping.Core.Rigid(-1, nodeTube1, nodeCenter, (nodeCenter.Coor - nodeTube1.Coor), material, new Vector3D(0d, 0d, 0d), 1d / 1000d, 0);
-            _solvedModel.Elements.Add(rdRigid);
+            var rigid = new Obdanix.MetaPiping.Core.Rigid(-1, nodeTube1, nodeCenter, (nodeCenter.Coor - nodeTube1.Coor), material, new Vector3D(0d, 0d, 0d), 1d / 1000d, 0);
+            _solvedModel.Elements.Add(rigid);
 
             // A component support flips each contact's direction vector.
             double x = 1;
@@ -94,8 +94,8 @@ namespace Obdanix.Aster.Core
             // directions give no spring.
             if (kx > 0 || ky > 0 || kz > 0 || krx > 0 || kry > 0 || krz > 0)
             {
-                var qlSpring = new Obdanix.MetaPiping.Core.Spring(-1, nodeCenter, nodeTube2, vs[0], material, vs[2], 0.001) { Kx = kx, Ky = ky, Kz = kz, Krx = krx, Kry = kry, Krz = krz };
-                _solvedModel.Elements.Add(qlSpring);
+                var spring = new Obdanix.MetaPiping.Core.Spring(-1, nodeCenter, nodeTube2, vs[0], material, vs[2], 0.001) { Kx = kx, Ky = ky, Kz = kz, Krx = krx, Kry = kry, Krz = krz };
+                _solvedModel.Elements.Add(spring);
             }
         }
     }

@@ -27,7 +27,7 @@ namespace Obdanix.Aster.Core
             if (useComputedFactors)
                 isNonLinear = false;
 
-            if (request == 0 && rules == 0 && m_Database == 0 && _Annotation == 0 && m_Pool == 0)
+            if (_nonLinearRestraintCount == 0 && rules == 0 && m_Database == 0 && _cableCount == 0 && _contactCount == 0)
                 isNonLinear = false;
 
             // Without a reference case the case itself supplies the operating conditions.
@@ -142,10 +142,10 @@ namespace Obdanix.Aster.Core
             #endregion
 
             #region Output element data
-            helper = beams.Count;
+            _beamCount = beams.Count;
             // With no beam group at all, a single fallback command is written, and it is also what
             // gets assigned below.
-            if (helper == 0)
+            if (_beamCount == 0)
             {
                 command = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(2516),
                     Messages.AccountCandidateMessage.CancelPrototype(2524), "");
@@ -174,7 +174,7 @@ namespace Obdanix.Aster.Core
             #endregion
 
             #region Duplicate elements data
-            _Rule = beamDup.Count;
+            _duplicateBeamCount = beamDup.Count;
             for (int i = 0; i < beamDup.Count; i++)
             {
                 var obj = beamDup.ElementAt(i);
@@ -201,11 +201,11 @@ namespace Obdanix.Aster.Core
 
             // The group counters are reset first, so a linear run reports zero nonlinear groups
             // even if an earlier call set them.
-            _Wrapper = 0;
-            code = 0;
-            _Getter = 0;
-            m_Collection = 0;
-            strategy = 0;
+            _stiffnessCount = 0;
+            _bilinearCount = 0;
+            _soilLawCount = 0;
+            _soilHardeningCount = 0;
+            _limitCount = 0;
             m_Facade = 0;
 
             if (isNonLinear)
@@ -414,7 +414,7 @@ namespace Obdanix.Aster.Core
                 #endregion
 
                 #region Gaps
-                if (m_Pool != 0)
+                if (_contactCount != 0)
                 {
                     foreach (var element in _solvedModel.Elements)
                     {
@@ -611,12 +611,12 @@ namespace Obdanix.Aster.Core
 
                 // The counters are published only after every group and limit command has been
                 // written. The hardening count is stored twice.
-                _Wrapper = stiffnesses.Count;
-                code = bilinears.Count;
-                _Getter = soilLaws.Count;
-                m_Collection = soilHardenings.Count;
-                m_Facade = m_Collection;
-                strategy = limits.Count;
+                _stiffnessCount = stiffnesses.Count;
+                _bilinearCount = bilinears.Count;
+                _soilLawCount = soilLaws.Count;
+                _soilHardeningCount = soilHardenings.Count;
+                m_Facade = _soilHardeningCount;
+                _limitCount = limits.Count;
                 #endregion
             }
 

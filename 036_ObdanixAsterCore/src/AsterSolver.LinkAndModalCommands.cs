@@ -150,9 +150,9 @@ namespace Obdanix.Aster.Core
             }
             cmd.Add_FfieldFieldSet();
             cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(852), Messages.AccountCandidateMessage.CancelPrototype(860));
-            // Math.Max(helper, 1) makes sure at least one numbered entry is emitted, even when
-            // helper is zero or negative. With helper = 3 the entries are numbered 0, 1 and 2.
-            for (index = 0; index < Math.Max(helper, 1); index++)
+            // Math.Max(_beamCount, 1) makes sure at least one numbered entry is emitted, even when
+            // _beamCount is zero or negative. With _beamCount = 3 the entries are numbered 0, 1 and 2.
+            for (index = 0; index < Math.Max(_beamCount, 1); index++)
             {
                 cmd.Add_FfieldFieldSet();
                 cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(852), string.Format(Messages.AccountCandidateMessage.CancelPrototype(864), index));

@@ -201,7 +201,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
             command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), group.Key);
         }
 
-        if (_Annotation > 0)
+        if (_cableCount > 0)
         {
             command.Add_Ffield(AccountCandidateMessage.CancelPrototype(2704));
             groups.Clear();
@@ -231,7 +231,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
 
         command.Add_Ffield(AccountCandidateMessage.CancelPrototype(2716));
 
-        if (request != 0)
+        if (_nonLinearRestraintCount != 0)
         {
             groups.Clear();
             foreach (Restraint restraint in _solvedModel.Restraints)
@@ -403,7 +403,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
             command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2728), AccountCandidateMessage.CancelPrototype(2760));
         }
 
-        if (m_Pool != 0)
+        if (_contactCount != 0)
         {
             groups.Clear();
             foreach (Contact contact in _solvedModel.Elements.Where(element => element is Contact))

@@ -42,8 +42,8 @@ namespace Obdanix.Aster.Core
         /// <summary>Hidden-flag index of the stress reader.</summary>
         private int m_Global;
         /// <summary>Counts of the model's items written by WriteElementGroups and WriteSectionCharacteristics.</summary>
-        private int request, rules, m_Database, _Annotation, m_Pool, _Queue, _Dispatcher, helper, _Rule;
-        private int code, strategy, _Wrapper, _Getter, m_Collection, m_Facade;
+        private int _nonLinearRestraintCount, rules, m_Database, _cableCount, _contactCount, _Queue, _Dispatcher, _beamCount, _duplicateBeamCount;
+        private int _bilinearCount, _limitCount, _stiffnessCount, _soilLawCount, _soilHardeningCount, m_Facade;
         /// <summary>Lumped masses of the nodes, and the content masses added to them.</summary>
         private Dictionary<Node, double> _nodeMasses = new Dictionary<Node, double>();
         private Dictionary<Node, double> _contentMasses = new Dictionary<Node, double>();
@@ -51,9 +51,9 @@ namespace Obdanix.Aster.Core
         private string[] _Field = new string[0];
         private string[] customer = new string[0];
         /// <summary>Group names read back from the solver's files.</summary>
-        private string[] _Instance = new string[0];
-        private string[] interceptor = new string[0];
-        private string[] m_Manager = new string[0];
+        private string[] _elementGroupNames = new string[0];
+        private string[] _reactionGroupNames = new string[0];
+        private string[] _restraintForceGroupNames = new string[0];
         private List<string> m_Role = new List<string>();
         /// <summary>Solver processes of the current run.</summary>
         private Process[] _processes = new Process[0];
@@ -109,9 +109,9 @@ namespace Obdanix.Aster.Core
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ConnectToken()
         {
-            request = _solvedModel.Restraints.Count(r => r is NonLinearRestraint);
-            m_Pool = _solvedModel.Elements.Count(e => e is Contact);
-            _Annotation = _solvedModel.Elements.Count(e => e is Beam beam && beam.IsCable);
+            _nonLinearRestraintCount = _solvedModel.Restraints.Count(r => r is NonLinearRestraint);
+            _contactCount = _solvedModel.Elements.Count(e => e is Contact);
+            _cableCount = _solvedModel.Elements.Count(e => e is Beam beam && beam.IsCable);
         }
 
         /// <summary>
