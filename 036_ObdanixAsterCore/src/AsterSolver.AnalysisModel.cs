@@ -104,7 +104,7 @@ namespace Obdanix.Aster.Core
                         piping = (Piping)element;
                         contentDensity = CreateFactory(piping, model.ModalRefCase, 0);
                         condition = model.ModalRefCase != null ? model.ModalRefCase.GetOperatingCondition(piping) : null;
-                        modulus = SortFactory(piping, condition, false, 0d);
+                        modulus = GetYoungModulus(piping, condition, false, 0d);
                         // Mass per length is the section mass plus the content mass, pi * d^2 / 4
                         // * density. The factor 1000 scales the content density returned by
                         // CreateFactory into the same units as the section mass.
@@ -140,7 +140,7 @@ namespace Obdanix.Aster.Core
                             if (modulus == 0)
                             {
                                 condition = model.ModalRefCase != null ? model.ModalRefCase.GetOperatingCondition(beam) : null;
-                                modulus = SortFactory(beam, condition, false, 0d);
+                                modulus = GetYoungModulus(beam, condition, false, 0d);
                             }
                         }
                     }

@@ -254,7 +254,7 @@ namespace Obdanix.Aster.Core
                         // Thermal end forces for each element. The start end is added and the end
                         // end is subtracted, following the same sign convention used for the
                         // weight terms above.
-                        CollectFactory(element, oc, sc.ColdModulus, ((LoadCase)sc).Duration, out startForces, out endForces);
+                        GetRestrainedThermalForces(element, oc, sc.ColdModulus, ((LoadCase)sc).Duration, out startForces, out endForces);
                         for (int m = 0; m < 6; m++)
                         {
                             forces[k * 12 + m] += startForces[m];
@@ -274,11 +274,11 @@ namespace Obdanix.Aster.Core
                         OperatingCondition oc = refCase.GetOperatingCondition(_solvedModel.FindSupElement(pipe));
                         // The modulus depends on the cold-modulus flag and the case duration, and
                         // it is shared by the pressure, cold spring and stratification terms.
-                        double modulus = SortFactory(pipe, oc, sc.ColdModulus, ((LoadCase)sc).Duration);
+                        double modulus = GetYoungModulus(pipe, oc, sc.ColdModulus, ((LoadCase)sc).Duration);
                         double elongation = GetPressureStrainFactor(pipe, oc.Pressure, modulus);
-                        // Axial force is modulus times strain times the value from ReadFactory. It
+                        // Axial force is modulus times strain times the value from GetMetalArea. It
                         // is subtracted from component 0 at both ends.
-                        double force = modulus * elongation * ReadFactory(pipe);
+                        double force = modulus * elongation * GetMetalArea(pipe);
                         forces[k * 12] -= force;
                         forces[k * 12 + 6] -= force;
                     }
@@ -291,7 +291,7 @@ namespace Obdanix.Aster.Core
                         double shortening;
                         InstantiateColdSpring(pair, out pipe, out shortening);
                         OperatingCondition oc = refCase.GetOperatingCondition(pair.Key);
-                        double force = SortFactory(pipe, oc, sc.ColdModulus, ((LoadCase)sc).Duration) * shortening * ReadFactory(pipe);
+                        double force = GetYoungModulus(pipe, oc, sc.ColdModulus, ((LoadCase)sc).Duration) * shortening * GetMetalArea(pipe);
                         // Cold springs are indexed by pipe.Index rather than by loop position, so
                         // that index must match the element's slot in forces.
                         forces[pipe.Index * 12] -= force;
@@ -322,7 +322,7 @@ namespace Obdanix.Aster.Core
                             continue;
                         }
                         OperatingCondition oc = refCase.GetOperatingCondition(sup);
-                        double modulus = SortFactory(element, oc, sc.ColdModulus, ((LoadCase)sc).Duration);
+                        double modulus = GetYoungModulus(element, oc, sc.ColdModulus, ((LoadCase)sc).Duration);
                         Bend bend = element as Bend;
                         if (bend != null)
                         {

@@ -88,7 +88,7 @@ namespace Obdanix.Aster.Core
                     streamWriter = new StreamWriter(String.Format(AccountCandidateMessage.CancelPrototype(740), _workingDirectory, _commandFileCount - 1), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
                     WriteFileHeader(streamWriter);
                 }
-                NewFactory(staticCase, streamWriter);
+                WriteStaticCase(staticCase, streamWriter);
             }
 
             // This condition must match the one that reserved the extra slot in fileCaseCount.
@@ -201,7 +201,7 @@ namespace Obdanix.Aster.Core
                         Warnings.Add(AccountCandidateMessage.CancelPrototype(752));
                         break;
                     }
-                    PatchFactory(ti, cutOffFrequency, streamWriter);
+                    WriteTimeHistoryCase(ti, cutOffFrequency, streamWriter);
                 }
 
                 // This block is written for every modal set whenever any response-spectrum case
@@ -240,7 +240,7 @@ namespace Obdanix.Aster.Core
                         {
                             continue;
                         }
-                        AwakeFactory(rs, cutOffFrequency, streamWriter);
+                        WritePrimaryCase(rs, cutOffFrequency, streamWriter);
                     }
                 }
 

@@ -93,7 +93,7 @@ namespace Obdanix.Aster.Core
                         if (refCase != null)
                             condition = refCase.GetOperatingCondition(_solvedModel.FindSupElement(item));
 
-                        modulus = SortFactory(item, condition, coldModulus, duration);
+                        modulus = GetYoungModulus(item, condition, coldModulus, duration);
                     }
                 }
 
@@ -109,20 +109,20 @@ namespace Obdanix.Aster.Core
 
                 if (item is CMP.Core.Bend)
                 {
-                    InsertFactory(beams, key, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2500),
+                    AddToGroup(beams, key, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2500),
                         item.Index));
                 }
                 else if (item is CMP.Core.Reducer)
                 {
                     // A reducer is split into two ends. The second end is keyed with the end
                     // expansion factor, so the two ends can land in different groups.
-                    InsertFactory(beams, key, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2504),
+                    AddToGroup(beams, key, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2504),
                         item.Index));
 
                     key = string.Format(Messages.AccountCandidateMessage.CancelPrototype(2496),
                         modulus, poisson, alphaEnd);
 
-                    InsertFactory(beams, key, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2508),
+                    AddToGroup(beams, key, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2508),
                         item.Index));
                 }
                 else
@@ -132,10 +132,10 @@ namespace Obdanix.Aster.Core
                     // In a nonlinear case, cables go to their own groups, which are written with
                     // an extra field.
                     if (beam != null && beam.IsCable && isNonLinear)
-                        InsertFactory(beamDup, key, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2512),
+                        AddToGroup(beamDup, key, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2512),
                             item.Index));
                     else
-                        InsertFactory(beams, key, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2512),
+                        AddToGroup(beams, key, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2512),
                             item.Index));
                 }
             }

@@ -30,7 +30,7 @@ namespace Obdanix.Aster.Core
             Beam beam;
             Reducer reducer;
 
-            double factor = PrepareFactory(element, opeCondition);
+            double factor = GetTemperatureChange(element, opeCondition);
             mkv_f = 0d;
 
             if ((spring = element as Spring) != null)
@@ -69,14 +69,14 @@ namespace Obdanix.Aster.Core
                 }
                 else if ((pipe = element as Piping) != null)
                 {
-                    kv = SortFactory(pipe, opeCondition, useSimpleFormula, outerDiameter);
-                    mkv_f = kv * factor * ReadFactory(pipe);
+                    kv = GetYoungModulus(pipe, opeCondition, useSimpleFormula, outerDiameter);
+                    mkv_f = kv * factor * GetMetalArea(pipe);
                 }
                 else if ((beam = element as Beam) != null)
                 {
                     modulus = beam.E != 0d
                         ? beam.E
-                        : SortFactory(beam, opeCondition, useSimpleFormula, outerDiameter);
+                        : GetYoungModulus(beam, opeCondition, useSimpleFormula, outerDiameter);
                     // A beam uses its own E when nonzero, otherwise the modulus from the operating
                     // condition, times its section area.
                     mkv_f = modulus * ((Section)beam.Section).A * factor;
@@ -88,7 +88,7 @@ namespace Obdanix.Aster.Core
             // Reducers take the dead load from kv and their own change factor; every other element
             // reuses mkv_f. kv stays zero unless the reducer went through the Piping branch, and a
             // rigid reducer skips that branch.
-            deadLoadFactor = (reducer != null) ? kv * factor * ChangeFactory(reducer) : mkv_f;
+            deadLoadFactor = (reducer != null) ? kv * factor * GetReducerAreaRatio(reducer) : mkv_f;
         }
 
         /// <summary>

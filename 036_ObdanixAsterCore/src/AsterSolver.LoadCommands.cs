@@ -232,7 +232,7 @@ namespace Obdanix.Aster.Core
                     // Thermal bellows loads come back as full six-component vectors. A vector that
                     // is non-zero is stored directly when the node has no entry yet, so later
                     // additions to that node modify the returned vector itself.
-                    PrintFactory(element, staticCase.GetOperatingCondition(element), loadCase.ColdModulus, loadCase.Duration, out var vector1, out var vector2);
+                    GetBellowsThermalLoads(element, staticCase.GetOperatingCondition(element), loadCase.ColdModulus, loadCase.Duration, out var vector1, out var vector2);
                     if (!vector1.Equal(0.0, 0.0))
                     {
                         if (nodeLoadVectors.TryGetValue(element.Node1, out var sum1))
@@ -338,17 +338,17 @@ namespace Obdanix.Aster.Core
                     // two names.
                     if (item.Key is Bend)
                     {
-                        InsertFactory(kFactor, values, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2500), item.Key.Index));
+                        AddToGroup(kFactor, values, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2500), item.Key.Index));
                         continue;
                     }
                     if (!(item.Key is Reducer))
                     {
-                        InsertFactory(kFactor, values, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2512), item.Key.Index));
+                        AddToGroup(kFactor, values, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2512), item.Key.Index));
                         continue;
                     }
-                    InsertFactory(kFactor, values, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2504), item.Key.Index));
+                    AddToGroup(kFactor, values, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2504), item.Key.Index));
                     values = string.Format(Messages.AccountCandidateMessage.CancelPrototype(1300), item.Value[3], item.Value[4], item.Value[5]);
-                    InsertFactory(kFactor, values, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2508), item.Key.Index));
+                    AddToGroup(kFactor, values, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2508), item.Key.Index));
                 }
 
                 command.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(2808));
@@ -395,7 +395,7 @@ namespace Obdanix.Aster.Core
                 }
 
                 var movementValues = string.Format(Messages.AccountCandidateMessage.CancelPrototype(2812), outAttribute2.X, outAttribute2.Y, outAttribute2.Z, delta2.X, delta2.Y, delta2.Z);
-                InsertFactory(kFactor, movementValues, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2740), restraint.Index));
+                AddToGroup(kFactor, movementValues, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2740), restraint.Index));
 
                 var nonLinearRestraint = restraint as NonLinearRestraint;
                 if (nonLinearRestraint == null)
@@ -403,9 +403,9 @@ namespace Obdanix.Aster.Core
                 // Nonlinear restraints repeat the same movement on their K1m and K1p parts when
                 // those stiffnesses are non-zero.
                 if (nonLinearRestraint.K1m != 0.0)
-                    InsertFactory(kFactor, movementValues, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2544), restraint.Index));
+                    AddToGroup(kFactor, movementValues, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2544), restraint.Index));
                 if (nonLinearRestraint.K1p != 0.0)
-                    InsertFactory(kFactor, movementValues, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2552), restraint.Index));
+                    AddToGroup(kFactor, movementValues, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2552), restraint.Index));
             }
 
             // This section is always added, even when no restraints exist, in which case it holds
@@ -445,11 +445,11 @@ namespace Obdanix.Aster.Core
                     double deltaT = 0;
 
                     if (loadCase.ThermalExpansion)
-                        deltaT = PrepareFactory(el, op);
+                        deltaT = GetTemperatureChange(el, op);
 
                     if (loadCase.PressureElongation && el is Pipe pipe)
                     {
-                        var pressureRatio = SortFactory(pipe, op, loadCase.ColdModulus, loadCase.Duration);
+                        var pressureRatio = GetYoungModulus(pipe, op, loadCase.ColdModulus, loadCase.Duration);
                         // The pressure elongation is added to the thermal term in the same slot,
                         // so the two reach the solver as one combined value.
                         deltaT += GetPressureStrainFactor(pipe, op.Pressure, pressureRatio);
@@ -547,7 +547,7 @@ namespace Obdanix.Aster.Core
                     }
 
                     // Elements with identical text are grouped under one field set.
-                    SetFactory(kFactor, line_no, item.Key);
+                    AddElementToGroup(kFactor, line_no, item.Key);
                 }
 
                 command.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(2836));

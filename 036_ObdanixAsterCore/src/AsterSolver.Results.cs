@@ -376,7 +376,7 @@ namespace Obdanix.Aster.Core
             double modeNumber = 0;
 
             // Mode numbers are 0-based for callers but 1-based in the file, hence mode + 1.
-            if (InterruptFactory(name, nodeCount, _solvedModel.Nodes.Count))
+            if (HasField(name, nodeCount, _solvedModel.Nodes.Count))
             {
                 WriteToken(_medFile, name, nodeCount, "", mode + 1, ref modeNumber, modeShape);
             }

@@ -167,7 +167,7 @@ namespace Obdanix.Aster.Core
                 // This runs on every exit path, including the early -1 returns, so a warning file
                 // is always written for whatever _studyFile points at when the method leaves.
                 File.WriteAllLines(Path.ChangeExtension(_studyFile, ".wrn"), Warnings, Encoding.GetEncoding("iso-8859-1"));
-                VisitFactory();
+                StopProcesses();
                 }
             return retValue;
             }
@@ -214,7 +214,7 @@ namespace Obdanix.Aster.Core
             // in the warnings.
             if (_solvedModel.MassModeling == 0 || _solvedModel.MassModeling == 7)
                 Warnings.Add("Exporting code_aster macro model");
-            LoginFactory();
+            InitializeRunTables();
             ConnectToken();
 
             if (WriteCommandFiles() != 0)
@@ -223,13 +223,13 @@ namespace Obdanix.Aster.Core
                 }
             else
                 {
-                value = AddFactory();
+                value = RunSolver();
                 if (value == 0)
                     {
-                    VerifyFactory(startIndex, endIndex);
+                    PostProcessResults(startIndex, endIndex);
                     CloseMED(_medFile);
                     // The ".logp2" file is the proof that the job actually ran. Without it the run
-                    // is reported as failed even though AddFactory returned 0.
+                    // is reported as failed even though RunSolver returned 0.
                     export = Path.ChangeExtension(_studyFile, ".logp2");
                     if (!File.Exists(export))
                         {

@@ -13,7 +13,7 @@ namespace Obdanix.Aster.Core
         /// Keeps this method as its own frame; the attribute only stops the JIT from inlining it.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void PatchFactory(THFCase item, double freq, StreamWriter stream)
+        private void WriteTimeHistoryCase(THFCase item, double freq, StreamWriter stream)
         {
             // When this check fails, nothing is written for the case: no data file, no commands
             // and no warning.

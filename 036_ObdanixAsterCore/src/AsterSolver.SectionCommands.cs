@@ -38,14 +38,14 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
             operatingCase = staticCase;
             coldModulus = _solvedModel.ColdModulus;
             dynamic = true;
-            IncludeFactory(WeightOption.None, true, true);
+            SetCaseOptions(WeightOption.None, true, true);
         }
         else
         {
             operatingCase = ((LoadCase)staticCase).RefCase ?? staticCase;
             coldModulus = staticCase.ColdModulus;
             dynamic = ((LoadCase)staticCase).IsDynamic;
-            IncludeFactory(staticCase.Weight, dynamic, !staticCase.DisableHangers);
+            SetCaseOptions(staticCase.Weight, dynamic, !staticCase.DisableHangers);
         }
 
         AsterCommand command = new AsterCommand(AccountCandidateMessage.CancelPrototype(2672), AccountCandidateMessage.CancelPrototype(860), "");
@@ -92,7 +92,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
                     Section beamSection = (Section)beam.Section;
                     double ratioX = beamSection.Ax != 0.0 ? beamSection.A / beamSection.Ax : 1.0;
                     double ratioY = beamSection.Ay != 0.0 ? beamSection.A / beamSection.Ay : 1.0;
-                    InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), beamSection.A, ratioY, ratioX, beamSection.It * torsionFactor, beamSection.Iy, beamSection.Ix), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
+                    AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), beamSection.A, ratioY, ratioX, beamSection.It * torsionFactor, beamSection.Iy, beamSection.Ix), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
                     continue;
                 }
 
@@ -102,7 +102,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
                     continue;
                 }
                 GetLengthCoefficients(rigid, out double rigidFirst, out double rigidSecond, out double rigidThird);
-                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2688), rigidFirst, rigidSecond, rigidThird, rigidThird), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2688), rigidFirst, rigidSecond, rigidThird, rigidThird), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
                 continue;
             }
 
@@ -118,7 +118,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
             if (reducer != null)
             {
                 GetSectionProperties(diameter, thickness, out area, out shearFactor, out polarInertia);
-                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0, polarInertia / 2.0), string.Format(AccountCandidateMessage.CancelPrototype(2504), element.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0, polarInertia / 2.0), string.Format(AccountCandidateMessage.CancelPrototype(2504), element.Index));
 
                 diameter = reducer.Section2.Diameter;
                 thickness = reducer.Section2.Thickness;
@@ -128,7 +128,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
                     thickness -= reducer.Section2.TopCoatThickness + reducer.Section2.LinerThickness;
                 }
                 GetSectionProperties(diameter, thickness, out area, out shearFactor, out polarInertia);
-                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0, polarInertia / 2.0), string.Format(AccountCandidateMessage.CancelPrototype(2508), element.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0, polarInertia / 2.0), string.Format(AccountCandidateMessage.CancelPrototype(2508), element.Index));
                 continue;
             }
 
@@ -157,14 +157,14 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
                 OperatingCondition bendCondition = operatingCase?.GetOperatingCondition(_solvedModel.FindSupElement(element));
                 PipingCode code = piping.PipingCode ?? (PipingCode)_solvedModel.CalculationCode;
                 code.GetBendFIFs(bend, bendCondition, ref factorY, ref factorZ);
-                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0 / factorY, polarInertia / 2.0 / factorZ), string.Format(AccountCandidateMessage.CancelPrototype(2500), element.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0 / factorY, polarInertia / 2.0 / factorZ), string.Format(AccountCandidateMessage.CancelPrototype(2500), element.Index));
                 continue;
             }
 
             if (element is Pipe)
             {
                 GetSectionProperties(diameter, thickness, out area, out shearFactor, out polarInertia);
-                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0, polarInertia / 2.0), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0, polarInertia / 2.0), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
                 continue;
             }
 
@@ -172,19 +172,19 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
             if (branch == null)
             {
                 GetSectionProperties(piping.OutsideDiameter, piping.Thickness, out area, out shearFactor, out polarInertia);
-                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0, polarInertia / 2.0), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0, polarInertia / 2.0), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
                 continue;
             }
 
             if ((piping.PipingCode ?? (PipingCode)_solvedModel.CalculationCode).TeeModeling != TeeModeling.Pipe)
             {
                 GetLengthCoefficients(branch, out double branchFirst, out double branchSecond, out double branchThird);
-                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2688), branchFirst, branchSecond, branchThird, branchThird), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2688), branchFirst, branchSecond, branchThird, branchThird), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
             }
             else
             {
                 GetSectionProperties(diameter, thickness, out area, out shearFactor, out polarInertia);
-                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0, polarInertia / 2.0), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0, polarInertia / 2.0), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
             }
         }
 
@@ -212,7 +212,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
                 {
                     continue;
                 }
-                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2708), ((Section)cable.Section).A), string.Format(AccountCandidateMessage.CancelPrototype(2512), cable.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2708), ((Section)cable.Section).A), string.Format(AccountCandidateMessage.CancelPrototype(2512), cable.Index));
             }
 
             foreach (KeyValuePair<string, List<string>> group in groups)
@@ -244,12 +244,12 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
                 if (nonLinearRestraint.K1m != 0.0)
                 {
                     double minusStiffness = (nonLinear && nonLinearRestraint.Gapm == 0.0) ? nonLinearRestraint.K1m : 0.0;
-                    InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2720), minusStiffness), string.Format(AccountCandidateMessage.CancelPrototype(2540), restraint.Index));
+                    AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2720), minusStiffness), string.Format(AccountCandidateMessage.CancelPrototype(2540), restraint.Index));
                 }
                 if (nonLinearRestraint.K1p != 0.0)
                 {
                     double plusStiffness = (nonLinear && nonLinearRestraint.Gapp == 0.0) ? nonLinearRestraint.K1p : 0.0;
-                    InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2720), plusStiffness), string.Format(AccountCandidateMessage.CancelPrototype(2548), restraint.Index));
+                    AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2720), plusStiffness), string.Format(AccountCandidateMessage.CancelPrototype(2548), restraint.Index));
                 }
             }
 
@@ -259,8 +259,8 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
                 {
                     continue;
                 }
-                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2720), nonLinear ? 2.0 * soil.Kd : 0.0), string.Format(AccountCandidateMessage.CancelPrototype(2556), soil.Node.Index));
-                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2720), nonLinear ? 2.0 * soil.Ku : 0.0), string.Format(AccountCandidateMessage.CancelPrototype(2560), soil.Node.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2720), nonLinear ? 2.0 * soil.Kd : 0.0), string.Format(AccountCandidateMessage.CancelPrototype(2556), soil.Node.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2720), nonLinear ? 2.0 * soil.Ku : 0.0), string.Format(AccountCandidateMessage.CancelPrototype(2560), soil.Node.Index));
             }
 
             foreach (KeyValuePair<string, List<string>> group in groups)
@@ -283,19 +283,19 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
             NonLinearRestraint nonLinearRestraint = restraint as NonLinearRestraint;
             if (nonLinearRestraint == null)
             {
-                InsertFactory(groups, _Field[restraint.Index], string.Format(AccountCandidateMessage.CancelPrototype(2740), restraint.Index));
+                AddToGroup(groups, _Field[restraint.Index], string.Format(AccountCandidateMessage.CancelPrototype(2740), restraint.Index));
                 continue;
             }
             if (nonLinearRestraint.K1m != 0.0 && nonLinearRestraint.K2m != nonLinearRestraint.K1m && nonLinearRestraint.FLm != 0.0)
             {
-                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2736), 2.0 * nonLinearRestraint.K1m), string.Format(AccountCandidateMessage.CancelPrototype(2544), restraint.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2736), 2.0 * nonLinearRestraint.K1m), string.Format(AccountCandidateMessage.CancelPrototype(2544), restraint.Index));
             }
             if (nonLinearRestraint.K1p != 0.0 && nonLinearRestraint.K2p != nonLinearRestraint.K1p && nonLinearRestraint.FLp != 0.0)
             {
-                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2736), 2.0 * nonLinearRestraint.K1p), string.Format(AccountCandidateMessage.CancelPrototype(2552), restraint.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2736), 2.0 * nonLinearRestraint.K1p), string.Format(AccountCandidateMessage.CancelPrototype(2552), restraint.Index));
             }
             double axialStiffness = nonLinear ? 0.0 : ((AxialRestraint)nonLinearRestraint).Stiffness;
-            InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2492), axialStiffness), string.Format(AccountCandidateMessage.CancelPrototype(2740), restraint.Index));
+            AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2492), axialStiffness), string.Format(AccountCandidateMessage.CancelPrototype(2740), restraint.Index));
         }
 
         foreach (KeyValuePair<string, List<string>> group in groups)
@@ -323,7 +323,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
             if (_springStiffnesses.TryGetValue(spring, out var rotations))
             {
                 OperatingCondition condition = operatingCase != null ? operatingCase.GetOperatingCondition(_solvedModel.FindSupElement(spring)) : null;
-                double factor = SortFactory(spring, condition, coldModulus, duration);
+                double factor = GetYoungModulus(spring, condition, coldModulus, duration);
                 if (!double.IsInfinity(rotations.Item1))
                 {
                     spring.Krx = factor * rotations.Item1;
@@ -409,7 +409,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
             foreach (Contact contact in _solvedModel.Elements.Where(element => element is Contact))
             {
                 double contactStiffness = contact.Gap == 0.0 ? contact.Stiffness : 0.0;
-                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2720), contactStiffness), string.Format(AccountCandidateMessage.CancelPrototype(2512), contact.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2720), contactStiffness), string.Format(AccountCandidateMessage.CancelPrototype(2512), contact.Index));
             }
 
             foreach (KeyValuePair<string, List<string>> group in groups)
@@ -479,12 +479,12 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
                 if (soil.Ku == soil.Kd && soil.Gu == soil.Gd)
                 {
                     double verticalStiffness = soil.Kd == -1.0 ? 1e+09 : soil.Kd;
-                    InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2772), frictionStiffness, lateralStiffness, verticalStiffness), string.Format(AccountCandidateMessage.CancelPrototype(1296), soil.Node.Index));
+                    AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2772), frictionStiffness, lateralStiffness, verticalStiffness), string.Format(AccountCandidateMessage.CancelPrototype(1296), soil.Node.Index));
                     continue;
                 }
-                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2772), frictionStiffness, lateralStiffness, nonLinear ? 0.0 : Math.Max(soil.Kd, soil.Ku)), string.Format(AccountCandidateMessage.CancelPrototype(1296), soil.Node.Index));
-                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2776), 2.0 * soil.Kd), string.Format(AccountCandidateMessage.CancelPrototype(2564), soil.Node.Index));
-                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2776), 2.0 * soil.Ku), string.Format(AccountCandidateMessage.CancelPrototype(2568), soil.Node.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2772), frictionStiffness, lateralStiffness, nonLinear ? 0.0 : Math.Max(soil.Kd, soil.Ku)), string.Format(AccountCandidateMessage.CancelPrototype(1296), soil.Node.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2776), 2.0 * soil.Kd), string.Format(AccountCandidateMessage.CancelPrototype(2564), soil.Node.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2776), 2.0 * soil.Ku), string.Format(AccountCandidateMessage.CancelPrototype(2568), soil.Node.Index));
             }
 
             foreach (KeyValuePair<string, List<string>> group in groups)
@@ -506,7 +506,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
         groups.Clear();
         foreach (Restraint restraint in _solvedModel.Restraints)
         {
-            InsertFactory(groups, customer[restraint.Index], string.Format(AccountCandidateMessage.CancelPrototype(2740), restraint.Index));
+            AddToGroup(groups, customer[restraint.Index], string.Format(AccountCandidateMessage.CancelPrototype(2740), restraint.Index));
             NonLinearRestraint nonLinearRestraint = restraint as NonLinearRestraint;
             if (nonLinearRestraint == null)
             {
@@ -516,22 +516,22 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
             {
                 if (nonLinearRestraint.Gapm == 0.0)
                 {
-                    InsertFactory(groups, customer[restraint.Index], string.Format(AccountCandidateMessage.CancelPrototype(2540), restraint.Index));
+                    AddToGroup(groups, customer[restraint.Index], string.Format(AccountCandidateMessage.CancelPrototype(2540), restraint.Index));
                 }
                 if (nonLinearRestraint.K2m != nonLinearRestraint.K1m && nonLinearRestraint.FLm != 0.0)
                 {
-                    InsertFactory(groups, customer[restraint.Index], string.Format(AccountCandidateMessage.CancelPrototype(2544), restraint.Index));
+                    AddToGroup(groups, customer[restraint.Index], string.Format(AccountCandidateMessage.CancelPrototype(2544), restraint.Index));
                 }
             }
             if (nonLinearRestraint.K1p != 0.0)
             {
                 if (nonLinearRestraint.Gapp == 0.0)
                 {
-                    InsertFactory(groups, customer[restraint.Index], string.Format(AccountCandidateMessage.CancelPrototype(2548), restraint.Index));
+                    AddToGroup(groups, customer[restraint.Index], string.Format(AccountCandidateMessage.CancelPrototype(2548), restraint.Index));
                 }
                 if (nonLinearRestraint.K2p != nonLinearRestraint.K1p && nonLinearRestraint.FLp != 0.0)
                 {
-                    InsertFactory(groups, customer[restraint.Index], string.Format(AccountCandidateMessage.CancelPrototype(2552), restraint.Index));
+                    AddToGroup(groups, customer[restraint.Index], string.Format(AccountCandidateMessage.CancelPrototype(2552), restraint.Index));
                 }
             }
             if (nonLinearRestraint.Gapm == 0.0 && nonLinearRestraint.Gapp == 0.0)
@@ -587,15 +587,15 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
                 }
                 Vector3D binormal = Vector3D.CrossProduct(axis, normal);
 
-                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2752), axis.X, axis.Y, axis.Z, normal.X, normal.Y, normal.Z), string.Format(AccountCandidateMessage.CancelPrototype(1296), soil.Node.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2752), axis.X, axis.Y, axis.Z, normal.X, normal.Y, normal.Z), string.Format(AccountCandidateMessage.CancelPrototype(1296), soil.Node.Index));
                 if (soil.Ku == soil.Kd && soil.Gu == soil.Gd)
                 {
                     continue;
                 }
-                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2752), binormal.X, binormal.Y, binormal.Z, axis.X, axis.Y, axis.Z), string.Format(AccountCandidateMessage.CancelPrototype(2556), soil.Node.Index));
-                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2752), binormal.X, binormal.Y, binormal.Z, axis.X, axis.Y, axis.Z), string.Format(AccountCandidateMessage.CancelPrototype(2560), soil.Node.Index));
-                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2752), binormal.X, binormal.Y, binormal.Z, axis.X, axis.Y, axis.Z), string.Format(AccountCandidateMessage.CancelPrototype(2564), soil.Node.Index));
-                InsertFactory(groups, string.Format(AccountCandidateMessage.CancelPrototype(2752), binormal.X, binormal.Y, binormal.Z, axis.X, axis.Y, axis.Z), string.Format(AccountCandidateMessage.CancelPrototype(2568), soil.Node.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2752), binormal.X, binormal.Y, binormal.Z, axis.X, axis.Y, axis.Z), string.Format(AccountCandidateMessage.CancelPrototype(2556), soil.Node.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2752), binormal.X, binormal.Y, binormal.Z, axis.X, axis.Y, axis.Z), string.Format(AccountCandidateMessage.CancelPrototype(2560), soil.Node.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2752), binormal.X, binormal.Y, binormal.Z, axis.X, axis.Y, axis.Z), string.Format(AccountCandidateMessage.CancelPrototype(2564), soil.Node.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2752), binormal.X, binormal.Y, binormal.Z, axis.X, axis.Y, axis.Z), string.Format(AccountCandidateMessage.CancelPrototype(2568), soil.Node.Index));
             }
         }
 
@@ -642,7 +642,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
             }
 
             string localOrientation = string.Format(AccountCandidateMessage.CancelPrototype(2796), axisY.X, axisY.Y, axisY.Z);
-            SetFactory(groups, localOrientation, element);
+            AddElementToGroup(groups, localOrientation, element);
         }
 
         foreach (KeyValuePair<string, List<string>> group in groups)

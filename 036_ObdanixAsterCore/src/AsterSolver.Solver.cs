@@ -95,7 +95,7 @@ namespace Obdanix.Aster.Core
 
         /// <summary>Readies the tables of one run: restraint group keys and node masses.</summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void LoginFactory()
+        private void InitializeRunTables()
         {
             int restraintCount = _solvedModel.Restraints.Count == 0 ? 0 : _solvedModel.Restraints.Max(r => r.Index) + 1;
             _Field = Enumerable.Repeat("", restraintCount).ToArray();
@@ -119,7 +119,7 @@ namespace Obdanix.Aster.Core
         /// Returns 0 when every run ended, -1 when the runs were stopped or could not start.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private int AddFactory()
+        private int RunSolver()
         {
             if (_solverPath == "" || (!_isPosixSolver && !File.Exists(_solverPath)))
             {
@@ -154,14 +154,14 @@ namespace Obdanix.Aster.Core
 
         /// <summary>Post-processes the solver's results of the elements first to last.</summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void VerifyFactory(int firstElement, int lastElement)
+        private void PostProcessResults(int firstElement, int lastElement)
         {
             setAsterData(firstElement, lastElement);
         }
 
         /// <summary>Ends the run: solver processes left running are stopped.</summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void VisitFactory()
+        private void StopProcesses()
         {
             foreach (Process process in _processes)
             {
@@ -179,7 +179,7 @@ namespace Obdanix.Aster.Core
 
         /// <summary>Writes the commands of one static case.</summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void NewFactory(StaticCase staticCase, StreamWriter writer)
+        private void WriteStaticCase(StaticCase staticCase, StreamWriter writer)
         {
             WriteElementGroups(staticCase, false, writer);
             WriteSectionCharacteristics(staticCase, false, writer);
@@ -192,7 +192,7 @@ namespace Obdanix.Aster.Core
         /// without one the case is left out with a warning, as secondary cases are.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void AwakeFactory(RPrimCase primaryCase, double cutOffFrequency, StreamWriter writer)
+        private void WritePrimaryCase(RPrimCase primaryCase, double cutOffFrequency, StreamWriter writer)
         {
             DecoratorListStatus match = new DecoratorListStatus { rcase = primaryCase };
             if (_solvedModel.RSpectra.Find(match.EnableToken) == null)
@@ -207,7 +207,7 @@ namespace Obdanix.Aster.Core
 
         /// <summary>The weight, dynamics and hanger state the command writers then follow.</summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void IncludeFactory(WeightOption weight, bool dynamic, bool hangers)
+        private void SetCaseOptions(WeightOption weight, bool dynamic, bool hangers)
         {
             _weightOption = weight;
             _hasDynamics = dynamic;
@@ -216,7 +216,7 @@ namespace Obdanix.Aster.Core
 
         /// <summary>Adds a name to the group of a key, the group made on first use.</summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void InsertFactory(Dictionary<string, List<string>> groups, string key, string name)
+        private void AddToGroup(Dictionary<string, List<string>> groups, string key, string name)
         {
             if (!groups.TryGetValue(key ?? "", out List<string> names))
             {
@@ -228,14 +228,14 @@ namespace Obdanix.Aster.Core
 
         /// <summary>Adds an element to the group of a key.</summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void SetFactory(Dictionary<string, List<string>> groups, string key, Element element)
+        private void AddElementToGroup(Dictionary<string, List<string>> groups, string key, Element element)
         {
-            InsertFactory(groups, key, string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
+            AddToGroup(groups, key, string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
         }
 
         /// <summary>Young's modulus of an element at its operating (or room) temperature.</summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private double SortFactory(Element element, OperatingCondition condition, bool coldModulus, double duration)
+        private double GetYoungModulus(Element element, OperatingCondition condition, bool coldModulus, double duration)
         {
             double temperature = coldModulus || condition == null ? (element.RoomTemperature ?? _solvedModel.DefaultRoomTemperature) : condition.Temperature;
             return element.Material.GetProperty(RCCMRxMaterial.YoungModulusId, temperature, duration);
@@ -243,14 +243,14 @@ namespace Obdanix.Aster.Core
 
         /// <summary>Temperature change of an element from its room temperature.</summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private double PrepareFactory(Element element, OperatingCondition condition)
+        private double GetTemperatureChange(Element element, OperatingCondition condition)
         {
             return condition == null ? 0d : condition.Temperature - (element.RoomTemperature ?? _solvedModel.DefaultRoomTemperature);
         }
 
         /// <summary>Metal section area of a pipe.</summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private double ReadFactory(Piping pipe)
+        private double GetMetalArea(Piping pipe)
         {
             return SectionArea(pipe.Section);
         }
@@ -264,9 +264,9 @@ namespace Obdanix.Aster.Core
 
         /// <summary>Ratio of the metal areas of a reducer's two ends.</summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private double ChangeFactory(Reducer reducer)
+        private double GetReducerAreaRatio(Reducer reducer)
         {
-            double area = ReadFactory(reducer);
+            double area = GetMetalArea(reducer);
             return area == 0d || reducer.Section2 == null ? 1d : SectionArea(reducer.Section2) / area;
         }
 
@@ -280,7 +280,7 @@ namespace Obdanix.Aster.Core
             if (expansion)
             {
                 OperatingCondition condition = staticCase?.GetOperatingCondition(_solvedModel.FindSupElement(element));
-                first = second = PrepareFactory(element, condition);
+                first = second = GetTemperatureChange(element, condition);
                 return;
             }
             first = element.Mass;
@@ -300,7 +300,7 @@ namespace Obdanix.Aster.Core
 
         /// <summary>End loads of a bellows from its thermal elongation.</summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void PrintFactory(Element element, OperatingCondition condition, bool coldModulus, double duration, out Vector start, out Vector end)
+        private void GetBellowsThermalLoads(Element element, OperatingCondition condition, bool coldModulus, double duration, out Vector start, out Vector end)
         {
             start = new Vector(6, 0d);
             end = new Vector(6, 0d);
@@ -308,14 +308,14 @@ namespace Obdanix.Aster.Core
 
         /// <summary>End forces of an element held against its thermal elongation.</summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void CollectFactory(Element element, OperatingCondition condition, bool coldModulus, double duration, out Vector start, out Vector end)
+        private void GetRestrainedThermalForces(Element element, OperatingCondition condition, bool coldModulus, double duration, out Vector start, out Vector end)
         {
             start = new Vector(6, 0d);
             end = new Vector(6, 0d);
             Piping pipe = element as Piping;
             if (pipe == null || element.DL.Length == 0d)
                 return;
-            double force = SortFactory(element, condition, coldModulus, duration) * ReadFactory(pipe) * PrepareFactory(element, condition);
+            double force = GetYoungModulus(element, condition, coldModulus, duration) * GetMetalArea(pipe) * GetTemperatureChange(element, condition);
             var axis = element.DL / element.DL.Length;
             start[0] = force * axis.X; start[1] = force * axis.Y; start[2] = force * axis.Z;
             end[0] = -start[0]; end[1] = -start[1]; end[2] = -start[2];
@@ -323,7 +323,7 @@ namespace Obdanix.Aster.Core
 
         /// <summary>Whether the results file holds the field with the expected count of entities.</summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool InterruptFactory(string fieldName, int entityType, int expectedCount)
+        private bool HasField(string fieldName, int entityType, int expectedCount)
         {
             if (_medFile == IntPtr.Zero)
                 return false;
