@@ -178,7 +178,7 @@ namespace Obdanix.Aster.Core
 
                     // Combinations that contain no link-related case, or any combination when
                     // there are no links, are combined directly and written as a single loadset.
-                    if (linkCount == 0 || !combi.Cases.Any(AsterSolver.AdapterAttributeException.k.RegisterToken))
+                    if (linkCount == 0 || !combi.Cases.Any(AsterSolver.AdapterAttributeException.k.IsExternalCase))
                     {
                         for (int kind = 0; kind < 4; kind++)
                         {
@@ -616,13 +616,13 @@ namespace Obdanix.Aster.Core
                     structureCode = (StructureCode)bc._solvedModel.CalculationCode;
                     // Anchor checks need an anchor code. Without one, a warning is added and the
                     // check is turned off.
-                    checkAnchors = bc._solvedModel.Restraints.Any(AsterSolver.AdapterAttributeException.k.RunToken);
+                    checkAnchors = bc._solvedModel.Restraints.Any(AsterSolver.AdapterAttributeException.k.IsAnchorPlate);
                     if (checkAnchors && structureCode.AnchorCode == null)
                     {
                         bc.Warnings.Add(AccountCandidateMessage.CancelPrototype(3476));
                         checkAnchors = false;
                     }
-                    checkJoints = bc._solvedModel.Elements.Any(AsterSolver.AdapterAttributeException.k.FlushToken);
+                    checkJoints = bc._solvedModel.Elements.Any(AsterSolver.AdapterAttributeException.k.HasWeldedOrBoltedJoint);
                 }
                 else if (((PipingCode)bc._solvedModel.CalculationCode).Class != PipingClass.C1)
                 {

@@ -122,7 +122,7 @@ namespace Obdanix.Aster.Core
 
                         // After sorting, the first pair is taken as the governing range, and the
                         // later pairs use up cycles in the order of the sort.
-                        Array.Sort(pairs, AdapterAttributeException.k.CompareToken);
+                        Array.Sort(pairs, AdapterAttributeException.k.CompareByRangeDescending);
 
                         int topFirst = pairs[0].Item1, topSecond = pairs[0].Item2;
                         // Same rule as factor above: a self-pair gives the absolute values of the

@@ -16,9 +16,9 @@ namespace Obdanix.Aster.Core
         [MethodImpl(MethodImplOptions.NoInlining)]
         private int WriteCommandFiles()
         {
-            // Each static case passing ValidateToken takes one slot. The external-case block takes
+            // Each static case passing IsNotExtreme takes one slot. The external-case block takes
             // one more slot, but only when there are both external cases and links.
-            int fileCaseCount = _solvedModel.StaticCases.Count(AdapterAttributeException.k.ValidateToken);
+            int fileCaseCount = _solvedModel.StaticCases.Count(AdapterAttributeException.k.IsNotExtreme);
             if (_solvedModel.ExternalCases.Count != 0 && _solvedModel.Links.Count != 0)
             {
                 fileCaseCount++;

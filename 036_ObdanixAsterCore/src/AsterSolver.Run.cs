@@ -305,16 +305,16 @@ namespace Obdanix.Aster.Core
             public AdapterAttributeException()
             { }
 
-			internal bool RegisterToken(LoadCase c)
+			internal bool IsExternalCase(LoadCase c)
 			{
 				return c is ExternalCase;
 			}
-			internal bool RunToken(Restraint r)
+			internal bool IsAnchorPlate(Restraint r)
 			{
 				return r is AnchorPlate;
 			}
 
-			internal bool FlushToken(Element e)
+			internal bool HasWeldedOrBoltedJoint(Element e)
 			{
 				var beam = e as Beam;
                 return beam != null && (beam.Joint1 is WeldedJoint || beam.Joint1 is BoltedJoint || beam.Joint2 is WeldedJoint || beam.Joint2 is BoltedJoint);
@@ -328,7 +328,7 @@ namespace Obdanix.Aster.Core
 			/// Orders the tuples by their third item in descending order, so the largest value
 			/// comes first.
 			/// </summary>
-			internal int CompareToken(Tuple<int, int, double> a, Tuple<int, int, double> b)
+			internal int CompareByRangeDescending(Tuple<int, int, double> a, Tuple<int, int, double> b)
 			{
 				return b.Item3.CompareTo(a.Item3);
 			}
@@ -336,7 +336,7 @@ namespace Obdanix.Aster.Core
 			{
 				return x is SpringHanger;
 			}
-			internal bool ValidateToken(StaticCase sc)
+			internal bool IsNotExtreme(StaticCase sc)
 			{
 				return sc.Category != LoadCategory.EXTR;
 			}
