@@ -25,7 +25,7 @@ namespace Obdanix.Aster.Core
                 // Progress messages go through the dispatcher asynchronously, so this worker
                 // thread never waits on the UI thread.
                 monDispatcher.BeginInvoke(updateProgress, new object[] { AccountCandidateMessage.CancelPrototype(3464) });
-                bc.SearchFactory();
+                bc.StoreResultFields();
                 monDispatcher.BeginInvoke(updateProgress, new object[] { AccountCandidateMessage.CancelPrototype(3468) });
 
                 // Links only carry load that comes from external cases. With no external case,

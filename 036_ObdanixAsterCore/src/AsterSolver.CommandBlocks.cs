@@ -29,7 +29,7 @@ namespace Obdanix.Aster.Core
 
         [MethodImpl(MethodImplOptions.NoInlining)]
 
-        private void DefineFactory(string if_InputFileName, int ii_SalesTax, StreamWriter of_Writer)
+        private void DefineFactory(string if_InputFileName, int ii_CaseNumber, StreamWriter of_Writer)
         {
             AsterCommand asterCmd = null;
             string resultFilePart = null;
@@ -48,7 +48,7 @@ namespace Obdanix.Aster.Core
 
                 // A nonzero load case starts at CheckInput, so the method writes nothing and
                 // returns unless the input name equals the string at 684.
-                step = ii_SalesTax != 0 ? DefineStep.CheckInput : DefineStep.Rebuild;
+                step = ii_CaseNumber != 0 ? DefineStep.CheckInput : DefineStep.Rebuild;
             }
             else if (if_InputFileName != AccountCandidateMessage.CancelPrototype(684))
             {
@@ -56,7 +56,7 @@ namespace Obdanix.Aster.Core
             }
             else
             {
-                step = ii_SalesTax != 0 ? DefineStep.CheckInput : DefineStep.Rebuild;
+                step = ii_CaseNumber != 0 ? DefineStep.CheckInput : DefineStep.Rebuild;
             }
 
             // This loop ends only through a return. Closing always returns, and CheckInput returns
@@ -81,7 +81,7 @@ namespace Obdanix.Aster.Core
                         // The number is DefaultCount plus the load case, passed through the format
                         // string at 1484. For example, if DefaultCount is 10 and the load case is 3,
                         // the value formatted is 13.
-                        asterCmd.AddField(AccountCandidateMessage.CancelPrototype(1480), string.Format(AccountCandidateMessage.CancelPrototype(1484), DefaultCount + ii_SalesTax));
+                        asterCmd.AddField(AccountCandidateMessage.CancelPrototype(1480), string.Format(AccountCandidateMessage.CancelPrototype(1484), DefaultCount + ii_CaseNumber));
                         asterCmd.Add_Ffield(AccountCandidateMessage.CancelPrototype(612));
                         asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1212), if_InputFileName);
                         asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1820), AccountCandidateMessage.CancelPrototype(1172));
@@ -103,9 +103,9 @@ namespace Obdanix.Aster.Core
                         // The load case field is written only for a positive value. Zero and
                         // negative values leave it out. The same rule is repeated at every place
                         // the field can appear below.
-                        if (ii_SalesTax > 0)
+                        if (ii_CaseNumber > 0)
                         {
-                            asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2320), ii_SalesTax.ToString());
+                            asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2320), ii_CaseNumber.ToString());
                         }
 
                         // The do-while body always runs at least once, so resultFilePart is set
@@ -117,9 +117,9 @@ namespace Obdanix.Aster.Core
                             asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), AccountCandidateMessage.CancelPrototype(2336));
                             asterCmd.Add_FfieldFieldSet();
                             asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1212), if_InputFileName);
-                            if (ii_SalesTax > 0)
+                            if (ii_CaseNumber > 0)
                             {
-                                asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2320), ii_SalesTax.ToString());
+                                asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2320), ii_CaseNumber.ToString());
                             }
 
                             asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1652), AccountCandidateMessage.CancelPrototype(2340));
@@ -135,9 +135,9 @@ namespace Obdanix.Aster.Core
                         while (RateConnection());
 
                         asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1212), if_InputFileName);
-                        if (ii_SalesTax > 0)
+                        if (ii_CaseNumber > 0)
                         {
-                            asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2320), ii_SalesTax.ToString());
+                            asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2320), ii_CaseNumber.ToString());
                         }
 
                         asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1652), AccountCandidateMessage.CancelPrototype(2332));
@@ -183,9 +183,9 @@ namespace Obdanix.Aster.Core
                             break;
                         }
 
-                        if (ii_SalesTax > 0)
+                        if (ii_CaseNumber > 0)
                         {
-                            asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2320), ii_SalesTax.ToString());
+                            asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2320), ii_CaseNumber.ToString());
                             // This exit to Rebuild happens after the load case field is added, but
                             // Rebuild replaces the whole command, so that field is dropped.
                             if (!RegisterConnection())
@@ -229,7 +229,7 @@ namespace Obdanix.Aster.Core
                         asterCmd = new AsterCommand(AccountCandidateMessage.CancelPrototype(2400), "", "");
                         // The closing block uses a fixed offset of 20 plus the load case. Load
                         // case 3 gives 23 and load case 0 gives 20.
-                        asterCmd.AddField(AccountCandidateMessage.CancelPrototype(1480), string.Format(AccountCandidateMessage.CancelPrototype(1484), 20 + ii_SalesTax));
+                        asterCmd.AddField(AccountCandidateMessage.CancelPrototype(1480), string.Format(AccountCandidateMessage.CancelPrototype(1484), 20 + ii_CaseNumber));
                         asterCmd.AddField(AccountCandidateMessage.CancelPrototype(2404), AccountCandidateMessage.CancelPrototype(2392));
                         asterCmd.AddField(AccountCandidateMessage.CancelPrototype(2308), AccountCandidateMessage.CancelPrototype(2408));
                         asterCmd.AddField(AccountCandidateMessage.CancelPrototype(880), AccountCandidateMessage.CancelPrototype(2412));

@@ -79,7 +79,7 @@ namespace Obdanix.Aster.Core
                 // ends just before _elementIndexes[0]. For example, _elementIndexes[0] = 40 gives elements 0 to
                 // 39.
                 int start = _elementIndexes == null? _solvedModel.Elements.Count : _elementIndexes[0];
-                if (ListToken(0, start -1) != 0)
+                if (RunAnalysis(0, start -1) != 0)
                     { retValue = -1; return retValue; }
 
                 if (ModelHelper.distantStructures.datas.Count > 0)
@@ -123,13 +123,13 @@ namespace Obdanix.Aster.Core
                         // distantStructures.datas, so both lists must stay in the same order.
                         _solvedModel = this._models[i];
                         // Node and element indices and the restrained-node list are rebuilt after
-                        // each model swap, before ListToken uses them.
+                        // each model swap, before RunAnalysis uses them.
                         _solvedModel.ReindexNodesAndElements();
                         _solvedModel.CreateRestrainedNodeList();
 
                         // -1 as the end index is passed for remote studies in place of an element
                         // range.
-                        if (ListToken(0, -1) != 0)
+                        if (RunAnalysis(0, -1) != 0)
                             { retValue = -1; return retValue; }
 
                         currentWarnings.Add("");
@@ -172,7 +172,7 @@ namespace Obdanix.Aster.Core
             return retValue;
             }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private int ListToken(int startIndex, int endIndex)
+        private int RunAnalysis(int startIndex, int endIndex)
             {
             string export = null;
             int value = -1; 
@@ -215,7 +215,7 @@ namespace Obdanix.Aster.Core
             if (_solvedModel.MassModeling == 0 || _solvedModel.MassModeling == 7)
                 Warnings.Add("Exporting code_aster macro model");
             InitializeRunTables();
-            ConnectToken();
+            CountNonLinearItems();
 
             if (WriteCommandFiles() != 0)
                 {

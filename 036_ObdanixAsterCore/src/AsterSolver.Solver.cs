@@ -107,7 +107,7 @@ namespace Obdanix.Aster.Core
 
         /// <summary>Counts the non-linear items the command writers branch on.</summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ConnectToken()
+        private void CountNonLinearItems()
         {
             _nonLinearRestraintCount = _solvedModel.Restraints.Count(r => r is NonLinearRestraint);
             _contactCount = _solvedModel.Elements.Count(e => e is Contact);

@@ -17,7 +17,7 @@ namespace Obdanix.Aster.Core
         /// stored as one extra step after the last.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void SearchFactory()
+        private void StoreResultFields()
         {
             // Returns before touching any file when this check fails, so neither the mesh file nor
             // result fields are written.
