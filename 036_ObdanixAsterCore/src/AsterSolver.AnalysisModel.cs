@@ -83,7 +83,7 @@ namespace Obdanix.Aster.Core
             start = null;
             finish = null;
 
-            soil = model.Soils.Count != 0 ? CalculateFactory(model) : null;
+            soil = model.Soils.Count != 0 ? GetSoilLengths(model) : null;
 
             for (n = 0; n < model.Elements.Count; n++)
             {

@@ -374,17 +374,17 @@ namespace Obdanix.Aster.Core
         /// </summary>
         /// <param name="diameter">outer diameter</param>
         /// <param name="thickness">wall thickness</param>
-        /// <param name="svg">area</param>
+        /// <param name="area">area</param>
         /// <param name="factor">factor interpolated from the inner to outer radius ratio</param>
         /// <param name="inertia">polar moment of inertia</param>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void GetSectionProperties(double diameter, double thickness, out double svg, out double factor, out double inertia)
+        private void GetSectionProperties(double diameter, double thickness, out double area, out double factor, out double inertia)
         {
             double outerRadius, innerRadius, ratio;
 
             outerRadius = diameter / 2;
             innerRadius = outerRadius - thickness;
-            svg = Math.PI * (Math.Pow(outerRadius, 2d) - Math.Pow(innerRadius, 2d));
+            area = Math.PI * (Math.Pow(outerRadius, 2d) - Math.Pow(innerRadius, 2d));
             inertia = Math.PI / 2 * (Math.Pow(outerRadius, 4d) - Math.Pow(innerRadius, 4d));
             // Same as Ri/Ro: 0 for a solid bar, near 1 for a thin wall.
             ratio = (outerRadius - thickness) / outerRadius;

@@ -13,28 +13,28 @@ namespace Obdanix.Aster.Core
         /// Checks the cold modulus against the piping code and computes the angles of the tees
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void CheckCodeAndTees(Model rvt)
+        private void CheckCodeAndTees(Model model)
         {
             if (AccountCandidateMessage.WritePrototype(160))
                 return;
 
-            if (rvt.CalculationCode is PipingCode factory)
+            if (model.CalculationCode is PipingCode code)
             {
                 // When this check passes, the cold modulus is turned off with no warning.
                 // Otherwise a code that always requires the hot modulus overrides a requested cold
                 // modulus and adds a warning naming the code.
                 if (RateConnection())
-                    rvt.ColdModulus = false;
-                else if (factory.HotModulusAlways && rvt.ColdModulus)
+                    model.ColdModulus = false;
+                else if (code.HotModulusAlways && model.ColdModulus)
                 {
-                    Warnings.Add(AccountCandidateMessage.CancelPrototype(2928) + factory.Name);
-                    rvt.ColdModulus = false;
+                    Warnings.Add(AccountCandidateMessage.CancelPrototype(2928) + code.Name);
+                    model.ColdModulus = false;
                 }
             }
 
             Vector3D dl3 = default(Vector3D);
             double num = 0.0;
-            foreach (KeyValuePair<Node, Tee> keyValuePair in rvt.Tees)
+            foreach (KeyValuePair<Node, Tee> keyValuePair in model.Tees)
             {
                 Node key = keyValuePair.Key;
                 Tee tee = keyValuePair.Value;

@@ -18,10 +18,10 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
     {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private double[,] CalculateFactory(Model model)
+        private double[,] GetSoilLengths(Model model)
         {
             int max;
-            double[,] factory;
+            double[,] lengths;
             int start; int end;
             Pipe pipe1; Pipe pipe2; double length1; double length2; double total;
             Node node;
@@ -29,7 +29,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
             
 
             max = model.Elements.Count;
-            factory = new double[max, 4];
+            lengths = new double[max, 4];
 
             start = 0;
             while (start < max)
@@ -74,16 +74,16 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
 
                 // Columns 0 and 1 hold the Lk lengths from the start and from the end; columns 2
                 // and 3 do the same for Lf.
-                StartFactory(model, factory, start, end, 0, total, pipe1.Soil.Lk);
-                StartFactory(model, factory, start, end, 2, total, pipe1.Soil.Lf);
+                SetSoilLengths(model, lengths, start, end, 0, total, pipe1.Soil.Lk);
+                SetSoilLengths(model, lengths, start, end, 2, total, pipe1.Soil.Lf);
                 start = end;
             }
 
-            return factory;
+            return lengths;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void StartFactory(Model model, double[,] length, int start, int end, int h, double hx, double hy)
+        private void SetSoilLengths(Model model, double[,] length, int start, int end, int h, double hx, double hy)
         {
             // If the two lengths would overlap, each segment keeps its full length in the start
             // column and zero in the end column.
