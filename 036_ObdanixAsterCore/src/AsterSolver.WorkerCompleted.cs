@@ -42,61 +42,61 @@ namespace Obdanix.Aster.Core
                     return;
                 }
 
-                List<string> _Results = new List<string>();
-                _Results.Add(Messages.AccountCandidateMessage.CancelPrototype(3504));
+                List<string> summary = new List<string>();
+                summary.Add(Messages.AccountCandidateMessage.CancelPrototype(3504));
 
                 // Each maximum is reported only if a governing case or element was recorded, so a
                 // run with no candidates adds no line for that category.
                 if (maxStressCase != null)
                 {
-                    _Results.Add(string.Format(Messages.AccountCandidateMessage.CancelPrototype(3508), maxStressRatio, maxStressElem.Node1.Name, maxStressElem.Node2.Name, maxStressCase.Number, maxStressCase.Title));
+                    summary.Add(string.Format(Messages.AccountCandidateMessage.CancelPrototype(3508), maxStressRatio, maxStressElem.Node1.Name, maxStressElem.Node2.Name, maxStressCase.Number, maxStressCase.Title));
                 }
 
                 if (maxJointCase != null)
                 {
-                    _Results.Add(string.Format(Messages.AccountCandidateMessage.CancelPrototype(3512), maxJointRatio, maxJointElem.Node1.Name, maxJointElem.Node2.Name, maxJointCase.Number, maxJointCase.Title));
+                    summary.Add(string.Format(Messages.AccountCandidateMessage.CancelPrototype(3512), maxJointRatio, maxJointElem.Node1.Name, maxJointElem.Node2.Name, maxJointCase.Number, maxJointCase.Title));
                 }
 
                 if (maxAnchorCase != null)
                 {
-                    _Results.Add(string.Format(Messages.AccountCandidateMessage.CancelPrototype(3516), maxAnchorRatio, maxAnchorNode.Name, maxAnchorCase.Number, maxAnchorCase.Title));
+                    summary.Add(string.Format(Messages.AccountCandidateMessage.CancelPrototype(3516), maxAnchorRatio, maxAnchorNode.Name, maxAnchorCase.Number, maxAnchorCase.Title));
                 }
 
                 if (maxClampCase != null)
                 {
-                    _Results.Add(string.Format(Messages.AccountCandidateMessage.CancelPrototype(3520), maxClampRatio, maxClampNode.Name, maxClampCase.Number, maxClampCase.Title));
+                    summary.Add(string.Format(Messages.AccountCandidateMessage.CancelPrototype(3520), maxClampRatio, maxClampNode.Name, maxClampCase.Number, maxClampCase.Title));
                 }
 
                 if (maxFatigueElem != null)
                 {
-                    _Results.Add(string.Format(Messages.AccountCandidateMessage.CancelPrototype(3524), maxFatigueRatio, maxFatigueElem.Node1.Name, maxFatigueElem.Node2.Name));
+                    summary.Add(string.Format(Messages.AccountCandidateMessage.CancelPrototype(3524), maxFatigueRatio, maxFatigueElem.Node1.Name, maxFatigueElem.Node2.Name));
                 }
 
                 if (maxCreepElem != null)
                 {
-                    _Results.Add(string.Format(Messages.AccountCandidateMessage.CancelPrototype(3528), maxCreepRatio, maxCreepElem.Node1.Name, maxCreepElem.Node2.Name));
+                    summary.Add(string.Format(Messages.AccountCandidateMessage.CancelPrototype(3528), maxCreepRatio, maxCreepElem.Node1.Name, maxCreepElem.Node2.Name));
                 }
 
                 // The blank entry separates the summary lines from the warning lines that follow.
-                _Results.Add("");
+                summary.Add("");
 
                 // The closing summary line depends on the warnings collected before the summary is
                 // inserted.
                 if (bc.Warnings.Count == 0)
                 {
-                    _Results.Add(Messages.AccountCandidateMessage.CancelPrototype(3536));
+                    summary.Add(Messages.AccountCandidateMessage.CancelPrototype(3536));
                 }
                 else
                 {
-                    _Results.Add(Messages.AccountCandidateMessage.CancelPrototype(3532));
+                    summary.Add(Messages.AccountCandidateMessage.CancelPrototype(3532));
                 }
 
                 // Inserting at index 0 while walking backwards keeps the summary in its built
                 // order at the top; for example, lines A, B, C inserted as C, B, A end up as A, B,
                 // C ahead of the existing warnings.
-                for (int i = _Results.Count - 1; 0 <= i; i--)
+                for (int i = summary.Count - 1; 0 <= i; i--)
                 {
-                    bc.Warnings.Insert(0, _Results[i]);
+                    bc.Warnings.Insert(0, summary[i]);
                 }
 
                 // With warnings ignored, only the close is queued and the warning list is never

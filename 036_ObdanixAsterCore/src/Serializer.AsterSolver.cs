@@ -78,7 +78,7 @@ namespace Obdanix.Aster.Core
             _solvedModel.StaticCases = new List<StaticCase>();
 
             // Load Case Dictionary
-            Dictionary<LoadCase, LoadCase> _Clone = new Dictionary<LoadCase, LoadCase>();
+            Dictionary<LoadCase, LoadCase> clones = new Dictionary<LoadCase, LoadCase>();
 
             //Static Cases
             foreach (StaticCase sc in _model.StaticCases)
@@ -88,7 +88,7 @@ namespace Obdanix.Aster.Core
                 // dictionaries stay null.
                 StaticCase clone = (StaticCase)sc.ShallowClone();
                 _solvedModel.StaticCases.Add(clone);
-                _Clone[sc] = clone;
+                clones[sc] = clone;
 
                 if (sc.OperatingConditions != null)
                 {
@@ -137,13 +137,13 @@ namespace Obdanix.Aster.Core
                 {
                     // Every reference case must be one of the main model's static cases. Otherwise
                     // the dictionary lookup throws KeyNotFoundException.
-                    sc.RefCase = (StaticCase)_Clone[sc.RefCase];
+                    sc.RefCase = (StaticCase)clones[sc.RefCase];
                 }
             }
 
             if (_solvedModel.ModalRefCase != null)
             {
-                _solvedModel.ModalRefCase = (StaticCase)_Clone[_solvedModel.ModalRefCase];
+                _solvedModel.ModalRefCase = (StaticCase)clones[_solvedModel.ModalRefCase];
             }
 
             //Modal Sets 
@@ -154,7 +154,7 @@ namespace Obdanix.Aster.Core
 
                 if (clone.RefCase != null)
                 {
-                    clone.RefCase = (StaticCase)_Clone[clone.RefCase];
+                    clone.RefCase = (StaticCase)clones[clone.RefCase];
                 }
 
                 _solvedModel.ModalSets.Add(clone);
@@ -165,19 +165,19 @@ namespace Obdanix.Aster.Core
             {
                 // Response spectrum and THF cases are not cloned. They map to themselves, so
                 // combinations and stress cases can refer to them through the same lookup.
-                _Clone[rpc] = rpc;
+                clones[rpc] = rpc;
             }
 
             //Response Spectrum Cases (By section displacement)
             foreach (RSecCase rsc in _model.RSecCases)
             {
-                _Clone[rsc] = rsc;
+                clones[rsc] = rsc;
             }
 
             //THF Cases
             foreach (THFCase thf in _model.THFCases)
             {
-                _Clone[thf] = thf;
+                clones[thf] = thf;
             }
 
             //Combination Cases
@@ -190,16 +190,16 @@ namespace Obdanix.Aster.Core
                 CombiCase clone = (CombiCase)ccc.ShallowClone();
                 _solvedModel.CombiCases.Add(clone);
 
-                _Clone[ccc] = clone;
+                clones[ccc] = clone;
                 if (clone.RefCase != null)
                 {
-                    clone.RefCase = (StaticCase)_Clone[clone.RefCase];
+                    clone.RefCase = (StaticCase)clones[clone.RefCase];
                 }
 
                 clone.Cases = new List<LoadCase>();
                 foreach (LoadCase node in ccc.Cases)
                 {
-                    clone.Cases.Add(_Clone[node]);
+                    clone.Cases.Add(clones[node]);
                 }
             }
 
@@ -210,16 +210,16 @@ namespace Obdanix.Aster.Core
                 StressCase clone = (StressCase)sc.ShallowClone();
                 _solvedModel.StressCases.Add(clone);
 
-                _Clone[sc] = clone;
+                clones[sc] = clone;
                 if (clone.RefCase != null)
                 {
-                    clone.RefCase = (StaticCase)_Clone[clone.RefCase];
+                    clone.RefCase = (StaticCase)clones[clone.RefCase];
                 }
 
                 clone.Cases = new List<LoadCase>();
                 foreach (LoadCase node in sc.Cases)
                 {
-                    clone.Cases.Add(node == null ? null : _Clone[node]);
+                    clone.Cases.Add(node == null ? null : clones[node]);
                 }
             }
 
@@ -233,17 +233,17 @@ namespace Obdanix.Aster.Core
 
                 if (clone.RefCase != null)
                 {
-                    clone.RefCase = (StaticCase)_Clone[clone.RefCase];
+                    clone.RefCase = (StaticCase)clones[clone.RefCase];
                 }
 
                 if (clone.PressureCase != null)
                 {
-                    clone.PressureCase = (StaticCase)_Clone[clone.PressureCase];
+                    clone.PressureCase = (StaticCase)clones[clone.PressureCase];
                 }
 
                 if (clone.MomentCase != null)
                 {
-                    clone.MomentCase = (StaticCase)_Clone[clone.MomentCase];
+                    clone.MomentCase = (StaticCase)clones[clone.MomentCase];
                 }
             }
 
