@@ -48,13 +48,13 @@ namespace Obdanix.MetaPiping.Draw
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void StartEngineAnimation()
         {
-            ((Design3D)_BaseExporter).StartEngineAnimation();
+            ((Design3D)m_MainScene).StartEngineAnimation();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void StopEngineAnimation()
         {
-            ((Design3D)_BaseExporter).StopEngineAnimation();
+            ((Design3D)m_MainScene).StopEngineAnimation();
         }
 
         /// <summary>
@@ -65,7 +65,7 @@ namespace Obdanix.MetaPiping.Draw
         {
             // Without a settings controller there is nowhere to read or store colours, so the
             // dialog is never shown.
-            IObdanixSettingsController obdanixSettingsController = m_ParamsExporter.GetSettingsController();
+            IObdanixSettingsController obdanixSettingsController = m_Application.GetSettingsController();
             if (obdanixSettingsController == null)
             {
                 return;
@@ -96,9 +96,9 @@ namespace Obdanix.MetaPiping.Draw
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ExportSTL(string aFilename, bool aAscii)
         {
-            // Writes the current exporter content to aFilename, in text form when aAscii is true
+            // Writes the current main scene content to aFilename, in text form when aAscii is true
             // and binary otherwise.
-            new WriteSTL(new WriteParams(_BaseExporter, false, false), aFilename, aAscii).DoWork();
+            new WriteSTL(new WriteParams(m_MainScene, false, false), aFilename, aAscii).DoWork();
         }
     }
 }

@@ -184,7 +184,7 @@ namespace Obdanix.MetaPiping.Draw
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DrawOverlaySection(Section aSection, Point3D aStartPoint, Point3D aCurrentPoint, Vector3D aXDir)
         {
-            // Without a valid exporter nothing is drawn, and no render state is changed.
+            // Without a valid main scene nothing is drawn, and no render state is changed.
             if (!TokenizerProcessDescriptor.ValidateExporter(220))
             {
                 return;
@@ -196,9 +196,9 @@ namespace Obdanix.MetaPiping.Draw
                 return;
             }
 
-            _BaseExporter.RenderContext.SetColorWireframe(Color.Black, false);
-            _BaseExporter.RenderContext.SetState(default(devDept.Graphics.depthStencilStateType));
-            _BaseExporter.RenderContext.SetLineSize(1f * ScreenScale, true, false);
+            m_MainScene.RenderContext.SetColorWireframe(Color.Black, false);
+            m_MainScene.RenderContext.SetState(default(devDept.Graphics.depthStencilStateType));
+            m_MainScene.RenderContext.SetLineSize(1f * ScreenScale, true, false);
 
             // the drawing direction is the Z axis of the section
             Vector3D lZDir = new Vector3D(aCurrentPoint.X - aStartPoint.X, aCurrentPoint.Y - aStartPoint.Y,
@@ -284,10 +284,10 @@ namespace Obdanix.MetaPiping.Draw
                 lPoint3D.TransformBy(lMatrix);
                 // Points are converted to screen coordinates because the outline is drawn as a 2D
                 // overlay through the render context.
-                lScreenPoints.Add(_BaseExporter.WorldToScreen(lPoint3D.X, lPoint3D.Y, lPoint3D.Z));
+                lScreenPoints.Add(m_MainScene.WorldToScreen(lPoint3D.X, lPoint3D.Y, lPoint3D.Z));
             }
 
-            _BaseExporter.RenderContext.DrawLineLoop(lScreenPoints.ToArray());
+            m_MainScene.RenderContext.DrawLineLoop(lScreenPoints.ToArray());
         }
     }
 }

@@ -51,7 +51,7 @@ namespace Obdanix.MetaPiping.Draw
                  // regenerated, so the new colours and thickness show without rebuilding geometry.
                  pipeLine.ColorMethod = colorMethodType.byLayer;
                  pipeLine.RegenMode = regenType.CompileOnly;
-                 _BaseExporter.Entities.Regen();
+                 m_MainScene.Entities.Regen();
                  return;
              }
 
@@ -60,7 +60,7 @@ namespace Obdanix.MetaPiping.Draw
              {
                  // A reference whose block is not registered is left uncoloured, though the
                  // element stays in the coloured list.
-                 if (!_BaseExporter.Blocks.TryGetValue(blkRef.BlockName, out block)) {
+                 if (!m_MainScene.Blocks.TryGetValue(blkRef.BlockName, out block)) {
                      return;
                  }
 
@@ -75,7 +75,7 @@ namespace Obdanix.MetaPiping.Draw
                          ppLine.RegenMode = regenType.CompileOnly;
                          // Entities are recompiled once per pipe line in the block, so large
                          // blocks cost one pass per line.
-                         _BaseExporter.Entities.Regen();
+                         m_MainScene.Entities.Regen();
                      }
                  }
                  return;
@@ -84,7 +84,7 @@ namespace Obdanix.MetaPiping.Draw
              // Elements drawn as plain meshes carry their colour in a material keyed by the
              // element's unique name; with no such material nothing changes visually.
              key = ModelHelper.GetElementUniqueName(aElement);
-             if (!(_BaseExporter.Materials.TryGetValue(key, out mat))) {
+             if (!(m_MainScene.Materials.TryGetValue(key, out mat))) {
                  return;
              }
 
@@ -92,7 +92,7 @@ namespace Obdanix.MetaPiping.Draw
              mat.TextureImage = bmpColor;
              // The texture must be reloaded into the render context or the new bitmap is not used
              // when drawing.
-             mat.LoadTexture(_BaseExporter.RenderContext);
+             mat.LoadTexture(m_MainScene.RenderContext);
         }
 
         /// <summary>
@@ -123,14 +123,14 @@ namespace Obdanix.MetaPiping.Draw
                  pipeLine.Thickness = 3.0f;
                  pipeLine.ColorMethod = colorMethodType.byLayer;
                  pipeLine.RegenMode = regenType.CompileOnly;
-                 _BaseExporter.Entities.Regen();
+                 m_MainScene.Entities.Regen();
                  return;
              }
 
              blkRef = _Element as BlockReference;
              if (blkRef != null)
              {
-                 if (!_BaseExporter.Blocks.TryGetValue(blkRef.BlockName, out block)) {
+                 if (!m_MainScene.Blocks.TryGetValue(blkRef.BlockName, out block)) {
                      return;
                  }
 
@@ -141,21 +141,21 @@ namespace Obdanix.MetaPiping.Draw
 
                          pLine.ColorMethod = colorMethodType.byLayer;
                          pLine.RegenMode = regenType.CompileOnly;
-                         _BaseExporter.Entities.Regen();
+                         m_MainScene.Entities.Regen();
                      }
                  }
                  return;
              }
 
              key = ModelHelper.GetElementUniqueName(aElement);
-             if (!(_BaseExporter.Materials.TryGetValue(key, out mat))) {
+             if (!(m_MainScene.Materials.TryGetValue(key, out mat))) {
                  return;
              }
 
              bmpColor = Get1DBitmapFrom2Colors(aTopColor, aBottomColor);
 
              mat.TextureImage = bmpColor;
-             mat.LoadTexture(_BaseExporter.RenderContext);
+             mat.LoadTexture(m_MainScene.RenderContext);
         }
 
         /// <summary>
@@ -230,20 +230,20 @@ namespace Obdanix.MetaPiping.Draw
                 }
             }
 
-            if (_SingletonExporter) {
+            if (m_TwoColorsLegendShown) {
                 _FontSize = (int)(12f * ScreenScale);
-                _FromTop = (int)(mScene.ActualHeight * ScreenScale - m_ClassExporter + 1.5 * _FontSize);
+                _FromTop = (int)(mScene.ActualHeight * ScreenScale - m_TwoColorsLegendBottom + 1.5 * _FontSize);
 
-                mScene.Draw3DText((int)(refExporter + _FontSize * 1.5), _FromTop, TokenizerProcessDescriptor.CompareExporter(76), new System.Drawing.Font(processExporter.FontFamily.ToString(), _FontSize, System.Drawing.GraphicsUnit.Pixel), System.Drawing.Color.Black, System.Drawing.ContentAlignment.TopLeft);
+                mScene.Draw3DText((int)(m_TwoColorsLegendLeft + _FontSize * 1.5), _FromTop, TokenizerProcessDescriptor.CompareExporter(76), new System.Drawing.Font(m_Legend.FontFamily.ToString(), _FontSize, System.Drawing.GraphicsUnit.Pixel), System.Drawing.Color.Black, System.Drawing.ContentAlignment.TopLeft);
                 // With a value above 1 the caption, a second line and the formatted value stack 30
                 // and 60 scaled pixels below the first line; otherwise only the value is drawn
                 // beside the first line.
-                if (m_ContainerExporter > 1d) {
-                    mScene.Draw3DText((int)(refExporter + _FontSize * 1.5), (int)(_FromTop + 30f * ScreenScale), TokenizerProcessDescriptor.CompareExporter(80), new System.Drawing.Font(processExporter.FontFamily.ToString(), _FontSize, System.Drawing.GraphicsUnit.Pixel), System.Drawing.Color.Black, System.Drawing.ContentAlignment.TopLeft);
-                    mScene.Draw3DText((int)(refExporter + _FontSize * 1.5), (int)(_FromTop + 60f * ScreenScale), m_ContainerExporter.ToString(TokenizerProcessDescriptor.CompareExporter(84)), new System.Drawing.Font(processExporter.FontFamily.ToString(), _FontSize, System.Drawing.GraphicsUnit.Pixel), System.Drawing.Color.Black, System.Drawing.ContentAlignment.TopLeft);
+                if (m_TwoColorsLegendMax > 1d) {
+                    mScene.Draw3DText((int)(m_TwoColorsLegendLeft + _FontSize * 1.5), (int)(_FromTop + 30f * ScreenScale), TokenizerProcessDescriptor.CompareExporter(80), new System.Drawing.Font(m_Legend.FontFamily.ToString(), _FontSize, System.Drawing.GraphicsUnit.Pixel), System.Drawing.Color.Black, System.Drawing.ContentAlignment.TopLeft);
+                    mScene.Draw3DText((int)(m_TwoColorsLegendLeft + _FontSize * 1.5), (int)(_FromTop + 60f * ScreenScale), m_TwoColorsLegendMax.ToString(TokenizerProcessDescriptor.CompareExporter(84)), new System.Drawing.Font(m_Legend.FontFamily.ToString(), _FontSize, System.Drawing.GraphicsUnit.Pixel), System.Drawing.Color.Black, System.Drawing.ContentAlignment.TopLeft);
                 }
                 else {
-                    mScene.Draw3DText((int)(refExporter + _FontSize * 1.5), (int)(mScene.ActualHeight * ScreenScale - m_ClassExporter + 20d + 28f * ScreenScale), m_ContainerExporter.ToString(TokenizerProcessDescriptor.CompareExporter(84)), new System.Drawing.Font(processExporter.FontFamily.ToString(), _FontSize, System.Drawing.GraphicsUnit.Pixel), System.Drawing.Color.Black, System.Drawing.ContentAlignment.TopLeft);
+                    mScene.Draw3DText((int)(m_TwoColorsLegendLeft + _FontSize * 1.5), (int)(mScene.ActualHeight * ScreenScale - m_TwoColorsLegendBottom + 20d + 28f * ScreenScale), m_TwoColorsLegendMax.ToString(TokenizerProcessDescriptor.CompareExporter(84)), new System.Drawing.Font(m_Legend.FontFamily.ToString(), _FontSize, System.Drawing.GraphicsUnit.Pixel), System.Drawing.Color.Black, System.Drawing.ContentAlignment.TopLeft);
                 }
             }
 

@@ -23,41 +23,41 @@ namespace Obdanix.MetaPiping.Draw
             if (TokenizerProcessDescriptor.ValidateExporter(120))
                 return;
 
-            if (_BaseExporter.ActiveViewport.IsCameraAnimating())
+            if (m_MainScene.ActiveViewport.IsCameraAnimating())
                 return;
 
             if (aRedrawScene)
             {
                 // The current background style is saved before it is forced to Solid, so the
                 // finally block can restore it.
-                lBackgroundStyleType = _BaseExporter.ActiveViewport.Background.StyleMode;
+                lBackgroundStyleType = m_MainScene.ActiveViewport.Background.StyleMode;
 
                 // This holds the origin symbol's previous visibility, not a request to hide it. It
                 // is written back unchanged in the finally block.
-                hideOrigin = _BaseExporter.ActiveViewport.OriginSymbol.Visible;
-                _BaseExporter.ActiveViewport.OriginSymbol.Visible = false;
+                hideOrigin = m_MainScene.ActiveViewport.OriginSymbol.Visible;
+                m_MainScene.ActiveViewport.OriginSymbol.Visible = false;
 
-                _BaseExporter.ActiveViewport.CoordinateSystemIcon.Visible = false;
+                m_MainScene.ActiveViewport.CoordinateSystemIcon.Visible = false;
                 // The finally block restores the origin symbol and background style even if
                 // rendering or the clipboard call throws.
                 try
                 {
-                    _BaseExporter.ActiveViewport.Background.StyleMode = devDept.Graphics.backgroundStyleType.Solid;
+                    m_MainScene.ActiveViewport.Background.StyleMode = devDept.Graphics.backgroundStyleType.Solid;
 
                     // The render into an offscreen bitmap uses the Solid background set just
                     // above. The copy then goes through the WPF clipboard as a BitmapSource.
-                    bitParam = _BaseExporter.RenderToBitmap(1, 0.01, false, true);
+                    bitParam = m_MainScene.RenderToBitmap(1, 0.01, false, true);
 
                     Clipboard.SetImage(this.ConvertBitmapToBitmapSource(bitParam));
                 }
                 finally
                 {
-                    _BaseExporter.ActiveViewport.OriginSymbol.Visible = hideOrigin;
+                    m_MainScene.ActiveViewport.OriginSymbol.Visible = hideOrigin;
                     // The coordinate system icon is always turned back on here, whatever its state
                     // was before the copy.
-                    _BaseExporter.ActiveViewport.CoordinateSystemIcon.Visible = true;
+                    m_MainScene.ActiveViewport.CoordinateSystemIcon.Visible = true;
 
-                    _BaseExporter.ActiveViewport.Background.StyleMode = lBackgroundStyleType;
+                    m_MainScene.ActiveViewport.Background.StyleMode = lBackgroundStyleType;
                 }
             }
             else if (aTransparentBackground)
@@ -65,19 +65,19 @@ namespace Obdanix.MetaPiping.Draw
                 // Both gradient brushes are saved so the white override can be undone after the
                 // raster copy. This branch has no finally, so an exception during the copy leaves
                 // the background white.
-                System.Windows.Media.Brush lBottomColor = _BaseExporter.ActiveViewport.Background.BottomColor;
-                System.Windows.Media.Brush lTopColor = _BaseExporter.ActiveViewport.Background.TopColor;
+                System.Windows.Media.Brush lBottomColor = m_MainScene.ActiveViewport.Background.BottomColor;
+                System.Windows.Media.Brush lTopColor = m_MainScene.ActiveViewport.Background.TopColor;
 
-                _BaseExporter.ActiveViewport.Background.BottomColor = System.Windows.Media.Brushes.White;
-                _BaseExporter.ActiveViewport.Background.TopColor = System.Windows.Media.Brushes.White;
+                m_MainScene.ActiveViewport.Background.BottomColor = System.Windows.Media.Brushes.White;
+                m_MainScene.ActiveViewport.Background.TopColor = System.Windows.Media.Brushes.White;
 
-                _BaseExporter.CopyToClipboardRaster(1f, 0.01);
+                m_MainScene.CopyToClipboardRaster(1f, 0.01);
 
-                _BaseExporter.ActiveViewport.Background.BottomColor = lBottomColor;
-                _BaseExporter.ActiveViewport.Background.TopColor = lTopColor;
+                m_MainScene.ActiveViewport.Background.BottomColor = lBottomColor;
+                m_MainScene.ActiveViewport.Background.TopColor = lTopColor;
             }
             else
-                _BaseExporter.CopyToClipboardRaster(1f, 0.01);
+                m_MainScene.CopyToClipboardRaster(1f, 0.01);
         }
         
 
@@ -114,9 +114,9 @@ namespace Obdanix.MetaPiping.Draw
 
             if (!TokenizerProcessDescriptor.ValidateExporter(124))
                 return;
-            if (_BaseExporter == null)
+            if (m_MainScene == null)
                 return;
-			if (m_ParamsExporter == null || model == null)
+			if (m_Application == null || model == null)
 				return;
 
             previousStyle = drawStyle;
@@ -126,24 +126,24 @@ namespace Obdanix.MetaPiping.Draw
                 case DisplayMode.Shaded:
                     drawStyle = DrawStyle.ColoredMesh;
 
-                    _BaseExporter.ActiveViewport.DisplayMode = displayType.Rendered;
+                    m_MainScene.ActiveViewport.DisplayMode = displayType.Rendered;
                     // Shaded and Iso use the same light-to-blue gradient, and Hiddenlines uses
                     // plain white.
-                    _BaseExporter.ActiveViewport.Background.BottomColor = new SolidColorBrush(Color.FromRgb(245, 245, 245));
-                    _BaseExporter.ActiveViewport.Background.TopColor = new SolidColorBrush(Color.FromRgb(102, 163, 210));
+                    m_MainScene.ActiveViewport.Background.BottomColor = new SolidColorBrush(Color.FromRgb(245, 245, 245));
+                    m_MainScene.ActiveViewport.Background.TopColor = new SolidColorBrush(Color.FromRgb(102, 163, 210));
                     break;
                 case DisplayMode.Hiddenlines:
                     drawStyle = DrawStyle.ColoredMesh;
 
-                    _BaseExporter.ActiveViewport.DisplayMode = displayType.HiddenLines;
-                    _BaseExporter.ActiveViewport.Background.BottomColor = System.Windows.Media.Brushes.White;
-                    _BaseExporter.ActiveViewport.Background.TopColor = System.Windows.Media.Brushes.White;
+                    m_MainScene.ActiveViewport.DisplayMode = displayType.HiddenLines;
+                    m_MainScene.ActiveViewport.Background.BottomColor = System.Windows.Media.Brushes.White;
+                    m_MainScene.ActiveViewport.Background.TopColor = System.Windows.Media.Brushes.White;
                     break;
                 case DisplayMode.Iso:
                     drawStyle = DrawStyle.ColoredLine;
-                    _BaseExporter.ActiveViewport.DisplayMode = displayType.Rendered;
-                    _BaseExporter.ActiveViewport.Background.BottomColor = new SolidColorBrush(Color.FromRgb(245, 245, 245));
-                    _BaseExporter.ActiveViewport.Background.TopColor = new SolidColorBrush(Color.FromRgb(102, 163, 210));
+                    m_MainScene.ActiveViewport.DisplayMode = displayType.Rendered;
+                    m_MainScene.ActiveViewport.Background.BottomColor = new SolidColorBrush(Color.FromRgb(245, 245, 245));
+                    m_MainScene.ActiveViewport.Background.TopColor = new SolidColorBrush(Color.FromRgb(102, 163, 210));
                     break;
             }
 
@@ -163,10 +163,10 @@ namespace Obdanix.MetaPiping.Draw
 
             // Every registered model observer gets ModelChanged so it can rebuild for the new draw
             // style.
-            using (System.Collections.Generic.IEnumerator<object> enumerator = ((System.Collections.Generic.IEnumerable<object>)(m_ParamsExporter as Obdanix.SDK.IObdanixPluginRegistry).EnumPluginSupportingInterface<Core.IObdanixModelObserver>()).GetEnumerator())
+            using (System.Collections.Generic.IEnumerator<object> enumerator = ((System.Collections.Generic.IEnumerable<object>)(m_Application as Obdanix.SDK.IObdanixPluginRegistry).EnumPluginSupportingInterface<Core.IObdanixModelObserver>()).GetEnumerator())
             {
                 while (enumerator.MoveNext())
-                    ((Core.IObdanixModelObserver)enumerator.Current).ModelChanged(model, _AlgoExporter, false);
+                    ((Core.IObdanixModelObserver)enumerator.Current).ModelChanged(model, m_ModelType, false);
             }
 
             // SetStudyLinkVisibility overwrites StudyLinksVisible, so the stored flag is saved
@@ -180,23 +180,23 @@ namespace Obdanix.MetaPiping.Draw
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public void SwapShadows()
         {
-            ((devDept.Eyeshot.DisplayModeSettingsShaded)this._BaseExporter.Rendered).ShadowMode = ((devDept.Eyeshot.DisplayModeSettingsShaded)this._BaseExporter.Rendered).ShadowMode == devDept.Graphics.shadowType.None ? devDept.Graphics.shadowType.Realistic : devDept.Graphics.shadowType.None;
+            ((devDept.Eyeshot.DisplayModeSettingsShaded)this.m_MainScene.Rendered).ShadowMode = ((devDept.Eyeshot.DisplayModeSettingsShaded)this.m_MainScene.Rendered).ShadowMode == devDept.Graphics.shadowType.None ? devDept.Graphics.shadowType.Realistic : devDept.Graphics.shadowType.None;
             // Invalidate only repaints; the shadow setting takes effect on the next draw.
-            this._BaseExporter.Invalidate();
+            this.m_MainScene.Invalidate();
         }
 
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public void SwapSilhouette()
         {
-            ((devDept.Eyeshot.DisplayModeSettings)this._BaseExporter.Rendered).ShowEdges = !((devDept.Eyeshot.DisplayModeSettings)this._BaseExporter.Rendered).ShowEdges;
-            this._BaseExporter.Invalidate();
+            ((devDept.Eyeshot.DisplayModeSettings)this.m_MainScene.Rendered).ShowEdges = !((devDept.Eyeshot.DisplayModeSettings)this.m_MainScene.Rendered).ShowEdges;
+            this.m_MainScene.Invalidate();
         }
 
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public void SwapOrigin()
         {
-            this._BaseExporter.ActiveViewport.OriginSymbol.Visible = !this._BaseExporter.ActiveViewport.OriginSymbol.Visible;
-            this._BaseExporter.Invalidate();
+            this.m_MainScene.ActiveViewport.OriginSymbol.Visible = !this.m_MainScene.ActiveViewport.OriginSymbol.Visible;
+            this.m_MainScene.Invalidate();
         }
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public void SwapConcrete()
@@ -210,7 +210,7 @@ namespace Obdanix.MetaPiping.Draw
         public void SwapLumpMasses()
         {
             this.showLumpMasses = !this.showLumpMasses;
-            this._BaseExporter.Invalidate();
+            this.m_MainScene.Invalidate();
         }
 
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
@@ -257,7 +257,7 @@ namespace Obdanix.MetaPiping.Draw
             // name with no matching layer is skipped.
             foreach (string linkedModelName in Core.ModelHelper.linkedModels.GetStudyNames())
             {
-                this._BaseExporter.Layers.TryGetValue(linkedModelName, out devDept.Eyeshot.Layer layer);
+                this.m_MainScene.Layers.TryGetValue(linkedModelName, out devDept.Eyeshot.Layer layer);
                 if (layer != null)
                 {
                     layer.Visible = this.showStudyLinks;
@@ -265,13 +265,13 @@ namespace Obdanix.MetaPiping.Draw
             }
             foreach (string relatedModelName in Core.ModelHelper.distantStructures.GetStudyNames())
             {
-                this._BaseExporter.Layers.TryGetValue(relatedModelName, out devDept.Eyeshot.Layer layer2);
+                this.m_MainScene.Layers.TryGetValue(relatedModelName, out devDept.Eyeshot.Layer layer2);
                 if (layer2 != null)
                 {
                     layer2.Visible = this.showStudyLinks;
                 }
             }
-            this._BaseExporter.Invalidate();
+            this.m_MainScene.Invalidate();
 		}
         
 
@@ -287,7 +287,7 @@ namespace Obdanix.MetaPiping.Draw
 
             foreach (string linkedModelName in Core.ModelHelper.linkedModels.GetStudyNames())
             {
-                this._BaseExporter.Layers.TryGetValue(linkedModelName, out devDept.Eyeshot.Layer layer);
+                this.m_MainScene.Layers.TryGetValue(linkedModelName, out devDept.Eyeshot.Layer layer);
                 if (layer != null)
                 {
                     layer.Visible = aVisibility;
@@ -295,13 +295,13 @@ namespace Obdanix.MetaPiping.Draw
             }
             foreach (string relatedModelName in Core.ModelHelper.distantStructures.GetStudyNames())
             {
-                this._BaseExporter.Layers.TryGetValue(relatedModelName, out devDept.Eyeshot.Layer rightModelLayer);
+                this.m_MainScene.Layers.TryGetValue(relatedModelName, out devDept.Eyeshot.Layer rightModelLayer);
                 if (rightModelLayer != null)
                 {
                     rightModelLayer.Visible = aVisibility;
                 }
             }
-            this._BaseExporter.Invalidate();
+            this.m_MainScene.Invalidate();
         }
 	}
 }

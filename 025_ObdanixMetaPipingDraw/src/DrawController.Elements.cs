@@ -25,7 +25,7 @@ namespace Obdanix.MetaPiping.Draw
     {
         #region Decorator
         /// <summary>
-        /// Builds the viewport geometry for one element and adds it to _BaseExporter. There are two
+        /// Builds the viewport geometry for one element and adds it to m_MainScene. There are two
         /// output forms: a shaded mesh for DrawStyle.ColoredMesh and a line symbol for
         /// DrawStyle.ColoredLine. Each element type handled below returns from its own branch. Only
         /// types matching none of them reach the generic line or thin cylinder at the end.
@@ -190,7 +190,7 @@ namespace Obdanix.MetaPiping.Draw
                                 // same colour, so any adjustment it makes is part of the added
                                 // mesh.
                                 PatchDecorator(refModel, elem, upwards, direction, meshValve, color);
-                                _BaseExporter.Entities.Add(meshValve, layer, color);
+                                m_MainScene.Entities.Add(meshValve, layer, color);
                             }
                             break;
 
@@ -200,12 +200,12 @@ namespace Obdanix.MetaPiping.Draw
                                 // on the next lines. This gives each symbol a fresh sequential
                                 // name only while no block is ever removed and names are not
                                 // created elsewhere in the same numeric form.
-                                string sNumBloc = _BaseExporter.Blocks.Count.ToString();
+                                string sNumBloc = m_MainScene.Blocks.Count.ToString();
                                 // The block base point is minus node1. Its lines are written with
                                 // node1 at the origin and node2 at (x, y, z), which are computed
                                 // below as the node2 minus node1 offsets.
                                 Block block = new Block(sNumBloc, -coor1.X, -coor1.Y, -coor1.Z);
-                                _BaseExporter.Blocks.Add(block);
+                                m_MainScene.Blocks.Add(block);
 
                                 double radius = valve.Diameter / 2;
                                 // This branch normalises the axis before the cross product. The
@@ -264,7 +264,7 @@ namespace Obdanix.MetaPiping.Draw
                                 BlockReference BBRef = new ElementBlock(sNumBloc, elem, upwards);
                                 BBRef.EntityData = elem;
                                 ModelHelper.AddObjectsToEntityMap(elem, BBRef);
-                                _BaseExporter.Entities.Add(BBRef, layer, lineColor);
+                                m_MainScene.Entities.Add(BBRef, layer, lineColor);
                             }
                             break;
                     }
@@ -285,15 +285,15 @@ namespace Obdanix.MetaPiping.Draw
                                     mesh.EntityData = elem;
                                     ModelHelper.AddObjectsToEntityMap(elem, mesh);
                                     PatchDecorator(refModel, elem, upwards, direction, mesh, color);
-                                    _BaseExporter.Entities.Add(mesh, layer, color);
+                                    m_MainScene.Entities.Add(mesh, layer, color);
                                 }
                                 break;
 
                             case DrawStyle.ColoredLine:
                                 {
-                                    string sNumBloc = _BaseExporter.Blocks.Count.ToString();
+                                    string sNumBloc = m_MainScene.Blocks.Count.ToString();
                                     Block block = new Block(sNumBloc, -coor1.X, -coor1.Y, -coor1.Z);
-                                    _BaseExporter.Blocks.Add(block);
+                                    m_MainScene.Blocks.Add(block);
 
                                     double radius = valve.Diameter / 2;
                                     // Unlike the PB branch, the axis is not normalised before the
@@ -330,7 +330,7 @@ namespace Obdanix.MetaPiping.Draw
                                     BlockReference BBRef = new ElementBlock(sNumBloc, elem, upwards);
                                     BBRef.EntityData = elem;
                                     ModelHelper.AddObjectsToEntityMap(elem, BBRef);
-                                    _BaseExporter.Entities.Add(BBRef, layer, lineColor);
+                                    m_MainScene.Entities.Add(BBRef, layer, lineColor);
                                 }
                                 break;
                         }
@@ -347,15 +347,15 @@ namespace Obdanix.MetaPiping.Draw
                                     mesh.EntityData = elem;
                                     ModelHelper.AddObjectsToEntityMap(elem, mesh);
                                     PatchDecorator(refModel, elem, upwards, direction, mesh, color);
-                                    _BaseExporter.Entities.Add(mesh, layer, color);
+                                    m_MainScene.Entities.Add(mesh, layer, color);
                                 }
                                 break;
 
                             case DrawStyle.ColoredLine:
                                 {
-                                    string sNumBloc = _BaseExporter.Blocks.Count.ToString();
+                                    string sNumBloc = m_MainScene.Blocks.Count.ToString();
                                     Block block = new Block(sNumBloc, -coor1.X, -coor1.Y, -coor1.Z);
-                                    _BaseExporter.Blocks.Add(block);
+                                    m_MainScene.Blocks.Add(block);
 
                                     double radius = valve.Diameter / 2;
                                     Vector3D vUnitaire = new Vector3D(elemDL.X, elemDL.Y, elemDL.Z);
@@ -383,7 +383,7 @@ namespace Obdanix.MetaPiping.Draw
                                     BlockReference BBRef = new ElementBlock(sNumBloc, elem, upwards);
                                     BBRef.EntityData = elem;
                                     ModelHelper.AddObjectsToEntityMap(elem, BBRef);
-                                    _BaseExporter.Entities.Add(BBRef, layer, lineColor);
+                                    m_MainScene.Entities.Add(BBRef, layer, lineColor);
                                 }
                                 break;
                         }
@@ -400,15 +400,15 @@ namespace Obdanix.MetaPiping.Draw
                                     meshCheckValve.EntityData = elem;
                                     ModelHelper.AddObjectsToEntityMap(elem, meshCheckValve);
                                     PatchDecorator(refModel, elem, upwards, direction, meshCheckValve, color);
-                                    _BaseExporter.Entities.Add(meshCheckValve, layer, color);
+                                    m_MainScene.Entities.Add(meshCheckValve, layer, color);
                                 }
                                 break;
 
                             case DrawStyle.ColoredLine:
                                 {
-                                    string sNumBloc = _BaseExporter.Blocks.Count.ToString();
+                                    string sNumBloc = m_MainScene.Blocks.Count.ToString();
                                     Block block = new Block(sNumBloc, -coor1.X, -coor1.Y, -coor1.Z);
-                                    _BaseExporter.Blocks.Add(block);
+                                    m_MainScene.Blocks.Add(block);
 
                                     double radius = valve.Diameter / 2;
                                     Vector3D vUnitaire = new Vector3D(elemDL.X, elemDL.Y, elemDL.Z);
@@ -435,7 +435,7 @@ namespace Obdanix.MetaPiping.Draw
                                     BlockReference BBRef = new ElementBlock(sNumBloc, elem, upwards);
                                     BBRef.EntityData = elem;
                                     ModelHelper.AddObjectsToEntityMap(elem, BBRef);
-                                    _BaseExporter.Entities.Add(BBRef, layer, lineColor);
+                                    m_MainScene.Entities.Add(BBRef, layer, lineColor);
                                 }
                                 break;
                         }
@@ -466,7 +466,7 @@ namespace Obdanix.MetaPiping.Draw
                                     meshTop.EntityData = elem;
                                     ModelHelper.AddObjectsToEntityMap(elem, meshTop);
                                     PatchDecorator(refModel, elem, upwards, direction, meshTop, color);
-                                    _BaseExporter.Entities.Add(meshTop, layer, color);
+                                    m_MainScene.Entities.Add(meshTop, layer, color);
                                 }
                                 break;
 
@@ -477,7 +477,7 @@ namespace Obdanix.MetaPiping.Draw
                                     Line line = new Line(coor1.X, coor1.Y, coor1.Z, coor2.X, coor2.Y, coor2.Z);
                                     line.EntityData = elem;
                                     ModelHelper.AddObjectsToEntityMap(elem, line);
-                                    _BaseExporter.Entities.Add(line, layer, lineColor);
+                                    m_MainScene.Entities.Add(line, layer, lineColor);
                                 }
                                 break;
                         }
@@ -526,15 +526,15 @@ namespace Obdanix.MetaPiping.Draw
                             meshBellow.EntityData = elem;
                             ModelHelper.AddObjectsToEntityMap(elem, meshBellow);
                             PatchDecorator(refModel, elem, upwards, direction, meshBellow, color);
-                            _BaseExporter.Entities.Add(meshBellow, layer, color);
+                            m_MainScene.Entities.Add(meshBellow, layer, color);
                         }
                         break;
 
                     case DrawStyle.ColoredLine:
                         {
-                            string sNumBloc = _BaseExporter.Blocks.Count.ToString();
+                            string sNumBloc = m_MainScene.Blocks.Count.ToString();
                             Block block = new Block(sNumBloc, -coor1.X, -coor1.Y, -coor1.Z);
-                            _BaseExporter.Blocks.Add(block);
+                            m_MainScene.Blocks.Add(block);
 
                             // The bellow line symbol is the same closed rectangle as a pipe-type
                             // valve. It ignores the waves and uses the element diameter.
@@ -565,7 +565,7 @@ namespace Obdanix.MetaPiping.Draw
                             BlockReference BBRef = new ElementBlock(sNumBloc, elem, upwards);
                             BBRef.EntityData = elem;
                             ModelHelper.AddObjectsToEntityMap(elem, BBRef);
-                            _BaseExporter.Entities.Add(BBRef, layer, lineColor);
+                            m_MainScene.Entities.Add(BBRef, layer, lineColor);
                         }
                         break;
                 }
@@ -587,15 +587,15 @@ namespace Obdanix.MetaPiping.Draw
                                 meshFlange.EntityData = elem;
                                 ModelHelper.AddObjectsToEntityMap(elem, meshFlange);
                                 PatchDecorator(refModel, elem, upwards, direction, meshFlange, color);
-                                _BaseExporter.Entities.Add(meshFlange, layer, color);
+                                m_MainScene.Entities.Add(meshFlange, layer, color);
                             }
                             break;
 
                         case DrawStyle.ColoredLine:
                             {
-                                string sNumBloc = _BaseExporter.Blocks.Count.ToString();
+                                string sNumBloc = m_MainScene.Blocks.Count.ToString();
                                 Block block = new Block(sNumBloc, -coor1.X, -coor1.Y, -coor1.Z);
-                                _BaseExporter.Blocks.Add(block);
+                                m_MainScene.Blocks.Add(block);
 
                                 double radius = flange.Diameter / 2;
                                 Vector3D vUnitaire = new Vector3D(elemDL.X, elemDL.Y, elemDL.Z);
@@ -636,7 +636,7 @@ namespace Obdanix.MetaPiping.Draw
                                 BlockReference BBRef = new ElementBlock(sNumBloc, elem, upwards);
                                 BBRef.EntityData = elem;
                                 ModelHelper.AddObjectsToEntityMap(elem, BBRef);
-                                _BaseExporter.Entities.Add(BBRef, layer, lineColor);
+                                m_MainScene.Entities.Add(BBRef, layer, lineColor);
                             }
                             break;
                     }
@@ -657,15 +657,15 @@ namespace Obdanix.MetaPiping.Draw
                                 meshFlange.EntityData = elem;
                                 ModelHelper.AddObjectsToEntityMap(elem, meshFlange);
                                 PatchDecorator(refModel, elem, upwards, direction, meshFlange, color);
-                                _BaseExporter.Entities.Add(meshFlange, layer, color);
+                                m_MainScene.Entities.Add(meshFlange, layer, color);
                             }
                             break;
 
                         case DrawStyle.ColoredLine:
                             {
-                                string sNumBloc = _BaseExporter.Blocks.Count.ToString();
+                                string sNumBloc = m_MainScene.Blocks.Count.ToString();
                                 Block block = new Block(sNumBloc, -coor1.X, -coor1.Y, -coor1.Z);
-                                _BaseExporter.Blocks.Add(block);
+                                m_MainScene.Blocks.Add(block);
 
                                 double radius = flange.Diameter / 2;
                                 Vector3D vUnitaire = new Vector3D(elemDL.X, elemDL.Y, elemDL.Z);
@@ -702,7 +702,7 @@ namespace Obdanix.MetaPiping.Draw
                                 BlockReference BBRef = new ElementBlock(sNumBloc, elem, upwards);
                                 BBRef.EntityData = elem;
                                 ModelHelper.AddObjectsToEntityMap(elem, BBRef);
-                                _BaseExporter.Entities.Add(BBRef, layer, lineColor);
+                                m_MainScene.Entities.Add(BBRef, layer, lineColor);
                             }
                             break;
                     }
@@ -750,15 +750,15 @@ namespace Obdanix.MetaPiping.Draw
                                 meshFlange.EntityData = elem;
                                 ModelHelper.AddObjectsToEntityMap(elem, meshFlange);
                                 PatchDecorator(refModel, elem, upwards, direction, meshFlange, color);
-                                _BaseExporter.Entities.Add(meshFlange, layer, color);
+                                m_MainScene.Entities.Add(meshFlange, layer, color);
                             }
                             break;
 
                         case DrawStyle.ColoredLine:
                             {
-                                string sNumBloc = _BaseExporter.Blocks.Count.ToString();
+                                string sNumBloc = m_MainScene.Blocks.Count.ToString();
                                 Block block = new Block(sNumBloc, -coor1.X, -coor1.Y, -coor1.Z);
-                                _BaseExporter.Blocks.Add(block);
+                                m_MainScene.Blocks.Add(block);
 
                                 double radius = flange.Diameter / 2;
                                 Vector3D vUnitaire = new Vector3D(elemDL.X, elemDL.Y, elemDL.Z);
@@ -783,7 +783,7 @@ namespace Obdanix.MetaPiping.Draw
                                 BlockReference BBRef = new ElementBlock(sNumBloc, elem, upwards);
                                 BBRef.EntityData = elem;
                                 ModelHelper.AddObjectsToEntityMap(elem, BBRef);
-                                _BaseExporter.Entities.Add(BBRef, layer, lineColor);
+                                m_MainScene.Entities.Add(BBRef, layer, lineColor);
                             }
                             break;
                     }
@@ -805,15 +805,15 @@ namespace Obdanix.MetaPiping.Draw
                                 meshFlange.EntityData = elem;
                                 ModelHelper.AddObjectsToEntityMap(elem, meshFlange);
                                 PatchDecorator(refModel, elem, upwards, direction, meshFlange, color);
-                                _BaseExporter.Entities.Add(meshFlange, layer, color);
+                                m_MainScene.Entities.Add(meshFlange, layer, color);
                             }
                             break;
 
                         case DrawStyle.ColoredLine:
                             {
-                                string sNumBloc = _BaseExporter.Blocks.Count.ToString();
+                                string sNumBloc = m_MainScene.Blocks.Count.ToString();
                                 Block block = new Block(sNumBloc, -coor1.X, -coor1.Y, -coor1.Z);
-                                _BaseExporter.Blocks.Add(block);
+                                m_MainScene.Blocks.Add(block);
 
                                 double radius = flange.Diameter / 2;
                                 Vector3D vUnitaire = new Vector3D(elemDL.X, elemDL.Y, elemDL.Z);
@@ -838,7 +838,7 @@ namespace Obdanix.MetaPiping.Draw
                                 BlockReference BBRef = new ElementBlock(sNumBloc, elem, upwards);
                                 BBRef.EntityData = elem;
                                 ModelHelper.AddObjectsToEntityMap(elem, BBRef);
-                                _BaseExporter.Entities.Add(BBRef, layer, lineColor);
+                                m_MainScene.Entities.Add(BBRef, layer, lineColor);
                             }
                             break;
                     }
@@ -857,15 +857,15 @@ namespace Obdanix.MetaPiping.Draw
                             mesh.EntityData = elem;
                             ModelHelper.AddObjectsToEntityMap(elem, mesh);
                             PatchDecorator(refModel, elem, upwards, direction, mesh, color);
-                            _BaseExporter.Entities.Add(mesh, layer, color);
+                            m_MainScene.Entities.Add(mesh, layer, color);
                         }
                         break;
 
                     case DrawStyle.ColoredLine:
                         {
-                            string sNumBloc = _BaseExporter.Blocks.Count.ToString();
+                            string sNumBloc = m_MainScene.Blocks.Count.ToString();
                             Block block = new Block(sNumBloc, -coor1.X, -coor1.Y, -coor1.Z);
-                            _BaseExporter.Blocks.Add(block);
+                            m_MainScene.Blocks.Add(block);
 
                             double radius = elem.Diameter / 2;
                             Vector3D vUnitaire = new Vector3D(elemDL.X, elemDL.Y, elemDL.Z);
@@ -894,7 +894,7 @@ namespace Obdanix.MetaPiping.Draw
                             BlockReference BBRef = new ElementBlock(sNumBloc, elem, upwards);
                             BBRef.EntityData = elem;
                             ModelHelper.AddObjectsToEntityMap(elem, BBRef);
-                            _BaseExporter.Entities.Add(BBRef, layer, lineColor);
+                            m_MainScene.Entities.Add(BBRef, layer, lineColor);
                         }
                         break;
                 }
@@ -913,7 +913,7 @@ namespace Obdanix.MetaPiping.Draw
                             mesh.EntityData = elem;
                             ModelHelper.AddObjectsToEntityMap(elem, mesh);
                             PatchDecorator(refModel, elem, upwards, direction, mesh, color);
-                            _BaseExporter.Entities.Add(mesh, layer, color);
+                            m_MainScene.Entities.Add(mesh, layer, color);
                         }
                         break;
 
@@ -926,7 +926,7 @@ namespace Obdanix.MetaPiping.Draw
                             textSquare.Thickness = 2f;
                             ModelHelper.AddObjectsToEntityMap(elem, textSquare);
                             ConnectDecorator(elem, textSquare, lineColor);
-                            _BaseExporter.Entities.Add(textSquare, layer);
+                            m_MainScene.Entities.Add(textSquare, layer);
                         }
                         break;
                 }
@@ -999,15 +999,15 @@ namespace Obdanix.MetaPiping.Draw
                             mesh.EntityData = elem;
                             ModelHelper.AddObjectsToEntityMap(elem, mesh);
                             PatchDecorator(refModel, elem, upwards, direction, mesh, color);
-                            _BaseExporter.Entities.Add(mesh, layer, color);
+                            m_MainScene.Entities.Add(mesh, layer, color);
                         }
                         break;
 
                     case DrawStyle.ColoredLine:
                         {
-                            string sNumBloc = _BaseExporter.Blocks.Count.ToString();
+                            string sNumBloc = m_MainScene.Blocks.Count.ToString();
                             Block block = new Block(sNumBloc, -coor1.X, -coor1.Y, -coor1.Z);
-                            _BaseExporter.Blocks.Add(block);
+                            m_MainScene.Blocks.Add(block);
 
                             // The line symbol takes its first radius from Section.Diameter and its
                             // second from Section2.Diameter. l5 and l6 join the two ticks, giving
@@ -1040,7 +1040,7 @@ namespace Obdanix.MetaPiping.Draw
                             BlockReference BBRef = new ElementBlock(sNumBloc, elem, upwards);
                             BBRef.EntityData = elem;
                             ModelHelper.AddObjectsToEntityMap(elem, BBRef);
-                            _BaseExporter.Entities.Add(BBRef, layer, lineColor);
+                            m_MainScene.Entities.Add(BBRef, layer, lineColor);
                         }
                         break;
                 }
@@ -1197,7 +1197,7 @@ namespace Obdanix.MetaPiping.Draw
                             meshBend.EntityData = elem;
                             ModelHelper.AddObjectsToEntityMap(elem, meshBend);
                             PatchDecorator(refModel, elem, upwards, direction, meshBend, color);
-                            _BaseExporter.Entities.Add(meshBend, layer, color);
+                            m_MainScene.Entities.Add(meshBend, layer, color);
                         }
                         break;
 
@@ -1207,11 +1207,11 @@ namespace Obdanix.MetaPiping.Draw
                             // from each end to Node3. This shows the intersection point of the
                             // tangents. The block base is the origin, so these lines use world
                             // coordinates directly.
-                            if (_AlgoExporter == ModelType.LineOnly)
+                            if (m_ModelType == ModelType.LineOnly)
                             {
-                                string sNumBloc = _BaseExporter.Blocks.Count.ToString();
+                                string sNumBloc = m_MainScene.Blocks.Count.ToString();
                                 Block block = new Block(sNumBloc, 0, 0, 0);
-                                _BaseExporter.Blocks.Add(block);
+                                m_MainScene.Blocks.Add(block);
 
                                 TexturedLine textSquare = new TexturedLine(new Line(points[0], points[points.Count - 1]), points);
                                 MediaPoint3D coor3 = bend.Node3.Coor;
@@ -1225,7 +1225,7 @@ namespace Obdanix.MetaPiping.Draw
                                 BBRef.EntityData = elem;
                                 ModelHelper.AddObjectsToEntityMap(elem, BBRef);
                                 ConnectDecorator(elem, textSquare, lineColor);
-                                _BaseExporter.Entities.Add(BBRef, layer);
+                                m_MainScene.Entities.Add(BBRef, layer);
                             }
                             else
                             {
@@ -1233,7 +1233,7 @@ namespace Obdanix.MetaPiping.Draw
                                 textSquare.EntityData = elem;
                                 ModelHelper.AddObjectsToEntityMap(elem, textSquare);
                                 ConnectDecorator(elem, textSquare, lineColor);
-                                _BaseExporter.Entities.Add(textSquare, layer);
+                                m_MainScene.Entities.Add(textSquare, layer);
                             }
                         }
                         break;
@@ -1658,11 +1658,11 @@ namespace Obdanix.MetaPiping.Draw
                                 // Each cable gets its own material named after the element. A
                                 // shared name would let one cable's colour overwrite another's.
                                 string materialName = ModelHelper.GetElementUniqueName(elem);
-                                Bitmap cableBitmap = Obdanix.Helper.WPFUtils.OverlayBitmaps(Get1DBitmapFrom1Color(color), attrExporter);
-                                _BaseExporter.Materials.Add(materialName, cableBitmap);
+                                Bitmap cableBitmap = Obdanix.Helper.WPFUtils.OverlayBitmaps(Get1DBitmapFrom1Color(color), m_PatternBitmap);
+                                m_MainScene.Materials.Add(materialName, cableBitmap);
                                 // The alpha map is attached only when drawing semi-transparently.
                                 if (Transparency < 255)
-                                    _BaseExporter.Materials[materialName].AlphaMapImage = _WrapperExporter;
+                                    m_MainScene.Materials[materialName].AlphaMapImage = m_AlphaMapBitmap;
 
                                 double angleXY = 0;
                                 double angleZ = 0;
@@ -1696,7 +1696,7 @@ namespace Obdanix.MetaPiping.Draw
                                 PatchDecorator(refModel, elem, upwards, direction, meshBeam, color);
                             }
 
-                            _BaseExporter.Entities.Add(meshBeam, layer, color);
+                            m_MainScene.Entities.Add(meshBeam, layer, color);
 
                             if (plate1 != null)
                             {
@@ -1719,7 +1719,7 @@ namespace Obdanix.MetaPiping.Draw
                                     plate1.ApplyMaterial(TokenizerProcessDescriptor.CompareExporter(172), textureMappingType.Cubic, 1, 1);
                                 else
                                     plate1.ApplyMaterial(TokenizerProcessDescriptor.CompareExporter(152), textureMappingType.Cubic, 1, 1);
-                                _BaseExporter.Entities.Add(plate1, layer, Color.Orange);
+                                m_MainScene.Entities.Add(plate1, layer, Color.Orange);
                             }
 
                             if (plate2 != null)
@@ -1735,7 +1735,7 @@ namespace Obdanix.MetaPiping.Draw
                                     plate2.ApplyMaterial(TokenizerProcessDescriptor.CompareExporter(172), textureMappingType.Cubic, 1, 1);
                                 else
                                     plate2.ApplyMaterial(TokenizerProcessDescriptor.CompareExporter(152), textureMappingType.Cubic, 1, 1);
-                                _BaseExporter.Entities.Add(plate2, layer, Color.Orange);
+                                m_MainScene.Entities.Add(plate2, layer, Color.Orange);
                             }
 
                             if (welds1 != null)
@@ -1747,7 +1747,7 @@ namespace Obdanix.MetaPiping.Draw
                                 welds1.TransformBy(toGlobal);
                                 welds1.EntityData = beam.Joint1;
                                 ModelHelper.AddObjectsToEntityMap(beam.Joint1, welds1);
-                                _BaseExporter.Entities.Add(welds1, layer, Color.DarkGray);
+                                m_MainScene.Entities.Add(welds1, layer, Color.DarkGray);
                             }
 
                             if (welds2 != null)
@@ -1759,7 +1759,7 @@ namespace Obdanix.MetaPiping.Draw
                                 welds2.TransformBy(toGlobal);
                                 welds2.EntityData = beam.Joint2;
                                 ModelHelper.AddObjectsToEntityMap(beam.Joint2, welds2);
-                                _BaseExporter.Entities.Add(welds2, layer, Color.DarkGray);
+                                m_MainScene.Entities.Add(welds2, layer, Color.DarkGray);
                             }
                         }
                         break;
@@ -1770,7 +1770,7 @@ namespace Obdanix.MetaPiping.Draw
                             textSquare.EntityData = elem;
                             ModelHelper.AddObjectsToEntityMap(elem, textSquare);
                             ConnectDecorator(elem, textSquare, lineColor);
-                            _BaseExporter.Entities.Add(textSquare, layer);
+                            m_MainScene.Entities.Add(textSquare, layer);
                         }
                         break;
                 }
@@ -1786,7 +1786,7 @@ namespace Obdanix.MetaPiping.Draw
                             mesh.EntityData = elem;
                             ModelHelper.AddObjectsToEntityMap(elem, mesh);
                             PatchDecorator(refModel, elem, upwards, direction, mesh, color);
-                            _BaseExporter.Entities.Add(mesh, layer, color);
+                            m_MainScene.Entities.Add(mesh, layer, color);
                         }
                         break;
 
@@ -1795,7 +1795,7 @@ namespace Obdanix.MetaPiping.Draw
                             Line line = new Line(coor1.X, coor1.Y, coor1.Z, coor2.X, coor2.Y, coor2.Z);
                             line.EntityData = elem;
                             ModelHelper.AddObjectsToEntityMap(elem, line);
-                            _BaseExporter.Entities.Add(line, layer, lineColor);
+                            m_MainScene.Entities.Add(line, layer, lineColor);
                         }
                         break;
                 }
@@ -1809,7 +1809,7 @@ namespace Obdanix.MetaPiping.Draw
                         Line line = new Line(coor1.X, coor1.Y, coor1.Z, coor2.X, coor2.Y, coor2.Z);
                         line.EntityData = elem;
                         ModelHelper.AddObjectsToEntityMap(elem, line);
-                        _BaseExporter.Entities.Add(line, layer, lineColor);
+                        m_MainScene.Entities.Add(line, layer, lineColor);
                     }
                     break;
 
@@ -1829,7 +1829,7 @@ namespace Obdanix.MetaPiping.Draw
                         mesh.EntityData = elem;
                         ModelHelper.AddObjectsToEntityMap(elem, mesh);
                         PatchDecorator(refModel, elem, upwards, direction, mesh, color);
-                        _BaseExporter.Entities.Add(mesh, layer, color);
+                        m_MainScene.Entities.Add(mesh, layer, color);
                     }
                     break;
             }

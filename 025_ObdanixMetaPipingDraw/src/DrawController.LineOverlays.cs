@@ -206,67 +206,67 @@ namespace Obdanix.MetaPiping.Draw
         public void DrawMonoColorLineOverlay(double aX1, double aY1, double aZ1, double aX2, double aY2, double aZ2,
                                             Color aColor, float aLineSize)
         {
-            // Nothing is drawn while _BaseExporter is null.
-            if (_BaseExporter == null)
+            // Nothing is drawn while m_MainScene is null.
+            if (m_MainScene == null)
             {
                 return;
             }
-            _BaseExporter.RenderContext.SetColorWireframe(aColor, false);
-            _BaseExporter.RenderContext.SetState(depthStencilStateType.DepthStencilNone);
+            m_MainScene.RenderContext.SetColorWireframe(aColor, false);
+            m_MainScene.RenderContext.SetState(depthStencilStateType.DepthStencilNone);
             // The line width is multiplied by ScreenScale, so a width of 2 at scale 1.5 draws 3
             // px.
-            _BaseExporter.RenderContext.SetLineSize(aLineSize * ScreenScale, true, false);
-            _BaseExporter.RenderContext.EnableLineStipple(false);
+            m_MainScene.RenderContext.SetLineSize(aLineSize * ScreenScale, true, false);
+            m_MainScene.RenderContext.EnableLineStipple(false);
             // Both ends are projected, so the line is drawn in screen space with depth testing off
             // and stays on top of the model.
-            Point3D aPoint1 = _BaseExporter.WorldToScreen(aX1, aY1, aZ1);
-            Point3D aPoint2 = _BaseExporter.WorldToScreen(aX2, aY2, aZ2);
+            Point3D aPoint1 = m_MainScene.WorldToScreen(aX1, aY1, aZ1);
+            Point3D aPoint2 = m_MainScene.WorldToScreen(aX2, aY2, aZ2);
 
             Point3D[] vertices = new Point3D[2] { aPoint1, aPoint2 };
-            _BaseExporter.RenderContext.DrawLines(vertices);
+            m_MainScene.RenderContext.DrawLines(vertices);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DrawMonoColorLineOverlay2D(Point3D p1, Point3D p2,
                                             Color aColor, float aLineSize)
         {
-            if (_BaseExporter == null)
+            if (m_MainScene == null)
             {
                 return;
             }
-            _BaseExporter.RenderContext.SetColorWireframe(aColor, false);
-            _BaseExporter.RenderContext.SetState(depthStencilStateType.DepthStencilNone);
-            _BaseExporter.RenderContext.SetLineSize(aLineSize * ScreenScale, true, false);
+            m_MainScene.RenderContext.SetColorWireframe(aColor, false);
+            m_MainScene.RenderContext.SetState(depthStencilStateType.DepthStencilNone);
+            m_MainScene.RenderContext.SetLineSize(aLineSize * ScreenScale, true, false);
 
             // p1 and p2 are passed to DrawLines without projection, so callers must give screen
             // coordinates.
             Point3D[] vertices = new Point3D[2] { p1, p2 };
-            _BaseExporter.RenderContext.DrawLines(vertices);
-            _BaseExporter.RenderContext.EnableLineStipple(false);
+            m_MainScene.RenderContext.DrawLines(vertices);
+            m_MainScene.RenderContext.EnableLineStipple(false);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DrawLinesOverlay(List<Point3D> aPointList, Color aColor, float aLineSize)
         {
-            if (_BaseExporter == null)
+            if (m_MainScene == null)
             {
                 return;
             }
-            _BaseExporter.RenderContext.SetColorWireframe(aColor, false);
-            _BaseExporter.RenderContext.SetState(depthStencilStateType.DepthStencilNone);
-            _BaseExporter.RenderContext.SetLineSize(aLineSize * ScreenScale, true, false);
-            _BaseExporter.RenderContext.EnableLineStipple(false); //solid line
+            m_MainScene.RenderContext.SetColorWireframe(aColor, false);
+            m_MainScene.RenderContext.SetState(depthStencilStateType.DepthStencilNone);
+            m_MainScene.RenderContext.SetLineSize(aLineSize * ScreenScale, true, false);
+            m_MainScene.RenderContext.EnableLineStipple(false); //solid line
 
             // Each point is projected in order. DrawLines then pairs consecutive points into
             // segments, as the leader drawing shows, so the list should hold start and end pairs.
             List<Point3D> point3Ds = new List<Point3D>();
             foreach (var i in aPointList)
             {
-                Point3D temp = _BaseExporter.WorldToScreen(i.X, i.Y, i.Z);
+                Point3D temp = m_MainScene.WorldToScreen(i.X, i.Y, i.Z);
                 point3Ds.Add(temp);
             }
             Point3D[] vectices = point3Ds.ToArray();
-            _BaseExporter.RenderContext.DrawLines(vectices);
+            m_MainScene.RenderContext.DrawLines(vectices);
         }
 
         #endregion PrivateMethod

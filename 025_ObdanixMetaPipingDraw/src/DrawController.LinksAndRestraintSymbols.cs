@@ -101,12 +101,12 @@ namespace Obdanix.MetaPiping.Draw
                         // The block name is the current block count, so each clamp gets a new name
                         // as long as blocks are only ever added. The reference is created with
                         // that same name, so the two must stay in step.
-                        int blockCount = this._BaseExporter.Blocks.Count;
+                        int blockCount = this.m_MainScene.Blocks.Count;
                         string blockName = blockCount.ToString();
 
                         Block block = new Block(blockName, 0, 0, 0);
 
-                        _BaseExporter.Blocks.Add(block);
+                        m_MainScene.Blocks.Add(block);
 
                         BlockReference reference = new BlockReference(blockName);
 
@@ -142,10 +142,10 @@ namespace Obdanix.MetaPiping.Draw
 
                         block.Entities.Add(secondCylinder, Color.Violet);
 
-                        // The reference goes into the exporter's entities with the chosen layer.
+                        // The reference goes into the main scene's entities with the chosen layer.
                         // Block contents are placed relative to the block origin (0,0,0), and the
                         // legs use absolute coordinates, so no reference transform is applied.
-                        _BaseExporter.Entities.Add(reference, layer, Color.Violet);
+                        m_MainScene.Entities.Add(reference, layer, Color.Violet);
                     }
                 }
             }

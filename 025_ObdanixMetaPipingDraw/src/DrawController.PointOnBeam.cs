@@ -19,7 +19,7 @@ public partial class DrawController
 
         // Flips Y so the mouse position matches the bottom-up screen coordinates that
         // WorldToScreen returns.
-        Point3D screenPoint = new Point3D(mouseLocation.X, (double)(_BaseExporter.Size.Height - mouseLocation.Y), 0d);
+        Point3D screenPoint = new Point3D(mouseLocation.X, (double)(m_MainScene.Size.Height - mouseLocation.Y), 0d);
 
         foreach (var element in model.Elements)
         {
@@ -29,8 +29,8 @@ public partial class DrawController
             var start = beam.Node1.Coor;
             var end = beam.Node2.Coor;
 
-            Point3D screenStart = _BaseExporter.WorldToScreen(start.X, start.Y, start.Z);
-            Point3D screenEnd = _BaseExporter.WorldToScreen(end.X, end.Y, end.Z);
+            Point3D screenStart = m_MainScene.WorldToScreen(start.X, start.Y, start.Z);
+            Point3D screenEnd = m_MainScene.WorldToScreen(end.X, end.Y, end.Z);
 
             double footX = 0d, footY = 0d, footZ = 0d;
             if (!HelperGeometry.Perpendicular(screenStart.X, screenStart.Y, 0d, screenEnd.X, screenEnd.Y, 0d, screenPoint.X, screenPoint.Y, 0d, 0.001, out footX, out footY, out footZ))

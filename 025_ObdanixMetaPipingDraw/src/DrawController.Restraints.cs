@@ -137,7 +137,7 @@ namespace Obdanix.MetaPiping.Draw
                     {
                         // GetDecorator may return null, and then nothing is drawn for this
                         // restraint.
-                        Mesh decorator = GetDecorator(_BaseExporter, nonLinearRestraint, restraint.Node.Coor, axis, decoratorOffset, size);
+                        Mesh decorator = GetDecorator(m_MainScene, nonLinearRestraint, restraint.Node.Coor, axis, decoratorOffset, size);
                         if (decorator != null)
                             AddMesh(decorator);
                     }
@@ -163,7 +163,7 @@ namespace Obdanix.MetaPiping.Draw
                                 DrawStyle translationStyle = drawStyle;
                                 if (translationStyle == DrawStyle.ColoredMesh)
                                 {
-                                    AddMesh(MoveDecorator(_BaseExporter, restraint, restraint.Node.Coor, axis, decoratorOffset, size));
+                                    AddMesh(MoveDecorator(m_MainScene, restraint, restraint.Node.Coor, axis, decoratorOffset, size));
                                 }
                                 else if (translationStyle == DrawStyle.ColoredLine)
                                 {
@@ -181,7 +181,7 @@ namespace Obdanix.MetaPiping.Draw
                                 DrawStyle rotationStyle = drawStyle;
                                 if (rotationStyle == DrawStyle.ColoredMesh)
                                 {
-                                    AddMesh(SelectDecorator(_BaseExporter, restraint, restraint.Node.Coor, axis, decoratorOffset, size));
+                                    AddMesh(SelectDecorator(m_MainScene, restraint, restraint.Node.Coor, axis, decoratorOffset, size));
                                 }
                                 else if (rotationStyle == DrawStyle.ColoredLine)
                                 {
@@ -371,10 +371,10 @@ namespace Obdanix.MetaPiping.Draw
                     System.Drawing.Color plateColor = System.Drawing.Color.Orange;
                     System.Drawing.Color groutColor = System.Drawing.Color.Gray;
                     System.Drawing.Color concreteColor = System.Drawing.Color.Silver;
-                    // The dashed line type is registered once per exporter. Its pattern is 0.025
+                    // The dashed line type is registered once per main scene. Its pattern is 0.025
                     // drawn and 0.025 gap, repeated.
-                    if (!((System.Collections.ObjectModel.KeyedCollection<string, LineType>)_BaseExporter.LineTypes).Contains(TokenizerProcessDescriptor.CompareExporter(188)))
-                        _BaseExporter.LineTypes.Add(TokenizerProcessDescriptor.CompareExporter(188), new float[] { 0.025f, -0.025f, 0.025f, -0.025f });
+                    if (!((System.Collections.ObjectModel.KeyedCollection<string, LineType>)m_MainScene.LineTypes).Contains(TokenizerProcessDescriptor.CompareExporter(188)))
+                        m_MainScene.LineTypes.Add(TokenizerProcessDescriptor.CompareExporter(188), new float[] { 0.025f, -0.025f, 0.025f, -0.025f });
 
                     Media3D.Vector3D plateXAxis = localX;
                     // For anchor plates the plate frame comes straight from the restraint's local
@@ -387,9 +387,9 @@ namespace Obdanix.MetaPiping.Draw
                         // Block names are the block count at the time of creation, so each new
                         // block gets the next number. The block must be added right away so that
                         // the next name differs.
-                        blockName = _BaseExporter.Blocks.Count.ToString();
+                        blockName = m_MainScene.Blocks.Count.ToString();
                         Block block = new Block(blockName, 0, 0, 0);
-                        ((EyeshotKeyedCollection<Block>)_BaseExporter.Blocks).Add(block);
+                        ((EyeshotKeyedCollection<Block>)m_MainScene.Blocks).Add(block);
 
                         Media3D.Point3D coordinates = restraint.Node.Coor;
                         Transformation transformation = new Align3D(
@@ -591,19 +591,19 @@ namespace Obdanix.MetaPiping.Draw
                         BlockReference plateReference = new BlockReference(blockName);
                         plateReference.EntityData = restraint;
                         MetaPipingEntities.ModelHelper.AddObjectsToEntityMap(restraint, plateReference);
-                        ((EyeshotCollection<Entity>)_BaseExporter.Entities).Add(plateReference);
+                        ((EyeshotCollection<Entity>)m_MainScene.Entities).Add(plateReference);
                     }
                     else if (plateStyle == DrawStyle.ColoredLine)
                     {
-                        blockName = _BaseExporter.Blocks.Count.ToString();
+                        blockName = m_MainScene.Blocks.Count.ToString();
                         Block block = new Block(blockName, 0, 0, 0);
-                        ((EyeshotKeyedCollection<Block>)_BaseExporter.Blocks).Add(block);
+                        ((EyeshotKeyedCollection<Block>)m_MainScene.Blocks).Add(block);
                         AddCrossLines(block, normalAxis);
 
                         BlockReference plateReference = new BlockReference(blockName);
                         plateReference.EntityData = restraint;
                         MetaPipingEntities.ModelHelper.AddObjectsToEntityMap(restraint, plateReference);
-                        _BaseExporter.Entities.Add(plateReference, layer, plateColor);
+                        m_MainScene.Entities.Add(plateReference, layer, plateColor);
                     }
                     return;
                 }
@@ -695,15 +695,15 @@ namespace Obdanix.MetaPiping.Draw
                 }
                 else if (anchorStyle == DrawStyle.ColoredLine)
                 {
-                    blockName = _BaseExporter.Blocks.Count.ToString();
+                    blockName = m_MainScene.Blocks.Count.ToString();
                     Block block = new Block(blockName, 0, 0, 0);
-                    ((EyeshotKeyedCollection<Block>)_BaseExporter.Blocks).Add(block);
+                    ((EyeshotKeyedCollection<Block>)m_MainScene.Blocks).Add(block);
                     AddCrossLines(block, normalAxis);
 
                     BlockReference anchorReference = new BlockReference(blockName);
                     anchorReference.EntityData = restraint;
                     MetaPipingEntities.ModelHelper.AddObjectsToEntityMap(restraint, anchorReference);
-                    _BaseExporter.Entities.Add(anchorReference, layer, restraint.DefaultColor);
+                    m_MainScene.Entities.Add(anchorReference, layer, restraint.DefaultColor);
                 }
                 return;
             }
@@ -754,8 +754,8 @@ namespace Obdanix.MetaPiping.Draw
                     // rotation symbol. A restraint with, say, only Ky and Krz nonzero draws two
                     // parts.
                     Mesh part = i < 3
-                        ? MoveDecorator(_BaseExporter, restraint, restraint.Node.Coor, restraintAxis, offset, size)
-                        : SelectDecorator(_BaseExporter, restraint, restraint.Node.Coor, restraintAxis, offset, size);
+                        ? MoveDecorator(m_MainScene, restraint, restraint.Node.Coor, restraintAxis, offset, size)
+                        : SelectDecorator(m_MainScene, restraint, restraint.Node.Coor, restraintAxis, offset, size);
                     if (decorator == null)
                         decorator = part;
                     else
@@ -800,13 +800,13 @@ namespace Obdanix.MetaPiping.Draw
 
             Block AddRestraintBlock()
             {
-                blockName = _BaseExporter.Blocks.Count.ToString();
+                blockName = m_MainScene.Blocks.Count.ToString();
                 Media3D.Point3D nodeCoor = restraint.Node.Coor;
                 // The base point is the negated node position, while the line geometry is built
                 // around the origin. RestraintBlock later places and orients the block using the
                 // block axis.
                 Block newBlock = new Block(blockName, -nodeCoor.X, -nodeCoor.Y, -nodeCoor.Z);
-                ((EyeshotKeyedCollection<Block>)_BaseExporter.Blocks).Add(newBlock);
+                ((EyeshotKeyedCollection<Block>)m_MainScene.Blocks).Add(newBlock);
                 return newBlock;
             }
 
@@ -826,14 +826,14 @@ namespace Obdanix.MetaPiping.Draw
                 RestraintBlock restraintBlock = new RestraintBlock(blockName, restraint, referenceBlockAxis, axisAlignmentVector);
                 restraintBlock.EntityData = restraint;
                 MetaPipingEntities.ModelHelper.AddObjectsToEntityMap(restraint, restraintBlock);
-                _BaseExporter.Entities.Add(restraintBlock, layer, restraint.DefaultColor);
+                m_MainScene.Entities.Add(restraintBlock, layer, restraint.DefaultColor);
             }
 
             void AddMesh(Mesh restraintMesh)
             {
                 restraintMesh.EntityData = restraint;
                 MetaPipingEntities.ModelHelper.AddObjectsToEntityMap(restraint, restraintMesh);
-                _BaseExporter.Entities.Add(restraintMesh, layer, restraint.DefaultColor);
+                m_MainScene.Entities.Add(restraintMesh, layer, restraint.DefaultColor);
             }
 
             void AddToBlock(Block targetBlock, Entity entity)

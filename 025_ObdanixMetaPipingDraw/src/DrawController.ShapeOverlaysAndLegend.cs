@@ -19,21 +19,21 @@ namespace Obdanix.MetaPiping.Draw
         /// <summary>
         /// Draws an arrow whose tip is at the head point and whose tail is at the bottom point,
         /// with the two barbs worked out in screen pixels so they keep their shape at any zoom.
-        /// Does nothing when no exporter is attached.
+        /// Does nothing when no main scene is attached.
         /// </summary>
         public void DrawArrowOverlay(double aHeadX, double aHeadY, double aHeadZ, double aBottomX, double aBottomY, double aBottomZ, System.Drawing.Color aColor, System.Single aLineSize, System.Double aHeadPercent = 0.25)
         {
-            if (_BaseExporter == null)
+            if (m_MainScene == null)
             {
                 return;
             }
-            _BaseExporter.RenderContext.SetColorWireframe(aColor);
-            _BaseExporter.RenderContext.SetState(depthStencilStateType.Default);
-            _BaseExporter.RenderContext.SetLineSize(aLineSize * ScreenScale);
+            m_MainScene.RenderContext.SetColorWireframe(aColor);
+            m_MainScene.RenderContext.SetState(depthStencilStateType.Default);
+            m_MainScene.RenderContext.SetLineSize(aLineSize * ScreenScale);
 
 
-            devDept.Geometry.Point3D Head_pt = _BaseExporter.WorldToScreen(aHeadX, aHeadY, aHeadZ);
-            devDept.Geometry.Point3D Base_pt = _BaseExporter.WorldToScreen(aBottomX, aBottomY, aBottomZ);
+            devDept.Geometry.Point3D Head_pt = m_MainScene.WorldToScreen(aHeadX, aHeadY, aHeadZ);
+            devDept.Geometry.Point3D Base_pt = m_MainScene.WorldToScreen(aBottomX, aBottomY, aBottomZ);
 
             // The barb base is placed in world space, aHeadPercent of the way from head to bottom,
             // then projected; with 0.25 the barbs end a quarter of the way down the shaft.
@@ -41,7 +41,7 @@ namespace Obdanix.MetaPiping.Draw
             double midY = aHeadY + (aBottomY - aHeadY) * aHeadPercent;
             double midZ = aHeadZ + (aBottomZ - aHeadZ) * aHeadPercent;
 
-            devDept.Geometry.Point3D Mid_pt = _BaseExporter.WorldToScreen(midX, midY, midZ);
+            devDept.Geometry.Point3D Mid_pt = m_MainScene.WorldToScreen(midX, midY, midZ);
 
             double R0x = 0;
             double R0y = 0;
@@ -62,24 +62,24 @@ namespace Obdanix.MetaPiping.Draw
                 Head_pt, Base_pt, Head_pt, P2, Head_pt, P1
             };
 
-            _BaseExporter.RenderContext.EnableLineStipple(false);
-            _BaseExporter.RenderContext.DrawLines(points);
+            m_MainScene.RenderContext.EnableLineStipple(false);
+            m_MainScene.RenderContext.DrawLines(points);
         }
         /// <summary>
         /// Same as DrawArrowOverlay, plus a second chevron further down the shaft. Does nothing
-        /// when no exporter is attached.
+        /// when no main scene is attached.
         /// </summary>
         public void DrawDoubleArrowOverlay(double aHeadX, double aHeadY, double aHeadZ, double aBottomX, double aBottomY, double aBottomZ, System.Drawing.Color aColor, System.Single aLineSize, System.Double aHeadPercent = 0.25)
         {
-            if (_BaseExporter != null)
+            if (m_MainScene != null)
             {
-                _BaseExporter.RenderContext.SetColorWireframe(aColor);
-                _BaseExporter.RenderContext.SetState(depthStencilStateType.Default);
-                _BaseExporter.RenderContext.SetLineSize(aLineSize * ScreenScale);
+                m_MainScene.RenderContext.SetColorWireframe(aColor);
+                m_MainScene.RenderContext.SetState(depthStencilStateType.Default);
+                m_MainScene.RenderContext.SetLineSize(aLineSize * ScreenScale);
 
 
-                devDept.Geometry.Point3D Head_pt = _BaseExporter.WorldToScreen(aHeadX, aHeadY, aHeadZ);
-                devDept.Geometry.Point3D Base_pt = _BaseExporter.WorldToScreen(aBottomX, aBottomY, aBottomZ);
+                devDept.Geometry.Point3D Head_pt = m_MainScene.WorldToScreen(aHeadX, aHeadY, aHeadZ);
+                devDept.Geometry.Point3D Base_pt = m_MainScene.WorldToScreen(aBottomX, aBottomY, aBottomZ);
 
                 double midX = aHeadX + (aBottomX - aHeadX) * aHeadPercent;
                 double midY = aHeadY + (aBottomY - aHeadY) * aHeadPercent;
@@ -91,9 +91,9 @@ namespace Obdanix.MetaPiping.Draw
                 double mid2Y = aHeadY + (aBottomY - aHeadY) * 2 * aHeadPercent;
                 double mid2Z = aHeadZ + (aBottomZ - aHeadZ) * 2 * aHeadPercent;
 
-                devDept.Geometry.Point3D Mid_pt = _BaseExporter.WorldToScreen(midX, midY, midZ);
+                devDept.Geometry.Point3D Mid_pt = m_MainScene.WorldToScreen(midX, midY, midZ);
 
-                devDept.Geometry.Point3D Mid_pt2 = _BaseExporter.WorldToScreen(mid2X, mid2Y, mid2Z);
+                devDept.Geometry.Point3D Mid_pt2 = m_MainScene.WorldToScreen(mid2X, mid2Y, mid2Z);
 
                 double R0x = 0;
                 double R0y = 0;
@@ -116,23 +116,23 @@ namespace Obdanix.MetaPiping.Draw
                     Head_pt, Base_pt, Head_pt, P2, Head_pt, P1, Mid_pt, Mid_pt2_P2, Mid_pt, Mid_pt2_P1
                 };
 
-                _BaseExporter.RenderContext.EnableLineStipple(false);
-                _BaseExporter.RenderContext.DrawLines(points);
+                m_MainScene.RenderContext.EnableLineStipple(false);
+                m_MainScene.RenderContext.DrawLines(points);
             }
         }
         public void DrawSquareOverlay(double aCenterX, double aCenterY, double aCenterZ, System.Double aPixelSize, System.Drawing.Color aColor, System.Single aLineSize)
         {
-            if (_BaseExporter == null)
+            if (m_MainScene == null)
             {
                 return;
             }
-            _BaseExporter.RenderContext.EnableLineStipple(false);
+            m_MainScene.RenderContext.EnableLineStipple(false);
 
-            _BaseExporter.RenderContext.SetColorWireframe(aColor);
+            m_MainScene.RenderContext.SetColorWireframe(aColor);
 
-            _BaseExporter.RenderContext.SetState(depthStencilStateType.Default);
+            m_MainScene.RenderContext.SetState(depthStencilStateType.Default);
 
-            devDept.Geometry.Point3D pt = _BaseExporter.WorldToScreen(aCenterX, aCenterY, aCenterZ);
+            devDept.Geometry.Point3D pt = m_MainScene.WorldToScreen(aCenterX, aCenterY, aCenterZ);
 
             // The square is centred on the projected point and measured in pixels; 10 px at
             // ScreenScale 1.5 gives a 15 px side starting 7.5 px up and left, drawn 16 px wide
@@ -143,8 +143,8 @@ namespace Obdanix.MetaPiping.Draw
                             (float)(aPixelSize * ScreenScale + 1));
 
             // The outline is always 1 px wide; aLineSize is not used here.
-            _BaseExporter.RenderContext.SetLineSize(1);
-            _BaseExporter.RenderContext.DrawQuad(rect);
+            m_MainScene.RenderContext.SetLineSize(1);
+            m_MainScene.RenderContext.DrawQuad(rect);
 
 
         }
@@ -154,17 +154,17 @@ namespace Obdanix.MetaPiping.Draw
         /// </summary>
         public void DrawTextOverlay(double aX, double aY, double aZ, System.String aText, System.Single aSize, System.Drawing.Color aColor, float aDecalX = 0, float aDecalY = 0)
         {
-            if (_BaseExporter == null)
+            if (m_MainScene == null)
             {
                 return;
             }
-            _BaseExporter.RenderContext.SetColorWireframe(aColor);
+            m_MainScene.RenderContext.SetColorWireframe(aColor);
 
-            _BaseExporter.RenderContext.SetState(depthStencilStateType.Default);
+            m_MainScene.RenderContext.SetState(depthStencilStateType.Default);
 
-            devDept.Geometry.Point3D pt = _BaseExporter.WorldToScreen(aX, aY, aZ);
+            devDept.Geometry.Point3D pt = m_MainScene.WorldToScreen(aX, aY, aZ);
 
-            ((Design3D)(object)_BaseExporter).Draw3DText((int)(pt.X + (aDecalX * ScreenScale)), (int)(pt.Y + aDecalY * ScreenScale), aText, new System.Drawing.Font(labelFontName, aSize), aColor, System.Drawing.ContentAlignment.MiddleCenter);
+            ((Design3D)(object)m_MainScene).Draw3DText((int)(pt.X + (aDecalX * ScreenScale)), (int)(pt.Y + aDecalY * ScreenScale), aText, new System.Drawing.Font(labelFontName, aSize), aColor, System.Drawing.ContentAlignment.MiddleCenter);
         }
         /// <summary>
         /// Draws each line with a colour gradient from color1 at pt1 to color2 at pt2. An empty
@@ -172,24 +172,24 @@ namespace Obdanix.MetaPiping.Draw
         /// </summary>
         public void DrawColoredLinesOverlay(List<ColoredLine> drawablelines, float aLineSize)
         {
-            if (_BaseExporter == null)
+            if (m_MainScene == null)
             {
                 return;
             }
 
-            _BaseExporter.RenderContext.SetLineSize(aLineSize * ScreenScale);
+            m_MainScene.RenderContext.SetLineSize(aLineSize * ScreenScale);
 
             // Texture coordinates for the two ends: 0 takes the first texture colour, 1 the
             // second.
             float[] colorWeights = new float[2] { 0, 1 };
 
             // The gradient shader is set once for the whole list, before any texture is bound.
-            _BaseExporter.RenderContext.SetShader(shaderType.Gradient1DH, null);
+            m_MainScene.RenderContext.SetShader(shaderType.Gradient1DH, null);
             foreach (ColoredLine line in drawablelines)
             {
-                devDept.Geometry.Point3D pt1 = _BaseExporter.WorldToScreen(line.pt1.X, line.pt1.Y, line.pt1.Z);
+                devDept.Geometry.Point3D pt1 = m_MainScene.WorldToScreen(line.pt1.X, line.pt1.Y, line.pt1.Z);
 
-                devDept.Geometry.Point3D pt2 = _BaseExporter.WorldToScreen(line.pt2.X, line.pt2.Y, line.pt2.Z);
+                devDept.Geometry.Point3D pt2 = m_MainScene.WorldToScreen(line.pt2.X, line.pt2.Y, line.pt2.Z);
                 // Depth is flattened so every line lies in the same screen plane.
                 pt1.Z = 0;
                 pt2.Z = 0;
@@ -201,9 +201,9 @@ namespace Obdanix.MetaPiping.Draw
 
                 // A new two-texel texture is made for each line and disposed right after drawing,
                 // so none outlive the call.
-                devDept.Graphics.TextureBase res = _BaseExporter.RenderContext.CreateTexture1D(new Color[2] { line.color1, line.color2 }, devDept.Graphics.textureFilteringFunctionType.Linear, devDept.Graphics.textureFilteringFunctionType.Linear);
-                _BaseExporter.RenderContext.SetTexture(res);
-                _BaseExporter.RenderContext.DrawLines(points, colorWeights);
+                devDept.Graphics.TextureBase res = m_MainScene.RenderContext.CreateTexture1D(new Color[2] { line.color1, line.color2 }, devDept.Graphics.textureFilteringFunctionType.Linear, devDept.Graphics.textureFilteringFunctionType.Linear);
+                m_MainScene.RenderContext.SetTexture(res);
+                m_MainScene.RenderContext.DrawLines(points, colorWeights);
                 res.Dispose();
 
             }
@@ -211,7 +211,7 @@ namespace Obdanix.MetaPiping.Draw
         }
         public void DrawColoredArrowsOverlay(List<ColoredArrow> drawablearrows, float aLineSize, double aHeadPercent = 0.25)
         {
-            if (_BaseExporter == null)
+            if (m_MainScene == null)
             {
                 return;
             }
@@ -252,15 +252,15 @@ namespace Obdanix.MetaPiping.Draw
         /// </summary>
         public void ShowLegend(int left, double Min, double Max, string Title, string SubTitle)
         {
-            processExporter.Title = Title;
-            processExporter.Subtitle = SubTitle;
-            processExporter.ColorTable = Legend.RedToBlue9;
-            processExporter.Min = Min;
-            processExporter.Max = Max;
-            processExporter.Position = new System.Drawing.Point(left, 24);
-            processExporter.TextColor = System.Windows.Media.Brushes.Black;
-            processExporter.Visible = true;
-            _SingletonExporter = false;
+            m_Legend.Title = Title;
+            m_Legend.Subtitle = SubTitle;
+            m_Legend.ColorTable = Legend.RedToBlue9;
+            m_Legend.Min = Min;
+            m_Legend.Max = Max;
+            m_Legend.Position = new System.Drawing.Point(left, 24);
+            m_Legend.TextColor = System.Windows.Media.Brushes.Black;
+            m_Legend.Visible = true;
+            m_TwoColorsLegendShown = false;
         }
 
         /// <summary>
@@ -269,25 +269,25 @@ namespace Obdanix.MetaPiping.Draw
         /// </summary>
         public void Show2ColorsLegend(int left, double Min, double Max, string Title, string SubTitle)
         {
-            processExporter.Title = Title;
-            processExporter.Subtitle = SubTitle;
+            m_Legend.Title = Title;
+            m_Legend.Subtitle = SubTitle;
             // The colour table is emptied and refilled in place, so blue maps to Min and red to
             // Max.
-            processExporter.ColorTable.Clear();
-            processExporter.ColorTable.Add(System.Windows.Media.Brushes.Blue);
-            processExporter.ColorTable.Add(System.Windows.Media.Brushes.Red);
-            processExporter.Min = Min;
-            processExporter.Max = Max;
-            processExporter.Position = new System.Drawing.Point(left, 24);
-            processExporter.TextColor = System.Windows.Media.Brushes.Transparent;
-            processExporter.Visible = true;
-            // Needs an attached exporter with at least one viewport; the bounds are read after the
+            m_Legend.ColorTable.Clear();
+            m_Legend.ColorTable.Add(System.Windows.Media.Brushes.Blue);
+            m_Legend.ColorTable.Add(System.Windows.Media.Brushes.Red);
+            m_Legend.Min = Min;
+            m_Legend.Max = Max;
+            m_Legend.Position = new System.Drawing.Point(left, 24);
+            m_Legend.TextColor = System.Windows.Media.Brushes.Transparent;
+            m_Legend.Visible = true;
+            // Needs an attached main scene with at least one viewport; the bounds are read after the
             // legend is made visible and positioned.
-            System.Drawing.Rectangle bounds = processExporter.GetBounds(_BaseExporter.Viewports[0]);
-            _SingletonExporter = true;
-            m_ContainerExporter = Max;
-            refExporter = bounds.Left;
-            m_ClassExporter = bounds.Bottom;
+            System.Drawing.Rectangle bounds = m_Legend.GetBounds(m_MainScene.Viewports[0]);
+            m_TwoColorsLegendShown = true;
+            m_TwoColorsLegendMax = Max;
+            m_TwoColorsLegendLeft = bounds.Left;
+            m_TwoColorsLegendBottom = bounds.Bottom;
         }
 
         /// <summary>
@@ -295,8 +295,8 @@ namespace Obdanix.MetaPiping.Draw
         /// </summary>
         public void HideLegend()
         {
-            processExporter.Visible = false;
-            _SingletonExporter = false;
+            m_Legend.Visible = false;
+            m_TwoColorsLegendShown = false;
         }
         #endregion
 

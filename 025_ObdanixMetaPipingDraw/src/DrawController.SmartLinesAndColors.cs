@@ -31,8 +31,8 @@ namespace Obdanix.MetaPiping.Draw
             {
                 // The mouse is projected onto both the horizontal and the vertical plane, because
                 // the snap step below needs the vertical point as well as the horizontal one.
-                _BaseExporter.ScreenToPlane(mouseLocation, this.horizontalPlane, out this.currentPoint);
-                _BaseExporter.ScreenToPlane(mouseLocation, this.verticalPlane, out this.currentVerticalPoint);
+                m_MainScene.ScreenToPlane(mouseLocation, this.horizontalPlane, out this.currentPoint);
+                m_MainScene.ScreenToPlane(mouseLocation, this.verticalPlane, out this.currentVerticalPoint);
 
                 // If either projection fails, or there is no start point, the frame is dropped
                 // before any field or control is touched.
@@ -58,7 +58,7 @@ namespace Obdanix.MetaPiping.Draw
                     ((TextBox)focusedControl).Text = "";
                 }
 
-                Node overlayPoint = this.PostDecorator(_BaseExporter, mouseLocation);
+                Node overlayPoint = this.PostDecorator(m_MainScene, mouseLocation);
                 if (overlayPoint != null)
                 {
                     // A node at exactly the start point is never taken as the overlay point. This
@@ -75,7 +75,7 @@ namespace Obdanix.MetaPiping.Draw
 
                 // extraPoint is recomputed on every frame. In MetaPiping, a point on an existing
                 // beam is used when the decorator finds none.
-                this.extraPoint = ValidateDecorator(_BaseExporter, mouseLocation);
+                this.extraPoint = ValidateDecorator(m_MainScene, mouseLocation);
 
                 if (this.extraPoint == null && currentModule == ObdanixModule.MetaPiping)
                 {
@@ -86,21 +86,21 @@ namespace Obdanix.MetaPiping.Draw
                 // it draws uses black unless it sets its own colour. CompareDecorator may also
                 // move currentPoint through the ref argument, so the end point is read only after
                 // this call.
-                _BaseExporter.RenderContext.SetColorWireframe(Color.Black);
-                CompareDecorator(_BaseExporter, mouseLocation, this.startPoint, ref this.currentPoint, this.currentVerticalPoint, aOnDrawEvent);
+                m_MainScene.RenderContext.SetColorWireframe(Color.Black);
+                CompareDecorator(m_MainScene, mouseLocation, this.startPoint, ref this.currentPoint, this.currentVerticalPoint, aOnDrawEvent);
 
                 // Depth testing is turned off so the guide lines stay visible even where they pass
                 // behind model geometry.
-                _BaseExporter.RenderContext.SetState(depthStencilStateType.DepthTestOff);
+                m_MainScene.RenderContext.SetState(depthStencilStateType.DepthTestOff);
 
-                _BaseExporter.RenderContext.SetLineSize(1.0f * ScreenScale);
+                m_MainScene.RenderContext.SetLineSize(1.0f * ScreenScale);
 
 
                 // The guides are drawn in screen space. Z is set to 0 so every line lies in one
                 // screen plane whatever its depth. Line size and quad size are multiplied by
                 // ScreenScale, so on a scale of 2 the 10-pixel marker becomes 20 pixels.
-                Point3D Point3DStartPoint = _BaseExporter.WorldToScreen(startPoint);
-                Point3D Point3DEndPoint = _BaseExporter.WorldToScreen(currentPoint);
+                Point3D Point3DStartPoint = m_MainScene.WorldToScreen(startPoint);
+                Point3D Point3DEndPoint = m_MainScene.WorldToScreen(currentPoint);
                 Point3DStartPoint.Z = 0;
                 Point3DEndPoint.Z = 0;
 
@@ -114,23 +114,23 @@ namespace Obdanix.MetaPiping.Draw
                 snapType == SnapType.ElementYAligned ||
                 snapType == SnapType.ElementZAligned)
                 {
-                    _BaseExporter.RenderContext.SetLineStipple(1, 0x0F0F, _BaseExporter.Viewports[0].Camera);
-                    _BaseExporter.RenderContext.EnableLineStipple(true);
+                    m_MainScene.RenderContext.SetLineStipple(1, 0x0F0F, m_MainScene.Viewports[0].Camera);
+                    m_MainScene.RenderContext.EnableLineStipple(true);
                 }
 
-                CancelDecorator(_BaseExporter.RenderContext);
+                CancelDecorator(m_MainScene.RenderContext);
 
-                _BaseExporter.RenderContext.DrawLines(lines.ToArray());
+                m_MainScene.RenderContext.DrawLines(lines.ToArray());
 
                 // Marks the snapped node with a small square centred on it on screen, 5 *
                 // ScreenScale each side of the centre.
                 if (this.OverlayPoint != null)
                 {
-                    Point3D OverlayScreenPoint = _BaseExporter.WorldToScreen(this.OverlayPoint.Coor.X, this.OverlayPoint.Coor.Y, this.OverlayPoint.Coor.Z);
+                    Point3D OverlayScreenPoint = m_MainScene.WorldToScreen(this.OverlayPoint.Coor.X, this.OverlayPoint.Coor.Y, this.OverlayPoint.Coor.Z);
                     RectangleF rectangle = new RectangleF((float)OverlayScreenPoint.X - 5 * ScreenScale, (float)OverlayScreenPoint.Y - 5 * ScreenScale, 10 * ScreenScale, 10 * ScreenScale);
-                    _BaseExporter.RenderContext.SetColorWireframe(Color.GreenYellow);
-                    _BaseExporter.RenderContext.SetLineSize(1);
-                    _BaseExporter.RenderContext.DrawQuad(rectangle);
+                    m_MainScene.RenderContext.SetColorWireframe(Color.GreenYellow);
+                    m_MainScene.RenderContext.SetLineSize(1);
+                    m_MainScene.RenderContext.DrawQuad(rectangle);
 
                     if (focusedControl is TextBox)
                     {
@@ -158,27 +158,27 @@ namespace Obdanix.MetaPiping.Draw
                     // along that guide's own axis or plane.
                     if (this.snapType == SnapType.AxisAligned && axialIntersection != null)
                     {
-                        _BaseExporter.RenderContext.SetLineStipple(1, 0x0F0F, _BaseExporter.Viewports[0].Camera);
-                        _BaseExporter.RenderContext.EnableLineStipple(true);
+                        m_MainScene.RenderContext.SetLineStipple(1, 0x0F0F, m_MainScene.Viewports[0].Camera);
+                        m_MainScene.RenderContext.EnableLineStipple(true);
                         // The colour follows whichever of the three flags is set, and red wins if
                         // more than one is set. If none is set, the current wireframe colour is
                         // kept.
-                        if (this.objectExporter)
+                        if (this.m_IntersectsNodeXPlane)
                         {
-                            _BaseExporter.RenderContext.SetColorWireframe(Color.Red);
+                            m_MainScene.RenderContext.SetColorWireframe(Color.Red);
                         }
-                        else if (this._StubExporter)
+                        else if (this.m_IntersectsNodeYPlane)
                         {
-                            _BaseExporter.RenderContext.SetColorWireframe(Color.Green);
+                            m_MainScene.RenderContext.SetColorWireframe(Color.Green);
                         }
-                        else if (this.methodExporter)
+                        else if (this.m_IntersectsNodeZPlane)
                         {
-                            _BaseExporter.RenderContext.SetColorWireframe(Color.Blue);
+                            m_MainScene.RenderContext.SetColorWireframe(Color.Blue);
                         }
                         lines = new List<Point3D>();
                         lines.Add(OverlayScreenPoint);
                         lines.Add(Point3DEndPoint);
-                        _BaseExporter.RenderContext.DrawLines(lines.ToArray());
+                        m_MainScene.RenderContext.DrawLines(lines.ToArray());
 
                         if (focusedControl is TextBox)
                         {
@@ -200,13 +200,13 @@ namespace Obdanix.MetaPiping.Draw
                     }
                     else if (this.snapType == SnapType.OverlayPointXAligned)
                     {
-                        _BaseExporter.RenderContext.SetLineStipple(1, 0x0F0F, _BaseExporter.Viewports[0].Camera);
-                        _BaseExporter.RenderContext.EnableLineStipple(true);
-                        _BaseExporter.RenderContext.SetColorWireframe(Color.Red);
+                        m_MainScene.RenderContext.SetLineStipple(1, 0x0F0F, m_MainScene.Viewports[0].Camera);
+                        m_MainScene.RenderContext.EnableLineStipple(true);
+                        m_MainScene.RenderContext.SetColorWireframe(Color.Red);
                         lines = new List<Point3D>();
                         lines.Add(OverlayScreenPoint);
                         lines.Add(Point3DEndPoint);
-                        _BaseExporter.RenderContext.DrawLines(lines.ToArray());
+                        m_MainScene.RenderContext.DrawLines(lines.ToArray());
 
                         if (focusedControl is TextBox)
                         {
@@ -229,13 +229,13 @@ namespace Obdanix.MetaPiping.Draw
                     }
                     else if (this.snapType == SnapType.OverlayPointYAligned)
                     {
-                        _BaseExporter.RenderContext.SetLineStipple(1, 0x0F0F, _BaseExporter.Viewports[0].Camera);
-                        _BaseExporter.RenderContext.EnableLineStipple(true);
-                        _BaseExporter.RenderContext.SetColorWireframe(Color.Green);
+                        m_MainScene.RenderContext.SetLineStipple(1, 0x0F0F, m_MainScene.Viewports[0].Camera);
+                        m_MainScene.RenderContext.EnableLineStipple(true);
+                        m_MainScene.RenderContext.SetColorWireframe(Color.Green);
                         lines = new List<Point3D>();
                         lines.Add(OverlayScreenPoint);
                         lines.Add(Point3DEndPoint);
-                        _BaseExporter.RenderContext.DrawLines(lines.ToArray());
+                        m_MainScene.RenderContext.DrawLines(lines.ToArray());
 
                         if (focusedControl is TextBox)
                         {
@@ -256,13 +256,13 @@ namespace Obdanix.MetaPiping.Draw
                     }
                     else if (this.snapType == SnapType.OverlayPointZAligned)
                     {
-                        _BaseExporter.RenderContext.SetLineStipple(1, 0x0F0F, _BaseExporter.Viewports[0].Camera);
-                        _BaseExporter.RenderContext.EnableLineStipple(true);
-                        _BaseExporter.RenderContext.SetColorWireframe(Color.Blue);
+                        m_MainScene.RenderContext.SetLineStipple(1, 0x0F0F, m_MainScene.Viewports[0].Camera);
+                        m_MainScene.RenderContext.EnableLineStipple(true);
+                        m_MainScene.RenderContext.SetColorWireframe(Color.Blue);
                         lines = new List<Point3D>();
                         lines.Add(OverlayScreenPoint);
                         lines.Add(Point3DEndPoint);
-                        _BaseExporter.RenderContext.DrawLines(lines.ToArray());
+                        m_MainScene.RenderContext.DrawLines(lines.ToArray());
 
                         if (focusedControl is TextBox)
                         {
@@ -281,15 +281,15 @@ namespace Obdanix.MetaPiping.Draw
                             }
                         }
                     }
-                    else if (this._ThreadExporter)
+                    else if (this.m_SnappedNodeXY)
                     {
-                        _BaseExporter.RenderContext.SetLineStipple(1, 0x0F0F, _BaseExporter.Viewports[0].Camera);
-                        _BaseExporter.RenderContext.EnableLineStipple(true);
-                        _BaseExporter.RenderContext.SetColorWireframe(Color.Blue);
+                        m_MainScene.RenderContext.SetLineStipple(1, 0x0F0F, m_MainScene.Viewports[0].Camera);
+                        m_MainScene.RenderContext.EnableLineStipple(true);
+                        m_MainScene.RenderContext.SetColorWireframe(Color.Blue);
                         lines = new List<Point3D>();
                         lines.Add(OverlayScreenPoint);
                         lines.Add(Point3DEndPoint);
-                        _BaseExporter.RenderContext.DrawLines(lines.ToArray());
+                        m_MainScene.RenderContext.DrawLines(lines.ToArray());
 
                         if (focusedControl is TextBox)
                         {
@@ -309,15 +309,15 @@ namespace Obdanix.MetaPiping.Draw
                             }
                         }
                     }
-                    else if (this.m_RepositoryExporter)
+                    else if (this.m_SnappedNodeXZ)
                     {
-                        _BaseExporter.RenderContext.SetLineStipple(1, 0x0F0F, _BaseExporter.Viewports[0].Camera);
-                        _BaseExporter.RenderContext.EnableLineStipple(true);
-                        _BaseExporter.RenderContext.SetColorWireframe(Color.Green);
+                        m_MainScene.RenderContext.SetLineStipple(1, 0x0F0F, m_MainScene.Viewports[0].Camera);
+                        m_MainScene.RenderContext.EnableLineStipple(true);
+                        m_MainScene.RenderContext.SetColorWireframe(Color.Green);
                         lines = new List<Point3D>();
                         lines.Add(OverlayScreenPoint);
                         lines.Add(Point3DEndPoint);
-                        _BaseExporter.RenderContext.DrawLines(lines.ToArray());
+                        m_MainScene.RenderContext.DrawLines(lines.ToArray());
 
                         if (focusedControl is TextBox)
                         {
@@ -336,15 +336,15 @@ namespace Obdanix.MetaPiping.Draw
                             }
                         }
                     }
-                    else if (this._ProxyExporter)
+                    else if (this.m_SnappedNodeYZ)
                     {
-                        _BaseExporter.RenderContext.SetLineStipple(1, 0x0F0F, _BaseExporter.Viewports[0].Camera);
-                        _BaseExporter.RenderContext.EnableLineStipple(true);
-                        _BaseExporter.RenderContext.SetColorWireframe(Color.Red);
+                        m_MainScene.RenderContext.SetLineStipple(1, 0x0F0F, m_MainScene.Viewports[0].Camera);
+                        m_MainScene.RenderContext.EnableLineStipple(true);
+                        m_MainScene.RenderContext.SetColorWireframe(Color.Red);
                         lines = new List<Point3D>();
                         lines.Add(OverlayScreenPoint);
                         lines.Add(Point3DEndPoint);
-                        _BaseExporter.RenderContext.DrawLines(lines.ToArray());
+                        m_MainScene.RenderContext.DrawLines(lines.ToArray());
 
                         if (focusedControl is TextBox)
                         {
@@ -389,16 +389,16 @@ namespace Obdanix.MetaPiping.Draw
 
                 // A value of -1 means there is no label to show. Any other value is drawn as green
                 // text at the stored screen position.
-                if (this.m_MappingExporter != -1)
+                if (this.m_SnappedWorkplaneAngle != -1)
                 {
-                    string DrawText = string.Format(TokenizerProcessDescriptor.CompareExporter(112), this.m_MappingExporter);
+                    string DrawText = string.Format(TokenizerProcessDescriptor.CompareExporter(112), this.m_SnappedWorkplaneAngle);
 
-                    ((Design3D)_BaseExporter).Draw3DText((int)dicExporter, (int)m_CollectionExporter, DrawText, new Font(TokenizerProcessDescriptor.CompareExporter(40), 8.25f), Color.Green, System.Drawing.ContentAlignment.BottomLeft);
+                    ((Design3D)m_MainScene).Draw3DText((int)m_WorkplaneAngleTextX, (int)m_WorkplaneAngleTextY, DrawText, new Font(TokenizerProcessDescriptor.CompareExporter(40), 8.25f), Color.Green, System.Drawing.ContentAlignment.BottomLeft);
                 }
 
                 // Stippling is turned off at the end so the dashed style does not spread into
                 // later drawing.
-                _BaseExporter.RenderContext.EnableLineStipple(false);
+                m_MainScene.RenderContext.EnableLineStipple(false);
 
             }
         }
@@ -414,7 +414,7 @@ namespace Obdanix.MetaPiping.Draw
             // When a settings controller is present and returns a list, that list fully replaces
             // the defaults; it is not merged with them. Any object type missing from the list then
             // has no colour.
-            IObdanixSettingsController currentColorsConfiguration = m_ParamsExporter.GetSettingsController();
+            IObdanixSettingsController currentColorsConfiguration = m_Application.GetSettingsController();
             if (currentColorsConfiguration != null)
             {
                 List<string> dictionarySetting = currentColorsConfiguration.GetSettingData(TokenizerProcessDescriptor.CompareExporter(48), TokenizerProcessDescriptor.CompareExporter(56));

@@ -19,7 +19,7 @@ namespace Obdanix.MetaPiping.Draw
             Point3D screenPoint = new Point3D(s.X, e.Size.Height - s.Y, 0);
             // Returns the first data point within the hit radius, in iteration order, not the
             // nearest one. Returns null when the collection is empty or nothing is close enough.
-            foreach (DataPoint dataPoint in _IteratorExporter)
+            foreach (DataPoint dataPoint in m_PerpendicularPoints)
             {
                 Point3D point3d = e.WorldToScreen(dataPoint.X, dataPoint.Y, dataPoint.Z);
                 // Depth is dropped so the hit test is a pure 2D pixel distance.
@@ -35,7 +35,7 @@ namespace Obdanix.MetaPiping.Draw
 
         /// <summary>
         /// A zero vector means "no direction" here. CompareDecorator skips the direction snaps
-        /// through the Length &gt; 0 and != NullVector checks. A value of -1 in m_MappingExporter
+        /// through the Length &gt; 0 and != NullVector checks. A value of -1 in m_SnappedWorkplaneAngle
         /// means no work-plane point is snapped.
         /// </summary>
         private void PopDecorator()
@@ -43,7 +43,7 @@ namespace Obdanix.MetaPiping.Draw
             PipeDirection = new Vector3D(0, 0, 0);
             PipeXDir = new Vector3D(0, 0, 0);
             PipeYDir = new Vector3D(0, 0, 0);
-            m_MappingExporter = -1;
+            m_SnappedWorkplaneAngle = -1;
             OverlayPoint = null; extraPoint = null;
         }
 
@@ -96,20 +96,20 @@ namespace Obdanix.MetaPiping.Draw
             // v is left as the raw cursor.
             if (t == null)//first click
                 return;
-            bool isUpAxisZ = _BaseExporter.OrientationMode == orientationType.UpAxisZ;
+            bool isUpAxisZ = m_MainScene.OrientationMode == orientationType.UpAxisZ;
             int num = 40;
             // All snap flags and the colour are reset on every call, so a miss does not keep the
             // previous frame's guide.
-            m_MappingExporter = -1;
-            _ThreadExporter = false;
-            _ProxyExporter = false;
-            m_RepositoryExporter = false;
-            objectExporter = false;
-            _StubExporter = false;
-            methodExporter = false;
+            m_SnappedWorkplaneAngle = -1;
+            m_SnappedNodeXY = false;
+            m_SnappedNodeYZ = false;
+            m_SnappedNodeXZ = false;
+            m_IntersectsNodeXPlane = false;
+            m_IntersectsNodeYPlane = false;
+            m_IntersectsNodeZPlane = false;
             snapType = SnapType.None;
             Point3D screenPoint = new Point3D(s.X, e.Size.Height - s.Y, 0);
-            m_AuthenticationExporter = DrawLineColor.Black;
+            m_SnapLineColor = DrawLineColor.Black;
             Point3D point3d1 = new Point3D(startPoint.X, startPoint.Y, startPoint.Z);
             Point3D point3d2 = new Point3D(startPoint.X, startPoint.Y, startPoint.Z);
             Point3D point3d3 = new Point3D(startPoint.X, startPoint.Y, startPoint.Z);
@@ -149,7 +149,7 @@ namespace Obdanix.MetaPiping.Draw
                     v.X = OverlayPoint.Coor.X;
                     v.Y = OverlayPoint.Coor.Y;
                     v.Z = OverlayPoint.Coor.Z;
-                    m_AuthenticationExporter = DrawLineColor.Yellow;
+                    m_SnapLineColor = DrawLineColor.Yellow;
                     x?.Invoke(snapType, OverlayPoint);
                     return;
                 }
@@ -172,7 +172,7 @@ namespace Obdanix.MetaPiping.Draw
                         v.Y = point3d10.Y;
                         v.Z = point3d10.Z;
                         snapType = SnapType.AxisAligned;
-                        m_AuthenticationExporter = DrawLineColor.Fuchsia;
+                        m_SnapLineColor = DrawLineColor.Fuchsia;
                         if (OverlayPoint != null)
                         {
                             // Within 0.05 world units the point on the direction line is also
@@ -180,19 +180,19 @@ namespace Obdanix.MetaPiping.Draw
                             // matching pair of axes is applied.
                             if (Math.Abs(point3d5.Y - OverlayPoint.Coor.Y) < 0.05 && Math.Abs(point3d6.Z - OverlayPoint.Coor.Z) < 0.05)
                             {
-                                _ProxyExporter = true; // _ThreadExporter is false
+                                m_SnappedNodeYZ = true; // m_SnappedNodeXY is false
                                 v.Y = OverlayPoint.Coor.Y;
                                 v.Z = OverlayPoint.Coor.Z;
                             }
                             else if (Math.Abs(point3d8.X - OverlayPoint.Coor.X) < 0.05 && Math.Abs(point3d6.Z - OverlayPoint.Coor.Z) < 0.05)
                             {
-                                m_RepositoryExporter = true;
+                                m_SnappedNodeXZ = true;
                                 v.X = OverlayPoint.Coor.X;
                                 v.Z = OverlayPoint.Coor.Z;
                             }
                             else if (Math.Abs(point3d8.X - OverlayPoint.Coor.X) < 0.05 && Math.Abs(point3d5.Y - OverlayPoint.Coor.Y) < 0.05)
                             {
-                                _ThreadExporter = true; // _ProxyExporter is false
+                                m_SnappedNodeXY = true; // m_SnappedNodeYZ is false
                                 v.X = OverlayPoint.Coor.X;
                                 v.Y = OverlayPoint.Coor.Y;
                             }
@@ -205,7 +205,7 @@ namespace Obdanix.MetaPiping.Draw
                                 System.Windows.Media.Media3D.Point3D intersectionPoint = default(System.Windows.Media.Media3D.Point3D);
                                 if (Geometry.LineInterPlan(new System.Windows.Media.Media3D.Point3D(t.X, t.Y, t.Z), new System.Windows.Media.Media3D.Point3D(t.X + PipeDirection.X, t.Y + PipeDirection.Y, t.Z + PipeDirection.Z), 1, 0, 0, -OverlayPoint.Coor.X, 0.001, out intersectionPoint))
                                 {
-                                    objectExporter = true;
+                                    m_IntersectsNodeXPlane = true;
                                     v.X = intersectionPoint.X;
                                     v.Y = intersectionPoint.Y;
                                     v.Z = intersectionPoint.Z;
@@ -217,7 +217,7 @@ namespace Obdanix.MetaPiping.Draw
                                 System.Windows.Media.Media3D.Point3D intersectionPoint = default(System.Windows.Media.Media3D.Point3D);
                                 if (Geometry.LineInterPlan(new System.Windows.Media.Media3D.Point3D(t.X, t.Y, t.Z), new System.Windows.Media.Media3D.Point3D(t.X + PipeDirection.X, t.Y + PipeDirection.Y, t.Z + PipeDirection.Z), 0, 1, 0, -OverlayPoint.Coor.Y, 0.001, out intersectionPoint))
                                 {
-                                    _StubExporter = true;
+                                    m_IntersectsNodeYPlane = true;
                                     v.X = intersectionPoint.X;
                                     v.Y = intersectionPoint.Y;
                                     v.Z = intersectionPoint.Z;
@@ -229,7 +229,7 @@ namespace Obdanix.MetaPiping.Draw
                                 System.Windows.Media.Media3D.Point3D intersectionPoint = default(System.Windows.Media.Media3D.Point3D);
                                 if (Geometry.LineInterPlan(new System.Windows.Media.Media3D.Point3D(t.X, t.Y, t.Z), new System.Windows.Media.Media3D.Point3D(t.X + PipeDirection.X, t.Y + PipeDirection.Y, t.Z + PipeDirection.Z), 0, 0, 1, -OverlayPoint.Coor.Z, 0.001, out intersectionPoint))
                                 {
-                                    methodExporter = true;
+                                    m_IntersectsNodeZPlane = true;
                                     v.X = intersectionPoint.X;
                                     v.Y = intersectionPoint.Y;
                                     v.Z = intersectionPoint.Z;
@@ -258,7 +258,7 @@ namespace Obdanix.MetaPiping.Draw
                         v.X = OverlayPoint.Coor.X;
                         v.Y = point3d8.Y;
                         v.Z = point3d8.Z;
-                        m_AuthenticationExporter = DrawLineColor.Red;
+                        m_SnapLineColor = DrawLineColor.Red;
                         x?.Invoke(snapType, OverlayPoint);
                         return;
                     }
@@ -267,7 +267,7 @@ namespace Obdanix.MetaPiping.Draw
                 v.Y = point3d8.Y;
                 v.Z = point3d8.Z;
                 snapType = SnapType.XAligned;
-                m_AuthenticationExporter = DrawLineColor.Red;
+                m_SnapLineColor = DrawLineColor.Red;
                 x?.Invoke(snapType, null);
                 return;
             }
@@ -283,7 +283,7 @@ namespace Obdanix.MetaPiping.Draw
                         v.X = point3d5.X;
                         v.Y = OverlayPoint.Coor.Y;
                         v.Z = point3d5.Z;
-                        m_AuthenticationExporter = DrawLineColor.Green;
+                        m_SnapLineColor = DrawLineColor.Green;
                         x?.Invoke(snapType, OverlayPoint);
                         return;
                     }
@@ -292,7 +292,7 @@ namespace Obdanix.MetaPiping.Draw
                 v.Y = point3d5.Y;
                 v.Z = point3d5.Z;
                 snapType = SnapType.YAligned;
-                m_AuthenticationExporter = DrawLineColor.Green;
+                m_SnapLineColor = DrawLineColor.Green;
                 x?.Invoke(snapType, null);
                 return;
             }
@@ -308,7 +308,7 @@ namespace Obdanix.MetaPiping.Draw
                         v.X = point3d6.X;
                         v.Y = point3d6.Y;
                         v.Z = OverlayPoint.Coor.Z;
-                        m_AuthenticationExporter = DrawLineColor.Blue;
+                        m_SnapLineColor = DrawLineColor.Blue;
                         x?.Invoke(snapType, OverlayPoint);
                         return;
                     }
@@ -317,22 +317,22 @@ namespace Obdanix.MetaPiping.Draw
                 v.Y = point3d6.Y;
                 v.Z = point3d6.Z;
                 snapType = SnapType.ZAligned;
-                m_AuthenticationExporter = DrawLineColor.Blue;
+                m_SnapLineColor = DrawLineColor.Blue;
                 x?.Invoke(snapType, null);
                 return;
             }
 
-            // The work-plane points are 2D and are moved into world space by the _PrinterExporter
+            // The work-plane points are 2D and are moved into world space by the m_WorkplaneTransformation
             // transform. A work plane of None disables this snap.
-            if (_PrinterExporter != null && currentWorkplaneDirection != PlaneDirection.None)
+            if (m_WorkplaneTransformation != null && currentWorkplaneDirection != PlaneDirection.None)
             {
                 int jj = -1;
-                int working_angle = m_InitializerExporter.Count;
-                foreach (Point2D point2d in m_InitializerExporter)
+                int working_angle = m_WorkplaneCirclePoints.Count;
+                foreach (Point2D point2d in m_WorkplaneCirclePoints)
                 {
                     jj++;
                     point3d7 = new Point3D(point2d.X, point2d.Y, 0);
-                    point3d7.TransformBy(_PrinterExporter);
+                    point3d7.TransformBy(m_WorkplaneTransformation);
                     Point3D screenPoint7 = e.WorldToScreen(point3d7.X, point3d7.Y, point3d7.Z);
                     screenPoint7.Z = 0;
                     if (screenPoint7.DistanceTo(screenPoint) < num * ScreenScale)
@@ -342,14 +342,14 @@ namespace Obdanix.MetaPiping.Draw
                         v.Z = point3d7.Z;
                         snapType = SnapType.WorkPlanePointAligned;
 
-                        m_AuthenticationExporter = DrawLineColor.Green;
+                        m_SnapLineColor = DrawLineColor.Green;
                         // The angle is index × (360 / count) in integer degrees. For example, 8
                         // points give 45 degrees per step, so index 3 gives 135. With 7 points the
                         // step is truncated to 51.
-                        m_MappingExporter = jj * (360 / working_angle);
+                        m_SnappedWorkplaneAngle = jj * (360 / working_angle);
                         // The screen position of the snapped point is stored alongside the angle.
-                        dicExporter = screenPoint7.X;
-                        m_CollectionExporter = screenPoint7.Y;
+                        m_WorkplaneAngleTextX = screenPoint7.X;
+                        m_WorkplaneAngleTextY = screenPoint7.Y;
                         x?.Invoke(snapType, point3d7);
                         return;
                     }
@@ -370,7 +370,7 @@ namespace Obdanix.MetaPiping.Draw
                 v.X = extraPoint.X;
                 v.Y = extraPoint.Y;
                 v.Z = extraPoint.Z;
-                m_AuthenticationExporter = DrawLineColor.Yellow;
+                m_SnapLineColor = DrawLineColor.Yellow;
                 return;
             }
 
@@ -388,7 +388,7 @@ namespace Obdanix.MetaPiping.Draw
                     v.Y = point3d11.Y;
                     v.Z = point3d11.Z;
                     snapType = SnapType.ElementXAligned;
-                    m_AuthenticationExporter = DrawLineColor.Red;
+                    m_SnapLineColor = DrawLineColor.Red;
                     return;
                 }
             }
@@ -407,14 +407,14 @@ namespace Obdanix.MetaPiping.Draw
                     v.Y = point3d11.Y;
                     v.Z = point3d11.Z;
                     snapType = SnapType.ElementYAligned;
-                    m_AuthenticationExporter = DrawLineColor.Green;
+                    m_SnapLineColor = DrawLineColor.Green;
                 }
             }
         }
         private void CancelDecorator(RenderContextBase e)
         {
             // Black is the default after every CompareDecorator call, when nothing snapped.
-            DrawLineColor authenticationExporter = m_AuthenticationExporter;
+            DrawLineColor authenticationExporter = m_SnapLineColor;
             if (authenticationExporter != DrawLineColor.Black)
             {
                 switch (authenticationExporter)

@@ -30,7 +30,7 @@ namespace Obdanix.MetaPiping.Draw
                 return;
             }
 
-            if (_BaseExporter == null)
+            if (m_MainScene == null)
             {
                 return;
             }
@@ -39,15 +39,15 @@ namespace Obdanix.MetaPiping.Draw
             // and DefineDecorator also choose their axes from ZVertical.
             if (model.ZVertical)
             {
-                _BaseExporter.OrientationMode = orientationType.UpAxisZ;
+                m_MainScene.OrientationMode = orientationType.UpAxisZ;
             }
             else
             {
-                _BaseExporter.OrientationMode = orientationType.UpAxisY;
+                m_MainScene.OrientationMode = orientationType.UpAxisY;
             }
 
-            _BaseExporter.Clear();
-            _BaseExporter.Invalidate();
+            m_MainScene.Clear();
+            m_MainScene.Invalidate();
             // The entity map and the unique element names are cleared along with the scene, so
             // entries from the previous draw do not survive into this one.
             ModelHelper.ClearEntityMap();
@@ -56,44 +56,44 @@ namespace Obdanix.MetaPiping.Draw
             Bitmap baseBitmapExporter = GetImageByName(TokenizerProcessDescriptor.CompareExporter(120));
             Material baseMaterialExporter = new Material(TokenizerProcessDescriptor.CompareExporter(104), baseBitmapExporter);
             baseMaterialExporter.AlphaMapImage = GetImageByName(TokenizerProcessDescriptor.CompareExporter(124));
-            _BaseExporter.Materials.Add(baseMaterialExporter);
+            m_MainScene.Materials.Add(baseMaterialExporter);
 
             Bitmap texturedBitmapExporter = GetImageByName(TokenizerProcessDescriptor.CompareExporter(128));
             Material texturedMaterialExporter = new Material(TokenizerProcessDescriptor.CompareExporter(132), texturedBitmapExporter);
             texturedMaterialExporter.TextureImage = GetImageByName(TokenizerProcessDescriptor.CompareExporter(128));
-            _BaseExporter.Materials.Add(texturedMaterialExporter);
+            m_MainScene.Materials.Add(texturedMaterialExporter);
 
             Bitmap bitmap = Get1DBitmapFrom2Colors(Color.Red, Color.Blue);
             Material material = new Material(TokenizerProcessDescriptor.CompareExporter(136), bitmap);
-            _BaseExporter.Materials.Add(material);
+            m_MainScene.Materials.Add(material);
 
             Bitmap _4Exporter = GetImageByName(TokenizerProcessDescriptor.CompareExporter(140));
             Material firstMaterialExporter = new Material(TokenizerProcessDescriptor.CompareExporter(144), _4Exporter);
-            _BaseExporter.Materials.Add(firstMaterialExporter);
+            m_MainScene.Materials.Add(firstMaterialExporter);
 
             Bitmap secondBitmapExporter = GetImageByName(TokenizerProcessDescriptor.CompareExporter(148));
             Material secondMaterialExporter = new Material(TokenizerProcessDescriptor.CompareExporter(152), secondBitmapExporter);
-            _BaseExporter.Materials.Add(secondMaterialExporter);
+            m_MainScene.Materials.Add(secondMaterialExporter);
 
-            attrExporter = GetImageByName(TokenizerProcessDescriptor.CompareExporter(156));
-            Material RestraintMaterial = new Material(TokenizerProcessDescriptor.CompareExporter(160), attrExporter);
-            _BaseExporter.Materials.Add(RestraintMaterial);
+            m_PatternBitmap = GetImageByName(TokenizerProcessDescriptor.CompareExporter(156));
+            Material RestraintMaterial = new Material(TokenizerProcessDescriptor.CompareExporter(160), m_PatternBitmap);
+            m_MainScene.Materials.Add(RestraintMaterial);
 
-            _WrapperExporter = GetImageByName(TokenizerProcessDescriptor.CompareExporter(164));
+            m_AlphaMapBitmap = GetImageByName(TokenizerProcessDescriptor.CompareExporter(164));
 
             // The H+, H- and alpha restraint materials reuse the bitmaps of the plain materials
             // above and share one alpha map. These bitmaps must therefore be loaded first.
             Material RestraintHplusMaterial = new Material(TokenizerProcessDescriptor.CompareExporter(168), _4Exporter);
-            RestraintHplusMaterial.AlphaMapImage = _WrapperExporter;
-            _BaseExporter.Materials.Add(RestraintHplusMaterial);
+            RestraintHplusMaterial.AlphaMapImage = m_AlphaMapBitmap;
+            m_MainScene.Materials.Add(RestraintHplusMaterial);
 
             Material RestraintHminusMaterial = new Material(TokenizerProcessDescriptor.CompareExporter(172), secondBitmapExporter);
-            RestraintHminusMaterial.AlphaMapImage = _WrapperExporter;
-            _BaseExporter.Materials.Add(RestraintHminusMaterial);
+            RestraintHminusMaterial.AlphaMapImage = m_AlphaMapBitmap;
+            m_MainScene.Materials.Add(RestraintHminusMaterial);
 
-            Material RestraintAlphaMaterial = new Material(TokenizerProcessDescriptor.CompareExporter(176), attrExporter);
-            RestraintAlphaMaterial.AlphaMapImage = _WrapperExporter;
-            _BaseExporter.Materials.Add(RestraintAlphaMaterial);
+            Material RestraintAlphaMaterial = new Material(TokenizerProcessDescriptor.CompareExporter(176), m_PatternBitmap);
+            RestraintAlphaMaterial.AlphaMapImage = m_AlphaMapBitmap;
+            m_MainScene.Materials.Add(RestraintAlphaMaterial);
 
             // Layer 0 is the default layer, so one is created when the model has none, and the
             // indexing below never fails.
@@ -130,32 +130,32 @@ namespace Obdanix.MetaPiping.Draw
             if (model.Elements.Count == 0 && ModelHelper.linkedModels.datas.Count == 0)
             {
                 Line inflate = new Line(-5, -5, -5, 5, 5, 5);
-                _BaseExporter.Entities.Add(inflate, Color.Empty);
+                m_MainScene.Entities.Add(inflate, Color.Empty);
 
                 SetShowNodeName(1);
                 SetShowNodePoint(true);
             }
 
-            _BaseExporter.SetFocus(null);
-            _BaseExporter.ActionMode = actionType.None;
+            m_MainScene.SetFocus(null);
+            m_MainScene.ActionMode = actionType.None;
 
             // Visibility is copied only after DefineDecorator has created the scene layers. A
             // model layer without a matching scene layer is skipped.
             foreach (Layer layerModel in model.Layers)
             {
-                _BaseExporter.Layers.TryGetValue(layerModel.Name, out devDept.Eyeshot.Layer drawableLayer);
+                m_MainScene.Layers.TryGetValue(layerModel.Name, out devDept.Eyeshot.Layer drawableLayer);
                 if (null == drawableLayer)
                 {
                     continue;
                 }
                 drawableLayer.Visible = layerModel.Visible;
             }
-            _BaseExporter.Invalidate();
-            _BaseExporter.UpdateBoundingBox();
+            m_MainScene.Invalidate();
+            m_MainScene.UpdateBoundingBox();
 
             // Plugins are told of the change last, after the bounding box is updated, so they see
             // the finished scene.
-            foreach (var _obs in (m_ParamsExporter as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixUpdateSceneObserver>())
+            foreach (var _obs in (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixUpdateSceneObserver>())
                 ((IObdanixUpdateSceneObserver)_obs).SceneUpdated();
         }
 
@@ -240,19 +240,19 @@ namespace Obdanix.MetaPiping.Draw
             // Scene layers are rebuilt from scratch on every update in a fixed order: model
             // layers, then one layer per linked study, then one per distant structure. Entities
             // drawn afterwards rely on these names existing.
-            _BaseExporter.Layers.Clear();
+            m_MainScene.Layers.Clear();
 
             for (int layerIndex = 0; layerIndex < model.Layers.Count; layerIndex++)
             {
                 Layer layer = model.Layers[layerIndex];
-                _BaseExporter.Layers.Add(layer.Name);
+                m_MainScene.Layers.Add(layer.Name);
             }
 
             for (int datasIndex = 0; datasIndex < ModelHelper.linkedModels.datas.Count; datasIndex++)
             {
-                _BaseExporter.Layers.Add(ModelHelper.linkedModels.datas[datasIndex].study.StudyName);
+                m_MainScene.Layers.Add(ModelHelper.linkedModels.datas[datasIndex].study.StudyName);
 
-                _BaseExporter.Layers.TryGetValue(ModelHelper.linkedModels.datas[datasIndex].study.StudyName, out devDept.Eyeshot.Layer layerExporter);
+                m_MainScene.Layers.TryGetValue(ModelHelper.linkedModels.datas[datasIndex].study.StudyName, out devDept.Eyeshot.Layer layerExporter);
                 if (null != layerExporter)
                 {
                     layerExporter.Visible = showStudyLinks;
@@ -261,8 +261,8 @@ namespace Obdanix.MetaPiping.Draw
 
             for (int distantStructuresIndex = 0; distantStructuresIndex < ModelHelper.distantStructures.datas.Count; distantStructuresIndex++)
             {
-                _BaseExporter.Layers.Add(ModelHelper.distantStructures.datas[distantStructuresIndex].study.StudyName);
-                _BaseExporter.Layers.TryGetValue(ModelHelper.distantStructures.datas[distantStructuresIndex].study.StudyName, out devDept.Eyeshot.Layer layerExporter);
+                m_MainScene.Layers.Add(ModelHelper.distantStructures.datas[distantStructuresIndex].study.StudyName);
+                m_MainScene.Layers.TryGetValue(ModelHelper.distantStructures.datas[distantStructuresIndex].study.StudyName, out devDept.Eyeshot.Layer layerExporter);
                 if (null != layerExporter)
                 {
                     layerExporter.Visible = showStudyLinks;
@@ -291,7 +291,7 @@ namespace Obdanix.MetaPiping.Draw
             LinkTransparency = 50;
 
             DistantTransparency = 50;
-            ParamsControllerExporter = m_ParamsExporter.GetSettingsController();
+            ParamsControllerExporter = m_Application.GetSettingsController();
 
             if (ParamsControllerExporter != null)
             {
@@ -316,7 +316,7 @@ namespace Obdanix.MetaPiping.Draw
 
             // For this model type, distant structures are never drawn, although their layers were
             // already added above.
-            if (_AlgoExporter == ModelType.MetaPiping)
+            if (m_ModelType == ModelType.MetaPiping)
             {
                 return;
             }

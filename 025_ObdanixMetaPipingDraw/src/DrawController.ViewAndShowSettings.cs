@@ -69,51 +69,51 @@ namespace Obdanix.MetaPiping.Draw
                 // node is found off screen.
                 if (isoutScreen)
                     continue;
-                var nodeCoor = _BaseExporter.WorldToScreen(node.Coor.X, node.Coor.Y, node.Coor.Z);
+                var nodeCoor = m_MainScene.WorldToScreen(node.Coor.X, node.Coor.Y, node.Coor.Z);
                 // A node counts as on screen only strictly inside the scaled viewport; a node
                 // exactly on an edge sets isoutScreen.
-                if (nodeCoor.X > 0 && nodeCoor.X < ScreenScale * _BaseExporter.ActualWidth &&
-                    nodeCoor.Y > 0 && nodeCoor.Y < ScreenScale * _BaseExporter.ActualHeight)
+                if (nodeCoor.X > 0 && nodeCoor.X < ScreenScale * m_MainScene.ActualWidth &&
+                    nodeCoor.Y > 0 && nodeCoor.Y < ScreenScale * m_MainScene.ActualHeight)
                     continue;
                 isoutScreen = true;
             }
 
             // Screen position of the bounding-box centre, taken before any zoom changes the
             // camera.
-            var distCoor = _BaseExporter.WorldToScreen((nodeMaxCoor.X + nodeMinCoor.X) / 2,
+            var distCoor = m_MainScene.WorldToScreen((nodeMaxCoor.X + nodeMinCoor.X) / 2,
                 (nodeMaxCoor.Y + nodeMinCoor.Y) / 2, (nodeMaxCoor.Z + nodeMinCoor.Z) / 2);
-            Point centerScr = new Point((int)(ScreenScale * _BaseExporter.ActualWidth / 2),
-                (int)(ScreenScale * _BaseExporter.ActualHeight / 2));
+            Point centerScr = new Point((int)(ScreenScale * m_MainScene.ActualWidth / 2),
+                (int)(ScreenScale * m_MainScene.ActualHeight / 2));
             // Screen Y is flipped against the viewport height so the point matches the top-left
             // origin used for centerScr.
             Point blockCenterScr = new Point((int)distCoor.X,
-                (int)(ScreenScale * _BaseExporter.ActualHeight - distCoor.Y));
+                (int)(ScreenScale * m_MainScene.ActualHeight - distCoor.Y));
 
             if (aZoomFit)
             {
                 // Camera animation is off so ZoomFit completes at once and the projections below
                 // see the fitted camera; it is turned back on afterwards.
-                _BaseExporter.AnimateCamera = false;
-                _BaseExporter.ZoomFit();
-                _BaseExporter.Invalidate();
+                m_MainScene.AnimateCamera = false;
+                m_MainScene.ZoomFit();
+                m_MainScene.Invalidate();
 
-                _BaseExporter.AnimateCamera = true;
+                m_MainScene.AnimateCamera = true;
                 // Recomputed because ZoomFit moved the camera and the earlier projection is stale.
-                distCoor = _BaseExporter.WorldToScreen((nodeMaxCoor.X + nodeMinCoor.X) / 2,
+                distCoor = m_MainScene.WorldToScreen((nodeMaxCoor.X + nodeMinCoor.X) / 2,
                 (nodeMaxCoor.Y + nodeMinCoor.Y) / 2, (nodeMaxCoor.Z + nodeMinCoor.Z) / 2);
                 // Minimum half-size of the zoom window in screen units; a tiny or single-node
                 // selection still gets a 100 by 100 window.
                 double maxDist = 50.0;
                 // The eight corners of the world-space bounding box, projected to screen.
                 List<Point3D> listPts = new List<Point3D>();
-                listPts.Add(_BaseExporter.WorldToScreen(nodeMinCoor.X, nodeMinCoor.Y, nodeMinCoor.Z));
-                listPts.Add(_BaseExporter.WorldToScreen(nodeMaxCoor.X, nodeMinCoor.Y, nodeMinCoor.Z));
-                listPts.Add(_BaseExporter.WorldToScreen(nodeMaxCoor.X, nodeMaxCoor.Y, nodeMinCoor.Z));
-                listPts.Add(_BaseExporter.WorldToScreen(nodeMinCoor.X, nodeMaxCoor.Y, nodeMinCoor.Z));
-                listPts.Add(_BaseExporter.WorldToScreen(nodeMinCoor.X, nodeMinCoor.Y, nodeMaxCoor.Z));
-                listPts.Add(_BaseExporter.WorldToScreen(nodeMaxCoor.X, nodeMinCoor.Y, nodeMaxCoor.Z));
-                listPts.Add(_BaseExporter.WorldToScreen(nodeMaxCoor.X, nodeMaxCoor.Y, nodeMaxCoor.Z));
-                listPts.Add(_BaseExporter.WorldToScreen(nodeMinCoor.X, nodeMaxCoor.Y, nodeMaxCoor.Z));
+                listPts.Add(m_MainScene.WorldToScreen(nodeMinCoor.X, nodeMinCoor.Y, nodeMinCoor.Z));
+                listPts.Add(m_MainScene.WorldToScreen(nodeMaxCoor.X, nodeMinCoor.Y, nodeMinCoor.Z));
+                listPts.Add(m_MainScene.WorldToScreen(nodeMaxCoor.X, nodeMaxCoor.Y, nodeMinCoor.Z));
+                listPts.Add(m_MainScene.WorldToScreen(nodeMinCoor.X, nodeMaxCoor.Y, nodeMinCoor.Z));
+                listPts.Add(m_MainScene.WorldToScreen(nodeMinCoor.X, nodeMinCoor.Y, nodeMaxCoor.Z));
+                listPts.Add(m_MainScene.WorldToScreen(nodeMaxCoor.X, nodeMinCoor.Y, nodeMaxCoor.Z));
+                listPts.Add(m_MainScene.WorldToScreen(nodeMaxCoor.X, nodeMaxCoor.Y, nodeMaxCoor.Z));
+                listPts.Add(m_MainScene.WorldToScreen(nodeMinCoor.X, nodeMaxCoor.Y, nodeMaxCoor.Z));
                 Point leftDownPt, topRightPt;
                 foreach (var pt in listPts)
                 {
@@ -127,25 +127,25 @@ namespace Obdanix.MetaPiping.Draw
 
                 // Square window centred on the projected box centre with half-side maxDist, Y
                 // flipped as for blockCenterScr.
-                leftDownPt = new Point((int)(distCoor.X - maxDist),(int)(ScreenScale * _BaseExporter.ActualHeight - distCoor.Y - maxDist));
-                topRightPt = new Point((int)(distCoor.X + maxDist), (int)(ScreenScale * _BaseExporter.ActualHeight - distCoor.Y + maxDist));
+                leftDownPt = new Point((int)(distCoor.X - maxDist),(int)(ScreenScale * m_MainScene.ActualHeight - distCoor.Y - maxDist));
+                topRightPt = new Point((int)(distCoor.X + maxDist), (int)(ScreenScale * m_MainScene.ActualHeight - distCoor.Y + maxDist));
                 // The window zoom is used only when the whole square fits inside the fitted view
                 // and some node was off screen in the original view; otherwise the view stays at
                 // the plain ZoomFit.
-                if (leftDownPt.X > 0 && leftDownPt.X < ScreenScale * _BaseExporter.ActualWidth &&
-                    topRightPt.X > 0 && topRightPt.X < ScreenScale * _BaseExporter.ActualWidth &&
-                    leftDownPt.Y > 0 && leftDownPt.Y < ScreenScale * _BaseExporter.ActualHeight &&
-                    topRightPt.Y > 0 && topRightPt.Y < ScreenScale * _BaseExporter.ActualHeight &&
+                if (leftDownPt.X > 0 && leftDownPt.X < ScreenScale * m_MainScene.ActualWidth &&
+                    topRightPt.X > 0 && topRightPt.X < ScreenScale * m_MainScene.ActualWidth &&
+                    leftDownPt.Y > 0 && leftDownPt.Y < ScreenScale * m_MainScene.ActualHeight &&
+                    topRightPt.Y > 0 && topRightPt.Y < ScreenScale * m_MainScene.ActualHeight &&
                     isoutScreen)
                 {
-                    _BaseExporter.ZoomWindow(leftDownPt, topRightPt);
+                    m_MainScene.ZoomWindow(leftDownPt, topRightPt);
                     return;
                 }
 
-                _BaseExporter.AnimateCamera = false;
-                _BaseExporter.ZoomFit();
-                _BaseExporter.Invalidate();
-                _BaseExporter.AnimateCamera = true;
+                m_MainScene.AnimateCamera = false;
+                m_MainScene.ZoomFit();
+                m_MainScene.Invalidate();
+                m_MainScene.AnimateCamera = true;
                 return;
             }
 
@@ -153,15 +153,15 @@ namespace Obdanix.MetaPiping.Draw
             // viewport; otherwise it always pans the centre to mid-screen.
             if (aOnlyOutOfScreen)
             {
-                if (blockCenterScr.X < 0 || blockCenterScr.X > ScreenScale * _BaseExporter.ActualWidth ||
-                    blockCenterScr.Y < 0 || blockCenterScr.Y > ScreenScale * _BaseExporter.ActualHeight)
+                if (blockCenterScr.X < 0 || blockCenterScr.X > ScreenScale * m_MainScene.ActualWidth ||
+                    blockCenterScr.Y < 0 || blockCenterScr.Y > ScreenScale * m_MainScene.ActualHeight)
                 {
-                    _BaseExporter.PanCamera(blockCenterScr, centerScr, true);
+                    m_MainScene.PanCamera(blockCenterScr, centerScr, true);
                 }
             }
             else
             {
-                _BaseExporter.PanCamera(blockCenterScr, centerScr, true);
+                m_MainScene.PanCamera(blockCenterScr, centerScr, true);
             }
         }
 
@@ -169,18 +169,18 @@ namespace Obdanix.MetaPiping.Draw
         {
             // Clears the tracked overlay list before removing the matching entities from the
             // scene.
-            consumerExporter.Clear();
+            m_AnimatedLines.Clear();
 
-            var lastIndex = CollectSystem() ? 0 : _BaseExporter.Entities.Count - 1;
+            var lastIndex = CollectSystem() ? 0 : m_MainScene.Entities.Count - 1;
             // Iterates backwards so removing an entity does not shift the indices still to visit.
             for (var i = lastIndex; i >= 0; i--)
             {
-                var thisEntity = _BaseExporter.Entities[i];
+                var thisEntity = m_MainScene.Entities[i];
                 if (CollectSystem())
                     return;
                 if (!(thisEntity is TexturedLine))
                     continue;
-                _BaseExporter.Entities.Remove(thisEntity);
+                m_MainScene.Entities.Remove(thisEntity);
             }
         }
 
@@ -197,18 +197,18 @@ namespace Obdanix.MetaPiping.Draw
                 var startDecal = new Vector3D(aStartDecalList[i].X, aStartDecalList[i].Y, aStartDecalList[i].Z);
                 var enddecal = new Vector3D(aEndDecalList[i].X, aEndDecalList[i].Y, aEndDecalList[i].Z);
 
-                _BaseExporter.RenderContext.CreateTexture1D(new Color[] { thisLine.color1, thisLine.color2 }, 
+                m_MainScene.RenderContext.CreateTexture1D(new Color[] { thisLine.color1, thisLine.color2 }, 
                     textureFilteringFunctionType.Linear, textureFilteringFunctionType.Linear, false, false);
 
                 TexturedLine newLine =
                     new TexturedLine(new Line(thisLine.pt1.X, thisLine.pt1.Y, thisLine.pt1.Z, thisLine.pt2.X, thisLine.pt2.Y, thisLine.pt2.Z),
                     startDecal, enddecal);
-                // Lines are added both to the scene and to consumerExporter so the animation
+                // Lines are added both to the scene and to m_AnimatedLines so the animation
                 // factor and the later clearing can reach them.
                 newLine.SetColors(thisLine.color1, thisLine.color2);
                 newLine.Thickness = aLineSize;
-                _BaseExporter.Entities.Add(newLine);
-                consumerExporter.Add(newLine);
+                m_MainScene.Entities.Add(newLine);
+                m_AnimatedLines.Add(newLine);
             }
         }
 
@@ -216,7 +216,7 @@ namespace Obdanix.MetaPiping.Draw
         {
             // Only lines added through AddLines are affected; the factor is applied without a
             // redraw.
-            foreach (var coloredLine in consumerExporter)
+            foreach (var coloredLine in m_AnimatedLines)
             {
                 coloredLine.AnimationFactor = aFactor;
             }
@@ -227,14 +227,14 @@ namespace Obdanix.MetaPiping.Draw
             PopSystem();
             if (CollectSystem())
             {
-                _BaseExporter.Invalidate();
+                m_MainScene.Invalidate();
                 return;
             }
             // An unchanged value returns without invalidating, so no redraw happens.
             if (showNodeName == aValue)
                 return;
             showNodeName = aValue;
-            _BaseExporter.Invalidate();
+            m_MainScene.Invalidate();
         }
 
         public int GetShowNodeName()
@@ -247,14 +247,14 @@ namespace Obdanix.MetaPiping.Draw
             PopSystem();
             if (CollectSystem())
             {
-                _BaseExporter.Invalidate();
+                m_MainScene.Invalidate();
                 return;
             }
             if (showNodePoint == aValue)
                 return;
             if (!CollectSystem())
                 showNodePoint = aValue;
-            _BaseExporter.Invalidate();
+            m_MainScene.Invalidate();
         }
 
         public bool GetShowNodePoint()
@@ -268,7 +268,7 @@ namespace Obdanix.MetaPiping.Draw
             if (PopSystem() && showLabels == aValue)
                 return;
             showLabels = aValue;
-            _BaseExporter.Invalidate();
+            m_MainScene.Invalidate();
         }
 
         public bool GetShowLabels()
@@ -280,13 +280,13 @@ namespace Obdanix.MetaPiping.Draw
         {
             if (CollectSystem())
             {
-                _BaseExporter.Invalidate();
+                m_MainScene.Invalidate();
                 return;
             }
             if (showLumpMasses == aValue)
                 return;
             showLumpMasses = aValue;
-            _BaseExporter.Invalidate();
+            m_MainScene.Invalidate();
         }
 
         public bool GetShowLumpMasses()

@@ -22,23 +22,23 @@ namespace Obdanix.MetaPiping.Draw
             {
                 return;
             }
-            if (_BaseExporter == null)
+            if (m_MainScene == null)
             {
                 return;
             }
             // The square runs from -r to +r on each axis in the local XY plane at z = 0, centred
             // on the origin.
-            Quad lQuad = new Quad(-1.0d * this.resolverExporter, -1.0d * this.resolverExporter, 0, 1.0d * this.resolverExporter, -1.0d * this.resolverExporter, 0, 1.0d * this.resolverExporter, 1.0d * this.resolverExporter, 0, -1.0d * this.resolverExporter, 1.0d * this.resolverExporter, 0);
-            this.messageExporter = lQuad.ConvertToMesh(1.0d, 1.0d, Mesh.natureType.RichSmooth, true);
-            messageExporter.ApplyMaterial(Obdanix.MetaPiping.Draw.Descriptors.TokenizerProcessDescriptor.CompareExporter(104), textureMappingType.Cubic, 1.0d, 1.0d);
+            Quad lQuad = new Quad(-1.0d * this.m_WorkplaneRadius, -1.0d * this.m_WorkplaneRadius, 0, 1.0d * this.m_WorkplaneRadius, -1.0d * this.m_WorkplaneRadius, 0, 1.0d * this.m_WorkplaneRadius, 1.0d * this.m_WorkplaneRadius, 0, -1.0d * this.m_WorkplaneRadius, 1.0d * this.m_WorkplaneRadius, 0);
+            this.m_WorkplaneGrid = lQuad.ConvertToMesh(1.0d, 1.0d, Mesh.natureType.RichSmooth, true);
+            m_WorkplaneGrid.ApplyMaterial(Obdanix.MetaPiping.Draw.Descriptors.TokenizerProcessDescriptor.CompareExporter(104), textureMappingType.Cubic, 1.0d, 1.0d);
             // The grid starts hidden. SetCurrentWorkplane shows it and places it.
-            this.messageExporter.Visible = false;
-            _ParameterExporter = new Transformation();
-            _ParameterExporter.Identity();
-            this.m_InitializerExporter = new List<Point2D>();
+            this.m_WorkplaneGrid.Visible = false;
+            m_WorkplaneInverseTransformation = new Transformation();
+            m_WorkplaneInverseTransformation.Identity();
+            this.m_WorkplaneCirclePoints = new List<Point2D>();
             // These are points on a circle of the grid radius, one per angle step. For example, a
             // step of 90 with radius 10 gives (10,0), (0,10), (-10,0) and (0,-10).
-            double _radius = (double)this.resolverExporter;
+            double _radius = (double)this.m_WorkplaneRadius;
             double lDegree = Geometry.DegreeToRadian(aStepAngle);
             // Integer division drops any remainder. A step of 0 throws, and a step above 360
             // yields no points.
@@ -47,15 +47,15 @@ namespace Obdanix.MetaPiping.Draw
             {
                 double x = _radius * System.Math.Cos(i * lDegree);
                 double y = _radius * System.Math.Sin(i * lDegree);
-                this.m_InitializerExporter.Add(new Point2D(x, y));
+                this.m_WorkplaneCirclePoints.Add(new Point2D(x, y));
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void HideCurrentWorkplane()
         {
-            if ((!(this.messageExporter == null)))
+            if ((!(this.m_WorkplaneGrid == null)))
             {
-                this.messageExporter.Visible = (false);
+                this.m_WorkplaneGrid.Visible = (false);
             }
             // The direction is reset even when no grid exists.
             this.currentWorkplaneDirection = PlaneDirection.NoPlane;
@@ -77,13 +77,13 @@ namespace Obdanix.MetaPiping.Draw
             {
                 return;
             }
-            if (this.messageExporter == null || this._BaseExporter == null)
+            if (this.m_WorkplaneGrid == null || this.m_MainScene == null)
             {
                 return;
             }
             // The up axis decides which world axis counts as vertical: Y when the view is Y-up,
             // otherwise Z.
-            bool lIsYUp = this._BaseExporter.OrientationMode == orientationType.UpAxisY;
+            bool lIsYUp = this.m_MainScene.OrientationMode == orientationType.UpAxisY;
             this.currentWorkplaneDirection = dir;
             double x2 = x1;
             double y2 = y1;
@@ -102,7 +102,7 @@ namespace Obdanix.MetaPiping.Draw
                 case PlaneDirection.Horizontal:
                     // NoPlane still realigns both reference planes as for Horizontal, but leaves
                     // the grid hidden.
-                    this.messageExporter.Visible = dir == PlaneDirection.Horizontal;
+                    this.m_WorkplaneGrid.Visible = dir == PlaneDirection.Horizontal;
                     x2 = x1 + 1;
                     if (lIsYUp)
                     {
@@ -120,7 +120,7 @@ namespace Obdanix.MetaPiping.Draw
                     this.CloneDecorator(this.verticalPlane, x1, y1, z1, x2, y2, z2, x4, y4, z4);
                     break;
                 case PlaneDirection.Vertical:
-                    this.messageExporter.Visible = true;
+                    this.m_WorkplaneGrid.Visible = true;
                     x2 = x1 + 1;
                     if (lIsYUp)
                     {
@@ -134,7 +134,7 @@ namespace Obdanix.MetaPiping.Draw
                     this.CloneDecorator(this.verticalPlane, x1, y1, z1, x2, y2, z2, x3, y3, z3);
                     break;
                 case PlaneDirection.VerticalPerpendicular:
-                    this.messageExporter.Visible = true;
+                    this.m_WorkplaneGrid.Visible = true;
                     if (lIsYUp)
                     {
                         z2 = z1 + 1;
@@ -185,14 +185,14 @@ namespace Obdanix.MetaPiping.Draw
                 }
                 this.CloneDecorator(this.verticalPlane, x1, y1, z1, x2, y2, z2, x3, y3, z3);
             }
-            if (this.messageExporter == null)
+            if (this.m_WorkplaneGrid == null)
             {
                 return;
             }
             // The inverse of the previous placement is applied first, which brings the grid back
             // to the origin. The new placement then applies to an untransformed mesh and does not
             // accumulate.
-            this.messageExporter.TransformBy(_ParameterExporter);
+            this.m_WorkplaneGrid.TransformBy(m_WorkplaneInverseTransformation);
             double angle = 0;
             if (PipeDirection.Length > 0)
             {
@@ -246,23 +246,23 @@ namespace Obdanix.MetaPiping.Draw
             Transformation translation = new devDept.Geometry.Translation(x1, y1, z1);
             // The rotations act first and the translation last, so the grid turns about its own
             // centre and is then moved to point 1.
-            this._PrinterExporter = translation * rotationX * rotationY;
+            this.m_WorkplaneTransformation = translation * rotationX * rotationY;
             // The inverse is stored so that the next call can undo this placement.
-            _ParameterExporter = (Transformation)_PrinterExporter.Clone();
-            _ParameterExporter.Invert();
-            this.messageExporter.TransformBy(_PrinterExporter);
+            m_WorkplaneInverseTransformation = (Transformation)m_WorkplaneTransformation.Clone();
+            m_WorkplaneInverseTransformation.Invert();
+            this.m_WorkplaneGrid.TransformBy(m_WorkplaneTransformation);
             // The grid is added to the scene only once. It is not added while the viewport has no
             // materials.
-            if (_BaseExporter.Entities.IndexOf(this.messageExporter) == -1 && _BaseExporter.Materials.Count > 0)
+            if (m_MainScene.Entities.IndexOf(this.m_WorkplaneGrid) == -1 && m_MainScene.Materials.Count > 0)
             {
-                _BaseExporter.Entities.Add(this.messageExporter);
+                m_MainScene.Entities.Add(this.m_WorkplaneGrid);
             }
-            _BaseExporter.Entities.Regen();
+            m_MainScene.Entities.Regen();
             if (invalidateScene)
             {
                 // A redraw is requested only on demand, which lets callers batch several updates
                 // into one repaint.
-                _BaseExporter.Invalidate();
+                m_MainScene.Invalidate();
             }
         }
         /// <summary>
@@ -280,7 +280,7 @@ namespace Obdanix.MetaPiping.Draw
                 return;
             }
             // The list is emptied first, so it only ever holds snaps for the last point queried.
-            _IteratorExporter.Clear();
+            m_PerpendicularPoints.Clear();
             WpfPoint3D pt = new WpfPoint3D(x1, y1, z1);
             double x2 = 0;
             double y2 = 0;
@@ -303,7 +303,7 @@ namespace Obdanix.MetaPiping.Draw
                     // line are dropped.
                     if (Geometry.PtInSegment(new WpfPoint3D(x2, y2, z2), item.Node1.Coor, item.Node2.Coor, 1E-3))
                     {
-                        _IteratorExporter.Add(new DataPoint(x2, y2, z2, DataPointType.Perpendicular));
+                        m_PerpendicularPoints.Add(new DataPoint(x2, y2, z2, DataPointType.Perpendicular));
                     }
                 }
             }

@@ -22,15 +22,15 @@ namespace Obdanix.MetaPiping.Draw
     public partial class DrawController
     {
         #region Application Settings
-        IObdanixApplication m_ParamsExporter;
+        IObdanixApplication m_Application;
         #endregion
         public IObdanixApplication GetApplication()
         {
-            return m_ParamsExporter;
+            return m_Application;
         }
 
         #region Model
-        private Design _BaseExporter;
+        private Design m_MainScene;
         public Model model;
         public System.Collections.Generic.List<object> coloredList;
         public System.Collections.Generic.List<ColoredNode> coloredNodes;
@@ -38,7 +38,7 @@ namespace Obdanix.MetaPiping.Draw
         public void SetModel(Model aModel, ModelType aModelType)
         {
             model = aModel;
-            _AlgoExporter = aModelType;
+            m_ModelType = aModelType;
         }
 
         public Model GetModel()
@@ -55,31 +55,31 @@ namespace Obdanix.MetaPiping.Draw
         #endregion
 
         #region Drawing state
-        private int resolverExporter;
-        private double m_ContainerExporter;
-        private double refExporter;
-        private DrawLineColor m_AuthenticationExporter;
+        private int m_WorkplaneRadius;
+        private double m_TwoColorsLegendMax;
+        private double m_TwoColorsLegendLeft;
+        private DrawLineColor m_SnapLineColor;
         private string m_CurrentText;
-        private System.Collections.Generic.List<TexturedLine> consumerExporter;
+        private System.Collections.Generic.List<TexturedLine> m_AnimatedLines;
         public DrawTool currentTool;
         public Plane horizontalPlane;
         public Plane verticalPlane;
         public PlaneDirection currentWorkplaneDirection;
-        private int m_MappingExporter;
-        private devDept.Eyeshot.Entities.Mesh messageExporter;
-        private Transformation _PrinterExporter;
-        private Transformation _ParameterExporter;
-        private System.Collections.Generic.List<Point2D> m_InitializerExporter;
-        private double m_ClassExporter;
-        private double dicExporter;
-        private double m_CollectionExporter;
-        private bool _ThreadExporter;
-        private bool _ProxyExporter;
-        private bool m_RepositoryExporter;
-        private bool objectExporter;
-        private bool methodExporter;
-        private bool _StubExporter;
-        private bool _SingletonExporter;
+        private int m_SnappedWorkplaneAngle;
+        private devDept.Eyeshot.Entities.Mesh m_WorkplaneGrid;
+        private Transformation m_WorkplaneTransformation;
+        private Transformation m_WorkplaneInverseTransformation;
+        private System.Collections.Generic.List<Point2D> m_WorkplaneCirclePoints;
+        private double m_TwoColorsLegendBottom;
+        private double m_WorkplaneAngleTextX;
+        private double m_WorkplaneAngleTextY;
+        private bool m_SnappedNodeXY;
+        private bool m_SnappedNodeYZ;
+        private bool m_SnappedNodeXZ;
+        private bool m_IntersectsNodeXPlane;
+        private bool m_IntersectsNodeZPlane;
+        private bool m_IntersectsNodeYPlane;
+        private bool m_TwoColorsLegendShown;
         private bool _PrototypeExporter;
         public Node OverlayPoint;
         public System.Windows.Media.Media3D.Vector3D PipeDirection;
@@ -98,7 +98,7 @@ namespace Obdanix.MetaPiping.Draw
         public Point3D axialIntersection;
         public System.Windows.Media.Media3D.Point3D copyPoint;
         public SnapType snapType;
-        private System.Collections.Generic.List<DataPoint> _IteratorExporter;
+        private System.Collections.Generic.List<DataPoint> m_PerpendicularPoints;
         public DataPoint extraPoint;
         public DataPoint selectablePoint;
         public double nodeProximity;
@@ -131,8 +131,8 @@ namespace Obdanix.MetaPiping.Draw
         public double labelFontSize;
         public System.Drawing.Color labelFontColor;
         public double restraintSizeFactor;
-        private System.Drawing.Bitmap attrExporter;
-        private System.Drawing.Bitmap _WrapperExporter;
+        private System.Drawing.Bitmap m_PatternBitmap;
+        private System.Drawing.Bitmap m_AlphaMapBitmap;
         #endregion
 
         #region Constructor
@@ -140,9 +140,9 @@ namespace Obdanix.MetaPiping.Draw
         {
             coloredList = new List<object>();
             coloredNodes = new List<ColoredNode>();
-            consumerExporter = new List<TexturedLine>();
-            _IteratorExporter = new List<DataPoint>();
-            m_InitializerExporter = new List<Point2D>();
+            m_AnimatedLines = new List<TexturedLine>();
+            m_PerpendicularPoints = new List<DataPoint>();
+            m_WorkplaneCirclePoints = new List<Point2D>();
             defaultColors = new Dictionary<string, System.Drawing.Color>();
             modelObjectColors = new Dictionary<string, System.Drawing.Color>();
             modelObjectLineColors = new Dictionary<string, System.Drawing.Color>();
@@ -163,13 +163,13 @@ namespace Obdanix.MetaPiping.Draw
         #endregion
 
         #region Main Scene
-        private ModelType _AlgoExporter;
-        private Legend processExporter;
+        private ModelType m_ModelType;
+        private Legend m_Legend;
         private bool ZVertical;
 
         public void SetApplication(IObdanixApplication application)
         {
-            m_ParamsExporter = application;
+            m_Application = application;
 
             // Settings are registered only when the host exposes an IObdanixSettingsController;
             // InitModelObjectColors runs either way.
@@ -196,16 +196,16 @@ namespace Obdanix.MetaPiping.Draw
 
         public void SetMainScene(Object aScene)
         {
-            _BaseExporter = (Design)aScene;
+            m_MainScene = (Design)aScene;
             // Assumes the viewport already has at least one legend; the first one is kept as the
             // process legend and starts hidden.
-            processExporter = _BaseExporter.ActiveViewport.Legends[0];
-            processExporter.Visible = false;
+            m_Legend = m_MainScene.ActiveViewport.Legends[0];
+            m_Legend.Visible = false;
         }
 
         public Design GetMainScene()
         {
-            return _BaseExporter;
+            return m_MainScene;
         }
         #endregion
 
@@ -240,16 +240,16 @@ namespace Obdanix.MetaPiping.Draw
         public void InvalidateScene(bool aRegenEntities = false)
         {
             // Safe to call before SetMainScene; it then does nothing.
-            if (_BaseExporter != null)
+            if (m_MainScene != null)
             {
                 // Regenerating every entity is costly, so it only happens when the caller asks for
                 // it.
                 if (aRegenEntities)
                 {
-                    _BaseExporter.Entities.Regen();
+                    m_MainScene.Entities.Regen();
                 }
 
-                _BaseExporter.Invalidate();
+                m_MainScene.Invalidate();
             }
         }
         #endregion
@@ -265,7 +265,7 @@ namespace Obdanix.MetaPiping.Draw
             // An element has a colour or texture exactly when a material exists under its unique
             // name, so this name must match the one used by AddBitmapToScene.
             string uniqueName = ModelHelper.GetElementUniqueName(aElement);
-            return (_BaseExporter.Materials.Contains(uniqueName));
+            return (m_MainScene.Materials.Contains(uniqueName));
         }
 
         /// <summary>
@@ -279,7 +279,7 @@ namespace Obdanix.MetaPiping.Draw
             string bitmapName = ModelHelper.GetElementUniqueName(aElement);
             // Adding a second bitmap for the same element reuses the same name, so callers should
             // check ElementHasColorOrTexture first.
-            _BaseExporter.Materials.Add(bitmapName, aBitmap);
+            m_MainScene.Materials.Add(bitmapName, aBitmap);
             return bitmapName;
         }
 
@@ -338,7 +338,7 @@ namespace Obdanix.MetaPiping.Draw
         {
             // Only two samples are stored; linear filtering lets the renderer blend them along the
             // texture coordinate.
-            return (_BaseExporter.RenderContext.CreateTexture1D(new System.Drawing.Color[] { aTopColor, aBottomColor }, textureFilteringFunctionType.Linear, textureFilteringFunctionType.Linear, false, false));
+            return (m_MainScene.RenderContext.CreateTexture1D(new System.Drawing.Color[] { aTopColor, aBottomColor }, textureFilteringFunctionType.Linear, textureFilteringFunctionType.Linear, false, false));
         }
         #endregion
 
@@ -406,14 +406,14 @@ namespace Obdanix.MetaPiping.Draw
                     lLine.RegenMode = regenType.RegenAndCompile;
                     // The whole entity list is regenerated once per restored line, so restoring
                     // many lines is costly.
-                    _BaseExporter.Entities.Regen();
+                    m_MainScene.Entities.Regen();
                 }
                 else if (lEntity is BlockReference lBlockReference)
                 {
                     // A block reference holds no geometry of its own; the lines are reset inside
                     // the block definition, which also affects every other reference to that
                     // block.
-                    if (_BaseExporter.Blocks.TryGetValue(lBlockReference.BlockName, out Block lBlock))
+                    if (m_MainScene.Blocks.TryGetValue(lBlockReference.BlockName, out Block lBlock))
                     {
                         foreach (Entity iEntity in lBlock.Entities)
                         {
@@ -425,7 +425,7 @@ namespace Obdanix.MetaPiping.Draw
                             lBlockLine.Thickness = 1f;
                             lBlockLine.ColorMethod = colorMethodType.byLayer;
                             lBlockLine.RegenMode = regenType.RegenAndCompile;
-                            _BaseExporter.Entities.Regen();
+                            m_MainScene.Entities.Regen();
                         }
                     }
                 }
@@ -435,21 +435,21 @@ namespace Obdanix.MetaPiping.Draw
                     // Elements drawn as surfaces get their texture rebuilt only if a material
                     // already exists for them; elements that were never textured are left as they
                     // are.
-                    if (_BaseExporter.Materials.TryGetValue(uniqueName, out Material lMaterial))
+                    if (m_MainScene.Materials.TryGetValue(uniqueName, out Material lMaterial))
                     {
                         System.Drawing.Bitmap lBitmap;
                         Beam lBeam = lElement as Beam;
-                        // Cables keep their overlay pattern by laying attrExporter over the
+                        // Cables keep their overlay pattern by laying m_PatternBitmap over the
                         // restored colour.
                         if (lBeam != null && lBeam.IsCable)
-                            lBitmap = WPFUtils.OverlayBitmaps(Get1DBitmapFrom1Color(ResetDecorator(lElement)), attrExporter);
+                            lBitmap = WPFUtils.OverlayBitmaps(Get1DBitmapFrom1Color(ResetDecorator(lElement)), m_PatternBitmap);
                         else
                             lBitmap = Get1DBitmapFrom1Color(ResetDecorator(lElement));
 
                         lMaterial.TextureImage = lBitmap;
                         // The texture is reloaded into the render context so the new image reaches
                         // the GPU; changing TextureImage alone is not enough.
-                        lMaterial.LoadTexture(_BaseExporter.RenderContext);
+                        lMaterial.LoadTexture(m_MainScene.RenderContext);
                     }
                 }
             }
@@ -459,8 +459,8 @@ namespace Obdanix.MetaPiping.Draw
             coloredList.Clear();
             coloredNodes.Clear();
 
-            if (_BaseExporter != null)
-                _BaseExporter.Invalidate();
+            if (m_MainScene != null)
+                m_MainScene.Invalidate();
         }
         #endregion
     }
