@@ -90,22 +90,22 @@ namespace Obdanix.MetaPiping.Draw
 
                 // These four segments are the plate outline (bp x hp) without the edge extensions,
                 // in the order bottom, right, top, left.
-                QueryDecorator(aCanvas, scale, transitionX,
+                DrawCanvasLine(aCanvas, scale, transitionX,
                     transitionY,
                     l, b,
                     -aAnchorPlate.bp / 2 - aAnchorPlate.AttachCG.X, -aAnchorPlate.hp / 2 - aAnchorPlate.AttachCG.Y,
                     aAnchorPlate.bp / 2 - aAnchorPlate.AttachCG.X, -aAnchorPlate.hp / 2 - aAnchorPlate.AttachCG.Y, aColor, aLineThickness, "");
-                QueryDecorator(aCanvas, scale, transitionX,
+                DrawCanvasLine(aCanvas, scale, transitionX,
                     transitionY,
                     l, b,
                     aAnchorPlate.bp / 2 - aAnchorPlate.AttachCG.X, -aAnchorPlate.hp / 2 - aAnchorPlate.AttachCG.Y,
                     aAnchorPlate.bp / 2 - aAnchorPlate.AttachCG.X, aAnchorPlate.hp / 2 - aAnchorPlate.AttachCG.Y, aColor, aLineThickness, "");
-                QueryDecorator(aCanvas, scale, transitionX,
+                DrawCanvasLine(aCanvas, scale, transitionX,
                     transitionY,
                     l, b,
                     aAnchorPlate.bp / 2 - aAnchorPlate.AttachCG.X, aAnchorPlate.hp / 2 - aAnchorPlate.AttachCG.Y,
                     -aAnchorPlate.bp / 2 - aAnchorPlate.AttachCG.X, aAnchorPlate.hp / 2 - aAnchorPlate.AttachCG.Y, aColor, aLineThickness, "");
-                QueryDecorator(aCanvas, scale, transitionX,
+                DrawCanvasLine(aCanvas, scale, transitionX,
                     transitionY,
                     l, b,
                     -aAnchorPlate.bp / 2 - aAnchorPlate.AttachCG.X, aAnchorPlate.hp / 2 - aAnchorPlate.AttachCG.Y,
@@ -113,13 +113,13 @@ namespace Obdanix.MetaPiping.Draw
 
                 // The red and green lines are the local X and Y axes. They start at the plate
                 // centre and are half the plate width or height long.
-                CalcDecorator(aCanvas, scale, transitionX,
+                DrawCanvasArrow(aCanvas, scale, transitionX,
                     transitionY,
                     l, b,
                     -aAnchorPlate.AttachCG.X, -aAnchorPlate.AttachCG.Y,
                     -aAnchorPlate.AttachCG.X + aAnchorPlate.bp / 2, -aAnchorPlate.AttachCG.Y, Brushes.Red, 1, Descriptors.TokenizerProcessDescriptor.CompareExporter(92));
 
-                CalcDecorator(aCanvas, scale, transitionX,
+                DrawCanvasArrow(aCanvas, scale, transitionX,
                     transitionY,
                     l, b,
                     -aAnchorPlate.AttachCG.X, -aAnchorPlate.AttachCG.Y,
@@ -127,35 +127,35 @@ namespace Obdanix.MetaPiping.Draw
 
                 // This small cross marks the attachment origin, 0.005 in plate units each way, so
                 // it scales with the drawing.
-                QueryDecorator(aCanvas, scale, transitionX,
+                DrawCanvasLine(aCanvas, scale, transitionX,
                     transitionY, l, b, -0.005, 0,
                     0.005, 0, aColor, 2, "");
-                QueryDecorator(aCanvas, scale, transitionX,
+                DrawCanvasLine(aCanvas, scale, transitionX,
                     transitionY, l, b, 0, -0.005,
                     0, 0.005, aColor, 2, "");
 
                 // The silver rectangle is the outline including the edge extensions, in the order
                 // bottom, right, top, left. A side's label is set only when its v flag is true;
                 // otherwise an empty label is passed.
-                QueryDecorator(aCanvas, scale, transitionX,
+                DrawCanvasLine(aCanvas, scale, transitionX,
                     transitionY,
                     l, b,                    
                     -aAnchorPlate.bp / 2 - el - aAnchorPlate.AttachCG.X,  -aAnchorPlate.hp / 2 - eb - aAnchorPlate.AttachCG.Y,
                     aAnchorPlate.bp / 2 + er - aAnchorPlate.AttachCG.X,  -aAnchorPlate.hp / 2 - eb - aAnchorPlate.AttachCG.Y,
                     Brushes.Silver, 2, aAnchorPlate.v2b ? Descriptors.TokenizerProcessDescriptor.CompareExporter(200) : "");               
-                QueryDecorator(aCanvas, scale, transitionX,
+                DrawCanvasLine(aCanvas, scale, transitionX,
                     transitionY,
                     l, b,                    
                     aAnchorPlate.bp / 2 + er - aAnchorPlate.AttachCG.X,  -aAnchorPlate.hp / 2 - eb - aAnchorPlate.AttachCG.Y,
                     aAnchorPlate.bp / 2 + er - aAnchorPlate.AttachCG.X,  aAnchorPlate.hp / 2 + et - aAnchorPlate.AttachCG.Y,
                     Brushes.Silver, 2, aAnchorPlate.v1r ? Descriptors.TokenizerProcessDescriptor.CompareExporter(200) : "");
-                QueryDecorator(aCanvas, scale, transitionX,
+                DrawCanvasLine(aCanvas, scale, transitionX,
                     transitionY,
                     l, b,                    
                     aAnchorPlate.bp / 2 + er - aAnchorPlate.AttachCG.X,  aAnchorPlate.hp / 2 + et - aAnchorPlate.AttachCG.Y,
                     -aAnchorPlate.bp / 2 - el - aAnchorPlate.AttachCG.X, aAnchorPlate.hp / 2 + et - aAnchorPlate.AttachCG.Y,
                     Brushes.Silver, 2, aAnchorPlate.v2t ? Descriptors.TokenizerProcessDescriptor.CompareExporter(200) : "");
-                QueryDecorator(aCanvas, scale, transitionX,
+                DrawCanvasLine(aCanvas, scale, transitionX,
                     transitionY,
                     l, b,                    
                     -aAnchorPlate.bp / 2 - el - aAnchorPlate.AttachCG.X,  aAnchorPlate.hp / 2 + et - aAnchorPlate.AttachCG.Y,
@@ -169,7 +169,7 @@ namespace Obdanix.MetaPiping.Draw
                     // the normal style.
                     if (aPosition == aSelected)
                     {
-                        SearchDecorator(aCanvas, scale, transitionX,
+                        DrawCanvasCircle(aCanvas, scale, transitionX,
                             transitionY,
                             l, b,
                             aPosition.X - aAnchorPlate.AttachCG.X,  aPosition.Y- aAnchorPlate.AttachCG.Y,
@@ -179,7 +179,7 @@ namespace Obdanix.MetaPiping.Draw
                         if (aAnchorPlate.Tolerance > 0)
                         {
 
-                            RevertDecorator(aCanvas, scale, transitionX,
+                            DrawCanvasSquare(aCanvas, scale, transitionX,
                                 transitionY,
                                 l, b,
                                 aPosition.X - aAnchorPlate.AttachCG.X,  aPosition.Y- aAnchorPlate.AttachCG.Y,
@@ -188,14 +188,14 @@ namespace Obdanix.MetaPiping.Draw
                     }
                     else
                     {
-                        SearchDecorator(aCanvas, scale, transitionX,
+                        DrawCanvasCircle(aCanvas, scale, transitionX,
                             transitionY,
                             l, b,
                             aPosition.X - aAnchorPlate.AttachCG.X,  aPosition.Y- aAnchorPlate.AttachCG.Y,
                             aAnchorPlate.Dh / 2, aColor, aLineThickness, "");
                         if (aAnchorPlate.Tolerance > 0)
                         {
-                            RevertDecorator(aCanvas, scale, transitionX,
+                            DrawCanvasSquare(aCanvas, scale, transitionX,
                                 transitionY,
                                 l, b,
                                 aPosition.X - aAnchorPlate.AttachCG.X,  aPosition.Y- aAnchorPlate.AttachCG.Y,
@@ -220,7 +220,7 @@ namespace Obdanix.MetaPiping.Draw
                     }
                 }
 
-                InvokeDecorator(shapes, aCanvas, scale, transitionX,
+                DrawOutlinesOnCanvas(shapes, aCanvas, scale, transitionX,
                     transitionY,
                     l, b, aColor, aLineThickness, color);
             }

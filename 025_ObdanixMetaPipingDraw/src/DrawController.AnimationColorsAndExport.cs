@@ -15,19 +15,19 @@ namespace Obdanix.MetaPiping.Draw
     public partial class DrawController
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void RevertDecorator(Canvas aCanvas, double aScale, double aOriginX, double aOriginY, double aMinX, double aMinY, double aX, double aY, double aSize, SolidColorBrush aBrush, double aThickness = 1.0, string aToolTip = "")
+        private void DrawCanvasSquare(Canvas aCanvas, double aScale, double aOriginX, double aOriginY, double aMinX, double aMinY, double aX, double aY, double aSize, SolidColorBrush aBrush, double aThickness = 1.0, string aToolTip = "")
         {
             // Traces the outline of an axis-aligned square of side aSize centred on (aX, aY), one
             // edge per call: top, right, bottom, left. Each call gets the same mapping arguments,
             // so all four edges share one transform.
-            QueryDecorator(aCanvas, aScale, aOriginX, aOriginY, aMinX, aMinY, aX - aSize / 2.0, aY - aSize / 2.0, aX + aSize / 2.0, aY - aSize / 2.0, aBrush, aThickness, aToolTip);
-            QueryDecorator(aCanvas, aScale, aOriginX, aOriginY, aMinX, aMinY, aX + aSize / 2.0, aY - aSize / 2.0, aX + aSize / 2.0, aY + aSize / 2.0, aBrush, aThickness, aToolTip);
-            QueryDecorator(aCanvas, aScale, aOriginX, aOriginY, aMinX, aMinY, aX + aSize / 2.0, aY + aSize / 2.0, aX - aSize / 2.0, aY + aSize / 2.0, aBrush, aThickness, aToolTip);
-            QueryDecorator(aCanvas, aScale, aOriginX, aOriginY, aMinX, aMinY, aX - aSize / 2.0, aY + aSize / 2.0, aX - aSize / 2.0, aY - aSize / 2.0, aBrush, aThickness, aToolTip);
+            DrawCanvasLine(aCanvas, aScale, aOriginX, aOriginY, aMinX, aMinY, aX - aSize / 2.0, aY - aSize / 2.0, aX + aSize / 2.0, aY - aSize / 2.0, aBrush, aThickness, aToolTip);
+            DrawCanvasLine(aCanvas, aScale, aOriginX, aOriginY, aMinX, aMinY, aX + aSize / 2.0, aY - aSize / 2.0, aX + aSize / 2.0, aY + aSize / 2.0, aBrush, aThickness, aToolTip);
+            DrawCanvasLine(aCanvas, aScale, aOriginX, aOriginY, aMinX, aMinY, aX + aSize / 2.0, aY + aSize / 2.0, aX - aSize / 2.0, aY + aSize / 2.0, aBrush, aThickness, aToolTip);
+            DrawCanvasLine(aCanvas, aScale, aOriginX, aOriginY, aMinX, aMinY, aX - aSize / 2.0, aY + aSize / 2.0, aX - aSize / 2.0, aY - aSize / 2.0, aBrush, aThickness, aToolTip);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ResetIssuer(Canvas aCanvas, double aScale, double aOriginX, double aOriginY, double aMinX, double aMinY, double aX, double aY, double aRadius, SolidColorBrush aBrush, string aToolTip)
+        private void DrawCanvasDisc(Canvas aCanvas, double aScale, double aOriginX, double aOriginY, double aMinX, double aMinY, double aX, double aY, double aRadius, SolidColorBrush aBrush, string aToolTip)
         {
             // Draws a filled circle of radius aRadius centred on the mapped point. Example: scale
             // 2, origin (10, 100), min (0, 0), point (5, 5), radius 3 gives left 14 and top 87.

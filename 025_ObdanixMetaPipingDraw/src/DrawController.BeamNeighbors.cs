@@ -27,7 +27,7 @@ namespace Obdanix.MetaPiping.Draw
         #region Decorator
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private Mesh SelectDecorator(Design aDrawing, Restraint aRestraint, Point3D aOriginPoint, Vector3D
+        private Mesh CreateRotationRestraintMesh(Design aDrawing, Restraint aRestraint, Point3D aOriginPoint, Vector3D
             aNormalVector, Vector3D aExtrusion, double length)
         {
             // The symbol starts at the extruded tip and grows along the normal. For length 3 the
@@ -49,7 +49,7 @@ namespace Obdanix.MetaPiping.Draw
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void VerifyDecorator(Block aDecorator, Restraint aRestraint, Vector3D aXDir, Vector3D aYDir,
+        private void AddRotationRestraintLines(Block aDecorator, Restraint aRestraint, Vector3D aXDir, Vector3D aYDir,
             double length)
         {
             // A third of the length, so the multiples 1, 2 and 3 below mark points at one third,
@@ -178,7 +178,7 @@ namespace Obdanix.MetaPiping.Draw
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void RunDecorator(Beam aBeam, out double yMax, out double yMin, out double zMax, out double zMin)
+        private void GetSectionHalfExtents(Beam aBeam, out double yMax, out double yMin, out double zMax, out double zMin)
         {
             // Offsets are symmetric about the section centre, with H giving y and B giving z. For
             // example, H = 300 gives y from -150 to 150.
@@ -189,7 +189,7 @@ namespace Obdanix.MetaPiping.Draw
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private Point3D AwakeDecorator(Point3D targetPoint, Point3D startPoint, Point3D endPoint, Point3D yMaxPoint,Point3D yMinPoint, bool isZ)
+        private Point3D PickExtremePoint(Point3D targetPoint, Point3D startPoint, Point3D endPoint, Point3D yMaxPoint,Point3D yMinPoint, bool isZ)
         {
             Point3D selectedPoint = startPoint;
 

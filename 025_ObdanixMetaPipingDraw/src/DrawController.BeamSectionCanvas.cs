@@ -58,25 +58,25 @@ namespace Obdanix.MetaPiping.Draw
 				offsetY = aCanvas.ActualHeight - (aCanvas.ActualHeight - scale * height) / 2.0;
 			}
 			// The four plate edges, drawn as a closed rectangle in order.
-			QueryDecorator(aCanvas, scale, offsetX, offsetY, minX, minY, -aJoint.bp / 2.0, -aJoint.hp / 2.0, aJoint.bp / 2.0, -aJoint.hp / 2.0, aColor, aLineThickness, "");
-			QueryDecorator(aCanvas, scale, offsetX, offsetY, minX, minY, aJoint.bp / 2.0, -aJoint.hp / 2.0, aJoint.bp / 2.0, aJoint.hp / 2.0, aColor, aLineThickness, "");
-			QueryDecorator(aCanvas, scale, offsetX, offsetY, minX, minY, aJoint.bp / 2.0, aJoint.hp / 2.0, -aJoint.bp / 2.0, aJoint.hp / 2.0, aColor, aLineThickness, "");
-			QueryDecorator(aCanvas, scale, offsetX, offsetY, minX, minY, -aJoint.bp / 2.0, aJoint.hp / 2.0, -aJoint.bp / 2.0, -aJoint.hp / 2.0, aColor, aLineThickness, "");
+			DrawCanvasLine(aCanvas, scale, offsetX, offsetY, minX, minY, -aJoint.bp / 2.0, -aJoint.hp / 2.0, aJoint.bp / 2.0, -aJoint.hp / 2.0, aColor, aLineThickness, "");
+			DrawCanvasLine(aCanvas, scale, offsetX, offsetY, minX, minY, aJoint.bp / 2.0, -aJoint.hp / 2.0, aJoint.bp / 2.0, aJoint.hp / 2.0, aColor, aLineThickness, "");
+			DrawCanvasLine(aCanvas, scale, offsetX, offsetY, minX, minY, aJoint.bp / 2.0, aJoint.hp / 2.0, -aJoint.bp / 2.0, aJoint.hp / 2.0, aColor, aLineThickness, "");
+			DrawCanvasLine(aCanvas, scale, offsetX, offsetY, minX, minY, -aJoint.bp / 2.0, aJoint.hp / 2.0, -aJoint.bp / 2.0, -aJoint.hp / 2.0, aColor, aLineThickness, "");
 			// aSigned also flips the section's X scale so the section mirrors with the attachment
 			// point.
-			StopDecorator(aSection, aCanvas, scale, offsetX, offsetY, minX, minY, aSigned * aJoint.AttachCG.Y, aJoint.AttachCG.X, 0.0, aSigned * aScaleX, aScaleY, aColor, aLineThickness, "");
+			DrawSectionOutlineOnCanvas(aSection, aCanvas, scale, offsetX, offsetY, minX, minY, aSigned * aJoint.AttachCG.Y, aJoint.AttachCG.X, 0.0, aSigned * aScaleX, aScaleY, aColor, aLineThickness, "");
 			// Reference axes from the origin: red along the plate height, green along half the
 			// plate width on the signed side.
-			CalcDecorator(aCanvas, scale, offsetX, offsetY, minX, minY, 0.0, 0.0, 0.0, aJoint.hp / 2.0, Brushes.Red, 1.0, TokenizerProcessDescriptor.CompareExporter(92));
-			CalcDecorator(aCanvas, scale, offsetX, offsetY, minX, minY, 0.0, 0.0, aSigned * aJoint.bp / 2.0, 0.0, Brushes.Green, 1.0, TokenizerProcessDescriptor.CompareExporter(96));
+			DrawCanvasArrow(aCanvas, scale, offsetX, offsetY, minX, minY, 0.0, 0.0, 0.0, aJoint.hp / 2.0, Brushes.Red, 1.0, TokenizerProcessDescriptor.CompareExporter(92));
+			DrawCanvasArrow(aCanvas, scale, offsetX, offsetY, minX, minY, 0.0, 0.0, aSigned * aJoint.bp / 2.0, 0.0, Brushes.Green, 1.0, TokenizerProcessDescriptor.CompareExporter(96));
 			// A small cross, 0.01 wide in drawing units, marks the attachment point.
-			QueryDecorator(aCanvas, scale, offsetX, offsetY, minX, minY, aSigned * aJoint.AttachCG.Y - 0.005, aJoint.AttachCG.X, aSigned * aJoint.AttachCG.Y + 0.005, aJoint.AttachCG.X, aColor, 2.0, "");
-			QueryDecorator(aCanvas, scale, offsetX, offsetY, minX, minY, aSigned * aJoint.AttachCG.Y, aJoint.AttachCG.X - 0.005, aSigned * aJoint.AttachCG.Y, aJoint.AttachCG.X + 0.005, aColor, 2.0, "");
+			DrawCanvasLine(aCanvas, scale, offsetX, offsetY, minX, minY, aSigned * aJoint.AttachCG.Y - 0.005, aJoint.AttachCG.X, aSigned * aJoint.AttachCG.Y + 0.005, aJoint.AttachCG.X, aColor, 2.0, "");
+			DrawCanvasLine(aCanvas, scale, offsetX, offsetY, minX, minY, aSigned * aJoint.AttachCG.Y, aJoint.AttachCG.X - 0.005, aSigned * aJoint.AttachCG.Y, aJoint.AttachCG.X + 0.005, aColor, 2.0, "");
 			foreach (Point bolt in aJoint.BoltPositions(aSection))
 			{
 				// Bolt positions are relative to the attachment point, and their X is mirrored
 				// like the section.
-				SearchDecorator(aCanvas, scale, offsetX, offsetY, minX, minY, aSigned * aJoint.AttachCG.Y + aSigned * bolt.X, aJoint.AttachCG.X + bolt.Y, aJoint.Bolt.Diameter / 2.0, aColor, aLineThickness, "");
+				DrawCanvasCircle(aCanvas, scale, offsetX, offsetY, minX, minY, aSigned * aJoint.AttachCG.Y + aSigned * bolt.X, aJoint.AttachCG.X + bolt.Y, aJoint.Bolt.Diameter / 2.0, aColor, aLineThickness, "");
 			}
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -117,10 +117,10 @@ namespace Obdanix.MetaPiping.Draw
 				offsetX = 0.0;
 				offsetY = canvasHeight - (canvasHeight - scale * height) / 2.0;
 			}
-			StopDecorator(aSection, aCanvas, scale, offsetX, offsetY, minX, minY, 0.0, 0.0, 0.0, 1.0, 1.0, aColor, aLineThickness, aDash);
+			DrawSectionOutlineOnCanvas(aSection, aCanvas, scale, offsetX, offsetY, minX, minY, 0.0, 0.0, 0.0, 1.0, 1.0, aColor, aLineThickness, aDash);
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void ForgotDecorator(Shape aOutline, Canvas aCanvas, double aScale, double aOffsetX, double aOffsetY, double aMinX, double aMinY, SolidColorBrush aColor, double aLineThickness, string aDash = "")
+		private void DrawOutlineOnCanvas(Shape aOutline, Canvas aCanvas, double aScale, double aOffsetX, double aOffsetY, double aMinX, double aMinY, SolidColorBrush aColor, double aLineThickness, string aDash = "")
 		{
 			if (!TokenizerProcessDescriptor.ValidateExporter(240))
 			{
@@ -135,11 +135,11 @@ namespace Obdanix.MetaPiping.Draw
 			{
 				// The last point joins back to the first, closing the outline.
 				int next = (i == points.Count - 1) ? 0 : (i + 1);
-				QueryDecorator(aCanvas, aScale, aOffsetX, aOffsetY, aMinX, aMinY, points[i].X, points[i].Y, points[next].X, points[next].Y, aColor, aLineThickness, aDash);
+				DrawCanvasLine(aCanvas, aScale, aOffsetX, aOffsetY, aMinX, aMinY, points[i].X, points[i].Y, points[next].X, points[next].Y, aColor, aLineThickness, aDash);
 			}
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void InvokeDecorator(List<Shape> aOutlines, Canvas aCanvas, double aScale, double aOffsetX, double aOffsetY, double aMinX, double aMinY, SolidColorBrush aColor, double aLineThickness, string aDash = "")
+		private void DrawOutlinesOnCanvas(List<Shape> aOutlines, Canvas aCanvas, double aScale, double aOffsetX, double aOffsetY, double aMinX, double aMinY, SolidColorBrush aColor, double aLineThickness, string aDash = "")
 		{
 			if (TokenizerProcessDescriptor.ValidateExporter(244))
 			{
@@ -152,7 +152,7 @@ namespace Obdanix.MetaPiping.Draw
 						for (int i = 0; i < points.Count; i++)
 						{
 							int next = (i == points.Count - 1) ? 0 : (i + 1);
-							QueryDecorator(aCanvas, aScale, aOffsetX, aOffsetY, aMinX, aMinY, points[i].X, points[i].Y, points[next].X, points[next].Y, color, aLineThickness, aDash);
+							DrawCanvasLine(aCanvas, aScale, aOffsetX, aOffsetY, aMinX, aMinY, points[i].X, points[i].Y, points[next].X, points[next].Y, color, aLineThickness, aDash);
 						}
 					}
 					// Only the first outline gets aColor; each later outline is drawn in blue.

@@ -291,7 +291,7 @@ namespace Obdanix.MetaPiping.Draw
     }
     #endregion
 
-    #region QueryDecorator
+    #region DrawCanvasLine
     /// <summary>
     /// Adds one straight line to the canvas. The model coordinates are shifted by the minimum and
     /// scaled by aLocalUnitSize. Y is subtracted because canvas Y grows downward. For example, with
@@ -299,7 +299,7 @@ namespace Obdanix.MetaPiping.Draw
     /// (120, 70). A non-empty aString is parsed as a dash pattern, and an empty one gives a solid
     /// stroke.
     /// </summary>
-    private void QueryDecorator(Canvas aCanvas, double aLocalUnitSize, double aXMiddle, double aYMiddle, double aXMin, double aYMin, double aXFrom, double aYFrom, double aXTo, double aYTo, SolidColorBrush aBrush, double aThickness = 1, string aString = "")
+    private void DrawCanvasLine(Canvas aCanvas, double aLocalUnitSize, double aXMiddle, double aYMiddle, double aXMin, double aYMin, double aXFrom, double aYFrom, double aXTo, double aYTo, SolidColorBrush aBrush, double aThickness = 1, string aString = "")
     {
       System.Windows.Shapes.Line line = new System.Windows.Shapes.Line();
       line.VerticalAlignment = System.Windows.VerticalAlignment.Top;
@@ -318,15 +318,15 @@ namespace Obdanix.MetaPiping.Draw
     }
     #endregion
 
-    #region CalcDecorator
+    #region DrawCanvasArrow
     /// <summary>
     /// Draws an arrow whose head is at the To point. In this method aString is used as a label, not
     /// as a dash pattern, so the shaft and the head are always drawn solid.
     /// </summary>
-    private void CalcDecorator(Canvas aCanvas, double aLocalUnitSize, double aXMiddle, double aYMiddle, double aXMin, double aYMin, double aXFrom, double aYFrom, double aXTo, double aYTo, SolidColorBrush aBrush, double aThickness = 1, string aString = "")
+    private void DrawCanvasArrow(Canvas aCanvas, double aLocalUnitSize, double aXMiddle, double aYMiddle, double aXMin, double aYMin, double aXFrom, double aYFrom, double aXTo, double aYTo, SolidColorBrush aBrush, double aThickness = 1, string aString = "")
     {
       double dxMiddle, dyMiddle, dxScaled = 0, dyScaled = 0, dzScaled = 0;
-      QueryDecorator(aCanvas, aLocalUnitSize, aXMiddle, aYMiddle, aXMin, aYMin, aXFrom, aYFrom, aXTo, aYTo, aBrush, aThickness);
+      DrawCanvasLine(aCanvas, aLocalUnitSize, aXMiddle, aYMiddle, aXMin, aYMin, aXFrom, aYFrom, aXTo, aYTo, aBrush, aThickness);
       // The base of the head is a quarter of the shaft length back from the tip. For example, From
       // (0, 0) and To (4, 0) give a base at (3, 0).
       dxMiddle = aXTo + (aXFrom - aXTo) * 0.25;
@@ -335,20 +335,20 @@ namespace Obdanix.MetaPiping.Draw
       // with the same length. Each wing end is 0.4 of that vector to either side of the base, so
       // in the example above the wings start at (3, 0.4) and (3, -0.4).
       Obdanix.Helper.Geometry.RotateZ(aXTo - dxMiddle, aYTo - dyMiddle, 0, 90, out dxScaled, out dyScaled, out dzScaled);
-      QueryDecorator(aCanvas, aLocalUnitSize, aXMiddle, aYMiddle, aXMin, aYMin, dxMiddle + 0.4 * dxScaled, dyMiddle + 0.4 * dyScaled, aXTo, aYTo, aBrush, aThickness);
-      QueryDecorator(aCanvas, aLocalUnitSize, aXMiddle, aYMiddle, aXMin, aYMin, dxMiddle - 0.4 * dxScaled, dyMiddle - 0.4 * dyScaled, aXTo, aYTo, aBrush, aThickness);
+      DrawCanvasLine(aCanvas, aLocalUnitSize, aXMiddle, aYMiddle, aXMin, aYMin, dxMiddle + 0.4 * dxScaled, dyMiddle + 0.4 * dyScaled, aXTo, aYTo, aBrush, aThickness);
+      DrawCanvasLine(aCanvas, aLocalUnitSize, aXMiddle, aYMiddle, aXMin, aYMin, dxMiddle - 0.4 * dxScaled, dyMiddle - 0.4 * dyScaled, aXTo, aYTo, aBrush, aThickness);
       // The label is anchored at the second wing end with a fixed font size of 14.
       if(aString != "")
-        FillDecorator(aCanvas, aLocalUnitSize, aXMiddle, aYMiddle, aXMin, aYMin, dxMiddle - 0.4 * dxScaled, dyMiddle - 0.4 * dyScaled, 14, aBrush, aString);
+        DrawCanvasText(aCanvas, aLocalUnitSize, aXMiddle, aYMiddle, aXMin, aYMin, dxMiddle - 0.4 * dxScaled, dyMiddle - 0.4 * dyScaled, 14, aBrush, aString);
     }
     #endregion
 
-    #region FillDecorator
+    #region DrawCanvasText
     /// <summary>
     /// Places the text so that its top-left corner, not its center, lands on the mapped point. The
     /// same model-to-canvas mapping is used as for the lines.
     /// </summary>
-    private void FillDecorator(Canvas aCanvas, double aLocalUnitSize, double aXMiddle, double aYMiddle, double aXMin, double aYMin, double aXCenter, double aYCenter, double aFontSize, SolidColorBrush aBrush, string aString)
+    private void DrawCanvasText(Canvas aCanvas, double aLocalUnitSize, double aXMiddle, double aYMiddle, double aXMin, double aYMin, double aXCenter, double aYCenter, double aFontSize, SolidColorBrush aBrush, string aString)
     {
       TextBlock piping = new();
       piping.Text = aString;
@@ -365,12 +365,12 @@ namespace Obdanix.MetaPiping.Draw
     }
     #endregion
 
-    #region SearchDecorator
+    #region DrawCanvasCircle
     /// <summary>
     /// Draws a circle centered on the mapped point. aSize is a radius in model units, so the
     /// diameter on the canvas is 2 * aSize * aLocalUnitSize.
     /// </summary>
-    private void SearchDecorator(Canvas aCanvas, double aLocalUnitSize, double aXMiddle, double aYMiddle, double aXMin, double aYMin, double aXFrom, double aYFrom, double aSize, SolidColorBrush aBrush, double aThickness = 1, string aString = "")
+    private void DrawCanvasCircle(Canvas aCanvas, double aLocalUnitSize, double aXMiddle, double aYMiddle, double aXMin, double aYMin, double aXFrom, double aYFrom, double aSize, SolidColorBrush aBrush, double aThickness = 1, string aString = "")
     {
       System.Windows.Shapes.Ellipse node = new();
 

@@ -196,7 +196,7 @@ namespace Obdanix.MetaPiping.Draw
             }
 
             if ((showNodeName > 0 || showNodePoint) && model != null) {
-                ConcatDecorator(mScene, model, System.Drawing.Color.Black);
+                DrawNodeLabels(mScene, model, System.Drawing.Color.Black);
                 // Linked study models are decorated in blue only while the main model's nodes are
                 // being shown.
                 if ((showStudyLinks && StudyLinksVisible))
@@ -205,7 +205,7 @@ namespace Obdanix.MetaPiping.Draw
                     {
                         if ((ModelHelper.linkedModels.datas[idx].model != null))
                         {
-                            ConcatDecorator(mScene, ModelHelper.linkedModels.datas[idx].model, System.Drawing.Color.Blue);
+                            DrawNodeLabels(mScene, ModelHelper.linkedModels.datas[idx].model, System.Drawing.Color.Blue);
                         }
                     }
                 }
@@ -247,8 +247,8 @@ namespace Obdanix.MetaPiping.Draw
                 }
             }
 
-            DeleteDecorator(mScene, model, System.Drawing.Color.Orange);
-            AddDecorator(mScene, model, labelFontColor);
+            DrawLumpedMasses(mScene, model, System.Drawing.Color.Orange);
+            DrawElementLabels(mScene, model, labelFontColor);
         }
     }
 }

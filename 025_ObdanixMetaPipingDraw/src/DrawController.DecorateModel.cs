@@ -13,11 +13,11 @@ namespace Obdanix.MetaPiping.Draw
         /// Decorates every part of the model with the same two vectors and name: all elements, then
         /// restraints when enabled, then node-to-node links.
         /// </summary>
-        private void VisitDecorator(Model model, Vector3D firstVector, Vector3D secondVector, string name)
+        private void DrawModel(Model model, Vector3D firstVector, Vector3D secondVector, string name)
         {
             foreach (var element in model.Elements)
             {
-                ComputeDecorator(model, element, firstVector, secondVector, name);
+                DrawElement(model, element, firstVector, secondVector, name);
             }
 
             // Restraints are skipped entirely unless the user chose to show supports.
@@ -25,7 +25,7 @@ namespace Obdanix.MetaPiping.Draw
             {
                 foreach (var restraint in model.Restraints)
                 {
-                    RateDecorator(model, restraint, firstVector, secondVector, name);
+                    DrawRestraint(model, restraint, firstVector, secondVector, name);
                 }
             }
 
@@ -34,7 +34,7 @@ namespace Obdanix.MetaPiping.Draw
                 // Links that are not NodeLink instances are never decorated.
                 if (link is NodeLink node)
                 {
-                    UpdateDecorator(node, firstVector, secondVector, name);
+                    DrawClampLink(node, firstVector, secondVector, name);
                 }
             }
         }

@@ -31,7 +31,7 @@ namespace Obdanix.MetaPiping.Draw
         /// types matching none of them reach the generic line or thin cylinder at the end.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ComputeDecorator(Model refModel, Element elem, Vector3D upwards, Vector3D direction, string layerName)
+        private void DrawElement(Model refModel, Element elem, Vector3D upwards, Vector3D direction, string layerName)
         {
             // Elements whose DL vector is this short or shorter are not drawn at all. Many
             // branches below divide by elemDL.Length, so this early exit also keeps them from
@@ -186,10 +186,10 @@ namespace Obdanix.MetaPiping.Draw
                                 // adding the entity.
                                 meshValve.EntityData = elem;
                                 ModelHelper.AddObjectsToEntityMap(elem, meshValve);
-                                // PatchDecorator runs before the entity is added and receives the
+                                // ApplyColorTextureToMesh runs before the entity is added and receives the
                                 // same colour, so any adjustment it makes is part of the added
                                 // mesh.
-                                PatchDecorator(refModel, elem, upwards, direction, meshValve, color);
+                                ApplyColorTextureToMesh(refModel, elem, upwards, direction, meshValve, color);
                                 m_MainScene.Entities.Add(meshValve, layer, color);
                             }
                             break;
@@ -284,7 +284,7 @@ namespace Obdanix.MetaPiping.Draw
                                     Mesh mesh = Mesh.CreateCylinder(valve.Diameter / 2, start, end, 32, Mesh.natureType.ColorSmooth);
                                     mesh.EntityData = elem;
                                     ModelHelper.AddObjectsToEntityMap(elem, mesh);
-                                    PatchDecorator(refModel, elem, upwards, direction, mesh, color);
+                                    ApplyColorTextureToMesh(refModel, elem, upwards, direction, mesh, color);
                                     m_MainScene.Entities.Add(mesh, layer, color);
                                 }
                                 break;
@@ -346,7 +346,7 @@ namespace Obdanix.MetaPiping.Draw
                                     Mesh mesh = Mesh.CreateCone(valve.Diameter / 2, 0, start, end, 32, Mesh.natureType.ColorSmooth);
                                     mesh.EntityData = elem;
                                     ModelHelper.AddObjectsToEntityMap(elem, mesh);
-                                    PatchDecorator(refModel, elem, upwards, direction, mesh, color);
+                                    ApplyColorTextureToMesh(refModel, elem, upwards, direction, mesh, color);
                                     m_MainScene.Entities.Add(mesh, layer, color);
                                 }
                                 break;
@@ -399,7 +399,7 @@ namespace Obdanix.MetaPiping.Draw
                                     Mesh meshCheckValve = Mesh.CreateCone(0, valve.Diameter / 2, start, end, 32, Mesh.natureType.ColorSmooth);
                                     meshCheckValve.EntityData = elem;
                                     ModelHelper.AddObjectsToEntityMap(elem, meshCheckValve);
-                                    PatchDecorator(refModel, elem, upwards, direction, meshCheckValve, color);
+                                    ApplyColorTextureToMesh(refModel, elem, upwards, direction, meshCheckValve, color);
                                     m_MainScene.Entities.Add(meshCheckValve, layer, color);
                                 }
                                 break;
@@ -465,7 +465,7 @@ namespace Obdanix.MetaPiping.Draw
                                     meshTop.MergeWith(meshROunded, true, true);
                                     meshTop.EntityData = elem;
                                     ModelHelper.AddObjectsToEntityMap(elem, meshTop);
-                                    PatchDecorator(refModel, elem, upwards, direction, meshTop, color);
+                                    ApplyColorTextureToMesh(refModel, elem, upwards, direction, meshTop, color);
                                     m_MainScene.Entities.Add(meshTop, layer, color);
                                 }
                                 break;
@@ -525,7 +525,7 @@ namespace Obdanix.MetaPiping.Draw
 
                             meshBellow.EntityData = elem;
                             ModelHelper.AddObjectsToEntityMap(elem, meshBellow);
-                            PatchDecorator(refModel, elem, upwards, direction, meshBellow, color);
+                            ApplyColorTextureToMesh(refModel, elem, upwards, direction, meshBellow, color);
                             m_MainScene.Entities.Add(meshBellow, layer, color);
                         }
                         break;
@@ -586,7 +586,7 @@ namespace Obdanix.MetaPiping.Draw
                                 Mesh meshFlange = Mesh.CreateCylinder(flange.Diameter / 2, start, end, 32, Mesh.natureType.ColorSmooth);
                                 meshFlange.EntityData = elem;
                                 ModelHelper.AddObjectsToEntityMap(elem, meshFlange);
-                                PatchDecorator(refModel, elem, upwards, direction, meshFlange, color);
+                                ApplyColorTextureToMesh(refModel, elem, upwards, direction, meshFlange, color);
                                 m_MainScene.Entities.Add(meshFlange, layer, color);
                             }
                             break;
@@ -656,7 +656,7 @@ namespace Obdanix.MetaPiping.Draw
                                 Mesh meshFlange = Mesh.CreateCylinder(flange.FDiameter / 2, start, end, 32, Mesh.natureType.ColorSmooth);
                                 meshFlange.EntityData = elem;
                                 ModelHelper.AddObjectsToEntityMap(elem, meshFlange);
-                                PatchDecorator(refModel, elem, upwards, direction, meshFlange, color);
+                                ApplyColorTextureToMesh(refModel, elem, upwards, direction, meshFlange, color);
                                 m_MainScene.Entities.Add(meshFlange, layer, color);
                             }
                             break;
@@ -749,7 +749,7 @@ namespace Obdanix.MetaPiping.Draw
                                 meshFlange.MergeWith(meshFace, true, true);
                                 meshFlange.EntityData = elem;
                                 ModelHelper.AddObjectsToEntityMap(elem, meshFlange);
-                                PatchDecorator(refModel, elem, upwards, direction, meshFlange, color);
+                                ApplyColorTextureToMesh(refModel, elem, upwards, direction, meshFlange, color);
                                 m_MainScene.Entities.Add(meshFlange, layer, color);
                             }
                             break;
@@ -804,7 +804,7 @@ namespace Obdanix.MetaPiping.Draw
                                 meshFlange.MergeWith(meshNeck, true, true);
                                 meshFlange.EntityData = elem;
                                 ModelHelper.AddObjectsToEntityMap(elem, meshFlange);
-                                PatchDecorator(refModel, elem, upwards, direction, meshFlange, color);
+                                ApplyColorTextureToMesh(refModel, elem, upwards, direction, meshFlange, color);
                                 m_MainScene.Entities.Add(meshFlange, layer, color);
                             }
                             break;
@@ -856,7 +856,7 @@ namespace Obdanix.MetaPiping.Draw
                             Mesh mesh = Mesh.CreateCylinder(elem.Diameter / 2, start, end, 32, Mesh.natureType.ColorSmooth);
                             mesh.EntityData = elem;
                             ModelHelper.AddObjectsToEntityMap(elem, mesh);
-                            PatchDecorator(refModel, elem, upwards, direction, mesh, color);
+                            ApplyColorTextureToMesh(refModel, elem, upwards, direction, mesh, color);
                             m_MainScene.Entities.Add(mesh, layer, color);
                         }
                         break;
@@ -912,7 +912,7 @@ namespace Obdanix.MetaPiping.Draw
                             Mesh mesh = MeshGenerator.CreateCylinderMesh(elem.Node1.Coor, elem.DL, elem.Diameter / 2, 16);
                             mesh.EntityData = elem;
                             ModelHelper.AddObjectsToEntityMap(elem, mesh);
-                            PatchDecorator(refModel, elem, upwards, direction, mesh, color);
+                            ApplyColorTextureToMesh(refModel, elem, upwards, direction, mesh, color);
                             m_MainScene.Entities.Add(mesh, layer, color);
                         }
                         break;
@@ -920,12 +920,12 @@ namespace Obdanix.MetaPiping.Draw
                     case DrawStyle.ColoredLine:
                         {
                             // The line form is a TexturedLine of thickness 2. It is added without
-                            // a colour argument, so ConnectDecorator receives lineColor instead.
+                            // a colour argument, so ApplyElementLineColor receives lineColor instead.
                             TexturedLine textSquare = new TexturedLine(coor1.X, coor1.Y, coor1.Z, coor2.X, coor2.Y, coor2.Z);
                             textSquare.EntityData = elem;
                             textSquare.Thickness = 2f;
                             ModelHelper.AddObjectsToEntityMap(elem, textSquare);
-                            ConnectDecorator(elem, textSquare, lineColor);
+                            ApplyElementLineColor(elem, textSquare, lineColor);
                             m_MainScene.Entities.Add(textSquare, layer);
                         }
                         break;
@@ -998,7 +998,7 @@ namespace Obdanix.MetaPiping.Draw
 
                             mesh.EntityData = elem;
                             ModelHelper.AddObjectsToEntityMap(elem, mesh);
-                            PatchDecorator(refModel, elem, upwards, direction, mesh, color);
+                            ApplyColorTextureToMesh(refModel, elem, upwards, direction, mesh, color);
                             m_MainScene.Entities.Add(mesh, layer, color);
                         }
                         break;
@@ -1196,7 +1196,7 @@ namespace Obdanix.MetaPiping.Draw
 
                             meshBend.EntityData = elem;
                             ModelHelper.AddObjectsToEntityMap(elem, meshBend);
-                            PatchDecorator(refModel, elem, upwards, direction, meshBend, color);
+                            ApplyColorTextureToMesh(refModel, elem, upwards, direction, meshBend, color);
                             m_MainScene.Entities.Add(meshBend, layer, color);
                         }
                         break;
@@ -1224,7 +1224,7 @@ namespace Obdanix.MetaPiping.Draw
                                 BlockReference BBRef = new BlockReference(sNumBloc);
                                 BBRef.EntityData = elem;
                                 ModelHelper.AddObjectsToEntityMap(elem, BBRef);
-                                ConnectDecorator(elem, textSquare, lineColor);
+                                ApplyElementLineColor(elem, textSquare, lineColor);
                                 m_MainScene.Entities.Add(BBRef, layer);
                             }
                             else
@@ -1232,7 +1232,7 @@ namespace Obdanix.MetaPiping.Draw
                                 TexturedLine textSquare = new TexturedLine(new Line(points[0], points[points.Count - 1]), points);
                                 textSquare.EntityData = elem;
                                 ModelHelper.AddObjectsToEntityMap(elem, textSquare);
-                                ConnectDecorator(elem, textSquare, lineColor);
+                                ApplyElementLineColor(elem, textSquare, lineColor);
                                 m_MainScene.Entities.Add(textSquare, layer);
                             }
                         }
@@ -1451,10 +1451,10 @@ namespace Obdanix.MetaPiping.Draw
                                             MediaVector3D otherY, otherZ;
                                             GetGlobalAxis(other, upwards, direction, out otherY, out otherZ, true);
                                             double d1, d2, d3, d4;
-                                            RunDecorator(other, out d1, out d2, out d3, out d4);
+                                            GetSectionHalfExtents(other, out d1, out d2, out d3, out d4);
                                             // Four candidate points on the other beam's faces,
                                             // along its Y and Z axes from this node, at the
-                                            // distances that RunDecorator returns.
+                                            // distances that GetSectionHalfExtents returns.
                                             MediaPoint3D c1 = new MediaPoint3D(coor1.X + d1 * otherY.X, coor1.Y + d1 * otherY.Y, coor1.Z + d1 * otherY.Z);
                                             MediaPoint3D c2 = new MediaPoint3D(coor1.X + d2 * otherY.X, coor1.Y + d2 * otherY.Y, coor1.Z + d2 * otherY.Z);
                                             MediaPoint3D c3 = new MediaPoint3D(coor1.X + d3 * otherZ.X, coor1.Y + d3 * otherZ.Y, coor1.Z + d3 * otherZ.Z);
@@ -1462,7 +1462,7 @@ namespace Obdanix.MetaPiping.Draw
                                             // The corner is chosen relative to this beam's far
                                             // end. The last argument is the only difference
                                             // between Trimmed and Extended.
-                                            MediaPoint3D corner = AwakeDecorator(coor2, c1, c2, c3, c4, true);
+                                            MediaPoint3D corner = PickExtremePoint(coor2, c1, c2, c3, c4, true);
                                             // The cut plane takes the normal of whichever of the
                                             // other beam's axes the chosen corner lies on. The
                                             // sign keeps the joint offset pointing the same way
@@ -1483,12 +1483,12 @@ namespace Obdanix.MetaPiping.Draw
                                             MediaVector3D otherY, otherZ;
                                             GetGlobalAxis(other, upwards, direction, out otherY, out otherZ, true);
                                             double d1, d2, d3, d4;
-                                            RunDecorator(other, out d1, out d2, out d3, out d4);
+                                            GetSectionHalfExtents(other, out d1, out d2, out d3, out d4);
                                             MediaPoint3D c1 = new MediaPoint3D(coor1.X + d1 * otherY.X, coor1.Y + d1 * otherY.Y, coor1.Z + d1 * otherY.Z);
                                             MediaPoint3D c2 = new MediaPoint3D(coor1.X + d2 * otherY.X, coor1.Y + d2 * otherY.Y, coor1.Z + d2 * otherY.Z);
                                             MediaPoint3D c3 = new MediaPoint3D(coor1.X + d3 * otherZ.X, coor1.Y + d3 * otherZ.Y, coor1.Z + d3 * otherZ.Z);
                                             MediaPoint3D c4 = new MediaPoint3D(coor1.X + d4 * otherZ.X, coor1.Y + d4 * otherZ.Y, coor1.Z + d4 * otherZ.Z);
-                                            MediaPoint3D corner = AwakeDecorator(coor2, c1, c2, c3, c4, false);
+                                            MediaPoint3D corner = PickExtremePoint(coor2, c1, c2, c3, c4, false);
                                             MediaVector3D cutNormal = (corner == c1 || corner == c2) ? otherY : otherZ;
                                             int sign = (corner == c1 || corner == c3) ? 1 : -1;
                                             // Extended applies the offset in the opposite sense to
@@ -1553,12 +1553,12 @@ namespace Obdanix.MetaPiping.Draw
                                             MediaVector3D otherY, otherZ;
                                             GetGlobalAxis(other, upwards, direction, out otherY, out otherZ, true);
                                             double d1, d2, d3, d4;
-                                            RunDecorator(other, out d1, out d2, out d3, out d4);
+                                            GetSectionHalfExtents(other, out d1, out d2, out d3, out d4);
                                             MediaPoint3D c1 = new MediaPoint3D(coor2.X + d1 * otherY.X, coor2.Y + d1 * otherY.Y, coor2.Z + d1 * otherY.Z);
                                             MediaPoint3D c2 = new MediaPoint3D(coor2.X + d2 * otherY.X, coor2.Y + d2 * otherY.Y, coor2.Z + d2 * otherY.Z);
                                             MediaPoint3D c3 = new MediaPoint3D(coor2.X + d3 * otherZ.X, coor2.Y + d3 * otherZ.Y, coor2.Z + d3 * otherZ.Z);
                                             MediaPoint3D c4 = new MediaPoint3D(coor2.X + d4 * otherZ.X, coor2.Y + d4 * otherZ.Y, coor2.Z + d4 * otherZ.Z);
-                                            MediaPoint3D corner = AwakeDecorator(coor1, c1, c2, c3, c4, true);
+                                            MediaPoint3D corner = PickExtremePoint(coor1, c1, c2, c3, c4, true);
                                             MediaVector3D cutNormal = (corner == c1 || corner == c2) ? otherY : otherZ;
                                             int sign = (corner == c1 || corner == c3) ? 1 : -1;
                                             plane2 = new Plane(new Point3D(corner.X + sign * offset2 * cutNormal.X, corner.Y + sign * offset2 * cutNormal.Y, corner.Z + sign * offset2 * cutNormal.Z),
@@ -1575,12 +1575,12 @@ namespace Obdanix.MetaPiping.Draw
                                             MediaVector3D otherY, otherZ;
                                             GetGlobalAxis(other, upwards, direction, out otherY, out otherZ, true);
                                             double d1, d2, d3, d4;
-                                            RunDecorator(other, out d1, out d2, out d3, out d4);
+                                            GetSectionHalfExtents(other, out d1, out d2, out d3, out d4);
                                             MediaPoint3D c1 = new MediaPoint3D(coor2.X + d1 * otherY.X, coor2.Y + d1 * otherY.Y, coor2.Z + d1 * otherY.Z);
                                             MediaPoint3D c2 = new MediaPoint3D(coor2.X + d2 * otherY.X, coor2.Y + d2 * otherY.Y, coor2.Z + d2 * otherY.Z);
                                             MediaPoint3D c3 = new MediaPoint3D(coor2.X + d3 * otherZ.X, coor2.Y + d3 * otherZ.Y, coor2.Z + d3 * otherZ.Z);
                                             MediaPoint3D c4 = new MediaPoint3D(coor2.X + d4 * otherZ.X, coor2.Y + d4 * otherZ.Y, coor2.Z + d4 * otherZ.Z);
-                                            MediaPoint3D corner = AwakeDecorator(coor1, c1, c2, c3, c4, false);
+                                            MediaPoint3D corner = PickExtremePoint(coor1, c1, c2, c3, c4, false);
                                             MediaVector3D cutNormal = (corner == c1 || corner == c2) ? otherY : otherZ;
                                             int sign = (corner == c1 || corner == c3) ? 1 : -1;
                                             plane2 = new Plane(new Point3D(corner.X - sign * offset2 * cutNormal.X, corner.Y - sign * offset2 * cutNormal.Y, corner.Z - sign * offset2 * cutNormal.Z),
@@ -1691,9 +1691,9 @@ namespace Obdanix.MetaPiping.Draw
                             }
                             else
                             {
-                                // Cables skip PatchDecorator, so their texture colour comes only
+                                // Cables skip ApplyColorTextureToMesh, so their texture colour comes only
                                 // from the material.
-                                PatchDecorator(refModel, elem, upwards, direction, meshBeam, color);
+                                ApplyColorTextureToMesh(refModel, elem, upwards, direction, meshBeam, color);
                             }
 
                             m_MainScene.Entities.Add(meshBeam, layer, color);
@@ -1769,7 +1769,7 @@ namespace Obdanix.MetaPiping.Draw
                             TexturedLine textSquare = new TexturedLine(coor1.X, coor1.Y, coor1.Z, coor2.X, coor2.Y, coor2.Z);
                             textSquare.EntityData = elem;
                             ModelHelper.AddObjectsToEntityMap(elem, textSquare);
-                            ConnectDecorator(elem, textSquare, lineColor);
+                            ApplyElementLineColor(elem, textSquare, lineColor);
                             m_MainScene.Entities.Add(textSquare, layer);
                         }
                         break;
@@ -1785,7 +1785,7 @@ namespace Obdanix.MetaPiping.Draw
                             Mesh mesh = Mesh.CreateCylinder(elem.Diameter / 2, start, end, 32, Mesh.natureType.ColorSmooth);
                             mesh.EntityData = elem;
                             ModelHelper.AddObjectsToEntityMap(elem, mesh);
-                            PatchDecorator(refModel, elem, upwards, direction, mesh, color);
+                            ApplyColorTextureToMesh(refModel, elem, upwards, direction, mesh, color);
                             m_MainScene.Entities.Add(mesh, layer, color);
                         }
                         break;
@@ -1828,7 +1828,7 @@ namespace Obdanix.MetaPiping.Draw
                         Mesh mesh = Mesh.CreateCylinder(defaultDiameter / 2, start, end, 32, Mesh.natureType.ColorSmooth);
                         mesh.EntityData = elem;
                         ModelHelper.AddObjectsToEntityMap(elem, mesh);
-                        PatchDecorator(refModel, elem, upwards, direction, mesh, color);
+                        ApplyColorTextureToMesh(refModel, elem, upwards, direction, mesh, color);
                         m_MainScene.Entities.Add(mesh, layer, color);
                     }
                     break;

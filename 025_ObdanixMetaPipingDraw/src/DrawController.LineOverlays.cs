@@ -14,7 +14,7 @@ namespace Obdanix.MetaPiping.Draw
         #region PrivateMethod
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void NewDecorator(Design3D design, Model model, Color color, MassModel massModel, double outerDiameter, Node node1, Node node2)
+        private void DrawMassMarkers(Design3D design, Model model, Color color, MassModel massModel, double outerDiameter, Node node1, Node node2)
         {
             // A zero outer diameter draws no markers at all.
             if (outerDiameter == 0)
@@ -77,7 +77,7 @@ namespace Obdanix.MetaPiping.Draw
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void AddDecorator(Design3D design, Model model, Color color)
+        private void DrawElementLabels(Design3D design, Model model, Color color)
         {
             if (showLabels)
             {
@@ -196,7 +196,7 @@ namespace Obdanix.MetaPiping.Draw
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private Entity InterruptDecorator(object item)
+        private Entity GetMappedEntity(object item)
         {
             // The cast throws if the map value for item is not an Entity.
             return (Entity)ModelHelper.GetValueFromEntityMap(item);

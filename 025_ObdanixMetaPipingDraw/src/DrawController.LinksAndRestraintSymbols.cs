@@ -20,7 +20,7 @@ namespace Obdanix.MetaPiping.Draw
         /// in violet.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void UpdateDecorator(NodeLink link, Vector3D axis, Vector3D normal, string layerName)
+        private void DrawClampLink(NodeLink link, Vector3D axis, Vector3D normal, string layerName)
         {
             if (link.Clamp != null)
             {
@@ -156,7 +156,7 @@ namespace Obdanix.MetaPiping.Draw
         /// as an offset for the symbol's two halves. The direction is assumed to be unit length.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private Vector3 CreateDecorator(Vector3 preferred, Vector3 direction, double length)
+        private Vector3 GetSideOffset(Vector3 preferred, Vector3 direction, double length)
         {
 
             Vector3 reference = preferred;
@@ -201,7 +201,7 @@ namespace Obdanix.MetaPiping.Draw
         /// Cone base radius is length/3.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private Mesh MoveDecorator(Design design, Restraint restraint, Point3 origin, Vector3 direction, Vector3 offset, double length)
+        private Mesh CreateTranslationRestraintMesh(Design design, Restraint restraint, Point3 origin, Vector3 direction, Vector3 offset, double length)
         {
 
             Point3 start = (origin + offset);
@@ -222,7 +222,7 @@ namespace Obdanix.MetaPiping.Draw
         /// ±direction, each with a base of half-width length/3 along side.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ChangeDecorator(Block block, Restraint restraint, Vector3 direction, Vector3 side, double length)
+        private void AddTranslationRestraintLines(Block block, Restraint restraint, Vector3 direction, Vector3 side, double length)
         {
 
             double x;
@@ -256,7 +256,7 @@ namespace Obdanix.MetaPiping.Draw
         /// Returns null when both stiffnesses are zero.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private Mesh GetDecorator(Design design, NonLinearRestraint restraint, Point3 origin, Vector3 direction, Vector3 offset, double length)
+        private Mesh CreateGapRestraintMesh(Design design, NonLinearRestraint restraint, Point3 origin, Vector3 direction, Vector3 offset, double length)
         {
 
             Mesh plusMesh = null;
@@ -329,7 +329,7 @@ namespace Obdanix.MetaPiping.Draw
         /// with an extra crossbar at half length marking the gap. Stiffness is not checked here.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ViewDecorator(Block block, NonLinearRestraint restraint, Vector3 direction, Vector3 side, double length)
+        private void AddGapRestraintLines(Block block, NonLinearRestraint restraint, Vector3 direction, Vector3 side, double length)
         {
 
             double x;

@@ -11,7 +11,7 @@ namespace Obdanix.MetaPiping.Draw
     public partial class DrawController
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ConcatDecorator(Design3D e, Model s, Color t)
+        private void DrawNodeLabels(Design3D aDesign, Model aModel, Color aColor)
         {
             if (this.showNodeName <= 0 && !this.showNodePoint)
                 return;
@@ -19,41 +19,41 @@ namespace Obdanix.MetaPiping.Draw
             int num2 = 1500;
             Dictionary<Core.Node, Point3D> obj = new Dictionary<Core.Node, Point3D>();
             Font labelFont = new Font(this.labelFontName, (float)this.labelFontSize);
-            foreach (Core.Node node in s.Nodes)
+            foreach (Core.Node node in aModel.Nodes)
             {
                 bool showName = this.showNodeName == 1
-                    || (this.showNodeName == 2 && ModelHelper.FindFirstRestraintOnNode(s, node) != null)
-                    || (this.showNodeName == 3 && s.Tees.ContainsKey(node));
+                    || (this.showNodeName == 2 && ModelHelper.FindFirstRestraintOnNode(aModel, node) != null)
+                    || (this.showNodeName == 3 && aModel.Tees.ContainsKey(node));
                 if (showName)
                 {
-                    if (!ModelHelper.IsNodeLayeredVisible(node, s))
+                    if (!ModelHelper.IsNodeLayeredVisible(node, aModel))
                         continue;
-                    Point3D point3D = e.WorldToScreen(node.Coor.X, node.Coor.Y, node.Coor.Z);
+                    Point3D point3D = aDesign.WorldToScreen(node.Coor.X, node.Coor.Y, node.Coor.Z);
                     // Screen bounds are the control size times ScreenScale, so the test works in
                     // device pixels; a node on the edge at 0 is excluded.
-                    if (point3D.X > 0.0 && point3D.Y > 0.0 && (double)point3D.X < (double)this.ScreenScale * (double)e.ActualWidth && (double)point3D.Y < (double)this.ScreenScale * (double)e.ActualHeight)
+                    if (point3D.X > 0.0 && point3D.Y > 0.0 && (double)point3D.X < (double)this.ScreenScale * (double)aDesign.ActualWidth && (double)point3D.Y < (double)this.ScreenScale * (double)aDesign.ActualHeight)
                     {
                         // Each node appears once in the model's node list, so Add cannot meet a
                         // duplicate key here.
                         obj.Add(node, point3D);
                         if (this.showNodePoint)
                         {
-                            e.RenderContext.SetColorWireframe(t, false);
-                            e.RenderContext.SetLineSize(1f, true, false);
+                            aDesign.RenderContext.SetColorWireframe(aColor, false);
+                            aDesign.RenderContext.SetLineSize(1f, true, false);
                             // The 3x3 square starts one pixel up and left of the node, so it is
                             // not centred on it; sizes scale with ScreenScale.
-                            e.RenderContext.DrawQuad(new RectangleF((float)point3D.X - 1f * this.ScreenScale, (float)point3D.Y - 1f * this.ScreenScale, 3f * this.ScreenScale, 3f * this.ScreenScale));
+                            aDesign.RenderContext.DrawQuad(new RectangleF((float)point3D.X - 1f * this.ScreenScale, (float)point3D.Y - 1f * this.ScreenScale, 3f * this.ScreenScale, 3f * this.ScreenScale));
                         }
                     }
                 }
-                else if (this.showNodePoint && ModelHelper.IsNodeLayeredVisible(node, s))
+                else if (this.showNodePoint && ModelHelper.IsNodeLayeredVisible(node, aModel))
                 {
-                    Point3D point3D = e.WorldToScreen(node.Coor.X, node.Coor.Y, node.Coor.Z);
-                    if (point3D.X > 0.0 && point3D.Y > 0.0 && (double)point3D.X < (double)this.ScreenScale * (double)e.ActualWidth && (double)point3D.Y < (double)this.ScreenScale * (double)e.ActualHeight)
+                    Point3D point3D = aDesign.WorldToScreen(node.Coor.X, node.Coor.Y, node.Coor.Z);
+                    if (point3D.X > 0.0 && point3D.Y > 0.0 && (double)point3D.X < (double)this.ScreenScale * (double)aDesign.ActualWidth && (double)point3D.Y < (double)this.ScreenScale * (double)aDesign.ActualHeight)
                     {
-                        e.RenderContext.SetColorWireframe(t, false);
-                        e.RenderContext.SetLineSize(1f, true, false);
-                        e.RenderContext.DrawQuad(new RectangleF((float)point3D.X - 1f * this.ScreenScale, (float)point3D.Y - 1f * this.ScreenScale, 3f * this.ScreenScale, 3f * this.ScreenScale));
+                        aDesign.RenderContext.SetColorWireframe(aColor, false);
+                        aDesign.RenderContext.SetLineSize(1f, true, false);
+                        aDesign.RenderContext.DrawQuad(new RectangleF((float)point3D.X - 1f * this.ScreenScale, (float)point3D.Y - 1f * this.ScreenScale, 3f * this.ScreenScale, 3f * this.ScreenScale));
                     }
                 }
             }
@@ -71,33 +71,33 @@ namespace Obdanix.MetaPiping.Draw
                 // junctions with more than two elements, restrained nodes and lumped-mass nodes
                 // are named; at 500 or fewer every candidate is named.
                 if (count > num2)
-                    draw = ModelHelper.FindFirstRestraintOnNode(s, current.Key) != null;
+                    draw = ModelHelper.FindFirstRestraintOnNode(aModel, current.Key) != null;
                 else if (count > num1)
                     draw = current.Key.Elements.Count > 2
-                        || ModelHelper.FindFirstRestraintOnNode(s, current.Key) != null
-                        || ModelHelper.FindLumpMassWithNode(s, current.Key) != null;
+                        || ModelHelper.FindFirstRestraintOnNode(aModel, current.Key) != null
+                        || ModelHelper.FindLumpMassWithNode(aModel, current.Key) != null;
                 else
                     draw = true;
                 if (draw)
-                    e.Draw3DText((int)((double)current.Value.X + 10.0 * (double)this.ScreenScale), (int)((double)current.Value.Y + 10.0 * (double)this.ScreenScale), current.Key.Name, labelFont, t, ContentAlignment.BottomLeft);
+                    aDesign.Draw3DText((int)((double)current.Value.X + 10.0 * (double)this.ScreenScale), (int)((double)current.Value.Y + 10.0 * (double)this.ScreenScale), current.Key.Name, labelFont, aColor, ContentAlignment.BottomLeft);
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void DeleteDecorator(Design3D e, Model s, Color t)
+        private void DrawLumpedMasses(Design3D aDesign, Model aModel, Color aColor)
         {
             if (!this.showLumpMasses)
                 return;
-            foreach (LumpedMass w in s.LumpedMasses)
+            foreach (LumpedMass w in aModel.LumpedMasses)
             {
-                if (!ModelHelper.IsNodeLayeredVisible(w.Node, s))
+                if (!ModelHelper.IsNodeLayeredVisible(w.Node, aModel))
                     continue;
                 // Unlike node points, lumped-mass squares are drawn without an on-screen check.
-                Point3D screen = e.WorldToScreen(w.Node.Coor.X, w.Node.Coor.Y, w.Node.Coor.Z);
-                e.RenderContext.SetColorWireframe(t, false);
-                e.RenderContext.DrawQuad(new RectangleF((float)screen.X - 5f * this.ScreenScale, (float)screen.Y - 5f * this.ScreenScale, 10f * this.ScreenScale, 10f * this.ScreenScale));
+                Point3D screen = aDesign.WorldToScreen(w.Node.Coor.X, w.Node.Coor.Y, w.Node.Coor.Z);
+                aDesign.RenderContext.SetColorWireframe(aColor, false);
+                aDesign.RenderContext.DrawQuad(new RectangleF((float)screen.X - 5f * this.ScreenScale, (float)screen.Y - 5f * this.ScreenScale, 10f * this.ScreenScale, 10f * this.ScreenScale));
             }
-            // Elements come from this.model, while lumped masses come from the passed model s.
+            // Elements come from this.model, while lumped masses come from the passed model aModel.
             foreach (Core.Element m in this.model.Elements)
             {
                 Valve valve = m as Valve;
@@ -107,40 +107,40 @@ namespace Obdanix.MetaPiping.Draw
                     // taking precedence; otherwise the valve's own mass model over its two end
                     // nodes is used.
                     if (valve.PC != null)
-                        this.NewDecorator(e, s, t, MassModel.AtStart, valve.Mass, valve.PC, (Core.Node)null);
+                        this.DrawMassMarkers(aDesign, aModel, aColor, MassModel.AtStart, valve.Mass, valve.PC, (Core.Node)null);
                     else if (valve.PB != null)
-                        this.NewDecorator(e, s, t, MassModel.AtStart, valve.Mass, valve.PB, (Core.Node)null);
+                        this.DrawMassMarkers(aDesign, aModel, aColor, MassModel.AtStart, valve.Mass, valve.PB, (Core.Node)null);
                     else
-                        this.NewDecorator(e, s, t, valve.MassModel, valve.Mass, valve.Node1, valve.Node2);
+                        this.DrawMassMarkers(aDesign, aModel, aColor, valve.MassModel, valve.Mass, valve.Node1, valve.Node2);
                     continue;
                 }
                 Core.Structural structural = m as Core.Structural;
                 if (structural != null)
                 {
-                    this.NewDecorator(e, s, t, structural.MassModel, structural.Mass, structural.Node1, structural.Node2);
+                    this.DrawMassMarkers(aDesign, aModel, aColor, structural.MassModel, structural.Mass, structural.Node1, structural.Node2);
                     continue;
                 }
                 Core.Socket socket = m as Core.Socket;
                 if (socket != null)
                 {
-                    this.NewDecorator(e, s, t, socket.MassModel, socket.Mass, socket.Node1, socket.Node2);
+                    this.DrawMassMarkers(aDesign, aModel, aColor, socket.MassModel, socket.Mass, socket.Node1, socket.Node2);
                     continue;
                 }
                 Rigid rigid = m as Rigid;
                 if (rigid != null)
                 {
-                    this.NewDecorator(e, s, t, rigid.MassModel, rigid.Mass, rigid.Node1, rigid.Node2);
+                    this.DrawMassMarkers(aDesign, aModel, aColor, rigid.MassModel, rigid.Mass, rigid.Node1, rigid.Node2);
                     continue;
                 }
                 Bellow bellow = m as Bellow;
                 if (bellow != null)
                 {
-                    this.NewDecorator(e, s, t, bellow.MassModel, bellow.Mass, bellow.Node1, bellow.Node2);
+                    this.DrawMassMarkers(aDesign, aModel, aColor, bellow.MassModel, bellow.Mass, bellow.Node1, bellow.Node2);
                     continue;
                 }
                 Core.Flange flange = m as Core.Flange;
                 if (flange != null)
-                    this.NewDecorator(e, s, t, flange.MassModel, flange.Mass, flange.Node1, flange.Node2);
+                    this.DrawMassMarkers(aDesign, aModel, aColor, flange.MassModel, flange.Mass, flange.Node1, flange.Node2);
             }
         }
     }

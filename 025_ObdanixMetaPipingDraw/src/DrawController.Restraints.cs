@@ -15,7 +15,7 @@ namespace Obdanix.MetaPiping.Draw
     public partial class DrawController
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void RateDecorator(MetaPipingEntities.Model m, MetaPipingEntities.Restraint restraint, Vector3D axisAlignmentVector, Vector3D globalAxisRef, string layerName)
+        private void DrawRestraint(MetaPipingEntities.Model m, MetaPipingEntities.Restraint restraint, Vector3D axisAlignmentVector, Vector3D globalAxisRef, string layerName)
         {
             // When this check fails, no symbol is drawn for any restraint.
             if (!TokenizerProcessDescriptor.ValidateExporter(164))
@@ -85,7 +85,7 @@ namespace Obdanix.MetaPiping.Draw
             }
 
             // pipeDiameter is scaled here and divided back by the same factor where it is passed
-            // to CreateDecorator, so the offset uses the real diameter. The line-style loop below
+            // to GetSideOffset, so the offset uses the real diameter. The line-style loop below
             // passes it scaled.
             pipeDiameter *= restraintSizeFactor;
             size *= restraintSizeFactor;
@@ -120,7 +120,7 @@ namespace Obdanix.MetaPiping.Draw
                 // The direction is given in local components, and this converts it to a global
                 // vector. For example, (0, 1, 0) becomes localY.
                 Media3D.Vector3D axis = direction.X * localX + direction.Y * localY + direction.Z * localZ;
-                Media3D.Vector3D decoratorOffset = CreateDecorator(axis, elementDirection, pipeDiameter / restraintSizeFactor);
+                Media3D.Vector3D decoratorOffset = GetSideOffset(axis, elementDirection, pipeDiameter / restraintSizeFactor);
                 Vector3D blockAxis = new Vector3D(axis.X, axis.Y, axis.Z);
                 Media3D.Point3D decoratorStart = restraint.Node.Coor + decoratorOffset;
 
@@ -135,16 +135,16 @@ namespace Obdanix.MetaPiping.Draw
                     DrawStyle nonLinearStyle = drawStyle;
                     if (nonLinearStyle == DrawStyle.ColoredMesh)
                     {
-                        // GetDecorator may return null, and then nothing is drawn for this
+                        // CreateGapRestraintMesh may return null, and then nothing is drawn for this
                         // restraint.
-                        Mesh decorator = GetDecorator(m_MainScene, nonLinearRestraint, restraint.Node.Coor, axis, decoratorOffset, size);
+                        Mesh decorator = CreateGapRestraintMesh(m_MainScene, nonLinearRestraint, restraint.Node.Coor, axis, decoratorOffset, size);
                         if (decorator != null)
                             AddMesh(decorator);
                     }
                     else if (nonLinearStyle == DrawStyle.ColoredLine)
                     {
                         Block block = AddRestraintBlock();
-                        ViewDecorator(block, nonLinearRestraint, axis, GetPerpendicular(axis, 0.1), size);
+                        AddGapRestraintLines(block, nonLinearRestraint, axis, GetPerpendicular(axis, 0.1), size);
                         AddRestraintBlockReference(blockAxis);
                     }
                     return;
@@ -163,12 +163,12 @@ namespace Obdanix.MetaPiping.Draw
                                 DrawStyle translationStyle = drawStyle;
                                 if (translationStyle == DrawStyle.ColoredMesh)
                                 {
-                                    AddMesh(MoveDecorator(m_MainScene, restraint, restraint.Node.Coor, axis, decoratorOffset, size));
+                                    AddMesh(CreateTranslationRestraintMesh(m_MainScene, restraint, restraint.Node.Coor, axis, decoratorOffset, size));
                                 }
                                 else if (translationStyle == DrawStyle.ColoredLine)
                                 {
                                     Block block = AddRestraintBlock();
-                                    ChangeDecorator(block, restraint, axis, GetPerpendicular(axis, 0.1), size);
+                                    AddTranslationRestraintLines(block, restraint, axis, GetPerpendicular(axis, 0.1), size);
                                     AddRestraintBlockReference(blockAxis);
                                 }
                                 return;
@@ -181,12 +181,12 @@ namespace Obdanix.MetaPiping.Draw
                                 DrawStyle rotationStyle = drawStyle;
                                 if (rotationStyle == DrawStyle.ColoredMesh)
                                 {
-                                    AddMesh(SelectDecorator(m_MainScene, restraint, restraint.Node.Coor, axis, decoratorOffset, size));
+                                    AddMesh(CreateRotationRestraintMesh(m_MainScene, restraint, restraint.Node.Coor, axis, decoratorOffset, size));
                                 }
                                 else if (rotationStyle == DrawStyle.ColoredLine)
                                 {
                                     Block block = AddRestraintBlock();
-                                    VerifyDecorator(block, restraint, axis, GetPerpendicular(axis, 0.1), size);
+                                    AddRotationRestraintLines(block, restraint, axis, GetPerpendicular(axis, 0.1), size);
                                     AddRestraintBlockReference(blockAxis);
                                 }
                                 return;
@@ -749,13 +749,13 @@ namespace Obdanix.MetaPiping.Draw
                     if (stiffnesses[i] == 0)
                         continue;
                     Media3D.Vector3D restraintAxis = restraintAxes[i];
-                    Media3D.Vector3D offset = CreateDecorator(restraintAxis, elementDirection, pipeDiameter / restraintSizeFactor);
+                    Media3D.Vector3D offset = GetSideOffset(restraintAxis, elementDirection, pipeDiameter / restraintSizeFactor);
                     // The first three entries get the translation symbol and the last three the
                     // rotation symbol. A restraint with, say, only Ky and Krz nonzero draws two
                     // parts.
                     Mesh part = i < 3
-                        ? MoveDecorator(m_MainScene, restraint, restraint.Node.Coor, restraintAxis, offset, size)
-                        : SelectDecorator(m_MainScene, restraint, restraint.Node.Coor, restraintAxis, offset, size);
+                        ? CreateTranslationRestraintMesh(m_MainScene, restraint, restraint.Node.Coor, restraintAxis, offset, size)
+                        : CreateRotationRestraintMesh(m_MainScene, restraint, restraint.Node.Coor, restraintAxis, offset, size);
                     if (decorator == null)
                         decorator = part;
                     else
@@ -780,11 +780,11 @@ namespace Obdanix.MetaPiping.Draw
                     Block block = AddRestraintBlock();
                     // The returned offset is not used in this branch, so the line blocks start at
                     // the node with no pipe-radius offset.
-                    CreateDecorator(restraintAxis, perpendicular, pipeDiameter);
+                    GetSideOffset(restraintAxis, perpendicular, pipeDiameter);
                     if (i < 3)
-                        ChangeDecorator(block, restraint, restraintAxis, perpendicular, size);
+                        AddTranslationRestraintLines(block, restraint, restraintAxis, perpendicular, size);
                     else
-                        VerifyDecorator(block, restraint, restraintAxis, perpendicular, size);
+                        AddRotationRestraintLines(block, restraint, restraintAxis, perpendicular, size);
                     AddRestraintBlockReference(new Vector3D(restraintAxis.X, restraintAxis.Y, restraintAxis.Z));
                 }
             }

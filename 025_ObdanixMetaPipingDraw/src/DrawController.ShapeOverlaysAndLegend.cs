@@ -305,7 +305,7 @@ namespace Obdanix.MetaPiping.Draw
         /// <summary>
         /// Sets aPlane to the plane through the three given points, in the order P, Q, R.
         /// </summary>
-        private void CloneDecorator(
+        private void SetPlaneFromPoints(
               devDept.Geometry.Plane aPlane,
               double aPx,
               double aPy,

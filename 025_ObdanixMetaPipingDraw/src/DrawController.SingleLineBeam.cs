@@ -124,10 +124,10 @@ namespace Obdanix.MetaPiping.Draw {
             upperLeft.TransformBy ( toLocal );
             upperLeft.TransformBy ( toDrawing );
 
-            QueryDecorator ( aCanvas, scale, x3, y3, k, l, bottomLeft.X, bottomLeft.Y, bottomRight.X, bottomRight.Y, aColor, aLineThickness, "" ); // bottom line
-            QueryDecorator ( aCanvas, scale, x3, y3, k, l, bottomRight.X, bottomRight.Y, upperRight.X, upperRight.Y, aColor, aLineThickness, "" ); // right line
-            QueryDecorator ( aCanvas, scale, x3, y3, k, l, upperRight.X, upperRight.Y, upperLeft.X, upperLeft.Y, aColor, aLineThickness, "" ); // upper line
-            QueryDecorator ( aCanvas, scale, x3, y3, k, l, upperLeft.X, upperLeft.Y, bottomLeft.X, bottomLeft.Y, aColor, aLineThickness, "" ); // left line
+            DrawCanvasLine ( aCanvas, scale, x3, y3, k, l, bottomLeft.X, bottomLeft.Y, bottomRight.X, bottomRight.Y, aColor, aLineThickness, "" ); // bottom line
+            DrawCanvasLine ( aCanvas, scale, x3, y3, k, l, bottomRight.X, bottomRight.Y, upperRight.X, upperRight.Y, aColor, aLineThickness, "" ); // right line
+            DrawCanvasLine ( aCanvas, scale, x3, y3, k, l, upperRight.X, upperRight.Y, upperLeft.X, upperLeft.Y, aColor, aLineThickness, "" ); // upper line
+            DrawCanvasLine ( aCanvas, scale, x3, y3, k, l, upperLeft.X, upperLeft.Y, bottomLeft.X, bottomLeft.Y, aColor, aLineThickness, "" ); // left line
 
             foreach ( Point point in aAnchorPlate.Positions ) {
                 // Hole positions are shifted by the same AttachCG offset as the corners before
@@ -135,15 +135,15 @@ namespace Obdanix.MetaPiping.Draw {
                 Point3D localPoint = new Point3D ( point.X - aAnchorPlate.AttachCG.X, point.Y - aAnchorPlate.AttachCG.Y, 0.0 );
                 localPoint.TransformBy ( toLocal );
                 localPoint.TransformBy ( toDrawing );
-                SearchDecorator ( aCanvas, scale, x3, y3, k, l, localPoint.X, localPoint.Y, aAnchorPlate.Dh / 2, aColor, aLineThickness, "" );
+                DrawCanvasCircle ( aCanvas, scale, x3, y3, k, l, localPoint.X, localPoint.Y, aAnchorPlate.Dh / 2, aColor, aLineThickness, "" );
             }
 
             Point3D po00 = new Point3D ( 0.0, 0.0, 0.0 );
             // The reference axes are one section height long, so they scale with the beam profile.
             Point3D pox0 = new Point3D ( aBeam.Section.H, 0.0, 0.0 );
             Point3D po0z = new Point3D ( 0.0, aBeam.Section.H, 0.0 );
-            CalcDecorator ( aCanvas, scale, x3, y3, k, l, po00.X, po00.Y, pox0.X, pox0.Y, Brushes.Red, 1.0, OCS.BY_AXIS );
-            CalcDecorator ( aCanvas, scale, x3, y3, k, l, po00.X, po00.Y, po0z.X, po0z.Y, Brushes.Green, 1.0, OCS.BY_HPLANE );
+            DrawCanvasArrow ( aCanvas, scale, x3, y3, k, l, po00.X, po00.Y, pox0.X, pox0.Y, Brushes.Red, 1.0, OCS.BY_AXIS );
+            DrawCanvasArrow ( aCanvas, scale, x3, y3, k, l, po00.X, po00.Y, po0z.X, po0z.Y, Brushes.Green, 1.0, OCS.BY_HPLANE );
 
             if ( aAnchorPlate.Stiffener != null ) {
                 double nnn;
@@ -183,10 +183,10 @@ namespace Obdanix.MetaPiping.Draw {
                         startPointInSurface = new Point3D ( shape[0].X + normalOfLocalShape.X, shape[0].Y + normalOfLocalShape.Y, 0.0 );
                         endPointInSurface = new Point3D ( shape[1].X + normalOfLocalShape.X, shape[1].Y + normalOfLocalShape.Y, 0.0 );
                     }
-                    QueryDecorator ( aCanvas, scale, x3, y3, k, l, startPointInSurface.X, startPointInSurface.Y, endPointInSurface.X, endPointInSurface.Y, Brushes.Blue, aLineThickness, "" );
+                    DrawCanvasLine ( aCanvas, scale, x3, y3, k, l, startPointInSurface.X, startPointInSurface.Y, endPointInSurface.X, endPointInSurface.Y, Brushes.Blue, aLineThickness, "" );
                     // The ends are labelled with unrounded coordinates in model units.
-                    ResetIssuer ( aCanvas, scale, x3, y3, k, l, startPointInSurface.X, startPointInSurface.Y, 4.0f * ScreenScale, Brushes.Blue, CoordinateLabel ( startPointInSurface.X, startPointInSurface.Y, false ) );
-                    ResetIssuer ( aCanvas, scale, x3, y3, k, l, endPointInSurface.X, endPointInSurface.Y, 4.0f * ScreenScale, Brushes.Blue, CoordinateLabel ( endPointInSurface.X, endPointInSurface.Y, false ) );
+                    DrawCanvasDisc ( aCanvas, scale, x3, y3, k, l, startPointInSurface.X, startPointInSurface.Y, 4.0f * ScreenScale, Brushes.Blue, CoordinateLabel ( startPointInSurface.X, startPointInSurface.Y, false ) );
+                    DrawCanvasDisc ( aCanvas, scale, x3, y3, k, l, endPointInSurface.X, endPointInSurface.Y, 4.0f * ScreenScale, Brushes.Blue, CoordinateLabel ( endPointInSurface.X, endPointInSurface.Y, false ) );
                 }
             }
 
@@ -196,20 +196,20 @@ namespace Obdanix.MetaPiping.Draw {
                     // to GetLocalBeamCurves.
                     double x = arc.Center.X - aAnchorPlate.AttachCG.X;
                     double y = arc.Center.Y - aAnchorPlate.AttachCG.Y;
-                    SearchDecorator ( aCanvas, scale, x3, y3, k, l, x, y, arc.Radius, aColor, aLineThickness * 2, "" );
+                    DrawCanvasCircle ( aCanvas, scale, x3, y3, k, l, x, y, arc.Radius, aColor, aLineThickness * 2, "" );
                     // The four axis points of the circle are labelled unrounded; the diagonal
                     // points below are rounded to 4 decimals, which hides rotation noise.
-                    ResetIssuer ( aCanvas, scale, x3, y3, k, l, x, y + arc.Radius, 4.0f * ScreenScale, aColor, CoordinateLabel ( x, y + arc.Radius, false ) );
-                    ResetIssuer ( aCanvas, scale, x3, y3, k, l, x, y - arc.Radius, 4.0f * ScreenScale, aColor, CoordinateLabel ( x, y - arc.Radius, false ) );
-                    ResetIssuer ( aCanvas, scale, x3, y3, k, l, x + arc.Radius, y, 4.0f * ScreenScale, aColor, CoordinateLabel ( x + arc.Radius, y, false ) );
-                    ResetIssuer ( aCanvas, scale, x3, y3, k, l, x - arc.Radius, y, 4.0f * ScreenScale, aColor, CoordinateLabel ( x - arc.Radius, y, false ) );
+                    DrawCanvasDisc ( aCanvas, scale, x3, y3, k, l, x, y + arc.Radius, 4.0f * ScreenScale, aColor, CoordinateLabel ( x, y + arc.Radius, false ) );
+                    DrawCanvasDisc ( aCanvas, scale, x3, y3, k, l, x, y - arc.Radius, 4.0f * ScreenScale, aColor, CoordinateLabel ( x, y - arc.Radius, false ) );
+                    DrawCanvasDisc ( aCanvas, scale, x3, y3, k, l, x + arc.Radius, y, 4.0f * ScreenScale, aColor, CoordinateLabel ( x + arc.Radius, y, false ) );
+                    DrawCanvasDisc ( aCanvas, scale, x3, y3, k, l, x - arc.Radius, y, 4.0f * ScreenScale, aColor, CoordinateLabel ( x - arc.Radius, y, false ) );
                     double rx = 0.0, ry = 0.0, rz = 0.0;
                     foreach ( double angle in new[] { 45.0, 135.0, 225.0, 315.0 } ) {
                         // Rotates the top point of the circle about the global Z origin, not about
                         // the arc centre, so the points lie on the circle only when the centre is
                         // at the origin.
                         Obdanix.Helper.Geometry.RotateZ ( x, y + arc.Radius, 0.0, angle, out rx, out ry, out rz );
-                        ResetIssuer ( aCanvas, scale, x3, y3, k, l, rx, ry, 4.0f * ScreenScale, aColor, CoordinateLabel ( rx, ry, true ) );
+                        DrawCanvasDisc ( aCanvas, scale, x3, y3, k, l, rx, ry, 4.0f * ScreenScale, aColor, CoordinateLabel ( rx, ry, true ) );
                     }
                 }
                 else if ( e1 is devDept.Eyeshot.Entities.Line e1Converted ) {
@@ -217,11 +217,11 @@ namespace Obdanix.MetaPiping.Draw {
                     double yStart = e1Converted.StartPoint.Y - aAnchorPlate.AttachCG.Y;
                     double xEnd = e1Converted.EndPoint.X - aAnchorPlate.AttachCG.X;
                     double yEnd = e1Converted.EndPoint.Y - aAnchorPlate.AttachCG.Y;
-                    QueryDecorator ( aCanvas, scale, x3, y3, k, l, xStart, yStart, xEnd, yEnd, aColor, aLineThickness * 2, "" );
-                    ResetIssuer ( aCanvas, scale, x3, y3, k, l, xStart, yStart, 4.0f * ScreenScale, aColor, CoordinateLabel ( xStart, yStart, false ) );
-                    ResetIssuer ( aCanvas, scale, x3, y3, k, l, xEnd, yEnd, 4.0f * ScreenScale, aColor, CoordinateLabel ( xEnd, yEnd, false ) );
+                    DrawCanvasLine ( aCanvas, scale, x3, y3, k, l, xStart, yStart, xEnd, yEnd, aColor, aLineThickness * 2, "" );
+                    DrawCanvasDisc ( aCanvas, scale, x3, y3, k, l, xStart, yStart, 4.0f * ScreenScale, aColor, CoordinateLabel ( xStart, yStart, false ) );
+                    DrawCanvasDisc ( aCanvas, scale, x3, y3, k, l, xEnd, yEnd, 4.0f * ScreenScale, aColor, CoordinateLabel ( xEnd, yEnd, false ) );
                     // The midpoint label marks the centre of each straight profile edge.
-                    ResetIssuer ( aCanvas, scale, x3, y3, k, l, ( xStart + xEnd ) / 2, ( yStart + yEnd ) / 2, 4.0f * ScreenScale, aColor, CoordinateLabel ( ( xStart + xEnd ) / 2, ( yStart + yEnd ) / 2, false ) );
+                    DrawCanvasDisc ( aCanvas, scale, x3, y3, k, l, ( xStart + xEnd ) / 2, ( yStart + yEnd ) / 2, 4.0f * ScreenScale, aColor, CoordinateLabel ( ( xStart + xEnd ) / 2, ( yStart + yEnd ) / 2, false ) );
                 }
             }
         }

@@ -58,7 +58,7 @@ namespace Obdanix.MetaPiping.Draw
                     ((TextBox)focusedControl).Text = "";
                 }
 
-                Node overlayPoint = this.PostDecorator(m_MainScene, mouseLocation);
+                Node overlayPoint = this.FindNodeNearIncludingLinkedModels(m_MainScene, mouseLocation);
                 if (overlayPoint != null)
                 {
                     // A node at exactly the start point is never taken as the overlay point. This
@@ -75,19 +75,19 @@ namespace Obdanix.MetaPiping.Draw
 
                 // extraPoint is recomputed on every frame. In MetaPiping, a point on an existing
                 // beam is used when the decorator finds none.
-                this.extraPoint = ValidateDecorator(m_MainScene, mouseLocation);
+                this.extraPoint = FindPerpendicularPointNear(m_MainScene, mouseLocation);
 
                 if (this.extraPoint == null && currentModule == ObdanixModule.MetaPiping)
                 {
                     this.extraPoint = TryToFindPointOnExistingBeam();
                 }
 
-                // The wireframe colour is set to black before CompareDecorator runs, so anything
-                // it draws uses black unless it sets its own colour. CompareDecorator may also
+                // The wireframe colour is set to black before SnapMousePoint runs, so anything
+                // it draws uses black unless it sets its own colour. SnapMousePoint may also
                 // move currentPoint through the ref argument, so the end point is read only after
                 // this call.
                 m_MainScene.RenderContext.SetColorWireframe(Color.Black);
-                CompareDecorator(m_MainScene, mouseLocation, this.startPoint, ref this.currentPoint, this.currentVerticalPoint, aOnDrawEvent);
+                SnapMousePoint(m_MainScene, mouseLocation, this.startPoint, ref this.currentPoint, this.currentVerticalPoint, aOnDrawEvent);
 
                 // Depth testing is turned off so the guide lines stay visible even where they pass
                 // behind model geometry.
@@ -118,7 +118,7 @@ namespace Obdanix.MetaPiping.Draw
                     m_MainScene.RenderContext.EnableLineStipple(true);
                 }
 
-                CancelDecorator(m_MainScene.RenderContext);
+                SetSnapLineColor(m_MainScene.RenderContext);
 
                 m_MainScene.RenderContext.DrawLines(lines.ToArray());
 

@@ -12,16 +12,16 @@ namespace Obdanix.MetaPiping.Draw
 {
     public partial class DrawController
     {
-        private DataPoint ValidateDecorator(devDept.Eyeshot.Design e, Point s)
+        private DataPoint FindPerpendicularPointNear(devDept.Eyeshot.Design aDesign, Point aMouseLocation)
         {
             // Mouse Y counts down from the top, while WorldToScreen output counts up from the
-            // bottom, so Y is flipped. For example, a height of 600 and s.Y = 100 give 500.
-            Point3D screenPoint = new Point3D(s.X, e.Size.Height - s.Y, 0);
+            // bottom, so Y is flipped. For example, a height of 600 and aMouseLocation.Y = 100 give 500.
+            Point3D screenPoint = new Point3D(aMouseLocation.X, aDesign.Size.Height - aMouseLocation.Y, 0);
             // Returns the first data point within the hit radius, in iteration order, not the
             // nearest one. Returns null when the collection is empty or nothing is close enough.
             foreach (DataPoint dataPoint in m_PerpendicularPoints)
             {
-                Point3D point3d = e.WorldToScreen(dataPoint.X, dataPoint.Y, dataPoint.Z);
+                Point3D point3d = aDesign.WorldToScreen(dataPoint.X, dataPoint.Y, dataPoint.Z);
                 // Depth is dropped so the hit test is a pure 2D pixel distance.
                 point3d.Z = 0;
                 // threshold distance for hit detection.
@@ -34,11 +34,11 @@ namespace Obdanix.MetaPiping.Draw
         }
 
         /// <summary>
-        /// A zero vector means "no direction" here. CompareDecorator skips the direction snaps
+        /// A zero vector means "no direction" here. SnapMousePoint skips the direction snaps
         /// through the Length &gt; 0 and != NullVector checks. A value of -1 in m_SnappedWorkplaneAngle
         /// means no work-plane point is snapped.
         /// </summary>
-        private void PopDecorator()
+        private void ResetDirections()
         {
             PipeDirection = new Vector3D(0, 0, 0);
             PipeXDir = new Vector3D(0, 0, 0);
@@ -54,7 +54,7 @@ namespace Obdanix.MetaPiping.Draw
         {
             // Directions are cleared first, so a start point without a node or elements leaves all
             // pipe direction snaps disabled.
-            PopDecorator();
+            ResetDirections();
             // The node is matched by coordinates within 0.001.
             Node node = model.FindNodeByCoordinates(aX, aY, aZ,0.001);
             if (node is not null)
@@ -80,21 +80,21 @@ namespace Obdanix.MetaPiping.Draw
             // PipeDirection may still be the zero vector at this point when no connected element
             // was found.
             SetCurrentWorkplane(aX, aY, aZ,  currentWorkplaneDirection, PipeDirection, false);
-            IncludeDecorator(aX, aY, aZ);
+            CollectPerpendicularPoints(aX, aY, aZ);
         }
 
         /// <summary>
         /// Snap mouse point to nearest temp points
         /// </summary>
-        /// <param name="t">start point</param>
-        /// <param name="v">current point</param>
-        /// <param name="w">point as cursor position in 3d environment</param>
-        /// <param name="x">callback function(function need 2 arguments)</param>
-        private void CompareDecorator(devDept.Eyeshot.Design e, Point s, Point3D t, ref Point3D v, Point3D w, Action<SnapType, Object> x)
+        /// <param name="aStartPoint">start point</param>
+        /// <param name="aCurrentPoint">current point</param>
+        /// <param name="aCursorPoint">point as cursor position in 3d environment</param>
+        /// <param name="aOnSnap">callback function(function need 2 arguments)</param>
+        private void SnapMousePoint(devDept.Eyeshot.Design aDesign, Point aMouseLocation, Point3D aStartPoint, ref Point3D aCurrentPoint, Point3D aCursorPoint, Action<SnapType, Object> aOnSnap)
         {
             // Before the first click there is no start point and therefore nothing to align to, so
-            // v is left as the raw cursor.
-            if (t == null)//first click
+            // aCurrentPoint is left as the raw cursor.
+            if (aStartPoint == null)//first click
                 return;
             bool isUpAxisZ = m_MainScene.OrientationMode == orientationType.UpAxisZ;
             int num = 40;
@@ -108,7 +108,7 @@ namespace Obdanix.MetaPiping.Draw
             m_IntersectsNodeYPlane = false;
             m_IntersectsNodeZPlane = false;
             snapType = SnapType.None;
-            Point3D screenPoint = new Point3D(s.X, e.Size.Height - s.Y, 0);
+            Point3D screenPoint = new Point3D(aMouseLocation.X, aDesign.Size.Height - aMouseLocation.Y, 0);
             m_SnapLineColor = DrawLineColor.Black;
             Point3D point3d1 = new Point3D(startPoint.X, startPoint.Y, startPoint.Z);
             Point3D point3d2 = new Point3D(startPoint.X, startPoint.Y, startPoint.Z);
@@ -126,31 +126,31 @@ namespace Obdanix.MetaPiping.Draw
             // From here on, each test that hits returns at once. The order of the tests is
             // therefore the snap priority: reference node, pipe direction, X, Y and Z axes,
             // work-plane points, extra point, element X, element Y.
-            Point3D point3d8 = v.ProjectTo(segment3D1);
+            Point3D point3d8 = aCurrentPoint.ProjectTo(segment3D1);
             if (isUpAxisZ)
             {
-                point3d5 = w.ProjectTo(segment3D2);
-                point3d6 = v.ProjectTo(segment3D3);
+                point3d5 = aCursorPoint.ProjectTo(segment3D2);
+                point3d6 = aCurrentPoint.ProjectTo(segment3D3);
             }
             else
             {
-                point3d5 = v.ProjectTo(segment3D2);
-                point3d6 = w.ProjectTo(segment3D3);
+                point3d5 = aCurrentPoint.ProjectTo(segment3D2);
+                point3d6 = aCursorPoint.ProjectTo(segment3D3);
             }
             if (OverlayPoint != null)
             {
-                point3d4 = e.WorldToScreen(OverlayPoint.Coor.X, OverlayPoint.Coor.Y, OverlayPoint.Coor.Z);
+                point3d4 = aDesign.WorldToScreen(OverlayPoint.Coor.X, OverlayPoint.Coor.Y, OverlayPoint.Coor.Z);
                 point3d4.Z = 0;
                 // The hit radius is 40 px scaled by ScreenScale, the same radius used for every
                 // candidate below.
                 if (point3d4.DistanceTo(screenPoint) < num * ScreenScale)
                 {
                     snapType = SnapType.OnNode;
-                    v.X = OverlayPoint.Coor.X;
-                    v.Y = OverlayPoint.Coor.Y;
-                    v.Z = OverlayPoint.Coor.Z;
+                    aCurrentPoint.X = OverlayPoint.Coor.X;
+                    aCurrentPoint.Y = OverlayPoint.Coor.Y;
+                    aCurrentPoint.Z = OverlayPoint.Coor.Z;
                     m_SnapLineColor = DrawLineColor.Yellow;
-                    x?.Invoke(snapType, OverlayPoint);
+                    aOnSnap?.Invoke(snapType, OverlayPoint);
                     return;
                 }
             }
@@ -162,15 +162,15 @@ namespace Obdanix.MetaPiping.Draw
                 if (!PipeDirection.Equals(AxisX) && !PipeDirection.Equals(AxisY) && !PipeDirection.Equals(AxisZ)
                     && !PipeDirection.Equals(AxisMinusX) && !PipeDirection.Equals(AxisMinusY) && !PipeDirection.Equals(AxisMinusZ))
                 {
-                    Segment3D segment3D6 = new Segment3D(t.X, t.Y, t.Z, t.X + PipeDirection.X, t.Y + PipeDirection.Y, t.Z + PipeDirection.Z);
-                    Point3D point3d10 = w.ProjectTo(segment3D6);
-                    Point3D point3dPipeDirection = e.WorldToScreen(point3d10);
+                    Segment3D segment3D6 = new Segment3D(aStartPoint.X, aStartPoint.Y, aStartPoint.Z, aStartPoint.X + PipeDirection.X, aStartPoint.Y + PipeDirection.Y, aStartPoint.Z + PipeDirection.Z);
+                    Point3D point3d10 = aCursorPoint.ProjectTo(segment3D6);
+                    Point3D point3dPipeDirection = aDesign.WorldToScreen(point3d10);
                     point3dPipeDirection.Z = 0;
                     if (point3dPipeDirection.DistanceTo(screenPoint) < num * ScreenScale)
                     {
-                        v.X = point3d10.X;
-                        v.Y = point3d10.Y;
-                        v.Z = point3d10.Z;
+                        aCurrentPoint.X = point3d10.X;
+                        aCurrentPoint.Y = point3d10.Y;
+                        aCurrentPoint.Z = point3d10.Z;
                         snapType = SnapType.AxisAligned;
                         m_SnapLineColor = DrawLineColor.Fuchsia;
                         if (OverlayPoint != null)
@@ -181,70 +181,70 @@ namespace Obdanix.MetaPiping.Draw
                             if (Math.Abs(point3d5.Y - OverlayPoint.Coor.Y) < 0.05 && Math.Abs(point3d6.Z - OverlayPoint.Coor.Z) < 0.05)
                             {
                                 m_SnappedNodeYZ = true; // m_SnappedNodeXY is false
-                                v.Y = OverlayPoint.Coor.Y;
-                                v.Z = OverlayPoint.Coor.Z;
+                                aCurrentPoint.Y = OverlayPoint.Coor.Y;
+                                aCurrentPoint.Z = OverlayPoint.Coor.Z;
                             }
                             else if (Math.Abs(point3d8.X - OverlayPoint.Coor.X) < 0.05 && Math.Abs(point3d6.Z - OverlayPoint.Coor.Z) < 0.05)
                             {
                                 m_SnappedNodeXZ = true;
-                                v.X = OverlayPoint.Coor.X;
-                                v.Z = OverlayPoint.Coor.Z;
+                                aCurrentPoint.X = OverlayPoint.Coor.X;
+                                aCurrentPoint.Z = OverlayPoint.Coor.Z;
                             }
                             else if (Math.Abs(point3d8.X - OverlayPoint.Coor.X) < 0.05 && Math.Abs(point3d5.Y - OverlayPoint.Coor.Y) < 0.05)
                             {
                                 m_SnappedNodeXY = true; // m_SnappedNodeYZ is false
-                                v.X = OverlayPoint.Coor.X;
-                                v.Y = OverlayPoint.Coor.Y;
+                                aCurrentPoint.X = OverlayPoint.Coor.X;
+                                aCurrentPoint.Y = OverlayPoint.Coor.Y;
                             }
                             // The pipe line is intersected with the plane x = node X, given as
                             // plane coefficients (1, 0, 0, -X). The same is done for Y and Z
-                            // below. Each hit overwrites v and axialIntersection, so when several
+                            // below. Each hit overwrites aCurrentPoint and axialIntersection, so when several
                             // hit, the Z plane wins.
-                            if (Math.Abs(v.X - OverlayPoint.Coor.X) < 0.05)
+                            if (Math.Abs(aCurrentPoint.X - OverlayPoint.Coor.X) < 0.05)
                             {
                                 System.Windows.Media.Media3D.Point3D intersectionPoint = default(System.Windows.Media.Media3D.Point3D);
-                                if (Geometry.LineInterPlan(new System.Windows.Media.Media3D.Point3D(t.X, t.Y, t.Z), new System.Windows.Media.Media3D.Point3D(t.X + PipeDirection.X, t.Y + PipeDirection.Y, t.Z + PipeDirection.Z), 1, 0, 0, -OverlayPoint.Coor.X, 0.001, out intersectionPoint))
+                                if (Geometry.LineInterPlan(new System.Windows.Media.Media3D.Point3D(aStartPoint.X, aStartPoint.Y, aStartPoint.Z), new System.Windows.Media.Media3D.Point3D(aStartPoint.X + PipeDirection.X, aStartPoint.Y + PipeDirection.Y, aStartPoint.Z + PipeDirection.Z), 1, 0, 0, -OverlayPoint.Coor.X, 0.001, out intersectionPoint))
                                 {
                                     m_IntersectsNodeXPlane = true;
-                                    v.X = intersectionPoint.X;
-                                    v.Y = intersectionPoint.Y;
-                                    v.Z = intersectionPoint.Z;
+                                    aCurrentPoint.X = intersectionPoint.X;
+                                    aCurrentPoint.Y = intersectionPoint.Y;
+                                    aCurrentPoint.Z = intersectionPoint.Z;
                                     axialIntersection = new Point3D(intersectionPoint.X, intersectionPoint.Y, intersectionPoint.Z);
                                 }
                             }
-                            if (Math.Abs(v.Y - OverlayPoint.Coor.Y) < 0.05)
+                            if (Math.Abs(aCurrentPoint.Y - OverlayPoint.Coor.Y) < 0.05)
                             {
                                 System.Windows.Media.Media3D.Point3D intersectionPoint = default(System.Windows.Media.Media3D.Point3D);
-                                if (Geometry.LineInterPlan(new System.Windows.Media.Media3D.Point3D(t.X, t.Y, t.Z), new System.Windows.Media.Media3D.Point3D(t.X + PipeDirection.X, t.Y + PipeDirection.Y, t.Z + PipeDirection.Z), 0, 1, 0, -OverlayPoint.Coor.Y, 0.001, out intersectionPoint))
+                                if (Geometry.LineInterPlan(new System.Windows.Media.Media3D.Point3D(aStartPoint.X, aStartPoint.Y, aStartPoint.Z), new System.Windows.Media.Media3D.Point3D(aStartPoint.X + PipeDirection.X, aStartPoint.Y + PipeDirection.Y, aStartPoint.Z + PipeDirection.Z), 0, 1, 0, -OverlayPoint.Coor.Y, 0.001, out intersectionPoint))
                                 {
                                     m_IntersectsNodeYPlane = true;
-                                    v.X = intersectionPoint.X;
-                                    v.Y = intersectionPoint.Y;
-                                    v.Z = intersectionPoint.Z;
+                                    aCurrentPoint.X = intersectionPoint.X;
+                                    aCurrentPoint.Y = intersectionPoint.Y;
+                                    aCurrentPoint.Z = intersectionPoint.Z;
                                     axialIntersection = new Point3D(intersectionPoint.X, intersectionPoint.Y, intersectionPoint.Z);
                                 }
                             }
-                            if (Math.Abs(v.Z - OverlayPoint.Coor.Z) < 0.05)
+                            if (Math.Abs(aCurrentPoint.Z - OverlayPoint.Coor.Z) < 0.05)
                             {
                                 System.Windows.Media.Media3D.Point3D intersectionPoint = default(System.Windows.Media.Media3D.Point3D);
-                                if (Geometry.LineInterPlan(new System.Windows.Media.Media3D.Point3D(t.X, t.Y, t.Z), new System.Windows.Media.Media3D.Point3D(t.X + PipeDirection.X, t.Y + PipeDirection.Y, t.Z + PipeDirection.Z), 0, 0, 1, -OverlayPoint.Coor.Z, 0.001, out intersectionPoint))
+                                if (Geometry.LineInterPlan(new System.Windows.Media.Media3D.Point3D(aStartPoint.X, aStartPoint.Y, aStartPoint.Z), new System.Windows.Media.Media3D.Point3D(aStartPoint.X + PipeDirection.X, aStartPoint.Y + PipeDirection.Y, aStartPoint.Z + PipeDirection.Z), 0, 0, 1, -OverlayPoint.Coor.Z, 0.001, out intersectionPoint))
                                 {
                                     m_IntersectsNodeZPlane = true;
-                                    v.X = intersectionPoint.X;
-                                    v.Y = intersectionPoint.Y;
-                                    v.Z = intersectionPoint.Z;
+                                    aCurrentPoint.X = intersectionPoint.X;
+                                    aCurrentPoint.Y = intersectionPoint.Y;
+                                    aCurrentPoint.Z = intersectionPoint.Z;
                                     axialIntersection = new Point3D(intersectionPoint.X, intersectionPoint.Y, intersectionPoint.Z);
                                 }
                             }
                         }
                         // The callback receives PipeDirection as its argument here, unlike the
                         // node snap, which passes OverlayPoint.
-                        x?.Invoke(snapType, PipeDirection);
+                        aOnSnap?.Invoke(snapType, PipeDirection);
                         return;
                     }
                 }
             }
-            Point3D point3D7 = e.WorldToScreen(point3d8);
+            Point3D point3D7 = aDesign.WorldToScreen(point3d8);
             point3D7.Z = 0;
             if (point3D7.DistanceTo(screenPoint) < num * ScreenScale)
             {
@@ -255,23 +255,23 @@ namespace Obdanix.MetaPiping.Draw
                     if (Math.Abs(point3d8.X - OverlayPoint.Coor.X) < 0.05)
                     {
                         snapType = SnapType.OverlayPointXAligned;
-                        v.X = OverlayPoint.Coor.X;
-                        v.Y = point3d8.Y;
-                        v.Z = point3d8.Z;
+                        aCurrentPoint.X = OverlayPoint.Coor.X;
+                        aCurrentPoint.Y = point3d8.Y;
+                        aCurrentPoint.Z = point3d8.Z;
                         m_SnapLineColor = DrawLineColor.Red;
-                        x?.Invoke(snapType, OverlayPoint);
+                        aOnSnap?.Invoke(snapType, OverlayPoint);
                         return;
                     }
                 }
-                v.X = point3d8.X;
-                v.Y = point3d8.Y;
-                v.Z = point3d8.Z;
+                aCurrentPoint.X = point3d8.X;
+                aCurrentPoint.Y = point3d8.Y;
+                aCurrentPoint.Z = point3d8.Z;
                 snapType = SnapType.XAligned;
                 m_SnapLineColor = DrawLineColor.Red;
-                x?.Invoke(snapType, null);
+                aOnSnap?.Invoke(snapType, null);
                 return;
             }
-            Point3D point3D8 = e.WorldToScreen(point3d5);
+            Point3D point3D8 = aDesign.WorldToScreen(point3d5);
             point3D8.Z = 0;
             if (point3D8.DistanceTo(screenPoint) < num * ScreenScale)
             {
@@ -280,23 +280,23 @@ namespace Obdanix.MetaPiping.Draw
                     if (Math.Abs(point3d5.Y - OverlayPoint.Coor.Y) < 0.05)
                     {
                         snapType = SnapType.OverlayPointYAligned;
-                        v.X = point3d5.X;
-                        v.Y = OverlayPoint.Coor.Y;
-                        v.Z = point3d5.Z;
+                        aCurrentPoint.X = point3d5.X;
+                        aCurrentPoint.Y = OverlayPoint.Coor.Y;
+                        aCurrentPoint.Z = point3d5.Z;
                         m_SnapLineColor = DrawLineColor.Green;
-                        x?.Invoke(snapType, OverlayPoint);
+                        aOnSnap?.Invoke(snapType, OverlayPoint);
                         return;
                     }
                 }
-                v.X = point3d5.X;
-                v.Y = point3d5.Y;
-                v.Z = point3d5.Z;
+                aCurrentPoint.X = point3d5.X;
+                aCurrentPoint.Y = point3d5.Y;
+                aCurrentPoint.Z = point3d5.Z;
                 snapType = SnapType.YAligned;
                 m_SnapLineColor = DrawLineColor.Green;
-                x?.Invoke(snapType, null);
+                aOnSnap?.Invoke(snapType, null);
                 return;
             }
-            Point3D point3D9 = e.WorldToScreen(point3d6);
+            Point3D point3D9 = aDesign.WorldToScreen(point3d6);
             point3D9.Z = 0;
             if (point3D9.DistanceTo(screenPoint) < num * ScreenScale)
             {
@@ -305,20 +305,20 @@ namespace Obdanix.MetaPiping.Draw
                     if (Math.Abs(point3d6.Z - OverlayPoint.Coor.Z) < 0.05)
                     {
                         snapType = SnapType.OverlayPointZAligned;
-                        v.X = point3d6.X;
-                        v.Y = point3d6.Y;
-                        v.Z = OverlayPoint.Coor.Z;
+                        aCurrentPoint.X = point3d6.X;
+                        aCurrentPoint.Y = point3d6.Y;
+                        aCurrentPoint.Z = OverlayPoint.Coor.Z;
                         m_SnapLineColor = DrawLineColor.Blue;
-                        x?.Invoke(snapType, OverlayPoint);
+                        aOnSnap?.Invoke(snapType, OverlayPoint);
                         return;
                     }
                 }
-                v.X = point3d6.X;
-                v.Y = point3d6.Y;
-                v.Z = point3d6.Z;
+                aCurrentPoint.X = point3d6.X;
+                aCurrentPoint.Y = point3d6.Y;
+                aCurrentPoint.Z = point3d6.Z;
                 snapType = SnapType.ZAligned;
                 m_SnapLineColor = DrawLineColor.Blue;
-                x?.Invoke(snapType, null);
+                aOnSnap?.Invoke(snapType, null);
                 return;
             }
 
@@ -333,13 +333,13 @@ namespace Obdanix.MetaPiping.Draw
                     jj++;
                     point3d7 = new Point3D(point2d.X, point2d.Y, 0);
                     point3d7.TransformBy(m_WorkplaneTransformation);
-                    Point3D screenPoint7 = e.WorldToScreen(point3d7.X, point3d7.Y, point3d7.Z);
+                    Point3D screenPoint7 = aDesign.WorldToScreen(point3d7.X, point3d7.Y, point3d7.Z);
                     screenPoint7.Z = 0;
                     if (screenPoint7.DistanceTo(screenPoint) < num * ScreenScale)
                     {
-                        v.X = point3d7.X;
-                        v.Y = point3d7.Y;
-                        v.Z = point3d7.Z;
+                        aCurrentPoint.X = point3d7.X;
+                        aCurrentPoint.Y = point3d7.Y;
+                        aCurrentPoint.Z = point3d7.Z;
                         snapType = SnapType.WorkPlanePointAligned;
 
                         m_SnapLineColor = DrawLineColor.Green;
@@ -350,7 +350,7 @@ namespace Obdanix.MetaPiping.Draw
                         // The screen position of the snapped point is stored alongside the angle.
                         m_WorkplaneAngleTextX = screenPoint7.X;
                         m_WorkplaneAngleTextY = screenPoint7.Y;
-                        x?.Invoke(snapType, point3d7);
+                        aOnSnap?.Invoke(snapType, point3d7);
                         return;
                     }
                 }
@@ -367,9 +367,9 @@ namespace Obdanix.MetaPiping.Draw
             if (extraPoint != null)
             {
                 snapType = SnapType.OnExtraPoint;
-                v.X = extraPoint.X;
-                v.Y = extraPoint.Y;
-                v.Z = extraPoint.Z;
+                aCurrentPoint.X = extraPoint.X;
+                aCurrentPoint.Y = extraPoint.Y;
+                aCurrentPoint.Z = extraPoint.Z;
                 m_SnapLineColor = DrawLineColor.Yellow;
                 return;
             }
@@ -379,61 +379,61 @@ namespace Obdanix.MetaPiping.Draw
             if (PipeXDir != NullVector)
             {
                 segment3D7 = new Segment3D(startPoint.X, startPoint.Y, startPoint.Z, startPoint.X + PipeXDir.X, startPoint.Y + PipeXDir.Y, startPoint.Z + PipeXDir.Z);
-                point3d11 = w.ProjectTo(segment3D7);
-                point3D10 = e.WorldToScreen(point3d11);
+                point3d11 = aCursorPoint.ProjectTo(segment3D7);
+                point3D10 = aDesign.WorldToScreen(point3d11);
                 point3D10.Z = 0;
                 if (point3D10.DistanceTo(screenPoint) < num2 * ScreenScale)
                 {
-                    v.X = point3d11.X;
-                    v.Y = point3d11.Y;
-                    v.Z = point3d11.Z;
+                    aCurrentPoint.X = point3d11.X;
+                    aCurrentPoint.Y = point3d11.Y;
+                    aCurrentPoint.Z = point3d11.Z;
                     snapType = SnapType.ElementXAligned;
                     m_SnapLineColor = DrawLineColor.Red;
                     return;
                 }
             }
 
-            // This is the last test, so there is no return. On a miss, v keeps its incoming value,
+            // This is the last test, so there is no return. On a miss, aCurrentPoint keeps its incoming value,
             // snapType stays None and the colour stays Black.
             if (PipeYDir != NullVector)
             {
                 segment3D7 = new Segment3D(startPoint.X, startPoint.Y, startPoint.Z, startPoint.X + PipeYDir.X, startPoint.Y + PipeYDir.Y, startPoint.Z + PipeYDir.Z);
-                point3d11 = v.ProjectTo(segment3D7);
-                Point3D screenv2 = e.WorldToScreen(point3d11);
+                point3d11 = aCurrentPoint.ProjectTo(segment3D7);
+                Point3D screenv2 = aDesign.WorldToScreen(point3d11);
                 screenv2.Z = 0;
                 if (screenv2.DistanceTo(screenPoint) < num2 * ScreenScale)
                 {
-                    v.X = point3d11.X;
-                    v.Y = point3d11.Y;
-                    v.Z = point3d11.Z;
+                    aCurrentPoint.X = point3d11.X;
+                    aCurrentPoint.Y = point3d11.Y;
+                    aCurrentPoint.Z = point3d11.Z;
                     snapType = SnapType.ElementYAligned;
                     m_SnapLineColor = DrawLineColor.Green;
                 }
             }
         }
-        private void CancelDecorator(RenderContextBase e)
+        private void SetSnapLineColor(RenderContextBase aRenderContext)
         {
-            // Black is the default after every CompareDecorator call, when nothing snapped.
-            DrawLineColor authenticationExporter = m_SnapLineColor;
-            if (authenticationExporter != DrawLineColor.Black)
+            // Black is the default after every SnapMousePoint call, when nothing snapped.
+            DrawLineColor lineColor = m_SnapLineColor;
+            if (lineColor != DrawLineColor.Black)
             {
-                switch (authenticationExporter)
+                switch (lineColor)
                 {
                     case DrawLineColor.Blue:
-                        e.SetColorWireframe(System.Drawing.Color.Blue, drawVertices: false);
+                        aRenderContext.SetColorWireframe(System.Drawing.Color.Blue, drawVertices: false);
                         break;
                     case DrawLineColor.Yellow:
-                        e.SetColorWireframe(System.Drawing.Color.Yellow, drawVertices: false);
+                        aRenderContext.SetColorWireframe(System.Drawing.Color.Yellow, drawVertices: false);
                         break;
                     case DrawLineColor.Fuchsia:
-                        e.SetColorWireframe(System.Drawing.Color.Fuchsia, drawVertices: false);
+                        aRenderContext.SetColorWireframe(System.Drawing.Color.Fuchsia, drawVertices: false);
                         break;
                     case DrawLineColor.Red:
-                        e.SetColorWireframe(System.Drawing.Color.Red, drawVertices: false);
+                        aRenderContext.SetColorWireframe(System.Drawing.Color.Red, drawVertices: false);
                         break;
                     case DrawLineColor.Green:
                         // The Green state is drawn as LimeGreen.
-                        e.SetColorWireframe(System.Drawing.Color.LimeGreen, drawVertices: false);
+                        aRenderContext.SetColorWireframe(System.Drawing.Color.LimeGreen, drawVertices: false);
                         break;
                     default:
                         // Any other value leaves the current wireframe colour unchanged.
@@ -442,7 +442,7 @@ namespace Obdanix.MetaPiping.Draw
             }
             else
             {
-                e.SetColorWireframe(System.Drawing.Color.Black, drawVertices: false);
+                aRenderContext.SetColorWireframe(System.Drawing.Color.Black, drawVertices: false);
             }
         }
     }

@@ -16,7 +16,7 @@ namespace Obdanix.MetaPiping.Draw
         /// listed draw nothing.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void StopDecorator(BeamSection aSection, Canvas aCanvas, double aScale, double aOffsetX, double aOffsetY, double aOriginX, double aOriginY, double aCenterX, double aCenterY, double aAngle, double aWidthFactor, double aHeightFactor, SolidColorBrush aColor, double aLineThickness, string aDash = "")
+        private void DrawSectionOutlineOnCanvas(BeamSection aSection, Canvas aCanvas, double aScale, double aOffsetX, double aOffsetY, double aOriginX, double aOriginY, double aCenterX, double aCenterY, double aAngle, double aWidthFactor, double aHeightFactor, SolidColorBrush aColor, double aLineThickness, string aDash = "")
         {
             double x1 = 0d, y1 = 0d, x2 = 0d, y2 = 0d;
 
@@ -38,7 +38,7 @@ namespace Obdanix.MetaPiping.Draw
                 // shifted by the centre, so the whole outline turns about its centre. The rotated
                 // ends are written into the shared x1..y2 locals on every call.
                 Obdanix.Helper.Geometry.RotateZLine(aX1, aY1, aX2, aY2, aAngle, out x1, out y1, out x2, out y2);
-                QueryDecorator(aCanvas, aScale, aOffsetX, aOffsetY, aOriginX, aOriginY, x1 + aCenterX, y1 + aCenterY, x2 + aCenterX, y2 + aCenterY, aColor, aLineThickness, aDash);
+                DrawCanvasLine(aCanvas, aScale, aOffsetX, aOffsetY, aOriginX, aOriginY, x1 + aCenterX, y1 + aCenterY, x2 + aCenterX, y2 + aCenterY, aColor, aLineThickness, aDash);
             }
 
             switch (aSection.Type)
@@ -102,8 +102,8 @@ namespace Obdanix.MetaPiping.Draw
                     // Pipe is drawn as two concentric circles, outer radius H/2 and inner radius
                     // H/2 - Tf. They are not rotated and the width factor has no effect, so only
                     // the height factor sizes a tube.
-                    SearchDecorator(aCanvas, aScale, aOffsetX, aOffsetY, aOriginX, aOriginY, aCenterX, aCenterY, halfHeight, aColor, aLineThickness, aDash);
-                    SearchDecorator(aCanvas, aScale, aOffsetX, aOffsetY, aOriginX, aOriginY, aCenterX, aCenterY, halfHeight - flange, aColor, aLineThickness, aDash);
+                    DrawCanvasCircle(aCanvas, aScale, aOffsetX, aOffsetY, aOriginX, aOriginY, aCenterX, aCenterY, halfHeight, aColor, aLineThickness, aDash);
+                    DrawCanvasCircle(aCanvas, aScale, aOffsetX, aOffsetY, aOriginX, aOriginY, aCenterX, aCenterY, halfHeight - flange, aColor, aLineThickness, aDash);
                     break;
                 case BeamSectionType.Plate:
                     DrawLine(-halfWidth, -halfHeight, halfWidth, -halfHeight);
@@ -166,15 +166,15 @@ namespace Obdanix.MetaPiping.Draw
             // The outline is traced as a closed path: bottom edge along the chord length, up the
             // far end to BottomHeight, a sloped edge back to TopLength at full Height, then the
             // top edge and the left side back to the origin.
-            QueryDecorator(aCanvas, scale, offsetX, offsetY, originX, originY, 0d, 0d, length, 0d, aColor, aLineThickness, aDash);
-            QueryDecorator(aCanvas, scale, offsetX, offsetY, originX, originY, length, 0d, length, aPlate.BottomHeight, aColor, aLineThickness, aDash);
-            QueryDecorator(aCanvas, scale, offsetX, offsetY, originX, originY, length, aPlate.BottomHeight, aPlate.TopLength, aPlate.Height, aColor, aLineThickness, aDash);
-            QueryDecorator(aCanvas, scale, offsetX, offsetY, originX, originY, aPlate.TopLength, aPlate.Height, 0d, aPlate.Height, aColor, aLineThickness, aDash);
-            QueryDecorator(aCanvas, scale, offsetX, offsetY, originX, originY, 0d, aPlate.Height, 0d, 0d, aColor, aLineThickness, aDash);
+            DrawCanvasLine(aCanvas, scale, offsetX, offsetY, originX, originY, 0d, 0d, length, 0d, aColor, aLineThickness, aDash);
+            DrawCanvasLine(aCanvas, scale, offsetX, offsetY, originX, originY, length, 0d, length, aPlate.BottomHeight, aColor, aLineThickness, aDash);
+            DrawCanvasLine(aCanvas, scale, offsetX, offsetY, originX, originY, length, aPlate.BottomHeight, aPlate.TopLength, aPlate.Height, aColor, aLineThickness, aDash);
+            DrawCanvasLine(aCanvas, scale, offsetX, offsetY, originX, originY, aPlate.TopLength, aPlate.Height, 0d, aPlate.Height, aColor, aLineThickness, aDash);
+            DrawCanvasLine(aCanvas, scale, offsetX, offsetY, originX, originY, 0d, aPlate.Height, 0d, 0d, aColor, aLineThickness, aDash);
 
             // The label is placed in plate coordinates just left of the origin. It therefore moves
             // and scales with the fitted drawing rather than staying at a fixed canvas position.
-            FillDecorator(aCanvas, scale, offsetX, offsetY, originX, originY, -0.08, 0.025, 10d, aColor, TokenizerProcessDescriptor.CompareExporter(212));
+            DrawCanvasText(aCanvas, scale, offsetX, offsetY, originX, originY, -0.08, 0.025, 10d, aColor, TokenizerProcessDescriptor.CompareExporter(212));
         }
     }
 }

@@ -35,8 +35,8 @@ namespace Obdanix.MetaPiping.Draw
                 return;
             }
 
-            // The up axis is set before the scene is cleared and rebuilt, because PatchDecorator
-            // and DefineDecorator also choose their axes from ZVertical.
+            // The up axis is set before the scene is cleared and rebuilt, because ApplyColorTextureToMesh
+            // and DrawAllModels also choose their axes from ZVertical.
             if (model.ZVertical)
             {
                 m_MainScene.OrientationMode = orientationType.UpAxisZ;
@@ -53,27 +53,27 @@ namespace Obdanix.MetaPiping.Draw
             ModelHelper.ClearEntityMap();
             ModelHelper.ClearElementUniqueNames();
 
-            Bitmap baseBitmapExporter = GetImageByName(TokenizerProcessDescriptor.CompareExporter(120));
-            Material baseMaterialExporter = new Material(TokenizerProcessDescriptor.CompareExporter(104), baseBitmapExporter);
-            baseMaterialExporter.AlphaMapImage = GetImageByName(TokenizerProcessDescriptor.CompareExporter(124));
-            m_MainScene.Materials.Add(baseMaterialExporter);
+            Bitmap baseBitmap = GetImageByName(TokenizerProcessDescriptor.CompareExporter(120));
+            Material baseMaterial = new Material(TokenizerProcessDescriptor.CompareExporter(104), baseBitmap);
+            baseMaterial.AlphaMapImage = GetImageByName(TokenizerProcessDescriptor.CompareExporter(124));
+            m_MainScene.Materials.Add(baseMaterial);
 
-            Bitmap texturedBitmapExporter = GetImageByName(TokenizerProcessDescriptor.CompareExporter(128));
-            Material texturedMaterialExporter = new Material(TokenizerProcessDescriptor.CompareExporter(132), texturedBitmapExporter);
-            texturedMaterialExporter.TextureImage = GetImageByName(TokenizerProcessDescriptor.CompareExporter(128));
-            m_MainScene.Materials.Add(texturedMaterialExporter);
+            Bitmap texturedBitmap = GetImageByName(TokenizerProcessDescriptor.CompareExporter(128));
+            Material texturedMaterial = new Material(TokenizerProcessDescriptor.CompareExporter(132), texturedBitmap);
+            texturedMaterial.TextureImage = GetImageByName(TokenizerProcessDescriptor.CompareExporter(128));
+            m_MainScene.Materials.Add(texturedMaterial);
 
             Bitmap bitmap = Get1DBitmapFrom2Colors(Color.Red, Color.Blue);
             Material material = new Material(TokenizerProcessDescriptor.CompareExporter(136), bitmap);
             m_MainScene.Materials.Add(material);
 
-            Bitmap _4Exporter = GetImageByName(TokenizerProcessDescriptor.CompareExporter(140));
-            Material firstMaterialExporter = new Material(TokenizerProcessDescriptor.CompareExporter(144), _4Exporter);
-            m_MainScene.Materials.Add(firstMaterialExporter);
+            Bitmap firstBitmap = GetImageByName(TokenizerProcessDescriptor.CompareExporter(140));
+            Material firstMaterial = new Material(TokenizerProcessDescriptor.CompareExporter(144), firstBitmap);
+            m_MainScene.Materials.Add(firstMaterial);
 
-            Bitmap secondBitmapExporter = GetImageByName(TokenizerProcessDescriptor.CompareExporter(148));
-            Material secondMaterialExporter = new Material(TokenizerProcessDescriptor.CompareExporter(152), secondBitmapExporter);
-            m_MainScene.Materials.Add(secondMaterialExporter);
+            Bitmap secondBitmap = GetImageByName(TokenizerProcessDescriptor.CompareExporter(148));
+            Material secondMaterial = new Material(TokenizerProcessDescriptor.CompareExporter(152), secondBitmap);
+            m_MainScene.Materials.Add(secondMaterial);
 
             m_PatternBitmap = GetImageByName(TokenizerProcessDescriptor.CompareExporter(156));
             Material RestraintMaterial = new Material(TokenizerProcessDescriptor.CompareExporter(160), m_PatternBitmap);
@@ -83,11 +83,11 @@ namespace Obdanix.MetaPiping.Draw
 
             // The H+, H- and alpha restraint materials reuse the bitmaps of the plain materials
             // above and share one alpha map. These bitmaps must therefore be loaded first.
-            Material RestraintHplusMaterial = new Material(TokenizerProcessDescriptor.CompareExporter(168), _4Exporter);
+            Material RestraintHplusMaterial = new Material(TokenizerProcessDescriptor.CompareExporter(168), firstBitmap);
             RestraintHplusMaterial.AlphaMapImage = m_AlphaMapBitmap;
             m_MainScene.Materials.Add(RestraintHplusMaterial);
 
-            Material RestraintHminusMaterial = new Material(TokenizerProcessDescriptor.CompareExporter(172), secondBitmapExporter);
+            Material RestraintHminusMaterial = new Material(TokenizerProcessDescriptor.CompareExporter(172), secondBitmap);
             RestraintHminusMaterial.AlphaMapImage = m_AlphaMapBitmap;
             m_MainScene.Materials.Add(RestraintHminusMaterial);
 
@@ -104,14 +104,14 @@ namespace Obdanix.MetaPiping.Draw
 
             Layer defaultLayer = model.Layers[0];
 
-            // Every element and restraint must have a layer before DefineDecorator draws them.
+            // Every element and restraint must have a layer before DrawAllModels draws them.
             // Those without one fall back to layer 0.
-            foreach (Element curEltExporter in model.Elements)
+            foreach (Element curElt in model.Elements)
             {
                 //setting the default layer
-                if (curEltExporter.Layer == null)
+                if (curElt.Layer == null)
                 {
-                    curEltExporter.Layer = defaultLayer;
+                    curElt.Layer = defaultLayer;
                 }
             }
 
@@ -123,7 +123,7 @@ namespace Obdanix.MetaPiping.Draw
                 }
             }
 
-            DefineDecorator();
+            DrawAllModels();
 
             // With nothing to draw, a diagonal line from (-5,-5,-5) to (5,5,5) gives the scene a
             // 10-unit bounding box, so the view still has an extent to fit.
@@ -139,7 +139,7 @@ namespace Obdanix.MetaPiping.Draw
             m_MainScene.SetFocus(null);
             m_MainScene.ActionMode = actionType.None;
 
-            // Visibility is copied only after DefineDecorator has created the scene layers. A
+            // Visibility is copied only after DrawAllModels has created the scene layers. A
             // model layer without a matching scene layer is skipped.
             foreach (Layer layerModel in model.Layers)
             {
@@ -162,17 +162,17 @@ namespace Obdanix.MetaPiping.Draw
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Bitmap GetImageByName(string imageName)
         {
-            var assemblyExporter = Assembly.GetExecutingAssembly();
-            var assemblyName = assemblyExporter.GetName().Name;
+            var assembly = Assembly.GetExecutingAssembly();
+            var assemblyName = assembly.GetName().Name;
 
             // Images are looked up in the "<assembly name>.Properties.Resources" resource set. A
             // missing name gives null, and a resource that is not a Bitmap makes the cast throw.
-            ResourceManager rm = new ResourceManager(assemblyName + ".Properties.Resources", assemblyExporter);
+            ResourceManager rm = new ResourceManager(assemblyName + ".Properties.Resources", assembly);
             return (Bitmap)rm.GetObject(imageName);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void PatchDecorator(Model model, Element DL, devDept.Geometry.Vector3D AxisDirectionNormal, devDept.Geometry.Vector3D XDirectionNormal, Mesh Mi, Color color)
+        private void ApplyColorTextureToMesh(Model model, Element DL, devDept.Geometry.Vector3D AxisDirectionNormal, devDept.Geometry.Vector3D XDirectionNormal, Mesh Mi, Color color)
         {
             // A colour that is not fully opaque gets no texture. The mesh takes the plain colour
             // and is coloured by entity, so the alpha is not lost in a bitmap material.
@@ -217,7 +217,7 @@ namespace Obdanix.MetaPiping.Draw
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ConnectDecorator(Element DL, TexturedLine ML, Color color)
+        private void ApplyElementLineColor(Element DL, TexturedLine ML, Color color)
         {
             ML.SetColors(Color.Black);
         }
@@ -228,14 +228,14 @@ namespace Obdanix.MetaPiping.Draw
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void DefineDecorator()
+        private void DrawAllModels()
         {
-            devDept.Geometry.Vector3D AxisDirectionNormalExporter, VectorXNormalExporter;
+            devDept.Geometry.Vector3D axisDirectionNormal, xDirectionNormal;
 
-            IObdanixSettingsController ParamsControllerExporter;
+            IObdanixSettingsController settingsController;
 
-            AxisDirectionNormalExporter = model.ZVertical ? devDept.Geometry.Vector3D.AxisZ : devDept.Geometry.Vector3D.AxisY;
-            VectorXNormalExporter = model.ZVertical ? devDept.Geometry.Vector3D.AxisMinusZ : devDept.Geometry.Vector3D.AxisMinusY;
+            axisDirectionNormal = model.ZVertical ? devDept.Geometry.Vector3D.AxisZ : devDept.Geometry.Vector3D.AxisY;
+            xDirectionNormal = model.ZVertical ? devDept.Geometry.Vector3D.AxisMinusZ : devDept.Geometry.Vector3D.AxisMinusY;
 
             // Scene layers are rebuilt from scratch on every update in a fixed order: model
             // layers, then one layer per linked study, then one per distant structure. Entities
@@ -252,20 +252,20 @@ namespace Obdanix.MetaPiping.Draw
             {
                 m_MainScene.Layers.Add(ModelHelper.linkedModels.datas[datasIndex].study.StudyName);
 
-                m_MainScene.Layers.TryGetValue(ModelHelper.linkedModels.datas[datasIndex].study.StudyName, out devDept.Eyeshot.Layer layerExporter);
-                if (null != layerExporter)
+                m_MainScene.Layers.TryGetValue(ModelHelper.linkedModels.datas[datasIndex].study.StudyName, out devDept.Eyeshot.Layer studyLayer);
+                if (null != studyLayer)
                 {
-                    layerExporter.Visible = showStudyLinks;
+                    studyLayer.Visible = showStudyLinks;
                 }
             }
 
             for (int distantStructuresIndex = 0; distantStructuresIndex < ModelHelper.distantStructures.datas.Count; distantStructuresIndex++)
             {
                 m_MainScene.Layers.Add(ModelHelper.distantStructures.datas[distantStructuresIndex].study.StudyName);
-                m_MainScene.Layers.TryGetValue(ModelHelper.distantStructures.datas[distantStructuresIndex].study.StudyName, out devDept.Eyeshot.Layer layerExporter);
-                if (null != layerExporter)
+                m_MainScene.Layers.TryGetValue(ModelHelper.distantStructures.datas[distantStructuresIndex].study.StudyName, out devDept.Eyeshot.Layer studyLayer);
+                if (null != studyLayer)
                 {
-                    layerExporter.Visible = showStudyLinks;
+                    studyLayer.Visible = showStudyLinks;
                 }
             }
 
@@ -282,36 +282,36 @@ namespace Obdanix.MetaPiping.Draw
                 innerElements = new List<Element>();
             }
 
-            // The Transparency value set before each VisitDecorator call is the one used for that
+            // The Transparency value set before each DrawModel call is the one used for that
             // model. The main model is drawn opaque at 255, and links and distant structures are
             // drawn with their own values.
             Transparency = 255;
 
-            VisitDecorator(model, AxisDirectionNormalExporter, VectorXNormalExporter, "");
+            DrawModel(model, axisDirectionNormal, xDirectionNormal, "");
             LinkTransparency = 50;
 
             DistantTransparency = 50;
-            ParamsControllerExporter = m_Application.GetSettingsController();
+            settingsController = m_Application.GetSettingsController();
 
-            if (ParamsControllerExporter != null)
+            if (settingsController != null)
             {
                 // A setting equal to 1 gives semi-transparent drawing at 50, and any other value
                 // gives opaque drawing at 255. Without a settings controller, both stay at the
                 // default of 50.
-                LinkTransparency = (System.Convert.ToInt32(ParamsControllerExporter.GetSettingValue(TokenizerProcessDescriptor.CompareExporter(48), TokenizerProcessDescriptor.CompareExporter(60))) == 1) ? 50 : 255;
-                DistantTransparency = (System.Convert.ToInt32(ParamsControllerExporter.GetSettingValue(TokenizerProcessDescriptor.CompareExporter(48), TokenizerProcessDescriptor.CompareExporter(64))) == 1) ? 50 : 255;
+                LinkTransparency = (System.Convert.ToInt32(settingsController.GetSettingValue(TokenizerProcessDescriptor.CompareExporter(48), TokenizerProcessDescriptor.CompareExporter(60))) == 1) ? 50 : 255;
+                DistantTransparency = (System.Convert.ToInt32(settingsController.GetSettingValue(TokenizerProcessDescriptor.CompareExporter(48), TokenizerProcessDescriptor.CompareExporter(64))) == 1) ? 50 : 255;
             }
 
             Transparency = LinkTransparency;
             for (int datasIndex = 0; datasIndex < ModelHelper.linkedModels.datas.Count; datasIndex++)
             {
-                Model curLinkedModelExporter = ModelHelper.linkedModels.datas[datasIndex].model;
-                if (curLinkedModelExporter == null)
+                Model linkedModel = ModelHelper.linkedModels.datas[datasIndex].model;
+                if (linkedModel == null)
                 {
                     continue;
                 }
 
-                VisitDecorator(curLinkedModelExporter, AxisDirectionNormalExporter, VectorXNormalExporter, ModelHelper.linkedModels.datas[datasIndex].study.StudyName);
+                DrawModel(linkedModel, axisDirectionNormal, xDirectionNormal, ModelHelper.linkedModels.datas[datasIndex].study.StudyName);
             }
 
             // For this model type, distant structures are never drawn, although their layers were
@@ -324,12 +324,12 @@ namespace Obdanix.MetaPiping.Draw
             Transparency = DistantTransparency;
             for (int distantStructuresIndex = 0; distantStructuresIndex < ModelHelper.distantStructures.datas.Count; distantStructuresIndex++)
             {
-                Model ModelDistantExporter = ModelHelper.distantStructures.datas[distantStructuresIndex].model;
-                if (ModelDistantExporter == null)
+                Model distantModel = ModelHelper.distantStructures.datas[distantStructuresIndex].model;
+                if (distantModel == null)
                 {
                     continue;
                 }
-                VisitDecorator(ModelDistantExporter, AxisDirectionNormalExporter, VectorXNormalExporter, ModelHelper.distantStructures.datas[distantStructuresIndex].study.StudyName);
+                DrawModel(distantModel, axisDirectionNormal, xDirectionNormal, ModelHelper.distantStructures.datas[distantStructuresIndex].study.StudyName);
             }
         }
     }

@@ -116,8 +116,8 @@ namespace Obdanix.MetaPiping.Draw
                     }
                     // The horizontal plane uses points 1, 2 and 3, and the vertical plane uses
                     // points 1, 2 and 4, so both share the X edge.
-                    this.CloneDecorator(this.horizontalPlane, x1, y1, z1, x2, y2, z2, x3, y3, z3);
-                    this.CloneDecorator(this.verticalPlane, x1, y1, z1, x2, y2, z2, x4, y4, z4);
+                    this.SetPlaneFromPoints(this.horizontalPlane, x1, y1, z1, x2, y2, z2, x3, y3, z3);
+                    this.SetPlaneFromPoints(this.verticalPlane, x1, y1, z1, x2, y2, z2, x4, y4, z4);
                     break;
                 case PlaneDirection.Vertical:
                     this.m_WorkplaneGrid.Visible = true;
@@ -130,8 +130,8 @@ namespace Obdanix.MetaPiping.Draw
                     {
                         z3 = z1 + 1;
                     }
-                    this.CloneDecorator(this.horizontalPlane, x1, y1, z1, x2, y2, z2, x3, y3, z3);
-                    this.CloneDecorator(this.verticalPlane, x1, y1, z1, x2, y2, z2, x3, y3, z3);
+                    this.SetPlaneFromPoints(this.horizontalPlane, x1, y1, z1, x2, y2, z2, x3, y3, z3);
+                    this.SetPlaneFromPoints(this.verticalPlane, x1, y1, z1, x2, y2, z2, x3, y3, z3);
                     break;
                 case PlaneDirection.VerticalPerpendicular:
                     this.m_WorkplaneGrid.Visible = true;
@@ -145,7 +145,7 @@ namespace Obdanix.MetaPiping.Draw
                         y2 = y1 + 1;
                         z3 = z1 + 1;
                     }
-                    this.CloneDecorator(this.verticalPlane, x1, y1, z1, x2, y2, z2, x3, y3, z3);
+                    this.SetPlaneFromPoints(this.verticalPlane, x1, y1, z1, x2, y2, z2, x3, y3, z3);
                     break;
             }
             // A non-zero pipe direction overrides the vertical plane so that it contains the pipe
@@ -183,7 +183,7 @@ namespace Obdanix.MetaPiping.Draw
                         x3 = x2 + 1;
                     }
                 }
-                this.CloneDecorator(this.verticalPlane, x1, y1, z1, x2, y2, z2, x3, y3, z3);
+                this.SetPlaneFromPoints(this.verticalPlane, x1, y1, z1, x2, y2, z2, x3, y3, z3);
             }
             if (this.m_WorkplaneGrid == null)
             {
@@ -273,7 +273,7 @@ namespace Obdanix.MetaPiping.Draw
         /// <param name="y1"></param>
         /// <param name="z1"></param>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void IncludeDecorator(double x1, double y1, double z1)
+        private void CollectPerpendicularPoints(double x1, double y1, double z1)
         {
             if (!Obdanix.MetaPiping.Draw.Descriptors.TokenizerProcessDescriptor.ValidateExporter(92))
             {
@@ -311,18 +311,18 @@ namespace Obdanix.MetaPiping.Draw
         /// <summary>
         /// Returns the node of the model lying near the given screen location
         /// </summary>
-        /// <param name="e"></param>
-        /// <param name="s"></param>
+        /// <param name="aDesign"></param>
+        /// <param name="aMouseLocation"></param>
         /// <returns></returns>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private Node PrintDecorator(Design e, System.Drawing.Point s)
+        private Node FindNodeNear(Design aDesign, System.Drawing.Point aMouseLocation)
         {
             // The screen Y is flipped because WorldToScreen measures from the bottom edge while
             // mouse coordinates measure from the top.
-            Point3D screenPoint = new Point3D(s.X, (e.Size.Height - s.Y), 0);
+            Point3D screenPoint = new Point3D(aMouseLocation.X, (aDesign.Size.Height - aMouseLocation.Y), 0);
             foreach (Node item in model.Nodes)
             {
-                Point3D lScreenPoint = e.WorldToScreen(item.Coor.X, item.Coor.Y, item.Coor.Z);
+                Point3D lScreenPoint = aDesign.WorldToScreen(item.Coor.X, item.Coor.Y, item.Coor.Z);
                 // Depth is cleared so that only the 2D pixel distance counts.
                 lScreenPoint.Z = 0;
                 if ((lScreenPoint.DistanceTo(screenPoint) < 40 * ScreenScale))
@@ -336,16 +336,16 @@ namespace Obdanix.MetaPiping.Draw
         /// <summary>
         /// Returns the node of the model, or of a linked model when study links are shown, lying near the given screen location
         /// </summary>
-        /// <param name="e"></param>
-        /// <param name="s"></param>
+        /// <param name="aDesign"></param>
+        /// <param name="aMouseLocation"></param>
         /// <returns></returns>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private Node PostDecorator(Design e, System.Drawing.Point s)
+        private Node FindNodeNearIncludingLinkedModels(Design aDesign, System.Drawing.Point aMouseLocation)
         {
-            Point3D screenPoint = new Point3D(s.X, (e.Size.Height - s.Y), 0);
+            Point3D screenPoint = new Point3D(aMouseLocation.X, (aDesign.Size.Height - aMouseLocation.Y), 0);
             foreach (Node item in model.Nodes)
             {
-                Point3D lScreenPoint = e.WorldToScreen(item.Coor.X, item.Coor.Y, item.Coor.Z);
+                Point3D lScreenPoint = aDesign.WorldToScreen(item.Coor.X, item.Coor.Y, item.Coor.Z);
                 lScreenPoint.Z = 0;
                 if ((lScreenPoint.DistanceTo(screenPoint) < 40 * ScreenScale))
                 {
@@ -366,7 +366,7 @@ namespace Obdanix.MetaPiping.Draw
                         }
                         foreach (Node item in ModelHelper.linkedModels.datas[lI].model.Nodes)
                         {
-                            Point3D lScreenPoint = e.WorldToScreen(item.Coor.X, item.Coor.Y, item.Coor.Z);
+                            Point3D lScreenPoint = aDesign.WorldToScreen(item.Coor.X, item.Coor.Y, item.Coor.Z);
                             lScreenPoint.Z = 0;
                             if ((lScreenPoint.DistanceTo(screenPoint) < 40 * ScreenScale))
                             {

@@ -345,12 +345,12 @@ namespace Obdanix.MetaPiping.Draw
         #region Color
         bool ThreadMoving;
 
-        private System.Drawing.Color ResetDecorator(Object e)
+        private System.Drawing.Color GetDefaultColor(Object aObject)
         {
-            Element le = e as Element;
+            Element le = aObject as Element;
             if (le != null)
             {
-                string elemName = e.GetType().ToString();
+                string elemName = aObject.GetType().ToString();
                 // The type name that matches the CompareExporter token is looked up under the
                 // "Element" key, so that type shares the generic element colour.
                 if (elemName == Descriptors.TokenizerProcessDescriptor.CompareExporter(68))
@@ -365,7 +365,7 @@ namespace Obdanix.MetaPiping.Draw
             }
             else
             {
-                Restraint lSupport = e as Restraint;
+                Restraint lSupport = aObject as Restraint;
                 if (lSupport != null)
                 {
                     return lSupport.DefaultColor;
@@ -442,9 +442,9 @@ namespace Obdanix.MetaPiping.Draw
                         // Cables keep their overlay pattern by laying m_PatternBitmap over the
                         // restored colour.
                         if (lBeam != null && lBeam.IsCable)
-                            lBitmap = WPFUtils.OverlayBitmaps(Get1DBitmapFrom1Color(ResetDecorator(lElement)), m_PatternBitmap);
+                            lBitmap = WPFUtils.OverlayBitmaps(Get1DBitmapFrom1Color(GetDefaultColor(lElement)), m_PatternBitmap);
                         else
-                            lBitmap = Get1DBitmapFrom1Color(ResetDecorator(lElement));
+                            lBitmap = Get1DBitmapFrom1Color(GetDefaultColor(lElement));
 
                         lMaterial.TextureImage = lBitmap;
                         // The texture is reloaded into the render context so the new image reaches
