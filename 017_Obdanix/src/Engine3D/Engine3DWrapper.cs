@@ -33,18 +33,18 @@ namespace Obdanix.Engine3D
         public Engine3D()
         {
             InitializeComponent();
-            VisitField();
+            InitializeTimerAndOverlay();
         }
 
         /// <summary>
         /// Builds the timer and overlay forwarding; it has to run before StartEngineAnimation or
         /// StopEngineAnimation, because they dereference _animationTimer.
         /// </summary>
-        private void VisitField()
+        private void InitializeTimerAndOverlay()
         {
             _animationTimer = new DispatcherTimer();
-            MainScene.OnDesign3DDrawOverlay += CalculateField;
-            _animationTimer.Tick += UpdateField;
+            MainScene.OnDesign3DDrawOverlay += MainScene_OnDesign3DDrawOverlay;
+            _animationTimer.Tick += AnimationTimer_Tick;
             // 42 ms gives about 24 ticks per second (1000 / 42 ≈ 23.8).
             _animationTimer.Interval = TimeSpan.FromMilliseconds(42); // ~24fps
             NorthTable = new Quaternion(Vector3D.AxisX, 90);
@@ -86,7 +86,7 @@ namespace Obdanix.Engine3D
         {
             return MainScene;
         }
-        private void CalculateField(object sender, CWDrawOverlayArgs e)
+        private void MainScene_OnDesign3DDrawOverlay(object sender, CWDrawOverlayArgs e)
         {
             OnDesign3DDrawOverlay?.Invoke(this, e);
         }
@@ -235,22 +235,22 @@ namespace Obdanix.Engine3D
         {
             _animationTimer.Stop();
         }
-        private void UpdateField(object sender, EventArgs e)
+        private void AnimationTimer_Tick(object sender, EventArgs e)
         {
             // The tick is already on the UI thread for a DispatcherTimer; BeginInvoke queues the
             // animation event behind pending work rather than raising it inside the tick.
-            Dispatcher.BeginInvoke(new Action(MapField));
+            Dispatcher.BeginInvoke(new Action(DispatchAnimating));
         }
-        private void AssetField()
+        private void RaiseAnimating()
         {
                 // Subscribers receive a null EventArgs, so handlers must not read members of the
                 // argument.
                 OnDesign3Animating?.Invoke(this, null);
         }
 
-        private void MapField()
+        private void DispatchAnimating()
         {
-            AssetField();
+            RaiseAnimating();
         }
     }
 }
