@@ -15,9 +15,9 @@ namespace Obdanix.MetaPiping.Draw
         {
             if (this.showNodeName <= 0 && !this.showNodePoint)
                 return;
-            int num1 = 500;
-            int num2 = 1500;
-            Dictionary<Core.Node, Point3D> obj = new Dictionary<Core.Node, Point3D>();
+            int allLabelsLimit = 500;
+            int junctionLabelsLimit = 1500;
+            Dictionary<Core.Node, Point3D> screenPoints = new Dictionary<Core.Node, Point3D>();
             Font labelFont = new Font(this.labelFontName, (float)this.labelFontSize);
             foreach (Core.Node node in aModel.Nodes)
             {
@@ -35,7 +35,7 @@ namespace Obdanix.MetaPiping.Draw
                     {
                         // Each node appears once in the model's node list, so Add cannot meet a
                         // duplicate key here.
-                        obj.Add(node, point3D);
+                        screenPoints.Add(node, point3D);
                         if (this.showNodePoint)
                         {
                             aDesign.RenderContext.SetColorWireframe(aColor, false);
@@ -63,16 +63,16 @@ namespace Obdanix.MetaPiping.Draw
                 return;
             // The thinning counts only nodes that passed the name filter and landed on screen, so
             // zooming in can bring back labels that were hidden.
-            int count = obj.Count;
-            foreach (KeyValuePair<Core.Node, Point3D> current in obj)
+            int count = screenPoints.Count;
+            foreach (KeyValuePair<Core.Node, Point3D> current in screenPoints)
             {
                 bool draw;
                 // With more than 1500 candidate labels only restrained nodes are named; above 500,
                 // junctions with more than two elements, restrained nodes and lumped-mass nodes
                 // are named; at 500 or fewer every candidate is named.
-                if (count > num2)
+                if (count > junctionLabelsLimit)
                     draw = ModelHelper.FindFirstRestraintOnNode(aModel, current.Key) != null;
-                else if (count > num1)
+                else if (count > allLabelsLimit)
                     draw = current.Key.Elements.Count > 2
                         || ModelHelper.FindFirstRestraintOnNode(aModel, current.Key) != null
                         || ModelHelper.FindLumpMassWithNode(aModel, current.Key) != null;

@@ -97,7 +97,7 @@ namespace Obdanix.MetaPiping.Draw
             if (aStartPoint == null)//first click
                 return;
             bool isUpAxisZ = m_MainScene.OrientationMode == orientationType.UpAxisZ;
-            int num = 40;
+            int hitRadius = 40;
             // All snap flags and the colour are reset on every call, so a miss does not keep the
             // previous frame's guide.
             m_SnappedWorkplaneAngle = -1;
@@ -143,7 +143,7 @@ namespace Obdanix.MetaPiping.Draw
                 point3d4.Z = 0;
                 // The hit radius is 40 px scaled by ScreenScale, the same radius used for every
                 // candidate below.
-                if (point3d4.DistanceTo(screenPoint) < num * ScreenScale)
+                if (point3d4.DistanceTo(screenPoint) < hitRadius * ScreenScale)
                 {
                     snapType = SnapType.OnNode;
                     aCurrentPoint.X = OverlayPoint.Coor.X;
@@ -166,7 +166,7 @@ namespace Obdanix.MetaPiping.Draw
                     Point3D point3d10 = aCursorPoint.ProjectTo(segment3D6);
                     Point3D point3dPipeDirection = aDesign.WorldToScreen(point3d10);
                     point3dPipeDirection.Z = 0;
-                    if (point3dPipeDirection.DistanceTo(screenPoint) < num * ScreenScale)
+                    if (point3dPipeDirection.DistanceTo(screenPoint) < hitRadius * ScreenScale)
                     {
                         aCurrentPoint.X = point3d10.X;
                         aCurrentPoint.Y = point3d10.Y;
@@ -246,7 +246,7 @@ namespace Obdanix.MetaPiping.Draw
             }
             Point3D point3D7 = aDesign.WorldToScreen(point3d8);
             point3D7.Z = 0;
-            if (point3D7.DistanceTo(screenPoint) < num * ScreenScale)
+            if (point3D7.DistanceTo(screenPoint) < hitRadius * ScreenScale)
             {
                 if (OverlayPoint != null)
                 {
@@ -273,7 +273,7 @@ namespace Obdanix.MetaPiping.Draw
             }
             Point3D point3D8 = aDesign.WorldToScreen(point3d5);
             point3D8.Z = 0;
-            if (point3D8.DistanceTo(screenPoint) < num * ScreenScale)
+            if (point3D8.DistanceTo(screenPoint) < hitRadius * ScreenScale)
             {
                 if (OverlayPoint != null)
                 {
@@ -298,7 +298,7 @@ namespace Obdanix.MetaPiping.Draw
             }
             Point3D point3D9 = aDesign.WorldToScreen(point3d6);
             point3D9.Z = 0;
-            if (point3D9.DistanceTo(screenPoint) < num * ScreenScale)
+            if (point3D9.DistanceTo(screenPoint) < hitRadius * ScreenScale)
             {
                 if (OverlayPoint != null)
                 {
@@ -335,7 +335,7 @@ namespace Obdanix.MetaPiping.Draw
                     point3d7.TransformBy(m_WorkplaneTransformation);
                     Point3D screenPoint7 = aDesign.WorldToScreen(point3d7.X, point3d7.Y, point3d7.Z);
                     screenPoint7.Z = 0;
-                    if (screenPoint7.DistanceTo(screenPoint) < num * ScreenScale)
+                    if (screenPoint7.DistanceTo(screenPoint) < hitRadius * ScreenScale)
                     {
                         aCurrentPoint.X = point3d7.X;
                         aCurrentPoint.Y = point3d7.Y;
@@ -356,7 +356,7 @@ namespace Obdanix.MetaPiping.Draw
                 }
             }
 
-            double num2 = num;
+            double elementHitRadius = hitRadius;
             Segment3D segment3D7 = default(Segment3D);
             Point3D point3d11 = default(Point3D);
             Point3D point3D10 = default(Point3D);
@@ -382,7 +382,7 @@ namespace Obdanix.MetaPiping.Draw
                 point3d11 = aCursorPoint.ProjectTo(segment3D7);
                 point3D10 = aDesign.WorldToScreen(point3d11);
                 point3D10.Z = 0;
-                if (point3D10.DistanceTo(screenPoint) < num2 * ScreenScale)
+                if (point3D10.DistanceTo(screenPoint) < elementHitRadius * ScreenScale)
                 {
                     aCurrentPoint.X = point3d11.X;
                     aCurrentPoint.Y = point3d11.Y;
@@ -401,7 +401,7 @@ namespace Obdanix.MetaPiping.Draw
                 point3d11 = aCurrentPoint.ProjectTo(segment3D7);
                 Point3D screenv2 = aDesign.WorldToScreen(point3d11);
                 screenv2.Z = 0;
-                if (screenv2.DistanceTo(screenPoint) < num2 * ScreenScale)
+                if (screenv2.DistanceTo(screenPoint) < elementHitRadius * ScreenScale)
                 {
                     aCurrentPoint.X = point3d11.X;
                     aCurrentPoint.Y = point3d11.Y;
