@@ -84,8 +84,8 @@ namespace Obdanix.MetaPiping.Draw
             // Normalized only so the exact Equals test against the up and down vectors can match;
             // the cross products below use the raw DL, which is fine because the results are
             // normalized at the end.
-            var temp = new devDept.Geometry.Vector3D(aElement.DL.X, aElement.DL.Y, aElement.DL.Z);
-            temp.Normalize();
+            var direction = new devDept.Geometry.Vector3D(aElement.DL.X, aElement.DL.Y, aElement.DL.Z);
+            direction.Normalize();
 
             XDir = aElement.XDir;
 
@@ -94,7 +94,7 @@ namespace Obdanix.MetaPiping.Draw
             // X axis is used instead.
             if (XDir.Length < 0.001 || double.IsNaN(XDir.Length))
             {
-                if (temp.Equals(aUpVector) || temp.Equals(aDownVector))
+                if (direction.Equals(aUpVector) || direction.Equals(aDownVector))
                 {
                     XDir = new Vector3D(1, 0, 0);
                 }

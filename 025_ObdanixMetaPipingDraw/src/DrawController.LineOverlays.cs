@@ -262,8 +262,7 @@ namespace Obdanix.MetaPiping.Draw
             List<Point3D> point3Ds = new List<Point3D>();
             foreach (var i in aPointList)
             {
-                Point3D temp = m_MainScene.WorldToScreen(i.X, i.Y, i.Z);
-                point3Ds.Add(temp);
+                point3Ds.Add(m_MainScene.WorldToScreen(i.X, i.Y, i.Z));
             }
             Point3D[] vectices = point3Ds.ToArray();
             m_MainScene.RenderContext.DrawLines(vectices);

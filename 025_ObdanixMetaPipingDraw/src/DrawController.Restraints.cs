@@ -15,7 +15,7 @@ namespace Obdanix.MetaPiping.Draw
     public partial class DrawController
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void DrawRestraint(MetaPipingEntities.Model m, MetaPipingEntities.Restraint restraint, Vector3D axisAlignmentVector, Vector3D globalAxisRef, string layerName)
+        private void DrawRestraint(MetaPipingEntities.Model refModel, MetaPipingEntities.Restraint restraint, Vector3D axisAlignmentVector, Vector3D globalAxisRef, string layerName)
         {
             // When this check fails, no symbol is drawn for any restraint.
             if (!TokenizerProcessDescriptor.ValidateExporter(164))
@@ -109,7 +109,7 @@ namespace Obdanix.MetaPiping.Draw
             Media3D.Vector3D localX = new Media3D.Vector3D();
             Media3D.Vector3D localY = new Media3D.Vector3D();
             Media3D.Vector3D localZ = new Media3D.Vector3D();
-            m.GetLocalAxesAtRestraint(restraint, out localX, out localY, out localZ);
+            refModel.GetLocalAxesAtRestraint(restraint, out localX, out localY, out localZ);
 
             string blockName = null;
 

@@ -110,40 +110,40 @@ namespace Obdanix.MetaPiping.Draw
             snapType = SnapType.None;
             Point3D screenPoint = new Point3D(aMouseLocation.X, aDesign.Size.Height - aMouseLocation.Y, 0);
             m_SnapLineColor = DrawLineColor.Black;
-            Point3D point3d1 = new Point3D(startPoint.X, startPoint.Y, startPoint.Z);
-            Point3D point3d2 = new Point3D(startPoint.X, startPoint.Y, startPoint.Z);
-            Point3D point3d3 = new Point3D(startPoint.X, startPoint.Y, startPoint.Z);
-            Point3D point3d4 = new Point3D(0, 0, 0);
-            Point3D point3d5;
-            Point3D point3d6;
-            Point3D point3d7;
+            Point3D xAxisStart = new Point3D(startPoint.X, startPoint.Y, startPoint.Z);
+            Point3D yAxisStart = new Point3D(startPoint.X, startPoint.Y, startPoint.Z);
+            Point3D zAxisStart = new Point3D(startPoint.X, startPoint.Y, startPoint.Z);
+            Point3D overlayScreenPoint = new Point3D(0, 0, 0);
+            Point3D onYAxis;
+            Point3D onZAxis;
+            Point3D workplanePoint;
             // Each reference line runs 10 units from the start point along one world axis. The
             // points projected onto them are the axis-aligned candidates.
-            Segment3D segment3D1 = new Segment3D(point3d1.X, point3d1.Y, point3d1.Z, point3d1.X + 10, point3d1.Y, point3d1.Z);
-            Segment3D segment3D2 = new Segment3D(point3d2.X, point3d2.Y, point3d2.Z, point3d2.X, point3d2.Y + 10, point3d2.Z);
-            Segment3D segment3D3 = new Segment3D(point3d3.X, point3d3.Y, point3d3.Z, point3d3.X, point3d3.Y, point3d3.Z + 10);
+            Segment3D xAxisSegment = new Segment3D(xAxisStart.X, xAxisStart.Y, xAxisStart.Z, xAxisStart.X + 10, xAxisStart.Y, xAxisStart.Z);
+            Segment3D yAxisSegment = new Segment3D(yAxisStart.X, yAxisStart.Y, yAxisStart.Z, yAxisStart.X, yAxisStart.Y + 10, yAxisStart.Z);
+            Segment3D zAxisSegment = new Segment3D(zAxisStart.X, zAxisStart.Y, zAxisStart.Z, zAxisStart.X, zAxisStart.Y, zAxisStart.Z + 10);
             axialIntersection = null;
             // From here on, each test that hits returns at once. The order of the tests is
             // therefore the snap priority: reference node, pipe direction, X, Y and Z axes,
             // work-plane points, extra point, element X, element Y.
-            Point3D point3d8 = aCurrentPoint.ProjectTo(segment3D1);
+            Point3D onXAxis = aCurrentPoint.ProjectTo(xAxisSegment);
             if (isUpAxisZ)
             {
-                point3d5 = aCursorPoint.ProjectTo(segment3D2);
-                point3d6 = aCurrentPoint.ProjectTo(segment3D3);
+                onYAxis = aCursorPoint.ProjectTo(yAxisSegment);
+                onZAxis = aCurrentPoint.ProjectTo(zAxisSegment);
             }
             else
             {
-                point3d5 = aCurrentPoint.ProjectTo(segment3D2);
-                point3d6 = aCursorPoint.ProjectTo(segment3D3);
+                onYAxis = aCurrentPoint.ProjectTo(yAxisSegment);
+                onZAxis = aCursorPoint.ProjectTo(zAxisSegment);
             }
             if (OverlayPoint != null)
             {
-                point3d4 = aDesign.WorldToScreen(OverlayPoint.Coor.X, OverlayPoint.Coor.Y, OverlayPoint.Coor.Z);
-                point3d4.Z = 0;
+                overlayScreenPoint = aDesign.WorldToScreen(OverlayPoint.Coor.X, OverlayPoint.Coor.Y, OverlayPoint.Coor.Z);
+                overlayScreenPoint.Z = 0;
                 // The hit radius is 40 px scaled by ScreenScale, the same radius used for every
                 // candidate below.
-                if (point3d4.DistanceTo(screenPoint) < hitRadius * ScreenScale)
+                if (overlayScreenPoint.DistanceTo(screenPoint) < hitRadius * ScreenScale)
                 {
                     snapType = SnapType.OnNode;
                     aCurrentPoint.X = OverlayPoint.Coor.X;
@@ -162,15 +162,15 @@ namespace Obdanix.MetaPiping.Draw
                 if (!PipeDirection.Equals(AxisX) && !PipeDirection.Equals(AxisY) && !PipeDirection.Equals(AxisZ)
                     && !PipeDirection.Equals(AxisMinusX) && !PipeDirection.Equals(AxisMinusY) && !PipeDirection.Equals(AxisMinusZ))
                 {
-                    Segment3D segment3D6 = new Segment3D(aStartPoint.X, aStartPoint.Y, aStartPoint.Z, aStartPoint.X + PipeDirection.X, aStartPoint.Y + PipeDirection.Y, aStartPoint.Z + PipeDirection.Z);
-                    Point3D point3d10 = aCursorPoint.ProjectTo(segment3D6);
-                    Point3D point3dPipeDirection = aDesign.WorldToScreen(point3d10);
-                    point3dPipeDirection.Z = 0;
-                    if (point3dPipeDirection.DistanceTo(screenPoint) < hitRadius * ScreenScale)
+                    Segment3D pipeDirectionSegment = new Segment3D(aStartPoint.X, aStartPoint.Y, aStartPoint.Z, aStartPoint.X + PipeDirection.X, aStartPoint.Y + PipeDirection.Y, aStartPoint.Z + PipeDirection.Z);
+                    Point3D onPipeDirection = aCursorPoint.ProjectTo(pipeDirectionSegment);
+                    Point3D pipeDirectionScreenPoint = aDesign.WorldToScreen(onPipeDirection);
+                    pipeDirectionScreenPoint.Z = 0;
+                    if (pipeDirectionScreenPoint.DistanceTo(screenPoint) < hitRadius * ScreenScale)
                     {
-                        aCurrentPoint.X = point3d10.X;
-                        aCurrentPoint.Y = point3d10.Y;
-                        aCurrentPoint.Z = point3d10.Z;
+                        aCurrentPoint.X = onPipeDirection.X;
+                        aCurrentPoint.Y = onPipeDirection.Y;
+                        aCurrentPoint.Z = onPipeDirection.Z;
                         snapType = SnapType.AxisAligned;
                         m_SnapLineColor = DrawLineColor.Fuchsia;
                         if (OverlayPoint != null)
@@ -178,19 +178,19 @@ namespace Obdanix.MetaPiping.Draw
                             // Within 0.05 world units the point on the direction line is also
                             // pulled onto the node's coordinates in two axes. Only the first
                             // matching pair of axes is applied.
-                            if (Math.Abs(point3d5.Y - OverlayPoint.Coor.Y) < 0.05 && Math.Abs(point3d6.Z - OverlayPoint.Coor.Z) < 0.05)
+                            if (Math.Abs(onYAxis.Y - OverlayPoint.Coor.Y) < 0.05 && Math.Abs(onZAxis.Z - OverlayPoint.Coor.Z) < 0.05)
                             {
                                 m_SnappedNodeYZ = true; // m_SnappedNodeXY is false
                                 aCurrentPoint.Y = OverlayPoint.Coor.Y;
                                 aCurrentPoint.Z = OverlayPoint.Coor.Z;
                             }
-                            else if (Math.Abs(point3d8.X - OverlayPoint.Coor.X) < 0.05 && Math.Abs(point3d6.Z - OverlayPoint.Coor.Z) < 0.05)
+                            else if (Math.Abs(onXAxis.X - OverlayPoint.Coor.X) < 0.05 && Math.Abs(onZAxis.Z - OverlayPoint.Coor.Z) < 0.05)
                             {
                                 m_SnappedNodeXZ = true;
                                 aCurrentPoint.X = OverlayPoint.Coor.X;
                                 aCurrentPoint.Z = OverlayPoint.Coor.Z;
                             }
-                            else if (Math.Abs(point3d8.X - OverlayPoint.Coor.X) < 0.05 && Math.Abs(point3d5.Y - OverlayPoint.Coor.Y) < 0.05)
+                            else if (Math.Abs(onXAxis.X - OverlayPoint.Coor.X) < 0.05 && Math.Abs(onYAxis.Y - OverlayPoint.Coor.Y) < 0.05)
                             {
                                 m_SnappedNodeXY = true; // m_SnappedNodeYZ is false
                                 aCurrentPoint.X = OverlayPoint.Coor.X;
@@ -244,78 +244,78 @@ namespace Obdanix.MetaPiping.Draw
                     }
                 }
             }
-            Point3D point3D7 = aDesign.WorldToScreen(point3d8);
-            point3D7.Z = 0;
-            if (point3D7.DistanceTo(screenPoint) < hitRadius * ScreenScale)
+            Point3D xAxisScreenPoint = aDesign.WorldToScreen(onXAxis);
+            xAxisScreenPoint.Z = 0;
+            if (xAxisScreenPoint.DistanceTo(screenPoint) < hitRadius * ScreenScale)
             {
                 if (OverlayPoint != null)
                 {
                     // When the X-axis candidate lies within 0.05 of the node's X, it takes the
                     // node's exact X and reports the node in the callback.
-                    if (Math.Abs(point3d8.X - OverlayPoint.Coor.X) < 0.05)
+                    if (Math.Abs(onXAxis.X - OverlayPoint.Coor.X) < 0.05)
                     {
                         snapType = SnapType.OverlayPointXAligned;
                         aCurrentPoint.X = OverlayPoint.Coor.X;
-                        aCurrentPoint.Y = point3d8.Y;
-                        aCurrentPoint.Z = point3d8.Z;
+                        aCurrentPoint.Y = onXAxis.Y;
+                        aCurrentPoint.Z = onXAxis.Z;
                         m_SnapLineColor = DrawLineColor.Red;
                         aOnSnap?.Invoke(snapType, OverlayPoint);
                         return;
                     }
                 }
-                aCurrentPoint.X = point3d8.X;
-                aCurrentPoint.Y = point3d8.Y;
-                aCurrentPoint.Z = point3d8.Z;
+                aCurrentPoint.X = onXAxis.X;
+                aCurrentPoint.Y = onXAxis.Y;
+                aCurrentPoint.Z = onXAxis.Z;
                 snapType = SnapType.XAligned;
                 m_SnapLineColor = DrawLineColor.Red;
                 aOnSnap?.Invoke(snapType, null);
                 return;
             }
-            Point3D point3D8 = aDesign.WorldToScreen(point3d5);
-            point3D8.Z = 0;
-            if (point3D8.DistanceTo(screenPoint) < hitRadius * ScreenScale)
+            Point3D yAxisScreenPoint = aDesign.WorldToScreen(onYAxis);
+            yAxisScreenPoint.Z = 0;
+            if (yAxisScreenPoint.DistanceTo(screenPoint) < hitRadius * ScreenScale)
             {
                 if (OverlayPoint != null)
                 {
-                    if (Math.Abs(point3d5.Y - OverlayPoint.Coor.Y) < 0.05)
+                    if (Math.Abs(onYAxis.Y - OverlayPoint.Coor.Y) < 0.05)
                     {
                         snapType = SnapType.OverlayPointYAligned;
-                        aCurrentPoint.X = point3d5.X;
+                        aCurrentPoint.X = onYAxis.X;
                         aCurrentPoint.Y = OverlayPoint.Coor.Y;
-                        aCurrentPoint.Z = point3d5.Z;
+                        aCurrentPoint.Z = onYAxis.Z;
                         m_SnapLineColor = DrawLineColor.Green;
                         aOnSnap?.Invoke(snapType, OverlayPoint);
                         return;
                     }
                 }
-                aCurrentPoint.X = point3d5.X;
-                aCurrentPoint.Y = point3d5.Y;
-                aCurrentPoint.Z = point3d5.Z;
+                aCurrentPoint.X = onYAxis.X;
+                aCurrentPoint.Y = onYAxis.Y;
+                aCurrentPoint.Z = onYAxis.Z;
                 snapType = SnapType.YAligned;
                 m_SnapLineColor = DrawLineColor.Green;
                 aOnSnap?.Invoke(snapType, null);
                 return;
             }
-            Point3D point3D9 = aDesign.WorldToScreen(point3d6);
-            point3D9.Z = 0;
-            if (point3D9.DistanceTo(screenPoint) < hitRadius * ScreenScale)
+            Point3D zAxisScreenPoint = aDesign.WorldToScreen(onZAxis);
+            zAxisScreenPoint.Z = 0;
+            if (zAxisScreenPoint.DistanceTo(screenPoint) < hitRadius * ScreenScale)
             {
                 if (OverlayPoint != null)
                 {
-                    if (Math.Abs(point3d6.Z - OverlayPoint.Coor.Z) < 0.05)
+                    if (Math.Abs(onZAxis.Z - OverlayPoint.Coor.Z) < 0.05)
                     {
                         snapType = SnapType.OverlayPointZAligned;
-                        aCurrentPoint.X = point3d6.X;
-                        aCurrentPoint.Y = point3d6.Y;
+                        aCurrentPoint.X = onZAxis.X;
+                        aCurrentPoint.Y = onZAxis.Y;
                         aCurrentPoint.Z = OverlayPoint.Coor.Z;
                         m_SnapLineColor = DrawLineColor.Blue;
                         aOnSnap?.Invoke(snapType, OverlayPoint);
                         return;
                     }
                 }
-                aCurrentPoint.X = point3d6.X;
-                aCurrentPoint.Y = point3d6.Y;
-                aCurrentPoint.Z = point3d6.Z;
+                aCurrentPoint.X = onZAxis.X;
+                aCurrentPoint.Y = onZAxis.Y;
+                aCurrentPoint.Z = onZAxis.Z;
                 snapType = SnapType.ZAligned;
                 m_SnapLineColor = DrawLineColor.Blue;
                 aOnSnap?.Invoke(snapType, null);
@@ -326,40 +326,40 @@ namespace Obdanix.MetaPiping.Draw
             // transform. A work plane of None disables this snap.
             if (m_WorkplaneTransformation != null && currentWorkplaneDirection != PlaneDirection.None)
             {
-                int jj = -1;
-                int working_angle = m_WorkplaneCirclePoints.Count;
+                int pointIndex = -1;
+                int pointCount = m_WorkplaneCirclePoints.Count;
                 foreach (Point2D point2d in m_WorkplaneCirclePoints)
                 {
-                    jj++;
-                    point3d7 = new Point3D(point2d.X, point2d.Y, 0);
-                    point3d7.TransformBy(m_WorkplaneTransformation);
-                    Point3D screenPoint7 = aDesign.WorldToScreen(point3d7.X, point3d7.Y, point3d7.Z);
-                    screenPoint7.Z = 0;
-                    if (screenPoint7.DistanceTo(screenPoint) < hitRadius * ScreenScale)
+                    pointIndex++;
+                    workplanePoint = new Point3D(point2d.X, point2d.Y, 0);
+                    workplanePoint.TransformBy(m_WorkplaneTransformation);
+                    Point3D workplaneScreenPoint = aDesign.WorldToScreen(workplanePoint.X, workplanePoint.Y, workplanePoint.Z);
+                    workplaneScreenPoint.Z = 0;
+                    if (workplaneScreenPoint.DistanceTo(screenPoint) < hitRadius * ScreenScale)
                     {
-                        aCurrentPoint.X = point3d7.X;
-                        aCurrentPoint.Y = point3d7.Y;
-                        aCurrentPoint.Z = point3d7.Z;
+                        aCurrentPoint.X = workplanePoint.X;
+                        aCurrentPoint.Y = workplanePoint.Y;
+                        aCurrentPoint.Z = workplanePoint.Z;
                         snapType = SnapType.WorkPlanePointAligned;
 
                         m_SnapLineColor = DrawLineColor.Green;
                         // The angle is index × (360 / count) in integer degrees. For example, 8
                         // points give 45 degrees per step, so index 3 gives 135. With 7 points the
                         // step is truncated to 51.
-                        m_SnappedWorkplaneAngle = jj * (360 / working_angle);
+                        m_SnappedWorkplaneAngle = pointIndex * (360 / pointCount);
                         // The screen position of the snapped point is stored alongside the angle.
-                        m_WorkplaneAngleTextX = screenPoint7.X;
-                        m_WorkplaneAngleTextY = screenPoint7.Y;
-                        aOnSnap?.Invoke(snapType, point3d7);
+                        m_WorkplaneAngleTextX = workplaneScreenPoint.X;
+                        m_WorkplaneAngleTextY = workplaneScreenPoint.Y;
+                        aOnSnap?.Invoke(snapType, workplanePoint);
                         return;
                     }
                 }
             }
 
             double elementHitRadius = hitRadius;
-            Segment3D segment3D7 = default(Segment3D);
-            Point3D point3d11 = default(Point3D);
-            Point3D point3D10 = default(Point3D);
+            Segment3D elementAxisSegment = default(Segment3D);
+            Point3D onElementAxis = default(Point3D);
+            Point3D elementXScreenPoint = default(Point3D);
 
             // When an extra point is set, it is snapped to regardless of the cursor distance and
             // no callback is made. This means the element axis snaps below are reached only when
@@ -378,15 +378,15 @@ namespace Obdanix.MetaPiping.Draw
             // the previous tests only when nothing else matched.
             if (PipeXDir != NullVector)
             {
-                segment3D7 = new Segment3D(startPoint.X, startPoint.Y, startPoint.Z, startPoint.X + PipeXDir.X, startPoint.Y + PipeXDir.Y, startPoint.Z + PipeXDir.Z);
-                point3d11 = aCursorPoint.ProjectTo(segment3D7);
-                point3D10 = aDesign.WorldToScreen(point3d11);
-                point3D10.Z = 0;
-                if (point3D10.DistanceTo(screenPoint) < elementHitRadius * ScreenScale)
+                elementAxisSegment = new Segment3D(startPoint.X, startPoint.Y, startPoint.Z, startPoint.X + PipeXDir.X, startPoint.Y + PipeXDir.Y, startPoint.Z + PipeXDir.Z);
+                onElementAxis = aCursorPoint.ProjectTo(elementAxisSegment);
+                elementXScreenPoint = aDesign.WorldToScreen(onElementAxis);
+                elementXScreenPoint.Z = 0;
+                if (elementXScreenPoint.DistanceTo(screenPoint) < elementHitRadius * ScreenScale)
                 {
-                    aCurrentPoint.X = point3d11.X;
-                    aCurrentPoint.Y = point3d11.Y;
-                    aCurrentPoint.Z = point3d11.Z;
+                    aCurrentPoint.X = onElementAxis.X;
+                    aCurrentPoint.Y = onElementAxis.Y;
+                    aCurrentPoint.Z = onElementAxis.Z;
                     snapType = SnapType.ElementXAligned;
                     m_SnapLineColor = DrawLineColor.Red;
                     return;
@@ -397,15 +397,15 @@ namespace Obdanix.MetaPiping.Draw
             // snapType stays None and the colour stays Black.
             if (PipeYDir != NullVector)
             {
-                segment3D7 = new Segment3D(startPoint.X, startPoint.Y, startPoint.Z, startPoint.X + PipeYDir.X, startPoint.Y + PipeYDir.Y, startPoint.Z + PipeYDir.Z);
-                point3d11 = aCurrentPoint.ProjectTo(segment3D7);
-                Point3D screenv2 = aDesign.WorldToScreen(point3d11);
-                screenv2.Z = 0;
-                if (screenv2.DistanceTo(screenPoint) < elementHitRadius * ScreenScale)
+                elementAxisSegment = new Segment3D(startPoint.X, startPoint.Y, startPoint.Z, startPoint.X + PipeYDir.X, startPoint.Y + PipeYDir.Y, startPoint.Z + PipeYDir.Z);
+                onElementAxis = aCurrentPoint.ProjectTo(elementAxisSegment);
+                Point3D elementYScreenPoint = aDesign.WorldToScreen(onElementAxis);
+                elementYScreenPoint.Z = 0;
+                if (elementYScreenPoint.DistanceTo(screenPoint) < elementHitRadius * ScreenScale)
                 {
-                    aCurrentPoint.X = point3d11.X;
-                    aCurrentPoint.Y = point3d11.Y;
-                    aCurrentPoint.Z = point3d11.Z;
+                    aCurrentPoint.X = onElementAxis.X;
+                    aCurrentPoint.Y = onElementAxis.Y;
+                    aCurrentPoint.Z = onElementAxis.Z;
                     snapType = SnapType.ElementYAligned;
                     m_SnapLineColor = DrawLineColor.Green;
                 }

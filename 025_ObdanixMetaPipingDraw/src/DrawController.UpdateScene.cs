@@ -155,8 +155,8 @@ namespace Obdanix.MetaPiping.Draw
 
             // Plugins are told of the change last, after the bounding box is updated, so they see
             // the finished scene.
-            foreach (var _obs in (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixUpdateSceneObserver>())
-                ((IObdanixUpdateSceneObserver)_obs).SceneUpdated();
+            foreach (var observer in (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixUpdateSceneObserver>())
+                ((IObdanixUpdateSceneObserver)observer).SceneUpdated();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -172,24 +172,24 @@ namespace Obdanix.MetaPiping.Draw
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ApplyColorTextureToMesh(Model model, Element DL, devDept.Geometry.Vector3D AxisDirectionNormal, devDept.Geometry.Vector3D XDirectionNormal, Mesh Mi, Color color)
+        private void ApplyColorTextureToMesh(Model model, Element element, devDept.Geometry.Vector3D AxisDirectionNormal, devDept.Geometry.Vector3D XDirectionNormal, Mesh mesh, Color color)
         {
             // A colour that is not fully opaque gets no texture. The mesh takes the plain colour
             // and is coloured by entity, so the alpha is not lost in a bitmap material.
             if (color.A < 255)
             {
-                Mi.Color = color;
-                Mi.ColorMethod = colorMethodType.byEntity;
+                mesh.Color = color;
+                mesh.ColorMethod = colorMethodType.byEntity;
                 return;
             }
 
             Bitmap DirectionImage = Get1DBitmapFrom1Color(color);
             // The element's one-colour bitmap is registered as a scene material, and the returned
             // name is what ApplyMaterial uses below.
-            string from = AddBitmapToScene(DL, DirectionImage);
+            string materialName = AddBitmapToScene(element, DirectionImage);
 
             double XRotateAngle = 0, YRotateAngle = 0;
-            Obdanix.Helper.Geometry.GetXDirToVectorAngles(DL.DL, model.ZVertical, out XRotateAngle, out YRotateAngle);
+            Obdanix.Helper.Geometry.GetXDirToVectorAngles(element.DL, model.ZVertical, out XRotateAngle, out YRotateAngle);
 
             if (model.ZVertical)
             {
@@ -198,28 +198,28 @@ namespace Obdanix.MetaPiping.Draw
                 // first two in reverse order, so the geometry returns to its pose and only the
                 // texture mapping keeps the turn. Changing the order or the axes of either pair
                 // leaves the mesh rotated.
-                Mi.Rotate(-XRotateAngle, AxisDirectionNormal);
-                Mi.Rotate((Math.PI / 2) - YRotateAngle, devDept.Geometry.Vector3D.AxisY);
-                Mi.ApplyMaterial(from, textureMappingType.Flat, 1, 1);
-                Mi.Rotate((Math.PI / 2) - YRotateAngle, devDept.Geometry.Vector3D.AxisMinusY);
-                Mi.Rotate(-XRotateAngle, XDirectionNormal);
+                mesh.Rotate(-XRotateAngle, AxisDirectionNormal);
+                mesh.Rotate((Math.PI / 2) - YRotateAngle, devDept.Geometry.Vector3D.AxisY);
+                mesh.ApplyMaterial(materialName, textureMappingType.Flat, 1, 1);
+                mesh.Rotate((Math.PI / 2) - YRotateAngle, devDept.Geometry.Vector3D.AxisMinusY);
+                mesh.Rotate(-XRotateAngle, XDirectionNormal);
             }
             else
             {
                 // Same rotate, map, rotate-back sequence for the Y-up case, with the roles of the
                 // two angles swapped relative to the Z-up branch.
-                Mi.Rotate((Math.PI / 2) - XRotateAngle, AxisDirectionNormal);
-                Mi.Rotate(-YRotateAngle, devDept.Geometry.Vector3D.AxisX);
-                Mi.ApplyMaterial(from, textureMappingType.Flat, 1, 1);
-                Mi.Rotate(-YRotateAngle, devDept.Geometry.Vector3D.AxisMinusX);
-                Mi.Rotate((Math.PI / 2) - XRotateAngle, XDirectionNormal);
+                mesh.Rotate((Math.PI / 2) - XRotateAngle, AxisDirectionNormal);
+                mesh.Rotate(-YRotateAngle, devDept.Geometry.Vector3D.AxisX);
+                mesh.ApplyMaterial(materialName, textureMappingType.Flat, 1, 1);
+                mesh.Rotate(-YRotateAngle, devDept.Geometry.Vector3D.AxisMinusX);
+                mesh.Rotate((Math.PI / 2) - XRotateAngle, XDirectionNormal);
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ApplyElementLineColor(Element DL, TexturedLine ML, Color color)
+        private void ApplyElementLineColor(Element element, TexturedLine line, Color color)
         {
-            ML.SetColors(Color.Black);
+            line.SetColors(Color.Black);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -347,8 +347,8 @@ namespace Obdanix.MetaPiping.Draw
 
         private System.Drawing.Color GetDefaultColor(Object aObject)
         {
-            Element le = aObject as Element;
-            if (le != null)
+            Element element = aObject as Element;
+            if (element != null)
             {
                 string elemName = aObject.GetType().ToString();
                 // The type name that matches the CompareExporter token is looked up under the
@@ -359,7 +359,7 @@ namespace Obdanix.MetaPiping.Draw
                 {
                     // ModifyElementColor may change lColor through ref, so the returned colour is
                     // the adjusted one, not the raw dictionary entry.
-                    ModifyElementColor(le, "", ref lColor);
+                    ModifyElementColor(element, "", ref lColor);
                     return lColor;
                 }
             }
