@@ -563,88 +563,88 @@ namespace Obdanix.MetaPiping.Selection
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool IsNearSegment(Point3D p, Point3D p1, Point3D p2, double aThreshold)
         {
-            double num = p2.X - p1.X;
-            double num2 = p2.Y - p1.Y;
-            double num3 = p.X - p1.X;
-            double num4 = p.Y - p1.Y;
-            double num5 = num * num3 + num2 * num4;
+            double segmentX = p2.X - p1.X;
+            double segmentY = p2.Y - p1.Y;
+            double toPointX = p.X - p1.X;
+            double toPointY = p.Y - p1.Y;
+            double projection = segmentX * toPointX + segmentY * toPointY;
             // A projection at or before p1 means p1 is the nearest point of the segment.
-            if (num5 <= 0.0)
+            if (projection <= 0.0)
             {
                 return SquaredDistance(p, p1) <= aThreshold * aThreshold;
             }
-            double num6 = num * num + num2 * num2;
+            double segmentLengthSquared = segmentX * segmentX + segmentY * segmentY;
             // A projection past the full squared length means p2 is the nearest point.
-            if (num6 <= num5)
+            if (segmentLengthSquared <= projection)
             {
                 return SquaredDistance(p, p2) <= aThreshold * aThreshold;
             }
             // This is the fraction along the segment, between 0 and 1. For example, with p1 (0,0),
             // p2 (10,0) and p (4,3), the fraction is 0.4, the foot is (4,0), and the squared
             // distance is 9.
-            double num7 = num5 / num6;
-            double num8 = p1.X + num7 * num;
-            double num9 = p1.Y + num7 * num2;
-            double num10 = p.X - num8;
-            double num11 = p.Y - num9;
-            return num10 * num10 + num11 * num11 <= aThreshold * aThreshold;
+            double fraction = projection / segmentLengthSquared;
+            double footX = p1.X + fraction * segmentX;
+            double footY = p1.Y + fraction * segmentY;
+            double offsetX = p.X - footX;
+            double offsetY = p.Y - footY;
+            return offsetX * offsetX + offsetY * offsetY <= aThreshold * aThreshold;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private double SquaredDistanceToSegment(Point3D p, Point3D p1, Point3D p2)
         {
-            double num = p2.X - p1.X;
-            double num2 = p2.Y - p1.Y;
-            double num3 = p.X - p1.X;
-            double num4 = p.Y - p1.Y;
-            double num5 = num * num3 + num2 * num4;
-            if (num5 <= 0.0)
+            double segmentX = p2.X - p1.X;
+            double segmentY = p2.Y - p1.Y;
+            double toPointX = p.X - p1.X;
+            double toPointY = p.Y - p1.Y;
+            double projection = segmentX * toPointX + segmentY * toPointY;
+            if (projection <= 0.0)
             {
                 return SquaredDistance(p, p1);
             }
-            double num6 = num * num + num2 * num2;
-            if (num6 <= num5)
+            double segmentLengthSquared = segmentX * segmentX + segmentY * segmentY;
+            if (segmentLengthSquared <= projection)
             {
                 return SquaredDistance(p, p2);
             }
-            double num7 = num5 / num6;
-            double num8 = p1.X + num7 * num;
-            double num9 = p1.Y + num7 * num2;
-            double num10 = p.X - num8;
-            double num11 = p.Y - num9;
-            return num10 * num10 + num11 * num11;
+            double fraction = projection / segmentLengthSquared;
+            double footX = p1.X + fraction * segmentX;
+            double footY = p1.Y + fraction * segmentY;
+            double offsetX = p.X - footX;
+            double offsetY = p.Y - footY;
+            return offsetX * offsetX + offsetY * offsetY;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private double SquaredDistance(Point3D object0, Point3D object1)
         {
-            double num = object0.X - object1.X;
-            double num2 = object0.Y - object1.Y;
-            return num * num + num2 * num2;
+            double dx = object0.X - object1.X;
+            double dy = object0.Y - object1.Y;
+            return dx * dx + dy * dy;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool IsInArcBand(Point3D p, Point3D p1, double threshold, Point3D p2, Point3D p3, double aRadius)
         {
-            double num = p.X - p1.X;
-            double num2 = p.Y - p1.Y;
-            double num3 = num * num + num2 * num2;
+            double dx = p.X - p1.X;
+            double dy = p.Y - p1.Y;
+            double distanceSquared = dx * dx + dy * dy;
             double inner = threshold - aRadius;
             double outer = threshold + aRadius;
-            if (num3 < inner * inner)
+            if (distanceSquared < inner * inner)
             {
                 return false;
             }
-            if (num3 > outer * outer)
+            if (distanceSquared > outer * outer)
             {
                 return false;
             }
-            double num4 = p2.X - p1.X;
-            double num5 = p2.Y - p1.Y;
-            double num6 = p3.X - p1.X;
-            double num7 = p3.Y - p1.Y;
-            double cross1 = num4 * num2 - num5 * num;
-            double cross2 = num * num7 - num2 * num6;
+            double startX = p2.X - p1.X;
+            double startY = p2.Y - p1.Y;
+            double endX = p3.X - p1.X;
+            double endY = p3.Y - p1.Y;
+            double cross1 = startX * dy - startY * dx;
+            double cross2 = dx * endY - dy * endX;
             if (!(cross1 >= 0.0))
             {
                 return false;
@@ -655,27 +655,27 @@ namespace Obdanix.MetaPiping.Selection
         [MethodImpl(MethodImplOptions.NoInlining)]
         private double SquaredDistanceToArc(Point3D s, Point3D p, double d, Point3D n1, Point3D n2)
         {
-            double num = s.X - p.X;
-            double num2 = s.Y - p.Y;
-            double num7 = num * num + num2 * num2;
+            double dx = s.X - p.X;
+            double dy = s.Y - p.Y;
+            double distanceSquared = dx * dx + dy * dy;
             // Equals (|s - p| - d) squared. For example, a mouse 30 pixels from the centre of a
             // radius-25 arc gives 25.
-            double num8 = num7 + d * d - 2 * d * Math.Sqrt(num7);
-            double num3 = n1.X - p.X;
-            double num4 = n1.Y - p.Y;
-            double num5 = n2.X - p.X;
-            double num6 = n2.Y - p.Y;
-            double angle = NormalizeAngle(Math.Atan2(num2, num));
-            double start = NormalizeAngle(Math.Atan2(num4, num3));
-            double end = NormalizeAngle(Math.Atan2(num6, num5));
+            double arcDistanceSquared = distanceSquared + d * d - 2 * d * Math.Sqrt(distanceSquared);
+            double startX = n1.X - p.X;
+            double startY = n1.Y - p.Y;
+            double endX = n2.X - p.X;
+            double endY = n2.Y - p.Y;
+            double angle = NormalizeAngle(Math.Atan2(dy, dx));
+            double start = NormalizeAngle(Math.Atan2(startY, startX));
+            double end = NormalizeAngle(Math.Atan2(endY, endX));
             // Outside the angular span, the nearer arc end gives the distance.
             if (IsAngleInRange(angle, start, end))
             {
-                return num8;
+                return arcDistanceSquared;
             }
-            double num9 = (s.X - n1.X) * (s.X - n1.X) + (s.Y - n1.Y) * (s.Y - n1.Y);
-            double num10 = (s.X - n2.X) * (s.X - n2.X) + (s.Y - n2.Y) * (s.Y - n2.Y);
-            return Math.Min(num9, num10);
+            double startDistanceSquared = (s.X - n1.X) * (s.X - n1.X) + (s.Y - n1.Y) * (s.Y - n1.Y);
+            double endDistanceSquared = (s.X - n2.X) * (s.X - n2.X) + (s.Y - n2.Y) * (s.Y - n2.Y);
+            return Math.Min(startDistanceSquared, endDistanceSquared);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1226,41 +1226,41 @@ namespace Obdanix.MetaPiping.Selection
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool FindPath(Element aElement, Node aNode, List<Element> aSubList, out List<Element> list, out bool temp)
+        private bool FindPath(Element aElement, Node aNode, List<Element> aSubList, out List<Element> path, out bool tooLong)
         {
             bool result = false;
-            list = DistinctElements(aSubList);
-            temp = false;
-            // After more than 200 elements the search stops. It reports success and sets temp, so
+            path = DistinctElements(aSubList);
+            tooLong = false;
+            // After more than 200 elements the search stops. It reports success and sets tooLong, so
             // the callers show the length message instead of recursing further.
             if (aSubList.Count > 200)
             {
-                temp = true;
+                tooLong = true;
                 return true;
             }
-            List<Element> list2;
-            List<Node> list3 = GetNeighbours(aElement, aNode, out list2);
-            int num = -1;
-            foreach (Node node in list3)
+            List<Element> neighbourElements;
+            List<Node> neighbourNodes = GetNeighbours(aElement, aNode, out neighbourElements);
+            int index = -1;
+            foreach (Node node in neighbourNodes)
             {
-                num++;
-                Element element = list2[num];
+                index++;
+                Element element = neighbourElements[index];
                 if (!aSubList.Contains(element))
                 {
                     if (m_EndNodes.IndexOf(node) != -1)
                     {
                         result = true;
-                        list.Add(element);
+                        path.Add(element);
                         break;
                     }
                     // Each branch works on its own copy of the path, so a branch that fails leaves
                     // the caller's path unchanged.
-                    List<Element> list4 = DistinctElements(aSubList);
-                    list4.Add(element);
-                    result = FindPath(element, node, list4, out List<Element> list5, out temp);
+                    List<Element> branchPath = DistinctElements(aSubList);
+                    branchPath.Add(element);
+                    result = FindPath(element, node, branchPath, out List<Element> foundPath, out tooLong);
                     if (result)
                     {
-                        list = DistinctElements(list5);
+                        path = DistinctElements(foundPath);
                         break;
                     }
                 }
