@@ -72,23 +72,23 @@ namespace Obdanix.MetaPiping.Draw
             }
             // Current colour list from settings, passed to the dialog together with the built-in
             // defaults.
-            List<string> list1 = obdanixSettingsController.GetSettingData(TokenizerProcessDescriptor.CompareExporter(48), TokenizerProcessDescriptor.CompareExporter(56));
-            List<string> list2 = new List<string>();
+            List<string> colorList = obdanixSettingsController.GetSettingData(TokenizerProcessDescriptor.CompareExporter(48), TokenizerProcessDescriptor.CompareExporter(56));
+            List<string> defaultColorList = new List<string>();
             foreach (KeyValuePair<string, System.Drawing.Color> defaultColor in defaultColors)
             {
                 // Each default colour is formatted from its name and its R, G and B bytes; alpha
                 // is not included.
-                list2.Add(string.Format(TokenizerProcessDescriptor.CompareExporter(44), defaultColor.Key, defaultColor.Value.R, defaultColor.Value.G, defaultColor.Value.B));
+                defaultColorList.Add(string.Format(TokenizerProcessDescriptor.CompareExporter(44), defaultColor.Key, defaultColor.Value.R, defaultColor.Value.G, defaultColor.Value.B));
             }
-            PipingColorWindow pipingColorWindow = new PipingColorWindow(list1, list2);
-            list1 = pipingColorWindow.ShowModal();
+            PipingColorWindow pipingColorWindow = new PipingColorWindow(colorList, defaultColorList);
+            colorList = pipingColorWindow.ShowModal();
             // A null result from the dialog means the edit was abandoned, so settings and model
             // colours stay as they were.
-            if (list1 == null)
+            if (colorList == null)
             {
                 return;
             }
-            obdanixSettingsController.SetSettingData(TokenizerProcessDescriptor.CompareExporter(48), TokenizerProcessDescriptor.CompareExporter(56), list1, ControlType.ColorList);
+            obdanixSettingsController.SetSettingData(TokenizerProcessDescriptor.CompareExporter(48), TokenizerProcessDescriptor.CompareExporter(56), colorList, ControlType.ColorList);
             // Colours on model objects are rebuilt only after the new list has been saved.
             this.InitModelObjectColors();
         }
