@@ -222,15 +222,15 @@ namespace Obdanix.MetaStructure.GridEditor
 			var beam = element as Beam;
 			if (beam != null)
 			{
-				var text = beam.Material.Description + "/" + beam.Section.Description;
+				var currentPair = beam.Material.Description + "/" + beam.Section.Description;
 				// Beam rows list "material/section" pairs. If value is not in the list, IndexOf
 				// returns -1 and the indexer below throws.
 				var index = item.materialSections.IndexOf(value);
 				var spec = gridViewModel.specController.outofspecSpecification.Beams[index];
-				var text2 = spec.MaterialName + "/" + spec.SectionName;
+				var chosenPair = spec.MaterialName + "/" + spec.SectionName;
 				// A command is added only when the text of the chosen pair differs from the beam's
 				// current one, so picking the same entry again adds no undo step.
-				if (text2 != text)
+				if (chosenPair != currentPair)
 				{
 					var specMaterial = gridViewModel.specController.GetMaterialWithSpecBeam(spec);
 					var mKSSpecBeam = gridViewModel.specController.GetMKSSectionWithSpecBeam(spec);
