@@ -31,7 +31,7 @@ namespace Obdanix.MetaPiping.Draw
                     Point3D point3D = aDesign.WorldToScreen(node.Coor.X, node.Coor.Y, node.Coor.Z);
                     // Screen bounds are the control size times ScreenScale, so the test works in
                     // device pixels; a node on the edge at 0 is excluded.
-                    if (point3D.X > 0.0 && point3D.Y > 0.0 && (double)point3D.X < (double)this.ScreenScale * (double)aDesign.ActualWidth && (double)point3D.Y < (double)this.ScreenScale * (double)aDesign.ActualHeight)
+                    if (point3D.X > 0.0 && point3D.Y > 0.0 && point3D.X < this.ScreenScale * aDesign.ActualWidth && point3D.Y < this.ScreenScale * aDesign.ActualHeight)
                     {
                         // Each node appears once in the model's node list, so Add cannot meet a
                         // duplicate key here.
@@ -49,7 +49,7 @@ namespace Obdanix.MetaPiping.Draw
                 else if (this.showNodePoint && ModelHelper.IsNodeLayeredVisible(node, aModel))
                 {
                     Point3D point3D = aDesign.WorldToScreen(node.Coor.X, node.Coor.Y, node.Coor.Z);
-                    if (point3D.X > 0.0 && point3D.Y > 0.0 && (double)point3D.X < (double)this.ScreenScale * (double)aDesign.ActualWidth && (double)point3D.Y < (double)this.ScreenScale * (double)aDesign.ActualHeight)
+                    if (point3D.X > 0.0 && point3D.Y > 0.0 && point3D.X < this.ScreenScale * aDesign.ActualWidth && point3D.Y < this.ScreenScale * aDesign.ActualHeight)
                     {
                         aDesign.RenderContext.SetColorWireframe(aColor, false);
                         aDesign.RenderContext.SetLineSize(1f, true, false);
@@ -79,7 +79,7 @@ namespace Obdanix.MetaPiping.Draw
                 else
                     draw = true;
                 if (draw)
-                    aDesign.Draw3DText((int)((double)current.Value.X + 10.0 * (double)this.ScreenScale), (int)((double)current.Value.Y + 10.0 * (double)this.ScreenScale), current.Key.Name, labelFont, aColor, ContentAlignment.BottomLeft);
+                    aDesign.Draw3DText((int)(current.Value.X + 10.0 * this.ScreenScale), (int)(current.Value.Y + 10.0 * this.ScreenScale), current.Key.Name, labelFont, aColor, ContentAlignment.BottomLeft);
             }
         }
 
@@ -107,9 +107,9 @@ namespace Obdanix.MetaPiping.Draw
                     // taking precedence; otherwise the valve's own mass model over its two end
                     // nodes is used.
                     if (valve.PC != null)
-                        this.DrawMassMarkers(aDesign, aModel, aColor, MassModel.AtStart, valve.Mass, valve.PC, (Core.Node)null);
+                        this.DrawMassMarkers(aDesign, aModel, aColor, MassModel.AtStart, valve.Mass, valve.PC, null);
                     else if (valve.PB != null)
-                        this.DrawMassMarkers(aDesign, aModel, aColor, MassModel.AtStart, valve.Mass, valve.PB, (Core.Node)null);
+                        this.DrawMassMarkers(aDesign, aModel, aColor, MassModel.AtStart, valve.Mass, valve.PB, null);
                     else
                         this.DrawMassMarkers(aDesign, aModel, aColor, valve.MassModel, valve.Mass, valve.Node1, valve.Node2);
                     continue;

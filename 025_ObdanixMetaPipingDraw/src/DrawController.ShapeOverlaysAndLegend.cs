@@ -164,7 +164,7 @@ namespace Obdanix.MetaPiping.Draw
 
             devDept.Geometry.Point3D pt = m_MainScene.WorldToScreen(aX, aY, aZ);
 
-            ((Design3D)(object)m_MainScene).Draw3DText((int)(pt.X + (aDecalX * ScreenScale)), (int)(pt.Y + aDecalY * ScreenScale), aText, new System.Drawing.Font(labelFontName, aSize), aColor, System.Drawing.ContentAlignment.MiddleCenter);
+            ((Design3D)m_MainScene).Draw3DText((int)(pt.X + (aDecalX * ScreenScale)), (int)(pt.Y + aDecalY * ScreenScale), aText, new System.Drawing.Font(labelFontName, aSize), aColor, System.Drawing.ContentAlignment.MiddleCenter);
         }
         /// <summary>
         /// Draws each line with a colour gradient from color1 at pt1 to color2 at pt2. An empty

@@ -38,7 +38,7 @@ namespace Obdanix.MetaPiping.Draw
             this.m_WorkplaneCirclePoints = new List<Point2D>();
             // These are points on a circle of the grid radius, one per angle step. For example, a
             // step of 90 with radius 10 gives (10,0), (0,10), (-10,0) and (0,-10).
-            double _radius = (double)this.m_WorkplaneRadius;
+            double _radius = this.m_WorkplaneRadius;
             double lDegree = Geometry.DegreeToRadian(aStepAngle);
             // Integer division drops any remainder. A step of 0 throws, and a step above 360
             // yields no points.
