@@ -49,7 +49,7 @@ namespace Obdanix.MetaPiping.Draw
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void AddRotationRestraintLines(Block aDecorator, Restraint aRestraint, Vector3D aXDir, Vector3D aYDir,
+        private void AddRotationRestraintLines(Block aBlock, Restraint aRestraint, Vector3D aXDir, Vector3D aYDir,
             double length)
         {
             // A third of the length, so the multiples 1, 2 and 3 below mark points at one third,
@@ -70,11 +70,11 @@ namespace Obdanix.MetaPiping.Draw
             var overlayDecoratorLineF = new Line(2*xPos , 2*yPos , 2*zPos , xPos - rectangleLateral, yPos - rectangleTransverse, zPos - rectangleVertical);
             var overlayThirdLine = new Line(0, 0, 0, 3 * xPos ,3 * yPos ,3 * zPos );
 
-            aDecorator.Entities.Add(overlayThirdLine);
-            aDecorator.Entities.Add(overlayDecoratorLineS);
-            aDecorator.Entities.Add(overlayLineS);
-            aDecorator.Entities.Add(overlayDecoratorLineF);
-            aDecorator.Entities.Add(overlayLineF);
+            aBlock.Entities.Add(overlayThirdLine);
+            aBlock.Entities.Add(overlayDecoratorLineS);
+            aBlock.Entities.Add(overlayLineS);
+            aBlock.Entities.Add(overlayDecoratorLineF);
+            aBlock.Entities.Add(overlayLineF);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

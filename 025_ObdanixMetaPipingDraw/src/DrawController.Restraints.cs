@@ -132,8 +132,7 @@ namespace Obdanix.MetaPiping.Draw
                     // ApplyTransparency only replaces the alpha of the current DefaultColor.
                     if (layerName != "")
                         ApplyTransparency();
-                    DrawStyle nonLinearStyle = drawStyle;
-                    if (nonLinearStyle == DrawStyle.ColoredMesh)
+                    if (drawStyle == DrawStyle.ColoredMesh)
                     {
                         // CreateGapRestraintMesh may return null, and then nothing is drawn for this
                         // restraint.
@@ -141,7 +140,7 @@ namespace Obdanix.MetaPiping.Draw
                         if (decorator != null)
                             AddMesh(decorator);
                     }
-                    else if (nonLinearStyle == DrawStyle.ColoredLine)
+                    else if (drawStyle == DrawStyle.ColoredLine)
                     {
                         Block block = AddRestraintBlock();
                         AddGapRestraintLines(block, nonLinearRestraint, axis, GetPerpendicular(axis, 0.1), size);
@@ -160,12 +159,11 @@ namespace Obdanix.MetaPiping.Draw
                                 restraint.DefaultColor = System.Drawing.Color.Aquamarine;
                                 if (layerName != "")
                                     ApplyTransparency();
-                                DrawStyle translationStyle = drawStyle;
-                                if (translationStyle == DrawStyle.ColoredMesh)
+                                if (drawStyle == DrawStyle.ColoredMesh)
                                 {
                                     AddMesh(CreateTranslationRestraintMesh(m_MainScene, restraint, restraint.Node.Coor, axis, decoratorOffset, size));
                                 }
-                                else if (translationStyle == DrawStyle.ColoredLine)
+                                else if (drawStyle == DrawStyle.ColoredLine)
                                 {
                                     Block block = AddRestraintBlock();
                                     AddTranslationRestraintLines(block, restraint, axis, GetPerpendicular(axis, 0.1), size);
@@ -178,12 +176,11 @@ namespace Obdanix.MetaPiping.Draw
                                 restraint.DefaultColor = System.Drawing.Color.Red;
                                 if (layerName != "")
                                     ApplyTransparency();
-                                DrawStyle rotationStyle = drawStyle;
-                                if (rotationStyle == DrawStyle.ColoredMesh)
+                                if (drawStyle == DrawStyle.ColoredMesh)
                                 {
                                     AddMesh(CreateRotationRestraintMesh(m_MainScene, restraint, restraint.Node.Coor, axis, decoratorOffset, size));
                                 }
-                                else if (rotationStyle == DrawStyle.ColoredLine)
+                                else if (drawStyle == DrawStyle.ColoredLine)
                                 {
                                     Block block = AddRestraintBlock();
                                     AddRotationRestraintLines(block, restraint, axis, GetPerpendicular(axis, 0.1), size);
@@ -196,8 +193,7 @@ namespace Obdanix.MetaPiping.Draw
                                 restraint.DefaultColor = System.Drawing.Color.BurlyWood;
                                 if (layerName != "")
                                     ApplyTransparency();
-                                DrawStyle snubberStyle = drawStyle;
-                                if (snubberStyle == DrawStyle.ColoredMesh)
+                                if (drawStyle == DrawStyle.ColoredMesh)
                                 {
                                     // The snubber spans 4/3 of size from the offset start: a thin
                                     // rod, a narrow sleeve, a wide body and a thin tip. For size
@@ -212,7 +208,7 @@ namespace Obdanix.MetaPiping.Draw
                                     decorator.MergeWith(CreateConeMesh(0.0025, 0.0025, bodyEnd, tipEnd), true, true);
                                     AddMesh(decorator);
                                 }
-                                else if (snubberStyle == DrawStyle.ColoredLine)
+                                else if (drawStyle == DrawStyle.ColoredLine)
                                 {
                                     Block block = AddRestraintBlock();
                                     Media3D.Vector3D perpendicular = GetPerpendicular(axis, 0.1);
@@ -253,8 +249,7 @@ namespace Obdanix.MetaPiping.Draw
                     restraint.DefaultColor = System.Drawing.Color.Khaki;
                     if (layerName != "")
                         ApplyTransparency();
-                    DrawStyle springStyle = drawStyle;
-                    if (springStyle == DrawStyle.ColoredMesh)
+                    if (drawStyle == DrawStyle.ColoredMesh)
                     {
                         Media3D.Point3D rodEnd = decoratorStart + axis * (size / 3);
                         Media3D.Point3D bodyEnd = decoratorStart + axis * size;
@@ -264,7 +259,7 @@ namespace Obdanix.MetaPiping.Draw
                         decorator.MergeWith(CreateConeMesh(0.0025, 0.0025, bodyEnd, tipEnd), true, true);
                         AddMesh(decorator);
                     }
-                    else if (springStyle == DrawStyle.ColoredLine)
+                    else if (drawStyle == DrawStyle.ColoredLine)
                     {
                         Block block = AddRestraintBlock();
                         Media3D.Vector3D perpendicular = GetPerpendicular(axis, 0.1);
@@ -289,8 +284,7 @@ namespace Obdanix.MetaPiping.Draw
                     restraint.DefaultColor = System.Drawing.Color.HotPink;
                     if (layerName != "")
                         ApplyTransparency();
-                    DrawStyle hangerStyle = drawStyle;
-                    if (hangerStyle == DrawStyle.ColoredMesh)
+                    if (drawStyle == DrawStyle.ColoredMesh)
                     {
                         Media3D.Point3D rodEnd = decoratorStart + axis * (size / 3);
                         Media3D.Point3D bodyMiddle = decoratorStart + axis * (2 * size / 3);
@@ -304,7 +298,7 @@ namespace Obdanix.MetaPiping.Draw
                         decorator.MergeWith(CreateConeMesh(0.0025, 0.0025, bodyEnd, tipEnd), true, true);
                         AddMesh(decorator);
                     }
-                    else if (hangerStyle == DrawStyle.ColoredLine)
+                    else if (drawStyle == DrawStyle.ColoredLine)
                     {
                         Block block = AddRestraintBlock();
                         Media3D.Vector3D perpendicular = GetPerpendicular(axis, 0.1);
@@ -381,8 +375,7 @@ namespace Obdanix.MetaPiping.Draw
                     // X and Y. This overrides the normal computed above.
                     normalAxis = localY;
 
-                    DrawStyle plateStyle = drawStyle;
-                    if (plateStyle == DrawStyle.ColoredMesh)
+                    if (drawStyle == DrawStyle.ColoredMesh)
                     {
                         // Block names are the block count at the time of creation, so each new
                         // block gets the next number. The block must be added right away so that
@@ -593,7 +586,7 @@ namespace Obdanix.MetaPiping.Draw
                         MetaPipingEntities.ModelHelper.AddObjectsToEntityMap(restraint, plateReference);
                         ((EyeshotCollection<Entity>)m_MainScene.Entities).Add(plateReference);
                     }
-                    else if (plateStyle == DrawStyle.ColoredLine)
+                    else if (drawStyle == DrawStyle.ColoredLine)
                     {
                         blockName = m_MainScene.Blocks.Count.ToString();
                         Block block = new Block(blockName, 0, 0, 0);
@@ -614,8 +607,7 @@ namespace Obdanix.MetaPiping.Draw
                 // Anchors are drawn 20% larger than the other restraint symbols.
                 size *= 1.2;
 
-                DrawStyle anchorStyle = drawStyle;
-                if (anchorStyle == DrawStyle.ColoredMesh)
+                if (drawStyle == DrawStyle.ColoredMesh)
                 {
                     bool isCylinder = false;
                     Mesh anchorMesh;
@@ -693,7 +685,7 @@ namespace Obdanix.MetaPiping.Draw
                     anchorMesh.TransformBy(new Align3D(sourceOrigin, nodePoint, sourceXPoint, targetXPoint, sourceYPoint, targetYPoint));
                     AddMesh(anchorMesh);
                 }
-                else if (anchorStyle == DrawStyle.ColoredLine)
+                else if (drawStyle == DrawStyle.ColoredLine)
                 {
                     blockName = m_MainScene.Blocks.Count.ToString();
                     Block block = new Block(blockName, 0, 0, 0);
@@ -740,8 +732,7 @@ namespace Obdanix.MetaPiping.Draw
             Media3D.Vector3D[] restraintAxes = { localX, localY, localZ, localX, localY, localZ };
             double[] stiffnesses = { multiRestraint.Kx, multiRestraint.Ky, multiRestraint.Kz, multiRestraint.Krx, multiRestraint.Kry, multiRestraint.Krz };
 
-            DrawStyle multiStyle = drawStyle;
-            if (multiStyle == DrawStyle.ColoredMesh)
+            if (drawStyle == DrawStyle.ColoredMesh)
             {
                 Mesh decorator = null;
                 for (int i = 0; i < 6; i++)
@@ -767,7 +758,7 @@ namespace Obdanix.MetaPiping.Draw
                     return;
                 AddMesh(decorator);
             }
-            else if (multiStyle == DrawStyle.ColoredLine)
+            else if (drawStyle == DrawStyle.ColoredLine)
             {
                 for (int i = 0; i < 6; i++)
                 {
