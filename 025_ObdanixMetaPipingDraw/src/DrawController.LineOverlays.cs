@@ -93,10 +93,8 @@ namespace Obdanix.MetaPiping.Draw
                 double offset = 30;
                 double leaderLength = offset - 10;
 
-                foreach (var item in model.Elements)
+                foreach (var element in model.Elements)
                 {
-                    var element = item;
-
                     // Layer must be checked for null before Layer.Visible is read further down.
                     // The checks run from cheapest to IsElementVisible last.
                     if (element.Layer == null)
@@ -132,10 +130,8 @@ namespace Obdanix.MetaPiping.Draw
                         design.Draw3DText((int)endPoint.X + 2, (int)endPoint.Y, element.Label, new System.Drawing.Font(this.labelFontName, (float)this.labelFontSize), color, System.Drawing.ContentAlignment.MiddleLeft);
                     }
                 }
-                foreach (var item in model.Restraints)
+                foreach (var restraint in model.Restraints)
                 {
-                    var restraint = item;
-
                     // Restraints use the same leader geometry, anchored at the restraint node
                     // instead of a midpoint.
                     if (restraint.Layer.Visible == false)
