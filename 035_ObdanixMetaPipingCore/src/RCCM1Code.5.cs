@@ -1,6 +1,0 @@
-namespace Obdanix.MetaPiping.Core
-{
-    public partial class RCCM1Code : PipingCode
-    {
-    }
-}
