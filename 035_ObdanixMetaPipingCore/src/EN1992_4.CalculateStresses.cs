@@ -29,11 +29,11 @@ namespace Obdanix.MetaPiping.Core
       _anchorPlate = plate;
       _fastener = plate.Fastener;
       _concrete = plate.Concrete;
-      _count = plate.NbFasteners;
+      _fastenerCount = plate.NbFasteners;
       _forceCalculator = AFC;
       _secondaryForceCalculator = AFC;
-      _flag1 = accidental;
-      _flag2 = seismic;
+      _accidental = accidental;
+      _seismic = seismic;
       AnchorResult result = CalculateWithTolerances(Vx, Vy, N, Mx, My, T, NSust, MxSust, MySust);
       stresses = new double[GetStressIDList().Count];
       double[] ratios = { result.ratioMax, result.ratioNs, result.ratioNc, result.ratioNp, result.ratioNpc, result.ratioNsp, result.ratioNcb,
@@ -43,11 +43,11 @@ namespace Obdanix.MetaPiping.Core
     }
 
     /// <summary>Tells a fastener of a group that is not in the matching rigid-plate group.</summary>
-    private sealed class ModelInterpreter
+    private sealed class GroupFilter
     {
       public List<int> groupR;
 
-      internal bool PublishConfig(int fastener)
+      internal bool IsNotInGroup(int fastener)
       {
         return !groupR.Contains(fastener);
       }

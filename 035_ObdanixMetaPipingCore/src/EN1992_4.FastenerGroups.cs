@@ -14,7 +14,7 @@ namespace Obdanix.MetaPiping.Core
         /// uncracked and the uncracked value is nonzero. When PrepareIssuer(528) is false, all
         /// outputs are zero.
         /// </summary>
-        void ForgotStub(out double smin, out double c, out double s, out double cmin)
+        void GetMinimumSpacings(out double smin, out double c, out double s, out double cmin)
         {
             if (AnnotationInterpreter.PrepareIssuer(528)) {
                 smin = _fastener.SminCr;
@@ -49,15 +49,15 @@ namespace Obdanix.MetaPiping.Core
         }
         /// <summary>
         /// Ccrsp takes precedence. For bonded fasteners, a thickness ratio between H1 and H2
-        /// interpolates linearly between Ccrsp1 and Ccrsp2 before scaling by _value16. Any other
+        /// interpolates linearly between Ccrsp1 and Ccrsp2 before scaling by _hef. Any other
         /// type with zero Ccrsp returns 0.
         /// </summary>
-        double FlushStub()
+        double GetSplittingEdgeDistance()
         {
             double ccrsp, ratio;
             if (AnnotationInterpreter.PrepareIssuer(532))
             {
-                return _fastener.Ccrsp2 * _value16;
+                return _fastener.Ccrsp2 * _hef;
             }
 
             ccrsp = _fastener.Ccrsp;
@@ -68,7 +68,7 @@ namespace Obdanix.MetaPiping.Core
 
             if (_fastener.Type == FastenerType.Bonded)
             {
-                ratio = _concrete.Thickness / _value16;
+                ratio = _concrete.Thickness / _hef;
                 if (ratio <= _fastener.H1)
                 {
                     ccrsp = _fastener.Ccrsp1;
@@ -82,24 +82,24 @@ namespace Obdanix.MetaPiping.Core
                     ccrsp = _fastener.Ccrsp1 + (ratio - _fastener.H1) / (_fastener.H2 - _fastener.H1) * (_fastener.Ccrsp2 - _fastener.Ccrsp1);
                 }
 
-                ccrsp *= _value16;
+                ccrsp *= _hef;
 
             }
             else if (_fastener.Type == FastenerType.CastIn)
             {
-                ccrsp = 2 * _value16;
+                ccrsp = 2 * _hef;
             }
 
             return ccrsp;
         }
 
-        double ListStub(double c, double ccr)
+        double EdgeDistanceFactor(double c, double ccr)
         {
             // The edge factor rises from 0.7 at c = 0 to 1 at c = 0.3... reaching 1 once c >= ccr.
             // Example: c/ccr = 0.5 gives 0.85.
             return Math.Min(0.7 + 0.3 * c / ccr, 1);
         }
-        double PopStub(double e, double s) 
+        double EccentricityFactor(double e, double s) 
         {
             // Example: e/s = 0.25 gives 0.8. A zero s gives infinity, and the result then becomes
             // 0.
@@ -109,7 +109,7 @@ namespace Obdanix.MetaPiping.Core
         /// <summary>
         /// Both f and g are floored at 1. Example: n = 4 with tauRk = tauRkc gives f = 1, so g = 1.
         /// </summary>
-        double CreateStub(int n, double s, double ccr, double tauRk, double tauRkc)
+        double BondGroupFactor(int n, double s, double ccr, double tauRk, double tauRkc)
         {
             double f, g;
             if (n <= 1)//单
@@ -129,7 +129,7 @@ namespace Obdanix.MetaPiping.Core
         /// largest listed value keeps that class's factor; below the smallest, interpolation runs
         /// from minPara = 2e7.
         /// </summary>
-        double PatchStub(Fastener fastener, Concrete concrete)
+        double ConcreteStrengthFactor(Fastener fastener, Concrete concrete)
         {
             int j;
             ConcreteClass cl;
@@ -153,7 +153,7 @@ namespace Obdanix.MetaPiping.Core
                 if (!psic.TryGetValue(cl, out value)) continue;
                 double param = Concrete.fck[cl];
                 if (value == 0) continue;
-                if (param <= _value17)
+                if (param <= _concreteStrength)
                 {
                     ret = value;
                     minPara = param;
@@ -166,7 +166,7 @@ namespace Obdanix.MetaPiping.Core
                 }
             }
             if (maxPara == 0) return ret;
-            return ret + (_value17 - minPara) * (psiMax - ret) / (maxPara - minPara);
+            return ret + (_concreteStrength - minPara) * (psiMax - ret) / (maxPara - minPara);
 
 
         }
@@ -175,7 +175,7 @@ namespace Obdanix.MetaPiping.Core
         /// Average spacing along the bottom or top row (0/1) or the left or right column (2/3).
         /// Returns 0 for a single fastener or another anch value.
         /// </summary>
-        double SelectStub(int anch)
+        double AverageSpacing(int anch)
         {
             double ret = 0;
             int row, col, first, last;
@@ -220,19 +220,19 @@ namespace Obdanix.MetaPiping.Core
         /// The spacings are averages over the outer rows and columns. Edge distances come from the
         /// outermost fasteners, and a side flagged v1l, v1r, v2b or v2t counts as infinitely far.
         /// </summary>
-        void RateStub()
+        void SetSpacingsAndEdgeDistances()
         {
             Point p;
             int anchor, ind1, ind2;
 
             if (AnnotationInterpreter.PrepareIssuer(544)) {
-                _value18 = _anchorPlate.n1 <= 1 ? 0 : (SelectStub(0) + SelectStub(1)) / 2;
-                _value19 = _anchorPlate.n2 <= 1 ? 0 : (SelectStub(2) + SelectStub(3)) / 2;
+                _spacingX = _anchorPlate.n1 <= 1 ? 0 : (AverageSpacing(0) + AverageSpacing(1)) / 2;
+                _spacingY = _anchorPlate.n2 <= 1 ? 0 : (AverageSpacing(2) + AverageSpacing(3)) / 2;
 
-                _value24 = Double.PositiveInfinity;
-                _value25 = Double.PositiveInfinity;
-                _value26 = Double.PositiveInfinity;
-                _value27 = Double.PositiveInfinity;
+                _fastenerDistanceLeft = Double.PositiveInfinity;
+                _fastenerDistanceRight = Double.PositiveInfinity;
+                _fastenerDistanceBottom = Double.PositiveInfinity;
+                _fastenerDistanceTop = Double.PositiveInfinity;
 
                 anchor = 0;
                 while (anchor < _anchorPlate.n2)
@@ -241,9 +241,9 @@ namespace Obdanix.MetaPiping.Core
                     ind2 = _anchorPlate.FastenerIndex(anchor, _anchorPlate.n1 - 1);
 
                     p = _anchorPlate.Positions[ind1];
-                    _value24 = Math.Min(_value24, p.X - _value1);
+                    _fastenerDistanceLeft = Math.Min(_fastenerDistanceLeft, p.X - _boundLeft);
                     p = _anchorPlate.Positions[ind2];
-                    _value25 = Math.Min(_value25, _value2 - p.X);
+                    _fastenerDistanceRight = Math.Min(_fastenerDistanceRight, _boundRight - p.X);
 
                     anchor++;
                 }
@@ -254,15 +254,15 @@ namespace Obdanix.MetaPiping.Core
                     ind2 = _anchorPlate.FastenerIndex(_anchorPlate.n2 - 1, i);
 
                     p = _anchorPlate.Positions[ind1];
-                    _value26 = Math.Min(_value26, p.Y - _value3);
+                    _fastenerDistanceBottom = Math.Min(_fastenerDistanceBottom, p.Y - _boundBottom);
                     p = _anchorPlate.Positions[ind2];
-                    _value27 = Math.Min(_value27, _value4 - p.Y);
+                    _fastenerDistanceTop = Math.Min(_fastenerDistanceTop, _boundTop - p.Y);
                 }
 
-                _value20 = _anchorPlate.v1l ? Double.PositiveInfinity : _value24;
-                _value21 = _anchorPlate.v1r ? Double.PositiveInfinity : _value25;
-                _value22 = _anchorPlate.v2b ? Double.PositiveInfinity : _value26;
-                _value23 = _anchorPlate.v2t ? Double.PositiveInfinity : _value27;
+                _edgeDistanceLeft = _anchorPlate.v1l ? Double.PositiveInfinity : _fastenerDistanceLeft;
+                _edgeDistanceRight = _anchorPlate.v1r ? Double.PositiveInfinity : _fastenerDistanceRight;
+                _edgeDistanceBottom = _anchorPlate.v2b ? Double.PositiveInfinity : _fastenerDistanceBottom;
+                _edgeDistanceTop = _anchorPlate.v2t ? Double.PositiveInfinity : _fastenerDistanceTop;
             }
         }
 
@@ -271,16 +271,16 @@ namespace Obdanix.MetaPiping.Core
         /// max(cmax/ccr, smax/(2ccr)). They change only when PrepareIssuer(548) holds and at least
         /// three edges lie closer than ccr.
         /// </summary>
-        void CountStub(ref double scr, ref double ccr)
+        void AdjustForNarrowMember(ref double scr, ref double ccr)
         {
             double cxMax, cyMax, cxMin, cyMin;
             int edges;
             double cmax, smax, factor;
             if (AnnotationInterpreter.PrepareIssuer(548)) {
-                cxMax = Math.Max(_value20, _value21);
-                cyMax = Math.Max(_value22, _value23);
-                cxMin = Math.Min(_value20, _value21);
-                cyMin = Math.Min(_value22, _value23);
+                cxMax = Math.Max(_edgeDistanceLeft, _edgeDistanceRight);
+                cyMax = Math.Max(_edgeDistanceBottom, _edgeDistanceTop);
+                cxMin = Math.Min(_edgeDistanceLeft, _edgeDistanceRight);
+                cyMin = Math.Min(_edgeDistanceBottom, _edgeDistanceTop);
 
                 edges = 0;
                 cmax = 0;
@@ -290,7 +290,7 @@ namespace Obdanix.MetaPiping.Core
                 {
                     edges = 4;
                     cmax = Math.Max(cxMax, cyMax);
-                    smax = Math.Max(_value18, _value19);
+                    smax = Math.Max(_spacingX, _spacingY);
                 }
                 else if (cxMax < ccr)
                 {
@@ -298,7 +298,7 @@ namespace Obdanix.MetaPiping.Core
                     {
                         edges = 3;
                         cmax = Math.Max(cxMax, cyMin);
-                        smax = _value18;
+                        smax = _spacingX;
                     }
                 }
                 else if (cyMax < ccr)
@@ -307,7 +307,7 @@ namespace Obdanix.MetaPiping.Core
                     {
                         edges = 3;
                         cmax = Math.Max(cyMax, cxMin);
-                        smax = _value19;
+                        smax = _spacingY;
                     }
                 }
 
@@ -327,7 +327,7 @@ namespace Obdanix.MetaPiping.Core
         /// PrepareIssuer(552) holds. Indices whose useFactor is at or below ConstantFactor stay
         /// unlabelled (0) and appear in no group.
         /// </summary>
-        List<List<int>> ResetStub(double R, double[] useFactor)
+        List<List<int>> GroupFasteners(double R, double[] useFactor)
         {
             if (AnnotationInterpreter.PrepareIssuer(552))
                 return null;
@@ -338,9 +338,9 @@ namespace Obdanix.MetaPiping.Core
             int[] set;
             ds = 2 * R;
             cnt = 0;
-            set = new int[_count];
+            set = new int[_fastenerCount];
 
-            for (i = 0; i < _count; ++i)
+            for (i = 0; i < _fastenerCount; ++i)
             {
                 set[i] = 0;
                 if (useFactor != null)
@@ -391,7 +391,7 @@ namespace Obdanix.MetaPiping.Core
             for (i = 1; i <= cnt; i++)
             {
                 List<int> li = new List<int>();
-                for (j = 0; j < _count; j++)
+                for (j = 0; j < _fastenerCount; j++)
                 {
                     if (set[j] == i)
                     {
@@ -408,12 +408,12 @@ namespace Obdanix.MetaPiping.Core
         }
 
         /// <summary>
-        /// Per group: fastener count, smallest distance to the bounds _value5,
-        /// _value6, _value7, _value8, projected area, and the offset of the
+        /// Per group: fastener count, smallest distance to the bounds _edgeLeft,
+        /// _edgeRight, _edgeBottom, _edgeTop, projected area, and the offset of the
         /// useFactor-weighted centroid from the plain centroid. When PrepareIssuer(556) is false,
         /// all outputs are zero.
         /// </summary>
-        void LogoutStub(List<int> selected,
+        void GetConeGroupData(List<int> selected,
             double R,
             double[] useFactor,
             out int cnt,
@@ -439,7 +439,7 @@ namespace Obdanix.MetaPiping.Core
                     _xea += x * e;
                     _yea += y * e;
                     sum_e += e;
-                    s_min = Math.Min(s_min, Math.Min(Math.Min(x - _value5, _value6 - x), Math.Min(y - _value7, _value8 - y)));
+                    s_min = Math.Min(s_min, Math.Min(Math.Min(x - _edgeLeft, _edgeRight - x), Math.Min(y - _edgeBottom, _edgeTop - y)));
                 }
                 _xa /= cnt;
                 _ya /= cnt;
@@ -449,7 +449,7 @@ namespace Obdanix.MetaPiping.Core
                 _yea /= sum_e;
                 dx = Math.Abs(_xea - _xa);
                 dy = Math.Abs(_yea - _ya);
-                Area = WriteStub(selected, R);
+                Area = UnionArea(selected, R);
 
 
             }
@@ -471,7 +471,7 @@ namespace Obdanix.MetaPiping.Core
         /// sign so later overlaps correct it. Example: two 100x100 squares overlapping by 50x100
         /// give 10000 + 10000 - 5000 = 15000.
         /// </summary>
-        double WriteStub(List<int> selected, double R)
+        double UnionArea(List<int> selected, double R)
         {
 
             List<Rect> areaList = new List<Rect>();
@@ -481,9 +481,9 @@ namespace Obdanix.MetaPiping.Core
                 var x = _anchorPlate.Positions[i].X;
                 var y = _anchorPlate.Positions[i].Y;
 
-                // Each square is clipped to the edges _value1, _value2,
-                // _value3 and _value4, so the edge-limited area is what gets summed.
-                Rect r = new Rect(Math.Max(x - R, _value1), Math.Min(x + R, _value2), Math.Max(y - R, _value3), Math.Min(y + R, _value4));
+                // Each square is clipped to the edges _boundLeft, _boundRight,
+                // _boundBottom and _boundTop, so the edge-limited area is what gets summed.
+                Rect r = new Rect(Math.Max(x - R, _boundLeft), Math.Min(x + R, _boundRight), Math.Max(y - R, _boundBottom), Math.Min(y + R, _boundTop));
                 Area += r.Area;
                 // Iterates backwards over a copy-free list while appending; new entries land
                 // beyond j and are not revisited in this pass.
@@ -517,7 +517,7 @@ namespace Obdanix.MetaPiping.Core
         /// fasteners are at most 2R apart along that axis. Returns null when PrepareIssuer(560)
         /// holds.
         /// </summary>
-        List<List<int>> QueryStub(int dir, double R, double[] useFactor)
+        List<List<int>> SplitEdgeRuns(int dir, double R, double[] useFactor)
         {
             if (AnnotationInterpreter.PrepareIssuer(560))
                 return null;
@@ -577,11 +577,11 @@ namespace Obdanix.MetaPiping.Core
 
 
         /// <summary>
-        /// One-dimensional form of LogoutStub along X for dir 0/1 and along Y for dir 2/3. selected
+        /// One-dimensional form of GetConeGroupData along X for dir 0/1 and along Y for dir 2/3. selected
         /// is taken as ordered along that axis, so its first and last entries are the ends of the
         /// run.
         /// </summary>
-        void UpdateStub(List<int> selected, int dir, double R, double[] useFactor, out int cnt, out double s_min, out double a_real, out double dc, out double sum_e)
+        void GetEdgeRunData(List<int> selected, int dir, double R, double[] useFactor, out int cnt, out double s_min, out double a_real, out double dc, out double sum_e)
         {
             if (AnnotationInterpreter.PrepareIssuer(564)) {
                 double _xa = 0, _xea = 0;
@@ -607,19 +607,19 @@ namespace Obdanix.MetaPiping.Core
                 {
                     x0 = _anchorPlate.Positions[s].X;
                     x1 = _anchorPlate.Positions[e1].X;
-                    dx0 = x0 - _value1;
-                    dx1 = _value2 - x1;
-                    t0 = x0 - _value5;
-                    t1 = _value6 - x1;
+                    dx0 = x0 - _boundLeft;
+                    dx1 = _boundRight - x1;
+                    t0 = x0 - _edgeLeft;
+                    t1 = _edgeRight - x1;
                 }
                 else
                 {
                     x0 = _anchorPlate.Positions[s].Y;
                     x1 = _anchorPlate.Positions[e1].Y;
-                    dx0 = x0 - _value3;
-                    dx1 = _value4 - x1;
-                    t0 = x0 - _value7;
-                    t1 = _value8 - x1;
+                    dx0 = x0 - _boundBottom;
+                    dx1 = _boundTop - x1;
+                    t0 = x0 - _edgeBottom;
+                    t1 = _edgeTop - x1;
                 }
                 // The real length is the span of the run plus, at each end, the edge distance
                 // capped at 2R. Example: span 200, edges 50 and 400, R 150 gives 200 + 50 + 300 =

@@ -15,7 +15,7 @@ namespace Obdanix.MetaPiping.Core
         /// fields hold their defaults.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private AnchorResult CancelStub(double shearX, double shearY, double axial, double momentX, double momentY, double torsion, double axialSus = 0, double momentXSus = 0, double momentYSus = 0)
+        private AnchorResult CheckFastening(double shearX, double shearY, double axial, double momentX, double momentY, double torsion, double axialSus = 0, double momentXSus = 0, double momentYSus = 0)
         {
             var result = new AnchorResult();
             bool regular = _anchorPlate.CheckRegular();
@@ -70,7 +70,7 @@ namespace Obdanix.MetaPiping.Core
                 return result;
             }
 
-            RateStub();
+            SetSpacingsAndEdgeDistances();
             result.hmin = _fastener.HminCr;
             // The uncracked minimum thickness is used only when concrete is uncracked and a
             // nonzero value is given; otherwise the cracked minimum applies.
@@ -81,14 +81,14 @@ namespace Obdanix.MetaPiping.Core
                 return result;
             }
 
-            ForgotStub(out double smin1, out double cmin1, out double smin2, out double cmin2);
+            GetMinimumSpacings(out double smin1, out double cmin1, out double smin2, out double cmin2);
             // Direction 0 checks spacing and edge along the first axis, direction 1 along the
             // second. The edge check runs even for a single fastener, while the spacing checks are
             // skipped when there is only one fastener in that direction.
             for (int direction = 0; direction < 2; direction++)
             {
-                double spacing = direction == 0 ? _value18 : _value19;
-                double edge = direction == 0 ? Math.Min(_value20, _value21) : Math.Min(_value22, _value23);
+                double spacing = direction == 0 ? _spacingX : _spacingY;
+                double edge = direction == 0 ? Math.Min(_edgeDistanceLeft, _edgeDistanceRight) : Math.Min(_edgeDistanceBottom, _edgeDistanceTop);
                 int count = direction == 0 ? _anchorPlate.n1 : _anchorPlate.n2;
                 if (edge < Math.Min(cmin1, cmin2))
                 {
@@ -121,7 +121,7 @@ namespace Obdanix.MetaPiping.Core
             // Only tensions above ConstantFactor count as tensioned. That count picks the
             // single-fastener or group factors later, and the largest tension together with its
             // index drives the steel check.
-            for (int idx = 0; idx < _count; idx++)
+            for (int idx = 0; idx < _fastenerCount; idx++)
             {
                 if (result.tensions[idx] > ConstantFactor)
                 {
@@ -138,7 +138,7 @@ namespace Obdanix.MetaPiping.Core
             // when a shear lug takes the shear or when there is no shear or torsion at all.
             if (!_anchorPlate.ShearLug && (shearX != 0 || shearY != 0 || torsion != 0))
             {
-                for (int idx = 0; idx < _count; idx++)
+                for (int idx = 0; idx < _fastenerCount; idx++)
                 {
                     double shear = Math.Sqrt(Math.Pow(result.shearxs[idx], 2) + Math.Pow(result.shearys[idx], 2));
                     if (shear > result.VEdh)
@@ -150,35 +150,35 @@ namespace Obdanix.MetaPiping.Core
             }
 
             result.alphagap = 1;
-            // The annular-gap factor applies only when _flag2 is set. An explicit product
+            // The annular-gap factor applies only when _seismic is set. An explicit product
             // value wins; otherwise a hole equal to the fastener diameter gives 1 and any other
             // hole gives 0.5.
-            if (_flag2)
+            if (_seismic)
             {
                 if (_fastener.Alphagap != 0) result.alphagap = _fastener.Alphagap;
                 else result.alphagap = _fastener.D == _anchorPlate.Dh ? 1 : 0.5;
             }
             result.alphaeqs = 1;
-            result.NRks = _flag2 ? result.alphaeqs * _fastener.NRkseq : _fastener.NRks;
-            result.NRds = result.NRks / _value11 / _value9;
+            result.NRks = _seismic ? result.alphaeqs * _fastener.NRkseq : _fastener.NRks;
+            result.NRds = result.NRks / _tensionYms / _tensionFactor;
             result.ratioNs = result.NEdh / result.NRds;
             result.alphaeqVs = 1;
-            if (_flag2) result.alphaeqVs = _count == 1 ? 1 : 0.85;
-            result.k7 = _count == 1 ? 1 : _fastener.K7;
+            if (_seismic) result.alphaeqVs = _fastenerCount == 1 ? 1 : 0.85;
+            result.k7 = _fastenerCount == 1 ? 1 : _fastener.K7;
             // k7 is cut by 20% when the embedment-to-diameter ratio is below 5 and the strength
-            // value _value17 is below 2e7, so shallow anchors in weak concrete lose steel
+            // value _concreteStrength is below 2e7, so shallow anchors in weak concrete lose steel
             // shear capacity.
-            if (_value16 / _fastener.D < 5 && _value17 < 2e7) result.k7 *= 0.8;
-            result.VRks0 = _flag2 ? _fastener.VRkseq : _fastener.VRks;
+            if (_hef / _fastener.D < 5 && _concreteStrength < 2e7) result.k7 *= 0.8;
+            result.VRks0 = _seismic ? _fastener.VRkseq : _fastener.VRks;
             result.VRks = result.alphagap * result.alphaeqVs * result.k7 * result.VRks0;
-            result.VRds = result.VRks / _value12 / _value10;
+            result.VRds = result.VRks / _shearYms / _shearFactor;
             result.ratioVs = result.VEdh / result.VRds;
 
             // The shear is treated as acting without a lever arm when there is no grout, or when
             // the grout is thin (at most half the diameter) and at least as strong as the concrete
             // and at least 3e7. Otherwise bending of the fastener over the lever arm la is
             // checked.
-            result.noLeverArm = _anchorPlate.tgrout == 0 || _anchorPlate.tgrout <= 0.5 * _fastener.D && _anchorPlate.fgrout >= _value17 && _anchorPlate.fgrout >= 3e7;
+            result.noLeverArm = _anchorPlate.tgrout == 0 || _anchorPlate.tgrout <= 0.5 * _fastener.D && _anchorPlate.fgrout >= _concreteStrength && _anchorPlate.fgrout >= 3e7;
             if (!result.noLeverArm)
             {
                 double plateOffset = _anchorPlate.tgrout + _anchorPlate.tp / 2d;
@@ -198,17 +198,17 @@ namespace Obdanix.MetaPiping.Core
             }
             else
             {
-                // Shear interaction runs per fastener with exponent K15 for the _flag2 case
+                // Shear interaction runs per fastener with exponent K15 for the _seismic case
                 // and 2 otherwise. Where a lever arm exists, the ratio is the larger of the
                 // interaction sum and shear over the bending-limited resistance.
                 double shearTotal = Math.Sqrt(shearX * shearX + shearY * shearY);
-                double exponent = _flag2 ? _fastener.K15 : 2;
+                double exponent = _seismic ? _fastener.K15 : 2;
                 // minCos tracks the smallest cosine between each fastener's shear and the total
                 // applied shear. A value below 0.707, which is about 45°, marks fasteners loaded
                 // against the resultant, for example under torsion. With zero total shear it
                 // starts at -1, so the flag is always set.
                 double minCos = shearTotal == 0 ? -1 : 1;
-                for (int idx = 0; idx < _count; idx++)
+                for (int idx = 0; idx < _fastenerCount; idx++)
                 {
                     double shear = Math.Sqrt(Math.Pow(result.shearxs[idx], 2) + Math.Pow(result.shearys[idx], 2));
                     double tension = Math.Abs(result.tensions[idx]);
@@ -223,7 +223,7 @@ namespace Obdanix.MetaPiping.Core
                         // capacity left.
                         moment = Math.Max(_fastener.MRks0 * (1 - tension / result.NRds), 0);
                         shearLever = result.alphagap * result.alphaeqVs * result.alphaM * moment / result.la;
-                        shearLeverDesign = Math.Min(shearLever / _value12 / _value10, result.VRds);
+                        shearLeverDesign = Math.Min(shearLever / _shearYms / _shearFactor, result.VRds);
                         interaction = Math.Max(shear / shearLeverDesign, interaction);
                     }
                     if (interaction > result.ratioNVs)
@@ -243,7 +243,7 @@ namespace Obdanix.MetaPiping.Core
             }
 
             result.alphaeqc = 1;
-            if (_flag2)
+            if (_seismic)
             {
                 // Cast-in fasteners get 1 alone and 0.85 in a group; other types get 0.85 alone
                 // and 0.75 in a group.
@@ -251,28 +251,28 @@ namespace Obdanix.MetaPiping.Core
                 else result.alphaeqc = tensioned == 1 ? 0.85 : 0.75;
             }
             result.ccrN = _fastener.Ccrn;
-            result.hefN = _value16;
-            CountStub(ref result.hefN, ref result.ccrN);
+            result.hefN = _hef;
+            AdjustForNarrowMember(ref result.hefN, ref result.ccrN);
             result.k1 = _concrete.IsCracked ? _fastener.K1Cr : _fastener.K1Ucr;
             // The unit factors turn metres and Pa into the mm and MPa of the empirical formula,
             // and the result is then taken as N. For example k1 = 7.7, a strength of 2.5e7 Pa (25
             // MPa) and an embedment of 0.1 m give 7.7·5·316 ≈ 12,170 N.
-            result.NRkc0 = result.k1 * Math.Sqrt(_value17 * 0.000001) * Math.Pow(result.hefN * 1000, 1.5);
+            result.NRkc0 = result.k1 * Math.Sqrt(_concreteStrength * 0.000001) * Math.Pow(result.hefN * 1000, 1.5);
             result.AcN0 = 4 * Math.Pow(result.ccrN, 2);
-            result.psireN = _concrete.DenseReinforcement ? Math.Min(0.5 + _value16 * 5, 1) : 1;
+            result.psireN = _concrete.DenseReinforcement ? Math.Min(0.5 + _hef * 5, 1) : 1;
             result.zN = 0;
             result.psiMN = 1;
             if (result.compression != 0 && result.tension != 0)
             {
                 result.zN = Math.Sqrt(Math.Pow(result.compresCG.X - result.tensionCG.X, 2) + Math.Pow(result.compresCG.Y - result.tensionCG.Y, 2));
-                double minEdge = Math.Min(Math.Min(_value20, _value21), Math.Min(_value22, _value23));
+                double minEdge = Math.Min(Math.Min(_edgeDistanceLeft, _edgeDistanceRight), Math.Min(_edgeDistanceBottom, _edgeDistanceTop));
                 // The factor for a compression zone under the plate is 1 near an edge, when the
                 // compression/tension ratio is below 0.8, or when the lever arm is at least 1.5
                 // times the embedment. Otherwise it is 2 - z/(1.5·hef), capped at 1.
-                result.psiMN = minEdge < 1.5 * _value16 || result.compression / result.tension < 0.8 || result.zN / _value16 >= 1.5 ? 1 : Math.Min(2 - result.zN / (1.5 * _value16), 1);
+                result.psiMN = minEdge < 1.5 * _hef || result.compression / result.tension < 0.8 || result.zN / _hef >= 1.5 ? 1 : Math.Min(2 - result.zN / (1.5 * _hef), 1);
             }
 
-            var groups = ResetStub(result.ccrN, result.tensions);
+            var groups = GroupFasteners(result.ccrN, result.tensions);
             double[] coneTensions = result.tensions;
             result.flexCorrection = 0;
             result.psiFlex = 1;
@@ -298,16 +298,16 @@ namespace Obdanix.MetaPiping.Core
 
                 if (result.flexCorrection == 1)
                 {
-                    var rigidGroups = ResetStub(result.ccrN, result.tensionsR);
+                    var rigidGroups = GroupFasteners(result.ccrN, result.tensionsR);
                     if (groups.Count != rigidGroups.Count) result.flexCorrection = -2;
                     else
                     {
                         for (int idx = 0; idx < groups.Count; idx++)
                         {
-                            var interpreter = new ModelInterpreter();
+                            var interpreter = new GroupFilter();
                             var group = groups[idx];
                             interpreter.groupR = rigidGroups[idx];
-                            if (group.Count > interpreter.groupR.Count || group.Any(interpreter.PublishConfig))
+                            if (group.Count > interpreter.groupR.Count || group.Any(interpreter.IsNotInGroup))
                             {
                                 result.flexCorrection = 2;
                                 break;
@@ -320,7 +320,7 @@ namespace Obdanix.MetaPiping.Core
                     // the corrected resistance.
                     if (result.flexCorrection > 0)
                     {
-                        result.psiFlex = AwakeStub(result.tensionsR, result.tensions);
+                        result.psiFlex = MinAreaRatio(result.tensionsR, result.tensions);
                         if (result.psiFlex > 0)
                         {
                             groups = rigidGroups;
@@ -339,9 +339,9 @@ namespace Obdanix.MetaPiping.Core
             // stored next to it.
             foreach (var group in groups)
             {
-                LogoutStub(group, result.ccrN, coneTensions, out int _, out double edgeMin, out double area, out double ecc1, out double ecc2, out double groupTension);
-                double psis = ListStub(edgeMin, result.ccrN);
-                double psiec = PopStub(ecc1, result.ccrN) * PopStub(ecc2, result.ccrN);
+                GetConeGroupData(group, result.ccrN, coneTensions, out int _, out double edgeMin, out double area, out double ecc1, out double ecc2, out double groupTension);
+                double psis = EdgeDistanceFactor(edgeMin, result.ccrN);
+                double psiec = EccentricityFactor(ecc1, result.ccrN) * EccentricityFactor(ecc2, result.ccrN);
                 double resistance = result.alphaeqc * result.NRkc0 * area / result.AcN0 * psis * result.psireN * psiec * result.psiMN;
                 if (result.flexCorrection > 0)
                 {
@@ -352,7 +352,7 @@ namespace Obdanix.MetaPiping.Core
                         if (result.tensions[group[idx]] > 0) groupTension += result.tensions[group[idx]];
                     }
                 }
-                double design = resistance / _value13 / _value9;
+                double design = resistance / _ymc / _tensionFactor;
                 double ratio = groupTension / design;
                 if (ratio > result.ratioNc)
                 {
@@ -370,12 +370,12 @@ namespace Obdanix.MetaPiping.Core
                 }
             }
 
-            result.psic = PatchStub(_fastener, _concrete);
+            result.psic = ConcreteStrengthFactor(_fastener, _concrete);
             double pullout = _concrete.IsCracked ? _fastener.NrkpCr * result.psic : _fastener.NrkpUcr * result.psic;
             double bondStrength = 0;
             if (_fastener.Type == FastenerType.Bonded)
                 bondStrength = _concrete.IsCracked ? _fastener.TauRkCr * result.psic : _fastener.TauRkUcr * result.psic;
-            if (_flag2)
+            if (_seismic)
             {
                 result.alphaeqp = tensioned == 1 ? 1 : 0.85;
                 result.NRkp = _fastener.NRkpeq;
@@ -390,7 +390,7 @@ namespace Obdanix.MetaPiping.Core
             // strength.
             if (_fastener.Type == FastenerType.CastIn && result.NRkp == 0)
             {
-                pullout = (_concrete.IsCracked ? 7.5 : 10.5) * _fastener.Ah * _value17;
+                pullout = (_concrete.IsCracked ? 7.5 : 10.5) * _fastener.Ah * _concreteStrength;
                 result.NRkp = pullout;
             }
             result.NRkp *= result.alphaeqp;
@@ -398,7 +398,7 @@ namespace Obdanix.MetaPiping.Core
             // zero.
             if (result.NRkp != 0)
             {
-                result.NRdp = result.NRkp / _value15 / _value9;
+                result.NRdp = result.NRkp / _ymp / _tensionFactor;
                 result.ratioNp = result.NEdh / result.NRdp;
                 result.groupNp = result.groupNs;
             }
@@ -407,7 +407,7 @@ namespace Obdanix.MetaPiping.Core
             if (_fastener.Type == FastenerType.Bonded && bondStrength != 0)
             {
                 result.alphaeqpc = 1;
-                if (_flag2) result.alphaeqpc = tensioned == 1 ? 1 : 0.85;
+                if (_seismic) result.alphaeqpc = tensioned == 1 ? 1 : 0.85;
                 // The sustained share is the sustained peak over the design peak, capped at 1. Up
                 // to PsiSus0 the bond is unreduced; above it the bond drops one-for-one. For
                 // example, PsiSus0 = 0.6 and a share of 0.8 give 0.8.
@@ -415,33 +415,33 @@ namespace Obdanix.MetaPiping.Core
                 result.psisus = result.alphasus <= _fastener.PsiSus0 ? 1 : _fastener.PsiSus0 + 1 - result.alphasus;
                 double ccrLimit = 7.3 * _fastener.D * Math.Sqrt(result.psisus * _fastener.TauRkUcr * 1e-06);
                 // The bond cone half-width is half the smaller of the bond-based distance and
-                // 3·hef. It is recomputed if CountStub reduced the embedment.
-                result.ccrNp = Math.Min(ccrLimit, 3 * _value16) / 2;
-                result.hefNp = _value16;
-                CountStub(ref result.hefNp, ref result.ccrNp);
-                if (result.hefNp != _value16) result.ccrNp = Math.Min(ccrLimit, 3 * result.hefNp) / 2;
+                // 3·hef. It is recomputed if AdjustForNarrowMember reduced the embedment.
+                result.ccrNp = Math.Min(ccrLimit, 3 * _hef) / 2;
+                result.hefNp = _hef;
+                AdjustForNarrowMember(ref result.hefNp, ref result.ccrNp);
+                if (result.hefNp != _hef) result.ccrNp = Math.Min(ccrLimit, 3 * result.hefNp) / 2;
                 combinedPullout = result.psisus * bondStrength * Math.PI * _fastener.D * result.hefNp;
-                result.tauRk = _flag2 ? _fastener.TauRkeq : bondStrength;
+                result.tauRk = _seismic ? _fastener.TauRkeq : bondStrength;
                 result.NRkp0 = result.psisus * result.tauRk * Math.PI * _fastener.D * result.hefNp;
                 result.ApN0 = 4 * Math.Pow(result.ccrNp, 2);
                 result.sAvg = 0;
                 // sAvg is the spacing averaged over the gaps in both directions. For example, 3×2
                 // fasteners at 0.2 and 0.3 give (2·0.2 + 1·0.3)/3 ≈ 0.233.
-                if (_count > 1)
-                    result.sAvg = ((_anchorPlate.n1 - 1) * _value18 + (_anchorPlate.n2 - 1) * _value19) / (_anchorPlate.n1 + _anchorPlate.n2 - 2);
+                if (_fastenerCount > 1)
+                    result.sAvg = ((_anchorPlate.n1 - 1) * _spacingX + (_anchorPlate.n2 - 1) * _spacingY) / (_anchorPlate.n1 + _anchorPlate.n2 - 2);
                 result.k3 = _concrete.IsCracked ? 7.7 : 11;
                 // This is the bond stress at which the concrete cone governs, converted back into
                 // the units of tauRk.
-                result.tauRkc = result.k3 * Math.Sqrt(result.hefNp * _value17 * 0.001) / (Math.PI * _fastener.D) * 1000;
+                result.tauRkc = result.k3 * Math.Sqrt(result.hefNp * _concreteStrength * 0.001) / (Math.PI * _fastener.D) * 1000;
 
-                foreach (var group in ResetStub(result.ccrNp, result.tensions))
+                foreach (var group in GroupFasteners(result.ccrNp, result.tensions))
                 {
-                    LogoutStub(group, result.ccrNp, result.tensions, out int count, out double edgeMin, out double area, out double ecc1, out double ecc2, out double groupTension);
-                    double psig = CreateStub(count, result.sAvg, result.ccrNp, bondStrength, result.tauRkc);
-                    double psis = ListStub(edgeMin, result.ccrNp);
-                    double psiec = PopStub(ecc1, result.ccrNp) * PopStub(ecc2, result.ccrNp);
+                    GetConeGroupData(group, result.ccrNp, result.tensions, out int count, out double edgeMin, out double area, out double ecc1, out double ecc2, out double groupTension);
+                    double psig = BondGroupFactor(count, result.sAvg, result.ccrNp, bondStrength, result.tauRkc);
+                    double psis = EdgeDistanceFactor(edgeMin, result.ccrNp);
+                    double psiec = EccentricityFactor(ecc1, result.ccrNp) * EccentricityFactor(ecc2, result.ccrNp);
                     double resistance = result.alphaeqpc * result.NRkp0 * area / result.ApN0 * psig * psis * result.psireN * psiec;
-                    double design = resistance / _value15 / _value9;
+                    double design = resistance / _ymp / _tensionFactor;
                     double ratio = groupTension / design;
                     if (ratio > result.ratioNpc)
                     {
@@ -464,10 +464,10 @@ namespace Obdanix.MetaPiping.Core
             if (!_concrete.SplittingReinforcement)
             {
                 result.alphaeqsp = 1;
-                if (_flag2) result.alphaeqsp = tensioned == 1 ? 1 : 0.85;
-                result.ccrNsp = FlushStub();
-                result.hefNsp = _value16;
-                CountStub(ref result.hefNsp, ref result.ccrNsp);
+                if (_seismic) result.alphaeqsp = tensioned == 1 ? 1 : 0.85;
+                result.ccrNsp = GetSplittingEdgeDistance();
+                result.hefNsp = _hef;
+                AdjustForNarrowMember(ref result.hefNsp, ref result.ccrNsp);
                 result.NRksp0 = _fastener.NRksp0;
                 // With no product splitting value, the basic splitting resistance falls back to
                 // the smaller of pull-out (or bond for bonded anchors) and the cone. If neither
@@ -479,22 +479,22 @@ namespace Obdanix.MetaPiping.Core
                 }
                 result.AcNsp0 = 4 * Math.Pow(result.ccrNsp, 2);
 
-                foreach (var group in ResetStub(result.ccrNsp, result.tensions))
+                foreach (var group in GroupFasteners(result.ccrNsp, result.tensions))
                 {
-                    LogoutStub(group, result.ccrNsp, result.tensions, out int count, out double edgeMin, out double area, out double ecc1, out double ecc2, out double groupTension);
+                    GetConeGroupData(group, result.ccrNsp, result.tensions, out int count, out double edgeMin, out double area, out double ecc1, out double ecc2, out double groupTension);
                     double edgeFactor = count > 1 ? 1.2 : 1;
                     // A group whose edge is wide enough (1.2·ccr for groups, 1·ccr for single
                     // fasteners) and whose member is thick enough needs no splitting check.
                     if (edgeMin >= edgeFactor * result.ccrNsp && _concrete.Thickness >= result.hmin) continue;
-                    double psis = ListStub(edgeMin, result.ccrNsp);
-                    double psiec = PopStub(ecc1, result.ccrNsp) * PopStub(ecc2, result.ccrNsp);
+                    double psis = EdgeDistanceFactor(edgeMin, result.ccrNsp);
+                    double psiec = EccentricityFactor(ecc1, result.ccrNsp) * EccentricityFactor(ecc2, result.ccrNsp);
                     // The thickness factor is (h/hmin)^(2/3), but it may not exceed the edge-based
                     // limit, which itself lies between 1 and 2.
-                    double psihLimit = Math.Max(1, Math.Pow((_value16 + 1.5 * edgeMin) / result.hmin, 2d / 3d));
+                    double psihLimit = Math.Max(1, Math.Pow((_hef + 1.5 * edgeMin) / result.hmin, 2d / 3d));
                     psihLimit = Math.Min(psihLimit, 2);
                     double psih = Math.Min(Math.Pow(_concrete.Thickness / result.hmin, 2d / 3d), psihLimit);
                     double resistance = result.alphaeqsp * result.NRksp0 * area / result.AcNsp0 * psis * result.psireN * psiec * psih;
-                    double design = resistance / _value14 / _value9;
+                    double design = resistance / _ymsp / _tensionFactor;
                     double ratio = groupTension / design;
                     if (ratio > result.ratioNsp)
                     {
@@ -517,29 +517,29 @@ namespace Obdanix.MetaPiping.Core
             if (_fastener.Type == FastenerType.CastIn)
             {
                 result.alphaeqcb = 1;
-                if (_flag2) result.alphaeqcb = tensioned == 1 ? 1 : 0.85;
+                if (_seismic) result.alphaeqcb = tensioned == 1 ? 1 : 0.85;
                 for (int edgeIndex = 0; edgeIndex < 4; edgeIndex++)
                 {
-                    double edge = edgeIndex == 0 ? _value22 : edgeIndex == 1 ? _value23 : edgeIndex == 2 ? _value20 : _value21;
+                    double edge = edgeIndex == 0 ? _edgeDistanceBottom : edgeIndex == 1 ? _edgeDistanceTop : edgeIndex == 2 ? _edgeDistanceLeft : _edgeDistanceRight;
                     // Blow-out is checked only against edges closer than half the embedment depth.
-                    if (edge > 0.5 * _value16) continue;
-                    double otherEdge = SelectStub(edgeIndex);
-                    double depth = Math.Min(_concrete.Thickness - _value16, 2 * edge);
-                    foreach (var group in QueryStub(edgeIndex, 2 * edge, result.tensions))
+                    if (edge > 0.5 * _hef) continue;
+                    double otherEdge = AverageSpacing(edgeIndex);
+                    double depth = Math.Min(_concrete.Thickness - _hef, 2 * edge);
+                    foreach (var group in SplitEdgeRuns(edgeIndex, 2 * edge, result.tensions))
                     {
-                        UpdateStub(group, edgeIndex, edge, result.tensions, out int count, out double edge2, out double width, out double ecc, out double groupTension);
+                        GetEdgeRunData(group, edgeIndex, edge, result.tensions, out int count, out double edge2, out double width, out double ecc, out double groupTension);
                         double area = width * (2 * edge + depth);
                         result.k5 = _concrete.IsCracked ? 5.7 : 12.2;
-                        double basic = result.k5 * edge * 1000 * Math.Sqrt(_fastener.Ah * _value17);
+                        double basic = result.k5 * edge * 1000 * Math.Sqrt(_fastener.Ah * _concreteStrength);
                         double area0 = 16 * Math.Pow(edge, 2);
-                        double psis = ListStub(edge2, 2 * edge);
+                        double psis = EdgeDistanceFactor(edge2, 2 * edge);
                         // The group factor runs from √n when the fasteners are tightly spaced down
                         // to 1 once the spacing reaches 4c. For example, n = 4 with the spacing
                         // equal to c gives 2 - 0.25 = 1.75.
                         double psig = Math.Max(Math.Sqrt((double)count) + (1 - Math.Sqrt((double)count)) * Math.Min(otherEdge, 4 * edge) / (4 * edge), 1);
-                        double psiec = PopStub(ecc, 2 * edge);
+                        double psiec = EccentricityFactor(ecc, 2 * edge);
                         double resistance = result.alphaeqcb * basic * area / area0 * psis * psig * psiec;
-                        double design = resistance / _value13 / _value9;
+                        double design = resistance / _ymc / _tensionFactor;
                         double ratio = groupTension / design;
                         if (ratio > result.ratioNcb)
                         {
@@ -566,15 +566,15 @@ namespace Obdanix.MetaPiping.Core
             if (result.VEdh != 0)
             {
                 result.alphaeqVcp = 1;
-                if (_flag2)
+                if (_seismic)
                 {
                     if (_fastener.Type == FastenerType.CastIn)
                     {
-                        result.alphaeqVcp = _count == 1 ? 1 : 0.85;
+                        result.alphaeqVcp = _fastenerCount == 1 ? 1 : 0.85;
                     }
                     else
                     {
-                        result.alphaeqVcp = _count == 1 ? 0.85 : 0.75;
+                        result.alphaeqVcp = _fastenerCount == 1 ? 0.85 : 0.75;
                     }
                 }
                 double[] pryoutResist = new double[2];
@@ -596,8 +596,8 @@ namespace Obdanix.MetaPiping.Core
                                 // bond resistance.
                                 if (mode == 1 && (_fastener.Type != FastenerType.Bonded || combinedPullout == 0)) break;
                                 double ccr = mode == 0 ? result.ccrN : result.ccrNp;
-                                ReflectStub(ccr, row, col, out double area, out double edgeMin);
-                                double psis = ListStub(edgeMin, ccr);
+                                GridAnchorArea(ccr, row, col, out double area, out double edgeMin);
+                                double psis = EdgeDistanceFactor(edgeMin, ccr);
                                 double basic;
                                 double tensionResist;
                                 if (mode == 0)
@@ -611,7 +611,7 @@ namespace Obdanix.MetaPiping.Core
                                     tensionResist = combinedPullout * area / result.ApN0 * psis * result.psireN;
                                 }
                                 double resistance = result.alphagap * result.alphaeqVcp * _fastener.K8 * tensionResist;
-                                double design = resistance / _value13 / _value10;
+                                double design = resistance / _ymc / _shearFactor;
                                 double shear = Math.Sqrt(Math.Pow(result.shearxs[fastener], 2) + Math.Pow(result.shearys[fastener], 2));
                                 double ratio = shear / design;
                                 if (ratio > result.ratioVcp)
@@ -629,7 +629,7 @@ namespace Obdanix.MetaPiping.Core
                                     result.ratioVcp = ratio;
                                     result.groupVcp = new List<int>() { fastener };
                                 }
-                                if (_count == 2 && ratio > pryoutRatios[fastener])
+                                if (_fastenerCount == 2 && ratio > pryoutRatios[fastener])
                                 {
                                     pryoutResist[fastener] = resistance;
                                     pryoutRatios[fastener] = ratio;
@@ -644,10 +644,10 @@ namespace Obdanix.MetaPiping.Core
                     {
                         if (mode == 1 && (_fastener.Type != FastenerType.Bonded || combinedPullout == 0)) break;
                         double ccr = mode == 0 ? result.ccrN : result.ccrNp;
-                        foreach (var group in ResetStub(ccr, null))
+                        foreach (var group in GroupFasteners(ccr, null))
                         {
-                            FillStub(group, ccr, result.shearxs, result.shearys, out int count, out double edgeMin, out double area, out double ecc, out double groupShear);
-                            double psiec = PopStub(ecc, ccr);
+                            GetShearGroupData(group, ccr, result.shearxs, result.shearys, out int count, out double edgeMin, out double area, out double ecc, out double groupShear);
+                            double psiec = EccentricityFactor(ecc, ccr);
                             double psig;
                             double psis;
                             double basic;
@@ -657,19 +657,19 @@ namespace Obdanix.MetaPiping.Core
                                 // psig is stored as 0 for the concrete mode, where no group factor
                                 // applies.
                                 psig = 0;
-                                psis = ListStub(edgeMin, result.ccrN);
+                                psis = EdgeDistanceFactor(edgeMin, result.ccrN);
                                 basic = result.NRkc0;
                                 tensionResist = result.NRkc0 * area / result.AcN0 * psis * result.psireN * psiec;
                             }
                             else
                             {
-                                psig = CreateStub(count, result.sAvg, result.ccrNp, bondStrength, result.tauRkc);
-                                psis = ListStub(edgeMin, result.ccrNp);
+                                psig = BondGroupFactor(count, result.sAvg, result.ccrNp, bondStrength, result.tauRkc);
+                                psis = EdgeDistanceFactor(edgeMin, result.ccrNp);
                                 basic = combinedPullout;
                                 tensionResist = combinedPullout * area / result.ApN0 * psig * psis * result.psireN * psiec;
                             }
                             double resistance = result.alphagap * result.alphaeqVcp * _fastener.K8 * tensionResist;
-                            double design = resistance / _value13 / _value10;
+                            double design = resistance / _ymc / _shearFactor;
                             double ratio = groupShear / design;
                             if (ratio > result.ratioVcp)
                             {
@@ -692,10 +692,10 @@ namespace Obdanix.MetaPiping.Core
                 }
 
                 result.alphaeqVc = 1;
-                if (_flag2) result.alphaeqVc = _count == 1 ? 1 : 0.85;
+                if (_seismic) result.alphaeqVc = _fastenerCount == 1 ? 1 : 0.85;
                 // Edges closer than this minimum are flagged with error -1 when a lever arm
                 // exists, but the check goes on.
-                result.cminShear = Math.Max(10 * _value16, 60 * _fastener.DNom);
+                result.cminShear = Math.Max(10 * _hef, 60 * _fastener.DNom);
                 result.k9 = _concrete.IsCracked ? 1.7 : 2.4;
                 result.lf = _fastener.Lf;
                 if (_fastener.DNom <= 0.024) result.lf = Math.Min(result.lf, 12 * _fastener.DNom);
@@ -709,18 +709,18 @@ namespace Obdanix.MetaPiping.Core
                 double[] cornerRatios = new double[2];
                 for (int edgeIndex = 0; edgeIndex < 4; edgeIndex++)
                 {
-                    double edge = edgeIndex == 0 ? _value22 : edgeIndex == 1 ? _value23 : edgeIndex == 2 ? _value20 : _value21;
+                    double edge = edgeIndex == 0 ? _edgeDistanceBottom : edgeIndex == 1 ? _edgeDistanceTop : edgeIndex == 2 ? _edgeDistanceLeft : _edgeDistanceRight;
                     // An infinite edge distance means there is no edge, so there is no edge
                     // failure there.
                     if (double.IsInfinity(edge)) continue;
-                    double spacing = SelectStub(edgeIndex);
+                    double spacing = AverageSpacing(edgeIndex);
                     if (edge < result.cminShear && !result.noLeverArm) result.error = -1;
                     if (spacing != 0 && spacing < 4 * _fastener.DNom)
                     {
                         result.error = 6;
                         return result;
                     }
-                    double otherEdge = edgeIndex <= 1 ? Math.Max(_value20, _value21) : Math.Max(_value22, _value23);
+                    double otherEdge = edgeIndex <= 1 ? Math.Max(_edgeDistanceLeft, _edgeDistanceRight) : Math.Max(_edgeDistanceBottom, _edgeDistanceTop);
                     // In narrow, thin members the edge distance used is raised to the largest of
                     // the other edge over 1.5, the thickness over 1.5, and the smaller of the
                     // spacing and 3c, divided by 3.
@@ -732,7 +732,7 @@ namespace Obdanix.MetaPiping.Core
                     }
                     double area0 = 4.5 * edge * edge;
                     double psih = Math.Max(Math.Sqrt(1.5 * edge / _concrete.Thickness), 1);
-                    foreach (var group in QueryStub(edgeIndex, 1.5 * edge, null))
+                    foreach (var group in SplitEdgeRuns(edgeIndex, 1.5 * edge, null))
                     {
                         double width = 0;
                         double ecc = 0;
@@ -740,13 +740,13 @@ namespace Obdanix.MetaPiping.Core
                         double shearPerp = 0;
                         double shearPar = 0;
                         int corner = 0;
-                        StopStub(group, edgeIndex, edge, result.cminShear, shearX, shearY, result.shearxs, result.shearys, result.torsionxs, result.torsionys, ref corner, ref edge2, ref width, ref ecc, ref shearPerp, ref shearPar);
+                        GetEdgeSideData(group, edgeIndex, edge, result.cminShear, shearX, shearY, result.shearxs, result.shearys, result.torsionxs, result.torsionys, ref corner, ref edge2, ref width, ref ecc, ref shearPerp, ref shearPar);
                         if (shearPerp == 0 && shearPar == 0) continue;
                         double alpha = ConstantFactor * Math.Sqrt(result.lf / edge);
                         double beta = ConstantFactor * Math.Pow(_fastener.DNom / edge, 0.2);
-                        double basic = result.k9 * Math.Pow(_fastener.DNom * 1000, alpha) * Math.Pow(result.lf * 1000, beta) * Math.Sqrt(_value17 * 1e-06) * Math.Pow(edge * 1000, 1.5);
+                        double basic = result.k9 * Math.Pow(_fastener.DNom * 1000, alpha) * Math.Pow(result.lf * 1000, beta) * Math.Sqrt(_concreteStrength * 1e-06) * Math.Pow(edge * 1000, 1.5);
                         double area = width * Math.Min(1.5 * edge, _concrete.Thickness);
-                        double psis = ListStub(edge2, 1.5 * edge);
+                        double psis = EdgeDistanceFactor(edge2, 1.5 * edge);
                         double shear = Math.Sqrt(shearPerp * shearPerp + shearPar * shearPar);
                         // Perpendicular and parallel shear set the load angle. Pure parallel shear
                         // gives psialpha = 2, and the eccentricity is projected onto the
@@ -754,10 +754,10 @@ namespace Obdanix.MetaPiping.Core
                         double cosAngle = shearPerp / shear;
                         double sinAngle = Math.Abs(shearPar / shear);
                         ecc *= cosAngle;
-                        double psiec = PopStub(ecc, 1.5 * edge);
+                        double psiec = EccentricityFactor(ecc, 1.5 * edge);
                         double psialpha = Math.Sqrt(1 / (cosAngle * cosAngle + 0.25 * sinAngle * sinAngle));
                         double resistance = result.alphagap * result.alphaeqVc * basic * area / area0 * psis * psih * psiec * psialpha * result.psireV;
-                        double design = resistance / _value13 / _value10;
+                        double design = resistance / _ymc / _shearFactor;
                         double ratio = shear / design;
                         if (ratio > result.ratioVc)
                         {
@@ -784,7 +784,7 @@ namespace Obdanix.MetaPiping.Core
                         }
                         // Corner and side resistances are collected only for two fasteners with
                         // opposing shear, for the edge reduction below.
-                        if (_count != 2 || !result.oppositeShear) continue;
+                        if (_fastenerCount != 2 || !result.oppositeShear) continue;
                         if (corner == 1)
                         {
                             if (edgeIndex <= 1 && _anchorPlate.n1 == 1 || edgeIndex > 1 && _anchorPlate.n2 == 1)
@@ -809,7 +809,7 @@ namespace Obdanix.MetaPiping.Core
                 }
                 result.edgeStrengthReduction = false;
 
-                if (_count == 2 && result.oppositeShear)
+                if (_fastenerCount == 2 && result.oppositeShear)
                 {
                     double firstResist = cornerResist[0] != 0 ? Math.Min(pryoutResist[0], cornerResist[0]) : pryoutResist[0];
                     double secondResist = cornerResist[1] != 0 ? Math.Min(pryoutResist[1], cornerResist[1]) : pryoutResist[1];
@@ -831,11 +831,11 @@ namespace Obdanix.MetaPiping.Core
                         // pry-out/corner resistance and the spacing is within the limit, the edge
                         // resistance is cut to 80%, so the ratio is divided by 0.8.
                         if (edgeResist[side] == 0 || !(edgeResist[side] / governingResist > 0.7)) continue;
-                        double spacingLimit = pryoutRatios[governing] > cornerRatios[governing] ? 1.5 * _value16 + 1.5 * edgeDistances[side] : 1.5 * edgeDistances[side];
+                        double spacingLimit = pryoutRatios[governing] > cornerRatios[governing] ? 1.5 * _hef + 1.5 * edgeDistances[side] : 1.5 * edgeDistances[side];
                         if (lastSpacing <= spacingLimit && edgeRatios[side] > result.ratioVc * 0.8)
                         {
                             result.VRkc = edgeResist[side] * 0.8;
-                            result.VRdc = result.VRkc / _value13 / _value10;
+                            result.VRdc = result.VRkc / _ymc / _shearFactor;
                             result.ratioVc = edgeRatios[side] / 0.8;
                             result.edgeStrengthReduction = true;
                         }
@@ -850,9 +850,9 @@ namespace Obdanix.MetaPiping.Core
             if (result.ratioNcb > result.ratioNcMax) result.ratioNcMax = result.ratioNcb;
             result.ratioVcMax = result.ratioVcp;
             if (result.ratioVc > result.ratioVcMax) result.ratioVcMax = result.ratioVc;
-            // Concrete interaction uses exponent 1.5, or K15 in the _flag2 case. ratioMax is
+            // Concrete interaction uses exponent 1.5, or K15 in the _seismic case. ratioMax is
             // the worst of all the ratios and both interactions.
-            double interactionExponent = _flag2 ? _fastener.K15 : 1.5;
+            double interactionExponent = _seismic ? _fastener.K15 : 1.5;
             result.ratioNVc = Math.Pow(result.ratioNcMax, interactionExponent) + Math.Pow(result.ratioVcMax, interactionExponent);
             result.ratioMax = Math.Max(result.ratioNcMax, result.ratioVcMax);
             if (result.ratioNs > result.ratioMax) result.ratioMax = result.ratioNs;
@@ -860,10 +860,10 @@ namespace Obdanix.MetaPiping.Core
             if (result.ratioNVs > result.ratioMax) result.ratioMax = result.ratioNVs;
             if (result.ratioNVc > result.ratioMax) result.ratioMax = result.ratioNVc;
 
-            // The _flag2 displacements scale a product value by the worst utilisation and
+            // The _seismic displacements scale a product value by the worst utilisation and
             // report no long-term part. Otherwise short- and long-term values are stiffness times
             // peak load.
-            if (_flag2)
+            if (_seismic)
             {
                 result.deltaN0 = Math.Max(result.ratioNs, result.ratioNcMax) * _fastener.DeltaNeq;
                 result.deltaV0 = Math.Max(result.ratioVs, result.ratioVcMax) * _fastener.DeltaVeq;

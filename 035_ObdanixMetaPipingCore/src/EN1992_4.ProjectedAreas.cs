@@ -11,7 +11,7 @@ namespace Obdanix.MetaPiping.Core
         /// Sums the forces of one anchor group, its centroid, the smallest distance from any anchor
         /// to the four bounds, and the eccentricity of the resultant about the centroid.
         /// </summary>
-        void FillStub(List<int> anchors, double value, double[] forcesX, double[] forcesY, out int count, out double minEdge, out double result, out double eccentricity, out double resultant)
+        void GetShearGroupData(List<int> anchors, double value, double[] forcesX, double[] forcesY, out int count, out double minEdge, out double result, out double eccentricity, out double resultant)
         {
             count = 0;
             eccentricity = 0.0;
@@ -31,7 +31,7 @@ namespace Obdanix.MetaPiping.Core
                 moment += -forcesX[index] * y + forcesY[index] * x;
                 centerX += x;
                 centerY += y;
-                minEdge = Math.Min(minEdge, Math.Min(Math.Min(x - _value5, _value6 - x), Math.Min(y - _value7, _value8 - y)));
+                minEdge = Math.Min(minEdge, Math.Min(Math.Min(x - _edgeLeft, _edgeRight - x), Math.Min(y - _edgeBottom, _edgeTop - y)));
             }
             // An empty group leaves count at zero and the centroid becomes NaN; callers must pass
             // at least one anchor.
@@ -47,14 +47,14 @@ namespace Obdanix.MetaPiping.Core
                 moment += sumX * centerY - sumY * centerX;
                 eccentricity = Math.Abs(moment / resultant);
             }
-            result = WriteStub(anchors, value);
+            result = UnionArea(anchors, value);
         }
 
         /// <summary>
         /// Works out the loaded width, minimum edge distance and load eccentricity for one side;
         /// side 0 and 1 use X, side 2 and 3 use Y, and sides 0 and 2 flip the sign.
         /// </summary>
-        void StopStub(List<int> anchors, int side, double hef, double limit, double loadY, double loadX, double[] forcesX, double[] forcesY, double[] loadsY, double[] loadsX,
+        void GetEdgeSideData(List<int> anchors, int side, double hef, double limit, double loadY, double loadX, double[] forcesX, double[] forcesY, double[] loadsY, double[] loadsX,
             ref int count, ref double minEdge, ref double width, ref double eccentricity, ref double total, ref double sum)
         {
             total = 0.0;
@@ -133,19 +133,19 @@ namespace Obdanix.MetaPiping.Core
             {
                 start = _anchorPlate.Positions[first].X;
                 end = _anchorPlate.Positions[last].X;
-                edgeStart = start - _value1;
-                edgeEnd = _value2 - end;
-                distanceStart = start - _value5;
-                distanceEnd = _value6 - end;
+                edgeStart = start - _boundLeft;
+                edgeEnd = _boundRight - end;
+                distanceStart = start - _edgeLeft;
+                distanceEnd = _edgeRight - end;
             }
             else
             {
                 start = _anchorPlate.Positions[first].Y;
                 end = _anchorPlate.Positions[last].Y;
-                edgeStart = start - _value3;
-                edgeEnd = _value4 - end;
-                distanceStart = start - _value7;
-                distanceEnd = _value8 - end;
+                edgeStart = start - _boundBottom;
+                edgeEnd = _boundTop - end;
+                distanceStart = start - _edgeBottom;
+                distanceEnd = _edgeTop - end;
             }
             // Each end of the width adds the edge distance up to 1.5 * hef; with ends 100 apart,
             // hef 80 and edges 50 and 200, the width is 100 + 50 + 120 = 270.
@@ -157,32 +157,32 @@ namespace Obdanix.MetaPiping.Core
         /// Projected area of one anchor in a grid: inner sides take half the spacing and outer
         /// sides the edge distance, each capped at characteristicDistance.
         /// </summary>
-        void ReflectStub(double characteristicDistance, int row, int column, out double area, out double minEdge)
+        void GridAnchorArea(double characteristicDistance, int row, int column, out double area, out double minEdge)
         {
-            double left = Math.Min(_value18 / 2, characteristicDistance);
+            double left = Math.Min(_spacingX / 2, characteristicDistance);
             double right = left;
-            double bottom = Math.Min(_value19 / 2, characteristicDistance);
+            double bottom = Math.Min(_spacingY / 2, characteristicDistance);
             double top = bottom;
             minEdge = double.PositiveInfinity;
             if (row == 0)
             {
-                bottom = Math.Min(_value26, characteristicDistance);
-                minEdge = Math.Min(minEdge, _value22);
+                bottom = Math.Min(_fastenerDistanceBottom, characteristicDistance);
+                minEdge = Math.Min(minEdge, _edgeDistanceBottom);
             }
             if (row == _anchorPlate.n2 - 1)
             {
-                top = Math.Min(_value27, characteristicDistance);
-                minEdge = Math.Min(minEdge, _value23);
+                top = Math.Min(_fastenerDistanceTop, characteristicDistance);
+                minEdge = Math.Min(minEdge, _edgeDistanceTop);
             }
             if (column == 0)
             {
-                left = Math.Min(_value24, characteristicDistance);
-                minEdge = Math.Min(minEdge, _value20);
+                left = Math.Min(_fastenerDistanceLeft, characteristicDistance);
+                minEdge = Math.Min(minEdge, _edgeDistanceLeft);
             }
             if (column == _anchorPlate.n1 - 1)
             {
-                right = Math.Min(_value25, characteristicDistance);
-                minEdge = Math.Min(minEdge, _value21);
+                right = Math.Min(_fastenerDistanceRight, characteristicDistance);
+                minEdge = Math.Min(minEdge, _edgeDistanceRight);
             }
             area = (left + right) * (bottom + top);
         }
@@ -191,7 +191,7 @@ namespace Obdanix.MetaPiping.Core
         /// Returns the smallest ratio, over all loaded anchors, of the area found with otherLoads
         /// to the area found with loads.
         /// </summary>
-        double AwakeStub(double[] loads, double[] otherLoads)
+        double MinAreaRatio(double[] loads, double[] otherLoads)
         {
             double hef = _anchorPlate.Fastener.Hef;
             double[] filteredLoads = new double[loads.Length];
@@ -199,7 +199,7 @@ namespace Obdanix.MetaPiping.Core
             for (int t = 0; t < loads.Length; t++)
             {
                 // Loads at or below ConstantFactor count as zero; an anchor loaded only in loads
-                // gets that floor value in otherLoads so the ratio in ManageStub never divides by
+                // gets that floor value in otherLoads so the ratio in GapShare never divides by
                 // zero.
                 filteredLoads[t] = (loads[t] <= ConstantFactor) ? 0.0 : loads[t];
                 filteredOtherLoads[t] = (otherLoads[t] <= ConstantFactor) ? 0.0 : otherLoads[t];
@@ -240,8 +240,8 @@ namespace Obdanix.MetaPiping.Core
                     else
                     {
                         spacing = _anchorPlate.Positions[index].X - _anchorPlate.Positions[index - 1].X;
-                        left = ManageStub(filteredLoads[index], filteredLoads[index - 1], spacing, hef);
-                        otherLeft = ManageStub(filteredOtherLoads[index], filteredOtherLoads[index - 1], spacing, hef);
+                        left = GapShare(filteredLoads[index], filteredLoads[index - 1], spacing, hef);
+                        otherLeft = GapShare(filteredOtherLoads[index], filteredOtherLoads[index - 1], spacing, hef);
                     }
                     if (column == _anchorPlate.n1 - 1)
                     {
@@ -252,8 +252,8 @@ namespace Obdanix.MetaPiping.Core
                     else
                     {
                         spacing = _anchorPlate.Positions[index + 1].X - _anchorPlate.Positions[index].X;
-                        right = ManageStub(filteredLoads[index], filteredLoads[index + 1], spacing, hef);
-                        otherRight = ManageStub(filteredOtherLoads[index], filteredOtherLoads[index + 1], spacing, hef);
+                        right = GapShare(filteredLoads[index], filteredLoads[index + 1], spacing, hef);
+                        otherRight = GapShare(filteredOtherLoads[index], filteredOtherLoads[index + 1], spacing, hef);
                     }
                     if (row == 0)
                     {
@@ -264,8 +264,8 @@ namespace Obdanix.MetaPiping.Core
                     else
                     {
                         spacing = _anchorPlate.Positions[index].Y - _anchorPlate.Positions[index - _anchorPlate.n1].Y;
-                        bottom = ManageStub(filteredLoads[index], filteredLoads[index - _anchorPlate.n1], spacing, hef);
-                        otherBottom = ManageStub(filteredOtherLoads[index], filteredOtherLoads[index - _anchorPlate.n1], spacing, hef);
+                        bottom = GapShare(filteredLoads[index], filteredLoads[index - _anchorPlate.n1], spacing, hef);
+                        otherBottom = GapShare(filteredOtherLoads[index], filteredOtherLoads[index - _anchorPlate.n1], spacing, hef);
                     }
                     if (row == _anchorPlate.n2 - 1)
                     {
@@ -276,8 +276,8 @@ namespace Obdanix.MetaPiping.Core
                     else
                     {
                         spacing = _anchorPlate.Positions[index + _anchorPlate.n1].Y - _anchorPlate.Positions[index].Y;
-                        top = ManageStub(filteredLoads[index], filteredLoads[index + _anchorPlate.n1], spacing, hef);
-                        otherTop = ManageStub(filteredOtherLoads[index], filteredOtherLoads[index + _anchorPlate.n1], spacing, hef);
+                        top = GapShare(filteredLoads[index], filteredLoads[index + _anchorPlate.n1], spacing, hef);
+                        otherTop = GapShare(filteredOtherLoads[index], filteredOtherLoads[index + _anchorPlate.n1], spacing, hef);
                     }
                     double area = (left + right) * (bottom + top);
                     ratio = Math.Min((otherLeft + otherRight) * (otherBottom + otherTop) / area, ratio);
@@ -290,7 +290,7 @@ namespace Obdanix.MetaPiping.Core
         /// Share of the gap between two anchors given to this anchor, shifted toward the lighter
         /// neighbour; at spacing 3 * hef or more each side gets 1.5 * hef.
         /// </summary>
-        double ManageStub(double load, double neighbourLoad, double spacing, double hef)
+        double GapShare(double load, double neighbourLoad, double spacing, double hef)
         {
             if (spacing >= 3 * hef)
             {

@@ -43,21 +43,21 @@ namespace Obdanix.MetaPiping.Core
             return text;
         }
 
-        private AnchorResult CalculateWithTolerances(double load1, double load2, double load3, double load4, double load5, double load6, double load7, double load8, double load9)
+        private AnchorResult CalculateWithTolerances(double shearX, double shearY, double axial, double momentX, double momentY, double torsion, double axialSus, double momentXSus, double momentYSus)
         {
             // Plate edge limits: half the plate width or height plus the projection on that side.
-            _value1 = -_anchorPlate.bp / 2 - _anchorPlate.p1l;
-            _value2 = _anchorPlate.bp / 2 + _anchorPlate.p1r;
-            _value3 = -_anchorPlate.hp / 2 - _anchorPlate.p2b;
-            _value4 = _anchorPlate.hp / 2 + _anchorPlate.p2t;
+            _boundLeft = -_anchorPlate.bp / 2 - _anchorPlate.p1l;
+            _boundRight = _anchorPlate.bp / 2 + _anchorPlate.p1r;
+            _boundBottom = -_anchorPlate.hp / 2 - _anchorPlate.p2b;
+            _boundTop = _anchorPlate.hp / 2 + _anchorPlate.p2t;
 
             // When a side's flag is set, that edge is unbounded, so it never limits the check.
-            _value5 = _anchorPlate.v1l ? double.NegativeInfinity : -_anchorPlate.bp / 2 - _anchorPlate.p1l;
-            _value6 = _anchorPlate.v1r ? double.PositiveInfinity : _anchorPlate.bp / 2 + _anchorPlate.p1r;
-            _value7 = _anchorPlate.v2b ? double.NegativeInfinity : -_anchorPlate.hp / 2 - _anchorPlate.p2b;
-            _value8 = _anchorPlate.v2t ? double.PositiveInfinity : _anchorPlate.hp / 2 + _anchorPlate.p2t;
-            _value9 = 1;
-            _value10 = 1;
+            _edgeLeft = _anchorPlate.v1l ? double.NegativeInfinity : -_anchorPlate.bp / 2 - _anchorPlate.p1l;
+            _edgeRight = _anchorPlate.v1r ? double.PositiveInfinity : _anchorPlate.bp / 2 + _anchorPlate.p1r;
+            _edgeBottom = _anchorPlate.v2b ? double.NegativeInfinity : -_anchorPlate.hp / 2 - _anchorPlate.p2b;
+            _edgeTop = _anchorPlate.v2t ? double.PositiveInfinity : _anchorPlate.hp / 2 + _anchorPlate.p2t;
+            _tensionFactor = 1;
+            _shearFactor = 1;
 
             // Ratio fyk/fuk; zero when fuk is zero. With k of zero, 1.05/k and 1/k become
             // infinity, so Math.Max yields infinity for those default factors.
@@ -65,32 +65,32 @@ namespace Obdanix.MetaPiping.Core
 
             // Accidental design situations use lower default partial factors than normal ones. A
             // configured value of zero means the default is used.
-            if (_flag1)
+            if (_accidental)
             {
-                _value11 = _fastener.TensionAccidentalYms == 0 ? Math.Max(1.05 / k, 1.25) : _fastener.TensionAccidentalYms;
-                _value12 = _fastener.ShearAccidentalYms == 0 ? (_fastener.fuk <= 800 && k <= 0.8 ? Math.Max(1 / k, 1.25) : 1.3) : _fastener.ShearAccidentalYms;
-                _value13 = _fastener.AccidentalYmc == 0 ? 1.2 * _fastener.Yinst : _fastener.AccidentalYmc;
-                _value14 = _fastener.AccidentalYmsp == 0 ? _value13 : _fastener.AccidentalYmsp;
-                _value15 = _fastener.AccidentalYmp == 0 ? _value13 : _fastener.AccidentalYmp;
+                _tensionYms = _fastener.TensionAccidentalYms == 0 ? Math.Max(1.05 / k, 1.25) : _fastener.TensionAccidentalYms;
+                _shearYms = _fastener.ShearAccidentalYms == 0 ? (_fastener.fuk <= 800 && k <= 0.8 ? Math.Max(1 / k, 1.25) : 1.3) : _fastener.ShearAccidentalYms;
+                _ymc = _fastener.AccidentalYmc == 0 ? 1.2 * _fastener.Yinst : _fastener.AccidentalYmc;
+                _ymsp = _fastener.AccidentalYmsp == 0 ? _ymc : _fastener.AccidentalYmsp;
+                _ymp = _fastener.AccidentalYmp == 0 ? _ymc : _fastener.AccidentalYmp;
             }
             else
             {
-                _value11 = _fastener.TensionNormalYms == 0 ? Math.Max(1.2 / k, 1.4) : _fastener.TensionNormalYms;
-                _value12 = _fastener.ShearNormalYms == 0 ? (_fastener.fuk <= 800 && k <= 0.8 ? Math.Max(1 / k, 1.25) : 1.5) : _fastener.ShearNormalYms;
-                _value13 = _fastener.NormalYmc == 0 ? 1.5 * _fastener.Yinst : _fastener.NormalYmc;
-                _value14 = _fastener.NormalYmsp == 0 ? _value13 : _fastener.NormalYmsp;
-                _value15 = _fastener.NormalYmp == 0 ? _value13 : _fastener.NormalYmp;
+                _tensionYms = _fastener.TensionNormalYms == 0 ? Math.Max(1.2 / k, 1.4) : _fastener.TensionNormalYms;
+                _shearYms = _fastener.ShearNormalYms == 0 ? (_fastener.fuk <= 800 && k <= 0.8 ? Math.Max(1 / k, 1.25) : 1.5) : _fastener.ShearNormalYms;
+                _ymc = _fastener.NormalYmc == 0 ? 1.5 * _fastener.Yinst : _fastener.NormalYmc;
+                _ymsp = _fastener.NormalYmsp == 0 ? _ymc : _fastener.NormalYmsp;
+                _ymp = _fastener.NormalYmp == 0 ? _ymc : _fastener.NormalYmp;
             }
 
-            _value16 = _fastener.Hef;
-            _value17 = _concrete.Strength;
+            _hef = _fastener.Hef;
+            _concreteStrength = _concrete.Strength;
 
             _forceCalculator.SetAnchorPlate(_anchorPlate);
             // The second model is updated only when it is a distinct object, so a shared instance
             // is not set twice.
             if (_secondaryForceCalculator != _forceCalculator) _secondaryForceCalculator.SetAnchorPlate(_anchorPlate);
 
-            AnchorResult result = CancelStub(load1, load2, load3, load4, load5, load6, load7, load8, load9);
+            AnchorResult result = CheckFastening(shearX, shearY, axial, momentX, momentY, torsion, axialSus, momentXSus, momentYSus);
             if (result.error > 0)
             {
                 result.ratioMax = double.PositiveInfinity;
@@ -113,7 +113,7 @@ namespace Obdanix.MetaPiping.Core
                 _forceCalculator.UpdateFastenerPositions(ps);
                 if (_secondaryForceCalculator != _forceCalculator) _secondaryForceCalculator.UpdateFastenerPositions(ps);
 
-                AnchorResult res = CancelStub(load1, load2, load3, load4, load5, load6, load7, load8, load9);
+                AnchorResult res = CheckFastening(shearX, shearY, axial, momentX, momentY, torsion, axialSus, momentXSus, momentYSus);
                 res.toleranceSet = tolerance;
 
                 // An error in any tolerance layout ends the search and is returned in place of the
