@@ -8,7 +8,7 @@ namespace Obdanix.MetaPiping.Core
     public partial class RCCMRxCode : PipingCode
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void GetParameter(double[,] data, int[] cyclicOrder)
+        private void SortCyclicEquivalents(double[,] data, int[] cyclicOrder)
         {
             var elemCount = data.GetLength(0);
             var nbItem = cyclicOrder.Length;
@@ -34,8 +34,8 @@ namespace Obdanix.MetaPiping.Core
                 for (var i = 0; i < elemCount; i++)
                 {
                     for (var j = 0; j < 2; j++)
-                        cyclicEquiv[index + j] = data[i, _ImporterSpecification[j]] /
-                            (1 + data[i, _ImporterSpecification[j]] * data[i, serializerSpecification[j]]) - data[i, statusSpecification[j]];
+                        cyclicEquiv[index + j] = data[i, creepCycleColumns[j]] /
+                            (1 + data[i, creepCycleColumns[j]] * data[i, serializerSpecification[j]]) - data[i, creepStrainColumns[j]];
 
                     cyclicEquiv[index + 2] = data[i, 9] - data[i, 8];
                     index += 3;
@@ -48,7 +48,7 @@ namespace Obdanix.MetaPiping.Core
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ComputeParameter(bool writeInfo, double[,] data, int[] cyclicOrder, int[] nbUsed, RCCMRxMaterial material, List<StateTransition> initialTransition, Dictionary<StaticCase, int> nbThermal,
+        private void CalculateCreepFatigueUsage(bool writeInfo, double[,] data, int[] cyclicOrder, int[] nbUsed, RCCMRxMaterial material, List<StateTransition> initialTransition, Dictionary<StaticCase, int> nbThermal,
             out double totalDemand, out double totalAmount, out double totalConsumedFatigue)
         {
             var transition = new List<StateTransition>();
@@ -131,11 +131,11 @@ namespace Obdanix.MetaPiping.Core
 
                 // A first column of -1 marks a row with no valid pair, so it is skipped.
                 if (data[c_elem, 0] == -1) continue;
-                var currentImp = j == 2 ? data[c_elem, 9] : data[c_elem, _ImporterSpecification[j]];
+                var currentImp = j == 2 ? data[c_elem, 9] : data[c_elem, creepCycleColumns[j]];
                 // Rows with zero allowable cycles are skipped before anything is decremented,
                 // which also avoids dividing by zero at cyc / currentImp.
                 if (currentImp == 0) continue;
-                var currentStat = j == 2 ? data[c_elem, 8] : data[c_elem, statusSpecification[j]];
+                var currentStat = j == 2 ? data[c_elem, 8] : data[c_elem, creepStrainColumns[j]];
 
                 var k1 = (int)data[c_elem, 0]; var k2 = (int)data[c_elem, 1];
                 var f1 = model.LoadSets[k1].Flag; var f2 = model.LoadSets[k2].Flag;
@@ -287,7 +287,7 @@ namespace Obdanix.MetaPiping.Core
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ValidateParameter(double[] cyclicEquiv, int cyclicCount)
+        private void WriteCreepFatigueCriterion(double[] cyclicEquiv, int cyclicCount)
         {
             Output.RemoveTiles(0);
             Output.AddTitle("Critére de vérification du coefficient de fatigue sous fatigue-fluage");

@@ -6,12 +6,12 @@ namespace Obdanix.MetaPiping.Core
     public partial class RCCMRxCode : PipingCode
     {
         /// <summary>
-        /// Insert the pipe parameters
+        /// Elastic follow-up factor of the checked elements under the case's secondary forces
         /// </summary>
         /// <param name="staticCase">Applied case</param>
         /// <param name="forces">Element end forces of the case</param>
-        /// <returns>Parameter calculation</returns>
-        double InsertParameter(StaticCase staticCase, double[] forces)
+        /// <returns>The follow-up factor, zero when no end contributes</returns>
+        double ElasticFollowUpFactor(StaticCase staticCase, double[] forces)
         {
             var currentTemperature = 0d;
             var materialProperty = 0d;
@@ -93,7 +93,7 @@ namespace Obdanix.MetaPiping.Core
                     // is used as a divisor in the weighted sum.
                     if (stress == 0) continue;
 
-                    var ratio = stress / materialProperty / RemoveParameter(stress, coefficientA, coefficientB);
+                    var ratio = stress / materialProperty / MonotonicPlasticStrain(stress, coefficientA, coefficientB);
                     if (ratio < minRatio) minRatio = ratio;
                     weightedSum += squaredStress * factor * halfLength;
                     weightedRatioSum += squaredStress * factor * halfLength / ratio;
@@ -110,16 +110,16 @@ namespace Obdanix.MetaPiping.Core
             return System.Math.Max(weightedSum / weightedRatioSum / minRatio - 1, 0);
         }
         
-        double RemoveParameter(double value, double divisor, double exponent)
+        double MonotonicPlasticStrain(double value, double divisor, double exponent)
         {
             // For example, value 200, divisor 100 and exponent 0.5 give 0.01 * 2^2 = 0.04.
             return 0.01 * System.Math.Pow(value/divisor,1/exponent);
         }
         
-        double SearchParameter(double a, double b, double c, double d, double e, double f)
+        double SecondaryMomentFactor(double a, double b, double c, double d, double e, double f)
         {
-            var h = RemoveParameter(a, d, e);
-            var i = RemoveParameter(b, d, e);
+            var h = MonotonicPlasticStrain(a, d, e);
+            var i = MonotonicPlasticStrain(b, d, e);
             var j = (a - b) * (1 + f);
             return j/(c*(h-i)+j);
         }

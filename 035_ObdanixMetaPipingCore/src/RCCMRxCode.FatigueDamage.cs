@@ -13,7 +13,7 @@ namespace Obdanix.MetaPiping.Core
     public partial class RCCMRxCode : PipingCode
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void CloneParameter(double[,] a, double[,,,] b, double[,,,] c, int[] d, int[] e, out double[,,] f)
+        private void CalculateFatigueDamage(double[,] a, double[,,,] b, double[,,,] c, int[] d, int[] e, out double[,,] f)
         {
             // Pairs are numbered in order (0,1), (0,2), ..., (1,2), ..., so with n load sets there
             // are n(n-1)/2 pairs. With fewer than two load sets pairCount is 0, the pair loops do
@@ -154,7 +154,7 @@ namespace Obdanix.MetaPiping.Core
                                 property = material.GetProperty("Eps_m_moy", currentParameter, 0.0);
                                 material.GetCyclicCoefficients(currentParameter, out beta, out gamma);
                             }
-                            double damage = stress / property / RemoveParameter(stress, beta, gamma);
+                            double damage = stress / property / MonotonicPlasticStrain(stress, beta, gamma);
                             elementDamage[elementIndex, side, pair] = damage;
                             // Column 0 accumulates the weight s²·A·L/2 and column 1 accumulates
                             // weight / damage over all ends. After the loop below this becomes a
@@ -244,7 +244,7 @@ namespace Obdanix.MetaPiping.Core
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void CompareParameter(double[,] a, int[] b, double c, double d, double e, double f, double h, double i, double j, Dictionary<StaticCase, int> k, double l, double m, double n, double p, double q, double r)
+        private void WriteFatigueDamageTable(double[,] a, int[] b, double c, double d, double e, double f, double h, double i, double j, Dictionary<StaticCase, int> k, double l, double m, double n, double p, double q, double r)
         {
             // The row table a has one row per load-set pair. Column 0 holds the first load set and
             // column 1 the second; -1 in column 0 marks a row that is skipped.
@@ -343,7 +343,7 @@ namespace Obdanix.MetaPiping.Core
                     {
                         // A zero cycle count for this side means there is no creep entry, and a
                         // single filler cell is written in place of the five cells.
-                        if (a[row, _ImporterSpecification[side]] != 0.0)
+                        if (a[row, creepCycleColumns[side]] != 0.0)
                         {
                             int key = ((side == 0) ? num : other);
                             StaticCase staticCase = model.LoadSets[key].PressureCase;
@@ -351,8 +351,8 @@ namespace Obdanix.MetaPiping.Core
                             // The duration is divided by the case's count from k. The key must be
                             // present, otherwise the dictionary lookup throws.
                             Output.AddCell(staticCase.Duration / k[staticCase], AnnotationInterpreter.ExcludeIssuer(5844));
-                            Output.AddCell(a[row, statusSpecification[side]], UNIT.RStrain, AnnotationInterpreter.ExcludeIssuer(4660));
-                            Output.AddCell(FormatCycle(a[row, _ImporterSpecification[side]]));
+                            Output.AddCell(a[row, creepStrainColumns[side]], UNIT.RStrain, AnnotationInterpreter.ExcludeIssuer(4660));
+                            Output.AddCell(FormatCycle(a[row, creepCycleColumns[side]]));
                             Output.AddCell(a[row, serializerSpecification[side]], AnnotationInterpreter.ExcludeIssuer(4892));
                         }
                         else

@@ -176,9 +176,9 @@ namespace Obdanix.MetaPiping.Core
 
     private static int[] errorSpecification = { 16, 17 };
 
-    private static int[] statusSpecification = { 18, 19 };
+    private static int[] creepStrainColumns = { 18, 19 };
 
-    private static int[] _ImporterSpecification = { 20, 21 };
+    private static int[] creepCycleColumns = { 20, 21 };
 
     private static int[] serializerSpecification = { 22, 23 };
     #endregion

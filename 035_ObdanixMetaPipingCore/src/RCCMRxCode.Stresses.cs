@@ -30,7 +30,7 @@ namespace Obdanix.MetaPiping.Core
             int firstSifIndex;
             int secondSifIndex;
             int thirdSifIndex;
-            double insertParameter;
+            double elasticFollowUp;
             string stressUnit;
             string pressureUnit;
             string momentUnit;
@@ -215,7 +215,7 @@ namespace Obdanix.MetaPiping.Core
             firstSifIndex = 3;
             secondSifIndex = 3;
             thirdSifIndex = 3;
-            insertParameter = 0;
+            elasticFollowUp = 0;
             if (!primaryEquation)
             {
                 pressureSifIndex = 8;
@@ -224,9 +224,9 @@ namespace Obdanix.MetaPiping.Core
                 thirdSifIndex = 11;
                 if (secondaryForces != null)
                 {
-                    // The insert parameter depends on the whole secondary force set, so it is
-                    // worked out once per case and shared by every element's search factor.
-                    insertParameter = InsertParameter(operCase, secondaryForces);
+                    // The elastic follow-up depends on the whole secondary force set, so it is
+                    // worked out once per case and shared by every element's secondary moment factor.
+                    elasticFollowUp = ElasticFollowUpFactor(operCase, secondaryForces);
                 }
             }
 
@@ -249,7 +249,7 @@ namespace Obdanix.MetaPiping.Core
             {
                 Output.AddTitle(lc.Equation == 'A' ? ExcludeIssuer(5776) : lc.Equation == 'C' ? ExcludeIssuer(5772) : ExcludeIssuer(5768));
                 Output.AddTitle();
-                Output.AddTitle(string.Format(ExcludeIssuer(5780), insertParameter));
+                Output.AddTitle(string.Format(ExcludeIssuer(5780), elasticFollowUp));
                 Output.AddTitle();
                 Output.AddTitle(ExcludeIssuer(5784));
                 Output.AddTitle(string.Concat(ExcludeIssuer(4620), pressureUnit, ExcludeIssuer(4620), momentUnit, ExcludeIssuer(5788), modulusUnit, ExcludeIssuer(4620), stressUnit));
@@ -281,7 +281,7 @@ namespace Obdanix.MetaPiping.Core
             double[] thirdSif = new double[2];
             double[] sectionModulus = new double[2];
             double[] dotFactor = new double[2];
-            double[] searchFactors = new double[2];
+            double[] secondaryMomentFactors = new double[2];
             double dotmFactor;
             double[] primaryMoments = new double[3];
             double[] secondaryMoments = new double[3];
@@ -390,10 +390,10 @@ namespace Obdanix.MetaPiping.Core
 
                         if (secondaryForces != null)
                         {
-                            // The plain-pipe search factor uses the element's end 0 DOT factor and
+                            // The plain-pipe secondary moment factor uses the element's end 0 DOT factor and
                             // is shared by both sides; reducers and branches override it below.
-                            searchFactors[0] = SearchParameter(searchLimit, 0.87 * (Dot[elemIndex, 0] - 1) * pressure, matProp4, mCoeff, pCoeff, insertParameter);
-                            searchFactors[1] = searchFactors[0];
+                            secondaryMomentFactors[0] = SecondaryMomentFactor(searchLimit, 0.87 * (Dot[elemIndex, 0] - 1) * pressure, matProp4, mCoeff, pCoeff, elasticFollowUp);
+                            secondaryMomentFactors[1] = secondaryMomentFactors[0];
                         }
                     }
                 }
@@ -472,12 +472,12 @@ namespace Obdanix.MetaPiping.Core
                             Array.Copy(secondaryForces, secondRunPos, secondRunMoments, 0, 3);
                             Array.Copy(secondaryForces, branchPos, branchMoments, 0, 3);
                             EffectiveTeeMoments(secondaryAlgebraic, tee.Angle, firstRunEnd, secondRunEnd, secondSif[1], branchModulus, firstSif[1], sectionModulus[1], firstRunMoments, secondRunMoments, secondaryMoments, branchMoments, out branchSecondaryMoment, out secondaryMoment);
-                            branchFactor = SearchParameter(searchLimit, 0.87 * (Dot[firstRunIndex, firstRunEnd] - 1) * pressure, matProp4, mCoeff, pCoeff, insertParameter);
-                            // The branch search factor is never lower than the element's own side
+                            branchFactor = SecondaryMomentFactor(searchLimit, 0.87 * (Dot[firstRunIndex, firstRunEnd] - 1) * pressure, matProp4, mCoeff, pCoeff, elasticFollowUp);
+                            // The branch secondary moment factor is never lower than the element's own side
                             // 1 factor.
-                            if (searchFactors[1] > branchFactor)
+                            if (secondaryMomentFactors[1] > branchFactor)
                             {
-                                branchFactor = searchFactors[1];
+                                branchFactor = secondaryMomentFactors[1];
                             }
                         }
                     }
@@ -502,10 +502,10 @@ namespace Obdanix.MetaPiping.Core
                                 }
                                 else if (end == 1)
                                 {
-                                    // Only end 1 recomputes the search factor in this mode; end 0
+                                    // Only end 1 recomputes the secondary moment factor in this mode; end 0
                                     // keeps the value set for the parent piping.
-                                    searchFactors[0] = SearchParameter(searchLimit, 0.87 * (dotFactor[0] - 1) * pressure, matProp4, mCoeff, pCoeff, insertParameter);
-                                    searchFactors[1] = searchFactors[0];
+                                    secondaryMomentFactors[0] = SecondaryMomentFactor(searchLimit, 0.87 * (dotFactor[0] - 1) * pressure, matProp4, mCoeff, pCoeff, elasticFollowUp);
+                                    secondaryMomentFactors[1] = secondaryMomentFactors[0];
                                 }
                             }
                             else
@@ -521,10 +521,10 @@ namespace Obdanix.MetaPiping.Core
                                 }
                                 else
                                 {
-                                    searchFactors[0] = SearchParameter(searchLimit, 0.87 * (dotFactor[0] - 1) * pressure, matProp4, mCoeff, pCoeff, insertParameter);
+                                    secondaryMomentFactors[0] = SecondaryMomentFactor(searchLimit, 0.87 * (dotFactor[0] - 1) * pressure, matProp4, mCoeff, pCoeff, elasticFollowUp);
                                     if (end == 1)
                                     {
-                                        searchFactors[1] = SearchParameter(searchLimit, 0.87 * (Dot[elemIndex, 1] - 1) * pressure, matProp4, mCoeff, pCoeff, insertParameter);
+                                        secondaryMomentFactors[1] = SecondaryMomentFactor(searchLimit, 0.87 * (Dot[elemIndex, 1] - 1) * pressure, matProp4, mCoeff, pCoeff, elasticFollowUp);
                                     }
                                 }
                             }
@@ -738,7 +738,7 @@ namespace Obdanix.MetaPiping.Core
                                 // Each moment component gets its own SIF, adding primary and
                                 // search-weighted secondary magnitudes before squaring; moment
                                 // index 2 pairs with the first SIF and index 0 with the third.
-                                momentTerm = Math.Pow(firstSif[side] * (Math.Abs(primaryMoments[2]) + searchFactors[side] * Math.Abs(secondaryMoments[2])), 2) + Math.Pow(secondSif[side] * (Math.Abs(primaryMoments[1]) + searchFactors[side] * Math.Abs(secondaryMoments[1])), 2) + Math.Pow(thirdSif[side] * (Math.Abs(primaryMoments[0]) + searchFactors[side] * Math.Abs(secondaryMoments[0])), 2);
+                                momentTerm = Math.Pow(firstSif[side] * (Math.Abs(primaryMoments[2]) + secondaryMomentFactors[side] * Math.Abs(secondaryMoments[2])), 2) + Math.Pow(secondSif[side] * (Math.Abs(primaryMoments[1]) + secondaryMomentFactors[side] * Math.Abs(secondaryMoments[1])), 2) + Math.Pow(thirdSif[side] * (Math.Abs(primaryMoments[0]) + secondaryMomentFactors[side] * Math.Abs(secondaryMoments[0])), 2);
                                 momentTerm = Math.Sqrt(momentTerm) / sectionModulus[side];
                                 // Pressure and moment terms combine in quadrature; for example 3
                                 // and 4 give 5.
@@ -753,7 +753,7 @@ namespace Obdanix.MetaPiping.Core
 
                         elemStresses[2] = bendingAllowable;
                         elemStresses[0] = elemStresses[1] / elemStresses[2];
-                        elemStresses[3] = isBranch ? branchFactor : searchFactors[governingIndex];
+                        elemStresses[3] = isBranch ? branchFactor : secondaryMomentFactors[governingIndex];
 
                         Output.AddCell(pressure, UNIT.Pressure, ExcludeIssuer(404));
                         Output.AddCell(pressureSif[governingIndex], ExcludeIssuer(408));
@@ -797,7 +797,7 @@ namespace Obdanix.MetaPiping.Core
                         else
                         {
                             Output.AddCell(9);
-                            Output.AddCell(searchFactors[governingIndex], ExcludeIssuer(408));
+                            Output.AddCell(secondaryMomentFactors[governingIndex], ExcludeIssuer(408));
                         }
 
                         Output.AddCell(elemStresses[1], UNIT.RStress, ExcludeIssuer(404));
