@@ -13,7 +13,7 @@ namespace Obdanix.MetaPiping.Core
         /// exactly two load sets with equal NbCycles; any other count, or unequal cycles, adds a
         /// warning and stops at the first failure.
         /// </summary>
-        private bool PrintParameter()
+        private bool CheckSituationPairs()
         {
             bool[] flags = new bool[model.LoadSets.Count];
 
@@ -75,7 +75,7 @@ namespace Obdanix.MetaPiping.Core
         /// as given, with Sam unscaled; otherwise a built-in curve is chosen by material type and
         /// edition.
         /// </summary>
-        private double CallParameter(Material material, double Sam, double Kf)
+        private double AllowableCycles(Material material, double Sam, double Kf)
         {
             RegularMaterial regularMaterial = material as RegularMaterial;
 
@@ -92,14 +92,14 @@ namespace Obdanix.MetaPiping.Core
                 || material.Type == MaterialType.LowAlloySteel
                 || (material.Type == MaterialType.MartensiticSteel && Edition >= 12))
             {
-                curve = _ExporterSpecification;
-                NS = _ParserSpecification;
+                curve = _ferriticCurveStresses;
+                NS = _ferriticCurveCycles;
                 elasticityModulus = 2.07E+11;
             }
             else
             {
-                curve = m_StrategySpecification;
-                NS = recordSpecification;
+                curve = _austeniticCurveStresses;
+                NS = _austeniticCurveCycles;
                 elasticityModulus = 1.79E+11;
             }
 
@@ -115,7 +115,7 @@ namespace Obdanix.MetaPiping.Core
         /// falls from 1/m to 0 as m grows. The two formulas meet at m = 0.5 (both give 2). For
         /// example, m = 0.25 gives y = 4 and m = 0.75 gives y = 1.
         /// </summary>
-        private double InvokeParameter(double internalPressure, double outerDiameter, double sy, double sm, double k, double sha)
+        private double ThermalRatchetLimit(double internalPressure, double outerDiameter, double sy, double sm, double k, double sha)
         {
             double s = Math.Max(sy, 1.5 * sm);
 
@@ -145,7 +145,7 @@ namespace Obdanix.MetaPiping.Core
         /// updated in place, but max is order-independent within a group, so the result does not
         /// depend on row order.
         /// </summary>
-        private void MoveParameter(double[,] schedule, int n, int N)
+        private void ShareSituationMaxima(double[,] schedule, int n, int N)
         {
             for (int current = n; current <= N; ++current)
             {
@@ -197,7 +197,7 @@ namespace Obdanix.MetaPiping.Core
         /// sets. A negative value is a fixed count that is used as its magnitude and not deducted
         /// from either load set.
         /// </summary>
-        private double ConnectParameter(bool writeTable, double[,] schedule, int[] candidates)
+        private double CumulativeUsageFactor(bool writeTable, double[,] schedule, int[] candidates)
         {
             var loadSetCount = model.LoadSets.Count;
 
@@ -356,7 +356,7 @@ namespace Obdanix.MetaPiping.Core
             // Built-in fatigue curves: each stress array pairs index for index with a cycles
             // array. Stresses rise as allowed cycles fall from 1.0e6 to 10, so all four arrays
             // must keep 16 entries.
-            _ExporterSpecification = new double[] {
+            _ferriticCurveStresses = new double[] {
                  86,
                 93,
                 114,
@@ -375,11 +375,11 @@ namespace Obdanix.MetaPiping.Core
                 4000
             };
 
-            m_StrategySpecification = new double[] { 180, 200, 230, 260, 295,   350,   405,   485,   615,   750,   940,   1275, 1655,  2190, 3240, 4480 };
+            _austeniticCurveStresses = new double[] { 180, 200, 230, 260, 295,   350,   405,   485,   615,   750,   940,   1275, 1655,  2190, 3240, 4480 };
 
-            _ParserSpecification = new double[] { 1.0e6, 0.5e6, 0.2e6, 0.1e6, 0.05e6, 0.02e6, 0.01e6, 0.005e6, 0.002e6, 0.001e6, 500, 200, 100, 50, 20, 10 };
+            _ferriticCurveCycles = new double[] { 1.0e6, 0.5e6, 0.2e6, 0.1e6, 0.05e6, 0.02e6, 0.01e6, 0.005e6, 0.002e6, 0.001e6, 500, 200, 100, 50, 20, 10 };
 
-            recordSpecification = new double[] { 1.0e6, 0.5e6, 0.2e6, 0.1e6, 0.05e6, 0.02e6, 0.01e6, 0.005e6, 0.002e6, 0.001e6, 500, 200, 100, 50, 20, 10 };
+            _austeniticCurveCycles = new double[] { 1.0e6, 0.5e6, 0.2e6, 0.1e6, 0.05e6, 0.02e6, 0.01e6, 0.005e6, 0.002e6, 0.001e6, 500, 200, 100, 50, 20, 10 };
         }
 
         internal static bool ExcludeProxy()
@@ -393,9 +393,9 @@ namespace Obdanix.MetaPiping.Core
         }
 
         [Serializable]
-        private sealed class CandidateInterpreter
+        private sealed class ElementFilters
         {
-            public static readonly CandidateInterpreter ez;
+            public static readonly ElementFilters Instance;
 
             public static Func<Element, bool> fd;
 
@@ -403,16 +403,16 @@ namespace Obdanix.MetaPiping.Core
 
             public static Predicate<Element> ff;
 
-            static CandidateInterpreter()
+            static ElementFilters()
             {
                 SingletonInterpreter.Initialize();
 
-                ez = new CandidateInterpreter();
+                Instance = new ElementFilters();
             }
 
 
-            public CandidateInterpreter() { SingletonInterpreter.Initialize(); }
-            internal bool RateFacade(Element e)
+            public ElementFilters() { SingletonInterpreter.Initialize(); }
+            internal bool IsPipingElement(Element e)
             {
                 // Element types accepted here: straight pipe, branch, bend and reducer.
                 return e is Pipe || e is Branch || e is Bend || e is Reducer;

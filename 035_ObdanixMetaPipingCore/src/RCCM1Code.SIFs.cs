@@ -41,7 +41,7 @@ namespace Obdanix.MetaPiping.Core
             GetBendConnectivities(out var bendConnectivities, out nodes);
             bool tagOut = false;
 
-            foreach (Piping pipe in model.Elements.Where(CandidateInterpreter.ez.RateFacade))
+            foreach (Piping pipe in model.Elements.Where(ElementFilters.Instance.IsPipingElement))
             {
                 // Elements that belong to another piping code are left to that code. Their SIFs
                 // entries stay at zero.

@@ -17,10 +17,10 @@ namespace Obdanix.MetaPiping.Core
         }
         
        
-        private static double[] _ExporterSpecification;
-        private static double[] m_StrategySpecification;
-        private static double[] _ParserSpecification;
-        private static double[] recordSpecification;
+        private static double[] _ferriticCurveStresses;
+        private static double[] _austeniticCurveStresses;
+        private static double[] _ferriticCurveCycles;
+        private static double[] _austeniticCurveCycles;
         protected double[,] Dot;
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
