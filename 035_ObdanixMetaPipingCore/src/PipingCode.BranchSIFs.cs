@@ -379,13 +379,13 @@ public partial class PipingCode : CalculationCode
             if (branch.Node1 == tee.Node)
             {
                 element1 = elementList[0];
-                element2 = elementList.Find(AlgoIssuerStub.gi.CloneQueue);
+                element2 = elementList.Find(LookupFilters.Instance.IsPipe);
                 num1     = 0;
             }
             else
             {
                 element1 = elementList[elementList.Count - 1];
-                element2 = elementList.FindLast(AlgoIssuerStub.gi.CompareQueue);
+                element2 = elementList.FindLast(LookupFilters.Instance.IsPipeFromEnd);
                 num1     = 1;
             }
 

@@ -69,11 +69,11 @@ namespace Obdanix.MetaPiping.Core
 
 			for (int p= 0; p < nbLoadSets; p++)
 			{
-				ParameterMapMessage refCaseMatch= new ParameterMapMessage();
+				RefCaseMatch refCaseMatch= new RefCaseMatch();
 				refCaseMatch.lc= model.LoadSets[p].RefCase;
 				// Another load set matched by the reference case lookup shares its temperatures
 				// and allowables instead of recomputing them.
-				int r= model.LoadSets.FindIndex(refCaseMatch.PublishQueue);
+				int r= model.LoadSets.FindIndex(refCaseMatch.HasRefCase);
 				if (r != -1 && r != p)
 				{
 					for (int s= 0; s < nbElements; s++)
@@ -110,13 +110,13 @@ namespace Obdanix.MetaPiping.Core
 
 			for (int y= 0; y < nbLoadSets; y++)
 			{
-				IteratorValPolicy pressureCaseMatch= new IteratorValPolicy();
+				PressureCaseMatch pressureCaseMatch= new PressureCaseMatch();
 				pressureCaseMatch.lc= model.LoadSets[y].PressureCase;
 				// Load sets without a usable pressure case keep zero pressure.
 				if (pressureCaseMatch.lc == null || pressureCaseMatch.lc.OperatingConditions == null)
 					continue;
 
-				int sameCase= model.LoadSets.FindIndex(pressureCaseMatch.IncludeQueue);
+				int sameCase= model.LoadSets.FindIndex(pressureCaseMatch.HasPressureCase);
 				if (sameCase != -1 && sameCase != y)
 				{
 					for (int s= 0; s < nbElements; s++)
@@ -153,14 +153,14 @@ namespace Obdanix.MetaPiping.Core
 
 			for (int f= 0; f < nbLoadSets; f++)
 			{
-				PolicyVisitorManager momentCaseMatch= new PolicyVisitorManager();
+				MomentCaseMatch momentCaseMatch= new MomentCaseMatch();
 				momentCaseMatch.lc= model.LoadSets[f].MomentCase;
 				if (momentCaseMatch.lc == null)
 					continue;
 
 				int dst= f * 3;
 				int loadSetStride= nbLoadSets * 3;
-				int sameCase= model.LoadSets.FindIndex(momentCaseMatch.AddQueue);
+				int sameCase= model.LoadSets.FindIndex(momentCaseMatch.HasMomentCase);
 				if (sameCase != -1 && sameCase != f)
 				{
 					int src= sameCase * 3;
@@ -198,7 +198,7 @@ namespace Obdanix.MetaPiping.Core
 			// Layout [element, end, component]: 6 doubles per element, end 2 starting 3 after end
 			// 1.
 			lsetWeight= new double[nbElements, 2, 3];
-			StaticCase weightCase= model.StaticCases.Find(AlgoIssuerStub.gi.AssetQueue);
+			StaticCase weightCase= model.StaticCases.Find(LookupFilters.Instance.IsOperatingWeight);
 			if (weightCase == null)
 			{
 				Warnings.Add(AnnotationInterpreter.ExcludeIssuer(7696));
@@ -226,7 +226,7 @@ namespace Obdanix.MetaPiping.Core
 			lsetFlag= new double[nbElements, 2, 9, 3];
 			bool result= true;
 
-			foreach (CombiCase combiCase in model.CombiCases.Where(AlgoIssuerStub.gi.CalculateQueue))
+			foreach (CombiCase combiCase in model.CombiCases.Where(LookupFilters.Instance.HasFatigueFlag))
 			{
 				if (combiCase.Flag < 0 || combiCase.Flag > 9
 					|| (Code == '7' && combiCase.Flag > 1)
@@ -307,61 +307,61 @@ namespace Obdanix.MetaPiping.Core
 		}
 
 		// Conditions of the lookups above, held as the compiler holds a lambda's captured case.
-		private sealed class ParameterMapMessage
+		private sealed class RefCaseMatch
 		{
 			public StaticCase lc;
 
-			internal bool PublishQueue(LoadSet loadSet)
+			internal bool HasRefCase(LoadSet loadSet)
 			{
 				return loadSet.RefCase == lc;
 			}
 		}
 
-		private sealed class IteratorValPolicy
+		private sealed class PressureCaseMatch
 		{
 			public StaticCase lc;
 
-			internal bool IncludeQueue(LoadSet loadSet)
+			internal bool HasPressureCase(LoadSet loadSet)
 			{
 				return loadSet.PressureCase == lc;
 			}
 		}
 
-		private sealed class PolicyVisitorManager
+		private sealed class MomentCaseMatch
 		{
 			public LoadCase lc;
 
-			internal bool AddQueue(LoadSet loadSet)
+			internal bool HasMomentCase(LoadSet loadSet)
 			{
 				return loadSet.MomentCase == lc;
 			}
 		}
 
-		private sealed class AlgoIssuerStub
+		private sealed class LookupFilters
 		{
-			public static readonly AlgoIssuerStub gi = new AlgoIssuerStub();
+			public static readonly LookupFilters Instance = new LookupFilters();
 
 			// The branch's first and last pipes, which take the stresses of the branch end at
 			// the tee.
-			internal bool CloneQueue(Element element)
+			internal bool IsPipe(Element element)
 			{
 				return element is Pipe;
 			}
 
-			internal bool CompareQueue(Element element)
+			internal bool IsPipeFromEnd(Element element)
 			{
 				return element is Pipe;
 			}
 
 			// The operating weight case gives the weight moments of the load sets.
-			internal bool AssetQueue(StaticCase staticCase)
+			internal bool IsOperatingWeight(StaticCase staticCase)
 			{
 				return staticCase.Category == LoadCategory.OperatingWeight;
 			}
 
 			// Combinations without a fatigue flag are not part of the cycles, as load sets with
 			// flag 0 are not.
-			internal bool CalculateQueue(CombiCase combiCase)
+			internal bool HasFatigueFlag(CombiCase combiCase)
 			{
 				return combiCase.Flag != 0;
 			}
