@@ -242,7 +242,7 @@ namespace Obdanix.MetaPiping.Core
 						}
 					}
 
-						AssetParameter(section, lengthZ, Sy, out compactFlange, out maxUnbracedLength, out unbracedOk);
+						CheckCompactness(section, lengthZ, Sy, out compactFlange, out maxUnbracedLength, out unbracedOk);
 
 						// Cc is the slenderness that separates inelastic from elastic buckling; it
 						// needs E and Sy at the same temperature. The buckling values are
@@ -399,27 +399,27 @@ namespace Obdanix.MetaPiping.Core
 		/// prints a blank cell in the report.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void AssetParameter(BeamSection sect, double SyparLimit, double Sat, out char SY, out double Ax, out char IT)
+		private void CheckCompactness(BeamSection section, double unbracedLength, double yieldStress, out char compactFlange, out double maxUnbracedLength, out char unbracedOk)
 		{
-			if (sect.Type == BeamSectionType.I || sect.Type == BeamSectionType.Channel || sect.Type == BeamSectionType.Rect || sect.Type == BeamSectionType.Tee)
+			if (section.Type == BeamSectionType.I || section.Type == BeamSectionType.Channel || section.Type == BeamSectionType.Rect || section.Type == BeamSectionType.Tee)
 			{
-				double h = sect.B;
-				double Tf = sect.Tf;
+				double h = section.B;
+				double Tf = section.Tf;
 				// The yield stress arrives in Pa and is converted to MPa so that the 170/√Sy and
 				// 200/√Sy limits work in those units.
-				Sat *= 1e-6;
+				yieldStress *= 1e-6;
 				// For a channel the whole flange width counts as outstand; for the other shapes it
 				// is half the width.
-				double outstand = sect.Type == BeamSectionType.Channel ? h : h / 2;
-				SY = outstand / Tf <= 170 / Math.Sqrt(Sat) ? 'Y' : 'N';
-				Ax = 200 * h / Math.Sqrt(Sat);
-				IT = SyparLimit <= Ax ? 'Y' : 'N';
+				double outstand = section.Type == BeamSectionType.Channel ? h : h / 2;
+				compactFlange = outstand / Tf <= 170 / Math.Sqrt(yieldStress) ? 'Y' : 'N';
+				maxUnbracedLength = 200 * h / Math.Sqrt(yieldStress);
+				unbracedOk = unbracedLength <= maxUnbracedLength ? 'Y' : 'N';
 			}
 			else
 			{
-				SY = '?';
-				IT = '?';
-				Ax = 0;
+				compactFlange = '?';
+				unbracedOk = '?';
+				maxUnbracedLength = 0;
 			}
 		}
 
