@@ -292,11 +292,11 @@ namespace Obdanix.MetaPiping.Core
 			});
 		}
 
-		string GetEquationName(char a)
+		string GetEquationName(char equation)
 		{
 			string str;
 
-			switch (a)
+			switch (equation)
 			{
 			// Equations 4, 5 and unknown ones add no name to the header.
 			default:
@@ -465,27 +465,27 @@ namespace Obdanix.MetaPiping.Core
 			return Math.Max(s1, s3);
 		}
 
-		void WriteEquationHeaders(LoadCase a)
+		void WriteEquationHeaders(LoadCase lc)
 		{
-			WriteHeaders(a, 0, AnnotationInterpreter.ExcludeIssuer(5336) + GetEquationName(a.Equation));
+			WriteHeaders(lc, 0, AnnotationInterpreter.ExcludeIssuer(5336) + GetEquationName(lc.Equation));
 		}
 
-		double GetStressRangeFactor(int a)
+		double GetStressRangeFactor(int cycles)
 		{
 			// Stress range factor from the cycle count. Editions before 17 use 6·N^-0.2 and later
 			// ones use 20·N^-0.333. Both are floored at 0.15 and capped at 1.2. Example: N = 7000
 			// gives about 1.02 or 1.05. N = 100 gives 4.32 under the newer formula, which is
 			// capped to 1.2.
-			double min;
+			double factor;
 			if (Edition < 17)
-				min = Math.Max(6.0 * Math.Pow((double)a, -0.2), 0.15);
+				factor = Math.Max(6.0 * Math.Pow(cycles, -0.2), 0.15);
 			else
-				min = Math.Max(20 * Math.Pow((double)a, -0.333), 0.15);
+				factor = Math.Max(20 * Math.Pow(cycles, -0.333), 0.15);
 
-			if (min > 1.2)
-				min = 1.2;
+			if (factor > 1.2)
+				factor = 1.2;
 
-			return min;
+			return factor;
 		}
 
 		public override bool CalculateStresses(LoadCase lc, int loadset, int nbStresses, ref double[] stresses, out double maxRatio, out Element maxElem)
