@@ -102,7 +102,7 @@ namespace Obdanix.MetaPiping.Core
 
             double param1, param2;
             material.GetCyclicCoefficients(Tmax, out param1, out param2);
-            double param3 = MonotonicPlasticStrain(DP, param1, param2);
+            double param3 = PlasticStrain(DP, param1, param2);
 
             double Kn = material.GetKn(Tmax, Spjj);
 

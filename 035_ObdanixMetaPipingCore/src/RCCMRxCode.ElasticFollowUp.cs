@@ -93,7 +93,7 @@ namespace Obdanix.MetaPiping.Core
                     // is used as a divisor in the weighted sum.
                     if (stress == 0) continue;
 
-                    var ratio = stress / materialProperty / MonotonicPlasticStrain(stress, coefficientA, coefficientB);
+                    var ratio = stress / materialProperty / PlasticStrain(stress, coefficientA, coefficientB);
                     if (ratio < minRatio) minRatio = ratio;
                     weightedSum += squaredStress * factor * halfLength;
                     weightedRatioSum += squaredStress * factor * halfLength / ratio;
@@ -110,7 +110,7 @@ namespace Obdanix.MetaPiping.Core
             return System.Math.Max(weightedSum / weightedRatioSum / minRatio - 1, 0);
         }
         
-        double MonotonicPlasticStrain(double value, double divisor, double exponent)
+        double PlasticStrain(double value, double divisor, double exponent)
         {
             // For example, value 200, divisor 100 and exponent 0.5 give 0.01 * 2^2 = 0.04.
             return 0.01 * System.Math.Pow(value/divisor,1/exponent);
@@ -118,8 +118,8 @@ namespace Obdanix.MetaPiping.Core
         
         double SecondaryMomentFactor(double a, double b, double c, double d, double e, double f)
         {
-            var h = MonotonicPlasticStrain(a, d, e);
-            var i = MonotonicPlasticStrain(b, d, e);
+            var h = PlasticStrain(a, d, e);
+            var i = PlasticStrain(b, d, e);
             var j = (a - b) * (1 + f);
             return j/(c*(h-i)+j);
         }

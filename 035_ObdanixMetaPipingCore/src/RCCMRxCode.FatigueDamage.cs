@@ -13,7 +13,7 @@ namespace Obdanix.MetaPiping.Core
     public partial class RCCMRxCode : PipingCode
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void CalculateFatigueDamage(double[,] a, double[,,,] b, double[,,,] c, int[] d, int[] e, out double[,,] f)
+        private void CalculateCyclicFollowUp(double[,] a, double[,,,] b, double[,,,] c, int[] d, int[] e, out double[,,] f)
         {
             // Pairs are numbered in order (0,1), (0,2), ..., (1,2), ..., so with n load sets there
             // are n(n-1)/2 pairs. With fewer than two load sets pairCount is 0, the pair loops do
@@ -154,7 +154,7 @@ namespace Obdanix.MetaPiping.Core
                                 property = material.GetProperty("Eps_m_moy", currentParameter, 0.0);
                                 material.GetCyclicCoefficients(currentParameter, out beta, out gamma);
                             }
-                            double damage = stress / property / MonotonicPlasticStrain(stress, beta, gamma);
+                            double damage = stress / property / PlasticStrain(stress, beta, gamma);
                             elementDamage[elementIndex, side, pair] = damage;
                             // Column 0 accumulates the weight s²·A·L/2 and column 1 accumulates
                             // weight / damage over all ends. After the loop below this becomes a
