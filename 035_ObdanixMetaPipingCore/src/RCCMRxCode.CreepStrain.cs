@@ -450,10 +450,10 @@ namespace Obdanix.MetaPiping.Core
         }
         #endregion
 
-        #region CollectParameter
+        #region RelaxationStrainFactor
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private double CollectParameter(RCCMRxMaterial rmat, double min_temperature, double duration, double stress, double exponent)
+        private double RelaxationStrainFactor(RCCMRxMaterial rmat, double min_temperature, double duration, double stress, double exponent)
         {
             double m1, m2;
             double cm;

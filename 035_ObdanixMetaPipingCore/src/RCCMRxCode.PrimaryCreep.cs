@@ -391,7 +391,7 @@ namespace Obdanix.MetaPiping.Core
 						if (duration != 0 && netStress != 0 && ratio != 0)
 						{
 							RCCMRxMaterial mat = (RCCMRxMaterial) elem.Material;
-							param = CollectParameter(mat, temp, duration, netStress, ratio);
+							param = RelaxationStrainFactor(mat, temp, duration, netStress, ratio);
 							double rm = elem.Material.GetProperty(AnnotationInterpreter.ExcludeIssuer(1284), temp, 0);
 							// The strain increment is param*netStress over 1% of Rm.
 							double delta = param*netStress/(rm*0.01);
@@ -407,7 +407,7 @@ namespace Obdanix.MetaPiping.Core
 								DeltaUA[i, node, 0] = delta;
 								if (netRun != 0)
 								{
-									paramRun = CollectParameter(mat, temp, duration, netRun, ratio);
+									paramRun = RelaxationStrainFactor(mat, temp, duration, netRun, ratio);
 									DeltaUA[i, node, 1] = paramRun*netRun/(rm*0.01);
 								}
 							}
