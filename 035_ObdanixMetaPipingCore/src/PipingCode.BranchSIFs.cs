@@ -337,8 +337,8 @@ public partial class PipingCode : CalculationCode
                 }
                 else if (nodeAf != null)
                 {
-                    model.FindSubElement(nodeAt, nodeAf, out Element element, out int num);
-                    if (element != null) this.SIFs[element.Index, num, index] = sif;
+                    model.FindSubElement(nodeAt, nodeAf, out Element element, out int end);
+                    if (element != null) this.SIFs[element.Index, end, index] = sif;
                 }
                 else
                 {
@@ -363,7 +363,7 @@ public partial class PipingCode : CalculationCode
     {
         // Holds one end's block of nbStresses values; reused for every tee and always fully
         // overwritten before it is read.
-        double[] numArray1 = new double[nbStresses];
+        double[] endStresses = new double[nbStresses];
         foreach (Tee tee in model.Tees.Values)
         {
             // Non-standard tees are left as computed; only the other tee types have their stresses
@@ -375,39 +375,39 @@ public partial class PipingCode : CalculationCode
             List<Element> elementList = model.SubElements[branch];
             Element element1;
             Element element2;
-            int num1;
+            int teeEnd;
             if (branch.Node1 == tee.Node)
             {
                 element1 = elementList[0];
                 element2 = elementList.Find(LookupFilters.Instance.IsPipe);
-                num1     = 0;
+                teeEnd     = 0;
             }
             else
             {
                 element1 = elementList[elementList.Count - 1];
                 element2 = elementList.FindLast(LookupFilters.Instance.IsPipeFromEnd);
-                num1     = 1;
+                teeEnd     = 1;
             }
 
             // Stresses are laid out as two consecutive blocks per element, end 0 then end 1.
             // Example: nbStresses = 6, Index = 4 gives end 0 at 48 and end 1 at 54.
-            System.Array.Copy(stresses, element1.Index * nbStresses * 2, numArray1, 0, nbStresses);
+            System.Array.Copy(stresses, element1.Index * nbStresses * 2, endStresses, 0, nbStresses);
             // A zero first value at end 0 is taken to mean no stresses were stored there, so end 1
             // is used and copied back. Otherwise end 0 overwrites end 1, and the element ends up
             // with the same block at both ends.
-            if (numArray1[0] == 0.0)
+            if (endStresses[0] == 0.0)
             {
-                System.Array.Copy(stresses, element1.Index * nbStresses * 2 + nbStresses, numArray1, 0, nbStresses);
-                System.Array.Copy(numArray1, 0, stresses, element1.Index * nbStresses * 2, nbStresses);
+                System.Array.Copy(stresses, element1.Index * nbStresses * 2 + nbStresses, endStresses, 0, nbStresses);
+                System.Array.Copy(endStresses, 0, stresses, element1.Index * nbStresses * 2, nbStresses);
             }
             else
             {
-                System.Array.Copy(numArray1, 0, stresses, element1.Index * nbStresses * 2 + nbStresses, nbStresses);
+                System.Array.Copy(endStresses, 0, stresses, element1.Index * nbStresses * 2 + nbStresses, nbStresses);
             }
 
-            // The chosen block is written to the other located element at the tee-side end (num1),
+            // The chosen block is written to the other located element at the tee-side end (teeEnd),
             // so it carries the same stresses there.
-            System.Array.Copy(numArray1, 0, stresses, element2.Index * nbStresses * 2 + num1 * nbStresses, nbStresses);
+            System.Array.Copy(endStresses, 0, stresses, element2.Index * nbStresses * 2 + teeEnd * nbStresses, nbStresses);
 
             if (!extendToRuns)
                 continue;
@@ -416,8 +416,8 @@ public partial class PipingCode : CalculationCode
             // null before its Index is read.
             model.FindSubElement(tee.Run1, tee.Node, out Element run1Element, out int run1End);
             model.FindSubElement(tee.Run2, tee.Node, out Element run2Element, out int run2End);
-            System.Array.Copy(numArray1, 0, stresses, run1Element.Index * nbStresses * 2 + run1End * nbStresses, nbStresses);
-            System.Array.Copy(numArray1, 0, stresses, run2Element.Index * nbStresses * 2 + run2End * nbStresses, nbStresses);
+            System.Array.Copy(endStresses, 0, stresses, run1Element.Index * nbStresses * 2 + run1End * nbStresses, nbStresses);
+            System.Array.Copy(endStresses, 0, stresses, run2Element.Index * nbStresses * 2 + run2End * nbStresses, nbStresses);
         }
     }
 
