@@ -259,13 +259,13 @@ namespace Obdanix.MetaPiping.Core
             int length = a.GetLength(0);
             for (int row = 0; row < length; row++)
             {
-                int num = (int)a[row, 0];
-                if (num == -1)
+                int first = (int)a[row, 0];
+                if (first == -1)
                 {
                     continue;
                 }
                 int other = (int)a[row, 1];
-                Output.AddCell("Between LS" + (num + 1) + " and LS" + (other + 1) + " range:");
+                Output.AddCell("Between LS" + (first + 1) + " and LS" + (other + 1) + " range:");
                 Output.AddCell(a[row, 10], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(4660));
                 // -1 in a time column means the value does not apply, and it is printed as "N/A".
                 if (a[row, 12] != -1.0)
@@ -322,13 +322,13 @@ namespace Obdanix.MetaPiping.Core
             Output.WriteTitles();
             for (int row = 0; row < length; row++)
             {
-                int num = (int)a[row, 0];
-                if (num == -1)
+                int first = (int)a[row, 0];
+                if (first == -1)
                 {
                     continue;
                 }
                 int other = (int)a[row, 1];
-                Output.AddCell("Between LS" + (num + 1) + " and LS" + (other + 1) + " range:");
+                Output.AddCell("Between LS" + (first + 1) + " and LS" + (other + 1) + " range:");
                 Output.AddCell(a[row, 2], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(4660));
                 Output.AddCell(a[row, 3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(4660));
                 Output.AddCell(a[row, 4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(4660));
@@ -345,7 +345,7 @@ namespace Obdanix.MetaPiping.Core
                         // single filler cell is written in place of the five cells.
                         if (a[row, creepCycleColumns[side]] != 0.0)
                         {
-                            int key = ((side == 0) ? num : other);
+                            int key = ((side == 0) ? first : other);
                             StaticCase staticCase = model.LoadSets[key].PressureCase;
                             Output.AddCell(staticCase.Number, AnnotationInterpreter.ExcludeIssuer(4888));
                             // The duration is divided by the case's count from k. The key must be
