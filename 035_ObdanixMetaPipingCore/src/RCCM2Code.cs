@@ -514,7 +514,7 @@ namespace Obdanix.MetaPiping.Core
             if (AnnotationInterpreter.PrepareIssuer(2040))
                 return false;
 
-            double[] array = new double[nbStresses];
+            double[] endStresses = new double[nbStresses];
             // Up to three force sets per stress case, each 12 values per element (6 per end).
             // Unused slots stay null.
             double[][] forces = new double[3][];
@@ -748,20 +748,20 @@ namespace Obdanix.MetaPiping.Core
                             {
                                 // A nonzero FS replaces the code factor as a multiple of the hot
                                 // allowable.
-                                array[2] = fs == 0 ? hotAllowable : fs * hotAllowable;
+                                endStresses[2] = fs == 0 ? hotAllowable : fs * hotAllowable;
                                 Array.Copy(forces[0], forceIndex, endForces, 0, 6);
-                                array[3] = pressureFactor * pressure;
+                                endStresses[3] = pressureFactor * pressure;
                                 double moment = ResultantMoment(endForces);
-                                array[4] = sif075 * moment / sectionModulus;
-                                array[1] = array[3] + array[4];
-                                array[0] = array[1] / array[2];
+                                endStresses[4] = sif075 * moment / sectionModulus;
+                                endStresses[1] = endStresses[3] + endStresses[4];
+                                endStresses[0] = endStresses[1] / endStresses[2];
                                 Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.ExcludeIssuer(404));
                                 Output.AddCell((object)pressureFactor, AnnotationInterpreter.ExcludeIssuer(408));
                                 Output.AddCell(moment, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
                                 Output.AddCell((object)sif075, AnnotationInterpreter.ExcludeIssuer(408));
                                 Output.AddCell(sectionModulus, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(array[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(array[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                Output.AddCell(endStresses[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                Output.AddCell(endStresses[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
                                 break;
                             }
                         case '3':
@@ -770,64 +770,64 @@ namespace Obdanix.MetaPiping.Core
                             {
                                 // Code factors are 1.2, 1.8 and 2.4 of the hot allowable for
                                 // equations 3, 4 and 5.
-                                array[2] = fs == 0 ? hotAllowable * (lc.Equation == '3' ? 1.2 : lc.Equation == '4' ? 1.8 : 2.4) : fs * hotAllowable;
+                                endStresses[2] = fs == 0 ? hotAllowable * (lc.Equation == '3' ? 1.2 : lc.Equation == '4' ? 1.8 : 2.4) : fs * hotAllowable;
                                 // With two force sets, the first is sustained and the second
                                 // occasional. With one set, that set is occasional and the
                                 // sustained term stays 0.
                                 double[] primary = forces[1] == null ? null : forces[0];
                                 double[] secondary = forces[1] == null ? forces[0] : forces[1];
                                 double moment = 0;
-                                array[4] = 0;
+                                endStresses[4] = 0;
                                 if (primary != null)
                                 {
                                     Array.Copy(primary, forceIndex, endForces, 0, 6);
                                     moment = ResultantMoment(endForces);
-                                    array[4] = sif075 * moment / sectionModulus;
+                                    endStresses[4] = sif075 * moment / sectionModulus;
                                 }
                                 Array.Copy(secondary, forceIndex, endForces, 0, 6);
                                 double occasionalMoment = ResultantMoment(endForces);
-                                array[5] = sif075 * occasionalMoment / sectionModulus;
-                                array[3] = pressureFactor * pressure;
-                                array[1] = array[3] + array[4] + array[5];
-                                array[0] = array[1] / array[2];
+                                endStresses[5] = sif075 * occasionalMoment / sectionModulus;
+                                endStresses[3] = pressureFactor * pressure;
+                                endStresses[1] = endStresses[3] + endStresses[4] + endStresses[5];
+                                endStresses[0] = endStresses[1] / endStresses[2];
                                 Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.ExcludeIssuer(404));
                                 Output.AddCell((object)pressureFactor, AnnotationInterpreter.ExcludeIssuer(408));
                                 Output.AddCell(moment, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
                                 Output.AddCell(occasionalMoment, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
                                 Output.AddCell((object)sif075, AnnotationInterpreter.ExcludeIssuer(408));
                                 Output.AddCell(sectionModulus, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(array[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(array[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(array[5], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                Output.AddCell(endStresses[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                Output.AddCell(endStresses[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                Output.AddCell(endStresses[5], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
                                 if (lc.Equation == '5')
                                 {
-                                    Output.AddCell(array[1], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(array[2], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                    Output.AddCell(endStresses[1], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                    Output.AddCell(endStresses[2], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
                                     // If twice the pressure stress is within the allowable, the
                                     // moment terms are checked against 1.9 Sh. Otherwise the
                                     // pressure term is checked against 2 Sh. The ratio kept is the
                                     // larger one.
                                     if (2 * pressureFactor * pressure <= hotAllowable)
                                     {
-                                        array[6] = array[4] + array[5];
-                                        array[7] = 1.9 * hotAllowable;
-                                        array[0] = Math.Max(array[0], array[6] / array[7]);
-                                        Output.AddCell(array[6], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                        Output.AddCell(array[7], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                        endStresses[6] = endStresses[4] + endStresses[5];
+                                        endStresses[7] = 1.9 * hotAllowable;
+                                        endStresses[0] = Math.Max(endStresses[0], endStresses[6] / endStresses[7]);
+                                        Output.AddCell(endStresses[6], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                        Output.AddCell(endStresses[7], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
                                         // A filler cell keeps the columns aligned for the branch
                                         // not taken.
                                         Output.AddCell(18);
                                     }
                                     else
                                     {
-                                        array[8] = 2 * pressureFactor * pressure;
-                                        array[9] = 2 * hotAllowable;
-                                        array[0] = Math.Max(array[0], array[8] / array[9]);
+                                        endStresses[8] = 2 * pressureFactor * pressure;
+                                        endStresses[9] = 2 * hotAllowable;
+                                        endStresses[0] = Math.Max(endStresses[0], endStresses[8] / endStresses[9]);
                                         Output.AddCell(18);
-                                        Output.AddCell(array[8], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                        Output.AddCell(array[9], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                        Output.AddCell(endStresses[8], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                        Output.AddCell(endStresses[9], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
                                     }
-                                    Output.AddCell((object)array[0], AnnotationInterpreter.ExcludeIssuer(408));
+                                    Output.AddCell((object)endStresses[0], AnnotationInterpreter.ExcludeIssuer(408));
                                 }
                                 break;
                             }
@@ -835,28 +835,28 @@ namespace Obdanix.MetaPiping.Core
                             {
                                 if (Edition > 9)
                                 {
-                                    array[2] = fs == 0 ? 1.6 * hotAllowable : fs * hotAllowable;
+                                    endStresses[2] = fs == 0 ? 1.6 * hotAllowable : fs * hotAllowable;
                                     Array.Copy(forces[0], forceIndex, endForces, 0, 6);
-                                    array[3] = pressureFactor * pressure;
+                                    endStresses[3] = pressureFactor * pressure;
                                     double moment = ResultantMoment(endForces);
-                                    array[4] = sif075 * moment / sectionModulus;
-                                    array[1] = array[3] + array[4];
-                                    array[0] = array[1] / array[2];
+                                    endStresses[4] = sif075 * moment / sectionModulus;
+                                    endStresses[1] = endStresses[3] + endStresses[4];
+                                    endStresses[0] = endStresses[1] / endStresses[2];
                                     Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.ExcludeIssuer(404));
                                     Output.AddCell((object)pressureFactor, AnnotationInterpreter.ExcludeIssuer(408));
                                     Output.AddCell(moment, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
                                     Output.AddCell((object)sif075, AnnotationInterpreter.ExcludeIssuer(408));
                                     Output.AddCell(sectionModulus, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(array[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(array[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                    Output.AddCell(endStresses[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                    Output.AddCell(endStresses[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
                                 }
                                 else
                                 {
                                     // Editions 9 and earlier check only twice the pressure stress,
                                     // against 0.95 times the yield.
-                                    array[2] = 0.95 * yield;
-                                    array[1] = 2 * pressureFactor * pressure;
-                                    array[0] = array[1] / array[2];
+                                    endStresses[2] = 0.95 * yield;
+                                    endStresses[1] = 2 * pressureFactor * pressure;
+                                    endStresses[0] = endStresses[1] / endStresses[2];
                                     Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.ExcludeIssuer(404));
                                     Output.AddCell((object)pressureFactor, AnnotationInterpreter.ExcludeIssuer(408));
                                 }
@@ -866,13 +866,13 @@ namespace Obdanix.MetaPiping.Core
                             {
                                 // Thermal allowable f * (1.25 Sc + 0.25 Sh). For f = 1, Sc = 138
                                 // and Sh = 120, this gives 202.5.
-                                array[2] = fs == 0 ? reduction * (1.25 * coldAllowable + 0.25 * hotAllowable) : fs * hotAllowable;
+                                endStresses[2] = fs == 0 ? reduction * (1.25 * coldAllowable + 0.25 * hotAllowable) : fs * hotAllowable;
                                 Array.Copy(forces[0], forceIndex, endForces, 0, 6);
                                 double moment = ResultantMoment(endForces);
-                                array[1] = Edition >= 11 && bendStress
+                                endStresses[1] = Edition >= 11 && bendStress
                                     ? BendStress(sectionModulus, sif, fif, endForces)
                                     : maxSIF * moment / sectionModulus;
-                                array[0] = array[1] / array[2];
+                                endStresses[0] = endStresses[1] / endStresses[2];
                                 Output.AddCell(moment, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
                                 Output.AddCell((object)maxSIF, AnnotationInterpreter.ExcludeIssuer(408));
                                 Output.AddCell(sectionModulus, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
@@ -882,40 +882,40 @@ namespace Obdanix.MetaPiping.Core
                             {
                                 // Equation 8 adds Sh to the thermal allowable. It uses the third
                                 // force set for thermal and the first for sustained.
-                                array[2] = fs == 0 ? reduction * (1.25 * coldAllowable + 0.25 * hotAllowable) + hotAllowable : fs * hotAllowable;
+                                endStresses[2] = fs == 0 ? reduction * (1.25 * coldAllowable + 0.25 * hotAllowable) + hotAllowable : fs * hotAllowable;
                                 Array.Copy(forces[2], forceIndex, endForces, 0, 6);
                                 double thermalMoment = ResultantMoment(endForces);
-                                array[5] = Edition >= 11 && bendStress
+                                endStresses[5] = Edition >= 11 && bendStress
                                     ? BendStress(sectionModulus, sif, fif, endForces)
                                     : maxSIF * thermalMoment / sectionModulus;
                                 Array.Copy(forces[0], forceIndex, endForces, 0, 6);
                                 double moment = ResultantMoment(endForces);
-                                array[4] = sif075 * moment / sectionModulus;
-                                array[3] = pressureFactor * pressure;
-                                array[1] = array[3] + array[4] + array[5];
-                                array[0] = array[1] / array[2];
+                                endStresses[4] = sif075 * moment / sectionModulus;
+                                endStresses[3] = pressureFactor * pressure;
+                                endStresses[1] = endStresses[3] + endStresses[4] + endStresses[5];
+                                endStresses[0] = endStresses[1] / endStresses[2];
                                 Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.ExcludeIssuer(404));
                                 Output.AddCell((object)pressureFactor, AnnotationInterpreter.ExcludeIssuer(408));
                                 Output.AddCell(moment, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
                                 Output.AddCell(thermalMoment, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
                                 Output.AddCell((object)maxSIF, AnnotationInterpreter.ExcludeIssuer(408));
                                 Output.AddCell(sectionModulus, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(array[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(array[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(array[5], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                Output.AddCell(endStresses[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                Output.AddCell(endStresses[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                Output.AddCell(endStresses[5], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
                                 break;
                             }
                         case 'S':
                         case 's':
                             {
                                 // Without FS the allowable is three times the cold allowable.
-                                array[2] = fs == 0 ? 3 * coldAllowable : fs * hotAllowable;
+                                endStresses[2] = fs == 0 ? 3 * coldAllowable : fs * hotAllowable;
                                 Array.Copy(forces[0], forceIndex, endForces, 0, 6);
                                 double moment = ResultantMoment(endForces);
-                                array[1] = Edition >= 11 && bendStress
+                                endStresses[1] = Edition >= 11 && bendStress
                                     ? BendStress(sectionModulus, sif, fif, endForces)
                                     : maxSIF * moment / sectionModulus;
-                                array[0] = array[1] / array[2];
+                                endStresses[0] = endStresses[1] / endStresses[2];
                                 Output.AddCell(moment, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
                                 Output.AddCell((object)maxSIF, AnnotationInterpreter.ExcludeIssuer(408));
                                 Output.AddCell(sectionModulus, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
@@ -925,27 +925,27 @@ namespace Obdanix.MetaPiping.Core
 
                     // Copies exactly nbStresses values. Slots not set for this equation keep
                     // values from the previous end.
-                    Array.Copy(array, 0, stresses, stressIndex, nbStresses);
+                    Array.Copy(endStresses, 0, stresses, stressIndex, nbStresses);
                     stressIndex += nbStresses;
                     forceIndex += 6;
                     // Equation 5 has already written its total, allowable and ratio cells.
                     if (lc.Equation != '5')
                     {
-                        Output.AddCell(array[1], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                        Output.AddCell(endStresses[1], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
                         if (elementCycles)
                         {
                             Output.AddCell((object)nbCycles, AnnotationInterpreter.ExcludeIssuer(340));
                             Output.AddCell((object)reduction, AnnotationInterpreter.ExcludeIssuer(408));
                         }
-                        Output.AddCell(array[2], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                        Output.AddCell((object)array[0], AnnotationInterpreter.ExcludeIssuer(408));
+                        Output.AddCell(endStresses[2], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                        Output.AddCell((object)endStresses[0], AnnotationInterpreter.ExcludeIssuer(408));
                     }
                     Output.WriteCells();
                     // Using >= lets later ends win ties, so maxElem is set even when every ratio
                     // is 0.
-                    if (array[0] >= maxRatio)
+                    if (endStresses[0] >= maxRatio)
                     {
-                        maxRatio = array[0];
+                        maxRatio = endStresses[0];
                         maxElem = element;
                     }
                 }
