@@ -693,7 +693,7 @@ namespace Obdanix.MetaPiping.Core
             maxElem = null;
             // This flag is passed to the weld and bolt force routines. It is set for load sets
             // after the first, or for signed cases.
-            bool flag = loadset > 0 || lc.IsSigned;
+            bool signed = loadset > 0 || lc.IsSigned;
             StaticCase staticCase = (lc.RefCase ?? lc as StaticCase);
             double[] forceArray = new double[model.Elements.Count * 12];
             double[] forces = new double[6];
@@ -839,7 +839,7 @@ namespace Obdanix.MetaPiping.Core
 
                         double weldStress1 = 0, weldStress2 = 0;
                         double weldShear1, weldNormal1, baseStress1, extra1, weldShear2, weldNormal2, baseStress2, extra2;
-                        if (CalculateWeldStresses(weldedJoint, subBeam, end, flag, forces,
+                        if (CalculateWeldStresses(weldedJoint, subBeam, end, signed, forces,
                             out weldShear1, out weldNormal1, out baseStress1, out extra1,
                             out weldShear2, out weldNormal2, out baseStress2, out extra2))
                         {
@@ -870,7 +870,7 @@ namespace Obdanix.MetaPiping.Core
                             double diameter = 0, area = 0;
                             double allowTension = 0, allowShear = 0, allowBearing = 0;
                             double tension, shear, edgeDistance;
-                            if (CalculateBoltForces(boltedJoint, subBeam, end, flag, forces, out tension, out shear, out edgeDistance))
+                            if (CalculateBoltForces(boltedJoint, subBeam, end, signed, forces, out tension, out shear, out edgeDistance))
                             {
                                 diameter = boltedJoint.Bolt.Diameter;
                                 area = boltedJoint.Bolt.ResistantArea;
