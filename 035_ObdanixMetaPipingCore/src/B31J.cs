@@ -39,11 +39,11 @@ namespace Obdanix.MetaPiping.Core
     /// at D/t = 50, so there is no jump. Example: D/t = 100 gives 1.3 - 0.6 = 0.7, and a sustained
     /// SIF divided by it grows by about 1.43.
     /// </summary>
-    private static double ThinWallFactor(double a, double b)
+    private static double ThinWallFactor(double diameter, double thickness)
     {
-      if (Edition != 1 && a / b > 50)
+      if (Edition != 1 && diameter / thickness > 50)
       {
-        return 1.3 - 0.006 * a / b;
+        return 1.3 - 0.006 * diameter / thickness;
       }
       return 1;
     }
@@ -54,15 +54,15 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public static void BendSIF(Bend bend, out double ii, out double io, out double it, out double Ii, out double Io, out double It)
     {
-      double a = ThinWallFactor(bend.OutsideDiameter, bend.Thickness);
+      double thinWallFactor = ThinWallFactor(bend.OutsideDiameter, bend.Thickness);
       ii = PipingCode.StdBendSIF(bend);
       // Out-of-plane factor for a smooth bend is 0.75/0.9 of the in-plane factor, with a floor of
       // 1. Example: ii = 2.7 gives io = 2.25. Miters keep io equal to ii.
       io = !bend.Miter ? Math.Max(0.75 * ii / 0.9, 1) : ii;
       it = 1;
-      Ii = ii / a;
-      Io = io / a;
-      It = it / a;
+      Ii = ii / thinWallFactor;
+      Io = io / thinWallFactor;
+      It = it / thinWallFactor;
     }
 
     public static void BendFIF(Bend bend, OperatingCondition oper, bool pressureStiffening, out double ki, out double ko)
