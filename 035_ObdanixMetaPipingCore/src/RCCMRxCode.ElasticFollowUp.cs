@@ -116,12 +116,12 @@ namespace Obdanix.MetaPiping.Core
             return 0.01 * System.Math.Pow(value/divisor,1/exponent);
         }
         
-        double SecondaryMomentFactor(double a, double b, double c, double d, double e, double f)
+        double SecondaryMomentFactor(double stressLimit, double pressureStress, double modulus, double coefficient, double exponent, double followUp)
         {
-            var h = PlasticStrain(a, d, e);
-            var i = PlasticStrain(b, d, e);
-            var j = (a - b) * (1 + f);
-            return j/(c*(h-i)+j);
+            var limitStrain = PlasticStrain(stressLimit, coefficient, exponent);
+            var pressureStrain = PlasticStrain(pressureStress, coefficient, exponent);
+            var elasticRange = (stressLimit - pressureStress) * (1 + followUp);
+            return elasticRange/(modulus*(limitStrain-pressureStrain)+elasticRange);
         }
     }
 }
