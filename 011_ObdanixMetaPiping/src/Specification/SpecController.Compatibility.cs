@@ -12,9 +12,9 @@ namespace Obdanix.MetaPiping.Specification
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool IsSpecificationCompatible(Model aModel)
         {
-            int index, x;
+            int lSpecificationIndex, lItemIndex;
 
-            // With a single slot there are no spec slots to check against (lines 33 and 53 reject
+            // With a single slot there are no spec slots to check against (the loops below reject
             // any index of Count - 1 or more), so every model passes.
             if (m_SpecificationLibrary.Count == 1) {
                 return true;
@@ -24,19 +24,19 @@ namespace Obdanix.MetaPiping.Specification
                 if (lMaterial == null) {
                     continue;
                 }
-                if (!RevertCode(lMaterial.Name)) {
+                if (!IsSpecificationItemId(lMaterial.Name)) {
                     continue;
                 }
-                CalcState(lMaterial.Name, out index, out x);
+                SplitSpecificationItemId(lMaterial.Name, out lSpecificationIndex, out lItemIndex);
                 // Valid slots run from 0 to Count - 2, so an index equal to Count - 1 is rejected
                 // along with anything larger.
-                if (index >= m_SpecificationLibrary.Count - 1) {
+                if (lSpecificationIndex >= m_SpecificationLibrary.Count - 1) {
                     return false;
                 }
-                if (x >= m_SpecificationLibrary[index].materialLibrary.Materials.Count) {
+                if (lItemIndex >= m_SpecificationLibrary[lSpecificationIndex].materialLibrary.Materials.Count) {
                     return false;
                 }
-                if (!m_SpecificationLibrary[index].materialLibrary.Materials[x].IsMaterialRespectedBy(lMaterial, aModel)) {
+                if (!m_SpecificationLibrary[lSpecificationIndex].materialLibrary.Materials[lItemIndex].IsMaterialRespectedBy(lMaterial, aModel)) {
                     return false;
                 }
             }
@@ -46,17 +46,17 @@ namespace Obdanix.MetaPiping.Specification
                 if (lPipeSection == null) {
                     continue;
                 }
-                if (!RevertCode(lPipeSection.Name)) {
+                if (!IsSpecificationItemId(lPipeSection.Name)) {
                     continue;
                 }
-                CalcState(lPipeSection.Name, out index, out x);
-                if (index >= m_SpecificationLibrary.Count - 1) {
+                SplitSpecificationItemId(lPipeSection.Name, out lSpecificationIndex, out lItemIndex);
+                if (lSpecificationIndex >= m_SpecificationLibrary.Count - 1) {
                     return false;
                 }
-                if (x >= m_SpecificationLibrary[index].specification.Pipes.Count) {
+                if (lItemIndex >= m_SpecificationLibrary[lSpecificationIndex].specification.Pipes.Count) {
                     return false;
                 }
-                if (!m_SpecificationLibrary[index].specification.Pipes[x].IsSectionRespectedBy(lPipeSection, aModel, m_SpecificationLibrary[index].pipingLibrary, m_SpecificationLibrary[index].materialLibrary)) {
+                if (!m_SpecificationLibrary[lSpecificationIndex].specification.Pipes[lItemIndex].IsSectionRespectedBy(lPipeSection, aModel, m_SpecificationLibrary[lSpecificationIndex].pipingLibrary, m_SpecificationLibrary[lSpecificationIndex].materialLibrary)) {
                     return false;
                 }
             }
@@ -69,8 +69,8 @@ namespace Obdanix.MetaPiping.Specification
                 Reducer lReducer = lPipingSpec as Reducer;
                 // For a reducer the check uses Section2, not Section.
                 PipeSection lOriginalSection = lReducer != null ? lReducer.Section2 : lPipingSpec.Section;
-                bool lMaterialInSpec = RevertCode(lPipingSpec.Material.Name);
-                bool lSectionInSpec = RevertCode(lOriginalSection.Name);
+                bool lMaterialInSpec = IsSpecificationItemId(lPipingSpec.Material.Name);
+                bool lSectionInSpec = IsSpecificationItemId(lOriginalSection.Name);
                 if (!lMaterialInSpec && !lSectionInSpec) {
                     continue;
                 }
@@ -80,11 +80,11 @@ namespace Obdanix.MetaPiping.Specification
                     return false;
                 }
                 int lModelIndex, lModelSectionIndex, lSectionIndex, lMatIndex;
-                CalcState(lPipingSpec.Material.Name, out lModelIndex, out lModelSectionIndex);
-                CalcState(lOriginalSection.Name, out lSectionIndex, out lMatIndex);
+                SplitSpecificationItemId(lPipingSpec.Material.Name, out lModelIndex, out lModelSectionIndex);
+                SplitSpecificationItemId(lOriginalSection.Name, out lSectionIndex, out lMatIndex);
                 // Both names must point at the same specification slot, and the pipe entry picked
-                // by the section's second index must name this element's material. Lines 33 and 53
-                // check their indices against m_SpecificationLibrary; this path does not.
+                // by the section's second index must name this element's material. The material and
+                // section loops above check their indices against m_SpecificationLibrary; this path does not.
                 if ((lSectionIndex != lModelIndex) || (m_SpecificationLibrary[lModelIndex].specification.Pipes[lMatIndex].Material != lPipingSpec.Material.Description)) {
                     return false;
                 }
@@ -100,7 +100,7 @@ namespace Obdanix.MetaPiping.Specification
             // Every material without a specification name must exist in the out-of-spec library
             // and match it, or the model is incompatible.
             foreach (Material lMaterial in aModel.Materials) {
-                if (RevertCode(lMaterial.Name)) {
+                if (IsSpecificationItemId(lMaterial.Name)) {
                     continue;
                 }
                 MaterialModel lOutofSpecMaterial = outofspecMaterialLibrary.GetMaterialByDenomination(lMaterial.Name);
@@ -113,9 +113,9 @@ namespace Obdanix.MetaPiping.Specification
             }
 
             int lCandidateSectionId;
-            // The first pass sets i to the largest numeric section name below m_LongDelay.
+            // The first pass sets i to the largest numeric section name below m_SpecificationItemIdBase.
             // The second pass then names unnamed sections from i + 1 upward. Example: names "3",
-            // "7" and "" with m_LongDelay at 10 give the unnamed section "8".
+            // "7" and "" with m_SpecificationItemIdBase at 10 give the unnamed section "8".
             i = 0;
             foreach (Section section in aModel.Sections) {
                 PipeSection lPipeSection = section as PipeSection;
@@ -125,9 +125,9 @@ namespace Obdanix.MetaPiping.Specification
                 if (!int.TryParse(lPipeSection.Name, out lCandidateSectionId)) {
                     continue;
                 }
-                // Names at or above m_LongDelay are skipped, so they never move the
+                // Names at or above m_SpecificationItemIdBase are skipped, so they never move the
                 // numbering base.
-                if ((lCandidateSectionId >= m_LongDelay) || (lCandidateSectionId <= i)) {
+                if ((lCandidateSectionId >= m_SpecificationItemIdBase) || (lCandidateSectionId <= i)) {
                     continue;
                 }
                 i = lCandidateSectionId;
@@ -144,7 +144,7 @@ namespace Obdanix.MetaPiping.Specification
                     i++;
                     artificalSection.Name = i.ToString();
                 }
-                if (RevertCode(artificalSection.Name)) {
+                if (IsSpecificationItemId(artificalSection.Name)) {
                     continue;
                 }
                 SpecificationPipe lSpecPipe = outofspecSpecification.GetPipeByID(artificalSection.Name);
@@ -175,7 +175,7 @@ namespace Obdanix.MetaPiping.Specification
                 }
 
                 foreach (Material lMaterial in aMaterialList) {
-                    if (RevertCode(lMaterial.Name)) {
+                    if (IsSpecificationItemId(lMaterial.Name)) {
                         continue;
                     }
                     MaterialModel lMatModel = outofspecMaterialLibrary.GetMaterialByDenomination(lMaterial.Name);
@@ -214,7 +214,7 @@ namespace Obdanix.MetaPiping.Specification
                 return;
             }
             // Same numbering as in IsOutOfSpecificationCompatible: empty names continue upward
-            // from the largest numeric name below m_LongDelay.
+            // from the largest numeric name below m_SpecificationItemIdBase.
             int newSpecificationSectionMax = 0;
             foreach (Section section in sections) {
                 int lId;
@@ -223,7 +223,7 @@ namespace Obdanix.MetaPiping.Specification
                     continue;
                 }
                 bool lCanConvert = int.TryParse(lPipeSection.Name, out lId);
-                if ((!lCanConvert) || (lId >= m_LongDelay) || lId <= newSpecificationSectionMax) {
+                if ((!lCanConvert) || (lId >= m_SpecificationItemIdBase) || lId <= newSpecificationSectionMax) {
                     continue;
                 }
                 newSpecificationSectionMax = lId;
@@ -239,7 +239,7 @@ namespace Obdanix.MetaPiping.Specification
                     lPipeSection.Name = newSpecificationSectionMax.ToString();
                 }
 
-                if (RevertCode(lPipeSection.Name)) {
+                if (IsSpecificationItemId(lPipeSection.Name)) {
                     continue;
                 }
                 // No group matches these dimensions, so the section is cloned into a group named

@@ -16,19 +16,19 @@ namespace Obdanix.MetaPiping.Specification
     /// </summary>
     public void RenameSectionsAndMaterialsFromStart(Model aModel)
     {
-      int num1 = 1;
+      int sectionNumber = 1;
       foreach (Section section in aModel.Sections)
       {
-        section.Name = num1.ToString();
-        ++num1;
+        section.Name = sectionNumber.ToString();
+        ++sectionNumber;
       }
       // Materials are numbered from 100 and sections from 1, so the two ranges differ until there
       // are 99 sections.
-      int num2 = 100;
+      int materialNumber = 100;
       foreach (Material material in aModel.Materials)
       {
-        material.Name = num2.ToString();
-        ++num2;
+        material.Name = materialNumber.ToString();
+        ++materialNumber;
       }
     }
 
@@ -45,26 +45,26 @@ namespace Obdanix.MetaPiping.Specification
       {
         int row;
         int col;
-        // CalcState splits a name into a specification row and a position within it. Items in rows
+        // SplitSpecificationItemId splits a name into a specification row and a position within it. Items in rows
         // after the removed one move up one row: row 3, col 4 becomes 9000 + 2*100 + 5 = 9205.
-        this.CalcState(section.Name, out row, out col);
+        this.SplitSpecificationItemId(section.Name, out row, out col);
         if (row > index)
-          section.Name = (9000 + (row - 1) * 100 + (col + 1)).ToString();
+          section.Name = (m_SpecificationItemIdBase + (row - 1) * m_SpecificationItemIdsPerSpecification + (col + 1)).ToString();
       }
       foreach (Material material in aModel.Materials)
       {
         int row;
         int col;
-        this.CalcState(material.Name, out row, out col);
+        this.SplitSpecificationItemId(material.Name, out row, out col);
         if (row > index)
-          material.Name = (9000 + (row - 1) * 100 + (col + 1)).ToString();
+          material.Name = (m_SpecificationItemIdBase + (row - 1) * m_SpecificationItemIdsPerSpecification + (col + 1)).ToString();
       }
     }
 
     public void UpdateBeamSectionsAndMaterialsFromSpecification(
       List<List<Beam>> aSortedBeamListBySpec)
     {
-      bool flag = false;
+      bool anyBeamModified = false;
       for (int index = 0; index < aSortedBeamListBySpec.Count; ++index)
       {
         List<Beam> beamSilo = aSortedBeamListBySpec[index];
@@ -80,13 +80,13 @@ namespace Obdanix.MetaPiping.Specification
             this.currentPipingValues.MKS_SpecBeamSection = this.GetMKSSectionWithSpecBeam(beam);
             this.currentPipingValues.SpecMaterial = this.GetMaterialWithSpecBeam(beam);
             new ModifyBeamCommand(this.model, aBeamModified, this.currentPipingValues).Redo();
-            flag = true;
+            anyBeamModified = true;
           }
         }
       }
       // Observers are told only when at least one beam was modified, and they are told once for
       // the whole batch. The command argument is null because several commands ran.
-      if (!flag)
+      if (!anyBeamModified)
         return;
       foreach (object plugin in (this.m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixCommandObserver>())
         (plugin as IObdanixCommandObserver).ModelChangedByCommand(this.model, (BaseCommand) null);
@@ -119,13 +119,13 @@ namespace Obdanix.MetaPiping.Specification
 
     public List<string> GetSpecificationLibrariesName()
     {
-      List<string> stringList = new List<string>();
+      List<string> specificationNames = new List<string>();
       foreach (string shortFilename in FileUtils.GetShortFilenamesInDirectory(this.GetSpecificationLibrariesDirectory()))
       {
         string withoutExtension = Path.GetFileNameWithoutExtension(shortFilename);
-        stringList.Add(withoutExtension);
+        specificationNames.Add(withoutExtension);
       }
-      return stringList;
+      return specificationNames;
     }
 
     public MaterialLibraryModel LoadMaterialLibraryByName(string aMaterialLibraryShortName)
@@ -206,20 +206,20 @@ namespace Obdanix.MetaPiping.Specification
     /// </summary>
     public bool IsSpecificationEmpty(ObdanixModule aModule)
     {
-      bool flag;
+      bool isEmpty;
       switch (aModule)
       {
         case ObdanixModule.Pipe:
-          flag = this.model.Specifications.Count == 0 && this.outofspecSpecification.Pipes.Count == 0;
+          isEmpty = this.model.Specifications.Count == 0 && this.outofspecSpecification.Pipes.Count == 0;
           break;
         case ObdanixModule.Beam:
-          flag = this.outofspecSpecification.Beams.Count == 0;
+          isEmpty = this.outofspecSpecification.Beams.Count == 0;
           break;
         default:
-          flag = false;
+          isEmpty = false;
           break;
       }
-      return flag;
+      return isEmpty;
     }
 
     public void InitializeSpecificationCombobox(
@@ -237,7 +237,7 @@ namespace Obdanix.MetaPiping.Specification
       }
       // Each specification in the model list gets a block of 100 ids: 9000, 9100, 9200 and so on. This is
       // the same numbering the renaming above uses.
-      int startId = 9000;
+      int startId = m_SpecificationItemIdBase;
       foreach (string specificationName in this.model.Specifications)
       {
         SpecificationLibraryModel specification = this.LoadSpecificationLibraryByName(specificationName);
@@ -252,7 +252,7 @@ namespace Obdanix.MetaPiping.Specification
         }
         // The id advances for every specification, loaded or not, so each block matches the
         // specification's index in the model list. The selection handlers use that index.
-        startId += 100;
+        startId += m_SpecificationItemIdsPerSpecification;
       }
       comboBoxItem = new ComboBoxItem();
       comboBoxItem.Content = (object) "<unreadable>";
@@ -298,7 +298,7 @@ namespace Obdanix.MetaPiping.Specification
           return;
         // Materials are renumbered into the block for this specification's index: the third
         // specification gives 9200. A name not in the list gives index -1, which starts at 8900.
-        int startId = 9000 + this.model.Specifications.IndexOf(this.selectionSpecificationName) * 100;
+        int startId = m_SpecificationItemIdBase + this.model.Specifications.IndexOf(this.selectionSpecificationName) * m_SpecificationItemIdsPerSpecification;
         this.selectionMaterialLibrary.RenameMaterialsWithUnicID(startId);
       }
       this.PipeSectionCombobox_InitializeCombobox(aSectionComboBox, this.selectionSpecification);
@@ -313,7 +313,7 @@ namespace Obdanix.MetaPiping.Specification
     /// Selection-changed handler for the current specification list. It updates the current
     /// libraries and refills the pipe list.
     /// </summary>
-    private void RestartState(object sender, SelectionChangedEventArgs e)
+    private void CurrentSpecCombo_SelectionChanged(object sender, SelectionChangedEventArgs e)
     {
       if (this.RibbonPage.CurrentSpecCombo.SelectedItem == null || this.model == null)
         return;
@@ -332,7 +332,7 @@ namespace Obdanix.MetaPiping.Specification
         // pipe list is left as it was.
         if (this.currentMaterialLibrary == null || this.currentPipingLibrary == null)
           return;
-        int aStartId = 9000 + this.model.Specifications.IndexOf(this.currentSpecificationName) * 100;
+        int aStartId = m_SpecificationItemIdBase + this.model.Specifications.IndexOf(this.currentSpecificationName) * m_SpecificationItemIdsPerSpecification;
         this.currentMaterialLibrary.RenameMaterialsWithUnicID(aStartId);
       }
       this.PipeSectionCombobox_InitializeCombobox(this.RibbonPage.CurrentPipeCombo, this.currentSpecification);

@@ -499,15 +499,15 @@ namespace Obdanix.MetaPiping.Specification
                     // for index.
                     if (lMaterialLibrary != null && lPipingLibrary != null)
                     {
-                        SpecificationLibraries local = new SpecificationLibraries(lLibraryName, lSpecification, lPipingLibrary, lMaterialLibrary);
-                        this.m_SpecificationLibrary.Add(local);
+                        SpecificationLibraries lSpecificationLibraries = new SpecificationLibraries(lLibraryName, lSpecification, lPipingLibrary, lMaterialLibrary);
+                        this.m_SpecificationLibrary.Add(lSpecificationLibraries);
                     }
                 }
             }
             // The m_DefaultSpecificationName entry is added after the loop so it is always last;
             // GetSpecificationOfElement and GetSpecificationOfSection rely on that position.
-            SpecificationLibraries local2 = new SpecificationLibraries(m_DefaultSpecificationName, outofspecSpecification, outofspecPipingLibrary, outofspecMaterialLibrary);
-            m_SpecificationLibrary.Add(local2);
+            SpecificationLibraries lOutOfSpecLibraries = new SpecificationLibraries(m_DefaultSpecificationName, outofspecSpecification, outofspecPipingLibrary, outofspecMaterialLibrary);
+            m_SpecificationLibrary.Add(lOutOfSpecLibraries);
         }
 
         /// <summary> 
@@ -528,21 +528,21 @@ namespace Obdanix.MetaPiping.Specification
                 return m_DefaultSpecificationName;
             }
 
-            CalcState(aElement.Material.Name, out int i, out int aRes);
+            SplitSpecificationItemId(aElement.Material.Name, out int lSpecificationIndex, out int lItemIndex);
             // The last index is the m_DefaultSpecificationName entry, so an index at or past Count - 1 is treated
             // the same as not found (-1) and falls back to m_DefaultSpecificationName.
-            if (i == -1 || i >= m_SpecificationLibrary.Count - 1)
+            if (lSpecificationIndex == -1 || lSpecificationIndex >= m_SpecificationLibrary.Count - 1)
             {
                 return m_DefaultSpecificationName;
             }
 
-            SpecificationLibraries lState = m_SpecificationLibrary[i];
+            SpecificationLibraries lSpecificationLibraries = m_SpecificationLibrary[lSpecificationIndex];
             // Finding a library by material name is not enough: the element must also satisfy the
             // specification's rules, checked against that entry's own piping and material
             // libraries, or the result falls back to m_DefaultSpecificationName.
-            if (lState.specification.IsRespectedBy(aElement, model, lState.pipingLibrary, lState.materialLibrary, aOptions, aExtremity))
+            if (lSpecificationLibraries.specification.IsRespectedBy(aElement, model, lSpecificationLibraries.pipingLibrary, lSpecificationLibraries.materialLibrary, aOptions, aExtremity))
             {
-                return lState.specificationName;
+                return lSpecificationLibraries.specificationName;
             }
             return m_DefaultSpecificationName;
         }
@@ -571,16 +571,16 @@ namespace Obdanix.MetaPiping.Specification
                 // nor a Piping, so callers must pass piping elements only.
                 lPipeSection = ((Piping)aElement).Section;
             }
-            CalcState(((Section)lPipeSection).Name, out int lStateIndex, out int aRes);
+            SplitSpecificationItemId(((Section)lPipeSection).Name, out int lSpecificationIndex, out int lItemIndex);
 
             // Same bounds rule as GetSpecificationOfElement: -1 or the trailing m_DefaultSpecificationName entry
             // both yield m_DefaultSpecificationName, but here no IsRespectedBy check follows, so a matching
             // section name alone decides the specification.
-            if (lStateIndex == -1 || lStateIndex >= m_SpecificationLibrary.Count - 1)
+            if (lSpecificationIndex == -1 || lSpecificationIndex >= m_SpecificationLibrary.Count - 1)
             {
                 return m_DefaultSpecificationName;
             }
-            return m_SpecificationLibrary[lStateIndex].specificationName;
+            return m_SpecificationLibrary[lSpecificationIndex].specificationName;
         }
 
     }

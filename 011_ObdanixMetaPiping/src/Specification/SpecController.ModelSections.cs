@@ -19,24 +19,24 @@ namespace Obdanix.MetaPiping.Specification
             // contributes only its section.
             foreach (Element anElement in model.Elements)
             {
-                Piping s = anElement as Piping;
+                Piping pipingElement = anElement as Piping;
 
-                if (s == null)
+                if (pipingElement == null)
                     continue;
 
-                Material material = s.Material;
+                Material material = pipingElement.Material;
 
                 // Elements whose material name passes this check are left out of the
                 // out-of-specification entirely, including the reducer's main section below.
-                if (RevertCode(material.Name))
+                if (IsSpecificationItemId(material.Name))
                     continue;
 
-                Reducer reducer = s as Reducer;
+                Reducer reducer = pipingElement as Reducer;
 
                 // For a reducer, the second section is handled here and the main section in the
                 // block below. If the second section is null, the `continue` skips the main
                 // section as well.
-                PipeSection pipesection = (reducer != null) ? reducer.Section2 : s.Section;
+                PipeSection pipesection = (reducer != null) ? reducer.Section2 : pipingElement.Section;
 
                 if (pipesection == null)
                     continue;
@@ -45,7 +45,7 @@ namespace Obdanix.MetaPiping.Specification
                 // pair, so repeated runs do not create duplicates.
                 if (outofspecSpecification.GetPipeBySectionAndMaterial(pipesection, material) == null)
                 {
-                    MaterialModel materialMKS = outofspecMaterialLibrary.GetMaterialByDenomination(s.Material.Name);
+                    MaterialModel materialMKS = outofspecMaterialLibrary.GetMaterialByDenomination(pipingElement.Material.Name);
                     PipeGroupModel pipeGroup = outofspecPipingLibrary.GetPipeGroupByDimensions(pipesection.Diameter, pipesection.Thickness, model);
                     PipeModel pipeModel = outofspecPipingLibrary.GetPipeModelByDimensions(pipesection.Diameter, pipesection.Thickness, pipesection.LinearMass, model);
 
@@ -70,27 +70,27 @@ namespace Obdanix.MetaPiping.Specification
                         aSpecificationElement.PN
                                   = pipeModel.PN;
                         aSpecificationElement.Connection
-                                  = s.Node2.JointType;
-                        aSpecificationElement.LongWeldType = s.LongWeldType;
+                                  = pipingElement.Node2.JointType;
+                        aSpecificationElement.LongWeldType = pipingElement.LongWeldType;
                         // Model values are stored in MKS. The specification holds them in the
                         // model's user units, so each dimension is converted on the way in.
                         aSpecificationElement.LongWeldMismatch
-                                  = model.Units.ConvertFromMKS(UNIT.Diameter, s.LongWeldMismatch);
+                                  = model.Units.ConvertFromMKS(UNIT.Diameter, pipingElement.LongWeldMismatch);
 
                         PrepareState(aSpecificationElement, pipesection);
                         outofspecSpecification.Pipes.Add(aSpecificationElement);
                     }
                 }
 
-                if (s is Reducer)
+                if (pipingElement is Reducer)
                 {
                     // The reducer's main section is not null-checked here, unlike its second
                     // section above.
-                    pipesection = s.Section;
+                    pipesection = pipingElement.Section;
 
                     if (outofspecSpecification.GetPipeBySectionAndMaterial(pipesection, material) == null)
                     {
-                        MaterialModel materialMKS = outofspecMaterialLibrary.GetMaterialByDenomination(s.Material.Name);
+                        MaterialModel materialMKS = outofspecMaterialLibrary.GetMaterialByDenomination(pipingElement.Material.Name);
                         PipeGroupModel pipeGroup = outofspecPipingLibrary.GetPipeGroupByDimensions(pipesection.Diameter, pipesection.Thickness, model);
                         PipeModel pipeModel = outofspecPipingLibrary.GetPipeModelByDimensions(pipesection.Diameter, pipesection.Thickness, pipesection.LinearMass, model);
 
@@ -103,9 +103,9 @@ namespace Obdanix.MetaPiping.Specification
                             aSpecificationElement.Material = materialMKS.Description;
                             aSpecificationElement.DN = pipeGroup.DN;
                             aSpecificationElement.PN = pipeModel.PN;
-                            aSpecificationElement.Connection = s.Node2.JointType;
-                            aSpecificationElement.LongWeldType = s.LongWeldType;
-                            aSpecificationElement.LongWeldMismatch = model.Units.ConvertFromMKS(UNIT.Diameter, s.LongWeldMismatch);
+                            aSpecificationElement.Connection = pipingElement.Node2.JointType;
+                            aSpecificationElement.LongWeldType = pipingElement.LongWeldType;
+                            aSpecificationElement.LongWeldMismatch = model.Units.ConvertFromMKS(UNIT.Diameter, pipingElement.LongWeldMismatch);
 
                             PrepareState(aSpecificationElement, pipesection);
                             outofspecSpecification.Pipes.Add(aSpecificationElement);

@@ -323,34 +323,34 @@ namespace Obdanix.MetaPiping.Specification
         }
 
 
-        // [07202]
-        // Method to check wheteher we should revert to the saved or not
-        private bool RevertCode(String aCode)
+        // Whether a section or material name is a specification item id (above the id base, with
+        // more than one specification library loaded)
+        private bool IsSpecificationItemId(String aCode)
         {
             Int32 x;
-            // These are the same three conditions under which CalcState yields non-negative
-            // results, so a true result here means CalcState will not bail out early.
-            return Int32.TryParse(aCode, out x) && x > m_LongDelay && m_SpecificationLibrary.Count > 1;
+            // These are the same three conditions under which SplitSpecificationItemId yields non-negative
+            // results, so a true result here means SplitSpecificationItemId will not bail out early.
+            return Int32.TryParse(aCode, out x) && x > m_SpecificationItemIdBase && m_SpecificationLibrary.Count > 1;
         }
 
-        // Simple function to calculate the state of the machine
-        private void CalcState(String aCode, out Int32 aInstance, out Int32 aSubInstance)
+        // Splits a specification item id into the specification index and the item index in it
+        private void SplitSpecificationItemId(String aCode, out Int32 aSpecificationIndex, out Int32 aItemIndex)
         {
-            aInstance = -1;
-            aSubInstance = -1;
+            aSpecificationIndex = -1;
+            aItemIndex = -1;
             Int32 x;
             if (!Int32.TryParse(aCode, out x))
                 return;
-            if (x <= m_LongDelay)
+            if (x <= m_SpecificationItemIdBase)
                 return;
             if (m_SpecificationLibrary.Count < 2)
                 return;
-            // Both outputs stay -1 unless the code parses, exceeds m_LongDelay and
-            // m_SpecificationLibrary has at least two entries. For example, with m_LongDelay 10,
-            // m_ShortDelay 4 and code 19: aInstance = (19 - 10) / 4 = 2 by integer division, and
-            // aSubInstance = 19 % (10 + 2 * 4) - 1 = 19 % 18 - 1 = 0.
-            aInstance = (x - m_LongDelay) / m_ShortDelay;
-            aSubInstance = x % (m_LongDelay + aInstance * m_ShortDelay) - 1;
+            // Both outputs stay -1 unless the code parses, exceeds m_SpecificationItemIdBase and
+            // m_SpecificationLibrary has at least two entries. For example, with m_SpecificationItemIdBase 10,
+            // m_SpecificationItemIdsPerSpecification 4 and code 19: aSpecificationIndex = (19 - 10) / 4 = 2 by integer division, and
+            // aItemIndex = 19 % (10 + 2 * 4) - 1 = 19 % 18 - 1 = 0.
+            aSpecificationIndex = (x - m_SpecificationItemIdBase) / m_SpecificationItemIdsPerSpecification;
+            aItemIndex = x % (m_SpecificationItemIdBase + aSpecificationIndex * m_SpecificationItemIdsPerSpecification) - 1;
         }
     }
 }

@@ -52,9 +52,9 @@ namespace Obdanix.MetaPiping.Specification
 
         private SpecificationRibbonPage m_RibbonPage;
 
-        private const int m_LongDelay = 9000;
+        private const int m_SpecificationItemIdBase = 9000;
 
-        private const int m_ShortDelay = 100;
+        private const int m_SpecificationItemIdsPerSpecification = 100;
 
         private bool m_FirstModelLoad = true;
 
@@ -83,7 +83,7 @@ namespace Obdanix.MetaPiping.Specification
                 if (m_RibbonPage == null)
                 {
                     m_RibbonPage = new SpecificationRibbonPage();
-                    m_RibbonPage.CurrentSpecCombo.SelectionChanged += RestartState;
+                    m_RibbonPage.CurrentSpecCombo.SelectionChanged += CurrentSpecCombo_SelectionChanged;
                     m_RibbonPage.CurrentPipeCombo.SelectionChanged += CurrentPipeCombo_SelectionChanged;
                 }
                 return m_RibbonPage;
