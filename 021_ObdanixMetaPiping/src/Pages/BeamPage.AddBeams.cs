@@ -20,7 +20,7 @@ namespace Obdanix.MetaPiping.Pages
 		/// comes from the specification in SPECIFICATION_BROWSER and from entered dimensions in
 		/// CONCEPTION; any other module adds nothing.
 		/// </summary>
-		private void InterruptSingleton(double p_X, double p_Y, double p_Z, Node p_Node)
+		private void AddBeamFromNode(double p_X, double p_Y, double p_Z, Node p_Node)
 		{
 			Node t_Node;
 			AddBeamCommand t_AddBeamCommand;
@@ -51,7 +51,7 @@ namespace Obdanix.MetaPiping.Pages
 			string beamProfile;
 			bool isValid;
 
-			// The gate here returns when the check is false, while SearchSingleton returns when
+			// The gate here returns when the check is false, while InsertBeamAtNode returns when
 			// its own check is true; the two conditions are opposite in sense.
 			if (!ParamsDatabaseConfig.InvokeReponse(240)) return;
 			// Exactly one selected item is required; an empty or multiple selection does nothing
@@ -65,17 +65,17 @@ namespace Obdanix.MetaPiping.Pages
 				{
 					// When the section cannot be defined, the user gets message 324 and nothing is
 					// changed.
-					if (DefineSingleton(p_X, p_Y, p_Z, out x, out y, out v, out sectionType, out A, out isUShape, out isZShape, out flangeThickness, out webThickness,
+					if (ReadBeamInputs(p_X, p_Y, p_Z, out x, out y, out v, out sectionType, out A, out isUShape, out isZShape, out flangeThickness, out webThickness,
 						out webHeight, out flangeWidth, out bottomFlangeWidth, out dimA, out dimB, out dimC, out alpha1, out alpha2, out ID, out mass))
 					{
-						module = projectRemote;
+						module = m_Module;
 						switch (module)
 						{
 							case ObdanixModule.SPECIFICATION_BROWSER:
 								if (specController.currentPipingValues.SpecMaterial == null
 									|| specController.currentPipingValues.MKS_SpecBeamSection == null)
 								{
-									System.Windows.MessageBox.Show(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(336)));
+									System.Windows.MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(336)));
 									return;
 								}
 
@@ -109,12 +109,12 @@ namespace Obdanix.MetaPiping.Pages
 
 								specController.currentPipingValues.BeamJoint1 = beamJoint1;
 								specController.currentPipingValues.BeamJoint2 = beamJoint2;
-								specController.currentPipingValues.Joint1PlateMaterial = materialBase;
-								specController.currentPipingValues.Joint1BoltMaterial = materialR1;
-								specController.currentPipingValues.Joint1WeldMaterial = materialR2;
-								specController.currentPipingValues.Joint2PlateMaterial = materialL;
-								specController.currentPipingValues.Joint2BoltMaterial = materialT;
-								specController.currentPipingValues.Joint2WeldMaterial = materialTT;
+								specController.currentPipingValues.Joint1PlateMaterial = joint1PlateMaterial;
+								specController.currentPipingValues.Joint1BoltMaterial = joint1BoltMaterial;
+								specController.currentPipingValues.Joint1WeldMaterial = joint1WeldMaterial;
+								specController.currentPipingValues.Joint2PlateMaterial = joint2PlateMaterial;
+								specController.currentPipingValues.Joint2BoltMaterial = joint2BoltMaterial;
+								specController.currentPipingValues.Joint2WeldMaterial = joint2WeldMaterial;
 
 								// A buckling factor that does not parse falls back to 1, so the
 								// beam is still added.
@@ -159,7 +159,7 @@ namespace Obdanix.MetaPiping.Pages
 							case ObdanixModule.CONCEPTION:
 								if (specController.currentPipingValues.SpecMaterial == null)
 								{
-									System.Windows.MessageBox.Show(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(328)));
+									System.Windows.MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(328)));
 									return;
 								}
 
@@ -184,7 +184,7 @@ namespace Obdanix.MetaPiping.Pages
 								}
 								if (!isValid)
 								{
-									System.Windows.MessageBox.Show(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(332)));
+									System.Windows.MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(332)));
 									return;
 								}
 
@@ -231,7 +231,7 @@ namespace Obdanix.MetaPiping.Pages
 					}
 					else
 					{
-						System.Windows.MessageBox.Show(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(324)));
+						System.Windows.MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(324)));
 						return;
 					}
 				}
@@ -242,7 +242,7 @@ namespace Obdanix.MetaPiping.Pages
 		/// Inserts a beam of the entered length at the single selected node using p_InsertMode.
 		/// This is available only in CONCEPTION, with a section built from entered dimensions.
 		/// </summary>
-		private void SearchSingleton(InsertMode p_InsertMode)
+		private void InsertBeamAtNode(InsertMode p_InsertMode)
 		{
 
 			Node node;
@@ -293,13 +293,13 @@ namespace Obdanix.MetaPiping.Pages
 					string beamProfile;
 					bool isValid;
 
-					// The definition uses the stored localizedRot coordinates, not coordinates
+					// The definition uses the stored nodeDirection coordinates, not coordinates
 					// passed in, and its outputs go into the end and area values.
-					if (DefineSingleton(localizedRot.X, localizedRot.Y, localizedRot.Z, out endX, out endY, out endZ, out sectionType,
+					if (ReadBeamInputs(nodeDirection.X, nodeDirection.Y, nodeDirection.Z, out endX, out endY, out endZ, out sectionType,
 						out endA, out isUShape, out isZShape, out flangeThickness, out webThickness,
 						out webHeight, out flangeWidth, out bottomFlangeWidth, out dimA, out dimB, out dimC, out alpha1, out alpha2, out ID, out mass))
 					{
-						module = projectRemote;
+						module = m_Module;
 						if (module != ObdanixModule.CONCEPTION) return;
 
 						if (sectionType == 0)
@@ -320,7 +320,7 @@ namespace Obdanix.MetaPiping.Pages
 						}
 						if (!isValid)
 						{
-							System.Windows.MessageBox.Show(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(332)));
+							System.Windows.MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(332)));
 							return;
 						}
 
@@ -347,7 +347,7 @@ namespace Obdanix.MetaPiping.Pages
 					}
 					else
 					{
-						MessageBox.Show(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(324)));
+						MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(324)));
 						return;
 					}
 				}

@@ -42,7 +42,7 @@ namespace Obdanix.MetaPiping.Pages
             }
         }
 
-        void AddSingleton(bool aVisible)
+        void SetInsertVisible(bool aVisible)
         {
             this.InsertText.Visibility = aVisible ? System.Windows.Visibility.Visible : System.Windows.Visibility.Hidden;
             // The checkbox always takes the label's visibility. Hidden keeps the layout space,
@@ -62,7 +62,7 @@ namespace Obdanix.MetaPiping.Pages
                     // Unchecked shows the orientation panel at its stored height and collapses the
                     // insertion panel to 0, so only one sub-panel is active at a time.
                     orientationPage.InitializePage(selectedNode.Coor.X, selectedNode.Coor.Y, selectedNode.Coor.Z, false);
-                    this.OrientationFrame.Height = sectionAxisG;
+                    this.OrientationFrame.Height = orientationFrameHeight;
                     orientationPage.SetActive(true);
                     this.InsertionFrame.Height = 0;
                     insertionPage.SetActive(false);
@@ -75,7 +75,7 @@ namespace Obdanix.MetaPiping.Pages
                     // The length text is converted to MKS before it is passed to the insertion
                     // panel.
                     double rLength = selectionController.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
-                    this.InsertionFrame.Height = sectionDiam;
+                    this.InsertionFrame.Height = insertionFrameHeight;
                     insertionPage.InitializePage(selectedNode, rLength);
                     insertionPage.SetActive(true);
                     m_HasChanged = true;
@@ -92,18 +92,18 @@ namespace Obdanix.MetaPiping.Pages
         {
             // Opening another study clears only the copied joint; the other copied settings are
             // kept.
-            this.copyJoint = null;
+            this.copiedJoint = null;
         }
 
         void QuerySingleton(object aSender, System.Windows.RoutedEventArgs e)
         {
             // Copies end 1's joint as a deep clone so later edits to end 1 do not change the
             // clipboard; a missing joint is copied as null, which pasting maps to combo index 0.
-            copyJoint = this.beamJoint1 != null ? Core.Joint.DeepClone(beamJoint1) : null;
-            copyMaterial = materialBase;
-            this.nodeMaterial = materialR1;
-            this.tempBeamMaterial = materialR2;
-            System.Windows.MessageBox.Show(m_Broadcaster.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(352)));
+            copiedJoint = this.beamJoint1 != null ? Core.Joint.DeepClone(beamJoint1) : null;
+            copiedPlateMaterial = joint1PlateMaterial;
+            this.copiedBoltMaterial = joint1BoltMaterial;
+            this.copiedWeldMaterial = joint1WeldMaterial;
+            System.Windows.MessageBox.Show(m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(352)));
         }
 
         void ResetSingleton(object aSender, System.Windows.RoutedEventArgs e)
@@ -111,36 +111,36 @@ namespace Obdanix.MetaPiping.Pages
             // Combo index is derived from the copied joint's type: no joint gives 0, a bolted
             // joint 2, a welded joint 3, and any other joint 1. BoltedJoint is tested before
             // WeldedJoint, so a type matching both picks 2.
-            this.Joint1Combo.SelectedIndex = copyJoint == null ? 0 : copyJoint is Core.BoltedJoint ? 2 : copyJoint is Core.WeldedJoint ? 3 : 1;
+            this.Joint1Combo.SelectedIndex = copiedJoint == null ? 0 : copiedJoint is Core.BoltedJoint ? 2 : copiedJoint is Core.WeldedJoint ? 3 : 1;
             // Pastes a deep clone rather than the clipboard joint itself, so the same copied joint
             // can be pasted onto both ends without the ends sharing one instance.
-            this.beamJoint1 = copyJoint != null ? Core.Joint.DeepClone(copyJoint): null;
-            this.materialBase = copyMaterial;
-            this.materialR1 = nodeMaterial;
-            this.materialR2 = tempBeamMaterial;
-            System.Windows.MessageBox.Show(m_Broadcaster.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(356)));
+            this.beamJoint1 = copiedJoint != null ? Core.Joint.DeepClone(copiedJoint): null;
+            this.joint1PlateMaterial = copiedPlateMaterial;
+            this.joint1BoltMaterial = copiedBoltMaterial;
+            this.joint1WeldMaterial = copiedWeldMaterial;
+            System.Windows.MessageBox.Show(m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(356)));
         }
 
         void UpdateSingleton(object aSender, System.Windows.RoutedEventArgs e)
         {
             // Same copy as for end 1 but from end 2's joint and settings; the same message is then
             // shown.
-            this.copyJoint = beamJoint2 != null ? Core.Joint.DeepClone(beamJoint2) : null;
-            this.copyMaterial = materialL;
-            this.nodeMaterial = materialT;
-            this.tempBeamMaterial = materialTT;
-            System.Windows.MessageBox.Show(m_Broadcaster.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(352)));
+            this.copiedJoint = beamJoint2 != null ? Core.Joint.DeepClone(beamJoint2) : null;
+            this.copiedPlateMaterial = joint2PlateMaterial;
+            this.copiedBoltMaterial = joint2BoltMaterial;
+            this.copiedWeldMaterial = joint2WeldMaterial;
+            System.Windows.MessageBox.Show(m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(352)));
         }
 
         void PopSingleton(object aSender, System.Windows.RoutedEventArgs e)
         {
             // Pastes the clipboard onto end 2 using the same type-to-index mapping as for end 1.
-            this.Joint2Combo.SelectedIndex = copyJoint == null ? 0 : copyJoint is Core.BoltedJoint ? 2 : copyJoint is Core.WeldedJoint ? 3 : 1;
-            this.beamJoint2 = copyJoint != null ? Core.Joint.DeepClone(copyJoint):null;
-            this.materialL = copyMaterial;
-            this.materialT = nodeMaterial;
-            this.materialTT = tempBeamMaterial;
-            System.Windows.MessageBox.Show(m_Broadcaster.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(356)));
+            this.Joint2Combo.SelectedIndex = copiedJoint == null ? 0 : copiedJoint is Core.BoltedJoint ? 2 : copiedJoint is Core.WeldedJoint ? 3 : 1;
+            this.beamJoint2 = copiedJoint != null ? Core.Joint.DeepClone(copiedJoint):null;
+            this.joint2PlateMaterial = copiedPlateMaterial;
+            this.joint2BoltMaterial = copiedBoltMaterial;
+            this.joint2WeldMaterial = copiedWeldMaterial;
+            System.Windows.MessageBox.Show(m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(356)));
         }
 
 

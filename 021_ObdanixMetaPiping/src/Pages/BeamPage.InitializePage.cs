@@ -41,7 +41,7 @@ namespace Obdanix.MetaPiping.Pages
 
             // Small offset of 0.1 along whichever axis the model treats as vertical, giving (0, 0,
             // 0.1) when ZVertical is set and (0, 0.1, 0) otherwise.
-            localizedPos = selectionController.model.ZVertical ? new Vector3D(0, 0, 0.1) : new Vector3D(0, 0.1, 0);
+            textOverlayOffset = selectionController.model.ZVertical ? new Vector3D(0, 0, 0.1) : new Vector3D(0, 0.1, 0);
 
             // Clear section list
             SectionCombobox.Items.Clear();
@@ -145,16 +145,16 @@ namespace Obdanix.MetaPiping.Pages
                 return;
             }
 
-            // The comparison runs only when nothing is selected, selectedSection is null, the
-            // left mouse button is recorded, regionBF is non-zero and
-            // LocalBetaData exists.
+            // The comparison runs only when nothing is selected, selectedBeam is null, the
+            // left mouse button is recorded, hoveredBeamDistance is non-zero and
+            // hoveredBeamPoint exists.
             if (selectionController.selectedList.Count == 0
-                && selectedSection == null
+                && selectedBeam == null
                 && selectionController.mouseButton == System.Windows.Input.MouseButton.Left
-                && regionBF != 0
-                && LocalBetaData != null)
+                && hoveredBeamDistance != 0
+                && hoveredBeamPoint != null)
             {
-                CompareSingleton();
+                CutHoveredBeam();
             }
         }
 

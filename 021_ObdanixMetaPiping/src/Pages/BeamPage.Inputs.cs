@@ -21,20 +21,20 @@ namespace Obdanix.MetaPiping.Pages
         /// Rebuilds the end-condition and neighbour-beam lists for both ends of the edited beam.
         /// When there is no beam, only the joint controls stay visible.
         /// </summary>
-        void ExcludeSingleton()
+        void FillExtremityCombos()
         {
             // L-Miter is added first to each list, so index 0 is always L-Miter. The fallback
             // selection below relies on that.
             Extremity1Combo.Items.Clear();
             Extremity1Combo.Items.Add(new ComboBoxItem
             {
-                Content = m_Broadcaster.GetTranslated("L-Miter"),
+                Content = m_Application.GetTranslated("L-Miter"),
                 Tag = BeamExtremity.LMiter
             });
             Extremity2Combo.Items.Clear();
             Extremity2Combo.Items.Add(new ComboBoxItem
             {
-                Content = m_Broadcaster.GetTranslated("L-Miter"),
+                Content = m_Application.GetTranslated("L-Miter"),
                 Tag = BeamExtremity.LMiter
             });
             Extremity1Combo.Visibility = Visibility.Hidden;
@@ -60,7 +60,7 @@ namespace Obdanix.MetaPiping.Pages
 
             // Without a beam there are no nodes to query, so the end, beam and offset controls
             // stay hidden.
-            if (selectedSection == null)
+            if (selectedBeam == null)
                 return;
 
             Extremity1Combo.Visibility = Visibility.Visible;
@@ -85,7 +85,7 @@ namespace Obdanix.MetaPiping.Pages
             Beam1Combo.Items.Clear();
             // Neighbours are shown as 1, 2, 3… in the order GetAdjacentBeams returns them. The
             // beam object itself is kept in Tag.
-            var adjBeamsOnTheNode1 = selectedSection.GetAdjacentBeams(selectedSection.Node1);
+            var adjBeamsOnTheNode1 = selectedBeam.GetAdjacentBeams(selectedBeam.Node1);
             foreach (var item in adjBeamsOnTheNode1)
             {
                 var newComboBoxItem = new ComboBoxItem { Content = i, Tag = item };
@@ -97,35 +97,35 @@ namespace Obdanix.MetaPiping.Pages
             {
                 Extremity1Combo.Items.Add(new ComboBoxItem
                 {
-                    Content = m_Broadcaster.GetTranslated("T-Joint"),
+                    Content = m_Application.GetTranslated("T-Joint"),
                     Tag = BeamExtremity.TJoint
                 });
                 Extremity1Combo.Items.Add(new ComboBoxItem
                 {
-                    Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(260)),
+                    Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(260)),
                     Tag = BeamExtremity.RemoveDoubleEnd
                 });
                 Extremity1Combo.Items.Add(new ComboBoxItem
                 {
-                    Content = m_Broadcaster.GetTranslated("Remove Single End"),
+                    Content = m_Application.GetTranslated("Remove Single End"),
                     Tag = BeamExtremity.RemoveSingleEnd
                 });
             }
             // Free End is offered only when an anchor plate lies within 0.001 of the node.
-            if (ModelHelper.FindFirstAnchorPlateOnNode(selectionController.model, selectedSection.Node1, 0.001) != null)
+            if (ModelHelper.FindFirstAnchorPlateOnNode(selectionController.model, selectedBeam.Node1, 0.001) != null)
                 Extremity1Combo.Items.Add(new ComboBoxItem
                 {
-                    Content = m_Broadcaster.GetTranslated("Free End"),
+                    Content = m_Application.GetTranslated("Free End"),
                     Tag = BeamExtremity.FreeEnd
                 });
 
             // The match uses reference equality on Tag, so the stored beam must be the same
             // instance GetAdjacentBeams returned. If none matches, nothing is selected.
-            if (selectedSection.Extremity1Beam != null)
+            if (selectedBeam.Extremity1Beam != null)
             {
                 foreach (ComboBoxItem ci in Beam1Combo.Items)
                 {
-                    if (ci.Tag == selectedSection.Extremity1Beam)
+                    if (ci.Tag == selectedBeam.Extremity1Beam)
                     {
                         Beam1Combo.SelectedItem = ci;
                         break;
@@ -142,7 +142,7 @@ namespace Obdanix.MetaPiping.Pages
             i = 1;
             Beam2Combo.Items.Clear();
             // Same steps as for the first node, applied to Node2.
-            var adjBeamsOnTheNode2 = selectedSection.GetAdjacentBeams(selectedSection.Node2);
+            var adjBeamsOnTheNode2 = selectedBeam.GetAdjacentBeams(selectedBeam.Node2);
             foreach (var item in adjBeamsOnTheNode2)
             {
                 var newComboBoxItem = new ComboBoxItem { Content = i, Tag = item };
@@ -153,32 +153,32 @@ namespace Obdanix.MetaPiping.Pages
             {
                 Extremity2Combo.Items.Add(new ComboBoxItem
                 {
-                    Content = m_Broadcaster.GetTranslated("T-Joint"),
+                    Content = m_Application.GetTranslated("T-Joint"),
                     Tag = BeamExtremity.TJoint
                 });
                 Extremity2Combo.Items.Add(new ComboBoxItem
                 {
-                    Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(260)),
+                    Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(260)),
                     Tag = BeamExtremity.RemoveDoubleEnd
                 });
                 Extremity2Combo.Items.Add(new ComboBoxItem
                 {
-                    Content = m_Broadcaster.GetTranslated("Remove Single End"),
+                    Content = m_Application.GetTranslated("Remove Single End"),
                     Tag = BeamExtremity.RemoveSingleEnd
                 });
             }
-            if (ModelHelper.FindFirstAnchorPlateOnNode(selectionController.model, selectedSection.Node2, 0.001) != null)
+            if (ModelHelper.FindFirstAnchorPlateOnNode(selectionController.model, selectedBeam.Node2, 0.001) != null)
                 Extremity2Combo.Items.Add(new ComboBoxItem
                 {
-                    Content = m_Broadcaster.GetTranslated("Free End"),
+                    Content = m_Application.GetTranslated("Free End"),
                     Tag = BeamExtremity.FreeEnd
                 });
 
-            if (selectedSection.Extremity2Beam != null)
+            if (selectedBeam.Extremity2Beam != null)
             {
                 foreach (ComboBoxItem ci in Beam2Combo.Items)
                 {
-                    if (ci.Tag == selectedSection.Extremity2Beam)
+                    if (ci.Tag == selectedBeam.Extremity2Beam)
                     {
                         Beam2Combo.SelectedItem = ci;
                         break;
@@ -196,7 +196,7 @@ namespace Obdanix.MetaPiping.Pages
         /// false when the local X direction lies along the beam axis (corX, corY, corZ). The out
         /// values are filled even when it returns false.
         /// </summary>
-        bool DefineSingleton(double corX, double corY, double corZ, out double scX, out double scY, out double scZ
+        bool ReadBeamInputs(double corX, double corY, double corZ, out double scX, out double scY, out double scZ
             , out int type, out double modulus, out bool checkOFF, out bool isR2Checked, out double ht, out double bf
             , out double tw, out double tf, out double area, out double xs, out double ys, out double ix
             , out double iy, out double it, out MassModel MT
@@ -326,14 +326,14 @@ namespace Obdanix.MetaPiping.Pages
         /// Cuts the selected element at its first node, selects the new node and returns to point
         /// drawing.
         /// </summary>
-        void CompareSingleton()
+        void CutHoveredBeam()
         {
-            if (LocalBetaData == null)
+            if (hoveredBeamPoint == null)
                 return;
             // Assumes Data is a list whose first entry is an Element. Only that first entry is
             // cut.
-            var item = (Element)((List<Object>)LocalBetaData.Data)[0];
-            var c1 = new CutCommandEx(selectionController.model, item, item.Node1, regionBF, "", false);
+            var item = (Element)((List<Object>)hoveredBeamPoint.Data)[0];
+            var c1 = new CutCommandEx(selectionController.model, item, item.Node1, hoveredBeamDistance, "", false);
             // The cut goes through the command list rather than being applied directly.
             m_CommandController.AddCommand(c1);
             // The previous selection is cleared before the new node is selected, so only the cut

@@ -46,26 +46,26 @@ namespace Obdanix.MetaPiping.Pages
 
             // The hover hint on existing beams is shown only in conception mode with nothing
             // selected; otherwise the regular overlays are drawn.
-            if (((List<object>)selectionController.selectedList).Count == 0 && projectRemote == ObdanixModule.CONCEPTION)
+            if (((List<object>)selectionController.selectedList).Count == 0 && m_Module == ObdanixModule.CONCEPTION)
             {
-                regionBF = 0;
-                LocalBetaData = drawController.TryToFindPointOnExistingBeam();
+                hoveredBeamDistance = 0;
+                hoveredBeamPoint = drawController.TryToFindPointOnExistingBeam();
 
-                if (LocalBetaData == null)
+                if (hoveredBeamPoint == null)
                 {
                     return;
                 }
 
                 // The hovered element is taken as the first entry of the point's data list, which
                 // is expected to hold at least one element.
-                el = (Element)(((List<object>)LocalBetaData.Data))[0];
+                el = (Element)(((List<object>)hoveredBeamPoint.Data))[0];
 
                 // Distance from the first node along the beam, used to tell whether the cursor is
                 // on an end or in between.
-                regionBF = Obdanix.Helper.Geometry.Distance(LocalBetaData.X, LocalBetaData.Y, LocalBetaData.Z, el.Node1.Coor.X, el.Node1.Coor.Y, el.Node1.Coor.Z);
+                hoveredBeamDistance = Obdanix.Helper.Geometry.Distance(hoveredBeamPoint.X, hoveredBeamPoint.Y, hoveredBeamPoint.Z, el.Node1.Coor.X, el.Node1.Coor.Y, el.Node1.Coor.Z);
 
                 Info = "";
-                pickedType = LocalBetaData.Type;
+                pickedType = hoveredBeamPoint.Type;
 
                 switch (pickedType)
                 {
@@ -73,23 +73,23 @@ namespace Obdanix.MetaPiping.Pages
 
                         Info = ParamsDatabaseConfig.DeleteReponse(340);
 
-                        Info = m_Broadcaster.GetTranslated(Info);
+                        Info = m_Application.GetTranslated(Info);
 
                         // Highlight node
-                        drawController.DrawSquareOverlay(LocalBetaData.X, LocalBetaData.Y, LocalBetaData.Z, 10, Color.Orange, 1f);
+                        drawController.DrawSquareOverlay(hoveredBeamPoint.X, hoveredBeamPoint.Y, hoveredBeamPoint.Z, 10, Color.Orange, 1f);
 
                         // Show tooltip
-                        drawController.DrawTextOverlay(LocalBetaData.X + localizedPos.X, LocalBetaData.Y + localizedPos.Y, LocalBetaData.Z + localizedPos.Z, Info, 8, Color.Black);
+                        drawController.DrawTextOverlay(hoveredBeamPoint.X + textOverlayOffset.X, hoveredBeamPoint.Y + textOverlayOffset.Y, hoveredBeamPoint.Z + textOverlayOffset.Z, Info, 8, Color.Black);
                         break;
                     case DataPointType.Element:
                         // Highlight beam
 
-                        if (Compare.Equal(regionBF, 0, drawController.nodeProximity))
+                        if (Compare.Equal(hoveredBeamDistance, 0, drawController.nodeProximity))
                         {
                             drawController.DrawSquareOverlay(el.Node1.Coor.X, el.Node1.Coor.Y, el.Node1.Coor.Z, 10, Color.Green, 1f);
                             drawController.selectablePoint = new DataPoint(el.Node1.Coor.X, el.Node1.Coor.Y, el.Node1.Coor.Z, DataPointType.Element);
                         }
-                        else if (Compare.Equal(regionBF, el.DL.Length, drawController.nodeProximity))
+                        else if (Compare.Equal(hoveredBeamDistance, el.DL.Length, drawController.nodeProximity))
                         {
                             drawController.DrawSquareOverlay(el.Node2.Coor.X, el.Node2.Coor.Y, el.Node2.Coor.Z, 10, Color.Green, 1f);
                             drawController.selectablePoint = new DataPoint(el.Node2.Coor.X, el.Node2.Coor.Y, el.Node2.Coor.Z, DataPointType.Element);
@@ -99,10 +99,10 @@ namespace Obdanix.MetaPiping.Pages
                             // Between the ends, the distance from Node1 is shown with the model
                             // length unit, so a cursor 1.5 from Node1 shows 1.5 and the length
                             // label.
-                            Info = string.Format(ParamsDatabaseConfig.DeleteReponse(344), regionBF) + selectionController.model.Units.GetUnitLabel(UNIT.Length);
+                            Info = string.Format(ParamsDatabaseConfig.DeleteReponse(344), hoveredBeamDistance) + selectionController.model.Units.GetUnitLabel(UNIT.Length);
 
-                            drawController.DrawSquareOverlay(LocalBetaData.X, LocalBetaData.Y, LocalBetaData.Z, 10, Color.Black, 1f);
-                            drawController.DrawTextOverlay(LocalBetaData.X + localizedPos.X, LocalBetaData.Y + localizedPos.Y, LocalBetaData.Z + localizedPos.Z, Info, 8, Color.Black);
+                            drawController.DrawSquareOverlay(hoveredBeamPoint.X, hoveredBeamPoint.Y, hoveredBeamPoint.Z, 10, Color.Black, 1f);
+                            drawController.DrawTextOverlay(hoveredBeamPoint.X + textOverlayOffset.X, hoveredBeamPoint.Y + textOverlayOffset.Y, hoveredBeamPoint.Z + textOverlayOffset.Z, Info, 8, Color.Black);
                         }
 
                         break;
@@ -113,22 +113,22 @@ namespace Obdanix.MetaPiping.Pages
 
             // The hover state is reset so a stale point or distance from the conception hint is
             // not used outside it.
-            LocalBetaData = null;
+            hoveredBeamPoint = null;
 
-            regionBF = 0;
-            orientationPage.DrawOverlay(aScene, projectRemote == ObdanixModule.NONE ? null : sectionSelected, localXPage.GetXDir());
+            hoveredBeamDistance = 0;
+            orientationPage.DrawOverlay(aScene, m_Module == ObdanixModule.NONE ? null : currentBeamSection, localXPage.GetXDir());
 
             insertionPage.DrawOverlay(aScene);
             localXPage.DrawOverlay(aScene);
 
             // Beam neighbours are drawn only while the flag is set and a beam is being edited.
-            if (m_HasChanged && selectedSection != null)
+            if (m_HasChanged && selectedBeam != null)
             {
-                drawController.DrawBeamNeighbors(selectedSection);
+                drawController.DrawBeamNeighbors(selectedBeam);
             }
 
             // The origin marker for extraPoint is drawn only in conception mode.
-            if (drawController.extraPoint == null || projectRemote != ObdanixModule.CONCEPTION)
+            if (drawController.extraPoint == null || m_Module != ObdanixModule.CONCEPTION)
             {
                 return;
             }
@@ -141,12 +141,12 @@ namespace Obdanix.MetaPiping.Pages
 
             if (pickedType == DataPointType.Point)
             {
-                InfoValue = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(340));
+                InfoValue = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(340));
 
                 // The orange square drawn over the black one marks a free point; the text position
-                // is offset by localizedPos so the hint sits beside the marker.
+                // is offset by textOverlayOffset so the hint sits beside the marker.
                 drawController.DrawSquareOverlay(drawController.extraPoint.X, drawController.extraPoint.Y, drawController.extraPoint.Z, 10, Color.Orange, 1f);
-                drawController.DrawTextOverlay(drawController.extraPoint.X + localizedPos.X, drawController.extraPoint.Y + localizedPos.Y, drawController.extraPoint.Z + localizedPos.Z, InfoValue, 8, Color.Black);
+                drawController.DrawTextOverlay(drawController.extraPoint.X + textOverlayOffset.X, drawController.extraPoint.Y + textOverlayOffset.Y, drawController.extraPoint.Z + textOverlayOffset.Z, InfoValue, 8, Color.Black);
             }
             else if (pickedType == DataPointType.Element)
             {
@@ -171,7 +171,7 @@ namespace Obdanix.MetaPiping.Pages
                     InfoValue = String.Format(ParamsDatabaseConfig.DeleteReponse(344), distance) + selectionController.model.Units.GetUnitLabel(UNIT.Length);
 
                     drawController.DrawSquareOverlay(drawController.extraPoint.X, drawController.extraPoint.Y, drawController.extraPoint.Z, 10, Color.Black, 1f);
-                    drawController.DrawTextOverlay(drawController.extraPoint.X + localizedPos.X, drawController.extraPoint.Y + localizedPos.Y, drawController.extraPoint.Z + localizedPos.Z, InfoValue, 8, Color.Black);
+                    drawController.DrawTextOverlay(drawController.extraPoint.X + textOverlayOffset.X, drawController.extraPoint.Y + textOverlayOffset.Y, drawController.extraPoint.Z + textOverlayOffset.Z, InfoValue, 8, Color.Black);
                 }
             }
         }
@@ -212,7 +212,7 @@ namespace Obdanix.MetaPiping.Pages
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        BeamJointType SelectSingleton(ComboBox combo)
+        BeamJointType GetSelectedJointType(ComboBox combo)
         {
             BeamJointType jointType = BeamJointType.Joint;
 
@@ -238,13 +238,13 @@ namespace Obdanix.MetaPiping.Pages
 
             JointDefinitionWindow jD;
 
-            if (this.selectedSection != null)
+            if (this.selectedBeam != null)
             {
-                selectedSection = this.selectedSection.Section;
+                selectedSection = this.selectedBeam.Section;
 
                 // Extremity 1 is measured on the edited beam; the dialog gets its section and the
                 // Z scale range at that end.
-                drawController.FindBeamExtremityScales(this.selectedSection, 1, selectionController.model.ZVertical, out patchPositionZ0, out patchPositionZMax);
+                drawController.FindBeamExtremityScales(this.selectedBeam, 1, selectionController.model.ZVertical, out patchPositionZ0, out patchPositionZMax);
             }
             else
             {
@@ -253,12 +253,12 @@ namespace Obdanix.MetaPiping.Pages
 
             jD = new JointDefinitionWindow(specController, drawController);
 
-            if (jD.ShowModal(m_Broadcaster, selectionController.model, selectedSection, SelectSingleton(Joint1Combo), beamJoint1, materialBase, materialR1, materialR2, patchPositionZ0, patchPositionZMax, true))
+            if (jD.ShowModal(m_Application, selectionController.model, selectedSection, GetSelectedJointType(Joint1Combo), beamJoint1, joint1PlateMaterial, joint1BoltMaterial, joint1WeldMaterial, patchPositionZ0, patchPositionZMax, true))
             {
                 beamJoint1 = Joint.DeepClone(jD.joint);
-                materialBase = jD.plateMaterial;
-                materialR1 = jD.boltMaterial;
-                materialR2 = jD.weldMaterial;
+                joint1PlateMaterial = jD.plateMaterial;
+                joint1BoltMaterial = jD.boltMaterial;
+                joint1WeldMaterial = jD.weldMaterial;
             }
         }
 
@@ -270,13 +270,13 @@ namespace Obdanix.MetaPiping.Pages
 
             JointDefinitionWindow jD;
 
-            if (this.selectedSection != null)
+            if (this.selectedBeam != null)
             {
-                selectedSection = this.selectedSection.Section;
+                selectedSection = this.selectedBeam.Section;
 
                 // Same as the first end, but it measures extremity 2 and passes false as the last
                 // dialog argument.
-                drawController.FindBeamExtremityScales(this.selectedSection, 2, selectionController.model.ZVertical, out patchPositionZ0, out patchPositionZMax);
+                drawController.FindBeamExtremityScales(this.selectedBeam, 2, selectionController.model.ZVertical, out patchPositionZ0, out patchPositionZMax);
             }
             else
             {
@@ -285,12 +285,12 @@ namespace Obdanix.MetaPiping.Pages
 
             jD = new JointDefinitionWindow(specController, drawController);
 
-            if (jD.ShowModal(m_Broadcaster, selectionController.model, selectedSection, SelectSingleton(Joint2Combo), beamJoint2, materialL, materialT, materialTT, patchPositionZ0, patchPositionZMax, false))
+            if (jD.ShowModal(m_Application, selectionController.model, selectedSection, GetSelectedJointType(Joint2Combo), beamJoint2, joint2PlateMaterial, joint2BoltMaterial, joint2WeldMaterial, patchPositionZ0, patchPositionZMax, false))
             {
                 beamJoint2 = Joint.DeepClone(jD.joint);
-                materialL = jD.plateMaterial;
-                materialT = jD.boltMaterial;
-                materialTT = jD.weldMaterial;
+                joint2PlateMaterial = jD.plateMaterial;
+                joint2BoltMaterial = jD.boltMaterial;
+                joint2WeldMaterial = jD.weldMaterial;
             }
         }
 
@@ -302,9 +302,9 @@ namespace Obdanix.MetaPiping.Pages
 
             int extremity1Value = 0, extremity2Value = 0;
 
-            if (selectedSection != null)
+            if (selectedBeam != null)
             {
-                section = selectedSection.Section;
+                section = selectedBeam.Section;
             }
             else
             { section = specController.currentPipingValues.MKS_SpecBeamSection; }
@@ -320,9 +320,9 @@ namespace Obdanix.MetaPiping.Pages
             {
                 // Plate, bolt and weld materials belong to the previous joint type, so they are
                 // cleared on every change of the first end joint.
-                materialBase = null;
-                materialR1 = null;
-                materialR2 = null;
+                joint1PlateMaterial = null;
+                joint1BoltMaterial = null;
+                joint1WeldMaterial = null;
 
                 if (Joint1Combo.SelectedIndex > 0)
                 {
@@ -361,9 +361,9 @@ namespace Obdanix.MetaPiping.Pages
             {
                 // Same reset for the second end: its plate, bolt and weld materials are cleared
                 // whenever its joint type changes.
-                materialL = null;
-                materialT = null;
-                materialTT = null;
+                joint2PlateMaterial = null;
+                joint2BoltMaterial = null;
+                joint2WeldMaterial = null;
 
                 if (Joint2Combo.SelectedIndex > 0)
                 {
@@ -394,17 +394,17 @@ namespace Obdanix.MetaPiping.Pages
                 }
             }
 
-            if (selectedSection != null)
+            if (selectedBeam != null)
             {
                 extremity1Value = Extremity1Combo.SelectedIndex;
                 extremity2Value = Extremity2Combo.SelectedIndex;
             }
 
-            // ExcludeSingleton can reset the extremity combos, so their indices are saved before
+            // FillExtremityCombos can reset the extremity combos, so their indices are saved before
             // the call and put back after it when an existing beam is being edited.
-            ExcludeSingleton();
+            FillExtremityCombos();
 
-            if (selectedSection != null)
+            if (selectedBeam != null)
             {
                 Extremity1Combo.SelectedIndex = extremity1Value;
                 Extremity2Combo.SelectedIndex = extremity2Value;
@@ -417,7 +417,7 @@ namespace Obdanix.MetaPiping.Pages
             {
                 ((ComboBox)sender).SelectedIndex = 0;
                 System.Windows.MessageBox.Show(ParamsDatabaseConfig.DeleteReponse(348));
-                copyJoint = null;
+                copiedJoint = null;
             }
         }
     }

@@ -35,24 +35,24 @@ namespace Obdanix.MetaPiping.Pages
             // The cached node, beam and positions are cleared first, so a branch that returns
             // early never leaves values from the previous selection behind.
             selectedNode = null;
-            selectedSection = null;
+            selectedBeam = null;
             m_HasChanged = false;
-            shareSect.X = shareSect.Y = shareSect.Z = 0;
-            localizedRot.X = localizedRot.Y = localizedRot.Z = 0;
+            selectedNodeCoordinates.X = selectedNodeCoordinates.Y = selectedNodeCoordinates.Z = 0;
+            nodeDirection.X = nodeDirection.Y = nodeDirection.Z = 0;
             ButtonFrame.Height = 0;
             NextNodeFrame.Height = 0;
-            AddSingleton(false);
+            SetInsertVisible(false);
 
             // Any selection other than exactly one item shows a message and hides the properties.
             // An empty selection and a multiple selection both land here.
             if (selectionController.selectedList.Count != 1)
             {
-                if (m_Broadcaster != null)
+                if (m_Application != null)
                 {
                     if (selectionController.GetSelectionType() == SelectionType.ElementSelection)
-                        messagePage.Message.Text = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(316));
+                        messagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(316));
                     else
-                        messagePage.Message.Text = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(320));
+                        messagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(320));
                 }
                 MessageFrame.Height = 40;
                 BeamProperties.Visibility = Visibility.Hidden;
@@ -66,10 +66,10 @@ namespace Obdanix.MetaPiping.Pages
             BeamProperties.Visibility = Visibility.Visible;
             // The beam panel is used only in the Plant3D module and the structure panel only in
             // the Structure3D module. A height of 0 collapses the panel that is not in use.
-            BeamPanel.Visibility = projectRemote == ObdanixModule.Plant3D ? Visibility.Visible : Visibility.Hidden;
-            BeamPanel.Height = projectRemote == ObdanixModule.Plant3D ? sectionHeigth : 0;
-            StructurePanel.Visibility = projectRemote == ObdanixModule.Structure3D ? Visibility.Visible : Visibility.Hidden;
-            StructurePanel.Height = projectRemote == ObdanixModule.Structure3D ? regionHT : 0;
+            BeamPanel.Visibility = m_Module == ObdanixModule.Plant3D ? Visibility.Visible : Visibility.Hidden;
+            BeamPanel.Height = m_Module == ObdanixModule.Plant3D ? beamPanelHeight : 0;
+            StructurePanel.Visibility = m_Module == ObdanixModule.Structure3D ? Visibility.Visible : Visibility.Hidden;
+            StructurePanel.Height = m_Module == ObdanixModule.Structure3D ? structurePanelHeight : 0;
             localXPage.SetValues(0, 0, 0, null);
 
             // All fields are reset to defaults before the node or beam branch fills them. A field
@@ -90,7 +90,7 @@ namespace Obdanix.MetaPiping.Pages
             OrientationFrame.Height = 0;
             orientationPage.SetActive(false);
             InsertionFrame.Height = 0;
-            GraphicalEndingGrid.Height = regionTW;
+            GraphicalEndingGrid.Height = graphicalEndingGridHeight;
             Extremity1Combo.SelectedIndex = 0;
             Extremity2Combo.SelectedIndex = 0;
             Offset1Textbox.Text = ParamsDatabaseConfig.DeleteReponse(140);
@@ -99,12 +99,12 @@ namespace Obdanix.MetaPiping.Pages
             Joint2Combo.SelectedIndex = -1;
             beamJoint1 = null;
             beamJoint2 = null;
-            materialBase = null;
-            materialR1 = null;
-            materialL = null;
-            materialT = null;
-            materialR2 = null;
-            materialTT = null;
+            joint1PlateMaterial = null;
+            joint1BoltMaterial = null;
+            joint2PlateMaterial = null;
+            joint2BoltMaterial = null;
+            joint1WeldMaterial = null;
+            joint2WeldMaterial = null;
             BucklingXTextbox.Text = ParamsDatabaseConfig.DeleteReponse(312);
             BucklingYTextbox.Text = ParamsDatabaseConfig.DeleteReponse(312);
             BucklingZTextbox.Text = ParamsDatabaseConfig.DeleteReponse(312);
@@ -121,22 +121,22 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     // The specification section is deep-cloned so that edits on this page do not
                     // change the specification itself.
-                    sectionSelected = specController.currentPipingValues.MKS_SpecBeamSection.DeepClone();
+                    currentBeamSection = specController.currentPipingValues.MKS_SpecBeamSection.DeepClone();
                     beamMaterial = specController.currentPipingValues.SpecMaterial;
                 }
                 else
                 {
-                    sectionSelected = null;
+                    currentBeamSection = null;
                     beamMaterial = null;
                 }
 
                 GraphicalEndingGrid.Height = 0;
                 orientationPage.InitializePage(node.Coor.X, node.Coor.Y, node.Coor.Z, false);
-                shareSect.X = node.Coor.X;
-                shareSect.Y = node.Coor.Y;
-                shareSect.Z = node.Coor.Z;
+                selectedNodeCoordinates.X = node.Coor.X;
+                selectedNodeCoordinates.Y = node.Coor.Y;
+                selectedNodeCoordinates.Z = node.Coor.Z;
 
-                Obdanix.MetaPiping.Core.ModelHelper.CalculateDirection(node, ref localizedRot);
+                Obdanix.MetaPiping.Core.ModelHelper.CalculateDirection(node, ref nodeDirection);
 
                 if (BeamType.SelectedIndex == -1)
                     BeamType.SelectedIndex = 0;
@@ -145,19 +145,19 @@ namespace Obdanix.MetaPiping.Pages
                 // other case insertion is switched off.
                 if (node.Elements.Count == 1)
                 {
-                    OrientationFrame.Height = sectionAxisG;
+                    OrientationFrame.Height = orientationFrameHeight;
                     orientationPage.SetActive(true);
                 }
                 else
                 {
-                    AddSingleton(false);
+                    SetInsertVisible(false);
                     ChkInsert.IsChecked = false;
                     PrintSingleton(null, null);
                 }
 
                 // Length comes from the end nodes and cannot be typed here.
                 Length.IsEnabled = false;
-                ExcludeSingleton();
+                FillExtremityCombos();
                 Joint1Combo.SelectedIndex = 0;
                 Joint2Combo.SelectedIndex = 0;
                 Extremity1Combo.SelectedIndex = 0;
@@ -179,7 +179,7 @@ namespace Obdanix.MetaPiping.Pages
 
                 materialPage.SetCurrentMaterial(specController.currentPipingValues.SpecMaterial);
                 materialPage.SelectionChanged(selectionController.model);
-                NextNodeFrame.Height = regionW;
+                NextNodeFrame.Height = nextNodeFrameHeight;
                 drawController.InvalidateScene(false);
                 return;
             }
@@ -195,10 +195,10 @@ namespace Obdanix.MetaPiping.Pages
                 return;
             }
 
-            selectedSection = beam;
+            selectedBeam = beam;
             // A beam that is not part of the current model is not shown for editing. The material
             // control is still refreshed.
-            if (!Obdanix.MetaPiping.Core.ModelHelper.IsSelectedFromModel(selectedSection, selectionController.model))
+            if (!Obdanix.MetaPiping.Core.ModelHelper.IsSelectedFromModel(selectedBeam, selectionController.model))
             {
                 MessageFrame.Height = 0;
                 BeamProperties.Visibility = Visibility.Hidden;
@@ -209,7 +209,7 @@ namespace Obdanix.MetaPiping.Pages
 
             // The section and material are edited as copies, so the beam keeps its values until
             // the changes are applied.
-            sectionSelected = beam.Section.DeepClone();
+            currentBeamSection = beam.Section.DeepClone();
             beamMaterial = new MaterialModel("");
             beamMaterial.Clone(selectionController.model, beam.Material);
 
@@ -220,7 +220,7 @@ namespace Obdanix.MetaPiping.Pages
             // Only an existing beam shows the apply buttons.
             ButtonFrame.Height = 55;
             m_HasChanged = true;
-            ExcludeSingleton();
+            FillExtremityCombos();
             // The section type selects the panel. Index 0 shows the area and inertia fields, and
             // other types show the height, flange and thickness fields.
             BeamType.SelectedIndex = (int)beam.Section.Type;
@@ -277,8 +277,8 @@ namespace Obdanix.MetaPiping.Pages
             // other joint kind is 1. This order must match the combo items.
             Joint1Combo.SelectedIndex = (beam.Joint1 == null) ? 0 : (beam.Joint1 is BoltedJoint) ? 2 : (beam.Joint1 is WeldedJoint) ? 3 : 1;
             Joint2Combo.SelectedIndex = (beam.Joint2 == null) ? 0 : (beam.Joint2 is BoltedJoint) ? 2 : (beam.Joint2 is WeldedJoint) ? 3 : 1;
-            Extremity1Combo.SelectedIndex = PrepareSingleton(beam.Extremity1, 1);
-            Extremity2Combo.SelectedIndex = PrepareSingleton(beam.Extremity2, 2);
+            Extremity1Combo.SelectedIndex = GetExtremityComboIndex(beam.Extremity1, 1);
+            Extremity2Combo.SelectedIndex = GetExtremityComboIndex(beam.Extremity2, 2);
 
             SectionCombobox.SelectedItem = beam.Section.Description;
             SectionCombobox.IsEnabled = true;
@@ -319,17 +319,17 @@ namespace Obdanix.MetaPiping.Pages
         /// BeamExtremity, or the casts throw.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private int PrepareSingleton(Obdanix.MetaPiping.Core.BeamExtremity e, int q = 1)
+        private int GetExtremityComboIndex(Obdanix.MetaPiping.Core.BeamExtremity aExtremity, int aExtremityNumber = 1)
         {
             ComboBox combo = null;
-            if (q == 1)
+            if (aExtremityNumber == 1)
                 combo = Extremity1Combo;
             else
                 combo = Extremity2Combo;
 
             for (int i = 0; i < combo.Items.Count; i++)
             {
-                if ((BeamExtremity)((ComboBoxItem)combo.Items[i]).Tag == e)
+                if ((BeamExtremity)((ComboBoxItem)combo.Items[i]).Tag == aExtremity)
                     return i;
             }
             return 0;

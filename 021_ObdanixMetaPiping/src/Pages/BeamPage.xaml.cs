@@ -19,7 +19,7 @@ namespace Obdanix.MetaPiping.Pages
     /// </summary>
     public partial class BeamPage : Page, IObdanixLeftPage
     {
-        private IObdanixApplication m_Broadcaster;
+        private IObdanixApplication m_Application;
         private CommandController m_CommandController;
         private DrawController drawController;
         private SelectionController selectionController;
@@ -35,44 +35,44 @@ namespace Obdanix.MetaPiping.Pages
         private NextNodePage nextNodePage;
         private LabelPage labelPage;
 
-        private Point3D shareSect = new Point3D();
-        private Vector3D localizedPos;
-        private Vector3D localizedRot;
+        private Point3D selectedNodeCoordinates = new Point3D();
+        private Vector3D textOverlayOffset;
+        private Vector3D nodeDirection;
 
         private bool m_HasValues;
 
-        private double sectionAxisG;
-        private double sectionDiam;
-        private double sectionHeigth;
-        private double regionW;
-        private double regionHT;
-        private double regionTW;
-        private double regionBF;
+        private double orientationFrameHeight;
+        private double insertionFrameHeight;
+        private double beamPanelHeight;
+        private double nextNodeFrameHeight;
+        private double structurePanelHeight;
+        private double graphicalEndingGridHeight;
+        private double hoveredBeamDistance;
 
         private bool m_HasChanged;
 
-        private ObdanixModule projectRemote;
+        private ObdanixModule m_Module;
         private Node selectedNode;
-        private Beam selectedSection;
+        private Beam selectedBeam;
 
         private Joint beamJoint1;
         private Joint beamJoint2;
-        private Joint copyJoint;
+        private Joint copiedJoint;
         private MaterialModel beamMaterial;
-        private MaterialModel copyMaterial;
-        private MaterialModel materialBase;
-        private MaterialModel materialR1;
-        private MaterialModel materialR2;
-        private MaterialModel materialL;
-        private MaterialModel materialT;
-        private MaterialModel materialTT;
-        private MaterialModel nodeMaterial;
-        private BeamSection sectionSelected;
-        private MaterialModel tempBeamMaterial;
+        private MaterialModel copiedPlateMaterial;
+        private MaterialModel joint1PlateMaterial;
+        private MaterialModel joint1BoltMaterial;
+        private MaterialModel joint1WeldMaterial;
+        private MaterialModel joint2PlateMaterial;
+        private MaterialModel joint2BoltMaterial;
+        private MaterialModel joint2WeldMaterial;
+        private MaterialModel copiedBoltMaterial;
+        private BeamSection currentBeamSection;
+        private MaterialModel copiedWeldMaterial;
 
         private double regionTF;
 
-        private DataPoint LocalBetaData;
+        private DataPoint hoveredBeamPoint;
 
         /// <summary>
         /// The beam page: its controls come from BeamPage.xaml, its sub-pages are shown in their
@@ -82,16 +82,16 @@ namespace Obdanix.MetaPiping.Pages
         {
             InitializeComponent();
             m_CommandController = aCommandController;
-            projectRemote = aModule;
+            m_Module = aModule;
             titlePage = new TitlePage("", "");
             TitleFrame.NavigationService.Navigate(titlePage);
             messagePage = new MessagePage();
             MessageFrame.NavigationService.Navigate(messagePage);
             localXPage = new LocalXPage();
             LocalXFrame.NavigationService.Navigate(localXPage);
-            orientationPage = new OrientationPage(InterruptSingleton);
+            orientationPage = new OrientationPage(AddBeamFromNode);
             OrientationFrame.NavigationService.Navigate(orientationPage);
-            insertionPage = new InsertionPage(SearchSingleton);
+            insertionPage = new InsertionPage(InsertBeamAtNode);
             InsertionFrame.NavigationService.Navigate(insertionPage);
             materialPage = new MaterialPage();
             MaterialFrame.NavigationService.Navigate(materialPage);
@@ -100,22 +100,22 @@ namespace Obdanix.MetaPiping.Pages
             labelPage = new LabelPage();
             LabelFrame.NavigationService.Navigate(labelPage);
             // The designed heights, restored when the panels are shown again.
-            sectionAxisG = OrientationFrame.Height;
-            sectionDiam = InsertionFrame.Height;
-            sectionHeigth = BeamPanel.Height;
-            regionW = NextNodeFrame.Height;
-            regionHT = StructurePanel.Height;
-            regionTW = GraphicalEndingGrid.Height;
+            orientationFrameHeight = OrientationFrame.Height;
+            insertionFrameHeight = InsertionFrame.Height;
+            beamPanelHeight = BeamPanel.Height;
+            nextNodeFrameHeight = NextNodeFrame.Height;
+            structurePanelHeight = StructurePanel.Height;
+            graphicalEndingGridHeight = GraphicalEndingGrid.Height;
         }
 
         /// <summary>
-        /// Stores the application before forwarding it, because TranslateAll reads m_Broadcaster
+        /// Stores the application before forwarding it, because TranslateAll reads m_Application
         /// and throws a NullReferenceException if it is called before this. The sub-page fields
         /// must already hold their pages when this runs, or the forwarding calls throw.
         /// </summary>
         public void SetApplication(IObdanixApplication application)
         {
-            m_Broadcaster = application;
+            m_Application = application;
 
             // Only these five sub-pages receive the application. The title, message and label
             // pages are driven from this page's TranslateAll instead.
@@ -161,15 +161,15 @@ namespace Obdanix.MetaPiping.Pages
         }
 
         /// <summary>
-        /// Needs SetApplication first, since every text comes through m_Broadcaster. It can be run
+        /// Needs SetApplication first, since every text comes through m_Application. It can be run
         /// again after a language change, because each list is cleared before it is refilled and so
         /// never holds duplicates.
         /// </summary>
         public void TranslateAll()
         {
-            titlePage.Title.Text = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(212));
-            titlePage.Description.Text = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(216));
-            messagePage.Message.Text = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(208));
+            titlePage.Title.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(212));
+            titlePage.Description.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(216));
+            messagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(208));
 
             localXPage.TranslateAll();
             orientationPage.TranslateAll();
@@ -182,63 +182,63 @@ namespace Obdanix.MetaPiping.Pages
             // BeamType items are plain strings, so their position is the only thing that
             // identifies a choice. Inserting or reordering an entry shifts the meaning of every
             // index after it.
-            BeamType.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(220)));
-            BeamType.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(224)));
-            BeamType.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(228)));
-            BeamType.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(232)));
-            BeamType.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(236)));
-            BeamType.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(240)));
-            BeamType.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(244)));
-            BeamType.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(248)));
-            BeamType.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(252)));
+            BeamType.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(220)));
+            BeamType.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(224)));
+            BeamType.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(228)));
+            BeamType.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(232)));
+            BeamType.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(236)));
+            BeamType.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(240)));
+            BeamType.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(244)));
+            BeamType.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(248)));
+            BeamType.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(252)));
 
             // Each entry carries its BeamExtremity in Tag, so code can read the end shape from the
             // tag instead of the translated text, which changes with the language.
             Extremity1Combo.Items.Clear();
             // A new ComboBoxItem is built for each combo. A ComboBoxItem is a UI element that can
             // have only one parent, so one instance cannot be added to both lists.
-            Extremity1Combo.Items.Add(new ComboBoxItem() { Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(76)), Tag = BeamExtremity.None });
-            Extremity1Combo.Items.Add(new ComboBoxItem() { Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(256)), Tag = BeamExtremity.Straight });
-            Extremity1Combo.Items.Add(new ComboBoxItem() { Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(260)), Tag = BeamExtremity.Miter });
-            Extremity1Combo.Items.Add(new ComboBoxItem() { Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(264)), Tag = BeamExtremity.Notched });
-            Extremity1Combo.Items.Add(new ComboBoxItem() { Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(252)), Tag = BeamExtremity.Extended });
+            Extremity1Combo.Items.Add(new ComboBoxItem() { Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(76)), Tag = BeamExtremity.None });
+            Extremity1Combo.Items.Add(new ComboBoxItem() { Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(256)), Tag = BeamExtremity.Straight });
+            Extremity1Combo.Items.Add(new ComboBoxItem() { Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(260)), Tag = BeamExtremity.Miter });
+            Extremity1Combo.Items.Add(new ComboBoxItem() { Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(264)), Tag = BeamExtremity.Notched });
+            Extremity1Combo.Items.Add(new ComboBoxItem() { Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(252)), Tag = BeamExtremity.Extended });
 
             // Filled exactly like Extremity1Combo, so both ends of the beam offer the same choices
             // in the same order. Change the two lists together.
             Extremity2Combo.Items.Clear();
-            Extremity2Combo.Items.Add(new ComboBoxItem() { Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(76)), Tag = BeamExtremity.None });
-            Extremity2Combo.Items.Add(new ComboBoxItem() { Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(256)), Tag = BeamExtremity.Straight });
-            Extremity2Combo.Items.Add(new ComboBoxItem() { Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(260)), Tag = BeamExtremity.Miter });
-            Extremity2Combo.Items.Add(new ComboBoxItem() { Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(264)), Tag = BeamExtremity.Notched });
-            Extremity2Combo.Items.Add(new ComboBoxItem() { Content = m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(252)), Tag = BeamExtremity.Extended });
+            Extremity2Combo.Items.Add(new ComboBoxItem() { Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(76)), Tag = BeamExtremity.None });
+            Extremity2Combo.Items.Add(new ComboBoxItem() { Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(256)), Tag = BeamExtremity.Straight });
+            Extremity2Combo.Items.Add(new ComboBoxItem() { Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(260)), Tag = BeamExtremity.Miter });
+            Extremity2Combo.Items.Add(new ComboBoxItem() { Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(264)), Tag = BeamExtremity.Notched });
+            Extremity2Combo.Items.Add(new ComboBoxItem() { Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(252)), Tag = BeamExtremity.Extended });
 
             // Joint kinds are plain strings, so an entry is identified only by its index. Keep
             // this list identical to Joint2Combo.
             Joint1Combo.Items.Clear();
-            Joint1Combo.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(268)));
-            Joint1Combo.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(272)));
-            Joint1Combo.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(276)));
-            Joint1Combo.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(280)));
+            Joint1Combo.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(268)));
+            Joint1Combo.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(272)));
+            Joint1Combo.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(276)));
+            Joint1Combo.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(280)));
 
             // Mirrors Joint1Combo item for item, so the same index means the same joint kind at
             // either end.
             Joint2Combo.Items.Clear();
-            Joint2Combo.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(268)));
-            Joint2Combo.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(272)));
-            Joint2Combo.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(276)));
-            Joint2Combo.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(280)));
+            Joint2Combo.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(268)));
+            Joint2Combo.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(272)));
+            Joint2Combo.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(276)));
+            Joint2Combo.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(280)));
 
             // Lateral-torsional buckling choices, identified only by position. The first entry
             // uses the same translation key as the None end shape.
             LTBCombobox.Items.Clear();
-            LTBCombobox.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(76)));
-            LTBCombobox.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(284)));
-            LTBCombobox.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(288)));
-            LTBCombobox.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(292)));
-            LTBCombobox.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(296)));
-            LTBCombobox.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(300)));
-            LTBCombobox.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(304)));
-            LTBCombobox.Items.Add(m_Broadcaster.GetTranslated(ParamsDatabaseConfig.DeleteReponse(308)));
+            LTBCombobox.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(76)));
+            LTBCombobox.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(284)));
+            LTBCombobox.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(288)));
+            LTBCombobox.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(292)));
+            LTBCombobox.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(296)));
+            LTBCombobox.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(300)));
+            LTBCombobox.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(304)));
+            LTBCombobox.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(308)));
 
             // The label page is translated last, after this page's own lists have been filled.
             labelPage.TranslateAll();
