@@ -24,8 +24,8 @@ namespace Obdanix.Home.Settings
         private IObdanixApplication mApplication;
         private SettingsPage m_SettingsPage;
         private ParametersPage m_ParametersPage;
-        private RibbonGroup ribbonGroup1;
-        private RibbonGroup ribbonGroup3;
+        private RibbonGroup settingsGroup;
+        private RibbonGroup validationGroup;
         private RibbonButton settingsButton;
         private RibbonButton validationButton;
         private string mRibbonTabName;
@@ -78,22 +78,22 @@ namespace Obdanix.Home.Settings
             {
                 return;
             }
-            this.ribbonGroup1 = new RibbonGroup();
-            this.ribbonGroup1.Header = Maps.MapMapping.SetAccount(52);
-            aTab.Items.Add(this.ribbonGroup1);
+            this.settingsGroup = new RibbonGroup();
+            this.settingsGroup.Header = Maps.MapMapping.SetAccount(52);
+            aTab.Items.Add(this.settingsGroup);
             this.settingsButton = new RibbonButton();
             this.settingsButton.Label = Maps.MapMapping.SetAccount(56);
             this.settingsButton.LargeImageSource = (ImageSource)WPFUtils.CreateBitmapImage(Maps.MapMapping.SetAccount(60));
             this.settingsButton.Click += this.SettingsButton_Click;
-            this.ribbonGroup1.Items.Add(this.settingsButton);
-            this.ribbonGroup3 = new RibbonGroup();
-            this.ribbonGroup3.Header = Maps.MapMapping.SetAccount(64);
-            aTab.Items.Add(this.ribbonGroup3);
+            this.settingsGroup.Items.Add(this.settingsButton);
+            this.validationGroup = new RibbonGroup();
+            this.validationGroup.Header = Maps.MapMapping.SetAccount(64);
+            aTab.Items.Add(this.validationGroup);
             this.validationButton = new RibbonButton();
             this.validationButton.Label = Maps.MapMapping.SetAccount(68);
             this.validationButton.LargeImageSource = (ImageSource)WPFUtils.CreateBitmapImage(Maps.MapMapping.SetAccount(72));
             this.validationButton.Click += this.ValidationButton_Click;
-            this.ribbonGroup3.Items.Add(this.validationButton);
+            this.validationGroup.Items.Add(this.validationButton);
         }
 
         public void PreviewRibbonTabChange(string aRibbonTabName)
@@ -148,9 +148,9 @@ namespace Obdanix.Home.Settings
         /// </summary>
         public void TranslateAll()
         {
-            this.ribbonGroup1.Header = this.mApplication.GetTranslated(Maps.MapMapping.SetAccount(80));
+            this.settingsGroup.Header = this.mApplication.GetTranslated(Maps.MapMapping.SetAccount(80));
             this.settingsButton.Label = this.mApplication.GetTranslated(Maps.MapMapping.SetAccount(84));
-            this.ribbonGroup3.Header = this.mApplication.GetTranslated(Maps.MapMapping.SetAccount(88));
+            this.validationGroup.Header = this.mApplication.GetTranslated(Maps.MapMapping.SetAccount(88));
             this.validationButton.Label = this.mApplication.GetTranslated(Maps.MapMapping.SetAccount(92));
             this.m_SettingsPage.TranslateAll();
         }
