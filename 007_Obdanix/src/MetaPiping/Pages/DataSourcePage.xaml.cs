@@ -20,11 +20,11 @@ namespace Obdanix.MetaPiping.Pages
     public partial class DataSourcePage : Page
     {
         #region "Attributes"
-        private Obdanix.SDK.IObdanixApplication m_ConfigurationFilter;
-        private DataSourceViewModel m_SystemFilter;
-        private int m_ErrorFilter;
-        private int schemaFilter;
-        private bool m_InterceptorFilter;
+        private Obdanix.SDK.IObdanixApplication m_Application;
+        private DataSourceViewModel m_DataSourceViewModel;
+        private int m_CurrentProjectsDirectoryIndex;
+        private int m_CurrentDatasDirectoryIndex;
+        private bool m_TreeviewReady;
         #endregion
 
         #region "Methods"
@@ -40,17 +40,17 @@ namespace Obdanix.MetaPiping.Pages
         /// </summary>
         public void SetApplication(IObdanixApplication application, DataSourceViewModel aDataSourceViewModel)
         {
-            m_ConfigurationFilter = application;
-            m_SystemFilter = aDataSourceViewModel;
-            List<string> projectDirs = m_SystemFilter.GetProjectsDirectories();
+            m_Application = application;
+            m_DataSourceViewModel = aDataSourceViewModel;
+            List<string> projectDirs = m_DataSourceViewModel.GetProjectsDirectories();
             // Position of the current project folder in the registered list, or -1 if it is not in
             // the list. The remove handlers refuse to remove the entry at this index. It must be
             // recomputed whenever the list changes, because indices shift after a removal.
-            m_ErrorFilter = projectDirs.IndexOf(m_SystemFilter.GetCurrentProjectsDirectory());
-            List<string> dataDirs = m_SystemFilter.GetDatasDirectories();
+            m_CurrentProjectsDirectoryIndex = projectDirs.IndexOf(m_DataSourceViewModel.GetCurrentProjectsDirectory());
+            List<string> dataDirs = m_DataSourceViewModel.GetDatasDirectories();
             // Same rule for the data folders: the index of the current data folder, or -1 if it is
             // not listed.
-            schemaFilter = dataDirs.IndexOf(m_SystemFilter.GetCurrentDatasDirectory());
+            m_CurrentDatasDirectoryIndex = dataDirs.IndexOf(m_DataSourceViewModel.GetCurrentDatasDirectory());
             InitializeTreeview();
         }
 
@@ -64,7 +64,7 @@ namespace Obdanix.MetaPiping.Pages
             // their SelectedItem can raise change events, and without this guard a rebuild would
             // run the writability test and change the current folder. It is set back to true only
             // at the end.
-            this.m_InterceptorFilter = false;
+            this.m_TreeviewReady = false;
             this.TreeView.MemorizeExpands();
             this.TreeView.Items.Clear();
 
@@ -91,21 +91,21 @@ namespace Obdanix.MetaPiping.Pages
             // Each handler is removed before it is added, so repeated rebuilds leave exactly one
             // subscription each. Removing a delegate that was never added does nothing. Without
             // this, one click would run the handler once per earlier rebuild.
-            TreeView.OnInitTextBlock -= new ExtendedTreeview.InitTextBlockHandler(EnableInstance);
-            TreeView.OnInitTextBox -= new ExtendedTreeview.InitTextBoxHandler(InitInstance);
-            TreeView.OnInitComboBox -= new ExtendedTreeview.InitComboBoxHandler(DefineInstance);
-            TreeView.OnTextBoxChanged -= new ExtendedTreeview.TextBoxChangedHandler(RemoveInstance);
-            TreeView.OnComboBoxChanged -= new ExtendedTreeview.ComboBoxChangedHandler(ConcatInstance);
-            TreeView.OnInitButton -= new ExtendedTreeview.InitButtonHandler(CallInstance);
-            TreeView.OnButtonClick -= new ExtendedTreeview.ButtonClickHandler(ReflectInstance);
+            TreeView.OnInitTextBlock -= new ExtendedTreeview.InitTextBlockHandler(TreeView_InitTextBlock);
+            TreeView.OnInitTextBox -= new ExtendedTreeview.InitTextBoxHandler(TreeView_InitTextBox);
+            TreeView.OnInitComboBox -= new ExtendedTreeview.InitComboBoxHandler(TreeView_InitComboBox);
+            TreeView.OnTextBoxChanged -= new ExtendedTreeview.TextBoxChangedHandler(TreeView_TextBoxChanged);
+            TreeView.OnComboBoxChanged -= new ExtendedTreeview.ComboBoxChangedHandler(TreeView_ComboBoxChanged);
+            TreeView.OnInitButton -= new ExtendedTreeview.InitButtonHandler(TreeView_InitButton);
+            TreeView.OnButtonClick -= new ExtendedTreeview.ButtonClickHandler(TreeView_ButtonClick);
 
-            TreeView.OnInitTextBlock += new ExtendedTreeview.InitTextBlockHandler(EnableInstance);
-            TreeView.OnInitTextBox += new ExtendedTreeview.InitTextBoxHandler(InitInstance);
-            TreeView.OnInitComboBox += new ExtendedTreeview.InitComboBoxHandler(DefineInstance);
-            TreeView.OnTextBoxChanged += new ExtendedTreeview.TextBoxChangedHandler(RemoveInstance);
-            TreeView.OnComboBoxChanged += new ExtendedTreeview.ComboBoxChangedHandler(ConcatInstance);
-            TreeView.OnInitButton += new ExtendedTreeview.InitButtonHandler(CallInstance);
-            TreeView.OnButtonClick += new ExtendedTreeview.ButtonClickHandler(ReflectInstance);
+            TreeView.OnInitTextBlock += new ExtendedTreeview.InitTextBlockHandler(TreeView_InitTextBlock);
+            TreeView.OnInitTextBox += new ExtendedTreeview.InitTextBoxHandler(TreeView_InitTextBox);
+            TreeView.OnInitComboBox += new ExtendedTreeview.InitComboBoxHandler(TreeView_InitComboBox);
+            TreeView.OnTextBoxChanged += new ExtendedTreeview.TextBoxChangedHandler(TreeView_TextBoxChanged);
+            TreeView.OnComboBoxChanged += new ExtendedTreeview.ComboBoxChangedHandler(TreeView_ComboBoxChanged);
+            TreeView.OnInitButton += new ExtendedTreeview.InitButtonHandler(TreeView_InitButton);
+            TreeView.OnButtonClick += new ExtendedTreeview.ButtonClickHandler(TreeView_ButtonClick);
 
             ExtendedTreeviewItem categoryProject, itemProjectDirectory, itemProjectAdd, itemProjectRemove;
             ExtendedTreeviewItem categoryData, itemDataDirectory, itemDataAdd, itemDataRemove;
@@ -129,7 +129,7 @@ namespace Obdanix.MetaPiping.Pages
             itemProjectAdd = new ExtendedTreeviewItem(TreeView, "AddProject", 2);
             itemProjectAdd.SetControlType(0, ControlType.TEXTBLOCK);
             itemProjectAdd.SetControlType(1, ControlType.BUTTON);
-            itemProjectAdd.ContextMenu = FindInstance(itemProjectAdd, "AddProject");
+            itemProjectAdd.ContextMenu = CreateContextMenu(itemProjectAdd, "AddProject");
             categoryProject.Items.Add(itemProjectAdd);
 
             TreeView.currentColumns = ColumnsIndex.THIRD;
@@ -138,14 +138,14 @@ namespace Obdanix.MetaPiping.Pages
             // and 2, labelled "Directory 1" to "Directory 3". The tags stay valid only because
             // every change to the list rebuilds the tree.
             int j = 0;
-            foreach (string directory in m_SystemFilter.GetProjectsDirectories())
+            foreach (string directory in m_DataSourceViewModel.GetProjectsDirectories())
             {
                 itemProjectRemove = new ExtendedTreeviewItem(TreeView, "RemoveProject", 3);
                 itemProjectRemove.Tag = j;
                 itemProjectRemove.SetControlType(0, ControlType.TEXTBLOCK);
                 itemProjectRemove.SetControlType(1, ControlType.TEXTBLOCK);
                 itemProjectRemove.SetControlType(2, ControlType.BUTTON);
-                itemProjectRemove.ContextMenu = FindInstance(itemProjectRemove, "RemoveProject");
+                itemProjectRemove.ContextMenu = CreateContextMenu(itemProjectRemove, "RemoveProject");
                 itemProjectAdd.Items.Add(itemProjectRemove);
                 j++;
             }
@@ -165,20 +165,20 @@ namespace Obdanix.MetaPiping.Pages
             itemDataAdd = new ExtendedTreeviewItem(TreeView, "AddData", 2);
             itemDataAdd.SetControlType(0, ControlType.TEXTBLOCK);
             itemDataAdd.SetControlType(1, ControlType.BUTTON);
-            itemDataAdd.ContextMenu = FindInstance(itemDataAdd, "AddData");
+            itemDataAdd.ContextMenu = CreateContextMenu(itemDataAdd, "AddData");
             categoryData.Items.Add(itemDataAdd);
 
             TreeView.currentColumns = ColumnsIndex.THIRD;
             // Tags restart at 0 because data folders are indexed in their own list.
             j = 0;
-            foreach (string directory in m_SystemFilter.GetDatasDirectories())
+            foreach (string directory in m_DataSourceViewModel.GetDatasDirectories())
             {
                 itemDataRemove = new ExtendedTreeviewItem(TreeView, "RemoveData", 3);
                 itemDataRemove.Tag = j;
                 itemDataRemove.SetControlType(0, ControlType.TEXTBLOCK);
                 itemDataRemove.SetControlType(1, ControlType.TEXTBLOCK);
                 itemDataRemove.SetControlType(2, ControlType.BUTTON);
-                itemDataRemove.ContextMenu = FindInstance(itemDataRemove, "RemoveData");
+                itemDataRemove.ContextMenu = CreateContextMenu(itemDataRemove, "RemoveData");
                 itemDataAdd.Items.Add(itemDataRemove);
                 j++;
             }
@@ -192,15 +192,15 @@ namespace Obdanix.MetaPiping.Pages
             // Restores the expand state saved at the start, so the user's open nodes survive the
             // rebuild.
             this.TreeView.RestoreExpands();
-            this.m_InterceptorFilter = true;
+            this.m_TreeviewReady = true;
         }
 
         /// <summary>
-        /// Fills the text cells. currentLine is the column: 0 holds the row label and higher
+        /// Fills the text cells. Column 0 holds the row label and higher
         /// columns hold values. The tagType strings must match the names given when the items were
         /// created.
         /// </summary>
-        private void EnableInstance(ExtendedTreeviewItem item, TextBlock textBlock, string tagType, int currentLine)
+        private void TreeView_InitTextBlock(ExtendedTreeviewItem item, TextBlock textBlock, string tagType, int columnIndex)
         {
             int tag;
             LinearGradientBrush LinearBrush;
@@ -230,7 +230,7 @@ namespace Obdanix.MetaPiping.Pages
 
                     // The single Categories row shows "Project Properties" in column 0 and
                     // "Settings" in the other column.
-                    if (currentLine == 0)
+                    if (columnIndex == 0)
                     {
                         textBlock.Text = "Project Properties";
                     }
@@ -242,7 +242,7 @@ namespace Obdanix.MetaPiping.Pages
                     break;
 
                 case "Projects":
-                    if (currentLine == 0)
+                    if (columnIndex == 0)
                     {
                         textBlock.Foreground = System.Windows.Media.Brushes.Blue;
                         textBlock.FontWeight = FontWeights.Bold;
@@ -253,7 +253,7 @@ namespace Obdanix.MetaPiping.Pages
                     break;
 
                 case "AddProject":
-                    if (currentLine == 0)
+                    if (columnIndex == 0)
                     {
                         textBlock.Foreground = System.Windows.Media.Brushes.Black;
                         textBlock.FontWeight = FontWeights.Bold;
@@ -267,7 +267,7 @@ namespace Obdanix.MetaPiping.Pages
                     // The unboxing cast needs Tag to be a boxed int, which the rebuild loop sets.
                     tag = (int)item.Tag;
 
-                    if (currentLine == 0)
+                    if (columnIndex == 0)
                     {
                         textBlock.Text = string.Format("Directory {0}", tag + 1);
                     }
@@ -275,7 +275,7 @@ namespace Obdanix.MetaPiping.Pages
                     {
                         // Folders that no longer exist on disk are still listed but shown in
                         // silver, so they can still be unregistered.
-                        textBlock.Text = m_SystemFilter.GetProjectsDirectoryByIndex(tag);
+                        textBlock.Text = m_DataSourceViewModel.GetProjectsDirectoryByIndex(tag);
                         if (!System.IO.Directory.Exists(textBlock.Text))
                         {
                             textBlock.Foreground = System.Windows.Media.Brushes.Silver;
@@ -284,7 +284,7 @@ namespace Obdanix.MetaPiping.Pages
                     break;
 
                 case "ProjectDirectory":
-                    if (currentLine == 0)
+                    if (columnIndex == 0)
                     {
                         textBlock.Foreground = System.Windows.Media.Brushes.Black;
                         textBlock.FontWeight = FontWeights.Bold;
@@ -293,7 +293,7 @@ namespace Obdanix.MetaPiping.Pages
                     break;
 
                 case "Datas":
-                    if (currentLine == 0)
+                    if (columnIndex == 0)
                     {
                         textBlock.Foreground = System.Windows.Media.Brushes.Blue;
                         textBlock.FontWeight = FontWeights.Bold;
@@ -304,7 +304,7 @@ namespace Obdanix.MetaPiping.Pages
                     break;
 
                 case "AddData":
-                    if (currentLine == 0)
+                    if (columnIndex == 0)
                     {
                         textBlock.Foreground = System.Windows.Media.Brushes.Black;
                         textBlock.FontWeight = FontWeights.Bold;
@@ -317,13 +317,13 @@ namespace Obdanix.MetaPiping.Pages
                 case "RemoveData":
                     tag = (int)item.Tag;
 
-                    if (currentLine == 0)
+                    if (columnIndex == 0)
                     {
                         textBlock.Text = string.Format("Directory {0}", tag + 1);
                     }
                     else
                     {
-                        textBlock.Text = m_SystemFilter.GetDatasDirectoryByIndex(tag);
+                        textBlock.Text = m_DataSourceViewModel.GetDatasDirectoryByIndex(tag);
                         if (!System.IO.Directory.Exists(textBlock.Text))
                         {
                             textBlock.Foreground = System.Windows.Media.Brushes.Silver;
@@ -332,7 +332,7 @@ namespace Obdanix.MetaPiping.Pages
                     break;
 
                 case "DataDirectory":
-                    if (currentLine == 0)
+                    if (columnIndex == 0)
                     {
                         textBlock.Foreground = System.Windows.Media.Brushes.Black;
                         textBlock.FontWeight = FontWeights.Bold;
@@ -342,7 +342,7 @@ namespace Obdanix.MetaPiping.Pages
             }
         }
 
-        private void InitInstance(ExtendedTreeviewItem item, TextBox textBox, string tagType, int currentLine)
+        private void TreeView_InitTextBox(ExtendedTreeviewItem item, TextBox textBox, string tagType, int columnIndex)
         {
 
         }
@@ -352,11 +352,11 @@ namespace Obdanix.MetaPiping.Pages
         /// in the list above but cannot be chosen here. Items are cleared first because this runs
         /// again on every rebuild.
         /// </summary>
-        private void DefineInstance(ExtendedTreeviewItem item, ComboBox comboBox, string tagType, int currentLine)
+        private void TreeView_InitComboBox(ExtendedTreeviewItem item, ComboBox comboBox, string tagType, int columnIndex)
         {
             if (tagType == "ProjectDirectory")
             {
-                System.Collections.Generic.List<string> projectDirs = m_SystemFilter.GetProjectsDirectories();
+                System.Collections.Generic.List<string> projectDirs = m_DataSourceViewModel.GetProjectsDirectories();
                 comboBox.Items.Clear();
                 foreach (string directory in projectDirs)
                 {
@@ -368,11 +368,11 @@ namespace Obdanix.MetaPiping.Pages
 
                 // Selecting the current folder here happens while the guard is false, so it does
                 // not count as a user change.
-                comboBox.SelectedItem = m_SystemFilter.GetCurrentProjectsDirectory();
+                comboBox.SelectedItem = m_DataSourceViewModel.GetCurrentProjectsDirectory();
             }
             else if (tagType == "DataDirectory")
             {
-                System.Collections.Generic.List<string> dataDirs = m_SystemFilter.GetDatasDirectories();
+                System.Collections.Generic.List<string> dataDirs = m_DataSourceViewModel.GetDatasDirectories();
                 comboBox.Items.Clear();
                 foreach (string directory in dataDirs)
                 {
@@ -382,7 +382,7 @@ namespace Obdanix.MetaPiping.Pages
                     }
                 }
 
-                comboBox.SelectedItem = m_SystemFilter.GetCurrentDatasDirectory();
+                comboBox.SelectedItem = m_DataSourceViewModel.GetCurrentDatasDirectory();
             }
         }
 
@@ -390,7 +390,7 @@ namespace Obdanix.MetaPiping.Pages
         /// Sets a 16x16 plus or minus icon on each button. The relative image path is resolved
         /// against the page's location.
         /// </summary>
-        private void CallInstance(ExtendedTreeviewItem item, Button but, string tagType, int currentLine)
+        private void TreeView_InitButton(ExtendedTreeviewItem item, Button but, string tagType, int columnIndex)
         {
             BitmapImage logo;
             Image ico;
@@ -452,9 +452,9 @@ namespace Obdanix.MetaPiping.Pages
         /// <summary>
         /// Ignores events raised during a rebuild. Text boxes do nothing beyond this.
         /// </summary>
-        private void RemoveInstance(ExtendedTreeviewItem item, TextBox textBox, string tagType, int currentLine)
+        private void TreeView_TextBoxChanged(ExtendedTreeviewItem item, TextBox textBox, string tagType, int columnIndex)
         {
-            if (!this.m_InterceptorFilter)
+            if (!this.m_TreeviewReady)
                 return;
         }
 
@@ -462,9 +462,9 @@ namespace Obdanix.MetaPiping.Pages
         /// Handles a user picking a different current folder. The guard skips the events raised
         /// while the tree is being rebuilt.
         /// </summary>
-        private void ConcatInstance(ExtendedTreeviewItem item, ComboBox comboBox, string tagType, int currentLine)
+        private void TreeView_ComboBoxChanged(ExtendedTreeviewItem item, ComboBox comboBox, string tagType, int columnIndex)
         {
-            if (!this.m_InterceptorFilter)
+            if (!this.m_TreeviewReady)
                 return;
 
             if (tagType == "ProjectDirectory")
@@ -481,29 +481,29 @@ namespace Obdanix.MetaPiping.Pages
                     Directory.CreateDirectory(directory);
                     Directory.Delete(directory);
 
-                    m_SystemFilter.SetCurrentProjectsDirectory(newProjectsDirectory);
+                    m_DataSourceViewModel.SetCurrentProjectsDirectory(newProjectsDirectory);
 
-                    System.Collections.Generic.List<string> projectDirectories = m_SystemFilter.GetProjectsDirectories();
+                    System.Collections.Generic.List<string> projectDirectories = m_DataSourceViewModel.GetProjectsDirectories();
                     // Recomputed so the remove handlers protect the new current folder and no
                     // longer the old one.
-                    m_ErrorFilter = projectDirectories.IndexOf(m_SystemFilter.GetCurrentProjectsDirectory());
+                    m_CurrentProjectsDirectoryIndex = projectDirectories.IndexOf(m_DataSourceViewModel.GetCurrentProjectsDirectory());
 
                     // Plugins are told only after the new folder has passed the test and been
                     // stored. The application is cast to the plugin registry to find every plugin
                     // that implements the project observer interface.
-                    var observers = (m_ConfigurationFilter as Obdanix.SDK.IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixProjectObserver>();
+                    var observers = (m_Application as Obdanix.SDK.IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixProjectObserver>();
                     foreach (IObdanixProjectObserver observer in observers)
                         observer.CurrentProjectDataSourceChanged(comboBox.SelectedItem as string);
                 }
                 catch (System.UnauthorizedAccessException)
                 {
                     MessageBox.Show("You do not have permission to modify this directory\nROLLING BACK change.");
-                    comboBox.SelectedItem = m_SystemFilter.GetCurrentProjectsDirectory();
+                    comboBox.SelectedItem = m_DataSourceViewModel.GetCurrentProjectsDirectory();
                 }
                 catch (System.IO.IOException)
                 {
                     MessageBox.Show(newProjectsDirectory + " is a read-only directory\nROLLING BACK change.");
-                    comboBox.SelectedItem = m_SystemFilter.GetCurrentProjectsDirectory();
+                    comboBox.SelectedItem = m_DataSourceViewModel.GetCurrentProjectsDirectory();
                 }
             }
             else if (tagType == "DataDirectory")
@@ -520,23 +520,23 @@ namespace Obdanix.MetaPiping.Pages
                     Directory.CreateDirectory(directory);
                     Directory.Delete(directory);
 
-                    m_SystemFilter.SetCurrentDatasDirectory(newDataFileDirectory);
+                    m_DataSourceViewModel.SetCurrentDatasDirectory(newDataFileDirectory);
 
-                    List<string> dataDirectories = m_SystemFilter.GetDatasDirectories();
-                    schemaFilter = dataDirectories.IndexOf(m_SystemFilter.GetCurrentDatasDirectory());
+                    List<string> dataDirectories = m_DataSourceViewModel.GetDatasDirectories();
+                    m_CurrentDatasDirectoryIndex = dataDirectories.IndexOf(m_DataSourceViewModel.GetCurrentDatasDirectory());
                     // The application receives the path read back from the list at the recomputed
                     // index, not the raw combo value.
-                    m_ConfigurationFilter.SetDatasDirectory(dataDirectories[schemaFilter]);
+                    m_Application.SetDatasDirectory(dataDirectories[m_CurrentDatasDirectoryIndex]);
                 }
                 catch (System.UnauthorizedAccessException)
                 {
                     MessageBox.Show("You do not have permission to modify this directory\nROLLING BACK change.");
-                    comboBox.SelectedItem = m_SystemFilter.GetCurrentDatasDirectory();
+                    comboBox.SelectedItem = m_DataSourceViewModel.GetCurrentDatasDirectory();
                 }
                 catch (System.IO.IOException)
                 {
                     MessageBox.Show(newDataFileDirectory + " is a read-only directory\nROLLING BACK change.");
-                    comboBox.SelectedItem = m_SystemFilter.GetCurrentDatasDirectory();
+                    comboBox.SelectedItem = m_DataSourceViewModel.GetCurrentDatasDirectory();
                 }
             }
         }
@@ -545,7 +545,7 @@ namespace Obdanix.MetaPiping.Pages
         /// Button clicks. The last parameter is not used; the folder index comes from item.Tag.
         /// Every branch returns, so only one action runs per click.
         /// </summary>
-        private void ReflectInstance(ExtendedTreeviewItem item, Button but, string typeTag, int tag)
+        private void TreeView_ButtonClick(ExtendedTreeviewItem item, Button but, string typeTag, int tag)
         {
             int index;
             string projectDir;
@@ -560,7 +560,7 @@ namespace Obdanix.MetaPiping.Pages
                     // A blank path from the picker is ignored and nothing is registered.
                     if (string.IsNullOrWhiteSpace(openFileDialog.FileName))
                         return;
-                    m_SystemFilter.AddProjectsDirectory(openFileDialog.FileName);
+                    m_DataSourceViewModel.AddProjectsDirectory(openFileDialog.FileName);
 
                     // Rebuilds so the new folder gets a row and a tag, and so the combo box lists
                     // it.
@@ -581,7 +581,7 @@ namespace Obdanix.MetaPiping.Pages
                     if (string.IsNullOrWhiteSpace(openFileDialog.FileName))
                         return;
 
-                    m_SystemFilter.AddDatasDirectory(openFileDialog.FileName);
+                    m_DataSourceViewModel.AddDatasDirectory(openFileDialog.FileName);
 
                     this.InitializeTreeview();
                     return;
@@ -595,22 +595,22 @@ namespace Obdanix.MetaPiping.Pages
                 index = (int)item.Tag;
                 // The current folder cannot be removed. If the current folder is not in the list,
                 // the cached index is -1, no row matches, and any row can be removed.
-                if (index == m_ErrorFilter)
+                if (index == m_CurrentProjectsDirectoryIndex)
                 {
                     MessageBox.Show("You cannot remove a system directory.");
                     return;
                 }
 
-                projectDir = m_SystemFilter.GetProjectsDirectoryByIndex(index);
+                projectDir = m_DataSourceViewModel.GetProjectsDirectoryByIndex(index);
                 // Removal goes by path, read just before the call, so it uses the entry the row
                 // was built for.
-                m_SystemFilter.DeleteProjectsDirectory(projectDir);
+                m_DataSourceViewModel.DeleteProjectsDirectory(projectDir);
 
-                List<string> projectDirs = m_SystemFilter.GetProjectsDirectories();
+                List<string> projectDirs = m_DataSourceViewModel.GetProjectsDirectories();
                 // After a removal, later entries move down by one. If the current folder was at 2
                 // and entry 0 is removed, it is now at 1. Without this the guard would protect the
                 // wrong row.
-                m_ErrorFilter = projectDirs.IndexOf(m_SystemFilter.GetCurrentProjectsDirectory());
+                m_CurrentProjectsDirectoryIndex = projectDirs.IndexOf(m_DataSourceViewModel.GetCurrentProjectsDirectory());
 
                 InitializeTreeview();
                 return;
@@ -618,17 +618,17 @@ namespace Obdanix.MetaPiping.Pages
             else if (typeTag == "RemoveData")
             {
                 index = (int)item.Tag;
-                if (index == schemaFilter)
+                if (index == m_CurrentDatasDirectoryIndex)
                 {
                     MessageBox.Show("You cannot remove a system directory.");
                     return;
                 }
 
-                projectDir = m_SystemFilter.GetDatasDirectoryByIndex(index);
-                m_SystemFilter.DeleteDatasDirectory(projectDir);
+                projectDir = m_DataSourceViewModel.GetDatasDirectoryByIndex(index);
+                m_DataSourceViewModel.DeleteDatasDirectory(projectDir);
 
-                List<string> dataDirs = m_SystemFilter.GetDatasDirectories();
-                schemaFilter = dataDirs.IndexOf(m_SystemFilter.GetCurrentDatasDirectory());
+                List<string> dataDirs = m_DataSourceViewModel.GetDatasDirectories();
+                m_CurrentDatasDirectoryIndex = dataDirs.IndexOf(m_DataSourceViewModel.GetCurrentDatasDirectory());
 
                 InitializeTreeview();
                 return;
@@ -640,7 +640,7 @@ namespace Obdanix.MetaPiping.Pages
         /// Builds the right-click menu for a row. It returns null for any other tag, and those rows
         /// then get no menu.
         /// </summary>
-        private ContextMenu FindInstance(ExtendedTreeviewItem item, string tagType)
+        private ContextMenu CreateContextMenu(ExtendedTreeviewItem item, string tagType)
         {
             ContextMenu contextMenu = null;
             MenuItem menuItem;
@@ -652,7 +652,7 @@ namespace Obdanix.MetaPiping.Pages
                 menuItem = new MenuItem();
                 menuItem.Header = "Compute System Directory";
                 // The add rows' menu item opens the same folder picker as the plus button.
-                menuItem.Click += new RoutedEventHandler(ComputeInstance);
+                menuItem.Click += new RoutedEventHandler(AddProjectMenuItem_Click);
                 contextMenu.Items.Add(menuItem);
             }
             else if (tagType == "AddData")
@@ -661,7 +661,7 @@ namespace Obdanix.MetaPiping.Pages
 
                 menuItem = new MenuItem();
                 menuItem.Header = "Compute System Directory";
-                menuItem.Click += new RoutedEventHandler(CalculateInstance);
+                menuItem.Click += new RoutedEventHandler(AddDataMenuItem_Click);
                 contextMenu.Items.Add(menuItem);
             }
             else if (tagType == "RemoveProject")
@@ -673,7 +673,7 @@ namespace Obdanix.MetaPiping.Pages
                 // receives the menu item as sender.
                 menuItem.Tag = item.Tag;
                 menuItem.Header = "Unregister Directory";
-                menuItem.Click += new RoutedEventHandler(PatchInstance);
+                menuItem.Click += new RoutedEventHandler(RemoveProjectMenuItem_Click);
                 contextMenu.Items.Add(menuItem);
             }
             else if (tagType == "RemoveData")
@@ -683,7 +683,7 @@ namespace Obdanix.MetaPiping.Pages
                 menuItem = new MenuItem();
                 menuItem.Tag = item.Tag;
                 menuItem.Header = "Unregister Directory";
-                menuItem.Click += new RoutedEventHandler(PostInstance);
+                menuItem.Click += new RoutedEventHandler(RemoveDataMenuItem_Click);
                 contextMenu.Items.Add(menuItem);
             }
 
@@ -694,7 +694,7 @@ namespace Obdanix.MetaPiping.Pages
         /// Context-menu version of adding a project folder. It applies the same blank-path check
         /// and rebuild as the button.
         /// </summary>
-        private void ComputeInstance(object sender, RoutedEventArgs e)
+        private void AddProjectMenuItem_Click(object sender, RoutedEventArgs e)
         {
             Microsoft.WindowsAPICodePack.Dialogs.CommonOpenFileDialog openFileDialog;
             openFileDialog = new Microsoft.WindowsAPICodePack.Dialogs.CommonOpenFileDialog();
@@ -703,7 +703,7 @@ namespace Obdanix.MetaPiping.Pages
             {
                 if (string.IsNullOrWhiteSpace(openFileDialog.FileName))
                     return;
-                m_SystemFilter.AddProjectsDirectory(openFileDialog.FileName);
+                m_DataSourceViewModel.AddProjectsDirectory(openFileDialog.FileName);
 
                 this.InitializeTreeview();
                 return;
@@ -718,23 +718,23 @@ namespace Obdanix.MetaPiping.Pages
         /// Tag, copied from the row when the menu was built, and the same current-folder guard and
         /// index refresh apply.
         /// </summary>
-        private void PatchInstance(object sender, RoutedEventArgs e)
+        private void RemoveProjectMenuItem_Click(object sender, RoutedEventArgs e)
         {
             int index;
             string dataDir;
 
             index = (int)((Control)sender).Tag;
-            if (index == m_ErrorFilter)
+            if (index == m_CurrentProjectsDirectoryIndex)
             {
                 MessageBox.Show("You cannot remove a system directory.");
                 return;
             }
 
-            dataDir = m_SystemFilter.GetProjectsDirectoryByIndex(index);
-            m_SystemFilter.DeleteProjectsDirectory(dataDir);
+            dataDir = m_DataSourceViewModel.GetProjectsDirectoryByIndex(index);
+            m_DataSourceViewModel.DeleteProjectsDirectory(dataDir);
 
-            List<string> projectDirs = m_SystemFilter.GetProjectsDirectories();
-            m_ErrorFilter = projectDirs.IndexOf(m_SystemFilter.GetCurrentProjectsDirectory());
+            List<string> projectDirs = m_DataSourceViewModel.GetProjectsDirectories();
+            m_CurrentProjectsDirectoryIndex = projectDirs.IndexOf(m_DataSourceViewModel.GetCurrentProjectsDirectory());
 
             InitializeTreeview();
             return;
@@ -743,7 +743,7 @@ namespace Obdanix.MetaPiping.Pages
         /// <summary>
         /// Context-menu version of adding a data folder.
         /// </summary>
-        private void CalculateInstance(object sender, RoutedEventArgs e)
+        private void AddDataMenuItem_Click(object sender, RoutedEventArgs e)
         {
             Microsoft.WindowsAPICodePack.Dialogs.CommonOpenFileDialog openFileDialog = new Microsoft.WindowsAPICodePack.Dialogs.CommonOpenFileDialog();
             openFileDialog.IsFolderPicker = true;
@@ -752,7 +752,7 @@ namespace Obdanix.MetaPiping.Pages
                 if (string.IsNullOrWhiteSpace(openFileDialog.FileName))
                     return;
 
-                m_SystemFilter.AddDatasDirectory(openFileDialog.FileName);
+                m_DataSourceViewModel.AddDatasDirectory(openFileDialog.FileName);
                 InitializeTreeview();
                 return;
             }
@@ -764,23 +764,23 @@ namespace Obdanix.MetaPiping.Pages
         /// Context-menu version of removing a data folder. It checks against the cached data index
         /// and refreshes that index after the removal.
         /// </summary>
-        private void PostInstance(object sender, RoutedEventArgs e)
+        private void RemoveDataMenuItem_Click(object sender, RoutedEventArgs e)
         {
             int index;
             string dataDir;
 
             index = (int)((Control)sender).Tag;
-            if (index == schemaFilter)
+            if (index == m_CurrentDatasDirectoryIndex)
             {
                 MessageBox.Show("You cannot remove a system directory.");
                 return;
             }
 
-            dataDir = m_SystemFilter.GetDatasDirectoryByIndex(index);
-            m_SystemFilter.DeleteDatasDirectory(dataDir);
+            dataDir = m_DataSourceViewModel.GetDatasDirectoryByIndex(index);
+            m_DataSourceViewModel.DeleteDatasDirectory(dataDir);
 
-            List<string> dataDirs = m_SystemFilter.GetDatasDirectories();
-            schemaFilter = dataDirs.IndexOf(m_SystemFilter.GetCurrentDatasDirectory());
+            List<string> dataDirs = m_DataSourceViewModel.GetDatasDirectories();
+            m_CurrentDatasDirectoryIndex = dataDirs.IndexOf(m_DataSourceViewModel.GetCurrentDatasDirectory());
 
             InitializeTreeview();
             return;
