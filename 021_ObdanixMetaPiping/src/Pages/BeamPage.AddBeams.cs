@@ -27,24 +27,24 @@ namespace Obdanix.MetaPiping.Pages
 			Node oldNode;
 
 
-			double A,
-						   v,
-						   x,
-						   y;
+			double modulus,
+						   xAxisZ,
+						   xAxisX,
+						   xAxisY;
 			int sectionType;
-			double flangeThickness;
-			bool isUShape,
-				isZShape;
-			double webThickness,
-					webHeight,
-					flangeWidth,
-					bottomFlangeWidth,
-					dimA,
-					dimB,
-					dimC,
-					alpha1,
-					alpha2;
-			MassModel ID;
+			double ht;
+			bool isR1Checked,
+				isR2Checked;
+			double bf,
+					tw,
+					tf,
+					area,
+					xs,
+					ys,
+					ix,
+					iy,
+					it;
+			MassModel massModel;
 			double mass;
 			ObdanixModule module;
 			MaterialModel material;
@@ -65,8 +65,8 @@ namespace Obdanix.MetaPiping.Pages
 				{
 					// When the section cannot be defined, the user gets message 324 and nothing is
 					// changed.
-					if (ReadBeamInputs(p_X, p_Y, p_Z, out x, out y, out v, out sectionType, out A, out isUShape, out isZShape, out flangeThickness, out webThickness,
-						out webHeight, out flangeWidth, out bottomFlangeWidth, out dimA, out dimB, out dimC, out alpha1, out alpha2, out ID, out mass))
+					if (ReadBeamInputs(p_X, p_Y, p_Z, out xAxisX, out xAxisY, out xAxisZ, out sectionType, out modulus, out isR1Checked, out isR2Checked, out ht, out bf,
+						out tw, out tf, out area, out xs, out ys, out ix, out iy, out it, out massModel, out mass))
 					{
 						module = m_Module;
 						switch (module)
@@ -151,7 +151,7 @@ namespace Obdanix.MetaPiping.Pages
 								// Selection is switched off while the command runs and is then set
 								// back to nodes.
 								selectionController.SetSelectionType(SelectionType.NONE);
-								t_AddBeamCommand = new AddBeamCommand(selectionController.model, t_Node, p_Node, p_X, p_Y, p_Z, MassModel.MaterialDensity, mass, x, y, v,
+								t_AddBeamCommand = new AddBeamCommand(selectionController.model, t_Node, p_Node, p_X, p_Y, p_Z, MassModel.MaterialDensity, mass, xAxisX, xAxisY, xAxisZ,
 													specController.currentPipingValues, -1);
 								m_CommandController.AddCommand(t_AddBeamCommand);
 								selectionController.SetSelectionType(SelectionType.NODE);
@@ -163,24 +163,24 @@ namespace Obdanix.MetaPiping.Pages
 									return;
 								}
 
-								// Section type 0 is checked by its bottom flange, A/B/C dimensions
-								// and angles; every other type is checked by flange and web sizes.
+								// Section type 0 is checked by its area, XS, YS and inertias; every
+								// other type is checked by its HT, BF, TW and TF sizes.
 								// Any zero value rejects the beam with message 332.
 								if (sectionType == 0)
 								{
-									isValid = bottomFlangeWidth != 0
-										&& dimA != 0
-										&& dimB != 0
-										&& dimC != 0
-										&& alpha1 != 0
-										&& alpha2 != 0;
+									isValid = area != 0
+										&& xs != 0
+										&& ys != 0
+										&& ix != 0
+										&& iy != 0
+										&& it != 0;
 								}
 								else
 								{
-									isValid = flangeThickness != 0
-										&& webThickness != 0
-										&& webHeight != 0
-										&& flangeWidth != 0;
+									isValid = ht != 0
+										&& bf != 0
+										&& tw != 0
+										&& tf != 0;
 								}
 								if (!isValid)
 								{
@@ -208,7 +208,7 @@ namespace Obdanix.MetaPiping.Pages
 								if (!nextNodePage.SetPropertiesToCurrentPipingValues(selectionController.model, specController.currentPipingValues))
 									return;
 
-								t_AddBeamCommand = new AddBeamCommand(selectionController.model, t_Node, p_Node, p_X, p_Y, p_Z, ID, mass, x, y, v, specController.currentPipingValues, -1);
+								t_AddBeamCommand = new AddBeamCommand(selectionController.model, t_Node, p_Node, p_X, p_Y, p_Z, massModel, mass, xAxisX, xAxisY, xAxisZ, specController.currentPipingValues, -1);
 								m_CommandController.AddCommand(t_AddBeamCommand);
 								break;
 							default:
@@ -268,25 +268,25 @@ namespace Obdanix.MetaPiping.Pages
 						return;
 					}
 
-					double endX,
-						   endY,
-						   endZ,
-						   endA;
+					double xAxisX,
+						   xAxisY,
+						   xAxisZ,
+						   modulus;
 
 					int sectionType;
-					double flangeThickness;
-					bool isUShape,
-						isZShape;
-					double webThickness,
-							webHeight,
-							flangeWidth,
-							bottomFlangeWidth,
-							dimA,
-							dimB,
-							dimC,
-							alpha1,
-							alpha2;
-					MassModel ID;
+					double ht;
+					bool isR1Checked,
+						isR2Checked;
+					double bf,
+							tw,
+							tf,
+							area,
+							xs,
+							ys,
+							ix,
+							iy,
+							it;
+					MassModel massModel;
 					double mass;
 					ObdanixModule module;
 					MaterialModel material;
@@ -294,29 +294,29 @@ namespace Obdanix.MetaPiping.Pages
 					bool isValid;
 
 					// The definition uses the stored nodeDirection coordinates, not coordinates
-					// passed in, and its outputs go into the end and area values.
-					if (ReadBeamInputs(nodeDirection.X, nodeDirection.Y, nodeDirection.Z, out endX, out endY, out endZ, out sectionType,
-						out endA, out isUShape, out isZShape, out flangeThickness, out webThickness,
-						out webHeight, out flangeWidth, out bottomFlangeWidth, out dimA, out dimB, out dimC, out alpha1, out alpha2, out ID, out mass))
+					// passed in.
+					if (ReadBeamInputs(nodeDirection.X, nodeDirection.Y, nodeDirection.Z, out xAxisX, out xAxisY, out xAxisZ, out sectionType,
+						out modulus, out isR1Checked, out isR2Checked, out ht, out bf,
+						out tw, out tf, out area, out xs, out ys, out ix, out iy, out it, out massModel, out mass))
 					{
 						module = m_Module;
 						if (module != ObdanixModule.CONCEPTION) return;
 
 						if (sectionType == 0)
 						{
-							isValid = bottomFlangeWidth != 0
-								&& dimA != 0
-								&& dimB != 0
-								&& dimC != 0
-								&& alpha1 != 0
-								&& alpha2 != 0;
+							isValid = area != 0
+								&& xs != 0
+								&& ys != 0
+								&& ix != 0
+								&& iy != 0
+								&& it != 0;
 						}
 						else
 						{
-							isValid = flangeThickness != 0
-								&& webThickness != 0
-								&& webHeight != 0
-								&& flangeWidth != 0;
+							isValid = ht != 0
+								&& bf != 0
+								&& tw != 0
+								&& tf != 0;
 						}
 						if (!isValid)
 						{
@@ -336,7 +336,7 @@ namespace Obdanix.MetaPiping.Pages
 
 						if (nextNodePage.SetPropertiesToCurrentPipingValues(selectionController.model, specController.currentPipingValues))
 						{
-							var command = new InsertBeamCommand(selectionController.model, node, length, p_InsertMode, ID, mass, endX, endY, endZ, specController.currentPipingValues);
+							var command = new InsertBeamCommand(selectionController.model, node, length, p_InsertMode, massModel, mass, xAxisX, xAxisY, xAxisZ, specController.currentPipingValues);
 							m_CommandController.AddCommand(command);
 
 							// Unlike adding, inserting leaves nothing selected afterwards.

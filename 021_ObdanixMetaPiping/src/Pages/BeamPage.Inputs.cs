@@ -193,34 +193,34 @@ namespace Obdanix.MetaPiping.Pages
 
         /// <summary>
         /// Reads the section, material and mass inputs and converts them to SI units. It returns
-        /// false when the local X direction lies along the beam axis (corX, corY, corZ). The out
+        /// false when the local X direction lies along the beam axis (beamDX, beamDY, beamDZ). The out
         /// values are filled even when it returns false.
         /// </summary>
-        bool ReadBeamInputs(double corX, double corY, double corZ, out double scX, out double scY, out double scZ
-            , out int type, out double modulus, out bool checkOFF, out bool isR2Checked, out double ht, out double bf
+        bool ReadBeamInputs(double beamDX, double beamDY, double beamDZ, out double xAxisX, out double xAxisY, out double xAxisZ
+            , out int type, out double modulus, out bool isR1Checked, out bool isR2Checked, out double ht, out double bf
             , out double tw, out double tf, out double area, out double xs, out double ys, out double ix
-            , out double iy, out double it, out MassModel MT
-            , out double _density)
+            , out double iy, out double it, out MassModel massModel
+            , out double mass)
         {
             // An all-zero orientation counts as undefined and gets a default below.
-            localXPage.GetValues(out scX, out scY, out scZ);
+            localXPage.GetValues(out xAxisX, out xAxisY, out xAxisZ);
 
             // Without a defined orientation, use the vertical axis unless the beam itself is vertical
-            if (scX == 0 && scY == 0 && scZ == 0)
+            if (xAxisX == 0 && xAxisY == 0 && xAxisZ == 0)
             {
                 if (selectionController.model.ZVertical)
                 {
                     // For a Z-vertical model, a beam with any X or Y component gets Z as its
                     // orientation. A purely vertical beam such as (0,0,5) gets X instead, so the
                     // orientation never runs along the beam.
-                    if (corX != 0 || corY != 0) scZ = 1;
-                    else scX = 1;
+                    if (beamDX != 0 || beamDY != 0) xAxisZ = 1;
+                    else xAxisX = 1;
                 }
                 else
                 {
                     // For a Y-vertical model the same rule applies with Y as the vertical axis.
-                    if (corX != 0 || corZ != 0) scY = 1;
-                    else scZ = 1;
+                    if (beamDX != 0 || beamDZ != 0) xAxisY = 1;
+                    else xAxisZ = 1;
                 }
             }
 
@@ -261,34 +261,34 @@ namespace Obdanix.MetaPiping.Pages
             else it = 0;
 
             // IsChecked.Value throws if a checkbox is in the indeterminate (null) state.
-            checkOFF = R1.IsChecked.Value;
+            isR1Checked = R1.IsChecked.Value;
             isR2Checked = R2.IsChecked.Value;
 
             // Only the selected mass mode's field is read. Density and full mass both use the
             // density unit, while linear mass uses its own unit.
             if (Radio1.IsChecked.Value)
             {
-                if (double.TryParse(D1.Text, out _density))
+                if (double.TryParse(D1.Text, out mass))
                 { }
-                else _density = 0;
-                _density = selectionController.model.Units.ConvertToMKS(UNIT.Density, _density);
-                MT = MassModel.Density;
+                else mass = 0;
+                mass = selectionController.model.Units.ConvertToMKS(UNIT.Density, mass);
+                massModel = MassModel.Density;
             }
             else if (Radio2.IsChecked.Value)
             {
-                if (double.TryParse(D2.Text, out _density))
+                if (double.TryParse(D2.Text, out mass))
                 { }
-                else _density = 0;
-                _density = selectionController.model.Units.ConvertToMKS(UNIT.Density, _density);
-                MT = MassModel.MaterialDensity;
+                else mass = 0;
+                mass = selectionController.model.Units.ConvertToMKS(UNIT.Density, mass);
+                massModel = MassModel.MaterialDensity;
             }
             else
             {
-                if (double.TryParse(D3.Text, out _density))
+                if (double.TryParse(D3.Text, out mass))
                 { }
-                else _density = 0;
-                _density = selectionController.model.Units.ConvertToMKS(UNIT.LinearMass, _density);
-                MT = MassModel.Linear;
+                else mass = 0;
+                mass = selectionController.model.Units.ConvertToMKS(UNIT.LinearMass, mass);
+                massModel = MassModel.Linear;
             }
 
             // Conversion happens after parsing, so the fields are read in display units. Section
@@ -313,7 +313,7 @@ namespace Obdanix.MetaPiping.Pages
             // Both vectors are normalized so that only direction counts. For example, (0,0,2) and
             // (0,0,-5) become opposite unit vectors and are rejected.
             d2.Normalize();
-            Vector3D vec = new Vector3D(corX, corY, corZ);
+            Vector3D vec = new Vector3D(beamDX, beamDY, beamDZ);
             vec.Normalize();
             // Equals compares components exactly, so only exactly parallel or anti-parallel
             // directions are rejected.
