@@ -79,13 +79,13 @@ namespace Obdanix.MetaPiping.Specification
                 if (lMaterialInSpec != lSectionInSpec) {
                     return false;
                 }
-                int lModelIndex, lModelSectionIndex, lSectionIndex, lMatIndex;
-                SplitSpecificationItemId(lPipingSpec.Material.Name, out lModelIndex, out lModelSectionIndex);
-                SplitSpecificationItemId(lOriginalSection.Name, out lSectionIndex, out lMatIndex);
+                int lMaterialSpecIndex, lMaterialItemIndex, lSectionSpecIndex, lSectionItemIndex;
+                SplitSpecificationItemId(lPipingSpec.Material.Name, out lMaterialSpecIndex, out lMaterialItemIndex);
+                SplitSpecificationItemId(lOriginalSection.Name, out lSectionSpecIndex, out lSectionItemIndex);
                 // Both names must point at the same specification slot, and the pipe entry picked
                 // by the section's second index must name this element's material. The material and
                 // section loops above check their indices against m_SpecificationLibrary; this path does not.
-                if ((lSectionIndex != lModelIndex) || (m_SpecificationLibrary[lModelIndex].specification.Pipes[lMatIndex].Material != lPipingSpec.Material.Description)) {
+                if ((lSectionSpecIndex != lMaterialSpecIndex) || (m_SpecificationLibrary[lMaterialSpecIndex].specification.Pipes[lSectionItemIndex].Material != lPipingSpec.Material.Description)) {
                     return false;
                 }
             }
