@@ -40,11 +40,11 @@ namespace Obdanix.MetaPiping.Specification
                 // missing the result is null rather than a partial bend.
                 if (lBend != null && lModel != null)
                 {
-                    SpecificationBend local = new SpecificationBend();
+                    SpecificationBend lSpecBend = new SpecificationBend();
                     // Clone combines bend geometry with the pipe model and material description
                     // into a new object, so the library entries are not handed out for editing.
-                    local.Clone(lBend, lModel, aMaterialDescription);
-                    return (local);
+                    lSpecBend.Clone(lBend, lModel, aMaterialDescription);
+                    return (lSpecBend);
                 }
                 return null;
             }
@@ -58,9 +58,9 @@ namespace Obdanix.MetaPiping.Specification
                 // returned.
                 if (lCurrentBend != null && lCurrentModel != null)
                 {
-                    SpecificationBend local = new SpecificationBend();
-                    local.Clone(lCurrentBend, lCurrentModel, aMaterialDescription);
-                    return (local);
+                    SpecificationBend lSpecBend = new SpecificationBend();
+                    lSpecBend.Clone(lCurrentBend, lCurrentModel, aMaterialDescription);
+                    return (lSpecBend);
                 }
                 return null;
             }
@@ -184,7 +184,7 @@ namespace Obdanix.MetaPiping.Specification
         [MethodImpl(MethodImplOptions.NoInlining)]
         public SpecificationReducer GetReducerByName(string aPipeName, string aPipeSchedule, string aMaterialDescription, bool selection)
         {
-            PipeReducer lCollector = null;
+            PipeReducer lPipeReducer = null;
             PipeModel lSourceModel = null;
             List<PipeModel> lSourceModels = null;
 
@@ -196,21 +196,21 @@ namespace Obdanix.MetaPiping.Specification
                 // specification.
                 if (selectionSpecificationName == m_DefaultSpecificationName)
                 {
-                    lCollector = selectionPipingLibrary.GetReducerByName(aPipeName);
+                    lPipeReducer = selectionPipingLibrary.GetReducerByName(aPipeName);
                     lSourceModel = selectionPipingLibrary.GetPipeModelByNameAndSchedule(aPipeName, aPipeSchedule);
-                    if (lCollector != null && lSourceModel != null)
+                    if (lPipeReducer != null && lSourceModel != null)
                     {
                         lSourceModels = new List<PipeModel>();
                         // One pipe model is looked up per reducer item by its DN;
                         // GetFirstPipeModelByName may yield null, and such nulls are added to the
                         // list as they are.
-                        foreach (var newItem in lCollector.Items)
+                        foreach (var newItem in lPipeReducer.Items)
                         {
                             lSourceModels.Add(selectionPipingLibrary.GetFirstPipeModelByName(newItem.DN));
                         }
-                        SpecificationReducer local = new SpecificationReducer();
-                        local.Clone(lCollector, lSourceModel, lSourceModels, aMaterialDescription);
-                        return (local);
+                        SpecificationReducer lSpecReducer = new SpecificationReducer();
+                        lSpecReducer.Clone(lPipeReducer, lSourceModel, lSourceModels, aMaterialDescription);
+                        return (lSpecReducer);
                     }
                     return null;
                 }
@@ -220,18 +220,18 @@ namespace Obdanix.MetaPiping.Specification
             // Use currenthPipe units
             if (currentSpecificationName == m_DefaultSpecificationName)
             {
-                lCollector = currentPipingLibrary.GetReducerByName(aPipeName);
+                lPipeReducer = currentPipingLibrary.GetReducerByName(aPipeName);
                 lSourceModel = currentPipingLibrary.GetPipeModelByNameAndSchedule(aPipeName, aPipeSchedule);
-                if (lCollector != null && lSourceModel != null)
+                if (lPipeReducer != null && lSourceModel != null)
                 {
                     lSourceModels = new List<PipeModel>();
-                    foreach (var newItem in lCollector.Items)
+                    foreach (var newItem in lPipeReducer.Items)
                     {
                         lSourceModels.Add(currentPipingLibrary.GetFirstPipeModelByName(newItem.DN));
                     }
-                    SpecificationReducer local = new SpecificationReducer();
-                    local.Clone(lCollector, lSourceModel, lSourceModels, aMaterialDescription);
-                    return (local);
+                    SpecificationReducer lSpecReducer = new SpecificationReducer();
+                    lSpecReducer.Clone(lPipeReducer, lSourceModel, lSourceModels, aMaterialDescription);
+                    return (lSpecReducer);
                 }
                 return null;
             }
