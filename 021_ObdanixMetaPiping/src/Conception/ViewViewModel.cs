@@ -28,55 +28,55 @@ namespace Obdanix.MetaPiping.Conception
 		#region class attributes
 
 
-		IObdanixApplication writerDecorator = null;
+		IObdanixApplication m_Application = null;
 
 
 		// Features
 
-		SelectionController _AdapterDecorator;
+		SelectionController m_SelectionController;
 
-		Obdanix.MetaPiping.Draw.DrawController _PolicyDecorator = null;
+		Obdanix.MetaPiping.Draw.DrawController m_DrawController = null;
 
 
 		// Toggle
 
-		RibbonGroup _ContainerDecorator = null;
+		RibbonGroup SettingsGroup = null;
 
 
-		RibbonToggleButton orderDecorator = null;
+		RibbonToggleButton NodeNameButton = null;
 
-		RibbonToggleButton _InterceptorDecorator = null;
+		RibbonToggleButton NodePointButton = null;
 
-		RibbonToggleButton definitionDecorator = null;
+		RibbonToggleButton LabelsButton = null;
 
-		RibbonToggleButton messageDecorator = null;
+		RibbonToggleButton ShadowsButton = null;
 
-		RibbonToggleButton _FactoryDecorator = null;
+		RibbonToggleButton SupportsButton = null;
 
-		RibbonToggleButton infoDecorator = null;
+		RibbonToggleButton LumpMassesButton = null;
 
-		RibbonToggleButton setterDecorator = null;
+		RibbonToggleButton StudyLinksButton = null;
 
-		RibbonToggleButton _ListenerDecorator = null;
+		RibbonToggleButton ConcreteButton = null;
 
 
 		// Button
 
-		RibbonButton m_ExceptionDecorator = null;
+		RibbonButton ModelViewButton = null;
 
-		RibbonButton m_ParamsDecorator = null;
+		RibbonButton CoordinatesViewButton = null;
 
-		RibbonButton _ValDecorator = null;
+		RibbonButton BillOfMaterialsViewButton = null;
 
 		RibbonButton CopyButton = null;
 
-		RibbonButton _SerializerDecorator = null;
+		RibbonButton IncreaseRestraintSizeButton = null;
 
-		RibbonButton m_RegDecorator = null;
+		RibbonButton DecreaseRestraintSizeButton = null;
 
-		RibbonButton _SystemDecorator = null;
+		RibbonButton LabelFontButton = null;
 
-		RibbonButton _ProcessDecorator = null;
+		RibbonButton SuperpositionButton = null;
 
 
 		#endregion // end of attributes
@@ -94,7 +94,7 @@ namespace Obdanix.MetaPiping.Conception
 		{
 			// The reference is stored without checks. TranslateAll and the overlap tooltip need it
 			// to be set.
-			this.writerDecorator = application;
+			this.m_Application = application;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -102,7 +102,7 @@ namespace Obdanix.MetaPiping.Conception
 		{
 			// This must be set before any handler or UpdateToggleButtons runs, because they use it
 			// without a null check.
-			this._PolicyDecorator = aDrawController;
+			this.m_DrawController = aDrawController;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -110,7 +110,7 @@ namespace Obdanix.MetaPiping.Conception
 		{
 			// The selection controller is refreshed after most view changes, so it must be set
 			// before any button is clicked.
-			this._AdapterDecorator = aSelectionController;
+			this.m_SelectionController = aSelectionController;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -125,9 +125,9 @@ namespace Obdanix.MetaPiping.Conception
 
 			// Group : Settings
 
-			_ContainerDecorator = new RibbonGroup();
+			SettingsGroup = new RibbonGroup();
 
-			_ContainerDecorator.Header = ParamsDatabaseConfig.DeleteReponse(2332);
+			SettingsGroup.Header = ParamsDatabaseConfig.DeleteReponse(2332);
 
 
 
@@ -135,22 +135,22 @@ namespace Obdanix.MetaPiping.Conception
 
 
 			{
-				orderDecorator = new RibbonToggleButton();
-				orderDecorator.ToolTip = ParamsDatabaseConfig.DeleteReponse(2336);
+				NodeNameButton = new RibbonToggleButton();
+				NodeNameButton.ToolTip = ParamsDatabaseConfig.DeleteReponse(2336);
 
-				orderDecorator.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2340));
+				NodeNameButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2340));
 
 				// Handlers attach before the button joins the group. Checked and Unchecked set the
 				// appearance, and Click changes the drawing state.
-				orderDecorator.Unchecked += OnUncheckButton;
+				NodeNameButton.Unchecked += OnUncheckButton;
 
-				orderDecorator.Checked += OnCheckButton;
+				NodeNameButton.Checked += OnCheckButton;
 
 				// Unlike the other toggles, this button cycles through several node-name states
 				// instead of flipping a flag.
-				orderDecorator.Click += StartReponse;
+				NodeNameButton.Click += NodeNameButton_Click;
 
-				_ContainerDecorator.Items.Add(orderDecorator);
+				SettingsGroup.Items.Add(NodeNameButton);
 			}
 
 
@@ -158,18 +158,18 @@ namespace Obdanix.MetaPiping.Conception
 
 
 			{
-				_InterceptorDecorator = new RibbonToggleButton();
-				_InterceptorDecorator.ToolTip = ParamsDatabaseConfig.DeleteReponse(2344);
+				NodePointButton = new RibbonToggleButton();
+				NodePointButton.ToolTip = ParamsDatabaseConfig.DeleteReponse(2344);
 
-				_InterceptorDecorator.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2348));
+				NodePointButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2348));
 
-				_InterceptorDecorator.Unchecked += OnUncheckButton;
+				NodePointButton.Unchecked += OnUncheckButton;
 
-				_InterceptorDecorator.Checked += OnCheckButton;
+				NodePointButton.Checked += OnCheckButton;
 
-				_InterceptorDecorator.Click += InstantiateReponse;
+				NodePointButton.Click += NodePointButton_Click;
 
-				_ContainerDecorator.Items.Add(_InterceptorDecorator);
+				SettingsGroup.Items.Add(NodePointButton);
 			}
 
 
@@ -177,18 +177,18 @@ namespace Obdanix.MetaPiping.Conception
 
 
 			{
-				definitionDecorator = new RibbonToggleButton();
-				definitionDecorator.ToolTip = ParamsDatabaseConfig.DeleteReponse(2352);
+				LabelsButton = new RibbonToggleButton();
+				LabelsButton.ToolTip = ParamsDatabaseConfig.DeleteReponse(2352);
 
-				definitionDecorator.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2356));
+				LabelsButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2356));
 
-				definitionDecorator.Unchecked += OnUncheckButton;
+				LabelsButton.Unchecked += OnUncheckButton;
 
-				definitionDecorator.Checked += OnCheckButton;
+				LabelsButton.Checked += OnCheckButton;
 
-				definitionDecorator.Click += ReadReponse;
+				LabelsButton.Click += LabelsButton_Click;
 
-				_ContainerDecorator.Items.Add(definitionDecorator);
+				SettingsGroup.Items.Add(LabelsButton);
 			}
 
 
@@ -196,36 +196,36 @@ namespace Obdanix.MetaPiping.Conception
 
 
 			{
-				messageDecorator = new RibbonToggleButton();
-				messageDecorator.ToolTip = ParamsDatabaseConfig.DeleteReponse(2360);
+				ShadowsButton = new RibbonToggleButton();
+				ShadowsButton.ToolTip = ParamsDatabaseConfig.DeleteReponse(2360);
 
-				messageDecorator.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2364));
+				ShadowsButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2364));
 
-				messageDecorator.Unchecked += OnUncheckButton;
+				ShadowsButton.Unchecked += OnUncheckButton;
 
-				messageDecorator.Checked += OnCheckButton;
+				ShadowsButton.Checked += OnCheckButton;
 
-				messageDecorator.Click += OnViewClick;
+				ShadowsButton.Click += OnViewClick;
 
-				_ContainerDecorator.Items.Add(messageDecorator);
+				SettingsGroup.Items.Add(ShadowsButton);
 			}
 
 
 			// button 6
 
 			{
-				infoDecorator = new RibbonToggleButton();
-				infoDecorator.ToolTip = ParamsDatabaseConfig.DeleteReponse(2368);
+				LumpMassesButton = new RibbonToggleButton();
+				LumpMassesButton.ToolTip = ParamsDatabaseConfig.DeleteReponse(2368);
 
-				infoDecorator.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2372));
+				LumpMassesButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2372));
 
-				infoDecorator.Unchecked += OnUncheckButton;
+				LumpMassesButton.Unchecked += OnUncheckButton;
 
-				infoDecorator.Checked += OnCheckButton;
+				LumpMassesButton.Checked += OnCheckButton;
 
-				infoDecorator.Click += OnViewClick;
+				LumpMassesButton.Click += OnViewClick;
 
-				_ContainerDecorator.Items.Add(infoDecorator);
+				SettingsGroup.Items.Add(LumpMassesButton);
 			}
 
 
@@ -233,15 +233,15 @@ namespace Obdanix.MetaPiping.Conception
 			// button 7
 
 			{
-				_SystemDecorator = new RibbonButton();
-				_SystemDecorator.ToolTip = ParamsDatabaseConfig.DeleteReponse(2376);
+				LabelFontButton = new RibbonButton();
+				LabelFontButton.ToolTip = ParamsDatabaseConfig.DeleteReponse(2376);
 
-				_SystemDecorator.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2380));
+				LabelFontButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2380));
 
 				// Plain button with no checked state: it opens the label font dialog.
-				_SystemDecorator.Click += CheckReponse;
+				LabelFontButton.Click += LabelFontButton_Click;
 
-				_ContainerDecorator.Items.Add(_SystemDecorator);
+				SettingsGroup.Items.Add(LabelFontButton);
 			}
 
 
@@ -249,28 +249,28 @@ namespace Obdanix.MetaPiping.Conception
 
 
 			{
-				m_ExceptionDecorator = new RibbonButton();
-				m_ExceptionDecorator.ToolTip = ParamsDatabaseConfig.DeleteReponse(2384);
+				ModelViewButton = new RibbonButton();
+				ModelViewButton.ToolTip = ParamsDatabaseConfig.DeleteReponse(2384);
 
-				m_ExceptionDecorator.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2388));
+				ModelViewButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2388));
 
-				m_ExceptionDecorator.Click += OnViewClick;
+				ModelViewButton.Click += OnViewClick;
 
-				_ContainerDecorator.Items.Add(m_ExceptionDecorator);
+				SettingsGroup.Items.Add(ModelViewButton);
 			}
 
 
 			// button 9
 
 			{
-				m_ParamsDecorator = new RibbonButton();
-				m_ParamsDecorator.ToolTip = ParamsDatabaseConfig.DeleteReponse(2392);
+				CoordinatesViewButton = new RibbonButton();
+				CoordinatesViewButton.ToolTip = ParamsDatabaseConfig.DeleteReponse(2392);
 
-				m_ParamsDecorator.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2396));
+				CoordinatesViewButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2396));
 
-				m_ParamsDecorator.Click += OnViewClick;
+				CoordinatesViewButton.Click += OnViewClick;
 
-				_ContainerDecorator.Items.Add(m_ParamsDecorator);
+				SettingsGroup.Items.Add(CoordinatesViewButton);
 			}
 
 
@@ -278,14 +278,14 @@ namespace Obdanix.MetaPiping.Conception
 
 
 			{
-				_ValDecorator = new RibbonButton();
-				_ValDecorator.ToolTip = ParamsDatabaseConfig.DeleteReponse(2400);
+				BillOfMaterialsViewButton = new RibbonButton();
+				BillOfMaterialsViewButton.ToolTip = ParamsDatabaseConfig.DeleteReponse(2400);
 
-				_ValDecorator.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2404));
+				BillOfMaterialsViewButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2404));
 
-				_ValDecorator.Click += OnViewClick;
+				BillOfMaterialsViewButton.Click += OnViewClick;
 
-				_ContainerDecorator.Items.Add(_ValDecorator);
+				SettingsGroup.Items.Add(BillOfMaterialsViewButton);
 			}
 
 
@@ -293,18 +293,18 @@ namespace Obdanix.MetaPiping.Conception
 
 
 			{
-				_FactoryDecorator = new RibbonToggleButton();
-				_FactoryDecorator.ToolTip = ParamsDatabaseConfig.DeleteReponse(2408);
+				SupportsButton = new RibbonToggleButton();
+				SupportsButton.ToolTip = ParamsDatabaseConfig.DeleteReponse(2408);
 
-				_FactoryDecorator.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2412));
+				SupportsButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2412));
 
-				_FactoryDecorator.Unchecked += OnUncheckButton;
+				SupportsButton.Unchecked += OnUncheckButton;
 
-				_FactoryDecorator.Checked += OnCheckButton;
+				SupportsButton.Checked += OnCheckButton;
 
-				_FactoryDecorator.Click += OnViewClick;
+				SupportsButton.Click += OnViewClick;
 
-				_ContainerDecorator.Items.Add(_FactoryDecorator);
+				SettingsGroup.Items.Add(SupportsButton);
 			}
 
 
@@ -312,47 +312,47 @@ namespace Obdanix.MetaPiping.Conception
 
 
 			{
-				_SerializerDecorator = new RibbonButton();
-				_SerializerDecorator.ToolTip = ParamsDatabaseConfig.DeleteReponse(2416);
+				IncreaseRestraintSizeButton = new RibbonButton();
+				IncreaseRestraintSizeButton.ToolTip = ParamsDatabaseConfig.DeleteReponse(2416);
 
-				_SerializerDecorator.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2420));
+				IncreaseRestraintSizeButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2420));
 
 				// The restraint size buttons step the factor up or down by 0.1.
-				_SerializerDecorator.Click += EnableReponse;
+				IncreaseRestraintSizeButton.Click += IncreaseRestraintSizeButton_Click;
 
-				_ContainerDecorator.Items.Add(_SerializerDecorator);
+				SettingsGroup.Items.Add(IncreaseRestraintSizeButton);
 			}
 
 
 			// button 13
 
 			{
-				m_RegDecorator = new RibbonButton();
-				m_RegDecorator.ToolTip = ParamsDatabaseConfig.DeleteReponse(2424);
+				DecreaseRestraintSizeButton = new RibbonButton();
+				DecreaseRestraintSizeButton.ToolTip = ParamsDatabaseConfig.DeleteReponse(2424);
 
-				m_RegDecorator.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2428));
+				DecreaseRestraintSizeButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2428));
 
-				m_RegDecorator.Click += RestartReponse;
+				DecreaseRestraintSizeButton.Click += DecreaseRestraintSizeButton_Click;
 
-				_ContainerDecorator.Items.Add(m_RegDecorator);
+				SettingsGroup.Items.Add(DecreaseRestraintSizeButton);
 			}
 
 
 			// button 14
 
 			{
-				setterDecorator = new RibbonToggleButton();
-				setterDecorator.ToolTip = ParamsDatabaseConfig.DeleteReponse(2432);
+				StudyLinksButton = new RibbonToggleButton();
+				StudyLinksButton.ToolTip = ParamsDatabaseConfig.DeleteReponse(2432);
 
-				setterDecorator.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2436));
+				StudyLinksButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2436));
 
-				setterDecorator.Unchecked += OnUncheckButton;
+				StudyLinksButton.Unchecked += OnUncheckButton;
 
-				setterDecorator.Checked += OnCheckButton;
+				StudyLinksButton.Checked += OnCheckButton;
 
-				setterDecorator.Click += OnViewClick;
+				StudyLinksButton.Click += OnViewClick;
 
-				_ContainerDecorator.Items.Add(setterDecorator);
+				SettingsGroup.Items.Add(StudyLinksButton);
 			}
 
 
@@ -365,9 +365,9 @@ namespace Obdanix.MetaPiping.Conception
 
 				CopyButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2444));
 
-				CopyButton.Click += WriteReponse;
+				CopyButton.Click += CopyButton_Click;
 
-				_ContainerDecorator.Items.Add(CopyButton);
+				SettingsGroup.Items.Add(CopyButton);
 			}
 
 
@@ -375,36 +375,36 @@ namespace Obdanix.MetaPiping.Conception
 
 
 			{
-				_ProcessDecorator = new RibbonButton();
-				_ProcessDecorator.ToolTip = ParamsDatabaseConfig.DeleteReponse(2448);
+				SuperpositionButton = new RibbonButton();
+				SuperpositionButton.ToolTip = ParamsDatabaseConfig.DeleteReponse(2448);
 
-				_ProcessDecorator.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2452));
+				SuperpositionButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2452));
 
-				_ProcessDecorator.Click += OnViewClick;
+				SuperpositionButton.Click += OnViewClick;
 
-				_ContainerDecorator.Items.Add(_ProcessDecorator);
+				SettingsGroup.Items.Add(SuperpositionButton);
 			}
 
 
 			// button 17
 
 			{
-				_ListenerDecorator = new RibbonToggleButton();
-				_ListenerDecorator.ToolTip = ParamsDatabaseConfig.DeleteReponse(2456);
+				ConcreteButton = new RibbonToggleButton();
+				ConcreteButton.ToolTip = ParamsDatabaseConfig.DeleteReponse(2456);
 
-				_ListenerDecorator.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2460));
+				ConcreteButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2460));
 
-				_ListenerDecorator.Unchecked += OnUncheckButton;
+				ConcreteButton.Unchecked += OnUncheckButton;
 
-				_ListenerDecorator.Checked += OnCheckButton;
+				ConcreteButton.Checked += OnCheckButton;
 
-				_ListenerDecorator.Click += OnViewClick;
+				ConcreteButton.Click += OnViewClick;
 
-				_ContainerDecorator.Items.Add(_ListenerDecorator);
+				SettingsGroup.Items.Add(ConcreteButton);
 			}
 
 			// The group is attached to the tab only after all of its buttons are added.
-			aTab.Items.Add(_ContainerDecorator);
+			aTab.Items.Add(SettingsGroup);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -417,139 +417,139 @@ namespace Obdanix.MetaPiping.Conception
 
 			// All buttons are created together in AddControlsToRibbonTab, so one null check covers
 			// every field used below. The check is null when that method has not run or returned
-			// early. _PolicyDecorator must already be set.
-			if (orderDecorator == null)
+			// early. m_DrawController must already be set.
+			if (NodeNameButton == null)
 			{
 				return;
 			}
 
-			orderDecorator.IsChecked = (_PolicyDecorator.GetShowNodeName() > 0);
+			NodeNameButton.IsChecked = (m_DrawController.GetShowNodeName() > 0);
 
 			// The node-name button and this one are synced from controller state here, not from
 			// their own click history. Clicking them changes the shadow mode or node-name state
 			// rather than a plain flag.
-			messageDecorator.IsChecked = _PolicyDecorator.GetMainScene().Rendered.ShadowMode == shadowType.Realistic;
+			ShadowsButton.IsChecked = m_DrawController.GetMainScene().Rendered.ShadowMode == shadowType.Realistic;
 
-			_InterceptorDecorator.IsChecked = _PolicyDecorator.GetShowNodePoint();
+			NodePointButton.IsChecked = m_DrawController.GetShowNodePoint();
 
-			definitionDecorator.IsChecked = _PolicyDecorator.GetShowLabels();
+			LabelsButton.IsChecked = m_DrawController.GetShowLabels();
 
-			infoDecorator.IsChecked = _PolicyDecorator.showLumpMasses;
+			LumpMassesButton.IsChecked = m_DrawController.showLumpMasses;
 
-			_FactoryDecorator.IsChecked = _PolicyDecorator.showSupports;
+			SupportsButton.IsChecked = m_DrawController.showSupports;
 
-			setterDecorator.IsChecked = _PolicyDecorator.showStudyLinks;
+			StudyLinksButton.IsChecked = m_DrawController.showStudyLinks;
 
-			_ListenerDecorator.IsChecked = _PolicyDecorator.showConcrete;
+			ConcreteButton.IsChecked = m_DrawController.showConcrete;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		void StartReponse(object e, RoutedEventArgs q)
+		void NodeNameButton_Click(object sender, RoutedEventArgs e)
 		{
-			int p = 0;
+			int showNodeName = 0;
 
-			p = _PolicyDecorator.GetShowNodeName();
+			showNodeName = m_DrawController.GetShowNodeName();
 
 			// Node names cycle through states 0..maxValue and then wrap to 0. In the MetaPiping
 			// module the cycle is 0→1→2→0. Elsewhere it is 0→1→2→3→0.
 			int maxValue = 3;
 
-			if (_PolicyDecorator.currentModule == ObdanixModule.MetaPiping)
+			if (m_DrawController.currentModule == ObdanixModule.MetaPiping)
 			{
 				maxValue = 2;
 			}
 
-			if (p >= maxValue)
+			if (showNodeName >= maxValue)
 			{
-				p = 0;
+				showNodeName = 0;
 			}
 			else
 			{
-				p = p + 1;
+				showNodeName = showNodeName + 1;
 			}
 
-			_PolicyDecorator.SetShowNodeName(p);
+			m_DrawController.SetShowNodeName(showNodeName);
 
 			// The Click event has already flipped IsChecked on its own. That flip is overwritten
 			// here so the button shows checked for every non-zero state, not for every other
 			// click.
-			orderDecorator.IsChecked = (_PolicyDecorator.GetShowNodeName() > 0);
+			NodeNameButton.IsChecked = (m_DrawController.GetShowNodeName() > 0);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		void InstantiateReponse(object e, RoutedEventArgs q)
+		void NodePointButton_Click(object sender, RoutedEventArgs e)
 		{
-			_PolicyDecorator.SetShowNodePoint(!_PolicyDecorator.GetShowNodePoint());
+			m_DrawController.SetShowNodePoint(!m_DrawController.GetShowNodePoint());
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		void ReadReponse(object e, RoutedEventArgs q)
+		void LabelsButton_Click(object sender, RoutedEventArgs e)
 		{
-			_PolicyDecorator.SetShowLabels(!_PolicyDecorator.GetShowLabels());
+			m_DrawController.SetShowLabels(!m_DrawController.GetShowLabels());
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		void WriteReponse(object e, RoutedEventArgs q)
+		void CopyButton_Click(object sender, RoutedEventArgs e)
 		{
 			// The meaning of the two flags is defined by DrawController.
-			_PolicyDecorator.CopyEngineViewToClipboard(false, true);
+			m_DrawController.CopyEngineViewToClipboard(false, true);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		void CheckReponse(object e, RoutedEventArgs q)
+		void LabelFontButton_Click(object sender, RoutedEventArgs e)
 		{
 			// To modify description labels etc
 
 			// Show font dialog
-			System.Windows.Forms.FontDialog fontDialog1 = new System.Windows.Forms.FontDialog();
+			System.Windows.Forms.FontDialog fontDialog = new System.Windows.Forms.FontDialog();
 			// The dialog opens on the current label font and colour. The size is stored as a
 			// number and narrowed to float for System.Drawing.Font.
-			fontDialog1.Font = new System.Drawing.Font(_PolicyDecorator.labelFontName, (float)_PolicyDecorator.labelFontSize);
-			fontDialog1.Color = _PolicyDecorator.labelFontColor;
+			fontDialog.Font = new System.Drawing.Font(m_DrawController.labelFontName, (float)m_DrawController.labelFontSize);
+			fontDialog.Color = m_DrawController.labelFontColor;
 
 			// Cancelling the dialog leaves the label settings and the scene untouched.
-			if (fontDialog1.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+			if (fontDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 			{
-				_PolicyDecorator.labelFontName = fontDialog1.Font.Name;
-				_PolicyDecorator.labelFontSize = fontDialog1.Font.Size;
+				m_DrawController.labelFontName = fontDialog.Font.Name;
+				m_DrawController.labelFontSize = fontDialog.Font.Size;
 
-				_PolicyDecorator.labelFontColor = fontDialog1.Color;
+				m_DrawController.labelFontColor = fontDialog.Color;
 
 				// The scene is rebuilt before the selection type is refreshed, so selection works
 				// on the redrawn entities.
-				_PolicyDecorator.UpdateScene();
+				m_DrawController.UpdateScene();
 
-				_AdapterDecorator.RefreshSelectionType();
+				m_SelectionController.RefreshSelectionType();
 			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		void EnableReponse(object e, RoutedEventArgs q)
+		void IncreaseRestraintSizeButton_Click(object sender, RoutedEventArgs e)
 		{
 			// To modify description restraint
 
-			_PolicyDecorator.restraintSizeFactor += 0.1;
+			m_DrawController.restraintSizeFactor += 0.1;
 			// Growth has no upper bound. Each click adds 0.1, so three clicks from 1.0 give about
 			// 1.3.
-			_PolicyDecorator.UpdateScene();
+			m_DrawController.UpdateScene();
 
-			_AdapterDecorator.RefreshSelectionType();
+			m_SelectionController.RefreshSelectionType();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		void RestartReponse(object e, RoutedEventArgs q)
+		void DecreaseRestraintSizeButton_Click(object sender, RoutedEventArgs e)
 		{
 			// The 0.15 threshold, rather than 0.1, keeps the factor from stepping down to zero or
 			// below. Repeated 0.1 steps do not add exactly in floating point, so a factor meant to
 			// be 0.2 may hold 0.20000000000000004. Reducing it then gives about 0.1, which fails
 			// the test and stops further shrinking.
-			if (_PolicyDecorator.restraintSizeFactor > 0.15)
+			if (m_DrawController.restraintSizeFactor > 0.15)
 			{
-				_PolicyDecorator.restraintSizeFactor -= 0.1;
+				m_DrawController.restraintSizeFactor -= 0.1;
 
-				_PolicyDecorator.UpdateScene();
+				m_DrawController.UpdateScene();
 
-				_AdapterDecorator.RefreshSelectionType();
+				m_SelectionController.RefreshSelectionType();
 			}
 		}
 
@@ -566,91 +566,91 @@ namespace Obdanix.MetaPiping.Conception
 			// Plain buttons and toggle buttons share this handler and are told apart by reference.
 			// The display-mode buttons return at once, so none of the toggle branches below run
 			// for them.
-			if (sender == m_ExceptionDecorator) // Model
+			if (sender == ModelViewButton) // Model
 			{
-				_PolicyDecorator.SetDisplayMode(DisplayMode.Model);
+				m_DrawController.SetDisplayMode(DisplayMode.Model);
 
-				_AdapterDecorator.SetSelectionCursor(SelectionCursor.FlattenAll);
+				m_SelectionController.SetSelectionCursor(SelectionCursor.FlattenAll);
 
 				return;
 			}
 
-			if (sender == m_ParamsDecorator) // XYZ
+			if (sender == CoordinatesViewButton) // XYZ
 			{
-				_PolicyDecorator.SetDisplayMode(DisplayMode.Coordinates);
+				m_DrawController.SetDisplayMode(DisplayMode.Coordinates);
 
-				_AdapterDecorator.SetSelectionCursor(SelectionCursor.FlattenAll);
+				m_SelectionController.SetSelectionCursor(SelectionCursor.FlattenAll);
 
 				return;
 			}
 
-			if (sender == _ValDecorator) // BOM
+			if (sender == BillOfMaterialsViewButton) // BOM
 			{
-				_PolicyDecorator.SetDisplayMode(DisplayMode.BillOfMaterials);
+				m_DrawController.SetDisplayMode(DisplayMode.BillOfMaterials);
 
 				// Model and coordinate views use the FlattenAll cursor. Only the bill-of-materials
 				// view goes back to the default cursor.
-				_AdapterDecorator.SetSelectionCursor(SelectionCursor.Default);
+				m_SelectionController.SetSelectionCursor(SelectionCursor.Default);
 
 				return;
 			}
 
-			if (sender == _ProcessDecorator)
+			if (sender == SuperpositionButton)
 			{
 				// The tooltip is chosen after the swap, so it names the mode now in effect. An
 				// unlisted mode falls to default and keeps the previous tooltip.
-				_PolicyDecorator.SwapSuperposition();
+				m_DrawController.SwapSuperposition();
 
-				switch (_PolicyDecorator.checkSuperposition)
+				switch (m_DrawController.checkSuperposition)
 				{
 					case SuperpositionMode.Conceptual:
-						_ProcessDecorator.ToolTip = writerDecorator.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2464));
+						SuperpositionButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2464));
 						break;
 					case SuperpositionMode.Geometric:
-						_ProcessDecorator.ToolTip = writerDecorator.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2468));
+						SuperpositionButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2468));
 						break;
 					case SuperpositionMode.Hybrid:
-						_ProcessDecorator.ToolTip = writerDecorator.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2472));
+						SuperpositionButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2472));
 						break;
 					case SuperpositionMode.Original:
-						_ProcessDecorator.ToolTip = writerDecorator.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2476));
+						SuperpositionButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2476));
 						break;
 					default:
 						break;
 				}
 
-				_AdapterDecorator.RefreshSelectionType();
+				m_SelectionController.RefreshSelectionType();
 
 				return;
 			}
 
 
-			if (sender == messageDecorator)
+			if (sender == ShadowsButton)
 			{
-				_PolicyDecorator.SwapShadows();
+				m_DrawController.SwapShadows();
 			}
-			else if (sender == setterDecorator)
+			else if (sender == StudyLinksButton)
 			{
-				_PolicyDecorator.SwapStudyLinkVisibility();
+				m_DrawController.SwapStudyLinkVisibility();
 				// The selection side gets the new link visibility from the draw controller after
 				// the swap, so the two stay in step.
-				_AdapterDecorator.SetLinkVisibility(_PolicyDecorator.showStudyLinks);
+				m_SelectionController.SetLinkVisibility(m_DrawController.showStudyLinks);
 			}
-			else if (sender == _ListenerDecorator) // showConcrete
+			else if (sender == ConcreteButton) // showConcrete
 			{
-				_PolicyDecorator.SwapConcrete();
+				m_DrawController.SwapConcrete();
 
-				_AdapterDecorator.RefreshSelectionType();
+				m_SelectionController.RefreshSelectionType();
 			}
-			else if (sender == _FactoryDecorator)
+			else if (sender == SupportsButton)
 			{
-				_PolicyDecorator.SwapSupports();
+				m_DrawController.SwapSupports();
 
-				_AdapterDecorator.RefreshSelectionType();
+				m_SelectionController.RefreshSelectionType();
 			}
-			else if (sender == infoDecorator)
+			else if (sender == LumpMassesButton)
 			{
-				_PolicyDecorator.SwapLumpMasses();
+				m_DrawController.SwapLumpMasses();
 			}
 		}
 
@@ -695,23 +695,23 @@ namespace Obdanix.MetaPiping.Conception
 				return;
 			}
 
-			_ContainerDecorator.Header = writerDecorator.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2480));
+			SettingsGroup.Header = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2480));
 
-			orderDecorator.ToolTip = writerDecorator.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2484));
-			_InterceptorDecorator.ToolTip = writerDecorator.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2488));
-			messageDecorator.ToolTip = writerDecorator.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2360));
+			NodeNameButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2484));
+			NodePointButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2488));
+			ShadowsButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2360));
 
-			CopyButton.ToolTip = writerDecorator.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2440));
+			CopyButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2440));
 
-			m_ExceptionDecorator.ToolTip = writerDecorator.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2384));	// Model
+			ModelViewButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2384));	// Model
 
-			m_ParamsDecorator.ToolTip = writerDecorator.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2392));	// XYZ
+			CoordinatesViewButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2392));	// XYZ
 
-			_ValDecorator.ToolTip = writerDecorator.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2400));		// BOM
+			BillOfMaterialsViewButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2400));		// BOM
 
 			// This resets the overlap tooltip to the same key used for the Conceptual mode,
 			// whatever mode is active. Only the controls listed here are retranslated.
-			_ProcessDecorator.ToolTip = writerDecorator.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2464));
+			SuperpositionButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2464));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -719,9 +719,9 @@ namespace Obdanix.MetaPiping.Conception
 		{
 			// The concrete toggle and the overlap button are mutually exclusive: showing one
 			// always collapses the other.
-			_ListenerDecorator.Visibility = aValue ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+			ConcreteButton.Visibility = aValue ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
 
-			_ProcessDecorator.Visibility = aValue ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;
+			SuperpositionButton.Visibility = aValue ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;
 		}
 
 }
