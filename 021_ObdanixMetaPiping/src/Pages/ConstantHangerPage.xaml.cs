@@ -17,7 +17,7 @@ namespace Obdanix.MetaPiping.Pages
     public partial class ConstantHangerPage : Page
     {
         // Services
-        private IObdanixApplication m_CommandService;
+        private IObdanixApplication m_Application;
         private CommandController m_CommandController;
         private SelectionController m_SelectionController;
         private LayerController m_LayerController;
@@ -37,7 +37,7 @@ namespace Obdanix.MetaPiping.Pages
         }
         public void SetApplication(IObdanixApplication application)
         {
-            m_CommandService = application;
+            m_Application = application;
             m_LocalCoordinatePage.SetApplication(application);
         }
 
@@ -54,19 +54,19 @@ namespace Obdanix.MetaPiping.Pages
 
         /// <summary>
         /// Needs SetApplication to have been called first, since it reads translated text through
-        /// m_CommandService.
+        /// m_Application.
         /// </summary>
         public void TranslateAll()
         {
             m_LocalCoordinatePage.TranslateAll();
 
-            Title.Text = m_CommandService.GetTranslated(Configurations.ParamsDatabaseConfig.DeleteReponse(1120));
-            ForceText.Text = m_CommandService.GetTranslated(Configurations.ParamsDatabaseConfig.DeleteReponse(1124));
-            LevelText.Text = m_CommandService.GetTranslated(Configurations.ParamsDatabaseConfig.DeleteReponse(1084));
+            Title.Text = m_Application.GetTranslated(Configurations.ParamsDatabaseConfig.DeleteReponse(1120));
+            ForceText.Text = m_Application.GetTranslated(Configurations.ParamsDatabaseConfig.DeleteReponse(1124));
+            LevelText.Text = m_Application.GetTranslated(Configurations.ParamsDatabaseConfig.DeleteReponse(1084));
 
-            CreateRestraint.Content = m_CommandService.GetTranslated(Configurations.ParamsDatabaseConfig.DeleteReponse(1036));
-            ModifyRestraint.Content = m_CommandService.GetTranslated(Configurations.ParamsDatabaseConfig.DeleteReponse(1088));
-            RemoveRestraint.Content = m_CommandService.GetTranslated(Configurations.ParamsDatabaseConfig.DeleteReponse(1092));
+            CreateRestraint.Content = m_Application.GetTranslated(Configurations.ParamsDatabaseConfig.DeleteReponse(1036));
+            ModifyRestraint.Content = m_Application.GetTranslated(Configurations.ParamsDatabaseConfig.DeleteReponse(1088));
+            RemoveRestraint.Content = m_Application.GetTranslated(Configurations.ParamsDatabaseConfig.DeleteReponse(1092));
         }
 
         /// <summary>

@@ -121,7 +121,7 @@ namespace Obdanix.MetaPiping.Pages
         return;
       if (m_Controller.GetSelectionController().model == null)
         return;
-      Model _OperationManager = m_Controller.GetSelectionController().model;
+      Model _Model = m_Controller.GetSelectionController().model;
 
       Obdanix.Helper.WPFUtils.AddDatagridColoredColumn(this.dataGrid, "", Configurations.ParamsDatabaseConfig.DeleteReponse(1588), 50);
       Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1592), Configurations.ParamsDatabaseConfig.DeleteReponse(1592), 100, FontWeights.Regular, "");
@@ -139,7 +139,7 @@ namespace Obdanix.MetaPiping.Pages
       // three read the same element kind.
       if (_ObdanixModule != 0)
       {
-        foreach (Element _Element in _OperationManager.Elements)
+        foreach (Element _Element in _Model.Elements)
         {
           _Beam = _Element as Beam;
           if (_Beam == null)
@@ -162,7 +162,7 @@ namespace Obdanix.MetaPiping.Pages
       }
       else
       {
-        foreach (Element _Element in _OperationManager.Elements)
+        foreach (Element _Element in _Model.Elements)
         {
           _Piping = _Element as Piping;
           if (_Piping == null)
@@ -204,7 +204,7 @@ namespace Obdanix.MetaPiping.Pages
       int index;
       if (_ObdanixModule != 0)
       {
-        foreach (Element _Element in _OperationManager.Elements)
+        foreach (Element _Element in _Model.Elements)
         {
           _Beam = _Element as Beam;
           if (_Beam == null)
@@ -225,7 +225,7 @@ namespace Obdanix.MetaPiping.Pages
       }
       else
       {
-        foreach (Element _Element in _OperationManager.Elements)
+        foreach (Element _Element in _Model.Elements)
         {
           _Piping = _Element as Piping;
           if (_Piping == null)
@@ -262,7 +262,7 @@ namespace Obdanix.MetaPiping.Pages
 
       if (m_Controller.GetSelectionController().model == null)
         return;
-      Model _OperationManager = m_Controller.GetSelectionController().model;
+      Model _Model = m_Controller.GetSelectionController().model;
 
       Obdanix.Helper.WPFUtils.AddDatagridColoredColumn(this.dataGrid, "", Configurations.ParamsDatabaseConfig.DeleteReponse(1588), 50);
       Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1604), Configurations.ParamsDatabaseConfig.DeleteReponse(1604), 150, FontWeights.Regular, "");
@@ -274,13 +274,13 @@ namespace Obdanix.MetaPiping.Pages
 
       // The default row shows the model's calculation code. An unknown code or edition leaves the
       // name or edition empty.
-      CodeEditionsDef _CodeEditionsDef = PipingCode.Defs.Find(x => x.Code == _OperationManager.CalculationCode.Code);
+      CodeEditionsDef _CodeEditionsDef = PipingCode.Defs.Find(x => x.Code == _Model.CalculationCode.Code);
 
       if (_CodeEditionsDef != null)
       {
         _Code = _CodeEditionsDef.Name;
 
-        if (_CodeEditionsDef.Editions.TryGetValue(_OperationManager.CalculationCode.Edition, out _FoundEdition))
+        if (_CodeEditionsDef.Editions.TryGetValue(_Model.CalculationCode.Edition, out _FoundEdition))
         {
           _Edition = _FoundEdition;
         }
@@ -290,9 +290,9 @@ namespace Obdanix.MetaPiping.Pages
 
       // Piping code rows sit at positions (i + 1) / Count, so the default row keeps position 0.
       // For example, with two codes the rows are at 0, 0.5 and 1.
-      for (int i = 0; i < _OperationManager.PipingCodes.Count; i++)
+      for (int i = 0; i < _Model.PipingCodes.Count; i++)
       {
-        PipingCode _PipingCode = _OperationManager.PipingCodes[i];
+        PipingCode _PipingCode = _Model.PipingCodes[i];
 
         // The name and edition are carried over from the previous row when this lookup fails,
         // because they are not reset inside the loop.
@@ -308,14 +308,14 @@ namespace Obdanix.MetaPiping.Pages
           }
         }
 
-        dataGrid.Items.Add(new PipingCodeProperty { Brush = new SolidColorBrush(Obdanix.Helper.WPFUtils._GetMapColor((i + 1) / (double)_OperationManager.PipingCodes.Count)), Code = _Code, Edition = _Edition, Default = false });
+        dataGrid.Items.Add(new PipingCodeProperty { Brush = new SolidColorBrush(Obdanix.Helper.WPFUtils._GetMapColor((i + 1) / (double)_Model.PipingCodes.Count)), Code = _Code, Edition = _Edition, Default = false });
       }
 
       //Foreach element on the drawing
       Piping _Piping;
       int _Index;
 
-      foreach (Element _Element in _OperationManager.Elements)
+      foreach (Element _Element in _Model.Elements)
       {
         _Piping = _Element as Piping;
 
@@ -325,7 +325,7 @@ namespace Obdanix.MetaPiping.Pages
           {
             // The offset of one matches the row layout: elements with no code of their own take
             // the default row's colour at position 0.
-            _Index = _OperationManager.PipingCodes.IndexOf(_Piping.PipingCode) + 1;
+            _Index = _Model.PipingCodes.IndexOf(_Piping.PipingCode) + 1;
           }
           else
           {
@@ -334,9 +334,9 @@ namespace Obdanix.MetaPiping.Pages
 
           // This guard avoids dividing by zero when the model has no piping codes. In that case
           // every element takes the default colour.
-          if (_OperationManager.PipingCodes.Count > 0)
+          if (_Model.PipingCodes.Count > 0)
           {
-            m_Controller.GetDrawController().AddElementToColorList(_Element, Obdanix.Helper.WPFUtils.GetMapColor(_Index / (double)_OperationManager.PipingCodes.Count));
+            m_Controller.GetDrawController().AddElementToColorList(_Element, Obdanix.Helper.WPFUtils.GetMapColor(_Index / (double)_Model.PipingCodes.Count));
           }
           else
           {
@@ -358,7 +358,7 @@ namespace Obdanix.MetaPiping.Pages
 
       if (m_Controller.GetSelectionController().model == null)
         return;
-      Model _OperationManager = m_Controller.GetSelectionController().model;
+      Model _Model = m_Controller.GetSelectionController().model;
 
       Obdanix.Helper.WPFUtils.AddDatagridColoredColumn(this.dataGrid, "", Configurations.ParamsDatabaseConfig.DeleteReponse(1588), 50);
       Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1612), Configurations.ParamsDatabaseConfig.DeleteReponse(1616), 100, FontWeights.Regular, "");
@@ -370,7 +370,7 @@ namespace Obdanix.MetaPiping.Pages
       Piping _Piping;
 
       //Foreach element on the drawing
-      foreach (Element _Element in _OperationManager.Elements)
+      foreach (Element _Element in _Model.Elements)
       {
         _Piping = _Element as Piping;
 
@@ -398,18 +398,18 @@ namespace Obdanix.MetaPiping.Pages
 
       if (m_Controller.GetSelectionController().model == null)
         return;
-      Model _OperationManager = m_Controller.GetSelectionController().model;
+      Model _Model = m_Controller.GetSelectionController().model;
 
       Obdanix.Helper.WPFUtils.AddDatagridColoredColumn(this.dataGrid, "", Configurations.ParamsDatabaseConfig.DeleteReponse(1588), 50);
       Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1388), Configurations.ParamsDatabaseConfig.DeleteReponse(1624), 150, FontWeights.Regular, "");
 
       int _ISoil = 0;
-      int _Count = _OperationManager.Soils.Count + 1;
+      int _Count = _Model.Soils.Count + 1;
 
       this.dataGrid.Items.Add(new SoilBasedProperty { Label = Configurations.ParamsDatabaseConfig.DeleteReponse(76), Brush = new SolidColorBrush(Obdanix.Helper.WPFUtils._GetMapColor(_ISoil / (double)_Count)) });
       _ISoil++;
 
-      foreach (Soil _Soil in _OperationManager.Soils)
+      foreach (Soil _Soil in _Model.Soils)
       {
         this.dataGrid.Items.Add(new SoilBasedProperty { Label = _Soil.Label, Brush = new SolidColorBrush(Obdanix.Helper.WPFUtils._GetMapColor(_ISoil / (double)_Count)) });
         _ISoil++;
@@ -417,7 +417,7 @@ namespace Obdanix.MetaPiping.Pages
 
       Piping _Piping;
       int ind;
-      foreach (Element _Element in _OperationManager.Elements)
+      foreach (Element _Element in _Model.Elements)
       {
         _Piping = _Element as Piping;
 
@@ -427,7 +427,7 @@ namespace Obdanix.MetaPiping.Pages
           {
             // Adding one skips past the no-soil row, which keeps each element's position equal to
             // its row's position.
-            ind = _OperationManager.Soils.IndexOf(_Piping.Soil) + 1;
+            ind = _Model.Soils.IndexOf(_Piping.Soil) + 1;
           }
           else
           {
@@ -451,23 +451,23 @@ namespace Obdanix.MetaPiping.Pages
 
       if (m_Controller.GetSelectionController().model == null)
         return;
-      Model _OperationManager = m_Controller.GetSelectionController().model;
+      Model _Model = m_Controller.GetSelectionController().model;
 
       Obdanix.Helper.WPFUtils.AddDatagridColoredColumn(this.dataGrid, "", Configurations.ParamsDatabaseConfig.DeleteReponse(1588), 50);
-      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1628) + _OperationManager.Units.GetUnitLabel(UNIT.Temperature) + Configurations.ParamsDatabaseConfig.DeleteReponse(1632), Configurations.ParamsDatabaseConfig.DeleteReponse(1636), 150, FontWeights.Regular, "");
+      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1628) + _Model.Units.GetUnitLabel(UNIT.Temperature) + Configurations.ParamsDatabaseConfig.DeleteReponse(1632), Configurations.ParamsDatabaseConfig.DeleteReponse(1636), 150, FontWeights.Regular, "");
 
       var _Temperatures = new List<double>();
       double _Temperature;
-      _Temperatures.Add(_OperationManager.Units.ConvertTemperatureFromMKS(_OperationManager.DefaultRoomTemperature));
+      _Temperatures.Add(_Model.Units.ConvertTemperatureFromMKS(_Model.DefaultRoomTemperature));
 
       //Foreach element on the drawing
-      foreach (Element _Element in _OperationManager.Elements)
+      foreach (Element _Element in _Model.Elements)
       {
         double? _RoomTemperature = _Element.RoomTemperature;
         if (!_RoomTemperature.HasValue)
           continue;
 
-        _Temperature = _OperationManager.Units.ConvertTemperatureFromMKS((double)_RoomTemperature.Value);
+        _Temperature = _Model.Units.ConvertTemperatureFromMKS((double)_RoomTemperature.Value);
 
         // Duplicates are found by exact equality of the converted values, so temperatures that
         // differ only slightly produce separate rows.
@@ -493,14 +493,14 @@ namespace Obdanix.MetaPiping.Pages
       }
 
       int Index;
-      foreach (Element _Element in _OperationManager.Elements)
+      foreach (Element _Element in _Model.Elements)
       {
         Index = 0;
         double? _RoomTemperature = _Element.RoomTemperature;
 
         if (_RoomTemperature.HasValue)
         {
-          _Temperature = _OperationManager.Units.ConvertTemperatureFromMKS((double)_RoomTemperature.Value);
+          _Temperature = _Model.Units.ConvertTemperatureFromMKS((double)_RoomTemperature.Value);
           Index = _Temperatures.IndexOf(_Temperature);
           Index++;
         }
@@ -521,38 +521,38 @@ namespace Obdanix.MetaPiping.Pages
 
       if (m_Controller.GetSelectionController().model == null)
         return;
-      Model _OperationManager = m_Controller.GetSelectionController().model;
+      Model _Model = m_Controller.GetSelectionController().model;
 
       int Index;
       int i;
       Obdanix.Helper.WPFUtils.AddDatagridColoredColumn(this.dataGrid, "", Configurations.ParamsDatabaseConfig.DeleteReponse(1588), 50);
-      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1640) + _OperationManager.Units.GetUnitLabel(UNIT.Temperature), Configurations.ParamsDatabaseConfig.DeleteReponse(1644), 100, FontWeights.Regular, "");
-      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1648) + _OperationManager.Units.GetUnitLabel(UNIT.Pressure), Configurations.ParamsDatabaseConfig.DeleteReponse(1652), 100, FontWeights.Regular, "");
+      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1640) + _Model.Units.GetUnitLabel(UNIT.Temperature), Configurations.ParamsDatabaseConfig.DeleteReponse(1644), 100, FontWeights.Regular, "");
+      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1648) + _Model.Units.GetUnitLabel(UNIT.Pressure), Configurations.ParamsDatabaseConfig.DeleteReponse(1652), 100, FontWeights.Regular, "");
 
       dataGrid.Items.Add(new DesignConditionProperty
       {
-        DesignCondition = _OperationManager.DefaultDesignCondition,
+        DesignCondition = _Model.DefaultDesignCondition,
         Brush = new SolidColorBrush(Obdanix.Helper.WPFUtils._GetMapColor(0)),
-        Temperature = _OperationManager.Units.ConvertTemperatureFromMKS(_OperationManager.DefaultDesignCondition.Temperature),
-        Pressure = _OperationManager.Units.ConvertFromMKS(UNIT.Pressure, _OperationManager.DefaultDesignCondition.Pressure)
+        Temperature = _Model.Units.ConvertTemperatureFromMKS(_Model.DefaultDesignCondition.Temperature),
+        Pressure = _Model.Units.ConvertFromMKS(UNIT.Pressure, _Model.DefaultDesignCondition.Pressure)
       });
 
-      for (i = 0; i < _OperationManager.DesignConditions.Count; i++)
+      for (i = 0; i < _Model.DesignConditions.Count; i++)
       {
-        OperatingCondition _DesignCondition = _OperationManager.DesignConditions[i];
+        OperatingCondition _DesignCondition = _Model.DesignConditions[i];
         Index = i + 1;
 
         dataGrid.Items.Add(new DesignConditionProperty
         {
           DesignCondition = _DesignCondition,
-          Brush = new SolidColorBrush(Obdanix.Helper.WPFUtils._GetMapColor(Index / (double)_OperationManager.DesignConditions.Count)),
-          Temperature = _OperationManager.Units.ConvertTemperatureFromMKS(_DesignCondition.Temperature),
-          Pressure = _OperationManager.Units.ConvertFromMKS(UNIT.Pressure, _DesignCondition.Pressure)
+          Brush = new SolidColorBrush(Obdanix.Helper.WPFUtils._GetMapColor(Index / (double)_Model.DesignConditions.Count)),
+          Temperature = _Model.Units.ConvertTemperatureFromMKS(_DesignCondition.Temperature),
+          Pressure = _Model.Units.ConvertFromMKS(UNIT.Pressure, _DesignCondition.Pressure)
         });
       }
 
       //Foreach element on the drawing
-      foreach (Element _Element in _OperationManager.Elements)
+      foreach (Element _Element in _Model.Elements)
       {
         Piping _Piping = _Element as Piping;
 
@@ -560,7 +560,7 @@ namespace Obdanix.MetaPiping.Pages
         {
           if (_Piping.DesignCondition != null)
           {
-            Index = _OperationManager.DesignConditions.IndexOf(_Piping.DesignCondition) + 1;
+            Index = _Model.DesignConditions.IndexOf(_Piping.DesignCondition) + 1;
           }
           else
           {
@@ -568,9 +568,9 @@ namespace Obdanix.MetaPiping.Pages
           }
 
           // This guard avoids dividing by zero when the model defines no design conditions.
-          if (_OperationManager.DesignConditions.Count > 0)
+          if (_Model.DesignConditions.Count > 0)
           {
-            m_Controller.GetDrawController().AddElementToColorList(_Element, Obdanix.Helper.WPFUtils.GetMapColor(Index / (double)_OperationManager.DesignConditions.Count));
+            m_Controller.GetDrawController().AddElementToColorList(_Element, Obdanix.Helper.WPFUtils.GetMapColor(Index / (double)_Model.DesignConditions.Count));
           }
           else
           {
@@ -592,13 +592,13 @@ namespace Obdanix.MetaPiping.Pages
 
       if (m_Controller.GetSelectionController().model == null)
         return;
-      Model _OperationManager = m_Controller.GetSelectionController().model;
+      Model _Model = m_Controller.GetSelectionController().model;
 
       Obdanix.Helper.WPFUtils.AddDatagridColoredColumn(this.dataGrid, "", Configurations.ParamsDatabaseConfig.DeleteReponse(1588), 50);
       Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1656), Configurations.ParamsDatabaseConfig.DeleteReponse(1660), 200, FontWeights.Regular, "");
-      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1664) + _OperationManager.Units.GetUnitLabel(UNIT.Length) + Configurations.ParamsDatabaseConfig.DeleteReponse(1632), Configurations.ParamsDatabaseConfig.DeleteReponse(1668), 60, FontWeights.Regular, "");
-      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1672) + _OperationManager.Units.GetUnitLabel(UNIT.Length) + Configurations.ParamsDatabaseConfig.DeleteReponse(1632), Configurations.ParamsDatabaseConfig.DeleteReponse(1676), 45, FontWeights.Regular, "");
-      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1680) + _OperationManager.Units.GetUnitLabel(UNIT.Length) + Configurations.ParamsDatabaseConfig.DeleteReponse(1632), Configurations.ParamsDatabaseConfig.DeleteReponse(1684), 45, FontWeights.Regular, "");
+      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1664) + _Model.Units.GetUnitLabel(UNIT.Length) + Configurations.ParamsDatabaseConfig.DeleteReponse(1632), Configurations.ParamsDatabaseConfig.DeleteReponse(1668), 60, FontWeights.Regular, "");
+      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1672) + _Model.Units.GetUnitLabel(UNIT.Length) + Configurations.ParamsDatabaseConfig.DeleteReponse(1632), Configurations.ParamsDatabaseConfig.DeleteReponse(1676), 45, FontWeights.Regular, "");
+      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1680) + _Model.Units.GetUnitLabel(UNIT.Length) + Configurations.ParamsDatabaseConfig.DeleteReponse(1632), Configurations.ParamsDatabaseConfig.DeleteReponse(1684), 45, FontWeights.Regular, "");
 
       var _EndConditionProperties = new List<EndConditionProperty>();
       int i;
@@ -607,10 +607,10 @@ namespace Obdanix.MetaPiping.Pages
       double _Fillet;
       double _TMax;
 
-      foreach (Node _Node in _OperationManager.Nodes)
+      foreach (Node _Node in _Model.Nodes)
       {
-        if (ModelHelper.IsNodeABendNode3(_OperationManager, _Node) != null
-         || ModelHelper.IsNodeaValveSpecialNode(_OperationManager, _Node) != null)
+        if (ModelHelper.IsNodeABendNode3(_Model, _Node) != null
+         || ModelHelper.IsNodeaValveSpecialNode(_Model, _Node) != null)
         {
           continue;
         }
@@ -618,9 +618,9 @@ namespace Obdanix.MetaPiping.Pages
         jointType = ConnectionHelper.GetConnectionTypeString(m_Application, _Node.JointType);
         // Values are converted into display units and then rounded, so nodes whose values differ
         // only below the precision fall into the same row.
-        _Mismatch = Math.Round(_OperationManager.Units.ConvertFromMKS(UNIT.Length, _Node.Mismatch), m_Precision);
-        _Fillet = Math.Round(_OperationManager.Units.ConvertFromMKS(UNIT.Length, _Node.FilletLength), m_Precision);
-        _TMax = Math.Round(_OperationManager.Units.ConvertFromMKS(UNIT.Length, _Node.TMax), m_Precision);
+        _Mismatch = Math.Round(_Model.Units.ConvertFromMKS(UNIT.Length, _Node.Mismatch), m_Precision);
+        _Fillet = Math.Round(_Model.Units.ConvertFromMKS(UNIT.Length, _Node.FilletLength), m_Precision);
+        _TMax = Math.Round(_Model.Units.ConvertFromMKS(UNIT.Length, _Node.TMax), m_Precision);
 
         if (EndConditionProperty.Exists(_EndConditionProperties, jointType, _Mismatch, _Fillet, _TMax))
         {
@@ -637,18 +637,18 @@ namespace Obdanix.MetaPiping.Pages
         i++;
       }
 
-      foreach (Node _Node in _OperationManager.Nodes)
+      foreach (Node _Node in _Model.Nodes)
       {
-        if (ModelHelper.IsNodeABendNode3(_OperationManager, _Node) != null
-         || ModelHelper.IsNodeaValveSpecialNode(_OperationManager, _Node) != null)
+        if (ModelHelper.IsNodeABendNode3(_Model, _Node) != null
+         || ModelHelper.IsNodeaValveSpecialNode(_Model, _Node) != null)
         {
           continue;
         }
 
         jointType = ConnectionHelper.GetConnectionTypeString(m_Application, _Node.JointType);
-        _Mismatch = Math.Round(_OperationManager.Units.ConvertFromMKS(UNIT.Length, _Node.Mismatch), m_Precision);
-        _Fillet = Math.Round(_OperationManager.Units.ConvertFromMKS(UNIT.Length, _Node.FilletLength), m_Precision);
-        _TMax = Math.Round(_OperationManager.Units.ConvertFromMKS(UNIT.Length, _Node.TMax), m_Precision);
+        _Mismatch = Math.Round(_Model.Units.ConvertFromMKS(UNIT.Length, _Node.Mismatch), m_Precision);
+        _Fillet = Math.Round(_Model.Units.ConvertFromMKS(UNIT.Length, _Node.FilletLength), m_Precision);
+        _TMax = Math.Round(_Model.Units.ConvertFromMKS(UNIT.Length, _Node.TMax), m_Precision);
 
         // The key must be built exactly as in the first pass, or the lookup will not find the
         // node's row.
