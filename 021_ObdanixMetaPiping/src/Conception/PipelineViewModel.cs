@@ -14,23 +14,23 @@ namespace Obdanix.MetaPiping.Conception
     /// </summary>
     public class PipelineViewModel
     {
-        Model m_ClientDecorator;
-        IObdanixApplication m_FacadeDecorator;
-        RibbonGroup m_ServiceDecorator;
-        RibbonTextBox _ConsumerDecorator;
+        Model m_Model;
+        IObdanixApplication m_Application;
+        RibbonGroup m_PipelineGroup;
+        RibbonTextBox LineName;
         RibbonTextBox Temperature;
-        RibbonTextBox merchantDecorator;
-        TextBlock m_TokenDecorator;
-        TextBlock m_UtilsDecorator;
-        TextBlock issuerDecorator;
+        RibbonTextBox Pressure;
+        TextBlock m_LineNameLabel;
+        TextBlock m_TemperatureLabel;
+        TextBlock m_PressureLabel;
 
-        string m_ConnectionDecorator;
-        float importerDecorator;
-        float m_IteratorDecorator;
+        string m_CurrentLineName;
+        float m_CurrentTemperature;
+        float m_CurrentPression;
 
-        public string CurrentLineName { get => m_ConnectionDecorator; set => m_ConnectionDecorator = value; }
-        public float CurrentTemperature { get => importerDecorator; set => importerDecorator = value; }
-        public float CurrentPression { get => m_IteratorDecorator; set => m_IteratorDecorator = value; }
+        public string CurrentLineName { get => m_CurrentLineName; set => m_CurrentLineName = value; }
+        public float CurrentTemperature { get => m_CurrentTemperature; set => m_CurrentTemperature = value; }
+        public float CurrentPression { get => m_CurrentPression; set => m_CurrentPression = value; }
         #region Method
 		#pragma warning disable 1591
 
@@ -39,12 +39,12 @@ namespace Obdanix.MetaPiping.Conception
 /// </summary>
 public void SetApplication(IObdanixApplication application)
         {
-            m_FacadeDecorator = application;
+            m_Application = application;
         }
 
         public void SetModel(Model aModel)
         {
-            m_ClientDecorator = aModel;
+            m_Model = aModel;
         }
 
         /// <summary>
@@ -55,34 +55,34 @@ public void SetApplication(IObdanixApplication application)
         {
             // When this check returns true the method exits before any control is created, so the
             // group and its fields stay null and TranslateAll would then throw on
-            // m_ServiceDecorator.
+            // m_PipelineGroup.
             if (ParamsDatabaseConfig.InvokeReponse(1588))
             {
                 return;
             }
 
             // The group is added to aTab right after it is created.
-            m_ServiceDecorator = new RibbonGroup();
-            m_ServiceDecorator.Header = ParamsDatabaseConfig.DeleteReponse(2264);
-            aTab.Items.Add(m_ServiceDecorator);
+            m_PipelineGroup = new RibbonGroup();
+            m_PipelineGroup.Header = ParamsDatabaseConfig.DeleteReponse(2264);
+            aTab.Items.Add(m_PipelineGroup);
 
-            BitmapImage _ConsumerStub = new BitmapImage();
-            _ConsumerStub.BeginInit();
-            _ConsumerStub.UriSource = new Uri(ParamsDatabaseConfig.DeleteReponse(2268), UriKind.Relative);
-            _ConsumerStub.EndInit();
+            BitmapImage lineNameIcon = new BitmapImage();
+            lineNameIcon.BeginInit();
+            lineNameIcon.UriSource = new Uri(ParamsDatabaseConfig.DeleteReponse(2268), UriKind.Relative);
+            lineNameIcon.EndInit();
 
-            BitmapImage merchantStub = new BitmapImage();
-            merchantStub.BeginInit();
-            merchantStub.UriSource = new Uri(ParamsDatabaseConfig.DeleteReponse(2272), UriKind.Relative);
-            merchantStub.EndInit();
+            BitmapImage temperatureIcon = new BitmapImage();
+            temperatureIcon.BeginInit();
+            temperatureIcon.UriSource = new Uri(ParamsDatabaseConfig.DeleteReponse(2272), UriKind.Relative);
+            temperatureIcon.EndInit();
 
-            BitmapImage builder = new BitmapImage();
-            builder.BeginInit();
-            builder.UriSource = new Uri(ParamsDatabaseConfig.DeleteReponse(2276), UriKind.Relative);
-            builder.EndInit();
+            BitmapImage pressureIcon = new BitmapImage();
+            pressureIcon.BeginInit();
+            pressureIcon.UriSource = new Uri(ParamsDatabaseConfig.DeleteReponse(2276), UriKind.Relative);
+            pressureIcon.EndInit();
 
             Grid serviceLayout = new Grid();
-            m_ServiceDecorator.Items.Add(serviceLayout);
+            m_PipelineGroup.Items.Add(serviceLayout);
 
             //columns: icon, offset, label, value
             serviceLayout.ColumnDefinitions.Add(new ColumnDefinition());
@@ -95,73 +95,73 @@ public void SetApplication(IObdanixApplication application)
             serviceLayout.RowDefinitions.Add(new RowDefinition());
             serviceLayout.RowDefinitions.Add(new RowDefinition());
 
-            Image materialViewer = new Image();
-            materialViewer.Width = 16;
-            materialViewer.Height = 16;
-            materialViewer.Source = _ConsumerStub;
-            Grid.SetRow(materialViewer, 0);
-            Grid.SetColumn(materialViewer, 0);
-            serviceLayout.Children.Add(materialViewer);
+            Image lineNameImage = new Image();
+            lineNameImage.Width = 16;
+            lineNameImage.Height = 16;
+            lineNameImage.Source = lineNameIcon;
+            Grid.SetRow(lineNameImage, 0);
+            Grid.SetColumn(lineNameImage, 0);
+            serviceLayout.Children.Add(lineNameImage);
 
-            m_TokenDecorator = new TextBlock();
-            m_TokenDecorator.Text = ParamsDatabaseConfig.DeleteReponse(2280);
-            Grid.SetRow(m_TokenDecorator, 0);
-            Grid.SetColumn(m_TokenDecorator, 2);
-            serviceLayout.Children.Add(m_TokenDecorator);
+            m_LineNameLabel = new TextBlock();
+            m_LineNameLabel.Text = ParamsDatabaseConfig.DeleteReponse(2280);
+            Grid.SetRow(m_LineNameLabel, 0);
+            Grid.SetColumn(m_LineNameLabel, 2);
+            serviceLayout.Children.Add(m_LineNameLabel);
 
-            _ConsumerDecorator = new RibbonTextBox();
+            LineName = new RibbonTextBox();
             // Initial text comes from the stored values, so a rebuilt panel shows what was typed
             // before; an unset line name gives an empty box.
-            _ConsumerDecorator.Text = CurrentLineName;
+            LineName.Text = CurrentLineName;
             // Subscribing after the initial text is set avoids a change event for that assignment.
-            _ConsumerDecorator.TextChanged += RegisterReponse;
-            Grid.SetRow(_ConsumerDecorator, 0);
-            Grid.SetColumn(_ConsumerDecorator, 3);
-            serviceLayout.Children.Add(_ConsumerDecorator);
+            LineName.TextChanged += TextBox_TextChanged;
+            Grid.SetRow(LineName, 0);
+            Grid.SetColumn(LineName, 3);
+            serviceLayout.Children.Add(LineName);
 
-            Image pipelineViewer = new Image();
-            pipelineViewer.Width = 16;
-            pipelineViewer.Height = 16;
-            pipelineViewer.Source = merchantStub;
-            Grid.SetRow(pipelineViewer, 1);
-            Grid.SetColumn(pipelineViewer, 0);
-            serviceLayout.Children.Add(pipelineViewer);
+            Image temperatureImage = new Image();
+            temperatureImage.Width = 16;
+            temperatureImage.Height = 16;
+            temperatureImage.Source = temperatureIcon;
+            Grid.SetRow(temperatureImage, 1);
+            Grid.SetColumn(temperatureImage, 0);
+            serviceLayout.Children.Add(temperatureImage);
 
-            m_UtilsDecorator = new TextBlock();
-            m_UtilsDecorator.Text = ParamsDatabaseConfig.DeleteReponse(2284);
-            Grid.SetRow(m_UtilsDecorator, 1);
-            Grid.SetColumn(m_UtilsDecorator, 2);
-            serviceLayout.Children.Add(m_UtilsDecorator);
+            m_TemperatureLabel = new TextBlock();
+            m_TemperatureLabel.Text = ParamsDatabaseConfig.DeleteReponse(2284);
+            Grid.SetRow(m_TemperatureLabel, 1);
+            Grid.SetColumn(m_TemperatureLabel, 2);
+            serviceLayout.Children.Add(m_TemperatureLabel);
 
             Temperature = new RibbonTextBox();
             // The same format string is used for temperature and pressure, so both fields show
             // values alike.
             Temperature.Text = CurrentTemperature.ToString(ParamsDatabaseConfig.DeleteReponse(2288));
-            Temperature.TextChanged += RegisterReponse;
+            Temperature.TextChanged += TextBox_TextChanged;
             Grid.SetRow(Temperature, 1);
             Grid.SetColumn(Temperature, 3);
             serviceLayout.Children.Add(Temperature);
 
-            Image builderViewer = new Image();
-            builderViewer.Width = 16;
-            builderViewer.Height = 16;
-            builderViewer.Source = builder;
-            Grid.SetRow(builderViewer, 2);
-            Grid.SetColumn(builderViewer, 0);
-            serviceLayout.Children.Add(builderViewer);
+            Image pressureImage = new Image();
+            pressureImage.Width = 16;
+            pressureImage.Height = 16;
+            pressureImage.Source = pressureIcon;
+            Grid.SetRow(pressureImage, 2);
+            Grid.SetColumn(pressureImage, 0);
+            serviceLayout.Children.Add(pressureImage);
 
-            issuerDecorator = new TextBlock();
-            issuerDecorator.Text = ParamsDatabaseConfig.DeleteReponse(2292);
-            Grid.SetRow(issuerDecorator, 2);
-            Grid.SetColumn(issuerDecorator, 2);
-            serviceLayout.Children.Add(issuerDecorator);
+            m_PressureLabel = new TextBlock();
+            m_PressureLabel.Text = ParamsDatabaseConfig.DeleteReponse(2292);
+            Grid.SetRow(m_PressureLabel, 2);
+            Grid.SetColumn(m_PressureLabel, 2);
+            serviceLayout.Children.Add(m_PressureLabel);
 
-            merchantDecorator = new RibbonTextBox();
-            merchantDecorator.Text = CurrentPression.ToString(ParamsDatabaseConfig.DeleteReponse(2288));
-            merchantDecorator.TextChanged += RegisterReponse;
-            Grid.SetRow(merchantDecorator, 2);
-            Grid.SetColumn(merchantDecorator, 3);
-            serviceLayout.Children.Add(merchantDecorator);
+            Pressure = new RibbonTextBox();
+            Pressure.Text = CurrentPression.ToString(ParamsDatabaseConfig.DeleteReponse(2288));
+            Pressure.TextChanged += TextBox_TextChanged;
+            Grid.SetRow(Pressure, 2);
+            Grid.SetColumn(Pressure, 3);
+            serviceLayout.Children.Add(Pressure);
         }
 
         /// <summary>
@@ -169,16 +169,16 @@ public void SetApplication(IObdanixApplication application)
         /// with the stored references, so those fields must hold the same instances that were
         /// subscribed.
         /// </summary>
-        void RegisterReponse(object e, TextChangedEventArgs q)
+        void TextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (e == _ConsumerDecorator)
+            if (sender == LineName)
             {
                 // The line name is copied as typed, including an empty string.
-                CurrentLineName = _ConsumerDecorator.Text;
+                CurrentLineName = LineName.Text;
             }
             else
             {
-                if (e == Temperature)
+                if (sender == Temperature)
                 {
                     // An empty box keeps the last accepted temperature instead of resetting it to
                     // zero.
@@ -194,13 +194,13 @@ public void SetApplication(IObdanixApplication application)
                 }
                 else
                 {
-                    if (e == merchantDecorator)
+                    if (sender == Pressure)
                     {
-                        if (merchantDecorator.Text != "")
+                        if (Pressure.Text != "")
                         {
                             // As with temperature, an invalid or partial entry keeps the previous
                             // pressure.
-                            if (float.TryParse(merchantDecorator.Text, out float press))
+                            if (float.TryParse(Pressure.Text, out float press))
                             {
                                 CurrentPression = press;
                             }
@@ -217,10 +217,10 @@ public void SetApplication(IObdanixApplication application)
         {
             // Requires AddControlsToRibbonTab to have created the controls and SetApplication to
             // have been called; otherwise these references are null.
-            m_ServiceDecorator.Header = m_FacadeDecorator.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2296));
-            m_TokenDecorator.Text = m_FacadeDecorator.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2300));
-            m_UtilsDecorator.Text = m_FacadeDecorator.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1644));
-            issuerDecorator.Text = m_FacadeDecorator.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2304));
+            m_PipelineGroup.Header = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2296));
+            m_LineNameLabel.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2300));
+            m_TemperatureLabel.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1644));
+            m_PressureLabel.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2304));
         }
 
 		#pragma warning restore 1591
