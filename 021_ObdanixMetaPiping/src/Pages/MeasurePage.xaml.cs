@@ -32,7 +32,7 @@ namespace Obdanix.MetaPiping.Pages
         TitlePage m_TitlePageRef;
         MessagePage m_MessagePageRef;
 
-        Boolean m_Dispatcher;
+        Boolean m_IsActive;
 
         Double m_MeasureHeight;
 
@@ -66,14 +66,14 @@ namespace Obdanix.MetaPiping.Pages
 
             // SelectionChanged and DrawOverlay do nothing unless this flag is set, so the page
             // reacts only while it is shown.
-            m_Dispatcher = true;
+            m_IsActive = true;
 
             SelectionChanged();
         }
 
         public void FinalizePage()
         {
-            m_Dispatcher = false;
+            m_IsActive = false;
         }
 
         public void SelectionChanged()
@@ -87,7 +87,7 @@ namespace Obdanix.MetaPiping.Pages
             if (m_SelectionController == null)
                 return;
 
-            if (!m_Dispatcher)
+            if (!m_IsActive)
                 return;
 
             Int32 digit = 3;
@@ -172,7 +172,7 @@ namespace Obdanix.MetaPiping.Pages
             if (!ParamsDatabaseConfig.InvokeReponse(96))
                 return;
 
-            if (!m_Dispatcher)
+            if (!m_IsActive)
                 return;
 
             // Without a first node there is nothing to draw from.

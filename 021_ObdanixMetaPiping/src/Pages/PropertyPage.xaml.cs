@@ -31,7 +31,7 @@ namespace Obdanix.MetaPiping.Pages
             TitleFrame.NavigationService.Navigate(m_TitlePage);
             m_MessagePage = new MessagePage();
             MessageFrame.NavigationService.Navigate(m_MessagePage);
-            m_ProcessorPage = new RoomTemperaturePage(aCommandController, aPropertyPageController);
+            m_RoomTemperaturePage = new RoomTemperaturePage(aCommandController, aPropertyPageController);
             m_DesignConditionPage = new DesignConditionPage(aCommandController, aPropertyPageController);
             m_PipingCodePage = new PipingCodePage(aCommandController, aPropertyPageController);
             m_SoilPage = new SoilPage(aCommandController, aPropertyPageController);
@@ -47,7 +47,7 @@ namespace Obdanix.MetaPiping.Pages
         private SpecController m_SpecController;
         private TitlePage m_TitlePage;
         private MessagePage m_MessagePage;
-        private RoomTemperaturePage m_ProcessorPage;
+        private RoomTemperaturePage m_RoomTemperaturePage;
         private DesignConditionPage m_DesignConditionPage;
         private PipingCodePage m_PipingCodePage;
         private SoilPage m_SoilPage;
@@ -70,7 +70,7 @@ namespace Obdanix.MetaPiping.Pages
         public void SetApplication(IObdanixApplication application)
         {
             mApp = application;
-            m_ProcessorPage.SetApplication(application);
+            m_RoomTemperaturePage.SetApplication(application);
             m_DesignConditionPage.SetApplication(application);
             m_PipingCodePage.SetApplication(application);
             m_SoilPage.SetApplication(application);
@@ -83,7 +83,7 @@ namespace Obdanix.MetaPiping.Pages
         public void SetSelectionController(SelectionController aSelectionController)
         {
             m_SelectionController = aSelectionController;
-            m_ProcessorPage.SetSelectionController(m_SelectionController);
+            m_RoomTemperaturePage.SetSelectionController(m_SelectionController);
             m_DesignConditionPage.SetSelectionController(m_SelectionController);
             m_PipingCodePage.SetSelectionController(m_SelectionController);
             m_SoilPage.SetSelectionController(m_SelectionController);
@@ -127,7 +127,7 @@ namespace Obdanix.MetaPiping.Pages
         {
             m_TitlePage.Title.Text = mApp.GetTranslated(ParamsDatabaseConfig.DeleteReponse(924)); m_TitlePage.Description.Text = mApp.GetTranslated(ParamsDatabaseConfig.DeleteReponse(928));
             m_MessagePage.Message.Text = mApp.GetTranslated(ParamsDatabaseConfig.DeleteReponse(932));
-            m_ProcessorPage.TranslateAll();
+            m_RoomTemperaturePage.TranslateAll();
             m_DesignConditionPage.TranslateAll();
             m_PipingCodePage.TranslateAll();
             m_SoilPage.TranslateAll();
@@ -193,8 +193,8 @@ namespace Obdanix.MetaPiping.Pages
                     switch (propertyType)
                     {
                         case Conception.PropertyType.RoomTemperature:
-                            MainFrame.NavigationService.Navigate(m_ProcessorPage);
-                            m_ProcessorPage.SelectionChanged();
+                            MainFrame.NavigationService.Navigate(m_RoomTemperaturePage);
+                            m_RoomTemperaturePage.SelectionChanged();
                             break;
                         case Conception.PropertyType.Section:
                             MainFrame.NavigationService.Navigate(m_SectionPage);
@@ -238,8 +238,8 @@ namespace Obdanix.MetaPiping.Pages
                     // that piping uses.
                     if (propertyType == Conception.PropertyType.RoomTemperature)
                     {
-                        MainFrame.NavigationService.Navigate(m_ProcessorPage);
-                        m_ProcessorPage.SelectionChanged();
+                        MainFrame.NavigationService.Navigate(m_RoomTemperaturePage);
+                        m_RoomTemperaturePage.SelectionChanged();
                     }
                 }
                 else if (m_SelectionController.SelectedAreAllNode())

@@ -56,7 +56,7 @@ namespace Obdanix.MetaPiping.Pages
         /// <summary>
         /// Define whether the treeview is fully initialised
         /// </summary>
-        private bool m_Context;
+        private bool m_TreeviewReady;
 
         /// <summary>
         /// Set interface link
@@ -288,9 +288,9 @@ namespace Obdanix.MetaPiping.Pages
             if (ParamsDatabaseConfig.InvokeReponse(1260))
                 return;
 
-            // While m_Context is false, OnTextBoxChanged ignores events. This stops the initial
+            // While m_TreeviewReady is false, OnTextBoxChanged ignores events. This stops the initial
             // filling of the textboxes from being written back into m_ModifiedSoil as user edits.
-            m_Context = false;
+            m_TreeviewReady = false;
             // Expansion state is memorized before Clear and restored after all items are added, so
             // rebuilding for another soil keeps the user's open nodes.
             SoilTreeView.MemorizeExpands();
@@ -412,7 +412,7 @@ namespace Obdanix.MetaPiping.Pages
             SoilTreeView.RestoreExpands();
             // Only after the whole tree is built and the expansions are restored do textbox
             // changes start updating m_ModifiedSoil.
-            m_Context = true;
+            m_TreeviewReady = true;
         }
 
         /// <summary>
@@ -615,7 +615,7 @@ namespace Obdanix.MetaPiping.Pages
         {
             if (!ParamsDatabaseConfig.InvokeReponse(1272))
                 return;
-            if (!m_Context)
+            if (!m_TreeviewReady)
                 return;
 
             int scale;

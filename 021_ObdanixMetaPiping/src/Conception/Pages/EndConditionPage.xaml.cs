@@ -18,13 +18,13 @@ namespace Obdanix.MetaPiping.Conception.Pages
     public partial class EndConditionPage : Page
     {
         // Variables
-        IObdanixApplication m_Context;
-        CommandController m_Controller;
-        SelectionController m_Selections;
-        SpecController m_Specification;
-        IPropertyPageController m_Callback;
+        IObdanixApplication m_Application;
+        CommandController m_CommandController;
+        SelectionController m_SelectionController;
+        SpecController m_SpecController;
+        IPropertyPageController m_PropertyPageController;
 
-        string m_DeleteStr;
+        string m_MultipleValuesText;
         List<Node> m_Nodes = new List<Node>();
         int m_Decimals;
 
@@ -40,8 +40,8 @@ namespace Obdanix.MetaPiping.Conception.Pages
 
         public EndConditionPage(CommandController aCommandController, IPropertyPageController aPropertyPageController) : this()
         {
-            m_Controller = aCommandController;
-            m_Callback = aPropertyPageController;
+            m_CommandController = aCommandController;
+            m_PropertyPageController = aPropertyPageController;
         }
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace Obdanix.MetaPiping.Conception.Pages
         /// <param name="aApplication">IObdanixApplication.</param>
         public void SetApplication(IObdanixApplication aApplication)
         {
-            m_Context = aApplication;
+            m_Application = aApplication;
         }
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace Obdanix.MetaPiping.Conception.Pages
         /// <param name="aSelectionController">SelectionController.</param>
         public void SetSelectionController(SelectionController aSelectionController)
         {
-            m_Selections = aSelectionController;
+            m_SelectionController = aSelectionController;
         }
 
         /// <summary>
@@ -68,7 +68,7 @@ namespace Obdanix.MetaPiping.Conception.Pages
         /// <param name="aSpecController">SpecController.</param>
         public void SetSpecificationController(SpecController aSpecController)
         {
-            m_Specification = aSpecController;
+            m_SpecController = aSpecController;
         }
 
         /// <summary>
@@ -76,7 +76,7 @@ namespace Obdanix.MetaPiping.Conception.Pages
         /// </summary>
         public void TranslateAll()
         {
-            m_DeleteStr = m_Context.GetTranslated(ParamsDatabaseConfig.DeleteReponse(0));
+            m_MultipleValuesText = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(0));
         }
         #endregion
 
@@ -89,33 +89,33 @@ namespace Obdanix.MetaPiping.Conception.Pages
         {
             if (ParamsDatabaseConfig.InvokeReponse(1660))
             {
-                if (m_Selections == null)
+                if (m_SelectionController == null)
                 {
                     return;
                 }
 
                 // Each textbox tooltip shows the current length unit label, so entries are read in
                 // model display units.
-                MismatchTextbox.ToolTip = m_Selections.model.Units.GetUnitLabel(UNIT.Length);
-                FilletTextbox.ToolTip = m_Selections.model.Units.GetUnitLabel(UNIT.Length);
-                TMaxTextbox.ToolTip = m_Selections.model.Units.GetUnitLabel(UNIT.Length);
+                MismatchTextbox.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
+                FilletTextbox.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
+                TMaxTextbox.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
 
                 // The placeholder entry is always the first combo item, so a mixed joint type can
                 // still be selected and shown.
                 JointCombobox.Items.Clear();
-                JointCombobox.Items.Add(m_DeleteStr);
+                JointCombobox.Items.Add(m_MultipleValuesText);
 
                 List<string> connectionTypes;
 
                 // Without a spec material the joint list falls back to the steel family, matching
                 // the fallback used when enabling fields.
-                if (m_Specification.currentPipingValues.SpecMaterial != null)
+                if (m_SpecController.currentPipingValues.SpecMaterial != null)
                 {
-                    connectionTypes = ConnectionHelper.GetConnectionTypeTexts(m_Context, m_Specification.currentPipingValues.SpecMaterial.GetFamily(), true);
+                    connectionTypes = ConnectionHelper.GetConnectionTypeTexts(m_Application, m_SpecController.currentPipingValues.SpecMaterial.GetFamily(), true);
                 }
                 else
                 {
-                    connectionTypes = ConnectionHelper.GetConnectionTypeTexts(m_Context, MaterialFamily.Steel, true);
+                    connectionTypes = ConnectionHelper.GetConnectionTypeTexts(m_Application, MaterialFamily.Steel, true);
                 }
 
                 // Fill connection combobox
@@ -128,15 +128,15 @@ namespace Obdanix.MetaPiping.Conception.Pages
                 // handler both work on this list, not on the live selection.
                 m_Nodes.Clear();
 
-                foreach (object lObj in m_Selections.selectedList)
+                foreach (object lObj in m_SelectionController.selectedList)
                 {
                     Node node = lObj as Node;
 
                     // Nodes recognised as bend nodes or valve special nodes are left out, so they
                     // are neither shown nor changed by Modify.
-                    if (node != null && ModelHelper.IsNodeABendNode3(m_Selections.model, node) == null)
+                    if (node != null && ModelHelper.IsNodeABendNode3(m_SelectionController.model, node) == null)
                     {
-                        if (ModelHelper.IsNodeaValveSpecialNode(m_Selections.model, node) == null)
+                        if (ModelHelper.IsNodeaValveSpecialNode(m_SelectionController.model, node) == null)
                         {
                             m_Nodes.Add(node);
                         }
@@ -151,13 +151,13 @@ namespace Obdanix.MetaPiping.Conception.Pages
                     Node firstNode = m_Nodes[0];
 
                     // Get the first node's values
-                    string jointType = ConnectionHelper.GetConnectionTypeString(m_Context, firstNode.JointType);
+                    string jointType = ConnectionHelper.GetConnectionTypeString(m_Application, firstNode.JointType);
                     // Values are converted from MKS to display units and rounded to m_Decimals
                     // before comparing, so nodes that differ only beyond the shown precision count
                     // as equal.
-                    double mismatch = Math.Round(m_Selections.model.Units.ConvertFromMKS(UNIT.Length, firstNode.Mismatch), m_Decimals);
-                    double filletLength = Math.Round(m_Selections.model.Units.ConvertFromMKS(UNIT.Length, firstNode.FilletLength), m_Decimals);
-                    double tMax = Math.Round(m_Selections.model.Units.ConvertFromMKS(UNIT.Length, firstNode.TMax), m_Decimals);
+                    double mismatch = Math.Round(m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, firstNode.Mismatch), m_Decimals);
+                    double filletLength = Math.Round(m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, firstNode.FilletLength), m_Decimals);
+                    double tMax = Math.Round(m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, firstNode.TMax), m_Decimals);
 
                     bool jointTypeSame = true;
                     bool mismatchSame = true;
@@ -169,10 +169,10 @@ namespace Obdanix.MetaPiping.Conception.Pages
                     {
                         // Get node values
 
-                        string currentNodeJointType = ConnectionHelper.GetConnectionTypeString(m_Context, node.JointType);
-                        double currentNodeMismatch = Math.Round(m_Selections.model.Units.ConvertFromMKS(UNIT.Length, node.Mismatch), m_Decimals);
-                        double currentNodeFilletLength = Math.Round(m_Selections.model.Units.ConvertFromMKS(UNIT.Length, node.FilletLength), m_Decimals);
-                        double currentNodeTMax = Math.Round(m_Selections.model.Units.ConvertFromMKS(UNIT.Length, node.TMax), m_Decimals);
+                        string currentNodeJointType = ConnectionHelper.GetConnectionTypeString(m_Application, node.JointType);
+                        double currentNodeMismatch = Math.Round(m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, node.Mismatch), m_Decimals);
+                        double currentNodeFilletLength = Math.Round(m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, node.FilletLength), m_Decimals);
+                        double currentNodeTMax = Math.Round(m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, node.TMax), m_Decimals);
 
                         // Compare joint types
                         if (currentNodeJointType != jointType)
@@ -200,12 +200,12 @@ namespace Obdanix.MetaPiping.Conception.Pages
                     }
 
                     // Select combobox value
-                    JointCombobox.SelectedItem = jointTypeSame ? jointType : m_DeleteStr;
+                    JointCombobox.SelectedItem = jointTypeSame ? jointType : m_MultipleValuesText;
 
                     // Fill textbox values
-                    MismatchTextbox.Text = mismatchSame ? mismatch.ToString() : m_DeleteStr;
-                    FilletTextbox.Text = filletLengthSame ? filletLength.ToString() : m_DeleteStr;
-                    TMaxTextbox.Text = tMaxSame ? tMax.ToString() : m_DeleteStr;
+                    MismatchTextbox.Text = mismatchSame ? mismatch.ToString() : m_MultipleValuesText;
+                    FilletTextbox.Text = filletLengthSame ? filletLength.ToString() : m_MultipleValuesText;
+                    TMaxTextbox.Text = tMaxSame ? tMax.ToString() : m_MultipleValuesText;
                 }
             }
         }
@@ -221,38 +221,38 @@ namespace Obdanix.MetaPiping.Conception.Pages
             {
                 // Modify runs only when no field still holds the placeholder; otherwise a
                 // translated message is shown and nothing is changed.
-                if ((string)JointCombobox.SelectedItem != m_DeleteStr &&
-                    MismatchTextbox.Text != m_DeleteStr &&
-                    FilletTextbox.Text != m_DeleteStr &&
-                    TMaxTextbox.Text != m_DeleteStr)
+                if ((string)JointCombobox.SelectedItem != m_MultipleValuesText &&
+                    MismatchTextbox.Text != m_MultipleValuesText &&
+                    FilletTextbox.Text != m_MultipleValuesText &&
+                    TMaxTextbox.Text != m_MultipleValuesText)
                 {
                     // Get values from page
-                    JointType jointType = ConnectionHelper.GetConnectionTypeFromString(m_Context, (string)JointCombobox.SelectedItem);
+                    JointType jointType = ConnectionHelper.GetConnectionTypeFromString(m_Application, (string)JointCombobox.SelectedItem);
 
                     // Text is converted to MKS and then rounded to m_Decimals, so the rounding
                     // applies to the stored MKS value rather than the displayed one.
-                    double mismatch = Math.Round(m_Selections.model.Units.ConvertToMKS(UNIT.Length, MismatchTextbox.Text), m_Decimals);
-                    double fillet = Math.Round(m_Selections.model.Units.ConvertToMKS(UNIT.Length, FilletTextbox.Text), m_Decimals);
-                    double tMax = Math.Round(m_Selections.model.Units.ConvertToMKS(UNIT.Length, TMaxTextbox.Text), m_Decimals);
+                    double mismatch = Math.Round(m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, MismatchTextbox.Text), m_Decimals);
+                    double fillet = Math.Round(m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, FilletTextbox.Text), m_Decimals);
+                    double tMax = Math.Round(m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, TMaxTextbox.Text), m_Decimals);
 
                     // Execute command
-                    SetEndConditionCommand endCondition = new SetEndConditionCommand(m_Selections.model, jointType, mismatch, fillet, tMax, m_Nodes);
+                    SetEndConditionCommand endCondition = new SetEndConditionCommand(m_SelectionController.model, jointType, mismatch, fillet, tMax, m_Nodes);
                     // The change goes through the command controller so it can be undone as one
                     // command covering all collected nodes.
-                    m_Controller.AddCommand(endCondition);
+                    m_CommandController.AddCommand(endCondition);
 
                     // Notify
-                    m_Callback.FillProperties(PropertyType.EndConditions);
+                    m_PropertyPageController.FillProperties(PropertyType.EndConditions);
 
                     // The selection is cleared after the command and the plugins are then told, so
                     // every page refreshes from an empty selection.
-                    m_Selections.UnselectList();
+                    m_SelectionController.UnselectList();
 
-                    m_Selections.NotifyAllPluginsFromSelectionChanged();
+                    m_SelectionController.NotifyAllPluginsFromSelectionChanged();
                 }
                 else
                 {
-                    System.Windows.MessageBox.Show(m_Context.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2936)));
+                    System.Windows.MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2936)));
                 }
             }
         }
@@ -270,14 +270,14 @@ namespace Obdanix.MetaPiping.Conception.Pages
             {
                 // Fields stay enabled only for a real joint type with at least one node; the
                 // placeholder or an empty node list turns all three off.
-                if (m_Nodes.Count > 0 && (string)JointCombobox.SelectedItem != m_DeleteStr)
+                if (m_Nodes.Count > 0 && (string)JointCombobox.SelectedItem != m_MultipleValuesText)
                 {
                     Node firstNode = m_Nodes[0];
                     MaterialFamily materialFamily;
 
-                    if (m_Specification.currentPipingValues.SpecMaterial != null)
+                    if (m_SpecController.currentPipingValues.SpecMaterial != null)
                     {
-                        materialFamily = m_Specification.currentPipingValues.SpecMaterial.GetFamily();
+                        materialFamily = m_SpecController.currentPipingValues.SpecMaterial.GetFamily();
                     }
                     else
                     {
@@ -289,11 +289,11 @@ namespace Obdanix.MetaPiping.Conception.Pages
                     if (firstNode != null && firstNode.Elements.Count > 0)
                     {
                         // Get material family of the first node
-                        materialFamily = m_Specification.GetMaterialFamily(firstNode.Elements[0].Material);
+                        materialFamily = m_SpecController.GetMaterialFamily(firstNode.Elements[0].Material);
                     }
 
                     // Get selected joint type
-                    JointType jointType = ConnectionHelper.GetConnectionTypeFromString(m_Context, (string)JointCombobox.SelectedItem);
+                    JointType jointType = ConnectionHelper.GetConnectionTypeFromString(m_Application, (string)JointCombobox.SelectedItem);
 
                     // Mismatch enabled state
                     MismatchTextbox.IsEnabled = ConnectionHelper.IsMismatchEnabled(jointType, materialFamily);
