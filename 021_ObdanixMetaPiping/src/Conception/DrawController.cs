@@ -55,7 +55,7 @@ namespace Obdanix.MetaPiping.Conception
 
         IObdanixApplication app;
 
-        bool isVerticalGetCoordinates; 
+        bool isYVertical; 
 
         Point pointerPosition;
         DrawLineColor operationColor;
@@ -65,15 +65,15 @@ namespace Obdanix.MetaPiping.Conception
         public PlaneDirection currentWorkplaneDirection = PlaneDirection.NoPlane;
         
 
-        bool invokeOrbit;
+        bool isOrbiting;
         int ArrowSize = 500;
         Mesh originArrow = null;
         Transformation trans = new Transformation();
-        private Transformation bringTrans;
+        private Transformation workplaneTransformation;
         List<Point2D> directionStates = new List<Point2D>();
-        int state;
-        double u;
-        double v;
+        int snappedAngle;
+        double snappedAngleX;
+        double snappedAngleY;
         Node measurePoint = null;
 
         bool measureX = false;
@@ -109,9 +109,9 @@ namespace Obdanix.MetaPiping.Conception
             coloredLines = null;
 
 
-            // isVerticalGetCoordinates is true when Y, not Z, is the vertical axis; the plane and
+            // isYVertical is true when Y, not Z, is the vertical axis; the plane and
             // snap code picks axes by this flag.
-            isVerticalGetCoordinates = !model.ZVertical;
+            isYVertical = !model.ZVertical;
         }
 
         /// <summary>
@@ -270,7 +270,7 @@ namespace Obdanix.MetaPiping.Conception
                 // horizontal axis while verticalPlane holds X and the vertical axis.
                 x2 = x1 + 1;
 
-                if (isVerticalGetCoordinates)
+                if (isYVertical)
                 {
                     y3 = y1 + 1;
                 }
@@ -286,7 +286,7 @@ namespace Obdanix.MetaPiping.Conception
             {
                 x2 = x1 + 1;
 
-                if (isVerticalGetCoordinates)
+                if (isYVertical)
                 {
                     z3 = z1 + 1;
                     y4 = y1 + 1;
@@ -310,7 +310,7 @@ namespace Obdanix.MetaPiping.Conception
 
                 x3 = x2;
 
-                if (isVerticalGetCoordinates)
+                if (isYVertical)
                 {
                     // A pipe running exactly along the vertical axis would make the second
                     // in-plane point collinear with the first two, so a horizontal X offset is
@@ -363,14 +363,14 @@ namespace Obdanix.MetaPiping.Conception
                 // second component is -Z, so the angle is measured in the X/-Z plane that the
                 // AxisY rotation turns in.
                 angle = Obdanix.Helper.Geometry.GetTrigonometricAngle(currentPipingValues.PipeDirection.X,
-                    isVerticalGetCoordinates ? -currentPipingValues.PipeDirection.Z : currentPipingValues.PipeDirection.Y);
+                    isYVertical ? -currentPipingValues.PipeDirection.Z : currentPipingValues.PipeDirection.Y);
             }
             else
             {
                 angle = 0;
             }
 
-            if (isVerticalGetCoordinates)
+            if (isYVertical)
             {
                 if (dir == PlaneDirection.Horizontal)
                 {
@@ -399,13 +399,13 @@ namespace Obdanix.MetaPiping.Conception
             // Order matters: rotate to the pipe heading about the plane normal, then tilt to the
             // working plane, then move to the start point. Swapping the factors would rotate
             // around the world origin instead.
-            bringTrans = translation * rotation * currentRotation;
+            workplaneTransformation = translation * rotation * currentRotation;
             // Keeps the inverse of the placement so the next call can return the arrow to its
             // local frame first.
-            trans = (Transformation)bringTrans.Clone();
+            trans = (Transformation)workplaneTransformation.Clone();
             trans.Invert();
 
-            originArrow.TransformBy(bringTrans);
+            originArrow.TransformBy(workplaneTransformation);
 
             if (MainScene != null)
             {
@@ -435,7 +435,7 @@ namespace Obdanix.MetaPiping.Conception
             currentPipingValues.PipeDirection = null;
 
             // -1 means no angle snap label is shown.
-            state = -1;
+            snappedAngle = -1;
             measurePoint = null;
             measureX = false;
             measureY = false;
@@ -524,7 +524,7 @@ namespace Obdanix.MetaPiping.Conception
             {
                 pointerPosition = RenderContextUtility.ConvertPoint(Scene.GetMousePosition(e));
 
-                invokeOrbit = (e.MiddleButton == MouseButtonState.Pressed);
+                isOrbiting = (e.MiddleButton == MouseButtonState.Pressed);
 
             }
 
@@ -613,7 +613,7 @@ namespace Obdanix.MetaPiping.Conception
 
             if (drawController.currentTool == DrawTool.Pipe && startPoint != null && currentPoint != null && currentVerticalPoint != null)
             {
-                if (focusedControl != null && !invokeOrbit)
+                if (focusedControl != null && !isOrbiting)
                 {
                     if (!focusedControl.IsFocused)
                     {
@@ -624,7 +624,7 @@ namespace Obdanix.MetaPiping.Conception
 
                 // Nearest node on screen within 40 scaled pixels becomes the measure target; the
                 // first node in model order wins, not the closest.
-                nodeCandidate = RunVisitor(Scene, pointerPosition);
+                nodeCandidate = FindNodeNearPointer(Scene, pointerPosition);
 
                 if (nodeCandidate != null && nodeCandidate != measurePoint)
                 {
@@ -643,7 +643,7 @@ namespace Obdanix.MetaPiping.Conception
 
                 // May move currentPoint onto an axis, angle step or pipe line, so the distance
                 // below and the rubber band line use the snapped point.
-                CancelVisitor(Scene, pointerPosition, ref currentPoint, currentVerticalPoint);
+                SnapPointerToDirections(Scene, pointerPosition, ref currentPoint, currentVerticalPoint);
 
                 currentPipingValues.DistanceFromStart = startPoint.DistanceTo(currentPoint);
 
@@ -662,7 +662,7 @@ namespace Obdanix.MetaPiping.Conception
                 pList.Add(p1);
                 pList.Add(p);
 
-                IncludeVisitor(e.RenderContext);
+                SetOperationColor(e.RenderContext);
 
                 e.RenderContext.DrawLines(pList.ToArray());
 
@@ -741,22 +741,22 @@ namespace Obdanix.MetaPiping.Conception
             }
 
 
-            // state is the snapped angle in degrees, or -1 when no angle step matched; u and v
-            // hold where to draw its label.
-            if (state != -1)
+            // snappedAngle is in degrees, or -1 when no angle step matched; snappedAngleX and
+            // snappedAngleY hold where to draw its label.
+            if (snappedAngle != -1)
             {
                 string tText;
 
 
-                tText = string.Format(Resources.te_StageFormat, state);
-                ((Design3D)Scene).Draw3DText((int)u, (int)v, tText, new Font(Resources.fo_ez, 8.25f), Color.Green, System.Drawing.ContentAlignment.BottomLeft);
+                tText = string.Format(Resources.te_StageFormat, snappedAngle);
+                ((Design3D)Scene).Draw3DText((int)snappedAngleX, (int)snappedAngleY, tText, new Font(Resources.fo_ez, 8.25f), Color.Green, System.Drawing.ContentAlignment.BottomLeft);
             }
 
         }
 
-        #region run visitor
+        #region find node near pointer
 
-        Node RunVisitor(Design e, Point q)
+        Node FindNodeNearPointer(Design scene, Point mousePosition)
         {
             Point3D rayPoint;
 
@@ -764,13 +764,13 @@ namespace Obdanix.MetaPiping.Conception
 
             Point3D testPoint;
 
-            pa = e.Size;
+            pa = scene.Size;
             // Same Y flip as in the snap test, so hit testing matches screen coordinates.
-            rayPoint = new Point3D(q.X, pa.Height - q.Y, 0);
+            rayPoint = new Point3D(mousePosition.X, pa.Height - mousePosition.Y, 0);
 
             foreach (var item in model.Nodes)
             {
-                testPoint = e.WorldToScreen(item.Coor.X, item.Coor.Y, item.Coor.Z);
+                testPoint = scene.WorldToScreen(item.Coor.X, item.Coor.Y, item.Coor.Z);
                 testPoint.Z = 0;
 
                 if (testPoint.DistanceTo(rayPoint) < 40 * drawController.ScreenScale)
@@ -785,26 +785,26 @@ namespace Obdanix.MetaPiping.Conception
 
         #endregion
 
-        #region include visitor
+        #region set operation color
 
-        void IncludeVisitor(RenderContextBase e)
+        void SetOperationColor(RenderContextBase renderContext)
         {
             switch (operationColor)
             {
                 case DrawLineColor.Red:
-                    e.SetColorWireframe(Color.Red);
+                    renderContext.SetColorWireframe(Color.Red);
                     break;
                 case DrawLineColor.Green:
-                    e.SetColorWireframe(Color.LimeGreen);
+                    renderContext.SetColorWireframe(Color.LimeGreen);
                     break;
                 case DrawLineColor.Blue:
-                    e.SetColorWireframe(Color.Blue);
+                    renderContext.SetColorWireframe(Color.Blue);
                     break;
                 case DrawLineColor.Black:
-                    e.SetColorWireframe(Color.Black);
+                    renderContext.SetColorWireframe(Color.Black);
                     break;
                 case DrawLineColor.Fuchsia:
-                    e.SetColorWireframe(Color.Fuchsia);
+                    renderContext.SetColorWireframe(Color.Fuchsia);
                     break;
                 default:
                     break;
@@ -813,9 +813,9 @@ namespace Obdanix.MetaPiping.Conception
 
         #endregion
 
-        #region cancel visitor
+        #region snap pointer to directions
 
-        void CancelVisitor(Design e, Point q, ref Point3D pmpointer, Point3D pppointer)
+        void SnapPointerToDirections(Design scene, Point mousePosition, ref Point3D pmpointer, Point3D pppointer)
         {
             Point3D r;
 
@@ -835,15 +835,15 @@ namespace Obdanix.MetaPiping.Conception
 
             // Snap results are recomputed on every overlay frame, so stale state, measure flags
             // and color are cleared first.
-            state = -1;
+            snappedAngle = -1;
             measureX = false;
             measureY = false;
             measureZ = false;
 
-            pa = e.Size;
+            pa = scene.Size;
             // Screen coordinates from WPF grow downward while WorldToScreen grows upward, so Y is
             // flipped against the viewport height before any distance test.
-            r = new Point3D(q.X, pa.Height - q.Y, 0);
+            r = new Point3D(mousePosition.X, pa.Height - mousePosition.Y, 0);
 
             operationColor = DrawLineColor.Black;
 
@@ -852,7 +852,7 @@ namespace Obdanix.MetaPiping.Conception
 
             pX = pmpointer.ProjectTo(segX);
 
-            tPoint = e.WorldToScreen(pX);
+            tPoint = scene.WorldToScreen(pX);
             tPoint.Z = 0;
 
             // Axis tests run in priority order X, Y, Z and return on the first hit within 40
@@ -884,7 +884,7 @@ namespace Obdanix.MetaPiping.Conception
             // The Y and Z snaps project different cursor points depending on which axis is
             // vertical: the one along the vertical axis uses the point on verticalPlane, since the
             // cursor on the horizontal workPlane cannot move along it.
-            if (isVerticalGetCoordinates)
+            if (isYVertical)
             {
                 pY = pppointer.ProjectTo(segY);
             }
@@ -893,7 +893,7 @@ namespace Obdanix.MetaPiping.Conception
                 pY = pmpointer.ProjectTo(segY);
             }
 
-            tPoint = e.WorldToScreen(pY);
+            tPoint = scene.WorldToScreen(pY);
             tPoint.Z = 0;
 
             if (tPoint.DistanceTo(r) < 40 * drawController.ScreenScale)
@@ -919,7 +919,7 @@ namespace Obdanix.MetaPiping.Conception
             //Z axis
             segZ = new Segment3D(startPoint.X, startPoint.Y, startPoint.Z, startPoint.X, startPoint.Y, startPoint.Z + 10.0);
 
-            if (isVerticalGetCoordinates)
+            if (isYVertical)
             {
                 pZ = pmpointer.ProjectTo(segZ);
             }
@@ -928,7 +928,7 @@ namespace Obdanix.MetaPiping.Conception
                 pZ = pppointer.ProjectTo(segZ);
             }
 
-            tPoint = e.WorldToScreen(pZ);
+            tPoint = scene.WorldToScreen(pZ);
             tPoint.Z = 0;
 
             if (tPoint.DistanceTo(r) < 40 * drawController.ScreenScale)
@@ -951,7 +951,7 @@ namespace Obdanix.MetaPiping.Conception
             }
 
             //direction states around the start point
-            if (bringTrans != null && currentWorkplaneDirection != PlaneDirection.NoPlane)
+            if (workplaneTransformation != null && currentWorkplaneDirection != PlaneDirection.NoPlane)
             {
                 stateOffset = -1;
                 measureDenom = directionStates.Count;
@@ -962,12 +962,12 @@ namespace Obdanix.MetaPiping.Conception
                     stateOffset++;
 
                     testPoint = new Point3D(item.X, item.Y, 0);
-                    // Direction states live in the arrow's local frame; bringTrans places them at
+                    // Direction states live in the arrow's local frame; workplaneTransformation places them at
                     // the start point, rotated to the working plane and the pipe heading, so they
                     // follow the current workplane.
-                    testPoint.TransformBy(bringTrans);
+                    testPoint.TransformBy(workplaneTransformation);
 
-                    tPoint = e.WorldToScreen(testPoint);
+                    tPoint = scene.WorldToScreen(testPoint);
                     tPoint.Z = 0;
 
                     if (tPoint.DistanceTo(r) < 40 * drawController.ScreenScale)
@@ -981,10 +981,10 @@ namespace Obdanix.MetaPiping.Conception
                         // Converts the matched index to degrees: with 72 states, 360 / 72 = 5, so
                         // index 9 reports 45. Integer division means this only stays exact while
                         // the count divides 360.
-                        state = stateOffset * (360 / measureDenom);
+                        snappedAngle = stateOffset * (360 / measureDenom);
 
-                        u = tPoint.X;
-                        v = tPoint.Y;
+                        snappedAngleX = tPoint.X;
+                        snappedAngleY = tPoint.Y;
 
                         break;
                     }
@@ -1001,7 +1001,7 @@ namespace Obdanix.MetaPiping.Conception
                 // Uses the verticalPlane point, which contains the pipe direction when one is set.
                 pResult = pppointer.ProjectTo(currentSeg);
 
-                tPoint = e.WorldToScreen(pResult);
+                tPoint = scene.WorldToScreen(pResult);
 
                 tPoint.Z = 0;
 
