@@ -85,7 +85,7 @@ namespace Obdanix.MetaPiping.Pages
         private double attributeInsertionFrameHeightMemory;
         private double attributeSection1FrameHeightMemory;
         private double attributeNextNodeFrameHeightMemory;
-        private bool attributeDispatcher;
+        private bool attributeIsActive;
         private double attributeSearchFrameHeightMemory;
 
         private Node attributeDeviationNode;
@@ -171,7 +171,7 @@ namespace Obdanix.MetaPiping.Pages
 
         public void InitializePage()
         {
-            attributeDispatcher = true;
+            attributeIsActive = true;
             m_ReducerPage.UserLength.SelectionChanged += UserLength_SelectionChanged;
 
             m_ReducerPage.InitializePage();
@@ -186,7 +186,7 @@ namespace Obdanix.MetaPiping.Pages
 
         public void FinalizePage()
         {
-            attributeDispatcher = false;
+            attributeIsActive = false;
             m_ReducerPage.UserLength.SelectionChanged -= UserLength_SelectionChanged;
 
             if (attributeRegenerateLocalX)
@@ -210,7 +210,7 @@ namespace Obdanix.MetaPiping.Pages
             if (attributeSelectionController == null)
                 return;
 
-            if (!attributeDispatcher)
+            if (!attributeIsActive)
                 return;
 
             if ((attributeSpecificationController == null) ||
@@ -843,7 +843,7 @@ namespace Obdanix.MetaPiping.Pages
             if (this.attributeDrawController == null)
                 return;
 
-            if (!attributeDispatcher)
+            if (!attributeIsActive)
                 return;
 
             this.m_OrientationPage.DrawOverlay(aScene, null, attributeDrawController.AxisZ);
@@ -878,7 +878,7 @@ namespace Obdanix.MetaPiping.Pages
         }
         public void MouseDownWithSelection(Object aSelectedObject)
         {
-            if (attributeDispatcher)
+            if (attributeIsActive)
                 this.m_OrientationPage.MouseDownWithSelection(aSelectedObject);
         }
 
