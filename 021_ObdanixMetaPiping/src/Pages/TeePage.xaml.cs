@@ -119,15 +119,15 @@ namespace Obdanix.MetaPiping.Pages
 
             NodeTeeStatus = ModelHelper.GetNodeTeeStatus(m_SelectionController.model, node, out Tee);
 
-            // The list has to be rebuilt for this tee's material before CollectPool computes an
+            // The list has to be rebuilt for this tee's material before GetTeeTypeIndex computes an
             // index into it.
-            SortPool(Tee);
+            FillTeeTypes(Tee);
 
             if (NodeTeeStatus == NodeTeeStatus.Tee)
             {
                 // SelectedIndex is set before the text boxes are filled, because the change
                 // handler clears them.
-                TeeType.SelectedIndex = CollectPool(Tee, Tee.Type);
+                TeeType.SelectedIndex = GetTeeTypeIndex(Tee, Tee.Type);
 
                 // Model values are stored in base units and converted to display units here.
                 TN.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, Tee.TN, 20, false);
@@ -148,7 +148,7 @@ namespace Obdanix.MetaPiping.Pages
             else if (NodeTeeStatus == NodeTeeStatus.ThreePipesRegular)
             {
                 // A new tee defaults to a welding tee.
-                TeeType.SelectedIndex = CollectPool(Tee, Obdanix.MetaPiping.Core.TeeType.WeldingTee);
+                TeeType.SelectedIndex = GetTeeTypeIndex(Tee, Obdanix.MetaPiping.Core.TeeType.WeldingTee);
 
                 m_SpecificationController.InitializeSelectionSpecificationOfElement(Tee.Run1, null, 0);
                 PipeGroupModel pipeGroup = m_SpecificationController.GetPipeGroupByDimensions(Tee.Run1.Section.Diameter, Tee.Run1.Section.Thickness, true);
@@ -176,7 +176,7 @@ namespace Obdanix.MetaPiping.Pages
                                 // change handler would otherwise erase these values. These
                                 // specification values are shown as stored, with no unit
                                 // conversion.
-                                TeeType.SelectedIndex = CollectPool(Tee, existingTee.Type);
+                                TeeType.SelectedIndex = GetTeeTypeIndex(Tee, existingTee.Type);
                                 TN.Text = existingTee.TN_TB_Y.ToString();
                                 RP.Text = existingTee.RP.ToString();
                                 PD.Text = existingTee.PD.ToString();
@@ -198,7 +198,7 @@ namespace Obdanix.MetaPiping.Pages
                                 // specification gives the collector and branch lengths.
                                 if (m_SpecificationController.WeldingTeeExists(dn, dn2, out collectorLength, out branchLength, out limitLength))
                                 {
-                                    TeeType.SelectedIndex = CollectPool(Tee, Obdanix.MetaPiping.Core.TeeType.WeldingTee);
+                                    TeeType.SelectedIndex = GetTeeTypeIndex(Tee, Obdanix.MetaPiping.Core.TeeType.WeldingTee);
                                     CL.Text = collectorLength.ToString();
                                     BL.Text = branchLength.ToString();
                                     ChkVar.IsChecked = false;
@@ -212,17 +212,17 @@ namespace Obdanix.MetaPiping.Pages
             {
                 // Other tee statuses default to an unreinforced fabricated tee. The type can be
                 // changed only when both ends are weld ends.
-                TeeType.SelectedIndex = CollectPool(Tee, Obdanix.MetaPiping.Core.TeeType.Fabricated);
+                TeeType.SelectedIndex = GetTeeTypeIndex(Tee, Obdanix.MetaPiping.Core.TeeType.Fabricated);
                 TeeType.IsEnabled = (NodeTeeStatus == NodeTeeStatus.ThreePipesRegular);
             }
         }
 
         /// <summary>
-        /// Builds the combo list in a fixed order, and that order is a contract. CollectPool casts
+        /// Builds the combo list in a fixed order, and that order is a contract. GetTeeTypeIndex casts
         /// a TeeType to an int to get a list index, and PublishPool switches on the index. Both
         /// only line up when the items are added in enum order.
         /// </summary>
-        private void SortPool(Tee tee)
+        private void FillTeeTypes(Tee tee)
         {
             // When this returns true, the list is left as it was.
             if (ParamsDatabaseConfig.InvokeReponse(1116))
@@ -236,20 +236,20 @@ namespace Obdanix.MetaPiping.Pages
 
             MaterialType pairMaterial = ModelHelper.GetTeeMaterialType(tee, m_SpecificationController.currentPipingValues.SpecMaterial);
 
-            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.WeldingTee);
+            AddTeeTypeItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.WeldingTee);
 
             // Polyethylene gets only two entries: WeldingTee at index 0 and
             // UnreinforcedFabricatedTee at index 1.
             if (pairMaterial == MaterialType.HDPE)
             {
-                AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.Fabricated);
+                AddTeeTypeItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.Fabricated);
                 return;
             }
 
-            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.WeldingTee);
-            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.Fabricated);
-            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.FabricatedReinfXsBranch);
-            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.ExtrudedOutlet);
+            AddTeeTypeItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.WeldingTee);
+            AddTeeTypeItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.Fabricated);
+            AddTeeTypeItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.FabricatedReinfXsBranch);
+            AddTeeTypeItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.ExtrudedOutlet);
 
             // GRP stops after ExtrudedTee, so its list holds indexes 0 to 4.
             if (pairMaterial == MaterialType.Composite)
@@ -257,26 +257,26 @@ namespace Obdanix.MetaPiping.Pages
                 return;
             }
 
-            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.Weldolet);
-            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.SweepoletFlush);
-            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.BranchConnection);
-            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.WeldedInContourInsert);
-            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.ExtrudedOutlet);
-            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.ForgedTee);
-            AddPoolItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.SocketWeldTee);
+            AddTeeTypeItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.Weldolet);
+            AddTeeTypeItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.SweepoletFlush);
+            AddTeeTypeItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.BranchConnection);
+            AddTeeTypeItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.WeldedInContourInsert);
+            AddTeeTypeItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.ExtrudedOutlet);
+            AddTeeTypeItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.ForgedTee);
+            AddTeeTypeItem(pairMaterial, Obdanix.MetaPiping.Core.TeeType.SocketWeldTee);
         }
 
-        private void AddPoolItem(MaterialType material, TeeType type)
+        private void AddTeeTypeItem(MaterialType material, TeeType type)
         {
             TeeType.Items.Add(new ComboBoxItem() { Content = ModelHelper.GetTeeTypeTranslatedText(m_Application, material, type), Tag = type });
         }
 
         /// <summary>
-        /// Returns the combo index for a tee type, given the list that SortPool built for the same
+        /// Returns the combo index for a tee type, given the list that FillTeeTypes built for the same
         /// material. For polyethylene, any type other than WeldingTee maps to 1. For example,
         /// ExtrudedTee gives 1 there but gives its enum value for other materials.
         /// </summary>
-        private int CollectPool(Tee tee, TeeType reference)
+        private int GetTeeTypeIndex(Tee tee, TeeType reference)
         {
             MaterialType pairMaterial = ModelHelper.GetTeeMaterialType(tee, m_SpecificationController.currentPipingValues.SpecMaterial);
 
