@@ -34,7 +34,7 @@ namespace Obdanix.MetaPiping.Pages
             MessageFrame.NavigationService.Navigate(messagePage);
             orientationPage = new OrientationPage(null);
             OrientationFrame.NavigationService.Navigate(orientationPage);
-            insertionPage = new InsertionPage(RegisterReader);
+            insertionPage = new InsertionPage(InsertFlangeAtNode);
             InsertionFrame.NavigationService.Navigate(insertionPage);
             localXPage = new LocalXPage();
             LocalXFrame.NavigationService.Navigate(localXPage);
@@ -69,12 +69,12 @@ namespace Obdanix.MetaPiping.Pages
         private NextNodePage nextNodePage;
         private LabelPage labelPage;
 
-        private devDept.Geometry.Point3D hovNod = new devDept.Geometry.Point3D();
-        private Vector3D hovNodVector = new Vector3D();
+        private devDept.Geometry.Point3D selectedNodeCoordinates = new devDept.Geometry.Point3D();
+        private Vector3D nodeDirection = new Vector3D();
         private bool error = false;
         private double orientationHeight, insertionHeight, panelHeight, sectionHeight, nextNodeHeight;
         private bool initialize = false;
-        private Node _configurationNode = null;
+        private Node _selectedNode = null;
 
         #region
         public void SetApplication(IObdanixApplication application)
@@ -188,14 +188,14 @@ namespace Obdanix.MetaPiping.Pages
 
             // All per-selection state is cleared first so that nothing from the previous node or
             // flange leaks into the new one.
-            _configurationNode = null;
+            _selectedNode = null;
             error = false;
-            hovNod.X = 0;
-            hovNod.Y = 0;
-            hovNod.Z = 0;
-            hovNodVector.X = 0;
-            hovNodVector.Y = 0;
-            hovNodVector.Z = 0;
+            selectedNodeCoordinates.X = 0;
+            selectedNodeCoordinates.Y = 0;
+            selectedNodeCoordinates.Z = 0;
+            nodeDirection.X = 0;
+            nodeDirection.Y = 0;
+            nodeDirection.Z = 0;
             SectionFrame.Height = 0;
             NextNodeFrame.Height = 0;
             titlePage.ShowDatabaseButton(false);
@@ -203,7 +203,7 @@ namespace Obdanix.MetaPiping.Pages
             ButtonFrame.Height = 55;
             // The insert check box is hidden by default and shown again only by the node branches
             // below.
-            StartReader(false);
+            SetInsertVisible(false);
 
             if (selectionController.selectedList.Count == 1)
             {
@@ -228,11 +228,11 @@ namespace Obdanix.MetaPiping.Pages
 
                 if (selectionController.selectedList[0] is Node node)
                 {
-                    _configurationNode = node;
-                    hovNod.X = node.Coor.X;
-                    hovNod.Y = node.Coor.Y;
-                    hovNod.Z = node.Coor.Z;
-                    ModelHelper.CalculateDirection(node, ref hovNodVector, null);
+                    _selectedNode = node;
+                    selectedNodeCoordinates.X = node.Coor.X;
+                    selectedNodeCoordinates.Y = node.Coor.Y;
+                    selectedNodeCoordinates.Z = node.Coor.Z;
+                    ModelHelper.CalculateDirection(node, ref nodeDirection, null);
 
                     // A node with one element that is neither a valve special node nor a bend node
                     // is a free pipe end, where the flange can be extended with a chosen
@@ -242,7 +242,7 @@ namespace Obdanix.MetaPiping.Pages
                         orientationPage.InitializePage(node.Coor.X, node.Coor.Y, node.Coor.Z, false);
                         OrientationFrame.Height = orientationHeight;
                         orientationPage.SetActive(true);
-                        StartReader(true);
+                        SetInsertVisible(true);
                         ChkInsert.IsChecked = true;
                         InstantiateReader(null, null);
                         NextNodeFrame.Height = nextNodeHeight;
@@ -251,7 +251,7 @@ namespace Obdanix.MetaPiping.Pages
                     {
                         ButtonFrame.Height = 0;
                         ButtonFrame.Visibility = Visibility.Hidden;
-                        StartReader(true);
+                        SetInsertVisible(true);
                         // A two-element node sits inside a run, so the button row is hidden and
                         // the flange is placed through the insertion page instead of the Create
                         // button.
@@ -261,7 +261,7 @@ namespace Obdanix.MetaPiping.Pages
                     }
                     else
                     {
-                        StartReader(false);
+                        SetInsertVisible(false);
                         ChkInsert.IsChecked = false;
                         InstantiateReader(null, null);
                         Length.IsEnabled = false;
@@ -325,7 +325,7 @@ namespace Obdanix.MetaPiping.Pages
                 // The arrow starts one direction vector away from the selected node and points
                 // back at it, showing where a flange at this end will extend.
                 if (error)
-                    drawController.DrawArrowOverlay(hovNod.X + hovNodVector.X, hovNod.Y + hovNodVector.Y, hovNod.Z + hovNodVector.Z, hovNod.X, hovNod.Y, hovNod.Z, System.Drawing.Color.Blue, 1.0f, 0.25); //node
+                    drawController.DrawArrowOverlay(selectedNodeCoordinates.X + nodeDirection.X, selectedNodeCoordinates.Y + nodeDirection.Y, selectedNodeCoordinates.Z + nodeDirection.Z, selectedNodeCoordinates.X, selectedNodeCoordinates.Y, selectedNodeCoordinates.Z, System.Drawing.Color.Blue, 1.0f, 0.25); //node
 
                 // When no section is chosen, the outline is drawn from the outside diameter and
                 // thickness of the current specification pipe.
@@ -373,7 +373,7 @@ namespace Obdanix.MetaPiping.Pages
         /// Creates a flange toward a given next node with an explicit offset; it shares the
         /// property gathering of the Create handler.
         /// </summary>
-        private void DestroyReader (double dx, double dy, double dz, Node nextNode)
+        private void CreateFlangeToNode (double dx, double dy, double dz, Node nextNode)
         {
             Node n = null;
             double m, D, d, thi, lx, ly, lz, edia, ethi;
@@ -488,7 +488,7 @@ namespace Obdanix.MetaPiping.Pages
 
                     // The end offset is the node direction scaled by the length, so a unit
                     // direction (1, 0, 0) and a length of 0.5 m give an offset of (0.5, 0, 0).
-                    afc = new AddFlangeCommand (selectionController.model, n, null, hovNodVector.X * l, hovNodVector.Y * l, hovNodVector.Z * l, lx, ly, lz, minOU, m, D, d, thi, specController.currentPipingValues, -1);
+                    afc = new AddFlangeCommand (selectionController.model, n, null, nodeDirection.X * l, nodeDirection.Y * l, nodeDirection.Z * l, lx, ly, lz, minOU, m, D, d, thi, specController.currentPipingValues, -1);
                     commandController.AddCommand(afc);
                     selectionController.UnselectList();
                     selectionController.NotifyAllPluginsFromSelectionChanged();
@@ -585,7 +585,7 @@ namespace Obdanix.MetaPiping.Pages
         /// <summary>
         /// Inserts a flange into a run at the selected node; the insert mode comes from the caller.
         /// </summary>
-        private void RegisterReader(InsertMode iMode)
+        private void InsertFlangeAtNode(InsertMode iMode)
         {
             Node n = null;
             double mi, le, oth, di, fth, lx, ly, lz, edia, ethi;
@@ -653,7 +653,7 @@ namespace Obdanix.MetaPiping.Pages
         /// Fills the inputs from the piping library of the current specification for the nominal
         /// diameter in use.
         /// </summary>
-        private void CustomizeReader (object sender)
+        private void FillFromPipingLibrary (object sender)
         {
             UNITSYSTEM us = default(UNITSYSTEM);
             string spec, DN;
@@ -700,9 +700,9 @@ namespace Obdanix.MetaPiping.Pages
         /// The flag chooses whether the insert check box and its caption are shown; hidden keeps
         /// their layout space.
         /// </summary>
-        private void StartReader (bool hide)
+        private void SetInsertVisible (bool visible)
         {
-            InsertText.Visibility = hide ? Visibility.Visible : Visibility.Hidden;
+            InsertText.Visibility = visible ? Visibility.Visible : Visibility.Hidden;
             ChkInsert.Visibility = InsertText.Visibility;
         }
         /// <summary>
@@ -711,9 +711,9 @@ namespace Obdanix.MetaPiping.Pages
         /// </summary>
         private void InstantiateReader (object e, RoutedEventArgs q)
         {
-            if (_configurationNode != null)
+            if (_selectedNode != null)
             {
-                ReadReader(ChkInsert.IsChecked.Value);
+                SetInsertMode(ChkInsert.IsChecked.Value);
             }
             else
                 return;
@@ -722,7 +722,7 @@ namespace Obdanix.MetaPiping.Pages
         /// Switches between placing the flange along the existing direction and choosing an
         /// orientation at the node.
         /// </summary>
-        private void ReadReader(bool insert)
+        private void SetInsertMode(bool insert)
         {
             Node w;
 
