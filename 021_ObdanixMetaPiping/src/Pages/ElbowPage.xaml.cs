@@ -24,9 +24,9 @@ namespace Obdanix.MetaPiping.Pages
             TitleFrame.NavigationService.Navigate(m_titlePage);
             m_messagePage = new MessagePage();
             MessageFrame.NavigationService.Navigate(m_messagePage);
-            m_bendPage = new BendPage(PublishReader);
+            m_bendPage = new BendPage(BendLengthChanged);
             ElbowFrame.NavigationService.Navigate(m_bendPage);
-            m_sectionPage = new SectionPage(ResolveReader);
+            m_sectionPage = new SectionPage(SectionChanged);
             SectionFrame.NavigationService.Navigate(m_sectionPage);
             m_longWeldPage = new LongWeldPage();
             LongWeldFrame.NavigationService.Navigate(m_longWeldPage);
@@ -284,7 +284,7 @@ namespace Obdanix.MetaPiping.Pages
                         temp_pos1.Y = n.Coor.Y;
                         temp_pos1.Z = n.Coor.Z;
 
-                        CollectReader();
+                        BuildBendPreview();
                         m_drawBendPreview = true;
 
                         // Orientation is only offered for a bare node. A node at a pipe end takes
@@ -476,7 +476,7 @@ namespace Obdanix.MetaPiping.Pages
         /// start point followed by one point every 5 degrees or so, and sets m_center and
         /// temp_pos_point3d. Fields that are not yet set are left as they were.
         /// </summary>
-        private void CollectReader()
+        private void BuildBendPreview()
         {
             double azimuth = 0.0;
             double elevation = 0.0;
@@ -501,7 +501,7 @@ namespace Obdanix.MetaPiping.Pages
             if (!ParamsDatabaseConfig.InvokeReponse(412))
                 return;
 
-            // No preview is built until PublishReader has supplied a nonzero bend length. Until
+            // No preview is built until BendLengthChanged has supplied a nonzero bend length. Until
             // then m_center, m_direction and the point list keep their previous values.
             if (temp_bend_length == 0.0)
                 return;
@@ -642,13 +642,13 @@ namespace Obdanix.MetaPiping.Pages
         }
 
         /// <summary>
-        /// Stores the bend length that CollectReader uses as the radius, then rebuilds the preview
+        /// Stores the bend length that BuildBendPreview uses as the radius, then rebuilds the preview
         /// and redraws.
         /// </summary>
-        private void PublishReader(double bend_length)
+        private void BendLengthChanged(double bend_length)
         {
             temp_bend_length = bend_length;
-            CollectReader();
+            BuildBendPreview();
 
             m_drawController.InvalidateScene(false);
         }
@@ -856,7 +856,7 @@ namespace Obdanix.MetaPiping.Pages
                 Elevation.Text = ParamsDatabaseConfig.DeleteReponse(500);
             }
 
-            CollectReader();
+            BuildBendPreview();
             m_drawController.InvalidateScene(false);
 
             if (!double.TryParse(Angle.Text, out angle))
@@ -919,7 +919,7 @@ namespace Obdanix.MetaPiping.Pages
         /// Loads the pipe chosen on the section page, and its matching bend, into the current
         /// values. It returns without change if either the section or the pipe is missing.
         /// </summary>
-        private void ResolveReader(int code)
+        private void SectionChanged(int code)
         {
             PipeModel Spipe;
             SpecificationPipe lst;
