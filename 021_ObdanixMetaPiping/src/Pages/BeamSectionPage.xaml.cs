@@ -76,7 +76,7 @@ namespace Obdanix.MetaPiping.Pages
             sectionSelectionPrompt = m_app.GetTranslated(ParamsDatabaseConfig.Beam_Section);
         }
 
-        private void SetField()
+        private void ResetSection()
         {
             this.SectionCanvas.Children.Clear();
 
@@ -113,7 +113,7 @@ namespace Obdanix.MetaPiping.Pages
 
             this.SectionComboBox.Items.Clear();
 
-            this.SetField();
+            this.ResetSection();
 
             if (beamList.Count > 0)
             {
@@ -166,7 +166,7 @@ namespace Obdanix.MetaPiping.Pages
         {
             // Clears the preview, material and pending section, and hides the button. A failed or
             // prompt selection then never leaves stale values that ResolveField could apply.
-            this.SetField();
+            this.ResetSection();
 
             if (this.SectionComboBox.SelectedItem == null) { return; }
 

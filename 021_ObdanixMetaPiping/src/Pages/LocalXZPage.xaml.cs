@@ -148,7 +148,7 @@ namespace Obdanix.MetaPiping.Pages
             m_node = null;
             m_dlcs = null;
 
-            // These defaults give X=(1,0,0) and Z=(0,0,1). _XDir matches what ChangeField would
+            // These defaults give X=(1,0,0) and Z=(0,0,1). _XDir matches what ComputeXDir would
             // compute for them.
             SetValues(1, 0, 0,
                           0, 0, 1);
@@ -180,7 +180,7 @@ namespace Obdanix.MetaPiping.Pages
                     {
                         SetValues(m_dlcs.X.X, m_dlcs.X.Y, m_dlcs.X.Z, m_dlcs.Z.X, m_dlcs.Z.Y, m_dlcs.Z.Z);
 
-                        ChangeField(m_dlcs.X, m_dlcs.Z);
+                        ComputeXDir(m_dlcs.X, m_dlcs.Z);
 
                         Create.Visibility = Visibility.Hidden;
                         Modify.Visibility = Visibility.Visible;
@@ -205,7 +205,7 @@ namespace Obdanix.MetaPiping.Pages
 
                         SetValues(((Element)matrix).XDir.X, ((Element)matrix).XDir.Y, ((Element)matrix).XDir.Z, matrix.ZDir.X, matrix.ZDir.Y, matrix.ZDir.Z);
 
-                        ChangeField(((Element)matrix).XDir, matrix.ZDir);
+                        ComputeXDir(((Element)matrix).XDir, matrix.ZDir);
                     }
                 }
             }
@@ -238,7 +238,7 @@ namespace Obdanix.MetaPiping.Pages
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ChangeField(Vector3D _X, Vector3D _Z)
+        private void ComputeXDir(Vector3D _X, Vector3D _Z)
         {
 
             // The Y axis is X cross minus Z, so it follows the right-hand rule. For X=(1,0,0) and
@@ -264,7 +264,7 @@ namespace Obdanix.MetaPiping.Pages
             _X.Normalize();
             _Z.Normalize();
 
-            ChangeField(_X, _Z);
+            ComputeXDir(_X, _Z);
 
             // Z is rebuilt as X cross Y, so the Z shown afterwards is always perpendicular to X.
             // For X=(1,0,0) and a typed Z=(1,0,1), Y becomes (0,1,0) and Z becomes (0,0,1).
@@ -388,7 +388,7 @@ namespace Obdanix.MetaPiping.Pages
 
             _X.Normalize();
             _Z.Normalize();
-            ChangeField(_X, _Z);
+            ComputeXDir(_X, _Z);
 
             Create.IsEnabled = true;
             Modify.IsEnabled = true;

@@ -212,7 +212,7 @@ namespace Obdanix.MetaPiping.Pages
         /// adjacent bend always passes, even if it splits a bend. The bend list is deduplicated, so
         /// a bend found from both of its end nodes is checked once.
         /// </summary>
-        private bool InstantiateStatus()
+        private bool IsBendSelectionValid()
         {
             var lIsValid = true;
             var lHasAdjacentBend = false;
@@ -309,7 +309,7 @@ namespace Obdanix.MetaPiping.Pages
                     // CheckStatus rejects the same input with a message.
                     if ((lDx != 0) || (lDy != 0) || (lDz != 0))
                     {
-                        if (this.InstantiateStatus())
+                        if (this.IsBendSelectionValid())
                         {
                             var lList = new List<Node>(((List<object>)this.m_SelectionController.selectedList).Cast<Node>());
                             foreach (var lNode in lList)
@@ -332,7 +332,7 @@ namespace Obdanix.MetaPiping.Pages
 
                     if (lAngle != 0)
                     {
-                        if (this.InstantiateStatus())
+                        if (this.IsBendSelectionValid())
                         {
                             var lList = new List<Node>(((List<object>)this.m_SelectionController.selectedList).Cast<Node>());
                             foreach (var lNode in lList)
@@ -378,7 +378,7 @@ namespace Obdanix.MetaPiping.Pages
 
                     // Unlike the other modes, mirror has no zero-input check. With all fields at 0
                     // it still mirrors across a plane through the origin.
-                    if (this.InstantiateStatus())
+                    if (this.IsBendSelectionValid())
                     {
                         var lList = new List<Node>(((List<object>)this.m_SelectionController.selectedList).Cast<Node>());
                         foreach (var lNode in lList)
@@ -449,7 +449,7 @@ namespace Obdanix.MetaPiping.Pages
                         MessageBox.Show(this.m_Application.GetTranslated("C5322634F5A0F7E3849B26C7242E6338"));
                         return;
                     }
-                    if (!InstantiateStatus())
+                    if (!IsBendSelectionValid())
                     {
                         MessageBox.Show(this.m_Application.GetTranslated("660EA8DAB8E73676597A9A0BFAF8759E"));
                         return;
@@ -480,7 +480,7 @@ namespace Obdanix.MetaPiping.Pages
                         MessageBox.Show(this.m_Application.GetTranslated("C5322634F5A0F7E3849B26C7242E6338"));
                         return;
                     }
-                    if (!this.InstantiateStatus())
+                    if (!this.IsBendSelectionValid())
                     {
                         MessageBox.Show(this.m_Application.GetTranslated("660EA8DAB8E73676597A9A0BFAF8759E"));
                         return;
@@ -513,7 +513,7 @@ namespace Obdanix.MetaPiping.Pages
 
                     var lNegatedParameter = (this.NormalComboBox.SelectedIndex == 0) ? -lPx : ((this.NormalComboBox.SelectedIndex == 1) ? -lPy : -lPz);
 
-                    if (!this.InstantiateStatus())
+                    if (!this.IsBendSelectionValid())
                     {
                         MessageBox.Show(this.m_Application.GetTranslated("660EA8DAB8E73676597A9A0BFAF8759E"));
                         return;

@@ -85,8 +85,8 @@ namespace Obdanix.MetaPiping.Pages
             // The coordinate and label pages are reset first, so values from an earlier selection
             // do not remain when the branch below leaves the label unset.
             m_localCoordinatePage.InitializePage(false);
-            m_attributePage = aLabelPage;
-            m_attributePage.InitializePage();
+            m_labelPage = aLabelPage;
+            m_labelPage.InitializePage();
 
             // Index 1 is the only case where selectedList[0] is cast to MultiRestraint. Any other
             // index clears the form.
@@ -119,7 +119,7 @@ namespace Obdanix.MetaPiping.Pages
             {
                 MultiRestraint restraint = (MultiRestraint)m_selectionController.selectedList[0];
                 // A box is checked when converting the stored stiffness gives the same text that
-                // ConcatStatus converts back for a checked box, so reading and saving stay
+                // GetStiffnessValues converts back for a checked box, so reading and saving stay
                 // symmetric.
                 DX.IsChecked = m_selectionController.model.ConvertTrStiffnessFromMKS("N/mm", restraint.Kx) == "";
                 DY.IsChecked = m_selectionController.model.ConvertTrStiffnessFromMKS("N/mm", restraint.Ky) == "";
@@ -128,7 +128,7 @@ namespace Obdanix.MetaPiping.Pages
                 RY.IsChecked = m_selectionController.model.ConvertRoStiffnessFromMKS("N/(m*rad)", restraint.Kry) == "";
                 RZ.IsChecked = m_selectionController.model.ConvertRoStiffnessFromMKS("N/(m*rad)", restraint.Krz) == "";
                 Level.Text = restraint.Level;
-                m_attributePage.SetLabel(restraint.Label);
+                m_labelPage.SetLabel(restraint.Label);
 
                 CreateRestraint.Visibility = Visibility.Hidden;
                 ModifyRestraint.Visibility = Visibility.Visible;
@@ -141,11 +141,11 @@ namespace Obdanix.MetaPiping.Pages
         #region components
 
         private LocalCoordinatePage m_localCoordinatePage = null;
-        private LabelPage m_attributePage = null;
+        private LabelPage m_labelPage = null;
         /// <summary>
         /// 收集创建或修改支架时增加刚度参数值
         /// </summary>
-        private void ConcatStatus(out double DX, out double DY, out double DZ, out double RX, out double RY, out double RZ)
+        private void GetStiffnessValues(out double DX, out double DY, out double DZ, out double RX, out double RY, out double RZ)
         {
             DX = this.DX.IsChecked.Value ? m_selectionController.model.ConvertTrStiffnessToMKS("N/mm", "") : 0;//指定的刚度信息
             DY = this.DY.IsChecked.Value ? m_selectionController.model.ConvertTrStiffnessToMKS("N/mm", "") : 0;
@@ -166,7 +166,7 @@ namespace Obdanix.MetaPiping.Pages
             double RY;
             double RZ;
 
-            ConcatStatus(out DX, out DY, out DZ, out RX, out RY, out RZ);
+            GetStiffnessValues(out DX, out DY, out DZ, out RX, out RY, out RZ);
             // A checked box counts as a blocked direction only if its converted value is non-zero.
             // If all six values are 0, nothing is created.
             if (DX == 0 && DY == 0 && DZ == 0 && RX == 0 && RY == 0 && RZ == 0)
@@ -174,7 +174,7 @@ namespace Obdanix.MetaPiping.Pages
                 MessageBox.Show("请至少选择一个约束方向");
                 return;
             }
-            string tag = (this.m_attributePage != null) ? this.m_attributePage.GetLabel() : "";
+            string tag = (this.m_labelPage != null) ? this.m_labelPage.GetLabel() : "";
             // Cast<Node> throws InvalidCastException if any selected item is not a Node. The node
             // list is built twice, once for the command and once for the attached-element lookup.
             CreateMultiRestraintCommand aRestraint = new CreateMultiRestraintCommand(m_selectionController.model, m_selectionController.selectedList.Cast<Node>().ToList(), m_localCoordinatePage.GetSelectedCoordinateSystem(), m_localCoordinatePage.GetSelectedAttachedElements(m_selectionController.selectedList.Cast<Node>().ToList()), 
@@ -201,14 +201,14 @@ namespace Obdanix.MetaPiping.Pages
             double RX;
             double RY;
             double RZ;
-            ConcatStatus(out DX, out DY, out DZ, out RX, out RY, out RZ);
+            GetStiffnessValues(out DX, out DY, out DZ, out RX, out RY, out RZ);
             if (DX == 0 && DY == 0 && DZ == 0 && RX == 0 && RY == 0 && RZ == 0)
             {
                 MessageBox.Show("请至少选择一个约束方向");
                 return;
             }
 
-            string tag = this.m_attributePage != null ? this.m_attributePage.GetLabel() : "";
+            string tag = this.m_labelPage != null ? this.m_labelPage.GetLabel() : "";
             // Only the nodes of Restraint items are gathered for the attached-element lookup.
             // Other items are skipped here.
             List<Node> nodeList = new List<Node>();

@@ -58,7 +58,7 @@ namespace Obdanix.MetaPiping.Pages
             // Clearing first means each call rebuilds the tree from the folder as it is now,
             // instead of adding to earlier results.
             treeview.Items.Clear();
-            this.AddPool(treeview.Items, aScriptDirectory, aScriptType, aButtonLocation, aObdanixModule, aClickEvent);
+            this.AddScriptItems(treeview.Items, aScriptDirectory, aScriptType, aButtonLocation, aObdanixModule, aClickEvent);
         }
 
         /// <summary>
@@ -66,7 +66,7 @@ namespace Obdanix.MetaPiping.Pages
         /// never descended into; a subfolder without it becomes a group whose children are found by
         /// recursion. Folders are taken in the order Directory.GetDirectories returns them.
         /// </summary>
-        private void AddPool(ItemCollection aItems, string aDir, Obdanix.Script.ScriptType aScriptType, Obdanix.Script.ButtonLocation aButtonLocation, Obdanix.SDK.ObdanixModule aObdanixModule, RoutedEventHandler aClickEvent)
+        private void AddScriptItems(ItemCollection aItems, string aDir, Obdanix.Script.ScriptType aScriptType, Obdanix.Script.ButtonLocation aButtonLocation, Obdanix.SDK.ObdanixModule aObdanixModule, RoutedEventHandler aClickEvent)
         {
             var subDirs = Directory.GetDirectories(aDir);
             for (int i = 0; i < subDirs.Length; i++)
@@ -178,7 +178,7 @@ namespace Obdanix.MetaPiping.Pages
                     grid.Children.Add(dirText);
 
                     node.Header = grid;
-                    this.AddPool(node.Items, dir, aScriptType, aButtonLocation, aObdanixModule, aClickEvent);
+                    this.AddScriptItems(node.Items, dir, aScriptType, aButtonLocation, aObdanixModule, aClickEvent);
                     // Only groups that end up holding at least one matching script are shown, so a
                     // branch with no matches anywhere below leaves no empty header.
                     if (node.Items.Count > 0)

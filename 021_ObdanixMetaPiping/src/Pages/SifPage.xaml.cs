@@ -164,7 +164,7 @@ namespace Obdanix.MetaPiping.Pages
 
                             // The cast to Piping relies on the filter just above, which lets only
                             // Pipe, Bend and Reducer through.
-                            SifElementPage elementPage = this.PrepareStatus((Piping)element, elementFrame, this._SelectedNode);
+                            SifElementPage elementPage = this.ShowSifElementPage((Piping)element, elementFrame, this._SelectedNode);
                             this.m_PagesList.Add(elementPage);
                         }
                     }
@@ -189,7 +189,7 @@ namespace Obdanix.MetaPiping.Pages
                         // differ.
                         this.TabElements.Items.Insert(0, allTab);
 
-                        SifElementPage allPage = this.PrepareStatus(null, allFrame, this._SelectedNode);
+                        SifElementPage allPage = this.ShowSifElementPage(null, allFrame, this._SelectedNode);
                         this.m_PagesList.Add(allPage);
 
                         // active this tab when selecting the tabcontrol
@@ -202,7 +202,7 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     // A directly selected element uses the fixed SifElementFrame with no node, so
                     // no tabs are created and m_PagesList holds exactly this one page.
-                    SifElementPage elementPage = this.PrepareStatus((Obdanix.MetaPiping.Core.Piping)this._SelectionController.selectedList[0], this.SifElementFrame, null);
+                    SifElementPage elementPage = this.ShowSifElementPage((Obdanix.MetaPiping.Core.Piping)this._SelectionController.selectedList[0], this.SifElementFrame, null);
                     this.m_PagesList.Add(elementPage);
                 }
                 else
@@ -241,7 +241,7 @@ namespace Obdanix.MetaPiping.Pages
         /// <summary>
         /// Display methode
         /// </summary>
-        private SifElementPage PrepareStatus(Obdanix.MetaPiping.Core.Piping aPiping, System.Windows.Controls.Frame aFrame, Obdanix.MetaPiping.Core.Node aNode = null)
+        private SifElementPage ShowSifElementPage(Obdanix.MetaPiping.Core.Piping aPiping, System.Windows.Controls.Frame aFrame, Obdanix.MetaPiping.Core.Node aNode = null)
         {
 
             // The page is built with the command controller it is handed here; each call creates a
