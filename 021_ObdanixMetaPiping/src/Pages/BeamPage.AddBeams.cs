@@ -24,7 +24,7 @@ namespace Obdanix.MetaPiping.Pages
 		{
 			Node t_Node;
 			AddBeamCommand t_AddBeamCommand;
-			Node oldNode;
+			Node endNode;
 
 
 			double modulus,
@@ -219,10 +219,10 @@ namespace Obdanix.MetaPiping.Pages
 						// This selects the node at the new beam's far end, found within a 0.001
 						// tolerance of the start coordinates plus the offset. For example, a start
 						// at (1, 2, 0) with an offset of (0, 0, 3) searches at (1, 2, 3).
-						oldNode = selectionController.model.FindNodeByCoordinates(t_Node.Coor.X + p_X, t_Node.Coor.Y + p_Y, t_Node.Coor.Z + p_Z, 0.001);
-						if (oldNode != null)
+						endNode = selectionController.model.FindNodeByCoordinates(t_Node.Coor.X + p_X, t_Node.Coor.Y + p_Y, t_Node.Coor.Z + p_Z, 0.001);
+						if (endNode != null)
 						{
-							selectionController.AddNodeToSelection(oldNode);
+							selectionController.AddNodeToSelection(endNode);
 						}
 						selectionController.NotifyAllPluginsFromSelectionChanged();
 						// Piping values are reset once the command is queued, so the next beam

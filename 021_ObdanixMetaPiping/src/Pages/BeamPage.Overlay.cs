@@ -236,7 +236,7 @@ namespace Obdanix.MetaPiping.Pages
             double patchPositionZ0 = 1, patchPositionZMax = 1;
             BeamSection selectedSection;
 
-            JointDefinitionWindow jD;
+            JointDefinitionWindow jointWindow;
 
             if (this.selectedBeam != null)
             {
@@ -251,14 +251,14 @@ namespace Obdanix.MetaPiping.Pages
                 selectedSection = specController.currentPipingValues.MKS_SpecBeamSection;
             }
 
-            jD = new JointDefinitionWindow(specController, drawController);
+            jointWindow = new JointDefinitionWindow(specController, drawController);
 
-            if (jD.ShowModal(m_Application, selectionController.model, selectedSection, GetSelectedJointType(Joint1Combo), beamJoint1, joint1PlateMaterial, joint1BoltMaterial, joint1WeldMaterial, patchPositionZ0, patchPositionZMax, true))
+            if (jointWindow.ShowModal(m_Application, selectionController.model, selectedSection, GetSelectedJointType(Joint1Combo), beamJoint1, joint1PlateMaterial, joint1BoltMaterial, joint1WeldMaterial, patchPositionZ0, patchPositionZMax, true))
             {
-                beamJoint1 = Joint.DeepClone(jD.joint);
-                joint1PlateMaterial = jD.plateMaterial;
-                joint1BoltMaterial = jD.boltMaterial;
-                joint1WeldMaterial = jD.weldMaterial;
+                beamJoint1 = Joint.DeepClone(jointWindow.joint);
+                joint1PlateMaterial = jointWindow.plateMaterial;
+                joint1BoltMaterial = jointWindow.boltMaterial;
+                joint1WeldMaterial = jointWindow.weldMaterial;
             }
         }
 
@@ -268,7 +268,7 @@ namespace Obdanix.MetaPiping.Pages
             double patchPositionZ0 = 1, patchPositionZMax = 1;
             BeamSection selectedSection;
 
-            JointDefinitionWindow jD;
+            JointDefinitionWindow jointWindow;
 
             if (this.selectedBeam != null)
             {
@@ -283,14 +283,14 @@ namespace Obdanix.MetaPiping.Pages
                 selectedSection = specController.currentPipingValues.MKS_SpecBeamSection;
             }
 
-            jD = new JointDefinitionWindow(specController, drawController);
+            jointWindow = new JointDefinitionWindow(specController, drawController);
 
-            if (jD.ShowModal(m_Application, selectionController.model, selectedSection, GetSelectedJointType(Joint2Combo), beamJoint2, joint2PlateMaterial, joint2BoltMaterial, joint2WeldMaterial, patchPositionZ0, patchPositionZMax, false))
+            if (jointWindow.ShowModal(m_Application, selectionController.model, selectedSection, GetSelectedJointType(Joint2Combo), beamJoint2, joint2PlateMaterial, joint2BoltMaterial, joint2WeldMaterial, patchPositionZ0, patchPositionZMax, false))
             {
-                beamJoint2 = Joint.DeepClone(jD.joint);
-                joint2PlateMaterial = jD.plateMaterial;
-                joint2BoltMaterial = jD.boltMaterial;
-                joint2WeldMaterial = jD.weldMaterial;
+                beamJoint2 = Joint.DeepClone(jointWindow.joint);
+                joint2PlateMaterial = jointWindow.plateMaterial;
+                joint2BoltMaterial = jointWindow.boltMaterial;
+                joint2WeldMaterial = jointWindow.weldMaterial;
             }
         }
 
