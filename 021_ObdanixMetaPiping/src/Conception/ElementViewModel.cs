@@ -445,7 +445,7 @@ namespace Obdanix.MetaPiping.Conception
         /// <summary>
         /// Selects the node tool with node selection and opens the node page in draw mode (false).
         /// </summary>
-        private void OnNodeClick(object e, RoutedEventArgs q)
+        private void OnNodeClick(object sender, RoutedEventArgs e)
         {
             _drawController.currentTool = DrawTool.NODE_TOOL;
             _selectionController.SetSelectionType(SelectionType.NODE_SELECTION_TYPE);
@@ -461,11 +461,11 @@ namespace Obdanix.MetaPiping.Conception
         /// <summary>
         /// An empty click handler that no button created in AddControlsToRibbonTab uses.
         /// </summary>
-        private void OnEmptyClick(object e, RoutedEventArgs q)
+        private void OnEmptyClick(object sender, RoutedEventArgs e)
         {
         }
 
-        private void OnElbowClick(object e, RoutedEventArgs q)
+        private void OnElbowClick(object sender, RoutedEventArgs e)
         {
             _drawController.currentTool = DrawTool.ELBOW_TOOL;
             _selectionController.SetSelectionType(SelectionType.NODE_SELECTION_TYPE);
@@ -477,7 +477,7 @@ namespace Obdanix.MetaPiping.Conception
             }
         }
 
-        private void OnReducerClick(object e, RoutedEventArgs q)
+        private void OnReducerClick(object sender, RoutedEventArgs e)
         {
             _drawController.currentTool = DrawTool.REDUCER_TOOL;
             _selectionController.SetSelectionType(SelectionType.NODE_SELECTION_TYPE);
@@ -489,7 +489,7 @@ namespace Obdanix.MetaPiping.Conception
             }
         }
 
-        private void OnBranchClick(object e, RoutedEventArgs q)
+        private void OnBranchClick(object sender, RoutedEventArgs e)
         {
             _drawController.currentTool = DrawTool.BRANCH_TOOL;
             _selectionController.SetSelectionType(SelectionType.NODE_SELECTION_TYPE);
@@ -501,7 +501,7 @@ namespace Obdanix.MetaPiping.Conception
             }
         }
 
-        private void OnFlangeClick(object e, RoutedEventArgs q)
+        private void OnFlangeClick(object sender, RoutedEventArgs e)
         {
             _drawController.currentTool = DrawTool.FLANGE_TOOL;
             _selectionController.SetSelectionType(SelectionType.NODE_SELECTION_TYPE);
@@ -513,7 +513,7 @@ namespace Obdanix.MetaPiping.Conception
             }
         }
 
-        private void OnValveClick(object e, RoutedEventArgs q)
+        private void OnValveClick(object sender, RoutedEventArgs e)
         {
             _drawController.currentTool = DrawTool.VALVE_TOOL;
             _selectionController.SetSelectionType(SelectionType.NODE_SELECTION_TYPE);
@@ -525,7 +525,7 @@ namespace Obdanix.MetaPiping.Conception
             }
         }
 
-        private void OnRigidClick(object e, RoutedEventArgs q)
+        private void OnRigidClick(object sender, RoutedEventArgs e)
         {
             _drawController.currentTool = DrawTool.RIGID_TOOL;
             _selectionController.SetSelectionType(SelectionType.NODE_SELECTION_TYPE);
@@ -537,7 +537,7 @@ namespace Obdanix.MetaPiping.Conception
             }
         }
 
-        private void OnBellowClick(object e, RoutedEventArgs q)
+        private void OnBellowClick(object sender, RoutedEventArgs e)
         {
             _drawController.currentTool = DrawTool.BELLOW_TOOL;
             _selectionController.SetSelectionType(SelectionType.NODE_SELECTION_TYPE);
@@ -549,7 +549,7 @@ namespace Obdanix.MetaPiping.Conception
             }
         }
 
-        private void OnRestraintClick(object e, RoutedEventArgs q)
+        private void OnRestraintClick(object sender, RoutedEventArgs e)
         {
             _drawController.currentTool = DrawTool.RESTRAINT_TOOL;
             _selectionController.SetSelectionType(SelectionType.NODE_SELECTION_TYPE);
@@ -561,7 +561,7 @@ namespace Obdanix.MetaPiping.Conception
             }
         }
 
-        private void OnSpringClick(object e, RoutedEventArgs q)
+        private void OnSpringClick(object sender, RoutedEventArgs e)
         {
             _drawController.currentTool = DrawTool.SPRING_TOOL;
             _selectionController.SetSelectionType(SelectionType.NODE_SELECTION_TYPE);
@@ -573,7 +573,7 @@ namespace Obdanix.MetaPiping.Conception
             }
         }
 
-        private void OnSocketClick(object e, RoutedEventArgs q)
+        private void OnSocketClick(object sender, RoutedEventArgs e)
         {
             _drawController.currentTool = DrawTool.SOCKET_TOOL;
             _selectionController.SetSelectionType(SelectionType.NODE_SELECTION_TYPE);
@@ -585,7 +585,7 @@ namespace Obdanix.MetaPiping.Conception
             }
         }
 
-        private void OnStructuralClick(object e, RoutedEventArgs q)
+        private void OnStructuralClick(object sender, RoutedEventArgs e)
         {
             _drawController.currentTool = DrawTool.STRUCTURAL_TOOL;
             _selectionController.SetSelectionType(SelectionType.NODE_SELECTION_TYPE);
@@ -597,7 +597,7 @@ namespace Obdanix.MetaPiping.Conception
             }
         }
 
-        private void OnMatrixClick(object e, RoutedEventArgs q)
+        private void OnMatrixClick(object sender, RoutedEventArgs e)
         {
             _drawController.currentTool = DrawTool.MATRIX_TOOL;
             _selectionController.SetSelectionType(SelectionType.NODE_SELECTION_TYPE);
@@ -609,7 +609,7 @@ namespace Obdanix.MetaPiping.Conception
             }
         }
 
-        private void OnBeamClick(object e, RoutedEventArgs q)
+        private void OnBeamClick(object sender, RoutedEventArgs e)
         {
             _drawController.currentTool = DrawTool.BEAM_TOOL;
             _selectionController.SetSelectionType(SelectionType.NODE_SELECTION_TYPE);

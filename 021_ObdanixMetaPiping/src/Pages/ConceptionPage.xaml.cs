@@ -105,19 +105,19 @@ namespace Obdanix.MetaPiping.Pages
         #endregion 
 
         #region Design3D_MouseMove
-        private void Design3D_MouseMove(object e, System.Windows.Input.MouseEventArgs q)
+        private void Design3D_MouseMove(object sender, System.Windows.Input.MouseEventArgs e)
         {
-            _conceptionDrawController.MouseMove(Engine.Scene(), q);
+            _conceptionDrawController.MouseMove(Engine.Scene(), e);
             // The middle-button state is passed along so the draw controller can tell panning
             // apart from ordinary moves.
-            _drawController.SetMouseLocation(devDept.Graphics.RenderContextUtility.ConvertPoint(Engine.Scene().GetMousePosition(q)), q.MiddleButton == MouseButtonState.Pressed);
+            _drawController.SetMouseLocation(devDept.Graphics.RenderContextUtility.ConvertPoint(Engine.Scene().GetMousePosition(e)), e.MiddleButton == MouseButtonState.Pressed);
         }
         #endregion
 
         #region Design3D_MouseUp
-        private void Design3D_MouseUp(object e, System.Windows.Input.MouseButtonEventArgs q)
+        private void Design3D_MouseUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            _conceptionDrawController.MouseUp(Engine.Scene(), q);
+            _conceptionDrawController.MouseUp(Engine.Scene(), e);
         }
         #endregion
 
@@ -157,27 +157,27 @@ namespace Obdanix.MetaPiping.Pages
         #endregion
 
         #region Design3D_SelectionChanged
-        private void Design3D_SelectionChanged(object e, devDept.Eyeshot.Workspace.SelectionChangedEventArgs q)
+        private void Design3D_SelectionChanged(object sender, devDept.Eyeshot.Workspace.SelectionChangedEventArgs e)
         {
-            _selectionController.SelectionChanged(q);
+            _selectionController.SelectionChanged(e);
         }
         #endregion
 
         #region Design3DMouseDown
-        private void Design3D_MouseDown(object e, MouseButtonEventArgs q)
+        private void Design3D_MouseDown(object sender, MouseButtonEventArgs e)
         {
             // Each mouse-down goes to the controllers in this fixed order: conception drawing,
             // drawing, then selection.
-            _conceptionDrawController.MouseDown(Engine.Scene(), q);
+            _conceptionDrawController.MouseDown(Engine.Scene(), e);
 
-            _drawController.MouseDown(q);
+            _drawController.MouseDown(e);
 
-            _selectionController.MouseDown(q);
+            _selectionController.MouseDown(e);
         }
         #endregion
 
         #region Splitter_DragCompleted
-        private void Splitter_DragCompleted(object e, DragCompletedEventArgs q)
+        private void Splitter_DragCompleted(object sender, DragCompletedEventArgs e)
         {
             if (!_isTaggedTabSelected)
             {
@@ -302,19 +302,19 @@ namespace Obdanix.MetaPiping.Pages
         #endregion
 
         #region RightTabControl_PreviewMouseDown
-        private void RightTabControl_PreviewMouseDown(object e, System.Windows.Input.MouseButtonEventArgs q)
+        private void RightTabControl_PreviewMouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             TabItem aClickedTabItem;
 
             // Only clicks on a tab header image count. A header image is the direct content of a
             // TabItem, which is how the header is built when the tabs are made; any other image
             // is ignored.
-            if (!(q.Source is Image))
+            if (!(e.Source is Image))
             {
                 return;
             }
 
-            aClickedTabItem = ((Image)q.Source).Parent as TabItem;
+            aClickedTabItem = ((Image)e.Source).Parent as TabItem;
 
             if (aClickedTabItem == null)
             {
@@ -404,7 +404,7 @@ namespace Obdanix.MetaPiping.Pages
         #endregion
 
         #region Design3DKeyDown
-        private void Design3D_KeyDown(object e, System.Windows.Input.KeyEventArgs q)
+        private void Design3D_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
             // Do Nothing
         }
@@ -501,7 +501,7 @@ namespace Obdanix.MetaPiping.Pages
         #endregion
 
         #region DockButton_Click
-        private void DockButton_Click(object e, System.Windows.RoutedEventArgs q)
+        private void DockButton_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             if (!ParamsDatabaseConfig.InvokeReponse(1444))
             { return; }
@@ -576,7 +576,7 @@ namespace Obdanix.MetaPiping.Pages
         #endregion
 
         #region FloatingWindow_Closed
-        private void FloatingWindow_Closed(object e, EventArgs q)
+        private void FloatingWindow_Closed(object sender, EventArgs e)
         {
             TabItem aTabItem;
 
@@ -622,11 +622,11 @@ namespace Obdanix.MetaPiping.Pages
         #endregion
 
         #region FloatingWindow_PreviewKeyDown
-        private void FloatingWindow_PreviewKeyDown(object e, System.Windows.Input.KeyEventArgs q)
+        private void FloatingWindow_PreviewKeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
             foreach (IObdanixKeyEventObserver iterator in (_application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixKeyEventObserver>())
             {
-                iterator.DetectedKeyDown(q);
+                iterator.DetectedKeyDown(e);
             }
         }
         #endregion
@@ -670,7 +670,7 @@ namespace Obdanix.MetaPiping.Pages
         #endregion
 
         #region Design3D_Animating 
-        private void Design3D_Animating(object e, EventArgs q)
+        private void Design3D_Animating(object sender, EventArgs e)
         {
             foreach (IObdanixAnimatingObserver iterator in (_application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixAnimatingObserver>())
             {

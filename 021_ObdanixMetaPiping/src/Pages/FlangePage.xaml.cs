@@ -709,7 +709,7 @@ namespace Obdanix.MetaPiping.Pages
         /// Does nothing until a node has been selected, so clicks before a node is chosen are
         /// ignored.
         /// </summary>
-        private void InstantiateReader (object e, RoutedEventArgs q)
+        private void InstantiateReader (object sender, RoutedEventArgs e)
         {
             if (_selectedNode != null)
             {
