@@ -27,59 +27,59 @@ namespace Obdanix.MetaPiping.Pages
         public SocketPage(CommandController aCommandController)
         {
             InitializeComponent();
-            this.aCommandController = aCommandController;
-            aTitlePage = new TitlePage("", "");
-            TitleFrame.NavigationService.Navigate(aTitlePage);
-            aMessagePage = new MessagePage();
-            MessageFrame.NavigationService.Navigate(aMessagePage);
-            aLocalXPageHolder = new LocalXPage();
-            LocalXFrame.NavigationService.Navigate(aLocalXPageHolder);
-            aTagPage = new SectionPage();
-            SectionFrame.NavigationService.Navigate(aTagPage);
-            aOrientationPage = new OrientationPage(CreateSocket);
-            OrientationFrame.NavigationService.Navigate(aOrientationPage);
-            aInsertionPage = new InsertionPage(InsertSocket);
-            InsertionFrame.NavigationService.Navigate(aInsertionPage);
-            aEffectivePropertiesPage = new EffectivePropertiesPage();
-            aEffectivePropertiesPage.SetFrame(EffectivePropertiesFrame);
-            EffectivePropertiesFrame.NavigationService.Navigate(aEffectivePropertiesPage);
-            aNextNodePage = new NextNodePage();
-            NextNodeFrame.NavigationService.Navigate(aNextNodePage);
-            aThreadPage = new LabelPage();
-            LabelFrame.NavigationService.Navigate(aThreadPage);
-            orientationHolder = OrientationFrame.Height;
-            insertionHolder = InsertionFrame.Height;
-            sectionPageHolder = SectionFrame.Height;
-            nextNodeHolder = NextNodeFrame.Height;
+            this.m_CommandController = aCommandController;
+            m_TitlePage = new TitlePage("", "");
+            TitleFrame.NavigationService.Navigate(m_TitlePage);
+            m_MessagePage = new MessagePage();
+            MessageFrame.NavigationService.Navigate(m_MessagePage);
+            m_LocalXPage = new LocalXPage();
+            LocalXFrame.NavigationService.Navigate(m_LocalXPage);
+            m_SectionPage = new SectionPage();
+            SectionFrame.NavigationService.Navigate(m_SectionPage);
+            m_OrientationPage = new OrientationPage(CreateSocket);
+            OrientationFrame.NavigationService.Navigate(m_OrientationPage);
+            m_InsertionPage = new InsertionPage(InsertSocket);
+            InsertionFrame.NavigationService.Navigate(m_InsertionPage);
+            m_EffectivePropertiesPage = new EffectivePropertiesPage();
+            m_EffectivePropertiesPage.SetFrame(EffectivePropertiesFrame);
+            EffectivePropertiesFrame.NavigationService.Navigate(m_EffectivePropertiesPage);
+            m_NextNodePage = new NextNodePage();
+            NextNodeFrame.NavigationService.Navigate(m_NextNodePage);
+            m_LabelPage = new LabelPage();
+            LabelFrame.NavigationService.Navigate(m_LabelPage);
+            m_OrientationFrameHeight = OrientationFrame.Height;
+            m_InsertionFrameHeight = InsertionFrame.Height;
+            m_SectionFrameHeight = SectionFrame.Height;
+            m_NextNodeFrameHeight = NextNodeFrame.Height;
         }
         IObdanixApplication application = null;
-        CommandController aCommandController;
-        DrawController aDrawController;
-        SpecController aSpecController;
-        SelectionController aSelectionController;
-        LayerController aLayerController;
-        TitlePage aTitlePage;
-        MessagePage aMessagePage;
-        LocalXPage aLocalXPageHolder;
-        SectionPage aTagPage;
-        OrientationPage aOrientationPage;
-        InsertionPage aInsertionPage;
-        EffectivePropertiesPage aEffectivePropertiesPage;
-        NextNodePage aNextNodePage;
-        LabelPage aThreadPage;
-        devDept.Geometry.Point3D aLocalXPoint = new devDept.Geometry.Point3D();
-        Vector3D localXvaluesVector;
+        CommandController m_CommandController;
+        DrawController m_DrawController;
+        SpecController m_SpecController;
+        SelectionController m_SelectionController;
+        LayerController m_LayerController;
+        TitlePage m_TitlePage;
+        MessagePage m_MessagePage;
+        LocalXPage m_LocalXPage;
+        SectionPage m_SectionPage;
+        OrientationPage m_OrientationPage;
+        InsertionPage m_InsertionPage;
+        EffectivePropertiesPage m_EffectivePropertiesPage;
+        NextNodePage m_NextNodePage;
+        LabelPage m_LabelPage;
+        devDept.Geometry.Point3D m_SelectedNodeCoordinates = new devDept.Geometry.Point3D();
+        Vector3D m_NodeDirection;
         bool isCreatingMode = false;
 
         double distance;
-        double orientationHolder = 0;
-        double insertionHolder = 0;
-        double sectionPageHolder = 0;
-        double nextNodeHolder = 0;
+        double m_OrientationFrameHeight = 0;
+        double m_InsertionFrameHeight = 0;
+        double m_SectionFrameHeight = 0;
+        double m_NextNodeFrameHeight = 0;
 
-        bool eventHolder = false;
+        bool m_IsActive = false;
 
-        Node aHolderNode = null;
+        Node m_SelectedNode = null;
 
         /// <summary>
         /// Each child page receives the same application. Other members use this object for
@@ -87,54 +87,54 @@ namespace Obdanix.MetaPiping.Pages
         /// </summary>
         public void SetApplication(IObdanixApplication application)
         {
-            aInsertionPage.SetApplication(application);
-            aLocalXPageHolder.SetApplication(application);
-            aEffectivePropertiesPage.SetApplication(application);
-            aTagPage.SetApplication(application);
-            aOrientationPage.SetApplication(application);
+            m_InsertionPage.SetApplication(application);
+            m_LocalXPage.SetApplication(application);
+            m_EffectivePropertiesPage.SetApplication(application);
+            m_SectionPage.SetApplication(application);
+            m_OrientationPage.SetApplication(application);
             this.application = application;
-            aNextNodePage.SetApplication(application);
+            m_NextNodePage.SetApplication(application);
         }
 
         public void SetSelectionController(SelectionController aSelectionController)
         {
-            this.aSelectionController = aSelectionController;
-            aOrientationPage.SetSelectionController(this.aSelectionController);
-            aTagPage.SetSelectionController(this.aSelectionController);
-            aEffectivePropertiesPage.SetSelectionController(this.aSelectionController);
+            this.m_SelectionController = aSelectionController;
+            m_OrientationPage.SetSelectionController(this.m_SelectionController);
+            m_SectionPage.SetSelectionController(this.m_SelectionController);
+            m_EffectivePropertiesPage.SetSelectionController(this.m_SelectionController);
         }
 
         public void SetSpecificationController(SpecController aSpecController)
         {
-            this.aSpecController = aSpecController;
-            aTagPage.SetSpecificationController(aSpecController);
+            this.m_SpecController = aSpecController;
+            m_SectionPage.SetSpecificationController(aSpecController);
         }
 
         public void SetDrawController(DrawController aDrawController)
         {
-            this.aDrawController = aDrawController;
-            aOrientationPage.SetDrawController(aDrawController);
-            aInsertionPage.SetDrawController(aDrawController);
-            aLocalXPageHolder.SetDrawController(aDrawController);
+            this.m_DrawController = aDrawController;
+            m_OrientationPage.SetDrawController(aDrawController);
+            m_InsertionPage.SetDrawController(aDrawController);
+            m_LocalXPage.SetDrawController(aDrawController);
         }
 
         public void SetLayerController(LayerController aLayerController)
         {
-            this.aLayerController = aLayerController;
+            this.m_LayerController = aLayerController;
         }
 
         public void TranslateAll()
         {
-            aTitlePage.Title.Text = application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(668));
-            aTitlePage.Description.Text = application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(672));
-            aMessagePage.Message.Text = this.application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(664));
-            aLocalXPageHolder.TranslateAll();
-            aTagPage.TranslateAll();
-            aOrientationPage.TranslateAll();
-            aInsertionPage.TranslateAll();
-            aEffectivePropertiesPage.TranslateAll();
-            aNextNodePage.TranslateAll();
-            aThreadPage.TranslateAll();
+            m_TitlePage.Title.Text = application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(668));
+            m_TitlePage.Description.Text = application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(672));
+            m_MessagePage.Message.Text = this.application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(664));
+            m_LocalXPage.TranslateAll();
+            m_SectionPage.TranslateAll();
+            m_OrientationPage.TranslateAll();
+            m_InsertionPage.TranslateAll();
+            m_EffectivePropertiesPage.TranslateAll();
+            m_NextNodePage.TranslateAll();
+            m_LabelPage.TranslateAll();
         }
 
         /// <summary>
@@ -143,7 +143,7 @@ namespace Obdanix.MetaPiping.Pages
         /// </summary>
         public void InitializePage()
         {
-            if (aSelectionController == null)
+            if (m_SelectionController == null)
             {
                 return;
             }
@@ -151,95 +151,95 @@ namespace Obdanix.MetaPiping.Pages
             // This flag must be raised before SelectionChanged, which returns early while it is
             // false. Most other handlers here also check it, so this call is what enables the
             // page.
-            eventHolder = true;
-            aTagPage.InitializePage(0);
-            aEffectivePropertiesPage.InitializePage();
-            aNextNodePage.InitializePage();
-            aThreadPage.InitializePage();
+            m_IsActive = true;
+            m_SectionPage.InitializePage(0);
+            m_EffectivePropertiesPage.InitializePage();
+            m_NextNodePage.InitializePage();
+            m_LabelPage.InitializePage();
             SelectionChanged();
 
             // Unit labels are shown as tooltips even while a box is disabled, so a locked length
             // still shows its unit.
             Length.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Length.ToolTip = aSelectionController.model.Units.GetUnitLabel(UNIT.Length);
+            Length.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
             Mass.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Mass.ToolTip = aSelectionController.model.Units.GetUnitLabel(UNIT.Mass);
+            Mass.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Mass);
             Thickness.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            Thickness.ToolTip = aSelectionController.model.Units.GetUnitLabel(UNIT.Diameter);
+            Thickness.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Diameter);
         }
 
         public void FinalizePage()
         {
             // Clearing the flag first makes SelectionChanged, DrawOverlay and
             // MouseDownWithSelection ignore late events while the child pages finalize.
-            eventHolder = false;
+            m_IsActive = false;
             if (isCreatingMode)
             {
                 isCreatingMode = false;
-                aDrawController.InvalidateScene(false);
+                m_DrawController.InvalidateScene(false);
             }
-            aThreadPage.FinalizePage();
-            aNextNodePage.FinalizePage();
-            aTagPage.FinalizePage();
-            aOrientationPage.FinalizePage();
-            aInsertionPage.FinalizePage();
-            aEffectivePropertiesPage.FinalizePage();
+            m_LabelPage.FinalizePage();
+            m_NextNodePage.FinalizePage();
+            m_SectionPage.FinalizePage();
+            m_OrientationPage.FinalizePage();
+            m_InsertionPage.FinalizePage();
+            m_EffectivePropertiesPage.FinalizePage();
         }
 
         public void SelectionChanged()
         {
-            if (aSelectionController == null)
+            if (m_SelectionController == null)
             {
                 return;
             }
-            if (!eventHolder)
+            if (!m_IsActive)
             {
                 return;
             }
 
-            aHolderNode = null;
+            m_SelectedNode = null;
             isCreatingMode = false;
-            aLocalXPoint.X = 0.0;
-            aLocalXPoint.Y = 0.0;
-            aLocalXPoint.Z = 0.0;
-            localXvaluesVector.X = 0.0;
-            localXvaluesVector.Y = 0.0;
-            localXvaluesVector.Z = 0.0;
+            m_SelectedNodeCoordinates.X = 0.0;
+            m_SelectedNodeCoordinates.Y = 0.0;
+            m_SelectedNodeCoordinates.Z = 0.0;
+            m_NodeDirection.X = 0.0;
+            m_NodeDirection.Y = 0.0;
+            m_NodeDirection.Z = 0.0;
             // Heights and visibility are reset first, so a selection change never keeps frames
             // from the previous selection. The branches below then reopen only what applies.
             ButtonFrame.Height = 0.0;
             SectionFrame.Height = 0.0;
             NextNodeFrame.Height = 0.0;
-            aTitlePage.ShowDatabaseButton(false);
+            m_TitlePage.ShowDatabaseButton(false);
             ButtonFrame.Visibility = Visibility.Visible;
             ButtonFrame.Height = 55.0;
             UpdateInsertVisibility(false);
 
             // The panel acts only on a single selection. Any other count hides the inputs and
             // shows a message, whose text depends on whether socket selection mode is active.
-            List<object> selectedList = (List<object>)aSelectionController.selectedList;
+            List<object> selectedList = (List<object>)m_SelectionController.selectedList;
             if (selectedList.Count != 1)
             {
                 if (application != null)
                 {
-                    if (aSelectionController.GetSelectionType() != SelectionType.SOCKET)
+                    if (m_SelectionController.GetSelectionType() != SelectionType.SOCKET)
                     {
-                        aMessagePage.Message.Text = application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(676));
+                        m_MessagePage.Message.Text = application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(676));
                     }
                     else
                     {
-                        aMessagePage.Message.Text = application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(316));
+                        m_MessagePage.Message.Text = application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(316));
                     }
                 }
                 MessageFrame.Height = 40.0;
                 SocketPanel.Visibility = Visibility.Hidden;
-                aDrawController.InvalidateScene(false);
+                m_DrawController.InvalidateScene(false);
                 return;
             }
 
             MessageFrame.Height = 0.0;
             SocketPanel.Visibility = Visibility.Visible;
-            aLocalXPageHolder.SetValues(0.0, 0.0, 0.0, null);
+            m_LocalXPage.SetValues(0.0, 0.0, 0.0, null);
             Length.Text = ParamsDatabaseConfig.DeleteReponse(140);
             Length.IsEnabled = true;
             Mass.Text = ParamsDatabaseConfig.DeleteReponse(140);
@@ -248,36 +248,36 @@ namespace Obdanix.MetaPiping.Pages
             Modify.Visibility = Visibility.Hidden;
             Remove.Visibility = Visibility.Hidden;
             OrientationFrame.Height = 0.0;
-            aOrientationPage.SetActive(false);
+            m_OrientationPage.SetActive(false);
             InsertionFrame.Height = 0.0;
-            aInsertionPage.SetActive(false);
-            aTitlePage.ShowDatabaseButton(true);
+            m_InsertionPage.SetActive(false);
+            m_TitlePage.ShowDatabaseButton(true);
 
             Node node = selectedList[0] as Node;
             if (node != null)
             {
-                aHolderNode = node;
-                aLocalXPoint.X = node.Coor.X;
-                aLocalXPoint.Y = node.Coor.Y;
-                aLocalXPoint.Z = node.Coor.Z;
+                m_SelectedNode = node;
+                m_SelectedNodeCoordinates.X = node.Coor.X;
+                m_SelectedNodeCoordinates.Y = node.Coor.Y;
+                m_SelectedNodeCoordinates.Z = node.Coor.Z;
                 // This direction is later scaled by the entered length in Create_Click and drawn
                 // as a unit-length arrow in DrawOverlay.
-                ModelHelper.CalculateDirection(node, ref localXvaluesVector, null);
+                ModelHelper.CalculateDirection(node, ref m_NodeDirection, null);
 
                 // A free end that is neither a valve special node nor a bend node can take a
                 // socket that extends the line. Orientation is shown for it, and insert mode
                 // starts checked.
                 if (node.Elements.Count == 1
-                    && ModelHelper.IsNodeaValveSpecialNode(aSelectionController.model, node) == null
-                    && ModelHelper.IsNodeABendNode3(aSelectionController.model, node) == null)
+                    && ModelHelper.IsNodeaValveSpecialNode(m_SelectionController.model, node) == null
+                    && ModelHelper.IsNodeABendNode3(m_SelectionController.model, node) == null)
                 {
-                    aOrientationPage.InitializePage(node.Coor.X, node.Coor.Y, node.Coor.Z, false);
-                    OrientationFrame.Height = orientationHolder;
-                    aOrientationPage.SetActive(true);
+                    m_OrientationPage.InitializePage(node.Coor.X, node.Coor.Y, node.Coor.Z, false);
+                    OrientationFrame.Height = m_OrientationFrameHeight;
+                    m_OrientationPage.SetActive(true);
                     UpdateInsertVisibility(true);
                     ChkInsert.IsChecked = true;
                     // Passing null for sender and arguments runs the same logic as a user click.
-                    // It depends on aHolderNode having been set just above.
+                    // It depends on m_SelectedNode having been set just above.
                     ChkInsert_Click(null, null);
                 }
                 else if (node.Elements.Count == 2)
@@ -295,36 +295,36 @@ namespace Obdanix.MetaPiping.Pages
                     ChkInsert_Click(null, null);
                     Length.IsEnabled = false;
                 }
-                NextNodeFrame.Height = nextNodeHolder;
+                NextNodeFrame.Height = m_NextNodeFrameHeight;
             }
             else if (selectedList[0] is Socket)
             {
                 Socket socket = (Socket)selectedList[0];
                 // An existing socket's length is fixed. It is shown converted from MKS but
                 // disabled, and ModifySocketCommand takes no length.
-                Length.Text = aSelectionController.model.Units.ConvertFromMKSToString(UNIT.Length, socket.DL.Length, 20, false);
+                Length.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Length, socket.DL.Length, 20, false);
                 Length.IsEnabled = false;
                 ButtonFrame.Height = 55.0;
-                aLocalXPageHolder.SetValues(socket.XDir.X, socket.XDir.Y, socket.XDir.Z, socket);
-                SectionFrame.Height = sectionPageHolder;
-                Mass.Text = aSelectionController.model.Units.ConvertFromMKSToString(UNIT.Mass, socket.Mass, 20, false);
+                m_LocalXPage.SetValues(socket.XDir.X, socket.XDir.Y, socket.XDir.Z, socket);
+                SectionFrame.Height = m_SectionFrameHeight;
+                Mass.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Mass, socket.Mass, 20, false);
                 // A ThicknessFactor of exactly 2.0 is shown as an empty box, matching the create
                 // and modify paths, where an empty box is stored as 2.0. Changing one side without
                 // the other breaks this round trip.
                 if (socket.ThicknessFactor != 2.0)
                 {
-                    Thickness.Text = aSelectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, socket.ThicknessFactor, 20, false);
+                    Thickness.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Diameter, socket.ThicknessFactor, 20, false);
                 }
                 else
                 {
                     Thickness.Text = "";
                 }
-                aThreadPage.SetLabel(socket.Label);
+                m_LabelPage.SetLabel(socket.Label);
                 Modify.Visibility = Visibility.Visible;
                 Remove.Visibility = Visibility.Visible;
             }
 
-            aDrawController.InvalidateScene(false);
+            m_DrawController.InvalidateScene(false);
         }
 
         /// <summary>
@@ -333,7 +333,7 @@ namespace Obdanix.MetaPiping.Pages
         /// </summary>
         private void CreateSocket(double dx, double dy, double dz, Node aNextNode)
         {
-            List<object> selectedList = (List<object>)aSelectionController.selectedList;
+            List<object> selectedList = (List<object>)m_SelectionController.selectedList;
             if (selectedList.Count != 1)
             {
                 return;
@@ -341,20 +341,20 @@ namespace Obdanix.MetaPiping.Pages
             Node node = selectedList[0] as Node;
             // A section, pipe and material must all be chosen in the current specification, or
             // nothing is created and no message is shown.
-            if (node == null || aSpecController.currentPipingValues.SpecSection == null)
+            if (node == null || m_SpecController.currentPipingValues.SpecSection == null)
             {
                 return;
             }
-            if (aSpecController.currentPipingValues.SpecPipe == null)
+            if (m_SpecController.currentPipingValues.SpecPipe == null)
             {
                 return;
             }
-            if (aSpecController.currentPipingValues.SpecMaterial == null)
+            if (m_SpecController.currentPipingValues.SpecMaterial == null)
             {
                 return;
             }
 
-            double mass = aSelectionController.model.Units.ConvertToMKS(UNIT.Mass, Mass.Text);
+            double mass = m_SelectionController.model.Units.ConvertToMKS(UNIT.Mass, Mass.Text);
             double thickness;
             // An empty Thickness box stands for the value 2.0, so clearing the field and applying
             // stores 2.0 rather than converting an empty string.
@@ -364,43 +364,43 @@ namespace Obdanix.MetaPiping.Pages
             }
             else
             {
-                thickness = aSelectionController.model.Units.ConvertToMKS(UNIT.Diameter, Thickness.Text);
+                thickness = m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, Thickness.Text);
             }
 
             double xDirX, xDirY, xDirZ;
-            aLocalXPageHolder.GetValues(out xDirX, out xDirY, out xDirZ);
+            m_LocalXPage.GetValues(out xDirX, out xDirY, out xDirZ);
             double effectiveDiameter, effectiveThickness;
-            aEffectivePropertiesPage.GetMKSProperties(out effectiveDiameter, out effectiveThickness);
+            m_EffectivePropertiesPage.GetMKSProperties(out effectiveDiameter, out effectiveThickness);
 
-            aSpecController.currentPipingValues.Layer = aLayerController.CurrentLayer;
-            aSpecController.currentPipingValues.Label = aThreadPage.GetLabel();
-            aSpecController.currentPipingValues.MKS_EffectiveDiameter = effectiveDiameter;
-            aSpecController.currentPipingValues.MKS_EffectiveThickness = effectiveThickness;
+            m_SpecController.currentPipingValues.Layer = m_LayerController.CurrentLayer;
+            m_SpecController.currentPipingValues.Label = m_LabelPage.GetLabel();
+            m_SpecController.currentPipingValues.MKS_EffectiveDiameter = effectiveDiameter;
+            m_SpecController.currentPipingValues.MKS_EffectiveThickness = effectiveThickness;
 
             // If the next-node page rejects its inputs, nothing is added and the shared piping
             // values keep the layer, label and effective properties written above.
-            if (!aNextNodePage.SetPropertiesToCurrentPipingValues(aSelectionController.model, aSpecController.currentPipingValues))
+            if (!m_NextNodePage.SetPropertiesToCurrentPipingValues(m_SelectionController.model, m_SpecController.currentPipingValues))
             {
                 return;
             }
 
             // The selection type is set to NONE while the command runs and then to SOCKET, so the
             // following selection change is handled in socket mode.
-            aSelectionController.SetSelectionType(SelectionType.NONE);
-            AddSocketCommand command = new AddSocketCommand(aSelectionController.model, node, aNextNode, dx, dy, dz,
-                xDirX, xDirY, xDirZ, mass, thickness, aSpecController.currentPipingValues, -1);
-            aCommandController.AddCommand(command);
-            aSelectionController.SetSelectionType(SelectionType.SOCKET);
-            aSelectionController.UnselectList();
-            aSelectionController.NotifyAllPluginsFromSelectionChanged();
+            m_SelectionController.SetSelectionType(SelectionType.NONE);
+            AddSocketCommand command = new AddSocketCommand(m_SelectionController.model, node, aNextNode, dx, dy, dz,
+                xDirX, xDirY, xDirZ, mass, thickness, m_SpecController.currentPipingValues, -1);
+            m_CommandController.AddCommand(command);
+            m_SelectionController.SetSelectionType(SelectionType.SOCKET);
+            m_SelectionController.UnselectList();
+            m_SelectionController.NotifyAllPluginsFromSelectionChanged();
             // The shared piping values are reset only after a successful add, so a rejected
             // attempt leaves them as they were.
-            aNextNodePage.InitializeCurrentPipingValues(aSpecController.currentPipingValues);
+            m_NextNodePage.InitializeCurrentPipingValues(m_SpecController.currentPipingValues);
         }
 
         private void Create_Click(object sender, RoutedEventArgs e)
         {
-            List<object> selectedList = (List<object>)aSelectionController.selectedList;
+            List<object> selectedList = (List<object>)m_SelectionController.selectedList;
             if (selectedList.Count != 1)
             {
                 return;
@@ -410,20 +410,20 @@ namespace Obdanix.MetaPiping.Pages
             {
                 return;
             }
-            if (aSpecController.currentPipingValues.SpecSection == null)
+            if (m_SpecController.currentPipingValues.SpecSection == null)
             {
                 return;
             }
-            if (aSpecController.currentPipingValues.SpecPipe == null)
+            if (m_SpecController.currentPipingValues.SpecPipe == null)
             {
                 return;
             }
-            if (aSpecController.currentPipingValues.SpecMaterial == null)
+            if (m_SpecController.currentPipingValues.SpecMaterial == null)
             {
                 return;
             }
 
-            double length = aSelectionController.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
+            double length = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
             // The negated test also rejects NaN, as well as zero and negative lengths, if the
             // conversion returns NaN for text it cannot parse.
             if (!(length > 0.0))
@@ -432,7 +432,7 @@ namespace Obdanix.MetaPiping.Pages
                 return;
             }
 
-            double mass = aSelectionController.model.Units.ConvertToMKS(UNIT.Mass, Mass.Text);
+            double mass = m_SelectionController.model.Units.ConvertToMKS(UNIT.Mass, Mass.Text);
             double thickness;
             if (Thickness.Text == "")
             {
@@ -440,40 +440,40 @@ namespace Obdanix.MetaPiping.Pages
             }
             else
             {
-                thickness = aSelectionController.model.Units.ConvertToMKS(UNIT.Diameter, Thickness.Text);
+                thickness = m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, Thickness.Text);
             }
 
             double xDirX, xDirY, xDirZ;
-            aLocalXPageHolder.GetValues(out xDirX, out xDirY, out xDirZ);
+            m_LocalXPage.GetValues(out xDirX, out xDirY, out xDirZ);
             double effectiveDiameter, effectiveThickness;
-            aEffectivePropertiesPage.GetMKSProperties(out effectiveDiameter, out effectiveThickness);
+            m_EffectivePropertiesPage.GetMKSProperties(out effectiveDiameter, out effectiveThickness);
 
-            aSpecController.currentPipingValues.Layer = aLayerController.CurrentLayer;
-            aSpecController.currentPipingValues.Label = aThreadPage.GetLabel();
-            aSpecController.currentPipingValues.MKS_EffectiveDiameter = effectiveDiameter;
-            aSpecController.currentPipingValues.MKS_EffectiveThickness = effectiveThickness;
+            m_SpecController.currentPipingValues.Layer = m_LayerController.CurrentLayer;
+            m_SpecController.currentPipingValues.Label = m_LabelPage.GetLabel();
+            m_SpecController.currentPipingValues.MKS_EffectiveDiameter = effectiveDiameter;
+            m_SpecController.currentPipingValues.MKS_EffectiveThickness = effectiveThickness;
 
-            if (!aNextNodePage.SetPropertiesToCurrentPipingValues(aSelectionController.model, aSpecController.currentPipingValues))
+            if (!m_NextNodePage.SetPropertiesToCurrentPipingValues(m_SelectionController.model, m_SpecController.currentPipingValues))
             {
                 return;
             }
 
-            aSelectionController.SetSelectionType(SelectionType.NONE);
+            m_SelectionController.SetSelectionType(SelectionType.NONE);
             // The offset is the node's direction scaled by the length. For example, a direction of
             // (0, 0, 1) and a length of 0.15 gives an offset of (0, 0, 0.15).
-            AddSocketCommand command = new AddSocketCommand(aSelectionController.model, node, null,
-                localXvaluesVector.X * length, localXvaluesVector.Y * length, localXvaluesVector.Z * length,
-                xDirX, xDirY, xDirZ, mass, thickness, aSpecController.currentPipingValues, -1);
-            aCommandController.AddCommand(command);
-            aSelectionController.SetSelectionType(SelectionType.SOCKET);
-            aSelectionController.UnselectList();
-            aSelectionController.NotifyAllPluginsFromSelectionChanged();
-            aNextNodePage.InitializeCurrentPipingValues(aSpecController.currentPipingValues);
+            AddSocketCommand command = new AddSocketCommand(m_SelectionController.model, node, null,
+                m_NodeDirection.X * length, m_NodeDirection.Y * length, m_NodeDirection.Z * length,
+                xDirX, xDirY, xDirZ, mass, thickness, m_SpecController.currentPipingValues, -1);
+            m_CommandController.AddCommand(command);
+            m_SelectionController.SetSelectionType(SelectionType.SOCKET);
+            m_SelectionController.UnselectList();
+            m_SelectionController.NotifyAllPluginsFromSelectionChanged();
+            m_NextNodePage.InitializeCurrentPipingValues(m_SpecController.currentPipingValues);
         }
 
         private void InsertSocket(InsertMode insertMode)
         {
-            List<object> selectedList = (List<object>)aSelectionController.selectedList;
+            List<object> selectedList = (List<object>)m_SelectionController.selectedList;
             if (selectedList.Count != 1)
             {
                 return;
@@ -483,27 +483,27 @@ namespace Obdanix.MetaPiping.Pages
             {
                 return;
             }
-            if (aSpecController.currentPipingValues.SpecSection == null)
+            if (m_SpecController.currentPipingValues.SpecSection == null)
             {
                 return;
             }
-            if (aSpecController.currentPipingValues.SpecPipe == null)
+            if (m_SpecController.currentPipingValues.SpecPipe == null)
             {
                 return;
             }
-            if (aSpecController.currentPipingValues.SpecMaterial == null)
+            if (m_SpecController.currentPipingValues.SpecMaterial == null)
             {
                 return;
             }
 
-            double length = aSelectionController.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
+            double length = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
             if (!(length > 0.0))
             {
                 MessageBox.Show(ParamsDatabaseConfig.DeleteReponse(332));
                 return;
             }
 
-            double mass = aSelectionController.model.Units.ConvertToMKS(UNIT.Mass, Mass.Text);
+            double mass = m_SelectionController.model.Units.ConvertToMKS(UNIT.Mass, Mass.Text);
             double thickness;
             if (Thickness.Text == "")
             {
@@ -511,37 +511,37 @@ namespace Obdanix.MetaPiping.Pages
             }
             else
             {
-                thickness = aSelectionController.model.Units.ConvertToMKS(UNIT.Diameter, Thickness.Text);
+                thickness = m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, Thickness.Text);
             }
 
             double xDirX, xDirY, xDirZ;
-            aLocalXPageHolder.GetValues(out xDirX, out xDirY, out xDirZ);
+            m_LocalXPage.GetValues(out xDirX, out xDirY, out xDirZ);
             double effectiveDiameter, effectiveThickness;
-            aEffectivePropertiesPage.GetMKSProperties(out effectiveDiameter, out effectiveThickness);
+            m_EffectivePropertiesPage.GetMKSProperties(out effectiveDiameter, out effectiveThickness);
 
-            aSpecController.currentPipingValues.Layer = aLayerController.CurrentLayer;
-            aSpecController.currentPipingValues.Label = aThreadPage.GetLabel();
-            aSpecController.currentPipingValues.MKS_EffectiveDiameter = effectiveDiameter;
-            aSpecController.currentPipingValues.MKS_EffectiveThickness = effectiveThickness;
+            m_SpecController.currentPipingValues.Layer = m_LayerController.CurrentLayer;
+            m_SpecController.currentPipingValues.Label = m_LabelPage.GetLabel();
+            m_SpecController.currentPipingValues.MKS_EffectiveDiameter = effectiveDiameter;
+            m_SpecController.currentPipingValues.MKS_EffectiveThickness = effectiveThickness;
 
-            if (!aNextNodePage.SetPropertiesToCurrentPipingValues(aSelectionController.model, aSpecController.currentPipingValues))
+            if (!m_NextNodePage.SetPropertiesToCurrentPipingValues(m_SelectionController.model, m_SpecController.currentPipingValues))
             {
                 return;
             }
 
             // Insertion uses the entered length and the mode chosen on the insertion page. The
             // selection type is left unchanged here, unlike in the add paths.
-            InsertSocketCommand command = new InsertSocketCommand(aSelectionController.model, node, length, insertMode,
-                xDirX, xDirY, xDirZ, mass, thickness, aSpecController.currentPipingValues);
-            aCommandController.AddCommand(command);
-            aSelectionController.UnselectList();
-            aSelectionController.NotifyAllPluginsFromSelectionChanged();
-            aNextNodePage.InitializeCurrentPipingValues(aSpecController.currentPipingValues);
+            InsertSocketCommand command = new InsertSocketCommand(m_SelectionController.model, node, length, insertMode,
+                xDirX, xDirY, xDirZ, mass, thickness, m_SpecController.currentPipingValues);
+            m_CommandController.AddCommand(command);
+            m_SelectionController.UnselectList();
+            m_SelectionController.NotifyAllPluginsFromSelectionChanged();
+            m_NextNodePage.InitializeCurrentPipingValues(m_SpecController.currentPipingValues);
         }
 
         private void Modify_Click(object sender, RoutedEventArgs e)
         {
-            List<object> selectedList = (List<object>)aSelectionController.selectedList;
+            List<object> selectedList = (List<object>)m_SelectionController.selectedList;
             if (selectedList.Count != 1)
             {
                 return;
@@ -552,7 +552,7 @@ namespace Obdanix.MetaPiping.Pages
             }
             Socket socket = (Socket)selectedList[0];
 
-            double mass = aSelectionController.model.Units.ConvertToMKS(UNIT.Mass, Mass.Text);
+            double mass = m_SelectionController.model.Units.ConvertToMKS(UNIT.Mass, Mass.Text);
             double thickness;
             if (Thickness.Text == "")
             {
@@ -560,25 +560,25 @@ namespace Obdanix.MetaPiping.Pages
             }
             else
             {
-                thickness = aSelectionController.model.Units.ConvertToMKS(UNIT.Diameter, Thickness.Text);
+                thickness = m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, Thickness.Text);
             }
 
             double xDirX, xDirY, xDirZ;
-            aLocalXPageHolder.GetValues(out xDirX, out xDirY, out xDirZ);
+            m_LocalXPage.GetValues(out xDirX, out xDirY, out xDirZ);
 
             PipeModel pipe;
             SpecificationPipe specificationPipe;
-            aTagPage.GetSection(out pipe, out specificationPipe);
+            m_SectionPage.GetSection(out pipe, out specificationPipe);
             string materialName;
             MaterialModel material;
-            aTagPage.GetMaterial(out materialName, out material);
+            m_SectionPage.GetMaterial(out materialName, out material);
             double effectiveDiameter, effectiveThickness;
-            aEffectivePropertiesPage.GetMKSProperties(out effectiveDiameter, out effectiveThickness);
+            m_EffectivePropertiesPage.GetMKSProperties(out effectiveDiameter, out effectiveThickness);
 
             // This starts from the socket's own stored values and then overrides only the section,
             // material, effective properties and label from the pages. Other stored properties are
             // kept as they are.
-            CurrentPipingValues pipingValues = CurrentPipingValues.CreateCurrentPipingValuesFromPiping(aSelectionController.model, socket);
+            CurrentPipingValues pipingValues = CurrentPipingValues.CreateCurrentPipingValuesFromPiping(m_SelectionController.model, socket);
             pipingValues.SpecSection = specificationPipe;
             pipingValues.SectionName = specificationPipe.ID;
             pipingValues.SpecPipe = pipe;
@@ -586,17 +586,17 @@ namespace Obdanix.MetaPiping.Pages
             pipingValues.SpecMaterial = material;
             pipingValues.MKS_EffectiveDiameter = effectiveDiameter;
             pipingValues.MKS_EffectiveThickness = effectiveThickness;
-            pipingValues.Label = aThreadPage.GetLabel();
+            pipingValues.Label = m_LabelPage.GetLabel();
 
-            ModifySocketCommand command = new ModifySocketCommand(aSelectionController.model, socket, xDirX, xDirY, xDirZ, mass, thickness, pipingValues);
-            aCommandController.AddCommand(command);
-            aSelectionController.UnselectList();
-            aSelectionController.NotifyAllPluginsFromSelectionChanged();
+            ModifySocketCommand command = new ModifySocketCommand(m_SelectionController.model, socket, xDirX, xDirY, xDirZ, mass, thickness, pipingValues);
+            m_CommandController.AddCommand(command);
+            m_SelectionController.UnselectList();
+            m_SelectionController.NotifyAllPluginsFromSelectionChanged();
         }
 
         private void Remove_Click(object sender, RoutedEventArgs e)
         {
-            List<object> selectedList = (List<object>)aSelectionController.selectedList;
+            List<object> selectedList = (List<object>)m_SelectionController.selectedList;
             if (selectedList.Count != 1)
             {
                 return;
@@ -608,10 +608,10 @@ namespace Obdanix.MetaPiping.Pages
             }
 
             // The socket is removed through the undoable command history like every other change.
-            RemoveElementCommand command = new RemoveElementCommand(aSelectionController.model, new List<Element>() { socket }, true);
-            aCommandController.AddCommand(command);
-            aSelectionController.UnselectList();
-            aSelectionController.NotifyAllPluginsFromSelectionChanged();
+            RemoveElementCommand command = new RemoveElementCommand(m_SelectionController.model, new List<Element>() { socket }, true);
+            m_CommandController.AddCommand(command);
+            m_SelectionController.UnselectList();
+            m_SelectionController.NotifyAllPluginsFromSelectionChanged();
         }
 
         /// <summary>
@@ -620,8 +620,8 @@ namespace Obdanix.MetaPiping.Pages
         /// </summary>
         private void Length_SelectionChanged(object sender, RoutedEventArgs e)
         {
-            double length = aSelectionController.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
-            List<object> selectedList = (List<object>)aSelectionController.selectedList;
+            double length = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
+            List<object> selectedList = (List<object>)m_SelectionController.selectedList;
             if (selectedList.Count != 1)
             {
                 return;
@@ -635,58 +635,58 @@ namespace Obdanix.MetaPiping.Pages
             {
                 return;
             }
-            aInsertionPage.InitializePage(node, length);
+            m_InsertionPage.InitializePage(node, length);
         }
 
         public void DrawOverlay(object aScene)
         {
-            if (aDrawController == null)
+            if (m_DrawController == null)
             {
                 return;
             }
-            if (!eventHolder)
+            if (!m_IsActive)
             {
                 return;
             }
-            if (aSpecController == null)
+            if (m_SpecController == null)
             {
                 return;
             }
-            if (aSpecController.currentPipingValues.SpecPipe == null)
+            if (m_SpecController.currentPipingValues.SpecPipe == null)
             {
                 return;
             }
 
             // If no section has been picked on the tag page, the preview uses a section built from
             // the current specification pipe's diameter and thickness, converted to MKS.
-            PipeSection section = aTagPage.GetSection(aSelectionController.model);
+            PipeSection section = m_SectionPage.GetSection(m_SelectionController.model);
             if (section == null)
             {
                 section = new PipeSection(-1, "",
-                    aSelectionController.model.Units.ConvertToMKS(UNIT.Diameter, aSpecController.currentPipingValues.SpecPipe.OutsideDiameter),
-                    aSelectionController.model.Units.ConvertToMKS(UNIT.Diameter, aSpecController.currentPipingValues.SpecPipe.Thickness));
+                    m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, m_SpecController.currentPipingValues.SpecPipe.OutsideDiameter),
+                    m_SelectionController.model.Units.ConvertToMKS(UNIT.Diameter, m_SpecController.currentPipingValues.SpecPipe.Thickness));
             }
-            aOrientationPage.DrawOverlay(aScene, section, aLocalXPageHolder.GetXDir());
-            aInsertionPage.DrawOverlay(aScene);
-            aLocalXPageHolder.DrawOverlay(aScene);
+            m_OrientationPage.DrawOverlay(aScene, section, m_LocalXPage.GetXDir());
+            m_InsertionPage.DrawOverlay(aScene);
+            m_LocalXPage.DrawOverlay(aScene);
 
             if (isCreatingMode)
             {
                 // The arrow runs from one unit along the direction back to the node, so it points
                 // at the node and its length does not depend on the entered length.
-                aDrawController.DrawArrowOverlay(aLocalXPoint.X + localXvaluesVector.X, aLocalXPoint.Y + localXvaluesVector.Y, aLocalXPoint.Z + localXvaluesVector.Z,
-                    aLocalXPoint.X, aLocalXPoint.Y, aLocalXPoint.Z, System.Drawing.Color.Blue, 1f, 0.25);
+                m_DrawController.DrawArrowOverlay(m_SelectedNodeCoordinates.X + m_NodeDirection.X, m_SelectedNodeCoordinates.Y + m_NodeDirection.Y, m_SelectedNodeCoordinates.Z + m_NodeDirection.Z,
+                    m_SelectedNodeCoordinates.X, m_SelectedNodeCoordinates.Y, m_SelectedNodeCoordinates.Z, System.Drawing.Color.Blue, 1f, 0.25);
             }
 
-            List<object> selectedList = (List<object>)aSelectionController.selectedList;
+            List<object> selectedList = (List<object>)m_SelectionController.selectedList;
             // Only the first selected item is labelled, and only when it is an element. Both
             // end-node names are drawn.
             if (selectedList.Count > 0 && selectedList[0] is Element)
             {
                 Element sampleElement = (Element)selectedList[0];
-                aDrawController.DrawTextOverlay(sampleElement.Node1.Coor.X, sampleElement.Node1.Coor.Y, sampleElement.Node1.Coor.Z,
+                m_DrawController.DrawTextOverlay(sampleElement.Node1.Coor.X, sampleElement.Node1.Coor.Y, sampleElement.Node1.Coor.Z,
                     sampleElement.Node1.Name, 8.25f, System.Drawing.Color.Black, 0f, 0f);
-                aDrawController.DrawTextOverlay(sampleElement.Node2.Coor.X, sampleElement.Node2.Coor.Y, sampleElement.Node2.Coor.Z,
+                m_DrawController.DrawTextOverlay(sampleElement.Node2.Coor.X, sampleElement.Node2.Coor.Y, sampleElement.Node2.Coor.Z,
                     sampleElement.Node2.Name, 8.25f, System.Drawing.Color.Black, 0f, 0f);
             }
         }
@@ -705,21 +705,21 @@ namespace Obdanix.MetaPiping.Pages
         /// </summary>
         private void LoadSocketDefaults(object sender)
         {
-            List<object> selectedList = (List<object>)aSelectionController.selectedList;
+            List<object> selectedList = (List<object>)m_SelectionController.selectedList;
             if (selectedList.Count != 1)
             {
                 return;
             }
 
             // Without a chosen section, the size must come from the tag page of a selected socket.
-            string dN = aSpecController.currentPipingValues.SpecSection != null ? aSpecController.currentPipingValues.SpecSection.DN : null;
-            string specName = aSpecController.currentSpecificationName;
-            PipingLibraryModel specLibrary = aSpecController.GetPipingLibraryOfSpec(specName);
+            string dN = m_SpecController.currentPipingValues.SpecSection != null ? m_SpecController.currentPipingValues.SpecSection.DN : null;
+            string specName = m_SpecController.currentSpecificationName;
+            PipingLibraryModel specLibrary = m_SpecController.GetPipingLibraryOfSpec(specName);
             if (selectedList[0] is Socket)
             {
                 PipeModel pipe;
                 SpecificationPipe specificationPipe;
-                aTagPage.GetSection(out pipe, out specificationPipe);
+                m_SectionPage.GetSection(out pipe, out specificationPipe);
                 dN = specificationPipe.DN;
             }
             if (dN == null)
@@ -732,7 +732,7 @@ namespace Obdanix.MetaPiping.Pages
             }
 
             UNITSYSTEM uNITSYSTEM = default(UNITSYSTEM);
-            SocketTypeItem curSocket = aSpecController.SelectComponentSocket(specLibrary.Standard, dN, out uNITSYSTEM);
+            SocketTypeItem curSocket = m_SpecController.SelectComponentSocket(specLibrary.Standard, dN, out uNITSYSTEM);
             if (curSocket == null)
             {
                 return;
@@ -755,7 +755,7 @@ namespace Obdanix.MetaPiping.Pages
 
         private void ChkInsert_Click(object sender, RoutedEventArgs e)
         {
-            if (aHolderNode == null)
+            if (m_SelectedNode == null)
             {
                 return;
             }
@@ -767,7 +767,7 @@ namespace Obdanix.MetaPiping.Pages
             if (insert)
             {
                 OrientationFrame.Height = 0.0;
-                aOrientationPage.SetActive(false);
+                m_OrientationPage.SetActive(false);
                 ChkInsert.IsChecked = true;
                 isCreatingMode = true;
                 // ButtonFrame visibility was set by SelectionChanged before this call. Visible
@@ -779,25 +779,25 @@ namespace Obdanix.MetaPiping.Pages
                 }
                 else
                 {
-                    InsertionFrame.Height = insertionHolder;
-                    aInsertionPage.SetActive(true);
+                    InsertionFrame.Height = m_InsertionFrameHeight;
+                    m_InsertionPage.SetActive(true);
                 }
                 Length.IsEnabled = true;
             }
             else
             {
-                OrientationFrame.Height = orientationHolder;
-                aOrientationPage.SetActive(true);
+                OrientationFrame.Height = m_OrientationFrameHeight;
+                m_OrientationPage.SetActive(true);
                 // This assumes exactly one item is selected. It is reached only through
-                // ChkInsert_Click, which requires aHolderNode, and that is set only when one node
+                // ChkInsert_Click, which requires m_SelectedNode, and that is set only when one node
                 // is selected.
-                Node node = ((List<object>)aSelectionController.selectedList)[0] as Node;
+                Node node = ((List<object>)m_SelectionController.selectedList)[0] as Node;
                 if (node != null)
                 {
-                    aOrientationPage.InitializePage(node.Coor.X, node.Coor.Y, node.Coor.Z, false);
+                    m_OrientationPage.InitializePage(node.Coor.X, node.Coor.Y, node.Coor.Z, false);
                 }
                 InsertionFrame.Height = 0.0;
-                aInsertionPage.SetActive(false);
+                m_InsertionPage.SetActive(false);
                 ChkInsert.IsChecked = false;
                 isCreatingMode = false;
                 Create.Visibility = Visibility.Hidden;
@@ -806,7 +806,7 @@ namespace Obdanix.MetaPiping.Pages
             // This refreshes the insertion preview for the current length. It does nothing unless
             // a two-element node is selected.
             Length_SelectionChanged(null, null);
-            aDrawController.InvalidateScene(false);
+            m_DrawController.InvalidateScene(false);
         }
 
         /// <summary>
@@ -814,8 +814,8 @@ namespace Obdanix.MetaPiping.Pages
         /// </summary>
         public void MouseDownWithSelection(object aSelectedObject)
         {
-            if (eventHolder)
-                aOrientationPage.MouseDownWithSelection(aSelectedObject);
+            if (m_IsActive)
+                m_OrientationPage.MouseDownWithSelection(aSelectedObject);
         }
     }
 }
