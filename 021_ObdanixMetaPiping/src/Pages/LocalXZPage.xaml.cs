@@ -31,8 +31,8 @@ namespace Obdanix.MetaPiping.Pages
         private devDept.Geometry.Point3D cop = new devDept.Geometry.Point3D();
         private Vector3D _XDir;
 
-        private bool bDefine;
-        private bool opt;
+        private bool bHasOrigin;
+        private bool isActive;
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -101,7 +101,7 @@ namespace Obdanix.MetaPiping.Pages
             if (m_selectioncontroller == null)
                 return;
 
-            opt = true;
+            isActive = true;
             SelectionChanged();
 
             Xx.SetValue(ToolTipService.ShowOnDisabledProperty, true);
@@ -129,7 +129,7 @@ namespace Obdanix.MetaPiping.Pages
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void FinalizePage()
         {
-            opt = false;
+            isActive = false;
         }
 
 
@@ -137,9 +137,9 @@ namespace Obdanix.MetaPiping.Pages
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SelectionChanged()
         {
-            // The page ignores selection events until InitializePage sets opt, and again after
+            // The page ignores selection events until InitializePage sets isActive, and again after
             // FinalizePage clears it.
-            if (m_selectioncontroller == null || !opt)
+            if (m_selectioncontroller == null || !isActive)
                 return;
 
             // State is reset before the selection is inspected. Any selection other than exactly
@@ -153,7 +153,7 @@ namespace Obdanix.MetaPiping.Pages
             SetValues(1, 0, 0,
                           0, 0, 1);
             _XDir = new Vector3D(0, 1, 0);
-            bDefine = false;
+            bHasOrigin = false;
 
             Create.Visibility = Visibility.Visible;
             Modify.Visibility = Visibility.Hidden;
@@ -166,7 +166,7 @@ namespace Obdanix.MetaPiping.Pages
 
                         m_node = m_selectioncontroller.selectedList[0] as Node;
 
-                    bDefine = true;
+                    bHasOrigin = true;
 
                         cop.X = m_node.Coor.X;
                         cop.Y = m_node.Coor.Y;
@@ -195,7 +195,7 @@ namespace Obdanix.MetaPiping.Pages
 
                     if (matrix != null)
                     {
-                        bDefine = true;
+                        bHasOrigin = true;
 
                         // For an element, the axes are drawn at the midpoint of its two nodes. For
                         // nodes at (0,0,0) and (2,4,6) that is (1,2,3).
@@ -222,7 +222,7 @@ namespace Obdanix.MetaPiping.Pages
             {
                 // Axes are drawn only while the page is active and the selection provided a point
                 // in cop.
-                if (opt && bDefine)
+                if (isActive && bHasOrigin)
                 {
 
                     // The overlay reads the text boxes directly, so it shows what is typed even
