@@ -1090,7 +1090,7 @@ namespace Obdanix.MetaPiping.Pages
             MassModel massModel;
             double mass;
 
-            MaterialModel modelReader;
+            MaterialModel selectedMaterial;
 
             if (ParamsDatabaseConfig.InvokeReponse(512))
             {
@@ -1126,10 +1126,10 @@ namespace Obdanix.MetaPiping.Pages
                         specController.currentPipingValues.Layer = layerController.CurrentLayer;
                         specController.currentPipingValues.Label = labelPage.GetLabel();
 
-                        modelReader = materialPage.GetSelectedMaterial();
-                        if (modelReader != null)
+                        selectedMaterial = materialPage.GetSelectedMaterial();
+                        if (selectedMaterial != null)
                         {
-                            specController.currentPipingValues.SpecMaterial = modelReader;
+                            specController.currentPipingValues.SpecMaterial = selectedMaterial;
                         }
 
                         if (!nextNodePage.SetPropertiesToCurrentPipingValues(selectionController.model, specController.currentPipingValues))

@@ -336,7 +336,7 @@ namespace Obdanix.MetaPiping.Pages
         /// </summary>
         private void AddStructural(double aDX, double aDY, double aDZ, Node aNode2)
         {
-            Node structReference;
+            Node selectedNode;
             double thickness;
             double mass;
             double x;
@@ -350,8 +350,8 @@ namespace Obdanix.MetaPiping.Pages
             }
             if (m_SelectionController.selectedList.Count == 1)
             {
-                structReference = m_SelectionController.selectedList[0] as Node;
-                if (structReference != null)
+                selectedNode = m_SelectionController.selectedList[0] as Node;
+                if (selectedNode != null)
                 {
                     if (m_SpecController.currentPipingValues.SpecSection != null && m_SpecController.currentPipingValues.SpecPipe != null && m_SpecController.currentPipingValues.SpecMaterial != null)
                     {
@@ -382,7 +382,7 @@ namespace Obdanix.MetaPiping.Pages
                             // handling during the add runs in structural-with-node mode and then
                             // returns to insertion mode.
                             m_SelectionController.SetSelectionType(SelectionType.STRUCTURAL_WITH_NODE);
-                            AddStructuralCommand command = new AddStructuralCommand(m_SelectionController.model, structReference, aNode2, aDX, aDY, aDZ, x, y, z, mass, thickness, m_SpecController.currentPipingValues, -1);
+                            AddStructuralCommand command = new AddStructuralCommand(m_SelectionController.model, selectedNode, aNode2, aDX, aDY, aDZ, x, y, z, mass, thickness, m_SpecController.currentPipingValues, -1);
                             m_CommandController.AddCommand(command);
                             m_SelectionController.SetSelectionType(SelectionType.INSERTION_NODE_TO_STRUCTURAL);
                             m_SelectionController.UnselectList();
@@ -401,7 +401,7 @@ namespace Obdanix.MetaPiping.Pages
         /// </summary>
         private void Create_Click(object sender, RoutedEventArgs e)
         {
-            Node structReference;
+            Node selectedNode;
             double length, thickness;
             double mass, x, y, z;
             double diameter, thk;
@@ -411,8 +411,8 @@ namespace Obdanix.MetaPiping.Pages
             }
             if (m_SelectionController.selectedList.Count == 1)
             {
-                structReference = m_SelectionController.selectedList[0] as Node;
-                if (structReference != null)
+                selectedNode = m_SelectionController.selectedList[0] as Node;
+                if (selectedNode != null)
                 {
                     if (m_SpecController.currentPipingValues.SpecSection != null && m_SpecController.currentPipingValues.SpecPipe != null && m_SpecController.currentPipingValues.SpecMaterial != null)
                     {
@@ -445,7 +445,7 @@ namespace Obdanix.MetaPiping.Pages
                                 m_SelectionController.SetSelectionType(SelectionType.STRUCTURAL_WITH_NODE);
                                 AddStructuralCommand command = new AddStructuralCommand(
                                    m_SelectionController.model,
-                                   structReference,
+                                   selectedNode,
                                    null,
                                     m_Direction.X * length,
                                     m_Direction.Y * length,
@@ -475,7 +475,7 @@ namespace Obdanix.MetaPiping.Pages
         /// </summary>
         private void InsertStructural(InsertMode mode)
         {
-            Node structReference;
+            Node selectedNode;
             double length;
             double thickness;
             double mass, x, y, z;
@@ -486,8 +486,8 @@ namespace Obdanix.MetaPiping.Pages
             }
             if (m_SelectionController.selectedList.Count == 1)
             {
-                structReference = m_SelectionController.selectedList[0] as Node;
-                if (structReference != null)
+                selectedNode = m_SelectionController.selectedList[0] as Node;
+                if (selectedNode != null)
                 {
                     if (m_SpecController.currentPipingValues.SpecSection != null && m_SpecController.currentPipingValues.SpecPipe != null && m_SpecController.currentPipingValues.SpecMaterial != null)
                     {
@@ -519,7 +519,7 @@ namespace Obdanix.MetaPiping.Pages
                                 // this command.
                                 InsertStructuralCommand command = new InsertStructuralCommand(
                                 m_SelectionController.model,
-                                structReference,
+                                selectedNode,
                                 length,
                                 mode,
                                 x,
@@ -545,7 +545,7 @@ namespace Obdanix.MetaPiping.Pages
         /// </summary>
         private void Modify_Click(object sender, RoutedEventArgs e)
         {
-            Structural structReference;
+            Structural selectedStructural;
             double x, y, z;
             double thickness, mass, diameter, thk;
             string label;
@@ -562,7 +562,7 @@ namespace Obdanix.MetaPiping.Pages
             {
                 if (m_SelectionController.selectedList[0] is Structural)
                 {
-                    structReference = (Structural)m_SelectionController.selectedList[0];
+                    selectedStructural = (Structural)m_SelectionController.selectedList[0];
                     mass = m_SelectionController.model.Units.ConvertToMKS(UNIT.Mass, Mass.Text);
                     if (Thickness.Text == "")
                     {
@@ -577,7 +577,7 @@ namespace Obdanix.MetaPiping.Pages
                     label = m_LabelPage.GetLabel();
                     m_SectionPage.GetSection(out pipe, out section);
                     m_SectionPage.GetMaterial(out material, out modelMaterial);
-                    values = CurrentPipingValues.CreateCurrentPipingValuesFromPiping(m_SelectionController.model, structReference);
+                    values = CurrentPipingValues.CreateCurrentPipingValuesFromPiping(m_SelectionController.model, selectedStructural);
                     // Without a section chosen in the section page, the member keeps its own
                     // section.
                     if (section != null)
@@ -592,7 +592,7 @@ namespace Obdanix.MetaPiping.Pages
                     values.MKS_EffectiveThickness = thk;
                     values.Label = label;
                     ModifyStructuralCommand command = new ModifyStructuralCommand(m_SelectionController.model,
-                    structReference,
+                    selectedStructural,
                      x,
                     y,
                     z,
@@ -612,13 +612,13 @@ namespace Obdanix.MetaPiping.Pages
         /// </summary>
         private void Remove_Click(object sender, RoutedEventArgs e)
         {
-            Structural structReference;
+            Structural selectedStructural;
             if (m_SelectionController.selectedList.Count == 1)
             {
-                structReference = m_SelectionController.selectedList[0] as Structural;
-                if (structReference != null)
+                selectedStructural = m_SelectionController.selectedList[0] as Structural;
+                if (selectedStructural != null)
                 {
-                    RemoveElementCommand command = new RemoveElementCommand(m_SelectionController.model, new List<Element>() { structReference }, true);
+                    RemoveElementCommand command = new RemoveElementCommand(m_SelectionController.model, new List<Element>() { selectedStructural }, true);
                     m_CommandController.AddCommand(command);
                     m_SelectionController.UnselectList();
                     m_SelectionController.NotifyAllPluginsFromSelectionChanged();
