@@ -496,58 +496,58 @@ namespace Obdanix.MetaPiping.Pages
             // If the item text does not parse, TryParse leaves Configuration at the enum's default
             // value.
             System.Enum.TryParse((string)StiffenerType.SelectedItem, out anchorPlate.Stiffener.Configuration);
-            Visibility webStiffenerConfig;
+            Visibility webStiffenerVisibility;
             switch (anchorPlate.Stiffener.Configuration)
             {
                 case StiffenerConfiguration.None:
                 case StiffenerConfiguration.Flange:
                     // Hidden rather than Collapsed keeps the rows in place, so the layout does not
                     // move when the type changes.
-                    webStiffenerConfig = Visibility.Hidden;
+                    webStiffenerVisibility = Visibility.Hidden;
                     break;
                 default:
-                    webStiffenerConfig = Visibility.Visible;
+                    webStiffenerVisibility = Visibility.Visible;
                     break;
             }
-            Visibility flangeStiffenerConfig;
+            Visibility flangeStiffenerVisibility;
             switch (anchorPlate.Stiffener.Configuration)
             {
                 case StiffenerConfiguration.Flange:
                 case StiffenerConfiguration.WebFlange:
                 case StiffenerConfiguration.Complete:
-                    flangeStiffenerConfig = Visibility.Visible;
+                    flangeStiffenerVisibility = Visibility.Visible;
                     break;
                 default:
-                    flangeStiffenerConfig = Visibility.Hidden;
+                    flangeStiffenerVisibility = Visibility.Hidden;
                     break;
             }
             // Height is the only box shared by every configuration except None.
             HeightTextBlock.Visibility = anchorPlate.Stiffener.Configuration == StiffenerConfiguration.None ? Visibility.Hidden : Visibility.Visible;
             StiffenerHeightTextbox.Visibility = anchorPlate.Stiffener.Configuration == StiffenerConfiguration.None ? Visibility.Hidden : Visibility.Visible;
-            WebThicknessTextBlock.Visibility = webStiffenerConfig;
-            WebStiffenerThicknessTextbox.Visibility = webStiffenerConfig;
-            WebPositiveXBottomLengthTextblock.Visibility = webStiffenerConfig;
-            WebPositiveXBottomLengthTextbox.Visibility = webStiffenerConfig;
-            WebPositiveXTopLengthTextblock.Visibility = webStiffenerConfig;
-            WebPositiveXTopLengthTextbox.Visibility = webStiffenerConfig;
-            WebNegativeXBottomLengthTextblock.Visibility = webStiffenerConfig;
-            WebNegativeXBottomLengthTextbox.Visibility = webStiffenerConfig;
-            WebNegativeXTopLengthTextblock.Visibility = webStiffenerConfig;
-            WebNegativeXTopLengthTextbox.Visibility = webStiffenerConfig;
-            WebBottomHeightTextblock.Visibility = webStiffenerConfig;
-            WebBottomHeightTextbox.Visibility = webStiffenerConfig;
-            FlangeThicknessTextBlock.Visibility = flangeStiffenerConfig;
-            FlangeStiffenerThicknessTextbox.Visibility = flangeStiffenerConfig;
-            FlangePositiveYBottomLengthTextblock.Visibility = flangeStiffenerConfig;
-            FlangePositiveYBottomLengthTextbox.Visibility = flangeStiffenerConfig;
-            FlangePositiveYTopLengthTextblock.Visibility = flangeStiffenerConfig;
-            FlangePositiveYTopLengthTextbox.Visibility = flangeStiffenerConfig;
-            FlangeNegativeYBottomLengthTextblock.Visibility = flangeStiffenerConfig;
-            FlangeNegativeYBottomLengthTextbox.Visibility = flangeStiffenerConfig;
-            FlangeNegativeYTopLengthTextblock.Visibility = flangeStiffenerConfig;
-            FlangeNegativeYTopLengthTextbox.Visibility = flangeStiffenerConfig;
-            FlangeBottomHeightTextblock.Visibility = flangeStiffenerConfig;
-            FlangeBottomHeightTextbox.Visibility = flangeStiffenerConfig;
+            WebThicknessTextBlock.Visibility = webStiffenerVisibility;
+            WebStiffenerThicknessTextbox.Visibility = webStiffenerVisibility;
+            WebPositiveXBottomLengthTextblock.Visibility = webStiffenerVisibility;
+            WebPositiveXBottomLengthTextbox.Visibility = webStiffenerVisibility;
+            WebPositiveXTopLengthTextblock.Visibility = webStiffenerVisibility;
+            WebPositiveXTopLengthTextbox.Visibility = webStiffenerVisibility;
+            WebNegativeXBottomLengthTextblock.Visibility = webStiffenerVisibility;
+            WebNegativeXBottomLengthTextbox.Visibility = webStiffenerVisibility;
+            WebNegativeXTopLengthTextblock.Visibility = webStiffenerVisibility;
+            WebNegativeXTopLengthTextbox.Visibility = webStiffenerVisibility;
+            WebBottomHeightTextblock.Visibility = webStiffenerVisibility;
+            WebBottomHeightTextbox.Visibility = webStiffenerVisibility;
+            FlangeThicknessTextBlock.Visibility = flangeStiffenerVisibility;
+            FlangeStiffenerThicknessTextbox.Visibility = flangeStiffenerVisibility;
+            FlangePositiveYBottomLengthTextblock.Visibility = flangeStiffenerVisibility;
+            FlangePositiveYBottomLengthTextbox.Visibility = flangeStiffenerVisibility;
+            FlangePositiveYTopLengthTextblock.Visibility = flangeStiffenerVisibility;
+            FlangePositiveYTopLengthTextbox.Visibility = flangeStiffenerVisibility;
+            FlangeNegativeYBottomLengthTextblock.Visibility = flangeStiffenerVisibility;
+            FlangeNegativeYBottomLengthTextbox.Visibility = flangeStiffenerVisibility;
+            FlangeNegativeYTopLengthTextblock.Visibility = flangeStiffenerVisibility;
+            FlangeNegativeYTopLengthTextbox.Visibility = flangeStiffenerVisibility;
+            FlangeBottomHeightTextblock.Visibility = flangeStiffenerVisibility;
+            FlangeBottomHeightTextbox.Visibility = flangeStiffenerVisibility;
             DrawPlate();
         }
 
