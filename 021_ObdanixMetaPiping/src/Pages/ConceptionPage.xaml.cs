@@ -146,9 +146,9 @@ namespace Obdanix.MetaPiping.Pages
             {
                 // Plugins draw after the conception overlay, and the selection highlight is drawn
                 // last, on top of everything.
-                foreach (IObdanixOverlayDrawable iterator in (_application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixOverlayDrawable>())
+                foreach (IObdanixOverlayDrawable plugin in (_application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixOverlayDrawable>())
                 {
-                    iterator.DrawOverlay(Engine.Scene());
+                    plugin.DrawOverlay(Engine.Scene());
                 }
             }
 
@@ -210,9 +210,9 @@ namespace Obdanix.MetaPiping.Pages
 
             // Each plugin supplies tabCount tabs. Only its first tab is recorded as the default
             // for the ribbon tab name it returns, and a null or empty name records none.
-            foreach (IObdanixTabControlPlugable iterator in (_application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixTabControlPlugable>())
+            foreach (IObdanixTabControlPlugable plugin in (_application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixTabControlPlugable>())
             {
-                tabCount = iterator.GetTabCount(out ribbonTabName);
+                tabCount = plugin.GetTabCount(out ribbonTabName);
 
                 for (int i = 0; i < tabCount; i++)
                 {
@@ -228,7 +228,7 @@ namespace Obdanix.MetaPiping.Pages
 
                     aTabItem.Content = frame;
 
-                    iterator.FillItem(i, anImage, frame, OnChangeTabItemVisibility);
+                    plugin.FillItem(i, anImage, frame, OnChangeTabItemVisibility);
 
                     RightTabControl.Items.Add(aTabItem);
 
@@ -386,9 +386,9 @@ namespace Obdanix.MetaPiping.Pages
 
             Page controlDefinition = ((Frame)e.Content).Content as Page;
 
-            foreach (IObdanixTabControlPlugable iterator in (_application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixTabControlPlugable>())
+            foreach (IObdanixTabControlPlugable plugin in (_application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixTabControlPlugable>())
             {
-                iterator.SelectTab(controlDefinition, _isTabControlOpen);
+                plugin.SelectTab(controlDefinition, _isTabControlOpen);
             }
 
             if (_layerController != null)
@@ -624,9 +624,9 @@ namespace Obdanix.MetaPiping.Pages
         #region FloatingWindow_PreviewKeyDown
         private void FloatingWindow_PreviewKeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
-            foreach (IObdanixKeyEventObserver iterator in (_application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixKeyEventObserver>())
+            foreach (IObdanixKeyEventObserver plugin in (_application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixKeyEventObserver>())
             {
-                iterator.DetectedKeyDown(e);
+                plugin.DetectedKeyDown(e);
             }
         }
         #endregion
@@ -672,9 +672,9 @@ namespace Obdanix.MetaPiping.Pages
         #region Design3D_Animating 
         private void Design3D_Animating(object sender, EventArgs e)
         {
-            foreach (IObdanixAnimatingObserver iterator in (_application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixAnimatingObserver>())
+            foreach (IObdanixAnimatingObserver plugin in (_application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixAnimatingObserver>())
             {
-                iterator.Animating();
+                plugin.Animating();
             }
         }
         #endregion
