@@ -267,8 +267,8 @@ namespace Obdanix.Home.Explorer
             Application.Current.Dispatcher.Invoke(delegate { aControl.InvalidateVisual(); aControl.UpdateLayout(); }, System.Windows.Threading.DispatcherPriority.Render);
         }
 
-        private bool IsStudyPipingCode(CodeEditionsDef q) => q.Code == m_Study.Code;
+        private bool IsStudyPipingCode(CodeEditionsDef codeEditions) => codeEditions.Code == m_Study.Code;
 
-        private bool IsStudyStructureCode(CodeEditionsDef q) => q.Code == m_Study.Code;
+        private bool IsStudyStructureCode(CodeEditionsDef codeEditions) => codeEditions.Code == m_Study.Code;
     }
 }
