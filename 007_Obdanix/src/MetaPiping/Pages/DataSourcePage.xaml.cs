@@ -390,7 +390,7 @@ namespace Obdanix.MetaPiping.Pages
         /// Sets a 16x16 plus or minus icon on each button. The relative image path is resolved
         /// against the page's location.
         /// </summary>
-        private void TreeView_InitButton(ExtendedTreeviewItem item, Button but, string tagType, int columnIndex)
+        private void TreeView_InitButton(ExtendedTreeviewItem item, Button button, string tagType, int columnIndex)
         {
             BitmapImage logo;
             Image ico;
@@ -406,7 +406,7 @@ namespace Obdanix.MetaPiping.Pages
                 ico.Width = 16;
                 ico.Height = 16;
                 ico.Source = logo;
-                but.Content = ico;
+                button.Content = ico;
             }
             else if (tagType == "AddData")
             {
@@ -419,7 +419,7 @@ namespace Obdanix.MetaPiping.Pages
                 ico.Width = 16;
                 ico.Height = 16;
                 ico.Source = logo;
-                but.Content = ico;
+                button.Content = ico;
             }
             else if (tagType == "RemoveProject")
             {
@@ -432,7 +432,7 @@ namespace Obdanix.MetaPiping.Pages
                 ico.Width = 16;
                 ico.Height = 16;
                 ico.Source = logo;
-                but.Content = ico;
+                button.Content = ico;
             }
             else if (tagType == "RemoveData")
             {
@@ -445,7 +445,7 @@ namespace Obdanix.MetaPiping.Pages
                 ico.Width = 16;
                 ico.Height = 16;
                 ico.Source = logo;
-                but.Content = ico;
+                button.Content = ico;
             }
         }
 
@@ -545,13 +545,13 @@ namespace Obdanix.MetaPiping.Pages
         /// Button clicks. The last parameter is not used; the folder index comes from item.Tag.
         /// Every branch returns, so only one action runs per click.
         /// </summary>
-        private void TreeView_ButtonClick(ExtendedTreeviewItem item, Button but, string typeTag, int tag)
+        private void TreeView_ButtonClick(ExtendedTreeviewItem item, Button button, string tagType, int columnIndex)
         {
             int index;
             string projectDir;
             Microsoft.WindowsAPICodePack.Dialogs.CommonOpenFileDialog openFileDialog;
 
-            if (typeTag == "AddProject")
+            if (tagType == "AddProject")
             {
                 openFileDialog = new Microsoft.WindowsAPICodePack.Dialogs.CommonOpenFileDialog();
                 openFileDialog.IsFolderPicker = true;
@@ -572,7 +572,7 @@ namespace Obdanix.MetaPiping.Pages
                     return;
             }
 
-            if (typeTag == "AddData")
+            if (tagType == "AddData")
             {
                 openFileDialog = new Microsoft.WindowsAPICodePack.Dialogs.CommonOpenFileDialog();
                 openFileDialog.IsFolderPicker = true;
@@ -590,7 +590,7 @@ namespace Obdanix.MetaPiping.Pages
                     return;
             }
 
-            if (typeTag == "RemoveProject")
+            if (tagType == "RemoveProject")
             {
                 index = (int)item.Tag;
                 // The current folder cannot be removed. If the current folder is not in the list,
@@ -615,7 +615,7 @@ namespace Obdanix.MetaPiping.Pages
                 InitializeTreeview();
                 return;
             }
-            else if (typeTag == "RemoveData")
+            else if (tagType == "RemoveData")
             {
                 index = (int)item.Tag;
                 if (index == m_CurrentDatasDirectoryIndex)
