@@ -251,9 +251,9 @@ namespace Obdanix.MetaPiping.Pages
         private void Editor_PreviewMouseDoubleClick(object sender, RoutedEventArgs e)
         {
             FreCard freCard = null;
-            int iDENLength = 0;
-            char to = '\0';
-            bool flag = false;
+            int units = 0;
+            char delimiter = '\0';
+            bool zVertical = false;
             int firstLine = 0;
             int lastLine = 0;
             this.ClearHighlight();
@@ -271,14 +271,14 @@ namespace Obdanix.MetaPiping.Pages
                 }
                 e.Handled = true;
             }
-            FreReader.ReadCurrentCard(y, this.Editor.Strings, out freCard, out iDENLength, out to, out flag, out firstLine, out lastLine);
+            FreReader.ReadCurrentCard(y, this.Editor.Strings, out freCard, out units, out delimiter, out zVertical, out firstLine, out lastLine);
             if (freCard == null || freCard.Name == MappingValueTemplate.CallError(36))
             {
                 System.Windows.Forms.MessageBox.Show(MappingValueTemplate.CallError(40));
                 return;
             }
             this.SetHighlight(y);
-            CardEditor cardEditor = new CardEditor(freCard, iDENLength, to);
+            CardEditor cardEditor = new CardEditor(freCard, units, delimiter);
             if (cardEditor.ShowDialog().GetValueOrDefault())
             {
                 this.ReplaceCard(freCard, firstLine, lastLine);
@@ -355,12 +355,12 @@ namespace Obdanix.MetaPiping.Pages
         private void HelpCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             FreCard freCard = null;
-            int iDENLength = 0;
-            char to = '\0';
-            bool flag = false;
-            int num = 0;
-            int num1 = 0;
-            FreReader.ReadCurrentCard(this.Editor.Position.Y, this.Editor.Strings, out freCard, out iDENLength, out to, out flag, out num, out num1);
+            int units = 0;
+            char delimiter = '\0';
+            bool zVertical = false;
+            int firstLine = 0;
+            int lastLine = 0;
+            FreReader.ReadCurrentCard(this.Editor.Position.Y, this.Editor.Strings, out freCard, out units, out delimiter, out zVertical, out firstLine, out lastLine);
             if (freCard != null)
             {
                 PSLibrary.ShowHelp(freCard.Name, "");
@@ -430,11 +430,11 @@ namespace Obdanix.MetaPiping.Pages
             CardList cardList = new CardList(freCard);
             if (cardList.ShowDialog().GetValueOrDefault() && freCard.Name != "")
             {
-                int iDENLength = 0;
-                char to = '\0';
-                bool flag = false;
-                FreReader.ReadIDEN(this.Editor.Strings, out iDENLength, out to, out flag);
-                CardEditor cardEditor = new CardEditor(freCard, iDENLength, to);
+                int units = 0;
+                char delimiter = '\0';
+                bool zVertical = false;
+                FreReader.ReadIDEN(this.Editor.Strings, out units, out delimiter, out zVertical);
+                CardEditor cardEditor = new CardEditor(freCard, units, delimiter);
                 if (cardEditor.ShowDialog().GetValueOrDefault())
                 {
                     int lineCount = 0;
@@ -720,14 +720,14 @@ namespace Obdanix.MetaPiping.Pages
         private void SmartCoordinatesCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             FreCard freCard = null;
-            int iDENLength = 0;
-            char to = '\0';
-            bool flag = false;
+            int units = 0;
+            char delimiter = '\0';
+            bool zVertical = false;
             int firstLine = 0;
             int lastLine = 0;
             this.ClearHighlight();
             int y = this.Editor.Position.Y;
-            FreReader.ReadCurrentCard(y, this.Editor.Strings, out freCard, out iDENLength, out to, out flag, out firstLine, out lastLine);
+            FreReader.ReadCurrentCard(y, this.Editor.Strings, out freCard, out units, out delimiter, out zVertical, out firstLine, out lastLine);
             if (freCard == null)
             {
                 return;
@@ -746,7 +746,7 @@ namespace Obdanix.MetaPiping.Pages
             }
             while (previousCard != null && previousCard.Fields.Find(x => x.Name == MappingValueTemplate.CallError(368) || x.Name == MappingValueTemplate.CallError(372) || x.Name == MappingValueTemplate.CallError(376)) == null);
             this.SetHighlight(y);
-            SmartCoordinates smartCoordinates = new SmartCoordinates(freCard, previousCard, iDENLength, flag, this.coordinatesPrecision);
+            SmartCoordinates smartCoordinates = new SmartCoordinates(freCard, previousCard, units, zVertical, this.coordinatesPrecision);
             if (smartCoordinates.ShowDialog().GetValueOrDefault())
             {
                 this.ReplaceCard(freCard, firstLine, lastLine);
@@ -766,14 +766,14 @@ namespace Obdanix.MetaPiping.Pages
         private void SelectCardCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             FreCard freCard = null;
-            int iDENLength = 0;
-            char to = '\0';
-            bool flag = false;
+            int units = 0;
+            char delimiter = '\0';
+            bool zVertical = false;
             int firstLine = 0;
             int lastLine = 0;
             this.ClearHighlight();
             int y = this.Editor.Position.Y;
-            FreReader.ReadCurrentCard(y, this.Editor.Strings, out freCard, out iDENLength, out to, out flag, out firstLine, out lastLine);
+            FreReader.ReadCurrentCard(y, this.Editor.Strings, out freCard, out units, out delimiter, out zVertical, out firstLine, out lastLine);
             if (freCard == null)
             {
                 return;
