@@ -335,8 +335,8 @@ namespace Obdanix.MetaPiping.Pages
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void SelectionChanged()
         {
-            Node local = null;
-            Matrix basket = null;
+            Node node = null;
+            Matrix matrix = null;
             double length;
             MassModel massModel;
 
@@ -440,28 +440,28 @@ namespace Obdanix.MetaPiping.Pages
 
             // A Node selection means a new matrix will be placed; a Matrix selection means an
             // existing one is being edited.
-            local = ((List<object>)selectionController.selectedList)[0] as Node;
+            node = ((List<object>)selectionController.selectedList)[0] as Node;
 
-            if (local != null)
+            if (node != null)
             {
                 // selectedNode must be set before ChkInsertClick runs below, because that handler
                 // does nothing while it is null.
-                selectedNode = local;
-                arrowOrigin.X = local.Coor.X;
-                arrowOrigin.Y = local.Coor.Y;
-                arrowOrigin.Z = local.Coor.Z;
+                selectedNode = node;
+                arrowOrigin.X = node.Coor.X;
+                arrowOrigin.Y = node.Coor.Y;
+                arrowOrigin.Z = node.Coor.Z;
                 // The direction found here drives both the blue arrow in DrawOverlay and the end
                 // point offset in CreateClick.
-                ModelHelper.CalculateDirection(local, ref direction, null);
+                ModelHelper.CalculateDirection(node, ref direction, null);
 
                 // A free end (one element) that is neither a valve special node nor a bend node
                 // can take a new matrix running outward, so the orientation page is shown as well.
-                if ((local.Elements.Count == 1) && (ModelHelper.IsNodeaValveSpecialNode(selectionController.model, local) == null)
-                    && (ModelHelper.IsNodeABendNode3(selectionController.model, local) == null))
+                if ((node.Elements.Count == 1) && (ModelHelper.IsNodeaValveSpecialNode(selectionController.model, node) == null)
+                    && (ModelHelper.IsNodeABendNode3(selectionController.model, node) == null))
                 {
                     // The last argument passed here is false, and SetInsertMode passes false again
                     // when it re-initializes the orientation page.
-                    orientationPage.InitializePage(local.Coor.X, local.Coor.Y, local.Coor.Z, false); //initialize orientation page
+                    orientationPage.InitializePage(node.Coor.X, node.Coor.Y, node.Coor.Z, false); //initialize orientation page
                     OrientationFrame.Height = orientationHeight;
                     orientationPage.SetActive(true);
                     ShowInsertOption(true);
@@ -470,7 +470,7 @@ namespace Obdanix.MetaPiping.Pages
                     // SetInsertMode, exactly as a user click would.
                     ChkInsertClick(null, null);
                 }
-                else if (local.Elements.Count == 2)
+                else if (node.Elements.Count == 2)
                 {
                     // A node with two elements lies inside a run, so the matrix can only be
                     // inserted; hiding ButtonFrame makes SetInsertMode show the insertion page
@@ -498,65 +498,65 @@ namespace Obdanix.MetaPiping.Pages
             }
             else
             {
-                basket = ((List<object>)selectionController.selectedList)[0] as Matrix;
+                matrix = ((List<object>)selectionController.selectedList)[0] as Matrix;
 
-                if (basket != null)
+                if (matrix != null)
                 {
                     Modify.Visibility = Visibility.Visible;
                     Remove.Visibility = Visibility.Visible;
 
                     //Load matrix information
-                    length = selectionController.model.Units.ConvertFromMKS(UNIT.Length, basket.DL.Length);
+                    length = selectionController.model.Units.ConvertFromMKS(UNIT.Length, matrix.DL.Length);
                     Length.Text = string.Format(ParamsDatabaseConfig.DeleteReponse(528), length);
 
                     // Cell_ij maps to Stiffness[i-1, j-1], so only the lower triangle is loaded,
                     // from [0,0] through [5,5].
-                    Cell_11.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranslationStiffness, basket.Stiffness[0, 0], 20, false);
-                    Cell_21.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranslationStiffness, basket.Stiffness[1, 0], 20, false);
-                    Cell_22.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranslationStiffness, basket.Stiffness[1, 1], 20, false);
-                    Cell_31.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranslationStiffness, basket.Stiffness[2, 0], 20, false);
-                    Cell_32.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranslationStiffness, basket.Stiffness[2, 1], 20, false);
-                    Cell_33.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranslationStiffness, basket.Stiffness[2, 2], 20, false);
-                    Cell_41.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranRotStiffness, basket.Stiffness[3, 0], 20, false);
-                    Cell_42.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranRotStiffness, basket.Stiffness[3, 1], 20, false);
-                    Cell_43.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranRotStiffness, basket.Stiffness[3, 2], 20, false);
-                    Cell_44.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.RotationStiffness, basket.Stiffness[3, 3], 20, false);
-                    Cell_51.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranRotStiffness, basket.Stiffness[4, 0], 20, false);
-                    Cell_52.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranRotStiffness, basket.Stiffness[4, 1], 20, false);
-                    Cell_53.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranRotStiffness, basket.Stiffness[4, 2], 20, false);
-                    Cell_54.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.RotationStiffness, basket.Stiffness[4, 3], 20, false);
-                    Cell_55.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.RotationStiffness, basket.Stiffness[4, 4], 20, false);
-                    Cell_61.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranRotStiffness, basket.Stiffness[5, 0], 20, false);
-                    Cell_62.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranRotStiffness, basket.Stiffness[5, 1], 20, false);
-                    Cell_63.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranRotStiffness, basket.Stiffness[5, 2], 20, false);
-                    Cell_64.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.RotationStiffness, basket.Stiffness[5, 3], 20, false);
-                    Cell_65.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.RotationStiffness, basket.Stiffness[5, 4], 20, false);
-                    Cell_66.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.RotationStiffness, basket.Stiffness[5, 5], 20, false);
+                    Cell_11.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranslationStiffness, matrix.Stiffness[0, 0], 20, false);
+                    Cell_21.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranslationStiffness, matrix.Stiffness[1, 0], 20, false);
+                    Cell_22.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranslationStiffness, matrix.Stiffness[1, 1], 20, false);
+                    Cell_31.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranslationStiffness, matrix.Stiffness[2, 0], 20, false);
+                    Cell_32.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranslationStiffness, matrix.Stiffness[2, 1], 20, false);
+                    Cell_33.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranslationStiffness, matrix.Stiffness[2, 2], 20, false);
+                    Cell_41.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranRotStiffness, matrix.Stiffness[3, 0], 20, false);
+                    Cell_42.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranRotStiffness, matrix.Stiffness[3, 1], 20, false);
+                    Cell_43.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranRotStiffness, matrix.Stiffness[3, 2], 20, false);
+                    Cell_44.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.RotationStiffness, matrix.Stiffness[3, 3], 20, false);
+                    Cell_51.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranRotStiffness, matrix.Stiffness[4, 0], 20, false);
+                    Cell_52.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranRotStiffness, matrix.Stiffness[4, 1], 20, false);
+                    Cell_53.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranRotStiffness, matrix.Stiffness[4, 2], 20, false);
+                    Cell_54.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.RotationStiffness, matrix.Stiffness[4, 3], 20, false);
+                    Cell_55.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.RotationStiffness, matrix.Stiffness[4, 4], 20, false);
+                    Cell_61.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranRotStiffness, matrix.Stiffness[5, 0], 20, false);
+                    Cell_62.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranRotStiffness, matrix.Stiffness[5, 1], 20, false);
+                    Cell_63.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.TranRotStiffness, matrix.Stiffness[5, 2], 20, false);
+                    Cell_64.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.RotationStiffness, matrix.Stiffness[5, 3], 20, false);
+                    Cell_65.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.RotationStiffness, matrix.Stiffness[5, 4], 20, false);
+                    Cell_66.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.RotationStiffness, matrix.Stiffness[5, 5], 20, false);
 
                     // The element's local X and Z directions go back into the local XZ page, so
                     // Modify sends them back unchanged unless the user edits them.
-                    localXZPage.SetValues(basket.XDir.X, basket.XDir.Y, basket.XDir.Z, basket.ZDir.X, basket.ZDir.Y, basket.ZDir.Z);
-                    labelPage.SetLabel(basket.Label);
+                    localXZPage.SetValues(matrix.XDir.X, matrix.XDir.Y, matrix.XDir.Z, matrix.ZDir.X, matrix.ZDir.Y, matrix.ZDir.Z);
+                    labelPage.SetLabel(matrix.Label);
 
-                    massModel = basket.MassModel;
+                    massModel = matrix.MassModel;
                     // Checking Radio2 raises RadioChecked, which clears both mass fields, so D2 is
                     // filled only after the radio change.
                     if (massModel == MassModel.HOMOLOGATED_CURVE)
                     {
                         Radio2.IsChecked = true;
-                        D2.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Mass, basket.Mass, 20, false);
+                        D2.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Mass, matrix.Mass, 20, false);
                         D2.IsEnabled = true;
                         D1.IsEnabled = false;
                     }
                     else if (massModel == MassModel.NOHOMOLOGATED_CURVE)
                     {
                         Radio1.IsChecked = true;
-                        D1.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Mass, basket.Mass, 20, false);
+                        D1.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Mass, matrix.Mass, 20, false);
                         D1.IsEnabled = true;
                         D2.IsEnabled = false;
                     }
 
-                    materialPage.SetCurrentMaterial(selectionController.model, basket.Material);
+                    materialPage.SetCurrentMaterial(selectionController.model, matrix.Material);
                     ButtonFrame.Height = 55;
                 }
             }
@@ -610,9 +610,9 @@ namespace Obdanix.MetaPiping.Pages
                 // For a selected element, both end nodes are labelled with their names.
                 if ((((List<object>)selectionController.selectedList).Count > 0) && (((List<object>)selectionController.selectedList)[0] is Element))
                 {
-                    Element basket = (Element)((List<object>)selectionController.selectedList)[0];
-                    drawController.DrawTextOverlay(basket.Node1.Coor.X, basket.Node1.Coor.Y, basket.Node1.Coor.Z, basket.Node1.Name, 8.25f, System.Drawing.Color.Black, 0, 0);
-                    drawController.DrawTextOverlay(basket.Node2.Coor.X, basket.Node2.Coor.Y, basket.Node2.Coor.Z, basket.Node2.Name, 8.25f, System.Drawing.Color.Black, 0, 0);
+                    Element matrix = (Element)((List<object>)selectionController.selectedList)[0];
+                    drawController.DrawTextOverlay(matrix.Node1.Coor.X, matrix.Node1.Coor.Y, matrix.Node1.Coor.Z, matrix.Node1.Name, 8.25f, System.Drawing.Color.Black, 0, 0);
+                    drawController.DrawTextOverlay(matrix.Node2.Coor.X, matrix.Node2.Coor.Y, matrix.Node2.Coor.Z, matrix.Node2.Name, 8.25f, System.Drawing.Color.Black, 0, 0);
                 }
             }
         }
@@ -766,7 +766,7 @@ namespace Obdanix.MetaPiping.Pages
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void ModifyClick(object sender, RoutedEventArgs e)
         {
-            Matrix basket;
+            Matrix matrix;
 
             double kOne, kTwo, kThree, kFour, kFive, kSix;
             double zero, one, two, three, four, five, six, seven, eight, nine, ten, eleven, twelve, thirteen, fourteen, fifteen, sixteen, seventeen, eighteen, nineteen, twenty;
@@ -781,8 +781,8 @@ namespace Obdanix.MetaPiping.Pages
 
             if (ParamsDatabaseConfig.InvokeReponse(500) && (((List<object>)selectionController.selectedList).Count == 1))
             {
-                basket = ((List<object>)selectionController.selectedList)[0] as Matrix;
-                if (basket != null)
+                matrix = ((List<object>)selectionController.selectedList)[0] as Matrix;
+                if (matrix != null)
                 {
                     localXZPage.GetValues(out kOne, out kTwo, out kThree, out kFour, out kFive, out kSix);
 
@@ -793,7 +793,7 @@ namespace Obdanix.MetaPiping.Pages
 
                     // Modify builds its own piping values from the element's material, so the
                     // shared spec values are read (joint type) but never written.
-                    pipingValues = CurrentPipingValues.CreateCurrentPipingValuesFromMaterial(selectionController.model, basket.Material);
+                    pipingValues = CurrentPipingValues.CreateCurrentPipingValuesFromMaterial(selectionController.model, matrix.Material);
                     pipingValues.Layer = layerController.CurrentLayer;
                     pipingValues.Label = labelPage.GetLabel();
                     pipingValues.NodeJointType = specController.currentPipingValues.NodeJointType;
@@ -806,9 +806,9 @@ namespace Obdanix.MetaPiping.Pages
 
                     // The existing element's diameter is passed through, so modifying never
                     // changes the diameter.
-                    ModifyMatrixCommand newMatrix = new ModifyMatrixCommand(selectionController.model, basket, kOne, kTwo, kThree, kFour, kFive, kSix,
+                    ModifyMatrixCommand newMatrix = new ModifyMatrixCommand(selectionController.model, matrix, kOne, kTwo, kThree, kFour, kFive, kSix,
                                                                             zero, one, two, three, four, five, six, seven, eight, nine, ten, eleven, twelve, thirteen, fourteen, fifteen, sixteen,
-                                                                            seventeen, eighteen, nineteen, twenty, basket.Diameter, massModel, mass, pipingValues);
+                                                                            seventeen, eighteen, nineteen, twenty, matrix.Diameter, massModel, mass, pipingValues);
                     // Clearing the selection after the command makes every plugin, this page
                     // included, rebuild from an empty selection.
                     commandController.AddCommand(newMatrix);
@@ -826,16 +826,16 @@ namespace Obdanix.MetaPiping.Pages
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void RemoveClick(object sender, RoutedEventArgs e)
         {
-            Matrix basket;
+            Matrix matrix;
 
             if (((List<object>)selectionController.selectedList).Count == 1)
             {
-                basket = ((List<object>)selectionController.selectedList)[0] as Matrix;
-                if (basket != null)
+                matrix = ((List<object>)selectionController.selectedList)[0] as Matrix;
+                if (matrix != null)
                 {
                     // The edited Matrix is removed through the same undoable remove command used
                     // for other elements, as a one-item list.
-                    RemoveElementCommand result = new RemoveElementCommand(selectionController.model, new List<Element> { basket }, true);
+                    RemoveElementCommand result = new RemoveElementCommand(selectionController.model, new List<Element> { matrix }, true);
                     commandController.AddCommand(result);
                     selectionController.UnselectList();
                     selectionController.NotifyAllPluginsFromSelectionChanged();
@@ -852,7 +852,7 @@ namespace Obdanix.MetaPiping.Pages
         {
             double kOne, kTwo, kThree, kFour, kFive, kSix;
 
-            Node local;
+            Node node;
             double length;
 
             double zero, one, two, three, four, five, six, seven, eight, nine, ten, eleven, twelve, thirteen, fourteen, fifteen, sixteen, seventeen, eighteen, nineteen, twenty;
@@ -870,9 +870,9 @@ namespace Obdanix.MetaPiping.Pages
 
             if (((List<object>)selectionController.selectedList).Count == 1)
             {
-                local = ((List<object>)selectionController.selectedList)[0] as Node;
+                node = ((List<object>)selectionController.selectedList)[0] as Node;
 
-                if ((local != null) && (specController.currentPipingValues.SpecMaterial != null))
+                if ((node != null) && (specController.currentPipingValues.SpecMaterial != null))
                 {
                     // A length of zero or less, including a value that converts to zero, shows the
                     // message below and creates nothing.
@@ -903,7 +903,7 @@ namespace Obdanix.MetaPiping.Pages
 
                         // The inserted matrix has a length along the existing run at the node,
                         // placed according to aInsertMode.
-                        InsertMatrixCommand instance = new InsertMatrixCommand(selectionController.model, local, length, aInsertMode, kOne, kTwo, kThree, kFour, kFive, kSix,
+                        InsertMatrixCommand instance = new InsertMatrixCommand(selectionController.model, node, length, aInsertMode, kOne, kTwo, kThree, kFour, kFive, kSix,
                                                                                zero, one, two, three, four, five, six, seven, eight, nine, ten, eleven, twelve, thirteen, fourteen, fifteen, sixteen,
                                                                                seventeen, eighteen, nineteen, twenty, 0.01, massModel, mass, specController.currentPipingValues);
                         commandController.AddCommand(instance);
@@ -928,7 +928,7 @@ namespace Obdanix.MetaPiping.Pages
         private void LengthSelectionChanged(object sender, RoutedEventArgs e)
         {
             double kOne;
-            Node local;
+            Node node;
 
             // The length is converted first, but it is only used when a two-element node is
             // selected.
@@ -936,15 +936,15 @@ namespace Obdanix.MetaPiping.Pages
 
             if (((List<object>)selectionController.selectedList).Count == 1)
             {
-                local = ((List<object>)selectionController.selectedList)[0] as Node;
+                node = ((List<object>)selectionController.selectedList)[0] as Node;
 
-                if (local != null)
+                if (node != null)
                 {
                     // Only an inline node (two elements) has an insertion preview to refresh with
                     // the new length.
-                    if (local.Elements.Count == 2)
+                    if (node.Elements.Count == 2)
                     {
-                        insertionPage.InitializePage(local, kOne);
+                        insertionPage.InitializePage(node, kOne);
                     }
                 }
             }
@@ -1081,7 +1081,7 @@ namespace Obdanix.MetaPiping.Pages
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void CreateClick(object sender, RoutedEventArgs e)
         {
-            Node local;
+            Node node;
 
             double kLength, kLocalOne, kLocalTwo, kLocalThree, kNextOne, kNextTwo, kNextThree;
             double zero, one, two, three, four, five, six, seven, eight, nine, ten, eleven, twelve, thirteen, fourteen, fifteen, sixteen, seventeen, eighteen, nineteen, twenty;
@@ -1099,9 +1099,9 @@ namespace Obdanix.MetaPiping.Pages
 
             if (((List<object>)selectionController.selectedList).Count == 1)
             {
-                local = ((List<object>)selectionController.selectedList)[0] as Node;
+                node = ((List<object>)selectionController.selectedList)[0] as Node;
 
-                if (local != null)
+                if (node != null)
                 {
                     // Unlike the other placement paths, Create tells the user when no spec
                     // material is set.
@@ -1142,7 +1142,7 @@ namespace Obdanix.MetaPiping.Pages
                         // The end point is given as an offset along the node direction scaled by
                         // the length; for example direction (0,0,1) and length 2 give (0,0,2). A
                         // null end node makes the command create the far node itself.
-                        AddMatrixCommand newMatrix = new AddMatrixCommand(selectionController.model, local, null, direction.X * kLength, direction.Y * kLength, direction.Z * kLength,
+                        AddMatrixCommand newMatrix = new AddMatrixCommand(selectionController.model, node, null, direction.X * kLength, direction.Y * kLength, direction.Z * kLength,
                                                                           kLocalOne, kLocalTwo, kLocalThree, kNextOne, kNextTwo, kNextThree,
                                                                           zero, one, two, three, four, five, six, seven, eight, nine, ten, eleven, twelve, thirteen, fourteen, fifteen, sixteen,
                                                                           seventeen, eighteen, nineteen, twenty, 0.01, massModel, mass, specController.currentPipingValues, -1);
@@ -1167,7 +1167,7 @@ namespace Obdanix.MetaPiping.Pages
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void SetInsertMode(bool aInsert)
         {
-            Node local;
+            Node node;
 
             if (ParamsDatabaseConfig.InvokeReponse(516))
             {
@@ -1204,10 +1204,10 @@ namespace Obdanix.MetaPiping.Pages
 
                 // This assumes a single selected object; SelectionChanged only reaches here after
                 // checking that the selection count is 1.
-                local = ((List<object>)selectionController.selectedList)[0] as Node;
-                if (local != null)
+                node = ((List<object>)selectionController.selectedList)[0] as Node;
+                if (node != null)
                 {
-                    orientationPage.InitializePage(local.Coor.X, local.Coor.Y, local.Coor.Z, false);
+                    orientationPage.InitializePage(node.Coor.X, node.Coor.Y, node.Coor.Z, false);
                 }
 
                 InsertionFrame.Height = 0;
