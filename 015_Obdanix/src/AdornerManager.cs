@@ -12,7 +12,7 @@ using System.Timers;
 /// </summary>
 public class AdornerManager
 {
-    private readonly Dictionary<UIElement, List<Adorner>> m_ComparatorWriter = new Dictionary<UIElement, List<Adorner>>();
+    private readonly Dictionary<UIElement, List<Adorner>> m_AdornersByTarget = new Dictionary<UIElement, List<Adorner>>();
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] public void AddAdornerDeferred(UIElement target, System.Func<Adorner> createAdorner)
     {
@@ -28,9 +28,9 @@ public class AdornerManager
 
             layer.Add(adorner);
 
-            if (!m_ComparatorWriter.ContainsKey(target))
-                m_ComparatorWriter[target] = new List<Adorner>();
-            m_ComparatorWriter[target].Add(adorner);
+            if (!m_AdornersByTarget.ContainsKey(target))
+                m_AdornersByTarget[target] = new List<Adorner>();
+            m_AdornersByTarget[target].Add(adorner);
         });
     }
 
@@ -42,7 +42,7 @@ public class AdornerManager
     {
         Application.Current.Dispatcher.Invoke(() =>
         {
-            if (!m_ComparatorWriter.TryGetValue(target, out var list)) return;
+            if (!m_AdornersByTarget.TryGetValue(target, out var list)) return;
             AdornerLayer layer = AdornerLayer.GetAdornerLayer(target);
             // If the layer is gone the tracking entry stays, because the return happens before the
             // Remove below.
@@ -51,7 +51,7 @@ public class AdornerManager
             foreach (var adorner in list)
                 layer.Remove(adorner);
 
-            m_ComparatorWriter.Remove(target);
+            m_AdornersByTarget.Remove(target);
         });
     }
 
@@ -62,7 +62,7 @@ public class AdornerManager
     {
         Application.Current.Dispatcher.Invoke(() =>
         {
-            foreach (var pair in m_ComparatorWriter)
+            foreach (var pair in m_AdornersByTarget)
             {
                 AdornerLayer layer = AdornerLayer.GetAdornerLayer(pair.Key);
                 if (layer == null) continue;
@@ -71,7 +71,7 @@ public class AdornerManager
                     layer.Remove(adorner);
             }
 
-            m_ComparatorWriter.Clear();
+            m_AdornersByTarget.Clear();
         });
     }
 }

@@ -9,24 +9,24 @@ namespace Obdanix.Treeview
     /// </summary>
     public class ExtendedGrid : Grid
     {
-        private bool m_ComposerWriter;
+        private bool m_ShowVerticalLines;
 
-        private bool m_InstanceWriter;
+        private bool m_ShowHorizontalLines;
 
         public bool ShowVerticalLines
         {
-            get { return m_ComposerWriter; }
+            get { return m_ShowVerticalLines; }
             // InvalidateVisual is needed because these flags are plain fields, not dependency
             // properties that would trigger a redraw.
-            set { m_ComposerWriter = value; InvalidateVisual(); }
+            set { m_ShowVerticalLines = value; InvalidateVisual(); }
         }
         public bool ShowHorizontalLines
         {
             get
             {
-                return m_InstanceWriter;
+                return m_ShowHorizontalLines;
             }
-            set { m_InstanceWriter = value; InvalidateVisual(); }
+            set { m_ShowHorizontalLines = value; InvalidateVisual(); }
         }
         protected override void OnRender(DrawingContext dc)
         {

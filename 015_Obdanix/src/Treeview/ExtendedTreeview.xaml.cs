@@ -96,8 +96,8 @@ namespace Obdanix.Treeview
             InitColumns();
             DummyButton = new Button();
             DummyButton.Visibility = Visibility.Hidden;
-            DummyButton.Click += PrintComparator;
-            this.PreviewMouseRightButtonUp += DefineComparator;
+            DummyButton.Click += OnDummyButtonClick;
+            this.PreviewMouseRightButtonUp += OnTreePreviewMouseRightButtonUp;
         }
 
         public void ForceVirtualization(bool aValue)
@@ -300,9 +300,9 @@ namespace Obdanix.Treeview
             return item == null ? null : item.ItemName;
         }
 
-        private void VisitComparator(ExtendedTreeviewItem e)
+        private void ExpandItemSubtree(ExtendedTreeviewItem item)
         {
-            e.ExpandSubtree();
+            item.ExpandSubtree();
         }
 
         /// <summary>
@@ -329,10 +329,10 @@ namespace Obdanix.Treeview
             }
         }
 
-        private void RunComparator(ExtendedTreeviewItem e)
+        private void RestoreItemExpand(ExtendedTreeviewItem item)
         {
-            if (m_ExpandSnapshot.ContainsKey(e.ItemName))
-                e.IsExpanded = true;
+            if (m_ExpandSnapshot.ContainsKey(item.ItemName))
+                item.IsExpanded = true;
         }
 
         /// <summary>
@@ -350,7 +350,7 @@ namespace Obdanix.Treeview
                 {
                     ExtendedTreeviewItem item = child as ExtendedTreeviewItem;
                     if (item == null || item.ItemName == null) continue;
-                    RunComparator(item);
+                    RestoreItemExpand(item);
                     pending.Push(item);
                 }
             }
@@ -413,35 +413,35 @@ namespace Obdanix.Treeview
             return items.FirstOrDefault(item => ReferenceEquals(item.GetControlAtColumn(aColumnIndex), aElement));
         }
 
-        private void DefineComparator(object e, MouseEventArgs p)
+        private void OnTreePreviewMouseRightButtonUp(object sender, MouseEventArgs e)
         {
             // The candidate is the insertable row under the mouse.
-            DependencyObject element = p.OriginalSource as DependencyObject;
+            DependencyObject element = e.OriginalSource as DependencyObject;
             while (element != null && !(element is ExtendedTreeviewItem))
                 element = VisualTreeHelper.GetParent(element);
-            candidate = element == null ? null : ((ExtendedTreeviewItem)element).OnMovingMouse(p);
-            CountComparator(candidate);
+            candidate = element == null ? null : ((ExtendedTreeviewItem)element).OnMovingMouse(e);
+            ShowInsertPlaceholder(candidate);
         }
 
         /// <summary>
-        /// With a null position the placeholder is hidden; otherwise it is shown over column e.Col
+        /// With a null position the placeholder is hidden; otherwise it is shown over column position.Col
         /// of the row.
         /// </summary>
-        private void CountComparator(InsertPosition e)
+        private void ShowInsertPlaceholder(InsertPosition position)
         {
             // Throws if this tree is not a descendant of the main window.
             Point relativePoint = this.TransformToAncestor(Application.Current.MainWindow)
                           .Transform(new Point(0, 0));
-            if (e != null)
+            if (position != null)
             {
-                IncludeComparator();
+                AddPlaceholderAndHideInsertButtons();
 
                 double px0 = relativePoint.X;
 
                 // Columns 0 and 1 each shift left: column 0 by 30 and column 1 by 20 less than its
                 // width. Columns above 1 add their full width. With the default widths 30 and 200,
                 // Col 2 starts at the tree's X minus 30 plus 180, so 150 to the right.
-                for (int Col = 0; Col < e.Col; Col++)
+                for (int Col = 0; Col < position.Col; Col++)
                 {
                     if (Col > 1)
                         px0 += Columns[Col].Width;
@@ -449,7 +449,7 @@ namespace Obdanix.Treeview
                         if (Col == 1)
                         px0 += Columns[Col].Width - 20;
                     else
-                        if (e.Col > 1)
+                        if (position.Col > 1)
                         px0 -= 30;
                     else
                         px0 -= 30;
@@ -457,12 +457,12 @@ namespace Obdanix.Treeview
 
                 DummyButton.Visibility = Visibility.Visible;
                 // Column 1 is 30 wider to cover the 30-pixel offset applied by the column-0 step.
-                DummyButton.Width = e.Col == 1 ? Columns[e.Col].Width + 30 : Columns[e.Col].Width;
-                DummyButton.Height = e.Item.ActualHeight;
-                DummyButton.Margin = new Thickness(px0, e.Y, 0, 0);
+                DummyButton.Width = position.Col == 1 ? Columns[position.Col].Width + 30 : Columns[position.Col].Width;
+                DummyButton.Height = position.Item.ActualHeight;
+                DummyButton.Margin = new Thickness(px0, position.Y, 0, 0);
 
-                // Stores the position on the button, but PrintComparator reads candidate, not Tag.
-                DummyButton.Tag = e;
+                // Stores the position on the button, but OnDummyButtonClick reads candidate, not Tag.
+                DummyButton.Tag = position;
             }
             else
                 DummyButton.Visibility = Visibility.Hidden;
@@ -473,7 +473,7 @@ namespace Obdanix.Treeview
         /// This assumes every sibling's Header is an ExtendedGrid whose last child is a Button;
         /// otherwise the cast throws.
         /// </summary>
-        private void IncludeComparator()
+        private void AddPlaceholderAndHideInsertButtons()
         {
             if (!Items.Contains(DummyButton)) Items.Add(DummyButton);
             foreach (ExtendedTreeviewItem item in GetAllItems())
@@ -488,7 +488,7 @@ namespace Obdanix.Treeview
         /// Reports an insert at the candidate's item and column, then always hides the placeholder,
         /// even when no candidate is set.
         /// </summary>
-        private void PrintComparator(object e, RoutedEventArgs p)
+        private void OnDummyButtonClick(object sender, RoutedEventArgs e)
         {
             if (candidate != null)
             {

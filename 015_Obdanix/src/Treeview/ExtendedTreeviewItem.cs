@@ -56,11 +56,11 @@ namespace Obdanix.Treeview
             // Kept out of tab order so keyboard focus moves between the cell controls, not the
             // rows.
             this.IsTabStop = false;
-            this.PreviewMouseLeftButtonUp += ManageComparator;
-            this.PreviewMouseLeftButtonDown += SetupComparator;
+            this.PreviewMouseLeftButtonUp += OnItemPreviewMouseLeftButtonUp;
+            this.PreviewMouseLeftButtonDown += OnItemPreviewMouseLeftButtonDown;
             this.AllowDrop = true;
-            this.Drop += AssetComparator;
-            this.MouseLeftButtonUp += SortComparator;
+            this.Drop += OnItemDrop;
+            this.MouseLeftButtonUp += OnItemMouseLeftButtonUp;
 
             // The row is a grid with one column per column of the owner's current set, which the
             // caller chooses before creating the item.
@@ -216,19 +216,19 @@ namespace Obdanix.Treeview
             this.IsSelected = false;
         }
 
-        private void ManageComparator(object e, MouseButtonEventArgs p)
+        private void OnItemPreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
         }
 
-        private void SetupComparator(object e, MouseButtonEventArgs p)
+        private void OnItemPreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
         }
 
-        private void AssetComparator(object e, RoutedEventArgs p)
+        private void OnItemDrop(object sender, RoutedEventArgs e)
         {
         }
 
-        private void SortComparator(object e, RoutedEventArgs p)
+        private void OnItemMouseLeftButtonUp(object sender, RoutedEventArgs e)
         {
         }
 
