@@ -5,12 +5,12 @@ namespace Obdanix.Script
     // the dictionary class where words and corresponding methods are added
     public class CodeDictionary
     {
-        private Dictionary<string, Dictionary<string, string>> _RecordItem = new Dictionary<string, Dictionary<string, string>>();
+        private Dictionary<string, Dictionary<string, string>> _Words = new Dictionary<string, Dictionary<string, string>>();
 
         public void AddWord(string aWord)
         {
             // throws if the word is already present, since Dictionary.Add rejects duplicates
-            _RecordItem.Add(aWord, new Dictionary<string, string>());
+            _Words.Add(aWord, new Dictionary<string, string>());
         }
 
         /// <summary>
@@ -19,10 +19,10 @@ namespace Obdanix.Script
         public void AddMethod(string aWord, string aMethod, string aMethodDescription)
         {
             Dictionary<string, string> Methods = default;
-            if (!_RecordItem.ContainsKey(aWord))
+            if (!_Words.ContainsKey(aWord))
                 return;
             else
-                Methods = _RecordItem[aWord];
+                Methods = _Words[aWord];
             if (!Methods.ContainsKey(aMethod))
                 Methods.Add(aMethod, aMethodDescription);
         }
@@ -32,8 +32,8 @@ namespace Obdanix.Script
         /// </summary>
         public Dictionary<string, string> GetMethods(string aWord)
         {
-            if (_RecordItem.ContainsKey(aWord))
-                return _RecordItem[aWord];
+            if (_Words.ContainsKey(aWord))
+                return _Words[aWord];
             else
                 return null;
         }

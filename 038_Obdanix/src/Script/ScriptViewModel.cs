@@ -14,11 +14,11 @@ namespace Obdanix.Script
     {
         
         public string scriptsDirectory;
-        private IObdanixApplication _CodeItem;
+        private IObdanixApplication _Application;
 
         public ScriptViewModel(IObdanixApplication anApplication, string aScriptsDirectory)
         {
-            _CodeItem = anApplication;
+            _Application = anApplication;
             scriptsDirectory = aScriptsDirectory;
         }
 
@@ -42,7 +42,7 @@ namespace Obdanix.Script
             List<string> pythonVersions = new List<string>();
             // Only the first plugin supporting IObdanixPythonObservable is consulted; the loop
             // breaks after one.
-            foreach(IObdanixPythonObservable _PythonObservable in (_CodeItem as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixPythonObservable>())
+            foreach(IObdanixPythonObservable _PythonObservable in (_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixPythonObservable>())
             {
                 pythonVersions = _PythonObservable.GetInstalledPythonVersions();
                 break;
@@ -89,7 +89,7 @@ namespace Obdanix.Script
                 return;
             }
             // Declining the prompt gives the same minimal layout as an Information script.
-            if (MessageBox.Show(_CodeItem.GetTranslated(RecordReponseExporter.AssetUtils(992)), RecordReponseExporter.AssetUtils(104), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
+            if (MessageBox.Show(_Application.GetTranslated(RecordReponseExporter.AssetUtils(992)), RecordReponseExporter.AssetUtils(104), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
             {
                 CreatePackageFile(directoryScript);
                 ScriptModel script1 = new ScriptModel(aType, ObdanixModule.None);
@@ -98,7 +98,7 @@ namespace Obdanix.Script
                 script1.SaveToFile(path1);
                 return;
             }
-            PythonEnv pythonEnv = new PythonEnv(_CodeItem.GetPythonDLL(pythonVersion));
+            PythonEnv pythonEnv = new PythonEnv(_Application.GetPythonDLL(pythonVersion));
             // The folder returned by CreateVirtualEnvironment is checked; if it is missing, the
             // whole script folder is removed recursively before the message.
             if (!Directory.Exists(pythonEnv.CreateVirtualEnvironment(directoryScript)))
@@ -140,7 +140,7 @@ namespace Obdanix.Script
             {
                 return ;
             }
-            PythonEnv pythonEnv = new PythonEnv(_CodeItem.GetPythonDLL(aPythonVersion));
+            PythonEnv pythonEnv = new PythonEnv(_Application.GetPythonDLL(aPythonVersion));
             pythonEnv.InstallRequirements(scriptDirectoryName);
         }
         public string GetScriptNodeFilename(string aScriptDirectory,string aScriptName)
@@ -180,7 +180,7 @@ namespace Obdanix.Script
         }
         public void ImportScript(string aScriptDirectory, string aPyckageFilename)
         {
-            ImportPythonScript(_CodeItem, aScriptDirectory, aPyckageFilename);
+            ImportPythonScript(_Application, aScriptDirectory, aPyckageFilename);
 
 
         }

@@ -629,9 +629,9 @@ namespace Obdanix.MetaPiping.Pages
             }
         }
 
-        private void OnButtonTextChanged( object c, TextChangedEventArgs n )
+        private void OnButtonTextChanged( object sender, TextChangedEventArgs e )
         {
-            var textbox = c as TextBox;
+            var textbox = sender as TextBox;
             // The Tag names which button field the text goes to. Text boxes with any other tag are
             // ignored.
             var tag = textbox.Tag as string;
@@ -764,11 +764,11 @@ namespace Obdanix.MetaPiping.Pages
             }
         }
 
-        private ContextMenu CreateContextMenu( Button c )
+        private ContextMenu CreateContextMenu( Button aButton )
         {
             ContextMenu menu = new ContextMenu();
 
-            if (c == this.RequirementButton)
+            if (aButton == this.RequirementButton)
             {
                 MenuItem item1 = new MenuItem();
                 item1.Header = "Save";
@@ -782,7 +782,7 @@ namespace Obdanix.MetaPiping.Pages
             }
             else
             {
-                if (c == this.ScriptButton)
+                if (aButton == this.ScriptButton)
                 {
                     if (IsScriptType(ScriptType.Design))
                     {
@@ -841,7 +841,7 @@ namespace Obdanix.MetaPiping.Pages
                 }
                 else
                 {
-                    if (c == this.ExplorerButton)
+                    if (aButton == this.ExplorerButton)
                     {
                         MenuItem item1i = new MenuItem();
                         item1i.Header = "Creating File";
@@ -870,7 +870,7 @@ namespace Obdanix.MetaPiping.Pages
                     }
                     else
                     {
-                        if (c == this.FileButton)
+                        if (aButton == this.FileButton)
                         {
                             MenuItem item1i = new MenuItem();
                             item1i.Header = "Save";
@@ -883,7 +883,7 @@ namespace Obdanix.MetaPiping.Pages
             return menu;
         }
 
-        private void SaveRequirements( object c, RoutedEventArgs n )
+        private void SaveRequirements( object sender, RoutedEventArgs e )
         {
             var python = _ViewModel.GetRequirementsFilename(_CurrentDirectory, _CurrentScript);
             // SelectAll is used to read the whole document, and the selection is cleared again
@@ -902,7 +902,7 @@ namespace Obdanix.MetaPiping.Pages
             requirementsEditor.Selection.Clear();
         }
 
-        private void InstallRequirements( object c, RoutedEventArgs e )
+        private void InstallRequirements( object sender, RoutedEventArgs e )
         {
             // Connectivity is checked once in SetApplication, not on each click. A connection that
             // changes after startup is not noticed here.
@@ -935,7 +935,7 @@ namespace Obdanix.MetaPiping.Pages
             return false;
         }
 
-        private void AddInput( object c, RoutedEventArgs n )
+        private void AddInput( object sender, RoutedEventArgs e )
         {
             string file = _ViewModel.GetScriptNodeFilename(_CurrentDirectory, _CurrentScript);
             ScriptModel model = new ScriptModel(ScriptType.Project, ObdanixModule.Application);
@@ -969,7 +969,7 @@ namespace Obdanix.MetaPiping.Pages
             ((TreeViewItem)scriptTreeView.Items[0]).Items.Add(index);
         }
 
-        private void AddNamedInput( object c, RoutedEventArgs n )
+        private void AddNamedInput( object sender, RoutedEventArgs e )
         {
             var file = _ViewModel.GetScriptNodeFilename(_CurrentDirectory, _CurrentScript);
             ScriptModel model = new ScriptModel(ScriptType.Project, ObdanixModule.Application);
@@ -986,7 +986,7 @@ namespace Obdanix.MetaPiping.Pages
             ((TreeViewItem)scriptTreeView.Items[0]).Items.Add(index);
         }
 
-        private void AddOptionalInput( object c, RoutedEventArgs n )
+        private void AddOptionalInput( object sender, RoutedEventArgs e )
         {
             var file = _ViewModel.GetScriptNodeFilename(_CurrentDirectory, _CurrentScript);
             ScriptModel model = new ScriptModel(ScriptType.Project, ObdanixModule.Application);
@@ -1005,7 +1005,7 @@ namespace Obdanix.MetaPiping.Pages
             ((TreeViewItem)scriptTreeView.Items[0]).Items.Add(index);
         }
 
-        private void AddSingleInput( object c, RoutedEventArgs n )
+        private void AddSingleInput( object sender, RoutedEventArgs e )
         {
             var file = _ViewModel.GetScriptNodeFilename(_CurrentDirectory, _CurrentScript);
             ScriptModel model = new ScriptModel(ScriptType.Project, ObdanixModule.Application);
@@ -1022,7 +1022,7 @@ namespace Obdanix.MetaPiping.Pages
             ((TreeViewItem)scriptTreeView.Items[0]).Items.Add(index);
         }
 
-        private void AddPassInput( object c, RoutedEventArgs n )
+        private void AddPassInput( object sender, RoutedEventArgs e )
         {
             var file = _ViewModel.GetScriptNodeFilename(_CurrentDirectory, _CurrentScript);
             ScriptModel model = new ScriptModel(ScriptType.Project, ObdanixModule.Application);
@@ -1039,7 +1039,7 @@ namespace Obdanix.MetaPiping.Pages
             ((TreeViewItem)scriptTreeView.Items[0]).Items.Add(index);
         }
 
-        private void AddOutput( object c, RoutedEventArgs n )
+        private void AddOutput( object sender, RoutedEventArgs e )
         {
             var file = _ViewModel.GetScriptNodeFilename(_CurrentDirectory, _CurrentScript);
             ScriptModel model = new ScriptModel(ScriptType.Project, ObdanixModule.Application);
@@ -1058,7 +1058,7 @@ namespace Obdanix.MetaPiping.Pages
             ((TreeViewItem)scriptTreeView.Items[1]).Items.Add(index);
         }
 
-        private void AddNamedOutput( object c, RoutedEventArgs n )
+        private void AddNamedOutput( object sender, RoutedEventArgs e )
         {
             var file = _ViewModel.GetScriptNodeFilename(_CurrentDirectory, _CurrentScript);
             ScriptModel model = new ScriptModel(ScriptType.Project, ObdanixModule.Application);
@@ -1075,7 +1075,7 @@ namespace Obdanix.MetaPiping.Pages
             ((TreeViewItem)scriptTreeView.Items[1]).Items.Add(index);
         }
 
-        private void AddPassedOutput( object c, RoutedEventArgs n )
+        private void AddPassedOutput( object sender, RoutedEventArgs e )
         {
             var file = _ViewModel.GetScriptNodeFilename(_CurrentDirectory, _CurrentScript);
             ScriptModel model = new ScriptModel(ScriptType.Project, ObdanixModule.Application);
@@ -1092,7 +1092,7 @@ namespace Obdanix.MetaPiping.Pages
             ((TreeViewItem)scriptTreeView.Items[1]).Items.Add(index);
         }
 
-        private void RemoveNode( object c, RoutedEventArgs n )
+        private void RemoveNode( object sender, RoutedEventArgs e )
         {
             if (scriptTreeView.SelectedItem == null)
             {
@@ -1130,7 +1130,7 @@ namespace Obdanix.MetaPiping.Pages
             }
         }
 
-        private void SaveButtonSettings( object c, RoutedEventArgs n )
+        private void SaveButtonSettings( object sender, RoutedEventArgs e )
         {
             var file = _ViewModel.GetScriptNodeFilename(_CurrentDirectory, _CurrentScript);
             ScriptModel model = new ScriptModel(ScriptType.Project, ObdanixModule.Application);
@@ -1146,7 +1146,7 @@ namespace Obdanix.MetaPiping.Pages
             model.SaveToFile(file);
         }
 
-        private void SaveFile( object c, RoutedEventArgs n )
+        private void SaveFile( object sender, RoutedEventArgs e )
         {
             if (Filename.Tag == null)
             {
@@ -1179,7 +1179,7 @@ namespace Obdanix.MetaPiping.Pages
             _IsModified = false;
         }
 
-        private void CreateFile( object c, RoutedEventArgs n )
+        private void CreateFile( object sender, RoutedEventArgs e )
         {
             var directory = _ViewModel.GetScriptDirectory( _CurrentDirectory, _CurrentScript );
             var content = new EditWindow().ShowModal("Script?", "Please enter the files name", "script.py", "Okay", "Cancel");
@@ -1206,7 +1206,7 @@ namespace Obdanix.MetaPiping.Pages
             OpenFile(filename, true);
         }
 
-        private void DeleteFile( object c, RoutedEventArgs n )
+        private void DeleteFile( object sender, RoutedEventArgs e )
         {
             if (explorerTreeView.SelectedItem == null)
             {
@@ -1247,7 +1247,7 @@ namespace Obdanix.MetaPiping.Pages
             }
         }
 
-        private void ImportFile( object c, RoutedEventArgs n )
+        private void ImportFile( object sender, RoutedEventArgs e )
         {
             OpenFileDialog dialog = new OpenFileDialog();
             dialog.Title = "Script?";
@@ -1277,13 +1277,13 @@ namespace Obdanix.MetaPiping.Pages
             }
         }
 
-        private void OpenScriptFolder( object c, RoutedEventArgs n )
+        private void OpenScriptFolder( object sender, RoutedEventArgs e )
         {
             // Opens the script folder in the shell's default handler for directories.
             System.Diagnostics.Process.Start( _ViewModel.GetScriptDirectory( _CurrentDirectory, _CurrentScript ) );
         }
 
-        private void RefreshExplorer( object c, RoutedEventArgs n )
+        private void RefreshExplorer( object sender, RoutedEventArgs e )
         {
             // Rebuilds the tree from disk so files changed outside the page appear.
             explorerTreeView.Items.Clear();
@@ -1291,17 +1291,17 @@ namespace Obdanix.MetaPiping.Pages
             FillExplorer(null, path);
         }
 
-        private void OnMenuButtonClick( object c, RoutedEventArgs e )
+        private void OnMenuButtonClick( object sender, RoutedEventArgs e )
         {
-            var button = c as Button;
+            var button = sender as Button;
             // Every menu button opens its context menu on a left click. A button with no menu
             // assigned gives a null here.
             button.ContextMenu.IsOpen = true;
         }
 
-        private void OpenFile( String c, bool n = true )
+        private void OpenFile( String aFilename, bool n = true )
         {
-            if ( FileUtils.IsFilenameAnImage( c ) == true )
+            if ( FileUtils.IsFilenameAnImage( aFilename ) == true )
             {
                 FileEditor.Visibility = Visibility.Hidden;
                 ImageViewer.Visibility = Visibility.Visible;
@@ -1311,7 +1311,7 @@ namespace Obdanix.MetaPiping.Pages
                 // OnLoad reads the whole bitmap into memory when EndInit runs, so the file is not
                 // held open and can still be deleted or replaced.
                 image.CacheOption = BitmapCacheOption.OnLoad;
-                image.UriSource = new Uri(c);
+                image.UriSource = new Uri(aFilename);
                 image.EndInit();
 
                 // The scale is pixels divided by DIP size, which undoes the file's DPI. For
@@ -1326,7 +1326,7 @@ namespace Obdanix.MetaPiping.Pages
                 ImageViewer.Visibility = Visibility.Hidden;
                 Image.Source = null;
 
-                using ( var stream = new StreamReader(c) )
+                using ( var stream = new StreamReader(aFilename) )
                 {
                     FileEditor.Document = new TextDocument(stream);
                 }
@@ -1337,15 +1337,15 @@ namespace Obdanix.MetaPiping.Pages
                 _IsModified = false;
             }
 
-            Filename.Text = Path.GetFileName(c);
-            Filename.Tag = c;
+            Filename.Text = Path.GetFileName(aFilename);
+            Filename.Tag = aFilename;
         }
 
-        private void OnExplorerSelectionChanged( object c, RoutedPropertyChangedEventArgs<object> n )
+        private void OnExplorerSelectionChanged( object sender, RoutedPropertyChangedEventArgs<object> e )
         {
             // A null selection and a folder node, which has no Tag, both clear the editor and show
             // an empty image viewer.
-            var item = ( TreeViewItem )n.NewValue;
+            var item = ( TreeViewItem )e.NewValue;
             CheckChanges();
             if ( item == null )
             {
@@ -1360,8 +1360,8 @@ namespace Obdanix.MetaPiping.Pages
 
             if (item.Tag != null)
             {
-                string c1 = (string)item.Tag;
-                OpenFile( c1, true );
+                string filename = (string)item.Tag;
+                OpenFile( filename, true );
             }
             else
             {
@@ -1377,7 +1377,7 @@ namespace Obdanix.MetaPiping.Pages
             _IsModified = false;
         }
 
-        private void ExportScript( object c, RoutedEventArgs n )
+        private void ExportScript( object sender, RoutedEventArgs e )
         {
             if ( _CurrentScript != "" )
             {
@@ -1398,7 +1398,7 @@ namespace Obdanix.MetaPiping.Pages
             }
         }
 
-        private void ImportScript( object c, RoutedEventArgs n )
+        private void ImportScript( object sender, RoutedEventArgs e )
         {
             OpenFileDialog dialog = new OpenFileDialog();
             dialog.Filter = "JSON Files (.json)|*.json|All Documents (*.*)|*.*";
