@@ -295,12 +295,12 @@ namespace Obdanix.MetaPiping.Analysis
 
             if (loStudy != null)
             {
-                foreach (IObdanixSolver oBase in (_application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixSolver>())
+                foreach (IObdanixSolver solver in (_application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixSolver>())
                 {
                     // The first registered solver whose name matches wins; the loop stops there.
-                    if (!(oBase.GetSolverName() == loStudy.SolverName)) continue;
+                    if (!(solver.GetSolverName() == loStudy.SolverName)) continue;
 
-                    _solver = oBase;
+                    _solver = solver;
                     _solverLogo.Source = (_solver.GetLogo() as System.Windows.Media.ImageSource);
                     _runButton.IsEnabled = true;
                     _viewModel.SetSolver(_solver);
