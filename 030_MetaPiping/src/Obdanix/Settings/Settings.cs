@@ -235,7 +235,7 @@ namespace Obdanix.Settings
     {
         // Fields
         public List<string> items;
-        private string m_Parameter;
+        private string m_Filename;
         public SDK.SettingFile settingFile;
 
         static SettingsController()
@@ -260,9 +260,9 @@ namespace Obdanix.Settings
             // File tampering tests
             //
             // 0 - Filename is provided as a parameter
-            m_Parameter = aCompleteFilename;
+            m_Filename = aCompleteFilename;
             // 0.a - If parameter is empty, exit
-            if (m_Parameter == null || string.IsNullOrEmpty(m_Parameter))
+            if (m_Filename == null || string.IsNullOrEmpty(m_Filename))
             {
                 Console.WriteLine("No settings file, exiting");
                 // Exit code -1 stops the process here, so no later step ever runs with an empty
@@ -274,7 +274,7 @@ namespace Obdanix.Settings
             var tempFilePath = aCompleteFilename;
             // Both paths come from the same parameter, so the write in step 2.a goes to the file
             // being checked.
-            var filePath = m_Parameter;
+            var filePath = m_Filename;
 
             // This read sits outside the try block, so a missing or locked file throws out of the
             // constructor instead of leading to deletion.
@@ -348,26 +348,26 @@ namespace Obdanix.Settings
         /// </summary>
         public void AutoSave()
         {
-            File.WriteAllText(m_Parameter, JsonConvert.SerializeObject(settingFile, PubConst.JsonSettings), Encoding.UTF8);
+            File.WriteAllText(m_Filename, JsonConvert.SerializeObject(settingFile, PubConst.JsonSettings), Encoding.UTF8);
         }
 
         /// <summary>
         /// The family of that name, or null.
         /// </summary>
-        private SDK.SettingFamily SetMapper(string e)
+        private SDK.SettingFamily FindFamily(string familyName)
         {
-            return settingFile.Families.Find(f => f.Name == e);
+            return settingFile.Families.Find(f => f.Name == familyName);
         }
 
         /// <summary>
         /// The family of that name, added when missing.
         /// </summary>
-        private SDK.SettingFamily AddMapper(string e)
+        private SDK.SettingFamily GetOrAddFamily(string familyName)
         {
-            SDK.SettingFamily family = SetMapper(e);
+            SDK.SettingFamily family = FindFamily(familyName);
             if (family == null)
             {
-                family = new SDK.SettingFamily(e);
+                family = new SDK.SettingFamily(familyName);
                 settingFile.Families.Add(family);
             }
             return family;
@@ -378,7 +378,7 @@ namespace Obdanix.Settings
         /// </summary>
         private SDK.Setting FindSetting(string settingFamily, string settingName)
         {
-            SDK.SettingFamily family = SetMapper(settingFamily);
+            SDK.SettingFamily family = FindFamily(settingFamily);
             if (family == null)
                 return null;
             foreach (SDK.SettingSubFamily subFamily in family.SubFamilies)
@@ -395,7 +395,7 @@ namespace Obdanix.Settings
         /// </summary>
         private SDK.Setting AddSetting(string settingFamily, string settingSubfamily, string settingName, object defaultValue, ControlType settingType)
         {
-            SDK.SettingSubFamily subFamily = AddMapper(settingFamily).GetOrCreateSubFamily(settingSubfamily);
+            SDK.SettingSubFamily subFamily = GetOrAddFamily(settingFamily).GetOrCreateSubFamily(settingSubfamily);
             return subFamily.GetSetting(settingName) ?? subFamily.SetOrAddSetting(settingName, defaultValue, settingType);
         }
 
@@ -472,13 +472,13 @@ namespace Obdanix.Settings
 
         public void RemoveSetting(string settingFamily, string settingSubfamily, string settingName)
         {
-            SDK.SettingSubFamily subFamily = SetMapper(settingFamily)?.GetSubFamily(settingSubfamily);
+            SDK.SettingSubFamily subFamily = FindFamily(settingFamily)?.GetSubFamily(settingSubfamily);
             subFamily?.Settings.RemoveAll(s => s.Name == settingName);
         }
 
         public void ChangeSettingVisibility(string settingFamily, string settingSubfamily, string settingName, bool settingVisibility)
         {
-            SetMapper(settingFamily)?.GetSubFamily(settingSubfamily)?.GetSetting(settingName)?.SetVisibility(settingVisibility);
+            FindFamily(settingFamily)?.GetSubFamily(settingSubfamily)?.GetSetting(settingName)?.SetVisibility(settingVisibility);
         }
 
         /// <summary>
@@ -486,7 +486,7 @@ namespace Obdanix.Settings
         /// </summary>
         public void ChangeSettingPosition(string settingFamily, string settingSubfamily, string settingName, bool upDirection)
         {
-            SDK.SettingSubFamily subFamily = SetMapper(settingFamily)?.GetSubFamily(settingSubfamily);
+            SDK.SettingSubFamily subFamily = FindFamily(settingFamily)?.GetSubFamily(settingSubfamily);
             SDK.Setting setting = subFamily?.GetSetting(settingName);
             if (setting == null)
                 return;
