@@ -53,7 +53,7 @@ namespace Obdanix.Supervisor
 
         #region IObdanixSettingItemObserver
         //- It returns the name of the registered setting page
-        string SetupMapping()
+        string GetSettingItemName()
         {
             // Key that SelectSettingItem and GetSettingItem32x32BitmapImage compare against with
             // an exact, case-sensitive match.
@@ -75,7 +75,7 @@ namespace Obdanix.Supervisor
             // exist already.
             mSupervisorViewModel.SetApplication(aApplication);
 
-            mApplication.GetSettingsController().AddSettingItemControl(SetupMapping());
+            mApplication.GetSettingsController().AddSettingItemControl(GetSettingItemName());
         }
 
         #endregion IObdanixPlugIn
@@ -133,7 +133,7 @@ namespace Obdanix.Supervisor
 
                     mRibbonButton.LargeImageSource = WPFUtils.CreateBitmapImage(Resources.ButtonNewImage);
 
-                    mRibbonButton.Click += ViewMapping;
+                    mRibbonButton.Click += OnSupervisorButtonClick;
 
                     //- add button to group
                     lGroup.Items.Add(mRibbonButton);
@@ -168,7 +168,7 @@ namespace Obdanix.Supervisor
 
         #region Callback
 
-        void ViewMapping(object sender, RoutedEventArgs e)
+        void OnSupervisorButtonClick(object sender, RoutedEventArgs e)
         {
             mSupervisorViewModel.ShowSupervisor();
         }
@@ -181,7 +181,7 @@ namespace Obdanix.Supervisor
         public void SelectSettingItem(string aSettingItemName, Frame aContentFrame)
         {
             // Any other setting item name is ignored, so other plugins' items fall through.
-            if (aSettingItemName == SetupMapping())
+            if (aSettingItemName == GetSettingItemName())
             {
                 // Navigates first and updates afterwards, so the page refreshes while it is the
                 // frame's content.
@@ -198,7 +198,7 @@ namespace Obdanix.Supervisor
         /// <returns>BitmapImage.</returns>
         public BitmapImage GetSettingItem32x32BitmapImage(string aSettingItemName)
         {
-            if (aSettingItemName == SetupMapping())
+            if (aSettingItemName == GetSettingItemName())
             {
                 BitmapImage lImage = new BitmapImage();
                 lImage.BeginInit();

@@ -10,14 +10,14 @@ namespace Obdanix.Supervisor
 {
     public class SupervisorViewModel
     {
-        private IObdanixApplication _SchemaHelper;
+        private IObdanixApplication _Application;
 
         public SupervisorViewModel()
         {
         }
         public void SetApplication(IObdanixApplication aApplication)
         {
-            _SchemaHelper = aApplication;
+            _Application = aApplication;
         }
 
         /// <summary>
@@ -27,11 +27,11 @@ namespace Obdanix.Supervisor
         /// </summary>
         public void ShowSupervisor()
         {
-            var studyDirectory = _SchemaHelper.GetCurrentProjectDirectory();
+            var studyDirectory = _Application.GetCurrentProjectDirectory();
             if (studyDirectory != "")
             {
                 SelectStudiesWindow ss_Dialog = new SelectStudiesWindow(
-                    _SchemaHelper, ObdanixModuleFilter.MetaPiping, 
+                    _Application, ObdanixModuleFilter.MetaPiping, 
                     ProjectSelectionType.AllStudies, studyDirectory, null, null);
                 var result = ss_Dialog.ShowDialog();
 
@@ -42,7 +42,7 @@ namespace Obdanix.Supervisor
 
                     if (studyDirectories.Count > 0)
                     {
-                        SelectSolverWindow ps_Dialog = new SelectSolverWindow(_SchemaHelper, ObdanixModuleFilter.MetaPiping);
+                        SelectSolverWindow ps_Dialog = new SelectSolverWindow(_Application, ObdanixModuleFilter.MetaPiping);
                         result = ps_Dialog.ShowDialog();
 
                         if (result.Value)
@@ -55,7 +55,7 @@ namespace Obdanix.Supervisor
                                 DirectoryInfo parentDirectory = Directory.GetParent(studyDirectory2);
                                 string directoryPath = (parentDirectory != null) ? parentDirectory.FullName : null;
 
-                                ProjectViewModel projectViewModel = new ProjectViewModel(_SchemaHelper);
+                                ProjectViewModel projectViewModel = new ProjectViewModel(_Application);
                                 projectViewModel.OpenProject(directoryPath);
                                 // The study is looked up by its folder name. A study not found in
                                 // the project is skipped without any message.
@@ -65,7 +65,7 @@ namespace Obdanix.Supervisor
                                 {
                                     ScriptModel m_script = new ScriptModel(ScriptType.PIPING, ObdanixModule.MetaPiping);
                                     m_script.StudyDirectory = studyDirectory2;
-                                    m_script.SetApplication(_SchemaHelper);
+                                    m_script.SetApplication(_Application);
                                     // The default choice reuses the solver last stored on that
                                     // study, so studies in one run may use different solvers.
                                     if (ps_Dialog.GetSolverName() == Resources.DEFAULT) // default launch last solver
