@@ -8,16 +8,16 @@ namespace Obdanix.Graph.Controls
     /// </summary>
     public class ConnectionEventArgs : EventArgs
     {
-        readonly object MyContainer;
+        readonly object MyOwner;
         readonly ConnectorType Mytype;
 
         public ConnectionEventArgs(object owner, ConnectorType type)
         {
-            MyContainer = owner;
+            MyOwner = owner;
             Mytype = type;
         }
 
-        public object Owner => MyContainer;
+        public object Owner => MyOwner;
         public ConnectorType Connectortype => Mytype;
 
     }
