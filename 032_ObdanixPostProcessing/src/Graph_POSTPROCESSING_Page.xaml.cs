@@ -13,14 +13,14 @@ namespace Obdanix.PostProcessing {
     public partial class Graph_POSTPROCESSING_Page {
         #region Property
 
-        private IObdanixApplication errorEvent;
-        private GraphNodeModel _InstanceEvent;
-        private ProjectViewModel _CallbackEvent;
-        private Action mockEvent;
+        private IObdanixApplication _Application;
+        private GraphNodeModel _GraphNodeModel;
+        private ProjectViewModel _ProjectViewModel;
+        private Action _SaveGraphMethod;
 
         public Graph_POSTPROCESSING_Page(IObdanixApplication aApplication) {
             InitializeComponent();
-            errorEvent = aApplication;
+            _Application = aApplication;
         }
         
         #endregion
@@ -28,11 +28,11 @@ namespace Obdanix.PostProcessing {
         #region Event Handler
         
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void CompareMapping(object b, RoutedEventArgs e) {
+        private void CompareMapping(object sender, RoutedEventArgs e) {
             if (!Obdanix.PostProcessing.Connections.ProcessMapping.FindUtils(108))
                 return;
 
-            Obdanix.MetaPiping.Core.Model designModel = MapMapping();
+            Obdanix.MetaPiping.Core.Model designModel = LoadDesignModel();
             if (designModel == null) {
                 System.Windows.MessageBox.Show(Obdanix.PostProcessing.Connections.ProcessMapping.ManageUtils(1660));
                 return;
@@ -41,12 +41,12 @@ namespace Obdanix.PostProcessing {
             // Passing true lets a page with no saved definition start from a fresh PostModel, and
             // keeps the model even when loading the existing file fails, so the dialog can still
             // rebuild it.
-            PostModel postModel = VerifyMapping(designModel, true);
+            PostModel postModel = LoadPostModel(designModel, true);
             if (postModel == null) {
                 return;
             }
 
-            PostDefinition definitionDialog = new PostDefinition(errorEvent, postModel);
+            PostDefinition definitionDialog = new PostDefinition(_Application, postModel);
             bool? dialogResult = definitionDialog.ShowDialog();
             if (!dialogResult.GetValueOrDefault()) {
                 return;
@@ -56,7 +56,7 @@ namespace Obdanix.PostProcessing {
             // (same path, extension changed) are deleted so the study folder keeps one pair per
             // page. An empty Name means nothing was saved yet, so nothing is removed.
             if (Name.Text != "" && Name.Text != postModel.Name + Obdanix.PostProcessing.Connections.ProcessMapping.ManageUtils(1664)) {
-                string oldFilename = _CallbackEvent.GetCurrentStudyDirectory() + Obdanix.PostProcessing.Connections.ProcessMapping.ManageUtils(1668) + Name.Text;
+                string oldFilename = _ProjectViewModel.GetCurrentStudyDirectory() + Obdanix.PostProcessing.Connections.ProcessMapping.ManageUtils(1668) + Name.Text;
                 if (File.Exists(oldFilename)) {
                     File.Delete(oldFilename);
                 }
@@ -69,18 +69,18 @@ namespace Obdanix.PostProcessing {
             // Name must be set before building the path, because the file is saved under Name.Text
             // and the same text is stored in NodeDatas[0] for the graph.
             Name.Text = postModel.Name + Obdanix.PostProcessing.Connections.ProcessMapping.ManageUtils(1664);
-            string filename = _CallbackEvent.GetCurrentStudyDirectory() + Obdanix.PostProcessing.Connections.ProcessMapping.ManageUtils(1668) + Name.Text;
+            string filename = _ProjectViewModel.GetCurrentStudyDirectory() + Obdanix.PostProcessing.Connections.ProcessMapping.ManageUtils(1668) + Name.Text;
             postModel.SaveToFile(filename);
-            _InstanceEvent.NodeDatas[0] = Name.Text;
+            _GraphNodeModel.NodeDatas[0] = Name.Text;
             Title.Text = postModel.Title;
-            _InstanceEvent.NodeDatas[1] = Title.Text;
+            _GraphNodeModel.NodeDatas[1] = Title.Text;
             // Unlike the run path, this call has no null check, so SetGraphNodeModel must have
             // been called with a save action before the user can edit.
-            mockEvent.Invoke();
+            _SaveGraphMethod.Invoke();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private PostModel VerifyMapping(Obdanix.MetaPiping.Core.Model aModel, bool IsSavable) {
+        private PostModel LoadPostModel(Obdanix.MetaPiping.Core.Model aModel, bool IsSavable) {
             PostModel postModel = new PostModel(aModel);
 
             if (string.IsNullOrEmpty(Name.Text)) {
@@ -92,7 +92,7 @@ namespace Obdanix.PostProcessing {
             }
 
             bool isLoaded = false;
-            string filename = _CallbackEvent.GetCurrentStudyDirectory() + Obdanix.PostProcessing.Connections.ProcessMapping.ManageUtils(1680) + Name.Text;
+            string filename = _ProjectViewModel.GetCurrentStudyDirectory() + Obdanix.PostProcessing.Connections.ProcessMapping.ManageUtils(1680) + Name.Text;
             if (File.Exists(filename)) {
                 try {
                     postModel.LoadFromFile(filename);
@@ -113,11 +113,11 @@ namespace Obdanix.PostProcessing {
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void CloneMapping(object b, RoutedEventArgs e) {
+        private void CloneMapping(object sender, RoutedEventArgs e) {
             if (!Obdanix.PostProcessing.Connections.ProcessMapping.FindUtils(112))
                 return;
 
-            Obdanix.MetaPiping.Core.Solution solution = StartMapping();
+            Obdanix.MetaPiping.Core.Solution solution = LoadSolution();
             // A solution object is returned even after a failed load (already disposed), so the
             // mechanical solution is checked as well before use.
             if (solution == null || solution.GetMechanicalSolution() == null) {
@@ -127,17 +127,17 @@ namespace Obdanix.PostProcessing {
 
             // The definition is rebuilt from the solved design model rather than the study file,
             // so it matches the model the solver used.
-            PostModel postModel = VerifyMapping(solution.GetMechanicalSolution().GetDesignModel(), false);
+            PostModel postModel = LoadPostModel(solution.GetMechanicalSolution().GetDesignModel(), false);
             if (postModel != null) {
-                string resultFilename = Path.Combine(_CallbackEvent.GetCurrentStudyDirectory(), postModel.Name + Obdanix.PostProcessing.Connections.ProcessMapping.ManageUtils(1672));
+                string resultFilename = Path.Combine(_ProjectViewModel.GetCurrentStudyDirectory(), postModel.Name + Obdanix.PostProcessing.Connections.ProcessMapping.ManageUtils(1672));
                 PostAnalysis analysis = new PostAnalysis();
                 if (analysis.Calculate(postModel, solution, resultFilename)) {
                     // NodeDatas[2] holds only the file name; PrepareMapping joins it to the
                     // current study directory when opening.
                     ResultFilename.Text = postModel.Name + Obdanix.PostProcessing.Connections.ProcessMapping.ManageUtils(1672);
-                    _InstanceEvent.NodeDatas[2] = ResultFilename.Text;
-                    if (mockEvent != null) {
-                        mockEvent.Invoke();
+                    _GraphNodeModel.NodeDatas[2] = ResultFilename.Text;
+                    if (_SaveGraphMethod != null) {
+                        _SaveGraphMethod.Invoke();
                     }
                     // Opens the viewer at once; the mouse event args are not read, so null is
                     // passed.
@@ -149,20 +149,20 @@ namespace Obdanix.PostProcessing {
 
             // The solution is disposed on every path past the null check, including when the
             // definition could not be loaded or the analysis failed.
-            RestartMapping(solution);
+            DisposeSolution(solution);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void PrepareMapping(object b, MouseButtonEventArgs e) {
-            _CallbackEvent.GetTextEditorFilename();
-            String resultName = ((TextBox)b).Text;
+        private void PrepareMapping(object sender, MouseButtonEventArgs e) {
+            _ProjectViewModel.GetTextEditorFilename();
+            String resultName = ((TextBox)sender).Text;
             // An empty box means no analysis has run yet, so there is nothing to open. A name
             // whose file is gone is ignored without a message.
             if (resultName == "") {
                 return;
             }
 
-            string filename = Path.Combine(_CallbackEvent.GetCurrentStudyDirectory(), resultName);
+            string filename = Path.Combine(_ProjectViewModel.GetCurrentStudyDirectory(), resultName);
             if (File.Exists(filename)) {
                 ResultViewer viewer = new ResultViewer(filename);
                 viewer.ShowDialog();
@@ -174,7 +174,7 @@ namespace Obdanix.PostProcessing {
         #region Public Event
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void SetProjectViewModel(ProjectViewModel aProjectViewModel) {
-            _CallbackEvent = aProjectViewModel;
+            _ProjectViewModel = aProjectViewModel;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -204,11 +204,11 @@ namespace Obdanix.PostProcessing {
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void SetGraphNodeModel(GraphNodeModel aGraphNodeModel, Action aSaveGraphMethod) {
-            _InstanceEvent = aGraphNodeModel;
-            Name.Text = _InstanceEvent.NodeDatas[0];
-            Title.Text = _InstanceEvent.NodeDatas[1];
-            ResultFilename.Text = _InstanceEvent.NodeDatas[2];
-            mockEvent = aSaveGraphMethod;
+            _GraphNodeModel = aGraphNodeModel;
+            Name.Text = _GraphNodeModel.NodeDatas[0];
+            Title.Text = _GraphNodeModel.NodeDatas[1];
+            ResultFilename.Text = _GraphNodeModel.NodeDatas[2];
+            _SaveGraphMethod = aSaveGraphMethod;
         }
 
         #endregion
@@ -216,39 +216,39 @@ namespace Obdanix.PostProcessing {
         #region Private Event
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private Obdanix.MetaPiping.Core.Solution StartMapping() {
-            string studyDirectory = _CallbackEvent.GetCurrentStudyDirectory();
-            string solverName = _CallbackEvent.GetCurrentStudySolverName();
+        private Obdanix.MetaPiping.Core.Solution LoadSolution() {
+            string studyDirectory = _ProjectViewModel.GetCurrentStudyDirectory();
+            string solverName = _ProjectViewModel.GetCurrentStudySolverName();
             // Without a solver name or study directory no load is tried and callers get null,
             // which the run handler reports as no solution.
             if (solverName == "" || studyDirectory == "") {
                 return null;
             }
 
-            Obdanix.MetaPiping.Core.Solution solution = new Obdanix.MetaPiping.Core.Solution(errorEvent, (IMechanicalSolution)null);
+            Obdanix.MetaPiping.Core.Solution solution = new Obdanix.MetaPiping.Core.Solution(_Application, (IMechanicalSolution)null);
             try {
                 // On a false return or an exception the solution is disposed but still returned;
                 // callers detect this through a null mechanical solution.
-                if (!solution.Load(solverName, studyDirectory, MapMapping())) {
-                    RestartMapping(solution);
+                if (!solution.Load(solverName, studyDirectory, LoadDesignModel())) {
+                    DisposeSolution(solution);
                 }
             } catch (Exception) {
-                RestartMapping(solution);
+                DisposeSolution(solution);
             }
             return solution;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void RestartMapping(Solution aSolution) {
+        private void DisposeSolution(Solution aSolution) {
             if (aSolution != null) {
                 aSolution.Dispose();
             }
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private Obdanix.MetaPiping.Core.Model MapMapping() {
-            string studyDirectory = _CallbackEvent.GetCurrentStudyDirectory();
-            string studyName = _CallbackEvent.GetCurrentStudyName();
+        private Obdanix.MetaPiping.Core.Model LoadDesignModel() {
+            string studyDirectory = _ProjectViewModel.GetCurrentStudyDirectory();
+            string studyName = _ProjectViewModel.GetCurrentStudyName();
             // The study-named file is tried first and a fixed file name in the same directory is
             // the fallback; if neither exists the caller gets null.
             string filename = System.IO.Path.Combine(studyDirectory, studyName + Obdanix.PostProcessing.Connections.ProcessMapping.ManageUtils(1700));

@@ -84,9 +84,9 @@ namespace Obdanix.PostProcessing
 
         /// <summary>Creates a mapping dictionary from the PostModel contents.</summary>
         /// <returns>The mapping dictionary.</returns>
-        private Dictionary<string, object> VisitMapping()
+        private Dictionary<string, object> GetProperties()
         {
-            // Optional settings are written only when they differ from the defaults EnableMapping
+            // Optional settings are written only when they differ from the defaults SetProperties
             // falls back to, so saving and loading keeps the same values.
             Dictionary<string, object> m = new Dictionary<string, object>();
             m.Add("FileVersion", Model.Version);
@@ -133,7 +133,7 @@ namespace Obdanix.PostProcessing
                 m.Add("FlangeMethod", FlangeMethod);
             }
 
-            m.Add("Materials", Materials.Select(RemoveMapping).ToList());
+            m.Add("Materials", Materials.Select(GetMaterialProperties).ToList());
             m.Add("RatingCurves", RatingCurves.Select(r => r.GetProperties()).ToList());
             m.Add("Nodes", Nodes.Select(p => p.GetProperties()).ToList());
             m.Add("Restraints", Restraints.Select(p => p.GetProperties()).ToList());
@@ -145,7 +145,7 @@ namespace Obdanix.PostProcessing
 
         /// <summary>Initializes the contents from a mapping dictionary.</summary>
         /// <param name="map">The mapping dictionary.</param>
-        private void EnableMapping(Dictionary<string, object> map)
+        private void SetProperties(Dictionary<string, object> map)
         {
             object o;
             // A newer file version only raises a warning; loading still goes on with this reader.
@@ -237,14 +237,14 @@ namespace Obdanix.PostProcessing
         public void LoadFromFile(string aFilename)
         {
             Dictionary<string, object> m = new ObdanixSerializer(aFilename).Deserialize();
-            EnableMapping(m);
+            SetProperties(m);
         }
 
         /// <summary>Saves the PostModel contents into an XML file.</summary>
         /// <param name="aFilename">The filename.</param>
         public void SaveToFile(string aFilename)
         {
-            new ObdanixSerializer(aFilename).Serialize(VisitMapping());
+            new ObdanixSerializer(aFilename).Serialize(GetProperties());
             return;
         }
 
@@ -347,7 +347,7 @@ namespace Obdanix.PostProcessing
                         continue;
                     }
 
-                    DisableMapping(c, sd, errors);
+                    AddCardFields(c, sd, errors);
                 }
                 else
                 {
@@ -359,7 +359,7 @@ namespace Obdanix.PostProcessing
                     }
 
                     c = new FreCard(code, n);
-                    DisableMapping(c, sd, errors);
+                    AddCardFields(c, sd, errors);
                 }
             }
 
@@ -749,23 +749,23 @@ namespace Obdanix.PostProcessing
 
         /// <summary>Initializes the contents from a TRIFLEX POST.R card.</summary>
         /// <param name="card">The card.</param>
-        /// <param name="e">The card string.</param>
+        /// <param name="cardText">The card string.</param>
         /// <param name="errors">The output error string list.</param>
-        private void DisableMapping(FreCard card, string e, List<string> errors)
+        private void AddCardFields(FreCard card, string cardText, List<string> errors)
         {
             // Fields start after the four-character card code. Each field is a two-character name,
             // '=' and a value, e.g. "MN=105 PI=/A B/" gives MN="105" and PI="A B".
             int i = 4;
-            int n = e.Length;
+            int n = cardText.Length;
             while (i < n)
             {
                 // A '*' outside a value starts a trailing comment and ends the card.
-                if (e[i] == '*')
+                if (cardText[i] == '*')
                 {
                     return;
                 }
 
-                if (e[i] == ' ')
+                if (cardText[i] == ' ')
                 {
                     i++;
                     continue;
@@ -773,38 +773,38 @@ namespace Obdanix.PostProcessing
 
                 int fs = i;
                 // A field needs at least four characters (two-character name, '=' and one value
-                // character) so that e[vi] below stays inside the string.
+                // character) so that cardText[vi] below stays inside the string.
                 if (i > n - 4)
                 {
                     errors.Add($"Error: Invalid field length = {card.BaseLine}.");
                     return;
                 }
 
-                if (e[i + 1] == ' ' || e[i + 2] != '=')
+                if (cardText[i + 1] == ' ' || cardText[i + 2] != '=')
                 {
                     errors.Add($"Error: Invalid field terminator = {card.BaseLine}.");
                     return;
                 }
 
-                string fn = e.Substring(i, 2).ToUpper();
+                string fn = cardText.Substring(i, 2).ToUpper();
                 int vi = fs + 3;
                 char delim = ' ';
                 // A value opening with '/' runs to the next '/', so it may contain spaces;
                 // otherwise it ends at the next space or at the end of the line.
-                if (e[vi] == '/')
+                if (cardText[vi] == '/')
                 {
                     delim = '/';
                     vi++;
                 }
 
-                int ve = (vi < n) ? e.IndexOf(delim, vi) : n;
+                int ve = (vi < n) ? cardText.IndexOf(delim, vi) : n;
                 if (ve == -1)
                 {
                     ve = n;
                 }
 
                 // An empty value, e.g. "XX= " or "XX=//", is still added as a field with "".
-                string fv = (ve != vi) ? e.Substring(vi, ve - vi) : "";
+                string fv = (ve != vi) ? cardText.Substring(vi, ve - vi) : "";
                 card.AddField(fn, fv);
                 // Skipping one past the delimiter also skips a closing '/'; when ve equals n the
                 // loop simply ends.
@@ -815,7 +815,7 @@ namespace Obdanix.PostProcessing
         /// <summary>Creates a mapping dictionary from a Material object.</summary>
         /// <param name="m">The material object.</param>
         /// <returns>The mapping dictionary.</returns>
-        private Dictionary<string, object> RemoveMapping(Material m)
+        private Dictionary<string, object> GetMaterialProperties(Material m)
         {
             return m.GetProperties(Model);
         }

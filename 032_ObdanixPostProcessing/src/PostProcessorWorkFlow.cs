@@ -121,7 +121,7 @@ namespace Obdanix.PostProcessing
                     m_RibbonButton = new RibbonButton();
                     m_RibbonButton.LargeImageSource = WPFUtils.CreateBitmapImage(ManageUtils(1632));
                     m_RibbonButton.Label = ManageUtils(1628);
-                    m_RibbonButton.Click += InterruptMapping;
+                    m_RibbonButton.Click += OnAddPostProcessingNodeClick;
                     aRibbonGroup.Items.Add(m_RibbonButton);
                 }
             }
@@ -308,10 +308,10 @@ namespace Obdanix.PostProcessing
         /// (500, 250).
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void InterruptMapping(object sender, RoutedEventArgs e)
+        private void OnAddPostProcessingNodeClick(object sender, RoutedEventArgs e)
         {
             GraphNodeModel graph;
-            double mapper = 0D, mapped = 0D;
+            double x = 0D, y = 0D;
 
             if (FindUtils(96))
             {
@@ -319,9 +319,9 @@ namespace Obdanix.PostProcessing
                 {
                     // A name with no node gives the layout's default position (100, 100), so the
                     // new node is placed at (500, 150).
-                    m_ProjectWorkflowPage.graphViewModel.GetGraphNodePosition(ManageUtils(1644), out mapper, out mapped);
+                    m_ProjectWorkflowPage.graphViewModel.GetGraphNodePosition(ManageUtils(1644), out x, out y);
 
-                    graph = m_ProjectWorkflowPage.graphViewModel.AddGraphNode(m_ProjectWorkflowPage.GenerateNodeName(ManageUtils(1624)), ManageUtils(1624), mapper + 400D, mapped + 50);
+                    graph = m_ProjectWorkflowPage.graphViewModel.AddGraphNode(m_ProjectWorkflowPage.GenerateNodeName(ManageUtils(1624)), ManageUtils(1624), x + 400D, y + 50);
                     // Three empty entries are added so OnInitializeObject can read NodeDatas[0]
                     // through [2] as file name, title and result file name without going out of
                     // range.
