@@ -19,12 +19,12 @@ namespace Obdanix.SDK.Services.File
         /// <summary>
         /// The file that Serialize writes and Deserialize reads.
         /// </summary>
-        private string m_Strategy;
+        private string m_Filename;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ObdanixSerializer(string aFilename)
         {
-            m_Strategy = aFilename;
+            m_Filename = aFilename;
         }
 
         /// <summary>
@@ -33,7 +33,7 @@ namespace Obdanix.SDK.Services.File
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Serialize(Dictionary<string, object> aObjectProperties)
         {
-            System.IO.File.WriteAllText(m_Strategy, JsonConvert.SerializeObject(aObjectProperties, Formatting.Indented));
+            System.IO.File.WriteAllText(m_Filename, JsonConvert.SerializeObject(aObjectProperties, Formatting.Indented));
         }
 
         /// <summary>
@@ -43,7 +43,7 @@ namespace Obdanix.SDK.Services.File
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Dictionary<string, object> Deserialize()
         {
-            return WriteRecord(m_Strategy);
+            return ReadFile(m_Filename);
         }
 
         /// <summary>
@@ -51,16 +51,16 @@ namespace Obdanix.SDK.Services.File
         /// whole numbers as int (long when too large), other numbers as double.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private Dictionary<string, object> WriteRecord(string f)
+        private Dictionary<string, object> ReadFile(string aFilename)
         {
-            return CloneRecord(JObject.Parse(System.IO.File.ReadAllText(f)));
+            return ReadObject(JObject.Parse(System.IO.File.ReadAllText(aFilename)));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private Dictionary<string, object> CloneRecord(JObject f)
+        private Dictionary<string, object> ReadObject(JObject aObject)
         {
             var result = new Dictionary<string, object>();
-            foreach (var property in f.Properties())
+            foreach (var property in aObject.Properties())
                 result.Add(property.Name, ReadToken(property.Value));
             return result;
         }
@@ -69,8 +69,8 @@ namespace Obdanix.SDK.Services.File
         {
             switch (t.Type)
             {
-                case JTokenType.Object: return CloneRecord((JObject)t);
-                case JTokenType.Array: return CallRecord((JArray)t);
+                case JTokenType.Object: return ReadObject((JObject)t);
+                case JTokenType.Array: return ReadArray((JArray)t);
                 case JTokenType.Integer:
                     long l = t.Value<long>();
                     return l >= int.MinValue && l <= int.MaxValue ? (object)(int)l : l;
@@ -87,10 +87,10 @@ namespace Obdanix.SDK.Services.File
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private List<object> CallRecord(JArray f)
+        private List<object> ReadArray(JArray aArray)
         {
             var result = new List<object>();
-            foreach (var t in f)
+            foreach (var t in aArray)
                 result.Add(ReadToken(t));
             return result;
         }
