@@ -492,9 +492,9 @@ public partial class Graph : RadDiagram
         }
 
         // Deselected links get back the default Silver stroke that CreateConnection gives.
-        foreach (var localItem in e.RemovedItems)
+        foreach (var removedItem in e.RemovedItems)
         {
-            var edge = localItem as RadDiagramConnection;
+            var edge = removedItem as RadDiagramConnection;
             if (edge is null)
             {
                 continue;
