@@ -25,43 +25,43 @@ namespace Obdanix.PostProcessing
 			if (!ProcessMapping.FindUtils(56))
 			{
 				list = new Dictionary<string, object>();
-				list.Add(ProcessMapping.ManageUtils(1108), (object) this.Number);
-				list.Add(ProcessMapping.ManageUtils(1112), (object) this.Groups);
+				list.Add(ProcessMapping.ManageUtils(1108), this.Number);
+				list.Add(ProcessMapping.ManageUtils(1112), this.Groups);
 				// Multipliers are written only if at least one is non-zero; an all-zero array is
 				// omitted and left at its existing values on load.
 				if ((from m in this.Multipliers
 					where m != (double) 0
 					select m).Any<double>())
 				{
-					list.Add(ProcessMapping.ManageUtils(1116), (object) this.Multipliers);
+					list.Add(ProcessMapping.ManageUtils(1116), this.Multipliers);
 				}
 				// RefCase, Method, DisableOutput, Level, Title and AddLines are written only when
 				// they differ from the defaults SetProperties restores when the key is absent (0,
 				// Multiply, false, space, empty), so omitting them round-trips to the same values.
 				if (this.RefCase != 0)
 				{
-					list.Add(ProcessMapping.ManageUtils(1120), (object) this.RefCase);
+					list.Add(ProcessMapping.ManageUtils(1120), this.RefCase);
 				}
 				if (this.Method != GroupCombinationMethod.Multiply)
 				{
-					list.Add(ProcessMapping.ManageUtils(1124), (object) this.Method);
+					list.Add(ProcessMapping.ManageUtils(1124), this.Method);
 				}
 			}
 			if (this.DisableOutput)
 			{
-				list.Add(ProcessMapping.ManageUtils(1128), (object) this.DisableOutput);
+				list.Add(ProcessMapping.ManageUtils(1128), this.DisableOutput);
 			}
 			if (this.Level != ' ')
 			{
-				list.Add(ProcessMapping.ManageUtils(1132), (object)this.Level);
+				list.Add(ProcessMapping.ManageUtils(1132), this.Level);
 			}
 			if (!string.IsNullOrEmpty(this.Title))
 			{
-				list.Add(ProcessMapping.ManageUtils(1136), (object) this.Title);
+				list.Add(ProcessMapping.ManageUtils(1136), this.Title);
 			}
 			if (!string.IsNullOrEmpty(this.AddLines))
 			{
-				list.Add(ProcessMapping.ManageUtils(1140), (object) this.AddLines);
+				list.Add(ProcessMapping.ManageUtils(1140), this.AddLines);
 			}
 			return list;
 			#endregion
@@ -157,10 +157,10 @@ namespace Obdanix.PostProcessing
 			#region Context
 
 			var dictionary = new Dictionary<string, object>();
-			dictionary.Add(ProcessMapping.ManageUtils(1144), (object) this.Name);
+			dictionary.Add(ProcessMapping.ManageUtils(1144), this.Name);
 			if (!string.IsNullOrEmpty(this.Title))
 			{
-				dictionary.Add(ProcessMapping.ManageUtils(1136), (object) this.Title);
+				dictionary.Add(ProcessMapping.ManageUtils(1136), this.Title);
 			}
 			var list = new List<Dictionary<string, double>>();
 			// Points are written in ascending temperature order because SortedList keeps its keys
@@ -172,7 +172,7 @@ namespace Obdanix.PostProcessing
 				dictionary2[ProcessMapping.ManageUtils(1152)] = this.Values.Values[index];
 				list.Add(dictionary2);
 			}
-			dictionary.Add(ProcessMapping.ManageUtils(1156), (object) list);
+			dictionary.Add(ProcessMapping.ManageUtils(1156), list);
 			return dictionary;
 			#endregion
 		}
@@ -270,10 +270,10 @@ namespace Obdanix.PostProcessing
 		public Dictionary<string, object> GetProperties()
 		{
 			var dictionary = new Dictionary<string, object>();
-			dictionary.Add(ProcessMapping.ManageUtils(1160), (object) this.Node.Name);
+			dictionary.Add(ProcessMapping.ManageUtils(1160), this.Node.Name);
 			if (!string.IsNullOrEmpty(this.Title))
 			{
-				dictionary.Add(ProcessMapping.ManageUtils(1136), (object)this.Title);
+				dictionary.Add(ProcessMapping.ManageUtils(1136), this.Title);
 			}
 			return dictionary;
 		}
@@ -317,14 +317,14 @@ namespace Obdanix.PostProcessing
 		public Dictionary<string, object> GetProperties()
 		{
 			var dictionary = new Dictionary<string, object>();
-			dictionary.Add(ProcessMapping.ManageUtils(1160), (object) this.Node.Name);
+			dictionary.Add(ProcessMapping.ManageUtils(1160), this.Node.Name);
 			if (this.Local)
 			{
-				dictionary.Add(ProcessMapping.ManageUtils(1164), (object) this.Local);
+				dictionary.Add(ProcessMapping.ManageUtils(1164), this.Local);
 			}
 			if (!string.IsNullOrEmpty(this.Title))
 			{
-				dictionary.Add(ProcessMapping.ManageUtils(1136), (object)this.Title);
+				dictionary.Add(ProcessMapping.ManageUtils(1136), this.Title);
 			}
 			return dictionary;
 		}
@@ -374,14 +374,14 @@ namespace Obdanix.PostProcessing
 			// An element is identified by its two node names joined with a separator;
 			// SetProperties rebuilds the same string for every element to find the match, so both
 			// sides must use the same separator.
-			dictionary.Add(ProcessMapping.ManageUtils(1168), (object) ((this.Element.Node1.Name + ProcessMapping.ManageUtils(48)) + this.Element.Node2.Name));
+			dictionary.Add(ProcessMapping.ManageUtils(1168), ((this.Element.Node1.Name + ProcessMapping.ManageUtils(48)) + this.Element.Node2.Name));
 			if (this.Extremity != 0)
 			{
-				dictionary.Add(ProcessMapping.ManageUtils(1172), (object)this.Extremity);
+				dictionary.Add(ProcessMapping.ManageUtils(1172), this.Extremity);
 			}
 			if (!string.IsNullOrEmpty(this.Title))
 			{
-				dictionary.Add(ProcessMapping.ManageUtils(1136), (object)this.Title);
+				dictionary.Add(ProcessMapping.ManageUtils(1136), this.Title);
 			}
 			return dictionary;
 			#endregion
