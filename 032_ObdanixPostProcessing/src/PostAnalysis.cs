@@ -879,8 +879,8 @@ namespace Obdanix.PostProcessing
 
             // Shows column 0 only, unless the group is a Range, in which case a second line shows
             // the lower values.
-            m_Report.AddCell((object)pGroup.Number, ProcessMapping.ManageUtils(168));
-            m_Report.AddCell((object)pGroup.Title, ProcessMapping.ManageUtils(172));
+            m_Report.AddCell(pGroup.Number, ProcessMapping.ManageUtils(168));
+            m_Report.AddCell(pGroup.Title, ProcessMapping.ManageUtils(172));
             if (pGroup.Type == GroupType.Signed)
             {
                 m_Report.AddCell(ProcessMapping.ManageUtils(176));
