@@ -333,23 +333,23 @@ namespace Obdanix.Supervisor
         {
             ContextMenu contextMenu = new ContextMenu();
 
-            MenuItem forgotten = new MenuItem();
-            forgotten.Header = PropertyVisitorWrapper.ReflectMapping(76);
-            forgotten.Tag = node;
-            forgotten.Click += ClearMenuItem_Click;
-            contextMenu.Items.Add(forgotten);
+            MenuItem clearMenuItem = new MenuItem();
+            clearMenuItem.Header = PropertyVisitorWrapper.ReflectMapping(76);
+            clearMenuItem.Tag = node;
+            clearMenuItem.Click += ClearMenuItem_Click;
+            contextMenu.Items.Add(clearMenuItem);
 
-            MenuItem updated = new MenuItem();
-            updated.Header = PropertyVisitorWrapper.ReflectMapping(80);
-            updated.Tag = node;
-            updated.Click += PropertiesMenuItem_Click;
-            contextMenu.Items.Add(updated);
+            MenuItem propertiesMenuItem = new MenuItem();
+            propertiesMenuItem.Header = PropertyVisitorWrapper.ReflectMapping(80);
+            propertiesMenuItem.Tag = node;
+            propertiesMenuItem.Click += PropertiesMenuItem_Click;
+            contextMenu.Items.Add(propertiesMenuItem);
 
-            MenuItem deleted = new MenuItem();
-            deleted.Header = PropertyVisitorWrapper.ReflectMapping(84);
-            deleted.Tag = node;
-            deleted.Click += DeleteMenuItem_Click;
-            contextMenu.Items.Add(deleted);
+            MenuItem deleteMenuItem = new MenuItem();
+            deleteMenuItem.Header = PropertyVisitorWrapper.ReflectMapping(84);
+            deleteMenuItem.Tag = node;
+            deleteMenuItem.Click += DeleteMenuItem_Click;
+            contextMenu.Items.Add(deleteMenuItem);
 
             return contextMenu;
         }
