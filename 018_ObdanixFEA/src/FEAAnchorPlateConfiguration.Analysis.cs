@@ -130,7 +130,7 @@ namespace Obdanix.FEA
         /// Writes the plate's command file, its restraint forces as the load (moments by 1000, as
         /// the shell models write them), and the solver's export file beside it.
         /// </summary>
-        private bool CreateVisitor(string aFilename)
+        private bool WriteCommandFile(string aFilename)
         {
             using (StreamWriter sw = new StreamWriter(aFilename, false))
             {
@@ -138,7 +138,7 @@ namespace Obdanix.FEA
                 aData.AddField(StrategyVisitorWrapper.LogoutModel(504), StrategyVisitorWrapper.LogoutModel(416));
                 aData.Add_Ffield(StrategyVisitorWrapper.LogoutModel(616));
                 aData.Add_FfieldField(StrategyVisitorWrapper.LogoutModel(572), StrategyVisitorWrapper.LogoutModel(396));
-                aData.Add_FfieldField("", string.Format(StrategyVisitorWrapper.LogoutModel(620), m_Value2, m_Value3, m_Value4, m_Value5 * 1000, m_Value6 * 1000, m_Value7 * 1000));
+                aData.Add_FfieldField("", string.Format(StrategyVisitorWrapper.LogoutModel(620), m_ForceX, m_ForceY, m_ForceZ, m_MomentX * 1000, m_MomentY * 1000, m_MomentZ * 1000));
                 aData.Output(sw);
                 sw.WriteLine(StrategyVisitorWrapper.LogoutModel(884));
             }
@@ -177,7 +177,7 @@ namespace Obdanix.FEA
             SetReportFilename("");
 
             m_Solution = solution;
-            m_Count3 = modeOrLoadCaseValue;
+            m_ModeOrLoadCaseValue = modeOrLoadCaseValue;
             m_Model = solution.GetAnalysisModel();
             m_AnchorCode = ((StructureCode)m_Model.CalculationCode).AnchorCode;
             m_LoadCase = m_Model.FindLoadCase(modeOrLoadCaseValue);
@@ -200,15 +200,15 @@ namespace Obdanix.FEA
             // Each restraint owns six consecutive values in the reaction array, three forces then
             // three moments, so the restraint index times 6 gives its first value.
             offset = m_Model.Restraints.IndexOf(m_AnchorPlate) * 6;
-            m_Value2 = restraintForces[offset];
-            m_Value3 = restraintForces[offset + 1];
-            m_Value4 = restraintForces[offset + 2];
-            m_Value5 = restraintForces[offset + 3];
-            m_Value6 = restraintForces[offset + 4];
-            m_Value7 = restraintForces[offset + 5];
+            m_ForceX = restraintForces[offset];
+            m_ForceY = restraintForces[offset + 1];
+            m_ForceZ = restraintForces[offset + 2];
+            m_MomentX = restraintForces[offset + 3];
+            m_MomentY = restraintForces[offset + 4];
+            m_MomentZ = restraintForces[offset + 5];
 
             filename = Path.Combine(workingDirectory, string.Concat(analysisName, Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(2072)));
-            if (!CreateVisitor(filename))
+            if (!WriteCommandFile(filename))
                 return false;
             if (RunAster(aster, workingDirectory, analysisName) < 0)
                 return false;
@@ -248,12 +248,12 @@ namespace Obdanix.FEA
             // The sign applied to the restraint reactions flips only when the process factor is
             // exactly 1.0 and the load case is not signed; it must agree with the sign used for
             // the code check further down.
-            sign = (m_Value1 != 1.0 || m_LoadCase.IsSigned) ? 1 : -1;
-            axialForce = m_Value4 * sign;
+            sign = (m_ZSign != 1.0 || m_LoadCase.IsSigned) ? 1 : -1;
+            axialForce = m_ForceZ * sign;
             // Moments are moved from the restraint point to the attachment centre of gravity,
             // using the axial force times the lever arm in each direction.
-            momentX = m_Value5 * sign + axialForce * m_AnchorPlate.AttachCG.Y;
-            momentY = m_Value6 * sign - axialForce * m_AnchorPlate.AttachCG.X;
+            momentX = m_MomentX * sign + axialForce * m_AnchorPlate.AttachCG.Y;
+            momentY = m_MomentY * sign - axialForce * m_AnchorPlate.AttachCG.X;
 
             equilibriumError = 0.0;
             // The axial check is skipped when the force magnitude is 10 or less, so tiny loads do
@@ -261,13 +261,13 @@ namespace Obdanix.FEA
             // threshold the error stays 0. Example: compression 120, tension 20, process factor 1
             // and axial force -100 give |(120 - 20 - 100) / -100| = 0.
             if (Math.Abs(axialForce) > 10.0)
-                equilibriumError = Math.Abs((compressionForce - tensionForce + m_Value1 * axialForce) / axialForce);
+                equilibriumError = Math.Abs((compressionForce - tensionForce + m_ZSign * axialForce) / axialForce);
             // Each moment check only runs above the same threshold, and the equilibrium error kept
             // is the largest relative residual of the three checks.
             if (Math.Abs(momentX) > 10.0)
-                equilibriumError = Math.Max(equilibriumError, Math.Abs((compressionForce * compressionCenter.Y - tensionForce * tensionCenter.Y + m_Value1 * momentX) / momentX));
+                equilibriumError = Math.Max(equilibriumError, Math.Abs((compressionForce * compressionCenter.Y - tensionForce * tensionCenter.Y + m_ZSign * momentX) / momentX));
             if (Math.Abs(momentY) > 10.0)
-                equilibriumError = Math.Max(equilibriumError, Math.Abs((-compressionForce * compressionCenter.X + tensionForce * tensionCenter.X + m_Value1 * momentY) / momentY));
+                equilibriumError = Math.Max(equilibriumError, Math.Abs((-compressionForce * compressionCenter.X + tensionForce * tensionCenter.X + m_ZSign * momentY) / momentY));
 
             fastenerRatio = 0.0;
 
@@ -284,14 +284,14 @@ namespace Obdanix.FEA
                 // do not alter the plate in the model.
                 plate = m_AnchorPlate.DeepClone();
                 plate.Tolerance = 0.0;
-                plate.Positions = m_Points;
+                plate.Positions = m_FastenerPositions;
 
                 isLevelCD = m_LoadCase.Level == 'C' || m_LoadCase.Level == 'D';
                 isDynamic = m_LoadCase.IsDynamic;
 
                 calculator = new AnchorForceCalculator();
                 calculator.SetAnchorPlate(plate);
-                calculator.CalculateShear(m_Value2, m_Value3, m_Value7);
+                calculator.CalculateShear(m_ForceX, m_ForceY, m_MomentZ);
                 // Tension value is scaled by 1e6 before being passed to the calculator, matching
                 // the stress scale used when results are loaded.
                 calculator.SetTensionResults(tensionValue * 1000000.0, tensionForce, compressionForce, fastenerTensions, tensionCenter, compressionCenter);
@@ -299,8 +299,8 @@ namespace Obdanix.FEA
                 // This sign is the opposite rule from the equilibrium sign: it is -1 only when the
                 // process factor is 1.0 and the case is signed, so the code check receives
                 // reactions in its own convention.
-                sign = (m_Value1 == 1.0 && m_LoadCase.IsSigned) ? -1 : 1;
-                m_AnchorCode.CalculateStresses(plate, m_Model, calculator, isLevelCD, isDynamic, m_Value2, m_Value3, m_Value4 * sign, m_Value5 * sign, m_Value6 * sign, m_Value7, 0.0, 0.0, 0.0, out stressResults);
+                sign = (m_ZSign == 1.0 && m_LoadCase.IsSigned) ? -1 : 1;
+                m_AnchorCode.CalculateStresses(plate, m_Model, calculator, isLevelCD, isDynamic, m_ForceX, m_ForceY, m_ForceZ * sign, m_MomentX * sign, m_MomentY * sign, m_MomentZ, 0.0, 0.0, 0.0, out stressResults);
                 m_AnchorCode.Output.Dispose();
                 // Only the first entry of the code check results is kept, as the fastener ratio;
                 // without an anchor code the ratio stays 0.
@@ -329,7 +329,7 @@ namespace Obdanix.FEA
         {
             // Z inversion is only asked for when a plate is set and the process factor is exactly
             // 1.0.
-            return (m_AnchorPlate != null) && (m_Value1 == 1.0);
+            return (m_AnchorPlate != null) && (m_ZSign == 1.0);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

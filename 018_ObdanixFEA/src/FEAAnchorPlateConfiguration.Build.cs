@@ -42,8 +42,8 @@ namespace Obdanix.FEA
 			// Later passes reuse what the first pass recorded.
 			if (aFirstPass)
 			{
-				m_LoadCaseValues1.Clear();
-				m_LoadCaseValues2.Clear();
+				m_Holes.Clear();
+				m_StubEdges.Clear();
 				m_Geo = null;
 				// The center line is 0.02 long on the first pass and 0.001 on later passes.
 				centerLineLength = 0.02;
@@ -86,14 +86,14 @@ namespace Obdanix.FEA
 				new Point3D(node.X + localY.X, node.Y + localY.Y, node.Z + localY.Z));
 			Transformation alignFromRestraint = new Align3D(restraintPlane, xyPlane);
 			Transformation alignToBeam = new Align3D(xyPlane, beamPlane);
-			// Z is scaled by -m_Value1 after aligning from the restraint plane, so
-			// m_Value1 1.0 flips Z and -1.0 keeps it.
-			alignFromRestraint = new Scaling(1, 1, -m_Value1) * alignFromRestraint;
+			// Z is scaled by -m_ZSign after aligning from the restraint plane, so
+			// m_ZSign 1.0 flips Z and -1.0 keeps it.
+			alignFromRestraint = new Scaling(1, 1, -m_ZSign) * alignFromRestraint;
 
 			// The stub runs toward -Z when the restraint sits on the beam's Node1 or when
-			// m_Value1 is 1.0, and toward +Z otherwise. Every extrusion and stiffener Z
+			// m_ZSign is 1.0, and toward +Z otherwise. Every extrusion and stiffener Z
 			// below is multiplied by this sign.
-			double direction = restraint.Node == ((Obdanix.MetaPiping.Core.Element)beam).Node1 || m_Value1 == 1.0 ? -1 : 1;
+			double direction = restraint.Node == ((Obdanix.MetaPiping.Core.Element)beam).Node1 || m_ZSign == 1.0 ? -1 : 1;
 
 			var beamExtrusion = new Point3D(0, 0, direction * (plateHeight - stiffenerHeight));
 			beamExtrusion.TransformBy(alignToBeam);
@@ -128,7 +128,7 @@ namespace Obdanix.FEA
 
 			var outline = new CompositeCurve(new IGCurve[] { edge1, edge2, edge3, edge4 });
 			var plateCurves = new List<IGCurve> { outline.Primitive };
-			foreach (System.Windows.Point hole in m_Points)
+			foreach (System.Windows.Point hole in m_FastenerPositions)
 			{
 				GCircle circle = FEAGraphic.CreateGCircle(entityId, Plane.XY, hole.X, hole.Y, 0, m_AnchorPlate.Dh / 2.0);
 				entityId++;
@@ -137,7 +137,7 @@ namespace Obdanix.FEA
 				{
 					// Each hole is stored as x, y, z = 0 and radius. The second pass matches mesh
 					// circles against these values within 0.0001.
-					m_LoadCaseValues1.Add(new List<double> { hole.X, hole.Y, 0, m_AnchorPlate.Dh / 2.0 });
+					m_Holes.Add(new List<double> { hole.X, hole.Y, 0, m_AnchorPlate.Dh / 2.0 });
 				}
 			}
 			Region plate = FEAGraphic.CreateRegion(groupId, plateCurves.ToArray());
@@ -216,7 +216,7 @@ namespace Obdanix.FEA
 					// The first value is 0 for a line and 1 for an arc. The endpoints are moved to
 					// the far end of the stub. The second pass reads this same layout to find the
 					// meshed edge ids.
-					m_LoadCaseValues2.Add(new List<double> { curve is Line ? 0.0 : 1.0, start.X, start.Y, start.Z, end.X, end.Y, end.Z });
+					m_StubEdges.Add(new List<double> { curve is Line ? 0.0 : 1.0, start.X, start.Y, start.Z, end.X, end.Y, end.Z });
 				}
 
 				if (beamExtrusion.X != 0 || beamExtrusion.Y != 0)
@@ -344,24 +344,24 @@ namespace Obdanix.FEA
 			// This is the reference point at the far end of the beam stub on the beam axis. It
 			// combines the attach CG shift with the full stub and stiffener extrusion, as the
 			// recorded edges do.
-			m_Point = new Point3D(0, 0, 0);
-			m_Point.TransformBy(alignToBeam);
-			m_Point.TransformBy(alignFromRestraint);
-			m_Point.TransformBy(new devDept.Geometry.Translation(m_AnchorPlate.AttachCG.X, m_AnchorPlate.AttachCG.Y, 0));
-			m_Point.TransformBy(new devDept.Geometry.Translation(beamExtrusion.X + stiffenerExtrusion.X, beamExtrusion.Y + stiffenerExtrusion.Y, beamExtrusion.Z + stiffenerExtrusion.Z));
+			m_StubAxisPoint = new Point3D(0, 0, 0);
+			m_StubAxisPoint.TransformBy(alignToBeam);
+			m_StubAxisPoint.TransformBy(alignFromRestraint);
+			m_StubAxisPoint.TransformBy(new devDept.Geometry.Translation(m_AnchorPlate.AttachCG.X, m_AnchorPlate.AttachCG.Y, 0));
+			m_StubAxisPoint.TransformBy(new devDept.Geometry.Translation(beamExtrusion.X + stiffenerExtrusion.X, beamExtrusion.Y + stiffenerExtrusion.Y, beamExtrusion.Z + stiffenerExtrusion.Z));
 
 			var centerLine = new Point3D(0, 0, direction * centerLineLength);
 			centerLine.TransformBy(alignToBeam);
 			centerLine.TransformBy(alignFromRestraint);
 
-			Line axisLine = FEAGraphic.CreateLine(entityId, m_Point.X, m_Point.Y, m_Point.Z, m_Point.X + centerLine.X, m_Point.Y + centerLine.Y, m_Point.Z + centerLine.Z);
+			Line axisLine = FEAGraphic.CreateLine(entityId, m_StubAxisPoint.X, m_StubAxisPoint.Y, m_StubAxisPoint.Z, m_StubAxisPoint.X + centerLine.X, m_StubAxisPoint.Y + centerLine.Y, m_StubAxisPoint.Z + centerLine.Z);
 			owner.design.Entities.Add(axisLine, WPFUtils.GetMapColor((double)(7 + plateIndex) / colorCount));
 			properties.Clear();
 			AddGroup(StrategyVisitorWrapper.LogoutModel(1112), StrategyVisitorWrapper.LogoutModel(1116), properties, new int[] { entityId });
 			entityId++;
 
 			int index = 0;
-			foreach (System.Windows.Point hole in m_Points)
+			foreach (System.Windows.Point hole in m_FastenerPositions)
 			{
 				// Bolt lines start on the plate plane at z = 0 and run along the same center-line
 				// vector as the axis line.
@@ -375,8 +375,8 @@ namespace Obdanix.FEA
 
 			// These keep the last entity id and the last group id that were used, so later ids
 			// continue after them.
-			m_Count2 = entityId - 1;
-			m_Count1 = groupId - 1;
+			m_LastEntityId = entityId - 1;
+			m_LastGroupId = groupId - 1;
 
 			properties.Clear();
 			properties.Add(owner.application.GetTranslated(StrategyVisitorWrapper.LogoutModel(1080)), FormatLength(m_AnchorPlate.tp));
@@ -392,7 +392,7 @@ namespace Obdanix.FEA
 			}
 			else
 			{
-				groupId = m_Count1 + 1;
+				groupId = m_LastGroupId + 1;
 				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(1124), properties, new int[] { groupId });
 				groupId++;
 				for (int i = 0; i < surfaceCount; i++)
@@ -411,7 +411,7 @@ namespace Obdanix.FEA
 
 			properties.Clear();
 			index = 0;
-			foreach (List<double> hole in m_LoadCaseValues1)
+			foreach (List<double> hole in m_Holes)
 			{
 				// A hole with no matching circle (-1) adds no group, but its index still advances
 				// so names stay tied to hole order.
@@ -423,7 +423,7 @@ namespace Obdanix.FEA
 				index++;
 			}
 
-			foreach (List<double> edge in m_LoadCaseValues2)
+			foreach (List<double> edge in m_StubEdges)
 			{
 				int edgeId = (int)edge[0] != 0
 					? m_Geo.FindArcId(edge[1], edge[2], edge[3], edge[4], edge[5], edge[6], 0.0001)

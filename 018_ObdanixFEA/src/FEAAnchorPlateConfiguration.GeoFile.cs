@@ -58,36 +58,36 @@ namespace Obdanix.FEA
         /// <summary>
         /// First-pass export. It removes stale output files so none survive from an earlier run,
         /// writes the model to IGES, and then writes a script that reads that IGES file and saves
-        /// to fileDestroy. WriteGeoFile's second pass later reads fileDestroy back.
+        /// to geoFilename. WriteGeoFile's second pass later reads geoFilename back.
         /// </summary>
-        private void DestroyVisitor(string aFilename)
+        private void WriteIgesGeoFile(string aFilename)
         {
 
-            string fileMetadata = null;
-            string fileDestroy = null;
+            string igesFilename = null;
+            string geoFilename = null;
 
-            fileMetadata = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.LogoutModel(1136));
-            fileDestroy = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.LogoutModel(1140));
+            igesFilename = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.LogoutModel(1136));
+            geoFilename = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.LogoutModel(1140));
 
-            if (File.Exists(fileMetadata))
+            if (File.Exists(igesFilename))
             {
-                File.Delete(fileMetadata);
+                File.Delete(igesFilename);
             }
-            if (File.Exists(fileDestroy))
+            if (File.Exists(geoFilename))
             {
-                File.Delete(fileDestroy);
+                File.Delete(geoFilename);
             }
 
             // The IGES file has to exist before the script that names it is written and run.
             new WriteIGES(new WriteFileParams(owner.design, contentType.GeometryAndTessellation, serializationType.Compressed,
-                                              false, true, false), fileMetadata).DoWork();
+                                              false, true, false), igesFilename).DoWork();
 
             StreamWriter sw = new StreamWriter(aFilename, false);
             sw.WriteLine(StrategyVisitorWrapper.LogoutModel(1144));
-            sw.WriteLine(string.Format(StrategyVisitorWrapper.LogoutModel(1148), fileMetadata));
+            sw.WriteLine(string.Format(StrategyVisitorWrapper.LogoutModel(1148), igesFilename));
             sw.WriteLine(StrategyVisitorWrapper.LogoutModel(1152));
             sw.WriteLine(StrategyVisitorWrapper.LogoutModel(1156));
-            sw.WriteLine(string.Format(StrategyVisitorWrapper.LogoutModel(1160), fileDestroy));
+            sw.WriteLine(string.Format(StrategyVisitorWrapper.LogoutModel(1160), geoFilename));
             sw.Close();
         }
 
@@ -157,7 +157,7 @@ namespace Obdanix.FEA
                     return false;
                 }
 
-                DestroyVisitor(aFilename);
+                WriteIgesGeoFile(aFilename);
                 return true;
             }
 
@@ -170,7 +170,7 @@ namespace Obdanix.FEA
                 return false;
             }
 
-            // Same file name DestroyVisitor gave fileDestroy in the first pass. It is read with a
+            // Same file name WriteIgesGeoFile gave geoFilename in the first pass. It is read with a
             // 0.001 scale factor.
             previousGeoFilename = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.LogoutModel(1140));
             m_Geo = new FEAGeo();
@@ -247,13 +247,13 @@ namespace Obdanix.FEA
                 strGroupItems = string.Join(StrategyVisitorWrapper.LogoutModel(1248), curFEA.elements);
 
                 // For this one group, when the read-back file has more surfaces than
-                // m_Count1, the built element list is replaced by the ids m_Count1+1
-                // through surfacesNumber. For example, m_Count1 = 3 and surfacesNumber = 6
+                // m_LastGroupId, the built element list is replaced by the ids m_LastGroupId+1
+                // through surfacesNumber. For example, m_LastGroupId = 3 and surfacesNumber = 6
                 // gives 4, 5, 6.
-                if ((curFEA.name == StrategyVisitorWrapper.LogoutModel(1124)) && (surfacesNumber > m_Count1))
+                if ((curFEA.name == StrategyVisitorWrapper.LogoutModel(1124)) && (surfacesNumber > m_LastGroupId))
                 {
                     curveAux = new List<int>();
-                    curvesNumber = m_Count1;
+                    curvesNumber = m_LastGroupId;
                     while (curvesNumber < surfacesNumber)
                     {
                         curveAux.Add(curvesNumber + 1);
@@ -290,10 +290,10 @@ namespace Obdanix.FEA
         public override void SetSolutionAndLoadCase(IMechanicalSolution aSolution, int aModeOrLoadCaseValue)
         {
             m_Solution = aSolution;
-            m_Count3 = aModeOrLoadCaseValue;
+            m_ModeOrLoadCaseValue = aModeOrLoadCaseValue;
             m_Model = aSolution.GetAnalysisModel();
             m_AnchorCode = ((StructureCode)m_Model.CalculationCode).AnchorCode;
-            m_LoadCase = m_Model.FindLoadCase(m_Count3);
+            m_LoadCase = m_Model.FindLoadCase(m_ModeOrLoadCaseValue);
         }
     }
 }
