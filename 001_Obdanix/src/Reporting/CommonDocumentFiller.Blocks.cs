@@ -53,7 +53,7 @@ namespace Obdanix.Reporting
             // rows come in name order.
             if (key == RepositoryMockConsumer.OrderTokenizer(924) || key == RepositoryMockConsumer.OrderTokenizer(948))
             {
-                var sections = m_TemplateAlgo.Sections.OrderBy(z => z.Name).ToList();
+                var sections = m_Model.Sections.OrderBy(z => z.Name).ToList();
                 foreach (var section in sections)
                 {
                     if (section is PipeSection pipeSection)
@@ -78,11 +78,11 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(964))
             {
-                var materials = m_TemplateAlgo.Materials.OrderBy(z => z.Name).ToList();
+                var materials = m_Model.Materials.OrderBy(z => z.Name).ToList();
                 foreach (var material in materials)
                 {
                     // Materials that the model does not use are left out of the report entirely.
-                    if (!ModelHelper.IsMaterialUsed(m_TemplateAlgo, material.Name, false))
+                    if (!ModelHelper.IsMaterialUsed(m_Model, material.Name, false))
                         continue;
                     if (material is RegularMaterial refMat)
                     {
@@ -156,7 +156,7 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(984) || key == RepositoryMockConsumer.OrderTokenizer(988))
             {
-                var nodes = m_TemplateAlgo.Nodes;
+                var nodes = m_Model.Nodes;
                 foreach (var node in nodes)
                 {
                     copyBlock = DuplicateBlock(aBlock);
@@ -168,7 +168,7 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(952) || key == RepositoryMockConsumer.OrderTokenizer(992))
             {
-                var elements = m_TemplateAlgo.Elements;
+                var elements = m_Model.Elements;
                 foreach (var element in elements)
                 {
                     copyBlock = DuplicateBlock(aBlock);
@@ -181,7 +181,7 @@ namespace Obdanix.Reporting
             else if (key == RepositoryMockConsumer.OrderTokenizer(1008))
             {
                 var elements = new List<Element>();
-                foreach (var element in m_TemplateAlgo.Elements)
+                foreach (var element in m_Model.Elements)
                 {
                     // Only elements with a non-zero local X direction are listed. An all-zero XDir
                     // counts as no orientation set.
@@ -199,7 +199,7 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(1012))
             {
-                var dLCSs = m_TemplateAlgo.DLCSs;
+                var dLCSs = m_Model.DLCSs;
                 foreach (var dLCS in dLCSs)
                 {
                     copyBlock = DuplicateBlock(aBlock);
@@ -211,7 +211,7 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(928))
             {
-                var lumpedMasses = m_TemplateAlgo.LumpedMasses;
+                var lumpedMasses = m_Model.LumpedMasses;
                 foreach (var lumpedMass in lumpedMasses)
                 {
                     copyBlock = DuplicateBlock(aBlock);
@@ -223,7 +223,7 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(956) || key == RepositoryMockConsumer.OrderTokenizer(1016))
             {
-                var restraints = m_TemplateAlgo.Restraints;
+                var restraints = m_Model.Restraints;
                 foreach (var restraint in restraints)
                 {
                     copyBlock = DuplicateBlock(aBlock);
@@ -235,7 +235,7 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(1028))
             {
-                var staticCases = m_TemplateAlgo.StaticCases;
+                var staticCases = m_Model.StaticCases;
                 foreach (var staticCase in staticCases)
                 {
                     // Static cases without node loads contribute nothing, but the linked external
@@ -264,14 +264,14 @@ namespace Obdanix.Reporting
                     }
                 }
                 // When there are no links or no external cases, the sequence ends here and
-                // FillInterpreter is never reached.
-                if (m_TemplateAlgo.Links == null || m_TemplateAlgo.ExternalCases == null || m_TemplateAlgo.Links.Count <= 0 || m_TemplateAlgo.ExternalCases.Count <= 0)
+                // LoadSolution is never reached.
+                if (m_Model.Links == null || m_Model.ExternalCases == null || m_Model.Links.Count <= 0 || m_Model.ExternalCases.Count <= 0)
                     yield break;
                 // num1 and num2 undo the result-unit scaling before converting to MKS. For
                 // example, a multiplier of 1000 turns a raw 2500 into 2.5 before the conversion.
-                var num1 = 1.0 / m_TemplateAlgo.Units.GetUnitMultiplier(UNIT.RForce);
-                var num2 = 1.0 / m_TemplateAlgo.Units.GetUnitMultiplier(UNIT.RMoment);
-                var externalCases = m_TemplateAlgo.ExternalCases;
+                var num1 = 1.0 / m_Model.Units.GetUnitMultiplier(UNIT.RForce);
+                var num2 = 1.0 / m_Model.Units.GetUnitMultiplier(UNIT.RMoment);
+                var externalCases = m_Model.ExternalCases;
                 foreach (var externalCase in externalCases)
                 {
                     var byStudyId = ModelHelper.getLinkedSolutionByStudyID(externalCase.StudyID);
@@ -283,7 +283,7 @@ namespace Obdanix.Reporting
                     var reactions = new double[analysisModel.RestrainedNodes.Count * 6];
                     byStudyId.GetReactions(externalCase.CaseID, -1, ref reactions);
                     ((IDisposable)byStudyId).Dispose();
-                    foreach (var link in m_TemplateAlgo.Links)
+                    foreach (var link in m_Model.Links)
                     {
                         if (!(link is NodeLink nodeLink) || nodeLink.StudyID != externalCase.StudyID)
                             continue;
@@ -304,12 +304,12 @@ namespace Obdanix.Reporting
                         // The load is attached to the first node of the link and is always given
                         // in global axes.
                         reportLoadForceMoment.node = nodeLink.NodeList[0];
-                        reportLoadForceMoment.fx = m_TemplateAlgo.Units.ConvertToMKS(UNIT.Force, vector.X * num1);
-                        reportLoadForceMoment.fy = m_TemplateAlgo.Units.ConvertToMKS(UNIT.Force, vector.Y * num1);
-                        reportLoadForceMoment.fz = m_TemplateAlgo.Units.ConvertToMKS(UNIT.Force, vector.Z * num1);
-                        reportLoadForceMoment.mx = m_TemplateAlgo.Units.ConvertToMKS(UNIT.Moment, v.X * num2);
-                        reportLoadForceMoment.my = m_TemplateAlgo.Units.ConvertToMKS(UNIT.Moment, v.Y * num2);
-                        reportLoadForceMoment.mz = m_TemplateAlgo.Units.ConvertToMKS(UNIT.Moment, v.Z * num2);
+                        reportLoadForceMoment.fx = m_Model.Units.ConvertToMKS(UNIT.Force, vector.X * num1);
+                        reportLoadForceMoment.fy = m_Model.Units.ConvertToMKS(UNIT.Force, vector.Y * num1);
+                        reportLoadForceMoment.fz = m_Model.Units.ConvertToMKS(UNIT.Force, vector.Z * num1);
+                        reportLoadForceMoment.mx = m_Model.Units.ConvertToMKS(UNIT.Moment, v.X * num2);
+                        reportLoadForceMoment.my = m_Model.Units.ConvertToMKS(UNIT.Moment, v.Y * num2);
+                        reportLoadForceMoment.mz = m_Model.Units.ConvertToMKS(UNIT.Moment, v.Z * num2);
                         reportLoadForceMoment.local = false;
                         var obj = reportLoadForceMoment;
                         copyBlock = DuplicateBlock(aBlock);
@@ -321,11 +321,11 @@ namespace Obdanix.Reporting
                 }
                 // This runs only after every row above has been yielded. It is skipped if the
                 // caller stops enumerating early or if the guard above ended the sequence.
-                FillInterpreter();
+                LoadSolution();
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(932) || key == RepositoryMockConsumer.OrderTokenizer(968))
             {
-                var staticCases = m_TemplateAlgo.StaticCases;
+                var staticCases = m_Model.StaticCases;
                 foreach (var staticCase in staticCases)
                 {
                     if (staticCase.RestraintMovements == null)
@@ -354,7 +354,7 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(1036) || key == RepositoryMockConsumer.OrderTokenizer(1040))
             {
-                var staticCases = m_TemplateAlgo.StaticCases;
+                var staticCases = m_Model.StaticCases;
                 foreach (var staticCase in staticCases)
                 {
                     // The case-wide default becomes a row with a null element and isDefault true.
@@ -398,7 +398,7 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(972))
             {
-                var staticCases = m_TemplateAlgo.StaticCases;
+                var staticCases = m_Model.StaticCases;
                 foreach (var staticCase in staticCases)
                 {
                     if (staticCase.DefaultContentDensity != null)
@@ -438,7 +438,7 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(1044))
             {
-                var staticCases = m_TemplateAlgo.StaticCases;
+                var staticCases = m_Model.StaticCases;
                 foreach (var staticCase in staticCases)
                 {
                     if (staticCase.Stratifications == null)
@@ -461,7 +461,7 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(1048))
             {
-                var staticCases = m_TemplateAlgo.StaticCases;
+                var staticCases = m_Model.StaticCases;
                 foreach (var staticCase in staticCases)
                 {
                     if (staticCase.ColdSprings == null)
@@ -484,7 +484,7 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(1056))
             {
-                var staticCases = m_TemplateAlgo.StaticCases;
+                var staticCases = m_Model.StaticCases;
                 foreach (var staticCase in staticCases)
                 {
                     // Uniform loads are reported as raw components with p fixed at 1, so x, y and
@@ -536,7 +536,7 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(1064))
             {
-                var staticCases = m_TemplateAlgo.StaticCases;
+                var staticCases = m_Model.StaticCases;
                 foreach (var staticCase in staticCases)
                 {
                     if (staticCase.DefaultDistributedLoad != null && staticCase.DefaultDistributedLoad.Type == DistributedLoadType.WIND)
@@ -592,7 +592,7 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(1068))
             {
-                var staticCases = m_TemplateAlgo.StaticCases;
+                var staticCases = m_Model.StaticCases;
                 foreach (var staticCase in staticCases)
                 {
                     if (staticCase.DefaultDistributedLoad != null && staticCase.DefaultDistributedLoad.Type == DistributedLoadType.SNOW)
@@ -640,7 +640,7 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(936))
             {
-                var staticCases = m_TemplateAlgo.StaticCases;
+                var staticCases = m_Model.StaticCases;
                 foreach (var staticCase in staticCases)
                 {
                     if (staticCase.DefaultStaticAcceleration != null)
@@ -684,7 +684,7 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(1076))
             {
-                var thermalCases = m_TemplateAlgo.ThermalCases;
+                var thermalCases = m_Model.ThermalCases;
                 foreach (var thermalCase in thermalCases)
                 {
                     if (thermalCase.DefaultTransient != null)
@@ -723,7 +723,7 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(976))
             {
-                var loadSets = m_TemplateAlgo.LoadSets;
+                var loadSets = m_Model.LoadSets;
                 foreach (var loadSet in loadSets)
                 {
                     copyBlock = DuplicateBlock(aBlock);
@@ -735,7 +735,7 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(1052))
             {
-                var staticCases = m_TemplateAlgo.StaticCases;
+                var staticCases = m_Model.StaticCases;
                 foreach (var staticCase in staticCases)
                 {
                     copyBlock = DuplicateBlock(aBlock);
@@ -747,7 +747,7 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(996))
             {
-                var externalCases = m_TemplateAlgo.ExternalCases;
+                var externalCases = m_Model.ExternalCases;
                 foreach (var externalCase in externalCases)
                 {
                     copyBlock = DuplicateBlock(aBlock);
@@ -759,7 +759,7 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(1000))
             {
-                var tHFEvents = m_TemplateAlgo.THFEvents;
+                var tHFEvents = m_Model.THFEvents;
                 foreach (var tHFEvent in tHFEvents)
                 {
                     if (tHFEvent.NodeLoads == null)
@@ -781,7 +781,7 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(940))
             {
-                var tHFCases = m_TemplateAlgo.THFCases;
+                var tHFCases = m_Model.THFCases;
                 foreach (var tHFCase in tHFCases)
                 {
                     copyBlock = DuplicateBlock(aBlock);
@@ -793,7 +793,7 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(1020))
             {
-                var rSpectra = m_TemplateAlgo.RSpectra;
+                var rSpectra = m_Model.RSpectra;
                 foreach (var rSpectrum in rSpectra)
                 {
                     copyBlock = DuplicateBlock(aBlock);
@@ -805,7 +805,7 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(1080))
             {
-                var rPrimCases = m_TemplateAlgo.RPrimCases;
+                var rPrimCases = m_Model.RPrimCases;
                 foreach (var rPrimCase in rPrimCases)
                 {
                     copyBlock = DuplicateBlock(aBlock);
@@ -817,7 +817,7 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(1060))
             {
-                var rSecCases = m_TemplateAlgo.RSecCases;
+                var rSecCases = m_Model.RSecCases;
                 foreach (var rSecCase in rSecCases)
                 {
                     copyBlock = DuplicateBlock(aBlock);
@@ -829,7 +829,7 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(1084))
             {
-                var combiCases = m_TemplateAlgo.CombiCases;
+                var combiCases = m_Model.CombiCases;
                 foreach (var combiCase in combiCases)
                 {
                     for (var index = 0; index < combiCase.Cases.Count; index++)
@@ -853,7 +853,7 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(1088))
             {
-                var stressCases = m_TemplateAlgo.StressCases;
+                var stressCases = m_Model.StressCases;
                 foreach (var stressCase in stressCases)
                 {
                     copyBlock = DuplicateBlock(aBlock);
@@ -865,7 +865,7 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(1004))
             {
-                if (_IndexerAlgo == null || m_ServiceAlgo == null)
+                if (m_Solution == null || m_AnalysisModel == null)
                 {
                     // A null is yielded instead of an empty sequence when there is no solution, so
                     // the caller can tell "no results" apart from "no rows".
@@ -875,7 +875,7 @@ namespace Obdanix.Reporting
                 var placeholder = aPlaceHolder.Deserialize<ResultParams>(0);
                 var stringList = new List<string>();
                 // -99 is the load case used when the placeholder has no parameters. Any value that
-                // GetLoadCaseIndex maps outside listenerAlgo falls back to reporting every load
+                // GetLoadCaseIndex maps outside m_ReportCases falls back to reporting every load
                 // case.
                 var caseIndex = -99;
                 var num3 = 0;
@@ -887,33 +887,33 @@ namespace Obdanix.Reporting
                 }
                 var loadCaseIndex1 = GetLoadCaseIndex(caseIndex);
                 var intList1 = new List<int>();
-                if (loadCaseIndex1 > -1 && loadCaseIndex1 < listenerAlgo.Count)
+                if (loadCaseIndex1 > -1 && loadCaseIndex1 < m_ReportCases.Count)
                     intList1.Add(loadCaseIndex1);
                 else
                 {
-                    for (var index = 0; index < listenerAlgo.Count; ++index)
+                    for (var index = 0; index < m_ReportCases.Count; ++index)
                         intList1.Add(index);
                 }
                 var dictionary1 = new SortedList<double, ReportDisplacement>(new ResolverValComp());
-                var count1 = m_ServiceAlgo.Nodes.Count;
+                var count1 = m_AnalysisModel.Nodes.Count;
                 var index3 = -1;
                 foreach (var num5 in intList1)
                 {
                     var num6 = -1;
                     if (num5 != -1)
-                        num6 = listenerAlgo[num5].Id;
+                        num6 = m_ReportCases[num5].Id;
                     var caseid = num6;
                     var empty = new double[count1 * 6];
                     // Load case indices below the frequency count are modal cases. For those, the
                     // mode shape is read instead of displacements.
-                    if (num5 < _IndexerAlgo.GetFrequencies().Count)
-                        _IndexerAlgo.GetModeShape(caseid, ref empty);
+                    if (num5 < m_Solution.GetFrequencies().Count)
+                        m_Solution.GetModeShape(caseid, ref empty);
                     else
-                        _IndexerAlgo.GetDisplacements(caseid, index3, ref empty);
+                        m_Solution.GetDisplacements(caseid, index3, ref empty);
                     var index4 = 0;
                     for (var index5 = 0; index5 < count1; ++index5)
                     {
-                        var restrainedNode = m_ServiceAlgo.Nodes[index5];
+                        var restrainedNode = m_AnalysisModel.Nodes[index5];
                         // An empty layer list keeps every node. Otherwise a node is kept if any
                         // element attached to it lies on a listed layer.
                         var flag = stringList.Count == 0;
@@ -932,7 +932,7 @@ namespace Obdanix.Reporting
                         {
                             var reportDisplacement1 = new ReportDisplacement();
                             reportDisplacement1.node = restrainedNode;
-                            reportDisplacement1.load = listenerAlgo[num5];
+                            reportDisplacement1.load = m_ReportCases[num5];
                             reportDisplacement1.dx = empty[index4];
                             reportDisplacement1.dy = empty[index4 + 1];
                             reportDisplacement1.dz = empty[index4 + 2];
@@ -993,7 +993,7 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(1024))
             {
-                if (_IndexerAlgo == null || m_ServiceAlgo == null)
+                if (m_Solution == null || m_AnalysisModel == null)
                 {
                     yield return null;
                     yield break;
@@ -1010,33 +1010,33 @@ namespace Obdanix.Reporting
                 }
                 var loadCaseIndex2 = GetLoadCaseIndex(num7);
                 var intList3 = new List<int>();
-                if (loadCaseIndex2 > -1 && loadCaseIndex2 < listenerAlgo.Count)
+                if (loadCaseIndex2 > -1 && loadCaseIndex2 < m_ReportCases.Count)
                     intList3.Add(loadCaseIndex2);
                 else
                 {
-                    for (int index1 = 0; index1 < listenerAlgo.Count; index1++)
+                    for (int index1 = 0; index1 < m_ReportCases.Count; index1++)
                         intList3.Add(index1);
                 }
                 var dictionary2 = new SortedList<double, ReportForceMoment>(new ResolverValComp());
-                int elementCount2 = m_ServiceAlgo.Elements.Count;
+                int elementCount2 = m_AnalysisModel.Elements.Count;
                 int num9 = -1;
                 foreach (int num10 in intList3)
                 {
                     int num11 = -1;
                     if (num10 != -1)
-                        num11 = listenerAlgo[num10].Id;
+                        num11 = m_ReportCases[num10].Id;
                     int caseid = num11;
                     // Modal cases have no element forces, so they produce no rows here.
-                    if (num10 >= _IndexerAlgo.GetFrequencies().Count)
+                    if (num10 >= m_Solution.GetFrequencies().Count)
                     {
                         // There are twelve values per element: six for the Node1 end, then six for
                         // the Node2 end.
                         var empty = new double[elementCount2 * 12];
-                        _IndexerAlgo.GetForces(caseid, num9, ref empty);
+                        m_Solution.GetForces(caseid, num9, ref empty);
                         int index1 = 0;
                         for (int index2 = 0; index2 < elementCount2; ++index2)
                         {
-                            var element = m_ServiceAlgo.Elements[index2];
+                            var element = m_AnalysisModel.Elements[index2];
                             bool flag = stringList1.Count == 0;
                             if (!flag)
                                 flag = stringList1.Contains(element.Layer.Name);
@@ -1055,7 +1055,7 @@ namespace Obdanix.Reporting
                                     else
                                         node = element.Node1;
                                     reportForceMoment2.node = node;
-                                    reportForceMoment1.load = listenerAlgo[num10];
+                                    reportForceMoment1.load = m_ReportCases[num10];
                                     reportForceMoment1.fx = empty[index1];
                                     reportForceMoment1.fy = empty[index1 + 1];
                                     reportForceMoment1.fz = empty[index1 + 2];
@@ -1110,7 +1110,7 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(980))
             {
-                if (_IndexerAlgo == null || m_ServiceAlgo == null)
+                if (m_Solution == null || m_AnalysisModel == null)
                 {
                     yield return null;
                     yield break;
@@ -1127,33 +1127,33 @@ namespace Obdanix.Reporting
                 }
                 var loadCaseIndex3 = GetLoadCaseIndex(num12);
                 var intList5 = new List<int>();
-                if (loadCaseIndex3 > -1 && loadCaseIndex3 < listenerAlgo.Count)
+                if (loadCaseIndex3 > -1 && loadCaseIndex3 < m_ReportCases.Count)
                     intList5.Add(loadCaseIndex3);
                 else
                 {
-                    for (int index1 = 0; index1 < listenerAlgo.Count; index1++)
+                    for (int index1 = 0; index1 < m_ReportCases.Count; index1++)
                         intList5.Add(index1);
                 }
                 var dictionary3 = new SortedList<double, ReportReaction>(new ResolverValComp());
-                int nRestraints3 = m_ServiceAlgo.RestrainedNodes.Count;
+                int nRestraints3 = m_AnalysisModel.RestrainedNodes.Count;
                 int num14 = -1;
                 foreach (int num15 in intList5)
                 {
                     int num16 = -1;
                     if (num15 != -1)
-                        num16 = listenerAlgo[num15].Id;
+                        num16 = m_ReportCases[num15].Id;
                     int caseid = num16;
                     // Modal cases have no reactions and are skipped.
-                    if (num15 >= _IndexerAlgo.GetFrequencies().Count)
+                    if (num15 >= m_Solution.GetFrequencies().Count)
                     {
-                        // Reactions are read from instanceAlgo.Solution, with six values per
+                        // Reactions are read from m_Solver.Solution, with six values per
                         // restrained node in RestrainedNodes order.
                         var empty = new double[nRestraints3 * 6];
-                        instanceAlgo.Solution.GetReactions(caseid, num14, ref empty);
+                        m_Solver.Solution.GetReactions(caseid, num14, ref empty);
                         int index1 = 0;
                         for (int index2 = 0; index2 < nRestraints3; ++index2)
                         {
-                            var restrainedNode = m_ServiceAlgo.RestrainedNodes[index2];
+                            var restrainedNode = m_AnalysisModel.RestrainedNodes[index2];
                             // A restraint is kept when any element attached to it lies on a listed
                             // layer, or when no layers are given.
                             bool flag = stringList2.Count == 0;
@@ -1172,7 +1172,7 @@ namespace Obdanix.Reporting
                             {
                                 var reportReaction1 = new ReportReaction();
                                 reportReaction1.node = restrainedNode;
-                                reportReaction1.load = listenerAlgo[num15];
+                                reportReaction1.load = m_ReportCases[num15];
                                 reportReaction1.fx = empty[index1];
                                 reportReaction1.fy = empty[index1 + 1];
                                 reportReaction1.fz = empty[index1 + 2];
@@ -1222,7 +1222,7 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(960))
             {
-                if (_IndexerAlgo == null || m_ServiceAlgo == null)
+                if (m_Solution == null || m_AnalysisModel == null)
                 {
                     yield return null;
                     yield break;
@@ -1241,39 +1241,39 @@ namespace Obdanix.Reporting
                 }
                 var loadCaseIndex4 = GetLoadCaseIndex(num17);
                 var intList7 = new List<int>();
-                if (loadCaseIndex4 > -1 && loadCaseIndex4 < listenerAlgo.Count)
+                if (loadCaseIndex4 > -1 && loadCaseIndex4 < m_ReportCases.Count)
                     intList7.Add(loadCaseIndex4);
                 else
                 {
-                    for (int index1 = 0; index1 < listenerAlgo.Count; index1++)
+                    for (int index1 = 0; index1 < m_ReportCases.Count; index1++)
                         intList7.Add(index1);
                 }
                 var dictionary4 = new SortedList<double, ReportStress>(new ResolverValComp());
-                int elementCount4 = m_ServiceAlgo.Elements.Count;
+                int elementCount4 = m_AnalysisModel.Elements.Count;
                 int num20 = -1;
                 foreach (int num21 in intList7)
                 {
                     int num22 = -1;
                     if (num21 != -1)
-                        num22 = listenerAlgo[num21].Id;
+                        num22 = m_ReportCases[num21].Id;
                     int caseid = num22;
-                    if (num21 >= _IndexerAlgo.GetFrequencies().Count)
+                    if (num21 >= m_Solution.GetFrequencies().Count)
                     {
-                        List<string> stringIdList = instanceAlgo.Solution.GetStressIDList(caseid);
+                        List<string> stringIdList = m_Solver.Solution.GetStressIDList(caseid);
                         int count2 = stringIdList.Count;
                         // Load cases that define no stress components produce no rows.
                         if (count2 != 0)
                         {
-                            List<UNIT> stressUnitList = instanceAlgo.Solution.GetStressUnitList(caseid);
+                            List<UNIT> stressUnitList = m_Solver.Solution.GetStressUnitList(caseid);
                             var numArray = new double[count2];
                             // Each stress component has its own unit. Its multiplier is taken once
                             // per case and divided out below.
                             for (int index0 = 0; index0 < count2; ++index0)
-                                numArray[index0] = m_ServiceAlgo.Units.GetUnitMultiplier(stressUnitList[index0]);
+                                numArray[index0] = m_AnalysisModel.Units.GetUnitMultiplier(stressUnitList[index0]);
                             // Per element, the buffer holds two consecutive groups of count2
                             // stresses, one for each end.
                             var empty = new double[elementCount4 * 2 * count2];
-                            instanceAlgo.Solution.GetAllStresses(caseid, num20, ref empty);
+                            m_Solver.Solution.GetAllStresses(caseid, num20, ref empty);
                             if (empty.Length == 0)
                             {
                                 // An empty stress buffer yields a null entry and moves on to the
@@ -1284,7 +1284,7 @@ namespace Obdanix.Reporting
                             int index1 = 0;
                             for (int index2 = 0; index2 < elementCount4; ++index2)
                             {
-                                var element = m_ServiceAlgo.Elements[index2];
+                                var element = m_AnalysisModel.Elements[index2];
                                 bool flag = stringList3.Count == 0;
                                 if (!flag)
                                     flag = stringList3.Contains(element.Layer.Name);
@@ -1305,7 +1305,7 @@ namespace Obdanix.Reporting
                                         num23 = numArray1[num19];
                                     var reportStress1 = new ReportStress();
                                     reportStress1.element = element;
-                                    reportStress1.load = listenerAlgo[num21];
+                                    reportStress1.load = m_ReportCases[num21];
                                     reportStress1.stress = num23;
                                     var reportStress2 = reportStress1;
                                     // Unlike the other results, zero stresses are not filtered
@@ -1352,7 +1352,7 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(944))
             {
-                if (_IndexerAlgo == null || m_ServiceAlgo == null)
+                if (m_Solution == null || m_AnalysisModel == null)
                 {
                     yield return null;
                     yield break;
@@ -1361,24 +1361,24 @@ namespace Obdanix.Reporting
                 // and no load-case selection, and modal cases are included.
                 int index = 0;
                 List<int> intList9 = new List<int>();
-                for (int index1 = 0; index1 < listenerAlgo.Count; ++index1)
+                for (int index1 = 0; index1 < m_ReportCases.Count; ++index1)
                     intList9.Add(index1);
-                int nRestraints4 = m_ServiceAlgo.Restraints.Count;
+                int nRestraints4 = m_AnalysisModel.Restraints.Count;
                 int num24 = -1;
                 foreach (int current1 in intList9)
                 {
                     int num25 = -1;
                     if (current1 != -1)
-                        num25 = listenerAlgo[current1].Id;
+                        num25 = m_ReportCases[current1].Id;
                     int caseid = num25;
                     // The solution must implement IAnchorSolution, otherwise this cast throws.
-                    var anchorSolution = (IAnchorSolution)instanceAlgo.Solution;
+                    var anchorSolution = (IAnchorSolution)m_Solver.Solution;
                     List<string> anchorStressIdList = anchorSolution.GetAnchorStressIDList(caseid);
                     List<UNIT> anchorStressUnitList = anchorSolution.GetAnchorStressUnitList(caseid);
                     int count2 = anchorStressIdList.Count;
                     var numArray1 = new double[count2];
                     for (int index1 = 0; index1 < count2; ++index1)
-                        numArray1[index1] = m_ServiceAlgo.Units.GetUnitMultiplier(anchorStressUnitList[index1]);
+                        numArray1[index1] = m_AnalysisModel.Units.GetUnitMultiplier(anchorStressUnitList[index1]);
                     // There are count2 values per restraint, in Restraints order.
                     var stresses = new double[nRestraints4 * count2];
                     anchorSolution.GetAnchorStresses(caseid, num24, ref stresses);
@@ -1396,8 +1396,8 @@ namespace Obdanix.Reporting
                         if (index > -1 && index < count2)
                             num44 = num43[index];
                         var anchorPlateRatio1 = new ReportAnchorPlateRatio();
-                        anchorPlateRatio1.restraint = m_ServiceAlgo.Restraints[index2];
-                        anchorPlateRatio1.load = listenerAlgo[current1];
+                        anchorPlateRatio1.restraint = m_AnalysisModel.Restraints[index2];
+                        anchorPlateRatio1.load = m_ReportCases[current1];
                         anchorPlateRatio1.ratio = num44;
                         var anchorPlateRatio2 = anchorPlateRatio1;
                         copyBlock = DuplicateBlock(aBlock);
@@ -1412,7 +1412,7 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(1032))
             {
-                if (_IndexerAlgo == null || m_ServiceAlgo == null)
+                if (m_Solution == null || m_AnalysisModel == null)
                 {
                     yield return null;
                     yield break;
@@ -1421,24 +1421,24 @@ namespace Obdanix.Reporting
                 // case.
                 int num45 = 0;
                 List<int> intList11 = new List<int>();
-                for (int index1 = 0; index1 < listenerAlgo.Count; ++index1)
+                for (int index1 = 0; index1 < m_ReportCases.Count; ++index1)
                     intList11.Add(index1);
-                int nElements3 = m_ServiceAlgo.Elements.Count;
+                int nElements3 = m_AnalysisModel.Elements.Count;
                 int num46 = -1;
                 foreach (int current2 in intList11)
                 {
                     int num47 = -1;
                     if (current2 != -1)
-                        num47 = listenerAlgo[current2].Id;
+                        num47 = m_ReportCases[current2].Id;
                     int caseid = num47;
                     // The solution must implement IJointSolution, otherwise this cast throws.
-                    var jointSolution = (IJointSolution)instanceAlgo.Solution;
+                    var jointSolution = (IJointSolution)m_Solver.Solution;
                     List<string> jointStressIdList = jointSolution.GetJointStressIDList(caseid);
                     List<UNIT> jointStressUnitList = jointSolution.GetJointStressUnitList(caseid);
                     int count2 = jointStressIdList.Count;
                     var numArray1 = new double[count2];
                     for (int index2 = 0; index2 < count2; ++index2)
-                        numArray1[index2] = m_ServiceAlgo.Units.GetUnitMultiplier(jointStressUnitList[index2]);
+                        numArray1[index2] = m_AnalysisModel.Units.GetUnitMultiplier(jointStressUnitList[index2]);
                     // There are two groups of count2 values per element, Node1 end first, then
                     // Node2 end.
                     var stresses = new double[nElements3 * 2 * count2];
@@ -1457,15 +1457,15 @@ namespace Obdanix.Reporting
                             if (num45 > -1 && num45 < count2)
                                 num49 = num48[num45];
                             var jointRatio1 = new ReportJointRatio();
-                            jointRatio1.element = m_ServiceAlgo.Elements[index4];
+                            jointRatio1.element = m_AnalysisModel.Elements[index4];
                             ReportJointRatio reportJointRatio = jointRatio1;
                             Node node;
                             if (index2 != 0)
-                                node = m_ServiceAlgo.Elements[index4].Node2;
+                                node = m_AnalysisModel.Elements[index4].Node2;
                             else
-                                node = m_ServiceAlgo.Elements[index4].Node1;
+                                node = m_AnalysisModel.Elements[index4].Node1;
                             reportJointRatio.node = node;
-                            jointRatio1.load = listenerAlgo[current2];
+                            jointRatio1.load = m_ReportCases[current2];
                             jointRatio1.ratio = num49;
                             var jointRatio2 = jointRatio1;
                             copyBlock = DuplicateBlock(aBlock);
@@ -1481,7 +1481,7 @@ namespace Obdanix.Reporting
             }
             else if (key == RepositoryMockConsumer.OrderTokenizer(1072))
             {
-                if (_IndexerAlgo == null || m_ServiceAlgo == null)
+                if (m_Solution == null || m_AnalysisModel == null)
                 {
                     yield return null;
                     yield break;
@@ -1495,9 +1495,9 @@ namespace Obdanix.Reporting
                     // both spellings select the same files.
                     if (ext[0] != '.')
                         ext = RepositoryMockConsumer.OrderTokenizer(1092) + ext;
-                    // Only the first matching file in _InvocationAlgo is used. Directory.GetFiles
+                    // Only the first matching file in m_StudyDirectory is used. Directory.GetFiles
                     // does not promise any order when several files match.
-                    var files = Directory.GetFiles(_InvocationAlgo, RepositoryMockConsumer.OrderTokenizer(1096) + ext);
+                    var files = Directory.GetFiles(m_StudyDirectory, RepositoryMockConsumer.OrderTokenizer(1096) + ext);
                     if (files.Length == 0)
                         yield break;
                     var strArray = File.ReadAllLines(files[0]);

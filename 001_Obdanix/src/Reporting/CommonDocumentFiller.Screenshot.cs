@@ -138,9 +138,9 @@ namespace Obdanix.Reporting
                 // Camera animation is turned off so that ZoomFit takes effect at once before
                 // rendering. It is turned back on at the end, but only if no step before it
                 // throws.
-                mapperAlgo.AnimateCamera = false;
-                _PolicyAlgo.SetDisplayMode(aDisplayMode);
-                mapperAlgo.ActiveViewport.InitialView = aViewType;
+                m_Design.AnimateCamera = false;
+                m_DrawController.SetDisplayMode(aDisplayMode);
+                m_Design.ActiveViewport.InitialView = aViewType;
 
                 Dictionary<ReportingProperty, object> properties = new Dictionary<ReportingProperty, object>();
                 properties.Add(ReportingProperty.ViewType, (ReportingViewType)aType);
@@ -159,20 +159,20 @@ namespace Obdanix.Reporting
                 // Every plugin that implements IObdanixReportingObserver receives the same
                 // property set, so they can configure layers, results and labels before the model
                 // is fitted and drawn.
-                foreach (IObdanixReportingObserver observer in (_PolicyAlgo.GetApplication() as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixReportingObserver>())
+                foreach (IObdanixReportingObserver observer in (m_DrawController.GetApplication() as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixReportingObserver>())
                 {
                     observer.SetReportingView(properties);
                 }
                 // Fitting happens after the observers run, so the framing matches whatever they
                 // made visible.
-                mapperAlgo.ZoomFit();
+                m_Design.ZoomFit();
 
                 Bitmap renderedBitmap = null;
                 try
                 {
                     // A failed render leaves the bitmap null, and the caller then inserts no
                     // image.
-                    renderedBitmap = mapperAlgo.RenderToBitmap(aScale, 0.01, false, true);
+                    renderedBitmap = m_Design.RenderToBitmap(aScale, 0.01, false, true);
                 }
                 catch (Exception)
                 {
@@ -183,7 +183,7 @@ namespace Obdanix.Reporting
                     // the page are those of the content only.
                     bitmap = WPFUtils.RemoveWhiteBorders(renderedBitmap);
                 }
-                mapperAlgo.AnimateCamera = true;
+                m_Design.AnimateCamera = true;
             }));
             return bitmap;
         }

@@ -17,14 +17,14 @@ namespace Obdanix.Reporting
 {
     public partial class CommonDocumentFiller : BaseDocumentFiller
     {
-        Design mapperAlgo;
-        DrawController _PolicyAlgo;
-        IObdanixSolver instanceAlgo;
-        string _InvocationAlgo;
-        Model m_TemplateAlgo;
-        Model m_ServiceAlgo;
-        IMechanicalSolution _IndexerAlgo;
-        List<ReportCaseComponent> listenerAlgo = new List<ReportCaseComponent>();
+        Design m_Design;
+        DrawController m_DrawController;
+        IObdanixSolver m_Solver;
+        string m_StudyDirectory;
+        Model m_Model;
+        Model m_AnalysisModel;
+        IMechanicalSolution m_Solution;
+        List<ReportCaseComponent> m_ReportCases = new List<ReportCaseComponent>();
 
         /// <summary>
         /// A filler for one report of the current study: the 3D scene and design model of the draw
@@ -37,31 +37,31 @@ namespace Obdanix.Reporting
             dispatcher = aDispatcher;
             studyName = aStudyName;
             analysisName = aAnalysisName;
-            _InvocationAlgo = aStudyDirectory;
-            instanceAlgo = aSolver;
-            _PolicyAlgo = aDrawController;
-            mapperAlgo = aDrawController.GetMainScene();
-            m_TemplateAlgo = aDrawController.GetModel();
-            if (instanceAlgo == null)
+            m_StudyDirectory = aStudyDirectory;
+            m_Solver = aSolver;
+            m_DrawController = aDrawController;
+            m_Design = aDrawController.GetMainScene();
+            m_Model = aDrawController.GetModel();
+            if (m_Solver == null)
                 return;
-            FillInterpreter();
-            if (_IndexerAlgo == null)
+            LoadSolution();
+            if (m_Solution == null)
                 return;
-            m_ServiceAlgo = _IndexerAlgo.GetAnalysisModel();
-            IReadOnlyList<double> frequencies = _IndexerAlgo.GetFrequencies();
+            m_AnalysisModel = m_Solution.GetAnalysisModel();
+            IReadOnlyList<double> frequencies = m_Solution.GetFrequencies();
             for (int i = 0; frequencies != null && i < frequencies.Count; i++)
-                listenerAlgo.Add(new ReportCaseComponent { Id = i, Title = (i + 1).ToString() });
-            IReadOnlyList<LoadCase> loadCases = _IndexerAlgo.GetLoadCases();
+                m_ReportCases.Add(new ReportCaseComponent { Id = i, Title = (i + 1).ToString() });
+            IReadOnlyList<LoadCase> loadCases = m_Solution.GetLoadCases();
             for (int i = 0; loadCases != null && i < loadCases.Count; i++)
-                listenerAlgo.Add(new ReportCaseComponent { Id = loadCases[i].Number, Title = loadCases[i].Number + " - " + loadCases[i].Title });
+                m_ReportCases.Add(new ReportCaseComponent { Id = loadCases[i].Number, Title = loadCases[i].Number + " - " + loadCases[i].Title });
         }
 
         /// <summary>
         /// True when a solution is loaded, so that result tables and load-case numbers refer to it.
         /// </summary>
-        private bool MapInstance()
+        private bool HasSolution()
         {
-            return _IndexerAlgo != null;
+            return m_Solution != null;
         }
 
         public override IEnumerable<BlockBase> FillBlock(BlockBase aBlock, PlaceHolder aPlaceHolder, ReportSection aReportSection)
@@ -98,19 +98,19 @@ namespace Obdanix.Reporting
             }
             aRun.Text = text;
         }
-        private void FillInterpreter()
+        private void LoadSolution()
         {
             // The solver's current solution is released before reloading, so a fresh load never
             // sits beside an older one.
-            instanceAlgo.DisposeSolution();
-            if (MapInstance())
+            m_Solver.DisposeSolution();
+            if (HasSolution())
             {
-                _IndexerAlgo = null;
+                m_Solution = null;
             }
-            if (instanceAlgo.LoadSolution(m_TemplateAlgo, _InvocationAlgo))
+            if (m_Solver.LoadSolution(m_Model, m_StudyDirectory))
             {
                 // The solution is cached only when the load succeeds.
-                _IndexerAlgo = instanceAlgo.Solution;
+                m_Solution = m_Solver.Solution;
             }
         }
 
@@ -119,20 +119,20 @@ namespace Obdanix.Reporting
         /// </summary>
         public override void Dispose()
         {
-            instanceAlgo.DisposeSolution();
+            m_Solver.DisposeSolution();
         }
 
         /// <summary>
         /// Returns the position of the first case whose Id equals aLoadCaseNumber, or -1 when no
-        /// case matches; when MapInstance() is false it returns 0 without searching the list.
+        /// case matches; when HasSolution() is false it returns 0 without searching the list.
         /// </summary>
         public int GetLoadCaseIndex(int aLoadCaseNumber)
         {
-            if (MapInstance())
+            if (HasSolution())
             {
-                for (int lIndex = 0; lIndex < listenerAlgo.Count; lIndex++)
+                for (int lIndex = 0; lIndex < m_ReportCases.Count; lIndex++)
                 {
-                    if (listenerAlgo[lIndex].Id != aLoadCaseNumber)
+                    if (m_ReportCases[lIndex].Id != aLoadCaseNumber)
                         continue;
                     return lIndex;
                 }
