@@ -867,89 +867,87 @@ namespace Obdanix.Reporting
             {
                 if (m_Solution == null || m_AnalysisModel == null)
                 {
-                    // A null is yielded instead of an empty sequence when there is no solution, so
+                    // A null is yielded instead of an nodeValues sequence when there is no solution, so
                     // the caller can tell "no results" apart from "no rows".
                     yield return null;
                     yield break;
                 }
                 var placeholder = aPlaceHolder.Deserialize<ResultParams>(0);
-                var stringList = new List<string>();
+                var layerNames = new List<string>();
                 // -99 is the load case used when the placeholder has no parameters. Any value that
                 // GetLoadCaseIndex maps outside m_ReportCases falls back to reporting every load
                 // case.
                 var caseIndex = -99;
-                var num3 = 0;
+                var maxRows = 0;
                 if (placeholder != null)
                 {
-                    stringList = placeholder.Layers;
+                    layerNames = placeholder.Layers;
                     caseIndex = placeholder.LoadCase;
-                    num3 = placeholder.NMax;
+                    maxRows = placeholder.NMax;
                 }
-                var loadCaseIndex1 = GetLoadCaseIndex(caseIndex);
-                var intList1 = new List<int>();
-                if (loadCaseIndex1 > -1 && loadCaseIndex1 < m_ReportCases.Count)
-                    intList1.Add(loadCaseIndex1);
+                var loadCaseIndex = GetLoadCaseIndex(caseIndex);
+                var caseIndices = new List<int>();
+                if (loadCaseIndex > -1 && loadCaseIndex < m_ReportCases.Count)
+                    caseIndices.Add(loadCaseIndex);
                 else
                 {
                     for (var index = 0; index < m_ReportCases.Count; ++index)
-                        intList1.Add(index);
+                        caseIndices.Add(index);
                 }
-                var dictionary1 = new SortedList<double, ReportDisplacement>(new ResolverValComp());
-                var count1 = m_AnalysisModel.Nodes.Count;
+                var rankedRows = new SortedList<double, ReportDisplacement>(new ResolverValComp());
+                var nodeCount = m_AnalysisModel.Nodes.Count;
                 var index3 = -1;
-                foreach (var num5 in intList1)
+                foreach (var reportCaseIndex in caseIndices)
                 {
-                    var num6 = -1;
-                    if (num5 != -1)
-                        num6 = m_ReportCases[num5].Id;
-                    var caseid = num6;
-                    var empty = new double[count1 * 6];
+                    var caseid = -1;
+                    if (reportCaseIndex != -1)
+                        caseid = m_ReportCases[reportCaseIndex].Id;
+                    var nodeValues = new double[nodeCount * 6];
                     // Load case indices below the frequency count are modal cases. For those, the
                     // mode shape is read instead of displacements.
-                    if (num5 < m_Solution.GetFrequencies().Count)
-                        m_Solution.GetModeShape(caseid, ref empty);
+                    if (reportCaseIndex < m_Solution.GetFrequencies().Count)
+                        m_Solution.GetModeShape(caseid, ref nodeValues);
                     else
-                        m_Solution.GetDisplacements(caseid, index3, ref empty);
-                    var index4 = 0;
-                    for (var index5 = 0; index5 < count1; ++index5)
+                        m_Solution.GetDisplacements(caseid, index3, ref nodeValues);
+                    var valueOffset = 0;
+                    for (var nodeIndex = 0; nodeIndex < nodeCount; ++nodeIndex)
                     {
-                        var restrainedNode = m_AnalysisModel.Nodes[index5];
+                        var node = m_AnalysisModel.Nodes[nodeIndex];
                         // An empty layer list keeps every node. Otherwise a node is kept if any
                         // element attached to it lies on a listed layer.
-                        var flag = stringList.Count == 0;
-                        if (!flag)
+                        var onListedLayer = layerNames.Count == 0;
+                        if (!onListedLayer)
                         {
-                            foreach (var element in restrainedNode.Elements)
+                            foreach (var element in node.Elements)
                             {
-                                if (stringList.Contains(element.Layer.Name))
+                                if (layerNames.Contains(element.Layer.Name))
                                 {
-                                    flag = true;
+                                    onListedLayer = true;
                                     break;
                                 }
                             }
                         }
-                        if (flag)
+                        if (onListedLayer)
                         {
-                            var reportDisplacement1 = new ReportDisplacement();
-                            reportDisplacement1.node = restrainedNode;
-                            reportDisplacement1.load = m_ReportCases[num5];
-                            reportDisplacement1.dx = empty[index4];
-                            reportDisplacement1.dy = empty[index4 + 1];
-                            reportDisplacement1.dz = empty[index4 + 2];
-                            reportDisplacement1.rx = empty[index4 + 3];
-                            reportDisplacement1.ry = empty[index4 + 4];
-                            reportDisplacement1.rz = empty[index4 + 5];
-                            var reportDisplacement2 = reportDisplacement1;
+                            var displacement = new ReportDisplacement();
+                            displacement.node = node;
+                            displacement.load = m_ReportCases[reportCaseIndex];
+                            displacement.dx = nodeValues[valueOffset];
+                            displacement.dy = nodeValues[valueOffset + 1];
+                            displacement.dz = nodeValues[valueOffset + 2];
+                            displacement.rx = nodeValues[valueOffset + 3];
+                            displacement.ry = nodeValues[valueOffset + 4];
+                            displacement.rz = nodeValues[valueOffset + 5];
                             // Rows where all six components are exactly zero are dropped, both in
                             // the direct output and in the NMax ranking.
-                            if (reportDisplacement2.dx != 0.0 || reportDisplacement2.dy != 0.0 || (reportDisplacement2.dz != 0.0 || reportDisplacement2.rx != 0.0) || (reportDisplacement2.ry != 0.0 || reportDisplacement2.rz != 0.0))
+                            if (displacement.dx != 0.0 || displacement.dy != 0.0 || (displacement.dz != 0.0 || displacement.rx != 0.0) || (displacement.ry != 0.0 || displacement.rz != 0.0))
                             {
-                                if (num3 <= 0)
+                                if (maxRows <= 0)
                                 {
                                     copyBlock = DuplicateBlock(aBlock);
                                     if (copyBlock != null)
                                     {
-                                        FillBlock(copyBlock, reportDisplacement2);
+                                        FillBlock(copyBlock, displacement);
                                         yield return copyBlock;
                                     }
                                 }
@@ -960,11 +958,11 @@ namespace Obdanix.Reporting
                                     // unique, because SortedList rejects duplicate keys. For
                                     // example, two nodes both at 4.0 get the keys 4.0 and
                                     // 4.000001.
-                                    for (var sortKey = Math.Pow(reportDisplacement2.dx, 2.0) + Math.Pow(reportDisplacement2.dy, 2.0) + Math.Pow(reportDisplacement2.dz, 2.0); ; sortKey += 1E-06)
+                                    for (var sortKey = Math.Pow(displacement.dx, 2.0) + Math.Pow(displacement.dy, 2.0) + Math.Pow(displacement.dz, 2.0); ; sortKey += 1E-06)
                                     {
-                                        if (!dictionary1.ContainsKey(sortKey))
+                                        if (!rankedRows.ContainsKey(sortKey))
                                         {
-                                            dictionary1.Add(sortKey, reportDisplacement2);
+                                            rankedRows.Add(sortKey, displacement);
                                             break;
                                         }
                                     }
@@ -973,20 +971,20 @@ namespace Obdanix.Reporting
                         }
                         // The offset advances for every node, including filtered-out ones, so it
                         // stays aligned with the six-values-per-node buffer.
-                        index4 += 6;
+                        valueOffset += 6;
                     }
                 }
-                if (num3 > 0 && dictionary1.Count > 0)
+                if (maxRows > 0 && rankedRows.Count > 0)
                 {
                     // Only the first NMax entries in the order ResolverValComp defines are
                     // emitted, across all selected load cases together.
-                    for (var index5 = 0; index5 < Math.Min(num3, dictionary1.Count); ++index5)
+                    for (var rowIndex = 0; rowIndex < Math.Min(maxRows, rankedRows.Count); ++rowIndex)
                     {
-                        var reportDisplacement = dictionary1.Values[index5];
+                        var displacement = rankedRows.Values[rowIndex];
                         copyBlock = DuplicateBlock(aBlock);
                         if (copyBlock == null)
                             continue;
-                        FillBlock(copyBlock, reportDisplacement);
+                        FillBlock(copyBlock, displacement);
                         yield return copyBlock;
                     }
                 }
