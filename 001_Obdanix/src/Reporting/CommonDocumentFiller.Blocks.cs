@@ -996,79 +996,76 @@ namespace Obdanix.Reporting
                     yield return null;
                     yield break;
                 }
-                var resultParams1 = aPlaceHolder.Deserialize<ResultParams>(0);
-                List<string> stringList1 = new List<string>();
-                int num7 = -99;
-                int num8 = 0;
-                if (resultParams1 != null)
+                var resultParams = aPlaceHolder.Deserialize<ResultParams>(0);
+                List<string> layerNames = new List<string>();
+                int caseIndex = -99;
+                int maxRows = 0;
+                if (resultParams != null)
                 {
-                    stringList1 = resultParams1.Layers;
-                    num7 = resultParams1.LoadCase;
-                    num8 = resultParams1.NMax;
+                    layerNames = resultParams.Layers;
+                    caseIndex = resultParams.LoadCase;
+                    maxRows = resultParams.NMax;
                 }
-                var loadCaseIndex2 = GetLoadCaseIndex(num7);
-                var intList3 = new List<int>();
-                if (loadCaseIndex2 > -1 && loadCaseIndex2 < m_ReportCases.Count)
-                    intList3.Add(loadCaseIndex2);
+                var loadCaseIndex = GetLoadCaseIndex(caseIndex);
+                var caseIndices = new List<int>();
+                if (loadCaseIndex > -1 && loadCaseIndex < m_ReportCases.Count)
+                    caseIndices.Add(loadCaseIndex);
                 else
                 {
-                    for (int index1 = 0; index1 < m_ReportCases.Count; index1++)
-                        intList3.Add(index1);
+                    for (int index = 0; index < m_ReportCases.Count; index++)
+                        caseIndices.Add(index);
                 }
-                var dictionary2 = new SortedList<double, ReportForceMoment>(new ResolverValComp());
-                int elementCount2 = m_AnalysisModel.Elements.Count;
+                var rankedRows = new SortedList<double, ReportForceMoment>(new ResolverValComp());
+                int elementCount = m_AnalysisModel.Elements.Count;
                 int num9 = -1;
-                foreach (int num10 in intList3)
+                foreach (int reportCaseIndex in caseIndices)
                 {
-                    int num11 = -1;
-                    if (num10 != -1)
-                        num11 = m_ReportCases[num10].Id;
-                    int caseid = num11;
+                    int caseid = -1;
+                    if (reportCaseIndex != -1)
+                        caseid = m_ReportCases[reportCaseIndex].Id;
                     // Modal cases have no element forces, so they produce no rows here.
-                    if (num10 >= m_Solution.GetFrequencies().Count)
+                    if (reportCaseIndex >= m_Solution.GetFrequencies().Count)
                     {
                         // There are twelve values per element: six for the Node1 end, then six for
                         // the Node2 end.
-                        var empty = new double[elementCount2 * 12];
-                        m_Solution.GetForces(caseid, num9, ref empty);
-                        int index1 = 0;
-                        for (int index2 = 0; index2 < elementCount2; ++index2)
+                        var elementValues = new double[elementCount * 12];
+                        m_Solution.GetForces(caseid, num9, ref elementValues);
+                        int valueOffset = 0;
+                        for (int elementIndex = 0; elementIndex < elementCount; ++elementIndex)
                         {
-                            var element = m_AnalysisModel.Elements[index2];
-                            bool flag = stringList1.Count == 0;
-                            if (!flag)
-                                flag = stringList1.Contains(element.Layer.Name);
-                            if (flag)
+                            var element = m_AnalysisModel.Elements[elementIndex];
+                            bool onListedLayer = layerNames.Count == 0;
+                            if (!onListedLayer)
+                                onListedLayer = layerNames.Contains(element.Layer.Name);
+                            if (onListedLayer)
                             {
                                 // One row per end, in the same Node1-then-Node2 order as the
                                 // buffer.
-                                for (int index3 = 0; index3 < 2; ++index3)
+                                for (int endIndex = 0; endIndex < 2; ++endIndex)
                                 {
-                                    var reportForceMoment1 = new ReportForceMoment();
-                                    reportForceMoment1.element = element;
-                                    ReportForceMoment reportForceMoment2 = reportForceMoment1;
+                                    var forceMoment = new ReportForceMoment();
+                                    forceMoment.element = element;
                                     Node node;
-                                    if (index3 != 0)
+                                    if (endIndex != 0)
                                         node = element.Node2;
                                     else
                                         node = element.Node1;
-                                    reportForceMoment2.node = node;
-                                    reportForceMoment1.load = m_ReportCases[num10];
-                                    reportForceMoment1.fx = empty[index1];
-                                    reportForceMoment1.fy = empty[index1 + 1];
-                                    reportForceMoment1.fz = empty[index1 + 2];
-                                    reportForceMoment1.mx = empty[index1 + 3];
-                                    reportForceMoment1.my = empty[index1 + 4];
-                                    reportForceMoment1.mz = empty[index1 + 5];
-                                    var reportForceMoment3 = reportForceMoment1;
-                                    if (reportForceMoment3.fx != 0.0 || reportForceMoment3.fy != 0.0 || (reportForceMoment3.fz != 0.0 || reportForceMoment3.mx != 0.0) || (reportForceMoment3.my != 0.0 || reportForceMoment3.mz != 0.0))
+                                    forceMoment.node = node;
+                                    forceMoment.load = m_ReportCases[reportCaseIndex];
+                                    forceMoment.fx = elementValues[valueOffset];
+                                    forceMoment.fy = elementValues[valueOffset + 1];
+                                    forceMoment.fz = elementValues[valueOffset + 2];
+                                    forceMoment.mx = elementValues[valueOffset + 3];
+                                    forceMoment.my = elementValues[valueOffset + 4];
+                                    forceMoment.mz = elementValues[valueOffset + 5];
+                                    if (forceMoment.fx != 0.0 || forceMoment.fy != 0.0 || (forceMoment.fz != 0.0 || forceMoment.mx != 0.0) || (forceMoment.my != 0.0 || forceMoment.mz != 0.0))
                                     {
-                                        if (num8 <= 0)
+                                        if (maxRows <= 0)
                                         {
                                             copyBlock = DuplicateBlock(aBlock);
                                             if (copyBlock != null)
                                             {
-                                                FillBlock(copyBlock, reportForceMoment3);
+                                                FillBlock(copyBlock, forceMoment);
                                                 yield return copyBlock;
                                             }
                                         }
@@ -1078,30 +1075,30 @@ namespace Obdanix.Reporting
                                             // itself, while displacements and reactions use its
                                             // square. The order is the same, but the 1e-6 nudge is
                                             // relatively larger here.
-                                            double sortKey = Math.Pow(Math.Pow(reportForceMoment3.fx, 2.0) + Math.Pow(reportForceMoment3.fy, 2.0) + Math.Pow(reportForceMoment3.fz, 2.0), 0.5);
-                                            for (; dictionary2.ContainsKey(sortKey); sortKey += 1E-06)
+                                            double sortKey = Math.Pow(Math.Pow(forceMoment.fx, 2.0) + Math.Pow(forceMoment.fy, 2.0) + Math.Pow(forceMoment.fz, 2.0), 0.5);
+                                            for (; rankedRows.ContainsKey(sortKey); sortKey += 1E-06)
                                             {
                                             }
-                                            dictionary2.Add(sortKey, reportForceMoment3);
+                                            rankedRows.Add(sortKey, forceMoment);
                                         }
                                     }
-                                    index1 += 6;
+                                    valueOffset += 6;
                                 }
                             }
                             else
-                                index1 += 12;
+                                valueOffset += 12;
                         }
                     }
                 }
-                if (num8 > 0 && dictionary2.Count > 0)
+                if (maxRows > 0 && rankedRows.Count > 0)
                 {
-                    for (var index1 = 0; index1 < Math.Min(num8, dictionary2.Count); ++index1)
+                    for (var rowIndex = 0; rowIndex < Math.Min(maxRows, rankedRows.Count); ++rowIndex)
                     {
-                        var reportForceMoment = dictionary2.Values[index1];
+                        var forceMoment = rankedRows.Values[rowIndex];
                         copyBlock = DuplicateBlock(aBlock);
                         if (copyBlock == null)
                             continue;
-                        FillBlock(copyBlock, reportForceMoment);
+                        FillBlock(copyBlock, forceMoment);
                         yield return copyBlock;
                     }
                 }
