@@ -1110,107 +1110,105 @@ namespace Obdanix.Reporting
                     yield return null;
                     yield break;
                 }
-                var resultParams2 = aPlaceHolder.Deserialize<ResultParams>(0);
-                List<string> stringList2 = new List<string>();
-                int num12 = -99;
-                int num13 = 0;
-                if (resultParams2 != null)
+                var resultParams = aPlaceHolder.Deserialize<ResultParams>(0);
+                List<string> layerNames = new List<string>();
+                int caseIndex = -99;
+                int maxRows = 0;
+                if (resultParams != null)
                 {
-                    stringList2 = resultParams2.Layers;
-                    num12 = resultParams2.LoadCase;
-                    num13 = resultParams2.NMax;
+                    layerNames = resultParams.Layers;
+                    caseIndex = resultParams.LoadCase;
+                    maxRows = resultParams.NMax;
                 }
-                var loadCaseIndex3 = GetLoadCaseIndex(num12);
-                var intList5 = new List<int>();
-                if (loadCaseIndex3 > -1 && loadCaseIndex3 < m_ReportCases.Count)
-                    intList5.Add(loadCaseIndex3);
+                var loadCaseIndex = GetLoadCaseIndex(caseIndex);
+                var caseIndices = new List<int>();
+                if (loadCaseIndex > -1 && loadCaseIndex < m_ReportCases.Count)
+                    caseIndices.Add(loadCaseIndex);
                 else
                 {
-                    for (int index1 = 0; index1 < m_ReportCases.Count; index1++)
-                        intList5.Add(index1);
+                    for (int index = 0; index < m_ReportCases.Count; index++)
+                        caseIndices.Add(index);
                 }
-                var dictionary3 = new SortedList<double, ReportReaction>(new ResolverValComp());
-                int nRestraints3 = m_AnalysisModel.RestrainedNodes.Count;
+                var rankedRows = new SortedList<double, ReportReaction>(new ResolverValComp());
+                int restrainedNodeCount = m_AnalysisModel.RestrainedNodes.Count;
                 int num14 = -1;
-                foreach (int num15 in intList5)
+                foreach (int reportCaseIndex in caseIndices)
                 {
-                    int num16 = -1;
-                    if (num15 != -1)
-                        num16 = m_ReportCases[num15].Id;
-                    int caseid = num16;
+                    int caseid = -1;
+                    if (reportCaseIndex != -1)
+                        caseid = m_ReportCases[reportCaseIndex].Id;
                     // Modal cases have no reactions and are skipped.
-                    if (num15 >= m_Solution.GetFrequencies().Count)
+                    if (reportCaseIndex >= m_Solution.GetFrequencies().Count)
                     {
                         // Reactions are read from m_Solver.Solution, with six values per
                         // restrained node in RestrainedNodes order.
-                        var empty = new double[nRestraints3 * 6];
-                        m_Solver.Solution.GetReactions(caseid, num14, ref empty);
-                        int index1 = 0;
-                        for (int index2 = 0; index2 < nRestraints3; ++index2)
+                        var nodeValues = new double[restrainedNodeCount * 6];
+                        m_Solver.Solution.GetReactions(caseid, num14, ref nodeValues);
+                        int valueOffset = 0;
+                        for (int nodeIndex = 0; nodeIndex < restrainedNodeCount; ++nodeIndex)
                         {
-                            var restrainedNode = m_AnalysisModel.RestrainedNodes[index2];
+                            var restrainedNode = m_AnalysisModel.RestrainedNodes[nodeIndex];
                             // A restraint is kept when any element attached to it lies on a listed
                             // layer, or when no layers are given.
-                            bool flag = stringList2.Count == 0;
-                            if (!flag)
+                            bool onListedLayer = layerNames.Count == 0;
+                            if (!onListedLayer)
                             {
                                 foreach (var element in restrainedNode.Elements)
                                 {
-                                    if (stringList2.Contains(element.Layer.Name))
+                                    if (layerNames.Contains(element.Layer.Name))
                                     {
-                                        flag = true;
+                                        onListedLayer = true;
                                         break;
                                     }
                                 }
                             }
-                            if (flag)
+                            if (onListedLayer)
                             {
-                                var reportReaction1 = new ReportReaction();
-                                reportReaction1.node = restrainedNode;
-                                reportReaction1.load = m_ReportCases[num15];
-                                reportReaction1.fx = empty[index1];
-                                reportReaction1.fy = empty[index1 + 1];
-                                reportReaction1.fz = empty[index1 + 2];
-                                reportReaction1.mx = empty[index1 + 3];
-                                reportReaction1.my = empty[index1 + 4];
-                                reportReaction1.mz = empty[index1 + 5];
-                                var reportReaction2 = reportReaction1;
-                                if (reportReaction2.fx != 0.0 || reportReaction2.fy != 0.0 || (reportReaction2.fz != 0.0 || reportReaction2.mx != 0.0) || (reportReaction2.my != 0.0 || reportReaction2.mz != 0.0))
+                                var reaction = new ReportReaction();
+                                reaction.node = restrainedNode;
+                                reaction.load = m_ReportCases[reportCaseIndex];
+                                reaction.fx = nodeValues[valueOffset];
+                                reaction.fy = nodeValues[valueOffset + 1];
+                                reaction.fz = nodeValues[valueOffset + 2];
+                                reaction.mx = nodeValues[valueOffset + 3];
+                                reaction.my = nodeValues[valueOffset + 4];
+                                reaction.mz = nodeValues[valueOffset + 5];
+                                if (reaction.fx != 0.0 || reaction.fy != 0.0 || (reaction.fz != 0.0 || reaction.mx != 0.0) || (reaction.my != 0.0 || reaction.mz != 0.0))
                                 {
-                                    if (num13 <= 0)
+                                    if (maxRows <= 0)
                                     {
                                         copyBlock = DuplicateBlock(aBlock);
                                         if (copyBlock != null)
                                         {
-                                            FillBlock(copyBlock, reportReaction2);
+                                            FillBlock(copyBlock, reaction);
                                             yield return copyBlock;
                                         }
                                     }
                                     else
                                     {
-                                        double sortKey = Math.Pow(reportReaction2.fx, 2.0) + Math.Pow(reportReaction2.fy, 2.0) + Math.Pow(reportReaction2.fz, 2.0);
-                                        for (; dictionary3.ContainsKey(sortKey); sortKey = sortKey + 1E-06 > sortKey ? sortKey + 1E-06 : BitConverter.Int64BitsToDouble(BitConverter.DoubleToInt64Bits(sortKey) + 1))
+                                        double sortKey = Math.Pow(reaction.fx, 2.0) + Math.Pow(reaction.fy, 2.0) + Math.Pow(reaction.fz, 2.0);
+                                        for (; rankedRows.ContainsKey(sortKey); sortKey = sortKey + 1E-06 > sortKey ? sortKey + 1E-06 : BitConverter.Int64BitsToDouble(BitConverter.DoubleToInt64Bits(sortKey) + 1))
                                         {
                                         }
-                                        dictionary3.Add(sortKey, reportReaction2);
+                                        rankedRows.Add(sortKey, reaction);
                                     }
                                 }
                             }
                             // The offset advances for filtered nodes too, so the next node reads
                             // its own six values.
-                            index1 += 6;
+                            valueOffset += 6;
                         }
                     }
                 }
-                if (num13 > 0 && dictionary3.Count > 0)
+                if (maxRows > 0 && rankedRows.Count > 0)
                 {
-                    for (var index1 = 0; index1 < Math.Min(num13, dictionary3.Count); ++index1)
+                    for (var rowIndex = 0; rowIndex < Math.Min(maxRows, rankedRows.Count); ++rowIndex)
                     {
-                        var reportReaction = dictionary3.Values[index1];
+                        var reaction = rankedRows.Values[rowIndex];
                         copyBlock = DuplicateBlock(aBlock);
                         if (copyBlock == null)
                             continue;
-                        FillBlock(copyBlock, reportReaction);
+                        FillBlock(copyBlock, reaction);
                         yield return copyBlock;
                     }
                 }
