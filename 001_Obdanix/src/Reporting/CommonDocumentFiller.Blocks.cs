@@ -1220,95 +1220,93 @@ namespace Obdanix.Reporting
                     yield return null;
                     yield break;
                 }
-                var resultParams3 = aPlaceHolder.Deserialize<ResultParams>(0);
-                List<string> stringList3 = new List<string>();
-                int num17 = -99;
-                int num18 = 0;
-                int num19 = 0;
-                if (resultParams3 != null)
+                var resultParams = aPlaceHolder.Deserialize<ResultParams>(0);
+                List<string> layerNames = new List<string>();
+                int caseIndex = -99;
+                int maxRows = 0;
+                int stressIndex = 0;
+                if (resultParams != null)
                 {
-                    stringList3 = resultParams3.Layers;
-                    num17 = resultParams3.LoadCase;
-                    num18 = resultParams3.NMax;
-                    num19 = resultParams3.StressIndex;
+                    layerNames = resultParams.Layers;
+                    caseIndex = resultParams.LoadCase;
+                    maxRows = resultParams.NMax;
+                    stressIndex = resultParams.StressIndex;
                 }
-                var loadCaseIndex4 = GetLoadCaseIndex(num17);
-                var intList7 = new List<int>();
-                if (loadCaseIndex4 > -1 && loadCaseIndex4 < m_ReportCases.Count)
-                    intList7.Add(loadCaseIndex4);
+                var loadCaseIndex = GetLoadCaseIndex(caseIndex);
+                var caseIndices = new List<int>();
+                if (loadCaseIndex > -1 && loadCaseIndex < m_ReportCases.Count)
+                    caseIndices.Add(loadCaseIndex);
                 else
                 {
-                    for (int index1 = 0; index1 < m_ReportCases.Count; index1++)
-                        intList7.Add(index1);
+                    for (int index = 0; index < m_ReportCases.Count; index++)
+                        caseIndices.Add(index);
                 }
-                var dictionary4 = new SortedList<double, ReportStress>(new ResolverValComp());
-                int elementCount4 = m_AnalysisModel.Elements.Count;
+                var rankedRows = new SortedList<double, ReportStress>(new ResolverValComp());
+                int elementCount = m_AnalysisModel.Elements.Count;
                 int num20 = -1;
-                foreach (int num21 in intList7)
+                foreach (int reportCaseIndex in caseIndices)
                 {
-                    int num22 = -1;
-                    if (num21 != -1)
-                        num22 = m_ReportCases[num21].Id;
-                    int caseid = num22;
-                    if (num21 >= m_Solution.GetFrequencies().Count)
+                    int caseid = -1;
+                    if (reportCaseIndex != -1)
+                        caseid = m_ReportCases[reportCaseIndex].Id;
+                    if (reportCaseIndex >= m_Solution.GetFrequencies().Count)
                     {
                         List<string> stringIdList = m_Solver.Solution.GetStressIDList(caseid);
-                        int count2 = stringIdList.Count;
+                        int componentCount = stringIdList.Count;
                         // Load cases that define no stress components produce no rows.
-                        if (count2 != 0)
+                        if (componentCount != 0)
                         {
                             List<UNIT> stressUnitList = m_Solver.Solution.GetStressUnitList(caseid);
-                            var numArray = new double[count2];
+                            var unitMultipliers = new double[componentCount];
                             // Each stress component has its own unit. Its multiplier is taken once
                             // per case and divided out below.
-                            for (int index0 = 0; index0 < count2; ++index0)
-                                numArray[index0] = m_AnalysisModel.Units.GetUnitMultiplier(stressUnitList[index0]);
-                            // Per element, the buffer holds two consecutive groups of count2
+                            for (int componentIndex = 0; componentIndex < componentCount; ++componentIndex)
+                                unitMultipliers[componentIndex] = m_AnalysisModel.Units.GetUnitMultiplier(stressUnitList[componentIndex]);
+                            // Per element, the buffer holds two consecutive groups of componentCount
                             // stresses, one for each end.
-                            var empty = new double[elementCount4 * 2 * count2];
-                            m_Solver.Solution.GetAllStresses(caseid, num20, ref empty);
-                            if (empty.Length == 0)
+                            var elementStresses = new double[elementCount * 2 * componentCount];
+                            m_Solver.Solution.GetAllStresses(caseid, num20, ref elementStresses);
+                            if (elementStresses.Length == 0)
                             {
                                 // An empty stress buffer yields a null entry and moves on to the
                                 // next load case. The sequence does not end here.
                                 yield return null;
                                 continue;
                             }
-                            int index1 = 0;
-                            for (int index2 = 0; index2 < elementCount4; ++index2)
+                            int valueOffset = 0;
+                            for (int elementIndex = 0; elementIndex < elementCount; ++elementIndex)
                             {
-                                var element = m_AnalysisModel.Elements[index2];
-                                bool flag = stringList3.Count == 0;
-                                if (!flag)
-                                    flag = stringList3.Contains(element.Layer.Name);
-                                if (flag)
+                                var element = m_AnalysisModel.Elements[elementIndex];
+                                bool onListedLayer = layerNames.Count == 0;
+                                if (!onListedLayer)
+                                    onListedLayer = layerNames.Contains(element.Layer.Name);
+                                if (onListedLayer)
                                 {
                                     // The end whose first component is larger is reported. On a
-                                    // tie the second end is used. For example, with count2 = 3 and
-                                    // first components 10 and 12, the group starting at index1 + 3
+                                    // tie the second end is used. For example, with componentCount = 3 and
+                                    // first components 10 and 12, the group starting at valueOffset + 3
                                     // is used.
-                                    var index3 = !(empty[index1] > empty[index1 + count2]) ? index1 + count2 : index1;
-                                    var numArray1 = new double[count2];
-                                    for (int index4 = 0; index4 < count2; ++index4)
-                                        numArray1[index4] = empty[index3 + index4] / numArray[index4];
-                                    double num23 = 0.0;
-                                    // A StressIndex outside 0..count2-1 reports 0 instead of
+                                    var endOffset = !(elementStresses[valueOffset] > elementStresses[valueOffset + componentCount]) ? valueOffset + componentCount : valueOffset;
+                                    var endStresses = new double[componentCount];
+                                    for (int componentIndex = 0; componentIndex < componentCount; ++componentIndex)
+                                        endStresses[componentIndex] = elementStresses[endOffset + componentIndex] / unitMultipliers[componentIndex];
+                                    double stressValue = 0.0;
+                                    // A StressIndex outside 0..componentCount-1 reports 0 instead of
                                     // failing.
-                                    if (num19 > -1 && num19 < count2)
-                                        num23 = numArray1[num19];
-                                    var reportStress1 = new ReportStress();
-                                    reportStress1.element = element;
-                                    reportStress1.load = m_ReportCases[num21];
-                                    reportStress1.stress = num23;
-                                    var reportStress2 = reportStress1;
+                                    if (stressIndex > -1 && stressIndex < componentCount)
+                                        stressValue = endStresses[stressIndex];
+                                    var reportStress = new ReportStress();
+                                    reportStress.element = element;
+                                    reportStress.load = m_ReportCases[reportCaseIndex];
+                                    reportStress.stress = stressValue;
                                     // Unlike the other results, zero stresses are not filtered
                                     // out.
-                                    if (num18 <= 0)
+                                    if (maxRows <= 0)
                                     {
                                         copyBlock = DuplicateBlock(aBlock);
                                         if (copyBlock != null)
                                         {
-                                            FillBlock(copyBlock, reportStress2);
+                                            FillBlock(copyBlock, reportStress);
                                             yield return copyBlock;
                                         }
                                     }
@@ -1316,25 +1314,25 @@ namespace Obdanix.Reporting
                                     {
                                         // Stresses are ranked by their own signed value, with the
                                         // same 1e-6 nudge for equal keys.
-                                        double stress = reportStress2.stress;
-                                        for (; dictionary4.ContainsKey(stress); stress += 1E-06)
+                                        double stress = reportStress.stress;
+                                        for (; rankedRows.ContainsKey(stress); stress += 1E-06)
                                         {
                                         }
-                                        dictionary4.Add(stress, reportStress2);
+                                        rankedRows.Add(stress, reportStress);
                                     }
                                 }
-                                // Each element takes 2 * count2 values, whether it was filtered or
+                                // Each element takes 2 * componentCount values, whether it was filtered or
                                 // not.
-                                index1 += 2 * count2;
+                                valueOffset += 2 * componentCount;
                             }
                         }
                     }
                 }
-                if (num18 > 0 && dictionary4.Count > 0)
+                if (maxRows > 0 && rankedRows.Count > 0)
                 {
-                    for (var index1 = 0; index1 < Math.Min(num18, dictionary4.Count); ++index1)
+                    for (var rowIndex = 0; rowIndex < Math.Min(maxRows, rankedRows.Count); ++rowIndex)
                     {
-                        var reportStress = dictionary4.Values[index1];
+                        var reportStress = rankedRows.Values[rowIndex];
                         copyBlock = DuplicateBlock(aBlock);
                         if (copyBlock == null)
                             continue;
