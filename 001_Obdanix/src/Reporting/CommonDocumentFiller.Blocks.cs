@@ -867,7 +867,7 @@ namespace Obdanix.Reporting
             {
                 if (m_Solution == null || m_AnalysisModel == null)
                 {
-                    // A null is yielded instead of an nodeValues sequence when there is no solution, so
+                    // A null is yielded instead of an empty sequence when there is no solution, so
                     // the caller can tell "no results" apart from "no rows".
                     yield return null;
                     yield break;
