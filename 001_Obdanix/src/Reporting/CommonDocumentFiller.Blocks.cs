@@ -1350,54 +1350,52 @@ namespace Obdanix.Reporting
                 }
                 // The anchor ratio always reports component 0. There is no layer filter, no NMax
                 // and no load-case selection, and modal cases are included.
-                int index = 0;
-                List<int> intList9 = new List<int>();
-                for (int index1 = 0; index1 < m_ReportCases.Count; ++index1)
-                    intList9.Add(index1);
-                int nRestraints4 = m_AnalysisModel.Restraints.Count;
+                int ratioIndex = 0;
+                List<int> caseIndices = new List<int>();
+                for (int index = 0; index < m_ReportCases.Count; ++index)
+                    caseIndices.Add(index);
+                int restraintCount = m_AnalysisModel.Restraints.Count;
                 int num24 = -1;
-                foreach (int current1 in intList9)
+                foreach (int reportCaseIndex in caseIndices)
                 {
-                    int num25 = -1;
-                    if (current1 != -1)
-                        num25 = m_ReportCases[current1].Id;
-                    int caseid = num25;
+                    int caseid = -1;
+                    if (reportCaseIndex != -1)
+                        caseid = m_ReportCases[reportCaseIndex].Id;
                     // The solution must implement IAnchorSolution, otherwise this cast throws.
                     var anchorSolution = (IAnchorSolution)m_Solver.Solution;
                     List<string> anchorStressIdList = anchorSolution.GetAnchorStressIDList(caseid);
                     List<UNIT> anchorStressUnitList = anchorSolution.GetAnchorStressUnitList(caseid);
-                    int count2 = anchorStressIdList.Count;
-                    var numArray1 = new double[count2];
-                    for (int index1 = 0; index1 < count2; ++index1)
-                        numArray1[index1] = m_AnalysisModel.Units.GetUnitMultiplier(anchorStressUnitList[index1]);
-                    // There are count2 values per restraint, in Restraints order.
-                    var stresses = new double[nRestraints4 * count2];
+                    int componentCount = anchorStressIdList.Count;
+                    var unitMultipliers = new double[componentCount];
+                    for (int componentIndex = 0; componentIndex < componentCount; ++componentIndex)
+                        unitMultipliers[componentIndex] = m_AnalysisModel.Units.GetUnitMultiplier(anchorStressUnitList[componentIndex]);
+                    // There are componentCount values per restraint, in Restraints order.
+                    var stresses = new double[restraintCount * componentCount];
                     anchorSolution.GetAnchorStresses(caseid, num24, ref stresses);
                     // A case with no anchor stresses contributes nothing, and later cases are
                     // still processed.
                     if (stresses.Length == 0)
                         continue;
                     int offset = 0;
-                    for (int index2 = 0; index2 < nRestraints4; ++index2)
+                    for (int restraintIndex = 0; restraintIndex < restraintCount; ++restraintIndex)
                     {
-                        var num43 = new double[count2];
-                        for (int index4 = 0; index4 < count2; ++index4)
-                            num43[index4] = stresses[offset + index4] / numArray1[index4];
-                        double num44 = 0.0;
-                        if (index > -1 && index < count2)
-                            num44 = num43[index];
-                        var anchorPlateRatio1 = new ReportAnchorPlateRatio();
-                        anchorPlateRatio1.restraint = m_AnalysisModel.Restraints[index2];
-                        anchorPlateRatio1.load = m_ReportCases[current1];
-                        anchorPlateRatio1.ratio = num44;
-                        var anchorPlateRatio2 = anchorPlateRatio1;
+                        var restraintStresses = new double[componentCount];
+                        for (int componentIndex = 0; componentIndex < componentCount; ++componentIndex)
+                            restraintStresses[componentIndex] = stresses[offset + componentIndex] / unitMultipliers[componentIndex];
+                        double ratio = 0.0;
+                        if (ratioIndex > -1 && ratioIndex < componentCount)
+                            ratio = restraintStresses[ratioIndex];
+                        var anchorPlateRatio = new ReportAnchorPlateRatio();
+                        anchorPlateRatio.restraint = m_AnalysisModel.Restraints[restraintIndex];
+                        anchorPlateRatio.load = m_ReportCases[reportCaseIndex];
+                        anchorPlateRatio.ratio = ratio;
                         copyBlock = DuplicateBlock(aBlock);
                         if (copyBlock != null)
                         {
-                            FillBlock(copyBlock, anchorPlateRatio2);
+                            FillBlock(copyBlock, anchorPlateRatio);
                             yield return copyBlock;
                         }
-                        offset += count2;
+                        offset += componentCount;
                     }
                 }
             }
@@ -1410,62 +1408,59 @@ namespace Obdanix.Reporting
                 }
                 // The joint ratio always reports component 0 for every element end, in every load
                 // case.
-                int num45 = 0;
-                List<int> intList11 = new List<int>();
-                for (int index1 = 0; index1 < m_ReportCases.Count; ++index1)
-                    intList11.Add(index1);
-                int nElements3 = m_AnalysisModel.Elements.Count;
+                int ratioIndex = 0;
+                List<int> caseIndices = new List<int>();
+                for (int index = 0; index < m_ReportCases.Count; ++index)
+                    caseIndices.Add(index);
+                int elementCount = m_AnalysisModel.Elements.Count;
                 int num46 = -1;
-                foreach (int current2 in intList11)
+                foreach (int reportCaseIndex in caseIndices)
                 {
-                    int num47 = -1;
-                    if (current2 != -1)
-                        num47 = m_ReportCases[current2].Id;
-                    int caseid = num47;
+                    int caseid = -1;
+                    if (reportCaseIndex != -1)
+                        caseid = m_ReportCases[reportCaseIndex].Id;
                     // The solution must implement IJointSolution, otherwise this cast throws.
                     var jointSolution = (IJointSolution)m_Solver.Solution;
                     List<string> jointStressIdList = jointSolution.GetJointStressIDList(caseid);
                     List<UNIT> jointStressUnitList = jointSolution.GetJointStressUnitList(caseid);
-                    int count2 = jointStressIdList.Count;
-                    var numArray1 = new double[count2];
-                    for (int index2 = 0; index2 < count2; ++index2)
-                        numArray1[index2] = m_AnalysisModel.Units.GetUnitMultiplier(jointStressUnitList[index2]);
-                    // There are two groups of count2 values per element, Node1 end first, then
+                    int componentCount = jointStressIdList.Count;
+                    var unitMultipliers = new double[componentCount];
+                    for (int componentIndex = 0; componentIndex < componentCount; ++componentIndex)
+                        unitMultipliers[componentIndex] = m_AnalysisModel.Units.GetUnitMultiplier(jointStressUnitList[componentIndex]);
+                    // There are two groups of componentCount values per element, Node1 end first, then
                     // Node2 end.
-                    var stresses = new double[nElements3 * 2 * count2];
+                    var stresses = new double[elementCount * 2 * componentCount];
                     jointSolution.GetJointStresses(caseid, num46, ref stresses);
                     if (stresses.Length == 0)
                         continue;
                     int offset = 0;
-                    for (int index4 = 0; index4 < nElements3; ++index4)
+                    for (int elementIndex = 0; elementIndex < elementCount; ++elementIndex)
                     {
-                        for (int index2 = 0; index2 < 2; ++index2)
+                        for (int endIndex = 0; endIndex < 2; ++endIndex)
                         {
-                            var num48 = new double[count2];
-                            for (int index3 = 0; index3 < count2; ++index3)
-                                num48[index3] = stresses[offset + index3] / numArray1[index3];
-                            double num49 = 0.0;
-                            if (num45 > -1 && num45 < count2)
-                                num49 = num48[num45];
-                            var jointRatio1 = new ReportJointRatio();
-                            jointRatio1.element = m_AnalysisModel.Elements[index4];
-                            ReportJointRatio reportJointRatio = jointRatio1;
+                            var endStresses = new double[componentCount];
+                            for (int componentIndex = 0; componentIndex < componentCount; ++componentIndex)
+                                endStresses[componentIndex] = stresses[offset + componentIndex] / unitMultipliers[componentIndex];
+                            double ratio = 0.0;
+                            if (ratioIndex > -1 && ratioIndex < componentCount)
+                                ratio = endStresses[ratioIndex];
+                            var jointRatio = new ReportJointRatio();
+                            jointRatio.element = m_AnalysisModel.Elements[elementIndex];
                             Node node;
-                            if (index2 != 0)
-                                node = m_AnalysisModel.Elements[index4].Node2;
+                            if (endIndex != 0)
+                                node = m_AnalysisModel.Elements[elementIndex].Node2;
                             else
-                                node = m_AnalysisModel.Elements[index4].Node1;
-                            reportJointRatio.node = node;
-                            jointRatio1.load = m_ReportCases[current2];
-                            jointRatio1.ratio = num49;
-                            var jointRatio2 = jointRatio1;
+                                node = m_AnalysisModel.Elements[elementIndex].Node1;
+                            jointRatio.node = node;
+                            jointRatio.load = m_ReportCases[reportCaseIndex];
+                            jointRatio.ratio = ratio;
                             copyBlock = DuplicateBlock(aBlock);
                             if (copyBlock != null)
                             {
-                                FillBlock(copyBlock, jointRatio2);
+                                FillBlock(copyBlock, jointRatio);
                                 yield return copyBlock;
                             }
-                            offset += count2;
+                            offset += componentCount;
                         }
                     }
                 }
