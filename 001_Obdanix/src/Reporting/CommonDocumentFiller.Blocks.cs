@@ -255,11 +255,10 @@ namespace Obdanix.Reporting
                         reportLoadForceMoment.my = nodeLoad.Value.Moment.Y;
                         reportLoadForceMoment.mz = nodeLoad.Value.Moment.Z;
                         reportLoadForceMoment.local = nodeLoad.Value.Local;
-                        var obj = reportLoadForceMoment;
                         copyBlock = DuplicateBlock(aBlock);
                         if (copyBlock == null)
                             continue;
-                        FillBlock(copyBlock, obj);
+                        FillBlock(copyBlock, reportLoadForceMoment);
                         yield return copyBlock;
                     }
                 }
@@ -267,55 +266,54 @@ namespace Obdanix.Reporting
                 // LoadSolution is never reached.
                 if (m_Model.Links == null || m_Model.ExternalCases == null || m_Model.Links.Count <= 0 || m_Model.ExternalCases.Count <= 0)
                     yield break;
-                // num1 and num2 undo the result-unit scaling before converting to MKS. For
+                // forceScale and momentScale undo the result-unit scaling before converting to MKS. For
                 // example, a multiplier of 1000 turns a raw 2500 into 2.5 before the conversion.
-                var num1 = 1.0 / m_Model.Units.GetUnitMultiplier(UNIT.RForce);
-                var num2 = 1.0 / m_Model.Units.GetUnitMultiplier(UNIT.RMoment);
+                var forceScale = 1.0 / m_Model.Units.GetUnitMultiplier(UNIT.RForce);
+                var momentScale = 1.0 / m_Model.Units.GetUnitMultiplier(UNIT.RMoment);
                 var externalCases = m_Model.ExternalCases;
                 foreach (var externalCase in externalCases)
                 {
-                    var byStudyId = ModelHelper.getLinkedSolutionByStudyID(externalCase.StudyID);
-                    if (byStudyId == null)
+                    var linkedSolution = ModelHelper.getLinkedSolutionByStudyID(externalCase.StudyID);
+                    if (linkedSolution == null)
                         continue;
-                    var analysisModel = byStudyId.GetAnalysisModel();
+                    var analysisModel = linkedSolution.GetAnalysisModel();
                     // Reactions come as six values per restrained node of the linked model, in
                     // RestrainedNodes order.
                     var reactions = new double[analysisModel.RestrainedNodes.Count * 6];
-                    byStudyId.GetReactions(externalCase.CaseID, -1, ref reactions);
-                    ((IDisposable)byStudyId).Dispose();
+                    linkedSolution.GetReactions(externalCase.CaseID, -1, ref reactions);
+                    ((IDisposable)linkedSolution).Dispose();
                     foreach (var link in m_Model.Links)
                     {
                         if (!(link is NodeLink nodeLink) || nodeLink.StudyID != externalCase.StudyID)
                             continue;
                         // Links whose external node is not restrained in the linked model have no
                         // reaction to transfer and are skipped.
-                        var num3 = analysisModel.RestrainedNodes.IndexOf(nodeLink.ExternalNode);
-                        if (num3 <= -1)
+                        var restrainedIndex = analysisModel.RestrainedNodes.IndexOf(nodeLink.ExternalNode);
+                        if (restrainedIndex <= -1)
                             continue;
                         // The reaction is negated, because the force the linked model's support
                         // takes is applied to this model in the opposite sense. If restrained
-                        // index num3 is 2, the forces are entries 12..14 and the moments are
+                        // index restrainedIndex is 2, the forces are entries 12..14 and the moments are
                         // entries 15..17.
-                        var vector = new Vector3D(-reactions[num3 * 6], -reactions[num3 * 6 + 1], -reactions[num3 * 6 + 2]);
-                        var v = new Vector3D(-reactions[num3 * 6 + 3], -reactions[num3 * 6 + 4], -reactions[num3 * 6 + 5]);
+                        var force = new Vector3D(-reactions[restrainedIndex * 6], -reactions[restrainedIndex * 6 + 1], -reactions[restrainedIndex * 6 + 2]);
+                        var moment = new Vector3D(-reactions[restrainedIndex * 6 + 3], -reactions[restrainedIndex * 6 + 4], -reactions[restrainedIndex * 6 + 5]);
                         var reportLoadForceMoment = new ReportLoadForceMoment();
                         reportLoadForceMoment.loadId = externalCase.Number;
                         reportLoadForceMoment.loadTitle = externalCase.Title;
                         // The load is attached to the first node of the link and is always given
                         // in global axes.
                         reportLoadForceMoment.node = nodeLink.NodeList[0];
-                        reportLoadForceMoment.fx = m_Model.Units.ConvertToMKS(UNIT.Force, vector.X * num1);
-                        reportLoadForceMoment.fy = m_Model.Units.ConvertToMKS(UNIT.Force, vector.Y * num1);
-                        reportLoadForceMoment.fz = m_Model.Units.ConvertToMKS(UNIT.Force, vector.Z * num1);
-                        reportLoadForceMoment.mx = m_Model.Units.ConvertToMKS(UNIT.Moment, v.X * num2);
-                        reportLoadForceMoment.my = m_Model.Units.ConvertToMKS(UNIT.Moment, v.Y * num2);
-                        reportLoadForceMoment.mz = m_Model.Units.ConvertToMKS(UNIT.Moment, v.Z * num2);
+                        reportLoadForceMoment.fx = m_Model.Units.ConvertToMKS(UNIT.Force, force.X * forceScale);
+                        reportLoadForceMoment.fy = m_Model.Units.ConvertToMKS(UNIT.Force, force.Y * forceScale);
+                        reportLoadForceMoment.fz = m_Model.Units.ConvertToMKS(UNIT.Force, force.Z * forceScale);
+                        reportLoadForceMoment.mx = m_Model.Units.ConvertToMKS(UNIT.Moment, moment.X * momentScale);
+                        reportLoadForceMoment.my = m_Model.Units.ConvertToMKS(UNIT.Moment, moment.Y * momentScale);
+                        reportLoadForceMoment.mz = m_Model.Units.ConvertToMKS(UNIT.Moment, moment.Z * momentScale);
                         reportLoadForceMoment.local = false;
-                        var obj = reportLoadForceMoment;
                         copyBlock = DuplicateBlock(aBlock);
                         if (copyBlock == null)
                             continue;
-                        FillBlock(copyBlock, obj);
+                        FillBlock(copyBlock, reportLoadForceMoment);
                         yield return copyBlock;
                     }
                 }
