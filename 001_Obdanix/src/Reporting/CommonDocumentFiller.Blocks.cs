@@ -341,11 +341,10 @@ namespace Obdanix.Reporting
                         reportLoadMovement.ry = restraintMovement.Value.Rotation.Y;
                         reportLoadMovement.rz = restraintMovement.Value.Rotation.Z;
                         reportLoadMovement.local = restraintMovement.Value.Local;
-                        var obj = reportLoadMovement;
                         copyBlock = DuplicateBlock(aBlock);
                         if (copyBlock == null)
                             continue;
-                        FillBlock(copyBlock, obj);
+                        FillBlock(copyBlock, reportLoadMovement);
                         yield return copyBlock;
                     }
                 }
@@ -448,11 +447,10 @@ namespace Obdanix.Reporting
                         reportLoadStratification.loadTitle = staticCase.Title;
                         reportLoadStratification.element = stratification.Key;
                         reportLoadStratification.stratification = stratification.Value;
-                        var obj = reportLoadStratification;
                         copyBlock = DuplicateBlock(aBlock);
                         if (copyBlock == null)
                             continue;
-                        FillBlock(copyBlock, obj);
+                        FillBlock(copyBlock, reportLoadStratification);
                         yield return copyBlock;
                     }
                 }
@@ -471,11 +469,10 @@ namespace Obdanix.Reporting
                         reportLoadColdSpring.loadTitle = staticCase.Title;
                         reportLoadColdSpring.element = coldSpring.Key;
                         reportLoadColdSpring.length = coldSpring.Value.LengthChange;
-                        var obj = reportLoadColdSpring;
                         copyBlock = DuplicateBlock(aBlock);
                         if (copyBlock == null)
                             continue;
-                        FillBlock(copyBlock, obj);
+                        FillBlock(copyBlock, reportLoadColdSpring);
                         yield return copyBlock;
                     }
                 }
@@ -768,11 +765,10 @@ namespace Obdanix.Reporting
                         reportDynamicNodeLoad.loadTitle = tHFEvent.Title;
                         reportDynamicNodeLoad.node = nodeLoad.Key;
                         reportDynamicNodeLoad.load = nodeLoad.Value;
-                        var obj = reportDynamicNodeLoad;
                         copyBlock = DuplicateBlock(aBlock);
                         if (copyBlock == null)
                             continue;
-                        FillBlock(copyBlock, obj);
+                        FillBlock(copyBlock, reportDynamicNodeLoad);
                         yield return copyBlock;
                     }
                 }
@@ -840,11 +836,10 @@ namespace Obdanix.Reporting
                         // the same length and order.
                         reportLoadCombination.factorxcase = string.Format(RepositoryMockConsumer.OrderTokenizer(860), combiCase.Multipliers[index], combiCase.Cases[index].Number);
                         reportLoadCombination.combiCase = combiCase;
-                        var obj = reportLoadCombination;
                         copyBlock = DuplicateBlock(aBlock);
                         if (copyBlock == null)
                             continue;
-                        FillBlock(copyBlock, obj);
+                        FillBlock(copyBlock, reportLoadCombination);
                         yield return copyBlock;
                     }
                 }
@@ -894,7 +889,7 @@ namespace Obdanix.Reporting
                 }
                 var rankedRows = new SortedList<double, ReportDisplacement>(new ResolverValComp());
                 var nodeCount = m_AnalysisModel.Nodes.Count;
-                var index3 = -1;
+                var loadset = -1;
                 foreach (var reportCaseIndex in caseIndices)
                 {
                     var caseid = -1;
@@ -906,7 +901,7 @@ namespace Obdanix.Reporting
                     if (reportCaseIndex < m_Solution.GetFrequencies().Count)
                         m_Solution.GetModeShape(caseid, ref nodeValues);
                     else
-                        m_Solution.GetDisplacements(caseid, index3, ref nodeValues);
+                        m_Solution.GetDisplacements(caseid, loadset, ref nodeValues);
                     var valueOffset = 0;
                     for (var nodeIndex = 0; nodeIndex < nodeCount; ++nodeIndex)
                     {
@@ -1015,7 +1010,7 @@ namespace Obdanix.Reporting
                 }
                 var rankedRows = new SortedList<double, ReportForceMoment>(new ResolverValComp());
                 int elementCount = m_AnalysisModel.Elements.Count;
-                int num9 = -1;
+                int loadset = -1;
                 foreach (int reportCaseIndex in caseIndices)
                 {
                     int caseid = -1;
@@ -1027,7 +1022,7 @@ namespace Obdanix.Reporting
                         // There are twelve values per element: six for the Node1 end, then six for
                         // the Node2 end.
                         var elementValues = new double[elementCount * 12];
-                        m_Solution.GetForces(caseid, num9, ref elementValues);
+                        m_Solution.GetForces(caseid, loadset, ref elementValues);
                         int valueOffset = 0;
                         for (int elementIndex = 0; elementIndex < elementCount; ++elementIndex)
                         {
@@ -1129,7 +1124,7 @@ namespace Obdanix.Reporting
                 }
                 var rankedRows = new SortedList<double, ReportReaction>(new ResolverValComp());
                 int restrainedNodeCount = m_AnalysisModel.RestrainedNodes.Count;
-                int num14 = -1;
+                int loadset = -1;
                 foreach (int reportCaseIndex in caseIndices)
                 {
                     int caseid = -1;
@@ -1141,7 +1136,7 @@ namespace Obdanix.Reporting
                         // Reactions are read from m_Solver.Solution, with six values per
                         // restrained node in RestrainedNodes order.
                         var nodeValues = new double[restrainedNodeCount * 6];
-                        m_Solver.Solution.GetReactions(caseid, num14, ref nodeValues);
+                        m_Solver.Solution.GetReactions(caseid, loadset, ref nodeValues);
                         int valueOffset = 0;
                         for (int nodeIndex = 0; nodeIndex < restrainedNodeCount; ++nodeIndex)
                         {
@@ -1241,7 +1236,7 @@ namespace Obdanix.Reporting
                 }
                 var rankedRows = new SortedList<double, ReportStress>(new ResolverValComp());
                 int elementCount = m_AnalysisModel.Elements.Count;
-                int num20 = -1;
+                int loadset = -1;
                 foreach (int reportCaseIndex in caseIndices)
                 {
                     int caseid = -1;
@@ -1263,7 +1258,7 @@ namespace Obdanix.Reporting
                             // Per element, the buffer holds two consecutive groups of componentCount
                             // stresses, one for each end.
                             var elementStresses = new double[elementCount * 2 * componentCount];
-                            m_Solver.Solution.GetAllStresses(caseid, num20, ref elementStresses);
+                            m_Solver.Solution.GetAllStresses(caseid, loadset, ref elementStresses);
                             if (elementStresses.Length == 0)
                             {
                                 // An empty stress buffer yields a null entry and moves on to the
@@ -1353,7 +1348,7 @@ namespace Obdanix.Reporting
                 for (int index = 0; index < m_ReportCases.Count; ++index)
                     caseIndices.Add(index);
                 int restraintCount = m_AnalysisModel.Restraints.Count;
-                int num24 = -1;
+                int loadset = -1;
                 foreach (int reportCaseIndex in caseIndices)
                 {
                     int caseid = -1;
@@ -1369,7 +1364,7 @@ namespace Obdanix.Reporting
                         unitMultipliers[componentIndex] = m_AnalysisModel.Units.GetUnitMultiplier(anchorStressUnitList[componentIndex]);
                     // There are componentCount values per restraint, in Restraints order.
                     var stresses = new double[restraintCount * componentCount];
-                    anchorSolution.GetAnchorStresses(caseid, num24, ref stresses);
+                    anchorSolution.GetAnchorStresses(caseid, loadset, ref stresses);
                     // A case with no anchor stresses contributes nothing, and later cases are
                     // still processed.
                     if (stresses.Length == 0)
@@ -1411,7 +1406,7 @@ namespace Obdanix.Reporting
                 for (int index = 0; index < m_ReportCases.Count; ++index)
                     caseIndices.Add(index);
                 int elementCount = m_AnalysisModel.Elements.Count;
-                int num46 = -1;
+                int loadset = -1;
                 foreach (int reportCaseIndex in caseIndices)
                 {
                     int caseid = -1;
@@ -1428,7 +1423,7 @@ namespace Obdanix.Reporting
                     // There are two groups of componentCount values per element, Node1 end first, then
                     // Node2 end.
                     var stresses = new double[elementCount * 2 * componentCount];
-                    jointSolution.GetJointStresses(caseid, num46, ref stresses);
+                    jointSolution.GetJointStresses(caseid, loadset, ref stresses);
                     if (stresses.Length == 0)
                         continue;
                     int offset = 0;
@@ -1484,19 +1479,19 @@ namespace Obdanix.Reporting
                     var files = Directory.GetFiles(m_StudyDirectory, RepositoryMockConsumer.OrderTokenizer(1096) + ext);
                     if (files.Length == 0)
                         yield break;
-                    var strArray = File.ReadAllLines(files[0]);
-                    var index5 = 0;
+                    var lines = File.ReadAllLines(files[0]);
+                    var lineIndex = 0;
                     // One row per line of the file, including empty lines.
-                    while (index5 < strArray.Length)
+                    while (lineIndex < lines.Length)
                     {
-                        var str = strArray[index5];
+                        var line = lines[lineIndex];
                         copyBlock = DuplicateBlock(aBlock);
                         if (copyBlock != null)
                         {
-                            FillBlock(copyBlock, str);
+                            FillBlock(copyBlock, line);
                             yield return copyBlock;
                         }
-                        ++index5;
+                        ++lineIndex;
                     }
                 }
             }
