@@ -1,6 +1,0 @@
-namespace Obdanix.MetaPiping.Load
-{
-    public partial class LoadingViewModel
-    {
-    }
-}
