@@ -21,17 +21,17 @@ namespace Obdanix.MetaPiping.Load
             if (!StateIdentifierWorker.DefineInterpreter(544)) return;
             // Assigning a cold spring equivalent to the one already shared by the selection would
             // only add an empty undo step, so it is skipped.
-            if (m_InterceptorParameter != null && aColdspring.IsEquivalent(m_InterceptorParameter)) return;
+            if (m_SharedLoad != null && aColdspring.IsEquivalent(m_SharedLoad)) return;
             // The whole assignment is refused with a message if any selected element fails the
             // check. Nothing is applied to the others.
-            if (_ListenerParameter.selectedList.Any(PropertyIndexerCandidate.Instance.ValidateInterpreter))
+            if (_SelectionController.selectedList.Any(PropertyIndexerCandidate.Instance.ValidateInterpreter))
             {
                 MessageBox.Show(StateIdentifierWorker.RunInterpreter(1180));
                 return;
             }
-            ((PSObject)aColdspring).Line = _ParserParameter;
+            ((PSObject)aColdspring).Line = _SharedLoadLine;
             commandController.AddCommand(new GenericLoadCommand<Element, ColdSpring>(model,
-                _ListenerParameter.selectedList.Cast<Element>().ToList(),
+                _SelectionController.selectedList.Cast<Element>().ToList(),
                 model.StaticCases[currentCase].ColdSprings, aColdspring));
         }
 
@@ -40,17 +40,17 @@ namespace Obdanix.MetaPiping.Load
             // Passing null as the load makes the command clear cold springs from the selected
             // elements, keeping the removal undoable.
             commandController.AddCommand(new GenericLoadCommand<Element, ColdSpring>(model,
-                _ListenerParameter.selectedList.Cast<Element>().ToList(),
+                _SelectionController.selectedList.Cast<Element>().ToList(),
                 model.StaticCases[currentCase].ColdSprings, null));
         }
         private void AddParameter()
         {
-            attributeParameter.SetTitleDescription(string.Format(StateIdentifierWorker.RunInterpreter(1060), _ListenerParameter.selectedList.Count));
+            accelerationPage.SetTitleDescription(string.Format(StateIdentifierWorker.RunInterpreter(1060), _SelectionController.selectedList.Count));
             // This reads the load common to the selection, falling back to the case default. It
             // fills the line that the create methods later stamp onto new loads.
-            m_InterceptorParameter = QueryParameter(_ListenerParameter.selectedList.Cast<Element>().ToList(),
-                model.StaticCases[currentCase].StaticAccelerations, out _ParserParameter, model.StaticCases[currentCase].DefaultStaticAcceleration);
-            attributeParameter.SetAcceleration((StaticAcceleration)m_InterceptorParameter);
+            m_SharedLoad = QueryParameter(_SelectionController.selectedList.Cast<Element>().ToList(),
+                model.StaticCases[currentCase].StaticAccelerations, out _SharedLoadLine, model.StaticCases[currentCase].DefaultStaticAcceleration);
+            accelerationPage.SetAcceleration((StaticAcceleration)m_SharedLoad);
         }
 
         public void UpdateLoadingPageAcceleration()
@@ -63,14 +63,14 @@ namespace Obdanix.MetaPiping.Load
 
             if (!StateIdentifierWorker.DefineInterpreter(548)) return;
 
-            _ObjectParameter = 0;
+            _MaxAcceleration = 0;
 
             label = StateIdentifierWorker.RunInterpreter(488) + model.Units.GetUnitLabel(UNIT.Acceleration) + StateIdentifierWorker.RunInterpreter(492);
-            _RecordParameter.ClearDataGrid();
-            _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1068), StateIdentifierWorker.RunInterpreter(992), 50, "");
-            _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1184) + label, StateIdentifierWorker.RunInterpreter(1000), 50, "");
-            _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1188) + label, StateIdentifierWorker.RunInterpreter(1008), 50, "");
-            _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1192) + label, StateIdentifierWorker.RunInterpreter(1016), 50, "");
+            _LoadingPage.ClearDataGrid();
+            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1068), StateIdentifierWorker.RunInterpreter(992), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1184) + label, StateIdentifierWorker.RunInterpreter(1000), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1188) + label, StateIdentifierWorker.RunInterpreter(1008), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1192) + label, StateIdentifierWorker.RunInterpreter(1016), 50, "");
 
             scaleList = new List<ModelParameter<Element, StaticAcceleration>>();
             scase = model.StaticCases[currentCase];
@@ -113,11 +113,11 @@ namespace Obdanix.MetaPiping.Load
                 item.F1 = item._InterpreterInterpreter.Acceleration.X * scale;
                 item.F2 = item._InterpreterInterpreter.Acceleration.Y * scale;
                 item.F3 = item._InterpreterInterpreter.Acceleration.Z * scale;
-                _RecordParameter.dataGrid.Items.Add(item);
+                _LoadingPage.dataGrid.Items.Add(item);
                 // This tracks the largest acceleration magnitude in display units across all
                 // listed groups. It starts from zero on every refresh, so it stays zero when no
                 // group exists.
-                _ObjectParameter = Math.Max(_ObjectParameter, item._InterpreterInterpreter.Acceleration.Length * scale);
+                _MaxAcceleration = Math.Max(_MaxAcceleration, item._InterpreterInterpreter.Acceleration.Length * scale);
             }
         }
 
@@ -125,17 +125,17 @@ namespace Obdanix.MetaPiping.Load
         {
             // Unlike the cold spring path, this one has no permission check or per-element refusal
             // before the command is queued.
-            if (m_InterceptorParameter != null && aAcceleration.IsEquivalent(m_InterceptorParameter)) return;
-            ((PSObject)aAcceleration).Line = _ParserParameter;
+            if (m_SharedLoad != null && aAcceleration.IsEquivalent(m_SharedLoad)) return;
+            ((PSObject)aAcceleration).Line = _SharedLoadLine;
             commandController.AddCommand(new GenericLoadCommand<Element, StaticAcceleration>(model,
-                _ListenerParameter.selectedList.Cast<Element>().ToList(),
+                _SelectionController.selectedList.Cast<Element>().ToList(),
                 model.StaticCases[currentCase].StaticAccelerations, aAcceleration));
         }
 
         public void RemoveAcceleration()
         {
             commandController.AddCommand(new GenericLoadCommand<Element, StaticAcceleration>(model,
-                _ListenerParameter.selectedList.Cast<Element>().ToList(),
+                _SelectionController.selectedList.Cast<Element>().ToList(),
                 model.StaticCases[currentCase].StaticAccelerations, null));
         }
 
@@ -145,7 +145,7 @@ namespace Obdanix.MetaPiping.Load
             if(!StateIdentifierWorker.DefineInterpreter(552)) return;
             // The arrow length combines the display factor with the unit conversion, so drawn
             // offsets follow the display units and not the stored magnitude.
-            scale = m_RoleParameter / model.Units.GetUnitMultiplier(UNIT.Acceleration);
+            scale = m_AccelerationScale / model.Units.GetUnitMultiplier(UNIT.Acceleration);
             foreach (Element element in model.Elements)
             {
                 StaticAcceleration acceleration = model.StaticCases[currentCase].GetStaticAcceleration(element);
@@ -156,17 +156,17 @@ namespace Obdanix.MetaPiping.Load
 
                 // Each arrow starts at the node shifted by the scaled acceleration and points back
                 // at the node, so arrows show the load pushing toward the pipe.
-                _PrototypeParameter.DrawArrowOverlay(node1.Coor.X + acceleration.Acceleration.X * scale, node1.Coor.Y + acceleration.Acceleration.Y * scale, node1.Coor.Z + acceleration.Acceleration.Z * scale,
+                _DrawController.DrawArrowOverlay(node1.Coor.X + acceleration.Acceleration.X * scale, node1.Coor.Y + acceleration.Acceleration.Y * scale, node1.Coor.Z + acceleration.Acceleration.Z * scale,
                     node1.Coor.X, node1.Coor.Y, node1.Coor.Z, System.Drawing.Color.Chocolate, 3, 0.25);
-                _PrototypeParameter.DrawArrowOverlay(node2.Coor.X + acceleration.Acceleration.X * scale, node2.Coor.Y + acceleration.Acceleration.Y * scale, node2.Coor.Z + acceleration.Acceleration.Z * scale,
+                _DrawController.DrawArrowOverlay(node2.Coor.X + acceleration.Acceleration.X * scale, node2.Coor.Y + acceleration.Acceleration.Y * scale, node2.Coor.Z + acceleration.Acceleration.Z * scale,
                     node2.Coor.X, node2.Coor.Y, node2.Coor.Z, System.Drawing.Color.Chocolate, 3, 0.25);
-                _PrototypeParameter.DrawMonoColorLineOverlay(node1.Coor.X + acceleration.Acceleration.X * scale, node1.Coor.Y + acceleration.Acceleration.Y * scale, node1.Coor.Z + acceleration.Acceleration.Z * scale,
+                _DrawController.DrawMonoColorLineOverlay(node1.Coor.X + acceleration.Acceleration.X * scale, node1.Coor.Y + acceleration.Acceleration.Y * scale, node1.Coor.Z + acceleration.Acceleration.Z * scale,
                     node2.Coor.X + acceleration.Acceleration.X * scale, node2.Coor.Y + acceleration.Acceleration.Y * scale, node2.Coor.Z + acceleration.Acceleration.Z * scale, System.Drawing.Color.Chocolate, 3);
 
                 // A zero vector gets no label because its arrows collapse onto the nodes and the
                 // text would overlap the element.
                 if (acceleration.Acceleration.LengthSquared > 0)
-                    _PrototypeParameter.DrawTextOverlay((node1.Coor.X + node2.Coor.X) / 2 + acceleration.Acceleration.X * scale, (node1.Coor.Y + node2.Coor.Y) / 2 + acceleration.Acceleration.Y * scale, (node1.Coor.Z + node2.Coor.Z) / 2 + acceleration.Acceleration.Z * scale,
+                    _DrawController.DrawTextOverlay((node1.Coor.X + node2.Coor.X) / 2 + acceleration.Acceleration.X * scale, (node1.Coor.Y + node2.Coor.Y) / 2 + acceleration.Acceleration.Y * scale, (node1.Coor.Z + node2.Coor.Z) / 2 + acceleration.Acceleration.Z * scale,
                         Math.Round(acceleration.Acceleration.Length / model.Units.GetUnitMultiplier(UNIT.Acceleration), 3) + model.Units.GetUnitLabel(UNIT.Acceleration), 10, System.Drawing.Color.Chocolate, 10, 10);
             }
         }
@@ -177,18 +177,18 @@ namespace Obdanix.MetaPiping.Load
             if(StateIdentifierWorker.DefineInterpreter(556)) return;
             // With an empty selection the panel is hidden instead of reading a transient for no
             // elements.
-            if (_ListenerParameter.selectedList.Count > 0)
+            if (_SelectionController.selectedList.Count > 0)
             {
-                _ConnectionParameter.SetTitleDescription(string.Format(StateIdentifierWorker.RunInterpreter(1060), _ListenerParameter.selectedList.Count));
+                _TransientLeftPage.SetTitleDescription(string.Format(StateIdentifierWorker.RunInterpreter(1060), _SelectionController.selectedList.Count));
                 // The shared transient and its line are read from the thermal case at the same
                 // index as the current static case.
-                m_InterceptorParameter = QueryParameter(_ListenerParameter.selectedList.Cast<Element>().ToList(),
-                    model.ThermalCases[currentCase].Transients, out _ParserParameter, model.ThermalCases[currentCase].DefaultTransient);
-                _ConnectionParameter.SetTransient((Transient)m_InterceptorParameter);
+                m_SharedLoad = QueryParameter(_SelectionController.selectedList.Cast<Element>().ToList(),
+                    model.ThermalCases[currentCase].Transients, out _SharedLoadLine, model.ThermalCases[currentCase].DefaultTransient);
+                _TransientLeftPage.SetTransient((Transient)m_SharedLoad);
             }
             else
             {
-                methodParameter.Visibility = Visibility.Hidden;
+                leftUpFrame.Visibility = Visibility.Hidden;
             }
         }
     }

@@ -18,18 +18,18 @@ namespace Obdanix.MetaPiping.Load
         {
             // A density equivalent to the value already shown for the selection adds no command,
             // so re-applying an unchanged value leaves the undo history alone.
-            if (m_InterceptorParameter != null &&
-                aDensity.IsEquivalent(m_InterceptorParameter))
+            if (m_SharedLoad != null &&
+                aDensity.IsEquivalent(m_SharedLoad))
                 return;
 
             // The line from the last query of the selection is carried onto the new density before
             // the command is built.
-            aDensity.Line = this._ParserParameter;
+            aDensity.Line = this._SharedLoadLine;
 
             commandController.AddCommand(
                 new GenericLoadCommand<Element, ContentDensity>(
                     model,
-                    _ListenerParameter.selectedList.Cast<Element>().ToList(),
+                    _SelectionController.selectedList.Cast<Element>().ToList(),
                     model.StaticCases[currentCase].ContentDensities,
                     aDensity
                     ));
@@ -44,22 +44,22 @@ namespace Obdanix.MetaPiping.Load
             commandController.AddCommand(
                 new GenericLoadCommand<Element, ContentDensity>(
                     model,
-                    _ListenerParameter.selectedList.Cast<Element>().ToList(),
+                    _SelectionController.selectedList.Cast<Element>().ToList(),
                     model.StaticCases[currentCase].ContentDensities, null));
         }
 
         private void ConcatParameter()
         {
-            issuerParameter.SetTitleDescription($"Movement ({_ListenerParameter.selectedList.Count})");
+            movementPage.SetTitleDescription($"Movement ({_SelectionController.selectedList.Count})");
 
             // The shared value and its line are gathered for every selected restraint in the
             // current case and then shown in the movement panel.
-            m_InterceptorParameter = QueryParameter(
-                _ListenerParameter.selectedList.Cast<Restraint>().ToList(),
+            m_SharedLoad = QueryParameter(
+                _SelectionController.selectedList.Cast<Restraint>().ToList(),
                 model.StaticCases[currentCase].RestraintMovements,
-                out _ParserParameter);
+                out _SharedLoadLine);
 
-            issuerParameter.SetMovement((RestraintMovement)m_InterceptorParameter);
+            movementPage.SetMovement((RestraintMovement)m_SharedLoad);
         }
 
         public void UpdateLoadingPageMovement()
@@ -71,26 +71,26 @@ namespace Obdanix.MetaPiping.Load
 
             // The grid is cleared and its columns are rebuilt on every call, so the length unit
             // label follows the current unit setting.
-            _RecordParameter.ClearDataGrid();
+            _LoadingPage.ClearDataGrid();
 
-            _RecordParameter.AddColumn(
+            _LoadingPage.AddColumn(
                 "Name", "Name", 50, "");
 
-            _RecordParameter.AddColumn(
+            _LoadingPage.AddColumn(
                 "X (Global)" + moveUnit, "F1", 50, "");
-            _RecordParameter.AddColumn(
+            _LoadingPage.AddColumn(
                 "Y (Global)" + moveUnit, "F2", 50, "");
-            _RecordParameter.AddColumn(
+            _LoadingPage.AddColumn(
                 "Z (Global)" + moveUnit, "F3", 50, "");
 
-            _RecordParameter.AddColumn(
+            _LoadingPage.AddColumn(
                 "X (Rotation)" + rotationUnit, "F4", 50, "");
-            _RecordParameter.AddColumn(
+            _LoadingPage.AddColumn(
                 "Y (Rotation)" + rotationUnit, "F5", 50, "");
-            _RecordParameter.AddColumn(
+            _LoadingPage.AddColumn(
                 "Z (Rotation)" + rotationUnit, "F6", 50, "");
 
-            _RecordParameter.AddColumn(
+            _LoadingPage.AddColumn(
                 "Local", "Text", 50, "");
 
             List<ModelParameter<Restraint, RestraintMovement>> viewModelParameters =
@@ -127,13 +127,13 @@ namespace Obdanix.MetaPiping.Load
 
             // Reset before the rows are rebuilt, so the maximum reflects only the current case's
             // movements.
-            _ThreadParameter = 0;
+            _MaxMovement = 0;
             foreach (var viewer in viewModelParameters)
             {
                 // Rotation length is scaled by 1000 before joining the translation lengths in one
                 // running maximum, so small rotations can still size the grid's largest shown
                 // value.
-                _ThreadParameter = Math.Max(_ThreadParameter, viewer._InterpreterInterpreter.Rotation.Length * 1000);
+                _MaxMovement = Math.Max(_MaxMovement, viewer._InterpreterInterpreter.Rotation.Length * 1000);
 
                 // When a row stands for several restraints, the name becomes "first or last", so
                 // only two node names are shown however many share the row.
@@ -158,8 +158,8 @@ namespace Obdanix.MetaPiping.Load
                 viewer.F4 = viewer._InterpreterInterpreter.Rotation.X * rotationUnitMultiplier;
                 viewer.F5 = viewer._InterpreterInterpreter.Rotation.Y * rotationUnitMultiplier;
                 viewer.F6 = viewer._InterpreterInterpreter.Rotation.Z * rotationUnitMultiplier;
-                _RecordParameter.dataGrid.Items.Add(viewer);
-                _ThreadParameter = Math.Max(_ThreadParameter, viewer._InterpreterInterpreter.Translation.Length * translationUnitMultiplier);
+                _LoadingPage.dataGrid.Items.Add(viewer);
+                _MaxMovement = Math.Max(_MaxMovement, viewer._InterpreterInterpreter.Translation.Length * translationUnitMultiplier);
             }
         }
 
@@ -168,16 +168,16 @@ namespace Obdanix.MetaPiping.Load
         /// </summary>
         public void CreateMovement(RestraintMovement aMovement)
         {
-            if (m_InterceptorParameter != null &&
-                aMovement.IsEquivalent(m_InterceptorParameter))
+            if (m_SharedLoad != null &&
+                aMovement.IsEquivalent(m_SharedLoad))
                 return;
 
-            aMovement.Line = this._ParserParameter;
+            aMovement.Line = this._SharedLoadLine;
 
             commandController.AddCommand(
                 new GenericLoadCommand<Restraint, RestraintMovement>(
                     model,
-                    _ListenerParameter.selectedList.Cast<Restraint>().ToList(),
+                    _SelectionController.selectedList.Cast<Restraint>().ToList(),
                     model.StaticCases[currentCase].RestraintMovements,
                     aMovement));
         }
@@ -187,7 +187,7 @@ namespace Obdanix.MetaPiping.Load
             commandController.AddCommand(
                 new GenericLoadCommand<Restraint, RestraintMovement>(
                     model,
-                    _ListenerParameter.selectedList.Cast<Restraint>().ToList(),
+                    _SelectionController.selectedList.Cast<Restraint>().ToList(),
                     model.StaticCases[currentCase].RestraintMovements, null));
         }
 
@@ -195,10 +195,10 @@ namespace Obdanix.MetaPiping.Load
         {
             // Translation arrows are scaled from model units to display length by the set scale,
             // and rotation arrows by 1000 times that scale.
-            double loadFactor = _SetterParameter / model.Units.GetUnitMultiplier(
+            double loadFactor = _MovementScale / model.Units.GetUnitMultiplier(
                         UNIT.Length);
 
-            double resizeFactor = 1000 * _SetterParameter;
+            double resizeFactor = 1000 * _MovementScale;
 
             foreach (var viewModelParameter in model.StaticCases[currentCase].RestraintMovements)
             {
@@ -223,7 +223,7 @@ namespace Obdanix.MetaPiping.Load
                     rot = rot.X * localX + rot.Y * localY + rot.Z * localZ;
                 }
 
-                _PrototypeParameter.DrawArrowOverlay(
+                _DrawController.DrawArrowOverlay(
                     node.Coor.X + trans.X * loadFactor,
                     node.Coor.Y + trans.Y * loadFactor,
                     node.Coor.Z + trans.Z * loadFactor,
@@ -235,7 +235,7 @@ namespace Obdanix.MetaPiping.Load
 
                 // The double arrow stands for rotation and is drawn for every restraint, even when
                 // the rotation is zero.
-                _PrototypeParameter.DrawDoubleArrowOverlay(
+                _DrawController.DrawDoubleArrowOverlay(
                     node.Coor.X + rot.X * resizeFactor,
                     node.Coor.Y + rot.Y * resizeFactor,
                     node.Coor.Z + rot.Z * resizeFactor,
@@ -249,7 +249,7 @@ namespace Obdanix.MetaPiping.Load
                 // converted to display units, rounded to three decimals.
                 if (trans.LengthSquared > 0)
                 {
-                    _PrototypeParameter.DrawTextOverlay(
+                    _DrawController.DrawTextOverlay(
                         node.Coor.X + trans.X * loadFactor,
                         node.Coor.Y + trans.Y * loadFactor,
                         node.Coor.Z + trans.Z * loadFactor,
@@ -267,7 +267,7 @@ namespace Obdanix.MetaPiping.Load
                 // conversion.
                 if (rot.LengthSquared > 0)
                 {
-                    _PrototypeParameter.DrawTextOverlay(
+                    _DrawController.DrawTextOverlay(
                       node.Coor.X + rot.X * resizeFactor,
                       node.Coor.Y + rot.Y * resizeFactor,
                       node.Coor.Z + rot.Z * resizeFactor,
@@ -284,18 +284,18 @@ namespace Obdanix.MetaPiping.Load
 
         private void FlushParameter()
         {
-            facadeParameter.SetTitleDescription($"Distributed ({_ListenerParameter.selectedList.Count})");
+            distributedPage.SetTitleDescription($"Distributed ({_SelectionController.selectedList.Count})");
             var room = model.StaticCases[currentCase];
 
             // Distributed loads fall back to the case's default when the selection gives no common
             // value.
-            m_InterceptorParameter = QueryParameter(
-                _ListenerParameter.selectedList.Cast<Element>().ToList(),
+            m_SharedLoad = QueryParameter(
+                _SelectionController.selectedList.Cast<Element>().ToList(),
                 room.DistributedLoads,
-                out _ParserParameter,
+                out _SharedLoadLine,
                 room.DefaultDistributedLoad);
 
-            facadeParameter.SetDistributed((DistributedLoad)m_InterceptorParameter, room.DistributedLoadType);
+            distributedPage.SetDistributed((DistributedLoad)m_SharedLoad, room.DistributedLoadType);
         }
         #endregion
     }

@@ -13,13 +13,13 @@ namespace Obdanix.MetaPiping.Load
         public void UpdateLoadingPageDistributed()
         {
             // Reset here so the maximum reflects only the rows of the current case.
-            _ObserverParameter = 0;
+            _MaxDistributedLoad = 0;
 
             string unitString_Linear = " (" + model.Units.GetUnitLabel(UNIT.LinearForce) + ")";
             string unitString_Uniform = " (" + model.Units.GetUnitLabel(UNIT.SurficialForce) + ")";
 
-            _RecordParameter.ClearDataGrid();
-            _RecordParameter.AddColumn("Name", "Name", 50, "");
+            _LoadingPage.ClearDataGrid();
+            _LoadingPage.AddColumn("Name", "Name", 50, "");
 
             //display element of the selected layer
             StaticCase kase = model.StaticCases[currentCase];
@@ -28,18 +28,18 @@ namespace Obdanix.MetaPiping.Load
             switch (type)
             {
                 case DistributedLoadType.WIND:
-                    _RecordParameter.AddColumn("Load" + unitString_Linear, "F1", 50, "");
-                    _RecordParameter.AddColumn("Load X", "F2", 50, "");
-                    _RecordParameter.AddColumn("Load Y", "F3", 50, "");
-                    _RecordParameter.AddColumn("Load Z", "F4", 50, "");
+                    _LoadingPage.AddColumn("Load" + unitString_Linear, "F1", 50, "");
+                    _LoadingPage.AddColumn("Load X", "F2", 50, "");
+                    _LoadingPage.AddColumn("Load Y", "F3", 50, "");
+                    _LoadingPage.AddColumn("Load Z", "F4", 50, "");
                     break;
                 case DistributedLoadType.SNOW:
-                    _RecordParameter.AddColumn("Load" + unitString_Linear, "F1", 50, "");
+                    _LoadingPage.AddColumn("Load" + unitString_Linear, "F1", 50, "");
                     break;
                 case DistributedLoadType.FDIS:
-                    _RecordParameter.AddColumn("Load X" + unitString_Uniform, "F1", 50, "");
-                    _RecordParameter.AddColumn("Load Y" + unitString_Uniform, "F2", 50, "");
-                    _RecordParameter.AddColumn("Load Z" + unitString_Uniform, "F3", 50, "");
+                    _LoadingPage.AddColumn("Load X" + unitString_Uniform, "F1", 50, "");
+                    _LoadingPage.AddColumn("Load Y" + unitString_Uniform, "F2", 50, "");
+                    _LoadingPage.AddColumn("Load Z" + unitString_Uniform, "F3", 50, "");
                     break;
             }
 
@@ -128,11 +128,11 @@ namespace Obdanix.MetaPiping.Load
                     distributed.F3 = distributed._InterpreterInterpreter.Load.Z * factor;
                 }
 
-                _RecordParameter.dataGrid.Items.Add(distributed);
+                _LoadingPage.dataGrid.Items.Add(distributed);
 
                 // Tracks the largest displayed magnitude over all rows, including "Defaults". It
                 // starts again from 0 on every refresh.
-                _ObserverParameter = Math.Max(_ObserverParameter, distributed._InterpreterInterpreter.Load.Length * factor);
+                _MaxDistributedLoad = Math.Max(_MaxDistributedLoad, distributed._InterpreterInterpreter.Load.Length * factor);
             }
         }
 
@@ -141,20 +141,20 @@ namespace Obdanix.MetaPiping.Load
             // Nothing is queued when the new load is equivalent to the stratification found for
             // the current selection by PrintParameter. This keeps a no-op command off the undo
             // stack.
-            if (m_InterceptorParameter != null && aDistributed.IsEquivalent(m_InterceptorParameter))
+            if (m_SharedLoad != null && aDistributed.IsEquivalent(m_SharedLoad))
                 return;
 
             // The line value comes from the last PrintParameter query, so PrintParameter must run
             // for the current selection before this method.
-            aDistributed.Line = _ParserParameter;
-            commandController.AddCommand(new GenericLoadCommand<Element, DistributedLoad>(model, _ListenerParameter.selectedList.Cast<Element>().ToList(), model.StaticCases[currentCase].DistributedLoads, aDistributed));
+            aDistributed.Line = _SharedLoadLine;
+            commandController.AddCommand(new GenericLoadCommand<Element, DistributedLoad>(model, _SelectionController.selectedList.Cast<Element>().ToList(), model.StaticCases[currentCase].DistributedLoads, aDistributed));
         }
 
         public void RemoveDistributed()
         {
             // Passing null as the new value removes the distributed load from the selected
             // elements through the same undoable command used to apply one.
-            commandController.AddCommand(new GenericLoadCommand<Element, DistributedLoad>(model, _ListenerParameter.selectedList.Cast<Element>().ToList(), model.StaticCases[currentCase].DistributedLoads, null));
+            commandController.AddCommand(new GenericLoadCommand<Element, DistributedLoad>(model, _SelectionController.selectedList.Cast<Element>().ToList(), model.StaticCases[currentCase].DistributedLoads, null));
         }
 
         /// <summary>
@@ -164,10 +164,10 @@ namespace Obdanix.MetaPiping.Load
         {
             StaticCase kase = model.StaticCases[currentCase];
 
-            // Arrow length is the load in display units times m_PropertyParameter. Arrow tails sit
+            // Arrow length is the load in display units times m_DistributedScale. Arrow tails sit
             // at each node offset by the scaled load vector and point back to the node, and a line
             // joins the two tails.
-            double f = m_PropertyParameter / (kase.DistributedLoadType == DistributedLoadType.FDIS ? model.Units.GetUnitMultiplier(UNIT.SurficialForce) : model.Units.GetUnitMultiplier(UNIT.LinearForce));
+            double f = m_DistributedScale / (kase.DistributedLoadType == DistributedLoadType.FDIS ? model.Units.GetUnitMultiplier(UNIT.SurficialForce) : model.Units.GetUnitMultiplier(UNIT.LinearForce));
             string unitLabel = kase.DistributedLoadType == DistributedLoadType.FDIS ? model.Units.GetUnitLabel(UNIT.SurficialForce) : model.Units.GetUnitLabel(UNIT.LinearForce);
 
             foreach (Element e in model.Elements)
@@ -180,7 +180,7 @@ namespace Obdanix.MetaPiping.Load
                 Node node1 = e.Node1;
                 Node node2 = e.Node2;
 
-                _PrototypeParameter.DrawArrowOverlay(node1.Coor.X + d.Load.X * f,
+                _DrawController.DrawArrowOverlay(node1.Coor.X + d.Load.X * f,
                     node1.Coor.Y + d.Load.Y * f,
                     node1.Coor.Z + d.Load.Z * f,
 
@@ -190,14 +190,14 @@ namespace Obdanix.MetaPiping.Load
 
                     System.Drawing.Color.Chocolate, 3f, 0.25);
 
-                _PrototypeParameter.DrawArrowOverlay(node2.Coor.X + d.Load.X * f,
+                _DrawController.DrawArrowOverlay(node2.Coor.X + d.Load.X * f,
                     node2.Coor.Y + d.Load.Y * f,
                     node2.Coor.Z + d.Load.Z * f,
 
                     node2.Coor.X, node2.Coor.Y, node2.Coor.Z,
                     System.Drawing.Color.Chocolate, 3f, 0.25);
 
-                _PrototypeParameter.DrawMonoColorLineOverlay(node1.Coor.X + d.Load.X * f,
+                _DrawController.DrawMonoColorLineOverlay(node1.Coor.X + d.Load.X * f,
                     node1.Coor.Y + d.Load.Y * f,
                     node1.Coor.Z + d.Load.Z * f,
 
@@ -212,7 +212,7 @@ namespace Obdanix.MetaPiping.Load
                 if (!(d.Load.LengthSquared > 0))
                     continue;
 
-                _PrototypeParameter.DrawTextOverlay(0.5 * (node1.Coor.X + node2.Coor.X) + d.Load.X * f,
+                _DrawController.DrawTextOverlay(0.5 * (node1.Coor.X + node2.Coor.X) + d.Load.X * f,
                     0.5 * (node1.Coor.Y + node2.Coor.Y) + d.Load.Y * f,
                     0.5 * (node1.Coor.Z + node2.Coor.Z) + d.Load.Z * f,
                     Math.Round(d.Load.Length / (kase.DistributedLoadType == DistributedLoadType.FDIS ? model.Units.GetUnitMultiplier(UNIT.SurficialForce) : model.Units.GetUnitMultiplier(UNIT.LinearForce)), 3).ToString() + unitLabel, 10f, System.Drawing.Color.Chocolate, 10f, 10f);
@@ -221,12 +221,12 @@ namespace Obdanix.MetaPiping.Load
 
         private void PrintParameter()
         {
-            m_ComposerParameter.SetTitleDescription(string.Format(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(1060), _ListenerParameter.selectedList.Count));
+            m_StratificationPage.SetTitleDescription(string.Format(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(1060), _SelectionController.selectedList.Count));
 
             // This stores the found value and its line for use by CreateDistributed.
-            m_InterceptorParameter = QueryParameter<Element, Stratification>(_ListenerParameter.selectedList.Cast<Element>().ToList(), model.StaticCases[currentCase].Stratifications, out _ParserParameter, null);
+            m_SharedLoad = QueryParameter<Element, Stratification>(_SelectionController.selectedList.Cast<Element>().ToList(), model.StaticCases[currentCase].Stratifications, out _SharedLoadLine, null);
 
-            m_ComposerParameter.SetStratification((Stratification)m_InterceptorParameter);
+            m_StratificationPage.SetStratification((Stratification)m_SharedLoad);
         }
     }
 }

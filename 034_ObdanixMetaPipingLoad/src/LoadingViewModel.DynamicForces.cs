@@ -29,26 +29,26 @@ namespace Obdanix.MetaPiping.Load
                 return;
             }
 
-            // managerParameter holds the largest force or moment magnitude in user units. It is
+            // maxDynForce holds the largest force or moment magnitude in user units. It is
             // reset here because the loop below only ever raises it.
-            managerParameter = 0;
+            maxDynForce = 0;
 
             string mix0Parameter = StateIdentifierWorker.RunInterpreter(488) + model.Units.GetUnitLabel(UNIT.Force) + StateIdentifierWorker.RunInterpreter(492);
             string mix1Parameter = StateIdentifierWorker.RunInterpreter(488) + model.Units.GetUnitLabel(UNIT.Moment) + StateIdentifierWorker.RunInterpreter(492);
 
             // The grid is rebuilt from scratch on every call, so columns must be cleared before
             // they are added again.
-            _RecordParameter.ClearDataGrid();
+            _LoadingPage.ClearDataGrid();
 
-            _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(988), StateIdentifierWorker.RunInterpreter(992), 50, "");
-            _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(996) + mix0Parameter, StateIdentifierWorker.RunInterpreter(1000), 50, "");
-            _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1004) + mix0Parameter, StateIdentifierWorker.RunInterpreter(1008), 50, "");
-            _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1012) + mix0Parameter, StateIdentifierWorker.RunInterpreter(1016), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(988), StateIdentifierWorker.RunInterpreter(992), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(996) + mix0Parameter, StateIdentifierWorker.RunInterpreter(1000), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1004) + mix0Parameter, StateIdentifierWorker.RunInterpreter(1008), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1012) + mix0Parameter, StateIdentifierWorker.RunInterpreter(1016), 50, "");
             // The first three value columns take the force unit label and the last three take the
             // torque label. This order must match F1–F6 below.
-            _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1020) + mix1Parameter, StateIdentifierWorker.RunInterpreter(1024), 50, "");
-            _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1028) + mix1Parameter, StateIdentifierWorker.RunInterpreter(1032), 50, "");
-            _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1036) + mix1Parameter, StateIdentifierWorker.RunInterpreter(1040), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1020) + mix1Parameter, StateIdentifierWorker.RunInterpreter(1024), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1028) + mix1Parameter, StateIdentifierWorker.RunInterpreter(1032), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1036) + mix1Parameter, StateIdentifierWorker.RunInterpreter(1040), 50, "");
 
             // Each entry is one grid row that gathers all nodes whose loads match under
             // CompareInterpreter. Rows keep the order in which their first node is enumerated.
@@ -99,32 +99,32 @@ namespace Obdanix.MetaPiping.Load
                 item.F5 = item._InterpreterInterpreter.Moment.Y * torqueFactor;
                 item.F6 = item._InterpreterInterpreter.Moment.Z * torqueFactor;
 
-                _RecordParameter.dataGrid.Items.Add(item);
+                _LoadingPage.dataGrid.Items.Add(item);
 
                 // The largest of all force and moment magnitudes in user units. Forces and moments
                 // are compared on one scale even though their units differ.
-                managerParameter = Math.Max(managerParameter, item._InterpreterInterpreter.Force.Length * forceFactor);
-                managerParameter = Math.Max(managerParameter, item._InterpreterInterpreter.Moment.Length * torqueFactor);
+                maxDynForce = Math.Max(maxDynForce, item._InterpreterInterpreter.Force.Length * forceFactor);
+                maxDynForce = Math.Max(maxDynForce, item._InterpreterInterpreter.Moment.Length * torqueFactor);
             }
         }
         
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void CreateDynForce(DynamicNodeLoad aForce)
         {
-            // A load equivalent to m_InterceptorParameter is ignored, so no command is queued.
-            if (m_InterceptorParameter != null && aForce.IsEquivalent(m_InterceptorParameter))
+            // A load equivalent to m_SharedLoad is ignored, so no command is queued.
+            if (m_SharedLoad != null && aForce.IsEquivalent(m_SharedLoad))
             {
                 return;
             }
             
             // Line is set before the command is built, so the command receives the load with this
             // value already in place.
-            aForce.Line = _ParserParameter;
+            aForce.Line = _SharedLoadLine;
             
             // The load goes through the command controller rather than straight into NodeLoads,
             // which keeps the change undoable. It targets every selected node, and the cast fails
             // if the selection holds anything that is not a Node.
-            this.commandController.AddCommand(new GenericLoadCommand<Node, DynamicNodeLoad>(this.model, _ListenerParameter.selectedList.Cast<Core.Node>().ToList(), this.model.THFEvents[currentCase].NodeLoads, aForce));
+            this.commandController.AddCommand(new GenericLoadCommand<Node, DynamicNodeLoad>(this.model, _SelectionController.selectedList.Cast<Core.Node>().ToList(), this.model.THFEvents[currentCase].NodeLoads, aForce));
         }
         
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -132,7 +132,7 @@ namespace Obdanix.MetaPiping.Load
         {
             // Same command as CreateDynForce, but with null in place of a load and without the
             // equivalence check.
-            this.commandController.AddCommand(new GenericLoadCommand<Node, DynamicNodeLoad>(this.model, _ListenerParameter.selectedList.Cast<Core.Node>().ToList(), this.model.THFEvents[currentCase].NodeLoads, null));
+            this.commandController.AddCommand(new GenericLoadCommand<Node, DynamicNodeLoad>(this.model, _SelectionController.selectedList.Cast<Core.Node>().ToList(), this.model.THFEvents[currentCase].NodeLoads, null));
         }
         
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -143,43 +143,42 @@ namespace Obdanix.MetaPiping.Load
                 return;
             }
 
-            // This local shadows the field of the same name. It is a drawing scale, not the
-            // running maximum. Dividing by the unit multiplier makes arrow length follow the
-            // displayed value rather than the stored one.
-            double managerParameter = this.mappingParameter / this.model.Units.GetUnitMultiplier(UNIT.Force);
-            double schemaParameter = this.mappingParameter / this.model.Units.GetUnitMultiplier(UNIT.Moment);
-            Vector3D task_parameter = new Vector3D();
-            Vector3D strategyParameter = new Vector3D();
-            Point3D resource_range;
+            // These are drawing scales, not the running maximum. Dividing by the unit multiplier
+            // makes arrow length follow the displayed value rather than the stored one.
+            double forceScale = this.m_ForceScale / this.model.Units.GetUnitMultiplier(UNIT.Force);
+            double momentScale = this.m_ForceScale / this.model.Units.GetUnitMultiplier(UNIT.Moment);
+            Vector3D force = new Vector3D();
+            Vector3D moment = new Vector3D();
+            Point3D nodePosition;
             
             foreach (KeyValuePair<Core.Node, DynamicNodeLoad> pair in this.model.THFEvents[this.currentCase].NodeLoads)
             {
                 // Each arrow runs from an offset point back to the node, so the arrowhead sits on
                 // the node and the offset is the vector scaled by the factor above.
-                resource_range = pair.Key.Coor;
-                task_parameter = pair.Value.Force;
-                strategyParameter = pair.Value.Moment;
+                nodePosition = pair.Key.Coor;
+                force = pair.Value.Force;
+                moment = pair.Value.Moment;
 
                 // Arrows are drawn even for zero vectors, where both ends fall on the node. Only
                 // the labels below are guarded.
-                this._PrototypeParameter.DrawArrowOverlay(resource_range.X + task_parameter.X * managerParameter, resource_range.Y + task_parameter.Y * managerParameter, resource_range.Z + task_parameter.Z * managerParameter, resource_range.X, resource_range.Y, resource_range.Z, System.Drawing.Color.Chocolate, 3f, 0.25);
-                this._PrototypeParameter.DrawDoubleArrowOverlay(resource_range.X + strategyParameter.X * schemaParameter, resource_range.Y + strategyParameter.Y * schemaParameter, resource_range.Z + strategyParameter.Z * schemaParameter, resource_range.X, resource_range.Y, resource_range.Z, System.Drawing.Color.Chocolate, 3f, 0.25);
+                this._DrawController.DrawArrowOverlay(nodePosition.X + force.X * forceScale, nodePosition.Y + force.Y * forceScale, nodePosition.Z + force.Z * forceScale, nodePosition.X, nodePosition.Y, nodePosition.Z, System.Drawing.Color.Chocolate, 3f, 0.25);
+                this._DrawController.DrawDoubleArrowOverlay(nodePosition.X + moment.X * momentScale, nodePosition.Y + moment.Y * momentScale, nodePosition.Z + moment.Z * momentScale, nodePosition.X, nodePosition.Y, nodePosition.Z, System.Drawing.Color.Chocolate, 3f, 0.25);
 
                 // The label is placed at the far end of the arrow. It is skipped for a zero force,
                 // so that an empty "0" label is not stacked on the node.
-                if (task_parameter.LengthSquared > 0)
+                if (force.LengthSquared > 0)
                 {
                     // Rounded to three decimals in user units. For example, 1234.56789 shows as
                     // 1234.568 followed by the unit label.
-                    double procParameter = Math.Round(pair.Value.Force.Length / model.Units.GetUnitMultiplier(UNIT.Force), 3);
-                    this._PrototypeParameter.DrawTextOverlay(resource_range.X + task_parameter.X * managerParameter, resource_range.Y + task_parameter.Y * managerParameter, resource_range.Z + task_parameter.Z * managerParameter, procParameter.ToString() + this.model.Units.GetUnitLabel(UNIT.Force), 10f, System.Drawing.Color.Chocolate, 10f, 10f);
+                    double labelValue = Math.Round(pair.Value.Force.Length / model.Units.GetUnitMultiplier(UNIT.Force), 3);
+                    this._DrawController.DrawTextOverlay(nodePosition.X + force.X * forceScale, nodePosition.Y + force.Y * forceScale, nodePosition.Z + force.Z * forceScale, labelValue.ToString() + this.model.Units.GetUnitLabel(UNIT.Force), 10f, System.Drawing.Color.Chocolate, 10f, 10f);
                 }
 
                 // A moment label is placed the same way, using the torque scale and unit.
-                if (strategyParameter.LengthSquared > 0)
+                if (moment.LengthSquared > 0)
                 {
-                    double procParameter = Math.Round(pair.Value.Moment.Length / model.Units.GetUnitMultiplier(UNIT.Moment), 3);
-                    this._PrototypeParameter.DrawTextOverlay(resource_range.X + strategyParameter.X * schemaParameter, resource_range.Y + strategyParameter.Y * schemaParameter, resource_range.Z + strategyParameter.Z * schemaParameter, procParameter.ToString() + this.model.Units.GetUnitLabel(UNIT.Moment), 10f, System.Drawing.Color.Chocolate, 10f, 10f);
+                    double labelValue = Math.Round(pair.Value.Moment.Length / model.Units.GetUnitMultiplier(UNIT.Moment), 3);
+                    this._DrawController.DrawTextOverlay(nodePosition.X + moment.X * momentScale, nodePosition.Y + moment.Y * momentScale, nodePosition.Z + moment.Z * momentScale, labelValue.ToString() + this.model.Units.GetUnitLabel(UNIT.Moment), 10f, System.Drawing.Color.Chocolate, 10f, 10f);
                 }
             }
         }

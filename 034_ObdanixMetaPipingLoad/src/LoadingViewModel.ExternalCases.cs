@@ -21,7 +21,7 @@ namespace Obdanix.MetaPiping.Load
     {
         /// <summary>
         /// Rebuilds the reaction grid for the external case at currentCase and records the largest
-        /// force or moment magnitude, in display units, in _ImporterParameter. Does nothing when
+        /// force or moment magnitude, in display units, in _MaxExternalLoad. Does nothing when
         /// currentCase is -1.
         /// </summary>
         public void UpdateLoadingPageExternalCase()
@@ -39,20 +39,20 @@ namespace Obdanix.MetaPiping.Load
             {
                 // Reset before the loop so the maximum reflects only the rows of this case; it
                 // stays 0 when no link matches.
-                _ImporterParameter = 0;
+                _MaxExternalLoad = 0;
                 unitLabel = string.Concat("[", this.model.Units.GetUnitLabel(UNIT.Force), "]");
                 unitLabel2 = string.Concat("[", this.model.Units.GetUnitLabel(UNIT.Moment), "]");
 
                 // Columns are rebuilt on every call so their headers follow the current unit
                 // labels.
-                _RecordParameter.ClearDataGrid();
-                _RecordParameter.AddColumn("ID", "ID", 50, "");
-                _RecordParameter.AddColumn(string.Concat("Fx", unitLabel), "Fx", 50, "{0:n2}");
-                _RecordParameter.AddColumn(string.Concat("Fy", unitLabel), "Fy", 50, "{0:n2}");
-                _RecordParameter.AddColumn(string.Concat("Fz", unitLabel), "Fz", 50, "{0:n2}");
-                _RecordParameter.AddColumn(string.Concat("Mx", unitLabel2), "Mx", 50, "{0:n2}");
-                _RecordParameter.AddColumn(string.Concat("My", unitLabel2), "My", 50, "{0:n2}");
-                _RecordParameter.AddColumn(string.Concat("Mz", unitLabel2), "Mz", 50, "{0:n2}");
+                _LoadingPage.ClearDataGrid();
+                _LoadingPage.AddColumn("ID", "ID", 50, "");
+                _LoadingPage.AddColumn(string.Concat("Fx", unitLabel), "Fx", 50, "{0:n2}");
+                _LoadingPage.AddColumn(string.Concat("Fy", unitLabel), "Fy", 50, "{0:n2}");
+                _LoadingPage.AddColumn(string.Concat("Fz", unitLabel), "Fz", 50, "{0:n2}");
+                _LoadingPage.AddColumn(string.Concat("Mx", unitLabel2), "Mx", 50, "{0:n2}");
+                _LoadingPage.AddColumn(string.Concat("My", unitLabel2), "My", 50, "{0:n2}");
+                _LoadingPage.AddColumn(string.Concat("Mz", unitLabel2), "Mz", 50, "{0:n2}");
 
                 resultsReaction = new List<ModelParameter<Node, NodeLoad>>();
 
@@ -118,20 +118,20 @@ namespace Obdanix.MetaPiping.Load
                     i.F5 = (i._InterpreterInterpreter.Moment.Y * num2);
                     i.F6 = (i._InterpreterInterpreter.Moment.Z * num2);
 
-                    _RecordParameter.dataGrid.Items.Add(i);
+                    _LoadingPage.dataGrid.Items.Add(i);
 
                     // Forces and moments share one maximum, so the larger of the two magnitudes
                     // wins.
-                    _ImporterParameter = Math.Max(_ImporterParameter, i._InterpreterInterpreter.Force.Length * num1);
+                    _MaxExternalLoad = Math.Max(_MaxExternalLoad, i._InterpreterInterpreter.Force.Length * num1);
 
-                    _ImporterParameter = Math.Max(_ImporterParameter, i._InterpreterInterpreter.Moment.Length * num2);
+                    _MaxExternalLoad = Math.Max(_MaxExternalLoad, i._InterpreterInterpreter.Moment.Length * num2);
                 }
             }
         }
 
         /// <summary>
         /// Draws a force arrow and a moment double arrow per grid row, each ending at its node,
-        /// with the tail offset by the row's values scaled by mappingParameter.
+        /// with the tail offset by the row's values scaled by m_ForceScale.
         /// </summary>
         private void FillParameter()
         {
@@ -141,15 +141,15 @@ namespace Obdanix.MetaPiping.Load
             else if (currentCase > (this.model.ExternalCases.Count - 1)) { }
             else
             {
-                foreach (object item in this._RecordParameter.dataGrid.Items)
+                foreach (object item in this._LoadingPage.dataGrid.Items)
                 {
                     ModelParameter<Node, NodeLoad> i = item as ModelParameter<Node, NodeLoad>;
                     if (i != null)
                     {
                         Node node = i.m_GlobalInterpreter[0];
 
-                        this._PrototypeParameter.DrawArrowOverlay(node.Coor.X + i.F1 * this.mappingParameter, node.Coor.Y + i.F2 * this.mappingParameter, node.Coor.Z + i.F3 * this.mappingParameter, node.Coor.X, node.Coor.Y, node.Coor.Z, System.Drawing.Color.Chocolate, 3f, 0.25);
-                        this._PrototypeParameter.DrawDoubleArrowOverlay(node.Coor.X + i.F4 * this.mappingParameter, node.Coor.Y + i.F5 * this.mappingParameter, node.Coor.Z + i.F6 * this.mappingParameter, node.Coor.X, node.Coor.Y, node.Coor.Z, System.Drawing.Color.Chocolate, 3f, 0.25);
+                        this._DrawController.DrawArrowOverlay(node.Coor.X + i.F1 * this.m_ForceScale, node.Coor.Y + i.F2 * this.m_ForceScale, node.Coor.Z + i.F3 * this.m_ForceScale, node.Coor.X, node.Coor.Y, node.Coor.Z, System.Drawing.Color.Chocolate, 3f, 0.25);
+                        this._DrawController.DrawDoubleArrowOverlay(node.Coor.X + i.F4 * this.m_ForceScale, node.Coor.Y + i.F5 * this.m_ForceScale, node.Coor.Z + i.F6 * this.m_ForceScale, node.Coor.X, node.Coor.Y, node.Coor.Z, System.Drawing.Color.Chocolate, 3f, 0.25);
 
                         // F1 to F6 already hold display units.
                         Vector3D force = new Vector3D(i.F1, i.F2, i.F3);
@@ -161,12 +161,12 @@ namespace Obdanix.MetaPiping.Load
                             // The label divides by the unit multiplier again on top of the
                             // conversion done when the grid was filled, and rounds to three
                             // decimals.
-                            this._PrototypeParameter.DrawTextOverlay(node.Coor.X + i.F1 * this.mappingParameter, node.Coor.Y + i.F2 * this.mappingParameter, node.Coor.Z + i.F3 * this.mappingParameter, Math.Round(force.Length / this.model.Units.GetUnitMultiplier(UNIT.Force), 3).ToString() + this.model.Units.GetUnitLabel(UNIT.Force), 10f, System.Drawing.Color.Chocolate, 10f, 10f);
+                            this._DrawController.DrawTextOverlay(node.Coor.X + i.F1 * this.m_ForceScale, node.Coor.Y + i.F2 * this.m_ForceScale, node.Coor.Z + i.F3 * this.m_ForceScale, Math.Round(force.Length / this.model.Units.GetUnitMultiplier(UNIT.Force), 3).ToString() + this.model.Units.GetUnitLabel(UNIT.Force), 10f, System.Drawing.Color.Chocolate, 10f, 10f);
                         }
 
                         if (moment.LengthSquared > 0)
                         {
-                            this._PrototypeParameter.DrawTextOverlay(node.Coor.X + i.F4 * this.mappingParameter, node.Coor.Y + i.F5 * this.mappingParameter, node.Coor.Z + i.F6 * this.mappingParameter, Math.Round(moment.Length / this.model.Units.GetUnitMultiplier(UNIT.Moment), 3).ToString() + this.model.Units.GetUnitLabel(UNIT.Moment), 10f, System.Drawing.Color.Chocolate, 10f, 10f);
+                            this._DrawController.DrawTextOverlay(node.Coor.X + i.F4 * this.m_ForceScale, node.Coor.Y + i.F5 * this.m_ForceScale, node.Coor.Z + i.F6 * this.m_ForceScale, Math.Round(moment.Length / this.model.Units.GetUnitMultiplier(UNIT.Moment), 3).ToString() + this.model.Units.GetUnitLabel(UNIT.Moment), 10f, System.Drawing.Color.Chocolate, 10f, 10f);
                         }
                     }
                 }
@@ -178,9 +178,9 @@ namespace Obdanix.MetaPiping.Load
         /// </summary>
         private void DisableParameter()
         {
-            _ParamParameter.SetTitleDescription(string.Format("Restraints:{0}", _ListenerParameter.selectedList.Count));
-            m_InterceptorParameter = QueryParameter<Node, DynamicNodeLoad>(_ListenerParameter.selectedList.Cast<Node>().ToList(), model.THFEvents[currentCase].NodeLoads, out _ParserParameter, null);
-            _ParamParameter.SetForce((DynamicNodeLoad)m_InterceptorParameter);
+            _DynForcePage.SetTitleDescription(string.Format("Restraints:{0}", _SelectionController.selectedList.Count));
+            m_SharedLoad = QueryParameter<Node, DynamicNodeLoad>(_SelectionController.selectedList.Cast<Node>().ToList(), model.THFEvents[currentCase].NodeLoads, out _SharedLoadLine, null);
+            _DynForcePage.SetForce((DynamicNodeLoad)m_SharedLoad);
         }
     }
 }

@@ -68,15 +68,15 @@ namespace Obdanix.MetaPiping.Load
 
         void EnableParameter()
         {
-            m_AuthenticationParameter.SetTitleDescription(String.Format(
-                            Workers.StateIdentifierWorker.RunInterpreter(984), _ListenerParameter.selectedList.Count));
+            m_ForcePage.SetTitleDescription(String.Format(
+                            Workers.StateIdentifierWorker.RunInterpreter(984), _SelectionController.selectedList.Count));
             // The common load of the selection feeds the editor and the local flag;
-            // _ParserParameter gets the line that CreateForce later copies onto a new load.
-            m_InterceptorParameter = QueryParameter<Node, NodeLoad>(_ListenerParameter.selectedList.Cast<Node>().ToList(), model.StaticCases[currentCase].NodeLoads, out _ParserParameter);
-            m_AuthenticationParameter.SetForce((NodeLoad)m_InterceptorParameter);
-            _DescriptorParameter = m_InterceptorParameter != null && ((NodeLoad)m_InterceptorParameter).Local;
+            // _SharedLoadLine gets the line that CreateForce later copies onto a new load.
+            m_SharedLoad = QueryParameter<Node, NodeLoad>(_SelectionController.selectedList.Cast<Node>().ToList(), model.StaticCases[currentCase].NodeLoads, out _SharedLoadLine);
+            m_ForcePage.SetForce((NodeLoad)m_SharedLoad);
+            _LocalForce = m_SharedLoad != null && ((NodeLoad)m_SharedLoad).Local;
             // Local axes can be chosen only when every selected node has a DLCS entry.
-            m_AuthenticationParameter.LO.IsEnabled = DefineParameter();
+            m_ForcePage.LO.IsEnabled = DefineParameter();
         }
 
         public void UpdateLoadingPageForce()
@@ -86,20 +86,20 @@ namespace Obdanix.MetaPiping.Load
             List<ModelParameter<Node, NodeLoad>>
                     result = new List<ModelParameter<Node, NodeLoad>>();
 
-            eventParameter = 0;
+            maxForce = 0;
             title = Workers.StateIdentifierWorker.RunInterpreter(488) +
                     model.Units.GetUnitLabel(UNIT.Force) + Workers.StateIdentifierWorker.RunInterpreter(492);
             title2 = Workers.StateIdentifierWorker.RunInterpreter(488) +
                     model.Units.GetUnitLabel(UNIT.Moment) + Workers.StateIdentifierWorker.RunInterpreter(492);
-            _RecordParameter.ClearDataGrid();
-            _RecordParameter.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(988), Workers.StateIdentifierWorker.RunInterpreter(992), 50);
-            _RecordParameter.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(996) + title, Workers.StateIdentifierWorker.RunInterpreter(1000), 50);
-            _RecordParameter.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1004) + title, Workers.StateIdentifierWorker.RunInterpreter(1008), 50);
-            _RecordParameter.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1012) + title, Workers.StateIdentifierWorker.RunInterpreter(1016), 50);
-            _RecordParameter.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1020) + title2, Workers.StateIdentifierWorker.RunInterpreter(1024), 50);
-            _RecordParameter.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1028) + title2, Workers.StateIdentifierWorker.RunInterpreter(1032), 50);
-            _RecordParameter.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1036) + title2, Workers.StateIdentifierWorker.RunInterpreter(1040), 50);
-            _RecordParameter.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1044), Workers.StateIdentifierWorker.RunInterpreter(1048), 50);
+            _LoadingPage.ClearDataGrid();
+            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(988), Workers.StateIdentifierWorker.RunInterpreter(992), 50);
+            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(996) + title, Workers.StateIdentifierWorker.RunInterpreter(1000), 50);
+            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1004) + title, Workers.StateIdentifierWorker.RunInterpreter(1008), 50);
+            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1012) + title, Workers.StateIdentifierWorker.RunInterpreter(1016), 50);
+            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1020) + title2, Workers.StateIdentifierWorker.RunInterpreter(1024), 50);
+            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1028) + title2, Workers.StateIdentifierWorker.RunInterpreter(1032), 50);
+            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1036) + title2, Workers.StateIdentifierWorker.RunInterpreter(1040), 50);
+            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1044), Workers.StateIdentifierWorker.RunInterpreter(1048), 50);
 
             // Nodes are grouped by load instance, not by equivalence, so equal but separate loads
             // make separate rows.
@@ -135,12 +135,12 @@ namespace Obdanix.MetaPiping.Load
                 res.F4 = res._InterpreterInterpreter.Moment.X * momentScale;
                 res.F5 = res._InterpreterInterpreter.Moment.Y * momentScale;
                 res.F6 = res._InterpreterInterpreter.Moment.Z * momentScale;
-                _RecordParameter.dataGrid.Items.Add(res);
-                // eventParameter ends as the largest force or moment magnitude in display units,
+                _LoadingPage.dataGrid.Items.Add(res);
+                // maxForce ends as the largest force or moment magnitude in display units,
                 // and stays 0 when the case has no loads.
-                eventParameter = Math.Max(eventParameter,
+                maxForce = Math.Max(maxForce,
                         res._InterpreterInterpreter.Force.Length * forceScale);
-                eventParameter = Math.Max(eventParameter,
+                maxForce = Math.Max(maxForce,
                         res._InterpreterInterpreter.Moment.Length * momentScale);
             }
         }
@@ -149,14 +149,14 @@ namespace Obdanix.MetaPiping.Load
         {
             // An equivalent load changes nothing, so no command is added and the undo stack is not
             // filled with no-op entries.
-            if (m_InterceptorParameter != null && aForce.IsEquivalent(m_InterceptorParameter))
+            if (m_SharedLoad != null && aForce.IsEquivalent(m_SharedLoad))
                 return;
             // The new load takes the line of the current common load, or -1 when the selection had
             // none of its own.
-            aForce.Line = _ParserParameter;
+            aForce.Line = _SharedLoadLine;
             commandController.AddCommand(new GenericLoadCommand<Node, NodeLoad>(
                     model,
-                    _ListenerParameter.selectedList.Cast<Node>().ToList(),
+                    _SelectionController.selectedList.Cast<Node>().ToList(),
                     model.StaticCases[currentCase].NodeLoads,
                     aForce));
         }
@@ -167,7 +167,7 @@ namespace Obdanix.MetaPiping.Load
             // case.
             commandController.AddCommand(new GenericLoadCommand<Node, NodeLoad>(
                     model,
-                    _ListenerParameter.selectedList.Cast<Node>().ToList(),
+                    _SelectionController.selectedList.Cast<Node>().ToList(),
                     model.StaticCases[currentCase].NodeLoads,
                     null));
         }
@@ -176,17 +176,17 @@ namespace Obdanix.MetaPiping.Load
         {
             // Only the on-screen flag and the drawing change here; the stored load stays as it is
             // until a new one is applied.
-            _DescriptorParameter = !_DescriptorParameter;
-            _PrototypeParameter.InvalidateScene(false);
+            _LocalForce = !_LocalForce;
+            _DrawController.InvalidateScene(false);
         }
 
         void GetParameter()
         {
             Vector3D X = new Vector3D(), Y = new Vector3D(), Z = new Vector3D();
-            // mappingParameter sets the arrow length in scene units for each display unit of force
+            // m_ForceScale sets the arrow length in scene units for each display unit of force
             // or moment.
-            double forceScale = mappingParameter / model.Units.GetUnitMultiplier(UNIT.Force);
-            double momentScale = mappingParameter / model.Units.GetUnitMultiplier(UNIT.Moment);
+            double forceScale = m_ForceScale / model.Units.GetUnitMultiplier(UNIT.Force);
+            double momentScale = m_ForceScale / model.Units.GetUnitMultiplier(UNIT.Moment);
 
             foreach (var c in model.StaticCases[currentCase].NodeLoads)
             {
@@ -203,12 +203,12 @@ namespace Obdanix.MetaPiping.Load
                 }
 
                 // The arrow runs from the scaled tip to the node, so its head rests on the node.
-                _PrototypeParameter.DrawArrowOverlay(
+                _DrawController.DrawArrowOverlay(
                         surface.Coor.X + f.X * forceScale, surface.Coor.Y + f.Y * forceScale,
                         surface.Coor.Z + f.Z * forceScale, surface.Coor.X, surface.Coor.Y,
                         surface.Coor.Z,
                         Color.Chocolate, 3.0f, 0.25);
-                _PrototypeParameter.DrawDoubleArrowOverlay(
+                _DrawController.DrawDoubleArrowOverlay(
                         surface.Coor.X + m.X * momentScale,
                         surface.Coor.Y + m.Y * momentScale,
                         surface.Coor.Z + m.Z * momentScale,
@@ -218,7 +218,7 @@ namespace Obdanix.MetaPiping.Load
                 // Labels are skipped for zero vectors; the shown value is the magnitude in display
                 // units rounded to 3 places, which does not change with the local rotation.
                 if (f.LengthSquared > 0)
-                    _PrototypeParameter.DrawTextOverlay(surface.Coor.X + f.X * forceScale,
+                    _DrawController.DrawTextOverlay(surface.Coor.X + f.X * forceScale,
                             surface.Coor.Y + f.Y * forceScale, surface.Coor.Z + f.Z * forceScale,
                             Math.Round(c.Value.Force.Length / model.Units.GetUnitMultiplier(UNIT.Force),
                                     3) +
@@ -226,7 +226,7 @@ namespace Obdanix.MetaPiping.Load
                             10, Color.Chocolate, 10, 10);
 
                 if (m.LengthSquared > 0)
-                    _PrototypeParameter.DrawTextOverlay(
+                    _DrawController.DrawTextOverlay(
                             surface.Coor.X + m.X * momentScale,
                             surface.Coor.Y + m.Y * momentScale,
                             surface.Coor.Z + m.Z * momentScale,
@@ -236,16 +236,16 @@ namespace Obdanix.MetaPiping.Load
             }
 
             // Local axes are drawn only while a common load is being edited in local mode.
-            if (m_InterceptorParameter is null || !_DescriptorParameter)
+            if (m_SharedLoad is null || !_LocalForce)
                 return;
 
             Vector3D head = new Vector3D(), tail = new Vector3D(), body = new Vector3D();
-            foreach (var nd in _ListenerParameter.selectedList.Cast<Node>().ToList())
+            foreach (var nd in _SelectionController.selectedList.Cast<Node>().ToList())
             {
                 // Nodes without a DLCS entry get no axes.
                 if (model.DLCSs.Find(dlcs => dlcs.NodeAt == nd) is null) continue;
                 model.GetLocalAxesAtNode(nd, out head, out tail, out body);
-                _PrototypeParameter.DrawAxisFromPoint(nd.Coor.X, nd.Coor.Y, nd.Coor.Z,
+                _DrawController.DrawAxisFromPoint(nd.Coor.X, nd.Coor.Y, nd.Coor.Z,
                         head.X, head.Y, head.Z,
                         tail.X, tail.Y, tail.Z,
                         body.X, body.Y, body.Z);
@@ -257,7 +257,7 @@ namespace Obdanix.MetaPiping.Load
         /// </summary>
         bool DefineParameter()
         {
-            foreach (var node in _ListenerParameter.selectedList.Cast<Node>().ToList())
+            foreach (var node in _SelectionController.selectedList.Cast<Node>().ToList())
             {
                 if (model.DLCSs.Find(dlcs => dlcs.NodeAt == node) is null)
                     return false;

@@ -42,7 +42,7 @@ namespace Obdanix.MetaPiping.Load
                     // before the command is added.
                     StaticCase editcase0 = (StaticCase)loadcase0.ShallowClone();
 
-                    StaticCaseDefinition dialog0 = new StaticCaseDefinition(this.exporterParameter, this.model, editcase0, _RepositoryParameter);
+                    StaticCaseDefinition dialog0 = new StaticCaseDefinition(this.m_Application, this.model, editcase0, _CurrentModule);
                     dialog0.ShowDialog();
                     // Only an explicit false returns; a DialogResult left null by the dialog falls
                     // through and the edit is still recorded.
@@ -57,7 +57,7 @@ namespace Obdanix.MetaPiping.Load
                     // applied.
                     RSpectrum editcase1 = (RSpectrum)loadcase1.DeepClone();
 
-                    SpectraDefinition dialog1 = new SpectraDefinition(this.exporterParameter, this.model, editcase1, _GetterParameter, _RepositoryParameter);
+                    SpectraDefinition dialog1 = new SpectraDefinition(this.m_Application, this.model, editcase1, _SpecController, _CurrentModule);
                     dialog1.ShowDialog();
                     if (dialog1.DialogResult == false) { return; }
 
@@ -67,7 +67,7 @@ namespace Obdanix.MetaPiping.Load
                     RPrimCase loadcase2 = this.model.RPrimCases[this.currentCase];
                     RPrimCase editcase2 = (RPrimCase)loadcase2.ShallowClone();
 
-                    RPrimaryDefinition dialog2 = new RPrimaryDefinition(this.exporterParameter, this.model, editcase2, _RepositoryParameter);
+                    RPrimaryDefinition dialog2 = new RPrimaryDefinition(this.m_Application, this.model, editcase2, _CurrentModule);
                     dialog2.ShowDialog();
                     if (dialog2.DialogResult == false) { return; }
 
@@ -77,7 +77,7 @@ namespace Obdanix.MetaPiping.Load
                     RSecCase loadcase3 = this.model.RSecCases[this.currentCase];
                     RSecCase editcase3 = (RSecCase)loadcase3.ShallowClone();
 
-                    RSecondaryDefinition dialog3 = new RSecondaryDefinition(this.exporterParameter, this.model, editcase3, _RepositoryParameter);
+                    RSecondaryDefinition dialog3 = new RSecondaryDefinition(this.m_Application, this.model, editcase3, _CurrentModule);
                     dialog3.ShowDialog();
                     if (dialog3.DialogResult == false) { return; }
 
@@ -87,7 +87,7 @@ namespace Obdanix.MetaPiping.Load
                     THFCase loadcase4 = this.model.THFCases[this.currentCase];
                     THFCase editcase4 = (THFCase)loadcase4.ShallowClone();
 
-                    THForceDefinition dialog4 = new THForceDefinition(this.exporterParameter, this.model, editcase4, _RepositoryParameter);
+                    THForceDefinition dialog4 = new THForceDefinition(this.m_Application, this.model, editcase4, _CurrentModule);
                     dialog4.ShowDialog();
                     if (dialog4.DialogResult == false) { return; }
 
@@ -100,7 +100,7 @@ namespace Obdanix.MetaPiping.Load
 
                     // For a combination, its own index is passed, while a stress case and a new
                     // combination both pass CombiCases.Count.
-                    CombinationDefinition dialog5 = new CombinationDefinition(this.exporterParameter, this.model, editcase5, this.currentCase, _RepositoryParameter);
+                    CombinationDefinition dialog5 = new CombinationDefinition(this.m_Application, this.model, editcase5, this.currentCase, _CurrentModule);
                     dialog5.ShowDialog();
                     if (dialog5.DialogResult == false) { return; }
 
@@ -112,7 +112,7 @@ namespace Obdanix.MetaPiping.Load
 
                     // A stress case is edited in the combination dialog, with the number of
                     // existing combinations passed where a combination edit passes its own index.
-                    CombinationDefinition dialog6 = new CombinationDefinition(this.exporterParameter, this.model, editcase6, this.model.CombiCases.Count, _RepositoryParameter);
+                    CombinationDefinition dialog6 = new CombinationDefinition(this.m_Application, this.model, editcase6, this.model.CombiCases.Count, _CurrentModule);
                     dialog6.ShowDialog();
                     if (dialog6.DialogResult == false) { return; }
 
@@ -122,7 +122,7 @@ namespace Obdanix.MetaPiping.Load
                     ThermalCase loadcase7 = this.model.ThermalCases[this.currentCase];
                     ThermalCase editcase7 = (ThermalCase)loadcase7.ShallowClone();
 
-                    ThermalCaseDefinition dialog7 = new ThermalCaseDefinition(this.exporterParameter, this.model, editcase7);
+                    ThermalCaseDefinition dialog7 = new ThermalCaseDefinition(this.m_Application, this.model, editcase7);
                     dialog7.ShowDialog();
                     if (dialog7.DialogResult == false) { return; }
 
@@ -132,7 +132,7 @@ namespace Obdanix.MetaPiping.Load
                     LoadSet loadcase8 = this.model.LoadSets[this.currentCase];
                     LoadSet editcase8 = (LoadSet)loadcase8.ShallowClone();
 
-                    LoadSetDefinition dialog8 = new LoadSetDefinition(this.exporterParameter, this.model, editcase8);
+                    LoadSetDefinition dialog8 = new LoadSetDefinition(this.m_Application, this.model, editcase8);
                     dialog8.ShowDialog();
                     if (dialog8.DialogResult == false) { return; }
 
@@ -142,7 +142,7 @@ namespace Obdanix.MetaPiping.Load
                     ExternalCase loadcase9 = this.model.ExternalCases[this.currentCase];
                     ExternalCase editcase9 = (ExternalCase)loadcase9.ShallowClone();
 
-                    ExternalCaseDefinition dialog9 = new ExternalCaseDefinition(this.exporterParameter, this.model, editcase9);
+                    ExternalCaseDefinition dialog9 = new ExternalCaseDefinition(this.m_Application, this.model, editcase9);
                     dialog9.ShowDialog();
                     if (dialog9.DialogResult == false) { return; }
 
@@ -152,7 +152,7 @@ namespace Obdanix.MetaPiping.Load
                     THFEvent loadcase10 = this.model.THFEvents[this.currentCase];
                     THFEvent editcase10 = (THFEvent)loadcase10.DeepClone();
 
-                    THFEventDefinition dialog10 = new THFEventDefinition(this.exporterParameter, this.model, editcase10, _RepositoryParameter);
+                    THFEventDefinition dialog10 = new THFEventDefinition(this.m_Application, this.model, editcase10, _CurrentModule);
                     dialog10.ShowDialog();
                     if (dialog10.DialogResult == false) { return; }
 
@@ -177,12 +177,12 @@ namespace Obdanix.MetaPiping.Load
                     // In the InterPT_LTM module, a new static case starts as an LTMLive case with
                     // weight included and equation '2'. In every other module it starts as a
                     // General case with no weight and equation '1'.
-                    if (_RepositoryParameter == ObdanixModule.InterPT_LTM)
+                    if (_CurrentModule == ObdanixModule.InterPT_LTM)
                         staticCase.Category = LoadCategory.LTMLive;
                     else
                         staticCase.Category = LoadCategory.UserDefined;
 
-                    if (_RepositoryParameter == ObdanixModule.InterPT_LTM)
+                    if (_CurrentModule == ObdanixModule.InterPT_LTM)
                     {
                         staticCase.Weight = WeightOption.Operating;
                         staticCase.Equation = '2';
@@ -193,7 +193,7 @@ namespace Obdanix.MetaPiping.Load
                         staticCase.Equation = '1';
                     }
 
-                    StaticCaseDefinition dialog0 = new StaticCaseDefinition(this.exporterParameter, this.model, staticCase, _RepositoryParameter);
+                    StaticCaseDefinition dialog0 = new StaticCaseDefinition(this.m_Application, this.model, staticCase, _CurrentModule);
                     dialog0.ShowDialog();
                     if (dialog0.DialogResult == false) { return; }
 
@@ -201,7 +201,7 @@ namespace Obdanix.MetaPiping.Load
                     break;
                 case 1:    // Spectrum
                     RSpectrum spectraCase = new RSpectrum(-1);
-                    SpectraDefinition dialog1 = new SpectraDefinition(this.exporterParameter, this.model, spectraCase, _GetterParameter, _RepositoryParameter);
+                    SpectraDefinition dialog1 = new SpectraDefinition(this.m_Application, this.model, spectraCase, _SpecController, _CurrentModule);
                     dialog1.ShowDialog();
                     if (dialog1.DialogResult == false) { return; }
 
@@ -219,7 +219,7 @@ namespace Obdanix.MetaPiping.Load
                         RigidCorrection = RigidCorrection.None,
                     FX = 1.0, FY = 1.0, FZ = 1.0};
 
-                    RPrimaryDefinition dialog2 = new RPrimaryDefinition(this.exporterParameter, this.model, readResponseCase, _RepositoryParameter);
+                    RPrimaryDefinition dialog2 = new RPrimaryDefinition(this.m_Application, this.model, readResponseCase, _CurrentModule);
                     dialog2.ShowDialog();
                     if (dialog2.DialogResult == false) { return; }
 
@@ -232,7 +232,7 @@ namespace Obdanix.MetaPiping.Load
                         SecondaryCombination = SecondaryCombination.Absolute,
                     IsSecondary = true, FX = 1.0, FY = 1.0, FZ = 1.0};
 
-                    RSecondaryDefinition dialog3 = new RSecondaryDefinition(this.exporterParameter, this.model, readResponseCase3, _RepositoryParameter);
+                    RSecondaryDefinition dialog3 = new RSecondaryDefinition(this.m_Application, this.model, readResponseCase3, _CurrentModule);
                     dialog3.ShowDialog();
                     if (dialog3.DialogResult == false) { return; }
 
@@ -242,7 +242,7 @@ namespace Obdanix.MetaPiping.Load
                     // A new time-history force case starts with rigid correction switched on.
                     THFCase thfCase4 = new THFCase(-1, 0, "", '1'){ RigidCorrection = true};
 
-                    THForceDefinition dialog4 = new THForceDefinition(this.exporterParameter, this.model, thfCase4, _RepositoryParameter);
+                    THForceDefinition dialog4 = new THForceDefinition(this.m_Application, this.model, thfCase4, _CurrentModule);
                     dialog4.ShowDialog();
                     if (dialog4.DialogResult == false) { return; }
                     this.commandController.AddCommand(new NewLoadcaseCommand<THFCase>(this.model, thfCase4, this.model.THFCases, aPosition));
@@ -252,7 +252,7 @@ namespace Obdanix.MetaPiping.Load
 
                     // CombiCases.Count is taken before the new combination is added, so it equals
                     // the index the case would take if appended at the end.
-                    CombinationDefinition dialog5 = new CombinationDefinition(this.exporterParameter, this.model, CombiCase, this.model.CombiCases.Count, _RepositoryParameter);
+                    CombinationDefinition dialog5 = new CombinationDefinition(this.m_Application, this.model, CombiCase, this.model.CombiCases.Count, _CurrentModule);
                     dialog5.ShowDialog();
                     if (dialog5.DialogResult == false) { return; }
 
@@ -267,7 +267,7 @@ namespace Obdanix.MetaPiping.Load
 
                     // Stress cases reuse the combination dialog and receive the current number of
                     // combinations.
-                    CombinationDefinition dialog6 = new CombinationDefinition(this.exporterParameter, this.model, stressCase6, this.model.CombiCases.Count, _RepositoryParameter);
+                    CombinationDefinition dialog6 = new CombinationDefinition(this.m_Application, this.model, stressCase6, this.model.CombiCases.Count, _CurrentModule);
                     dialog6.ShowDialog();
                     if (dialog6.DialogResult == false) { return; }
 
@@ -278,7 +278,7 @@ namespace Obdanix.MetaPiping.Load
                     // cases get the same defaults in every module.
                     ThermalCase thermalCase = new ThermalCase(-1, 0, "");
 
-                    ThermalCaseDefinition dialog7 = new ThermalCaseDefinition(this.exporterParameter, this.model, thermalCase);
+                    ThermalCaseDefinition dialog7 = new ThermalCaseDefinition(this.m_Application, this.model, thermalCase);
                     dialog7.ShowDialog();
                     if (dialog7.DialogResult == false) { return; }
 
@@ -287,7 +287,7 @@ namespace Obdanix.MetaPiping.Load
                 case 8:    // LDX
                     LoadSet loadset = new LoadSet();
 
-                    LoadSetDefinition dialog8 = new LoadSetDefinition(this.exporterParameter, this.model, loadset);
+                    LoadSetDefinition dialog8 = new LoadSetDefinition(this.m_Application, this.model, loadset);
                     dialog8.ShowDialog();
                     if (dialog8.DialogResult == false) { return; }
 
@@ -295,7 +295,7 @@ namespace Obdanix.MetaPiping.Load
                     break;
                 case 9:    // External Loads.
                     ExternalCase externalCase = new ExternalCase();
-                    ExternalCaseDefinition dialog9 = new ExternalCaseDefinition(this.exporterParameter, this.model, externalCase);
+                    ExternalCaseDefinition dialog9 = new ExternalCaseDefinition(this.m_Application, this.model, externalCase);
                     dialog9.ShowDialog();
                     if (dialog9.DialogResult == false) { return; }
 
@@ -304,7 +304,7 @@ namespace Obdanix.MetaPiping.Load
                 case 10:    //THF EVENT
                     THFEvent thfEvent = new THFEvent();
 
-                    THFEventDefinition dialog10 = new THFEventDefinition(this.exporterParameter, this.model, thfEvent, _RepositoryParameter);
+                    THFEventDefinition dialog10 = new THFEventDefinition(this.m_Application, this.model, thfEvent, _CurrentModule);
 
                     dialog10.ShowDialog();
                     if (dialog10.DialogResult == false) { return; }

@@ -18,24 +18,24 @@ namespace Obdanix.MetaPiping.Load
         /// <param name="category">Kategorie der neuen Lastfallinstanzen</param>
         public void SetLoadcaseCategory(int category)
         {
-            // Resetting valParameter to -1 marks that no detail page is open, so
+            // Resetting currentLoadComponent to -1 marks that no detail page is open, so
             // UpdateViewAfterCommand stops refreshing pages of the previous category.
             currentCategory = category;
-            valParameter = -1;
+            currentLoadComponent = -1;
 
             // The old selection, highlighting and detail record are cleared before the list is
             // refilled, so nothing from the previous category stays visible.
-            _RecordParameter.Visibility = Visibility.Hidden;
-            _PrototypeParameter.UncolorList();
+            _LoadingPage.Visibility = Visibility.Hidden;
+            _DrawController.UncolorList();
             UnselectList();
             SetSelectionType(SelectionType.NONE);
             // The index is set to -1 before the items are cleared, so the selector does not point
             // at an entry that is being removed.
-            _AttrParameter.cbLoadcases.SelectedIndex = -1;
+            _LoadcaseRibbonPage.cbLoadcases.SelectedIndex = -1;
             SelectLoadcase(-1);
 
             //combobox füllen, alle löschen
-            _AttrParameter.cbLoadcases.Items.Clear();
+            _LoadcaseRibbonPage.cbLoadcases.Items.Clear();
 
             // Category numbers have to match those in UpdateViewAfterCommand. An unknown category
             // leaves the selector empty.
@@ -45,7 +45,7 @@ namespace Obdanix.MetaPiping.Load
                     {
                         foreach (StaticCase sc in model.StaticCases)
                         {
-                            _AttrParameter.cbLoadcases.Items.Add(sc.Number + StateIdentifierWorker.RunInterpreter(976) + sc.Title);
+                            _LoadcaseRibbonPage.cbLoadcases.Items.Add(sc.Number + StateIdentifierWorker.RunInterpreter(976) + sc.Title);
                         }
 
                         break;
@@ -54,7 +54,7 @@ namespace Obdanix.MetaPiping.Load
                     {
                         foreach (StressCase sc in model.StressCases)
                         {
-                            _AttrParameter.cbLoadcases.Items.Add(sc.Number + StateIdentifierWorker.RunInterpreter(976) + sc.Title);
+                            _LoadcaseRibbonPage.cbLoadcases.Items.Add(sc.Number + StateIdentifierWorker.RunInterpreter(976) + sc.Title);
                         }
 
                         break;
@@ -63,7 +63,7 @@ namespace Obdanix.MetaPiping.Load
                     {
                         foreach (THFEvent tf in model.THFEvents)
                         {
-                            _AttrParameter.cbLoadcases.Items.Add(tf.Name + StateIdentifierWorker.RunInterpreter(976) + tf.Title);
+                            _LoadcaseRibbonPage.cbLoadcases.Items.Add(tf.Name + StateIdentifierWorker.RunInterpreter(976) + tf.Title);
                         }
 
                         break;
@@ -73,7 +73,7 @@ namespace Obdanix.MetaPiping.Load
                     {
                         foreach (RPrimCase rpc in model.RPrimCases)
                         {
-                            _AttrParameter.cbLoadcases.Items.Add(rpc.Number + StateIdentifierWorker.RunInterpreter(976) + rpc.Title);
+                            _LoadcaseRibbonPage.cbLoadcases.Items.Add(rpc.Number + StateIdentifierWorker.RunInterpreter(976) + rpc.Title);
                         }
 
                         break;
@@ -82,7 +82,7 @@ namespace Obdanix.MetaPiping.Load
                     {
                         foreach (RSecCase rsc in model.RSecCases)
                         {
-                            _AttrParameter.cbLoadcases.Items.Add(rsc.Number + StateIdentifierWorker.RunInterpreter(976) + rsc.Title);
+                            _LoadcaseRibbonPage.cbLoadcases.Items.Add(rsc.Number + StateIdentifierWorker.RunInterpreter(976) + rsc.Title);
                         }
 
                         break;
@@ -92,7 +92,7 @@ namespace Obdanix.MetaPiping.Load
                         // Spectra are labelled by Event rather than by Number.
                         foreach (RSpectrum rs in model.RSpectra)
                         {
-                            _AttrParameter.cbLoadcases.Items.Add(rs.Event + StateIdentifierWorker.RunInterpreter(976) + rs.Title);
+                            _LoadcaseRibbonPage.cbLoadcases.Items.Add(rs.Event + StateIdentifierWorker.RunInterpreter(976) + rs.Title);
                         }
 
                         break;
@@ -101,7 +101,7 @@ namespace Obdanix.MetaPiping.Load
                     {
                         foreach (THFCase thc in model.THFCases)
                         {
-                            _AttrParameter.cbLoadcases.Items.Add(thc.Number + StateIdentifierWorker.RunInterpreter(976) + thc.Title);
+                            _LoadcaseRibbonPage.cbLoadcases.Items.Add(thc.Number + StateIdentifierWorker.RunInterpreter(976) + thc.Title);
                         }
 
                         break;
@@ -110,7 +110,7 @@ namespace Obdanix.MetaPiping.Load
                     {
                         foreach (CombiCase cc in model.CombiCases)
                         {
-                            _AttrParameter.cbLoadcases.Items.Add(cc.Number + StateIdentifierWorker.RunInterpreter(976) + cc.Title);
+                            _LoadcaseRibbonPage.cbLoadcases.Items.Add(cc.Number + StateIdentifierWorker.RunInterpreter(976) + cc.Title);
                         }
 
                         break;
@@ -119,7 +119,7 @@ namespace Obdanix.MetaPiping.Load
                     {
                         foreach (ThermalCase tc in model.ThermalCases)
                         {
-                            _AttrParameter.cbLoadcases.Items.Add(tc.Number + StateIdentifierWorker.RunInterpreter(976) + tc.Title);
+                            _LoadcaseRibbonPage.cbLoadcases.Items.Add(tc.Number + StateIdentifierWorker.RunInterpreter(976) + tc.Title);
                         }
 
                         break;
@@ -130,7 +130,7 @@ namespace Obdanix.MetaPiping.Load
                         // Load sets show only their title, with no number or separator.
                         foreach (LoadSet ls in model.LoadSets)
                         {
-                            _AttrParameter.cbLoadcases.Items.Add(ls.Title);
+                            _LoadcaseRibbonPage.cbLoadcases.Items.Add(ls.Title);
                         }
 
                         break;
@@ -140,7 +140,7 @@ namespace Obdanix.MetaPiping.Load
                     {
                         foreach (ExternalCase ec in model.ExternalCases)
                         {
-                            _AttrParameter.cbLoadcases.Items.Add(ec.Number + StateIdentifierWorker.RunInterpreter(976) + ec.Title);
+                            _LoadcaseRibbonPage.cbLoadcases.Items.Add(ec.Number + StateIdentifierWorker.RunInterpreter(976) + ec.Title);
                         }
 
                         break;
@@ -150,10 +150,10 @@ namespace Obdanix.MetaPiping.Load
 
             // Only a non-empty list gets a default selection. An empty category keeps the index at
             // -1 and shows no case.
-            if (_AttrParameter.cbLoadcases.Items.Count > 0)
+            if (_LoadcaseRibbonPage.cbLoadcases.Items.Count > 0)
             {
                 //jetzt den ersten Lastfall anzeigen
-                _AttrParameter.cbLoadcases.SelectedIndex = 0;
+                _LoadcaseRibbonPage.cbLoadcases.SelectedIndex = 0;
             }
         }
 
@@ -164,7 +164,7 @@ namespace Obdanix.MetaPiping.Load
         {
             // aIndex is passed straight to the selector. Callers must give -1 or a position within
             // the current list.
-            _AttrParameter.cbLoadcases.SelectedIndex = aIndex;
+            _LoadcaseRibbonPage.cbLoadcases.SelectedIndex = aIndex;
         }
 
         /// <summary>
@@ -194,15 +194,15 @@ namespace Obdanix.MetaPiping.Load
                         {
                             ViewParameter(aCommand, model.StaticCases);
                         }
-                        else if (valParameter != -1)
+                        else if (currentLoadComponent != -1)
                         {
                             // Highlighting and list selection are cleared before the page is
                             // rebuilt, so the page does not show marks left over from the previous
                             // state.
                             UnselectList();
-                            _PrototypeParameter.UncolorList();
+                            _DrawController.UncolorList();
 
-                            switch (valParameter)
+                            switch (currentLoadComponent)
                             {
                                 case 0:
                                     UpdateLoadingPageOper();
@@ -231,7 +231,7 @@ namespace Obdanix.MetaPiping.Load
                             }
 
                             // Only the static branch redraws the scene after updating its page.
-                            _PrototypeParameter.InvalidateScene(false);
+                            _DrawController.InvalidateScene(false);
                         }
 
                         break;
@@ -259,10 +259,10 @@ namespace Obdanix.MetaPiping.Load
                         {
                             ViewParameter(aCommand, model.THFEvents);
                         }
-                        else if (valParameter != -1)
+                        else if (currentLoadComponent != -1)
                         {
                             UnselectList();
-                            _PrototypeParameter.UncolorList();
+                            _DrawController.UncolorList();
                             UpdateLoadingPageDynForce();
                         }
 
@@ -319,15 +319,15 @@ namespace Obdanix.MetaPiping.Load
                         {
                             ViewParameter(aCommand, model.ThermalCases);
                         }
-                        else if (valParameter != -1)
+                        else if (currentLoadComponent != -1)
                         {
                             UnselectList();
-                            _PrototypeParameter.UncolorList();
+                            _DrawController.UncolorList();
 
                             // In the thermal category a value of 8 opens the transient page. Every
                             // other value other than -1 falls through to the gross discontinuity
                             // page.
-                            if (valParameter == 8)
+                            if (currentLoadComponent == 8)
                                 UpdateLoadingPageTransient();
                             else
                                 UpdateLoadingPageGrossDisc();
@@ -353,7 +353,7 @@ namespace Obdanix.MetaPiping.Load
             }
 
             // Runs for every category and every command, including categories not matched above.
-            m_AdvisorParameter.Refresh(true);
+            m_LoadingTreePage.Refresh(true);
         }
 
         /// <summary>
@@ -399,19 +399,19 @@ namespace Obdanix.MetaPiping.Load
             // The position is read before the list is cleared and the index reset to -1, so the
             // edited case can be selected again after the rebuild.
             int index = currentCase;
-            _AttrParameter.cbLoadcases.SelectedIndex = -1;
-            _AttrParameter.cbLoadcases.Items.Clear();
+            _LoadcaseRibbonPage.cbLoadcases.SelectedIndex = -1;
+            _LoadcaseRibbonPage.cbLoadcases.Items.Clear();
 
             foreach (T item in aCases)
             {
-                _AttrParameter.cbLoadcases.Items.Add(GetLoadCaseNumberAndTitleString(item));
+                _LoadcaseRibbonPage.cbLoadcases.Items.Add(GetLoadCaseNumberAndTitleString(item));
             }
 
             if (aCommand is EditLoadcaseCommand<T>)
             {
                 // This assumes the edit did not change the number or order of entries; the old
                 // index is reused as it stands.
-                _AttrParameter.cbLoadcases.SelectedIndex = index;
+                _LoadcaseRibbonPage.cbLoadcases.SelectedIndex = index;
                 return;
             }
 
@@ -419,13 +419,13 @@ namespace Obdanix.MetaPiping.Load
             {
                 // The new case is taken to be the last one in aCases. With an empty list this is
                 // -1, so nothing is selected.
-                _AttrParameter.cbLoadcases.SelectedIndex = aCases.Count - 1;
+                _LoadcaseRibbonPage.cbLoadcases.SelectedIndex = aCases.Count - 1;
                 return;
             }
 
             // Reached for delete commands and for any other command type, so the detail pages fall
             // back to the unselected state.
-            _AttrParameter.cbLoadcases.SelectedIndex = -1;
+            _LoadcaseRibbonPage.cbLoadcases.SelectedIndex = -1;
         }
         #endregion
     }

@@ -33,19 +33,19 @@ namespace Obdanix.MetaPiping.Load
             // Clears the previous highlight first, so selecting a new row replaces the drawing's
             // selection rather than adding to it. With a null row the method still clears and
             // notifies, which empties the highlight.
-            _ListenerParameter.UnselectList();
+            _SelectionController.UnselectList();
 
             if (rowObject != null)
             {
-                // valParameter holds the index of the checked load-type button. Each case casts
+                // currentLoadComponent holds the index of the checked load-type button. Each case casts
                 // the row to the ModelParameter type of the grid that button shows. A row from
-                // another grid would make the cast throw, so valParameter and the grid's contents
+                // another grid would make the cast throw, so currentLoadComponent and the grid's contents
                 // must change together.
-                switch (valParameter)
+                switch (currentLoadComponent)
                 {
                     case 0:
                         foreach (Element element in ((ModelParameter<Element, OperatingCondition>)rowObject).m_GlobalInterpreter)
-                            _ListenerParameter.AddElementToSelection(element);
+                            _SelectionController.AddElementToSelection(element);
                         break;
 
                     // Load types 1 and 9 both hold ModelParameter<Node, NodeLoad> rows, so they
@@ -53,61 +53,61 @@ namespace Obdanix.MetaPiping.Load
                     case 1:
                     case 9:
                         foreach (Node node in ((ModelParameter<Node, NodeLoad>)rowObject).m_GlobalInterpreter)
-                            _ListenerParameter.AddNodeToSelection(node);
+                            _SelectionController.AddNodeToSelection(node);
                         break;
 
                     case 2:
                         foreach (Element element in ((ModelParameter<Element, ContentDensity>)rowObject).m_GlobalInterpreter)
-                            _ListenerParameter.AddElementToSelection(element);
+                            _SelectionController.AddElementToSelection(element);
                         break;
 
                     // Restraint movements are the only load type here that highlights supports
                     // instead of elements or nodes.
                     case 3:
                         foreach (Restraint restraint in ((ModelParameter<Restraint, RestraintMovement>)rowObject).m_GlobalInterpreter)
-                            _ListenerParameter.AddRestraintToSelection(restraint);
+                            _SelectionController.AddRestraintToSelection(restraint);
                         break;
 
                     case 4:
                         foreach (Element element in ((ModelParameter<Element, DistributedLoad>)rowObject).m_GlobalInterpreter)
-                            _ListenerParameter.AddElementToSelection(element);
+                            _SelectionController.AddElementToSelection(element);
                         break;
 
                     case 5:
                         foreach (Element element in ((ModelParameter<Element, Stratification>)rowObject).m_GlobalInterpreter)
-                            _ListenerParameter.AddElementToSelection(element);
+                            _SelectionController.AddElementToSelection(element);
                         break;
 
                     case 6:
                         foreach (Element element in ((ModelParameter<Element, ColdSpring>)rowObject).m_GlobalInterpreter)
-                            _ListenerParameter.AddElementToSelection(element);
+                            _SelectionController.AddElementToSelection(element);
                         break;
 
                     case 7:
                         foreach (Element element in ((ModelParameter<Element, StaticAcceleration>)rowObject).m_GlobalInterpreter)
-                            _ListenerParameter.AddElementToSelection(element);
+                            _SelectionController.AddElementToSelection(element);
                         break;
 
                     case 8:
                         foreach (Element element in ((ModelParameter<Element, Transient>)rowObject).m_GlobalInterpreter)
-                            _ListenerParameter.AddElementToSelection(element);
+                            _SelectionController.AddElementToSelection(element);
                         break;
 
                     case 10:
                         foreach (Node node in ((ModelParameter<Node, DynamicNodeLoad>)rowObject).m_GlobalInterpreter)
-                            _ListenerParameter.AddNodeToSelection(node);
+                            _SelectionController.AddNodeToSelection(node);
                         break;
 
                     case 11:
                         foreach (Node node in ((ModelParameter<Node, GrossDisc>)rowObject).m_GlobalInterpreter)
-                            _ListenerParameter.AddNodeToSelection(node);
+                            _SelectionController.AddNodeToSelection(node);
                         break;
                 }
             }
 
-            // Listeners are told on every call, including when the row is null or valParameter
+            // Listeners are told on every call, including when the row is null or currentLoadComponent
             // matches no case and nothing was added.
-            _ListenerParameter.NotifyAllPluginsFromSelectionChanged();
+            _SelectionController.NotifyAllPluginsFromSelectionChanged();
         }
 
         /// <summary>
@@ -116,38 +116,38 @@ namespace Obdanix.MetaPiping.Load
         /// </summary>
         public void LoadingPageColumnHeaderClick(Int32 column)
         {
-            if (valParameter != 0) return;
+            if (currentLoadComponent != 0) return;
 
             // Columns 0 and 1 never switch the parameter. A click on the column already shown
-            // (m_PrinterParameter) returns early, so the grid is not cleared and refilled for no
+            // (m_ColorColumn) returns early, so the grid is not cleared and refilled for no
             // change.
-            if (column < 2 || column == m_PrinterParameter) return;
+            if (column < 2 || column == m_ColorColumn) return;
 
             // ****************************************************
 
-            _RecordParameter.dataGrid.Items.Clear();
+            _LoadingPage.dataGrid.Items.Clear();
 
             // The old element colours are removed before PushParameter fills the grid and colours
             // for the new column. The scene is redrawn only after that, so it never shows the
             // colouring of two columns together.
-            _PrototypeParameter.UncolorList();
+            _DrawController.UncolorList();
 
             PushParameter(column);
 
-            _PrototypeParameter.InvalidateScene(false);
+            _DrawController.InvalidateScene(false);
         }
 
         public void SelectLoadcase(Int32 index)
         {
-            // valParameter is set to -1 because no load-type button is checked after a case
+            // currentLoadComponent is set to -1 because no load-type button is checked after a case
             // change. A row selection made before a button is chosen then matches no case and only
             // clears the highlight.
             currentCase = index;
-            valParameter = -1;
+            currentLoadComponent = -1;
 
             // ****************************************************
 
-            RibbonToggleButton[] ribbonArray = _InvocationParameter;
+            RibbonToggleButton[] ribbonArray = _LoadTypeButtons;
 
             // Every load-type button is unchecked and hidden first. Only the buttons the new case
             // defines are made visible again below.
@@ -161,15 +161,15 @@ namespace Obdanix.MetaPiping.Load
 
             // ****************************************************
 
-            _RecordParameter.ClearDataGrid();
-            _PrototypeParameter.UncolorList();
+            _LoadingPage.ClearDataGrid();
+            _DrawController.UncolorList();
 
             // The grid, colours and selection are reset before the category check. Switching to a
             // category without load types, or to no case (index -1), leaves an empty panel.
             UnselectList();
 
             SetSelectionType(SelectionType.None);
-            m_AdvisorParameter.Refresh(true);
+            m_LoadingTreePage.Refresh(true);
 
             // Only categories 0, 7, 9 and 10 have load types on this panel. For any other category
             // the grid stays hidden and the scene is not redrawn.
@@ -194,27 +194,27 @@ namespace Obdanix.MetaPiping.Load
                     StaticCase loadcase = model.StaticCases[currentCase];
                     if (loadcase.OperatingConditions != null)
                     {
-                        _InvocationParameter[0].Visibility = Visibility.Visible;
+                        _LoadTypeButtons[0].Visibility = Visibility.Visible;
                     }
 
                     if (loadcase.NodeLoads != null)
                     {
-                        _InvocationParameter[1].Visibility = Visibility.Visible;
+                        _LoadTypeButtons[1].Visibility = Visibility.Visible;
                     }
 
                     if (loadcase.ContentDensities != null)
                     {
-                        _InvocationParameter[2].Visibility = Visibility.Visible;
+                        _LoadTypeButtons[2].Visibility = Visibility.Visible;
                     }
 
                     if (loadcase.RestraintMovements != null)
                     {
-                        _InvocationParameter[3].Visibility = Visibility.Visible;
+                        _LoadTypeButtons[3].Visibility = Visibility.Visible;
                     }
 
                     if (loadcase.DistributedLoads != null)
                     {
-                        _InvocationParameter[4].Visibility = Visibility.Visible;
+                        _LoadTypeButtons[4].Visibility = Visibility.Visible;
 
                         // The distributed-load button is relabelled and the P/D sub-grids are
                         // shown for the load's type. The X/Y/Z tooltips are cleared for Uniform
@@ -223,49 +223,49 @@ namespace Obdanix.MetaPiping.Load
                         switch (loadcase.DistributedLoadType)
                         {
                             case DistributedLoadType.WIND:
-                                _InvocationParameter[4].Label = Identifier.Temperature;
+                                _LoadTypeButtons[4].Label = Identifier.Temperature;
 
-                                facadeParameter.gridP.Visibility = Visibility.Visible;
-                                facadeParameter.gridD.Visibility = Visibility.Visible;
+                                distributedPage.gridP.Visibility = Visibility.Visible;
+                                distributedPage.gridD.Visibility = Visibility.Visible;
 
-                                facadeParameter.X.ToolTip = null;
-                                facadeParameter.Y.ToolTip = null;
-                                facadeParameter.Z.ToolTip = null;
+                                distributedPage.X.ToolTip = null;
+                                distributedPage.Y.ToolTip = null;
+                                distributedPage.Z.ToolTip = null;
                                 break;
 
                             case DistributedLoadType.SNOW:
-                                _InvocationParameter[4].Label = Identifier.Unidirectional;
+                                _LoadTypeButtons[4].Label = Identifier.Unidirectional;
 
-                                facadeParameter.gridP.Visibility = Visibility.Visible;
-                                facadeParameter.gridD.Visibility = Visibility.Collapsed;
+                                distributedPage.gridP.Visibility = Visibility.Visible;
+                                distributedPage.gridD.Visibility = Visibility.Collapsed;
                                 break;
 
                             case DistributedLoadType.FDIS:
-                                _InvocationParameter[4].Label = Identifier.Varying;
+                                _LoadTypeButtons[4].Label = Identifier.Varying;
 
-                                facadeParameter.gridP.Visibility = Visibility.Collapsed;
-                                facadeParameter.gridD.Visibility = Visibility.Visible;
+                                distributedPage.gridP.Visibility = Visibility.Collapsed;
+                                distributedPage.gridD.Visibility = Visibility.Visible;
 
-                                facadeParameter.X.ToolTip = model.Units.GetUnitLabel(UNIT.LinearForce);
-                                facadeParameter.Y.ToolTip = facadeParameter.X.ToolTip;
-                                facadeParameter.Z.ToolTip = facadeParameter.X.ToolTip;
+                                distributedPage.X.ToolTip = model.Units.GetUnitLabel(UNIT.LinearForce);
+                                distributedPage.Y.ToolTip = distributedPage.X.ToolTip;
+                                distributedPage.Z.ToolTip = distributedPage.X.ToolTip;
                                 break;
                         }
                     }
 
                     if (loadcase.Stratifications != null)
                     {
-                        _InvocationParameter[5].Visibility = Visibility.Visible;
+                        _LoadTypeButtons[5].Visibility = Visibility.Visible;
                     }
 
                     if (loadcase.ColdSprings != null)
                     {
-                        _InvocationParameter[6].Visibility = Visibility.Visible;
+                        _LoadTypeButtons[6].Visibility = Visibility.Visible;
                     }
 
                     if (loadcase.StaticAccelerations != null)
                     {
-                        _InvocationParameter[7].Visibility = Visibility.Visible;
+                        _LoadTypeButtons[7].Visibility = Visibility.Visible;
                     }
                     break;
 
@@ -274,37 +274,37 @@ namespace Obdanix.MetaPiping.Load
 
                     // Button 8 is always shown for a thermal case. Button 11 is shown only when
                     // the case has gross discs.
-                    _InvocationParameter[8].Visibility = Visibility.Visible;
+                    _LoadTypeButtons[8].Visibility = Visibility.Visible;
 
                     if (loadcase7.GrossDiscs != null)
                     {
-                        _InvocationParameter[11].Visibility = Visibility.Visible;
+                        _LoadTypeButtons[11].Visibility = Visibility.Visible;
                     }
                     break;
 
                 // Category 9 does not index a case collection and always shows button 9.
                 case 9:
-                    _InvocationParameter[9].Visibility = Visibility.Visible;
+                    _LoadTypeButtons[9].Visibility = Visibility.Visible;
                     break;
 
                 case 10:
                     THFEvent event1 = model.THFEvents[currentCase];
 
-                    // The THF event is passed to _ParamParameter before button 10 appears, so its
+                    // The THF event is passed to _DynForcePage before button 10 appears, so its
                     // grid has the event before it can be used.
-                    _ParamParameter.SetTHFEvent(event1);
+                    _DynForcePage.SetTHFEvent(event1);
 
-                    _InvocationParameter[10].Visibility = Visibility.Visible;
+                    _LoadTypeButtons[10].Visibility = Visibility.Visible;
                     break;
             }
 
             // ****************************************************
 
-            _RecordParameter.Visibility = Visibility.Visible;
+            _LoadingPage.Visibility = Visibility.Visible;
 
             // The scene is redrawn once at the end so it shows the cleared colours and selection
             // for the new case.
-            _PrototypeParameter.InvalidateScene(false);
+            _DrawController.InvalidateScene(false);
         }
 
         #endregion

@@ -18,16 +18,16 @@ namespace Obdanix.MetaPiping.Load
 		{
 			if (!( ViewWrapper() ))
 			{
-				testsParameter.SetTitleDescription( string.Format( 
+				operPage.SetTitleDescription( string.Format( 
  Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1060 ), 
- ( (List<object>)_ListenerParameter.selectedList ).Count ) );
+ ( (List<object>)_SelectionController.selectedList ).Count ) );
 			}
 			
 			// The current condition shared by the selection and the row it belongs to are kept so
 			// CreateOper can compare against them and stamp the row onto a new condition.
-			m_InterceptorParameter = QueryParameter<Element, OperatingCondition>(System.Linq.Enumerable.ToList(System.Linq.Enumerable.Cast<Element>((System.Collections.IEnumerable)(List<object>)_ListenerParameter.selectedList)), model.StaticCases[currentCase].OperatingConditions, out _ParserParameter, model.StaticCases[currentCase].DefaultOperatingCondition);
+			m_SharedLoad = QueryParameter<Element, OperatingCondition>(System.Linq.Enumerable.ToList(System.Linq.Enumerable.Cast<Element>((System.Collections.IEnumerable)(List<object>)_SelectionController.selectedList)), model.StaticCases[currentCase].OperatingConditions, out _SharedLoadLine, model.StaticCases[currentCase].DefaultOperatingCondition);
 			
-			testsParameter.SetOper((OperatingCondition)m_InterceptorParameter);
+			operPage.SetOper((OperatingCondition)m_SharedLoad);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -40,20 +40,20 @@ namespace Obdanix.MetaPiping.Load
 			}
 			string layer = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 488 ) + model.Units.GetUnitLabel(UNIT.Temperature) + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 492 );
 			string length = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 488 ) + model.Units.GetUnitLabel(UNIT.Pressure) + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 492 );
-			_RecordParameter.ClearDataGrid();
-			_RecordParameter.AddColoredColumn("", Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1064 ), 50);
-			_RecordParameter.AddColumn(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1068 ), Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 992 ), 50, "");
-			_RecordParameter.AddColumn(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1072 ) +  
+			_LoadingPage.ClearDataGrid();
+			_LoadingPage.AddColoredColumn("", Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1064 ), 50);
+			_LoadingPage.AddColumn(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1068 ), Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 992 ), 50, "");
+			_LoadingPage.AddColumn(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1072 ) +  
  layer, Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1000 ), 50, "");
 			// The pressure column appears only in mode 0.
-			if (_RepositoryParameter == 0)
+			if (_CurrentModule == 0)
 			{
-				_RecordParameter.AddColumn(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1076 ) +  
+				_LoadingPage.AddColumn(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1076 ) +  
  length, Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1008 ), 50, "");
 			}
 			// The group list is rebuilt from scratch on each refresh, so groups of removed
 			// conditions do not linger.
-			m_DispatcherParameter = new List<ModelParameter<Element, OperatingCondition>>();
+			m_OperGroups = new List<ModelParameter<Element, OperatingCondition>>();
 
 			statement = model.StaticCases[currentCase];
 			// The default condition gets its own group with no elements, so it shows in the grid
@@ -62,7 +62,7 @@ namespace Obdanix.MetaPiping.Load
 				ModelParameter<Element, OperatingCondition> operator1 = new ModelParameter<Element, OperatingCondition>();
 				operator1.Name = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1080 );
 				operator1._InterpreterInterpreter = statement.DefaultOperatingCondition;
-				m_DispatcherParameter.Add(operator1);
+				m_OperGroups.Add(operator1);
 			}
 
 			// Elements whose conditions match are merged into one group; elements with no
@@ -71,15 +71,15 @@ namespace Obdanix.MetaPiping.Load
 				ReponseWrapperService closure = new ReponseWrapperService();
 				closure.oper = statement.GetOperatingCondition(element);
 				if( closure.oper == null ) continue;
-				ModelParameter<Element, OperatingCondition> definition = m_DispatcherParameter.Find(closure.CountInterpreter);
+				ModelParameter<Element, OperatingCondition> definition = m_OperGroups.Find(closure.CountInterpreter);
 				if( definition == null ) {
 					definition = new ModelParameter<Element, OperatingCondition>();
-					m_DispatcherParameter.Add(definition);
+					m_OperGroups.Add(definition);
 					definition._InterpreterInterpreter = closure.oper;
 				}
 				definition.m_GlobalInterpreter.Add(element);
 			}
-			foreach (ModelParameter<Element, OperatingCondition> listener in m_DispatcherParameter) {
+			foreach (ModelParameter<Element, OperatingCondition> listener in m_OperGroups) {
 				// The name comparison tells the default group apart, so no other group may be
 				// given that same name.
 				if (listener.Name != Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1080 ))
@@ -106,32 +106,32 @@ namespace Obdanix.MetaPiping.Load
 				return;
 			}
 			// An empty list has no first or last entry to read the scale bounds from.
-			if (m_DispatcherParameter.Count == 0)
+			if (m_OperGroups.Count == 0)
 			{
 				return;
 			}
 			// The mode is kept so later calls know which value the grid was coloured by; 2 means
 			// temperature, anything else pressure.
-			m_PrinterParameter = mode;
+			m_ColorColumn = mode;
 			double numeratorConsumer;
 			double denominatorConsumer;
 			if (mode == 2)
 			{
 				// Sorting first makes the first and last entries the lowest and highest values,
 				// which bound the colour scale and set the grid order.
-				m_DispatcherParameter.Sort(delegate(ModelParameter<Element,OperatingCondition> left, ModelParameter<Element,OperatingCondition> right) { return left.F1.CompareTo(right.F1); });
-				numeratorConsumer = m_DispatcherParameter[0].F1;
-				denominatorConsumer = m_DispatcherParameter.Last().F1;
+				m_OperGroups.Sort(delegate(ModelParameter<Element,OperatingCondition> left, ModelParameter<Element,OperatingCondition> right) { return left.F1.CompareTo(right.F1); });
+				numeratorConsumer = m_OperGroups[0].F1;
+				denominatorConsumer = m_OperGroups.Last().F1;
 			}
 			else
 			{
-				m_DispatcherParameter.Sort(delegate(ModelParameter<Element,OperatingCondition> left, ModelParameter<Element,OperatingCondition> right) { return left.F2.CompareTo(right.F2); });
-				numeratorConsumer = m_DispatcherParameter[0].F2;
-				denominatorConsumer = m_DispatcherParameter.Last().F2;
+				m_OperGroups.Sort(delegate(ModelParameter<Element,OperatingCondition> left, ModelParameter<Element,OperatingCondition> right) { return left.F2.CompareTo(right.F2); });
+				numeratorConsumer = m_OperGroups[0].F2;
+				denominatorConsumer = m_OperGroups.Last().F2;
 			}
-			foreach (ModelParameter<Element, OperatingCondition> iteratorGlobalConsumer in m_DispatcherParameter)
+			foreach (ModelParameter<Element, OperatingCondition> iteratorGlobalConsumer in m_OperGroups)
 			{
-				_RecordParameter.dataGrid.Items.Add(iteratorGlobalConsumer);
+				_LoadingPage.dataGrid.Items.Add(iteratorGlobalConsumer);
 				double valueGrid = mode == 2 ? iteratorGlobalConsumer.F1 : iteratorGlobalConsumer.F2;
 				// With equal lowest and highest values the division would be by zero, so every
 				// group maps to the start of the scale. Example: values 20, 60 and 120 give 0, 0.4
@@ -145,7 +145,7 @@ namespace Obdanix.MetaPiping.Load
 					bool workers = CancelWrapper();
 					if  (!( ViewWrapper() ))
 					{
-						_PrototypeParameter.AddElementToColorList(element, c);
+						_DrawController.AddElementToColorList(element, c);
 					}
 					
 				}
@@ -157,10 +157,10 @@ namespace Obdanix.MetaPiping.Load
 		{
 			// A command is only issued when the condition differs from the one the selection
 			// already shares, so an unchanged edit adds no undo step.
-			if( m_InterceptorParameter == null || !aOper.IsEquivalent(m_InterceptorParameter) ) {
+			if( m_SharedLoad == null || !aOper.IsEquivalent(m_SharedLoad) ) {
 				// The new condition takes the row found for the selection before it is queued.
-				aOper.Line = _ParserParameter;
-				commandController.AddCommand(new GenericLoadCommand<Element, OperatingCondition>(model, System.Linq.Enumerable.ToList(System.Linq.Enumerable.Cast<Element>((System.Collections.IEnumerable)(System.Collections.Generic.List<object>)_ListenerParameter.selectedList)), model.StaticCases[currentCase].OperatingConditions, aOper));
+				aOper.Line = _SharedLoadLine;
+				commandController.AddCommand(new GenericLoadCommand<Element, OperatingCondition>(model, System.Linq.Enumerable.ToList(System.Linq.Enumerable.Cast<Element>((System.Collections.IEnumerable)(System.Collections.Generic.List<object>)_SelectionController.selectedList)), model.StaticCases[currentCase].OperatingConditions, aOper));
 			}
 		}
 
@@ -169,7 +169,7 @@ namespace Obdanix.MetaPiping.Load
 		{
 			// A null condition makes the command remove the operating condition from every
 			// selected element.
-			commandController.AddCommand(new GenericLoadCommand<Element, OperatingCondition>(model, System.Linq.Enumerable.ToList(System.Linq.Enumerable.Cast<Element>((System.Collections.IEnumerable)(System.Collections.Generic.List<object>)_ListenerParameter.selectedList)), model.StaticCases[currentCase].OperatingConditions, null));
+			commandController.AddCommand(new GenericLoadCommand<Element, OperatingCondition>(model, System.Linq.Enumerable.ToList(System.Linq.Enumerable.Cast<Element>((System.Collections.IEnumerable)(System.Collections.Generic.List<object>)_SelectionController.selectedList)), model.StaticCases[currentCase].OperatingConditions, null));
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -177,15 +177,15 @@ namespace Obdanix.MetaPiping.Load
 		{
 			if (!( ViewWrapper() ))
 			{
-				processParameter.SetTitleDescription( string.Format( 
+				densityPage.SetTitleDescription( string.Format( 
  Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1060 ), 
- ( (List<object>)_ListenerParameter.selectedList ).Count ) );
+ ( (List<object>)_SelectionController.selectedList ).Count ) );
 			}
 			
 			// Same as MoveParameter but for content density; the result is cast to ContentDensity
 			// for the density page.
-			m_InterceptorParameter = QueryParameter<Element, ContentDensity>(System.Linq.Enumerable.ToList(System.Linq.Enumerable.Cast<Element>((System.Collections.IEnumerable)(List<object>)_ListenerParameter.selectedList)), model.StaticCases[currentCase].ContentDensities, out _ParserParameter, model.StaticCases[currentCase].DefaultContentDensity);
-			processParameter.SetDensity((ContentDensity)m_InterceptorParameter);
+			m_SharedLoad = QueryParameter<Element, ContentDensity>(System.Linq.Enumerable.ToList(System.Linq.Enumerable.Cast<Element>((System.Collections.IEnumerable)(List<object>)_SelectionController.selectedList)), model.StaticCases[currentCase].ContentDensities, out _SharedLoadLine, model.StaticCases[currentCase].DefaultContentDensity);
+			densityPage.SetDensity((ContentDensity)m_SharedLoad);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -195,10 +195,10 @@ namespace Obdanix.MetaPiping.Load
 			{
 				return;
 			}
-			_RecordParameter.ClearDataGrid();
-			_RecordParameter.AddColoredColumn("", Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1064 ), 50);
-			_RecordParameter.AddColumn(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1068 ), Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 992 ), 50, "");
-			_RecordParameter.AddColumn(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 148 ), Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1000 ), 50, "");
+			_LoadingPage.ClearDataGrid();
+			_LoadingPage.AddColoredColumn("", Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1064 ), 50);
+			_LoadingPage.AddColumn(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1068 ), Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 992 ), 50, "");
+			_LoadingPage.AddColumn(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 148 ), Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1000 ), 50, "");
 
 			List<ModelParameter<Element, ContentDensity>> densityList = new List<ModelParameter<Element, ContentDensity>>();
 			
@@ -252,16 +252,16 @@ namespace Obdanix.MetaPiping.Load
 					bool repository = CancelWrapper();
 					if  (!( ViewWrapper() ))
 					{
-						_PrototypeParameter.AddElementToColorList(item, c);
+						_DrawController.AddElementToColorList(item, c);
 					}
 					
 				}
 				// Rows are added in the sorted order, lowest density first.
-				_RecordParameter.dataGrid.Items.Add(element1);
+				_LoadingPage.dataGrid.Items.Add(element1);
 			}
 			// The scene is redrawn once after all elements have been recoloured rather than once
 			// per element.
-			_PrototypeParameter.InvalidateScene(false);
+			_DrawController.InvalidateScene(false);
 		}
 	}
 }

@@ -13,75 +13,75 @@ namespace Obdanix.MetaPiping.Load
         {
             // Reselecting the current load only re-checks its toggle, since a click may have
             // unchecked it. There is no navigation, selection reset or redraw.
-            if (newLoad == valParameter)
+            if (newLoad == currentLoadComponent)
             {
                 // -1 means no load is selected, so there is no toggle to index.
-                if (valParameter != -1)
+                if (currentLoadComponent != -1)
                 {
-                    _InvocationParameter[valParameter].IsChecked = true;
+                    _LoadTypeButtons[currentLoadComponent].IsChecked = true;
                 }
                 return;
             }
 
-            valParameter = newLoad;
+            currentLoadComponent = newLoad;
             // Leaves exactly one toggle checked. If newLoad is outside the array, every toggle
             // ends up unchecked.
-            for (int index = 0; index < _InvocationParameter.Length; index++)
+            for (int index = 0; index < _LoadTypeButtons.Length; index++)
             {
-                _InvocationParameter[index].IsChecked = index == valParameter;
+                _LoadTypeButtons[index].IsChecked = index == currentLoadComponent;
             }
 
             // Clears the previous type's coloring and selection before the new selection type
             // applies, so earlier picks do not carry over.
-            _PrototypeParameter.UncolorList();
+            _DrawController.UncolorList();
             UnselectList();
 
             // A value outside 0 to 11 changes neither the page nor the selection type, but the
             // scene is still redrawn below.
-            switch (valParameter)
+            switch (currentLoadComponent)
             {
                 case 0:
-                    methodParameter.NavigationService.Navigate(testsParameter);
+                    leftUpFrame.NavigationService.Navigate(operPage);
                     UpdateLoadingPageOper();
                     SetSelectionType(SelectionType.Pipe);
                     break;
                 case 1:
-                    methodParameter.NavigationService.Navigate(m_AuthenticationParameter);
+                    leftUpFrame.NavigationService.Navigate(m_ForcePage);
                     UpdateLoadingPageForce();
                     SetSelectionType(SelectionType.Vertex);
                     break;
                 case 2:
-                    methodParameter.NavigationService.Navigate(processParameter);
+                    leftUpFrame.NavigationService.Navigate(densityPage);
                     UpdateLoadingPageDensity();
                     SetSelectionType(SelectionType.Pipe);
                     break;
                 case 3:
-                    methodParameter.NavigationService.Navigate(issuerParameter);
+                    leftUpFrame.NavigationService.Navigate(movementPage);
                     UpdateLoadingPageMovement();
                     SetSelectionType(SelectionType.Support);
                     break;
                 case 4:
-                    methodParameter.NavigationService.Navigate(facadeParameter);
+                    leftUpFrame.NavigationService.Navigate(distributedPage);
                     UpdateLoadingPageDistributed();
                     SetSelectionType(SelectionType.Pipe);
                     break;
                 case 5:
-                    methodParameter.NavigationService.Navigate(m_ComposerParameter);
+                    leftUpFrame.NavigationService.Navigate(m_StratificationPage);
                     UpdateLoadingPageStratification();
                     SetSelectionType(SelectionType.Pipe);
                     break;
                 case 6:
-                    methodParameter.NavigationService.Navigate(m_AdapterParameter);
+                    leftUpFrame.NavigationService.Navigate(m_ColdspringPage);
                     UpdateLoadingPageColdspring();
                     SetSelectionType(SelectionType.Pipe);
                     break;
                 case 7:
-                    methodParameter.NavigationService.Navigate(attributeParameter);
+                    leftUpFrame.NavigationService.Navigate(accelerationPage);
                     UpdateLoadingPageAcceleration();
                     SetSelectionType(SelectionType.Pipe);
                     break;
                 case 8:
-                    methodParameter.NavigationService.Navigate(_ConnectionParameter);
+                    leftUpFrame.NavigationService.Navigate(_TransientLeftPage);
                     UpdateLoadingPageTransient();
                     SetSelectionType(SelectionType.Pipe);
                     break;
@@ -91,19 +91,19 @@ namespace Obdanix.MetaPiping.Load
                     SetSelectionType(SelectionType.Vertex);
                     break;
                 case 10:
-                    methodParameter.NavigationService.Navigate(_ParamParameter);
+                    leftUpFrame.NavigationService.Navigate(_DynForcePage);
                     UpdateLoadingPageDynForce();
                     SetSelectionType(SelectionType.Vertex);
                     break;
                 case 11:
-                    methodParameter.NavigationService.Navigate(m_TemplateParameter);
+                    leftUpFrame.NavigationService.Navigate(m_GrossDiscPage);
                     UpdateLoadingPageGrossDisc();
                     SetSelectionType(SelectionType.Vertex);
                     break;
             }
 
             // One redraw after the page, selection type and coloring have all changed.
-            _PrototypeParameter.InvalidateScene(false);
+            _DrawController.InvalidateScene(false);
         }
 
         /// <summary>
@@ -112,32 +112,32 @@ namespace Obdanix.MetaPiping.Load
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void IncreaseLoadSize()
         {
-            // Types 1, 9 and 10 share mappingParameter, so enlarging one enlarges all three. Each
+            // Types 1, 9 and 10 share m_ForceScale, so enlarging one enlarges all three. Each
             // step multiplies by 1.4, for example 10 becomes 14. DecreaseLoadSize divides by the
             // same factor, so one step each way returns to the start, apart from floating-point
             // rounding.
-            switch (valParameter)
+            switch (currentLoadComponent)
             {
                 case 1:
                 case 9:
                 case 10:
-                    mappingParameter *= 1.4;
+                    m_ForceScale *= 1.4;
                     break;
                 case 3:
-                    _SetterParameter *= 1.4;
+                    _MovementScale *= 1.4;
                     break;
                 case 4:
-                    m_PropertyParameter *= 1.4;
+                    m_DistributedScale *= 1.4;
                     break;
                 case 7:
-                    m_RoleParameter *= 1.4;
+                    m_AccelerationScale *= 1.4;
                     break;
                 // Types with no adjustable symbol size return without a redraw.
                 default:
                     return;
             }
 
-            _PrototypeParameter.InvalidateScene(false);
+            _DrawController.InvalidateScene(false);
         }
 
         /// <summary>
@@ -146,28 +146,28 @@ namespace Obdanix.MetaPiping.Load
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void DecreaseLoadSize()
         {
-            switch (valParameter)
+            switch (currentLoadComponent)
             {
                 case 1:
                 case 9:
                 case 10:
-                    mappingParameter /= 1.4;
+                    m_ForceScale /= 1.4;
                     break;
                 case 3:
-                    _SetterParameter /= 1.4;
+                    _MovementScale /= 1.4;
                     break;
                 case 4:
-                    m_PropertyParameter /= 1.4;
+                    m_DistributedScale /= 1.4;
                     break;
                 case 7:
-                    m_RoleParameter /= 1.4;
+                    m_AccelerationScale /= 1.4;
                     break;
                 // Types with no adjustable symbol size return without a redraw.
                 default:
                     return;
             }
 
-            _PrototypeParameter.InvalidateScene(false);
+            _DrawController.InvalidateScene(false);
         }
 
         /// <summary>
@@ -176,7 +176,7 @@ namespace Obdanix.MetaPiping.Load
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void DefaultLoadSize()
         {
-            if (valParameter == -1)
+            if (currentLoadComponent == -1)
             {
                 return;
             }
@@ -186,38 +186,38 @@ namespace Obdanix.MetaPiping.Load
             double defaultSize = model.GetMaxExtent() * 0.1;
 
             // This branches on currentCategory, not on the load type. In categories 9 and 10,
-            // mappingParameter is reset whichever load is selected.
+            // m_ForceScale is reset whichever load is selected.
             switch (currentCategory)
             {
                 case 0:
                     // The value is discarded, so only the indexed access itself runs.
                     _ = model.StaticCases[currentCase];
-                    switch (valParameter)
+                    switch (currentLoadComponent)
                     {
                         case 1:
                             // A zero divisor leaves the scale unchanged, but the scene is still
                             // redrawn.
-                            if (eventParameter != 0.0)
+                            if (maxForce != 0.0)
                             {
-                                mappingParameter = defaultSize / eventParameter;
+                                m_ForceScale = defaultSize / maxForce;
                             }
                             break;
                         case 3:
-                            if (_ThreadParameter != 0.0)
+                            if (_MaxMovement != 0.0)
                             {
-                                _SetterParameter = defaultSize / _ThreadParameter;
+                                _MovementScale = defaultSize / _MaxMovement;
                             }
                             break;
                         case 4:
-                            if (_ObserverParameter != 0.0)
+                            if (_MaxDistributedLoad != 0.0)
                             {
-                                m_PropertyParameter = defaultSize / _ObserverParameter;
+                                m_DistributedScale = defaultSize / _MaxDistributedLoad;
                             }
                             break;
                         case 7:
-                            if (_ObjectParameter != 0.0)
+                            if (_MaxAcceleration != 0.0)
                             {
-                                m_RoleParameter = defaultSize / _ObjectParameter;
+                                m_AccelerationScale = defaultSize / _MaxAcceleration;
                             }
                             break;
                         // Other load types in the static category return without a redraw.
@@ -226,17 +226,17 @@ namespace Obdanix.MetaPiping.Load
                     }
                     break;
                 case 9:
-                    if (_ImporterParameter != 0.0)
+                    if (_MaxExternalLoad != 0.0)
                     {
-                        mappingParameter = defaultSize / _ImporterParameter;
+                        m_ForceScale = defaultSize / _MaxExternalLoad;
                     }
                     break;
                 case 10:
                     // The value is discarded, so only the indexed access itself runs.
                     _ = model.THFEvents[currentCase];
-                    if (managerParameter != 0.0)
+                    if (maxDynForce != 0.0)
                     {
-                        mappingParameter = defaultSize / managerParameter;
+                        m_ForceScale = defaultSize / maxDynForce;
                     }
                     break;
                 // Unhandled categories return without a redraw.
@@ -244,7 +244,7 @@ namespace Obdanix.MetaPiping.Load
                     return;
             }
 
-            _PrototypeParameter.InvalidateScene(false);
+            _DrawController.InvalidateScene(false);
         }
     }
 }

@@ -30,13 +30,13 @@ namespace Obdanix.MetaPiping.Load
             header = StateIdentifierWorker.RunInterpreter(488) + model.Units.GetUnitLabel(UNIT.Temperature) + StateIdentifierWorker.RunInterpreter(1124) + model.Units.GetUnitLabel(UNIT.TemperatureGradient) + StateIdentifierWorker.RunInterpreter(492);
             // The grid is cleared and its columns rebuilt on every call, so unit labels follow the
             // current unit settings.
-            _RecordParameter.ClearDataGrid();
-            _RecordParameter.AddColoredColumn("", StateIdentifierWorker.RunInterpreter(1064), 50);
-            _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1068), StateIdentifierWorker.RunInterpreter(992), 50, "");
-            _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1128), StateIdentifierWorker.RunInterpreter(1048), 50, "");
-            _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1132) + unit, StateIdentifierWorker.RunInterpreter(1000), 50, "");
-            _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1136) + header, StateIdentifierWorker.RunInterpreter(1008), 50, "");
-            _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1140) + header, StateIdentifierWorker.RunInterpreter(1016), 50, "");
+            _LoadingPage.ClearDataGrid();
+            _LoadingPage.AddColoredColumn("", StateIdentifierWorker.RunInterpreter(1064), 50);
+            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1068), StateIdentifierWorker.RunInterpreter(992), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1128), StateIdentifierWorker.RunInterpreter(1048), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1132) + unit, StateIdentifierWorker.RunInterpreter(1000), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1136) + header, StateIdentifierWorker.RunInterpreter(1008), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1140) + header, StateIdentifierWorker.RunInterpreter(1016), 50, "");
             stratificationItems = new List<ModelParameter<Element, Stratification>>();
 
             // Elements that share an equal stratification are folded into one grid row, so each
@@ -103,13 +103,13 @@ namespace Obdanix.MetaPiping.Load
                 System.Drawing.Color mapColor = WPFUtils.GetMapColor(fraction);
                 foreach (Element element in item.m_GlobalInterpreter)
                 {
-                    _PrototypeParameter.AddElementToColorList(element, mapColor);
+                    _DrawController.AddElementToColorList(element, mapColor);
                 }
-                _RecordParameter.dataGrid.Items.Add(item);
+                _LoadingPage.dataGrid.Items.Add(item);
             }
 
             // The scene is redrawn once after all groups are tinted, not once per element.
-            _PrototypeParameter.InvalidateScene(false);
+            _DrawController.InvalidateScene(false);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -120,14 +120,14 @@ namespace Obdanix.MetaPiping.Load
 
             // When the new stratification matches the one shared by the current selection, no
             // command is recorded, so the undo stack gets no empty entries.
-            if (m_InterceptorParameter != null && aStratification.IsEquivalent(m_InterceptorParameter))
+            if (m_SharedLoad != null && aStratification.IsEquivalent(m_SharedLoad))
                 return;
 
             if (aStratification.Type == StratificationType.HorizontalStep || aStratification.Type == StratificationType.HorizontalLaminar)
             {
                 double level1 = aStratification.V1;
                 double level2 = aStratification.V2;
-                foreach (object selected in _ListenerParameter.selectedList)
+                foreach (object selected in _SelectionController.selectedList)
                 {
                     Piping piping = selected as Piping;
                     if (piping == null)
@@ -165,10 +165,10 @@ namespace Obdanix.MetaPiping.Load
 
             // The line picked up when the selection was queried is stamped on the stratification
             // before the command takes it.
-            aStratification.Line = _ParserParameter;
+            aStratification.Line = _SharedLoadLine;
             // Every selected object is cast to Element, so the selection list must hold only
             // elements or the cast throws.
-            commandController.AddCommand(new GenericLoadCommand<Element, Stratification>(model, _ListenerParameter.selectedList.Cast<Element>().ToList(), model.StaticCases[currentCase].Stratifications, aStratification));
+            commandController.AddCommand(new GenericLoadCommand<Element, Stratification>(model, _SelectionController.selectedList.Cast<Element>().ToList(), model.StaticCases[currentCase].Stratifications, aStratification));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -176,18 +176,18 @@ namespace Obdanix.MetaPiping.Load
         {
             // A null value tells the command to clear the stratification from every selected
             // element, as an undoable step.
-            commandController.AddCommand(new GenericLoadCommand<Element, Stratification>(model, _ListenerParameter.selectedList.Cast<Element>().ToList(), model.StaticCases[currentCase].Stratifications, null));
+            commandController.AddCommand(new GenericLoadCommand<Element, Stratification>(model, _SelectionController.selectedList.Cast<Element>().ToList(), model.StaticCases[currentCase].Stratifications, null));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void RateParameter()
         {
             // Shows how many objects are selected in the title.
-            m_AdapterParameter.SetTitleDescription(string.Format(StateIdentifierWorker.RunInterpreter(1060), _ListenerParameter.selectedList.Count));
+            m_ColdspringPage.SetTitleDescription(string.Format(StateIdentifierWorker.RunInterpreter(1060), _SelectionController.selectedList.Count));
             // Finds the cold spring shared by the whole selection and keeps it for the equality
-            // check when a new value is created; the line found is written to _ParserParameter.
-            m_InterceptorParameter = QueryParameter<Element, ColdSpring>(_ListenerParameter.selectedList.Cast<Element>().ToList(), model.StaticCases[currentCase].ColdSprings, out _ParserParameter, null);
-            m_AdapterParameter.SetColdspring((ColdSpring)m_InterceptorParameter);
+            // check when a new value is created; the line found is written to _SharedLoadLine.
+            m_SharedLoad = QueryParameter<Element, ColdSpring>(_SelectionController.selectedList.Cast<Element>().ToList(), model.StaticCases[currentCase].ColdSprings, out _SharedLoadLine, null);
+            m_ColdspringPage.SetColdspring((ColdSpring)m_SharedLoad);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -201,10 +201,10 @@ namespace Obdanix.MetaPiping.Load
                 return;
 
             unit = StateIdentifierWorker.RunInterpreter(488) + model.Units.GetUnitLabel(UNIT.Length) + StateIdentifierWorker.RunInterpreter(492);
-            _RecordParameter.ClearDataGrid();
-            _RecordParameter.AddColoredColumn("", StateIdentifierWorker.RunInterpreter(1064), 50);
-            _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1068), StateIdentifierWorker.RunInterpreter(992), 50, "");
-            _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1176) + unit, StateIdentifierWorker.RunInterpreter(1000), 50, "");
+            _LoadingPage.ClearDataGrid();
+            _LoadingPage.AddColoredColumn("", StateIdentifierWorker.RunInterpreter(1064), 50);
+            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1068), StateIdentifierWorker.RunInterpreter(992), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1176) + unit, StateIdentifierWorker.RunInterpreter(1000), 50, "");
             coldspringItems = new List<ModelParameter<Element, ColdSpring>>();
 
             foreach (KeyValuePair<Element, ColdSpring> pair in model.StaticCases[currentCase].ColdSprings)
@@ -236,12 +236,12 @@ namespace Obdanix.MetaPiping.Load
                 System.Drawing.Color mapColor = WPFUtils.GetMapColor(fraction);
                 foreach (Element element in item.m_GlobalInterpreter)
                 {
-                    _PrototypeParameter.AddElementToColorList(element, mapColor);
+                    _DrawController.AddElementToColorList(element, mapColor);
                 }
-                _RecordParameter.dataGrid.Items.Add(item);
+                _LoadingPage.dataGrid.Items.Add(item);
             }
 
-            _PrototypeParameter.InvalidateScene(false);
+            _DrawController.InvalidateScene(false);
         }
     }
 }

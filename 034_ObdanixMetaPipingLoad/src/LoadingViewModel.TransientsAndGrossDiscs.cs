@@ -18,10 +18,10 @@ namespace Obdanix.MetaPiping.Load
 
             if (StateIdentifierWorker.DefineInterpreter(560))
             {
-                _RecordParameter.ClearDataGrid();
-                _RecordParameter.AddColoredColumn("", StateIdentifierWorker.RunInterpreter(1064), 50);
-                _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1068), StateIdentifierWorker.RunInterpreter(992), 50, "");
-                _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(992), StateIdentifierWorker.RunInterpreter(1048), 100, "");
+                _LoadingPage.ClearDataGrid();
+                _LoadingPage.AddColoredColumn("", StateIdentifierWorker.RunInterpreter(1064), 50);
+                _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1068), StateIdentifierWorker.RunInterpreter(992), 50, "");
+                _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(992), StateIdentifierWorker.RunInterpreter(1048), 100, "");
 
                 List<ModelParameter<Element, Transient>> transParam = new List<ModelParameter<Element, Transient>>();
 
@@ -71,7 +71,7 @@ namespace Obdanix.MetaPiping.Load
                     if (parameter.Name != StateIdentifierWorker.RunInterpreter(1080))
                         parameter.Name = parameter.m_GlobalInterpreter[0].Node1.Name + StateIdentifierWorker.RunInterpreter(1052) + parameter.m_GlobalInterpreter.Last().Node2.Name;
 
-                    _RecordParameter.dataGrid.Items.Add(parameter);
+                    _LoadingPage.dataGrid.Items.Add(parameter);
 
                     parameter.Brush = new System.Windows.Media.SolidColorBrush(
                         Obdanix.Helper.WPFUtils._GetMapColor(curr));
@@ -82,7 +82,7 @@ namespace Obdanix.MetaPiping.Load
                     foreach (Element element in parameter.m_GlobalInterpreter)
                     {
 
-                        _PrototypeParameter.AddElementToColorList(element, color);
+                        _DrawController.AddElementToColorList(element, color);
                     }
 
                     curr += mult;
@@ -98,14 +98,14 @@ namespace Obdanix.MetaPiping.Load
         {
             // Applying a load equivalent to the one already shared by the selection would only add
             // a no-op undo step.
-            if (m_InterceptorParameter != null && aTransient.IsEquivalent(m_InterceptorParameter))
+            if (m_SharedLoad != null && aTransient.IsEquivalent(m_SharedLoad))
                 return;
 
             // The line set by the last UpdateParameter query is stamped onto the new load before
             // the command records it.
-            aTransient.Line = _ParserParameter;
+            aTransient.Line = _SharedLoadLine;
             commandController.AddCommand(new GenericLoadCommand<Element, Transient>(
-                                model, _ListenerParameter.selectedList.Cast<Element>().ToList(),
+                                model, _SelectionController.selectedList.Cast<Element>().ToList(),
                                 model.ThermalCases[currentCase].Transients, aTransient));
         }
 
@@ -116,21 +116,21 @@ namespace Obdanix.MetaPiping.Load
         public void RemoveTransient()
         {
             commandController.AddCommand(new GenericLoadCommand<Element, Transient>(
-                                model, _ListenerParameter.selectedList.Cast<Element>().ToList(),
+                                model, _SelectionController.selectedList.Cast<Element>().ToList(),
                                 model.ThermalCases[currentCase].Transients, null));
         }
 
         void UpdateParameter()
         {
-            m_TemplateParameter.SetTitleDescription(string.Format(StateIdentifierWorker.RunInterpreter(984), _ListenerParameter.selectedList.Count));
+            m_GrossDiscPage.SetTitleDescription(string.Format(StateIdentifierWorker.RunInterpreter(984), _SelectionController.selectedList.Count));
 
             // This finds the gross disc shared by the selected nodes and its line. Cast throws if
             // the selection holds anything other than nodes.
-            m_InterceptorParameter = QueryParameter(
-                _ListenerParameter.selectedList.Cast<Node>().ToList(),
-                model.ThermalCases[currentCase].GrossDiscs, out _ParserParameter, null);
+            m_SharedLoad = QueryParameter(
+                _SelectionController.selectedList.Cast<Node>().ToList(),
+                model.ThermalCases[currentCase].GrossDiscs, out _SharedLoadLine, null);
 
-            m_TemplateParameter.SetGrossDisc((GrossDisc)m_InterceptorParameter);
+            m_GrossDiscPage.SetGrossDisc((GrossDisc)m_SharedLoad);
         }
 
         public void UpdateLoadingPageGrossDisc()
@@ -145,11 +145,11 @@ namespace Obdanix.MetaPiping.Load
                 unit = StateIdentifierWorker.RunInterpreter(488) +
                         model.Units.GetUnitLabel(UNIT.Pressure) + StateIdentifierWorker.RunInterpreter(492);
 
-                _RecordParameter.ClearDataGrid();
-                _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(988), StateIdentifierWorker.RunInterpreter(992),
+                _LoadingPage.ClearDataGrid();
+                _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(988), StateIdentifierWorker.RunInterpreter(992),
                                    50);
 
-                _RecordParameter.AddColumn(StateIdentifierWorker.RunInterpreter(1196) + unit, StateIdentifierWorker.RunInterpreter(1000), 50);
+                _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1196) + unit, StateIdentifierWorker.RunInterpreter(1000), 50);
 
                 foreach (var stressPair in model.ThermalCases[currentCase].GrossDiscs)
                 {
@@ -184,7 +184,7 @@ namespace Obdanix.MetaPiping.Load
 
                     parameter.F1 = parameter._InterpreterInterpreter.Stress * unitConvert;
 
-                    _RecordParameter.dataGrid.Items.Add(parameter);
+                    _LoadingPage.dataGrid.Items.Add(parameter);
                 }
             }
         }
@@ -192,16 +192,16 @@ namespace Obdanix.MetaPiping.Load
         public void CreateGrossDisc(GrossDisc aGrossDisc)
         {
             // With no current shared disc, any new disc is applied.
-            if (m_InterceptorParameter != null)
+            if (m_SharedLoad != null)
             {
-                if (aGrossDisc.IsEquivalent(m_InterceptorParameter))
+                if (aGrossDisc.IsEquivalent(m_SharedLoad))
                     return;
             }
 
-            aGrossDisc.Line = _ParserParameter;
+            aGrossDisc.Line = _SharedLoadLine;
 
             commandController.AddCommand(new GenericLoadCommand<Node, GrossDisc>(
-                                   model, _ListenerParameter.selectedList.Cast<Node>().ToList(),
+                                   model, _SelectionController.selectedList.Cast<Node>().ToList(),
                                       model.ThermalCases[currentCase].GrossDiscs, aGrossDisc));
         }
 
@@ -211,7 +211,7 @@ namespace Obdanix.MetaPiping.Load
         public void RemoveGrossDisc()
         {
             commandController.AddCommand(new GenericLoadCommand<Node, GrossDisc>(
-                                   model, _ListenerParameter.selectedList.Cast<Node>().ToList(),
+                                   model, _SelectionController.selectedList.Cast<Node>().ToList(),
                                    model.ThermalCases[currentCase].GrossDiscs, null));
         }
 
@@ -223,7 +223,7 @@ namespace Obdanix.MetaPiping.Load
 
                 // Every node that carries a gross disc in this case gets a red square of size 5 at
                 // its coordinates.
-                _PrototypeParameter.DrawSquareOverlay(node.Coor.X, node.Coor.Y, node.Coor.Z, 5d, System.Drawing.Color.Red, 1);
+                _DrawController.DrawSquareOverlay(node.Coor.X, node.Coor.Y, node.Coor.Z, 5d, System.Drawing.Color.Red, 1);
             }
         }
     }

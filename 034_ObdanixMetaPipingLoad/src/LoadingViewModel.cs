@@ -23,17 +23,17 @@ namespace Obdanix.MetaPiping.Load
         /// </summary>
         public LoadingViewModel()
         {
-            m_AuthenticationParameter = new ForcePage(this);
-            testsParameter = new OperPage(this);
-            processParameter = new DensityPage(this);
-            issuerParameter = new MovementPage(this);
-            facadeParameter = new DistributedPage(this);
-            m_ComposerParameter = new StratificationPage(this);
-            m_AdapterParameter = new ColdspringPage(this);
-            attributeParameter = new AccelerationPage(this);
-            _ConnectionParameter = new TransientLeftPage(this);
-            m_TemplateParameter = new GrossDiscPage(this);
-            _ParamParameter = new DynForcePage(this);
+            m_ForcePage = new ForcePage(this);
+            operPage = new OperPage(this);
+            densityPage = new DensityPage(this);
+            movementPage = new MovementPage(this);
+            distributedPage = new DistributedPage(this);
+            m_StratificationPage = new StratificationPage(this);
+            m_ColdspringPage = new ColdspringPage(this);
+            accelerationPage = new AccelerationPage(this);
+            _TransientLeftPage = new TransientLeftPage(this);
+            m_GrossDiscPage = new GrossDiscPage(this);
+            _DynForcePage = new DynForcePage(this);
         }
 
         public Model model;
@@ -47,27 +47,27 @@ namespace Obdanix.MetaPiping.Load
 
         //-- plugin specific end ----------------------------
 
-        private IObdanixApplication exporterParameter;
-        private DrawController _PrototypeParameter;
-        private ForcePage m_AuthenticationParameter;
-        private OperPage testsParameter;
-        private DensityPage processParameter;
-        private MovementPage issuerParameter;
-        private DistributedPage facadeParameter;
-        private StratificationPage m_ComposerParameter;
-        private ColdspringPage m_AdapterParameter;
-        private AccelerationPage attributeParameter;
-        private TransientLeftPage _ConnectionParameter;
-        private GrossDiscPage m_TemplateParameter;
-        private DynForcePage _ParamParameter;
-        private LoadingPage _RecordParameter;
-        private LoadingTreePage m_AdvisorParameter;
-        private LoadcaseRibbonPage _AttrParameter;
-        private RibbonToggleButton[] _InvocationParameter;
-        private SelectionController _ListenerParameter;
+        private IObdanixApplication m_Application;
+        private DrawController _DrawController;
+        private ForcePage m_ForcePage;
+        private OperPage operPage;
+        private DensityPage densityPage;
+        private MovementPage movementPage;
+        private DistributedPage distributedPage;
+        private StratificationPage m_StratificationPage;
+        private ColdspringPage m_ColdspringPage;
+        private AccelerationPage accelerationPage;
+        private TransientLeftPage _TransientLeftPage;
+        private GrossDiscPage m_GrossDiscPage;
+        private DynForcePage _DynForcePage;
+        private LoadingPage _LoadingPage;
+        private LoadingTreePage m_LoadingTreePage;
+        private LoadcaseRibbonPage _LoadcaseRibbonPage;
+        private RibbonToggleButton[] _LoadTypeButtons;
+        private SelectionController _SelectionController;
         public CommandController commandController;
-        private SpecController _GetterParameter;
-        private Frame methodParameter;
+        private SpecController _SpecController;
+        private Frame leftUpFrame;
         /// <summary>
         /// Category and case numbers pick the drawing and selection branches below; a case of -1
         /// stops drawing.
@@ -78,30 +78,30 @@ namespace Obdanix.MetaPiping.Load
         /// -1 means no sub-selection; both drawing and the selection response do nothing in that
         /// state.
         /// </summary>
-        private int valParameter = -1;
-        private int _ParserParameter = -1;
+        private int currentLoadComponent = -1;
+        private int _SharedLoadLine = -1;
         public int maxCombiCase = 0;
-        private IEquivalent m_InterceptorParameter;
-        private ObdanixModule _RepositoryParameter;
+        private IEquivalent m_SharedLoad;
+        private ObdanixModule _CurrentModule;
         #region Compute Space Variables
         /// <summary>
         /// Starts at 1E+50 so that any real value compared against it is smaller.
         /// </summary>
-        private double mappingParameter = 1E+50;
-        private bool _DescriptorParameter = false;
-        private List<ModelParameter<Element, OperatingCondition>> m_DispatcherParameter = new List<ModelParameter<Element, OperatingCondition>>();
+        private double m_ForceScale = 1E+50;
+        private bool _LocalForce = false;
+        private List<ModelParameter<Element, OperatingCondition>> m_OperGroups = new List<ModelParameter<Element, OperatingCondition>>();
 
-        private int m_PrinterParameter = 3;
+        private int m_ColorColumn = 3;
 
-        private double _SetterParameter;
-        private double m_PropertyParameter;
-        private double m_RoleParameter;
-        private double eventParameter = 0;
-        private double _ThreadParameter = 0.01;
-        private double _ObserverParameter = 0.01;
-        private double _ObjectParameter = 20;
-        private double _ImporterParameter = 90;
-        private double managerParameter = 0;
+        private double _MovementScale;
+        private double m_DistributedScale;
+        private double m_AccelerationScale;
+        private double maxForce = 0;
+        private double _MaxMovement = 0.01;
+        private double _MaxDistributedLoad = 0.01;
+        private double _MaxAcceleration = 20;
+        private double _MaxExternalLoad = 90;
+        private double maxDynForce = 0;
         #endregion
 
         //-- plugin specific start ----------------------------
@@ -115,22 +115,22 @@ namespace Obdanix.MetaPiping.Load
 
             // Every page assigned below must already be set, otherwise this throws; a null model
             // is passed on to the pages unchecked.
-            m_AuthenticationParameter.SetDesignModel(model);
-            testsParameter.SetDesignModel(model);
+            m_ForcePage.SetDesignModel(model);
+            operPage.SetDesignModel(model);
 
-            issuerParameter.SetDesignModel(model);
+            movementPage.SetDesignModel(model);
 
-            facadeParameter.SetDesignModel(model);
-            m_ComposerParameter.SetDesignModel(model);
+            distributedPage.SetDesignModel(model);
+            m_StratificationPage.SetDesignModel(model);
 
-            m_AdapterParameter.SetDesignModel(model);
-            attributeParameter.SetDesignModel(model);
+            m_ColdspringPage.SetDesignModel(model);
+            accelerationPage.SetDesignModel(model);
 
-            _ConnectionParameter.SetDesignModel(model);
+            _TransientLeftPage.SetDesignModel(model);
 
-            m_TemplateParameter.SetDesignModel(model);
+            m_GrossDiscPage.SetDesignModel(model);
 
-            _ParamParameter.SetDesignModel(model);
+            _DynForcePage.SetDesignModel(model);
             // Run after every model change so the largest combination size follows the current
             // model.
             UpdatemaxCombiCase();
@@ -155,35 +155,35 @@ namespace Obdanix.MetaPiping.Load
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetApplication(IObdanixApplication application)
         {
-            exporterParameter = application;
+            m_Application = application;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetLoadingPage(LoadingPage aLoadingPage)
         {
-            _RecordParameter = aLoadingPage;
+            _LoadingPage = aLoadingPage;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetLoadingTreePage(LoadingTreePage aLoadingTreePage)
         {
-            m_AdvisorParameter = aLoadingTreePage;
+            m_LoadingTreePage = aLoadingTreePage;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetRibbonControls(LoadcaseRibbonPage aLoadcaseRibbonPage, RibbonToggleButton[] aLoadButtons)
         {
-            _AttrParameter = aLoadcaseRibbonPage;
-            _InvocationParameter = aLoadButtons;
+            _LoadcaseRibbonPage = aLoadcaseRibbonPage;
+            _LoadTypeButtons = aLoadButtons;
         }
 
         #endregion
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetSelectionController(SelectionController aSelectionController)
         {
-            _ListenerParameter = aSelectionController;
+            _SelectionController = aSelectionController;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetSpecificationController(SpecController aSpecController)
         {
-            _GetterParameter = aSpecController;
+            _SpecController = aSpecController;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetCommandController(CommandController aCommandController)
@@ -193,22 +193,22 @@ namespace Obdanix.MetaPiping.Load
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetLeftUpFrame(Frame aLeftUpFrame)
         {
-            methodParameter = aLeftUpFrame;
+            leftUpFrame = aLeftUpFrame;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetDrawController(DrawController aDrawController)
         {
-            _PrototypeParameter = aDrawController;
+            _DrawController = aDrawController;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetCurrentModule(ObdanixModule aObdanixModule)
         {
-            _RepositoryParameter = aObdanixModule;
+            _CurrentModule = aObdanixModule;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ObdanixModule GetCurrentModule()
         {
-            return _RepositoryParameter;
+            return _CurrentModule;
         }
 
         //-- plugin specific end ----------------------------
@@ -220,7 +220,7 @@ namespace Obdanix.MetaPiping.Load
             // sub-selection of -1 likewise draws nothing.
             if (currentCase == -1) return;
 
-            if (valParameter == -1)
+            if (currentLoadComponent == -1)
             {
                 return;
             }
@@ -229,7 +229,7 @@ namespace Obdanix.MetaPiping.Load
             // 11, falls through to the return and draws nothing.
             if (currentCategory == 0)
             {
-                switch (valParameter)
+                switch (currentLoadComponent)
                 {
                     case 1:
                         GetParameter();
@@ -262,7 +262,7 @@ namespace Obdanix.MetaPiping.Load
             // sub-selection leaves the scene untouched.
             if (currentCategory == 7)
             {
-                if (valParameter == 11)
+                if (currentLoadComponent == 11)
                 {
                     PopParameter();
                     return;
@@ -274,19 +274,19 @@ namespace Obdanix.MetaPiping.Load
         {
             // With no selection controller set, the method returns before touching the frame or
             // the grid, so the frame keeps whatever visibility it had.
-            if (_ListenerParameter == null) return;
+            if (_SelectionController == null) return;
 
             // The side frame is shown only when the category is 0, 7 or 10, a sub-selection is set
             // and at least one item is selected; any other state hides it and clears the grid
             // selection.
             if ((currentCategory == 0 || currentCategory == 7 || currentCategory == 10)
-                && valParameter != -1
-                && _ListenerParameter.selectedList.Count != 0)
+                && currentLoadComponent != -1
+                && _SelectionController.selectedList.Count != 0)
             {
-                methodParameter.Visibility = System.Windows.Visibility.Visible;
+                leftUpFrame.Visibility = System.Windows.Visibility.Visible;
                 // Sub-selection 9, and any value outside 0 to 11, shows the frame but runs no
                 // handler.
-                switch (valParameter)
+                switch (currentLoadComponent)
                 {
                     case 0:
                         MoveParameter();
@@ -329,8 +329,8 @@ namespace Obdanix.MetaPiping.Load
 
             // Reached whenever the condition above fails; the frame and the loading page must both
             // be set by now or this throws.
-            methodParameter.Visibility = System.Windows.Visibility.Hidden;
-            _RecordParameter.dataGrid.SelectedItem = null;
+            leftUpFrame.Visibility = System.Windows.Visibility.Hidden;
+            _LoadingPage.dataGrid.SelectedItem = null;
         }
         #endregion
         #region Selection
@@ -338,19 +338,19 @@ namespace Obdanix.MetaPiping.Load
         public void SetSelectionType(SelectionType aSelectionType)
         {
             // Ignored until a selection controller is set.
-            if (this._ListenerParameter != null) _ListenerParameter.SetSelectionType(aSelectionType);
+            if (this._SelectionController != null) _SelectionController.SetSelectionType(aSelectionType);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void UnselectList()
         {
-            if (this._ListenerParameter != null)
+            if (this._SelectionController != null)
             {
                 // Unselects and notifies plugins only when something is selected, so an empty
                 // selection sends no change notice.
-                if (this._ListenerParameter.selectedList.Count > 0)
+                if (this._SelectionController.selectedList.Count > 0)
                 {
-                    this._ListenerParameter.UnselectList();
-                    this._ListenerParameter.NotifyAllPluginsFromSelectionChanged();
+                    this._SelectionController.UnselectList();
+                    this._SelectionController.NotifyAllPluginsFromSelectionChanged();
                 }
             }
         }
