@@ -43,12 +43,12 @@ namespace Obdanix.MetaPiping.Load
                 _SelectionController.selectedList.Cast<Element>().ToList(),
                 model.StaticCases[currentCase].ColdSprings, null));
         }
-        private void AddParameter()
+        private void ShowSelectedAcceleration()
         {
             accelerationPage.SetTitleDescription(string.Format(StateIdentifierWorker.RunInterpreter(1060), _SelectionController.selectedList.Count));
             // This reads the load common to the selection, falling back to the case default. It
             // fills the line that the create methods later stamp onto new loads.
-            m_SharedLoad = QueryParameter(_SelectionController.selectedList.Cast<Element>().ToList(),
+            m_SharedLoad = FindSharedLoad(_SelectionController.selectedList.Cast<Element>().ToList(),
                 model.StaticCases[currentCase].StaticAccelerations, out _SharedLoadLine, model.StaticCases[currentCase].DefaultStaticAcceleration);
             accelerationPage.SetAcceleration((StaticAcceleration)m_SharedLoad);
         }
@@ -139,7 +139,7 @@ namespace Obdanix.MetaPiping.Load
                 model.StaticCases[currentCase].StaticAccelerations, null));
         }
 
-        private void ResetParameter()
+        private void DrawAccelerations()
         {
             double scale;
             if(!StateIdentifierWorker.DefineInterpreter(552)) return;
@@ -171,7 +171,7 @@ namespace Obdanix.MetaPiping.Load
             }
         }
 
-        private void ManageParameter()
+        private void ShowSelectedTransient()
         {
             // This exits when the check passes, the opposite of the other methods' guards.
             if(StateIdentifierWorker.DefineInterpreter(556)) return;
@@ -182,7 +182,7 @@ namespace Obdanix.MetaPiping.Load
                 _TransientLeftPage.SetTitleDescription(string.Format(StateIdentifierWorker.RunInterpreter(1060), _SelectionController.selectedList.Count));
                 // The shared transient and its line are read from the thermal case at the same
                 // index as the current static case.
-                m_SharedLoad = QueryParameter(_SelectionController.selectedList.Cast<Element>().ToList(),
+                m_SharedLoad = FindSharedLoad(_SelectionController.selectedList.Cast<Element>().ToList(),
                     model.ThermalCases[currentCase].Transients, out _SharedLoadLine, model.ThermalCases[currentCase].DefaultTransient);
                 _TransientLeftPage.SetTransient((Transient)m_SharedLoad);
             }

@@ -48,13 +48,13 @@ namespace Obdanix.MetaPiping.Load
                     model.StaticCases[currentCase].ContentDensities, null));
         }
 
-        private void ConcatParameter()
+        private void ShowSelectedMovement()
         {
             movementPage.SetTitleDescription($"Movement ({_SelectionController.selectedList.Count})");
 
             // The shared value and its line are gathered for every selected restraint in the
             // current case and then shown in the movement panel.
-            m_SharedLoad = QueryParameter(
+            m_SharedLoad = FindSharedLoad(
                 _SelectionController.selectedList.Cast<Restraint>().ToList(),
                 model.StaticCases[currentCase].RestraintMovements,
                 out _SharedLoadLine);
@@ -191,7 +191,7 @@ namespace Obdanix.MetaPiping.Load
                     model.StaticCases[currentCase].RestraintMovements, null));
         }
 
-        private void AwakeParameter()
+        private void DrawMovements()
         {
             // Translation arrows are scaled from model units to display length by the set scale,
             // and rotation arrows by 1000 times that scale.
@@ -282,14 +282,14 @@ namespace Obdanix.MetaPiping.Load
             }
         }
 
-        private void FlushParameter()
+        private void ShowSelectedDistributed()
         {
             distributedPage.SetTitleDescription($"Distributed ({_SelectionController.selectedList.Count})");
             var room = model.StaticCases[currentCase];
 
             // Distributed loads fall back to the case's default when the selection gives no common
             // value.
-            m_SharedLoad = QueryParameter(
+            m_SharedLoad = FindSharedLoad(
                 _SelectionController.selectedList.Cast<Element>().ToList(),
                 room.DistributedLoads,
                 out _SharedLoadLine,

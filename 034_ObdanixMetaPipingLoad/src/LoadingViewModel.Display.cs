@@ -138,14 +138,14 @@ namespace Obdanix.MetaPiping.Load
 
         public void CreateDistributed(DistributedLoad aDistributed)
         {
-            // Nothing is queued when the new load is equivalent to the stratification found for
-            // the current selection by PrintParameter. This keeps a no-op command off the undo
-            // stack.
+            // Nothing is queued when the new load is equivalent to the distributed load found for
+            // the current selection by ShowSelectedDistributed. This keeps a no-op command off the
+            // undo stack.
             if (m_SharedLoad != null && aDistributed.IsEquivalent(m_SharedLoad))
                 return;
 
-            // The line value comes from the last PrintParameter query, so PrintParameter must run
-            // for the current selection before this method.
+            // The line value comes from the last ShowSelectedDistributed query, so
+            // ShowSelectedDistributed must run for the current selection before this method.
             aDistributed.Line = _SharedLoadLine;
             commandController.AddCommand(new GenericLoadCommand<Element, DistributedLoad>(model, _SelectionController.selectedList.Cast<Element>().ToList(), model.StaticCases[currentCase].DistributedLoads, aDistributed));
         }
@@ -160,7 +160,7 @@ namespace Obdanix.MetaPiping.Load
         /// <summary>
         /// Draw distributed loads of the current case
         /// </summary>
-        private void RegisterParameter()
+        private void DrawDistributedLoads()
         {
             StaticCase kase = model.StaticCases[currentCase];
 
@@ -219,12 +219,12 @@ namespace Obdanix.MetaPiping.Load
             }
         }
 
-        private void PrintParameter()
+        private void ShowSelectedStratification()
         {
             m_StratificationPage.SetTitleDescription(string.Format(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(1060), _SelectionController.selectedList.Count));
 
-            // This stores the found value and its line for use by CreateDistributed.
-            m_SharedLoad = QueryParameter<Element, Stratification>(_SelectionController.selectedList.Cast<Element>().ToList(), model.StaticCases[currentCase].Stratifications, out _SharedLoadLine, null);
+            // This stores the found value and its line for use by CreateStratification.
+            m_SharedLoad = FindSharedLoad<Element, Stratification>(_SelectionController.selectedList.Cast<Element>().ToList(), model.StaticCases[currentCase].Stratifications, out _SharedLoadLine, null);
 
             m_StratificationPage.SetStratification((Stratification)m_SharedLoad);
         }

@@ -136,7 +136,7 @@ namespace Obdanix.MetaPiping.Load
         }
         
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void ForgotParameter()
+        private void DrawDynForces()
         {
             if (StateIdentifierWorker.DefineInterpreter(580))
             {

@@ -133,7 +133,7 @@ namespace Obdanix.MetaPiping.Load
         /// Draws a force arrow and a moment double arrow per grid row, each ending at its node,
         /// with the tail offset by the row's values scaled by m_ForceScale.
         /// </summary>
-        private void FillParameter()
+        private void DrawExternalLoads()
         {
             // Out-of-range case indices draw nothing.
             if (currentCase < 0) { }
@@ -176,10 +176,10 @@ namespace Obdanix.MetaPiping.Load
         /// Shows the selected restraint count in the title and passes the loads of those nodes for
         /// the current time-history event to the force panel.
         /// </summary>
-        private void DisableParameter()
+        private void ShowSelectedDynForce()
         {
             _DynForcePage.SetTitleDescription(string.Format("Restraints:{0}", _SelectionController.selectedList.Count));
-            m_SharedLoad = QueryParameter<Node, DynamicNodeLoad>(_SelectionController.selectedList.Cast<Node>().ToList(), model.THFEvents[currentCase].NodeLoads, out _SharedLoadLine, null);
+            m_SharedLoad = FindSharedLoad<Node, DynamicNodeLoad>(_SelectionController.selectedList.Cast<Node>().ToList(), model.THFEvents[currentCase].NodeLoads, out _SharedLoadLine, null);
             _DynForcePage.SetForce((DynamicNodeLoad)m_SharedLoad);
         }
     }

@@ -24,7 +24,7 @@ namespace Obdanix.MetaPiping.Load
         /// Assumes alist has at least one item. line is set only when all nodes hold the same
         /// instance and no other node in cases holds it.
         /// </summary>
-        static U QueryParameter<T, U>(List<T> alist, Dictionary<T, U> cases, out int line, U aForce = null)
+        static U FindSharedLoad<T, U>(List<T> alist, Dictionary<T, U> cases, out int line, U aForce = null)
                                 where T : PSObject
                                 where U : PSObject, IEquivalent
         {
@@ -66,17 +66,17 @@ namespace Obdanix.MetaPiping.Load
             return value;
         }
 
-        void EnableParameter()
+        void ShowSelectedForce()
         {
             m_ForcePage.SetTitleDescription(String.Format(
                             Workers.StateIdentifierWorker.RunInterpreter(984), _SelectionController.selectedList.Count));
             // The common load of the selection feeds the editor and the local flag;
             // _SharedLoadLine gets the line that CreateForce later copies onto a new load.
-            m_SharedLoad = QueryParameter<Node, NodeLoad>(_SelectionController.selectedList.Cast<Node>().ToList(), model.StaticCases[currentCase].NodeLoads, out _SharedLoadLine);
+            m_SharedLoad = FindSharedLoad<Node, NodeLoad>(_SelectionController.selectedList.Cast<Node>().ToList(), model.StaticCases[currentCase].NodeLoads, out _SharedLoadLine);
             m_ForcePage.SetForce((NodeLoad)m_SharedLoad);
             _LocalForce = m_SharedLoad != null && ((NodeLoad)m_SharedLoad).Local;
             // Local axes can be chosen only when every selected node has a DLCS entry.
-            m_ForcePage.LO.IsEnabled = DefineParameter();
+            m_ForcePage.LO.IsEnabled = SelectedNodesHaveDLCS();
         }
 
         public void UpdateLoadingPageForce()
@@ -180,7 +180,7 @@ namespace Obdanix.MetaPiping.Load
             _DrawController.InvalidateScene(false);
         }
 
-        void GetParameter()
+        void DrawForces()
         {
             Vector3D X = new Vector3D(), Y = new Vector3D(), Z = new Vector3D();
             // m_ForceScale sets the arrow length in scene units for each display unit of force
@@ -255,7 +255,7 @@ namespace Obdanix.MetaPiping.Load
         /// <summary>
         /// Returns true for an empty selection.
         /// </summary>
-        bool DefineParameter()
+        bool SelectedNodesHaveDLCS()
         {
             foreach (var node in _SelectionController.selectedList.Cast<Node>().ToList())
             {

@@ -180,19 +180,19 @@ namespace Obdanix.MetaPiping.Load
                 #region STATIC
                 case 0:
                     {
-                        // These three branches make the same call; ViewParameter itself decides
+                        // These three branches make the same call; RefillLoadcaseSelector itself decides
                         // the selection from the command type.
                         if (aCommand is NewLoadcaseCommand<StaticCase>)
                         {
-                            ViewParameter(aCommand, model.StaticCases);
+                            RefillLoadcaseSelector(aCommand, model.StaticCases);
                         }
                         else if (aCommand is EditLoadcaseCommand<StaticCase>)
                         {
-                            ViewParameter(aCommand, model.StaticCases);
+                            RefillLoadcaseSelector(aCommand, model.StaticCases);
                         }
                         else if (aCommand is DeleteLoadcaseCommand<StaticCase>)
                         {
-                            ViewParameter(aCommand, model.StaticCases);
+                            RefillLoadcaseSelector(aCommand, model.StaticCases);
                         }
                         else if (currentLoadComponent != -1)
                         {
@@ -240,7 +240,7 @@ namespace Obdanix.MetaPiping.Load
                 #region STRESS
                 case 6:
                     {
-                        ViewParameter(aCommand, model.StressCases);
+                        RefillLoadcaseSelector(aCommand, model.StressCases);
                         break;
                     }
                 #endregion
@@ -249,15 +249,15 @@ namespace Obdanix.MetaPiping.Load
                     {
                         if (aCommand is NewLoadcaseCommand<THFEvent>)
                         {
-                            ViewParameter(aCommand, model.THFEvents);
+                            RefillLoadcaseSelector(aCommand, model.THFEvents);
                         }
                         else if (aCommand is EditLoadcaseCommand<THFEvent>)
                         {
-                            ViewParameter(aCommand, model.THFEvents);
+                            RefillLoadcaseSelector(aCommand, model.THFEvents);
                         }
                         else if (aCommand is DeleteLoadcaseCommand<THFEvent>)
                         {
-                            ViewParameter(aCommand, model.THFEvents);
+                            RefillLoadcaseSelector(aCommand, model.THFEvents);
                         }
                         else if (currentLoadComponent != -1)
                         {
@@ -272,35 +272,35 @@ namespace Obdanix.MetaPiping.Load
                 #region RPRIM
                 case 2:
                     {
-                        ViewParameter(aCommand, model.RPrimCases);
+                        RefillLoadcaseSelector(aCommand, model.RPrimCases);
                         break;
                     }
                 #endregion
                 #region RSEC
                 case 3:
                     {
-                        ViewParameter(aCommand, model.RSecCases);
+                        RefillLoadcaseSelector(aCommand, model.RSecCases);
                         break;
                     }
                 #endregion
                 #region RSPECT
                 case 1:
                     {
-                        ViewParameter(aCommand, model.RSpectra);
+                        RefillLoadcaseSelector(aCommand, model.RSpectra);
                         break;
                     }
                 #endregion
                 #region THF
                 case 4:
                     {
-                        ViewParameter(aCommand, model.THFCases);
+                        RefillLoadcaseSelector(aCommand, model.THFCases);
                         break;
                     }
                 #endregion
                 #region COMBI
                 case 5:
                     {
-                        ViewParameter(aCommand, model.CombiCases);
+                        RefillLoadcaseSelector(aCommand, model.CombiCases);
                         break;
                     }
                 #endregion
@@ -309,15 +309,15 @@ namespace Obdanix.MetaPiping.Load
                     {
                         if (aCommand is NewLoadcaseCommand<ThermalCase>)
                         {
-                            ViewParameter(aCommand, model.ThermalCases);
+                            RefillLoadcaseSelector(aCommand, model.ThermalCases);
                         }
                         else if (aCommand is EditLoadcaseCommand<ThermalCase>)
                         {
-                            ViewParameter(aCommand, model.ThermalCases);
+                            RefillLoadcaseSelector(aCommand, model.ThermalCases);
                         }
                         else if (aCommand is DeleteLoadcaseCommand<ThermalCase>)
                         {
-                            ViewParameter(aCommand, model.ThermalCases);
+                            RefillLoadcaseSelector(aCommand, model.ThermalCases);
                         }
                         else if (currentLoadComponent != -1)
                         {
@@ -339,14 +339,14 @@ namespace Obdanix.MetaPiping.Load
                 #region LOADSET
                 case 8:
                     {
-                        ViewParameter(aCommand, model.LoadSets);
+                        RefillLoadcaseSelector(aCommand, model.LoadSets);
                         break;
                     }
                 #endregion
                 #region EXTERNAL
                 case 9:
                     {
-                        ViewParameter(aCommand, model.ExternalCases);
+                        RefillLoadcaseSelector(aCommand, model.ExternalCases);
                         break;
                     }
                 #endregion
@@ -394,7 +394,7 @@ namespace Obdanix.MetaPiping.Load
         /// edit keeps the previous position, a new case selects the last entry, and anything else,
         /// a delete included, leaves nothing selected.
         /// </summary>
-        private void ViewParameter<T>(BaseCommand aCommand, List<T> aCases) where T : IDuplicatable
+        private void RefillLoadcaseSelector<T>(BaseCommand aCommand, List<T> aCases) where T : IDuplicatable
         {
             // The position is read before the list is cleared and the index reset to -1, so the
             // edited case can be selected again after the rebuild.

@@ -127,12 +127,12 @@ namespace Obdanix.MetaPiping.Load
 
             _LoadingPage.dataGrid.Items.Clear();
 
-            // The old element colours are removed before PushParameter fills the grid and colours
+            // The old element colours are removed before FillOperGrid fills the grid and colours
             // for the new column. The scene is redrawn only after that, so it never shows the
             // colouring of two columns together.
             _DrawController.UncolorList();
 
-            PushParameter(column);
+            FillOperGrid(column);
 
             _DrawController.InvalidateScene(false);
         }

@@ -14,7 +14,7 @@ namespace Obdanix.MetaPiping.Load
 	public partial class LoadingViewModel
 	{
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private void MoveParameter()
+		private void ShowSelectedOper()
 		{
 			if (!( ViewWrapper() ))
 			{
@@ -25,7 +25,7 @@ namespace Obdanix.MetaPiping.Load
 			
 			// The current condition shared by the selection and the row it belongs to are kept so
 			// CreateOper can compare against them and stamp the row onto a new condition.
-			m_SharedLoad = QueryParameter<Element, OperatingCondition>(System.Linq.Enumerable.ToList(System.Linq.Enumerable.Cast<Element>((System.Collections.IEnumerable)(List<object>)_SelectionController.selectedList)), model.StaticCases[currentCase].OperatingConditions, out _SharedLoadLine, model.StaticCases[currentCase].DefaultOperatingCondition);
+			m_SharedLoad = FindSharedLoad<Element, OperatingCondition>(System.Linq.Enumerable.ToList(System.Linq.Enumerable.Cast<Element>((System.Collections.IEnumerable)(List<object>)_SelectionController.selectedList)), model.StaticCases[currentCase].OperatingConditions, out _SharedLoadLine, model.StaticCases[currentCase].DefaultOperatingCondition);
 			
 			operPage.SetOper((OperatingCondition)m_SharedLoad);
 		}
@@ -95,11 +95,11 @@ namespace Obdanix.MetaPiping.Load
 				listener.F1 = model.Units.ConvertTemperatureFromMKS(listener._InterpreterInterpreter.Temperature);
 				listener.F2 = model.Units.ConvertFromMKS(UNIT.Pressure, listener._InterpreterInterpreter.Pressure);
 			}
-			PushParameter(2);
+			FillOperGrid(2);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private void PushParameter(int mode)
+		private void FillOperGrid(int mode)
 		{
 			if (!Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.DefineInterpreter( 508 ))
 			{
@@ -173,7 +173,7 @@ namespace Obdanix.MetaPiping.Load
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private void RunParameter()
+		private void ShowSelectedDensity()
 		{
 			if (!( ViewWrapper() ))
 			{
@@ -182,9 +182,9 @@ namespace Obdanix.MetaPiping.Load
  ( (List<object>)_SelectionController.selectedList ).Count ) );
 			}
 			
-			// Same as MoveParameter but for content density; the result is cast to ContentDensity
+			// Same as ShowSelectedOper but for content density; the result is cast to ContentDensity
 			// for the density page.
-			m_SharedLoad = QueryParameter<Element, ContentDensity>(System.Linq.Enumerable.ToList(System.Linq.Enumerable.Cast<Element>((System.Collections.IEnumerable)(List<object>)_SelectionController.selectedList)), model.StaticCases[currentCase].ContentDensities, out _SharedLoadLine, model.StaticCases[currentCase].DefaultContentDensity);
+			m_SharedLoad = FindSharedLoad<Element, ContentDensity>(System.Linq.Enumerable.ToList(System.Linq.Enumerable.Cast<Element>((System.Collections.IEnumerable)(List<object>)_SelectionController.selectedList)), model.StaticCases[currentCase].ContentDensities, out _SharedLoadLine, model.StaticCases[currentCase].DefaultContentDensity);
 			densityPage.SetDensity((ContentDensity)m_SharedLoad);
 		}
 

@@ -180,13 +180,13 @@ namespace Obdanix.MetaPiping.Load
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void RateParameter()
+        private void ShowSelectedColdspring()
         {
             // Shows how many objects are selected in the title.
             m_ColdspringPage.SetTitleDescription(string.Format(StateIdentifierWorker.RunInterpreter(1060), _SelectionController.selectedList.Count));
             // Finds the cold spring shared by the whole selection and keeps it for the equality
             // check when a new value is created; the line found is written to _SharedLoadLine.
-            m_SharedLoad = QueryParameter<Element, ColdSpring>(_SelectionController.selectedList.Cast<Element>().ToList(), model.StaticCases[currentCase].ColdSprings, out _SharedLoadLine, null);
+            m_SharedLoad = FindSharedLoad<Element, ColdSpring>(_SelectionController.selectedList.Cast<Element>().ToList(), model.StaticCases[currentCase].ColdSprings, out _SharedLoadLine, null);
             m_ColdspringPage.SetColdspring((ColdSpring)m_SharedLoad);
         }
 

@@ -101,8 +101,8 @@ namespace Obdanix.MetaPiping.Load
             if (m_SharedLoad != null && aTransient.IsEquivalent(m_SharedLoad))
                 return;
 
-            // The line set by the last UpdateParameter query is stamped onto the new load before
-            // the command records it.
+            // The line set by the last ShowSelectedTransient query is stamped onto the new load
+            // before the command records it.
             aTransient.Line = _SharedLoadLine;
             commandController.AddCommand(new GenericLoadCommand<Element, Transient>(
                                 model, _SelectionController.selectedList.Cast<Element>().ToList(),
@@ -120,13 +120,13 @@ namespace Obdanix.MetaPiping.Load
                                 model.ThermalCases[currentCase].Transients, null));
         }
 
-        void UpdateParameter()
+        void ShowSelectedGrossDisc()
         {
             m_GrossDiscPage.SetTitleDescription(string.Format(StateIdentifierWorker.RunInterpreter(984), _SelectionController.selectedList.Count));
 
             // This finds the gross disc shared by the selected nodes and its line. Cast throws if
             // the selection holds anything other than nodes.
-            m_SharedLoad = QueryParameter(
+            m_SharedLoad = FindSharedLoad(
                 _SelectionController.selectedList.Cast<Node>().ToList(),
                 model.ThermalCases[currentCase].GrossDiscs, out _SharedLoadLine, null);
 
@@ -215,7 +215,7 @@ namespace Obdanix.MetaPiping.Load
                                    model.ThermalCases[currentCase].GrossDiscs, null));
         }
 
-        void PopParameter()
+        void DrawGrossDiscs()
         {
             foreach (var pair in model.ThermalCases[currentCase].GrossDiscs)
             {

@@ -232,16 +232,16 @@ namespace Obdanix.MetaPiping.Load
                 switch (currentLoadComponent)
                 {
                     case 1:
-                        GetParameter();
+                        DrawForces();
                         break;
                     case 3:
-                        AwakeParameter();
+                        DrawMovements();
                         break;
                     case 4:
-                        RegisterParameter();
+                        DrawDistributedLoads();
                         return;
                     case 7:
-                        ResetParameter();
+                        DrawAccelerations();
                         return;
                     default:
                         break;
@@ -250,11 +250,11 @@ namespace Obdanix.MetaPiping.Load
             }
 
             // Categories 9 and 10 draw regardless of the sub-selection, as long as it is not -1.
-            if (currentCategory == 9) { FillParameter(); return; }
+            if (currentCategory == 9) { DrawExternalLoads(); return; }
 
             if (currentCategory == 10)
             {
-                ForgotParameter();
+                DrawDynForces();
                 return;
             }
 
@@ -264,7 +264,7 @@ namespace Obdanix.MetaPiping.Load
             {
                 if (currentLoadComponent == 11)
                 {
-                    PopParameter();
+                    DrawGrossDiscs();
                     return;
                 }
             }
@@ -289,39 +289,39 @@ namespace Obdanix.MetaPiping.Load
                 switch (currentLoadComponent)
                 {
                     case 0:
-                        MoveParameter();
+                        ShowSelectedOper();
                         return;
                     case 1:
-                        EnableParameter();
+                        ShowSelectedForce();
                         return;
                     case 2:
-                        RunParameter();
+                        ShowSelectedDensity();
                         return;
                     case 3:
-                        ConcatParameter();
+                        ShowSelectedMovement();
                         return;
                     case 4:
-                        FlushParameter();
+                        ShowSelectedDistributed();
                         return;
                     case 5:
-                        PrintParameter();
+                        ShowSelectedStratification();
                         return;
                     case 6:
-                        RateParameter();
+                        ShowSelectedColdspring();
                         return;
                     case 7:
-                        AddParameter();
+                        ShowSelectedAcceleration();
                         return;
                     case 8:
-                        ManageParameter();
+                        ShowSelectedTransient();
                         return;
                     case 9:
                         return;
                     case 10:
-                        DisableParameter();
+                        ShowSelectedDynForce();
                         return;
                     case 11:
-                        UpdateParameter();
+                        ShowSelectedGrossDisc();
                         return;
                 }
                 return;
