@@ -14,7 +14,7 @@ namespace Obdanix.MetaPiping.Load
 
             internal bool RestartInterpreter(ModelParameter<Element, ColdSpring> x)
             {
-                return x._InterpreterInterpreter == this.coldspring;
+                return x.m_Value == this.coldspring;
             }
         }
 
@@ -28,7 +28,7 @@ namespace Obdanix.MetaPiping.Load
 
             internal bool CountInterpreter(ModelParameter<Element, OperatingCondition> x)
             {
-                return x._InterpreterInterpreter == this.oper;
+                return x.m_Value == this.oper;
             }
         }
 
@@ -42,7 +42,7 @@ namespace Obdanix.MetaPiping.Load
 
             internal bool CustomizeInterpreter(ModelParameter<Element, ContentDensity> x)
             {
-                return x._InterpreterInterpreter == this.density;
+                return x.m_Value == this.density;
             }
         }
 
@@ -56,7 +56,7 @@ namespace Obdanix.MetaPiping.Load
 
             internal bool NewInterpreter(ModelParameter<Element, Transient> x)
             {
-                return x._InterpreterInterpreter == this.trans;
+                return x.m_Value == this.trans;
             }
         }
 
@@ -70,7 +70,7 @@ namespace Obdanix.MetaPiping.Load
 
             internal bool MapInterpreter(ModelParameter<Node, GrossDisc> x)
             {
-                return x._InterpreterInterpreter == this.grossDisc;
+                return x.m_Value == this.grossDisc;
             }
         }
 
@@ -84,7 +84,7 @@ namespace Obdanix.MetaPiping.Load
 
             internal bool LogoutInterpreter(ModelParameter<Restraint, RestraintMovement> x)
             {
-                return x._InterpreterInterpreter == this.movement;
+                return x.m_Value == this.movement;
             }
         }
 
@@ -98,7 +98,7 @@ namespace Obdanix.MetaPiping.Load
 
             internal bool CompareInterpreter(ModelParameter<Node, DynamicNodeLoad> x)
             {
-                return x._InterpreterInterpreter == this.force;
+                return x.m_Value == this.force;
             }
         }
     }

@@ -78,7 +78,7 @@ namespace Obdanix.MetaPiping.Load
             {
                 scaleGroupByAcc = new ModelParameter<Element, StaticAcceleration>();
                 scaleGroupByAcc.Name = StateIdentifierWorker.RunInterpreter(1080);
-                scaleGroupByAcc._InterpreterInterpreter = scase.DefaultStaticAcceleration;
+                scaleGroupByAcc.m_Value = scase.DefaultStaticAcceleration;
                 scaleList.Add(scaleGroupByAcc);
             }
 
@@ -90,14 +90,14 @@ namespace Obdanix.MetaPiping.Load
                 // groups with the same values fall together even if they come from different
                 // assignments. A default group added beforehand also absorbs every element whose
                 // acceleration equals the default.
-                ModelParameter<Element, StaticAcceleration> scalegroup = scaleList.Find(x => x._InterpreterInterpreter.Acceleration == acceleration.Acceleration);
+                ModelParameter<Element, StaticAcceleration> scalegroup = scaleList.Find(x => x.m_Value.Acceleration == acceleration.Acceleration);
                 if (scalegroup == null)
                 {
                     scalegroup = new ModelParameter<Element, StaticAcceleration>();
                     scaleList.Add(scalegroup);
-                    scalegroup._InterpreterInterpreter = acceleration;
+                    scalegroup.m_Value = acceleration;
                 }
-                scalegroup.m_GlobalInterpreter.Add(element);
+                scalegroup.m_Objects.Add(element);
             }
 
             // Grid values are shown in display units. A multiplier of 1000 turns a stored 9.81
@@ -109,15 +109,15 @@ namespace Obdanix.MetaPiping.Load
                 // end nodes. The default group keeps its label and has no elements, so indexing it
                 // would fail.
                 if(item.Name != StateIdentifierWorker.RunInterpreter(1080))
-                    item.Name = item.m_GlobalInterpreter[0].Node1.Name + StateIdentifierWorker.RunInterpreter(1052) + item.m_GlobalInterpreter.Last().Node2.Name;
-                item.F1 = item._InterpreterInterpreter.Acceleration.X * scale;
-                item.F2 = item._InterpreterInterpreter.Acceleration.Y * scale;
-                item.F3 = item._InterpreterInterpreter.Acceleration.Z * scale;
+                    item.Name = item.m_Objects[0].Node1.Name + StateIdentifierWorker.RunInterpreter(1052) + item.m_Objects.Last().Node2.Name;
+                item.F1 = item.m_Value.Acceleration.X * scale;
+                item.F2 = item.m_Value.Acceleration.Y * scale;
+                item.F3 = item.m_Value.Acceleration.Z * scale;
                 _LoadingPage.dataGrid.Items.Add(item);
                 // This tracks the largest acceleration magnitude in display units across all
                 // listed groups. It starts from zero on every refresh, so it stays zero when no
                 // group exists.
-                _MaxAcceleration = Math.Max(_MaxAcceleration, item._InterpreterInterpreter.Acceleration.Length * scale);
+                _MaxAcceleration = Math.Max(_MaxAcceleration, item.m_Value.Acceleration.Length * scale);
             }
         }
 

@@ -109,13 +109,13 @@ namespace Obdanix.MetaPiping.Load
                 if (viewModelParameter == null)
                 {
                     viewModelParameter = new ModelParameter<Restraint, RestraintMovement>();
-                    viewModelParameter.m_GlobalInterpreter.Add(all);
+                    viewModelParameter.m_Objects.Add(all);
                     viewModelParameter.Name = all.Node.Name;
                     viewModelParameters.Add(viewModelParameter);
-                    viewModelParameter._InterpreterInterpreter = x.movement;
+                    viewModelParameter.m_Value = x.movement;
                 }
                 else
-                    viewModelParameter.m_GlobalInterpreter.Add(all);
+                    viewModelParameter.m_Objects.Add(all);
             }
 
             // Stored translations are divided by the length unit multiplier for display. With a
@@ -133,15 +133,15 @@ namespace Obdanix.MetaPiping.Load
                 // Rotation length is scaled by 1000 before joining the translation lengths in one
                 // running maximum, so small rotations can still size the grid's largest shown
                 // value.
-                _MaxMovement = Math.Max(_MaxMovement, viewer._InterpreterInterpreter.Rotation.Length * 1000);
+                _MaxMovement = Math.Max(_MaxMovement, viewer.m_Value.Rotation.Length * 1000);
 
                 // When a row stands for several restraints, the name becomes "first or last", so
                 // only two node names are shown however many share the row.
-                if (viewer.m_GlobalInterpreter.Count > 1)
+                if (viewer.m_Objects.Count > 1)
                     viewer.Name = viewer.Name + " or " +
-                        viewer.m_GlobalInterpreter.Last().Node.Name;
+                        viewer.m_Objects.Last().Node.Name;
 
-                if (viewer._InterpreterInterpreter.Local)
+                if (viewer.m_Value.Local)
                 {
                     viewer.Text = "Local";
 
@@ -151,15 +151,15 @@ namespace Obdanix.MetaPiping.Load
                     viewer.Text = "";
                 }
 
-                viewer.F1 = viewer._InterpreterInterpreter.Translation.X * translationUnitMultiplier;
-                viewer.F2 = viewer._InterpreterInterpreter.Translation.Y * translationUnitMultiplier;
-                viewer.F3 = viewer._InterpreterInterpreter.Translation.Z * translationUnitMultiplier;
+                viewer.F1 = viewer.m_Value.Translation.X * translationUnitMultiplier;
+                viewer.F2 = viewer.m_Value.Translation.Y * translationUnitMultiplier;
+                viewer.F3 = viewer.m_Value.Translation.Z * translationUnitMultiplier;
 
-                viewer.F4 = viewer._InterpreterInterpreter.Rotation.X * rotationUnitMultiplier;
-                viewer.F5 = viewer._InterpreterInterpreter.Rotation.Y * rotationUnitMultiplier;
-                viewer.F6 = viewer._InterpreterInterpreter.Rotation.Z * rotationUnitMultiplier;
+                viewer.F4 = viewer.m_Value.Rotation.X * rotationUnitMultiplier;
+                viewer.F5 = viewer.m_Value.Rotation.Y * rotationUnitMultiplier;
+                viewer.F6 = viewer.m_Value.Rotation.Z * rotationUnitMultiplier;
                 _LoadingPage.dataGrid.Items.Add(viewer);
-                _MaxMovement = Math.Max(_MaxMovement, viewer._InterpreterInterpreter.Translation.Length * translationUnitMultiplier);
+                _MaxMovement = Math.Max(_MaxMovement, viewer.m_Value.Translation.Length * translationUnitMultiplier);
             }
         }
 

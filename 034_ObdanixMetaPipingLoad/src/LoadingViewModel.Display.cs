@@ -49,7 +49,7 @@ namespace Obdanix.MetaPiping.Load
             {
                 ModelParameter<Element, DistributedLoad> defaultDistributed = new ModelParameter<Element, DistributedLoad>();
                 defaultDistributed.Name = "Defaults";
-                defaultDistributed._InterpreterInterpreter = kase.DefaultDistributedLoad;
+                defaultDistributed.m_Value = kase.DefaultDistributedLoad;
                 distributedLoads.Add(defaultDistributed);
             }
 
@@ -64,16 +64,16 @@ namespace Obdanix.MetaPiping.Load
                 // elements share a row only when their loads match exactly, with no tolerance. The
                 // "Defaults" row takes part in the match too, so elements whose load equals the
                 // default load are listed under it.
-                ModelParameter<Element, DistributedLoad> test = distributedLoads.Find(aa => aa._InterpreterInterpreter.Load == d.Load);
+                ModelParameter<Element, DistributedLoad> test = distributedLoads.Find(aa => aa.m_Value.Load == d.Load);
 
                 if (test == null)
                 {
                     test = new ModelParameter<Element, DistributedLoad>();
                     distributedLoads.Add(test);
-                    test._InterpreterInterpreter = d;
+                    test.m_Value = d;
                 }
 
-                test.m_GlobalInterpreter.Add(e);
+                test.m_Objects.Add(e);
             }
 
             double factor;
@@ -98,8 +98,8 @@ namespace Obdanix.MetaPiping.Load
                     // when it was created, so the list has at least one entry. The name spans from
                     // the first node of the first grouped element to the second node of the last,
                     // in model.Elements order, even if the elements in between are not contiguous.
-                    Element first_element = distributed.m_GlobalInterpreter[0];
-                    Element last_element = distributed.m_GlobalInterpreter.Last();
+                    Element first_element = distributed.m_Objects[0];
+                    Element last_element = distributed.m_Objects.Last();
 
                     distributed.Name = first_element.Node1.Name + " to " + last_element.Node2.Name;
                 }
@@ -108,7 +108,7 @@ namespace Obdanix.MetaPiping.Load
 
                 if (type == DistributedLoadType.WIND || type == DistributedLoadType.SNOW)
                 {
-                    double length = distributed._InterpreterInterpreter.Load.Length;
+                    double length = distributed.m_Value.Load.Length;
                     // Linear and Force rows show the magnitude in F1. For Linear, F2 to F4 are the
                     // direction cosines: a load of (3, 0, 4) gives F1 = 5 × factor and F2..F4 =
                     // 0.6, 0, 0.8. A zero load gives cosines of 0 rather than dividing by zero.
@@ -116,23 +116,23 @@ namespace Obdanix.MetaPiping.Load
 
                     if (kase.DistributedLoadType == DistributedLoadType.WIND)
                     {
-                        distributed.F2 = length != 0 ? distributed._InterpreterInterpreter.Load.X / length : 0;
-                        distributed.F3 = length != 0 ? distributed._InterpreterInterpreter.Load.Y / length : 0;
-                        distributed.F4 = length != 0 ? distributed._InterpreterInterpreter.Load.Z / length : 0;
+                        distributed.F2 = length != 0 ? distributed.m_Value.Load.X / length : 0;
+                        distributed.F3 = length != 0 ? distributed.m_Value.Load.Y / length : 0;
+                        distributed.F4 = length != 0 ? distributed.m_Value.Load.Z / length : 0;
                     }
                 }
                 else if (type == DistributedLoadType.FDIS)
                 {
-                    distributed.F1 = distributed._InterpreterInterpreter.Load.X * factor;
-                    distributed.F2 = distributed._InterpreterInterpreter.Load.Y * factor;
-                    distributed.F3 = distributed._InterpreterInterpreter.Load.Z * factor;
+                    distributed.F1 = distributed.m_Value.Load.X * factor;
+                    distributed.F2 = distributed.m_Value.Load.Y * factor;
+                    distributed.F3 = distributed.m_Value.Load.Z * factor;
                 }
 
                 _LoadingPage.dataGrid.Items.Add(distributed);
 
                 // Tracks the largest displayed magnitude over all rows, including "Defaults". It
                 // starts again from 0 on every refresh.
-                _MaxDistributedLoad = Math.Max(_MaxDistributedLoad, distributed._InterpreterInterpreter.Load.Length * factor);
+                _MaxDistributedLoad = Math.Max(_MaxDistributedLoad, distributed.m_Value.Load.Length * factor);
             }
         }
 

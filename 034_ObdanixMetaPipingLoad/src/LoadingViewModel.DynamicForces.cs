@@ -70,12 +70,12 @@ namespace Obdanix.MetaPiping.Load
                     rules.Add(item);
                     // The row keeps the load of the first node in its group. Later matching nodes
                     // only add themselves to the node list.
-                    item._InterpreterInterpreter = reader.force;
+                    item.m_Value = reader.force;
                 }
 
-                // Every row gets at least its first node here, so m_GlobalInterpreter[0] below is
+                // Every row gets at least its first node here, so m_Objects[0] below is
                 // never out of range.
-                item.m_GlobalInterpreter.Add(node);
+                item.m_Objects.Add(node);
             }
 
             // Stored values are divided by the unit multiplier to get user units. For example,
@@ -87,24 +87,24 @@ namespace Obdanix.MetaPiping.Load
             {
                 // A row covering several nodes is labelled with its first and last node names
                 // only. The nodes between them are not listed.
-                item.Name = item.m_GlobalInterpreter[0].Name;
+                item.Name = item.m_Objects[0].Name;
 
-                if (item.m_GlobalInterpreter.Count > 1)
-                    item.Name = item.Name + StateIdentifierWorker.RunInterpreter(1052) + item.m_GlobalInterpreter.Last().Name;
+                if (item.m_Objects.Count > 1)
+                    item.Name = item.Name + StateIdentifierWorker.RunInterpreter(1052) + item.m_Objects.Last().Name;
 
-                item.F1 = item._InterpreterInterpreter.Force.X * forceFactor;
-                item.F2 = item._InterpreterInterpreter.Force.Y * forceFactor;
-                item.F3 = item._InterpreterInterpreter.Force.Z * forceFactor;
-                item.F4 = item._InterpreterInterpreter.Moment.X * torqueFactor;
-                item.F5 = item._InterpreterInterpreter.Moment.Y * torqueFactor;
-                item.F6 = item._InterpreterInterpreter.Moment.Z * torqueFactor;
+                item.F1 = item.m_Value.Force.X * forceFactor;
+                item.F2 = item.m_Value.Force.Y * forceFactor;
+                item.F3 = item.m_Value.Force.Z * forceFactor;
+                item.F4 = item.m_Value.Moment.X * torqueFactor;
+                item.F5 = item.m_Value.Moment.Y * torqueFactor;
+                item.F6 = item.m_Value.Moment.Z * torqueFactor;
 
                 _LoadingPage.dataGrid.Items.Add(item);
 
                 // The largest of all force and moment magnitudes in user units. Forces and moments
                 // are compared on one scale even though their units differ.
-                maxDynForce = Math.Max(maxDynForce, item._InterpreterInterpreter.Force.Length * forceFactor);
-                maxDynForce = Math.Max(maxDynForce, item._InterpreterInterpreter.Moment.Length * torqueFactor);
+                maxDynForce = Math.Max(maxDynForce, item.m_Value.Force.Length * forceFactor);
+                maxDynForce = Math.Max(maxDynForce, item.m_Value.Moment.Length * torqueFactor);
             }
         }
         
@@ -198,89 +198,89 @@ namespace Obdanix.MetaPiping.Load
         /// </summary>
         private class ModelParameter<T, U> where T : PSObject
         {
-            private string pageParameter;
+            private string m_Name;
 
-            private double _SchemaParameter;
-            private double m_TaskParameter;
-            private double candidateParameter;
-            private double strategyParameter;
-            private double structParameter;
-            private double procParameter;
+            private double m_F1;
+            private double m_F2;
+            private double m_F3;
+            private double m_F4;
+            private double m_F5;
+            private double m_F6;
 
-            private string _ConfigInterpreter;
+            private string m_Text;
 
-            private SolidColorBrush parameterInterpreter;
+            private SolidColorBrush m_Brush;
 
             /// <summary>
             /// The list is filled in enumeration order. The first and last entries form the row's
             /// name.
             /// </summary>
-            public List<T> m_GlobalInterpreter = new List<T>();
-            public U _InterpreterInterpreter;
+            public List<T> m_Objects = new List<T>();
+            public U m_Value;
 
             public string Name
             {
                 [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-                get { return this.pageParameter; }
+                get { return this.m_Name; }
                 [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-                set { this.pageParameter = value; }
+                set { this.m_Name = value; }
             }
             public double F1
             {
                 [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-                get { return this._SchemaParameter; }
+                get { return this.m_F1; }
                 [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-                set { _SchemaParameter = value; }
+                set { m_F1 = value; }
             }
             public double F2
             {
                 [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-                get { return this.m_TaskParameter; }
+                get { return this.m_F2; }
                 [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-                set { m_TaskParameter = value; }
+                set { m_F2 = value; }
             }
             public double F3
             {
                 [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-                get { return this.candidateParameter; }
+                get { return this.m_F3; }
                 [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-                set { candidateParameter = value; }
+                set { m_F3 = value; }
             }
             public double F4
             {
                 [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-                get { return this.strategyParameter; }
+                get { return this.m_F4; }
                 [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-                set { strategyParameter = value; }
+                set { m_F4 = value; }
             }
             public double F5
             {
                 [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-                get { return this.structParameter; }
+                get { return this.m_F5; }
                 [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-                set { structParameter = value; }
+                set { m_F5 = value; }
             }
             public double F6
             {
                 [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-                get { return this.procParameter; }
+                get { return this.m_F6; }
                 [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-                set { procParameter = value; }
+                set { m_F6 = value; }
             }
 
             public string Text
             {
                 [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-                get { return this._ConfigInterpreter; }
+                get { return this.m_Text; }
                 [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-                set { this._ConfigInterpreter = value; }
+                set { this.m_Text = value; }
             }
             public SolidColorBrush Brush
             {
                 [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-                get { return this.parameterInterpreter; }
+                get { return this.m_Brush; }
                 [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-                set { parameterInterpreter = value; }
+                set { m_Brush = value; }
             }
             
             internal static bool ResolveWrapper() {
@@ -364,7 +364,7 @@ namespace Obdanix.MetaPiping.Load
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             internal bool SetupInterpreter(ModelParameter<Element, DistributedLoad> x)
             {
-                return x._InterpreterInterpreter == this.force;
+                return x.m_Value == this.force;
             }
             
             internal static bool DestroyWrapper() {
@@ -392,7 +392,7 @@ namespace Obdanix.MetaPiping.Load
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             internal bool ExcludeInterpreter(ModelParameter<Element, Stratification> x)
             {
-                return x._InterpreterInterpreter == this.stratification;
+                return x.m_Value == this.stratification;
             }
             
             internal static bool CollectWrapper() {

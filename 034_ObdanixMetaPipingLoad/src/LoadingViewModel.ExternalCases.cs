@@ -88,16 +88,16 @@ namespace Obdanix.MetaPiping.Load
                                 ModelParameter<Node, NodeLoad> modelParameter = new ModelParameter<Node, NodeLoad>();
                                 // The external node goes first; later code reads element 0 for the
                                 // row name and the arrow origin.
-                                modelParameter.m_GlobalInterpreter.Add(nodeLink.ExternalNode);
+                                modelParameter.m_Objects.Add(nodeLink.ExternalNode);
                                 foreach (Node node in nodeLink.NodeList)
                                 {
-                                    modelParameter.m_GlobalInterpreter.Add(node);
+                                    modelParameter.m_Objects.Add(node);
                                 }
-                                modelParameter._InterpreterInterpreter = new NodeLoad();
+                                modelParameter.m_Value = new NodeLoad();
                                 // Reactions are negated so the grid shows the load the restraint
                                 // receives rather than the reaction on the solution side.
-                                modelParameter._InterpreterInterpreter.Force = new Vector3D(-array[index * 6], -array[index * 6 + 1], -array[index * 6 + 2]);
-                                modelParameter._InterpreterInterpreter.Moment = new Vector3D(-array[index * 6 + 3], -array[index * 6 + 4], -array[index * 6 + 5]);
+                                modelParameter.m_Value.Force = new Vector3D(-array[index * 6], -array[index * 6 + 1], -array[index * 6 + 2]);
+                                modelParameter.m_Value.Moment = new Vector3D(-array[index * 6 + 3], -array[index * 6 + 4], -array[index * 6 + 5]);
                                 resultsReaction.Add(modelParameter);
                             }
                         }
@@ -110,21 +110,21 @@ namespace Obdanix.MetaPiping.Load
 
                 foreach (ModelParameter<Node, NodeLoad> i in resultsReaction)
                 {
-                    i.Name = i.m_GlobalInterpreter[0].Name;
-                    i.F1 = (i._InterpreterInterpreter.Force.X * num1);
-                    i.F2 = (i._InterpreterInterpreter.Force.Y * num1);
-                    i.F3 = (i._InterpreterInterpreter.Force.Z * num1);
-                    i.F4 = (i._InterpreterInterpreter.Moment.X * num2);
-                    i.F5 = (i._InterpreterInterpreter.Moment.Y * num2);
-                    i.F6 = (i._InterpreterInterpreter.Moment.Z * num2);
+                    i.Name = i.m_Objects[0].Name;
+                    i.F1 = (i.m_Value.Force.X * num1);
+                    i.F2 = (i.m_Value.Force.Y * num1);
+                    i.F3 = (i.m_Value.Force.Z * num1);
+                    i.F4 = (i.m_Value.Moment.X * num2);
+                    i.F5 = (i.m_Value.Moment.Y * num2);
+                    i.F6 = (i.m_Value.Moment.Z * num2);
 
                     _LoadingPage.dataGrid.Items.Add(i);
 
                     // Forces and moments share one maximum, so the larger of the two magnitudes
                     // wins.
-                    _MaxExternalLoad = Math.Max(_MaxExternalLoad, i._InterpreterInterpreter.Force.Length * num1);
+                    _MaxExternalLoad = Math.Max(_MaxExternalLoad, i.m_Value.Force.Length * num1);
 
-                    _MaxExternalLoad = Math.Max(_MaxExternalLoad, i._InterpreterInterpreter.Moment.Length * num2);
+                    _MaxExternalLoad = Math.Max(_MaxExternalLoad, i.m_Value.Moment.Length * num2);
                 }
             }
         }
@@ -146,7 +146,7 @@ namespace Obdanix.MetaPiping.Load
                     ModelParameter<Node, NodeLoad> i = item as ModelParameter<Node, NodeLoad>;
                     if (i != null)
                     {
-                        Node node = i.m_GlobalInterpreter[0];
+                        Node node = i.m_Objects[0];
 
                         this._DrawController.DrawArrowOverlay(node.Coor.X + i.F1 * this.m_ForceScale, node.Coor.Y + i.F2 * this.m_ForceScale, node.Coor.Z + i.F3 * this.m_ForceScale, node.Coor.X, node.Coor.Y, node.Coor.Z, System.Drawing.Color.Chocolate, 3f, 0.25);
                         this._DrawController.DrawDoubleArrowOverlay(node.Coor.X + i.F4 * this.m_ForceScale, node.Coor.Y + i.F5 * this.m_ForceScale, node.Coor.Z + i.F6 * this.m_ForceScale, node.Coor.X, node.Coor.Y, node.Coor.Z, System.Drawing.Color.Chocolate, 3f, 0.25);

@@ -106,14 +106,14 @@ namespace Obdanix.MetaPiping.Load
             foreach (var c in model.StaticCases[currentCase].NodeLoads)
             {
                 NodeLoad force = c.Value;
-                ModelParameter<Node, NodeLoad> group = result.Find(p => p._InterpreterInterpreter == force);
+                ModelParameter<Node, NodeLoad> group = result.Find(p => p.m_Value == force);
                 if (group is null)
                 {
                     group = new ModelParameter<Node, NodeLoad>();
                     result.Add(group);
-                    group._InterpreterInterpreter = force;
+                    group.m_Value = force;
                 }
-                group.m_GlobalInterpreter.Add(c.Key);
+                group.m_Objects.Add(c.Key);
             }
 
             // Stored values are in base units; dividing by the unit multiplier gives display
@@ -124,24 +124,24 @@ namespace Obdanix.MetaPiping.Load
             {
                 // A group of several nodes is named by its first and last node, joined by a
                 // separator, so for nodes A, B, C the name reads A plus the separator plus C.
-                res.Name = res.m_GlobalInterpreter[0].Name;
-                if (res.m_GlobalInterpreter.Count > 1)
+                res.Name = res.m_Objects[0].Name;
+                if (res.m_Objects.Count > 1)
                     res.Name = res.Name + Workers.StateIdentifierWorker.RunInterpreter(1052) +
-                            res.m_GlobalInterpreter.Last().Name;
-                res.Text = res._InterpreterInterpreter.Local ? Workers.StateIdentifierWorker.RunInterpreter(1056) : "";
-                res.F1 = res._InterpreterInterpreter.Force.X * forceScale;
-                res.F2 = res._InterpreterInterpreter.Force.Y * forceScale;
-                res.F3 = res._InterpreterInterpreter.Force.Z * forceScale;
-                res.F4 = res._InterpreterInterpreter.Moment.X * momentScale;
-                res.F5 = res._InterpreterInterpreter.Moment.Y * momentScale;
-                res.F6 = res._InterpreterInterpreter.Moment.Z * momentScale;
+                            res.m_Objects.Last().Name;
+                res.Text = res.m_Value.Local ? Workers.StateIdentifierWorker.RunInterpreter(1056) : "";
+                res.F1 = res.m_Value.Force.X * forceScale;
+                res.F2 = res.m_Value.Force.Y * forceScale;
+                res.F3 = res.m_Value.Force.Z * forceScale;
+                res.F4 = res.m_Value.Moment.X * momentScale;
+                res.F5 = res.m_Value.Moment.Y * momentScale;
+                res.F6 = res.m_Value.Moment.Z * momentScale;
                 _LoadingPage.dataGrid.Items.Add(res);
                 // maxForce ends as the largest force or moment magnitude in display units,
                 // and stays 0 when the case has no loads.
                 maxForce = Math.Max(maxForce,
-                        res._InterpreterInterpreter.Force.Length * forceScale);
+                        res.m_Value.Force.Length * forceScale);
                 maxForce = Math.Max(maxForce,
-                        res._InterpreterInterpreter.Moment.Length * momentScale);
+                        res.m_Value.Moment.Length * momentScale);
             }
         }
 

@@ -44,7 +44,7 @@ namespace Obdanix.MetaPiping.Load
                 switch (currentLoadComponent)
                 {
                     case 0:
-                        foreach (Element element in ((ModelParameter<Element, OperatingCondition>)rowObject).m_GlobalInterpreter)
+                        foreach (Element element in ((ModelParameter<Element, OperatingCondition>)rowObject).m_Objects)
                             _SelectionController.AddElementToSelection(element);
                         break;
 
@@ -52,54 +52,54 @@ namespace Obdanix.MetaPiping.Load
                     // share one branch that highlights nodes.
                     case 1:
                     case 9:
-                        foreach (Node node in ((ModelParameter<Node, NodeLoad>)rowObject).m_GlobalInterpreter)
+                        foreach (Node node in ((ModelParameter<Node, NodeLoad>)rowObject).m_Objects)
                             _SelectionController.AddNodeToSelection(node);
                         break;
 
                     case 2:
-                        foreach (Element element in ((ModelParameter<Element, ContentDensity>)rowObject).m_GlobalInterpreter)
+                        foreach (Element element in ((ModelParameter<Element, ContentDensity>)rowObject).m_Objects)
                             _SelectionController.AddElementToSelection(element);
                         break;
 
                     // Restraint movements are the only load type here that highlights supports
                     // instead of elements or nodes.
                     case 3:
-                        foreach (Restraint restraint in ((ModelParameter<Restraint, RestraintMovement>)rowObject).m_GlobalInterpreter)
+                        foreach (Restraint restraint in ((ModelParameter<Restraint, RestraintMovement>)rowObject).m_Objects)
                             _SelectionController.AddRestraintToSelection(restraint);
                         break;
 
                     case 4:
-                        foreach (Element element in ((ModelParameter<Element, DistributedLoad>)rowObject).m_GlobalInterpreter)
+                        foreach (Element element in ((ModelParameter<Element, DistributedLoad>)rowObject).m_Objects)
                             _SelectionController.AddElementToSelection(element);
                         break;
 
                     case 5:
-                        foreach (Element element in ((ModelParameter<Element, Stratification>)rowObject).m_GlobalInterpreter)
+                        foreach (Element element in ((ModelParameter<Element, Stratification>)rowObject).m_Objects)
                             _SelectionController.AddElementToSelection(element);
                         break;
 
                     case 6:
-                        foreach (Element element in ((ModelParameter<Element, ColdSpring>)rowObject).m_GlobalInterpreter)
+                        foreach (Element element in ((ModelParameter<Element, ColdSpring>)rowObject).m_Objects)
                             _SelectionController.AddElementToSelection(element);
                         break;
 
                     case 7:
-                        foreach (Element element in ((ModelParameter<Element, StaticAcceleration>)rowObject).m_GlobalInterpreter)
+                        foreach (Element element in ((ModelParameter<Element, StaticAcceleration>)rowObject).m_Objects)
                             _SelectionController.AddElementToSelection(element);
                         break;
 
                     case 8:
-                        foreach (Element element in ((ModelParameter<Element, Transient>)rowObject).m_GlobalInterpreter)
+                        foreach (Element element in ((ModelParameter<Element, Transient>)rowObject).m_Objects)
                             _SelectionController.AddElementToSelection(element);
                         break;
 
                     case 10:
-                        foreach (Node node in ((ModelParameter<Node, DynamicNodeLoad>)rowObject).m_GlobalInterpreter)
+                        foreach (Node node in ((ModelParameter<Node, DynamicNodeLoad>)rowObject).m_Objects)
                             _SelectionController.AddNodeToSelection(node);
                         break;
 
                     case 11:
-                        foreach (Node node in ((ModelParameter<Node, GrossDisc>)rowObject).m_GlobalInterpreter)
+                        foreach (Node node in ((ModelParameter<Node, GrossDisc>)rowObject).m_Objects)
                             _SelectionController.AddNodeToSelection(node);
                         break;
                 }

@@ -61,7 +61,7 @@ namespace Obdanix.MetaPiping.Load
 			if( statement.DefaultOperatingCondition != null ) {
 				ModelParameter<Element, OperatingCondition> operator1 = new ModelParameter<Element, OperatingCondition>();
 				operator1.Name = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1080 );
-				operator1._InterpreterInterpreter = statement.DefaultOperatingCondition;
+				operator1.m_Value = statement.DefaultOperatingCondition;
 				m_OperGroups.Add(operator1);
 			}
 
@@ -75,9 +75,9 @@ namespace Obdanix.MetaPiping.Load
 				if( definition == null ) {
 					definition = new ModelParameter<Element, OperatingCondition>();
 					m_OperGroups.Add(definition);
-					definition._InterpreterInterpreter = closure.oper;
+					definition.m_Value = closure.oper;
 				}
-				definition.m_GlobalInterpreter.Add(element);
+				definition.m_Objects.Add(element);
 			}
 			foreach (ModelParameter<Element, OperatingCondition> listener in m_OperGroups) {
 				// The name comparison tells the default group apart, so no other group may be
@@ -87,13 +87,13 @@ namespace Obdanix.MetaPiping.Load
 					// A group is named after the first node of its first element and the second
 					// node of its last element, in the order the elements occur in the model; the
 					// default group keeps its fixed name.
-					listener.Name = listener.m_GlobalInterpreter[0].Node1.Name + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1052 ) + listener.m_GlobalInterpreter.Last().Node2.Name;
+					listener.Name = listener.m_Objects[0].Node1.Name + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1052 ) + listener.m_Objects.Last().Node2.Name;
 				}
 				
 				// Temperature and pressure are stored in MKS and converted to display units here,
 				// so the colour scale and sort work on the values the grid shows.
-				listener.F1 = model.Units.ConvertTemperatureFromMKS(listener._InterpreterInterpreter.Temperature);
-				listener.F2 = model.Units.ConvertFromMKS(UNIT.Pressure, listener._InterpreterInterpreter.Pressure);
+				listener.F1 = model.Units.ConvertTemperatureFromMKS(listener.m_Value.Temperature);
+				listener.F2 = model.Units.ConvertFromMKS(UNIT.Pressure, listener.m_Value.Pressure);
 			}
 			FillOperGrid(2);
 		}
@@ -140,7 +140,7 @@ namespace Obdanix.MetaPiping.Load
 				iteratorGlobalConsumer.Brush = new System.Windows.Media.SolidColorBrush(WPFUtils._GetMapColor(nodeGrid));
 				System.Drawing.Color c = WPFUtils.GetMapColor(nodeGrid);
 				// Each element of the group gets the group colour in the drawing.
-				foreach (Element element in iteratorGlobalConsumer.m_GlobalInterpreter)
+				foreach (Element element in iteratorGlobalConsumer.m_Objects)
 				{
 					bool workers = CancelWrapper();
 					if  (!( ViewWrapper() ))
@@ -207,8 +207,8 @@ namespace Obdanix.MetaPiping.Load
 			if( model1.DefaultContentDensity != null ) {
 				ModelParameter<Element, ContentDensity> defaultDensity = new ModelParameter<Element, ContentDensity>();
 				defaultDensity.Name = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1080 );
-				defaultDensity._InterpreterInterpreter = model1.DefaultContentDensity;
-				defaultDensity.F1 = defaultDensity._InterpreterInterpreter.Density;
+				defaultDensity.m_Value = model1.DefaultContentDensity;
+				defaultDensity.F1 = defaultDensity.m_Value.Density;
 				densityList.Add(defaultDensity);
 			}
 			foreach ( Element element in model.Elements) {
@@ -219,10 +219,10 @@ namespace Obdanix.MetaPiping.Load
 				if( density == null ) {
 					density = new ModelParameter<Element, ContentDensity>();
 					densityList.Add(density);
-					density._InterpreterInterpreter = iteratorGlobal.density;
+					density.m_Value = iteratorGlobal.density;
 					density.F1 = iteratorGlobal.density.Density;
 				}
-				density.m_GlobalInterpreter.Add(element);
+				density.m_Objects.Add(element);
 			}
 			// Without groups there is no lowest or highest value, and densityList[0] below would
 			// throw, so the grid is left with its headers only.
@@ -239,7 +239,7 @@ namespace Obdanix.MetaPiping.Load
 			foreach (ModelParameter<Element, ContentDensity> element1 in densityList) {
 				if (element1.Name != Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1080 ))
 				{
-					element1.Name = element1.m_GlobalInterpreter[0].Node1.Name + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1052 ) + element1.m_GlobalInterpreter.Last().Node2.Name;
+					element1.Name = element1.m_Objects[0].Node1.Name + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1052 ) + element1.m_Objects.Last().Node2.Name;
 				}
 				
 				// Same normalisation as the operating view: densities 800, 1000 and 1200 give 0,
@@ -247,7 +247,7 @@ namespace Obdanix.MetaPiping.Load
 				double ratio = minimum == maximum ? 0 : (element1.F1 - minimum) / (maximum - minimum);
 				element1.Brush = new System.Windows.Media.SolidColorBrush(WPFUtils._GetMapColor(ratio));
 				System.Drawing.Color c = WPFUtils.GetMapColor(ratio);
-				foreach (Element item in element1.m_GlobalInterpreter)
+				foreach (Element item in element1.m_Objects)
 				{
 					bool repository = CancelWrapper();
 					if  (!( ViewWrapper() ))

@@ -53,7 +53,7 @@ namespace Obdanix.MetaPiping.Load
                 {
                     parameter = new ModelParameter<Element, Stratification>();
                     stratificationItems.Add(parameter);
-                    parameter._InterpreterInterpreter = client.stratification;
+                    parameter.m_Value = client.stratification;
                     parameter.F1 = model.Units.ConvertFromMKS(UNIT.Angle, client.stratification.Alpha);
                     // BiGradient shows two gradients, Gradient shows one, and the other types show
                     // two temperatures, so F3 stays unset for Gradient.
@@ -82,7 +82,7 @@ namespace Obdanix.MetaPiping.Load
                         }
                     }
                 }
-                parameter.m_GlobalInterpreter.Add(element);
+                parameter.m_Objects.Add(element);
             }
 
             numOfStratifications = stratificationItems.Count;
@@ -92,7 +92,7 @@ namespace Obdanix.MetaPiping.Load
                 // The row name runs from the first element's Node1 to the last element's Node2, in
                 // the order the elements were added; each group has at least one element because
                 // it is only created when an element is added to it.
-                item.Name = item.m_GlobalInterpreter[0].Node1.Name + StateIdentifierWorker.RunInterpreter(1052) + item.m_GlobalInterpreter.Last().Node2.Name;
+                item.Name = item.m_Objects[0].Node1.Name + StateIdentifierWorker.RunInterpreter(1052) + item.m_Objects.Last().Node2.Name;
                 // Spreads the groups evenly over the colour map from 0 to 1; with 5 groups they
                 // get 0, 0.25, 0.5, 0.75 and 1. A single group takes 0 so the divisor is never
                 // zero.
@@ -101,7 +101,7 @@ namespace Obdanix.MetaPiping.Load
                 // elements share one colour.
                 item.Brush = new SolidColorBrush(WPFUtils._GetMapColor(fraction));
                 System.Drawing.Color mapColor = WPFUtils.GetMapColor(fraction);
-                foreach (Element element in item.m_GlobalInterpreter)
+                foreach (Element element in item.m_Objects)
                 {
                     _DrawController.AddElementToColorList(element, mapColor);
                 }
@@ -219,22 +219,22 @@ namespace Obdanix.MetaPiping.Load
                 {
                     parameter = new ModelParameter<Element, ColdSpring>();
                     coldspringItems.Add(parameter);
-                    parameter._InterpreterInterpreter = client.coldspring;
+                    parameter.m_Value = client.coldspring;
                     parameter.F1 = model.Units.ConvertFromMKS(UNIT.Length, client.coldspring.LengthChange);
                 }
-                parameter.m_GlobalInterpreter.Add(element);
+                parameter.m_Objects.Add(element);
             }
 
             numOfColdsprings = coldspringItems.Count;
             for (int count = 0; count < numOfColdsprings; count++)
             {
                 ModelParameter<Element, ColdSpring> item = coldspringItems[count];
-                item.Name = item.m_GlobalInterpreter[0].Node1.Name + StateIdentifierWorker.RunInterpreter(1052) + item.m_GlobalInterpreter.Last().Node2.Name;
+                item.Name = item.m_Objects[0].Node1.Name + StateIdentifierWorker.RunInterpreter(1052) + item.m_Objects.Last().Node2.Name;
                 // Same even colour spread as the stratification grid; a single group takes 0.
                 double fraction = numOfColdsprings != 1 ? (double)count / (double)(numOfColdsprings - 1) : 0;
                 item.Brush = new SolidColorBrush(WPFUtils._GetMapColor(fraction));
                 System.Drawing.Color mapColor = WPFUtils.GetMapColor(fraction);
-                foreach (Element element in item.m_GlobalInterpreter)
+                foreach (Element element in item.m_Objects)
                 {
                     _DrawController.AddElementToColorList(element, mapColor);
                 }

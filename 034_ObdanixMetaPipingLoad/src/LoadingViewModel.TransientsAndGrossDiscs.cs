@@ -32,7 +32,7 @@ namespace Obdanix.MetaPiping.Load
                     var modelParameterTransient = new ModelParameter<Element, Transient>();
                     modelParameterTransient.Name = StateIdentifierWorker.RunInterpreter(1080);
 
-                    modelParameterTransient._InterpreterInterpreter = model.ThermalCases[currentCase].DefaultTransient;
+                    modelParameterTransient.m_Value = model.ThermalCases[currentCase].DefaultTransient;
 
                     transParam.Add(modelParameterTransient);
                 }
@@ -51,10 +51,10 @@ namespace Obdanix.MetaPiping.Load
                     {
                         v = new ModelParameter<Element, Transient>();
                         transParam.Add(v);
-                        v._InterpreterInterpreter = transientTag.trans;
+                        v.m_Value = transientTag.trans;
                     }
 
-                    v.m_GlobalInterpreter.Add(element);
+                    v.m_Objects.Add(element);
                 }
 
                 // Each group gets an equal step along the colour map, so with 4 groups the colours
@@ -69,7 +69,7 @@ namespace Obdanix.MetaPiping.Load
                     // named from the first element's Node1 to the last element's Node2, in model
                     // order.
                     if (parameter.Name != StateIdentifierWorker.RunInterpreter(1080))
-                        parameter.Name = parameter.m_GlobalInterpreter[0].Node1.Name + StateIdentifierWorker.RunInterpreter(1052) + parameter.m_GlobalInterpreter.Last().Node2.Name;
+                        parameter.Name = parameter.m_Objects[0].Node1.Name + StateIdentifierWorker.RunInterpreter(1052) + parameter.m_Objects.Last().Node2.Name;
 
                     _LoadingPage.dataGrid.Items.Add(parameter);
 
@@ -79,7 +79,7 @@ namespace Obdanix.MetaPiping.Load
                     System.Drawing.Color color = Obdanix.Helper.WPFUtils.GetMapColor(
                         curr);
 
-                    foreach (Element element in parameter.m_GlobalInterpreter)
+                    foreach (Element element in parameter.m_Objects)
                     {
 
                         _DrawController.AddElementToColorList(element, color);
@@ -88,7 +88,7 @@ namespace Obdanix.MetaPiping.Load
                     curr += mult;
                     // The row text comes from the transient's label, while the group name shows
                     // the node span.
-                    parameter.Text = parameter._InterpreterInterpreter.Label;
+                    parameter.Text = parameter.m_Value.Label;
                 }
 
             }
@@ -162,10 +162,10 @@ namespace Obdanix.MetaPiping.Load
                     {
                         currCaseTransient = new ModelParameter<Node, GrossDisc>();
                         cases.Add(currCaseTransient);
-                        currCaseTransient._InterpreterInterpreter = grossDiscStressTag.grossDisc;
+                        currCaseTransient.m_Value = grossDiscStressTag.grossDisc;
                     }
 
-                    currCaseTransient.m_GlobalInterpreter.Add(stressPair.Key);
+                    currCaseTransient.m_Objects.Add(stressPair.Key);
                 }
 
                 // Stored stress is divided by the bar multiplier so it shows in the model's bar
@@ -175,14 +175,14 @@ namespace Obdanix.MetaPiping.Load
 
                 foreach (ModelParameter<Node, GrossDisc> parameter in cases)
                 {
-                    parameter.Name = parameter.m_GlobalInterpreter[0].Name;
+                    parameter.Name = parameter.m_Objects[0].Name;
 
                     // A group with one node is named by that node alone. Otherwise it is named
                     // first to last.
-                    if (parameter.m_GlobalInterpreter.Count > 1)
-                        parameter.Name += StateIdentifierWorker.RunInterpreter(1052) + parameter.m_GlobalInterpreter.Last().Name;
+                    if (parameter.m_Objects.Count > 1)
+                        parameter.Name += StateIdentifierWorker.RunInterpreter(1052) + parameter.m_Objects.Last().Name;
 
-                    parameter.F1 = parameter._InterpreterInterpreter.Stress * unitConvert;
+                    parameter.F1 = parameter.m_Value.Stress * unitConvert;
 
                     _LoadingPage.dataGrid.Items.Add(parameter);
                 }
