@@ -55,16 +55,16 @@ namespace Obdanix.MetaPiping.Revision
             m_MeasurePage.DrawOverlay(aScene, drawController);
         }
 
-        private bool OrderTest(Obdanix.MetaPiping.Core.CodeEditionsDef e)
+        private bool HasCalculationCode(Obdanix.MetaPiping.Core.CodeEditionsDef edition)
         {
             // True only when the edition's Code equals the model's calculation code; the cast
             // throws if CalculationCode is not a BaseCode.
-            return e.Code == ((Obdanix.MetaPiping.Core.BaseCode)m_Model.CalculationCode).Code;
+            return edition.Code == ((Obdanix.MetaPiping.Core.BaseCode)m_Model.CalculationCode).Code;
         }
 
-        private bool CalcTest(Obdanix.MetaPiping.Core.CodeEditionsDef e)
+        private bool IsCalculationCodeEdition(Obdanix.MetaPiping.Core.CodeEditionsDef edition)
         {
-            return e.Code == ((Obdanix.MetaPiping.Core.BaseCode)m_Model.CalculationCode).Code;
+            return edition.Code == ((Obdanix.MetaPiping.Core.BaseCode)m_Model.CalculationCode).Code;
         }
     }
 }

@@ -110,9 +110,9 @@ namespace Obdanix.MetaPiping.Revision
 
         public void FillCoordinates()
         {
-            // DefineTest gates the fill; when it fails the grid, legend and data type are left
+            // PrepareGrid gates the fill; when it fails the grid, legend and data type are left
             // unchanged.
-            if (!DefineTest(dataGrid))
+            if (!PrepareGrid(dataGrid))
             {
                 return;
             }
@@ -194,7 +194,7 @@ namespace Obdanix.MetaPiping.Revision
 
         public void FillLumpedMasses()
         {
-            if (!DefineTest(dataGrid))
+            if (!PrepareGrid(dataGrid))
             {
                 return;
             }
@@ -226,15 +226,15 @@ namespace Obdanix.MetaPiping.Revision
                     // taking priority; otherwise its own mass model over both end nodes is used.
                     if (valve.PC != null)
                     {
-                        InstantiateTest(MassModel.AtStart, valve.Mass, valve.PC, null, valve.Label);
+                        AddLumpedMassRows(MassModel.AtStart, valve.Mass, valve.PC, null, valve.Label);
                     }
                     else if (valve.PB != null)
                     {
-                        InstantiateTest(MassModel.AtStart, valve.Mass, valve.PB, null, valve.Label);
+                        AddLumpedMassRows(MassModel.AtStart, valve.Mass, valve.PB, null, valve.Label);
                     }
                     else
                     {
-                        InstantiateTest(valve.MassModel, valve.Mass, valve.Node1, valve.Node2, valve.Label);
+                        AddLumpedMassRows(valve.MassModel, valve.Mass, valve.Node1, valve.Node2, valve.Label);
                     }
                     // Each element matches at most one type, so the checks end at the first match.
                     continue;
@@ -243,28 +243,28 @@ namespace Obdanix.MetaPiping.Revision
                 Structural structural = expectation as Structural;
                 if (structural != null)
                 {
-                    InstantiateTest(structural.MassModel, structural.Mass, structural.Node1, structural.Node2, structural.Label);
+                    AddLumpedMassRows(structural.MassModel, structural.Mass, structural.Node1, structural.Node2, structural.Label);
                     continue;
                 }
 
                 Socket socket = expectation as Socket;
                 if (socket != null)
                 {
-                    InstantiateTest(socket.MassModel, socket.Mass, socket.Node1, socket.Node2, socket.Label);
+                    AddLumpedMassRows(socket.MassModel, socket.Mass, socket.Node1, socket.Node2, socket.Label);
                     continue;
                 }
 
                 Rigid rigid = expectation as Rigid;
                 if (rigid != null)
                 {
-                    InstantiateTest(rigid.MassModel, rigid.Mass, rigid.Node1, rigid.Node2, rigid.Label);
+                    AddLumpedMassRows(rigid.MassModel, rigid.Mass, rigid.Node1, rigid.Node2, rigid.Label);
                     continue;
                 }
 
                 Bellow bellow = expectation as Bellow;
                 if (bellow != null)
                 {
-                    InstantiateTest(bellow.MassModel, bellow.Mass, bellow.Node1, bellow.Node2, bellow.Label);
+                    AddLumpedMassRows(bellow.MassModel, bellow.Mass, bellow.Node1, bellow.Node2, bellow.Label);
                     continue;
                 }
 
@@ -273,7 +273,7 @@ namespace Obdanix.MetaPiping.Revision
                 Flange flange = expectation as Flange;
                 if (flange != null)
                 {
-                    InstantiateTest(flange.MassModel, flange.Mass, flange.Node1, flange.Node2, flange.Label);
+                    AddLumpedMassRows(flange.MassModel, flange.Mass, flange.Node1, flange.Node2, flange.Label);
                 }
             }
 

@@ -16,9 +16,9 @@ namespace Obdanix.MetaPiping.Revision
 		{
 			if (ProccesorPolicyListener.GetTest(76))
 			{
-				// When the check at 76 is on and DefineTest rejects the grid, nothing is added and
+				// When the check at 76 is on and PrepareGrid rejects the grid, nothing is added and
 				// the selection mode is left unchanged.
-				if (!DefineTest(dataGrid))
+				if (!PrepareGrid(dataGrid))
 					return;
 			}
 
@@ -104,7 +104,7 @@ namespace Obdanix.MetaPiping.Revision
 					PipingElement item = new PipingElement
 					{
 						element = element,
-						Type = InitTest(element),
+						Type = GetElementTypeName(element),
 						Node1 = element.Node1.Name,
 						Node2 = element.Node2.Name,
 						DX = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, element.DL.X), m_Counter),
@@ -134,7 +134,7 @@ namespace Obdanix.MetaPiping.Revision
 					BeamElement item = new BeamElement
 					{
 						element = element,
-						Type = InitTest(element),
+						Type = GetElementTypeName(element),
 						Node1 = element.Node1.Name,
 						Node2 = element.Node2.Name,
 						DX = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, element.DL.X), m_Counter),
@@ -156,7 +156,7 @@ namespace Obdanix.MetaPiping.Revision
 					BeamElement item = new BeamElement
 					{
 						element = element,
-						Type = InitTest(element),
+						Type = GetElementTypeName(element),
 						Node1 = element.Node1.Name,
 						Node2 = element.Node2.Name,
 						DX = System.Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, element.DL.X), m_Counter),

@@ -255,7 +255,7 @@ namespace Obdanix.MetaPiping.Revision
                 // Elements without their own piping code are labelled with the configuration's
                 // calculation code and edition, so the row for that default code also highlights
                 // them.
-                Obdanix.MetaPiping.Core.CodeEditionsDef def2 = Obdanix.MetaPiping.Core.PipingCode.Defs.Find(OrderTest);
+                Obdanix.MetaPiping.Core.CodeEditionsDef def2 = Obdanix.MetaPiping.Core.PipingCode.Defs.Find(HasCalculationCode);
                 if (def2 != null)
                 {
                     defaultCode = def2.Name;

@@ -17,7 +17,7 @@ namespace Obdanix.MetaPiping.Revision
     public partial class InputDataViewModel
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void InstantiateTest(MassModel massModel, double num, Node node1, Node node2, string text)
+        private void AddLumpedMassRows(MassModel massModel, double mass, Node node1, Node node2, string description)
         {
             if (!ProccesorPolicyListener.GetTest(60))
                 return;
@@ -31,8 +31,8 @@ namespace Obdanix.MetaPiping.Revision
                     {
                         node = node2,
                         Name = node2.Name,
-                        Mass = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Mass, num), m_Counter),
-                        Description = text
+                        Mass = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Mass, mass), m_Counter),
+                        Description = description
                     });
                     return;
                 case MassModel.AtStart:
@@ -40,8 +40,8 @@ namespace Obdanix.MetaPiping.Revision
                     {
                         node = node1,
                         Name = node1.Name,
-                        Mass = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Mass, num), m_Counter),
-                        Description = text
+                        Mass = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Mass, mass), m_Counter),
+                        Description = description
                     });
                     return;
                 case MassModel.HalfAtBoth:
@@ -49,15 +49,15 @@ namespace Obdanix.MetaPiping.Revision
                     {
                         node = node1,
                         Name = node1.Name,
-                        Mass = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Mass, num / 2.0), m_Counter),
-                        Description = text
+                        Mass = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Mass, mass / 2.0), m_Counter),
+                        Description = description
                     });
                     dataGrid.Items.Add(new NodeLumpedMass
                     {
                         node = node2,
                         Name = node2.Name,
-                        Mass = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Mass, num / 2.0), m_Counter),
-                        Description = text
+                        Mass = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Mass, mass / 2.0), m_Counter),
+                        Description = description
                     });
                     return;
             }
@@ -68,7 +68,7 @@ namespace Obdanix.MetaPiping.Revision
         {
             if (!ProccesorPolicyListener.GetTest(64))
                 return;
-            if (!DefineTest(dataGrid))
+            if (!PrepareGrid(dataGrid))
                 return;
 
             // Local coordinates use no legend, so any legend left by an earlier review is dropped.
@@ -108,10 +108,10 @@ namespace Obdanix.MetaPiping.Revision
         {
             if (!ProccesorPolicyListener.GetTest(68))
                 return;
-            if (!DefineTest(dataGrid))
+            if (!PrepareGrid(dataGrid))
                 return;
 
-            // A new legend is created on every fill; VerifyTest adds its lines to it, so it must
+            // A new legend is created on every fill; GroupEndConditions adds its lines to it, so it must
             // exist before that call.
             drawController.customLegend = new CustomLegend();
             drawController.customLegend.fontSize = 30;
@@ -124,12 +124,12 @@ namespace Obdanix.MetaPiping.Revision
             AddColumn(ProccesorPolicyListener.CallTest(472) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(476), 45);
             // Groups the end conditions and fills the rows after the columns have been defined,
             // since the rows are matched to these columns.
-            VerifyTest(1);
+            GroupEndConditions(1);
             m_SelectionController.SetSelectionType(SelectionType.Node);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void VerifyTest(int idx)
+        private void GroupEndConditions(int idx)
         {
             if (!ProccesorPolicyListener.GetTest(72))
                 return;
@@ -228,7 +228,7 @@ namespace Obdanix.MetaPiping.Revision
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string InitTest(Element element)
+        private string GetElementTypeName(Element element)
         {
             return element.GetType().Name;
         }

@@ -28,7 +28,7 @@ public partial class InputDataViewModel
 
         // If the grid cannot be prepared, nothing is added and the selection mode is left as it
         // is.
-        if (!DefineTest(this.dataGrid))
+        if (!PrepareGrid(this.dataGrid))
         {
             return;
         }
@@ -114,7 +114,7 @@ public partial class InputDataViewModel
             return;
         }
 
-        if (!DefineTest(this.dataGrid))
+        if (!PrepareGrid(this.dataGrid))
         {
             return;
         }

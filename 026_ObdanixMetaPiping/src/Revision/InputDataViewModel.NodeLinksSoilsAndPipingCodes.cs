@@ -18,7 +18,7 @@ namespace Obdanix.MetaPiping.Revision
             // Each fill method stops here, before touching the legend, the grid or the colour
             // lists, when this check fails.
             if (!Listeners.ProccesorPolicyListener.GetTest(108)) return;
-            if (!DefineTest(dataGrid)) return;
+            if (!PrepareGrid(dataGrid)) return;
 
             // Node links use no custom legend. Clearing it keeps an earlier Soils or PipingCodes
             // legend from staying on screen.
@@ -76,7 +76,7 @@ namespace Obdanix.MetaPiping.Revision
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void FillSoils() { 
             if (!Listeners.ProccesorPolicyListener.GetTest(112)) return;
-            if (!DefineTest(dataGrid)) return;
+            if (!PrepareGrid(dataGrid)) return;
 
             drawController.customLegend = new CustomLegend();
             drawController.customLegend.fontSize = 30;
@@ -130,7 +130,7 @@ namespace Obdanix.MetaPiping.Revision
         public void FillPipingCodes()
         {
             if (!Listeners.ProccesorPolicyListener.GetTest(116)) return;
-            if (!DefineTest(dataGrid)) return;
+            if (!PrepareGrid(dataGrid)) return;
 
             drawController.customLegend = new CustomLegend();
             drawController.customLegend.fontSize = 30;
@@ -144,7 +144,7 @@ namespace Obdanix.MetaPiping.Revision
             string calculationCodeName = "";
             string calculationCodeEditionName = "";
             // The project's calculation code is always the first row and legend entry, at ratio 0.
-            CodeEditionsDef currentCalculationCode = PipingCode.Defs.Find(CalcTest);
+            CodeEditionsDef currentCalculationCode = PipingCode.Defs.Find(IsCalculationCodeEdition);
             if (currentCalculationCode != null)
             {
                 calculationCodeName = currentCalculationCode.Name;

@@ -16,7 +16,7 @@ namespace Obdanix.MetaPiping.Revision
         {
             if (GetTest(92))
                 return;
-            if (!DefineTest(dataGrid))
+            if (!PrepareGrid(dataGrid))
                 return;
 
             // The custom legend is cleared so the supports view does not keep a legend from the

@@ -23,7 +23,7 @@ namespace Obdanix.MetaPiping.Revision
             if (!ProccesorPolicyListener.GetTest(120))
                 return;
 
-            if (!DefineTest(dataGrid))
+            if (!PrepareGrid(dataGrid))
                 return;
 
             //Legend and custom legend//
@@ -117,7 +117,7 @@ namespace Obdanix.MetaPiping.Revision
             if (ProccesorPolicyListener.GetTest(124))
                 return;
 
-            if (!DefineTest(dataGrid))
+            if (!PrepareGrid(dataGrid))
                 return;
 
             //Legend and custom legend//

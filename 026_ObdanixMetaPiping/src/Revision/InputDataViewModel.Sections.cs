@@ -30,7 +30,7 @@ namespace Obdanix.MetaPiping.Revision
             {
                 return;
             }
-            if (!DefineTest(dataGrid))
+            if (!PrepareGrid(dataGrid))
             {
                 return;
             }

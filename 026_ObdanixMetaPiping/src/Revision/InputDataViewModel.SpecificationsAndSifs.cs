@@ -29,7 +29,7 @@ namespace Obdanix.MetaPiping.Revision
             {
                 return;
             }
-            if (!DefineTest(dataGrid))
+            if (!PrepareGrid(dataGrid))
             {
                 return;
             }
@@ -175,7 +175,7 @@ namespace Obdanix.MetaPiping.Revision
             {
                 return;
             }
-            if (!DefineTest(dataGrid))
+            if (!PrepareGrid(dataGrid))
             {
                 return;
             }
@@ -213,7 +213,7 @@ namespace Obdanix.MetaPiping.Revision
             {
                 return;
             }
-            if (!DefineTest(dataGrid))
+            if (!PrepareGrid(dataGrid))
             {
                 return;
             }
@@ -253,7 +253,7 @@ namespace Obdanix.MetaPiping.Revision
                 {
                     element = item2,
                     Brush = new System.Windows.Media.SolidColorBrush(color3),
-                    Type = InitTest(item2),
+                    Type = GetElementTypeName(item2),
                     Node1 = item2.Node1.Name,
                     Node2 = item2.Node2.Name,
                     Off = (piping.StressOff ? ProccesorPolicyListener.CallTest(1004) : "")

@@ -106,7 +106,7 @@ namespace Obdanix.MetaPiping.Revision
         /// <summary>
         /// The grid is always cleared, even when false is returned because no model is set.
         /// </summary>
-        private bool DefineTest(DataGrid e)
+        private bool PrepareGrid(DataGrid grid)
         {
             if ((this.FindDescriptor() == false))
             {
