@@ -29,37 +29,37 @@ namespace Obdanix.MetaPiping.Project
         public string Title { get { return "ProjectController"; } }
         public string Description { get { return "ProjectController"; } }
 
-        private IObdanixApplication m_CodeWrapper;
-        private ProjectWorkflowPage m_CollectionWrapper;
-        private ProjectViewModel _PredicateWrapper;
-        private RibbonGroup m_RegWrapper;
-        private RibbonGroup observerWrapper;
-        private RibbonGroup m_ConsumerWrapper;
-        private RibbonGroup _ErrorWrapper;
-        private RibbonGroup proccesorWrapper;
-        private RibbonGroup _ProxyWrapper;
-        private RibbonButton _AttrWrapper;
-        private RibbonButton _ParamWrapper;
-        private RibbonButton testWrapper;
-        private RibbonButton requestWrapper;
-        private RibbonButton composerWrapper;
-        private RibbonButton _MappingWrapper;
-        private RibbonButton specificationWrapper;
-        private RibbonButton _SingletonWrapper;
-        private RibbonButton templateWrapper;
-        private RibbonButton _RecordWrapper;
-        private RibbonButton m_WorkerWrapper;
-        private RibbonButton _TagWrapper;
-        private string _RepositoryWrapper;
-        private string m_MerchantWrapper;
+        private IObdanixApplication m_Application;
+        private ProjectWorkflowPage m_WorkflowPage;
+        private ProjectViewModel _ViewModel;
+        private RibbonGroup m_RepositoryGroup;
+        private RibbonGroup scriptGroup;
+        private RibbonGroup m_SolverGroup;
+        private RibbonGroup _SolutionAnalysisGroup;
+        private RibbonGroup reportWriterGroup;
+        private RibbonGroup _AnalysesGroup;
+        private RibbonButton _ImportProjectButton;
+        private RibbonButton _InstantiateButton;
+        private RibbonButton excludeButton;
+        private RibbonButton autoSolveButton;
+        private RibbonButton writeButton;
+        private RibbonButton _IncludeButton;
+        private RibbonButton specificationButton;
+        private RibbonButton _SolveButton;
+        private RibbonButton defineTemplateButton;
+        private RibbonButton _CreateProjectButton;
+        private RibbonButton m_CompleteButton;
+        private RibbonButton _WeightBalanceButton;
+        private string _RepositoryTabName;
+        private string m_LastTabName;
 
         /// <summary>
         /// Refreshes the workflow page after every change to the project or study model so the
         /// graph matches the view model. The false argument is passed on to the page unchanged.
         /// </summary>
-        private void OrderCandidate()
+        private void UpdateWorkflowPage()
         {
-            m_CollectionWrapper.Update(false);
+            m_WorkflowPage.Update(false);
         }
 
         /// <summary>
@@ -69,19 +69,19 @@ namespace Obdanix.MetaPiping.Project
         /// </summary>
         public void SetApplication(IObdanixApplication application)
         {
-            m_CodeWrapper = application;
+            m_Application = application;
 
-            var q = (m_CodeWrapper as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixProjectRibbonPlugable>();
+            var q = (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixProjectRibbonPlugable>();
 
-            if (m_CollectionWrapper == null)
-                m_CollectionWrapper = new ProjectWorkflowPage();
+            if (m_WorkflowPage == null)
+                m_WorkflowPage = new ProjectWorkflowPage();
 
-            _PredicateWrapper = new ProjectViewModel(m_CodeWrapper);
+            _ViewModel = new ProjectViewModel(m_Application);
 
-            m_CollectionWrapper.InitializeComponents(m_CodeWrapper, _PredicateWrapper);
+            m_WorkflowPage.InitializeComponents(m_Application, _ViewModel);
             foreach (IObdanixProjectRibbonPlugable fScriptFile in q)
             {
-                fScriptFile.SetProjectWorkflowPage(m_CollectionWrapper);
+                fScriptFile.SetProjectWorkflowPage(m_WorkflowPage);
             }
         }
         /// <summary>
@@ -91,18 +91,18 @@ namespace Obdanix.MetaPiping.Project
         /// </summary>
         public void AddRibbonTabToRibbon(System.Windows.Controls.Ribbon.Ribbon aRibbon)
         {
-            (m_CodeWrapper as IObdanixRibbonObservable).GetOrCreateRibbonTab(m_CodeWrapper.GetTranslated("Active Tools"), "");
+            (m_Application as IObdanixRibbonObservable).GetOrCreateRibbonTab(m_Application.GetTranslated("Active Tools"), "");
 
             // The translated name is stored here. AddControlsToRibbonTab compares incoming tab
             // names against it, so it must be set before the host asks for controls.
-            _RepositoryWrapper = m_CodeWrapper.GetTranslated("Repository");
-            RibbonTab fRibbonTab = (m_CodeWrapper as IObdanixRibbonObservable).GetOrCreateRibbonTab(_RepositoryWrapper, "");
+            _RepositoryTabName = m_Application.GetTranslated("Repository");
+            RibbonTab fRibbonTab = (m_Application as IObdanixRibbonObservable).GetOrCreateRibbonTab(_RepositoryTabName, "");
 
             fRibbonTab.Visibility = System.Windows.Visibility.Hidden;
 
             aRibbon.SelectedItem = fRibbonTab;
 
-            (m_CodeWrapper as IObdanixPageObservable).ShowPage(m_CollectionWrapper, "Repository");
+            (m_Application as IObdanixPageObservable).ShowPage(m_WorkflowPage, "Repository");
         }
         /// <summary>
         /// Controls are built only for the Repository tab. TranslateAll dereferences the fields
@@ -110,178 +110,178 @@ namespace Obdanix.MetaPiping.Project
         /// </summary>
         public void AddControlsToRibbonTab(RibbonTab aTab, string aRibbonTabName)
         {
-            if (aRibbonTabName == _RepositoryWrapper)
+            if (aRibbonTabName == _RepositoryTabName)
             {
-                m_RegWrapper = new RibbonGroup();
-                m_RegWrapper.Header = "Repository";
+                m_RepositoryGroup = new RibbonGroup();
+                m_RepositoryGroup.Header = "Repository";
                 // Groups are inserted by index. Solver goes in at 2, and Solution Analysis is
                 // later also inserted at 2, which pushes Solver to 3. Report Writer is appended
                 // after them.
-                aTab.Items.Insert(0, m_RegWrapper);
+                aTab.Items.Insert(0, m_RepositoryGroup);
 
-                _AttrWrapper = new RibbonButton();
-                _AttrWrapper.Label = "Import Project";
-                _AttrWrapper.LargeImageSource = (BitmapSource)WPFUtils.CreateBitmapImage("/Obdanix.MetaPiping.Project;component/External/project.png");
-                _AttrWrapper.Click += ExcludeCandidate;
-                _AttrWrapper.IsEnabled = m_CodeWrapper.CanUseModule(ObdanixModule.ProjectRepository);
+                _ImportProjectButton = new RibbonButton();
+                _ImportProjectButton.Label = "Import Project";
+                _ImportProjectButton.LargeImageSource = (BitmapSource)WPFUtils.CreateBitmapImage("/Obdanix.MetaPiping.Project;component/External/project.png");
+                _ImportProjectButton.Click += AddRepositoryStudy_Click;
+                _ImportProjectButton.IsEnabled = m_Application.CanUseModule(ObdanixModule.ProjectRepository);
 
-                m_RegWrapper.Items.Add(_AttrWrapper);
+                m_RepositoryGroup.Items.Add(_ImportProjectButton);
 
-                _ParamWrapper = new RibbonButton();
-                _ParamWrapper.Label = "Instantiate";
-                _ParamWrapper.LargeImageSource = (BitmapSource)WPFUtils.CreateBitmapImage("/Obdanix.MetaPiping.Project;component/External/instantiate.png");
-                _ParamWrapper.Click += InstantiateCandidate;
-                _ParamWrapper.IsEnabled = m_CodeWrapper.CanUseModule(ObdanixModule.Python);
+                _InstantiateButton = new RibbonButton();
+                _InstantiateButton.Label = "Instantiate";
+                _InstantiateButton.LargeImageSource = (BitmapSource)WPFUtils.CreateBitmapImage("/Obdanix.MetaPiping.Project;component/External/instantiate.png");
+                _InstantiateButton.Click += AddPythonStudy_Click;
+                _InstantiateButton.IsEnabled = m_Application.CanUseModule(ObdanixModule.Python);
 
-                m_RegWrapper.Items.Add(_ParamWrapper);
+                m_RepositoryGroup.Items.Add(_InstantiateButton);
 
                 BitmapImage bitmap = new BitmapImage();
                 bitmap.BeginInit();
                 bitmap.UriSource = new Uri("/Obdanix.MetaPiping.Project;component/External/duplicate.png", UriKind.Relative);
                 bitmap.EndInit();
-                testWrapper = new RibbonButton();
-                testWrapper.Label = "Exclude";
-                testWrapper.LargeImageSource = bitmap;
-                testWrapper.Click += IncludeCandidate;
+                excludeButton = new RibbonButton();
+                excludeButton.Label = "Exclude";
+                excludeButton.LargeImageSource = bitmap;
+                excludeButton.Click += DuplicateStudy_Click;
 
-                m_RegWrapper.Items.Add(testWrapper);
+                m_RepositoryGroup.Items.Add(excludeButton);
 
                 BitmapImage request = new BitmapImage();
                 request.BeginInit();
                 request.UriSource = new Uri("/Obdanix.MetaPiping.Project;component/External/request.png", UriKind.Relative);
                 request.EndInit();
-                requestWrapper = new RibbonButton();
-                requestWrapper.Label = "Auto Solve";
-                requestWrapper.LargeImageSource = request;
-                requestWrapper.Click += PatchCandidate;
+                autoSolveButton = new RibbonButton();
+                autoSolveButton.Label = "Auto Solve";
+                autoSolveButton.LargeImageSource = request;
+                autoSolveButton.Click += DeleteStudy_Click;
 
-                m_RegWrapper.Items.Add(requestWrapper);
+                m_RepositoryGroup.Items.Add(autoSolveButton);
 
                 BitmapImage writebitmap = new BitmapImage();
                 writebitmap.BeginInit();
                 writebitmap.UriSource = new Uri("/Obdanix.MetaPiping.Project;component/External/rename.png", UriKind.Relative);
                 writebitmap.EndInit();
-                composerWrapper = new RibbonButton();
-                composerWrapper.Label = "Write";
-                composerWrapper.LargeImageSource = writebitmap;
-                composerWrapper.Click += WriteCandidate;
+                writeButton = new RibbonButton();
+                writeButton.Label = "Write";
+                writeButton.LargeImageSource = writebitmap;
+                writeButton.Click += RenameStudy_Click;
 
-                m_RegWrapper.Items.Add(composerWrapper);
+                m_RepositoryGroup.Items.Add(writeButton);
 
                 // Each project-ribbon plugin gets a chance to add its own controls after the
                 // built-in buttons of every group, including the groups that plugins create
                 // themselves further down.
-                foreach (IObdanixProjectRibbonPlugable p in (m_CodeWrapper as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixProjectRibbonPlugable>() as IEnumerable<IObdanixProjectRibbonPlugable>)
+                foreach (IObdanixProjectRibbonPlugable p in (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixProjectRibbonPlugable>() as IEnumerable<IObdanixProjectRibbonPlugable>)
                 {
-                    p.AddRibbonControlToGroup(m_RegWrapper);
+                    p.AddRibbonControlToGroup(m_RepositoryGroup);
                 }
 
-                observerWrapper = new RibbonGroup();
-                observerWrapper.Header = "Designer Script";
-                observerWrapper.Tag = "Designer Script Group";
-                aTab.Items.Insert(1, observerWrapper);
+                scriptGroup = new RibbonGroup();
+                scriptGroup.Header = "Designer Script";
+                scriptGroup.Tag = "Designer Script Group";
+                aTab.Items.Insert(1, scriptGroup);
 
                 BitmapImage Includebitmap = new BitmapImage();
                 Includebitmap.BeginInit();
                 Includebitmap.UriSource = new Uri("/Obdanix.MetaPiping.Project;component/External/Data.png", UriKind.Relative);
                 Includebitmap.EndInit();
-                _MappingWrapper = new RibbonButton();
-                _MappingWrapper.Label = "Include";
-                _MappingWrapper.LargeImageSource = Includebitmap;
-                _MappingWrapper.Click += InsertCandidate;
-                observerWrapper.Items.Add(_MappingWrapper);
+                _IncludeButton = new RibbonButton();
+                _IncludeButton.Label = "Include";
+                _IncludeButton.LargeImageSource = Includebitmap;
+                _IncludeButton.Click += AddFileNode_Click;
+                scriptGroup.Items.Add(_IncludeButton);
 
-                templateWrapper = new RibbonButton();
-                templateWrapper.Label = "Define Language Template";
-                templateWrapper.LargeImageSource = (BitmapSource)WPFUtils.CreateBitmapImage("/Obdanix.MetaPiping.Project;component/External/newProject.png");
-                templateWrapper.Click += new RoutedEventHandler(FindCandidate);
-                observerWrapper.Items.Add(templateWrapper);
+                defineTemplateButton = new RibbonButton();
+                defineTemplateButton.Label = "Define Language Template";
+                defineTemplateButton.LargeImageSource = (BitmapSource)WPFUtils.CreateBitmapImage("/Obdanix.MetaPiping.Project;component/External/newProject.png");
+                defineTemplateButton.Click += new RoutedEventHandler(AddLinkNode_Click);
+                scriptGroup.Items.Add(defineTemplateButton);
 
-                _RecordWrapper = new RibbonButton();
-                _RecordWrapper.Label = "Create Project";
-                _RecordWrapper.LargeImageSource = (BitmapSource)WPFUtils.CreateBitmapImage("/Obdanix.MetaPiping.Project;component/External/newProject.png");
-                _RecordWrapper.Click += CountCandidate;
-                observerWrapper.Items.Add(_RecordWrapper);
+                _CreateProjectButton = new RibbonButton();
+                _CreateProjectButton.Label = "Create Project";
+                _CreateProjectButton.LargeImageSource = (BitmapSource)WPFUtils.CreateBitmapImage("/Obdanix.MetaPiping.Project;component/External/newProject.png");
+                _CreateProjectButton.Click += AddStructuresLinkNode_Click;
+                scriptGroup.Items.Add(_CreateProjectButton);
 
-                foreach (IObdanixProjectRibbonPlugable p in (m_CodeWrapper as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixProjectRibbonPlugable>() as IEnumerable<IObdanixProjectRibbonPlugable>)
+                foreach (IObdanixProjectRibbonPlugable p in (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixProjectRibbonPlugable>() as IEnumerable<IObdanixProjectRibbonPlugable>)
                 {
-                    p.AddRibbonControlToGroup(observerWrapper);
+                    p.AddRibbonControlToGroup(scriptGroup);
                 }
 
-                m_ConsumerWrapper = new System.Windows.Controls.Ribbon.RibbonGroup();
-                m_ConsumerWrapper.Header = "Solver";
+                m_SolverGroup = new System.Windows.Controls.Ribbon.RibbonGroup();
+                m_SolverGroup.Header = "Solver";
 
-                aTab.Items.Insert(2, m_ConsumerWrapper);
+                aTab.Items.Insert(2, m_SolverGroup);
 
                 BitmapImage solveEnablebitmap = new BitmapImage();
                 solveEnablebitmap.BeginInit();
                 solveEnablebitmap.UriSource = new Uri("/Obdanix.MetaPiping.Project;component/External/solve.png", UriKind.Relative);
                 solveEnablebitmap.EndInit();
-                _SingletonWrapper = new RibbonButton();
-                _SingletonWrapper.Label = "Solve";
-                _SingletonWrapper.LargeImageSource = solveEnablebitmap;
-                _SingletonWrapper.Click += ConcatCandidate;
-                m_ConsumerWrapper.Items.Add(_SingletonWrapper);
+                _SolveButton = new RibbonButton();
+                _SolveButton.Label = "Solve";
+                _SolveButton.LargeImageSource = solveEnablebitmap;
+                _SolveButton.Click += AddCommentNode_Click;
+                m_SolverGroup.Items.Add(_SolveButton);
 
-                _ErrorWrapper = new System.Windows.Controls.Ribbon.RibbonGroup();
-                _ErrorWrapper.Header = "Solution Analysis";
-                aTab.Items.Insert(2, _ErrorWrapper);
+                _SolutionAnalysisGroup = new System.Windows.Controls.Ribbon.RibbonGroup();
+                _SolutionAnalysisGroup.Header = "Solution Analysis";
+                aTab.Items.Insert(2, _SolutionAnalysisGroup);
 
                 BitmapImage specificationbitmap = new BitmapImage();
                 specificationbitmap.BeginInit();
                 specificationbitmap.UriSource = new Uri("/Obdanix.MetaPiping.Project;component/External/specification.png", UriKind.Relative);
                 specificationbitmap.EndInit();
-                specificationWrapper = new RibbonButton();
-                specificationWrapper.Label = "Specification";
-                specificationWrapper.LargeImageSource = specificationbitmap;
-                specificationWrapper.Click += EnableCandidate;
+                specificationButton = new RibbonButton();
+                specificationButton.Label = "Specification";
+                specificationButton.LargeImageSource = specificationbitmap;
+                specificationButton.Click += AddPyNode_Click;
 
-                _ErrorWrapper.Items.Add(specificationWrapper);
-                foreach (IObdanixProjectRibbonPlugable p in (m_CodeWrapper as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixProjectRibbonPlugable>() as IEnumerable<IObdanixProjectRibbonPlugable>)
+                _SolutionAnalysisGroup.Items.Add(specificationButton);
+                foreach (IObdanixProjectRibbonPlugable p in (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixProjectRibbonPlugable>() as IEnumerable<IObdanixProjectRibbonPlugable>)
                 {
-                    p.AddRibbonControlToGroup(_ErrorWrapper);
+                    p.AddRibbonControlToGroup(_SolutionAnalysisGroup);
                 }
 
-                proccesorWrapper = new RibbonGroup();
-                proccesorWrapper.Header = "Report Writer";
-                proccesorWrapper.Tag = "Report Writer Group";
-                aTab.Items.Add(proccesorWrapper);
+                reportWriterGroup = new RibbonGroup();
+                reportWriterGroup.Header = "Report Writer";
+                reportWriterGroup.Tag = "Report Writer Group";
+                aTab.Items.Add(reportWriterGroup);
 
-                m_WorkerWrapper = new RibbonButton();
-                m_WorkerWrapper.Label = "Complete";
-                m_WorkerWrapper.LargeImageSource = (BitmapSource)WPFUtils.CreateBitmapImage("/Obdanix.MetaPiping.Project;component/External/Data.png");
-                m_WorkerWrapper.Click += CalcCandidate;
+                m_CompleteButton = new RibbonButton();
+                m_CompleteButton.Label = "Complete";
+                m_CompleteButton.LargeImageSource = (BitmapSource)WPFUtils.CreateBitmapImage("/Obdanix.MetaPiping.Project;component/External/Data.png");
+                m_CompleteButton.Click += ExportMetal_Click;
 
-                proccesorWrapper.Items.Add(m_WorkerWrapper);
+                reportWriterGroup.Items.Add(m_CompleteButton);
 
-                foreach (IObdanixProjectRibbonPlugable p in (m_CodeWrapper as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixProjectRibbonPlugable>() as IEnumerable<IObdanixProjectRibbonPlugable>)
+                foreach (IObdanixProjectRibbonPlugable p in (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixProjectRibbonPlugable>() as IEnumerable<IObdanixProjectRibbonPlugable>)
                 {
-                    p.AddRibbonControlToGroup(proccesorWrapper);
+                    p.AddRibbonControlToGroup(reportWriterGroup);
                 }
 
-                _ProxyWrapper = new RibbonGroup();
-                _ProxyWrapper.Header = "Analyses";
+                _AnalysesGroup = new RibbonGroup();
+                _AnalysesGroup.Header = "Analyses";
 
                 BitmapImage Weightbitmap = new BitmapImage();
                 Weightbitmap.BeginInit();
                 Weightbitmap.UriSource = new Uri("/Obdanix.MetaPiping.Project;component/External/Weight.png", UriKind.Relative);
                 Weightbitmap.EndInit();
-                _TagWrapper = new RibbonButton();
-                _TagWrapper.Label = "Weight & Balance";
-                _TagWrapper.LargeImageSource = Weightbitmap;
-                _TagWrapper.Click += RemoveCandidate;
+                _WeightBalanceButton = new RibbonButton();
+                _WeightBalanceButton.Label = "Weight & Balance";
+                _WeightBalanceButton.LargeImageSource = Weightbitmap;
+                _WeightBalanceButton.Click += WeightAndBalance_Click;
 
-                _ProxyWrapper.Items.Add(_TagWrapper);
+                _AnalysesGroup.Items.Add(_WeightBalanceButton);
 
-                foreach (IObdanixProjectRibbonPlugable p in (m_CodeWrapper as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixProjectRibbonPlugable>() as IEnumerable<IObdanixProjectRibbonPlugable>)
+                foreach (IObdanixProjectRibbonPlugable p in (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixProjectRibbonPlugable>() as IEnumerable<IObdanixProjectRibbonPlugable>)
                 {
-                    p.AddRibbonControlToGroup(_ProxyWrapper);
+                    p.AddRibbonControlToGroup(_AnalysesGroup);
                 }
 
                 // Groups a plugin creates are appended to the tab. Every plugin, including the one
                 // that created the group, is then offered that group as well. A null list means
                 // the plugin adds no groups.
-                foreach (IObdanixProjectRibbonPlugable fScriptFile in (m_CodeWrapper as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixProjectRibbonPlugable>() as IEnumerable<IObdanixProjectRibbonPlugable>)
+                foreach (IObdanixProjectRibbonPlugable fScriptFile in (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixProjectRibbonPlugable>() as IEnumerable<IObdanixProjectRibbonPlugable>)
                 {
                     List<RibbonGroup> fRibbonGroup = fScriptFile.CreateRibbonGroups();
 
@@ -291,7 +291,7 @@ namespace Obdanix.MetaPiping.Project
                         {
                             aTab.Items.Add(f);
 
-                            foreach (IObdanixProjectRibbonPlugable p in  (m_CodeWrapper as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixProjectRibbonPlugable>() as IEnumerable<IObdanixProjectRibbonPlugable>)
+                            foreach (IObdanixProjectRibbonPlugable p in  (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixProjectRibbonPlugable>() as IEnumerable<IObdanixProjectRibbonPlugable>)
                             {
                                 p.AddRibbonControlToGroup(f);
                             }
@@ -308,43 +308,43 @@ namespace Obdanix.MetaPiping.Project
         {
             // The page is shown again, and the tabs after this one are hidden, only when this
             // tab's last page was "Repository".
-            if ((m_CodeWrapper as IObdanixPageObservable).GetLasPageNameByTabName(aRibbonTabName) == "Repository")
+            if ((m_Application as IObdanixPageObservable).GetLasPageNameByTabName(aRibbonTabName) == "Repository")
             {
-                (m_CodeWrapper as IObdanixPageObservable).ShowPage(m_CollectionWrapper, "Repository");
+                (m_Application as IObdanixPageObservable).ShowPage(m_WorkflowPage, "Repository");
 
-                (m_CodeWrapper as IObdanixRibbonObservable).ChangeVisibilityOfAllRibbonAfterName(aRibbonTabName, Visibility.Hidden);
+                (m_Application as IObdanixRibbonObservable).ChangeVisibilityOfAllRibbonAfterName(aRibbonTabName, Visibility.Hidden);
 
                 ShowStudyPreview();
 
-                // m_MerchantWrapper still holds the previously selected tab at this point, because
+                // m_LastTabName still holds the previously selected tab at this point, because
                 // it is updated only after this check. The current study is re-initialised unless
                 // the user came from the tab whose name is exactly "Active Tools".
-                if (m_MerchantWrapper != "Active Tools")
+                if (m_LastTabName != "Active Tools")
                 {
                     ModelHelper.InitializeCurrentStudy();
 
-                    _PredicateWrapper.CallProjectChanged();
+                    _ViewModel.CallProjectChanged();
                 }
             }
 
-            m_MerchantWrapper = aRibbonTabName;
+            m_LastTabName = aRibbonTabName;
         }
         public void HidingPage(string aPagename)
         { }
-        private void GetCandidate(object i, RoutedEventArgs p)
+        private void ShowRepositoryPage_Click(object sender, RoutedEventArgs e)
         {
-            (m_CodeWrapper as IObdanixPageObservable).ShowPage(this.m_CollectionWrapper, "Repository");
+            (m_Application as IObdanixPageObservable).ShowPage(this.m_WorkflowPage, "Repository");
         }
-        private void RemoveCandidate(object i, RoutedEventArgs p)
+        private void WeightAndBalance_Click(object sender, RoutedEventArgs e)
         {
         }
         /// <summary>
         /// An empty name means the dialog was cancelled, the name was rejected, or the name was
         /// already taken. In all those cases no study is added.
         /// </summary>
-        private void ExcludeCandidate(object i, RoutedEventArgs p)
+        private void AddRepositoryStudy_Click(object sender, RoutedEventArgs e)
         {
-            string proposedStudyName = ReflectCandidate();
+            string proposedStudyName = AskNewStudyName();
 
             if (proposedStudyName != "")
             {
@@ -356,19 +356,19 @@ namespace Obdanix.MetaPiping.Project
 
                 // The viewport is reset before GraphCenter is read, so the new study node is
                 // placed at the centre of the default view.
-                m_CollectionWrapper.ResetGraphZoomAndViewport();
+                m_WorkflowPage.ResetGraphZoomAndViewport();
 
-                _PredicateWrapper.AddEmptyStudy(m_CollectionWrapper.GraphCenter, ObdanixModule.ProjectRepository, proposedStudyName);
+                _ViewModel.AddEmptyStudy(m_WorkflowPage.GraphCenter, ObdanixModule.ProjectRepository, proposedStudyName);
 
-                OrderCandidate();
+                UpdateWorkflowPage();
             }
         }
         /// <summary>
         /// Same flow as the repository import, but the new study is created for the Python module.
         /// </summary>
-        private void InstantiateCandidate(object i, RoutedEventArgs p)
+        private void AddPythonStudy_Click(object sender, RoutedEventArgs e)
         {
-            string proposedProjectName = ReflectCandidate();
+            string proposedProjectName = AskNewStudyName();
 
             if (proposedProjectName != "")
             {
@@ -378,11 +378,11 @@ namespace Obdanix.MetaPiping.Project
                     return;
                 }
 
-                m_CollectionWrapper.ResetGraphZoomAndViewport();
+                m_WorkflowPage.ResetGraphZoomAndViewport();
 
-                _PredicateWrapper.AddEmptyStudy(m_CollectionWrapper.GraphCenter, ObdanixModule.Python, proposedProjectName);
+                _ViewModel.AddEmptyStudy(m_WorkflowPage.GraphCenter, ObdanixModule.Python, proposedProjectName);
 
-                OrderCandidate();
+                UpdateWorkflowPage();
             }
         }
         /// <summary>
@@ -391,10 +391,10 @@ namespace Obdanix.MetaPiping.Project
         /// 4", passed through GetValidStudyName. Typing "cancel" in any letter case counts as
         /// cancelling.
         /// </summary>
-        private string ReflectCandidate()
+        private string AskNewStudyName()
         {
-            int studyCount = this._PredicateWrapper.GetStudies().Count;
-            string uniqueName = _PredicateWrapper.GetValidStudyName("Study " + (studyCount + 1), false);
+            int studyCount = this._ViewModel.GetStudies().Count;
+            string uniqueName = _ViewModel.GetValidStudyName("Study " + (studyCount + 1), false);
 
             EditWindow studydialog = new EditWindow();
             string proposedStudyName = studydialog.ShowModal("Add Study", "Enter Study Name", uniqueName, ObdanixGraphRsc.IconPath64, ObdanixGraphRsc.IconName64);
@@ -409,35 +409,35 @@ namespace Obdanix.MetaPiping.Project
 
                 // An existing name is rejected with a message rather than renamed automatically,
                 // and the method then returns "".
-                if (_PredicateWrapper.StudyNameExists(proposedStudyName))
+                if (_ViewModel.StudyNameExists(proposedStudyName))
                 {
                     MessageBox.Show("The Study Name already exists");
                 }
                 else
                 {
-                    return _PredicateWrapper.GetValidStudyName(proposedStudyName, false);
+                    return _ViewModel.GetValidStudyName(proposedStudyName, false);
                 }
             }
 
             return "";
         }
-        private void IncludeCandidate(object i, RoutedEventArgs p)
+        private void DuplicateStudy_Click(object sender, RoutedEventArgs e)
         {
-            _PredicateWrapper.DuplicateCurrentStudy();
-            OrderCandidate();
+            _ViewModel.DuplicateCurrentStudy();
+            UpdateWorkflowPage();
         }
-        private void PatchCandidate(object i, RoutedEventArgs p)
+        private void DeleteStudy_Click(object sender, RoutedEventArgs e)
         {
             // Deletion is offered only while more than one study exists, so this button never
             // removes the last study.
-            if ((_PredicateWrapper.GetStudies()).Count > 1)
+            if ((_ViewModel.GetStudies()).Count > 1)
             {
                 if (MessageBox.Show("Do you really want to delete the current Study?", "Delete Study?", MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                     return;
 
-                _PredicateWrapper.DeleteCurrentStudy();
+                _ViewModel.DeleteCurrentStudy();
 
-                OrderCandidate();
+                UpdateWorkflowPage();
             }
         }
         /// <summary>
@@ -445,10 +445,10 @@ namespace Obdanix.MetaPiping.Project
         /// page. An empty or unchanged name leaves the study as it is, but the page is still
         /// refreshed.
         /// </summary>
-        private void WriteCandidate(object i, RoutedEventArgs p)
+        private void RenameStudy_Click(object sender, RoutedEventArgs e)
         {
             EditWindow studydialog = new EditWindow();
-            string proposedStudyName = studydialog.ShowModal("Add Study", "Enter new Study Name", _PredicateWrapper.GetCurrentStudyName(), ObdanixGraphRsc.IconPath64, ObdanixGraphRsc.IconName64);
+            string proposedStudyName = studydialog.ShowModal("Add Study", "Enter new Study Name", _ViewModel.GetCurrentStudyName(), ObdanixGraphRsc.IconPath64, ObdanixGraphRsc.IconName64);
 
             if (proposedStudyName.ToUpper() == "CANCEL")
             {
@@ -462,54 +462,54 @@ namespace Obdanix.MetaPiping.Project
                 {
                     MessageBox.Show("The new Study Name contains invalid characters");
                 }
-                else if (_PredicateWrapper.GetCurrentStudyName() != proposedStudyName)
+                else if (_ViewModel.GetCurrentStudyName() != proposedStudyName)
                 {
-                    if (_PredicateWrapper.StudyNameExists(proposedStudyName))
+                    if (_ViewModel.StudyNameExists(proposedStudyName))
                     {
                         MessageBox.Show("The Study Name already exists");
                     }
                     else
                     {
-                        _PredicateWrapper.RenameCurrentStudy(proposedStudyName);
+                        _ViewModel.RenameCurrentStudy(proposedStudyName);
                     }
                 }
             }
 
-            OrderCandidate();
+            UpdateWorkflowPage();
         }
         /// <summary>
         /// All node buttons place their node at the fixed graph position 100,100, whatever the
         /// current viewport is.
         /// </summary>
-        private void EnableCandidate(object i, RoutedEventArgs p)
+        private void AddPyNode_Click(object sender, RoutedEventArgs e)
         {
-            m_CollectionWrapper.AddGraphNode(NodeCode.PY, 100, 100);
+            m_WorkflowPage.AddGraphNode(NodeCode.PY, 100, 100);
         }
-        private void InsertCandidate(object i, RoutedEventArgs p)
+        private void AddFileNode_Click(object sender, RoutedEventArgs e)
         {
-            m_CollectionWrapper.AddGraphNode(NodeCode.FILE, 100, 100);
+            m_WorkflowPage.AddGraphNode(NodeCode.FILE, 100, 100);
         }
-        private void FindCandidate(object i, RoutedEventArgs p)
+        private void AddLinkNode_Click(object sender, RoutedEventArgs e)
         {
-            m_CollectionWrapper.AddGraphNode(NodeCode.LINK, 100, 100);
+            m_WorkflowPage.AddGraphNode(NodeCode.LINK, 100, 100);
         }
-        private void CountCandidate(object i, RoutedEventArgs p)
+        private void AddStructuresLinkNode_Click(object sender, RoutedEventArgs e)
         {
-            m_CollectionWrapper.AddGraphNode(NodeCode.STRUCTURESLINK, 100, 100);
+            m_WorkflowPage.AddGraphNode(NodeCode.STRUCTURESLINK, 100, 100);
         }
-        private void ConcatCandidate(object i, RoutedEventArgs p)
+        private void AddCommentNode_Click(object sender, RoutedEventArgs e)
         {
-            m_CollectionWrapper.AddGraphNode(NodeCode.COMMENT, 100, 100);
+            m_WorkflowPage.AddGraphNode(NodeCode.COMMENT, 100, 100);
         }
         /// <summary>
         /// Exports the current study's results. The default file name combines the project and
         /// study names; for example, project "P" and study "S1" give "P Output S1". An empty list
         /// of solution shells is always passed.
         /// </summary>
-        private void CalcCandidate(object i, RoutedEventArgs p)
+        private void ExportMetal_Click(object sender, RoutedEventArgs e)
         {
             SaveFileDialog saveFileDialog = new SaveFileDialog();
-            saveFileDialog.FileName = _PredicateWrapper.GetCurrentProjectName() + " " + "Output " + _PredicateWrapper.GetCurrentStudyName();
+            saveFileDialog.FileName = _ViewModel.GetCurrentProjectName() + " " + "Output " + _ViewModel.GetCurrentStudyName();
             saveFileDialog.Filter = "MET files (.met)|*.met" + "|All Files (*.*)|*.*";
             // Set initial directory 
             saveFileDialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
@@ -519,7 +519,7 @@ namespace Obdanix.MetaPiping.Project
             if (result == true) // write the file
             {
                 List<string> activeSolutionShells = new List<string>();
-                _PredicateWrapper.ExportMetal(saveFileDialog.FileName, activeSolutionShells);
+                _ViewModel.ExportMetal(saveFileDialog.FileName, activeSolutionShells);
             }
         }
         
@@ -529,33 +529,33 @@ namespace Obdanix.MetaPiping.Project
         /// </summary>
         public void TranslateAll()
         {
-            m_RegWrapper.Header = m_CodeWrapper.GetTranslated("Repository");
-            _AttrWrapper.Label = m_CodeWrapper.GetTranslated("Open");
-            requestWrapper.Label = m_CodeWrapper.GetTranslated("Delete Study?");
-            composerWrapper.Label = m_CodeWrapper.GetTranslated("Write");
-            testWrapper.Label = m_CodeWrapper.GetTranslated("Exclude");
-            _ParamWrapper.Label = m_CodeWrapper.GetTranslated("Instantiate");
-            m_ConsumerWrapper.Header = m_CodeWrapper.GetTranslated("Solver");
-            observerWrapper.Header = m_CodeWrapper.GetTranslated("Model Development");
-            _MappingWrapper.Label = m_CodeWrapper.GetTranslated("Include");
-            _SingletonWrapper.Label = m_CodeWrapper.GetTranslated("Solve");
+            m_RepositoryGroup.Header = m_Application.GetTranslated("Repository");
+            _ImportProjectButton.Label = m_Application.GetTranslated("Open");
+            autoSolveButton.Label = m_Application.GetTranslated("Delete Study?");
+            writeButton.Label = m_Application.GetTranslated("Write");
+            excludeButton.Label = m_Application.GetTranslated("Exclude");
+            _InstantiateButton.Label = m_Application.GetTranslated("Instantiate");
+            m_SolverGroup.Header = m_Application.GetTranslated("Solver");
+            scriptGroup.Header = m_Application.GetTranslated("Model Development");
+            _IncludeButton.Label = m_Application.GetTranslated("Include");
+            _SolveButton.Label = m_Application.GetTranslated("Solve");
 
-            _ErrorWrapper.Header = m_CodeWrapper.GetTranslated("Solution Analysis");
-            specificationWrapper.Label = m_CodeWrapper.GetTranslated("Specification");
+            _SolutionAnalysisGroup.Header = m_Application.GetTranslated("Solution Analysis");
+            specificationButton.Label = m_Application.GetTranslated("Specification");
 
-            _ProxyWrapper.Header = "" + m_CodeWrapper.GetTranslated("Analyses") + "";
-            _TagWrapper.Label = m_CodeWrapper.GetTranslated("Weight & Balance");
+            _AnalysesGroup.Header = "" + m_Application.GetTranslated("Analyses") + "";
+            _WeightBalanceButton.Label = m_Application.GetTranslated("Weight & Balance");
         }
         public void CurrentProjectDataSourceChanged(string NewDataSourceDirectory) { }
         public void CurrentProjectChange(string NewProjectDirectory)
         {
-            _PredicateWrapper.OpenProject(NewProjectDirectory);
-            OrderCandidate();
+            _ViewModel.OpenProject(NewProjectDirectory);
+            UpdateWorkflowPage();
         }
         public void CurrentStudyChange(string NewStudyName)
         {
-            _PredicateWrapper.SetCurrentStudy(NewStudyName);
-            OrderCandidate();
+            _ViewModel.SetCurrentStudy(NewStudyName);
+            UpdateWorkflowPage();
         }
 
         /// <summary>
@@ -563,7 +563,7 @@ namespace Obdanix.MetaPiping.Project
         /// </summary>
         public string GetStudyDirectory(string aStudyName)
         {
-            return _PredicateWrapper.GetCurrentStudyDirectory();
+            return _ViewModel.GetCurrentStudyDirectory();
         }
 
         /// <summary>
@@ -572,17 +572,17 @@ namespace Obdanix.MetaPiping.Project
         /// </summary>
         public void CreateNewProject(string NewProjectDirectory, string aDefaultStudyDirectory, string aDefaultStudyName, ObdanixModule aModule)
         {
-            m_CollectionWrapper.ResetGraphZoomAndViewport();
+            m_WorkflowPage.ResetGraphZoomAndViewport();
 
-            _PredicateWrapper.CreateNewProject(NewProjectDirectory, m_CollectionWrapper.GraphCenter, aDefaultStudyDirectory, aDefaultStudyName, aModule);
+            _ViewModel.CreateNewProject(NewProjectDirectory, m_WorkflowPage.GraphCenter, aDefaultStudyDirectory, aDefaultStudyName, aModule);
 
-            OrderCandidate();
+            UpdateWorkflowPage();
         }
         public void DeleteProject(string ProjectDirectory) { }
 
         public void ExportProject(string aProjectDirectory)
         {
-            m_CollectionWrapper.ExportProject(aProjectDirectory);
+            m_WorkflowPage.ExportProject(aProjectDirectory);
         }
 
         /// <summary>
@@ -591,14 +591,14 @@ namespace Obdanix.MetaPiping.Project
         /// </summary>
         public void ImportProject(string aFolderDirectory)
         {
-            m_CollectionWrapper.ImportProject(aFolderDirectory); 
-            OrderCandidate();
-            m_CodeWrapper.SetWindowTitle("");
+            m_WorkflowPage.ImportProject(aFolderDirectory); 
+            UpdateWorkflowPage();
+            m_Application.SetWindowTitle("");
         }
 
         public void ShowStudyPreview()
         {
-            m_CollectionWrapper.UpdateconceptionGraphNode();
+            m_WorkflowPage.UpdateconceptionGraphNode();
         }
         /// <summary>
         /// The Create Project button is shown only when the current study belongs to the
@@ -606,16 +606,16 @@ namespace Obdanix.MetaPiping.Project
         /// </summary>
         public void ProjectChanged(ProjectModel aNewProject)
         {
-            var studyType = _PredicateWrapper.GetCurrentStudy().Type;
-            _RecordWrapper.Visibility = (studyType == ObdanixModule.ProjectRepository) ? Visibility.Visible : Visibility.Collapsed;
-            m_CollectionWrapper.UpdateconceptionGraphNode();
-            m_CollectionWrapper.ResizeStudiesTabControl();
+            var studyType = _ViewModel.GetCurrentStudy().Type;
+            _CreateProjectButton.Visibility = (studyType == ObdanixModule.ProjectRepository) ? Visibility.Visible : Visibility.Collapsed;
+            m_WorkflowPage.UpdateconceptionGraphNode();
+            m_WorkflowPage.ResizeStudiesTabControl();
         }
 
 
         public void MechanicalSolutionChanged(IMechanicalSolution solution, SolutionState aState)
         {
-            m_CollectionWrapper.SolverResultsChanged(aState);
+            m_WorkflowPage.SolverResultsChanged(aState);
         }
 
         /// <summary>
@@ -641,7 +641,7 @@ namespace Obdanix.MetaPiping.Project
                     try
                     {
                         // CASE-1: keep project and study with the right names, but empty the elements 
-                        foreach (StudyModel s in this._PredicateWrapper.GetProjectModel().ProjectStudies)
+                        foreach (StudyModel s in this._ViewModel.GetProjectModel().ProjectStudies)
                         {
                             // The elements of the existing studies are emptied before the import,
                             // so that nothing from the startup project remains mixed into the
@@ -662,7 +662,7 @@ namespace Obdanix.MetaPiping.Project
 
         public void SetSpecificationController(SpecController aSpecController)
         {
-            m_CollectionWrapper.SetSpecificationController(aSpecController);
+            m_WorkflowPage.SetSpecificationController(aSpecController);
         }
         public void SpecificationChanged()
         {
@@ -670,7 +670,7 @@ namespace Obdanix.MetaPiping.Project
 
         public void SetCommandController(CommandController aCommandController)
         {
-            m_CollectionWrapper.SetCommandController(aCommandController);
+            m_WorkflowPage.SetCommandController(aCommandController);
         }
         public void ModelChangedByCommand(Model aModel, BaseCommand aCommand)
         {
@@ -685,7 +685,7 @@ namespace Obdanix.MetaPiping.Project
         public void DistantStudyCreated(string aProjectName, string aDistantStudyDirectory)
         {
             // Passes the notification on to the workflow page, which does the synchronisation.
-            m_CollectionWrapper.DistantStudyCreated(aProjectName, aDistantStudyDirectory);
+            m_WorkflowPage.DistantStudyCreated(aProjectName, aDistantStudyDirectory);
         }
 
 
