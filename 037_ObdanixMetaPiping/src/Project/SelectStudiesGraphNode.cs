@@ -19,9 +19,9 @@ namespace Obdanix.MetaPiping.Project
 
         private Action<bool> updateNodeStatus;
 
-        private Action saveSchema;
+        private Action modelChanged;
 
-        private GraphNodeModel nodeSchema;
+        private GraphNodeModel nodeModel;
 
 
 
@@ -49,13 +49,13 @@ namespace Obdanix.MetaPiping.Project
             projectViewModel = aViewModel;
             getUniqueName = aGetShapeName;
             updateNodeStatus = aStatusChanged;
-            saveSchema = aModelChanged;
-            nodeSchema = aModel;
+            modelChanged = aModelChanged;
+            nodeModel = aModel;
             selectStudiesNode = new GraphNode();
-            selectStudiesNode.Name = nodeSchema.NodeName;
+            selectStudiesNode.Name = nodeModel.NodeName;
             selectStudiesNode.SpecialTag = this;
             // The stored Y is 36 below the shown position (see SetNewPosition).
-            selectStudiesNode.Position = new System.Windows.Point(nodeSchema.NodeX, nodeSchema.NodeY - 36);
+            selectStudiesNode.Position = new System.Windows.Point(nodeModel.NodeX, nodeModel.NodeY - 36);
             selectorPage = new Graph_Studies_Selector_Page(aApplication, aApplication?.GetCurrentProjectDirectory());
             selectorPage.OnFileChange += SetStudies;
         }
@@ -66,11 +66,11 @@ namespace Obdanix.MetaPiping.Project
 
             List<string> ids = studyIds.Select(id => $"{id}").ToList();
 
-            this.nodeSchema.NodeDatas[0] = string.Join(",", studyNames);
+            this.nodeModel.NodeDatas[0] = string.Join(",", studyNames);
 
-            this.nodeSchema.NodeDatas[3] = string.Join(",", ids);
+            this.nodeModel.NodeDatas[3] = string.Join(",", ids);
 
-            this.saveSchema();
+            this.modelChanged();
 
             this.updateNodeStatus(false);
 
@@ -103,7 +103,7 @@ namespace Obdanix.MetaPiping.Project
             {
 
                 // A failed parse leaves 0, which shows the "SET TYPE FILTER" header.
-                int.TryParse(nodeSchema.NodeDatas[1], out int selectionType);
+                int.TryParse(nodeModel.NodeDatas[1], out int selectionType);
 
 
                 if (selectionType == 2 || selectionType == 4)
@@ -153,15 +153,15 @@ namespace Obdanix.MetaPiping.Project
 
                 {
 
-                    if (nodeSchema.NodeDatas[0] != "")
+                    if (nodeModel.NodeDatas[0] != "")
 
                     {
 
-                        List<string> storedNames = nodeSchema.NodeDatas[0].Split(',').ToList();
+                        List<string> storedNames = nodeModel.NodeDatas[0].Split(',').ToList();
 
                         // Slot 3 must hold at least as many entries as slot 0, or storedIds[index]
                         // throws.
-                        List<string> storedIds = nodeSchema.NodeDatas[3].Split(',').ToList();
+                        List<string> storedIds = nodeModel.NodeDatas[3].Split(',').ToList();
 
                         for (int index = 0; index < storedNames.Count; index++)
 
@@ -221,7 +221,7 @@ namespace Obdanix.MetaPiping.Project
 
                 {
 
-                    displayNames = nodeSchema.NodeDatas[0].Split(',').ToList();
+                    displayNames = nodeModel.NodeDatas[0].Split(',').ToList();
 
                 }
 
@@ -231,11 +231,11 @@ namespace Obdanix.MetaPiping.Project
 
 
 
-                int.TryParse(nodeSchema.NodeDatas[1], out int selection);
+                int.TryParse(nodeModel.NodeDatas[1], out int selection);
 
                 selectorPage.selectionType = (ProjectSelectionType)selection;
 
-                int.TryParse(nodeSchema.NodeDatas[2], out int filter);
+                int.TryParse(nodeModel.NodeDatas[2], out int filter);
 
                 selectorPage.filter = (ObdanixModuleFilter)filter;
 
@@ -254,11 +254,11 @@ namespace Obdanix.MetaPiping.Project
 
                 {
 
-                    this.nodeSchema.NodeDatas[0] = string.Join(",", studyNames);
+                    this.nodeModel.NodeDatas[0] = string.Join(",", studyNames);
 
-                    this.nodeSchema.NodeDatas[3] = string.Join(",", studyIds);
+                    this.nodeModel.NodeDatas[3] = string.Join(",", studyIds);
 
-                    saveSchema();
+                    modelChanged();
 
                     updateNodeStatus(false);
 
@@ -282,12 +282,12 @@ namespace Obdanix.MetaPiping.Project
         public override void SetNewPosition()
 
         {
-            this.nodeSchema.NodeX = this.selectStudiesNode.Position.X;
+            this.nodeModel.NodeX = this.selectStudiesNode.Position.X;
 
             // The node's Y is stored 36 units below its position.
-            this.nodeSchema.NodeY = this.selectStudiesNode.Position.Y + 36;
+            this.nodeModel.NodeY = this.selectStudiesNode.Position.Y + 36;
 
-            saveSchema();
+            modelChanged();
 
         }
 
@@ -297,13 +297,13 @@ namespace Obdanix.MetaPiping.Project
 
         {
 
-            this.nodeSchema.NodeDatas[0] = "";
+            this.nodeModel.NodeDatas[0] = "";
 
-            this.nodeSchema.NodeDatas[3] = "";
+            this.nodeModel.NodeDatas[3] = "";
 
             selectorPage.StudiesTextBox.Clear();
 
-            saveSchema();
+            modelChanged();
 
             updateNodeStatus(false);
         }
@@ -327,24 +327,24 @@ namespace Obdanix.MetaPiping.Project
 
             // A new selection type or filter drops the earlier picks. Names in slot 0 and ids in
             // slot 3 are cleared together so they stay index-aligned.
-            this.nodeSchema.NodeDatas[0] = "";
+            this.nodeModel.NodeDatas[0] = "";
 
 
 
             // Stored selection types start at 2: picker index 0 is saved as 2 and index 1 as 3.
             // OnInitializeObject shows "SELECT STUDIES" only for 2 or 4, so index 1 gets the
             // type-filter header.
-            this.nodeSchema.NodeDatas[1] = (selectionIndex + 2).ToString();
+            this.nodeModel.NodeDatas[1] = (selectionIndex + 2).ToString();
 
 
 
             // Picker index minus one, so "ALL STUDIES" is stored as -1, "METAPIPING" as 0 and
             // "FOLDER STUDIES" as 1.
-            this.nodeSchema.NodeDatas[2] = (filterIndex - 1).ToString();
+            this.nodeModel.NodeDatas[2] = (filterIndex - 1).ToString();
 
 
 
-            this.nodeSchema.NodeDatas[3] = "";
+            this.nodeModel.NodeDatas[3] = "";
 
 
 
@@ -360,7 +360,7 @@ namespace Obdanix.MetaPiping.Project
 
 
 
-            this.saveSchema();
+            this.modelChanged();
 
             updateNodeStatus(false);
         }
@@ -377,10 +377,10 @@ namespace Obdanix.MetaPiping.Project
 
             // Splitting an empty string would give one empty entry, which would parse to id 0, so
             // the empty case returns an empty list.
-            if (this.nodeSchema.NodeDatas[3] != "")
+            if (this.nodeModel.NodeDatas[3] != "")
             {
 
-                foreach (string idText in this.nodeSchema.NodeDatas[3].Split(',').ToList())
+                foreach (string idText in this.nodeModel.NodeDatas[3].Split(',').ToList())
 
                 {
 
@@ -411,10 +411,10 @@ namespace Obdanix.MetaPiping.Project
 
             // Each name is combined with the current project directory, even for selections made
             // across projects.
-            if (this.nodeSchema.NodeDatas[0] != "")
+            if (this.nodeModel.NodeDatas[0] != "")
             {
 
-                foreach (string studyName in this.nodeSchema.NodeDatas[0].Split(',').ToList())
+                foreach (string studyName in this.nodeModel.NodeDatas[0].Split(',').ToList())
 
                 {
 
