@@ -33,67 +33,67 @@ namespace Obdanix.MetaPiping.Load
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public void UpdateLoadingPageOper()
 		{
-			StaticCase statement;
+			StaticCase staticCase;
 			if (!Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.DefineInterpreter( 504 ))
 			{
 				return;
 			}
-			string layer = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 488 ) + model.Units.GetUnitLabel(UNIT.Temperature) + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 492 );
-			string length = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 488 ) + model.Units.GetUnitLabel(UNIT.Pressure) + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 492 );
+			string temperatureUnit = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 488 ) + model.Units.GetUnitLabel(UNIT.Temperature) + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 492 );
+			string pressureUnit = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 488 ) + model.Units.GetUnitLabel(UNIT.Pressure) + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 492 );
 			_LoadingPage.ClearDataGrid();
 			_LoadingPage.AddColoredColumn("", Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1064 ), 50);
 			_LoadingPage.AddColumn(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1068 ), Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 992 ), 50, "");
 			_LoadingPage.AddColumn(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1072 ) +  
- layer, Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1000 ), 50, "");
+ temperatureUnit, Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1000 ), 50, "");
 			// The pressure column appears only in mode 0.
 			if (_CurrentModule == 0)
 			{
 				_LoadingPage.AddColumn(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1076 ) +  
- length, Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1008 ), 50, "");
+ pressureUnit, Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1008 ), 50, "");
 			}
 			// The group list is rebuilt from scratch on each refresh, so groups of removed
 			// conditions do not linger.
 			m_OperGroups = new List<ModelParameter<Element, OperatingCondition>>();
 
-			statement = model.StaticCases[currentCase];
+			staticCase = model.StaticCases[currentCase];
 			// The default condition gets its own group with no elements, so it shows in the grid
 			// and takes part in the colour scale.
-			if( statement.DefaultOperatingCondition != null ) {
-				ModelParameter<Element, OperatingCondition> operator1 = new ModelParameter<Element, OperatingCondition>();
-				operator1.Name = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1080 );
-				operator1.m_Value = statement.DefaultOperatingCondition;
-				m_OperGroups.Add(operator1);
+			if( staticCase.DefaultOperatingCondition != null ) {
+				ModelParameter<Element, OperatingCondition> defaultGroup = new ModelParameter<Element, OperatingCondition>();
+				defaultGroup.Name = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1080 );
+				defaultGroup.m_Value = staticCase.DefaultOperatingCondition;
+				m_OperGroups.Add(defaultGroup);
 			}
 
 			// Elements whose conditions match are merged into one group; elements with no
 			// condition are left out of every group.
 			foreach (Element element in model.Elements) {
 				ReponseWrapperService closure = new ReponseWrapperService();
-				closure.oper = statement.GetOperatingCondition(element);
+				closure.oper = staticCase.GetOperatingCondition(element);
 				if( closure.oper == null ) continue;
-				ModelParameter<Element, OperatingCondition> definition = m_OperGroups.Find(closure.CountInterpreter);
-				if( definition == null ) {
-					definition = new ModelParameter<Element, OperatingCondition>();
-					m_OperGroups.Add(definition);
-					definition.m_Value = closure.oper;
+				ModelParameter<Element, OperatingCondition> group = m_OperGroups.Find(closure.CountInterpreter);
+				if( group == null ) {
+					group = new ModelParameter<Element, OperatingCondition>();
+					m_OperGroups.Add(group);
+					group.m_Value = closure.oper;
 				}
-				definition.m_Objects.Add(element);
+				group.m_Objects.Add(element);
 			}
-			foreach (ModelParameter<Element, OperatingCondition> listener in m_OperGroups) {
+			foreach (ModelParameter<Element, OperatingCondition> group in m_OperGroups) {
 				// The name comparison tells the default group apart, so no other group may be
 				// given that same name.
-				if (listener.Name != Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1080 ))
+				if (group.Name != Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1080 ))
 				{
 					// A group is named after the first node of its first element and the second
 					// node of its last element, in the order the elements occur in the model; the
 					// default group keeps its fixed name.
-					listener.Name = listener.m_Objects[0].Node1.Name + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1052 ) + listener.m_Objects.Last().Node2.Name;
+					group.Name = group.m_Objects[0].Node1.Name + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1052 ) + group.m_Objects.Last().Node2.Name;
 				}
 				
 				// Temperature and pressure are stored in MKS and converted to display units here,
 				// so the colour scale and sort work on the values the grid shows.
-				listener.F1 = model.Units.ConvertTemperatureFromMKS(listener.m_Value.Temperature);
-				listener.F2 = model.Units.ConvertFromMKS(UNIT.Pressure, listener.m_Value.Pressure);
+				group.F1 = model.Units.ConvertTemperatureFromMKS(group.m_Value.Temperature);
+				group.F2 = model.Units.ConvertFromMKS(UNIT.Pressure, group.m_Value.Pressure);
 			}
 			FillOperGrid(2);
 		}
@@ -113,34 +113,34 @@ namespace Obdanix.MetaPiping.Load
 			// The mode is kept so later calls know which value the grid was coloured by; 2 means
 			// temperature, anything else pressure.
 			m_ColorColumn = mode;
-			double numeratorConsumer;
-			double denominatorConsumer;
+			double minimum;
+			double maximum;
 			if (mode == 2)
 			{
 				// Sorting first makes the first and last entries the lowest and highest values,
 				// which bound the colour scale and set the grid order.
 				m_OperGroups.Sort(delegate(ModelParameter<Element,OperatingCondition> left, ModelParameter<Element,OperatingCondition> right) { return left.F1.CompareTo(right.F1); });
-				numeratorConsumer = m_OperGroups[0].F1;
-				denominatorConsumer = m_OperGroups.Last().F1;
+				minimum = m_OperGroups[0].F1;
+				maximum = m_OperGroups.Last().F1;
 			}
 			else
 			{
 				m_OperGroups.Sort(delegate(ModelParameter<Element,OperatingCondition> left, ModelParameter<Element,OperatingCondition> right) { return left.F2.CompareTo(right.F2); });
-				numeratorConsumer = m_OperGroups[0].F2;
-				denominatorConsumer = m_OperGroups.Last().F2;
+				minimum = m_OperGroups[0].F2;
+				maximum = m_OperGroups.Last().F2;
 			}
-			foreach (ModelParameter<Element, OperatingCondition> iteratorGlobalConsumer in m_OperGroups)
+			foreach (ModelParameter<Element, OperatingCondition> group in m_OperGroups)
 			{
-				_LoadingPage.dataGrid.Items.Add(iteratorGlobalConsumer);
-				double valueGrid = mode == 2 ? iteratorGlobalConsumer.F1 : iteratorGlobalConsumer.F2;
+				_LoadingPage.dataGrid.Items.Add(group);
+				double value = mode == 2 ? group.F1 : group.F2;
 				// With equal lowest and highest values the division would be by zero, so every
 				// group maps to the start of the scale. Example: values 20, 60 and 120 give 0, 0.4
 				// and 1.
-				double nodeGrid = numeratorConsumer == denominatorConsumer ? 0 : (valueGrid - numeratorConsumer) / (denominatorConsumer - numeratorConsumer);
-				iteratorGlobalConsumer.Brush = new System.Windows.Media.SolidColorBrush(WPFUtils._GetMapColor(nodeGrid));
-				System.Drawing.Color c = WPFUtils.GetMapColor(nodeGrid);
+				double ratio = minimum == maximum ? 0 : (value - minimum) / (maximum - minimum);
+				group.Brush = new System.Windows.Media.SolidColorBrush(WPFUtils._GetMapColor(ratio));
+				System.Drawing.Color c = WPFUtils.GetMapColor(ratio);
 				// Each element of the group gets the group colour in the drawing.
-				foreach (Element element in iteratorGlobalConsumer.m_Objects)
+				foreach (Element element in group.m_Objects)
 				{
 					bool workers = CancelWrapper();
 					if  (!( ViewWrapper() ))
@@ -202,25 +202,25 @@ namespace Obdanix.MetaPiping.Load
 
 			List<ModelParameter<Element, ContentDensity>> densityList = new List<ModelParameter<Element, ContentDensity>>();
 			
-			StaticCase model1 = model.StaticCases[currentCase];
+			StaticCase staticCase = model.StaticCases[currentCase];
 			double minimum = Double.MaxValue, maximum = Double.MinValue;
-			if( model1.DefaultContentDensity != null ) {
+			if( staticCase.DefaultContentDensity != null ) {
 				ModelParameter<Element, ContentDensity> defaultDensity = new ModelParameter<Element, ContentDensity>();
 				defaultDensity.Name = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1080 );
-				defaultDensity.m_Value = model1.DefaultContentDensity;
+				defaultDensity.m_Value = staticCase.DefaultContentDensity;
 				defaultDensity.F1 = defaultDensity.m_Value.Density;
 				densityList.Add(defaultDensity);
 			}
 			foreach ( Element element in model.Elements) {
-				IteratorGlobalConsumer iteratorGlobal = new IteratorGlobalConsumer();
-				iteratorGlobal.density = model1.GetContentDensity(element);
-				if( iteratorGlobal.density == null ) continue;
-				ModelParameter<Element, ContentDensity> density = densityList.Find(iteratorGlobal.CustomizeInterpreter);
+				IteratorGlobalConsumer closure = new IteratorGlobalConsumer();
+				closure.density = staticCase.GetContentDensity(element);
+				if( closure.density == null ) continue;
+				ModelParameter<Element, ContentDensity> density = densityList.Find(closure.CustomizeInterpreter);
 				if( density == null ) {
 					density = new ModelParameter<Element, ContentDensity>();
 					densityList.Add(density);
-					density.m_Value = iteratorGlobal.density;
-					density.F1 = iteratorGlobal.density.Density;
+					density.m_Value = closure.density;
+					density.F1 = closure.density.Density;
 				}
 				density.m_Objects.Add(element);
 			}
@@ -236,18 +236,18 @@ namespace Obdanix.MetaPiping.Load
 			
 			minimum = densityList[0].F1;
 			maximum = densityList.Last().F1;
-			foreach (ModelParameter<Element, ContentDensity> element1 in densityList) {
-				if (element1.Name != Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1080 ))
+			foreach (ModelParameter<Element, ContentDensity> group in densityList) {
+				if (group.Name != Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1080 ))
 				{
-					element1.Name = element1.m_Objects[0].Node1.Name + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1052 ) + element1.m_Objects.Last().Node2.Name;
+					group.Name = group.m_Objects[0].Node1.Name + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1052 ) + group.m_Objects.Last().Node2.Name;
 				}
 				
 				// Same normalisation as the operating view: densities 800, 1000 and 1200 give 0,
 				// 0.5 and 1, and a single distinct density gives 0 instead of dividing by zero.
-				double ratio = minimum == maximum ? 0 : (element1.F1 - minimum) / (maximum - minimum);
-				element1.Brush = new System.Windows.Media.SolidColorBrush(WPFUtils._GetMapColor(ratio));
+				double ratio = minimum == maximum ? 0 : (group.F1 - minimum) / (maximum - minimum);
+				group.Brush = new System.Windows.Media.SolidColorBrush(WPFUtils._GetMapColor(ratio));
 				System.Drawing.Color c = WPFUtils.GetMapColor(ratio);
-				foreach (Element item in element1.m_Objects)
+				foreach (Element item in group.m_Objects)
 				{
 					bool repository = CancelWrapper();
 					if  (!( ViewWrapper() ))
@@ -257,7 +257,7 @@ namespace Obdanix.MetaPiping.Load
 					
 				}
 				// Rows are added in the sorted order, lowest density first.
-				_LoadingPage.dataGrid.Items.Add(element1);
+				_LoadingPage.dataGrid.Items.Add(group);
 			}
 			// The scene is redrawn once after all elements have been recoloured rather than once
 			// per element.
