@@ -5,8 +5,8 @@ namespace Obdanix.MetaPiping.Load
     public partial class LoadingViewModel
     {
         /// <summary>
-        /// Holds one load of the cold-spring grid (LoadingViewModel.8); its predicate finds the row that already
-        /// carries that same load, as the other row closures of LoadingViewModel.12 do.
+        /// Holds one load of the cold-spring grid (LoadingViewModel.Stratifications); its predicate finds the row that already
+        /// carries that same load, as the other row closures of LoadingViewModel.DynamicForces do.
         /// </summary>
         private sealed class ClientInterpreter
         {
@@ -19,8 +19,8 @@ namespace Obdanix.MetaPiping.Load
         }
 
         /// <summary>
-        /// Holds one load of the operating-condition grid (LoadingViewModel.6); its predicate finds the row that already
-        /// carries that same load, as the other row closures of LoadingViewModel.12 do.
+        /// Holds one load of the operating-condition grid (LoadingViewModel.OperatingConditions); its predicate finds the row that already
+        /// carries that same load, as the other row closures of LoadingViewModel.DynamicForces do.
         /// </summary>
         private sealed class ReponseWrapperService
         {
@@ -33,8 +33,8 @@ namespace Obdanix.MetaPiping.Load
         }
 
         /// <summary>
-        /// Holds one load of the density grid (LoadingViewModel.6); its predicate finds the row that already
-        /// carries that same load, as the other row closures of LoadingViewModel.12 do.
+        /// Holds one load of the density grid (LoadingViewModel.OperatingConditions); its predicate finds the row that already
+        /// carries that same load, as the other row closures of LoadingViewModel.DynamicForces do.
         /// </summary>
         private sealed class IteratorGlobalConsumer
         {
@@ -47,8 +47,8 @@ namespace Obdanix.MetaPiping.Load
         }
 
         /// <summary>
-        /// Holds one load of the transient grid (LoadingViewModel.10); its predicate finds the row that already
-        /// carries that same load, as the other row closures of LoadingViewModel.12 do.
+        /// Holds one load of the transient grid (LoadingViewModel.TransientsAndGrossDiscs); its predicate finds the row that already
+        /// carries that same load, as the other row closures of LoadingViewModel.DynamicForces do.
         /// </summary>
         private sealed class ErrorWrapperAuth
         {
@@ -61,8 +61,8 @@ namespace Obdanix.MetaPiping.Load
         }
 
         /// <summary>
-        /// Holds one load of the gross-discontinuity grid (LoadingViewModel.10); its predicate finds the row that already
-        /// carries that same load, as the other row closures of LoadingViewModel.12 do.
+        /// Holds one load of the gross-discontinuity grid (LoadingViewModel.TransientsAndGrossDiscs); its predicate finds the row that already
+        /// carries that same load, as the other row closures of LoadingViewModel.DynamicForces do.
         /// </summary>
         private sealed class AttributeTokenStrategy
         {
@@ -75,8 +75,8 @@ namespace Obdanix.MetaPiping.Load
         }
 
         /// <summary>
-        /// Holds one load of the movement grid (LoadingViewModel.7); its predicate finds the row that already
-        /// carries that same load, as the other row closures of LoadingViewModel.12 do.
+        /// Holds one load of the movement grid (LoadingViewModel.DensitiesAndMovements); its predicate finds the row that already
+        /// carries that same load, as the other row closures of LoadingViewModel.DynamicForces do.
         /// </summary>
         private sealed class ListDicSpec
         {
@@ -89,8 +89,8 @@ namespace Obdanix.MetaPiping.Load
         }
 
         /// <summary>
-        /// Holds one load of the dynamic-force grid (LoadingViewModel.12); its predicate finds the row that already
-        /// carries that same load, as the other row closures of LoadingViewModel.12 do.
+        /// Holds one load of the dynamic-force grid (LoadingViewModel.DynamicForces); its predicate finds the row that already
+        /// carries that same load, as the other row closures of LoadingViewModel.DynamicForces do.
         /// </summary>
         private sealed class ReaderInterpreter
         {

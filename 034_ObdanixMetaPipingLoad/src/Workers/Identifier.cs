@@ -1,4 +1,4 @@
-// Labels of the distributed-load button (LoadingViewModel.2), a table the project does not hold:
+// Labels of the distributed-load button (LoadingViewModel.LoadcaseSelection), a table the project does not hold:
 // like the part's hidden strings (StateIdentifierWorker), each returns "".
 namespace Obdanix.MetaPiping.Load
 {
