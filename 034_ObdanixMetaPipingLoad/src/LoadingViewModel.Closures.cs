@@ -8,11 +8,11 @@ namespace Obdanix.MetaPiping.Load
         /// Holds one load of the cold-spring grid (LoadingViewModel.Stratifications); its predicate finds the row that already
         /// carries that same load, as the other row closures of LoadingViewModel.DynamicForces do.
         /// </summary>
-        private sealed class ClientInterpreter
+        private sealed class ColdSpringRowFinder
         {
             public ColdSpring coldspring;
 
-            internal bool RestartInterpreter(ModelParameter<Element, ColdSpring> x)
+            internal bool HoldsSameLoad(ModelParameter<Element, ColdSpring> x)
             {
                 return x.m_Value == this.coldspring;
             }
@@ -22,11 +22,11 @@ namespace Obdanix.MetaPiping.Load
         /// Holds one load of the operating-condition grid (LoadingViewModel.OperatingConditions); its predicate finds the row that already
         /// carries that same load, as the other row closures of LoadingViewModel.DynamicForces do.
         /// </summary>
-        private sealed class ReponseWrapperService
+        private sealed class OperRowFinder
         {
             public OperatingCondition oper;
 
-            internal bool CountInterpreter(ModelParameter<Element, OperatingCondition> x)
+            internal bool HoldsSameLoad(ModelParameter<Element, OperatingCondition> x)
             {
                 return x.m_Value == this.oper;
             }
@@ -36,11 +36,11 @@ namespace Obdanix.MetaPiping.Load
         /// Holds one load of the density grid (LoadingViewModel.OperatingConditions); its predicate finds the row that already
         /// carries that same load, as the other row closures of LoadingViewModel.DynamicForces do.
         /// </summary>
-        private sealed class IteratorGlobalConsumer
+        private sealed class DensityRowFinder
         {
             public ContentDensity density;
 
-            internal bool CustomizeInterpreter(ModelParameter<Element, ContentDensity> x)
+            internal bool HoldsSameLoad(ModelParameter<Element, ContentDensity> x)
             {
                 return x.m_Value == this.density;
             }
@@ -50,11 +50,11 @@ namespace Obdanix.MetaPiping.Load
         /// Holds one load of the transient grid (LoadingViewModel.TransientsAndGrossDiscs); its predicate finds the row that already
         /// carries that same load, as the other row closures of LoadingViewModel.DynamicForces do.
         /// </summary>
-        private sealed class ErrorWrapperAuth
+        private sealed class TransientRowFinder
         {
             public Transient trans;
 
-            internal bool NewInterpreter(ModelParameter<Element, Transient> x)
+            internal bool HoldsSameLoad(ModelParameter<Element, Transient> x)
             {
                 return x.m_Value == this.trans;
             }
@@ -64,11 +64,11 @@ namespace Obdanix.MetaPiping.Load
         /// Holds one load of the gross-discontinuity grid (LoadingViewModel.TransientsAndGrossDiscs); its predicate finds the row that already
         /// carries that same load, as the other row closures of LoadingViewModel.DynamicForces do.
         /// </summary>
-        private sealed class AttributeTokenStrategy
+        private sealed class GrossDiscRowFinder
         {
             public GrossDisc grossDisc;
 
-            internal bool MapInterpreter(ModelParameter<Node, GrossDisc> x)
+            internal bool HoldsSameLoad(ModelParameter<Node, GrossDisc> x)
             {
                 return x.m_Value == this.grossDisc;
             }
@@ -78,11 +78,11 @@ namespace Obdanix.MetaPiping.Load
         /// Holds one load of the movement grid (LoadingViewModel.DensitiesAndMovements); its predicate finds the row that already
         /// carries that same load, as the other row closures of LoadingViewModel.DynamicForces do.
         /// </summary>
-        private sealed class ListDicSpec
+        private sealed class MovementRowFinder
         {
             public RestraintMovement movement;
 
-            internal bool LogoutInterpreter(ModelParameter<Restraint, RestraintMovement> x)
+            internal bool HoldsSameLoad(ModelParameter<Restraint, RestraintMovement> x)
             {
                 return x.m_Value == this.movement;
             }
@@ -92,11 +92,11 @@ namespace Obdanix.MetaPiping.Load
         /// Holds one load of the dynamic-force grid (LoadingViewModel.DynamicForces); its predicate finds the row that already
         /// carries that same load, as the other row closures of LoadingViewModel.DynamicForces do.
         /// </summary>
-        private sealed class ReaderInterpreter
+        private sealed class DynForceRowFinder
         {
             public DynamicNodeLoad force;
 
-            internal bool CompareInterpreter(ModelParameter<Node, DynamicNodeLoad> x)
+            internal bool HoldsSameLoad(ModelParameter<Node, DynamicNodeLoad> x)
             {
                 return x.m_Value == this.force;
             }

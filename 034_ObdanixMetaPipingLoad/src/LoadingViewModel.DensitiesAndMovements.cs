@@ -97,22 +97,22 @@ namespace Obdanix.MetaPiping.Load
                 new List<ModelParameter<Restraint, RestraintMovement>>();
 
             // Restraints with matching movements share one grid row: a row is reused when
-            // ListDicSpec's predicate matches a row already collected, and the restraint is added
+            // MovementRowFinder's predicate matches a row already collected, and the restraint is added
             // to it.
             foreach (var setting in model.StaticCases[currentCase].RestraintMovements)
             {
                 ModelParameter<Restraint, RestraintMovement> viewModelParameter = null;
                 Restraint all = setting.Key;
-                ListDicSpec x = new ListDicSpec();
-                x.movement = setting.Value;
-                viewModelParameter = viewModelParameters.Find(x.LogoutInterpreter);
+                MovementRowFinder finder = new MovementRowFinder();
+                finder.movement = setting.Value;
+                viewModelParameter = viewModelParameters.Find(finder.HoldsSameLoad);
                 if (viewModelParameter == null)
                 {
                     viewModelParameter = new ModelParameter<Restraint, RestraintMovement>();
                     viewModelParameter.m_Objects.Add(all);
                     viewModelParameter.Name = all.Node.Name;
                     viewModelParameters.Add(viewModelParameter);
-                    viewModelParameter.m_Value = x.movement;
+                    viewModelParameter.m_Value = finder.movement;
                 }
                 else
                     viewModelParameter.m_Objects.Add(all);

@@ -51,18 +51,18 @@ namespace Obdanix.MetaPiping.Load
             _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1036) + mix1Parameter, StateIdentifierWorker.RunInterpreter(1040), 50, "");
 
             // Each entry is one grid row that gathers all nodes whose loads match under
-            // CompareInterpreter. Rows keep the order in which their first node is enumerated.
+            // HoldsSameLoad. Rows keep the order in which their first node is enumerated.
             List<ModelParameter<Node, DynamicNodeLoad>> rules = new List<ModelParameter<Node, DynamicNodeLoad>>();
 
             foreach (var pair in this.model.THFEvents[this.currentCase].NodeLoads)
             {
-                ReaderInterpreter reader = new ReaderInterpreter();
+                DynForceRowFinder finder = new DynForceRowFinder();
                 Node node = pair.Key;
-                reader.force = pair.Value;
+                finder.force = pair.Value;
 
                 // Find is a linear search over the rows built so far, so grouping costs O(nodes ×
                 // rows).
-                ModelParameter<Node, DynamicNodeLoad> item = rules.Find(reader.CompareInterpreter);
+                ModelParameter<Node, DynamicNodeLoad> item = rules.Find(finder.HoldsSameLoad);
 
                 if (item == null)
                 {
@@ -70,7 +70,7 @@ namespace Obdanix.MetaPiping.Load
                     rules.Add(item);
                     // The row keeps the load of the first node in its group. Later matching nodes
                     // only add themselves to the node list.
-                    item.m_Value = reader.force;
+                    item.m_Value = finder.force;
                 }
 
                 // Every row gets at least its first node here, so m_Objects[0] below is
@@ -352,17 +352,17 @@ namespace Obdanix.MetaPiping.Load
         /// Match predicate for grouping distributed loads into rows. A row matches when its value
         /// equals force under the == operator.
         /// </summary>
-        private sealed class RefInterpreter
+        private sealed class DistributedRowFinder
         {
             
             public DistributedLoad force;
 
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            public RefInterpreter()
+            public DistributedRowFinder()
             {
             }
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal bool SetupInterpreter(ModelParameter<Element, DistributedLoad> x)
+            internal bool HoldsSameLoad(ModelParameter<Element, DistributedLoad> x)
             {
                 return x.m_Value == this.force;
             }
@@ -378,19 +378,19 @@ namespace Obdanix.MetaPiping.Load
         
         /// <summary>
         /// Match predicate for grouping stratification values into rows, on the same pattern as
-        /// RefInterpreter.
+        /// DistributedRowFinder.
         /// </summary>
-        private sealed class TokenInterpreter
+        private sealed class StratificationRowFinder
         {
             
             public Core.Stratification stratification;
 
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            public TokenInterpreter()
+            public StratificationRowFinder()
             {
             }
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal bool ExcludeInterpreter(ModelParameter<Element, Stratification> x)
+            internal bool HoldsSameLoad(ModelParameter<Element, Stratification> x)
             {
                 return x.m_Value == this.stratification;
             }

@@ -68,10 +68,10 @@ namespace Obdanix.MetaPiping.Load
 			// Elements whose conditions match are merged into one group; elements with no
 			// condition are left out of every group.
 			foreach (Element element in model.Elements) {
-				ReponseWrapperService closure = new ReponseWrapperService();
+				OperRowFinder closure = new OperRowFinder();
 				closure.oper = staticCase.GetOperatingCondition(element);
 				if( closure.oper == null ) continue;
-				ModelParameter<Element, OperatingCondition> group = m_OperGroups.Find(closure.CountInterpreter);
+				ModelParameter<Element, OperatingCondition> group = m_OperGroups.Find(closure.HoldsSameLoad);
 				if( group == null ) {
 					group = new ModelParameter<Element, OperatingCondition>();
 					m_OperGroups.Add(group);
@@ -212,10 +212,10 @@ namespace Obdanix.MetaPiping.Load
 				densityList.Add(defaultDensity);
 			}
 			foreach ( Element element in model.Elements) {
-				IteratorGlobalConsumer closure = new IteratorGlobalConsumer();
+				DensityRowFinder closure = new DensityRowFinder();
 				closure.density = staticCase.GetContentDensity(element);
 				if( closure.density == null ) continue;
-				ModelParameter<Element, ContentDensity> density = densityList.Find(closure.CustomizeInterpreter);
+				ModelParameter<Element, ContentDensity> density = densityList.Find(closure.HoldsSameLoad);
 				if( density == null ) {
 					density = new ModelParameter<Element, ContentDensity>();
 					densityList.Add(density);

@@ -43,42 +43,42 @@ namespace Obdanix.MetaPiping.Load
             // row is a group of elements and not a single element.
             foreach (KeyValuePair<Element, Stratification> pair in model.StaticCases[currentCase].Stratifications)
             {
-                TokenInterpreter client = new TokenInterpreter();
+                StratificationRowFinder finder = new StratificationRowFinder();
                 Element element = pair.Key;
-                client.stratification = pair.Value;
+                finder.stratification = pair.Value;
                 // The first group whose stratification matches this one takes the element;
                 // otherwise a new group is started below.
-                ModelParameter<Element, Stratification> parameter = stratificationItems.Find(client.ExcludeInterpreter);
+                ModelParameter<Element, Stratification> parameter = stratificationItems.Find(finder.HoldsSameLoad);
                 if (parameter == null)
                 {
                     parameter = new ModelParameter<Element, Stratification>();
                     stratificationItems.Add(parameter);
-                    parameter.m_Value = client.stratification;
-                    parameter.F1 = model.Units.ConvertFromMKS(UNIT.Angle, client.stratification.Alpha);
+                    parameter.m_Value = finder.stratification;
+                    parameter.F1 = model.Units.ConvertFromMKS(UNIT.Angle, finder.stratification.Alpha);
                     // BiGradient shows two gradients, Gradient shows one, and the other types show
                     // two temperatures, so F3 stays unset for Gradient.
-                    if (client.stratification.Type == StratificationType.Skewed)
+                    if (finder.stratification.Type == StratificationType.Skewed)
                     {
                         parameter.Text = StateIdentifierWorker.RunInterpreter(1144);
-                        parameter.F2 = model.Units.ConvertFromMKS(UNIT.TemperatureGradient, client.stratification.Gu);
-                        parameter.F3 = model.Units.ConvertFromMKS(UNIT.TemperatureGradient, client.stratification.Gv);
+                        parameter.F2 = model.Units.ConvertFromMKS(UNIT.TemperatureGradient, finder.stratification.Gu);
+                        parameter.F3 = model.Units.ConvertFromMKS(UNIT.TemperatureGradient, finder.stratification.Gv);
                     }
                     else
                     {
-                        parameter.Text = client.stratification.Type == StratificationType.HorizontalLinear ? StateIdentifierWorker.RunInterpreter(1160)
-                            : client.stratification.Type == StratificationType.HorizontalStep ? StateIdentifierWorker.RunInterpreter(1156)
-                            : client.stratification.Type == StratificationType.HorizontalLaminar ? StateIdentifierWorker.RunInterpreter(1152)
+                        parameter.Text = finder.stratification.Type == StratificationType.HorizontalLinear ? StateIdentifierWorker.RunInterpreter(1160)
+                            : finder.stratification.Type == StratificationType.HorizontalStep ? StateIdentifierWorker.RunInterpreter(1156)
+                            : finder.stratification.Type == StratificationType.HorizontalLaminar ? StateIdentifierWorker.RunInterpreter(1152)
                             : StateIdentifierWorker.RunInterpreter(1148);
-                        if (client.stratification.Type == StratificationType.HorizontalGu)
+                        if (finder.stratification.Type == StratificationType.HorizontalGu)
                         {
-                            parameter.F2 = model.Units.ConvertFromMKS(UNIT.TemperatureGradient, client.stratification.Gu);
+                            parameter.F2 = model.Units.ConvertFromMKS(UNIT.TemperatureGradient, finder.stratification.Gu);
                         }
                         else
                         {
                             // Temperatures go through their own conversion and not ConvertFromMKS,
                             // unlike the gradients above.
-                            parameter.F2 = model.Units.ConvertTemperatureFromMKS(client.stratification.T1);
-                            parameter.F3 = model.Units.ConvertTemperatureFromMKS(client.stratification.T2);
+                            parameter.F2 = model.Units.ConvertTemperatureFromMKS(finder.stratification.T1);
+                            parameter.F3 = model.Units.ConvertTemperatureFromMKS(finder.stratification.T2);
                         }
                     }
                 }
@@ -209,18 +209,18 @@ namespace Obdanix.MetaPiping.Load
 
             foreach (KeyValuePair<Element, ColdSpring> pair in model.StaticCases[currentCase].ColdSprings)
             {
-                ClientInterpreter client = new ClientInterpreter();
+                ColdSpringRowFinder finder = new ColdSpringRowFinder();
                 Element element = pair.Key;
-                client.coldspring = pair.Value;
+                finder.coldspring = pair.Value;
                 // Elements with matching cold springs share one row, in the same way as the
                 // stratification grid.
-                ModelParameter<Element, ColdSpring> parameter = coldspringItems.Find(client.RestartInterpreter);
+                ModelParameter<Element, ColdSpring> parameter = coldspringItems.Find(finder.HoldsSameLoad);
                 if (parameter == null)
                 {
                     parameter = new ModelParameter<Element, ColdSpring>();
                     coldspringItems.Add(parameter);
-                    parameter.m_Value = client.coldspring;
-                    parameter.F1 = model.Units.ConvertFromMKS(UNIT.Length, client.coldspring.LengthChange);
+                    parameter.m_Value = finder.coldspring;
+                    parameter.F1 = model.Units.ConvertFromMKS(UNIT.Length, finder.coldspring.LengthChange);
                 }
                 parameter.m_Objects.Add(element);
             }

@@ -39,19 +39,19 @@ namespace Obdanix.MetaPiping.Load
 
                 foreach (var element in model.Elements)
                 {
-                    ErrorWrapperAuth transientTag = new ErrorWrapperAuth();
-                    transientTag.trans = model.ThermalCases[currentCase].GetTransient(element);
-                    if (transientTag.trans == null)
+                    TransientRowFinder finder = new TransientRowFinder();
+                    finder.trans = model.ThermalCases[currentCase].GetTransient(element);
+                    if (finder.trans == null)
                         continue;
 
                     // Elements are grouped by the transient they carry, using the tag's match
                     // predicate. Elements without a transient are skipped above and get no colour.
-                    ModelParameter<Element, Transient> v = transParam.Find(transientTag.NewInterpreter);
+                    ModelParameter<Element, Transient> v = transParam.Find(finder.HoldsSameLoad);
                     if (v == null)
                     {
                         v = new ModelParameter<Element, Transient>();
                         transParam.Add(v);
-                        v.m_Value = transientTag.trans;
+                        v.m_Value = finder.trans;
                     }
 
                     v.m_Objects.Add(element);
@@ -153,16 +153,16 @@ namespace Obdanix.MetaPiping.Load
 
                 foreach (var stressPair in model.ThermalCases[currentCase].GrossDiscs)
                 {
-                    AttributeTokenStrategy grossDiscStressTag = new AttributeTokenStrategy();
-                    grossDiscStressTag.grossDisc = stressPair.Value;
+                    GrossDiscRowFinder finder = new GrossDiscRowFinder();
+                    finder.grossDisc = stressPair.Value;
 
                     // Nodes that share an equal gross disc are merged into one row.
-                    ModelParameter<Node, GrossDisc> currCaseTransient = cases.Find(grossDiscStressTag.MapInterpreter);
+                    ModelParameter<Node, GrossDisc> currCaseTransient = cases.Find(finder.HoldsSameLoad);
                     if (currCaseTransient == null)
                     {
                         currCaseTransient = new ModelParameter<Node, GrossDisc>();
                         cases.Add(currCaseTransient);
-                        currCaseTransient.m_Value = grossDiscStressTag.grossDisc;
+                        currCaseTransient.m_Value = finder.grossDisc;
                     }
 
                     currCaseTransient.m_Objects.Add(stressPair.Key);
