@@ -70,7 +70,7 @@ namespace Obdanix.MetaPiping.Load
                 "Movement [{0}]", model.Units.GetUnitLabel(UNIT.Length));
 
             // The grid is cleared and its columns are rebuilt on every call, so the length unit
-            // label follows the current unit setting.
+            // label follows the current unit pair.
             _LoadingPage.ClearDataGrid();
 
             _LoadingPage.AddColumn(
@@ -99,23 +99,23 @@ namespace Obdanix.MetaPiping.Load
             // Restraints with matching movements share one grid row: a row is reused when
             // MovementRowFinder's predicate matches a row already collected, and the restraint is added
             // to it.
-            foreach (var setting in model.StaticCases[currentCase].RestraintMovements)
+            foreach (var pair in model.StaticCases[currentCase].RestraintMovements)
             {
                 ModelParameter<Restraint, RestraintMovement> viewModelParameter = null;
-                Restraint all = setting.Key;
+                Restraint restraint = pair.Key;
                 MovementRowFinder finder = new MovementRowFinder();
-                finder.movement = setting.Value;
+                finder.movement = pair.Value;
                 viewModelParameter = viewModelParameters.Find(finder.HoldsSameLoad);
                 if (viewModelParameter == null)
                 {
                     viewModelParameter = new ModelParameter<Restraint, RestraintMovement>();
-                    viewModelParameter.m_Objects.Add(all);
-                    viewModelParameter.Name = all.Node.Name;
+                    viewModelParameter.m_Objects.Add(restraint);
+                    viewModelParameter.Name = restraint.Node.Name;
                     viewModelParameters.Add(viewModelParameter);
                     viewModelParameter.m_Value = finder.movement;
                 }
                 else
-                    viewModelParameter.m_Objects.Add(all);
+                    viewModelParameter.m_Objects.Add(restraint);
             }
 
             // Stored translations are divided by the length unit multiplier for display. With a
@@ -285,17 +285,17 @@ namespace Obdanix.MetaPiping.Load
         private void ShowSelectedDistributed()
         {
             distributedPage.SetTitleDescription($"Distributed ({_SelectionController.selectedList.Count})");
-            var room = model.StaticCases[currentCase];
+            var staticCase = model.StaticCases[currentCase];
 
             // Distributed loads fall back to the case's default when the selection gives no common
             // value.
             m_SharedLoad = FindSharedLoad(
                 _SelectionController.selectedList.Cast<Element>().ToList(),
-                room.DistributedLoads,
+                staticCase.DistributedLoads,
                 out _SharedLoadLine,
-                room.DefaultDistributedLoad);
+                staticCase.DefaultDistributedLoad);
 
-            distributedPage.SetDistributed((DistributedLoad)m_SharedLoad, room.DistributedLoadType);
+            distributedPage.SetDistributed((DistributedLoad)m_SharedLoad, staticCase.DistributedLoadType);
         }
         #endregion
     }

@@ -33,26 +33,26 @@ namespace Obdanix.MetaPiping.Load
             // reset here because the loop below only ever raises it.
             maxDynForce = 0;
 
-            string mix0Parameter = StateIdentifierWorker.RunInterpreter(488) + model.Units.GetUnitLabel(UNIT.Force) + StateIdentifierWorker.RunInterpreter(492);
-            string mix1Parameter = StateIdentifierWorker.RunInterpreter(488) + model.Units.GetUnitLabel(UNIT.Moment) + StateIdentifierWorker.RunInterpreter(492);
+            string forceUnit = StateIdentifierWorker.RunInterpreter(488) + model.Units.GetUnitLabel(UNIT.Force) + StateIdentifierWorker.RunInterpreter(492);
+            string momentUnit = StateIdentifierWorker.RunInterpreter(488) + model.Units.GetUnitLabel(UNIT.Moment) + StateIdentifierWorker.RunInterpreter(492);
 
             // The grid is rebuilt from scratch on every call, so columns must be cleared before
             // they are added again.
             _LoadingPage.ClearDataGrid();
 
             _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(988), StateIdentifierWorker.RunInterpreter(992), 50, "");
-            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(996) + mix0Parameter, StateIdentifierWorker.RunInterpreter(1000), 50, "");
-            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1004) + mix0Parameter, StateIdentifierWorker.RunInterpreter(1008), 50, "");
-            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1012) + mix0Parameter, StateIdentifierWorker.RunInterpreter(1016), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(996) + forceUnit, StateIdentifierWorker.RunInterpreter(1000), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1004) + forceUnit, StateIdentifierWorker.RunInterpreter(1008), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1012) + forceUnit, StateIdentifierWorker.RunInterpreter(1016), 50, "");
             // The first three value columns take the force unit label and the last three take the
             // torque label. This order must match F1–F6 below.
-            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1020) + mix1Parameter, StateIdentifierWorker.RunInterpreter(1024), 50, "");
-            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1028) + mix1Parameter, StateIdentifierWorker.RunInterpreter(1032), 50, "");
-            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1036) + mix1Parameter, StateIdentifierWorker.RunInterpreter(1040), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1020) + momentUnit, StateIdentifierWorker.RunInterpreter(1024), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1028) + momentUnit, StateIdentifierWorker.RunInterpreter(1032), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1036) + momentUnit, StateIdentifierWorker.RunInterpreter(1040), 50, "");
 
             // Each entry is one grid row that gathers all nodes whose loads match under
             // HoldsSameLoad. Rows keep the order in which their first node is enumerated.
-            List<ModelParameter<Node, DynamicNodeLoad>> rules = new List<ModelParameter<Node, DynamicNodeLoad>>();
+            List<ModelParameter<Node, DynamicNodeLoad>> rows = new List<ModelParameter<Node, DynamicNodeLoad>>();
 
             foreach (var pair in this.model.THFEvents[this.currentCase].NodeLoads)
             {
@@ -62,12 +62,12 @@ namespace Obdanix.MetaPiping.Load
 
                 // Find is a linear search over the rows built so far, so grouping costs O(nodes ×
                 // rows).
-                ModelParameter<Node, DynamicNodeLoad> item = rules.Find(finder.HoldsSameLoad);
+                ModelParameter<Node, DynamicNodeLoad> item = rows.Find(finder.HoldsSameLoad);
 
                 if (item == null)
                 {
                     item = new ModelParameter<Node, DynamicNodeLoad>();
-                    rules.Add(item);
+                    rows.Add(item);
                     // The row keeps the load of the first node in its group. Later matching nodes
                     // only add themselves to the node list.
                     item.m_Value = finder.force;
@@ -83,7 +83,7 @@ namespace Obdanix.MetaPiping.Load
             double forceFactor = 1.0 / model.Units.GetUnitMultiplier(UNIT.Force);
             double torqueFactor = 1.0 / model.Units.GetUnitMultiplier(UNIT.Moment);
 
-            foreach (ModelParameter<Node, DynamicNodeLoad> item in rules)
+            foreach (ModelParameter<Node, DynamicNodeLoad> item in rows)
             {
                 // A row covering several nodes is labelled with its first and last node names
                 // only. The nodes between them are not listed.

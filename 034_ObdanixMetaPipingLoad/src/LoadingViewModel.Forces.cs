@@ -81,24 +81,24 @@ namespace Obdanix.MetaPiping.Load
 
         public void UpdateLoadingPageForce()
         {
-            string title;
-            string title2;
+            string forceUnit;
+            string momentUnit;
             List<ModelParameter<Node, NodeLoad>>
                     result = new List<ModelParameter<Node, NodeLoad>>();
 
             maxForce = 0;
-            title = Workers.StateIdentifierWorker.RunInterpreter(488) +
+            forceUnit = Workers.StateIdentifierWorker.RunInterpreter(488) +
                     model.Units.GetUnitLabel(UNIT.Force) + Workers.StateIdentifierWorker.RunInterpreter(492);
-            title2 = Workers.StateIdentifierWorker.RunInterpreter(488) +
+            momentUnit = Workers.StateIdentifierWorker.RunInterpreter(488) +
                     model.Units.GetUnitLabel(UNIT.Moment) + Workers.StateIdentifierWorker.RunInterpreter(492);
             _LoadingPage.ClearDataGrid();
             _LoadingPage.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(988), Workers.StateIdentifierWorker.RunInterpreter(992), 50);
-            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(996) + title, Workers.StateIdentifierWorker.RunInterpreter(1000), 50);
-            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1004) + title, Workers.StateIdentifierWorker.RunInterpreter(1008), 50);
-            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1012) + title, Workers.StateIdentifierWorker.RunInterpreter(1016), 50);
-            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1020) + title2, Workers.StateIdentifierWorker.RunInterpreter(1024), 50);
-            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1028) + title2, Workers.StateIdentifierWorker.RunInterpreter(1032), 50);
-            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1036) + title2, Workers.StateIdentifierWorker.RunInterpreter(1040), 50);
+            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(996) + forceUnit, Workers.StateIdentifierWorker.RunInterpreter(1000), 50);
+            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1004) + forceUnit, Workers.StateIdentifierWorker.RunInterpreter(1008), 50);
+            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1012) + forceUnit, Workers.StateIdentifierWorker.RunInterpreter(1016), 50);
+            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1020) + momentUnit, Workers.StateIdentifierWorker.RunInterpreter(1024), 50);
+            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1028) + momentUnit, Workers.StateIdentifierWorker.RunInterpreter(1032), 50);
+            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1036) + momentUnit, Workers.StateIdentifierWorker.RunInterpreter(1040), 50);
             _LoadingPage.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1044), Workers.StateIdentifierWorker.RunInterpreter(1048), 50);
 
             // Nodes are grouped by load instance, not by equivalence, so equal but separate loads
@@ -190,36 +190,36 @@ namespace Obdanix.MetaPiping.Load
 
             foreach (var c in model.StaticCases[currentCase].NodeLoads)
             {
-                var surface = c.Key;
+                var node = c.Key;
                 var f = c.Value.Force;
                 var m = c.Value.Moment;
                 // Local components are turned into global vectors through the node's local axes
                 // before drawing.
                 if (c.Value.Local)
                 {
-                    model.GetLocalAxesAtNode(surface, out X, out Y, out Z);
+                    model.GetLocalAxesAtNode(node, out X, out Y, out Z);
                     f = f.X * X + f.Y * Y + f.Z * Z;
                     m = m.X * X + m.Y * Y + m.Z * Z;
                 }
 
                 // The arrow runs from the scaled tip to the node, so its head rests on the node.
                 _DrawController.DrawArrowOverlay(
-                        surface.Coor.X + f.X * forceScale, surface.Coor.Y + f.Y * forceScale,
-                        surface.Coor.Z + f.Z * forceScale, surface.Coor.X, surface.Coor.Y,
-                        surface.Coor.Z,
+                        node.Coor.X + f.X * forceScale, node.Coor.Y + f.Y * forceScale,
+                        node.Coor.Z + f.Z * forceScale, node.Coor.X, node.Coor.Y,
+                        node.Coor.Z,
                         Color.Chocolate, 3.0f, 0.25);
                 _DrawController.DrawDoubleArrowOverlay(
-                        surface.Coor.X + m.X * momentScale,
-                        surface.Coor.Y + m.Y * momentScale,
-                        surface.Coor.Z + m.Z * momentScale,
-                        surface.Coor.X, surface.Coor.Y, surface.Coor.Z, Color.Chocolate,
+                        node.Coor.X + m.X * momentScale,
+                        node.Coor.Y + m.Y * momentScale,
+                        node.Coor.Z + m.Z * momentScale,
+                        node.Coor.X, node.Coor.Y, node.Coor.Z, Color.Chocolate,
                         3.0f, 0.25);
 
                 // Labels are skipped for zero vectors; the shown value is the magnitude in display
                 // units rounded to 3 places, which does not change with the local rotation.
                 if (f.LengthSquared > 0)
-                    _DrawController.DrawTextOverlay(surface.Coor.X + f.X * forceScale,
-                            surface.Coor.Y + f.Y * forceScale, surface.Coor.Z + f.Z * forceScale,
+                    _DrawController.DrawTextOverlay(node.Coor.X + f.X * forceScale,
+                            node.Coor.Y + f.Y * forceScale, node.Coor.Z + f.Z * forceScale,
                             Math.Round(c.Value.Force.Length / model.Units.GetUnitMultiplier(UNIT.Force),
                                     3) +
                             model.Units.GetUnitLabel(UNIT.Force),
@@ -227,9 +227,9 @@ namespace Obdanix.MetaPiping.Load
 
                 if (m.LengthSquared > 0)
                     _DrawController.DrawTextOverlay(
-                            surface.Coor.X + m.X * momentScale,
-                            surface.Coor.Y + m.Y * momentScale,
-                            surface.Coor.Z + m.Z * momentScale,
+                            node.Coor.X + m.X * momentScale,
+                            node.Coor.Y + m.Y * momentScale,
+                            node.Coor.Z + m.Z * momentScale,
                             Math.Round(c.Value.Moment.Length / model.Units.GetUnitMultiplier(UNIT.Moment), 3) +
                             model.Units.GetUnitLabel(UNIT.Moment),
                             10, Color.Chocolate, 10, 10);
@@ -239,16 +239,16 @@ namespace Obdanix.MetaPiping.Load
             if (m_SharedLoad is null || !_LocalForce)
                 return;
 
-            Vector3D head = new Vector3D(), tail = new Vector3D(), body = new Vector3D();
-            foreach (var nd in _SelectionController.selectedList.Cast<Node>().ToList())
+            Vector3D xAxis = new Vector3D(), yAxis = new Vector3D(), zAxis = new Vector3D();
+            foreach (var node in _SelectionController.selectedList.Cast<Node>().ToList())
             {
                 // Nodes without a DLCS entry get no axes.
-                if (model.DLCSs.Find(dlcs => dlcs.NodeAt == nd) is null) continue;
-                model.GetLocalAxesAtNode(nd, out head, out tail, out body);
-                _DrawController.DrawAxisFromPoint(nd.Coor.X, nd.Coor.Y, nd.Coor.Z,
-                        head.X, head.Y, head.Z,
-                        tail.X, tail.Y, tail.Z,
-                        body.X, body.Y, body.Z);
+                if (model.DLCSs.Find(dlcs => dlcs.NodeAt == node) is null) continue;
+                model.GetLocalAxesAtNode(node, out xAxis, out yAxis, out zAxis);
+                _DrawController.DrawAxisFromPoint(node.Coor.X, node.Coor.Y, node.Coor.Z,
+                        xAxis.X, xAxis.Y, xAxis.Z,
+                        yAxis.X, yAxis.Y, yAxis.Z,
+                        zAxis.X, zAxis.Y, zAxis.Z);
             }
         }
 
