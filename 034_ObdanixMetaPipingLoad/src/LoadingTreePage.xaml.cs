@@ -22,21 +22,21 @@ namespace Obdanix.MetaPiping.Load
         public LoadingTreePage(LoadingViewModel aViewModel)
         {
             InitializeComponent();
-            _Issuer = aViewModel;
+            _ViewModel = aViewModel;
         }
 
-        private LoadingViewModel _Issuer;
-        private RibbonMenuButton _Facade;
-        private bool m_Composer, m_Adapter;
-        private ExtendedTreeviewItem attribute;
-        private bool connection;
-        private bool template;
-        private bool param;
+        private LoadingViewModel _ViewModel;
+        private RibbonMenuButton _CategoryMenuButton;
+        private bool m_IsRebuilding, m_FiredByViewModel;
+        private ExtendedTreeviewItem dragSource;
+        private bool isDragging;
+        private bool freezeRefresh;
+        private bool inButtonAction;
         private double m_Record;
 
         public void InitializeLoadCategories(RibbonMenuButton aCategoryMenuButton)
         {
-            _Facade = aCategoryMenuButton;
+            _CategoryMenuButton = aCategoryMenuButton;
         }
 
         public void TranslateAll()
@@ -49,28 +49,28 @@ namespace Obdanix.MetaPiping.Load
         /// </summary>
         public void SetFreezeRefresh(bool aValue)
         {
-            template = aValue;
+            freezeRefresh = aValue;
         }
 
         /// <summary>
         /// Rebuilds the whole tree from the category menu items. Expanded states are saved before
-        /// the tree is cleared and restored afterwards. m_Composer marks the rebuild so that button
+        /// the tree is cleared and restored afterwards. m_IsRebuilding marks the rebuild so that button
         /// clicks are ignored while it runs.
         /// </summary>
         public void Refresh(bool aFiredByLoadingViewModel = false)
         {
             if (!StateIdentifierWorker.DefineInterpreter(104))
                 return;
-            if (template)
+            if (freezeRefresh)
                 return;
 
             // While this is true, selection changes raised by the rebuild are not passed back to
             // the view model.
-            m_Adapter = aFiredByLoadingViewModel;
-            m_Composer = true;
+            m_FiredByViewModel = aFiredByLoadingViewModel;
+            m_IsRebuilding = true;
             Treeview.MemorizeExpands();
             Treeview.Clear();
-            attribute = null;
+            dragSource = null;
             Treeview.Columns1[0].Width = 300;
             // Each category kind uses its own column set. Set 1 holds the label, a button and one
             // extra column. Set 2 holds the label, a button and a pair of columns for each
@@ -83,7 +83,7 @@ namespace Obdanix.MetaPiping.Load
 
             // One pair of columns per combination case: the case number is 35 wide and the factor
             // is 40 wide. These columns must line up with the control types set for tag 5 rows.
-            for (int idx = 0; idx < _Issuer.maxCombiCase; idx++)
+            for (int idx = 0; idx < _ViewModel.maxCombiCase; idx++)
             {
                 Treeview.Columns2.Add(new TreeviewColumn("{206E6F31-3362-4EE0-AE26-398C801EF29A}", 35));
                 Treeview.Columns2.Add(new TreeviewColumn("{206E6F31-3362-4EE0-AE26-398C801EF29A}", 40));
@@ -100,17 +100,17 @@ namespace Obdanix.MetaPiping.Load
 
             // The handlers are removed before they are added, so repeated refreshes never attach
             // the same handler twice.
-            Treeview.OnInitTextBlock -= ValidateConfig;
-            Treeview.OnInitButton -= SetupConfig;
-            Treeview.OnButtonClick -= ExcludeConfig;
-            Treeview.OnInsertButtonClick -= RestartConfig;
+            Treeview.OnInitTextBlock -= InitCaseText;
+            Treeview.OnInitButton -= InitCaseButton;
+            Treeview.OnButtonClick -= CaseButton_Click;
+            Treeview.OnInsertButtonClick -= InsertButton_Click;
 
-            Treeview.OnInitTextBlock += ValidateConfig;
-            Treeview.OnInitButton += SetupConfig;
-            Treeview.OnButtonClick += ExcludeConfig;
-            Treeview.OnInsertButtonClick += RestartConfig;
+            Treeview.OnInitTextBlock += InitCaseText;
+            Treeview.OnInitButton += InitCaseButton;
+            Treeview.OnButtonClick += CaseButton_Click;
+            Treeview.OnInsertButtonClick += InsertButton_Click;
 
-            foreach (RibbonMenuItem item in _Facade.Items)
+            foreach (RibbonMenuItem item in _CategoryMenuButton.Items)
             {
                 // Every menu item Tag must be a boxed int. Tag 5 is combinations, tag 6 is stress
                 // cases, and every other tag uses the plain two-column layout.
@@ -124,7 +124,7 @@ namespace Obdanix.MetaPiping.Load
                         categoryItem.Tag = item;
                         categoryItem.SetControlType(0, ControlType.Label);
                         categoryItem.SetControlType(1, ControlType.Button);
-                        for (int column = 0; column < _Issuer.maxCombiCase; column++)
+                        for (int column = 0; column < _ViewModel.maxCombiCase; column++)
                         {
                             categoryItem.SetControlType(column * 2 + 2, ControlType.Label);
                             categoryItem.SetControlType(column * 2 + 3, ControlType.Label);
@@ -161,37 +161,37 @@ namespace Obdanix.MetaPiping.Load
                 switch (itemTag)
                 {
                     case 0:
-                        foreach (StaticCase item_case in _Issuer.model.StaticCases)
+                        foreach (StaticCase item_case in _ViewModel.model.StaticCases)
                         {
-                            InsertConfig(categoryItem, item_case, itemTag, column_idx, _Issuer.model.StaticCases);
+                            AddCaseRow(categoryItem, item_case, itemTag, column_idx, _ViewModel.model.StaticCases);
                             column_idx++;
                         }
                         break;
                     case 1:
-                        foreach (RSpectrum item_case in _Issuer.model.RSpectra)
+                        foreach (RSpectrum item_case in _ViewModel.model.RSpectra)
                         {
-                            InsertConfig(categoryItem, item_case, itemTag, column_idx, _Issuer.model.RSpectra);
+                            AddCaseRow(categoryItem, item_case, itemTag, column_idx, _ViewModel.model.RSpectra);
                             column_idx++;
                         }
                         break;
                     case 2:
-                        foreach (RPrimCase item_case in _Issuer.model.RPrimCases)
+                        foreach (RPrimCase item_case in _ViewModel.model.RPrimCases)
                         {
-                            InsertConfig(categoryItem, item_case, itemTag, column_idx, _Issuer.model.RPrimCases);
+                            AddCaseRow(categoryItem, item_case, itemTag, column_idx, _ViewModel.model.RPrimCases);
                             column_idx++;
                         }
                         break;
                     case 3:
-                        foreach (RSecCase item_case in _Issuer.model.RSecCases)
+                        foreach (RSecCase item_case in _ViewModel.model.RSecCases)
                         {
-                            InsertConfig(categoryItem, item_case, itemTag, column_idx, _Issuer.model.RSecCases);
+                            AddCaseRow(categoryItem, item_case, itemTag, column_idx, _ViewModel.model.RSecCases);
                             column_idx++;
                         }
                         break;
                     case 4:
-                        foreach (THFCase item_case in _Issuer.model.THFCases)
+                        foreach (THFCase item_case in _ViewModel.model.THFCases)
                         {
-                            InsertConfig(categoryItem, item_case, itemTag, column_idx, _Issuer.model.THFCases);
+                            AddCaseRow(categoryItem, item_case, itemTag, column_idx, _ViewModel.model.THFCases);
                             column_idx++;
                         }
                         break;
@@ -199,45 +199,45 @@ namespace Obdanix.MetaPiping.Load
                         // currentColumns is set again here so that the case rows built below use
                         // the same column set as their category row.
                         Treeview.currentColumns = ColumnsIndex.CASES;
-                        foreach (CombiCase item_case in _Issuer.model.CombiCases)
+                        foreach (CombiCase item_case in _ViewModel.model.CombiCases)
                         {
-                            InsertConfig(categoryItem, item_case, itemTag, column_idx, _Issuer.model.CombiCases);
+                            AddCaseRow(categoryItem, item_case, itemTag, column_idx, _ViewModel.model.CombiCases);
                             column_idx++;
                         }
                         break;
                     case 6:
                         Treeview.currentColumns = ColumnsIndex.STRESSEVEN;
-                        foreach (StressCase item_case in _Issuer.model.StressCases)
+                        foreach (StressCase item_case in _ViewModel.model.StressCases)
                         {
-                            InsertConfig(categoryItem, item_case, itemTag, column_idx, _Issuer.model.StressCases);
+                            AddCaseRow(categoryItem, item_case, itemTag, column_idx, _ViewModel.model.StressCases);
                             column_idx++;
                         }
                         break;
                     case 7:
-                        foreach (ThermalCase item_case in _Issuer.model.ThermalCases)
+                        foreach (ThermalCase item_case in _ViewModel.model.ThermalCases)
                         {
-                            InsertConfig(categoryItem, item_case, itemTag, column_idx, _Issuer.model.ThermalCases);
+                            AddCaseRow(categoryItem, item_case, itemTag, column_idx, _ViewModel.model.ThermalCases);
                             column_idx++;
                         }
                         break;
                     case 8:
-                        foreach (LoadSet item_case in _Issuer.model.LoadSets)
+                        foreach (LoadSet item_case in _ViewModel.model.LoadSets)
                         {
-                            InsertConfig(categoryItem, item_case, itemTag, column_idx, _Issuer.model.LoadSets);
+                            AddCaseRow(categoryItem, item_case, itemTag, column_idx, _ViewModel.model.LoadSets);
                             column_idx++;
                         }
                         break;
                     case 9:
-                        foreach (ExternalCase item_case in _Issuer.model.ExternalCases)
+                        foreach (ExternalCase item_case in _ViewModel.model.ExternalCases)
                         {
-                            InsertConfig(categoryItem, item_case, itemTag, column_idx, _Issuer.model.ExternalCases);
+                            AddCaseRow(categoryItem, item_case, itemTag, column_idx, _ViewModel.model.ExternalCases);
                             column_idx++;
                         }
                         break;
                     case 10:
-                        foreach (THFEvent item_case in _Issuer.model.THFEvents)
+                        foreach (THFEvent item_case in _ViewModel.model.THFEvents)
                         {
-                            InsertConfig(categoryItem, item_case, itemTag, column_idx, _Issuer.model.THFEvents);
+                            AddCaseRow(categoryItem, item_case, itemTag, column_idx, _ViewModel.model.THFEvents);
                             column_idx++;
                         }
                         break;
@@ -247,8 +247,8 @@ namespace Obdanix.MetaPiping.Load
             }
             Treeview.RestoreExpands();
 
-            m_Composer = false;
-            m_Adapter = false;
+            m_IsRebuilding = false;
+            m_FiredByViewModel = false;
         }
 
         /// <summary>
@@ -256,7 +256,7 @@ namespace Obdanix.MetaPiping.Load
         /// in the list and Tag4 holds the list itself. Any row whose Tag2 is a menu item is treated
         /// as a case row.
         /// </summary>
-        private void InsertConfig<T>(ExtendedTreeviewItem categoryItem, object item_case, int itemTag, int idx, List<T> coll)
+        private void AddCaseRow<T>(ExtendedTreeviewItem categoryItem, object item_case, int itemTag, int idx, List<T> coll)
         {
             if (StateIdentifierWorker.DefineInterpreter(108))
             {
@@ -271,7 +271,7 @@ namespace Obdanix.MetaPiping.Load
                 caseItem.SetControlType(1, ControlType.Button);
                 if (item_case is CombiCase)
                 {
-                    for (int column = 0; column < _Issuer.maxCombiCase; column++)
+                    for (int column = 0; column < _ViewModel.maxCombiCase; column++)
                     {
                         caseItem.SetControlType(column * 2 + 2, ControlType.Label);
                         caseItem.SetControlType(column * 2 + 3, ControlType.Label);
@@ -290,12 +290,12 @@ namespace Obdanix.MetaPiping.Load
                 categoryItem.Items.Add(caseItem);
                 // The row that matches the current category and case in the view model is selected
                 // again after the rebuild.
-                if (_Issuer.currentCategory == itemTag && _Issuer.currentCase == idx)
+                if (_ViewModel.currentCategory == itemTag && _ViewModel.currentCase == idx)
                     caseItem.IsSelected = true;
             }
         }
 
-        private void ValidateConfig(ExtendedTreeviewItem aCase, TextBlock control, string groupTag, int column)
+        private void InitCaseText(ExtendedTreeviewItem aCase, TextBlock control, string groupTag, int column)
         {
             if (!StateIdentifierWorker.DefineInterpreter(112))
                 return;
@@ -345,7 +345,7 @@ namespace Obdanix.MetaPiping.Load
             {
                 if (column == 0)
                 {
-                    control.Text = _Issuer.GetLoadCaseNumberAndTitleString(aCase.Tag);
+                    control.Text = _ViewModel.GetLoadCaseNumberAndTitleString(aCase.Tag);
                     return;
                 }
 
@@ -410,7 +410,7 @@ namespace Obdanix.MetaPiping.Load
             }
         }
 
-        private void SetupConfig(ExtendedTreeviewItem aCase, Button control, string groupTag, int column)
+        private void InitCaseButton(ExtendedTreeviewItem aCase, Button control, string groupTag, int column)
         {
             if (StateIdentifierWorker.DefineInterpreter(116))
                 return;
@@ -443,11 +443,11 @@ namespace Obdanix.MetaPiping.Load
             }
         }
 
-        private void ExcludeConfig(ExtendedTreeviewItem aCase, Button btControl, string groupTag, int aColumn)
+        private void CaseButton_Click(ExtendedTreeviewItem aCase, Button btControl, string groupTag, int aColumn)
         {
             if (!StateIdentifierWorker.DefineInterpreter(120))
                 return;
-            if (m_Composer)
+            if (m_IsRebuilding)
                 return;
 
             if (groupTag == "{1107CE57-B849-48A2-B09B-7E4A6B6B09BF}")
@@ -455,34 +455,34 @@ namespace Obdanix.MetaPiping.Load
                 // Selecting the category row first makes it the active category, so the new case
                 // is added there. An argument of -1 is passed when there is no position to insert
                 // at.
-                param = true;
+                inButtonAction = true;
                 aCase.IsSelected = true;
-                template = true;
-                _Issuer.NewLoadcase(-1);
-                template = false;
+                freezeRefresh = true;
+                _ViewModel.NewLoadcase(-1);
+                freezeRefresh = false;
                 Refresh(false);
-                param = false;
+                inButtonAction = false;
             }
             else if (groupTag == "{EF92C555-1C34-48E1-AB26-2D8A69722D29}")
             {
                 aCase.IsSelected = true;
-                param = true;
-                template = true;
-                _Issuer.DeleteLoadcase();
+                inButtonAction = true;
+                freezeRefresh = true;
+                _ViewModel.DeleteLoadcase();
                 // Raising the click on the menu item after the delete reactivates the owning
                 // category before the tree is rebuilt.
                 RibbonMenuItem ribbonMenuItem = aCase.Tag2 as RibbonMenuItem;
                 if (ribbonMenuItem != null)
                     ribbonMenuItem.RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));
-                template = false;
+                freezeRefresh = false;
                 Refresh(false);
-                param = false;
+                inButtonAction = false;
             }
         }
 
-        private void RestartConfig(ExtendedTreeviewItem aCase, Button btControl, string groupTag, int aColumnIndex)
+        private void InsertButton_Click(ExtendedTreeviewItem aCase, Button btControl, string groupTag, int aColumnIndex)
         {
-            if (m_Composer)
+            if (m_IsRebuilding)
                 return;
 
             if (groupTag == "{EF92C555-1C34-48E1-AB26-2D8A69722D29}")
@@ -490,11 +490,11 @@ namespace Obdanix.MetaPiping.Load
                 RibbonMenuItem ribbonMenuItem = aCase.Tag2 as RibbonMenuItem;
                 if (ribbonMenuItem != null)
                 {
-                    template = true;
+                    freezeRefresh = true;
                     ribbonMenuItem.RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));
                     // The new case is inserted right after the row that was clicked.
-                    _Issuer.NewLoadcase((int)aCase.Tag3 + 1);
-                    template = false;
+                    _ViewModel.NewLoadcase((int)aCase.Tag3 + 1);
+                    freezeRefresh = false;
                     Refresh(false);
                 }
             }
@@ -516,11 +516,11 @@ namespace Obdanix.MetaPiping.Load
                         RibbonMenuItem ribbonMenuItem = extendedTreeviewItem.Tag2 as RibbonMenuItem;
                         if (ribbonMenuItem != null)
                         {
-                            template = true;
+                            freezeRefresh = true;
                             ribbonMenuItem.RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));
-                            _Issuer.SetLoadCaseByIndex((int)extendedTreeviewItem.Tag3);
-                            _Issuer.EditLoadcase();
-                            template = false;
+                            _ViewModel.SetLoadCaseByIndex((int)extendedTreeviewItem.Tag3);
+                            _ViewModel.EditLoadcase();
+                            freezeRefresh = false;
                             Refresh(false);
                         }
                     }
@@ -530,15 +530,15 @@ namespace Obdanix.MetaPiping.Load
 
         private void NewConfig(object sender, DragEventArgs e)
         {
-            ExtendedTreeviewItem extendedTreeviewItem = ResolveConfig(e.GetPosition(Treeview));
+            ExtendedTreeviewItem extendedTreeviewItem = FindCaseRowAt(e.GetPosition(Treeview));
             // A drop is allowed only on another case row with the same category parent. Category
             // rows and the dragged row itself refuse the drop. The event is marked handled only
             // when the drop is refused.
-            if (extendedTreeviewItem == null || attribute == null || !(extendedTreeviewItem.Tag2 is RibbonMenuItem) || extendedTreeviewItem == attribute || attribute.Parent != extendedTreeviewItem.Parent)
+            if (extendedTreeviewItem == null || dragSource == null || !(extendedTreeviewItem.Tag2 is RibbonMenuItem) || extendedTreeviewItem == dragSource || dragSource.Parent != extendedTreeviewItem.Parent)
                 e.Effects = DragDropEffects.None;
             else
                 e.Effects = DragDropEffects.Move;
-            // attribute is set by the mouse-down handler before a drag from this tree starts; a drag
+            // dragSource is set by the mouse-down handler before a drag from this tree starts; a drag
             // from elsewhere leaves it null and is refused.
             e.Handled = e.Effects == DragDropEffects.None;
         }
@@ -548,62 +548,62 @@ namespace Obdanix.MetaPiping.Load
             if (StateIdentifierWorker.DefineInterpreter(124))
                 return;
 
-            if (attribute != null)
+            if (dragSource != null)
             {
-                ExtendedTreeviewItem sCase = ResolveConfig(e.GetPosition(Treeview));
+                ExtendedTreeviewItem sCase = FindCaseRowAt(e.GetPosition(Treeview));
 
-                if (sCase != null && sCase != attribute && sCase.Tag2 is RibbonMenuItem && attribute.Parent == sCase.Parent)
+                if (sCase != null && sCase != dragSource && sCase.Tag2 is RibbonMenuItem && dragSource.Parent == sCase.Parent)
                 {
-                    Type selected = attribute.Tag.GetType();
-                    int index_from = (int)attribute.Tag3;
+                    Type selected = dragSource.Tag.GetType();
+                    int index_from = (int)dragSource.Tag3;
                     int index_to = (int)sCase.Tag3;
                     // The command type is built by reflection so that it matches the run-time type
                     // of the dragged case. Its constructor takes the model, the case, the typed
                     // list held in Tag4 and the target index, so Tag4 has to be a List of that
                     // same type.
-                    object connectionCommand = typeof(MoveLoadcaseCommand<>).MakeGenericType(selected).GetConstructor(new Type[] { typeof(Model), selected, typeof(List<>).MakeGenericType(selected), typeof(int) }).Invoke(new object[] { _Issuer.model, attribute.Tag, attribute.Tag4, index_to });
+                    object connectionCommand = typeof(MoveLoadcaseCommand<>).MakeGenericType(selected).GetConstructor(new Type[] { typeof(Model), selected, typeof(List<>).MakeGenericType(selected), typeof(int) }).Invoke(new object[] { _ViewModel.model, dragSource.Tag, dragSource.Tag4, index_to });
 
-                    RibbonMenuItem ribbonMenuItem = ((ExtendedTreeviewItem)attribute.Parent).Tag as RibbonMenuItem;
+                    RibbonMenuItem ribbonMenuItem = ((ExtendedTreeviewItem)dragSource.Parent).Tag as RibbonMenuItem;
                     if (ribbonMenuItem != null)
                     {
-                        template = true;
-                        _Issuer.SelectLoadComponent(-1);
-                        _Issuer.commandController.AddCommand((BaseCommand)connectionCommand);
+                        freezeRefresh = true;
+                        _ViewModel.SelectLoadComponent(-1);
+                        _ViewModel.commandController.AddCommand((BaseCommand)connectionCommand);
                         ribbonMenuItem.RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));
                         // The command takes the dragged case out of the list before it is inserted
                         // again, so every later index moves down by one. Moving from index 1 to
                         // index 4 selects index 3. Moving from index 4 to index 1 selects index 1.
-                        _Issuer.SetLoadCaseByIndex(index_to > index_from ? index_to - 1 : index_to);
-                        template = false;
+                        _ViewModel.SetLoadCaseByIndex(index_to > index_from ? index_to - 1 : index_to);
+                        freezeRefresh = false;
                         Refresh(false);
                     }
                 }
             }
-            connection = false;
+            isDragging = false;
         }
 
         private void CompareConfig(object sender, MouseButtonEventArgs e)
         {
-            attribute = null;
-            connection = false;
+            dragSource = null;
+            isDragging = false;
             // This assumes that a TextBlock source always sits in an ExtendedGrid inside an
             // ExtendedTreeviewItem. Any other nesting makes the casts throw.
             if (e.Source is TextBlock)
-                attribute = (ExtendedTreeviewItem)((ExtendedGrid)((TextBlock)e.Source).Parent).Parent;
+                dragSource = (ExtendedTreeviewItem)((ExtendedGrid)((TextBlock)e.Source).Parent).Parent;
         }
 
         private void InitConfig(object sender, MouseEventArgs e)
         {
-            if (e.LeftButton == MouseButtonState.Pressed && attribute != null)
+            if (e.LeftButton == MouseButtonState.Pressed && dragSource != null)
             {
-                connection = true;
+                isDragging = true;
                 // This call blocks until the drop has finished, and the drop handler runs during
                 // it.
-                DragDrop.DoDragDrop(Treeview, attribute, DragDropEffects.Move);
+                DragDrop.DoDragDrop(Treeview, dragSource, DragDropEffects.Move);
             }
         }
 
-        private ExtendedTreeviewItem ResolveConfig(Point aPoint)
+        private ExtendedTreeviewItem FindCaseRowAt(Point aPoint)
         {
             // Only a hit whose parent is an ExtendedGrid inside a case row counts. Hits on
             // category rows or empty space return null.
@@ -625,11 +625,11 @@ namespace Obdanix.MetaPiping.Load
         private void CloneConfig(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
             // A category row and a case row both activate their menu item. A case row also selects
-            // its index and becomes the drag source. template is held true so that the view-model
+            // its index and becomes the drag source. freezeRefresh is held true so that the view-model
             // updates do not rebuild the tree during the selection change.
-            if (StateIdentifierWorker.DefineInterpreter(128) && !m_Adapter)
+            if (StateIdentifierWorker.DefineInterpreter(128) && !m_FiredByViewModel)
             {
-                template = true;
+                freezeRefresh = true;
                 if (e.NewValue != null)
                 {
                     ExtendedTreeviewItem extendedTreeviewItem;
@@ -639,8 +639,8 @@ namespace Obdanix.MetaPiping.Load
                         if ((ribbonMenuItem = extendedTreeviewItem.Tag as RibbonMenuItem) != null)
                         {
                             ribbonMenuItem.RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));
-                            attribute = null;
-                            connection = false;
+                            dragSource = null;
+                            isDragging = false;
                         }
                         else
                         {
@@ -648,14 +648,14 @@ namespace Obdanix.MetaPiping.Load
                             if ((ribbonMenuItem2 = extendedTreeviewItem.Tag2 as RibbonMenuItem) != null)
                             {
                                 ribbonMenuItem2.RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));
-                                _Issuer.SetLoadCaseByIndex((int)extendedTreeviewItem.Tag3);
-                                attribute = extendedTreeviewItem;
-                                connection = false;
+                                _ViewModel.SetLoadCaseByIndex((int)extendedTreeviewItem.Tag3);
+                                dragSource = extendedTreeviewItem;
+                                isDragging = false;
                             }
                         }
                     }
                 }
-                template = false;
+                freezeRefresh = false;
             }
         }
     }
