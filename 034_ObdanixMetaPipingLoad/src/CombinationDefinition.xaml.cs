@@ -14,13 +14,13 @@ namespace Obdanix.MetaPiping.Load
         public CombinationDefinition(SDK.IObdanixApplication aApplication, Model aModel, LoadCase aCase, int aCombiCaseCount, SDK.ObdanixModule aModule)
         {
             InitializeComponent();
-            config = aApplication;
+            application = aApplication;
             currentModule = aModule;
             _Parameter = new CombinationDefinitionViewModel(this, aModel, aCombiCaseCount);
             _Parameter.SetCombination(aCase);
         }
 
-        private SDK.IObdanixApplication config;
+        private SDK.IObdanixApplication application;
         CombinationDefinitionViewModel _Parameter;
         public SDK.ObdanixModule currentModule;
 

@@ -16,15 +16,15 @@ namespace Obdanix.MetaPiping.Load
         public ExternalCaseDefinition(IObdanixApplication aApplication, Model aModel, ExternalCase aCase)
         {
             InitializeComponent();
-            broadcaster = aApplication;
-            collection = new ExternalCaseDefinitionViewModel(this, aModel);
-            collection.SetExternalCase(aCase);
+            application = aApplication;
+            viewModel = new ExternalCaseDefinitionViewModel(this, aModel);
+            viewModel.SetExternalCase(aCase);
         }
 
         #region Internal Variables
 
-        private IObdanixApplication broadcaster;
-        private ExternalCaseDefinitionViewModel collection;
+        private IObdanixApplication application;
+        private ExternalCaseDefinitionViewModel viewModel;
 
         #endregion
 
@@ -36,7 +36,7 @@ namespace Obdanix.MetaPiping.Load
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string GetTranslated(string aText)
         {
-            return broadcaster.GetTranslated(aText);
+            return application.GetTranslated(aText);
         }
 
         #endregion
@@ -51,7 +51,7 @@ namespace Obdanix.MetaPiping.Load
         {
             // Save shows its own message on failure, so the dialog only closes with a true result
             // after the case has been written.
-            if (!collection.Save())
+            if (!viewModel.Save())
                 return;
             DialogResult = true;
             Close();
@@ -62,7 +62,7 @@ namespace Obdanix.MetaPiping.Load
         {
             // The study combo only holds ComboBoxItem entries tagged with an int study id, which
             // this cast relies on.
-            collection.SelectStudyID((int)((ComboBoxItem)cbStudy.SelectedItem).Tag);
+            viewModel.SelectStudyID((int)((ComboBoxItem)cbStudy.SelectedItem).Tag);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -75,7 +75,7 @@ namespace Obdanix.MetaPiping.Load
                 return;
             // The title box is filled from the item's whole displayed text, number prefix
             // included.
-            collection.SelectCase((string)selectedCase.Content, (int)selectedCase.Tag);
+            viewModel.SelectCase((string)selectedCase.Content, (int)selectedCase.Tag);
         }
 
         #endregion

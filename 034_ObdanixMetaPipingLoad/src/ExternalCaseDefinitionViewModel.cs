@@ -16,17 +16,17 @@ namespace Obdanix.MetaPiping.Load
     {
         public ExternalCaseDefinitionViewModel(ExternalCaseDefinition aView, Model aModel)
         {
-            m_Comparator = aView;
-            writer = aModel;
-            _Product = new List<string>();
+            m_View = aView;
+            model = aModel;
+            _Equations = new List<string>();
         }
 
         #region Internal Variables
 
-        private ExternalCaseDefinition m_Comparator;
-        private Model writer;
-        private ExternalCase _Tokenizer;
-        private List<string> _Product;
+        private ExternalCaseDefinition m_View;
+        private Model model;
+        private ExternalCase _ExternalCase;
+        private List<string> _Equations;
 
         #endregion
 
@@ -39,7 +39,7 @@ namespace Obdanix.MetaPiping.Load
         {
             // Selecting the first case below raises the case combo's SelectionChanged, which
             // overwrites the title text.
-            m_Comparator.cbCase.Items.Clear();
+            m_View.cbCase.Items.Clear();
             Model linkedModelByStudyId = ModelHelper.getLinkedModelByStudyID(aStudyID);
             if (linkedModelByStudyId != null)
             {
@@ -51,72 +51,72 @@ namespace Obdanix.MetaPiping.Load
                         ComboBoxItem comboBoxItem = new ComboBoxItem();
                         comboBoxItem.Tag = current.Number;
                         comboBoxItem.Content = current.Number.ToString() + StateIdentifierWorker.RunInterpreter(336) + current.Title;
-                        m_Comparator.cbCase.Items.Add(comboBoxItem);
+                        m_View.cbCase.Items.Add(comboBoxItem);
                     }
                 }
             }
-            if (m_Comparator.cbCase.Items.Count > 0)
+            if (m_View.cbCase.Items.Count > 0)
             {
                 // Leaves the case list unselected when the linked model is missing or has no load
                 // cases.
-                m_Comparator.cbCase.SelectedIndex = 0;
+                m_View.cbCase.SelectedIndex = 0;
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SelectCase(string aCaseTitle, int aCaseNumber)
         {
-            m_Comparator.txtTitle.Text = aCaseTitle;
+            m_View.txtTitle.Text = aCaseTitle;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetExternalCase(ExternalCase aExternalCase)
         {
             int idx = 0;
-            this._Tokenizer = aExternalCase;
+            this._ExternalCase = aExternalCase;
             foreach (StudyData loadedLinkedModel in ModelHelper.linkedModels.datas)
             {
                 ComboBoxItem comboBoxItem = new ComboBoxItem();
                 comboBoxItem.Content = loadedLinkedModel.study.StudyName;
                 comboBoxItem.Tag = loadedLinkedModel.study.Id;
-                this.m_Comparator.cbStudy.Items.Add(comboBoxItem);
+                this.m_View.cbStudy.Items.Add(comboBoxItem);
             }
             // Setting the study selection fills the case combo through the study handler, so the
             // case loop below sees the new list.
-            foreach (object studyItem in this.m_Comparator.cbStudy.Items)
+            foreach (object studyItem in this.m_View.cbStudy.Items)
             {
                 ComboBoxItem selectedItem = studyItem as ComboBoxItem;
                 if (selectedItem == null)
                     continue;
-                if ((int)selectedItem.Tag == this._Tokenizer.StudyID)
-                    this.m_Comparator.cbStudy.SelectedItem = selectedItem;
+                if ((int)selectedItem.Tag == this._ExternalCase.StudyID)
+                    this.m_View.cbStudy.SelectedItem = selectedItem;
             }
             // With no matching study the case list stays empty and CaseID cannot be restored.
-            if (this.m_Comparator.cbStudy.SelectedIndex != -1)
+            if (this.m_View.cbStudy.SelectedIndex != -1)
             {
-                foreach (object caseItem in this.m_Comparator.cbCase.Items)
+                foreach (object caseItem in this.m_View.cbCase.Items)
                 {
                     ComboBoxItem current = caseItem as ComboBoxItem;
                     if (current == null)
                         continue;
-                    if ((int)current.Tag == this._Tokenizer.CaseID)
-                        this.m_Comparator.cbCase.SelectedItem = current;
+                    if ((int)current.Tag == this._ExternalCase.CaseID)
+                        this.m_View.cbCase.SelectedItem = current;
                 }
             }
-            this._Product = this.writer.CalculationCode.GetEquationIDList();
-            this.m_Comparator.cbEquations.ItemsSource = this._Product;
-            this.m_Comparator.cbEquations.SelectedIndex = 0;
-            this.m_Comparator.txtNumber.Text = this._Tokenizer.Number.ToString();
+            this._Equations = this.model.CalculationCode.GetEquationIDList();
+            this.m_View.cbEquations.ItemsSource = this._Equations;
+            this.m_View.cbEquations.SelectedIndex = 0;
+            this.m_View.txtNumber.Text = this._ExternalCase.Number.ToString();
             // An empty stored title keeps the one just copied from the selected case.
-            this.m_Comparator.txtTitle.Text = this._Tokenizer.Title != "" ? this._Tokenizer.Title : this.m_Comparator.txtTitle.Text;
-            this.m_Comparator.cbLevel.Text = this._Tokenizer.Level.ToString();
+            this.m_View.txtTitle.Text = this._ExternalCase.Title != "" ? this._ExternalCase.Title : this.m_View.txtTitle.Text;
+            this.m_View.cbLevel.Text = this._ExternalCase.Level.ToString();
             // Equations are matched on their first character only, the same character Save stores.
-            idx = this._Product.FindIndex(new Predicate<string>(this.PublishConfig));
+            idx = this._Equations.FindIndex(new Predicate<string>(this.PublishConfig));
             if (idx == -1)
-                this.m_Comparator.cbEquations.Text = this._Tokenizer.Equation.ToString();
+                this.m_View.cbEquations.Text = this._ExternalCase.Equation.ToString();
             else
-                this.m_Comparator.cbEquations.SelectedIndex = idx;
-            this.m_Comparator.chkFastener.IsChecked = this._Tokenizer.CheckFasteners;
+                this.m_View.cbEquations.SelectedIndex = idx;
+            this.m_View.chkFastener.IsChecked = this._ExternalCase.CheckFasteners;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -125,25 +125,25 @@ namespace Obdanix.MetaPiping.Load
             bool flag = false;
             int result;
             // A number passes if it is positive and either unchanged or not used by another case.
-            if (int.TryParse(this.m_Comparator.txtNumber.Text, out result) && result > 0
-                && (result == this._Tokenizer.Number || !this.writer.IsCaseNumberUsed(result))
-                && this.m_Comparator.cbStudy.SelectedItem != null && this.m_Comparator.cbCase.SelectedItem != null)
+            if (int.TryParse(this.m_View.txtNumber.Text, out result) && result > 0
+                && (result == this._ExternalCase.Number || !this.model.IsCaseNumberUsed(result))
+                && this.m_View.cbStudy.SelectedItem != null && this.m_View.cbCase.SelectedItem != null)
             {
-                this._Tokenizer.Number = result;
-                this._Tokenizer.Title = this.m_Comparator.txtTitle.Text;
+                this._ExternalCase.Number = result;
+                this._ExternalCase.Title = this.m_View.txtTitle.Text;
                 // Both casts assume a selected item, which the condition above ensures.
-                this._Tokenizer.StudyID = (int)((ComboBoxItem)this.m_Comparator.cbStudy.SelectedItem).Tag;
-                this._Tokenizer.CaseID = (int)((ComboBoxItem)this.m_Comparator.cbCase.SelectedItem).Tag;
+                this._ExternalCase.StudyID = (int)((ComboBoxItem)this.m_View.cbStudy.SelectedItem).Tag;
+                this._ExternalCase.CaseID = (int)((ComboBoxItem)this.m_View.cbCase.SelectedItem).Tag;
                 // Only the first character of the level and equation is kept; with no selection
                 // they fall back to a space and, for an empty equation combo, '1'.
-                this._Tokenizer.Level = this.m_Comparator.cbLevel.SelectedIndex != -1 ? this.m_Comparator.cbLevel.Text[0] : ' ';
-                this._Tokenizer.Equation = this.m_Comparator.cbEquations.SelectedIndex != -1 || !string.IsNullOrEmpty(this.m_Comparator.cbEquations.Text) ? this.m_Comparator.cbEquations.Text[0] : '1';
-                this._Tokenizer.CheckFasteners = this.m_Comparator.chkFastener.IsChecked.Value;
+                this._ExternalCase.Level = this.m_View.cbLevel.SelectedIndex != -1 ? this.m_View.cbLevel.Text[0] : ' ';
+                this._ExternalCase.Equation = this.m_View.cbEquations.SelectedIndex != -1 || !string.IsNullOrEmpty(this.m_View.cbEquations.Text) ? this.m_View.cbEquations.Text[0] : '1';
+                this._ExternalCase.CheckFasteners = this.m_View.chkFastener.IsChecked.Value;
                 flag = true;
             }
             else
             {
-                MessageBox.Show(this.m_Comparator.GetTranslated(StateIdentifierWorker.RunInterpreter(48)));
+                MessageBox.Show(this.m_View.GetTranslated(StateIdentifierWorker.RunInterpreter(48)));
             }
             return flag;
         }
@@ -151,7 +151,7 @@ namespace Obdanix.MetaPiping.Load
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool PublishConfig(string a)
         {
-            return a[0] == this._Tokenizer.Equation;
+            return a[0] == this._ExternalCase.Equation;
         }
     }
 }

@@ -14,16 +14,16 @@ namespace Obdanix.MetaPiping.Load
         public LoadSetDefinition(Obdanix.SDK.IObdanixApplication aApplication, Model aModel, Obdanix.MetaPiping.Core.LoadSet aLoadSet)
         {
             InitializeComponent();
-            _Proccesor = aApplication;
-            m_List = new LoadSetDefinitionViewModel(this, aModel);
-            m_List.SetLoadSet(aLoadSet);
+            _Application = aApplication;
+            m_ViewModel = new LoadSetDefinitionViewModel(this, aModel);
+            m_ViewModel.SetLoadSet(aLoadSet);
         }
 
         #region private members
 
-        private Obdanix.SDK.IObdanixApplication _Proccesor;
+        private Obdanix.SDK.IObdanixApplication _Application;
 
-        private LoadSetDefinitionViewModel m_List;
+        private LoadSetDefinitionViewModel m_ViewModel;
 
         #endregion
 
@@ -33,7 +33,7 @@ namespace Obdanix.MetaPiping.Load
         /// </summary>
         private void InstantiateConfig(object sender, RoutedEventArgs e)
         {
-            if (m_List.Save())
+            if (m_ViewModel.Save())
             {
                 this.DialogResult = true;
                 Close();

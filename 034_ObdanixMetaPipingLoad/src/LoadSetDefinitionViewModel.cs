@@ -21,15 +21,15 @@ namespace Obdanix.MetaPiping.Load
     {
         public LoadSetDefinitionViewModel(LoadSetDefinition aView, Model aModel)
         {
-            factory = aView;
-            m_Decorator = aModel;
+            view = aView;
+            m_Model = aModel;
         }
 
         #region Private members
 
-        private LoadSetDefinition factory;
-        private Model m_Decorator;
-        private global::Obdanix.MetaPiping.Core.LoadSet mapper;
+        private LoadSetDefinition view;
+        private Model m_Model;
+        private global::Obdanix.MetaPiping.Core.LoadSet loadSet;
 
         #endregion
 
@@ -38,47 +38,47 @@ namespace Obdanix.MetaPiping.Load
         public void SetLoadSet(global::Obdanix.MetaPiping.Core.LoadSet aLoadSet)
         {
             {
-                this.mapper = aLoadSet;
+                this.loadSet = aLoadSet;
 
                 // Every case list starts with an empty entry, so combo index 0 means "no case" and
                 // index i maps to case i-1; a missing case gives IndexOf -1, which becomes 0.
                 List<String> list = new List<String>() { "" };
-                foreach (StaticCase Entity in m_Decorator.StaticCases)
+                foreach (StaticCase Entity in m_Model.StaticCases)
                 {
                     list.Add(Entity.Number + " - " + Entity.Title);
                 }
-                factory.StressNumber.ItemsSource = list;
-                factory.StressNumber.SelectedIndex = m_Decorator.StaticCases.IndexOf(mapper.RefCase) + 1;
+                view.StressNumber.ItemsSource = list;
+                view.StressNumber.SelectedIndex = m_Model.StaticCases.IndexOf(loadSet.RefCase) + 1;
                 // The stress and pressure combos share one list because both pick from the static
                 // cases.
-                factory.PressureNumber.ItemsSource = list;
-                factory.PressureNumber.SelectedIndex = m_Decorator.StaticCases.IndexOf(mapper.PressureCase) + 1;
+                view.PressureNumber.ItemsSource = list;
+                view.PressureNumber.SelectedIndex = m_Model.StaticCases.IndexOf(loadSet.PressureCase) + 1;
 
                 List<String> xlist = new List<String>() { "" };
-                foreach (LoadCase Entity in m_Decorator.GetAllLoadCases())
+                foreach (LoadCase Entity in m_Model.GetAllLoadCases())
                 {
                     xlist.Add(Entity.Number + " - " + Entity.Title);
                 }
-                factory.MomentNumber.ItemsSource = xlist;
-                factory.MomentNumber.SelectedIndex = m_Decorator.GetAllLoadCases().IndexOf(mapper.MomentCase) + 1;
+                view.MomentNumber.ItemsSource = xlist;
+                view.MomentNumber.SelectedIndex = m_Model.GetAllLoadCases().IndexOf(loadSet.MomentCase) + 1;
 
                 List<String> plist = new List<String>() { "" };
-                foreach (ThermalCase Entity in m_Decorator.ThermalCases)
+                foreach (ThermalCase Entity in m_Model.ThermalCases)
                 {
                     plist.Add(Entity.Number + " - " + Entity.Title);
                 }
-                factory.TransientNumber.ItemsSource = plist;
-                factory.TransientNumber.SelectedIndex = m_Decorator.ThermalCases.IndexOf(mapper.ThermalCase) + 1;
+                view.TransientNumber.ItemsSource = plist;
+                view.TransientNumber.SelectedIndex = m_Model.ThermalCases.IndexOf(loadSet.ThermalCase) + 1;
 
-                factory.Title.Text = mapper.Title != null ? mapper.Title : "";
+                view.Title.Text = loadSet.Title != null ? loadSet.Title : "";
                 // A situation or flag of 0 is shown as an empty box, and Save turns an empty box
                 // back into 0.
-                factory.SituationNumber.Text = mapper.Situation == 0 ? "" : mapper.Situation.ToString();
-                factory.CyclesNumber.Text = mapper.NbCycles.ToString();
-                factory.CoolDown.IsChecked = mapper.CoolDown;
-                factory.DynamicFlag.Text = mapper.Flag == 0 ? "" : mapper.Flag.ToString();
+                view.SituationNumber.Text = loadSet.Situation == 0 ? "" : loadSet.Situation.ToString();
+                view.CyclesNumber.Text = loadSet.NbCycles.ToString();
+                view.CoolDown.IsChecked = loadSet.CoolDown;
+                view.DynamicFlag.Text = loadSet.Flag == 0 ? "" : loadSet.Flag.ToString();
                 // With calculation code 'R' the flag box holds a time step.
-                factory.DynamicText.Text = m_Decorator.CalculationCode.Code == 'R' ? "Time step" : "Flag";
+                view.DynamicText.Text = m_Model.CalculationCode.Code == 'R' ? "Time step" : "Flag";
 
             }
         }
@@ -88,30 +88,30 @@ namespace Obdanix.MetaPiping.Load
         /// </summary>
         public Boolean Save()
         {
-            if (factory.Title.Text == "")
+            if (view.Title.Text == "")
             {
                 MessageBox.Show("Title cannot be empty");
                 return false;
             } else
             {
-                mapper.Title = factory.Title.Text;
+                loadSet.Title = view.Title.Text;
             }
 
             int situation = 0;
-            if (factory.SituationNumber.Text != "")
+            if (view.SituationNumber.Text != "")
             {
-                if (!int.TryParse(factory.SituationNumber.Text, out situation) || situation < 0)
+                if (!int.TryParse(view.SituationNumber.Text, out situation) || situation < 0)
                 {
                     MessageBox.Show("Situation must be an integer");
                     return false;
                 }
             }
-            mapper.Situation = situation;
+            loadSet.Situation = situation;
 
             int cycles = 0;
-            if (factory.CyclesNumber.Text != "")
+            if (view.CyclesNumber.Text != "")
             {
-                if (!int.TryParse(factory.CyclesNumber.Text, out cycles) || cycles < 0)
+                if (!int.TryParse(view.CyclesNumber.Text, out cycles) || cycles < 0)
                 {
                     MessageBox.Show("Number of cycles must be an integer");
                     return false;
@@ -122,30 +122,30 @@ namespace Obdanix.MetaPiping.Load
             {
                 MessageBox.Show("Number of cycles must be a positive integer");
             }
-            mapper.NbCycles = cycles;
+            loadSet.NbCycles = cycles;
 
             int flag = 0;
-            if (factory.DynamicFlag.Text != "")
+            if (view.DynamicFlag.Text != "")
             {
                 // The upper bound is 3 for code 'R' and 9 otherwise, while the message always
                 // names 3.
-                int maxFlag = m_Decorator.CalculationCode.Code == 'R' ? 3 : 9;
-                if (!int.TryParse(factory.DynamicFlag.Text, out flag) || flag < 0 || flag > maxFlag)
+                int maxFlag = m_Model.CalculationCode.Code == 'R' ? 3 : 9;
+                if (!int.TryParse(view.DynamicFlag.Text, out flag) || flag < 0 || flag > maxFlag)
                 {
                     MessageBox.Show("Flag must be between 0 and 3");
                     return false;
                 }
             }
-            mapper.Flag = flag;
+            loadSet.Flag = flag;
 
             // These lookups reuse the -1 offset from SetLoadSet, so the model lists must keep the
             // order they had when the dialog was filled.
-            mapper.RefCase = factory.StressNumber.SelectedIndex > 0 ? m_Decorator.StaticCases[factory.StressNumber.SelectedIndex - 1] : null;
-            mapper.PressureCase = factory.PressureNumber.SelectedIndex > 0 ? m_Decorator.StaticCases[factory.PressureNumber.SelectedIndex - 1] : null;
-            mapper.MomentCase = factory.MomentNumber.SelectedIndex > 0 ? m_Decorator.GetAllLoadCases()[factory.MomentNumber.SelectedIndex - 1] : null;
+            loadSet.RefCase = view.StressNumber.SelectedIndex > 0 ? m_Model.StaticCases[view.StressNumber.SelectedIndex - 1] : null;
+            loadSet.PressureCase = view.PressureNumber.SelectedIndex > 0 ? m_Model.StaticCases[view.PressureNumber.SelectedIndex - 1] : null;
+            loadSet.MomentCase = view.MomentNumber.SelectedIndex > 0 ? m_Model.GetAllLoadCases()[view.MomentNumber.SelectedIndex - 1] : null;
             // A two-state CheckBox keeps IsChecked true or false, so this cast does not meet null.
-            mapper.CoolDown = (bool)factory.CoolDown.IsChecked;
-            mapper.ThermalCase = factory.TransientNumber.SelectedIndex > 0 ? m_Decorator.ThermalCases[factory.TransientNumber.SelectedIndex - 1] : null;
+            loadSet.CoolDown = (bool)view.CoolDown.IsChecked;
+            loadSet.ThermalCase = view.TransientNumber.SelectedIndex > 0 ? m_Model.ThermalCases[view.TransientNumber.SelectedIndex - 1] : null;
             return true;
         }
         #endregion
