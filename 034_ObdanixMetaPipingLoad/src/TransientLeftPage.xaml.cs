@@ -22,24 +22,24 @@ namespace Obdanix.MetaPiping.Load
         public TransientLeftPage(LoadingViewModel aViewModel)
         {
             InitializeComponent();
-            m_Exporter = aViewModel;
-            _Context = new LoadTitlePage();
-            TitleFrame.Navigate(_Context);
+            m_ViewModel = aViewModel;
+            _TitlePage = new LoadTitlePage();
+            TitleFrame.Navigate(_TitlePage);
         }
 
         /// <summary>
         /// Local model
         /// </summary>
-        private Model m_Service;
+        private Model m_Model;
         /// <summary>
         /// Context
         /// </summary>
-        private LoadTitlePage _Context;
+        private LoadTitlePage _TitlePage;
 
         /// <summary>
         /// Loading view model
         /// </summary>
-        private LoadingViewModel m_Exporter;
+        private LoadingViewModel m_ViewModel;
 
         /// <summary>
         /// "Prototype"
@@ -49,7 +49,7 @@ namespace Obdanix.MetaPiping.Load
         /// <summary>
         /// Current
         /// </summary>
-        private Transient authentication;
+        private Transient transient;
 
         /// <summary>
         /// Tests
@@ -62,17 +62,17 @@ namespace Obdanix.MetaPiping.Load
         /// <param name="aModel">current model</param>
         public void SetDesignModel(Obdanix.MetaPiping.Core.Model aModel)
         {
-            this.m_Service = aModel;
-            this.PipeConductivity.ToolTip = this.m_Service.Units.GetUnitLabel(UNIT.ThermalConductivity);
-            this.PipeDiffusivity.ToolTip = this.m_Service.Units.GetUnitLabel(UNIT.ThermalDiffusivity);
-            this.PipeRoomExpansionCoef.ToolTip = this.m_Service.Units.GetUnitLabel(UNIT.ThermalExpansionCoefficient);
-            this.OutsideFilmCoefficient.ToolTip = this.m_Service.Units.GetUnitLabel(UNIT.FilmCoefficient);
-            this.MaxTemperatureVariation.ToolTip = this.m_Service.Units.GetUnitLabel(UNIT.Temperature);
-            this.DT1.ToolTip = this.m_Service.Units.GetUnitLabel(UNIT.Temperature);
-            this.DT2.ToolTip = this.m_Service.Units.GetUnitLabel(UNIT.Temperature);
-            this.OutsideTemperature.ToolTip = this.m_Service.Units.GetUnitLabel(UNIT.Temperature);
-            this.PipeRoomExpansionCoef2.ToolTip = this.m_Service.Units.GetUnitLabel(this.m_Service.CalculationCode.Code == 'R' ? UNIT.LinearThermalExpansion : UNIT.ThermalExpansionCoefficient);
-            if (this.m_Service.CalculationCode.Code == 'R')
+            this.m_Model = aModel;
+            this.PipeConductivity.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.ThermalConductivity);
+            this.PipeDiffusivity.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.ThermalDiffusivity);
+            this.PipeRoomExpansionCoef.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.ThermalExpansionCoefficient);
+            this.OutsideFilmCoefficient.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.FilmCoefficient);
+            this.MaxTemperatureVariation.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.Temperature);
+            this.DT1.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.Temperature);
+            this.DT2.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.Temperature);
+            this.OutsideTemperature.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.Temperature);
+            this.PipeRoomExpansionCoef2.ToolTip = this.m_Model.Units.GetUnitLabel(this.m_Model.CalculationCode.Code == 'R' ? UNIT.LinearThermalExpansion : UNIT.ThermalExpansionCoefficient);
+            if (this.m_Model.CalculationCode.Code == 'R')
             {
                 lblPipeRoomExpansionCoef2.Text = StateIdentifierWorker.RunInterpreter(412);
             }
@@ -84,7 +84,7 @@ namespace Obdanix.MetaPiping.Load
         /// <param name="aValue">descritpion</param>
         public void SetTitleDescription(string aValue)
         {
-            this._Context.SetDescription(aValue);
+            this._TitlePage.SetDescription(aValue);
         }
 
         /// <summary>
@@ -93,16 +93,16 @@ namespace Obdanix.MetaPiping.Load
         /// <param name="aTransient">transient to assign</param>
         public void SetTransient(Transient aTransient)
         {
-            authentication = aTransient;
+            transient = aTransient;
             this.chartTransient.Series.Clear();
             this.CurveType.Items.Clear();
             this._Tests.Clear();
-            this.btnApply.IsEnabled = authentication is not null;
-            this.btnRemove.IsEnabled = authentication is not null;
+            this.btnApply.IsEnabled = transient is not null;
+            this.btnRemove.IsEnabled = transient is not null;
             gridProperties1.Visibility = System.Windows.Visibility.Collapsed;
             gridProperties2.Visibility = System.Windows.Visibility.Collapsed;
 
-            if (authentication is null)
+            if (transient is null)
             {
                 gridProperties1.Visibility = System.Windows.Visibility.Visible;
 
@@ -120,32 +120,32 @@ namespace Obdanix.MetaPiping.Load
 
                 PipeRoomExpansionCoef.Text = "";
 
-                TransientUtils.DrawTransientCurve(this.chartTransient, null, TransientCurveType.Temperature, this.m_Service.Units);
+                TransientUtils.DrawTransientCurve(this.chartTransient, null, TransientCurveType.Temperature, this.m_Model.Units);
                 return;
             }
 
-            if (authentication.Type == TransientType.UserDef)
+            if (transient.Type == TransientType.UserDef)
             {
                 gridProperties2.Visibility = System.Windows.Visibility.Visible;
-                Name2.Text = authentication.Label;
-                DT1.Text = this.m_Service.Units.ConvertFromMKSToString(UNIT.Temperature, authentication.TR[0, 0]);
-                DT2.Text = this.m_Service.Units.ConvertFromMKSToString(UNIT.Temperature, authentication.TR[0, 1]);
-                PipeRoomExpansionCoef2.Text = this.m_Service.Units.ConvertFromMKSToString(this.m_Service.CalculationCode.Code == 'R' ? UNIT.LinearThermalExpansion : UNIT.ThermalExpansionCoefficient, authentication.PipeRoomExpansionCoefficient);
-                TransientUtils.DrawTransientCurve(this.chartTransient, null, TransientCurveType.Temperature, this.m_Service.Units);
+                Name2.Text = transient.Label;
+                DT1.Text = this.m_Model.Units.ConvertFromMKSToString(UNIT.Temperature, transient.TR[0, 0]);
+                DT2.Text = this.m_Model.Units.ConvertFromMKSToString(UNIT.Temperature, transient.TR[0, 1]);
+                PipeRoomExpansionCoef2.Text = this.m_Model.Units.ConvertFromMKSToString(this.m_Model.CalculationCode.Code == 'R' ? UNIT.LinearThermalExpansion : UNIT.ThermalExpansionCoefficient, transient.PipeRoomExpansionCoefficient);
+                TransientUtils.DrawTransientCurve(this.chartTransient, null, TransientCurveType.Temperature, this.m_Model.Units);
                 return;
             }
 
             gridProperties1.Visibility = System.Windows.Visibility.Visible;
-            Name.Text = authentication.Label;
-            MaxTemperatureVariation.Text = this.m_Service.Units.ConvertFromMKSToString(UNIT.Temperature, authentication.MaxTemperatureVariation);
-            OutsideFilmCoefficient.Text = this.m_Service.Units.ConvertFromMKSToString(UNIT.FilmCoefficient, authentication.OutsideFilmCoefficient);
-            OutsideTemperature.Text = this.m_Service.Units.ConvertTemperatureFromMKSToString(authentication.OutsideTemperature);
-            PipeConductivity.Text = this.m_Service.Units.ConvertFromMKSToString(UNIT.ThermalConductivity, authentication.PipeConductivity);
-            PipeDiffusivity.Text = this.m_Service.Units.ConvertFromMKSToString(UNIT.ThermalDiffusivity, authentication.PipeDiffusivity);
-            PipeRoomExpansionCoef.Text = this.m_Service.Units.ConvertFromMKSToString(UNIT.ThermalExpansionCoefficient, authentication.PipeRoomExpansionCoefficient);
-            TransientUtils.ConvertTransientToList(aTransient, this.m_Service.Units, this._Tests);
+            Name.Text = transient.Label;
+            MaxTemperatureVariation.Text = this.m_Model.Units.ConvertFromMKSToString(UNIT.Temperature, transient.MaxTemperatureVariation);
+            OutsideFilmCoefficient.Text = this.m_Model.Units.ConvertFromMKSToString(UNIT.FilmCoefficient, transient.OutsideFilmCoefficient);
+            OutsideTemperature.Text = this.m_Model.Units.ConvertTemperatureFromMKSToString(transient.OutsideTemperature);
+            PipeConductivity.Text = this.m_Model.Units.ConvertFromMKSToString(UNIT.ThermalConductivity, transient.PipeConductivity);
+            PipeDiffusivity.Text = this.m_Model.Units.ConvertFromMKSToString(UNIT.ThermalDiffusivity, transient.PipeDiffusivity);
+            PipeRoomExpansionCoef.Text = this.m_Model.Units.ConvertFromMKSToString(UNIT.ThermalExpansionCoefficient, transient.PipeRoomExpansionCoefficient);
+            TransientUtils.ConvertTransientToList(aTransient, this.m_Model.Units, this._Tests);
 
-            if (authentication.Type == TransientType.PT)
+            if (transient.Type == TransientType.PT)
             {
                 this.TypeText.Text = StateIdentifierWorker.RunInterpreter(416);
                 this.CurveType.Items.Add(StateIdentifierWorker.RunInterpreter(132));
@@ -170,7 +170,7 @@ namespace Obdanix.MetaPiping.Load
         /// </summary>
         private void PostConfig(object sender, RoutedEventArgs e)
         {
-            this.m_Exporter.CreateTransient(authentication);
+            this.m_ViewModel.CreateTransient(transient);
         }
 
         /// <summary>
@@ -179,7 +179,7 @@ namespace Obdanix.MetaPiping.Load
         private void WriteConfig(object sender, RoutedEventArgs e)
         {
 
-            this.m_Exporter.RemoveTransient();
+            this.m_ViewModel.RemoveTransient();
         }
 
         /// <summary>
@@ -187,8 +187,8 @@ namespace Obdanix.MetaPiping.Load
         /// </summary>
         private void CalculateConfig(object sender, RoutedEventArgs e)
         {
-            TransientWindow _ToolPath = new TransientWindow(this.m_Service);
-            _ToolPath.SetTransient(authentication);
+            TransientWindow _ToolPath = new TransientWindow(this.m_Model);
+            _ToolPath.SetTransient(transient);
             bool? result = _ToolPath.ShowDialog();
             if (result.Value == true)
             {
@@ -206,32 +206,32 @@ namespace Obdanix.MetaPiping.Load
             {
                 return;
             }
-            int _Index = authentication.Type == TransientType.Film ? this.CurveType.SelectedIndex + 5 : this.CurveType.SelectedIndex;
+            int _Index = transient.Type == TransientType.Film ? this.CurveType.SelectedIndex + 5 : this.CurveType.SelectedIndex;
             switch (_Index)
             {
                 case 0:
                     {
-                        TransientUtils.DrawTransientCurve(this.chartTransient, this._Tests, TransientCurveType.Temperature, this.m_Service.Units);
+                        TransientUtils.DrawTransientCurve(this.chartTransient, this._Tests, TransientCurveType.Temperature, this.m_Model.Units);
                         break;
                     }
                 case 1:
                     {
-                        TransientUtils.DrawTransientCurve(this.chartTransient, this._Tests, TransientCurveType.Pressure, this.m_Service.Units);
+                        TransientUtils.DrawTransientCurve(this.chartTransient, this._Tests, TransientCurveType.Pressure, this.m_Model.Units);
                         break;
                     }
                 case 2:
                     {
-                        TransientUtils.DrawTransientCurve(this.chartTransient, this._Tests, TransientCurveType.Flowrate, this.m_Service.Units);
+                        TransientUtils.DrawTransientCurve(this.chartTransient, this._Tests, TransientCurveType.Flowrate, this.m_Model.Units);
                         break;
                     }
                 case 3:
                     {
-                        TransientUtils.DrawTransientCurve(this.chartTransient, this._Tests, TransientCurveType.State, this.m_Service.Units);
+                        TransientUtils.DrawTransientCurve(this.chartTransient, this._Tests, TransientCurveType.State, this.m_Model.Units);
                         break;
                     }
                 case 4:
                     {
-                        TransientUtils.DrawTransientCurve(this.chartTransient, this._Tests, TransientCurveType.AllWater, this.m_Service.Units);
+                        TransientUtils.DrawTransientCurve(this.chartTransient, this._Tests, TransientCurveType.AllWater, this.m_Model.Units);
                         this.LegendPression.Text = StateIdentifierWorker.RunInterpreter(444);
                         this.LegendFlow.Text = StateIdentifierWorker.RunInterpreter(424);
                         this.LegendState.Text = StateIdentifierWorker.RunInterpreter(428);
@@ -242,17 +242,17 @@ namespace Obdanix.MetaPiping.Load
                     }
                 case 5:
                     {
-                        TransientUtils.DrawTransientCurve(this.chartTransient, this._Tests, TransientCurveType.Temperature, this.m_Service.Units);
+                        TransientUtils.DrawTransientCurve(this.chartTransient, this._Tests, TransientCurveType.Temperature, this.m_Model.Units);
                         break;
                     }
                 case 6:
                     {
-                        TransientUtils.DrawTransientCurve(this.chartTransient, this._Tests, TransientCurveType.FilmCoefficient, this.m_Service.Units);
+                        TransientUtils.DrawTransientCurve(this.chartTransient, this._Tests, TransientCurveType.FilmCoefficient, this.m_Model.Units);
                         break;
                     }
                 case 7:
                     {
-                        TransientUtils.DrawTransientCurve(this.chartTransient, this._Tests, TransientCurveType.AllFilm, this.m_Service.Units);
+                        TransientUtils.DrawTransientCurve(this.chartTransient, this._Tests, TransientCurveType.AllFilm, this.m_Model.Units);
                         this.LegendPression.Text = StateIdentifierWorker.RunInterpreter(440);
                         this.LegendFlow.Text = "";
                         this.LegendState.Text = "";

@@ -18,11 +18,11 @@ namespace Obdanix.MetaPiping.Load
         /// </summary>
         public TransientPage(Model aModel) : this()
         {
-            _Invocation = aModel;
+            _Model = aModel;
         }
 
-        private Model _Invocation;
-        private bool m_Listener;
+        private Model _Model;
+        private bool m_CellEdited;
 
         /// <summary>
         /// Loads a transient into the controls. The data grid, curve list and tabs are rebuilt
@@ -33,7 +33,7 @@ namespace Obdanix.MetaPiping.Load
         {
             // Clears any pending edit flag so that loading does not cause a second redraw from a
             // stale cell edit.
-            m_Listener = false;
+            m_CellEdited = false;
             // A null transient empties every field and the history list and falls back to the
             // Fluid layout.
             if (aTransient == null)
@@ -57,25 +57,25 @@ namespace Obdanix.MetaPiping.Load
             // coefficient, and they have no history table.
             if (aTransient.Type == TransientType.UserDef)
             {
-                DT1.Text = _Invocation.Units.ConvertFromMKSToString(UNIT.Temperature, aTransient.TR[0, 0], 20, false);
-                DT2.Text = _Invocation.Units.ConvertFromMKSToString(UNIT.Temperature, aTransient.TR[0, 1], 20, false);
+                DT1.Text = _Model.Units.ConvertFromMKSToString(UNIT.Temperature, aTransient.TR[0, 0], 20, false);
+                DT2.Text = _Model.Units.ConvertFromMKSToString(UNIT.Temperature, aTransient.TR[0, 1], 20, false);
                 // When the calculation code is 'R', this coefficient is shown in angular expansion
                 // units. Otherwise it uses linear expansion units. GetTransient applies the same
                 // rule when reading the value back.
-                PipeRoomExpansionCoef2.Text = _Invocation.Units.ConvertFromMKSToString((_Invocation.CalculationCode.Code=='R')?UNIT.LinearThermalExpansion: UNIT.ThermalExpansionCoefficient, aTransient.PipeRoomExpansionCoefficient, 20, false);
+                PipeRoomExpansionCoef2.Text = _Model.Units.ConvertFromMKSToString((_Model.CalculationCode.Code=='R')?UNIT.LinearThermalExpansion: UNIT.ThermalExpansionCoefficient, aTransient.PipeRoomExpansionCoefficient, 20, false);
                 transientDataItems.Clear();
                 TypeCombo.SelectedIndex = 2;
                 return;
             }
-            MaxTemperatureVariation.Text = _Invocation.Units.ConvertFromMKSToString(UNIT.Temperature, aTransient.MaxTemperatureVariation, 20, false);
-            OutsideFilmCoefficient.Text = _Invocation.Units.ConvertFromMKSToString(UNIT.FilmCoefficient, aTransient.OutsideFilmCoefficient, 20, false);
-            OutsideTemperature.Text = _Invocation.Units.ConvertTemperatureFromMKSToString(aTransient.OutsideTemperature, 20);
-            PipeConductivity.Text = _Invocation.Units.ConvertFromMKSToString(UNIT.ThermalConductivity, aTransient.PipeConductivity, 20, false);
-            PipeDiffusivity.Text = _Invocation.Units.ConvertFromMKSToString(UNIT.ThermalDiffusivity, aTransient.PipeDiffusivity, 20, false);
-            PipeRoomExpansionCoef.Text = _Invocation.Units.ConvertFromMKSToString(UNIT.ThermalExpansionCoefficient, aTransient.PipeRoomExpansionCoefficient, 20, false);
+            MaxTemperatureVariation.Text = _Model.Units.ConvertFromMKSToString(UNIT.Temperature, aTransient.MaxTemperatureVariation, 20, false);
+            OutsideFilmCoefficient.Text = _Model.Units.ConvertFromMKSToString(UNIT.FilmCoefficient, aTransient.OutsideFilmCoefficient, 20, false);
+            OutsideTemperature.Text = _Model.Units.ConvertTemperatureFromMKSToString(aTransient.OutsideTemperature, 20);
+            PipeConductivity.Text = _Model.Units.ConvertFromMKSToString(UNIT.ThermalConductivity, aTransient.PipeConductivity, 20, false);
+            PipeDiffusivity.Text = _Model.Units.ConvertFromMKSToString(UNIT.ThermalDiffusivity, aTransient.PipeDiffusivity, 20, false);
+            PipeRoomExpansionCoef.Text = _Model.Units.ConvertFromMKSToString(UNIT.ThermalExpansionCoefficient, aTransient.PipeRoomExpansionCoefficient, 20, false);
             // Fills the history rows, converted to display units, before the type index changes,
             // so the redraw triggered below plots the new rows.
-            TransientUtils.ConvertTransientToList(aTransient, _Invocation.Units, transientDataItems);
+            TransientUtils.ConvertTransientToList(aTransient, _Model.Units, transientDataItems);
 
             // Maps Fluid (0) to index 0 and any other non-stress type to index 1, which is the
             // Outside Film layout.
@@ -100,29 +100,29 @@ namespace Obdanix.MetaPiping.Load
                 // TR has six columns, but only the first two receive values here. The other
                 // columns stay at zero.
                 aTransient.TR = new double[1,6];
-                aTransient.TR[0, 0] = _Invocation.Units.ConvertToMKS(UNIT.Temperature, DT1.Text);
-                aTransient.TR[0, 1] = _Invocation.Units.ConvertToMKS(UNIT.Temperature, DT2.Text);
-                aTransient.PipeRoomExpansionCoefficient = _Invocation.Units.ConvertToMKS((_Invocation.CalculationCode.Code == 'R') ? UNIT.LinearThermalExpansion : UNIT.ThermalExpansionCoefficient, PipeRoomExpansionCoef2.Text);
+                aTransient.TR[0, 0] = _Model.Units.ConvertToMKS(UNIT.Temperature, DT1.Text);
+                aTransient.TR[0, 1] = _Model.Units.ConvertToMKS(UNIT.Temperature, DT2.Text);
+                aTransient.PipeRoomExpansionCoefficient = _Model.Units.ConvertToMKS((_Model.CalculationCode.Code == 'R') ? UNIT.LinearThermalExpansion : UNIT.ThermalExpansionCoefficient, PipeRoomExpansionCoef2.Text);
                 return aTransient;
             }
-            aTransient.MaxTemperatureVariation = _Invocation.Units.ConvertToMKS(UNIT.Temperature, MaxTemperatureVariation.Text);
-            aTransient.OutsideFilmCoefficient = _Invocation.Units.ConvertToMKS(UNIT.FilmCoefficient, OutsideFilmCoefficient.Text);
-            aTransient.OutsideTemperature = _Invocation.Units.ConvertTemperatureToMKS(OutsideTemperature.Text);
-            aTransient.PipeConductivity = _Invocation.Units.ConvertToMKS(UNIT.ThermalConductivity, PipeConductivity.Text);
-            aTransient.PipeDiffusivity = _Invocation.Units.ConvertToMKS(UNIT.ThermalDiffusivity, PipeDiffusivity.Text);
-            aTransient.PipeRoomExpansionCoefficient = _Invocation.Units.ConvertToMKS(UNIT.ThermalExpansionCoefficient,  PipeRoomExpansionCoef.Text);
-            TransientUtils.ConvertListToTransient(transientDataItems, _Invocation.Units, aTransient);
+            aTransient.MaxTemperatureVariation = _Model.Units.ConvertToMKS(UNIT.Temperature, MaxTemperatureVariation.Text);
+            aTransient.OutsideFilmCoefficient = _Model.Units.ConvertToMKS(UNIT.FilmCoefficient, OutsideFilmCoefficient.Text);
+            aTransient.OutsideTemperature = _Model.Units.ConvertTemperatureToMKS(OutsideTemperature.Text);
+            aTransient.PipeConductivity = _Model.Units.ConvertToMKS(UNIT.ThermalConductivity, PipeConductivity.Text);
+            aTransient.PipeDiffusivity = _Model.Units.ConvertToMKS(UNIT.ThermalDiffusivity, PipeDiffusivity.Text);
+            aTransient.PipeRoomExpansionCoefficient = _Model.Units.ConvertToMKS(UNIT.ThermalExpansionCoefficient,  PipeRoomExpansionCoef.Text);
+            TransientUtils.ConvertListToTransient(transientDataItems, _Model.Units, aTransient);
             return aTransient;
         }
 
         #region variables
 
-        private ObservableCollection<TransientDataItem> m_Attr;
+        private ObservableCollection<TransientDataItem> m_TransientDataItems;
 
         private ObservableCollection<TransientDataItem> transientDataItems
         {
-            get => m_Attr;
-            set => m_Attr = value;
+            get => m_TransientDataItems;
+            set => m_TransientDataItems = value;
         }
         #endregion
 
@@ -143,7 +143,7 @@ namespace Obdanix.MetaPiping.Load
                 tabProperties.Visibility = Visibility.Collapsed;
                 tabProperties2.Visibility = Visibility.Collapsed;
                 tabProperties2.IsSelected = true;
-                TransientUtils.DrawTransientCurve(chartTransient, null, TransientCurveType.Temperature, _Invocation.Units);
+                TransientUtils.DrawTransientCurve(chartTransient, null, TransientCurveType.Temperature, _Model.Units);
                 return;
             }
 
@@ -157,11 +157,11 @@ namespace Obdanix.MetaPiping.Load
 
             // Column headers carry the current unit labels, so the columns are rebuilt each time
             // the type changes.
-            string pressureLabel = " (" + _Invocation.Units.GetUnitLabel(UNIT.Pressure) + ")";
+            string pressureLabel = " (" + _Model.Units.GetUnitLabel(UNIT.Pressure) + ")";
             Helper.WPFUtils.AddDatagridColumn(dgHistory, "Heat Pressure Reference" + pressureLabel, "PressureReference", 50, FontWeights.Regular, "");
             Helper.WPFUtils.AddDatagridColumn(dgHistory, "Heat Axial Force Reference" + pressureLabel, "AxialForceReference", 50, FontWeights.Regular, doubleConverter);
 
-            string tempaLabel = " (" + _Invocation.Units.GetUnitLabel(UNIT.Temperature) + ")";
+            string tempaLabel = " (" + _Model.Units.GetUnitLabel(UNIT.Temperature) + ")";
             Helper.WPFUtils.AddDatagridColumn(dgHistory, "Temperature" + tempaLabel, "TemperatureReference", 50, FontWeights.Regular, doubleConverter);
 
             // Index 0 (Fluid) adds film, flow and state columns and five curve choices. Index 1
@@ -169,8 +169,8 @@ namespace Obdanix.MetaPiping.Load
             int invokeType = TypeCombo.SelectedIndex;
             if (invokeType == 0)
             {
-                string filmLabel = " (" + _Invocation.Units.GetUnitLabel(UNIT.FilmCoefficient) + ")";
-                string flowLabel = " (" + _Invocation.Units.GetUnitLabel(UNIT.FlowRate) + ")";
+                string filmLabel = " (" + _Model.Units.GetUnitLabel(UNIT.FilmCoefficient) + ")";
+                string flowLabel = " (" + _Model.Units.GetUnitLabel(UNIT.FlowRate) + ")";
                 Helper.WPFUtils.AddDatagridColumn(dgHistory, "Heat Film Coefficient" + filmLabel, "FilmCoefficientReference", 50, FontWeights.Regular, doubleConverter);
                 Helper.WPFUtils.AddDatagridColumn(dgHistory, "Flow Rate" + flowLabel, "FlowReference", 50, FontWeights.Regular, doubleConverter);
                 Helper.WPFUtils.AddDatagridColumn(dgHistory, "State", "State", 50, FontWeights.Regular, "ChangeState");
@@ -183,7 +183,7 @@ namespace Obdanix.MetaPiping.Load
             }
             else if (invokeType == 1)
             {
-                string outsideFilmLabel = " (" + _Invocation.Units.GetUnitLabel(UNIT.FilmCoefficient) + ")";
+                string outsideFilmLabel = " (" + _Model.Units.GetUnitLabel(UNIT.FilmCoefficient) + ")";
                 Helper.WPFUtils.AddDatagridColumn(dgHistory, "Outside Film Coefficient Reference" + outsideFilmLabel, "FilmCoefficientReference", 50, FontWeights.Regular, doubleConverter);
 
                 CurveCombo.Items.Add("Temperature");
@@ -213,23 +213,23 @@ namespace Obdanix.MetaPiping.Load
             {
                 case 0:
                     // Temperature Curve
-                    TransientUtils.DrawTransientCurve(chartTransient, transientDataItems, TransientCurveType.Temperature, _Invocation.Units);
+                    TransientUtils.DrawTransientCurve(chartTransient, transientDataItems, TransientCurveType.Temperature, _Model.Units);
                     break;
                 case 1:
                     // Pressure Curve
-                    TransientUtils.DrawTransientCurve(chartTransient, transientDataItems, TransientCurveType.Pressure, _Invocation.Units);
+                    TransientUtils.DrawTransientCurve(chartTransient, transientDataItems, TransientCurveType.Pressure, _Model.Units);
                     break;
                 case 2:
                     // Flow rate Curve
-                    TransientUtils.DrawTransientCurve(chartTransient, transientDataItems, TransientCurveType.Flowrate, _Invocation.Units);
+                    TransientUtils.DrawTransientCurve(chartTransient, transientDataItems, TransientCurveType.Flowrate, _Model.Units);
                     break;
                 case 3:
                     // State Curve
-                    TransientUtils.DrawTransientCurve(chartTransient, transientDataItems, TransientCurveType.State, _Invocation.Units);
+                    TransientUtils.DrawTransientCurve(chartTransient, transientDataItems, TransientCurveType.State, _Model.Units);
                     break;
                 case 4:
                     // All fluid curves
-                    TransientUtils.DrawTransientCurve(chartTransient, transientDataItems, TransientCurveType.AllWater, _Invocation.Units);
+                    TransientUtils.DrawTransientCurve(chartTransient, transientDataItems, TransientCurveType.AllWater, _Model.Units);
                     // The one legend panel is reused for both "All" views, so its texts and the
                     // visibility of its entries are reset in each case.
                     LegendPression.Text = "All Pressure";
@@ -239,15 +239,15 @@ namespace Obdanix.MetaPiping.Load
                     break;
                 case 5:
                     // Temperature Curve
-                    TransientUtils.DrawTransientCurve(chartTransient, transientDataItems, TransientCurveType.Temperature, _Invocation.Units);
+                    TransientUtils.DrawTransientCurve(chartTransient, transientDataItems, TransientCurveType.Temperature, _Model.Units);
                     break;
                 case 6:
                     // Outside film coefficient Curve
-                    TransientUtils.DrawTransientCurve(chartTransient, transientDataItems, TransientCurveType.FilmCoefficient, _Invocation.Units);
+                    TransientUtils.DrawTransientCurve(chartTransient, transientDataItems, TransientCurveType.FilmCoefficient, _Model.Units);
                     break;
                 case 7:
                     // All film curves
-                    TransientUtils.DrawTransientCurve(chartTransient, transientDataItems, TransientCurveType.AllFilm, _Invocation.Units);
+                    TransientUtils.DrawTransientCurve(chartTransient, transientDataItems, TransientCurveType.AllFilm, _Model.Units);
                     LegendPression.Text = "Outside Film Coefficient";
                     LegendFlow.Visibility = Visibility.Hidden;
                     LegendState.Visibility = Visibility.Hidden;
@@ -262,7 +262,7 @@ namespace Obdanix.MetaPiping.Load
         /// </summary>
         void LogoutConfig(object sender, DataGridCellEditEndingEventArgs e)
         {
-            m_Listener = true;
+            m_CellEdited = true;
         }
 
         /// <summary>
@@ -271,9 +271,9 @@ namespace Obdanix.MetaPiping.Load
         /// </summary>
         void RemoveConfig(object sender, System.EventArgs e)
         {
-            if (m_Listener)
+            if (m_CellEdited)
             {
-                m_Listener = false;
+                m_CellEdited = false;
                 CustomizeConfig();
             }
         }
