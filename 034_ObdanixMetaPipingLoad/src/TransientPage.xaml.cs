@@ -81,7 +81,7 @@ namespace Obdanix.MetaPiping.Load
             // Outside Film layout.
             int typeIndex = (int)aTransient.Type == 0 ? 0 : 1;
             if (TypeCombo.SelectedIndex == typeIndex)
-                CustomizeConfig();
+                RedrawChart();
             TypeCombo.SelectedIndex = typeIndex;
         }
 
@@ -196,20 +196,20 @@ namespace Obdanix.MetaPiping.Load
 
         void CountConfig(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
-            CustomizeConfig();
+            RedrawChart();
         }
 
         /// <summary>
         /// Redraws the chart for the selected curve. The legend shows only for the "All" choices.
         /// </summary>
-        void CustomizeConfig()
+        void RedrawChart()
         {
             LegendWater.Visibility = Visibility.Hidden;
             // The Outside Film curve indices are shifted by 5 so that both types share one switch.
             // For example, "All" at index 2 under Outside Film becomes case 7. Fluid uses cases 0
             // to 4 unchanged.
-            var invoke_type = (TypeCombo.SelectedIndex==1) ? CurveCombo.SelectedIndex + 5: CurveCombo.SelectedIndex;
-            switch (invoke_type)
+            var curveIndex = (TypeCombo.SelectedIndex==1) ? CurveCombo.SelectedIndex + 5: CurveCombo.SelectedIndex;
+            switch (curveIndex)
             {
                 case 0:
                     // Temperature Curve
@@ -274,7 +274,7 @@ namespace Obdanix.MetaPiping.Load
             if (m_CellEdited)
             {
                 m_CellEdited = false;
-                CustomizeConfig();
+                RedrawChart();
             }
         }
 
@@ -295,7 +295,7 @@ namespace Obdanix.MetaPiping.Load
         void CancelConfig(object sender, RoutedEventArgs e)
         {
             Helper.WPFUtils.DeleteDatagridRow(this.dgHistory, this.transientDataItems);
-            CustomizeConfig();
+            RedrawChart();
         }
         #endregion
 
