@@ -12,7 +12,7 @@ namespace Obdanix.MetaPiping.Load
         {
             public ColdSpring coldspring;
 
-            internal bool HoldsSameLoad(ModelParameter<Element, ColdSpring> x)
+            internal bool HoldsSameLoad(LoadRow<Element, ColdSpring> x)
             {
                 return x.m_Value == this.coldspring;
             }
@@ -26,7 +26,7 @@ namespace Obdanix.MetaPiping.Load
         {
             public OperatingCondition oper;
 
-            internal bool HoldsSameLoad(ModelParameter<Element, OperatingCondition> x)
+            internal bool HoldsSameLoad(LoadRow<Element, OperatingCondition> x)
             {
                 return x.m_Value == this.oper;
             }
@@ -40,7 +40,7 @@ namespace Obdanix.MetaPiping.Load
         {
             public ContentDensity density;
 
-            internal bool HoldsSameLoad(ModelParameter<Element, ContentDensity> x)
+            internal bool HoldsSameLoad(LoadRow<Element, ContentDensity> x)
             {
                 return x.m_Value == this.density;
             }
@@ -54,7 +54,7 @@ namespace Obdanix.MetaPiping.Load
         {
             public Transient trans;
 
-            internal bool HoldsSameLoad(ModelParameter<Element, Transient> x)
+            internal bool HoldsSameLoad(LoadRow<Element, Transient> x)
             {
                 return x.m_Value == this.trans;
             }
@@ -68,7 +68,7 @@ namespace Obdanix.MetaPiping.Load
         {
             public GrossDisc grossDisc;
 
-            internal bool HoldsSameLoad(ModelParameter<Node, GrossDisc> x)
+            internal bool HoldsSameLoad(LoadRow<Node, GrossDisc> x)
             {
                 return x.m_Value == this.grossDisc;
             }
@@ -82,7 +82,7 @@ namespace Obdanix.MetaPiping.Load
         {
             public RestraintMovement movement;
 
-            internal bool HoldsSameLoad(ModelParameter<Restraint, RestraintMovement> x)
+            internal bool HoldsSameLoad(LoadRow<Restraint, RestraintMovement> x)
             {
                 return x.m_Value == this.movement;
             }
@@ -96,7 +96,7 @@ namespace Obdanix.MetaPiping.Load
         {
             public DynamicNodeLoad force;
 
-            internal bool HoldsSameLoad(ModelParameter<Node, DynamicNodeLoad> x)
+            internal bool HoldsSameLoad(LoadRow<Node, DynamicNodeLoad> x)
             {
                 return x.m_Value == this.force;
             }

@@ -56,10 +56,10 @@ namespace Obdanix.MetaPiping.Load
         public void UpdateLoadingPageAcceleration()
         {
             string label;
-            List<ModelParameter<Element, StaticAcceleration>> scaleList;
+            List<LoadRow<Element, StaticAcceleration>> scaleList;
             StaticCase scase;
             double scale;
-            ModelParameter<Element, StaticAcceleration> scaleGroupByAcc;
+            LoadRow<Element, StaticAcceleration> scaleGroupByAcc;
 
             if (!StateIdentifierWorker.DefineInterpreter(548)) return;
 
@@ -72,11 +72,11 @@ namespace Obdanix.MetaPiping.Load
             _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1188) + label, StateIdentifierWorker.RunInterpreter(1008), 50, "");
             _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1192) + label, StateIdentifierWorker.RunInterpreter(1016), 50, "");
 
-            scaleList = new List<ModelParameter<Element, StaticAcceleration>>();
+            scaleList = new List<LoadRow<Element, StaticAcceleration>>();
             scase = model.StaticCases[currentCase];
             if (scase.DefaultStaticAcceleration != null)
             {
-                scaleGroupByAcc = new ModelParameter<Element, StaticAcceleration>();
+                scaleGroupByAcc = new LoadRow<Element, StaticAcceleration>();
                 scaleGroupByAcc.Name = StateIdentifierWorker.RunInterpreter(1080);
                 scaleGroupByAcc.m_Value = scase.DefaultStaticAcceleration;
                 scaleList.Add(scaleGroupByAcc);
@@ -90,10 +90,10 @@ namespace Obdanix.MetaPiping.Load
                 // groups with the same values fall together even if they come from different
                 // assignments. A default group added beforehand also absorbs every element whose
                 // acceleration equals the default.
-                ModelParameter<Element, StaticAcceleration> scalegroup = scaleList.Find(x => x.m_Value.Acceleration == acceleration.Acceleration);
+                LoadRow<Element, StaticAcceleration> scalegroup = scaleList.Find(x => x.m_Value.Acceleration == acceleration.Acceleration);
                 if (scalegroup == null)
                 {
-                    scalegroup = new ModelParameter<Element, StaticAcceleration>();
+                    scalegroup = new LoadRow<Element, StaticAcceleration>();
                     scaleList.Add(scalegroup);
                     scalegroup.m_Value = acceleration;
                 }
@@ -103,7 +103,7 @@ namespace Obdanix.MetaPiping.Load
             // Grid values are shown in display units. A multiplier of 1000 turns a stored 9.81
             // into 0.00981 on screen.
             scale = 1 / model.Units.GetUnitMultiplier(UNIT.Acceleration);
-            foreach (ModelParameter<Element, StaticAcceleration> item in scaleList)
+            foreach (LoadRow<Element, StaticAcceleration> item in scaleList)
             {
                 // Only groups built from elements are renamed, using the first and last element's
                 // end nodes. The default group keeps its label and has no elements, so indexing it

@@ -93,22 +93,22 @@ namespace Obdanix.MetaPiping.Load
             _LoadingPage.AddColumn(
                 "Local", "Text", 50, "");
 
-            List<ModelParameter<Restraint, RestraintMovement>> viewModelParameters =
-                new List<ModelParameter<Restraint, RestraintMovement>>();
+            List<LoadRow<Restraint, RestraintMovement>> viewModelParameters =
+                new List<LoadRow<Restraint, RestraintMovement>>();
 
             // Restraints with matching movements share one grid row: a row is reused when
             // MovementRowFinder's predicate matches a row already collected, and the restraint is added
             // to it.
             foreach (var pair in model.StaticCases[currentCase].RestraintMovements)
             {
-                ModelParameter<Restraint, RestraintMovement> viewModelParameter = null;
+                LoadRow<Restraint, RestraintMovement> viewModelParameter = null;
                 Restraint restraint = pair.Key;
                 MovementRowFinder finder = new MovementRowFinder();
                 finder.movement = pair.Value;
                 viewModelParameter = viewModelParameters.Find(finder.HoldsSameLoad);
                 if (viewModelParameter == null)
                 {
-                    viewModelParameter = new ModelParameter<Restraint, RestraintMovement>();
+                    viewModelParameter = new LoadRow<Restraint, RestraintMovement>();
                     viewModelParameter.m_Objects.Add(restraint);
                     viewModelParameter.Name = restraint.Node.Name;
                     viewModelParameters.Add(viewModelParameter);

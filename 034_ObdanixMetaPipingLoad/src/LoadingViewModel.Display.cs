@@ -43,11 +43,11 @@ namespace Obdanix.MetaPiping.Load
                     break;
             }
 
-            List<ModelParameter<Element, DistributedLoad>> distributedLoads = new List<ModelParameter<Element, DistributedLoad>>();
+            List<LoadRow<Element, DistributedLoad>> distributedLoads = new List<LoadRow<Element, DistributedLoad>>();
 
             if (kase.DefaultDistributedLoad != null)
             {
-                ModelParameter<Element, DistributedLoad> defaultDistributed = new ModelParameter<Element, DistributedLoad>();
+                LoadRow<Element, DistributedLoad> defaultDistributed = new LoadRow<Element, DistributedLoad>();
                 defaultDistributed.Name = "Defaults";
                 defaultDistributed.m_Value = kase.DefaultDistributedLoad;
                 distributedLoads.Add(defaultDistributed);
@@ -64,11 +64,11 @@ namespace Obdanix.MetaPiping.Load
                 // elements share a row only when their loads match exactly, with no tolerance. The
                 // "Defaults" row takes part in the match too, so elements whose load equals the
                 // default load are listed under it.
-                ModelParameter<Element, DistributedLoad> test = distributedLoads.Find(aa => aa.m_Value.Load == d.Load);
+                LoadRow<Element, DistributedLoad> test = distributedLoads.Find(aa => aa.m_Value.Load == d.Load);
 
                 if (test == null)
                 {
-                    test = new ModelParameter<Element, DistributedLoad>();
+                    test = new LoadRow<Element, DistributedLoad>();
                     distributedLoads.Add(test);
                     test.m_Value = d;
                 }
@@ -90,7 +90,7 @@ namespace Obdanix.MetaPiping.Load
                 factor = 1 / model.Units.GetUnitMultiplier(UNIT.LinearForce);
             }
 
-            foreach (ModelParameter<Element, DistributedLoad> distributed in distributedLoads)
+            foreach (LoadRow<Element, DistributedLoad> distributed in distributedLoads)
             {
                 if (distributed.Name != "Defaults")
                 {

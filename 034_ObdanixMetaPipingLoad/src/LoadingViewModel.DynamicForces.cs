@@ -52,7 +52,7 @@ namespace Obdanix.MetaPiping.Load
 
             // Each entry is one grid row that gathers all nodes whose loads match under
             // HoldsSameLoad. Rows keep the order in which their first node is enumerated.
-            List<ModelParameter<Node, DynamicNodeLoad>> rows = new List<ModelParameter<Node, DynamicNodeLoad>>();
+            List<LoadRow<Node, DynamicNodeLoad>> rows = new List<LoadRow<Node, DynamicNodeLoad>>();
 
             foreach (var pair in this.model.THFEvents[this.currentCase].NodeLoads)
             {
@@ -62,11 +62,11 @@ namespace Obdanix.MetaPiping.Load
 
                 // Find is a linear search over the rows built so far, so grouping costs O(nodes ×
                 // rows).
-                ModelParameter<Node, DynamicNodeLoad> item = rows.Find(finder.HoldsSameLoad);
+                LoadRow<Node, DynamicNodeLoad> item = rows.Find(finder.HoldsSameLoad);
 
                 if (item == null)
                 {
-                    item = new ModelParameter<Node, DynamicNodeLoad>();
+                    item = new LoadRow<Node, DynamicNodeLoad>();
                     rows.Add(item);
                     // The row keeps the load of the first node in its group. Later matching nodes
                     // only add themselves to the node list.
@@ -83,7 +83,7 @@ namespace Obdanix.MetaPiping.Load
             double forceFactor = 1.0 / model.Units.GetUnitMultiplier(UNIT.Force);
             double torqueFactor = 1.0 / model.Units.GetUnitMultiplier(UNIT.Moment);
 
-            foreach (ModelParameter<Node, DynamicNodeLoad> item in rows)
+            foreach (LoadRow<Node, DynamicNodeLoad> item in rows)
             {
                 // A row covering several nodes is labelled with its first and last node names
                 // only. The nodes between them are not listed.
@@ -196,7 +196,7 @@ namespace Obdanix.MetaPiping.Load
         /// display columns F1–F6 with a name, text and brush. For dynamic node loads, F1–F3 are
         /// force X/Y/Z and F4–F6 are moment X/Y/Z, all in user units.
         /// </summary>
-        private class ModelParameter<T, U> where T : PSObject
+        private class LoadRow<T, U> where T : PSObject
         {
             private string m_Name;
 
@@ -300,9 +300,9 @@ namespace Obdanix.MetaPiping.Load
         private sealed class PropertyIndexerCandidate
         {
             public static readonly PropertyIndexerCandidate Instance = new PropertyIndexerCandidate();
-            public static Comparison<ModelParameter<Core.Element, Core.OperatingCondition>> CompareByF1;
-            public static Comparison<ModelParameter<Core.Element, Core.OperatingCondition>> CompareByF2;
-            public static Comparison<ModelParameter<Core.Element, Core.ContentDensity>> CompareDensityByF1;
+            public static Comparison<LoadRow<Core.Element, Core.OperatingCondition>> CompareByF1;
+            public static Comparison<LoadRow<Core.Element, Core.OperatingCondition>> CompareByF2;
+            public static Comparison<LoadRow<Core.Element, Core.ContentDensity>> CompareDensityByF1;
             public static Func<object, bool> IsNotPipe;
 
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -313,7 +313,7 @@ namespace Obdanix.MetaPiping.Load
             /// Ascending by F1, using double.CompareTo, which places NaN before every number.
             /// </summary>
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal int CalculateInterpreter(ModelParameter<Core.Element, Core.OperatingCondition> a, ModelParameter<Core.Element, Core.OperatingCondition> b)
+            internal int CalculateInterpreter(LoadRow<Core.Element, Core.OperatingCondition> a, LoadRow<Core.Element, Core.OperatingCondition> b)
             {
                 return a.F1.CompareTo(b.F1);
             }
@@ -321,7 +321,7 @@ namespace Obdanix.MetaPiping.Load
             /// Ascending by F2.
             /// </summary>
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal int AssetInterpreter(ModelParameter<Core.Element, Core.OperatingCondition> a, ModelParameter<Core.Element, Core.OperatingCondition> b)
+            internal int AssetInterpreter(LoadRow<Core.Element, Core.OperatingCondition> a, LoadRow<Core.Element, Core.OperatingCondition> b)
             {
                 return a.F2.CompareTo(b.F2);
             }
@@ -329,7 +329,7 @@ namespace Obdanix.MetaPiping.Load
             /// Ascending by F1 for density rows.
             /// </summary>
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal int InsertInterpreter(ModelParameter<Core.Element, Core.ContentDensity> a, ModelParameter<Core.Element, Core.ContentDensity> b)
+            internal int InsertInterpreter(LoadRow<Core.Element, Core.ContentDensity> a, LoadRow<Core.Element, Core.ContentDensity> b)
             {
                 return a.F1.CompareTo(b.F1);
             }
@@ -362,7 +362,7 @@ namespace Obdanix.MetaPiping.Load
             {
             }
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal bool HoldsSameLoad(ModelParameter<Element, DistributedLoad> x)
+            internal bool HoldsSameLoad(LoadRow<Element, DistributedLoad> x)
             {
                 return x.m_Value == this.force;
             }
@@ -390,7 +390,7 @@ namespace Obdanix.MetaPiping.Load
             {
             }
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal bool HoldsSameLoad(ModelParameter<Element, Stratification> x)
+            internal bool HoldsSameLoad(LoadRow<Element, Stratification> x)
             {
                 return x.m_Value == this.stratification;
             }

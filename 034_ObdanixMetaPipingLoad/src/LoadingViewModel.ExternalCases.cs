@@ -28,7 +28,7 @@ namespace Obdanix.MetaPiping.Load
         {
             string unitLabel;
             string unitLabel2;
-            List<ModelParameter<Node, NodeLoad>> resultsReaction;
+            List<LoadRow<Node, NodeLoad>> resultsReaction;
 
             ExternalCase externalCase;
             IMechanicalSolution mechanicalSolution;
@@ -54,7 +54,7 @@ namespace Obdanix.MetaPiping.Load
                 _LoadingPage.AddColumn(string.Concat("My", unitLabel2), "My", 50, "{0:n2}");
                 _LoadingPage.AddColumn(string.Concat("Mz", unitLabel2), "Mz", 50, "{0:n2}");
 
-                resultsReaction = new List<ModelParameter<Node, NodeLoad>>();
+                resultsReaction = new List<LoadRow<Node, NodeLoad>>();
 
                 externalCase = this.model.ExternalCases[currentCase];
                 mechanicalSolution = ModelHelper.getLinkedSolutionByStudyID(externalCase.StudyID);
@@ -85,7 +85,7 @@ namespace Obdanix.MetaPiping.Load
                             int index = analysisModel.RestrainedNodes.IndexOf(nodeLink.ExternalNode);
                             if (index > -1)
                             {
-                                ModelParameter<Node, NodeLoad> modelParameter = new ModelParameter<Node, NodeLoad>();
+                                LoadRow<Node, NodeLoad> modelParameter = new LoadRow<Node, NodeLoad>();
                                 // The external node goes first; later code reads element 0 for the
                                 // row name and the arrow origin.
                                 modelParameter.m_Objects.Add(nodeLink.ExternalNode);
@@ -108,7 +108,7 @@ namespace Obdanix.MetaPiping.Load
                 double num1 = 1.0 / this.model.Units.GetUnitMultiplier(UNIT.Force);
                 double num2 = 1.0 / this.model.Units.GetUnitMultiplier(UNIT.Moment);
 
-                foreach (ModelParameter<Node, NodeLoad> i in resultsReaction)
+                foreach (LoadRow<Node, NodeLoad> i in resultsReaction)
                 {
                     i.Name = i.m_Objects[0].Name;
                     i.F1 = (i.m_Value.Force.X * num1);
@@ -143,7 +143,7 @@ namespace Obdanix.MetaPiping.Load
             {
                 foreach (object item in this._LoadingPage.dataGrid.Items)
                 {
-                    ModelParameter<Node, NodeLoad> i = item as ModelParameter<Node, NodeLoad>;
+                    LoadRow<Node, NodeLoad> i = item as LoadRow<Node, NodeLoad>;
                     if (i != null)
                     {
                         Node node = i.m_Objects[0];

@@ -83,8 +83,8 @@ namespace Obdanix.MetaPiping.Load
         {
             string forceUnit;
             string momentUnit;
-            List<ModelParameter<Node, NodeLoad>>
-                    result = new List<ModelParameter<Node, NodeLoad>>();
+            List<LoadRow<Node, NodeLoad>>
+                    result = new List<LoadRow<Node, NodeLoad>>();
 
             maxForce = 0;
             forceUnit = Workers.StateIdentifierWorker.RunInterpreter(488) +
@@ -106,10 +106,10 @@ namespace Obdanix.MetaPiping.Load
             foreach (var c in model.StaticCases[currentCase].NodeLoads)
             {
                 NodeLoad force = c.Value;
-                ModelParameter<Node, NodeLoad> group = result.Find(p => p.m_Value == force);
+                LoadRow<Node, NodeLoad> group = result.Find(p => p.m_Value == force);
                 if (group is null)
                 {
-                    group = new ModelParameter<Node, NodeLoad>();
+                    group = new LoadRow<Node, NodeLoad>();
                     result.Add(group);
                     group.m_Value = force;
                 }

@@ -38,68 +38,68 @@ namespace Obdanix.MetaPiping.Load
             if (rowObject != null)
             {
                 // currentLoadComponent holds the index of the checked load-type button. Each case casts
-                // the row to the ModelParameter type of the grid that button shows. A row from
+                // the row to the LoadRow type of the grid that button shows. A row from
                 // another grid would make the cast throw, so currentLoadComponent and the grid's contents
                 // must change together.
                 switch (currentLoadComponent)
                 {
                     case 0:
-                        foreach (Element element in ((ModelParameter<Element, OperatingCondition>)rowObject).m_Objects)
+                        foreach (Element element in ((LoadRow<Element, OperatingCondition>)rowObject).m_Objects)
                             _SelectionController.AddElementToSelection(element);
                         break;
 
-                    // Load types 1 and 9 both hold ModelParameter<Node, NodeLoad> rows, so they
+                    // Load types 1 and 9 both hold LoadRow<Node, NodeLoad> rows, so they
                     // share one branch that highlights nodes.
                     case 1:
                     case 9:
-                        foreach (Node node in ((ModelParameter<Node, NodeLoad>)rowObject).m_Objects)
+                        foreach (Node node in ((LoadRow<Node, NodeLoad>)rowObject).m_Objects)
                             _SelectionController.AddNodeToSelection(node);
                         break;
 
                     case 2:
-                        foreach (Element element in ((ModelParameter<Element, ContentDensity>)rowObject).m_Objects)
+                        foreach (Element element in ((LoadRow<Element, ContentDensity>)rowObject).m_Objects)
                             _SelectionController.AddElementToSelection(element);
                         break;
 
                     // Restraint movements are the only load type here that highlights supports
                     // instead of elements or nodes.
                     case 3:
-                        foreach (Restraint restraint in ((ModelParameter<Restraint, RestraintMovement>)rowObject).m_Objects)
+                        foreach (Restraint restraint in ((LoadRow<Restraint, RestraintMovement>)rowObject).m_Objects)
                             _SelectionController.AddRestraintToSelection(restraint);
                         break;
 
                     case 4:
-                        foreach (Element element in ((ModelParameter<Element, DistributedLoad>)rowObject).m_Objects)
+                        foreach (Element element in ((LoadRow<Element, DistributedLoad>)rowObject).m_Objects)
                             _SelectionController.AddElementToSelection(element);
                         break;
 
                     case 5:
-                        foreach (Element element in ((ModelParameter<Element, Stratification>)rowObject).m_Objects)
+                        foreach (Element element in ((LoadRow<Element, Stratification>)rowObject).m_Objects)
                             _SelectionController.AddElementToSelection(element);
                         break;
 
                     case 6:
-                        foreach (Element element in ((ModelParameter<Element, ColdSpring>)rowObject).m_Objects)
+                        foreach (Element element in ((LoadRow<Element, ColdSpring>)rowObject).m_Objects)
                             _SelectionController.AddElementToSelection(element);
                         break;
 
                     case 7:
-                        foreach (Element element in ((ModelParameter<Element, StaticAcceleration>)rowObject).m_Objects)
+                        foreach (Element element in ((LoadRow<Element, StaticAcceleration>)rowObject).m_Objects)
                             _SelectionController.AddElementToSelection(element);
                         break;
 
                     case 8:
-                        foreach (Element element in ((ModelParameter<Element, Transient>)rowObject).m_Objects)
+                        foreach (Element element in ((LoadRow<Element, Transient>)rowObject).m_Objects)
                             _SelectionController.AddElementToSelection(element);
                         break;
 
                     case 10:
-                        foreach (Node node in ((ModelParameter<Node, DynamicNodeLoad>)rowObject).m_Objects)
+                        foreach (Node node in ((LoadRow<Node, DynamicNodeLoad>)rowObject).m_Objects)
                             _SelectionController.AddNodeToSelection(node);
                         break;
 
                     case 11:
-                        foreach (Node node in ((ModelParameter<Node, GrossDisc>)rowObject).m_Objects)
+                        foreach (Node node in ((LoadRow<Node, GrossDisc>)rowObject).m_Objects)
                             _SelectionController.AddNodeToSelection(node);
                         break;
                 }

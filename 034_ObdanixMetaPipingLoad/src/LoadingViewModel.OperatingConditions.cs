@@ -53,13 +53,13 @@ namespace Obdanix.MetaPiping.Load
 			}
 			// The group list is rebuilt from scratch on each refresh, so groups of removed
 			// conditions do not linger.
-			m_OperGroups = new List<ModelParameter<Element, OperatingCondition>>();
+			m_OperGroups = new List<LoadRow<Element, OperatingCondition>>();
 
 			staticCase = model.StaticCases[currentCase];
 			// The default condition gets its own group with no elements, so it shows in the grid
 			// and takes part in the colour scale.
 			if( staticCase.DefaultOperatingCondition != null ) {
-				ModelParameter<Element, OperatingCondition> defaultGroup = new ModelParameter<Element, OperatingCondition>();
+				LoadRow<Element, OperatingCondition> defaultGroup = new LoadRow<Element, OperatingCondition>();
 				defaultGroup.Name = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1080 );
 				defaultGroup.m_Value = staticCase.DefaultOperatingCondition;
 				m_OperGroups.Add(defaultGroup);
@@ -71,15 +71,15 @@ namespace Obdanix.MetaPiping.Load
 				OperRowFinder closure = new OperRowFinder();
 				closure.oper = staticCase.GetOperatingCondition(element);
 				if( closure.oper == null ) continue;
-				ModelParameter<Element, OperatingCondition> group = m_OperGroups.Find(closure.HoldsSameLoad);
+				LoadRow<Element, OperatingCondition> group = m_OperGroups.Find(closure.HoldsSameLoad);
 				if( group == null ) {
-					group = new ModelParameter<Element, OperatingCondition>();
+					group = new LoadRow<Element, OperatingCondition>();
 					m_OperGroups.Add(group);
 					group.m_Value = closure.oper;
 				}
 				group.m_Objects.Add(element);
 			}
-			foreach (ModelParameter<Element, OperatingCondition> group in m_OperGroups) {
+			foreach (LoadRow<Element, OperatingCondition> group in m_OperGroups) {
 				// The name comparison tells the default group apart, so no other group may be
 				// given that same name.
 				if (group.Name != Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1080 ))
@@ -119,17 +119,17 @@ namespace Obdanix.MetaPiping.Load
 			{
 				// Sorting first makes the first and last entries the lowest and highest values,
 				// which bound the colour scale and set the grid order.
-				m_OperGroups.Sort(delegate(ModelParameter<Element,OperatingCondition> left, ModelParameter<Element,OperatingCondition> right) { return left.F1.CompareTo(right.F1); });
+				m_OperGroups.Sort(delegate(LoadRow<Element,OperatingCondition> left, LoadRow<Element,OperatingCondition> right) { return left.F1.CompareTo(right.F1); });
 				minimum = m_OperGroups[0].F1;
 				maximum = m_OperGroups.Last().F1;
 			}
 			else
 			{
-				m_OperGroups.Sort(delegate(ModelParameter<Element,OperatingCondition> left, ModelParameter<Element,OperatingCondition> right) { return left.F2.CompareTo(right.F2); });
+				m_OperGroups.Sort(delegate(LoadRow<Element,OperatingCondition> left, LoadRow<Element,OperatingCondition> right) { return left.F2.CompareTo(right.F2); });
 				minimum = m_OperGroups[0].F2;
 				maximum = m_OperGroups.Last().F2;
 			}
-			foreach (ModelParameter<Element, OperatingCondition> group in m_OperGroups)
+			foreach (LoadRow<Element, OperatingCondition> group in m_OperGroups)
 			{
 				_LoadingPage.dataGrid.Items.Add(group);
 				double value = mode == 2 ? group.F1 : group.F2;
@@ -200,12 +200,12 @@ namespace Obdanix.MetaPiping.Load
 			_LoadingPage.AddColumn(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1068 ), Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 992 ), 50, "");
 			_LoadingPage.AddColumn(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 148 ), Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1000 ), 50, "");
 
-			List<ModelParameter<Element, ContentDensity>> densityList = new List<ModelParameter<Element, ContentDensity>>();
+			List<LoadRow<Element, ContentDensity>> densityList = new List<LoadRow<Element, ContentDensity>>();
 			
 			StaticCase staticCase = model.StaticCases[currentCase];
 			double minimum = Double.MaxValue, maximum = Double.MinValue;
 			if( staticCase.DefaultContentDensity != null ) {
-				ModelParameter<Element, ContentDensity> defaultDensity = new ModelParameter<Element, ContentDensity>();
+				LoadRow<Element, ContentDensity> defaultDensity = new LoadRow<Element, ContentDensity>();
 				defaultDensity.Name = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1080 );
 				defaultDensity.m_Value = staticCase.DefaultContentDensity;
 				defaultDensity.F1 = defaultDensity.m_Value.Density;
@@ -215,9 +215,9 @@ namespace Obdanix.MetaPiping.Load
 				DensityRowFinder closure = new DensityRowFinder();
 				closure.density = staticCase.GetContentDensity(element);
 				if( closure.density == null ) continue;
-				ModelParameter<Element, ContentDensity> density = densityList.Find(closure.HoldsSameLoad);
+				LoadRow<Element, ContentDensity> density = densityList.Find(closure.HoldsSameLoad);
 				if( density == null ) {
-					density = new ModelParameter<Element, ContentDensity>();
+					density = new LoadRow<Element, ContentDensity>();
 					densityList.Add(density);
 					density.m_Value = closure.density;
 					density.F1 = closure.density.Density;
@@ -232,11 +232,11 @@ namespace Obdanix.MetaPiping.Load
 			}
 			// The list must be sorted before the lowest and highest densities are taken from its
 			// first and last entries.
-			densityList.Sort(delegate(ModelParameter<Element,ContentDensity>before, ModelParameter<Element,ContentDensity>afterwards) { return before.F1.CompareTo(afterwards.F1);});
+			densityList.Sort(delegate(LoadRow<Element,ContentDensity>before, LoadRow<Element,ContentDensity>afterwards) { return before.F1.CompareTo(afterwards.F1);});
 			
 			minimum = densityList[0].F1;
 			maximum = densityList.Last().F1;
-			foreach (ModelParameter<Element, ContentDensity> group in densityList) {
+			foreach (LoadRow<Element, ContentDensity> group in densityList) {
 				if (group.Name != Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1080 ))
 				{
 					group.Name = group.m_Objects[0].Node1.Name + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1052 ) + group.m_Objects.Last().Node2.Name;

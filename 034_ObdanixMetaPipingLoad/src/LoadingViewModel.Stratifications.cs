@@ -19,7 +19,7 @@ namespace Obdanix.MetaPiping.Load
         public void UpdateLoadingPageStratification()
         {
             String header, unit;
-            List<ModelParameter<Element, Stratification>> stratificationItems;
+            List<LoadRow<Element, Stratification>> stratificationItems;
             int numOfStratifications;
 
             // Leaves the page as it is when this check fails, so no grid is cleared.
@@ -37,7 +37,7 @@ namespace Obdanix.MetaPiping.Load
             _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1132) + unit, StateIdentifierWorker.RunInterpreter(1000), 50, "");
             _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1136) + header, StateIdentifierWorker.RunInterpreter(1008), 50, "");
             _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1140) + header, StateIdentifierWorker.RunInterpreter(1016), 50, "");
-            stratificationItems = new List<ModelParameter<Element, Stratification>>();
+            stratificationItems = new List<LoadRow<Element, Stratification>>();
 
             // Elements that share an equal stratification are folded into one grid row, so each
             // row is a group of elements and not a single element.
@@ -48,10 +48,10 @@ namespace Obdanix.MetaPiping.Load
                 finder.stratification = pair.Value;
                 // The first group whose stratification matches this one takes the element;
                 // otherwise a new group is started below.
-                ModelParameter<Element, Stratification> parameter = stratificationItems.Find(finder.HoldsSameLoad);
+                LoadRow<Element, Stratification> parameter = stratificationItems.Find(finder.HoldsSameLoad);
                 if (parameter == null)
                 {
-                    parameter = new ModelParameter<Element, Stratification>();
+                    parameter = new LoadRow<Element, Stratification>();
                     stratificationItems.Add(parameter);
                     parameter.m_Value = finder.stratification;
                     parameter.F1 = model.Units.ConvertFromMKS(UNIT.Angle, finder.stratification.Alpha);
@@ -88,7 +88,7 @@ namespace Obdanix.MetaPiping.Load
             numOfStratifications = stratificationItems.Count;
             for (int count = 0; count < numOfStratifications; count++)
             {
-                ModelParameter<Element, Stratification> item = stratificationItems[count];
+                LoadRow<Element, Stratification> item = stratificationItems[count];
                 // The row name runs from the first element's Node1 to the last element's Node2, in
                 // the order the elements were added; each group has at least one element because
                 // it is only created when an element is added to it.
@@ -194,7 +194,7 @@ namespace Obdanix.MetaPiping.Load
         public void UpdateLoadingPageColdspring()
         {
             String unit;
-            List<ModelParameter<Element, ColdSpring>> coldspringItems;
+            List<LoadRow<Element, ColdSpring>> coldspringItems;
             int numOfColdsprings;
 
             if (!StateIdentifierWorker.DefineInterpreter(540))
@@ -205,7 +205,7 @@ namespace Obdanix.MetaPiping.Load
             _LoadingPage.AddColoredColumn("", StateIdentifierWorker.RunInterpreter(1064), 50);
             _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1068), StateIdentifierWorker.RunInterpreter(992), 50, "");
             _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1176) + unit, StateIdentifierWorker.RunInterpreter(1000), 50, "");
-            coldspringItems = new List<ModelParameter<Element, ColdSpring>>();
+            coldspringItems = new List<LoadRow<Element, ColdSpring>>();
 
             foreach (KeyValuePair<Element, ColdSpring> pair in model.StaticCases[currentCase].ColdSprings)
             {
@@ -214,10 +214,10 @@ namespace Obdanix.MetaPiping.Load
                 finder.coldspring = pair.Value;
                 // Elements with matching cold springs share one row, in the same way as the
                 // stratification grid.
-                ModelParameter<Element, ColdSpring> parameter = coldspringItems.Find(finder.HoldsSameLoad);
+                LoadRow<Element, ColdSpring> parameter = coldspringItems.Find(finder.HoldsSameLoad);
                 if (parameter == null)
                 {
-                    parameter = new ModelParameter<Element, ColdSpring>();
+                    parameter = new LoadRow<Element, ColdSpring>();
                     coldspringItems.Add(parameter);
                     parameter.m_Value = finder.coldspring;
                     parameter.F1 = model.Units.ConvertFromMKS(UNIT.Length, finder.coldspring.LengthChange);
@@ -228,7 +228,7 @@ namespace Obdanix.MetaPiping.Load
             numOfColdsprings = coldspringItems.Count;
             for (int count = 0; count < numOfColdsprings; count++)
             {
-                ModelParameter<Element, ColdSpring> item = coldspringItems[count];
+                LoadRow<Element, ColdSpring> item = coldspringItems[count];
                 item.Name = item.m_Objects[0].Node1.Name + StateIdentifierWorker.RunInterpreter(1052) + item.m_Objects.Last().Node2.Name;
                 // Same even colour spread as the stratification grid; a single group takes 0.
                 double fraction = numOfColdsprings != 1 ? (double)count / (double)(numOfColdsprings - 1) : 0;

@@ -23,13 +23,13 @@ namespace Obdanix.MetaPiping.Load
                 _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1068), StateIdentifierWorker.RunInterpreter(992), 50, "");
                 _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(992), StateIdentifierWorker.RunInterpreter(1048), 100, "");
 
-                List<ModelParameter<Element, Transient>> transParam = new List<ModelParameter<Element, Transient>>();
+                List<LoadRow<Element, Transient>> transParam = new List<LoadRow<Element, Transient>>();
 
                 // The default transient is added first, so it takes colour 0 and shows as the
                 // first row.
                 if (model.ThermalCases[currentCase].DefaultTransient != null)
                 {
-                    var modelParameterTransient = new ModelParameter<Element, Transient>();
+                    var modelParameterTransient = new LoadRow<Element, Transient>();
                     modelParameterTransient.Name = StateIdentifierWorker.RunInterpreter(1080);
 
                     modelParameterTransient.m_Value = model.ThermalCases[currentCase].DefaultTransient;
@@ -46,10 +46,10 @@ namespace Obdanix.MetaPiping.Load
 
                     // Elements are grouped by the transient they carry, using the tag's match
                     // predicate. Elements without a transient are skipped above and get no colour.
-                    ModelParameter<Element, Transient> v = transParam.Find(finder.HoldsSameLoad);
+                    LoadRow<Element, Transient> v = transParam.Find(finder.HoldsSameLoad);
                     if (v == null)
                     {
-                        v = new ModelParameter<Element, Transient>();
+                        v = new LoadRow<Element, Transient>();
                         transParam.Add(v);
                         v.m_Value = finder.trans;
                     }
@@ -62,7 +62,7 @@ namespace Obdanix.MetaPiping.Load
                 // infinite, but the loop below then never runs.
                 mult = 1d / transParam.Count;
 
-                foreach (ModelParameter<Element, Transient> parameter in transParam)
+                foreach (LoadRow<Element, Transient> parameter in transParam)
                 {
                     // The default-transient group holds no elements, so indexing its first element
                     // would throw. Its fixed name is what lets it skip this step. Other groups are
@@ -138,7 +138,7 @@ namespace Obdanix.MetaPiping.Load
             string unit;
             double unitConvert;
 
-            List<ModelParameter<Node, GrossDisc>> cases = new List<ModelParameter<Node, GrossDisc>>();
+            List<LoadRow<Node, GrossDisc>> cases = new List<LoadRow<Node, GrossDisc>>();
 
             if (StateIdentifierWorker.DefineInterpreter(564))
             {
@@ -157,10 +157,10 @@ namespace Obdanix.MetaPiping.Load
                     finder.grossDisc = stressPair.Value;
 
                     // Nodes that share an equal gross disc are merged into one row.
-                    ModelParameter<Node, GrossDisc> currCaseTransient = cases.Find(finder.HoldsSameLoad);
+                    LoadRow<Node, GrossDisc> currCaseTransient = cases.Find(finder.HoldsSameLoad);
                     if (currCaseTransient == null)
                     {
-                        currCaseTransient = new ModelParameter<Node, GrossDisc>();
+                        currCaseTransient = new LoadRow<Node, GrossDisc>();
                         cases.Add(currCaseTransient);
                         currCaseTransient.m_Value = finder.grossDisc;
                     }
@@ -173,7 +173,7 @@ namespace Obdanix.MetaPiping.Load
                 unitConvert = 1d / model.Units.GetUnitMultiplier(
                                                     UNIT.Pressure);
 
-                foreach (ModelParameter<Node, GrossDisc> parameter in cases)
+                foreach (LoadRow<Node, GrossDisc> parameter in cases)
                 {
                     parameter.Name = parameter.m_Objects[0].Name;
 

@@ -89,7 +89,7 @@ namespace Obdanix.MetaPiping.Load
         /// </summary>
         private double m_ForceScale = 1E+50;
         private bool _LocalForce = false;
-        private List<ModelParameter<Element, OperatingCondition>> m_OperGroups = new List<ModelParameter<Element, OperatingCondition>>();
+        private List<LoadRow<Element, OperatingCondition>> m_OperGroups = new List<LoadRow<Element, OperatingCondition>>();
 
         private int m_ColorColumn = 3;
 
