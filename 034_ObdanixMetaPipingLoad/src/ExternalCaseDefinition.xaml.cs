@@ -47,7 +47,7 @@ namespace Obdanix.MetaPiping.Load
         #region On Event Methods
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ChangeConfig(object a, RoutedEventArgs b)
+        private void ChangeConfig(object sender, RoutedEventArgs e)
         {
             // Save shows its own message on failure, so the dialog only closes with a true result
             // after the case has been written.
@@ -58,7 +58,7 @@ namespace Obdanix.MetaPiping.Load
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void InvokeConfig(object a, SelectionChangedEventArgs b)
+        private void InvokeConfig(object sender, SelectionChangedEventArgs e)
         {
             // The study combo only holds ComboBoxItem entries tagged with an int study id, which
             // this cast relies on.
@@ -66,7 +66,7 @@ namespace Obdanix.MetaPiping.Load
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void CreateConfig(object a, SelectionChangedEventArgs b)
+        private void CreateConfig(object sender, SelectionChangedEventArgs e)
         {
             // Clearing the case list in SelectStudyID raises this with no selection, so a null
             // item is skipped.

@@ -111,7 +111,7 @@ namespace Obdanix.MetaPiping.Load
             this.m_View.txtTitle.Text = this._ExternalCase.Title != "" ? this._ExternalCase.Title : this.m_View.txtTitle.Text;
             this.m_View.cbLevel.Text = this._ExternalCase.Level.ToString();
             // Equations are matched on their first character only, the same character Save stores.
-            idx = this._Equations.FindIndex(new Predicate<string>(this.PublishConfig));
+            idx = this._Equations.FindIndex(new Predicate<string>(this.IsCurrentEquation));
             if (idx == -1)
                 this.m_View.cbEquations.Text = this._ExternalCase.Equation.ToString();
             else
@@ -149,9 +149,9 @@ namespace Obdanix.MetaPiping.Load
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool PublishConfig(string a)
+        private bool IsCurrentEquation(string equation)
         {
-            return a[0] == this._ExternalCase.Equation;
+            return equation[0] == this._ExternalCase.Equation;
         }
     }
 }
