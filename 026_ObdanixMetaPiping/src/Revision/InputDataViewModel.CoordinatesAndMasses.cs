@@ -41,7 +41,7 @@ namespace Obdanix.MetaPiping.Revision
         private void ColorElementsBySection()
         {
             drawController.UncolorList();
-            List<Section> config = new List<Section>();
+            List<Section> sections = new List<Section>();
             foreach (Section section in m_Model.Sections)
             {
                 // When m_CurrentModule is 0 only pipe sections are ranked; for Streamline3D every
@@ -50,18 +50,18 @@ namespace Obdanix.MetaPiping.Revision
                 {
                     if (section is PipeSection)
                     {
-                        config.Add(section);
+                        sections.Add(section);
                     }
                 }
                 else if (m_CurrentModule == ObdanixModule.Streamline3D)
                 {
-                    config.Add(section);
+                    sections.Add(section);
                 }
             }
-            config = config.OrderBy(section => section.Name).ToList();
+            sections = sections.OrderBy(section => section.Name).ToList();
             // max is the count of ranked sections, so with an empty list no element reaches the
             // division below.
-            int max = config.Count;
+            int max = sections.Count;
             foreach (Element element in m_Model.Elements)
             {
                 // Only piping and beam elements carry a section here; other element kinds are left
@@ -80,7 +80,7 @@ namespace Obdanix.MetaPiping.Revision
                     {
                         pipeSection = piping.Section;
                     }
-                    int index = config.IndexOf(pipeSection);
+                    int index = sections.IndexOf(pipeSection);
                     // Elements whose section was filtered out above keep no colour rather than a
                     // shifted one.
                     if (index > -1)
@@ -90,7 +90,7 @@ namespace Obdanix.MetaPiping.Revision
                 }
                 else if (element is Beam)
                 {
-                    int index2 = config.IndexOf((element as Beam).Section);
+                    int index2 = sections.IndexOf((element as Beam).Section);
                     if (index2 > -1)
                     {
                         drawController.AddElementToColorList(element, WPFUtils.GetMapColor((double)index2 / (double)max));

@@ -114,29 +114,29 @@ namespace Obdanix.MetaPiping.Revision
                     // colours use IndexOf in the sorted list. Keep the two in step if the filter
                     // or the sort changes, or a row and its elements will show different colours.
                     colorIndex++;
-                    PipeSection piping = (PipeSection)s;
+                    PipeSection pipeSection = (PipeSection)s;
                     // Values are stored in MKS, converted to the display units, then rounded to
                     // m_Counter decimal places.
                     dataGrid.Items.Add(new SectionBased
                     {
                         Brush = new SolidColorBrush(WPFUtils._GetMapColor(colorIndex / (double)max)),
                         Name = s.Name,
-                        Diameter = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.Diameter), m_Counter),
-                        Thickness = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.Thickness), m_Counter),
+                        Diameter = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, pipeSection.Diameter), m_Counter),
+                        Thickness = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, pipeSection.Thickness), m_Counter),
                         LinearMass = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Force, s.LinearMass), m_Counter),
-                        InsideDiameter = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.InsideDiameter), m_Counter),
-                        OperatingDensity = piping.OperatingDensity == -1 ? "" : piping.OperatingDensity.ToString(),
-                        TestDensity = piping.TestDensity == -1 ? "" : piping.TestDensity.ToString(),
-                        InsulationThickness = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.InsulationThickness), m_Counter),
-                        Corrosion = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.Corrosion), m_Counter),
-                        Erosion = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.Erosion), m_Counter),
-                        MillTolerance = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.MillTolerance), m_Counter),
-                        QualityFactor = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Dimensionless, piping.QualityFactor), m_Counter),
-                        OvalizationRatio = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Dimensionless, piping.OvalizationRatio), m_Counter),
-                        LinerThickness = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.LinerThickness), m_Counter),
-                        TopCoatThickness = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.TopCoatThickness), m_Counter),
-                        SpecialThickness = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.SpecialThickness), m_Counter),
-                        BendThickness = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, piping.BendThickness), m_Counter),
+                        InsideDiameter = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, pipeSection.InsideDiameter), m_Counter),
+                        OperatingDensity = pipeSection.OperatingDensity == -1 ? "" : pipeSection.OperatingDensity.ToString(),
+                        TestDensity = pipeSection.TestDensity == -1 ? "" : pipeSection.TestDensity.ToString(),
+                        InsulationThickness = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, pipeSection.InsulationThickness), m_Counter),
+                        Corrosion = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, pipeSection.Corrosion), m_Counter),
+                        Erosion = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, pipeSection.Erosion), m_Counter),
+                        MillTolerance = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, pipeSection.MillTolerance), m_Counter),
+                        QualityFactor = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Dimensionless, pipeSection.QualityFactor), m_Counter),
+                        OvalizationRatio = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Dimensionless, pipeSection.OvalizationRatio), m_Counter),
+                        LinerThickness = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, pipeSection.LinerThickness), m_Counter),
+                        TopCoatThickness = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, pipeSection.TopCoatThickness), m_Counter),
+                        SpecialThickness = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, pipeSection.SpecialThickness), m_Counter),
+                        BendThickness = Math.Round(m_Model.Units.ConvertFromMKS(UNIT.Length, pipeSection.BendThickness), m_Counter),
                         Description = s.Description
                     });
                     // Legend keys are section names. When two sections share a name, only the
