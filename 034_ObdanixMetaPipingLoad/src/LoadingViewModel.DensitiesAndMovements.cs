@@ -70,7 +70,7 @@ namespace Obdanix.MetaPiping.Load
                 "Movement [{0}]", model.Units.GetUnitLabel(UNIT.Length));
 
             // The grid is cleared and its columns are rebuilt on every call, so the length unit
-            // label follows the current unit pair.
+            // label follows the current unit setting.
             _LoadingPage.ClearDataGrid();
 
             _LoadingPage.AddColumn(
@@ -93,7 +93,7 @@ namespace Obdanix.MetaPiping.Load
             _LoadingPage.AddColumn(
                 "Local", "Text", 50, "");
 
-            List<LoadRow<Restraint, RestraintMovement>> viewModelParameters =
+            List<LoadRow<Restraint, RestraintMovement>> rows =
                 new List<LoadRow<Restraint, RestraintMovement>>();
 
             // Restraints with matching movements share one grid row: a row is reused when
@@ -101,21 +101,21 @@ namespace Obdanix.MetaPiping.Load
             // to it.
             foreach (var pair in model.StaticCases[currentCase].RestraintMovements)
             {
-                LoadRow<Restraint, RestraintMovement> viewModelParameter = null;
+                LoadRow<Restraint, RestraintMovement> row = null;
                 Restraint restraint = pair.Key;
                 MovementRowFinder finder = new MovementRowFinder();
                 finder.movement = pair.Value;
-                viewModelParameter = viewModelParameters.Find(finder.HoldsSameLoad);
-                if (viewModelParameter == null)
+                row = rows.Find(finder.HoldsSameLoad);
+                if (row == null)
                 {
-                    viewModelParameter = new LoadRow<Restraint, RestraintMovement>();
-                    viewModelParameter.m_Objects.Add(restraint);
-                    viewModelParameter.Name = restraint.Node.Name;
-                    viewModelParameters.Add(viewModelParameter);
-                    viewModelParameter.m_Value = finder.movement;
+                    row = new LoadRow<Restraint, RestraintMovement>();
+                    row.m_Objects.Add(restraint);
+                    row.Name = restraint.Node.Name;
+                    rows.Add(row);
+                    row.m_Value = finder.movement;
                 }
                 else
-                    viewModelParameter.m_Objects.Add(restraint);
+                    row.m_Objects.Add(restraint);
             }
 
             // Stored translations are divided by the length unit multiplier for display. With a
@@ -128,38 +128,38 @@ namespace Obdanix.MetaPiping.Load
             // Reset before the rows are rebuilt, so the maximum reflects only the current case's
             // movements.
             _MaxMovement = 0;
-            foreach (var viewer in viewModelParameters)
+            foreach (var row in rows)
             {
                 // Rotation length is scaled by 1000 before joining the translation lengths in one
                 // running maximum, so small rotations can still size the grid's largest shown
                 // value.
-                _MaxMovement = Math.Max(_MaxMovement, viewer.m_Value.Rotation.Length * 1000);
+                _MaxMovement = Math.Max(_MaxMovement, row.m_Value.Rotation.Length * 1000);
 
                 // When a row stands for several restraints, the name becomes "first or last", so
                 // only two node names are shown however many share the row.
-                if (viewer.m_Objects.Count > 1)
-                    viewer.Name = viewer.Name + " or " +
-                        viewer.m_Objects.Last().Node.Name;
+                if (row.m_Objects.Count > 1)
+                    row.Name = row.Name + " or " +
+                        row.m_Objects.Last().Node.Name;
 
-                if (viewer.m_Value.Local)
+                if (row.m_Value.Local)
                 {
-                    viewer.Text = "Local";
+                    row.Text = "Local";
 
                 }
                 else
                 {
-                    viewer.Text = "";
+                    row.Text = "";
                 }
 
-                viewer.F1 = viewer.m_Value.Translation.X * translationUnitMultiplier;
-                viewer.F2 = viewer.m_Value.Translation.Y * translationUnitMultiplier;
-                viewer.F3 = viewer.m_Value.Translation.Z * translationUnitMultiplier;
+                row.F1 = row.m_Value.Translation.X * translationUnitMultiplier;
+                row.F2 = row.m_Value.Translation.Y * translationUnitMultiplier;
+                row.F3 = row.m_Value.Translation.Z * translationUnitMultiplier;
 
-                viewer.F4 = viewer.m_Value.Rotation.X * rotationUnitMultiplier;
-                viewer.F5 = viewer.m_Value.Rotation.Y * rotationUnitMultiplier;
-                viewer.F6 = viewer.m_Value.Rotation.Z * rotationUnitMultiplier;
-                _LoadingPage.dataGrid.Items.Add(viewer);
-                _MaxMovement = Math.Max(_MaxMovement, viewer.m_Value.Translation.Length * translationUnitMultiplier);
+                row.F4 = row.m_Value.Rotation.X * rotationUnitMultiplier;
+                row.F5 = row.m_Value.Rotation.Y * rotationUnitMultiplier;
+                row.F6 = row.m_Value.Rotation.Z * rotationUnitMultiplier;
+                _LoadingPage.dataGrid.Items.Add(row);
+                _MaxMovement = Math.Max(_MaxMovement, row.m_Value.Translation.Length * translationUnitMultiplier);
             }
         }
 
@@ -200,21 +200,21 @@ namespace Obdanix.MetaPiping.Load
 
             double resizeFactor = 1000 * _MovementScale;
 
-            foreach (var viewModelParameter in model.StaticCases[currentCase].RestraintMovements)
+            foreach (var pair in model.StaticCases[currentCase].RestraintMovements)
             {
                 Vector3D localZ = new Vector3D();
                 Vector3D localY = new Vector3D();
                 Vector3D localX = new Vector3D();
 
-                var node = viewModelParameter.Key.Node;
+                var node = pair.Key.Node;
 
-                var trans = viewModelParameter.Value.Translation;
+                var trans = pair.Value.Translation;
 
-                var rot = viewModelParameter.Value.Rotation;
+                var rot = pair.Value.Rotation;
 
                 // Local movements are turned into global vectors by the node's local axes before
                 // drawing, so arrows and labels use global directions.
-                if (viewModelParameter.Value.Local)
+                if (pair.Value.Local)
                 {
                     model.GetLocalAxesAtNode(node, out localX, out localY, out localZ);
 

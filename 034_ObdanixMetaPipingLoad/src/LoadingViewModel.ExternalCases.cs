@@ -85,20 +85,20 @@ namespace Obdanix.MetaPiping.Load
                             int index = analysisModel.RestrainedNodes.IndexOf(nodeLink.ExternalNode);
                             if (index > -1)
                             {
-                                LoadRow<Node, NodeLoad> modelParameter = new LoadRow<Node, NodeLoad>();
+                                LoadRow<Node, NodeLoad> row = new LoadRow<Node, NodeLoad>();
                                 // The external node goes first; later code reads element 0 for the
                                 // row name and the arrow origin.
-                                modelParameter.m_Objects.Add(nodeLink.ExternalNode);
+                                row.m_Objects.Add(nodeLink.ExternalNode);
                                 foreach (Node node in nodeLink.NodeList)
                                 {
-                                    modelParameter.m_Objects.Add(node);
+                                    row.m_Objects.Add(node);
                                 }
-                                modelParameter.m_Value = new NodeLoad();
+                                row.m_Value = new NodeLoad();
                                 // Reactions are negated so the grid shows the load the restraint
                                 // receives rather than the reaction on the solution side.
-                                modelParameter.m_Value.Force = new Vector3D(-array[index * 6], -array[index * 6 + 1], -array[index * 6 + 2]);
-                                modelParameter.m_Value.Moment = new Vector3D(-array[index * 6 + 3], -array[index * 6 + 4], -array[index * 6 + 5]);
-                                resultsReaction.Add(modelParameter);
+                                row.m_Value.Force = new Vector3D(-array[index * 6], -array[index * 6 + 1], -array[index * 6 + 2]);
+                                row.m_Value.Moment = new Vector3D(-array[index * 6 + 3], -array[index * 6 + 4], -array[index * 6 + 5]);
+                                resultsReaction.Add(row);
                             }
                         }
                     }
