@@ -39,36 +39,36 @@ namespace Obdanix.MetaPiping.Pages
         /// </summary>
         public void InitializeCombobox()
         {
-            List<string> listment;
+            List<string> solverNames;
 
             if (m_ProjectViewModel != null)
             {
-                listment = m_ProjectViewModel.GetSolvers();
+                solverNames = m_ProjectViewModel.GetSolvers();
             }
             else
             {
-                listment = new List<string>();
+                solverNames = new List<string>();
 
                 if (m_ObdanixApplication is IObdanixPluginRegistry registry)
                 {
-                    var candidate = registry.EnumPluginSupportingInterface<IObdanixSolver>();
+                    var solvers = registry.EnumPluginSupportingInterface<IObdanixSolver>();
 
-                    foreach (IObdanixSolver pluginMetaPipingSolver in candidate)
+                    foreach (IObdanixSolver pluginMetaPipingSolver in solvers)
                     {
                         switch (m_ModuleFilter)
                         {
                             case ObdanixModuleFilter.AllModules:
-                                listment.Add(pluginMetaPipingSolver.GetSolverName());
+                                solverNames.Add(pluginMetaPipingSolver.GetSolverName());
                                 break;
 
                             case ObdanixModuleFilter.MekometerModule:
                                 if (pluginMetaPipingSolver.IsCompatible(ObdanixModule.MekometerModule))
-                                    listment.Add(pluginMetaPipingSolver.GetSolverName());
+                                    solverNames.Add(pluginMetaPipingSolver.GetSolverName());
                                 break;
 
                             case ObdanixModuleFilter.SpecialCasesModule:
                                 if (pluginMetaPipingSolver.IsCompatible(ObdanixModule.SpecialCasesModule))
-                                    listment.Add(pluginMetaPipingSolver.GetSolverName());
+                                    solverNames.Add(pluginMetaPipingSolver.GetSolverName());
                                 break;
                         }
                     }
@@ -76,13 +76,13 @@ namespace Obdanix.MetaPiping.Pages
 
                 // The placeholder is added only when there is a real choice, so a single plug-in
                 // solver is listed alone.
-                if (listment.Count > 1)
-                    listment.Insert(0, "< NO SOLVER SELECTED >");
+                if (solverNames.Count > 1)
+                    solverNames.Insert(0, "< NO SOLVER SELECTED >");
             }
 
             // Zero or one entry, from either source, disables the box and shows the installation
             // warning.
-            if (listment.Count <= 1)
+            if (solverNames.Count <= 1)
             {
                 Desc.Text = "Please, verify your installation, there are no Meta-Piping solvers available";
                 ComboBox.IsEnabled = false;
@@ -100,7 +100,7 @@ namespace Obdanix.MetaPiping.Pages
 
             ComboBox.Items.Clear();
 
-            foreach (var item in listment)
+            foreach (var item in solverNames)
             {
                 ComboBox.Items.Add(new ComboBoxItem { Content = item });
             }
@@ -113,7 +113,7 @@ namespace Obdanix.MetaPiping.Pages
 
             // A current solver name missing from the list falls back to index 0, which is the
             // placeholder whenever one was inserted.
-            var rank = listment.IndexOf(currentSolverName);
+            var rank = solverNames.IndexOf(currentSolverName);
 
             if (ComboBox.Items.Count > 0)
                 ComboBox.SelectedIndex = rank != -1 ? rank : 0;

@@ -21,7 +21,7 @@ namespace Obdanix.MetaPiping.Pages
         /// Passed unchanged to the selection window; no value is assigned in the code shown, so it
         /// stays null unless set elsewhere.
         /// </summary>
-        IObdanixApplication? dispatcher;
+        IObdanixApplication? application;
 
         /// <summary>
         /// While empty, pressing the button only clears the text box and never opens the selection
@@ -36,7 +36,7 @@ namespace Obdanix.MetaPiping.Pages
         public Graph_Studies_Selector_Page(IObdanixApplication aApplication, string aDirectory)
         {
             InitializeComponent();
-            dispatcher = aApplication;
+            application = aApplication;
             directory = aDirectory ?? "";
         }
 
@@ -54,7 +54,7 @@ namespace Obdanix.MetaPiping.Pages
         /// <param name="e">Routed event args</param>
         private void StartCandidate(object sender, RoutedEventArgs e)
         {
-            SelectStudiesWindow? candidate = null;
+            SelectStudiesWindow? window = null;
 
             Nullable<bool> result = false;
             List<string>? selectedStudyDirectories = null;
@@ -63,15 +63,15 @@ namespace Obdanix.MetaPiping.Pages
             if (directory != "")
             {
                 // Make the window modal
-                candidate = new SelectStudiesWindow(dispatcher, filter, selectionType, directory, names, ids);
-                result = candidate.ShowDialog();
+                window = new SelectStudiesWindow(application, filter, selectionType, directory, names, ids);
+                result = window.ShowDialog();
 
 
                 // Process data if done successfully
                 if (result == true)
                 {
-                    selectedStudyDirectories = candidate.GetSelectedStudyDirectories();
-                    selectedIDs = candidate.GetSelectedStudyIDs();
+                    selectedStudyDirectories = window.GetSelectedStudyDirectories();
+                    selectedIDs = window.GetSelectedStudyIDs();
                 }
                 else 
                 {

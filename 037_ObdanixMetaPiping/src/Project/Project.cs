@@ -71,7 +71,7 @@ namespace Obdanix.MetaPiping.Project
         {
             m_Application = application;
 
-            var q = (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixProjectRibbonPlugable>();
+            var ribbonPlugins = (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixProjectRibbonPlugable>();
 
             if (m_WorkflowPage == null)
                 m_WorkflowPage = new ProjectWorkflowPage();
@@ -79,9 +79,9 @@ namespace Obdanix.MetaPiping.Project
             _ViewModel = new ProjectViewModel(m_Application);
 
             m_WorkflowPage.InitializeComponents(m_Application, _ViewModel);
-            foreach (IObdanixProjectRibbonPlugable fScriptFile in q)
+            foreach (IObdanixProjectRibbonPlugable plugin in ribbonPlugins)
             {
-                fScriptFile.SetProjectWorkflowPage(m_WorkflowPage);
+                plugin.SetProjectWorkflowPage(m_WorkflowPage);
             }
         }
         /// <summary>
@@ -281,9 +281,9 @@ namespace Obdanix.MetaPiping.Project
                 // Groups a plugin creates are appended to the tab. Every plugin, including the one
                 // that created the group, is then offered that group as well. A null list means
                 // the plugin adds no groups.
-                foreach (IObdanixProjectRibbonPlugable fScriptFile in (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixProjectRibbonPlugable>() as IEnumerable<IObdanixProjectRibbonPlugable>)
+                foreach (IObdanixProjectRibbonPlugable plugin in (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixProjectRibbonPlugable>() as IEnumerable<IObdanixProjectRibbonPlugable>)
                 {
-                    List<RibbonGroup> fRibbonGroup = fScriptFile.CreateRibbonGroups();
+                    List<RibbonGroup> fRibbonGroup = plugin.CreateRibbonGroups();
 
                     if (fRibbonGroup != null)
                     {
