@@ -19,40 +19,40 @@ namespace Obdanix.MetaPiping.Load
     public partial class LoadingViewModel
     {
         /// <summary>
-        /// Returns the load shared by every node in alist, or null if any two differ beyond
-        /// IsEquivalent. A node with no load takes aForce when given, else the result is null.
-        /// Assumes alist has at least one item. line is set only when all nodes hold the same
+        /// Returns the load shared by every node in objects, or null if any two differ beyond
+        /// IsEquivalent. A node with no load takes aDefault when given, else the result is null.
+        /// Assumes objects has at least one item. line is set only when all nodes hold the same
         /// instance and no other node in cases holds it.
         /// </summary>
-        static U FindSharedLoad<T, U>(List<T> alist, Dictionary<T, U> cases, out int line, U aForce = null)
+        static U FindSharedLoad<T, U>(List<T> objects, Dictionary<T, U> cases, out int line, U aDefault = null)
                                 where T : PSObject
                                 where U : PSObject, IEquivalent
         {
             U value;
             line = -1;
             bool hasId = true;
-            cases.TryGetValue(alist[0], out value);
+            cases.TryGetValue(objects[0], out value);
             if (value is null)
             {
-                if (aForce == null) return null;
-                value = aForce;
+                if (aDefault == null) return null;
+                value = aDefault;
             }
-            for (int i = 1; i < alist.Count; i++)
+            for (int i = 1; i < objects.Count; i++)
             {
-                U force;
-                cases.TryGetValue(alist[i], out force);
-                if (force is null)
+                U load;
+                cases.TryGetValue(objects[i], out load);
+                if (load is null)
                 {
-                    if (aForce == null) 
+                    if (aDefault == null) 
                         return null;
                     else
-                        force = aForce;
+                        load = aDefault;
                 }
                 // Reference inequality alone is allowed if the loads are equivalent, but then the
                 // selection no longer maps to one stored instance, so hasId is cleared.
-                if (force != value)
+                if (load != value)
                 {
-                    if (!force.IsEquivalent(value))
+                    if (!load.IsEquivalent(value))
                         return null;
                     else
                         hasId = false;
@@ -61,7 +61,7 @@ namespace Obdanix.MetaPiping.Load
             // Counting instances across all of cases makes line stay -1 when the same load also
             // sits on nodes outside the selection, so a new load does not take over a line shared
             // with them.
-            if (hasId && value != aForce && cases.Values.Count(v => v == value) == alist.Count)
+            if (hasId && value != aDefault && cases.Values.Count(v => v == value) == objects.Count)
                 line = value.Line;
             return value;
         }
