@@ -4,7 +4,7 @@ namespace Obdanix.MetaPiping.Core
 {
     /// <summary>
     /// The keys of a model file (.pmf) that Model.LoadFromFile reads: each is the key that
-    /// Model.SaveToFile (InitPage) or the object that writes the entry uses, so a file reads back
+    /// Model.SaveToFile (GetPageInfo) or the object that writes the entry uses, so a file reads back
     /// what was written. The page keys are the model's hidden strings; the object keys are those
     /// of Element, Material, Restraint, Link, Tee, LoadCase and Section. PageResidualMomentNotCombined
     /// is only read (files of older versions); nothing here writes it.

@@ -16,7 +16,7 @@ namespace Obdanix.MetaPiping.Core
     public partial class Model
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void RemovePage(Anchor anchor, bool withNode = false)
+        private void WriteAnchor(Anchor anchor, bool withNode = false)
         {
             FreCard card = null;
 
@@ -45,9 +45,9 @@ namespace Obdanix.MetaPiping.Core
                 card.AddField(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), anchor.Node.Name, -1, -1);
             }
 
-            // The category comes from DestroyPage. The values '2' and '3' are both written as '1',
+            // The category comes from GetCoordinateSystemCode. The values '2' and '3' are both written as '1',
             // so only the other values pass through unchanged.
-            cat = DestroyPage(anchor);
+            cat = GetCoordinateSystemCode(anchor);
 
             if (cat == '2' || cat == '3')
                 cat = '1';
@@ -116,7 +116,7 @@ namespace Obdanix.MetaPiping.Core
             // Node data is written into the card only when the caller asks for it.
             if (withNode)
             {
-                CollectPage(card, anchor.Node);
+                WriteJoint(card, anchor.Node);
             }
 
             // A null label is written as an empty string, the same as an empty label.
@@ -137,12 +137,12 @@ namespace Obdanix.MetaPiping.Core
 
                 // The movement's previous Line is passed along with the node name, so the card for
                 // this case is matched the same way as the anchor card.
-                card = InvokePage(movement.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1972), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), anchor.Node.Name, true);
+                card = GetCardAt(movement.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1972), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), anchor.Node.Name, true);
                 card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2300), staticCase.Number, false);
                 // A local movement is flagged 'L'; every other movement is written as '0'.
                 card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2332), movement.Local ? 'L' : '0', false);
-                ComputePage(card, 'D', movement.Translation, _ResolverQueue, true);
-                ComputePage(card, 'R', movement.Rotation, listenerQueue, true);
+                WriteVector(card, 'D', movement.Translation, _ResolverQueue, true);
+                WriteVector(card, 'R', movement.Rotation, listenerQueue, true);
                 card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2600), consumerQueue, false);
                 // The same rule as the anchor card applies: Line is taken before the add, so it
                 // holds this card's index.

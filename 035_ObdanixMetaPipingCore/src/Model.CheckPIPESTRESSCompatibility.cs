@@ -18,14 +18,14 @@ public partial class Model {
 		// Checks calculation code edition
 		if (this.CalculationCode.Code == 'E' && this.CalculationCode.Edition > 1) {
 			// Warnings with no single card pass -1 instead of a card line.
-			VisitPage(G.CalculationCode + D.calculationCodeEIsOnlyAvailableForEdition1, 'w', -1);
+			AddMessage(G.CalculationCode + D.calculationCodeEIsOnlyAvailableForEdition1, 'w', -1);
 		}
 
 		foreach (Node node in Nodes) {
 			// Only nodes attached to at least one element are checked; the name limit is 4
 			// characters.
 			if (node.Elements.Count != 0 && node.Name.Length > 4) {
-				VisitPage(G.ParameterTitle + node.Name + D.nodeExceedsMaximumLength, 'w', -1);
+				AddMessage(G.ParameterTitle + node.Name + D.nodeExceedsMaximumLength, 'w', -1);
 			}
 		}
 
@@ -33,7 +33,7 @@ public partial class Model {
 		foreach (Restraint restraint in Restraints.Where(ManagerQueueException.cs.WriteConfig)) {
 			foreach (StaticCase staticCase in StaticCases) {
 				if (staticCase.RestraintMovements != null && staticCase.RestraintMovements.ContainsKey(restraint)) {
-					VisitPage(G.RestraintMovement + restraint.Node.Name, 'w', -1);
+					AddMessage(G.RestraintMovement + restraint.Node.Name, 'w', -1);
 					// Only one warning per restraint, however many static cases move it.
 					break;
 				}
@@ -49,19 +49,19 @@ public partial class Model {
 				// restraint.
 				if (nonLinearRestraint.Stiffness != 0) {
 					if (nonLinearRestraint.Gapm != 0.0 && nonLinearRestraint.K2m != nonLinearRestraint.K1m && nonLinearRestraint.FLm != 0.0) {
-						VisitPage(G.Restraint + nonLinearRestraint.Node.Name + D.hasPositiveDirectionStiffnessAndPositiveDirectionGap, 'w', Cards[nonLinearRestraint.Line].BaseLine);
+						AddMessage(G.Restraint + nonLinearRestraint.Node.Name + D.hasPositiveDirectionStiffnessAndPositiveDirectionGap, 'w', Cards[nonLinearRestraint.Line].BaseLine);
 						continue;
 					}
 					if (nonLinearRestraint.Gapp != 0.0 && nonLinearRestraint.K2p != nonLinearRestraint.K1p && nonLinearRestraint.FLp != 0.0) {
-						VisitPage(G.Restraint + nonLinearRestraint.Node.Name + D.hasPositiveDirectionStiffnessAndPositiveDirectionGap, 'w', Cards[nonLinearRestraint.Line].BaseLine);
+						AddMessage(G.Restraint + nonLinearRestraint.Node.Name + D.hasPositiveDirectionStiffnessAndPositiveDirectionGap, 'w', Cards[nonLinearRestraint.Line].BaseLine);
 					}
 				} else {
 					if (nonLinearRestraint.K2m != 0.0 && nonLinearRestraint.K2m != nonLinearRestraint.K1m && nonLinearRestraint.FLm != 0.0) {
-						VisitPage(G.Restraint + nonLinearRestraint.Node.Name + D.hasDifferentPositiveDirectionAndNegativeDirectionLiftOffForces, 'w', Cards[nonLinearRestraint.Line].BaseLine);
+						AddMessage(G.Restraint + nonLinearRestraint.Node.Name + D.hasDifferentPositiveDirectionAndNegativeDirectionLiftOffForces, 'w', Cards[nonLinearRestraint.Line].BaseLine);
 						continue;
 					}
 					if (nonLinearRestraint.K2p != 0.0 && nonLinearRestraint.K2p != nonLinearRestraint.K1p && nonLinearRestraint.FLp != 0.0) {
-						VisitPage(G.Restraint + nonLinearRestraint.Node.Name + D.hasDifferentPositiveDirectionAndNegativeDirectionLiftOffForces, 'w', Cards[nonLinearRestraint.Line].BaseLine);
+						AddMessage(G.Restraint + nonLinearRestraint.Node.Name + D.hasDifferentPositiveDirectionAndNegativeDirectionLiftOffForces, 'w', Cards[nonLinearRestraint.Line].BaseLine);
 					}
 				}
 			}
@@ -74,25 +74,25 @@ public partial class Model {
 				// checked.
 				if (beam.Joint1.Kx != ANCH_TSTIFF || beam.Joint1.Ky != ANCH_TSTIFF || beam.Joint1.Kz != ANCH_TSTIFF ||
 					beam.Joint1.Krx != 0.0 || beam.Joint1.Kry != 0.0 || beam.Joint1.Krz != 0.0) {
-					VisitPage(G.MassUpdate + beam.Node1.Name + D.isNotOnANode, 'w', Cards[beam.Line].BaseLine);
+					AddMessage(G.MassUpdate + beam.Node1.Name + D.isNotOnANode, 'w', Cards[beam.Line].BaseLine);
 				}
 			}
 			if (beam.Joint2 != null) {
 				if (beam.Joint2.Kx != ANCH_TSTIFF || beam.Joint2.Ky != ANCH_TSTIFF || beam.Joint2.Kz != ANCH_TSTIFF ||
 					beam.Joint2.Krx != 0.0 || beam.Joint2.Kry != 0.0 || beam.Joint2.Krz != 0.0) {
-					VisitPage(G.MassUpdate + beam.Node2.Name + D.isNotOnAnAnchor, 'w', Cards[beam.Line].BaseLine);
+					AddMessage(G.MassUpdate + beam.Node2.Name + D.isNotOnAnAnchor, 'w', Cards[beam.Line].BaseLine);
 				}
 			}
 		}
 
 		// Checks Modal Analysis
 		if (ModalAnalysis && !ColdModulus && ModalRefCase == null) {
-			VisitPage(G.ModalAnalysis + D.hasNoModalRefCase, 'w', Cards[2].BaseLine);
+			AddMessage(G.ModalAnalysis + D.hasNoModalRefCase, 'w', Cards[2].BaseLine);
 		}
 
 		// Checks masses for modal frequency calculation
 		if (ModalAnalysis && ConsistentMasses) {
-			VisitPage(G.Calculation + D.modalFrequencyCalculationIsNotAvailableForConsistentMasses, 'w', -1);
+			AddMessage(G.Calculation + D.modalFrequencyCalculationIsNotAvailableForConsistentMasses, 'w', -1);
 		}
 
 		// Checks Static cases
@@ -100,47 +100,47 @@ public partial class Model {
 			// The card line is looked up once and reused by every warning for this case.
 			int line = Cards[staticCase.Line].BaseLine;
 			if (!ColdModulus && staticCase.ColdModulus && staticCase.Equation != '7') {
-				VisitPage(G.StaticLoad + staticCase.Number + D.coldModulusV3OnlyAvailableOnSustainedStaticLoads, 'w', line);
+				AddMessage(G.StaticLoad + staticCase.Number + D.coldModulusV3OnlyAvailableOnSustainedStaticLoads, 'w', line);
 			}
 			// Checks v3 conditions on automatic case categorization
 			if (staticCase.Weight != WeightOption.Dry) {
 				// These checks apply to cases with any weight option other than Dry. Pressure
 				// elongation is allowed only together with the Test weight.
 				if (staticCase.PressureElongation && staticCase.Weight != WeightOption.Test) {
-					VisitPage(G.StaticLoad + staticCase.Number + D.pressureCannotCoexistWithWeightCaseNotTest, 'w', line);
+					AddMessage(G.StaticLoad + staticCase.Number + D.pressureCannotCoexistWithWeightCaseNotTest, 'w', line);
 
 				}
 				if (staticCase.IsSecondary) {
-					VisitPage(G.StaticLoad + staticCase.Number + D.secondaryCaseCannotCoexistWithOtherStaticCategory, 'w', line);
+					AddMessage(G.StaticLoad + staticCase.Number + D.secondaryCaseCannotCoexistWithOtherStaticCategory, 'w', line);
 				}
 				if (staticCase.IsDynamic) {
-					VisitPage(G.StaticLoad + staticCase.Number + D.dynamicCaseCannotCoexistWithOtherStaticCategory, 'w', line);
+					AddMessage(G.StaticLoad + staticCase.Number + D.dynamicCaseCannotCoexistWithOtherStaticCategory, 'w', line);
 				}
 				if (staticCase.DisableHangers) {
-					VisitPage(G.StaticLoad + staticCase.Number + D.disableHangersInactiveCaseCannotCoexistWithOtherStaticCategory, 'w', line);
+					AddMessage(G.StaticLoad + staticCase.Number + D.disableHangersInactiveCaseCannotCoexistWithOtherStaticCategory, 'w', line);
 				}
 			} else {
 				if (staticCase.IsDynamic) {
 					if (staticCase.PressureElongation) {
-						VisitPage(G.StaticLoad + staticCase.Number + D.pressuredDynamicCaseCannotCoexistWithOtherStaticCategory, 'w', line);
+						AddMessage(G.StaticLoad + staticCase.Number + D.pressuredDynamicCaseCannotCoexistWithOtherStaticCategory, 'w', line);
 					}
 					if (staticCase.DisableHangers) {
-						VisitPage(G.StaticLoad + staticCase.Number + D.disableHangersInactiveCaseCannotCoexistWithOtherStaticCategory, 'w', line);
+						AddMessage(G.StaticLoad + staticCase.Number + D.disableHangersInactiveCaseCannotCoexistWithOtherStaticCategory, 'w', line);
 					}
 				} else if (staticCase.DisableHangers && staticCase.PressureElongation) {
-					VisitPage(G.StaticLoad + staticCase.Number + D.pressuredDisableHangersInactiveCaseCannotCoexistWithOtherStaticCategory, 'w', line);
+					AddMessage(G.StaticLoad + staticCase.Number + D.pressuredDisableHangersInactiveCaseCannotCoexistWithOtherStaticCategory, 'w', line);
 				}
 			}
 			// Checks missing operating conditions
 			if (staticCase.RefCase != null && staticCase.RefCase.OperatingConditions == null) {
-				VisitPage(G.StaticLoad + staticCase.Number + D.hasNoRefCaseOperatingConditions, 'w', line);
+				AddMessage(G.StaticLoad + staticCase.Number + D.hasNoRefCaseOperatingConditions, 'w', line);
 			}
 			if (!ColdModulus) {
 				if (staticCase.RefCase == null && staticCase.OperatingConditions == null) {
-					VisitPage(G.StaticLoad + staticCase.Number + D.hasNoOperatingConditions, 'w', line);
+					AddMessage(G.StaticLoad + staticCase.Number + D.hasNoOperatingConditions, 'w', line);
 				}
 				if (staticCase.RefCase != null && staticCase.RefCase.OperatingConditions == null) {
-					VisitPage(G.StaticLoad + staticCase.Number + G.cannotBeUsedForHotModulusCalculation, 'w', line);
+					AddMessage(G.StaticLoad + staticCase.Number + G.cannotBeUsedForHotModulusCalculation, 'w', line);
 				}
 			}
 			// Checks if model has temperature but operating cases are null
@@ -163,7 +163,7 @@ public partial class Model {
 						}
 					}
 					if (onlyDefaultOperatingConditions) {
-						VisitPage(G.StaticLoad + staticCase.Number + D.hasNoTemperaturesAssigned, 'w', line); 
+						AddMessage(G.StaticLoad + staticCase.Number + D.hasNoTemperaturesAssigned, 'w', line); 
 					}
 				} else {
 					// With a reference case, temperatures are checked only when ColdModulus is
@@ -180,7 +180,7 @@ public partial class Model {
 							}
 						}
 						if (onlyDefaultOperatingConditions) {
-							VisitPage(G.StaticLoad + staticCase.Number + D.hasNoRefCaseTemperaturesAssigned, 'w', line);
+							AddMessage(G.StaticLoad + staticCase.Number + D.hasNoRefCaseTemperaturesAssigned, 'w', line);
 						}
 					}
 				}
@@ -190,43 +190,43 @@ public partial class Model {
 		foreach (StaticCase staticCase in StaticCases) {
 			// Numbers up to and including 900 are accepted; 901 and above warn.
 			if (staticCase.Number > 900) {
-				VisitPage(G.StaticLoad + staticCase.Number + H45.caseYShouldNotBeUsedByTheUser, 'w', Cards[staticCase.Line].BaseLine);
+				AddMessage(G.StaticLoad + staticCase.Number + H45.caseYShouldNotBeUsedByTheUser, 'w', Cards[staticCase.Line].BaseLine);
 			}
 		}
 
 		foreach (THFCase thfCase in THFCases) {
 			if (thfCase.Number > 900) {
-				VisitPage(G.THFLoad + thfCase.Number + H45.caseYShouldNotBeUsedByTheUser, 'w', Cards[thfCase.Line].BaseLine);
+				AddMessage(G.THFLoad + thfCase.Number + H45.caseYShouldNotBeUsedByTheUser, 'w', Cards[thfCase.Line].BaseLine);
 			}
 		}
 
 		foreach (RPrimCase rPrimCase in RPrimCases) {
 			if (rPrimCase.Number > 900) {
-				VisitPage(G.RPrimCase + rPrimCase.Number + H45.caseYShouldNotBeUsedByTheUser, 'w', Cards[rPrimCase.Line].BaseLine);
+				AddMessage(G.RPrimCase + rPrimCase.Number + H45.caseYShouldNotBeUsedByTheUser, 'w', Cards[rPrimCase.Line].BaseLine);
 			}
 		}
 
 		foreach (RSecCase rSecCase in RSecCases) {
 			if (rSecCase.Number > 900) {
-				VisitPage(G.RSecCase + rSecCase.Number + H45.caseYShouldNotBeUsedByTheUser, 'w', Cards[rSecCase.Line].BaseLine);
+				AddMessage(G.RSecCase + rSecCase.Number + H45.caseYShouldNotBeUsedByTheUser, 'w', Cards[rSecCase.Line].BaseLine);
 			}
 		}
 
 		foreach (CombiCase combiCase in CombiCases) {
 			if (combiCase.Number > 900) {
-				VisitPage(G.CombinationCase + combiCase.Number + H45.caseYShouldNotBeUsedByTheUser, 'w', Cards[combiCase.Line].BaseLine);
+				AddMessage(G.CombinationCase + combiCase.Number + H45.caseYShouldNotBeUsedByTheUser, 'w', Cards[combiCase.Line].BaseLine);
 			}
 		}
 
 		foreach (StressCase stressCase in StressCases) {
 			if (stressCase.Number > 900) {
-				VisitPage(G.StressCase + stressCase.Number + H45.caseYShouldNotBeUsedByTheUser, 'w', Cards[stressCase.Line].BaseLine);
+				AddMessage(G.StressCase + stressCase.Number + H45.caseYShouldNotBeUsedByTheUser, 'w', Cards[stressCase.Line].BaseLine);
 			}
 		}
 
 		foreach (ThermalCase thermalCase in ThermalCases) {
 			if (thermalCase.Number > 900) {
-				VisitPage(G.ThermalCase + thermalCase.Number + H45.caseYShouldNotBeUsedByTheUser, 'w', Cards[thermalCase.Line].BaseLine);
+				AddMessage(G.ThermalCase + thermalCase.Number + H45.caseYShouldNotBeUsedByTheUser, 'w', Cards[thermalCase.Line].BaseLine);
 			}
 		}
 
@@ -264,7 +264,7 @@ public partial class Model {
 				}
 			}
 			if (elementTemperature != temperature) {
-				VisitPage(G.MaterialTemperature + element.Node1.Name + ":" + element.Node2.Name, 'w', Cards[element.Line].BaseLine);
+				AddMessage(G.MaterialTemperature + element.Node1.Name + ":" + element.Node2.Name, 'w', Cards[element.Line].BaseLine);
 			}
 		}
 
@@ -278,7 +278,7 @@ public partial class Model {
 				}
 				// Any difference warns, even an exact-looking value that differs only slightly.
 				if (pipeSection.BendThickness != pipeSection.Thickness) {
-					VisitPage(G.BendThicknessDiffersFromThickness, 'w', Cards[pipeSection.Line].BaseLine);
+					AddMessage(G.BendThicknessDiffersFromThickness, 'w', Cards[pipeSection.Line].BaseLine);
 				}
 				// Sections with a nonzero special thickness do not get the valve/bend thickness
 				// warning. Otherwise it is issued only when some Piping element uses the section.
@@ -286,7 +286,7 @@ public partial class Model {
 					continue;
 				}
 				if (Elements.Any(x => x is Piping piping && piping.Section == pipeSection)) {
-					VisitPage(G.ValveBendThicknessIsAtLeast10, 'w', Cards[pipeSection.Line].BaseLine);
+					AddMessage(G.ValveBendThicknessIsAtLeast10, 'w', Cards[pipeSection.Line].BaseLine);
 				}
 			}
 
@@ -308,20 +308,20 @@ public partial class Model {
 				if (!processedSections.TryGetValue(piping.Section, out previousGlueParameter)) {
 					processedSections[piping.Section] = glueParameter;
 				} else if (previousGlueParameter != -1 && previousGlueParameter != glueParameter) {
-					VisitPage(G.GlueDifference, 'w', Cards[piping.Section.Line].BaseLine);
+					AddMessage(G.GlueDifference, 'w', Cards[piping.Section.Line].BaseLine);
 					processedSections[piping.Section] = -1;
 				}
 			}
 
 			// The exact-type test means a subclass of RegularMaterial also warns.
 			if (Materials.Any(m => m.GetType() != typeof(RegularMaterial))) {
-				VisitPage(G.MaterialIsNotAvailable, 'w', -1);
+				AddMessage(G.MaterialIsNotAvailable, 'w', -1);
 			}
 			return;
 		}
 
 		if (Elements.Any(x => x is Beam)) {
-			VisitPage(G.ElementIsNotAvailableForCalculationCode, 'w', -1);
+			AddMessage(G.ElementIsNotAvailableForCalculationCode, 'w', -1);
 		}
 
 		foreach (Material material in Materials) {
@@ -336,13 +336,13 @@ public partial class Model {
 			if (!Compare.Equal(hdpeMaterial.EX, 0.00018, 0.000000001) &&
 				!Compare.Equal(hdpeMaterial.EX, 0.000162, 0.000000001) &&
 				!Compare.Equal(hdpeMaterial.EX, 0.000144, 0.000000001)) {
-				VisitPage(G.MaterialEDFIncorrectEX + materialName, 'w', materialLine);
+				AddMessage(G.MaterialEDFIncorrectEX + materialName, 'w', materialLine);
 			}
 			if (material.Poisson != 0.45) {
-				VisitPage(G.MaterialEDFIncorrectPoison + materialName, 'w', materialLine);
+				AddMessage(G.MaterialEDFIncorrectPoison + materialName, 'w', materialLine);
 			}
 			if (material.RefTemperature != 15 && material.RefTemperature != 20 && material.RefTemperature != 25) {
-				VisitPage(G.MaterialEDFIncorrectReferenceTemperature + materialName, 'w', materialLine);
+				AddMessage(G.MaterialEDFIncorrectReferenceTemperature + materialName, 'w', materialLine);
 			}
 			// Spec checks apply only to code P. Edition 3 rejects EDF2 and edition 4 rejects EDF1;
 			// other editions are not checked.
@@ -351,11 +351,11 @@ public partial class Model {
 			}
 			if (this.CalculationCode.Edition == 3) {
 				if (hdpeMaterial.Spec == HDPESpec.EDF2) {
-					VisitPage(G.MaterialEDFIncorrectSpec + materialName, 'w', materialLine);
+					AddMessage(G.MaterialEDFIncorrectSpec + materialName, 'w', materialLine);
 				}
 			} else if (this.CalculationCode.Edition == 4) {
 				if (hdpeMaterial.Spec == HDPESpec.EDF1) {
-					VisitPage(G.MaterialEDFIncorrectSpec + materialName, 'w', materialLine);
+					AddMessage(G.MaterialEDFIncorrectSpec + materialName, 'w', materialLine);
 				}
 			}
 		}

@@ -12,7 +12,7 @@ namespace Obdanix.MetaPiping.Core
     /// matching field value; with no match it returns a new unplaced card.
     /// </summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private FreCard PrintPage(int start, string name, string field, string value, bool clone = false)
+    private FreCard FindCardFrom(int start, string name, string field, string value, bool clone = false)
     {
       // A start of -1 or past the end skips the search, so the caller always gets a new card
       // holding only the name and the key field.
@@ -25,7 +25,7 @@ namespace Obdanix.MetaPiping.Core
             return clone ? card.DeepClone() : card;
         }
       }
-      // BaseLine -1 marks the card as new; ConnectPage relies on this to write every field.
+      // BaseLine -1 marks the card as new; SetCardNumberAndCode relies on this to write every field.
       FreCard freCard = new FreCard(name, -1, -1);
       if (field != null)
         freCard.AddField(field, value, -1, -1);
@@ -33,7 +33,7 @@ namespace Obdanix.MetaPiping.Core
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private bool CallPage(int index, string name, string field, string value)
+    private bool IsCardAt(int index, string name, string field, string value)
     {
       if (index == -1 || index >= Cards.Count)
         return false;
@@ -45,9 +45,9 @@ namespace Obdanix.MetaPiping.Core
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private FreCard InvokePage(int index, string name, string field, string value, bool clone = false)
+    private FreCard GetCardAt(int index, string name, string field, string value, bool clone = false)
     {
-      if (CallPage(index, name, field, value))
+      if (IsCardAt(index, name, field, value))
         return clone ? Cards[index].DeepClone() : Cards[index];
       FreCard freCard = new FreCard(name, -1, -1);
       if (field != null)
@@ -56,7 +56,7 @@ namespace Obdanix.MetaPiping.Core
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private FreCard MovePage(
+    private FreCard FindCardBackward(
       int start,
       int stop,
       string name,
@@ -79,7 +79,7 @@ namespace Obdanix.MetaPiping.Core
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void ConnectPage(FreCard card, int number, char code, bool checkNumber = true)
+    private void SetCardNumberAndCode(FreCard card, int number, char code, bool checkNumber = true)
     {
       // A new card gets both fields written; an existing card only gets the fields whose values
       // differ, keeping its other content as read.
@@ -91,7 +91,7 @@ namespace Obdanix.MetaPiping.Core
       }
       int currentNumber;
       char currentCode;
-      FindPage(card, out currentNumber, out currentCode);
+      GetCardNumberAndCode(card, out currentNumber, out currentCode);
       // With checkNumber false the number field is left as found, even when it differs.
       if (checkNumber && currentNumber != number)
         card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2736), number, true);
@@ -100,16 +100,16 @@ namespace Obdanix.MetaPiping.Core
     }
 
     /// <summary>
-    /// Reads the number (key 2736) and code (key 3412) fields of a card, as ConnectPage writes them.
+    /// Reads the number (key 2736) and code (key 3412) fields of a card, as SetCardNumberAndCode writes them.
     /// </summary>
-    private void FindPage(FreCard card, out int number, out char code)
+    private void GetCardNumberAndCode(FreCard card, out int number, out char code)
     {
       number = card.GetInteger(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2736), 0);
       code = card.GetChar(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(3412), ' ');
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void InsertPage(Node node, bool detailed)
+    private void WriteNode(Node node, bool detailed)
     {
       var c = new BroadcasterInfoConnector();
       c.node = node;
@@ -119,8 +119,8 @@ namespace Obdanix.MetaPiping.Core
       // point is not the origin.
       if (c.node.IsCoorInput || (detailed && (coor.X != 0.0 || coor.Y != 0.0 || coor.Z != 0.0)))
       {
-        card = InvokePage(c.node.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2036), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), c.node.Name, false);
-        ValidatePage(card, 'A', (Vector3D)c.node.Coor, true);
+        card = GetCardAt(c.node.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2036), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), c.node.Name, false);
+        WriteCoordinates(card, 'A', (Vector3D)c.node.Coor, true);
         // Line now holds this card's index in m_TaskQueue, so the restraint lookup below sees the
         // updated index; keep these two steps in this order.
         c.node.Line = m_TaskQueue.Count;
@@ -130,22 +130,22 @@ namespace Obdanix.MetaPiping.Core
       IEnumerable<Restraint> restraints = Restraints.Where<Restraint>(new Func<Restraint, bool>(c.VisitFacade));
       if (detailed)
       {
-        // A lone Anchor gets its own output through RemovePage and no restraint card is written
+        // A lone Anchor gets its own output through WriteAnchor and no restraint card is written
         // for the node.
         Anchor anchor = restraints.Count<Restraint>() == 1 ? restraints.First<Restraint>() as Anchor : null;
         if (anchor != null)
         {
-          RemovePage(anchor, detailed);
+          WriteAnchor(anchor, detailed);
         }
         else
         {
           if (restraints.Count<Restraint>() != 0 && _AnnotationQueue)
           {
             foreach (Restraint restraint in restraints)
-              SearchPage(restraint);
+              WriteRestraint(restraint);
           }
-          card = InvokePage(c.node.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2040), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), c.node.Name, false);
-          CollectPage(card, c.node);
+          card = GetCardAt(c.node.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2040), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), c.node.Name, false);
+          WriteJoint(card, c.node);
           c.node.Line = m_TaskQueue.Count;
           m_TaskQueue.Add(card);
         }
@@ -153,7 +153,7 @@ namespace Obdanix.MetaPiping.Core
       LumpedMass lumpedMass = LumpedMasses.Find(new Predicate<LumpedMass>(c.InitFacade));
       if (lumpedMass != null)
       {
-        card = InvokePage(lumpedMass.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2056), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), c.node.Name, false);
+        card = GetCardAt(lumpedMass.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2056), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), c.node.Name, false);
         card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2408), lumpedMass.Mass, _BroadcasterQueue, collectionQueue, false, false);
         lumpedMass.Line = m_TaskQueue.Count;
         m_TaskQueue.Add(card);
@@ -167,9 +167,9 @@ namespace Obdanix.MetaPiping.Core
         {
           // Loads are cloned so the force and moment cards, which can resolve to the same stored
           // card, are edited separately.
-          card = InvokePage(nodeLoad.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1964), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), c.node.Name, true);
+          card = GetCardAt(nodeLoad.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1964), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), c.node.Name, true);
           card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2300), staticCase.Number, false);
-          ComputePage(card, 'F', nodeLoad.Force, m_DecoratorQueue, true);
+          WriteVector(card, 'F', nodeLoad.Force, m_DecoratorQueue, true);
           card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2332), nodeLoad.Local ? 'L' : '0', false);
           // The moment lookup below uses this new Line, so a node with both force and moment ties
           // the moment card to the force card's index.
@@ -178,9 +178,9 @@ namespace Obdanix.MetaPiping.Core
         }
         if (nodeLoad.Moment.Length != 0.0)
         {
-          card = InvokePage(nodeLoad.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1968), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), c.node.Name, true);
+          card = GetCardAt(nodeLoad.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1968), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), c.node.Name, true);
           card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2300), staticCase.Number, false);
-          ComputePage(card, 'M', nodeLoad.Moment, m_ModelQueue, true);
+          WriteVector(card, 'M', nodeLoad.Moment, m_ModelQueue, true);
           card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2332), nodeLoad.Local ? 'L' : '0', false);
           nodeLoad.Line = m_TaskQueue.Count;
           m_TaskQueue.Add(card);
@@ -190,19 +190,19 @@ namespace Obdanix.MetaPiping.Core
       {
         DLCS dlcs = DLCSs.Find(new Predicate<DLCS>(c.DisableFacade));
         if (dlcs != null)
-          ClonePage(dlcs);
+          WriteDLCS(dlcs);
       }
       if (contextQueue)
       {
         foreach (UserSIF userSif in UserSIFs.Where<UserSIF>(new Func<UserSIF, bool>(c.RunFacade)))
-          ComparePage(userSif);
+          WriteUserSIF(userSif);
       }
       foreach (ThermalCase thermalCase in ThermalCases)
       {
         GrossDisc grossDisc;
         if (thermalCase.GrossDiscs == null || !thermalCase.GrossDiscs.TryGetValue(c.node, out grossDisc))
           continue;
-        card = InvokePage(grossDisc.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2012), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), c.node.Name, true);
+        card = GetCardAt(grossDisc.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2012), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), c.node.Name, true);
         card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2300), thermalCase.Number, false);
         card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1300), Units.ConvertFromMKS(UNIT.Stress, grossDisc.Stress), 1.0, collectionQueue, false, false);
         grossDisc.Line = m_TaskQueue.Count;
@@ -215,13 +215,13 @@ namespace Obdanix.MetaPiping.Core
       Anchor singleAnchor = restraints.Count<Restraint>() == 1 ? restraints.First<Restraint>() as Anchor : null;
       if (singleAnchor != null)
       {
-        RemovePage(singleAnchor, detailed);
+        WriteAnchor(singleAnchor, detailed);
         return;
       }
       if (restraints.Count<Restraint>() == 0 || !_AnnotationQueue)
         return;
       foreach (Restraint restraint in restraints)
-        SearchPage(restraint);
+        WriteRestraint(restraint);
     }
   }
 }

@@ -13,7 +13,7 @@ namespace Obdanix.MetaPiping.Core
         /// differs by reference from the one last written for b. The dictionary a holds that
         /// last-written value.
         /// </summary>
-        private void AssetPage(Dictionary<StaticCase, OperatingCondition> a, StaticCase b, Element c)
+        private void WriteCaseOperatingCondition(Dictionary<StaticCase, OperatingCondition> a, StaticCase b, Element c)
         {
             if (b.OperatingConditions == null) return;
 
@@ -32,15 +32,15 @@ namespace Obdanix.MetaPiping.Core
                     if (operatingCondition.Temperature == DefaultRoomTemperature)
                     {
                         // At room temperature with ColdModulus set, the card at the condition's
-                        // earlier Line is deep-cloned when CallPage accepts it. The clone keeps
+                        // earlier Line is deep-cloned when IsCardAt accepts it. The clone keeps
                         // the stored card in Cards unchanged.
-                        if (ColdModulus && CallPage(operatingCondition.Line, "11.10", "E", b.Number.ToString()))
+                        if (ColdModulus && IsCardAt(operatingCondition.Line, "11.10", "E", b.Number.ToString()))
                         {
                             freCard = Cards[operatingCondition.Line].DeepClone();
                         }
                         else
                         {
-                            freCard = InvokePage(operatingCondition.Line, "7.1", "E", b.Number.ToString(), true);
+                            freCard = GetCardAt(operatingCondition.Line, "7.1", "E", b.Number.ToString(), true);
 
                             var t = Units.ConvertTemperatureFromMKS(operatingCondition.Temperature);
                             freCard.SetFieldValue("3", t, 1d, collectionQueue, false, true);
@@ -48,7 +48,7 @@ namespace Obdanix.MetaPiping.Core
                     }
                     else
                     {
-                        freCard = InvokePage(operatingCondition.Line, "7.1", "E", b.Number.ToString(), true);
+                        freCard = GetCardAt(operatingCondition.Line, "7.1", "E", b.Number.ToString(), true);
 
                         var t = Units.ConvertTemperatureFromMKS(operatingCondition.Temperature);
                         freCard.SetFieldValue("3", t, 1d, collectionQueue, false, true);
@@ -65,12 +65,12 @@ namespace Obdanix.MetaPiping.Core
                 }
                 else if (previousOperatingCondition.Temperature == DefaultRoomTemperature)
                 {
-                    if (ColdModulus) freCard = InvokePage(-1, "11.10", "E", b.Number.ToString(), true);
-                    else freCard = InvokePage(-1, "7.1", "E", b.Number.ToString(), true);
+                    if (ColdModulus) freCard = GetCardAt(-1, "11.10", "E", b.Number.ToString(), true);
+                    else freCard = GetCardAt(-1, "7.1", "E", b.Number.ToString(), true);
                 }
                 else
                 {
-                    freCard = InvokePage(-1, "7.1", "E", b.Number.ToString(), true);
+                    freCard = GetCardAt(-1, "7.1", "E", b.Number.ToString(), true);
                 }
 
                 // Line is set to the index the card is about to take. For example, with 12 cards
@@ -88,7 +88,7 @@ namespace Obdanix.MetaPiping.Core
         /// Same change detection as the operating conditions, for content density. The closing card
         /// clears field 8 with an empty value.
         /// </summary>
-        private void CalculatePage(Dictionary<StaticCase, ContentDensity> a, StaticCase b, Element c)
+        private void WriteCaseContentDensity(Dictionary<StaticCase, ContentDensity> a, StaticCase b, Element c)
         {
             if (b.ContentDensities == null) return;
 
@@ -101,12 +101,12 @@ namespace Obdanix.MetaPiping.Core
                 FreCard freCard;
                 if (contentDensity != null)
                 {
-                    freCard = InvokePage(contentDensity.Line, "8.1", "E", b.Number.ToString(), true);
+                    freCard = GetCardAt(contentDensity.Line, "8.1", "E", b.Number.ToString(), true);
                     freCard.SetFieldValue("8", contentDensity.Density, 1d, 20, false, false);
                 }
                 else
                 {
-                    freCard = InvokePage(-1, "8.1", "E", b.Number.ToString(), true);
+                    freCard = GetCardAt(-1, "8.1", "E", b.Number.ToString(), true);
                     freCard.SetFieldValue("8", "", false);
                 }
 
@@ -121,7 +121,7 @@ namespace Obdanix.MetaPiping.Core
         /// Same change detection, for static acceleration. The closing card sets no acceleration
         /// values.
         /// </summary>
-        private void InstantiatePage(Dictionary<StaticCase, StaticAcceleration> a, StaticCase b, Element c)
+        private void WriteCaseAcceleration(Dictionary<StaticCase, StaticAcceleration> a, StaticCase b, Element c)
         {
             if (b.StaticAccelerations == null) return;
 
@@ -135,13 +135,13 @@ namespace Obdanix.MetaPiping.Core
 
                 if (accelaration != null)
                 {
-                    freCard = InvokePage(accelaration.Line, "8.1", "E", b.Number.ToString(), true);
+                    freCard = GetCardAt(accelaration.Line, "8.1", "E", b.Number.ToString(), true);
 
-                    ComputePage(freCard, 'G', accelaration.Acceleration, 1d, true);
+                    WriteVector(freCard, 'G', accelaration.Acceleration, 1d, true);
                 }
                 else
                 {
-                    freCard = InvokePage(-1, "8.1", "E", b.Number.ToString(), true);
+                    freCard = GetCardAt(-1, "8.1", "E", b.Number.ToString(), true);
                 }
 
                 if (accelaration != null) accelaration.Line = m_TaskQueue.Count;
@@ -155,7 +155,7 @@ namespace Obdanix.MetaPiping.Core
         /// Same change detection, for distributed loads. The page depends on the type: 8.2 for
         /// FDIS, 8.8 for SNOW, 8.4 for WIND.
         /// </summary>
-        private void ChangePage(Dictionary<StaticCase, DistributedLoad> a, StaticCase b, Element c)
+        private void WriteCaseDistributedLoad(Dictionary<StaticCase, DistributedLoad> a, StaticCase b, Element c)
         {
             if (b.DistributedLoads == null) return;
 
@@ -173,27 +173,27 @@ namespace Obdanix.MetaPiping.Core
                 {
                     if (distributedLoad.Type == DistributedLoadType.FDIS)
                     {
-                        freCard = InvokePage(distributedLoad.Line, "8.2", "E", b.Number.ToString(), true);
+                        freCard = GetCardAt(distributedLoad.Line, "8.2", "E", b.Number.ToString(), true);
 
-                        ComputePage(freCard, 'F', distributedLoad.Load, m_SetterQueue, true);
+                        WriteVector(freCard, 'F', distributedLoad.Load, m_SetterQueue, true);
                     }
                     else if (distributedLoad.Type == DistributedLoadType.SNOW)
                     {
-                        freCard = InvokePage(distributedLoad.Line, "8.8", "E", b.Number.ToString(), true);
+                        freCard = GetCardAt(distributedLoad.Line, "8.8", "E", b.Number.ToString(), true);
 
                         // For snow, only the length of the Load array goes into field 5.
                         freCard.SetFieldValue("5", distributedLoad.Load.Length, m_SetterQueue, collectionQueue, false, false);
                     }
                     else if (distributedLoad.Type == DistributedLoadType.WIND)
                     {
-                        freCard = InvokePage(distributedLoad.Line, "8.4", "E", b.Number.ToString(), true);
+                        freCard = GetCardAt(distributedLoad.Line, "8.4", "E", b.Number.ToString(), true);
 
                         // For wind, the length of Load is written to field 5 and also passed to
-                        // ComputePage.
+                        // WriteVector.
                         double s = distributedLoad.Load.Length;
                         freCard.SetFieldValue("5", s, m_SetterQueue, collectionQueue, false, false);
 
-                        ComputePage(freCard, 'D', distributedLoad.Load, s, true);
+                        WriteVector(freCard, 'D', distributedLoad.Load, s, true);
                     }
                 }
                 else
@@ -202,15 +202,15 @@ namespace Obdanix.MetaPiping.Core
                     // page that opened it.
                     if (previousDistributedLoad.Type == DistributedLoadType.FDIS)
                     {
-                        freCard = InvokePage(-1, "8.2", "E", b.Number.ToString(), true);
+                        freCard = GetCardAt(-1, "8.2", "E", b.Number.ToString(), true);
                     }
                     else if (previousDistributedLoad.Type == DistributedLoadType.SNOW)
                     {
-                        freCard = InvokePage(-1, "8.8", "E", b.Number.ToString(), true);
+                        freCard = GetCardAt(-1, "8.8", "E", b.Number.ToString(), true);
                     }
                     else if (previousDistributedLoad.Type == DistributedLoadType.WIND)
                     {
-                        freCard = InvokePage(-1, "8.4", "E", b.Number.ToString(), true);
+                        freCard = GetCardAt(-1, "8.4", "E", b.Number.ToString(), true);
                     }
                 }
 
@@ -226,7 +226,7 @@ namespace Obdanix.MetaPiping.Core
         /// the Stratifications dictionary, so an element without an entry counts as no
         /// stratification.
         /// </summary>
-        private void VerifyPage(Dictionary<StaticCase, Stratification> a, StaticCase b, Element c)
+        private void WriteCaseStratification(Dictionary<StaticCase, Stratification> a, StaticCase b, Element c)
         {
             if (b.Stratifications == null) return;
 
@@ -245,7 +245,7 @@ namespace Obdanix.MetaPiping.Core
                     // Reordering the enum changes which fields are written.
                     if (stratification.Type <= StratificationType.Gaussian)
                     {
-                        freCard = InvokePage(stratification.Line, "9.1", "E", b.Number.ToString(), true);
+                        freCard = GetCardAt(stratification.Line, "9.1", "E", b.Number.ToString(), true);
 
                         // The enum's integer value is written as field 6, so its numeric values
                         // are part of the file format.
@@ -273,11 +273,11 @@ namespace Obdanix.MetaPiping.Core
                     {
                         if (stratification.Type == StratificationType.Skewed)
                         {
-                            freCard = InvokePage(stratification.Line, "9.2", "E", b.Number.ToString(), true);
+                            freCard = GetCardAt(stratification.Line, "9.2", "E", b.Number.ToString(), true);
                         }
                         else
                         {
-                            freCard = InvokePage(stratification.Line, "9.3", "E", b.Number.ToString(), true);
+                            freCard = GetCardAt(stratification.Line, "9.3", "E", b.Number.ToString(), true);
                         }
 
                         freCard.SetFieldValue("10", stratification.Alpha, _PredicateQueue, collectionQueue, false, false);
@@ -289,7 +289,7 @@ namespace Obdanix.MetaPiping.Core
                             freCard.SetFieldValue("15", stratification.Gv, m_PublisherQueue, collectionQueue, false, false);
                         }
 
-                        ComputePage(freCard, 'V', stratification.V, 1d, true);
+                        WriteVector(freCard, 'V', stratification.V, 1d, true);
                     }
                 }
                 else
@@ -298,15 +298,15 @@ namespace Obdanix.MetaPiping.Core
                     // grouping as the opening card.
                     if (previousStratification.Type <= StratificationType.Gaussian)
                     {
-                        freCard = InvokePage(-1, "9.1", "E", b.Number.ToString(), true);
+                        freCard = GetCardAt(-1, "9.1", "E", b.Number.ToString(), true);
                     }
                     else if (previousStratification.Type == StratificationType.Skewed)
                     {
-                        freCard = InvokePage(-1, "9.2", "E", b.Number.ToString(), true);
+                        freCard = GetCardAt(-1, "9.2", "E", b.Number.ToString(), true);
                     }
                     else
                     {
-                        freCard = InvokePage(-1, "9.3", "E", b.Number.ToString(), true);
+                        freCard = GetCardAt(-1, "9.3", "E", b.Number.ToString(), true);
                     }
                 }
 

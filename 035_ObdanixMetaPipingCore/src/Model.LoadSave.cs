@@ -20,7 +20,7 @@ namespace Obdanix.MetaPiping.Core
 		/// Sets model pageinfo
 		/// </summary>
 		/// <param name="aPgMap">Dictionary of the page info read from the model file</param>
-		private void DisablePage(Dictionary<string, object> aPgMap)
+		private void SetPageInfo(Dictionary<string, object> aPgMap)
 		{
 			object value;
 			// Update Model parameters
@@ -419,11 +419,11 @@ namespace Obdanix.MetaPiping.Core
 		public void LoadFromFile(string aFilename)
 		{
 			var lpgMap = new ObdanixSerializer(aFilename).Deserialize();
-			DisablePage(lpgMap);
+			SetPageInfo(lpgMap);
 
 			// update folder of past file name
 			string lname = Path.GetDirectoryName(aFilename);
-			// Event files are read only after DisablePage has filled THFEvents, and each one is
+			// Event files are read only after SetPageInfo has filled THFEvents, and each one is
 			// looked up in the folder of the model file, so moving the .pmf without its .thf files
 			// breaks the load.
 			foreach (THFEvent i in THFEvents)
@@ -459,10 +459,10 @@ namespace Obdanix.MetaPiping.Core
 		public void SaveToFile(string aFilename)
 		{
 			string lname;
-			// Reindexing runs before InitPage so the saved page stores node and element indices
+			// Reindexing runs before GetPageInfo so the saved page stores node and element indices
 			// that are current and contiguous.
 			ReindexNodesAndElements();
-			new ObdanixSerializer(aFilename).Serialize(InitPage());
+			new ObdanixSerializer(aFilename).Serialize(GetPageInfo());
 			// Event files are written beside the model file, one per event name; two events with
 			// the same name write to the same file.
 			foreach (THFEvent i in THFEvents)

@@ -12,7 +12,7 @@ namespace Obdanix.MetaPiping.Core
       
       /// <summary>
       /// Each element is added to its nodes' element lists without clearing them first, so a second
-      /// call adds every element twice. LoginPage relies on these counts.
+      /// call adds every element twice. SetNodeCoordinates relies on these counts.
       /// </summary>
       public void SetNodeConnectivity()
       {
@@ -64,7 +64,7 @@ namespace Obdanix.MetaPiping.Core
          RestrainedNodes.Sort(delegate (Node x, Node y) { return x.Index.CompareTo(y.Index); });
       }
         
-        private Node RestartStub(int line, string row)
+        private Node GetOrAddNode(int line, string row)
         {
             TagInterpreter tagInterpreter;
 
@@ -82,7 +82,7 @@ namespace Obdanix.MetaPiping.Core
             return stub;
         }
 
-        private void RevertStub(
+        private void ReadJointData(
            Node stub,
            FreCard card,
            Material material)
@@ -152,7 +152,7 @@ namespace Obdanix.MetaPiping.Core
             }
         }
 
-        private void ReadPage(
+        private void PlaceRangeNodes(
            Tuple<int, int> rangePipe,
            bool headingFlowToRange)
         {
@@ -166,7 +166,7 @@ namespace Obdanix.MetaPiping.Core
                 // before it.
                 for (int i = headerLowIndex; i <= headerHighIndex; i++)
                 {
-                    SetupPage(Elements[i], true);
+                    PlaceElementNodes(Elements[i], true);
                 }
             }
             else
@@ -176,22 +176,22 @@ namespace Obdanix.MetaPiping.Core
                 // is used.
                 for (int i = headerHighIndex; i >= headerLowIndex; i--)
                 {
-                    SetupPage(Elements[i], false);
+                    PlaceElementNodes(Elements[i], false);
                 }
             }
         }
 
-        private void SetupPage(
+        private void PlaceElementNodes(
           Element _element,
           bool _headingFlowToRange)
         {
             if (_headingFlowToRange)
             {
-                LoginPage(_element.Node2, _element.Node1.Coor + _element.DL);
+                SetNodeCoordinates(_element.Node2, _element.Node1.Coor + _element.DL);
             }
             else
             {
-                LoginPage(_element.Node1, _element.Node2.Coor - _element.DL);
+                SetNodeCoordinates(_element.Node1, _element.Node2.Coor - _element.DL);
             }
 
             if (_element is ICompoundElement element)
@@ -200,12 +200,12 @@ namespace Obdanix.MetaPiping.Core
                 {
                     // Intermediary nodes are always placed from Node1 plus their offset, whichever
                     // direction the walk takes.
-                    LoginPage(node, _element.Node1.Coor + element.Offset(node));
+                    SetNodeCoordinates(node, _element.Node1.Coor + element.Offset(node));
                 }
             }
         }
 
-        private bool CustomizePage(
+        private bool FindRangeDirection(
          Tuple<int, int> rangeHeader,
          Tuple<int, int> rangePipe,
          ref bool headingFlowToRange)
@@ -250,7 +250,7 @@ namespace Obdanix.MetaPiping.Core
                     var commonNode = commonNodes.First();
                     var commonNodeOffset = 
                  ((ICompoundElement)elementPipe).Offset(commonNode);
-                    LoginPage(
+                    SetNodeCoordinates(
                  elementPipe.Node2,
                  commonNode.Coor - commonNodeOffset + elementPipe.DL);
                     return true;
@@ -261,23 +261,23 @@ namespace Obdanix.MetaPiping.Core
             return false;
         }
 
-        private bool LoginPage(
-        Node header,
+        private bool SetNodeCoordinates(
+        Node node,
         Point3D point)
         {
             bool correctNode = true;
 
             // The first coordinate to reach a node is taken as it is and never compared, so the
             // order in which ranges are walked decides which value becomes the reference.
-            if (!header.IsCoorSet)
+            if (!node.IsCoorSet)
             {
-                header.Coor = point;
+                node.Coor = point;
                 return correctNode;
             }
 
-            double deltaX = Math.Abs(point.X - header.Coor.X);
-            double deltaY = Math.Abs(point.Y - header.Coor.Y);
-            double deltaZ = Math.Abs(point.Z - header.Coor.Z);
+            double deltaX = Math.Abs(point.X - node.Coor.X);
+            double deltaY = Math.Abs(point.Y - node.Coor.Y);
+            double deltaZ = Math.Abs(point.Z - node.Coor.Z);
 
             // Two bands apply per axis: a delta above 0.0762 is an error and marks the node as
             // rejected, while a delta above 0.005 but within 0.0762 only raises a warning.
@@ -291,141 +291,141 @@ namespace Obdanix.MetaPiping.Core
                 var text = string.Concat(new string[]
                 {
                     AnnotationInterpreter.ExcludeIssuer(3392),
-                    header.Name,
+                    node.Name,
                     AnnotationInterpreter.ExcludeIssuer(3396),
-                    string.Format(AnnotationInterpreter.ExcludeIssuer(3400), point.X - header.Coor.X),
+                    string.Format(AnnotationInterpreter.ExcludeIssuer(3400), point.X - node.Coor.X),
                     AnnotationInterpreter.ExcludeIssuer(3404),
-                    string.Format(AnnotationInterpreter.ExcludeIssuer(3400), point.Y - header.Coor.Y),
+                    string.Format(AnnotationInterpreter.ExcludeIssuer(3400), point.Y - node.Coor.Y),
                     AnnotationInterpreter.ExcludeIssuer(3408),
-                    string.Format(AnnotationInterpreter.ExcludeIssuer(3400), point.Z - header.Coor.Z)
+                    string.Format(AnnotationInterpreter.ExcludeIssuer(3400), point.Z - node.Coor.Z)
                 });
-                VisitPage(text, outOfTolerance ? 'e' : 'w', -1);
+                AddMessage(text, outOfTolerance ? 'e' : 'w', -1);
                 correctNode = !outOfTolerance;
             }
 
             // The carried coordinate replaces the stored one only when the node belongs to a
             // single element, so a node shared by several elements keeps its first value even
             // after a warning.
-            if (header.Elements.Count == 1)
+            if (node.Elements.Count == 1)
             {
-                header.Coor = point;
+                node.Coor = point;
             }
 
             return correctNode;
         }
         
-        private CoordinateSystem CheckPage(char _deflectionRangeKey)
+        private CoordinateSystem ParseCoordinateSystem(char _coordinateSystemKey)
         {
             // Any unrecognised key falls back to the global coordinate system.
-            var deflectionRange = CoordinateSystem.Global;
+            var coordinateSystem = CoordinateSystem.Global;
 
-            if (_deflectionRangeKey == '0')
+            if (_coordinateSystemKey == '0')
             {
-                deflectionRange = CoordinateSystem.Global;
+                coordinateSystem = CoordinateSystem.Global;
             }
-            else if (_deflectionRangeKey == '1')
+            else if (_coordinateSystemKey == '1')
             {
-                deflectionRange = CoordinateSystem.LocalToConnectedElement;
+                coordinateSystem = CoordinateSystem.LocalToConnectedElement;
             }
-            else if (_deflectionRangeKey == '2')
+            else if (_coordinateSystemKey == '2')
             {
-                deflectionRange = CoordinateSystem.LocalToPrecedingElement;
+                coordinateSystem = CoordinateSystem.LocalToPrecedingElement;
             }
-            else if (_deflectionRangeKey == '3')
+            else if (_coordinateSystemKey == '3')
             {
-                deflectionRange = CoordinateSystem.LocalToFollowingElement;
+                coordinateSystem = CoordinateSystem.LocalToFollowingElement;
             }
-            else if (_deflectionRangeKey == 'L')
+            else if (_coordinateSystemKey == 'L')
             {
-                deflectionRange = CoordinateSystem.Local;
+                coordinateSystem = CoordinateSystem.Local;
             }
 
-            return deflectionRange;
+            return coordinateSystem;
         }
 
-        private void PreparePage(
-         char _numberKey,
-         out int _definiteType,
-         out int _definiteCoor,
-         out int _indefiniteAxis)
+        private void DecodeCombinationCode(
+         char _combinationCode,
+         out int _modalCombination,
+         out int _levelCombination,
+         out int _combinationOrder)
         {
-            switch (_numberKey)
+            switch (_combinationCode)
             {
                 case '0':
-                    _definiteType = 1;
-                    _definiteCoor = 0;
-                    _indefiniteAxis = 0;
+                    _modalCombination = 1;
+                    _levelCombination = 0;
+                    _combinationOrder = 0;
                     break;
                 case '1':
-                    _definiteType = 1;
-                    _definiteCoor = 1;
-                    _indefiniteAxis = 0;
+                    _modalCombination = 1;
+                    _levelCombination = 1;
+                    _combinationOrder = 0;
                     break;
                 case '2':
-                    _definiteType = 1;
-                    _definiteCoor = 5;
-                    _indefiniteAxis = 0;
+                    _modalCombination = 1;
+                    _levelCombination = 5;
+                    _combinationOrder = 0;
                     break;
                 case '3':
-                    _definiteType = 4;
-                    _definiteCoor = 1;
-                    _indefiniteAxis = 0;
+                    _modalCombination = 4;
+                    _levelCombination = 1;
+                    _combinationOrder = 0;
                     break;
                 // Keys 4, 7, D and any unrecognised key all produce zeros for all three outputs.
                 case '4':
                 case '7':
-                    _definiteType = 0;
-                    _definiteCoor = 0;
-                    _indefiniteAxis = 0;
+                    _modalCombination = 0;
+                    _levelCombination = 0;
+                    _combinationOrder = 0;
                     break;
                 case '5':
-                    _definiteType = 1;
-                    _definiteCoor = 0;
-                    _indefiniteAxis = 1;
+                    _modalCombination = 1;
+                    _levelCombination = 0;
+                    _combinationOrder = 1;
                     break;
                 case '6':
-                    _definiteType = 1;
-                    _definiteCoor = 1;
-                    _indefiniteAxis = 1;
+                    _modalCombination = 1;
+                    _levelCombination = 1;
+                    _combinationOrder = 1;
                     break;
                 case '8':
-                    _definiteType = 3;
-                    _definiteCoor = 0;
-                    _indefiniteAxis = 0;
+                    _modalCombination = 3;
+                    _levelCombination = 0;
+                    _combinationOrder = 0;
                     break;
                 case '9':
-                    _definiteType = 3;
-                    _definiteCoor = 1;
-                    _indefiniteAxis = 0;
+                    _modalCombination = 3;
+                    _levelCombination = 1;
+                    _combinationOrder = 0;
                     break;
                 case 'C':
                 case 'c':
-                    _definiteType = 7;
-                    _definiteCoor = 2;
-                    _indefiniteAxis = 0;
+                    _modalCombination = 7;
+                    _levelCombination = 2;
+                    _combinationOrder = 0;
                     break;
                 case 'D':
                 case 'd':
-                    _definiteType = 0;
-                    _definiteCoor = 0;
-                    _indefiniteAxis = 0;
+                    _modalCombination = 0;
+                    _levelCombination = 0;
+                    _combinationOrder = 0;
                     break;
                 case 'E':
                 case 'e':
-                    _definiteType = 7;
-                    _definiteCoor = 1;
-                    _indefiniteAxis = 2;
+                    _modalCombination = 7;
+                    _levelCombination = 1;
+                    _combinationOrder = 2;
                     break;
                 case 'F':
                 case 'f':
-                    _definiteType = 7;
-                    _definiteCoor = 0;
-                    _indefiniteAxis = 2;
+                    _modalCombination = 7;
+                    _levelCombination = 0;
+                    _combinationOrder = 2;
                     break;
                 default:
-                    _definiteType = 0;
-                    _definiteCoor = 0;
-                    _indefiniteAxis = 0;
+                    _modalCombination = 0;
+                    _levelCombination = 0;
+                    _combinationOrder = 0;
                     break;
             }
         }

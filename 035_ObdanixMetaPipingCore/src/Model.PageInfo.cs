@@ -10,7 +10,7 @@ namespace Obdanix.MetaPiping.Core
     public partial class Model
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private Dictionary<string, object> InitPage()
+        private Dictionary<string, object> GetPageInfo()
         {
             // Stays null unless the else branch runs, and every Add after that branch writes into
             // this same dictionary.

@@ -16,7 +16,7 @@ namespace Obdanix.MetaPiping.Core
         /// This method builds or reuses the card for one restraint, appends it to m_TaskQueue, and
         /// then appends any per-case movement cards.
         /// </summary>
-        private void SearchPage(Restraint restraint)
+        private void WriteRestraint(Restraint restraint)
         {
             FreCard card;
             LinearRestraint linear;
@@ -56,16 +56,16 @@ namespace Obdanix.MetaPiping.Core
                 }
                 else if (linear.Type == LinearRestraintType.Snubber)
                 {
-                    card = InvokePage(restraint.Line, "RCLVS", "PLACE_131", restraint.Node.Name, false);
+                    card = GetCardAt(restraint.Line, "RCLVS", "PLACE_131", restraint.Node.Name, false);
                     defaultStiffness = SNUB_STIFF;
                 }
                 else
                 {
-                    card = InvokePage(restraint.Line, "RSTROUITY", "PLACE_131", restraint.Node.Name, false);
+                    card = GetCardAt(restraint.Line, "RSTROUITY", "PLACE_131", restraint.Node.Name, false);
                     defaultStiffness = ROTR_STIFF;
                 }
 
-                ComputePage(card, linear.Type == LinearRestraintType.Rotational ? 'R' : 'D', linear.Direction, 1D, true);
+                WriteVector(card, linear.Type == LinearRestraintType.Rotational ? 'R' : 'D', linear.Direction, 1D, true);
                 // Stiffness equal to the type's default leaves the field blank, so the default is
                 // implied rather than written out. Zero stiffness is written as a fixed marker
                 // string, and any other value is divided by the rotational or translational unit
@@ -85,8 +85,8 @@ namespace Obdanix.MetaPiping.Core
                     // Zero stiffness selects RPOSITIONING and leaves PLACE_8 unwritten. Any other
                     // stiffness selects RLENGTH and writes the stiffness.
                     pageName = hanger.Stiffness == 0D ? "RPOSITIONING" : "RLENGTH";
-                    card = InvokePage(restraint.Line, pageName, "PLACE_131", restraint.Node.Name, false);
-                    ComputePage(card, 'D', hanger.Direction, 1D, true);
+                    card = GetCardAt(restraint.Line, pageName, "PLACE_131", restraint.Node.Name, false);
+                    WriteVector(card, 'D', hanger.Direction, 1D, true);
                     if (hanger.Stiffness != 0D)
                         card.SetFieldValue("PLACE_8", hanger.Stiffness, m_TagQueue, this.collectionQueue, false, false);
                     card.SetFieldValue("PLACE_85", hanger.Force, m_DecoratorQueue, this.collectionQueue, false, false);
@@ -97,7 +97,7 @@ namespace Obdanix.MetaPiping.Core
                     multi = restraint as MultiRestraint;
                     if (multi != null)
                     {
-                        card = InvokePage(restraint.Line, "RMASSL", "PLACE_131", restraint.Node.Name, false);
+                        card = GetCardAt(restraint.Line, "RMASSL", "PLACE_131", restraint.Node.Name, false);
                         // Each direction field is marked "X" only when its stiffness is non-zero.
                         // The stiffness values themselves are not written to this card.
                         card.SetFieldValue("PLACE_75", multi.Kx != 0D ? "X" : "", false);
@@ -115,8 +115,8 @@ namespace Obdanix.MetaPiping.Core
                         if (nonLinear == null)
                             return;
 
-                        card = InvokePage(restraint.Line, nonLinear.Stiffness != 0D ? "RSTRBLNEAR" : "RLAG", "PLACE_131", restraint.Node.Name, false);
-                        ComputePage(card, 'D', nonLinear.Direction, 1D, true);
+                        card = GetCardAt(restraint.Line, nonLinear.Stiffness != 0D ? "RSTRBLNEAR" : "RLAG", "PLACE_131", restraint.Node.Name, false);
+                        WriteVector(card, 'D', nonLinear.Direction, 1D, true);
 
                         // A zero-stiffness non-linear restraint gets an RLAG card. Its gaps,
                         // stiffnesses and load limits for both sides are copied directly with
@@ -194,9 +194,9 @@ namespace Obdanix.MetaPiping.Core
                 }
             }
 
-            state = DestroyPage(restraint);
+            state = GetCoordinateSystemCode(restraint);
             // A card already holding state '1' keeps it when the restraint now reports '2'. Every
-            // other state from DestroyPage overwrites the field.
+            // other state from GetCoordinateSystemCode overwrites the field.
             if (state == '2' && card.GetChar("PLACE_7", ' ') == '1')
                 state = '1';
             card.SetFieldValue("PLACE_7", state, false);
@@ -224,20 +224,20 @@ namespace Obdanix.MetaPiping.Core
                 // axial restraints take a positioning card with a translation.
                 if (linearAxial != null && linearAxial.Type == LinearRestraintType.Rotational)
                 {
-                    card = InvokePage(movement.Line, "RORENTATION", "PLACE_131", restraint.Node.Name, true);
+                    card = GetCardAt(movement.Line, "RORENTATION", "PLACE_131", restraint.Node.Name, true);
                     card.SetFieldValue("PLACE_20", staticCase.Number, false);
                     card.SetFieldValue("PLACE_7", movement.Local ? 'L' : '0', false);
                     card.SetFieldValue("PLACE_17", "", false);
-                    ComputePage(card, 'R', movement.Rotation, listenerQueue, true);
+                    WriteVector(card, 'R', movement.Rotation, listenerQueue, true);
                     card.SetFieldValue("PLACE_13", consumerQueue, false);
                 }
                 else
                 {
-                    card = InvokePage(movement.Line, "RPOSITIONNG", "PLACE_131", restraint.Node.Name, true);
+                    card = GetCardAt(movement.Line, "RPOSITIONNG", "PLACE_131", restraint.Node.Name, true);
                     card.SetFieldValue("PLACE_20", staticCase.Number, false);
                     card.SetFieldValue("PLACE_7", movement.Local ? 'L' : '0', false);
                     card.SetFieldValue("PLACE_18", "", false);
-                    ComputePage(card, 'G', movement.Translation, _ResolverQueue, true);
+                    WriteVector(card, 'G', movement.Translation, _ResolverQueue, true);
                 }
 
                 // Like the restraint itself, each movement records its card index so the card can
@@ -251,14 +251,14 @@ namespace Obdanix.MetaPiping.Core
         /// This method builds or reuses the coordinate card for a load case at its node, attaches
         /// titles when attributeQueue has some for it, and appends the card.
         /// </summary>
-        private void ClonePage(DLCS dlcs)
+        private void WriteDLCS(DLCS dlcs)
         {
             FreCard card;
             List<string> titles;
 
-            card = InvokePage(dlcs.Line, "F_FILLESURESSORT", "PLACE_131", dlcs.NodeAt.Name, false);
-            ComputePage(card, 'X', dlcs.X, 1D, true);
-            ComputePage(card, 'Z', dlcs.Z, 1D, true);
+            card = GetCardAt(dlcs.Line, "F_FILLESURESSORT", "PLACE_131", dlcs.NodeAt.Name, false);
+            WriteVector(card, 'X', dlcs.X, 1D, true);
+            WriteVector(card, 'Z', dlcs.Z, 1D, true);
             // Line must be set before the Add, so that it equals the index the card receives.
             dlcs.Line = m_TaskQueue.Count;
 

@@ -10,10 +10,10 @@ namespace Obdanix.MetaPiping.Core
         /// Writes one user SIF card and records its index in m_TaskQueue in pSIF.Line. Any SIF key
         /// that is missing is written as 0.
         /// </summary>
-        void ComparePage(UserSIF pSIF)
+        void WriteUserSIF(UserSIF pSIF)
         {
             //add user defined SIF card
-            FreCard tFreCard = InvokePage(pSIF.Line, pSIF.IsBodySIF ? AnnotationInterpreter.ExcludeIssuer(2048) : AnnotationInterpreter.ExcludeIssuer(2044), AnnotationInterpreter.ExcludeIssuer(2880), pSIF.NodeAt.Name, false);
+            FreCard tFreCard = GetCardAt(pSIF.Line, pSIF.IsBodySIF ? AnnotationInterpreter.ExcludeIssuer(2048) : AnnotationInterpreter.ExcludeIssuer(2044), AnnotationInterpreter.ExcludeIssuer(2880), pSIF.NodeAt.Name, false);
             // An empty string is written when there is no NodeAf.
             tFreCard.SetFieldValue("OPTIONS.CON.IFAPPLICATION", pSIF.NodeAf != null ? pSIF.NodeAf.Name : "", false);
             double tSIFValue;
@@ -40,13 +40,13 @@ namespace Obdanix.MetaPiping.Core
             m_TaskQueue.Add(tFreCard);
         }
 
-        void GetPage(PipeSection pSection)
+        void WritePipeSection(PipeSection pSection)
         {
             FreCard tFreCard;
 
             var aMSLS = new MessageBridgeListener();
             aMSLS.section = pSection;
-            tFreCard = InvokePage(aMSLS.section.Line, "MATERIAL", aMSLS.section.Name != "" ? "MATERIAL.NAME" : null, aMSLS.section.Name, false);
+            tFreCard = GetCardAt(aMSLS.section.Line, "MATERIAL", aMSLS.section.Name != "" ? "MATERIAL.NAME" : null, aMSLS.section.Name, false);
             int tStatus = 0;
             // For code 'E' the material status becomes 3 when any element matches this section.
             // Otherwise it is 0.
@@ -79,7 +79,7 @@ namespace Obdanix.MetaPiping.Core
             if (CalculationCode.Code == 'E' || aMSLS.section.BendThickness == aMSLS.section.Thickness)
                 return;
 
-            // The bend card is built fresh, not through InvokePage, so it is not tied to a stored
+            // The bend card is built fresh, not through GetCardAt, so it is not tied to a stored
             // line. Only the straight-pipe card's index is recorded in section.Line.
             tFreCard = new FreCard("MATERIAL", -1, -1);
             tFreCard.SetFieldValue("MATERIAL.NAME", aMSLS.section.Name, false);
@@ -113,7 +113,7 @@ namespace Obdanix.MetaPiping.Core
         /// pIsCopy puts the code letter before the field name, and false puts it after. Each
         /// component is scaled by pAdjustment.
         /// </summary>
-        void ComputePage(FreCard pFreCard, char pCode, System.Windows.Media.Media3D.Vector3D pPoint, double pAdjustment = 1, bool pIsCopy = true)
+        void WriteVector(FreCard pFreCard, char pCode, System.Windows.Media.Media3D.Vector3D pPoint, double pAdjustment = 1, bool pIsCopy = true)
         {
             if (pIsCopy)
                 pFreCard.SetFieldValue(pCode.ToString() + "OPTIONS.ADJX", pPoint.X, pAdjustment, collectionQueue, false, false);
@@ -133,7 +133,7 @@ namespace Obdanix.MetaPiping.Core
         /// Components with a magnitude below 1e-9 are written as exactly 0. This keeps
         /// floating-point residue such as 1e-17 out of the card.
         /// </summary>
-        void ValidatePage(FreCard pFreCard, char pCode, System.Windows.Media.Media3D.Vector3D pPoint, bool pIsCopy = true)
+        void WriteCoordinates(FreCard pFreCard, char pCode, System.Windows.Media.Media3D.Vector3D pPoint, bool pIsCopy = true)
         {
             if (pIsCopy)
                 pFreCard.SetFieldValue(pCode.ToString() + "OPTIONS.ADJX", Math.Abs(pPoint.X) < 1e-9 ? 0 : pPoint.X, invocationQueue, collectionQueue, _InstanceQueue, false);
@@ -154,7 +154,7 @@ namespace Obdanix.MetaPiping.Core
         /// PJC, 7..19 go to JNTC minus 10, 101..104 become the letters 'A'..'D', and 201..204
         /// become 1..4. Values above 204 leave both fields untouched.
         /// </summary>
-        void CollectPage(FreCard pFreCard, Node pNode)
+        void WriteJoint(FreCard pFreCard, Node pNode)
         {
             var jointType = (int)pNode.JointType;
             if (jointType == 0)
@@ -191,9 +191,9 @@ namespace Obdanix.MetaPiping.Core
 
         /// <summary>
         /// The mismatch is written only for as-welded butt welds. It goes into the same JOINTS.Y
-        /// field that CollectPage fills from the node.
+        /// field that WriteJoint fills from the node.
         /// </summary>
-        void NewPage(FreCard pFreCard, Piping p)
+        void WriteLongWeld(FreCard pFreCard, Piping p)
         {
             pFreCard.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3228), (int)p.LongWeldType, false);
             if (p.LongWeldType == LongWeldType.ButtWeldAsWelded)
@@ -204,9 +204,9 @@ namespace Obdanix.MetaPiping.Core
         /// Temperature is converted from MKS before writing. Pressure is passed as stored together
         /// with its own unit queue.
         /// </summary>
-        void DeletePage(OperatingCondition pOperatingCondition)
+        void WriteOperatingCondition(OperatingCondition pOperatingCondition)
         {
-            var tFreCard = InvokePage(pOperatingCondition.Line, "OPERATION", null, null, true);
+            var tFreCard = GetCardAt(pOperatingCondition.Line, "OPERATION", null, null, true);
             tFreCard.SetFieldValue("OPERATION.TEMP", Units.ConvertTemperatureFromMKS(pOperatingCondition.Temperature), 1, collectionQueue, false, true);
             tFreCard.SetFieldValue("OPERATION.P", pOperatingCondition.Pressure, utilsQueue, collectionQueue, false, true);
             // The index is recorded before Add, so Line points at this card.

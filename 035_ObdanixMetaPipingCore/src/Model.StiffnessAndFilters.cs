@@ -15,13 +15,13 @@ namespace Obdanix.MetaPiping.Core
     {
         /// <summary>
         /// Converts a translational stiffness typed by the user into metric; an empty value stands
-        /// for the default of the support kind obj, taken from RunPage.
+        /// for the default of the support kind obj, taken from GetDefaultTrStiffness.
         /// </summary>
         public double ConvertTrStiffnessToMKS(string obj, string value)
         {
             if (value == "")
             {
-                return RunPage(obj);
+                return GetDefaultTrStiffness(obj);
             }
             else
             {
@@ -37,7 +37,7 @@ namespace Obdanix.MetaPiping.Core
         {
             // The 1E-9 tolerance lets a value read back from storage still match the default after
             // floating-point round-off, so it is shown as empty again instead of as a number.
-            if (System.Math.Abs(value - RunPage(obj)) <= 1E-9)
+            if (System.Math.Abs(value - GetDefaultTrStiffness(obj)) <= 1E-9)
             {
                 return "";
             }
@@ -49,13 +49,13 @@ namespace Obdanix.MetaPiping.Core
 
         /// <summary>
         /// Rotational counterpart of ConvertTrStiffnessToMKS; an empty value yields the default
-        /// from SortPage.
+        /// from GetDefaultRoStiffness.
         /// </summary>
         public double ConvertRoStiffnessToMKS(string obj, string value)
         {
             if (value == "")
             {
-                return SortPage(obj);
+                return GetDefaultRoStiffness(obj);
             }
             else
             {
@@ -70,7 +70,7 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         public string ConvertRoStiffnessFromMKS(string obj, double value)
         {
-            if (System.Math.Abs(value - SortPage(obj)) <= 1E-9)
+            if (System.Math.Abs(value - GetDefaultRoStiffness(obj)) <= 1E-9)
             {
                 return "";
             }
@@ -86,7 +86,7 @@ namespace Obdanix.MetaPiping.Core
         /// Default translational stiffness for a support kind. Two different keys (4104 and 4116)
         /// both map to RSTN_STIFF, so editing that constant changes both kinds.
         /// </summary>
-        double RunPage(string obj)
+        double GetDefaultTrStiffness(string obj)
         {
             if (obj == AnnotationInterpreter.ExcludeIssuer(4100))
             {
@@ -121,10 +121,10 @@ namespace Obdanix.MetaPiping.Core
         }
 
         /// <summary>
-        /// Default rotational stiffness for a support kind. The key set differs from RunPage: 4104,
+        /// Default rotational stiffness for a support kind. The key set differs from GetDefaultTrStiffness: 4104,
         /// 4108 and 4112 have no rotational default here, and 4124 appears only here.
         /// </summary>
-        double SortPage(string obj)
+        double GetDefaultRoStiffness(string obj)
         {
             if (obj == AnnotationInterpreter.ExcludeIssuer(4100))
             {

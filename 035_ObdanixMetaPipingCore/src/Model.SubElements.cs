@@ -89,7 +89,7 @@ namespace Obdanix.MetaPiping.Core
         /// Caches one multiplier per physical quantity from Units, so it has to run again whenever
         /// Units changes.
         /// </summary>
-        private void CalcPage()
+        private void SetUnitFactors()
         {
             // Conversion factors
             invocationQueue = Units.GetUnitMultiplier(UNIT.Length);
@@ -131,7 +131,7 @@ namespace Obdanix.MetaPiping.Core
         /// <summary>
         /// Records a message with X = -1 and the severity placed in Y, and no source text.
         /// </summary>
-        private void VisitPage(string message, char subcategory, int severity)
+        private void AddMessage(string message, char subcategory, int severity)
         {
             Errors.Add(new FreError(new System.Drawing.Point(-1, severity), "", message, subcategory));
         }

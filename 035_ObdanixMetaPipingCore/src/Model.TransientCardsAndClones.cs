@@ -12,7 +12,7 @@ namespace Obdanix.MetaPiping.Core
     {
         #region "methods"
 
-        #region "PublishPage"
+        #region "WriteCaseTransients"
         /// <summary>
         /// Queues the transient cards of thermal case L for element C, updating only what changed since the previous load.
         /// </summary>
@@ -20,7 +20,7 @@ namespace Obdanix.MetaPiping.Core
         /// <param name="L">The thermal case to be applied.</param>
         /// <param name="C">The element whose transient is written.</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void PublishPage(Dictionary<ThermalCase, Transient> _ConductionLoads, ThermalCase L, Element C)
+        private void WriteCaseTransients(Dictionary<ThermalCase, Transient> _ConductionLoads, ThermalCase L, Element C)
         {
             if (!PrepareIssuer(960)) return;
             Transient conductionLoad = L.GetTransient(C);
@@ -37,7 +37,7 @@ namespace Obdanix.MetaPiping.Core
                 // UserDef, uses the third.
                 string cardId = conductionLoad.Type == TransientType.Steady ? ExcludeIssuer(1996) : conductionLoad.Type == TransientType.Film ? ExcludeIssuer(2000) : ExcludeIssuer(2008);
 
-                card = InvokePage(conductionLoad.Line, cardId, ExcludeIssuer(2300), L.Number.ToString(), true);
+                card = GetCardAt(conductionLoad.Line, cardId, ExcludeIssuer(2300), L.Number.ToString(), true);
 
                 // A null TR counts as zero rows.
                 int nRowsMatrix = conductionLoad.TR != null ? conductionLoad.TR.GetLength(0) : 0;
@@ -56,7 +56,7 @@ namespace Obdanix.MetaPiping.Core
                     }
 
                     // Line records where this card sits in the queue. Later calls pass it back to
-                    // InvokePage.
+                    // GetCardAt.
                     conductionLoad.Line = m_TaskQueue.Count;
                     m_TaskQueue.Add(card);
                     _ConductionLoads[L] = conductionLoad;
@@ -392,7 +392,7 @@ namespace Obdanix.MetaPiping.Core
                     // When the history card was queued it took the slot at cardLine. The material
                     // and air card therefore goes one line after it.
                     int cardLine1 = addCard ? cardLine + 1 : cardLine;
-                    card = InvokePage(cardLine1, ExcludeIssuer(2004), ExcludeIssuer(2300), L.Number.ToString(), true);
+                    card = GetCardAt(cardLine1, ExcludeIssuer(2004), ExcludeIssuer(2300), L.Number.ToString(), true);
                     card.SetFieldValue(ExcludeIssuer(2712), Units.ConvertFromMKS(UNIT.ThermalConductivity, conductionLoad.PipeConductivity), 1d, collectionQueue, false, false);
                     card.SetFieldValue(ExcludeIssuer(2448), Units.ConvertFromMKS(UNIT.ThermalDiffusivity, conductionLoad.PipeDiffusivity), 1d, collectionQueue, false, false);
                     card.SetFieldValue(ExcludeIssuer(2716), Units.ConvertFromMKS(UNIT.ThermalExpansionCoefficient, conductionLoad.PipeRoomExpansionCoefficient), 1d, collectionQueue, false, false);
@@ -414,7 +414,7 @@ namespace Obdanix.MetaPiping.Core
                 // The transient was removed, so a card of the old transient's type is queued with
                 // line -1. The null entry makes a later null for this case return early.
                 cardId = (oldConductionLoad.Type == TransientType.Steady ? ExcludeIssuer(1996) : oldConductionLoad.Type == TransientType.Film ? ExcludeIssuer(2000) : ExcludeIssuer(2008));
-                card = InvokePage(-1, cardId, ExcludeIssuer(2300), L.Number.ToString(), true);
+                card = GetCardAt(-1, cardId, ExcludeIssuer(2300), L.Number.ToString(), true);
 
                 m_TaskQueue.Add(card);
                 _ConductionLoads[L] = null;
@@ -422,7 +422,7 @@ namespace Obdanix.MetaPiping.Core
         }
         #endregion
 
-        #region "IncludePage"
+        #region "FindBendChain"
 
         /// <summary>
         /// Looks, from the element at index `i`, for a chain of tangent, coplanar bends of equal radius and reports its extent.
@@ -434,7 +434,7 @@ namespace Obdanix.MetaPiping.Core
         /// <param name="tPipe">Receives the incoming tangent of the chain, scaled to the tangent length when the chain has several bends.</param>
         /// <param name="dL2">Receives the outgoing tangent of the chain, scaled to the tangent length when the chain has several bends.</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void IncludePage(int i, ref int nPartialPipe, ref bool PipeRoomSillEnc, ref bool PipeRoomRoofEnc, ref Vector3D tPipe, ref Vector3D dL2)
+        private void FindBendChain(int i, ref int nPartialPipe, ref bool PipeRoomSillEnc, ref bool PipeRoomRoofEnc, ref Vector3D tPipe, ref Vector3D dL2)
         {
             if (!PrepareIssuer(964)) return;
             nPartialPipe = 0;
@@ -452,9 +452,9 @@ namespace Obdanix.MetaPiping.Core
 
             Bend bend = Elements[i] as Bend;
             if (bend == null) return;
-            // When CallPage returns true for this bend, no chain is reported, and the outputs keep
+            // When IsCardAt returns true for this bend, no chain is reported, and the outputs keep
             // the cleared values set above.
-            if (CallPage(bend.Line, ExcludeIssuer(2188), ExcludeIssuer(2576), bend.Node2.Name)) return;
+            if (IsCardAt(bend.Line, ExcludeIssuer(2188), ExcludeIssuer(2576), bend.Node2.Name)) return;
 
             if (previousPipe != null)
             {
@@ -485,7 +485,7 @@ namespace Obdanix.MetaPiping.Core
 
                 if (nextBend.Miter) break;
                 // A chain holds at most 10 bends.
-                if (!AddPage(currentBend, nextBend) || nPartialPipe == 10) break;
+                if (!CanJoinBends(currentBend, nextBend) || nPartialPipe == 10) break;
                 // 91 degrees
                 if (dTheta + nextBend.Angle > 1.5882496193148399) break;
 
@@ -513,7 +513,7 @@ namespace Obdanix.MetaPiping.Core
         /// <param name="b2">The bend following the first one.</param>
         /// <returns>True when `b1` and `b2` have the same radius, are tangent and lie in the same plane.</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool AddPage(Bend b1, Bend b2)
+        private bool CanJoinBends(Bend b1, Bend b2)
         {
             // The radii must be exactly equal. No tolerance is applied.
             if (b1.Radius != b2.Radius) return false;
@@ -527,13 +527,13 @@ namespace Obdanix.MetaPiping.Core
         }
         #endregion
 
-        #region "DestroyPage"
+        #region "GetCoordinateSystemCode"
         /// <summary>
         /// <para>Classifies the restraint by its coordinate system and by the position of its attached element among the elements of its node.
         /// </para>
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private char DestroyPage(Restraint restraint)
+        private char GetCoordinateSystemCode(Restraint restraint)
         {
             CoordinateSystem cs = restraint.LCS;
             // Private and Local systems are classified without looking at the node.

@@ -37,14 +37,14 @@ namespace Obdanix.MetaPiping.Core
 
 			var writer = new StreamWriter(frefile, false, Encoding.GetEncoding(AnnotationInterpreter.ExcludeIssuer(3416)));
 			// With no elements the file is still created and truncated, but left empty. The method
-			// returns before CalcPage and the read-back check.
+			// returns before SetUnitFactors and the read-back check.
 			if (this.Elements.Count == 0)
 			{
 				writer.Close();
 				return;
 			}
 
-			this.CalcPage();
+			this.SetUnitFactors();
 
 			// pre-process rotation angles
 			this.listenerQueue = this.consumerQueue == 1 ? Math.PI / 180 : this.consumerQueue == 2 ? 1 / 1000.0 : 1;
@@ -194,7 +194,7 @@ namespace Obdanix.MetaPiping.Core
 				// Dummy load cases are exported only in cold-modulus mode.
 				if (staticCase.Category == LoadCategory.Dummy && !ColdModulus)
 					continue;
-				card = InvokePage(staticCase.Line, staticCase.IsNonLinear ? AnnotationInterpreter.ExcludeIssuer(1868) : AnnotationInterpreter.ExcludeIssuer(1864), AnnotationInterpreter.ExcludeIssuer(2300), staticCase.Number.ToString(), false);
+				card = GetCardAt(staticCase.Line, staticCase.IsNonLinear ? AnnotationInterpreter.ExcludeIssuer(1868) : AnnotationInterpreter.ExcludeIssuer(1864), AnnotationInterpreter.ExcludeIssuer(2300), staticCase.Number.ToString(), false);
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2296), staticCase.RefCase == null ? 0 : staticCase.RefCase.Number, false);
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2312), !this.ColdModulus && staticCase.ColdModulus && staticCase.Equation == '7' ? AnnotationInterpreter.ExcludeIssuer(3432) : "", false);
 				loadType = 0;
@@ -211,14 +211,14 @@ namespace Obdanix.MetaPiping.Core
 				{
 					loadType = 0;
 				}
-				ConnectPage(card, loadType, staticCase.Equation, true);
+				SetCardNumberAndCode(card, loadType, staticCase.Equation, true);
 				// A default static acceleration is written only for load type 1, that is a
 				// non-secondary dynamic erection case. It is recorded so the asset pass can emit
 				// per-element acceleration cards.
 				if (loadType == 1 && staticCase.DefaultStaticAcceleration != null)
 				{
 					// static acceleration
-					ComputePage(card, 'G', staticCase.DefaultStaticAcceleration.Acceleration, 1);
+					WriteVector(card, 'G', staticCase.DefaultStaticAcceleration.Acceleration, 1);
 
 					staticAccelerations[staticCase] = staticCase.DefaultStaticAcceleration;
 				}
@@ -233,7 +233,7 @@ namespace Obdanix.MetaPiping.Core
 
 			foreach (ThermalCase thermalCase in this.ThermalCases)
 			{
-				card = InvokePage(thermalCase.Line, AnnotationInterpreter.ExcludeIssuer(1872), AnnotationInterpreter.ExcludeIssuer(2300), thermalCase.Number.ToString(), false);
+				card = GetCardAt(thermalCase.Line, AnnotationInterpreter.ExcludeIssuer(1872), AnnotationInterpreter.ExcludeIssuer(2300), thermalCase.Number.ToString(), false);
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2280), thermalCase.Title, this.proccesorQueue);
 				thermalCase.Line = m_TaskQueue.Count;
 				m_TaskQueue.Add(card);
@@ -241,9 +241,9 @@ namespace Obdanix.MetaPiping.Core
 
 			foreach (RPrimCase rprimCase in this.RPrimCases)
 			{
-				card = InvokePage(rprimCase.Line, AnnotationInterpreter.ExcludeIssuer(1880), AnnotationInterpreter.ExcludeIssuer(2300), rprimCase.Number.ToString(), false);
+				card = GetCardAt(rprimCase.Line, AnnotationInterpreter.ExcludeIssuer(1880), AnnotationInterpreter.ExcludeIssuer(2300), rprimCase.Number.ToString(), false);
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2356), rprimCase.Event, false);
-				ConnectPage(card, 1, rprimCase.Equation, false);
+				SetCardNumberAndCode(card, 1, rprimCase.Equation, false);
 				// An existing card may already hold a single combined code. It is decoded, and the
 				// card keeps that code only if it gives the same modal, level and order settings
 				// as the case. Otherwise the field is cleared and the three settings are written
@@ -256,7 +256,7 @@ namespace Obdanix.MetaPiping.Core
 					int modalCombination;
 					int levelCombination;
 					int combinationOrder;
-					PreparePage(combinationCode, out modalCombination, out levelCombination, out combinationOrder);
+					DecodeCombinationCode(combinationCode, out modalCombination, out levelCombination, out combinationOrder);
 					if (modalCombination != (int)rprimCase.ModalCombination || levelCombination != (int)rprimCase.LevelCombination || combinationOrder != (int)rprimCase.CombinationOrder)
 					{
 						card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2344), "", false);
@@ -283,9 +283,9 @@ namespace Obdanix.MetaPiping.Core
 
 			foreach (RSecCase rsecCase in this.RSecCases)
 			{
-				card = InvokePage(rsecCase.Line, AnnotationInterpreter.ExcludeIssuer(1884), AnnotationInterpreter.ExcludeIssuer(2300), rsecCase.Number.ToString(), false);
+				card = GetCardAt(rsecCase.Line, AnnotationInterpreter.ExcludeIssuer(1884), AnnotationInterpreter.ExcludeIssuer(2300), rsecCase.Number.ToString(), false);
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2356), rsecCase.Event, false);
-				ConnectPage(card, rsecCase.IsSecondary ? 6 : 1, rsecCase.Equation, true);
+				SetCardNumberAndCode(card, rsecCase.IsSecondary ? 6 : 1, rsecCase.Equation, true);
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2344), (int)rsecCase.SecondaryCombination, false);
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2360), rsecCase.FX, 1, 20, false);
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2364), rsecCase.FY, 1, 20, false);
@@ -297,8 +297,8 @@ namespace Obdanix.MetaPiping.Core
 
 			foreach (THFCase thfCase in this.THFCases)
 			{
-				card = InvokePage(thfCase.Line, AnnotationInterpreter.ExcludeIssuer(1876), AnnotationInterpreter.ExcludeIssuer(2300), thfCase.Number.ToString(), false);
-				ConnectPage(card, 1, thfCase.Equation, false);
+				card = GetCardAt(thfCase.Line, AnnotationInterpreter.ExcludeIssuer(1876), AnnotationInterpreter.ExcludeIssuer(2300), thfCase.Number.ToString(), false);
+				SetCardNumberAndCode(card, 1, thfCase.Equation, false);
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2328), thfCase.Damping.ToString(), false);
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2332), thfCase.RigidCorrection ? AnnotationInterpreter.ExcludeIssuer(68) : AnnotationInterpreter.ExcludeIssuer(188), false);
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2280), thfCase.Title, this.proccesorQueue);
@@ -329,7 +329,7 @@ namespace Obdanix.MetaPiping.Core
 				StressCase stressCase = combination as StressCase;
 				if (stressCase != null)
 				{
-					card = InvokePage(stressCase.Line, AnnotationInterpreter.ExcludeIssuer(1892), AnnotationInterpreter.ExcludeIssuer(2300), stressCase.Number.ToString(), false);
+					card = GetCardAt(stressCase.Line, AnnotationInterpreter.ExcludeIssuer(1892), AnnotationInterpreter.ExcludeIssuer(2300), stressCase.Number.ToString(), false);
 					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2296), stressCase.RefCase == null ? 0 : stressCase.RefCase.Number, false);
 					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3412), stressCase.Equation, false);
 					// Method enum values map to a digit character, since 48 is the code of '0'.
@@ -394,7 +394,7 @@ namespace Obdanix.MetaPiping.Core
 							if (firstCard)
 							{
 								cardLine = combiCase.Line;
-								card = InvokePage(cardLine, AnnotationInterpreter.ExcludeIssuer(1888), AnnotationInterpreter.ExcludeIssuer(2300), combiCase.Number.ToString(), false);
+								card = GetCardAt(cardLine, AnnotationInterpreter.ExcludeIssuer(1888), AnnotationInterpreter.ExcludeIssuer(2300), combiCase.Number.ToString(), false);
 								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2296), combiCase.RefCase == null ? 0 : combiCase.RefCase.Number, false);
 								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2736), combiCase.TY, false);
 								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3412), combiCase.Equation, false);
@@ -405,10 +405,10 @@ namespace Obdanix.MetaPiping.Core
 							{
 								// Continuation cards try the existing lines that follow the
 								// combination's first line in the old file. A new combination
-								// keeps -1, and InvokePage is called with -1 for every card.
+								// keeps -1, and GetCardAt is called with -1 for every card.
 								if (cardLine != -1)
 									cardLine++;
-								card = InvokePage(cardLine, AnnotationInterpreter.ExcludeIssuer(1888), AnnotationInterpreter.ExcludeIssuer(2300), combiCase.Number.ToString(), false);
+								card = GetCardAt(cardLine, AnnotationInterpreter.ExcludeIssuer(1888), AnnotationInterpreter.ExcludeIssuer(2300), combiCase.Number.ToString(), false);
 							}
 							for (int slot = 0; slot < 20; slot++)
 							{
@@ -460,7 +460,7 @@ namespace Obdanix.MetaPiping.Core
 
 			foreach (LoadSet loadSet in this.LoadSets)
 			{
-				card = InvokePage(loadSet.Line, AnnotationInterpreter.ExcludeIssuer(1896), null, null, false);
+				card = GetCardAt(loadSet.Line, AnnotationInterpreter.ExcludeIssuer(1896), null, null, false);
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2304), loadSet.NbCycles, false);
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2296), loadSet.RefCase == null ? 0 : loadSet.RefCase.Number, false);
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2228), loadSet.PressureCase == null ? 0 : loadSet.PressureCase.Number, false);
@@ -480,7 +480,7 @@ namespace Obdanix.MetaPiping.Core
 
 			foreach (RSpectrum spectrum in this.RSpectra)
 			{
-				card = InvokePage(spectrum.Line, AnnotationInterpreter.ExcludeIssuer(1900), AnnotationInterpreter.ExcludeIssuer(2356), spectrum.Event.ToString(), false);
+				card = GetCardAt(spectrum.Line, AnnotationInterpreter.ExcludeIssuer(1900), AnnotationInterpreter.ExcludeIssuer(2356), spectrum.Event.ToString(), false);
 				FreCard existingCard = card;
 				// An existing spectrum card is passed through untouched unless this spectrum is
 				// modifiedSpec. Its level and curve fields are therefore rebuilt only for a
@@ -779,7 +779,7 @@ namespace Obdanix.MetaPiping.Core
 				if (index != -1)
 					lastLine = index;
 
-				card = InvokePage(mat.Line, AnnotationInterpreter.ExcludeIssuer(2016), AnnotationInterpreter.ExcludeIssuer(1836), mat.Name, false);
+				card = GetCardAt(mat.Line, AnnotationInterpreter.ExcludeIssuer(2016), AnnotationInterpreter.ExcludeIssuer(1836), mat.Name, false);
 
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2744), 0, false);
 
@@ -930,7 +930,7 @@ namespace Obdanix.MetaPiping.Core
 			OperatingCondition currentCondition = null;
 			// Global cards that follow the materials in the old file are consumed in their
 			// original order, so the layout of the old file is kept. The scan stops at the first
-			// card of another kind, and lastLine then anchors MovePage for the element cards.
+			// card of another kind, and lastLine then anchors FindCardBackward for the element cards.
 			if (lastLine != -1)
 			{
 				for (int index = lastLine + 1; index < this.Cards.Count; index++)
@@ -942,7 +942,7 @@ namespace Obdanix.MetaPiping.Core
 						{
 							designPending = false;
 							currentCondition = DefaultDesignCondition;
-							this.DeletePage(currentCondition);
+							this.WriteOperatingCondition(currentCondition);
 						}
 					}
 					else if (card.Name == AnnotationInterpreter.ExcludeIssuer(1940) || card.Name == AnnotationInterpreter.ExcludeIssuer(1936))
@@ -951,7 +951,7 @@ namespace Obdanix.MetaPiping.Core
 						{
 							loadsPending = false;
 							foreach (StaticCase loadCase in this.StaticCases)
-								AssetPage(operatingConditions, loadCase, Elements[0]);
+								WriteCaseOperatingCondition(operatingConditions, loadCase, Elements[0]);
 						}
 					}
 					else if (card.Name == AnnotationInterpreter.ExcludeIssuer(2028))
@@ -981,7 +981,7 @@ namespace Obdanix.MetaPiping.Core
 								if (pipeSection.Name != "")
 								{
 									currentSection = pipeSection;
-									GetPage(pipeSection);
+									WritePipeSection(pipeSection);
 								}
 							}
 						}
@@ -999,7 +999,7 @@ namespace Obdanix.MetaPiping.Core
 			{
 				materialPending = false;
 				currentMaterial = Elements[0].Material;
-				card = MovePage(Elements[0].Line, lastLine, AnnotationInterpreter.ExcludeIssuer(2028), AnnotationInterpreter.ExcludeIssuer(1836), ModelHelper.GetMaterialID(currentMaterial), false);
+				card = FindCardBackward(Elements[0].Line, lastLine, AnnotationInterpreter.ExcludeIssuer(2028), AnnotationInterpreter.ExcludeIssuer(1836), ModelHelper.GetMaterialID(currentMaterial), false);
 				RegularMaterial regularMaterial = currentMaterial as RegularMaterial;
 				if (regularMaterial != null)
 					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2412), regularMaterial.FC, false);
@@ -1018,7 +1018,7 @@ namespace Obdanix.MetaPiping.Core
 					if (pipeSection.Name != "")
 					{
 						currentSection = pipeSection;
-						GetPage(pipeSection);
+						WritePipeSection(pipeSection);
 					}
 				}
 			}
@@ -1028,20 +1028,20 @@ namespace Obdanix.MetaPiping.Core
 			{
 				designPending = false;
 				currentCondition = DefaultDesignCondition;
-				this.DeletePage(currentCondition);
+				this.WriteOperatingCondition(currentCondition);
 			}
 			// asset loop
 			foreach (StaticCase staticCase in StaticCases)
 			{
 				if (loadsPending)
-					AssetPage(operatingConditions, staticCase, Elements[0]);
-				CalculatePage(contentDensities, staticCase, Elements[0]);
-				InstantiatePage(staticAccelerations, staticCase, Elements[0]);
-				ChangePage(distributedLoads, staticCase, Elements[0]);
-				VerifyPage(stratifications, staticCase, Elements[0]);
+					WriteCaseOperatingCondition(operatingConditions, staticCase, Elements[0]);
+				WriteCaseContentDensity(contentDensities, staticCase, Elements[0]);
+				WriteCaseAcceleration(staticAccelerations, staticCase, Elements[0]);
+				WriteCaseDistributedLoad(distributedLoads, staticCase, Elements[0]);
+				WriteCaseStratification(stratifications, staticCase, Elements[0]);
 			}
 			foreach (ThermalCase thermalCase in ThermalCases)
-				PublishPage(transients, thermalCase, Elements[0]);
+				WriteCaseTransients(transients, thermalCase, Elements[0]);
 
 
 			// generate element lines
@@ -1067,12 +1067,12 @@ namespace Obdanix.MetaPiping.Core
 					if (!writtenNodes.Contains(node1))
 					{
 						writtenNodes.Add(node1);
-						InsertPage(node1, true);
+						WriteNode(node1, true);
 					}
 					else
 					{
-						card = MovePage(element.Line, lastLine, AnnotationInterpreter.ExcludeIssuer(2040), AnnotationInterpreter.ExcludeIssuer(2576), node1.Name, false);
-						CollectPage(card, node1);
+						card = FindCardBackward(element.Line, lastLine, AnnotationInterpreter.ExcludeIssuer(2040), AnnotationInterpreter.ExcludeIssuer(2576), node1.Name, false);
+						WriteJoint(card, node1);
 						m_TaskQueue.Add(card);
 					}
 				}
@@ -1081,7 +1081,7 @@ namespace Obdanix.MetaPiping.Core
 				if (element.Material != null && element.Material != currentMaterial)
 				{
 					currentMaterial = element.Material;
-					card = MovePage(element.Line, lastLine, AnnotationInterpreter.ExcludeIssuer(2028), AnnotationInterpreter.ExcludeIssuer(1836), ModelHelper.GetMaterialID(currentMaterial), false);
+					card = FindCardBackward(element.Line, lastLine, AnnotationInterpreter.ExcludeIssuer(2028), AnnotationInterpreter.ExcludeIssuer(1836), ModelHelper.GetMaterialID(currentMaterial), false);
 					RegularMaterial regularMaterial = currentMaterial as RegularMaterial;
 					if (regularMaterial != null)
 						card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2412), regularMaterial.FC, false);
@@ -1136,14 +1136,14 @@ namespace Obdanix.MetaPiping.Core
 					if (sectionChanged)
 					{
 						if (elementSection.Name == "")
-							GetPage(elementSection);
+							WritePipeSection(elementSection);
 						else
 						{
-							card = MovePage(elementLine, lastLine, AnnotationInterpreter.ExcludeIssuer(2032), AnnotationInterpreter.ExcludeIssuer(1836), elementSection.Name, false);
+							card = FindCardBackward(elementLine, lastLine, AnnotationInterpreter.ExcludeIssuer(2032), AnnotationInterpreter.ExcludeIssuer(1836), elementSection.Name, false);
 							// If the reused section card carries a non-zero value in this field, a
 							// fresh card is built instead.
 							if (card.GetReal(AnnotationInterpreter.ExcludeIssuer(2804), 0, 1, false) != 0)
-								card = InvokePage(-1, AnnotationInterpreter.ExcludeIssuer(2032), AnnotationInterpreter.ExcludeIssuer(1836), elementSection.Name, false);
+								card = GetCardAt(-1, AnnotationInterpreter.ExcludeIssuer(2032), AnnotationInterpreter.ExcludeIssuer(1836), elementSection.Name, false);
 							m_TaskQueue.Add(card);
 						}
 					}
@@ -1152,16 +1152,16 @@ namespace Obdanix.MetaPiping.Core
 				// asset loop
 				foreach (StaticCase elementCase in StaticCases)
 				{
-					AssetPage(operatingConditions, elementCase, element);
-					CalculatePage(contentDensities, elementCase, element);
-					InstantiatePage(staticAccelerations, elementCase, element);
-					ChangePage(distributedLoads, elementCase, element);
-					VerifyPage(stratifications, elementCase, element);
+					WriteCaseOperatingCondition(operatingConditions, elementCase, element);
+					WriteCaseContentDensity(contentDensities, elementCase, element);
+					WriteCaseAcceleration(staticAccelerations, elementCase, element);
+					WriteCaseDistributedLoad(distributedLoads, elementCase, element);
+					WriteCaseStratification(stratifications, elementCase, element);
 				}
 
 				// transient loop
 				foreach (ThermalCase elementThermalCase in ThermalCases)
-					PublishPage(transients, elementThermalCase, element);
+					WriteCaseTransients(transients, elementThermalCase, element);
 
 				{
 					Piping piping = element as Piping;
@@ -1172,9 +1172,9 @@ namespace Obdanix.MetaPiping.Core
 						{
 							stressOff = piping.StressOff;
 							if (stressOff)
-								card = InvokePage(-1, AnnotationInterpreter.ExcludeIssuer(1924), null, null, false);
+								card = GetCardAt(-1, AnnotationInterpreter.ExcludeIssuer(1924), null, null, false);
 							else
-								card = InvokePage(-1, AnnotationInterpreter.ExcludeIssuer(1920), null, null, false);
+								card = GetCardAt(-1, AnnotationInterpreter.ExcludeIssuer(1920), null, null, false);
 							m_TaskQueue.Add(card);
 						}
 						// piping code
@@ -1192,16 +1192,16 @@ namespace Obdanix.MetaPiping.Core
 									switch (newCode.Class)
 									{
 										case PipingClass.C1:
-											card = InvokePage(-1, AnnotationInterpreter.ExcludeIssuer(1904), null, null, false);
+											card = GetCardAt(-1, AnnotationInterpreter.ExcludeIssuer(1904), null, null, false);
 											break;
 										case PipingClass.C2:
-											card = InvokePage(-1, AnnotationInterpreter.ExcludeIssuer(1908), null, null, false);
+											card = GetCardAt(-1, AnnotationInterpreter.ExcludeIssuer(1908), null, null, false);
 											break;
 										case PipingClass.C3:
-											card = InvokePage(-1, AnnotationInterpreter.ExcludeIssuer(1912), null, null, false);
+											card = GetCardAt(-1, AnnotationInterpreter.ExcludeIssuer(1912), null, null, false);
 											break;
 										default:
-											card = InvokePage(-1, AnnotationInterpreter.ExcludeIssuer(1916), null, null, false);
+											card = GetCardAt(-1, AnnotationInterpreter.ExcludeIssuer(1916), null, null, false);
 											break;
 									}
 									m_TaskQueue.Add(card);
@@ -1218,7 +1218,7 @@ namespace Obdanix.MetaPiping.Core
 							if (piping.DesignCondition != null || currentCondition != DefaultDesignCondition)
 							{
 								currentCondition = piping.DesignCondition != null ? piping.DesignCondition : DefaultDesignCondition;
-								this.DeletePage(currentCondition);
+								this.WriteOperatingCondition(currentCondition);
 							}
 						}
 						// soil type
@@ -1228,10 +1228,10 @@ namespace Obdanix.MetaPiping.Core
 							// Leaving soil emits an empty soil card, and entering a soil writes
 							// its full parameters.
 							if (currentSoil == null)
-								card = InvokePage(-1, AnnotationInterpreter.ExcludeIssuer(1932), null, null, false);
+								card = GetCardAt(-1, AnnotationInterpreter.ExcludeIssuer(1932), null, null, false);
 							else
 							{
-								card = InvokePage(currentSoil.Line, AnnotationInterpreter.ExcludeIssuer(1932), null, null, false);
+								card = GetCardAt(currentSoil.Line, AnnotationInterpreter.ExcludeIssuer(1932), null, null, false);
 								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2500), currentSoil.Lk, this.invocationQueue, this.collectionQueue, this._InstanceQueue, false);
 								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2504), currentSoil.Lf, this.invocationQueue, this.collectionQueue, this._InstanceQueue, false);
 								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2508), currentSoil.Kh, this._MapperQueue, this.collectionQueue, false);
@@ -1263,7 +1263,7 @@ namespace Obdanix.MetaPiping.Core
 								ColdSpring coldSpring;
 								if (springCase.ColdSprings != null && springCase.ColdSprings.TryGetValue(pipe, out coldSpring))
 								{
-									card = InvokePage(coldSpring.Line, AnnotationInterpreter.ExcludeIssuer(1980), AnnotationInterpreter.ExcludeIssuer(2300), springCase.Number.ToString(), true);
+									card = GetCardAt(coldSpring.Line, AnnotationInterpreter.ExcludeIssuer(1980), AnnotationInterpreter.ExcludeIssuer(2300), springCase.Number.ToString(), true);
 									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1036), coldSpring.LengthChange, this.tokenQueue, this.collectionQueue, false);
 									coldSpring.Line = m_TaskQueue.Count;
 									m_TaskQueue.Add(card);
@@ -1280,7 +1280,7 @@ namespace Obdanix.MetaPiping.Core
 								Tee branchTee = tee1 != null && tee1.Branch == pipe ? tee1 : tee2 != null && tee2.Branch == pipe ? tee2 : null;
 								if (branchTee != null)
 								{
-									card = InvokePage(element.Line, AnnotationInterpreter.ExcludeIssuer(2124), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
+									card = GetCardAt(element.Line, AnnotationInterpreter.ExcludeIssuer(2124), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
 									char teeCode = branchTee.Type != TeeType.PartialPenetration ? branchTee.Type != TeeType.Lateral ? (char)(48 + (int)branchTee.Type) : 'L' : 'P';
 									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2496), teeCode, true);
 									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3332), branchTee.TN, this.tokenQueue, this.collectionQueue, false);
@@ -1291,7 +1291,7 @@ namespace Obdanix.MetaPiping.Core
 								}
 								else
 								{
-									card = InvokePage(element.Line, pipeCardName, AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
+									card = GetCardAt(element.Line, pipeCardName, AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
 									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3024), pipe.NbDivisions > 1 ? pipe.NbDivisions : 0, false);
 								}
 							}
@@ -1305,12 +1305,12 @@ namespace Obdanix.MetaPiping.Core
 								// later connection visible to the target program.
 								if (nodeElements1.Count() > 2 && nodeElements1.Last(ManagerQueueException.dp ?? (ManagerQueueException.dp = new Func<Element, bool>(ManagerQueueException.cs.ResetConfig))) == element || nodeElements2.Count() > 2 && nodeElements2.Last(ManagerQueueException.dq ?? (ManagerQueueException.dq = new Func<Element, bool>(ManagerQueueException.cs.LogoutConfig))) == element)
 								{
-									card = InvokePage(element.Line, AnnotationInterpreter.ExcludeIssuer(2124), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
+									card = GetCardAt(element.Line, AnnotationInterpreter.ExcludeIssuer(2124), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
 									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2496), AnnotationInterpreter.ExcludeIssuer(3432), false);
 								}
 								else
 								{
-									card = InvokePage(element.Line, pipeCardName, AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
+									card = GetCardAt(element.Line, pipeCardName, AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
 									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3024), pipe.NbDivisions > 1 ? pipe.NbDivisions : 0, false);
 								}
 							}
@@ -1318,25 +1318,25 @@ namespace Obdanix.MetaPiping.Core
 							// distributed load
 							Vector3D load = pipe.DL;
 							// Load carried over from an earlier bend is added to this pipe.
-							// IncludePage can then add a bend load that is applied here once and
+							// FindBendChain can then add a bend load that is applied here once and
 							// cleared.
 							if (carryLoad)
 								load += carriedLoad;
-							IncludePage(elementIndex, ref remainingBends, ref hasBendLoad, ref carryLoad, ref bendLoad, ref carriedLoad);
+							FindBendChain(elementIndex, ref remainingBends, ref hasBendLoad, ref carryLoad, ref bendLoad, ref carriedLoad);
 							if (hasBendLoad)
 							{
 								load += bendLoad;
 								hasBendLoad = false;
 							}
-							ValidatePage(card, 'D', load, true);
-							CollectPage(card, node2);
-							NewPage(card, piping);
+							WriteCoordinates(card, 'D', load, true);
+							WriteJoint(card, node2);
+							WriteLongWeld(card, piping);
 
 							// Next to a standard tee, the X direction is written as zero.
 							if (tee1 != null && tee1.Type != TeeType.NonStandard || tee2 != null && tee2.Type != TeeType.NonStandard)
-								ComputePage(card, 'X', new Vector3D(0, 0, 0), 1);
+								WriteVector(card, 'X', new Vector3D(0, 0, 0), 1);
 							else
-								ComputePage(card, 'X', element.XDir, 1);
+								WriteVector(card, 'X', element.XDir, 1);
 							card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.proccesorQueue);
 							element.Line = m_TaskQueue.Count;
 							m_TaskQueue.Add(card);
@@ -1346,23 +1346,23 @@ namespace Obdanix.MetaPiping.Core
 							Reducer reducer = piping as Reducer;
 							if (reducer != null)
 							{
-								if (this.CallPage(element.Line, AnnotationInterpreter.ExcludeIssuer(2132), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name))
+								if (this.IsCardAt(element.Line, AnnotationInterpreter.ExcludeIssuer(2132), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name))
 									card = Cards[element.Line];
-								else if (this.CallPage(element.Line, AnnotationInterpreter.ExcludeIssuer(2136), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name))
+								else if (this.IsCardAt(element.Line, AnnotationInterpreter.ExcludeIssuer(2136), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name))
 									card = Cards[element.Line];
 								else
 								{
 									card = new FreCard(AnnotationInterpreter.ExcludeIssuer(2132), -1, -1);
 									card.AddField(AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, -1, -1);
 								}
-								ValidatePage(card, 'D', element.DL, true);
-								CollectPage(card, node2);
-								NewPage(card, piping);
+								WriteCoordinates(card, 'D', element.DL, true);
+								WriteJoint(card, node2);
+								WriteLongWeld(card, piping);
 								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3028), reducer.Angle, 1, 20, false);
 								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3032), reducer.L12, this.invocationQueue, 20, false);
 								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3036), reducer.R12, this.tokenQueue, 20, false);
 								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1184), reducer.FF, 1, 20, false);
-								this.ComputePage(card, 'X', element.XDir, 1);
+								this.WriteVector(card, 'X', element.XDir, 1);
 								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.proccesorQueue);
 								element.Line = m_TaskQueue.Count;
 								m_TaskQueue.Add(card);
@@ -1370,12 +1370,12 @@ namespace Obdanix.MetaPiping.Core
 								// second section
 								currentSection = reducer.Section2;
 								if (currentSection.Name == "")
-									GetPage(currentSection);
+									WritePipeSection(currentSection);
 								else
 								{
-									card = MovePage(elementLine, lastLine, AnnotationInterpreter.ExcludeIssuer(2032), AnnotationInterpreter.ExcludeIssuer(1836), currentSection.Name, false);
+									card = FindCardBackward(elementLine, lastLine, AnnotationInterpreter.ExcludeIssuer(2032), AnnotationInterpreter.ExcludeIssuer(1836), currentSection.Name, false);
 									if (card.GetReal(AnnotationInterpreter.ExcludeIssuer(2804), 0, 1, false) != 0)
-										card = InvokePage(-1, AnnotationInterpreter.ExcludeIssuer(2032), AnnotationInterpreter.ExcludeIssuer(1836), currentSection.Name, false);
+										card = GetCardAt(-1, AnnotationInterpreter.ExcludeIssuer(2032), AnnotationInterpreter.ExcludeIssuer(1836), currentSection.Name, false);
 									m_TaskQueue.Add(card);
 								}
 							}
@@ -1385,11 +1385,11 @@ namespace Obdanix.MetaPiping.Core
 								if (bend != null)
 								{
 									// 3d bend option
-									if (CallPage(bend.Line, AnnotationInterpreter.ExcludeIssuer(2188), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name))
+									if (IsCardAt(bend.Line, AnnotationInterpreter.ExcludeIssuer(2188), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name))
 									{
 										card = Cards[bend.Line];
-										ValidatePage(card, '1', bend.DL1, false);
-										ValidatePage(card, '2', bend.DL2, false);
+										WriteCoordinates(card, '1', bend.DL1, false);
+										WriteCoordinates(card, '2', bend.DL2, false);
 									}
 									else
 									{
@@ -1398,18 +1398,18 @@ namespace Obdanix.MetaPiping.Core
 										// pending bend load is written as a separate card ahead of
 										// the bend.
 										if (remainingBends == 0)
-											IncludePage(elementIndex, ref remainingBends, ref hasBendLoad, ref carryLoad, ref bendLoad, ref carriedLoad);
+											FindBendChain(elementIndex, ref remainingBends, ref hasBendLoad, ref carryLoad, ref bendLoad, ref carriedLoad);
 										remainingBends--;
 										if (hasBendLoad)
 										{
 											hasBendLoad = false;
-											card = InvokePage(-1, AnnotationInterpreter.ExcludeIssuer(2112), null, null, false);
-											ValidatePage(card, 'D', bendLoad, true);
+											card = GetCardAt(-1, AnnotationInterpreter.ExcludeIssuer(2112), null, null, false);
+											WriteCoordinates(card, 'D', bendLoad, true);
 											m_TaskQueue.Add(card);
 										}
 										if (!bend.Miter)
 										{
-											card = InvokePage(bend.Line, AnnotationInterpreter.ExcludeIssuer(2192), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
+											card = GetCardAt(bend.Line, AnnotationInterpreter.ExcludeIssuer(2192), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
 											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2628), bend.Radius, this.invocationQueue, this.collectionQueue, this._InstanceQueue, false);
 										}
 										else
@@ -1421,22 +1421,22 @@ namespace Obdanix.MetaPiping.Core
 											double miterRadius = PipingCode.StdBendMiterRadius(bend);
 											if (bend.NbDivisions == 1)
 											{
-												card = InvokePage(bend.Line, AnnotationInterpreter.ExcludeIssuer(2204), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
+												card = GetCardAt(bend.Line, AnnotationInterpreter.ExcludeIssuer(2204), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
 												card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2628), 0, false);
 											}
 											else if (bend.Radius <= miterRadius)
 											{
-												card = InvokePage(bend.Line, AnnotationInterpreter.ExcludeIssuer(2200), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
+												card = GetCardAt(bend.Line, AnnotationInterpreter.ExcludeIssuer(2200), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
 												card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2628), bend.Radius, this.invocationQueue, this.collectionQueue, this._InstanceQueue, false);
 											}
 											else if (bend.Spacing == 0)
 											{
-												card = InvokePage(bend.Line, AnnotationInterpreter.ExcludeIssuer(2196), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
+												card = GetCardAt(bend.Line, AnnotationInterpreter.ExcludeIssuer(2196), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
 												card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2628), bend.Radius, this.invocationQueue, this.collectionQueue, this._InstanceQueue, false);
 											}
 											else
 											{
-												card = InvokePage(bend.Line, AnnotationInterpreter.ExcludeIssuer(2208), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
+												card = GetCardAt(bend.Line, AnnotationInterpreter.ExcludeIssuer(2208), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
 												card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2628), 0, false);
 												card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3224), bend.Spacing, this.invocationQueue, this.collectionQueue, this._InstanceQueue, false);
 											}
@@ -1445,8 +1445,8 @@ namespace Obdanix.MetaPiping.Core
 									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3024), bend.NbDivisions > 1 ? bend.NbDivisions : 0, false);
 									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2376), bend.NbFlanges, false);
 									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1184), bend.UserFlex, 1, 20, false);
-									CollectPage(card, node2);
-									NewPage(card, piping);
+									WriteJoint(card, node2);
+									WriteLongWeld(card, piping);
 									// The bend angle, converted to degrees, is written only while
 									// further bends remain in the group. For example, π/2 rad
 									// becomes 90.
@@ -1460,8 +1460,8 @@ namespace Obdanix.MetaPiping.Core
 									// forward, a closing load card holds the carried load.
 									if (card.Name != AnnotationInterpreter.ExcludeIssuer(2188) && remainingBends == 0 && !carryLoad)
 									{
-										card = InvokePage(-1, AnnotationInterpreter.ExcludeIssuer(2112), null, null, false);
-										ValidatePage(card, 'D', carriedLoad, true);
+										card = GetCardAt(-1, AnnotationInterpreter.ExcludeIssuer(2112), null, null, false);
+										WriteCoordinates(card, 'D', carriedLoad, true);
 										m_TaskQueue.Add(card);
 									}
 								}
@@ -1470,10 +1470,10 @@ namespace Obdanix.MetaPiping.Core
 									Valve valve = piping as Valve;
 									if (valve != null)
 									{
-										card = InvokePage(valve.Line, AnnotationInterpreter.ExcludeIssuer(2140), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
-										ValidatePage(card, 'D', valve.DL, true);
-										ComputePage(card, 'X', valve.XDir, 1);
-										CollectPage(card, node2);
+										card = GetCardAt(valve.Line, AnnotationInterpreter.ExcludeIssuer(2140), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
+										WriteCoordinates(card, 'D', valve.DL, true);
+										WriteVector(card, 'X', valve.XDir, 1);
+										WriteJoint(card, node2);
 										card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2408), valve.Mass, this._BroadcasterQueue, this.collectionQueue, false);
 										card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(3040), valve.ThicknessFactor, 3, 1, 20);
 										card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(2804), valve.EffectiveDiameter, valve.Section.Diameter, this.tokenQueue, this.collectionQueue);
@@ -1494,7 +1494,7 @@ namespace Obdanix.MetaPiping.Core
 													card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1200), valve.PC.Name, false);
 													card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3044), "", false);
 												}
-												ValidatePage(card, 'B', valve.BL, true);
+												WriteCoordinates(card, 'B', valve.BL, true);
 											}
 											else
 											{
@@ -1523,10 +1523,10 @@ namespace Obdanix.MetaPiping.Core
 										Flange flange = piping as Flange;
 										if (flange != null)
 										{
-											card = InvokePage(flange.Line, AnnotationInterpreter.ExcludeIssuer(2148), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
-											ValidatePage(card, 'D', flange.DL, true);
-											ComputePage(card, 'X', flange.XDir, 1);
-											CollectPage(card, node2);
+											card = GetCardAt(flange.Line, AnnotationInterpreter.ExcludeIssuer(2148), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
+											WriteCoordinates(card, 'D', flange.DL, true);
+											WriteVector(card, 'X', flange.XDir, 1);
+											WriteJoint(card, node2);
 											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2408), flange.Mass, this._BroadcasterQueue, this.collectionQueue, false);
 											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3060), flange.MassModel == MassModel.AtEnd ? 0 : 1, false);
 											card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(3040), flange.ThicknessFactor, 2, 1, 20);
@@ -1543,10 +1543,10 @@ namespace Obdanix.MetaPiping.Core
 											Socket socket = piping as Socket;
 											if (socket != null)
 											{
-												card = InvokePage(socket.Line, AnnotationInterpreter.ExcludeIssuer(2144), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
-												ValidatePage(card, 'D', socket.DL, true);
-												ComputePage(card, 'X', socket.XDir, 1);
-												CollectPage(card, node2);
+												card = GetCardAt(socket.Line, AnnotationInterpreter.ExcludeIssuer(2144), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
+												WriteCoordinates(card, 'D', socket.DL, true);
+												WriteVector(card, 'X', socket.XDir, 1);
+												WriteJoint(card, node2);
 												card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2408), socket.Mass, this._BroadcasterQueue, this.collectionQueue, false);
 												card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(3040), socket.ThicknessFactor, 2, 1, 20);
 												card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(2804), socket.EffectiveDiameter, socket.Section.Diameter, this.tokenQueue, this.collectionQueue);
@@ -1560,10 +1560,10 @@ namespace Obdanix.MetaPiping.Core
 												Structural structural = piping as Structural;
 												if (structural != null)
 												{
-													card = InvokePage(structural.Line, AnnotationInterpreter.ExcludeIssuer(2128), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
-													ValidatePage(card, 'D', structural.DL, true);
-													ComputePage(card, 'X', structural.XDir, 1);
-													CollectPage(card, node2);
+													card = GetCardAt(structural.Line, AnnotationInterpreter.ExcludeIssuer(2128), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
+													WriteCoordinates(card, 'D', structural.DL, true);
+													WriteVector(card, 'X', structural.XDir, 1);
+													WriteJoint(card, node2);
 													card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2408), structural.Mass, this._BroadcasterQueue, this.collectionQueue, false);
 													card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(3040), structural.ThicknessFactor, 1, 1, 20);
 													card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(2804), structural.EffectiveDiameter, structural.Section.Diameter, this.tokenQueue, this.collectionQueue);
@@ -1577,10 +1577,10 @@ namespace Obdanix.MetaPiping.Core
 													Bellow bellow = piping as Bellow;
 													if (bellow != null)
 													{
-														card = InvokePage(bellow.Line, AnnotationInterpreter.ExcludeIssuer(2152), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
-														ValidatePage(card, 'D', bellow.DL, true);
-														ComputePage(card, 'X', bellow.XDir, 1);
-														CollectPage(card, node2);
+														card = GetCardAt(bellow.Line, AnnotationInterpreter.ExcludeIssuer(2152), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
+														WriteCoordinates(card, 'D', bellow.DL, true);
+														WriteVector(card, 'X', bellow.XDir, 1);
+														WriteJoint(card, node2);
 														card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2736), (int)bellow.Type, false);
 														card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1288), bellow.SA, this.m_TagQueue, this.collectionQueue, false);
 														card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1292), bellow.SL, this.m_TagQueue, this.collectionQueue, false);
@@ -1605,10 +1605,10 @@ namespace Obdanix.MetaPiping.Core
 						Rigid rigid = element as Rigid;
 						if (rigid != null)
 						{
-							card = InvokePage(rigid.Line, AnnotationInterpreter.ExcludeIssuer(2156), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
-							ValidatePage(card, 'D', rigid.DL, true);
-							ComputePage(card, 'X', rigid.XDir, 1);
-							CollectPage(card, node2);
+							card = GetCardAt(rigid.Line, AnnotationInterpreter.ExcludeIssuer(2156), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
+							WriteCoordinates(card, 'D', rigid.DL, true);
+							WriteVector(card, 'X', rigid.XDir, 1);
+							WriteJoint(card, node2);
 							card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2408), rigid.Mass, this._BroadcasterQueue, this.collectionQueue, false);
 							card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.proccesorQueue);
 							element.Line = m_TaskQueue.Count;
@@ -1619,10 +1619,10 @@ namespace Obdanix.MetaPiping.Core
 							Spring spring = element as Spring;
 							if (spring != null)
 							{
-								card = InvokePage(spring.Line, AnnotationInterpreter.ExcludeIssuer(2160), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
-								ValidatePage(card, 'D', spring.DL, true);
-								ComputePage(card, 'X', spring.XDir, 1);
-								CollectPage(card, node2);
+								card = GetCardAt(spring.Line, AnnotationInterpreter.ExcludeIssuer(2160), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
+								WriteCoordinates(card, 'D', spring.DL, true);
+								WriteVector(card, 'X', spring.XDir, 1);
+								WriteJoint(card, node2);
 								// A stiffness equal to the sentinel default is written as 0.
 								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2868), spring.Kx != SPRS_TSTIFF ? spring.Kx : 0, this.m_TagQueue, this.collectionQueue, false);
 								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2872), spring.Ky != SPRS_TSTIFF ? spring.Ky : 0, this.m_TagQueue, this.collectionQueue, false);
@@ -1639,11 +1639,11 @@ namespace Obdanix.MetaPiping.Core
 								Matrix matrix = element as Matrix;
 								if (matrix != null)
 								{
-									card = InvokePage(matrix.Line, AnnotationInterpreter.ExcludeIssuer(2176), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
-									ValidatePage(card, 'D', matrix.DL, true);
-									ComputePage(card, 'X', matrix.XDir, 1);
-									ComputePage(card, 'Z', matrix.ZDir, 1);
-									CollectPage(card, node2);
+									card = GetCardAt(matrix.Line, AnnotationInterpreter.ExcludeIssuer(2176), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
+									WriteCoordinates(card, 'D', matrix.DL, true);
+									WriteVector(card, 'X', matrix.XDir, 1);
+									WriteVector(card, 'Z', matrix.ZDir, 1);
+									WriteJoint(card, node2);
 									// Mass goes into one of two fields depending on the mass
 									// model, and the other field is blanked so a reused card
 									// cannot hold both.
@@ -1679,12 +1679,12 @@ namespace Obdanix.MetaPiping.Core
 									Beam beam = element as Beam;
 									if (beam != null)
 									{
-										card = InvokePage(beam.Line, AnnotationInterpreter.ExcludeIssuer(2184), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
+										card = GetCardAt(beam.Line, AnnotationInterpreter.ExcludeIssuer(2184), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
 										card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3444), "", false);
-										ValidatePage(card, 'D', beam.DL, true);
-										ComputePage(card, 'X', beam.XDir, 1);
+										WriteCoordinates(card, 'D', beam.DL, true);
+										WriteVector(card, 'X', beam.XDir, 1);
 										card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2312), beam.E, this.connectionQueue, this.collectionQueue, false);
-										CollectPage(card, node2);
+										WriteJoint(card, node2);
 										card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3024), beam.NbDivisions > 1 ? beam.NbDivisions : 0, false);
 										if (beam.MassModel == MassModel.LinearAtEnd)
 										{
@@ -1741,10 +1741,10 @@ namespace Obdanix.MetaPiping.Core
 					if (!writtenNodes.Contains(node2))
 					{
 						writtenNodes.Add(node2);
-						this.InsertPage(node2, false);
+						this.WriteNode(node2, false);
 					}
 					previousNode = node2;
-					// The element's old line becomes the anchor for MovePage, so later cards are
+					// The element's old line becomes the anchor for FindCardBackward, so later cards are
 					// placed relative to where this element sat in the old file.
 					lastLine = elementLine;
 				}
@@ -1758,7 +1758,7 @@ namespace Obdanix.MetaPiping.Core
 			{
 				dlcsLine = m_TaskQueue.Count();
 				foreach (DLCS dlcs in this.DLCSs)
-					this.ClonePage(dlcs);
+					this.WriteDLCS(dlcs);
 			}
 
 			// user SIF cards
@@ -1767,7 +1767,7 @@ namespace Obdanix.MetaPiping.Core
 			{
 				userSifLine = m_TaskQueue.Count();
 				foreach (UserSIF userSif in this.UserSIFs)
-					this.ComparePage(userSif);
+					this.WriteUserSIF(userSif);
 			}
 
 			// restraints
@@ -1780,7 +1780,7 @@ namespace Obdanix.MetaPiping.Core
 						continue;
 					if (restraintLine == -1)
 						restraintLine = m_TaskQueue.Count();
-					this.SearchPage(restraint);
+					this.WriteRestraint(restraint);
 				}
 			}
 
@@ -1797,7 +1797,7 @@ namespace Obdanix.MetaPiping.Core
 			}
 
 			// end of file
-			card = InvokePage(Cards.Count - 1, AnnotationInterpreter.ExcludeIssuer(1852), null, null, false);
+			card = GetCardAt(Cards.Count - 1, AnnotationInterpreter.ExcludeIssuer(1852), null, null, false);
 			m_TaskQueue.Add(card);
 
 			if (m_PolicyQueue)
