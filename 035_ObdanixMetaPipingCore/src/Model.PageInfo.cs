@@ -132,9 +132,9 @@ namespace Obdanix.MetaPiping.Core
             }
             // The default design condition is stored as a nested dictionary that it builds itself,
             // given this model. The named conditions on the next line are each mapped through
-            // ConcatPage, in list order.
+            // GetOperatingConditionProperties, in list order.
             properties.Add(AnnotationInterpreter.ExcludeIssuer(3932), DefaultDesignCondition.GetProperties(this));
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(3936), DesignConditions.Select(ConcatPage).ToList());
+            properties.Add(AnnotationInterpreter.ExcludeIssuer(3936), DesignConditions.Select(GetOperatingConditionProperties).ToList());
             // With no calculation code, the whole code entry is left out rather than stored as
             // null.
             if (CalculationCode != null)
@@ -155,42 +155,42 @@ namespace Obdanix.MetaPiping.Core
                 properties.Add(AnnotationInterpreter.ExcludeIssuer(3960), codeProperties);
             }
             properties.Add(AnnotationInterpreter.ExcludeIssuer(3964), PipingCodes.Select(ManagerQueueException.cs.ViewConfig).ToList());
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(3968), Layers.Select(StartPage).ToList());
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(3972), Soils.Select(EnablePage).ToList());
+            properties.Add(AnnotationInterpreter.ExcludeIssuer(3968), Layers.Select(GetLayerProperties).ToList());
+            properties.Add(AnnotationInterpreter.ExcludeIssuer(3972), Soils.Select(GetSoilProperties).ToList());
             // Each collection is projected to a list of per-item dictionaries in its current
             // order. ToList forces the projection here, so the stored lists do not change if the
             // model is edited later.
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(1748), Nodes.Select(InterruptPage).ToList());
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(3976), Sections.Select(DefinePage).ToList());
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(3980), Materials.Select(CancelPage).ToList());
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(3984), Elements.Select(ForgotPage).ToList());
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(3988), Restraints.Select(FlushPage).ToList());
+            properties.Add(AnnotationInterpreter.ExcludeIssuer(1748), Nodes.Select(GetNodeProperties).ToList());
+            properties.Add(AnnotationInterpreter.ExcludeIssuer(3976), Sections.Select(GetSectionProperties).ToList());
+            properties.Add(AnnotationInterpreter.ExcludeIssuer(3980), Materials.Select(GetMaterialProperties).ToList());
+            properties.Add(AnnotationInterpreter.ExcludeIssuer(3984), Elements.Select(GetElementProperties).ToList());
+            properties.Add(AnnotationInterpreter.ExcludeIssuer(3988), Restraints.Select(GetRestraintProperties).ToList());
             // Joints, modal sets and the modal reference case are the only collections or
             // references that are dropped entirely when empty or null. The other lists are always
             // written, as empty lists if needed.
             if (Joints.Count > 0)
             {
-                properties.Add(AnnotationInterpreter.ExcludeIssuer(3992), Joints.Select(PopPage).ToList());
+                properties.Add(AnnotationInterpreter.ExcludeIssuer(3992), Joints.Select(GetJointProperties).ToList());
             }
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(3996), LumpedMasses.Select(CreatePage).ToList());
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(4000), Tees.Select(PatchPage).ToList());
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(4004), DLCSs.Select(SelectPage).ToList());
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(4008), UserSIFs.Select(RatePage).ToList());
+            properties.Add(AnnotationInterpreter.ExcludeIssuer(3996), LumpedMasses.Select(GetLumpedMassProperties).ToList());
+            properties.Add(AnnotationInterpreter.ExcludeIssuer(4000), Tees.Select(GetTeeProperties).ToList());
+            properties.Add(AnnotationInterpreter.ExcludeIssuer(4004), DLCSs.Select(GetDLCSProperties).ToList());
+            properties.Add(AnnotationInterpreter.ExcludeIssuer(4008), UserSIFs.Select(GetUserSIFProperties).ToList());
             // Specifications is stored as the object itself, with no per-item projection like the
             // lists around it.
             properties.Add(AnnotationInterpreter.ExcludeIssuer(4012), Specifications);
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(4016), Links.Select(CountPage).ToList());
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(4020), StaticCases.Select(ResetPage).ToList());
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(4024), THFEvents.Select(LogoutPage).ToList());
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(4028), THFCases.Select(WritePage).ToList());
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(4032), RSpectra.Select(QueryPage).ToList());
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(4036), RPrimCases.Select(UpdatePage).ToList());
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(4040), RSecCases.Select(FillPage).ToList());
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(4044), CombiCases.Select(StopPage).ToList());
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(4048), StressCases.Select(ReflectPage).ToList());
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(4052), ThermalCases.Select(AwakePage).ToList());
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(4056), LoadSets.Select(ManagePage).ToList());
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(4060), ExternalCases.Select(PushPage).ToList());
+            properties.Add(AnnotationInterpreter.ExcludeIssuer(4016), Links.Select(GetLinkProperties).ToList());
+            properties.Add(AnnotationInterpreter.ExcludeIssuer(4020), StaticCases.Select(GetStaticCaseProperties).ToList());
+            properties.Add(AnnotationInterpreter.ExcludeIssuer(4024), THFEvents.Select(GetTHFEventProperties).ToList());
+            properties.Add(AnnotationInterpreter.ExcludeIssuer(4028), THFCases.Select(GetTHFCaseProperties).ToList());
+            properties.Add(AnnotationInterpreter.ExcludeIssuer(4032), RSpectra.Select(GetRSpectrumProperties).ToList());
+            properties.Add(AnnotationInterpreter.ExcludeIssuer(4036), RPrimCases.Select(GetRPrimCaseProperties).ToList());
+            properties.Add(AnnotationInterpreter.ExcludeIssuer(4040), RSecCases.Select(GetRSecCaseProperties).ToList());
+            properties.Add(AnnotationInterpreter.ExcludeIssuer(4044), CombiCases.Select(GetCombiCaseProperties).ToList());
+            properties.Add(AnnotationInterpreter.ExcludeIssuer(4048), StressCases.Select(GetStressCaseProperties).ToList());
+            properties.Add(AnnotationInterpreter.ExcludeIssuer(4052), ThermalCases.Select(GetThermalCaseProperties).ToList());
+            properties.Add(AnnotationInterpreter.ExcludeIssuer(4056), LoadSets.Select(GetLoadSetProperties).ToList());
+            properties.Add(AnnotationInterpreter.ExcludeIssuer(4060), ExternalCases.Select(GetExternalCaseProperties).ToList());
 
             if (ModalAnalysis)
             {
@@ -221,7 +221,7 @@ namespace Obdanix.MetaPiping.Core
             }
             if (ModalSets.Count > 0)
             {
-                properties.Add(AnnotationInterpreter.ExcludeIssuer(4076), ModalSets.Select(RegisterPage).ToList());
+                properties.Add(AnnotationInterpreter.ExcludeIssuer(4076), ModalSets.Select(GetModalSetProperties).ToList());
             }
             return properties;
         }

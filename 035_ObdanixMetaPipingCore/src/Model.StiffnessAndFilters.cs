@@ -158,52 +158,52 @@ namespace Obdanix.MetaPiping.Core
         /// The methods in this region each return the property dictionary of one model item,
         /// passing this model as context.
         /// </summary>
-        Dictionary<string, object> ConcatPage(OperatingCondition condition)
+        Dictionary<string, object> GetOperatingConditionProperties(OperatingCondition condition)
         {
             return condition.GetProperties(this);
         }
 
-        Dictionary<string, object> StartPage(Layer layer)
+        Dictionary<string, object> GetLayerProperties(Layer layer)
         {
             return layer.GetProperties(this);
         }
 
-        Dictionary<string, object> EnablePage(Soil soil)
+        Dictionary<string, object> GetSoilProperties(Soil soil)
         {
             return soil.GetProperties(this);
         }
 
-        Dictionary<string, object> InterruptPage(Node node)
+        Dictionary<string, object> GetNodeProperties(Node node)
         {
             return node.GetProperties(this);
         }
 
-        Dictionary<string, object> DefinePage(Section section)
+        Dictionary<string, object> GetSectionProperties(Section section)
         {
             return section.GetProperties(this);
         }
 
-        Dictionary<string, object> CancelPage(Material material)
+        Dictionary<string, object> GetMaterialProperties(Material material)
         {
             return material.GetProperties(this);
         }
 
-        Dictionary<string, object> ForgotPage(Element element)
+        Dictionary<string, object> GetElementProperties(Element element)
         {
             return element.GetProperties(this);
         }
 
-        Dictionary<string, object> FlushPage(Restraint restraint)
+        Dictionary<string, object> GetRestraintProperties(Restraint restraint)
         {
             return restraint.GetProperties(this);
         }
 
-        Dictionary<string, object> PopPage(Joint joint)
+        Dictionary<string, object> GetJointProperties(Joint joint)
         {
             return joint.GetProperties(this);
         }
 
-        Dictionary<string, object> CreatePage(LumpedMass mass)
+        Dictionary<string, object> GetLumpedMassProperties(LumpedMass mass)
         {
             return mass.GetProperties(this);
         }
@@ -211,82 +211,82 @@ namespace Obdanix.MetaPiping.Core
         /// <summary>
         /// Only the Tee in the pair is read; the Node key is ignored.
         /// </summary>
-        Dictionary<string, object> PatchPage(KeyValuePair<Node, Tee> tee)
+        Dictionary<string, object> GetTeeProperties(KeyValuePair<Node, Tee> tee)
         {
             return tee.Value.GetProperties(this);
         }
 
-        Dictionary<string, object> SelectPage(DLCS dlcs)
+        Dictionary<string, object> GetDLCSProperties(DLCS dlcs)
         {
             return dlcs.GetProperties(this);
         }
 
-        Dictionary<string, object> RatePage(UserSIF sif)
+        Dictionary<string, object> GetUserSIFProperties(UserSIF sif)
         {
             return sif.GetProperties(this);
         }
 
-        Dictionary<string, object> CountPage(Link link)
+        Dictionary<string, object> GetLinkProperties(Link link)
         {
             return link.GetProperties(this);
         }
 
-        Dictionary<string, object> ResetPage(StaticCase staticCase)
+        Dictionary<string, object> GetStaticCaseProperties(StaticCase staticCase)
         {
             return staticCase.GetProperties(this);
         }
 
-        Dictionary<string, object> LogoutPage(THFEvent thfEvent)
+        Dictionary<string, object> GetTHFEventProperties(THFEvent thfEvent)
         {
             return thfEvent.GetProperties(this);
         }
 
-        Dictionary<string, object> WritePage(THFCase thfCase)
+        Dictionary<string, object> GetTHFCaseProperties(THFCase thfCase)
         {
             return thfCase.GetProperties(this);
         }
 
-        Dictionary<string, object> QueryPage(RSpectrum spectrum)
+        Dictionary<string, object> GetRSpectrumProperties(RSpectrum spectrum)
         {
             return spectrum.GetProperties(this);
         }
 
-        Dictionary<string, object> UpdatePage(RPrimCase primCase)
+        Dictionary<string, object> GetRPrimCaseProperties(RPrimCase primCase)
         {
             return primCase.GetProperties(this);
         }
 
-        Dictionary<string, object> FillPage(RSecCase secCase)
+        Dictionary<string, object> GetRSecCaseProperties(RSecCase secCase)
         {
             return secCase.GetProperties(this);
         }
 
-        Dictionary<string, object> StopPage(CombiCase combiCase)
+        Dictionary<string, object> GetCombiCaseProperties(CombiCase combiCase)
         {
             return combiCase.GetProperties(this);
         }
 
-        Dictionary<string, object> ReflectPage(StressCase stressCase)
+        Dictionary<string, object> GetStressCaseProperties(StressCase stressCase)
         {
             return stressCase.GetProperties(this);
         }
 
-        Dictionary<string, object> AwakePage(ThermalCase thermalCase)
+        Dictionary<string, object> GetThermalCaseProperties(ThermalCase thermalCase)
         {
             return thermalCase.GetProperties(this);
         }
 
-        Dictionary<string, object> ManagePage(LoadSet loadSet)
+        Dictionary<string, object> GetLoadSetProperties(LoadSet loadSet)
         {
             return loadSet.GetProperties(this);
         }
 
-        Dictionary<string, object> PushPage(ExternalCase externalCase)
+        Dictionary<string, object> GetExternalCaseProperties(ExternalCase externalCase)
         {
             return externalCase.GetProperties(this);
         }
 
-        Dictionary<string, object> RegisterPage(ModalSet modalSet)
+        Dictionary<string, object> GetModalSetProperties(ModalSet modalSet)
         {
             return modalSet.GetProperties(this);
         }
