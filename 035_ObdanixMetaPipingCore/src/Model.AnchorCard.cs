@@ -65,7 +65,7 @@ namespace Obdanix.MetaPiping.Core
             }
             else if (anchor.Kx != 0)
             {
-                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2948), anchor.Kx, m_TagQueue, collectionQueue, false, false);
+                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2948), anchor.Kx, m_TranslationStiffnessFactor, m_MaxLength, false, false);
             }
             else
                 card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2948), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(3764), false);
@@ -74,7 +74,7 @@ namespace Obdanix.MetaPiping.Core
                 card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2952), "", false);
             else if (anchor.Ky != 0)
             {
-                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2952), anchor.Ky, m_TagQueue, collectionQueue, false, false);
+                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2952), anchor.Ky, m_TranslationStiffnessFactor, m_MaxLength, false, false);
             }
             else
                 card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2952), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(3764), false);
@@ -83,17 +83,17 @@ namespace Obdanix.MetaPiping.Core
                 card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2956), "", false);
             else if (anchor.Kz != 0)
             {
-                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2956), anchor.Kz, m_TagQueue, collectionQueue, false, false);
+                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2956), anchor.Kz, m_TranslationStiffnessFactor, m_MaxLength, false, false);
             }
             else
                 card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2956), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(3764), false);
 
             // The rotational directions compare against ANCH_RSTIFF rather than ANCH_TSTIFF, and
-            // pass m_MessageQueue where the translations pass m_TagQueue.
+            // pass m_RotationStiffnessFactor where the translations pass m_TranslationStiffnessFactor.
             if (anchor.Krx == ANCH_RSTIFF)
                 card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2292), "", false);
             else if (anchor.Krx != 0)
-                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2292), anchor.Krx, m_MessageQueue, collectionQueue, false, false);
+                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2292), anchor.Krx, m_RotationStiffnessFactor, m_MaxLength, false, false);
             else
                 card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2292), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(3764), false);
 
@@ -101,7 +101,7 @@ namespace Obdanix.MetaPiping.Core
                 card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2584), "", false);
             else if (anchor.Kry != 0d)
             {
-                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2584), anchor.Kry, m_MessageQueue, collectionQueue, false, false);
+                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2584), anchor.Kry, m_RotationStiffnessFactor, m_MaxLength, false, false);
             }
             else
                 card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2584), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(3764), false);
@@ -109,7 +109,7 @@ namespace Obdanix.MetaPiping.Core
             if (anchor.Krz == ANCH_RSTIFF)
                 card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2588), "", false);
             else if (anchor.Krz != 0d)
-                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2588), anchor.Krz, m_MessageQueue, collectionQueue, false, false);
+                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2588), anchor.Krz, m_RotationStiffnessFactor, m_MaxLength, false, false);
             else
                 card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2588), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(3764), false);
 
@@ -120,12 +120,12 @@ namespace Obdanix.MetaPiping.Core
             }
 
             // A null label is written as an empty string, the same as an empty label.
-            card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(anchor.Label) ? "" : anchor.Label, proccesorQueue);
+            card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(anchor.Label) ? "" : anchor.Label, m_Separator);
 
             // Line is set to the count before the add, so it holds the new card's index in
-            // m_TaskQueue.
-            anchor.Line = m_TaskQueue.Count;
-            m_TaskQueue.Add(card);
+            // m_OutCards.
+            anchor.Line = m_OutCards.Count;
+            m_OutCards.Add(card);
 
             // Only cases that have a movement entry for this anchor add a card. A case whose
             // movement map is null is skipped.
@@ -141,13 +141,13 @@ namespace Obdanix.MetaPiping.Core
                 card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2300), staticCase.Number, false);
                 // A local movement is flagged 'L'; every other movement is written as '0'.
                 card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2332), movement.Local ? 'L' : '0', false);
-                WriteVector(card, 'D', movement.Translation, _ResolverQueue, true);
-                WriteVector(card, 'R', movement.Rotation, listenerQueue, true);
-                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2600), consumerQueue, false);
+                WriteVector(card, 'D', movement.Translation, m_DisplacementFactor, true);
+                WriteVector(card, 'R', movement.Rotation, m_RotationFactor, true);
+                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2600), m_RotationOption, false);
                 // The same rule as the anchor card applies: Line is taken before the add, so it
                 // holds this card's index.
-                movement.Line = m_TaskQueue.Count;
-                m_TaskQueue.Add(card);
+                movement.Line = m_OutCards.Count;
+                m_OutCards.Add(card);
             }
         }
     }

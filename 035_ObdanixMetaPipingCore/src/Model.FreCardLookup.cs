@@ -121,10 +121,10 @@ namespace Obdanix.MetaPiping.Core
       {
         card = GetCardAt(c.node.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2036), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), c.node.Name, false);
         WriteCoordinates(card, 'A', (Vector3D)c.node.Coor, true);
-        // Line now holds this card's index in m_TaskQueue, so the restraint lookup below sees the
+        // Line now holds this card's index in m_OutCards, so the restraint lookup below sees the
         // updated index; keep these two steps in this order.
-        c.node.Line = m_TaskQueue.Count;
-        m_TaskQueue.Add(card);
+        c.node.Line = m_OutCards.Count;
+        m_OutCards.Add(card);
       }
       // Where is lazy: each Count and First below runs the filter again over Restraints.
       IEnumerable<Restraint> restraints = Restraints.Where<Restraint>(new Func<Restraint, bool>(c.VisitFacade));
@@ -139,24 +139,24 @@ namespace Obdanix.MetaPiping.Core
         }
         else
         {
-          if (restraints.Count<Restraint>() != 0 && _AnnotationQueue)
+          if (restraints.Count<Restraint>() != 0 && m_InlineRestraint)
           {
             foreach (Restraint restraint in restraints)
               WriteRestraint(restraint);
           }
           card = GetCardAt(c.node.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2040), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), c.node.Name, false);
           WriteJoint(card, c.node);
-          c.node.Line = m_TaskQueue.Count;
-          m_TaskQueue.Add(card);
+          c.node.Line = m_OutCards.Count;
+          m_OutCards.Add(card);
         }
       }
       LumpedMass lumpedMass = LumpedMasses.Find(new Predicate<LumpedMass>(c.InitFacade));
       if (lumpedMass != null)
       {
         card = GetCardAt(lumpedMass.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2056), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), c.node.Name, false);
-        card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2408), lumpedMass.Mass, _BroadcasterQueue, collectionQueue, false, false);
-        lumpedMass.Line = m_TaskQueue.Count;
-        m_TaskQueue.Add(card);
+        card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2408), lumpedMass.Mass, m_MassFactor, m_MaxLength, false, false);
+        lumpedMass.Line = m_OutCards.Count;
+        m_OutCards.Add(card);
       }
       foreach (StaticCase staticCase in StaticCases)
       {
@@ -169,30 +169,30 @@ namespace Obdanix.MetaPiping.Core
           // card, are edited separately.
           card = GetCardAt(nodeLoad.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1964), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), c.node.Name, true);
           card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2300), staticCase.Number, false);
-          WriteVector(card, 'F', nodeLoad.Force, m_DecoratorQueue, true);
+          WriteVector(card, 'F', nodeLoad.Force, m_ForceFactor, true);
           card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2332), nodeLoad.Local ? 'L' : '0', false);
           // The moment lookup below uses this new Line, so a node with both force and moment ties
           // the moment card to the force card's index.
-          nodeLoad.Line = m_TaskQueue.Count;
-          m_TaskQueue.Add(card);
+          nodeLoad.Line = m_OutCards.Count;
+          m_OutCards.Add(card);
         }
         if (nodeLoad.Moment.Length != 0.0)
         {
           card = GetCardAt(nodeLoad.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1968), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), c.node.Name, true);
           card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2300), staticCase.Number, false);
-          WriteVector(card, 'M', nodeLoad.Moment, m_ModelQueue, true);
+          WriteVector(card, 'M', nodeLoad.Moment, m_MomentFactor, true);
           card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2332), nodeLoad.Local ? 'L' : '0', false);
-          nodeLoad.Line = m_TaskQueue.Count;
-          m_TaskQueue.Add(card);
+          nodeLoad.Line = m_OutCards.Count;
+          m_OutCards.Add(card);
         }
       }
-      if (_ClassQueue)
+      if (m_InlineDLCS)
       {
         DLCS dlcs = DLCSs.Find(new Predicate<DLCS>(c.DisableFacade));
         if (dlcs != null)
           WriteDLCS(dlcs);
       }
-      if (contextQueue)
+      if (m_InlineINDI)
       {
         foreach (UserSIF userSif in UserSIFs.Where<UserSIF>(new Func<UserSIF, bool>(c.RunFacade)))
           WriteUserSIF(userSif);
@@ -204,9 +204,9 @@ namespace Obdanix.MetaPiping.Core
           continue;
         card = GetCardAt(grossDisc.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2012), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), c.node.Name, true);
         card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2300), thermalCase.Number, false);
-        card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1300), Units.ConvertFromMKS(UNIT.Stress, grossDisc.Stress), 1.0, collectionQueue, false, false);
-        grossDisc.Line = m_TaskQueue.Count;
-        m_TaskQueue.Add(card);
+        card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1300), Units.ConvertFromMKS(UNIT.Stress, grossDisc.Stress), 1.0, m_MaxLength, false, false);
+        grossDisc.Line = m_OutCards.Count;
+        m_OutCards.Add(card);
       }
       // Detailed mode has already handled restraints above; only the non-detailed path handles
       // them here, after every other card for the node.
@@ -218,7 +218,7 @@ namespace Obdanix.MetaPiping.Core
         WriteAnchor(singleAnchor, detailed);
         return;
       }
-      if (restraints.Count<Restraint>() == 0 || !_AnnotationQueue)
+      if (restraints.Count<Restraint>() == 0 || !m_InlineRestraint)
         return;
       foreach (Restraint restraint in restraints)
         WriteRestraint(restraint);

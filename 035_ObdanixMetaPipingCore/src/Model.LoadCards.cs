@@ -43,7 +43,7 @@ namespace Obdanix.MetaPiping.Core
                             freCard = GetCardAt(operatingCondition.Line, "7.1", "E", b.Number.ToString(), true);
 
                             var t = Units.ConvertTemperatureFromMKS(operatingCondition.Temperature);
-                            freCard.SetFieldValue("3", t, 1d, collectionQueue, false, true);
+                            freCard.SetFieldValue("3", t, 1d, m_MaxLength, false, true);
                         }
                     }
                     else
@@ -51,7 +51,7 @@ namespace Obdanix.MetaPiping.Core
                         freCard = GetCardAt(operatingCondition.Line, "7.1", "E", b.Number.ToString(), true);
 
                         var t = Units.ConvertTemperatureFromMKS(operatingCondition.Temperature);
-                        freCard.SetFieldValue("3", t, 1d, collectionQueue, false, true);
+                        freCard.SetFieldValue("3", t, 1d, m_MaxLength, false, true);
 
                         // A converted temperature of exactly zero also sets field 4 to 1. The
                         // room-temperature path never does this.
@@ -61,7 +61,7 @@ namespace Obdanix.MetaPiping.Core
                         }
                     }
 
-                    freCard.SetFieldValue("5", operatingCondition.Pressure, utilsQueue, collectionQueue, false, false);
+                    freCard.SetFieldValue("5", operatingCondition.Pressure, m_PressureFactor, m_MaxLength, false, false);
                 }
                 else if (previousOperatingCondition.Temperature == DefaultRoomTemperature)
                 {
@@ -75,8 +75,8 @@ namespace Obdanix.MetaPiping.Core
 
                 // Line is set to the index the card is about to take. For example, with 12 cards
                 // already queued, Line becomes 12. This must stay before the Add.
-                if (operatingCondition != null) operatingCondition.Line = m_TaskQueue.Count;
-                m_TaskQueue.Add(freCard);
+                if (operatingCondition != null) operatingCondition.Line = m_OutCards.Count;
+                m_OutCards.Add(freCard);
 
                 // A null is stored too, so a later non-null condition on the same case counts as a
                 // change and writes a new card.
@@ -110,8 +110,8 @@ namespace Obdanix.MetaPiping.Core
                     freCard.SetFieldValue("8", "", false);
                 }
 
-                if (contentDensity != null) contentDensity.Line = m_TaskQueue.Count;
-                m_TaskQueue.Add(freCard);
+                if (contentDensity != null) contentDensity.Line = m_OutCards.Count;
+                m_OutCards.Add(freCard);
 
                 a[b] = contentDensity;
             }
@@ -144,8 +144,8 @@ namespace Obdanix.MetaPiping.Core
                     freCard = GetCardAt(-1, "8.1", "E", b.Number.ToString(), true);
                 }
 
-                if (accelaration != null) accelaration.Line = m_TaskQueue.Count;
-                m_TaskQueue.Add(freCard);
+                if (accelaration != null) accelaration.Line = m_OutCards.Count;
+                m_OutCards.Add(freCard);
 
                 a[b] = accelaration;
             }
@@ -166,7 +166,7 @@ namespace Obdanix.MetaPiping.Core
             if (distributedLoad != previousDistributedLoad)
             {
                 // freCard stays null for a type other than the three handled, and that null is
-                // still added to m_TaskQueue.
+                // still added to m_OutCards.
                 FreCard freCard = null;
 
                 if (distributedLoad != null)
@@ -175,14 +175,14 @@ namespace Obdanix.MetaPiping.Core
                     {
                         freCard = GetCardAt(distributedLoad.Line, "8.2", "E", b.Number.ToString(), true);
 
-                        WriteVector(freCard, 'F', distributedLoad.Load, m_SetterQueue, true);
+                        WriteVector(freCard, 'F', distributedLoad.Load, m_LinearForceFactor, true);
                     }
                     else if (distributedLoad.Type == DistributedLoadType.SNOW)
                     {
                         freCard = GetCardAt(distributedLoad.Line, "8.8", "E", b.Number.ToString(), true);
 
                         // For snow, only the length of the Load array goes into field 5.
-                        freCard.SetFieldValue("5", distributedLoad.Load.Length, m_SetterQueue, collectionQueue, false, false);
+                        freCard.SetFieldValue("5", distributedLoad.Load.Length, m_LinearForceFactor, m_MaxLength, false, false);
                     }
                     else if (distributedLoad.Type == DistributedLoadType.WIND)
                     {
@@ -191,7 +191,7 @@ namespace Obdanix.MetaPiping.Core
                         // For wind, the length of Load is written to field 5 and also passed to
                         // WriteVector.
                         double s = distributedLoad.Load.Length;
-                        freCard.SetFieldValue("5", s, m_SetterQueue, collectionQueue, false, false);
+                        freCard.SetFieldValue("5", s, m_LinearForceFactor, m_MaxLength, false, false);
 
                         WriteVector(freCard, 'D', distributedLoad.Load, s, true);
                     }
@@ -214,8 +214,8 @@ namespace Obdanix.MetaPiping.Core
                     }
                 }
 
-                if (distributedLoad != null) distributedLoad.Line = m_TaskQueue.Count;
-                m_TaskQueue.Add(freCard);
+                if (distributedLoad != null) distributedLoad.Line = m_OutCards.Count;
+                m_OutCards.Add(freCard);
 
                 a[b] = distributedLoad;
             }
@@ -250,7 +250,7 @@ namespace Obdanix.MetaPiping.Core
                         // The enum's integer value is written as field 6, so its numeric values
                         // are part of the file format.
                         freCard.SetFieldValue("6", (int)stratification.Type, false);
-                        freCard.SetFieldValue("10", stratification.Alpha, _PredicateQueue, collectionQueue, false, false);
+                        freCard.SetFieldValue("10", stratification.Alpha, m_ThermalExpansionCoefficientFactor, m_MaxLength, false, false);
 
                         // Types below Gaussian get the two temperatures in fields 11 and 12.
                         // Gaussian gets Gu in field 9 instead.
@@ -261,12 +261,12 @@ namespace Obdanix.MetaPiping.Core
 
                             // V1 is written only for types after Uniform, and V2 only for types
                             // after Constant.
-                            if (stratification.Type > StratificationType.Uniform) freCard.SetFieldValue("13", stratification.V1, tokenQueue, collectionQueue, false, false);
-                            if (stratification.Type > StratificationType.Constant) freCard.SetFieldValue("14", stratification.V2, tokenQueue, collectionQueue, false, false);
+                            if (stratification.Type > StratificationType.Uniform) freCard.SetFieldValue("13", stratification.V1, m_DiameterFactor, m_MaxLength, false, false);
+                            if (stratification.Type > StratificationType.Constant) freCard.SetFieldValue("14", stratification.V2, m_DiameterFactor, m_MaxLength, false, false);
                         }
                         else
                         {
-                            freCard.SetFieldValue("9", stratification.Gu, m_PublisherQueue, collectionQueue, false, false);
+                            freCard.SetFieldValue("9", stratification.Gu, m_TemperatureGradientFactor, m_MaxLength, false, false);
                         }
                     }
                     else
@@ -280,13 +280,13 @@ namespace Obdanix.MetaPiping.Core
                             freCard = GetCardAt(stratification.Line, "9.3", "E", b.Number.ToString(), true);
                         }
 
-                        freCard.SetFieldValue("10", stratification.Alpha, _PredicateQueue, collectionQueue, false, false);
-                        freCard.SetFieldValue("9", stratification.Gu, m_PublisherQueue, collectionQueue, false, false);
+                        freCard.SetFieldValue("10", stratification.Alpha, m_ThermalExpansionCoefficientFactor, m_MaxLength, false, false);
+                        freCard.SetFieldValue("9", stratification.Gu, m_TemperatureGradientFactor, m_MaxLength, false, false);
 
                         if (stratification.Type == StratificationType.Skewed)
                         {
                             // Only Skewed carries Gv in field 15.
-                            freCard.SetFieldValue("15", stratification.Gv, m_PublisherQueue, collectionQueue, false, false);
+                            freCard.SetFieldValue("15", stratification.Gv, m_TemperatureGradientFactor, m_MaxLength, false, false);
                         }
 
                         WriteVector(freCard, 'V', stratification.V, 1d, true);
@@ -310,8 +310,8 @@ namespace Obdanix.MetaPiping.Core
                     }
                 }
 
-                if (stratification != null) stratification.Line = m_TaskQueue.Count;
-                m_TaskQueue.Add(freCard);
+                if (stratification != null) stratification.Line = m_OutCards.Count;
+                m_OutCards.Add(freCard);
 
                 a[b] = stratification;
             }

@@ -138,17 +138,17 @@ namespace Obdanix.MetaPiping.Core
             // next card.
             if (stub.Mismatch == 0)
             {
-                stub.Mismatch = card.GetReal(AnnotationInterpreter.ExcludeIssuer(3384), 0.0, tokenQueue, false);
+                stub.Mismatch = card.GetReal(AnnotationInterpreter.ExcludeIssuer(3384), 0.0, m_DiameterFactor, false);
             }
 
             if (stub.FilletLength == 0)
             {
-                stub.FilletLength = card.GetReal(AnnotationInterpreter.ExcludeIssuer(3388), 0.0, tokenQueue, false);
+                stub.FilletLength = card.GetReal(AnnotationInterpreter.ExcludeIssuer(3388), 0.0, m_DiameterFactor, false);
             }
 
             if (stub.TMax == 0)
             {
-                stub.TMax = card.GetReal(AnnotationInterpreter.ExcludeIssuer(2680), 0.0, tokenQueue, false);
+                stub.TMax = card.GetReal(AnnotationInterpreter.ExcludeIssuer(2680), 0.0, m_DiameterFactor, false);
             }
         }
 

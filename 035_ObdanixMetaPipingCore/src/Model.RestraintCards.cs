@@ -13,7 +13,7 @@ namespace Obdanix.MetaPiping.Core
     public partial class Model
     {
         /// <summary>
-        /// This method builds or reuses the card for one restraint, appends it to m_TaskQueue, and
+        /// This method builds or reuses the card for one restraint, appends it to m_OutCards, and
         /// then appends any per-case movement cards.
         /// </summary>
         private void WriteRestraint(Restraint restraint)
@@ -75,7 +75,7 @@ namespace Obdanix.MetaPiping.Core
                 else if (linear.Stiffness == 0D)
                     card.SetFieldValue("PLACE_8", "PLACE_wWrwp___4", false);
                 else
-                    card.SetFieldValue("PLACE_8", linear.Type == LinearRestraintType.Rotational ? linear.Stiffness / m_MessageQueue : linear.Stiffness / m_TagQueue, 1D, this.collectionQueue, false, false);
+                    card.SetFieldValue("PLACE_8", linear.Type == LinearRestraintType.Rotational ? linear.Stiffness / m_RotationStiffnessFactor : linear.Stiffness / m_TranslationStiffnessFactor, 1D, this.m_MaxLength, false, false);
             }
             else
             {
@@ -88,8 +88,8 @@ namespace Obdanix.MetaPiping.Core
                     card = GetCardAt(restraint.Line, pageName, "PLACE_131", restraint.Node.Name, false);
                     WriteVector(card, 'D', hanger.Direction, 1D, true);
                     if (hanger.Stiffness != 0D)
-                        card.SetFieldValue("PLACE_8", hanger.Stiffness, m_TagQueue, this.collectionQueue, false, false);
-                    card.SetFieldValue("PLACE_85", hanger.Force, m_DecoratorQueue, this.collectionQueue, false, false);
+                        card.SetFieldValue("PLACE_8", hanger.Stiffness, m_TranslationStiffnessFactor, this.m_MaxLength, false, false);
+                    card.SetFieldValue("PLACE_85", hanger.Force, m_ForceFactor, this.m_MaxLength, false, false);
                     card.SetFieldValue("PLACE_95", (int)hanger.PinnedCase, false);
                 }
                 else
@@ -123,19 +123,19 @@ namespace Obdanix.MetaPiping.Core
                         // their unit factors.
                         if (nonLinear.Stiffness == 0D)
                         {
-                            card.SetFieldValue("PLACE_105", nonLinear.Gapm, _ResolverQueue, this.collectionQueue, false, false);
-                            card.SetFieldValue("PLACE_124", nonLinear.Gapp, _ResolverQueue, this.collectionQueue, false, false);
-                            card.SetFieldValue("PLACE_134", nonLinear.K1m, m_TagQueue, this.collectionQueue, false, false);
-                            card.SetFieldValue("PLACE_138", nonLinear.K1p, m_TagQueue, this.collectionQueue, false, false);
-                            card.SetFieldValue("PLACE_91", nonLinear.FLm, m_DecoratorQueue, this.collectionQueue, false, false);
-                            card.SetFieldValue("PLACE_92", nonLinear.FLp, m_DecoratorQueue, this.collectionQueue, false, false);
+                            card.SetFieldValue("PLACE_105", nonLinear.Gapm, m_DisplacementFactor, this.m_MaxLength, false, false);
+                            card.SetFieldValue("PLACE_124", nonLinear.Gapp, m_DisplacementFactor, this.m_MaxLength, false, false);
+                            card.SetFieldValue("PLACE_134", nonLinear.K1m, m_TranslationStiffnessFactor, this.m_MaxLength, false, false);
+                            card.SetFieldValue("PLACE_138", nonLinear.K1p, m_TranslationStiffnessFactor, this.m_MaxLength, false, false);
+                            card.SetFieldValue("PLACE_91", nonLinear.FLm, m_ForceFactor, this.m_MaxLength, false, false);
+                            card.SetFieldValue("PLACE_92", nonLinear.FLp, m_ForceFactor, this.m_MaxLength, false, false);
                         }
                         else
                         {
                             if (nonLinear.Stiffness == RSTN_STIFF)
                                 card.SetFieldValue("PLACE_8", "", false);
                             else
-                                card.SetFieldValue("PLACE_8", nonLinear.Stiffness, m_TagQueue, this.collectionQueue, false, false);
+                                card.SetFieldValue("PLACE_8", nonLinear.Stiffness, m_TranslationStiffnessFactor, this.m_MaxLength, false, false);
 
                             // Each side of a stiff non-linear restraint is set up on its own. K1
                             // equal to zero writes explicit zeros with 20 digits, a non-zero gap
@@ -150,8 +150,8 @@ namespace Obdanix.MetaPiping.Core
                             }
                             else if (nonLinear.Gapm != 0D)
                             {
-                                card.SetFieldValue("PLACE_105", nonLinear.Gapm, _ResolverQueue, this.collectionQueue, false, false);
-                                card.SetFieldValue("PLACE_134", nonLinear.K1m, m_TagQueue, this.collectionQueue, false, false);
+                                card.SetFieldValue("PLACE_105", nonLinear.Gapm, m_DisplacementFactor, this.m_MaxLength, false, false);
+                                card.SetFieldValue("PLACE_134", nonLinear.K1m, m_TranslationStiffnessFactor, this.m_MaxLength, false, false);
                                 card.SetFieldValue("PLACE_138", 0, false);
                             }
                             else
@@ -161,9 +161,9 @@ namespace Obdanix.MetaPiping.Core
                                 // 500 with K1m 1000 gives 0.5 before unit conversion. K2m goes in
                                 // the first stiffness slot and K1m in the second, which is the
                                 // reverse of the gapped branch.
-                                card.SetFieldValue("PLACE_105", nonLinear.FLm / nonLinear.K1m, _ResolverQueue, this.collectionQueue, false, false);
-                                card.SetFieldValue("PLACE_134", nonLinear.K2m, m_TagQueue, this.collectionQueue, false, false);
-                                card.SetFieldValue("PLACE_138", nonLinear.K1m, m_TagQueue, this.collectionQueue, false, false);
+                                card.SetFieldValue("PLACE_105", nonLinear.FLm / nonLinear.K1m, m_DisplacementFactor, this.m_MaxLength, false, false);
+                                card.SetFieldValue("PLACE_134", nonLinear.K2m, m_TranslationStiffnessFactor, this.m_MaxLength, false, false);
+                                card.SetFieldValue("PLACE_138", nonLinear.K1m, m_TranslationStiffnessFactor, this.m_MaxLength, false, false);
                             }
 
                             if (nonLinear.K1p == 0D)
@@ -174,18 +174,18 @@ namespace Obdanix.MetaPiping.Core
                             }
                             else if (nonLinear.Gapp != 0D)
                             {
-                                card.SetFieldValue("PLACE_124", nonLinear.Gapp, _ResolverQueue, this.collectionQueue, false, false);
+                                card.SetFieldValue("PLACE_124", nonLinear.Gapp, m_DisplacementFactor, this.m_MaxLength, false, false);
                                 card.SetFieldValue("PLACE_143", 0, false);
-                                card.SetFieldValue("PLACE_142", nonLinear.K1p, m_TagQueue, this.collectionQueue, false, false);
+                                card.SetFieldValue("PLACE_142", nonLinear.K1p, m_TranslationStiffnessFactor, this.m_MaxLength, false, false);
                             }
                             else
                             {
                                 // This is the plus-side mirror of the minus-side rule, with gap
                                 // FLp / K1p. Here K1p goes in PLACE_143 and K2p in PLACE_142,
                                 // which is the reverse of the minus-side slot order.
-                                card.SetFieldValue("PLACE_124", nonLinear.FLp / nonLinear.K1p, _ResolverQueue, this.collectionQueue, false, false);
-                                card.SetFieldValue("PLACE_143", nonLinear.K1p, m_TagQueue, this.collectionQueue, false, false);
-                                card.SetFieldValue("PLACE_142", nonLinear.K2p, m_TagQueue, this.collectionQueue, false, false);
+                                card.SetFieldValue("PLACE_124", nonLinear.FLp / nonLinear.K1p, m_DisplacementFactor, this.m_MaxLength, false, false);
+                                card.SetFieldValue("PLACE_143", nonLinear.K1p, m_TranslationStiffnessFactor, this.m_MaxLength, false, false);
+                                card.SetFieldValue("PLACE_142", nonLinear.K2p, m_TranslationStiffnessFactor, this.m_MaxLength, false, false);
                             }
                         }
 
@@ -201,11 +201,11 @@ namespace Obdanix.MetaPiping.Core
                 state = '1';
             card.SetFieldValue("PLACE_7", state, false);
             card.SetFieldValue("PLACE_6", restraint.Level, false);
-            card.SetFieldValue("PLACE_10", string.IsNullOrEmpty(restraint.Label) ? "" : restraint.Label, proccesorQueue);
-            // Line is set to the card's index in m_TaskQueue before the add. The next conversion
+            card.SetFieldValue("PLACE_10", string.IsNullOrEmpty(restraint.Label) ? "" : restraint.Label, m_Separator);
+            // Line is set to the card's index in m_OutCards before the add. The next conversion
             // can find this card through Line only because of that.
-            restraint.Line = m_TaskQueue.Count;
-            m_TaskQueue.Add(card);
+            restraint.Line = m_OutCards.Count;
+            m_OutCards.Add(card);
 
             // Only axial restraints get movement cards. They get one per static case that lists a
             // movement for this restraint, and cases without a movement table are skipped.
@@ -228,8 +228,8 @@ namespace Obdanix.MetaPiping.Core
                     card.SetFieldValue("PLACE_20", staticCase.Number, false);
                     card.SetFieldValue("PLACE_7", movement.Local ? 'L' : '0', false);
                     card.SetFieldValue("PLACE_17", "", false);
-                    WriteVector(card, 'R', movement.Rotation, listenerQueue, true);
-                    card.SetFieldValue("PLACE_13", consumerQueue, false);
+                    WriteVector(card, 'R', movement.Rotation, m_RotationFactor, true);
+                    card.SetFieldValue("PLACE_13", m_RotationOption, false);
                 }
                 else
                 {
@@ -237,19 +237,19 @@ namespace Obdanix.MetaPiping.Core
                     card.SetFieldValue("PLACE_20", staticCase.Number, false);
                     card.SetFieldValue("PLACE_7", movement.Local ? 'L' : '0', false);
                     card.SetFieldValue("PLACE_18", "", false);
-                    WriteVector(card, 'G', movement.Translation, _ResolverQueue, true);
+                    WriteVector(card, 'G', movement.Translation, m_DisplacementFactor, true);
                 }
 
                 // Like the restraint itself, each movement records its card index so the card can
                 // be reused on the next pass.
-                movement.Line = m_TaskQueue.Count;
-                m_TaskQueue.Add(card);
+                movement.Line = m_OutCards.Count;
+                m_OutCards.Add(card);
             }
         }
 
         /// <summary>
         /// This method builds or reuses the coordinate card for a load case at its node, attaches
-        /// titles when attributeQueue has some for it, and appends the card.
+        /// titles when m_ExtraTitles has some for it, and appends the card.
         /// </summary>
         private void WriteDLCS(DLCS dlcs)
         {
@@ -260,12 +260,12 @@ namespace Obdanix.MetaPiping.Core
             WriteVector(card, 'X', dlcs.X, 1D, true);
             WriteVector(card, 'Z', dlcs.Z, 1D, true);
             // Line must be set before the Add, so that it equals the index the card receives.
-            dlcs.Line = m_TaskQueue.Count;
+            dlcs.Line = m_OutCards.Count;
 
-            if (attributeQueue != null && attributeQueue.TryGetValue(dlcs, out titles))
+            if (m_ExtraTitles != null && m_ExtraTitles.TryGetValue(dlcs, out titles))
                 card.Titles = titles;
 
-            m_TaskQueue.Add(card);
+            m_OutCards.Add(card);
         }
     }
 }

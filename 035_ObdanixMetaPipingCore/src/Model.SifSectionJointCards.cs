@@ -7,7 +7,7 @@ namespace Obdanix.MetaPiping.Core
     public partial class Model
     {
         /// <summary>
-        /// Writes one user SIF card and records its index in m_TaskQueue in pSIF.Line. Any SIF key
+        /// Writes one user SIF card and records its index in m_OutCards in pSIF.Line. Any SIF key
         /// that is missing is written as 0.
         /// </summary>
         void WriteUserSIF(UserSIF pSIF)
@@ -36,8 +36,8 @@ namespace Obdanix.MetaPiping.Core
             tFreCard.SetFieldValue("OPTIONS.CON.SIFSi", pSIF.SIFs.TryGetValue("OPTIONS.CON.SIFSi", out tSIFValue) ? tSIFValue : 0, 1, 20, false, false);
             tFreCard.SetFieldValue("OPTIONS.CON.SIFSs", pSIF.SIFs.TryGetValue("OPTIONS.CON.SIFSs", out tSIFValue) ? tSIFValue : 0, 1, 20, false, false);
             // Line is set before Add, so it equals the new card's index in the list.
-            pSIF.Line = m_TaskQueue.Count;
-            m_TaskQueue.Add(tFreCard);
+            pSIF.Line = m_OutCards.Count;
+            m_OutCards.Add(tFreCard);
         }
 
         void WritePipeSection(PipeSection pSection)
@@ -53,26 +53,26 @@ namespace Obdanix.MetaPiping.Core
             if (CalculationCode.Code == 'E' && Elements.Any(aMSLS.SortFacade))
                 tStatus = 3;
             tFreCard.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2736), tStatus, false);
-            tFreCard.SetFieldValue("MATERIAL.OD", aMSLS.section.Diameter, tokenQueue, collectionQueue, false, false);
-            tFreCard.SetFieldValue("MATERIAL.WT", aMSLS.section.Thickness, tokenQueue, collectionQueue, false, false);
-            tFreCard.SetFieldValue("MATERIAL.LINEARMASS", aMSLS.section.LinearMass, m_ReaderQueue, collectionQueue, false, false);
+            tFreCard.SetFieldValue("MATERIAL.OD", aMSLS.section.Diameter, m_DiameterFactor, m_MaxLength, false, false);
+            tFreCard.SetFieldValue("MATERIAL.WT", aMSLS.section.Thickness, m_DiameterFactor, m_MaxLength, false, false);
+            tFreCard.SetFieldValue("MATERIAL.LINEARMASS", aMSLS.section.LinearMass, m_LinearMassFactor, m_MaxLength, false, false);
             // -1 marks an unset density and falls back to the model default.
             tFreCard.SetFieldValue("MATERIAL.OPERDENSITY", aMSLS.section.OperatingDensity != -1 ? aMSLS.section.OperatingDensity : DefaultOperatingDensity, 1, 20, false, false);
             tFreCard.SetFieldValue("MATERIAL.TESTDENSITY", aMSLS.section.TestDensity != -1 ? aMSLS.section.TestDensity : DefaultTestDensity, 1, 20, false, false);
-            tFreCard.SetFieldValue("MATERIAL.INSTHK", aMSLS.section.InsulationThickness, tokenQueue, collectionQueue, false, false);
-            tFreCard.SetFieldValue("MATERIAL.MILL", aMSLS.section.Corrosion, tokenQueue, collectionQueue, false, false);
-            tFreCard.SetFieldValue("MATERIAL.EROSION", aMSLS.section.Erosion, tokenQueue, collectionQueue, false, false);
+            tFreCard.SetFieldValue("MATERIAL.INSTHK", aMSLS.section.InsulationThickness, m_DiameterFactor, m_MaxLength, false, false);
+            tFreCard.SetFieldValue("MATERIAL.MILL", aMSLS.section.Corrosion, m_DiameterFactor, m_MaxLength, false, false);
+            tFreCard.SetFieldValue("MATERIAL.EROSION", aMSLS.section.Erosion, m_DiameterFactor, m_MaxLength, false, false);
             tFreCard.SetFieldValue("MATERIAL.OVAL", (int)aMSLS.section.OvalizationOption, false);
             tFreCard.SetFieldValue("MATERIAL.RATIO", aMSLS.section.OvalizationRatio, 1, 20, false, false);
-            tFreCard.SetFieldValue("MATERIAL.LTHK", aMSLS.section.LinerThickness, tokenQueue, collectionQueue, false, false);
-            tFreCard.SetFieldValue("MATERIAL.TCLTHK", aMSLS.section.TopCoatThickness, tokenQueue, collectionQueue, false, false);
-            tFreCard.SetFieldValue("MATERIAL.SPECIALWT", aMSLS.section.SpecialThickness, tokenQueue, collectionQueue, false, false);
-            tFreCard.SetFieldValue("MATERIAL.DESCRIPTION", aMSLS.section.Description ?? "", proccesorQueue);
+            tFreCard.SetFieldValue("MATERIAL.LTHK", aMSLS.section.LinerThickness, m_DiameterFactor, m_MaxLength, false, false);
+            tFreCard.SetFieldValue("MATERIAL.TCLTHK", aMSLS.section.TopCoatThickness, m_DiameterFactor, m_MaxLength, false, false);
+            tFreCard.SetFieldValue("MATERIAL.SPECIALWT", aMSLS.section.SpecialThickness, m_DiameterFactor, m_MaxLength, false, false);
+            tFreCard.SetFieldValue("MATERIAL.DESCRIPTION", aMSLS.section.Description ?? "", m_Separator);
             // The index is taken before Add. The bend card added later does not change it.
-            aMSLS.section.Line = m_TaskQueue.Count;
+            aMSLS.section.Line = m_OutCards.Count;
 
             //add material to global list
-            m_TaskQueue.Add(tFreCard);
+            m_OutCards.Add(tFreCard);
 
             // A second MATERIAL card for bends is only written when the bend wall differs from the
             // pipe wall. Code 'E' never gets one.
@@ -87,8 +87,8 @@ namespace Obdanix.MetaPiping.Core
             // The bend card keeps the same inner diameter as the straight pipe. OD is therefore
             // shifted by twice the wall difference. Example: OD 100, WT 6, bend WT 8 gives OD 100
             // + 2*(8-6) = 104.
-            tFreCard.SetFieldValue("MATERIAL.OD", aMSLS.section.Diameter + 2 * (aMSLS.section.BendThickness - aMSLS.section.Thickness), tokenQueue, collectionQueue, false, false);
-            tFreCard.SetFieldValue("MATERIAL.WT", aMSLS.section.BendThickness, tokenQueue, collectionQueue, false, false);
+            tFreCard.SetFieldValue("MATERIAL.OD", aMSLS.section.Diameter + 2 * (aMSLS.section.BendThickness - aMSLS.section.Thickness), m_DiameterFactor, m_MaxLength, false, false);
+            tFreCard.SetFieldValue("MATERIAL.WT", aMSLS.section.BendThickness, m_DiameterFactor, m_MaxLength, false, false);
             // This is the ring area pi*(OD-t)*t for the bend wall, where OD is the adjusted
             // outside diameter from the line above. (D - 2*T + Tb) equals (bend OD - Tb).
             double tBendArea = Math.PI * (aMSLS.section.Diameter - 2 * aMSLS.section.Thickness + aMSLS.section.BendThickness) * aMSLS.section.BendThickness;
@@ -96,17 +96,17 @@ namespace Obdanix.MetaPiping.Core
             // area A, so A must be non-zero. The density of the pipe material is taken to be the
             // same in both.
             double tBendLinearMass = aMSLS.section.LinearMass * tBendArea / aMSLS.section.A;
-            tFreCard.SetFieldValue("MATERIAL.LINEARMASS", tBendLinearMass, m_ReaderQueue, collectionQueue, false, false);
+            tFreCard.SetFieldValue("MATERIAL.LINEARMASS", tBendLinearMass, m_LinearMassFactor, m_MaxLength, false, false);
             tFreCard.SetFieldValue("MATERIAL.OPERDENSITY", aMSLS.section.OperatingDensity != -1 ? aMSLS.section.OperatingDensity : DefaultOperatingDensity, 1, 20, false, false);
             tFreCard.SetFieldValue("MATERIAL.TESTDENSITY", aMSLS.section.TestDensity != -1 ? aMSLS.section.TestDensity : DefaultTestDensity, 1, 20, false, false);
-            tFreCard.SetFieldValue("MATERIAL.INSTHK", aMSLS.section.InsulationThickness, tokenQueue, collectionQueue, false, false);
-            tFreCard.SetFieldValue("MATERIAL.MILL", aMSLS.section.Corrosion, tokenQueue, collectionQueue, false, false);
-            tFreCard.SetFieldValue("MATERIAL.EROSION", aMSLS.section.Erosion, tokenQueue, collectionQueue, false, false);
+            tFreCard.SetFieldValue("MATERIAL.INSTHK", aMSLS.section.InsulationThickness, m_DiameterFactor, m_MaxLength, false, false);
+            tFreCard.SetFieldValue("MATERIAL.MILL", aMSLS.section.Corrosion, m_DiameterFactor, m_MaxLength, false, false);
+            tFreCard.SetFieldValue("MATERIAL.EROSION", aMSLS.section.Erosion, m_DiameterFactor, m_MaxLength, false, false);
             tFreCard.SetFieldValue("MATERIAL.OVAL", (int)aMSLS.section.OvalizationOption, false);
             tFreCard.SetFieldValue("MATERIAL.RATIO", aMSLS.section.OvalizationRatio, 1, 20, false, false);
             tFreCard.SetFieldValue("MATERIAL.MSTATUS", "MANUFACTURED", false);
-            tFreCard.SetFieldValue("MATERIAL.DESCRIPTION", aMSLS.section.Description ?? "", proccesorQueue);
-            m_TaskQueue.Add(tFreCard);
+            tFreCard.SetFieldValue("MATERIAL.DESCRIPTION", aMSLS.section.Description ?? "", m_Separator);
+            m_OutCards.Add(tFreCard);
         }
 
         /// <summary>
@@ -116,17 +116,17 @@ namespace Obdanix.MetaPiping.Core
         void WriteVector(FreCard pFreCard, char pCode, System.Windows.Media.Media3D.Vector3D pPoint, double pAdjustment = 1, bool pIsCopy = true)
         {
             if (pIsCopy)
-                pFreCard.SetFieldValue(pCode.ToString() + "OPTIONS.ADJX", pPoint.X, pAdjustment, collectionQueue, false, false);
+                pFreCard.SetFieldValue(pCode.ToString() + "OPTIONS.ADJX", pPoint.X, pAdjustment, m_MaxLength, false, false);
             else
-                pFreCard.SetFieldValue("OPTIONS.ADJX" + pCode.ToString(), pPoint.X, pAdjustment, collectionQueue, false, false);
+                pFreCard.SetFieldValue("OPTIONS.ADJX" + pCode.ToString(), pPoint.X, pAdjustment, m_MaxLength, false, false);
             if (pIsCopy)
-                pFreCard.SetFieldValue(pCode.ToString() + "OPTIONS.ADJY", pPoint.Y, pAdjustment, collectionQueue, false, false);
+                pFreCard.SetFieldValue(pCode.ToString() + "OPTIONS.ADJY", pPoint.Y, pAdjustment, m_MaxLength, false, false);
             else
-                pFreCard.SetFieldValue("OPTIONS.ADJY" + pCode.ToString(), pPoint.Y, pAdjustment, collectionQueue, false, false);
+                pFreCard.SetFieldValue("OPTIONS.ADJY" + pCode.ToString(), pPoint.Y, pAdjustment, m_MaxLength, false, false);
             if (pIsCopy)
-                pFreCard.SetFieldValue(pCode.ToString() + "OPTIONS.ADJZ", pPoint.Z, pAdjustment, collectionQueue, false, false);
+                pFreCard.SetFieldValue(pCode.ToString() + "OPTIONS.ADJZ", pPoint.Z, pAdjustment, m_MaxLength, false, false);
             else
-                pFreCard.SetFieldValue("OPTIONS.ADJZ" + pCode.ToString(), pPoint.Z, pAdjustment, collectionQueue, false, false);
+                pFreCard.SetFieldValue("OPTIONS.ADJZ" + pCode.ToString(), pPoint.Z, pAdjustment, m_MaxLength, false, false);
         }
 
         /// <summary>
@@ -136,17 +136,17 @@ namespace Obdanix.MetaPiping.Core
         void WriteCoordinates(FreCard pFreCard, char pCode, System.Windows.Media.Media3D.Vector3D pPoint, bool pIsCopy = true)
         {
             if (pIsCopy)
-                pFreCard.SetFieldValue(pCode.ToString() + "OPTIONS.ADJX", Math.Abs(pPoint.X) < 1e-9 ? 0 : pPoint.X, invocationQueue, collectionQueue, _InstanceQueue, false);
+                pFreCard.SetFieldValue(pCode.ToString() + "OPTIONS.ADJX", Math.Abs(pPoint.X) < 1e-9 ? 0 : pPoint.X, m_LengthFactor, m_MaxLength, m_WriteImperial, false);
             else
-                pFreCard.SetFieldValue("OPTIONS.ADJX" + pCode.ToString(), Math.Abs(pPoint.X) < 1e-9 ? 0 : pPoint.X, invocationQueue, collectionQueue, _InstanceQueue, false);
+                pFreCard.SetFieldValue("OPTIONS.ADJX" + pCode.ToString(), Math.Abs(pPoint.X) < 1e-9 ? 0 : pPoint.X, m_LengthFactor, m_MaxLength, m_WriteImperial, false);
             if (pIsCopy)
-                pFreCard.SetFieldValue(pCode.ToString() + "OPTIONS.ADJY", Math.Abs(pPoint.Y) < 1e-9 ? 0 : pPoint.Y, invocationQueue, collectionQueue, _InstanceQueue, false);
+                pFreCard.SetFieldValue(pCode.ToString() + "OPTIONS.ADJY", Math.Abs(pPoint.Y) < 1e-9 ? 0 : pPoint.Y, m_LengthFactor, m_MaxLength, m_WriteImperial, false);
             else
-                pFreCard.SetFieldValue("OPTIONS.ADJY" + pCode.ToString(), Math.Abs(pPoint.Y) < 1e-9 ? 0 : pPoint.Y, invocationQueue, collectionQueue, _InstanceQueue, false);
+                pFreCard.SetFieldValue("OPTIONS.ADJY" + pCode.ToString(), Math.Abs(pPoint.Y) < 1e-9 ? 0 : pPoint.Y, m_LengthFactor, m_MaxLength, m_WriteImperial, false);
             if (pIsCopy)
-                pFreCard.SetFieldValue(pCode.ToString() + "OPTIONS.ADJZ", Math.Abs(pPoint.Z) < 1e-9 ? 0 : pPoint.Z, invocationQueue, collectionQueue, _InstanceQueue, false);
+                pFreCard.SetFieldValue(pCode.ToString() + "OPTIONS.ADJZ", Math.Abs(pPoint.Z) < 1e-9 ? 0 : pPoint.Z, m_LengthFactor, m_MaxLength, m_WriteImperial, false);
             else
-                pFreCard.SetFieldValue("OPTIONS.ADJZ" + pCode.ToString(), Math.Abs(pPoint.Z) < 1e-9 ? 0 : pPoint.Z, invocationQueue, collectionQueue, _InstanceQueue, false);
+                pFreCard.SetFieldValue("OPTIONS.ADJZ" + pCode.ToString(), Math.Abs(pPoint.Z) < 1e-9 ? 0 : pPoint.Z, m_LengthFactor, m_MaxLength, m_WriteImperial, false);
         }
 
         /// <summary>
@@ -184,9 +184,9 @@ namespace Obdanix.MetaPiping.Core
                 pFreCard.SetFieldValue("JOINTS.PJC", 0, false);
                 pFreCard.SetFieldValue("JOINTS.JNTC", jointType - 200, false);
             }
-            pFreCard.SetFieldValue("JOINTS.Y", pNode.Mismatch, tokenQueue, 20, false, false);
-            pFreCard.SetFieldValue("JOINTS.X", pNode.FilletLength, tokenQueue, 20, false, false);
-            pFreCard.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2680), pNode.TMax, tokenQueue, 20, false, false);
+            pFreCard.SetFieldValue("JOINTS.Y", pNode.Mismatch, m_DiameterFactor, 20, false, false);
+            pFreCard.SetFieldValue("JOINTS.X", pNode.FilletLength, m_DiameterFactor, 20, false, false);
+            pFreCard.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2680), pNode.TMax, m_DiameterFactor, 20, false, false);
         }
 
         /// <summary>
@@ -197,7 +197,7 @@ namespace Obdanix.MetaPiping.Core
         {
             pFreCard.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3228), (int)p.LongWeldType, false);
             if (p.LongWeldType == LongWeldType.ButtWeldAsWelded)
-                pFreCard.SetFieldValue("JOINTS.Y", p.LongWeldMismatch, tokenQueue, collectionQueue, false, false);
+                pFreCard.SetFieldValue("JOINTS.Y", p.LongWeldMismatch, m_DiameterFactor, m_MaxLength, false, false);
         }
 
         /// <summary>
@@ -207,11 +207,11 @@ namespace Obdanix.MetaPiping.Core
         void WriteOperatingCondition(OperatingCondition pOperatingCondition)
         {
             var tFreCard = GetCardAt(pOperatingCondition.Line, "OPERATION", null, null, true);
-            tFreCard.SetFieldValue("OPERATION.TEMP", Units.ConvertTemperatureFromMKS(pOperatingCondition.Temperature), 1, collectionQueue, false, true);
-            tFreCard.SetFieldValue("OPERATION.P", pOperatingCondition.Pressure, utilsQueue, collectionQueue, false, true);
+            tFreCard.SetFieldValue("OPERATION.TEMP", Units.ConvertTemperatureFromMKS(pOperatingCondition.Temperature), 1, m_MaxLength, false, true);
+            tFreCard.SetFieldValue("OPERATION.P", pOperatingCondition.Pressure, m_PressureFactor, m_MaxLength, false, true);
             // The index is recorded before Add, so Line points at this card.
-            pOperatingCondition.Line = m_TaskQueue.Count;
-            m_TaskQueue.Add(tFreCard);
+            pOperatingCondition.Line = m_OutCards.Count;
+            m_OutCards.Add(tFreCard);
         }
     }
 }

@@ -92,40 +92,40 @@ namespace Obdanix.MetaPiping.Core
         private void SetUnitFactors()
         {
             // Conversion factors
-            invocationQueue = Units.GetUnitMultiplier(UNIT.Length);
-            tokenQueue = Units.GetUnitMultiplier(UNIT.Diameter);
-            _WriterQueue = Units.GetUnitMultiplier(UNIT.Area);
-            _RegistryQueue = Units.GetUnitMultiplier(UNIT.Inertia);
-            utilsQueue = Units.GetUnitMultiplier(UNIT.Pressure);
-            m_DecoratorQueue = Units.GetUnitMultiplier(UNIT.Force);
-            m_ModelQueue = Units.GetUnitMultiplier(UNIT.Moment);
-            _ResolverQueue = Units.GetUnitMultiplier(UNIT.Displacement);
+            m_LengthFactor = Units.GetUnitMultiplier(UNIT.Length);
+            m_DiameterFactor = Units.GetUnitMultiplier(UNIT.Diameter);
+            m_AreaFactor = Units.GetUnitMultiplier(UNIT.Area);
+            m_InertiaFactor = Units.GetUnitMultiplier(UNIT.Inertia);
+            m_PressureFactor = Units.GetUnitMultiplier(UNIT.Pressure);
+            m_ForceFactor = Units.GetUnitMultiplier(UNIT.Force);
+            m_MomentFactor = Units.GetUnitMultiplier(UNIT.Moment);
+            m_DisplacementFactor = Units.GetUnitMultiplier(UNIT.Displacement);
 
             // This factor is fixed at 1.0 whatever the unit system is.
-            listenerQueue = 1.0;
+            m_RotationFactor = 1.0;
 
-            connectionQueue = Units.GetUnitMultiplier(UNIT.YoungModulus);
-            _ExpressionQueue = Units.GetUnitMultiplier(UNIT.LinearThermalExpansion);
-            _PredicateQueue = Units.GetUnitMultiplier(UNIT.ThermalExpansionCoefficient);
-            _MapperQueue = Units.GetUnitMultiplier(UNIT.Stress);
-            _BroadcasterQueue = Units.GetUnitMultiplier(UNIT.Mass);
-            m_ReaderQueue = Units.GetUnitMultiplier(UNIT.LinearMass);
-            m_WatcherQueue = Units.GetUnitMultiplier(UNIT.Density);
-            m_TagQueue = Units.GetUnitMultiplier(UNIT.TranslationStiffness);
-            m_MessageQueue = Units.GetUnitMultiplier(UNIT.RotationStiffness);
-            m_CandidateQueue = Units.GetUnitMultiplier(UNIT.TranRotStiffness);
+            m_YoungModulusFactor = Units.GetUnitMultiplier(UNIT.YoungModulus);
+            m_LinearThermalExpansionFactor = Units.GetUnitMultiplier(UNIT.LinearThermalExpansion);
+            m_ThermalExpansionCoefficientFactor = Units.GetUnitMultiplier(UNIT.ThermalExpansionCoefficient);
+            m_StressFactor = Units.GetUnitMultiplier(UNIT.Stress);
+            m_MassFactor = Units.GetUnitMultiplier(UNIT.Mass);
+            m_LinearMassFactor = Units.GetUnitMultiplier(UNIT.LinearMass);
+            m_DensityFactor = Units.GetUnitMultiplier(UNIT.Density);
+            m_TranslationStiffnessFactor = Units.GetUnitMultiplier(UNIT.TranslationStiffness);
+            m_RotationStiffnessFactor = Units.GetUnitMultiplier(UNIT.RotationStiffness);
+            m_TranRotStiffnessFactor = Units.GetUnitMultiplier(UNIT.TranRotStiffness);
             // Takes the reciprocal of the stiffness factor, which becomes infinite if the
             // multiplier is zero.
-            clientQueue = 1.0 / m_TagQueue;
-            _ServiceQueue = 1.0 / m_MessageQueue;
+            m_TranslationFlexibilityFactor = 1.0 / m_TranslationStiffnessFactor;
+            m_RotationFlexibilityFactor = 1.0 / m_RotationStiffnessFactor;
             // Chooses a constant according to the unit system; any system that is neither Metric
             // nor USA gets the last value.
             reponseQueue = Units.UnitSystem == UNITSYSTEM.Metric ? 0.001 : Units.UnitSystem == UNITSYSTEM.USA ? 0.0002248089430997105 : 0.2248089430997105;
-            m_SetterQueue = Units.GetUnitMultiplier(UNIT.LinearForce);
-            m_PublisherQueue = Units.GetUnitMultiplier(UNIT.TemperatureGradient);
-            m_ItemQueue = Units.GetUnitMultiplier(UNIT.LinearFrictionForce);
+            m_LinearForceFactor = Units.GetUnitMultiplier(UNIT.LinearForce);
+            m_TemperatureGradientFactor = Units.GetUnitMultiplier(UNIT.TemperatureGradient);
+            m_LinearFrictionForceFactor = Units.GetUnitMultiplier(UNIT.LinearFrictionForce);
             // True for every unit system other than Metric.
-            _RefQueue = Units.UnitSystem != UNITSYSTEM.Metric;
+            m_IsNonMetric = Units.UnitSystem != UNITSYSTEM.Metric;
         }
 
         /// <summary>

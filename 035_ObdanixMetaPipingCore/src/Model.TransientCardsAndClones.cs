@@ -57,22 +57,22 @@ namespace Obdanix.MetaPiping.Core
 
                     // Line records where this card sits in the queue. Later calls pass it back to
                     // GetCardAt.
-                    conductionLoad.Line = m_TaskQueue.Count;
-                    m_TaskQueue.Add(card);
+                    conductionLoad.Line = m_OutCards.Count;
+                    m_OutCards.Add(card);
                     _ConductionLoads[L] = conductionLoad;
                     return;
                 }
                 else if (conductionLoad.Type == TransientType.UserDef)
                 {
-                    card.SetFieldValue(ExcludeIssuer(2728), Units.ConvertFromMKS(UNIT.Temperature, conductionLoad.TR[0, 0]), 1d, collectionQueue, false, false);
-                    card.SetFieldValue(ExcludeIssuer(2732), Units.ConvertFromMKS(UNIT.Temperature, conductionLoad.TR[0, 1]), 1d, collectionQueue, false, false);
+                    card.SetFieldValue(ExcludeIssuer(2728), Units.ConvertFromMKS(UNIT.Temperature, conductionLoad.TR[0, 0]), 1d, m_MaxLength, false, false);
+                    card.SetFieldValue(ExcludeIssuer(2732), Units.ConvertFromMKS(UNIT.Temperature, conductionLoad.TR[0, 1]), 1d, m_MaxLength, false, false);
                     // The expansion-coefficient unit depends on the calculation code. The pipe and
                     // air card always uses ThermalExpansionCoefficient.
-                    card.SetFieldValue(ExcludeIssuer(2716), Units.ConvertFromMKS(CalculationCode.Code == 'R' ? UNIT.ThermalExpansionCoefficient : UNIT.LinearThermalExpansion, conductionLoad.PipeRoomExpansionCoefficient), 1d, collectionQueue, false, false);
-                    card.SetFieldValue(ExcludeIssuer(2552), string.IsNullOrEmpty(conductionLoad.Label) ? "" : conductionLoad.Label, proccesorQueue);
-                    conductionLoad.Line = m_TaskQueue.Count;
+                    card.SetFieldValue(ExcludeIssuer(2716), Units.ConvertFromMKS(CalculationCode.Code == 'R' ? UNIT.ThermalExpansionCoefficient : UNIT.LinearThermalExpansion, conductionLoad.PipeRoomExpansionCoefficient), 1d, m_MaxLength, false, false);
+                    card.SetFieldValue(ExcludeIssuer(2552), string.IsNullOrEmpty(conductionLoad.Label) ? "" : conductionLoad.Label, m_Separator);
+                    conductionLoad.Line = m_OutCards.Count;
 
-                    m_TaskQueue.Add(card);
+                    m_OutCards.Add(card);
                     _ConductionLoads[L] = conductionLoad;
                     return;
                 }
@@ -122,7 +122,7 @@ namespace Obdanix.MetaPiping.Core
 
                     if (isUniformConductionLoad)
                     {
-                        card.SetFieldValue(ExcludeIssuer(2676), Units.ConvertFromMKS(UNIT.Temperature, conductionLoad.MaxTemperatureVariation), 1d, collectionQueue, false, false);
+                        card.SetFieldValue(ExcludeIssuer(2676), Units.ConvertFromMKS(UNIT.Temperature, conductionLoad.MaxTemperatureVariation), 1d, m_MaxLength, false, false);
                         if (conductionLoad.Type == TransientType.Steady)
                         {
                             double t1 = Units.ConvertTemperatureFromMKS(conductionLoad.TR[0, 2]);
@@ -166,13 +166,13 @@ namespace Obdanix.MetaPiping.Core
 
                             card.SetFieldValue(ExcludeIssuer(2704), ninsul, false);
                             card.SetFieldValue(ExcludeIssuer(2396), ninsul1, false);
-                            card.SetFieldValue(ExcludeIssuer(2688), t1, 1d, collectionQueue, false, false);
-                            card.SetFieldValue(ExcludeIssuer(2692), t2, 1d, collectionQueue, false, false);
-                            card.SetFieldValue(ExcludeIssuer(2696), tssupr, 1d, collectionQueue, false, false);
-                            card.SetFieldValue(ExcludeIssuer(2272), p1, 1d, collectionQueue, false, false);
-                            card.SetFieldValue(ExcludeIssuer(2256), p2, 1d, collectionQueue, false, false);
-                            card.SetFieldValue(ExcludeIssuer(2700), epsilon, 1d, collectionQueue, false, false);
-                            card.SetFieldValue(ExcludeIssuer(2376), r1, 1d, collectionQueue, false, false);
+                            card.SetFieldValue(ExcludeIssuer(2688), t1, 1d, m_MaxLength, false, false);
+                            card.SetFieldValue(ExcludeIssuer(2692), t2, 1d, m_MaxLength, false, false);
+                            card.SetFieldValue(ExcludeIssuer(2696), tssupr, 1d, m_MaxLength, false, false);
+                            card.SetFieldValue(ExcludeIssuer(2272), p1, 1d, m_MaxLength, false, false);
+                            card.SetFieldValue(ExcludeIssuer(2256), p2, 1d, m_MaxLength, false, false);
+                            card.SetFieldValue(ExcludeIssuer(2700), epsilon, 1d, m_MaxLength, false, false);
+                            card.SetFieldValue(ExcludeIssuer(2376), r1, 1d, m_MaxLength, false, false);
                         }
                         else
                         {
@@ -180,12 +180,12 @@ namespace Obdanix.MetaPiping.Core
                             double t2 = Units.ConvertTemperatureFromMKS(conductionLoad.TR[1, 2]);
                             double epsilon = Units.ConvertFromMKS(UNIT.Time, conductionLoad.TR[1, 0]);
                             double h1 = Units.ConvertFromMKS(UNIT.FilmCoefficient, conductionLoad.TR[0, 3]);
-                            card.SetFieldValue(ExcludeIssuer(2688), t1, 1d, collectionQueue, false, false);
-                            card.SetFieldValue(ExcludeIssuer(2692), t2, 1d, collectionQueue, false, false);
-                            card.SetFieldValue(ExcludeIssuer(2696), epsilon, 1d, collectionQueue, false, false);
-                            card.SetFieldValue(ExcludeIssuer(2412), h1, 1d, collectionQueue, false, false);
+                            card.SetFieldValue(ExcludeIssuer(2688), t1, 1d, m_MaxLength, false, false);
+                            card.SetFieldValue(ExcludeIssuer(2692), t2, 1d, m_MaxLength, false, false);
+                            card.SetFieldValue(ExcludeIssuer(2696), epsilon, 1d, m_MaxLength, false, false);
+                            card.SetFieldValue(ExcludeIssuer(2412), h1, 1d, m_MaxLength, false, false);
                         }
-                        card.SetFieldValue(ExcludeIssuer(2552), string.IsNullOrEmpty(conductionLoad.Label) ? "" : conductionLoad.Label, proccesorQueue);
+                        card.SetFieldValue(ExcludeIssuer(2552), string.IsNullOrEmpty(conductionLoad.Label) ? "" : conductionLoad.Label, m_Separator);
                     }
                     else
                     {
@@ -207,7 +207,7 @@ namespace Obdanix.MetaPiping.Core
                             }
                             else
                             {
-                                DTMAXRecord.Value = Units.ConvertFromMKSToString(UNIT.Temperature, conductionLoad.MaxTemperatureVariation, collectionQueue, false);
+                                DTMAXRecord.Value = Units.ConvertFromMKSToString(UNIT.Temperature, conductionLoad.MaxTemperatureVariation, m_MaxLength, false);
                             }
                         }
                         else
@@ -216,11 +216,11 @@ namespace Obdanix.MetaPiping.Core
                             {
                                 if (index != -1)
                                 {
-                                    card.InsertField(index, ExcludeIssuer(2676), Units.ConvertFromMKSToString(UNIT.Temperature, conductionLoad.MaxTemperatureVariation, collectionQueue, false));
+                                    card.InsertField(index, ExcludeIssuer(2676), Units.ConvertFromMKSToString(UNIT.Temperature, conductionLoad.MaxTemperatureVariation, m_MaxLength, false));
                                     index += 1;
                                 }
                                 else
-                                    card.AddField(ExcludeIssuer(2676), Units.ConvertFromMKSToString(UNIT.Temperature, conductionLoad.MaxTemperatureVariation, collectionQueue, false));
+                                    card.AddField(ExcludeIssuer(2676), Units.ConvertFromMKSToString(UNIT.Temperature, conductionLoad.MaxTemperatureVariation, m_MaxLength, false));
                             }
                         }
 
@@ -246,11 +246,11 @@ namespace Obdanix.MetaPiping.Core
                             {
                                 if (index != -1)
                                 {
-                                    card.InsertField(index, ExcludeIssuer(2552), proccesorQueue.ToString() + conductionLoad.Label + proccesorQueue.ToString());
+                                    card.InsertField(index, ExcludeIssuer(2552), m_Separator.ToString() + conductionLoad.Label + m_Separator.ToString());
                                     index += 1;
                                 }
                                 else
-                                    card.AddField(ExcludeIssuer(2552), proccesorQueue.ToString() + conductionLoad.Label + proccesorQueue.ToString());
+                                    card.AddField(ExcludeIssuer(2552), m_Separator.ToString() + conductionLoad.Label + m_Separator.ToString());
                             }
                         }
 
@@ -299,7 +299,7 @@ namespace Obdanix.MetaPiping.Core
                                             // rather than a plain factor. The other columns use
                                             // the unit listed in unit[f].
                                             var c2 = f == 1 ? Units.ConvertTemperatureFromMKS(conductionLoad.TR[i, f + 1]) : Units.ConvertFromMKS(unit[f], conductionLoad.TR[i, f + 1]);
-                                            card.InsertField(j, fieldname[f], StrUtils.SmartFormat(c2, collectionQueue));
+                                            card.InsertField(j, fieldname[f], StrUtils.SmartFormat(c2, m_MaxLength));
                                             j += 1;
                                         }
                                     }
@@ -315,7 +315,7 @@ namespace Obdanix.MetaPiping.Core
                                 // value already matches. This keeps the card from being rewritten
                                 // just because the number is formatted differently.
                                 if (Math.Abs(c1a - value) > 1E-9)
-                                    card.Fields[j].Value = StrUtils.SmartFormat(c1a, collectionQueue);
+                                    card.Fields[j].Value = StrUtils.SmartFormat(c1a, m_MaxLength);
                             }
                             else
                             {
@@ -330,7 +330,7 @@ namespace Obdanix.MetaPiping.Core
                                 {
                                     var c1a = f == 1 ? Units.ConvertTemperatureFromMKS(conductionLoad.TR[i, f + 1]) : Units.ConvertFromMKS(unit[f], conductionLoad.TR[i, f + 1]);
                                     if (Math.Abs(c1a - value) > 1E-9)
-                                        card.Fields[j].Value = StrUtils.SmartFormat(c1a, collectionQueue);
+                                        card.Fields[j].Value = StrUtils.SmartFormat(c1a, m_MaxLength);
                                     isFound[f] = true;
                                 }
                             }
@@ -361,7 +361,7 @@ namespace Obdanix.MetaPiping.Core
                                     if (!isFound[f] && conductionLoad.TR[i, f + 1] != 0d)
                                     {
                                         double c2 = f == 1 ? Units.ConvertTemperatureFromMKS(conductionLoad.TR[i, f + 1]) : Units.ConvertFromMKS(unit[f], conductionLoad.TR[i, f + 1]);
-                                        card.AddField(fieldname[f], StrUtils.SmartFormat(c2, collectionQueue));
+                                        card.AddField(fieldname[f], StrUtils.SmartFormat(c2, m_MaxLength));
                                     }
                                 }
                             }
@@ -369,21 +369,21 @@ namespace Obdanix.MetaPiping.Core
                             i += 1;
                             for (; i < nRowsMatrix; i++)
                             {
-                                card.AddField(ExcludeIssuer(2680), Units.ConvertFromMKSToString(UNIT.Time, conductionLoad.TR[i, 0], collectionQueue, false), -2, 5);
+                                card.AddField(ExcludeIssuer(2680), Units.ConvertFromMKSToString(UNIT.Time, conductionLoad.TR[i, 0], m_MaxLength, false), -2, 5);
                                 for (int f = 0; f < n; f++)
                                 {
                                     if (conductionLoad.TR[i, f + 1] != 0d)
                                     {
                                         double c2 = f == 1 ? Units.ConvertTemperatureFromMKS(conductionLoad.TR[i, f + 1]) : Units.ConvertFromMKS(unit[f], conductionLoad.TR[i, f + 1]);
-                                        card.AddField(fieldname[f], StrUtils.SmartFormat(c2, collectionQueue));
+                                        card.AddField(fieldname[f], StrUtils.SmartFormat(c2, m_MaxLength));
                                     }
                                 }
                             }
                         }
                     }
 
-                    conductionLoad.Line = m_TaskQueue.Count;
-                    m_TaskQueue.Add(card);
+                    conductionLoad.Line = m_OutCards.Count;
+                    m_OutCards.Add(card);
                     _ConductionLoads[L] = conductionLoad;
                 }
 
@@ -393,19 +393,19 @@ namespace Obdanix.MetaPiping.Core
                     // and air card therefore goes one line after it.
                     int cardLine1 = addCard ? cardLine + 1 : cardLine;
                     card = GetCardAt(cardLine1, ExcludeIssuer(2004), ExcludeIssuer(2300), L.Number.ToString(), true);
-                    card.SetFieldValue(ExcludeIssuer(2712), Units.ConvertFromMKS(UNIT.ThermalConductivity, conductionLoad.PipeConductivity), 1d, collectionQueue, false, false);
-                    card.SetFieldValue(ExcludeIssuer(2448), Units.ConvertFromMKS(UNIT.ThermalDiffusivity, conductionLoad.PipeDiffusivity), 1d, collectionQueue, false, false);
-                    card.SetFieldValue(ExcludeIssuer(2716), Units.ConvertFromMKS(UNIT.ThermalExpansionCoefficient, conductionLoad.PipeRoomExpansionCoefficient), 1d, collectionQueue, false, false);
-                    card.SetFieldValue(ExcludeIssuer(2724), Units.ConvertTemperatureFromMKS(conductionLoad.OutsideTemperature), 1d, collectionQueue, false, false);
-                    card.SetFieldValue(ExcludeIssuer(2420), Units.ConvertFromMKS(UNIT.FilmCoefficient, conductionLoad.OutsideFilmCoefficient), 1d, collectionQueue, false, false);
+                    card.SetFieldValue(ExcludeIssuer(2712), Units.ConvertFromMKS(UNIT.ThermalConductivity, conductionLoad.PipeConductivity), 1d, m_MaxLength, false, false);
+                    card.SetFieldValue(ExcludeIssuer(2448), Units.ConvertFromMKS(UNIT.ThermalDiffusivity, conductionLoad.PipeDiffusivity), 1d, m_MaxLength, false, false);
+                    card.SetFieldValue(ExcludeIssuer(2716), Units.ConvertFromMKS(UNIT.ThermalExpansionCoefficient, conductionLoad.PipeRoomExpansionCoefficient), 1d, m_MaxLength, false, false);
+                    card.SetFieldValue(ExcludeIssuer(2724), Units.ConvertTemperatureFromMKS(conductionLoad.OutsideTemperature), 1d, m_MaxLength, false, false);
+                    card.SetFieldValue(ExcludeIssuer(2420), Units.ConvertFromMKS(UNIT.FilmCoefficient, conductionLoad.OutsideFilmCoefficient), 1d, m_MaxLength, false, false);
                     // Only the material card changed, so Line is made to point at it. When the
                     // history card was also queued, Line keeps pointing at the history card.
                     if (!addCard)
                     {
-                        conductionLoad.Line = m_TaskQueue.Count;
+                        conductionLoad.Line = m_OutCards.Count;
                         _ConductionLoads[L] = conductionLoad;
                     }
-                    m_TaskQueue.Add(card);
+                    m_OutCards.Add(card);
                 }
             }
             else
@@ -416,7 +416,7 @@ namespace Obdanix.MetaPiping.Core
                 cardId = (oldConductionLoad.Type == TransientType.Steady ? ExcludeIssuer(1996) : oldConductionLoad.Type == TransientType.Film ? ExcludeIssuer(2000) : ExcludeIssuer(2008));
                 card = GetCardAt(-1, cardId, ExcludeIssuer(2300), L.Number.ToString(), true);
 
-                m_TaskQueue.Add(card);
+                m_OutCards.Add(card);
                 _ConductionLoads[L] = null;
             }
         }

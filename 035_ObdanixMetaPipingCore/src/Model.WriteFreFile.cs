@@ -30,9 +30,9 @@ namespace Obdanix.MetaPiping.Core
 			if (!AnnotationInterpreter.PrepareIssuer(888)) { return; }
 
 			// Header titles and the settings used by that mode apply only to a model with no
-			// existing card layout, meaning Cards is empty. Imperial output also needs _RefQueue
+			// existing card layout, meaning Cards is empty. Imperial output also needs m_IsNonMetric
 			// set, whatever the argument says.
-			this.collectionQueue = _maxLength; this.consumerQueue = _rotationOption; m_PolicyQueue = _writeHeaders && this.Cards.Count == 0; this._InstanceQueue = _writeImperial && this._RefQueue; this._AnnotationQueue = _inlineRestraint; this._ClassQueue = _inlineDLCS; this.contextQueue = _inlineINDI; this.attributeQueue = _extraTitles;
+			this.m_MaxLength = _maxLength; this.m_RotationOption = _rotationOption; m_WriteHeaders = _writeHeaders && this.Cards.Count == 0; this.m_WriteImperial = _writeImperial && this.m_IsNonMetric; this.m_InlineRestraint = _inlineRestraint; this.m_InlineDLCS = _inlineDLCS; this.m_InlineINDI = _inlineINDI; this.m_ExtraTitles = _extraTitles;
 			bool pridenixMode = _PRIDENIX && this.Cards.Count == 0;
 
 			var writer = new StreamWriter(frefile, false, Encoding.GetEncoding(AnnotationInterpreter.ExcludeIssuer(3416)));
@@ -47,10 +47,10 @@ namespace Obdanix.MetaPiping.Core
 			this.SetUnitFactors();
 
 			// pre-process rotation angles
-			this.listenerQueue = this.consumerQueue == 1 ? Math.PI / 180 : this.consumerQueue == 2 ? 1 / 1000.0 : 1;
+			this.m_RotationFactor = this.m_RotationOption == 1 ? Math.PI / 180 : this.m_RotationOption == 2 ? 1 / 1000.0 : 1;
 
 			// line 1
-			m_TaskQueue = new List<FreCard>();
+			m_OutCards = new List<FreCard>();
 			Dictionary<StaticCase, OperatingCondition> operatingConditions = new Dictionary<StaticCase, OperatingCondition>();
 			Dictionary<StaticCase, ContentDensity> contentDensities = new Dictionary<StaticCase, ContentDensity>();
 			Dictionary<StaticCase, StaticAcceleration> staticAccelerations = new Dictionary<StaticCase, StaticAcceleration>();
@@ -62,12 +62,12 @@ namespace Obdanix.MetaPiping.Core
 
 			// Default separator character, replaced by the one stored on the first existing card
 			// when a layout exists. Every text field written later with this separator uses it.
-			this.proccesorQueue = '/';
+			this.m_Separator = '/';
 			PipingCode currentCode = (PipingCode)CalculationCode;
 			if (Cards.Count != 0)
 			{
 				card = Cards[0];
-				this.proccesorQueue = card.GetChar(AnnotationInterpreter.ExcludeIssuer(3420), '/');
+				this.m_Separator = card.GetChar(AnnotationInterpreter.ExcludeIssuer(3420), '/');
 			}
 			else
 				card = new FreCard(AnnotationInterpreter.ExcludeIssuer(1812), -1, -1);
@@ -77,9 +77,9 @@ namespace Obdanix.MetaPiping.Core
 			card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1824), this.ZVertical ? AnnotationInterpreter.ExcludeIssuer(1828) : AnnotationInterpreter.ExcludeIssuer(3424), false);
 			card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1816), (int)this.Units.UnitSystem, false);
 			card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1820), (int)this.OutUnits.UnitSystem, false);
-			card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1844), Plant, this.proccesorQueue);
-			card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1848), Engineer, this.proccesorQueue);
-			m_TaskQueue.Add(card);
+			card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1844), Plant, this.m_Separator);
+			card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1848), Engineer, this.m_Separator);
+			m_OutCards.Add(card);
 
 			// line 2
 			card = Cards.Count != 0 ? Cards[1] : new FreCard(AnnotationInterpreter.ExcludeIssuer(1856), -1, -1);
@@ -165,8 +165,8 @@ namespace Obdanix.MetaPiping.Core
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3444), 1, false);
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), 3, false);
 			}
-			card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2280), this.Title, this.proccesorQueue);
-			m_TaskQueue.Add(card);
+			card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2280), this.Title, this.m_Separator);
+			m_OutCards.Add(card);
 
 			// line 3
 			if (this.ModalAnalysis)
@@ -185,7 +185,7 @@ namespace Obdanix.MetaPiping.Core
 					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2332), 1, false);
 					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2764), 8, false);
 				}
-				m_TaskQueue.Add(card);
+				m_OutCards.Add(card);
 			}
 
 			int loadType;
@@ -224,19 +224,19 @@ namespace Obdanix.MetaPiping.Core
 				}
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2304), staticCase.NbCycles, false);
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2308), staticCase.Duration, 1, 20, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2280), staticCase.Title, this.proccesorQueue);
+				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2280), staticCase.Title, this.m_Separator);
 				// Line is reset to the case's index in the new card list, so reusing layouts and
 				// adding header titles both resolve against this export.
-				staticCase.Line = m_TaskQueue.Count;
-				m_TaskQueue.Add(card);
+				staticCase.Line = m_OutCards.Count;
+				m_OutCards.Add(card);
 			}
 
 			foreach (ThermalCase thermalCase in this.ThermalCases)
 			{
 				card = GetCardAt(thermalCase.Line, AnnotationInterpreter.ExcludeIssuer(1872), AnnotationInterpreter.ExcludeIssuer(2300), thermalCase.Number.ToString(), false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2280), thermalCase.Title, this.proccesorQueue);
-				thermalCase.Line = m_TaskQueue.Count;
-				m_TaskQueue.Add(card);
+				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2280), thermalCase.Title, this.m_Separator);
+				thermalCase.Line = m_OutCards.Count;
+				m_OutCards.Add(card);
 			}
 
 			foreach (RPrimCase rprimCase in this.RPrimCases)
@@ -276,9 +276,9 @@ namespace Obdanix.MetaPiping.Core
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2360), rprimCase.FX, 1, 20, false);
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2364), rprimCase.FY, 1, 20, false);
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2368), rprimCase.FZ, 1, 20, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2280), rprimCase.Title, this.proccesorQueue);
-				rprimCase.Line = m_TaskQueue.Count;
-				m_TaskQueue.Add(card);
+				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2280), rprimCase.Title, this.m_Separator);
+				rprimCase.Line = m_OutCards.Count;
+				m_OutCards.Add(card);
 			}
 
 			foreach (RSecCase rsecCase in this.RSecCases)
@@ -290,9 +290,9 @@ namespace Obdanix.MetaPiping.Core
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2360), rsecCase.FX, 1, 20, false);
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2364), rsecCase.FY, 1, 20, false);
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2368), rsecCase.FZ, 1, 20, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2280), rsecCase.Title, this.proccesorQueue);
-				rsecCase.Line = m_TaskQueue.Count;
-				m_TaskQueue.Add(card);
+				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2280), rsecCase.Title, this.m_Separator);
+				rsecCase.Line = m_OutCards.Count;
+				m_OutCards.Add(card);
 			}
 
 			foreach (THFCase thfCase in this.THFCases)
@@ -301,7 +301,7 @@ namespace Obdanix.MetaPiping.Core
 				SetCardNumberAndCode(card, 1, thfCase.Equation, false);
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2328), thfCase.Damping.ToString(), false);
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2332), thfCase.RigidCorrection ? AnnotationInterpreter.ExcludeIssuer(68) : AnnotationInterpreter.ExcludeIssuer(188), false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2280), thfCase.Title, this.proccesorQueue);
+				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2280), thfCase.Title, this.m_Separator);
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3448), AnnotationInterpreter.ExcludeIssuer(68), true);
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2336), thfCase.ResultantMoment ? AnnotationInterpreter.ExcludeIssuer(188) : AnnotationInterpreter.ExcludeIssuer(68), true);
 				int emptyIndex = -1;
@@ -320,8 +320,8 @@ namespace Obdanix.MetaPiping.Core
 					card.AddField(AnnotationInterpreter.ExcludeIssuer(3452), "", -1, -1);
 				else
 					card.Fields[emptyIndex].Name = AnnotationInterpreter.ExcludeIssuer(3452);
-				thfCase.Line = m_TaskQueue.Count;
-				m_TaskQueue.Add(card);
+				thfCase.Line = m_OutCards.Count;
+				m_OutCards.Add(card);
 			}
 
 			foreach (LoadCase combination in this.GetCombinationsOrderedByLine())
@@ -373,9 +373,9 @@ namespace Obdanix.MetaPiping.Core
 						else
 							card.SetFieldValueWithDefault(fieldName, stressCase.Multipliers[caseIndex], 1, 1, 20);
 					}
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2280), stressCase.Title, this.proccesorQueue);
-					stressCase.Line = m_TaskQueue.Count;
-					m_TaskQueue.Add(card);
+					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2280), stressCase.Title, this.m_Separator);
+					stressCase.Line = m_OutCards.Count;
+					m_OutCards.Add(card);
 				}
 				else
 				{
@@ -446,13 +446,13 @@ namespace Obdanix.MetaPiping.Core
 								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2376), combiCase.Flag, false);
 								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2304), combiCase.NbCycles, false);
 								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2308), combiCase.Duration, 1, 20, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2280), combiCase.Title, this.proccesorQueue);
+								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2280), combiCase.Title, this.m_Separator);
 							}
 							// Line ends up pointing at the last card of the combination, not the
 							// first. Header titles are later attached to CombiCases[0].Line, which
 							// is therefore that combination's last card.
-							combiCase.Line = m_TaskQueue.Count;
-							m_TaskQueue.Add(card);
+							combiCase.Line = m_OutCards.Count;
+							m_OutCards.Add(card);
 						}
 					}
 				}
@@ -473,9 +473,9 @@ namespace Obdanix.MetaPiping.Core
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2436), thermalNumber, false);
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2376), loadSet.Flag, false);
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2424), loadSet.Situation, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2280), loadSet.Title, this.proccesorQueue);
-				loadSet.Line = m_TaskQueue.Count;
-				m_TaskQueue.Add(card);
+				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2280), loadSet.Title, this.m_Separator);
+				loadSet.Line = m_OutCards.Count;
+				m_OutCards.Add(card);
 			}
 
 			foreach (RSpectrum spectrum in this.RSpectra)
@@ -518,7 +518,7 @@ namespace Obdanix.MetaPiping.Core
 					}
 					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2356), spectrum.Event, false);
 					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2396), spectrum.Name, false);
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2280), spectrum.Title, this.proccesorQueue);
+					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2280), spectrum.Title, this.m_Separator);
 					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2256), spectrum.IsPeriodSpectrum ? AnnotationInterpreter.ExcludeIssuer(188) : AnnotationInterpreter.ExcludeIssuer(68), false);
 					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2372), (int)spectrum.InterpolationMethod, false);
 					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2456), spectrum.Damping, 1, 20, false);
@@ -549,9 +549,9 @@ namespace Obdanix.MetaPiping.Core
 										break;
 								}
 							}
-							levelCard.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2464), levelClosure.lv.DX, this._ResolverQueue, 20, false);
-							levelCard.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2468), levelClosure.lv.DY, this._ResolverQueue, 20, false);
-							levelCard.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2472), levelClosure.lv.DZ, this._ResolverQueue, 20, false);
+							levelCard.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2464), levelClosure.lv.DX, this.m_DisplacementFactor, 20, false);
+							levelCard.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2468), levelClosure.lv.DY, this.m_DisplacementFactor, 20, false);
+							levelCard.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2472), levelClosure.lv.DZ, this.m_DisplacementFactor, 20, false);
 							levelCard.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2476), levelClosure.lv.Phase, false);
 							foreach (FreField field in levelCard.Fields)
 								card.Fields.Add(field);
@@ -604,8 +604,8 @@ namespace Obdanix.MetaPiping.Core
 						}
 					}
 				}
-				spectrum.Line = m_TaskQueue.Count;
-				m_TaskQueue.Add(card);
+				spectrum.Line = m_OutCards.Count;
+				m_OutCards.Add(card);
 			}
 
 			var fatigueMaterials = new List<RegularMaterial>();
@@ -736,10 +736,10 @@ namespace Obdanix.MetaPiping.Core
 								card = new FreCard(AnnotationInterpreter.ExcludeIssuer(2024), -1, -1);
 								card.AddField(AnnotationInterpreter.ExcludeIssuer(2412), curveNumber.ToString(), -1, -1);
 							}
-							m_TaskQueue.Add(card);
+							m_OutCards.Add(card);
 						}
-						card.SetFieldValue(string.Format(AnnotationInterpreter.ExcludeIssuer(3460), column), Units.ConvertFromMKS(UNIT.Stress, curveMaterial.FatigueCurve.Keys[pointIndex]), 1, this.collectionQueue, false);
-						card.SetFieldValue(string.Format(AnnotationInterpreter.ExcludeIssuer(2776), column), curveMaterial.FatigueCurve.Values[pointIndex], 1, this.collectionQueue, false);
+						card.SetFieldValue(string.Format(AnnotationInterpreter.ExcludeIssuer(3460), column), Units.ConvertFromMKS(UNIT.Stress, curveMaterial.FatigueCurve.Keys[pointIndex]), 1, this.m_MaxLength, false);
+						card.SetFieldValue(string.Format(AnnotationInterpreter.ExcludeIssuer(2776), column), curveMaterial.FatigueCurve.Values[pointIndex], 1, this.m_MaxLength, false);
 					}
 					// When the last reused card was only partly filled, the columns left over from
 					// the previous file are blanked. Otherwise old points would survive after the
@@ -789,7 +789,7 @@ namespace Obdanix.MetaPiping.Core
 				// 0.3 otherwise) or when the reused card already has the field.
 				double pvalue = mat.Type == MaterialType.Composite ? 0.25 : 0.3;
 				if (card.Fields.Find(ManagerQueueException.dh ?? (ManagerQueueException.dh = new Predicate<FreField>(ManagerQueueException.cs.PopConfig))) != null || mat.Poisson != pvalue)
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2740), mat.Poisson, 1, this.collectionQueue, false);
+					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2740), mat.Poisson, 1, this.m_MaxLength, false);
 				PredicateInterpreter materialClosure = new PredicateInterpreter();
 				materialClosure.mat = mat;
 				// Room temperature is taken from the first element using this material. If no
@@ -798,11 +798,11 @@ namespace Obdanix.MetaPiping.Core
 				double tvalue = element != null && element.RoomTemperature.HasValue ? element.RoomTemperature.Value : this.DefaultRoomTemperature;
 				double temp = tvalue;
 				if (card.Fields.Find(ManagerQueueException.di ?? (ManagerQueueException.di = new Predicate<FreField>(ManagerQueueException.cs.CreateConfig))) != null || temp != defaultRoomTemperature)
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2724), Units.ConvertTemperatureFromMKS(temp), 1, this.collectionQueue, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2748), Units.ConvertTemperatureFromMKS(mat.MaxTemperature), 1, this.collectionQueue, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(mat.Description) ? "" : mat.Description, this.proccesorQueue);
-				mat.Line = m_TaskQueue.Count;
-				m_TaskQueue.Add(card);
+					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2724), Units.ConvertTemperatureFromMKS(temp), 1, this.m_MaxLength, false);
+				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2748), Units.ConvertTemperatureFromMKS(mat.MaxTemperature), 1, this.m_MaxLength, false);
+				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(mat.Description) ? "" : mat.Description, this.m_Separator);
+				mat.Line = m_OutCards.Count;
+				m_OutCards.Add(card);
 
 				for (int temperatureIndex = 0; temperatureIndex < rmat.NbTemperatures; temperatureIndex++)
 				{
@@ -826,7 +826,7 @@ namespace Obdanix.MetaPiping.Core
 					if (index == -1)
 						card = new FreCard(AnnotationInterpreter.ExcludeIssuer(2020), -1, -1);
 					Dictionary<string, double> properties = rmat.GetPropertyDictionary(temperatureIndex);
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2496), temperature, 1, this.collectionQueue, false);
+					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2496), temperature, 1, this.m_MaxLength, false);
 					foreach (KeyValuePair<string, double> property in properties)
 					{
 						string propertyName = property.Key;
@@ -845,20 +845,20 @@ namespace Obdanix.MetaPiping.Core
 										case 'X':
 											if (propertyName != AnnotationInterpreter.ExcludeIssuer(2716))
 												continue;
-											propertyValue /= mat.ThermalExpansionOption == 0 ? this._ExpressionQueue : this._PredicateQueue;
+											propertyValue /= mat.ThermalExpansionOption == 0 ? this.m_LinearThermalExpansionFactor : this.m_ThermalExpansionCoefficientFactor;
 											break;
 										case 'H':
 											if (propertyName == AnnotationInterpreter.ExcludeIssuer(1284) || propertyName == AnnotationInterpreter.ExcludeIssuer(2520))
-												propertyValue /= this.connectionQueue;
+												propertyValue /= this.m_YoungModulusFactor;
 											else if (propertyName == AnnotationInterpreter.ExcludeIssuer(2220))
-												propertyValue /= this._MapperQueue;
+												propertyValue /= this.m_StressFactor;
 											else
 												continue;
 											break;
 										case '2':
 											if (propertyName != AnnotationInterpreter.ExcludeIssuer(2756))
 												continue;
-											propertyValue /= this.connectionQueue;
+											propertyValue /= this.m_YoungModulusFactor;
 											break;
 										case 'U':
 											if (propertyName != AnnotationInterpreter.ExcludeIssuer(2344))
@@ -868,14 +868,14 @@ namespace Obdanix.MetaPiping.Core
 											// below is written only under code F.
 											if (CalculationCode.Code == 'F' || CalculationCode.Code == 'X')
 												propertyName = AnnotationInterpreter.ExcludeIssuer(2760);
-											propertyValue /= this._MapperQueue;
+											propertyValue /= this.m_StressFactor;
 											break;
 										case 'Y':
 											if (propertyName != AnnotationInterpreter.ExcludeIssuer(2768))
 												continue;
 											if (CalculationCode.Code == 'F')
 												propertyName = AnnotationInterpreter.ExcludeIssuer(2764);
-											propertyValue /= this._MapperQueue;
+											propertyValue /= this.m_StressFactor;
 											break;
 										case 'R':
 											if (propertyName != AnnotationInterpreter.ExcludeIssuer(2772))
@@ -883,12 +883,12 @@ namespace Obdanix.MetaPiping.Core
 											if (CalculationCode.Code != 'F')
 												continue;
 											propertyName = AnnotationInterpreter.ExcludeIssuer(2376);
-											propertyValue /= this._MapperQueue;
+											propertyValue /= this.m_StressFactor;
 											break;
 										case 'M':
 											if (propertyName != AnnotationInterpreter.ExcludeIssuer(3464))
 												continue;
-											propertyValue /= this._MapperQueue;
+											propertyValue /= this.m_StressFactor;
 											break;
 										case 'O':
 											if (propertyName != AnnotationInterpreter.ExcludeIssuer(2712))
@@ -910,12 +910,12 @@ namespace Obdanix.MetaPiping.Core
 							// A zero value is written as a blank field, except for the one
 							// property name that must always show its value.
 							if (propertyValue != 0 || propertyName == AnnotationInterpreter.ExcludeIssuer(2716))
-								card.SetFieldValue(propertyName, propertyValue, 1, this.collectionQueue, false, true);
+								card.SetFieldValue(propertyName, propertyValue, 1, this.m_MaxLength, false, true);
 							else
 								card.SetFieldValue(propertyName, "", false);
 						}
 					}
-					m_TaskQueue.Add(card);
+					m_OutCards.Add(card);
 				}
 			}
 
@@ -965,10 +965,10 @@ namespace Obdanix.MetaPiping.Core
 							if (regularMaterial != null)
 								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2412), regularMaterial.FC, false);
 							else if (currentMaterial.Description != currentMaterial.Name)
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), currentMaterial.Description, this.proccesorQueue);
+								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), currentMaterial.Description, this.m_Separator);
 							if (currentMaterial.Line == -1)
-								currentMaterial.Line = m_TaskQueue.Count;
-							m_TaskQueue.Add(card);
+								currentMaterial.Line = m_OutCards.Count;
+							m_OutCards.Add(card);
 						}
 					}
 					else if (card.Name == AnnotationInterpreter.ExcludeIssuer(2032))
@@ -1004,10 +1004,10 @@ namespace Obdanix.MetaPiping.Core
 				if (regularMaterial != null)
 					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2412), regularMaterial.FC, false);
 				else if (currentMaterial.Description != currentMaterial.Name)
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), currentMaterial.Description, this.proccesorQueue);
+					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), currentMaterial.Description, this.m_Separator);
 				if (currentMaterial.Line == -1)
-					currentMaterial.Line = m_TaskQueue.Count;
-				m_TaskQueue.Add(card);
+					currentMaterial.Line = m_OutCards.Count;
+				m_OutCards.Add(card);
 			}
 			// Section loop if not exist already
 			if (sectionPending)
@@ -1045,7 +1045,7 @@ namespace Obdanix.MetaPiping.Core
 
 
 			// generate element lines
-			int firstElementCard = m_TaskQueue.Count;
+			int firstElementCard = m_OutCards.Count;
 			List<Node> writtenNodes = new List<Node>();
 			Node previousNode = null;
 			int remainingBends = 0;
@@ -1073,7 +1073,7 @@ namespace Obdanix.MetaPiping.Core
 					{
 						card = FindCardBackward(element.Line, lastLine, AnnotationInterpreter.ExcludeIssuer(2040), AnnotationInterpreter.ExcludeIssuer(2576), node1.Name, false);
 						WriteJoint(card, node1);
-						m_TaskQueue.Add(card);
+						m_OutCards.Add(card);
 					}
 				}
 
@@ -1086,10 +1086,10 @@ namespace Obdanix.MetaPiping.Core
 					if (regularMaterial != null)
 						card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2412), regularMaterial.FC, false);
 					else if (currentMaterial.Description != currentMaterial.Name)
-						card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), currentMaterial.Description, this.proccesorQueue);
+						card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), currentMaterial.Description, this.m_Separator);
 					if (currentMaterial.Line == -1)
-						currentMaterial.Line = m_TaskQueue.Count;
-					m_TaskQueue.Add(card);
+						currentMaterial.Line = m_OutCards.Count;
+					m_OutCards.Add(card);
 				}
 
 				// section loop
@@ -1144,7 +1144,7 @@ namespace Obdanix.MetaPiping.Core
 							// fresh card is built instead.
 							if (card.GetReal(AnnotationInterpreter.ExcludeIssuer(2804), 0, 1, false) != 0)
 								card = GetCardAt(-1, AnnotationInterpreter.ExcludeIssuer(2032), AnnotationInterpreter.ExcludeIssuer(1836), elementSection.Name, false);
-							m_TaskQueue.Add(card);
+							m_OutCards.Add(card);
 						}
 					}
 				}
@@ -1175,7 +1175,7 @@ namespace Obdanix.MetaPiping.Core
 								card = GetCardAt(-1, AnnotationInterpreter.ExcludeIssuer(1924), null, null, false);
 							else
 								card = GetCardAt(-1, AnnotationInterpreter.ExcludeIssuer(1920), null, null, false);
-							m_TaskQueue.Add(card);
+							m_OutCards.Add(card);
 						}
 						// piping code
 						if (piping.PipingCode != currentCode)
@@ -1204,7 +1204,7 @@ namespace Obdanix.MetaPiping.Core
 											card = GetCardAt(-1, AnnotationInterpreter.ExcludeIssuer(1916), null, null, false);
 											break;
 									}
-									m_TaskQueue.Add(card);
+									m_OutCards.Add(card);
 								}
 								currentCode = newCode;
 							}
@@ -1232,25 +1232,25 @@ namespace Obdanix.MetaPiping.Core
 							else
 							{
 								card = GetCardAt(currentSoil.Line, AnnotationInterpreter.ExcludeIssuer(1932), null, null, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2500), currentSoil.Lk, this.invocationQueue, this.collectionQueue, this._InstanceQueue, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2504), currentSoil.Lf, this.invocationQueue, this.collectionQueue, this._InstanceQueue, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2508), currentSoil.Kh, this._MapperQueue, this.collectionQueue, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2512), currentSoil.Kd, this._MapperQueue, this.collectionQueue, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2516), currentSoil.Ku, this._MapperQueue, this.collectionQueue, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1184), currentSoil.Ff, this.m_ItemQueue, this.collectionQueue, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2520), currentSoil.Gh, this._ResolverQueue, this.collectionQueue, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2524), currentSoil.Gd, this._ResolverQueue, this.collectionQueue, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2528), currentSoil.Gu, this._ResolverQueue, this.collectionQueue, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2532), currentSoil.Gf, this._ResolverQueue, this.collectionQueue, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2536), currentSoil.Dm, this.invocationQueue, this.collectionQueue, this._InstanceQueue, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2540), currentSoil.Db, this.invocationQueue, this.collectionQueue, this._InstanceQueue, false);
+								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2500), currentSoil.Lk, this.m_LengthFactor, this.m_MaxLength, this.m_WriteImperial, false);
+								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2504), currentSoil.Lf, this.m_LengthFactor, this.m_MaxLength, this.m_WriteImperial, false);
+								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2508), currentSoil.Kh, this.m_StressFactor, this.m_MaxLength, false);
+								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2512), currentSoil.Kd, this.m_StressFactor, this.m_MaxLength, false);
+								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2516), currentSoil.Ku, this.m_StressFactor, this.m_MaxLength, false);
+								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1184), currentSoil.Ff, this.m_LinearFrictionForceFactor, this.m_MaxLength, false);
+								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2520), currentSoil.Gh, this.m_DisplacementFactor, this.m_MaxLength, false);
+								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2524), currentSoil.Gd, this.m_DisplacementFactor, this.m_MaxLength, false);
+								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2528), currentSoil.Gu, this.m_DisplacementFactor, this.m_MaxLength, false);
+								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2532), currentSoil.Gf, this.m_DisplacementFactor, this.m_MaxLength, false);
+								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2536), currentSoil.Dm, this.m_LengthFactor, this.m_MaxLength, this.m_WriteImperial, false);
+								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2540), currentSoil.Db, this.m_LengthFactor, this.m_MaxLength, this.m_WriteImperial, false);
 								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2544), currentSoil.Nk, false);
 								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2548), currentSoil.Nf, false);
 								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2544), currentSoil.Nk, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(currentSoil.Label) ? "" : currentSoil.Label, this.proccesorQueue);
-								currentSoil.Line = m_TaskQueue.Count;
+								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(currentSoil.Label) ? "" : currentSoil.Label, this.m_Separator);
+								currentSoil.Line = m_OutCards.Count;
 							}
-							m_TaskQueue.Add(card);
+							m_OutCards.Add(card);
 						}
 
 						Pipe pipe = piping as Pipe;
@@ -1264,9 +1264,9 @@ namespace Obdanix.MetaPiping.Core
 								if (springCase.ColdSprings != null && springCase.ColdSprings.TryGetValue(pipe, out coldSpring))
 								{
 									card = GetCardAt(coldSpring.Line, AnnotationInterpreter.ExcludeIssuer(1980), AnnotationInterpreter.ExcludeIssuer(2300), springCase.Number.ToString(), true);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1036), coldSpring.LengthChange, this.tokenQueue, this.collectionQueue, false);
-									coldSpring.Line = m_TaskQueue.Count;
-									m_TaskQueue.Add(card);
+									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1036), coldSpring.LengthChange, this.m_DiameterFactor, this.m_MaxLength, false);
+									coldSpring.Line = m_OutCards.Count;
+									m_OutCards.Add(card);
 								}
 							}
 
@@ -1283,11 +1283,11 @@ namespace Obdanix.MetaPiping.Core
 									card = GetCardAt(element.Line, AnnotationInterpreter.ExcludeIssuer(2124), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
 									char teeCode = branchTee.Type != TeeType.PartialPenetration ? branchTee.Type != TeeType.Lateral ? (char)(48 + (int)branchTee.Type) : 'L' : 'P';
 									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2496), teeCode, true);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3332), branchTee.TN, this.tokenQueue, this.collectionQueue, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2764), branchTee.RP, this.tokenQueue, this.collectionQueue, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3044), branchTee.PD, this.tokenQueue, this.collectionQueue, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3208), branchTee.R2, this.tokenQueue, this.collectionQueue, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2604), branchTee.RX, this.tokenQueue, this.collectionQueue, false);
+									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3332), branchTee.TN, this.m_DiameterFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2764), branchTee.RP, this.m_DiameterFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3044), branchTee.PD, this.m_DiameterFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3208), branchTee.R2, this.m_DiameterFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2604), branchTee.RX, this.m_DiameterFactor, this.m_MaxLength, false);
 								}
 								else
 								{
@@ -1337,9 +1337,9 @@ namespace Obdanix.MetaPiping.Core
 								WriteVector(card, 'X', new Vector3D(0, 0, 0), 1);
 							else
 								WriteVector(card, 'X', element.XDir, 1);
-							card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.proccesorQueue);
-							element.Line = m_TaskQueue.Count;
-							m_TaskQueue.Add(card);
+							card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
+							element.Line = m_OutCards.Count;
+							m_OutCards.Add(card);
 						}
 						else
 						{
@@ -1359,13 +1359,13 @@ namespace Obdanix.MetaPiping.Core
 								WriteJoint(card, node2);
 								WriteLongWeld(card, piping);
 								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3028), reducer.Angle, 1, 20, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3032), reducer.L12, this.invocationQueue, 20, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3036), reducer.R12, this.tokenQueue, 20, false);
+								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3032), reducer.L12, this.m_LengthFactor, 20, false);
+								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3036), reducer.R12, this.m_DiameterFactor, 20, false);
 								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1184), reducer.FF, 1, 20, false);
 								this.WriteVector(card, 'X', element.XDir, 1);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.proccesorQueue);
-								element.Line = m_TaskQueue.Count;
-								m_TaskQueue.Add(card);
+								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
+								element.Line = m_OutCards.Count;
+								m_OutCards.Add(card);
 
 								// second section
 								currentSection = reducer.Section2;
@@ -1376,7 +1376,7 @@ namespace Obdanix.MetaPiping.Core
 									card = FindCardBackward(elementLine, lastLine, AnnotationInterpreter.ExcludeIssuer(2032), AnnotationInterpreter.ExcludeIssuer(1836), currentSection.Name, false);
 									if (card.GetReal(AnnotationInterpreter.ExcludeIssuer(2804), 0, 1, false) != 0)
 										card = GetCardAt(-1, AnnotationInterpreter.ExcludeIssuer(2032), AnnotationInterpreter.ExcludeIssuer(1836), currentSection.Name, false);
-									m_TaskQueue.Add(card);
+									m_OutCards.Add(card);
 								}
 							}
 							else
@@ -1405,12 +1405,12 @@ namespace Obdanix.MetaPiping.Core
 											hasBendLoad = false;
 											card = GetCardAt(-1, AnnotationInterpreter.ExcludeIssuer(2112), null, null, false);
 											WriteCoordinates(card, 'D', bendLoad, true);
-											m_TaskQueue.Add(card);
+											m_OutCards.Add(card);
 										}
 										if (!bend.Miter)
 										{
 											card = GetCardAt(bend.Line, AnnotationInterpreter.ExcludeIssuer(2192), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2628), bend.Radius, this.invocationQueue, this.collectionQueue, this._InstanceQueue, false);
+											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2628), bend.Radius, this.m_LengthFactor, this.m_MaxLength, this.m_WriteImperial, false);
 										}
 										else
 										{
@@ -1427,18 +1427,18 @@ namespace Obdanix.MetaPiping.Core
 											else if (bend.Radius <= miterRadius)
 											{
 												card = GetCardAt(bend.Line, AnnotationInterpreter.ExcludeIssuer(2200), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
-												card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2628), bend.Radius, this.invocationQueue, this.collectionQueue, this._InstanceQueue, false);
+												card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2628), bend.Radius, this.m_LengthFactor, this.m_MaxLength, this.m_WriteImperial, false);
 											}
 											else if (bend.Spacing == 0)
 											{
 												card = GetCardAt(bend.Line, AnnotationInterpreter.ExcludeIssuer(2196), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
-												card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2628), bend.Radius, this.invocationQueue, this.collectionQueue, this._InstanceQueue, false);
+												card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2628), bend.Radius, this.m_LengthFactor, this.m_MaxLength, this.m_WriteImperial, false);
 											}
 											else
 											{
 												card = GetCardAt(bend.Line, AnnotationInterpreter.ExcludeIssuer(2208), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
 												card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2628), 0, false);
-												card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3224), bend.Spacing, this.invocationQueue, this.collectionQueue, this._InstanceQueue, false);
+												card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3224), bend.Spacing, this.m_LengthFactor, this.m_MaxLength, this.m_WriteImperial, false);
 											}
 										}
 									}
@@ -1451,10 +1451,10 @@ namespace Obdanix.MetaPiping.Core
 									// further bends remain in the group. For example, π/2 rad
 									// becomes 90.
 									if (remainingBends != 0)
-										card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3028), bend.Angle / Math.PI * 180, 1, this.collectionQueue, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.proccesorQueue);
-									element.Line = m_TaskQueue.Count;
-									m_TaskQueue.Add(card);
+										card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3028), bend.Angle / Math.PI * 180, 1, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
+									element.Line = m_OutCards.Count;
+									m_OutCards.Add(card);
 
 									// After the last bend of a group, if no load is carried
 									// forward, a closing load card holds the carried load.
@@ -1462,7 +1462,7 @@ namespace Obdanix.MetaPiping.Core
 									{
 										card = GetCardAt(-1, AnnotationInterpreter.ExcludeIssuer(2112), null, null, false);
 										WriteCoordinates(card, 'D', carriedLoad, true);
-										m_TaskQueue.Add(card);
+										m_OutCards.Add(card);
 									}
 								}
 								else
@@ -1474,10 +1474,10 @@ namespace Obdanix.MetaPiping.Core
 										WriteCoordinates(card, 'D', valve.DL, true);
 										WriteVector(card, 'X', valve.XDir, 1);
 										WriteJoint(card, node2);
-										card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2408), valve.Mass, this._BroadcasterQueue, this.collectionQueue, false);
+										card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2408), valve.Mass, this.m_MassFactor, this.m_MaxLength, false);
 										card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(3040), valve.ThicknessFactor, 3, 1, 20);
-										card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(2804), valve.EffectiveDiameter, valve.Section.Diameter, this.tokenQueue, this.collectionQueue);
-										card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(2816), valve.EffectiveThickness, valve.Section.Thickness, this.tokenQueue, this.collectionQueue);
+										card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(2804), valve.EffectiveDiameter, valve.Section.Diameter, this.m_DiameterFactor, this.m_MaxLength);
+										card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(2816), valve.EffectiveThickness, valve.Section.Thickness, this.m_DiameterFactor, this.m_MaxLength);
 										card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1844), (int)valve.Type, false);
 										if (valve.PB != null)
 										{
@@ -1514,9 +1514,9 @@ namespace Obdanix.MetaPiping.Core
 											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3052), "", false);
 											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3056), "", false);
 										}
-										card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.proccesorQueue);
-										element.Line = m_TaskQueue.Count;
-										m_TaskQueue.Add(card);
+										card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
+										element.Line = m_OutCards.Count;
+										m_OutCards.Add(card);
 									}
 									else
 									{
@@ -1527,16 +1527,16 @@ namespace Obdanix.MetaPiping.Core
 											WriteCoordinates(card, 'D', flange.DL, true);
 											WriteVector(card, 'X', flange.XDir, 1);
 											WriteJoint(card, node2);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2408), flange.Mass, this._BroadcasterQueue, this.collectionQueue, false);
+											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2408), flange.Mass, this.m_MassFactor, this.m_MaxLength, false);
 											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3060), flange.MassModel == MassModel.AtEnd ? 0 : 1, false);
 											card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(3040), flange.ThicknessFactor, 2, 1, 20);
-											card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(2804), flange.EffectiveDiameter, flange.Section.Diameter, this.tokenQueue, this.collectionQueue);
-											card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(2816), flange.EffectiveThickness, flange.Section.Thickness, this.tokenQueue, this.collectionQueue);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3064), flange.FDiameter, this.tokenQueue, this.collectionQueue, false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3068), flange.FThickness, this.tokenQueue, this.collectionQueue, false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.proccesorQueue);
-											element.Line = m_TaskQueue.Count;
-											m_TaskQueue.Add(card);
+											card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(2804), flange.EffectiveDiameter, flange.Section.Diameter, this.m_DiameterFactor, this.m_MaxLength);
+											card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(2816), flange.EffectiveThickness, flange.Section.Thickness, this.m_DiameterFactor, this.m_MaxLength);
+											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3064), flange.FDiameter, this.m_DiameterFactor, this.m_MaxLength, false);
+											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3068), flange.FThickness, this.m_DiameterFactor, this.m_MaxLength, false);
+											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
+											element.Line = m_OutCards.Count;
+											m_OutCards.Add(card);
 										}
 										else
 										{
@@ -1547,13 +1547,13 @@ namespace Obdanix.MetaPiping.Core
 												WriteCoordinates(card, 'D', socket.DL, true);
 												WriteVector(card, 'X', socket.XDir, 1);
 												WriteJoint(card, node2);
-												card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2408), socket.Mass, this._BroadcasterQueue, this.collectionQueue, false);
+												card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2408), socket.Mass, this.m_MassFactor, this.m_MaxLength, false);
 												card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(3040), socket.ThicknessFactor, 2, 1, 20);
-												card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(2804), socket.EffectiveDiameter, socket.Section.Diameter, this.tokenQueue, this.collectionQueue);
-												card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(2816), socket.EffectiveThickness, socket.Section.Thickness, this.tokenQueue, this.collectionQueue);
-												card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.proccesorQueue);
-												element.Line = m_TaskQueue.Count;
-												m_TaskQueue.Add(card);
+												card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(2804), socket.EffectiveDiameter, socket.Section.Diameter, this.m_DiameterFactor, this.m_MaxLength);
+												card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(2816), socket.EffectiveThickness, socket.Section.Thickness, this.m_DiameterFactor, this.m_MaxLength);
+												card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
+												element.Line = m_OutCards.Count;
+												m_OutCards.Add(card);
 											}
 											else
 											{
@@ -1564,13 +1564,13 @@ namespace Obdanix.MetaPiping.Core
 													WriteCoordinates(card, 'D', structural.DL, true);
 													WriteVector(card, 'X', structural.XDir, 1);
 													WriteJoint(card, node2);
-													card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2408), structural.Mass, this._BroadcasterQueue, this.collectionQueue, false);
+													card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2408), structural.Mass, this.m_MassFactor, this.m_MaxLength, false);
 													card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(3040), structural.ThicknessFactor, 1, 1, 20);
-													card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(2804), structural.EffectiveDiameter, structural.Section.Diameter, this.tokenQueue, this.collectionQueue);
-													card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(2816), structural.EffectiveThickness, structural.Section.Thickness, this.tokenQueue, this.collectionQueue);
-													card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.proccesorQueue);
-													element.Line = m_TaskQueue.Count;
-													m_TaskQueue.Add(card);
+													card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(2804), structural.EffectiveDiameter, structural.Section.Diameter, this.m_DiameterFactor, this.m_MaxLength);
+													card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(2816), structural.EffectiveThickness, structural.Section.Thickness, this.m_DiameterFactor, this.m_MaxLength);
+													card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
+													element.Line = m_OutCards.Count;
+													m_OutCards.Add(card);
 												}
 												else
 												{
@@ -1582,15 +1582,15 @@ namespace Obdanix.MetaPiping.Core
 														WriteVector(card, 'X', bellow.XDir, 1);
 														WriteJoint(card, node2);
 														card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2736), (int)bellow.Type, false);
-														card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1288), bellow.SA, this.m_TagQueue, this.collectionQueue, false);
-														card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1292), bellow.SL, this.m_TagQueue, this.collectionQueue, false);
-														card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1296), bellow.SB, this.m_MessageQueue, this.collectionQueue, false);
-														card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1300), bellow.ST, this.m_MessageQueue, this.collectionQueue, false);
-														card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3072), bellow.A, this._WriterQueue, this.collectionQueue, false);
-														card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2276), bellow.Mass, this._BroadcasterQueue, this.collectionQueue, false);
-														card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.proccesorQueue);
-														element.Line = m_TaskQueue.Count;
-														m_TaskQueue.Add(card);
+														card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1288), bellow.SA, this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
+														card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1292), bellow.SL, this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
+														card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1296), bellow.SB, this.m_RotationStiffnessFactor, this.m_MaxLength, false);
+														card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1300), bellow.ST, this.m_RotationStiffnessFactor, this.m_MaxLength, false);
+														card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3072), bellow.A, this.m_AreaFactor, this.m_MaxLength, false);
+														card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2276), bellow.Mass, this.m_MassFactor, this.m_MaxLength, false);
+														card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
+														element.Line = m_OutCards.Count;
+														m_OutCards.Add(card);
 													}
 												}
 											}
@@ -1609,10 +1609,10 @@ namespace Obdanix.MetaPiping.Core
 							WriteCoordinates(card, 'D', rigid.DL, true);
 							WriteVector(card, 'X', rigid.XDir, 1);
 							WriteJoint(card, node2);
-							card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2408), rigid.Mass, this._BroadcasterQueue, this.collectionQueue, false);
-							card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.proccesorQueue);
-							element.Line = m_TaskQueue.Count;
-							m_TaskQueue.Add(card);
+							card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2408), rigid.Mass, this.m_MassFactor, this.m_MaxLength, false);
+							card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
+							element.Line = m_OutCards.Count;
+							m_OutCards.Add(card);
 						}
 						else
 						{
@@ -1624,15 +1624,15 @@ namespace Obdanix.MetaPiping.Core
 								WriteVector(card, 'X', spring.XDir, 1);
 								WriteJoint(card, node2);
 								// A stiffness equal to the sentinel default is written as 0.
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2868), spring.Kx != SPRS_TSTIFF ? spring.Kx : 0, this.m_TagQueue, this.collectionQueue, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2872), spring.Ky != SPRS_TSTIFF ? spring.Ky : 0, this.m_TagQueue, this.collectionQueue, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2876), spring.Kz != SPRS_TSTIFF ? spring.Kz : 0, this.m_TagQueue, this.collectionQueue, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3048), spring.Krx != SPRS_RSTIFF ? spring.Krx : 0, this.m_MessageQueue, this.collectionQueue, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3052), spring.Kry != SPRS_RSTIFF ? spring.Kry : 0, this.m_MessageQueue, this.collectionQueue, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3056), spring.Krz != SPRS_RSTIFF ? spring.Krz : 0, this.m_MessageQueue, this.collectionQueue, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.proccesorQueue);
-								element.Line = m_TaskQueue.Count;
-								m_TaskQueue.Add(card);
+								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2868), spring.Kx != SPRS_TSTIFF ? spring.Kx : 0, this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
+								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2872), spring.Ky != SPRS_TSTIFF ? spring.Ky : 0, this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
+								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2876), spring.Kz != SPRS_TSTIFF ? spring.Kz : 0, this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
+								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3048), spring.Krx != SPRS_RSTIFF ? spring.Krx : 0, this.m_RotationStiffnessFactor, this.m_MaxLength, false);
+								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3052), spring.Kry != SPRS_RSTIFF ? spring.Kry : 0, this.m_RotationStiffnessFactor, this.m_MaxLength, false);
+								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3056), spring.Krz != SPRS_RSTIFF ? spring.Krz : 0, this.m_RotationStiffnessFactor, this.m_MaxLength, false);
+								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
+								element.Line = m_OutCards.Count;
+								m_OutCards.Add(card);
 							}
 							else
 							{
@@ -1648,31 +1648,31 @@ namespace Obdanix.MetaPiping.Core
 									// model, and the other field is blanked so a reused card
 									// cannot hold both.
 									card.SetFieldValue(matrix.MassModel == MassModel.AtEnd ? AnnotationInterpreter.ExcludeIssuer(2276) : AnnotationInterpreter.ExcludeIssuer(2408), "", false);
-									card.SetFieldValue(matrix.MassModel == MassModel.AtEnd ? AnnotationInterpreter.ExcludeIssuer(2408) : AnnotationInterpreter.ExcludeIssuer(2276), matrix.Mass, this._BroadcasterQueue, this.collectionQueue, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3080), matrix.Stiffness[0, 0], this.m_TagQueue, this.collectionQueue, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3084), matrix.Stiffness[1, 0], this.m_TagQueue, this.collectionQueue, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3088), matrix.Stiffness[1, 1], this.m_TagQueue, this.collectionQueue, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3092), matrix.Stiffness[2, 0], this.m_TagQueue, this.collectionQueue, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3096), matrix.Stiffness[2, 1], this.m_TagQueue, this.collectionQueue, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3100), matrix.Stiffness[2, 2], this.m_TagQueue, this.collectionQueue, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3104), matrix.Stiffness[3, 0], this.m_CandidateQueue, this.collectionQueue, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3108), matrix.Stiffness[3, 1], this.m_CandidateQueue, this.collectionQueue, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3112), matrix.Stiffness[3, 2], this.m_CandidateQueue, this.collectionQueue, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3116), matrix.Stiffness[3, 3], this.m_MessageQueue, this.collectionQueue, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3120), matrix.Stiffness[4, 0], this.m_CandidateQueue, this.collectionQueue, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3124), matrix.Stiffness[4, 1], this.m_CandidateQueue, this.collectionQueue, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3128), matrix.Stiffness[4, 2], this.m_CandidateQueue, this.collectionQueue, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3132), matrix.Stiffness[4, 3], this.m_MessageQueue, this.collectionQueue, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3136), matrix.Stiffness[4, 4], this.m_MessageQueue, this.collectionQueue, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3140), matrix.Stiffness[5, 0], this.m_CandidateQueue, this.collectionQueue, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3144), matrix.Stiffness[5, 1], this.m_CandidateQueue, this.collectionQueue, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3148), matrix.Stiffness[5, 2], this.m_CandidateQueue, this.collectionQueue, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3152), matrix.Stiffness[5, 3], this.m_MessageQueue, this.collectionQueue, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3156), matrix.Stiffness[5, 4], this.m_MessageQueue, this.collectionQueue, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3160), matrix.Stiffness[5, 5], this.m_MessageQueue, this.collectionQueue, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.proccesorQueue);
-									element.Line = m_TaskQueue.Count;
-									m_TaskQueue.Add(card);
+									card.SetFieldValue(matrix.MassModel == MassModel.AtEnd ? AnnotationInterpreter.ExcludeIssuer(2408) : AnnotationInterpreter.ExcludeIssuer(2276), matrix.Mass, this.m_MassFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3080), matrix.Stiffness[0, 0], this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3084), matrix.Stiffness[1, 0], this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3088), matrix.Stiffness[1, 1], this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3092), matrix.Stiffness[2, 0], this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3096), matrix.Stiffness[2, 1], this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3100), matrix.Stiffness[2, 2], this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3104), matrix.Stiffness[3, 0], this.m_TranRotStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3108), matrix.Stiffness[3, 1], this.m_TranRotStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3112), matrix.Stiffness[3, 2], this.m_TranRotStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3116), matrix.Stiffness[3, 3], this.m_RotationStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3120), matrix.Stiffness[4, 0], this.m_TranRotStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3124), matrix.Stiffness[4, 1], this.m_TranRotStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3128), matrix.Stiffness[4, 2], this.m_TranRotStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3132), matrix.Stiffness[4, 3], this.m_RotationStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3136), matrix.Stiffness[4, 4], this.m_RotationStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3140), matrix.Stiffness[5, 0], this.m_TranRotStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3144), matrix.Stiffness[5, 1], this.m_TranRotStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3148), matrix.Stiffness[5, 2], this.m_TranRotStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3152), matrix.Stiffness[5, 3], this.m_RotationStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3156), matrix.Stiffness[5, 4], this.m_RotationStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3160), matrix.Stiffness[5, 5], this.m_RotationStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
+									element.Line = m_OutCards.Count;
+									m_OutCards.Add(card);
 								}
 								else
 								{
@@ -1683,38 +1683,38 @@ namespace Obdanix.MetaPiping.Core
 										card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3444), "", false);
 										WriteCoordinates(card, 'D', beam.DL, true);
 										WriteVector(card, 'X', beam.XDir, 1);
-										card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2312), beam.E, this.connectionQueue, this.collectionQueue, false);
+										card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2312), beam.E, this.m_YoungModulusFactor, this.m_MaxLength, false);
 										WriteJoint(card, node2);
 										card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3024), beam.NbDivisions > 1 ? beam.NbDivisions : 0, false);
 										if (beam.MassModel == MassModel.LinearAtEnd)
 										{
 											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2276), "", false);
 											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3200), "", false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2408), beam.Mass, this.m_ReaderQueue, this.collectionQueue, false);
+											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2408), beam.Mass, this.m_LinearMassFactor, this.m_MaxLength, false);
 										}
 										else if (beam.MassModel == MassModel.LinearAtBoth)
 										{
 											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2408), "", false);
 											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3200), "", false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2276), beam.Mass, this.m_ReaderQueue, this.collectionQueue, false);
+											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2276), beam.Mass, this.m_LinearMassFactor, this.m_MaxLength, false);
 										}
 										else if (beam.MassModel == MassModel.Density)
 										{
 											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2408), "", false);
 											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2276), "", false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3200), beam.Mass, this.m_WatcherQueue, this.collectionQueue, false);
+											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3200), beam.Mass, this.m_DensityFactor, this.m_MaxLength, false);
 										}
 										if (beam.Section.InputProperties)
 										{
 											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2372), AnnotationInterpreter.ExcludeIssuer(68), false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2336), beam.Section.A, this._WriterQueue, this.collectionQueue, false);
+											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2336), beam.Section.A, this.m_AreaFactor, this.m_MaxLength, false);
 											// Shear areas are written as ratios to A. For example,
 											// Ax 2 with A 8 writes 0.25.
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3176), beam.Section.Ax / beam.Section.A, 1, this.collectionQueue, false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3180), beam.Section.Ay / beam.Section.A, 1, this.collectionQueue, false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3184), beam.Section.Ix, this._RegistryQueue, this.collectionQueue, false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3188), beam.Section.Iy, this._RegistryQueue, this.collectionQueue, false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3192), beam.Section.It, this._RegistryQueue, this.collectionQueue, false);
+											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3176), beam.Section.Ax / beam.Section.A, 1, this.m_MaxLength, false);
+											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3180), beam.Section.Ay / beam.Section.A, 1, this.m_MaxLength, false);
+											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3184), beam.Section.Ix, this.m_InertiaFactor, this.m_MaxLength, false);
+											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3188), beam.Section.Iy, this.m_InertiaFactor, this.m_MaxLength, false);
+											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3192), beam.Section.It, this.m_InertiaFactor, this.m_MaxLength, false);
 										}
 										else
 											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2372), AnnotationInterpreter.ExcludeIssuer(188), false);
@@ -1723,16 +1723,16 @@ namespace Obdanix.MetaPiping.Core
 										else
 										{
 											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2736), (int)beam.Section.Type, false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3164), beam.Section.H, this.tokenQueue, this.collectionQueue, false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3168), beam.Section.B, this.tokenQueue, this.collectionQueue, false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3068), beam.Section.Tf, this.tokenQueue, this.collectionQueue, false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3172), beam.Section.Tw, this.tokenQueue, this.collectionQueue, false);
+											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3164), beam.Section.H, this.m_DiameterFactor, this.m_MaxLength, false);
+											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3168), beam.Section.B, this.m_DiameterFactor, this.m_MaxLength, false);
+											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3068), beam.Section.Tf, this.m_DiameterFactor, this.m_MaxLength, false);
+											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3172), beam.Section.Tw, this.m_DiameterFactor, this.m_MaxLength, false);
 										}
 										card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3204), beam.Joint1 != null ? 1 : 0, false);
 										card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3208), beam.Joint2 != null ? 1 : 0, false);
-										card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.proccesorQueue);
-										element.Line = m_TaskQueue.Count;
-										m_TaskQueue.Add(card);
+										card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
+										element.Line = m_OutCards.Count;
+										m_OutCards.Add(card);
 									}
 								}
 							}
@@ -1754,32 +1754,32 @@ namespace Obdanix.MetaPiping.Core
 			int dlcsLine = -1;
 			// Grouped DLCS, user SIF and restraint blocks are written only when the inline options
 			// are off. Anchors are never written as restraints here.
-			if (!this._ClassQueue && DLCSs.Count != 0)
+			if (!this.m_InlineDLCS && DLCSs.Count != 0)
 			{
-				dlcsLine = m_TaskQueue.Count();
+				dlcsLine = m_OutCards.Count();
 				foreach (DLCS dlcs in this.DLCSs)
 					this.WriteDLCS(dlcs);
 			}
 
 			// user SIF cards
 			int userSifLine = -1;
-			if (!this.contextQueue && UserSIFs.Count != 0)
+			if (!this.m_InlineINDI && UserSIFs.Count != 0)
 			{
-				userSifLine = m_TaskQueue.Count();
+				userSifLine = m_OutCards.Count();
 				foreach (UserSIF userSif in this.UserSIFs)
 					this.WriteUserSIF(userSif);
 			}
 
 			// restraints
 			int restraintLine = -1;
-			if (!this._AnnotationQueue)
+			if (!this.m_InlineRestraint)
 			{
 				foreach (Restraint restraint in Restraints)
 				{
 					if (restraint is Anchor)
 						continue;
 					if (restraintLine == -1)
-						restraintLine = m_TaskQueue.Count();
+						restraintLine = m_OutCards.Count();
 					this.WriteRestraint(restraint);
 				}
 			}
@@ -1792,29 +1792,29 @@ namespace Obdanix.MetaPiping.Core
 				{
 					// Unsupported cards from the old file are put back at their old index, clamped
 					// to the list end, so they stay close to where they were.
-					m_TaskQueue.Insert(Math.Min(unsupportedIndex, m_TaskQueue.Count), card);
+					m_OutCards.Insert(Math.Min(unsupportedIndex, m_OutCards.Count), card);
 				}
 			}
 
 			// end of file
 			card = GetCardAt(Cards.Count - 1, AnnotationInterpreter.ExcludeIssuer(1852), null, null, false);
-			m_TaskQueue.Add(card);
+			m_OutCards.Add(card);
 
-			if (m_PolicyQueue)
+			if (m_WriteHeaders)
 			{
-				m_TaskQueue[0].Titles = new List<string>() { AnnotationInterpreter.ExcludeIssuer(3468), AnnotationInterpreter.ExcludeIssuer(3472), AnnotationInterpreter.ExcludeIssuer(3468) };
+				m_OutCards[0].Titles = new List<string>() { AnnotationInterpreter.ExcludeIssuer(3468), AnnotationInterpreter.ExcludeIssuer(3472), AnnotationInterpreter.ExcludeIssuer(3468) };
 				// Index 2 is the first card after the two header lines.
-				m_TaskQueue[2].Titles = new List<string>() { "", AnnotationInterpreter.ExcludeIssuer(3476), AnnotationInterpreter.ExcludeIssuer(3480), AnnotationInterpreter.ExcludeIssuer(3476) };
+				m_OutCards[2].Titles = new List<string>() { "", AnnotationInterpreter.ExcludeIssuer(3476), AnnotationInterpreter.ExcludeIssuer(3480), AnnotationInterpreter.ExcludeIssuer(3476) };
 				if (this.ModalAnalysis)
 				{
-					card = m_TaskQueue[2];
+					card = m_OutCards[2];
 					card.Titles.Add("");
 					card.Titles.Add(AnnotationInterpreter.ExcludeIssuer(3484));
 					card.Titles.Add(AnnotationInterpreter.ExcludeIssuer(3488));
 				}
 				if (StaticCases.Count != 0)
 				{
-					card = m_TaskQueue[StaticCases[0].Line];
+					card = m_OutCards[StaticCases[0].Line];
 					if (card.Titles == null)
 						card.Titles = new List<string>();
 					card.Titles.Add("");
@@ -1822,7 +1822,7 @@ namespace Obdanix.MetaPiping.Core
 					card.Titles.Add(AnnotationInterpreter.ExcludeIssuer(3496));
 					if (pridenixMode && StaticCases.Count > 3)
 					{
-						card = m_TaskQueue[StaticCases[3].Line];
+						card = m_OutCards[StaticCases[3].Line];
 						if (card.Titles == null)
 							card.Titles = new List<string>();
 						card.Titles.Add(AnnotationInterpreter.ExcludeIssuer(3500));
@@ -1830,7 +1830,7 @@ namespace Obdanix.MetaPiping.Core
 				}
 				if (RPrimCases.Count != 0)
 				{
-					card = m_TaskQueue[RPrimCases[0].Line];
+					card = m_OutCards[RPrimCases[0].Line];
 					if (card.Titles == null)
 						card.Titles = new List<string>();
 					card.Titles.Add("");
@@ -1839,7 +1839,7 @@ namespace Obdanix.MetaPiping.Core
 				}
 				if (RSecCases.Count != 0)
 				{
-					card = m_TaskQueue[RSecCases[0].Line];
+					card = m_OutCards[RSecCases[0].Line];
 					if (card.Titles == null)
 						card.Titles = new List<string>();
 					card.Titles.Add("");
@@ -1848,7 +1848,7 @@ namespace Obdanix.MetaPiping.Core
 				}
 				if (THFCases.Count != 0)
 				{
-					card = m_TaskQueue[THFCases[0].Line];
+					card = m_OutCards[THFCases[0].Line];
 					if (card.Titles == null)
 						card.Titles = new List<string>();
 					card.Titles.Add("");
@@ -1857,7 +1857,7 @@ namespace Obdanix.MetaPiping.Core
 				}
 				if (CombiCases.Count != 0)
 				{
-					card = m_TaskQueue[CombiCases[0].Line];
+					card = m_OutCards[CombiCases[0].Line];
 					if (card.Titles == null)
 						card.Titles = new List<string>();
 					card.Titles.Add("");
@@ -1866,7 +1866,7 @@ namespace Obdanix.MetaPiping.Core
 				}
 				if (StressCases.Count != 0)
 				{
-					card = m_TaskQueue[StressCases[0].Line];
+					card = m_OutCards[StressCases[0].Line];
 					if (card.Titles == null)
 						card.Titles = new List<string>();
 					card.Titles.Add("");
@@ -1875,7 +1875,7 @@ namespace Obdanix.MetaPiping.Core
 				}
 				if (RSpectra.Count != 0)
 				{
-					card = m_TaskQueue[RSpectra[0].Line];
+					card = m_OutCards[RSpectra[0].Line];
 					if (card.Titles == null)
 						card.Titles = new List<string>();
 					card.Titles.Add("");
@@ -1884,31 +1884,31 @@ namespace Obdanix.MetaPiping.Core
 				}
 				// Title placement relies on the Line values set during this export, and it expects
 				// at least one material, section and element.
-				card = m_TaskQueue[Materials[0].Line];
+				card = m_OutCards[Materials[0].Line];
 				if (card.Titles == null)
 					card.Titles = new List<string>();
 				card.Titles.AddRange(new List<string>() { "", AnnotationInterpreter.ExcludeIssuer(3544), AnnotationInterpreter.ExcludeIssuer(3548), AnnotationInterpreter.ExcludeIssuer(3544), AnnotationInterpreter.ExcludeIssuer(2444), AnnotationInterpreter.ExcludeIssuer(3552), AnnotationInterpreter.ExcludeIssuer(3556) });
 				for (int titleIndex = 1; titleIndex < Materials.Count; titleIndex++)
-					m_TaskQueue[Materials[titleIndex].Line].Titles = new List<string>() { "" };
-				card = m_TaskQueue[Sections[0].Line];
+					m_OutCards[Materials[titleIndex].Line].Titles = new List<string>() { "" };
+				card = m_OutCards[Sections[0].Line];
 				card.Titles = new List<string>() { "", AnnotationInterpreter.ExcludeIssuer(3560), AnnotationInterpreter.ExcludeIssuer(3564) };
-				card = m_TaskQueue[DefaultDesignCondition.Line];
+				card = m_OutCards[DefaultDesignCondition.Line];
 				card.Titles = new List<string>() { "", AnnotationInterpreter.ExcludeIssuer(3568), AnnotationInterpreter.ExcludeIssuer(3524) };
-				card = m_TaskQueue[firstElementCard];
+				card = m_OutCards[firstElementCard];
 				card.Titles = new List<string>() { "", AnnotationInterpreter.ExcludeIssuer(3572), AnnotationInterpreter.ExcludeIssuer(3576) };
 				if (dlcsLine != -1)
 				{
-					card = m_TaskQueue[dlcsLine];
+					card = m_OutCards[dlcsLine];
 					card.Titles = new List<string>() { "", AnnotationInterpreter.ExcludeIssuer(3580), AnnotationInterpreter.ExcludeIssuer(3532) };
 				}
 				if (userSifLine != -1)
 				{
-					card = m_TaskQueue[userSifLine];
+					card = m_OutCards[userSifLine];
 					card.Titles = new List<string>() { "", AnnotationInterpreter.ExcludeIssuer(3584), AnnotationInterpreter.ExcludeIssuer(3532) };
 				}
 				if (restraintLine != -1)
 				{
-					card = m_TaskQueue[restraintLine];
+					card = m_OutCards[restraintLine];
 					card.Titles = new List<string>() { "", AnnotationInterpreter.ExcludeIssuer(3588), AnnotationInterpreter.ExcludeIssuer(3592) };
 				}
 			}
@@ -1916,7 +1916,7 @@ namespace Obdanix.MetaPiping.Core
 			// write content on the fre file
 			List<string> lines = new List<string>(), allLines = new List<string>();
 			int lineNumber = 0;
-			foreach (FreCard freCard in m_TaskQueue)
+			foreach (FreCard freCard in m_OutCards)
 			{
 				freCard.OutputText(lines, ref lineNumber);
 				foreach (string line in lines)
@@ -1926,7 +1926,7 @@ namespace Obdanix.MetaPiping.Core
 				}
 			}
 			// The written cards become the layout that the next export reuses.
-			Cards = m_TaskQueue;
+			Cards = m_OutCards;
 			writer.Close();
 			// The file is read back to fill Errors and check compatibility, except in PRIDENIX
 			// mode.
