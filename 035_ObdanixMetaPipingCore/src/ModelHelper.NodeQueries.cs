@@ -102,8 +102,8 @@ namespace Obdanix.MetaPiping.Core
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static Material FindMaterial(Model conceptionModel, string aMaterialName)
         {
-            var _manager = new CollectionVisitorManager {aMaterialName = aMaterialName};
-            return conceptionModel.Materials.Find(_manager.FindQueue);
+            var matcher = new MaterialNameMatcher {aMaterialName = aMaterialName};
+            return conceptionModel.Materials.Find(matcher.HasName);
         }
 
         /// <summary>
@@ -116,16 +116,16 @@ namespace Obdanix.MetaPiping.Core
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool IsMaterialUsed(Model conceptionModel, string aMaterialName, bool aCheckPlates = false)
         {
-            SetterInterpreter _setter = new SetterInterpreter();
-            _setter.material = FindMaterial(conceptionModel, aMaterialName);
+            MaterialUseMatcher matcher = new MaterialUseMatcher();
+            matcher.material = FindMaterial(conceptionModel, aMaterialName);
             // A name that matches no material counts as unused.
-            if (_setter.material == null) return false;
+            if (matcher.material == null) return false;
 
             // With plate checking on, restraints are searched as well as elements.
             if (aCheckPlates)
-                return conceptionModel.Elements.Find(_setter.SetQueue) != null || conceptionModel.Restraints.Find(_setter.ExcludeQueue) != null;
+                return conceptionModel.Elements.Find(matcher.SetQueue) != null || conceptionModel.Restraints.Find(matcher.PlateUsesMaterial) != null;
             else
-                return conceptionModel.Elements.Find(_setter.PostQueue) != null;
+                return conceptionModel.Elements.Find(matcher.ElementUsesMaterial) != null;
         }
 
         /// <summary>
@@ -138,8 +138,8 @@ namespace Obdanix.MetaPiping.Core
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static Material FindMaterialByDescription(Model conceptionModel, string aMaterialDescription)
         {
-            var _visitor = new VisitorMapMessage {aMaterialDescription = aMaterialDescription};
-            return conceptionModel.Materials.Find(_visitor.PrintQueue);
+            var matcher = new MaterialDescriptionMatcher {aMaterialDescription = aMaterialDescription};
+            return conceptionModel.Materials.Find(matcher.HasDescription);
         }
 
         /// <summary>
@@ -468,8 +468,8 @@ namespace Obdanix.MetaPiping.Core
             // A single attached element has no opposite, so the search is skipped and null
             // returned.
             if (aNode.Elements.Count <= 1) return null;
-            var _manager = new PublisherInterpreter {aElement = aElement};
-            return aNode.Elements.Find(_manager.CallQueue);
+            var matcher = new OtherElementMatcher {aElement = aElement};
+            return aNode.Elements.Find(matcher.IsOtherElement);
         }
 
     }

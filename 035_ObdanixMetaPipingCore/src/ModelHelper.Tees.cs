@@ -260,11 +260,11 @@ namespace Obdanix.MetaPiping.Core
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Element FindElementByNodeNames(Model aModel, string aNode1Name, string aNode2Name)
         {
-            ItemInterpreter localitem = new ItemInterpreter();
-            localitem.aNode1Name = aNode1Name;
-            localitem.aNode2Name = aNode2Name;
+            NodeNamesMatcher matcher = new NodeNamesMatcher();
+            matcher.aNode1Name = aNode1Name;
+            matcher.aNode2Name = aNode2Name;
 
-            return aModel.Elements.Find(localitem.InvokeQueue);
+            return aModel.Elements.Find(matcher.JoinsNodes);
         }
 
         /// <summary>
@@ -411,17 +411,17 @@ namespace Obdanix.MetaPiping.Core
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static LumpedMass FindLumpMassWithNode(Model aModel, Node aNode)
         {
-            FilterValPolicy localitem = new FilterValPolicy();
-            localitem.aNode = aNode;
-            return aModel.LumpedMasses.Find(localitem.MoveQueue);
+            LumpedMassAtNodeMatcher matcher = new LumpedMassAtNodeMatcher();
+            matcher.aNode = aNode;
+            return aModel.LumpedMasses.Find(matcher.IsAtNode);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DLCS FindDLCSWithNode(Model aModel, Node aNode)
         {
-            AccountQueueDescriptor localitem = new AccountQueueDescriptor();
-            localitem.aNode = aNode;
-            return aModel.DLCSs.Find(localitem.ConnectQueue);
+            DLCSAtNodeMatcher matcher = new DLCSAtNodeMatcher();
+            matcher.aNode = aNode;
+            return aModel.DLCSs.Find(matcher.IsAtNode);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

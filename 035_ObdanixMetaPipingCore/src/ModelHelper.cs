@@ -234,13 +234,13 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         public static bool PipeSectionIsUsed(Model conceptionModel, PipeSection aPipeSection)
         {
-            ReponseInterpreter x = new ReponseInterpreter();
-            x.aPipeSection = aPipeSection;
-            if (conceptionModel.Elements.Find(x.CheckQueue) != null)
+            SectionMatcher matcher = new SectionMatcher();
+            matcher.aPipeSection = aPipeSection;
+            if (conceptionModel.Elements.Find(matcher.IsPipingOfSection) != null)
             {
                 return true;
             }
-            return conceptionModel.Elements.Find(x.PrepareQueue) != null;
+            return conceptionModel.Elements.Find(matcher.IsReducerEndingInSection) != null;
         }
 
         /// <summary>
@@ -288,51 +288,51 @@ namespace Obdanix.MetaPiping.Core
             return null;
         }
 
-        /// <summary>Matches a piping of a given section (CheckQueue) or a reducer ending in it (PrepareQueue).</summary>
-        sealed class ReponseInterpreter
+        /// <summary>Matches a piping of a given section (IsPipingOfSection) or a reducer ending in it (IsReducerEndingInSection).</summary>
+        sealed class SectionMatcher
         {
             public PipeSection aPipeSection;
 
-            internal bool CheckQueue(Element e)
+            internal bool IsPipingOfSection(Element e)
             {
                 return e is Piping p && p.Section == aPipeSection;
             }
 
-            internal bool PrepareQueue(Element e)
+            internal bool IsReducerEndingInSection(Element e)
             {
                 return e is Reducer r && r.Section2 == aPipeSection;
             }
         }
 
         /// <summary>Matches the material of a given name.</summary>
-        sealed class CollectionVisitorManager
+        sealed class MaterialNameMatcher
         {
             public string aMaterialName;
 
-            internal bool FindQueue(Material m)
+            internal bool HasName(Material m)
             {
                 return m.Name == aMaterialName;
             }
         }
 
         /// <summary>Matches the material of a given description.</summary>
-        sealed class VisitorMapMessage
+        sealed class MaterialDescriptionMatcher
         {
             public string aMaterialDescription;
 
-            internal bool PrintQueue(Material m)
+            internal bool HasDescription(Material m)
             {
                 return m.Description == aMaterialDescription;
             }
         }
 
-        /// <summary>Matches what uses a material: an element (PostQueue), an element or its beam
-        /// joint plates (SetQueue), an anchor plate or its weld (ExcludeQueue).</summary>
-        sealed class SetterInterpreter
+        /// <summary>Matches what uses a material: an element (ElementUsesMaterial), an element or its beam
+        /// joint plates (SetQueue), an anchor plate or its weld (PlateUsesMaterial).</summary>
+        sealed class MaterialUseMatcher
         {
             public Material material;
 
-            internal bool PostQueue(Element e)
+            internal bool ElementUsesMaterial(Element e)
             {
                 return e.Material == material;
             }
@@ -342,30 +342,30 @@ namespace Obdanix.MetaPiping.Core
                 return e.Material == material;
             }
 
-            internal bool ExcludeQueue(Restraint r)
+            internal bool PlateUsesMaterial(Restraint r)
             {
                 return r is AnchorPlate plate && (plate.PlateMaterial == material || plate.WeldMaterial == material);
             }
         }
 
         /// <summary>Matches any other element than a given one.</summary>
-        sealed class PublisherInterpreter
+        sealed class OtherElementMatcher
         {
             public Element aElement;
 
-            internal bool CallQueue(Element e)
+            internal bool IsOtherElement(Element e)
             {
                 return e != aElement;
             }
         }
 
         /// <summary>Matches the element between two nodes of given names, either way round.</summary>
-        sealed class ItemInterpreter
+        sealed class NodeNamesMatcher
         {
             public string aNode1Name;
             public string aNode2Name;
 
-            internal bool InvokeQueue(Element e)
+            internal bool JoinsNodes(Element e)
             {
                 return (e.Node1.Name == aNode1Name && e.Node2.Name == aNode2Name)
                     || (e.Node1.Name == aNode2Name && e.Node2.Name == aNode1Name);
@@ -373,22 +373,22 @@ namespace Obdanix.MetaPiping.Core
         }
 
         /// <summary>Matches the lumped mass at a node.</summary>
-        sealed class FilterValPolicy
+        sealed class LumpedMassAtNodeMatcher
         {
             public Node aNode;
 
-            internal bool MoveQueue(LumpedMass m)
+            internal bool IsAtNode(LumpedMass m)
             {
                 return m.Node == aNode;
             }
         }
 
         /// <summary>Matches the local coordinate system at a node.</summary>
-        sealed class AccountQueueDescriptor
+        sealed class DLCSAtNodeMatcher
         {
             public Node aNode;
 
-            internal bool ConnectQueue(DLCS d)
+            internal bool IsAtNode(DLCS d)
             {
                 return d.NodeAt == aNode;
             }
