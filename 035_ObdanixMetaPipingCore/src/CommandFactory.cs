@@ -15,8 +15,8 @@ namespace Obdanix.MetaPiping.Core {
     /// Maps a class name to its command type; names must be unique, since a duplicate name makes
     /// Add throw.
     /// </summary>
-    private Dictionary<string, Type> _StubPage;
-    private static CommandFactory pagePage = new CommandFactory();
+    private Dictionary<string, Type> _commandTypes;
+    private static CommandFactory _instance = new CommandFactory();
 
     #endregion
 
@@ -25,7 +25,7 @@ namespace Obdanix.MetaPiping.Core {
     /// Single case
     /// </summary>
     public static CommandFactory Instance {
-      get { return pagePage; }
+      get { return _instance; }
     }
 
     private CommandFactory() {
@@ -33,8 +33,8 @@ namespace Obdanix.MetaPiping.Core {
     }
 
     public void Initialize() {
-      _StubPage = new Dictionary<string, Type>();
-      ReadStub();
+      _commandTypes = new Dictionary<string, Type>();
+      RegisterCommandTypes();
     }
 
     /// <summary>
@@ -42,8 +42,8 @@ namespace Obdanix.MetaPiping.Core {
     /// constructor exception is swallowed.
     /// </summary>
     public object Create(string aClassName, params object[] parameters) {
-      Type _ComponentPage;
-      if (!_StubPage.TryGetValue(aClassName, out _ComponentPage)) {
+      Type commandType;
+      if (!_commandTypes.TryGetValue(aClassName, out commandType)) {
         throw new Exception(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(0) + aClassName);
       }
 
@@ -51,30 +51,30 @@ namespace Obdanix.MetaPiping.Core {
       try {
         // Arguments must match a constructor's parameter order and types exactly, or the call
         // fails and falls through to null.
-        return Activator.CreateInstance(_ComponentPage, parameters);
+        return Activator.CreateInstance(commandType, parameters);
       } catch { }
 
       return null;
     }
 
-    private void ReadStub() {
-      RecordSpecificationPage _QueuePage = new RecordSpecificationPage();
-      _QueuePage.nameSpace = Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(4);
+    private void RegisterCommandTypes() {
+      NamespaceFilter filter = new NamespaceFilter();
+      filter.nameSpace = Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(4);
       // Only concrete BaseCommand subclasses in one namespace of the BaseCommand assembly are
       // registered.
-      Type[] _AdapterPage = Assembly.GetAssembly(typeof(BaseCommand)).GetTypes().Where(_QueuePage.PostConfig).ToArray();
+      Type[] types = Assembly.GetAssembly(typeof(BaseCommand)).GetTypes().Where(filter.IsCommandInNamespace).ToArray();
 
-      for (int _AssetPage = 0; _AssetPage < _AdapterPage.Length; _AssetPage++) {
-        var _InfoPage = _AdapterPage[_AssetPage];
+      for (int i = 0; i < types.Length; i++) {
+        var type = types[i];
 
-        _StubPage.Add(_InfoPage.Name, _InfoPage);
+        _commandTypes.Add(type.Name, type);
       }
     }
 
-    private sealed class RecordSpecificationPage {
+    private sealed class NamespaceFilter {
       public string nameSpace;
 
-      internal bool PostConfig(Type t) {
+      internal bool IsCommandInNamespace(Type t) {
         if (t.IsSubclassOf(typeof(BaseCommand))
           && t.IsClass
           && !t.IsAbstract

@@ -9,7 +9,7 @@ namespace Obdanix.MetaPiping.Core {
   /// </summary>
   public class CustomCommand : BaseCommand {
     #region private:
-    private List<SubCommand> facadePage = new List<SubCommand>();
+    private List<SubCommand> subCommands = new List<SubCommand>();
 
     /// <summary>
     /// A command made of sub-commands added by name (addSubCommand); aCommandName names it.
@@ -31,39 +31,39 @@ namespace Obdanix.MetaPiping.Core {
     public bool addSubCommand(string aCommandName, object[] aCommandParams) {
       // Slot 0 always holds conceptionModel, so every sub-command constructor must take the model
       // as its first parameter; with two parameters the array has three entries.
-      object[] _ElementPage = new object[aCommandParams.Length + 1];
-      _ElementPage[0] = conceptionModel;
-      for (int _AdapterModel = 0; _AdapterModel < aCommandParams.Length; _AdapterModel++) {
-        var _AdapterPage = aCommandParams[_AdapterModel];             //Element
+      object[] parameters = new object[aCommandParams.Length + 1];
+      parameters[0] = conceptionModel;
+      for (int i = 0; i < aCommandParams.Length; i++) {
+        var parameter = aCommandParams[i];             //Element
 
         //Type determination and conversion
-        if (_AdapterPage != null && _AdapterPage.GetType().Name == Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(12)) {
+        if (parameter != null && parameter.GetType().Name == Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(12)) {
           // Values of the matched type are converted to int so they can bind to an int constructor
           // parameter.
-          _AdapterPage = Convert.ToInt32(_AdapterPage);
+          parameter = Convert.ToInt32(parameter);
         }
 
-        _ElementPage[_AdapterModel + 1] = _AdapterPage;
+        parameters[i + 1] = parameter;
       }
 
       // Sub-commands run in the order they are added.
-      facadePage.Add(new SubCommand(aCommandName, _ElementPage));
+      subCommands.Add(new SubCommand(aCommandName, parameters));
       return true;
     }
     #endregion
 
     #region public override:
     public override void Redo() {
-      foreach (var _InfoPage in facadePage) {
-        _InfoPage.Redo();
+      foreach (var subCommand in subCommands) {
+        subCommand.Redo();
       }
     }
 
     public override void Undo() {
       // Reverse order undoes later steps first, since they may depend on the effects of earlier
       // ones.
-      foreach (var _InfoPage in facadePage.Reverse<SubCommand>()) {
-        _InfoPage.Undo();
+      foreach (var subCommand in subCommands.Reverse<SubCommand>()) {
+        subCommand.Undo();
       }
     }
     #endregion

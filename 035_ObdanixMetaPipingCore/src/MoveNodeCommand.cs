@@ -7,17 +7,17 @@ namespace Obdanix.MetaPiping.Core {
   /// </summary>
   public class MoveNodeCommand : BaseCommand {
     #region private:
-    private Node _PoolPage;
-    private double _QueuePage;
-    private double specificationPage;
-    private double infoPage;
+    private Node _node;
+    private double _dx;
+    private double _dy;
+    private double _dz;
 
     public MoveNodeCommand(Model aConceptionModel, Node aNode, double aDX, double aDY, double aDZ)
       : base(aConceptionModel) {
-      _PoolPage = aNode;
-      _QueuePage = aDX;
-      specificationPage = aDY;
-      infoPage = aDZ;
+      _node = aNode;
+      _dx = aDX;
+      _dy = aDY;
+      _dz = aDZ;
     }
 
     #endregion
@@ -26,11 +26,11 @@ namespace Obdanix.MetaPiping.Core {
     public override void Redo() {
       // Moves by a relative offset, so Redo then Undo restores the start point, e.g. (1,2,3) plus
       // (5,0,0) gives (6,2,3) and back.
-      _PoolPage.Coor = new Point3D(_PoolPage.Coor.X + _QueuePage, _PoolPage.Coor.Y + specificationPage, _PoolPage.Coor.Z + infoPage);
+      _node.Coor = new Point3D(_node.Coor.X + _dx, _node.Coor.Y + _dy, _node.Coor.Z + _dz);
     }
 
     public override void Undo() {
-      _PoolPage.Coor = new Point3D(_PoolPage.Coor.X - _QueuePage, _PoolPage.Coor.Y - specificationPage, _PoolPage.Coor.Z - infoPage);
+      _node.Coor = new Point3D(_node.Coor.X - _dx, _node.Coor.Y - _dy, _node.Coor.Z - _dz);
     }
     #endregion
   }

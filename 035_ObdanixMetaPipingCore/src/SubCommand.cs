@@ -9,21 +9,21 @@ namespace Obdanix.MetaPiping.Core {
     /// <summary>
     /// Visitor class name
     /// </summary>
-    private string m_VisitorPage;
+    private string m_CommandName;
 
     /// <summary>
     /// Visitor class input parameter.Note that the order of constructor input parameters
     /// </summary>
-    private object[] _ParameterPage;
+    private object[] m_CommandParams;
 
     /// <summary>
     /// Visitor class
     /// </summary>
-    private BaseCommand m_ConfigPage;
+    private BaseCommand m_Command;
 
     public SubCommand(string aCommandName, object[] aCommandParams) {
-      m_VisitorPage = aCommandName;
-      _ParameterPage = aCommandParams;
+      m_CommandName = aCommandName;
+      m_CommandParams = aCommandParams;
     }
 
     /// <summary>
@@ -32,17 +32,17 @@ namespace Obdanix.MetaPiping.Core {
     public void Redo() {
       // The command is built on first Redo only; later Redo calls reuse the same instance so Undo
       // reverts the same object.
-      if (m_ConfigPage == null) { //Lazy loading，The actual invocation is made the first time it is executed
-        m_ConfigPage = (BaseCommand)CommandFactory.Instance.Create(m_VisitorPage, _ParameterPage);
+      if (m_Command == null) { //Lazy loading，The actual invocation is made the first time it is executed
+        m_Command = (BaseCommand)CommandFactory.Instance.Create(m_CommandName, m_CommandParams);
         // A failed build leaves the field null, so the next Redo tries again and Undo does
         // nothing.
-        if (m_ConfigPage == null) {
-          MessageBox.Show(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(8) + m_VisitorPage);
+        if (m_Command == null) {
+          MessageBox.Show(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(8) + m_CommandName);
           return;
         }
       }
 
-      m_ConfigPage.Redo();
+      m_Command.Redo();
     }
 
     /// <summary>
@@ -50,8 +50,8 @@ namespace Obdanix.MetaPiping.Core {
     /// </summary>
     public void Undo() {
       // Undo before any successful Redo is a no-op.
-      if (m_ConfigPage != null) {
-        m_ConfigPage.Undo();
+      if (m_Command != null) {
+        m_Command.Undo();
       }
     }
     #endregion
