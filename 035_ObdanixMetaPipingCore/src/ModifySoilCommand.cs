@@ -6,28 +6,28 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class ModifySoilCommand : BaseCommand
     {
-        Soil _ExporterConfig;
-        Soil m_StrategyConfig;
-        Soil parserConfig;
+        Soil m_OriginalSoil;
+        Soil m_ModifiedSoil;
+        Soil m_Soil;
 
         public ModifySoilCommand(Model aConceptionModel, Soil aSoil, Soil aModifiedSoil)
             : base(aConceptionModel)
         {
-            parserConfig = aSoil;
-            m_StrategyConfig = aModifiedSoil;
-            _ExporterConfig = (Soil)aSoil.ShallowClone();
+            m_Soil = aSoil;
+            m_ModifiedSoil = aModifiedSoil;
+            m_OriginalSoil = (Soil)aSoil.ShallowClone();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override void Redo()
         {
             // The edited soil keeps its identity, so anything referring to it sees the change.
-            parserConfig.ShallowCopy(m_StrategyConfig);
+            m_Soil.ShallowCopy(m_ModifiedSoil);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override void Undo()
         {
-            parserConfig.ShallowCopy(_ExporterConfig);
+            m_Soil.ShallowCopy(m_OriginalSoil);
         }
     }
 }

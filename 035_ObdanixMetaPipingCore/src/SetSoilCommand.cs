@@ -10,9 +10,9 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class SetSoilCommand : BaseCommand
     {
-        private List<Piping> m_FieldConfig;
-        private List<Soil> _AttrConfig;
-        private Soil _CallbackConfig;
+        private List<Piping> m_Pipings;
+        private List<Soil> m_OldSoils;
+        private Soil m_Soil;
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public SetSoilCommand(Model aConceptionModel, Soil aSoil, List<Piping> aPipings)
             : base(aConceptionModel)
@@ -20,36 +20,36 @@ namespace Obdanix.MetaPiping.Core
             NeedToReloadModelAfterCommand = false;
             // The pipe list is copied so later changes to the caller's list do not change what is
             // redone or undone.
-            m_FieldConfig = new List<Piping>(aPipings);
-            _CallbackConfig = aSoil;
+            m_Pipings = new List<Piping>(aPipings);
+            m_Soil = aSoil;
             // Holds the earlier soils in the same order as the pipes, so Undo can pair them by
             // index.
-            _AttrConfig = new List<Soil>();
+            m_OldSoils = new List<Soil>();
             foreach (Piping piping in aPipings)
             {
-                _AttrConfig.Add(piping.Soil);
+                m_OldSoils.Add(piping.Soil);
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override void Redo()
         {
-            foreach (var item in m_FieldConfig)
+            foreach (var item in m_Pipings)
             {
-                item.Soil = _CallbackConfig;
+                item.Soil = m_Soil;
             }
-            MapStub();
+            RebuildSoilList();
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override void Undo()
         {
-            for (int i = 0; i < m_FieldConfig.Count; i++)
+            for (int i = 0; i < m_Pipings.Count; i++)
             {
-                m_FieldConfig[i].Soil = _AttrConfig[i];
+                m_Pipings[i].Soil = m_OldSoils[i];
             }
-            MapStub();
+            RebuildSoilList();
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void MapStub()
+        private void RebuildSoilList()
         {
             // Rebuilds the soil list from scratch so a soil no pipe still uses drops out of it.
             conceptionModel.Soils.Clear();
