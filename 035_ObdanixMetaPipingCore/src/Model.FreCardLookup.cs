@@ -111,23 +111,23 @@ namespace Obdanix.MetaPiping.Core
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void WriteNode(Node node, bool detailed)
     {
-      var c = new BroadcasterInfoConnector();
-      c.node = node;
+      var matcher = new NodeMatcher();
+      matcher.node = node;
       FreCard card;
-      Point3D coor = c.node.Coor;
+      Point3D coor = matcher.node.Coor;
       // Coordinates are written when they were given as input, or, in detailed mode, when the
       // point is not the origin.
-      if (c.node.IsCoorInput || (detailed && (coor.X != 0.0 || coor.Y != 0.0 || coor.Z != 0.0)))
+      if (matcher.node.IsCoorInput || (detailed && (coor.X != 0.0 || coor.Y != 0.0 || coor.Z != 0.0)))
       {
-        card = GetCardAt(c.node.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2036), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), c.node.Name, false);
-        WriteCoordinates(card, 'A', (Vector3D)c.node.Coor, true);
+        card = GetCardAt(matcher.node.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2036), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), matcher.node.Name, false);
+        WriteCoordinates(card, 'A', (Vector3D)matcher.node.Coor, true);
         // Line now holds this card's index in m_OutCards, so the restraint lookup below sees the
         // updated index; keep these two steps in this order.
-        c.node.Line = m_OutCards.Count;
+        matcher.node.Line = m_OutCards.Count;
         m_OutCards.Add(card);
       }
       // Where is lazy: each Count and First below runs the filter again over Restraints.
-      IEnumerable<Restraint> restraints = Restraints.Where<Restraint>(new Func<Restraint, bool>(c.VisitFacade));
+      IEnumerable<Restraint> restraints = Restraints.Where<Restraint>(new Func<Restraint, bool>(matcher.IsRestraintAtNode));
       if (detailed)
       {
         // A lone Anchor gets its own output through WriteAnchor and no restraint card is written
@@ -144,16 +144,16 @@ namespace Obdanix.MetaPiping.Core
             foreach (Restraint restraint in restraints)
               WriteRestraint(restraint);
           }
-          card = GetCardAt(c.node.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2040), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), c.node.Name, false);
-          WriteJoint(card, c.node);
-          c.node.Line = m_OutCards.Count;
+          card = GetCardAt(matcher.node.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2040), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), matcher.node.Name, false);
+          WriteJoint(card, matcher.node);
+          matcher.node.Line = m_OutCards.Count;
           m_OutCards.Add(card);
         }
       }
-      LumpedMass lumpedMass = LumpedMasses.Find(new Predicate<LumpedMass>(c.InitFacade));
+      LumpedMass lumpedMass = LumpedMasses.Find(new Predicate<LumpedMass>(matcher.IsLumpedMassAtNode));
       if (lumpedMass != null)
       {
-        card = GetCardAt(lumpedMass.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2056), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), c.node.Name, false);
+        card = GetCardAt(lumpedMass.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2056), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), matcher.node.Name, false);
         card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2408), lumpedMass.Mass, m_MassFactor, m_MaxLength, false, false);
         lumpedMass.Line = m_OutCards.Count;
         m_OutCards.Add(card);
@@ -161,13 +161,13 @@ namespace Obdanix.MetaPiping.Core
       foreach (StaticCase staticCase in StaticCases)
       {
         NodeLoad nodeLoad;
-        if (staticCase.NodeLoads == null || !staticCase.NodeLoads.TryGetValue(c.node, out nodeLoad))
+        if (staticCase.NodeLoads == null || !staticCase.NodeLoads.TryGetValue(matcher.node, out nodeLoad))
           continue;
         if (nodeLoad.Force.Length != 0.0)
         {
           // Loads are cloned so the force and moment cards, which can resolve to the same stored
           // card, are edited separately.
-          card = GetCardAt(nodeLoad.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1964), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), c.node.Name, true);
+          card = GetCardAt(nodeLoad.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1964), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), matcher.node.Name, true);
           card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2300), staticCase.Number, false);
           WriteVector(card, 'F', nodeLoad.Force, m_ForceFactor, true);
           card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2332), nodeLoad.Local ? 'L' : '0', false);
@@ -178,7 +178,7 @@ namespace Obdanix.MetaPiping.Core
         }
         if (nodeLoad.Moment.Length != 0.0)
         {
-          card = GetCardAt(nodeLoad.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1968), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), c.node.Name, true);
+          card = GetCardAt(nodeLoad.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1968), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), matcher.node.Name, true);
           card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2300), staticCase.Number, false);
           WriteVector(card, 'M', nodeLoad.Moment, m_MomentFactor, true);
           card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2332), nodeLoad.Local ? 'L' : '0', false);
@@ -188,21 +188,21 @@ namespace Obdanix.MetaPiping.Core
       }
       if (m_InlineDLCS)
       {
-        DLCS dlcs = DLCSs.Find(new Predicate<DLCS>(c.DisableFacade));
+        DLCS dlcs = DLCSs.Find(new Predicate<DLCS>(matcher.IsDLCSAtNode));
         if (dlcs != null)
           WriteDLCS(dlcs);
       }
       if (m_InlineINDI)
       {
-        foreach (UserSIF userSif in UserSIFs.Where<UserSIF>(new Func<UserSIF, bool>(c.RunFacade)))
+        foreach (UserSIF userSif in UserSIFs.Where<UserSIF>(new Func<UserSIF, bool>(matcher.IsSIFAtNode)))
           WriteUserSIF(userSif);
       }
       foreach (ThermalCase thermalCase in ThermalCases)
       {
         GrossDisc grossDisc;
-        if (thermalCase.GrossDiscs == null || !thermalCase.GrossDiscs.TryGetValue(c.node, out grossDisc))
+        if (thermalCase.GrossDiscs == null || !thermalCase.GrossDiscs.TryGetValue(matcher.node, out grossDisc))
           continue;
-        card = GetCardAt(grossDisc.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2012), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), c.node.Name, true);
+        card = GetCardAt(grossDisc.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2012), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), matcher.node.Name, true);
         card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2300), thermalCase.Number, false);
         card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1300), Units.ConvertFromMKS(UNIT.Stress, grossDisc.Stress), 1.0, m_MaxLength, false, false);
         grossDisc.Line = m_OutCards.Count;

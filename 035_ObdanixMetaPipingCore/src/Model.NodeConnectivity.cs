@@ -64,26 +64,26 @@ namespace Obdanix.MetaPiping.Core
          RestrainedNodes.Sort(delegate (Node x, Node y) { return x.Index.CompareTo(y.Index); });
       }
         
-        private Node GetOrAddNode(int line, string row)
+        private Node GetOrAddNode(int line, string name)
         {
-            TagInterpreter tagInterpreter;
+            NodeNameMatcher matcher;
 
-            tagInterpreter = new TagInterpreter();
-            tagInterpreter.name = row;
+            matcher = new NodeNameMatcher();
+            matcher.name = name;
             // An existing node with a matching name is reused, and a new node is created and added
             // only when there is no match.
-            Node stub = Nodes.FirstOrDefault(tagInterpreter.ConcatFacade); 
-            if (stub == null)
+            Node node = Nodes.FirstOrDefault(matcher.HasName); 
+            if (node == null)
             {
-                stub = new Node() { Name = tagInterpreter.name, Line = line };
-                Nodes.Add(stub);
+                node = new Node() { Name = matcher.name, Line = line };
+                Nodes.Add(node);
             }
 
-            return stub;
+            return node;
         }
 
         private void ReadJointData(
-           Node stub,
+           Node node,
            FreCard card,
            Material material)
         {
@@ -93,7 +93,7 @@ namespace Obdanix.MetaPiping.Core
 
             // The joint type is derived only when none is set yet and a material is known, so a
             // joint already read from an earlier card is never overwritten.
-            if (stub.JointType == JointType.None && material != null)
+            if (node.JointType == JointType.None && material != null)
             {
                 jointType = JointType.None;
                 jointCode = card.GetInteger(AnnotationInterpreter.ExcludeIssuer(3380), 0);
@@ -131,24 +131,24 @@ namespace Obdanix.MetaPiping.Core
                     jointType = (JointType)jointCode;
                 }
 
-                stub.JointType = jointType;
+                node.JointType = jointType;
             }
 
             // Zero counts as unset, so an explicit zero on an earlier card is read again from the
             // next card.
-            if (stub.Mismatch == 0)
+            if (node.Mismatch == 0)
             {
-                stub.Mismatch = card.GetReal(AnnotationInterpreter.ExcludeIssuer(3384), 0.0, m_DiameterFactor, false);
+                node.Mismatch = card.GetReal(AnnotationInterpreter.ExcludeIssuer(3384), 0.0, m_DiameterFactor, false);
             }
 
-            if (stub.FilletLength == 0)
+            if (node.FilletLength == 0)
             {
-                stub.FilletLength = card.GetReal(AnnotationInterpreter.ExcludeIssuer(3388), 0.0, m_DiameterFactor, false);
+                node.FilletLength = card.GetReal(AnnotationInterpreter.ExcludeIssuer(3388), 0.0, m_DiameterFactor, false);
             }
 
-            if (stub.TMax == 0)
+            if (node.TMax == 0)
             {
-                stub.TMax = card.GetReal(AnnotationInterpreter.ExcludeIssuer(2680), 0.0, m_DiameterFactor, false);
+                node.TMax = card.GetReal(AnnotationInterpreter.ExcludeIssuer(2680), 0.0, m_DiameterFactor, false);
             }
         }
 

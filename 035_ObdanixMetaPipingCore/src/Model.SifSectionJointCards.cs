@@ -44,68 +44,68 @@ namespace Obdanix.MetaPiping.Core
         {
             FreCard tFreCard;
 
-            var aMSLS = new MessageBridgeListener();
-            aMSLS.section = pSection;
-            tFreCard = GetCardAt(aMSLS.section.Line, "MATERIAL", aMSLS.section.Name != "" ? "MATERIAL.NAME" : null, aMSLS.section.Name, false);
+            var matcher = new PipingSectionMatcher();
+            matcher.section = pSection;
+            tFreCard = GetCardAt(matcher.section.Line, "MATERIAL", matcher.section.Name != "" ? "MATERIAL.NAME" : null, matcher.section.Name, false);
             int tStatus = 0;
             // For code 'E' the material status becomes 3 when any element matches this section.
             // Otherwise it is 0.
-            if (CalculationCode.Code == 'E' && Elements.Any(aMSLS.SortFacade))
+            if (CalculationCode.Code == 'E' && Elements.Any(matcher.IsPipingOfSection))
                 tStatus = 3;
             tFreCard.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2736), tStatus, false);
-            tFreCard.SetFieldValue("MATERIAL.OD", aMSLS.section.Diameter, m_DiameterFactor, m_MaxLength, false, false);
-            tFreCard.SetFieldValue("MATERIAL.WT", aMSLS.section.Thickness, m_DiameterFactor, m_MaxLength, false, false);
-            tFreCard.SetFieldValue("MATERIAL.LINEARMASS", aMSLS.section.LinearMass, m_LinearMassFactor, m_MaxLength, false, false);
+            tFreCard.SetFieldValue("MATERIAL.OD", matcher.section.Diameter, m_DiameterFactor, m_MaxLength, false, false);
+            tFreCard.SetFieldValue("MATERIAL.WT", matcher.section.Thickness, m_DiameterFactor, m_MaxLength, false, false);
+            tFreCard.SetFieldValue("MATERIAL.LINEARMASS", matcher.section.LinearMass, m_LinearMassFactor, m_MaxLength, false, false);
             // -1 marks an unset density and falls back to the model default.
-            tFreCard.SetFieldValue("MATERIAL.OPERDENSITY", aMSLS.section.OperatingDensity != -1 ? aMSLS.section.OperatingDensity : DefaultOperatingDensity, 1, 20, false, false);
-            tFreCard.SetFieldValue("MATERIAL.TESTDENSITY", aMSLS.section.TestDensity != -1 ? aMSLS.section.TestDensity : DefaultTestDensity, 1, 20, false, false);
-            tFreCard.SetFieldValue("MATERIAL.INSTHK", aMSLS.section.InsulationThickness, m_DiameterFactor, m_MaxLength, false, false);
-            tFreCard.SetFieldValue("MATERIAL.MILL", aMSLS.section.Corrosion, m_DiameterFactor, m_MaxLength, false, false);
-            tFreCard.SetFieldValue("MATERIAL.EROSION", aMSLS.section.Erosion, m_DiameterFactor, m_MaxLength, false, false);
-            tFreCard.SetFieldValue("MATERIAL.OVAL", (int)aMSLS.section.OvalizationOption, false);
-            tFreCard.SetFieldValue("MATERIAL.RATIO", aMSLS.section.OvalizationRatio, 1, 20, false, false);
-            tFreCard.SetFieldValue("MATERIAL.LTHK", aMSLS.section.LinerThickness, m_DiameterFactor, m_MaxLength, false, false);
-            tFreCard.SetFieldValue("MATERIAL.TCLTHK", aMSLS.section.TopCoatThickness, m_DiameterFactor, m_MaxLength, false, false);
-            tFreCard.SetFieldValue("MATERIAL.SPECIALWT", aMSLS.section.SpecialThickness, m_DiameterFactor, m_MaxLength, false, false);
-            tFreCard.SetFieldValue("MATERIAL.DESCRIPTION", aMSLS.section.Description ?? "", m_Separator);
+            tFreCard.SetFieldValue("MATERIAL.OPERDENSITY", matcher.section.OperatingDensity != -1 ? matcher.section.OperatingDensity : DefaultOperatingDensity, 1, 20, false, false);
+            tFreCard.SetFieldValue("MATERIAL.TESTDENSITY", matcher.section.TestDensity != -1 ? matcher.section.TestDensity : DefaultTestDensity, 1, 20, false, false);
+            tFreCard.SetFieldValue("MATERIAL.INSTHK", matcher.section.InsulationThickness, m_DiameterFactor, m_MaxLength, false, false);
+            tFreCard.SetFieldValue("MATERIAL.MILL", matcher.section.Corrosion, m_DiameterFactor, m_MaxLength, false, false);
+            tFreCard.SetFieldValue("MATERIAL.EROSION", matcher.section.Erosion, m_DiameterFactor, m_MaxLength, false, false);
+            tFreCard.SetFieldValue("MATERIAL.OVAL", (int)matcher.section.OvalizationOption, false);
+            tFreCard.SetFieldValue("MATERIAL.RATIO", matcher.section.OvalizationRatio, 1, 20, false, false);
+            tFreCard.SetFieldValue("MATERIAL.LTHK", matcher.section.LinerThickness, m_DiameterFactor, m_MaxLength, false, false);
+            tFreCard.SetFieldValue("MATERIAL.TCLTHK", matcher.section.TopCoatThickness, m_DiameterFactor, m_MaxLength, false, false);
+            tFreCard.SetFieldValue("MATERIAL.SPECIALWT", matcher.section.SpecialThickness, m_DiameterFactor, m_MaxLength, false, false);
+            tFreCard.SetFieldValue("MATERIAL.DESCRIPTION", matcher.section.Description ?? "", m_Separator);
             // The index is taken before Add. The bend card added later does not change it.
-            aMSLS.section.Line = m_OutCards.Count;
+            matcher.section.Line = m_OutCards.Count;
 
             //add material to global list
             m_OutCards.Add(tFreCard);
 
             // A second MATERIAL card for bends is only written when the bend wall differs from the
             // pipe wall. Code 'E' never gets one.
-            if (CalculationCode.Code == 'E' || aMSLS.section.BendThickness == aMSLS.section.Thickness)
+            if (CalculationCode.Code == 'E' || matcher.section.BendThickness == matcher.section.Thickness)
                 return;
 
             // The bend card is built fresh, not through GetCardAt, so it is not tied to a stored
             // line. Only the straight-pipe card's index is recorded in section.Line.
             tFreCard = new FreCard("MATERIAL", -1, -1);
-            tFreCard.SetFieldValue("MATERIAL.NAME", aMSLS.section.Name, false);
+            tFreCard.SetFieldValue("MATERIAL.NAME", matcher.section.Name, false);
             tFreCard.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2736), AnnotationInterpreter.ExcludeIssuer(3432), false);
             // The bend card keeps the same inner diameter as the straight pipe. OD is therefore
             // shifted by twice the wall difference. Example: OD 100, WT 6, bend WT 8 gives OD 100
             // + 2*(8-6) = 104.
-            tFreCard.SetFieldValue("MATERIAL.OD", aMSLS.section.Diameter + 2 * (aMSLS.section.BendThickness - aMSLS.section.Thickness), m_DiameterFactor, m_MaxLength, false, false);
-            tFreCard.SetFieldValue("MATERIAL.WT", aMSLS.section.BendThickness, m_DiameterFactor, m_MaxLength, false, false);
+            tFreCard.SetFieldValue("MATERIAL.OD", matcher.section.Diameter + 2 * (matcher.section.BendThickness - matcher.section.Thickness), m_DiameterFactor, m_MaxLength, false, false);
+            tFreCard.SetFieldValue("MATERIAL.WT", matcher.section.BendThickness, m_DiameterFactor, m_MaxLength, false, false);
             // This is the ring area pi*(OD-t)*t for the bend wall, where OD is the adjusted
             // outside diameter from the line above. (D - 2*T + Tb) equals (bend OD - Tb).
-            double tBendArea = Math.PI * (aMSLS.section.Diameter - 2 * aMSLS.section.Thickness + aMSLS.section.BendThickness) * aMSLS.section.BendThickness;
+            double tBendArea = Math.PI * (matcher.section.Diameter - 2 * matcher.section.Thickness + matcher.section.BendThickness) * matcher.section.BendThickness;
             // Linear mass is scaled by the ratio of the bend's wall area to the straight pipe's
             // area A, so A must be non-zero. The density of the pipe material is taken to be the
             // same in both.
-            double tBendLinearMass = aMSLS.section.LinearMass * tBendArea / aMSLS.section.A;
+            double tBendLinearMass = matcher.section.LinearMass * tBendArea / matcher.section.A;
             tFreCard.SetFieldValue("MATERIAL.LINEARMASS", tBendLinearMass, m_LinearMassFactor, m_MaxLength, false, false);
-            tFreCard.SetFieldValue("MATERIAL.OPERDENSITY", aMSLS.section.OperatingDensity != -1 ? aMSLS.section.OperatingDensity : DefaultOperatingDensity, 1, 20, false, false);
-            tFreCard.SetFieldValue("MATERIAL.TESTDENSITY", aMSLS.section.TestDensity != -1 ? aMSLS.section.TestDensity : DefaultTestDensity, 1, 20, false, false);
-            tFreCard.SetFieldValue("MATERIAL.INSTHK", aMSLS.section.InsulationThickness, m_DiameterFactor, m_MaxLength, false, false);
-            tFreCard.SetFieldValue("MATERIAL.MILL", aMSLS.section.Corrosion, m_DiameterFactor, m_MaxLength, false, false);
-            tFreCard.SetFieldValue("MATERIAL.EROSION", aMSLS.section.Erosion, m_DiameterFactor, m_MaxLength, false, false);
-            tFreCard.SetFieldValue("MATERIAL.OVAL", (int)aMSLS.section.OvalizationOption, false);
-            tFreCard.SetFieldValue("MATERIAL.RATIO", aMSLS.section.OvalizationRatio, 1, 20, false, false);
+            tFreCard.SetFieldValue("MATERIAL.OPERDENSITY", matcher.section.OperatingDensity != -1 ? matcher.section.OperatingDensity : DefaultOperatingDensity, 1, 20, false, false);
+            tFreCard.SetFieldValue("MATERIAL.TESTDENSITY", matcher.section.TestDensity != -1 ? matcher.section.TestDensity : DefaultTestDensity, 1, 20, false, false);
+            tFreCard.SetFieldValue("MATERIAL.INSTHK", matcher.section.InsulationThickness, m_DiameterFactor, m_MaxLength, false, false);
+            tFreCard.SetFieldValue("MATERIAL.MILL", matcher.section.Corrosion, m_DiameterFactor, m_MaxLength, false, false);
+            tFreCard.SetFieldValue("MATERIAL.EROSION", matcher.section.Erosion, m_DiameterFactor, m_MaxLength, false, false);
+            tFreCard.SetFieldValue("MATERIAL.OVAL", (int)matcher.section.OvalizationOption, false);
+            tFreCard.SetFieldValue("MATERIAL.RATIO", matcher.section.OvalizationRatio, 1, 20, false, false);
             tFreCard.SetFieldValue("MATERIAL.MSTATUS", "MANUFACTURED", false);
-            tFreCard.SetFieldValue("MATERIAL.DESCRIPTION", aMSLS.section.Description ?? "", m_Separator);
+            tFreCard.SetFieldValue("MATERIAL.DESCRIPTION", matcher.section.Description ?? "", m_Separator);
             m_OutCards.Add(tFreCard);
         }
 

@@ -646,81 +646,81 @@ namespace Obdanix.MetaPiping.Core
         }
 
         /// <summary>Matches the node of a given name.</summary>
-        sealed class TagInterpreter
+        sealed class NodeNameMatcher
         {
             public string name;
 
-            internal bool ConcatFacade(Node n)
+            internal bool HasName(Node n)
             {
                 return n.Name == name;
             }
         }
 
         /// <summary>Matches an element of a given material.</summary>
-        sealed class PredicateInterpreter
+        sealed class MaterialMatcher
         {
             public Material mat;
 
-            internal bool InsertFacade(Element e)
+            internal bool UsesMaterial(Element e)
             {
                 return e.Material == mat;
             }
         }
 
         /// <summary>Matches the level field (key 2348) that names a given spectrum level.</summary>
-        sealed class MapperInfoConnector
+        sealed class LevelFieldMatcher
         {
             public RLevel lv;
 
-            internal bool ConnectFacade(FreField f)
+            internal bool NamesLevel(FreField f)
             {
                 return f.Name == AnnotationInterpreter.ExcludeIssuer(2348) && f.Value == lv.Name;
             }
         }
 
         /// <summary>Matches the restraints, lumped mass, local coordinate system and node SIFs of a node.</summary>
-        sealed class BroadcasterInfoConnector
+        sealed class NodeMatcher
         {
             public Node node;
 
-            internal bool VisitFacade(Restraint r)
+            internal bool IsRestraintAtNode(Restraint r)
             {
                 return r.Node == node;
             }
 
-            internal bool InitFacade(LumpedMass m)
+            internal bool IsLumpedMassAtNode(LumpedMass m)
             {
                 return m.Node == node;
             }
 
-            internal bool DisableFacade(DLCS d)
+            internal bool IsDLCSAtNode(DLCS d)
             {
                 return d.NodeAt == node;
             }
 
-            internal bool RunFacade(UserSIF s)
+            internal bool IsSIFAtNode(UserSIF s)
             {
                 return s.NodeAt == node;
             }
         }
 
         /// <summary>Matches a piping of a given section.</summary>
-        sealed class MessageBridgeListener
+        sealed class PipingSectionMatcher
         {
             public PipeSection section;
 
-            internal bool SortFacade(Element e)
+            internal bool IsPipingOfSection(Element e)
             {
                 return e is Piping p && p.Section == section;
             }
         }
 
         /// <summary>Matches the local coordinate system at a node.</summary>
-        sealed class TokenParameterSerializer
+        sealed class DLCSNodeMatcher
         {
             public Node node;
 
-            internal bool RemoveFacade(DLCS d)
+            internal bool IsAtNode(DLCS d)
             {
                 return d.NodeAt == node;
             }

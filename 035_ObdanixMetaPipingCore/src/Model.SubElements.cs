@@ -138,11 +138,11 @@ namespace Obdanix.MetaPiping.Core
 
         public void GetLocalAxesAtNode(Node node, out System.Windows.Media.Media3D.Vector3D x, out System.Windows.Media.Media3D.Vector3D y, out System.Windows.Media.Media3D.Vector3D z)
         {
-            var par = new TokenParameterSerializer();
-            par.node = node;
+            var matcher = new DLCSNodeMatcher();
+            matcher.node = node;
             // Uses the first DLCS matched by the predicate; when none matches, the node falls back
             // to the global axes.
-            var dlcs = DLCSs.Find(par.RemoveFacade);
+            var dlcs = DLCSs.Find(matcher.IsAtNode);
             if (dlcs == null)
             {
                 x = new System.Windows.Media.Media3D.Vector3D(1, 0, 0);

@@ -525,7 +525,7 @@ namespace Obdanix.MetaPiping.Core
 					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2460), spectrum.Duration, 1, 20, false);
 					foreach (RLevel level in spectrum.RLevels)
 					{
-						MapperInfoConnector levelClosure = new MapperInfoConnector();
+						LevelFieldMatcher levelClosure = new LevelFieldMatcher();
 						levelClosure.lv = level;
 						if (levelClosure.lv.Name != "")
 						{
@@ -533,7 +533,7 @@ namespace Obdanix.MetaPiping.Core
 							// A named level reuses its old field and the following displacement,
 							// phase and unnamed fields. Copying stops at the next level field. If
 							// the old card has no matching level, a fresh level field is added.
-							int levelIndex = levelStart != -1 ? existingCard.Fields.FindIndex(levelStart, new Predicate<FreField>(levelClosure.ConnectFacade)) : -1;
+							int levelIndex = levelStart != -1 ? existingCard.Fields.FindIndex(levelStart, new Predicate<FreField>(levelClosure.NamesLevel)) : -1;
 							if (levelIndex == -1)
 								levelCard.AddField(AnnotationInterpreter.ExcludeIssuer(2348), levelClosure.lv.Name, -2, 5);
 							else
@@ -790,11 +790,11 @@ namespace Obdanix.MetaPiping.Core
 				double pvalue = mat.Type == MaterialType.Composite ? 0.25 : 0.3;
 				if (card.Fields.Find(ManagerQueueException.dh ?? (ManagerQueueException.dh = new Predicate<FreField>(ManagerQueueException.cs.PopConfig))) != null || mat.Poisson != pvalue)
 					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2740), mat.Poisson, 1, this.m_MaxLength, false);
-				PredicateInterpreter materialClosure = new PredicateInterpreter();
+				MaterialMatcher materialClosure = new MaterialMatcher();
 				materialClosure.mat = mat;
 				// Room temperature is taken from the first element using this material. If no
 				// element uses it, or that element has none, the model default applies.
-				Element element = Elements.Find(new Predicate<Element>(materialClosure.InsertFacade));
+				Element element = Elements.Find(new Predicate<Element>(materialClosure.UsesMaterial));
 				double tvalue = element != null && element.RoomTemperature.HasValue ? element.RoomTemperature.Value : this.DefaultRoomTemperature;
 				double temp = tvalue;
 				if (card.Fields.Find(ManagerQueueException.di ?? (ManagerQueueException.di = new Predicate<FreField>(ManagerQueueException.cs.CreateConfig))) != null || temp != defaultRoomTemperature)
