@@ -30,7 +30,7 @@ public partial class Model {
 		}
 
 		// Checks restraint movements
-		foreach (Restraint restraint in Restraints.Where(ManagerQueueException.cs.WriteConfig)) {
+		foreach (Restraint restraint in Restraints.Where(ManagerQueueException.cs.IsMultiRestraint)) {
 			foreach (StaticCase staticCase in StaticCases) {
 				if (staticCase.RestraintMovements != null && staticCase.RestraintMovements.ContainsKey(restraint)) {
 					AddMessage(G.RestraintMovement + restraint.Node.Name, 'w', -1);

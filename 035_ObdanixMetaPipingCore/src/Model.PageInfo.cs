@@ -154,7 +154,7 @@ namespace Obdanix.MetaPiping.Core
                 }
                 properties.Add(AnnotationInterpreter.ExcludeIssuer(3960), codeProperties);
             }
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(3964), PipingCodes.Select(ManagerQueueException.cs.ViewConfig).ToList());
+            properties.Add(AnnotationInterpreter.ExcludeIssuer(3964), PipingCodes.Select(ManagerQueueException.cs.GetPipingCodeProperties).ToList());
             properties.Add(AnnotationInterpreter.ExcludeIssuer(3968), Layers.Select(GetLayerProperties).ToList());
             properties.Add(AnnotationInterpreter.ExcludeIssuer(3972), Soils.Select(GetSoilProperties).ToList());
             // Each collection is projected to a list of per-item dictionaries in its current

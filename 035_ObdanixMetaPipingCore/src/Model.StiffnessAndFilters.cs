@@ -340,7 +340,7 @@ namespace Obdanix.MetaPiping.Core
             /// <summary>
             /// Matches elements whose second node has an empty name.
             /// </summary>
-            internal bool SortConfig(Element x)
+            internal bool HasUnnamedNode2(Element x)
             {
                 return x.Node2.Name == "";
             }
@@ -355,7 +355,7 @@ namespace Obdanix.MetaPiping.Core
                 return e is Piping;
             }
 
-            internal bool EnableConfig(Element x)
+            internal bool IsBend(Element x)
             {
                 return x is Bend;
             }
@@ -363,22 +363,22 @@ namespace Obdanix.MetaPiping.Core
             /// <summary>
             /// Orders nodes by ascending Index; usable as a Comparison&lt;Node&gt; for sorting.
             /// </summary>
-            internal int InterruptConfig(Node p, Node q)
+            internal int CompareNodeIndex(Node p, Node q)
             {
                 return p.Index.CompareTo(q.Index);
             }
 
-            internal bool DefineConfig(Material m)
+            internal bool IsHDPEMaterial(Material m)
             {
                 return m is HDPEMaterial;
             }
 
-            internal bool CancelConfig(FreField x)
+            internal bool IsCombinationField(FreField x)
             {
                 return x.Name == AnnotationInterpreter.ExcludeIssuer(2344);
             }
 
-            internal bool ForgotConfig(FreField field)
+            internal bool IsLevelField(FreField field)
             {
                 return field.Name == AnnotationInterpreter.ExcludeIssuer(2348);
             }
@@ -388,12 +388,12 @@ namespace Obdanix.MetaPiping.Core
                 return field.Name == AnnotationInterpreter.ExcludeIssuer(2448);
             }
 
-            internal bool PopConfig(FreField x)
+            internal bool IsPoissonField(FreField x)
             {
                 return x.Name == AnnotationInterpreter.ExcludeIssuer(2740);
             }
 
-            internal bool CreateConfig(FreField x)
+            internal bool IsRoomTemperatureField(FreField x)
             {
                 return x.Name == AnnotationInterpreter.ExcludeIssuer(2724);
             }
@@ -431,12 +431,12 @@ namespace Obdanix.MetaPiping.Core
                 return x is Pipe;
             }
 
-            internal bool WriteConfig(Restraint r)
+            internal bool IsMultiRestraint(Restraint r)
             {
                 return r is MultiRestraint;
             }
 
-            internal bool QueryConfig(Restraint r)
+            internal bool IsNonLinearRestraint(Restraint r)
             {
                 return r is NonLinearRestraint;
             }
@@ -446,13 +446,13 @@ namespace Obdanix.MetaPiping.Core
                 return b is Beam;
             }
 
-            internal bool FillConfig(Material m)
+            internal bool IsNotComposite(Material m)
             {
                 // Keeps every material type except Composite.
                 return m.Type != MaterialType.Composite;
             }
 
-            internal bool StopConfig(Element e)
+            internal bool IsGluedPipe(Element e)
             {
                 // Only pipes can pass; an element of any other type, or a Pipe whose Glue flag is
                 // false, returns false.
@@ -486,7 +486,7 @@ namespace Obdanix.MetaPiping.Core
                 return f.Name == AnnotationInterpreter.ExcludeIssuer(2552);
             }
 
-            internal Dictionary<string, object> ViewConfig(PipingCode pc)
+            internal Dictionary<string, object> GetPipingCodeProperties(PipingCode pc)
             {
                 // Two-entry map holding the code letter and the edition of the piping code.
                 return new Dictionary<string, object>()

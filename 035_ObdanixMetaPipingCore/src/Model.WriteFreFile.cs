@@ -97,7 +97,7 @@ namespace Obdanix.MetaPiping.Core
 						// spec of the first HDPE material found. The three EDF specs map to 3, 4
 						// and 5. Any other spec moves only edition 4 to 5. With no HDPE material,
 						// the code's own edition is written.
-						HDPEMaterial hdpeMaterial = (HDPEMaterial)this.Materials.Find(ManagerQueueException.dd ?? (ManagerQueueException.dd = new Predicate<Material>(ManagerQueueException.cs.DefineConfig)));
+						HDPEMaterial hdpeMaterial = (HDPEMaterial)this.Materials.Find(ManagerQueueException.dd ?? (ManagerQueueException.dd = new Predicate<Material>(ManagerQueueException.cs.IsHDPEMaterial)));
 						if (hdpeMaterial != null)
 						{
 							switch (hdpeMaterial.Spec)
@@ -248,7 +248,7 @@ namespace Obdanix.MetaPiping.Core
 				// card keeps that code only if it gives the same modal, level and order settings
 				// as the case. Otherwise the field is cleared and the three settings are written
 				// out separately.
-				FreField combinationField = card.Fields.Find(ManagerQueueException.de ?? (ManagerQueueException.de = new Predicate<FreField>(ManagerQueueException.cs.CancelConfig)));
+				FreField combinationField = card.Fields.Find(ManagerQueueException.de ?? (ManagerQueueException.de = new Predicate<FreField>(ManagerQueueException.cs.IsCombinationField)));
 				if (combinationField != null)
 				{
 					// The decoded code is the first character of the field value.
@@ -498,7 +498,7 @@ namespace Obdanix.MetaPiping.Core
 						// field, are copied so their layout survives. When the first such field is
 						// a curve field, only its unnamed trailing fields and fields with the one
 						// excluded name are kept.
-						levelStart = existingCard.Fields.FindIndex(0, ManagerQueueException.df ?? (ManagerQueueException.df = new Predicate<FreField>(ManagerQueueException.cs.ForgotConfig)));
+						levelStart = existingCard.Fields.FindIndex(0, ManagerQueueException.df ?? (ManagerQueueException.df = new Predicate<FreField>(ManagerQueueException.cs.IsLevelField)));
 						if (levelStart == -1)
 							levelStart = existingCard.Fields.FindIndex(0, ManagerQueueException.dg ?? (ManagerQueueException.dg = new Predicate<FreField>(ManagerQueueException.cs.FlushConfig)));
 						if (levelStart != -1)
@@ -788,7 +788,7 @@ namespace Obdanix.MetaPiping.Core
 				// Poisson is written when it differs from the type default (0.25 for composite,
 				// 0.3 otherwise) or when the reused card already has the field.
 				double pvalue = mat.Type == MaterialType.Composite ? 0.25 : 0.3;
-				if (card.Fields.Find(ManagerQueueException.dh ?? (ManagerQueueException.dh = new Predicate<FreField>(ManagerQueueException.cs.PopConfig))) != null || mat.Poisson != pvalue)
+				if (card.Fields.Find(ManagerQueueException.dh ?? (ManagerQueueException.dh = new Predicate<FreField>(ManagerQueueException.cs.IsPoissonField))) != null || mat.Poisson != pvalue)
 					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2740), mat.Poisson, 1, this.m_MaxLength, false);
 				MaterialMatcher materialClosure = new MaterialMatcher();
 				materialClosure.mat = mat;
@@ -797,7 +797,7 @@ namespace Obdanix.MetaPiping.Core
 				Element element = Elements.Find(new Predicate<Element>(materialClosure.UsesMaterial));
 				double tvalue = element != null && element.RoomTemperature.HasValue ? element.RoomTemperature.Value : this.DefaultRoomTemperature;
 				double temp = tvalue;
-				if (card.Fields.Find(ManagerQueueException.di ?? (ManagerQueueException.di = new Predicate<FreField>(ManagerQueueException.cs.CreateConfig))) != null || temp != defaultRoomTemperature)
+				if (card.Fields.Find(ManagerQueueException.di ?? (ManagerQueueException.di = new Predicate<FreField>(ManagerQueueException.cs.IsRoomTemperatureField))) != null || temp != defaultRoomTemperature)
 					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2724), Units.ConvertTemperatureFromMKS(temp), 1, this.m_MaxLength, false);
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2748), Units.ConvertTemperatureFromMKS(mat.MaxTemperature), 1, this.m_MaxLength, false);
 				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(mat.Description) ? "" : mat.Description, this.m_Separator);
