@@ -11,7 +11,7 @@ namespace Obdanix.MetaPiping.Core
     public class Pipe : Piping, Core.IDuplicatable
     {
         //attributes
-        private int _ExpressionFacade;
+        private int m_NbDivisions;
         /// <summary>
         /// Linear Decomposition used when a single line generates several finite elements
         /// </summary>
@@ -21,27 +21,27 @@ namespace Obdanix.MetaPiping.Core
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return _ExpressionFacade;
+                return m_NbDivisions;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
-                _ExpressionFacade = value;
+                m_NbDivisions = value;
             }
         }
 
-        private bool m_PredicateFacade;
+        private bool m_Glue;
         public bool Glue
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return m_PredicateFacade;
+                return m_Glue;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
-                m_PredicateFacade = value;
+                m_Glue = value;
             }
         }
 

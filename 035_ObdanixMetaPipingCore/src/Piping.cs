@@ -18,7 +18,7 @@ namespace Obdanix.MetaPiping.Core
         //attributes
         #region Properties
 
-        private PipeSection registryFacade;
+        private PipeSection m_Section;
         /// <summary>
         /// such as 50.8 x 5.54 mm
         /// 60.3 x 3.91 mm
@@ -29,16 +29,16 @@ namespace Obdanix.MetaPiping.Core
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return registryFacade;
+                return m_Section;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
-                registryFacade = value;
+                m_Section = value;
             }
         }
 
-        private LongWeldType utilsFacade;
+        private LongWeldType m_LongWeldType;
         /// <summary>
         /// allows to call the member from a multi-wall section it doesn't belong to (when computing stresses with casing effect)
         /// </summary>
@@ -47,16 +47,16 @@ namespace Obdanix.MetaPiping.Core
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return utilsFacade;
+                return m_LongWeldType;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
-                utilsFacade = value;
+                m_LongWeldType = value;
             }
         }
 
-        private double _DecoratorFacade;
+        private double m_LongWeldMismatch;
         /// <summary>
         /// from definition of section, allows to call longWeldMismatch from a multi-wall section it doesn't belong to (when computing stresses with casing effect)
         /// </summary>
@@ -65,46 +65,46 @@ namespace Obdanix.MetaPiping.Core
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return _DecoratorFacade;
+                return m_LongWeldMismatch;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
-                _DecoratorFacade = value;
+                m_LongWeldMismatch = value;
             }
         }
 
-        private OperatingCondition modelFacade;
+        private OperatingCondition m_DesignCondition;
         public OperatingCondition DesignCondition
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return modelFacade;
+                return m_DesignCondition;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
-                modelFacade = value;
+                m_DesignCondition = value;
             }
         }
 
-        private PipingCode resolverFacade;
+        private PipingCode m_PipingCode;
         public PipingCode PipingCode
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return resolverFacade;
+                return m_PipingCode;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
-                resolverFacade = value;
+                m_PipingCode = value;
             }
         }
 
-        private bool listenerFacade;
+        private bool m_StressOff;
         /// <summary>
         /// used in stress analysis (in Casing configuration, the pipe in the reel with the damaged casing is not stressed)
         /// </summary>
@@ -113,27 +113,27 @@ namespace Obdanix.MetaPiping.Core
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return listenerFacade;
+                return m_StressOff;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
-                listenerFacade = value;
+                m_StressOff = value;
             }
         }
 
-        private Soil _ConnectionFacade;
+        private Soil m_Soil;
         public Soil Soil
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return _ConnectionFacade;
+                return m_Soil;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
-                _ConnectionFacade = value;
+                m_Soil = value;
             }
         }
         #endregion
