@@ -24,7 +24,7 @@ namespace Obdanix.MetaPiping.Core
         {
             get { return AnnotationInterpreter.ExcludeIssuer(6748); }
         }
-        private Model m_InterpreterIssuer;
+        private Model m_Model;
 
         /// <summary>
         /// The program's one undo/redo history, created at start and handed to every command
@@ -41,7 +41,7 @@ namespace Obdanix.MetaPiping.Core
             var plugins = (_ContainerIssuer as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixModelObserver>();
             foreach (var plugin in plugins)
             {
-                ((IObdanixModelObserver)plugin).ModelChanged(m_InterpreterIssuer, ModelType.Design, a);
+                ((IObdanixModelObserver)plugin).ModelChanged(m_Model, ModelType.Design, a);
             }
         }
       
@@ -68,7 +68,7 @@ namespace Obdanix.MetaPiping.Core
             if (!AnnotationInterpreter.PrepareIssuer(1708))
                 return;
 
-            m_InterpreterIssuer = new Model(aStudyType);
+            m_Model = new Model(aStudyType);
 
             // The saved copy's path is derived by substring replacement on the whole input path,
             // so a match anywhere in the path, not only the extension, is rewritten; with no match
@@ -84,11 +84,11 @@ namespace Obdanix.MetaPiping.Core
                     // and the file is then not read at all.
                     if (ModelHelper.currentModel != null)
                     {
-                        m_InterpreterIssuer = ModelHelper.currentModel;
+                        m_Model = ModelHelper.currentModel;
                     }
                     else
                     {
-                        m_InterpreterIssuer.LoadFromFile(corFilename);
+                        m_Model.LoadFromFile(corFilename);
                     }
                     
                     // Set only after a successful load, so a failed read falls through to a full
@@ -112,18 +112,18 @@ namespace Obdanix.MetaPiping.Core
                     int fl;
                     char fh;
                     bool idis;
-                    FreReader.ReadCards(Filename, cardLines, m_InterpreterIssuer.Cards, m_InterpreterIssuer.Errors, out fl, out fh, out idis, 0, -1);
-                    if (m_InterpreterIssuer.Cards.Count > 0)
+                    FreReader.ReadCards(Filename, cardLines, m_Model.Cards, m_Model.Errors, out fl, out fh, out idis, 0, -1);
+                    if (m_Model.Cards.Count > 0)
                     {
-                        m_InterpreterIssuer.CheckPIPESTRESSCompatibility();
+                        m_Model.CheckPIPESTRESSCompatibility();
                     }
                 }
                 else
                 {
                     // Without a usable saved copy the input is fully converted and saved, so the
                     // next load takes the restore path.
-                    m_InterpreterIssuer.ReadFreFile(Filename, cardLines, double.NaN, double.NaN, double.NaN);
-                    m_InterpreterIssuer.SaveToFile(corFilename);
+                    m_Model.ReadFreFile(Filename, cardLines, double.NaN, double.NaN, double.NaN);
+                    m_Model.SaveToFile(corFilename);
                 }
             }
 
@@ -151,17 +151,17 @@ namespace Obdanix.MetaPiping.Core
                     // on the next load of the same name.
                     if (calculationCode != null)
                     {
-                        m_InterpreterIssuer.CalculationCode = calculationCode;
+                        m_Model.CalculationCode = calculationCode;
 
                         if (ModelHelper.linkedModels.Count() > 0)
                         {
                             // The vertical axis is taken from the first linked study so a new
                             // model matches its orientation.
                             StudyData lastModel = ModelHelper.linkedModels.datas[0];
-                            m_InterpreterIssuer.ZVertical = lastModel.model.ZVertical;
+                            m_Model.ZVertical = lastModel.model.ZVertical;
                         }
 
-                        m_InterpreterIssuer.SaveToFile(corFilename);
+                        m_Model.SaveToFile(corFilename);
                     }
                 }
             }
@@ -179,10 +179,10 @@ namespace Obdanix.MetaPiping.Core
 
             // Node numbering must be set up before observers are notified, since they receive this
             // model.
-            ModelHelper.InitializeNodeIndex(m_InterpreterIssuer, FLo, FHi);
+            ModelHelper.InitializeNodeIndex(m_Model, FLo, FHi);
             if (m_CommandController != null)
             {
-                m_CommandController.model = m_InterpreterIssuer;
+                m_CommandController.model = m_Model;
             }
             SelectParameter(true);
         }
