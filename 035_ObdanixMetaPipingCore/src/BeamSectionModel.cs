@@ -18,24 +18,24 @@ namespace Obdanix.MetaPiping.Core
             beamSection = new BeamSection(-1, aName);
         }
 
-        private int m_DispatcherSpecification;
-        public int version { [MethodImpl(MethodImplOptions.NoInlining)] get => m_DispatcherSpecification; [MethodImpl(MethodImplOptions.NoInlining)] set => m_DispatcherSpecification = value; }
+        private int m_Version;
+        public int version { [MethodImpl(MethodImplOptions.NoInlining)] get => m_Version; [MethodImpl(MethodImplOptions.NoInlining)] set => m_Version = value; }
 
-        private UNITSYSTEM m_ParamsSpecification;
-        public UNITSYSTEM userUnits { [MethodImpl(MethodImplOptions.NoInlining)] get => m_ParamsSpecification; [MethodImpl(MethodImplOptions.NoInlining)] set => m_ParamsSpecification = value; }
+        private UNITSYSTEM m_UserUnits;
+        public UNITSYSTEM userUnits { [MethodImpl(MethodImplOptions.NoInlining)] get => m_UserUnits; [MethodImpl(MethodImplOptions.NoInlining)] set => m_UserUnits = value; }
 
-        private BeamSection m_MappingSpecification;
+        private BeamSection m_BeamSection;
         public BeamSection beamSection
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return m_MappingSpecification;
+                return m_BeamSection;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
-                m_MappingSpecification = value;
+                m_BeamSection = value;
             }
         }
 

@@ -8,17 +8,17 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class BeamSpecificationModel
     {
-        private string _ManagerSpecification;
-        public string SectionName { [MethodImpl(MethodImplOptions.NoInlining)] get => _ManagerSpecification; [MethodImpl(MethodImplOptions.NoInlining)] set => _ManagerSpecification = value; }
+        private string m_SectionName;
+        public string SectionName { [MethodImpl(MethodImplOptions.NoInlining)] get => m_SectionName; [MethodImpl(MethodImplOptions.NoInlining)] set => m_SectionName = value; }
 
-        private string templateSpecification;
-        public string MaterialName { [MethodImpl(MethodImplOptions.NoInlining)] get => templateSpecification; [MethodImpl(MethodImplOptions.NoInlining)] set => templateSpecification = value; }
+        private string m_MaterialName;
+        public string MaterialName { [MethodImpl(MethodImplOptions.NoInlining)] get => m_MaterialName; [MethodImpl(MethodImplOptions.NoInlining)] set => m_MaterialName = value; }
 
-        private string m_AdapterSpecification;
-        public string Description { [MethodImpl(MethodImplOptions.NoInlining)] get => m_AdapterSpecification; [MethodImpl(MethodImplOptions.NoInlining)] set => m_AdapterSpecification = value; }
+        private string m_Description;
+        public string Description { [MethodImpl(MethodImplOptions.NoInlining)] get => m_Description; [MethodImpl(MethodImplOptions.NoInlining)] set => m_Description = value; }
 
-        private Color tokenizerSpecification;
-        public Color Color { [MethodImpl(MethodImplOptions.NoInlining)] get => tokenizerSpecification; [MethodImpl(MethodImplOptions.NoInlining)] set => tokenizerSpecification = value; }
+        private Color m_Color;
+        public Color Color { [MethodImpl(MethodImplOptions.NoInlining)] get => m_Color; [MethodImpl(MethodImplOptions.NoInlining)] set => m_Color = value; }
 
         #region Methods
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -10,26 +10,26 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class BoltModel
     {
-        private string _DatabaseSpecification;
-        public string Name { [MethodImpl(MethodImplOptions.NoInlining)] get => _DatabaseSpecification; [MethodImpl(MethodImplOptions.NoInlining)] set => _DatabaseSpecification = value; }
+        private string m_Name;
+        public string Name { [MethodImpl(MethodImplOptions.NoInlining)] get => m_Name; [MethodImpl(MethodImplOptions.NoInlining)] set => m_Name = value; }
 
-        private Double _InitializerSpecification;
-        public Double Diameter { [MethodImpl(MethodImplOptions.NoInlining)] get => _InitializerSpecification; [MethodImpl(MethodImplOptions.NoInlining)] set => _InitializerSpecification = value; }
+        private Double m_Diameter;
+        public Double Diameter { [MethodImpl(MethodImplOptions.NoInlining)] get => m_Diameter; [MethodImpl(MethodImplOptions.NoInlining)] set => m_Diameter = value; }
 
-        private Double m_GetterSpecification;
-        public Double Pitch { [MethodImpl(MethodImplOptions.NoInlining)] get => m_GetterSpecification; [MethodImpl(MethodImplOptions.NoInlining)] set => m_GetterSpecification = value; }
+        private Double m_Pitch;
+        public Double Pitch { [MethodImpl(MethodImplOptions.NoInlining)] get => m_Pitch; [MethodImpl(MethodImplOptions.NoInlining)] set => m_Pitch = value; }
 
-        private Double repositorySpecification;
-        public Double ResistantArea { [MethodImpl(MethodImplOptions.NoInlining)] get => repositorySpecification; [MethodImpl(MethodImplOptions.NoInlining)] set => repositorySpecification = value; }
+        private Double m_ResistantArea;
+        public Double ResistantArea { [MethodImpl(MethodImplOptions.NoInlining)] get => m_ResistantArea; [MethodImpl(MethodImplOptions.NoInlining)] set => m_ResistantArea = value; }
 
-        private Double _RequestSpecification;
-        public Double PitchDiameter { [MethodImpl(MethodImplOptions.NoInlining)] get => _RequestSpecification; [MethodImpl(MethodImplOptions.NoInlining)] set => _RequestSpecification = value; }
+        private Double m_PitchDiameter;
+        public Double PitchDiameter { [MethodImpl(MethodImplOptions.NoInlining)] get => m_PitchDiameter; [MethodImpl(MethodImplOptions.NoInlining)] set => m_PitchDiameter = value; }
 
-        private Double _StateSpecification;
-        public Double NutDiameter { [MethodImpl(MethodImplOptions.NoInlining)] get => _StateSpecification; [MethodImpl(MethodImplOptions.NoInlining)] set => _StateSpecification = value; }
+        private Double m_NutDiameter;
+        public Double NutDiameter { [MethodImpl(MethodImplOptions.NoInlining)] get => m_NutDiameter; [MethodImpl(MethodImplOptions.NoInlining)] set => m_NutDiameter = value; }
 
-        private Double _WrapperSpecification;
-        public Double ThreadHalfAngle { [MethodImpl(MethodImplOptions.NoInlining)] get => _WrapperSpecification; [MethodImpl(MethodImplOptions.NoInlining)] set => _WrapperSpecification = value; }
+        private Double m_ThreadHalfAngle;
+        public Double ThreadHalfAngle { [MethodImpl(MethodImplOptions.NoInlining)] get => m_ThreadHalfAngle; [MethodImpl(MethodImplOptions.NoInlining)] set => m_ThreadHalfAngle = value; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public BoltModel()

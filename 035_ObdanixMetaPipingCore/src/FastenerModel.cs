@@ -18,24 +18,24 @@ namespace Obdanix.MetaPiping.Core
             fastener = new Fastener(aName);
         }
 
-        private int structSpecification;
-        public int version { [MethodImpl(MethodImplOptions.NoInlining)] get => structSpecification; [MethodImpl(MethodImplOptions.NoInlining)] set => structSpecification = value; }
+        private int m_Version;
+        public int version { [MethodImpl(MethodImplOptions.NoInlining)] get => m_Version; [MethodImpl(MethodImplOptions.NoInlining)] set => m_Version = value; }
 
-        private UNITSYSTEM objectSpecification;
-        public UNITSYSTEM userUnits { [MethodImpl(MethodImplOptions.NoInlining)] get => objectSpecification; [MethodImpl(MethodImplOptions.NoInlining)] set => objectSpecification = value; }
+        private UNITSYSTEM m_UserUnits;
+        public UNITSYSTEM userUnits { [MethodImpl(MethodImplOptions.NoInlining)] get => m_UserUnits; [MethodImpl(MethodImplOptions.NoInlining)] set => m_UserUnits = value; }
 
-        private Fastener _IdentifierSpecification;
+        private Fastener m_Fastener;
         public Fastener fastener
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return _IdentifierSpecification;
+                return m_Fastener;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
-                _IdentifierSpecification = value;
+                m_Fastener = value;
             }
         }
 

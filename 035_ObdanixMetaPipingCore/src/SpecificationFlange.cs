@@ -7,39 +7,39 @@ namespace Obdanix.MetaPiping.Core
     public class SpecificationFlange
     {
 
-        private string modelVal;
+        private string m_DN;
         public string DN
         {
-            get { return modelVal; }
-            set { modelVal = value; }
+            get { return m_DN; }
+            set { m_DN = value; }
         }
 
-        private string resolverVal;
+        private string m_PN;
         public string PN
         {
-            get { return resolverVal; }
-            set { resolverVal = value; }
+            get { return m_PN; }
+            set { m_PN = value; }
         }
 
-        private FlangeType m_ListenerVal;
+        private FlangeType m_Type;
         public FlangeType Type
         {
-            get { return m_ListenerVal; }
-            set { m_ListenerVal = value; }
+            get { return m_Type; }
+            set { m_Type = value; }
         }
 
-        private double _ConnectionVal;
+        private double m_Length;
         public double Length
         {
-            get { return _ConnectionVal; }
-            set { _ConnectionVal = value; }
+            get { return m_Length; }
+            set { m_Length = value; }
         }
 
-        private double expressionVal;
+        private double m_Mass;
         public double Mass
         {
-            get { return expressionVal; }
-            set { expressionVal = value; }
+            get { return m_Mass; }
+            set { m_Mass = value; }
         }
 
         public void Clone(SpecificationFlange source)

@@ -6,21 +6,21 @@ namespace Obdanix.MetaPiping.Core
    /// </summary>
    public  class SpecificationTee
     {
-        private string _UtilsVal;
+        private string m_DN;
         public string DN
         {
-            get { return _UtilsVal; }
-            set { _UtilsVal = value; }
+            get { return m_DN; }
+            set { m_DN = value; }
         }
 
-        private System.Collections.Generic.List<SpecificationTeeItem> _DecoratorVal;
+        private System.Collections.Generic.List<SpecificationTeeItem> m_Items;
         public System.Collections.Generic.List<SpecificationTeeItem> Items
         {
             get
             {
-                return _DecoratorVal;
+                return m_Items;
             }
-            set { _DecoratorVal = value; }
+            set { m_Items = value; }
         }
 
         /// <summary>

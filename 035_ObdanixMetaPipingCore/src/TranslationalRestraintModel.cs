@@ -6,39 +6,39 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class TranslationalRestraintModel : SupportBaseModel
     {
-        private string predicateVal;
+        private string m_Description;
         public string Description
         {
-            get { return predicateVal; }
-            set { predicateVal = value; }
+            get { return m_Description; }
+            set { m_Description = value; }
         }
 
-        private double m_MapperVal;
+        private double m_Stiffness;
         public double Stiffness
         {
-            get { return m_MapperVal; }
-            set { m_MapperVal = value; }
+            get { return m_Stiffness; }
+            set { m_Stiffness = value; }
         }
 
-        private double broadcasterVal;
+        private double m_MaxForce;
         public double MaxForce
         {
-            get { return broadcasterVal; }
-            set { broadcasterVal = value; }
+            get { return m_MaxForce; }
+            set { m_MaxForce = value; }
         }
 
-        private double readerVal;
+        private double m_Size;
         public double Size
         {
-            get { return readerVal; }
-            set { readerVal = value; }
+            get { return m_Size; }
+            set { m_Size = value; }
         }
 
-        private double _WatcherVal;
+        private double m_Mass;
         public double Mass
         {
-            get { return _WatcherVal; }
-            set { _WatcherVal = value; }
+            get { return m_Mass; }
+            set { m_Mass = value; }
         }
     }
 }

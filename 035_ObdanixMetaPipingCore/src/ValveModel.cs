@@ -6,74 +6,74 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class ValveTypeItem
     {
-        private string _TagVal;
+        private string m_Description;
         public string Description
         {
-            get { return _TagVal; }
-            set { _TagVal = value; }
+            get { return m_Description; }
+            set { m_Description = value; }
         }
 
-        private int m_MessageVal;
+        private int m_Type;
         public int Type
         {
-            get { return m_MessageVal; }
-            set { m_MessageVal = value; }
+            get { return m_Type; }
+            set { m_Type = value; }
         }
 
-        private double m_CandidateVal;
+        private double m_Length;
         public double Length
         {
-            get { return m_CandidateVal; }
-            set { m_CandidateVal = value; }
+            get { return m_Length; }
+            set { m_Length = value; }
         }
 
-        private double m_ClientVal;
+        private double m_Mass;
         public double Mass
         {
-            get { return m_ClientVal; }
-            set { m_ClientVal = value; }
+            get { return m_Mass; }
+            set { m_Mass = value; }
         }
 
-        private double _ServiceVal;
+        private double m_ThicknessFactor;
         public double ThicknessFactor
         {
-            get { return _ServiceVal; }
-            set { _ServiceVal = value; }
+            get { return m_ThicknessFactor; }
+            set { m_ThicknessFactor = value; }
         }
 
-        private double reponseVal;
+        private double m_BX;
         public double BX
         {
-            get { return reponseVal; }
-            set { reponseVal = value; }
+            get { return m_BX; }
+            set { m_BX = value; }
         }
 
-        private double setterVal;
+        private double m_BY;
         public double BY
         {
-            get { return setterVal; }
-            set { setterVal = value; }
+            get { return m_BY; }
+            set { m_BY = value; }
         }
 
-        private double _PublisherVal;
+        private double m_BZ;
         public double BZ
         {
-            get { return _PublisherVal; }
-            set { _PublisherVal = value; }
+            get { return m_BZ; }
+            set { m_BZ = value; }
         }
 
-        private bool _ItemVal;
+        private bool m_FilledStem;
         public bool FilledStem
         {
-            get { return _ItemVal; }
-            set { _ItemVal = value; }
+            get { return m_FilledStem; }
+            set { m_FilledStem = value; }
         }
 
-        private JointType _RefVal;
+        private JointType m_Connection;
         public JointType Connection
         {
-            get { return _RefVal; }
-            set { _RefVal = value; }
+            get { return m_Connection; }
+            set { m_Connection = value; }
         }
 
     }
@@ -82,18 +82,18 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class ValvePressionItem
     {
-        private string proccesorVal;
+        private string m_PN;
         public string PN
         {
-            get { return proccesorVal; }
-            set { proccesorVal = value; }
+            get { return m_PN; }
+            set { m_PN = value; }
         }
 
-        private System.Collections.Generic.List<ValveTypeItem> taskVal;
+        private System.Collections.Generic.List<ValveTypeItem> m_Items;
         public System.Collections.Generic.List<ValveTypeItem> Items
         {
-            get { return taskVal; }
-            set { taskVal = value; }
+            get { return m_Items; }
+            set { m_Items = value; }
         }
 
     }
@@ -103,18 +103,18 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class ValveModel
     {
-        private string collectionVal;
+        private string m_DN;
         public string DN
         {
-            get { return collectionVal; }
-            set { collectionVal = value; }
+            get { return m_DN; }
+            set { m_DN = value; }
         }
 
-        private System.Collections.Generic.List<ValvePressionItem> m_PolicyVal;
+        private System.Collections.Generic.List<ValvePressionItem> m_Items;
         public System.Collections.Generic.List<ValvePressionItem> Items
         {
-            get { return m_PolicyVal; }
-            set { m_PolicyVal = value; }
+            get { return m_Items; }
+            set { m_Items = value; }
         }
 
     }
