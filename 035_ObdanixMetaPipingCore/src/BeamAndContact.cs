@@ -8,19 +8,19 @@ namespace Obdanix.MetaPiping.Core
 {
     public class Beam : Element, IDuplicatable
     {
-        BeamSection m_MockFacade;
+        BeamSection m_Section;
         public BeamSection Section
         {
 
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get
             {
-                return m_MockFacade;
+                return m_Section;
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set
             {
-                m_MockFacade = value;
+                m_Section = value;
             }
         }
         public double BucklingX;
@@ -48,25 +48,25 @@ namespace Obdanix.MetaPiping.Core
             this.massModel = massModel;
             this.mass = mass;
         }
-        double _FilterFacade;
+        double m_E;
         public double E
         {
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get
             {
 
-                return _FilterFacade;
+                return m_E;
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set
             {
-                _FilterFacade = value;
+                m_E = value;
             }
         }
-        int codeFacade;
+        int m_NbDivisions;
         public int NbDivisions { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            get { return codeFacade; } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            set { codeFacade = value; } }
+            get { return m_NbDivisions; } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            set { m_NbDivisions = value; } }
         public override double Diameter
         {
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -310,67 +310,67 @@ namespace Obdanix.MetaPiping.Core
     }
     public class Contact : Element, IDuplicatable
     {
-        double _MerchantFacade;
+        double m_Gap;
         public double Gap
         {
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get
             {
 
-                return _MerchantFacade;
+                return m_Gap;
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set
             {
-                _MerchantFacade = value;
+                m_Gap = value;
             }
         }
-        double m_IteratorFacade;
+        double m_Stiffness;
         public double Stiffness
         {
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get
             {
 
-                return m_IteratorFacade;
+                return m_Stiffness;
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set
             {
 
-                m_IteratorFacade = value;
+                m_Stiffness = value;
             }
         }
-        double m_PrinterFacade;
+        double m_Mu;
         public double Mu
         {
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get
             {
 
-                return m_PrinterFacade;
+                return m_Mu;
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set
             {
 
-                m_PrinterFacade = value;
+                m_Mu = value;
             }
         }
-        Vector3D _PrototypeFacade;
+        Vector3D m_ZDir;
         public Vector3D ZDir
         {
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get
             {
 
-                return _PrototypeFacade;
+                return m_ZDir;
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set
             {
 
-                _PrototypeFacade = value;
+                m_ZDir = value;
             }
         }
         public override string Description

@@ -13,7 +13,7 @@ namespace Obdanix.MetaPiping.Core
         , IObdanixMetalLoader
         , IObdanixStartApplicationObserver
     {
-        private IObdanixApplication _ContainerIssuer;
+        private IObdanixApplication m_Application;
 
         public string Title
         {
@@ -38,7 +38,7 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         private void SelectParameter(bool a)
         {
-            var plugins = (_ContainerIssuer as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixModelObserver>();
+            var plugins = (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixModelObserver>();
             foreach (var plugin in plugins)
             {
                 ((IObdanixModelObserver)plugin).ModelChanged(m_Model, ModelType.Design, a);
@@ -48,11 +48,11 @@ namespace Obdanix.MetaPiping.Core
 
         public void SetApplication(IObdanixApplication application)
         {
-            _ContainerIssuer = application;
+            m_Application = application;
 
             // A missing library is reported and initialization skipped; the application reference
             // is still kept.
-            String dllPath = Path.Combine(_ContainerIssuer.GetExtensionsDirectory(), AnnotationInterpreter.ExcludeIssuer(6752));
+            String dllPath = Path.Combine(m_Application.GetExtensionsDirectory(), AnnotationInterpreter.ExcludeIssuer(6752));
 
             if (!File.Exists(dllPath))
             {
@@ -131,7 +131,7 @@ namespace Obdanix.MetaPiping.Core
             // is matched by exact name.
             if (!File.Exists(corFilename) && !File.Exists(Filename))
             {
-                var solvers = (_ContainerIssuer as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixSolver>();
+                var solvers = (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixSolver>();
                 IObdanixSolver selectedSolver = null;
                 foreach (var item in solvers)
                 {
@@ -144,7 +144,7 @@ namespace Obdanix.MetaPiping.Core
 
                 if (selectedSolver != null)
                 {
-                    CalculationCodeWindow calculationCodeWindow = new CalculationCodeWindow(_ContainerIssuer, aStudyType, selectedSolver);
+                    CalculationCodeWindow calculationCodeWindow = new CalculationCodeWindow(m_Application, aStudyType, selectedSolver);
                     CalculationCode calculationCode = calculationCodeWindow.ShowModal();
 
                     // A cancelled dialog leaves the new model unsaved, so the prompt appears again
@@ -170,7 +170,7 @@ namespace Obdanix.MetaPiping.Core
             // registered at startup.
             int FLo = 1;
             int FHi = 1;
-            var cws = _ContainerIssuer.GetSettingsController();
+            var cws = m_Application.GetSettingsController();
             if (cws != null)
             {
                 FLo = Convert.ToInt32(cws.GetSettingValue(AnnotationInterpreter.ExcludeIssuer(6764), AnnotationInterpreter.ExcludeIssuer(6768)));
@@ -189,7 +189,7 @@ namespace Obdanix.MetaPiping.Core
 
         public void ApplicationStarted()
         {
-            IObdanixSettingsController cws = _ContainerIssuer.GetSettingsController();
+            IObdanixSettingsController cws = m_Application.GetSettingsController();
             if (cws != null)
             {
                 cws.AddSettingIntValue(AnnotationInterpreter.ExcludeIssuer(6764), AnnotationInterpreter.ExcludeIssuer(6776), AnnotationInterpreter.ExcludeIssuer(6768), 1);
@@ -199,8 +199,8 @@ namespace Obdanix.MetaPiping.Core
             // Every plug-in is registered by now: the command history is created once and handed
             // to each command observer.
             m_CommandController = new CommandController();
-            m_CommandController.SetApplication(_ContainerIssuer);
-            foreach (var plugin in (_ContainerIssuer as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixCommandObserver>())
+            m_CommandController.SetApplication(m_Application);
+            foreach (var plugin in (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixCommandObserver>())
             {
                 ((IObdanixCommandObserver)plugin).SetCommandController(m_CommandController);
             }

@@ -18,29 +18,29 @@ namespace Obdanix.MetaPiping.Core
         public String DN
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return listVal; }
+            get { return m_DN; }
             [MethodImpl(MethodImplOptions.NoInlining)]
-            set { listVal = value; }
+            set { m_DN = value; }
         }
-        private String listVal;
+        private String m_DN;
 
         public String Material
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return producerVal; }
+            get { return m_Material; }
             [MethodImpl(MethodImplOptions.NoInlining)]
-            set { producerVal = value; }
+            set { m_Material = value; }
         }
-        private String producerVal;
+        private String m_Material;
 
         public List<SpecificationReducerItem> Items
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return m_WorkerVal; }
+            get { return m_Items; }
             [MethodImpl(MethodImplOptions.NoInlining)]
-            set { m_WorkerVal = value; }
+            set { m_Items = value; }
         }
-        private List<SpecificationReducerItem> m_WorkerVal;
+        private List<SpecificationReducerItem> m_Items;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Clone(SpecificationReducer source)
