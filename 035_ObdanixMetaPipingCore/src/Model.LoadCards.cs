@@ -9,17 +9,17 @@ namespace Obdanix.MetaPiping.Core
     public partial class Model
     {
         /// <summary>
-        /// Writes an operating-condition card for case b only when the condition at element c
-        /// differs by reference from the one last written for b. The dictionary a holds that
+        /// Writes an operating-condition card for staticCase only when the condition at element
+        /// differs by reference from the one last written for staticCase. lastWritten holds that
         /// last-written value.
         /// </summary>
-        private void WriteCaseOperatingCondition(Dictionary<StaticCase, OperatingCondition> a, StaticCase b, Element c)
+        private void WriteCaseOperatingCondition(Dictionary<StaticCase, OperatingCondition> lastWritten, StaticCase staticCase, Element element)
         {
-            if (b.OperatingConditions == null) return;
+            if (staticCase.OperatingConditions == null) return;
 
-            var operatingCondition = b.GetOperatingCondition(c);
+            var operatingCondition = staticCase.GetOperatingCondition(element);
 
-            a.TryGetValue(b, out OperatingCondition previousOperatingCondition);
+            lastWritten.TryGetValue(staticCase, out OperatingCondition previousOperatingCondition);
 
             // Reaching the else branches means the current value is null and the previous one is
             // not, so reading previousOperatingCondition there cannot dereference null.
@@ -34,13 +34,13 @@ namespace Obdanix.MetaPiping.Core
                         // At room temperature with ColdModulus set, the card at the condition's
                         // earlier Line is deep-cloned when IsCardAt accepts it. The clone keeps
                         // the stored card in Cards unchanged.
-                        if (ColdModulus && IsCardAt(operatingCondition.Line, "11.10", "E", b.Number.ToString()))
+                        if (ColdModulus && IsCardAt(operatingCondition.Line, "11.10", "E", staticCase.Number.ToString()))
                         {
                             freCard = Cards[operatingCondition.Line].DeepClone();
                         }
                         else
                         {
-                            freCard = GetCardAt(operatingCondition.Line, "7.1", "E", b.Number.ToString(), true);
+                            freCard = GetCardAt(operatingCondition.Line, "7.1", "E", staticCase.Number.ToString(), true);
 
                             var t = Units.ConvertTemperatureFromMKS(operatingCondition.Temperature);
                             freCard.SetFieldValue("3", t, 1d, m_MaxLength, false, true);
@@ -48,7 +48,7 @@ namespace Obdanix.MetaPiping.Core
                     }
                     else
                     {
-                        freCard = GetCardAt(operatingCondition.Line, "7.1", "E", b.Number.ToString(), true);
+                        freCard = GetCardAt(operatingCondition.Line, "7.1", "E", staticCase.Number.ToString(), true);
 
                         var t = Units.ConvertTemperatureFromMKS(operatingCondition.Temperature);
                         freCard.SetFieldValue("3", t, 1d, m_MaxLength, false, true);
@@ -65,12 +65,12 @@ namespace Obdanix.MetaPiping.Core
                 }
                 else if (previousOperatingCondition.Temperature == DefaultRoomTemperature)
                 {
-                    if (ColdModulus) freCard = GetCardAt(-1, "11.10", "E", b.Number.ToString(), true);
-                    else freCard = GetCardAt(-1, "7.1", "E", b.Number.ToString(), true);
+                    if (ColdModulus) freCard = GetCardAt(-1, "11.10", "E", staticCase.Number.ToString(), true);
+                    else freCard = GetCardAt(-1, "7.1", "E", staticCase.Number.ToString(), true);
                 }
                 else
                 {
-                    freCard = GetCardAt(-1, "7.1", "E", b.Number.ToString(), true);
+                    freCard = GetCardAt(-1, "7.1", "E", staticCase.Number.ToString(), true);
                 }
 
                 // Line is set to the index the card is about to take. For example, with 12 cards
@@ -80,7 +80,7 @@ namespace Obdanix.MetaPiping.Core
 
                 // A null is stored too, so a later non-null condition on the same case counts as a
                 // change and writes a new card.
-                a[b] = operatingCondition;
+                lastWritten[staticCase] = operatingCondition;
             }
         }
 
@@ -88,32 +88,32 @@ namespace Obdanix.MetaPiping.Core
         /// Same change detection as the operating conditions, for content density. The closing card
         /// clears field 8 with an empty value.
         /// </summary>
-        private void WriteCaseContentDensity(Dictionary<StaticCase, ContentDensity> a, StaticCase b, Element c)
+        private void WriteCaseContentDensity(Dictionary<StaticCase, ContentDensity> lastWritten, StaticCase staticCase, Element element)
         {
-            if (b.ContentDensities == null) return;
+            if (staticCase.ContentDensities == null) return;
 
-            var contentDensity = b.GetContentDensity(c);
+            var contentDensity = staticCase.GetContentDensity(element);
 
-            a.TryGetValue(b, out ContentDensity previousContentDensity);
+            lastWritten.TryGetValue(staticCase, out ContentDensity previousContentDensity);
 
             if (contentDensity != previousContentDensity)
             {
                 FreCard freCard;
                 if (contentDensity != null)
                 {
-                    freCard = GetCardAt(contentDensity.Line, "8.1", "E", b.Number.ToString(), true);
+                    freCard = GetCardAt(contentDensity.Line, "8.1", "E", staticCase.Number.ToString(), true);
                     freCard.SetFieldValue("8", contentDensity.Density, 1d, 20, false, false);
                 }
                 else
                 {
-                    freCard = GetCardAt(-1, "8.1", "E", b.Number.ToString(), true);
+                    freCard = GetCardAt(-1, "8.1", "E", staticCase.Number.ToString(), true);
                     freCard.SetFieldValue("8", "", false);
                 }
 
                 if (contentDensity != null) contentDensity.Line = m_OutCards.Count;
                 m_OutCards.Add(freCard);
 
-                a[b] = contentDensity;
+                lastWritten[staticCase] = contentDensity;
             }
         }
 
@@ -121,13 +121,13 @@ namespace Obdanix.MetaPiping.Core
         /// Same change detection, for static acceleration. The closing card sets no acceleration
         /// values.
         /// </summary>
-        private void WriteCaseAcceleration(Dictionary<StaticCase, StaticAcceleration> a, StaticCase b, Element c)
+        private void WriteCaseAcceleration(Dictionary<StaticCase, StaticAcceleration> lastWritten, StaticCase staticCase, Element element)
         {
-            if (b.StaticAccelerations == null) return;
+            if (staticCase.StaticAccelerations == null) return;
 
-            var accelaration = b.GetStaticAcceleration(c);
+            var accelaration = staticCase.GetStaticAcceleration(element);
 
-            a.TryGetValue(b, out StaticAcceleration previousAcceleration);
+            lastWritten.TryGetValue(staticCase, out StaticAcceleration previousAcceleration);
 
             if (accelaration != previousAcceleration)
             {
@@ -135,19 +135,19 @@ namespace Obdanix.MetaPiping.Core
 
                 if (accelaration != null)
                 {
-                    freCard = GetCardAt(accelaration.Line, "8.1", "E", b.Number.ToString(), true);
+                    freCard = GetCardAt(accelaration.Line, "8.1", "E", staticCase.Number.ToString(), true);
 
                     WriteVector(freCard, 'G', accelaration.Acceleration, 1d, true);
                 }
                 else
                 {
-                    freCard = GetCardAt(-1, "8.1", "E", b.Number.ToString(), true);
+                    freCard = GetCardAt(-1, "8.1", "E", staticCase.Number.ToString(), true);
                 }
 
                 if (accelaration != null) accelaration.Line = m_OutCards.Count;
                 m_OutCards.Add(freCard);
 
-                a[b] = accelaration;
+                lastWritten[staticCase] = accelaration;
             }
         }
 
@@ -155,13 +155,13 @@ namespace Obdanix.MetaPiping.Core
         /// Same change detection, for distributed loads. The page depends on the type: 8.2 for
         /// FDIS, 8.8 for SNOW, 8.4 for WIND.
         /// </summary>
-        private void WriteCaseDistributedLoad(Dictionary<StaticCase, DistributedLoad> a, StaticCase b, Element c)
+        private void WriteCaseDistributedLoad(Dictionary<StaticCase, DistributedLoad> lastWritten, StaticCase staticCase, Element element)
         {
-            if (b.DistributedLoads == null) return;
+            if (staticCase.DistributedLoads == null) return;
 
-            var distributedLoad = b.GetDistributedLoad(c);
+            var distributedLoad = staticCase.GetDistributedLoad(element);
 
-            a.TryGetValue(b, out DistributedLoad previousDistributedLoad);
+            lastWritten.TryGetValue(staticCase, out DistributedLoad previousDistributedLoad);
 
             if (distributedLoad != previousDistributedLoad)
             {
@@ -173,20 +173,20 @@ namespace Obdanix.MetaPiping.Core
                 {
                     if (distributedLoad.Type == DistributedLoadType.FDIS)
                     {
-                        freCard = GetCardAt(distributedLoad.Line, "8.2", "E", b.Number.ToString(), true);
+                        freCard = GetCardAt(distributedLoad.Line, "8.2", "E", staticCase.Number.ToString(), true);
 
                         WriteVector(freCard, 'F', distributedLoad.Load, m_LinearForceFactor, true);
                     }
                     else if (distributedLoad.Type == DistributedLoadType.SNOW)
                     {
-                        freCard = GetCardAt(distributedLoad.Line, "8.8", "E", b.Number.ToString(), true);
+                        freCard = GetCardAt(distributedLoad.Line, "8.8", "E", staticCase.Number.ToString(), true);
 
                         // For snow, only the length of the Load array goes into field 5.
                         freCard.SetFieldValue("5", distributedLoad.Load.Length, m_LinearForceFactor, m_MaxLength, false, false);
                     }
                     else if (distributedLoad.Type == DistributedLoadType.WIND)
                     {
-                        freCard = GetCardAt(distributedLoad.Line, "8.4", "E", b.Number.ToString(), true);
+                        freCard = GetCardAt(distributedLoad.Line, "8.4", "E", staticCase.Number.ToString(), true);
 
                         // For wind, the length of Load is written to field 5 and also passed to
                         // WriteVector.
@@ -202,22 +202,22 @@ namespace Obdanix.MetaPiping.Core
                     // page that opened it.
                     if (previousDistributedLoad.Type == DistributedLoadType.FDIS)
                     {
-                        freCard = GetCardAt(-1, "8.2", "E", b.Number.ToString(), true);
+                        freCard = GetCardAt(-1, "8.2", "E", staticCase.Number.ToString(), true);
                     }
                     else if (previousDistributedLoad.Type == DistributedLoadType.SNOW)
                     {
-                        freCard = GetCardAt(-1, "8.8", "E", b.Number.ToString(), true);
+                        freCard = GetCardAt(-1, "8.8", "E", staticCase.Number.ToString(), true);
                     }
                     else if (previousDistributedLoad.Type == DistributedLoadType.WIND)
                     {
-                        freCard = GetCardAt(-1, "8.4", "E", b.Number.ToString(), true);
+                        freCard = GetCardAt(-1, "8.4", "E", staticCase.Number.ToString(), true);
                     }
                 }
 
                 if (distributedLoad != null) distributedLoad.Line = m_OutCards.Count;
                 m_OutCards.Add(freCard);
 
-                a[b] = distributedLoad;
+                lastWritten[staticCase] = distributedLoad;
             }
         }
 
@@ -226,13 +226,13 @@ namespace Obdanix.MetaPiping.Core
         /// the Stratifications dictionary, so an element without an entry counts as no
         /// stratification.
         /// </summary>
-        private void WriteCaseStratification(Dictionary<StaticCase, Stratification> a, StaticCase b, Element c)
+        private void WriteCaseStratification(Dictionary<StaticCase, Stratification> lastWritten, StaticCase staticCase, Element element)
         {
-            if (b.Stratifications == null) return;
+            if (staticCase.Stratifications == null) return;
 
-            b.Stratifications.TryGetValue(c, out Stratification stratification);
+            staticCase.Stratifications.TryGetValue(element, out Stratification stratification);
 
-            a.TryGetValue(b, out Stratification previousStratification);
+            lastWritten.TryGetValue(staticCase, out Stratification previousStratification);
 
             if (stratification != previousStratification)
             {
@@ -245,7 +245,7 @@ namespace Obdanix.MetaPiping.Core
                     // Reordering the enum changes which fields are written.
                     if (stratification.Type <= StratificationType.Gaussian)
                     {
-                        freCard = GetCardAt(stratification.Line, "9.1", "E", b.Number.ToString(), true);
+                        freCard = GetCardAt(stratification.Line, "9.1", "E", staticCase.Number.ToString(), true);
 
                         // The enum's integer value is written as field 6, so its numeric values
                         // are part of the file format.
@@ -273,11 +273,11 @@ namespace Obdanix.MetaPiping.Core
                     {
                         if (stratification.Type == StratificationType.Skewed)
                         {
-                            freCard = GetCardAt(stratification.Line, "9.2", "E", b.Number.ToString(), true);
+                            freCard = GetCardAt(stratification.Line, "9.2", "E", staticCase.Number.ToString(), true);
                         }
                         else
                         {
-                            freCard = GetCardAt(stratification.Line, "9.3", "E", b.Number.ToString(), true);
+                            freCard = GetCardAt(stratification.Line, "9.3", "E", staticCase.Number.ToString(), true);
                         }
 
                         freCard.SetFieldValue("10", stratification.Alpha, m_ThermalExpansionCoefficientFactor, m_MaxLength, false, false);
@@ -298,22 +298,22 @@ namespace Obdanix.MetaPiping.Core
                     // grouping as the opening card.
                     if (previousStratification.Type <= StratificationType.Gaussian)
                     {
-                        freCard = GetCardAt(-1, "9.1", "E", b.Number.ToString(), true);
+                        freCard = GetCardAt(-1, "9.1", "E", staticCase.Number.ToString(), true);
                     }
                     else if (previousStratification.Type == StratificationType.Skewed)
                     {
-                        freCard = GetCardAt(-1, "9.2", "E", b.Number.ToString(), true);
+                        freCard = GetCardAt(-1, "9.2", "E", staticCase.Number.ToString(), true);
                     }
                     else
                     {
-                        freCard = GetCardAt(-1, "9.3", "E", b.Number.ToString(), true);
+                        freCard = GetCardAt(-1, "9.3", "E", staticCase.Number.ToString(), true);
                     }
                 }
 
                 if (stratification != null) stratification.Line = m_OutCards.Count;
                 m_OutCards.Add(freCard);
 
-                a[b] = stratification;
+                lastWritten[staticCase] = stratification;
             }
         }
     }
