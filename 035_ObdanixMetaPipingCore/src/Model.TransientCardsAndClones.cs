@@ -14,17 +14,17 @@ namespace Obdanix.MetaPiping.Core
 
         #region "WriteCaseTransients"
         /// <summary>
-        /// Queues the transient cards of thermal case L for element C, updating only what changed since the previous load.
+        /// Queues the transient cards of thermalCase for element, updating only what changed since the previous load.
         /// </summary>
-        /// <param name="_ConductionLoads">The transients already written, per thermal case.</param>
-        /// <param name="L">The thermal case to be applied.</param>
-        /// <param name="C">The element whose transient is written.</param>
+        /// <param name="writtenTransients">The transients already written, per thermal case.</param>
+        /// <param name="thermalCase">The thermal case to be applied.</param>
+        /// <param name="element">The element whose transient is written.</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void WriteCaseTransients(Dictionary<ThermalCase, Transient> _ConductionLoads, ThermalCase L, Element C)
+        private void WriteCaseTransients(Dictionary<ThermalCase, Transient> writtenTransients, ThermalCase thermalCase, Element element)
         {
             if (!PrepareIssuer(960)) return;
-            Transient conductionLoad = L.GetTransient(C);
-            _ConductionLoads.TryGetValue(L, out var oldConductionLoad);
+            Transient conductionLoad = thermalCase.GetTransient(element);
+            writtenTransients.TryGetValue(thermalCase, out var oldConductionLoad);
             // When the transient for this case is the same as the one last written, nothing is
             // queued. A null following a null also stops here, so the final else branch always has
             // a non-null previous transient.
@@ -37,7 +37,7 @@ namespace Obdanix.MetaPiping.Core
                 // UserDef, uses the third.
                 string cardId = conductionLoad.Type == TransientType.Steady ? ExcludeIssuer(1996) : conductionLoad.Type == TransientType.Film ? ExcludeIssuer(2000) : ExcludeIssuer(2008);
 
-                card = GetCardAt(conductionLoad.Line, cardId, ExcludeIssuer(2300), L.Number.ToString(), true);
+                card = GetCardAt(conductionLoad.Line, cardId, ExcludeIssuer(2300), thermalCase.Number.ToString(), true);
 
                 // A null TR counts as zero rows.
                 int nRowsMatrix = conductionLoad.TR != null ? conductionLoad.TR.GetLength(0) : 0;
@@ -59,7 +59,7 @@ namespace Obdanix.MetaPiping.Core
                     // GetCardAt.
                     conductionLoad.Line = m_OutCards.Count;
                     m_OutCards.Add(card);
-                    _ConductionLoads[L] = conductionLoad;
+                    writtenTransients[thermalCase] = conductionLoad;
                     return;
                 }
                 else if (conductionLoad.Type == TransientType.UserDef)
@@ -73,7 +73,7 @@ namespace Obdanix.MetaPiping.Core
                     conductionLoad.Line = m_OutCards.Count;
 
                     m_OutCards.Add(card);
-                    _ConductionLoads[L] = conductionLoad;
+                    writtenTransients[thermalCase] = conductionLoad;
                     return;
                 }
 
@@ -116,7 +116,7 @@ namespace Obdanix.MetaPiping.Core
                             // A non-uniform history cannot reuse the compact fields, so the card
                             // restarts from the case number alone and is filled row by row below.
                             card.Fields.Clear();
-                            card.AddField(ExcludeIssuer(2300), L.Number.ToString(), -1, -1);
+                            card.AddField(ExcludeIssuer(2300), thermalCase.Number.ToString(), -1, -1);
                         }
                     }
 
@@ -384,7 +384,7 @@ namespace Obdanix.MetaPiping.Core
 
                     conductionLoad.Line = m_OutCards.Count;
                     m_OutCards.Add(card);
-                    _ConductionLoads[L] = conductionLoad;
+                    writtenTransients[thermalCase] = conductionLoad;
                 }
 
                 if (oldConductionLoad == null || !conductionLoad.IsEquivalentPipeAndAir(oldConductionLoad))
@@ -392,7 +392,7 @@ namespace Obdanix.MetaPiping.Core
                     // When the history card was queued it took the slot at cardLine. The material
                     // and air card therefore goes one line after it.
                     int cardLine1 = addCard ? cardLine + 1 : cardLine;
-                    card = GetCardAt(cardLine1, ExcludeIssuer(2004), ExcludeIssuer(2300), L.Number.ToString(), true);
+                    card = GetCardAt(cardLine1, ExcludeIssuer(2004), ExcludeIssuer(2300), thermalCase.Number.ToString(), true);
                     card.SetFieldValue(ExcludeIssuer(2712), Units.ConvertFromMKS(UNIT.ThermalConductivity, conductionLoad.PipeConductivity), 1d, m_MaxLength, false, false);
                     card.SetFieldValue(ExcludeIssuer(2448), Units.ConvertFromMKS(UNIT.ThermalDiffusivity, conductionLoad.PipeDiffusivity), 1d, m_MaxLength, false, false);
                     card.SetFieldValue(ExcludeIssuer(2716), Units.ConvertFromMKS(UNIT.ThermalExpansionCoefficient, conductionLoad.PipeRoomExpansionCoefficient), 1d, m_MaxLength, false, false);
@@ -403,7 +403,7 @@ namespace Obdanix.MetaPiping.Core
                     if (!addCard)
                     {
                         conductionLoad.Line = m_OutCards.Count;
-                        _ConductionLoads[L] = conductionLoad;
+                        writtenTransients[thermalCase] = conductionLoad;
                     }
                     m_OutCards.Add(card);
                 }
@@ -414,10 +414,10 @@ namespace Obdanix.MetaPiping.Core
                 // The transient was removed, so a card of the old transient's type is queued with
                 // line -1. The null entry makes a later null for this case return early.
                 cardId = (oldConductionLoad.Type == TransientType.Steady ? ExcludeIssuer(1996) : oldConductionLoad.Type == TransientType.Film ? ExcludeIssuer(2000) : ExcludeIssuer(2008));
-                card = GetCardAt(-1, cardId, ExcludeIssuer(2300), L.Number.ToString(), true);
+                card = GetCardAt(-1, cardId, ExcludeIssuer(2300), thermalCase.Number.ToString(), true);
 
                 m_OutCards.Add(card);
-                _ConductionLoads[L] = null;
+                writtenTransients[thermalCase] = null;
             }
         }
         #endregion
