@@ -10,9 +10,9 @@ namespace Obdanix.MetaPiping.Core
     {
         static Dictionary<object, string> _MessageAccount = new Dictionary<object, string>();
         static Dictionary<object, object> tagAccount = new Dictionary<object, object>();
-        static int m_ClientAccount = 0;
-        static int serviceAccount = 0;
-        static int publisherAccount = 0;
+        static int m_NodeIndexStart = 0;
+        static int m_NodeIndexIncrement = 0;
+        static int m_NodeIndex = 0;
         public static IObdanixApplication application;
         public static ProjectModel currentProjectModel;
         public static StudyLinks linkedModels = new StudyLinks();
@@ -29,8 +29,8 @@ namespace Obdanix.MetaPiping.Core
             // For example, start 5 with increment 10 is rejected, leaving the counters unchanged.
             if (start % increment != 0)
                 return false;
-            m_ClientAccount = start;
-            serviceAccount = increment;
+            m_NodeIndexStart = start;
+            m_NodeIndexIncrement = increment;
             CalculateNodeIndex(model);
             return true;
         }
@@ -45,16 +45,16 @@ namespace Obdanix.MetaPiping.Core
         {
             // This seed makes an empty or non-numeric model still yield start as the first created
             // name.
-            publisherAccount = m_ClientAccount - serviceAccount;
+            m_NodeIndex = m_NodeIndexStart - m_NodeIndexIncrement;
             int result;
             foreach (Node node in model.Nodes)
             {
-                if (int.TryParse(node.Name, out result) && result > publisherAccount)
-                    publisherAccount = result;
+                if (int.TryParse(node.Name, out result) && result > m_NodeIndex)
+                    m_NodeIndex = result;
             }
             // Rounding down keeps generated names on the increment grid. Any name above the
             // counter is still passed, because the next name is the counter plus a full increment.
-            publisherAccount -= publisherAccount % serviceAccount;
+            m_NodeIndex -= m_NodeIndex % m_NodeIndexIncrement;
         }
 
         /// <summary>
@@ -63,9 +63,9 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         public static void NodeNameAdded(Model model, string name)
         {
-            if (int.TryParse(name, out int result) && result > publisherAccount)
+            if (int.TryParse(name, out int result) && result > m_NodeIndex)
             {
-                publisherAccount = result - (result % serviceAccount);
+                m_NodeIndex = result - (result % m_NodeIndexIncrement);
             }
         }
 
@@ -75,7 +75,7 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         public static void NodeNameRemoved(Model model, string name)
         {
-            if (int.TryParse(name, out int result) && result >= publisherAccount)
+            if (int.TryParse(name, out int result) && result >= m_NodeIndex)
             {
                 CalculateNodeIndex(model);
             }
@@ -87,14 +87,14 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         public static void NodeNameChanged(Model model, string oldName, string newName)
         {
-            if (int.TryParse(newName, out int result) && result > publisherAccount)
+            if (int.TryParse(newName, out int result) && result > m_NodeIndex)
             {
-                publisherAccount = result - (result % serviceAccount);
+                m_NodeIndex = result - (result % m_NodeIndexIncrement);
                 return;
             }
             // Otherwise renaming away from a name at or above the counter may lower the maximum,
             // so a rescan is done.
-            if (int.TryParse(oldName, out result) && result >= publisherAccount)
+            if (int.TryParse(oldName, out result) && result >= m_NodeIndex)
             {
                 CalculateNodeIndex(model);
             }
@@ -106,8 +106,8 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         public static string CreateNodeName()
         {
-            publisherAccount += serviceAccount;
-            return publisherAccount.ToString();
+            m_NodeIndex += m_NodeIndexIncrement;
+            return m_NodeIndex.ToString();
         }
 
         public static bool NodeNameExists(Model model, string aNodeName)
