@@ -274,7 +274,7 @@ namespace Obdanix.MetaPiping.Core
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void ClearElementUniqueNames()
         {
-            _MessageAccount.Clear();
+            m_ElementUniqueNames.Clear();
         }
 
         /// <summary>
@@ -290,16 +290,16 @@ namespace Obdanix.MetaPiping.Core
         {
             // Each object gets one GUID on its first request. The same string is returned on every
             // later call until ClearElementUniqueNames is called.
-            if (!_MessageAccount.ContainsKey(aObject))
-                _MessageAccount.Add(aObject, Guid.NewGuid().ToString());
+            if (!m_ElementUniqueNames.ContainsKey(aObject))
+                m_ElementUniqueNames.Add(aObject, Guid.NewGuid().ToString());
 
-            return _MessageAccount[aObject];
+            return m_ElementUniqueNames[aObject];
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void ClearEntityMap()
         {
-            tagAccount.Clear();
+            m_EntityMap.Clear();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -307,8 +307,8 @@ namespace Obdanix.MetaPiping.Core
         {
             // The first value stored for a key is kept, and later adds for the same key are
             // ignored.
-            if (!tagAccount.ContainsKey(aKeyObject))
-                tagAccount.Add(aKeyObject, aValueObject);
+            if (!m_EntityMap.ContainsKey(aKeyObject))
+                m_EntityMap.Add(aKeyObject, aValueObject);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -322,9 +322,9 @@ namespace Obdanix.MetaPiping.Core
                 case Element _:
                 case NodeLink _:
                     {
-                        if (tagAccount.ContainsKey(aKeyObject))
+                        if (m_EntityMap.ContainsKey(aKeyObject))
                         {
-                            return tagAccount[aKeyObject];
+                            return m_EntityMap[aKeyObject];
                         }
                         break;
                     }

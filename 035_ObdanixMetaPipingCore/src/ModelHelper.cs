@@ -8,8 +8,8 @@ namespace Obdanix.MetaPiping.Core
 {
     public static partial class ModelHelper
     {
-        static Dictionary<object, string> _MessageAccount = new Dictionary<object, string>();
-        static Dictionary<object, object> tagAccount = new Dictionary<object, object>();
+        static Dictionary<object, string> m_ElementUniqueNames = new Dictionary<object, string>();
+        static Dictionary<object, object> m_EntityMap = new Dictionary<object, object>();
         static int m_NodeIndexStart = 0;
         static int m_NodeIndexIncrement = 0;
         static int m_NodeIndex = 0;
