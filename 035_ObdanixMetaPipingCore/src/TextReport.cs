@@ -12,15 +12,15 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class TextReport : IDisposable
     {
-        private StreamWriter m_MessageInfo;
-        private Units candidateInfo;
-        private CalculationCode clientInfo;
-        private List<string> _ServiceInfo;
-        private string reponseInfo;
-        private int _SetterInfo;
-        private int _PublisherInfo;
-        private int _ItemInfo;
-        private string m_RefInfo;
+        private StreamWriter m_Writer;
+        private Units m_Units;
+        private CalculationCode m_Code;
+        private List<string> m_Titles;
+        private string m_CurrentLine;
+        private int m_LinesPerPage;
+        private int m_LineCount;
+        private int m_Page;
+        private string m_Reference;
 
         // Report titles that the code checks use and no file holds: like the report's other
         // hidden texts, they stand empty here.
@@ -44,21 +44,21 @@ namespace Obdanix.MetaPiping.Core
         /// with CopyTo.
         /// </summary>
         public TextReport(Stream stream, TextReport other)
-            : this(stream, other.candidateInfo, other.clientInfo, other._SetterInfo, other._ItemInfo, other.m_RefInfo)
+            : this(stream, other.m_Units, other.m_Code, other.m_LinesPerPage, other.m_Page, other.m_Reference)
         {
-            _ServiceInfo.AddRange(other._ServiceInfo);
+            m_Titles.AddRange(other.m_Titles);
         }
 
         private TextReport(Stream stream, Units units, CalculationCode code, int linesPerPage, int page, string reference)
         {
-            m_MessageInfo = new StreamWriter(stream);
-            candidateInfo = units;
-            clientInfo = code;
-            _SetterInfo = linesPerPage;
-            _ItemInfo = page;
-            m_RefInfo = reference;
-            _ServiceInfo = new List<string>();
-            reponseInfo = "";
+            m_Writer = new StreamWriter(stream);
+            m_Units = units;
+            m_Code = code;
+            m_LinesPerPage = linesPerPage;
+            m_Page = page;
+            m_Reference = reference;
+            m_Titles = new List<string>();
+            m_CurrentLine = "";
         }
 
         /// <summary>
@@ -67,11 +67,11 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         public void CopyTo(TextReport output)
         {
-            m_MessageInfo.Flush();
-            output.m_MessageInfo.Flush();
-            m_MessageInfo.BaseStream.Position = 0;
-            m_MessageInfo.BaseStream.CopyTo(output.m_MessageInfo.BaseStream);
-            output._ItemInfo = _ItemInfo;
+            m_Writer.Flush();
+            output.m_Writer.Flush();
+            m_Writer.BaseStream.Position = 0;
+            m_Writer.BaseStream.CopyTo(output.m_Writer.BaseStream);
+            output.m_Page = m_Page;
         }
 
         /// <summary>
@@ -80,17 +80,17 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         public void RemoveTiles(int startIndex = 0)
         {
-            _ServiceInfo.RemoveRange(startIndex, _ServiceInfo.Count - startIndex);
+            m_Titles.RemoveRange(startIndex, m_Titles.Count - startIndex);
         }
 
         public void AddTitle(string title)
         {
-            _ServiceInfo.Add(title);
+            m_Titles.Add(title);
         }
 
         public void AddTitle()
         {
-            _ServiceInfo.Add("");
+            m_Titles.Add("");
         }
 
         /// <summary>
@@ -98,23 +98,23 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         public void AddCell(double value, UNIT unit, string format)
         {
-            value = candidateInfo.ConvertFromMKS(unit, value);
-            this.reponseInfo += string.Format(format, value);
+            value = m_Units.ConvertFromMKS(unit, value);
+            this.m_CurrentLine += string.Format(format, value);
         }
 
         public void AddCell(object value, string format)
         {
-            this.reponseInfo += string.Format(format, value);
+            this.m_CurrentLine += string.Format(format, value);
         }
 
         public void AddCell(int width)
         {
-            this.reponseInfo += new string(' ', width);
+            this.m_CurrentLine += new string(' ', width);
         }
 
         public void AddCell(string s)
         {
-            this.reponseInfo += s;
+            this.m_CurrentLine += s;
         }
 
         public void WriteTitles()
@@ -126,29 +126,29 @@ namespace Obdanix.MetaPiping.Core
                 return;
             }
             // Separator goes only between pages, never before the first.
-            if (_ItemInfo > 0)
+            if (m_Page > 0)
             {
-                m_MessageInfo.WriteLine(Wrappers.AnnotationInterpreter.ExcludeIssuer(6716));
+                m_Writer.WriteLine(Wrappers.AnnotationInterpreter.ExcludeIssuer(6716));
             }
-            _ItemInfo++;
-            m_MessageInfo.WriteLine(Wrappers.AnnotationInterpreter.ExcludeIssuer(6720));
-            m_MessageInfo.WriteLine(string.Format(Wrappers.AnnotationInterpreter.ExcludeIssuer(6724), m_RefInfo, _ItemInfo));
-            m_MessageInfo.WriteLine(Wrappers.AnnotationInterpreter.ExcludeIssuer(6720));
-            titlesBlock = Wrappers.AnnotationInterpreter.ExcludeIssuer(6728) + clientInfo.Name + Wrappers.AnnotationInterpreter.ExcludeIssuer(4884) + clientInfo.ReleaseDate;
-            structureCode = clientInfo as StructureCode;
+            m_Page++;
+            m_Writer.WriteLine(Wrappers.AnnotationInterpreter.ExcludeIssuer(6720));
+            m_Writer.WriteLine(string.Format(Wrappers.AnnotationInterpreter.ExcludeIssuer(6724), m_Reference, m_Page));
+            m_Writer.WriteLine(Wrappers.AnnotationInterpreter.ExcludeIssuer(6720));
+            titlesBlock = Wrappers.AnnotationInterpreter.ExcludeIssuer(6728) + m_Code.Name + Wrappers.AnnotationInterpreter.ExcludeIssuer(4884) + m_Code.ReleaseDate;
+            structureCode = m_Code as StructureCode;
             if (structureCode != null && structureCode.AnchorCode != null)
             {
                 titlesBlock = titlesBlock + Wrappers.AnnotationInterpreter.ExcludeIssuer(6732) + structureCode.AnchorCode.Name + Wrappers.AnnotationInterpreter.ExcludeIssuer(4884) + structureCode.AnchorCode.ReleaseDate;
             }
-            m_MessageInfo.WriteLine(titlesBlock);
-            m_MessageInfo.WriteLine();
-            foreach (string titleRow in _ServiceInfo)
+            m_Writer.WriteLine(titlesBlock);
+            m_Writer.WriteLine();
+            foreach (string titleRow in m_Titles)
             {
-                m_MessageInfo.WriteLine(titleRow);
+                m_Writer.WriteLine(titleRow);
             }
             // The counter now holds the lines the header used: the four fixed lines and the blank,
             // plus one per title row.
-            _PublisherInfo = 5 + _ServiceInfo.Count;
+            m_LineCount = 5 + m_Titles.Count;
         }
 
         /// <summary>
@@ -157,7 +157,7 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         public void CheckLeftLines(int minLeftLines)
         {
-            if (_PublisherInfo < _SetterInfo - minLeftLines)
+            if (m_LineCount < m_LinesPerPage - minLeftLines)
             {
             }
             else
@@ -170,34 +170,34 @@ namespace Obdanix.MetaPiping.Core
         {
             // A full page gets a fresh header before the line, which is then counted against the
             // new page.
-            if (_PublisherInfo == _SetterInfo)
+            if (m_LineCount == m_LinesPerPage)
             {
                 WriteTitles();
             }
-            _PublisherInfo++;
-            m_MessageInfo.WriteLine(reponseInfo);
+            m_LineCount++;
+            m_Writer.WriteLine(m_CurrentLine);
             // The pending row is cleared so the next cells start a new row.
-            reponseInfo = "";
+            m_CurrentLine = "";
         }
 
         public void WriteLine(string l)
         {
-            if (_PublisherInfo == _SetterInfo)
+            if (m_LineCount == m_LinesPerPage)
             {
                 WriteTitles();
             }
-            _PublisherInfo++;
-            m_MessageInfo.WriteLine(l);
+            m_LineCount++;
+            m_Writer.WriteLine(l);
         }
 
         public void WriteLine(char c, int width)
         {
-            if (_PublisherInfo == _SetterInfo)
+            if (m_LineCount == m_LinesPerPage)
             {
                 WriteTitles();
             }
-            _PublisherInfo++;
-            m_MessageInfo.WriteLine(new string(c, width));
+            m_LineCount++;
+            m_Writer.WriteLine(new string(c, width));
         }
 
         /// <summary>
@@ -205,28 +205,28 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         public void WriteLine()
         {
-            if (_PublisherInfo == _SetterInfo)
+            if (m_LineCount == m_LinesPerPage)
             {
                 WriteTitles();
                 return;
             }
-            _PublisherInfo++;
-            m_MessageInfo.WriteLine();
+            m_LineCount++;
+            m_Writer.WriteLine();
         }
 
         public void WritePropertyLine(string propertyName, int propertyWidth, double value, UNIT unit, string format)
         {
             if (Wrappers.AnnotationInterpreter.PrepareIssuer(1616))
             {
-                if (_PublisherInfo == _SetterInfo)
+                if (m_LineCount == m_LinesPerPage)
                 {
                     WriteTitles();
                 }
-                _PublisherInfo++;
-                value = candidateInfo.ConvertFromMKS(unit, value);
+                m_LineCount++;
+                value = m_Units.ConvertFromMKS(unit, value);
                 // Example: name "Length" padded to 10, format "{0:F2}" and a converted value of
                 // 1.5 give the name, 1.50 and the unit label.
-                m_MessageInfo.WriteLine(propertyName.PadRight(propertyWidth) + Wrappers.AnnotationInterpreter.ExcludeIssuer(6736) + string.Format(format, value) + Wrappers.AnnotationInterpreter.ExcludeIssuer(4884) + candidateInfo.GetUnitLabel(unit));
+                m_Writer.WriteLine(propertyName.PadRight(propertyWidth) + Wrappers.AnnotationInterpreter.ExcludeIssuer(6736) + string.Format(format, value) + Wrappers.AnnotationInterpreter.ExcludeIssuer(4884) + m_Units.GetUnitLabel(unit));
             }
         }
 
@@ -235,13 +235,13 @@ namespace Obdanix.MetaPiping.Core
             // This check is negated, unlike the one in WritePropertyLine.
             if (!Wrappers.AnnotationInterpreter.PrepareIssuer(1620))
             {
-                if (_PublisherInfo == _SetterInfo)
+                if (m_LineCount == m_LinesPerPage)
                 {
                     WriteTitles();
                 }
-                _PublisherInfo++;
-                value = candidateInfo.ConvertTemperatureFromMKS(value);
-                m_MessageInfo.WriteLine(propertyName.PadRight(propertyWidth) + Wrappers.AnnotationInterpreter.ExcludeIssuer(6736) + string.Format(format, value) + Wrappers.AnnotationInterpreter.ExcludeIssuer(4884) + candidateInfo.GetUnitLabel(UNIT.Temperature));
+                m_LineCount++;
+                value = m_Units.ConvertTemperatureFromMKS(value);
+                m_Writer.WriteLine(propertyName.PadRight(propertyWidth) + Wrappers.AnnotationInterpreter.ExcludeIssuer(6736) + string.Format(format, value) + Wrappers.AnnotationInterpreter.ExcludeIssuer(4884) + m_Units.GetUnitLabel(UNIT.Temperature));
             }
         }
 
@@ -250,7 +250,7 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         public void Dispose()
         {
-            m_MessageInfo.Close();
+            m_Writer.Close();
         }
     }
 }
