@@ -10,9 +10,9 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class CutoffFrequency
     {
-        private double[,] proccesorInfo;
-        private int m_TaskInfo;
-        private int m_CollectionInfo;
+        private double[,] m_TimeHistories;
+        private int m_NbFunctions;
+        private int m_NbTimeSteps;
 
         public double[] Freqs;
         public double[] DynAmpls;
@@ -23,9 +23,9 @@ namespace Obdanix.MetaPiping.Core
         // chart's axis is logarithmic); the event's time histories hold time in column 0.
         public CutoffFrequency(THFEvent aEvent)
         {
-            proccesorInfo = aEvent.TimeHistories;
-            m_TaskInfo = aEvent.NbFunctions;
-            m_CollectionInfo = aEvent.NbTimeSteps;
+            m_TimeHistories = aEvent.TimeHistories;
+            m_NbFunctions = aEvent.NbFunctions;
+            m_NbTimeSteps = aEvent.NbTimeSteps;
             Freqs = new double[200];
             DynAmpls = new double[200];
             Correls = new double[200];
@@ -83,10 +83,10 @@ namespace Obdanix.MetaPiping.Core
             double dynAmpl, correl, normArea;
             for (int i = 0; i < 200; i++)
             {
-                // Signal columns run 1 to m_TaskInfo because column 0 holds time.
-                for (int j = 1; j <= m_TaskInfo; j++)
+                // Signal columns run 1 to m_NbFunctions because column 0 holds time.
+                for (int j = 1; j <= m_NbFunctions; j++)
                 {
-                    ConcatParameter(proccesorInfo, j, m_CollectionInfo, damping, Freqs[i], out dynAmpl, out correl, out normArea);
+                    ConcatParameter(m_TimeHistories, j, m_NbTimeSteps, damping, Freqs[i], out dynAmpl, out correl, out normArea);
                     if (dynAmpl > DynAmpls[i])
                         DynAmpls[i] = dynAmpl;
                     if (correl > Correls[i])

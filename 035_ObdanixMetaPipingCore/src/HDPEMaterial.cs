@@ -8,15 +8,15 @@ namespace Obdanix.MetaPiping.Core
     public class HDPEMaterial : Material
     {
         const string MainCategory = "Main";
-        HDPESpec repositoryMap;
+        HDPESpec m_Spec;
         [Category(MainCategory)]
         [DisplayName("Specification")]
-        public HDPESpec Spec { get => repositoryMap; set => repositoryMap = value; }
+        public HDPESpec Spec { get => m_Spec; set => m_Spec = value; }
 
-        double m_RequestMap;
+        double m_EX;
         [Category(MainCategory)]
         [DisplayName("EX Correction Factor")]
-        public double EX { get => m_RequestMap; set => m_RequestMap = value; }
+        public double EX { get => m_EX; set => m_EX = value; }
 
         /// <summary>
         /// These two lists run in the same order, and each description belongs to the spec at the

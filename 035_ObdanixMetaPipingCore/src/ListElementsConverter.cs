@@ -14,7 +14,7 @@ namespace Obdanix.MetaPiping.Core
     public class ListElementsConverter : JsonConverter
     {
 
-        private int _ProccesorAccount = 1;
+        private int m_Version = 1;
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
@@ -34,7 +34,7 @@ namespace Obdanix.MetaPiping.Core
                 obj.Add(ExcludeIssuer(7052), prop.Name);
                 // This marker is written with every entry, and ReadJson compares it with 1 before
                 // it rebuilds anything.
-                obj.Add(ExcludeIssuer(7056), _ProccesorAccount);
+                obj.Add(ExcludeIssuer(7056), m_Version);
                 // The element is serialized with the caller's serializer, so its settings and
                 // registered converters also apply to the inner data.
                 obj.Add(ExcludeIssuer(7060), JToken.FromObject(el, serializer));

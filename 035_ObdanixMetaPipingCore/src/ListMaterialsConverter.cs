@@ -13,7 +13,7 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class ListMaterialsConverter : JsonConverter
     {
-        private int refAccount = 1;
+        private int m_Version = 1;
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
@@ -31,7 +31,7 @@ namespace Obdanix.MetaPiping.Core
                 JObject obj = new JObject();
                
                 obj.Add(ExcludeIssuer(7052), prop.Name);
-                obj.Add(ExcludeIssuer(7056), refAccount);
+                obj.Add(ExcludeIssuer(7056), m_Version);
                 // Serializing through the passed serializer keeps its settings and other
                 // converters for the inner data.
                 obj.Add(ExcludeIssuer(7060), JToken.FromObject(mat, serializer));

@@ -13,9 +13,9 @@ namespace Obdanix.MetaPiping.Core
     {
         protected IObdanixApplication Application;
         protected CommandController commandController;
-        private string broadcasterInfo;
-        private string readerInfo;
-        private string m_WatcherInfo;
+        private string m_StudyDirectory;
+        private string m_ScriptDirectory;
+        private string m_SolverName;
         protected string tempDirectory;
         protected Solution solution;
 
@@ -23,11 +23,11 @@ namespace Obdanix.MetaPiping.Core
         {
             get
             {
-                return broadcasterInfo;
+                return m_StudyDirectory;
             }
             set
             {
-                broadcasterInfo = value;
+                m_StudyDirectory = value;
             }
         }
 
@@ -35,11 +35,11 @@ namespace Obdanix.MetaPiping.Core
         {
             get
             {
-                return readerInfo;
+                return m_ScriptDirectory;
             }
             set
             {
-                readerInfo = value;
+                m_ScriptDirectory = value;
             }
         }
 
@@ -47,11 +47,11 @@ namespace Obdanix.MetaPiping.Core
         {
             get
             {
-                return m_WatcherInfo;
+                return m_SolverName;
             }
             set
             {
-                m_WatcherInfo = value;
+                m_SolverName = value;
             }
         }
 

@@ -11,7 +11,7 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class StudyData
     {
-        private IObdanixApplication m_TagInfo;
+        private IObdanixApplication m_Application;
         public StudyModel study;
         public Model model;
 
@@ -21,7 +21,7 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         public StudyData(IObdanixApplication aApplication, StudyModel aStudy)
         {
-            m_TagInfo = aApplication;
+            m_Application = aApplication;
             study = aStudy;
             model = new StudyController { StudyDirectory = aStudy.StudyDirectory }.getFirstModelInStudyDirectory();
         }
@@ -31,7 +31,7 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         public IMechanicalSolution GetSolution()
         {
-            Solution solution = new Solution(m_TagInfo, null);
+            Solution solution = new Solution(m_Application, null);
             if (!solution.Load(study.SolverName, study.StudyDirectory, model))
                 return null;
             return solution.GetMechanicalSolution();
