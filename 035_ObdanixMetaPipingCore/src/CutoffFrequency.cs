@@ -86,7 +86,7 @@ namespace Obdanix.MetaPiping.Core
                 // Signal columns run 1 to m_NbFunctions because column 0 holds time.
                 for (int j = 1; j <= m_NbFunctions; j++)
                 {
-                    ConcatParameter(m_TimeHistories, j, m_NbTimeSteps, damping, Freqs[i], out dynAmpl, out correl, out normArea);
+                    ComputeSignalResponse(m_TimeHistories, j, m_NbTimeSteps, damping, Freqs[i], out dynAmpl, out correl, out normArea);
                     if (dynAmpl > DynAmpls[i])
                         DynAmpls[i] = dynAmpl;
                     if (correl > Correls[i])
@@ -98,7 +98,7 @@ namespace Obdanix.MetaPiping.Core
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void ConcatParameter(double[,] records, //time in column 0, signal values in the other columns
+        private void ComputeSignalResponse(double[,] records, //time in column 0, signal values in the other columns
                                 int column, //signal column
                                 int count,  //number of samples
                                 double damping, //damping

@@ -165,7 +165,7 @@ namespace Obdanix.MetaPiping.Core
                 {
                     string nodeName = model1.Nodes[inode].Name;
                     for (int idof = 0; idof < 6; idof++)
-                        SortParameter(idof, disps[inode * 6 + idof], dispsA[inode2 * 6 + idof], nodeName, tolRel, tolAbsD, ref dispsOk,
+                        CompareParameter(idof, disps[inode * 6 + idof], dispsA[inode2 * 6 + idof], nodeName, tolRel, tolAbsD, ref dispsOk,
                             ref epsRelMaxD, ref epsAbsMaxD, ref nodeMaxD, ref maxD1, ref maxD2, ref iMaxD);
                 }
                 inode++;
@@ -193,7 +193,7 @@ namespace Obdanix.MetaPiping.Core
                     // support-reaction balance per component.
                     reacTot1[idof] += reac;
                     reacTot2[idof] += reacA;
-                    SortParameter(idof, reac, reacA, nodeName, tolRel, tolAbsR, ref reacsOk,
+                    CompareParameter(idof, reac, reacA, nodeName, tolRel, tolAbsR, ref reacsOk,
                         ref epsRelMaxR, ref epsAbsMaxR, ref nodeMaxR, ref maxR1, ref maxR2, ref iMaxR);
                 }
             }
@@ -247,17 +247,17 @@ namespace Obdanix.MetaPiping.Core
                             // and 6 to 11 to end 2, with three forces followed by three moments.
                             double mod = Math.Sqrt(Math.Pow(forces[ielem * 12 + 6 * iend], 2) + Math.Pow(forces[ielem * 12 + 6 * iend + 1], 2) + Math.Pow(forces[ielem * 12 + 6 * iend + 2], 2));
                             double modA = Math.Sqrt(Math.Pow(forcesA[ielemA * 12 + 6 * iend], 2) + Math.Pow(forcesA[ielemA * 12 + 6 * iend + 1], 2) + Math.Pow(forcesA[ielemA * 12 + 6 * iend + 2], 2));
-                            SortParameter(6, mod, modA, endName, tolRel, tolAbsF, ref forcesOk,
+                            CompareParameter(6, mod, modA, endName, tolRel, tolAbsF, ref forcesOk,
                                 ref epsRelMaxF, ref epsAbsMaxF, ref elemMaxF, ref maxF1, ref maxF2, ref iMaxF);
                             mod = Math.Sqrt(Math.Pow(forces[ielem * 12 + 6 * iend + 3], 2) + Math.Pow(forces[ielem * 12 + 6 * iend + 4], 2) + Math.Pow(forces[ielem * 12 + 6 * iend + 5], 2));
                             modA = Math.Sqrt(Math.Pow(forcesA[ielemA * 12 + 6 * iend + 3], 2) + Math.Pow(forcesA[ielemA * 12 + 6 * iend + 4], 2) + Math.Pow(forcesA[ielemA * 12 + 6 * iend + 5], 2));
-                            SortParameter(7, mod, modA, endName, tolRel, tolAbsF, ref forcesOk,
+                            CompareParameter(7, mod, modA, endName, tolRel, tolAbsF, ref forcesOk,
                                 ref epsRelMaxF, ref epsAbsMaxF, ref elemMaxF, ref maxF1, ref maxF2, ref iMaxF);
                         }
                         else
                         {
                             for (int idof = 0; idof < 6; idof++)
-                                SortParameter(idof, forces[ielem * 12 + 6 * iend + idof], forcesA[ielemA * 12 + 6 * iend + idof], endName, tolRel, tolAbsF, ref forcesOk,
+                                CompareParameter(idof, forces[ielem * 12 + 6 * iend + idof], forcesA[ielemA * 12 + 6 * iend + idof], endName, tolRel, tolAbsF, ref forcesOk,
                                     ref epsRelMaxF, ref epsAbsMaxF, ref elemMaxF, ref maxF1, ref maxF2, ref iMaxF);
                         }
                         if (stressCount == 0)
@@ -269,7 +269,7 @@ namespace Obdanix.MetaPiping.Core
                             continue;
                         if (discStressNodes.Contains(nodeA))
                             continue;
-                        SortParameter(iend, stresses[ielem * 2 + iend], stressesA[ielemA * 2 + iend], endName, tolRel, tolAbsS, ref stressesOk,
+                        CompareParameter(iend, stresses[ielem * 2 + iend], stressesA[ielemA * 2 + iend], endName, tolRel, tolAbsS, ref stressesOk,
                             ref epsRelMaxS, ref epsAbsMaxS, ref elemMaxS, ref maxS1, ref maxS2, ref iMaxS);
                     }
                 }
@@ -349,7 +349,7 @@ namespace Obdanix.MetaPiping.Core
                         {
                             double stre = stresses[irestr * count + istre];
                             double streA = stressesA[irestr * count + istre];
-                            SortParameter(istre, stre, streA, nodeName, tolRel, tolAbsS, ref anchorsOk,
+                            CompareParameter(istre, stre, streA, nodeName, tolRel, tolAbsS, ref anchorsOk,
                                 ref epsRelMaxSa, ref epsAbsMaxSa, ref nodeMaxSa, ref maxSa1, ref maxSa2, ref iMaxSa);
                         }
                     }
@@ -385,7 +385,7 @@ namespace Obdanix.MetaPiping.Core
                             for (int istre = 0; istre < count; istre++)
                             {
                                 int index = (ijoint * 2 + iend) * count + istre;
-                                SortParameter(istre, stresses[index], stressesA[index], endName, tolRel, tolAbsS, ref jointsOk,
+                                CompareParameter(istre, stresses[index], stressesA[index], endName, tolRel, tolAbsS, ref jointsOk,
                                     ref epsRelMaxSj, ref epsAbsMaxSj, ref elemMaxSj, ref maxSj1, ref maxSj2, ref iMaxSj);
                             }
                         }
@@ -475,7 +475,7 @@ namespace Obdanix.MetaPiping.Core
                             continue;
                         if (discStressNodes.Contains(nodeA))
                             continue;
-                        SortParameter(iend, stresses[ielem * 2 + iend], stressesA[ielemA * 2 + iend], endName, tolRel, tolAbsS, ref stressesOk,
+                        CompareParameter(iend, stresses[ielem * 2 + iend], stressesA[ielemA * 2 + iend], endName, tolRel, tolAbsS, ref stressesOk,
                             ref epsRelMaxS, ref epsAbsMaxS, ref elemMaxS, ref maxS1, ref maxS2, ref iMaxS);
                     }
                 }
@@ -534,7 +534,7 @@ namespace Obdanix.MetaPiping.Core
             //epsRelMax и epsAbsMax - относительное и абсолютное значения максимальных отличий для данного параметра 
                 //(для перемещений, сил и т.п) для всех компонентов 
             //maxName, max1, max2, iMax - имя, значения и идентификатор компонента с максимальными отличиями;
-        private static void SortParameter(int index, double value1, double value2, string name, double tolRel, double tolAbs, 
+        private static void CompareParameter(int index, double value1, double value2, string name, double tolRel, double tolAbs, 
             ref bool ok, ref double epsRelMax, ref double epsAbsMax, ref string maxName,
             ref double max1, ref double max2, ref int iMax)
         {
