@@ -509,15 +509,15 @@ namespace Obdanix.MetaPiping.Core
         }
 
         /// <summary>
-        /// Matches a static case by number; RFModal must be assigned before RestartConfig is used.
+        /// Matches a static case by number; RFModal must be assigned before HasNumber is used.
         /// </summary>
-        sealed class GlobalInterpreterFilter
+        sealed class StaticCaseNumberMatcher
         {
             public int RFModal;
 
             #region Configuration
 
-            internal bool RestartConfig(StaticCase l)
+            internal bool HasNumber(StaticCase l)
             {
                 return l.Number == RFModal;
             }
@@ -534,7 +534,7 @@ namespace Obdanix.MetaPiping.Core
         /// reading 0 when the field is absent. psc must be set beforehand, otherwise they throw
         /// NullReferenceException.
         /// </summary>
-        sealed class ConnectionInterpreter
+        sealed class ThermalCaseCardMatcher
         {
             public FreCard psc;
 
@@ -571,7 +571,7 @@ namespace Obdanix.MetaPiping.Core
         /// Holds the values to match against; the fields must be set before the predicates are
         /// used.
         /// </summary>
-        sealed class StubMapMessage
+        sealed class NumberCodeNameMatcher
         {
             public int number;
             public char pc;
@@ -579,39 +579,39 @@ namespace Obdanix.MetaPiping.Core
 
             #region Configuration
 
-            internal bool LoginFacade(CombiCase cc)
+            internal bool IsCombiCaseNumber(CombiCase cc)
             {
                 return (cc.Number == number);
             }
 
-            internal bool CheckFacade(StaticCase cc)
+            internal bool IsStaticCaseNumber(StaticCase cc)
             {
                 return (cc.Number == number);
             }
 
-            internal bool PrepareFacade(LoadCase cc)
+            internal bool IsLoadCaseNumber(LoadCase cc)
             {
                 return (cc.Number == number);
             }
 
-            internal bool FindFacade(ThermalCase cc)
+            internal bool IsThermalCaseNumber(ThermalCase cc)
             {
                 // Thermal cases are matched on the absolute value of number, so a negative number
                 // still finds case |number|. Every other predicate here compares number as stored.
                 return (cc.Number == System.Math.Abs(number));
             }
 
-            internal bool SetFacade(PipingCode pcc)
+            internal bool IsPipingCode(PipingCode pcc)
             {
                 return (pcc.Code == pc);
             }
 
-            internal bool ExcludeFacade(Material m)
+            internal bool IsMaterialName(Material m)
             {
                 return m.Name == cd;
             }
 
-            internal bool PostFacade(Section c)
+            internal bool IsPipeSectionName(Section c)
             {
                 // A non-pipe section never matches, even when its name equals cd.
                 return (c is PipeSection && c.Name == cd);
@@ -627,13 +627,13 @@ namespace Obdanix.MetaPiping.Core
         /// <summary>
         /// Predicate for a field whose name is built by formatting key 3460 with the index j.
         /// </summary>
-        sealed class InterpreterIssuerStub
+        sealed class IndexedFieldMatcher
         {
             public int j;
 
             #region Configuration
 
-            internal bool PrintFacade(FreField s)
+            internal bool IsIndexedField(FreField s)
             {
                 return s.Name == string.Format(AnnotationInterpreter.ExcludeIssuer(3460), j);
             }
