@@ -17,22 +17,22 @@ namespace Obdanix.MetaPiping.Pages
         /// Fills one combo box according to the key s. Every control starts with the page's
         /// editable state, though the unit-system box is then always disabled.
         /// </summary>
-        private void StopCode(ExtendedTreeviewItem i, System.Windows.Controls.ComboBox m, string s
+        private void InitComboBox(ExtendedTreeviewItem i, System.Windows.Controls.ComboBox m, string s
             , int w)
         {
-            m.IsEnabled = m_TokenizerInstance;
+            m.IsEnabled = m_IsEditable;
             m.Items.Clear();
 
             if (s == MethodDispatcher.AddEvent(64))
             {
                 string n = "";
-                foreach (var a in m_BroadcasterInstance)
+                foreach (var a in m_FastenerTypes)
                 {
                     m.Items.Add(a.Key);
 
                     // If no entry's value matches the fastener's type, n stays empty and the box
                     // shows no selection; with several matches the last key wins.
-                    if (m_ExpressionInstance.fastener.Type == a.Value)
+                    if (m_FastenerModel.fastener.Type == a.Value)
                     {
                         n = a.Key;
                     }
@@ -42,12 +42,12 @@ namespace Obdanix.MetaPiping.Pages
             }
             else if (s == MethodDispatcher.AddEvent(68))
             {
-                CommonMethods.OnInitComboBox((int)m_StatusInstance, m, s, w);
+                CommonMethods.OnInitComboBox((int)m_UserUnits, m, s, w);
 
                 // Every unit system other than METRIC maps to ENGLISH, so the Units object is only
                 // ever built for one of these two.
                 UNITSYSTEM p;
-                if (m_StatusInstance == UNITSYSTEM.METRIC)
+                if (m_UserUnits == UNITSYSTEM.METRIC)
                 {
                     p = UNITSYSTEM.METRIC;
                 }
@@ -56,7 +56,7 @@ namespace Obdanix.MetaPiping.Pages
                     p = UNITSYSTEM.ENGLISH;
                 }
 
-                containerInstance.Units = new Units(p);
+                m_Model.Units = new Units(p);
                 m.IsEnabled = false;
             }
         }
@@ -64,28 +64,28 @@ namespace Obdanix.MetaPiping.Pages
         /// <summary>
         /// Sets up a check box from the fastener data according to the key s.
         /// </summary>
-        private void SortCode(ExtendedTreeviewItem i, System.Windows.Controls.CheckBox m, string s
+        private void InitCheckBox(ExtendedTreeviewItem i, System.Windows.Controls.CheckBox m, string s
             , int w)
         {
             bool n;
-            m.IsEnabled = m_TokenizerInstance;
+            m.IsEnabled = m_IsEditable;
 
             if (s == MethodDispatcher.AddEvent(664))
             {
-                m.Content = invocationInstance.GetTranslated(MethodDispatcher.AddEvent(1228));
+                m.Content = m_Application.GetTranslated(MethodDispatcher.AddEvent(1228));
                 // Checked only when all five uncracked values equal their cracked counterparts;
                 // any single difference leaves the box unchecked.
-                n = m_ExpressionInstance.fastener.SUcr == m_ExpressionInstance.fastener.SCr && 
-                    m_ExpressionInstance.fastener.SminUcr == m_ExpressionInstance.fastener.SminCr && 
-                    m_ExpressionInstance.fastener.HminUcr == m_ExpressionInstance.fastener.HminCr && 
-                    m_ExpressionInstance.fastener.CminUcr == m_ExpressionInstance.fastener.CminCr && 
-                    m_ExpressionInstance.fastener.CUcr == m_ExpressionInstance.fastener.CCr;
+                n = m_FastenerModel.fastener.SUcr == m_FastenerModel.fastener.SCr && 
+                    m_FastenerModel.fastener.SminUcr == m_FastenerModel.fastener.SminCr && 
+                    m_FastenerModel.fastener.HminUcr == m_FastenerModel.fastener.HminCr && 
+                    m_FastenerModel.fastener.CminUcr == m_FastenerModel.fastener.CminCr && 
+                    m_FastenerModel.fastener.CUcr == m_FastenerModel.fastener.CCr;
                 m.IsChecked = n;
             }
             else if (s == MethodDispatcher.AddEvent(784))
             {
-                m.Content = invocationInstance.GetTranslated(MethodDispatcher.AddEvent(1232));
-                m.IsChecked = m_ExpressionInstance.fastener.ConcreteThicknessDependence;
+                m.Content = m_Application.GetTranslated(MethodDispatcher.AddEvent(1232));
+                m.IsChecked = m_FastenerModel.fastener.ConcreteThicknessDependence;
             }
         }
     }

@@ -48,12 +48,12 @@ namespace Obdanix.MetaPiping.Pages
         /// </summary>
         public Fastener GetSelected()
         {
-            if (m_ExpressionInstance == null ||
-                m_ExpressionInstance.fastener == null)
+            if (m_FastenerModel == null ||
+                m_FastenerModel.fastener == null)
                 return null;
             // Converts a clone because the held fastener stays in the user's units for display.
-            var element = m_ExpressionInstance.fastener.DeepClone();
-            element.ConvertToMKS(m_StatusInstance);
+            var element = m_FastenerModel.fastener.DeepClone();
+            element.ConvertToMKS(m_UserUnits);
             return element;
         }
 
@@ -64,17 +64,17 @@ namespace Obdanix.MetaPiping.Pages
         public void SetSelected(UNITSYSTEM aUserUnits, Fastener aMKSFastener)
         {
             var tempElement = aMKSFastener?.DeepClone();
-            m_StatusInstance = aUserUnits;
+            m_UserUnits = aUserUnits;
             // The model is created before the null check, so a null fastener still clears it
             // afterwards.
-            if (m_ExpressionInstance == null)
-                m_ExpressionInstance = new FastenerModel(@"");
+            if (m_FastenerModel == null)
+                m_FastenerModel = new FastenerModel(@"");
             if (tempElement == null)
-                m_ExpressionInstance = null;
+                m_FastenerModel = null;
             else
             {
-                m_ExpressionInstance.fastener = tempElement;
-                m_ExpressionInstance.fastener.ConvertFromMKS(m_StatusInstance);
+                m_FastenerModel.fastener = tempElement;
+                m_FastenerModel.fastener.ConvertFromMKS(m_UserUnits);
             }
             Refresh();
         }
@@ -82,12 +82,12 @@ namespace Obdanix.MetaPiping.Pages
 
         #region Events ###########################################################################
         /// <summary>
-        /// Ignored while _InterceptorInstance is set. Each handled event saves the model and
+        /// Ignored while _IsRefreshing is set. Each handled event saves the model and
         /// refreshes the page.
         /// </summary>
-        void InvokeCode(ExtendedTreeviewItem item, CheckBox checkBox, string eventName, int index)
+        void CheckBoxClicked(ExtendedTreeviewItem item, CheckBox checkBox, string eventName, int index)
         {
-            if (_InterceptorInstance)
+            if (_IsRefreshing)
                 return;
 
             if (eventName == @"checkbox_clicked")
@@ -96,21 +96,21 @@ namespace Obdanix.MetaPiping.Pages
                 // Unchecked zeroes them.
                 if (checkBox.IsChecked.Value)
                 {
-                    m_ExpressionInstance.fastener.HminUcr = m_ExpressionInstance.fastener.HminCr;
-                    m_ExpressionInstance.fastener.SminUcr = m_ExpressionInstance.fastener.SminCr;
-                    m_ExpressionInstance.fastener.CUcr = m_ExpressionInstance.fastener.CCr;
-                    m_ExpressionInstance.fastener.CminUcr = m_ExpressionInstance.fastener.CminCr;
-                    m_ExpressionInstance.fastener.SUcr = m_ExpressionInstance.fastener.SCr;
+                    m_FastenerModel.fastener.HminUcr = m_FastenerModel.fastener.HminCr;
+                    m_FastenerModel.fastener.SminUcr = m_FastenerModel.fastener.SminCr;
+                    m_FastenerModel.fastener.CUcr = m_FastenerModel.fastener.CCr;
+                    m_FastenerModel.fastener.CminUcr = m_FastenerModel.fastener.CminCr;
+                    m_FastenerModel.fastener.SUcr = m_FastenerModel.fastener.SCr;
                 }
                 else
                 {
-                    m_ExpressionInstance.fastener.HminUcr = 0;
-                    m_ExpressionInstance.fastener.SminUcr = 0;
-                    m_ExpressionInstance.fastener.CUcr = 0;
-                    m_ExpressionInstance.fastener.CminUcr = 0;
-                    m_ExpressionInstance.fastener.SUcr = 0;
+                    m_FastenerModel.fastener.HminUcr = 0;
+                    m_FastenerModel.fastener.SminUcr = 0;
+                    m_FastenerModel.fastener.CUcr = 0;
+                    m_FastenerModel.fastener.CminUcr = 0;
+                    m_FastenerModel.fastener.SUcr = 0;
                 }
-                m_ExpressionInstance.SaveToFile(_BaseInstance);
+                m_FastenerModel.SaveToFile(_FilePath);
                 Refresh();
                 return;
             }
@@ -119,13 +119,13 @@ namespace Obdanix.MetaPiping.Pages
             // values from the old mode are not kept.
             if (eventName == @"BeforeLoad")
             {
-                m_ExpressionInstance.fastener.ConcreteThicknessDependence = checkBox.IsChecked.Value;
-                m_ExpressionInstance.fastener.H1 = 0;
-                m_ExpressionInstance.fastener.Ccrsp1 = 0;
-                m_ExpressionInstance.fastener.H2 = 0;
-                m_ExpressionInstance.fastener.Ccrsp2 = 0;
-                m_ExpressionInstance.fastener.Ccrsp = 0;
-                m_ExpressionInstance.SaveToFile(_BaseInstance);
+                m_FastenerModel.fastener.ConcreteThicknessDependence = checkBox.IsChecked.Value;
+                m_FastenerModel.fastener.H1 = 0;
+                m_FastenerModel.fastener.Ccrsp1 = 0;
+                m_FastenerModel.fastener.H2 = 0;
+                m_FastenerModel.fastener.Ccrsp2 = 0;
+                m_FastenerModel.fastener.Ccrsp = 0;
+                m_FastenerModel.SaveToFile(_FilePath);
                 Refresh();
                 return;
             }

@@ -19,13 +19,13 @@ namespace Obdanix.MetaPiping.Pages
         /// Writes the text typed into one field to the matching fastener property, then saves the
         /// model. The key selects the group and the index selects the field within it.
         /// </summary>
-        private void ResetCode(ExtendedTreeviewItem item, TextBox textBox, String key, Int32 index)
+        private void TextBoxChanged(ExtendedTreeviewItem item, TextBox textBox, String key, Int32 index)
         {
             Double value;
             if (MethodDispatcher.DeleteEvent(144))
                 return;
             // While this flag is set, the edit is dropped and nothing is saved.
-            if (_InterceptorInstance)
+            if (_IsRefreshing)
                 return;
 
             // The parse result is ignored. Empty or unreadable text leaves value at 0, so clearing
@@ -36,11 +36,11 @@ namespace Obdanix.MetaPiping.Pages
             {
                 // Text fields take the raw text whatever the parse gave, so a name that looks like
                 // a number is still kept as typed.
-                m_ExpressionInstance.fastener.Name = textBox.Text;
+                m_FastenerModel.fastener.Name = textBox.Text;
             }
             else if (key == MethodDispatcher.AddEvent(644))
             {
-                m_ExpressionInstance.fastener.ETARef = textBox.Text;
+                m_FastenerModel.fastener.ETARef = textBox.Text;
             }
             else if (key == MethodDispatcher.AddEvent(652))
             {
@@ -49,51 +49,51 @@ namespace Obdanix.MetaPiping.Pages
                 switch (index)
                 {
                     case 1:
-                        m_ExpressionInstance.fastener.D = value;
+                        m_FastenerModel.fastener.D = value;
                         break;
                     case 2:
-                        m_ExpressionInstance.fastener.DNom = value;
+                        m_FastenerModel.fastener.DNom = value;
                         break;
                     case 3:
-                        m_ExpressionInstance.fastener.Hef = value;
+                        m_FastenerModel.fastener.Hef = value;
                         break;
                     case 4:
-                        m_ExpressionInstance.fastener.Ah = value;
+                        m_FastenerModel.fastener.Ah = value;
                         break;
                     case 5:
-                        m_ExpressionInstance.fastener.Yinst = value;
+                        m_FastenerModel.fastener.Yinst = value;
                         break;
                 }
             }
             else if (key == MethodDispatcher.AddEvent(648))
             {
-                m_ExpressionInstance.fastener.Stiffness = value;
+                m_FastenerModel.fastener.Stiffness = value;
             }
             else if (key == MethodDispatcher.AddEvent(680))
             {
                 if (index == 1)
-                    m_ExpressionInstance.fastener.fuk = value;
+                    m_FastenerModel.fastener.fuk = value;
                 else if (index == 2)
-                    m_ExpressionInstance.fastener.fyk = value;
+                    m_FastenerModel.fastener.fyk = value;
             }
             else if (key == MethodDispatcher.AddEvent(788))
             {
                 switch (index)
                 {
                     case 1:
-                        m_ExpressionInstance.fastener.Ccrsp = value;
+                        m_FastenerModel.fastener.Ccrsp = value;
                         break;
                     case 2:
-                        m_ExpressionInstance.fastener.Ccrsp1 = value;
+                        m_FastenerModel.fastener.Ccrsp1 = value;
                         break;
                     case 3:
-                        m_ExpressionInstance.fastener.H1 = value;
+                        m_FastenerModel.fastener.H1 = value;
                         break;
                     case 4:
-                        m_ExpressionInstance.fastener.Ccrsp2 = value;
+                        m_FastenerModel.fastener.Ccrsp2 = value;
                         break;
                     case 5:
-                        m_ExpressionInstance.fastener.H2 = value;
+                        m_FastenerModel.fastener.H2 = value;
                         break;
                 }
             }
@@ -102,28 +102,28 @@ namespace Obdanix.MetaPiping.Pages
                 // Only indexes 1 and 4 are used here; any other index in this group stores
                 // nothing.
                 if (index == 1)
-                    m_ExpressionInstance.fastener.K8 = value;
+                    m_FastenerModel.fastener.K8 = value;
                 else if (index == 4)
-                    m_ExpressionInstance.fastener.Lf = value;
+                    m_FastenerModel.fastener.Lf = value;
             }
             else if (key == MethodDispatcher.AddEvent(720))
             {
                 switch (index)
                 {
                     case 1:
-                        m_ExpressionInstance.fastener.Ccrn = value;
+                        m_FastenerModel.fastener.Ccrn = value;
                         break;
                     case 2:
-                        m_ExpressionInstance.fastener.K1Cr = value;
+                        m_FastenerModel.fastener.K1Cr = value;
                         break;
                     case 3:
-                        m_ExpressionInstance.fastener.K1Ucr = value;
+                        m_FastenerModel.fastener.K1Ucr = value;
                         break;
                     case 4:
-                        m_ExpressionInstance.fastener.NormalYmc = value;
+                        m_FastenerModel.fastener.NormalYmc = value;
                         break;
                     case 5:
-                        m_ExpressionInstance.fastener.AccidentalYmc = value;
+                        m_FastenerModel.fastener.AccidentalYmc = value;
                         break;
                 }
             }
@@ -132,50 +132,50 @@ namespace Obdanix.MetaPiping.Pages
                 switch (index)
                 {
                     case 1:
-                        m_ExpressionInstance.fastener.Alphagap = value;
+                        m_FastenerModel.fastener.Alphagap = value;
                         break;
                     case 2:
-                        m_ExpressionInstance.fastener.NRkseq = value;
+                        m_FastenerModel.fastener.NRkseq = value;
                         break;
                     case 3:
-                        m_ExpressionInstance.fastener.NRkpeq = value;
+                        m_FastenerModel.fastener.NRkpeq = value;
                         break;
                     case 4:
-                        m_ExpressionInstance.fastener.TauRkeq = value;
+                        m_FastenerModel.fastener.TauRkeq = value;
                         break;
                     case 5:
-                        m_ExpressionInstance.fastener.VRkseq = value;
+                        m_FastenerModel.fastener.VRkseq = value;
                         break;
                     case 6:
-                        m_ExpressionInstance.fastener.DeltaNeq = value;
+                        m_FastenerModel.fastener.DeltaNeq = value;
                         break;
                     case 7:
-                        m_ExpressionInstance.fastener.DeltaVeq = value;
+                        m_FastenerModel.fastener.DeltaVeq = value;
                         break;
                     case 8:
-                        m_ExpressionInstance.fastener.K15 = value;
+                        m_FastenerModel.fastener.K15 = value;
                         break;
                 }
             }
             else if (key == MethodDispatcher.AddEvent(704))
             {
                 if (index == 1)
-                    m_ExpressionInstance.fastener.K7 = value;
+                    m_FastenerModel.fastener.K7 = value;
                 else if (index == 2)
-                    m_ExpressionInstance.fastener.MRks0 = value;
+                    m_FastenerModel.fastener.MRks0 = value;
             }
             else if (key == MethodDispatcher.AddEvent(764))
             {
                 switch (index)
                 {
                     case 1:
-                        m_ExpressionInstance.fastener.PsiSus0 = value;
+                        m_FastenerModel.fastener.PsiSus0 = value;
                         break;
                     case 2:
-                        m_ExpressionInstance.fastener.TauRkCr = value;
+                        m_FastenerModel.fastener.TauRkCr = value;
                         break;
                     case 3:
-                        m_ExpressionInstance.fastener.TauRkUcr = value;
+                        m_FastenerModel.fastener.TauRkUcr = value;
                         break;
                 }
             }
@@ -184,13 +184,13 @@ namespace Obdanix.MetaPiping.Pages
                 switch (index)
                 {
                     case 1:
-                        m_ExpressionInstance.fastener.NRksp0 = value;
+                        m_FastenerModel.fastener.NRksp0 = value;
                         break;
                     case 2:
-                        m_ExpressionInstance.fastener.NormalYmsp = value;
+                        m_FastenerModel.fastener.NormalYmsp = value;
                         break;
                     case 3:
-                        m_ExpressionInstance.fastener.AccidentalYmsp = value;
+                        m_FastenerModel.fastener.AccidentalYmsp = value;
                         break;
                 }
             }
@@ -199,19 +199,19 @@ namespace Obdanix.MetaPiping.Pages
                 switch (index)
                 {
                     case 1:
-                        m_ExpressionInstance.fastener.HminCr = value;
+                        m_FastenerModel.fastener.HminCr = value;
                         break;
                     case 2:
-                        m_ExpressionInstance.fastener.SminCr = value;
+                        m_FastenerModel.fastener.SminCr = value;
                         break;
                     case 3:
-                        m_ExpressionInstance.fastener.CCr = value;
+                        m_FastenerModel.fastener.CCr = value;
                         break;
                     case 4:
-                        m_ExpressionInstance.fastener.CminCr = value;
+                        m_FastenerModel.fastener.CminCr = value;
                         break;
                     case 5:
-                        m_ExpressionInstance.fastener.SCr = value;
+                        m_FastenerModel.fastener.SCr = value;
                         break;
                 }
             }
@@ -220,20 +220,20 @@ namespace Obdanix.MetaPiping.Pages
                 // The index is cast straight to ConcreteClass, so field order must match the enum
                 // values 1 to 8. Indexes outside that range are ignored.
                 if (index >= 1 && index <= 8)
-                    ReadCode(m_ExpressionInstance.fastener.PsicCr, (ConcreteClass)index, value);
+                    SetClassFactor(m_FastenerModel.fastener.PsicCr, (ConcreteClass)index, value);
             }
             else if (key == MethodDispatcher.AddEvent(696))
             {
                 switch (index)
                 {
                     case 1:
-                        m_ExpressionInstance.fastener.VRks = value;
+                        m_FastenerModel.fastener.VRks = value;
                         break;
                     case 2:
-                        m_ExpressionInstance.fastener.ShearNormalYms = value;
+                        m_FastenerModel.fastener.ShearNormalYms = value;
                         break;
                     case 3:
-                        m_ExpressionInstance.fastener.ShearAccidentalYms = value;
+                        m_FastenerModel.fastener.ShearAccidentalYms = value;
                         break;
                 }
             }
@@ -242,19 +242,19 @@ namespace Obdanix.MetaPiping.Pages
                 switch (index)
                 {
                     case 1:
-                        m_ExpressionInstance.fastener.HminUcr = value;
+                        m_FastenerModel.fastener.HminUcr = value;
                         break;
                     case 2:
-                        m_ExpressionInstance.fastener.SminUcr = value;
+                        m_FastenerModel.fastener.SminUcr = value;
                         break;
                     case 3:
-                        m_ExpressionInstance.fastener.CUcr = value;
+                        m_FastenerModel.fastener.CUcr = value;
                         break;
                     case 4:
-                        m_ExpressionInstance.fastener.CminUcr = value;
+                        m_FastenerModel.fastener.CminUcr = value;
                         break;
                     case 5:
-                        m_ExpressionInstance.fastener.SUcr = value;
+                        m_FastenerModel.fastener.SUcr = value;
                         break;
                 }
             }
@@ -263,13 +263,13 @@ namespace Obdanix.MetaPiping.Pages
                 switch (index)
                 {
                     case 1:
-                        m_ExpressionInstance.fastener.NRks = value;
+                        m_FastenerModel.fastener.NRks = value;
                         break;
                     case 2:
-                        m_ExpressionInstance.fastener.TensionNormalYms = value;
+                        m_FastenerModel.fastener.TensionNormalYms = value;
                         break;
                     case 3:
-                        m_ExpressionInstance.fastener.TensionAccidentalYms = value;
+                        m_FastenerModel.fastener.TensionAccidentalYms = value;
                         break;
                 }
             }
@@ -277,23 +277,23 @@ namespace Obdanix.MetaPiping.Pages
             {
                 // This mirrors the cracked table above with the same 1 to 8 bounds.
                 if (index >= 1 && index <= 8)
-                    ReadCode(m_ExpressionInstance.fastener.PsicUcr, (ConcreteClass)index, value);
+                    SetClassFactor(m_FastenerModel.fastener.PsicUcr, (ConcreteClass)index, value);
             }
             else if (key == MethodDispatcher.AddEvent(736))
             {
                 switch (index)
                 {
                     case 1:
-                        m_ExpressionInstance.fastener.NrkpCr = value;
+                        m_FastenerModel.fastener.NrkpCr = value;
                         break;
                     case 2:
-                        m_ExpressionInstance.fastener.NrkpUcr = value;
+                        m_FastenerModel.fastener.NrkpUcr = value;
                         break;
                     case 3:
-                        m_ExpressionInstance.fastener.NormalYmp = value;
+                        m_FastenerModel.fastener.NormalYmp = value;
                         break;
                     case 4:
-                        m_ExpressionInstance.fastener.AccidentalYmp = value;
+                        m_FastenerModel.fastener.AccidentalYmp = value;
                         break;
                 }
             }
@@ -302,16 +302,16 @@ namespace Obdanix.MetaPiping.Pages
                 switch (index)
                 {
                     case 1:
-                        m_ExpressionInstance.fastener.DeltaV0Cr = value;
+                        m_FastenerModel.fastener.DeltaV0Cr = value;
                         break;
                     case 2:
-                        m_ExpressionInstance.fastener.DeltaV0Ucr = value;
+                        m_FastenerModel.fastener.DeltaV0Ucr = value;
                         break;
                     case 3:
-                        m_ExpressionInstance.fastener.DeltaVinfiniteCr = value;
+                        m_FastenerModel.fastener.DeltaVinfiniteCr = value;
                         break;
                     case 4:
-                        m_ExpressionInstance.fastener.DeltaVinfiniteUcr = value;
+                        m_FastenerModel.fastener.DeltaVinfiniteUcr = value;
                         break;
                 }
             }
@@ -320,23 +320,23 @@ namespace Obdanix.MetaPiping.Pages
                 switch (index)
                 {
                     case 1:
-                        m_ExpressionInstance.fastener.DeltaN0Cr = value;
+                        m_FastenerModel.fastener.DeltaN0Cr = value;
                         break;
                     case 2:
-                        m_ExpressionInstance.fastener.DeltaN0Ucr = value;
+                        m_FastenerModel.fastener.DeltaN0Ucr = value;
                         break;
                     case 3:
-                        m_ExpressionInstance.fastener.DeltaNinfiniteCr = value;
+                        m_FastenerModel.fastener.DeltaNinfiniteCr = value;
                         break;
                     case 4:
-                        m_ExpressionInstance.fastener.DeltaNinfiniteUcr = value;
+                        m_FastenerModel.fastener.DeltaNinfiniteUcr = value;
                         break;
                 }
             }
 
             // The save runs on every call that passes the guards, even when no key or index
             // matched.
-            m_ExpressionInstance.SaveToFile(_BaseInstance);
+            m_FastenerModel.SaveToFile(_FilePath);
         }
 
         /// <summary>
@@ -345,7 +345,7 @@ namespace Obdanix.MetaPiping.Pages
         /// 0.7 for class 3 adds or overwrites {3: 0.7}, and clearing that field afterwards removes
         /// key 3.
         /// </summary>
-        private void ReadCode(
+        private void SetClassFactor(
         Dictionary<ConcreteClass, Double>
         values,
         ConcreteClass concreteClass,
@@ -374,7 +374,7 @@ namespace Obdanix.MetaPiping.Pages
         /// Gives the display text for one class. A missing class and a stored zero both show as an
         /// empty field, which matches the rule that an empty field is parsed as 0 and removed.
         /// </summary>
-        private String ConnectCode(
+        private String GetClassFactorText(
         Dictionary<ConcreteClass, Double>
         values,
         ConcreteClass concreteClass)
@@ -382,7 +382,7 @@ namespace Obdanix.MetaPiping.Pages
             if (values.ContainsKey(concreteClass))
             {
                 var value = values[concreteClass];
-                // ToString uses the current culture, as Double.TryParse in ResetCode does, so the
+                // ToString uses the current culture, as Double.TryParse in TextBoxChanged does, so the
                 // shown text parses back to the same number.
                 return (value == 0 ? "" : value.ToString());
             }
@@ -392,7 +392,7 @@ namespace Obdanix.MetaPiping.Pages
         /// <summary>
         /// Handles a combo box change, either the fastener type or the unit system.
         /// </summary>
-        private void InsertCode(
+        private void ComboBoxChanged(
         ExtendedTreeviewItem
         item,
         ComboBox comboBox,
@@ -402,18 +402,18 @@ namespace Obdanix.MetaPiping.Pages
             // The unit system is chosen only from the combo index: 0 means SI and any other index
             // means EN.
             UNITSYSTEM system;
-            // Unlike ResetCode, this handler continues only when the check returns true.
+            // Unlike TextBoxChanged, this handler continues only when the check returns true.
             if (!MethodDispatcher.DeleteEvent(148))
                 return;
-            if (_InterceptorInstance)
+            if (_IsRefreshing)
                 return;
 
             if (key == MethodDispatcher.AddEvent(64))
             {
                 // The selected item text is used as a lookup key, so the combo entries must match
                 // the lookup's keys.
-                m_ExpressionInstance.fastener.Type = m_BroadcasterInstance[(string)comboBox.SelectedItem];
-                m_ExpressionInstance.SaveToFile(_BaseInstance);
+                m_FastenerModel.fastener.Type = m_FastenerTypes[(string)comboBox.SelectedItem];
+                m_FastenerModel.SaveToFile(_FilePath);
                 // A type change is saved at once and returns, so it never reaches the unit
                 // handling below.
                 return;
@@ -426,24 +426,24 @@ namespace Obdanix.MetaPiping.Pages
             // Picking the unit system already in force does nothing and shows no prompt. This
             // check also stops a second prompt if resetting the selection below raises this
             // handler again.
-            if (system == m_StatusInstance)
+            if (system == m_UserUnits)
                 return;
 
             if (MessageBox.Show(MethodDispatcher.AddEvent(260), MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
             {
                 // If the user declines, the combo is set back to the current system so the display
                 // does not show a unit system that was never applied.
-                comboBox.SelectedIndex = (m_StatusInstance != UNITSYSTEM.SI ? 1 : 0);
+                comboBox.SelectedIndex = (m_UserUnits != UNITSYSTEM.SI ? 1 : 0);
                 return;
             }
 
             // The new unit system is stored before saving, so the save and the rebuilt Units both
             // see it.
-            m_StatusInstance = system;
-            m_ExpressionInstance.SaveToFile(_BaseInstance);
+            m_UserUnits = system;
+            m_FastenerModel.SaveToFile(_FilePath);
             // The two-way choice here keeps Units limited to SI or EN, whatever value the status
             // field holds.
-            containerInstance.Units = new Units(m_StatusInstance == UNITSYSTEM.SI ? UNITSYSTEM.SI : UNITSYSTEM.EN);
+            m_Model.Units = new Units(m_UserUnits == UNITSYSTEM.SI ? UNITSYSTEM.SI : UNITSYSTEM.EN);
             // The page is refreshed after the Units are replaced, so the shown values use the new
             // system.
             Refresh();

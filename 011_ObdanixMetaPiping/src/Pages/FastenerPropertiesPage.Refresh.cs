@@ -26,7 +26,7 @@ namespace Obdanix.MetaPiping.Pages
 
             // This stays true for the whole rebuild, through column setup, handler wiring and item
             // creation. It is reset to false only at the end of the method.
-            _InterceptorInstance = true;
+            _IsRefreshing = true;
 
             //Keep expanded/collapsed items
             TreeView.MemorizeExpands();
@@ -36,7 +36,7 @@ namespace Obdanix.MetaPiping.Pages
 
             // Without an expression or fastener, no columns or items are added and the grid stays
             // empty. The expand restore and the flag reset below still run.
-            if (m_ExpressionInstance != null && m_ExpressionInstance.fastener != null)
+            if (m_FastenerModel != null && m_FastenerModel.fastener != null)
             {
                 //Columns
                 TreeView.Columns1[0].Width = 150d;
@@ -89,25 +89,25 @@ namespace Obdanix.MetaPiping.Pages
                 TreeView.Columns7.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120d));
 
                 //Events
-                TreeView.OnInitTextBlock -= RunCode;
+                TreeView.OnInitTextBlock -= InitTextBlock;
                 // Every handler is removed before it is added, so calling Refresh many times
                 // leaves exactly one subscription of each. Removing a handler that is not attached
                 // does nothing. Adding without removing would run each handler once per earlier
                 // refresh.
-                TreeView.OnInitTextBox -= InstantiateCode;
-                TreeView.OnInitComboBox -= StopCode;
-                TreeView.OnInitCheckBox -= SortCode;
-                TreeView.OnTextBoxChanged -= ResetCode;
-                TreeView.OnComboBoxChanged -= InsertCode;
-                TreeView.OnCheckBoxCheck -= InvokeCode;
+                TreeView.OnInitTextBox -= InitTextBox;
+                TreeView.OnInitComboBox -= InitComboBox;
+                TreeView.OnInitCheckBox -= InitCheckBox;
+                TreeView.OnTextBoxChanged -= TextBoxChanged;
+                TreeView.OnComboBoxChanged -= ComboBoxChanged;
+                TreeView.OnCheckBoxCheck -= CheckBoxClicked;
 
-                TreeView.OnInitTextBlock += RunCode;
-                TreeView.OnInitTextBox += InstantiateCode;
-                TreeView.OnInitComboBox += StopCode;
-                TreeView.OnInitCheckBox += SortCode;
-                TreeView.OnTextBoxChanged += ResetCode;
-                TreeView.OnComboBoxChanged += InsertCode;
-                TreeView.OnCheckBoxCheck += InvokeCode;
+                TreeView.OnInitTextBlock += InitTextBlock;
+                TreeView.OnInitTextBox += InitTextBox;
+                TreeView.OnInitComboBox += InitComboBox;
+                TreeView.OnInitCheckBox += InitCheckBox;
+                TreeView.OnTextBoxChanged += TextBoxChanged;
+                TreeView.OnComboBoxChanged += ComboBoxChanged;
+                TreeView.OnCheckBoxCheck += CheckBoxClicked;
 
                 // Items take the column set that is current when they are constructed. So
                 // currentColumns must be switched before building a row, and the SetControlType
@@ -119,7 +119,7 @@ namespace Obdanix.MetaPiping.Pages
                 ExtendedTreeviewItem cmpSection1 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(60), 0);
                 cmpSection1.SetControlType(0, ControlType.Label);
                 // Editable cells raise OnInitTextBox and OnTextBoxChanged, which are handled by
-                // InstantiateCode and ResetCode.
+                // InitTextBox and TextBoxChanged.
                 cmpSection1.SetControlType(1, ControlType.Editable);
                 TreeView.Items.Add(cmpSection1);
 
@@ -131,7 +131,7 @@ namespace Obdanix.MetaPiping.Pages
                 ExtendedTreeviewItem cmpSection3 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(64), 0);
                 cmpSection3.SetControlType(0, ControlType.Label);
                 // ComboBox cells go through OnInitComboBox and OnComboBoxChanged, which are
-                // handled by StopCode and InsertCode.
+                // handled by InitComboBox and ComboBoxChanged.
                 cmpSection3.SetControlType(1, ControlType.ComboBox);
                 TreeView.Items.Add(cmpSection3);
 
@@ -196,8 +196,8 @@ namespace Obdanix.MetaPiping.Pages
                 cmpSection6Row4.SetControlType(3, ControlType.Editable);
                 cmpSection6Row4.SetControlType(4, ControlType.Editable);
                 cmpSection6Row4.SetControlType(5, ControlType.Editable);
-                // The checkbox in column 6 raises OnCheckBoxCheck, which is handled by InvokeCode.
-                // Its initial state comes through OnInitCheckBox, which is handled by SortCode.
+                // The checkbox in column 6 raises OnCheckBoxCheck, which is handled by CheckBoxClicked.
+                // Its initial state comes through OnInitCheckBox, which is handled by InitCheckBox.
                 cmpSection6Row4.SetControlType(6, ControlType.CheckBox);
                 ((ItemsControl)cmpSection6).Items.Add(cmpSection6Row4);
 
@@ -206,11 +206,11 @@ namespace Obdanix.MetaPiping.Pages
                 // nothing by itself, but SminUcr 80 against SminCr 90 adds the row. When all five
                 // pairs match, section 6 has only four rows. Expand restore must then cope with a
                 // section whose child count changes between refreshes.
-                if (m_ExpressionInstance.fastener.HminUcr != m_ExpressionInstance.fastener.HminCr
-                    || m_ExpressionInstance.fastener.SminUcr != m_ExpressionInstance.fastener.SminCr
-                    || m_ExpressionInstance.fastener.CUcr != m_ExpressionInstance.fastener.CCr
-                    || m_ExpressionInstance.fastener.CminUcr != m_ExpressionInstance.fastener.CminCr
-                    || m_ExpressionInstance.fastener.SUcr != m_ExpressionInstance.fastener.SCr)
+                if (m_FastenerModel.fastener.HminUcr != m_FastenerModel.fastener.HminCr
+                    || m_FastenerModel.fastener.SminUcr != m_FastenerModel.fastener.SminCr
+                    || m_FastenerModel.fastener.CUcr != m_FastenerModel.fastener.CCr
+                    || m_FastenerModel.fastener.CminUcr != m_FastenerModel.fastener.CminCr
+                    || m_FastenerModel.fastener.SUcr != m_FastenerModel.fastener.SCr)
                 {
                     // This row shares Columns2 with row 4: five editable value cells, with a label
                     // in column 6.
@@ -603,7 +603,7 @@ namespace Obdanix.MetaPiping.Pages
 
             // This is cleared only after the restore, so any expand changes made by the restore
             // still happen while the flag is true.
-            _InterceptorInstance = false;
+            _IsRefreshing = false;
         }
         #endregion
     }

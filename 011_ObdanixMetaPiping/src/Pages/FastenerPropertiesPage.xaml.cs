@@ -19,18 +19,18 @@ namespace Obdanix.MetaPiping.Pages
 	public partial class FastenerPropertiesPage : Page
 	{
 		#region Metas
-		private IObdanixApplication invocationInstance;
+		private IObdanixApplication m_Application;
 		#endregion
 		#region Buffers
-		private string _BaseInstance;
-		private bool _InterceptorInstance;
+		private string _FilePath;
+		private bool _IsRefreshing;
 		private SolidColorBrush m_RegInstance;
 		private SolidColorBrush m_ClassInstance;
-		Models containerInstance = new Models();
-		private FastenerModel m_ExpressionInstance;
-		private Dictionary<string, FastenerType> m_BroadcasterInstance;
-		private bool m_TokenizerInstance = true;
-		UNITSYSTEM m_StatusInstance;
+		Models m_Model = new Models();
+		private FastenerModel m_FastenerModel;
+		private Dictionary<string, FastenerType> m_FastenerTypes;
+		private bool m_IsEditable = true;
+		UNITSYSTEM m_UserUnits;
 		private bool tagInstance;
 		#endregion
 		#region Controls
@@ -43,18 +43,18 @@ namespace Obdanix.MetaPiping.Pages
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void SetApplication(IObdanixApplication aApplication)
 		{
-			invocationInstance = aApplication;
-			if (m_ExpressionInstance != null)
+			m_Application = aApplication;
+			if (m_FastenerModel != null)
 			{
 				return;
 			}
 
 			// Keys are translated display names, so adding two types whose names translate the
 			// same would make Add throw.
-			m_BroadcasterInstance = new Dictionary<string, FastenerType>();
-			m_BroadcasterInstance.Add(invocationInstance.GetTranslated(Obdanix.Lists.MethodDispatcher.AddEvent(624)), FastenerType.Bolt);
-			m_BroadcasterInstance.Add(invocationInstance.GetTranslated(Obdanix.Lists.MethodDispatcher.AddEvent(628)), FastenerType.Stud);
-			m_BroadcasterInstance.Add(invocationInstance.GetTranslated(Obdanix.Lists.MethodDispatcher.AddEvent(632)), FastenerType.Screw);
+			m_FastenerTypes = new Dictionary<string, FastenerType>();
+			m_FastenerTypes.Add(m_Application.GetTranslated(Obdanix.Lists.MethodDispatcher.AddEvent(624)), FastenerType.Bolt);
+			m_FastenerTypes.Add(m_Application.GetTranslated(Obdanix.Lists.MethodDispatcher.AddEvent(628)), FastenerType.Stud);
+			m_FastenerTypes.Add(m_Application.GetTranslated(Obdanix.Lists.MethodDispatcher.AddEvent(632)), FastenerType.Screw);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -69,23 +69,23 @@ namespace Obdanix.MetaPiping.Pages
 			switch (aEventType)
 			{
 				case HierarchyEventType.SelectedItemChanged:
-					_BaseInstance = aPath;
+					_FilePath = aPath;
 					// The old model is cleared first, so a path that is not an existing file (such
 					// as a folder) leaves the page with no model.
-					m_ExpressionInstance = null;
-					if (File.Exists(_BaseInstance))
+					m_FastenerModel = null;
+					if (File.Exists(_FilePath))
 					{
-						m_ExpressionInstance = new FastenerModel("");
-						m_ExpressionInstance.LoadFromFile(_BaseInstance);
+						m_FastenerModel = new FastenerModel("");
+						m_FastenerModel.LoadFromFile(_FilePath);
 						// The unit system comes from the loaded file, so the page follows each
 						// entry's own units.
-						m_StatusInstance = m_ExpressionInstance.userUnits;
+						m_UserUnits = m_FastenerModel.userUnits;
 					}
 					Refresh();
 					break;
 
 				case HierarchyEventType.TreeInit:
-					m_ExpressionInstance = null;
+					m_FastenerModel = null;
 					Refresh();
 					break;
 				
@@ -107,19 +107,19 @@ namespace Obdanix.MetaPiping.Pages
 						// An existing file is never overwritten; the user gets a message instead.
 						if (!File.Exists(filePath))
 						{
-							_BaseInstance = filePath;
-							m_ExpressionInstance = new FastenerModel(fileName);
-							m_ExpressionInstance.SaveToFile(_BaseInstance);
+							_FilePath = filePath;
+							m_FastenerModel = new FastenerModel(fileName);
+							m_FastenerModel.SaveToFile(_FilePath);
 						}
 						else
 						{
-							MessageBox.Show(invocationInstance.GetTranslated(Obdanix.Lists.MethodDispatcher.AddEvent(640)));
+							MessageBox.Show(m_Application.GetTranslated(Obdanix.Lists.MethodDispatcher.AddEvent(640)));
 						}
 					}
 					break;
 
 				case HierarchyEventType.ContextChangedDelete:
-					m_ExpressionInstance = null;
+					m_FastenerModel = null;
 					Refresh();
 					break;
 			}
