@@ -14,78 +14,78 @@ namespace Obdanix.MetaPiping.Pages
     public partial class FastenerPropertiesPage : System.Windows.Controls.Page
     {
         /// <summary>
-        /// Fills one combo box according to the key s. Every control starts with the page's
+        /// Fills one combo box according to the key. Every control starts with the page's
         /// editable state, though the unit-system box is then always disabled.
         /// </summary>
-        private void InitComboBox(ExtendedTreeviewItem i, System.Windows.Controls.ComboBox m, string s
-            , int w)
+        private void InitComboBox(ExtendedTreeviewItem item, System.Windows.Controls.ComboBox comboBox, string key
+            , int index)
         {
-            m.IsEnabled = m_IsEditable;
-            m.Items.Clear();
+            comboBox.IsEnabled = m_IsEditable;
+            comboBox.Items.Clear();
 
-            if (s == MethodDispatcher.AddEvent(64))
+            if (key == MethodDispatcher.AddEvent(64))
             {
-                string n = "";
-                foreach (var a in m_FastenerTypes)
+                string selectedKey = "";
+                foreach (var entry in m_FastenerTypes)
                 {
-                    m.Items.Add(a.Key);
+                    comboBox.Items.Add(entry.Key);
 
-                    // If no entry's value matches the fastener's type, n stays empty and the box
+                    // If no entry's value matches the fastener's type, selectedKey stays empty and the box
                     // shows no selection; with several matches the last key wins.
-                    if (m_FastenerModel.fastener.Type == a.Value)
+                    if (m_FastenerModel.fastener.Type == entry.Value)
                     {
-                        n = a.Key;
+                        selectedKey = entry.Key;
                     }
                 }
 
-                m.SelectedItem = n;
+                comboBox.SelectedItem = selectedKey;
             }
-            else if (s == MethodDispatcher.AddEvent(68))
+            else if (key == MethodDispatcher.AddEvent(68))
             {
-                CommonMethods.OnInitComboBox((int)m_UserUnits, m, s, w);
+                CommonMethods.OnInitComboBox((int)m_UserUnits, comboBox, key, index);
 
                 // Every unit system other than METRIC maps to ENGLISH, so the Units object is only
                 // ever built for one of these two.
-                UNITSYSTEM p;
+                UNITSYSTEM units;
                 if (m_UserUnits == UNITSYSTEM.METRIC)
                 {
-                    p = UNITSYSTEM.METRIC;
+                    units = UNITSYSTEM.METRIC;
                 }
                 else
                 {
-                    p = UNITSYSTEM.ENGLISH;
+                    units = UNITSYSTEM.ENGLISH;
                 }
 
-                m_Model.Units = new Units(p);
-                m.IsEnabled = false;
+                m_Model.Units = new Units(units);
+                comboBox.IsEnabled = false;
             }
         }
 
         /// <summary>
-        /// Sets up a check box from the fastener data according to the key s.
+        /// Sets up a check box from the fastener data according to the key.
         /// </summary>
-        private void InitCheckBox(ExtendedTreeviewItem i, System.Windows.Controls.CheckBox m, string s
-            , int w)
+        private void InitCheckBox(ExtendedTreeviewItem item, System.Windows.Controls.CheckBox checkBox, string key
+            , int index)
         {
-            bool n;
-            m.IsEnabled = m_IsEditable;
+            bool isChecked;
+            checkBox.IsEnabled = m_IsEditable;
 
-            if (s == MethodDispatcher.AddEvent(664))
+            if (key == MethodDispatcher.AddEvent(664))
             {
-                m.Content = m_Application.GetTranslated(MethodDispatcher.AddEvent(1228));
+                checkBox.Content = m_Application.GetTranslated(MethodDispatcher.AddEvent(1228));
                 // Checked only when all five uncracked values equal their cracked counterparts;
                 // any single difference leaves the box unchecked.
-                n = m_FastenerModel.fastener.SUcr == m_FastenerModel.fastener.SCr && 
+                isChecked = m_FastenerModel.fastener.SUcr == m_FastenerModel.fastener.SCr && 
                     m_FastenerModel.fastener.SminUcr == m_FastenerModel.fastener.SminCr && 
                     m_FastenerModel.fastener.HminUcr == m_FastenerModel.fastener.HminCr && 
                     m_FastenerModel.fastener.CminUcr == m_FastenerModel.fastener.CminCr && 
                     m_FastenerModel.fastener.CUcr == m_FastenerModel.fastener.CCr;
-                m.IsChecked = n;
+                checkBox.IsChecked = isChecked;
             }
-            else if (s == MethodDispatcher.AddEvent(784))
+            else if (key == MethodDispatcher.AddEvent(784))
             {
-                m.Content = m_Application.GetTranslated(MethodDispatcher.AddEvent(1232));
-                m.IsChecked = m_FastenerModel.fastener.ConcreteThicknessDependence;
+                checkBox.Content = m_Application.GetTranslated(MethodDispatcher.AddEvent(1232));
+                checkBox.IsChecked = m_FastenerModel.fastener.ConcreteThicknessDependence;
             }
         }
     }

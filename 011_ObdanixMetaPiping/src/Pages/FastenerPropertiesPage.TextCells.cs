@@ -12,18 +12,18 @@ namespace Obdanix.MetaPiping.Pages
         /// Fills a label cell of the fastener tree: the first column shows the row's name,
         /// translated. The other label cells keep the text the tree gives them.
         /// </summary>
-        private void InitTextBlock(ExtendedTreeviewItem i, TextBlock m, string s, int w)
+        private void InitTextBlock(ExtendedTreeviewItem item, TextBlock textBlock, string key, int index)
         {
-            if (s == null || w != 0)
+            if (key == null || index != 0)
                 return;
-            m.Text = m_Application.GetTranslated(s);
+            textBlock.Text = m_Application.GetTranslated(key);
         }
 
         /// <summary>
         /// Fills an editable cell of the fastener tree; its value is written back by TextBoxChanged.
         /// No cell holds a value before the user types one.
         /// </summary>
-        private void InitTextBox(ExtendedTreeviewItem i, TextBox m, string s, int w)
+        private void InitTextBox(ExtendedTreeviewItem item, TextBox textBox, string key, int index)
         {
         }
     }
