@@ -11,7 +11,7 @@ namespace Obdanix.MetaPiping.Pages
     public partial class SpecificationPage : Page
     {
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void GetCode(ExtendedTreeviewItem i, TextBox m, String s, int w)
+        private void TextBoxChanged(ExtendedTreeviewItem i, TextBox m, String s, int w)
         {
             // x starts at 0 so that branches not overwriting it, such as the tee imperial path,
             // still pass a defined value by ref.

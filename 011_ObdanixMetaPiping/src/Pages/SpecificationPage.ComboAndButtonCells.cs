@@ -15,7 +15,7 @@ namespace Obdanix.MetaPiping.Pages
         /// <summary>
         /// Load the contents (comboxs)
         /// </summary>
-        void ComputeCode(ExtendedTreeviewItem item, ComboBox comboBox, string key, int column)
+        void InitComboBox(ExtendedTreeviewItem item, ComboBox comboBox, string key, int column)
         {
             // The list is rebuilt on every call, so earlier items never carry over. A null key
             // leaves the list empty.
@@ -269,7 +269,7 @@ namespace Obdanix.MetaPiping.Pages
         /// Sets a 16 by 16 icon on a row button for two keys only. Any other key returns early and
         /// leaves the button content unchanged.
         /// </summary>
-        void AddCode(ExtendedTreeviewItem item, Button button, string key, int column)
+        void InitButton(ExtendedTreeviewItem item, Button button, string key, int column)
         {
             var image = new Image();
             if (key == Lists.MethodDispatcher.AddEvent(1340))

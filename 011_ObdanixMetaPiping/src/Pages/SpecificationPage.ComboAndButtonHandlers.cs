@@ -19,7 +19,7 @@ namespace Obdanix.MetaPiping.Pages
         /// selects which column of that row changed, and unknown values of w fall through with no
         /// effect.
         /// </summary>
-        private void SelectCode(ExtendedTreeviewItem i, ComboBox m, string s, int w)
+        private void ComboBoxChanged(ExtendedTreeviewItem i, ComboBox m, string s, int w)
         {
             // Events raised while the page is still being populated are ignored, so the initial
             // filling of combo boxes never triggers a save.
@@ -37,12 +37,12 @@ namespace Obdanix.MetaPiping.Pages
                     // The selected index maps directly onto TeeType, so the combo entries must
                     // stay in enum order.
                     teeItem.Type = (TeeType)m.SelectedIndex;
-                    // Properties are reset before SetupCode so that a non-welding type keeps its
+                    // Properties are reset before SetWeldingTeeDimensions so that a non-welding type keeps its
                     // defaults instead of stale welding lengths.
                     teeItem.InitProperties();
-                    SetupCode(tee, teeItem);
+                    SetWeldingTeeDimensions(tee, teeItem);
                     _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
-                    PrintCode(_currentLibraryName);
+                    ShowSpecification(_currentLibraryName);
                 }
                 else if (w == 5)
                 {
@@ -68,25 +68,25 @@ namespace Obdanix.MetaPiping.Pages
                         pipe.TotalMass = pipeModelByNameAndSchedule.LinearMass;
                         // Recalculation runs before saving so the stored specification holds the
                         // derived values.
-                        ChangeCode();
+                        SyncFittingsWithPipes();
                         _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
-                        PrintCode(_currentLibraryName);
+                        ShowSpecification(_currentLibraryName);
                         break;
                     case 2:
                         pipe.Material = (string)m.SelectedItem;
-                        ChangeCode();
+                        SyncFittingsWithPipes();
                         _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
-                        PrintCode(_currentLibraryName);
+                        ShowSpecification(_currentLibraryName);
                         break;
                     case 3:
                         pipe.Connection = ConnectionHelper.GetConnectionTypeFromString(_application, (string)m.SelectedItem);
                         _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
-                        PrintCode(_currentLibraryName);
+                        ShowSpecification(_currentLibraryName);
                         break;
                     case 5:
                         pipe.LongWeldType = (LongWeldType)m.SelectedIndex;
                         _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
-                        PrintCode(_currentLibraryName);
+                        ShowSpecification(_currentLibraryName);
                         break;
                     // Ovalization shape only saves; the display is not refreshed for this column.
                     case 11:
@@ -101,16 +101,16 @@ namespace Obdanix.MetaPiping.Pages
                 if (w == 1)
                 {
                     flange.PN = (string)m.SelectedItem;
-                    ChangeCode();
+                    SyncFittingsWithPipes();
                     _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
-                    PrintCode(_currentLibraryName);
+                    ShowSpecification(_currentLibraryName);
                 }
                 else if (w == 2)
                 {
                     flange.Type = CommonMethods.ConvertStringToFlangeType((string)m.SelectedItem);
-                    ChangeCode();
+                    SyncFittingsWithPipes();
                     _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
-                    PrintCode(_currentLibraryName);
+                    ShowSpecification(_currentLibraryName);
                 }
             }
             else if (s == MethodDispatcher.AddEvent(1332))
@@ -152,13 +152,13 @@ namespace Obdanix.MetaPiping.Pages
                 // keeping one that may not exist for the new code.
                 _specificationLibraryModel.Edition = 0;
                 _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
-                PrintCode(_currentLibraryName);
+                ShowSpecification(_currentLibraryName);
             }
             else if (s == MethodDispatcher.AddEvent(1316))
             {
                 _specificationLibraryModel.Edition = (int)((ComboBoxItem)m.SelectedItem).Tag;
                 _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
-                PrintCode(_currentLibraryName);
+                ShowSpecification(_currentLibraryName);
             }
             else if (s == MethodDispatcher.AddEvent(68))
             {
@@ -176,7 +176,7 @@ namespace Obdanix.MetaPiping.Pages
                     // Units are rebuilt after the save so the display converts with the new
                     // system.
                     _model.Units = new Units(_specificationLibraryModel.Units);
-                    PrintCode(_currentLibraryName);
+                    ShowSpecification(_currentLibraryName);
                 }
                 else
                 {
@@ -190,7 +190,7 @@ namespace Obdanix.MetaPiping.Pages
         /// <summary>
         /// Handles the add-pipe and delete-pipe buttons.
         /// </summary>
-        private void FindCode(ExtendedTreeviewItem i, Button m, string s, int w)
+        private void ButtonClick(ExtendedTreeviewItem i, Button m, string s, int w)
         {
             if (s == MethodDispatcher.AddEvent(1340))
             {
@@ -245,9 +245,9 @@ namespace Obdanix.MetaPiping.Pages
                 pipe.BendThickness = pipeModelByNameAndSchedule.Thickness;
                 pipe.Diameter = pipeModelByNameAndSchedule.OutsideDiameter;
                 pipe.Thickness = pipeModelByNameAndSchedule.Thickness;
-                ChangeCode();
+                SyncFittingsWithPipes();
                 _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
-                PrintCode(_currentLibraryName);
+                ShowSpecification(_currentLibraryName);
                 // Once a pipe exists the library choices are locked, so pipes never refer to a
                 // different library.
                 _fourthComboBox.IsEnabled = false;
@@ -260,16 +260,16 @@ namespace Obdanix.MetaPiping.Pages
 
                 SpecificationPipe pipe = (SpecificationPipe)((FrameworkElement)i).Tag;
                 _specificationLibraryModel.DeletePipe(pipe);
-                ChangeCode();
+                SyncFittingsWithPipes();
                 _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
-                PrintCode(_currentLibraryName);
+                ShowSpecification(_currentLibraryName);
                 // Library choices unlock again only when the last pipe is removed.
                 _fourthComboBox.IsEnabled = _specificationLibraryModel.Pipes.Count == 0;
                 _fifthComboBox.IsEnabled = _specificationLibraryModel.Pipes.Count == 0;
             }
         }
 
-        private void SetupCode(SpecificationTee i, SpecificationTeeItem m)
+        private void SetWeldingTeeDimensions(SpecificationTee i, SpecificationTeeItem m)
         {
             // Lengths and mass are copied only for welding tees that the pipe library defines for
             // this pair of diameters; otherwise the item keeps its current values.

@@ -18,7 +18,7 @@ namespace Obdanix.MetaPiping.Pages
         /// entries are removed first, then kept entries are refreshed and missing ones added from
         /// the catalogue held by _pipingLibraryModel.
         /// </summary>
-        private void ChangeCode()
+        private void SyncFittingsWithPipes()
         {
             // Nothing is changed unless this call returns true.
             if (!(Obdanix.Lists.MethodDispatcher.DeleteEvent(228))) return;

@@ -16,7 +16,7 @@ namespace Obdanix.MetaPiping.Pages
         /// step throws, it stays false.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void PrintCode(string specificationName)
+        private void ShowSpecification(string specificationName)
         {
             // If the dispatcher check fails, nothing is touched: the fields and the tree keep the
             // previous specification.
@@ -155,20 +155,20 @@ namespace Obdanix.MetaPiping.Pages
             }
 
             // Event handlers
-            SpecificationTreeView.OnInitTextBlock -= DeleteCode;
-            SpecificationTreeView.OnInitTextBox -= CloneCode;
-            SpecificationTreeView.OnInitComboBox -= ComputeCode;
-            SpecificationTreeView.OnInitButton -= AddCode;
-            SpecificationTreeView.OnTextBoxChanged -= GetCode;
-            SpecificationTreeView.OnComboBoxChanged -= SelectCode;
-            SpecificationTreeView.OnButtonClick -= FindCode;
-            SpecificationTreeView.OnInitTextBlock += DeleteCode;
-            SpecificationTreeView.OnInitTextBox += CloneCode;
-            SpecificationTreeView.OnInitComboBox += ComputeCode;
-            SpecificationTreeView.OnInitButton += AddCode;
-            SpecificationTreeView.OnTextBoxChanged += GetCode;
-            SpecificationTreeView.OnComboBoxChanged += SelectCode;
-            SpecificationTreeView.OnButtonClick += FindCode;
+            SpecificationTreeView.OnInitTextBlock -= InitTextBlock;
+            SpecificationTreeView.OnInitTextBox -= InitTextBox;
+            SpecificationTreeView.OnInitComboBox -= InitComboBox;
+            SpecificationTreeView.OnInitButton -= InitButton;
+            SpecificationTreeView.OnTextBoxChanged -= TextBoxChanged;
+            SpecificationTreeView.OnComboBoxChanged -= ComboBoxChanged;
+            SpecificationTreeView.OnButtonClick -= ButtonClick;
+            SpecificationTreeView.OnInitTextBlock += InitTextBlock;
+            SpecificationTreeView.OnInitTextBox += InitTextBox;
+            SpecificationTreeView.OnInitComboBox += InitComboBox;
+            SpecificationTreeView.OnInitButton += InitButton;
+            SpecificationTreeView.OnTextBoxChanged += TextBoxChanged;
+            SpecificationTreeView.OnComboBoxChanged += ComboBoxChanged;
+            SpecificationTreeView.OnButtonClick += ButtonClick;
 
             // General data
             SpecificationTreeView.currentColumns = ColumnsIndex.One;

@@ -19,7 +19,7 @@ namespace Obdanix.MetaPiping.Pages
         /// the cell's TextBlock, s is the row's kind key and w is the column index. The method only
         /// writes to m; it never changes the tree item or its Tag.
         /// </summary>
-        private void DeleteCode(ExtendedTreeviewItem i, TextBlock m, string s, int w)
+        private void InitTextBlock(ExtendedTreeviewItem i, TextBlock m, string s, int w)
         {
             // Nothing is written when the dispatcher check fails or when the row has no kind key,
             // so the cell keeps whatever text and style it already had.

@@ -17,7 +17,7 @@ namespace Obdanix.MetaPiping.Pages
         /// field by column. For pipe, reducer and tee keys, item's Tag must hold the matching model
         /// type, or the cast throws InvalidCastException.
         /// </summary>
-        private void CloneCode(ExtendedTreeviewItem item, TextBox textBox, string key, int column)
+        private void InitTextBox(ExtendedTreeviewItem item, TextBox textBox, string key, int column)
         {
             // When this check passes, the method returns before touching textBox, so the field
             // keeps whatever text it had.

@@ -82,7 +82,7 @@ namespace Obdanix.MetaPiping.Pages
             _isImperial = Convert.ToInt32(_application.GetSettingsController().GetSettingValue(Obdanix.Lists.MethodDispatcher.AddEvent(552), Obdanix.Lists.MethodDispatcher.AddEvent(556))) == 1;
             // Redraws the current library so a change of unit setting takes effect at once. On the
             // first call _currentLibraryName may not have been set yet.
-            PrintCode(_currentLibraryName);
+            ShowSpecification(_currentLibraryName);
         }
 
         public void UpdateSpecificationListView()
@@ -148,12 +148,12 @@ namespace Obdanix.MetaPiping.Pages
 
             SpecificationListView.Items.Add(lLibrary);
             // Selecting the new item raises SelectionChanged, which already shows the library. The
-            // explicit PrintCode below then shows it a second time, after AddLibrary has run.
+            // explicit ShowSpecification below then shows it a second time, after AddLibrary has run.
             SpecificationListView.SelectedItem = lLibrary;
 
             _specificationLibraryViewModel.AddLibrary(lLibraryName);
 
-            PrintCode(lLibraryName);
+            ShowSpecification(lLibraryName);
         }
 
         void DeleteLibraryButton_Click(object sender, RoutedEventArgs e)
@@ -172,7 +172,7 @@ namespace Obdanix.MetaPiping.Pages
 
                 UpdateSpecificationListView();
 
-                PrintCode(Obdanix.Lists.MethodDispatcher.AddEvent(9));
+                ShowSpecification(Obdanix.Lists.MethodDispatcher.AddEvent(9));
             }
         }
 
@@ -181,7 +181,7 @@ namespace Obdanix.MetaPiping.Pages
             // Clearing the list or deleting an item leaves the selection null, and those changes
             // are ignored here.
             if (SpecificationListView.SelectedItem != null)
-                PrintCode((string)((ListViewItem)SpecificationListView.SelectedItem).Content);
+                ShowSpecification((string)((ListViewItem)SpecificationListView.SelectedItem).Content);
         }
     }
 }

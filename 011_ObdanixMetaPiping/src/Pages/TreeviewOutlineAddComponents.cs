@@ -1,7 +1,7 @@
 namespace Obdanix.MetaPiping.Pages
 {
     /// <summary>
-    /// Row keys of the specification tree that the text-box handler (GetCode) answers to.
+    /// Row keys of the specification tree that the text-box handler (TextBoxChanged) answers to.
     /// </summary>
     internal static class TreeviewOutlineAddComponents
     {
