@@ -11,13 +11,13 @@ namespace Obdanix.MetaPiping.Pages
     public partial class SpecificationPage : Page
     {
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void TextBoxChanged(ExtendedTreeviewItem i, TextBox m, String s, int w)
+        private void TextBoxChanged(ExtendedTreeviewItem item, TextBox textBox, String key, int column)
         {
-            // x starts at 0 so that branches not overwriting it, such as the tee imperial path,
+            // value starts at 0 so that branches not overwriting it, such as the tee imperial path,
             // still pass a defined value by ref.
-            double x = 0;
-            SpecificationPipe y;
-            SpecificationReducerItem z;
+            double value = 0;
+            SpecificationPipe pipe;
+            SpecificationReducerItem reducer;
             SpecificationTeeItem aa;
 
             // Edits are ignored until _isUpdating is set, so nothing is written or saved
@@ -27,215 +27,215 @@ namespace Obdanix.MetaPiping.Pages
                 return;
             }
 
-            // s selects the target: the library's general settings, or the pipe, reducer or tee
+            // key selects the target: the library's general settings, or the pipe, reducer or tee
             // held in the tree item's Tag. Each branch saves the whole library after writing.
-            if (s == TreeviewOutlineAddComponents.mPipeDesc)
+            if (key == TreeviewOutlineAddComponents.mPipeDesc)
             {
-                _specificationLibraryModel.Description = m.Text;
+                _specificationLibraryModel.Description = textBox.Text;
                 _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
             }
-            else if (s == TreeviewOutlineAddComponents.PipeDensityAtcx)
+            else if (key == TreeviewOutlineAddComponents.PipeDensityAtcx)
             {
                 // Unparsable text is stored as 0 rather than rejected, so clearing the field
                 // writes a zero temperature.
-                if (!double.TryParse(m.Text, out x))
+                if (!double.TryParse(textBox.Text, out value))
                 {
-                    x = 0;
+                    value = 0;
                 }
-                _specificationLibraryModel.MaxDesignTemperature = x;
+                _specificationLibraryModel.MaxDesignTemperature = value;
                 _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
             }
-            else if (s == TreeviewOutlineAddComponents.PipeDensityAtPD)
+            else if (key == TreeviewOutlineAddComponents.PipeDensityAtPD)
             {
-                if (!double.TryParse(m.Text, out x))
+                if (!double.TryParse(textBox.Text, out value))
                 {
-                    x = 0;
+                    value = 0;
                 }
-                _specificationLibraryModel.MaxDesignPressure = x;
+                _specificationLibraryModel.MaxDesignPressure = value;
                 _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
             }
-            else if (s == TreeviewOutlineAddComponents.PipeDesc)
+            else if (key == TreeviewOutlineAddComponents.PipeDesc)
             {
                 // The cast throws InvalidCastException if the item's Tag holds another type,
                 // before anything is written or saved.
-                y = (SpecificationPipe)i.Tag;
-                if (!double.TryParse(m.Text, out x))
+                pipe = (SpecificationPipe)item.Tag;
+                if (!double.TryParse(textBox.Text, out value))
                 {
-                    x = 0;
+                    value = 0;
                 }
 
-                // w picks the edited column. Unlisted values write nothing, but the library is
+                // The column index picks the edited column. Unlisted values write nothing, but the library is
                 // still saved.
-                switch (w)
+                switch (column)
                 {
                     case 4:
                         // In imperial mode the TryParse result is discarded and the text is
-                        // re-read as an imperial length into x; an unreadable entry becomes 0. In
+                        // re-read as an imperial length into value; an unreadable entry becomes 0. In
                         // SI mode, or when _isImperial is false, the plain TryParse value
                         // stands.
-                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
+                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(textBox.Text, ref value, 1)))
                         {
-                            x = 0;
+                            value = 0;
                         }
-                        y.Mismatch = x;
+                        pipe.Mismatch = value;
                         break;
                     case 6:
-                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
+                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(textBox.Text, ref value, 1)))
                         {
-                            x = 0;
+                            value = 0;
                         }
-                        y.LongWeldMismatch = x;
+                        pipe.LongWeldMismatch = value;
                         break;
                     // Mass and the out-of-roundness ratio are not lengths, so they skip imperial
                     // reading.
                     case 7:
-                        y.TotalMass = x;
+                        pipe.TotalMass = value;
                         break;
                     case 8:
-                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
+                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(textBox.Text, ref value, 1)))
                         {
-                            x = 0;
+                            value = 0;
                         }
-                        y.InsulationThickness = x;
+                        pipe.InsulationThickness = value;
                         break;
                     case 9:
-                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
+                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(textBox.Text, ref value, 1)))
                         {
-                            x = 0;
+                            value = 0;
                         }
-                        y.Corrosion = x;
+                        pipe.Corrosion = value;
                         break;
                     case 10:
-                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
+                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(textBox.Text, ref value, 1)))
                         {
-                            x = 0;
+                            value = 0;
                         }
-                        y.Erosion = x;
+                        pipe.Erosion = value;
                         break;
                     case 12:
-                        y.OutOfRoundnessRatio = x;
+                        pipe.OutOfRoundnessRatio = value;
                         break;
                     case 13:
-                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
+                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(textBox.Text, ref value, 1)))
                         {
-                            x = 0;
+                            value = 0;
                         }
-                        y.LinerThickness = x;
+                        pipe.LinerThickness = value;
                         break;
                     case 14:
-                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
+                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(textBox.Text, ref value, 1)))
                         {
-                            x = 0;
+                            value = 0;
                         }
-                        y.TopCoatThickness = x;
+                        pipe.TopCoatThickness = value;
                         break;
                     case 15:
-                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
+                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(textBox.Text, ref value, 1)))
                         {
-                            x = 0;
+                            value = 0;
                         }
-                        y.SpecialThickness = x;
+                        pipe.SpecialThickness = value;
                         break;
                     case 16:
-                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
+                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(textBox.Text, ref value, 1)))
                         {
-                            x = 0;
+                            value = 0;
                         }
-                        y.BendThickness = x;
+                        pipe.BendThickness = value;
                         break;
                     case 17:
                         // Empty text stores -1 rather than 0, so an empty field stays distinct
                         // from a zero density. Non-numeric but non-empty text still stores 0.
-                        y.OperatingDensity = (m.Text == "") ? -1 : x;
+                        pipe.OperatingDensity = (textBox.Text == "") ? -1 : value;
                         break;
                     case 18:
-                        y.TestDensity = (m.Text == "") ? -1 : x;
+                        pipe.TestDensity = (textBox.Text == "") ? -1 : value;
                         break;
                     case 19:
-                        // Description is the raw text; the parsed x is unused here.
-                        y.Description = m.Text;
+                        // Description is the raw text; the parsed value is unused here.
+                        pipe.Description = textBox.Text;
                         break;
                     default:
                         break;
                 }
                 _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
             }
-            else if (s == TreeviewOutlineAddComponents.ReducerAngleA)
+            else if (key == TreeviewOutlineAddComponents.ReducerAngleA)
             {
                 // The reducer Tag must be a SpecificationReducerItem, or the cast throws before
                 // saving.
-                z = (SpecificationReducerItem)i.Tag;
-                if (!double.TryParse(m.Text, out x))
+                reducer = (SpecificationReducerItem)item.Tag;
+                if (!double.TryParse(textBox.Text, out value))
                 {
-                    x = 0;
+                    value = 0;
                 }
 
-                switch (w)
+                switch (column)
                 {
                     // Angle is never read as a length, regardless of the unit system.
                     case 3:
-                        z.Angle = x;
+                        reducer.Angle = value;
                         break;
                     case 4:
-                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
+                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(textBox.Text, ref value, 1)))
                         {
-                            x = 0;
+                            value = 0;
                         }
-                        z.MinR1R2 = x;
+                        reducer.MinR1R2 = value;
                         break;
                     case 5:
-                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(m.Text, ref x, 1)))
+                        if (_isImperial && !(_specificationLibraryModel.Units == UNITSYSTEM.Si || StrUtils.ReadImperialLength(textBox.Text, ref value, 1)))
                         {
-                            x = 0;
+                            value = 0;
                         }
-                        z.MinL1L2 = x;
+                        reducer.MinL1L2 = value;
                         break;
                     default:
                         break;
                 }
                 _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
             }
-            else if (s == TreeviewOutlineAddComponents.TeeMinSeparatioZ)
+            else if (key == TreeviewOutlineAddComponents.TeeMinSeparatioZ)
             {
                 // The tee Tag must be a SpecificationTeeItem, or the cast throws before saving.
-                aa = (SpecificationTeeItem)i.Tag;
+                aa = (SpecificationTeeItem)item.Tag;
                 // Tee entries are read one way only: an imperial length when _isImperial is
                 // set and units are not SI, otherwise a plain double. Every tee field, R2
                 // included, goes through the same length reading.
                 if (_isImperial && _specificationLibraryModel.Units != UNITSYSTEM.Si)
                 {
-                    if (!StrUtils.ReadImperialLength(m.Text, ref x, 1))
+                    if (!StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
                     {
-                        x = 0;
+                        value = 0;
                     }
                 }
-                else if (!double.TryParse(m.Text, out x))
+                else if (!double.TryParse(textBox.Text, out value))
                 {
-                    x = 0;
+                    value = 0;
                 }
 
-                switch (w)
+                switch (column)
                 {
                     case 2:
-                        aa.L1 = x;
+                        aa.L1 = value;
                         break;
                     case 3:
-                        aa.R2 = x;
+                        aa.R2 = value;
                         break;
                     case 4:
-                        aa.TN_TB_Y = x;
+                        aa.TN_TB_Y = value;
                         break;
                     case 6:
-                        aa.RP = x;
+                        aa.RP = value;
                         break;
                     case 7:
-                        aa.RE = x;
+                        aa.RE = value;
                         break;
                     case 8:
-                        aa.RX = x;
+                        aa.RX = value;
                         break;
                     case 9:
-                        aa.PD = x;
+                        aa.PD = value;
                         break;
                     default:
                         break;

@@ -15,28 +15,28 @@ namespace Obdanix.MetaPiping.Pages
     public partial class SpecificationPage : Page
     {
         /// <summary>
-        /// Dispatches a combo box change by comparing the row kind against localized strings; w
-        /// selects which column of that row changed, and unknown values of w fall through with no
+        /// Dispatches a combo box change by comparing the row kind against localized strings; column
+        /// selects which column of that row changed, and unknown values of column fall through with no
         /// effect.
         /// </summary>
-        private void ComboBoxChanged(ExtendedTreeviewItem i, ComboBox m, string s, int w)
+        private void ComboBoxChanged(ExtendedTreeviewItem item, ComboBox comboBox, string key, int column)
         {
             // Events raised while the page is still being populated are ignored, so the initial
             // filling of combo boxes never triggers a save.
-            if (!_isUpdating || s == null)
+            if (!_isUpdating || key == null)
                 return;
 
-            if (s == MethodDispatcher.AddEvent(1392))
+            if (key == MethodDispatcher.AddEvent(1392))
             {
                 // The tee row keeps the item in Tag and the owning tee in Tag2; both are needed
                 // because dimension lookup uses the tee's DN together with the item's DN.
-                SpecificationTeeItem teeItem = (SpecificationTeeItem)((FrameworkElement)i).Tag;
-                SpecificationTee tee = (SpecificationTee)i.Tag2;
-                if (w == 1)
+                SpecificationTeeItem teeItem = (SpecificationTeeItem)((FrameworkElement)item).Tag;
+                SpecificationTee tee = (SpecificationTee)item.Tag2;
+                if (column == 1)
                 {
                     // The selected index maps directly onto TeeType, so the combo entries must
                     // stay in enum order.
-                    teeItem.Type = (TeeType)m.SelectedIndex;
+                    teeItem.Type = (TeeType)comboBox.SelectedIndex;
                     // Properties are reset before SetWeldingTeeDimensions so that a non-welding type keeps its
                     // defaults instead of stale welding lengths.
                     teeItem.InitProperties();
@@ -44,21 +44,21 @@ namespace Obdanix.MetaPiping.Pages
                     _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
                     ShowSpecification(_currentLibraryName);
                 }
-                else if (w == 5)
+                else if (column == 5)
                 {
-                    teeItem.ThicknessType = m.SelectedIndex;
+                    teeItem.ThicknessType = comboBox.SelectedIndex;
                     _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
                 }
             }
-            else if (s == MethodDispatcher.AddEvent(1352))
+            else if (key == MethodDispatcher.AddEvent(1352))
             {
-                SpecificationPipe pipe = (SpecificationPipe)((FrameworkElement)i).Tag;
-                switch (w)
+                SpecificationPipe pipe = (SpecificationPipe)((FrameworkElement)item).Tag;
+                switch (column)
                 {
                     case 1:
                         // Changing the size class reloads thickness, outside diameter and linear
                         // mass from the pipe library, so bend thickness is overwritten as well.
-                        pipe.PN = (string)m.SelectedItem;
+                        pipe.PN = (string)comboBox.SelectedItem;
                         // Requires a loaded pipe library; with no library selected the manager is
                         // null.
                         Core.PipeModel pipeModelByNameAndSchedule = _pipingLibraryModel.GetPipeModelByNameAndSchedule(pipe.DN, pipe.PN);
@@ -73,53 +73,53 @@ namespace Obdanix.MetaPiping.Pages
                         ShowSpecification(_currentLibraryName);
                         break;
                     case 2:
-                        pipe.Material = (string)m.SelectedItem;
+                        pipe.Material = (string)comboBox.SelectedItem;
                         SyncFittingsWithPipes();
                         _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
                         ShowSpecification(_currentLibraryName);
                         break;
                     case 3:
-                        pipe.Connection = ConnectionHelper.GetConnectionTypeFromString(_application, (string)m.SelectedItem);
+                        pipe.Connection = ConnectionHelper.GetConnectionTypeFromString(_application, (string)comboBox.SelectedItem);
                         _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
                         ShowSpecification(_currentLibraryName);
                         break;
                     case 5:
-                        pipe.LongWeldType = (LongWeldType)m.SelectedIndex;
+                        pipe.LongWeldType = (LongWeldType)comboBox.SelectedIndex;
                         _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
                         ShowSpecification(_currentLibraryName);
                         break;
                     // Ovalization shape only saves; the display is not refreshed for this column.
                     case 11:
-                        pipe.OutOfRoundnessShape = (OvalizationOption)m.SelectedIndex;
+                        pipe.OutOfRoundnessShape = (OvalizationOption)comboBox.SelectedIndex;
                         _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
                         break;
                 }
             }
-            else if (s == MethodDispatcher.AddEvent(1404))
+            else if (key == MethodDispatcher.AddEvent(1404))
             {
-                SpecificationFlange flange = (SpecificationFlange)((FrameworkElement)i).Tag;
-                if (w == 1)
+                SpecificationFlange flange = (SpecificationFlange)((FrameworkElement)item).Tag;
+                if (column == 1)
                 {
-                    flange.PN = (string)m.SelectedItem;
+                    flange.PN = (string)comboBox.SelectedItem;
                     SyncFittingsWithPipes();
                     _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
                     ShowSpecification(_currentLibraryName);
                 }
-                else if (w == 2)
+                else if (column == 2)
                 {
-                    flange.Type = CommonMethods.ConvertStringToFlangeType((string)m.SelectedItem);
+                    flange.Type = CommonMethods.ConvertStringToFlangeType((string)comboBox.SelectedItem);
                     SyncFittingsWithPipes();
                     _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
                     ShowSpecification(_currentLibraryName);
                 }
             }
-            else if (s == MethodDispatcher.AddEvent(1332))
+            else if (key == MethodDispatcher.AddEvent(1332))
             {
                 // Index 0 is the "no library" entry; choosing it clears the name and drops the
                 // loaded material library.
-                if (m.SelectedIndex > 0)
+                if (comboBox.SelectedIndex > 0)
                 {
-                    _specificationLibraryModel.MaterialLibrary = (string)m.SelectedItem;
+                    _specificationLibraryModel.MaterialLibrary = (string)comboBox.SelectedItem;
                     _materialLibraryModel = MaterialLibraryViewModel.LoadLibrary(_materialLibraryViewModel.GetMaterialDirectory(), _specificationLibraryModel.MaterialLibrary);
                 }
                 else
@@ -129,11 +129,11 @@ namespace Obdanix.MetaPiping.Pages
                 }
                 _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
             }
-            else if (s == MethodDispatcher.AddEvent(1336))
+            else if (key == MethodDispatcher.AddEvent(1336))
             {
-                if (m.SelectedIndex > 0)
+                if (comboBox.SelectedIndex > 0)
                 {
-                    _specificationLibraryModel.PipeLibrary = (string)m.SelectedItem;
+                    _specificationLibraryModel.PipeLibrary = (string)comboBox.SelectedItem;
                     // Replacing the pipe library replaces the manager used for every later
                     // dimension lookup.
                     _pipingLibraryModel = PipingLibraryViewModel.LoadLibrary(_pipingLibraryViewModel.GetPipingDirectory(), _specificationLibraryModel.PipeLibrary);
@@ -145,25 +145,25 @@ namespace Obdanix.MetaPiping.Pages
                 }
                 _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
             }
-            else if (s == MethodDispatcher.AddEvent(1312))
+            else if (key == MethodDispatcher.AddEvent(1312))
             {
-                _specificationLibraryModel.Code = (char)((ComboBoxItem)m.SelectedItem).Tag;
+                _specificationLibraryModel.Code = (char)((ComboBoxItem)comboBox.SelectedItem).Tag;
                 // Editions belong to a code, so switching code resets the edition to 0 rather than
                 // keeping one that may not exist for the new code.
                 _specificationLibraryModel.Edition = 0;
                 _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
                 ShowSpecification(_currentLibraryName);
             }
-            else if (s == MethodDispatcher.AddEvent(1316))
+            else if (key == MethodDispatcher.AddEvent(1316))
             {
-                _specificationLibraryModel.Edition = (int)((ComboBoxItem)m.SelectedItem).Tag;
+                _specificationLibraryModel.Edition = (int)((ComboBoxItem)comboBox.SelectedItem).Tag;
                 _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
                 ShowSpecification(_currentLibraryName);
             }
-            else if (s == MethodDispatcher.AddEvent(68))
+            else if (key == MethodDispatcher.AddEvent(68))
             {
                 // Index 0 is imperial and any other index is metric.
-                UNITSYSTEM unitSystem = ((m.SelectedIndex == 0) ? UNITSYSTEM.IMPERIAL : UNITSYSTEM.METRIC);
+                UNITSYSTEM unitSystem = ((comboBox.SelectedIndex == 0) ? UNITSYSTEM.IMPERIAL : UNITSYSTEM.METRIC);
                 // Reselecting the current system does nothing, which also stops the revert below
                 // from asking again.
                 if (unitSystem == _specificationLibraryModel.Units)
@@ -182,7 +182,7 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     // On refusal the combo is set back to the stored system; this raises another
                     // change that returns at the equality check above.
-                    m.SelectedIndex = _specificationLibraryModel.Units == UNITSYSTEM.METRIC ? 1 : 0;
+                    comboBox.SelectedIndex = _specificationLibraryModel.Units == UNITSYSTEM.METRIC ? 1 : 0;
                 }
             }
         }
@@ -190,9 +190,9 @@ namespace Obdanix.MetaPiping.Pages
         /// <summary>
         /// Handles the add-pipe and delete-pipe buttons.
         /// </summary>
-        private void ButtonClick(ExtendedTreeviewItem i, Button m, string s, int w)
+        private void ButtonClick(ExtendedTreeviewItem item, Button button, string key, int column)
         {
-            if (s == MethodDispatcher.AddEvent(1340))
+            if (key == MethodDispatcher.AddEvent(1340))
             {
                 // Both libraries must exist, since the new pipe needs a material and dimensions
                 // from the pipe library.
@@ -253,12 +253,12 @@ namespace Obdanix.MetaPiping.Pages
                 _fourthComboBox.IsEnabled = false;
                 _fifthComboBox.IsEnabled = false;
             }
-            else if (s == MethodDispatcher.AddEvent(1352))
+            else if (key == MethodDispatcher.AddEvent(1352))
             {
                 if (MessageBox.Show(MethodDispatcher.AddEvent(1668), MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                     return;
 
-                SpecificationPipe pipe = (SpecificationPipe)((FrameworkElement)i).Tag;
+                SpecificationPipe pipe = (SpecificationPipe)((FrameworkElement)item).Tag;
                 _specificationLibraryModel.DeletePipe(pipe);
                 SyncFittingsWithPipes();
                 _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
@@ -269,15 +269,15 @@ namespace Obdanix.MetaPiping.Pages
             }
         }
 
-        private void SetWeldingTeeDimensions(SpecificationTee i, SpecificationTeeItem m)
+        private void SetWeldingTeeDimensions(SpecificationTee tee, SpecificationTeeItem teeItem)
         {
             // Lengths and mass are copied only for welding tees that the pipe library defines for
             // this pair of diameters; otherwise the item keeps its current values.
-            if (m.Type == TeeType.WELDING && _pipingLibraryModel.WeldingTeeExists(i.DN, m.DN, out var cl, out var bL, out var mass))
+            if (teeItem.Type == TeeType.WELDING && _pipingLibraryModel.WeldingTeeExists(tee.DN, teeItem.DN, out var cl, out var bL, out var mass))
             {
-                m.CollectorLength = cl;
-                m.BranchLength = bL;
-                m.Mass = mass;
+                teeItem.CollectorLength = cl;
+                teeItem.BranchLength = bL;
+                teeItem.Mass = mass;
             }
         }
     }
