@@ -38,7 +38,7 @@ namespace Obdanix.MetaPiping.Specification
 
             // Imperial formatting applies only when m_DicDispatcher is set and the unit system is
             // not METRIC. In every other case lengths are written with plain ToString().
-            bool imperial = m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC;
+            bool imperial = m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC;
 
             // Keys are routed first by length and then by one character, and only then compared in
             // full against MethodDispatcher.AddEvent. A new key must go under the case for its
@@ -56,7 +56,7 @@ namespace Obdanix.MetaPiping.Specification
                                 state.text.Text = localModel.HDPE_EX.ToString();
                                 // The tooltip carries the current stress unit label, because the
                                 // value is shown without a unit.
-                                state.text.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Stress);
+                                state.text.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress);
                             }
                             break;
                         case 'R':
@@ -65,7 +65,7 @@ namespace Obdanix.MetaPiping.Specification
                                 MaterialModel localModel = (MaterialModel)treeItem.Tag;
                                 state.text.Text = localModel.RO.ToString();
                                 // The tooltip shows the current density unit label.
-                                state.text.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Density);
+                                state.text.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Density);
                             }
                             break;
                         case 'S':
@@ -211,10 +211,10 @@ namespace Obdanix.MetaPiping.Specification
                                 // Only the total-mass column gets an adorner, with state.InitEvent
                                 // as its callback. That delegate keeps this state object, and with
                                 // it the text box and spipe, alive after the method returns.
-                                mockDispatcher.AddAdornerDeferred(state.text, state.InitEvent);
+                                m_AdornerManager.AddAdornerDeferred(state.text, state.InitEvent);
                                 break;
                             case 6:
-                                MaterialModel selectedMaterial = _AuthenticationDispatcher.GetMaterialByDescription(state.spipe.Material);
+                                MaterialModel selectedMaterial = m_MaterialLibrary.GetMaterialByDescription(state.spipe.Material);
                                 // If the material description matches no material, this returns
                                 // before the enabled state or the text is set. The box keeps
                                 // whatever it held before, and LongWeldMismatch is left unchanged.
@@ -270,7 +270,7 @@ namespace Obdanix.MetaPiping.Specification
                                 // The maximum and reference temperatures carry the temperature
                                 // unit label as a tooltip.
                                 state.text.Text = localModel.MaxTemperature.ToString();
-                                state.text.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Temperature);
+                                state.text.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Temperature);
                             }
                             break;
                         case 'R':
@@ -278,7 +278,7 @@ namespace Obdanix.MetaPiping.Specification
                             {
                                 MaterialModel localModel = (MaterialModel)treeItem.Tag;
                                 state.text.Text = localModel.RefTemp.ToString();
-                                state.text.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Temperature);
+                                state.text.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Temperature);
                             }
                             break;
                     }
@@ -358,10 +358,10 @@ namespace Obdanix.MetaPiping.Specification
                                         // Soil lengths are converted from MKS through the unit
                                         // settings to 20 digits, whether or not the imperial flag
                                         // above is set.
-                                        state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.Length, soil.Lk, 20, false);
+                                        state.text.Text = m_Model.Units.ConvertFromMKSToString(UNIT.Length, soil.Lk, 20, false);
                                         break;
                                     case 2:
-                                        state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.Length, soil.Lf, 20, false);
+                                        state.text.Text = m_Model.Units.ConvertFromMKSToString(UNIT.Length, soil.Lf, 20, false);
                                         break;
                                     case 3:
                                         state.text.Text = soil.Nk.ToString();
@@ -381,16 +381,16 @@ namespace Obdanix.MetaPiping.Specification
                                     case 1:
                                         // Subgrade moduli use their own unit, and the friction
                                         // value in column 4 uses force per length.
-                                        state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.SurficialForce, soil.Kh, 20, false);
+                                        state.text.Text = m_Model.Units.ConvertFromMKSToString(UNIT.SurficialForce, soil.Kh, 20, false);
                                         break;
                                     case 2:
-                                        state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.SurficialForce, soil.Ku, 20, false);
+                                        state.text.Text = m_Model.Units.ConvertFromMKSToString(UNIT.SurficialForce, soil.Ku, 20, false);
                                         break;
                                     case 3:
-                                        state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.SurficialForce, soil.Kd, 20, false);
+                                        state.text.Text = m_Model.Units.ConvertFromMKSToString(UNIT.SurficialForce, soil.Kd, 20, false);
                                         break;
                                     case 4:
-                                        state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.LinearFrictionForce, soil.Ff, 20, false);
+                                        state.text.Text = m_Model.Units.ConvertFromMKSToString(UNIT.LinearFrictionForce, soil.Ff, 20, false);
                                         break;
                                 }
                             }
@@ -402,16 +402,16 @@ namespace Obdanix.MetaPiping.Specification
                                 switch (column)
                                 {
                                     case 1:
-                                        state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.Pressure, soil.Gh, 20, false);
+                                        state.text.Text = m_Model.Units.ConvertFromMKSToString(UNIT.Pressure, soil.Gh, 20, false);
                                         break;
                                     case 2:
-                                        state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.Pressure, soil.Gu, 20, false);
+                                        state.text.Text = m_Model.Units.ConvertFromMKSToString(UNIT.Pressure, soil.Gu, 20, false);
                                         break;
                                     case 3:
-                                        state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.Pressure, soil.Gd, 20, false);
+                                        state.text.Text = m_Model.Units.ConvertFromMKSToString(UNIT.Pressure, soil.Gd, 20, false);
                                         break;
                                     case 4:
-                                        state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.Pressure, soil.Gf, 20, false);
+                                        state.text.Text = m_Model.Units.ConvertFromMKSToString(UNIT.Pressure, soil.Gf, 20, false);
                                         break;
                                 }
                             }
@@ -422,11 +422,11 @@ namespace Obdanix.MetaPiping.Specification
                                 Soil soil = (Soil)treeItem.Tag;
                                 if (column == 1)
                                 {
-                                    state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.Length, soil.Dm, 20, false);
+                                    state.text.Text = m_Model.Units.ConvertFromMKSToString(UNIT.Length, soil.Dm, 20, false);
                                 }
                                 else if (column == 2)
                                 {
-                                    state.text.Text = _CustomerDispatcher.Units.ConvertFromMKSToString(UNIT.Length, soil.Db, 20, false);
+                                    state.text.Text = m_Model.Units.ConvertFromMKSToString(UNIT.Length, soil.Db, 20, false);
                                 }
                             }
                             break;

@@ -9,7 +9,7 @@ namespace Obdanix.MetaPiping.Specification
     public partial class SpecDatabaseWindow : Window
     {
         /// <summary>
-        /// Rebuilds the beam grade tree from specificationDispatcher.Beams, keeping the user's
+        /// Rebuilds the beam grade tree from m_SpecificationLibrary.Beams, keeping the user's
         /// expanded nodes across the rebuild.
         /// </summary>
         void RefreshBeamSpecificationsTreeView()
@@ -72,7 +72,7 @@ namespace Obdanix.MetaPiping.Specification
                 BeamMaterialGrades.Items.Add(SectionName);
 
                 // With no beams the root holds only the caption row.
-                foreach (var beam in specificationDispatcher.Beams)
+                foreach (var beam in m_SpecificationLibrary.Beams)
                 {
                     // Tag carries the beam so the shared handlers can resolve which beam a control
                     // belongs to.
@@ -95,7 +95,7 @@ namespace Obdanix.MetaPiping.Specification
         }
 
         /// <summary>
-        /// Rebuilds the section tree from configDispatcher.Sections, with one row per section and
+        /// Rebuilds the section tree from m_SectionLibrary.Sections, with one row per section and
         /// two detail rows beneath it.
         /// </summary>
         void RefreshSectionTreeView()
@@ -132,7 +132,7 @@ namespace Obdanix.MetaPiping.Specification
                 Sections.SetControlType(0, ControlType.Nonselected);
                 this.SectionTreeView.Items.Add(Sections);
 
-                foreach (var section in this.configDispatcher.Sections)
+                foreach (var section in this.m_SectionLibrary.Sections)
                 {
                     // Set inside the loop because the detail rows below switch to the Third
                     // layout; without resetting, the second and later section rows would be built

@@ -23,12 +23,12 @@ namespace Obdanix.MetaPiping.Specification
             if (!MethodDispatcher.DeleteEvent(700))
                 return;
 
-            if (!_WorkerDispatcher)
+            if (!m_HandlersEnabled)
                 return;
 
             // The flag is set before the null check on s, so a call with a null command still
             // leaves it set.
-            m_ProcessDispatcher = true;
+            m_IsModified = true;
 
             if (s == null)
                 return;
@@ -37,21 +37,21 @@ namespace Obdanix.MetaPiping.Specification
             {
                 // Specification count is capped at ten. Adding is refused once the list reaches
                 // that size, so it never grows past ten through this path.
-                if (_CustomerDispatcher.Specifications.Count == 10)
+                if (m_Model.Specifications.Count == 10)
                 {
                     MessageBox.Show(MethodDispatcher.AddEvent(3252));
                     return;
                 }
 
                 // Get the list of all specification file name in the library directory...
-                List<string> _FileNames = _ObjectDispatcher.GetSpecificationLibrariesName();
+                List<string> _FileNames = m_SpecController.GetSpecificationLibrariesName();
 
                 // Remove the specification that already user spec...
                 if (_FileNames.Count > 0)
                 {
                     // Walks the project's own list and drops each name it already contains from
                     // the candidates, so the same library cannot be picked twice.
-                    foreach (string _FileName in _CustomerDispatcher.Specifications)
+                    foreach (string _FileName in m_Model.Specifications)
                     {
                         if (!_FileNames.Contains(_FileName))
                             continue;
@@ -62,7 +62,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 // Directory is read once, outside the loop. Each candidate path is this directory,
                 // plus the list entry, plus a fixed suffix.
-                string _SpecificationDBDirectory = _ObjectDispatcher.GetSpecificationLibrariesDirectory();
+                string _SpecificationDBDirectory = m_SpecController.GetSpecificationLibrariesDirectory();
 
                 // Remove the libraries that are not compatible with the current calculation...
                 for (int _LibraryIndex = _FileNames.Count - 1; _LibraryIndex >= 0; _LibraryIndex--)
@@ -76,14 +76,14 @@ namespace Obdanix.MetaPiping.Specification
 
                     // Compatibility first requires the library's unit system to equal the
                     // project's.
-                    bool _IsCompatible = _Library.Units == _CustomerDispatcher.Units.UnitSystem;
+                    bool _IsCompatible = _Library.Units == m_Model.Units.UnitSystem;
 
                     // When the project has no calculation code, only the unit check applies.
                     // Otherwise both the code and the edition must also be compatible.
-                    if (_IsCompatible && _CustomerDispatcher.CalculationCode != null)
+                    if (_IsCompatible && m_Model.CalculationCode != null)
                     {
-                        _IsCompatible = _ObjectDispatcher.AreCodesCompatibles(_Library.Code, ((BaseCode)_CustomerDispatcher.CalculationCode).Code)
-                            && _ObjectDispatcher.AreEditionsCompatibles(_Library.Edition, ((BaseCode)_CustomerDispatcher.CalculationCode).Edition);
+                        _IsCompatible = m_SpecController.AreCodesCompatibles(_Library.Code, ((BaseCode)m_Model.CalculationCode).Code)
+                            && m_SpecController.AreEditionsCompatibles(_Library.Edition, ((BaseCode)m_Model.CalculationCode).Edition);
                     }
 
                     if (!_IsCompatible)
@@ -107,7 +107,7 @@ namespace Obdanix.MetaPiping.Specification
                     return;
 
                 // Refresh specification file name...
-                _CustomerDispatcher.Specifications.Add(_FileNames[_Index]);
+                m_Model.Specifications.Add(_FileNames[_Index]);
 
                 CollectEvent(0);
             }
@@ -121,7 +121,7 @@ namespace Obdanix.MetaPiping.Specification
                 if (w == 8)
                 {
                     // Specification already use...
-                    if (_ObjectDispatcher.IsSpecificationNameUsed(_Name))
+                    if (m_SpecController.IsSpecificationNameUsed(_Name))
                     {
                         MessageBox.Show(MethodDispatcher.AddEvent(3260));
                         return;
@@ -135,7 +135,7 @@ namespace Obdanix.MetaPiping.Specification
                         MessageBoxResult.Yes)
                         return;
 
-                    _CustomerDispatcher.Specifications.Remove(_Name);
+                    m_Model.Specifications.Remove(_Name);
                     CollectEvent(0);
                 }
                 else
@@ -146,7 +146,7 @@ namespace Obdanix.MetaPiping.Specification
                         MessageBoxResult.Yes)
                         return;
 
-                    _ObjectDispatcher.ReloadSpecificationFromSettings(_Name);
+                    m_SpecController.ReloadSpecificationFromSettings(_Name);
                 }
             }
             else if (s == MethodDispatcher.AddEvent(1340))
@@ -159,14 +159,14 @@ namespace Obdanix.MetaPiping.Specification
                     return;
 
                 // Duplicate group names are rejected before the group is added to the registry.
-                if (m_RegistryDispatcher.PipeGroupNameExists(_PipeGroupDenomination, false))
+                if (m_PipingLibrary.PipeGroupNameExists(_PipeGroupDenomination, false))
                 {
                     MessageBox.Show(MethodDispatcher.AddEvent(2364));
                     return;
                 }
 
                 // Add new pipe groupe to registry...
-                m_RegistryDispatcher.AddPipeGroup(_PipeGroupDenomination);
+                m_PipingLibrary.AddPipeGroup(_PipeGroupDenomination);
 
                 CollectEvent(0);
             }
@@ -183,13 +183,13 @@ namespace Obdanix.MetaPiping.Specification
                 PipeGroupModel _PipeGroup = (PipeGroupModel)((FrameworkElement)i).Tag;
 
                 // Check...
-                if (m_RegistryDispatcher.PipeGroupNameUsed(_PipeGroup.DN))
+                if (m_PipingLibrary.PipeGroupNameUsed(_PipeGroup.DN))
                 {
                     MessageBox.Show(MethodDispatcher.AddEvent(2368));
                     return;
                 }
 
-                if (specificationDispatcher.PipeSizeIsUsed(_PipeGroup.DN))
+                if (m_SpecificationLibrary.PipeSizeIsUsed(_PipeGroup.DN))
                 {
                     MessageBox.Show(MethodDispatcher.AddEvent(2372));
                     return;
@@ -199,7 +199,7 @@ namespace Obdanix.MetaPiping.Specification
                     MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                     return;
 
-                m_RegistryDispatcher.DeletePipeGroup(_PipeGroup);
+                m_PipingLibrary.DeletePipeGroup(_PipeGroup);
                 CollectEvent(0);
             }
             else if (s == MethodDispatcher.AddEvent(1352))
@@ -208,7 +208,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 // A pipe is identified by the pair of size and schedule. It is refused for
                 // deletion if that pair is used by the specification.
-                bool _ScheduleIsUsed = specificationDispatcher.ScheduleIsUsed(_Pipe.DN, _Pipe.PN);
+                bool _ScheduleIsUsed = m_SpecificationLibrary.ScheduleIsUsed(_Pipe.DN, _Pipe.PN);
 
                 // Pipe is use...
                 if (_ScheduleIsUsed)
@@ -231,9 +231,9 @@ namespace Obdanix.MetaPiping.Specification
                 List<string> _CompatiblePipeSizeList = new List<string>();
 
                 // Offers only sizes that have no bend yet, so each size gets at most one bend.
-                foreach (PipeGroupModel _BendPipeGroup in m_RegistryDispatcher.PipeGroups)
+                foreach (PipeGroupModel _BendPipeGroup in m_PipingLibrary.PipeGroups)
                 {
-                    if (m_RegistryDispatcher.PipeBendNameExists(_BendPipeGroup.DN))
+                    if (m_PipingLibrary.PipeBendNameExists(_BendPipeGroup.DN))
                         continue;
 
                     _CompatiblePipeSizeList.Add(_BendPipeGroup.DN);
@@ -250,7 +250,7 @@ namespace Obdanix.MetaPiping.Specification
                 if (_Index <= -1)
                     return;
 
-                m_RegistryDispatcher.AddPipeBend(_CompatiblePipeSizeList[_Index]);
+                m_PipingLibrary.AddPipeBend(_CompatiblePipeSizeList[_Index]);
 
                 CollectEvent(0);
             }
@@ -263,7 +263,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 PipeBend _PipeBend = (PipeBend)((FrameworkElement)i).Tag;
 
-                m_RegistryDispatcher.DeletePipeBend(_PipeBend);
+                m_PipingLibrary.DeletePipeBend(_PipeBend);
 
                 CollectEvent(0);
             }
@@ -272,11 +272,11 @@ namespace Obdanix.MetaPiping.Specification
                 List<string> _CompatiblePipeSizeList = new List<string>();
 
                 // Find the smallest pipe size...
-                string _SmallestSize = m_RegistryDispatcher.FindSmallestPipeSize();
+                string _SmallestSize = m_PipingLibrary.FindSmallestPipeSize();
 
-                foreach (PipeGroupModel _PipeGroup in m_RegistryDispatcher.PipeGroups)
+                foreach (PipeGroupModel _PipeGroup in m_PipingLibrary.PipeGroups)
                 {
-                    if (m_RegistryDispatcher.PipeReducerNameExists(_PipeGroup.DN))
+                    if (m_PipingLibrary.PipeReducerNameExists(_PipeGroup.DN))
                         continue;
 
                     // Sizes that already have a reducer are skipped, as are sizes equal to the
@@ -297,7 +297,7 @@ namespace Obdanix.MetaPiping.Specification
                 if (_Index <= -1)
                     return;
 
-                m_RegistryDispatcher.AddPipeReducer(_CompatiblePipeSizeList[_Index]);
+                m_PipingLibrary.AddPipeReducer(_CompatiblePipeSizeList[_Index]);
 
                 CollectEvent(0);
             }
@@ -309,7 +309,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 PipeReducer _PipeReducer = (PipeReducer)((FrameworkElement)i).Tag;
 
-                m_RegistryDispatcher.DeletePipeReducer(_PipeReducer);
+                m_PipingLibrary.DeletePipeReducer(_PipeReducer);
 
                 CollectEvent(0);
             }
@@ -321,9 +321,9 @@ namespace Obdanix.MetaPiping.Specification
                 // Subtracting 0.01 puts the threshold just below the reducer's own diameter. For
                 // example, 114.3 becomes 114.29. The tee command adds 0.01 instead, so the two
                 // commands place their threshold on opposite sides of their own size.
-                double _CurrentSize = m_RegistryDispatcher.FindPipeDiameterByName(_PipeReducer.DN) - 0.01;
+                double _CurrentSize = m_PipingLibrary.FindPipeDiameterByName(_PipeReducer.DN) - 0.01;
 
-                foreach (string _PipeName in m_RegistryDispatcher.GetAscendantPipeSizes(_CurrentSize))
+                foreach (string _PipeName in m_PipingLibrary.GetAscendantPipeSizes(_CurrentSize))
                 {
                     // Sizes already present in this reducer are skipped to avoid duplicate items.
                     if (_PipeReducer.PipeSizeExists(_PipeName))
@@ -366,9 +366,9 @@ namespace Obdanix.MetaPiping.Specification
                 List<string> _CompatiblePipeSizeList = new List<string>();
 
                 // Offers only sizes that have no welding tee yet.
-                foreach (PipeGroupModel _PipeGroup in m_RegistryDispatcher.PipeGroups)
+                foreach (PipeGroupModel _PipeGroup in m_PipingLibrary.PipeGroups)
                 {
-                    if (m_RegistryDispatcher.WeldingTeeNameExists(_PipeGroup.DN))
+                    if (m_PipingLibrary.WeldingTeeNameExists(_PipeGroup.DN))
                         continue;
 
                     _CompatiblePipeSizeList.Add(_PipeGroup.DN);
@@ -384,7 +384,7 @@ namespace Obdanix.MetaPiping.Specification
                 if (_Index <= -1)
                     return;
 
-                m_RegistryDispatcher.AddWeldingTee(_CompatiblePipeSizeList[_Index]);
+                m_PipingLibrary.AddWeldingTee(_CompatiblePipeSizeList[_Index]);
 
                 CollectEvent(0);
             }
@@ -396,7 +396,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 WeldingTee _WeldingTee = (WeldingTee)((FrameworkElement)i).Tag;
 
-                m_RegistryDispatcher.DeleteWeldingTee(_WeldingTee);
+                m_PipingLibrary.DeleteWeldingTee(_WeldingTee);
 
                 CollectEvent(0);
             }
@@ -407,9 +407,9 @@ namespace Obdanix.MetaPiping.Specification
                 WeldingTee _WeldingTee = (WeldingTee)((FrameworkElement)i).Tag;
                 // Adding 0.01 moves the threshold just above the tee's own diameter. For example,
                 // 114.3 becomes 114.31.
-                double _CurrentSize = m_RegistryDispatcher.FindPipeDiameterByName(_WeldingTee.DN) + 0.01;
+                double _CurrentSize = m_PipingLibrary.FindPipeDiameterByName(_WeldingTee.DN) + 0.01;
 
-                foreach (string _PipeName in m_RegistryDispatcher.GetAscendantPipeSizes(_CurrentSize))
+                foreach (string _PipeName in m_PipingLibrary.GetAscendantPipeSizes(_CurrentSize))
                 {
                     // Branch sizes already on this tee are skipped.
                     if (_WeldingTee.PipeSizeExists(_PipeName))
@@ -450,7 +450,7 @@ namespace Obdanix.MetaPiping.Specification
             {
                 // A new specification pipe takes the first material as its default. It is refused
                 // when that material has an empty description.
-                string _MaterialDescription = _AuthenticationDispatcher.GetDescriptionOfFirstMaterial();
+                string _MaterialDescription = m_MaterialLibrary.GetDescriptionOfFirstMaterial();
 
                 if (_MaterialDescription == "")
                 {
@@ -458,7 +458,7 @@ namespace Obdanix.MetaPiping.Specification
                     return;
                 }
 
-                PipingLibraryModel _Registry = m_RegistryDispatcher;
+                PipingLibraryModel _Registry = m_PipingLibrary;
 
                 // Retrieve list of pipe group (Resource).
                 List<string> _PipeResources = new List<string>();
@@ -487,10 +487,10 @@ namespace Obdanix.MetaPiping.Specification
 
                 // The ID is generated before the pipe is added and is assigned right after
                 // creation.
-                string _ID = _ObjectDispatcher.outofspecSpecification.GetUnicID("");
+                string _ID = m_SpecController.outofspecSpecification.GetUnicID("");
 
                 // Add wanted size to a specification...
-                SpecificationPipe _SpecificationPipe = specificationDispatcher.AddPipe(_PipeResources[_Index]);
+                SpecificationPipe _SpecificationPipe = m_SpecificationLibrary.AddPipe(_PipeResources[_Index]);
 
                 _SpecificationPipe.ID = _ID;
                 // Schedule, description, mass and dimensions all come from the first pipe model of
@@ -531,7 +531,7 @@ namespace Obdanix.MetaPiping.Specification
                 {
                     // A pipe referenced by the model cannot be deleted. The check runs before the
                     // confirmation.
-                    if (_ObjectDispatcher.IsSpecificationPipeUsed(_SpecificationPipe))
+                    if (m_SpecController.IsSpecificationPipeUsed(_SpecificationPipe))
                     {
                         MessageBox.Show(MethodDispatcher.AddEvent(3284));
                         return;
@@ -542,14 +542,14 @@ namespace Obdanix.MetaPiping.Specification
                         MessageBoxResult.Yes)
                         return;
 
-                    specificationDispatcher.DeletePipe(_SpecificationPipe);
+                    m_SpecificationLibrary.DeletePipe(_SpecificationPipe);
 
                     CollectEvent(0);
                     CancelEvent();
                 }
                 else if (w == 21)
                 {
-                    specificationDispatcher.DuplicatePipe(_SpecificationPipe);
+                    m_SpecificationLibrary.DuplicatePipe(_SpecificationPipe);
 
                     CollectEvent(0);
                     CancelEvent();
@@ -559,18 +559,18 @@ namespace Obdanix.MetaPiping.Specification
             {
                 // A new beam specification needs at least one material and one section, because it
                 // takes the first of each as its defaults.
-                if (_AuthenticationDispatcher.Materials.Count <= 0 || configDispatcher.Sections.Count <= 0)
+                if (m_MaterialLibrary.Materials.Count <= 0 || m_SectionLibrary.Sections.Count <= 0)
                 {
-                    MessageBox.Show(messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3300)));
+                    MessageBox.Show(m_Application.GetTranslated(MethodDispatcher.AddEvent(3300)));
                     return;
                 }
 
                 BeamSpecificationModel _BeamSpec = new BeamSpecificationModel();
 
-                _BeamSpec.SectionName = ((Section)configDispatcher.Sections[0]).Description;
-                _BeamSpec.MaterialName = _AuthenticationDispatcher.Materials[0].Description;
+                _BeamSpec.SectionName = ((Section)m_SectionLibrary.Sections[0]).Description;
+                _BeamSpec.MaterialName = m_MaterialLibrary.Materials[0].Description;
 
-                specificationDispatcher.AddBeam(_BeamSpec);
+                m_SpecificationLibrary.AddBeam(_BeamSpec);
 
                 CollectEvent(0);
             }
@@ -594,17 +594,17 @@ namespace Obdanix.MetaPiping.Specification
                 else if (w == 5)
                 {
                     // Section already use...
-                    if (_ObjectDispatcher.IsSpecificationBeamSectionUsed(_BeamSpecification))
+                    if (m_SpecController.IsSpecificationBeamSectionUsed(_BeamSpecification))
                     {
-                        MessageBox.Show(messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3304)));
+                        MessageBox.Show(m_Application.GetTranslated(MethodDispatcher.AddEvent(3304)));
                         return;
                     }
 
-                    if (MessageBox.Show(messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3308)),
+                    if (MessageBox.Show(m_Application.GetTranslated(MethodDispatcher.AddEvent(3308)),
                         MethodDispatcher.AddEvent(3296), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                         return;
 
-                    specificationDispatcher.DeleteSection(_BeamSpecification);
+                    m_SpecificationLibrary.DeleteSection(_BeamSpecification);
 
                     CollectEvent(0);
                 }
@@ -615,7 +615,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 // The section is looked up by description. It cannot be removed while any beam
                 // specification refers to it.
-                if (specificationDispatcher.BeamSectionIsUsed(((Section)_BeamSection).Description))
+                if (m_SpecificationLibrary.BeamSectionIsUsed(((Section)_BeamSection).Description))
                 {
                     MessageBox.Show(MethodDispatcher.AddEvent(3288));
                     return;
@@ -625,7 +625,7 @@ namespace Obdanix.MetaPiping.Specification
                     MethodDispatcher.AddEvent(3296), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                     return;
 
-                configDispatcher.Sections.Remove(_BeamSection);
+                m_SectionLibrary.Sections.Remove(_BeamSection);
                 CollectEvent(0);
             }
             else if (s == MethodDispatcher.AddEvent(532))
@@ -638,18 +638,18 @@ namespace Obdanix.MetaPiping.Specification
                     return;
 
                 // Retrieve new default material name...
-                string _MaterialDenomination = _AuthenticationDispatcher.CreateNewMaterialName();
+                string _MaterialDenomination = m_MaterialLibrary.CreateNewMaterialName();
 
                 // Both the generated denomination and the typed description must be unique before
                 // the material is created.
-                if (_AuthenticationDispatcher.MaterialDenominationExists(_MaterialDenomination) ||
-                    _AuthenticationDispatcher.MaterialDescriptionExists(_MaterialDescription))
+                if (m_MaterialLibrary.MaterialDenominationExists(_MaterialDenomination) ||
+                    m_MaterialLibrary.MaterialDescriptionExists(_MaterialDescription))
                 {
                     MessageBox.Show(MethodDispatcher.AddEvent(3268));
                     return;
                 }
 
-                MaterialModel _Material = _AuthenticationDispatcher.AddMaterial();
+                MaterialModel _Material = m_MaterialLibrary.AddMaterial();
                 _Material.Denomination = _MaterialDenomination;
                 _Material.Description = _MaterialDescription;
 
@@ -668,10 +668,10 @@ namespace Obdanix.MetaPiping.Specification
                 }
 
                 // Some specification use it...
-                bool _IsUsedInSpecification = specificationDispatcher.MaterialIsUsed(_Material.Description);
+                bool _IsUsedInSpecification = m_SpecificationLibrary.MaterialIsUsed(_Material.Description);
                 // Calculation usage is checked by denomination, while specification usage is
                 // checked by description.
-                bool _IsUsedInCalculation = ModelHelper.IsMaterialUsed(_CustomerDispatcher, _Material.Denomination, false);
+                bool _IsUsedInCalculation = ModelHelper.IsMaterialUsed(m_Model, _Material.Denomination, false);
 
                 // Both flags are already computed, so the non-short-circuit OR has no side effect
                 // here.
@@ -686,15 +686,15 @@ namespace Obdanix.MetaPiping.Specification
                    MessageBoxResult.Yes)
                     return;
 
-                _AuthenticationDispatcher.DeleteMaterial(_Material);
+                m_MaterialLibrary.DeleteMaterial(_Material);
                 CollectEvent(0);
             }
             else if (s == MethodDispatcher.AddEvent(2992))
             {
                 MaterialModel _TargetMaterial = (MaterialModel)((FrameworkElement)i).Tag;
-                Material _Material = _TargetMaterial.GetMaterial(_CustomerDispatcher);
+                Material _Material = _TargetMaterial.GetMaterial(m_Model);
 
-                new InspectSpecialMaterialWindow(messageDispatcher, _CustomerDispatcher, _Material).ShowDialog();
+                new InspectSpecialMaterialWindow(m_Application, m_Model, _Material).ShowDialog();
             }
             else if (s == MethodDispatcher.AddEvent(296))
             {
@@ -747,7 +747,7 @@ namespace Obdanix.MetaPiping.Specification
             }
             else if (s == MethodDispatcher.AddEvent(3036))
             {
-                adapterDispatcher.Add(new Soil());
+                m_Soils.Add(new Soil());
 
                 CollectEvent(0);
             }
@@ -758,7 +758,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 // The tree shows the mapped value, so the key is found by reference match on the
                 // value. The usage check needs that key.
-                foreach (KeyValuePair<Soil, Soil> _Pair in m_SchemaDispatcher)
+                foreach (KeyValuePair<Soil, Soil> _Pair in m_SoilCopies)
                 {
                     if (!ReferenceEquals(_Pair.Value, _Soil))
                         continue;
@@ -769,13 +769,13 @@ namespace Obdanix.MetaPiping.Specification
 
                 // When no key maps to this soil, the usage check is skipped and the soil is
                 // removed without confirmation.
-                if (_SoilKey != null && _ObjectDispatcher.IsSoilUsed(_SoilKey))
+                if (_SoilKey != null && m_SpecController.IsSoilUsed(_SoilKey))
                 {
-                    MessageBox.Show(messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3312)));
+                    MessageBox.Show(m_Application.GetTranslated(MethodDispatcher.AddEvent(3312)));
                     return;
                 }
 
-                adapterDispatcher.Remove(_Soil);
+                m_Soils.Remove(_Soil);
                 CollectEvent(0);
             }
         }

@@ -28,12 +28,12 @@ namespace Obdanix.MetaPiping.Specification
             if (!MethodDispatcher.DeleteEvent(696))
                 return;
 
-            if (!_WorkerDispatcher)
+            if (!m_HandlersEnabled)
                 return;
 
             // Set before any tag is touched, so even the paths that return without recording still
             // mark the editor as changed.
-            m_ProcessDispatcher = true;
+            m_IsModified = true;
 
             if (s == MethodDispatcher.AddEvent(2988))
             {
@@ -57,7 +57,7 @@ namespace Obdanix.MetaPiping.Specification
 
                             // The lookup result is used without a null check, so a DN/PN pair
                             // missing from the library throws here.
-                            PipeModel t3 = this.m_RegistryDispatcher.GetPipeModelByNameAndSchedule(tag.DN, tag.PN);
+                            PipeModel t3 = this.m_PipingLibrary.GetPipeModelByNameAndSchedule(tag.DN, tag.PN);
                             // Bend thickness starts out equal to the wall thickness of the newly
                             // chosen schedule.
                             tag.BendThickness = t3.Thickness;
@@ -73,7 +73,7 @@ namespace Obdanix.MetaPiping.Specification
                         CollectEvent(0);
                         return;
                     case 3:
-                        tag.Connection = ConnectionHelper.GetConnectionTypeFromString(messageDispatcher, (string)m.SelectedItem);
+                        tag.Connection = ConnectionHelper.GetConnectionTypeFromString(m_Application, (string)m.SelectedItem);
                         CollectEvent(0);
                         return;
                     case 4:

@@ -32,9 +32,9 @@ namespace Obdanix.MetaPiping.Specification
         {
             // Ignored until the window has finished loading, so that building the tree does not
             // trigger edits.
-            if (!_WorkerDispatcher) return;
+            if (!m_HandlersEnabled) return;
 
-            m_ProcessDispatcher = true;
+            m_IsModified = true;
 
             if (action == MethodDispatcher.AddEvent(2152))
             {
@@ -62,7 +62,7 @@ namespace Obdanix.MetaPiping.Specification
         private void AwakeEvent(object sender, RoutedEventArgs e)
         {
             SelectPipeWindow window = new SelectPipeWindow();
-            window.ShowModal(messageDispatcher, _ObjectDispatcher);
+            window.ShowModal(m_Application, m_SpecController);
 
             // Nothing changes when the dialog is cancelled or no pipe was picked.
             if (window.DialogResult != true || window.pipe == null)
@@ -71,7 +71,7 @@ namespace Obdanix.MetaPiping.Specification
             }
 
             bool groupExists = false;
-            PipeGroupModel group = m_RegistryDispatcher.GetPipeGroupByName(window.group.DN);
+            PipeGroupModel group = m_PipingLibrary.GetPipeGroupByName(window.group.DN);
 
             if (group != null)
             {
@@ -79,7 +79,7 @@ namespace Obdanix.MetaPiping.Specification
             }
             else
             {
-                group = m_RegistryDispatcher.AddPipeGroup(window.group.DN);
+                group = m_PipingLibrary.AddPipeGroup(window.group.DN);
             }
 
             // A pipe whose PN already exists in the group is not added a second time, but the tree
@@ -88,7 +88,7 @@ namespace Obdanix.MetaPiping.Specification
             {
                 PipeModel pipe = group.AddPipe();
                 pipe.Clone(window.pipe);
-                pipe.Convert(_CustomerDispatcher, m_RegistryDispatcher.Units);
+                pipe.Convert(m_Model, m_PipingLibrary.Units);
 
                 // The bend, reducer and welding tee for a DN are only copied when its group is
                 // created here. Adding another PN to an existing group never brings them in again.
@@ -99,31 +99,31 @@ namespace Obdanix.MetaPiping.Specification
                     {
                         // Created with an empty name and then filled by Clone, which supplies the
                         // name.
-                        PipeBend newBend = m_RegistryDispatcher.AddPipeBend("");
+                        PipeBend newBend = m_PipingLibrary.AddPipeBend("");
                         newBend.Clone(bend);
-                        newBend.Convert(_CustomerDispatcher, m_RegistryDispatcher.Units);
+                        newBend.Convert(m_Model, m_PipingLibrary.Units);
                     }
 
                     PipeReducer reducer = window.library.GetReducerByName(window.group.DN);
                     if (reducer != null)
                     {
-                        PipeReducer newReducer = m_RegistryDispatcher.AddPipeReducer("");
+                        PipeReducer newReducer = m_PipingLibrary.AddPipeReducer("");
                         newReducer.Clone(reducer);
-                        newReducer.Convert(_CustomerDispatcher, m_RegistryDispatcher.Units);
+                        newReducer.Convert(m_Model, m_PipingLibrary.Units);
                     }
 
                     WeldingTee tee = window.library.GetWeldingTeeByName(window.group.DN);
                     if (tee != null)
                     {
-                        WeldingTee newTee = m_RegistryDispatcher.AddWeldingTee("");
+                        WeldingTee newTee = m_PipingLibrary.AddWeldingTee("");
                         newTee.Clone(tee);
-                        newTee.Convert(_CustomerDispatcher, m_RegistryDispatcher.Units);
+                        newTee.Convert(m_Model, m_PipingLibrary.Units);
                     }
                 }
             }
 
             CollectEvent(0);
-            m_ProcessDispatcher = true;
+            m_IsModified = true;
         }
 
         /// <summary>
@@ -134,10 +134,10 @@ namespace Obdanix.MetaPiping.Specification
         {
             // MetaPiping picks from the pipe material library, and every other module picks from
             // the flange library.
-            MaterialLibraryType libraryType = m_DefinitionDispatcher == ObdanixModule.MetaPiping ? MaterialLibraryType.Pipe : MaterialLibraryType.Flange;
+            MaterialLibraryType libraryType = m_Module == ObdanixModule.MetaPiping ? MaterialLibraryType.Pipe : MaterialLibraryType.Flange;
 
             SelectMaterialWindow window = new SelectMaterialWindow(libraryType);
-            window.ShowModal(messageDispatcher, _ObjectDispatcher);
+            window.ShowModal(m_Application, m_SpecController);
             bool? result = window.DialogResult;
 
             if (result != true || window.material == null)
@@ -153,21 +153,21 @@ namespace Obdanix.MetaPiping.Specification
                 // use the old description are switched to the new one before the material is
                 // cloned.
                 string denomination = material.Denomination;
-                _ObjectDispatcher.ReplaceMaterialDescriptionInAllPipeSpecifications(material.Description, selected.Description);
+                m_SpecController.ReplaceMaterialDescriptionInAllPipeSpecifications(material.Description, selected.Description);
                 material.Clone(selected);
                 material.Denomination = denomination;
             }
             else
             {
-                material = _AuthenticationDispatcher.AddMaterial();
+                material = m_MaterialLibrary.AddMaterial();
                 material.Clone(selected);
-                material.Denomination = _AuthenticationDispatcher.CreateNewMaterialName();
+                material.Denomination = m_MaterialLibrary.CreateNewMaterialName();
             }
 
             // Converted from the units of the library the material was chosen from.
-            material.Convert(_CustomerDispatcher, window.library.Units);
+            material.Convert(m_Model, window.library.Units);
             CollectEvent(0);
-            m_ProcessDispatcher = true;
+            m_IsModified = true;
         }
 
         private void QueryEvent(object sender, RoutedEventArgs e)
@@ -177,7 +177,7 @@ namespace Obdanix.MetaPiping.Specification
 
         private void TestEvent(object sender, SelectionChangedEventArgs e)
         {
-            if (!_WorkerDispatcher) return;
+            if (!m_HandlersEnabled) return;
             CollectEvent(0);
         }
 
@@ -189,7 +189,7 @@ namespace Obdanix.MetaPiping.Specification
         private void WriteEvent(object sender, RoutedEventArgs e)
         {
             SpecDatabaseWindow.InvocationStateManager invocationStateManager = new SpecDatabaseWindow.InvocationStateManager();
-            SelectBeamSectionWindow window = new SelectBeamSectionWindow(messageDispatcher);
+            SelectBeamSectionWindow window = new SelectBeamSectionWindow(m_Application);
             invocationStateManager.section = window.ShowModal();
 
             bool? result = window.DialogResult;
@@ -200,7 +200,7 @@ namespace Obdanix.MetaPiping.Specification
             }
 
             // Looks for a model section that matches the one chosen, using CheckEvent.
-            BeamSection existing = configDispatcher.Sections.Find(new Predicate<BeamSection>(invocationStateManager.CheckEvent));
+            BeamSection existing = m_SectionLibrary.Sections.Find(new Predicate<BeamSection>(invocationStateManager.CheckEvent));
 
             if (existing != null)
             {
@@ -208,8 +208,8 @@ namespace Obdanix.MetaPiping.Specification
                 // are replaced.
                 string name = existing.Name;
                 string description = existing.Description;
-                Dictionary<string, object> properties = invocationStateManager.section.GetProperties(_CustomerDispatcher);
-                existing.SetProperties(properties, _CustomerDispatcher, 0);
+                Dictionary<string, object> properties = invocationStateManager.section.GetProperties(m_Model);
+                existing.SetProperties(properties, m_Model, 0);
                 existing.Name = name;
                 existing.Description = description;
             }
@@ -218,12 +218,12 @@ namespace Obdanix.MetaPiping.Specification
                 // The library name becomes the description, and the section gets a fresh name of
                 // its own in the model.
                 invocationStateManager.section.Description = invocationStateManager.section.Name;
-                invocationStateManager.section.Name = configDispatcher.CreateNewSectionName();
-                configDispatcher.Sections.Add(invocationStateManager.section);
+                invocationStateManager.section.Name = m_SectionLibrary.CreateNewSectionName();
+                m_SectionLibrary.Sections.Add(invocationStateManager.section);
             }
 
             CollectEvent(0);
-            m_ProcessDispatcher = true;
+            m_IsModified = true;
         }
 
         /// <summary>
@@ -232,13 +232,13 @@ namespace Obdanix.MetaPiping.Specification
         /// </summary>
         private void CancelEvent()
         {
-            clientDispatcher.Clear();
+            m_PipeGroups.Clear();
 
             List<SpecificationPipe> store = new List<SpecificationPipe>();
 
-            for (int cnt = 0; cnt < specificationDispatcher.Pipes.Count; cnt++)
+            for (int cnt = 0; cnt < m_SpecificationLibrary.Pipes.Count; cnt++)
             {
-                SpecificationPipe pipe = specificationDispatcher.Pipes[cnt];
+                SpecificationPipe pipe = m_SpecificationLibrary.Pipes[cnt];
 
                 if (store.Contains(pipe))
                 {
@@ -256,9 +256,9 @@ namespace Obdanix.MetaPiping.Specification
 
                 List<SpecificationPipe> list = null;
 
-                for (int i = cnt + 1; i < specificationDispatcher.Pipes.Count; i++)
+                for (int i = cnt + 1; i < m_SpecificationLibrary.Pipes.Count; i++)
                 {
-                    SpecificationPipe other = specificationDispatcher.Pipes[i];
+                    SpecificationPipe other = m_SpecificationLibrary.Pipes[i];
 
                     float otherValue;
                     float.TryParse(other.ID, NumberStyles.Float, CultureInfo.InvariantCulture, out otherValue);
@@ -274,7 +274,7 @@ namespace Obdanix.MetaPiping.Specification
                     if (list == null)
                     {
                         list = new List<SpecificationPipe>();
-                        clientDispatcher.Add(list);
+                        m_PipeGroups.Add(list);
                         list.Add(pipe);
                     }
 
@@ -289,7 +289,7 @@ namespace Obdanix.MetaPiping.Specification
         /// </summary>
         private List<SpecificationPipe> PublishEvent(SpecificationPipe item1)
         {
-            foreach (List<SpecificationPipe> list in clientDispatcher)
+            foreach (List<SpecificationPipe> list in m_PipeGroups)
             {
                 if (list.Contains(item1))
                 {

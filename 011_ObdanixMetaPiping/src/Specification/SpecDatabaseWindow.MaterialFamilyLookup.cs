@@ -29,7 +29,7 @@ namespace Obdanix.MetaPiping.Specification
             }
             // A matching material always overrides the CarbonSteel fallback, so the fallback only
             // survives when the lookup returns null.
-            MaterialModel material = _AuthenticationDispatcher.GetMaterialByDescription(description);
+            MaterialModel material = m_MaterialLibrary.GetMaterialByDescription(description);
             if (material != null)
             {
                 meterialFamily = material.GetFamily();

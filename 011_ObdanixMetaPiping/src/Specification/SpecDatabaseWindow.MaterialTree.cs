@@ -100,7 +100,7 @@ namespace Obdanix.MetaPiping.Specification
 			rootItem.SetControlType(1, ControlType._4);
 			MaterialTreeView.Items.Add(rootItem);
 			// With no materials, only the root item is shown.
-			foreach (MaterialModel item in _AuthenticationDispatcher.Materials)
+			foreach (MaterialModel item in m_MaterialLibrary.Materials)
 			{
 				MaterialTreeView.currentColumns = ColumnsIndex._1;
 				// Every child row of this material carries the material in Tag, so handlers can
@@ -214,7 +214,7 @@ namespace Obdanix.MetaPiping.Specification
 							extendedTreeviewItem9.Items.Add(extendedTreeviewItem11);
 						}
 						// The fatigue curve node is added only when IsClass1 returns true.
-						if (_ObjectDispatcher.IsClass1())
+						if (m_SpecController.IsClass1())
 						{
 							MaterialTreeView.currentColumns = ColumnsIndex._2;
 							ExtendedTreeviewItem extendedTreeviewItem12 = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.AddEvent(2996), 2);

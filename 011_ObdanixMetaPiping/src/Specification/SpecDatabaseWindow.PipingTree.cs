@@ -100,7 +100,7 @@ namespace Obdanix.MetaPiping.Specification
 
             PipingTreeView.Items.Add(item_0);
 
-            foreach (var componentBase in m_RegistryDispatcher.PipeGroups)
+            foreach (var componentBase in m_PipingLibrary.PipeGroups)
             {
                 // The column set must be current before each ExtendedTreeviewItem is constructed.
                 // It is reset here because the previous iteration ended on _3ctrl.
@@ -175,7 +175,7 @@ namespace Obdanix.MetaPiping.Specification
             // remains with no children.
             item_0.Items.Add(header_0);
 
-            foreach (var item in m_RegistryDispatcher.PipeBends)
+            foreach (var item in m_PipingLibrary.PipeBends)
             {
                 PipingTreeView.currentColumns = Treeview.ColumnsIndex._4ctrl;
 
@@ -198,7 +198,7 @@ namespace Obdanix.MetaPiping.Specification
 
             PipingTreeView.Items.Add(item_0);
 
-            foreach (var item in m_RegistryDispatcher.PipeReducers)
+            foreach (var item in m_PipingLibrary.PipeReducers)
             {
                 PipingTreeView.currentColumns = Treeview.ColumnsIndex._2ctrl;
 
@@ -248,7 +248,7 @@ namespace Obdanix.MetaPiping.Specification
 
             PipingTreeView.Items.Add(item_0);
 
-            foreach (var componentBase in m_RegistryDispatcher.WeldingTees) 
+            foreach (var componentBase in m_PipingLibrary.WeldingTees) 
             {
                 PipingTreeView.currentColumns = Treeview.ColumnsIndex._2ctrl;
 

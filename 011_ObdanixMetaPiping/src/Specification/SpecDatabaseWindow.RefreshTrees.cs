@@ -16,7 +16,7 @@ namespace Obdanix.MetaPiping.Specification
         {
             // The flag stays false for the whole sequence and is set back only at the end, so an
             // exception in any step leaves it false.
-            _WorkerDispatcher = false;
+            m_HandlersEnabled = false;
             FillEvent(i);
 
             ListMapper();
@@ -37,20 +37,20 @@ namespace Obdanix.MetaPiping.Specification
                 LogoutEvent(i);
             }
 
-            _WorkerDispatcher = true;
+            m_HandlersEnabled = true;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void PostEvent()
         {
-            _WorkerDispatcher = false;
+            m_HandlersEnabled = false;
             InvokeMapper();
             // The tree is refreshed only when ListMapper returns false.
             if (!ListMapper())
             {
                 SpecificationTreeView.RefreshControls(true);
             }
-            _WorkerDispatcher = true;
+            m_HandlersEnabled = true;
         }
 
         #endregion

@@ -66,7 +66,7 @@ namespace Obdanix.MetaPiping.Specification
             SoilTreeView.Items.Add(oRead);
 
             // With no soils, only the root row is shown.
-            foreach (Soil oGrid in this.adapterDispatcher)
+            foreach (Soil oGrid in this.m_Soils)
             {
                 SoilTreeView.currentColumns = ColumnsIndex.Column2;
 

@@ -22,7 +22,7 @@ public partial class SpecDatabaseWindow : Window, IComponentConnector
 		{
 			return;
 		}
-		mockDispatcher.ClearAll();
+		m_AdornerManager.ClearAll();
 		// The expanded state is saved before the items are removed and restored at the end, after
 		// all rows exist again. That keeps the user's open nodes across a refill.
 		SpecificationTreeView.MemorizeExpands();
@@ -61,7 +61,7 @@ public partial class SpecDatabaseWindow : Window, IComponentConnector
 			// When this is false, the two columns are still added, but with width 0. That keeps
 			// Columns3 at 22 columns (1 + 10 + 2 + 9), so pipe cells 11 onward stay at the same
 			// indices either way.
-			if (_ObjectDispatcher.IsClass1())
+			if (m_SpecController.IsClass1())
 			{
 				SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 110.0));
 				SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 70.0));
@@ -140,13 +140,13 @@ public partial class SpecDatabaseWindow : Window, IComponentConnector
 		((ItemsControl)libraryHeaderItem).Items.Add(libraryTitleItem);
 
 		// One row per library name. An empty list leaves only the header and title rows.
-		foreach (string specificationName in _CustomerDispatcher.Specifications)
+		foreach (string specificationName in m_Model.Specifications)
 		{
 			SpecificationTreeView.currentColumns = ColumnsIndex.Columns5;
 			ExtendedTreeviewItem libraryItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(2976), 1);
 			((FrameworkElement)libraryItem).Tag = specificationName;
 			// The library is loaded again on every fill, once per name.
-			SpecificationLibraryModel specificationLibraryModel = _ObjectDispatcher.LoadSpecificationLibraryByName(specificationName);
+			SpecificationLibraryModel specificationLibraryModel = m_SpecController.LoadSpecificationLibraryByName(specificationName);
 			libraryItem.Tag2 = specificationLibraryModel;
 			for (int column = 0; column <= 7; column++)
 			{
@@ -193,7 +193,7 @@ public partial class SpecDatabaseWindow : Window, IComponentConnector
 
 		// One editable row per pipe. With no pipes, only the two header rows appear under the
 		// title.
-		foreach (SpecificationPipe pipe in specificationDispatcher.Pipes)
+		foreach (SpecificationPipe pipe in m_SpecificationLibrary.Pipes)
 		{
 			ExtendedTreeviewItem pipeItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(2988), 2);
 			((FrameworkElement)pipeItem).Tag = pipe;

@@ -55,18 +55,18 @@ namespace Obdanix.MetaPiping.Specification
                 // Some branches pass text through GetTranslated and others show the looked-up
                 // string as is. Moving a label between the two forms changes whether it is
                 // translated.
-                textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3040));
+                textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3040));
             }
             else if (key == MethodDispatcher.AddEvent(2976))
             {
                 string name = (string)item.Tag;
                 SpecificationLibraryModel specificationLibraryModel = (SpecificationLibraryModel)item.Tag2;
                 // Tag holds the row name and Tag2 holds the library model. A null model still gets
-                // a row: it takes the m_ListenerDispatcher brush, its name in column 0 and fixed
+                // a row: it takes the m_GrayBrush brush, its name in column 0 and fixed
                 // text in column 1. Every other column keeps only the brush.
                 if (specificationLibraryModel == null)
                 {
-                    textBlock.Foreground = m_ListenerDispatcher;
+                    textBlock.Foreground = m_GrayBrush;
                     // Columns above 1 are not filled for a row with no model.
                     if (column == 0)
                     {
@@ -170,7 +170,7 @@ namespace Obdanix.MetaPiping.Specification
                 {
                     // The brush is set only on the cleared columns; column 0 keeps its existing
                     // brush and becomes bold.
-                    textBlock.Foreground = _QueueDispatcher;
+                    textBlock.Foreground = m_BlueBrush;
                     textBlock.Text = "";
                 }
                 else
@@ -193,7 +193,7 @@ namespace Obdanix.MetaPiping.Specification
                 {
                     // Only column 1 reads Tag, so column 0 shows its label even when Tag holds no
                     // BeamSection.
-                    textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(60));
+                    textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(60));
                 }
                 else if (column == 1)
                 {
@@ -214,7 +214,7 @@ namespace Obdanix.MetaPiping.Specification
             }
             else if (key == MethodDispatcher.AddEvent(3036))
             {
-                textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3116));
+                textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3116));
                 textBlock.FontWeight = FontWeights.Bold;
             }
             else if (key == MethodDispatcher.AddEvent(3016))
@@ -225,7 +225,7 @@ namespace Obdanix.MetaPiping.Specification
                 // IndexOf returns -1 when the model is not in Beams, and the cell then shows "0".
                 // Otherwise the display is 1-based: the first beam, at index 0, shows "1", and the
                 // fifth, at index 4, shows "5".
-                int num = specificationDispatcher.Beams.IndexOf(beamSpecificationModel);
+                int num = m_SpecificationLibrary.Beams.IndexOf(beamSpecificationModel);
                 textBlock.Text = (num + 1).ToString();
             }
             else if (key == MethodDispatcher.AddEvent(532))
@@ -251,7 +251,7 @@ namespace Obdanix.MetaPiping.Specification
             {
                 // Foreground is set before the switch, so every column of this header row gets the
                 // brush. That includes columns above 19, which get no text.
-                textBlock.Foreground = _QueueDispatcher;
+                textBlock.Foreground = m_BlueBrush;
                 switch (column)
                 {
                     case 0:
@@ -270,30 +270,30 @@ namespace Obdanix.MetaPiping.Specification
                         textBlock.Text = MethodDispatcher.AddEvent(1436);
                         // The tooltip holds only the unit label, looked up on each call. A change
                         // to the unit set shows the next time the cell is filled.
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Diameter);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 5:
                         textBlock.Text = MethodDispatcher.AddEvent(1440);
                         break;
                     case 6:
                         textBlock.Text = MethodDispatcher.AddEvent(1444);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Diameter);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 7:
                         textBlock.Text = MethodDispatcher.AddEvent(1448);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.LinearMass);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.LinearMass);
                         break;
                     case 8:
                         textBlock.Text = MethodDispatcher.AddEvent(1452);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Diameter);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 9:
                         textBlock.Text = MethodDispatcher.AddEvent(1456);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Diameter);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 10:
                         textBlock.Text = MethodDispatcher.AddEvent(1460);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Diameter);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 11:
                         // Columns 11 and 12 both show the same text.
@@ -304,19 +304,19 @@ namespace Obdanix.MetaPiping.Specification
                         break;
                     case 13:
                         textBlock.Text = MethodDispatcher.AddEvent(1468);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Diameter);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 14:
                         textBlock.Text = MethodDispatcher.AddEvent(1472);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Diameter);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 15:
                         textBlock.Text = MethodDispatcher.AddEvent(1476);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Diameter);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 16:
                         textBlock.Text = MethodDispatcher.AddEvent(1364);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Diameter);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 17:
                         textBlock.Text = MethodDispatcher.AddEvent(1480);
@@ -331,7 +331,7 @@ namespace Obdanix.MetaPiping.Specification
             }
             else if (key == MethodDispatcher.AddEvent(2972))
             {
-                textBlock.Foreground = _QueueDispatcher;
+                textBlock.Foreground = m_BlueBrush;
                 // Column 4 shows the temperature unit and column 5 the pressure unit. These match
                 // the MaxDesignTemperature and MaxDesignPressure values that library rows put in
                 // the same columns.
@@ -351,11 +351,11 @@ namespace Obdanix.MetaPiping.Specification
                         break;
                     case 4:
                         textBlock.Text = MethodDispatcher.AddEvent(3076);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Temperature);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Temperature);
                         break;
                     case 5:
                         textBlock.Text = MethodDispatcher.AddEvent(3080);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Pressure);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Pressure);
                         break;
                     case 6:
                         textBlock.Text = MethodDispatcher.AddEvent(3084);
@@ -371,7 +371,7 @@ namespace Obdanix.MetaPiping.Specification
             }
             else if (key == MethodDispatcher.AddEvent(1348))
             {
-                textBlock.Foreground = _QueueDispatcher;
+                textBlock.Foreground = m_BlueBrush;
                 // This switch has no case for columns 0 to 3 or 5. Those cells get the brush but
                 // keep their earlier text.
                 switch (column)
@@ -423,84 +423,84 @@ namespace Obdanix.MetaPiping.Specification
             }
             else if (key == MethodDispatcher.AddEvent(3052))
             {
-                textBlock.Foreground = _QueueDispatcher;
+                textBlock.Foreground = m_BlueBrush;
                 switch (column)
                 {
                     case 0:
-                        textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3156));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3156));
                         break;
                     case 1:
-                        textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3160));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3160));
                         // The tooltip is built as the unit label, then a fixed separator, then a
                         // translated description. For example, with a unit label "MPa" and a
                         // separator " - ", the result starts "MPa - ".
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Stress) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3164));
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress) + MethodDispatcher.AddEvent(2520) + m_Application.GetTranslated(MethodDispatcher.AddEvent(3164));
                         break;
                     case 2:
-                        textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3168));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Stress) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3172));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3168));
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress) + MethodDispatcher.AddEvent(2520) + m_Application.GetTranslated(MethodDispatcher.AddEvent(3172));
                         break;
                     case 3:
-                        textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3176));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Stress) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3180));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3176));
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress) + MethodDispatcher.AddEvent(2520) + m_Application.GetTranslated(MethodDispatcher.AddEvent(3180));
                         break;
                     case 4:
-                        textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3184));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Dimensionless) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3188));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3184));
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Dimensionless) + MethodDispatcher.AddEvent(2520) + m_Application.GetTranslated(MethodDispatcher.AddEvent(3188));
                         break;
                 }
             }
             else if (key == MethodDispatcher.AddEvent(3044))
             {
-                textBlock.Foreground = _QueueDispatcher;
+                textBlock.Foreground = m_BlueBrush;
                 switch (column)
                 {
                     case 0:
-                        textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3120));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3120));
                         break;
                     case 1:
-                        textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3124));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Length) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3128));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3124));
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length) + MethodDispatcher.AddEvent(2520) + m_Application.GetTranslated(MethodDispatcher.AddEvent(3128));
                         break;
                     case 2:
-                        textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3132));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Length) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3136));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3132));
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length) + MethodDispatcher.AddEvent(2520) + m_Application.GetTranslated(MethodDispatcher.AddEvent(3136));
                         break;
                     case 3:
-                        textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3140));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3140));
                         // Columns 3 and 4 show a translated tooltip with no unit label in front,
                         // unlike columns 1 and 2.
-                        textBlock.ToolTip = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3144));
+                        textBlock.ToolTip = m_Application.GetTranslated(MethodDispatcher.AddEvent(3144));
                         break;
                     case 4:
-                        textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3148));
-                        textBlock.ToolTip = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3152));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3148));
+                        textBlock.ToolTip = m_Application.GetTranslated(MethodDispatcher.AddEvent(3152));
                         break;
                 }
             }
             else if (key == MethodDispatcher.AddEvent(3060))
             {
-                textBlock.Foreground = _QueueDispatcher;
+                textBlock.Foreground = m_BlueBrush;
                 switch (column)
                 {
                     case 0:
-                        textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3192));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3192));
                         break;
                     case 1:
-                        textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3196));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Diameter) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3200));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3196));
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter) + MethodDispatcher.AddEvent(2520) + m_Application.GetTranslated(MethodDispatcher.AddEvent(3200));
                         break;
                     case 2:
-                        textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3204));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Diameter) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3208));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3204));
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter) + MethodDispatcher.AddEvent(2520) + m_Application.GetTranslated(MethodDispatcher.AddEvent(3208));
                         break;
                     case 3:
-                        textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3212));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Diameter) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3216));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3212));
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter) + MethodDispatcher.AddEvent(2520) + m_Application.GetTranslated(MethodDispatcher.AddEvent(3216));
                         break;
                     case 4:
-                        textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3220));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Diameter) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3224));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3220));
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter) + MethodDispatcher.AddEvent(2520) + m_Application.GetTranslated(MethodDispatcher.AddEvent(3224));
                         break;
                 }
             }
@@ -511,19 +511,19 @@ namespace Obdanix.MetaPiping.Specification
             }
             else if (key == MethodDispatcher.AddEvent(3068))
             {
-                textBlock.Foreground = _QueueDispatcher;
+                textBlock.Foreground = m_BlueBrush;
                 switch (column)
                 {
                     case 0:
-                        textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3228));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3228));
                         break;
                     case 1:
-                        textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3232));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Length) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3236));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3232));
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length) + MethodDispatcher.AddEvent(2520) + m_Application.GetTranslated(MethodDispatcher.AddEvent(3236));
                         break;
                     case 2:
-                        textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3240));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Length) + MethodDispatcher.AddEvent(2520) + messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3244));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3240));
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length) + MethodDispatcher.AddEvent(2520) + m_Application.GetTranslated(MethodDispatcher.AddEvent(3244));
                         break;
                 }
             }
@@ -543,7 +543,7 @@ namespace Obdanix.MetaPiping.Specification
             }
             else if (key == MethodDispatcher.AddEvent(3020))
             {
-                textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3100));
+                textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3100));
                 textBlock.FontWeight = FontWeights.Bold;
             }
             else if (key == MethodDispatcher.AddEvent(2996))
@@ -556,12 +556,12 @@ namespace Obdanix.MetaPiping.Specification
             }
             else if (key == MethodDispatcher.AddEvent(3008))
             {
-                textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(4));
+                textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(4));
                 textBlock.FontWeight = FontWeights.Bold;
             }
             else if (key == MethodDispatcher.AddEvent(2300))
             {
-                textBlock.Foreground = _QueueDispatcher;
+                textBlock.Foreground = m_BlueBrush;
                 switch (column)
                 {
                     case 0:
@@ -571,21 +571,21 @@ namespace Obdanix.MetaPiping.Specification
                         break;
                     case 1:
                         textBlock.Text = MethodDispatcher.AddEvent(1524);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Length);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
                         break;
                     case 2:
                         textBlock.Text = MethodDispatcher.AddEvent(1528);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Length);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
                         break;
                     case 3:
                         textBlock.Text = MethodDispatcher.AddEvent(1532);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Mass);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Mass);
                         break;
                 }
             }
             else if (key == MethodDispatcher.AddEvent(2296))
             {
-                textBlock.Foreground = _QueueDispatcher;
+                textBlock.Foreground = m_BlueBrush;
                 switch (column)
                 {
                     case 0:
@@ -598,56 +598,56 @@ namespace Obdanix.MetaPiping.Specification
                         break;
                     case 2:
                         textBlock.Text = MethodDispatcher.AddEvent(2348);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Diameter);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 3:
                         textBlock.Text = MethodDispatcher.AddEvent(1536);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Diameter);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 4:
                         textBlock.Text = MethodDispatcher.AddEvent(1448);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.LinearMass);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.LinearMass);
                         break;
                 }
             }
             else if (key == MethodDispatcher.AddEvent(3012))
             {
-                textBlock.Foreground = _QueueDispatcher;
+                textBlock.Foreground = m_BlueBrush;
                 switch (column)
                 {
                     case 0:
-                        textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3104));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3104));
                         break;
                     case 1:
-                        textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3108));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3108));
                         break;
                     case 2:
                         // These headings go through GetTranslated, even though the same lookups
                         // are shown untranslated in other branches.
-                        textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(1428));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(1428));
                         break;
                     case 3:
-                        textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(1308));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(1308));
                         break;
                     case 4:
-                        textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(3112));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3112));
                         break;
                 }
             }
             else if (key == MethodDispatcher.AddEvent(2148))
             {
-                textBlock.Foreground = _QueueDispatcher;
+                textBlock.Foreground = m_BlueBrush;
                 switch (column)
                 {
                     case 0:
                         textBlock.Text = MethodDispatcher.AddEvent(1276);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Temperature);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Temperature);
                         break;
                     case 1:
                         // Every material column uses the same second argument; only the first
                         // argument varies from column to column.
                         textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2200), MethodDispatcher.AddEvent(2204));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.YoungModulus);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.YoungModulus);
                         break;
                     case 2:
                         {
@@ -661,49 +661,49 @@ namespace Obdanix.MetaPiping.Specification
                             int option = materialModel.ThermalExpansionOption;
                             if (option == 0)
                             {
-                                textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.ThermalExpansionCoefficient);
+                                textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.ThermalExpansionCoefficient);
                             }
                             else if (option == 1 || option == 2)
                             {
-                                textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.LinearThermalExpansion);
+                                textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.LinearThermalExpansion);
                             }
                             break;
                         }
                     case 3:
                         textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2208), MethodDispatcher.AddEvent(2204));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Stress);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress);
                         break;
                     case 4:
                         textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(1900), MethodDispatcher.AddEvent(2204));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Stress);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress);
                         break;
                     case 5:
                         textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(1896), MethodDispatcher.AddEvent(2204));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Stress);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress);
                         break;
                     case 6:
                         textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2212), MethodDispatcher.AddEvent(2204));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Stress);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress);
                         break;
                     case 7:
                         textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(1904), MethodDispatcher.AddEvent(2204));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Stress);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress);
                         break;
                     case 8:
                         textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2216), MethodDispatcher.AddEvent(2204));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.YoungModulus);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.YoungModulus);
                         break;
                     case 9:
                         textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2220), MethodDispatcher.AddEvent(2204));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.YoungModulus);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.YoungModulus);
                         break;
                     case 10:
                         textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2224), MethodDispatcher.AddEvent(2204));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Density);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Density);
                         break;
                     case 11:
                         textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2228), MethodDispatcher.AddEvent(2204));
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.ThermalConductivity);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.ThermalConductivity);
                         break;
                 }
             }
@@ -711,13 +711,13 @@ namespace Obdanix.MetaPiping.Specification
             {
                 // This branch ignores column, so every column of the row gets the same text, brush
                 // and length tooltip.
-                textBlock.Foreground = _QueueDispatcher;
+                textBlock.Foreground = m_BlueBrush;
                 textBlock.Text = MethodDispatcher.AddEvent(1544);
-                textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Length);
+                textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
             }
             else if (key == MethodDispatcher.AddEvent(2320))
             {
-                textBlock.Foreground = _QueueDispatcher;
+                textBlock.Foreground = m_BlueBrush;
                 switch (column)
                 {
                     // Same layout as the next branch: column 1 is length and column 2 is mass,
@@ -727,17 +727,17 @@ namespace Obdanix.MetaPiping.Specification
                         break;
                     case 1:
                         textBlock.Text = MethodDispatcher.AddEvent(1544);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Length);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
                         break;
                     case 2:
                         textBlock.Text = MethodDispatcher.AddEvent(1532);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Mass);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Mass);
                         break;
                 }
             }
             else if (key == MethodDispatcher.AddEvent(2308))
             {
-                textBlock.Foreground = _QueueDispatcher;
+                textBlock.Foreground = m_BlueBrush;
                 switch (column)
                 {
                     case 0:
@@ -745,24 +745,24 @@ namespace Obdanix.MetaPiping.Specification
                         break;
                     case 1:
                         textBlock.Text = MethodDispatcher.AddEvent(1544);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Length);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
                         break;
                     case 2:
                         textBlock.Text = MethodDispatcher.AddEvent(1532);
-                        textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Mass);
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Mass);
                         break;
                 }
             }
             else if (key == MethodDispatcher.AddEvent(3000))
             {
-                textBlock.Foreground = _QueueDispatcher;
+                textBlock.Foreground = m_BlueBrush;
                 // Only columns 0 and 1 are filled. Other columns get the brush and keep their
                 // text.
                 if (column == 0)
                 {
                     textBlock.Text = MethodDispatcher.AddEvent(3092);
                     // Only column 0 carries a unit tooltip here.
-                    textBlock.ToolTip = _CustomerDispatcher.Units.GetUnitLabel(UNIT.Stress);
+                    textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress);
                 }
                 else if (column == 1)
                 {
@@ -775,7 +775,7 @@ namespace Obdanix.MetaPiping.Specification
                 switch (column)
                 {
                     case 0:
-                        textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(1308));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(1308));
                         break;
                     case 1:
                         // Tag is cast only in columns 1 and 2, so column 0 is filled even when Tag
@@ -791,13 +791,13 @@ namespace Obdanix.MetaPiping.Specification
                         switch (beamSection.Fabrication)
                         {
                             case BeamSectionFabrication.Standard:
-                                textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(208));
+                                textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(208));
                                 break;
                             case BeamSectionFabrication.Fabricated:
-                                textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(212));
+                                textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(212));
                                 break;
                             case BeamSectionFabrication.Imported:
-                                textBlock.Text = messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(216));
+                                textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(216));
                                 break;
                         }
                         break;

@@ -24,11 +24,11 @@ namespace Obdanix.MetaPiping.Specification
 			// the model untouched and the flag unset.
 			if (!MethodDispatcher.DeleteEvent(692))
 				return;
-			if (!_WorkerDispatcher)
+			if (!m_HandlersEnabled)
 				return;
 			// The flag is set before the null check on s, so it is set even when no entry is
 			// updated.
-			m_ProcessDispatcher = true;
+			m_IsModified = true;
 			if (s == null)
 				return;
 			if (s == MethodDispatcher.AddEvent(1320))
@@ -54,12 +54,12 @@ namespace Obdanix.MetaPiping.Specification
 						// For non-metric units with the flag on, the text is re-read as an
 						// imperial length. If that read fails, the value becomes 0 instead of
 						// keeping the plain numeric parse.
-						if (m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
+						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
 							value = 0;
 						pipe.Mismatch = value;
 						break;
 					case 6:     //LongWeldMismatch
-						if (m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
+						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
 							value = 0;
 						pipe.LongWeldMismatch = value;
 						break;
@@ -86,11 +86,11 @@ namespace Obdanix.MetaPiping.Specification
 						PostEvent();
 						break;
 					case 8:
-						if (m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
+						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
 							value = 0;
 						// The comparison is skipped after an imperial read, since the converted
 						// value cannot match the number typed.
-						if (!(m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
+						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
 							return;
 						lsp = PublishEvent(pipe);
 						if (lsp == null)
@@ -105,9 +105,9 @@ namespace Obdanix.MetaPiping.Specification
 						PostEvent();
 						break;
 					case 9:     //Corrosion
-						if (m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
+						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
 							value = 0;
-						if (!(m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
+						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
 							return;
 						lsp = PublishEvent(pipe);
 						if (lsp == null)
@@ -122,9 +122,9 @@ namespace Obdanix.MetaPiping.Specification
 						PostEvent();
 						break;
 					case 10: // ErosionThickness
-						if (m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
+						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
 							value = 0;
-						if (!(m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
+						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
 							return;
 						lsp = PublishEvent(pipe);
 						if (lsp == null)
@@ -154,9 +154,9 @@ namespace Obdanix.MetaPiping.Specification
 						PostEvent();
 						break;
 					case 13:
-						if (m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
+						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
 							value = 0;
-						if (!(m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
+						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
 							return;
 						lsp = PublishEvent(pipe);
 						if (lsp == null)
@@ -171,9 +171,9 @@ namespace Obdanix.MetaPiping.Specification
 						PostEvent();
 						break;
 					case 14:     //TopCoatThickness
-						if (m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
+						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
 							value = 0;
-						if (!(m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
+						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
 							return;
 						lsp = PublishEvent(pipe);
 						if (lsp == null)
@@ -188,9 +188,9 @@ namespace Obdanix.MetaPiping.Specification
 						PostEvent();
 						break;
 					case 15:
-						if (m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
+						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
 							value = 0;
-						if (!(m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
+						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
 							return;
 						lsp = PublishEvent(pipe);
 						if (lsp == null)
@@ -205,9 +205,9 @@ namespace Obdanix.MetaPiping.Specification
 						PostEvent();
 						break;
 					case 16:     //Bend Thickness
-						if (m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
+						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
 							value = 0;
-						if (!(m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
+						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
 							return;
 						lsp = PublishEvent(pipe);
 						if (lsp == null)
@@ -319,7 +319,7 @@ namespace Obdanix.MetaPiping.Specification
 				WeldingTee wt = (WeldingTee)i.Tag;
 				// The tee length takes the imperial reader only for non-metric units with the flag
 				// on. Otherwise it takes a plain numeric parse.
-				if (m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC)
+				if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC)
 				{
 					if (!StrUtils.ReadImperialLength(m.Text, ref value, 1))
 						value = 0;
@@ -338,7 +338,7 @@ namespace Obdanix.MetaPiping.Specification
 				double.TryParse(m.Text, out value);
 				if (w == 1)
 				{
-					if (m_DicDispatcher && _CustomerDispatcher.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
+					if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
 						value = 0;
 					pb.Length = value;
 				}
@@ -356,16 +356,16 @@ namespace Obdanix.MetaPiping.Specification
 					case 1:
 						// Soil values are entered in display units and stored converted to MKS.
 						// Most other entries in this method store the parsed number unconverted.
-						soil.Kh = _CustomerDispatcher.Units.ConvertToMKS(UNIT.SurficialForce, value);
+						soil.Kh = m_Model.Units.ConvertToMKS(UNIT.SurficialForce, value);
 						break;
 					case 2:
-						soil.Ku = _CustomerDispatcher.Units.ConvertToMKS(UNIT.SurficialForce, value);
+						soil.Ku = m_Model.Units.ConvertToMKS(UNIT.SurficialForce, value);
 						break;
 					case 3:
-						soil.Kd = _CustomerDispatcher.Units.ConvertToMKS(UNIT.SurficialForce, value);
+						soil.Kd = m_Model.Units.ConvertToMKS(UNIT.SurficialForce, value);
 						break;
 					case 4:
-						soil.Ff = _CustomerDispatcher.Units.ConvertToMKS(UNIT.LinearFrictionForce, value);
+						soil.Ff = m_Model.Units.ConvertToMKS(UNIT.LinearFrictionForce, value);
 						break;
 					default:
 						break;
@@ -378,16 +378,16 @@ namespace Obdanix.MetaPiping.Specification
 				switch (w)
 				{
 					case 1:
-						soil.Gh = _CustomerDispatcher.Units.ConvertToMKS(UNIT.Pressure, value);
+						soil.Gh = m_Model.Units.ConvertToMKS(UNIT.Pressure, value);
 						break;
 					case 2:
-						soil.Gu = _CustomerDispatcher.Units.ConvertToMKS(UNIT.Pressure, value);
+						soil.Gu = m_Model.Units.ConvertToMKS(UNIT.Pressure, value);
 						break;
 					case 3:
-						soil.Gd = _CustomerDispatcher.Units.ConvertToMKS(UNIT.Pressure, value);
+						soil.Gd = m_Model.Units.ConvertToMKS(UNIT.Pressure, value);
 						break;
 					case 4:
-						soil.Gf = _CustomerDispatcher.Units.ConvertToMKS(UNIT.Pressure, value);
+						soil.Gf = m_Model.Units.ConvertToMKS(UNIT.Pressure, value);
 						break;
 					default:
 						break;
@@ -405,10 +405,10 @@ namespace Obdanix.MetaPiping.Specification
 				switch (w)
 				{
 					case 1:
-						soil.Lk = _CustomerDispatcher.Units.ConvertToMKS(UNIT.Length, length);
+						soil.Lk = m_Model.Units.ConvertToMKS(UNIT.Length, length);
 						break;
 					case 2:
-						soil.Lf = _CustomerDispatcher.Units.ConvertToMKS(UNIT.Length, length);
+						soil.Lf = m_Model.Units.ConvertToMKS(UNIT.Length, length);
 						break;
 					case 3:
 						soil.Nk = count;
@@ -425,9 +425,9 @@ namespace Obdanix.MetaPiping.Specification
 				Soil soil = (Soil)i.Tag;
 				double.TryParse(m.Text, out value);
 				if (w == 1)
-					soil.Dm = _CustomerDispatcher.Units.ConvertToMKS(UNIT.Length, value);
+					soil.Dm = m_Model.Units.ConvertToMKS(UNIT.Length, value);
 				else if (w == 2)
-					soil.Db = _CustomerDispatcher.Units.ConvertToMKS(UNIT.Length, value);
+					soil.Db = m_Model.Units.ConvertToMKS(UNIT.Length, value);
 			}
 			else if (s == MethodDispatcher.AddEvent(1380))
 			{
@@ -451,7 +451,7 @@ namespace Obdanix.MetaPiping.Specification
 				string name = m.Text != "" ? m.Text : mm.Denomination;
 				// Pipes are matched on the old description, so this loop must run before
 				// mm.Description is overwritten. Otherwise no pipe would match.
-				foreach (SpecificationPipe sp in specificationDispatcher.Pipes)
+				foreach (SpecificationPipe sp in m_SpecificationLibrary.Pipes)
 				{
 					if (sp.Material == mm.Description)
 						sp.Material = name;

@@ -29,7 +29,7 @@ namespace Obdanix.MetaPiping.Specification
                     case 1:
                         // The pressure classes offered depend on the pipe's DN. A PN not in that
                         // group is left unselected.
-                        foreach (string pressureClass in m_RegistryDispatcher.GetAllPNOfGroup(pipe.DN))
+                        foreach (string pressureClass in m_PipingLibrary.GetAllPNOfGroup(pipe.DN))
                         {
                             comboBox.Items.Add(pressureClass);
                         }
@@ -37,7 +37,7 @@ namespace Obdanix.MetaPiping.Specification
                         break;
 
                     case 2:
-                        foreach (string description in _AuthenticationDispatcher.GetAllMaterialDescriptions())
+                        foreach (string description in m_MaterialLibrary.GetAllMaterialDescriptions())
                         {
                             comboBox.Items.Add(description);
                         }
@@ -45,31 +45,31 @@ namespace Obdanix.MetaPiping.Specification
                         break;
 
                     case 3:
-                        pipeMaterial = _AuthenticationDispatcher.GetMaterialByDescription(pipe.Material);
+                        pipeMaterial = m_MaterialLibrary.GetMaterialByDescription(pipe.Material);
                         if (pipeMaterial == null)
                         {
                             // Without a known material there is no family to list connection types
                             // for, so the box stays empty and the pipe is left as it is.
                             return;
                         }
-                        foreach (string connectionText in ConnectionHelper.GetConnectionTypeTexts(messageDispatcher, pipeMaterial.GetFamily(), false))
+                        foreach (string connectionText in ConnectionHelper.GetConnectionTypeTexts(m_Application, pipeMaterial.GetFamily(), false))
                         {
                             comboBox.Items.Add(connectionText);
                         }
-                        comboBox.SelectedItem = ConnectionHelper.GetConnectionTypeString(messageDispatcher, pipe.Connection);
+                        comboBox.SelectedItem = ConnectionHelper.GetConnectionTypeString(m_Application, pipe.Connection);
                         // WPF leaves SelectedItem null when the value is not among the items, as
                         // happens when the stored connection is not offered for the material's
                         // family. The row then falls back to welded, and the pipe is changed to
                         // match what is shown.
                         if (comboBox.SelectedItem == null)
                         {
-                            comboBox.SelectedItem = ConnectionHelper.GetConnectionTypeString(messageDispatcher, JointType.Welded);
+                            comboBox.SelectedItem = ConnectionHelper.GetConnectionTypeString(m_Application, JointType.Welded);
                             pipe.Connection = JointType.Welded;
                         }
                         break;
 
                     case 5:
-                        pipeMaterial = _AuthenticationDispatcher.GetMaterialByDescription(pipe.Material);
+                        pipeMaterial = m_MaterialLibrary.GetMaterialByDescription(pipe.Material);
                         if (pipeMaterial == null)
                         {
                             return;
@@ -82,18 +82,18 @@ namespace Obdanix.MetaPiping.Specification
                             pipe.LongWeldType = LongWeldType.None;
                             comboBox.IsEnabled = false;
                         }
-                        comboBox.Items.Add(messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(1624)));
-                        comboBox.Items.Add(messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(1628)));
-                        comboBox.Items.Add(messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(1632)));
+                        comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.AddEvent(1624)));
+                        comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.AddEvent(1628)));
+                        comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.AddEvent(1632)));
                         // The three items must stay in the order of the LongWeldType values,
                         // because the enum is used directly as the index.
                         comboBox.SelectedIndex = (int)pipe.LongWeldType;
                         break;
 
                     case 11:
-                        comboBox.Items.Add(messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(1636)));
-                        comboBox.Items.Add(messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(1640)));
-                        comboBox.Items.Add(messageDispatcher.GetTranslated(MethodDispatcher.AddEvent(1644)));
+                        comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.AddEvent(1636)));
+                        comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.AddEvent(1640)));
+                        comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.AddEvent(1644)));
                         // The items follow the order of the OutOfRoundnessShape values, which are
                         // cast straight to an index.
                         comboBox.SelectedIndex = (int)pipe.OutOfRoundnessShape;
@@ -149,7 +149,7 @@ namespace Obdanix.MetaPiping.Specification
                 // empty.
                 if (column == 1)
                 {
-                    foreach (string sectionDescription in configDispatcher.GetAllSectionDescriptions())
+                    foreach (string sectionDescription in m_SectionLibrary.GetAllSectionDescriptions())
                     {
                         comboBox.Items.Add(sectionDescription);
                     }
@@ -157,7 +157,7 @@ namespace Obdanix.MetaPiping.Specification
                 }
                 else if (column == 2)
                 {
-                    foreach (string description in _AuthenticationDispatcher.GetAllMaterialDescriptions())
+                    foreach (string description in m_MaterialLibrary.GetAllMaterialDescriptions())
                     {
                         comboBox.Items.Add(description);
                     }

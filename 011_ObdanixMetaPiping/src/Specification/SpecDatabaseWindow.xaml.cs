@@ -15,93 +15,93 @@ namespace Obdanix.MetaPiping.Specification
 	/// </summary>
 	public partial class SpecDatabaseWindow : Window
     {
-        IObdanixApplication messageDispatcher;
+        IObdanixApplication m_Application;
 
         //Iteration
-        SpecController _ObjectDispatcher;
+        SpecController m_SpecController;
 
         //Context
-        SpecificationLibraryModel specificationDispatcher;
-        MaterialLibraryModel _AuthenticationDispatcher;
-        PipingLibraryModel m_RegistryDispatcher;
-        BeamSectionLibraryModel configDispatcher;
+        SpecificationLibraryModel m_SpecificationLibrary;
+        MaterialLibraryModel m_MaterialLibrary;
+        PipingLibraryModel m_PipingLibrary;
+        BeamSectionLibraryModel m_SectionLibrary;
 
         //Model
-        Model _CustomerDispatcher;
-        SolidColorBrush _QueueDispatcher;
-        SolidColorBrush m_ListenerDispatcher;
+        Model m_Model;
+        SolidColorBrush m_BlueBrush;
+        SolidColorBrush m_GrayBrush;
 
-        bool _WorkerDispatcher;
-        bool m_ProcessDispatcher;
+        bool m_HandlersEnabled;
+        bool m_IsModified;
         bool m_DicDispatcher;
 
-        List<List<SpecificationPipe>> clientDispatcher;
-        List<string> m_ConfigurationDispatcher;
-        List<Soil> adapterDispatcher;
-        Dictionary<Soil, Soil> m_SchemaDispatcher;
+        List<List<SpecificationPipe>> m_PipeGroups;
+        List<string> m_OriginalSpecifications;
+        List<Soil> m_Soils;
+        Dictionary<Soil, Soil> m_SoilCopies;
 
         //Options
-        ObdanixModule m_DefinitionDispatcher;
-        List<List<Beam>> m_SystemDispatcher;
+        ObdanixModule m_Module;
+        List<List<Beam>> m_BeamsBySpecification;
 
         //Decoration
-        AdornerManager mockDispatcher;
+        AdornerManager m_AdornerManager;
 
         bool m_IteratorDispatcher;
 
         public SpecDatabaseWindow(Model aModel, ObdanixModule aModule)
         {
             InitializeComponent();
-            _CustomerDispatcher = aModel;
-            m_DefinitionDispatcher = aModule;
-            _QueueDispatcher = new SolidColorBrush(Colors.Blue);
-            m_ListenerDispatcher = new SolidColorBrush(Colors.Gray);
-            clientDispatcher = new List<List<SpecificationPipe>>();
-            m_SystemDispatcher = new List<List<Beam>>();
-            m_ConfigurationDispatcher = new List<string>(aModel.Specifications);
+            m_Model = aModel;
+            m_Module = aModule;
+            m_BlueBrush = new SolidColorBrush(Colors.Blue);
+            m_GrayBrush = new SolidColorBrush(Colors.Gray);
+            m_PipeGroups = new List<List<SpecificationPipe>>();
+            m_BeamsBySpecification = new List<List<Beam>>();
+            m_OriginalSpecifications = new List<string>(aModel.Specifications);
             // The dialog edits copies of the model's soils; each copy is mapped back to its original.
-            adapterDispatcher = new List<Soil>();
-            m_SchemaDispatcher = new Dictionary<Soil, Soil>();
+            m_Soils = new List<Soil>();
+            m_SoilCopies = new Dictionary<Soil, Soil>();
             foreach (Soil soil in aModel.Soils)
             {
                 Soil copy = (Soil)soil.DeepClone();
-                adapterDispatcher.Add(copy);
-                m_SchemaDispatcher.Add(soil, copy);
+                m_Soils.Add(copy);
+                m_SoilCopies.Add(soil, copy);
             }
-            mockDispatcher = new AdornerManager();
+            m_AdornerManager = new AdornerManager();
         }
 
         public void ShowModal(IObdanixApplication aApplication, SpecController aSpecController, string title,
             string oktext)
         {
-            messageDispatcher = aApplication;
-            _ObjectDispatcher = aSpecController;
-            messageDispatcher.SetHelpTopic(HelpTopic.Specification_dialog);
+            m_Application = aApplication;
+            m_SpecController = aSpecController;
+            m_Application.SetHelpTopic(HelpTopic.Specification_dialog);
 
-            _ObjectDispatcher.ReloadOutOfSpecSpecification();
-            _ObjectDispatcher.ReloadOutOfSpecPipingLibrary();
-            _ObjectDispatcher.ReloadOutOfSpecMaterialLibrary();
-            _ObjectDispatcher.ReloadOutOfSpecBeamSectionLibrary();
+            m_SpecController.ReloadOutOfSpecSpecification();
+            m_SpecController.ReloadOutOfSpecPipingLibrary();
+            m_SpecController.ReloadOutOfSpecMaterialLibrary();
+            m_SpecController.ReloadOutOfSpecBeamSectionLibrary();
 
-            specificationDispatcher = _ObjectDispatcher.outofspecSpecification;
-            _AuthenticationDispatcher = aSpecController.outofspecMaterialLibrary;
-            m_RegistryDispatcher = aSpecController.outofspecPipingLibrary;
-            configDispatcher = aSpecController.outofspecBeamSectionLibrary;
+            m_SpecificationLibrary = m_SpecController.outofspecSpecification;
+            m_MaterialLibrary = aSpecController.outofspecMaterialLibrary;
+            m_PipingLibrary = aSpecController.outofspecPipingLibrary;
+            m_SectionLibrary = aSpecController.outofspecBeamSectionLibrary;
 
-            if (m_DefinitionDispatcher == ObdanixModule.Beam)
+            if (m_Module == ObdanixModule.Beam)
             {
-                messageDispatcher.SetHelpTopic(HelpTopic.BeamSpecification_dialog);
+                m_Application.SetHelpTopic(HelpTopic.BeamSpecification_dialog);
 
                 // The beam lists are added in the same order as outofspecSpecification.Beams, one
                 // list per specification. This includes an empty list when no beam matches, so
                 // list i always belongs to specification i.
-                foreach (BeamSpecificationModel m in _ObjectDispatcher.outofspecSpecification.Beams)
+                foreach (BeamSpecificationModel m in m_SpecController.outofspecSpecification.Beams)
                 {
                     List<Beam> s = new List<Beam>();
 
-                    m_SystemDispatcher.Add(s);
+                    m_BeamsBySpecification.Add(s);
 
-                    foreach (Element o in _ObjectDispatcher.model.Elements)
+                    foreach (Element o in m_SpecController.model.Elements)
                     {
                         Beam x = o as Beam;
 
@@ -127,38 +127,38 @@ namespace Obdanix.MetaPiping.Specification
 
             // Only the exact setting value 1 turns this flag on; any other number leaves it false,
             // and text that is not a number makes Convert.ToInt32 throw.
-            m_DicDispatcher = Convert.ToInt32(messageDispatcher.GetSettingsController().GetSettingValue("Specification", 
+            m_DicDispatcher = Convert.ToInt32(m_Application.GetSettingsController().GetSettingValue("Specification", 
                 "Separate_SpecDataBase")) == 1;
             CollectEvent(0);
 
-            if (_AuthenticationDispatcher.Materials.Count == 0)
+            if (m_MaterialLibrary.Materials.Count == 0)
             {
                 Tabs.SelectedIndex = 2;
             }
-            m_ProcessDispatcher = false;
+            m_IsModified = false;
 
             bool? y = ShowDialog();
             // ShowDialog returns true only after ResolveEvent sets DialogResult. Closing the
             // window in any other way gives false.
             if (y.Value == true)
             {
-                if (_ObjectDispatcher.model.Specifications.Count > 0)
+                if (m_SpecController.model.Specifications.Count > 0)
                 {
                     // After the dialog is accepted, the first specification of the model becomes
                     // current, if there is one. Otherwise the current name is left as it was.
-                    _ObjectDispatcher.currentSpecificationName = _ObjectDispatcher.model.Specifications[0];
+                    m_SpecController.currentSpecificationName = m_SpecController.model.Specifications[0];
                 }
-                _ObjectDispatcher.InitializeSpecificationCombobox();
+                m_SpecController.InitializeSpecificationCombobox();
             }
         }
 
         bool DestroyEvent()
         {
-            if (m_DefinitionDispatcher == ObdanixModule.Beam)
+            if (m_Module == ObdanixModule.Beam)
             {
                 List<string> s = new List<string>();
 
-                foreach (BeamSpecificationModel m in _ObjectDispatcher.outofspecSpecification.Beams)
+                foreach (BeamSpecificationModel m in m_SpecController.outofspecSpecification.Beams)
                 {
                     // Section and material names are joined with no separator to make the
                     // duplicate key. For example, "AB" + "C" and "A" + "BC" both give "ABC" and
@@ -171,7 +171,7 @@ namespace Obdanix.MetaPiping.Specification
                     }
                     else
                     {
-                        System.Windows.MessageBox.Show(messageDispatcher.GetTranslated("#2960"));
+                        System.Windows.MessageBox.Show(m_Application.GetTranslated("#2960"));
                         return false;
                     }
                 }
@@ -182,7 +182,7 @@ namespace Obdanix.MetaPiping.Specification
 
         bool DisableEvent()
         {
-            foreach (MaterialModel model in _AuthenticationDispatcher.Materials)
+            foreach (MaterialModel model in m_MaterialLibrary.Materials)
             {
                 if (model.FatigueCurve != null)
                 {
@@ -197,7 +197,7 @@ namespace Obdanix.MetaPiping.Specification
                     {
                         if (x.Key <= progDispatcher)
                         {
-                            System.Windows.MessageBox.Show(messageDispatcher.GetTranslated("#2964"));
+                            System.Windows.MessageBox.Show(m_Application.GetTranslated("#2964"));
                             return false;
                         }
                         progDispatcher = x.Key;
@@ -210,9 +210,9 @@ namespace Obdanix.MetaPiping.Specification
 
         void RestartEvent()
         {
-            foreach (MaterialModel m in _AuthenticationDispatcher.Materials)
+            foreach (MaterialModel m in m_MaterialLibrary.Materials)
             {
-                m.Denomination = m.GetMaterialID(_CustomerDispatcher);
+                m.Denomination = m.GetMaterialID(m_Model);
 
                 if (m.MaterialType == MaterialType.RCCMRx)
                 {
@@ -223,7 +223,7 @@ namespace Obdanix.MetaPiping.Specification
                     material.Spec = m.RCCMRx_Spec;
                     // Clone overwrites Denomination and Description, so both are kept in locals
                     // beforehand and put back afterwards.
-                    m.Clone(_CustomerDispatcher, material);
+                    m.Clone(m_Model, material);
 
                     m.Denomination = denomination;
                     m.Description = description;
@@ -247,82 +247,82 @@ namespace Obdanix.MetaPiping.Specification
 
             // The libraries are saved and the study is changed only when this flag is set.
             // Otherwise the dialog still tells the observers and closes with true.
-            if (m_ProcessDispatcher)
+            if (m_IsModified)
             {
                 // The material denominations are rebuilt before the material library is saved, so
                 // the saved file holds the refreshed IDs.
                 RestartEvent();
-                _ObjectDispatcher.SaveOutOfSpecSpecification();
-                _ObjectDispatcher.SaveOutOfSpecPipingLibrary();
-                _ObjectDispatcher.SaveOutOfSpecMaterialLibrary();
-                _ObjectDispatcher.SaveOutOfSpecBeamSectionLibrary();
-                _ObjectDispatcher.InitializeSpecificationLibraries();
-                _ObjectDispatcher.UpdateSectionsAndMaterialsFromSpecification();
-                _ObjectDispatcher.UpdateBeamSectionsAndMaterialsFromSpecification(m_SystemDispatcher);
+                m_SpecController.SaveOutOfSpecSpecification();
+                m_SpecController.SaveOutOfSpecPipingLibrary();
+                m_SpecController.SaveOutOfSpecMaterialLibrary();
+                m_SpecController.SaveOutOfSpecBeamSectionLibrary();
+                m_SpecController.InitializeSpecificationLibraries();
+                m_SpecController.UpdateSectionsAndMaterialsFromSpecification();
+                m_SpecController.UpdateBeamSectionsAndMaterialsFromSpecification(m_BeamsBySpecification);
 
                 List<string> removed = new List<string>();
                 List<string> added = new List<string>();
 
                 // Removed and added names are worked out by comparing the model's list against
-                // m_ConfigurationDispatcher before the model's list is replaced.
-                foreach (string name in m_ConfigurationDispatcher)
+                // m_OriginalSpecifications before the model's list is replaced.
+                foreach (string name in m_OriginalSpecifications)
                 {
-                    if (!_CustomerDispatcher.Specifications.Contains(name))
+                    if (!m_Model.Specifications.Contains(name))
                     {
                         removed.Add(name);
                     }
                 }
 
-                foreach (string name in _CustomerDispatcher.Specifications)
+                foreach (string name in m_Model.Specifications)
                 {
-                    if (!m_ConfigurationDispatcher.Contains(name))
+                    if (!m_OriginalSpecifications.Contains(name))
                     {
                         added.Add(name);
                     }
                 }
 
-                // The model's list is reset to m_ConfigurationDispatcher, and then each change is
+                // The model's list is reset to m_OriginalSpecifications, and then each change is
                 // applied to the study one name at a time.
-                _CustomerDispatcher.Specifications = new List<string>(m_ConfigurationDispatcher);
+                m_Model.Specifications = new List<string>(m_OriginalSpecifications);
 
                 foreach (string name in removed)
                 {
                     // The sections and materials of the later specifications are renamed while the
                     // removed name is still in the list. Only after that is the name dropped.
-                    _ObjectDispatcher.RenameSectionsAndMaterialsofNextSpecs(_CustomerDispatcher, name);
-                    _CustomerDispatcher.Specifications.Remove(name);
-                    _ObjectDispatcher.RemoveSpecificationFromCurrentStudy(name);
+                    m_SpecController.RenameSectionsAndMaterialsofNextSpecs(m_Model, name);
+                    m_Model.Specifications.Remove(name);
+                    m_SpecController.RemoveSpecificationFromCurrentStudy(name);
                 }
 
                 foreach (string name in added)
                 {
-                    _CustomerDispatcher.Specifications.Add(name);
-                    _ObjectDispatcher.CopySpecificationToCurrentStudy(name);
+                    m_Model.Specifications.Add(name);
+                    m_SpecController.CopySpecificationToCurrentStudy(name);
                 }
 
-                _ObjectDispatcher.SpecificationChanged();
+                m_SpecController.SpecificationChanged();
 
                 // The model's soils are replaced as a whole by the edited list.
-                _CustomerDispatcher.Soils.Clear();
-                foreach (Soil soil in adapterDispatcher)
+                m_Model.Soils.Clear();
+                foreach (Soil soil in m_Soils)
                 {
-                    _CustomerDispatcher.Soils.Add(soil);
+                    m_Model.Soils.Add(soil);
                 }
 
                 // Pipes are remapped only when at least one soil remains. A pipe whose soil has no
                 // entry in the map keeps its old soil reference.
-                if (_CustomerDispatcher.Soils.Count > 0)
+                if (m_Model.Soils.Count > 0)
                 {
-                    foreach (Element element in _CustomerDispatcher.Elements)
+                    foreach (Element element in m_Model.Elements)
                     {
                         Piping a = element as Piping;
 
                         if (a == null)
                             continue;
 
-                        if (a.Soil != null && m_SchemaDispatcher.ContainsKey(a.Soil))
+                        if (a.Soil != null && m_SoilCopies.ContainsKey(a.Soil))
                         {
-                            a.Soil = m_SchemaDispatcher[a.Soil];
+                            a.Soil = m_SoilCopies[a.Soil];
                         }
                     }
                 }
@@ -330,7 +330,7 @@ namespace Obdanix.MetaPiping.Specification
 
             // This cast assumes the application also implements IObdanixPluginRegistry; if it
             // does not, the result is null and the call throws.
-            var objectsToCall = (messageDispatcher as IObdanixPluginRegistry)
+            var objectsToCall = (m_Application as IObdanixPluginRegistry)
                 .EnumPluginSupportingInterface<IObdanixSpecificationObserver>();
             foreach (IObdanixSpecificationObserver overlayPluginDispatcher in objectsToCall)
             {
@@ -343,13 +343,13 @@ namespace Obdanix.MetaPiping.Specification
         void CallEvent(object i, RoutedEventArgs m)
         {
             // On cancel, all four out-of-spec libraries are reloaded so that edits made in the
-            // dialog are thrown away, and the model's list is reset to m_ConfigurationDispatcher.
-            _ObjectDispatcher.ReloadOutOfSpecSpecification();
-            _ObjectDispatcher.ReloadOutOfSpecPipingLibrary();
-            _ObjectDispatcher.ReloadOutOfSpecMaterialLibrary();
-            _ObjectDispatcher.ReloadOutOfSpecBeamSectionLibrary();
+            // dialog are thrown away, and the model's list is reset to m_OriginalSpecifications.
+            m_SpecController.ReloadOutOfSpecSpecification();
+            m_SpecController.ReloadOutOfSpecPipingLibrary();
+            m_SpecController.ReloadOutOfSpecMaterialLibrary();
+            m_SpecController.ReloadOutOfSpecBeamSectionLibrary();
             
-            _CustomerDispatcher.Specifications = new List<string>(m_ConfigurationDispatcher);
+            m_Model.Specifications = new List<string>(m_OriginalSpecifications);
             
             DialogResult = false;
             Close();
