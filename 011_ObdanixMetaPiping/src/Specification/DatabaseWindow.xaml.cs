@@ -23,7 +23,7 @@ namespace Obdanix.MetaPiping.Specification
         /// It also sets tooltip, enabled, read-only and height where a field needs them. The cast
         /// of treeItem.Tag must match the key's branch, or it throws InvalidCastException.
         /// </summary>
-        private void StartEvent(ExtendedTreeviewItem treeItem, TextBox textBox, String key, int column)
+        private void InitTextBox(ExtendedTreeviewItem treeItem, TextBox textBox, String key, int column)
         {
             ParameterStateManager state = new ParameterStateManager();
             state.text = textBox;
@@ -146,7 +146,7 @@ namespace Obdanix.MetaPiping.Specification
                     if (key == MethodDispatcher.AddEvent(2988))
                     {
                         // The pipe is stored on the state object rather than in a local, so that
-                        // the InitEvent callback registered for column 7 can reach it later.
+                        // the CreateMassAdorner callback registered for column 7 can reach it later.
                         state.spipe = (SpecificationPipe)treeItem.Tag;
                         MaterialFamily materialFamily;
                         switch (column)
@@ -163,7 +163,7 @@ namespace Obdanix.MetaPiping.Specification
                                 state.text.Text = state.spipe.Description;
                                 break;
                             case 14:
-                                materialFamily = OrderEvent(state.spipe.Material);
+                                materialFamily = GetMaterialFamily(state.spipe.Material);
                                 // The top-coat, special and liner thicknesses (columns 13 to 15)
                                 // are editable only for GRP materials. For other families the
                                 // value is still displayed, but the box is disabled.
@@ -171,17 +171,17 @@ namespace Obdanix.MetaPiping.Specification
                                 state.text.Text = imperial ? StrUtils.WriteImperialLength(state.spipe.TopCoatThickness, 1, 20) : state.spipe.TopCoatThickness.ToString();
                                 break;
                             case 15:
-                                materialFamily = OrderEvent(state.spipe.Material);
+                                materialFamily = GetMaterialFamily(state.spipe.Material);
                                 state.text.IsEnabled = materialFamily == MaterialFamily.GRP;
                                 state.text.Text = imperial ? StrUtils.WriteImperialLength(state.spipe.SpecialThickness, 1, 20) : state.spipe.SpecialThickness.ToString();
                                 break;
                             case 13:
-                                materialFamily = OrderEvent(state.spipe.Material);
+                                materialFamily = GetMaterialFamily(state.spipe.Material);
                                 state.text.IsEnabled = materialFamily == MaterialFamily.GRP;
                                 state.text.Text = imperial ? StrUtils.WriteImperialLength(state.spipe.LinerThickness, 1, 20) : state.spipe.LinerThickness.ToString();
                                 break;
                             case 4:
-                                materialFamily = OrderEvent(state.spipe.Material);
+                                materialFamily = GetMaterialFamily(state.spipe.Material);
                                 // The mismatch is editable when the connection and material family
                                 // allow either a mismatch or a fillet.
                                 state.text.IsEnabled = ConnectionHelper.IsMismatchEnabled(state.spipe.Connection, materialFamily) || ConnectionHelper.IsFilletEnabled(state.spipe.Connection, materialFamily);
@@ -208,10 +208,10 @@ namespace Obdanix.MetaPiping.Specification
                                 break;
                             case 7:
                                 state.text.Text = state.spipe.TotalMass.ToString();
-                                // Only the total-mass column gets an adorner, with state.InitEvent
+                                // Only the total-mass column gets an adorner, with state.CreateMassAdorner
                                 // as its callback. That delegate keeps this state object, and with
                                 // it the text box and spipe, alive after the method returns.
-                                m_AdornerManager.AddAdornerDeferred(state.text, state.InitEvent);
+                                m_AdornerManager.AddAdornerDeferred(state.text, state.CreateMassAdorner);
                                 break;
                             case 6:
                                 MaterialModel selectedMaterial = m_MaterialLibrary.GetMaterialByDescription(state.spipe.Material);

@@ -22,7 +22,7 @@ namespace Obdanix.MetaPiping.Specification
         /// </summary>
         /// <param name="treeViewItem">Which tree view item to update events for</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void UpdateEvent(ExtendedTreeviewItem treeViewItem, Button button, string type, int indentLevel)
+        private void InitButton(ExtendedTreeviewItem treeViewItem, Button button, string type, int indentLevel)
         {
             // Button icons are chosen by the pair (indentLevel, type); a pair with no matching
             // case or branch leaves the button's Content and Background as they were, so stale

@@ -34,21 +34,21 @@ namespace Obdanix.MetaPiping.Specification
                 // Each handler is detached before being attached so repeated refreshes leave
                 // exactly one subscription per event instead of firing the handler once per
                 // earlier refresh.
-                this.BeamSpecificationsTreeView.OnInitTextBlock -= ReflectEvent;
-                this.BeamSpecificationsTreeView.OnInitTextBox -= StartEvent;
-                this.BeamSpecificationsTreeView.OnInitComboBox -= CustomizeEvent;
-                this.BeamSpecificationsTreeView.OnInitButton -= UpdateEvent;
-                this.BeamSpecificationsTreeView.OnTextBoxChanged -= CreateEvent;
-                this.BeamSpecificationsTreeView.OnComboBoxChanged -= DefineEvent;
-                this.BeamSpecificationsTreeView.OnButtonClick -= InterruptEvent;
+                this.BeamSpecificationsTreeView.OnInitTextBlock -= InitTextBlock;
+                this.BeamSpecificationsTreeView.OnInitTextBox -= InitTextBox;
+                this.BeamSpecificationsTreeView.OnInitComboBox -= InitComboBox;
+                this.BeamSpecificationsTreeView.OnInitButton -= InitButton;
+                this.BeamSpecificationsTreeView.OnTextBoxChanged -= TextBoxChanged;
+                this.BeamSpecificationsTreeView.OnComboBoxChanged -= ComboBoxChanged;
+                this.BeamSpecificationsTreeView.OnButtonClick -= ButtonClick;
 
-                this.BeamSpecificationsTreeView.OnInitTextBlock += ReflectEvent;
-                this.BeamSpecificationsTreeView.OnInitTextBox += StartEvent;
-                this.BeamSpecificationsTreeView.OnInitComboBox += CustomizeEvent;
-                this.BeamSpecificationsTreeView.OnInitButton += UpdateEvent;
-                this.BeamSpecificationsTreeView.OnTextBoxChanged += CreateEvent;
-                this.BeamSpecificationsTreeView.OnComboBoxChanged += DefineEvent;
-                this.BeamSpecificationsTreeView.OnButtonClick += InterruptEvent;
+                this.BeamSpecificationsTreeView.OnInitTextBlock += InitTextBlock;
+                this.BeamSpecificationsTreeView.OnInitTextBox += InitTextBox;
+                this.BeamSpecificationsTreeView.OnInitComboBox += InitComboBox;
+                this.BeamSpecificationsTreeView.OnInitButton += InitButton;
+                this.BeamSpecificationsTreeView.OnTextBoxChanged += TextBoxChanged;
+                this.BeamSpecificationsTreeView.OnComboBoxChanged += ComboBoxChanged;
+                this.BeamSpecificationsTreeView.OnButtonClick += ButtonClick;
 
                 // The column set active when an item is constructed decides its layout, so
                 // currentColumns must be switched before each item is created, not after.
@@ -115,17 +115,17 @@ namespace Obdanix.MetaPiping.Specification
 
                 // Same detach-then-attach pattern as the beam tree, so handlers stay single across
                 // refreshes.
-                SectionTreeView.OnInitTextBlock -= ReflectEvent;
+                SectionTreeView.OnInitTextBlock -= InitTextBlock;
                 SectionTreeView.OnInitImage -= VerifyEvent;
-                SectionTreeView.OnInitButton -= UpdateEvent;
-                SectionTreeView.OnButtonClick -= InterruptEvent;
-                SectionTreeView.OnInitTextBox -= StartEvent;
+                SectionTreeView.OnInitButton -= InitButton;
+                SectionTreeView.OnButtonClick -= ButtonClick;
+                SectionTreeView.OnInitTextBox -= InitTextBox;
 
-                SectionTreeView.OnInitTextBlock += ReflectEvent;
+                SectionTreeView.OnInitTextBlock += InitTextBlock;
                 SectionTreeView.OnInitImage += VerifyEvent;
-                SectionTreeView.OnInitButton += UpdateEvent;
-                SectionTreeView.OnButtonClick += InterruptEvent;
-                SectionTreeView.OnInitTextBox += StartEvent;
+                SectionTreeView.OnInitButton += InitButton;
+                SectionTreeView.OnButtonClick += ButtonClick;
+                SectionTreeView.OnInitTextBox += InitTextBox;
 
                 SectionTreeView.currentColumns = ColumnsIndex.First;
                 ExtendedTreeviewItem Sections = new ExtendedTreeviewItem(SectionTreeView, Reference.MetaPipingResourcesSource_SpecDatabaseTreeViewSection_Sections, 0);

@@ -15,7 +15,7 @@ namespace Obdanix.MetaPiping.Specification
     {
         // Treeview button event
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void InterruptEvent(ExtendedTreeviewItem i, Button m, string s, int w)
+        private void ButtonClick(ExtendedTreeviewItem i, Button m, string s, int w)
         {
             // This method handles every tree button command. Each command is picked by comparing s
             // with a lookup string, and w chooses the variant inside a command. It returns without
@@ -109,7 +109,7 @@ namespace Obdanix.MetaPiping.Specification
                 // Refresh specification file name...
                 m_Model.Specifications.Add(_FileNames[_Index]);
 
-                CollectEvent(0);
+                RefreshAllTrees(0);
             }
             else if (s == MethodDispatcher.AddEvent(2976))
             {
@@ -136,7 +136,7 @@ namespace Obdanix.MetaPiping.Specification
                         return;
 
                     m_Model.Specifications.Remove(_Name);
-                    CollectEvent(0);
+                    RefreshAllTrees(0);
                 }
                 else
                 {
@@ -168,7 +168,7 @@ namespace Obdanix.MetaPiping.Specification
                 // Add new pipe groupe to registry...
                 m_PipingLibrary.AddPipeGroup(_PipeGroupDenomination);
 
-                CollectEvent(0);
+                RefreshAllTrees(0);
             }
             else if (s == MethodDispatcher.AddEvent(2296))
             {
@@ -176,7 +176,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 // Add pipe to group...
                 _PipeGroup.AddPipe();
-                CollectEvent(0);
+                RefreshAllTrees(0);
             }
             else if (s == MethodDispatcher.AddEvent(2292))
             {
@@ -200,7 +200,7 @@ namespace Obdanix.MetaPiping.Specification
                     return;
 
                 m_PipingLibrary.DeletePipeGroup(_PipeGroup);
-                CollectEvent(0);
+                RefreshAllTrees(0);
             }
             else if (s == MethodDispatcher.AddEvent(1352))
             {
@@ -223,7 +223,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 ((PipeGroupModel)i.Tag2).DeletePipe(_Pipe);
 
-                CollectEvent(0);
+                RefreshAllTrees(0);
             }
             else if (s == MethodDispatcher.AddEvent(1356))
             {
@@ -252,7 +252,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 m_PipingLibrary.AddPipeBend(_CompatiblePipeSizeList[_Index]);
 
-                CollectEvent(0);
+                RefreshAllTrees(0);
             }
             else if (s == MethodDispatcher.AddEvent(1364))
             {
@@ -265,7 +265,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 m_PipingLibrary.DeletePipeBend(_PipeBend);
 
-                CollectEvent(0);
+                RefreshAllTrees(0);
             }
             else if (s == MethodDispatcher.AddEvent(1368))
             {
@@ -299,7 +299,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 m_PipingLibrary.AddPipeReducer(_CompatiblePipeSizeList[_Index]);
 
-                CollectEvent(0);
+                RefreshAllTrees(0);
             }
             else if (s == MethodDispatcher.AddEvent(2304))
             {
@@ -311,7 +311,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 m_PipingLibrary.DeletePipeReducer(_PipeReducer);
 
-                CollectEvent(0);
+                RefreshAllTrees(0);
             }
             else if (s == MethodDispatcher.AddEvent(2308))
             {
@@ -344,7 +344,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 _PipeReducer.AddItem(_CompatiblePipeSizeList[_Index]);
 
-                CollectEvent(0);
+                RefreshAllTrees(0);
             }
             else if (s == MethodDispatcher.AddEvent(1380))
             {
@@ -359,7 +359,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 _PipeReducer.DeleteItem(_PipeReducerItem);
 
-                CollectEvent(0);
+                RefreshAllTrees(0);
             }
             else if (s == MethodDispatcher.AddEvent(2312))
             {
@@ -386,7 +386,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 m_PipingLibrary.AddWeldingTee(_CompatiblePipeSizeList[_Index]);
 
-                CollectEvent(0);
+                RefreshAllTrees(0);
             }
             else if (s == MethodDispatcher.AddEvent(1828))
             {
@@ -398,7 +398,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 m_PipingLibrary.DeleteWeldingTee(_WeldingTee);
 
-                CollectEvent(0);
+                RefreshAllTrees(0);
             }
             else if (s == MethodDispatcher.AddEvent(2320))
             {
@@ -430,7 +430,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 _WeldingTee.AddItem(_CompatiblePipeSizeList[_Index]);
 
-                CollectEvent(0);
+                RefreshAllTrees(0);
             }
             else if (s == MethodDispatcher.AddEvent(2324))
             {
@@ -444,7 +444,7 @@ namespace Obdanix.MetaPiping.Specification
                 WeldingTee _WeldingTee = (WeldingTee)i.Tag2;
 
                 _WeldingTee.DeleteItem(_PipeBranchItem);
-                CollectEvent(0);
+                RefreshAllTrees(0);
             }
             else if (s == MethodDispatcher.AddEvent(2984))
             {
@@ -518,9 +518,9 @@ namespace Obdanix.MetaPiping.Specification
                 _SpecificationPipe.Thickness = _PipeModel.Thickness;
 
                 // Specification result must be global...
-                CollectEvent(0);
-                // CancelEvent runs after the refresh, as in the other specification pipe commands.
-                CancelEvent();
+                RefreshAllTrees(0);
+                // BuildPipeGroups runs after the refresh, as in the other specification pipe commands.
+                BuildPipeGroups();
             }
             else if (s == MethodDispatcher.AddEvent(2988))
             {
@@ -544,15 +544,15 @@ namespace Obdanix.MetaPiping.Specification
 
                     m_SpecificationLibrary.DeletePipe(_SpecificationPipe);
 
-                    CollectEvent(0);
-                    CancelEvent();
+                    RefreshAllTrees(0);
+                    BuildPipeGroups();
                 }
                 else if (w == 21)
                 {
                     m_SpecificationLibrary.DuplicatePipe(_SpecificationPipe);
 
-                    CollectEvent(0);
-                    CancelEvent();
+                    RefreshAllTrees(0);
+                    BuildPipeGroups();
                 }
             }
             else if (s == MethodDispatcher.AddEvent(3008))
@@ -572,7 +572,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 m_SpecificationLibrary.AddBeam(_BeamSpec);
 
-                CollectEvent(0);
+                RefreshAllTrees(0);
             }
             else if (s == MethodDispatcher.AddEvent(3016))
             {
@@ -589,7 +589,7 @@ namespace Obdanix.MetaPiping.Specification
                     if (!((Window)_ColorWindow).ShowDialog().Value) return;
                     _BeamSpecification.Color = _ColorWindow.DrawingColor;
 
-                    CollectEvent(0);
+                    RefreshAllTrees(0);
                 }
                 else if (w == 5)
                 {
@@ -606,7 +606,7 @@ namespace Obdanix.MetaPiping.Specification
 
                     m_SpecificationLibrary.DeleteSection(_BeamSpecification);
 
-                    CollectEvent(0);
+                    RefreshAllTrees(0);
                 }
             }
             else if (s == MethodDispatcher.AddEvent(3024))
@@ -626,7 +626,7 @@ namespace Obdanix.MetaPiping.Specification
                     return;
 
                 m_SectionLibrary.Sections.Remove(_BeamSection);
-                CollectEvent(0);
+                RefreshAllTrees(0);
             }
             else if (s == MethodDispatcher.AddEvent(532))
             {
@@ -654,7 +654,7 @@ namespace Obdanix.MetaPiping.Specification
                 _Material.Description = _MaterialDescription;
 
                 // This refresh passes 4, unlike the other commands, which pass 0.
-                CollectEvent(4);
+                RefreshAllTrees(4);
             }
             else if (s == MethodDispatcher.AddEvent(60))
             {
@@ -663,7 +663,7 @@ namespace Obdanix.MetaPiping.Specification
                 // Any w other than 2 opens the material instead of deleting it.
                 if (w != 2)
                 {
-                    CalculateEvent(_Material);
+                    PickMaterialFromLibrary(_Material);
                     return;
                 }
 
@@ -687,7 +687,7 @@ namespace Obdanix.MetaPiping.Specification
                     return;
 
                 m_MaterialLibrary.DeleteMaterial(_Material);
-                CollectEvent(0);
+                RefreshAllTrees(0);
             }
             else if (s == MethodDispatcher.AddEvent(2992))
             {
@@ -702,7 +702,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 _TargetMaterial.AddProperties();
 
-                CollectEvent(0);
+                RefreshAllTrees(0);
             }
             else if (s == MethodDispatcher.AddEvent(2152))
             {
@@ -714,7 +714,7 @@ namespace Obdanix.MetaPiping.Specification
                 MaterialModel _Material = (MaterialModel)i.Tag2;
 
                 _Material.Deleteproperties(_MaterialProperties);
-                CollectEvent(0);
+                RefreshAllTrees(0);
             }
             else if (s == MethodDispatcher.AddEvent(2996))
             {
@@ -728,7 +728,7 @@ namespace Obdanix.MetaPiping.Specification
                 // New points start at (0, 0) and are edited afterwards.
                 _Material.FatigueCurve.Add(new KeyValuePair<double, double>(0.0, 0.0));
 
-                CollectEvent(0);
+                RefreshAllTrees(0);
             }
             else if (s == MethodDispatcher.AddEvent(3004))
             {
@@ -743,13 +743,13 @@ namespace Obdanix.MetaPiping.Specification
                 if (_Material.FatigueCurve.Count == 0)
                     _Material.FatigueCurve = null;
 
-                CollectEvent(0);
+                RefreshAllTrees(0);
             }
             else if (s == MethodDispatcher.AddEvent(3036))
             {
                 m_Soils.Add(new Soil());
 
-                CollectEvent(0);
+                RefreshAllTrees(0);
             }
             else if (s == MethodDispatcher.AddEvent(3040))
             {
@@ -776,7 +776,7 @@ namespace Obdanix.MetaPiping.Specification
                 }
 
                 m_Soils.Remove(_Soil);
-                CollectEvent(0);
+                RefreshAllTrees(0);
             }
         }
 

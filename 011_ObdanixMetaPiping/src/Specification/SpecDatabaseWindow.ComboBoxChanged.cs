@@ -23,7 +23,7 @@ namespace Obdanix.MetaPiping.Specification
         /// Applies a drop-down change to the tree item's tagged entry. s selects the entry kind and
         /// w selects the edited column; an unmatched s or w leaves the entry unchanged.
         /// </summary>
-        private void DefineEvent(ExtendedTreeviewItem i, ComboBox m, string s, int w)
+        private void ComboBoxChanged(ExtendedTreeviewItem i, ComboBox m, string s, int w)
         {
             if (!MethodDispatcher.DeleteEvent(696))
                 return;
@@ -51,7 +51,7 @@ namespace Obdanix.MetaPiping.Specification
                             if (ListMapper())
                             {
                                 if (InvokeMapper())
-                                    CollectEvent(0);
+                                    RefreshAllTrees(0);
                                 return;
                             }
 
@@ -65,16 +65,16 @@ namespace Obdanix.MetaPiping.Specification
                             tag.Thickness = t3.Thickness;
                             tag.TotalMass = t3.LinearMass;
                             tag.Description = tag.DN + MethodDispatcher.AddEvent(448) + tag.PN;
-                            CollectEvent(0);
+                            RefreshAllTrees(0);
                             return;
                         }
                     case 2:
                         tag.Material = (string)m.SelectedItem;
-                        CollectEvent(0);
+                        RefreshAllTrees(0);
                         return;
                     case 3:
                         tag.Connection = ConnectionHelper.GetConnectionTypeFromString(m_Application, (string)m.SelectedItem);
-                        CollectEvent(0);
+                        RefreshAllTrees(0);
                         return;
                     case 4:
                         return;
@@ -82,18 +82,18 @@ namespace Obdanix.MetaPiping.Specification
                         // Relies on the combo items being listed in the same order as the
                         // LongWeldType values.
                         tag.LongWeldType = (LongWeldType)m.SelectedIndex;
-                        CollectEvent(0);
+                        RefreshAllTrees(0);
                         return;
                     case 11:
                         {
-                            // When PublishEvent returns a list, the shape goes to every pipe in it
-                            // and is saved through PostEvent. Otherwise only this pipe is set.
-                            IList<SpecificationPipe> specificationPipeList = PublishEvent(tag);
+                            // When FindPipeGroup returns a list, the shape goes to every pipe in it
+                            // and is saved through RefreshSpecificationControls. Otherwise only this pipe is set.
+                            IList<SpecificationPipe> specificationPipeList = FindPipeGroup(tag);
                             if (specificationPipeList != null)
                             {
                                 foreach (SpecificationPipe specificationPipe in specificationPipeList)
                                     specificationPipe.OutOfRoundnessShape = (OvalizationOption)m.SelectedIndex;
-                                this.PostEvent();
+                                this.RefreshSpecificationControls();
                                 return;
                             }
                             tag.OutOfRoundnessShape = (OvalizationOption)m.SelectedIndex;
@@ -113,14 +113,14 @@ namespace Obdanix.MetaPiping.Specification
             if (s == MethodDispatcher.AddEvent(2168))
             {
                 ((MaterialModel)i.Tag).ThermalExpansionOption = m.SelectedIndex;
-                CollectEvent(0);
+                RefreshAllTrees(0);
                 return;
             }
 
             if (s == MethodDispatcher.AddEvent(2160))
             {
                 ((MaterialModel)i.Tag).HDPE_Spec = HDPEMaterial.SupportedSpecIDs[m.SelectedIndex];
-                CollectEvent(0);
+                RefreshAllTrees(0);
                 return;
             }
 
@@ -130,7 +130,7 @@ namespace Obdanix.MetaPiping.Specification
             if (s == MethodDispatcher.AddEvent(2992))
             {
                 ((MaterialModel)i.Tag).RCCMRx_Spec = CommonMethods.ComboIndexToRCCMRxSpecId(m.SelectedIndex);
-                CollectEvent(0);
+                RefreshAllTrees(0);
                 return;
             }
 
@@ -140,7 +140,7 @@ namespace Obdanix.MetaPiping.Specification
                 switch (w)
                 {
                     case 1:
-                        // Beam edits return without calling CollectEvent.
+                        // Beam edits return without calling RefreshAllTrees.
                         beam.SectionName = (string)m.SelectedItem;
                         return;
                     case 2:

@@ -28,7 +28,7 @@ namespace Obdanix.MetaPiping.Specification
         /// Inserts a blank row directly after the row the clicked item stands for. Item.Tag and
         /// Tag2 must hold the types the chosen action casts them to, or the cast throws.
         /// </summary>
-        private void MoveEvent(ExtendedTreeviewItem item, Button button, string action, int aColumnIndex)
+        private void InsertButtonClick(ExtendedTreeviewItem item, Button button, string action, int aColumnIndex)
         {
             // Ignored until the window has finished loading, so that building the tree does not
             // trigger edits.
@@ -44,7 +44,7 @@ namespace Obdanix.MetaPiping.Specification
                 // properties are not found, IndexOf gives -1 and the row goes to the top of the
                 // list.
                 material.Properties.Insert(material.Properties.IndexOf(properties) + 1, new MaterialProperties());
-                CollectEvent(0);
+                RefreshAllTrees(0);
             }
             else if (action == MethodDispatcher.AddEvent(3004))
             {
@@ -52,7 +52,7 @@ namespace Obdanix.MetaPiping.Specification
                 int index = (int)item.Tag2;
                 // Adds a zero point to the fatigue curve right after the point at index Tag2.
                 material.FatigueCurve.Insert(index + 1, new KeyValuePair<double, double>(0.0, 0.0));
-                CollectEvent(0);
+                RefreshAllTrees(0);
             }
         }
 
@@ -122,7 +122,7 @@ namespace Obdanix.MetaPiping.Specification
                 }
             }
 
-            CollectEvent(0);
+            RefreshAllTrees(0);
             m_IsModified = true;
         }
 
@@ -130,7 +130,7 @@ namespace Obdanix.MetaPiping.Specification
         /// With a null material a new one is created. Otherwise the existing material is
         /// overwritten from the library.
         /// </summary>
-        private void CalculateEvent(MaterialModel material)
+        private void PickMaterialFromLibrary(MaterialModel material)
         {
             // MetaPiping picks from the pipe material library, and every other module picks from
             // the flange library.
@@ -166,19 +166,19 @@ namespace Obdanix.MetaPiping.Specification
 
             // Converted from the units of the library the material was chosen from.
             material.Convert(m_Model, window.library.Units);
-            CollectEvent(0);
+            RefreshAllTrees(0);
             m_IsModified = true;
         }
 
         private void QueryEvent(object sender, RoutedEventArgs e)
         {
-            CalculateEvent(null);
+            PickMaterialFromLibrary(null);
         }
 
         private void TestEvent(object sender, SelectionChangedEventArgs e)
         {
             if (!m_HandlersEnabled) return;
-            CollectEvent(0);
+            RefreshAllTrees(0);
         }
 
         private void ForgotEvent(object sender, RoutedEventArgs e)
@@ -199,8 +199,8 @@ namespace Obdanix.MetaPiping.Specification
                 return;
             }
 
-            // Looks for a model section that matches the one chosen, using CheckEvent.
-            BeamSection existing = m_SectionLibrary.Sections.Find(new Predicate<BeamSection>(invocationStateManager.CheckEvent));
+            // Looks for a model section that matches the one chosen, using IsSameSection.
+            BeamSection existing = m_SectionLibrary.Sections.Find(new Predicate<BeamSection>(invocationStateManager.IsSameSection));
 
             if (existing != null)
             {
@@ -222,7 +222,7 @@ namespace Obdanix.MetaPiping.Specification
                 m_SectionLibrary.Sections.Add(invocationStateManager.section);
             }
 
-            CollectEvent(0);
+            RefreshAllTrees(0);
             m_IsModified = true;
         }
 
@@ -230,7 +230,7 @@ namespace Obdanix.MetaPiping.Specification
         /// Rebuilds the groups of specification pipes whose IDs have the same whole-number part.
         /// For example, "4.1" and "4.7" both floor to 4. Pipes with no match form no group.
         /// </summary>
-        private void CancelEvent()
+        private void BuildPipeGroups()
         {
             m_PipeGroups.Clear();
 
@@ -287,7 +287,7 @@ namespace Obdanix.MetaPiping.Specification
         /// <summary>
         /// Returns the group that holds the pipe, or null if the pipe was not grouped.
         /// </summary>
-        private List<SpecificationPipe> PublishEvent(SpecificationPipe item1)
+        private List<SpecificationPipe> FindPipeGroup(SpecificationPipe item1)
         {
             foreach (List<SpecificationPipe> list in m_PipeGroups)
             {

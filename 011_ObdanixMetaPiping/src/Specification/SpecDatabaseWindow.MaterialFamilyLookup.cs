@@ -18,7 +18,7 @@ namespace Obdanix.MetaPiping.Specification
         /// NoInlining keeps this method as its own frame.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private MaterialFamily OrderEvent(string description)
+        private MaterialFamily GetMaterialFamily(string description)
         {
             // Starts from the type's default value; this is returned unchanged when InvokeMapper()
             // is false and no material matches the description.

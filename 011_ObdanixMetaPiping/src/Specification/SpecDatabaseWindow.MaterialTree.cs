@@ -15,7 +15,7 @@ namespace Obdanix.MetaPiping.Specification
 		/// end once the tree is rebuilt, so a newly added entry comes into view.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void ViewEvent(int i = 0)
+		private void RefreshMaterialTreeView(int i = 0)
 		{
 			// When this check fails the method returns at once, and the tree keeps whatever it
 			// showed before.
@@ -75,22 +75,22 @@ namespace Obdanix.MetaPiping.Specification
 			// Each handler is removed before it is added, so a handler stays subscribed once no
 			// matter how often the tree is rebuilt. Without the removal, every refresh would add
 			// another subscription and each event would fire more than once.
-			MaterialTreeView.OnInitTextBlock -= ReflectEvent;
-			MaterialTreeView.OnInitTextBox -= StartEvent;
-			MaterialTreeView.OnInitButton -= UpdateEvent;
-			MaterialTreeView.OnTextBoxChanged -= CreateEvent;
-			MaterialTreeView.OnButtonClick -= InterruptEvent;
-			MaterialTreeView.OnInitComboBox -= CustomizeEvent;
-			MaterialTreeView.OnComboBoxChanged -= DefineEvent;
-			MaterialTreeView.OnInsertButtonClick -= MoveEvent;
-			MaterialTreeView.OnInitTextBlock += ReflectEvent;
-			MaterialTreeView.OnInitTextBox += StartEvent;
-			MaterialTreeView.OnInitButton += UpdateEvent;
-			MaterialTreeView.OnTextBoxChanged += CreateEvent;
-			MaterialTreeView.OnButtonClick += InterruptEvent;
-			MaterialTreeView.OnInitComboBox += CustomizeEvent;
-			MaterialTreeView.OnComboBoxChanged += DefineEvent;
-			MaterialTreeView.OnInsertButtonClick += MoveEvent;
+			MaterialTreeView.OnInitTextBlock -= InitTextBlock;
+			MaterialTreeView.OnInitTextBox -= InitTextBox;
+			MaterialTreeView.OnInitButton -= InitButton;
+			MaterialTreeView.OnTextBoxChanged -= TextBoxChanged;
+			MaterialTreeView.OnButtonClick -= ButtonClick;
+			MaterialTreeView.OnInitComboBox -= InitComboBox;
+			MaterialTreeView.OnComboBoxChanged -= ComboBoxChanged;
+			MaterialTreeView.OnInsertButtonClick -= InsertButtonClick;
+			MaterialTreeView.OnInitTextBlock += InitTextBlock;
+			MaterialTreeView.OnInitTextBox += InitTextBox;
+			MaterialTreeView.OnInitButton += InitButton;
+			MaterialTreeView.OnTextBoxChanged += TextBoxChanged;
+			MaterialTreeView.OnButtonClick += ButtonClick;
+			MaterialTreeView.OnInitComboBox += InitComboBox;
+			MaterialTreeView.OnComboBoxChanged += ComboBoxChanged;
+			MaterialTreeView.OnInsertButtonClick += InsertButtonClick;
 			// Items take their column layout from currentColumns at the moment they are
 			// constructed. It must therefore be set before each new ExtendedTreeviewItem, not
 			// after.

@@ -28,7 +28,7 @@ namespace Obdanix.MetaPiping.Specification
         {
             public BeamSection section;
 
-            public bool CheckEvent(BeamSection aSection)
+            public bool IsSameSection(BeamSection aSection)
             {
                 return aSection.Name == section.Name;
             }
@@ -36,7 +36,7 @@ namespace Obdanix.MetaPiping.Specification
 
         /// <summary>
         /// State of one text box of the piping tree: the box, the window and the pipe of its row.
-        /// InitEvent builds the total-mass adorner, a button that opens the pipe-mass window.
+        /// CreateMassAdorner builds the total-mass adorner, a button that opens the pipe-mass window.
         /// </summary>
         private sealed class ParameterStateManager
         {
@@ -44,7 +44,7 @@ namespace Obdanix.MetaPiping.Specification
             public SpecDatabaseWindow o;
             public SpecificationPipe spipe;
 
-            public Adorner InitEvent()
+            public Adorner CreateMassAdorner()
             {
                 Button button = new Button();
                 button.Content = "...";

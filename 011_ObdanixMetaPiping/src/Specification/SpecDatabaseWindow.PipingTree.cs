@@ -13,7 +13,7 @@ namespace Obdanix.MetaPiping.Specification
 {
     public partial class SpecDatabaseWindow : Window
     {
-        private void RegisterEvent(int i = 0)
+        private void RefreshPipingTreeView(int i = 0)
         {
             if (!MethodDispatcher.DeleteEvent(668))
                 return;
@@ -76,21 +76,21 @@ namespace Obdanix.MetaPiping.Specification
 
             // Each handler is removed before it is added, so calling this method again does not
             // subscribe a handler twice. Removing a handler that is not attached has no effect.
-            PipingTreeView.OnInitTextBlock -= ReflectEvent;
-            PipingTreeView.OnInitTextBox -= StartEvent;
-            PipingTreeView.OnInitComboBox -= CustomizeEvent;
-            PipingTreeView.OnInitButton -= UpdateEvent;
-            PipingTreeView.OnTextBoxChanged -= CreateEvent;
-            PipingTreeView.OnComboBoxChanged -= DefineEvent;
-            PipingTreeView.OnButtonClick -= InterruptEvent;
+            PipingTreeView.OnInitTextBlock -= InitTextBlock;
+            PipingTreeView.OnInitTextBox -= InitTextBox;
+            PipingTreeView.OnInitComboBox -= InitComboBox;
+            PipingTreeView.OnInitButton -= InitButton;
+            PipingTreeView.OnTextBoxChanged -= TextBoxChanged;
+            PipingTreeView.OnComboBoxChanged -= ComboBoxChanged;
+            PipingTreeView.OnButtonClick -= ButtonClick;
 
-            PipingTreeView.OnInitTextBlock += ReflectEvent;
-            PipingTreeView.OnInitTextBox += StartEvent;
-            PipingTreeView.OnInitComboBox += CustomizeEvent;
-            PipingTreeView.OnInitButton += UpdateEvent;
-            PipingTreeView.OnTextBoxChanged += CreateEvent;
-            PipingTreeView.OnComboBoxChanged += DefineEvent;
-            PipingTreeView.OnButtonClick += InterruptEvent;
+            PipingTreeView.OnInitTextBlock += InitTextBlock;
+            PipingTreeView.OnInitTextBox += InitTextBox;
+            PipingTreeView.OnInitComboBox += InitComboBox;
+            PipingTreeView.OnInitButton += InitButton;
+            PipingTreeView.OnTextBoxChanged += TextBoxChanged;
+            PipingTreeView.OnComboBoxChanged += ComboBoxChanged;
+            PipingTreeView.OnButtonClick += ButtonClick;
 
             PipingTreeView.currentColumns = Treeview.ColumnsIndex._2ctrl;
 

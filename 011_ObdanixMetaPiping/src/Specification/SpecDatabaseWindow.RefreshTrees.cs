@@ -12,15 +12,15 @@ namespace Obdanix.MetaPiping.Specification
         #region Methods
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void CollectEvent(int i = 0)
+        private void RefreshAllTrees(int i = 0)
         {
             // The flag stays false for the whole sequence and is set back only at the end, so an
             // exception in any step leaves it false.
             m_HandlersEnabled = false;
-            FillEvent(i);
+            RefreshSpecificationTreeView(i);
 
             ListMapper();
-            RegisterEvent(i);
+            RefreshPipingTreeView(i);
 
             RefreshBeamSpecificationsTreeView();
             InvokeMapper();
@@ -30,18 +30,18 @@ namespace Obdanix.MetaPiping.Specification
             if (!ListMapper())
             {
                 ListMapper();
-                ViewEvent(i);
+                RefreshMaterialTreeView(i);
 
                 RefreshSectionTreeView();
 
-                LogoutEvent(i);
+                RefreshSoilTreeView(i);
             }
 
             m_HandlersEnabled = true;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void PostEvent()
+        private void RefreshSpecificationControls()
         {
             m_HandlersEnabled = false;
             InvokeMapper();

@@ -61,7 +61,7 @@ namespace Obdanix.MetaPiping.Specification
             {
                 double totalMass = window.GetTotalMass();
                 double insulationThickness = window.GetInsulationThickness();
-                List<SpecificationPipe> pipes = PublishEvent(pipe);
+                List<SpecificationPipe> pipes = FindPipeGroup(pipe);
                 if (pipes != null)
                 {
                     foreach (SpecificationPipe p in pipes)
@@ -75,7 +75,7 @@ namespace Obdanix.MetaPiping.Specification
                     pipe.TotalMass = totalMass;
                     pipe.InsulationThickness = insulationThickness;
                 }
-                PostEvent();
+                RefreshSpecificationControls();
                 m_IsModified = true;
             }
         }

@@ -11,7 +11,7 @@ namespace Obdanix.MetaPiping.Specification
     public partial class SpecDatabaseWindow : Window
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void LogoutEvent(int i = 0)
+        private void RefreshSoilTreeView(int i = 0)
         {
             // When this check fails, the method returns before Clear, so the current tree and its
             // handlers stay as they are.
@@ -42,17 +42,17 @@ namespace Obdanix.MetaPiping.Specification
             // Each handler is removed before it is added, so running this method again leaves
             // exactly one subscription per event. Without this, every rebuild would add another
             // copy and each edit would fire its handler repeatedly.
-            SoilTreeView.OnInitTextBlock -= new ExtendedTreeview.InitTextBlockHandler(ReflectEvent);
-            SoilTreeView.OnInitTextBox -= new ExtendedTreeview.InitTextBoxHandler(StartEvent);
-            SoilTreeView.OnInitButton -= new ExtendedTreeview.InitButtonHandler(UpdateEvent);
-            SoilTreeView.OnTextBoxChanged -= new ExtendedTreeview.TextBoxChangedHandler(CreateEvent);
-            SoilTreeView.OnButtonClick -= new ExtendedTreeview.ButtonClickHandler(InterruptEvent);
+            SoilTreeView.OnInitTextBlock -= new ExtendedTreeview.InitTextBlockHandler(InitTextBlock);
+            SoilTreeView.OnInitTextBox -= new ExtendedTreeview.InitTextBoxHandler(InitTextBox);
+            SoilTreeView.OnInitButton -= new ExtendedTreeview.InitButtonHandler(InitButton);
+            SoilTreeView.OnTextBoxChanged -= new ExtendedTreeview.TextBoxChangedHandler(TextBoxChanged);
+            SoilTreeView.OnButtonClick -= new ExtendedTreeview.ButtonClickHandler(ButtonClick);
 
-            SoilTreeView.OnInitTextBlock += new ExtendedTreeview.InitTextBlockHandler(ReflectEvent);
-            SoilTreeView.OnInitTextBox += new ExtendedTreeview.InitTextBoxHandler(StartEvent);
-            SoilTreeView.OnInitButton += new ExtendedTreeview.InitButtonHandler(UpdateEvent);
-            SoilTreeView.OnTextBoxChanged += new ExtendedTreeview.TextBoxChangedHandler(CreateEvent);
-            SoilTreeView.OnButtonClick += new ExtendedTreeview.ButtonClickHandler(InterruptEvent);
+            SoilTreeView.OnInitTextBlock += new ExtendedTreeview.InitTextBlockHandler(InitTextBlock);
+            SoilTreeView.OnInitTextBox += new ExtendedTreeview.InitTextBoxHandler(InitTextBox);
+            SoilTreeView.OnInitButton += new ExtendedTreeview.InitButtonHandler(InitButton);
+            SoilTreeView.OnTextBoxChanged += new ExtendedTreeview.TextBoxChangedHandler(TextBoxChanged);
+            SoilTreeView.OnButtonClick += new ExtendedTreeview.ButtonClickHandler(ButtonClick);
 
             // The column set is chosen before each group of items is built. Keep each switch ahead
             // of the constructors that depend on it.
@@ -156,7 +156,7 @@ namespace Obdanix.MetaPiping.Specification
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool PushEvent(string i)
+        private bool HasTab(string i)
         {
             // Every tab is checked, with no early exit. With no tabs, the result is false.
             bool Result = false;

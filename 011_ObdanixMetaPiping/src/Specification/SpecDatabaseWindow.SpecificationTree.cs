@@ -14,7 +14,7 @@ public partial class SpecDatabaseWindow : Window, IComponentConnector
 	/// libraries or pipes change.
 	/// </summary>
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	private void FillEvent(int i = 0)
+	private void RefreshSpecificationTreeView(int i = 0)
 	{
 		// If this check fails, the method returns before anything is cleared, and the tree keeps
 		// its previous content.
@@ -107,20 +107,20 @@ public partial class SpecDatabaseWindow : Window, IComponentConnector
 
 		// Removing each handler before adding it means repeated fills leave exactly one
 		// subscription per event, not one per call.
-		SpecificationTreeView.OnInitTextBlock -= ReflectEvent;
-		SpecificationTreeView.OnInitTextBox -= StartEvent;
-		SpecificationTreeView.OnInitComboBox -= CustomizeEvent;
-		SpecificationTreeView.OnInitButton -= UpdateEvent;
-		SpecificationTreeView.OnTextBoxChanged -= CreateEvent;
-		SpecificationTreeView.OnComboBoxChanged -= DefineEvent;
-		SpecificationTreeView.OnButtonClick -= InterruptEvent;
-		SpecificationTreeView.OnInitTextBlock += ReflectEvent;
-		SpecificationTreeView.OnInitTextBox += StartEvent;
-		SpecificationTreeView.OnInitComboBox += CustomizeEvent;
-		SpecificationTreeView.OnInitButton += UpdateEvent;
-		SpecificationTreeView.OnTextBoxChanged += CreateEvent;
-		SpecificationTreeView.OnComboBoxChanged += DefineEvent;
-		SpecificationTreeView.OnButtonClick += InterruptEvent;
+		SpecificationTreeView.OnInitTextBlock -= InitTextBlock;
+		SpecificationTreeView.OnInitTextBox -= InitTextBox;
+		SpecificationTreeView.OnInitComboBox -= InitComboBox;
+		SpecificationTreeView.OnInitButton -= InitButton;
+		SpecificationTreeView.OnTextBoxChanged -= TextBoxChanged;
+		SpecificationTreeView.OnComboBoxChanged -= ComboBoxChanged;
+		SpecificationTreeView.OnButtonClick -= ButtonClick;
+		SpecificationTreeView.OnInitTextBlock += InitTextBlock;
+		SpecificationTreeView.OnInitTextBox += InitTextBox;
+		SpecificationTreeView.OnInitComboBox += InitComboBox;
+		SpecificationTreeView.OnInitButton += InitButton;
+		SpecificationTreeView.OnTextBoxChanged += TextBoxChanged;
+		SpecificationTreeView.OnComboBoxChanged += ComboBoxChanged;
+		SpecificationTreeView.OnButtonClick += ButtonClick;
 
 		// The current layout is set before each row is created, so every row below is built with
 		// the column set chosen just above it.

@@ -10,7 +10,7 @@ namespace Obdanix.MetaPiping.Specification
     public partial class SpecDatabaseWindow : Window
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ReflectEvent(ExtendedTreeviewItem item, TextBlock textBlock, string key, int column)
+        private void InitTextBlock(ExtendedTreeviewItem item, TextBlock textBlock, string key, int column)
         {
             // A null key returns before any lookups run, leaving the block untouched just like an
             // unmatched key.

@@ -15,7 +15,7 @@ namespace Obdanix.MetaPiping.Specification
 	public partial class SpecDatabaseWindow : Window
 	{
 		[MethodImplAttribute(MethodImplOptions.NoInlining)]
-		void CreateEvent(ExtendedTreeviewItem i, TextBox m, string s, int w)
+		void TextBoxChanged(ExtendedTreeviewItem i, TextBox m, string s, int w)
 		{
 			// Every double.TryParse leaves this at 0 on failure, so unparsable input writes 0
 			// rather than being rejected, except where a round-trip check follows.
@@ -71,9 +71,9 @@ namespace Obdanix.MetaPiping.Specification
 						if (m.Text != value.ToString())
 							return;
 						// A null list means the pipe has no linked specifications, so only this
-						// pipe is set and PostEvent is skipped. Otherwise every pipe in the list
-						// gets the value, and PostEvent runs once afterwards.
-						lsp = PublishEvent(pipe);
+						// pipe is set and RefreshSpecificationControls is skipped. Otherwise every pipe in the list
+						// gets the value, and RefreshSpecificationControls runs once afterwards.
+						lsp = FindPipeGroup(pipe);
 						if (lsp == null)
 						{
 							pipe.TotalMass = value;
@@ -83,7 +83,7 @@ namespace Obdanix.MetaPiping.Specification
 						{
 							sp.TotalMass = value;
 						}
-						PostEvent();
+						RefreshSpecificationControls();
 						break;
 					case 8:
 						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
@@ -92,7 +92,7 @@ namespace Obdanix.MetaPiping.Specification
 						// value cannot match the number typed.
 						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
 							return;
-						lsp = PublishEvent(pipe);
+						lsp = FindPipeGroup(pipe);
 						if (lsp == null)
 						{
 							pipe.InsulationThickness = value;
@@ -102,14 +102,14 @@ namespace Obdanix.MetaPiping.Specification
 						{
 							sp.InsulationThickness = value;
 						}
-						PostEvent();
+						RefreshSpecificationControls();
 						break;
 					case 9:     //Corrosion
 						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
 							value = 0;
 						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
 							return;
-						lsp = PublishEvent(pipe);
+						lsp = FindPipeGroup(pipe);
 						if (lsp == null)
 						{
 							pipe.Corrosion = value;
@@ -119,14 +119,14 @@ namespace Obdanix.MetaPiping.Specification
 						{
 							sp.Corrosion = value;
 						}
-						PostEvent();
+						RefreshSpecificationControls();
 						break;
 					case 10: // ErosionThickness
 						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
 							value = 0;
 						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
 							return;
-						lsp = PublishEvent(pipe);
+						lsp = FindPipeGroup(pipe);
 						if (lsp == null)
 						{
 							pipe.Erosion = value;
@@ -136,12 +136,12 @@ namespace Obdanix.MetaPiping.Specification
 						{
 							sp.Erosion = value;
 						}
-						PostEvent();
+						RefreshSpecificationControls();
 						break;
 					case 12:
 						if (m.Text != value.ToString())
 							return;
-						lsp = PublishEvent(pipe);
+						lsp = FindPipeGroup(pipe);
 						if (lsp == null)
 						{
 							pipe.OutOfRoundnessRatio = value;
@@ -151,14 +151,14 @@ namespace Obdanix.MetaPiping.Specification
 						{
 							sp.OutOfRoundnessRatio = value;
 						}
-						PostEvent();
+						RefreshSpecificationControls();
 						break;
 					case 13:
 						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
 							value = 0;
 						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
 							return;
-						lsp = PublishEvent(pipe);
+						lsp = FindPipeGroup(pipe);
 						if (lsp == null)
 						{
 							pipe.LinerThickness = value;
@@ -168,14 +168,14 @@ namespace Obdanix.MetaPiping.Specification
 						{
 							sp.LinerThickness = value;
 						}
-						PostEvent();
+						RefreshSpecificationControls();
 						break;
 					case 14:     //TopCoatThickness
 						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
 							value = 0;
 						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
 							return;
-						lsp = PublishEvent(pipe);
+						lsp = FindPipeGroup(pipe);
 						if (lsp == null)
 						{
 							pipe.TopCoatThickness = value;
@@ -185,14 +185,14 @@ namespace Obdanix.MetaPiping.Specification
 						{
 							sp.TopCoatThickness = value;
 						}
-						PostEvent();
+						RefreshSpecificationControls();
 						break;
 					case 15:
 						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
 							value = 0;
 						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
 							return;
-						lsp = PublishEvent(pipe);
+						lsp = FindPipeGroup(pipe);
 						if (lsp == null)
 						{
 							pipe.SpecialThickness = value;
@@ -202,14 +202,14 @@ namespace Obdanix.MetaPiping.Specification
 						{
 							sp.SpecialThickness = value;
 						}
-						PostEvent();
+						RefreshSpecificationControls();
 						break;
 					case 16:     //Bend Thickness
 						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
 							value = 0;
 						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
 							return;
-						lsp = PublishEvent(pipe);
+						lsp = FindPipeGroup(pipe);
 						if (lsp == null)
 						{
 							pipe.BendThickness = value;
@@ -219,14 +219,14 @@ namespace Obdanix.MetaPiping.Specification
 						{
 							sp.BendThickness = value;
 						}
-						PostEvent();
+						RefreshSpecificationControls();
 						break;
 					case 17:
 						// Empty text is accepted here and stored as -1. Any other text must
 						// round-trip exactly as in the other cases.
 						if (m.Text != value.ToString() && m.Text != "")
 							return;
-						lsp = PublishEvent(pipe);
+						lsp = FindPipeGroup(pipe);
 						if (lsp == null)
 						{
 							// -1 marks a cleared density. It is distinct from an entered 0.
@@ -237,12 +237,12 @@ namespace Obdanix.MetaPiping.Specification
 						{
 							sp.OperatingDensity = m.Text == "" ? -1 : value;
 						}
-						PostEvent();
+						RefreshSpecificationControls();
 						break;
 					case 18:       //Test density
 						if (m.Text != value.ToString() && m.Text != "")
 							return;
-						lsp = PublishEvent(pipe);
+						lsp = FindPipeGroup(pipe);
 						if (lsp == null)
 						{
 							pipe.TestDensity = m.Text == "" ? -1 : value;
@@ -252,7 +252,7 @@ namespace Obdanix.MetaPiping.Specification
 						{
 							sp.TestDensity = m.Text == "" ? -1 : value;
 						}
-						PostEvent();
+						RefreshSpecificationControls();
 						break;
 					case 19:
 						// The description is stored as typed, with no parsing or propagation to

@@ -11,7 +11,7 @@ namespace Obdanix.MetaPiping.Specification
         /// <summary>
         /// Fills the combo box of a tree row with the choices of the edited column and selects the current value.
         /// </summary>
-        private void CustomizeEvent(ExtendedTreeviewItem item, ComboBox comboBox, string propertyName, int column)
+        private void InitComboBox(ExtendedTreeviewItem item, ComboBox comboBox, string propertyName, int column)
         {
             // The box is reused across rows, so earlier choices are cleared; a property name
             // matching no branch leaves it empty.

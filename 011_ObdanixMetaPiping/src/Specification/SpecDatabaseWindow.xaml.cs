@@ -121,7 +121,7 @@ namespace Obdanix.MetaPiping.Specification
                 }
             }
 
-            CancelEvent();
+            BuildPipeGroups();
             Title = title;
             OKButton.Content = oktext;
 
@@ -129,7 +129,7 @@ namespace Obdanix.MetaPiping.Specification
             // and text that is not a number makes Convert.ToInt32 throw.
             m_DicDispatcher = Convert.ToInt32(m_Application.GetSettingsController().GetSettingValue("Specification", 
                 "Separate_SpecDataBase")) == 1;
-            CollectEvent(0);
+            RefreshAllTrees(0);
 
             if (m_MaterialLibrary.Materials.Count == 0)
             {
@@ -152,7 +152,7 @@ namespace Obdanix.MetaPiping.Specification
             }
         }
 
-        bool DestroyEvent()
+        bool CheckBeamSpecificationsUnique()
         {
             if (m_Module == ObdanixModule.Beam)
             {
@@ -180,7 +180,7 @@ namespace Obdanix.MetaPiping.Specification
             return true;
         }
 
-        bool DisableEvent()
+        bool CheckFatigueCurves()
         {
             foreach (MaterialModel model in m_MaterialLibrary.Materials)
             {
@@ -208,7 +208,7 @@ namespace Obdanix.MetaPiping.Specification
             return true;
         }
 
-        void RestartEvent()
+        void UpdateMaterialDenominations()
         {
             foreach (MaterialModel m in m_MaterialLibrary.Materials)
             {
@@ -235,12 +235,12 @@ namespace Obdanix.MetaPiping.Specification
         {
             // Both checks run before anything is saved, so a failed check leaves the libraries and
             // the study untouched and the dialog stays open.
-            if (!DestroyEvent())
+            if (!CheckBeamSpecificationsUnique())
             {
                 return;
             }
 
-            if (!DisableEvent())
+            if (!CheckFatigueCurves())
             {
                 return;
             }
@@ -251,7 +251,7 @@ namespace Obdanix.MetaPiping.Specification
             {
                 // The material denominations are rebuilt before the material library is saved, so
                 // the saved file holds the refreshed IDs.
-                RestartEvent();
+                UpdateMaterialDenominations();
                 m_SpecController.SaveOutOfSpecSpecification();
                 m_SpecController.SaveOutOfSpecPipingLibrary();
                 m_SpecController.SaveOutOfSpecMaterialLibrary();
