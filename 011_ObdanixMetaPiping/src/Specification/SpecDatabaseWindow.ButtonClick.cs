@@ -15,10 +15,10 @@ namespace Obdanix.MetaPiping.Specification
     {
         // Treeview button event
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ButtonClick(ExtendedTreeviewItem i, Button m, string s, int w)
+        private void ButtonClick(ExtendedTreeviewItem item, Button button, string key, int column)
         {
-            // This method handles every tree button command. Each command is picked by comparing s
-            // with a lookup string, and w chooses the variant inside a command. It returns without
+            // This method handles every tree button command. Each command is picked by comparing key
+            // with a lookup string, and column chooses the variant inside a command. It returns without
             // any effect unless both guards pass.
             if (!MethodDispatcher.DeleteEvent(700))
                 return;
@@ -26,14 +26,14 @@ namespace Obdanix.MetaPiping.Specification
             if (!m_HandlersEnabled)
                 return;
 
-            // The flag is set before the null check on s, so a call with a null command still
+            // The flag is set before the null check on key, so a call with a null command still
             // leaves it set.
             m_IsModified = true;
 
-            if (s == null)
+            if (key == null)
                 return;
 
-            if (s == MethodDispatcher.AddEvent(2968))
+            if (key == MethodDispatcher.AddEvent(2968))
             {
                 // Specification count is capped at ten. Adding is refused once the list reaches
                 // that size, so it never grows past ten through this path.
@@ -111,14 +111,14 @@ namespace Obdanix.MetaPiping.Specification
 
                 RefreshAllTrees(0);
             }
-            else if (s == MethodDispatcher.AddEvent(2976))
+            else if (key == MethodDispatcher.AddEvent(2976))
             {
                 // For this command the tree item's Tag holds the specification name as a string.
-                string _Name = (string)((FrameworkElement)i).Tag;
+                string _Name = (string)((FrameworkElement)item).Tag;
 
-                // w == 8 removes the specification from the project. Any other w reloads it from
+                // column == 8 removes the specification from the project. Any other column reloads it from
                 // the database instead, and that path does not refresh the tree.
-                if (w == 8)
+                if (column == 8)
                 {
                     // Specification already use...
                     if (m_SpecController.IsSpecificationNameUsed(_Name))
@@ -149,7 +149,7 @@ namespace Obdanix.MetaPiping.Specification
                     m_SpecController.ReloadSpecificationFromSettings(_Name);
                 }
             }
-            else if (s == MethodDispatcher.AddEvent(1340))
+            else if (key == MethodDispatcher.AddEvent(1340))
             {
                 string _PipeGroupDenomination = new EditWindow().ShowModal(MethodDispatcher.AddEvent(264), MethodDispatcher.AddEvent(524),
                     "", MethodDispatcher.AddEvent(516), MethodDispatcher.AddEvent(520));
@@ -170,17 +170,17 @@ namespace Obdanix.MetaPiping.Specification
 
                 RefreshAllTrees(0);
             }
-            else if (s == MethodDispatcher.AddEvent(2296))
+            else if (key == MethodDispatcher.AddEvent(2296))
             {
-                PipeGroupModel _PipeGroup = (PipeGroupModel)((FrameworkElement)i).Tag;
+                PipeGroupModel _PipeGroup = (PipeGroupModel)((FrameworkElement)item).Tag;
 
                 // Add pipe to group...
                 _PipeGroup.AddPipe();
                 RefreshAllTrees(0);
             }
-            else if (s == MethodDispatcher.AddEvent(2292))
+            else if (key == MethodDispatcher.AddEvent(2292))
             {
-                PipeGroupModel _PipeGroup = (PipeGroupModel)((FrameworkElement)i).Tag;
+                PipeGroupModel _PipeGroup = (PipeGroupModel)((FrameworkElement)item).Tag;
 
                 // Check...
                 if (m_PipingLibrary.PipeGroupNameUsed(_PipeGroup.DN))
@@ -202,9 +202,9 @@ namespace Obdanix.MetaPiping.Specification
                 m_PipingLibrary.DeletePipeGroup(_PipeGroup);
                 RefreshAllTrees(0);
             }
-            else if (s == MethodDispatcher.AddEvent(1352))
+            else if (key == MethodDispatcher.AddEvent(1352))
             {
-                PipeModel _Pipe = (PipeModel)((FrameworkElement)i).Tag;
+                PipeModel _Pipe = (PipeModel)((FrameworkElement)item).Tag;
 
                 // A pipe is identified by the pair of size and schedule. It is refused for
                 // deletion if that pair is used by the specification.
@@ -221,11 +221,11 @@ namespace Obdanix.MetaPiping.Specification
                     MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                     return;
 
-                ((PipeGroupModel)i.Tag2).DeletePipe(_Pipe);
+                ((PipeGroupModel)item.Tag2).DeletePipe(_Pipe);
 
                 RefreshAllTrees(0);
             }
-            else if (s == MethodDispatcher.AddEvent(1356))
+            else if (key == MethodDispatcher.AddEvent(1356))
             {
                 // Retrieve insertable piping group...
                 List<string> _CompatiblePipeSizeList = new List<string>();
@@ -254,20 +254,20 @@ namespace Obdanix.MetaPiping.Specification
 
                 RefreshAllTrees(0);
             }
-            else if (s == MethodDispatcher.AddEvent(1364))
+            else if (key == MethodDispatcher.AddEvent(1364))
             {
                 // Bend deletion asks only for confirmation. No usage check is made here.
                 if (MessageBox.Show(MethodDispatcher.AddEvent(2388),
                     MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                     return;
 
-                PipeBend _PipeBend = (PipeBend)((FrameworkElement)i).Tag;
+                PipeBend _PipeBend = (PipeBend)((FrameworkElement)item).Tag;
 
                 m_PipingLibrary.DeletePipeBend(_PipeBend);
 
                 RefreshAllTrees(0);
             }
-            else if (s == MethodDispatcher.AddEvent(1368))
+            else if (key == MethodDispatcher.AddEvent(1368))
             {
                 List<string> _CompatiblePipeSizeList = new List<string>();
 
@@ -301,23 +301,23 @@ namespace Obdanix.MetaPiping.Specification
 
                 RefreshAllTrees(0);
             }
-            else if (s == MethodDispatcher.AddEvent(2304))
+            else if (key == MethodDispatcher.AddEvent(2304))
             {
                 if (MessageBox.Show(MethodDispatcher.AddEvent(2392),
                     MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                     return;
 
-                PipeReducer _PipeReducer = (PipeReducer)((FrameworkElement)i).Tag;
+                PipeReducer _PipeReducer = (PipeReducer)((FrameworkElement)item).Tag;
 
                 m_PipingLibrary.DeletePipeReducer(_PipeReducer);
 
                 RefreshAllTrees(0);
             }
-            else if (s == MethodDispatcher.AddEvent(2308))
+            else if (key == MethodDispatcher.AddEvent(2308))
             {
                 List<string> _CompatiblePipeSizeList = new List<string>();
 
-                PipeReducer _PipeReducer = (PipeReducer)((FrameworkElement)i).Tag;
+                PipeReducer _PipeReducer = (PipeReducer)((FrameworkElement)item).Tag;
                 // Subtracting 0.01 puts the threshold just below the reducer's own diameter. For
                 // example, 114.3 becomes 114.29. The tee command adds 0.01 instead, so the two
                 // commands place their threshold on opposite sides of their own size.
@@ -346,22 +346,22 @@ namespace Obdanix.MetaPiping.Specification
 
                 RefreshAllTrees(0);
             }
-            else if (s == MethodDispatcher.AddEvent(1380))
+            else if (key == MethodDispatcher.AddEvent(1380))
             {
                 // This uses the same confirmation text as deleting a whole reducer.
                 if (MessageBox.Show(MethodDispatcher.AddEvent(2392),
                     MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                     return;
 
-                PipeReducerItem _PipeReducerItem = (PipeReducerItem)((FrameworkElement)i).Tag;
+                PipeReducerItem _PipeReducerItem = (PipeReducerItem)((FrameworkElement)item).Tag;
                 // Tag is the item and Tag2 is its parent reducer. The parent removes the child.
-                PipeReducer _PipeReducer = (PipeReducer)i.Tag2;
+                PipeReducer _PipeReducer = (PipeReducer)item.Tag2;
 
                 _PipeReducer.DeleteItem(_PipeReducerItem);
 
                 RefreshAllTrees(0);
             }
-            else if (s == MethodDispatcher.AddEvent(2312))
+            else if (key == MethodDispatcher.AddEvent(2312))
             {
                 List<string> _CompatiblePipeSizeList = new List<string>();
 
@@ -388,23 +388,23 @@ namespace Obdanix.MetaPiping.Specification
 
                 RefreshAllTrees(0);
             }
-            else if (s == MethodDispatcher.AddEvent(1828))
+            else if (key == MethodDispatcher.AddEvent(1828))
             {
                 if (MessageBox.Show(MethodDispatcher.AddEvent(2396),
                     MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                     return;
 
-                WeldingTee _WeldingTee = (WeldingTee)((FrameworkElement)i).Tag;
+                WeldingTee _WeldingTee = (WeldingTee)((FrameworkElement)item).Tag;
 
                 m_PipingLibrary.DeleteWeldingTee(_WeldingTee);
 
                 RefreshAllTrees(0);
             }
-            else if (s == MethodDispatcher.AddEvent(2320))
+            else if (key == MethodDispatcher.AddEvent(2320))
             {
                 List<string> _CompatiblePipeSizeList = new List<string>();
 
-                WeldingTee _WeldingTee = (WeldingTee)((FrameworkElement)i).Tag;
+                WeldingTee _WeldingTee = (WeldingTee)((FrameworkElement)item).Tag;
                 // Adding 0.01 moves the threshold just above the tee's own diameter. For example,
                 // 114.3 becomes 114.31.
                 double _CurrentSize = m_PipingLibrary.FindPipeDiameterByName(_WeldingTee.DN) + 0.01;
@@ -432,21 +432,21 @@ namespace Obdanix.MetaPiping.Specification
 
                 RefreshAllTrees(0);
             }
-            else if (s == MethodDispatcher.AddEvent(2324))
+            else if (key == MethodDispatcher.AddEvent(2324))
             {
                 if (MessageBox.Show(MethodDispatcher.AddEvent(2400),
                     MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                     return;
 
                 // Retrieve the tee where pipe must be deleted...
-                PipeBranchItem _PipeBranchItem = (PipeBranchItem)((FrameworkElement)i).Tag;
+                PipeBranchItem _PipeBranchItem = (PipeBranchItem)((FrameworkElement)item).Tag;
                 // Tag2 holds the tee that owns the branch being deleted.
-                WeldingTee _WeldingTee = (WeldingTee)i.Tag2;
+                WeldingTee _WeldingTee = (WeldingTee)item.Tag2;
 
                 _WeldingTee.DeleteItem(_PipeBranchItem);
                 RefreshAllTrees(0);
             }
-            else if (s == MethodDispatcher.AddEvent(2984))
+            else if (key == MethodDispatcher.AddEvent(2984))
             {
                 // A new specification pipe takes the first material as its default. It is refused
                 // when that material has an empty description.
@@ -522,12 +522,12 @@ namespace Obdanix.MetaPiping.Specification
                 // BuildPipeGroups runs after the refresh, as in the other specification pipe commands.
                 BuildPipeGroups();
             }
-            else if (s == MethodDispatcher.AddEvent(2988))
+            else if (key == MethodDispatcher.AddEvent(2988))
             {
-                SpecificationPipe _SpecificationPipe = (SpecificationPipe)((FrameworkElement)i).Tag;
+                SpecificationPipe _SpecificationPipe = (SpecificationPipe)((FrameworkElement)item).Tag;
 
-                // w == 20 deletes the pipe and w == 21 duplicates it. Other values do nothing.
-                if (w == 20)
+                // column == 20 deletes the pipe and column == 21 duplicates it. Other values do nothing.
+                if (column == 20)
                 {
                     // A pipe referenced by the model cannot be deleted. The check runs before the
                     // confirmation.
@@ -547,7 +547,7 @@ namespace Obdanix.MetaPiping.Specification
                     RefreshAllTrees(0);
                     BuildPipeGroups();
                 }
-                else if (w == 21)
+                else if (column == 21)
                 {
                     m_SpecificationLibrary.DuplicatePipe(_SpecificationPipe);
 
@@ -555,7 +555,7 @@ namespace Obdanix.MetaPiping.Specification
                     BuildPipeGroups();
                 }
             }
-            else if (s == MethodDispatcher.AddEvent(3008))
+            else if (key == MethodDispatcher.AddEvent(3008))
             {
                 // A new beam specification needs at least one material and one section, because it
                 // takes the first of each as its defaults.
@@ -574,12 +574,12 @@ namespace Obdanix.MetaPiping.Specification
 
                 RefreshAllTrees(0);
             }
-            else if (s == MethodDispatcher.AddEvent(3016))
+            else if (key == MethodDispatcher.AddEvent(3016))
             {
-                BeamSpecificationModel _BeamSpecification = (BeamSpecificationModel)((FrameworkElement)i).Tag;
+                BeamSpecificationModel _BeamSpecification = (BeamSpecificationModel)((FrameworkElement)item).Tag;
 
-                // w == 4 edits the colour and w == 5 deletes the beam specification.
-                if (w == 4)
+                // column == 4 edits the colour and column == 5 deletes the beam specification.
+                if (column == 4)
                 {
                     ColorWindow _ColorWindow = new ColorWindow();
                     _ColorWindow.DrawingColor = _BeamSpecification.Color;
@@ -591,7 +591,7 @@ namespace Obdanix.MetaPiping.Specification
 
                     RefreshAllTrees(0);
                 }
-                else if (w == 5)
+                else if (column == 5)
                 {
                     // Section already use...
                     if (m_SpecController.IsSpecificationBeamSectionUsed(_BeamSpecification))
@@ -609,9 +609,9 @@ namespace Obdanix.MetaPiping.Specification
                     RefreshAllTrees(0);
                 }
             }
-            else if (s == MethodDispatcher.AddEvent(3024))
+            else if (key == MethodDispatcher.AddEvent(3024))
             {
-                BeamSection _BeamSection = (BeamSection)((FrameworkElement)i).Tag;
+                BeamSection _BeamSection = (BeamSection)((FrameworkElement)item).Tag;
 
                 // The section is looked up by description. It cannot be removed while any beam
                 // specification refers to it.
@@ -628,7 +628,7 @@ namespace Obdanix.MetaPiping.Specification
                 m_SectionLibrary.Sections.Remove(_BeamSection);
                 RefreshAllTrees(0);
             }
-            else if (s == MethodDispatcher.AddEvent(532))
+            else if (key == MethodDispatcher.AddEvent(532))
             {
                 // The user enters the description. The denomination is generated separately.
                 string _MaterialDescription = new EditWindow().ShowModal(MethodDispatcher.AddEvent(264), MethodDispatcher.AddEvent(2256),
@@ -656,12 +656,12 @@ namespace Obdanix.MetaPiping.Specification
                 // This refresh passes 4, unlike the other commands, which pass 0.
                 RefreshAllTrees(4);
             }
-            else if (s == MethodDispatcher.AddEvent(60))
+            else if (key == MethodDispatcher.AddEvent(60))
             {
-                MaterialModel _Material = (MaterialModel)((FrameworkElement)i).Tag;
+                MaterialModel _Material = (MaterialModel)((FrameworkElement)item).Tag;
 
-                // Any w other than 2 opens the material instead of deleting it.
-                if (w != 2)
+                // Any column other than 2 opens the material instead of deleting it.
+                if (column != 2)
                 {
                     PickMaterialFromLibrary(_Material);
                     return;
@@ -689,36 +689,36 @@ namespace Obdanix.MetaPiping.Specification
                 m_MaterialLibrary.DeleteMaterial(_Material);
                 RefreshAllTrees(0);
             }
-            else if (s == MethodDispatcher.AddEvent(2992))
+            else if (key == MethodDispatcher.AddEvent(2992))
             {
-                MaterialModel _TargetMaterial = (MaterialModel)((FrameworkElement)i).Tag;
+                MaterialModel _TargetMaterial = (MaterialModel)((FrameworkElement)item).Tag;
                 Material _Material = _TargetMaterial.GetMaterial(m_Model);
 
                 new InspectSpecialMaterialWindow(m_Application, m_Model, _Material).ShowDialog();
             }
-            else if (s == MethodDispatcher.AddEvent(296))
+            else if (key == MethodDispatcher.AddEvent(296))
             {
-                MaterialModel _TargetMaterial = (MaterialModel)((FrameworkElement)i).Tag;
+                MaterialModel _TargetMaterial = (MaterialModel)((FrameworkElement)item).Tag;
 
                 _TargetMaterial.AddProperties();
 
                 RefreshAllTrees(0);
             }
-            else if (s == MethodDispatcher.AddEvent(2152))
+            else if (key == MethodDispatcher.AddEvent(2152))
             {
                 if (MessageBox.Show(MethodDispatcher.AddEvent(2272),
                     MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                     return;
 
-                MaterialProperties _MaterialProperties = (MaterialProperties)((FrameworkElement)i).Tag;
-                MaterialModel _Material = (MaterialModel)i.Tag2;
+                MaterialProperties _MaterialProperties = (MaterialProperties)((FrameworkElement)item).Tag;
+                MaterialModel _Material = (MaterialModel)item.Tag2;
 
                 _Material.Deleteproperties(_MaterialProperties);
                 RefreshAllTrees(0);
             }
-            else if (s == MethodDispatcher.AddEvent(2996))
+            else if (key == MethodDispatcher.AddEvent(2996))
             {
-                MaterialModel _Material = (MaterialModel)((FrameworkElement)i).Tag;
+                MaterialModel _Material = (MaterialModel)((FrameworkElement)item).Tag;
 
                 // The fatigue curve is kept null when it has no points. It is created on the first
                 // add.
@@ -730,11 +730,11 @@ namespace Obdanix.MetaPiping.Specification
 
                 RefreshAllTrees(0);
             }
-            else if (s == MethodDispatcher.AddEvent(3004))
+            else if (key == MethodDispatcher.AddEvent(3004))
             {
-                MaterialModel _Material = (MaterialModel)((FrameworkElement)i).Tag;
+                MaterialModel _Material = (MaterialModel)((FrameworkElement)item).Tag;
                 // Tag2 holds the point's index within the curve, not an object.
-                int _FatigueIndex = (int)i.Tag2;
+                int _FatigueIndex = (int)item.Tag2;
 
                 _Material.FatigueCurve.RemoveAt(_FatigueIndex);
 
@@ -745,15 +745,15 @@ namespace Obdanix.MetaPiping.Specification
 
                 RefreshAllTrees(0);
             }
-            else if (s == MethodDispatcher.AddEvent(3036))
+            else if (key == MethodDispatcher.AddEvent(3036))
             {
                 m_Soils.Add(new Soil());
 
                 RefreshAllTrees(0);
             }
-            else if (s == MethodDispatcher.AddEvent(3040))
+            else if (key == MethodDispatcher.AddEvent(3040))
             {
-                Soil _Soil = (Soil)((FrameworkElement)i).Tag;
+                Soil _Soil = (Soil)((FrameworkElement)item).Tag;
                 Soil _SoilKey = null;
 
                 // The tree shows the mapped value, so the key is found by reference match on the

@@ -20,10 +20,10 @@ namespace Obdanix.MetaPiping.Specification
     {
         #region Events
         /// <summary>
-        /// Applies a drop-down change to the tree item's tagged entry. s selects the entry kind and
-        /// w selects the edited column; an unmatched s or w leaves the entry unchanged.
+        /// Applies a drop-down change to the tree item's tagged entry. key selects the entry kind and
+        /// column selects the edited column; an unmatched key or column leaves the entry unchanged.
         /// </summary>
-        private void ComboBoxChanged(ExtendedTreeviewItem i, ComboBox m, string s, int w)
+        private void ComboBoxChanged(ExtendedTreeviewItem item, ComboBox comboBox, string key, int column)
         {
             if (!MethodDispatcher.DeleteEvent(696))
                 return;
@@ -35,16 +35,16 @@ namespace Obdanix.MetaPiping.Specification
             // mark the editor as changed.
             m_IsModified = true;
 
-            if (s == MethodDispatcher.AddEvent(2988))
+            if (key == MethodDispatcher.AddEvent(2988))
             {
                 // The cast assumes this branch only ever sees items tagged with a
                 // SpecificationPipe; any other tag throws InvalidCastException.
-                SpecificationPipe tag = (SpecificationPipe)i.Tag;
-                switch (w)
+                SpecificationPipe tag = (SpecificationPipe)item.Tag;
+                switch (column)
                 {
                     case 1:
                         {
-                            tag.PN = (string)m.SelectedItem;
+                            tag.PN = (string)comboBox.SelectedItem;
                             // When ListMapper returns true, the schedule string is kept but the
                             // dimensions are not looked up again, and the change is recorded only
                             // if InvokeMapper also returns true.
@@ -69,11 +69,11 @@ namespace Obdanix.MetaPiping.Specification
                             return;
                         }
                     case 2:
-                        tag.Material = (string)m.SelectedItem;
+                        tag.Material = (string)comboBox.SelectedItem;
                         RefreshAllTrees(0);
                         return;
                     case 3:
-                        tag.Connection = ConnectionHelper.GetConnectionTypeFromString(m_Application, (string)m.SelectedItem);
+                        tag.Connection = ConnectionHelper.GetConnectionTypeFromString(m_Application, (string)comboBox.SelectedItem);
                         RefreshAllTrees(0);
                         return;
                     case 4:
@@ -81,7 +81,7 @@ namespace Obdanix.MetaPiping.Specification
                     case 5:
                         // Relies on the combo items being listed in the same order as the
                         // LongWeldType values.
-                        tag.LongWeldType = (LongWeldType)m.SelectedIndex;
+                        tag.LongWeldType = (LongWeldType)comboBox.SelectedIndex;
                         RefreshAllTrees(0);
                         return;
                     case 11:
@@ -92,11 +92,11 @@ namespace Obdanix.MetaPiping.Specification
                             if (specificationPipeList != null)
                             {
                                 foreach (SpecificationPipe specificationPipe in specificationPipeList)
-                                    specificationPipe.OutOfRoundnessShape = (OvalizationOption)m.SelectedIndex;
+                                    specificationPipe.OutOfRoundnessShape = (OvalizationOption)comboBox.SelectedIndex;
                                 this.RefreshSpecificationControls();
                                 return;
                             }
-                            tag.OutOfRoundnessShape = (OvalizationOption)m.SelectedIndex;
+                            tag.OutOfRoundnessShape = (OvalizationOption)comboBox.SelectedIndex;
                             InvokeMapper();
                             return;
                         }
@@ -104,47 +104,47 @@ namespace Obdanix.MetaPiping.Specification
                 return;
             }
 
-            if (s == MethodDispatcher.AddEvent(1772))
+            if (key == MethodDispatcher.AddEvent(1772))
             {
-                ((MaterialModel)i.Tag).MaterialType = (MaterialType)CommonMethods.TransforComboIndexToMaterialType(m.SelectedIndex);
+                ((MaterialModel)item.Tag).MaterialType = (MaterialType)CommonMethods.TransforComboIndexToMaterialType(comboBox.SelectedIndex);
                 return;
             }
 
-            if (s == MethodDispatcher.AddEvent(2168))
+            if (key == MethodDispatcher.AddEvent(2168))
             {
-                ((MaterialModel)i.Tag).ThermalExpansionOption = m.SelectedIndex;
+                ((MaterialModel)item.Tag).ThermalExpansionOption = comboBox.SelectedIndex;
                 RefreshAllTrees(0);
                 return;
             }
 
-            if (s == MethodDispatcher.AddEvent(2160))
+            if (key == MethodDispatcher.AddEvent(2160))
             {
-                ((MaterialModel)i.Tag).HDPE_Spec = HDPEMaterial.SupportedSpecIDs[m.SelectedIndex];
+                ((MaterialModel)item.Tag).HDPE_Spec = HDPEMaterial.SupportedSpecIDs[comboBox.SelectedIndex];
                 RefreshAllTrees(0);
                 return;
             }
 
-            // Runs for every s value not handled above, including when no branch below matches.
+            // Runs for every key value not handled above, including when no branch below matches.
             ListMapper();
 
-            if (s == MethodDispatcher.AddEvent(2992))
+            if (key == MethodDispatcher.AddEvent(2992))
             {
-                ((MaterialModel)i.Tag).RCCMRx_Spec = CommonMethods.ComboIndexToRCCMRxSpecId(m.SelectedIndex);
+                ((MaterialModel)item.Tag).RCCMRx_Spec = CommonMethods.ComboIndexToRCCMRxSpecId(comboBox.SelectedIndex);
                 RefreshAllTrees(0);
                 return;
             }
 
-            if (s == MethodDispatcher.AddEvent(3016))
+            if (key == MethodDispatcher.AddEvent(3016))
             {
-                BeamSpecificationModel beam = (BeamSpecificationModel)i.Tag;
-                switch (w)
+                BeamSpecificationModel beam = (BeamSpecificationModel)item.Tag;
+                switch (column)
                 {
                     case 1:
                         // Beam edits return without calling RefreshAllTrees.
-                        beam.SectionName = (string)m.SelectedItem;
+                        beam.SectionName = (string)comboBox.SelectedItem;
                         return;
                     case 2:
-                        beam.MaterialName = (string)m.SelectedItem;
+                        beam.MaterialName = (string)comboBox.SelectedItem;
                         return;
                 }
             }

@@ -15,7 +15,7 @@ namespace Obdanix.MetaPiping.Specification
 	public partial class SpecDatabaseWindow : Window
 	{
 		[MethodImplAttribute(MethodImplOptions.NoInlining)]
-		void TextBoxChanged(ExtendedTreeviewItem i, TextBox m, string s, int w)
+		void TextBoxChanged(ExtendedTreeviewItem item, TextBox textBox, string key, int column)
 		{
 			// Every double.TryParse leaves this at 0 on failure, so unparsable input writes 0
 			// rather than being rejected, except where a round-trip check follows.
@@ -26,40 +26,40 @@ namespace Obdanix.MetaPiping.Specification
 				return;
 			if (!m_HandlersEnabled)
 				return;
-			// The flag is set before the null check on s, so it is set even when no entry is
+			// The flag is set before the null check on key, so it is set even when no entry is
 			// updated.
 			m_IsModified = true;
-			if (s == null)
+			if (key == null)
 				return;
-			if (s == MethodDispatcher.AddEvent(1320))
+			if (key == MethodDispatcher.AddEvent(1320))
 			{
-				double.TryParse(m.Text, out value);
-				MaterialModel mm = (MaterialModel)i.Tag;
+				double.TryParse(textBox.Text, out value);
+				MaterialModel mm = (MaterialModel)item.Tag;
 				mm.MaxTemperature = value;
 			}
-			else if (s == MethodDispatcher.AddEvent(2140))
+			else if (key == MethodDispatcher.AddEvent(2140))
 			{
-				double.TryParse(m.Text, out value);
-				MaterialModel mm = (MaterialModel)i.Tag;
+				double.TryParse(textBox.Text, out value);
+				MaterialModel mm = (MaterialModel)item.Tag;
 				mm.RefTemp = value;
 			}
-			else if (s == MethodDispatcher.AddEvent(2988))
+			else if (key == MethodDispatcher.AddEvent(2988))
 			{
-				SpecificationPipe pipe = (SpecificationPipe)i.Tag;
-				double.TryParse(m.Text, out value);
+				SpecificationPipe pipe = (SpecificationPipe)item.Tag;
+				double.TryParse(textBox.Text, out value);
 				List<SpecificationPipe> lsp;
-				switch (w)
+				switch (column)
 				{
 					case 4:     //Mismatch
 						// For non-metric units with the flag on, the text is re-read as an
 						// imperial length. If that read fails, the value becomes 0 instead of
 						// keeping the plain numeric parse.
-						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
+						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
 							value = 0;
 						pipe.Mismatch = value;
 						break;
 					case 6:     //LongWeldMismatch
-						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
+						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
 							value = 0;
 						pipe.LongWeldMismatch = value;
 						break;
@@ -68,7 +68,7 @@ namespace Obdanix.MetaPiping.Specification
 						// string form; otherwise the method returns without changing anything. For
 						// example, "2.50" parses to 2.5, but "2.5" != "2.50", so that input is
 						// dropped.
-						if (m.Text != value.ToString())
+						if (textBox.Text != value.ToString())
 							return;
 						// A null list means the pipe has no linked specifications, so only this
 						// pipe is set and RefreshSpecificationControls is skipped. Otherwise every pipe in the list
@@ -86,11 +86,11 @@ namespace Obdanix.MetaPiping.Specification
 						RefreshSpecificationControls();
 						break;
 					case 8:
-						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
+						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
 							value = 0;
 						// The comparison is skipped after an imperial read, since the converted
 						// value cannot match the number typed.
-						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
+						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && textBox.Text != value.ToString())
 							return;
 						lsp = FindPipeGroup(pipe);
 						if (lsp == null)
@@ -105,9 +105,9 @@ namespace Obdanix.MetaPiping.Specification
 						RefreshSpecificationControls();
 						break;
 					case 9:     //Corrosion
-						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
+						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
 							value = 0;
-						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
+						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && textBox.Text != value.ToString())
 							return;
 						lsp = FindPipeGroup(pipe);
 						if (lsp == null)
@@ -122,9 +122,9 @@ namespace Obdanix.MetaPiping.Specification
 						RefreshSpecificationControls();
 						break;
 					case 10: // ErosionThickness
-						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
+						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
 							value = 0;
-						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
+						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && textBox.Text != value.ToString())
 							return;
 						lsp = FindPipeGroup(pipe);
 						if (lsp == null)
@@ -139,7 +139,7 @@ namespace Obdanix.MetaPiping.Specification
 						RefreshSpecificationControls();
 						break;
 					case 12:
-						if (m.Text != value.ToString())
+						if (textBox.Text != value.ToString())
 							return;
 						lsp = FindPipeGroup(pipe);
 						if (lsp == null)
@@ -154,9 +154,9 @@ namespace Obdanix.MetaPiping.Specification
 						RefreshSpecificationControls();
 						break;
 					case 13:
-						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
+						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
 							value = 0;
-						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
+						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && textBox.Text != value.ToString())
 							return;
 						lsp = FindPipeGroup(pipe);
 						if (lsp == null)
@@ -171,9 +171,9 @@ namespace Obdanix.MetaPiping.Specification
 						RefreshSpecificationControls();
 						break;
 					case 14:     //TopCoatThickness
-						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
+						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
 							value = 0;
-						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
+						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && textBox.Text != value.ToString())
 							return;
 						lsp = FindPipeGroup(pipe);
 						if (lsp == null)
@@ -188,9 +188,9 @@ namespace Obdanix.MetaPiping.Specification
 						RefreshSpecificationControls();
 						break;
 					case 15:
-						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
+						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
 							value = 0;
-						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
+						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && textBox.Text != value.ToString())
 							return;
 						lsp = FindPipeGroup(pipe);
 						if (lsp == null)
@@ -205,9 +205,9 @@ namespace Obdanix.MetaPiping.Specification
 						RefreshSpecificationControls();
 						break;
 					case 16:     //Bend Thickness
-						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
+						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
 							value = 0;
-						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && m.Text != value.ToString())
+						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && textBox.Text != value.ToString())
 							return;
 						lsp = FindPipeGroup(pipe);
 						if (lsp == null)
@@ -224,50 +224,50 @@ namespace Obdanix.MetaPiping.Specification
 					case 17:
 						// Empty text is accepted here and stored as -1. Any other text must
 						// round-trip exactly as in the other cases.
-						if (m.Text != value.ToString() && m.Text != "")
+						if (textBox.Text != value.ToString() && textBox.Text != "")
 							return;
 						lsp = FindPipeGroup(pipe);
 						if (lsp == null)
 						{
 							// -1 marks a cleared density. It is distinct from an entered 0.
-							pipe.OperatingDensity = m.Text == "" ? -1 : value;
+							pipe.OperatingDensity = textBox.Text == "" ? -1 : value;
 							return;
 						}
 						foreach (SpecificationPipe sp in lsp)
 						{
-							sp.OperatingDensity = m.Text == "" ? -1 : value;
+							sp.OperatingDensity = textBox.Text == "" ? -1 : value;
 						}
 						RefreshSpecificationControls();
 						break;
 					case 18:       //Test density
-						if (m.Text != value.ToString() && m.Text != "")
+						if (textBox.Text != value.ToString() && textBox.Text != "")
 							return;
 						lsp = FindPipeGroup(pipe);
 						if (lsp == null)
 						{
-							pipe.TestDensity = m.Text == "" ? -1 : value;
+							pipe.TestDensity = textBox.Text == "" ? -1 : value;
 							return;
 						}
 						foreach (SpecificationPipe sp in lsp)
 						{
-							sp.TestDensity = m.Text == "" ? -1 : value;
+							sp.TestDensity = textBox.Text == "" ? -1 : value;
 						}
 						RefreshSpecificationControls();
 						break;
 					case 19:
 						// The description is stored as typed, with no parsing or propagation to
 						// linked pipes.
-						pipe.Description = m.Text;
+						pipe.Description = textBox.Text;
 						break;
 					default:
 						break;
 				}
 			}
-			else if (s == MethodDispatcher.AddEvent(2152))
+			else if (key == MethodDispatcher.AddEvent(2152))
 			{
-				MaterialProperties mp = (MaterialProperties)i.Tag;
-				double.TryParse(m.Text, out value);
-				switch (w)
+				MaterialProperties mp = (MaterialProperties)item.Tag;
+				double.TryParse(textBox.Text, out value);
+				switch (column)
 				{
 					case 0:
 						mp.TE = value;
@@ -309,49 +309,49 @@ namespace Obdanix.MetaPiping.Specification
 						break;
 				}
 			}
-			else if (s == MethodDispatcher.AddEvent(3016))
+			else if (key == MethodDispatcher.AddEvent(3016))
 			{
-				BeamSpecificationModel bsm = (BeamSpecificationModel)i.Tag;
-				bsm.Description = m.Text;
+				BeamSpecificationModel bsm = (BeamSpecificationModel)item.Tag;
+				bsm.Description = textBox.Text;
 			}
-			else if (s == MethodDispatcher.AddEvent(2316))
+			else if (key == MethodDispatcher.AddEvent(2316))
 			{
-				WeldingTee wt = (WeldingTee)i.Tag;
+				WeldingTee wt = (WeldingTee)item.Tag;
 				// The tee length takes the imperial reader only for non-metric units with the flag
 				// on. Otherwise it takes a plain numeric parse.
 				if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC)
 				{
-					if (!StrUtils.ReadImperialLength(m.Text, ref value, 1))
+					if (!StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
 						value = 0;
 				}
 				else
 				{
-					double.TryParse(m.Text, out value);
+					double.TryParse(textBox.Text, out value);
 				}
 				wt.Length = value;
 			}
-			else if (s == MethodDispatcher.AddEvent(2324))
+			else if (key == MethodDispatcher.AddEvent(2324))
 			{
-				PipeBranchItem pb = (PipeBranchItem)i.Tag;
-				// The plain parse is done first. For w == 1 it may be replaced by the imperial
+				PipeBranchItem pb = (PipeBranchItem)item.Tag;
+				// The plain parse is done first. For column == 1 it may be replaced by the imperial
 				// read, and mass always uses the plain parse.
-				double.TryParse(m.Text, out value);
-				if (w == 1)
+				double.TryParse(textBox.Text, out value);
+				if (column == 1)
 				{
-					if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(m.Text, ref value, 1))
+					if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
 						value = 0;
 					pb.Length = value;
 				}
-				else if (w == 2)
+				else if (column == 2)
 				{
 					pb.Mass = value;
 				}
 			}
-			else if (s == MethodDispatcher.AddEvent(3056))
+			else if (key == MethodDispatcher.AddEvent(3056))
 			{
-				Soil soil = (Soil)i.Tag;
-				double.TryParse(m.Text, out value);
-				switch (w)
+				Soil soil = (Soil)item.Tag;
+				double.TryParse(textBox.Text, out value);
+				switch (column)
 				{
 					case 1:
 						// Soil values are entered in display units and stored converted to MKS.
@@ -371,11 +371,11 @@ namespace Obdanix.MetaPiping.Specification
 						break;
 				}
 			}
-			else if (s == MethodDispatcher.AddEvent(3064))
+			else if (key == MethodDispatcher.AddEvent(3064))
 			{
-				Soil soil = (Soil)i.Tag;
-				double.TryParse(m.Text, out value);
-				switch (w)
+				Soil soil = (Soil)item.Tag;
+				double.TryParse(textBox.Text, out value);
+				switch (column)
 				{
 					case 1:
 						soil.Gh = m_Model.Units.ConvertToMKS(UNIT.Pressure, value);
@@ -393,16 +393,16 @@ namespace Obdanix.MetaPiping.Specification
 						break;
 				}
 			}
-			else if (s == MethodDispatcher.AddEvent(3048))
+			else if (key == MethodDispatcher.AddEvent(3048))
 			{
-				Soil soil = (Soil)i.Tag;
+				Soil soil = (Soil)item.Tag;
 				// The same text is parsed twice. Lengths use the double, counts use the int, and
 				// text like "2.5" gives a count of 0.
 				double length;
-				double.TryParse(m.Text, out length);
+				double.TryParse(textBox.Text, out length);
 				int count;
-				int.TryParse(m.Text, out count);
-				switch (w)
+				int.TryParse(textBox.Text, out count);
+				switch (column)
 				{
 					case 1:
 						soil.Lk = m_Model.Units.ConvertToMKS(UNIT.Length, length);
@@ -420,20 +420,20 @@ namespace Obdanix.MetaPiping.Specification
 						break;
 				}
 			}
-			else if (s == MethodDispatcher.AddEvent(3072))
+			else if (key == MethodDispatcher.AddEvent(3072))
 			{
-				Soil soil = (Soil)i.Tag;
-				double.TryParse(m.Text, out value);
-				if (w == 1)
+				Soil soil = (Soil)item.Tag;
+				double.TryParse(textBox.Text, out value);
+				if (column == 1)
 					soil.Dm = m_Model.Units.ConvertToMKS(UNIT.Length, value);
-				else if (w == 2)
+				else if (column == 2)
 					soil.Db = m_Model.Units.ConvertToMKS(UNIT.Length, value);
 			}
-			else if (s == MethodDispatcher.AddEvent(1380))
+			else if (key == MethodDispatcher.AddEvent(1380))
 			{
-				PipeReducerItem pr = (PipeReducerItem)i.Tag;
-				double.TryParse(m.Text, out value);
-				switch (w)
+				PipeReducerItem pr = (PipeReducerItem)item.Tag;
+				double.TryParse(textBox.Text, out value);
+				switch (column)
 				{
 					case 1:
 						pr.Length = value;
@@ -443,12 +443,12 @@ namespace Obdanix.MetaPiping.Specification
 						break;
 				}
 			}
-			else if (s == MethodDispatcher.AddEvent(1308))
+			else if (key == MethodDispatcher.AddEvent(1308))
 			{
-				MaterialModel mm = (MaterialModel)i.Tag;
+				MaterialModel mm = (MaterialModel)item.Tag;
 				// An empty name falls back to the denomination, so the description is never set to
 				// empty.
-				string name = m.Text != "" ? m.Text : mm.Denomination;
+				string name = textBox.Text != "" ? textBox.Text : mm.Denomination;
 				// Pipes are matched on the old description, so this loop must run before
 				// mm.Description is overwritten. Otherwise no pipe would match.
 				foreach (SpecificationPipe sp in m_SpecificationLibrary.Pipes)
@@ -458,11 +458,11 @@ namespace Obdanix.MetaPiping.Specification
 				}
 				mm.Description = name;
 			}
-			else if (s == MethodDispatcher.AddEvent(3004))
+			else if (key == MethodDispatcher.AddEvent(3004))
 			{
-				MaterialModel mm = (MaterialModel)i.Tag;
-				int index = (int)i.Tag2;
-				double.TryParse(m.Text, out value);
+				MaterialModel mm = (MaterialModel)item.Tag;
+				int index = (int)item.Tag2;
+				double.TryParse(textBox.Text, out value);
 				// The points are copied before the removal so the untouched half of the pair can
 				// be read back. index comes from Tag2 and must be within the curve's range.
 				List<KeyValuePair<double, double>> points = new List<KeyValuePair<double, double>>(mm.FatigueCurve);
@@ -471,7 +471,7 @@ namespace Obdanix.MetaPiping.Specification
 				// Removing and reinserting at the same index keeps the point's position in the
 				// curve while one half of the pair is replaced.
 				mm.FatigueCurve.RemoveAt(index);
-				switch (w)
+				switch (column)
 				{
 					case 0:
 						mm.FatigueCurve.Insert(index, new KeyValuePair<double, double>(value, oldValue));
@@ -481,11 +481,11 @@ namespace Obdanix.MetaPiping.Specification
 						break;
 				}
 			}
-			else if (s == MethodDispatcher.AddEvent(1364))
+			else if (key == MethodDispatcher.AddEvent(1364))
 			{
-				PipeBend pl = (PipeBend)i.Tag;
-				double.TryParse(m.Text, out value);
-				switch (w)
+				PipeBend pl = (PipeBend)item.Tag;
+				double.TryParse(textBox.Text, out value);
+				switch (column)
 				{
 					case 1:
 						pl.LR = value;
@@ -498,55 +498,55 @@ namespace Obdanix.MetaPiping.Specification
 						break;
 				}
 			}
-			else if (s == MethodDispatcher.AddEvent(60))
+			else if (key == MethodDispatcher.AddEvent(60))
 			{
-				MaterialModel mm = (MaterialModel)i.Tag;
-				mm.Denomination = m.Text;
+				MaterialModel mm = (MaterialModel)item.Tag;
+				mm.Denomination = textBox.Text;
 			}
-			else if (s == MethodDispatcher.AddEvent(1352))
+			else if (key == MethodDispatcher.AddEvent(1352))
 			{
-				PipeModel pm = (PipeModel)i.Tag;
-				switch (w)
+				PipeModel pm = (PipeModel)item.Tag;
+				switch (column)
 				{
 					case 1:
 						// PN is kept as text. Only the numeric columns are parsed.
-						pm.PN = m.Text;
+						pm.PN = textBox.Text;
 						break;
 					case 2:
-						double.TryParse(m.Text, out value);
+						double.TryParse(textBox.Text, out value);
 						pm.OutsideDiameter = value;
 						break;
 					case 3:
-						double.TryParse(m.Text, out value);
+						double.TryParse(textBox.Text, out value);
 						pm.Thickness = value;
 						break;
 					case 4:
-						double.TryParse(m.Text, out value);
+						double.TryParse(textBox.Text, out value);
 						pm.LinearMass = value;
 						break;
 				}
 			}
-			else if (s == MethodDispatcher.AddEvent(3040))
+			else if (key == MethodDispatcher.AddEvent(3040))
 			{
-				Soil soil = (Soil)i.Tag;
-				soil.Label = m.Text;
+				Soil soil = (Soil)item.Tag;
+				soil.Label = textBox.Text;
 			}
-			else if (s == MethodDispatcher.AddEvent(2156))
+			else if (key == MethodDispatcher.AddEvent(2156))
 			{
-				double.TryParse(m.Text, out value);
-				MaterialModel mm = (MaterialModel)i.Tag;
+				double.TryParse(textBox.Text, out value);
+				MaterialModel mm = (MaterialModel)item.Tag;
 				mm.HDPE_EX = value;
 			}
-			else if (s == MethodDispatcher.AddEvent(1720))
+			else if (key == MethodDispatcher.AddEvent(1720))
 			{
-				double.TryParse(m.Text, out value);
-				MaterialModel mm = (MaterialModel)i.Tag;
+				double.TryParse(textBox.Text, out value);
+				MaterialModel mm = (MaterialModel)item.Tag;
 				mm.RO = value;
 			}
-			else if (s == MethodDispatcher.AddEvent(1724))
+			else if (key == MethodDispatcher.AddEvent(1724))
 			{
-				double.TryParse(m.Text, out value);
-				MaterialModel mm = (MaterialModel)i.Tag;
+				double.TryParse(textBox.Text, out value);
+				MaterialModel mm = (MaterialModel)item.Tag;
 				mm.SG = value;
 			}
 		}
