@@ -95,27 +95,27 @@ namespace Obdanix.MetaPiping.Specification
                 // The beam lists are added in the same order as outofspecSpecification.Beams, one
                 // list per specification. This includes an empty list when no beam matches, so
                 // list i always belongs to specification i.
-                foreach (BeamSpecificationModel m in m_SpecController.outofspecSpecification.Beams)
+                foreach (BeamSpecificationModel beamSpecification in m_SpecController.outofspecSpecification.Beams)
                 {
-                    List<Beam> s = new List<Beam>();
+                    List<Beam> beams = new List<Beam>();
 
-                    m_BeamsBySpecification.Add(s);
+                    m_BeamsBySpecification.Add(beams);
 
-                    foreach (Element o in m_SpecController.model.Elements)
+                    foreach (Element element in m_SpecController.model.Elements)
                     {
-                        Beam x = o as Beam;
+                        Beam beam = element as Beam;
 
-                        if (x == null)
+                        if (beam == null)
                             continue;
                         // Beams whose section or material has no description are skipped, so they
                         // never join any specification group.
-                        if (x.Section.Description == null || x.Material.Description == null)
+                        if (beam.Section.Description == null || beam.Material.Description == null)
                             continue;
 
-                        if ((x.Section.Description == m.SectionName) && 
-                            (x.Material.Description == m.MaterialName))
+                        if ((beam.Section.Description == beamSpecification.SectionName) && 
+                            (beam.Material.Description == beamSpecification.MaterialName))
                         {
-                            s.Add(x);
+                            beams.Add(beam);
                         }
                     }
                 }
@@ -137,10 +137,10 @@ namespace Obdanix.MetaPiping.Specification
             }
             m_IsModified = false;
 
-            bool? y = ShowDialog();
+            bool? result = ShowDialog();
             // ShowDialog returns true only after ResolveEvent sets DialogResult. Closing the
             // window in any other way gives false.
-            if (y.Value == true)
+            if (result.Value == true)
             {
                 if (m_SpecController.model.Specifications.Count > 0)
                 {
@@ -156,18 +156,18 @@ namespace Obdanix.MetaPiping.Specification
         {
             if (m_Module == ObdanixModule.Beam)
             {
-                List<string> s = new List<string>();
+                List<string> keys = new List<string>();
 
-                foreach (BeamSpecificationModel m in m_SpecController.outofspecSpecification.Beams)
+                foreach (BeamSpecificationModel beamSpecification in m_SpecController.outofspecSpecification.Beams)
                 {
                     // Section and material names are joined with no separator to make the
                     // duplicate key. For example, "AB" + "C" and "A" + "BC" both give "ABC" and
                     // count as the same pair.
-                    string x = m.SectionName + m.MaterialName;
+                    string key = beamSpecification.SectionName + beamSpecification.MaterialName;
 
-                    if (!s.Contains(x))
+                    if (!keys.Contains(key))
                     {
-                        s.Add(x);
+                        keys.Add(key);
                     }
                     else
                     {
@@ -188,19 +188,19 @@ namespace Obdanix.MetaPiping.Specification
                 {
                     // The -1 start lets a first key of 0 or more pass. A key of exactly -1 or
                     // lower is rejected as out of order.
-                    double progDispatcher = -1;
+                    double previousKey = -1;
 
                     // The fatigue curve is read in stored order, and each key must be strictly
                     // greater than the one before. The first key only has to be above -1, so a
                     // curve may begin at 0.
-                    foreach (KeyValuePair<double, double> x in model.FatigueCurve)
+                    foreach (KeyValuePair<double, double> point in model.FatigueCurve)
                     {
-                        if (x.Key <= progDispatcher)
+                        if (point.Key <= previousKey)
                         {
                             System.Windows.MessageBox.Show(m_Application.GetTranslated("#2964"));
                             return false;
                         }
-                        progDispatcher = x.Key;
+                        previousKey = point.Key;
                     }
                 }
             }
@@ -210,28 +210,28 @@ namespace Obdanix.MetaPiping.Specification
 
         void UpdateMaterialDenominations()
         {
-            foreach (MaterialModel m in m_MaterialLibrary.Materials)
+            foreach (MaterialModel materialModel in m_MaterialLibrary.Materials)
             {
-                m.Denomination = m.GetMaterialID(m_Model);
+                materialModel.Denomination = materialModel.GetMaterialID(m_Model);
 
-                if (m.MaterialType == MaterialType.RCCMRx)
+                if (materialModel.MaterialType == MaterialType.RCCMRx)
                 {
-                    string denomination = m.Denomination;
-                    string description = m.Description;
+                    string denomination = materialModel.Denomination;
+                    string description = materialModel.Description;
 
                     RCCMRxMaterial material = new RCCMRxMaterial(-1);
-                    material.Spec = m.RCCMRx_Spec;
+                    material.Spec = materialModel.RCCMRx_Spec;
                     // Clone overwrites Denomination and Description, so both are kept in locals
                     // beforehand and put back afterwards.
-                    m.Clone(m_Model, material);
+                    materialModel.Clone(m_Model, material);
 
-                    m.Denomination = denomination;
-                    m.Description = description;
+                    materialModel.Denomination = denomination;
+                    materialModel.Description = description;
                 }
             }
         }
 
-        void ResolveEvent(object i, RoutedEventArgs m)
+        void ResolveEvent(object sender, RoutedEventArgs e)
         {
             // Both checks run before anything is saved, so a failed check leaves the libraries and
             // the study untouched and the dialog stays open.
@@ -315,14 +315,14 @@ namespace Obdanix.MetaPiping.Specification
                 {
                     foreach (Element element in m_Model.Elements)
                     {
-                        Piping a = element as Piping;
+                        Piping piping = element as Piping;
 
-                        if (a == null)
+                        if (piping == null)
                             continue;
 
-                        if (a.Soil != null && m_SoilCopies.ContainsKey(a.Soil))
+                        if (piping.Soil != null && m_SoilCopies.ContainsKey(piping.Soil))
                         {
-                            a.Soil = m_SoilCopies[a.Soil];
+                            piping.Soil = m_SoilCopies[piping.Soil];
                         }
                     }
                 }
@@ -332,15 +332,15 @@ namespace Obdanix.MetaPiping.Specification
             // does not, the result is null and the call throws.
             var objectsToCall = (m_Application as IObdanixPluginRegistry)
                 .EnumPluginSupportingInterface<IObdanixSpecificationObserver>();
-            foreach (IObdanixSpecificationObserver overlayPluginDispatcher in objectsToCall)
+            foreach (IObdanixSpecificationObserver observer in objectsToCall)
             {
-                overlayPluginDispatcher.SpecificationChanged();
+                observer.SpecificationChanged();
             }
             DialogResult = true;
             Close();
         }
 
-        void CallEvent(object i, RoutedEventArgs m)
+        void CallEvent(object sender, RoutedEventArgs e)
         {
             // On cancel, all four out-of-spec libraries are reloaded so that edits made in the
             // dialog are thrown away, and the model's list is reset to m_OriginalSpecifications.
