@@ -36,9 +36,9 @@ namespace Obdanix.MetaPiping.Specification
                 return;
             }
 
-            // Imperial formatting applies only when m_DicDispatcher is set and the unit system is
+            // Imperial formatting applies only when m_IsImperial is set and the unit system is
             // not METRIC. In every other case lengths are written with plain ToString().
-            bool imperial = m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC;
+            bool imperial = m_IsImperial && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC;
 
             // Keys are routed first by length and then by one character, and only then compared in
             // full against MethodDispatcher.AddEvent. A new key must go under the case for its

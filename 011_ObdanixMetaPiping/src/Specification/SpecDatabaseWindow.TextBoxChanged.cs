@@ -54,12 +54,12 @@ namespace Obdanix.MetaPiping.Specification
 						// For non-metric units with the flag on, the text is re-read as an
 						// imperial length. If that read fails, the value becomes 0 instead of
 						// keeping the plain numeric parse.
-						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
+						if (m_IsImperial && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
 							value = 0;
 						pipe.Mismatch = value;
 						break;
 					case 6:     //LongWeldMismatch
-						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
+						if (m_IsImperial && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
 							value = 0;
 						pipe.LongWeldMismatch = value;
 						break;
@@ -86,11 +86,11 @@ namespace Obdanix.MetaPiping.Specification
 						RefreshSpecificationControls();
 						break;
 					case 8:
-						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
+						if (m_IsImperial && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
 							value = 0;
 						// The comparison is skipped after an imperial read, since the converted
 						// value cannot match the number typed.
-						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && textBox.Text != value.ToString())
+						if (!(m_IsImperial && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && textBox.Text != value.ToString())
 							return;
 						lsp = FindPipeGroup(pipe);
 						if (lsp == null)
@@ -105,9 +105,9 @@ namespace Obdanix.MetaPiping.Specification
 						RefreshSpecificationControls();
 						break;
 					case 9:     //Corrosion
-						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
+						if (m_IsImperial && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
 							value = 0;
-						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && textBox.Text != value.ToString())
+						if (!(m_IsImperial && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && textBox.Text != value.ToString())
 							return;
 						lsp = FindPipeGroup(pipe);
 						if (lsp == null)
@@ -122,9 +122,9 @@ namespace Obdanix.MetaPiping.Specification
 						RefreshSpecificationControls();
 						break;
 					case 10: // ErosionThickness
-						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
+						if (m_IsImperial && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
 							value = 0;
-						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && textBox.Text != value.ToString())
+						if (!(m_IsImperial && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && textBox.Text != value.ToString())
 							return;
 						lsp = FindPipeGroup(pipe);
 						if (lsp == null)
@@ -154,9 +154,9 @@ namespace Obdanix.MetaPiping.Specification
 						RefreshSpecificationControls();
 						break;
 					case 13:
-						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
+						if (m_IsImperial && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
 							value = 0;
-						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && textBox.Text != value.ToString())
+						if (!(m_IsImperial && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && textBox.Text != value.ToString())
 							return;
 						lsp = FindPipeGroup(pipe);
 						if (lsp == null)
@@ -171,9 +171,9 @@ namespace Obdanix.MetaPiping.Specification
 						RefreshSpecificationControls();
 						break;
 					case 14:     //TopCoatThickness
-						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
+						if (m_IsImperial && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
 							value = 0;
-						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && textBox.Text != value.ToString())
+						if (!(m_IsImperial && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && textBox.Text != value.ToString())
 							return;
 						lsp = FindPipeGroup(pipe);
 						if (lsp == null)
@@ -188,9 +188,9 @@ namespace Obdanix.MetaPiping.Specification
 						RefreshSpecificationControls();
 						break;
 					case 15:
-						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
+						if (m_IsImperial && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
 							value = 0;
-						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && textBox.Text != value.ToString())
+						if (!(m_IsImperial && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && textBox.Text != value.ToString())
 							return;
 						lsp = FindPipeGroup(pipe);
 						if (lsp == null)
@@ -205,9 +205,9 @@ namespace Obdanix.MetaPiping.Specification
 						RefreshSpecificationControls();
 						break;
 					case 16:     //Bend Thickness
-						if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
+						if (m_IsImperial && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
 							value = 0;
-						if (!(m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && textBox.Text != value.ToString())
+						if (!(m_IsImperial && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC) && textBox.Text != value.ToString())
 							return;
 						lsp = FindPipeGroup(pipe);
 						if (lsp == null)
@@ -319,7 +319,7 @@ namespace Obdanix.MetaPiping.Specification
 				WeldingTee wt = (WeldingTee)item.Tag;
 				// The tee length takes the imperial reader only for non-metric units with the flag
 				// on. Otherwise it takes a plain numeric parse.
-				if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC)
+				if (m_IsImperial && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC)
 				{
 					if (!StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
 						value = 0;
@@ -338,7 +338,7 @@ namespace Obdanix.MetaPiping.Specification
 				double.TryParse(textBox.Text, out value);
 				if (column == 1)
 				{
-					if (m_DicDispatcher && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
+					if (m_IsImperial && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC && !StrUtils.ReadImperialLength(textBox.Text, ref value, 1))
 						value = 0;
 					pb.Length = value;
 				}

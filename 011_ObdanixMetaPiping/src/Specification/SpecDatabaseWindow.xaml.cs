@@ -33,7 +33,7 @@ namespace Obdanix.MetaPiping.Specification
 
         bool m_HandlersEnabled;
         bool m_IsModified;
-        bool m_DicDispatcher;
+        bool m_IsImperial;
 
         List<List<SpecificationPipe>> m_PipeGroups;
         List<string> m_OriginalSpecifications;
@@ -127,7 +127,7 @@ namespace Obdanix.MetaPiping.Specification
 
             // Only the exact setting value 1 turns this flag on; any other number leaves it false,
             // and text that is not a number makes Convert.ToInt32 throw.
-            m_DicDispatcher = Convert.ToInt32(m_Application.GetSettingsController().GetSettingValue("Specification", 
+            m_IsImperial = Convert.ToInt32(m_Application.GetSettingsController().GetSettingValue("Specification", 
                 "Separate_SpecDataBase")) == 1;
             RefreshAllTrees(0);
 
