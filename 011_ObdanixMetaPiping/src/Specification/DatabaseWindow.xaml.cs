@@ -25,9 +25,9 @@ namespace Obdanix.MetaPiping.Specification
         /// </summary>
         private void InitTextBox(ExtendedTreeviewItem treeItem, TextBox textBox, String key, int column)
         {
-            ParameterStateManager state = new ParameterStateManager();
+            TextBoxState state = new TextBoxState();
             state.text = textBox;
-            state.o = this;
+            state.window = this;
 
             // A null key returns before the text box is touched. The state object has already been
             // linked to the text box and the window at this point, but it is then discarded.

@@ -188,19 +188,19 @@ namespace Obdanix.MetaPiping.Specification
 
         private void WriteEvent(object sender, RoutedEventArgs e)
         {
-            SpecDatabaseWindow.InvocationStateManager invocationStateManager = new SpecDatabaseWindow.InvocationStateManager();
+            SpecDatabaseWindow.SectionPickState sectionPick = new SpecDatabaseWindow.SectionPickState();
             SelectBeamSectionWindow window = new SelectBeamSectionWindow(m_Application);
-            invocationStateManager.section = window.ShowModal();
+            sectionPick.section = window.ShowModal();
 
             bool? result = window.DialogResult;
 
-            if (result != true || invocationStateManager.section == null)
+            if (result != true || sectionPick.section == null)
             {
                 return;
             }
 
             // Looks for a model section that matches the one chosen, using IsSameSection.
-            BeamSection existing = m_SectionLibrary.Sections.Find(new Predicate<BeamSection>(invocationStateManager.IsSameSection));
+            BeamSection existing = m_SectionLibrary.Sections.Find(new Predicate<BeamSection>(sectionPick.IsSameSection));
 
             if (existing != null)
             {
@@ -208,7 +208,7 @@ namespace Obdanix.MetaPiping.Specification
                 // are replaced.
                 string name = existing.Name;
                 string description = existing.Description;
-                Dictionary<string, object> properties = invocationStateManager.section.GetProperties(m_Model);
+                Dictionary<string, object> properties = sectionPick.section.GetProperties(m_Model);
                 existing.SetProperties(properties, m_Model, 0);
                 existing.Name = name;
                 existing.Description = description;
@@ -217,9 +217,9 @@ namespace Obdanix.MetaPiping.Specification
             {
                 // The library name becomes the description, and the section gets a fresh name of
                 // its own in the model.
-                invocationStateManager.section.Description = invocationStateManager.section.Name;
-                invocationStateManager.section.Name = m_SectionLibrary.CreateNewSectionName();
-                m_SectionLibrary.Sections.Add(invocationStateManager.section);
+                sectionPick.section.Description = sectionPick.section.Name;
+                sectionPick.section.Name = m_SectionLibrary.CreateNewSectionName();
+                m_SectionLibrary.Sections.Add(sectionPick.section);
             }
 
             RefreshAllTrees(0);
@@ -287,11 +287,11 @@ namespace Obdanix.MetaPiping.Specification
         /// <summary>
         /// Returns the group that holds the pipe, or null if the pipe was not grouped.
         /// </summary>
-        private List<SpecificationPipe> FindPipeGroup(SpecificationPipe item1)
+        private List<SpecificationPipe> FindPipeGroup(SpecificationPipe pipe)
         {
             foreach (List<SpecificationPipe> list in m_PipeGroups)
             {
-                if (list.Contains(item1))
+                if (list.Contains(pipe))
                 {
                     return list;
                 }

@@ -24,7 +24,7 @@ namespace Obdanix.MetaPiping.Specification
         /// State of the beam-section pick (WriteEvent): the chosen section, matched by name
         /// against the study's sections.
         /// </summary>
-        private sealed class InvocationStateManager
+        private sealed class SectionPickState
         {
             public BeamSection section;
 
@@ -38,10 +38,10 @@ namespace Obdanix.MetaPiping.Specification
         /// State of one text box of the piping tree: the box, the window and the pipe of its row.
         /// CreateMassAdorner builds the total-mass adorner, a button that opens the pipe-mass window.
         /// </summary>
-        private sealed class ParameterStateManager
+        private sealed class TextBoxState
         {
             public TextBox text;
-            public SpecDatabaseWindow o;
+            public SpecDatabaseWindow window;
             public SpecificationPipe spipe;
 
             public Adorner CreateMassAdorner()
@@ -49,7 +49,7 @@ namespace Obdanix.MetaPiping.Specification
                 Button button = new Button();
                 button.Content = "...";
                 button.Tag = spipe;
-                button.Click += o.PipeMassButton_Click;
+                button.Click += window.PipeMassButton_Click;
                 return new ButtonAdorner(text, button);
             }
         }
