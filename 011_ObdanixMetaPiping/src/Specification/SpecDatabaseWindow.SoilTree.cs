@@ -156,16 +156,16 @@ namespace Obdanix.MetaPiping.Specification
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool HasTab(string i)
+        private bool HasTab(string header)
         {
             // Every tab is checked, with no early exit. With no tabs, the result is false.
             bool Result = false;
 
-            foreach (TabItem key in Tabs.Items)
+            foreach (TabItem tab in Tabs.Items)
             {
                 // The comparison is exact and case-sensitive. A header that is set but is not a
                 // string makes this cast throw, while a null header is simply not equal.
-                if ((string)key.Header == i) { Result = true; }
+                if ((string)tab.Header == header) { Result = true; }
             }
 
             return Result;
