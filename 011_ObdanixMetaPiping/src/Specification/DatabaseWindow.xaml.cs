@@ -296,46 +296,46 @@ namespace Obdanix.MetaPiping.Specification
                         case 'P':
                             if (key == MethodDispatcher.AddEvent(2152))
                             {
-                                MaterialProperties p = (MaterialProperties)treeItem.Tag;
+                                MaterialProperties materialProperties = (MaterialProperties)treeItem.Tag;
                                 switch (column)
                                 {
                                     case 0:
                                         // A zero property is shown as an empty box, so a stored 0
                                         // and an unset value look the same to the user.
-                                        state.text.Text = p.TE != 0 ? p.TE.ToString() : "";
+                                        state.text.Text = materialProperties.TE != 0 ? materialProperties.TE.ToString() : "";
                                         break;
                                     case 1:
-                                        state.text.Text = p.EH != 0 ? p.EH.ToString() : "";
+                                        state.text.Text = materialProperties.EH != 0 ? materialProperties.EH.ToString() : "";
                                         break;
                                     case 2:
-                                        state.text.Text = p.EX != 0 ? p.EX.ToString() : "";
+                                        state.text.Text = materialProperties.EX != 0 ? materialProperties.EX.ToString() : "";
                                         break;
                                     case 3:
-                                        state.text.Text = p.SH != 0 ? p.SH.ToString() : "";
+                                        state.text.Text = materialProperties.SH != 0 ? materialProperties.SH.ToString() : "";
                                         break;
                                     case 4:
-                                        state.text.Text = p.SY != 0 ? p.SY.ToString() : "";
+                                        state.text.Text = materialProperties.SY != 0 ? materialProperties.SY.ToString() : "";
                                         break;
                                     case 5:
-                                        state.text.Text = p.SU != 0 ? p.SU.ToString() : "";
+                                        state.text.Text = materialProperties.SU != 0 ? materialProperties.SU.ToString() : "";
                                         break;
                                     case 6:
-                                        state.text.Text = p.SM != 0 ? p.SM.ToString() : "";
+                                        state.text.Text = materialProperties.SM != 0 ? materialProperties.SM.ToString() : "";
                                         break;
                                     case 7:
-                                        state.text.Text = p.CR != 0 ? p.CR.ToString() : "";
+                                        state.text.Text = materialProperties.CR != 0 ? materialProperties.CR.ToString() : "";
                                         break;
                                     case 8:
-                                        state.text.Text = p.GH != 0 ? p.GH.ToString() : "";
+                                        state.text.Text = materialProperties.GH != 0 ? materialProperties.GH.ToString() : "";
                                         break;
                                     case 9:
-                                        state.text.Text = p.E2 != 0 ? p.E2.ToString() : "";
+                                        state.text.Text = materialProperties.E2 != 0 ? materialProperties.E2.ToString() : "";
                                         break;
                                     case 10:
-                                        state.text.Text = p.CO != 0 ? p.CO.ToString() : "";
+                                        state.text.Text = materialProperties.CO != 0 ? materialProperties.CO.ToString() : "";
                                         break;
                                     case 11:
-                                        state.text.Text = p.DI != 0 ? p.DI.ToString() : "";
+                                        state.text.Text = materialProperties.DI != 0 ? materialProperties.DI.ToString() : "";
                                         break;
                                 }
                             }
