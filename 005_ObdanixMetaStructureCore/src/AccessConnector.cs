@@ -35,11 +35,11 @@ namespace Obdanix.MetaStructure.Core
             // constructor.
             Dispatcher.RepositoryAlgoDispatcher.EnsureInitialized();
 
-            Materials = Obdanix.MetaStructure.Core.States.IdentifierValueState.RateInvocation(52);
-            Sections = Obdanix.MetaStructure.Core.States.IdentifierValueState.RateInvocation(56);
-            Fasteners = Obdanix.MetaStructure.Core.States.IdentifierValueState.RateInvocation(60);
+            Materials = Obdanix.MetaStructure.Core.States.IdentifierValueState.HiddenString(52);
+            Sections = Obdanix.MetaStructure.Core.States.IdentifierValueState.HiddenString(56);
+            Fasteners = Obdanix.MetaStructure.Core.States.IdentifierValueState.HiddenString(60);
 
-            Clamps = Obdanix.MetaStructure.Core.States.IdentifierValueState.RateInvocation(64);
+            Clamps = Obdanix.MetaStructure.Core.States.IdentifierValueState.HiddenString(64);
         }
         #endregion
 
@@ -62,7 +62,7 @@ namespace Obdanix.MetaStructure.Core
             // The converter executable is looked up in the application's extensions directory; a
             // missing converter or a missing input file shows a message and returns an empty list
             // without starting any process.
-            var lFile = Path.Combine(aApplication.GetExtensionsDirectory(), Obdanix.MetaStructure.Core.States.IdentifierValueState.RateInvocation(0));
+            var lFile = Path.Combine(aApplication.GetExtensionsDirectory(), Obdanix.MetaStructure.Core.States.IdentifierValueState.HiddenString(0));
             // The converter's own name is hidden: the MetaStructure "Converter" setting names the
             // BeamStress access program (a file in the extensions directory, or a full path).
             var lConverter = aApplication.GetSettingsController()?.GetSettingValue("MetaStructure", "Converter") as string;
@@ -72,13 +72,13 @@ namespace Obdanix.MetaStructure.Core
 
             if (!File.Exists(lFile))
             {
-                MessageBox.Show(aApplication.GetTranslated(Obdanix.MetaStructure.Core.States.IdentifierValueState.RateInvocation(8)) + lFile);
+                MessageBox.Show(aApplication.GetTranslated(Obdanix.MetaStructure.Core.States.IdentifierValueState.HiddenString(8)) + lFile);
                 return vValue;
             }
 
             if (!File.Exists(aFilename))
             {
-                MessageBox.Show(aApplication.GetTranslated(Obdanix.MetaStructure.Core.States.IdentifierValueState.RateInvocation(8)) + aFilename);
+                MessageBox.Show(aApplication.GetTranslated(Obdanix.MetaStructure.Core.States.IdentifierValueState.HiddenString(8)) + aFilename);
                 return vValue;
             }
 
@@ -88,7 +88,7 @@ namespace Obdanix.MetaStructure.Core
             // string, so a path containing spaces arrives unquoted.
             // The hidden separator gives none here: the program then takes its two arguments apart
             // at a space.
-            var lSeparator = Obdanix.MetaStructure.Core.States.IdentifierValueState.RateInvocation(4);
+            var lSeparator = Obdanix.MetaStructure.Core.States.IdentifierValueState.HiddenString(4);
             lExcelProcess.StartInfo.Arguments = aFilename + (lSeparator == "" ? " " : lSeparator) + aType;
             lExcelProcess.StartInfo.CreateNoWindow = true;
             lExcelProcess.StartInfo.UseShellExecute = false;
@@ -185,7 +185,7 @@ namespace Obdanix.MetaStructure.Core
 
             // When column 26 matches the stored marker, an empty column 28 means UnSpecified and
             // any other text means HotRolled; when it does not match, the section is always Welded.
-            if (aAccessFields[26] == Obdanix.MetaStructure.Core.States.IdentifierValueState.RateInvocation(12))
+            if (aAccessFields[26] == Obdanix.MetaStructure.Core.States.IdentifierValueState.HiddenString(12))
                 lValue.Fabrication = ConvertStringToBoolean(aAccessFields[28]) ? BeamSectionFabrication.UnSpecified : BeamSectionFabrication.HotRolled;
             else
                 lValue.Fabrication = BeamSectionFabrication.Welded;
@@ -211,31 +211,31 @@ namespace Obdanix.MetaStructure.Core
             switch (aType)
             {
                 case BeamSectionType.EuropeDPN:
-                    vValue = aApplication.GetTranslated(Obdanix.MetaStructure.Core.States.IdentifierValueState.RateInvocation(16));
+                    vValue = aApplication.GetTranslated(Obdanix.MetaStructure.Core.States.IdentifierValueState.HiddenString(16));
                     break;
                 case BeamSectionType.PipeSerieXTra:
-                    vValue = aApplication.GetTranslated(Obdanix.MetaStructure.Core.States.IdentifierValueState.RateInvocation(20));
+                    vValue = aApplication.GetTranslated(Obdanix.MetaStructure.Core.States.IdentifierValueState.HiddenString(20));
                     break;
                 case BeamSectionType.RoundRods:
-                    vValue = aApplication.GetTranslated(Obdanix.MetaStructure.Core.States.IdentifierValueState.RateInvocation(24));
+                    vValue = aApplication.GetTranslated(Obdanix.MetaStructure.Core.States.IdentifierValueState.HiddenString(24));
                     break;
                 case BeamSectionType.PipeSerieCar:
-                    vValue = aApplication.GetTranslated(Obdanix.MetaStructure.Core.States.IdentifierValueState.RateInvocation(28));
+                    vValue = aApplication.GetTranslated(Obdanix.MetaStructure.Core.States.IdentifierValueState.HiddenString(28));
                     break;
                 case BeamSectionType.PipeSerieStd:
-                    vValue = aApplication.GetTranslated(Obdanix.MetaStructure.Core.States.IdentifierValueState.RateInvocation(32));
+                    vValue = aApplication.GetTranslated(Obdanix.MetaStructure.Core.States.IdentifierValueState.HiddenString(32));
                     break;
                 case BeamSectionType.PipeSerieAuto:
-                    vValue = aApplication.GetTranslated(Obdanix.MetaStructure.Core.States.IdentifierValueState.RateInvocation(36));
+                    vValue = aApplication.GetTranslated(Obdanix.MetaStructure.Core.States.IdentifierValueState.HiddenString(36));
                     break;
                 case BeamSectionType.UniformI:
-                    vValue = aApplication.GetTranslated(Obdanix.MetaStructure.Core.States.IdentifierValueState.RateInvocation(40));
+                    vValue = aApplication.GetTranslated(Obdanix.MetaStructure.Core.States.IdentifierValueState.HiddenString(40));
                     break;
                 case BeamSectionType.PipeSerieXTraAuto:
-                    vValue = aApplication.GetTranslated(Obdanix.MetaStructure.Core.States.IdentifierValueState.RateInvocation(44));
+                    vValue = aApplication.GetTranslated(Obdanix.MetaStructure.Core.States.IdentifierValueState.HiddenString(44));
                     break;
                 case BeamSectionType.PipeSerieRect:
-                    vValue = aApplication.GetTranslated(Obdanix.MetaStructure.Core.States.IdentifierValueState.RateInvocation(48));
+                    vValue = aApplication.GetTranslated(Obdanix.MetaStructure.Core.States.IdentifierValueState.HiddenString(48));
                     break;
             }
 

@@ -92,15 +92,15 @@ namespace Obdanix.MetaStructure.Core
 
           // This dereferences the ribbon controls and m_Application without checks.
           // AddControlsToRibbonTab and SetApplication must both have run first.
-          m_ModelingGroup.Header = m_Application.GetTranslated(IdentifierValueState.RateInvocation(508));
-          m_LinkGroup.Header = m_Application.GetTranslated(IdentifierValueState.RateInvocation(512));
-          m_BeamButton.Label = m_Application.GetTranslated(IdentifierValueState.RateInvocation(516));
-          m_NodeButton.Label = m_Application.GetTranslated(IdentifierValueState.RateInvocation(520));
-          m_RestraintButton.Label = m_Application.GetTranslated(IdentifierValueState.RateInvocation(524));
-          m_RigideButton.Label = m_Application.GetTranslated(IdentifierValueState.RateInvocation(528));
-          m_RestraintStifnessButton.Label = m_Application.GetTranslated(IdentifierValueState.RateInvocation(532));
-          m_PipeLinkButton.Label = m_Application.GetTranslated(IdentifierValueState.RateInvocation(536));
-          m_StructureNodeButton.Label = m_Application.GetTranslated(IdentifierValueState.RateInvocation(540));
+          m_ModelingGroup.Header = m_Application.GetTranslated(IdentifierValueState.HiddenString(508));
+          m_LinkGroup.Header = m_Application.GetTranslated(IdentifierValueState.HiddenString(512));
+          m_BeamButton.Label = m_Application.GetTranslated(IdentifierValueState.HiddenString(516));
+          m_NodeButton.Label = m_Application.GetTranslated(IdentifierValueState.HiddenString(520));
+          m_RestraintButton.Label = m_Application.GetTranslated(IdentifierValueState.HiddenString(524));
+          m_RigideButton.Label = m_Application.GetTranslated(IdentifierValueState.HiddenString(528));
+          m_RestraintStifnessButton.Label = m_Application.GetTranslated(IdentifierValueState.HiddenString(532));
+          m_PipeLinkButton.Label = m_Application.GetTranslated(IdentifierValueState.HiddenString(536));
+          m_StructureNodeButton.Label = m_Application.GetTranslated(IdentifierValueState.HiddenString(540));
 
           // The pages are null until SetCommandController runs, so each one is checked.
           if (m_LeftUpFramePage_NodeForm != null)
@@ -131,53 +131,53 @@ namespace Obdanix.MetaStructure.Core
             // The headers and labels start as the raw values from RateInvocation. TranslateAll
             // later replaces them using the same indices, so each index must stay paired with its
             // control in both methods.
-            m_ModelingGroup.Header = IdentifierValueState.RateInvocation(508);
+            m_ModelingGroup.Header = IdentifierValueState.HiddenString(508);
             aTab.Items.Add(m_ModelingGroup);
             m_LinkGroup = new RibbonGroup();
-            m_LinkGroup.Header = IdentifierValueState.RateInvocation(512);
+            m_LinkGroup.Header = IdentifierValueState.HiddenString(512);
             aTab.Items.Add(m_LinkGroup);
             // Create Beam Button
             m_BeamButton = new RibbonButton();
-            m_BeamButton.Label = IdentifierValueState.RateInvocation(516);
+            m_BeamButton.Label = IdentifierValueState.HiddenString(516);
             // The image sources come from indices that are separate from the label indices.
-            m_BeamButton.LargeImageSource = WPFUtils.CreateBitmapImage(IdentifierValueState.RateInvocation(544));
+            m_BeamButton.LargeImageSource = WPFUtils.CreateBitmapImage(IdentifierValueState.HiddenString(544));
             m_BeamButton.Click += OnClickDrawStructureButton;
             m_ModelingGroup.Items.Add(m_BeamButton);
             // Create Node Button
             m_NodeButton = new RibbonButton();
-            m_NodeButton.Label = IdentifierValueState.RateInvocation(520);
-            m_NodeButton.LargeImageSource = WPFUtils.CreateBitmapImage(IdentifierValueState.RateInvocation(548));
+            m_NodeButton.Label = IdentifierValueState.HiddenString(520);
+            m_NodeButton.LargeImageSource = WPFUtils.CreateBitmapImage(IdentifierValueState.HiddenString(548));
             m_NodeButton.Click += OnClickNodeButton;
             m_ModelingGroup.Items.Add(m_NodeButton);
             // Create Rigid Button
             m_RigideButton = new RibbonButton();
-            m_RigideButton.Label = IdentifierValueState.RateInvocation(528);
-            m_RigideButton.LargeImageSource = WPFUtils.CreateBitmapImage(IdentifierValueState.RateInvocation(552));
+            m_RigideButton.Label = IdentifierValueState.HiddenString(528);
+            m_RigideButton.LargeImageSource = WPFUtils.CreateBitmapImage(IdentifierValueState.HiddenString(552));
             m_RigideButton.Click += OnClickRigidButton;
             m_ModelingGroup.Items.Add(m_RigideButton);
             // Create RestraintStifness Button
             m_RestraintStifnessButton = new RibbonButton();
-            m_RestraintStifnessButton.Label = IdentifierValueState.RateInvocation(532);
-            m_RestraintStifnessButton.LargeImageSource = WPFUtils.CreateBitmapImage(IdentifierValueState.RateInvocation(556));
+            m_RestraintStifnessButton.Label = IdentifierValueState.HiddenString(532);
+            m_RestraintStifnessButton.LargeImageSource = WPFUtils.CreateBitmapImage(IdentifierValueState.HiddenString(556));
             // The restraint stiffness button opens the spring page and the AssignSpring tool.
             m_RestraintStifnessButton.Click += OnClickSpringButton;
             m_ModelingGroup.Items.Add(m_RestraintStifnessButton);
             // Create Restraint Button
             m_RestraintButton = new RibbonButton();
-            m_RestraintButton.Label = IdentifierValueState.RateInvocation(524);
-            m_RestraintButton.LargeImageSource = WPFUtils.CreateBitmapImage(IdentifierValueState.RateInvocation(560));
+            m_RestraintButton.Label = IdentifierValueState.HiddenString(524);
+            m_RestraintButton.LargeImageSource = WPFUtils.CreateBitmapImage(IdentifierValueState.HiddenString(560));
             m_RestraintButton.Click += OnClickRestraintButton;
             m_ModelingGroup.Items.Add(m_RestraintButton);
             // Create Structure Node Button
             m_StructureNodeButton = new RibbonButton();
-            m_StructureNodeButton.Label = IdentifierValueState.RateInvocation(540);
-            m_StructureNodeButton.LargeImageSource = WPFUtils.CreateBitmapImage(IdentifierValueState.RateInvocation(564));
+            m_StructureNodeButton.Label = IdentifierValueState.HiddenString(540);
+            m_StructureNodeButton.LargeImageSource = WPFUtils.CreateBitmapImage(IdentifierValueState.HiddenString(564));
             m_StructureNodeButton.Click += OnClickStructureNodeButton;
             m_LinkGroup.Items.Add(m_StructureNodeButton);
             // Create Pipe Link Button
             m_PipeLinkButton = new RibbonButton();
-            m_PipeLinkButton.Label = IdentifierValueState.RateInvocation(536);
-            m_PipeLinkButton.LargeImageSource = WPFUtils.CreateBitmapImage(IdentifierValueState.RateInvocation(568));
+            m_PipeLinkButton.Label = IdentifierValueState.HiddenString(536);
+            m_PipeLinkButton.LargeImageSource = WPFUtils.CreateBitmapImage(IdentifierValueState.HiddenString(568));
             m_PipeLinkButton.Click += OnClickPipeLinkButton;
             m_LinkGroup.Items.Add(m_PipeLinkButton);
         }

@@ -65,10 +65,10 @@ namespace Obdanix.MetaStructure.Core.XmlModel
 
         /// <summary>
         /// Each flag is true only when the stored text equals the value from
-        /// IdentifierValueState.RateInvocation(220), compared ordinally and case-sensitively. Any
+        /// IdentifierValueState.HiddenString(220), compared ordinally and case-sensitively. Any
         /// other text, including a different casing, reads as false.
         /// </summary>
-        public bool PrescriptionsParticulieres { [MethodImpl(MethodImplOptions.NoInlining)] get => _PrescriptionsParticulieres == IdentifierValueState.RateInvocation(220); }
+        public bool PrescriptionsParticulieres { [MethodImpl(MethodImplOptions.NoInlining)] get => _PrescriptionsParticulieres == IdentifierValueState.HiddenString(220); }
 
 
         /// <summary>
@@ -78,7 +78,7 @@ namespace Obdanix.MetaStructure.Core.XmlModel
         [XmlElement(ElementName = "CISMA")]
         public string _CISMA { [MethodImpl(MethodImplOptions.NoInlining)] get => cisma; [MethodImpl(MethodImplOptions.NoInlining)] set => cisma = value; }
 
-        public bool CISMA { [MethodImpl(MethodImplOptions.NoInlining)] get => _CISMA == IdentifierValueState.RateInvocation(220); }
+        public bool CISMA { [MethodImpl(MethodImplOptions.NoInlining)] get => _CISMA == IdentifierValueState.HiddenString(220); }
 
 
         /// <summary>
@@ -87,7 +87,7 @@ namespace Obdanix.MetaStructure.Core.XmlModel
         [XmlElement(ElementName = "Compression_sur_beton")]
         public string _CompressionSurBeton { [MethodImpl(MethodImplOptions.NoInlining)] get => compressionSurBeton; [MethodImpl(MethodImplOptions.NoInlining)] set => compressionSurBeton = value; }
 
-        public bool CompressionSurBeton { [MethodImpl(MethodImplOptions.NoInlining)] get => _CompressionSurBeton == IdentifierValueState.RateInvocation(220); }
+        public bool CompressionSurBeton { [MethodImpl(MethodImplOptions.NoInlining)] get => _CompressionSurBeton == IdentifierValueState.HiddenString(220); }
 
         /// <summary>
         /// If this element is absent, the value stays 0.0. The same applies to Precision_lescouarch
@@ -109,7 +109,7 @@ namespace Obdanix.MetaStructure.Core.XmlModel
         [XmlElement(ElementName = "Deformation_efforts_tranchants")]
         public string _DeformationEffortsTranchants { [MethodImpl(MethodImplOptions.NoInlining)] get => deformationEffortsTranchants; [MethodImpl(MethodImplOptions.NoInlining)] set => deformationEffortsTranchants = value; }
 
-        public bool DeformationEffortsTranchants { [MethodImpl(MethodImplOptions.NoInlining)] get => _DeformationEffortsTranchants == IdentifierValueState.RateInvocation(220); }
+        public bool DeformationEffortsTranchants { [MethodImpl(MethodImplOptions.NoInlining)] get => _DeformationEffortsTranchants == IdentifierValueState.HiddenString(220); }
 
 
         /// <summary>
@@ -118,7 +118,7 @@ namespace Obdanix.MetaStructure.Core.XmlModel
         [XmlElement(ElementName = "Analyse_modale")]
         public string _AnalyseModale { [MethodImpl(MethodImplOptions.NoInlining)] get => analyseModale; [MethodImpl(MethodImplOptions.NoInlining)] set => analyseModale = value; }
 
-        public bool AnalyseModale { [MethodImpl(MethodImplOptions.NoInlining)] get => _AnalyseModale == IdentifierValueState.RateInvocation(220); }
+        public bool AnalyseModale { [MethodImpl(MethodImplOptions.NoInlining)] get => _AnalyseModale == IdentifierValueState.HiddenString(220); }
 
         /// <summary>
         /// If this element is absent, the value stays 0.
@@ -137,7 +137,7 @@ namespace Obdanix.MetaStructure.Core.XmlModel
         [XmlElement(ElementName = "Automatic_mass")]
         public string _AutomaticMass { [MethodImpl(MethodImplOptions.NoInlining)] get => automaticMass; [MethodImpl(MethodImplOptions.NoInlining)] set => automaticMass = value; }
 
-        public bool AutomaticMass { [MethodImpl(MethodImplOptions.NoInlining)] get => _AutomaticMass == IdentifierValueState.RateInvocation(220); }
+        public bool AutomaticMass { [MethodImpl(MethodImplOptions.NoInlining)] get => _AutomaticMass == IdentifierValueState.HiddenString(220); }
 
 
         [XmlElement(ElementName = "Frequence_AMP")]
@@ -154,7 +154,7 @@ namespace Obdanix.MetaStructure.Core.XmlModel
         [XmlElement(ElementName = "Inertie_rotationnelle")]
         public string _InertieRotationnelle { [MethodImpl(MethodImplOptions.NoInlining)] get => inertieRotationnelle; [MethodImpl(MethodImplOptions.NoInlining)] set => inertieRotationnelle = value; }
 
-        public bool InertieRotationnelle { [MethodImpl(MethodImplOptions.NoInlining)] get => _InertieRotationnelle == IdentifierValueState.RateInvocation(220); }
+        public bool InertieRotationnelle { [MethodImpl(MethodImplOptions.NoInlining)] get => _InertieRotationnelle == IdentifierValueState.HiddenString(220); }
 
 
         [XmlElement(ElementName = "Critere_algo3")]

@@ -89,14 +89,14 @@ namespace Obdanix.MetaStructure.Core
         public void TranslateAll()
         {
             if (!IdentifierValueState.LogoutInvocation(176)) return;
-            m_RibbonGroup.Header = m_Application.GetTranslated(IdentifierValueState.RateInvocation(572));
-            m_ActionRibbonButton.Label = m_Application.GetTranslated(IdentifierValueState.RateInvocation(576));
-            RemoveButton.Label = m_Application.GetTranslated(IdentifierValueState.RateInvocation(448));
-            m_Element3DRibbonButton.Label = m_Application.GetTranslated(IdentifierValueState.RateInvocation(580));
-            m_MapRibbonButton.Label = m_Application.GetTranslated(IdentifierValueState.RateInvocation(584));
-            m_ListRibbonButton.Label = m_Application.GetTranslated(IdentifierValueState.RateInvocation(588));
-            m_ControlRibbonButton.Label = m_Application.GetTranslated(IdentifierValueState.RateInvocation(592));
-            m_FindRibbonButton.Label = m_Application.GetTranslated(IdentifierValueState.RateInvocation(596));
+            m_RibbonGroup.Header = m_Application.GetTranslated(IdentifierValueState.HiddenString(572));
+            m_ActionRibbonButton.Label = m_Application.GetTranslated(IdentifierValueState.HiddenString(576));
+            RemoveButton.Label = m_Application.GetTranslated(IdentifierValueState.HiddenString(448));
+            m_Element3DRibbonButton.Label = m_Application.GetTranslated(IdentifierValueState.HiddenString(580));
+            m_MapRibbonButton.Label = m_Application.GetTranslated(IdentifierValueState.HiddenString(584));
+            m_ListRibbonButton.Label = m_Application.GetTranslated(IdentifierValueState.HiddenString(588));
+            m_ControlRibbonButton.Label = m_Application.GetTranslated(IdentifierValueState.HiddenString(592));
+            m_FindRibbonButton.Label = m_Application.GetTranslated(IdentifierValueState.HiddenString(596));
             m_MoveNodesPage.TranslateAll();
             m_ChangeLengthPage.TranslateAll();
             m_SearchByNamePage.TranslateAll();
@@ -108,50 +108,50 @@ namespace Obdanix.MetaStructure.Core
         {
             if (!IdentifierValueState.LogoutInvocation(180)) return;
             m_RibbonGroup = new RibbonGroup();
-            m_RibbonGroup.Header = IdentifierValueState.RateInvocation(572);
+            m_RibbonGroup.Header = IdentifierValueState.HiddenString(572);
             aTab.Items.Add(m_RibbonGroup);
 
             m_ActionRibbonButton = new RibbonButton();
-            m_ActionRibbonButton.Label = IdentifierValueState.RateInvocation(576);
-            m_ActionRibbonButton.LargeImageSource = WPFUtils.CreateBitmapImage(IdentifierValueState.RateInvocation(600));
+            m_ActionRibbonButton.Label = IdentifierValueState.HiddenString(576);
+            m_ActionRibbonButton.LargeImageSource = WPFUtils.CreateBitmapImage(IdentifierValueState.HiddenString(600));
             m_RibbonGroup.Items.Add(m_ActionRibbonButton);
 
             RemoveButton = new RibbonButton();
-            RemoveButton.Label = IdentifierValueState.RateInvocation(604);
-            RemoveButton.LargeImageSource = WPFUtils.CreateBitmapImage(IdentifierValueState.RateInvocation(608));
+            RemoveButton.Label = IdentifierValueState.HiddenString(604);
+            RemoveButton.LargeImageSource = WPFUtils.CreateBitmapImage(IdentifierValueState.HiddenString(608));
             m_RibbonGroup.Items.Add(RemoveButton);
 
             m_Element3DRibbonButton = new RibbonButton();
-            m_Element3DRibbonButton.Label = IdentifierValueState.RateInvocation(580);
-            m_Element3DRibbonButton.LargeImageSource = WPFUtils.CreateBitmapImage(IdentifierValueState.RateInvocation(612));
+            m_Element3DRibbonButton.Label = IdentifierValueState.HiddenString(580);
+            m_Element3DRibbonButton.LargeImageSource = WPFUtils.CreateBitmapImage(IdentifierValueState.HiddenString(612));
             m_RibbonGroup.Items.Add(m_Element3DRibbonButton);
 
             m_MapRibbonButton = new RibbonButton();
-            m_MapRibbonButton.Label = IdentifierValueState.RateInvocation(584);
-            m_MapRibbonButton.LargeImageSource = WPFUtils.CreateBitmapImage(IdentifierValueState.RateInvocation(616));
+            m_MapRibbonButton.Label = IdentifierValueState.HiddenString(584);
+            m_MapRibbonButton.LargeImageSource = WPFUtils.CreateBitmapImage(IdentifierValueState.HiddenString(616));
             m_RibbonGroup.Items.Add(m_MapRibbonButton);
 
             m_ListRibbonButton = new RibbonButton();
-            m_ListRibbonButton.Label = IdentifierValueState.RateInvocation(588);
-            m_ListRibbonButton.LargeImageSource = WPFUtils.CreateBitmapImage(IdentifierValueState.RateInvocation(620));
+            m_ListRibbonButton.Label = IdentifierValueState.HiddenString(588);
+            m_ListRibbonButton.LargeImageSource = WPFUtils.CreateBitmapImage(IdentifierValueState.HiddenString(620));
             m_RibbonGroup.Items.Add(m_ListRibbonButton);
 
             m_ControlRibbonButton = new RibbonButton();
-            m_ControlRibbonButton.Label = IdentifierValueState.RateInvocation(592);
-            m_ControlRibbonButton.LargeImageSource = WPFUtils.CreateBitmapImage(IdentifierValueState.RateInvocation(624));
+            m_ControlRibbonButton.Label = IdentifierValueState.HiddenString(592);
+            m_ControlRibbonButton.LargeImageSource = WPFUtils.CreateBitmapImage(IdentifierValueState.HiddenString(624));
             m_RibbonGroup.Items.Add(m_ControlRibbonButton);
 
             m_FindRibbonButton = new RibbonButton();
-            m_FindRibbonButton.Label = IdentifierValueState.RateInvocation(592);
-            m_FindRibbonButton.LargeImageSource = WPFUtils.CreateBitmapImage(IdentifierValueState.RateInvocation(628));
+            m_FindRibbonButton.Label = IdentifierValueState.HiddenString(592);
+            m_FindRibbonButton.LargeImageSource = WPFUtils.CreateBitmapImage(IdentifierValueState.HiddenString(628));
             m_RibbonGroup.Items.Add(m_FindRibbonButton);
 
             m_ModificationPropertyRibbonMenuButton = new RibbonMenuButton();
-            m_ModificationPropertyRibbonMenuButton.Label = IdentifierValueState.RateInvocation(632);
-            m_ModificationPropertyRibbonMenuButton.LargeImageSource = WPFUtils.CreateBitmapImage(IdentifierValueState.RateInvocation(636));
+            m_ModificationPropertyRibbonMenuButton.Label = IdentifierValueState.HiddenString(632);
+            m_ModificationPropertyRibbonMenuButton.LargeImageSource = WPFUtils.CreateBitmapImage(IdentifierValueState.HiddenString(636));
             // This runs before SetApplication has been called, so m_Application is expected to be
             // set already at this point.
-            RibbonMenuItem lRibbonMenuItem = new RibbonMenuItem { Header = m_Application.GetTranslated(IdentifierValueState.RateInvocation(640)), Tag = PropertyType.InertiaData };
+            RibbonMenuItem lRibbonMenuItem = new RibbonMenuItem { Header = m_Application.GetTranslated(IdentifierValueState.HiddenString(640)), Tag = PropertyType.InertiaData };
             m_ModificationPropertyRibbonMenuButton.Items.Add(lRibbonMenuItem);
 
             // Every menu item gets the same handler, and the handler reads each item's Tag to tell
@@ -420,7 +420,7 @@ namespace Obdanix.MetaStructure.Core
             // An empty selection shows a translated message and removes nothing.
             if (m_SelectionController.selectedList.Count == 0)
             {
-                MessageBox.Show(m_Application.GetTranslated(IdentifierValueState.RateInvocation(644)));
+                MessageBox.Show(m_Application.GetTranslated(IdentifierValueState.HiddenString(644)));
                 return;
             }
             // Selected items are cast to the model type that matches the selection type. This
@@ -436,7 +436,7 @@ namespace Obdanix.MetaStructure.Core
                     {
                         if (ModelHelper.GetNodeStatus(m_SelectionController.model, node) < 4)
                         {
-                            MessageBox.Show(m_Application.GetTranslated(IdentifierValueState.RateInvocation(648)));
+                            MessageBox.Show(m_Application.GetTranslated(IdentifierValueState.HiddenString(648)));
                             return;
                         }
                     }
@@ -507,7 +507,7 @@ namespace Obdanix.MetaStructure.Core
             }
             if (showError)
             {
-                MessageBox.Show(m_Application.GetTranslated(IdentifierValueState.RateInvocation(652)));
+                MessageBox.Show(m_Application.GetTranslated(IdentifierValueState.HiddenString(652)));
             }
         }
 
@@ -602,7 +602,7 @@ namespace Obdanix.MetaStructure.Core
 
         public void FillItem(Image TabItemImage, Frame TabContent)
         {
-            TabItemImage.Source = WPFUtils.CreateBitmapImage(IdentifierValueState.RateInvocation(656));
+            TabItemImage.Source = WPFUtils.CreateBitmapImage(IdentifierValueState.HiddenString(656));
             // The frame's parent is taken to be the TabItem that hosts it, and the cast throws if
             // it is not. The tab starts collapsed and is shown only by SelectionChanged or
             // ShowPropertyTab.

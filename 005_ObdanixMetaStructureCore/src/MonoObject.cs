@@ -61,7 +61,7 @@ namespace Obdanix.MetaStructure.Core.XmlModel
         /// when that text equals the string returned by RateInvocation(220); any other value,
         /// including null when the element is absent, gives false.
         /// </summary>
-        public bool LOF { get => _LOF == States.IdentifierValueState.RateInvocation(220); }
+        public bool LOF { get => _LOF == States.IdentifierValueState.HiddenString(220); }
     }
 
     [XmlRoot(ElementName = "Parametres_graphiques")]
@@ -177,7 +177,7 @@ namespace Obdanix.MetaStructure.Core.XmlModel
         /// RateInvocation(220), false for any other text or a missing element. Having no setter
         /// keeps it out of the XML.
         /// </summary>
-        public bool DessinTuyauterie { get => _DessinTuyauterie == States.IdentifierValueState.RateInvocation(220); }
+        public bool DessinTuyauterie { get => _DessinTuyauterie == States.IdentifierValueState.HiddenString(220); }
     }
 
     [XmlRoot(ElementName = "Liste_Materiau")]

@@ -48,7 +48,7 @@ namespace Obdanix.MetaStructure.Core.XmlModel
             {
                 // True only when the stored text equals the value returned for 220; any other
                 // text, or a missing element leaving null, gives false.
-                return this._SensTraction == Core.States.IdentifierValueState.RateInvocation(220);
+                return this._SensTraction == Core.States.IdentifierValueState.HiddenString(220);
             }
         }
 

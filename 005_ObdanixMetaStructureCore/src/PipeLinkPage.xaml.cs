@@ -60,14 +60,14 @@ namespace Obdanix.MetaStructure.Core
 
         public void TranslateAll()
         {
-            m_TitlePage.SetTitle(m_Application.GetTranslated(IdentifierValueState.RateInvocation(424)));
-            m_TitlePage.SetDescription(m_Application.GetTranslated(IdentifierValueState.RateInvocation(428)));
+            m_TitlePage.SetTitle(m_Application.GetTranslated(IdentifierValueState.HiddenString(424)));
+            m_TitlePage.SetDescription(m_Application.GetTranslated(IdentifierValueState.HiddenString(428)));
 
-            m_MessagePage.SetMessage(m_Application.GetTranslated(IdentifierValueState.RateInvocation(436)));
+            m_MessagePage.SetMessage(m_Application.GetTranslated(IdentifierValueState.HiddenString(436)));
 
-            CreateButton.Content = m_Application.GetTranslated(IdentifierValueState.RateInvocation(440));
-            ModifyButton.Content = m_Application.GetTranslated(IdentifierValueState.RateInvocation(444));
-            RemoveButton.Content = m_Application.GetTranslated(IdentifierValueState.RateInvocation(448));
+            CreateButton.Content = m_Application.GetTranslated(IdentifierValueState.HiddenString(440));
+            ModifyButton.Content = m_Application.GetTranslated(IdentifierValueState.HiddenString(444));
+            RemoveButton.Content = m_Application.GetTranslated(IdentifierValueState.HiddenString(448));
         }
 
         /// <summary>
@@ -129,8 +129,8 @@ namespace Obdanix.MetaStructure.Core
             Node4Text.Visibility = Visibility.Hidden;
             Node4Textbox.Visibility = Visibility.Hidden;
 
-            StaticTextbox.Text = IdentifierValueState.RateInvocation(68);
-            DynamicTextbox.Text = IdentifierValueState.RateInvocation(68);
+            StaticTextbox.Text = IdentifierValueState.HiddenString(68);
+            DynamicTextbox.Text = IdentifierValueState.HiddenString(68);
 
             // Initialize Clamp parts
 
@@ -160,12 +160,12 @@ namespace Obdanix.MetaStructure.Core
             IObdanixSettingsController settingCtrl = m_Application.GetSettingsController();
             if (settingCtrl != null)
             {
-                d = Convert.ToDouble(settingCtrl.GetSettingValue(IdentifierValueState.RateInvocation(236), IdentifierValueState.RateInvocation(252)));
+                d = Convert.ToDouble(settingCtrl.GetSettingValue(IdentifierValueState.HiddenString(236), IdentifierValueState.HiddenString(252)));
             }
 
             double a = m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, d);
 
-            DistanceValue.Text = a.ToString() + IdentifierValueState.RateInvocation(4) + m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
+            DistanceValue.Text = a.ToString() + IdentifierValueState.HiddenString(4) + m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
 
             // Only a single selected Node is handled. Multiple selections, or a selection that is
             // not a node, leave the page in its empty state.
@@ -556,9 +556,9 @@ namespace Obdanix.MetaStructure.Core
                         m_DrawController.DrawArrowOverlay(m_SelectedNode.Coor.X + m_AxisY.X, m_SelectedNode.Coor.Y + m_AxisY.Y, m_SelectedNode.Coor.Z + m_AxisY.Z, m_SelectedNode.Coor.X, m_SelectedNode.Coor.Y, m_SelectedNode.Coor.Z, System.Drawing.Color.Green, 2, 0.25);
                         m_DrawController.DrawArrowOverlay(m_SelectedNode.Coor.X + m_AxisZ.X, m_SelectedNode.Coor.Y + m_AxisZ.Y, m_SelectedNode.Coor.Z + m_AxisZ.Z, m_SelectedNode.Coor.X, m_SelectedNode.Coor.Y, m_SelectedNode.Coor.Z, System.Drawing.Color.Blue, 2, 0.25);
 
-                        m_DrawController.DrawTextOverlay(m_SelectedNode.Coor.X + 1.1 * m_AxisX.X, m_SelectedNode.Coor.Y + 1.1 * m_AxisX.Y, m_SelectedNode.Coor.Z + 1.1 * m_AxisX.Z, IdentifierValueState.RateInvocation(452), 20, System.Drawing.Color.Red);
-                        m_DrawController.DrawTextOverlay(m_SelectedNode.Coor.X + 1.1 * m_AxisY.X, m_SelectedNode.Coor.Y + 1.1 * m_AxisY.Y, m_SelectedNode.Coor.Z + 1.1 * m_AxisY.Z, IdentifierValueState.RateInvocation(456), 20, System.Drawing.Color.Green);
-                        m_DrawController.DrawTextOverlay(m_SelectedNode.Coor.X + 1.1 * m_AxisZ.X, m_SelectedNode.Coor.Y + 1.1 * m_AxisZ.Y, m_SelectedNode.Coor.Z + 1.1 * m_AxisZ.Z, IdentifierValueState.RateInvocation(460), 20, System.Drawing.Color.Blue);
+                        m_DrawController.DrawTextOverlay(m_SelectedNode.Coor.X + 1.1 * m_AxisX.X, m_SelectedNode.Coor.Y + 1.1 * m_AxisX.Y, m_SelectedNode.Coor.Z + 1.1 * m_AxisX.Z, IdentifierValueState.HiddenString(452), 20, System.Drawing.Color.Red);
+                        m_DrawController.DrawTextOverlay(m_SelectedNode.Coor.X + 1.1 * m_AxisY.X, m_SelectedNode.Coor.Y + 1.1 * m_AxisY.Y, m_SelectedNode.Coor.Z + 1.1 * m_AxisY.Z, IdentifierValueState.HiddenString(456), 20, System.Drawing.Color.Green);
+                        m_DrawController.DrawTextOverlay(m_SelectedNode.Coor.X + 1.1 * m_AxisZ.X, m_SelectedNode.Coor.Y + 1.1 * m_AxisZ.Y, m_SelectedNode.Coor.Z + 1.1 * m_AxisZ.Z, IdentifierValueState.HiddenString(460), 20, System.Drawing.Color.Blue);
                     }
                 }
             }
@@ -576,7 +576,7 @@ namespace Obdanix.MetaStructure.Core
             // A clamp is allowed only when exactly one structure node is linked.
             if (m_Clamp != null && RangeOfItems.Count != 1)
             {
-                MessageBox.Show(IdentifierValueState.RateInvocation(464));
+                MessageBox.Show(IdentifierValueState.HiddenString(464));
                 return;
             }
 
@@ -605,7 +605,7 @@ namespace Obdanix.MetaStructure.Core
 
             if (m_Clamp != null && RangeOfItems.Count != 1)
             {
-                MessageBox.Show(IdentifierValueState.RateInvocation(464));
+                MessageBox.Show(IdentifierValueState.HiddenString(464));
                 return;
             }
 

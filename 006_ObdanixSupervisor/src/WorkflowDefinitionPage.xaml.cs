@@ -98,10 +98,10 @@ namespace Obdanix.Supervisor
                 // both cases fileName now points to the new path.
                 case HierarchyEventType.RenameRequested:
                     {
-                        fileName = path + PropertyVisitorWrapper.ReflectMapping(40);
+                        fileName = path + PropertyVisitorWrapper.HiddenString(40);
                         if (File.Exists(fileName))
                         {
-                            MessageBox.Show(Application.GetTranslated(PropertyVisitorWrapper.ReflectMapping(44)));
+                            MessageBox.Show(Application.GetTranslated(PropertyVisitorWrapper.HiddenString(44)));
                             graphModel = new GraphViewModel();
                             graphModel.LoadFromFile(fileName);
                         }
@@ -153,42 +153,42 @@ namespace Obdanix.Supervisor
                 foreach (GraphNodeModel graphNode in graphModel.graphModel.GraphNodes)
                 {
                     string nodeTag = graphNode.NodeTag;
-                    if (nodeTag == PropertyVisitorWrapper.ReflectMapping(48))
+                    if (nodeTag == PropertyVisitorWrapper.HiddenString(48))
                     {
                         FileGraphNode fileNode = new FileGraphNode(Application, null, GenerateControlName, Refresh, SaveGraph, graphNode);
                         GraphView.MainGraph.AddNode(fileNode.fileNode);
                         fileNode.fileNode.ContextMenu = AddContextMenu(fileNode.fileNode);   
                         fileNode.BuildNode();
                     }
-                    else if (nodeTag == PropertyVisitorWrapper.ReflectMapping(52))
+                    else if (nodeTag == PropertyVisitorWrapper.HiddenString(52))
                     {
                         PyGraphNode pyNode = new PyGraphNode(Application, null, null, GenerateControlName, Refresh, SaveGraph, graphNode, true);
                         GraphView.MainGraph.AddNode(pyNode.pyNode);
                         pyNode.pyNode.ContextMenu = AddContextMenu(pyNode.pyNode);
                         pyNode.BuildNode();
                     }
-                    else if (nodeTag == PropertyVisitorWrapper.ReflectMapping(56))
+                    else if (nodeTag == PropertyVisitorWrapper.HiddenString(56))
                     {
                         CommentGraphNode commentNode = new CommentGraphNode(Application, null, GenerateControlName, Refresh, SaveGraph, graphNode);
                         GraphView.MainGraph.AddNode(commentNode.commentNode);
                         commentNode.commentNode.ContextMenu = AddContextMenu(commentNode.commentNode);
                         commentNode.BuildNode();
                     }
-                    else if (nodeTag == PropertyVisitorWrapper.ReflectMapping(60))
+                    else if (nodeTag == PropertyVisitorWrapper.HiddenString(60))
                     {
                         SelectStudiesGraphNode selectStudiesNode = new SelectStudiesGraphNode(Application, null, GenerateControlName, Refresh, SaveGraph, graphNode);
                         GraphView.MainGraph.AddNode(selectStudiesNode.selectStudiesNode);
                         selectStudiesNode.selectStudiesNode.ContextMenu = AddContextMenu(selectStudiesNode.selectStudiesNode);
                         selectStudiesNode.BuildNode();
                     }
-                    else if (nodeTag == PropertyVisitorWrapper.ReflectMapping(64))
+                    else if (nodeTag == PropertyVisitorWrapper.HiddenString(64))
                     {
                         StudyGraphNode studyNode = new StudyGraphNode(Application, GenerateControlName, Refresh, SaveGraph, graphNode);
                         GraphView.MainGraph.AddNode(studyNode.studyNode);
                         studyNode.studyNode.ContextMenu = AddContextMenu(studyNode.studyNode);
                         studyNode.BuildNode();
                     }
-                    else if (nodeTag == PropertyVisitorWrapper.ReflectMapping(68))
+                    else if (nodeTag == PropertyVisitorWrapper.HiddenString(68))
                     {
                         SolverGraphNode solverNode = new SolverGraphNode(Application, null, GenerateControlName, Refresh, SaveGraph, graphNode);
                         GraphView.MainGraph.AddNode(solverNode.solverNode);
@@ -293,7 +293,7 @@ namespace Obdanix.Supervisor
                     }
                 }
             }
-            return String.Format(PropertyVisitorWrapper.ReflectMapping(72), BaseName, NodeCount);
+            return String.Format(PropertyVisitorWrapper.HiddenString(72), BaseName, NodeCount);
         }
 
         /// <summary>
@@ -318,7 +318,7 @@ namespace Obdanix.Supervisor
                     break;
                 }
             }
-            return String.Format(PropertyVisitorWrapper.ReflectMapping(72), BaseControlName, NodeCount);
+            return String.Format(PropertyVisitorWrapper.HiddenString(72), BaseControlName, NodeCount);
         }
 
         public void SaveGraph()
@@ -334,19 +334,19 @@ namespace Obdanix.Supervisor
             ContextMenu contextMenu = new ContextMenu();
 
             MenuItem clearMenuItem = new MenuItem();
-            clearMenuItem.Header = PropertyVisitorWrapper.ReflectMapping(76);
+            clearMenuItem.Header = PropertyVisitorWrapper.HiddenString(76);
             clearMenuItem.Tag = node;
             clearMenuItem.Click += ClearMenuItem_Click;
             contextMenu.Items.Add(clearMenuItem);
 
             MenuItem propertiesMenuItem = new MenuItem();
-            propertiesMenuItem.Header = PropertyVisitorWrapper.ReflectMapping(80);
+            propertiesMenuItem.Header = PropertyVisitorWrapper.HiddenString(80);
             propertiesMenuItem.Tag = node;
             propertiesMenuItem.Click += PropertiesMenuItem_Click;
             contextMenu.Items.Add(propertiesMenuItem);
 
             MenuItem deleteMenuItem = new MenuItem();
-            deleteMenuItem.Header = PropertyVisitorWrapper.ReflectMapping(84);
+            deleteMenuItem.Header = PropertyVisitorWrapper.HiddenString(84);
             deleteMenuItem.Tag = node;
             deleteMenuItem.Click += DeleteMenuItem_Click;
             contextMenu.Items.Add(deleteMenuItem);
@@ -366,7 +366,7 @@ namespace Obdanix.Supervisor
             {
                 if (GraphView.MainGraph.FindNodeConnections(node).Count > 0)
                 {
-                    MessageBox.Show(PropertyVisitorWrapper.ReflectMapping(88));
+                    MessageBox.Show(PropertyVisitorWrapper.HiddenString(88));
                 }
                 else
                 {
@@ -538,7 +538,7 @@ namespace Obdanix.Supervisor
             if (graphModel != null)
             {
                 // A script node starts with one empty data entry.
-                graphModel.AddGraphNode(GenerateNodeName(PropertyVisitorWrapper.ReflectMapping(52)), PropertyVisitorWrapper.ReflectMapping(52), 100, 100).NodeDatas.Add(String.Empty);
+                graphModel.AddGraphNode(GenerateNodeName(PropertyVisitorWrapper.HiddenString(52)), PropertyVisitorWrapper.HiddenString(52), 100, 100).NodeDatas.Add(String.Empty);
                 SaveGraph();
                 Refresh();
             }
@@ -549,16 +549,16 @@ namespace Obdanix.Supervisor
             String TextValue;
             if (graphModel != null)
             {
-                TextValue = new Helper.EditWindow().ShowModal(PropertyVisitorWrapper.ReflectMapping(92), Application.GetTranslated(PropertyVisitorWrapper.ReflectMapping(96)), PropertyVisitorWrapper.ReflectMapping(100), Application.GetTranslated(PropertyVisitorWrapper.ReflectMapping(104)), Application.GetTranslated(PropertyVisitorWrapper.ReflectMapping(108)));
+                TextValue = new Helper.EditWindow().ShowModal(PropertyVisitorWrapper.HiddenString(92), Application.GetTranslated(PropertyVisitorWrapper.HiddenString(96)), PropertyVisitorWrapper.HiddenString(100), Application.GetTranslated(PropertyVisitorWrapper.HiddenString(104)), Application.GetTranslated(PropertyVisitorWrapper.HiddenString(108)));
                 // A name that does not match the pattern is rejected with a message and no node is
                 // added.
-                if (!Regex.IsMatch(TextValue, PropertyVisitorWrapper.ReflectMapping(112)))
+                if (!Regex.IsMatch(TextValue, PropertyVisitorWrapper.HiddenString(112)))
                 {
-                    MessageBox.Show(Application.GetTranslated(PropertyVisitorWrapper.ReflectMapping(116)));
+                    MessageBox.Show(Application.GetTranslated(PropertyVisitorWrapper.HiddenString(116)));
                 }
                 else
                 {
-                    GraphNodeModel graphNodeModel = graphModel.AddGraphNode(GenerateNodeName(PropertyVisitorWrapper.ReflectMapping(48)), PropertyVisitorWrapper.ReflectMapping(48), 100, 100);
+                    GraphNodeModel graphNodeModel = graphModel.AddGraphNode(GenerateNodeName(PropertyVisitorWrapper.HiddenString(48)), PropertyVisitorWrapper.HiddenString(48), 100, 100);
                     // The first data entry is left empty and the entered text goes into the
                     // second.
                     graphNodeModel.NodeDatas.Add(String.Empty);
@@ -573,8 +573,8 @@ namespace Obdanix.Supervisor
         {
             if (graphModel != null)
             {
-                GraphNodeModel graphNodeModel = graphModel.AddGraphNode(GenerateNodeName(PropertyVisitorWrapper.ReflectMapping(56)), PropertyVisitorWrapper.ReflectMapping(56), 100, 100);
-                graphNodeModel.NodeDatas.Add(PropertyVisitorWrapper.ReflectMapping(120));
+                GraphNodeModel graphNodeModel = graphModel.AddGraphNode(GenerateNodeName(PropertyVisitorWrapper.HiddenString(56)), PropertyVisitorWrapper.HiddenString(56), 100, 100);
+                graphNodeModel.NodeDatas.Add(PropertyVisitorWrapper.HiddenString(120));
                 graphNodeModel.NodeDatas.Add(String.Empty);
                 SaveGraph();
                 Refresh();
@@ -585,8 +585,8 @@ namespace Obdanix.Supervisor
         {
             if (graphModel != null)
             {
-                GraphNodeModel graphNodeModel = graphModel.AddGraphNode(GenerateNodeName(PropertyVisitorWrapper.ReflectMapping(68)), PropertyVisitorWrapper.ReflectMapping(68), 100, 100);
-                graphNodeModel.NodeDatas.Add(PropertyVisitorWrapper.ReflectMapping(120));
+                GraphNodeModel graphNodeModel = graphModel.AddGraphNode(GenerateNodeName(PropertyVisitorWrapper.HiddenString(68)), PropertyVisitorWrapper.HiddenString(68), 100, 100);
+                graphNodeModel.NodeDatas.Add(PropertyVisitorWrapper.HiddenString(120));
                 SaveGraph();
                 Refresh();
             }
@@ -596,7 +596,7 @@ namespace Obdanix.Supervisor
         {
             if (graphModel != null)
             {
-                graphModel.AddGraphNode(GenerateNodeName(PropertyVisitorWrapper.ReflectMapping(64)), PropertyVisitorWrapper.ReflectMapping(64), 100, 100);
+                graphModel.AddGraphNode(GenerateNodeName(PropertyVisitorWrapper.HiddenString(64)), PropertyVisitorWrapper.HiddenString(64), 100, 100);
                 SaveGraph();
                 Refresh();
             }
@@ -608,10 +608,10 @@ namespace Obdanix.Supervisor
             {
                 // The four data entries are stored in this order; the node that reads them later
                 // relies on the order.
-                GraphNodeModel graphNodeModel = graphModel.AddGraphNode(GenerateNodeName(PropertyVisitorWrapper.ReflectMapping(60)), PropertyVisitorWrapper.ReflectMapping(60), 100, 100);
+                GraphNodeModel graphNodeModel = graphModel.AddGraphNode(GenerateNodeName(PropertyVisitorWrapper.HiddenString(60)), PropertyVisitorWrapper.HiddenString(60), 100, 100);
                 graphNodeModel.NodeDatas.Add(String.Empty);
-                graphNodeModel.NodeDatas.Add(PropertyVisitorWrapper.ReflectMapping(120));
-                graphNodeModel.NodeDatas.Add(PropertyVisitorWrapper.ReflectMapping(120));
+                graphNodeModel.NodeDatas.Add(PropertyVisitorWrapper.HiddenString(120));
+                graphNodeModel.NodeDatas.Add(PropertyVisitorWrapper.HiddenString(120));
                 graphNodeModel.NodeDatas.Add(String.Empty);
                 SaveGraph();
                 Refresh();

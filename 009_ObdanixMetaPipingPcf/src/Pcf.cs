@@ -19,7 +19,7 @@ namespace Obdanix.MetaPiping.Pcf
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get
             {
-                return Resolver.DatabaseValue.WriteMerchant(304);
+                return Resolver.DatabaseValue.HiddenString(304);
             }
         }
         public string Description
@@ -27,7 +27,7 @@ namespace Obdanix.MetaPiping.Pcf
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get
             {
-                return Resolver.DatabaseValue.WriteMerchant(308);
+                return Resolver.DatabaseValue.HiddenString(308);
             }
         }
 
@@ -42,7 +42,7 @@ namespace Obdanix.MetaPiping.Pcf
         {
             // The importable extension is registered only once the application has started, using
             // the instance stored by SetApplication.
-            _application.AddImportableExtension(Resolver.DatabaseValue.WriteMerchant(312), Resolver.DatabaseValue.WriteMerchant(316), Resolver.DatabaseValue.WriteMerchant(320));
+            _application.AddImportableExtension(Resolver.DatabaseValue.HiddenString(312), Resolver.DatabaseValue.HiddenString(316), Resolver.DatabaseValue.HiddenString(320));
         }
         private Obdanix.MetaPiping.Pages.ProjectWorkflowPage _workflowPage;
         private System.Windows.Controls.Ribbon.RibbonGroup _ribbonGroup;
@@ -93,12 +93,12 @@ namespace Obdanix.MetaPiping.Pcf
         {
             // Only the group whose Tag matches gets the button. A Tag that is neither a string nor
             // null makes this cast throw.
-            if ((string)aRibbonGroup.Tag == Resolver.DatabaseValue.WriteMerchant(324))
+            if ((string)aRibbonGroup.Tag == Resolver.DatabaseValue.HiddenString(324))
             {
                 _ribbonGroup = aRibbonGroup;
                 _pcfButton = new System.Windows.Controls.Ribbon.RibbonButton();
-                _pcfButton.Label = Resolver.DatabaseValue.WriteMerchant(328);
-                _pcfButton.LargeImageSource = (System.Windows.Media.ImageSource)Obdanix.Helper.WPFUtils.CreateBitmapImage(Resolver.DatabaseValue.WriteMerchant(332));
+                _pcfButton.Label = Resolver.DatabaseValue.HiddenString(328);
+                _pcfButton.LargeImageSource = (System.Windows.Media.ImageSource)Obdanix.Helper.WPFUtils.CreateBitmapImage(Resolver.DatabaseValue.HiddenString(332));
                 _pcfButton.Click += AddPcfNode_Click;
                 // The position returned by Add is kept so that ProjectChanged can put the button
                 // back near it after removing it.
@@ -114,7 +114,7 @@ namespace Obdanix.MetaPiping.Pcf
             {
                 // Only nodes with this tag are built here. Without a workflow page, no node is
                 // built at all.
-                if (aNode.NodeTag == Resolver.DatabaseValue.WriteMerchant(336))
+                if (aNode.NodeTag == Resolver.DatabaseValue.HiddenString(336))
                 {
                     PcfGraphNode graph = new PcfGraphNode(_application, _workflowPage.projectViewModel, _workflowPage.GenerateControlName, _workflowPage.UpdateGraph, _workflowPage.SaveGraph, aNode);
                     // The brick is added to the main graph before its context menu is attached and
@@ -129,7 +129,7 @@ namespace Obdanix.MetaPiping.Pcf
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void ExportBrickData(Obdanix.MetaPiping.Project.GraphNodeModel aNode, string aTargetDirectory)
         {
-            if (aNode.NodeTag == Resolver.DatabaseValue.WriteMerchant(336))
+            if (aNode.NodeTag == Resolver.DatabaseValue.HiddenString(336))
             {
                 if (_workflowPage != null)
                 {
@@ -155,7 +155,7 @@ namespace Obdanix.MetaPiping.Pcf
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void ImportBrickData(Obdanix.MetaPiping.Project.GraphNodeModel aNode, string aSourceDirectory)
         {
-            if (aNode.NodeTag == Resolver.DatabaseValue.WriteMerchant(336))
+            if (aNode.NodeTag == Resolver.DatabaseValue.HiddenString(336))
             {
                 if (_workflowPage != null)
                 {
@@ -191,9 +191,9 @@ namespace Obdanix.MetaPiping.Pcf
         {
             // Both ends must carry the expected tags. A source and target swapped in direction are
             // rejected.
-            if (_workflowPage.CheckControlTag(aSource, Resolver.DatabaseValue.WriteMerchant(340)))
+            if (_workflowPage.CheckControlTag(aSource, Resolver.DatabaseValue.HiddenString(340)))
             {
-                if (_workflowPage.CheckControlTag(aTarget, Resolver.DatabaseValue.WriteMerchant(344)))
+                if (_workflowPage.CheckControlTag(aTarget, Resolver.DatabaseValue.HiddenString(344)))
                 {
                     if (_workflowPage.GetControlParent(aSource).SpecialTag is PcfGraphNode)
                     {
@@ -213,17 +213,17 @@ namespace Obdanix.MetaPiping.Pcf
             // below then assume the source parent is a PcfGraphNode without checking.
             if (!Resolver.DatabaseValue.SetMerchant(28))
             {
-                if (!_workflowPage.CheckControlTag(aSource, Resolver.DatabaseValue.WriteMerchant(340)))
+                if (!_workflowPage.CheckControlTag(aSource, Resolver.DatabaseValue.HiddenString(340)))
                 {
                     return false;
                 }
-                if (!_workflowPage.CheckControlTag(aTarget, Resolver.DatabaseValue.WriteMerchant(344)))
+                if (!_workflowPage.CheckControlTag(aTarget, Resolver.DatabaseValue.HiddenString(344)))
                 {
                     return false;
                 }
                 // The design node is titled from the file name alone, without its directory.
                 string filepath = ((PcfGraphNode)_workflowPage.GetControlParent(aSource).SpecialTag).GetFilename(false);
-                ((Obdanix.MetaPiping.Project.ConceptionGraphNode)(_workflowPage.GetControlParent(aTarget).SpecialTag)).SetConceptionTitle(Resolver.DatabaseValue.WriteMerchant(348) + Path.GetFileName(filepath));
+                ((Obdanix.MetaPiping.Project.ConceptionGraphNode)(_workflowPage.GetControlParent(aTarget).SpecialTag)).SetConceptionTitle(Resolver.DatabaseValue.HiddenString(348) + Path.GetFileName(filepath));
             }
             // Conversion runs only for connections the user makes. Connections restored while
             // loading a graph are marked connected without converting again.
@@ -239,9 +239,9 @@ namespace Obdanix.MetaPiping.Pcf
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void TargetDeconnected(object aSource, object aTarget)
         {
-            if (_workflowPage.CheckControlTag(aSource, Resolver.DatabaseValue.WriteMerchant(340)))
+            if (_workflowPage.CheckControlTag(aSource, Resolver.DatabaseValue.HiddenString(340)))
             {
-                if (_workflowPage.CheckControlTag(aTarget, Resolver.DatabaseValue.WriteMerchant(344)))
+                if (_workflowPage.CheckControlTag(aTarget, Resolver.DatabaseValue.HiddenString(344)))
                 {
                     ((PcfGraphNode)_workflowPage.GetControlParent(aSource).SpecialTag).Connected(false);
                     // The source node is marked disconnected first, and then the design node is
@@ -254,9 +254,9 @@ namespace Obdanix.MetaPiping.Pcf
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void OnRemoveConnection(object aSource, object aTarget)
         {
-            if (_workflowPage.CheckControlTag(aSource, Resolver.DatabaseValue.WriteMerchant(340)))
+            if (_workflowPage.CheckControlTag(aSource, Resolver.DatabaseValue.HiddenString(340)))
             {
-                if (_workflowPage.CheckControlTag(aTarget, Resolver.DatabaseValue.WriteMerchant(344)))
+                if (_workflowPage.CheckControlTag(aTarget, Resolver.DatabaseValue.HiddenString(344)))
                 {
                     ((PcfGraphNode)_workflowPage.GetControlParent(aSource).SpecialTag).Connected(false);
                     _workflowPage.UpdateconceptionGraphNode();
@@ -272,7 +272,7 @@ namespace Obdanix.MetaPiping.Pcf
                 // The new node is placed at 100,100. The empty entry reserves NodeDatas[0] for the
                 // file path that the export and import code read. The graph is saved before it is
                 // redrawn.
-                _workflowPage.graphViewModel.AddGraphNode(_workflowPage.GenerateNodeName(Resolver.DatabaseValue.WriteMerchant(336)), Resolver.DatabaseValue.WriteMerchant(336), 100, 100).NodeDatas.Add("");
+                _workflowPage.graphViewModel.AddGraphNode(_workflowPage.GenerateNodeName(Resolver.DatabaseValue.HiddenString(336)), Resolver.DatabaseValue.HiddenString(336), 100, 100).NodeDatas.Add("");
                 _workflowPage.SaveGraph();
                 _workflowPage.UpdateGraph(false);
             }

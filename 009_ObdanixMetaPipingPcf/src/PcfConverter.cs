@@ -68,7 +68,7 @@ namespace Obdanix.MetaPiping.Pcf
             }
 
             Model model = new Model(ObdanixModule.Piping);
-            var layer = new Layer(DatabaseValue.WriteMerchant(0), true);
+            var layer = new Layer(DatabaseValue.HiddenString(0), true);
             model.Layers.Add(layer);
 
             Boolean error = false;
@@ -126,7 +126,7 @@ namespace Obdanix.MetaPiping.Pcf
 
                     if (createFre)
                     {
-                        String freFile = Path.ChangeExtension(outputFile, DatabaseValue.WriteMerchant(4));
+                        String freFile = Path.ChangeExtension(outputFile, DatabaseValue.HiddenString(4));
                         model.WriteFreFile(freFile, null, 15, 2, true, false, true, true, true, false, null, null);
                     }
                 }
@@ -155,7 +155,7 @@ namespace Obdanix.MetaPiping.Pcf
             {
                 s = ReadNextLine();
             }
-            while (!s.Contains(DatabaseValue.WriteMerchant(8)));
+            while (!s.Contains(DatabaseValue.HiddenString(8)));
 
             headerBegin = lineIndex;
 
@@ -163,7 +163,7 @@ namespace Obdanix.MetaPiping.Pcf
             {
                 s = ReadNextLine();
             }
-            while (!s.Contains(DatabaseValue.WriteMerchant(12)));
+            while (!s.Contains(DatabaseValue.HiddenString(12)));
 
             headerEnd = lineIndex - 1;
             referenceBegin = lineIndex;
@@ -172,7 +172,7 @@ namespace Obdanix.MetaPiping.Pcf
             {
                 s = ReadNextLine();
             }
-            while (s.Substring(0, 4) == DatabaseValue.WriteMerchant(16));
+            while (s.Substring(0, 4) == DatabaseValue.HiddenString(16));
 
             referenceEnd = lineIndex - 1;
             componentBegin = lineIndex;
@@ -181,7 +181,7 @@ namespace Obdanix.MetaPiping.Pcf
             {
                 s = ReadNextLine();
             }
-            while (!s.Contains(DatabaseValue.WriteMerchant(20)) && lineIndex != lines.Count - 1);
+            while (!s.Contains(DatabaseValue.HiddenString(20)) && lineIndex != lines.Count - 1);
 
             // If the material marker was found, the components end just before it. If the scan
             // reached the last line, that line belongs to the components, and the material range
@@ -220,15 +220,15 @@ namespace Obdanix.MetaPiping.Pcf
 
             switch (t)
             {
-                case var @case when @case == DatabaseValue.WriteMerchant(24):
+                case var @case when @case == DatabaseValue.HiddenString(24):
                     w = 1;
                     break;
 
-                case var case1 when case1 == DatabaseValue.WriteMerchant(28):
+                case var case1 when case1 == DatabaseValue.HiddenString(28):
                     w = 2;
                     break;
 
-                case var case2 when case2 == DatabaseValue.WriteMerchant(32):
+                case var case2 when case2 == DatabaseValue.HiddenString(32):
                     w = 3;
                     break;
             }
@@ -246,15 +246,15 @@ namespace Obdanix.MetaPiping.Pcf
 
             switch (t)
             {
-                case var @case when @case == DatabaseValue.WriteMerchant(24):
+                case var @case when @case == DatabaseValue.HiddenString(24):
                     w = 1;
                     break;
 
-                case var case1 when case1 == DatabaseValue.WriteMerchant(32):
+                case var case1 when case1 == DatabaseValue.HiddenString(32):
                     w = 2;
                     break;
 
-                case var case2 when case2 == DatabaseValue.WriteMerchant(36):
+                case var case2 when case2 == DatabaseValue.HiddenString(36):
                     w = 3;
                     break;
             }
@@ -272,11 +272,11 @@ namespace Obdanix.MetaPiping.Pcf
 
             switch (t)
             {
-                case var @case when @case == DatabaseValue.WriteMerchant(40):
+                case var @case when @case == DatabaseValue.HiddenString(40):
                     w = 1;
                     break;
 
-                case var case1 when case1 == DatabaseValue.WriteMerchant(44):
+                case var case1 when case1 == DatabaseValue.HiddenString(44):
                     w = 2;
                     break;
             }
@@ -294,11 +294,11 @@ namespace Obdanix.MetaPiping.Pcf
 
             switch (t)
             {
-                case var @case when @case == DatabaseValue.WriteMerchant(48):
+                case var @case when @case == DatabaseValue.HiddenString(48):
                     w = 1;
                     break;
 
-                case var case1 when case1 == DatabaseValue.WriteMerchant(52):
+                case var case1 when case1 == DatabaseValue.HiddenString(52):
                     w = 2;
                     break;
             }
@@ -316,11 +316,11 @@ namespace Obdanix.MetaPiping.Pcf
 
             switch (t)
             {
-                case var @case when @case == DatabaseValue.WriteMerchant(56):
+                case var @case when @case == DatabaseValue.HiddenString(56):
                     w = 1;
                     break;
 
-                case var case1 when case1 == DatabaseValue.WriteMerchant(60):
+                case var case1 when case1 == DatabaseValue.HiddenString(60):
                     w = 2;
                     break;
             }
@@ -338,16 +338,16 @@ namespace Obdanix.MetaPiping.Pcf
 
             switch (t)
             {
-                case var @case when @case == DatabaseValue.WriteMerchant(24):
+                case var @case when @case == DatabaseValue.HiddenString(24):
                     w = 1;
                     break;
 
-                case var case1 when case1 == DatabaseValue.WriteMerchant(64):
-                case var case2 when case2 == DatabaseValue.WriteMerchant(68):
+                case var case1 when case1 == DatabaseValue.HiddenString(64):
+                case var case2 when case2 == DatabaseValue.HiddenString(68):
                     w = 2;
                     break;
 
-                case var case3 when case3 == DatabaseValue.WriteMerchant(72):
+                case var case3 when case3 == DatabaseValue.HiddenString(72):
                     w = 3;
                     break;
             }
@@ -356,32 +356,32 @@ namespace Obdanix.MetaPiping.Pcf
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         static Vector3D ParseDirection(Model s, String v)
         {
-            if (v == DatabaseValue.WriteMerchant(76))
+            if (v == DatabaseValue.HiddenString(76))
             {
                 return new Vector3D(1, 0, 0);
             }
 
-            if (v == DatabaseValue.WriteMerchant(80))
+            if (v == DatabaseValue.HiddenString(80))
             {
                 return new Vector3D(-1, 0, 0);
             }
 
-            if (v == DatabaseValue.WriteMerchant(84))
+            if (v == DatabaseValue.HiddenString(84))
             {
                 return s.ZVertical ? new Vector3D(0, 1, 0) : new Vector3D(0, 0, 1);
             }
 
-            if (v == DatabaseValue.WriteMerchant(88))
+            if (v == DatabaseValue.HiddenString(88))
             {
                 return s.ZVertical ? new Vector3D(0, -1, 0) : new Vector3D(0, 0, -1);
             }
 
-            if (v == DatabaseValue.WriteMerchant(92))
+            if (v == DatabaseValue.HiddenString(92))
             {
                 return s.ZVertical ? new Vector3D(0, 0, 1) : new Vector3D(0, 1, 0);
             }
 
-            if (v == DatabaseValue.WriteMerchant(96))
+            if (v == DatabaseValue.HiddenString(96))
             {
                 return s.ZVertical ? new Vector3D(0, 0, -1) : new Vector3D(0, -1, 0);
             }
@@ -399,7 +399,7 @@ namespace Obdanix.MetaPiping.Pcf
             Node node = ModelHelper.FindNode(s, point.X, point.Y, point.Z, 1e-3);
             if (node == null)
             {
-                node = new Node(String.Format(DatabaseValue.WriteMerchant(112), s.Nodes.Count + 1));
+                node = new Node(String.Format(DatabaseValue.HiddenString(112), s.Nodes.Count + 1));
                 node.Coor = point;
                 s.Nodes.Add(node);
             }
@@ -413,7 +413,7 @@ namespace Obdanix.MetaPiping.Pcf
             PipeSection section = ModelHelper.FindSection(s, bore, defaultThickness, linearMass, 1e-4);
             if (section == null)
             {
-                String name = String.Format(DatabaseValue.WriteMerchant(112), s.Sections.Count + 1);
+                String name = String.Format(DatabaseValue.HiddenString(112), s.Sections.Count + 1);
                 section = new PipeSection(-1, name, bore, defaultThickness);
                 section.LinearMass = linearMass;
                 s.Sections.Add(section);
@@ -450,7 +450,7 @@ namespace Obdanix.MetaPiping.Pcf
             Int32 id;
             if (materialIds.TryGetValue(key, out id))
             {
-                String materialName = String.Format(DatabaseValue.WriteMerchant(112), id);
+                String materialName = String.Format(DatabaseValue.HiddenString(112), id);
                 w.Material = ModelHelper.FindMaterial(s, materialName);
                 return w.Material != null;
             }
@@ -460,7 +460,7 @@ namespace Obdanix.MetaPiping.Pcf
             id = s.Materials.Count + 100;
             Material material = new RegularMaterial();
             materialIds.Add(key, id);
-            material.Name = String.Format(DatabaseValue.WriteMerchant(112), id);
+            material.Name = String.Format(DatabaseValue.HiddenString(112), id);
             material.Description = key;
             s.Materials.Add(material);
             w.Material = material;
@@ -480,14 +480,14 @@ namespace Obdanix.MetaPiping.Pcf
                 {
                     String tag = list[0];
 
-                    if (tag == DatabaseValue.WriteMerchant(100) || tag == DatabaseValue.WriteMerchant(104))
+                    if (tag == DatabaseValue.HiddenString(100) || tag == DatabaseValue.HiddenString(104))
                     {
                         if (!AssignMaterial(s, list[1], w))
                         {
                             return false;
                         }
                     }
-                    else if (tag == DatabaseValue.WriteMerchant(108))
+                    else if (tag == DatabaseValue.HiddenString(108))
                     {
                         Single x, y, z;
                         if (!ParseCoordinates(s, list, out x, out y, out z))
@@ -517,7 +517,7 @@ namespace Obdanix.MetaPiping.Pcf
             // create that material.
             if (w.Material == null)
             {
-                w.Material = ModelHelper.FindMaterial(s, DatabaseValue.WriteMerchant(116));
+                w.Material = ModelHelper.FindMaterial(s, DatabaseValue.HiddenString(116));
             }
 
             return true;
@@ -540,14 +540,14 @@ namespace Obdanix.MetaPiping.Pcf
 
                 String tag = list[0];
 
-                if (tag == DatabaseValue.WriteMerchant(100) || tag == DatabaseValue.WriteMerchant(104))
+                if (tag == DatabaseValue.HiddenString(100) || tag == DatabaseValue.HiddenString(104))
                 {
                     if (!AssignMaterial(s, list[1], w))
                     {
                         return false;
                     }
                 }
-                else if (tag == DatabaseValue.WriteMerchant(108))
+                else if (tag == DatabaseValue.HiddenString(108))
                 {
                     Single x, y, z, bore;
                     if (!ParseEndPoint(s, list, out x, out y, out z, out bore))
@@ -586,7 +586,7 @@ namespace Obdanix.MetaPiping.Pcf
                         w.DL = w.Node2.Coor - w.Node1.Coor;
                     }
                 }
-                else if (tag == DatabaseValue.WriteMerchant(120))
+                else if (tag == DatabaseValue.HiddenString(120))
                 {
                     Single x1, y1, z1;
                     if (!ParseCoordinates(s, list, out x1, out y1, out z1))
@@ -606,7 +606,7 @@ namespace Obdanix.MetaPiping.Pcf
                         ((Valve)w).PB = node3;
                     }
                 }
-                else if (tag == DatabaseValue.WriteMerchant(124))
+                else if (tag == DatabaseValue.HiddenString(124))
                 {
                     // The angle tag is accepted only on a bend. On any other element it aborts the
                     // whole conversion, and so does the radius tag below.
@@ -615,7 +615,7 @@ namespace Obdanix.MetaPiping.Pcf
                         return false;
                     }
                 }
-                else if (tag == DatabaseValue.WriteMerchant(128))
+                else if (tag == DatabaseValue.HiddenString(128))
                 {
                     Single radius;
                     if (!(w is Bend) || !ParseRadius(s, list[1], out radius))
@@ -624,16 +624,16 @@ namespace Obdanix.MetaPiping.Pcf
                     }
                     ((Bend)w).Radius = radius;
                 }
-                else if (tag == DatabaseValue.WriteMerchant(136))
+                else if (tag == DatabaseValue.HiddenString(136))
                 {
                     ParseWeight(s, list[1], out _);
                 }
-                else if (tag == DatabaseValue.WriteMerchant(132) || tag == DatabaseValue.WriteMerchant(140))
+                else if (tag == DatabaseValue.HiddenString(132) || tag == DatabaseValue.HiddenString(140))
                 {
                     String label = String.Empty;
                     for (int i = 1; i < list.Count; i++)
                     {
-                        label += list[i] + DatabaseValue.WriteMerchant(144);
+                        label += list[i] + DatabaseValue.HiddenString(144);
                     }
                     // Forward slashes become backslashes in the label.
                     label = label.Replace('/', '\\');
@@ -643,7 +643,7 @@ namespace Obdanix.MetaPiping.Pcf
 
             if (w.Material == null)
             {
-                w.Material = ModelHelper.FindMaterial(s, DatabaseValue.WriteMerchant(116));
+                w.Material = ModelHelper.FindMaterial(s, DatabaseValue.HiddenString(116));
             }
 
             // Bend geometry comes from the two tangent legs. DL1 runs from the first end to the
@@ -711,7 +711,7 @@ namespace Obdanix.MetaPiping.Pcf
                 {
                     String tag = list[0];
 
-                    if (tag == DatabaseValue.WriteMerchant(148))
+                    if (tag == DatabaseValue.HiddenString(148))
                     {
                         Single x, y, z;
                         if (!ParseEndPoint(s, list, out x, out y, out z, out _))
@@ -721,7 +721,7 @@ namespace Obdanix.MetaPiping.Pcf
                         node = new Point3D(x, y, z);
                         found = true;
                     }
-                    else if (tag == DatabaseValue.WriteMerchant(156))
+                    else if (tag == DatabaseValue.HiddenString(156))
                     {
                         direction = ParseDirection(s, list[1]);
                         dof = true;
@@ -793,7 +793,7 @@ namespace Obdanix.MetaPiping.Pcf
 
                 String tag = list[0];
 
-                if (tag == DatabaseValue.WriteMerchant(100) || tag == DatabaseValue.WriteMerchant(104))
+                if (tag == DatabaseValue.HiddenString(100) || tag == DatabaseValue.HiddenString(104))
                 {
                     // Unlike AssignMaterial, an unknown material key here is skipped rather than
                     // created.
@@ -803,10 +803,10 @@ namespace Obdanix.MetaPiping.Pcf
                         continue;
                     }
 
-                    String materialName = String.Format(DatabaseValue.WriteMerchant(112), count);
+                    String materialName = String.Format(DatabaseValue.HiddenString(112), count);
                     material = ModelHelper.FindMaterial(s, materialName);
                 }
-                else if (tag == DatabaseValue.WriteMerchant(108))
+                else if (tag == DatabaseValue.HiddenString(108))
                 {
                     if (!ParseEndPoint(s, list, out x, out y, out z, out bore))
                     {
@@ -826,7 +826,7 @@ namespace Obdanix.MetaPiping.Pcf
                         rightbool = true;
                     }
                 }
-                else if (tag == DatabaseValue.WriteMerchant(120))
+                else if (tag == DatabaseValue.HiddenString(120))
                 {
                     if (!ParseCoordinates(s, list, out x, out y, out z))
                     {
@@ -835,7 +835,7 @@ namespace Obdanix.MetaPiping.Pcf
                     branch = new Point3D(x, y, z);
                     branchbool = true;
                 }
-                else if (tag == DatabaseValue.WriteMerchant(160))
+                else if (tag == DatabaseValue.HiddenString(160))
                 {
                     if (!ParseEndPoint(s, list, out x, out y, out z, out bore))
                     {
@@ -845,7 +845,7 @@ namespace Obdanix.MetaPiping.Pcf
                     b4bool = true;
                     section2 = FindOrCreateSection(s, bore);
                 }
-                else if (tag == DatabaseValue.WriteMerchant(164))
+                else if (tag == DatabaseValue.HiddenString(164))
                 {
                     if (!ParseEndPoint(s, list, out x, out y, out z, out bore))
                     {
@@ -859,7 +859,7 @@ namespace Obdanix.MetaPiping.Pcf
 
             if (material == null)
             {
-                material = ModelHelper.FindMaterial(s, DatabaseValue.WriteMerchant(116));
+                material = ModelHelper.FindMaterial(s, DatabaseValue.HiddenString(116));
             }
 
             // Both run ends, the centre and one branch end are present. The run is split at the
@@ -1136,11 +1136,11 @@ namespace Obdanix.MetaPiping.Pcf
 
                 String tag = list[0];
 
-                if (tag == DatabaseValue.WriteMerchant(168))
+                if (tag == DatabaseValue.HiddenString(168))
                 {
                     ParseLengthUnit(s, list, ref boreUnit);
                 }
-                else if (tag == DatabaseValue.WriteMerchant(172))
+                else if (tag == DatabaseValue.HiddenString(172))
                 {
                     ParseCoordinateUnit(s, list, ref coordinateUnit);
 
@@ -1162,27 +1162,27 @@ namespace Obdanix.MetaPiping.Pcf
                         tolerance = 0.025f;
                     }
                 }
-                else if (tag == DatabaseValue.WriteMerchant(176))
+                else if (tag == DatabaseValue.HiddenString(176))
                 {
                     ParseLengthUnit(s, list, ref secondLengthUnit);
                 }
-                else if (tag == DatabaseValue.WriteMerchant(180))
+                else if (tag == DatabaseValue.HiddenString(180))
                 {
                     ParseUnitSettingA(s, list, ref unitSettingA);
                 }
-                else if (tag == DatabaseValue.WriteMerchant(184))
+                else if (tag == DatabaseValue.HiddenString(184))
                 {
                     ParseCoordinateUnit(s, list, ref secondCoordinateUnit);
                 }
-                else if (tag == DatabaseValue.WriteMerchant(188))
+                else if (tag == DatabaseValue.HiddenString(188))
                 {
                     ParseUnitSettingB(s, list, ref unitSettingB);
                 }
-                else if (tag == DatabaseValue.WriteMerchant(192))
+                else if (tag == DatabaseValue.HiddenString(192))
                 {
                     ParseWeightUnit(s, list, ref weightUnit);
                 }
-                else if (tag == DatabaseValue.WriteMerchant(196))
+                else if (tag == DatabaseValue.HiddenString(196))
                 {
                     ParseUnitSettingC(s, list, ref unitSettingC);
                 }
@@ -1201,7 +1201,7 @@ namespace Obdanix.MetaPiping.Pcf
 
         static Boolean IsTag(String tag, params Int32[] ids)
         {
-            return ids.Any(id => tag == DatabaseValue.WriteMerchant(id));
+            return ids.Any(id => tag == DatabaseValue.HiddenString(id));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -1219,7 +1219,7 @@ namespace Obdanix.MetaPiping.Pcf
 
                 // The Length check keeps Substring from throwing on lines shorter than four
                 // characters. Such lines are treated as unindented.
-                Boolean indented = line.Length > 3 && line.Substring(0, 4) == DatabaseValue.WriteMerchant(16);
+                Boolean indented = line.Length > 3 && line.Substring(0, 4) == DatabaseValue.HiddenString(16);
 
                 List<String> list = SplitLine(line);
 
@@ -1351,7 +1351,7 @@ namespace Obdanix.MetaPiping.Pcf
             {
                 String line = lines[i];
 
-                Boolean on = line.Length > 3 && line.Substring(0, 4) == DatabaseValue.WriteMerchant(16);
+                Boolean on = line.Length > 3 && line.Substring(0, 4) == DatabaseValue.HiddenString(16);
 
                 List<String> list = SplitLine(line);
 
@@ -1362,15 +1362,15 @@ namespace Obdanix.MetaPiping.Pcf
 
                 String tag = list[0];
 
-                if (tag == DatabaseValue.WriteMerchant(104))
+                if (tag == DatabaseValue.HiddenString(104))
                 {
                     material = new RegularMaterial();
                     materialIds.Add(list[1], id);
-                    material.Name = String.Format(DatabaseValue.WriteMerchant(112), id);
+                    material.Name = String.Format(DatabaseValue.HiddenString(112), id);
                     id++;
                     s.Materials.Add(material);
                 }
-                else if (tag == DatabaseValue.WriteMerchant(100))
+                else if (tag == DatabaseValue.HiddenString(100))
                 {
                     // Indented lines with this tag are skipped. Only top-level ones define a
                     // material.
@@ -1381,17 +1381,17 @@ namespace Obdanix.MetaPiping.Pcf
 
                     material = new RegularMaterial();
                     materialIds.Add(list[1], id);
-                    material.Name = String.Format(DatabaseValue.WriteMerchant(112), id);
+                    material.Name = String.Format(DatabaseValue.HiddenString(112), id);
                     material.Description = list[1];
                     id++;
                     s.Materials.Add(material);
                 }
-                else if (tag == DatabaseValue.WriteMerchant(132) || tag == DatabaseValue.WriteMerchant(140))
+                else if (tag == DatabaseValue.HiddenString(132) || tag == DatabaseValue.HiddenString(140))
                 {
                     String text = String.Empty;
                     for (Int32 index = 1; index < list.Count; index++)
                     {
-                        text = text + list[index] + DatabaseValue.WriteMerchant(144);
+                        text = text + list[index] + DatabaseValue.HiddenString(144);
                     }
 
                     // Appends a suffix until the description is unique among materials, so no two
@@ -1399,7 +1399,7 @@ namespace Obdanix.MetaPiping.Pcf
                     // leaves material null here.
                     while (ModelHelper.FindMaterialByDescription(s, text) != null)
                     {
-                        text += DatabaseValue.WriteMerchant(300);
+                        text += DatabaseValue.HiddenString(300);
                     }
 
                     material.Description = text;
@@ -1411,7 +1411,7 @@ namespace Obdanix.MetaPiping.Pcf
             if (s.Materials.Count == 0)
             {
                 material = new RegularMaterial();
-                material.Name = DatabaseValue.WriteMerchant(116);
+                material.Name = DatabaseValue.HiddenString(116);
                 s.Materials.Add(material);
             }
         }

@@ -51,9 +51,9 @@ namespace Obdanix.MetaPiping.Pcf
         /// <summary>The file frame carries the tag Pcf checks on the source of a connection.</summary>
         public void BuildNode()
         {
-            _frame = new GraphNodeFrame(DatabaseValue.WriteMerchant(340), brick);
-            _frame.Tag = DatabaseValue.WriteMerchant(340);
-            _frame.Name = _createName(brick.Name, DatabaseValue.WriteMerchant(340));
+            _frame = new GraphNodeFrame(DatabaseValue.HiddenString(340), brick);
+            _frame.Tag = DatabaseValue.HiddenString(340);
+            _frame.Name = _createName(brick.Name, DatabaseValue.HiddenString(340));
             _frame.SetPage((Page)_filePage, 290, 75);
             brick.AddShape(_frame);
         }
@@ -62,7 +62,7 @@ namespace Obdanix.MetaPiping.Pcf
         {
             if (source == brick)
             {
-                brick.SetHeader(DatabaseValue.WriteMerchant(328));
+                brick.SetHeader(DatabaseValue.HiddenString(328));
             }
             else if (source == _frame)
             {
@@ -111,7 +111,7 @@ namespace Obdanix.MetaPiping.Pcf
         {
             try
             {
-                string metaFilename = Path.Combine(_project.GetCurrentStudyDirectory(), _project.GetCurrentStudyName() + RepositoryInitializer.FillWriter(148));
+                string metaFilename = Path.Combine(_project.GetCurrentStudyDirectory(), _project.GetCurrentStudyName() + RepositoryInitializer.HiddenString(148));
                 if (File.Exists(metaFilename))
                     File.Delete(metaFilename);
                 PcfConverter.ConvertToMetal(GetFilename(), metaFilename, true);

@@ -33,7 +33,7 @@ namespace Obdanix.FEA
             int X;
             // Files matching this pattern left from an earlier run are deleted first; otherwise
             // the progress count would start above zero.
-            lFiles = System.IO.Directory.GetFiles(m_Process.StartInfo.WorkingDirectory, StrategyVisitorWrapper.LogoutModel(3080));
+            lFiles = System.IO.Directory.GetFiles(m_Process.StartInfo.WorkingDirectory, StrategyVisitorWrapper.HiddenString(3080));
 
             for (X = 0; X < lFiles.Length; X++)
                 System.IO.File.Delete(lFiles[X]);
@@ -56,7 +56,7 @@ namespace Obdanix.FEA
                 return;
             }
 
-            MessageBox.Show(StrategyVisitorWrapper.LogoutModel(3084));
+            MessageBox.Show(StrategyVisitorWrapper.HiddenString(3084));
             e.Cancel = true;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -73,14 +73,14 @@ namespace Obdanix.FEA
                 this.Close();
             }
 
-            lFileCount = System.IO.Directory.GetFiles(m_Process.StartInfo.WorkingDirectory, StrategyVisitorWrapper.LogoutModel(3080)).Length;
+            lFileCount = System.IO.Directory.GetFiles(m_Process.StartInfo.WorkingDirectory, StrategyVisitorWrapper.HiddenString(3080)).Length;
 
             // Zero matching files shows a separate message instead of a count of zero.
             if (lFileCount == 0)
-            { this.TxtExecution.Text = StrategyVisitorWrapper.LogoutModel(3088);
+            { this.TxtExecution.Text = StrategyVisitorWrapper.HiddenString(3088);
                 return; } 
 
-            this.TxtExecution.Text = string.Format(StrategyVisitorWrapper.LogoutModel(3092), lFileCount);
+            this.TxtExecution.Text = string.Format(StrategyVisitorWrapper.HiddenString(3092), lFileCount);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
 
@@ -94,7 +94,7 @@ namespace Obdanix.FEA
                 m_Process.Kill();
                 // Child processes matching this name are ended too, since killing the parent alone
                 // does not end them.
-                Obdanix.Helper.ProcessUtils.KillChildProcessByName(m_Process.Id, StrategyVisitorWrapper.LogoutModel(3096));
+                Obdanix.Helper.ProcessUtils.KillChildProcessByName(m_Process.Id, StrategyVisitorWrapper.HiddenString(3096));
             }
 
             this.m_Finished = true;

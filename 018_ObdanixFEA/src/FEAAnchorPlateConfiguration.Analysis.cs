@@ -66,7 +66,7 @@ namespace Obdanix.FEA
             Load2DResults(fileH, null, gapMultiplier, stressScale, displacements, stresses, strains, out maxDisplacement, out maxStress, out maxStrain);
             others = new double[nbNodes];
 
-            fieldName = Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(2052);
+            fieldName = Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(2052);
             profileBuilder = new StringBuilder(65);
             nbValues = 0;
             entityType = 0;
@@ -93,7 +93,7 @@ namespace Obdanix.FEA
 
             CloseMED(fileH);
 
-            stream = new System.IO.StreamReader(Path.ChangeExtension(aMEDFile, Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(2056)));
+            stream = new System.IO.StreamReader(Path.ChangeExtension(aMEDFile, Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(2056)));
             // A line that cannot be parsed leaves the value at 0, with no error shown.
             double.TryParse(stream.ReadLine(), out staticEquilibrium);
             double.TryParse(stream.ReadLine(), out maxFastener);
@@ -102,22 +102,22 @@ namespace Obdanix.FEA
             // Text that does not parse as a number is reported as 0.
             double.TryParse(m_PropertiesPage.HeightTextbox.Text, out height);
             double.TryParse(m_MeshDefinitionPage.SizeTextbox.Text, out meshSize);
-            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(120), owner.analyseName);
-            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(124), owner.studyName);
-            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(136), name);
-            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(148), height.ToString());
-            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(892), meshSize.ToString());
-            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(152), m_AnchorPlate.Node.Name);
-            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(160), owner.currentModeOrLoadCaseIndex.ToString());
+            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(120), owner.analyseName);
+            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(124), owner.studyName);
+            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(136), name);
+            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(148), height.ToString());
+            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(892), meshSize.ToString());
+            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(152), m_AnchorPlate.Node.Name);
+            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(160), owner.currentModeOrLoadCaseIndex.ToString());
             // The equilibrium error is a fraction and is shown as a percentage with one decimal.
-            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(140), StrUtils.Format(staticEquilibrium * 100, 1, 1));
-            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(164), StrUtils.Format(maxDisplacement, 1, 2));
-            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(128), StrUtils.Format(maxStress, 1, 2));
-            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(132), StrUtils.Format(maxStrain, 1, 2));
-            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(144), StrUtils.Format(maxFastener, 1, 2));
-            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(232), m_ReportTemplateFilename);
-            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(236), m_ReportTableDefinitionFilename);
-            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(240), m_ReportFilename);
+            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(140), StrUtils.Format(staticEquilibrium * 100, 1, 1));
+            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(164), StrUtils.Format(maxDisplacement, 1, 2));
+            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(128), StrUtils.Format(maxStress, 1, 2));
+            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(132), StrUtils.Format(maxStrain, 1, 2));
+            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(144), StrUtils.Format(maxFastener, 1, 2));
+            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(232), m_ReportTemplateFilename);
+            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(236), m_ReportTableDefinitionFilename);
+            results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(240), m_ReportFilename);
 
             m_ResultPage.tbStaticEquilibrium.Text = StrUtils.Format(staticEquilibrium * 100, 1, 1);
             m_ResultPage.tbMaxDisplacement.Text = StrUtils.Format(maxDisplacement, 1, 2);
@@ -134,15 +134,15 @@ namespace Obdanix.FEA
         {
             using (StreamWriter sw = new StreamWriter(aFilename, false))
             {
-                Obdanix.Aster.Core.AsterCommand aData = new Obdanix.Aster.Core.AsterCommand(StrategyVisitorWrapper.LogoutModel(560), StrategyVisitorWrapper.LogoutModel(612), "");
-                aData.AddField(StrategyVisitorWrapper.LogoutModel(504), StrategyVisitorWrapper.LogoutModel(416));
-                aData.Add_Ffield(StrategyVisitorWrapper.LogoutModel(616));
-                aData.Add_FfieldField(StrategyVisitorWrapper.LogoutModel(572), StrategyVisitorWrapper.LogoutModel(396));
-                aData.Add_FfieldField("", string.Format(StrategyVisitorWrapper.LogoutModel(620), m_ForceX, m_ForceY, m_ForceZ, m_MomentX * 1000, m_MomentY * 1000, m_MomentZ * 1000));
+                Obdanix.Aster.Core.AsterCommand aData = new Obdanix.Aster.Core.AsterCommand(StrategyVisitorWrapper.HiddenString(560), StrategyVisitorWrapper.HiddenString(612), "");
+                aData.AddField(StrategyVisitorWrapper.HiddenString(504), StrategyVisitorWrapper.HiddenString(416));
+                aData.Add_Ffield(StrategyVisitorWrapper.HiddenString(616));
+                aData.Add_FfieldField(StrategyVisitorWrapper.HiddenString(572), StrategyVisitorWrapper.HiddenString(396));
+                aData.Add_FfieldField("", string.Format(StrategyVisitorWrapper.HiddenString(620), m_ForceX, m_ForceY, m_ForceZ, m_MomentX * 1000, m_MomentY * 1000, m_MomentZ * 1000));
                 aData.Output(sw);
-                sw.WriteLine(StrategyVisitorWrapper.LogoutModel(884));
+                sw.WriteLine(StrategyVisitorWrapper.HiddenString(884));
             }
-            WriteExportFile(aFilename, Path.ChangeExtension(aFilename, StrategyVisitorWrapper.LogoutModel(888)), aFilename + StrategyVisitorWrapper.LogoutModel(1168));
+            WriteExportFile(aFilename, Path.ChangeExtension(aFilename, StrategyVisitorWrapper.HiddenString(888)), aFilename + StrategyVisitorWrapper.HiddenString(1168));
             return true;
         }
 
@@ -183,7 +183,7 @@ namespace Obdanix.FEA
             m_LoadCase = m_Model.FindLoadCase(modeOrLoadCaseValue);
             if (m_LoadCase == null)
             {
-                MessageBox.Show(string.Format(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(2060), modeOrLoadCaseValue));
+                MessageBox.Show(string.Format(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(2060), modeOrLoadCaseValue));
                 return false;
             }
 
@@ -193,7 +193,7 @@ namespace Obdanix.FEA
             // for its reactions and the analysis stops.
             if (m_Model.Restraints.IndexOf(m_AnchorPlate) == -1)
             {
-                MessageBox.Show(string.Concat(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(2064), m_AnchorPlate.Node.Name, Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(2068)));
+                MessageBox.Show(string.Concat(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(2064), m_AnchorPlate.Node.Name, Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(2068)));
                 return false;
             }
 
@@ -207,13 +207,13 @@ namespace Obdanix.FEA
             m_MomentY = restraintForces[offset + 4];
             m_MomentZ = restraintForces[offset + 5];
 
-            filename = Path.Combine(workingDirectory, string.Concat(analysisName, Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(2072)));
+            filename = Path.Combine(workingDirectory, string.Concat(analysisName, Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(2072)));
             if (!WriteCommandFile(filename))
                 return false;
             if (RunAster(aster, workingDirectory, analysisName) < 0)
                 return false;
 
-            filename = Path.Combine(workingDirectory, string.Concat(analysisName, Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(2076)));
+            filename = Path.Combine(workingDirectory, string.Concat(analysisName, Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(2076)));
             reader = new System.IO.StreamReader(filename);
             fastenerTensions = new double[m_AnchorPlate.NbFasteners];
             // The solver output holds one line per fastener with tension, x and y; these lines
@@ -273,10 +273,10 @@ namespace Obdanix.FEA
 
             if (m_AnchorCode != null)
             {
-                filename = Path.Combine(workingDirectory, string.Concat(analysisName, Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(2080)));
+                filename = Path.Combine(workingDirectory, string.Concat(analysisName, Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(2080)));
                 m_AnchorCode.Output = new TextReport(filename, m_Model, -1, 0);
-                m_AnchorCode.Output.AddTitle(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(2084));
-                m_AnchorCode.Output.AddTitle(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(2088));
+                m_AnchorCode.Output.AddTitle(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(2084));
+                m_AnchorCode.Output.AddTitle(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(2088));
                 m_AnchorCode.Output.AddTitle("");
                 m_AnchorCode.Output.WriteTitles();
 
@@ -309,10 +309,10 @@ namespace Obdanix.FEA
 
             // The two values are written one per line in this order, equilibrium error first,
             // because results loading reads them back in the same order.
-            filename = Path.Combine(workingDirectory, string.Concat(analysisName, Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(2092)));
+            filename = Path.Combine(workingDirectory, string.Concat(analysisName, Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(2092)));
             System.IO.StreamWriter writer = new System.IO.StreamWriter(filename);
-            writer.WriteLine(string.Format(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(460), equilibriumError));
-            writer.WriteLine(string.Format(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(460), fastenerRatio));
+            writer.WriteLine(string.Format(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(460), equilibriumError));
+            writer.WriteLine(string.Format(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(460), fastenerRatio));
             writer.Close();
 
             return true;
@@ -344,24 +344,24 @@ namespace Obdanix.FEA
             if (Obdanix.Wrappers.StrategyVisitorWrapper.CreateModel(128))
                 return;
 
-            string s = string.Format(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(56), Path.Combine(owner.workingDirectory, owner.analyseName), owner.fileExtension);
+            string s = string.Format(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(56), Path.Combine(owner.workingDirectory, owner.analyseName), owner.fileExtension);
 
             // These entries are updated or added so that saving again after loading never raises a
             // duplicate key error.
-            if (results.ContainsKey(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(232)))
-                results[Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(232)] = m_ReportTemplateFilename;
+            if (results.ContainsKey(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(232)))
+                results[Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(232)] = m_ReportTemplateFilename;
             else
-                results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(232), m_ReportTemplateFilename);
+                results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(232), m_ReportTemplateFilename);
 
-            if (results.ContainsKey(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(236)))
-                results[Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(236)] = m_ReportTableDefinitionFilename;
+            if (results.ContainsKey(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(236)))
+                results[Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(236)] = m_ReportTableDefinitionFilename;
             else
-                results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(236), m_ReportTableDefinitionFilename);
+                results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(236), m_ReportTableDefinitionFilename);
 
-            if (results.ContainsKey(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(240)))
-                results[Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(240)] = m_ReportFilename;
+            if (results.ContainsKey(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(240)))
+                results[Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(240)] = m_ReportFilename;
             else
-                results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(240), m_ReportFilename);
+                results.Add(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(240), m_ReportFilename);
 
             string debugStr = Newtonsoft.Json.JsonConvert.SerializeObject(results);
             File.WriteAllText(s, debugStr);
@@ -375,13 +375,13 @@ namespace Obdanix.FEA
 
             if (Obdanix.Wrappers.StrategyVisitorWrapper.CreateModel(132))
             {
-                m_ReportTemplateFilename = results[Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(232)];
+                m_ReportTemplateFilename = results[Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(232)];
             }
             else
             {
                 loaded = false;
 
-                s = string.Format(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(56), Path.Combine(owner.workingDirectory, owner.analyseName), owner.fileExtension);
+                s = string.Format(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(56), Path.Combine(owner.workingDirectory, owner.analyseName), owner.fileExtension);
                 // With no saved file, the method reports false and leaves the current results as
                 // they are.
                 if (File.Exists(s) == false)
@@ -394,14 +394,14 @@ namespace Obdanix.FEA
 
                 loaded = true;
 
-                if (results.ContainsKey(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(232)))
-                    m_ReportTemplateFilename = results[Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(232)];
+                if (results.ContainsKey(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(232)))
+                    m_ReportTemplateFilename = results[Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(232)];
             }
 
-            if (results.ContainsKey(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(236)))
-                m_ReportTableDefinitionFilename = results[Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(236)];
-            if (results.ContainsKey(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(240)))
-                m_ReportFilename = results[Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(240)];
+            if (results.ContainsKey(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(236)))
+                m_ReportTableDefinitionFilename = results[Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(236)];
+            if (results.ContainsKey(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(240)))
+                m_ReportFilename = results[Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(240)];
 
             return true;
         }

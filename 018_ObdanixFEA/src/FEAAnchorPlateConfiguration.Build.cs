@@ -18,7 +18,7 @@ namespace Obdanix.FEA
 			// separator and the unit label.
 			string FormatLength(double value)
 			{
-				return string.Concat(owner.selectionController.model.Units.ConvertFromMKSToString(Obdanix.MetaPiping.Core.UNIT.Length, value, 20, false), StrategyVisitorWrapper.LogoutModel(1076), owner.selectionController.model.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.Length));
+				return string.Concat(owner.selectionController.model.Units.ConvertFromMKSToString(Obdanix.MetaPiping.Core.UNIT.Length, value, 20, false), StrategyVisitorWrapper.HiddenString(1076), owner.selectionController.model.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.Length));
 			}
 
 			double stiffenerHeight = m_AnchorPlate.Stiffener.Configuration != Obdanix.MetaPiping.Core.StiffenerConfiguration.None ? m_AnchorPlate.Stiffener.Height : 0.0;
@@ -29,7 +29,7 @@ namespace Obdanix.FEA
 			// plateHeight minus stiffenerHeight.
 			if (plateHeight <= stiffenerHeight)
 			{
-				System.Windows.Forms.MessageBox.Show(owner.application.GetTranslated(StrategyVisitorWrapper.LogoutModel(1072)));
+				System.Windows.Forms.MessageBox.Show(owner.application.GetTranslated(StrategyVisitorWrapper.HiddenString(1072)));
 				return false;
 			}
 
@@ -150,7 +150,7 @@ namespace Obdanix.FEA
 				string thickness;
 				// Solids named with this key take the web thickness, and all others take the
 				// flange thickness.
-				if (groupName == StrategyVisitorWrapper.LogoutModel(92))
+				if (groupName == StrategyVisitorWrapper.HiddenString(92))
 				{
 					owner.design.Entities.Add(solid, WPFUtils.GetMapColor(2.0 / colorCount));
 					thickness = FormatLength(beam.Section.Tw);
@@ -160,9 +160,9 @@ namespace Obdanix.FEA
 					owner.design.Entities.Add(solid, WPFUtils.GetMapColor(3.0 / colorCount));
 					thickness = FormatLength(beam.Section.Tf);
 				}
-				properties.Add(owner.application.GetTranslated(StrategyVisitorWrapper.LogoutModel(1080)), thickness);
-				properties.Add(owner.application.GetTranslated(StrategyVisitorWrapper.LogoutModel(1084)), ((Obdanix.MetaPiping.Core.Element)beam).Material.Name);
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), groupName, properties, new int[] { groupId });
+				properties.Add(owner.application.GetTranslated(StrategyVisitorWrapper.HiddenString(1080)), thickness);
+				properties.Add(owner.application.GetTranslated(StrategyVisitorWrapper.HiddenString(1084)), ((Obdanix.MetaPiping.Core.Element)beam).Material.Name);
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), groupName, properties, new int[] { groupId });
 				groupId++;
 				// Each beam solid reserves four entity ids, matching the ids handed out by
 				// FillEntityDataToBrep before it.
@@ -171,7 +171,7 @@ namespace Obdanix.FEA
 
 			foreach (ICurve curve in FEAGraphic.GetLocalBeamCurves(beam.Section, m_AnchorPlate.AttachCG.X, m_AnchorPlate.AttachCG.Y, alignToBeam, alignFromRestraint))
 			{
-				string name = StrategyVisitorWrapper.LogoutModel(92);
+				string name = StrategyVisitorWrapper.HiddenString(92);
 				if (curve is Arc arc)
 				{
 					name = (string)arc.EntityData;
@@ -251,19 +251,19 @@ namespace Obdanix.FEA
 			foreach (Obdanix.MetaPiping.Core.Shape shape in shapes)
 			{
 				string name;
-				if (shape.Name.Contains(StrategyVisitorWrapper.LogoutModel(1092)))
+				if (shape.Name.Contains(StrategyVisitorWrapper.HiddenString(1092)))
 				{
-					name = StrategyVisitorWrapper.LogoutModel(1108);
+					name = StrategyVisitorWrapper.HiddenString(1108);
 				}
-				else if (shape.Name.Contains(StrategyVisitorWrapper.LogoutModel(1096)))
+				else if (shape.Name.Contains(StrategyVisitorWrapper.HiddenString(1096)))
 				{
 					// A plate name is its shape name with this marker removed and converted to
 					// upper case.
-					name = shape.Name.Replace(StrategyVisitorWrapper.LogoutModel(1104), "").ToUpper();
+					name = shape.Name.Replace(StrategyVisitorWrapper.HiddenString(1104), "").ToUpper();
 				}
 				else
 				{
-					name = StrategyVisitorWrapper.LogoutModel(1100);
+					name = StrategyVisitorWrapper.HiddenString(1100);
 				}
 				double halfThickness = shape.Thickness / 2;
 
@@ -279,11 +279,11 @@ namespace Obdanix.FEA
 				// Web and flange outlines are shifted along the normal by half the stiffener web
 				// or flange thickness. Plate shapes get half their own thickness, but the loop
 				// below does not apply that offset to plates.
-				normal *= shape.Name.Contains(StrategyVisitorWrapper.LogoutModel(1092))
+				normal *= shape.Name.Contains(StrategyVisitorWrapper.HiddenString(1092))
 					? m_AnchorPlate.Stiffener.WebThickness / 2
-					: shape.Name.Contains(StrategyVisitorWrapper.LogoutModel(1096)) ? halfThickness : m_AnchorPlate.Stiffener.FlangeThickness / 2;
+					: shape.Name.Contains(StrategyVisitorWrapper.HiddenString(1096)) ? halfThickness : m_AnchorPlate.Stiffener.FlangeThickness / 2;
 
-				bool isPlate = shape.Name.Contains(StrategyVisitorWrapper.LogoutModel(1096));
+				bool isPlate = shape.Name.Contains(StrategyVisitorWrapper.HiddenString(1096));
 				var cgOffset = new devDept.Geometry.Translation(m_AnchorPlate.AttachCG.X, m_AnchorPlate.AttachCG.Y, 0);
 				for (int i = 0; i < shape.Count; i++)
 				{
@@ -319,12 +319,12 @@ namespace Obdanix.FEA
 				var contour = new CompositeCurve(plateCurves.ToArray());
 				properties.Clear();
 				string thickness;
-				if (name == StrategyVisitorWrapper.LogoutModel(1108))
+				if (name == StrategyVisitorWrapper.HiddenString(1108))
 				{
 					owner.design.Entities.Add(FEAGraphic.CreateRegion(groupId, new IGCurve[] { contour.Primitive }), WPFUtils.GetMapColor(4.0 / colorCount));
 					thickness = FormatLength(m_AnchorPlate.Stiffener.WebThickness);
 				}
-				else if (name == StrategyVisitorWrapper.LogoutModel(1100))
+				else if (name == StrategyVisitorWrapper.HiddenString(1100))
 				{
 					owner.design.Entities.Add(FEAGraphic.CreateRegion(groupId, new IGCurve[] { contour.Primitive }), WPFUtils.GetMapColor(5.0 / colorCount));
 					thickness = FormatLength(m_AnchorPlate.Stiffener.FlangeThickness);
@@ -335,9 +335,9 @@ namespace Obdanix.FEA
 					thickness = FormatLength(shape.Thickness);
 					plateIndex++;
 				}
-				properties.Add(owner.application.GetTranslated(StrategyVisitorWrapper.LogoutModel(1080)), thickness);
-				properties.Add(owner.application.GetTranslated(StrategyVisitorWrapper.LogoutModel(1084)), m_AnchorPlate.PlateMaterial.Name);
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), name, properties, new int[] { groupId });
+				properties.Add(owner.application.GetTranslated(StrategyVisitorWrapper.HiddenString(1080)), thickness);
+				properties.Add(owner.application.GetTranslated(StrategyVisitorWrapper.HiddenString(1084)), m_AnchorPlate.PlateMaterial.Name);
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), name, properties, new int[] { groupId });
 				groupId++;
 			}
 
@@ -357,7 +357,7 @@ namespace Obdanix.FEA
 			Line axisLine = FEAGraphic.CreateLine(entityId, m_StubAxisPoint.X, m_StubAxisPoint.Y, m_StubAxisPoint.Z, m_StubAxisPoint.X + centerLine.X, m_StubAxisPoint.Y + centerLine.Y, m_StubAxisPoint.Z + centerLine.Z);
 			owner.design.Entities.Add(axisLine, WPFUtils.GetMapColor((double)(7 + plateIndex) / colorCount));
 			properties.Clear();
-			AddGroup(StrategyVisitorWrapper.LogoutModel(1112), StrategyVisitorWrapper.LogoutModel(1116), properties, new int[] { entityId });
+			AddGroup(StrategyVisitorWrapper.HiddenString(1112), StrategyVisitorWrapper.HiddenString(1116), properties, new int[] { entityId });
 			entityId++;
 
 			int index = 0;
@@ -368,7 +368,7 @@ namespace Obdanix.FEA
 				Line boltLine = FEAGraphic.CreateLine(entityId, hole.X, hole.Y, 0, hole.X + centerLine.X, hole.Y + centerLine.Y, centerLine.Z);
 				owner.design.Entities.Add(boltLine, WPFUtils.GetMapColor((double)(6 + plateIndex) / colorCount));
 				properties.Clear();
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1112), string.Concat(StrategyVisitorWrapper.LogoutModel(1120), index.ToString()), properties, new int[] { entityId });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1112), string.Concat(StrategyVisitorWrapper.HiddenString(1120), index.ToString()), properties, new int[] { entityId });
 				index++;
 				entityId++;
 			}
@@ -379,8 +379,8 @@ namespace Obdanix.FEA
 			m_LastGroupId = groupId - 1;
 
 			properties.Clear();
-			properties.Add(owner.application.GetTranslated(StrategyVisitorWrapper.LogoutModel(1080)), FormatLength(m_AnchorPlate.tp));
-			properties.Add(owner.application.GetTranslated(StrategyVisitorWrapper.LogoutModel(1084)), m_AnchorPlate.PlateMaterial.Name);
+			properties.Add(owner.application.GetTranslated(StrategyVisitorWrapper.HiddenString(1080)), FormatLength(m_AnchorPlate.tp));
+			properties.Add(owner.application.GetTranslated(StrategyVisitorWrapper.HiddenString(1084)), m_AnchorPlate.PlateMaterial.Name);
 
 			// With no closed surfaces, the plate group points at region 1, which is the plate
 			// created first. Otherwise one group is added after the last group id, plus one more
@@ -388,16 +388,16 @@ namespace Obdanix.FEA
 			int surfaceCount = ComputeNumberOfPlateClosedSurfaces(beam);
 			if (surfaceCount <= 0)
 			{
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(1124), properties, new int[] { 1 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(1124), properties, new int[] { 1 });
 			}
 			else
 			{
 				groupId = m_LastGroupId + 1;
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(1124), properties, new int[] { groupId });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(1124), properties, new int[] { groupId });
 				groupId++;
 				for (int i = 0; i < surfaceCount; i++)
 				{
-					AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(1124), properties, new int[] { groupId });
+					AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(1124), properties, new int[] { groupId });
 					groupId++;
 				}
 			}
@@ -418,7 +418,7 @@ namespace Obdanix.FEA
 				int circleId = m_Geo.FindCircleId(hole[0], hole[1], hole[2], hole[3], 0.0001);
 				if (circleId != -1)
 				{
-					AddGroup(StrategyVisitorWrapper.LogoutModel(1112), string.Concat(StrategyVisitorWrapper.LogoutModel(1128), index.ToString()), properties, new int[] { circleId });
+					AddGroup(StrategyVisitorWrapper.HiddenString(1112), string.Concat(StrategyVisitorWrapper.HiddenString(1128), index.ToString()), properties, new int[] { circleId });
 				}
 				index++;
 			}
@@ -430,7 +430,7 @@ namespace Obdanix.FEA
 					: m_Geo.FindLineId(edge[1], edge[2], edge[3], edge[4], edge[5], edge[6], 0.0001);
 				if (edgeId != -1)
 				{
-					AddGroup(StrategyVisitorWrapper.LogoutModel(1112), StrategyVisitorWrapper.LogoutModel(1132), properties, new int[] { edgeId });
+					AddGroup(StrategyVisitorWrapper.HiddenString(1112), StrategyVisitorWrapper.HiddenString(1132), properties, new int[] { edgeId });
 				}
 			}
 

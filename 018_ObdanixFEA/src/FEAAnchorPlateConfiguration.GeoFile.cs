@@ -66,8 +66,8 @@ namespace Obdanix.FEA
             string igesFilename = null;
             string geoFilename = null;
 
-            igesFilename = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.LogoutModel(1136));
-            geoFilename = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.LogoutModel(1140));
+            igesFilename = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.HiddenString(1136));
+            geoFilename = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.HiddenString(1140));
 
             if (File.Exists(igesFilename))
             {
@@ -83,11 +83,11 @@ namespace Obdanix.FEA
                                               false, true, false), igesFilename).DoWork();
 
             StreamWriter sw = new StreamWriter(aFilename, false);
-            sw.WriteLine(StrategyVisitorWrapper.LogoutModel(1144));
-            sw.WriteLine(string.Format(StrategyVisitorWrapper.LogoutModel(1148), igesFilename));
-            sw.WriteLine(StrategyVisitorWrapper.LogoutModel(1152));
-            sw.WriteLine(StrategyVisitorWrapper.LogoutModel(1156));
-            sw.WriteLine(string.Format(StrategyVisitorWrapper.LogoutModel(1160), geoFilename));
+            sw.WriteLine(StrategyVisitorWrapper.HiddenString(1144));
+            sw.WriteLine(string.Format(StrategyVisitorWrapper.HiddenString(1148), igesFilename));
+            sw.WriteLine(StrategyVisitorWrapper.HiddenString(1152));
+            sw.WriteLine(StrategyVisitorWrapper.HiddenString(1156));
+            sw.WriteLine(string.Format(StrategyVisitorWrapper.HiddenString(1160), geoFilename));
             sw.Close();
         }
 
@@ -166,13 +166,13 @@ namespace Obdanix.FEA
             double.TryParse(m_MeshDefinitionPage.SizeTextbox.Text, out aMeshSize);
             if (aMeshSize <= 0)
             {
-                MessageBox.Show(owner.application.GetTranslated(StrategyVisitorWrapper.LogoutModel(1164)));
+                MessageBox.Show(owner.application.GetTranslated(StrategyVisitorWrapper.HiddenString(1164)));
                 return false;
             }
 
             // Same file name WriteIgesGeoFile gave geoFilename in the first pass. It is read with a
             // 0.001 scale factor.
-            previousGeoFilename = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.LogoutModel(1140));
+            previousGeoFilename = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.HiddenString(1140));
             m_Geo = new FEAGeo();
             m_Geo.LoadFromFile(previousGeoFilename, 0.001);
             // The highest surface id is read before the file is deleted. The group rewrite below
@@ -186,9 +186,9 @@ namespace Obdanix.FEA
 
             Build(aFirstPass);
 
-            igesFilename = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.LogoutModel(1136));
-            allFilename = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.LogoutModel(1168));
-            metadataFilename = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.LogoutModel(888));
+            igesFilename = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.HiddenString(1136));
+            allFilename = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.HiddenString(1168));
+            metadataFilename = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.HiddenString(888));
 
             // Earlier outputs are removed so a failed write cannot leave stale files that look
             // current.
@@ -214,27 +214,27 @@ namespace Obdanix.FEA
 
             // The IGES file must be written first, because the script references its path.
             swGeo = new StreamWriter(aFilename, false);
-            swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1172));
-            swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1176));
-            swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1180));
-            swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1184));
-            swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1188));
-            swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1192));
-            swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1196));
-            swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1200));
-            swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1204));
-            swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1208));
-            swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1212));
-            swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1216));
-            swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1220));
-            swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1224));
-            swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1228));
-            swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1232));
-            swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1236));
-            swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1240));
-            swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1144));
-            swGeo.WriteLine(string.Format(StrategyVisitorWrapper.LogoutModel(1148), igesFilename));
-            swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1244));
+            swGeo.WriteLine(StrategyVisitorWrapper.HiddenString(1172));
+            swGeo.WriteLine(StrategyVisitorWrapper.HiddenString(1176));
+            swGeo.WriteLine(StrategyVisitorWrapper.HiddenString(1180));
+            swGeo.WriteLine(StrategyVisitorWrapper.HiddenString(1184));
+            swGeo.WriteLine(StrategyVisitorWrapper.HiddenString(1188));
+            swGeo.WriteLine(StrategyVisitorWrapper.HiddenString(1192));
+            swGeo.WriteLine(StrategyVisitorWrapper.HiddenString(1196));
+            swGeo.WriteLine(StrategyVisitorWrapper.HiddenString(1200));
+            swGeo.WriteLine(StrategyVisitorWrapper.HiddenString(1204));
+            swGeo.WriteLine(StrategyVisitorWrapper.HiddenString(1208));
+            swGeo.WriteLine(StrategyVisitorWrapper.HiddenString(1212));
+            swGeo.WriteLine(StrategyVisitorWrapper.HiddenString(1216));
+            swGeo.WriteLine(StrategyVisitorWrapper.HiddenString(1220));
+            swGeo.WriteLine(StrategyVisitorWrapper.HiddenString(1224));
+            swGeo.WriteLine(StrategyVisitorWrapper.HiddenString(1228));
+            swGeo.WriteLine(StrategyVisitorWrapper.HiddenString(1232));
+            swGeo.WriteLine(StrategyVisitorWrapper.HiddenString(1236));
+            swGeo.WriteLine(StrategyVisitorWrapper.HiddenString(1240));
+            swGeo.WriteLine(StrategyVisitorWrapper.HiddenString(1144));
+            swGeo.WriteLine(string.Format(StrategyVisitorWrapper.HiddenString(1148), igesFilename));
+            swGeo.WriteLine(StrategyVisitorWrapper.HiddenString(1244));
 
             foreach (FEAGroup curFEA in groups)
             {
@@ -244,13 +244,13 @@ namespace Obdanix.FEA
                     continue;
                 }
 
-                strGroupItems = string.Join(StrategyVisitorWrapper.LogoutModel(1248), curFEA.elements);
+                strGroupItems = string.Join(StrategyVisitorWrapper.HiddenString(1248), curFEA.elements);
 
                 // For this one group, when the read-back file has more surfaces than
                 // m_LastGroupId, the built element list is replaced by the ids m_LastGroupId+1
                 // through surfacesNumber. For example, m_LastGroupId = 3 and surfacesNumber = 6
                 // gives 4, 5, 6.
-                if ((curFEA.name == StrategyVisitorWrapper.LogoutModel(1124)) && (surfacesNumber > m_LastGroupId))
+                if ((curFEA.name == StrategyVisitorWrapper.HiddenString(1124)) && (surfacesNumber > m_LastGroupId))
                 {
                     curveAux = new List<int>();
                     curvesNumber = m_LastGroupId;
@@ -259,24 +259,24 @@ namespace Obdanix.FEA
                         curveAux.Add(curvesNumber + 1);
                         curvesNumber++;
                     }
-                    strGroupItems = string.Join(StrategyVisitorWrapper.LogoutModel(1248), curveAux);
+                    strGroupItems = string.Join(StrategyVisitorWrapper.HiddenString(1248), curveAux);
                 }
 
-                swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1252) + curFEA.type + StrategyVisitorWrapper.LogoutModel(1256) + curFEA.name + StrategyVisitorWrapper.LogoutModel(1260) + strGroupItems + StrategyVisitorWrapper.LogoutModel(1264));
+                swGeo.WriteLine(StrategyVisitorWrapper.HiddenString(1252) + curFEA.type + StrategyVisitorWrapper.HiddenString(1256) + curFEA.name + StrategyVisitorWrapper.HiddenString(1260) + strGroupItems + StrategyVisitorWrapper.HiddenString(1264));
             }
 
-            swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1152));
-            swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1268));
+            swGeo.WriteLine(StrategyVisitorWrapper.HiddenString(1152));
+            swGeo.WriteLine(StrategyVisitorWrapper.HiddenString(1268));
             // The mesh size is written here and applies to the whole model.
-            swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1272) + aMeshSize.ToString(System.Globalization.CultureInfo.InvariantCulture) + StrategyVisitorWrapper.LogoutModel(1276));
-            swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1280));
-            swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1284));
-            swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1288));
-            swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1292));
-            swGeo.WriteLine(string.Format(StrategyVisitorWrapper.LogoutModel(1160), allFilename));
-            swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1288));
-            swGeo.WriteLine(StrategyVisitorWrapper.LogoutModel(1296));
-            swGeo.WriteLine(string.Format(StrategyVisitorWrapper.LogoutModel(1160), metadataFilename));
+            swGeo.WriteLine(StrategyVisitorWrapper.HiddenString(1272) + aMeshSize.ToString(System.Globalization.CultureInfo.InvariantCulture) + StrategyVisitorWrapper.HiddenString(1276));
+            swGeo.WriteLine(StrategyVisitorWrapper.HiddenString(1280));
+            swGeo.WriteLine(StrategyVisitorWrapper.HiddenString(1284));
+            swGeo.WriteLine(StrategyVisitorWrapper.HiddenString(1288));
+            swGeo.WriteLine(StrategyVisitorWrapper.HiddenString(1292));
+            swGeo.WriteLine(string.Format(StrategyVisitorWrapper.HiddenString(1160), allFilename));
+            swGeo.WriteLine(StrategyVisitorWrapper.HiddenString(1288));
+            swGeo.WriteLine(StrategyVisitorWrapper.HiddenString(1296));
+            swGeo.WriteLine(string.Format(StrategyVisitorWrapper.HiddenString(1160), metadataFilename));
             swGeo.Close();
 
             return true;

@@ -131,7 +131,7 @@ namespace Obdanix.FEA
             int count = stresses.Length;
             double dt = 0;
             double[] values = new double[count * 6];
-            ReadFieldValues(med, StrategyVisitorWrapper.LogoutModel(1028), 0, "", 1, ref dt, values);
+            ReadFieldValues(med, StrategyVisitorWrapper.HiddenString(1028), 0, "", 1, ref dt, values);
             for (int i = 0; i < count; i++)
             {
                 int index = (anOrder == null ? i : anOrder[i]) * 6;
@@ -140,7 +140,7 @@ namespace Obdanix.FEA
                 aMaxDisplacement = Math.Max(aMaxDisplacement, Math.Sqrt(Math.Pow(displacements[index], 2) + Math.Pow(displacements[index + 1], 2) + Math.Pow(displacements[index + 2], 2)));
             }
             values = new double[count];
-            ReadFieldValues(med, StrategyVisitorWrapper.LogoutModel(1032), 0, "", 1, ref dt, values);
+            ReadFieldValues(med, StrategyVisitorWrapper.HiddenString(1032), 0, "", 1, ref dt, values);
             for (int i = 0; i < count; i++)
             {
                 int j = anOrder == null ? i : anOrder[i];
@@ -148,7 +148,7 @@ namespace Obdanix.FEA
                 aMaxStress = Math.Max(aMaxStress, stresses[j]);
             }
             values = new double[count];
-            ReadFieldValues(med, StrategyVisitorWrapper.LogoutModel(1036), 0, "", 1, ref dt, values);
+            ReadFieldValues(med, StrategyVisitorWrapper.HiddenString(1036), 0, "", 1, ref dt, values);
             for (int i = 0; i < count; i++)
             {
                 int j = anOrder == null ? i : anOrder[i];

@@ -74,7 +74,7 @@ namespace Obdanix.FEA
 
             // The unit suffix is appended to the number, e.g. 150 becomes "150" followed by that
             // suffix.
-            dic[StrategyVisitorWrapper.LogoutModel(2800)] = this._Extend.ToString() + StrategyVisitorWrapper.LogoutModel(2804);
+            dic[StrategyVisitorWrapper.HiddenString(2800)] = this._Extend.ToString() + StrategyVisitorWrapper.HiddenString(2804);
 
             return dic;
         }

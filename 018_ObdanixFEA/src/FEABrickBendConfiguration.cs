@@ -156,45 +156,45 @@ namespace Obdanix.FEA
             // lValue advances once per added group so that each group gets a distinct map colour.
             // The order of the groups therefore fixes their colours.
             lValue += 0.1;
-            lNewEntry.Add(owner.application.GetTranslated(StrategyVisitorWrapper.LogoutModel(1084)), m_Bend.Material.Name);
+            lNewEntry.Add(owner.application.GetTranslated(StrategyVisitorWrapper.HiddenString(1084)), m_Bend.Material.Name);
             // The twelve solid bodies (four bend quarters and eight extension quarters) form one
             // internal material group. It is hidden and disabled so it does not show in the user
             // lists, but it still carries the material name.
-            FEAGroup lGroup = AddGroup(StrategyVisitorWrapper.LogoutModel(2204), StrategyVisitorWrapper.LogoutModel(2568), lNewEntry, new int[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12 });
+            FEAGroup lGroup = AddGroup(StrategyVisitorWrapper.HiddenString(2204), StrategyVisitorWrapper.HiddenString(2568), lNewEntry, new int[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12 });
             lGroup.visible = false; // Internal.
             lGroup.enable = false;
 
             // The same dictionary instance is reused. It is cleared so the material entry is
             // attached only to the solid group.
             lNewEntry.Clear();
-            AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2572), lNewEntry, false, new int[] { 25 });
-            AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2576), lNewEntry, false, new int[] { 29 });
-            AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2580), lNewEntry, false, new int[] { 33 });
-            AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2584), lNewEntry, false, new int[] { 36 });
-            AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2588), lNewEntry, false, new int[] { 41 });
-            AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2592), lNewEntry, false, new int[] { 45 });
-            AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2596), lNewEntry, false, new int[] { 49 });
-            AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2600), lNewEntry, false, new int[] { 52 });
-            AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2604), lNewEntry, false, new int[] { 3, 23, 39 });
-            AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2608), lNewEntry, false, new int[] { 8, 27, 43 });
-            AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2612), lNewEntry, false, new int[] { 13, 31, 47 });
-            AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2616), lNewEntry, false, new int[] { 18, 35, 51 });
-            AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2620), lNewEntry, false, new int[] { 1 });
-            AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2624), lNewEntry, false, new int[] { 7 });
-            AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2628), lNewEntry, false, new int[] { 12 });
-            AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2632), lNewEntry, false, new int[] { 17 });
-            AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2636), lNewEntry, false, new int[] { 21, 37 });
-            AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2640), lNewEntry, false, new int[] { 26, 42 });
-            AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2644), lNewEntry, false, new int[] { 30, 46 });
-            AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2648), lNewEntry, false, new int[] { 34, 50 });
+            AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2572), lNewEntry, false, new int[] { 25 });
+            AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2576), lNewEntry, false, new int[] { 29 });
+            AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2580), lNewEntry, false, new int[] { 33 });
+            AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2584), lNewEntry, false, new int[] { 36 });
+            AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2588), lNewEntry, false, new int[] { 41 });
+            AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2592), lNewEntry, false, new int[] { 45 });
+            AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2596), lNewEntry, false, new int[] { 49 });
+            AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2600), lNewEntry, false, new int[] { 52 });
+            AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2604), lNewEntry, false, new int[] { 3, 23, 39 });
+            AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2608), lNewEntry, false, new int[] { 8, 27, 43 });
+            AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2612), lNewEntry, false, new int[] { 13, 31, 47 });
+            AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2616), lNewEntry, false, new int[] { 18, 35, 51 });
+            AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2620), lNewEntry, false, new int[] { 1 });
+            AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2624), lNewEntry, false, new int[] { 7 });
+            AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2628), lNewEntry, false, new int[] { 12 });
+            AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2632), lNewEntry, false, new int[] { 17 });
+            AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2636), lNewEntry, false, new int[] { 21, 37 });
+            AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2640), lNewEntry, false, new int[] { 26, 42 });
+            AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2644), lNewEntry, false, new int[] { 30, 46 });
+            AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2648), lNewEntry, false, new int[] { 34, 50 });
 
             // These edge groups also record the two face groups they lie between. Their names must
             // match the names registered above, so changing one name means changing it here as
             // well.
-            AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2652), lNewEntry, false, new int[] { 2, 22, 38 }).subGroupsIntersection.AddRange(new string[] { StrategyVisitorWrapper.LogoutModel(2572), StrategyVisitorWrapper.LogoutModel(2584) });
-            AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2656), lNewEntry, false, new int[] { 9, 28, 44 }).subGroupsIntersection.AddRange(new string[] { StrategyVisitorWrapper.LogoutModel(2576), StrategyVisitorWrapper.LogoutModel(2580) });
-            AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2660), lNewEntry, false, new int[] { 14, 32, 48 }).subGroupsIntersection.AddRange(new string[] { StrategyVisitorWrapper.LogoutModel(2580), StrategyVisitorWrapper.LogoutModel(2584) });
-            AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2664), lNewEntry, false, new int[] { 4, 24, 40 }).subGroupsIntersection.AddRange(new string[] { StrategyVisitorWrapper.LogoutModel(2572), StrategyVisitorWrapper.LogoutModel(2576) });
+            AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2652), lNewEntry, false, new int[] { 2, 22, 38 }).subGroupsIntersection.AddRange(new string[] { StrategyVisitorWrapper.HiddenString(2572), StrategyVisitorWrapper.HiddenString(2584) });
+            AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2656), lNewEntry, false, new int[] { 9, 28, 44 }).subGroupsIntersection.AddRange(new string[] { StrategyVisitorWrapper.HiddenString(2576), StrategyVisitorWrapper.HiddenString(2580) });
+            AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2660), lNewEntry, false, new int[] { 14, 32, 48 }).subGroupsIntersection.AddRange(new string[] { StrategyVisitorWrapper.HiddenString(2580), StrategyVisitorWrapper.HiddenString(2584) });
+            AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2664), lNewEntry, false, new int[] { 4, 24, 40 }).subGroupsIntersection.AddRange(new string[] { StrategyVisitorWrapper.HiddenString(2572), StrategyVisitorWrapper.HiddenString(2576) });
 
             // Axis lines at both ends of the model
             double lAxisLength = 0.02;
@@ -217,29 +217,29 @@ namespace Obdanix.FEA
             lValue += 0.1;
 
             lNewEntry.Clear();
-            AddGroup(StrategyVisitorWrapper.LogoutModel(1112), StrategyVisitorWrapper.LogoutModel(2668), lNewEntry, new int[] { 145 });
+            AddGroup(StrategyVisitorWrapper.HiddenString(1112), StrategyVisitorWrapper.HiddenString(2668), lNewEntry, new int[] { 145 });
             Line lEndLine = FEAGraphic.CreateLine(30, lEndAxisPoint.X, lEndAxisPoint.Y, lEndAxisPoint.Z,
                 lEndAxisPoint.X + lEndNormal.X, lEndAxisPoint.Y + lEndNormal.Y, lEndAxisPoint.Z + lEndNormal.Z);
             owner.design.Entities.Add(lEndLine, WPFUtils.GetMapColor(lValue));
             lValue += 0.1;
 
             lNewEntry.Clear();
-            AddGroup(StrategyVisitorWrapper.LogoutModel(1112), StrategyVisitorWrapper.LogoutModel(2672), lNewEntry, new int[] { 146 });
+            AddGroup(StrategyVisitorWrapper.HiddenString(1112), StrategyVisitorWrapper.HiddenString(2672), lNewEntry, new int[] { 146 });
 
             // Each container gathers the face and edge groups that belong to one quarter. The
             // names must match the groups added above exactly.
-            AddGroupContainer(StrategyVisitorWrapper.LogoutModel(2676), new string[] { StrategyVisitorWrapper.LogoutModel(2572), StrategyVisitorWrapper.LogoutModel(2588), StrategyVisitorWrapper.LogoutModel(2604), StrategyVisitorWrapper.LogoutModel(2620), StrategyVisitorWrapper.LogoutModel(2636) });
-            AddGroupContainer(StrategyVisitorWrapper.LogoutModel(2680), new string[] { StrategyVisitorWrapper.LogoutModel(2576), StrategyVisitorWrapper.LogoutModel(2592), StrategyVisitorWrapper.LogoutModel(2608), StrategyVisitorWrapper.LogoutModel(2624), StrategyVisitorWrapper.LogoutModel(2640) });
-            AddGroupContainer(StrategyVisitorWrapper.LogoutModel(2684), new string[] { StrategyVisitorWrapper.LogoutModel(2580), StrategyVisitorWrapper.LogoutModel(2596), StrategyVisitorWrapper.LogoutModel(2612), StrategyVisitorWrapper.LogoutModel(2628), StrategyVisitorWrapper.LogoutModel(2644) });
-            AddGroupContainer(StrategyVisitorWrapper.LogoutModel(2688), new string[] { StrategyVisitorWrapper.LogoutModel(2584), StrategyVisitorWrapper.LogoutModel(2600), StrategyVisitorWrapper.LogoutModel(2616), StrategyVisitorWrapper.LogoutModel(2632), StrategyVisitorWrapper.LogoutModel(2648) });
+            AddGroupContainer(StrategyVisitorWrapper.HiddenString(2676), new string[] { StrategyVisitorWrapper.HiddenString(2572), StrategyVisitorWrapper.HiddenString(2588), StrategyVisitorWrapper.HiddenString(2604), StrategyVisitorWrapper.HiddenString(2620), StrategyVisitorWrapper.HiddenString(2636) });
+            AddGroupContainer(StrategyVisitorWrapper.HiddenString(2680), new string[] { StrategyVisitorWrapper.HiddenString(2576), StrategyVisitorWrapper.HiddenString(2592), StrategyVisitorWrapper.HiddenString(2608), StrategyVisitorWrapper.HiddenString(2624), StrategyVisitorWrapper.HiddenString(2640) });
+            AddGroupContainer(StrategyVisitorWrapper.HiddenString(2684), new string[] { StrategyVisitorWrapper.HiddenString(2580), StrategyVisitorWrapper.HiddenString(2596), StrategyVisitorWrapper.HiddenString(2612), StrategyVisitorWrapper.HiddenString(2628), StrategyVisitorWrapper.HiddenString(2644) });
+            AddGroupContainer(StrategyVisitorWrapper.HiddenString(2688), new string[] { StrategyVisitorWrapper.HiddenString(2584), StrategyVisitorWrapper.HiddenString(2600), StrategyVisitorWrapper.HiddenString(2616), StrategyVisitorWrapper.HiddenString(2632), StrategyVisitorWrapper.HiddenString(2648) });
 
             // Colour containers are created disabled, which keeps them from taking part until the
             // user enables them.
-            AddGroupColorContainer(StrategyVisitorWrapper.LogoutModel(2692), new string[] { StrategyVisitorWrapper.LogoutModel(2572), StrategyVisitorWrapper.LogoutModel(2576), StrategyVisitorWrapper.LogoutModel(2580), StrategyVisitorWrapper.LogoutModel(2584) }).enable = false;
-            AddGroupColorContainer(StrategyVisitorWrapper.LogoutModel(2696), new string[] { StrategyVisitorWrapper.LogoutModel(2588), StrategyVisitorWrapper.LogoutModel(2592), StrategyVisitorWrapper.LogoutModel(2596), StrategyVisitorWrapper.LogoutModel(2600) }).enable = false;
-            AddGroupColorContainer(StrategyVisitorWrapper.LogoutModel(2700), new string[] { StrategyVisitorWrapper.LogoutModel(2604), StrategyVisitorWrapper.LogoutModel(2608), StrategyVisitorWrapper.LogoutModel(2612), StrategyVisitorWrapper.LogoutModel(2616) }).enable = false;
-            AddGroupColorContainer(StrategyVisitorWrapper.LogoutModel(2704), new string[] { StrategyVisitorWrapper.LogoutModel(2620), StrategyVisitorWrapper.LogoutModel(2624), StrategyVisitorWrapper.LogoutModel(2628), StrategyVisitorWrapper.LogoutModel(2632) }).enable = false;
-            AddGroupColorContainer(StrategyVisitorWrapper.LogoutModel(2564), new string[] { StrategyVisitorWrapper.LogoutModel(2636), StrategyVisitorWrapper.LogoutModel(2640), StrategyVisitorWrapper.LogoutModel(2644), StrategyVisitorWrapper.LogoutModel(2648) }).enable = false;
+            AddGroupColorContainer(StrategyVisitorWrapper.HiddenString(2692), new string[] { StrategyVisitorWrapper.HiddenString(2572), StrategyVisitorWrapper.HiddenString(2576), StrategyVisitorWrapper.HiddenString(2580), StrategyVisitorWrapper.HiddenString(2584) }).enable = false;
+            AddGroupColorContainer(StrategyVisitorWrapper.HiddenString(2696), new string[] { StrategyVisitorWrapper.HiddenString(2588), StrategyVisitorWrapper.HiddenString(2592), StrategyVisitorWrapper.HiddenString(2596), StrategyVisitorWrapper.HiddenString(2600) }).enable = false;
+            AddGroupColorContainer(StrategyVisitorWrapper.HiddenString(2700), new string[] { StrategyVisitorWrapper.HiddenString(2604), StrategyVisitorWrapper.HiddenString(2608), StrategyVisitorWrapper.HiddenString(2612), StrategyVisitorWrapper.HiddenString(2616) }).enable = false;
+            AddGroupColorContainer(StrategyVisitorWrapper.HiddenString(2704), new string[] { StrategyVisitorWrapper.HiddenString(2620), StrategyVisitorWrapper.HiddenString(2624), StrategyVisitorWrapper.HiddenString(2628), StrategyVisitorWrapper.HiddenString(2632) }).enable = false;
+            AddGroupColorContainer(StrategyVisitorWrapper.HiddenString(2564), new string[] { StrategyVisitorWrapper.HiddenString(2636), StrategyVisitorWrapper.HiddenString(2640), StrategyVisitorWrapper.HiddenString(2644), StrategyVisitorWrapper.HiddenString(2648) }).enable = false;
 
             return true;
         }
@@ -347,9 +347,9 @@ namespace Obdanix.FEA
             lMeshSize = ((FEABrickMeshDefinitionPage)meshDefinitionPage).GetMeshSize();
             lThicknessNumber = ((FEABrickMeshDefinitionPage)meshDefinitionPage).GetThicknessNumber();
 
-            lGeometryFile = System.IO.Path.ChangeExtension(aFilename, StrategyVisitorWrapper.LogoutModel(1136));
-            lFirstOutputFile = System.IO.Path.ChangeExtension(aFilename, StrategyVisitorWrapper.LogoutModel(1168));
-            lSecondOutputFile = System.IO.Path.ChangeExtension(aFilename, StrategyVisitorWrapper.LogoutModel(888));
+            lGeometryFile = System.IO.Path.ChangeExtension(aFilename, StrategyVisitorWrapper.HiddenString(1136));
+            lFirstOutputFile = System.IO.Path.ChangeExtension(aFilename, StrategyVisitorWrapper.HiddenString(1168));
+            lSecondOutputFile = System.IO.Path.ChangeExtension(aFilename, StrategyVisitorWrapper.HiddenString(888));
 
             // Remove the files of a previous run
             if (File.Exists(lGeometryFile))
@@ -365,49 +365,49 @@ namespace Obdanix.FEA
             new WriteIGES(new WriteFileParams(owner.design, contentType.GeometryAndTessellation, serializationType.Compressed, false, true, false), lGeometryFile).DoWork();
 
             lWriter = new StreamWriter(aFilename, false);
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(1172));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(1176));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(1180));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(1184));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(1188));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(1192));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(1196));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(1200));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(1204));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(1208));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(1212));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(2708));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(2712));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(1220));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(1224));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(2716));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(1232));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(1236));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(2720));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(2724));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(1240));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(1144));
-            lWriter.WriteLine(string.Format(StrategyVisitorWrapper.LogoutModel(1148), lGeometryFile));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(1172));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(1176));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(1180));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(1184));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(1188));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(1192));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(1196));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(1200));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(1204));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(1208));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(1212));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(2708));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(2712));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(1220));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(1224));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(2716));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(1232));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(1236));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(2720));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(2724));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(1240));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(1144));
+            lWriter.WriteLine(string.Format(StrategyVisitorWrapper.HiddenString(1148), lGeometryFile));
 
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(1244));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(1244));
             // Empty groups are skipped so the script never writes a group with no members.
             foreach (FEAGroup g in groups)
             {
                 if (g.elements.Count == 0)
                     continue;
-                string parameters = string.Join(StrategyVisitorWrapper.LogoutModel(1248), g.elements);
-                lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(1252) + g.type + StrategyVisitorWrapper.LogoutModel(1256) + g.name + StrategyVisitorWrapper.LogoutModel(1260) + parameters + StrategyVisitorWrapper.LogoutModel(1264));
+                string parameters = string.Join(StrategyVisitorWrapper.HiddenString(1248), g.elements);
+                lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(1252) + g.type + StrategyVisitorWrapper.HiddenString(1256) + g.name + StrategyVisitorWrapper.HiddenString(1260) + parameters + StrategyVisitorWrapper.HiddenString(1264));
             }
 
             // The thread count follows the processor count of the machine that writes the script.
-            lWriter.WriteLine(string.Format(StrategyVisitorWrapper.LogoutModel(2728), System.Environment.ProcessorCount));
-            lWriter.WriteLine(string.Format(StrategyVisitorWrapper.LogoutModel(2732), System.Environment.ProcessorCount));
-            lWriter.WriteLine(string.Format(StrategyVisitorWrapper.LogoutModel(2736), System.Environment.ProcessorCount));
-            lWriter.WriteLine(string.Format(StrategyVisitorWrapper.LogoutModel(2740), System.Environment.ProcessorCount));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(2744));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(2748));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(1152));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(1268));
+            lWriter.WriteLine(string.Format(StrategyVisitorWrapper.HiddenString(2728), System.Environment.ProcessorCount));
+            lWriter.WriteLine(string.Format(StrategyVisitorWrapper.HiddenString(2732), System.Environment.ProcessorCount));
+            lWriter.WriteLine(string.Format(StrategyVisitorWrapper.HiddenString(2736), System.Environment.ProcessorCount));
+            lWriter.WriteLine(string.Format(StrategyVisitorWrapper.HiddenString(2740), System.Environment.ProcessorCount));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(2744));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(2748));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(1152));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(1268));
 
             // Number of elements along the circumference, the bend and the extensions
             lBiasOption = 1;
@@ -431,29 +431,29 @@ namespace Obdanix.FEA
             // returning so the partly written script is not left locked.
             if (lCircumferentialNumber < 3)
             {
-                System.Windows.MessageBox.Show(owner.application.GetTranslated(StrategyVisitorWrapper.LogoutModel(2752)));
+                System.Windows.MessageBox.Show(owner.application.GetTranslated(StrategyVisitorWrapper.HiddenString(2752)));
                 lWriter.Close();
                 return false;
             }
 
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(2756) + lCircumferentialNumber.ToString() + StrategyVisitorWrapper.LogoutModel(1276));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(2760) + lBendNumber.ToString() + StrategyVisitorWrapper.LogoutModel(1276));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(2764) + lExtendNumber.ToString() + StrategyVisitorWrapper.LogoutModel(2768) + lBiasMultiplier.ToString(System.Globalization.CultureInfo.InvariantCulture) + StrategyVisitorWrapper.LogoutModel(1276));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(2756) + lCircumferentialNumber.ToString() + StrategyVisitorWrapper.HiddenString(1276));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(2760) + lBendNumber.ToString() + StrategyVisitorWrapper.HiddenString(1276));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(2764) + lExtendNumber.ToString() + StrategyVisitorWrapper.HiddenString(2768) + lBiasMultiplier.ToString(System.Globalization.CultureInfo.InvariantCulture) + StrategyVisitorWrapper.HiddenString(1276));
             // The count is one more than the value from the page. This presumably turns a number
             // of layers into a number of nodes through the thickness, but the shown code does not
             // confirm that.
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(2772) + (lThicknessNumber + 1).ToString() + StrategyVisitorWrapper.LogoutModel(1276));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(2776));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(2780));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(1280));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(1284));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(2784));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(1288));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(1292));
-            lWriter.WriteLine(string.Format(StrategyVisitorWrapper.LogoutModel(1160), lFirstOutputFile));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(1288));
-            lWriter.WriteLine(StrategyVisitorWrapper.LogoutModel(1296));
-            lWriter.WriteLine(string.Format(StrategyVisitorWrapper.LogoutModel(1160), lSecondOutputFile));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(2772) + (lThicknessNumber + 1).ToString() + StrategyVisitorWrapper.HiddenString(1276));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(2776));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(2780));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(1280));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(1284));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(2784));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(1288));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(1292));
+            lWriter.WriteLine(string.Format(StrategyVisitorWrapper.HiddenString(1160), lFirstOutputFile));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(1288));
+            lWriter.WriteLine(StrategyVisitorWrapper.HiddenString(1296));
+            lWriter.WriteLine(string.Format(StrategyVisitorWrapper.HiddenString(1160), lSecondOutputFile));
             lWriter.Close();
 
             return true;
@@ -473,7 +473,7 @@ namespace Obdanix.FEA
             // The extension is stored alongside the results so that reporting can show it.
             Load3DResults(aMEDFile, m_Bend, out displacements, out stresses, out strains, out others);
             // save parameter for reporting.
-            results.Add(StrategyVisitorWrapper.LogoutModel(2564), m_Extend.ToString());
+            results.Add(StrategyVisitorWrapper.HiddenString(2564), m_Extend.ToString());
         }
 
         public override Dictionary<string, string> GetReportProperties()

@@ -68,13 +68,13 @@ namespace Obdanix.FEA
 
             // Returns false unless the saved report holds both the bend name and the mode or load
             // case entry.
-            if (fReportValues.ContainsKey(StrategyVisitorWrapper.LogoutModel(156)) == true)
+            if (fReportValues.ContainsKey(StrategyVisitorWrapper.HiddenString(156)) == true)
             {
-                fCurrentSelectCurvedPipeName = fReportValues[StrategyVisitorWrapper.LogoutModel(156)];
+                fCurrentSelectCurvedPipeName = fReportValues[StrategyVisitorWrapper.HiddenString(156)];
 
-                if (fReportValues.ContainsKey(StrategyVisitorWrapper.LogoutModel(160)) == true)
+                if (fReportValues.ContainsKey(StrategyVisitorWrapper.HiddenString(160)) == true)
                 {
-                    fCurrentModeOrLoadCaseValue = fReportValues[StrategyVisitorWrapper.LogoutModel(160)];
+                    fCurrentModeOrLoadCaseValue = fReportValues[StrategyVisitorWrapper.HiddenString(160)];
 
                     // When the selection is not exactly one bend, the geometry name stays empty
                     // and only matches a saved empty name.
@@ -191,7 +191,7 @@ namespace Obdanix.FEA
             {
                 string attribute = FEAHelper.GetElementName(_SelectedBend);
 
-                this.identification = string.Format(StrategyVisitorWrapper.LogoutModel(2796), attribute, this.currentModeOrLoadCaseIndex);
+                this.identification = string.Format(StrategyVisitorWrapper.HiddenString(2796), attribute, this.currentModeOrLoadCaseIndex);
                 // Exactly one configuration remains, named after the selected bend.
                 this.configurations.Clear();
                 this.configurations.Add(new FEABrickBendConfiguration(this, attribute, _SelectedBend));

@@ -112,8 +112,8 @@ namespace Obdanix.FEA
 			// Raised only once, after all solids, so every solid piece shares the same colour.
 			colorIndex += 0.1;
 
-			properties.Add(owner.application.GetTranslated(StrategyVisitorWrapper.LogoutModel(1084)), pipe.Material.Name);
-			FEAGroup volumeGroup = AddGroup(StrategyVisitorWrapper.LogoutModel(2204), StrategyVisitorWrapper.LogoutModel(2568), properties,
+			properties.Add(owner.application.GetTranslated(StrategyVisitorWrapper.HiddenString(1084)), pipe.Material.Name);
+			FEAGroup volumeGroup = AddGroup(StrategyVisitorWrapper.HiddenString(2204), StrategyVisitorWrapper.HiddenString(2568), properties,
 				extend > 0 ? new int[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12 } : new int[] { 1, 2, 3, 4 });
 			volumeGroup.visible = false;
 			volumeGroup.enable = false;
@@ -125,63 +125,63 @@ namespace Obdanix.FEA
 			// down look groups up by name. The branches differ only in the id lists.
 			if (extend > 0)
 			{
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2572), properties, false, new int[] { 25 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2576), properties, false, new int[] { 29 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2580), properties, false, new int[] { 33 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2584), properties, false, new int[] { 36 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2588), properties, false, new int[] { 41 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2592), properties, false, new int[] { 45 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2596), properties, false, new int[] { 49 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2600), properties, false, new int[] { 52 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2604), properties, false, new int[] { 3, 23, 39 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2608), properties, false, new int[] { 9, 28, 44 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2612), properties, false, new int[] { 14, 32, 48 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2616), properties, false, new int[] { 18, 35, 51 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2620), properties, false, new int[] { 1 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2624), properties, false, new int[] { 7 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2628), properties, false, new int[] { 12 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2632), properties, false, new int[] { 17 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2636), properties, false, new int[] { 21, 37 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2640), properties, false, new int[] { 26, 42 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2644), properties, false, new int[] { 30, 46 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2648), properties, false, new int[] { 34, 50 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2572), properties, false, new int[] { 25 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2576), properties, false, new int[] { 29 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2580), properties, false, new int[] { 33 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2584), properties, false, new int[] { 36 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2588), properties, false, new int[] { 41 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2592), properties, false, new int[] { 45 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2596), properties, false, new int[] { 49 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2600), properties, false, new int[] { 52 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2604), properties, false, new int[] { 3, 23, 39 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2608), properties, false, new int[] { 9, 28, 44 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2612), properties, false, new int[] { 14, 32, 48 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2616), properties, false, new int[] { 18, 35, 51 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2620), properties, false, new int[] { 1 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2624), properties, false, new int[] { 7 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2628), properties, false, new int[] { 12 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2632), properties, false, new int[] { 17 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2636), properties, false, new int[] { 21, 37 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2640), properties, false, new int[] { 26, 42 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2644), properties, false, new int[] { 30, 46 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2648), properties, false, new int[] { 34, 50 });
 				// These four groups each name a neighbouring pair, going round the ring and
 				// closing on the first: 2572/2576, 2576/2580, 2580/2584, 2584/2572.
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2664), properties, false, new int[] { 2, 22, 38 })
-					.subGroupsIntersection.AddRange(new string[] { StrategyVisitorWrapper.LogoutModel(2572), StrategyVisitorWrapper.LogoutModel(2576) });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2656), properties, false, new int[] { 8, 27, 43 })
-					.subGroupsIntersection.AddRange(new string[] { StrategyVisitorWrapper.LogoutModel(2576), StrategyVisitorWrapper.LogoutModel(2580) });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2660), properties, false, new int[] { 13, 31, 47 })
-					.subGroupsIntersection.AddRange(new string[] { StrategyVisitorWrapper.LogoutModel(2580), StrategyVisitorWrapper.LogoutModel(2584) });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2652), properties, false, new int[] { 4, 24, 40 })
-					.subGroupsIntersection.AddRange(new string[] { StrategyVisitorWrapper.LogoutModel(2584), StrategyVisitorWrapper.LogoutModel(2572) });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2664), properties, false, new int[] { 2, 22, 38 })
+					.subGroupsIntersection.AddRange(new string[] { StrategyVisitorWrapper.HiddenString(2572), StrategyVisitorWrapper.HiddenString(2576) });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2656), properties, false, new int[] { 8, 27, 43 })
+					.subGroupsIntersection.AddRange(new string[] { StrategyVisitorWrapper.HiddenString(2576), StrategyVisitorWrapper.HiddenString(2580) });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2660), properties, false, new int[] { 13, 31, 47 })
+					.subGroupsIntersection.AddRange(new string[] { StrategyVisitorWrapper.HiddenString(2580), StrategyVisitorWrapper.HiddenString(2584) });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2652), properties, false, new int[] { 4, 24, 40 })
+					.subGroupsIntersection.AddRange(new string[] { StrategyVisitorWrapper.HiddenString(2584), StrategyVisitorWrapper.HiddenString(2572) });
 			}
 			else
 			{
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2572), properties, false, new int[] { 5 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2576), properties, false, new int[] { 10 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2580), properties, false, new int[] { 15 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2584), properties, false, new int[] { 19 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2588), properties, false, new int[] { 6 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2592), properties, false, new int[] { 11 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2596), properties, false, new int[] { 16 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2600), properties, false, new int[] { 20 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2604), properties, false, new int[] { 3 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2608), properties, false, new int[] { 9 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2612), properties, false, new int[] { 14 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2616), properties, false, new int[] { 18 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2620), properties, false, new int[] { 1 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2624), properties, false, new int[] { 7 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2628), properties, false, new int[] { 12 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2632), properties, false, new int[] { 17 });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2664), properties, false, new int[] { 2 })
-					.subGroupsIntersection.AddRange(new string[] { StrategyVisitorWrapper.LogoutModel(2572), StrategyVisitorWrapper.LogoutModel(2576) });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2656), properties, false, new int[] { 8 })
-					.subGroupsIntersection.AddRange(new string[] { StrategyVisitorWrapper.LogoutModel(2576), StrategyVisitorWrapper.LogoutModel(2580) });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2660), properties, false, new int[] { 13 })
-					.subGroupsIntersection.AddRange(new string[] { StrategyVisitorWrapper.LogoutModel(2580), StrategyVisitorWrapper.LogoutModel(2584) });
-				AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2652), properties, false, new int[] { 4 })
-					.subGroupsIntersection.AddRange(new string[] { StrategyVisitorWrapper.LogoutModel(2584), StrategyVisitorWrapper.LogoutModel(2572) });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2572), properties, false, new int[] { 5 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2576), properties, false, new int[] { 10 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2580), properties, false, new int[] { 15 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2584), properties, false, new int[] { 19 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2588), properties, false, new int[] { 6 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2592), properties, false, new int[] { 11 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2596), properties, false, new int[] { 16 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2600), properties, false, new int[] { 20 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2604), properties, false, new int[] { 3 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2608), properties, false, new int[] { 9 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2612), properties, false, new int[] { 14 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2616), properties, false, new int[] { 18 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2620), properties, false, new int[] { 1 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2624), properties, false, new int[] { 7 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2628), properties, false, new int[] { 12 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2632), properties, false, new int[] { 17 });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2664), properties, false, new int[] { 2 })
+					.subGroupsIntersection.AddRange(new string[] { StrategyVisitorWrapper.HiddenString(2572), StrategyVisitorWrapper.HiddenString(2576) });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2656), properties, false, new int[] { 8 })
+					.subGroupsIntersection.AddRange(new string[] { StrategyVisitorWrapper.HiddenString(2576), StrategyVisitorWrapper.HiddenString(2580) });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2660), properties, false, new int[] { 13 })
+					.subGroupsIntersection.AddRange(new string[] { StrategyVisitorWrapper.HiddenString(2580), StrategyVisitorWrapper.HiddenString(2584) });
+				AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2652), properties, false, new int[] { 4 })
+					.subGroupsIntersection.AddRange(new string[] { StrategyVisitorWrapper.HiddenString(2584), StrategyVisitorWrapper.HiddenString(2572) });
 			}
 
 			var startNode = pipe.Node1.Coor;
@@ -208,31 +208,31 @@ namespace Obdanix.FEA
 				startPoint.X - lineVector.X, startPoint.Y - lineVector.Y, startPoint.Z - lineVector.Z);
 			owner.design.Entities.Add(startLine, WPFUtils.GetMapColor(0.6));
 			properties.Clear();
-			AddGroup(StrategyVisitorWrapper.LogoutModel(1112), StrategyVisitorWrapper.LogoutModel(2668), properties, new int[] { elementNumber });
+			AddGroup(StrategyVisitorWrapper.HiddenString(1112), StrategyVisitorWrapper.HiddenString(2668), properties, new int[] { elementNumber });
 
 			elementNumber++;
 			var endLine = FEAGraphic.CreateLine(elementNumber, endPoint.X, endPoint.Y, endPoint.Z,
 				endPoint.X + lineVector.X, endPoint.Y + lineVector.Y, endPoint.Z + lineVector.Z);
 			owner.design.Entities.Add(endLine, WPFUtils.GetMapColor(0.7));
 			properties.Clear();
-			AddGroup(StrategyVisitorWrapper.LogoutModel(1112), StrategyVisitorWrapper.LogoutModel(2672), properties, new int[] { elementNumber });
+			AddGroup(StrategyVisitorWrapper.HiddenString(1112), StrategyVisitorWrapper.HiddenString(2672), properties, new int[] { elementNumber });
 
 			// Each container takes one group from each block of four names created above, at the
 			// same position in every block. The fifth name in each list comes only from the
 			// extended branch.
-			AddGroupContainer(StrategyVisitorWrapper.LogoutModel(2676), new string[] { StrategyVisitorWrapper.LogoutModel(2572), StrategyVisitorWrapper.LogoutModel(2588), StrategyVisitorWrapper.LogoutModel(2604), StrategyVisitorWrapper.LogoutModel(2620), StrategyVisitorWrapper.LogoutModel(2636) });
-			AddGroupContainer(StrategyVisitorWrapper.LogoutModel(2680), new string[] { StrategyVisitorWrapper.LogoutModel(2576), StrategyVisitorWrapper.LogoutModel(2592), StrategyVisitorWrapper.LogoutModel(2608), StrategyVisitorWrapper.LogoutModel(2624), StrategyVisitorWrapper.LogoutModel(2640) });
-			AddGroupContainer(StrategyVisitorWrapper.LogoutModel(2684), new string[] { StrategyVisitorWrapper.LogoutModel(2580), StrategyVisitorWrapper.LogoutModel(2596), StrategyVisitorWrapper.LogoutModel(2612), StrategyVisitorWrapper.LogoutModel(2628), StrategyVisitorWrapper.LogoutModel(2644) });
-			AddGroupContainer(StrategyVisitorWrapper.LogoutModel(2688), new string[] { StrategyVisitorWrapper.LogoutModel(2584), StrategyVisitorWrapper.LogoutModel(2600), StrategyVisitorWrapper.LogoutModel(2616), StrategyVisitorWrapper.LogoutModel(2632), StrategyVisitorWrapper.LogoutModel(2648) });
+			AddGroupContainer(StrategyVisitorWrapper.HiddenString(2676), new string[] { StrategyVisitorWrapper.HiddenString(2572), StrategyVisitorWrapper.HiddenString(2588), StrategyVisitorWrapper.HiddenString(2604), StrategyVisitorWrapper.HiddenString(2620), StrategyVisitorWrapper.HiddenString(2636) });
+			AddGroupContainer(StrategyVisitorWrapper.HiddenString(2680), new string[] { StrategyVisitorWrapper.HiddenString(2576), StrategyVisitorWrapper.HiddenString(2592), StrategyVisitorWrapper.HiddenString(2608), StrategyVisitorWrapper.HiddenString(2624), StrategyVisitorWrapper.HiddenString(2640) });
+			AddGroupContainer(StrategyVisitorWrapper.HiddenString(2684), new string[] { StrategyVisitorWrapper.HiddenString(2580), StrategyVisitorWrapper.HiddenString(2596), StrategyVisitorWrapper.HiddenString(2612), StrategyVisitorWrapper.HiddenString(2628), StrategyVisitorWrapper.HiddenString(2644) });
+			AddGroupContainer(StrategyVisitorWrapper.HiddenString(2688), new string[] { StrategyVisitorWrapper.HiddenString(2584), StrategyVisitorWrapper.HiddenString(2600), StrategyVisitorWrapper.HiddenString(2616), StrategyVisitorWrapper.HiddenString(2632), StrategyVisitorWrapper.HiddenString(2648) });
 
-			AddGroupColorContainer(StrategyVisitorWrapper.LogoutModel(2692), new string[] { StrategyVisitorWrapper.LogoutModel(2572), StrategyVisitorWrapper.LogoutModel(2576), StrategyVisitorWrapper.LogoutModel(2580), StrategyVisitorWrapper.LogoutModel(2584) }).enable = false;
-			AddGroupColorContainer(StrategyVisitorWrapper.LogoutModel(2696), new string[] { StrategyVisitorWrapper.LogoutModel(2588), StrategyVisitorWrapper.LogoutModel(2592), StrategyVisitorWrapper.LogoutModel(2596), StrategyVisitorWrapper.LogoutModel(2600) }).enable = false;
-			AddGroupColorContainer(StrategyVisitorWrapper.LogoutModel(2700), new string[] { StrategyVisitorWrapper.LogoutModel(2604), StrategyVisitorWrapper.LogoutModel(2608), StrategyVisitorWrapper.LogoutModel(2612), StrategyVisitorWrapper.LogoutModel(2616) }).enable = false;
-			AddGroupColorContainer(StrategyVisitorWrapper.LogoutModel(2704), new string[] { StrategyVisitorWrapper.LogoutModel(2620), StrategyVisitorWrapper.LogoutModel(2624), StrategyVisitorWrapper.LogoutModel(2628), StrategyVisitorWrapper.LogoutModel(2632) }).enable = false;
+			AddGroupColorContainer(StrategyVisitorWrapper.HiddenString(2692), new string[] { StrategyVisitorWrapper.HiddenString(2572), StrategyVisitorWrapper.HiddenString(2576), StrategyVisitorWrapper.HiddenString(2580), StrategyVisitorWrapper.HiddenString(2584) }).enable = false;
+			AddGroupColorContainer(StrategyVisitorWrapper.HiddenString(2696), new string[] { StrategyVisitorWrapper.HiddenString(2588), StrategyVisitorWrapper.HiddenString(2592), StrategyVisitorWrapper.HiddenString(2596), StrategyVisitorWrapper.HiddenString(2600) }).enable = false;
+			AddGroupColorContainer(StrategyVisitorWrapper.HiddenString(2700), new string[] { StrategyVisitorWrapper.HiddenString(2604), StrategyVisitorWrapper.HiddenString(2608), StrategyVisitorWrapper.HiddenString(2612), StrategyVisitorWrapper.HiddenString(2616) }).enable = false;
+			AddGroupColorContainer(StrategyVisitorWrapper.HiddenString(2704), new string[] { StrategyVisitorWrapper.HiddenString(2620), StrategyVisitorWrapper.HiddenString(2624), StrategyVisitorWrapper.HiddenString(2628), StrategyVisitorWrapper.HiddenString(2632) }).enable = false;
 			// The fifth colour container lists only groups that the extended branch creates.
 			if (extend > 0)
 			{
-				AddGroupColorContainer(StrategyVisitorWrapper.LogoutModel(2564), new string[] { StrategyVisitorWrapper.LogoutModel(2636), StrategyVisitorWrapper.LogoutModel(2640), StrategyVisitorWrapper.LogoutModel(2644), StrategyVisitorWrapper.LogoutModel(2648) }).enable = false;
+				AddGroupColorContainer(StrategyVisitorWrapper.HiddenString(2564), new string[] { StrategyVisitorWrapper.HiddenString(2636), StrategyVisitorWrapper.HiddenString(2640), StrategyVisitorWrapper.HiddenString(2644), StrategyVisitorWrapper.HiddenString(2648) }).enable = false;
 			}
 
 			return true;
@@ -299,9 +299,9 @@ namespace Obdanix.FEA
 			double meshSize = ((FEABrickMeshDefinitionPage)meshDefinitionPage).GetMeshSize();
 			int thicknessNumber = ((FEABrickMeshDefinitionPage)meshDefinitionPage).GetThicknessNumber();
 
-			string geometryFilename = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.LogoutModel(1136));
-			string meshFilename = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.LogoutModel(1168));
-			string exportFilename = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.LogoutModel(888));
+			string geometryFilename = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.HiddenString(1136));
+			string meshFilename = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.HiddenString(1168));
+			string exportFilename = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.HiddenString(888));
 
 			// Old geometry, mesh, export and script files are removed before writing, so a run
 			// that stops early cannot leave earlier output looking current.
@@ -319,30 +319,30 @@ namespace Obdanix.FEA
 
 			using (var writer = new StreamWriter(aFilename, false))
 			{
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1172));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1176));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1180));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1184));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1188));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1192));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1196));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1200));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1204));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1208));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1212));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2708));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2712));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1220));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1224));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2716));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1232));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1236));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2720));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2724));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1240));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1144));
-				writer.WriteLine(string.Format(StrategyVisitorWrapper.LogoutModel(1148), geometryFilename));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1244));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(1172));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(1176));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(1180));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(1184));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(1188));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(1192));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(1196));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(1200));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(1204));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(1208));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(1212));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(2708));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(2712));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(1220));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(1224));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(2716));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(1232));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(1236));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(2720));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(2724));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(1240));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(1144));
+				writer.WriteLine(string.Format(StrategyVisitorWrapper.HiddenString(1148), geometryFilename));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(1244));
 
 				foreach (FEAGroup group in groups)
 				{
@@ -350,20 +350,20 @@ namespace Obdanix.FEA
 					// an empty list.
 					if (group.elements.Count == 0)
 						continue;
-					string elements = string.Join(StrategyVisitorWrapper.LogoutModel(1248), group.elements);
-					writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1252) + group.type + StrategyVisitorWrapper.LogoutModel(1256) + group.name
-						+ StrategyVisitorWrapper.LogoutModel(1260) + elements + StrategyVisitorWrapper.LogoutModel(1264));
+					string elements = string.Join(StrategyVisitorWrapper.HiddenString(1248), group.elements);
+					writer.WriteLine(StrategyVisitorWrapper.HiddenString(1252) + group.type + StrategyVisitorWrapper.HiddenString(1256) + group.name
+						+ StrategyVisitorWrapper.HiddenString(1260) + elements + StrategyVisitorWrapper.HiddenString(1264));
 				}
 
 				// These lines receive the machine's processor count as their thread setting.
-				writer.WriteLine(string.Format(StrategyVisitorWrapper.LogoutModel(2728), System.Environment.ProcessorCount));
-				writer.WriteLine(string.Format(StrategyVisitorWrapper.LogoutModel(2732), System.Environment.ProcessorCount));
-				writer.WriteLine(string.Format(StrategyVisitorWrapper.LogoutModel(2736), System.Environment.ProcessorCount));
-				writer.WriteLine(string.Format(StrategyVisitorWrapper.LogoutModel(2740), System.Environment.ProcessorCount));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2744));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2748));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1152));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1268));
+				writer.WriteLine(string.Format(StrategyVisitorWrapper.HiddenString(2728), System.Environment.ProcessorCount));
+				writer.WriteLine(string.Format(StrategyVisitorWrapper.HiddenString(2732), System.Environment.ProcessorCount));
+				writer.WriteLine(string.Format(StrategyVisitorWrapper.HiddenString(2736), System.Environment.ProcessorCount));
+				writer.WriteLine(string.Format(StrategyVisitorWrapper.HiddenString(2740), System.Environment.ProcessorCount));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(2744));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(2748));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(1152));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(1268));
 
 				double factor = 1.0;
 				// Quarter of the circumference times 1000 (π·D·1000/4 = π·D·250), so meshSize is
@@ -385,37 +385,37 @@ namespace Obdanix.FEA
 				// written stay in the script file.
 				if (circumferenceSegments < 3)
 				{
-					MessageBox.Show(owner.application.GetTranslated(StrategyVisitorWrapper.LogoutModel(2752)));
+					MessageBox.Show(owner.application.GetTranslated(StrategyVisitorWrapper.HiddenString(2752)));
 					return false;
 				}
 
 				if (extend > 0)
 				{
-					writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2912) + circumferenceSegments.ToString() + StrategyVisitorWrapper.LogoutModel(1276));
-					writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2916) + lengthSegments.ToString() + StrategyVisitorWrapper.LogoutModel(1276));
-					writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2920) + extendSegments.ToString() + StrategyVisitorWrapper.LogoutModel(2768) + ratio.ToString(System.Globalization.CultureInfo.InvariantCulture) + StrategyVisitorWrapper.LogoutModel(1276));
+					writer.WriteLine(StrategyVisitorWrapper.HiddenString(2912) + circumferenceSegments.ToString() + StrategyVisitorWrapper.HiddenString(1276));
+					writer.WriteLine(StrategyVisitorWrapper.HiddenString(2916) + lengthSegments.ToString() + StrategyVisitorWrapper.HiddenString(1276));
+					writer.WriteLine(StrategyVisitorWrapper.HiddenString(2920) + extendSegments.ToString() + StrategyVisitorWrapper.HiddenString(2768) + ratio.ToString(System.Globalization.CultureInfo.InvariantCulture) + StrategyVisitorWrapper.HiddenString(1276));
 					// One more than the thickness count is written, so 2 through the wall becomes
 					// 3.
-					writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2924) + (thicknessNumber + 1).ToString() + StrategyVisitorWrapper.LogoutModel(1276));
+					writer.WriteLine(StrategyVisitorWrapper.HiddenString(2924) + (thicknessNumber + 1).ToString() + StrategyVisitorWrapper.HiddenString(1276));
 				}
 				else
 				{
-					writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2928) + circumferenceSegments.ToString() + StrategyVisitorWrapper.LogoutModel(1276));
-					writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2932) + lengthSegments.ToString() + StrategyVisitorWrapper.LogoutModel(1276));
-					writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2936) + (thicknessNumber + 1).ToString() + StrategyVisitorWrapper.LogoutModel(1276));
+					writer.WriteLine(StrategyVisitorWrapper.HiddenString(2928) + circumferenceSegments.ToString() + StrategyVisitorWrapper.HiddenString(1276));
+					writer.WriteLine(StrategyVisitorWrapper.HiddenString(2932) + lengthSegments.ToString() + StrategyVisitorWrapper.HiddenString(1276));
+					writer.WriteLine(StrategyVisitorWrapper.HiddenString(2936) + (thicknessNumber + 1).ToString() + StrategyVisitorWrapper.HiddenString(1276));
 				}
 
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2776));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2780));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1280));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1284));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2784));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1288));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1292));
-				writer.WriteLine(string.Format(StrategyVisitorWrapper.LogoutModel(1160), meshFilename));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1288));
-				writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1296));
-				writer.WriteLine(string.Format(StrategyVisitorWrapper.LogoutModel(1160), exportFilename));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(2776));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(2780));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(1280));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(1284));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(2784));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(1288));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(1292));
+				writer.WriteLine(string.Format(StrategyVisitorWrapper.HiddenString(1160), meshFilename));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(1288));
+				writer.WriteLine(StrategyVisitorWrapper.HiddenString(1296));
+				writer.WriteLine(string.Format(StrategyVisitorWrapper.HiddenString(1160), exportFilename));
 			}
 			return true;
 		}
@@ -436,7 +436,7 @@ namespace Obdanix.FEA
 		{
 			Load3DResults(aMEDFile, pipe, out displacements, out stresses, out strains, out others);
 			// The extension length is stored alongside the loaded results.
-			results.Add(StrategyVisitorWrapper.LogoutModel(2564), extend.ToString());
+			results.Add(StrategyVisitorWrapper.HiddenString(2564), extend.ToString());
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

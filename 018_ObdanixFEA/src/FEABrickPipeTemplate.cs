@@ -55,17 +55,17 @@ namespace Obdanix.FEA
             var lStudyModeValue = "";
             // A missing file-name or mode entry in the report means no usable results, so the
             // answer is false.
-            if (lReportValue.ContainsKey(StrategyVisitorWrapper.LogoutModel(156)))
+            if (lReportValue.ContainsKey(StrategyVisitorWrapper.HiddenString(156)))
             {
-                lStudyFilename = lReportValue[StrategyVisitorWrapper.LogoutModel(156)];
+                lStudyFilename = lReportValue[StrategyVisitorWrapper.HiddenString(156)];
             }
             else
             {
                 return false;
             }
-            if (lReportValue.ContainsKey(StrategyVisitorWrapper.LogoutModel(160)))
+            if (lReportValue.ContainsKey(StrategyVisitorWrapper.HiddenString(160)))
             {
-                lStudyModeValue = lReportValue[StrategyVisitorWrapper.LogoutModel(160)];
+                lStudyModeValue = lReportValue[StrategyVisitorWrapper.HiddenString(160)];
             }
             else
             {
@@ -146,7 +146,7 @@ namespace Obdanix.FEA
             if ( _Pipe != null )
             {
                 var filename = FEAHelper.GetElementName(_Pipe);
-                identification = string.Format(StrategyVisitorWrapper.LogoutModel(2796), filename, currentModeOrLoadCaseIndex);
+                identification = string.Format(StrategyVisitorWrapper.HiddenString(2796), filename, currentModeOrLoadCaseIndex);
                 // Replaces any earlier configuration so the study holds exactly one, for this
                 // pipe.
                 configurations.Clear();

@@ -138,11 +138,11 @@ namespace Obdanix.FEA
         {
             return new Dictionary<string, string>()
             {
-                { StrategyVisitorWrapper.LogoutModel(2800), mExtendLength.ToString() + StrategyVisitorWrapper.LogoutModel(2804) },
-                { StrategyVisitorWrapper.LogoutModel(3004), mL1Length.ToString() + StrategyVisitorWrapper.LogoutModel(2804) },
-                { StrategyVisitorWrapper.LogoutModel(3008), mL2Length.ToString() + StrategyVisitorWrapper.LogoutModel(2804) },
-                { StrategyVisitorWrapper.LogoutModel(3048), mr1Length.ToString() + StrategyVisitorWrapper.LogoutModel(2804) },
-                { StrategyVisitorWrapper.LogoutModel(3052), mr2Length.ToString() + StrategyVisitorWrapper.LogoutModel(2804) }
+                { StrategyVisitorWrapper.HiddenString(2800), mExtendLength.ToString() + StrategyVisitorWrapper.HiddenString(2804) },
+                { StrategyVisitorWrapper.HiddenString(3004), mL1Length.ToString() + StrategyVisitorWrapper.HiddenString(2804) },
+                { StrategyVisitorWrapper.HiddenString(3008), mL2Length.ToString() + StrategyVisitorWrapper.HiddenString(2804) },
+                { StrategyVisitorWrapper.HiddenString(3048), mr1Length.ToString() + StrategyVisitorWrapper.HiddenString(2804) },
+                { StrategyVisitorWrapper.HiddenString(3052), mr2Length.ToString() + StrategyVisitorWrapper.HiddenString(2804) }
                 };
         }
     }

@@ -71,8 +71,8 @@ namespace Obdanix.FEA
             }
 
             var properties = new Dictionary<string, string>();
-            properties.Add(owner.application.GetTranslated(StrategyVisitorWrapper.LogoutModel(1084)), reducer.Material.Name);
-            FEAGroup volumeGroup = AddGroup(StrategyVisitorWrapper.LogoutModel(2204), StrategyVisitorWrapper.LogoutModel(2568), properties, entities.ToArray());
+            properties.Add(owner.application.GetTranslated(StrategyVisitorWrapper.HiddenString(1084)), reducer.Material.Name);
+            FEAGroup volumeGroup = AddGroup(StrategyVisitorWrapper.HiddenString(2204), StrategyVisitorWrapper.HiddenString(2568), properties, entities.ToArray());
             volumeGroup.visible = false;
             volumeGroup.enable = false;
             return true;
@@ -99,8 +99,8 @@ namespace Obdanix.FEA
 
             double meshSize = ((FEABrickMeshDefinitionPage)meshDefinitionPage).GetMeshSize();
             int thicknessNumber = ((FEABrickMeshDefinitionPage)meshDefinitionPage).GetThicknessNumber();
-            string geometryFilename = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.LogoutModel(1136));
-            string meshFilename = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.LogoutModel(1168));
+            string geometryFilename = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.HiddenString(1136));
+            string meshFilename = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.HiddenString(1168));
             foreach (string file in new[] { geometryFilename, meshFilename, aFilename })
             {
                 if (File.Exists(file))
@@ -114,23 +114,23 @@ namespace Obdanix.FEA
             double lengthSegments = Math.Ceiling(reducer.DL.Length * 1000 / meshSize);
             if (circumferenceSegments < 3)
             {
-                MessageBox.Show(owner.application.GetTranslated(StrategyVisitorWrapper.LogoutModel(2752)));
+                MessageBox.Show(owner.application.GetTranslated(StrategyVisitorWrapper.HiddenString(2752)));
                 return false;
             }
             using (var writer = new StreamWriter(aFilename, false))
             {
-                writer.WriteLine(string.Format(StrategyVisitorWrapper.LogoutModel(1148), geometryFilename));
+                writer.WriteLine(string.Format(StrategyVisitorWrapper.HiddenString(1148), geometryFilename));
                 foreach (FEAGroup group in groups)
                 {
                     if (group.elements.Count == 0)
                         continue;
-                    writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1252) + group.type + StrategyVisitorWrapper.LogoutModel(1256) + group.name
-                        + StrategyVisitorWrapper.LogoutModel(1260) + string.Join(StrategyVisitorWrapper.LogoutModel(1248), group.elements) + StrategyVisitorWrapper.LogoutModel(1264));
+                    writer.WriteLine(StrategyVisitorWrapper.HiddenString(1252) + group.type + StrategyVisitorWrapper.HiddenString(1256) + group.name
+                        + StrategyVisitorWrapper.HiddenString(1260) + string.Join(StrategyVisitorWrapper.HiddenString(1248), group.elements) + StrategyVisitorWrapper.HiddenString(1264));
                 }
-                writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2928) + circumferenceSegments + StrategyVisitorWrapper.LogoutModel(1276));
-                writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2932) + lengthSegments + StrategyVisitorWrapper.LogoutModel(1276));
-                writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2936) + (thicknessNumber + 1) + StrategyVisitorWrapper.LogoutModel(1276));
-                writer.WriteLine(string.Format(StrategyVisitorWrapper.LogoutModel(1160), meshFilename));
+                writer.WriteLine(StrategyVisitorWrapper.HiddenString(2928) + circumferenceSegments + StrategyVisitorWrapper.HiddenString(1276));
+                writer.WriteLine(StrategyVisitorWrapper.HiddenString(2932) + lengthSegments + StrategyVisitorWrapper.HiddenString(1276));
+                writer.WriteLine(StrategyVisitorWrapper.HiddenString(2936) + (thicknessNumber + 1) + StrategyVisitorWrapper.HiddenString(1276));
+                writer.WriteLine(string.Format(StrategyVisitorWrapper.HiddenString(1160), meshFilename));
             }
             return true;
         }

@@ -61,12 +61,12 @@ namespace Obdanix.FEA
             configuration.LoadData();
             Dictionary<string, string> properties = configuration.GetReportValues();
 
-            if (properties.ContainsKey(StrategyVisitorWrapper.LogoutModel(156)))
+            if (properties.ContainsKey(StrategyVisitorWrapper.HiddenString(156)))
             {
-                if (properties.ContainsKey(StrategyVisitorWrapper.LogoutModel(160)))
+                if (properties.ContainsKey(StrategyVisitorWrapper.HiddenString(160)))
                 {
-                    linkedElementName = properties[StrategyVisitorWrapper.LogoutModel(156)];
-                    linkedCurrentMode = properties[StrategyVisitorWrapper.LogoutModel(160)];
+                    linkedElementName = properties[StrategyVisitorWrapper.HiddenString(156)];
+                    linkedCurrentMode = properties[StrategyVisitorWrapper.HiddenString(160)];
                     if (elementName == linkedElementName)
                     {
                         return aCurrentModeOrLoadCaseValue.ToString() == linkedCurrentMode;
@@ -144,7 +144,7 @@ namespace Obdanix.FEA
             {
                 string elementName = FEAHelper.GetElementName(mReducer);
 
-                this.identification = string.Format(StrategyVisitorWrapper.LogoutModel(2796), elementName, currentModeOrLoadCaseIndex);
+                this.identification = string.Format(StrategyVisitorWrapper.HiddenString(2796), elementName, currentModeOrLoadCaseIndex);
 
                 // Clear first so repeated initialization leaves exactly one configuration for the
                 // current reducer.

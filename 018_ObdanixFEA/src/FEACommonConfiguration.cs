@@ -219,33 +219,33 @@ namespace Obdanix.FEA
         {
             if (CreateModel(76))
             {
-                String aFile = String.Format(LogoutModel(56), Path.Combine(owner.workingDirectory, owner.analyseName), owner.fileExtension);
+                String aFile = String.Format(HiddenString(56), Path.Combine(owner.workingDirectory, owner.analyseName), owner.fileExtension);
 
-                if (results.ContainsKey(LogoutModel(232)))
+                if (results.ContainsKey(HiddenString(232)))
                 {
-                    results[LogoutModel(232)] = templateFilename;
+                    results[HiddenString(232)] = templateFilename;
                 }
                 else
                 {
-                    results.Add(LogoutModel(232), templateFilename);
+                    results.Add(HiddenString(232), templateFilename);
                 }
 
-                if (results.ContainsKey(LogoutModel(236)))
+                if (results.ContainsKey(HiddenString(236)))
                 {
-                    results[LogoutModel(236)] = tableFilename;
+                    results[HiddenString(236)] = tableFilename;
                 }
                 else
                 {
-                    results.Add(LogoutModel(236), tableFilename);
+                    results.Add(HiddenString(236), tableFilename);
                 }
 
-                if (results.ContainsKey(LogoutModel(240)))
+                if (results.ContainsKey(HiddenString(240)))
                 {
-                    results[LogoutModel(240)] = reportFilename;
+                    results[HiddenString(240)] = reportFilename;
                 }
                 else
                 {
-                    results.Add(LogoutModel(240), reportFilename);
+                    results.Add(HiddenString(240), reportFilename);
                 }
 
                 String aTextReports = JsonConvert.SerializeObject(results);
@@ -265,14 +265,14 @@ namespace Obdanix.FEA
             {
                 // This branch assumes the results dictionary already holds the template key. A
                 // missing key throws here, unlike the guarded reads below.
-                templateFilename = results[LogoutModel(232)];
+                templateFilename = results[HiddenString(232)];
             }
             else
             {
                 // Cleared first, so a failed read leaves loaded false.
                 loaded = false;
 
-                String aFile = String.Format(LogoutModel(56), Path.Combine(owner.workingDirectory, owner.analyseName), owner.fileExtension);
+                String aFile = String.Format(HiddenString(56), Path.Combine(owner.workingDirectory, owner.analyseName), owner.fileExtension);
 
                 if (File.Exists(aFile))
                     aTextReports = File.ReadAllText(aFile);
@@ -284,15 +284,15 @@ namespace Obdanix.FEA
                 results = JsonConvert.DeserializeObject<Dictionary<String, String>>(aTextReports);
                 loaded = true;
 
-                if (results.ContainsKey(LogoutModel(232)))
-                    templateFilename = results[LogoutModel(232)];
+                if (results.ContainsKey(HiddenString(232)))
+                    templateFilename = results[HiddenString(232)];
             }
 
-            if (results.ContainsKey(LogoutModel(236)))
-                tableFilename = results[LogoutModel(236)];
+            if (results.ContainsKey(HiddenString(236)))
+                tableFilename = results[HiddenString(236)];
 
-            if (results.ContainsKey(LogoutModel(240)))
-                reportFilename = results[LogoutModel(240)];
+            if (results.ContainsKey(HiddenString(240)))
+                reportFilename = results[HiddenString(240)];
 
             return true;
         }
@@ -334,8 +334,8 @@ namespace Obdanix.FEA
             double aPressure = aOp != null ? aOp.Pressure : 0;
             // Both material properties are read at the operating temperature and scaled by 1e-6
             // before they are written.
-            double anAlpha = piping.Material.GetProperty(LogoutModel(244), aTemperature, 0) * 1.0e-6;
-            double aSecondProperty = piping.Material.GetProperty(LogoutModel(248), aTemperature, 0) * 1.0e-6;
+            double anAlpha = piping.Material.GetProperty(HiddenString(244), aTemperature, 0) * 1.0e-6;
+            double aSecondProperty = piping.Material.GetProperty(HiddenString(248), aTemperature, 0) * 1.0e-6;
 
             // GetForces fills 12 values per element, in the same order as model.Elements. Values 6
             // to 11 belong to the second node. For element index 3, index is 36 and the end forces
@@ -371,209 +371,209 @@ namespace Obdanix.FEA
 
             // The command file is written under the export name with its extension changed. The
             // mesh file is placed in the same directory.
-            StreamWriter sw = new StreamWriter(Path.ChangeExtension(aFilename, LogoutModel(252)));
-            sw.WriteLine(LogoutModel(256));
-            String aMeshFile = Path.GetDirectoryName(aFilename) + LogoutModel(260);
+            StreamWriter sw = new StreamWriter(Path.ChangeExtension(aFilename, HiddenString(252)));
+            sw.WriteLine(HiddenString(256));
+            String aMeshFile = Path.GetDirectoryName(aFilename) + HiddenString(260);
             AsterCommand aData;
 
-            sw.WriteLine(LogoutModel(264) + aMeshFile + LogoutModel(268));
-            sw.WriteLine(LogoutModel(272));
-            sw.WriteLine(LogoutModel(276));
+            sw.WriteLine(HiddenString(264) + aMeshFile + HiddenString(268));
+            sw.WriteLine(HiddenString(272));
+            sw.WriteLine(HiddenString(276));
 
-            aData = new AsterCommand(LogoutModel(280), LogoutModel(284), "");
-            aData.AddField(LogoutModel(288), LogoutModel(292));
-            aData.AddField(LogoutModel(296), LogoutModel(300));
+            aData = new AsterCommand(HiddenString(280), HiddenString(284), "");
+            aData.AddField(HiddenString(288), HiddenString(292));
+            aData.AddField(HiddenString(296), HiddenString(300));
             aData.Output(sw);
 
-            aData = new AsterCommand(LogoutModel(304), LogoutModel(308), "");
-            aData.AddField(LogoutModel(312), LogoutModel(284));
-            aData.Add_Ffield(LogoutModel(316));
-            aData.Add_FfieldField(LogoutModel(320), LogoutModel(324));
+            aData = new AsterCommand(HiddenString(304), HiddenString(308), "");
+            aData.AddField(HiddenString(312), HiddenString(284));
+            aData.Add_Ffield(HiddenString(316));
+            aData.Add_FfieldField(HiddenString(320), HiddenString(324));
             aData.Output(sw);
 
-            aData = new AsterCommand(LogoutModel(328), LogoutModel(308), "");
-            aData.AddField(LogoutModel(332), LogoutModel(308));
-            aData.AddField(LogoutModel(312), LogoutModel(308));
-            aData.Add_Ffield(LogoutModel(336));
-            aData.Add_FfieldField(LogoutModel(340), "");
-            aData.Add_FfieldFieldValue(LogoutModel(344));
-            aData.Add_FfieldFieldValue(LogoutModel(348));
-            aData.Add_FfieldField(LogoutModel(352), LogoutModel(356));
-            aData.Add_Ffield(LogoutModel(360));
-            aData.Add_FfieldField(LogoutModel(364), LogoutModel(368));
+            aData = new AsterCommand(HiddenString(328), HiddenString(308), "");
+            aData.AddField(HiddenString(332), HiddenString(308));
+            aData.AddField(HiddenString(312), HiddenString(308));
+            aData.Add_Ffield(HiddenString(336));
+            aData.Add_FfieldField(HiddenString(340), "");
+            aData.Add_FfieldFieldValue(HiddenString(344));
+            aData.Add_FfieldFieldValue(HiddenString(348));
+            aData.Add_FfieldField(HiddenString(352), HiddenString(356));
+            aData.Add_Ffield(HiddenString(360));
+            aData.Add_FfieldField(HiddenString(364), HiddenString(368));
             // The geometry runs from Node1 minus 'extend' to Node2 plus 'extend' along the local
             // axis. Coordinates are multiplied by 1000, the same factor used for the thickness and
             // diameters below.
             Point3D worldStart = piping.Node1.Coor - axis3Start * extend;
-            aData.Add_FfieldField(LogoutModel(372), String.Format(LogoutModel(376), worldStart.X * 1000, worldStart.Y * 1000, worldStart.Z * 1000));
-            aData.Add_FfieldField(LogoutModel(380), LogoutModel(384));
-            aData.Add_FfieldField(LogoutModel(388), LogoutModel(384));
-            aData.Add_FfieldField(LogoutModel(352), LogoutModel(392));
+            aData.Add_FfieldField(HiddenString(372), String.Format(HiddenString(376), worldStart.X * 1000, worldStart.Y * 1000, worldStart.Z * 1000));
+            aData.Add_FfieldField(HiddenString(380), HiddenString(384));
+            aData.Add_FfieldField(HiddenString(388), HiddenString(384));
+            aData.Add_FfieldField(HiddenString(352), HiddenString(392));
             aData.Add_FfieldFieldSet();
-            aData.Add_FfieldField(LogoutModel(364), LogoutModel(368));
+            aData.Add_FfieldField(HiddenString(364), HiddenString(368));
             Point3D worldEnd = piping.Node2.Coor + axis3End * extend;
-            aData.Add_FfieldField(LogoutModel(372), String.Format(LogoutModel(376), worldEnd.X * 1000, worldEnd.Y * 1000, worldEnd.Z * 1000));
-            aData.Add_FfieldField(LogoutModel(380), LogoutModel(384));
-            aData.Add_FfieldField(LogoutModel(388), LogoutModel(384));
-            aData.Add_FfieldField(LogoutModel(352), LogoutModel(396));
+            aData.Add_FfieldField(HiddenString(372), String.Format(HiddenString(376), worldEnd.X * 1000, worldEnd.Y * 1000, worldEnd.Z * 1000));
+            aData.Add_FfieldField(HiddenString(380), HiddenString(384));
+            aData.Add_FfieldField(HiddenString(388), HiddenString(384));
+            aData.Add_FfieldField(HiddenString(352), HiddenString(396));
             aData.Output(sw);
 
-            aData = new AsterCommand(LogoutModel(400), LogoutModel(308), "");
-            aData.AddField(LogoutModel(332), LogoutModel(308));
-            aData.AddField(LogoutModel(312), LogoutModel(308));
-            aData.Add_Ffield(LogoutModel(404));
-            aData.Add_FfieldField(LogoutModel(320), LogoutModel(408));
+            aData = new AsterCommand(HiddenString(400), HiddenString(308), "");
+            aData.AddField(HiddenString(332), HiddenString(308));
+            aData.AddField(HiddenString(312), HiddenString(308));
+            aData.Add_Ffield(HiddenString(404));
+            aData.Add_FfieldField(HiddenString(320), HiddenString(408));
             aData.Output(sw);
 
-            aData = new AsterCommand(LogoutModel(412), LogoutModel(416), "");
-            aData.AddField(LogoutModel(312), LogoutModel(308));
-            aData.Add_Ffield(LogoutModel(420));
-            aData.Add_FfieldField(LogoutModel(320), LogoutModel(408));
-            aData.Add_FfieldField(LogoutModel(424), LogoutModel(428));
-            aData.Add_FfieldField(LogoutModel(432), LogoutModel(436));
+            aData = new AsterCommand(HiddenString(412), HiddenString(416), "");
+            aData.AddField(HiddenString(312), HiddenString(308));
+            aData.Add_Ffield(HiddenString(420));
+            aData.Add_FfieldField(HiddenString(320), HiddenString(408));
+            aData.Add_FfieldField(HiddenString(424), HiddenString(428));
+            aData.Add_FfieldField(HiddenString(432), HiddenString(436));
             aData.Add_FfieldFieldSet();
-            aData.Add_FfieldField(LogoutModel(320), LogoutModel(324));
-            aData.Add_FfieldField(LogoutModel(424), LogoutModel(428));
-            aData.Add_FfieldField(LogoutModel(432), LogoutModel(440));
+            aData.Add_FfieldField(HiddenString(320), HiddenString(324));
+            aData.Add_FfieldField(HiddenString(424), HiddenString(428));
+            aData.Add_FfieldField(HiddenString(432), HiddenString(440));
             aData.Output(sw);
 
-            aData = new AsterCommand(LogoutModel(444), LogoutModel(448), "");
-            aData.Add_Ffield(LogoutModel(452));
-            aData.Add_FfieldField(LogoutModel(456), String.Format(LogoutModel(460), anAlpha));
-            aData.Add_FfieldField(LogoutModel(464), String.Format(LogoutModel(460), piping.Material.Poisson));
-            aData.Add_Ffield(LogoutModel(468));
-            aData.Add_FfieldField(LogoutModel(248), String.Format(LogoutModel(460), aSecondProperty));
+            aData = new AsterCommand(HiddenString(444), HiddenString(448), "");
+            aData.Add_Ffield(HiddenString(452));
+            aData.Add_FfieldField(HiddenString(456), String.Format(HiddenString(460), anAlpha));
+            aData.Add_FfieldField(HiddenString(464), String.Format(HiddenString(460), piping.Material.Poisson));
+            aData.Add_Ffield(HiddenString(468));
+            aData.Add_FfieldField(HiddenString(248), String.Format(HiddenString(460), aSecondProperty));
             // The second value written here is anAlpha times 0.001, so it follows the same
             // temperature lookup.
-            aData.Add_FfieldField(LogoutModel(472), String.Format(LogoutModel(460), anAlpha * 0.001));
+            aData.Add_FfieldField(HiddenString(472), String.Format(HiddenString(460), anAlpha * 0.001));
             aData.Output(sw);
 
-            aData = new AsterCommand(LogoutModel(476), LogoutModel(480), "");
-            aData.AddField(LogoutModel(312), LogoutModel(308));
-            aData.Add_Ffield(LogoutModel(420));
-            aData.Add_FfieldField(LogoutModel(484), LogoutModel(488));
-            aData.Add_FfieldField(LogoutModel(492), LogoutModel(448));
+            aData = new AsterCommand(HiddenString(476), HiddenString(480), "");
+            aData.AddField(HiddenString(312), HiddenString(308));
+            aData.Add_Ffield(HiddenString(420));
+            aData.Add_FfieldField(HiddenString(484), HiddenString(488));
+            aData.Add_FfieldField(HiddenString(492), HiddenString(448));
             aData.Output(sw);
 
-            aData = new AsterCommand(LogoutModel(496), LogoutModel(500), "");
-            aData.AddField(LogoutModel(504), LogoutModel(416));
-            aData.Add_Ffield(LogoutModel(508));
-            aData.Add_FfieldField(LogoutModel(320), LogoutModel(408));
+            aData = new AsterCommand(HiddenString(496), HiddenString(500), "");
+            aData.AddField(HiddenString(504), HiddenString(416));
+            aData.Add_Ffield(HiddenString(508));
+            aData.Add_FfieldField(HiddenString(320), HiddenString(408));
             // The shell thickness is scaled by 1000, like the coordinates, so the geometry stays
             // in one unit.
-            aData.Add_FfieldField(LogoutModel(512), String.Format(LogoutModel(460), piping.Thickness * 1000));
-            aData.Add_FfieldField(LogoutModel(516), LogoutModel(520));
+            aData.Add_FfieldField(HiddenString(512), String.Format(HiddenString(460), piping.Thickness * 1000));
+            aData.Add_FfieldField(HiddenString(516), HiddenString(520));
             // The direction written here is the sum of local axes 1 and 3 at the start node.
             Vector3D aDirection = axis1Start + axis3Start;
-            aData.Add_FfieldField(LogoutModel(524), String.Format(LogoutModel(528), aDirection.X, aDirection.Y, aDirection.Z));
-            aData.Add_Ffield(LogoutModel(532));
-            aData.Add_FfieldField(LogoutModel(320), LogoutModel(324));
-            aData.Add_FfieldField(LogoutModel(536), LogoutModel(540));
-            aData.Add_FfieldField(LogoutModel(544), LogoutModel(548));
+            aData.Add_FfieldField(HiddenString(524), String.Format(HiddenString(528), aDirection.X, aDirection.Y, aDirection.Z));
+            aData.Add_Ffield(HiddenString(532));
+            aData.Add_FfieldField(HiddenString(320), HiddenString(324));
+            aData.Add_FfieldField(HiddenString(536), HiddenString(540));
+            aData.Add_FfieldField(HiddenString(544), HiddenString(548));
             // The outer radius is the outside diameter times 1000, divided by 2. For example,
             // 0.2191 gives 109.55.
-            aData.Add_FfieldField(LogoutModel(552), String.Format(LogoutModel(556), piping.OutsideDiameter * 1000 / 2, piping.Thickness * 1000));
+            aData.Add_FfieldField(HiddenString(552), String.Format(HiddenString(556), piping.OutsideDiameter * 1000 / 2, piping.Thickness * 1000));
             aData.Output(sw);
 
-            aData = new AsterCommand(LogoutModel(560), LogoutModel(564), "");
-            aData.AddField(LogoutModel(504), LogoutModel(416));
-            aData.Add_Ffield(LogoutModel(568));
-            aData.Add_FfieldField(LogoutModel(572), LogoutModel(392));
-            aData.Add_FfieldField("", LogoutModel(576));
-            aData.Add_Ffield(LogoutModel(580));
-            aData.Add_FfieldField(LogoutModel(364), LogoutModel(584));
-            aData.Add_FfieldField(LogoutModel(588), LogoutModel(592));
-            aData.Add_FfieldField(LogoutModel(596), LogoutModel(392));
-            aData.Add_FfieldField(LogoutModel(600), LogoutModel(500));
-            aData.Add_FfieldField(LogoutModel(604), String.Format(LogoutModel(528), axis3Start.X, axis3Start.Y, axis3Start.Z));
+            aData = new AsterCommand(HiddenString(560), HiddenString(564), "");
+            aData.AddField(HiddenString(504), HiddenString(416));
+            aData.Add_Ffield(HiddenString(568));
+            aData.Add_FfieldField(HiddenString(572), HiddenString(392));
+            aData.Add_FfieldField("", HiddenString(576));
+            aData.Add_Ffield(HiddenString(580));
+            aData.Add_FfieldField(HiddenString(364), HiddenString(584));
+            aData.Add_FfieldField(HiddenString(588), HiddenString(592));
+            aData.Add_FfieldField(HiddenString(596), HiddenString(392));
+            aData.Add_FfieldField(HiddenString(600), HiddenString(500));
+            aData.Add_FfieldField(HiddenString(604), String.Format(HiddenString(528), axis3Start.X, axis3Start.Y, axis3Start.Z));
             aData.Add_FfieldFieldSet();
-            aData.Add_FfieldField(LogoutModel(364), LogoutModel(584));
-            aData.Add_FfieldField(LogoutModel(588), LogoutModel(608));
-            aData.Add_FfieldField(LogoutModel(596), LogoutModel(396));
-            aData.Add_FfieldField(LogoutModel(600), LogoutModel(500));
-            aData.Add_FfieldField(LogoutModel(604), String.Format(LogoutModel(528), axis3End.X, axis3End.Y, axis3End.Z));
+            aData.Add_FfieldField(HiddenString(364), HiddenString(584));
+            aData.Add_FfieldField(HiddenString(588), HiddenString(608));
+            aData.Add_FfieldField(HiddenString(596), HiddenString(396));
+            aData.Add_FfieldField(HiddenString(600), HiddenString(500));
+            aData.Add_FfieldField(HiddenString(604), String.Format(HiddenString(528), axis3End.X, axis3End.Y, axis3End.Z));
             aData.Output(sw);
 
-            aData = new AsterCommand(LogoutModel(560), LogoutModel(612), "");
-            aData.AddField(LogoutModel(504), LogoutModel(416));
-            aData.Add_Ffield(LogoutModel(616));
-            aData.Add_FfieldField(LogoutModel(572), LogoutModel(396));
+            aData = new AsterCommand(HiddenString(560), HiddenString(612), "");
+            aData.AddField(HiddenString(504), HiddenString(416));
+            aData.Add_Ffield(HiddenString(616));
+            aData.Add_FfieldField(HiddenString(572), HiddenString(396));
             // Forces are written unscaled, while moments are multiplied by 1000 so they match the
             // length unit of the mesh.
-            aData.Add_FfieldField("", String.Format(LogoutModel(620), aForce.X, aForce.Y, aForce.Z, aMoment.X * 1000, aMoment.Y * 1000, aMoment.Z * 1000));
+            aData.Add_FfieldField("", String.Format(HiddenString(620), aForce.X, aForce.Y, aForce.Z, aMoment.X * 1000, aMoment.Y * 1000, aMoment.Z * 1000));
             aData.Output(sw);
 
-            aData = new AsterCommand(LogoutModel(560), LogoutModel(624), "");
-            aData.AddField(LogoutModel(504), LogoutModel(416));
-            aData.Add_Ffield(LogoutModel(628));
-            aData.Add_FfieldField(LogoutModel(320), LogoutModel(408));
+            aData = new AsterCommand(HiddenString(560), HiddenString(624), "");
+            aData.AddField(HiddenString(504), HiddenString(416));
+            aData.Add_Ffield(HiddenString(628));
+            aData.Add_FfieldField(HiddenString(320), HiddenString(408));
             // Pressure is scaled by 1e-6 before it is written, as are the material properties
             // above.
-            aData.Add_FfieldField(LogoutModel(632), String.Format(LogoutModel(460), aPressure * 1.0e-6));
+            aData.Add_FfieldField(HiddenString(632), String.Format(HiddenString(460), aPressure * 1.0e-6));
             aData.Output(sw);
 
-            aData = new AsterCommand(LogoutModel(636), LogoutModel(640), "");
-            aData.AddField(LogoutModel(644), LogoutModel(648));
-            aData.Add_Ffield(LogoutModel(652));
-            aData.Add_FfieldField(LogoutModel(656), LogoutModel(660));
-            aData.Add_FfieldField(LogoutModel(664), 1.ToString());
+            aData = new AsterCommand(HiddenString(636), HiddenString(640), "");
+            aData.AddField(HiddenString(644), HiddenString(648));
+            aData.Add_Ffield(HiddenString(652));
+            aData.Add_FfieldField(HiddenString(656), HiddenString(660));
+            aData.Add_FfieldField(HiddenString(664), 1.ToString());
             aData.Output(sw);
 
-            aData = new AsterCommand(LogoutModel(668), LogoutModel(672), "");
-            aData.Add_Ffield(LogoutModel(676));
-            aData.Add_FfieldField(LogoutModel(680), LogoutModel(640));
-            aData.Add_Ffield(LogoutModel(684));
-            aData.Add_FfieldField(LogoutModel(688), LogoutModel(692));
-            aData.Add_FfieldField(LogoutModel(696), LogoutModel(700));
-            aData.Add_FfieldField(LogoutModel(704), LogoutModel(708));
-            aData.Add_FfieldField(LogoutModel(712), LogoutModel(716));
+            aData = new AsterCommand(HiddenString(668), HiddenString(672), "");
+            aData.Add_Ffield(HiddenString(676));
+            aData.Add_FfieldField(HiddenString(680), HiddenString(640));
+            aData.Add_Ffield(HiddenString(684));
+            aData.Add_FfieldField(HiddenString(688), HiddenString(692));
+            aData.Add_FfieldField(HiddenString(696), HiddenString(700));
+            aData.Add_FfieldField(HiddenString(704), HiddenString(708));
+            aData.Add_FfieldField(HiddenString(712), HiddenString(716));
             aData.Output(sw);
 
-            aData = new AsterCommand(LogoutModel(720), LogoutModel(724), "");
-            aData.AddField(LogoutModel(728), LogoutModel(732));
-            aData.AddField(LogoutModel(552), LogoutModel(736));
-            aData.AddField(LogoutModel(740), LogoutModel(744));
+            aData = new AsterCommand(HiddenString(720), HiddenString(724), "");
+            aData.AddField(HiddenString(728), HiddenString(732));
+            aData.AddField(HiddenString(552), HiddenString(736));
+            aData.AddField(HiddenString(740), HiddenString(744));
             aData.Output(sw);
 
-            aData = new AsterCommand(LogoutModel(748), LogoutModel(752), "");
-            aData.AddField(LogoutModel(504), LogoutModel(416));
-            aData.AddField(LogoutModel(756), LogoutModel(480));
-            aData.AddField(LogoutModel(600), LogoutModel(500));
-            aData.Add_Ffield(LogoutModel(760));
-            aData.Add_FfieldField(LogoutModel(764), LogoutModel(768));
-            aData.Add_FfieldField(LogoutModel(772), LogoutModel(776));
-            aData.Add_FfieldField(LogoutModel(780), LogoutModel(784));
-            aData.Add_Ffield(LogoutModel(788));
-            aData.Add_FfieldField(LogoutModel(792), LogoutModel(564));
+            aData = new AsterCommand(HiddenString(748), HiddenString(752), "");
+            aData.AddField(HiddenString(504), HiddenString(416));
+            aData.AddField(HiddenString(756), HiddenString(480));
+            aData.AddField(HiddenString(600), HiddenString(500));
+            aData.Add_Ffield(HiddenString(760));
+            aData.Add_FfieldField(HiddenString(764), HiddenString(768));
+            aData.Add_FfieldField(HiddenString(772), HiddenString(776));
+            aData.Add_FfieldField(HiddenString(780), HiddenString(784));
+            aData.Add_Ffield(HiddenString(788));
+            aData.Add_FfieldField(HiddenString(792), HiddenString(564));
             aData.Add_FfieldFieldSet();
-            aData.Add_FfieldField(LogoutModel(792), LogoutModel(612));
-            aData.Add_FfieldField(LogoutModel(796), LogoutModel(724));
+            aData.Add_FfieldField(HiddenString(792), HiddenString(612));
+            aData.Add_FfieldField(HiddenString(796), HiddenString(724));
             aData.Add_FfieldFieldSet();
-            aData.Add_FfieldField(LogoutModel(792), LogoutModel(624));
-            aData.Add_FfieldField(LogoutModel(796), LogoutModel(724));
-            aData.Add_FfieldField(LogoutModel(800), LogoutModel(804));
-            aData.Add_Ffield(LogoutModel(808));
-            aData.Add_FfieldField(LogoutModel(812), LogoutModel(816));
-            aData.Add_FfieldField(LogoutModel(820), LogoutModel(824));
-            aData.Add_FfieldField(LogoutModel(320), LogoutModel(356));
-            aData.Add_Ffield(LogoutModel(828));
-            aData.Add_FfieldField(LogoutModel(832), LogoutModel(836));
-            aData.Add_FfieldField(LogoutModel(840), LogoutModel(844));
-            aData.Add_Ffield(LogoutModel(848));
-            aData.Add_FfieldField(LogoutModel(852), LogoutModel(856));
-            aData.Add_Ffield(LogoutModel(860));
-            aData.Add_FfieldField(LogoutModel(680), LogoutModel(672));
-            aData.Add_FfieldField(LogoutModel(864), LogoutModel(660));
-            aData.Add_Ffield(LogoutModel(868));
-            aData.Add_FfieldField(LogoutModel(872), LogoutModel(660));
-            aData.Add_Ffield(LogoutModel(876));
-            aData.Add_FfieldField(LogoutModel(288), LogoutModel(880));
+            aData.Add_FfieldField(HiddenString(792), HiddenString(624));
+            aData.Add_FfieldField(HiddenString(796), HiddenString(724));
+            aData.Add_FfieldField(HiddenString(800), HiddenString(804));
+            aData.Add_Ffield(HiddenString(808));
+            aData.Add_FfieldField(HiddenString(812), HiddenString(816));
+            aData.Add_FfieldField(HiddenString(820), HiddenString(824));
+            aData.Add_FfieldField(HiddenString(320), HiddenString(356));
+            aData.Add_Ffield(HiddenString(828));
+            aData.Add_FfieldField(HiddenString(832), HiddenString(836));
+            aData.Add_FfieldField(HiddenString(840), HiddenString(844));
+            aData.Add_Ffield(HiddenString(848));
+            aData.Add_FfieldField(HiddenString(852), HiddenString(856));
+            aData.Add_Ffield(HiddenString(860));
+            aData.Add_FfieldField(HiddenString(680), HiddenString(672));
+            aData.Add_FfieldField(HiddenString(864), HiddenString(660));
+            aData.Add_Ffield(HiddenString(868));
+            aData.Add_FfieldField(HiddenString(872), HiddenString(660));
+            aData.Add_Ffield(HiddenString(876));
+            aData.Add_FfieldField(HiddenString(288), HiddenString(880));
             aData.Output(sw);
 
             // The 2D results block comes before the closing line and before the file is closed.
             // CreateExportFile runs only after the command file is complete.
             Output2DResults(sw, false);
-            sw.WriteLine(LogoutModel(884));
+            sw.WriteLine(HiddenString(884));
             sw.Close();
             CreateExportFile(aFilename);
             return true;
@@ -608,7 +608,7 @@ namespace Obdanix.FEA
             IntPtr med = IntPtr.Zero;
             // The element count is read from the companion file with the changed extension. The
             // node count comes from the main file, which stays open for the field reads.
-            FEABaseConfiguration.OpenMED(Path.ChangeExtension(aMEDFile, LogoutModel(888)), ref med);
+            FEABaseConfiguration.OpenMED(Path.ChangeExtension(aMEDFile, HiddenString(888)), ref med);
 
             //read basic information
             var buffer = new StringBuilder(65);
@@ -661,20 +661,20 @@ namespace Obdanix.FEA
             }
 
             //fill basic results
-            results.Add(LogoutModel(120), owner.analyseName);
-            results.Add(LogoutModel(124), owner.studyName);
-            results.Add(LogoutModel(136), this.name);
-            results.Add(LogoutModel(892), aSize.ToString());
-            results.Add(LogoutModel(156), FEAHelper.GetElementName(element));
-            results.Add(LogoutModel(160), owner.currentModeOrLoadCaseIndex.ToString());
+            results.Add(HiddenString(120), owner.analyseName);
+            results.Add(HiddenString(124), owner.studyName);
+            results.Add(HiddenString(136), this.name);
+            results.Add(HiddenString(892), aSize.ToString());
+            results.Add(HiddenString(156), FEAHelper.GetElementName(element));
+            results.Add(HiddenString(160), owner.currentModeOrLoadCaseIndex.ToString());
             // aStaticEquilibrium is never changed from 0, so the report always shows 0 for it.
-            results.Add(LogoutModel(140), StrUtils.Format(aStaticEquilibrium * 100, 1, 1));
-            results.Add(LogoutModel(164), StrUtils.Format(aMaxDisplacement, 1, 2));
-            results.Add(LogoutModel(128), StrUtils.Format(aMaxStress, 1, 2));
-            results.Add(LogoutModel(132), StrUtils.Format(aMaxStrain, 1, 2));
-            results.Add(LogoutModel(232), templateFilename);
-            results.Add(LogoutModel(236), tableFilename);
-            results.Add(LogoutModel(240), reportFilename);
+            results.Add(HiddenString(140), StrUtils.Format(aStaticEquilibrium * 100, 1, 1));
+            results.Add(HiddenString(164), StrUtils.Format(aMaxDisplacement, 1, 2));
+            results.Add(HiddenString(128), StrUtils.Format(aMaxStress, 1, 2));
+            results.Add(HiddenString(132), StrUtils.Format(aMaxStrain, 1, 2));
+            results.Add(HiddenString(232), templateFilename);
+            results.Add(HiddenString(236), tableFilename);
+            results.Add(HiddenString(240), reportFilename);
 
             resultPage.tbStaticEquilibrium.Text = StrUtils.Format(aStaticEquilibrium * 100, 1, 1);
             resultPage.tbMaxDisplacement.Text = StrUtils.Format(aMaxDisplacement, 1, 2);
@@ -714,8 +714,8 @@ namespace Obdanix.FEA
             OperatingCondition aOp = aRefStatic?.GetOperatingCondition(piping);
             double aTemperature = aOp != null ? aOp.Temperature : model.DefaultRoomTemperature;
             double aPressure = aOp != null ? aOp.Pressure : 0;
-            double anAlpha = piping.Material.GetProperty(LogoutModel(244), aTemperature, 0) * 1.0e-6;
-            double aSecondProperty = piping.Material.GetProperty(LogoutModel(248), aTemperature, 0) * 1.0e-6;
+            double anAlpha = piping.Material.GetProperty(HiddenString(244), aTemperature, 0) * 1.0e-6;
+            double aSecondProperty = piping.Material.GetProperty(HiddenString(248), aTemperature, 0) * 1.0e-6;
 
             var aForces = new double[model.Elements.Count * 12];
             solution.GetForces(aModeOrLoadCaseValue, 0, ref aForces);
@@ -738,230 +738,230 @@ namespace Obdanix.FEA
             Vector3D aForce = fx * axis1End + fy * axis2End + fz * axis3End;
             Vector3D aMoment = mxShifted * axis1End + my * axis2End + mz * axis3End;
 
-            StreamWriter sw = new StreamWriter(Path.ChangeExtension(aFilename, LogoutModel(252)));
+            StreamWriter sw = new StreamWriter(Path.ChangeExtension(aFilename, HiddenString(252)));
             // These two extra header lines are written only in the 3D file, before the shared
             // header.
-            sw.WriteLine(LogoutModel(896));
-            sw.WriteLine(LogoutModel(900));
-            sw.WriteLine(LogoutModel(256));
-            String aMeshFile = Path.GetDirectoryName(aFilename) + LogoutModel(260);
+            sw.WriteLine(HiddenString(896));
+            sw.WriteLine(HiddenString(900));
+            sw.WriteLine(HiddenString(256));
+            String aMeshFile = Path.GetDirectoryName(aFilename) + HiddenString(260);
             AsterCommand aData;
 
-            sw.WriteLine(LogoutModel(264) + aMeshFile + LogoutModel(268));
-            sw.WriteLine(LogoutModel(272));
-            sw.WriteLine(LogoutModel(276));
+            sw.WriteLine(HiddenString(264) + aMeshFile + HiddenString(268));
+            sw.WriteLine(HiddenString(272));
+            sw.WriteLine(HiddenString(276));
 
-            aData = new AsterCommand(LogoutModel(280), LogoutModel(284), "");
-            aData.AddField(LogoutModel(288), LogoutModel(292));
-            aData.AddField(LogoutModel(296), LogoutModel(300));
+            aData = new AsterCommand(HiddenString(280), HiddenString(284), "");
+            aData.AddField(HiddenString(288), HiddenString(292));
+            aData.AddField(HiddenString(296), HiddenString(300));
             aData.Output(sw);
 
-            aData = new AsterCommand(LogoutModel(304), LogoutModel(308), "");
-            aData.AddField(LogoutModel(312), LogoutModel(284));
-            aData.Add_Ffield(LogoutModel(316));
-            aData.Add_FfieldField(LogoutModel(320), LogoutModel(324));
+            aData = new AsterCommand(HiddenString(304), HiddenString(308), "");
+            aData.AddField(HiddenString(312), HiddenString(284));
+            aData.Add_Ffield(HiddenString(316));
+            aData.Add_FfieldField(HiddenString(320), HiddenString(324));
             aData.Output(sw);
 
-            aData = new AsterCommand(LogoutModel(328), LogoutModel(308), "");
-            aData.AddField(LogoutModel(332), LogoutModel(308));
-            aData.AddField(LogoutModel(312), LogoutModel(308));
-            aData.Add_Ffield(LogoutModel(336));
-            aData.Add_FfieldField(LogoutModel(340), "");
-            aData.Add_FfieldFieldValue(LogoutModel(344));
-            aData.Add_FfieldField(LogoutModel(352), LogoutModel(904));
-            aData.Add_Ffield(LogoutModel(360));
-            aData.Add_FfieldField(LogoutModel(364), LogoutModel(368));
+            aData = new AsterCommand(HiddenString(328), HiddenString(308), "");
+            aData.AddField(HiddenString(332), HiddenString(308));
+            aData.AddField(HiddenString(312), HiddenString(308));
+            aData.Add_Ffield(HiddenString(336));
+            aData.Add_FfieldField(HiddenString(340), "");
+            aData.Add_FfieldFieldValue(HiddenString(344));
+            aData.Add_FfieldField(HiddenString(352), HiddenString(904));
+            aData.Add_Ffield(HiddenString(360));
+            aData.Add_FfieldField(HiddenString(364), HiddenString(368));
             Point3D worldStart = piping.Node1.Coor - axis3Start * extend;
-            aData.Add_FfieldField(LogoutModel(372), String.Format(LogoutModel(376), worldStart.X * 1000, worldStart.Y * 1000, worldStart.Z * 1000));
-            aData.Add_FfieldField(LogoutModel(380), LogoutModel(384));
-            aData.Add_FfieldField(LogoutModel(388), LogoutModel(384));
-            aData.Add_FfieldField(LogoutModel(352), LogoutModel(392));
+            aData.Add_FfieldField(HiddenString(372), String.Format(HiddenString(376), worldStart.X * 1000, worldStart.Y * 1000, worldStart.Z * 1000));
+            aData.Add_FfieldField(HiddenString(380), HiddenString(384));
+            aData.Add_FfieldField(HiddenString(388), HiddenString(384));
+            aData.Add_FfieldField(HiddenString(352), HiddenString(392));
             aData.Add_FfieldFieldSet();
-            aData.Add_FfieldField(LogoutModel(364), LogoutModel(368));
+            aData.Add_FfieldField(HiddenString(364), HiddenString(368));
             Point3D worldEnd = piping.Node2.Coor + axis3End * extend;
-            aData.Add_FfieldField(LogoutModel(372), String.Format(LogoutModel(376), worldEnd.X * 1000, worldEnd.Y * 1000, worldEnd.Z * 1000));
-            aData.Add_FfieldField(LogoutModel(380), LogoutModel(384));
-            aData.Add_FfieldField(LogoutModel(388), LogoutModel(384));
-            aData.Add_FfieldField(LogoutModel(352), LogoutModel(396));
+            aData.Add_FfieldField(HiddenString(372), String.Format(HiddenString(376), worldEnd.X * 1000, worldEnd.Y * 1000, worldEnd.Z * 1000));
+            aData.Add_FfieldField(HiddenString(380), HiddenString(384));
+            aData.Add_FfieldField(HiddenString(388), HiddenString(384));
+            aData.Add_FfieldField(HiddenString(352), HiddenString(396));
             aData.Output(sw);
 
-            aData = new AsterCommand(LogoutModel(400), LogoutModel(308), "");
-            aData.AddField(LogoutModel(332), LogoutModel(308));
-            aData.AddField(LogoutModel(312), LogoutModel(308));
-            aData.Add_Ffield(LogoutModel(908));
-            aData.Add_FfieldField(LogoutModel(320), LogoutModel(912));
+            aData = new AsterCommand(HiddenString(400), HiddenString(308), "");
+            aData.AddField(HiddenString(332), HiddenString(308));
+            aData.AddField(HiddenString(312), HiddenString(308));
+            aData.Add_Ffield(HiddenString(908));
+            aData.Add_FfieldField(HiddenString(320), HiddenString(912));
             aData.Output(sw);
 
-            aData = new AsterCommand(LogoutModel(412), LogoutModel(416), "");
-            aData.AddField(LogoutModel(312), LogoutModel(308));
-            aData.Add_Ffield(LogoutModel(420));
-            aData.Add_FfieldField(LogoutModel(320), LogoutModel(916));
-            aData.Add_FfieldField(LogoutModel(424), LogoutModel(428));
-            aData.Add_FfieldField(LogoutModel(432), LogoutModel(920));
+            aData = new AsterCommand(HiddenString(412), HiddenString(416), "");
+            aData.AddField(HiddenString(312), HiddenString(308));
+            aData.Add_Ffield(HiddenString(420));
+            aData.Add_FfieldField(HiddenString(320), HiddenString(916));
+            aData.Add_FfieldField(HiddenString(424), HiddenString(428));
+            aData.Add_FfieldField(HiddenString(432), HiddenString(920));
             aData.Add_FfieldFieldSet();
-            aData.Add_FfieldField(LogoutModel(320), LogoutModel(324));
-            aData.Add_FfieldField(LogoutModel(424), LogoutModel(428));
-            aData.Add_FfieldField(LogoutModel(432), LogoutModel(440));
+            aData.Add_FfieldField(HiddenString(320), HiddenString(324));
+            aData.Add_FfieldField(HiddenString(424), HiddenString(428));
+            aData.Add_FfieldField(HiddenString(432), HiddenString(440));
             aData.Output(sw);
 
-            aData = new AsterCommand(LogoutModel(444), LogoutModel(448), "");
-            aData.Add_Ffield(LogoutModel(452));
-            aData.Add_FfieldField(LogoutModel(456), String.Format(LogoutModel(460), anAlpha));
-            aData.Add_FfieldField(LogoutModel(464), String.Format(LogoutModel(460), piping.Material.Poisson));
-            aData.Add_Ffield(LogoutModel(468));
-            aData.Add_FfieldField(LogoutModel(248), String.Format(LogoutModel(460), aSecondProperty));
-            aData.Add_FfieldField(LogoutModel(472), String.Format(LogoutModel(460), anAlpha * 0.001));
+            aData = new AsterCommand(HiddenString(444), HiddenString(448), "");
+            aData.Add_Ffield(HiddenString(452));
+            aData.Add_FfieldField(HiddenString(456), String.Format(HiddenString(460), anAlpha));
+            aData.Add_FfieldField(HiddenString(464), String.Format(HiddenString(460), piping.Material.Poisson));
+            aData.Add_Ffield(HiddenString(468));
+            aData.Add_FfieldField(HiddenString(248), String.Format(HiddenString(460), aSecondProperty));
+            aData.Add_FfieldField(HiddenString(472), String.Format(HiddenString(460), anAlpha * 0.001));
             aData.Output(sw);
 
-            aData = new AsterCommand(LogoutModel(476), LogoutModel(480), "");
-            aData.AddField(LogoutModel(312), LogoutModel(308));
-            aData.Add_Ffield(LogoutModel(420));
-            aData.Add_FfieldField(LogoutModel(484), LogoutModel(488));
-            aData.Add_FfieldField(LogoutModel(492), LogoutModel(448));
+            aData = new AsterCommand(HiddenString(476), HiddenString(480), "");
+            aData.AddField(HiddenString(312), HiddenString(308));
+            aData.Add_Ffield(HiddenString(420));
+            aData.Add_FfieldField(HiddenString(484), HiddenString(488));
+            aData.Add_FfieldField(HiddenString(492), HiddenString(448));
             aData.Output(sw);
 
-            aData = new AsterCommand(LogoutModel(496), LogoutModel(500), "");
-            aData.AddField(LogoutModel(504), LogoutModel(416));
-            aData.Add_Ffield(LogoutModel(532));
-            aData.Add_FfieldField(LogoutModel(320), LogoutModel(324));
-            aData.Add_FfieldField(LogoutModel(536), LogoutModel(540));
-            aData.Add_FfieldField(LogoutModel(544), LogoutModel(548));
-            aData.Add_FfieldField(LogoutModel(552), String.Format(LogoutModel(556), piping.OutsideDiameter * 1000 / 2, piping.Thickness * 1000));
+            aData = new AsterCommand(HiddenString(496), HiddenString(500), "");
+            aData.AddField(HiddenString(504), HiddenString(416));
+            aData.Add_Ffield(HiddenString(532));
+            aData.Add_FfieldField(HiddenString(320), HiddenString(324));
+            aData.Add_FfieldField(HiddenString(536), HiddenString(540));
+            aData.Add_FfieldField(HiddenString(544), HiddenString(548));
+            aData.Add_FfieldField(HiddenString(552), String.Format(HiddenString(556), piping.OutsideDiameter * 1000 / 2, piping.Thickness * 1000));
             aData.Output(sw);
 
-            aData = new AsterCommand(LogoutModel(560), LogoutModel(564), "");
-            aData.AddField(LogoutModel(504), LogoutModel(416));
-            aData.Add_Ffield(LogoutModel(568));
-            aData.Add_FfieldField(LogoutModel(572), LogoutModel(392));
-            aData.Add_FfieldField("", LogoutModel(576));
-            aData.Add_Ffield(LogoutModel(580));
-            aData.Add_FfieldField(LogoutModel(364), LogoutModel(924));
-            aData.Add_FfieldField(LogoutModel(588), LogoutModel(928));
-            aData.Add_FfieldField(LogoutModel(596), LogoutModel(392));
-            aData.Add_FfieldField(LogoutModel(932), LogoutModel(836));
+            aData = new AsterCommand(HiddenString(560), HiddenString(564), "");
+            aData.AddField(HiddenString(504), HiddenString(416));
+            aData.Add_Ffield(HiddenString(568));
+            aData.Add_FfieldField(HiddenString(572), HiddenString(392));
+            aData.Add_FfieldField("", HiddenString(576));
+            aData.Add_Ffield(HiddenString(580));
+            aData.Add_FfieldField(HiddenString(364), HiddenString(924));
+            aData.Add_FfieldField(HiddenString(588), HiddenString(928));
+            aData.Add_FfieldField(HiddenString(596), HiddenString(392));
+            aData.Add_FfieldField(HiddenString(932), HiddenString(836));
             aData.Add_FfieldFieldSet();
-            aData.Add_FfieldField(LogoutModel(364), LogoutModel(924));
-            aData.Add_FfieldField(LogoutModel(588), LogoutModel(936));
-            aData.Add_FfieldField(LogoutModel(596), LogoutModel(396));
-            aData.Add_FfieldField(LogoutModel(932), LogoutModel(836));
+            aData.Add_FfieldField(HiddenString(364), HiddenString(924));
+            aData.Add_FfieldField(HiddenString(588), HiddenString(936));
+            aData.Add_FfieldField(HiddenString(596), HiddenString(396));
+            aData.Add_FfieldField(HiddenString(932), HiddenString(836));
             aData.Output(sw);
 
-            aData = new AsterCommand(LogoutModel(560), LogoutModel(612), "");
-            aData.AddField(LogoutModel(504), LogoutModel(416));
-            aData.Add_Ffield(LogoutModel(616));
-            aData.Add_FfieldField(LogoutModel(572), LogoutModel(396));
-            aData.Add_FfieldField("", String.Format(LogoutModel(620), aForce.X, aForce.Y, aForce.Z, aMoment.X * 1000, aMoment.Y * 1000, aMoment.Z * 1000));
+            aData = new AsterCommand(HiddenString(560), HiddenString(612), "");
+            aData.AddField(HiddenString(504), HiddenString(416));
+            aData.Add_Ffield(HiddenString(616));
+            aData.Add_FfieldField(HiddenString(572), HiddenString(396));
+            aData.Add_FfieldField("", String.Format(HiddenString(620), aForce.X, aForce.Y, aForce.Z, aMoment.X * 1000, aMoment.Y * 1000, aMoment.Z * 1000));
             aData.Output(sw);
 
-            aData = new AsterCommand(LogoutModel(560), LogoutModel(624), "");
-            aData.AddField(LogoutModel(504), LogoutModel(416));
-            aData.Add_Ffield(LogoutModel(940));
-            aData.Add_FfieldField(LogoutModel(320), LogoutModel(912));
-            aData.Add_FfieldField(LogoutModel(632), String.Format(LogoutModel(460), aPressure * 1.0e-6));
+            aData = new AsterCommand(HiddenString(560), HiddenString(624), "");
+            aData.AddField(HiddenString(504), HiddenString(416));
+            aData.Add_Ffield(HiddenString(940));
+            aData.Add_FfieldField(HiddenString(320), HiddenString(912));
+            aData.Add_FfieldField(HiddenString(632), String.Format(HiddenString(460), aPressure * 1.0e-6));
             aData.Output(sw);
 
-            aData = new AsterCommand(LogoutModel(636), LogoutModel(640), "");
-            aData.AddField(LogoutModel(644), LogoutModel(648));
-            aData.Add_Ffield(LogoutModel(652));
-            aData.Add_FfieldField(LogoutModel(656), LogoutModel(660));
-            aData.Add_FfieldField(LogoutModel(664), 1.ToString());
+            aData = new AsterCommand(HiddenString(636), HiddenString(640), "");
+            aData.AddField(HiddenString(644), HiddenString(648));
+            aData.Add_Ffield(HiddenString(652));
+            aData.Add_FfieldField(HiddenString(656), HiddenString(660));
+            aData.Add_FfieldField(HiddenString(664), 1.ToString());
             aData.Output(sw);
 
-            aData = new AsterCommand(LogoutModel(668), LogoutModel(672), "");
-            aData.Add_Ffield(LogoutModel(676));
-            aData.Add_FfieldField(LogoutModel(680), LogoutModel(640));
-            aData.Add_Ffield(LogoutModel(684));
-            aData.Add_FfieldField(LogoutModel(688), LogoutModel(692));
-            aData.Add_FfieldField(LogoutModel(696), LogoutModel(700));
-            aData.Add_FfieldField(LogoutModel(704), LogoutModel(708));
-            aData.Add_FfieldField(LogoutModel(712), LogoutModel(716));
+            aData = new AsterCommand(HiddenString(668), HiddenString(672), "");
+            aData.Add_Ffield(HiddenString(676));
+            aData.Add_FfieldField(HiddenString(680), HiddenString(640));
+            aData.Add_Ffield(HiddenString(684));
+            aData.Add_FfieldField(HiddenString(688), HiddenString(692));
+            aData.Add_FfieldField(HiddenString(696), HiddenString(700));
+            aData.Add_FfieldField(HiddenString(704), HiddenString(708));
+            aData.Add_FfieldField(HiddenString(712), HiddenString(716));
             aData.Output(sw);
 
-            aData = new AsterCommand(LogoutModel(720), LogoutModel(724), "");
-            aData.AddField(LogoutModel(728), LogoutModel(732));
-            aData.AddField(LogoutModel(552), LogoutModel(736));
-            aData.AddField(LogoutModel(740), LogoutModel(744));
+            aData = new AsterCommand(HiddenString(720), HiddenString(724), "");
+            aData.AddField(HiddenString(728), HiddenString(732));
+            aData.AddField(HiddenString(552), HiddenString(736));
+            aData.AddField(HiddenString(740), HiddenString(744));
             aData.Output(sw);
 
-            aData = new AsterCommand(LogoutModel(748), LogoutModel(752), "");
-            aData.AddField(LogoutModel(504), LogoutModel(416));
-            aData.AddField(LogoutModel(756), LogoutModel(480));
-            aData.AddField(LogoutModel(600), LogoutModel(500));
-            aData.Add_Ffield(LogoutModel(760));
-            aData.Add_FfieldField(LogoutModel(764), LogoutModel(768));
-            aData.Add_FfieldField(LogoutModel(772), LogoutModel(776));
-            aData.Add_FfieldField(LogoutModel(780), LogoutModel(784));
-            aData.Add_Ffield(LogoutModel(788));
-            aData.Add_FfieldField(LogoutModel(792), LogoutModel(564));
+            aData = new AsterCommand(HiddenString(748), HiddenString(752), "");
+            aData.AddField(HiddenString(504), HiddenString(416));
+            aData.AddField(HiddenString(756), HiddenString(480));
+            aData.AddField(HiddenString(600), HiddenString(500));
+            aData.Add_Ffield(HiddenString(760));
+            aData.Add_FfieldField(HiddenString(764), HiddenString(768));
+            aData.Add_FfieldField(HiddenString(772), HiddenString(776));
+            aData.Add_FfieldField(HiddenString(780), HiddenString(784));
+            aData.Add_Ffield(HiddenString(788));
+            aData.Add_FfieldField(HiddenString(792), HiddenString(564));
             aData.Add_FfieldFieldSet();
-            aData.Add_FfieldField(LogoutModel(792), LogoutModel(612));
-            aData.Add_FfieldField(LogoutModel(796), LogoutModel(724));
+            aData.Add_FfieldField(HiddenString(792), HiddenString(612));
+            aData.Add_FfieldField(HiddenString(796), HiddenString(724));
             aData.Add_FfieldFieldSet();
-            aData.Add_FfieldField(LogoutModel(792), LogoutModel(624));
-            aData.Add_FfieldField(LogoutModel(796), LogoutModel(724));
-            aData.Add_FfieldField(LogoutModel(800), LogoutModel(804));
-            aData.Add_Ffield(LogoutModel(808));
-            aData.Add_FfieldField(LogoutModel(812), LogoutModel(816));
-            aData.Add_FfieldField(LogoutModel(820), LogoutModel(824));
-            aData.Add_FfieldField(LogoutModel(320), LogoutModel(904));
-            aData.Add_Ffield(LogoutModel(828));
-            aData.Add_FfieldField(LogoutModel(832), LogoutModel(836));
-            aData.Add_FfieldField(LogoutModel(840), LogoutModel(844));
-            aData.Add_Ffield(LogoutModel(848));
-            aData.Add_FfieldField(LogoutModel(852), LogoutModel(856));
-            aData.Add_Ffield(LogoutModel(860));
-            aData.Add_FfieldField(LogoutModel(680), LogoutModel(672));
-            aData.Add_FfieldField(LogoutModel(864), LogoutModel(660));
-            aData.Add_Ffield(LogoutModel(868));
-            aData.Add_FfieldField(LogoutModel(872), LogoutModel(660));
-            aData.Add_Ffield(LogoutModel(876));
-            aData.Add_FfieldField(LogoutModel(288), LogoutModel(880));
+            aData.Add_FfieldField(HiddenString(792), HiddenString(624));
+            aData.Add_FfieldField(HiddenString(796), HiddenString(724));
+            aData.Add_FfieldField(HiddenString(800), HiddenString(804));
+            aData.Add_Ffield(HiddenString(808));
+            aData.Add_FfieldField(HiddenString(812), HiddenString(816));
+            aData.Add_FfieldField(HiddenString(820), HiddenString(824));
+            aData.Add_FfieldField(HiddenString(320), HiddenString(904));
+            aData.Add_Ffield(HiddenString(828));
+            aData.Add_FfieldField(HiddenString(832), HiddenString(836));
+            aData.Add_FfieldField(HiddenString(840), HiddenString(844));
+            aData.Add_Ffield(HiddenString(848));
+            aData.Add_FfieldField(HiddenString(852), HiddenString(856));
+            aData.Add_Ffield(HiddenString(860));
+            aData.Add_FfieldField(HiddenString(680), HiddenString(672));
+            aData.Add_FfieldField(HiddenString(864), HiddenString(660));
+            aData.Add_Ffield(HiddenString(868));
+            aData.Add_FfieldField(HiddenString(872), HiddenString(660));
+            aData.Add_Ffield(HiddenString(876));
+            aData.Add_FfieldField(HiddenString(288), HiddenString(880));
             aData.Output(sw);
 
             // The two commands that follow act on the solve result named above, so they must come
             // after it.
-            aData = new AsterCommand(LogoutModel(944), LogoutModel(752), "");
-            aData.AddField(LogoutModel(332), LogoutModel(752));
-            aData.AddField(LogoutModel(948), LogoutModel(752));
-            aData.AddField(LogoutModel(952), LogoutModel(956));
-            aData.AddField(LogoutModel(872), LogoutModel(660));
+            aData = new AsterCommand(HiddenString(944), HiddenString(752), "");
+            aData.AddField(HiddenString(332), HiddenString(752));
+            aData.AddField(HiddenString(948), HiddenString(752));
+            aData.AddField(HiddenString(952), HiddenString(956));
+            aData.AddField(HiddenString(872), HiddenString(660));
             aData.Output(sw);
 
-            aData = new AsterCommand(LogoutModel(944), LogoutModel(752), "");
-            aData.AddField(LogoutModel(332), LogoutModel(752));
-            aData.AddField(LogoutModel(948), LogoutModel(752));
-            aData.AddField(LogoutModel(960), LogoutModel(964));
-            aData.AddField(LogoutModel(968), LogoutModel(972));
-            aData.AddField(LogoutModel(872), LogoutModel(660));
+            aData = new AsterCommand(HiddenString(944), HiddenString(752), "");
+            aData.AddField(HiddenString(332), HiddenString(752));
+            aData.AddField(HiddenString(948), HiddenString(752));
+            aData.AddField(HiddenString(960), HiddenString(964));
+            aData.AddField(HiddenString(968), HiddenString(972));
+            aData.AddField(HiddenString(872), HiddenString(660));
             aData.Output(sw);
 
             // The output command is written last, after every field it exports has been defined.
-            aData = new AsterCommand(LogoutModel(976), "", "");
-            aData.AddField(LogoutModel(296), LogoutModel(300));
-            aData.AddField(LogoutModel(288), LogoutModel(980));
-            aData.Add_Ffield(LogoutModel(984));
-            aData.Add_FfieldField(LogoutModel(312), LogoutModel(308));
-            aData.Add_FfieldField(LogoutModel(948), LogoutModel(752));
-            aData.Add_FfieldField(LogoutModel(988), LogoutModel(992));
-            aData.Add_FfieldField(LogoutModel(996), LogoutModel(1000));
+            aData = new AsterCommand(HiddenString(976), "", "");
+            aData.AddField(HiddenString(296), HiddenString(300));
+            aData.AddField(HiddenString(288), HiddenString(980));
+            aData.Add_Ffield(HiddenString(984));
+            aData.Add_FfieldField(HiddenString(312), HiddenString(308));
+            aData.Add_FfieldField(HiddenString(948), HiddenString(752));
+            aData.Add_FfieldField(HiddenString(988), HiddenString(992));
+            aData.Add_FfieldField(HiddenString(996), HiddenString(1000));
             aData.Add_FfieldFieldSet();
-            aData.Add_FfieldField(LogoutModel(312), LogoutModel(308));
-            aData.Add_FfieldField(LogoutModel(948), LogoutModel(752));
-            aData.Add_FfieldField(LogoutModel(988), LogoutModel(1004));
-            aData.Add_FfieldField(LogoutModel(996), LogoutModel(1000));
+            aData.Add_FfieldField(HiddenString(312), HiddenString(308));
+            aData.Add_FfieldField(HiddenString(948), HiddenString(752));
+            aData.Add_FfieldField(HiddenString(988), HiddenString(1004));
+            aData.Add_FfieldField(HiddenString(996), HiddenString(1000));
             aData.Add_FfieldFieldSet();
-            aData.Add_FfieldField(LogoutModel(312), LogoutModel(308));
-            aData.Add_FfieldField(LogoutModel(948), LogoutModel(752));
-            aData.Add_FfieldField(LogoutModel(988), LogoutModel(1008));
-            aData.Add_FfieldField(LogoutModel(996), LogoutModel(1012));
+            aData.Add_FfieldField(HiddenString(312), HiddenString(308));
+            aData.Add_FfieldField(HiddenString(948), HiddenString(752));
+            aData.Add_FfieldField(HiddenString(988), HiddenString(1008));
+            aData.Add_FfieldField(HiddenString(996), HiddenString(1012));
             aData.Add_FfieldFieldSet();
-            aData.Add_FfieldField(LogoutModel(312), LogoutModel(308));
-            aData.Add_FfieldField(LogoutModel(948), LogoutModel(752));
-            aData.Add_FfieldField(LogoutModel(988), LogoutModel(1016));
-            aData.Add_FfieldField(LogoutModel(1020), LogoutModel(836));
+            aData.Add_FfieldField(HiddenString(312), HiddenString(308));
+            aData.Add_FfieldField(HiddenString(948), HiddenString(752));
+            aData.Add_FfieldField(HiddenString(988), HiddenString(1016));
+            aData.Add_FfieldField(HiddenString(1020), HiddenString(836));
             aData.Output(sw);
 
-            sw.WriteLine(LogoutModel(884));
+            sw.WriteLine(HiddenString(884));
             sw.Close();
             CreateExportFile(aFilename);
             return true;
@@ -973,27 +973,27 @@ namespace Obdanix.FEA
         /// </summary>
         protected void Output2DResults(StreamWriter sw, bool aCompression)
         {
-            AsterCommand aData = new AsterCommand(LogoutModel(976), "", "");
-            aData.AddField(LogoutModel(296), LogoutModel(300));
-            aData.AddField(LogoutModel(288), LogoutModel(980));
-            aData.Add_Ffield(LogoutModel(984));
-            aData.Add_FfieldField(LogoutModel(312), LogoutModel(308));
-            aData.Add_FfieldField(LogoutModel(948), LogoutModel(752));
-            aData.Add_FfieldField(LogoutModel(988), LogoutModel(992));
+            AsterCommand aData = new AsterCommand(HiddenString(976), "", "");
+            aData.AddField(HiddenString(296), HiddenString(300));
+            aData.AddField(HiddenString(288), HiddenString(980));
+            aData.Add_Ffield(HiddenString(984));
+            aData.Add_FfieldField(HiddenString(312), HiddenString(308));
+            aData.Add_FfieldField(HiddenString(948), HiddenString(752));
+            aData.Add_FfieldField(HiddenString(988), HiddenString(992));
             aData.Add_FfieldFieldSet();
-            aData.Add_FfieldField(LogoutModel(312), LogoutModel(308));
-            aData.Add_FfieldField(LogoutModel(948), LogoutModel(752));
-            aData.Add_FfieldField(LogoutModel(988), LogoutModel(1004));
+            aData.Add_FfieldField(HiddenString(312), HiddenString(308));
+            aData.Add_FfieldField(HiddenString(948), HiddenString(752));
+            aData.Add_FfieldField(HiddenString(988), HiddenString(1004));
             aData.Add_FfieldFieldSet();
-            aData.Add_FfieldField(LogoutModel(312), LogoutModel(308));
-            aData.Add_FfieldField(LogoutModel(948), LogoutModel(752));
-            aData.Add_FfieldField(LogoutModel(988), LogoutModel(1008));
+            aData.Add_FfieldField(HiddenString(312), HiddenString(308));
+            aData.Add_FfieldField(HiddenString(948), HiddenString(752));
+            aData.Add_FfieldField(HiddenString(988), HiddenString(1008));
             if (aCompression)
             {
                 aData.Add_FfieldFieldSet();
-                aData.Add_FfieldField(LogoutModel(312), LogoutModel(308));
-                aData.Add_FfieldField(LogoutModel(948), LogoutModel(752));
-                aData.Add_FfieldField(LogoutModel(988), LogoutModel(1016));
+                aData.Add_FfieldField(HiddenString(312), HiddenString(308));
+                aData.Add_FfieldField(HiddenString(948), HiddenString(752));
+                aData.Add_FfieldField(HiddenString(988), HiddenString(1016));
             }
             aData.Output(sw);
         }
@@ -1004,7 +1004,7 @@ namespace Obdanix.FEA
         /// </summary>
         protected void CreateExportFile(string aFilename)
         {
-            WriteExportFile(Path.ChangeExtension(aFilename, LogoutModel(252)), Path.ChangeExtension(aFilename, LogoutModel(888)), aFilename + LogoutModel(1168));
+            WriteExportFile(Path.ChangeExtension(aFilename, HiddenString(252)), Path.ChangeExtension(aFilename, HiddenString(888)), aFilename + HiddenString(1168));
         }
 
         /// <summary>
@@ -1029,7 +1029,7 @@ namespace Obdanix.FEA
             double aStressFactor = 1.0e+6 / model.Units.GetUnitMultiplier(UNIT.Stress);
 
             IntPtr med = IntPtr.Zero;
-            FEABaseConfiguration.OpenMED(Path.ChangeExtension(aMEDFile, LogoutModel(888)), ref med);
+            FEABaseConfiguration.OpenMED(Path.ChangeExtension(aMEDFile, HiddenString(888)), ref med);
 
             //read basic information
             var buffer = new StringBuilder(65);
@@ -1057,7 +1057,7 @@ namespace Obdanix.FEA
                 // A node number larger than the element count would index past the output arrays,
                 // so reading stops with an exception.
                 if (nameNumber > NbElements)
-                    throw new Exception(LogoutModel(1024));
+                    throw new Exception(HiddenString(1024));
 
                 anOrder[i] = nameNumber - 1;
             }
@@ -1068,7 +1068,7 @@ namespace Obdanix.FEA
             strains = new double[NbElements];
 
             double[] localCoordinates = new double[NbNodes * 6];
-            String Nom = LogoutModel(1028);
+            String Nom = HiddenString(1028);
             double dt = 0;
             FEABaseConfiguration.ReadFieldValues(med, Nom, 0, "", 1, ref dt, localCoordinates);
             double aMaxDisplacement = 0;
@@ -1092,7 +1092,7 @@ namespace Obdanix.FEA
                     ));
             }
 
-            Nom = LogoutModel(1032);
+            Nom = HiddenString(1032);
             var aFieldBuffer = new StringBuilder(65);
             int MaxRow = 0, MaxCol = 0, MaxCoo = 0;
             FEABaseConfiguration.ReadFieldInfo(med, Nom, 0, ref MaxRow, ref MaxCol, ref MaxCoo, aFieldBuffer);
@@ -1122,7 +1122,7 @@ namespace Obdanix.FEA
                 aMaxStress = Math.Max(aMaxStress, stresses[j]);
             }
 
-            Nom = LogoutModel(1036);
+            Nom = HiddenString(1036);
             localCoordinates = new double[NbNodes];
             FEABaseConfiguration.ReadFieldValues(med, Nom, 0, "", 1, ref dt, localCoordinates);
             double aMaxStrain = 0;
@@ -1140,7 +1140,7 @@ namespace Obdanix.FEA
             // largest limit value are capped at it, and so is the reported maximum.
             if (aMaxStrain > 0)
             {
-                Nom = LogoutModel(1040);
+                Nom = HiddenString(1040);
                 FEABaseConfiguration.ReadFieldInfo(med, Nom, 6, ref MaxRow, ref MaxCol, ref MaxCoo, aFieldBuffer);
                 localCoordinates = new double[MaxRow * MaxCol * MaxCoo];
                 FEABaseConfiguration.ReadFieldValues(med, Nom, 6, aFieldBuffer.ToString(), 1, ref dt, localCoordinates);
@@ -1175,21 +1175,21 @@ namespace Obdanix.FEA
             }
 
             //fill basic results
-            results.Add(LogoutModel(120), owner.analyseName);
-            results.Add(LogoutModel(124), owner.studyName);
-            results.Add(LogoutModel(136), this.name);
-            results.Add(LogoutModel(892), aSize.ToString());
+            results.Add(HiddenString(120), owner.analyseName);
+            results.Add(HiddenString(124), owner.studyName);
+            results.Add(HiddenString(136), this.name);
+            results.Add(HiddenString(892), aSize.ToString());
             // Only the 3D summary includes the quadrature count.
-            results.Add(LogoutModel(1044), numberOfQuadrature.ToString());
-            results.Add(LogoutModel(156), FEAHelper.GetElementName(element));
-            results.Add(LogoutModel(160), owner.currentModeOrLoadCaseIndex.ToString());
-            results.Add(LogoutModel(140), StrUtils.Format(aStaticEquilibrium * 100, 1, 1));
-            results.Add(LogoutModel(164), StrUtils.Format(aMaxDisplacement, 1, 2));
-            results.Add(LogoutModel(128), StrUtils.Format(aMaxStress, 1, 2));
-            results.Add(LogoutModel(132), StrUtils.Format(aMaxStrain, 1, 2));
-            results.Add(LogoutModel(232), templateFilename);
-            results.Add(LogoutModel(236), tableFilename);
-            results.Add(LogoutModel(240), reportFilename);
+            results.Add(HiddenString(1044), numberOfQuadrature.ToString());
+            results.Add(HiddenString(156), FEAHelper.GetElementName(element));
+            results.Add(HiddenString(160), owner.currentModeOrLoadCaseIndex.ToString());
+            results.Add(HiddenString(140), StrUtils.Format(aStaticEquilibrium * 100, 1, 1));
+            results.Add(HiddenString(164), StrUtils.Format(aMaxDisplacement, 1, 2));
+            results.Add(HiddenString(128), StrUtils.Format(aMaxStress, 1, 2));
+            results.Add(HiddenString(132), StrUtils.Format(aMaxStrain, 1, 2));
+            results.Add(HiddenString(232), templateFilename);
+            results.Add(HiddenString(236), tableFilename);
+            results.Add(HiddenString(240), reportFilename);
 
             resultPage.tbStaticEquilibrium.Text = StrUtils.Format(aStaticEquilibrium * 100, 1, 1);
             resultPage.tbMaxDisplacement.Text = StrUtils.Format(aMaxDisplacement, 1, 2);

@@ -67,10 +67,10 @@ namespace Obdanix.FEA
             FactorCombobox.SelectedIndex = -1;
             FactorCombobox.SelectedIndex = PlotModeHelper.ConvertFactorToComboIndex(aFactor);
 
-            tbStaticEquilibrium.ToolTip = StrategyVisitorWrapper.LogoutModel(2100);
+            tbStaticEquilibrium.ToolTip = StrategyVisitorWrapper.HiddenString(2100);
             tbMaxDisplacement.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
             tbMaxStress.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Pressure);
-            tbMaxStrain.ToolTip = StrategyVisitorWrapper.LogoutModel(2100);
+            tbMaxStrain.ToolTip = StrategyVisitorWrapper.HiddenString(2100);
             // The text boxes are disabled, so their tooltips would not show without
             // ShowOnDisabled.
             tbStaticEquilibrium.SetValue(ToolTipService.ShowOnDisabledProperty, true);
@@ -107,35 +107,35 @@ namespace Obdanix.FEA
             // more than once.
             ResultCombobox.Items.Clear();
 
-            ResultCombobox.Items.Add(m_Application.GetTranslated(StrategyVisitorWrapper.LogoutModel(2104)));
-            ResultCombobox.Items.Add(m_Application.GetTranslated(StrategyVisitorWrapper.LogoutModel(2108)));
-            ResultCombobox.Items.Add(m_Application.GetTranslated(StrategyVisitorWrapper.LogoutModel(2112)));
-            ResultCombobox.Items.Add(m_Application.GetTranslated(StrategyVisitorWrapper.LogoutModel(2116)));
+            ResultCombobox.Items.Add(m_Application.GetTranslated(StrategyVisitorWrapper.HiddenString(2104)));
+            ResultCombobox.Items.Add(m_Application.GetTranslated(StrategyVisitorWrapper.HiddenString(2108)));
+            ResultCombobox.Items.Add(m_Application.GetTranslated(StrategyVisitorWrapper.HiddenString(2112)));
+            ResultCombobox.Items.Add(m_Application.GetTranslated(StrategyVisitorWrapper.HiddenString(2116)));
             // These optional entries sit in the middle and at the end, so every index after them
             // shifts when compression is accepted. The PlotModeHelper conversions must follow this
             // exact order.
             if (m_AcceptCompression)
             {
-                ResultCombobox.Items.Add(m_Application.GetTranslated(StrategyVisitorWrapper.LogoutModel(2120)));
+                ResultCombobox.Items.Add(m_Application.GetTranslated(StrategyVisitorWrapper.HiddenString(2120)));
             }
-            ResultCombobox.Items.Add(m_Application.GetTranslated(StrategyVisitorWrapper.LogoutModel(2124)));
-            ResultCombobox.Items.Add(m_Application.GetTranslated(StrategyVisitorWrapper.LogoutModel(2128)));
-            ResultCombobox.Items.Add(m_Application.GetTranslated(StrategyVisitorWrapper.LogoutModel(2132)));
+            ResultCombobox.Items.Add(m_Application.GetTranslated(StrategyVisitorWrapper.HiddenString(2124)));
+            ResultCombobox.Items.Add(m_Application.GetTranslated(StrategyVisitorWrapper.HiddenString(2128)));
+            ResultCombobox.Items.Add(m_Application.GetTranslated(StrategyVisitorWrapper.HiddenString(2132)));
             if (m_AcceptCompression)
             {
-                ResultCombobox.Items.Add(m_Application.GetTranslated(StrategyVisitorWrapper.LogoutModel(2136)));
+                ResultCombobox.Items.Add(m_Application.GetTranslated(StrategyVisitorWrapper.HiddenString(2136)));
             }
 
             FactorCombobox.Items.Clear();
 
-            FactorCombobox.Items.Add(StrategyVisitorWrapper.LogoutModel(836));
-            FactorCombobox.Items.Add(StrategyVisitorWrapper.LogoutModel(708));
-            FactorCombobox.Items.Add(StrategyVisitorWrapper.LogoutModel(716));
-            FactorCombobox.Items.Add(StrategyVisitorWrapper.LogoutModel(784));
-            FactorCombobox.Items.Add(StrategyVisitorWrapper.LogoutModel(2140));
-            FactorCombobox.Items.Add(StrategyVisitorWrapper.LogoutModel(2144));
-            FactorCombobox.Items.Add(StrategyVisitorWrapper.LogoutModel(2148));
-            FactorCombobox.Items.Add(StrategyVisitorWrapper.LogoutModel(2152));
+            FactorCombobox.Items.Add(StrategyVisitorWrapper.HiddenString(836));
+            FactorCombobox.Items.Add(StrategyVisitorWrapper.HiddenString(708));
+            FactorCombobox.Items.Add(StrategyVisitorWrapper.HiddenString(716));
+            FactorCombobox.Items.Add(StrategyVisitorWrapper.HiddenString(784));
+            FactorCombobox.Items.Add(StrategyVisitorWrapper.HiddenString(2140));
+            FactorCombobox.Items.Add(StrategyVisitorWrapper.HiddenString(2144));
+            FactorCombobox.Items.Add(StrategyVisitorWrapper.HiddenString(2148));
+            FactorCombobox.Items.Add(StrategyVisitorWrapper.HiddenString(2152));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -146,16 +146,16 @@ namespace Obdanix.FEA
             {
                 // A configured path is used only when the file exists; otherwise the fixed
                 // fallback from the wrapper is returned.
-                string value = (string)settingsController.GetSettingValue(StrategyVisitorWrapper.LogoutModel(2156), StrategyVisitorWrapper.LogoutModel(2160));
+                string value = (string)settingsController.GetSettingValue(StrategyVisitorWrapper.HiddenString(2156), StrategyVisitorWrapper.HiddenString(2160));
                 if (File.Exists(value))
                 {
                     return value;
                 }
-                return StrategyVisitorWrapper.LogoutModel(2164);
+                return StrategyVisitorWrapper.HiddenString(2164);
             }
             else
             {
-                return StrategyVisitorWrapper.LogoutModel(2164);
+                return StrategyVisitorWrapper.HiddenString(2164);
             }
         }
     }

@@ -172,23 +172,23 @@ namespace Obdanix.FEA
             // The branches are tried in order and only the first marker found is handled, so a
             // line containing several markers goes to the earliest branch. Reordering these tests
             // changes how such lines are classified.
-            if (aLine.Contains(StrategyVisitorWrapper.LogoutModel(60)))
+            if (aLine.Contains(StrategyVisitorWrapper.HiddenString(60)))
             {
                 FindVisitor(aLine);
             }
-            else if (aLine.Contains(StrategyVisitorWrapper.LogoutModel(64)))
+            else if (aLine.Contains(StrategyVisitorWrapper.HiddenString(64)))
             { 
                 CalcVisitor(aLine);
             }
-            else if (aLine.Contains(StrategyVisitorWrapper.LogoutModel(68)))
+            else if (aLine.Contains(StrategyVisitorWrapper.HiddenString(68)))
             {
                 ComputeVisitor(aLine);
             }
-            else if (aLine.Contains(StrategyVisitorWrapper.LogoutModel(72)))
+            else if (aLine.Contains(StrategyVisitorWrapper.HiddenString(72)))
             { 
                 PopVisitor(aLine);
             }
-            else if (aLine.Contains(StrategyVisitorWrapper.LogoutModel(76)))
+            else if (aLine.Contains(StrategyVisitorWrapper.HiddenString(76)))
             {
                 InterruptVisitor(aLine);
             }
@@ -267,7 +267,7 @@ namespace Obdanix.FEA
         {
             int pId;
             Regex pPat ;
-            pPat = new Regex(StrategyVisitorWrapper.LogoutModel(80)); 
+            pPat = new Regex(StrategyVisitorWrapper.HiddenString(80)); 
             // When the pattern does not match, Groups[1].Value is empty and TryParse fails, so any
             // line without a readable integer id yields -1 and is skipped by the callers.
             if (int.TryParse(pPat.Match(aLine).Groups[1].Value, out pId)){
@@ -282,7 +282,7 @@ namespace Obdanix.FEA
         {
             List<double> pCoords = new List<double>();
             double pValue;
-            Regex pPat = new Regex(StrategyVisitorWrapper.LogoutModel(84));
+            Regex pPat = new Regex(StrategyVisitorWrapper.HiddenString(84));
             foreach (string pValueString in pPat.Match(aLine).Groups[1].Value.Split(','))
             {
                 // Values that fail to parse are dropped silently rather than stored as zero. The

@@ -104,7 +104,7 @@ namespace Obdanix.FEA
                     Line line = new Line(-height + tf, -width, 0, -height + tf, 0, 0);
                     // The two EntityData codes tell flange lines (88) apart from web lines (92),
                     // and the same split is used for every section type.
-                    line.EntityData = StrategyVisitorWrapper.LogoutModel(88);
+                    line.EntityData = StrategyVisitorWrapper.HiddenString(88);
                     if (aTransformation1 != null) line.TransformBy(aTransformation1);
                     if (aTransformation2 != null) line.TransformBy(aTransformation2);
                     line.Translate(offsetX, offsetY, 0);
@@ -112,7 +112,7 @@ namespace Obdanix.FEA
                     curveList.Add(line);
 
                     line = new Line(-height + tf, 0, 0, -height + tf, width, 0);
-                    line.EntityData = StrategyVisitorWrapper.LogoutModel(88);
+                    line.EntityData = StrategyVisitorWrapper.HiddenString(88);
                     if (aTransformation1 != null) line.TransformBy(aTransformation1);
                     if (aTransformation2 != null) line.TransformBy(aTransformation2);
                     line.Translate(offsetX, offsetY, 0);
@@ -122,7 +122,7 @@ namespace Obdanix.FEA
                     // The web is split at the origin into two lines, giving the web a node at the
                     // section centre.
                     line = new Line(-height + tf, 0, 0, 0, 0, 0);
-                    line.EntityData = StrategyVisitorWrapper.LogoutModel(92);
+                    line.EntityData = StrategyVisitorWrapper.HiddenString(92);
                     if (aTransformation1 != null) line.TransformBy(aTransformation1);
                     if (aTransformation2 != null) line.TransformBy(aTransformation2);
                     line.Translate(offsetX, offsetY, 0);
@@ -130,7 +130,7 @@ namespace Obdanix.FEA
                     curveList.Add(line);
 
                     line = new Line(0, 0, 0, height - tf, 0, 0);
-                    line.EntityData = StrategyVisitorWrapper.LogoutModel(92);
+                    line.EntityData = StrategyVisitorWrapper.HiddenString(92);
                     if (aTransformation1 != null) line.TransformBy(aTransformation1);
                     if (aTransformation2 != null) line.TransformBy(aTransformation2);
                     line.Translate(offsetX, offsetY, 0);
@@ -138,7 +138,7 @@ namespace Obdanix.FEA
                     curveList.Add(line);
 
                     line = new Line(height - tf, -width, 0, height - tf, 0, 0);
-                    line.EntityData = StrategyVisitorWrapper.LogoutModel(88);
+                    line.EntityData = StrategyVisitorWrapper.HiddenString(88);
                     if (aTransformation1 != null) line.TransformBy(aTransformation1);
                     if (aTransformation2 != null) line.TransformBy(aTransformation2);
                     line.Translate(offsetX, offsetY, 0);
@@ -146,7 +146,7 @@ namespace Obdanix.FEA
                     curveList.Add(line);
 
                     line = new Line(height - tf, 0, 0, height - tf, width, 0);
-                    line.EntityData = StrategyVisitorWrapper.LogoutModel(88);
+                    line.EntityData = StrategyVisitorWrapper.HiddenString(88);
                     if (aTransformation1 != null) line.TransformBy(aTransformation1);
                     if (aTransformation2 != null) line.TransformBy(aTransformation2);
                     line.Translate(offsetX, offsetY, 0);
@@ -159,7 +159,7 @@ namespace Obdanix.FEA
                 // both flanges end on it.
                 case BeamSectionType.Channel:
                     line = new Line(-height + tf, -width + tw, 0, -height + tf, width, 0);
-                    line.EntityData = StrategyVisitorWrapper.LogoutModel(88);
+                    line.EntityData = StrategyVisitorWrapper.HiddenString(88);
                     if (aTransformation1 != null) line.TransformBy(aTransformation1);
                     if (aTransformation2 != null) line.TransformBy(aTransformation2);
                     line.Translate(offsetX, offsetY, 0);
@@ -167,7 +167,7 @@ namespace Obdanix.FEA
                     curveList.Add(line);
 
                     line = new Line(-height + tf, -width + tw, 0, height - tf, -width + tw, 0);
-                    line.EntityData = StrategyVisitorWrapper.LogoutModel(92);
+                    line.EntityData = StrategyVisitorWrapper.HiddenString(92);
                     if (aTransformation1 != null) line.TransformBy(aTransformation1);
                     if (aTransformation2 != null) line.TransformBy(aTransformation2);
                     line.Translate(offsetX, offsetY, 0);
@@ -175,7 +175,7 @@ namespace Obdanix.FEA
                     curveList.Add(line);
 
                     line = new Line(height - tf, width, 0, height - tf, -width + tw, 0);
-                    line.EntityData = StrategyVisitorWrapper.LogoutModel(88);
+                    line.EntityData = StrategyVisitorWrapper.HiddenString(88);
                     if (aTransformation1 != null) line.TransformBy(aTransformation1);
                     if (aTransformation2 != null) line.TransformBy(aTransformation2);
                     line.Translate(offsetX, offsetY, 0);
@@ -188,7 +188,7 @@ namespace Obdanix.FEA
                 // centres.
                 case BeamSectionType.Rect:
                     line = new Line(-height + tf, -width + tw, 0, height - tf, -width + tw, 0);
-                    line.EntityData = StrategyVisitorWrapper.LogoutModel(92);
+                    line.EntityData = StrategyVisitorWrapper.HiddenString(92);
                     if (aTransformation1 != null) line.TransformBy(aTransformation1);
                     if (aTransformation2 != null) line.TransformBy(aTransformation2);
                     line.Translate(offsetX, offsetY, 0);
@@ -196,7 +196,7 @@ namespace Obdanix.FEA
                     curveList.Add(line);
 
                     line = new Line(height - tf, -width + tw, 0, height - tf, width - tw, 0);
-                    line.EntityData = StrategyVisitorWrapper.LogoutModel(88);
+                    line.EntityData = StrategyVisitorWrapper.HiddenString(88);
                     if (aTransformation1 != null) line.TransformBy(aTransformation1);
                     if (aTransformation2 != null) line.TransformBy(aTransformation2);
                     line.Translate(offsetX, offsetY, 0);
@@ -204,7 +204,7 @@ namespace Obdanix.FEA
                     curveList.Add(line);
 
                     line = new Line(height - tf, width - tw, 0, -height + tf, width - tw, 0);
-                    line.EntityData = StrategyVisitorWrapper.LogoutModel(92);
+                    line.EntityData = StrategyVisitorWrapper.HiddenString(92);
                     if (aTransformation1 != null) line.TransformBy(aTransformation1);
                     if (aTransformation2 != null) line.TransformBy(aTransformation2);
                     line.Translate(offsetX, offsetY, 0);
@@ -212,7 +212,7 @@ namespace Obdanix.FEA
                     curveList.Add(line);
 
                     line = new Line(-height + tf, width - tw, 0, -height + tf, -width + tw, 0);
-                    line.EntityData = StrategyVisitorWrapper.LogoutModel(88);
+                    line.EntityData = StrategyVisitorWrapper.HiddenString(88);
                     if (aTransformation1 != null) line.TransformBy(aTransformation1);
                     if (aTransformation2 != null) line.TransformBy(aTransformation2);
                     line.Translate(offsetX, offsetY, 0);
@@ -225,7 +225,7 @@ namespace Obdanix.FEA
                 // with no flange at that end.
                 case BeamSectionType.Tee:
                     line = new Line(-height + tf, -width, 0, -height + tf, 0, 0);
-                    line.EntityData = StrategyVisitorWrapper.LogoutModel(88);
+                    line.EntityData = StrategyVisitorWrapper.HiddenString(88);
                     if (aTransformation1 != null) line.TransformBy(aTransformation1);
                     if (aTransformation2 != null) line.TransformBy(aTransformation2);
                     line.Translate(offsetX, offsetY, 0);
@@ -233,7 +233,7 @@ namespace Obdanix.FEA
                     curveList.Add(line);
 
                     line = new Line(-height + tf, 0, 0, -height + tf, width, 0);
-                    line.EntityData = StrategyVisitorWrapper.LogoutModel(88);
+                    line.EntityData = StrategyVisitorWrapper.HiddenString(88);
                     if (aTransformation1 != null) line.TransformBy(aTransformation1);
                     if (aTransformation2 != null) line.TransformBy(aTransformation2);
                     line.Translate(offsetX, offsetY, 0);
@@ -241,7 +241,7 @@ namespace Obdanix.FEA
                     curveList.Add(line);
 
                     line = new Line(-height + tf, 0, 0, height, 0, 0);
-                    line.EntityData = StrategyVisitorWrapper.LogoutModel(92);
+                    line.EntityData = StrategyVisitorWrapper.HiddenString(92);
                     if (aTransformation1 != null) line.TransformBy(aTransformation1);
                     if (aTransformation2 != null) line.TransformBy(aTransformation2);
                     line.Translate(offsetX, offsetY, 0);
@@ -257,7 +257,7 @@ namespace Obdanix.FEA
                 case BeamSectionType.UnequalAngle:
                     line = new Line(height - tf, width, 0, height - tf, -width + tf, 0);
                     line.Rotate(Math.PI / 4, new Vector3D(0, 0, 1));
-                    line.EntityData = StrategyVisitorWrapper.LogoutModel(92);
+                    line.EntityData = StrategyVisitorWrapper.HiddenString(92);
                     if (aTransformation1 != null) line.TransformBy(aTransformation1);
                     if (aTransformation2 != null) line.TransformBy(aTransformation2);
                     line.Translate(offsetX, offsetY, 0);
@@ -266,7 +266,7 @@ namespace Obdanix.FEA
 
                     line = new Line(height - tf, -width + tf, 0, -height, -width + tf, 0);
                     line.Rotate(Math.PI / 4, new Vector3D(0, 0, 1));
-                    line.EntityData = StrategyVisitorWrapper.LogoutModel(92);
+                    line.EntityData = StrategyVisitorWrapper.HiddenString(92);
                     if (aTransformation1 != null) line.TransformBy(aTransformation1);
                     if (aTransformation2 != null) line.TransformBy(aTransformation2);
                     line.Translate(offsetX, offsetY, 0);
@@ -280,7 +280,7 @@ namespace Obdanix.FEA
                     // arcs so that nodes fall at 0, 90, 180 and 270 degrees. For H = 100 and Tf =
                     // 4 the radius is 48.
                     Arc arc = new Arc(new Point3D(0, 0, 0), height - tf, 0, Math.PI / 2);
-                    arc.EntityData = StrategyVisitorWrapper.LogoutModel(92);
+                    arc.EntityData = StrategyVisitorWrapper.HiddenString(92);
                     if (aTransformation1 != null) arc.TransformBy(aTransformation1);
                     if (aTransformation2 != null) arc.TransformBy(aTransformation2);
                     arc.Translate(offsetX, offsetY, 0);
@@ -288,7 +288,7 @@ namespace Obdanix.FEA
                     curveList.Add(arc);
 
                     arc = new Arc(new Point3D(0, 0, 0), height - tf, Math.PI / 2, Math.PI);
-                    arc.EntityData = StrategyVisitorWrapper.LogoutModel(92);
+                    arc.EntityData = StrategyVisitorWrapper.HiddenString(92);
                     if (aTransformation1 != null) arc.TransformBy(aTransformation1);
                     if (aTransformation2 != null) arc.TransformBy(aTransformation2);
                     arc.Translate(offsetX, offsetY, 0);
@@ -296,7 +296,7 @@ namespace Obdanix.FEA
                     curveList.Add(arc);
 
                     arc = new Arc(new Point3D(0, 0, 0), height - tf, Math.PI, Math.PI * 1.5);
-                    arc.EntityData = StrategyVisitorWrapper.LogoutModel(92);
+                    arc.EntityData = StrategyVisitorWrapper.HiddenString(92);
                     if (aTransformation1 != null) arc.TransformBy(aTransformation1);
                     if (aTransformation2 != null) arc.TransformBy(aTransformation2);
                     arc.Translate(offsetX, offsetY, 0);
@@ -304,7 +304,7 @@ namespace Obdanix.FEA
                     curveList.Add(arc);
 
                     arc = new Arc(new Point3D(0, 0, 0), height - tf, Math.PI * 1.5, Math.PI * 2);
-                    arc.EntityData = StrategyVisitorWrapper.LogoutModel(92);
+                    arc.EntityData = StrategyVisitorWrapper.HiddenString(92);
                     if (aTransformation1 != null) arc.TransformBy(aTransformation1);
                     if (aTransformation2 != null) arc.TransformBy(aTransformation2);
                     arc.Translate(offsetX, offsetY, 0);
@@ -317,7 +317,7 @@ namespace Obdanix.FEA
                     // A solid rod has no wall, so it is drawn as a single line across its full
                     // depth.
                     line = new Line(-height, 0, 0, height, 0, 0);
-                    line.EntityData = StrategyVisitorWrapper.LogoutModel(92);
+                    line.EntityData = StrategyVisitorWrapper.HiddenString(92);
                     if (aTransformation1 != null) line.TransformBy(aTransformation1);
                     if (aTransformation2 != null) line.TransformBy(aTransformation2);
                     line.Translate(offsetX, offsetY, 0);

@@ -21,7 +21,7 @@ namespace Obdanix.FEA
                 return aElement.Label;
 
             // Node1 and Node2 must be set here, or the name cannot be built.
-            return aElement.GetType().Name + StrategyVisitorWrapper.LogoutModel(1076) + aElement.Node1.Name + StrategyVisitorWrapper.LogoutModel(2880) + aElement.Node2.Name;
+            return aElement.GetType().Name + StrategyVisitorWrapper.HiddenString(1076) + aElement.Node1.Name + StrategyVisitorWrapper.HiddenString(2880) + aElement.Node2.Name;
         }
 
         public static bool IsConcentric(Reducer aReducer)

@@ -91,10 +91,10 @@ namespace Obdanix.FEA
             secondSurface.EntityData = 2;
             owner.design.Entities.Add(secondSurface, WPFUtils.GetMapColor(colorValue));
 
-            string thickness = owner.selectionController.model.Units.ConvertFromMKSToString(UNIT.Length, bend.Thickness, 20, false) + Wrappers.StrategyVisitorWrapper.LogoutModel(1076) + owner.selectionController.model.Units.GetUnitLabel(UNIT.Length);
-            properties.Add(owner.application.GetTranslated(Wrappers.StrategyVisitorWrapper.LogoutModel(1080)), thickness);
-            properties.Add(owner.application.GetTranslated(Wrappers.StrategyVisitorWrapper.LogoutModel(1084)), bend.Material.Name);
-            AddGroup(Wrappers.StrategyVisitorWrapper.LogoutModel(1088), Wrappers.StrategyVisitorWrapper.LogoutModel(2568), properties, new[]
+            string thickness = owner.selectionController.model.Units.ConvertFromMKSToString(UNIT.Length, bend.Thickness, 20, false) + Wrappers.StrategyVisitorWrapper.HiddenString(1076) + owner.selectionController.model.Units.GetUnitLabel(UNIT.Length);
+            properties.Add(owner.application.GetTranslated(Wrappers.StrategyVisitorWrapper.HiddenString(1080)), thickness);
+            properties.Add(owner.application.GetTranslated(Wrappers.StrategyVisitorWrapper.HiddenString(1084)), bend.Material.Name);
+            AddGroup(Wrappers.StrategyVisitorWrapper.HiddenString(1088), Wrappers.StrategyVisitorWrapper.HiddenString(2568), properties, new[]
             {
                 1,
                 2
@@ -143,11 +143,11 @@ namespace Obdanix.FEA
             endSurface.EntityData = 4;
             owner.design.Entities.Add(endSurface, WPFUtils.GetMapColor(colorValue));
 
-            AddGroup(Wrappers.StrategyVisitorWrapper.LogoutModel(1088), Wrappers.StrategyVisitorWrapper.LogoutModel(2564), properties, new[]
+            AddGroup(Wrappers.StrategyVisitorWrapper.HiddenString(1088), Wrappers.StrategyVisitorWrapper.HiddenString(2564), properties, new[]
             {
                 4
             });
-            AddGroup(Wrappers.StrategyVisitorWrapper.LogoutModel(1088), Wrappers.StrategyVisitorWrapper.LogoutModel(2564), properties, new[]
+            AddGroup(Wrappers.StrategyVisitorWrapper.HiddenString(1088), Wrappers.StrategyVisitorWrapper.HiddenString(2564), properties, new[]
             {
                 3,
                 4,
@@ -165,12 +165,12 @@ namespace Obdanix.FEA
             }
 
             properties.Clear();
-            AddGroup(Wrappers.StrategyVisitorWrapper.LogoutModel(1112), Wrappers.StrategyVisitorWrapper.LogoutModel(2692), properties, new[]
+            AddGroup(Wrappers.StrategyVisitorWrapper.HiddenString(1112), Wrappers.StrategyVisitorWrapper.HiddenString(2692), properties, new[]
             {
                 31,
                 32
             });
-            AddGroup(Wrappers.StrategyVisitorWrapper.LogoutModel(1112), Wrappers.StrategyVisitorWrapper.LogoutModel(2696), properties, new[]
+            AddGroup(Wrappers.StrategyVisitorWrapper.HiddenString(1112), Wrappers.StrategyVisitorWrapper.HiddenString(2696), properties, new[]
             {
                 34,
                 36
@@ -195,7 +195,7 @@ namespace Obdanix.FEA
             owner.design.Entities.Add(startLine, WPFUtils.GetMapColor(colorValue));
             colorValue += 0.1;
             properties.Clear();
-            AddGroup(Wrappers.StrategyVisitorWrapper.LogoutModel(1112), Wrappers.StrategyVisitorWrapper.LogoutModel(2668), properties, new[]
+            AddGroup(Wrappers.StrategyVisitorWrapper.HiddenString(1112), Wrappers.StrategyVisitorWrapper.HiddenString(2668), properties, new[]
             {
                 21
             });
@@ -208,7 +208,7 @@ namespace Obdanix.FEA
             owner.design.Entities.Add(endLine, WPFUtils.GetMapColor(colorValue));
             colorValue += 0.1;
             properties.Clear();
-            AddGroup(Wrappers.StrategyVisitorWrapper.LogoutModel(1112), Wrappers.StrategyVisitorWrapper.LogoutModel(2672), properties, new[]
+            AddGroup(Wrappers.StrategyVisitorWrapper.HiddenString(1112), Wrappers.StrategyVisitorWrapper.HiddenString(2672), properties, new[]
             {
                 22
             });
@@ -286,8 +286,8 @@ namespace Obdanix.FEA
         {
             int firstIndex = 3;
             int lastIndex = 11;
-            string igesFilename = Path.ChangeExtension(aFilename, Wrappers.StrategyVisitorWrapper.LogoutModel(1136));
-            string geoFilename = Path.ChangeExtension(aFilename, Wrappers.StrategyVisitorWrapper.LogoutModel(1140));
+            string igesFilename = Path.ChangeExtension(aFilename, Wrappers.StrategyVisitorWrapper.HiddenString(1136));
+            string geoFilename = Path.ChangeExtension(aFilename, Wrappers.StrategyVisitorWrapper.HiddenString(1140));
 
             if (File.Exists(igesFilename))
             {
@@ -301,12 +301,12 @@ namespace Obdanix.FEA
             new WriteIGES(new WriteFileParams(owner.design, contentType.GeometryAndTessellation, serializationType.Compressed, false, true, false), igesFilename).DoWork();
 
             var file = new StreamWriter(aFilename, false);
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1144));
-            file.WriteLine(string.Format(Wrappers.StrategyVisitorWrapper.LogoutModel(1148), igesFilename));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(2816) + firstIndex.ToString() + Wrappers.StrategyVisitorWrapper.LogoutModel(2820) + lastIndex.ToString() + Wrappers.StrategyVisitorWrapper.LogoutModel(2824));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1152));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1156));
-            file.WriteLine(string.Format(Wrappers.StrategyVisitorWrapper.LogoutModel(1160), geoFilename));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1144));
+            file.WriteLine(string.Format(Wrappers.StrategyVisitorWrapper.HiddenString(1148), igesFilename));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(2816) + firstIndex.ToString() + Wrappers.StrategyVisitorWrapper.HiddenString(2820) + lastIndex.ToString() + Wrappers.StrategyVisitorWrapper.HiddenString(2824));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1152));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1156));
+            file.WriteLine(string.Format(Wrappers.StrategyVisitorWrapper.HiddenString(1160), geoFilename));
             file.Close();
         }
 
@@ -332,11 +332,11 @@ namespace Obdanix.FEA
             // by zero.
             if (meshSize <= 0)
             {
-                MessageBox.Show(owner.application.GetTranslated(Wrappers.StrategyVisitorWrapper.LogoutModel(1164)));
+                MessageBox.Show(owner.application.GetTranslated(Wrappers.StrategyVisitorWrapper.HiddenString(1164)));
                 return false;
             }
 
-            string geoFilename = Path.ChangeExtension(aFilename, Wrappers.StrategyVisitorWrapper.LogoutModel(1140));
+            string geoFilename = Path.ChangeExtension(aFilename, Wrappers.StrategyVisitorWrapper.HiddenString(1140));
             // The second pass rebuilds from the geometry file written during the first pass. Build
             // then looks up circle and line ids in it, so geo must be loaded before Build runs.
             // The file is deleted only after it has been loaded.
@@ -352,9 +352,9 @@ namespace Obdanix.FEA
             // The result is ignored here; the second pass continues either way.
             Build(aFirstPass);
 
-            string igesFilename = Path.ChangeExtension(aFilename, Wrappers.StrategyVisitorWrapper.LogoutModel(1136));
-            string meshFilename = Path.ChangeExtension(aFilename, Wrappers.StrategyVisitorWrapper.LogoutModel(1168));
-            string exportFilename = Path.ChangeExtension(aFilename, Wrappers.StrategyVisitorWrapper.LogoutModel(888));
+            string igesFilename = Path.ChangeExtension(aFilename, Wrappers.StrategyVisitorWrapper.HiddenString(1136));
+            string meshFilename = Path.ChangeExtension(aFilename, Wrappers.StrategyVisitorWrapper.HiddenString(1168));
+            string exportFilename = Path.ChangeExtension(aFilename, Wrappers.StrategyVisitorWrapper.HiddenString(888));
 
             if (File.Exists(igesFilename))
             {
@@ -377,29 +377,29 @@ namespace Obdanix.FEA
             new WriteIGES(new WriteFileParams(owner.design, contentType.GeometryAndTessellation, serializationType.Compressed, false, true, false), igesFilename).DoWork();
 
             var file = new StreamWriter(aFilename, false);
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1172));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1176));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1180));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1184));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1188));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1192));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1196));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1200));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1204));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1208));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1212));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1216));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1220));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1224));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(2828));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1232));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1236));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1152));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(2720));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1240));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1144));
-            file.WriteLine(string.Format(Wrappers.StrategyVisitorWrapper.LogoutModel(1148), igesFilename));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1244));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1172));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1176));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1180));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1184));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1188));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1192));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1196));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1200));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1204));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1208));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1212));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1216));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1220));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1224));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(2828));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1232));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1236));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1152));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(2720));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1240));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1144));
+            file.WriteLine(string.Format(Wrappers.StrategyVisitorWrapper.HiddenString(1148), igesFilename));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1244));
 
             foreach (FEAGroup group in groups)
             {
@@ -409,12 +409,12 @@ namespace Obdanix.FEA
                 {
                     continue;
                 }
-                string elementIds = string.Join(Wrappers.StrategyVisitorWrapper.LogoutModel(1248), group.elements);
-                file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1252) + group.type + Wrappers.StrategyVisitorWrapper.LogoutModel(1256) + group.name + Wrappers.StrategyVisitorWrapper.LogoutModel(1260) + elementIds + Wrappers.StrategyVisitorWrapper.LogoutModel(1264));
+                string elementIds = string.Join(Wrappers.StrategyVisitorWrapper.HiddenString(1248), group.elements);
+                file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1252) + group.type + Wrappers.StrategyVisitorWrapper.HiddenString(1256) + group.name + Wrappers.StrategyVisitorWrapper.HiddenString(1260) + elementIds + Wrappers.StrategyVisitorWrapper.HiddenString(1264));
             }
 
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1152));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1268));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1152));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1268));
 
             double factor = 1;
             // Circumference divisions are pi*D in millimetres over meshSize, because 500*D equals
@@ -436,24 +436,24 @@ namespace Obdanix.FEA
             // and abandoned at this point, so the mesh file on disk is left incomplete.
             if (circumferenceDivisions < 3)
             {
-                MessageBox.Show(owner.application.GetTranslated(Wrappers.StrategyVisitorWrapper.LogoutModel(2752)));
+                MessageBox.Show(owner.application.GetTranslated(Wrappers.StrategyVisitorWrapper.HiddenString(2752)));
                 file.Close();
                 return false;
             }
 
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(2832) + circumferenceDivisions.ToString() + Wrappers.StrategyVisitorWrapper.LogoutModel(1276));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(2836) + bendDivisions.ToString() + Wrappers.StrategyVisitorWrapper.LogoutModel(1276));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(2840) + extendDivisions.ToString() + Wrappers.StrategyVisitorWrapper.LogoutModel(2768) + progression.ToString(System.Globalization.CultureInfo.InvariantCulture) + Wrappers.StrategyVisitorWrapper.LogoutModel(1276));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(2844));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1272) + meshSize.ToString(System.Globalization.CultureInfo.InvariantCulture) + Wrappers.StrategyVisitorWrapper.LogoutModel(1276));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1280));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1284));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1288));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1292));
-            file.WriteLine(string.Format(Wrappers.StrategyVisitorWrapper.LogoutModel(1160), meshFilename));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1288));
-            file.WriteLine(Wrappers.StrategyVisitorWrapper.LogoutModel(1296));
-            file.WriteLine(string.Format(Wrappers.StrategyVisitorWrapper.LogoutModel(1160), exportFilename));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(2832) + circumferenceDivisions.ToString() + Wrappers.StrategyVisitorWrapper.HiddenString(1276));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(2836) + bendDivisions.ToString() + Wrappers.StrategyVisitorWrapper.HiddenString(1276));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(2840) + extendDivisions.ToString() + Wrappers.StrategyVisitorWrapper.HiddenString(2768) + progression.ToString(System.Globalization.CultureInfo.InvariantCulture) + Wrappers.StrategyVisitorWrapper.HiddenString(1276));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(2844));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1272) + meshSize.ToString(System.Globalization.CultureInfo.InvariantCulture) + Wrappers.StrategyVisitorWrapper.HiddenString(1276));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1280));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1284));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1288));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1292));
+            file.WriteLine(string.Format(Wrappers.StrategyVisitorWrapper.HiddenString(1160), meshFilename));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1288));
+            file.WriteLine(Wrappers.StrategyVisitorWrapper.HiddenString(1296));
+            file.WriteLine(string.Format(Wrappers.StrategyVisitorWrapper.HiddenString(1160), exportFilename));
             file.Close();
 
             return true;
@@ -468,7 +468,7 @@ namespace Obdanix.FEA
         {
             Load2DResults(aMEDFile, bend, out displacements, out stresses, out strains, out others);
             // The extension length is recorded with the results alongside the loaded fields.
-            results.Add(Wrappers.StrategyVisitorWrapper.LogoutModel(2564), extend.ToString());
+            results.Add(Wrappers.StrategyVisitorWrapper.HiddenString(2564), extend.ToString());
         }
 
         public override Dictionary<string, string> GetReportProperties()

@@ -59,11 +59,11 @@ namespace Obdanix.FEA
             aConfiguration.LoadData();
             Dictionary<string, string> aData = aConfiguration.GetReportValues();
 
-            if (aData.ContainsKey(StrategyVisitorWrapper.LogoutModel(156))
-                && aData.ContainsKey(StrategyVisitorWrapper.LogoutModel(160)))
+            if (aData.ContainsKey(StrategyVisitorWrapper.HiddenString(156))
+                && aData.ContainsKey(StrategyVisitorWrapper.HiddenString(160)))
             {
-                string skeyValue = aData[StrategyVisitorWrapper.LogoutModel(156)];
-                string aLoadCase = aData[StrategyVisitorWrapper.LogoutModel(160)];
+                string skeyValue = aData[StrategyVisitorWrapper.HiddenString(156)];
+                string aLoadCase = aData[StrategyVisitorWrapper.HiddenString(160)];
 
                 // Saved data is reusable only when it is for the same bend and for the same mode
                 // or load case, compared as text, e.g. 3 matches "3".
@@ -192,7 +192,7 @@ namespace Obdanix.FEA
             if (mBend != null)
             {
                 string aElementName = FEAHelper.GetElementName(mBend);
-                identification = string.Format(StrategyVisitorWrapper.LogoutModel(2796), aElementName, currentModeOrLoadCaseIndex);
+                identification = string.Format(StrategyVisitorWrapper.HiddenString(2796), aElementName, currentModeOrLoadCaseIndex);
 
                 // Keeps exactly one configuration, the one for the current bend, replacing any
                 // from an earlier bend.

@@ -72,12 +72,12 @@ namespace Obdanix.FEA
             item.EntityData = entityIndex;
             owner.design.Entities.Add(item, Helper.WPFUtils.GetMapColor(mapValue));
 
-            string thickness = owner.selectionController.model.Units.ConvertFromMKSToString(UNIT.Length, m_Pipe.Thickness, 20, false) + StrategyVisitorWrapper.LogoutModel(1076) + owner.selectionController.model.Units.GetUnitLabel(UNIT.Length);
-            props.Add(owner.application.GetTranslated(StrategyVisitorWrapper.LogoutModel(1080)), thickness);
-            props.Add(owner.application.GetTranslated(StrategyVisitorWrapper.LogoutModel(1084)), m_Pipe.Material.Name);
+            string thickness = owner.selectionController.model.Units.ConvertFromMKSToString(UNIT.Length, m_Pipe.Thickness, 20, false) + StrategyVisitorWrapper.HiddenString(1076) + owner.selectionController.model.Units.GetUnitLabel(UNIT.Length);
+            props.Add(owner.application.GetTranslated(StrategyVisitorWrapper.HiddenString(1080)), thickness);
+            props.Add(owner.application.GetTranslated(StrategyVisitorWrapper.HiddenString(1084)), m_Pipe.Material.Name);
             // Element numbers in every group are fixed ids of the exported topology; they only
             // hold while the geometry is built in this same order and shape.
-            AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2568), props, new int[] { 1, 2 });
+            AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2568), props, new int[] { 1, 2 });
 
             // Extensions are extruded backwards from node 1 and forwards from node 2 along the
             // unit direction, so each has length m_Extend regardless of the pipe length.
@@ -96,7 +96,7 @@ namespace Obdanix.FEA
                 item.EntityData = entityIndex + 2;
                 owner.design.Entities.Add(item, Helper.WPFUtils.GetMapColor(mapValue));
 
-                AddGroup(StrategyVisitorWrapper.LogoutModel(1088), StrategyVisitorWrapper.LogoutModel(2564), props, new int[] { 3, 4, 5, 6 });
+                AddGroup(StrategyVisitorWrapper.HiddenString(1088), StrategyVisitorWrapper.HiddenString(2564), props, new int[] { 3, 4, 5, 6 });
             }
 
             props.Clear();
@@ -105,13 +105,13 @@ namespace Obdanix.FEA
             // exist, because the extra surfaces renumber the edges.
             if (m_Extend > 0.0)
             {
-                AddGroup(StrategyVisitorWrapper.LogoutModel(1112), StrategyVisitorWrapper.LogoutModel(2692), props, new int[] { 28, 30 });
-                AddGroup(StrategyVisitorWrapper.LogoutModel(1112), StrategyVisitorWrapper.LogoutModel(2696), props, new int[] { 32, 34 });
+                AddGroup(StrategyVisitorWrapper.HiddenString(1112), StrategyVisitorWrapper.HiddenString(2692), props, new int[] { 28, 30 });
+                AddGroup(StrategyVisitorWrapper.HiddenString(1112), StrategyVisitorWrapper.HiddenString(2696), props, new int[] { 32, 34 });
             }
             else
             {
-                AddGroup(StrategyVisitorWrapper.LogoutModel(1112), StrategyVisitorWrapper.LogoutModel(2692), props, new int[] { 4, 6 });
-                AddGroup(StrategyVisitorWrapper.LogoutModel(1112), StrategyVisitorWrapper.LogoutModel(2696), props, new int[] { 2, 5 });
+                AddGroup(StrategyVisitorWrapper.HiddenString(1112), StrategyVisitorWrapper.HiddenString(2692), props, new int[] { 4, 6 });
+                AddGroup(StrategyVisitorWrapper.HiddenString(1112), StrategyVisitorWrapper.HiddenString(2696), props, new int[] { 2, 5 });
             }
 
             Point3D startPoint = new Point3D(node1.X, node1.Y, node1.Z);
@@ -135,14 +135,14 @@ namespace Obdanix.FEA
             owner.design.Entities.Add(line, Helper.WPFUtils.GetMapColor(0.6));
 
             props.Clear();
-            AddGroup(StrategyVisitorWrapper.LogoutModel(1112), StrategyVisitorWrapper.LogoutModel(2668), props, new int[] { lineIndex });
+            AddGroup(StrategyVisitorWrapper.HiddenString(1112), StrategyVisitorWrapper.HiddenString(2668), props, new int[] { lineIndex });
 
             lineIndex++;
             Line line2 = FEAGraphic.CreateLine(lineIndex, endPoint.X, endPoint.Y, endPoint.Z, endPoint.X + lineVector.X, endPoint.Y + lineVector.Y, endPoint.Z + lineVector.Z);
             owner.design.Entities.Add(line2, Helper.WPFUtils.GetMapColor(0.7));
 
             props.Clear();
-            AddGroup(StrategyVisitorWrapper.LogoutModel(1112), StrategyVisitorWrapper.LogoutModel(2672), props, new int[] { lineIndex });
+            AddGroup(StrategyVisitorWrapper.HiddenString(1112), StrategyVisitorWrapper.HiddenString(2672), props, new int[] { lineIndex });
 
             return true;
         }
@@ -203,13 +203,13 @@ namespace Obdanix.FEA
             // earlier output stays in place on this path.
             if (meshSize <= 1.0)
             {
-                MessageBox.Show(owner.application.GetTranslated(StrategyVisitorWrapper.LogoutModel(1164)));
+                MessageBox.Show(owner.application.GetTranslated(StrategyVisitorWrapper.HiddenString(1164)));
                 return false;
             }
 
-            string iGESFilename = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.LogoutModel(1136));
-            string meshFilename = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.LogoutModel(1168));
-            string meshExportFilename = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.LogoutModel(888));
+            string iGESFilename = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.HiddenString(1136));
+            string meshFilename = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.HiddenString(1168));
+            string meshExportFilename = Path.ChangeExtension(aFilename, StrategyVisitorWrapper.HiddenString(888));
 
             // Stale outputs are removed before writing, so a later step that finds one of these
             // files knows it came from this run.
@@ -233,29 +233,29 @@ namespace Obdanix.FEA
             new WriteIGES(new WriteFileParams(owner.design, contentType.GeometryAndTessellation, serializationType.Compressed, false, true, false), iGESFilename).DoWork();
 
             StreamWriter writer = new StreamWriter(aFilename, false);
-            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1172));
-            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1176));
-            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1180));
-            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1184));
-            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1188));
-            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1192));
-            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1196));
-            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1200));
-            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1204));
-            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1208));
-            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1212));
-            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1216));
-            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1220));
-            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1224));
-            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2828));
-            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1232));
-            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1236));
-            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1152));
-            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2720));
-            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1240));
-            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1144));
-            writer.WriteLine(string.Format(StrategyVisitorWrapper.LogoutModel(1148), iGESFilename));
-            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1244));
+            writer.WriteLine(StrategyVisitorWrapper.HiddenString(1172));
+            writer.WriteLine(StrategyVisitorWrapper.HiddenString(1176));
+            writer.WriteLine(StrategyVisitorWrapper.HiddenString(1180));
+            writer.WriteLine(StrategyVisitorWrapper.HiddenString(1184));
+            writer.WriteLine(StrategyVisitorWrapper.HiddenString(1188));
+            writer.WriteLine(StrategyVisitorWrapper.HiddenString(1192));
+            writer.WriteLine(StrategyVisitorWrapper.HiddenString(1196));
+            writer.WriteLine(StrategyVisitorWrapper.HiddenString(1200));
+            writer.WriteLine(StrategyVisitorWrapper.HiddenString(1204));
+            writer.WriteLine(StrategyVisitorWrapper.HiddenString(1208));
+            writer.WriteLine(StrategyVisitorWrapper.HiddenString(1212));
+            writer.WriteLine(StrategyVisitorWrapper.HiddenString(1216));
+            writer.WriteLine(StrategyVisitorWrapper.HiddenString(1220));
+            writer.WriteLine(StrategyVisitorWrapper.HiddenString(1224));
+            writer.WriteLine(StrategyVisitorWrapper.HiddenString(2828));
+            writer.WriteLine(StrategyVisitorWrapper.HiddenString(1232));
+            writer.WriteLine(StrategyVisitorWrapper.HiddenString(1236));
+            writer.WriteLine(StrategyVisitorWrapper.HiddenString(1152));
+            writer.WriteLine(StrategyVisitorWrapper.HiddenString(2720));
+            writer.WriteLine(StrategyVisitorWrapper.HiddenString(1240));
+            writer.WriteLine(StrategyVisitorWrapper.HiddenString(1144));
+            writer.WriteLine(string.Format(StrategyVisitorWrapper.HiddenString(1148), iGESFilename));
+            writer.WriteLine(StrategyVisitorWrapper.HiddenString(1244));
 
             foreach (FEAGroup group in groups)
             {
@@ -264,17 +264,17 @@ namespace Obdanix.FEA
                 {
                     continue;
                 }
-                string elements = string.Join(StrategyVisitorWrapper.LogoutModel(1248), group.elements);
-                writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1252) + group.type + StrategyVisitorWrapper.LogoutModel(1256) + group.name + StrategyVisitorWrapper.LogoutModel(1260) + elements + StrategyVisitorWrapper.LogoutModel(1264));
+                string elements = string.Join(StrategyVisitorWrapper.HiddenString(1248), group.elements);
+                writer.WriteLine(StrategyVisitorWrapper.HiddenString(1252) + group.type + StrategyVisitorWrapper.HiddenString(1256) + group.name + StrategyVisitorWrapper.HiddenString(1260) + elements + StrategyVisitorWrapper.HiddenString(1264));
             }
 
             // These extra lines are only needed when extension surfaces exist.
             if (m_Extend > 0.0)
             {
-                writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2956));
-                writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1152));
+                writer.WriteLine(StrategyVisitorWrapper.HiddenString(2956));
+                writer.WriteLine(StrategyVisitorWrapper.HiddenString(1152));
             }
-            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1268));
+            writer.WriteLine(StrategyVisitorWrapper.HiddenString(1268));
 
             double meshFactor = 1.0;
             // Circumferential count uses half the diameter times pi times 1000, so the diameter is
@@ -293,33 +293,33 @@ namespace Obdanix.FEA
             // the partly written file is released.
             if (circumferentialCount < 3.0)
             {
-                MessageBox.Show(owner.application.GetTranslated(StrategyVisitorWrapper.LogoutModel(2752)));
+                MessageBox.Show(owner.application.GetTranslated(StrategyVisitorWrapper.HiddenString(2752)));
                 writer.Close();
                 return false;
             }
 
             if (m_Extend > 0.0)
             {
-                writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2960) + circumferentialCount.ToString() + StrategyVisitorWrapper.LogoutModel(1276));
-                writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2964) + axialCount.ToString() + StrategyVisitorWrapper.LogoutModel(1276));
-                writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2968) + extendCount.ToString(CultureInfo.InvariantCulture) + StrategyVisitorWrapper.LogoutModel(2768) + ratio.ToString(CultureInfo.InvariantCulture) + StrategyVisitorWrapper.LogoutModel(1276));
+                writer.WriteLine(StrategyVisitorWrapper.HiddenString(2960) + circumferentialCount.ToString() + StrategyVisitorWrapper.HiddenString(1276));
+                writer.WriteLine(StrategyVisitorWrapper.HiddenString(2964) + axialCount.ToString() + StrategyVisitorWrapper.HiddenString(1276));
+                writer.WriteLine(StrategyVisitorWrapper.HiddenString(2968) + extendCount.ToString(CultureInfo.InvariantCulture) + StrategyVisitorWrapper.HiddenString(2768) + ratio.ToString(CultureInfo.InvariantCulture) + StrategyVisitorWrapper.HiddenString(1276));
             }
             else
             {
-                writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2972) + circumferentialCount.ToString() + StrategyVisitorWrapper.LogoutModel(1276));
-                writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2976) + axialCount.ToString() + StrategyVisitorWrapper.LogoutModel(1276));
+                writer.WriteLine(StrategyVisitorWrapper.HiddenString(2972) + circumferentialCount.ToString() + StrategyVisitorWrapper.HiddenString(1276));
+                writer.WriteLine(StrategyVisitorWrapper.HiddenString(2976) + axialCount.ToString() + StrategyVisitorWrapper.HiddenString(1276));
             }
 
-            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(2844));
-            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1272) + meshSize.ToString(CultureInfo.InvariantCulture) + StrategyVisitorWrapper.LogoutModel(1276));
-            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1280));
-            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1284));
-            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1288));
-            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1292));
-            writer.WriteLine(string.Format(StrategyVisitorWrapper.LogoutModel(1160), meshFilename));
-            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1288));
-            writer.WriteLine(StrategyVisitorWrapper.LogoutModel(1296));
-            writer.WriteLine(string.Format(StrategyVisitorWrapper.LogoutModel(1160), meshExportFilename));
+            writer.WriteLine(StrategyVisitorWrapper.HiddenString(2844));
+            writer.WriteLine(StrategyVisitorWrapper.HiddenString(1272) + meshSize.ToString(CultureInfo.InvariantCulture) + StrategyVisitorWrapper.HiddenString(1276));
+            writer.WriteLine(StrategyVisitorWrapper.HiddenString(1280));
+            writer.WriteLine(StrategyVisitorWrapper.HiddenString(1284));
+            writer.WriteLine(StrategyVisitorWrapper.HiddenString(1288));
+            writer.WriteLine(StrategyVisitorWrapper.HiddenString(1292));
+            writer.WriteLine(string.Format(StrategyVisitorWrapper.HiddenString(1160), meshFilename));
+            writer.WriteLine(StrategyVisitorWrapper.HiddenString(1288));
+            writer.WriteLine(StrategyVisitorWrapper.HiddenString(1296));
+            writer.WriteLine(string.Format(StrategyVisitorWrapper.HiddenString(1160), meshExportFilename));
             writer.Close();
             return true;
         }
@@ -334,7 +334,7 @@ namespace Obdanix.FEA
             Load2DResults(aMEDFile, m_Pipe, out displacements, out stresses, out strains, out others);
             // The extension length is recorded with the results so the report shows which geometry
             // they belong to.
-            results.Add(StrategyVisitorWrapper.LogoutModel(2564), m_Extend.ToString());
+            results.Add(StrategyVisitorWrapper.HiddenString(2564), m_Extend.ToString());
         }
 
         public override Dictionary<string, string> GetReportProperties()

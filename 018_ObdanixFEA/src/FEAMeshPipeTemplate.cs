@@ -52,14 +52,14 @@ namespace Obdanix.FEA
             Dictionary<string, string> dictionary = config.GetReportValues();
 
             // Saved data lacking either key can't be compared and counts as not similar.
-            if (!dictionary.ContainsKey(StrategyVisitorWrapper.LogoutModel(156)) ||
-                !dictionary.ContainsKey(StrategyVisitorWrapper.LogoutModel(160)))
+            if (!dictionary.ContainsKey(StrategyVisitorWrapper.HiddenString(156)) ||
+                !dictionary.ContainsKey(StrategyVisitorWrapper.HiddenString(160)))
             {
                 return false;
             }
 
-            string lIdentification2 = dictionary[StrategyVisitorWrapper.LogoutModel(156)];
-            string lCurrentModeOrLoadCaseValue = dictionary[StrategyVisitorWrapper.LogoutModel(160)];
+            string lIdentification2 = dictionary[StrategyVisitorWrapper.HiddenString(156)];
+            string lCurrentModeOrLoadCaseValue = dictionary[StrategyVisitorWrapper.HiddenString(160)];
 
             if (lIdentification != lIdentification2)
             {

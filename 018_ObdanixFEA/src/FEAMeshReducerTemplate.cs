@@ -63,13 +63,13 @@ namespace Obdanix.FEA
 
             // A stored result missing either the element or the case entry never counts as
             // similar.
-            if (!lDataInfo.ContainsKey(StrategyVisitorWrapper.LogoutModel(156)))
+            if (!lDataInfo.ContainsKey(StrategyVisitorWrapper.HiddenString(156)))
                 return false;
-            if (!lDataInfo.ContainsKey(StrategyVisitorWrapper.LogoutModel(160)))
+            if (!lDataInfo.ContainsKey(StrategyVisitorWrapper.HiddenString(160)))
                 return false;
 
-            string lFileElementID = lDataInfo[StrategyVisitorWrapper.LogoutModel(156)];
-            string lFileCaseNumber = lDataInfo[StrategyVisitorWrapper.LogoutModel(160)];
+            string lFileElementID = lDataInfo[StrategyVisitorWrapper.HiddenString(156)];
+            string lFileCaseNumber = lDataInfo[StrategyVisitorWrapper.HiddenString(160)];
 
             if (lElementID != lFileElementID)
                 return false;
@@ -109,7 +109,7 @@ namespace Obdanix.FEA
             if (m_Reducer != null)
             {
                 string lElementID = FEAHelper.GetElementName(m_Reducer);
-                identification = string.Format(StrategyVisitorWrapper.LogoutModel(2796), lElementID, currentModeOrLoadCaseIndex);
+                identification = string.Format(StrategyVisitorWrapper.HiddenString(2796), lElementID, currentModeOrLoadCaseIndex);
                 // Replaces any earlier configurations with one for this reducer, so repeated calls
                 // never stack entries.
                 configurations.Clear();

@@ -87,7 +87,7 @@ namespace Obdanix.FEA
                 || TableTextbox.Text == "" // data table has not been selected.
                 || TableTextbox.Tag == null)
             {
-                MessageBox.Show(m_Application.GetTranslated(StrategyVisitorWrapper.LogoutModel(2888)));
+                MessageBox.Show(m_Application.GetTranslated(StrategyVisitorWrapper.HiddenString(2888)));
                 return;
             }
 
@@ -100,7 +100,7 @@ namespace Obdanix.FEA
             if (!File.Exists(templatePath) || !File.Exists(tablePath))
             {
                 // File Not Exist!
-                MessageBox.Show(m_Application.GetTranslated(StrategyVisitorWrapper.LogoutModel(2884)) + templatePath + StrategyVisitorWrapper.LogoutModel(1076) + tablePath);
+                MessageBox.Show(m_Application.GetTranslated(StrategyVisitorWrapper.HiddenString(2884)) + templatePath + StrategyVisitorWrapper.HiddenString(1076) + tablePath);
                 return;
             }
 

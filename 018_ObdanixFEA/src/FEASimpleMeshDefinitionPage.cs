@@ -61,7 +61,7 @@ namespace Obdanix.FEA
         {
             // mesh size
             return new Dictionary<string, string> 
-            { { StrategyVisitorWrapper.LogoutModel(2860), m_MeshSize.ToString() + StrategyVisitorWrapper.LogoutModel(2864) } };
+            { { StrategyVisitorWrapper.HiddenString(2860), m_MeshSize.ToString() + StrategyVisitorWrapper.HiddenString(2864) } };
         }
     }
 }

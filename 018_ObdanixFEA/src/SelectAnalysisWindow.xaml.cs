@@ -63,7 +63,7 @@ namespace Obdanix.FEA
 
             // Each stored value is shown as one line of key, separator and value.
             foreach (KeyValuePair<string, string> lPair in m_SelectedTemplate.LoadData())
-                lbResults.Items.Add(lPair.Key + StrategyVisitorWrapper.LogoutModel(3108) + lPair.Value);
+                lbResults.Items.Add(lPair.Key + StrategyVisitorWrapper.HiddenString(3108) + lPair.Value);
         }
     }
 }

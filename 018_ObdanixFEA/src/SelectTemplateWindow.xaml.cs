@@ -17,7 +17,7 @@ namespace Obdanix.FEA
             _SelectedTemplate = null;
             _TemplateList = aTemplateList;
             // Title comes from a translated string looked up by numeric key.
-            Title = aApplication.GetTranslated(StrategyVisitorWrapper.LogoutModel(3116));
+            Title = aApplication.GetTranslated(StrategyVisitorWrapper.HiddenString(3116));
         }
         public FEABaseTemplate ShowModal()
         {

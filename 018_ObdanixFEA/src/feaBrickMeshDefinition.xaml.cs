@@ -106,8 +106,8 @@ namespace Obdanix.FEA
         {
             Dictionary<string, string> aList = new Dictionary<string, string>()
             {
-                { StrategyVisitorWrapper.LogoutModel(2860), mSize.ToString() + StrategyVisitorWrapper.LogoutModel(2864) },
-                { StrategyVisitorWrapper.LogoutModel(2868), mThickness.ToString() }
+                { StrategyVisitorWrapper.HiddenString(2860), mSize.ToString() + StrategyVisitorWrapper.HiddenString(2864) },
+                { StrategyVisitorWrapper.HiddenString(2868), mThickness.ToString() }
             };
 
             return aList;

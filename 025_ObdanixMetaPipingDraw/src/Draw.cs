@@ -24,7 +24,7 @@ namespace Obdanix.MetaPiping.Draw
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return TokenizerProcessDescriptor.CompareExporter(224);
+                return TokenizerProcessDescriptor.HiddenString(224);
             }
         }
 
@@ -33,7 +33,7 @@ namespace Obdanix.MetaPiping.Draw
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return TokenizerProcessDescriptor.CompareExporter(228);
+                return TokenizerProcessDescriptor.HiddenString(228);
             }
         }
 
@@ -87,7 +87,7 @@ namespace Obdanix.MetaPiping.Draw
 
             // The extension is compared in lower case; other extensions make this method only load
             // the model and refresh the scene.
-            if (Path.GetExtension(aExportFilename).ToLower() == TokenizerProcessDescriptor.CompareExporter(232))
+            if (Path.GetExtension(aExportFilename).ToLower() == TokenizerProcessDescriptor.HiddenString(232))
             {
                     // This path always writes text STL; aExportOptions are not read.
                     m_DrawController.ExportSTL(aExportFilename, true);

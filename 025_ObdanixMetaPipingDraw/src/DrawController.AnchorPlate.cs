@@ -117,13 +117,13 @@ namespace Obdanix.MetaPiping.Draw
                     transitionY,
                     l, b,
                     -aAnchorPlate.AttachCG.X, -aAnchorPlate.AttachCG.Y,
-                    -aAnchorPlate.AttachCG.X + aAnchorPlate.bp / 2, -aAnchorPlate.AttachCG.Y, Brushes.Red, 1, Descriptors.TokenizerProcessDescriptor.CompareExporter(92));
+                    -aAnchorPlate.AttachCG.X + aAnchorPlate.bp / 2, -aAnchorPlate.AttachCG.Y, Brushes.Red, 1, Descriptors.TokenizerProcessDescriptor.HiddenString(92));
 
                 DrawCanvasArrow(aCanvas, scale, transitionX,
                     transitionY,
                     l, b,
                     -aAnchorPlate.AttachCG.X, -aAnchorPlate.AttachCG.Y,
-                    -aAnchorPlate.AttachCG.X, -aAnchorPlate.AttachCG.Y + aAnchorPlate.hp / 2, Brushes.Green, 1, Descriptors.TokenizerProcessDescriptor.CompareExporter(96));
+                    -aAnchorPlate.AttachCG.X, -aAnchorPlate.AttachCG.Y + aAnchorPlate.hp / 2, Brushes.Green, 1, Descriptors.TokenizerProcessDescriptor.HiddenString(96));
 
                 // This small cross marks the attachment origin, 0.005 in plate units each way, so
                 // it scales with the drawing.
@@ -142,25 +142,25 @@ namespace Obdanix.MetaPiping.Draw
                     l, b,                    
                     -aAnchorPlate.bp / 2 - el - aAnchorPlate.AttachCG.X,  -aAnchorPlate.hp / 2 - eb - aAnchorPlate.AttachCG.Y,
                     aAnchorPlate.bp / 2 + er - aAnchorPlate.AttachCG.X,  -aAnchorPlate.hp / 2 - eb - aAnchorPlate.AttachCG.Y,
-                    Brushes.Silver, 2, aAnchorPlate.v2b ? Descriptors.TokenizerProcessDescriptor.CompareExporter(200) : "");               
+                    Brushes.Silver, 2, aAnchorPlate.v2b ? Descriptors.TokenizerProcessDescriptor.HiddenString(200) : "");               
                 DrawCanvasLine(aCanvas, scale, transitionX,
                     transitionY,
                     l, b,                    
                     aAnchorPlate.bp / 2 + er - aAnchorPlate.AttachCG.X,  -aAnchorPlate.hp / 2 - eb - aAnchorPlate.AttachCG.Y,
                     aAnchorPlate.bp / 2 + er - aAnchorPlate.AttachCG.X,  aAnchorPlate.hp / 2 + et - aAnchorPlate.AttachCG.Y,
-                    Brushes.Silver, 2, aAnchorPlate.v1r ? Descriptors.TokenizerProcessDescriptor.CompareExporter(200) : "");
+                    Brushes.Silver, 2, aAnchorPlate.v1r ? Descriptors.TokenizerProcessDescriptor.HiddenString(200) : "");
                 DrawCanvasLine(aCanvas, scale, transitionX,
                     transitionY,
                     l, b,                    
                     aAnchorPlate.bp / 2 + er - aAnchorPlate.AttachCG.X,  aAnchorPlate.hp / 2 + et - aAnchorPlate.AttachCG.Y,
                     -aAnchorPlate.bp / 2 - el - aAnchorPlate.AttachCG.X, aAnchorPlate.hp / 2 + et - aAnchorPlate.AttachCG.Y,
-                    Brushes.Silver, 2, aAnchorPlate.v2t ? Descriptors.TokenizerProcessDescriptor.CompareExporter(200) : "");
+                    Brushes.Silver, 2, aAnchorPlate.v2t ? Descriptors.TokenizerProcessDescriptor.HiddenString(200) : "");
                 DrawCanvasLine(aCanvas, scale, transitionX,
                     transitionY,
                     l, b,                    
                     -aAnchorPlate.bp / 2 - el - aAnchorPlate.AttachCG.X,  aAnchorPlate.hp / 2 + et - aAnchorPlate.AttachCG.Y,
                     -aAnchorPlate.bp / 2 - el - aAnchorPlate.AttachCG.X, -aAnchorPlate.hp / 2 - eb - aAnchorPlate.AttachCG.Y,
-                    Brushes.Silver, 2, aAnchorPlate.v1l ? Descriptors.TokenizerProcessDescriptor.CompareExporter(200) : "");
+                    Brushes.Silver, 2, aAnchorPlate.v1l ? Descriptors.TokenizerProcessDescriptor.HiddenString(200) : "");
 
                 foreach (var aPosition in aAnchorPlate.Positions)
                 {
@@ -206,7 +206,7 @@ namespace Obdanix.MetaPiping.Draw
 
                 // A label is passed only when the plate sits on the beam's Node2 in local
                 // coordinates; in every other case the label is empty.
-                string color = aAnchorPlate.Node == aBeam.Node2 && aAnchorPlate.LCS == CoordinateSystem.Local ? Descriptors.TokenizerProcessDescriptor.CompareExporter(204) : "";
+                string color = aAnchorPlate.Node == aBeam.Node2 && aAnchorPlate.LCS == CoordinateSystem.Local ? Descriptors.TokenizerProcessDescriptor.HiddenString(204) : "";
 
                 List<Shape> shapes = new List<Shape>();
                 // The beam section goes first in the list, followed by any hole shapes. holeShapes

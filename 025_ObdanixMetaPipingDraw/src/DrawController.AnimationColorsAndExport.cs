@@ -72,13 +72,13 @@ namespace Obdanix.MetaPiping.Draw
             }
             // Current colour list from settings, passed to the dialog together with the built-in
             // defaults.
-            List<string> colorList = obdanixSettingsController.GetSettingData(TokenizerProcessDescriptor.CompareExporter(48), TokenizerProcessDescriptor.CompareExporter(56));
+            List<string> colorList = obdanixSettingsController.GetSettingData(TokenizerProcessDescriptor.HiddenString(48), TokenizerProcessDescriptor.HiddenString(56));
             List<string> defaultColorList = new List<string>();
             foreach (KeyValuePair<string, System.Drawing.Color> defaultColor in defaultColors)
             {
                 // Each default colour is formatted from its name and its R, G and B bytes; alpha
                 // is not included.
-                defaultColorList.Add(string.Format(TokenizerProcessDescriptor.CompareExporter(44), defaultColor.Key, defaultColor.Value.R, defaultColor.Value.G, defaultColor.Value.B));
+                defaultColorList.Add(string.Format(TokenizerProcessDescriptor.HiddenString(44), defaultColor.Key, defaultColor.Value.R, defaultColor.Value.G, defaultColor.Value.B));
             }
             PipingColorWindow pipingColorWindow = new PipingColorWindow(colorList, defaultColorList);
             colorList = pipingColorWindow.ShowModal();
@@ -88,7 +88,7 @@ namespace Obdanix.MetaPiping.Draw
             {
                 return;
             }
-            obdanixSettingsController.SetSettingData(TokenizerProcessDescriptor.CompareExporter(48), TokenizerProcessDescriptor.CompareExporter(56), colorList, ControlType.ColorList);
+            obdanixSettingsController.SetSettingData(TokenizerProcessDescriptor.HiddenString(48), TokenizerProcessDescriptor.HiddenString(56), colorList, ControlType.ColorList);
             // Colours on model objects are rebuilt only after the new list has been saved.
             this.InitModelObjectColors();
         }

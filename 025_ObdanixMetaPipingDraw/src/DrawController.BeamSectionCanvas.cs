@@ -67,8 +67,8 @@ namespace Obdanix.MetaPiping.Draw
 			DrawSectionOutlineOnCanvas(aSection, aCanvas, scale, offsetX, offsetY, minX, minY, aSigned * aJoint.AttachCG.Y, aJoint.AttachCG.X, 0.0, aSigned * aScaleX, aScaleY, aColor, aLineThickness, "");
 			// Reference axes from the origin: red along the plate height, green along half the
 			// plate width on the signed side.
-			DrawCanvasArrow(aCanvas, scale, offsetX, offsetY, minX, minY, 0.0, 0.0, 0.0, aJoint.hp / 2.0, Brushes.Red, 1.0, TokenizerProcessDescriptor.CompareExporter(92));
-			DrawCanvasArrow(aCanvas, scale, offsetX, offsetY, minX, minY, 0.0, 0.0, aSigned * aJoint.bp / 2.0, 0.0, Brushes.Green, 1.0, TokenizerProcessDescriptor.CompareExporter(96));
+			DrawCanvasArrow(aCanvas, scale, offsetX, offsetY, minX, minY, 0.0, 0.0, 0.0, aJoint.hp / 2.0, Brushes.Red, 1.0, TokenizerProcessDescriptor.HiddenString(92));
+			DrawCanvasArrow(aCanvas, scale, offsetX, offsetY, minX, minY, 0.0, 0.0, aSigned * aJoint.bp / 2.0, 0.0, Brushes.Green, 1.0, TokenizerProcessDescriptor.HiddenString(96));
 			// A small cross, 0.01 wide in drawing units, marks the attachment point.
 			DrawCanvasLine(aCanvas, scale, offsetX, offsetY, minX, minY, aSigned * aJoint.AttachCG.Y - 0.005, aJoint.AttachCG.X, aSigned * aJoint.AttachCG.Y + 0.005, aJoint.AttachCG.X, aColor, 2.0, "");
 			DrawCanvasLine(aCanvas, scale, offsetX, offsetY, minX, minY, aSigned * aJoint.AttachCG.Y, aJoint.AttachCG.X - 0.005, aSigned * aJoint.AttachCG.Y, aJoint.AttachCG.X + 0.005, aColor, 2.0, "");

@@ -41,7 +41,7 @@ namespace Obdanix.MetaPiping.Draw
           // Each flange is drawn as two half lines that meet at y = 0, where the web line also
           // ends, so all segments share a common point at the web.
           var outLine = new Line(-H + tf, -B, 0, -H + tf, 0, 0);
-          outLine.EntityData = TokenizerProcessDescriptor.CompareExporter(216);
+          outLine.EntityData = TokenizerProcessDescriptor.HiddenString(216);
           if (aTransformation1 != null)
             outLine.TransformBy(aTransformation1);
           if (aTransformation2 != null)
@@ -50,7 +50,7 @@ namespace Obdanix.MetaPiping.Draw
           linesList.Add(outLine);
 
           outLine = new Line(-H + tf, 0, 0, -H + tf, B, 0);
-          outLine.EntityData = TokenizerProcessDescriptor.CompareExporter(216);
+          outLine.EntityData = TokenizerProcessDescriptor.HiddenString(216);
           if (aTransformation1 != null)
             outLine.TransformBy(aTransformation1);
           if (aTransformation2 != null)
@@ -61,7 +61,7 @@ namespace Obdanix.MetaPiping.Draw
           // The web runs along the X axis through the origin and is split at the centroid, ending
           // at the two flange centerlines.
           outLine = new Line(-H + tf, 0, 0, 0, 0, 0);
-          outLine.EntityData = TokenizerProcessDescriptor.CompareExporter(220);
+          outLine.EntityData = TokenizerProcessDescriptor.HiddenString(220);
           if (aTransformation1 != null)
             outLine.TransformBy(aTransformation1);
           if (aTransformation2 != null)
@@ -70,7 +70,7 @@ namespace Obdanix.MetaPiping.Draw
           linesList.Add(outLine);
 
           outLine = new Line(0, 0, 0, H - tf, 0, 0);
-          outLine.EntityData = TokenizerProcessDescriptor.CompareExporter(220);
+          outLine.EntityData = TokenizerProcessDescriptor.HiddenString(220);
           if (aTransformation1 != null)
             outLine.TransformBy(aTransformation1);
           if (aTransformation2 != null)
@@ -79,7 +79,7 @@ namespace Obdanix.MetaPiping.Draw
           linesList.Add(outLine);
 
           outLine = new Line(H - tf, -B, 0, H - tf, 0, 0);
-          outLine.EntityData = TokenizerProcessDescriptor.CompareExporter(216);
+          outLine.EntityData = TokenizerProcessDescriptor.HiddenString(216);
           if (aTransformation1 != null)
             outLine.TransformBy(aTransformation1);
           if (aTransformation2 != null)
@@ -88,7 +88,7 @@ namespace Obdanix.MetaPiping.Draw
           linesList.Add(outLine);
 
           outLine = new Line(H - tf, 0, 0, H - tf, B, 0);
-          outLine.EntityData = TokenizerProcessDescriptor.CompareExporter(216);
+          outLine.EntityData = TokenizerProcessDescriptor.HiddenString(216);
           if (aTransformation1 != null)
             outLine.TransformBy(aTransformation1);
           if (aTransformation2 != null)
@@ -103,7 +103,7 @@ namespace Obdanix.MetaPiping.Draw
           // The web of the channel sits at -B + tw, which is the mid-thickness of the web measured
           // from the back edge. The flanges extend from there to the free edge at +B.
           var line = new Line(-H + tf, -B + tw, 0, -H + tf, B, 0);
-          line.EntityData = TokenizerProcessDescriptor.CompareExporter(216);
+          line.EntityData = TokenizerProcessDescriptor.HiddenString(216);
           if (aTransformation1 != null)
             line.TransformBy(aTransformation1);
           if (aTransformation2 != null)
@@ -112,7 +112,7 @@ namespace Obdanix.MetaPiping.Draw
           linesList.Add(line);
 
           line = new Line(-H + tf, -B + tw, 0, H - tf, -B + tw, 0);
-          line.EntityData = TokenizerProcessDescriptor.CompareExporter(220);
+          line.EntityData = TokenizerProcessDescriptor.HiddenString(220);
           if (aTransformation1 != null)
             line.TransformBy(aTransformation1);
           if (aTransformation2 != null)
@@ -121,7 +121,7 @@ namespace Obdanix.MetaPiping.Draw
           linesList.Add(line);
 
           line = new Line(H - tf, B, 0, H - tf, -B + tw, 0);
-          line.EntityData = TokenizerProcessDescriptor.CompareExporter(216);
+          line.EntityData = TokenizerProcessDescriptor.HiddenString(216);
           if (aTransformation1 != null)
             line.TransformBy(aTransformation1);
           if (aTransformation2 != null)
@@ -135,7 +135,7 @@ namespace Obdanix.MetaPiping.Draw
           // This draws a closed rectangle on the wall centerlines. The corners are shared, so each
           // segment starts where the previous one ends.
           var trLine = new Line(-H + tf, -B + tw, 0, H - tf, -B + tw, 0);
-          trLine.EntityData = TokenizerProcessDescriptor.CompareExporter(220);
+          trLine.EntityData = TokenizerProcessDescriptor.HiddenString(220);
           if (aTransformation1 != null)
             trLine.TransformBy(aTransformation1);
           if (aTransformation2 != null)
@@ -144,7 +144,7 @@ namespace Obdanix.MetaPiping.Draw
           linesList.Add(trLine);
 
           trLine = new Line(H - tf, -B + tw, 0, H - tf, B - tw, 0);
-          trLine.EntityData = TokenizerProcessDescriptor.CompareExporter(216);
+          trLine.EntityData = TokenizerProcessDescriptor.HiddenString(216);
           if (aTransformation1 != null)
             trLine.TransformBy(aTransformation1);
           if (aTransformation2 != null)
@@ -153,7 +153,7 @@ namespace Obdanix.MetaPiping.Draw
           linesList.Add(trLine);
 
           trLine = new Line(H - tf, B - tw, 0, -H + tf, B - tw, 0);
-          trLine.EntityData = TokenizerProcessDescriptor.CompareExporter(220);
+          trLine.EntityData = TokenizerProcessDescriptor.HiddenString(220);
           if (aTransformation1 != null)
             trLine.TransformBy(aTransformation1);
           if (aTransformation2 != null)
@@ -162,7 +162,7 @@ namespace Obdanix.MetaPiping.Draw
           linesList.Add(trLine);
 
           trLine = new Line(-H + tf, B - tw, 0, -H + tf, -B + tw, 0);
-          trLine.EntityData = TokenizerProcessDescriptor.CompareExporter(216);
+          trLine.EntityData = TokenizerProcessDescriptor.HiddenString(216);
           if (aTransformation1 != null)
             trLine.TransformBy(aTransformation1);
           if (aTransformation2 != null)
@@ -176,7 +176,7 @@ namespace Obdanix.MetaPiping.Draw
           // Only one flange line and a web line reaching the outer face at -H are drawn, so the
           // profile is open on the -H side.
           var rhssLine = new Line(H - tf, -B, 0, H - tf, 0, 0);
-          rhssLine.EntityData = TokenizerProcessDescriptor.CompareExporter(216);
+          rhssLine.EntityData = TokenizerProcessDescriptor.HiddenString(216);
           if (aTransformation1 != null)
             rhssLine.TransformBy(aTransformation1);
           if (aTransformation2 != null)
@@ -185,7 +185,7 @@ namespace Obdanix.MetaPiping.Draw
           linesList.Add(rhssLine);
 
           rhssLine = new Line(H - tf, 0, 0, H - tf, B, 0);
-          rhssLine.EntityData = TokenizerProcessDescriptor.CompareExporter(216);
+          rhssLine.EntityData = TokenizerProcessDescriptor.HiddenString(216);
           if (aTransformation1 != null)
             rhssLine.TransformBy(aTransformation1);
           if (aTransformation2 != null)
@@ -194,7 +194,7 @@ namespace Obdanix.MetaPiping.Draw
           linesList.Add(rhssLine);
 
           rhssLine = new Line(H - tf, 0, 0, -H, 0, 0);
-          rhssLine.EntityData = TokenizerProcessDescriptor.CompareExporter(220);
+          rhssLine.EntityData = TokenizerProcessDescriptor.HiddenString(220);
           if (aTransformation1 != null)
             rhssLine.TransformBy(aTransformation1);
           if (aTransformation2 != null)
@@ -208,7 +208,7 @@ namespace Obdanix.MetaPiping.Draw
           // This section is reduced to a single line along X through the origin, spanning the full
           // height.
           var hssrfLine = new Line(-H, 0, 0, H, 0, 0);
-          hssrfLine.EntityData = TokenizerProcessDescriptor.CompareExporter(220);
+          hssrfLine.EntityData = TokenizerProcessDescriptor.HiddenString(220);
           if (aTransformation1 != null)
             hssrfLine.TransformBy(aTransformation1);
           if (aTransformation2 != null)
@@ -223,7 +223,7 @@ namespace Obdanix.MetaPiping.Draw
           // outer diameter of 200 with a wall of 10 gives a radius of 100 - 5 = 95. Splitting it
           // into quarters keeps the quadrant points as arc ends after the transformations.
           var tub = new Arc(new Point3D(0, 0, 0), H - tf, 0, 0.5 * System.Math.PI);
-          tub.EntityData = TokenizerProcessDescriptor.CompareExporter(220);
+          tub.EntityData = TokenizerProcessDescriptor.HiddenString(220);
           if (aTransformation1 != null)
             tub.TransformBy(aTransformation1);
           if (aTransformation2 != null)
@@ -232,7 +232,7 @@ namespace Obdanix.MetaPiping.Draw
           linesList.Add(tub);
 
           tub = new Arc(new Point3D(0, 0, 0), H - tf, 0.5 * System.Math.PI, System.Math.PI);
-          tub.EntityData = TokenizerProcessDescriptor.CompareExporter(220);
+          tub.EntityData = TokenizerProcessDescriptor.HiddenString(220);
           if (aTransformation1 != null)
             tub.TransformBy(aTransformation1);
           if (aTransformation2 != null)
@@ -241,7 +241,7 @@ namespace Obdanix.MetaPiping.Draw
           linesList.Add(tub);
 
           tub = new Arc(new Point3D(0, 0, 0), H - tf, System.Math.PI, 1.5 * System.Math.PI);
-          tub.EntityData = TokenizerProcessDescriptor.CompareExporter(220);
+          tub.EntityData = TokenizerProcessDescriptor.HiddenString(220);
           if (aTransformation1 != null)
             tub.TransformBy(aTransformation1);
           if (aTransformation2 != null)
@@ -250,7 +250,7 @@ namespace Obdanix.MetaPiping.Draw
           linesList.Add(tub);
 
           tub = new Arc(new Point3D(0, 0, 0), H - tf, 1.5 * System.Math.PI, 2 * System.Math.PI);
-          tub.EntityData = TokenizerProcessDescriptor.CompareExporter(220);
+          tub.EntityData = TokenizerProcessDescriptor.HiddenString(220);
           if (aTransformation1 != null)
             tub.TransformBy(aTransformation1);
           if (aTransformation2 != null)
@@ -267,7 +267,7 @@ namespace Obdanix.MetaPiping.Draw
           // frame.
           var squareLine = new Line(-H + tf, B, 0, -H + tf, -B + tf, 0);
           squareLine.Rotate(System.Math.PI * 0.25, new Vector3D(0.0, 0.0, 1.0));
-          squareLine.EntityData = TokenizerProcessDescriptor.CompareExporter(220);
+          squareLine.EntityData = TokenizerProcessDescriptor.HiddenString(220);
           if (aTransformation1 != null)
             squareLine.TransformBy(aTransformation1);
           if (aTransformation2 != null)
@@ -277,7 +277,7 @@ namespace Obdanix.MetaPiping.Draw
 
           squareLine = new Line(-H + tf, -B + tf, 0, H, -B + tf, 0);
           squareLine.Rotate(System.Math.PI * 0.25, new Vector3D(0.0, 0.0, 1.0));
-          squareLine.EntityData = TokenizerProcessDescriptor.CompareExporter(220);
+          squareLine.EntityData = TokenizerProcessDescriptor.HiddenString(220);
           if (aTransformation1 != null)
             squareLine.TransformBy(aTransformation1);
           if (aTransformation2 != null)

@@ -225,7 +225,7 @@ namespace Obdanix.MetaPiping.Draw
                     // text n heights above, so the text's top-left lines up with the swatch's
                     // bottom edge.
                     mScene.RenderContext.DrawQuad(new RectangleF(_Horizontal, (float)(mScene.ActualHeight * ScreenScale - ((_VerticalPointSize + 1) * _Horizontal)), _Horizontal, _Horizontal));
-                    mScene.Draw3DText(_Horizontal * 2, (int)(mScene.ActualHeight * ScreenScale) - _VerticalPointSize * _Horizontal, currLine.Key , new System.Drawing.Font(TokenizerProcessDescriptor.CompareExporter(72), _Horizontal, System.Drawing.GraphicsUnit.Pixel), System.Drawing.Color.Black, System.Drawing.ContentAlignment.TopLeft);
+                    mScene.Draw3DText(_Horizontal * 2, (int)(mScene.ActualHeight * ScreenScale) - _VerticalPointSize * _Horizontal, currLine.Key , new System.Drawing.Font(TokenizerProcessDescriptor.HiddenString(72), _Horizontal, System.Drawing.GraphicsUnit.Pixel), System.Drawing.Color.Black, System.Drawing.ContentAlignment.TopLeft);
                     _VerticalPointSize++;
                 }
             }
@@ -234,16 +234,16 @@ namespace Obdanix.MetaPiping.Draw
                 _FontSize = (int)(12f * ScreenScale);
                 _FromTop = (int)(mScene.ActualHeight * ScreenScale - m_TwoColorsLegendBottom + 1.5 * _FontSize);
 
-                mScene.Draw3DText((int)(m_TwoColorsLegendLeft + _FontSize * 1.5), _FromTop, TokenizerProcessDescriptor.CompareExporter(76), new System.Drawing.Font(m_Legend.FontFamily.ToString(), _FontSize, System.Drawing.GraphicsUnit.Pixel), System.Drawing.Color.Black, System.Drawing.ContentAlignment.TopLeft);
+                mScene.Draw3DText((int)(m_TwoColorsLegendLeft + _FontSize * 1.5), _FromTop, TokenizerProcessDescriptor.HiddenString(76), new System.Drawing.Font(m_Legend.FontFamily.ToString(), _FontSize, System.Drawing.GraphicsUnit.Pixel), System.Drawing.Color.Black, System.Drawing.ContentAlignment.TopLeft);
                 // With a value above 1 the caption, a second line and the formatted value stack 30
                 // and 60 scaled pixels below the first line; otherwise only the value is drawn
                 // beside the first line.
                 if (m_TwoColorsLegendMax > 1d) {
-                    mScene.Draw3DText((int)(m_TwoColorsLegendLeft + _FontSize * 1.5), (int)(_FromTop + 30f * ScreenScale), TokenizerProcessDescriptor.CompareExporter(80), new System.Drawing.Font(m_Legend.FontFamily.ToString(), _FontSize, System.Drawing.GraphicsUnit.Pixel), System.Drawing.Color.Black, System.Drawing.ContentAlignment.TopLeft);
-                    mScene.Draw3DText((int)(m_TwoColorsLegendLeft + _FontSize * 1.5), (int)(_FromTop + 60f * ScreenScale), m_TwoColorsLegendMax.ToString(TokenizerProcessDescriptor.CompareExporter(84)), new System.Drawing.Font(m_Legend.FontFamily.ToString(), _FontSize, System.Drawing.GraphicsUnit.Pixel), System.Drawing.Color.Black, System.Drawing.ContentAlignment.TopLeft);
+                    mScene.Draw3DText((int)(m_TwoColorsLegendLeft + _FontSize * 1.5), (int)(_FromTop + 30f * ScreenScale), TokenizerProcessDescriptor.HiddenString(80), new System.Drawing.Font(m_Legend.FontFamily.ToString(), _FontSize, System.Drawing.GraphicsUnit.Pixel), System.Drawing.Color.Black, System.Drawing.ContentAlignment.TopLeft);
+                    mScene.Draw3DText((int)(m_TwoColorsLegendLeft + _FontSize * 1.5), (int)(_FromTop + 60f * ScreenScale), m_TwoColorsLegendMax.ToString(TokenizerProcessDescriptor.HiddenString(84)), new System.Drawing.Font(m_Legend.FontFamily.ToString(), _FontSize, System.Drawing.GraphicsUnit.Pixel), System.Drawing.Color.Black, System.Drawing.ContentAlignment.TopLeft);
                 }
                 else {
-                    mScene.Draw3DText((int)(m_TwoColorsLegendLeft + _FontSize * 1.5), (int)(mScene.ActualHeight * ScreenScale - m_TwoColorsLegendBottom + 20d + 28f * ScreenScale), m_TwoColorsLegendMax.ToString(TokenizerProcessDescriptor.CompareExporter(84)), new System.Drawing.Font(m_Legend.FontFamily.ToString(), _FontSize, System.Drawing.GraphicsUnit.Pixel), System.Drawing.Color.Black, System.Drawing.ContentAlignment.TopLeft);
+                    mScene.Draw3DText((int)(m_TwoColorsLegendLeft + _FontSize * 1.5), (int)(mScene.ActualHeight * ScreenScale - m_TwoColorsLegendBottom + 20d + 28f * ScreenScale), m_TwoColorsLegendMax.ToString(TokenizerProcessDescriptor.HiddenString(84)), new System.Drawing.Font(m_Legend.FontFamily.ToString(), _FontSize, System.Drawing.GraphicsUnit.Pixel), System.Drawing.Color.Black, System.Drawing.ContentAlignment.TopLeft);
                 }
             }
 

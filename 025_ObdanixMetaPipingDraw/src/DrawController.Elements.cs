@@ -58,8 +58,8 @@ namespace Obdanix.MetaPiping.Draw
             string colorKey = elem.GetType().ToString();
             // One element type is mapped onto another type's colour key, so both are drawn in the
             // same colour. Line colours are still looked up by the element's own type name.
-            if (colorKey == TokenizerProcessDescriptor.CompareExporter(68))
-                colorKey = TokenizerProcessDescriptor.CompareExporter(4);
+            if (colorKey == TokenizerProcessDescriptor.HiddenString(68))
+                colorKey = TokenizerProcessDescriptor.HiddenString(4);
 
             // Types missing from modelObjectColors fall back to silver. ModifyElementColor may
             // then override the colour per element for the given layer.
@@ -127,7 +127,7 @@ namespace Obdanix.MetaPiping.Draw
             Point3D start = new Point3D(coor1.X, coor1.Y, coor1.Z);
             Point3D end = new Point3D(coor2.X, coor2.Y, coor2.Z);
 
-            if (typeName == TokenizerProcessDescriptor.CompareExporter(16))
+            if (typeName == TokenizerProcessDescriptor.HiddenString(16))
             {
                 Valve valve = (Valve)elem;
 
@@ -254,7 +254,7 @@ namespace Obdanix.MetaPiping.Draw
                                     // The stem line is tagged with a string rather than the
                                     // element. This lets it be told apart from the six outline
                                     // lines in the same block.
-                                    l7.EntityData = TokenizerProcessDescriptor.CompareExporter(180);
+                                    l7.EntityData = TokenizerProcessDescriptor.HiddenString(180);
                                     block.Entities.Add(l7);
                                 }
 
@@ -488,7 +488,7 @@ namespace Obdanix.MetaPiping.Draw
                 }
                 return;
             }
-            else if (typeName == TokenizerProcessDescriptor.CompareExporter(32))
+            else if (typeName == TokenizerProcessDescriptor.HiddenString(32))
             {
                 Bellow bellow = (Bellow)elem;
                 // The number of waves grows with the length-to-diameter ratio, with a minimum of
@@ -571,7 +571,7 @@ namespace Obdanix.MetaPiping.Draw
                 }
                 return;
             }
-            else if (typeName == TokenizerProcessDescriptor.CompareExporter(20))
+            else if (typeName == TokenizerProcessDescriptor.HiddenString(20))
             {
                 Flange flange = (Flange)elem;
 
@@ -845,7 +845,7 @@ namespace Obdanix.MetaPiping.Draw
                 }
                 return;
             }
-            else if (typeName == TokenizerProcessDescriptor.CompareExporter(24))
+            else if (typeName == TokenizerProcessDescriptor.HiddenString(24))
             {
                 switch (drawStyle)
                 {
@@ -900,7 +900,7 @@ namespace Obdanix.MetaPiping.Draw
                 }
                 return;
             }
-            else if (typeName == TokenizerProcessDescriptor.CompareExporter(68) || typeName == TokenizerProcessDescriptor.CompareExporter(4))
+            else if (typeName == TokenizerProcessDescriptor.HiddenString(68) || typeName == TokenizerProcessDescriptor.HiddenString(4))
             {
                 switch (drawStyle)
                 {
@@ -932,7 +932,7 @@ namespace Obdanix.MetaPiping.Draw
                 }
                 return;
             }
-            else if (typeName == TokenizerProcessDescriptor.CompareExporter(12))
+            else if (typeName == TokenizerProcessDescriptor.HiddenString(12))
             {
                 Reducer reducer = (Reducer)elem;
                 switch (drawStyle)
@@ -1046,7 +1046,7 @@ namespace Obdanix.MetaPiping.Draw
                 }
                 return;
             }
-            else if (typeName == TokenizerProcessDescriptor.CompareExporter(8))
+            else if (typeName == TokenizerProcessDescriptor.HiddenString(8))
             {
                 Bend bend = (Bend)elem;
                 // A bend with zero radius or an undefined angle has no arc, so nothing is drawn
@@ -1240,7 +1240,7 @@ namespace Obdanix.MetaPiping.Draw
                 }
                 return;
             }
-            else if (typeName == TokenizerProcessDescriptor.CompareExporter(36))
+            else if (typeName == TokenizerProcessDescriptor.HiddenString(36))
             {
                 Beam beam = (Beam)elem;
                 switch (drawStyle)
@@ -1716,9 +1716,9 @@ namespace Obdanix.MetaPiping.Draw
                                 // The plate material depends on whether transparency is in use.
                                 // The plate is always added in orange.
                                 if (Transparency != 255)
-                                    plate1.ApplyMaterial(TokenizerProcessDescriptor.CompareExporter(172), textureMappingType.Cubic, 1, 1);
+                                    plate1.ApplyMaterial(TokenizerProcessDescriptor.HiddenString(172), textureMappingType.Cubic, 1, 1);
                                 else
-                                    plate1.ApplyMaterial(TokenizerProcessDescriptor.CompareExporter(152), textureMappingType.Cubic, 1, 1);
+                                    plate1.ApplyMaterial(TokenizerProcessDescriptor.HiddenString(152), textureMappingType.Cubic, 1, 1);
                                 m_MainScene.Entities.Add(plate1, layer, Color.Orange);
                             }
 
@@ -1732,9 +1732,9 @@ namespace Obdanix.MetaPiping.Draw
                                 plate2.EntityData = beam.Joint2;
                                 ModelHelper.AddObjectsToEntityMap(beam.Joint2, plate2);
                                 if (Transparency != 255)
-                                    plate2.ApplyMaterial(TokenizerProcessDescriptor.CompareExporter(172), textureMappingType.Cubic, 1, 1);
+                                    plate2.ApplyMaterial(TokenizerProcessDescriptor.HiddenString(172), textureMappingType.Cubic, 1, 1);
                                 else
-                                    plate2.ApplyMaterial(TokenizerProcessDescriptor.CompareExporter(152), textureMappingType.Cubic, 1, 1);
+                                    plate2.ApplyMaterial(TokenizerProcessDescriptor.HiddenString(152), textureMappingType.Cubic, 1, 1);
                                 m_MainScene.Entities.Add(plate2, layer, Color.Orange);
                             }
 
@@ -1776,7 +1776,7 @@ namespace Obdanix.MetaPiping.Draw
                 }
                 return;
             }
-            else if (typeName == TokenizerProcessDescriptor.CompareExporter(28))
+            else if (typeName == TokenizerProcessDescriptor.HiddenString(28))
             {
                 switch (drawStyle)
                 {
@@ -1819,7 +1819,7 @@ namespace Obdanix.MetaPiping.Draw
                         // naming both nodes before nothing is drawn.
                         if (Obdanix.Helper.Geometry.Distance(elem.Node1.Coor, elem.Node2.Coor) <= minLength)
                         {
-                            System.Windows.MessageBox.Show(string.Format(TokenizerProcessDescriptor.CompareExporter(184), elem.Node1.Name, elem.Node2.Name));
+                            System.Windows.MessageBox.Show(string.Format(TokenizerProcessDescriptor.HiddenString(184), elem.Node1.Name, elem.Node2.Name));
                             return;
                         }
 

@@ -367,8 +367,8 @@ namespace Obdanix.MetaPiping.Draw
                     System.Drawing.Color concreteColor = System.Drawing.Color.Silver;
                     // The dashed line type is registered once per main scene. Its pattern is 0.025
                     // drawn and 0.025 gap, repeated.
-                    if (!((System.Collections.ObjectModel.KeyedCollection<string, LineType>)m_MainScene.LineTypes).Contains(TokenizerProcessDescriptor.CompareExporter(188)))
-                        m_MainScene.LineTypes.Add(TokenizerProcessDescriptor.CompareExporter(188), new float[] { 0.025f, -0.025f, 0.025f, -0.025f });
+                    if (!((System.Collections.ObjectModel.KeyedCollection<string, LineType>)m_MainScene.LineTypes).Contains(TokenizerProcessDescriptor.HiddenString(188)))
+                        m_MainScene.LineTypes.Add(TokenizerProcessDescriptor.HiddenString(188), new float[] { 0.025f, -0.025f, 0.025f, -0.025f });
 
                     Media3D.Vector3D plateXAxis = localX;
                     // For anchor plates the plate frame comes straight from the restraint's local
@@ -407,7 +407,7 @@ namespace Obdanix.MetaPiping.Draw
                         // (grout, concrete) is stacked further into negative z in that order.
                         plate.Translate(-plateWidth / 2 - anchorPlate.AttachCG.X, -plateHeight / 2 - anchorPlate.AttachCG.Y, -plateThickness);
                         plate.TransformBy(transformation);
-                        plate.ApplyMaterial(TokenizerProcessDescriptor.CompareExporter(Transparency != 255 ? 172 : 152), textureMappingType.Cubic, 1, 1);
+                        plate.ApplyMaterial(TokenizerProcessDescriptor.HiddenString(Transparency != 255 ? 172 : 152), textureMappingType.Cubic, 1, 1);
                         block.Entities.Add(plate, layer, plateColor);
 
                         foreach (System.Windows.Point boltPosition in anchorPlate.Positions)
@@ -417,7 +417,7 @@ namespace Obdanix.MetaPiping.Draw
                             Mesh bolt = Mesh.CreateCylinder(anchorPlate.Dh / 2, plateThickness + 0.01, 6, Mesh.natureType.Smooth);
                             bolt.Translate(boltPosition.X - anchorPlate.AttachCG.X, boltPosition.Y - anchorPlate.AttachCG.Y, -plateThickness);
                             bolt.TransformBy(transformation);
-                            bolt.ApplyMaterial(TokenizerProcessDescriptor.CompareExporter(Transparency != 255 ? 172 : 152), textureMappingType.Cubic, 1, 1);
+                            bolt.ApplyMaterial(TokenizerProcessDescriptor.HiddenString(Transparency != 255 ? 172 : 152), textureMappingType.Cubic, 1, 1);
                             block.Entities.Add(bolt, layer, plateColor);
                         }
 
@@ -448,7 +448,7 @@ namespace Obdanix.MetaPiping.Draw
                             // skipped.
                             concrete.Translate(-plateWidth / 2 - leftPadding - anchorPlate.AttachCG.X, -plateHeight / 2 - bottomPadding - anchorPlate.AttachCG.Y, -plateThickness - anchorPlate.tgrout - concreteThickness);
                             concrete.TransformBy(transformation);
-                            concrete.ApplyMaterial(TokenizerProcessDescriptor.CompareExporter(Transparency != 255 ? 168 : 144), textureMappingType.Cubic, 1, 1);
+                            concrete.ApplyMaterial(TokenizerProcessDescriptor.HiddenString(Transparency != 255 ? 168 : 144), textureMappingType.Cubic, 1, 1);
                             block.Entities.Add(concrete, layer, concreteColor);
 
                             // These bounds use the signed bp and hp, while the meshes use their
@@ -497,7 +497,7 @@ namespace Obdanix.MetaPiping.Draw
                                 Line edge = new Line(startX, startY, upperLevel, endX, endY, upperLevel);
                                 if (dashed)
                                 {
-                                    edge.LineTypeName = TokenizerProcessDescriptor.CompareExporter(188);
+                                    edge.LineTypeName = TokenizerProcessDescriptor.HiddenString(188);
                                     edge.LineTypeMethod = colorMethodType.byEntity;
                                 }
                                 // LineTypeMethod is set byEntity for every outline edge. Only
@@ -548,9 +548,9 @@ namespace Obdanix.MetaPiping.Draw
                                             continue;
 
                                         double extrusionThickness;
-                                        if (stiffenerShape.Name.Contains(TokenizerProcessDescriptor.CompareExporter(192)))
+                                        if (stiffenerShape.Name.Contains(TokenizerProcessDescriptor.HiddenString(192)))
                                             extrusionThickness = anchorPlate.Stiffener.WebThickness;
-                                        else if (stiffenerShape.Name.Contains(TokenizerProcessDescriptor.CompareExporter(196)))
+                                        else if (stiffenerShape.Name.Contains(TokenizerProcessDescriptor.HiddenString(196)))
                                             extrusionThickness = shapeThickness;
                                         else
                                             extrusionThickness = anchorPlate.Stiffener.FlangeThickness;
@@ -564,7 +564,7 @@ namespace Obdanix.MetaPiping.Draw
                                         // Shapes matched by this name are moved back by half their
                                         // thickness, so the extrusion is centred on the shape's
                                         // plane instead of growing from one side.
-                                        if (stiffenerShape.Name.Contains(TokenizerProcessDescriptor.CompareExporter(196)))
+                                        if (stiffenerShape.Name.Contains(TokenizerProcessDescriptor.HiddenString(196)))
                                             stiffenerShape.NormalTranslate(-shapeThickness / 2);
 
                                         Mesh stiffenerMesh = MeshGenerator.ExtrudeShape(stiffenerShape, extrusion, true, true);
@@ -574,7 +574,7 @@ namespace Obdanix.MetaPiping.Draw
                                         if (restraint.Node == attachedElement.Node2)
                                             stiffenerMesh.Scale(1, 1, -1);
                                         stiffenerMesh.TransformBy(toStiffenerPlane);
-                                        stiffenerMesh.ApplyMaterial(TokenizerProcessDescriptor.CompareExporter(Transparency != 255 ? 172 : 152), textureMappingType.Cubic, 1, 1);
+                                        stiffenerMesh.ApplyMaterial(TokenizerProcessDescriptor.HiddenString(Transparency != 255 ? 172 : 152), textureMappingType.Cubic, 1, 1);
                                         block.Entities.Add(stiffenerMesh, layer, plateColor);
                                     }
                                 }

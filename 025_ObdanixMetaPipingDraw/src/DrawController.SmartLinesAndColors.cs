@@ -144,7 +144,7 @@ namespace Obdanix.MetaPiping.Draw
                             distance = model.Units.ConvertFromMKS(UNIT.Length, distance);
                             if (distance > 0)
                             {
-                                tb.Text = string.Format(TokenizerProcessDescriptor.CompareExporter(108), distance);
+                                tb.Text = string.Format(TokenizerProcessDescriptor.HiddenString(108), distance);
                             }
                             else
                             {
@@ -190,7 +190,7 @@ namespace Obdanix.MetaPiping.Draw
                             distance = model.Units.ConvertFromMKS(UNIT.Length, distance);
                             if (distance > 0)
                             {
-                                tb.Text = string.Format(TokenizerProcessDescriptor.CompareExporter(108), distance);
+                                tb.Text = string.Format(TokenizerProcessDescriptor.HiddenString(108), distance);
                             }
                             else
                             {
@@ -219,7 +219,7 @@ namespace Obdanix.MetaPiping.Draw
                             distance = model.Units.ConvertFromMKS(UNIT.Length, distance);
                             if (distance > 0)
                             {
-                                tb.Text = string.Format(TokenizerProcessDescriptor.CompareExporter(108), distance);
+                                tb.Text = string.Format(TokenizerProcessDescriptor.HiddenString(108), distance);
                             }
                             else
                             {
@@ -246,7 +246,7 @@ namespace Obdanix.MetaPiping.Draw
                             distance = model.Units.ConvertFromMKS(UNIT.Length, distance);
                             if (distance > 0)
                             {
-                                tb.Text = string.Format(TokenizerProcessDescriptor.CompareExporter(108), distance);
+                                tb.Text = string.Format(TokenizerProcessDescriptor.HiddenString(108), distance);
                             }
                             else
                             {
@@ -273,7 +273,7 @@ namespace Obdanix.MetaPiping.Draw
                             distance = model.Units.ConvertFromMKS(UNIT.Length, distance);
                             if (distance > 0)
                             {
-                                tb.Text = string.Format(TokenizerProcessDescriptor.CompareExporter(108), distance);
+                                tb.Text = string.Format(TokenizerProcessDescriptor.HiddenString(108), distance);
                             }
                             else
                             {
@@ -301,7 +301,7 @@ namespace Obdanix.MetaPiping.Draw
                             distance = model.Units.ConvertFromMKS(UNIT.Length, distance);
                             if (distance > 0)
                             {
-                                tb.Text = string.Format(TokenizerProcessDescriptor.CompareExporter(108), distance);
+                                tb.Text = string.Format(TokenizerProcessDescriptor.HiddenString(108), distance);
                             }
                             else
                             {
@@ -328,7 +328,7 @@ namespace Obdanix.MetaPiping.Draw
                             distance = model.Units.ConvertFromMKS(UNIT.Length, distance);
                             if (distance > 0)
                             {
-                                tb.Text = string.Format(TokenizerProcessDescriptor.CompareExporter(108), distance);
+                                tb.Text = string.Format(TokenizerProcessDescriptor.HiddenString(108), distance);
                             }
                             else
                             {
@@ -355,7 +355,7 @@ namespace Obdanix.MetaPiping.Draw
                             distance = model.Units.ConvertFromMKS(UNIT.Length, distance);
                             if (distance > 0)
                             {
-                                tb.Text = string.Format(TokenizerProcessDescriptor.CompareExporter(108), distance);
+                                tb.Text = string.Format(TokenizerProcessDescriptor.HiddenString(108), distance);
                             }
                             else
                             {
@@ -377,7 +377,7 @@ namespace Obdanix.MetaPiping.Draw
                         distance = model.Units.ConvertFromMKS(UNIT.Length, distance);
                         if (distance > 0)
                         {
-                            tb.Text = string.Format(TokenizerProcessDescriptor.CompareExporter(108), distance);
+                            tb.Text = string.Format(TokenizerProcessDescriptor.HiddenString(108), distance);
                         }
                         else
                         {
@@ -391,9 +391,9 @@ namespace Obdanix.MetaPiping.Draw
                 // text at the stored screen position.
                 if (this.m_SnappedWorkplaneAngle != -1)
                 {
-                    string DrawText = string.Format(TokenizerProcessDescriptor.CompareExporter(112), this.m_SnappedWorkplaneAngle);
+                    string DrawText = string.Format(TokenizerProcessDescriptor.HiddenString(112), this.m_SnappedWorkplaneAngle);
 
-                    ((Design3D)m_MainScene).Draw3DText((int)m_WorkplaneAngleTextX, (int)m_WorkplaneAngleTextY, DrawText, new Font(TokenizerProcessDescriptor.CompareExporter(40), 8.25f), Color.Green, System.Drawing.ContentAlignment.BottomLeft);
+                    ((Design3D)m_MainScene).Draw3DText((int)m_WorkplaneAngleTextX, (int)m_WorkplaneAngleTextY, DrawText, new Font(TokenizerProcessDescriptor.HiddenString(40), 8.25f), Color.Green, System.Drawing.ContentAlignment.BottomLeft);
                 }
 
                 // Stippling is turned off at the end so the dashed style does not spread into
@@ -417,7 +417,7 @@ namespace Obdanix.MetaPiping.Draw
             IObdanixSettingsController currentColorsConfiguration = m_Application.GetSettingsController();
             if (currentColorsConfiguration != null)
             {
-                List<string> dictionarySetting = currentColorsConfiguration.GetSettingData(TokenizerProcessDescriptor.CompareExporter(48), TokenizerProcessDescriptor.CompareExporter(56));
+                List<string> dictionarySetting = currentColorsConfiguration.GetSettingData(TokenizerProcessDescriptor.HiddenString(48), TokenizerProcessDescriptor.HiddenString(56));
                 if (dictionarySetting != null)
                 {
                     modelObjectColors.Clear();
@@ -438,16 +438,16 @@ namespace Obdanix.MetaPiping.Draw
             // Every outline colour is black. The table is cleared first, so calling this method
             // again does not hit duplicate keys.
             modelObjectLineColors.Clear();
-            modelObjectLineColors.Add(TokenizerProcessDescriptor.CompareExporter(4), Color.Black);
-            modelObjectLineColors.Add(TokenizerProcessDescriptor.CompareExporter(68), Color.Black);
-            modelObjectLineColors.Add(TokenizerProcessDescriptor.CompareExporter(8), Color.Black);
-            modelObjectLineColors.Add(TokenizerProcessDescriptor.CompareExporter(12), Color.Black);
-            modelObjectLineColors.Add(TokenizerProcessDescriptor.CompareExporter(16), Color.Black);
-            modelObjectLineColors.Add(TokenizerProcessDescriptor.CompareExporter(20), Color.Black);
-            modelObjectLineColors.Add(TokenizerProcessDescriptor.CompareExporter(24), Color.Black);
-            modelObjectLineColors.Add(TokenizerProcessDescriptor.CompareExporter(28), Color.Black);
-            modelObjectLineColors.Add(TokenizerProcessDescriptor.CompareExporter(32), Color.Black);
-            modelObjectLineColors.Add(TokenizerProcessDescriptor.CompareExporter(36), Color.Black);
+            modelObjectLineColors.Add(TokenizerProcessDescriptor.HiddenString(4), Color.Black);
+            modelObjectLineColors.Add(TokenizerProcessDescriptor.HiddenString(68), Color.Black);
+            modelObjectLineColors.Add(TokenizerProcessDescriptor.HiddenString(8), Color.Black);
+            modelObjectLineColors.Add(TokenizerProcessDescriptor.HiddenString(12), Color.Black);
+            modelObjectLineColors.Add(TokenizerProcessDescriptor.HiddenString(16), Color.Black);
+            modelObjectLineColors.Add(TokenizerProcessDescriptor.HiddenString(20), Color.Black);
+            modelObjectLineColors.Add(TokenizerProcessDescriptor.HiddenString(24), Color.Black);
+            modelObjectLineColors.Add(TokenizerProcessDescriptor.HiddenString(28), Color.Black);
+            modelObjectLineColors.Add(TokenizerProcessDescriptor.HiddenString(32), Color.Black);
+            modelObjectLineColors.Add(TokenizerProcessDescriptor.HiddenString(36), Color.Black);
         }
 
 
@@ -470,7 +470,7 @@ namespace Obdanix.MetaPiping.Draw
                     // Studies whose folder or library file is missing are skipped without error.
                     if (Directory.Exists(sd.study.StudyDirectory))
                     {
-                        string specLibraryFilePath = Path.Combine(sd.study.StudyDirectory, TokenizerProcessDescriptor.CompareExporter(116));
+                        string specLibraryFilePath = Path.Combine(sd.study.StudyDirectory, TokenizerProcessDescriptor.HiddenString(116));
 
                         if (File.Exists(specLibraryFilePath))
                         {
@@ -498,7 +498,7 @@ namespace Obdanix.MetaPiping.Draw
                 {
                     if (Directory.Exists(sd.study.StudyDirectory))
                     {
-                        string specLibraryFilePath = Path.Combine(sd.study.StudyDirectory, TokenizerProcessDescriptor.CompareExporter(116));
+                        string specLibraryFilePath = Path.Combine(sd.study.StudyDirectory, TokenizerProcessDescriptor.HiddenString(116));
 
                         if (File.Exists(specLibraryFilePath))
                         {

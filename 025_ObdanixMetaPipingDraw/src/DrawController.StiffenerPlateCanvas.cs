@@ -174,7 +174,7 @@ namespace Obdanix.MetaPiping.Draw
 
             // The label is placed in plate coordinates just left of the origin. It therefore moves
             // and scales with the fitted drawing rather than staying at a fixed canvas position.
-            DrawCanvasText(aCanvas, scale, offsetX, offsetY, originX, originY, -0.08, 0.025, 10d, aColor, TokenizerProcessDescriptor.CompareExporter(212));
+            DrawCanvasText(aCanvas, scale, offsetX, offsetY, originX, originY, -0.08, 0.025, 10d, aColor, TokenizerProcessDescriptor.HiddenString(212));
         }
     }
 }

@@ -53,45 +53,45 @@ namespace Obdanix.MetaPiping.Draw
             ModelHelper.ClearEntityMap();
             ModelHelper.ClearElementUniqueNames();
 
-            Bitmap baseBitmap = GetImageByName(TokenizerProcessDescriptor.CompareExporter(120));
-            Material baseMaterial = new Material(TokenizerProcessDescriptor.CompareExporter(104), baseBitmap);
-            baseMaterial.AlphaMapImage = GetImageByName(TokenizerProcessDescriptor.CompareExporter(124));
+            Bitmap baseBitmap = GetImageByName(TokenizerProcessDescriptor.HiddenString(120));
+            Material baseMaterial = new Material(TokenizerProcessDescriptor.HiddenString(104), baseBitmap);
+            baseMaterial.AlphaMapImage = GetImageByName(TokenizerProcessDescriptor.HiddenString(124));
             m_MainScene.Materials.Add(baseMaterial);
 
-            Bitmap texturedBitmap = GetImageByName(TokenizerProcessDescriptor.CompareExporter(128));
-            Material texturedMaterial = new Material(TokenizerProcessDescriptor.CompareExporter(132), texturedBitmap);
-            texturedMaterial.TextureImage = GetImageByName(TokenizerProcessDescriptor.CompareExporter(128));
+            Bitmap texturedBitmap = GetImageByName(TokenizerProcessDescriptor.HiddenString(128));
+            Material texturedMaterial = new Material(TokenizerProcessDescriptor.HiddenString(132), texturedBitmap);
+            texturedMaterial.TextureImage = GetImageByName(TokenizerProcessDescriptor.HiddenString(128));
             m_MainScene.Materials.Add(texturedMaterial);
 
             Bitmap bitmap = Get1DBitmapFrom2Colors(Color.Red, Color.Blue);
-            Material material = new Material(TokenizerProcessDescriptor.CompareExporter(136), bitmap);
+            Material material = new Material(TokenizerProcessDescriptor.HiddenString(136), bitmap);
             m_MainScene.Materials.Add(material);
 
-            Bitmap firstBitmap = GetImageByName(TokenizerProcessDescriptor.CompareExporter(140));
-            Material firstMaterial = new Material(TokenizerProcessDescriptor.CompareExporter(144), firstBitmap);
+            Bitmap firstBitmap = GetImageByName(TokenizerProcessDescriptor.HiddenString(140));
+            Material firstMaterial = new Material(TokenizerProcessDescriptor.HiddenString(144), firstBitmap);
             m_MainScene.Materials.Add(firstMaterial);
 
-            Bitmap secondBitmap = GetImageByName(TokenizerProcessDescriptor.CompareExporter(148));
-            Material secondMaterial = new Material(TokenizerProcessDescriptor.CompareExporter(152), secondBitmap);
+            Bitmap secondBitmap = GetImageByName(TokenizerProcessDescriptor.HiddenString(148));
+            Material secondMaterial = new Material(TokenizerProcessDescriptor.HiddenString(152), secondBitmap);
             m_MainScene.Materials.Add(secondMaterial);
 
-            m_PatternBitmap = GetImageByName(TokenizerProcessDescriptor.CompareExporter(156));
-            Material RestraintMaterial = new Material(TokenizerProcessDescriptor.CompareExporter(160), m_PatternBitmap);
+            m_PatternBitmap = GetImageByName(TokenizerProcessDescriptor.HiddenString(156));
+            Material RestraintMaterial = new Material(TokenizerProcessDescriptor.HiddenString(160), m_PatternBitmap);
             m_MainScene.Materials.Add(RestraintMaterial);
 
-            m_AlphaMapBitmap = GetImageByName(TokenizerProcessDescriptor.CompareExporter(164));
+            m_AlphaMapBitmap = GetImageByName(TokenizerProcessDescriptor.HiddenString(164));
 
             // The H+, H- and alpha restraint materials reuse the bitmaps of the plain materials
             // above and share one alpha map. These bitmaps must therefore be loaded first.
-            Material RestraintHplusMaterial = new Material(TokenizerProcessDescriptor.CompareExporter(168), firstBitmap);
+            Material RestraintHplusMaterial = new Material(TokenizerProcessDescriptor.HiddenString(168), firstBitmap);
             RestraintHplusMaterial.AlphaMapImage = m_AlphaMapBitmap;
             m_MainScene.Materials.Add(RestraintHplusMaterial);
 
-            Material RestraintHminusMaterial = new Material(TokenizerProcessDescriptor.CompareExporter(172), secondBitmap);
+            Material RestraintHminusMaterial = new Material(TokenizerProcessDescriptor.HiddenString(172), secondBitmap);
             RestraintHminusMaterial.AlphaMapImage = m_AlphaMapBitmap;
             m_MainScene.Materials.Add(RestraintHminusMaterial);
 
-            Material RestraintAlphaMaterial = new Material(TokenizerProcessDescriptor.CompareExporter(176), m_PatternBitmap);
+            Material RestraintAlphaMaterial = new Material(TokenizerProcessDescriptor.HiddenString(176), m_PatternBitmap);
             RestraintAlphaMaterial.AlphaMapImage = m_AlphaMapBitmap;
             m_MainScene.Materials.Add(RestraintAlphaMaterial);
 
@@ -99,7 +99,7 @@ namespace Obdanix.MetaPiping.Draw
             // indexing below never fails.
             if (model.Layers.Count == 0)
             {
-                model.Layers.Add(new Layer(TokenizerProcessDescriptor.CompareExporter(76), true));
+                model.Layers.Add(new Layer(TokenizerProcessDescriptor.HiddenString(76), true));
             }
 
             Layer defaultLayer = model.Layers[0];
@@ -298,8 +298,8 @@ namespace Obdanix.MetaPiping.Draw
                 // A setting equal to 1 gives semi-transparent drawing at 50, and any other value
                 // gives opaque drawing at 255. Without a settings controller, both stay at the
                 // default of 50.
-                LinkTransparency = (System.Convert.ToInt32(settingsController.GetSettingValue(TokenizerProcessDescriptor.CompareExporter(48), TokenizerProcessDescriptor.CompareExporter(60))) == 1) ? 50 : 255;
-                DistantTransparency = (System.Convert.ToInt32(settingsController.GetSettingValue(TokenizerProcessDescriptor.CompareExporter(48), TokenizerProcessDescriptor.CompareExporter(64))) == 1) ? 50 : 255;
+                LinkTransparency = (System.Convert.ToInt32(settingsController.GetSettingValue(TokenizerProcessDescriptor.HiddenString(48), TokenizerProcessDescriptor.HiddenString(60))) == 1) ? 50 : 255;
+                DistantTransparency = (System.Convert.ToInt32(settingsController.GetSettingValue(TokenizerProcessDescriptor.HiddenString(48), TokenizerProcessDescriptor.HiddenString(64))) == 1) ? 50 : 255;
             }
 
             Transparency = LinkTransparency;

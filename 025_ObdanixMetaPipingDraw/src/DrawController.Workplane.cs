@@ -30,7 +30,7 @@ namespace Obdanix.MetaPiping.Draw
             // on the origin.
             Quad lQuad = new Quad(-1.0d * this.m_WorkplaneRadius, -1.0d * this.m_WorkplaneRadius, 0, 1.0d * this.m_WorkplaneRadius, -1.0d * this.m_WorkplaneRadius, 0, 1.0d * this.m_WorkplaneRadius, 1.0d * this.m_WorkplaneRadius, 0, -1.0d * this.m_WorkplaneRadius, 1.0d * this.m_WorkplaneRadius, 0);
             this.m_WorkplaneGrid = lQuad.ConvertToMesh(1.0d, 1.0d, Mesh.natureType.RichSmooth, true);
-            m_WorkplaneGrid.ApplyMaterial(Obdanix.MetaPiping.Draw.Descriptors.TokenizerProcessDescriptor.CompareExporter(104), textureMappingType.Cubic, 1.0d, 1.0d);
+            m_WorkplaneGrid.ApplyMaterial(Obdanix.MetaPiping.Draw.Descriptors.TokenizerProcessDescriptor.HiddenString(104), textureMappingType.Cubic, 1.0d, 1.0d);
             // The grid starts hidden. SetCurrentWorkplane shows it and places it.
             this.m_WorkplaneGrid.Visible = false;
             m_WorkplaneInverseTransformation = new Transformation();

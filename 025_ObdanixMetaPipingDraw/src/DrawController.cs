@@ -180,15 +180,15 @@ namespace Obdanix.MetaPiping.Draw
                 // dictionary; each entry becomes one formatted line with its key and RGB
                 // components, and alpha is not included.
                 foreach (KeyValuePair<string, System.Drawing.Color> iDefaultColor in defaultColors)
-                    stringList.Add(string.Format(Descriptors.TokenizerProcessDescriptor.CompareExporter(41), iDefaultColor.Key, iDefaultColor.Value.R, iDefaultColor.Value.G, iDefaultColor.Value.B));
-                iSettingsController.AddSettingButton(Descriptors.TokenizerProcessDescriptor.CompareExporter(11), Descriptors.TokenizerProcessDescriptor.CompareExporter(2), Descriptors.TokenizerProcessDescriptor.CompareExporter(9), stringList, DefinePipingColors);
+                    stringList.Add(string.Format(Descriptors.TokenizerProcessDescriptor.HiddenString(41), iDefaultColor.Key, iDefaultColor.Value.R, iDefaultColor.Value.G, iDefaultColor.Value.B));
+                iSettingsController.AddSettingButton(Descriptors.TokenizerProcessDescriptor.HiddenString(11), Descriptors.TokenizerProcessDescriptor.HiddenString(2), Descriptors.TokenizerProcessDescriptor.HiddenString(9), stringList, DefinePipingColors);
 
                 // Each transparency value is set just before its checkbox is registered, so both
                 // start at 50 whatever the settings controller does with the checkbox.
                 LinkTransparency = 50;
-                iSettingsController.AddSettingCheckbox(Descriptors.TokenizerProcessDescriptor.CompareExporter(11), Descriptors.TokenizerProcessDescriptor.CompareExporter(2), Descriptors.TokenizerProcessDescriptor.CompareExporter(4), 0);
+                iSettingsController.AddSettingCheckbox(Descriptors.TokenizerProcessDescriptor.HiddenString(11), Descriptors.TokenizerProcessDescriptor.HiddenString(2), Descriptors.TokenizerProcessDescriptor.HiddenString(4), 0);
                 DistantTransparency = 50;
-                iSettingsController.AddSettingCheckbox(Descriptors.TokenizerProcessDescriptor.CompareExporter(11), Descriptors.TokenizerProcessDescriptor.CompareExporter(2), Descriptors.TokenizerProcessDescriptor.CompareExporter(18), 1);
+                iSettingsController.AddSettingCheckbox(Descriptors.TokenizerProcessDescriptor.HiddenString(11), Descriptors.TokenizerProcessDescriptor.HiddenString(2), Descriptors.TokenizerProcessDescriptor.HiddenString(18), 1);
             }
 
             InitModelObjectColors();
@@ -353,7 +353,7 @@ namespace Obdanix.MetaPiping.Draw
                 string elemName = aObject.GetType().ToString();
                 // The type name that matches the CompareExporter token is looked up under the
                 // "Element" key, so that type shares the generic element colour.
-                if (elemName == Descriptors.TokenizerProcessDescriptor.CompareExporter(68))
+                if (elemName == Descriptors.TokenizerProcessDescriptor.HiddenString(68))
                     elemName = "Element";
                 if (modelObjectColors.TryGetValue(elemName, out var lColor))
                 {

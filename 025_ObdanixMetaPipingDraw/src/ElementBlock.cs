@@ -45,14 +45,14 @@ namespace Obdanix.MetaPiping.Draw
             // First pass draws only the entities whose tag matches, unaligned, in model space.
             foreach (Entity entity in item3.Entities)
             {
-                entity.Visible = ((string)entity.EntityData == TokenizerProcessDescriptor.CompareExporter(180));
+                entity.Visible = ((string)entity.EntityData == TokenizerProcessDescriptor.HiddenString(180));
             }
             base.Draw(myParams, drawCall);
             // Second pass draws the remaining entities under the camera-facing alignment; push and
             // pop keep the model-view matrix balanced.
             foreach (Entity entity in item3.Entities)
             {
-                entity.Visible = ((string)entity.EntityData != TokenizerProcessDescriptor.CompareExporter(180));
+                entity.Visible = ((string)entity.EntityData != TokenizerProcessDescriptor.HiddenString(180));
             }
             myParams.Workspace.RenderContext.PushModelView();
             myParams.Workspace.RenderContext.MultMatrixModelView(item2);

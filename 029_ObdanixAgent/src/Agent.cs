@@ -29,12 +29,12 @@ namespace Obdanix.Agent
 		    /// </summary>
 		    public void TranslateAll()
 		    {
-		        _page.SubmitButton.Content        = _application.GetTranslated( SystemSpecificationDef.GetFactory(20) );
-		        _unavailableText                  = _application.GetTranslated( SystemSpecificationDef.GetFactory(32) );
-                _page.StopButton.Content          = _application.GetTranslated( SystemSpecificationDef.GetFactory(24) );
-                _page.ClearButton.Content         = _application.GetTranslated( SystemSpecificationDef.GetFactory(28) );
-                _stoppedText                      = _application.GetTranslated( SystemSpecificationDef.GetFactory(12) );
-                _finishedText                     = _application.GetTranslated( SystemSpecificationDef.GetFactory(16) );
+		        _page.SubmitButton.Content        = _application.GetTranslated( SystemSpecificationDef.HiddenString(20) );
+		        _unavailableText                  = _application.GetTranslated( SystemSpecificationDef.HiddenString(32) );
+                _page.StopButton.Content          = _application.GetTranslated( SystemSpecificationDef.HiddenString(24) );
+                _page.ClearButton.Content         = _application.GetTranslated( SystemSpecificationDef.HiddenString(28) );
+                _stoppedText                      = _application.GetTranslated( SystemSpecificationDef.HiddenString(12) );
+                _finishedText                     = _application.GetTranslated( SystemSpecificationDef.HiddenString(16) );
             }
 
 
@@ -62,7 +62,7 @@ namespace Obdanix.Agent
             {
                 // The notice is appended before the flag is cleared, because AppendOutput ignores
                 // text once the flag is false.
-                AppendOutput( SystemSpecificationDef.GetFactory(36) + _stoppedText + SystemSpecificationDef.GetFactory(40) );
+                AppendOutput( SystemSpecificationDef.HiddenString(36) + _stoppedText + SystemSpecificationDef.HiddenString(40) );
 				
 				_isRunning             = false;
                 
@@ -95,7 +95,7 @@ namespace Obdanix.Agent
 
                 // For that engine the settings are deterministic (temperature and top-p at zero)
                 // and allow up to 1024 tokens instead of 256.
-                if( _api.Chat.DefaultChatRequestArgs.Model == SystemSpecificationDef.GetFactory(80) )
+                if( _api.Chat.DefaultChatRequestArgs.Model == SystemSpecificationDef.HiddenString(80) )
                 {
                     temperature      = 0.0;
                     maxTokens        = 1024;
@@ -115,7 +115,7 @@ namespace Obdanix.Agent
                     Messages         = new[] { new ChatMessage(ChatMessageRole.User, input) }
                 };
                     
-                AppendOutput(SystemSpecificationDef.GetFactory(88));
+                AppendOutput(SystemSpecificationDef.HiddenString(88));
 			    
                 _isRunning = true;
 
@@ -127,7 +127,7 @@ namespace Obdanix.Agent
 					
 					// This notice is appended while the run flag is still true, so it appears
 					// before the flag is cleared below.
-					AppendOutput(SystemSpecificationDef.GetFactory(92) + _finishedText + SystemSpecificationDef.GetFactory(96));
+					AppendOutput(SystemSpecificationDef.HiddenString(92) + _finishedText + SystemSpecificationDef.HiddenString(96));
 					
                     _page.SubmitButton.IsEnabled  = true;
                 
@@ -137,7 +137,7 @@ namespace Obdanix.Agent
 				{
 				    // Only HttpRequestException is caught here. The message is appended only if
 				    // the run flag is still set.
-				    AppendOutput(SystemSpecificationDef.GetFactory(92) + e.Message + SystemSpecificationDef.GetFactory(96));
+				    AppendOutput(SystemSpecificationDef.HiddenString(92) + e.Message + SystemSpecificationDef.HiddenString(96));
 				}
            }
             
@@ -170,12 +170,12 @@ public class Agent : IObdanixPlugin, IObdanixScriptHelpObserver
 	public string Title      
 	{
 		[System.Runtime.CompilerServices.MethodImpl( System.Runtime.CompilerServices.MethodImplOptions.NoInlining )]
-		get { return SystemSpecificationDef.GetFactory(44); }
+		get { return SystemSpecificationDef.HiddenString(44); }
     }   
 	public string Description
 	{
         [System.Runtime.CompilerServices.MethodImpl( System.Runtime.CompilerServices.MethodImplOptions.NoInlining )]
-        get { return SystemSpecificationDef.GetFactory(48); }
+        get { return SystemSpecificationDef.HiddenString(48); }
 	}
 
     [System.Runtime.CompilerServices.MethodImpl( System.Runtime.CompilerServices.MethodImplOptions.NoInlining )]

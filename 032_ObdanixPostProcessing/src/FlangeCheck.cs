@@ -378,58 +378,58 @@ namespace Obdanix.PostProcessing
                     // The Ring analysis needs a rating curve, because it calls
                     // rating.GetRatedPressure, and a positive DG, because DG is a divisor.
                     case 1:     // Ring
-                        if (rating == null) { warnings.Add(ProcessMapping.ManageUtils(192)); }
-                        if (DG <= 0) { warnings.Add(ProcessMapping.ManageUtils(196)); }
-                        if (testCode == 'F' && BC < DG) { warnings.Add(ProcessMapping.ManageUtils(200)); }
+                        if (rating == null) { warnings.Add(ProcessMapping.HiddenString(192)); }
+                        if (DG <= 0) { warnings.Add(ProcessMapping.HiddenString(196)); }
+                        if (testCode == 'F' && BC < DG) { warnings.Add(ProcessMapping.HiddenString(200)); }
                         break;
                     // The Full-bolt check divides by AB × BC × Sb, so it needs a bolt material and
                     // positive AB and BC.
                     case 2:     // Full
-                        if (boltMaterial == null) { warnings.Add(ProcessMapping.ManageUtils(204)); }
-                        if (AB <= 0) { warnings.Add(ProcessMapping.ManageUtils(208)); }
-                        if (BC <= 0) { warnings.Add(ProcessMapping.ManageUtils(200)); }
+                        if (boltMaterial == null) { warnings.Add(ProcessMapping.HiddenString(204)); }
+                        if (AB <= 0) { warnings.Add(ProcessMapping.HiddenString(208)); }
+                        if (BC <= 0) { warnings.Add(ProcessMapping.HiddenString(200)); }
                         break;
                     // The No-bolt case uses the rating curve only under code 'A', so only 'A'
                     // demands one. The bolt circle must lie outside DR.
                     case 3:     // None
-                        if (boltMaterial == null) { warnings.Add(ProcessMapping.ManageUtils(204)); }
-                        if (testCode == 'A' && rating == null) { warnings.Add(ProcessMapping.ManageUtils(192)); }
-                        if (AB <= 0) { warnings.Add(ProcessMapping.ManageUtils(208)); }
-                        if (DR <= 0) { warnings.Add(ProcessMapping.ManageUtils(212)); }
-                        if (BC <= 0 || BC < DR) { warnings.Add(ProcessMapping.ManageUtils(200)); }
+                        if (boltMaterial == null) { warnings.Add(ProcessMapping.HiddenString(204)); }
+                        if (testCode == 'A' && rating == null) { warnings.Add(ProcessMapping.HiddenString(192)); }
+                        if (AB <= 0) { warnings.Add(ProcessMapping.HiddenString(208)); }
+                        if (DR <= 0) { warnings.Add(ProcessMapping.HiddenString(212)); }
+                        if (BC <= 0 || BC < DR) { warnings.Add(ProcessMapping.HiddenString(200)); }
                         break;
                     // The Standard case requires DI < DG < BC < DF, in that order. The factor
                     // formulas take differences such as BC − DG and BC − DI as moment arms and use
                     // DF / DI as K.
                     case 4:
-                        if (TF <= 0) { warnings.Add(ProcessMapping.ManageUtils(216)); }
-                        if (DI <= 0) { warnings.Add(ProcessMapping.ManageUtils(220)); }
-                        if (DG <= 0 || DG < DI) { warnings.Add(ProcessMapping.ManageUtils(196)); }
-                        if (BC <= 0 || BC <= DG) { warnings.Add(ProcessMapping.ManageUtils(200)); }
-                        if (DF <= 0 || DF <= BC) { warnings.Add(ProcessMapping.ManageUtils(224)); }
-                        if (HL < 0) { warnings.Add(ProcessMapping.ManageUtils(228)); }
+                        if (TF <= 0) { warnings.Add(ProcessMapping.HiddenString(216)); }
+                        if (DI <= 0) { warnings.Add(ProcessMapping.HiddenString(220)); }
+                        if (DG <= 0 || DG < DI) { warnings.Add(ProcessMapping.HiddenString(196)); }
+                        if (BC <= 0 || BC <= DG) { warnings.Add(ProcessMapping.HiddenString(200)); }
+                        if (DF <= 0 || DF <= BC) { warnings.Add(ProcessMapping.HiddenString(224)); }
+                        if (HL < 0) { warnings.Add(ProcessMapping.HiddenString(228)); }
                         // Hub thicknesses are required only when there is a hub, because G0 and G1
                         // appear as divisors only on the hubbed path.
                         if (flangeType == FlangeType.Integral || HL > 0)
                         {
-                            if (G0 <= 0) { warnings.Add(ProcessMapping.ManageUtils(232)); }
-                            if (G1 <= 0 || G1 < G0) { warnings.Add(ProcessMapping.ManageUtils(236)); }
+                            if (G0 <= 0) { warnings.Add(ProcessMapping.HiddenString(232)); }
+                            if (G1 <= 0 || G1 < G0) { warnings.Add(ProcessMapping.HiddenString(236)); }
                         }
-                        if (NB <= 0) { warnings.Add(ProcessMapping.ManageUtils(240)); }
-                        if (DB <= 0) { warnings.Add(ProcessMapping.ManageUtils(244)); }
-                        if (PC <= 0) { warnings.Add(ProcessMapping.ManageUtils(248)); }
-                        if (PC <= 0) { warnings.Add(ProcessMapping.ManageUtils(248)); }
-                        if (DP <= 0) { warnings.Add(ProcessMapping.ManageUtils(252)); }
-                        if (DH <= 0) { warnings.Add(ProcessMapping.ManageUtils(256)); }
-                        if (DN <= 0) { warnings.Add(ProcessMapping.ManageUtils(260)); }
-                        if (boltMaterial == null) { warnings.Add(ProcessMapping.ManageUtils(204)); }
+                        if (NB <= 0) { warnings.Add(ProcessMapping.HiddenString(240)); }
+                        if (DB <= 0) { warnings.Add(ProcessMapping.HiddenString(244)); }
+                        if (PC <= 0) { warnings.Add(ProcessMapping.HiddenString(248)); }
+                        if (PC <= 0) { warnings.Add(ProcessMapping.HiddenString(248)); }
+                        if (DP <= 0) { warnings.Add(ProcessMapping.HiddenString(252)); }
+                        if (DH <= 0) { warnings.Add(ProcessMapping.HiddenString(256)); }
+                        if (DN <= 0) { warnings.Add(ProcessMapping.HiddenString(260)); }
+                        if (boltMaterial == null) { warnings.Add(ProcessMapping.HiddenString(204)); }
                         break;
                 }
 
                 // printing warnings if found.
                 if (warnings.Count > 0)
                 {
-                    report.WriteLine(ProcessMapping.ManageUtils(264) + ((Element)pFlange.Flange).Node1.Name + ProcessMapping.ManageUtils(48) + ((Element)pFlange.Flange).Node2.Name + ProcessMapping.ManageUtils(268));
+                    report.WriteLine(ProcessMapping.HiddenString(264) + ((Element)pFlange.Flange).Node1.Name + ProcessMapping.HiddenString(48) + ((Element)pFlange.Flange).Node2.Name + ProcessMapping.HiddenString(268));
                     for (int i = 0; i < warnings.Count; i++)
                     {
                         report.WriteLine(warnings[i]);
@@ -489,59 +489,59 @@ namespace Obdanix.PostProcessing
                         }
 
                         // Flange properties.
-                        report.WritePropertyLine(ProcessMapping.ManageUtils(272), 40, designPressure, UNIT.Pressure, ProcessMapping.ManageUtils(276));
-                        report.WriteTemperatureLine(ProcessMapping.ManageUtils(280), 40, designTemperature, ProcessMapping.ManageUtils(276));
-                        report.WritePropertyLine(ProcessMapping.ManageUtils(284), 40, DG, UNIT.Length, ProcessMapping.ManageUtils(276));
+                        report.WritePropertyLine(ProcessMapping.HiddenString(272), 40, designPressure, UNIT.Pressure, ProcessMapping.HiddenString(276));
+                        report.WriteTemperatureLine(ProcessMapping.HiddenString(280), 40, designTemperature, ProcessMapping.HiddenString(276));
+                        report.WritePropertyLine(ProcessMapping.HiddenString(284), 40, DG, UNIT.Length, ProcessMapping.HiddenString(276));
                         if (testCode == 'F')
                         {
-                            report.WritePropertyLine(ProcessMapping.ManageUtils(288), 40, BC, UNIT.Length, ProcessMapping.ManageUtils(276));
+                            report.WritePropertyLine(ProcessMapping.HiddenString(288), 40, BC, UNIT.Length, ProcessMapping.HiddenString(276));
                         }
                         report.WriteLine('-', 132);
 
                         // Calculated Stress.
                         if (testCode == 'A')
                         {
-                            report.WriteLine(ProcessMapping.ManageUtils(292));
-                            report.WriteLine(ProcessMapping.ManageUtils(296) + qualifierLabel + ProcessMapping.ManageUtils(300) + reportLabel + ProcessMapping.ManageUtils(304) + mandatoryLabel + ProcessMapping.ManageUtils(300) + qualifierLabel);
+                            report.WriteLine(ProcessMapping.HiddenString(292));
+                            report.WriteLine(ProcessMapping.HiddenString(296) + qualifierLabel + ProcessMapping.HiddenString(300) + reportLabel + ProcessMapping.HiddenString(304) + mandatoryLabel + ProcessMapping.HiddenString(300) + qualifierLabel);
                         }
                         else
                         {
-                            report.WriteLine(ProcessMapping.ManageUtils(308));
-                            report.WriteLine(ProcessMapping.ManageUtils(296) + qualifierLabel + ProcessMapping.ManageUtils(300) + reportLabel + ProcessMapping.ManageUtils(304) + inputLabel + ProcessMapping.ManageUtils(304) + mandatoryLabel + ProcessMapping.ManageUtils(304) + qualifierLabel);
+                            report.WriteLine(ProcessMapping.HiddenString(308));
+                            report.WriteLine(ProcessMapping.HiddenString(296) + qualifierLabel + ProcessMapping.HiddenString(300) + reportLabel + ProcessMapping.HiddenString(304) + inputLabel + ProcessMapping.HiddenString(304) + mandatoryLabel + ProcessMapping.HiddenString(304) + qualifierLabel);
                         }
 
                         foreach (var result in results)
                         {
-                            report.AddCell(string.Format(ProcessMapping.ManageUtils(312), result.PostGroup.Number, result.PostGroup.Level));
-                            report.AddCell(result.P, UNIT.Pressure, ProcessMapping.ManageUtils(316));
-                            report.AddCell(model.OutUnits.ConvertTemperatureFromMKS(result.T), ProcessMapping.ManageUtils(320));
+                            report.AddCell(string.Format(ProcessMapping.HiddenString(312), result.PostGroup.Number, result.PostGroup.Level));
+                            report.AddCell(result.P, UNIT.Pressure, ProcessMapping.HiddenString(316));
+                            report.AddCell(model.OutUnits.ConvertTemperatureFromMKS(result.T), ProcessMapping.HiddenString(320));
                             if (testCode == 'A')
                             {
-                                report.AddCell(Math.Max(result.Mf, result.To), UNIT.Moment, ProcessMapping.ManageUtils(324));
-                                report.AddCell(result.PostGroup.IsDynamic ? ProcessMapping.ManageUtils(328) : ProcessMapping.ManageUtils(300));
-                                report.AddCell(result.Pprime, UNIT.Pressure, ProcessMapping.ManageUtils(276));
+                                report.AddCell(Math.Max(result.Mf, result.To), UNIT.Moment, ProcessMapping.HiddenString(324));
+                                report.AddCell(result.PostGroup.IsDynamic ? ProcessMapping.HiddenString(328) : ProcessMapping.HiddenString(300));
+                                report.AddCell(result.Pprime, UNIT.Pressure, ProcessMapping.HiddenString(276));
                             }
                             else
                             {
-                                report.AddCell(result.Fax, UNIT.Force, ProcessMapping.ManageUtils(324));
-                                report.AddCell(result.Mf, UNIT.Moment, ProcessMapping.ManageUtils(324));
-                                report.AddCell(result.Pprime, UNIT.Pressure, ProcessMapping.ManageUtils(316));
+                                report.AddCell(result.Fax, UNIT.Force, ProcessMapping.HiddenString(324));
+                                report.AddCell(result.Mf, UNIT.Moment, ProcessMapping.HiddenString(324));
+                                report.AddCell(result.Pprime, UNIT.Pressure, ProcessMapping.HiddenString(316));
                             }
-                            report.AddCell(result.PM, UNIT.Pressure, ProcessMapping.ManageUtils(332));
-                            report.AddCell(result.Ratio_PR, ProcessMapping.ManageUtils(4));
+                            report.AddCell(result.PM, UNIT.Pressure, ProcessMapping.HiddenString(332));
+                            report.AddCell(result.Ratio_PR, ProcessMapping.HiddenString(4));
                             report.WriteCells();
                         }
 
                         if (testCode == 'A')
                         {
                             report.WriteLine();
-                            report.WriteLine(ProcessMapping.ManageUtils(336));
+                            report.WriteLine(ProcessMapping.HiddenString(336));
                         }
 
                         // Ratio
                         report.WriteLine('-', 132);
                         report.WriteLine();
-                        report.WriteLine(ProcessMapping.ManageUtils(340) + (maxPressureRatio > 1 ? ProcessMapping.ManageUtils(348) : ProcessMapping.ManageUtils(344)));
+                        report.WriteLine(ProcessMapping.HiddenString(340) + (maxPressureRatio > 1 ? ProcessMapping.HiddenString(348) : ProcessMapping.HiddenString(344)));
                         report.WriteLine();
                     }
                     else if (flangeGasket == 2)  // Full Bolts
@@ -552,7 +552,7 @@ namespace Obdanix.PostProcessing
                             result.Ratio_PR = 0;
                             // Sb is the bolt material's property at each group's own temperature,
                             // so hotter groups get a different allowable.
-                            result.Sb = boltMaterial.GetProperty(ProcessMapping.ManageUtils(352), result.T);
+                            result.Sb = boltMaterial.GetProperty(ProcessMapping.HiddenString(352), result.T);
                             // The larger of the bending moment and the torsion is taken as the
                             // load that the bolt group must carry.
                             double fastener_head_root = Math.Max(result.Mf, result.To);     // maximum tensile force in fastener for head and root.
@@ -575,38 +575,38 @@ namespace Obdanix.PostProcessing
                         }
 
                         // Flange properties.
-                        report.WritePropertyLine(ProcessMapping.ManageUtils(272), 40, designPressure, UNIT.Pressure, ProcessMapping.ManageUtils(276));
-                        report.WriteTemperatureLine(ProcessMapping.ManageUtils(280), 40, designTemperature, ProcessMapping.ManageUtils(276));
-                        report.WritePropertyLine(ProcessMapping.ManageUtils(356), 40, AB, UNIT.Area, ProcessMapping.ManageUtils(276));
-                        report.WritePropertyLine(ProcessMapping.ManageUtils(288), 40, BC, UNIT.Length, ProcessMapping.ManageUtils(276));
+                        report.WritePropertyLine(ProcessMapping.HiddenString(272), 40, designPressure, UNIT.Pressure, ProcessMapping.HiddenString(276));
+                        report.WriteTemperatureLine(ProcessMapping.HiddenString(280), 40, designTemperature, ProcessMapping.HiddenString(276));
+                        report.WritePropertyLine(ProcessMapping.HiddenString(356), 40, AB, UNIT.Area, ProcessMapping.HiddenString(276));
+                        report.WritePropertyLine(ProcessMapping.HiddenString(288), 40, BC, UNIT.Length, ProcessMapping.HiddenString(276));
                         report.WriteLine('-', 132);
 
                         // Calculated Stress.
-                        report.WriteLine(ProcessMapping.ManageUtils(360));
-                        report.WriteLine(ProcessMapping.ManageUtils(296) + qualifierLabel + ProcessMapping.ManageUtils(300) + reportLabel + ProcessMapping.ManageUtils(304) + mandatoryLabel + ProcessMapping.ManageUtils(364) + descriptionLabel);
+                        report.WriteLine(ProcessMapping.HiddenString(360));
+                        report.WriteLine(ProcessMapping.HiddenString(296) + qualifierLabel + ProcessMapping.HiddenString(300) + reportLabel + ProcessMapping.HiddenString(304) + mandatoryLabel + ProcessMapping.HiddenString(364) + descriptionLabel);
 
                         foreach (var result in results)
                         {
-                            report.AddCell(string.Format(ProcessMapping.ManageUtils(312), result.PostGroup.Number, result.PostGroup.Level));
-                            report.AddCell(result.P, UNIT.Pressure, ProcessMapping.ManageUtils(316));
-                            report.AddCell(model.OutUnits.ConvertTemperatureFromMKS(result.T), ProcessMapping.ManageUtils(320));
-                            report.AddCell(Math.Max(result.Mf, result.To), UNIT.Moment, ProcessMapping.ManageUtils(324));
-                            report.AddCell(testCode == 'A' && result.PostGroup.IsDynamic ? ProcessMapping.ManageUtils(328) : ProcessMapping.ManageUtils(300));
-                            report.AddCell(result.Sb, UNIT.Stress, ProcessMapping.ManageUtils(320));
-                            report.AddCell(result.Ratio_MF, ProcessMapping.ManageUtils(4));
+                            report.AddCell(string.Format(ProcessMapping.HiddenString(312), result.PostGroup.Number, result.PostGroup.Level));
+                            report.AddCell(result.P, UNIT.Pressure, ProcessMapping.HiddenString(316));
+                            report.AddCell(model.OutUnits.ConvertTemperatureFromMKS(result.T), ProcessMapping.HiddenString(320));
+                            report.AddCell(Math.Max(result.Mf, result.To), UNIT.Moment, ProcessMapping.HiddenString(324));
+                            report.AddCell(testCode == 'A' && result.PostGroup.IsDynamic ? ProcessMapping.HiddenString(328) : ProcessMapping.HiddenString(300));
+                            report.AddCell(result.Sb, UNIT.Stress, ProcessMapping.HiddenString(320));
+                            report.AddCell(result.Ratio_MF, ProcessMapping.HiddenString(4));
                             report.WriteCells();
                         }
 
                         if (testCode == 'A')
                         {
                             report.WriteLine();
-                            report.WriteLine(ProcessMapping.ManageUtils(336));
+                            report.WriteLine(ProcessMapping.HiddenString(336));
                         }
 
                         // Ratio
                         report.WriteLine('-', 132);
                         report.WriteLine();
-                        report.WriteLine(ProcessMapping.ManageUtils(340) + (maxBoltRatio > 1 ? ProcessMapping.ManageUtils(348) : ProcessMapping.ManageUtils(344)));
+                        report.WriteLine(ProcessMapping.HiddenString(340) + (maxBoltRatio > 1 ? ProcessMapping.HiddenString(348) : ProcessMapping.HiddenString(344)));
                         report.WriteLine();
 
                         if (testCode == 'A')
@@ -615,14 +615,14 @@ namespace Obdanix.PostProcessing
                             // above either threshold triggers an extra note only, not a failure.
                             if (designPressure > 689475.72931684 || designTemperature > 93.333)
                             {
-                                report.WriteLine(ProcessMapping.ManageUtils(368));
+                                report.WriteLine(ProcessMapping.HiddenString(368));
                             }
                         }
                         else if (testCode == 'R')
                         {
                             if (designPressure > 700000 || designTemperature > 100)
                             {
-                                report.WriteLine(ProcessMapping.ManageUtils(372));
+                                report.WriteLine(ProcessMapping.HiddenString(372));
                             }
                         }
                     }
@@ -640,7 +640,7 @@ namespace Obdanix.PostProcessing
                                 continue;
                             }
 
-                            result.SyF = flangeMaterial.GetProperty(ProcessMapping.ManageUtils(376), result.T);
+                            result.SyF = flangeMaterial.GetProperty(ProcessMapping.HiddenString(376), result.T);
 
                             // Maximum tensile force for head and root.
                             double head_root = Math.Max(result.Mf, result.To);
@@ -712,50 +712,50 @@ namespace Obdanix.PostProcessing
                         }
 
                         // Flange properties.
-                        report.WritePropertyLine(ProcessMapping.ManageUtils(272), 40, designPressure, UNIT.Pressure, ProcessMapping.ManageUtils(276));
-                        report.WriteTemperatureLine(ProcessMapping.ManageUtils(280), 40, designTemperature, ProcessMapping.ManageUtils(276));
-                        report.WritePropertyLine(ProcessMapping.ManageUtils(356), 40, AB, UNIT.Area, ProcessMapping.ManageUtils(276));
-                        report.WritePropertyLine(ProcessMapping.ManageUtils(288), 40, BC, UNIT.Length, ProcessMapping.ManageUtils(276));
-                        report.WritePropertyLine(ProcessMapping.ManageUtils(380), 40, DR, UNIT.Length, ProcessMapping.ManageUtils(276));
+                        report.WritePropertyLine(ProcessMapping.HiddenString(272), 40, designPressure, UNIT.Pressure, ProcessMapping.HiddenString(276));
+                        report.WriteTemperatureLine(ProcessMapping.HiddenString(280), 40, designTemperature, ProcessMapping.HiddenString(276));
+                        report.WritePropertyLine(ProcessMapping.HiddenString(356), 40, AB, UNIT.Area, ProcessMapping.HiddenString(276));
+                        report.WritePropertyLine(ProcessMapping.HiddenString(288), 40, BC, UNIT.Length, ProcessMapping.HiddenString(276));
+                        report.WritePropertyLine(ProcessMapping.HiddenString(380), 40, DR, UNIT.Length, ProcessMapping.HiddenString(276));
                         report.WriteLine('-', 132);
 
                         // Calculated Stress.
-                        report.WriteLine(ProcessMapping.ManageUtils(384));
-                        report.WriteLine(ProcessMapping.ManageUtils(296) + qualifierLabel + ProcessMapping.ManageUtils(300) + reportLabel + ProcessMapping.ManageUtils(304) + mandatoryLabel + ProcessMapping.ManageUtils(364) + qualifierLabel + ProcessMapping.ManageUtils(388) + descriptionLabel);
+                        report.WriteLine(ProcessMapping.HiddenString(384));
+                        report.WriteLine(ProcessMapping.HiddenString(296) + qualifierLabel + ProcessMapping.HiddenString(300) + reportLabel + ProcessMapping.HiddenString(304) + mandatoryLabel + ProcessMapping.HiddenString(364) + qualifierLabel + ProcessMapping.HiddenString(388) + descriptionLabel);
                         foreach (var result in results)
                         {
-                            report.AddCell(string.Format(ProcessMapping.ManageUtils(312), result.PostGroup.Number, result.PostGroup.Level));
-                            report.AddCell(result.P, UNIT.Pressure, ProcessMapping.ManageUtils(316));
-                            report.AddCell(model.OutUnits.ConvertTemperatureFromMKS(result.T), ProcessMapping.ManageUtils(320));
-                            report.AddCell(Math.Max(result.Mf, result.To), UNIT.Moment, ProcessMapping.ManageUtils(324));
-                            report.AddCell(result.PostGroup.IsDynamic ? ProcessMapping.ManageUtils(328) : ProcessMapping.ManageUtils(300));
+                            report.AddCell(string.Format(ProcessMapping.HiddenString(312), result.PostGroup.Number, result.PostGroup.Level));
+                            report.AddCell(result.P, UNIT.Pressure, ProcessMapping.HiddenString(316));
+                            report.AddCell(model.OutUnits.ConvertTemperatureFromMKS(result.T), ProcessMapping.HiddenString(320));
+                            report.AddCell(Math.Max(result.Mf, result.To), UNIT.Moment, ProcessMapping.HiddenString(324));
+                            report.AddCell(result.PostGroup.IsDynamic ? ProcessMapping.HiddenString(328) : ProcessMapping.HiddenString(300));
                             if (testCode == 'A')
                             {
-                                report.AddCell(result.PM, UNIT.Pressure, ProcessMapping.ManageUtils(320));
+                                report.AddCell(result.PM, UNIT.Pressure, ProcessMapping.HiddenString(320));
                             }
                             else
                             {
                                 report.AddCell(13);
                             }
-                            report.AddCell(result.SyF, UNIT.Stress, ProcessMapping.ManageUtils(392));
+                            report.AddCell(result.SyF, UNIT.Stress, ProcessMapping.HiddenString(392));
                             if (testCode == 'A')
                             {
-                                report.AddCell(result.Ratio_PR, ProcessMapping.ManageUtils(396));
+                                report.AddCell(result.Ratio_PR, ProcessMapping.HiddenString(396));
                             }
                             else
                             {
                                 report.AddCell(16);
                             }
-                            report.AddCell(result.Ratio_MF, ProcessMapping.ManageUtils(4));
+                            report.AddCell(result.Ratio_MF, ProcessMapping.HiddenString(4));
                             report.WriteCells();
                         }
 
                         // Ratio
                         report.WriteLine();
-                        report.WriteLine(ProcessMapping.ManageUtils(336));
+                        report.WriteLine(ProcessMapping.HiddenString(336));
                         report.WriteLine('-', 132);
                         report.WriteLine();
-                        report.WriteLine(ProcessMapping.ManageUtils(340) + (maxStressRatio > 1 ? ProcessMapping.ManageUtils(348) : ProcessMapping.ManageUtils(344)));
+                        report.WriteLine(ProcessMapping.HiddenString(340) + (maxStressRatio > 1 ? ProcessMapping.HiddenString(348) : ProcessMapping.HiddenString(344)));
                         report.WriteLine();
 
                         if (testCode == 'A')
@@ -763,18 +763,18 @@ namespace Obdanix.PostProcessing
                             // The bolt property is looked up at a fixed temperature here under
                             // 'A', and at room temperature under 'R'. A value at or below the
                             // limit only adds a note.
-                            if (boltMaterial.GetProperty(ProcessMapping.ManageUtils(352), 37.778) <= 1.37895145863368E+08)
+                            if (boltMaterial.GetProperty(ProcessMapping.HiddenString(352), 37.778) <= 1.37895145863368E+08)
                             {
-                                report.WriteLine(ProcessMapping.ManageUtils(400));
+                                report.WriteLine(ProcessMapping.HiddenString(400));
                             }
                         }
                         else
                         {
                             if (testCode == 'R')
                             {
-                                if (boltMaterial.GetProperty(ProcessMapping.ManageUtils(352), roomTemperature) <= 1.4e+08)
+                                if (boltMaterial.GetProperty(ProcessMapping.HiddenString(352), roomTemperature) <= 1.4e+08)
                                 {
-                                    report.WriteLine(ProcessMapping.ManageUtils(404));
+                                    report.WriteLine(ProcessMapping.HiddenString(404));
                                 }
                             }
                         }
@@ -802,14 +802,14 @@ namespace Obdanix.PostProcessing
                                 // Consider limit for HUB with taper greater than 3, refer to VIII-1 Table UIG-45 	Limits on the Thickness of Shells
                                 if (G0 > (15.875 * 0.001) || DI / G0 > 300 || designPressure > 2.06842718795052E+06 || designTemperature > 371.111)
                                 {
-                                    report.WriteLine(ProcessMapping.ManageUtils(408));
+                                    report.WriteLine(ProcessMapping.HiddenString(408));
                                 }
                             }
                             else
                             {
                                 if (G0 > (16 * 0.001) || DI / G0 > 300 || designPressure > 2e+06 || designTemperature > 370)
                                 {
-                                    report.WriteLine(ProcessMapping.ManageUtils(412));
+                                    report.WriteLine(ProcessMapping.HiddenString(412));
                                 }
                             }
                         }
@@ -872,8 +872,8 @@ namespace Obdanix.PostProcessing
             // F[1] is the seating load, applied without pressure.
             F[1] = (Math.PI * BG * DG * YG);
 
-            double S_Bolts = boltMaterial.GetProperty(ProcessMapping.ManageUtils(352), designTemperature);
-            double S_BoltsAmbient = boltMaterial.GetProperty(ProcessMapping.ManageUtils(352), roomTemperature);
+            double S_Bolts = boltMaterial.GetProperty(ProcessMapping.HiddenString(352), designTemperature);
+            double S_BoltsAmbient = boltMaterial.GetProperty(ProcessMapping.HiddenString(352), roomTemperature);
             // The required area takes the worse of operating load at design temperature and
             // seating load at room temperature.
             double A_Bolt_Required = Math.Max(F[0] / S_Bolts, F[1] / S_BoltsAmbient);
@@ -990,10 +990,10 @@ namespace Obdanix.PostProcessing
             // Allowable Stresses
             double[,] fAllow = new double[2, 2];
             double[,] RATIO = new double[4, 2];
-            double S_FO = flangeMaterial.GetProperty(ProcessMapping.ManageUtils(352), designTemperature);
-            double SM_FO = neckMaterial.GetProperty(ProcessMapping.ManageUtils(352), designTemperature);
-            double S_FA = flangeMaterial.GetProperty(ProcessMapping.ManageUtils(352), roomTemperature);
-            double SM_FA = neckMaterial.GetProperty(ProcessMapping.ManageUtils(352), roomTemperature);
+            double S_FO = flangeMaterial.GetProperty(ProcessMapping.HiddenString(352), designTemperature);
+            double SM_FO = neckMaterial.GetProperty(ProcessMapping.HiddenString(352), designTemperature);
+            double S_FA = flangeMaterial.GetProperty(ProcessMapping.HiddenString(352), roomTemperature);
+            double SM_FA = neckMaterial.GetProperty(ProcessMapping.HiddenString(352), roomTemperature);
             // The hub allowable is 1.5 × the lower of the flange and neck values. Radial,
             // tangential and average stresses use the flange value alone. Column 0 is at design
             // temperature and column 1 at room temperature.
@@ -1045,7 +1045,7 @@ namespace Obdanix.PostProcessing
             // WM2 is the seating load per bolt at which the seating stress would reach its
             // allowable.
             double WM2 = St2 != 0 ? W[1] / St2 / NB : double.PositiveInfinity;
-            double Sb = boltMaterial.GetProperty(ProcessMapping.ManageUtils(376), designTemperature);
+            double Sb = boltMaterial.GetProperty(ProcessMapping.HiddenString(376), designTemperature);
             for (int i = 0; i < 2; i++)
             {
                 // The usable bolt load comes from the combined tension and thread-torsion stress
@@ -1082,42 +1082,42 @@ namespace Obdanix.PostProcessing
 
             WriteFlangeProperties();
 
-            report.WritePropertyLine(ProcessMapping.ManageUtils(416), 40, S_BoltsAmbient, UNIT.Stress, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(420), 40, S_Bolts, UNIT.Stress, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(424), 40, Sb, UNIT.Stress, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(428), 40, S_FA, UNIT.Stress, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(432), 40, S_FO, UNIT.Stress, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(436), 40, SM_FA, UNIT.Stress, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(440), 40, SM_FO, UNIT.Stress, ProcessMapping.ManageUtils(276));
+            report.WritePropertyLine(ProcessMapping.HiddenString(416), 40, S_BoltsAmbient, UNIT.Stress, ProcessMapping.HiddenString(276));
+            report.WritePropertyLine(ProcessMapping.HiddenString(420), 40, S_Bolts, UNIT.Stress, ProcessMapping.HiddenString(276));
+            report.WritePropertyLine(ProcessMapping.HiddenString(424), 40, Sb, UNIT.Stress, ProcessMapping.HiddenString(276));
+            report.WritePropertyLine(ProcessMapping.HiddenString(428), 40, S_FA, UNIT.Stress, ProcessMapping.HiddenString(276));
+            report.WritePropertyLine(ProcessMapping.HiddenString(432), 40, S_FO, UNIT.Stress, ProcessMapping.HiddenString(276));
+            report.WritePropertyLine(ProcessMapping.HiddenString(436), 40, SM_FA, UNIT.Stress, ProcessMapping.HiddenString(276));
+            report.WritePropertyLine(ProcessMapping.HiddenString(440), 40, SM_FO, UNIT.Stress, ProcessMapping.HiddenString(276));
             report.WriteLine('-', 132);
 
             if (testCode == 'A')
             {
-                report.WriteLine(ProcessMapping.ManageUtils(444));
-                report.WriteLine(ProcessMapping.ManageUtils(296) + qualifierLabel + ProcessMapping.ManageUtils(300) + reportLabel + ProcessMapping.ManageUtils(304) + mandatoryLabel + ProcessMapping.ManageUtils(300) + qualifierLabel);
+                report.WriteLine(ProcessMapping.HiddenString(444));
+                report.WriteLine(ProcessMapping.HiddenString(296) + qualifierLabel + ProcessMapping.HiddenString(300) + reportLabel + ProcessMapping.HiddenString(304) + mandatoryLabel + ProcessMapping.HiddenString(300) + qualifierLabel);
             }
             else
             {
-                report.WriteLine(ProcessMapping.ManageUtils(448));
-                report.WriteLine(ProcessMapping.ManageUtils(296) + qualifierLabel + ProcessMapping.ManageUtils(300) + reportLabel + ProcessMapping.ManageUtils(304) + inputLabel + ProcessMapping.ManageUtils(304) + mandatoryLabel + ProcessMapping.ManageUtils(304) + qualifierLabel);
+                report.WriteLine(ProcessMapping.HiddenString(448));
+                report.WriteLine(ProcessMapping.HiddenString(296) + qualifierLabel + ProcessMapping.HiddenString(300) + reportLabel + ProcessMapping.HiddenString(304) + inputLabel + ProcessMapping.HiddenString(304) + mandatoryLabel + ProcessMapping.HiddenString(304) + qualifierLabel);
             }
 
             foreach (var result in groups)
             {
-                report.AddCell(string.Format(ProcessMapping.ManageUtils(312), result.PostGroup.Number, result.PostGroup.Level));
-                report.AddCell(result.P, UNIT.Pressure, ProcessMapping.ManageUtils(316));
-                report.AddCell(model.OutUnits.ConvertTemperatureFromMKS(result.T), ProcessMapping.ManageUtils(320));
+                report.AddCell(string.Format(ProcessMapping.HiddenString(312), result.PostGroup.Number, result.PostGroup.Level));
+                report.AddCell(result.P, UNIT.Pressure, ProcessMapping.HiddenString(316));
+                report.AddCell(model.OutUnits.ConvertTemperatureFromMKS(result.T), ProcessMapping.HiddenString(320));
                 if (testCode == 'A')
                 {
-                    report.AddCell(Math.Max(result.Mf, result.To), UNIT.Moment, ProcessMapping.ManageUtils(324));
-                    report.AddCell(result.PostGroup.IsDynamic ? ProcessMapping.ManageUtils(328) : ProcessMapping.ManageUtils(300));
-                    report.AddCell(result.Pprime, UNIT.Pressure, ProcessMapping.ManageUtils(276));
+                    report.AddCell(Math.Max(result.Mf, result.To), UNIT.Moment, ProcessMapping.HiddenString(324));
+                    report.AddCell(result.PostGroup.IsDynamic ? ProcessMapping.HiddenString(328) : ProcessMapping.HiddenString(300));
+                    report.AddCell(result.Pprime, UNIT.Pressure, ProcessMapping.HiddenString(276));
                 }
                 else
                 {
-                    report.AddCell(result.Fax, UNIT.Force, ProcessMapping.ManageUtils(324));
-                    report.AddCell(result.Mf, UNIT.Moment, ProcessMapping.ManageUtils(324));
-                    report.AddCell(result.Pprime, UNIT.Pressure, ProcessMapping.ManageUtils(316));
+                    report.AddCell(result.Fax, UNIT.Force, ProcessMapping.HiddenString(324));
+                    report.AddCell(result.Mf, UNIT.Moment, ProcessMapping.HiddenString(324));
+                    report.AddCell(result.Pprime, UNIT.Pressure, ProcessMapping.HiddenString(316));
                 }
 
                 report.WriteCells();
@@ -1126,121 +1126,121 @@ namespace Obdanix.PostProcessing
             if (testCode == 'A')
             {
                 report.WriteLine();
-                report.WriteLine(ProcessMapping.ManageUtils(336));
+                report.WriteLine(ProcessMapping.HiddenString(336));
             }
 
             report.WriteLine('-', 132);
-            report.WriteLine(ProcessMapping.ManageUtils(452));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(456), 40, F[0], UNIT.Force, ProcessMapping.ManageUtils(8));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(460), 40, F[1], UNIT.Force, ProcessMapping.ManageUtils(8));
-            report.WriteLine(ProcessMapping.ManageUtils(464));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(468), 40, A_Bolt_Required, UNIT.Area, ProcessMapping.ManageUtils(472));
-            report.WriteLine(string.Format(ProcessMapping.ManageUtils(476), RATIO_Bolt));
+            report.WriteLine(ProcessMapping.HiddenString(452));
+            report.WritePropertyLine(ProcessMapping.HiddenString(456), 40, F[0], UNIT.Force, ProcessMapping.HiddenString(8));
+            report.WritePropertyLine(ProcessMapping.HiddenString(460), 40, F[1], UNIT.Force, ProcessMapping.HiddenString(8));
+            report.WriteLine(ProcessMapping.HiddenString(464));
+            report.WritePropertyLine(ProcessMapping.HiddenString(468), 40, A_Bolt_Required, UNIT.Area, ProcessMapping.HiddenString(472));
+            report.WriteLine(string.Format(ProcessMapping.HiddenString(476), RATIO_Bolt));
             report.WriteLine('-', 132);
 
             // An undersized bolt area ends the report after the bolt section. The flange stresses
             // and torques are then never printed.
             if (RATIO_Bolt > 1)
             {
-                report.WriteLine(ProcessMapping.ManageUtils(480));
+                report.WriteLine(ProcessMapping.HiddenString(480));
                 return;
             }
 
-            report.WriteLine(ProcessMapping.ManageUtils(484));
+            report.WriteLine(ProcessMapping.HiddenString(484));
             if (flangeType == FlangeType.Integral || HL > 0)
             {
-                report.WriteLine(string.Format(ProcessMapping.ManageUtils(488), factorF));
-                report.WriteLine(string.Format(ProcessMapping.ManageUtils(492), factorV));
-                report.WriteLine(string.Format(ProcessMapping.ManageUtils(496), hubf));
-                report.WriteLine(string.Format(ProcessMapping.ManageUtils(500), factorL));
+                report.WriteLine(string.Format(ProcessMapping.HiddenString(488), factorF));
+                report.WriteLine(string.Format(ProcessMapping.HiddenString(492), factorV));
+                report.WriteLine(string.Format(ProcessMapping.HiddenString(496), hubf));
+                report.WriteLine(string.Format(ProcessMapping.HiddenString(500), factorL));
             }
 
-            report.WriteLine(string.Format(ProcessMapping.ManageUtils(504), factorY));
-            report.WriteLine(string.Format(ProcessMapping.ManageUtils(508), factorZ));
+            report.WriteLine(string.Format(ProcessMapping.HiddenString(504), factorY));
+            report.WriteLine(string.Format(ProcessMapping.HiddenString(508), factorZ));
             if (flangeType == FlangeType.Integral || HL > 0)
             {
-                report.WritePropertyLine(ProcessMapping.ManageUtils(512), 40, factorB1, UNIT.Length, ProcessMapping.ManageUtils(276));
+                report.WritePropertyLine(ProcessMapping.HiddenString(512), 40, factorB1, UNIT.Length, ProcessMapping.HiddenString(276));
             }
-            report.WritePropertyLine(ProcessMapping.ManageUtils(516), 40, hD, UNIT.Length, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(520), 40, hG, UNIT.Length, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(524), 40, hT, UNIT.Length, ProcessMapping.ManageUtils(276));
+            report.WritePropertyLine(ProcessMapping.HiddenString(516), 40, hD, UNIT.Length, ProcessMapping.HiddenString(276));
+            report.WritePropertyLine(ProcessMapping.HiddenString(520), 40, hG, UNIT.Length, ProcessMapping.HiddenString(276));
+            report.WritePropertyLine(ProcessMapping.HiddenString(524), 40, hT, UNIT.Length, ProcessMapping.HiddenString(276));
             if (testCode == 'F')
             {
-                report.WriteLine(string.Format(ProcessMapping.ManageUtils(528), mx));
-                report.WriteLine(string.Format(ProcessMapping.ManageUtils(532), SWC));
+                report.WriteLine(string.Format(ProcessMapping.HiddenString(528), mx));
+                report.WriteLine(string.Format(ProcessMapping.HiddenString(532), SWC));
             }
 
             report.WriteLine('-', 132);
-            report.WriteLine(ProcessMapping.ManageUtils(536));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(540), 40, W[0], UNIT.Force, ProcessMapping.ManageUtils(8));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(544), 40, W[1], UNIT.Force, ProcessMapping.ManageUtils(8));
-            report.WriteLine(ProcessMapping.ManageUtils(548));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(552), 40, Mo[0], UNIT.Moment, ProcessMapping.ManageUtils(8));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(556), 40, Mo[1], UNIT.Moment, ProcessMapping.ManageUtils(8));
+            report.WriteLine(ProcessMapping.HiddenString(536));
+            report.WritePropertyLine(ProcessMapping.HiddenString(540), 40, W[0], UNIT.Force, ProcessMapping.HiddenString(8));
+            report.WritePropertyLine(ProcessMapping.HiddenString(544), 40, W[1], UNIT.Force, ProcessMapping.HiddenString(8));
+            report.WriteLine(ProcessMapping.HiddenString(548));
+            report.WritePropertyLine(ProcessMapping.HiddenString(552), 40, Mo[0], UNIT.Moment, ProcessMapping.HiddenString(8));
+            report.WritePropertyLine(ProcessMapping.HiddenString(556), 40, Mo[1], UNIT.Moment, ProcessMapping.HiddenString(8));
             report.WriteLine('-', 132);
-            report.WriteLine(ProcessMapping.ManageUtils(560));
-            report.WriteLine(ProcessMapping.ManageUtils(564) + descriptionLabel);
+            report.WriteLine(ProcessMapping.HiddenString(560));
+            report.WriteLine(ProcessMapping.HiddenString(564) + descriptionLabel);
             for (int i = 0; i < 2; i++)
             {
                 if (i == 0)
                 {
-                    report.WriteLine(ProcessMapping.ManageUtils(568));
+                    report.WriteLine(ProcessMapping.HiddenString(568));
                 }
                 else
                 {
-                    report.WriteLine(ProcessMapping.ManageUtils(572));
+                    report.WriteLine(ProcessMapping.HiddenString(572));
                 }
 
-                report.AddCell(ProcessMapping.ManageUtils(576));
-                report.AddCell(SH[i], UNIT.Stress, ProcessMapping.ManageUtils(276));
-                report.AddCell(fAllow[0, i], UNIT.Stress, ProcessMapping.ManageUtils(276));
-                report.AddCell(RATIO[0, i], ProcessMapping.ManageUtils(4));
+                report.AddCell(ProcessMapping.HiddenString(576));
+                report.AddCell(SH[i], UNIT.Stress, ProcessMapping.HiddenString(276));
+                report.AddCell(fAllow[0, i], UNIT.Stress, ProcessMapping.HiddenString(276));
+                report.AddCell(RATIO[0, i], ProcessMapping.HiddenString(4));
                 report.WriteCells();
-                report.AddCell(ProcessMapping.ManageUtils(580));
-                report.AddCell(SR[i], UNIT.Stress, ProcessMapping.ManageUtils(276));
-                report.AddCell(fAllow[1, i], UNIT.Stress, ProcessMapping.ManageUtils(276));
-                report.AddCell(RATIO[1, i], ProcessMapping.ManageUtils(4));
+                report.AddCell(ProcessMapping.HiddenString(580));
+                report.AddCell(SR[i], UNIT.Stress, ProcessMapping.HiddenString(276));
+                report.AddCell(fAllow[1, i], UNIT.Stress, ProcessMapping.HiddenString(276));
+                report.AddCell(RATIO[1, i], ProcessMapping.HiddenString(4));
                 report.WriteCells();
-                report.AddCell(ProcessMapping.ManageUtils(584));
-                report.AddCell(ST[i], UNIT.Stress, ProcessMapping.ManageUtils(276));
-                report.AddCell(fAllow[1, i], UNIT.Stress, ProcessMapping.ManageUtils(276));
-                report.AddCell(RATIO[2, i], ProcessMapping.ManageUtils(4));
+                report.AddCell(ProcessMapping.HiddenString(584));
+                report.AddCell(ST[i], UNIT.Stress, ProcessMapping.HiddenString(276));
+                report.AddCell(fAllow[1, i], UNIT.Stress, ProcessMapping.HiddenString(276));
+                report.AddCell(RATIO[2, i], ProcessMapping.HiddenString(4));
                 report.WriteCells();
-                report.AddCell(ProcessMapping.ManageUtils(588));
-                report.AddCell(SA[i], UNIT.Stress, ProcessMapping.ManageUtils(276));
-                report.AddCell(fAllow[1, i], UNIT.Stress, ProcessMapping.ManageUtils(276));
-                report.AddCell(RATIO[3, i], ProcessMapping.ManageUtils(4));
+                report.AddCell(ProcessMapping.HiddenString(588));
+                report.AddCell(SA[i], UNIT.Stress, ProcessMapping.HiddenString(276));
+                report.AddCell(fAllow[1, i], UNIT.Stress, ProcessMapping.HiddenString(276));
+                report.AddCell(RATIO[3, i], ProcessMapping.HiddenString(4));
                 report.WriteCells();
             }
 
             report.WriteLine('-', 132);
-            report.WriteLine(ProcessMapping.ManageUtils(592));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(596), 40, F[0] / NB, UNIT.Force, ProcessMapping.ManageUtils(8));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(600), 40, F[1] / NB, UNIT.Force, ProcessMapping.ManageUtils(8));
-            report.WriteLine(ProcessMapping.ManageUtils(604));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(608), 40, WM1, UNIT.Force, ProcessMapping.ManageUtils(8));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(612), 40, WM2, UNIT.Force, ProcessMapping.ManageUtils(8));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(616), 40, Wmax[0], UNIT.Force, ProcessMapping.ManageUtils(8));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(620), 40, Wmax[1], UNIT.Force, ProcessMapping.ManageUtils(8));
+            report.WriteLine(ProcessMapping.HiddenString(592));
+            report.WritePropertyLine(ProcessMapping.HiddenString(596), 40, F[0] / NB, UNIT.Force, ProcessMapping.HiddenString(8));
+            report.WritePropertyLine(ProcessMapping.HiddenString(600), 40, F[1] / NB, UNIT.Force, ProcessMapping.HiddenString(8));
+            report.WriteLine(ProcessMapping.HiddenString(604));
+            report.WritePropertyLine(ProcessMapping.HiddenString(608), 40, WM1, UNIT.Force, ProcessMapping.HiddenString(8));
+            report.WritePropertyLine(ProcessMapping.HiddenString(612), 40, WM2, UNIT.Force, ProcessMapping.HiddenString(8));
+            report.WritePropertyLine(ProcessMapping.HiddenString(616), 40, Wmax[0], UNIT.Force, ProcessMapping.HiddenString(8));
+            report.WritePropertyLine(ProcessMapping.HiddenString(620), 40, Wmax[1], UNIT.Force, ProcessMapping.HiddenString(8));
             report.WriteLine();
-            report.WriteLine(ProcessMapping.ManageUtils(624));
-            report.WriteLine(ProcessMapping.ManageUtils(564) + mandatoryLabel + ProcessMapping.ManageUtils(628) + inputLabel);
+            report.WriteLine(ProcessMapping.HiddenString(624));
+            report.WriteLine(ProcessMapping.HiddenString(564) + mandatoryLabel + ProcessMapping.HiddenString(628) + inputLabel);
             double WMmin = Math.Min(WM1, WM2);
             for (int i = 0; i < 2; i++)
             {
                 if (i == 0)
                 {
-                    report.AddCell(ProcessMapping.ManageUtils(632));
+                    report.AddCell(ProcessMapping.HiddenString(632));
                 }
                 else
                 {
-                    report.AddCell(ProcessMapping.ManageUtils(636));
+                    report.AddCell(ProcessMapping.HiddenString(636));
                 }
 
-                report.AddCell(Tmin[i], UNIT.Moment, ProcessMapping.ManageUtils(8));
-                report.AddCell(Tmax[i], UNIT.Moment, ProcessMapping.ManageUtils(8));
-                report.AddCell(WM0, UNIT.Force, ProcessMapping.ManageUtils(8));
-                report.AddCell(Math.Min(Wmax[i], WMmin), UNIT.Force, ProcessMapping.ManageUtils(8));
+                report.AddCell(Tmin[i], UNIT.Moment, ProcessMapping.HiddenString(8));
+                report.AddCell(Tmax[i], UNIT.Moment, ProcessMapping.HiddenString(8));
+                report.AddCell(WM0, UNIT.Force, ProcessMapping.HiddenString(8));
+                report.AddCell(Math.Min(Wmax[i], WMmin), UNIT.Force, ProcessMapping.HiddenString(8));
                 report.WriteCells();
             }
 
@@ -1249,16 +1249,16 @@ namespace Obdanix.PostProcessing
             // maximum of the two friction cases.
             if (Math.Max(Tmin[0], Tmin[1]) <= Math.Min(Tmax[0], Tmax[1]))
             {
-                report.AddCell(ProcessMapping.ManageUtils(640));
-                report.AddCell(Math.Max(Tmin[0], Tmin[1]), UNIT.Moment, ProcessMapping.ManageUtils(8));
-                report.AddCell(Math.Min(Tmax[0], Tmax[1]), UNIT.Moment, ProcessMapping.ManageUtils(8));
-                report.AddCell(WM0, UNIT.Force, ProcessMapping.ManageUtils(8));
-                report.AddCell(Math.Min(Math.Min(Wmax[0], Wmax[1]), WMmin), UNIT.Force, ProcessMapping.ManageUtils(8));
+                report.AddCell(ProcessMapping.HiddenString(640));
+                report.AddCell(Math.Max(Tmin[0], Tmin[1]), UNIT.Moment, ProcessMapping.HiddenString(8));
+                report.AddCell(Math.Min(Tmax[0], Tmax[1]), UNIT.Moment, ProcessMapping.HiddenString(8));
+                report.AddCell(WM0, UNIT.Force, ProcessMapping.HiddenString(8));
+                report.AddCell(Math.Min(Math.Min(Wmax[0], Wmax[1]), WMmin), UNIT.Force, ProcessMapping.HiddenString(8));
                 report.WriteCells();
             }
             else
             {
-                report.WriteLine(ProcessMapping.ManageUtils(644));
+                report.WriteLine(ProcessMapping.HiddenString(644));
             }
             report.WriteLine('-', 132);
 
@@ -1272,7 +1272,7 @@ namespace Obdanix.PostProcessing
                 }
             }
 
-            report.WriteLine(ProcessMapping.ManageUtils(340) + (maxRATIO > 1 ? ProcessMapping.ManageUtils(348) : ProcessMapping.ManageUtils(344)));
+            report.WriteLine(ProcessMapping.HiddenString(340) + (maxRATIO > 1 ? ProcessMapping.HiddenString(348) : ProcessMapping.HiddenString(344)));
         }
 
 
@@ -1290,7 +1290,7 @@ namespace Obdanix.PostProcessing
 
             // M is the bolt property at room temperature. Every operating load below is scaled by
             // M / Eh to refer it back to room temperature.
-            double M = boltMaterial.GetProperty(ProcessMapping.ManageUtils(0), roomTemperature);
+            double M = boltMaterial.GetProperty(ProcessMapping.HiddenString(0), roomTemperature);
             double F = (Math.PI / 4) * Math.Pow(DG, 2) * designPressure;
             double FS = F + (2 * BG * Math.PI * DG * MG * designPressure);
             double seatingLoad = Math.PI * BG * DG * YG;
@@ -1324,7 +1324,7 @@ namespace Obdanix.PostProcessing
                 }
                 else
                 {
-                    result.Eh = boltMaterial.GetProperty(ProcessMapping.ManageUtils(0), result.T);
+                    result.Eh = boltMaterial.GetProperty(ProcessMapping.HiddenString(0), result.T);
                     // Operating groups put the pressure end load on P′, but the gasket term uses
                     // plain P.
                     result.H = (Math.PI / 4) * Math.Pow(DG, 2) * result.Pprime;
@@ -1351,7 +1351,7 @@ namespace Obdanix.PostProcessing
                 }
             }
 
-            double Sb = boltMaterial.GetProperty(ProcessMapping.ManageUtils(352), designTemperature);
+            double Sb = boltMaterial.GetProperty(ProcessMapping.HiddenString(352), designTemperature);
             // The design-condition area uses only the design pressure and the bolt stress at
             // design temperature.
             double Abm = FS / Sb;
@@ -1362,7 +1362,7 @@ namespace Obdanix.PostProcessing
             {
                 // Each group allows 2/3 of the bolt property at its temperature. Operating groups
                 // also cap that value at twice the other property.
-                result.Sb = (2f / 3) * boltMaterial.GetProperty(ProcessMapping.ManageUtils(376), result.T);
+                result.Sb = (2f / 3) * boltMaterial.GetProperty(ProcessMapping.HiddenString(376), result.T);
                 result.Am = 0;
                 if (result.PostGroup.Level == 'T')
                 {
@@ -1375,7 +1375,7 @@ namespace Obdanix.PostProcessing
                 }
                 else
                 {
-                    result.Sb = Math.Min(result.Sb, 2 * boltMaterial.GetProperty(ProcessMapping.ManageUtils(352), result.T));
+                    result.Sb = Math.Min(result.Sb, 2 * boltMaterial.GetProperty(ProcessMapping.HiddenString(352), result.T));
                     // An operating group's area is sized for the governing load converted back to
                     // that group's temperature.
                     result.Am = A_BoltsMax * result.Eh / M / result.Sb;
@@ -1434,7 +1434,7 @@ namespace Obdanix.PostProcessing
                 SA = 0.5 * (averageFactor * M_P + hubPressureStress);
             }
 
-            double S_F = flangeMaterial.GetProperty(ProcessMapping.ManageUtils(352), designTemperature);
+            double S_F = flangeMaterial.GetProperty(ProcessMapping.HiddenString(352), designTemperature);
             // The hub stress allowable is 1.5 × S_F, and the others use S_F alone.
             double Ratio_SH = SH / 1.5 / S_F;
             double Ratio_SR = SR / S_F;
@@ -1447,8 +1447,8 @@ namespace Obdanix.PostProcessing
 
             foreach (var result in groups)
             {
-                result.ShF = flangeMaterial.GetProperty(ProcessMapping.ManageUtils(352), result.T);
-                result.SyF = flangeMaterial.GetProperty(ProcessMapping.ManageUtils(376), result.T);
+                result.ShF = flangeMaterial.GetProperty(ProcessMapping.HiddenString(352), result.T);
+                result.SyF = flangeMaterial.GetProperty(ProcessMapping.HiddenString(376), result.T);
 
                 if (result.PostGroup.Level == 'T')
                 {
@@ -1656,260 +1656,260 @@ namespace Obdanix.PostProcessing
 
             if (changedAfterTest)
             {
-                report.WriteLine(ProcessMapping.ManageUtils(648));
-                report.WriteLine(ProcessMapping.ManageUtils(652));
-                report.WriteLine(ProcessMapping.ManageUtils(656));
-                report.WriteLine(ProcessMapping.ManageUtils(660));
-                report.WriteLine(ProcessMapping.ManageUtils(664));
-                report.WriteLine(ProcessMapping.ManageUtils(668));
+                report.WriteLine(ProcessMapping.HiddenString(648));
+                report.WriteLine(ProcessMapping.HiddenString(652));
+                report.WriteLine(ProcessMapping.HiddenString(656));
+                report.WriteLine(ProcessMapping.HiddenString(660));
+                report.WriteLine(ProcessMapping.HiddenString(664));
+                report.WriteLine(ProcessMapping.HiddenString(668));
             }
             else
             {
-                report.WriteLine(ProcessMapping.ManageUtils(672));
-                report.WriteLine(ProcessMapping.ManageUtils(676));
+                report.WriteLine(ProcessMapping.HiddenString(672));
+                report.WriteLine(ProcessMapping.HiddenString(676));
             }
 
             report.WriteLine();
             report.WriteLine();
-            report.WriteLine(ProcessMapping.ManageUtils(680));
+            report.WriteLine(ProcessMapping.HiddenString(680));
             report.WriteLine();
             WriteFlangeProperties();
             report.WriteLine();
-            report.WriteLine(ProcessMapping.ManageUtils(684));
+            report.WriteLine(ProcessMapping.HiddenString(684));
             report.WriteLine();
             if (flangeType == FlangeType.Integral || HL > 0)
             {
-                report.WriteLine(string.Format(ProcessMapping.ManageUtils(688), factorF));
-                report.WriteLine(string.Format(ProcessMapping.ManageUtils(692), factorV));
-                report.WriteLine(string.Format(ProcessMapping.ManageUtils(696), hubf));
-                report.WriteLine(string.Format(ProcessMapping.ManageUtils(700), factorL));
+                report.WriteLine(string.Format(ProcessMapping.HiddenString(688), factorF));
+                report.WriteLine(string.Format(ProcessMapping.HiddenString(692), factorV));
+                report.WriteLine(string.Format(ProcessMapping.HiddenString(696), hubf));
+                report.WriteLine(string.Format(ProcessMapping.HiddenString(700), factorL));
             }
 
-            report.WriteLine(string.Format(ProcessMapping.ManageUtils(704), factorY));
-            report.WriteLine(string.Format(ProcessMapping.ManageUtils(708), factorZ));
+            report.WriteLine(string.Format(ProcessMapping.HiddenString(704), factorY));
+            report.WriteLine(string.Format(ProcessMapping.HiddenString(708), factorZ));
             if (flangeType == FlangeType.Integral || HL > 0)
             {
-                report.WritePropertyLine(ProcessMapping.ManageUtils(712), 40, factorB1, UNIT.Length, ProcessMapping.ManageUtils(276));
+                report.WritePropertyLine(ProcessMapping.HiddenString(712), 40, factorB1, UNIT.Length, ProcessMapping.HiddenString(276));
             }
 
-            report.WritePropertyLine(ProcessMapping.ManageUtils(716), 40, hD, UNIT.Length, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(720), 40, hG, UNIT.Length, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(724), 40, hT, UNIT.Length, ProcessMapping.ManageUtils(276));
-            report.WriteLine(string.Format(ProcessMapping.ManageUtils(728), momentFactor));
+            report.WritePropertyLine(ProcessMapping.HiddenString(716), 40, hD, UNIT.Length, ProcessMapping.HiddenString(276));
+            report.WritePropertyLine(ProcessMapping.HiddenString(720), 40, hG, UNIT.Length, ProcessMapping.HiddenString(276));
+            report.WritePropertyLine(ProcessMapping.HiddenString(724), 40, hT, UNIT.Length, ProcessMapping.HiddenString(276));
+            report.WriteLine(string.Format(ProcessMapping.HiddenString(728), momentFactor));
             report.WriteLine();
-            report.WriteLine(ProcessMapping.ManageUtils(732));
+            report.WriteLine(ProcessMapping.HiddenString(732));
             report.WriteLine('-', 132);
 
-            report.WriteLine(ProcessMapping.ManageUtils(736));
-            report.WriteLine(ProcessMapping.ManageUtils(296) + qualifierLabel + ProcessMapping.ManageUtils(300) + reportLabel + inputLabel + ProcessMapping.ManageUtils(628) + mandatoryLabel + ProcessMapping.ManageUtils(628) + qualifierLabel + inputLabel + ProcessMapping.ManageUtils(740) + inputLabel);
-            report.AddCell(ProcessMapping.ManageUtils(744));
-            report.AddCell(designPressure, UNIT.Pressure, ProcessMapping.ManageUtils(276));
-            report.AddCell(model.OutUnits.ConvertTemperatureFromMKS(designTemperature), ProcessMapping.ManageUtils(320));
+            report.WriteLine(ProcessMapping.HiddenString(736));
+            report.WriteLine(ProcessMapping.HiddenString(296) + qualifierLabel + ProcessMapping.HiddenString(300) + reportLabel + inputLabel + ProcessMapping.HiddenString(628) + mandatoryLabel + ProcessMapping.HiddenString(628) + qualifierLabel + inputLabel + ProcessMapping.HiddenString(740) + inputLabel);
+            report.AddCell(ProcessMapping.HiddenString(744));
+            report.AddCell(designPressure, UNIT.Pressure, ProcessMapping.HiddenString(276));
+            report.AddCell(model.OutUnits.ConvertTemperatureFromMKS(designTemperature), ProcessMapping.HiddenString(320));
             report.AddCell(50);
-            report.AddCell(FS, UNIT.Force, ProcessMapping.ManageUtils(8));
+            report.AddCell(FS, UNIT.Force, ProcessMapping.HiddenString(8));
             report.WriteCells();
-            report.AddCell(ProcessMapping.ManageUtils(748));
+            report.AddCell(ProcessMapping.HiddenString(748));
             report.AddCell(10);
-            report.AddCell(model.OutUnits.ConvertTemperatureFromMKS(roomTemperature), ProcessMapping.ManageUtils(320));
+            report.AddCell(model.OutUnits.ConvertTemperatureFromMKS(roomTemperature), ProcessMapping.HiddenString(320));
             report.AddCell(80);
-            report.AddCell(seatingLoad, UNIT.Force, ProcessMapping.ManageUtils(8));
+            report.AddCell(seatingLoad, UNIT.Force, ProcessMapping.HiddenString(8));
             report.WriteCells();
 
             foreach (var result in groups)
             {
-                report.AddCell(string.Format(ProcessMapping.ManageUtils(312), result.PostGroup.Number, result.PostGroup.Level));
-                report.AddCell(result.P, UNIT.Pressure, ProcessMapping.ManageUtils(316));
-                report.AddCell(model.OutUnits.ConvertTemperatureFromMKS(result.T), ProcessMapping.ManageUtils(320));
+                report.AddCell(string.Format(ProcessMapping.HiddenString(312), result.PostGroup.Number, result.PostGroup.Level));
+                report.AddCell(result.P, UNIT.Pressure, ProcessMapping.HiddenString(316));
+                report.AddCell(model.OutUnits.ConvertTemperatureFromMKS(result.T), ProcessMapping.HiddenString(320));
                 if (result.PostGroup.Level == 'T')
                 {
                     report.AddCell(50);
                 }
                 else
                 {
-                    report.AddCell(result.Fv, UNIT.Force, ProcessMapping.ManageUtils(8));
-                    report.AddCell(result.Fax, UNIT.Force, ProcessMapping.ManageUtils(8));
-                    report.AddCell(result.Mf, UNIT.Moment, ProcessMapping.ManageUtils(8));
-                    report.AddCell(result.To, UNIT.Moment, ProcessMapping.ManageUtils(8));
-                    report.AddCell(result.Pprime, UNIT.Pressure, ProcessMapping.ManageUtils(276));
+                    report.AddCell(result.Fv, UNIT.Force, ProcessMapping.HiddenString(8));
+                    report.AddCell(result.Fax, UNIT.Force, ProcessMapping.HiddenString(8));
+                    report.AddCell(result.Mf, UNIT.Moment, ProcessMapping.HiddenString(8));
+                    report.AddCell(result.To, UNIT.Moment, ProcessMapping.HiddenString(8));
+                    report.AddCell(result.Pprime, UNIT.Pressure, ProcessMapping.HiddenString(276));
                 }
 
-                report.AddCell(result.FS, UNIT.Force, ProcessMapping.ManageUtils(8));
+                report.AddCell(result.FS, UNIT.Force, ProcessMapping.HiddenString(8));
                 if (result.PostGroup.Level == 'T')
                 {
                     if (!changedAfterTest)
                     {
                         report.AddCell(20);
-                        report.AddCell(result.FS, UNIT.Force, ProcessMapping.ManageUtils(8));
+                        report.AddCell(result.FS, UNIT.Force, ProcessMapping.HiddenString(8));
                     }
                 }
                 else
                 {
-                    report.AddCell(result.FSp, UNIT.Force, ProcessMapping.ManageUtils(8));
-                    report.AddCell(M / result.Eh, ProcessMapping.ManageUtils(4));
-                    report.AddCell(Math.Max(result.FSo, result.FSpo), ProcessMapping.ManageUtils(8));
+                    report.AddCell(result.FSp, UNIT.Force, ProcessMapping.HiddenString(8));
+                    report.AddCell(M / result.Eh, ProcessMapping.HiddenString(4));
+                    report.AddCell(Math.Max(result.FSo, result.FSpo), ProcessMapping.HiddenString(8));
                 }
 
                 report.WriteCells();
             }
 
             report.WriteLine('-', 132);
-            report.WriteLine(ProcessMapping.ManageUtils(752));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(756), 40, A_BoltsMax, UNIT.Force, ProcessMapping.ManageUtils(8));
+            report.WriteLine(ProcessMapping.HiddenString(752));
+            report.WritePropertyLine(ProcessMapping.HiddenString(756), 40, A_BoltsMax, UNIT.Force, ProcessMapping.HiddenString(8));
 
             // Required bolt area.
             report.WriteLine();
-            report.WriteLine(ProcessMapping.ManageUtils(760));
+            report.WriteLine(ProcessMapping.HiddenString(760));
             report.WriteLine('-', 132);
-            report.WriteLine(ProcessMapping.ManageUtils(764));
-            report.WriteLine(ProcessMapping.ManageUtils(296) + inputLabel + ProcessMapping.ManageUtils(388) + descriptionLabel + ProcessMapping.ManageUtils(388) + identifierLabel);
-            report.AddCell(ProcessMapping.ManageUtils(768));
-            report.AddCell(FS, UNIT.Force, ProcessMapping.ManageUtils(772));
-            report.AddCell(Sb, UNIT.Stress, ProcessMapping.ManageUtils(392));
-            report.AddCell(Abm, UNIT.Area, ProcessMapping.ManageUtils(776));
-            report.AddCell(Ab_reqd, ProcessMapping.ManageUtils(780));
+            report.WriteLine(ProcessMapping.HiddenString(764));
+            report.WriteLine(ProcessMapping.HiddenString(296) + inputLabel + ProcessMapping.HiddenString(388) + descriptionLabel + ProcessMapping.HiddenString(388) + identifierLabel);
+            report.AddCell(ProcessMapping.HiddenString(768));
+            report.AddCell(FS, UNIT.Force, ProcessMapping.HiddenString(772));
+            report.AddCell(Sb, UNIT.Stress, ProcessMapping.HiddenString(392));
+            report.AddCell(Abm, UNIT.Area, ProcessMapping.HiddenString(776));
+            report.AddCell(Ab_reqd, ProcessMapping.HiddenString(780));
             report.WriteCells();
             foreach (var result in groups)
             {
                 if (result.PostGroup.Level != 'T' || changedAfterTest)
                 {
-                    report.AddCell(string.Format(ProcessMapping.ManageUtils(784), result.PostGroup.Number));
-                    report.AddCell(result.PostGroup.Level == 'T' ? result.FS : A_BoltsMax * result.Eh / M, UNIT.Force, ProcessMapping.ManageUtils(772));
-                    report.AddCell(result.Sb, UNIT.Stress, ProcessMapping.ManageUtils(392));
-                    report.AddCell(result.Am, UNIT.Area, ProcessMapping.ManageUtils(776));
-                    report.AddCell(result.Ratio_Bolt, ProcessMapping.ManageUtils(780));
+                    report.AddCell(string.Format(ProcessMapping.HiddenString(784), result.PostGroup.Number));
+                    report.AddCell(result.PostGroup.Level == 'T' ? result.FS : A_BoltsMax * result.Eh / M, UNIT.Force, ProcessMapping.HiddenString(772));
+                    report.AddCell(result.Sb, UNIT.Stress, ProcessMapping.HiddenString(392));
+                    report.AddCell(result.Am, UNIT.Area, ProcessMapping.HiddenString(776));
+                    report.AddCell(result.Ratio_Bolt, ProcessMapping.HiddenString(780));
                     report.WriteCells();
                 }
             }
             report.WriteLine('-', 132);
-            report.WritePropertyLine(ProcessMapping.ManageUtils(788), 40, AbCheck, UNIT.Area, ProcessMapping.ManageUtils(472));
-            report.WriteLine(ProcessMapping.ManageUtils(792));
-            report.WriteLine(ProcessMapping.ManageUtils(796));
+            report.WritePropertyLine(ProcessMapping.HiddenString(788), 40, AbCheck, UNIT.Area, ProcessMapping.HiddenString(472));
+            report.WriteLine(ProcessMapping.HiddenString(792));
+            report.WriteLine(ProcessMapping.HiddenString(796));
             if (MaxRATIO_Bolt > 1)
             {
                 report.WriteLine();
-                report.WriteLine(ProcessMapping.ManageUtils(480));
+                report.WriteLine(ProcessMapping.HiddenString(480));
                 return;
             }
 
             report.WriteLine();
-            report.WriteLine(ProcessMapping.ManageUtils(800));
+            report.WriteLine(ProcessMapping.HiddenString(800));
             report.WriteLine();
-            report.WritePropertyLine(ProcessMapping.ManageUtils(804), 40, H_D, UNIT.Force, ProcessMapping.ManageUtils(8));
+            report.WritePropertyLine(ProcessMapping.HiddenString(804), 40, H_D, UNIT.Force, ProcessMapping.HiddenString(8));
             if (WS < 1)
             {
-                report.WritePropertyLine(ProcessMapping.ManageUtils(808), 40, boltLoad, UNIT.Force, ProcessMapping.ManageUtils(8));
+                report.WritePropertyLine(ProcessMapping.HiddenString(808), 40, boltLoad, UNIT.Force, ProcessMapping.HiddenString(8));
             }
             else
             {
-                report.WritePropertyLine(ProcessMapping.ManageUtils(812), 40, boltLoad, UNIT.Force, ProcessMapping.ManageUtils(8));
+                report.WritePropertyLine(ProcessMapping.HiddenString(812), 40, boltLoad, UNIT.Force, ProcessMapping.HiddenString(8));
             }
 
-            report.WriteLine(ProcessMapping.ManageUtils(816));
+            report.WriteLine(ProcessMapping.HiddenString(816));
             report.WriteLine();
 
-            report.WriteLine(ProcessMapping.ManageUtils(820));
+            report.WriteLine(ProcessMapping.HiddenString(820));
             report.WriteLine();
-            report.WriteLine(ProcessMapping.ManageUtils(824));
+            report.WriteLine(ProcessMapping.HiddenString(824));
             report.WriteLine('-', 132);
-            report.WriteLine(ProcessMapping.ManageUtils(828));
-            report.WriteLine(ProcessMapping.ManageUtils(832));
-            report.WriteLine(ProcessMapping.ManageUtils(836) + descriptionLabel + inputLabel + mandatoryLabel + ProcessMapping.ManageUtils(840) + descriptionLabel);
-            report.AddCell(ProcessMapping.ManageUtils(768));
-            report.AddCell(S_F, UNIT.Stress, ProcessMapping.ManageUtils(316));
-            report.AddCell(H_D, UNIT.Force, ProcessMapping.ManageUtils(8));
-            report.AddCell(M_P, UNIT.Moment, ProcessMapping.ManageUtils(8));
+            report.WriteLine(ProcessMapping.HiddenString(828));
+            report.WriteLine(ProcessMapping.HiddenString(832));
+            report.WriteLine(ProcessMapping.HiddenString(836) + descriptionLabel + inputLabel + mandatoryLabel + ProcessMapping.HiddenString(840) + descriptionLabel);
+            report.AddCell(ProcessMapping.HiddenString(768));
+            report.AddCell(S_F, UNIT.Stress, ProcessMapping.HiddenString(316));
+            report.AddCell(H_D, UNIT.Force, ProcessMapping.HiddenString(8));
+            report.AddCell(M_P, UNIT.Moment, ProcessMapping.HiddenString(8));
             report.AddCell(10);
-            report.AddCell(SH, UNIT.Stress, ProcessMapping.ManageUtils(844));
-            report.AddCell(SR, UNIT.Stress, ProcessMapping.ManageUtils(276));
-            report.AddCell(ST, UNIT.Stress, ProcessMapping.ManageUtils(276));
-            report.AddCell(Ratio_SH, ProcessMapping.ManageUtils(848));
-            report.AddCell(Ratio_SR, ProcessMapping.ManageUtils(4));
-            report.AddCell(Ratio_ST, ProcessMapping.ManageUtils(4));
-            report.AddCell(Ratio_SA, ProcessMapping.ManageUtils(4));
+            report.AddCell(SH, UNIT.Stress, ProcessMapping.HiddenString(844));
+            report.AddCell(SR, UNIT.Stress, ProcessMapping.HiddenString(276));
+            report.AddCell(ST, UNIT.Stress, ProcessMapping.HiddenString(276));
+            report.AddCell(Ratio_SH, ProcessMapping.HiddenString(848));
+            report.AddCell(Ratio_SR, ProcessMapping.HiddenString(4));
+            report.AddCell(Ratio_ST, ProcessMapping.HiddenString(4));
+            report.AddCell(Ratio_SA, ProcessMapping.HiddenString(4));
             report.WriteCells();
             foreach (var result in groups)
             {
                 if (result.PostGroup.Level != 'T' || changedAfterTest)
                 {
-                    report.AddCell(string.Format(ProcessMapping.ManageUtils(312), result.PostGroup.Number, result.PostGroup.Level));
-                    report.AddCell(result.PostGroup.Level == 'T' ? result.SyF : result.ShF, UNIT.Stress, ProcessMapping.ManageUtils(844));
-                    report.AddCell(result.W, UNIT.Force, ProcessMapping.ManageUtils(8));
-                    report.AddCell(result.MO, UNIT.Moment, ProcessMapping.ManageUtils(8));
-                    report.AddCell(result.MA, UNIT.Moment, ProcessMapping.ManageUtils(8));
-                    report.AddCell(Math.Max(result.SHO, result.SHA), UNIT.Stress, ProcessMapping.ManageUtils(844));
-                    report.AddCell(Math.Max(result.SRO, result.SRA), UNIT.Stress, ProcessMapping.ManageUtils(276));
-                    report.AddCell(Math.Max(result.STO, result.STA), UNIT.Stress, ProcessMapping.ManageUtils(276));
-                    report.AddCell(Math.Max(result.Ratio_SHO, result.Ratio_SHA), ProcessMapping.ManageUtils(848));
-                    report.AddCell(Math.Max(result.Ratio_SRO, result.Ratio_SRA), ProcessMapping.ManageUtils(4));
-                    report.AddCell(Math.Max(result.Ratio_STO, result.Ratio_STA), ProcessMapping.ManageUtils(4));
+                    report.AddCell(string.Format(ProcessMapping.HiddenString(312), result.PostGroup.Number, result.PostGroup.Level));
+                    report.AddCell(result.PostGroup.Level == 'T' ? result.SyF : result.ShF, UNIT.Stress, ProcessMapping.HiddenString(844));
+                    report.AddCell(result.W, UNIT.Force, ProcessMapping.HiddenString(8));
+                    report.AddCell(result.MO, UNIT.Moment, ProcessMapping.HiddenString(8));
+                    report.AddCell(result.MA, UNIT.Moment, ProcessMapping.HiddenString(8));
+                    report.AddCell(Math.Max(result.SHO, result.SHA), UNIT.Stress, ProcessMapping.HiddenString(844));
+                    report.AddCell(Math.Max(result.SRO, result.SRA), UNIT.Stress, ProcessMapping.HiddenString(276));
+                    report.AddCell(Math.Max(result.STO, result.STA), UNIT.Stress, ProcessMapping.HiddenString(276));
+                    report.AddCell(Math.Max(result.Ratio_SHO, result.Ratio_SHA), ProcessMapping.HiddenString(848));
+                    report.AddCell(Math.Max(result.Ratio_SRO, result.Ratio_SRA), ProcessMapping.HiddenString(4));
+                    report.AddCell(Math.Max(result.Ratio_STO, result.Ratio_STA), ProcessMapping.HiddenString(4));
                     report.WriteCells();
                 }
             }
 
             report.WriteLine('-', 132);
-            report.WriteLine(ProcessMapping.ManageUtils(852));
+            report.WriteLine(ProcessMapping.HiddenString(852));
             report.WriteLine();
-            report.WriteLine(ProcessMapping.ManageUtils(856));
+            report.WriteLine(ProcessMapping.HiddenString(856));
             report.WriteLine('-', 132);
-            report.WriteLine(ProcessMapping.ManageUtils(860));
-            report.WriteLine(ProcessMapping.ManageUtils(864));
-            report.WriteLine(ProcessMapping.ManageUtils(836) + inputLabel + ProcessMapping.ManageUtils(868) + mandatoryLabel + ProcessMapping.ManageUtils(872) + inputLabel + ProcessMapping.ManageUtils(628) + mandatoryLabel);
+            report.WriteLine(ProcessMapping.HiddenString(860));
+            report.WriteLine(ProcessMapping.HiddenString(864));
+            report.WriteLine(ProcessMapping.HiddenString(836) + inputLabel + ProcessMapping.HiddenString(868) + mandatoryLabel + ProcessMapping.HiddenString(872) + inputLabel + ProcessMapping.HiddenString(628) + mandatoryLabel);
             foreach (var result in groups)
             {
                 if (result.PostGroup.Level != 'T' || changedAfterTest)
                 {
-                    report.AddCell(string.Format(ProcessMapping.ManageUtils(876), result.PostGroup.Number));
-                    report.AddCell(result.Wmin, UNIT.Force, ProcessMapping.ManageUtils(772));
-                    report.AddCell(result.WmaxFlange, UNIT.Force, ProcessMapping.ManageUtils(8));
-                    report.AddCell(result.Wmax[0], UNIT.Force, ProcessMapping.ManageUtils(880));
-                    report.AddCell(Math.Min(result.WmaxFlange, result.Wmax[0]), UNIT.Force, ProcessMapping.ManageUtils(8));
-                    report.AddCell(result.Tmin[0], UNIT.Moment, ProcessMapping.ManageUtils(8));
-                    report.AddCell(result.Tmax[0], UNIT.Moment, ProcessMapping.ManageUtils(8));
-                    report.AddCell(result.Wmax[1], UNIT.Force, ProcessMapping.ManageUtils(324));
-                    report.AddCell(Math.Min(result.WmaxFlange, result.Wmax[1]), UNIT.Force, ProcessMapping.ManageUtils(8));
-                    report.AddCell(result.Tmin[1], UNIT.Moment, ProcessMapping.ManageUtils(8));
-                    report.AddCell(result.Tmax[1], UNIT.Moment, ProcessMapping.ManageUtils(8));
+                    report.AddCell(string.Format(ProcessMapping.HiddenString(876), result.PostGroup.Number));
+                    report.AddCell(result.Wmin, UNIT.Force, ProcessMapping.HiddenString(772));
+                    report.AddCell(result.WmaxFlange, UNIT.Force, ProcessMapping.HiddenString(8));
+                    report.AddCell(result.Wmax[0], UNIT.Force, ProcessMapping.HiddenString(880));
+                    report.AddCell(Math.Min(result.WmaxFlange, result.Wmax[0]), UNIT.Force, ProcessMapping.HiddenString(8));
+                    report.AddCell(result.Tmin[0], UNIT.Moment, ProcessMapping.HiddenString(8));
+                    report.AddCell(result.Tmax[0], UNIT.Moment, ProcessMapping.HiddenString(8));
+                    report.AddCell(result.Wmax[1], UNIT.Force, ProcessMapping.HiddenString(324));
+                    report.AddCell(Math.Min(result.WmaxFlange, result.Wmax[1]), UNIT.Force, ProcessMapping.HiddenString(8));
+                    report.AddCell(result.Tmin[1], UNIT.Moment, ProcessMapping.HiddenString(8));
+                    report.AddCell(result.Tmax[1], UNIT.Moment, ProcessMapping.HiddenString(8));
                     report.WriteCells();
                 }
             }
 
             report.WriteLine('-', 132);
-            report.WriteLine(ProcessMapping.ManageUtils(884));
-            report.WriteLine(ProcessMapping.ManageUtils(888));
-            report.WriteLine(ProcessMapping.ManageUtils(892));
+            report.WriteLine(ProcessMapping.HiddenString(884));
+            report.WriteLine(ProcessMapping.HiddenString(888));
+            report.WriteLine(ProcessMapping.HiddenString(892));
             report.WriteLine('-', 132);
             // The operating window is printed only when it is non-empty (max Tmin < min Tmax).
             if (MaxTmin_A < MinTmax_A)
             {
-                report.WriteLine(ProcessMapping.ManageUtils(896));
-                report.WriteLine(ProcessMapping.ManageUtils(900) + mandatoryLabel + ProcessMapping.ManageUtils(628) + inputLabel);
-                report.AddCell(ProcessMapping.ManageUtils(904));
+                report.WriteLine(ProcessMapping.HiddenString(896));
+                report.WriteLine(ProcessMapping.HiddenString(900) + mandatoryLabel + ProcessMapping.HiddenString(628) + inputLabel);
+                report.AddCell(ProcessMapping.HiddenString(904));
                 report.AddCell(25);
-                report.AddCell(MaxTmin_A, UNIT.Moment, ProcessMapping.ManageUtils(8));
-                report.AddCell(MinTmax_A, UNIT.Moment, ProcessMapping.ManageUtils(8));
-                report.AddCell(MaxWmin_A, UNIT.Force, ProcessMapping.ManageUtils(8));
-                report.AddCell(MinWmax_A, UNIT.Force, ProcessMapping.ManageUtils(8));
+                report.AddCell(MaxTmin_A, UNIT.Moment, ProcessMapping.HiddenString(8));
+                report.AddCell(MinTmax_A, UNIT.Moment, ProcessMapping.HiddenString(8));
+                report.AddCell(MaxWmin_A, UNIT.Force, ProcessMapping.HiddenString(8));
+                report.AddCell(MinWmax_A, UNIT.Force, ProcessMapping.HiddenString(8));
                 report.WriteCells();
             }
             else
             {
-                report.WriteLine(ProcessMapping.ManageUtils(908));
+                report.WriteLine(ProcessMapping.HiddenString(908));
             }
 
             if (MaxTmin_B != double.MinValue)
             {
-                report.AddCell(ProcessMapping.ManageUtils(912));
+                report.AddCell(ProcessMapping.HiddenString(912));
                 report.AddCell(13);
-                report.AddCell(MaxTmin_B, UNIT.Moment, ProcessMapping.ManageUtils(8));
-                report.AddCell(MinTmax_B, UNIT.Moment, ProcessMapping.ManageUtils(8));
-                report.AddCell(MaxWmin_B, UNIT.Force, ProcessMapping.ManageUtils(8));
-                report.AddCell(MinWmax_B, UNIT.Force, ProcessMapping.ManageUtils(8));
+                report.AddCell(MaxTmin_B, UNIT.Moment, ProcessMapping.HiddenString(8));
+                report.AddCell(MinTmax_B, UNIT.Moment, ProcessMapping.HiddenString(8));
+                report.AddCell(MaxWmin_B, UNIT.Force, ProcessMapping.HiddenString(8));
+                report.AddCell(MinWmax_B, UNIT.Force, ProcessMapping.HiddenString(8));
                 report.WriteCells();
             }
 
             report.WriteLine('-', 132);
             report.WriteLine();
-            report.WriteLine(ProcessMapping.ManageUtils(340) + (MaxRATIO_Flange > 1 ? ProcessMapping.ManageUtils(348) : ProcessMapping.ManageUtils(344)));
+            report.WriteLine(ProcessMapping.HiddenString(340) + (MaxRATIO_Flange > 1 ? ProcessMapping.HiddenString(348) : ProcessMapping.HiddenString(344)));
         }
 
         /// <summary>
@@ -2148,39 +2148,39 @@ namespace Obdanix.PostProcessing
             report.WriteLine();
 
             // The node pair is padded to 15 characters so the header columns line up.
-            string nodes = (((Element)pFlange.Flange).Node1.Name + ProcessMapping.ManageUtils(48) + ((Element)pFlange.Flange).Node2.Name).PadRight(15);
+            string nodes = (((Element)pFlange.Flange).Node1.Name + ProcessMapping.HiddenString(48) + ((Element)pFlange.Flange).Node2.Name).PadRight(15);
             string label = ((Element)pFlange.Flange).Label == null
                                ? ""
                                : ((Element)pFlange.Flange).Label;
-            report.WriteLine(ProcessMapping.ManageUtils(52) + nodes + ProcessMapping.ManageUtils(916) + ((Element)pFlange.Flange).Description.PadRight(10) +
-                                    ProcessMapping.ManageUtils(64) + label.PadRight(20) + ProcessMapping.ManageUtils(24) + pFlange.Title);
-            report.WriteLine(ProcessMapping.ManageUtils(68));
+            report.WriteLine(ProcessMapping.HiddenString(52) + nodes + ProcessMapping.HiddenString(916) + ((Element)pFlange.Flange).Description.PadRight(10) +
+                                    ProcessMapping.HiddenString(64) + label.PadRight(20) + ProcessMapping.HiddenString(24) + pFlange.Title);
+            report.WriteLine(ProcessMapping.HiddenString(68));
             report.WriteLine();
 
             string methodText;
             string attributeText;
             if (testCode == 'A')
             {
-                methodText = ProcessMapping.ManageUtils(920) + (
-                                   flangeGasket == 1 ? ProcessMapping.ManageUtils(936) : (flangeGasket == 2 ? ProcessMapping.ManageUtils(932) : (flangeGasket == 3 ? ProcessMapping.ManageUtils(928) : ProcessMapping.ManageUtils(924))));
+                methodText = ProcessMapping.HiddenString(920) + (
+                                   flangeGasket == 1 ? ProcessMapping.HiddenString(936) : (flangeGasket == 2 ? ProcessMapping.HiddenString(932) : (flangeGasket == 3 ? ProcessMapping.HiddenString(928) : ProcessMapping.HiddenString(924))));
                 // Only attribute values 0 and 1 have their own text under 'A'. Any other value
                 // uses the third text.
-                attributeText = attribute == 0 ? ProcessMapping.ManageUtils(948) : (attribute == 1 ? ProcessMapping.ManageUtils(944) : ProcessMapping.ManageUtils(940));
+                attributeText = attribute == 0 ? ProcessMapping.HiddenString(948) : (attribute == 1 ? ProcessMapping.HiddenString(944) : ProcessMapping.HiddenString(940));
             }
             else if (testCode == 'R')
             {
-                methodText = ProcessMapping.ManageUtils(952) +
-                    (flangeGasket == 1 ? ProcessMapping.ManageUtils(968) : (flangeGasket == 2 ? ProcessMapping.ManageUtils(964) : (flangeGasket == 3 ? ProcessMapping.ManageUtils(960) : ProcessMapping.ManageUtils(956))));
-                attributeText = attribute == 0 ? ProcessMapping.ManageUtils(980) : (attribute == 1 ? ProcessMapping.ManageUtils(976) : (attribute == 2 ? ProcessMapping.ManageUtils(944) : ProcessMapping.ManageUtils(972)));
+                methodText = ProcessMapping.HiddenString(952) +
+                    (flangeGasket == 1 ? ProcessMapping.HiddenString(968) : (flangeGasket == 2 ? ProcessMapping.HiddenString(964) : (flangeGasket == 3 ? ProcessMapping.HiddenString(960) : ProcessMapping.HiddenString(956))));
+                attributeText = attribute == 0 ? ProcessMapping.HiddenString(980) : (attribute == 1 ? ProcessMapping.HiddenString(976) : (attribute == 2 ? ProcessMapping.HiddenString(944) : ProcessMapping.HiddenString(972)));
             }
             else
             {
-                methodText = ProcessMapping.ManageUtils(984) +
-                                   (flangeGasket == 1 ? ProcessMapping.ManageUtils(992) : ProcessMapping.ManageUtils(988));
-                attributeText = ProcessMapping.ManageUtils(944);
+                methodText = ProcessMapping.HiddenString(984) +
+                                   (flangeGasket == 1 ? ProcessMapping.HiddenString(992) : ProcessMapping.HiddenString(988));
+                attributeText = ProcessMapping.HiddenString(944);
             }
 
-            report.WriteLine(ProcessMapping.ManageUtils(996) + methodText.PadRight(36) + ProcessMapping.ManageUtils(1000) + attributeText.PadRight(4) + ProcessMapping.ManageUtils(1004));
+            report.WriteLine(ProcessMapping.HiddenString(996) + methodText.PadRight(36) + ProcessMapping.HiddenString(1000) + attributeText.PadRight(4) + ProcessMapping.HiddenString(1004));
             report.WriteLine();
         }
         #endregion
@@ -2198,55 +2198,55 @@ namespace Obdanix.PostProcessing
                 return;
             }
 
-            report.WritePropertyLine(ProcessMapping.ManageUtils(272), 40, designPressure, UNIT.Pressure, ProcessMapping.ManageUtils(276));
-            report.WriteTemperatureLine(ProcessMapping.ManageUtils(280), 40, designTemperature, ProcessMapping.ManageUtils(276));
-            report.WriteTemperatureLine(ProcessMapping.ManageUtils(1008), 40, roomTemperature, ProcessMapping.ManageUtils(276));
-            report.WriteLine(string.Format(ProcessMapping.ManageUtils(1012), flangeType));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(1016), 40, TF, UNIT.Length, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(1020), 40, DF, UNIT.Length, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(1024), 40, DI, UNIT.Length, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(1028), 40, HL, UNIT.Length, ProcessMapping.ManageUtils(276));
+            report.WritePropertyLine(ProcessMapping.HiddenString(272), 40, designPressure, UNIT.Pressure, ProcessMapping.HiddenString(276));
+            report.WriteTemperatureLine(ProcessMapping.HiddenString(280), 40, designTemperature, ProcessMapping.HiddenString(276));
+            report.WriteTemperatureLine(ProcessMapping.HiddenString(1008), 40, roomTemperature, ProcessMapping.HiddenString(276));
+            report.WriteLine(string.Format(ProcessMapping.HiddenString(1012), flangeType));
+            report.WritePropertyLine(ProcessMapping.HiddenString(1016), 40, TF, UNIT.Length, ProcessMapping.HiddenString(276));
+            report.WritePropertyLine(ProcessMapping.HiddenString(1020), 40, DF, UNIT.Length, ProcessMapping.HiddenString(276));
+            report.WritePropertyLine(ProcessMapping.HiddenString(1024), 40, DI, UNIT.Length, ProcessMapping.HiddenString(276));
+            report.WritePropertyLine(ProcessMapping.HiddenString(1028), 40, HL, UNIT.Length, ProcessMapping.HiddenString(276));
             // G0 and G1 are printed only when positive. A zero means no hub.
             if (G0 > 0)
             {
-                report.WritePropertyLine(ProcessMapping.ManageUtils(1032), 40, G0, UNIT.Length, ProcessMapping.ManageUtils(276));
+                report.WritePropertyLine(ProcessMapping.HiddenString(1032), 40, G0, UNIT.Length, ProcessMapping.HiddenString(276));
             }
 
             if (G1 > 0)
             {
-                report.WritePropertyLine(ProcessMapping.ManageUtils(1036), 40, G1, UNIT.Length, ProcessMapping.ManageUtils(276));
+                report.WritePropertyLine(ProcessMapping.HiddenString(1036), 40, G1, UNIT.Length, ProcessMapping.HiddenString(276));
             }
 
-            report.WritePropertyLine(ProcessMapping.ManageUtils(288), 40, BC, UNIT.Length, ProcessMapping.ManageUtils(276));
-            report.WriteLine(string.Format(ProcessMapping.ManageUtils(1040), NB));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(284), 40, DG, UNIT.Length, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(1044), 40, BG, UNIT.Length, ProcessMapping.ManageUtils(276));
-            report.WriteLine(string.Format(ProcessMapping.ManageUtils(1048), MG));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(1052), 40, YG, UNIT.Stress, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(1056), 40, DB, UNIT.Length, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(356), 40, AB, UNIT.Area, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(1060), 40, DH, UNIT.Length, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(1064), 40, PC, UNIT.Length, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(1068), 40, DP, UNIT.Length, ProcessMapping.ManageUtils(276));
-            report.WritePropertyLine(ProcessMapping.ManageUtils(1072), 40, DN, UNIT.Length, ProcessMapping.ManageUtils(276));
-            report.WriteLine(string.Format(ProcessMapping.ManageUtils(1076), BE));
-            report.WriteLine(string.Format(ProcessMapping.ManageUtils(1080), B1));
-            report.WriteLine(string.Format(ProcessMapping.ManageUtils(1084), B2));
-            report.WriteLine(string.Format(ProcessMapping.ManageUtils(1088), T1));
-            report.WriteLine(string.Format(ProcessMapping.ManageUtils(1092), T2));
+            report.WritePropertyLine(ProcessMapping.HiddenString(288), 40, BC, UNIT.Length, ProcessMapping.HiddenString(276));
+            report.WriteLine(string.Format(ProcessMapping.HiddenString(1040), NB));
+            report.WritePropertyLine(ProcessMapping.HiddenString(284), 40, DG, UNIT.Length, ProcessMapping.HiddenString(276));
+            report.WritePropertyLine(ProcessMapping.HiddenString(1044), 40, BG, UNIT.Length, ProcessMapping.HiddenString(276));
+            report.WriteLine(string.Format(ProcessMapping.HiddenString(1048), MG));
+            report.WritePropertyLine(ProcessMapping.HiddenString(1052), 40, YG, UNIT.Stress, ProcessMapping.HiddenString(276));
+            report.WritePropertyLine(ProcessMapping.HiddenString(1056), 40, DB, UNIT.Length, ProcessMapping.HiddenString(276));
+            report.WritePropertyLine(ProcessMapping.HiddenString(356), 40, AB, UNIT.Area, ProcessMapping.HiddenString(276));
+            report.WritePropertyLine(ProcessMapping.HiddenString(1060), 40, DH, UNIT.Length, ProcessMapping.HiddenString(276));
+            report.WritePropertyLine(ProcessMapping.HiddenString(1064), 40, PC, UNIT.Length, ProcessMapping.HiddenString(276));
+            report.WritePropertyLine(ProcessMapping.HiddenString(1068), 40, DP, UNIT.Length, ProcessMapping.HiddenString(276));
+            report.WritePropertyLine(ProcessMapping.HiddenString(1072), 40, DN, UNIT.Length, ProcessMapping.HiddenString(276));
+            report.WriteLine(string.Format(ProcessMapping.HiddenString(1076), BE));
+            report.WriteLine(string.Format(ProcessMapping.HiddenString(1080), B1));
+            report.WriteLine(string.Format(ProcessMapping.HiddenString(1084), B2));
+            report.WriteLine(string.Format(ProcessMapping.HiddenString(1088), T1));
+            report.WriteLine(string.Format(ProcessMapping.HiddenString(1092), T2));
             if (testCode == 'R')
             {
-                report.WriteLine(string.Format(ProcessMapping.ManageUtils(1096), MU));
+                report.WriteLine(string.Format(ProcessMapping.HiddenString(1096), MU));
             }
 
             // WS is printed only when it is set. A value below 1 adds a note that the mean-load
             // rule applies.
             if (WS != 0)
             {
-                report.WriteLine(string.Format(ProcessMapping.ManageUtils(1100), WS));
+                report.WriteLine(string.Format(ProcessMapping.HiddenString(1100), WS));
                 if (WS < 1)
                 {
-                    report.WriteLine(ProcessMapping.ManageUtils(1104));
+                    report.WriteLine(ProcessMapping.HiddenString(1104));
                 }
             }
         }

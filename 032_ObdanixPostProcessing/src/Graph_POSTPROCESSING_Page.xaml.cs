@@ -34,7 +34,7 @@ namespace Obdanix.PostProcessing {
 
             Obdanix.MetaPiping.Core.Model designModel = LoadDesignModel();
             if (designModel == null) {
-                System.Windows.MessageBox.Show(Obdanix.PostProcessing.Connections.ProcessMapping.ManageUtils(1660));
+                System.Windows.MessageBox.Show(Obdanix.PostProcessing.Connections.ProcessMapping.HiddenString(1660));
                 return;
             }
 
@@ -55,12 +55,12 @@ namespace Obdanix.PostProcessing {
             // When the definition was renamed, the old definition file and its sibling result file
             // (same path, extension changed) are deleted so the study folder keeps one pair per
             // page. An empty Name means nothing was saved yet, so nothing is removed.
-            if (Name.Text != "" && Name.Text != postModel.Name + Obdanix.PostProcessing.Connections.ProcessMapping.ManageUtils(1664)) {
-                string oldFilename = _ProjectViewModel.GetCurrentStudyDirectory() + Obdanix.PostProcessing.Connections.ProcessMapping.ManageUtils(1668) + Name.Text;
+            if (Name.Text != "" && Name.Text != postModel.Name + Obdanix.PostProcessing.Connections.ProcessMapping.HiddenString(1664)) {
+                string oldFilename = _ProjectViewModel.GetCurrentStudyDirectory() + Obdanix.PostProcessing.Connections.ProcessMapping.HiddenString(1668) + Name.Text;
                 if (File.Exists(oldFilename)) {
                     File.Delete(oldFilename);
                 }
-                oldFilename = System.IO.Path.ChangeExtension(oldFilename, Obdanix.PostProcessing.Connections.ProcessMapping.ManageUtils(1672));
+                oldFilename = System.IO.Path.ChangeExtension(oldFilename, Obdanix.PostProcessing.Connections.ProcessMapping.HiddenString(1672));
                 if (File.Exists(oldFilename)) {
                     File.Delete(oldFilename);
                 }
@@ -68,8 +68,8 @@ namespace Obdanix.PostProcessing {
 
             // Name must be set before building the path, because the file is saved under Name.Text
             // and the same text is stored in NodeDatas[0] for the graph.
-            Name.Text = postModel.Name + Obdanix.PostProcessing.Connections.ProcessMapping.ManageUtils(1664);
-            string filename = _ProjectViewModel.GetCurrentStudyDirectory() + Obdanix.PostProcessing.Connections.ProcessMapping.ManageUtils(1668) + Name.Text;
+            Name.Text = postModel.Name + Obdanix.PostProcessing.Connections.ProcessMapping.HiddenString(1664);
+            string filename = _ProjectViewModel.GetCurrentStudyDirectory() + Obdanix.PostProcessing.Connections.ProcessMapping.HiddenString(1668) + Name.Text;
             postModel.SaveToFile(filename);
             _GraphNodeModel.NodeDatas[0] = Name.Text;
             Title.Text = postModel.Title;
@@ -87,21 +87,21 @@ namespace Obdanix.PostProcessing {
                 if (IsSavable) {
                     return postModel;
                 }
-                System.Windows.MessageBox.Show(Obdanix.PostProcessing.Connections.ProcessMapping.ManageUtils(1676));
+                System.Windows.MessageBox.Show(Obdanix.PostProcessing.Connections.ProcessMapping.HiddenString(1676));
                 return null;
             }
 
             bool isLoaded = false;
-            string filename = _ProjectViewModel.GetCurrentStudyDirectory() + Obdanix.PostProcessing.Connections.ProcessMapping.ManageUtils(1680) + Name.Text;
+            string filename = _ProjectViewModel.GetCurrentStudyDirectory() + Obdanix.PostProcessing.Connections.ProcessMapping.HiddenString(1680) + Name.Text;
             if (File.Exists(filename)) {
                 try {
                     postModel.LoadFromFile(filename);
                     isLoaded = true;
                 } catch {
-                    System.Windows.MessageBox.Show(Obdanix.PostProcessing.Connections.ProcessMapping.ManageUtils(1684));
+                    System.Windows.MessageBox.Show(Obdanix.PostProcessing.Connections.ProcessMapping.HiddenString(1684));
                 }
             } else {
-                System.Windows.MessageBox.Show(Obdanix.PostProcessing.Connections.ProcessMapping.ManageUtils(1688));
+                System.Windows.MessageBox.Show(Obdanix.PostProcessing.Connections.ProcessMapping.HiddenString(1688));
             }
 
             // With IsSavable true the fresh, possibly unloaded model is still returned, so a
@@ -121,7 +121,7 @@ namespace Obdanix.PostProcessing {
             // A solution object is returned even after a failed load (already disposed), so the
             // mechanical solution is checked as well before use.
             if (solution == null || solution.GetMechanicalSolution() == null) {
-                MessageBox.Show(Obdanix.PostProcessing.Connections.ProcessMapping.ManageUtils(1692));
+                MessageBox.Show(Obdanix.PostProcessing.Connections.ProcessMapping.HiddenString(1692));
                 return;
             }
 
@@ -129,12 +129,12 @@ namespace Obdanix.PostProcessing {
             // so it matches the model the solver used.
             PostModel postModel = LoadPostModel(solution.GetMechanicalSolution().GetDesignModel(), false);
             if (postModel != null) {
-                string resultFilename = Path.Combine(_ProjectViewModel.GetCurrentStudyDirectory(), postModel.Name + Obdanix.PostProcessing.Connections.ProcessMapping.ManageUtils(1672));
+                string resultFilename = Path.Combine(_ProjectViewModel.GetCurrentStudyDirectory(), postModel.Name + Obdanix.PostProcessing.Connections.ProcessMapping.HiddenString(1672));
                 PostAnalysis analysis = new PostAnalysis();
                 if (analysis.Calculate(postModel, solution, resultFilename)) {
                     // NodeDatas[2] holds only the file name; PrepareMapping joins it to the
                     // current study directory when opening.
-                    ResultFilename.Text = postModel.Name + Obdanix.PostProcessing.Connections.ProcessMapping.ManageUtils(1672);
+                    ResultFilename.Text = postModel.Name + Obdanix.PostProcessing.Connections.ProcessMapping.HiddenString(1672);
                     _GraphNodeModel.NodeDatas[2] = ResultFilename.Text;
                     if (_SaveGraphMethod != null) {
                         _SaveGraphMethod.Invoke();
@@ -143,7 +143,7 @@ namespace Obdanix.PostProcessing {
                     // passed.
                     PrepareMapping(ResultFilename, null);
                 } else {
-                    MessageBox.Show(Obdanix.PostProcessing.Connections.ProcessMapping.ManageUtils(1696));
+                    MessageBox.Show(Obdanix.PostProcessing.Connections.ProcessMapping.HiddenString(1696));
                 }
             }
 
@@ -251,9 +251,9 @@ namespace Obdanix.PostProcessing {
             string studyName = _ProjectViewModel.GetCurrentStudyName();
             // The study-named file is tried first and a fixed file name in the same directory is
             // the fallback; if neither exists the caller gets null.
-            string filename = System.IO.Path.Combine(studyDirectory, studyName + Obdanix.PostProcessing.Connections.ProcessMapping.ManageUtils(1700));
+            string filename = System.IO.Path.Combine(studyDirectory, studyName + Obdanix.PostProcessing.Connections.ProcessMapping.HiddenString(1700));
             if (!File.Exists(filename)) {
-                filename = System.IO.Path.Combine(studyDirectory, Obdanix.PostProcessing.Connections.ProcessMapping.ManageUtils(1704));
+                filename = System.IO.Path.Combine(studyDirectory, Obdanix.PostProcessing.Connections.ProcessMapping.HiddenString(1704));
             }
             if (!File.Exists(filename)) {
                 return null;

@@ -374,7 +374,7 @@ namespace Obdanix.PostProcessing
                                     OperatingCondition aOperatingCondition = aStaticCase.GetOperatingCondition(aElement);
                                     if (aOperatingCondition != null)
                                     {
-                                        fCorrection = aElement.Material.GetProperty(ProcessMapping.ManageUtils(0), aOperatingCondition.Temperature, 0d) / aElement.Material.GetProperty(ProcessMapping.ManageUtils(0), m_Model.GetElementRoomTemperature(aElement), 0d);
+                                        fCorrection = aElement.Material.GetProperty(ProcessMapping.HiddenString(0), aOperatingCondition.Temperature, 0d) / aElement.Material.GetProperty(ProcessMapping.HiddenString(0), m_Model.GetElementRoomTemperature(aElement), 0d);
                                     }
                                 }
                                 // Forces are stored 12 per sub-element, with 6 for each extremity.
@@ -399,7 +399,7 @@ namespace Obdanix.PostProcessing
                                     OperatingCondition aOperatingCondition = aStaticCase.GetOperatingCondition((Element)aFlange);
                                     if (aOperatingCondition != null)
                                     {
-                                        fCorrection = ((Element)aFlange).Material.GetProperty(ProcessMapping.ManageUtils(0), aOperatingCondition.Temperature, 0d) / ((Element)aFlange).Material.GetProperty(ProcessMapping.ManageUtils(0), m_Model.GetElementRoomTemperature((Element)aFlange), 0d);
+                                        fCorrection = ((Element)aFlange).Material.GetProperty(ProcessMapping.HiddenString(0), aOperatingCondition.Temperature, 0d) / ((Element)aFlange).Material.GetProperty(ProcessMapping.HiddenString(0), m_Model.GetElementRoomTemperature((Element)aFlange), 0d);
                                     }
                                 }
                                 int offset = 12 * ((Element)aFlange).Index;
@@ -534,11 +534,11 @@ namespace Obdanix.PostProcessing
                             displacedCoordinates[c, 0] = coordinates[c] + nodeResults[iNode][iGroup].Results[c, 0];
                             displacedCoordinates[c, 1] = coordinates[c] + nodeResults[iNode][iGroup].Results[c, 1];
                         }
-                        WriteResultRow(pGroup, displacedCoordinates, 3, (UNIT)0, ProcessMapping.ManageUtils(4), 0, (UNIT)46, null);
+                        WriteResultRow(pGroup, displacedCoordinates, 3, (UNIT)0, ProcessMapping.HiddenString(4), 0, (UNIT)46, null);
                     }
                     else
                     {
-                        WriteResultRow(pGroup, nodeResults[iNode][iGroup].Results, 3, (UNIT)38, ProcessMapping.ManageUtils(4), 3, (UNIT)39, ProcessMapping.ManageUtils(4));
+                        WriteResultRow(pGroup, nodeResults[iNode][iGroup].Results, 3, (UNIT)38, ProcessMapping.HiddenString(4), 3, (UNIT)39, ProcessMapping.HiddenString(4));
                     }
                 }
             }
@@ -548,7 +548,7 @@ namespace Obdanix.PostProcessing
                 WriteElementHeader(m_PostModel.Elements[iElement]);
                 for (int iGroup = 0; iGroup < m_PostModel.Groups.Count; iGroup++)
                 {
-                    WriteResultRow(m_PostModel.Groups[iGroup], elementResults[iElement][iGroup].Results, 3, (UNIT)41, ProcessMapping.ManageUtils(8), 3, (UNIT)42, ProcessMapping.ManageUtils(8));
+                    WriteResultRow(m_PostModel.Groups[iGroup], elementResults[iElement][iGroup].Results, 3, (UNIT)41, ProcessMapping.HiddenString(8), 3, (UNIT)42, ProcessMapping.HiddenString(8));
                 }
             }
 
@@ -559,7 +559,7 @@ namespace Obdanix.PostProcessing
                 WriteRestraintHeader(aPostRestraints[iRestraint], iRestraint, reactionIndices, componentIndices, out int nForces, out int nMoments);
                 for (int iGroup = 0; iGroup < m_PostModel.Groups.Count; iGroup++)
                 {
-                    WriteResultRow(m_PostModel.Groups[iGroup], restraintResults[iRestraint][iGroup].Results, nForces, (UNIT)41, ProcessMapping.ManageUtils(8), nMoments, (UNIT)42, ProcessMapping.ManageUtils(8));
+                    WriteResultRow(m_PostModel.Groups[iGroup], restraintResults[iRestraint][iGroup].Results, nForces, (UNIT)41, ProcessMapping.HiddenString(8), nMoments, (UNIT)42, ProcessMapping.HiddenString(8));
                 }
             }
 
@@ -671,63 +671,63 @@ namespace Obdanix.PostProcessing
             m_Report.WriteLine();
             if (m_PostModel.OutputDisplacedCoordinates)
             {
-                string coordinateLabel = (ProcessMapping.ManageUtils(12) + m_Model.OutUnits.GetUnitLabel((UNIT)0) + ProcessMapping.ManageUtils(16)).PadLeft(10);
-                m_Report.WriteLine(ProcessMapping.ManageUtils(20) + pNode.Node.Name.PadRight(10) + ProcessMapping.ManageUtils(24) + pNode.Title);
+                string coordinateLabel = (ProcessMapping.HiddenString(12) + m_Model.OutUnits.GetUnitLabel((UNIT)0) + ProcessMapping.HiddenString(16)).PadLeft(10);
+                m_Report.WriteLine(ProcessMapping.HiddenString(20) + pNode.Node.Name.PadRight(10) + ProcessMapping.HiddenString(24) + pNode.Title);
                 m_Report.WriteLine();
-                m_Report.WriteLine(ProcessMapping.ManageUtils(28));
-                m_Report.WriteLine(ProcessMapping.ManageUtils(32) + coordinateLabel);
+                m_Report.WriteLine(ProcessMapping.HiddenString(28));
+                m_Report.WriteLine(ProcessMapping.HiddenString(32) + coordinateLabel);
             }
             else
             {
-                string translationLabel = (ProcessMapping.ManageUtils(12) + m_Model.OutUnits.GetUnitLabel((UNIT)38) + ProcessMapping.ManageUtils(16)).PadLeft(10);
-                string rotationLabel = (ProcessMapping.ManageUtils(12) + m_Model.OutUnits.GetUnitLabel((UNIT)39) + ProcessMapping.ManageUtils(16)).PadLeft(10);
-                m_Report.WriteLine(ProcessMapping.ManageUtils(36) + pNode.Node.Name.PadRight(10) + ProcessMapping.ManageUtils(24) + pNode.Title);
+                string translationLabel = (ProcessMapping.HiddenString(12) + m_Model.OutUnits.GetUnitLabel((UNIT)38) + ProcessMapping.HiddenString(16)).PadLeft(10);
+                string rotationLabel = (ProcessMapping.HiddenString(12) + m_Model.OutUnits.GetUnitLabel((UNIT)39) + ProcessMapping.HiddenString(16)).PadLeft(10);
+                m_Report.WriteLine(ProcessMapping.HiddenString(36) + pNode.Node.Name.PadRight(10) + ProcessMapping.HiddenString(24) + pNode.Title);
                 m_Report.WriteLine();
-                m_Report.WriteLine(ProcessMapping.ManageUtils(40));
-                m_Report.WriteLine(ProcessMapping.ManageUtils(32) + translationLabel + ProcessMapping.ManageUtils(44) + rotationLabel);
+                m_Report.WriteLine(ProcessMapping.HiddenString(40));
+                m_Report.WriteLine(ProcessMapping.HiddenString(32) + translationLabel + ProcessMapping.HiddenString(44) + rotationLabel);
             }
             m_Report.WriteLine();
         }
 
         private void WriteElementHeader(PostElement pElement)
         {
-            string forceLabel = string.Concat(ProcessMapping.ManageUtils(12), m_Model.OutUnits.GetUnitLabel((UNIT)41), ProcessMapping.ManageUtils(16)).PadLeft(10);
-            string momentLabel = string.Concat(ProcessMapping.ManageUtils(12), m_Model.OutUnits.GetUnitLabel((UNIT)42), ProcessMapping.ManageUtils(16)).PadLeft(10);
+            string forceLabel = string.Concat(ProcessMapping.HiddenString(12), m_Model.OutUnits.GetUnitLabel((UNIT)41), ProcessMapping.HiddenString(16)).PadLeft(10);
+            string momentLabel = string.Concat(ProcessMapping.HiddenString(12), m_Model.OutUnits.GetUnitLabel((UNIT)42), ProcessMapping.HiddenString(16)).PadLeft(10);
             m_Report.WriteTitles();
             m_Report.WriteLine();
 
-            string elementName = string.Concat(pElement.Element.Node1.Name, ProcessMapping.ManageUtils(48), pElement.Element.Node2.Name).PadRight(15);
+            string elementName = string.Concat(pElement.Element.Node1.Name, ProcessMapping.HiddenString(48), pElement.Element.Node2.Name).PadRight(15);
             string nodeName = pElement.Extremity == 0 ? pElement.Element.Node1.Name.PadRight(10) : pElement.Element.Node2.Name.PadRight(10);
             string label = pElement.Element.Label ?? "";
-            m_Report.WriteLine(string.Concat(new string[] { ProcessMapping.ManageUtils(52), elementName, ProcessMapping.ManageUtils(56), nodeName, ProcessMapping.ManageUtils(60), pElement.Element.Description.PadRight(10), ProcessMapping.ManageUtils(64), label.PadRight(20), ProcessMapping.ManageUtils(24), pElement.Title }));
-            m_Report.WriteLine(ProcessMapping.ManageUtils(68));
+            m_Report.WriteLine(string.Concat(new string[] { ProcessMapping.HiddenString(52), elementName, ProcessMapping.HiddenString(56), nodeName, ProcessMapping.HiddenString(60), pElement.Element.Description.PadRight(10), ProcessMapping.HiddenString(64), label.PadRight(20), ProcessMapping.HiddenString(24), pElement.Title }));
+            m_Report.WriteLine(ProcessMapping.HiddenString(68));
             m_Report.WriteLine();
 
             Vector3D xAxis = new Vector3D();
             Vector3D yAxis = new Vector3D();
             Vector3D zAxis = new Vector3D();
             pElement.Element.GetLocalAxes(pElement.Extremity, out xAxis, out yAxis, out zAxis);
-            m_Report.WriteLine(ProcessMapping.ManageUtils(72));
+            m_Report.WriteLine(ProcessMapping.HiddenString(72));
             m_Report.WriteLine();
-            m_Report.WriteLine(string.Format(ProcessMapping.ManageUtils(76), xAxis.X, xAxis.Y, xAxis.Z));
-            m_Report.WriteLine(string.Format(ProcessMapping.ManageUtils(80), yAxis.X, yAxis.Y, yAxis.Z));
-            m_Report.WriteLine(string.Format(ProcessMapping.ManageUtils(84), zAxis.X, zAxis.Y, zAxis.Z));
+            m_Report.WriteLine(string.Format(ProcessMapping.HiddenString(76), xAxis.X, xAxis.Y, xAxis.Z));
+            m_Report.WriteLine(string.Format(ProcessMapping.HiddenString(80), yAxis.X, yAxis.Y, yAxis.Z));
+            m_Report.WriteLine(string.Format(ProcessMapping.HiddenString(84), zAxis.X, zAxis.Y, zAxis.Z));
             m_Report.WriteLine();
             m_Report.WriteLine();
-            m_Report.WriteLine(ProcessMapping.ManageUtils(88));
-            m_Report.WriteLine(string.Concat(ProcessMapping.ManageUtils(32), forceLabel, ProcessMapping.ManageUtils(44), momentLabel));
+            m_Report.WriteLine(ProcessMapping.HiddenString(88));
+            m_Report.WriteLine(string.Concat(ProcessMapping.HiddenString(32), forceLabel, ProcessMapping.HiddenString(44), momentLabel));
             m_Report.WriteLine();
         }
 
         private void WriteRestraintHeader(PostRestraint aRestraint, int index, int[] reactionIndices, int[,,] componentIndices, out int nForces, out int nMoments)
         {
-            string forceLabel = string.Concat(ProcessMapping.ManageUtils(12), m_Model.OutUnits.GetUnitLabel((UNIT)41), ProcessMapping.ManageUtils(16)).PadLeft(10);
-            string momentLabel = string.Concat(ProcessMapping.ManageUtils(12), m_Model.OutUnits.GetUnitLabel((UNIT)42), ProcessMapping.ManageUtils(16)).PadLeft(10);
+            string forceLabel = string.Concat(ProcessMapping.HiddenString(12), m_Model.OutUnits.GetUnitLabel((UNIT)41), ProcessMapping.HiddenString(16)).PadLeft(10);
+            string momentLabel = string.Concat(ProcessMapping.HiddenString(12), m_Model.OutUnits.GetUnitLabel((UNIT)42), ProcessMapping.HiddenString(16)).PadLeft(10);
             nForces = 0;
             nMoments = 0;
             m_Report.WriteTitles();
             m_Report.WriteLine();
-            m_Report.WriteLine(string.Concat(ProcessMapping.ManageUtils(92), aRestraint.Node.Name.PadRight(10), ProcessMapping.ManageUtils(24), aRestraint.Title));
+            m_Report.WriteLine(string.Concat(ProcessMapping.HiddenString(92), aRestraint.Node.Name.PadRight(10), ProcessMapping.HiddenString(24), aRestraint.Title));
 
             // Global reactions always report 3 forces and 3 moments.
             if (reactionIndices[index] != -1)
@@ -735,18 +735,18 @@ namespace Obdanix.PostProcessing
                 //Reactions in global axis system
                 nForces = 3;
                 nMoments = 3;
-                m_Report.WriteLine(ProcessMapping.ManageUtils(96));
+                m_Report.WriteLine(ProcessMapping.HiddenString(96));
                 m_Report.WriteLine();
-                m_Report.WriteLine(ProcessMapping.ManageUtils(100));
-                m_Report.WriteLine(string.Concat(ProcessMapping.ManageUtils(32), forceLabel, ProcessMapping.ManageUtils(44), momentLabel));
+                m_Report.WriteLine(ProcessMapping.HiddenString(100));
+                m_Report.WriteLine(string.Concat(ProcessMapping.HiddenString(32), forceLabel, ProcessMapping.HiddenString(44), momentLabel));
                 m_Report.WriteLine();
                 return;
             }
 
             //Restraint forces in local axis system
-            m_Report.WriteLine(ProcessMapping.ManageUtils(104));
+            m_Report.WriteLine(ProcessMapping.HiddenString(104));
             m_Report.WriteLine();
-            m_Report.WriteLine(ProcessMapping.ManageUtils(108));
+            m_Report.WriteLine(ProcessMapping.HiddenString(108));
             m_Report.WriteLine();
 
             List<Restraint> aRestraints = m_Model.Restraints.Where(rs => rs.Node == aRestraint.Node).ToList();
@@ -763,17 +763,17 @@ namespace Obdanix.PostProcessing
                 {
                     nForces = 3;
                     nMoments = 3;
-                    m_Report.WriteLine(string.Format(ProcessMapping.ManageUtils(112), label.PadRight(20), pRestraint.Description.PadRight(20), xAxis.X, xAxis.Y, xAxis.Z));
-                    m_Report.WriteLine(string.Format(ProcessMapping.ManageUtils(116), yAxis.X, yAxis.Y, yAxis.Z));
-                    m_Report.WriteLine(string.Format(ProcessMapping.ManageUtils(120), zAxis.X, zAxis.Y, zAxis.Z));
-                    m_Report.WriteLine(string.Format(ProcessMapping.ManageUtils(124), xAxis.X, xAxis.Y, xAxis.Z));
-                    m_Report.WriteLine(string.Format(ProcessMapping.ManageUtils(128), yAxis.X, yAxis.Y, yAxis.Z));
-                    m_Report.WriteLine(string.Format(ProcessMapping.ManageUtils(132), zAxis.X, zAxis.Y, zAxis.Z));
+                    m_Report.WriteLine(string.Format(ProcessMapping.HiddenString(112), label.PadRight(20), pRestraint.Description.PadRight(20), xAxis.X, xAxis.Y, xAxis.Z));
+                    m_Report.WriteLine(string.Format(ProcessMapping.HiddenString(116), yAxis.X, yAxis.Y, yAxis.Z));
+                    m_Report.WriteLine(string.Format(ProcessMapping.HiddenString(120), zAxis.X, zAxis.Y, zAxis.Z));
+                    m_Report.WriteLine(string.Format(ProcessMapping.HiddenString(124), xAxis.X, xAxis.Y, xAxis.Z));
+                    m_Report.WriteLine(string.Format(ProcessMapping.HiddenString(128), yAxis.X, yAxis.Y, yAxis.Z));
+                    m_Report.WriteLine(string.Format(ProcessMapping.HiddenString(132), zAxis.X, zAxis.Y, zAxis.Z));
                 }
                 else if (pRestraint is MultiRestraint)
                 {
                     bool bFirstLine = true;
-                    string title = string.Concat(label.PadRight(20), ProcessMapping.ManageUtils(136), pRestraint.Description.PadRight(20));
+                    string title = string.Concat(label.PadRight(20), ProcessMapping.HiddenString(136), pRestraint.Description.PadRight(20));
                     for (int c = 0; c < 6; c++)
                     {
                         // The component indices come from the same mapping used in Calculate, so
@@ -793,9 +793,9 @@ namespace Obdanix.PostProcessing
                         }
                         // Rows are turned into 1-based labels: a force row of 0 shows as 1, and a
                         // moment row of 3 also shows as 1.
-                        string componentName = c < 3 ? string.Format(ProcessMapping.ManageUtils(144), component + 1) : string.Format(ProcessMapping.ManageUtils(140), component - 2);
+                        string componentName = c < 3 ? string.Format(ProcessMapping.HiddenString(144), component + 1) : string.Format(ProcessMapping.HiddenString(140), component - 2);
                         Vector3D axis = c == 0 || c == 3 ? xAxis : (c == 1 || c == 4 ? yAxis : zAxis);
-                        m_Report.WriteLine(string.Format(ProcessMapping.ManageUtils(148), title, componentName, axis.X, axis.Y, axis.Z));
+                        m_Report.WriteLine(string.Format(ProcessMapping.HiddenString(148), title, componentName, axis.X, axis.Y, axis.Z));
                         if (bFirstLine)
                         {
                             // Continuation lines are blanked to the width of the label, separator
@@ -818,23 +818,23 @@ namespace Obdanix.PostProcessing
                         if (componentIndices[index, iRestraint, 2] == -1)
                         {
                             nMoments = nMoments + 1;
-                            componentName = string.Format(ProcessMapping.ManageUtils(140), componentIndices[index, iRestraint, 5] - 2);
+                            componentName = string.Format(ProcessMapping.HiddenString(140), componentIndices[index, iRestraint, 5] - 2);
                         }
                         else
                         {
                             nForces = nForces + 1;
-                            componentName = string.Format(ProcessMapping.ManageUtils(144), componentIndices[index, iRestraint, 2] + 1);
+                            componentName = string.Format(ProcessMapping.HiddenString(144), componentIndices[index, iRestraint, 2] + 1);
                         }
-                        m_Report.WriteLine(string.Format(ProcessMapping.ManageUtils(152), label.PadRight(20), pRestraint.Description.PadRight(20), componentName, axis.X, axis.Y, axis.Z));
+                        m_Report.WriteLine(string.Format(ProcessMapping.HiddenString(152), label.PadRight(20), pRestraint.Description.PadRight(20), componentName, axis.X, axis.Y, axis.Z));
                     }
                 }
             }
 
             m_Report.WriteLine();
-            m_Report.AddCell(ProcessMapping.ManageUtils(156));
+            m_Report.AddCell(ProcessMapping.HiddenString(156));
             for (int i = 0; i < nForces; i++)
             {
-                m_Report.AddCell(string.Format(ProcessMapping.ManageUtils(160), i + 1));
+                m_Report.AddCell(string.Format(ProcessMapping.HiddenString(160), i + 1));
             }
             if (nMoments != 0)
             {
@@ -847,7 +847,7 @@ namespace Obdanix.PostProcessing
                 }
                 for (int i = 0; i < nMoments; i++)
                 {
-                    m_Report.AddCell(string.Format(ProcessMapping.ManageUtils(164), i + 1));
+                    m_Report.AddCell(string.Format(ProcessMapping.HiddenString(164), i + 1));
                 }
             }
             m_Report.WriteCells();
@@ -879,19 +879,19 @@ namespace Obdanix.PostProcessing
 
             // Shows column 0 only, unless the group is a Range, in which case a second line shows
             // the lower values.
-            m_Report.AddCell(pGroup.Number, ProcessMapping.ManageUtils(168));
-            m_Report.AddCell(pGroup.Title, ProcessMapping.ManageUtils(172));
+            m_Report.AddCell(pGroup.Number, ProcessMapping.HiddenString(168));
+            m_Report.AddCell(pGroup.Title, ProcessMapping.HiddenString(172));
             if (pGroup.Type == GroupType.Signed)
             {
-                m_Report.AddCell(ProcessMapping.ManageUtils(176));
+                m_Report.AddCell(ProcessMapping.HiddenString(176));
             }
             else if (pGroup.Type == GroupType.Unsigned)
             {
-                m_Report.AddCell(ProcessMapping.ManageUtils(180));
+                m_Report.AddCell(ProcessMapping.HiddenString(180));
             }
             else
             {
-                m_Report.AddCell(ProcessMapping.ManageUtils(184));
+                m_Report.AddCell(ProcessMapping.HiddenString(184));
             }
 
             for (int i = 0; i < nFirst; i++)
@@ -917,7 +917,7 @@ namespace Obdanix.PostProcessing
             if (pGroup.Type == GroupType.Range)
             {
                 m_Report.AddCell(38);
-                m_Report.AddCell(ProcessMapping.ManageUtils(188));
+                m_Report.AddCell(ProcessMapping.HiddenString(188));
                 for (int i = 0; i < nFirst; i++)
                 {
                     m_Report.AddCell(aResults[i, 1], aFirstUnit, firstFormat);

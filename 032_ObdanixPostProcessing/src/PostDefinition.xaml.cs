@@ -165,7 +165,7 @@ namespace Obdanix.PostProcessing
         private void btnImportPostr_Click(object sender, RoutedEventArgs e)
         {
             OpenFileDialog dialog = new OpenFileDialog();
-            dialog.Filter = Connections.ProcessMapping.ManageUtils(1864);
+            dialog.Filter = Connections.ProcessMapping.HiddenString(1864);
 
             if (dialog.ShowDialog() == true)
             {
@@ -179,7 +179,7 @@ namespace Obdanix.PostProcessing
             OpenFileDialog dialog = new OpenFileDialog();
             // The Post and Groups imports use the same file filter. Only the view-model method
             // that reads the chosen file differs.
-            dialog.Filter = Connections.ProcessMapping.ManageUtils(1868);
+            dialog.Filter = Connections.ProcessMapping.HiddenString(1868);
 
             if (dialog.ShowDialog() == true)
             {
@@ -190,7 +190,7 @@ namespace Obdanix.PostProcessing
         private void btnImportGroups_Click(object sender, RoutedEventArgs e)
         {
             OpenFileDialog dialog = new OpenFileDialog();
-            dialog.Filter = Connections.ProcessMapping.ManageUtils(1868);
+            dialog.Filter = Connections.ProcessMapping.HiddenString(1868);
 
             if (dialog.ShowDialog() == true)
             {
@@ -274,7 +274,7 @@ namespace Obdanix.PostProcessing
         {
             string header = e.Column.Header.ToString();
 
-            if (header == Connections.ProcessMapping.ManageUtils(1872) || header == Connections.ProcessMapping.ManageUtils(1136))
+            if (header == Connections.ProcessMapping.HiddenString(1872) || header == Connections.ProcessMapping.HiddenString(1136))
             {
                 // Only edits in the two columns whose headers match these entries mark the group
                 // for a load-case refresh.

@@ -25,43 +25,43 @@ namespace Obdanix.PostProcessing
 			if (!ProcessMapping.FindUtils(56))
 			{
 				list = new Dictionary<string, object>();
-				list.Add(ProcessMapping.ManageUtils(1108), this.Number);
-				list.Add(ProcessMapping.ManageUtils(1112), this.Groups);
+				list.Add(ProcessMapping.HiddenString(1108), this.Number);
+				list.Add(ProcessMapping.HiddenString(1112), this.Groups);
 				// Multipliers are written only if at least one is non-zero; an all-zero array is
 				// omitted and left at its existing values on load.
 				if ((from m in this.Multipliers
 					where m != (double) 0
 					select m).Any<double>())
 				{
-					list.Add(ProcessMapping.ManageUtils(1116), this.Multipliers);
+					list.Add(ProcessMapping.HiddenString(1116), this.Multipliers);
 				}
 				// RefCase, Method, DisableOutput, Level, Title and AddLines are written only when
 				// they differ from the defaults SetProperties restores when the key is absent (0,
 				// Multiply, false, space, empty), so omitting them round-trips to the same values.
 				if (this.RefCase != 0)
 				{
-					list.Add(ProcessMapping.ManageUtils(1120), this.RefCase);
+					list.Add(ProcessMapping.HiddenString(1120), this.RefCase);
 				}
 				if (this.Method != GroupCombinationMethod.Multiply)
 				{
-					list.Add(ProcessMapping.ManageUtils(1124), this.Method);
+					list.Add(ProcessMapping.HiddenString(1124), this.Method);
 				}
 			}
 			if (this.DisableOutput)
 			{
-				list.Add(ProcessMapping.ManageUtils(1128), this.DisableOutput);
+				list.Add(ProcessMapping.HiddenString(1128), this.DisableOutput);
 			}
 			if (this.Level != ' ')
 			{
-				list.Add(ProcessMapping.ManageUtils(1132), this.Level);
+				list.Add(ProcessMapping.HiddenString(1132), this.Level);
 			}
 			if (!string.IsNullOrEmpty(this.Title))
 			{
-				list.Add(ProcessMapping.ManageUtils(1136), this.Title);
+				list.Add(ProcessMapping.HiddenString(1136), this.Title);
 			}
 			if (!string.IsNullOrEmpty(this.AddLines))
 			{
-				list.Add(ProcessMapping.ManageUtils(1140), this.AddLines);
+				list.Add(ProcessMapping.HiddenString(1140), this.AddLines);
 			}
 			return list;
 			#endregion
@@ -73,17 +73,17 @@ namespace Obdanix.PostProcessing
 			#region Context
 
 			if (!(ProcessMapping.FindUtils(60))) return;
-			this.Number = (int) properties[ProcessMapping.ManageUtils(1108)];
+			this.Number = (int) properties[ProcessMapping.HiddenString(1108)];
 			int num = 0;
 			// Stored groups are copied into the existing Groups array by position; the array must
 			// already be at least as long as the stored list, and entries beyond it keep their
 			// current values.
-			foreach (object obj2 in (List<object>) properties[ProcessMapping.ManageUtils(1112)])
+			foreach (object obj2 in (List<object>) properties[ProcessMapping.HiddenString(1112)])
 			{
 				this.Groups[num] = (int) obj2;
 				num++;
 			}
-			if (properties.TryGetValue(ProcessMapping.ManageUtils(1116), out var value))
+			if (properties.TryGetValue(ProcessMapping.HiddenString(1116), out var value))
 			{
 				num = 0;
 				// Multipliers are copied into the existing array by position, so it must already
@@ -94,16 +94,16 @@ namespace Obdanix.PostProcessing
 					num++;
 				}
 			}
-			this.Method = properties.TryGetValue(ProcessMapping.ManageUtils(1124), out value) ? ((GroupCombinationMethod) value) : GroupCombinationMethod.Multiply;
+			this.Method = properties.TryGetValue(ProcessMapping.HiddenString(1124), out value) ? ((GroupCombinationMethod) value) : GroupCombinationMethod.Multiply;
 			// Only the presence of the key matters; the stored value is not read, matching
 			// GetProperties, which writes it only when true.
-			this.DisableOutput = properties.ContainsKey(ProcessMapping.ManageUtils(1128));
+			this.DisableOutput = properties.ContainsKey(ProcessMapping.HiddenString(1128));
 			// Level is read as the first character of the stored value; an empty stored string
 			// would throw here.
-			this.Level = properties.TryGetValue(ProcessMapping.ManageUtils(1132), out value) ? ((string) value)[0] : ' ';
-			this.RefCase = properties.TryGetValue(ProcessMapping.ManageUtils(1120), out value) ? ((int) value) : 0;
-			this.Title = properties.TryGetValue(ProcessMapping.ManageUtils(1136), out value) ? ((string) value) : "";
-			this.AddLines = properties.TryGetValue(ProcessMapping.ManageUtils(1140), out value) ? ((string) value) : "";
+			this.Level = properties.TryGetValue(ProcessMapping.HiddenString(1132), out value) ? ((string) value)[0] : ' ';
+			this.RefCase = properties.TryGetValue(ProcessMapping.HiddenString(1120), out value) ? ((int) value) : 0;
+			this.Title = properties.TryGetValue(ProcessMapping.HiddenString(1136), out value) ? ((string) value) : "";
+			this.AddLines = properties.TryGetValue(ProcessMapping.HiddenString(1140), out value) ? ((string) value) : "";
 			#endregion
 		}
 
@@ -157,10 +157,10 @@ namespace Obdanix.PostProcessing
 			#region Context
 
 			var dictionary = new Dictionary<string, object>();
-			dictionary.Add(ProcessMapping.ManageUtils(1144), this.Name);
+			dictionary.Add(ProcessMapping.HiddenString(1144), this.Name);
 			if (!string.IsNullOrEmpty(this.Title))
 			{
-				dictionary.Add(ProcessMapping.ManageUtils(1136), this.Title);
+				dictionary.Add(ProcessMapping.HiddenString(1136), this.Title);
 			}
 			var list = new List<Dictionary<string, double>>();
 			// Points are written in ascending temperature order because SortedList keeps its keys
@@ -168,11 +168,11 @@ namespace Obdanix.PostProcessing
 			for (int index = 0; index < this.Values.Count; index++)
 			{
 				var dictionary2 = new Dictionary<string, double>();
-				dictionary2[ProcessMapping.ManageUtils(1148)] = this.Values.Keys[index];
-				dictionary2[ProcessMapping.ManageUtils(1152)] = this.Values.Values[index];
+				dictionary2[ProcessMapping.HiddenString(1148)] = this.Values.Keys[index];
+				dictionary2[ProcessMapping.HiddenString(1152)] = this.Values.Values[index];
 				list.Add(dictionary2);
 			}
-			dictionary.Add(ProcessMapping.ManageUtils(1156), list);
+			dictionary.Add(ProcessMapping.HiddenString(1156), list);
 			return dictionary;
 			#endregion
 		}
@@ -183,15 +183,15 @@ namespace Obdanix.PostProcessing
 			#region Context
 
 			if (ProcessMapping.FindUtils(68)) return;
-			this.Name = (string) properties[ProcessMapping.ManageUtils(1144)];
-			this.Title = properties.TryGetValue(ProcessMapping.ManageUtils(1136), out var value) ? ((string) value) : "";
+			this.Name = (string) properties[ProcessMapping.HiddenString(1144)];
+			this.Title = properties.TryGetValue(ProcessMapping.HiddenString(1136), out var value) ? ((string) value) : "";
 			// Each point is read back as a dictionary holding a temperature and a pressure,
 			// mirroring the list of pairs written by GetProperties.
-			foreach (Dictionary<string, object> dictionary in (List<object>) properties[ProcessMapping.ManageUtils(1156)])
+			foreach (Dictionary<string, object> dictionary in (List<object>) properties[ProcessMapping.HiddenString(1156)])
 			{
 				// SortedList.Add throws on a duplicate temperature, so a stored curve with two
 				// points at the same temperature fails to load.
-				this.Values.Add((double) dictionary[ProcessMapping.ManageUtils(1148)], (double) dictionary[ProcessMapping.ManageUtils(1152)]);
+				this.Values.Add((double) dictionary[ProcessMapping.HiddenString(1148)], (double) dictionary[ProcessMapping.HiddenString(1152)]);
 			}
 			#endregion
 		}
@@ -270,10 +270,10 @@ namespace Obdanix.PostProcessing
 		public Dictionary<string, object> GetProperties()
 		{
 			var dictionary = new Dictionary<string, object>();
-			dictionary.Add(ProcessMapping.ManageUtils(1160), this.Node.Name);
+			dictionary.Add(ProcessMapping.HiddenString(1160), this.Node.Name);
 			if (!string.IsNullOrEmpty(this.Title))
 			{
-				dictionary.Add(ProcessMapping.ManageUtils(1136), this.Title);
+				dictionary.Add(ProcessMapping.HiddenString(1136), this.Title);
 			}
 			return dictionary;
 		}
@@ -284,8 +284,8 @@ namespace Obdanix.PostProcessing
 			#region Context
 
 			// The node is looked up by name; if no node has that name, List.Find leaves Node null.
-			this.Node = model.Model.Nodes.Find(n => n.Name == (string) properties[ProcessMapping.ManageUtils(1160)]);
-			this.Title = properties.TryGetValue(ProcessMapping.ManageUtils(1136), out var value) ? ((string)value) : "";
+			this.Node = model.Model.Nodes.Find(n => n.Name == (string) properties[ProcessMapping.HiddenString(1160)]);
+			this.Title = properties.TryGetValue(ProcessMapping.HiddenString(1136), out var value) ? ((string)value) : "";
 			#endregion
 		}
 
@@ -317,14 +317,14 @@ namespace Obdanix.PostProcessing
 		public Dictionary<string, object> GetProperties()
 		{
 			var dictionary = new Dictionary<string, object>();
-			dictionary.Add(ProcessMapping.ManageUtils(1160), this.Node.Name);
+			dictionary.Add(ProcessMapping.HiddenString(1160), this.Node.Name);
 			if (this.Local)
 			{
-				dictionary.Add(ProcessMapping.ManageUtils(1164), this.Local);
+				dictionary.Add(ProcessMapping.HiddenString(1164), this.Local);
 			}
 			if (!string.IsNullOrEmpty(this.Title))
 			{
-				dictionary.Add(ProcessMapping.ManageUtils(1136), this.Title);
+				dictionary.Add(ProcessMapping.HiddenString(1136), this.Title);
 			}
 			return dictionary;
 		}
@@ -334,10 +334,10 @@ namespace Obdanix.PostProcessing
 		{
 			#region Context
 
-			this.Node = model.Model.Nodes.Find(n => n.Name == (string) properties[ProcessMapping.ManageUtils(1160)]);
+			this.Node = model.Model.Nodes.Find(n => n.Name == (string) properties[ProcessMapping.HiddenString(1160)]);
 			// The flag is true whenever the key exists, regardless of its stored value.
-			this.Local = properties.ContainsKey(ProcessMapping.ManageUtils(1164));
-			this.Title = properties.TryGetValue(ProcessMapping.ManageUtils(1136), out var value) ? ((string)value) : "";
+			this.Local = properties.ContainsKey(ProcessMapping.HiddenString(1164));
+			this.Title = properties.TryGetValue(ProcessMapping.HiddenString(1136), out var value) ? ((string)value) : "";
 			#endregion
 		}
 
@@ -374,14 +374,14 @@ namespace Obdanix.PostProcessing
 			// An element is identified by its two node names joined with a separator;
 			// SetProperties rebuilds the same string for every element to find the match, so both
 			// sides must use the same separator.
-			dictionary.Add(ProcessMapping.ManageUtils(1168), ((this.Element.Node1.Name + ProcessMapping.ManageUtils(48)) + this.Element.Node2.Name));
+			dictionary.Add(ProcessMapping.HiddenString(1168), ((this.Element.Node1.Name + ProcessMapping.HiddenString(48)) + this.Element.Node2.Name));
 			if (this.Extremity != 0)
 			{
-				dictionary.Add(ProcessMapping.ManageUtils(1172), this.Extremity);
+				dictionary.Add(ProcessMapping.HiddenString(1172), this.Extremity);
 			}
 			if (!string.IsNullOrEmpty(this.Title))
 			{
-				dictionary.Add(ProcessMapping.ManageUtils(1136), this.Title);
+				dictionary.Add(ProcessMapping.HiddenString(1136), this.Title);
 			}
 			return dictionary;
 			#endregion
@@ -393,10 +393,10 @@ namespace Obdanix.PostProcessing
 			#region Context
 
 			// Find returns the first element whose joined node names match, or null if none does.
-			this.Element = model.Model.Elements.Find(e => ((e.Node1.Name + ProcessMapping.ManageUtils(48)) + e.Node2.Name) == ((string)properties[ProcessMapping.ManageUtils(1168)]));
+			this.Element = model.Model.Elements.Find(e => ((e.Node1.Name + ProcessMapping.HiddenString(48)) + e.Node2.Name) == ((string)properties[ProcessMapping.HiddenString(1168)]));
 			// Extremity is only written when non-zero, so a missing key means 0.
-			this.Extremity = properties.TryGetValue(ProcessMapping.ManageUtils(1172), out var value) ? ((int) value) : 0;
-			this.Title = properties.TryGetValue(ProcessMapping.ManageUtils(1136), out value) ? ((string)value) : "";
+			this.Extremity = properties.TryGetValue(ProcessMapping.HiddenString(1172), out var value) ? ((int) value) : 0;
+			this.Title = properties.TryGetValue(ProcessMapping.HiddenString(1136), out value) ? ((string)value) : "";
 			#endregion
 		}
 

@@ -27,9 +27,9 @@ namespace Obdanix.PostProcessing
 
         #region - IObdanixPlugin -
 
-        public string Title => ManageUtils(1612);
+        public string Title => HiddenString(1612);
 
-        public string Description => ManageUtils(1616);
+        public string Description => HiddenString(1616);
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public PostProcessor()
@@ -97,8 +97,8 @@ namespace Obdanix.PostProcessing
             List<RibbonGroup> result = new List<RibbonGroup>();
 
             m_RibbonGroup = new RibbonGroup();
-            m_RibbonGroup.Header = ManageUtils(1620);
-            m_RibbonGroup.Tag = ManageUtils(1624);
+            m_RibbonGroup.Header = HiddenString(1620);
+            m_RibbonGroup.Tag = HiddenString(1624);
             result.Add(m_RibbonGroup);
 
             return result;
@@ -109,7 +109,7 @@ namespace Obdanix.PostProcessing
         {
             // The host calls this for every group it built; only the group tagged by
             // CreateRibbonGroups gets the button.
-            if ((string)aRibbonGroup.Tag == ManageUtils(1624))
+            if ((string)aRibbonGroup.Tag == HiddenString(1624))
             {
                 // Relies on CreateRibbonGroups having run first and on the host having already
                 // placed m_RibbonGroup on a tab; Parent is cast straight to RibbonTab, so a group
@@ -119,8 +119,8 @@ namespace Obdanix.PostProcessing
                 if (EnableFilter())
                 {
                     m_RibbonButton = new RibbonButton();
-                    m_RibbonButton.LargeImageSource = WPFUtils.CreateBitmapImage(ManageUtils(1632));
-                    m_RibbonButton.Label = ManageUtils(1628);
+                    m_RibbonButton.LargeImageSource = WPFUtils.CreateBitmapImage(HiddenString(1632));
+                    m_RibbonButton.Label = HiddenString(1628);
                     m_RibbonButton.Click += OnAddPostProcessingNodeClick;
                     aRibbonGroup.Items.Add(m_RibbonButton);
                 }
@@ -136,7 +136,7 @@ namespace Obdanix.PostProcessing
             {
                 // Only nodes carrying this plugin's tag are built here; every other node is left
                 // to the host or other plugins.
-                if (aNode.NodeTag == ManageUtils(1624))
+                if (aNode.NodeTag == HiddenString(1624))
                 {
                     node = new PostProcessingGraphNode(m_ObdanixApplication, m_ProjectWorkflowPage.projectViewModel,
                         m_ProjectWorkflowPage.GenerateControlName, m_ProjectWorkflowPage.UpdateGraph, m_ProjectWorkflowPage.SaveGraph, aNode);
@@ -157,9 +157,9 @@ namespace Obdanix.PostProcessing
             // the else branch is never taken.
             if (!DisableFilter())
             {
-                if (m_ProjectWorkflowPage.CheckControlTag(aSource, ManageUtils(1636)))
+                if (m_ProjectWorkflowPage.CheckControlTag(aSource, HiddenString(1636)))
                 {
-                    if (m_ProjectWorkflowPage.CheckControlTag(aTarget, ManageUtils(1640)))
+                    if (m_ProjectWorkflowPage.CheckControlTag(aTarget, HiddenString(1640)))
                     {
                         // Even with matching tags, the link is accepted only when the target's
                         // owner is a PostProcessingGraphNode, because the other handlers cast
@@ -187,9 +187,9 @@ namespace Obdanix.PostProcessing
         {
             if (!DisableFilter())
             {
-                if (m_ProjectWorkflowPage.CheckControlTag(aSource, ManageUtils(1636)))
+                if (m_ProjectWorkflowPage.CheckControlTag(aSource, HiddenString(1636)))
                 {
-                    if (m_ProjectWorkflowPage.CheckControlTag(aTarget, ManageUtils(1640)))
+                    if (m_ProjectWorkflowPage.CheckControlTag(aTarget, HiddenString(1640)))
                     {
                         ((PostProcessingGraphNode)m_ProjectWorkflowPage.GetControlParent(aTarget).SpecialTag).Connected(true);
                     }
@@ -197,7 +197,7 @@ namespace Obdanix.PostProcessing
             }
             else
             {
-                if (m_ProjectWorkflowPage.CheckControlTag(aTarget, ManageUtils(1640)))
+                if (m_ProjectWorkflowPage.CheckControlTag(aTarget, HiddenString(1640)))
                 {
                     ((PostProcessingGraphNode)m_ProjectWorkflowPage.GetControlParent(aTarget).SpecialTag).Connected(true);
                 }
@@ -217,9 +217,9 @@ namespace Obdanix.PostProcessing
             // check as OnRemoveConnection.
             if (EnableFilter())
             {
-                if (m_ProjectWorkflowPage.CheckControlTag(aSource, ManageUtils(1636)))
+                if (m_ProjectWorkflowPage.CheckControlTag(aSource, HiddenString(1636)))
                 {
-                    if (m_ProjectWorkflowPage.CheckControlTag(aTarget, ManageUtils(1640)))
+                    if (m_ProjectWorkflowPage.CheckControlTag(aTarget, HiddenString(1640)))
                     {
                         ((PostProcessingGraphNode)m_ProjectWorkflowPage.GetControlParent(aTarget).SpecialTag).Connected(false);
                     }
@@ -227,7 +227,7 @@ namespace Obdanix.PostProcessing
             }
             else
             {
-                if (m_ProjectWorkflowPage.CheckControlTag(aTarget, ManageUtils(1640)))
+                if (m_ProjectWorkflowPage.CheckControlTag(aTarget, HiddenString(1640)))
                 {
                     ((PostProcessingGraphNode)m_ProjectWorkflowPage.GetControlParent(aTarget).SpecialTag).Connected(false);
                 }
@@ -239,9 +239,9 @@ namespace Obdanix.PostProcessing
         {
             if (!DisableFilter())
             {
-                if (m_ProjectWorkflowPage.CheckControlTag(aSource, ManageUtils(1636)))
+                if (m_ProjectWorkflowPage.CheckControlTag(aSource, HiddenString(1636)))
                 {
-                    if (m_ProjectWorkflowPage.CheckControlTag(aTarget, ManageUtils(1640)))
+                    if (m_ProjectWorkflowPage.CheckControlTag(aTarget, HiddenString(1640)))
                     {
                         ((PostProcessingGraphNode)m_ProjectWorkflowPage.GetControlParent(aTarget).SpecialTag).Connected(false);
                     }
@@ -249,7 +249,7 @@ namespace Obdanix.PostProcessing
             }
             else
             {
-                if (m_ProjectWorkflowPage.CheckControlTag(aTarget, ManageUtils(1640)))
+                if (m_ProjectWorkflowPage.CheckControlTag(aTarget, HiddenString(1640)))
                 {
                     ((PostProcessingGraphNode)m_ProjectWorkflowPage.GetControlParent(aTarget).SpecialTag).Connected(false);
                 }
@@ -261,7 +261,7 @@ namespace Obdanix.PostProcessing
         {
             // NodeDatas[0] and [2] hold the file names of the definition and of the result file,
             // both in the study folder; each is copied once and an existing copy is kept.
-            if (m_ProjectWorkflowPage != null && aNode.NodeTag == ManageUtils(1624))
+            if (m_ProjectWorkflowPage != null && aNode.NodeTag == HiddenString(1624))
             {
                 string studyDirectory = m_ProjectWorkflowPage.projectViewModel.GetCurrentStudyDirectory();
                 foreach (int index in new[] { 0, 2 })
@@ -282,7 +282,7 @@ namespace Obdanix.PostProcessing
         {
             // The definition and result files come back into the study folder under the same
             // names, so the node's data stays as it is; a file already there is kept.
-            if (m_ProjectWorkflowPage != null && aNode.NodeTag == ManageUtils(1624))
+            if (m_ProjectWorkflowPage != null && aNode.NodeTag == HiddenString(1624))
             {
                 string studyDirectory = m_ProjectWorkflowPage.projectViewModel.GetCurrentStudyDirectory();
                 foreach (int index in new[] { 0, 2 })
@@ -319,9 +319,9 @@ namespace Obdanix.PostProcessing
                 {
                     // A name with no node gives the layout's default position (100, 100), so the
                     // new node is placed at (500, 150).
-                    m_ProjectWorkflowPage.graphViewModel.GetGraphNodePosition(ManageUtils(1644), out x, out y);
+                    m_ProjectWorkflowPage.graphViewModel.GetGraphNodePosition(HiddenString(1644), out x, out y);
 
-                    graph = m_ProjectWorkflowPage.graphViewModel.AddGraphNode(m_ProjectWorkflowPage.GenerateNodeName(ManageUtils(1624)), ManageUtils(1624), x + 400D, y + 50);
+                    graph = m_ProjectWorkflowPage.graphViewModel.AddGraphNode(m_ProjectWorkflowPage.GenerateNodeName(HiddenString(1624)), HiddenString(1624), x + 400D, y + 50);
                     // Three empty entries are added so OnInitializeObject can read NodeDatas[0]
                     // through [2] as file name, title and result file name without going out of
                     // range.
@@ -329,7 +329,7 @@ namespace Obdanix.PostProcessing
                     graph.NodeDatas.Add("");
                     graph.NodeDatas.Add("");
 
-                    m_ProjectWorkflowPage.graphViewModel.AddGraphConnection(ManageUtils(1644), ManageUtils(1648), ManageUtils(1652), ManageUtils(1656));
+                    m_ProjectWorkflowPage.graphViewModel.AddGraphConnection(HiddenString(1644), HiddenString(1648), HiddenString(1652), HiddenString(1656));
                     // The graph is saved before it is refreshed, so the redraw works from the
                     // stored model that now holds the new node and its link.
                     m_ProjectWorkflowPage.SaveGraph();
@@ -397,10 +397,10 @@ namespace Obdanix.PostProcessing
         {
             // The frame carries the same tag that the connection handlers test on the target,
             // which is how a link end is traced back to this node.
-            frame = new GraphNodeFrame(ManageUtils(1640), brick);
+            frame = new GraphNodeFrame(HiddenString(1640), brick);
 
-            frame.Name = m_GenerateName(brick.Name, ManageUtils(1640));
-            frame.Tag = ManageUtils(1640);
+            frame.Name = m_GenerateName(brick.Name, HiddenString(1640));
+            frame.Tag = HiddenString(1640);
 
             if (SortFilter())
             {
@@ -419,7 +419,7 @@ namespace Obdanix.PostProcessing
             {
                 if (source == this.brick)
                 {
-                    brick.SetHeader(ManageUtils(1620));
+                    brick.SetHeader(HiddenString(1620));
                 }
                 else if (source == this.frame)
                 {

@@ -86,7 +86,7 @@ namespace Obdanix.MetaPiping.Load
                 {
                     components.Add(new CombiComponent
                     {
-                        Index = StateIdentifierWorker.RunInterpreter((i == 0) ? 20 : ((i == 1) ? 16 : 12)),
+                        Index = StateIdentifierWorker.HiddenString((i == 0) ? 20 : ((i == 1) ? 16 : 12)),
                         CaseNumber = (stressCase.Cases[i] == null) ? "" : stressCase.Cases[i].Number.ToString(),
                         Multiplier = (stressCase.Cases[i] == null || stressCase.Multipliers[i] == 1.0) ? "" : stressCase.Multipliers[i].ToString()
                     });
@@ -151,7 +151,7 @@ namespace Obdanix.MetaPiping.Load
                     cases.Add(new CaseItem
                     {
                         CaseNumber = staticCase.Number,
-                        Type = StateIdentifierWorker.RunInterpreter(24),
+                        Type = StateIdentifierWorker.HiddenString(24),
                         Title = staticCase.Title
                     });
                 }
@@ -163,7 +163,7 @@ namespace Obdanix.MetaPiping.Load
                     cases.Add(new CaseItem
                     {
                         CaseNumber = rPrimCase.Number,
-                        Type = StateIdentifierWorker.RunInterpreter(28),
+                        Type = StateIdentifierWorker.HiddenString(28),
                         Title = rPrimCase.Title
                     });
                 }
@@ -172,7 +172,7 @@ namespace Obdanix.MetaPiping.Load
                     cases.Add(new CaseItem
                     {
                         CaseNumber = rSecCase.Number,
-                        Type = StateIdentifierWorker.RunInterpreter(32),
+                        Type = StateIdentifierWorker.HiddenString(32),
                         Title = rSecCase.Title
                     });
                 }
@@ -181,7 +181,7 @@ namespace Obdanix.MetaPiping.Load
                     cases.Add(new CaseItem
                     {
                         CaseNumber = thfCase.Number,
-                        Type = StateIdentifierWorker.RunInterpreter(36),
+                        Type = StateIdentifierWorker.HiddenString(36),
                         Title = thfCase.Title
                     });
                 }
@@ -196,7 +196,7 @@ namespace Obdanix.MetaPiping.Load
                     cases.Add(new CaseItem
                     {
                         CaseNumber = combiCase.Number,
-                        Type = StateIdentifierWorker.RunInterpreter(40),
+                        Type = StateIdentifierWorker.HiddenString(40),
                         Title = combiCase.Title
                     });
                 }
@@ -208,7 +208,7 @@ namespace Obdanix.MetaPiping.Load
                     cases.Add(new CaseItem
                     {
                         CaseNumber = externalCase.Number,
-                        Type = StateIdentifierWorker.RunInterpreter(44),
+                        Type = StateIdentifierWorker.HiddenString(44),
                         Title = externalCase.Title
                     });
                 }
@@ -237,7 +237,7 @@ namespace Obdanix.MetaPiping.Load
             if (!int.TryParse(view.txtCaseNumber.Text, out number) || number <= 0
                 || (number != currentCase.Number && model.IsCaseNumberUsed(number)))
             {
-                MessageBox.Show(StateIdentifierWorker.RunInterpreter(48));
+                MessageBox.Show(StateIdentifierWorker.HiddenString(48));
                 return false;
             }
             currentCase.Number = number;
@@ -262,7 +262,7 @@ namespace Obdanix.MetaPiping.Load
             // Only a warning; saving continues without a reference case.
             if (view.currentModule == ObdanixModule.Spec3D && currentCase.Equation != '1' && currentCase.RefCase == null)
             {
-                MessageBox.Show(StateIdentifierWorker.RunInterpreter(52));
+                MessageBox.Show(StateIdentifierWorker.HiddenString(52));
             }
             // Resets the list to every category so the component checks below see all selectable
             // cases, not only the ones the user last filtered to.
@@ -275,7 +275,7 @@ namespace Obdanix.MetaPiping.Load
                 if (!string.IsNullOrEmpty(view.txtAllowMult.Text)
                     && (!double.TryParse(view.txtAllowMult.Text, out allowMult) || allowMult < 0.0))
                 {
-                    MessageBox.Show(StateIdentifierWorker.RunInterpreter(56));
+                    MessageBox.Show(StateIdentifierWorker.HiddenString(56));
                     return false;
                 }
                 // An empty allowable-factor box saves 0, which SetCombination shows as an empty
@@ -297,7 +297,7 @@ namespace Obdanix.MetaPiping.Load
                     int.TryParse(components[i].CaseNumber, out number);
                     if (number == stressCase.Number)
                     {
-                        MessageBox.Show(StateIdentifierWorker.RunInterpreter(60));
+                        MessageBox.Show(StateIdentifierWorker.HiddenString(60));
                         return false;
                     }
                     // Components are checked against the cases list rather than the model, so only
@@ -305,7 +305,7 @@ namespace Obdanix.MetaPiping.Load
                     // combinations past combiCaseCount are rejected.
                     if (cases.FirstOrDefault(c => c.CaseNumber == number) == null)
                     {
-                        MessageBox.Show(string.Format(StateIdentifierWorker.RunInterpreter(64), number));
+                        MessageBox.Show(string.Format(StateIdentifierWorker.HiddenString(64), number));
                         return false;
                     }
                     stressCase.Cases[i] = model.FindLoadCase(number);
@@ -316,7 +316,7 @@ namespace Obdanix.MetaPiping.Load
                     if (!string.IsNullOrEmpty(components[i].Multiplier)
                         && (!double.TryParse(components[i].Multiplier, out multiplier) || multiplier == 0.0))
                     {
-                        MessageBox.Show(StateIdentifierWorker.RunInterpreter(68) + components[i].CaseNumber);
+                        MessageBox.Show(StateIdentifierWorker.HiddenString(68) + components[i].CaseNumber);
                         return false;
                     }
                     stressCase.Multipliers[i] = multiplier;
@@ -326,7 +326,7 @@ namespace Obdanix.MetaPiping.Load
                 if (!string.IsNullOrEmpty(view.DurationTextBox.Text)
                     && (!double.TryParse(view.DurationTextBox.Text, out duration) || duration < 0.0))
                 {
-                    MessageBox.Show(StateIdentifierWorker.RunInterpreter(72));
+                    MessageBox.Show(StateIdentifierWorker.HiddenString(72));
                     return false;
                 }
                 stressCase.Duration = duration;
@@ -348,19 +348,19 @@ namespace Obdanix.MetaPiping.Load
                     int.TryParse(component.CaseNumber, out number);
                     if (number == combiCase.Number)
                     {
-                        MessageBox.Show(StateIdentifierWorker.RunInterpreter(60));
+                        MessageBox.Show(StateIdentifierWorker.HiddenString(60));
                         return false;
                     }
                     if (cases.FirstOrDefault(c => c.CaseNumber == number) == null)
                     {
-                        MessageBox.Show(string.Format(StateIdentifierWorker.RunInterpreter(64), number));
+                        MessageBox.Show(string.Format(StateIdentifierWorker.HiddenString(64), number));
                         return false;
                     }
                     LoadCase loadCase = model.FindLoadCase(number);
                     // External cases may only be combined with method 0.
                     if (loadCase is ExternalCase && combiCase.Method != 0)
                     {
-                        MessageBox.Show(string.Format(StateIdentifierWorker.RunInterpreter(76), number));
+                        MessageBox.Show(string.Format(StateIdentifierWorker.HiddenString(76), number));
                         return false;
                     }
                     combiCase.Cases.Add(loadCase);
@@ -368,7 +368,7 @@ namespace Obdanix.MetaPiping.Load
                     if (!string.IsNullOrEmpty(component.Multiplier)
                         && (!double.TryParse(component.Multiplier, out multiplier) || multiplier == 0.0))
                     {
-                        MessageBox.Show(StateIdentifierWorker.RunInterpreter(68) + component.CaseNumber);
+                        MessageBox.Show(StateIdentifierWorker.HiddenString(68) + component.CaseNumber);
                         return false;
                     }
                     // Cases and Multipliers are added in step, keeping equal counts and matching
@@ -382,7 +382,7 @@ namespace Obdanix.MetaPiping.Load
                 if (!string.IsNullOrEmpty(view.CyclesNumber.Text)
                     && (!int.TryParse(view.CyclesNumber.Text, out number) || number < 0))
                 {
-                    MessageBox.Show(StateIdentifierWorker.RunInterpreter(80));
+                    MessageBox.Show(StateIdentifierWorker.HiddenString(80));
                     return false;
                 }
                 combiCase.NbCycles = number;
@@ -392,7 +392,7 @@ namespace Obdanix.MetaPiping.Load
                 if (!string.IsNullOrEmpty(view.AnalysisType.Text)
                     && (!int.TryParse(view.AnalysisType.Text, out number) || number < 0 || number > 9))
                 {
-                    MessageBox.Show(StateIdentifierWorker.RunInterpreter(84));
+                    MessageBox.Show(StateIdentifierWorker.HiddenString(84));
                     return false;
                 }
                 combiCase.TY = number;
@@ -401,7 +401,7 @@ namespace Obdanix.MetaPiping.Load
                 if (!string.IsNullOrEmpty(view.DynamicFlag.Text)
                     && (!int.TryParse(view.DynamicFlag.Text, out number) || number < 0 || number > 9))
                 {
-                    MessageBox.Show(StateIdentifierWorker.RunInterpreter(88));
+                    MessageBox.Show(StateIdentifierWorker.HiddenString(88));
                     return false;
                 }
                 combiCase.Flag = number;
@@ -413,7 +413,7 @@ namespace Obdanix.MetaPiping.Load
                 if (!string.IsNullOrEmpty(view.DurationTextBox.Text)
                     && (!double.TryParse(view.DurationTextBox.Text, out duration) || duration < 0.0))
                 {
-                    MessageBox.Show(StateIdentifierWorker.RunInterpreter(72));
+                    MessageBox.Show(StateIdentifierWorker.HiddenString(72));
                     return false;
                 }
                 combiCase.Duration = duration;

@@ -92,14 +92,14 @@ namespace Obdanix.MetaPiping.Load
             // any selection.
             if ((fx != 0 || fy != 0 || fz != 0) && ForceFunction.SelectedIndex <= 0)
             {
-                MessageBox.Show(StateIdentifierWorker.RunInterpreter(380));
+                MessageBox.Show(StateIdentifierWorker.HiddenString(380));
                 return;
             }
             // Same rule as for forces, checked separately, so forces and moments may use different
             // functions.
             if ((mx != 0 || my != 0 || mz != 0) && MomentFunction.SelectedIndex <= 0)
             {
-                MessageBox.Show(StateIdentifierWorker.RunInterpreter(384));
+                MessageBox.Show(StateIdentifierWorker.HiddenString(384));
                 return;
             }
             // Components are stored in MKS units, and the function indices are combo positions,

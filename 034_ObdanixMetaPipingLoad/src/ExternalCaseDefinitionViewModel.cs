@@ -50,7 +50,7 @@ namespace Obdanix.MetaPiping.Load
                         LoadCase current = enumerator.Current;
                         ComboBoxItem comboBoxItem = new ComboBoxItem();
                         comboBoxItem.Tag = current.Number;
-                        comboBoxItem.Content = current.Number.ToString() + StateIdentifierWorker.RunInterpreter(336) + current.Title;
+                        comboBoxItem.Content = current.Number.ToString() + StateIdentifierWorker.HiddenString(336) + current.Title;
                         m_View.cbCase.Items.Add(comboBoxItem);
                     }
                 }
@@ -143,7 +143,7 @@ namespace Obdanix.MetaPiping.Load
             }
             else
             {
-                MessageBox.Show(this.m_View.GetTranslated(StateIdentifierWorker.RunInterpreter(48)));
+                MessageBox.Show(this.m_View.GetTranslated(StateIdentifierWorker.HiddenString(48)));
             }
             return flag;
         }

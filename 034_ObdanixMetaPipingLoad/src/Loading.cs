@@ -72,14 +72,14 @@ namespace Obdanix.MetaPiping.Load
         {
             get
             {
-                return Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(92);
+                return Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(92);
             }
         }
         public string Description
         {
             get
             {
-                return Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(96);
+                return Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(96);
             }
         }
 
@@ -93,12 +93,12 @@ namespace Obdanix.MetaPiping.Load
 
         public void AddRibbonTabToRibbon(Ribbon aRibbon)
         {
-            (m_Application as IObdanixRibbonObservable).GetOrCreateRibbonTab(m_Application.GetTranslated(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(100)), string.Empty);
-            (m_Application as IObdanixRibbonObservable).GetOrCreateRibbonTab(m_Application.GetTranslated(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(104)), string.Empty);
-            (m_Application as IObdanixRibbonObservable).GetOrCreateRibbonTab(m_Application.GetTranslated(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(108)), string.Empty);
+            (m_Application as IObdanixRibbonObservable).GetOrCreateRibbonTab(m_Application.GetTranslated(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(100)), string.Empty);
+            (m_Application as IObdanixRibbonObservable).GetOrCreateRibbonTab(m_Application.GetTranslated(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(104)), string.Empty);
+            (m_Application as IObdanixRibbonObservable).GetOrCreateRibbonTab(m_Application.GetTranslated(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(108)), string.Empty);
             // The last tab created is the one this plug-in owns. Its translated name is the key
             // compared in AddControlsToRibbonTab and RibbonTabChange.
-            m_RibbonTabName = m_Application.GetTranslated(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(112));
+            m_RibbonTabName = m_Application.GetTranslated(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(112));
             (m_Application as IObdanixRibbonObservable).GetOrCreateRibbonTab(m_RibbonTabName, string.Empty);
         }
 
@@ -117,12 +117,12 @@ namespace Obdanix.MetaPiping.Load
             }
 
             m_SaveGroup = new RibbonGroup();
-            m_SaveGroup.Header = (Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(116));
+            m_SaveGroup.Header = (Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(116));
             aTab.Items.Add(m_SaveGroup);
             m_SaveButton = m_CommandController.AddSaveRibbonButton(m_SaveGroup);
 
             m_EditGroup = new RibbonGroup();
-            m_EditGroup.Header = (Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(120));
+            m_EditGroup.Header = (Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(120));
             aTab.Items.Add(m_EditGroup);
             m_UndoButton = m_CommandController.AddUndoRibbonButton(m_EditGroup);
             m_UndoButton.Click += OnUndoClick;
@@ -130,7 +130,7 @@ namespace Obdanix.MetaPiping.Load
             m_RedoButton.Click += OnRedoClick;
 
             m_LoadCategoryGroup = new RibbonGroup();
-            m_LoadCategoryGroup.Header = (Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(124));
+            m_LoadCategoryGroup.Header = (Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(124));
             aTab.Items.Add(m_LoadCategoryGroup);
             m_LoadCategoryButton = new RibbonMenuButton();
             m_LoadCategoryGroup.Items.Add(m_LoadCategoryButton);
@@ -142,7 +142,7 @@ namespace Obdanix.MetaPiping.Load
             frame.NavigationService.Navigate(m_LoadcaseRibbonPage);
 
             m_LoadComponentGroup = new RibbonGroup();
-            m_LoadComponentGroup.Header = (Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(128));
+            m_LoadComponentGroup.Header = (Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(128));
             aTab.Items.Add(m_LoadComponentGroup);
             // There are twelve component toggle buttons, and each button's Tag equals its array
             // index. OnLoadComponentClick passes that Tag to the view model as the component
@@ -150,74 +150,74 @@ namespace Obdanix.MetaPiping.Load
             m_LoadComponentButtons = new RibbonToggleButton[12];
             m_LoadComponentButtons[0] = new RibbonToggleButton
             {
-                Label = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(132),
-                LargeImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(136)),
+                Label = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(132),
+                LargeImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(136)),
                 Tag = 0
             };
             m_LoadComponentButtons[1] = new RibbonToggleButton
             {
-                Label = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(140),
-                LargeImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(144)),
+                Label = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(140),
+                LargeImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(144)),
                 Tag = 1
             };
             m_LoadComponentButtons[2] = new RibbonToggleButton
             {
-                Label = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(148),
-                LargeImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(152)),
+                Label = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(148),
+                LargeImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(152)),
                 Tag = 2
             };
             m_LoadComponentButtons[3] = new RibbonToggleButton
             {
-                Label = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(156),
-                LargeImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(160)),
+                Label = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(156),
+                LargeImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(160)),
                 Tag = 3
             };
             m_LoadComponentButtons[4] = new RibbonToggleButton
             {
-                Label = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(164),
-                LargeImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(168)),
+                Label = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(164),
+                LargeImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(168)),
                 Tag = 4
             };
             m_LoadComponentButtons[5] = new RibbonToggleButton
             {
-                Label = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(172),
-                LargeImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(176)),
+                Label = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(172),
+                LargeImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(176)),
                 Tag = 5
             };
             m_LoadComponentButtons[6] = new RibbonToggleButton
             {
-                Label = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(180),
-                LargeImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(184)),
+                Label = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(180),
+                LargeImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(184)),
                 Tag = 6
             };
             m_LoadComponentButtons[7] = new RibbonToggleButton
             {
-                Label = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(188),
-                LargeImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(192)),
+                Label = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(188),
+                LargeImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(192)),
                 Tag = 7
             };
             m_LoadComponentButtons[8] = new RibbonToggleButton
             {
-                Label = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(196),
-                LargeImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(136)),
+                Label = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(196),
+                LargeImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(136)),
                 Tag = 8
             };
             m_LoadComponentButtons[9] = new RibbonToggleButton
             {
-                Label = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(140),
-                LargeImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(144)),
+                Label = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(140),
+                LargeImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(144)),
                 Tag = 9
             };
             m_LoadComponentButtons[10] = new RibbonToggleButton
             {
-                Label = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(200),
-                LargeImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(144)),
+                Label = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(200),
+                LargeImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(144)),
                 Tag = 10
             };
             m_LoadComponentButtons[11] = new RibbonToggleButton
             {
-                Label = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(204),
-                LargeImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(208)),
+                Label = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(204),
+                LargeImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(208)),
                 Tag = 11
             };
 
@@ -232,21 +232,21 @@ namespace Obdanix.MetaPiping.Load
             }
 
             m_LoadSizeGroup = new RibbonGroup();
-            m_LoadSizeGroup.Header = (Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(212));
+            m_LoadSizeGroup.Header = (Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(212));
             aTab.Items.Add(m_LoadSizeGroup);
 
             RibbonButton increaseButton = new RibbonButton();
-            increaseButton.SmallImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(216));
+            increaseButton.SmallImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(216));
             increaseButton.Click += OnIncreaseLoadSizeClick;
             m_LoadSizeGroup.Items.Add(increaseButton);
 
             RibbonButton decreaseButton = new RibbonButton();
-            decreaseButton.SmallImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(220));
+            decreaseButton.SmallImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(220));
             decreaseButton.Click += OnDecreaseLoadSizeClick;
             m_LoadSizeGroup.Items.Add(decreaseButton);
 
             RibbonButton defaultButton = new RibbonButton();
-            defaultButton.SmallImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(224));
+            defaultButton.SmallImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(224));
             defaultButton.Click += OnDefaultLoadSizeClick;
             m_LoadSizeGroup.Items.Add(defaultButton);
 
@@ -270,8 +270,8 @@ namespace Obdanix.MetaPiping.Load
             m_LoadCategoryButton.Items.Clear();
             m_LoadCategoryButton.Items.Add(new MenuItem
             {
-                Header = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(228),
-                ImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(232)),
+                Header = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(228),
+                ImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(232)),
                 Tag = 0
             });
 
@@ -282,8 +282,8 @@ namespace Obdanix.MetaPiping.Load
             {
                 m_LoadCategoryButton.Items.Add(new MenuItem
                 {
-                    Header = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(0),
-                    ImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(236)),
+                    Header = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(0),
+                    ImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(236)),
                     Tag = 9
                 });
             }
@@ -294,46 +294,46 @@ namespace Obdanix.MetaPiping.Load
             {
                 m_LoadCategoryButton.Items.Add(new MenuItem
                 {
-                    Header = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(240),
-                    ImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(244)),
+                    Header = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(240),
+                    ImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(244)),
                     Tag = 7
                 });
             }
 
             m_LoadCategoryButton.Items.Add(new MenuItem
             {
-                Header = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(248),
-                ImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(252)),
+                Header = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(248),
+                ImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(252)),
                 Tag = 1
             });
             m_LoadCategoryButton.Items.Add(new MenuItem
             {
-                Header = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(256),
-                ImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(260)),
+                Header = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(256),
+                ImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(260)),
                 Tag = 2
             });
             m_LoadCategoryButton.Items.Add(new MenuItem
             {
-                Header = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(264),
-                ImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(268)),
+                Header = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(264),
+                ImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(268)),
                 Tag = 3
             });
             m_LoadCategoryButton.Items.Add(new MenuItem
             {
-                Header = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(272),
-                ImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(276)),
+                Header = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(272),
+                ImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(276)),
                 Tag = 10
             });
             m_LoadCategoryButton.Items.Add(new MenuItem
             {
-                Header = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(280),
-                ImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(276)),
+                Header = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(280),
+                ImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(276)),
                 Tag = 4
             });
             m_LoadCategoryButton.Items.Add(new MenuItem
             {
-                Header = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(284),
-                ImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(288)),
+                Header = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(284),
+                ImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(288)),
                 Tag = 5
             });
 
@@ -341,14 +341,14 @@ namespace Obdanix.MetaPiping.Load
             {
                 m_LoadCategoryButton.Items.Add(new MenuItem
                 {
-                    Header = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(292),
-                    ImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(296)),
+                    Header = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(292),
+                    ImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(296)),
                     Tag = 6
                 });
                 m_LoadCategoryButton.Items.Add(new MenuItem
                 {
-                    Header = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(300),
-                    ImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(304)),
+                    Header = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(300),
+                    ImageSource = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(304)),
                     Tag = 8
                 });
             }
@@ -460,7 +460,7 @@ namespace Obdanix.MetaPiping.Load
                         // The frame's parent must be a TabItem; otherwise this cast throws
                         // InvalidCastException.
                         m_LoadingTreeTabItem = (TabItem)TabContent.Parent;
-                        TabItemImage.Source = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(308));
+                        TabItemImage.Source = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(308));
                         TabContent.NavigationService.Navigate(m_LoadingTreePage);
                         // The tab stays hidden until this plug-in's ribbon tab becomes active.
                         m_LoadingTreeTabItem.Visibility = Visibility.Collapsed;
@@ -470,7 +470,7 @@ namespace Obdanix.MetaPiping.Load
                         m_LoadingPage.TranslateAll();
                         m_ViewModel.SetLoadingPage(m_LoadingPage);
                         m_LoadingTabItem = (TabItem)TabContent.Parent;
-                        TabItemImage.Source = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(312));
+                        TabItemImage.Source = WPFUtils.CreateBitmapImage(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(312));
                         TabContent.NavigationService.Navigate(m_LoadingPage);
                         m_LoadingTabItem.Visibility = Visibility.Collapsed;
                         break;
@@ -486,7 +486,7 @@ namespace Obdanix.MetaPiping.Load
 
         public int GetTabCount(out string aRibbonTabName)
         {
-            aRibbonTabName = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(112);
+            aRibbonTabName = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(112);
             // The count must match the cases handled in FillItem.
             return 3;
         }
@@ -538,11 +538,11 @@ namespace Obdanix.MetaPiping.Load
         /// </summary>
         public void TranslateAll()
         {
-            m_SaveGroup.Header = m_Application.GetTranslated(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(316));
-            m_SaveButton.Label = m_Application.GetTranslated(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(320));
-            m_EditGroup.Header = m_Application.GetTranslated(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(324));
-            m_LoadComponentGroup.Header = m_Application.GetTranslated(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(128));
-            m_LoadComponentButtons[0].Label = m_Application.GetTranslated(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(132));
+            m_SaveGroup.Header = m_Application.GetTranslated(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(316));
+            m_SaveButton.Label = m_Application.GetTranslated(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(320));
+            m_EditGroup.Header = m_Application.GetTranslated(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(324));
+            m_LoadComponentGroup.Header = m_Application.GetTranslated(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(128));
+            m_LoadComponentButtons[0].Label = m_Application.GetTranslated(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(132));
             m_PythonViewModel.TranslateAll();
             m_ViewViewModel.TranslateAll();
         }
@@ -712,7 +712,7 @@ namespace Obdanix.MetaPiping.Load
             // The category button shows the chosen item's image, and the group header becomes the
             // item header plus a fixed suffix. A null header yields just the suffix.
             m_LoadCategoryButton.LargeImageSource = item.ImageSource;
-            m_LoadCategoryGroup.Header = (item.Header?.ToString() + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(328));
+            m_LoadCategoryGroup.Header = (item.Header?.ToString() + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(328));
             m_ViewModel.SetLoadcaseCategory(category);
         }
 

@@ -321,11 +321,11 @@ namespace Obdanix.MetaPiping.Load
                             if (column % 2 == 0)
                             {
                                 if (column == 4)
-                                    control.Text = StateIdentifierWorker.RunInterpreter(16);
+                                    control.Text = StateIdentifierWorker.HiddenString(16);
                                 else if (column == 2)
-                                    control.Text = StateIdentifierWorker.RunInterpreter(20);
+                                    control.Text = StateIdentifierWorker.HiddenString(20);
                                 else
-                                    control.Text = StateIdentifierWorker.RunInterpreter(12);
+                                    control.Text = StateIdentifierWorker.HiddenString(12);
                             }
                             else
                             {

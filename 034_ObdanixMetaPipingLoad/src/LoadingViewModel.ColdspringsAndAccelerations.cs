@@ -26,7 +26,7 @@ namespace Obdanix.MetaPiping.Load
             // check. Nothing is applied to the others.
             if (_SelectionController.selectedList.Any(PropertyIndexerCandidate.Instance.ValidateInterpreter))
             {
-                MessageBox.Show(StateIdentifierWorker.RunInterpreter(1180));
+                MessageBox.Show(StateIdentifierWorker.HiddenString(1180));
                 return;
             }
             ((PSObject)aColdspring).Line = _SharedLoadLine;
@@ -45,7 +45,7 @@ namespace Obdanix.MetaPiping.Load
         }
         private void ShowSelectedAcceleration()
         {
-            accelerationPage.SetTitleDescription(string.Format(StateIdentifierWorker.RunInterpreter(1060), _SelectionController.selectedList.Count));
+            accelerationPage.SetTitleDescription(string.Format(StateIdentifierWorker.HiddenString(1060), _SelectionController.selectedList.Count));
             // This reads the load common to the selection, falling back to the case default. It
             // fills the line that the create methods later stamp onto new loads.
             m_SharedLoad = FindSharedLoad(_SelectionController.selectedList.Cast<Element>().ToList(),
@@ -65,19 +65,19 @@ namespace Obdanix.MetaPiping.Load
 
             _MaxAcceleration = 0;
 
-            label = StateIdentifierWorker.RunInterpreter(488) + model.Units.GetUnitLabel(UNIT.Acceleration) + StateIdentifierWorker.RunInterpreter(492);
+            label = StateIdentifierWorker.HiddenString(488) + model.Units.GetUnitLabel(UNIT.Acceleration) + StateIdentifierWorker.HiddenString(492);
             _LoadingPage.ClearDataGrid();
-            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1068), StateIdentifierWorker.RunInterpreter(992), 50, "");
-            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1184) + label, StateIdentifierWorker.RunInterpreter(1000), 50, "");
-            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1188) + label, StateIdentifierWorker.RunInterpreter(1008), 50, "");
-            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1192) + label, StateIdentifierWorker.RunInterpreter(1016), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.HiddenString(1068), StateIdentifierWorker.HiddenString(992), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.HiddenString(1184) + label, StateIdentifierWorker.HiddenString(1000), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.HiddenString(1188) + label, StateIdentifierWorker.HiddenString(1008), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.HiddenString(1192) + label, StateIdentifierWorker.HiddenString(1016), 50, "");
 
             scaleList = new List<LoadRow<Element, StaticAcceleration>>();
             scase = model.StaticCases[currentCase];
             if (scase.DefaultStaticAcceleration != null)
             {
                 scaleGroupByAcc = new LoadRow<Element, StaticAcceleration>();
-                scaleGroupByAcc.Name = StateIdentifierWorker.RunInterpreter(1080);
+                scaleGroupByAcc.Name = StateIdentifierWorker.HiddenString(1080);
                 scaleGroupByAcc.m_Value = scase.DefaultStaticAcceleration;
                 scaleList.Add(scaleGroupByAcc);
             }
@@ -108,8 +108,8 @@ namespace Obdanix.MetaPiping.Load
                 // Only groups built from elements are renamed, using the first and last element's
                 // end nodes. The default group keeps its label and has no elements, so indexing it
                 // would fail.
-                if(item.Name != StateIdentifierWorker.RunInterpreter(1080))
-                    item.Name = item.m_Objects[0].Node1.Name + StateIdentifierWorker.RunInterpreter(1052) + item.m_Objects.Last().Node2.Name;
+                if(item.Name != StateIdentifierWorker.HiddenString(1080))
+                    item.Name = item.m_Objects[0].Node1.Name + StateIdentifierWorker.HiddenString(1052) + item.m_Objects.Last().Node2.Name;
                 item.F1 = item.m_Value.Acceleration.X * scale;
                 item.F2 = item.m_Value.Acceleration.Y * scale;
                 item.F3 = item.m_Value.Acceleration.Z * scale;
@@ -179,7 +179,7 @@ namespace Obdanix.MetaPiping.Load
             // elements.
             if (_SelectionController.selectedList.Count > 0)
             {
-                _TransientLeftPage.SetTitleDescription(string.Format(StateIdentifierWorker.RunInterpreter(1060), _SelectionController.selectedList.Count));
+                _TransientLeftPage.SetTitleDescription(string.Format(StateIdentifierWorker.HiddenString(1060), _SelectionController.selectedList.Count));
                 // The shared transient and its line are read from the thermal case at the same
                 // index as the current static case.
                 m_SharedLoad = FindSharedLoad(_SelectionController.selectedList.Cast<Element>().ToList(),

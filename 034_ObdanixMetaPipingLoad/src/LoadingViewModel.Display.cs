@@ -221,7 +221,7 @@ namespace Obdanix.MetaPiping.Load
 
         private void ShowSelectedStratification()
         {
-            m_StratificationPage.SetTitleDescription(string.Format(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(1060), _SelectionController.selectedList.Count));
+            m_StratificationPage.SetTitleDescription(string.Format(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(1060), _SelectionController.selectedList.Count));
 
             // This stores the found value and its line for use by CreateStratification.
             m_SharedLoad = FindSharedLoad<Element, Stratification>(_SelectionController.selectedList.Cast<Element>().ToList(), model.StaticCases[currentCase].Stratifications, out _SharedLoadLine, null);

@@ -33,22 +33,22 @@ namespace Obdanix.MetaPiping.Load
             // reset here because the loop below only ever raises it.
             maxDynForce = 0;
 
-            string forceUnit = StateIdentifierWorker.RunInterpreter(488) + model.Units.GetUnitLabel(UNIT.Force) + StateIdentifierWorker.RunInterpreter(492);
-            string momentUnit = StateIdentifierWorker.RunInterpreter(488) + model.Units.GetUnitLabel(UNIT.Moment) + StateIdentifierWorker.RunInterpreter(492);
+            string forceUnit = StateIdentifierWorker.HiddenString(488) + model.Units.GetUnitLabel(UNIT.Force) + StateIdentifierWorker.HiddenString(492);
+            string momentUnit = StateIdentifierWorker.HiddenString(488) + model.Units.GetUnitLabel(UNIT.Moment) + StateIdentifierWorker.HiddenString(492);
 
             // The grid is rebuilt from scratch on every call, so columns must be cleared before
             // they are added again.
             _LoadingPage.ClearDataGrid();
 
-            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(988), StateIdentifierWorker.RunInterpreter(992), 50, "");
-            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(996) + forceUnit, StateIdentifierWorker.RunInterpreter(1000), 50, "");
-            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1004) + forceUnit, StateIdentifierWorker.RunInterpreter(1008), 50, "");
-            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1012) + forceUnit, StateIdentifierWorker.RunInterpreter(1016), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.HiddenString(988), StateIdentifierWorker.HiddenString(992), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.HiddenString(996) + forceUnit, StateIdentifierWorker.HiddenString(1000), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.HiddenString(1004) + forceUnit, StateIdentifierWorker.HiddenString(1008), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.HiddenString(1012) + forceUnit, StateIdentifierWorker.HiddenString(1016), 50, "");
             // The first three value columns take the force unit label and the last three take the
             // torque label. This order must match F1–F6 below.
-            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1020) + momentUnit, StateIdentifierWorker.RunInterpreter(1024), 50, "");
-            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1028) + momentUnit, StateIdentifierWorker.RunInterpreter(1032), 50, "");
-            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1036) + momentUnit, StateIdentifierWorker.RunInterpreter(1040), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.HiddenString(1020) + momentUnit, StateIdentifierWorker.HiddenString(1024), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.HiddenString(1028) + momentUnit, StateIdentifierWorker.HiddenString(1032), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.HiddenString(1036) + momentUnit, StateIdentifierWorker.HiddenString(1040), 50, "");
 
             // Each entry is one grid row that gathers all nodes whose loads match under
             // HoldsSameLoad. Rows keep the order in which their first node is enumerated.
@@ -90,7 +90,7 @@ namespace Obdanix.MetaPiping.Load
                 item.Name = item.m_Objects[0].Name;
 
                 if (item.m_Objects.Count > 1)
-                    item.Name = item.Name + StateIdentifierWorker.RunInterpreter(1052) + item.m_Objects.Last().Name;
+                    item.Name = item.Name + StateIdentifierWorker.HiddenString(1052) + item.m_Objects.Last().Name;
 
                 item.F1 = item.m_Value.Force.X * forceFactor;
                 item.F2 = item.m_Value.Force.Y * forceFactor;

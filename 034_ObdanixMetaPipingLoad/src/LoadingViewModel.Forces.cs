@@ -69,7 +69,7 @@ namespace Obdanix.MetaPiping.Load
         void ShowSelectedForce()
         {
             m_ForcePage.SetTitleDescription(String.Format(
-                            Workers.StateIdentifierWorker.RunInterpreter(984), _SelectionController.selectedList.Count));
+                            Workers.StateIdentifierWorker.HiddenString(984), _SelectionController.selectedList.Count));
             // The common load of the selection feeds the editor and the local flag;
             // _SharedLoadLine gets the line that CreateForce later copies onto a new load.
             m_SharedLoad = FindSharedLoad<Node, NodeLoad>(_SelectionController.selectedList.Cast<Node>().ToList(), model.StaticCases[currentCase].NodeLoads, out _SharedLoadLine);
@@ -87,19 +87,19 @@ namespace Obdanix.MetaPiping.Load
                     result = new List<LoadRow<Node, NodeLoad>>();
 
             maxForce = 0;
-            forceUnit = Workers.StateIdentifierWorker.RunInterpreter(488) +
-                    model.Units.GetUnitLabel(UNIT.Force) + Workers.StateIdentifierWorker.RunInterpreter(492);
-            momentUnit = Workers.StateIdentifierWorker.RunInterpreter(488) +
-                    model.Units.GetUnitLabel(UNIT.Moment) + Workers.StateIdentifierWorker.RunInterpreter(492);
+            forceUnit = Workers.StateIdentifierWorker.HiddenString(488) +
+                    model.Units.GetUnitLabel(UNIT.Force) + Workers.StateIdentifierWorker.HiddenString(492);
+            momentUnit = Workers.StateIdentifierWorker.HiddenString(488) +
+                    model.Units.GetUnitLabel(UNIT.Moment) + Workers.StateIdentifierWorker.HiddenString(492);
             _LoadingPage.ClearDataGrid();
-            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(988), Workers.StateIdentifierWorker.RunInterpreter(992), 50);
-            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(996) + forceUnit, Workers.StateIdentifierWorker.RunInterpreter(1000), 50);
-            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1004) + forceUnit, Workers.StateIdentifierWorker.RunInterpreter(1008), 50);
-            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1012) + forceUnit, Workers.StateIdentifierWorker.RunInterpreter(1016), 50);
-            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1020) + momentUnit, Workers.StateIdentifierWorker.RunInterpreter(1024), 50);
-            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1028) + momentUnit, Workers.StateIdentifierWorker.RunInterpreter(1032), 50);
-            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1036) + momentUnit, Workers.StateIdentifierWorker.RunInterpreter(1040), 50);
-            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.RunInterpreter(1044), Workers.StateIdentifierWorker.RunInterpreter(1048), 50);
+            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.HiddenString(988), Workers.StateIdentifierWorker.HiddenString(992), 50);
+            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.HiddenString(996) + forceUnit, Workers.StateIdentifierWorker.HiddenString(1000), 50);
+            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.HiddenString(1004) + forceUnit, Workers.StateIdentifierWorker.HiddenString(1008), 50);
+            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.HiddenString(1012) + forceUnit, Workers.StateIdentifierWorker.HiddenString(1016), 50);
+            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.HiddenString(1020) + momentUnit, Workers.StateIdentifierWorker.HiddenString(1024), 50);
+            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.HiddenString(1028) + momentUnit, Workers.StateIdentifierWorker.HiddenString(1032), 50);
+            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.HiddenString(1036) + momentUnit, Workers.StateIdentifierWorker.HiddenString(1040), 50);
+            _LoadingPage.AddColumn(Workers.StateIdentifierWorker.HiddenString(1044), Workers.StateIdentifierWorker.HiddenString(1048), 50);
 
             // Nodes are grouped by load instance, not by equivalence, so equal but separate loads
             // make separate rows.
@@ -126,9 +126,9 @@ namespace Obdanix.MetaPiping.Load
                 // separator, so for nodes A, B, C the name reads A plus the separator plus C.
                 res.Name = res.m_Objects[0].Name;
                 if (res.m_Objects.Count > 1)
-                    res.Name = res.Name + Workers.StateIdentifierWorker.RunInterpreter(1052) +
+                    res.Name = res.Name + Workers.StateIdentifierWorker.HiddenString(1052) +
                             res.m_Objects.Last().Name;
-                res.Text = res.m_Value.Local ? Workers.StateIdentifierWorker.RunInterpreter(1056) : "";
+                res.Text = res.m_Value.Local ? Workers.StateIdentifierWorker.HiddenString(1056) : "";
                 res.F1 = res.m_Value.Force.X * forceScale;
                 res.F2 = res.m_Value.Force.Y * forceScale;
                 res.F3 = res.m_Value.Force.Z * forceScale;

@@ -45,7 +45,7 @@ namespace Obdanix.MetaPiping.Load
                     {
                         foreach (StaticCase sc in model.StaticCases)
                         {
-                            _LoadcaseRibbonPage.cbLoadcases.Items.Add(sc.Number + StateIdentifierWorker.RunInterpreter(976) + sc.Title);
+                            _LoadcaseRibbonPage.cbLoadcases.Items.Add(sc.Number + StateIdentifierWorker.HiddenString(976) + sc.Title);
                         }
 
                         break;
@@ -54,7 +54,7 @@ namespace Obdanix.MetaPiping.Load
                     {
                         foreach (StressCase sc in model.StressCases)
                         {
-                            _LoadcaseRibbonPage.cbLoadcases.Items.Add(sc.Number + StateIdentifierWorker.RunInterpreter(976) + sc.Title);
+                            _LoadcaseRibbonPage.cbLoadcases.Items.Add(sc.Number + StateIdentifierWorker.HiddenString(976) + sc.Title);
                         }
 
                         break;
@@ -63,7 +63,7 @@ namespace Obdanix.MetaPiping.Load
                     {
                         foreach (THFEvent tf in model.THFEvents)
                         {
-                            _LoadcaseRibbonPage.cbLoadcases.Items.Add(tf.Name + StateIdentifierWorker.RunInterpreter(976) + tf.Title);
+                            _LoadcaseRibbonPage.cbLoadcases.Items.Add(tf.Name + StateIdentifierWorker.HiddenString(976) + tf.Title);
                         }
 
                         break;
@@ -73,7 +73,7 @@ namespace Obdanix.MetaPiping.Load
                     {
                         foreach (RPrimCase rpc in model.RPrimCases)
                         {
-                            _LoadcaseRibbonPage.cbLoadcases.Items.Add(rpc.Number + StateIdentifierWorker.RunInterpreter(976) + rpc.Title);
+                            _LoadcaseRibbonPage.cbLoadcases.Items.Add(rpc.Number + StateIdentifierWorker.HiddenString(976) + rpc.Title);
                         }
 
                         break;
@@ -82,7 +82,7 @@ namespace Obdanix.MetaPiping.Load
                     {
                         foreach (RSecCase rsc in model.RSecCases)
                         {
-                            _LoadcaseRibbonPage.cbLoadcases.Items.Add(rsc.Number + StateIdentifierWorker.RunInterpreter(976) + rsc.Title);
+                            _LoadcaseRibbonPage.cbLoadcases.Items.Add(rsc.Number + StateIdentifierWorker.HiddenString(976) + rsc.Title);
                         }
 
                         break;
@@ -92,7 +92,7 @@ namespace Obdanix.MetaPiping.Load
                         // Spectra are labelled by Event rather than by Number.
                         foreach (RSpectrum rs in model.RSpectra)
                         {
-                            _LoadcaseRibbonPage.cbLoadcases.Items.Add(rs.Event + StateIdentifierWorker.RunInterpreter(976) + rs.Title);
+                            _LoadcaseRibbonPage.cbLoadcases.Items.Add(rs.Event + StateIdentifierWorker.HiddenString(976) + rs.Title);
                         }
 
                         break;
@@ -101,7 +101,7 @@ namespace Obdanix.MetaPiping.Load
                     {
                         foreach (THFCase thc in model.THFCases)
                         {
-                            _LoadcaseRibbonPage.cbLoadcases.Items.Add(thc.Number + StateIdentifierWorker.RunInterpreter(976) + thc.Title);
+                            _LoadcaseRibbonPage.cbLoadcases.Items.Add(thc.Number + StateIdentifierWorker.HiddenString(976) + thc.Title);
                         }
 
                         break;
@@ -110,7 +110,7 @@ namespace Obdanix.MetaPiping.Load
                     {
                         foreach (CombiCase cc in model.CombiCases)
                         {
-                            _LoadcaseRibbonPage.cbLoadcases.Items.Add(cc.Number + StateIdentifierWorker.RunInterpreter(976) + cc.Title);
+                            _LoadcaseRibbonPage.cbLoadcases.Items.Add(cc.Number + StateIdentifierWorker.HiddenString(976) + cc.Title);
                         }
 
                         break;
@@ -119,7 +119,7 @@ namespace Obdanix.MetaPiping.Load
                     {
                         foreach (ThermalCase tc in model.ThermalCases)
                         {
-                            _LoadcaseRibbonPage.cbLoadcases.Items.Add(tc.Number + StateIdentifierWorker.RunInterpreter(976) + tc.Title);
+                            _LoadcaseRibbonPage.cbLoadcases.Items.Add(tc.Number + StateIdentifierWorker.HiddenString(976) + tc.Title);
                         }
 
                         break;
@@ -140,7 +140,7 @@ namespace Obdanix.MetaPiping.Load
                     {
                         foreach (ExternalCase ec in model.ExternalCases)
                         {
-                            _LoadcaseRibbonPage.cbLoadcases.Items.Add(ec.Number + StateIdentifierWorker.RunInterpreter(976) + ec.Title);
+                            _LoadcaseRibbonPage.cbLoadcases.Items.Add(ec.Number + StateIdentifierWorker.HiddenString(976) + ec.Title);
                         }
 
                         break;
@@ -367,11 +367,11 @@ namespace Obdanix.MetaPiping.Load
             // Name, all others their Number.
             LoadCase lc = aObject as LoadCase;
             if (lc != null)
-                return lc.Number + StateIdentifierWorker.RunInterpreter(976) + lc.Title;
+                return lc.Number + StateIdentifierWorker.HiddenString(976) + lc.Title;
 
             ThermalCase tc = aObject as ThermalCase;
             if (tc != null)
-                return tc.Number + StateIdentifierWorker.RunInterpreter(976) + tc.Title;
+                return tc.Number + StateIdentifierWorker.HiddenString(976) + tc.Title;
 
             LoadSet ls = aObject as LoadSet;
             if (ls != null)
@@ -379,14 +379,14 @@ namespace Obdanix.MetaPiping.Load
 
             RSpectrum rs = aObject as RSpectrum;
             if (rs != null)
-                return rs.Event + StateIdentifierWorker.RunInterpreter(976) + rs.Title;
+                return rs.Event + StateIdentifierWorker.HiddenString(976) + rs.Title;
 
             THFEvent te = aObject as THFEvent;
             if (te != null)
-                return te.Name + StateIdentifierWorker.RunInterpreter(976) + te.Title;
+                return te.Name + StateIdentifierWorker.HiddenString(976) + te.Title;
 
             // Used for any object that matches none of the known types, null included.
-            return StateIdentifierWorker.RunInterpreter(980);
+            return StateIdentifierWorker.HiddenString(980);
         }
 
         /// <summary>

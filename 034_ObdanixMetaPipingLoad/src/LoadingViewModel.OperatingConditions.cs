@@ -19,7 +19,7 @@ namespace Obdanix.MetaPiping.Load
 			if (!( ViewWrapper() ))
 			{
 				operPage.SetTitleDescription( string.Format( 
- Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1060 ), 
+ Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString( 1060 ), 
  ( (List<object>)_SelectionController.selectedList ).Count ) );
 			}
 			
@@ -38,18 +38,18 @@ namespace Obdanix.MetaPiping.Load
 			{
 				return;
 			}
-			string temperatureUnit = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 488 ) + model.Units.GetUnitLabel(UNIT.Temperature) + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 492 );
-			string pressureUnit = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 488 ) + model.Units.GetUnitLabel(UNIT.Pressure) + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 492 );
+			string temperatureUnit = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString( 488 ) + model.Units.GetUnitLabel(UNIT.Temperature) + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString( 492 );
+			string pressureUnit = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString( 488 ) + model.Units.GetUnitLabel(UNIT.Pressure) + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString( 492 );
 			_LoadingPage.ClearDataGrid();
-			_LoadingPage.AddColoredColumn("", Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1064 ), 50);
-			_LoadingPage.AddColumn(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1068 ), Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 992 ), 50, "");
-			_LoadingPage.AddColumn(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1072 ) +  
- temperatureUnit, Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1000 ), 50, "");
+			_LoadingPage.AddColoredColumn("", Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString( 1064 ), 50);
+			_LoadingPage.AddColumn(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString( 1068 ), Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString( 992 ), 50, "");
+			_LoadingPage.AddColumn(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString( 1072 ) +  
+ temperatureUnit, Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString( 1000 ), 50, "");
 			// The pressure column appears only in mode 0.
 			if (_CurrentModule == 0)
 			{
-				_LoadingPage.AddColumn(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1076 ) +  
- pressureUnit, Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1008 ), 50, "");
+				_LoadingPage.AddColumn(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString( 1076 ) +  
+ pressureUnit, Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString( 1008 ), 50, "");
 			}
 			// The group list is rebuilt from scratch on each refresh, so groups of removed
 			// conditions do not linger.
@@ -60,7 +60,7 @@ namespace Obdanix.MetaPiping.Load
 			// and takes part in the colour scale.
 			if( staticCase.DefaultOperatingCondition != null ) {
 				LoadRow<Element, OperatingCondition> defaultGroup = new LoadRow<Element, OperatingCondition>();
-				defaultGroup.Name = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1080 );
+				defaultGroup.Name = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString( 1080 );
 				defaultGroup.m_Value = staticCase.DefaultOperatingCondition;
 				m_OperGroups.Add(defaultGroup);
 			}
@@ -82,12 +82,12 @@ namespace Obdanix.MetaPiping.Load
 			foreach (LoadRow<Element, OperatingCondition> group in m_OperGroups) {
 				// The name comparison tells the default group apart, so no other group may be
 				// given that same name.
-				if (group.Name != Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1080 ))
+				if (group.Name != Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString( 1080 ))
 				{
 					// A group is named after the first node of its first element and the second
 					// node of its last element, in the order the elements occur in the model; the
 					// default group keeps its fixed name.
-					group.Name = group.m_Objects[0].Node1.Name + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1052 ) + group.m_Objects.Last().Node2.Name;
+					group.Name = group.m_Objects[0].Node1.Name + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString( 1052 ) + group.m_Objects.Last().Node2.Name;
 				}
 				
 				// Temperature and pressure are stored in MKS and converted to display units here,
@@ -178,7 +178,7 @@ namespace Obdanix.MetaPiping.Load
 			if (!( ViewWrapper() ))
 			{
 				densityPage.SetTitleDescription( string.Format( 
- Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1060 ), 
+ Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString( 1060 ), 
  ( (List<object>)_SelectionController.selectedList ).Count ) );
 			}
 			
@@ -196,9 +196,9 @@ namespace Obdanix.MetaPiping.Load
 				return;
 			}
 			_LoadingPage.ClearDataGrid();
-			_LoadingPage.AddColoredColumn("", Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1064 ), 50);
-			_LoadingPage.AddColumn(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1068 ), Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 992 ), 50, "");
-			_LoadingPage.AddColumn(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 148 ), Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1000 ), 50, "");
+			_LoadingPage.AddColoredColumn("", Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString( 1064 ), 50);
+			_LoadingPage.AddColumn(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString( 1068 ), Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString( 992 ), 50, "");
+			_LoadingPage.AddColumn(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString( 148 ), Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString( 1000 ), 50, "");
 
 			List<LoadRow<Element, ContentDensity>> densityList = new List<LoadRow<Element, ContentDensity>>();
 			
@@ -206,7 +206,7 @@ namespace Obdanix.MetaPiping.Load
 			double minimum = Double.MaxValue, maximum = Double.MinValue;
 			if( staticCase.DefaultContentDensity != null ) {
 				LoadRow<Element, ContentDensity> defaultDensity = new LoadRow<Element, ContentDensity>();
-				defaultDensity.Name = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1080 );
+				defaultDensity.Name = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString( 1080 );
 				defaultDensity.m_Value = staticCase.DefaultContentDensity;
 				defaultDensity.F1 = defaultDensity.m_Value.Density;
 				densityList.Add(defaultDensity);
@@ -237,9 +237,9 @@ namespace Obdanix.MetaPiping.Load
 			minimum = densityList[0].F1;
 			maximum = densityList.Last().F1;
 			foreach (LoadRow<Element, ContentDensity> group in densityList) {
-				if (group.Name != Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1080 ))
+				if (group.Name != Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString( 1080 ))
 				{
-					group.Name = group.m_Objects[0].Node1.Name + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter( 1052 ) + group.m_Objects.Last().Node2.Name;
+					group.Name = group.m_Objects[0].Node1.Name + Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString( 1052 ) + group.m_Objects.Last().Node2.Name;
 				}
 				
 				// Same normalisation as the operating view: densities 800, 1000 and 1200 give 0,

@@ -26,17 +26,17 @@ namespace Obdanix.MetaPiping.Load
             if (!StateIdentifierWorker.DefineInterpreter(532))
                 return;
 
-            unit = StateIdentifierWorker.RunInterpreter(488) + model.Units.GetUnitLabel(UNIT.Angle) + StateIdentifierWorker.RunInterpreter(492);
-            header = StateIdentifierWorker.RunInterpreter(488) + model.Units.GetUnitLabel(UNIT.Temperature) + StateIdentifierWorker.RunInterpreter(1124) + model.Units.GetUnitLabel(UNIT.TemperatureGradient) + StateIdentifierWorker.RunInterpreter(492);
+            unit = StateIdentifierWorker.HiddenString(488) + model.Units.GetUnitLabel(UNIT.Angle) + StateIdentifierWorker.HiddenString(492);
+            header = StateIdentifierWorker.HiddenString(488) + model.Units.GetUnitLabel(UNIT.Temperature) + StateIdentifierWorker.HiddenString(1124) + model.Units.GetUnitLabel(UNIT.TemperatureGradient) + StateIdentifierWorker.HiddenString(492);
             // The grid is cleared and its columns rebuilt on every call, so unit labels follow the
             // current unit settings.
             _LoadingPage.ClearDataGrid();
-            _LoadingPage.AddColoredColumn("", StateIdentifierWorker.RunInterpreter(1064), 50);
-            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1068), StateIdentifierWorker.RunInterpreter(992), 50, "");
-            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1128), StateIdentifierWorker.RunInterpreter(1048), 50, "");
-            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1132) + unit, StateIdentifierWorker.RunInterpreter(1000), 50, "");
-            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1136) + header, StateIdentifierWorker.RunInterpreter(1008), 50, "");
-            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1140) + header, StateIdentifierWorker.RunInterpreter(1016), 50, "");
+            _LoadingPage.AddColoredColumn("", StateIdentifierWorker.HiddenString(1064), 50);
+            _LoadingPage.AddColumn(StateIdentifierWorker.HiddenString(1068), StateIdentifierWorker.HiddenString(992), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.HiddenString(1128), StateIdentifierWorker.HiddenString(1048), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.HiddenString(1132) + unit, StateIdentifierWorker.HiddenString(1000), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.HiddenString(1136) + header, StateIdentifierWorker.HiddenString(1008), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.HiddenString(1140) + header, StateIdentifierWorker.HiddenString(1016), 50, "");
             stratificationItems = new List<LoadRow<Element, Stratification>>();
 
             // Elements that share an equal stratification are folded into one grid row, so each
@@ -59,16 +59,16 @@ namespace Obdanix.MetaPiping.Load
                     // two temperatures, so F3 stays unset for Gradient.
                     if (finder.stratification.Type == StratificationType.Skewed)
                     {
-                        parameter.Text = StateIdentifierWorker.RunInterpreter(1144);
+                        parameter.Text = StateIdentifierWorker.HiddenString(1144);
                         parameter.F2 = model.Units.ConvertFromMKS(UNIT.TemperatureGradient, finder.stratification.Gu);
                         parameter.F3 = model.Units.ConvertFromMKS(UNIT.TemperatureGradient, finder.stratification.Gv);
                     }
                     else
                     {
-                        parameter.Text = finder.stratification.Type == StratificationType.HorizontalLinear ? StateIdentifierWorker.RunInterpreter(1160)
-                            : finder.stratification.Type == StratificationType.HorizontalStep ? StateIdentifierWorker.RunInterpreter(1156)
-                            : finder.stratification.Type == StratificationType.HorizontalLaminar ? StateIdentifierWorker.RunInterpreter(1152)
-                            : StateIdentifierWorker.RunInterpreter(1148);
+                        parameter.Text = finder.stratification.Type == StratificationType.HorizontalLinear ? StateIdentifierWorker.HiddenString(1160)
+                            : finder.stratification.Type == StratificationType.HorizontalStep ? StateIdentifierWorker.HiddenString(1156)
+                            : finder.stratification.Type == StratificationType.HorizontalLaminar ? StateIdentifierWorker.HiddenString(1152)
+                            : StateIdentifierWorker.HiddenString(1148);
                         if (finder.stratification.Type == StratificationType.HorizontalGu)
                         {
                             parameter.F2 = model.Units.ConvertFromMKS(UNIT.TemperatureGradient, finder.stratification.Gu);
@@ -92,7 +92,7 @@ namespace Obdanix.MetaPiping.Load
                 // The row name runs from the first element's Node1 to the last element's Node2, in
                 // the order the elements were added; each group has at least one element because
                 // it is only created when an element is added to it.
-                item.Name = item.m_Objects[0].Node1.Name + StateIdentifierWorker.RunInterpreter(1052) + item.m_Objects.Last().Node2.Name;
+                item.Name = item.m_Objects[0].Node1.Name + StateIdentifierWorker.HiddenString(1052) + item.m_Objects.Last().Node2.Name;
                 // Spreads the groups evenly over the colour map from 0 to 1; with 5 groups they
                 // get 0, 0.25, 0.5, 0.75 and 1. A single group takes 0 so the divisor is never
                 // zero.
@@ -141,7 +141,7 @@ namespace Obdanix.MetaPiping.Load
                     // no element is changed when even one fails.
                     if (level1 < -radius || level1 > radius)
                     {
-                        MessageBox.Show(StateIdentifierWorker.RunInterpreter(1164));
+                        MessageBox.Show(StateIdentifierWorker.HiddenString(1164));
                         return;
                     }
                     // Step uses only the first level, so the second level and the ordering check
@@ -151,13 +151,13 @@ namespace Obdanix.MetaPiping.Load
 
                     if (level2 < -radius || level2 > radius)
                     {
-                        MessageBox.Show(StateIdentifierWorker.RunInterpreter(1168));
+                        MessageBox.Show(StateIdentifierWorker.HiddenString(1168));
                         return;
                     }
                     // For Linear the second level must not be below the first; equal levels pass.
                     if (level2 < level1)
                     {
-                        MessageBox.Show(StateIdentifierWorker.RunInterpreter(1172));
+                        MessageBox.Show(StateIdentifierWorker.HiddenString(1172));
                         return;
                     }
                 }
@@ -183,7 +183,7 @@ namespace Obdanix.MetaPiping.Load
         private void ShowSelectedColdspring()
         {
             // Shows how many objects are selected in the title.
-            m_ColdspringPage.SetTitleDescription(string.Format(StateIdentifierWorker.RunInterpreter(1060), _SelectionController.selectedList.Count));
+            m_ColdspringPage.SetTitleDescription(string.Format(StateIdentifierWorker.HiddenString(1060), _SelectionController.selectedList.Count));
             // Finds the cold spring shared by the whole selection and keeps it for the equality
             // check when a new value is created; the line found is written to _SharedLoadLine.
             m_SharedLoad = FindSharedLoad<Element, ColdSpring>(_SelectionController.selectedList.Cast<Element>().ToList(), model.StaticCases[currentCase].ColdSprings, out _SharedLoadLine, null);
@@ -200,11 +200,11 @@ namespace Obdanix.MetaPiping.Load
             if (!StateIdentifierWorker.DefineInterpreter(540))
                 return;
 
-            unit = StateIdentifierWorker.RunInterpreter(488) + model.Units.GetUnitLabel(UNIT.Length) + StateIdentifierWorker.RunInterpreter(492);
+            unit = StateIdentifierWorker.HiddenString(488) + model.Units.GetUnitLabel(UNIT.Length) + StateIdentifierWorker.HiddenString(492);
             _LoadingPage.ClearDataGrid();
-            _LoadingPage.AddColoredColumn("", StateIdentifierWorker.RunInterpreter(1064), 50);
-            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1068), StateIdentifierWorker.RunInterpreter(992), 50, "");
-            _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1176) + unit, StateIdentifierWorker.RunInterpreter(1000), 50, "");
+            _LoadingPage.AddColoredColumn("", StateIdentifierWorker.HiddenString(1064), 50);
+            _LoadingPage.AddColumn(StateIdentifierWorker.HiddenString(1068), StateIdentifierWorker.HiddenString(992), 50, "");
+            _LoadingPage.AddColumn(StateIdentifierWorker.HiddenString(1176) + unit, StateIdentifierWorker.HiddenString(1000), 50, "");
             coldspringItems = new List<LoadRow<Element, ColdSpring>>();
 
             foreach (KeyValuePair<Element, ColdSpring> pair in model.StaticCases[currentCase].ColdSprings)
@@ -229,7 +229,7 @@ namespace Obdanix.MetaPiping.Load
             for (int count = 0; count < numOfColdsprings; count++)
             {
                 LoadRow<Element, ColdSpring> item = coldspringItems[count];
-                item.Name = item.m_Objects[0].Node1.Name + StateIdentifierWorker.RunInterpreter(1052) + item.m_Objects.Last().Node2.Name;
+                item.Name = item.m_Objects[0].Node1.Name + StateIdentifierWorker.HiddenString(1052) + item.m_Objects.Last().Node2.Name;
                 // Same even colour spread as the stratification grid; a single group takes 0.
                 double fraction = numOfColdsprings != 1 ? (double)count / (double)(numOfColdsprings - 1) : 0;
                 item.Brush = new SolidColorBrush(WPFUtils._GetMapColor(fraction));

@@ -19,9 +19,9 @@ namespace Obdanix.MetaPiping.Load
             if (StateIdentifierWorker.DefineInterpreter(560))
             {
                 _LoadingPage.ClearDataGrid();
-                _LoadingPage.AddColoredColumn("", StateIdentifierWorker.RunInterpreter(1064), 50);
-                _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1068), StateIdentifierWorker.RunInterpreter(992), 50, "");
-                _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(992), StateIdentifierWorker.RunInterpreter(1048), 100, "");
+                _LoadingPage.AddColoredColumn("", StateIdentifierWorker.HiddenString(1064), 50);
+                _LoadingPage.AddColumn(StateIdentifierWorker.HiddenString(1068), StateIdentifierWorker.HiddenString(992), 50, "");
+                _LoadingPage.AddColumn(StateIdentifierWorker.HiddenString(992), StateIdentifierWorker.HiddenString(1048), 100, "");
 
                 List<LoadRow<Element, Transient>> transParam = new List<LoadRow<Element, Transient>>();
 
@@ -30,7 +30,7 @@ namespace Obdanix.MetaPiping.Load
                 if (model.ThermalCases[currentCase].DefaultTransient != null)
                 {
                     var modelParameterTransient = new LoadRow<Element, Transient>();
-                    modelParameterTransient.Name = StateIdentifierWorker.RunInterpreter(1080);
+                    modelParameterTransient.Name = StateIdentifierWorker.HiddenString(1080);
 
                     modelParameterTransient.m_Value = model.ThermalCases[currentCase].DefaultTransient;
 
@@ -68,8 +68,8 @@ namespace Obdanix.MetaPiping.Load
                     // would throw. Its fixed name is what lets it skip this step. Other groups are
                     // named from the first element's Node1 to the last element's Node2, in model
                     // order.
-                    if (parameter.Name != StateIdentifierWorker.RunInterpreter(1080))
-                        parameter.Name = parameter.m_Objects[0].Node1.Name + StateIdentifierWorker.RunInterpreter(1052) + parameter.m_Objects.Last().Node2.Name;
+                    if (parameter.Name != StateIdentifierWorker.HiddenString(1080))
+                        parameter.Name = parameter.m_Objects[0].Node1.Name + StateIdentifierWorker.HiddenString(1052) + parameter.m_Objects.Last().Node2.Name;
 
                     _LoadingPage.dataGrid.Items.Add(parameter);
 
@@ -122,7 +122,7 @@ namespace Obdanix.MetaPiping.Load
 
         void ShowSelectedGrossDisc()
         {
-            m_GrossDiscPage.SetTitleDescription(string.Format(StateIdentifierWorker.RunInterpreter(984), _SelectionController.selectedList.Count));
+            m_GrossDiscPage.SetTitleDescription(string.Format(StateIdentifierWorker.HiddenString(984), _SelectionController.selectedList.Count));
 
             // This finds the gross disc shared by the selected nodes and its line. Cast throws if
             // the selection holds anything other than nodes.
@@ -142,14 +142,14 @@ namespace Obdanix.MetaPiping.Load
 
             if (StateIdentifierWorker.DefineInterpreter(564))
             {
-                unit = StateIdentifierWorker.RunInterpreter(488) +
-                        model.Units.GetUnitLabel(UNIT.Pressure) + StateIdentifierWorker.RunInterpreter(492);
+                unit = StateIdentifierWorker.HiddenString(488) +
+                        model.Units.GetUnitLabel(UNIT.Pressure) + StateIdentifierWorker.HiddenString(492);
 
                 _LoadingPage.ClearDataGrid();
-                _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(988), StateIdentifierWorker.RunInterpreter(992),
+                _LoadingPage.AddColumn(StateIdentifierWorker.HiddenString(988), StateIdentifierWorker.HiddenString(992),
                                    50);
 
-                _LoadingPage.AddColumn(StateIdentifierWorker.RunInterpreter(1196) + unit, StateIdentifierWorker.RunInterpreter(1000), 50);
+                _LoadingPage.AddColumn(StateIdentifierWorker.HiddenString(1196) + unit, StateIdentifierWorker.HiddenString(1000), 50);
 
                 foreach (var stressPair in model.ThermalCases[currentCase].GrossDiscs)
                 {
@@ -180,7 +180,7 @@ namespace Obdanix.MetaPiping.Load
                     // A group with one node is named by that node alone. Otherwise it is named
                     // first to last.
                     if (parameter.m_Objects.Count > 1)
-                        parameter.Name += StateIdentifierWorker.RunInterpreter(1052) + parameter.m_Objects.Last().Name;
+                        parameter.Name += StateIdentifierWorker.HiddenString(1052) + parameter.m_Objects.Last().Name;
 
                     parameter.F1 = parameter.m_Value.Stress * unitConvert;
 

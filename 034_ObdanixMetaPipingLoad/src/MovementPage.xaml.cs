@@ -35,9 +35,9 @@ namespace Obdanix.MetaPiping.Load
             this.DX.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.Length);
             this.DY.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.Length);
             this.DZ.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.Length);
-            this.RX.ToolTip = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(684);
-            this.RY.ToolTip = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(684);
-            this.RZ.ToolTip = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(684);
+            this.RX.ToolTip = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(684);
+            this.RY.ToolTip = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(684);
+            this.RZ.ToolTip = Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(684);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

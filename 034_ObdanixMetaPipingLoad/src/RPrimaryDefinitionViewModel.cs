@@ -99,7 +99,7 @@ namespace Obdanix.MetaPiping.Load
                 || caseNo <= 0
                 || (caseNo != ((LoadCase)_rprim).Number && _model.IsCaseNumberUsed(caseNo)))
             {
-                MessageBox.Show(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(48));
+                MessageBox.Show(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(48));
                 return false;
             }
 
@@ -108,7 +108,7 @@ namespace Obdanix.MetaPiping.Load
             // Only a warning: saving continues even without modal analysis.
             if (!_model.ModalAnalysis)
             {
-                MessageBox.Show(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(724));
+                MessageBox.Show(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(724));
             }
 
             ((LoadCase)_rprim).Title = _view.txtTitle.Text;
@@ -118,7 +118,7 @@ namespace Obdanix.MetaPiping.Load
             // Also only a warning; an event of 0 is still saved.
             if (_rprim.Event == 0)
             {
-                MessageBox.Show(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(728));
+                MessageBox.Show(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(728));
             }
 
             ((DynamicCase)_rprim).ModalSet = _view.cbModal.Text;
@@ -147,7 +147,7 @@ namespace Obdanix.MetaPiping.Load
             // written to the case even when this returns false.
             if (_rprim.FX == 0 && _rprim.FY == 0 && _rprim.FZ == 0)
             {
-                MessageBox.Show(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.RunInterpreter(732));
+                MessageBox.Show(Obdanix.MetaPiping.Load.Workers.StateIdentifierWorker.HiddenString(732));
                 return false;
             }
 

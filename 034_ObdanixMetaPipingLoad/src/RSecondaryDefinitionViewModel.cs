@@ -95,7 +95,7 @@ namespace Obdanix.MetaPiping.Load
                 // Case numbers must parse and be positive; a failure leaves the case unchanged.
                 if (!int.TryParse(m_View.txtCaseNumber.Text, out number) || number <= 0)
                 {
-                    System.Windows.MessageBox.Show(StateIdentifierWorker.RunInterpreter(48));
+                    System.Windows.MessageBox.Show(StateIdentifierWorker.HiddenString(48));
                     return false;
                 }
 
@@ -103,7 +103,7 @@ namespace Obdanix.MetaPiping.Load
                 // number is not rejected as a duplicate.
                 if (number != ((Core.LoadCase)m_Case).Number && model.IsCaseNumberUsed(number))
                 {
-                    System.Windows.MessageBox.Show(StateIdentifierWorker.RunInterpreter(48));
+                    System.Windows.MessageBox.Show(StateIdentifierWorker.HiddenString(48));
                     return false;
                 }
 
@@ -116,7 +116,7 @@ namespace Obdanix.MetaPiping.Load
                 m_Case.Event = m_View.cbEvent.SelectedIndex != -1 ?
                     model.RSpectra[m_View.cbEvent.SelectedIndex].Event : 0;
                 if (m_Case.Event == 0)
-                    System.Windows.MessageBox.Show(StateIdentifierWorker.RunInterpreter(728));
+                    System.Windows.MessageBox.Show(StateIdentifierWorker.HiddenString(728));
 
                 ((Core.DynamicCase)m_Case).ModalSet =
                         m_View.cbModal.Text;
@@ -157,7 +157,7 @@ namespace Obdanix.MetaPiping.Load
             // FX, FY and FZ, and possibly the fields above, have already been written to the case.
             if (m_Case.FX == 0d && m_Case.FY == 0d && m_Case.FZ == 0d)
             {
-                System.Windows.MessageBox.Show(StateIdentifierWorker.RunInterpreter(732));
+                System.Windows.MessageBox.Show(StateIdentifierWorker.HiddenString(732));
                 return false;
             }
 

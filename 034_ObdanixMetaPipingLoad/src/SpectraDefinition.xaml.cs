@@ -39,8 +39,8 @@ namespace Obdanix.MetaPiping.Load
             // text is written to the first column of all three grids so the X, Y and Z tables
             // always agree.
             string header = cbXAxis.SelectedIndex == 0
-                ? StateIdentifierWorker.RunInterpreter(760)
-                : StateIdentifierWorker.RunInterpreter(756);
+                ? StateIdentifierWorker.HiddenString(760)
+                : StateIdentifierWorker.HiddenString(756);
             dgXCurve.Columns[0].Header = header;
             dgYCurve.Columns[0].Header = header;
             dgZCurve.Columns[0].Header = header;
@@ -99,7 +99,7 @@ namespace Obdanix.MetaPiping.Load
         /// </summary>
         private void txtLevelNumber_TextChanged(object sender, TextChangedEventArgs e)
         {
-            ((TabItem)tabLevel.SelectedItem).Header = StateIdentifierWorker.RunInterpreter(764) + txtLevelNumber.Text;
+            ((TabItem)tabLevel.SelectedItem).Header = StateIdentifierWorker.HiddenString(764) + txtLevelNumber.Text;
         }
 
         private void AddLevel_Click(object sender, RoutedEventArgs e)

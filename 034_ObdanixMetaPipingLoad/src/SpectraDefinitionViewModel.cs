@@ -125,7 +125,7 @@ namespace Obdanix.MetaPiping.Load
             foreach (RLevel lv in spectrum.RLevels)
             {
                 TabItem tabLevel = new TabItem();
-                tabLevel.Header = StateIdentifierWorker.RunInterpreter(764) + lv.Name;
+                tabLevel.Header = StateIdentifierWorker.HiddenString(764) + lv.Name;
 
                 m_View.tabLevel.Items.Add(tabLevel);
             }
@@ -202,7 +202,7 @@ namespace Obdanix.MetaPiping.Load
             m_Spectrum.RLevels.Add(lv);
 
             TabItem tabLevel = new TabItem();
-            tabLevel.Header = StateIdentifierWorker.RunInterpreter(764);
+            tabLevel.Header = StateIdentifierWorker.HiddenString(764);
 
             m_View.tabLevel.Items.Add(tabLevel);
             // Selecting the new tab is expected to load it through UpdateLevel.
@@ -218,7 +218,7 @@ namespace Obdanix.MetaPiping.Load
             if (m_Spectrum.NbLevels == 1)
                 return;
 
-            if (MessageBox.Show(StateIdentifierWorker.RunInterpreter(772), StateIdentifierWorker.RunInterpreter(776), MessageBoxButton.YesNo) == MessageBoxResult.No)
+            if (MessageBox.Show(StateIdentifierWorker.HiddenString(772), StateIdentifierWorker.HiddenString(776), MessageBoxButton.YesNo) == MessageBoxResult.No)
                 return;
 
             // Clear m_CurrentLevel before removing. Changing the tab selection then loads a level
@@ -246,7 +246,7 @@ namespace Obdanix.MetaPiping.Load
             // parses to 0 when it is not a number.
             RLevel lv = m_Spectrum.RLevels[levelIndex];
 
-            lv.Name = ((TextBox)m_View.tabLevel.FindName(StateIdentifierWorker.RunInterpreter(780))).Text;
+            lv.Name = ((TextBox)m_View.tabLevel.FindName(StateIdentifierWorker.HiddenString(780))).Text;
 
             lv.DX = m_Model.Units.ConvertToMKS(UNIT.Length, m_View.txtLevelDX.Text);
             lv.DY = m_Model.Units.ConvertToMKS(UNIT.Length, m_View.txtLevelDY.Text);
@@ -425,8 +425,8 @@ namespace Obdanix.MetaPiping.Load
             else
                 m_View.chartSpectra.HorizontalAxis = new LogarithmicAxis();
 
-            m_View.chartSpectra.HorizontalAxis.Title = m_View.cbXAxis.SelectedIndex == 0 ? StateIdentifierWorker.RunInterpreter(788) : StateIdentifierWorker.RunInterpreter(784);
-            m_View.chartSpectra.VerticalAxis.Title = StateIdentifierWorker.RunInterpreter(792);
+            m_View.chartSpectra.HorizontalAxis.Title = m_View.cbXAxis.SelectedIndex == 0 ? StateIdentifierWorker.HiddenString(788) : StateIdentifierWorker.HiddenString(784);
+            m_View.chartSpectra.VerticalAxis.Title = StateIdentifierWorker.HiddenString(792);
 
             // Rebuilds the list of selectable curves, one entry per distinct RCurve in each level.
             // Shared curves are listed once, with their title marked.
@@ -438,11 +438,11 @@ namespace Obdanix.MetaPiping.Load
             int index = 0;
             foreach (RLevel lv in m_Spectrum.RLevels)
             {
-                string strTitle = StateIdentifierWorker.RunInterpreter(764) + lv.Name + StateIdentifierWorker.RunInterpreter(796);
+                string strTitle = StateIdentifierWorker.HiddenString(764) + lv.Name + StateIdentifierWorker.HiddenString(796);
                 if (lv.YCurve == lv.XCurve)
-                    strTitle += StateIdentifierWorker.RunInterpreter(800);
+                    strTitle += StateIdentifierWorker.HiddenString(800);
                 if (lv.ZCurve == lv.XCurve)
-                    strTitle += StateIdentifierWorker.RunInterpreter(804);
+                    strTitle += StateIdentifierWorker.HiddenString(804);
 
                 // The brush index counts distinct curves across all levels, not levels.
                 Brush br = m_Brushes[index % m_Brushes.Length];
@@ -451,9 +451,9 @@ namespace Obdanix.MetaPiping.Load
 
                 if (lv.YCurve != lv.XCurve)
                 {
-                    strTitle = StateIdentifierWorker.RunInterpreter(764) + lv.Name + StateIdentifierWorker.RunInterpreter(808);
+                    strTitle = StateIdentifierWorker.HiddenString(764) + lv.Name + StateIdentifierWorker.HiddenString(808);
                     if (lv.ZCurve == lv.YCurve)
-                        strTitle += StateIdentifierWorker.RunInterpreter(804);
+                        strTitle += StateIdentifierWorker.HiddenString(804);
 
                     br = m_Brushes[index % m_Brushes.Length];
                     m_Curves.Add(new CurveItem { Title = strTitle, Brush = br, Curve = lv.YCurve });
@@ -465,7 +465,7 @@ namespace Obdanix.MetaPiping.Load
                 if (lv.ZCurve == lv.XCurve || lv.ZCurve == lv.YCurve)
                     continue;
 
-                strTitle = StateIdentifierWorker.RunInterpreter(764) + lv.Name + StateIdentifierWorker.RunInterpreter(812);
+                strTitle = StateIdentifierWorker.HiddenString(764) + lv.Name + StateIdentifierWorker.HiddenString(812);
                 br = m_Brushes[index % m_Brushes.Length];
                 m_Curves.Add(new CurveItem { Title = strTitle, Brush = br, Curve = lv.ZCurve });
                 index++;
@@ -521,7 +521,7 @@ namespace Obdanix.MetaPiping.Load
             // The event number must be an integer from 1 to 99.
             if (!int.TryParse(m_View.txtEventNumber.Text, out int number) || number <= 0 || number > 99)
             {
-                MessageBox.Show(StateIdentifierWorker.RunInterpreter(816));
+                MessageBox.Show(StateIdentifierWorker.HiddenString(816));
                 return false;
             }
 
@@ -529,7 +529,7 @@ namespace Obdanix.MetaPiping.Load
             // number is allowed again.
             if (number != m_Spectrum.Event && m_Model.RSpectra.Find(sp => sp.Event == number) != null)
             {
-                MessageBox.Show(StateIdentifierWorker.RunInterpreter(820));
+                MessageBox.Show(StateIdentifierWorker.HiddenString(820));
                 return false;
             }
 
@@ -559,12 +559,12 @@ namespace Obdanix.MetaPiping.Load
             {
                 if (m_Spectrum.RLevels.GroupBy(lv => lv.Name).Any(g => g.Count() > 1))
                 {
-                    MessageBox.Show(StateIdentifierWorker.RunInterpreter(824));
+                    MessageBox.Show(StateIdentifierWorker.HiddenString(824));
                     return false;
                 }
                 if (m_Spectrum.RLevels.Any(lv => lv.Name == ""))
                 {
-                    MessageBox.Show(StateIdentifierWorker.RunInterpreter(828));
+                    MessageBox.Show(StateIdentifierWorker.HiddenString(828));
                     return false;
                 }
             }
@@ -599,7 +599,7 @@ namespace Obdanix.MetaPiping.Load
                             else
                                 n = 'Z';
 
-                            MessageBox.Show(string.Format(StateIdentifierWorker.RunInterpreter(832), lv.Name, n));
+                            MessageBox.Show(string.Format(StateIdentifierWorker.HiddenString(832), lv.Name, n));
                             return false;
                         }
                         count2++;
@@ -746,7 +746,7 @@ namespace Obdanix.MetaPiping.Load
             curve.X.Clear();
             curve.Y.Clear();
 
-            string[] lignes = Clipboard.GetText().Split(new string[] { StateIdentifierWorker.RunInterpreter(836), StateIdentifierWorker.RunInterpreter(840) }, System.StringSplitOptions.RemoveEmptyEntries);
+            string[] lignes = Clipboard.GetText().Split(new string[] { StateIdentifierWorker.HiddenString(836), StateIdentifierWorker.HiddenString(840) }, System.StringSplitOptions.RemoveEmptyEntries);
 
             int count;
             for (count = 0; count < lignes.Length; count++)

@@ -253,7 +253,7 @@ namespace Obdanix.MetaPiping.Load
             // The number must parse and be positive.
             if (!int.TryParse(_View.txtNumber.Text, out Number) || Number <= 0)
             {
-                MessageBox.Show(StateIdentifierWorker.RunInterpreter(48));
+                MessageBox.Show(StateIdentifierWorker.HiddenString(48));
                 return false;
             }
 
@@ -261,7 +261,7 @@ namespace Obdanix.MetaPiping.Load
             // in the model.
             if (Number != _StaticCase.Number && _Model.IsCaseNumberUsed(Number))
             {
-                MessageBox.Show(StateIdentifierWorker.RunInterpreter(48));
+                MessageBox.Show(StateIdentifierWorker.HiddenString(48));
                 return false;
             }
 
@@ -288,7 +288,7 @@ namespace Obdanix.MetaPiping.Load
                 // The reference option needs an actual selection from a non-empty list.
                 if (_RefCases.Count == 0 || _View.cbRefCases.SelectedIndex == -1)
                 {
-                    MessageBox.Show(StateIdentifierWorker.RunInterpreter(632));
+                    MessageBox.Show(StateIdentifierWorker.HiddenString(632));
                     return false;
                 }
 
@@ -357,7 +357,7 @@ namespace Obdanix.MetaPiping.Load
             if (!_Model.ColdModulus && _StaticCase.OperatingConditions == null)
             {
                 if (_StaticCase.RefCase == null && _Module == ObdanixModule.Piping)
-                    MessageBox.Show(StateIdentifierWorker.RunInterpreter(636));
+                    MessageBox.Show(StateIdentifierWorker.HiddenString(636));
             }
 
             Number = _StaticCase.DefaultContentDensity != null ? _StaticCase.DefaultContentDensity.Line : -1;
@@ -494,7 +494,7 @@ namespace Obdanix.MetaPiping.Load
             {
                 if (!double.TryParse(_View.DurationTextBox.Text, out Duration) || Duration < 0)
                 {
-                    MessageBox.Show(StateIdentifierWorker.RunInterpreter(72));
+                    MessageBox.Show(StateIdentifierWorker.HiddenString(72));
                     return false;
                 }
             }

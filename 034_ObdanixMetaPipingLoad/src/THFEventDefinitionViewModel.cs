@@ -80,14 +80,14 @@ namespace Obdanix.MetaPiping.Load
 
             rows = new ObservableCollection<TimeStepRow>();
             definitionWindow.dgFunctions.ItemsSource = rows;
-            definitionWindow.dgFunctions.Columns.Clear(); WPFUtils.AddDatagridColumn(definitionWindow.dgFunctions, StateIdentifierWorker.RunInterpreter(496), StateIdentifierWorker.RunInterpreter(500), 50, FontWeights.Regular, StateIdentifierWorker.RunInterpreter(900));
+            definitionWindow.dgFunctions.Columns.Clear(); WPFUtils.AddDatagridColumn(definitionWindow.dgFunctions, StateIdentifierWorker.HiddenString(496), StateIdentifierWorker.HiddenString(500), 50, FontWeights.Regular, StateIdentifierWorker.HiddenString(900));
 
             // An event with no functions still gets one empty function column, so the grid always
             // shows time plus at least one function.
             if (source.NbFunctions == 0)
             {
                 TimeStepRow.ColumnCount = 2;
-                WPFUtils.AddDatagridColumn(definitionWindow.dgFunctions, StateIdentifierWorker.RunInterpreter(904), StateIdentifierWorker.RunInterpreter(508), 50, FontWeights.Regular, StateIdentifierWorker.RunInterpreter(900));
+                WPFUtils.AddDatagridColumn(definitionWindow.dgFunctions, StateIdentifierWorker.HiddenString(904), StateIdentifierWorker.HiddenString(508), 50, FontWeights.Regular, StateIdentifierWorker.HiddenString(900));
             }
             else
             {
@@ -96,7 +96,7 @@ namespace Obdanix.MetaPiping.Load
                 TimeStepRow.ColumnCount = source.NbFunctions + 1;
                 for (int i = 0; i < source.NbFunctions; i++)
                 {
-                    WPFUtils.AddDatagridColumn(definitionWindow.dgFunctions, source.FunctionIDs[i], string.Format(StateIdentifierWorker.RunInterpreter(908), i + 1), 50, FontWeights.Regular, StateIdentifierWorker.RunInterpreter(900));
+                    WPFUtils.AddDatagridColumn(definitionWindow.dgFunctions, source.FunctionIDs[i], string.Format(StateIdentifierWorker.HiddenString(908), i + 1), 50, FontWeights.Regular, StateIdentifierWorker.HiddenString(900));
                 }
 
                 for (int i = 0; i < source.NbTimeSteps; i++)
@@ -147,7 +147,7 @@ namespace Obdanix.MetaPiping.Load
             }
 
             string name = "";
-            name = new Obdanix.Helper.EditWindow().ShowModal(StateIdentifierWorker.RunInterpreter(912), StateIdentifierWorker.RunInterpreter(916), "", StateIdentifierWorker.RunInterpreter(920), StateIdentifierWorker.RunInterpreter(924));
+            name = new Obdanix.Helper.EditWindow().ShowModal(StateIdentifierWorker.HiddenString(912), StateIdentifierWorker.HiddenString(916), "", StateIdentifierWorker.HiddenString(920), StateIdentifierWorker.HiddenString(924));
             if (name == "")
             {
                 return;
@@ -156,7 +156,7 @@ namespace Obdanix.MetaPiping.Load
             // Function names may not contain spaces.
             if (name.IndexOf(' ') != -1)
             {
-                MessageBox.Show(StateIdentifierWorker.RunInterpreter(928));
+                MessageBox.Show(StateIdentifierWorker.HiddenString(928));
                 return;
             }
             // Names are compared against the function headers only, starting at 1 and skipping
@@ -165,7 +165,7 @@ namespace Obdanix.MetaPiping.Load
             {
                 if (name == (string)definitionWindow.dgFunctions.Columns[i].Header)
                 {
-                    MessageBox.Show(StateIdentifierWorker.RunInterpreter(932));
+                    MessageBox.Show(StateIdentifierWorker.HiddenString(932));
                     return;
                 }
             }
@@ -184,7 +184,7 @@ namespace Obdanix.MetaPiping.Load
             WPFUtils.AddDatagridColumn(
                 definitionWindow.dgFunctions,
                 name,
-                string.Format(StateIdentifierWorker.RunInterpreter(908), TimeStepRow.ColumnCount - 1),
+                string.Format(StateIdentifierWorker.HiddenString(908), TimeStepRow.ColumnCount - 1),
                 50,
                 FontWeights.Regular,
                 "");
@@ -223,7 +223,7 @@ namespace Obdanix.MetaPiping.Load
             // one past the shifted data.
             for (int i = index; i < definitionWindow.dgFunctions.Columns.Count; i++)
             {
-                (definitionWindow.dgFunctions.Columns[i] as DataGridTextColumn).Binding = new System.Windows.Data.Binding(string.Format(StateIdentifierWorker.RunInterpreter(908), i));
+                (definitionWindow.dgFunctions.Columns[i] as DataGridTextColumn).Binding = new System.Windows.Data.Binding(string.Format(StateIdentifierWorker.HiddenString(908), i));
             }
 
             // The static count, the grid columns and each row's value list must all shrink
@@ -260,7 +260,7 @@ namespace Obdanix.MetaPiping.Load
                 return;
             }
 
-            newName = new Obdanix.Helper.EditWindow().ShowModal(StateIdentifierWorker.RunInterpreter(912), StateIdentifierWorker.RunInterpreter(936), (string)definitionWindow.dgFunctions.Columns[index].Header, StateIdentifierWorker.RunInterpreter(920), StateIdentifierWorker.RunInterpreter(924));
+            newName = new Obdanix.Helper.EditWindow().ShowModal(StateIdentifierWorker.HiddenString(912), StateIdentifierWorker.HiddenString(936), (string)definitionWindow.dgFunctions.Columns[index].Header, StateIdentifierWorker.HiddenString(920), StateIdentifierWorker.HiddenString(924));
             if (newName == "")
             {
                 return;
@@ -268,7 +268,7 @@ namespace Obdanix.MetaPiping.Load
 
             if (newName.IndexOf(' ') != -1)
             {
-                MessageBox.Show(StateIdentifierWorker.RunInterpreter(928));
+                MessageBox.Show(StateIdentifierWorker.HiddenString(928));
                 return;
             }
 
@@ -276,7 +276,7 @@ namespace Obdanix.MetaPiping.Load
             {
                 if (newName == (string)definitionWindow.dgFunctions.Columns[i].Header)
                 {
-                    MessageBox.Show(StateIdentifierWorker.RunInterpreter(932));
+                    MessageBox.Show(StateIdentifierWorker.HiddenString(932));
                     return;
                 }
             }
@@ -294,7 +294,7 @@ namespace Obdanix.MetaPiping.Load
 
             definitionWindow.chartFunctions.HorizontalAxis = new LinearAxis();
             definitionWindow.chartFunctions.VerticalAxis = new LinearAxis();
-            definitionWindow.chartFunctions.HorizontalAxis.Title = StateIdentifierWorker.RunInterpreter(408);
+            definitionWindow.chartFunctions.HorizontalAxis.Title = StateIdentifierWorker.HiddenString(408);
             definitionWindow.chartFunctions.VerticalAxis.Title = "";
 
             definitionWindow.chartFunctions.Series.Clear();
@@ -353,7 +353,7 @@ namespace Obdanix.MetaPiping.Load
                 nameMatcher.name = definitionWindow.txtName.Text;
                 if (string.IsNullOrEmpty(nameMatcher.name))
                 {
-                    MessageBox.Show(StateIdentifierWorker.RunInterpreter(940));
+                    MessageBox.Show(StateIdentifierWorker.HiddenString(940));
                     return false;
                 }
 
@@ -361,7 +361,7 @@ namespace Obdanix.MetaPiping.Load
                 // rejects are refused with the same message as an empty name.
                 if (nameMatcher.name.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)
                 {
-                    MessageBox.Show(StateIdentifierWorker.RunInterpreter(940));
+                    MessageBox.Show(StateIdentifierWorker.HiddenString(940));
                     return false;
                 }
 
@@ -370,7 +370,7 @@ namespace Obdanix.MetaPiping.Load
                 if (!nameMatcher.name.Equals(thfEvent.Name, StringComparison.OrdinalIgnoreCase) && model.THFEvents.Find(nameMatcher.Matches) != null)
                 {
                     //name already exists
-                    MessageBox.Show(StateIdentifierWorker.RunInterpreter(944));
+                    MessageBox.Show(StateIdentifierWorker.HiddenString(944));
                     return false;
                 }
 
@@ -383,7 +383,7 @@ namespace Obdanix.MetaPiping.Load
 
                 if (thfEvent.NbFunctions == 0)
                 {
-                    MessageBox.Show(StateIdentifierWorker.RunInterpreter(948));
+                    MessageBox.Show(StateIdentifierWorker.HiddenString(948));
                     return false;
                 }   
                 thfEvent.FunctionIDs = new string[thfEvent.NbFunctions];
@@ -423,7 +423,7 @@ namespace Obdanix.MetaPiping.Load
             if (x != 0)
             {
                 //X must be zero
-                MessageBox.Show(StateIdentifierWorker.RunInterpreter(952));
+                MessageBox.Show(StateIdentifierWorker.HiddenString(952));
                 return false;
             }
 
@@ -433,7 +433,7 @@ namespace Obdanix.MetaPiping.Load
             {
                 if (rows[i].Values[0] < x)
                 {
-                    MessageBox.Show(string.Format(StateIdentifierWorker.RunInterpreter(956), i + 1));
+                    MessageBox.Show(string.Format(StateIdentifierWorker.HiddenString(956), i + 1));
                     return false;
                 }
 
@@ -461,7 +461,7 @@ namespace Obdanix.MetaPiping.Load
         {
             //import txt
             OpenFileDialog openFileDialog = new OpenFileDialog();
-            openFileDialog.Filter = string.Format(StateIdentifierWorker.RunInterpreter(960), StateIdentifierWorker.RunInterpreter(964));
+            openFileDialog.Filter = string.Format(StateIdentifierWorker.HiddenString(960), StateIdentifierWorker.HiddenString(964));
             var r = openFileDialog.ShowDialog();
 
             if (r == true)
@@ -479,7 +479,7 @@ namespace Obdanix.MetaPiping.Load
         public void ImportThf()
         {
             OpenFileDialog openFileDialog = new OpenFileDialog();
-            openFileDialog.Filter = string.Format(StateIdentifierWorker.RunInterpreter(960), StateIdentifierWorker.RunInterpreter(968));
+            openFileDialog.Filter = string.Format(StateIdentifierWorker.HiddenString(960), StateIdentifierWorker.HiddenString(968));
             var r = openFileDialog.ShowDialog();
 
             if (r == true)
@@ -507,7 +507,7 @@ namespace Obdanix.MetaPiping.Load
                 rows.Clear();
                 // Empty entries are dropped, so blank lines and the empty pieces between
                 // separators produce no rows.
-                var lines = Clipboard.GetText().Split(new string[] { StateIdentifierWorker.RunInterpreter(836), StateIdentifierWorker.RunInterpreter(840) }, StringSplitOptions.RemoveEmptyEntries);
+                var lines = Clipboard.GetText().Split(new string[] { StateIdentifierWorker.HiddenString(836), StateIdentifierWorker.HiddenString(840) }, StringSplitOptions.RemoveEmptyEntries);
                 for (int i = 0; i < lines.Length; i++)
                 {
                     var sr = lines[i];

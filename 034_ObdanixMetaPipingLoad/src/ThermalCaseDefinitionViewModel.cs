@@ -59,7 +59,7 @@ namespace Obdanix.MetaPiping.Load
             // show the same message.
             if (!int.TryParse(this._window.txtNumber.Text, out number) || number <= 0)
             {
-                MessageBox.Show(StateIdentifierWorker.RunInterpreter(48));
+                MessageBox.Show(StateIdentifierWorker.HiddenString(48));
                 return false;
             }
 
@@ -67,7 +67,7 @@ namespace Obdanix.MetaPiping.Load
             // collide with itself.
             if (number != this._thermalCase.Number && this._model.IsCaseNumberUsed(number))
             {
-                MessageBox.Show(StateIdentifierWorker.RunInterpreter(48));
+                MessageBox.Show(StateIdentifierWorker.HiddenString(48));
                 return false;
             }
 
@@ -76,7 +76,7 @@ namespace Obdanix.MetaPiping.Load
             Transient transient = this._window.chkDefault.IsChecked.Value ? this._transientPage.GetTransient() : null;
             if (transient != null && !TransientUtils.TransientHasAscendantTimeStep(transient))
             {
-                MessageBox.Show(StateIdentifierWorker.RunInterpreter(848));
+                MessageBox.Show(StateIdentifierWorker.HiddenString(848));
                 return false;
             }
 

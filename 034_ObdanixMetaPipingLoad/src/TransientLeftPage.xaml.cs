@@ -74,7 +74,7 @@ namespace Obdanix.MetaPiping.Load
             this.PipeRoomExpansionCoef2.ToolTip = this.m_Model.Units.GetUnitLabel(this.m_Model.CalculationCode.Code == 'R' ? UNIT.LinearThermalExpansion : UNIT.ThermalExpansionCoefficient);
             if (this.m_Model.CalculationCode.Code == 'R')
             {
-                lblPipeRoomExpansionCoef2.Text = StateIdentifierWorker.RunInterpreter(412);
+                lblPipeRoomExpansionCoef2.Text = StateIdentifierWorker.HiddenString(412);
             }
         }
 
@@ -147,19 +147,19 @@ namespace Obdanix.MetaPiping.Load
 
             if (transient.Type == TransientType.PT)
             {
-                this.TypeText.Text = StateIdentifierWorker.RunInterpreter(416);
-                this.CurveType.Items.Add(StateIdentifierWorker.RunInterpreter(132));
-                this.CurveType.Items.Add(StateIdentifierWorker.RunInterpreter(420));
-                this.CurveType.Items.Add(StateIdentifierWorker.RunInterpreter(424));
-                this.CurveType.Items.Add(StateIdentifierWorker.RunInterpreter(428));
-                this.CurveType.Items.Add(StateIdentifierWorker.RunInterpreter(432));
+                this.TypeText.Text = StateIdentifierWorker.HiddenString(416);
+                this.CurveType.Items.Add(StateIdentifierWorker.HiddenString(132));
+                this.CurveType.Items.Add(StateIdentifierWorker.HiddenString(420));
+                this.CurveType.Items.Add(StateIdentifierWorker.HiddenString(424));
+                this.CurveType.Items.Add(StateIdentifierWorker.HiddenString(428));
+                this.CurveType.Items.Add(StateIdentifierWorker.HiddenString(432));
             }
             else
             {
-                this.TypeText.Text = StateIdentifierWorker.RunInterpreter(436);
-                this.CurveType.Items.Add(StateIdentifierWorker.RunInterpreter(132));
-                this.CurveType.Items.Add(StateIdentifierWorker.RunInterpreter(440));
-                this.CurveType.Items.Add(StateIdentifierWorker.RunInterpreter(432));
+                this.TypeText.Text = StateIdentifierWorker.HiddenString(436);
+                this.CurveType.Items.Add(StateIdentifierWorker.HiddenString(132));
+                this.CurveType.Items.Add(StateIdentifierWorker.HiddenString(440));
+                this.CurveType.Items.Add(StateIdentifierWorker.HiddenString(432));
             }
 
             this.CurveType.SelectedIndex = 0;
@@ -232,9 +232,9 @@ namespace Obdanix.MetaPiping.Load
                 case 4:
                     {
                         TransientUtils.DrawTransientCurve(this.chartTransient, this._Tests, TransientCurveType.AllWater, this.m_Model.Units);
-                        this.LegendPression.Text = StateIdentifierWorker.RunInterpreter(444);
-                        this.LegendFlow.Text = StateIdentifierWorker.RunInterpreter(424);
-                        this.LegendState.Text = StateIdentifierWorker.RunInterpreter(428);
+                        this.LegendPression.Text = StateIdentifierWorker.HiddenString(444);
+                        this.LegendFlow.Text = StateIdentifierWorker.HiddenString(424);
+                        this.LegendState.Text = StateIdentifierWorker.HiddenString(428);
                         this.LegendFlow.Visibility = System.Windows.Visibility.Visible;
                         this.LegendState.Visibility = System.Windows.Visibility.Visible;
                         this.LegendWater.Visibility = System.Windows.Visibility.Visible;
@@ -253,7 +253,7 @@ namespace Obdanix.MetaPiping.Load
                 case 7:
                     {
                         TransientUtils.DrawTransientCurve(this.chartTransient, this._Tests, TransientCurveType.AllFilm, this.m_Model.Units);
-                        this.LegendPression.Text = StateIdentifierWorker.RunInterpreter(440);
+                        this.LegendPression.Text = StateIdentifierWorker.HiddenString(440);
                         this.LegendFlow.Text = "";
                         this.LegendState.Text = "";
                         this.LegendFlow.Visibility = System.Windows.Visibility.Hidden;

@@ -60,7 +60,7 @@ namespace Obdanix.MetaPiping.Core
         if(pp.Material.Type > MaterialType.Steel) {                  //Nonmetallic piping.
           if(!warned) {
             warned = true;
-            Warnings.Add(AnnotationInterpreter.ExcludeIssuer(4664));
+            Warnings.Add(AnnotationInterpreter.HiddenString(4664));
           }
           continue;
         }
@@ -134,7 +134,7 @@ namespace Obdanix.MetaPiping.Core
                 if(node.FilletLength != 0) {
                   cx = node.FilletLength;
                   // A fillet leg shorter than 1.09 t is still used, but a warning names the node.
-                  if(cx < 1.09 * t) Warnings.Add(AnnotationInterpreter.ExcludeIssuer(4668) + node.Name);
+                  if(cx < 1.09 * t) Warnings.Add(AnnotationInterpreter.HiddenString(4668) + node.Name);
                 }
                 // Shorter legs raise the factors in inverse proportion. Example: cx = t gives 2.1,
                 // 0.75 and 1.5.
@@ -343,7 +343,7 @@ namespace Obdanix.MetaPiping.Core
             WRC360(tee, out brI, out runI, out k1, out _, out _, out brO, out _, out _, out runO, out _, out _, out _, out _, out _);
             break;
           default:
-            Warnings.Add(String.Format(AnnotationInterpreter.ExcludeIssuer(4520), tee.Type, intersection.Name));
+            Warnings.Add(String.Format(AnnotationInterpreter.HiddenString(4520), tee.Type, intersection.Name));
             break;
         }
         // Approximate section moduli pi r^2 t of the branch and run. They replace the exact values
@@ -423,15 +423,15 @@ namespace Obdanix.MetaPiping.Core
     public override List<string> GetEquationIDList()
     {
       return new List<string>() {
-        AnnotationInterpreter.ExcludeIssuer(4524),
-        AnnotationInterpreter.ExcludeIssuer(7324),
-        AnnotationInterpreter.ExcludeIssuer(7328),
-        AnnotationInterpreter.ExcludeIssuer(7332),
-        AnnotationInterpreter.ExcludeIssuer(7336),
-        AnnotationInterpreter.ExcludeIssuer(7340),
-        AnnotationInterpreter.ExcludeIssuer(7344),
-        AnnotationInterpreter.ExcludeIssuer(7348),
-        AnnotationInterpreter.ExcludeIssuer(7352),
+        AnnotationInterpreter.HiddenString(4524),
+        AnnotationInterpreter.HiddenString(7324),
+        AnnotationInterpreter.HiddenString(7328),
+        AnnotationInterpreter.HiddenString(7332),
+        AnnotationInterpreter.HiddenString(7336),
+        AnnotationInterpreter.HiddenString(7340),
+        AnnotationInterpreter.HiddenString(7344),
+        AnnotationInterpreter.HiddenString(7348),
+        AnnotationInterpreter.HiddenString(7352),
       };
     }
 
@@ -444,38 +444,38 @@ namespace Obdanix.MetaPiping.Core
           case '1':
             return new List<string>();
           case '2':
-            return new List<string> { AnnotationInterpreter.ExcludeIssuer(4560), AnnotationInterpreter.ExcludeIssuer(7356),
-              AnnotationInterpreter.ExcludeIssuer(4564),
-              AnnotationInterpreter.ExcludeIssuer(4568),
-              AnnotationInterpreter.ExcludeIssuer(5056) };
+            return new List<string> { AnnotationInterpreter.HiddenString(4560), AnnotationInterpreter.HiddenString(7356),
+              AnnotationInterpreter.HiddenString(4564),
+              AnnotationInterpreter.HiddenString(4568),
+              AnnotationInterpreter.HiddenString(5056) };
           case '3':
           case '4':
           case '5':
-            string item1 = AnnotationInterpreter.ExcludeIssuer(7360), item2 = equation == '4' ?
-              AnnotationInterpreter.ExcludeIssuer(2380) : equation == '3' ? AnnotationInterpreter.ExcludeIssuer(4304) : AnnotationInterpreter.ExcludeIssuer(1396);
-            return new List<string> { AnnotationInterpreter.ExcludeIssuer(4560), item1 + item2,
-              AnnotationInterpreter.ExcludeIssuer(4564),
-              AnnotationInterpreter.ExcludeIssuer(4568),
-              AnnotationInterpreter.ExcludeIssuer(5056),
-              AnnotationInterpreter.ExcludeIssuer(5068) };
+            string item1 = AnnotationInterpreter.HiddenString(7360), item2 = equation == '4' ?
+              AnnotationInterpreter.HiddenString(2380) : equation == '3' ? AnnotationInterpreter.HiddenString(4304) : AnnotationInterpreter.HiddenString(1396);
+            return new List<string> { AnnotationInterpreter.HiddenString(4560), item1 + item2,
+              AnnotationInterpreter.HiddenString(4564),
+              AnnotationInterpreter.HiddenString(4568),
+              AnnotationInterpreter.HiddenString(5056),
+              AnnotationInterpreter.HiddenString(5068) };
           case '6':
-            return new List<string> { AnnotationInterpreter.ExcludeIssuer(4560), AnnotationInterpreter.ExcludeIssuer(7364),
-              AnnotationInterpreter.ExcludeIssuer(4564),
-              AnnotationInterpreter.ExcludeIssuer(4568),
-              AnnotationInterpreter.ExcludeIssuer(5056) };
+            return new List<string> { AnnotationInterpreter.HiddenString(4560), AnnotationInterpreter.HiddenString(7364),
+              AnnotationInterpreter.HiddenString(4564),
+              AnnotationInterpreter.HiddenString(4568),
+              AnnotationInterpreter.HiddenString(5056) };
           case '7':
-            return new List<string> { AnnotationInterpreter.ExcludeIssuer(4560), AnnotationInterpreter.ExcludeIssuer(7368),
-              AnnotationInterpreter.ExcludeIssuer(4564) };
+            return new List<string> { AnnotationInterpreter.HiddenString(4560), AnnotationInterpreter.HiddenString(7368),
+              AnnotationInterpreter.HiddenString(4564) };
           case '8':
-            return new List<string> { AnnotationInterpreter.ExcludeIssuer(4560), AnnotationInterpreter.ExcludeIssuer(7372),
-              AnnotationInterpreter.ExcludeIssuer(4564),
-              AnnotationInterpreter.ExcludeIssuer(4568),
-              AnnotationInterpreter.ExcludeIssuer(5056),
-              AnnotationInterpreter.ExcludeIssuer(5420) };
+            return new List<string> { AnnotationInterpreter.HiddenString(4560), AnnotationInterpreter.HiddenString(7372),
+              AnnotationInterpreter.HiddenString(4564),
+              AnnotationInterpreter.HiddenString(4568),
+              AnnotationInterpreter.HiddenString(5056),
+              AnnotationInterpreter.HiddenString(5420) };
           case 'S':
           case 's':
-            return new List<string> { AnnotationInterpreter.ExcludeIssuer(4560), AnnotationInterpreter.ExcludeIssuer(7376),
-              AnnotationInterpreter.ExcludeIssuer(4564) };
+            return new List<string> { AnnotationInterpreter.HiddenString(4560), AnnotationInterpreter.HiddenString(7376),
+              AnnotationInterpreter.HiddenString(4564) };
         }
       return null;
     }
@@ -536,7 +536,7 @@ namespace Obdanix.MetaPiping.Core
       if(stCase != null) {
         // These equations need a single load case, so a combination is rejected with a warning.
         if(lc.Equation == '2' || lc.Equation == '6' || lc.Equation == '7' || lc.Equation == 'S' || lc.Equation == 's') {
-          Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(5092), lc.Equation, lc.Number));
+          Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(5092), lc.Equation, lc.Number));
           return false;
         }
         for(int n = 0; n < 3; n++) {
@@ -559,14 +559,14 @@ namespace Obdanix.MetaPiping.Core
         else if(lc.Equation == '8')
           valid = forces[0] != null && forces[1] == null && forces[2] != null;
         if(!valid) {
-          Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(5096), lc.Equation, lc.Number));
+          Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(5096), lc.Equation, lc.Number));
           return false;
         }
       } else {
         // Equation 8 combines sustained and thermal range moments, so it cannot be a single static
         // case.
         if(lc.Equation == '8') {
-          Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(5100), lc.Equation, lc.Number));
+          Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(5100), lc.Equation, lc.Number));
           return false;
         }
         forces[0] = new double[model.Elements.Count * 12];
@@ -587,64 +587,64 @@ namespace Obdanix.MetaPiping.Core
       char eq = lc.Equation;
       switch(eq) {
         case '2':
-          Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7380));
-          Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), pressureLabel, AnnotationInterpreter.ExcludeIssuer(4620), momentLabel, AnnotationInterpreter.ExcludeIssuer(424), modulusLabel, stressLabel));
+          Output.AddTitle(AnnotationInterpreter.HiddenString(7380));
+          Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), pressureLabel, AnnotationInterpreter.HiddenString(4620), momentLabel, AnnotationInterpreter.HiddenString(424), modulusLabel, stressLabel));
           break;
         case '3':
-          Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(4788));
+          Output.AddTitle(AnnotationInterpreter.HiddenString(4788));
           Output.AddTitle();
-          Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7384));
-          Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), pressureLabel, AnnotationInterpreter.ExcludeIssuer(7388), momentLabel, AnnotationInterpreter.ExcludeIssuer(420), modulusLabel, stressLabel));
+          Output.AddTitle(AnnotationInterpreter.HiddenString(7384));
+          Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), pressureLabel, AnnotationInterpreter.HiddenString(7388), momentLabel, AnnotationInterpreter.HiddenString(420), modulusLabel, stressLabel));
           break;
         case '4':
-          Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(4796));
+          Output.AddTitle(AnnotationInterpreter.HiddenString(4796));
           Output.AddTitle();
-          Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7392));
-          Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), pressureLabel, AnnotationInterpreter.ExcludeIssuer(7388), momentLabel, AnnotationInterpreter.ExcludeIssuer(420), modulusLabel, stressLabel));
+          Output.AddTitle(AnnotationInterpreter.HiddenString(7392));
+          Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), pressureLabel, AnnotationInterpreter.HiddenString(7388), momentLabel, AnnotationInterpreter.HiddenString(420), modulusLabel, stressLabel));
           break;
         case '5':
-          Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(4804));
+          Output.AddTitle(AnnotationInterpreter.HiddenString(4804));
           Output.AddTitle();
-          Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7396));
-          Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), pressureLabel, AnnotationInterpreter.ExcludeIssuer(7388), momentLabel, AnnotationInterpreter.ExcludeIssuer(420), modulusLabel, stressLabel));
+          Output.AddTitle(AnnotationInterpreter.HiddenString(7396));
+          Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), pressureLabel, AnnotationInterpreter.HiddenString(7388), momentLabel, AnnotationInterpreter.HiddenString(420), modulusLabel, stressLabel));
           break;
         case '6':
           if(Edition >= 25)
-            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7404));
+            Output.AddTitle(AnnotationInterpreter.HiddenString(7404));
           else
-            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7400));
+            Output.AddTitle(AnnotationInterpreter.HiddenString(7400));
           Output.AddTitle();
-          Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7408));
-          Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), pressureLabel, AnnotationInterpreter.ExcludeIssuer(4620), momentLabel, AnnotationInterpreter.ExcludeIssuer(424), modulusLabel, stressLabel));
+          Output.AddTitle(AnnotationInterpreter.HiddenString(7408));
+          Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), pressureLabel, AnnotationInterpreter.HiddenString(4620), momentLabel, AnnotationInterpreter.HiddenString(424), modulusLabel, stressLabel));
           break;
         case '7':
           if(perElement) {
-            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5140));
+            Output.AddTitle(AnnotationInterpreter.HiddenString(5140));
             Output.AddTitle();
-            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7416));
+            Output.AddTitle(AnnotationInterpreter.HiddenString(7416));
           } else {
-            Output.AddTitle(string.Format(AnnotationInterpreter.ExcludeIssuer(5128), rangeFactor, nbCycles));
+            Output.AddTitle(string.Format(AnnotationInterpreter.HiddenString(5128), rangeFactor, nbCycles));
             Output.AddTitle();
-            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7412));
+            Output.AddTitle(AnnotationInterpreter.HiddenString(7412));
           }
-          Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), momentLabel, AnnotationInterpreter.ExcludeIssuer(424), modulusLabel, stressLabel));
+          Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), momentLabel, AnnotationInterpreter.HiddenString(424), modulusLabel, stressLabel));
           break;
         case '8':
           if(perElement) {
-            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7428));
+            Output.AddTitle(AnnotationInterpreter.HiddenString(7428));
             Output.AddTitle();
-            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7432));
+            Output.AddTitle(AnnotationInterpreter.HiddenString(7432));
           } else {
-            Output.AddTitle(string.Format(AnnotationInterpreter.ExcludeIssuer(7420), rangeFactor, nbCycles));
+            Output.AddTitle(string.Format(AnnotationInterpreter.HiddenString(7420), rangeFactor, nbCycles));
             Output.AddTitle();
-            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7424));
+            Output.AddTitle(AnnotationInterpreter.HiddenString(7424));
           }
-          Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), pressureLabel, AnnotationInterpreter.ExcludeIssuer(7388), momentLabel, AnnotationInterpreter.ExcludeIssuer(420), modulusLabel, stressLabel));
+          Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), pressureLabel, AnnotationInterpreter.HiddenString(7388), momentLabel, AnnotationInterpreter.HiddenString(420), modulusLabel, stressLabel));
           break;
         case 'S':
         case 's':
-          Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7436));
-          Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), momentLabel, AnnotationInterpreter.ExcludeIssuer(424), modulusLabel, stressLabel));
+          Output.AddTitle(AnnotationInterpreter.HiddenString(7436));
+          Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), momentLabel, AnnotationInterpreter.HiddenString(424), modulusLabel, stressLabel));
           break;
       }
       Output.AddTitle();
@@ -684,13 +684,13 @@ namespace Obdanix.MetaPiping.Core
             operTemp = operT;
             designTemp = designT;
             roomTemp = room;
-            Sc = mat.GetProperty(AnnotationInterpreter.ExcludeIssuer(2220), roomTemp, 0);
-            Sh = mat.GetProperty(AnnotationInterpreter.ExcludeIssuer(2220), model.HotAllowable ? operTemp : designTemp, 0);
-            Sm = model.HotAllowable ? mat.GetProperty(AnnotationInterpreter.ExcludeIssuer(2768), operTemp, 0) :
-              mat.GetProperty(AnnotationInterpreter.ExcludeIssuer(2768), designTemp, 0);
+            Sc = mat.GetProperty(AnnotationInterpreter.HiddenString(2220), roomTemp, 0);
+            Sh = mat.GetProperty(AnnotationInterpreter.HiddenString(2220), model.HotAllowable ? operTemp : designTemp, 0);
+            Sm = model.HotAllowable ? mat.GetProperty(AnnotationInterpreter.HiddenString(2768), operTemp, 0) :
+              mat.GetProperty(AnnotationInterpreter.HiddenString(2768), designTemp, 0);
             // If no Sm property exists, 1.5 Sh is used and a warning names the material.
             if(double.IsNaN(Sm)) {
-              Warnings.Add(string.Concat(AnnotationInterpreter.ExcludeIssuer(5164), mat.Name, AnnotationInterpreter.ExcludeIssuer(5168)));
+              Warnings.Add(string.Concat(AnnotationInterpreter.HiddenString(5164), mat.Name, AnnotationInterpreter.HiddenString(5168)));
               Sm = 1.5 * Sh;
             }
           }
@@ -758,15 +758,15 @@ namespace Obdanix.MetaPiping.Core
                   res[0] = res[1] / res[2];
                 }
               }
-              Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.ExcludeIssuer(404));
-              Output.AddCell((object) dot, AnnotationInterpreter.ExcludeIssuer(408));
-              Output.AddCell(Ma, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-              Output.AddCell(Mc, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-              Output.AddCell((object) sifI[maxIdx], AnnotationInterpreter.ExcludeIssuer(408));
-              Output.AddCell(sectMod, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-              Output.AddCell(res[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-              Output.AddCell(res[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-              Output.AddCell(res[5], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+              Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.HiddenString(404));
+              Output.AddCell((object) dot, AnnotationInterpreter.HiddenString(408));
+              Output.AddCell(Ma, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+              Output.AddCell(Mc, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+              Output.AddCell((object) sifI[maxIdx], AnnotationInterpreter.HiddenString(408));
+              Output.AddCell(sectMod, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+              Output.AddCell(res[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+              Output.AddCell(res[4], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+              Output.AddCell(res[5], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
               break;
             case '7':
               // Expansion range allowable, the same as equation 8 without the + Sh term. Example:
@@ -783,9 +783,9 @@ namespace Obdanix.MetaPiping.Core
                   res[0] = res[1] / res[2];
                 }
               }
-              Output.AddCell(Mc, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-              Output.AddCell((object) sifI[maxIdx], AnnotationInterpreter.ExcludeIssuer(408));
-              Output.AddCell(sectMod, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
+              Output.AddCell(Mc, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+              Output.AddCell((object) sifI[maxIdx], AnnotationInterpreter.HiddenString(408));
+              Output.AddCell(sectMod, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
               break;
             case '2':
             case '6':
@@ -809,14 +809,14 @@ namespace Obdanix.MetaPiping.Core
                   res[0] = res[1] / res[2];
                 }
               }
-              Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.ExcludeIssuer(404));
-              Output.AddCell((object) sifP[maxIdx], AnnotationInterpreter.ExcludeIssuer(408));
-              Output.AddCell((object) dot, AnnotationInterpreter.ExcludeIssuer(408));
-              Output.AddCell(Ma, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-              Output.AddCell((object) sifB[maxIdx], AnnotationInterpreter.ExcludeIssuer(408));
-              Output.AddCell(sectMod, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-              Output.AddCell(res[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-              Output.AddCell(res[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+              Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.HiddenString(404));
+              Output.AddCell((object) sifP[maxIdx], AnnotationInterpreter.HiddenString(408));
+              Output.AddCell((object) dot, AnnotationInterpreter.HiddenString(408));
+              Output.AddCell(Ma, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+              Output.AddCell((object) sifB[maxIdx], AnnotationInterpreter.HiddenString(408));
+              Output.AddCell(sectMod, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+              Output.AddCell(res[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+              Output.AddCell(res[4], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
               break;
             case '3':
             case '4':
@@ -851,16 +851,16 @@ namespace Obdanix.MetaPiping.Core
                     res[0] = res[1] / res[2];
                   }
                 }
-                Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.ExcludeIssuer(404));
-                Output.AddCell((object) sifP[maxIdx], AnnotationInterpreter.ExcludeIssuer(408));
-                Output.AddCell((object) dot, AnnotationInterpreter.ExcludeIssuer(408));
-                Output.AddCell(Ma, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                Output.AddCell(Mb, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                Output.AddCell((object) sifB[maxIdx], AnnotationInterpreter.ExcludeIssuer(408));
-                Output.AddCell(sectMod, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-                Output.AddCell(res[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                Output.AddCell(res[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                Output.AddCell(res[5], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.HiddenString(404));
+                Output.AddCell((object) sifP[maxIdx], AnnotationInterpreter.HiddenString(408));
+                Output.AddCell((object) dot, AnnotationInterpreter.HiddenString(408));
+                Output.AddCell(Ma, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                Output.AddCell(Mb, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                Output.AddCell((object) sifB[maxIdx], AnnotationInterpreter.HiddenString(408));
+                Output.AddCell(sectMod, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+                Output.AddCell(res[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                Output.AddCell(res[4], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                Output.AddCell(res[5], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
                 break;
               }
             case 'S':
@@ -878,21 +878,21 @@ namespace Obdanix.MetaPiping.Core
                   res[0] = res[1] / res[2];
                 }
               }
-              Output.AddCell(Mc, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-              Output.AddCell((object) sifI[maxIdx], AnnotationInterpreter.ExcludeIssuer(408));
-              Output.AddCell(sectMod, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
+              Output.AddCell(Mc, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+              Output.AddCell((object) sifI[maxIdx], AnnotationInterpreter.HiddenString(408));
+              Output.AddCell(sectMod, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
               break;
           }
           Array.Copy(res, 0, stresses, stressIndex, nbStresses);
           stressIndex += nbStresses;
           forceIndex += 6;
-          Output.AddCell(res[1], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+          Output.AddCell(res[1], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
           if(perElement) {
-            Output.AddCell((object) nbCycles, AnnotationInterpreter.ExcludeIssuer(340));
-            Output.AddCell((object) rangeFactor, AnnotationInterpreter.ExcludeIssuer(408));
+            Output.AddCell((object) nbCycles, AnnotationInterpreter.HiddenString(340));
+            Output.AddCell((object) rangeFactor, AnnotationInterpreter.HiddenString(408));
           }
-          Output.AddCell(res[2], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-          Output.AddCell((object) res[0], AnnotationInterpreter.ExcludeIssuer(408));
+          Output.AddCell(res[2], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+          Output.AddCell((object) res[0], AnnotationInterpreter.HiddenString(408));
           Output.WriteCells();
           // Ties replace the earlier element, so the last element with the highest ratio is
           // reported.

@@ -10,8 +10,8 @@ namespace Obdanix.MetaPiping.Core
         {
             return new List<String>()
             {
-                AnnotationInterpreter.ExcludeIssuer(4524),
-                AnnotationInterpreter.ExcludeIssuer(6100)
+                AnnotationInterpreter.HiddenString(4524),
+                AnnotationInterpreter.HiddenString(6100)
             };
         }
 
@@ -24,22 +24,22 @@ namespace Obdanix.MetaPiping.Core
                 case '2':
                     return new List<String>()
                     {
-                        AnnotationInterpreter.ExcludeIssuer(4720),
-                        AnnotationInterpreter.ExcludeIssuer(6104),
-                        AnnotationInterpreter.ExcludeIssuer(6108),
-                        AnnotationInterpreter.ExcludeIssuer(6112),
-                        AnnotationInterpreter.ExcludeIssuer(6116),
-                        AnnotationInterpreter.ExcludeIssuer(6120),
-                        AnnotationInterpreter.ExcludeIssuer(6124),
-                        AnnotationInterpreter.ExcludeIssuer(6128),
-                        AnnotationInterpreter.ExcludeIssuer(6132),
-                        AnnotationInterpreter.ExcludeIssuer(6136),
-                        AnnotationInterpreter.ExcludeIssuer(6140),
-                        AnnotationInterpreter.ExcludeIssuer(6144),
-                        AnnotationInterpreter.ExcludeIssuer(6148),
-                        AnnotationInterpreter.ExcludeIssuer(6152),
-                        AnnotationInterpreter.ExcludeIssuer(6156),
-                        AnnotationInterpreter.ExcludeIssuer(6160)
+                        AnnotationInterpreter.HiddenString(4720),
+                        AnnotationInterpreter.HiddenString(6104),
+                        AnnotationInterpreter.HiddenString(6108),
+                        AnnotationInterpreter.HiddenString(6112),
+                        AnnotationInterpreter.HiddenString(6116),
+                        AnnotationInterpreter.HiddenString(6120),
+                        AnnotationInterpreter.HiddenString(6124),
+                        AnnotationInterpreter.HiddenString(6128),
+                        AnnotationInterpreter.HiddenString(6132),
+                        AnnotationInterpreter.HiddenString(6136),
+                        AnnotationInterpreter.HiddenString(6140),
+                        AnnotationInterpreter.HiddenString(6144),
+                        AnnotationInterpreter.HiddenString(6148),
+                        AnnotationInterpreter.HiddenString(6152),
+                        AnnotationInterpreter.HiddenString(6156),
+                        AnnotationInterpreter.HiddenString(6160)
                     };
                 default:
                     return null;
@@ -103,18 +103,18 @@ namespace Obdanix.MetaPiping.Core
 
             string stressUnit = model.OutUnits.GetUnitLabel(UNIT.RStress, 9);
             string lengthUnit = model.OutUnits.GetUnitLabel(UNIT.Length, 9);
-            WriteHeaders(lc, loadset, AnnotationInterpreter.ExcludeIssuer(6164));
-            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6168));
-            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6172));
-            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6176));
-            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6180));
-            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6184));
-            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6188));
-            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6192));
+            WriteHeaders(lc, loadset, AnnotationInterpreter.HiddenString(6164));
+            Output.AddTitle(AnnotationInterpreter.HiddenString(6168));
+            Output.AddTitle(AnnotationInterpreter.HiddenString(6172));
+            Output.AddTitle(AnnotationInterpreter.HiddenString(6176));
+            Output.AddTitle(AnnotationInterpreter.HiddenString(6180));
+            Output.AddTitle(AnnotationInterpreter.HiddenString(6184));
+            Output.AddTitle(AnnotationInterpreter.HiddenString(6188));
+            Output.AddTitle(AnnotationInterpreter.HiddenString(6192));
             Output.AddTitle();
-            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6196));
-            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6200));
-            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(4620) + stressUnit + AnnotationInterpreter.ExcludeIssuer(6204) + lengthUnit);
+            Output.AddTitle(AnnotationInterpreter.HiddenString(6196));
+            Output.AddTitle(AnnotationInterpreter.HiddenString(6200));
+            Output.AddTitle(AnnotationInterpreter.HiddenString(4620) + stressUnit + AnnotationInterpreter.HiddenString(6204) + lengthUnit);
             Output.AddTitle();
             Output.WriteTitles();
 
@@ -224,12 +224,12 @@ namespace Obdanix.MetaPiping.Core
                         {
                             material = beam.Material;
                             T = refTemp;
-                            Fy = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2768), T, 0);
-                            Fu = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2344), T, 0);
-                            E = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(1284), T, 0);
+                            Fy = material.GetProperty(AnnotationInterpreter.HiddenString(2768), T, 0);
+                            Fu = material.GetProperty(AnnotationInterpreter.HiddenString(2344), T, 0);
+                            E = material.GetProperty(AnnotationInterpreter.HiddenString(1284), T, 0);
                             if (double.IsNaN(Fy) || double.IsNaN(Fu))
                             {
-                                Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(6208), material.Name, material.Description, lc.Number));
+                                Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(6208), material.Name, material.Description, lc.Number));
                                 return false;
                             }
 
@@ -410,30 +410,30 @@ namespace Obdanix.MetaPiping.Core
                     firstForce += 6;
 
                     WriteElementDescription(elem, end);
-                    Output.AddCell(fa, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                    Output.AddCell(fv, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                    Output.AddCell(fbx, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                    Output.AddCell(fby, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                    Output.AddCell(Ft, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                    Output.AddCell(Fa, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                    Output.AddCell(Fv, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                    Output.AddCell(Fbx, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                    Output.AddCell(Fby, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                    Output.AddCell(compact ? AnnotationInterpreter.ExcludeIssuer(6216) : AnnotationInterpreter.ExcludeIssuer(6212));
-                    Output.AddCell(nonSlender ? AnnotationInterpreter.ExcludeIssuer(6216) : AnnotationInterpreter.ExcludeIssuer(6212));
-                    Output.AddCell(AnnotationInterpreter.ExcludeIssuer(6220) + compactness.ToString());
+                    Output.AddCell(fa, UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                    Output.AddCell(fv, UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                    Output.AddCell(fbx, UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                    Output.AddCell(fby, UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                    Output.AddCell(Ft, UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                    Output.AddCell(Fa, UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                    Output.AddCell(Fv, UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                    Output.AddCell(Fbx, UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                    Output.AddCell(Fby, UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                    Output.AddCell(compact ? AnnotationInterpreter.HiddenString(6216) : AnnotationInterpreter.HiddenString(6212));
+                    Output.AddCell(nonSlender ? AnnotationInterpreter.HiddenString(6216) : AnnotationInterpreter.HiddenString(6212));
+                    Output.AddCell(AnnotationInterpreter.HiddenString(6220) + compactness.ToString());
                     if (Lc > 0)
-                        Output.AddCell(Lc, UNIT.Length, AnnotationInterpreter.ExcludeIssuer(408));
+                        Output.AddCell(Lc, UNIT.Length, AnnotationInterpreter.HiddenString(408));
                     else
                         Output.AddCell(9);
-                    Output.AddCell(axialRatio, AnnotationInterpreter.ExcludeIssuer(408));
-                    Output.AddCell(shearRatio, AnnotationInterpreter.ExcludeIssuer(408));
-                    Output.AddCell(bendingXRatio, AnnotationInterpreter.ExcludeIssuer(408));
-                    Output.AddCell(bendingYRatio, AnnotationInterpreter.ExcludeIssuer(408));
-                    Output.AddCell(interaction1, AnnotationInterpreter.ExcludeIssuer(408));
-                    Output.AddCell(interaction2, AnnotationInterpreter.ExcludeIssuer(408));
-                    Output.AddCell(interaction3, AnnotationInterpreter.ExcludeIssuer(408));
-                    Output.AddCell(ratio, AnnotationInterpreter.ExcludeIssuer(408));
+                    Output.AddCell(axialRatio, AnnotationInterpreter.HiddenString(408));
+                    Output.AddCell(shearRatio, AnnotationInterpreter.HiddenString(408));
+                    Output.AddCell(bendingXRatio, AnnotationInterpreter.HiddenString(408));
+                    Output.AddCell(bendingYRatio, AnnotationInterpreter.HiddenString(408));
+                    Output.AddCell(interaction1, AnnotationInterpreter.HiddenString(408));
+                    Output.AddCell(interaction2, AnnotationInterpreter.HiddenString(408));
+                    Output.AddCell(interaction3, AnnotationInterpreter.HiddenString(408));
+                    Output.AddCell(ratio, AnnotationInterpreter.HiddenString(408));
                     Output.WriteCells();
 
                     // The >= lets the last of several equal ratios become the governing element,
@@ -637,13 +637,13 @@ namespace Obdanix.MetaPiping.Core
             if (equation == '2')
                 return new List<String>()
                 {
-                    AnnotationInterpreter.ExcludeIssuer(4720),
-                    AnnotationInterpreter.ExcludeIssuer(6224),
-                    AnnotationInterpreter.ExcludeIssuer(6228),
-                    AnnotationInterpreter.ExcludeIssuer(6232),
-                    AnnotationInterpreter.ExcludeIssuer(6236),
-                    AnnotationInterpreter.ExcludeIssuer(6240),
-                    AnnotationInterpreter.ExcludeIssuer(6244)
+                    AnnotationInterpreter.HiddenString(4720),
+                    AnnotationInterpreter.HiddenString(6224),
+                    AnnotationInterpreter.HiddenString(6228),
+                    AnnotationInterpreter.HiddenString(6232),
+                    AnnotationInterpreter.HiddenString(6236),
+                    AnnotationInterpreter.HiddenString(6240),
+                    AnnotationInterpreter.HiddenString(6244)
                 };
             return null;
         }
@@ -687,15 +687,15 @@ namespace Obdanix.MetaPiping.Core
             string diameterUnit = model.OutUnits.GetUnitLabel(UNIT.Diameter, 9);
             string forceUnit = model.OutUnits.GetUnitLabel(UNIT.RForce, 9);
             string areaUnit = model.OutUnits.GetUnitLabel(UNIT.Area, 9);
-            WriteHeaders(lc, loadset, AnnotationInterpreter.ExcludeIssuer(6248));
-            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6252));
-            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6256));
-            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6260));
+            WriteHeaders(lc, loadset, AnnotationInterpreter.HiddenString(6248));
+            Output.AddTitle(AnnotationInterpreter.HiddenString(6252));
+            Output.AddTitle(AnnotationInterpreter.HiddenString(6256));
+            Output.AddTitle(AnnotationInterpreter.HiddenString(6260));
             Output.AddTitle(string.Concat(new string[]
             {
-                AnnotationInterpreter.ExcludeIssuer(4620), stressUnit,
-                AnnotationInterpreter.ExcludeIssuer(6264), forceUnit,
-                AnnotationInterpreter.ExcludeIssuer(424), areaUnit,
+                AnnotationInterpreter.HiddenString(4620), stressUnit,
+                AnnotationInterpreter.HiddenString(6264), forceUnit,
+                AnnotationInterpreter.HiddenString(424), areaUnit,
                 diameterUnit, stressUnit
             }));
             Output.AddTitle();
@@ -745,8 +745,8 @@ namespace Obdanix.MetaPiping.Core
                     {
                         material = beam.Material;
                         T = opTemp;
-                        Fy = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2768), T, 0);
-                        Fu = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2344), T, 0);
+                        Fy = material.GetProperty(AnnotationInterpreter.HiddenString(2768), T, 0);
+                        Fu = material.GetProperty(AnnotationInterpreter.HiddenString(2344), T, 0);
 
                         double weldAllowable;
                         // The weld allowable steps up with the base metal Fu in pascals. Fu =
@@ -781,8 +781,8 @@ namespace Obdanix.MetaPiping.Core
 
                     WriteElementDescription(elem, end);
                     string otherSideName = (end == 0 ?
-                        AnnotationInterpreter.ExcludeIssuer(2444) + otherBeam.Node1.Name + AnnotationInterpreter.ExcludeIssuer(16) + otherBeam.Node2.Name :
-                        otherBeam.Node1.Name + AnnotationInterpreter.ExcludeIssuer(16) + otherBeam.Node2.Name + AnnotationInterpreter.ExcludeIssuer(2444));
+                        AnnotationInterpreter.HiddenString(2444) + otherBeam.Node1.Name + AnnotationInterpreter.HiddenString(16) + otherBeam.Node2.Name :
+                        otherBeam.Node1.Name + AnnotationInterpreter.HiddenString(16) + otherBeam.Node2.Name + AnnotationInterpreter.HiddenString(2444));
 
                     // Copy this end's six forces before the offset moves on.
                     for (int i = 0; i < 6; i++)
@@ -802,7 +802,7 @@ namespace Obdanix.MetaPiping.Core
                     {
                         if (double.IsNaN(Fy) || double.IsNaN(Fu))
                         {
-                            Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(6268), otherSideName, lc.Number));
+                            Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(6268), otherSideName, lc.Number));
                             return false;
                         }
 
@@ -826,10 +826,10 @@ namespace Obdanix.MetaPiping.Core
                                 ratio = baseRatio;
                         }
 
-                        Output.AddCell(Math.Max(weldStress1, weldStress2), UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                        Output.AddCell(Math.Max(baseStress1, baseStress2), UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                        Output.AddCell(Fw, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                        Output.AddCell(Ft, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                        Output.AddCell(Math.Max(weldStress1, weldStress2), UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                        Output.AddCell(Math.Max(baseStress1, baseStress2), UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                        Output.AddCell(Fw, UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                        Output.AddCell(Ft, UNIT.RStress, AnnotationInterpreter.HiddenString(404));
                         Output.AddCell(67);
                     }
                     else
@@ -856,11 +856,11 @@ namespace Obdanix.MetaPiping.Core
                                     area = Math.PI * Math.Pow(stressDiameter, 2) / 4;
                                 }
 
-                                double boltFu = bjOther.Bolt.Material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2344), T, 0);
-                                double boltFy = bjOther.Bolt.Material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2768), T, 0);
+                                double boltFu = bjOther.Bolt.Material.GetProperty(AnnotationInterpreter.HiddenString(2344), T, 0);
+                                double boltFy = bjOther.Bolt.Material.GetProperty(AnnotationInterpreter.HiddenString(2768), T, 0);
                                 if (double.IsNaN(boltFu) || double.IsNaN(boltFy))
                                 {
-                                    Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(6272), otherSideName, lc.Number));
+                                    Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(6272), otherSideName, lc.Number));
                                     return false;
                                 }
 
@@ -910,10 +910,10 @@ namespace Obdanix.MetaPiping.Core
 
                                 // The plate Fu falls back to the member's Fu when the joint has no
                                 // plate material.
-                                double plateFu = bjOther.PlateMaterial != null ? bjOther.PlateMaterial.GetProperty(AnnotationInterpreter.ExcludeIssuer(2344), T, 0) : Fu;
+                                double plateFu = bjOther.PlateMaterial != null ? bjOther.PlateMaterial.GetProperty(AnnotationInterpreter.HiddenString(2344), T, 0) : Fu;
                                 if (double.IsNaN(plateFu))
                                 {
-                                    Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(6276), otherSideName, lc.Number));
+                                    Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(6276), otherSideName, lc.Number));
                                     return false;
                                 }
 
@@ -926,18 +926,18 @@ namespace Obdanix.MetaPiping.Core
                             }
 
                             Output.AddCell(38);
-                            Output.AddCell(tension, UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-                            Output.AddCell(shear, UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-                            Output.AddCell(area, UNIT.Area, AnnotationInterpreter.ExcludeIssuer(456));
-                            Output.AddCell(edge, UNIT.Diameter, AnnotationInterpreter.ExcludeIssuer(456));
-                            Output.AddCell(Fbt, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                            Output.AddCell(Fbv, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                            Output.AddCell(Fp, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                            Output.AddCell(tension, UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+                            Output.AddCell(shear, UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+                            Output.AddCell(area, UNIT.Area, AnnotationInterpreter.HiddenString(456));
+                            Output.AddCell(edge, UNIT.Diameter, AnnotationInterpreter.HiddenString(456));
+                            Output.AddCell(Fbt, UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                            Output.AddCell(Fbv, UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                            Output.AddCell(Fp, UNIT.RStress, AnnotationInterpreter.HiddenString(404));
                             Output.AddCell(2);
                         }
                     }
 
-                    Output.AddCell(ratio, AnnotationInterpreter.ExcludeIssuer(408));
+                    Output.AddCell(ratio, AnnotationInterpreter.HiddenString(408));
                     Output.WriteCells();
 
                     if (ratio >= maxRatio)
@@ -968,8 +968,8 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         protected override double GetPlateAllowable(Material material, double temperature, char level)
         {
-            double S = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2220), temperature, 0);
-            double Su = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2344), temperature, 0);
+            double S = material.GetProperty(AnnotationInterpreter.HiddenString(2220), temperature, 0);
+            double Su = material.GetProperty(AnnotationInterpreter.HiddenString(2344), temperature, 0);
             if (double.IsNaN(S) || double.IsNaN(Su))
                 return double.NaN;
 

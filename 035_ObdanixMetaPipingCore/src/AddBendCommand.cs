@@ -58,7 +58,7 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         private Node AddTip(Node aNode1, Node aNode2, Point3D aTip, CurrentPipingValues aCurrentPipingValues)
         {
-            AddNodeCommand tipNode = new AddNodeCommand(conceptionModel, aTip.X, aTip.Y, aTip.Z, aNode1.Name + Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(16) + aNode2.Name, false, aCurrentPipingValues, -1);
+            AddNodeCommand tipNode = new AddNodeCommand(conceptionModel, aTip.X, aTip.Y, aTip.Z, aNode1.Name + Obdanix.Wrappers.AnnotationInterpreter.HiddenString(16) + aNode2.Name, false, aCurrentPipingValues, -1);
             tipNode.Node.JointType = JointType.None;
             AddChild(tipNode);
             return tipNode.Node;

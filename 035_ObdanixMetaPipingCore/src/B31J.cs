@@ -103,15 +103,15 @@ namespace Obdanix.MetaPiping.Core
 
       if (runRadiusRatio > 50)
       {
-        Warnings.Add(AnnotationInterpreter.ExcludeIssuer(4908) + tee.Node.Name);
+        Warnings.Add(AnnotationInterpreter.HiddenString(4908) + tee.Node.Name);
       }
       if (diameterRatio > 1)
       {
-        Warnings.Add(AnnotationInterpreter.ExcludeIssuer(4912) + tee.Node.Name);
+        Warnings.Add(AnnotationInterpreter.HiddenString(4912) + tee.Node.Name);
       }
       if (branchMeanRadius / branchThickness > 50)
       {
-        Warnings.Add(AnnotationInterpreter.ExcludeIssuer(4916) + tee.Node.Name);
+        Warnings.Add(AnnotationInterpreter.HiddenString(4916) + tee.Node.Name);
       }
       // Angles of 85 degrees or more get no angle warning. Below 45 always warns. Between 45 and
       // 85 the warning depends on the tee type and proportions.
@@ -119,15 +119,15 @@ namespace Obdanix.MetaPiping.Core
       {
         if (angle < 45)
         {
-          Warnings.Add(AnnotationInterpreter.ExcludeIssuer(4920) + tee.Node.Name);
+          Warnings.Add(AnnotationInterpreter.HiddenString(4920) + tee.Node.Name);
         }
         else if (tee.Type == TeeType.WeldingTee || tee.Type == TeeType.ExtrudedOutlet)
         {
-          Warnings.Add(AnnotationInterpreter.ExcludeIssuer(4924) + tee.Node.Name);
+          Warnings.Add(AnnotationInterpreter.HiddenString(4924) + tee.Node.Name);
         }
         else if (runSlenderness >= 50 || diameterRatio > 0.6)
         {
-          Warnings.Add(AnnotationInterpreter.ExcludeIssuer(4928) + tee.Node.Name);
+          Warnings.Add(AnnotationInterpreter.HiddenString(4928) + tee.Node.Name);
         }
       }
 
@@ -141,40 +141,40 @@ namespace Obdanix.MetaPiping.Core
         case TeeType.WeldedInContourInsert:
           if (thicknessRatio > 1.2)
           {
-            Warnings.Add(AnnotationInterpreter.ExcludeIssuer(4932) + tee.Node.Name);
+            Warnings.Add(AnnotationInterpreter.HiddenString(4932) + tee.Node.Name);
           }
           // A TN of zero means no crotch thickness was given, so the check is skipped.
           if (tee.TN != 0 && tee.TN < 1.1 * runThickness)
           {
-            Warnings.Add(AnnotationInterpreter.ExcludeIssuer(4936) + tee.Node.Name);
+            Warnings.Add(AnnotationInterpreter.HiddenString(4936) + tee.Node.Name);
           }
           break;
         case TeeType.ExtrudedOutlet:
           if (thicknessRatio > 1.2)
           {
-            Warnings.Add(AnnotationInterpreter.ExcludeIssuer(4932) + tee.Node.Name);
+            Warnings.Add(AnnotationInterpreter.HiddenString(4932) + tee.Node.Name);
           }
           if (tee.TN != 0)
           {
             if (tee.TN < 1.1 * runThickness)
             {
-              Warnings.Add(AnnotationInterpreter.ExcludeIssuer(4936) + tee.Node.Name);
+              Warnings.Add(AnnotationInterpreter.HiddenString(4936) + tee.Node.Name);
             }
             if (tee.TN >= 1.5 * runThickness)
             {
-              Warnings.Add(AnnotationInterpreter.ExcludeIssuer(4940) + tee.Node.Name);
+              Warnings.Add(AnnotationInterpreter.HiddenString(4940) + tee.Node.Name);
             }
           }
           // As with TN, an RX of zero skips the crotch radius check.
           if (tee.RX != 0 && tee.RX < 0.05 * branchDiameter)
           {
-            Warnings.Add(AnnotationInterpreter.ExcludeIssuer(4944) + tee.Node.Name);
+            Warnings.Add(AnnotationInterpreter.HiddenString(4944) + tee.Node.Name);
           }
           break;
         default:
           // Types with no range checks, such as the olet kinds, get this message formatted with
           // the type and the node name.
-          Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(4520), tee.Type, tee.Node.Name));
+          Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(4520), tee.Type, tee.Node.Name));
           break;
       }
     }
@@ -780,20 +780,20 @@ namespace Obdanix.MetaPiping.Core
 
       if (alpha <= 5 || alpha > 60)
       {
-        Warnings.Add(string.Concat(AnnotationInterpreter.ExcludeIssuer(4948), reducer.Node1.Name, AnnotationInterpreter.ExcludeIssuer(16), reducer.Node2.Name));
+        Warnings.Add(string.Concat(AnnotationInterpreter.HiddenString(4948), reducer.Node1.Name, AnnotationInterpreter.HiddenString(16), reducer.Node2.Name));
       }
       if (smallDiameter / smallThickness <= 5 || smallDiameter / smallThickness >= 80)
       {
-        Warnings.Add(string.Concat(AnnotationInterpreter.ExcludeIssuer(4952), reducer.Node1.Name, AnnotationInterpreter.ExcludeIssuer(16), reducer.Node2.Name));
+        Warnings.Add(string.Concat(AnnotationInterpreter.HiddenString(4952), reducer.Node1.Name, AnnotationInterpreter.HiddenString(16), reducer.Node2.Name));
       }
       if (radius / smallDiameter <= 0.08 || radius / smallDiameter >= 0.7)
       {
-        Warnings.Add(string.Concat(AnnotationInterpreter.ExcludeIssuer(4956), reducer.Node1.Name, AnnotationInterpreter.ExcludeIssuer(16), reducer.Node2.Name));
+        Warnings.Add(string.Concat(AnnotationInterpreter.HiddenString(4956), reducer.Node1.Name, AnnotationInterpreter.HiddenString(16), reducer.Node2.Name));
       }
       // Unlike the checks above, this warning carries no node names.
       if (largeThickness / smallThickness < 1 || largeThickness / smallThickness >= 2.12)
       {
-        Warnings.Add(AnnotationInterpreter.ExcludeIssuer(4960));
+        Warnings.Add(AnnotationInterpreter.HiddenString(4960));
       }
 
       // Example: alpha = 30, t/T = 1, d/t = 40, d/r = 6.67 gives 0.6 + 0.003 × 15.2 × 2.51 × 6.67
@@ -897,7 +897,7 @@ namespace Obdanix.MetaPiping.Core
           }
           else
           {
-            Warnings.Add(string.Concat(AnnotationInterpreter.ExcludeIssuer(4964), joint.Name, AnnotationInterpreter.ExcludeIssuer(4968)));
+            Warnings.Add(string.Concat(AnnotationInterpreter.HiddenString(4964), joint.Name, AnnotationInterpreter.HiddenString(4968)));
             ii = 1.9;
             it = 1.9;
           }
@@ -942,7 +942,7 @@ namespace Obdanix.MetaPiping.Core
           it = 2.1;
           break;
         default:
-          Warnings.Add(string.Concat(AnnotationInterpreter.ExcludeIssuer(4972), joint.Name));
+          Warnings.Add(string.Concat(AnnotationInterpreter.HiddenString(4972), joint.Name));
           ii = 1;
           it = 1;
           break;

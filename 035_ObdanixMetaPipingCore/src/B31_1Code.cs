@@ -60,7 +60,7 @@ namespace Obdanix.MetaPiping.Core
                     if (!GoOut)
                     {
                         GoOut = true;
-                        Warnings.Add(AnnotationInterpreter.ExcludeIssuer(4976));
+                        Warnings.Add(AnnotationInterpreter.HiddenString(4976));
                     }
                     continue;
                 }
@@ -134,7 +134,7 @@ namespace Obdanix.MetaPiping.Core
                             {
                                 // A mismatch outside both bands warns and falls back to the upper
                                 // bound 1.9.
-                                Warnings.Add(AnnotationInterpreter.ExcludeIssuer(4964) + N.Name + AnnotationInterpreter.ExcludeIssuer(4968));
+                                Warnings.Add(AnnotationInterpreter.HiddenString(4964) + N.Name + AnnotationInterpreter.HiddenString(4968));
                                 F[end] = 1.9;
                             }
                             break;
@@ -145,7 +145,7 @@ namespace Obdanix.MetaPiping.Core
                             F[end] = Math.Min(1.3 + 0.0036 * D0 / th + 3.6 * mi / th, 1.9);
                             break;
                         case JointType.Brazed:
-                            Warnings.Add(AnnotationInterpreter.ExcludeIssuer(4980) + N.Name + AnnotationInterpreter.ExcludeIssuer(4984));
+                            Warnings.Add(AnnotationInterpreter.HiddenString(4980) + N.Name + AnnotationInterpreter.HiddenString(4984));
                             F[end] = 2.3;
                             break;
                         case JointType.Threaded:
@@ -243,15 +243,15 @@ namespace Obdanix.MetaPiping.Core
                             }
 
                             if (r2 / Th > 50)
-                                Warnings.Add(AnnotationInterpreter.ExcludeIssuer(4988) + N.Name);
+                                Warnings.Add(AnnotationInterpreter.HiddenString(4988) + N.Name);
 
                             if (rm / r2 > 0.5)
-                                Warnings.Add(AnnotationInterpreter.ExcludeIssuer(4992) + N.Name);
+                                Warnings.Add(AnnotationInterpreter.HiddenString(4992) + N.Name);
 
                             double R2 = T.R2;
                             // A zero R2 means it was not given, so the check is skipped.
                             if (R2 != 0 && (R2 < Tp / 2.0 || R2 < Th / 2.0 || R2 < (tb + y) / 2.0))
-                                Warnings.Add(AnnotationInterpreter.ExcludeIssuer(4996) + N.Name);
+                                Warnings.Add(AnnotationInterpreter.HiddenString(4996) + N.Name);
 
                             // The mean radius is moved out to include the reinforcement only when
                             // its length L1 reaches 0.5·√((Db/2 − tb)·Tp).
@@ -311,7 +311,7 @@ namespace Obdanix.MetaPiping.Core
                             if (Edition < 13)
                             {
                                 if ((T.RX != 0 && T.RX < Db / 8.0) || (T.TN != 0 && T.TN < 1.5 * Th))
-                                    Warnings.Add(AnnotationInterpreter.ExcludeIssuer(5000) + N.Name);
+                                    Warnings.Add(AnnotationInterpreter.HiddenString(5000) + N.Name);
                                 h = 4.4 * Th / r2;
                             }
                             else
@@ -422,9 +422,9 @@ namespace Obdanix.MetaPiping.Core
         public override List<string> GetEquationIDList()
         {
             if (Edition < 14)
-                return [AnnotationInterpreter.ExcludeIssuer(4524), AnnotationInterpreter.ExcludeIssuer(5004), AnnotationInterpreter.ExcludeIssuer(5008), AnnotationInterpreter.ExcludeIssuer(5012), AnnotationInterpreter.ExcludeIssuer(5016), AnnotationInterpreter.ExcludeIssuer(5020), AnnotationInterpreter.ExcludeIssuer(5024)];
+                return [AnnotationInterpreter.HiddenString(4524), AnnotationInterpreter.HiddenString(5004), AnnotationInterpreter.HiddenString(5008), AnnotationInterpreter.HiddenString(5012), AnnotationInterpreter.HiddenString(5016), AnnotationInterpreter.HiddenString(5020), AnnotationInterpreter.HiddenString(5024)];
             else
-                return [AnnotationInterpreter.ExcludeIssuer(4524), AnnotationInterpreter.ExcludeIssuer(5028), AnnotationInterpreter.ExcludeIssuer(5032), AnnotationInterpreter.ExcludeIssuer(5036), AnnotationInterpreter.ExcludeIssuer(5040), AnnotationInterpreter.ExcludeIssuer(5044), AnnotationInterpreter.ExcludeIssuer(5024)];
+                return [AnnotationInterpreter.HiddenString(4524), AnnotationInterpreter.HiddenString(5028), AnnotationInterpreter.HiddenString(5032), AnnotationInterpreter.HiddenString(5036), AnnotationInterpreter.HiddenString(5040), AnnotationInterpreter.HiddenString(5044), AnnotationInterpreter.HiddenString(5024)];
         }
 
         public override List<string> GetStressIDList(char equation)
@@ -437,25 +437,25 @@ namespace Obdanix.MetaPiping.Core
                 case '1':
                     return [];
                 case '2':
-                    eqv = Edition < 14 ? AnnotationInterpreter.ExcludeIssuer(3080) : AnnotationInterpreter.ExcludeIssuer(5048);
-                    return [AnnotationInterpreter.ExcludeIssuer(4560), AnnotationInterpreter.ExcludeIssuer(5052) + eqv, AnnotationInterpreter.ExcludeIssuer(4564), AnnotationInterpreter.ExcludeIssuer(4568), AnnotationInterpreter.ExcludeIssuer(5056)];
+                    eqv = Edition < 14 ? AnnotationInterpreter.HiddenString(3080) : AnnotationInterpreter.HiddenString(5048);
+                    return [AnnotationInterpreter.HiddenString(4560), AnnotationInterpreter.HiddenString(5052) + eqv, AnnotationInterpreter.HiddenString(4564), AnnotationInterpreter.HiddenString(4568), AnnotationInterpreter.HiddenString(5056)];
                 case '3':
                 case '4':
                 case '5':
-                    eqv = Edition < 14 ? AnnotationInterpreter.ExcludeIssuer(5064) : AnnotationInterpreter.ExcludeIssuer(5060);
-                    return [AnnotationInterpreter.ExcludeIssuer(4560), AnnotationInterpreter.ExcludeIssuer(5052) + eqv, AnnotationInterpreter.ExcludeIssuer(4564), AnnotationInterpreter.ExcludeIssuer(4568), AnnotationInterpreter.ExcludeIssuer(5056), AnnotationInterpreter.ExcludeIssuer(5068)];
+                    eqv = Edition < 14 ? AnnotationInterpreter.HiddenString(5064) : AnnotationInterpreter.HiddenString(5060);
+                    return [AnnotationInterpreter.HiddenString(4560), AnnotationInterpreter.HiddenString(5052) + eqv, AnnotationInterpreter.HiddenString(4564), AnnotationInterpreter.HiddenString(4568), AnnotationInterpreter.HiddenString(5056), AnnotationInterpreter.HiddenString(5068)];
                 case '6':
-                    eqv = Edition < 14 ? AnnotationInterpreter.ExcludeIssuer(3080) : AnnotationInterpreter.ExcludeIssuer(5048);
-                    return [AnnotationInterpreter.ExcludeIssuer(4560), AnnotationInterpreter.ExcludeIssuer(5052) + eqv + AnnotationInterpreter.ExcludeIssuer(5072), AnnotationInterpreter.ExcludeIssuer(4564), AnnotationInterpreter.ExcludeIssuer(4568), AnnotationInterpreter.ExcludeIssuer(5056)];
+                    eqv = Edition < 14 ? AnnotationInterpreter.HiddenString(3080) : AnnotationInterpreter.HiddenString(5048);
+                    return [AnnotationInterpreter.HiddenString(4560), AnnotationInterpreter.HiddenString(5052) + eqv + AnnotationInterpreter.HiddenString(5072), AnnotationInterpreter.HiddenString(4564), AnnotationInterpreter.HiddenString(4568), AnnotationInterpreter.HiddenString(5056)];
                 case '7':
-                    eqv = Edition < 14 ? AnnotationInterpreter.ExcludeIssuer(5080) : AnnotationInterpreter.ExcludeIssuer(5076);
-                    return [AnnotationInterpreter.ExcludeIssuer(4560), AnnotationInterpreter.ExcludeIssuer(5052) + eqv, AnnotationInterpreter.ExcludeIssuer(4564)];
+                    eqv = Edition < 14 ? AnnotationInterpreter.HiddenString(5080) : AnnotationInterpreter.HiddenString(5076);
+                    return [AnnotationInterpreter.HiddenString(4560), AnnotationInterpreter.HiddenString(5052) + eqv, AnnotationInterpreter.HiddenString(4564)];
                 case '8':
-                    eqv = Edition < 14 ? AnnotationInterpreter.ExcludeIssuer(5080) : AnnotationInterpreter.ExcludeIssuer(5076);
-                    return [AnnotationInterpreter.ExcludeIssuer(4560), AnnotationInterpreter.ExcludeIssuer(5052) + eqv, AnnotationInterpreter.ExcludeIssuer(4564), AnnotationInterpreter.ExcludeIssuer(5084)];
+                    eqv = Edition < 14 ? AnnotationInterpreter.HiddenString(5080) : AnnotationInterpreter.HiddenString(5076);
+                    return [AnnotationInterpreter.HiddenString(4560), AnnotationInterpreter.HiddenString(5052) + eqv, AnnotationInterpreter.HiddenString(4564), AnnotationInterpreter.HiddenString(5084)];
                 case 'S':
                 case 's':
-                    return [AnnotationInterpreter.ExcludeIssuer(4560), AnnotationInterpreter.ExcludeIssuer(5088), AnnotationInterpreter.ExcludeIssuer(4564)];
+                    return [AnnotationInterpreter.HiddenString(4560), AnnotationInterpreter.HiddenString(5088), AnnotationInterpreter.HiddenString(4564)];
                 default:
                     return null;
             }
@@ -556,7 +556,7 @@ namespace Obdanix.MetaPiping.Core
                 // These equations cannot be evaluated as a combination of cases.
                 if (q == '2' || q == '6' || q == '7' || q == 'S' || q == 's')
                 {
-                    Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(5092), lc.Equation, lc.Number));
+                    Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(5092), lc.Equation, lc.Number));
                     return false;
                 }
 
@@ -589,7 +589,7 @@ namespace Obdanix.MetaPiping.Core
 
                 if (invalid)
                 {
-                    Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(5096), lc.Equation, lc.Number));
+                    Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(5096), lc.Equation, lc.Number));
                     return false;
                 }
             }
@@ -597,7 +597,7 @@ namespace Obdanix.MetaPiping.Core
             {
                 if (lc.Equation == '8')
                 {
-                    Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(5100), lc.Equation, lc.Number));
+                    Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(5100), lc.Equation, lc.Number));
                     return false;
                 }
 
@@ -627,58 +627,58 @@ namespace Obdanix.MetaPiping.Core
             switch (eq)
             {
                 case '2':
-                    ld = Edition < 14 ? AnnotationInterpreter.ExcludeIssuer(3080) : AnnotationInterpreter.ExcludeIssuer(5048);
-                    Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5104) + ld + AnnotationInterpreter.ExcludeIssuer(5108));
-                    Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(4620) + pr + AnnotationInterpreter.ExcludeIssuer(424) + mes + AnnotationInterpreter.ExcludeIssuer(424) + st + sb);
+                    ld = Edition < 14 ? AnnotationInterpreter.HiddenString(3080) : AnnotationInterpreter.HiddenString(5048);
+                    Output.AddTitle(AnnotationInterpreter.HiddenString(5104) + ld + AnnotationInterpreter.HiddenString(5108));
+                    Output.AddTitle(AnnotationInterpreter.HiddenString(4620) + pr + AnnotationInterpreter.HiddenString(424) + mes + AnnotationInterpreter.HiddenString(424) + st + sb);
                     break;
                 case '3':
                 case '4':
                 case '5':
-                    ld = Edition < 14 ? AnnotationInterpreter.ExcludeIssuer(5064) : AnnotationInterpreter.ExcludeIssuer(5060);
-                    Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5112) + ld + AnnotationInterpreter.ExcludeIssuer(5116));
-                    Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(4620) + pr + AnnotationInterpreter.ExcludeIssuer(424) + mes + AnnotationInterpreter.ExcludeIssuer(4620) + st + sb);
+                    ld = Edition < 14 ? AnnotationInterpreter.HiddenString(5064) : AnnotationInterpreter.HiddenString(5060);
+                    Output.AddTitle(AnnotationInterpreter.HiddenString(5112) + ld + AnnotationInterpreter.HiddenString(5116));
+                    Output.AddTitle(AnnotationInterpreter.HiddenString(4620) + pr + AnnotationInterpreter.HiddenString(424) + mes + AnnotationInterpreter.HiddenString(4620) + st + sb);
                     break;
                 case '6':
-                    ld = Edition < 14 ? AnnotationInterpreter.ExcludeIssuer(3080) : AnnotationInterpreter.ExcludeIssuer(5048);
-                    Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5120) + ld + AnnotationInterpreter.ExcludeIssuer(5124));
-                    Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(4620) + pr + AnnotationInterpreter.ExcludeIssuer(424) + mes + AnnotationInterpreter.ExcludeIssuer(424) + st + sb);
+                    ld = Edition < 14 ? AnnotationInterpreter.HiddenString(3080) : AnnotationInterpreter.HiddenString(5048);
+                    Output.AddTitle(AnnotationInterpreter.HiddenString(5120) + ld + AnnotationInterpreter.HiddenString(5124));
+                    Output.AddTitle(AnnotationInterpreter.HiddenString(4620) + pr + AnnotationInterpreter.HiddenString(424) + mes + AnnotationInterpreter.HiddenString(424) + st + sb);
                     break;
                 case '7':
-                    ld = Edition < 14 ? AnnotationInterpreter.ExcludeIssuer(5080) : AnnotationInterpreter.ExcludeIssuer(5076);
+                    ld = Edition < 14 ? AnnotationInterpreter.HiddenString(5080) : AnnotationInterpreter.HiddenString(5076);
                     if (shock)
                     {
-                        Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5140));
+                        Output.AddTitle(AnnotationInterpreter.HiddenString(5140));
                         Output.AddTitle();
-                        Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5132) + ld + AnnotationInterpreter.ExcludeIssuer(5144));
+                        Output.AddTitle(AnnotationInterpreter.HiddenString(5132) + ld + AnnotationInterpreter.HiddenString(5144));
                     }
                     else
                     {
-                        Output.AddTitle(string.Format(AnnotationInterpreter.ExcludeIssuer(5128), f, NE));
+                        Output.AddTitle(string.Format(AnnotationInterpreter.HiddenString(5128), f, NE));
                         Output.AddTitle();
-                        Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5132) + ld + AnnotationInterpreter.ExcludeIssuer(5136));
+                        Output.AddTitle(AnnotationInterpreter.HiddenString(5132) + ld + AnnotationInterpreter.HiddenString(5136));
                     }
-                    Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(4620) + mes + AnnotationInterpreter.ExcludeIssuer(424) + st + sb);
+                    Output.AddTitle(AnnotationInterpreter.HiddenString(4620) + mes + AnnotationInterpreter.HiddenString(424) + st + sb);
                     break;
                 case '8':
-                    ld = Edition < 14 ? AnnotationInterpreter.ExcludeIssuer(5080) : AnnotationInterpreter.ExcludeIssuer(5076);
+                    ld = Edition < 14 ? AnnotationInterpreter.HiddenString(5080) : AnnotationInterpreter.HiddenString(5076);
                     if (shock)
                     {
-                        Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5156));
+                        Output.AddTitle(AnnotationInterpreter.HiddenString(5156));
                         Output.AddTitle();
-                        Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5152) + ld + AnnotationInterpreter.ExcludeIssuer(5144));
+                        Output.AddTitle(AnnotationInterpreter.HiddenString(5152) + ld + AnnotationInterpreter.HiddenString(5144));
                     }
                     else
                     {
-                        Output.AddTitle(string.Format(AnnotationInterpreter.ExcludeIssuer(5148), f, NE));
+                        Output.AddTitle(string.Format(AnnotationInterpreter.HiddenString(5148), f, NE));
                         Output.AddTitle();
-                        Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5152) + ld + AnnotationInterpreter.ExcludeIssuer(5136));
+                        Output.AddTitle(AnnotationInterpreter.HiddenString(5152) + ld + AnnotationInterpreter.HiddenString(5136));
                     }
-                    Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(4620) + mes + AnnotationInterpreter.ExcludeIssuer(424) + st + sb);
+                    Output.AddTitle(AnnotationInterpreter.HiddenString(4620) + mes + AnnotationInterpreter.HiddenString(424) + st + sb);
                     break;
                 case 'S':
                 case 's':
-                    Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5160));
-                    Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(4620) + mes + AnnotationInterpreter.ExcludeIssuer(424) + st + sb);
+                    Output.AddTitle(AnnotationInterpreter.HiddenString(5160));
+                    Output.AddTitle(AnnotationInterpreter.HiddenString(4620) + mes + AnnotationInterpreter.HiddenString(424) + st + sb);
                     break;
             }
 
@@ -733,15 +733,15 @@ namespace Obdanix.MetaPiping.Core
                         Td = design;
                         Tr = room;
 
-                        Sc = mat.GetProperty(AnnotationInterpreter.ExcludeIssuer(2220), Tr, 0);
+                        Sc = mat.GetProperty(AnnotationInterpreter.HiddenString(2220), Tr, 0);
                         // HotAllowable selects the operating temperature; otherwise the design
                         // temperature is used.
-                        Sh = model.HotAllowable ? mat.GetProperty(AnnotationInterpreter.ExcludeIssuer(2220), To, 0) : mat.GetProperty(AnnotationInterpreter.ExcludeIssuer(2220), Td, 0);
-                        Sy = model.HotAllowable ? mat.GetProperty(AnnotationInterpreter.ExcludeIssuer(2768), To, 0) : mat.GetProperty(AnnotationInterpreter.ExcludeIssuer(2768), Td, 0);
+                        Sh = model.HotAllowable ? mat.GetProperty(AnnotationInterpreter.HiddenString(2220), To, 0) : mat.GetProperty(AnnotationInterpreter.HiddenString(2220), Td, 0);
+                        Sy = model.HotAllowable ? mat.GetProperty(AnnotationInterpreter.HiddenString(2768), To, 0) : mat.GetProperty(AnnotationInterpreter.HiddenString(2768), Td, 0);
 
                         if (double.IsNaN(Sy))
                         {
-                            Warnings.Add(AnnotationInterpreter.ExcludeIssuer(5164) + mat.Name + AnnotationInterpreter.ExcludeIssuer(5168));
+                            Warnings.Add(AnnotationInterpreter.HiddenString(5164) + mat.Name + AnnotationInterpreter.HiddenString(5168));
                             // When yield is not tabulated, 1.5·Sh is used in its place.
                             Sy = 1.5 * Sh;
                         }
@@ -757,7 +757,7 @@ namespace Obdanix.MetaPiping.Core
 
                 if (PressureBendSIF && el is Bend B && P != 0)
                 {
-                    double Ec = mat.GetProperty(AnnotationInterpreter.ExcludeIssuer(1284), Tr, 0);
+                    double Ec = mat.GetProperty(AnnotationInterpreter.HiddenString(1284), Tr, 0);
                     // The pressure correction reduces the bend body SIF, but never below 1.
                     sifBody = Math.Max(sifBody / PipingCode.StdBendSIFPressureCorrection(B, P, Ec), 1.0);
                 }
@@ -800,13 +800,13 @@ namespace Obdanix.MetaPiping.Core
                             S[1] = S[3] + S[4];
                             S[0] = S[1] / S[2];
 
-                            Output.AddCell(P, UNIT.Pressure, AnnotationInterpreter.ExcludeIssuer(404));
-                            Output.AddCell((object)Kp, AnnotationInterpreter.ExcludeIssuer(408));
-                            Output.AddCell(Ma, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                            Output.AddCell((object)sif75, AnnotationInterpreter.ExcludeIssuer(408));
-                            Output.AddCell(Ze, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-                            Output.AddCell(S[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                            Output.AddCell(S[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                            Output.AddCell(P, UNIT.Pressure, AnnotationInterpreter.HiddenString(404));
+                            Output.AddCell((object)Kp, AnnotationInterpreter.HiddenString(408));
+                            Output.AddCell(Ma, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                            Output.AddCell((object)sif75, AnnotationInterpreter.HiddenString(408));
+                            Output.AddCell(Ze, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+                            Output.AddCell(S[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                            Output.AddCell(S[4], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
                             break;
                         case '3':
                         case '4':
@@ -834,15 +834,15 @@ namespace Obdanix.MetaPiping.Core
                                 S[1] = S[3] + S[4] + S[5];
                                 S[0] = S[1] / S[2];
 
-                                Output.AddCell(P, UNIT.Pressure, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell((object)Kp, AnnotationInterpreter.ExcludeIssuer(408));
-                                Output.AddCell(Ma, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                Output.AddCell(Mb, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                Output.AddCell((object)sif75, AnnotationInterpreter.ExcludeIssuer(408));
-                                Output.AddCell(Ze, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(S[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(S[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(S[5], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                Output.AddCell(P, UNIT.Pressure, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell((object)Kp, AnnotationInterpreter.HiddenString(408));
+                                Output.AddCell(Ma, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                Output.AddCell(Mb, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                Output.AddCell((object)sif75, AnnotationInterpreter.HiddenString(408));
+                                Output.AddCell(Ze, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell(S[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell(S[4], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell(S[5], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
                                 break;
                             }
                         case '6':
@@ -854,13 +854,13 @@ namespace Obdanix.MetaPiping.Core
                             S[1] = S[3] + S[4];
                             S[0] = S[1] / S[2];
 
-                            Output.AddCell(P, UNIT.Pressure, AnnotationInterpreter.ExcludeIssuer(404));
-                            Output.AddCell((object)Kp, AnnotationInterpreter.ExcludeIssuer(408));
-                            Output.AddCell(Ma, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                            Output.AddCell((object)sif75, AnnotationInterpreter.ExcludeIssuer(408));
-                            Output.AddCell(Ze, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-                            Output.AddCell(S[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                            Output.AddCell(S[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                            Output.AddCell(P, UNIT.Pressure, AnnotationInterpreter.HiddenString(404));
+                            Output.AddCell((object)Kp, AnnotationInterpreter.HiddenString(408));
+                            Output.AddCell(Ma, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                            Output.AddCell((object)sif75, AnnotationInterpreter.HiddenString(408));
+                            Output.AddCell(Ze, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+                            Output.AddCell(S[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                            Output.AddCell(S[4], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
                             break;
                         case '7':
                             S[2] = FS == 0 ? f * (1.25 * Sc20 + 0.25 * Sh20) : FS * Sh;
@@ -869,9 +869,9 @@ namespace Obdanix.MetaPiping.Core
                             S[1] = sif * Mb / Ze;
                             S[0] = S[1] / S[2];
 
-                            Output.AddCell(Mb, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                            Output.AddCell((object)sif, AnnotationInterpreter.ExcludeIssuer(408));
-                            Output.AddCell(Ze, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
+                            Output.AddCell(Mb, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                            Output.AddCell((object)sif, AnnotationInterpreter.HiddenString(408));
+                            Output.AddCell(Ze, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
                             break;
                         case '8':
                             Array.Copy(F[0], jc, dum, 0, 6);
@@ -886,10 +886,10 @@ namespace Obdanix.MetaPiping.Core
                             S[1] = sif * Mb / Ze;
                             S[0] = S[1] / S[2];
 
-                            Output.AddCell(Mb, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                            Output.AddCell((object)sif, AnnotationInterpreter.ExcludeIssuer(408));
-                            Output.AddCell(Ze, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-                            Output.AddCell(S[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                            Output.AddCell(Mb, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                            Output.AddCell((object)sif, AnnotationInterpreter.HiddenString(408));
+                            Output.AddCell(Ze, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+                            Output.AddCell(S[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
                             break;
                         case 'S':
                         case 's':
@@ -899,9 +899,9 @@ namespace Obdanix.MetaPiping.Core
                             S[1] = sif * Mb / Ze;
                             S[0] = S[1] / S[2];
 
-                            Output.AddCell(Mb, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                            Output.AddCell((object)sif, AnnotationInterpreter.ExcludeIssuer(408));
-                            Output.AddCell(Ze, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
+                            Output.AddCell(Mb, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                            Output.AddCell((object)sif, AnnotationInterpreter.HiddenString(408));
+                            Output.AddCell(Ze, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
                             break;
                         default:
                             break;
@@ -911,16 +911,16 @@ namespace Obdanix.MetaPiping.Core
                     ic += nbStresses;
                     jc += 6;
 
-                    Output.AddCell(S[1], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                    Output.AddCell(S[1], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
 
                     if (shock)
                     {
-                        Output.AddCell((object)NE, AnnotationInterpreter.ExcludeIssuer(340));
-                        Output.AddCell((object)f, AnnotationInterpreter.ExcludeIssuer(408));
+                        Output.AddCell((object)NE, AnnotationInterpreter.HiddenString(340));
+                        Output.AddCell((object)f, AnnotationInterpreter.HiddenString(408));
                     }
 
-                    Output.AddCell(S[2], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                    Output.AddCell((object)S[0], AnnotationInterpreter.ExcludeIssuer(408));
+                    Output.AddCell(S[2], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                    Output.AddCell((object)S[0], AnnotationInterpreter.HiddenString(408));
                     Output.WriteCells();
 
                     // Because of >=, the last element reaching an equal ratio is reported.

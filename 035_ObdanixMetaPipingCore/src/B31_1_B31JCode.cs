@@ -90,7 +90,7 @@ namespace Obdanix.MetaPiping.Core
                     if (!materialWarned)
                     {
                         materialWarned = true;
-                        Warnings.Add(AnnotationInterpreter.ExcludeIssuer(4976));
+                        Warnings.Add(AnnotationInterpreter.HiddenString(4976));
                     }
                     continue;
                 }
@@ -325,10 +325,10 @@ namespace Obdanix.MetaPiping.Core
         public override List<string> GetEquationIDList()
         {
             return new List<string> {
-            AnnotationInterpreter.ExcludeIssuer(4524), AnnotationInterpreter.ExcludeIssuer(5028),
-            AnnotationInterpreter.ExcludeIssuer(5032), AnnotationInterpreter.ExcludeIssuer(5036),
-            AnnotationInterpreter.ExcludeIssuer(5040), AnnotationInterpreter.ExcludeIssuer(5044),
-            AnnotationInterpreter.ExcludeIssuer(5172)
+            AnnotationInterpreter.HiddenString(4524), AnnotationInterpreter.HiddenString(5028),
+            AnnotationInterpreter.HiddenString(5032), AnnotationInterpreter.HiddenString(5036),
+            AnnotationInterpreter.HiddenString(5040), AnnotationInterpreter.HiddenString(5044),
+            AnnotationInterpreter.HiddenString(5172)
         };
         }
 
@@ -350,44 +350,44 @@ namespace Obdanix.MetaPiping.Core
                         // equation. The order must stay aligned with the values array in
                         // CalculateStresses.
                         return new List<string> {
-                        AnnotationInterpreter.ExcludeIssuer(4560), AnnotationInterpreter.ExcludeIssuer(5176),
-                        AnnotationInterpreter.ExcludeIssuer(4564), AnnotationInterpreter.ExcludeIssuer(4572),
-                        AnnotationInterpreter.ExcludeIssuer(5180), AnnotationInterpreter.ExcludeIssuer(5184)
+                        AnnotationInterpreter.HiddenString(4560), AnnotationInterpreter.HiddenString(5176),
+                        AnnotationInterpreter.HiddenString(4564), AnnotationInterpreter.HiddenString(4572),
+                        AnnotationInterpreter.HiddenString(5180), AnnotationInterpreter.HiddenString(5184)
                     };
                     case '3':
                     case '4':
                     case '5':
                         return new List<string> {
-                        AnnotationInterpreter.ExcludeIssuer(4560), AnnotationInterpreter.ExcludeIssuer(5188),
-                        AnnotationInterpreter.ExcludeIssuer(4564), AnnotationInterpreter.ExcludeIssuer(4572),
-                        AnnotationInterpreter.ExcludeIssuer(5180), AnnotationInterpreter.ExcludeIssuer(5184)
+                        AnnotationInterpreter.HiddenString(4560), AnnotationInterpreter.HiddenString(5188),
+                        AnnotationInterpreter.HiddenString(4564), AnnotationInterpreter.HiddenString(4572),
+                        AnnotationInterpreter.HiddenString(5180), AnnotationInterpreter.HiddenString(5184)
                     };
                     case '6':
                         return new List<string> {
-                        AnnotationInterpreter.ExcludeIssuer(4560), AnnotationInterpreter.ExcludeIssuer(5192),
-                        AnnotationInterpreter.ExcludeIssuer(4564), AnnotationInterpreter.ExcludeIssuer(4572),
-                        AnnotationInterpreter.ExcludeIssuer(5180), AnnotationInterpreter.ExcludeIssuer(5184)
+                        AnnotationInterpreter.HiddenString(4560), AnnotationInterpreter.HiddenString(5192),
+                        AnnotationInterpreter.HiddenString(4564), AnnotationInterpreter.HiddenString(4572),
+                        AnnotationInterpreter.HiddenString(5180), AnnotationInterpreter.HiddenString(5184)
                     };
                     case '7':
                         return new List<string> {
-                        AnnotationInterpreter.ExcludeIssuer(4560), AnnotationInterpreter.ExcludeIssuer(5196),
-                        AnnotationInterpreter.ExcludeIssuer(4564), AnnotationInterpreter.ExcludeIssuer(4572),
-                        AnnotationInterpreter.ExcludeIssuer(5180), AnnotationInterpreter.ExcludeIssuer(5184)
+                        AnnotationInterpreter.HiddenString(4560), AnnotationInterpreter.HiddenString(5196),
+                        AnnotationInterpreter.HiddenString(4564), AnnotationInterpreter.HiddenString(4572),
+                        AnnotationInterpreter.HiddenString(5180), AnnotationInterpreter.HiddenString(5184)
                     };
                     // Equation 8 has one extra entry for the sustained stress that it stores in
                     // values[6].
                     case '8':
                         return new List<string> {
-                        AnnotationInterpreter.ExcludeIssuer(4560), AnnotationInterpreter.ExcludeIssuer(5196),
-                        AnnotationInterpreter.ExcludeIssuer(4564), AnnotationInterpreter.ExcludeIssuer(4572),
-                        AnnotationInterpreter.ExcludeIssuer(5180), AnnotationInterpreter.ExcludeIssuer(5184),
-                        AnnotationInterpreter.ExcludeIssuer(5084)
+                        AnnotationInterpreter.HiddenString(4560), AnnotationInterpreter.HiddenString(5196),
+                        AnnotationInterpreter.HiddenString(4564), AnnotationInterpreter.HiddenString(4572),
+                        AnnotationInterpreter.HiddenString(5180), AnnotationInterpreter.HiddenString(5184),
+                        AnnotationInterpreter.HiddenString(5084)
                     };
                     case 'S':
                         return new List<string> {
-                        AnnotationInterpreter.ExcludeIssuer(4560), AnnotationInterpreter.ExcludeIssuer(5200),
-                        AnnotationInterpreter.ExcludeIssuer(4564), AnnotationInterpreter.ExcludeIssuer(4572),
-                        AnnotationInterpreter.ExcludeIssuer(5180), AnnotationInterpreter.ExcludeIssuer(5184)
+                        AnnotationInterpreter.HiddenString(4560), AnnotationInterpreter.HiddenString(5200),
+                        AnnotationInterpreter.HiddenString(4564), AnnotationInterpreter.HiddenString(4572),
+                        AnnotationInterpreter.HiddenString(5180), AnnotationInterpreter.HiddenString(5184)
                     };
                 }
             }
@@ -395,9 +395,9 @@ namespace Obdanix.MetaPiping.Core
             if (equation == 's')
             {
                 return new List<string> {
-                AnnotationInterpreter.ExcludeIssuer(4560), AnnotationInterpreter.ExcludeIssuer(5200),
-                AnnotationInterpreter.ExcludeIssuer(4564), AnnotationInterpreter.ExcludeIssuer(4572),
-                AnnotationInterpreter.ExcludeIssuer(5180), AnnotationInterpreter.ExcludeIssuer(5184)
+                AnnotationInterpreter.HiddenString(4560), AnnotationInterpreter.HiddenString(5200),
+                AnnotationInterpreter.HiddenString(4564), AnnotationInterpreter.HiddenString(4572),
+                AnnotationInterpreter.HiddenString(5180), AnnotationInterpreter.HiddenString(5184)
             };
             }
             return null;
@@ -570,7 +570,7 @@ namespace Obdanix.MetaPiping.Core
                 // supplies. A plain load case is rejected here.
                 if (lc.Equation == '8')
                 {
-                    Warnings.Add(String.Format(AnnotationInterpreter.ExcludeIssuer(5100), lc.Equation, lc.Number));
+                    Warnings.Add(String.Format(AnnotationInterpreter.HiddenString(5100), lc.Equation, lc.Number));
                     return false;
                 }
                 forces[0] = new double[model.Elements.Count * 12];
@@ -582,7 +582,7 @@ namespace Obdanix.MetaPiping.Core
                 // stress-case combination.
                 if (lc.Equation == '2' || lc.Equation == '6' || lc.Equation == '7' || lc.Equation == 'S' || lc.Equation == 's')
                 {
-                    Warnings.Add(String.Format(AnnotationInterpreter.ExcludeIssuer(5092), lc.Equation, lc.Number));
+                    Warnings.Add(String.Format(AnnotationInterpreter.HiddenString(5092), lc.Equation, lc.Number));
                     return false;
                 }
 
@@ -626,7 +626,7 @@ namespace Obdanix.MetaPiping.Core
                 }
                 if (!valid)
                 {
-                    Warnings.Add(String.Format(AnnotationInterpreter.ExcludeIssuer(5096), lc.Equation, lc.Number));
+                    Warnings.Add(String.Format(AnnotationInterpreter.HiddenString(5096), lc.Equation, lc.Number));
                     return false;
                 }
             }
@@ -655,49 +655,49 @@ namespace Obdanix.MetaPiping.Core
             switch (lc.Equation)
             {
                 case '2':
-                    Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5204));
-                    Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), pressureUnit, AnnotationInterpreter.ExcludeIssuer(424), forceUnit, areaUnit, momentUnit, AnnotationInterpreter.ExcludeIssuer(444), modulusUnit, stressUnit));
+                    Output.AddTitle(AnnotationInterpreter.HiddenString(5204));
+                    Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), pressureUnit, AnnotationInterpreter.HiddenString(424), forceUnit, areaUnit, momentUnit, AnnotationInterpreter.HiddenString(444), modulusUnit, stressUnit));
                     break;
                 case '3':
                 case '4':
                 case '5':
-                    Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5208));
-                    Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), pressureUnit, AnnotationInterpreter.ExcludeIssuer(424), forceUnit, AnnotationInterpreter.ExcludeIssuer(424), areaUnit, momentUnit, AnnotationInterpreter.ExcludeIssuer(444), modulusUnit, stressUnit));
+                    Output.AddTitle(AnnotationInterpreter.HiddenString(5208));
+                    Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), pressureUnit, AnnotationInterpreter.HiddenString(424), forceUnit, AnnotationInterpreter.HiddenString(424), areaUnit, momentUnit, AnnotationInterpreter.HiddenString(444), modulusUnit, stressUnit));
                     break;
                 case '6':
-                    Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5212));
-                    Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), pressureUnit, AnnotationInterpreter.ExcludeIssuer(424), forceUnit, areaUnit, momentUnit, AnnotationInterpreter.ExcludeIssuer(444), modulusUnit, stressUnit));
+                    Output.AddTitle(AnnotationInterpreter.HiddenString(5212));
+                    Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), pressureUnit, AnnotationInterpreter.HiddenString(424), forceUnit, areaUnit, momentUnit, AnnotationInterpreter.HiddenString(444), modulusUnit, stressUnit));
                     break;
                 case '7':
                     if (perElement)
                     {
-                        Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5140));
+                        Output.AddTitle(AnnotationInterpreter.HiddenString(5140));
                         Output.AddTitle();
-                        Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5220));
+                        Output.AddTitle(AnnotationInterpreter.HiddenString(5220));
                     }
                     else
                     {
-                        Output.AddTitle(String.Format(AnnotationInterpreter.ExcludeIssuer(5128), rangeFactor, cycles));
+                        Output.AddTitle(String.Format(AnnotationInterpreter.HiddenString(5128), rangeFactor, cycles));
                         Output.AddTitle();
-                        Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5216));
+                        Output.AddTitle(AnnotationInterpreter.HiddenString(5216));
                     }
-                    Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), forceUnit, areaUnit, momentUnit, AnnotationInterpreter.ExcludeIssuer(444), modulusUnit, stressUnit));
+                    Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), forceUnit, areaUnit, momentUnit, AnnotationInterpreter.HiddenString(444), modulusUnit, stressUnit));
                     break;
                 case '8':
                     if (!perElement)
                     {
-                        Output.AddTitle(String.Format(AnnotationInterpreter.ExcludeIssuer(5224), rangeFactor, cycles));
+                        Output.AddTitle(String.Format(AnnotationInterpreter.HiddenString(5224), rangeFactor, cycles));
                         Output.AddTitle();
                     }
-                    Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5232));
+                    Output.AddTitle(AnnotationInterpreter.HiddenString(5232));
                     Output.AddTitle();
-                    Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5236));
-                    Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), forceUnit, areaUnit, momentUnit, AnnotationInterpreter.ExcludeIssuer(444), modulusUnit, stressUnit));
+                    Output.AddTitle(AnnotationInterpreter.HiddenString(5236));
+                    Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), forceUnit, areaUnit, momentUnit, AnnotationInterpreter.HiddenString(444), modulusUnit, stressUnit));
                     break;
                 case 'S':
                 case 's':
-                    Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5240));
-                    Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), forceUnit, areaUnit, momentUnit, AnnotationInterpreter.ExcludeIssuer(444), modulusUnit, stressUnit));
+                    Output.AddTitle(AnnotationInterpreter.HiddenString(5240));
+                    Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), forceUnit, areaUnit, momentUnit, AnnotationInterpreter.HiddenString(444), modulusUnit, stressUnit));
                     break;
             }
             Output.AddTitle();
@@ -747,19 +747,19 @@ namespace Obdanix.MetaPiping.Core
                         operTemperature = newOperTemperature;
                         designTemperature = newDesignTemperature;
                         roomTemperature = newRoomTemperature;
-                        coldAllowable = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2220), roomTemperature, 0);
+                        coldAllowable = material.GetProperty(AnnotationInterpreter.HiddenString(2220), roomTemperature, 0);
                         // The hot allowable is taken at the operating temperature when
                         // HotAllowable is set, and at the design temperature otherwise. The same
                         // rule applies to the limit stress.
                         allowable = model.HotAllowable
-                            ? material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2220), operTemperature, 0)
-                            : material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2220), designTemperature, 0);
+                            ? material.GetProperty(AnnotationInterpreter.HiddenString(2220), operTemperature, 0)
+                            : material.GetProperty(AnnotationInterpreter.HiddenString(2220), designTemperature, 0);
                         limitStress = model.HotAllowable
-                            ? material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2768), operTemperature, 0)
-                            : material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2768), designTemperature, 0);
+                            ? material.GetProperty(AnnotationInterpreter.HiddenString(2768), operTemperature, 0)
+                            : material.GetProperty(AnnotationInterpreter.HiddenString(2768), designTemperature, 0);
                         if (double.IsNaN(limitStress))
                         {
-                            Warnings.Add(string.Concat(AnnotationInterpreter.ExcludeIssuer(5164), material.Name, AnnotationInterpreter.ExcludeIssuer(5168)));
+                            Warnings.Add(string.Concat(AnnotationInterpreter.HiddenString(5164), material.Name, AnnotationInterpreter.HiddenString(5168)));
                             // A material without a limit stress falls back to 1.5 times the
                             // allowable, and a warning names the material.
                             limitStress = 1.5 * allowable;
@@ -787,7 +787,7 @@ namespace Obdanix.MetaPiping.Core
                     Bend bend = element as Bend;
                     if (bend != null && pressure != 0)
                     {
-                        double bendModulus = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(1284), roomTemperature, 0);
+                        double bendModulus = material.GetProperty(AnnotationInterpreter.HiddenString(1284), roomTemperature, 0);
                         double correction = PipingCode.StdBendSIFPressureCorrection(bend, pressure, bendModulus);
                         branchSif0 = Math.Max(branchSif0 / correction, 1);
                         branchSif1 = Math.Max(branchSif1 / correction, 1);
@@ -882,20 +882,20 @@ namespace Obdanix.MetaPiping.Core
                                 // order.
                                 values[0] = values[1] / values[2];
 
-                                Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(pressureFactor, AnnotationInterpreter.ExcludeIssuer(408));
-                                Output.AddCell(axialForce, UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-                                Output.AddCell(area, UNIT.SectionArea, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(endForces[3], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                Output.AddCell(endForces[4], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                Output.AddCell(endForces[5], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                Output.AddCell(runStress > branchStress ? sif5 : branchSif5, AnnotationInterpreter.ExcludeIssuer(408));
-                                Output.AddCell(runStress > branchStress ? sif4 : branchSif4, AnnotationInterpreter.ExcludeIssuer(408));
-                                Output.AddCell(runStress > branchStress ? sif6 : branchSif6, AnnotationInterpreter.ExcludeIssuer(408));
-                                Output.AddCell(modulus, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(values[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(values[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(values[5], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell(pressureFactor, AnnotationInterpreter.HiddenString(408));
+                                Output.AddCell(axialForce, UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+                                Output.AddCell(area, UNIT.SectionArea, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell(endForces[3], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                Output.AddCell(endForces[4], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                Output.AddCell(endForces[5], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                Output.AddCell(runStress > branchStress ? sif5 : branchSif5, AnnotationInterpreter.HiddenString(408));
+                                Output.AddCell(runStress > branchStress ? sif4 : branchSif4, AnnotationInterpreter.HiddenString(408));
+                                Output.AddCell(runStress > branchStress ? sif6 : branchSif6, AnnotationInterpreter.HiddenString(408));
+                                Output.AddCell(modulus, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell(values[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell(values[4], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell(values[5], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
                                 break;
                             }
                         case '3':
@@ -943,21 +943,21 @@ namespace Obdanix.MetaPiping.Core
                                 values[5] = runStress > branchStress ? runTorsion : branchTorsion;
                                 values[0] = values[1] / values[2];
 
-                                Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(pressureFactor, AnnotationInterpreter.ExcludeIssuer(408));
-                                Output.AddCell(axialForce, UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-                                Output.AddCell(absAxial, UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-                                Output.AddCell(area, UNIT.SectionArea, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(endForces[3], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                Output.AddCell(endForces[4], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                Output.AddCell(endForces[5], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                Output.AddCell(runStress > branchStress ? sif5 : branchSif5, AnnotationInterpreter.ExcludeIssuer(408));
-                                Output.AddCell(runStress > branchStress ? sif4 : branchSif4, AnnotationInterpreter.ExcludeIssuer(408));
-                                Output.AddCell(runStress > branchStress ? sif6 : branchSif6, AnnotationInterpreter.ExcludeIssuer(408));
-                                Output.AddCell(modulus, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(values[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(values[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(values[5], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell(pressureFactor, AnnotationInterpreter.HiddenString(408));
+                                Output.AddCell(axialForce, UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+                                Output.AddCell(absAxial, UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+                                Output.AddCell(area, UNIT.SectionArea, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell(endForces[3], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                Output.AddCell(endForces[4], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                Output.AddCell(endForces[5], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                Output.AddCell(runStress > branchStress ? sif5 : branchSif5, AnnotationInterpreter.HiddenString(408));
+                                Output.AddCell(runStress > branchStress ? sif4 : branchSif4, AnnotationInterpreter.HiddenString(408));
+                                Output.AddCell(runStress > branchStress ? sif6 : branchSif6, AnnotationInterpreter.HiddenString(408));
+                                Output.AddCell(modulus, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell(values[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell(values[4], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell(values[5], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
                                 break;
                             }
                         case '7':
@@ -992,18 +992,18 @@ namespace Obdanix.MetaPiping.Core
                                 values[5] = runStress > branchStress ? runTorsion : branchTorsion;
                                 values[0] = values[1] / values[2];
 
-                                Output.AddCell(endForces[2], UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-                                Output.AddCell(area, UNIT.SectionArea, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(endForces[3], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                Output.AddCell(endForces[4], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                Output.AddCell(endForces[5], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                Output.AddCell(runStress > branchStress ? sif1 : branchSif1, AnnotationInterpreter.ExcludeIssuer(408));
-                                Output.AddCell(runStress > branchStress ? sif0 : branchSif0, AnnotationInterpreter.ExcludeIssuer(408));
-                                Output.AddCell(runStress > branchStress ? sif2 : branchSif2, AnnotationInterpreter.ExcludeIssuer(408));
-                                Output.AddCell(modulus, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(values[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(values[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(values[5], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                Output.AddCell(endForces[2], UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+                                Output.AddCell(area, UNIT.SectionArea, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell(endForces[3], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                Output.AddCell(endForces[4], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                Output.AddCell(endForces[5], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                Output.AddCell(runStress > branchStress ? sif1 : branchSif1, AnnotationInterpreter.HiddenString(408));
+                                Output.AddCell(runStress > branchStress ? sif0 : branchSif0, AnnotationInterpreter.HiddenString(408));
+                                Output.AddCell(runStress > branchStress ? sif2 : branchSif2, AnnotationInterpreter.HiddenString(408));
+                                Output.AddCell(modulus, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell(values[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell(values[4], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell(values[5], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
                                 break;
                             }
                         case '8':
@@ -1027,11 +1027,11 @@ namespace Obdanix.MetaPiping.Core
                                 }
 
                                 Array.Copy(forces[2], forceIndex, endForces, 0, 6);
-                                Output.AddCell(endForces[2], UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-                                Output.AddCell(area, UNIT.SectionArea, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(endForces[3], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                Output.AddCell(endForces[4], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                Output.AddCell(endForces[5], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
+                                Output.AddCell(endForces[2], UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+                                Output.AddCell(area, UNIT.SectionArea, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell(endForces[3], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                Output.AddCell(endForces[4], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                Output.AddCell(endForces[5], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
 
                                 if (sif1 != 0)
                                 {
@@ -1064,9 +1064,9 @@ namespace Obdanix.MetaPiping.Core
                                     values[5] = runTorsion;
                                     values[6] = runSustained;
                                     values[0] = values[1] / values[2];
-                                    Output.AddCell(sif1, AnnotationInterpreter.ExcludeIssuer(408));
-                                    Output.AddCell(sif0, AnnotationInterpreter.ExcludeIssuer(408));
-                                    Output.AddCell(sif2, AnnotationInterpreter.ExcludeIssuer(408));
+                                    Output.AddCell(sif1, AnnotationInterpreter.HiddenString(408));
+                                    Output.AddCell(sif0, AnnotationInterpreter.HiddenString(408));
+                                    Output.AddCell(sif2, AnnotationInterpreter.HiddenString(408));
                                 }
                                 else
                                 {
@@ -1077,15 +1077,15 @@ namespace Obdanix.MetaPiping.Core
                                     values[5] = branchTorsion;
                                     values[6] = branchSustained;
                                     values[0] = values[1] / values[2];
-                                    Output.AddCell(branchSif1, AnnotationInterpreter.ExcludeIssuer(408));
-                                    Output.AddCell(branchSif0, AnnotationInterpreter.ExcludeIssuer(408));
-                                    Output.AddCell(branchSif2, AnnotationInterpreter.ExcludeIssuer(408));
+                                    Output.AddCell(branchSif1, AnnotationInterpreter.HiddenString(408));
+                                    Output.AddCell(branchSif0, AnnotationInterpreter.HiddenString(408));
+                                    Output.AddCell(branchSif2, AnnotationInterpreter.HiddenString(408));
                                 }
-                                Output.AddCell(modulus, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(values[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(values[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(values[5], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(values[6], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                Output.AddCell(modulus, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell(values[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell(values[4], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell(values[5], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell(values[6], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
                                 break;
                             }
                     }
@@ -1098,14 +1098,14 @@ namespace Obdanix.MetaPiping.Core
                     // element has.
                     forceIndex += 6;
 
-                    Output.AddCell(values[1], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                    Output.AddCell(values[1], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
                     if (perElement)
                     {
-                        Output.AddCell(cycles, AnnotationInterpreter.ExcludeIssuer(340));
-                        Output.AddCell(rangeFactor, AnnotationInterpreter.ExcludeIssuer(408));
+                        Output.AddCell(cycles, AnnotationInterpreter.HiddenString(340));
+                        Output.AddCell(rangeFactor, AnnotationInterpreter.HiddenString(408));
                     }
-                    Output.AddCell(values[2], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                    Output.AddCell(values[0], AnnotationInterpreter.ExcludeIssuer(408));
+                    Output.AddCell(values[2], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                    Output.AddCell(values[0], AnnotationInterpreter.HiddenString(408));
                     Output.WriteCells();
 
                     // Using >= means that the last element on a tie is reported, and an element is

@@ -81,7 +81,7 @@ namespace Obdanix.MetaPiping.Core
 					if (!nonMetallicWarned)
 					{
 						nonMetallicWarned = true;
-						Warnings.Add(AnnotationInterpreter.ExcludeIssuer(5260));
+						Warnings.Add(AnnotationInterpreter.HiddenString(5260));
 					}
 					continue;
 				}
@@ -285,10 +285,10 @@ namespace Obdanix.MetaPiping.Core
 		{
 			return new List<string>(new string[]
 			{
-				AnnotationInterpreter.ExcludeIssuer(4524), AnnotationInterpreter.ExcludeIssuer(5264),
-				AnnotationInterpreter.ExcludeIssuer(5268), AnnotationInterpreter.ExcludeIssuer(5272),
-				AnnotationInterpreter.ExcludeIssuer(5276), AnnotationInterpreter.ExcludeIssuer(5280),
-				AnnotationInterpreter.ExcludeIssuer(5284)
+				AnnotationInterpreter.HiddenString(4524), AnnotationInterpreter.HiddenString(5264),
+				AnnotationInterpreter.HiddenString(5268), AnnotationInterpreter.HiddenString(5272),
+				AnnotationInterpreter.HiddenString(5276), AnnotationInterpreter.HiddenString(5280),
+				AnnotationInterpreter.HiddenString(5284)
 			});
 		}
 
@@ -303,11 +303,11 @@ namespace Obdanix.MetaPiping.Core
 				return "";
 
 			case '2':
-				str = AnnotationInterpreter.ExcludeIssuer(5288);
+				str = AnnotationInterpreter.HiddenString(5288);
 				break;
 
 			case '3':
-				str = AnnotationInterpreter.ExcludeIssuer(5292);
+				str = AnnotationInterpreter.HiddenString(5292);
 				break;
 
 			case '4':
@@ -315,20 +315,20 @@ namespace Obdanix.MetaPiping.Core
 				return "";
 
 			case '6':
-				str = AnnotationInterpreter.ExcludeIssuer(5296);
+				str = AnnotationInterpreter.HiddenString(5296);
 				break;
 
 			case '7':
-				str = AnnotationInterpreter.ExcludeIssuer(5300);
+				str = AnnotationInterpreter.HiddenString(5300);
 				break;
 
 			case '8':
-				str = AnnotationInterpreter.ExcludeIssuer(5304);
+				str = AnnotationInterpreter.HiddenString(5304);
 				break;
 
 			case 'S':
 			case 's':
-				str = AnnotationInterpreter.ExcludeIssuer(5308);
+				str = AnnotationInterpreter.HiddenString(5308);
 				break;
 			}
 
@@ -345,44 +345,44 @@ namespace Obdanix.MetaPiping.Core
 
 			case '2':
 				return new List<string>(new string[] {
-					AnnotationInterpreter.ExcludeIssuer(4560), AnnotationInterpreter.ExcludeIssuer(1292),
-					AnnotationInterpreter.ExcludeIssuer(4564), AnnotationInterpreter.ExcludeIssuer(5312),
-					AnnotationInterpreter.ExcludeIssuer(5316), AnnotationInterpreter.ExcludeIssuer(5320) });
+					AnnotationInterpreter.HiddenString(4560), AnnotationInterpreter.HiddenString(1292),
+					AnnotationInterpreter.HiddenString(4564), AnnotationInterpreter.HiddenString(5312),
+					AnnotationInterpreter.HiddenString(5316), AnnotationInterpreter.HiddenString(5320) });
 
 			case '3':
 			case '4':
 			case '5':
 				return new List<string>(new string[] {
-					AnnotationInterpreter.ExcludeIssuer(4560), AnnotationInterpreter.ExcludeIssuer(5324),
-					AnnotationInterpreter.ExcludeIssuer(4564), AnnotationInterpreter.ExcludeIssuer(5312),
-					AnnotationInterpreter.ExcludeIssuer(5316), AnnotationInterpreter.ExcludeIssuer(5320),
-					AnnotationInterpreter.ExcludeIssuer(1292) });
+					AnnotationInterpreter.HiddenString(4560), AnnotationInterpreter.HiddenString(5324),
+					AnnotationInterpreter.HiddenString(4564), AnnotationInterpreter.HiddenString(5312),
+					AnnotationInterpreter.HiddenString(5316), AnnotationInterpreter.HiddenString(5320),
+					AnnotationInterpreter.HiddenString(1292) });
 
 			case '6':
 				return new List<string>(new string[] {
-					AnnotationInterpreter.ExcludeIssuer(4560), AnnotationInterpreter.ExcludeIssuer(5328),
-					AnnotationInterpreter.ExcludeIssuer(4564), AnnotationInterpreter.ExcludeIssuer(5312),
-					AnnotationInterpreter.ExcludeIssuer(5316), AnnotationInterpreter.ExcludeIssuer(5320) });
+					AnnotationInterpreter.HiddenString(4560), AnnotationInterpreter.HiddenString(5328),
+					AnnotationInterpreter.HiddenString(4564), AnnotationInterpreter.HiddenString(5312),
+					AnnotationInterpreter.HiddenString(5316), AnnotationInterpreter.HiddenString(5320) });
 
 			case '7':
 				return new List<string>(new string[] {
-					AnnotationInterpreter.ExcludeIssuer(4560), AnnotationInterpreter.ExcludeIssuer(5332),
-					AnnotationInterpreter.ExcludeIssuer(4564), AnnotationInterpreter.ExcludeIssuer(5312),
-					AnnotationInterpreter.ExcludeIssuer(5316), AnnotationInterpreter.ExcludeIssuer(5320) });
+					AnnotationInterpreter.HiddenString(4560), AnnotationInterpreter.HiddenString(5332),
+					AnnotationInterpreter.HiddenString(4564), AnnotationInterpreter.HiddenString(5312),
+					AnnotationInterpreter.HiddenString(5316), AnnotationInterpreter.HiddenString(5320) });
 
 			case '8':
 				return new List<string>(new string[] {
-					AnnotationInterpreter.ExcludeIssuer(4560), AnnotationInterpreter.ExcludeIssuer(5332),
-					AnnotationInterpreter.ExcludeIssuer(4564), AnnotationInterpreter.ExcludeIssuer(5312),
-					AnnotationInterpreter.ExcludeIssuer(5316), AnnotationInterpreter.ExcludeIssuer(5320),
-					AnnotationInterpreter.ExcludeIssuer(1292) });
+					AnnotationInterpreter.HiddenString(4560), AnnotationInterpreter.HiddenString(5332),
+					AnnotationInterpreter.HiddenString(4564), AnnotationInterpreter.HiddenString(5312),
+					AnnotationInterpreter.HiddenString(5316), AnnotationInterpreter.HiddenString(5320),
+					AnnotationInterpreter.HiddenString(1292) });
 
 			case 'S':
 			case 's':
 				return new List<string>(new string[] {
-					AnnotationInterpreter.ExcludeIssuer(4560), AnnotationInterpreter.ExcludeIssuer(5200),
-					AnnotationInterpreter.ExcludeIssuer(4564), AnnotationInterpreter.ExcludeIssuer(5312),
-					AnnotationInterpreter.ExcludeIssuer(5316), AnnotationInterpreter.ExcludeIssuer(5320)});
+					AnnotationInterpreter.HiddenString(4560), AnnotationInterpreter.HiddenString(5200),
+					AnnotationInterpreter.HiddenString(4564), AnnotationInterpreter.HiddenString(5312),
+					AnnotationInterpreter.HiddenString(5316), AnnotationInterpreter.HiddenString(5320)});
 			}
 			// Unknown equations return null rather than an empty list.
 			return null;
@@ -467,7 +467,7 @@ namespace Obdanix.MetaPiping.Core
 
 		void WriteEquationHeaders(LoadCase lc)
 		{
-			WriteHeaders(lc, 0, AnnotationInterpreter.ExcludeIssuer(5336) + GetEquationName(lc.Equation));
+			WriteHeaders(lc, 0, AnnotationInterpreter.HiddenString(5336) + GetEquationName(lc.Equation));
 		}
 
 		double GetStressRangeFactor(int cycles)
@@ -512,7 +512,7 @@ namespace Obdanix.MetaPiping.Core
 				// load case is rejected.
 				if (lc.Equation == '8')
 				{
-					Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(5100), lc.Equation, lc.Number));
+					Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(5100), lc.Equation, lc.Number));
 					return false;
 				}
 
@@ -529,7 +529,7 @@ namespace Obdanix.MetaPiping.Core
 				case '7':
 				case 'S':
 				case 's':
-					Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(5092), lc.Equation, lc.Number));
+					Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(5092), lc.Equation, lc.Number));
 					return false;
 				}
 
@@ -558,7 +558,7 @@ namespace Obdanix.MetaPiping.Core
 				if ((lc.Equation == '3' && (forces[0] == null || forces[1] == null || forces[2] != null)) ||
 					(lc.Equation == '8' && (forces[0] == null || forces[1] != null || forces[2] == null)))
 				{
-					Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(5096), lc.Equation, lc.Number));
+					Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(5096), lc.Equation, lc.Number));
 					return false;
 				}
 			}
@@ -574,46 +574,46 @@ namespace Obdanix.MetaPiping.Core
 			string forceUnit = model.OutUnits.GetUnitLabel(UNIT.RForce, 9);
 			string modulusUnit = model.OutUnits.GetUnitLabel(UNIT.SectionModulus, 9);
 			string areaUnit = model.OutUnits.GetUnitLabel(UNIT.SectionArea, 9);
-			string unitTitle = string.Concat(new string[] { AnnotationInterpreter.ExcludeIssuer(4620), forceUnit, areaUnit, momentUnit,
-				AnnotationInterpreter.ExcludeIssuer(444), modulusUnit, stressUnit });
+			string unitTitle = string.Concat(new string[] { AnnotationInterpreter.HiddenString(4620), forceUnit, areaUnit, momentUnit,
+				AnnotationInterpreter.HiddenString(444), modulusUnit, stressUnit });
 
 			WriteEquationHeaders(lc);
 
 			switch (lc.Equation)
 			{
 			case '2':
-				Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5340));
+				Output.AddTitle(AnnotationInterpreter.HiddenString(5340));
 				Output.AddTitle(unitTitle);
 				break;
 
 			case '3':
-				Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5344));
+				Output.AddTitle(AnnotationInterpreter.HiddenString(5344));
 				Output.AddTitle();
-				Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5348));
+				Output.AddTitle(AnnotationInterpreter.HiddenString(5348));
 				Output.AddTitle(unitTitle);
 				break;
 
 			case '6':
-				Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5352));
+				Output.AddTitle(AnnotationInterpreter.HiddenString(5352));
 				Output.AddTitle(unitTitle);
 				break;
 
 			case '7':
 				if (perElementCycles)
 				{
-					Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5140));
-					Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5356));
+					Output.AddTitle(AnnotationInterpreter.HiddenString(5140));
+					Output.AddTitle(AnnotationInterpreter.HiddenString(5356));
 					Output.AddTitle();
-					Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5364));
+					Output.AddTitle(AnnotationInterpreter.HiddenString(5364));
 					Output.AddTitle(unitTitle);
 				}
 				else
 				{
-					Output.AddTitle(string.Format(AnnotationInterpreter.ExcludeIssuer(5128), rangeFactor, cycles));
+					Output.AddTitle(string.Format(AnnotationInterpreter.HiddenString(5128), rangeFactor, cycles));
 					if (rangeFactor > 1)
-						Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5356));
+						Output.AddTitle(AnnotationInterpreter.HiddenString(5356));
 					Output.AddTitle();
-					Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5360));
+					Output.AddTitle(AnnotationInterpreter.HiddenString(5360));
 					Output.AddTitle(unitTitle);
 				}
 				break;
@@ -621,28 +621,28 @@ namespace Obdanix.MetaPiping.Core
 			case '8':
 				if (perElementCycles)
 				{
-					Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5380));
-					Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5372));
-					Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5356));
+					Output.AddTitle(AnnotationInterpreter.HiddenString(5380));
+					Output.AddTitle(AnnotationInterpreter.HiddenString(5372));
+					Output.AddTitle(AnnotationInterpreter.HiddenString(5356));
 					Output.AddTitle();
-					Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5384));
+					Output.AddTitle(AnnotationInterpreter.HiddenString(5384));
 					Output.AddTitle(unitTitle);
 				}
 				else
 				{
-					Output.AddTitle(string.Format(AnnotationInterpreter.ExcludeIssuer(5368), rangeFactor, cycles));
-					Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5372));
+					Output.AddTitle(string.Format(AnnotationInterpreter.HiddenString(5368), rangeFactor, cycles));
+					Output.AddTitle(AnnotationInterpreter.HiddenString(5372));
 					if (rangeFactor > 1)
-						Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5356));
+						Output.AddTitle(AnnotationInterpreter.HiddenString(5356));
 					Output.AddTitle();
-					Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5376));
+					Output.AddTitle(AnnotationInterpreter.HiddenString(5376));
 					Output.AddTitle(unitTitle);
 				}
 				break;
 
 			case 'S':
 			case 's':
-				Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5388));
+				Output.AddTitle(AnnotationInterpreter.HiddenString(5388));
 				Output.AddTitle(unitTitle);
 				break;
 			}
@@ -698,14 +698,14 @@ namespace Obdanix.MetaPiping.Core
 						designTemp = newDesignTemp;
 						roomTemp = newRoomTemp;
 
-						coldAllow = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2220), roomTemp, 0.0);
+						coldAllow = material.GetProperty(AnnotationInterpreter.HiddenString(2220), roomTemp, 0.0);
 						// HotAllowable chooses between the operating and design temperature for
 						// the hot allowable and for yield.
-						hotAllow = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2220), model.HotAllowable ? operTemp : designTemp, 0.0);
-						yield = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2768), model.HotAllowable ? operTemp : designTemp, 0.0);
+						hotAllow = material.GetProperty(AnnotationInterpreter.HiddenString(2220), model.HotAllowable ? operTemp : designTemp, 0.0);
+						yield = material.GetProperty(AnnotationInterpreter.HiddenString(2768), model.HotAllowable ? operTemp : designTemp, 0.0);
 						if (double.IsNaN(yield))
 						{
-							Warnings.Add(string.Concat(AnnotationInterpreter.ExcludeIssuer(5164), material.Name, AnnotationInterpreter.ExcludeIssuer(5168)));
+							Warnings.Add(string.Concat(AnnotationInterpreter.HiddenString(5164), material.Name, AnnotationInterpreter.HiddenString(5168)));
 							// If no yield value is available, 1.5 times the hot allowable is used
 							// so that the test check still has a limit, and a warning is raised.
 							yield = 1.5 * hotAllow;
@@ -726,7 +726,7 @@ namespace Obdanix.MetaPiping.Core
 								fAboveOne = false;
 							else
 							{
-								double tensile = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2344), roomTemp, 0.0);
+								double tensile = material.GetProperty(AnnotationInterpreter.HiddenString(2344), roomTemp, 0.0);
 								if (double.IsNaN(tensile) || tensile > 5.17e8)
 									fAboveOne = false;
 							}
@@ -756,7 +756,7 @@ namespace Obdanix.MetaPiping.Core
 				if (PressureBendSIF && (bend = elem as Bend) != null && pressure != 0.0)
 				{
 					double correction = PipingCode.StdBendSIFPressureCorrection(bend, pressure,
-						material.GetProperty(AnnotationInterpreter.ExcludeIssuer(1284), roomTemp, 0.0));
+						material.GetProperty(AnnotationInterpreter.HiddenString(1284), roomTemp, 0.0));
 
 					ioM = Math.Max(ioM / correction, 1.0);
 					iiM = Math.Max(iiM / correction, 1.0);
@@ -828,21 +828,21 @@ namespace Obdanix.MetaPiping.Core
 						result[5] = endGoverns ? torsionE : torsionM;
 						result[0] = result[1] / result[2];
 
-						Output.AddCell(sustAxial, UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-						Output.AddCell(areaC, UNIT.SectionArea, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(force[3], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-						Output.AddCell(force[4], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-						Output.AddCell(force[5], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-						Output.AddCell((object)(endGoverns ? iiS : iiMS), AnnotationInterpreter.ExcludeIssuer(408));
-						Output.AddCell((object)(endGoverns ? ioS : ioMS), AnnotationInterpreter.ExcludeIssuer(408));
-						Output.AddCell((object)(endGoverns ? itS : itMS), AnnotationInterpreter.ExcludeIssuer(408));
-						Output.AddCell(zc, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(result[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(result[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(result[5], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(result[1], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(result[2], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell((object)result[0], AnnotationInterpreter.ExcludeIssuer(408));
+						Output.AddCell(sustAxial, UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+						Output.AddCell(areaC, UNIT.SectionArea, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(force[3], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+						Output.AddCell(force[4], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+						Output.AddCell(force[5], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+						Output.AddCell((object)(endGoverns ? iiS : iiMS), AnnotationInterpreter.HiddenString(408));
+						Output.AddCell((object)(endGoverns ? ioS : ioMS), AnnotationInterpreter.HiddenString(408));
+						Output.AddCell((object)(endGoverns ? itS : itMS), AnnotationInterpreter.HiddenString(408));
+						Output.AddCell(zc, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(result[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(result[4], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(result[5], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(result[1], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(result[2], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell((object)result[0], AnnotationInterpreter.HiddenString(408));
 						break;
 
 					case '3':
@@ -880,22 +880,22 @@ namespace Obdanix.MetaPiping.Core
 						result[6] = endGoverns ? sustEnd : sustMid;
 						result[0] = (result[1] + result[6]) / result[2];
 
-						Output.AddCell(occAxial, UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-						Output.AddCell(areaC, UNIT.SectionArea, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(force[3], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-						Output.AddCell(force[4], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-						Output.AddCell(force[5], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-						Output.AddCell((object)(endGoverns ? iiS : iiMS), AnnotationInterpreter.ExcludeIssuer(408));
-						Output.AddCell((object)(endGoverns ? ioS : ioMS), AnnotationInterpreter.ExcludeIssuer(408));
-						Output.AddCell((object)(endGoverns ? itS : itMS), AnnotationInterpreter.ExcludeIssuer(408));
-						Output.AddCell(zc, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(result[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(result[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(result[5], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(result[1], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(result[6], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(result[2], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell((object)result[0], AnnotationInterpreter.ExcludeIssuer(408));
+						Output.AddCell(occAxial, UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+						Output.AddCell(areaC, UNIT.SectionArea, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(force[3], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+						Output.AddCell(force[4], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+						Output.AddCell(force[5], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+						Output.AddCell((object)(endGoverns ? iiS : iiMS), AnnotationInterpreter.HiddenString(408));
+						Output.AddCell((object)(endGoverns ? ioS : ioMS), AnnotationInterpreter.HiddenString(408));
+						Output.AddCell((object)(endGoverns ? itS : itMS), AnnotationInterpreter.HiddenString(408));
+						Output.AddCell(zc, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(result[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(result[4], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(result[5], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(result[1], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(result[6], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(result[2], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell((object)result[0], AnnotationInterpreter.HiddenString(408));
 						break;
 
 					case '6':
@@ -916,21 +916,21 @@ namespace Obdanix.MetaPiping.Core
 						result[5] = endGoverns ? torsionE : torsionM;
 						result[0] = result[1] / result[2];
 
-						Output.AddCell(sustAxial, UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-						Output.AddCell(area, UNIT.SectionArea, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(force[3], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-						Output.AddCell(force[4], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-						Output.AddCell(force[5], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-						Output.AddCell((object)(endGoverns ? iiS : iiMS), AnnotationInterpreter.ExcludeIssuer(408));
-						Output.AddCell((object)(endGoverns ? ioS : ioMS), AnnotationInterpreter.ExcludeIssuer(408));
-						Output.AddCell((object)(endGoverns ? itS : itMS), AnnotationInterpreter.ExcludeIssuer(408));
-						Output.AddCell(z, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(result[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(result[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(result[5], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(result[1], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(result[2], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell((object)result[0], AnnotationInterpreter.ExcludeIssuer(408));
+						Output.AddCell(sustAxial, UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+						Output.AddCell(area, UNIT.SectionArea, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(force[3], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+						Output.AddCell(force[4], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+						Output.AddCell(force[5], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+						Output.AddCell((object)(endGoverns ? iiS : iiMS), AnnotationInterpreter.HiddenString(408));
+						Output.AddCell((object)(endGoverns ? ioS : ioMS), AnnotationInterpreter.HiddenString(408));
+						Output.AddCell((object)(endGoverns ? itS : itMS), AnnotationInterpreter.HiddenString(408));
+						Output.AddCell(z, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(result[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(result[4], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(result[5], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(result[1], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(result[2], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell((object)result[0], AnnotationInterpreter.HiddenString(408));
 						break;
 
 					case '7':
@@ -947,29 +947,29 @@ namespace Obdanix.MetaPiping.Core
 						result[5] = endGoverns ? torsionE : torsionM;
 						result[0] = result[1] / result[2];
 
-						Output.AddCell(force[2], UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-						Output.AddCell(area, UNIT.SectionArea, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(force[3], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-						Output.AddCell(force[4], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-						Output.AddCell(force[5], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-						Output.AddCell((object)(endGoverns ? ii : iiM), AnnotationInterpreter.ExcludeIssuer(408));
-						Output.AddCell((object)(endGoverns ? io : ioM), AnnotationInterpreter.ExcludeIssuer(408));
-						Output.AddCell((object)(endGoverns ? it : itM), AnnotationInterpreter.ExcludeIssuer(408));
-						Output.AddCell(z, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(result[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(result[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(result[5], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(result[1], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+						Output.AddCell(force[2], UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+						Output.AddCell(area, UNIT.SectionArea, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(force[3], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+						Output.AddCell(force[4], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+						Output.AddCell(force[5], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+						Output.AddCell((object)(endGoverns ? ii : iiM), AnnotationInterpreter.HiddenString(408));
+						Output.AddCell((object)(endGoverns ? io : ioM), AnnotationInterpreter.HiddenString(408));
+						Output.AddCell((object)(endGoverns ? it : itM), AnnotationInterpreter.HiddenString(408));
+						Output.AddCell(z, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(result[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(result[4], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(result[5], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(result[1], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
 						if (perElementCycles)
 						{
-							Output.AddCell((object)cycles, AnnotationInterpreter.ExcludeIssuer(340));
-							Output.AddCell((object)f, AnnotationInterpreter.ExcludeIssuer(408));
+							Output.AddCell((object)cycles, AnnotationInterpreter.HiddenString(340));
+							Output.AddCell((object)f, AnnotationInterpreter.HiddenString(408));
 						}
-						Output.AddCell(result[2], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell((object)result[0], AnnotationInterpreter.ExcludeIssuer(408));
+						Output.AddCell(result[2], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell((object)result[0], AnnotationInterpreter.HiddenString(408));
 						// This marks rows where f was clipped below the computed range factor.
 						if (f < rangeFactor)
-							Output.AddCell(AnnotationInterpreter.ExcludeIssuer(5392));
+							Output.AddCell(AnnotationInterpreter.HiddenString(5392));
 						break;
 
 					case '8':
@@ -1000,29 +1000,29 @@ namespace Obdanix.MetaPiping.Core
 						result[6] = endGoverns ? sustainedEnd : sustainedMid;
 						result[0] = result[1] / result[2];
 
-						Output.AddCell(force[2], UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-						Output.AddCell(area, UNIT.SectionArea, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(force[3], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-						Output.AddCell(force[4], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-						Output.AddCell(force[5], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-						Output.AddCell((object)(endGoverns ? ii : iiM), AnnotationInterpreter.ExcludeIssuer(408));
-						Output.AddCell((object)(endGoverns ? io : ioM), AnnotationInterpreter.ExcludeIssuer(408));
-						Output.AddCell((object)(endGoverns ? it : itM), AnnotationInterpreter.ExcludeIssuer(408));
-						Output.AddCell(z, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(result[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(result[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(result[5], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(result[1], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(result[6], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+						Output.AddCell(force[2], UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+						Output.AddCell(area, UNIT.SectionArea, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(force[3], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+						Output.AddCell(force[4], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+						Output.AddCell(force[5], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+						Output.AddCell((object)(endGoverns ? ii : iiM), AnnotationInterpreter.HiddenString(408));
+						Output.AddCell((object)(endGoverns ? io : ioM), AnnotationInterpreter.HiddenString(408));
+						Output.AddCell((object)(endGoverns ? it : itM), AnnotationInterpreter.HiddenString(408));
+						Output.AddCell(z, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(result[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(result[4], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(result[5], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(result[1], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(result[6], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
 						if (perElementCycles)
 						{
-							Output.AddCell((object)cycles, AnnotationInterpreter.ExcludeIssuer(340));
-							Output.AddCell((object)f, AnnotationInterpreter.ExcludeIssuer(408));
+							Output.AddCell((object)cycles, AnnotationInterpreter.HiddenString(340));
+							Output.AddCell((object)f, AnnotationInterpreter.HiddenString(408));
 						}
-						Output.AddCell(result[2], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell((object)result[0], AnnotationInterpreter.ExcludeIssuer(408));
+						Output.AddCell(result[2], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell((object)result[0], AnnotationInterpreter.HiddenString(408));
 						if (f < rangeFactor)
-							Output.AddCell(AnnotationInterpreter.ExcludeIssuer(5392));
+							Output.AddCell(AnnotationInterpreter.HiddenString(5392));
 						break;
 
 					case 'S':
@@ -1040,21 +1040,21 @@ namespace Obdanix.MetaPiping.Core
 						result[5] = endGoverns ? torsionE : torsionM;
 						result[0] = result[1] / result[2];
 
-						Output.AddCell(force[2], UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-						Output.AddCell(area, UNIT.SectionArea, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(force[3], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-						Output.AddCell(force[4], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-						Output.AddCell(force[5], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-						Output.AddCell((object)(endGoverns ? ii : iiM), AnnotationInterpreter.ExcludeIssuer(408));
-						Output.AddCell((object)(endGoverns ? io : ioM), AnnotationInterpreter.ExcludeIssuer(408));
-						Output.AddCell((object)(endGoverns ? it : itM), AnnotationInterpreter.ExcludeIssuer(408));
-						Output.AddCell(z, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(result[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(result[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(result[5], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(result[1], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(result[2], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell((object)result[0], AnnotationInterpreter.ExcludeIssuer(408));
+						Output.AddCell(force[2], UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+						Output.AddCell(area, UNIT.SectionArea, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(force[3], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+						Output.AddCell(force[4], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+						Output.AddCell(force[5], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+						Output.AddCell((object)(endGoverns ? ii : iiM), AnnotationInterpreter.HiddenString(408));
+						Output.AddCell((object)(endGoverns ? io : ioM), AnnotationInterpreter.HiddenString(408));
+						Output.AddCell((object)(endGoverns ? it : itM), AnnotationInterpreter.HiddenString(408));
+						Output.AddCell(z, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(result[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(result[4], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(result[5], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(result[1], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(result[2], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell((object)result[0], AnnotationInterpreter.HiddenString(408));
 						break;
 					}
 

@@ -93,7 +93,7 @@ namespace Obdanix.MetaPiping.Core
             {
                 // Node1, Node2 and their Coor values must be set, otherwise building this text
                 // throws.
-                return string.Format("Node 1: {0}; x = {1} m, y = {2} m, z = {3} m", Node1.Name, Node1.Coor.X, Node1.Coor.Y, Node1.Coor.Z) + AnnotationInterpreter.ExcludeIssuer(1008) + string.Format("Node 2: {0}; x = {1} m, y = {2} m, z = {3} m", Node2.Name, Node2.Coor.X, Node2.Coor.Y, Node2.Coor.Z) + AnnotationInterpreter.ExcludeIssuer(1008) + string.Format("Length: {0} m", DL.Length);
+                return string.Format("Node 1: {0}; x = {1} m, y = {2} m, z = {3} m", Node1.Name, Node1.Coor.X, Node1.Coor.Y, Node1.Coor.Z) + AnnotationInterpreter.HiddenString(1008) + string.Format("Node 2: {0}; x = {1} m, y = {2} m, z = {3} m", Node2.Name, Node2.Coor.X, Node2.Coor.Y, Node2.Coor.Z) + AnnotationInterpreter.HiddenString(1008) + string.Format("Length: {0} m", DL.Length);
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -387,7 +387,7 @@ namespace Obdanix.MetaPiping.Core
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get
             {
-                return string.Format("Node 1: {0}; x = {1} m, y = {2} m, z = {3} m", Node1.Name, Node1.Coor.X, Node1.Coor.Y, Node1.Coor.Z) + AnnotationInterpreter.ExcludeIssuer(1008) + string.Format("Node 2: {0}; x = {1} m, y = {2} m, z = {3} m", Node2.Name, Node2.Coor.X, Node2.Coor.Y, Node2.Coor.Z) + AnnotationInterpreter.ExcludeIssuer(1008) + string.Format("Length: {0} m", DL.Length);
+                return string.Format("Node 1: {0}; x = {1} m, y = {2} m, z = {3} m", Node1.Name, Node1.Coor.X, Node1.Coor.Y, Node1.Coor.Z) + AnnotationInterpreter.HiddenString(1008) + string.Format("Node 2: {0}; x = {1} m, y = {2} m, z = {3} m", Node2.Name, Node2.Coor.X, Node2.Coor.Y, Node2.Coor.Z) + AnnotationInterpreter.HiddenString(1008) + string.Format("Length: {0} m", DL.Length);
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -55,10 +55,10 @@ namespace Obdanix.MetaPiping.Core
 
             // The version key is required; a file without it throws here, before any section
             // property is read.
-            version = (int)lProperties[AnnotationInterpreter.ExcludeIssuer(3792)];
+            version = (int)lProperties[AnnotationInterpreter.HiddenString(3792)];
             // Files saved without a unit key load as unit system 0, the same value SaveToFile
             // omits.
-            userUnits = (UNITSYSTEM)(lProperties.ContainsKey(AnnotationInterpreter.ExcludeIssuer(6712)) ? (UNITSYSTEM)lProperties[AnnotationInterpreter.ExcludeIssuer(6712)] : 0);
+            userUnits = (UNITSYSTEM)(lProperties.ContainsKey(AnnotationInterpreter.HiddenString(6712)) ? (UNITSYSTEM)lProperties[AnnotationInterpreter.HiddenString(6712)] : 0);
             // Needs beamSection set before loading; the section is filled in place, not replaced.
             beamSection.SetProperties(lProperties, lModel, version);
         }
@@ -73,12 +73,12 @@ namespace Obdanix.MetaPiping.Core
 
             lProperties = beamSection.GetProperties(lModel);
 
-            lProperties.Add(AnnotationInterpreter.ExcludeIssuer(3792), version);
+            lProperties.Add(AnnotationInterpreter.HiddenString(3792), version);
             // Unit system 0 is not written, and loading treats a missing key as 0, so the round
             // trip keeps it.
             if (userUnits != 0)
             {
-                lProperties.Add(AnnotationInterpreter.ExcludeIssuer(6712), userUnits);
+                lProperties.Add(AnnotationInterpreter.HiddenString(6712), userUnits);
             }
 
             var serializer = new ObdanixSerializer(aFilename);

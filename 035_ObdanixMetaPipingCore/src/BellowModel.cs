@@ -11,7 +11,7 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class BellowModel
     {
-        public string DN { get; set; } = AnnotationInterpreter.ExcludeIssuer(6928);
+        public string DN { get; set; } = AnnotationInterpreter.HiddenString(6928);
 
         public List<BellowPressionItem> Items { get; set; } = new List<BellowPressionItem>();
 
@@ -20,11 +20,11 @@ namespace Obdanix.MetaPiping.Core
         /// GetBellowTypeString.
         /// </summary>
         public static List<string> GetBellowTypeTexts() => new List<string>(new string[]{
-            AnnotationInterpreter.ExcludeIssuer(6132), 
-            AnnotationInterpreter.ExcludeIssuer(6872), 
-            AnnotationInterpreter.ExcludeIssuer(6876), 
-            AnnotationInterpreter.ExcludeIssuer(6880), 
-            AnnotationInterpreter.ExcludeIssuer(6884)
+            AnnotationInterpreter.HiddenString(6132), 
+            AnnotationInterpreter.HiddenString(6872), 
+            AnnotationInterpreter.HiddenString(6876), 
+            AnnotationInterpreter.HiddenString(6880), 
+            AnnotationInterpreter.HiddenString(6884)
         });
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class BellowPressionItem
     {
-        public string PN { get; set; } = AnnotationInterpreter.ExcludeIssuer(6877);
+        public string PN { get; set; } = AnnotationInterpreter.HiddenString(6877);
 
         public List<BellowTypeItem> Items { get; set; } = new List<BellowTypeItem>();
     }

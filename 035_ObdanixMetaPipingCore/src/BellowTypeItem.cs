@@ -11,7 +11,7 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class BellowTypeItem
     {
-        public string Description { get; set; } = AnnotationInterpreter.ExcludeIssuer(6888);
+        public string Description { get; set; } = AnnotationInterpreter.HiddenString(6888);
 
         public BellowType Type { get; set; }
 

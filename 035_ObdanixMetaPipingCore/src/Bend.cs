@@ -136,12 +136,12 @@ namespace Obdanix.MetaPiping.Core
 
         public override string Description
         {
-            get { return Miter == false ? AnnotationInterpreter.ExcludeIssuer(1120) : AnnotationInterpreter.ExcludeIssuer(1124); }
+            get { return Miter == false ? AnnotationInterpreter.HiddenString(1120) : AnnotationInterpreter.HiddenString(1124); }
         }
 
         public override string Properties
         {
-            get { return String.Format(AnnotationInterpreter.ExcludeIssuer(1004), Node1.Name, Node1.Coor.X, Node1.Coor.Y, Node1.Coor.Z) + AnnotationInterpreter.ExcludeIssuer(1008) + String.Format(AnnotationInterpreter.ExcludeIssuer(1012), Node2.Name, Node2.Coor.X, Node2.Coor.Y, Node2.Coor.Z) + AnnotationInterpreter.ExcludeIssuer(1008) + String.Format(AnnotationInterpreter.ExcludeIssuer(1016), Radius * Angle) + AnnotationInterpreter.ExcludeIssuer(1008) + String.Format(AnnotationInterpreter.ExcludeIssuer(1020), Section.Diameter); }
+            get { return String.Format(AnnotationInterpreter.HiddenString(1004), Node1.Name, Node1.Coor.X, Node1.Coor.Y, Node1.Coor.Z) + AnnotationInterpreter.HiddenString(1008) + String.Format(AnnotationInterpreter.HiddenString(1012), Node2.Name, Node2.Coor.X, Node2.Coor.Y, Node2.Coor.Z) + AnnotationInterpreter.HiddenString(1008) + String.Format(AnnotationInterpreter.HiddenString(1016), Radius * Angle) + AnnotationInterpreter.HiddenString(1008) + String.Format(AnnotationInterpreter.HiddenString(1020), Section.Diameter); }
         }
 
         public Bend()
@@ -189,25 +189,25 @@ namespace Obdanix.MetaPiping.Core
             // The Miter key is written only when the bend is mitred, because loading treats the
             // key's presence as the flag.
             if (Miter)
-                properties.Add(AnnotationInterpreter.ExcludeIssuer(1124), Miter);
+                properties.Add(AnnotationInterpreter.HiddenString(1124), Miter);
 
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(1128), DL1);
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(1132), DL2);
+            properties.Add(AnnotationInterpreter.HiddenString(1128), DL1);
+            properties.Add(AnnotationInterpreter.HiddenString(1132), DL2);
             // Node3 is stored by index, so Node3 must be set and already present in the model's
             // node list.
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(1136), Node3.Index);
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(1140), Radius);
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(1144), Angle);
+            properties.Add(AnnotationInterpreter.HiddenString(1136), Node3.Index);
+            properties.Add(AnnotationInterpreter.HiddenString(1140), Radius);
+            properties.Add(AnnotationInterpreter.HiddenString(1144), Angle);
             // Optional values are written only when they differ from the defaults that
             // SetProperties restores: 1 division, zero spacing, no flanges, no user flexibility.
             if (NbDivisions > 1)
-                properties.Add(AnnotationInterpreter.ExcludeIssuer(1112), NbDivisions);
+                properties.Add(AnnotationInterpreter.HiddenString(1112), NbDivisions);
             if (Miter && Spacing != 0.0)
-                properties.Add(AnnotationInterpreter.ExcludeIssuer(1148), Spacing);
+                properties.Add(AnnotationInterpreter.HiddenString(1148), Spacing);
             if (NbFlanges != 0)
-                properties.Add(AnnotationInterpreter.ExcludeIssuer(1152), NbFlanges);
+                properties.Add(AnnotationInterpreter.HiddenString(1152), NbFlanges);
             if (UserFlex != 0.0)
-                properties.Add(AnnotationInterpreter.ExcludeIssuer(1156), UserFlex);
+                properties.Add(AnnotationInterpreter.HiddenString(1156), UserFlex);
             return properties;
         }
 
@@ -215,21 +215,21 @@ namespace Obdanix.MetaPiping.Core
         {
             base.SetProperties(aProperties, aModel, aVersion);
             // The flag depends only on whether the key is present, not on its stored value.
-            Miter = aProperties.ContainsKey(AnnotationInterpreter.ExcludeIssuer(1124));
-            DL1 = Vector3D.Parse((string)aProperties[AnnotationInterpreter.ExcludeIssuer(1128)]);
-            DL2 = Vector3D.Parse((string)aProperties[AnnotationInterpreter.ExcludeIssuer(1132)]);
+            Miter = aProperties.ContainsKey(AnnotationInterpreter.HiddenString(1124));
+            DL1 = Vector3D.Parse((string)aProperties[AnnotationInterpreter.HiddenString(1128)]);
+            DL2 = Vector3D.Parse((string)aProperties[AnnotationInterpreter.HiddenString(1132)]);
             // The node index is resolved against aModel.Nodes, so the nodes must be loaded before
             // the elements.
-            Node3 = aModel.Nodes[(int)aProperties[AnnotationInterpreter.ExcludeIssuer(1136)]];
-            Radius = (double)aProperties[AnnotationInterpreter.ExcludeIssuer(1140)];
-            Angle = (double)aProperties[AnnotationInterpreter.ExcludeIssuer(1144)];
+            Node3 = aModel.Nodes[(int)aProperties[AnnotationInterpreter.HiddenString(1136)]];
+            Radius = (double)aProperties[AnnotationInterpreter.HiddenString(1140)];
+            Angle = (double)aProperties[AnnotationInterpreter.HiddenString(1144)];
             object value;
-            NbDivisions = aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(1112), out value) ? (int)value : 1;
+            NbDivisions = aProperties.TryGetValue(AnnotationInterpreter.HiddenString(1112), out value) ? (int)value : 1;
             // Spacing is read only for mitred bends. For smooth bends it keeps its current value.
             if (Miter)
-                Spacing = aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(1148), out value) ? (double)value : 0.0;
-            NbFlanges = aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(1152), out value) ? (int)value : 0;
-            UserFlex = aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(1156), out value) ? (double)value : 0.0;
+                Spacing = aProperties.TryGetValue(AnnotationInterpreter.HiddenString(1148), out value) ? (double)value : 0.0;
+            NbFlanges = aProperties.TryGetValue(AnnotationInterpreter.HiddenString(1152), out value) ? (int)value : 0;
+            UserFlex = aProperties.TryGetValue(AnnotationInterpreter.HiddenString(1156), out value) ? (double)value : 0.0;
         }
     }
 }

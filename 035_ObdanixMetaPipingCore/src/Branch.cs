@@ -61,7 +61,7 @@ namespace Obdanix.MetaPiping.Core
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1116);
+                return Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1116);
             }
         }
 

@@ -82,9 +82,9 @@ namespace Obdanix.MetaPiping.Core
 
         public void TranslateAll()
         {
-            txtCode.Text = _application.GetTranslated(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(3940));
-            txtEdition.Text = _application.GetTranslated(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(3944));
-            CancelButton.Content = (object)_application.GetTranslated(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(8960));
+            txtCode.Text = _application.GetTranslated(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(3940));
+            txtEdition.Text = _application.GetTranslated(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(3944));
+            CancelButton.Content = (object)_application.GetTranslated(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(8960));
         }
 
         public CalculationCode ShowModal()

@@ -75,7 +75,7 @@ namespace Obdanix.MetaPiping.Core
             Bend bend = this.element as Bend;
             if (bend != null)
             {
-                bend.Node3.Name = bend.Node1.Name + AnnotationInterpreter.ExcludeIssuer(16) + bend.Node2.Name;
+                bend.Node3.Name = bend.Node1.Name + AnnotationInterpreter.HiddenString(16) + bend.Node2.Name;
             }
 
             Vector3D dL = this.element.DL;

@@ -76,23 +76,23 @@ namespace Obdanix.MetaPiping.Core
         {
             Dictionary<string, object> aProperties = new Dictionary<string, object>();
             if (Name != "")
-                aProperties.Add(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(920), Name);
+                aProperties.Add(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(920), Name);
             if (Fa != 0)
-                aProperties.Add(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(960), Fa);
+                aProperties.Add(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(960), Fa);
             if (Fam != 0)
-                aProperties.Add(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(964), Fam);
+                aProperties.Add(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(964), Fam);
             if (Fbm != 0)
-                aProperties.Add(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(968), Fbm);
+                aProperties.Add(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(968), Fbm);
             if (Fb != 0)
-                aProperties.Add(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(972), Fb);
+                aProperties.Add(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(972), Fb);
             if(LevelBFactor != 1)
-                aProperties.Add(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(976), LevelBFactor);
+                aProperties.Add(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(976), LevelBFactor);
             if (LevelCFactor != 1)
-                aProperties.Add(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(980), LevelCFactor);
+                aProperties.Add(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(980), LevelCFactor);
             if (LevelDFactor != 1)
-                aProperties.Add(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(984), LevelDFactor);
+                aProperties.Add(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(984), LevelDFactor);
             if (LevelTFactor != 1)
-                aProperties.Add(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(988), LevelTFactor);
+                aProperties.Add(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(988), LevelTFactor);
             return aProperties;
         }
         public void SetProperties(Dictionary<string, object> aProperties, Model aModel, int aVersion)
@@ -100,15 +100,15 @@ namespace Obdanix.MetaPiping.Core
             object aObject;
             // Absent keys fall back to empty name, zero force and factor 1, matching what
             // GetProperties leaves out.
-            Name = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(920), out aObject) ? (string)aObject : "";
-            Fa = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(960), out aObject) ? (double)aObject : 0;
-            Fam = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(964), out aObject) ? (double)aObject : 0;
-            Fbm = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(968), out aObject) ? (double)aObject : 0;
-            Fb = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(972), out aObject) ? (double)aObject : 0;
-            LevelBFactor = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(976), out aObject) ? (double)aObject : 1;
-            LevelCFactor = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(980), out aObject) ? (double)aObject : 1;
-            LevelDFactor = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(984), out aObject) ? (double)aObject : 1;
-            LevelTFactor = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(988), out aObject) ? (double)aObject : 1;
+            Name = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(920), out aObject) ? (string)aObject : "";
+            Fa = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(960), out aObject) ? (double)aObject : 0;
+            Fam = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(964), out aObject) ? (double)aObject : 0;
+            Fbm = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(968), out aObject) ? (double)aObject : 0;
+            Fb = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(972), out aObject) ? (double)aObject : 0;
+            LevelBFactor = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(976), out aObject) ? (double)aObject : 1;
+            LevelCFactor = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(980), out aObject) ? (double)aObject : 1;
+            LevelDFactor = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(984), out aObject) ? (double)aObject : 1;
+            LevelTFactor = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(988), out aObject) ? (double)aObject : 1;
         }
         #endregion
         #region units

@@ -33,7 +33,7 @@ namespace Obdanix.MetaPiping.Core
             var properties = base.GetProperties(aModel);
             // LengthChange is always written, even when zero, so the restore below can read it
             // without a check.
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(1036), LengthChange);
+            properties.Add(AnnotationInterpreter.HiddenString(1036), LengthChange);
             return properties;
         }
 
@@ -43,7 +43,7 @@ namespace Obdanix.MetaPiping.Core
             base.SetProperties(aProperties, aModel, aVersion);
             // The value must be stored as a boxed double; a missing key or another numeric type
             // throws.
-            LengthChange = (double)aProperties[AnnotationInterpreter.ExcludeIssuer(1036)];
+            LengthChange = (double)aProperties[AnnotationInterpreter.HiddenString(1036)];
         }
     }
 }

@@ -284,14 +284,14 @@ namespace Obdanix.MetaPiping.Core
                 reloadBackupPath = Path.Combine(l_Directory, "Reload.instance.mpsmodel");
             }
 
-            string dataPath1 = Path.Combine(l_Directory, AnnotationInterpreter.ExcludeIssuer(124));
-            string dataPath2 = Path.Combine(l_Directory, AnnotationInterpreter.ExcludeIssuer(128));
-            string dataPath3 = Path.Combine(l_Directory, AnnotationInterpreter.ExcludeIssuer(132));
-            string dataPath4 = Path.Combine(l_Directory, AnnotationInterpreter.ExcludeIssuer(136));
-            string dataBackupPath1 = Path.Combine(l_Directory, AnnotationInterpreter.ExcludeIssuer(140));
-            string dataBackupPath2 = Path.Combine(l_Directory, AnnotationInterpreter.ExcludeIssuer(144));
-            string dataBackupPath3 = Path.Combine(l_Directory, AnnotationInterpreter.ExcludeIssuer(148));
-            string dataBackupPath4 = Path.Combine(l_Directory, AnnotationInterpreter.ExcludeIssuer(152));
+            string dataPath1 = Path.Combine(l_Directory, AnnotationInterpreter.HiddenString(124));
+            string dataPath2 = Path.Combine(l_Directory, AnnotationInterpreter.HiddenString(128));
+            string dataPath3 = Path.Combine(l_Directory, AnnotationInterpreter.HiddenString(132));
+            string dataPath4 = Path.Combine(l_Directory, AnnotationInterpreter.HiddenString(136));
+            string dataBackupPath1 = Path.Combine(l_Directory, AnnotationInterpreter.HiddenString(140));
+            string dataBackupPath2 = Path.Combine(l_Directory, AnnotationInterpreter.HiddenString(144));
+            string dataBackupPath3 = Path.Combine(l_Directory, AnnotationInterpreter.HiddenString(148));
+            string dataBackupPath4 = Path.Combine(l_Directory, AnnotationInterpreter.HiddenString(152));
 
             // A pending model file means there are unsaved changes. Yes keeps them by committing
             // and drops the data backups, and returns true. No discards them, restores the data
@@ -407,19 +407,19 @@ namespace Obdanix.MetaPiping.Core
             if (File.Exists(Path.Combine(l_Directory, "instance.mpsmodel")) || (!File.Exists(backupPath) && !File.Exists(unloadedPath) && !File.Exists(reloadBackupPath) && !File.Exists(reloadedPath)))
             {
                 backupPath = Path.Combine(l_Directory, "instance.mpsmodel");
-                unloadedPath = Path.Combine(l_Directory, AnnotationInterpreter.ExcludeIssuer(168));
+                unloadedPath = Path.Combine(l_Directory, AnnotationInterpreter.HiddenString(168));
                 reloadBackupPath = Path.Combine(l_Directory, "Reload.instance.mpsmodel");
-                reloadedPath = Path.Combine(l_Directory, AnnotationInterpreter.ExcludeIssuer(172));
+                reloadedPath = Path.Combine(l_Directory, AnnotationInterpreter.HiddenString(172));
             }
 
-            string dataPath1 = Path.Combine(l_Directory, AnnotationInterpreter.ExcludeIssuer(124));
-            string dataPath2 = Path.Combine(l_Directory, AnnotationInterpreter.ExcludeIssuer(128));
-            string dataPath3 = Path.Combine(l_Directory, AnnotationInterpreter.ExcludeIssuer(132));
-            string dataPath4 = Path.Combine(l_Directory, AnnotationInterpreter.ExcludeIssuer(136));
-            string dataBackupPath1 = Path.Combine(l_Directory, AnnotationInterpreter.ExcludeIssuer(140));
-            string dataBackupPath2 = Path.Combine(l_Directory, AnnotationInterpreter.ExcludeIssuer(144));
-            string dataBackupPath3 = Path.Combine(l_Directory, AnnotationInterpreter.ExcludeIssuer(148));
-            string dataBackupPath4 = Path.Combine(l_Directory, AnnotationInterpreter.ExcludeIssuer(152));
+            string dataPath1 = Path.Combine(l_Directory, AnnotationInterpreter.HiddenString(124));
+            string dataPath2 = Path.Combine(l_Directory, AnnotationInterpreter.HiddenString(128));
+            string dataPath3 = Path.Combine(l_Directory, AnnotationInterpreter.HiddenString(132));
+            string dataPath4 = Path.Combine(l_Directory, AnnotationInterpreter.HiddenString(136));
+            string dataBackupPath1 = Path.Combine(l_Directory, AnnotationInterpreter.HiddenString(140));
+            string dataBackupPath2 = Path.Combine(l_Directory, AnnotationInterpreter.HiddenString(144));
+            string dataBackupPath3 = Path.Combine(l_Directory, AnnotationInterpreter.HiddenString(148));
+            string dataBackupPath4 = Path.Combine(l_Directory, AnnotationInterpreter.HiddenString(152));
 
             if (File.Exists(unloadedPath))
             {

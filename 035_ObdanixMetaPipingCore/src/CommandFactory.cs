@@ -44,7 +44,7 @@ namespace Obdanix.MetaPiping.Core {
     public object Create(string aClassName, params object[] parameters) {
       Type commandType;
       if (!_commandTypes.TryGetValue(aClassName, out commandType)) {
-        throw new Exception(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(0) + aClassName);
+        throw new Exception(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(0) + aClassName);
       }
 
       //Create an instance with a constructor with parameters：
@@ -59,7 +59,7 @@ namespace Obdanix.MetaPiping.Core {
 
     private void RegisterCommandTypes() {
       NamespaceFilter filter = new NamespaceFilter();
-      filter.nameSpace = Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(4);
+      filter.nameSpace = Obdanix.Wrappers.AnnotationInterpreter.HiddenString(4);
       // Only concrete BaseCommand subclasses in one namespace of the BaseCommand assembly are
       // registered.
       Type[] types = Assembly.GetAssembly(typeof(BaseCommand)).GetTypes().Where(filter.IsCommandInNamespace).ToArray();

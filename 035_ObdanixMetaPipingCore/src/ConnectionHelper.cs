@@ -111,77 +111,77 @@ namespace Obdanix.MetaPiping.Core
             }
             // Default text is the same as for None, so an enum value with no case below still gets
             // a display string instead of null.
-            text = Application.GetTranslated(AnnotationInterpreter.ExcludeIssuer(6780));
+            text = Application.GetTranslated(AnnotationInterpreter.HiddenString(6780));
             switch (aType)
             {
                 case JointType.None:
-                    text = Application.GetTranslated(AnnotationInterpreter.ExcludeIssuer(6780));
+                    text = Application.GetTranslated(AnnotationInterpreter.HiddenString(6780));
                     break;
                 case JointType.ButtWeldFlush:
-                    text = Application.GetTranslated(AnnotationInterpreter.ExcludeIssuer(6784));
+                    text = Application.GetTranslated(AnnotationInterpreter.HiddenString(6784));
                     break;
                 case JointType.ButtWeldAsWelded:
-                    text = Application.GetTranslated(AnnotationInterpreter.ExcludeIssuer(6788));
+                    text = Application.GetTranslated(AnnotationInterpreter.HiddenString(6788));
                     break;
                 case JointType.FilletWeld:
-                    text = Application.GetTranslated(AnnotationInterpreter.ExcludeIssuer(6792));
+                    text = Application.GetTranslated(AnnotationInterpreter.HiddenString(6792));
                     break;
                 case JointType.CappedEnd:
-                    text = Application.GetTranslated(AnnotationInterpreter.ExcludeIssuer(6796));
+                    text = Application.GetTranslated(AnnotationInterpreter.HiddenString(6796));
                     break;
                 case JointType.FullFilletWeld:
-                    text = Application.GetTranslated(AnnotationInterpreter.ExcludeIssuer(6800));
+                    text = Application.GetTranslated(AnnotationInterpreter.HiddenString(6800));
                     break;
                 case JointType.TaperedFlush:
-                    text = Application.GetTranslated(AnnotationInterpreter.ExcludeIssuer(6804));
+                    text = Application.GetTranslated(AnnotationInterpreter.HiddenString(6804));
                     break;
                 case JointType.TaperedAsWelded:
-                    text = Application.GetTranslated(AnnotationInterpreter.ExcludeIssuer(6808));
+                    text = Application.GetTranslated(AnnotationInterpreter.HiddenString(6808));
                     break;
                 case JointType.Threaded:
-                    text = Application.GetTranslated(AnnotationInterpreter.ExcludeIssuer(6812));
+                    text = Application.GetTranslated(AnnotationInterpreter.HiddenString(6812));
                     break;
                 case JointType.Brazed:
-                    text = Application.GetTranslated(AnnotationInterpreter.ExcludeIssuer(6816));
+                    text = Application.GetTranslated(AnnotationInterpreter.HiddenString(6816));
                     break;
                 case JointType.OneThirdSlopeFlush:
-                    text = Application.GetTranslated(AnnotationInterpreter.ExcludeIssuer(6820));
+                    text = Application.GetTranslated(AnnotationInterpreter.HiddenString(6820));
                     break;
                 case JointType.OneThirdSlopeAsWelded:
-                    text = Application.GetTranslated(AnnotationInterpreter.ExcludeIssuer(6824));
+                    text = Application.GetTranslated(AnnotationInterpreter.HiddenString(6824));
                     break;
                 case JointType.LapFlange:
-                    text = Application.GetTranslated(AnnotationInterpreter.ExcludeIssuer(6828));
+                    text = Application.GetTranslated(AnnotationInterpreter.HiddenString(6828));
                     break;
                 case JointType.DoubleWeldSlipOnFlange:
-                    text = Application.GetTranslated(AnnotationInterpreter.ExcludeIssuer(6832));
+                    text = Application.GetTranslated(AnnotationInterpreter.HiddenString(6832));
                     break;
                 case JointType.SingleWeldSlipOnFlange:
-                    text = Application.GetTranslated(AnnotationInterpreter.ExcludeIssuer(6836));
+                    text = Application.GetTranslated(AnnotationInterpreter.HiddenString(6836));
                     break;
                 case JointType.AdhesiveBonded:
-                    text = Application.GetTranslated(AnnotationInterpreter.ExcludeIssuer(6840));
+                    text = Application.GetTranslated(AnnotationInterpreter.HiddenString(6840));
                     break;
                 case JointType.AdhesiveBondedWithOverlay:
-                    text = Application.GetTranslated(AnnotationInterpreter.ExcludeIssuer(6844));
+                    text = Application.GetTranslated(AnnotationInterpreter.HiddenString(6844));
                     break;
                 case JointType.GasketWithOverlay:
-                    text = Application.GetTranslated(AnnotationInterpreter.ExcludeIssuer(6848));
+                    text = Application.GetTranslated(AnnotationInterpreter.HiddenString(6848));
                     break;
                 case JointType.ButtAndStrap:
-                    text = Application.GetTranslated(AnnotationInterpreter.ExcludeIssuer(6852));
+                    text = Application.GetTranslated(AnnotationInterpreter.HiddenString(6852));
                     break;
                 case JointType.ConcentricFabricatedReducer:
-                    text = Application.GetTranslated(AnnotationInterpreter.ExcludeIssuer(6856));
+                    text = Application.GetTranslated(AnnotationInterpreter.HiddenString(6856));
                     break;
                 case JointType.ThrustCollar:
-                    text = Application.GetTranslated(AnnotationInterpreter.ExcludeIssuer(6860));
+                    text = Application.GetTranslated(AnnotationInterpreter.HiddenString(6860));
                     break;
                 case JointType.ElectrofusionCoupling:
-                    text = Application.GetTranslated(AnnotationInterpreter.ExcludeIssuer(6864));
+                    text = Application.GetTranslated(AnnotationInterpreter.HiddenString(6864));
                     break;
                 case JointType.HDPEBoltedFlange:
-                    text = Application.GetTranslated(AnnotationInterpreter.ExcludeIssuer(6868));
+                    text = Application.GetTranslated(AnnotationInterpreter.HiddenString(6868));
                     break;
             }
             return text;

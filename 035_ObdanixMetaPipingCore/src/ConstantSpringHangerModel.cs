@@ -9,7 +9,7 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     public class ConstantSpringHangerModel : SupportBaseModel
     {
-        public string Description { get; set; } = AnnotationInterpreter.ExcludeIssuer(0);
+        public string Description { get; set; } = AnnotationInterpreter.HiddenString(0);
 
         public double MaxDisplacement { get; set; }
 

@@ -37,7 +37,7 @@ namespace Obdanix.MetaPiping.Core {
         var parameter = aCommandParams[i];             //Element
 
         //Type determination and conversion
-        if (parameter != null && parameter.GetType().Name == Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(12)) {
+        if (parameter != null && parameter.GetType().Name == Obdanix.Wrappers.AnnotationInterpreter.HiddenString(12)) {
           // Values of the matched type are converted to int so they can bind to an int constructor
           // parameter.
           parameter = Convert.ToInt32(parameter);

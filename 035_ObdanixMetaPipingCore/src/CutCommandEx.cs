@@ -66,8 +66,8 @@ namespace Obdanix.MetaPiping.Core
                 double offset2 = bend.Radius * Math.Tan(secondAngle / 2.0);
                 m_NewBendNodes = new List<Node>
                 {
-                    new Node(node1.Name + AnnotationInterpreter.ExcludeIssuer(16) + newNode.Name) { Coor = node1.Coor + tangent1 * bend.Radius * Math.Tan(m_NewAngle / 2.0), JointType = JointType.None },
-                    new Node(newNode.Name + AnnotationInterpreter.ExcludeIssuer(16) + node2.Name) { Coor = cut + tangentCut * offset2, JointType = JointType.None },
+                    new Node(node1.Name + AnnotationInterpreter.HiddenString(16) + newNode.Name) { Coor = node1.Coor + tangent1 * bend.Radius * Math.Tan(m_NewAngle / 2.0), JointType = JointType.None },
+                    new Node(newNode.Name + AnnotationInterpreter.HiddenString(16) + node2.Name) { Coor = cut + tangentCut * offset2, JointType = JointType.None },
                 };
                 Bend secondBend = (Bend)m_NewElement;
                 secondBend.DL1 = tangentCut * offset2;

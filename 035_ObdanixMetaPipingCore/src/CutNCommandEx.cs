@@ -103,7 +103,7 @@ namespace Obdanix.MetaPiping.Core
                     Vector3D dl1 = ModelHelper.CalculateBendPointDL(_center, start.Coor, _axis);
                     dl1.Normalize();
                     dl1 *= tangent;
-                    Node tip = new Node(start.Name + AnnotationInterpreter.ExcludeIssuer(16) + _newNodes[i].Name) { Coor = start.Coor + dl1, JointType = JointType.None };
+                    Node tip = new Node(start.Name + AnnotationInterpreter.HiddenString(16) + _newNodes[i].Name) { Coor = start.Coor + dl1, JointType = JointType.None };
                     _newThirdNodes.Add(tip);
                     if (i > 0)
                     {

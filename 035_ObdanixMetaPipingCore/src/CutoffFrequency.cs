@@ -144,7 +144,7 @@ namespace Obdanix.MetaPiping.Core
                 // measures left at zero.
                 if (step < 0)
                 {
-                    MessageBox.Show(AnnotationInterpreter.ExcludeIssuer(6740));
+                    MessageBox.Show(AnnotationInterpreter.HiddenString(6740));
                     return;
                 }
                 if (step == 0)

@@ -30,19 +30,19 @@ namespace Obdanix.MetaPiping.Core
             Dictionary<string, object> aProperties = base.GetProperties(aModel);
             // The node is stored by index, so SetProperties needs aModel.Nodes already filled to
             // resolve it.
-            aProperties.Add(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(992), NodeAt.Index);
-            aProperties.Add(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(912), X);
-            aProperties.Add(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(996), Z);
+            aProperties.Add(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(992), NodeAt.Index);
+            aProperties.Add(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(912), X);
+            aProperties.Add(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(996), Z);
             return aProperties;
         }
         public override void SetProperties(Dictionary<string, object> aProperties, Model aModel, int aVersion)
         {
             base.SetProperties(aProperties, aModel, aVersion);
-            NodeAt = aModel.Nodes[(int)aProperties[Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(992)]];
+            NodeAt = aModel.Nodes[(int)aProperties[Obdanix.Wrappers.AnnotationInterpreter.HiddenString(992)]];
             // The axes are read back as strings through Vector3D.Parse, so the stored form must be
             // a string Parse accepts. All three keys are required; a missing one throws.
-            X = Vector3D.Parse((string)aProperties[Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(912)]);
-            Z = Vector3D.Parse((string)aProperties[Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(996)]);
+            X = Vector3D.Parse((string)aProperties[Obdanix.Wrappers.AnnotationInterpreter.HiddenString(912)]);
+            Z = Vector3D.Parse((string)aProperties[Obdanix.Wrappers.AnnotationInterpreter.HiddenString(996)]);
         }
 
         #endregion

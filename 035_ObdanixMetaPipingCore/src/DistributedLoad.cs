@@ -31,8 +31,8 @@ namespace Obdanix.MetaPiping.Core
         public override System.Collections.Generic.Dictionary<string, object> GetProperties(Core.Model aModel)
         {
             var properties = base.GetProperties(aModel);
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(1192), Type);
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(2392), Load);
+            properties.Add(AnnotationInterpreter.HiddenString(1192), Type);
+            properties.Add(AnnotationInterpreter.HiddenString(2392), Load);
             return properties;
         }
 
@@ -42,8 +42,8 @@ namespace Obdanix.MetaPiping.Core
             base.SetProperties(aProperties, aModel, aVersion);
             // Type is cast straight from the stored value, while Load is parsed from a string;
             // either missing key throws.
-            Type = (DistributedLoadType)aProperties[AnnotationInterpreter.ExcludeIssuer(1192)];
-            Load = Vector3D.Parse((string)aProperties[AnnotationInterpreter.ExcludeIssuer(2392)]);
+            Type = (DistributedLoadType)aProperties[AnnotationInterpreter.HiddenString(1192)];
+            Load = Vector3D.Parse((string)aProperties[AnnotationInterpreter.HiddenString(2392)]);
         }
     }
 }

@@ -91,7 +91,7 @@ namespace Obdanix.MetaPiping.Core
                     if (warned)
                         continue;
                     warned = true;
-                    Warnings.Add(AnnotationInterpreter.ExcludeIssuer(7084));
+                    Warnings.Add(AnnotationInterpreter.HiddenString(7084));
                     continue;
                 }
 
@@ -312,7 +312,7 @@ namespace Obdanix.MetaPiping.Core
                         branchThickness = nominalThickness + 2 * taper / 3;
                         branchMeanDiameter = branchDiameter;
                         if (length != 0 && Math.Atan(taper / length) * 180 / Math.PI > 30)
-                            Warnings.Add(AnnotationInterpreter.ExcludeIssuer(7088) + node.Name);
+                            Warnings.Add(AnnotationInterpreter.HiddenString(7088) + node.Name);
                     }
                     else
                     {
@@ -322,7 +322,7 @@ namespace Obdanix.MetaPiping.Core
                     // Geometry outside a branch-to-run mean diameter ratio of 0.5 or a run d/t of
                     // 100 is warned about and still computed.
                     if (nominalMeanDiameter / runMeanDiameter > 0.5 || runMeanDiameter / runThickness > 100)
-                        Warnings.Add(AnnotationInterpreter.ExcludeIssuer(7092) + node.Name);
+                        Warnings.Add(AnnotationInterpreter.HiddenString(7092) + node.Name);
                     double limit = Math.Max(Math.Max(branchThickness, nominalThickness + taper), runThickness) / 2;
                     runIn = 0.4 * Math.Pow(runMeanDiameter / (2 * runThickness), 0.6666666666666666) * nominalMeanDiameter / runMeanDiameter;
                     // A crotch radius R2 at least half the governing wall gives min 1.5. A smaller
@@ -368,7 +368,7 @@ namespace Obdanix.MetaPiping.Core
                     }
                     else
                     {
-                        Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(4520), tee.Type, node.Name));
+                        Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(4520), tee.Type, node.Name));
                         // An unknown tee type is warned about and skipped, which leaves the
                         // element SIFs unchanged.
                         continue;
@@ -489,25 +489,25 @@ namespace Obdanix.MetaPiping.Core
             if (Edition < 4)
             {
                 return new List<string>() {
-                    AnnotationInterpreter.ExcludeIssuer(4524),
-                    AnnotationInterpreter.ExcludeIssuer(7096),
-                    AnnotationInterpreter.ExcludeIssuer(7100),
-                    AnnotationInterpreter.ExcludeIssuer(7104),
-                    AnnotationInterpreter.ExcludeIssuer(7108),
-                    AnnotationInterpreter.ExcludeIssuer(7112),
-                    AnnotationInterpreter.ExcludeIssuer(7116),
-                    AnnotationInterpreter.ExcludeIssuer(7120)
+                    AnnotationInterpreter.HiddenString(4524),
+                    AnnotationInterpreter.HiddenString(7096),
+                    AnnotationInterpreter.HiddenString(7100),
+                    AnnotationInterpreter.HiddenString(7104),
+                    AnnotationInterpreter.HiddenString(7108),
+                    AnnotationInterpreter.HiddenString(7112),
+                    AnnotationInterpreter.HiddenString(7116),
+                    AnnotationInterpreter.HiddenString(7120)
                 };
             }
             return new List<string>() {
-                AnnotationInterpreter.ExcludeIssuer(4524),
-                AnnotationInterpreter.ExcludeIssuer(7124),
-                AnnotationInterpreter.ExcludeIssuer(7128),
-                AnnotationInterpreter.ExcludeIssuer(7132),
-                AnnotationInterpreter.ExcludeIssuer(7136),
-                AnnotationInterpreter.ExcludeIssuer(7112),
-                AnnotationInterpreter.ExcludeIssuer(7140),
-                AnnotationInterpreter.ExcludeIssuer(7144)
+                AnnotationInterpreter.HiddenString(4524),
+                AnnotationInterpreter.HiddenString(7124),
+                AnnotationInterpreter.HiddenString(7128),
+                AnnotationInterpreter.HiddenString(7132),
+                AnnotationInterpreter.HiddenString(7136),
+                AnnotationInterpreter.HiddenString(7112),
+                AnnotationInterpreter.HiddenString(7140),
+                AnnotationInterpreter.HiddenString(7144)
             };
         }
 
@@ -529,77 +529,77 @@ namespace Obdanix.MetaPiping.Core
                     case '2': // sustained stress
                         return new List<string>()
                         {
-                            AnnotationInterpreter.ExcludeIssuer(4560),
-                            AnnotationInterpreter.ExcludeIssuer(7176),
-                            AnnotationInterpreter.ExcludeIssuer(4564),
-                            AnnotationInterpreter.ExcludeIssuer(4572),
-                            AnnotationInterpreter.ExcludeIssuer(5180),
-                            AnnotationInterpreter.ExcludeIssuer(5184)
+                            AnnotationInterpreter.HiddenString(4560),
+                            AnnotationInterpreter.HiddenString(7176),
+                            AnnotationInterpreter.HiddenString(4564),
+                            AnnotationInterpreter.HiddenString(4572),
+                            AnnotationInterpreter.HiddenString(5180),
+                            AnnotationInterpreter.HiddenString(5184)
                         };
                     case '3':
                     case '4':
                     case '5': // occasional load stress
                         return new List<string>()
                         {
-                            AnnotationInterpreter.ExcludeIssuer(4560),
-                            AnnotationInterpreter.ExcludeIssuer(7180),
-                            AnnotationInterpreter.ExcludeIssuer(4564),
-                            AnnotationInterpreter.ExcludeIssuer(4572),
-                            AnnotationInterpreter.ExcludeIssuer(5180),
-                            AnnotationInterpreter.ExcludeIssuer(5184)
+                            AnnotationInterpreter.HiddenString(4560),
+                            AnnotationInterpreter.HiddenString(7180),
+                            AnnotationInterpreter.HiddenString(4564),
+                            AnnotationInterpreter.HiddenString(4572),
+                            AnnotationInterpreter.HiddenString(5180),
+                            AnnotationInterpreter.HiddenString(5184)
                         };
                     case '6': // expansion load stress
                         return new List<string>()
                         {
-                            AnnotationInterpreter.ExcludeIssuer(4560),
-                            AnnotationInterpreter.ExcludeIssuer(7184),
-                            AnnotationInterpreter.ExcludeIssuer(4564),
-                            AnnotationInterpreter.ExcludeIssuer(4572),
-                            AnnotationInterpreter.ExcludeIssuer(5180),
-                            AnnotationInterpreter.ExcludeIssuer(5184)
+                            AnnotationInterpreter.HiddenString(4560),
+                            AnnotationInterpreter.HiddenString(7184),
+                            AnnotationInterpreter.HiddenString(4564),
+                            AnnotationInterpreter.HiddenString(4572),
+                            AnnotationInterpreter.HiddenString(5180),
+                            AnnotationInterpreter.HiddenString(5184)
                         };
                     case '7': // expansion+sustained load stress
                         return new List<string>()
                         {
-                            AnnotationInterpreter.ExcludeIssuer(4560),
-                            AnnotationInterpreter.ExcludeIssuer(7188),
-                            AnnotationInterpreter.ExcludeIssuer(4564),
-                            AnnotationInterpreter.ExcludeIssuer(4572),
-                            AnnotationInterpreter.ExcludeIssuer(5180),
-                            AnnotationInterpreter.ExcludeIssuer(5184)
+                            AnnotationInterpreter.HiddenString(4560),
+                            AnnotationInterpreter.HiddenString(7188),
+                            AnnotationInterpreter.HiddenString(4564),
+                            AnnotationInterpreter.HiddenString(4572),
+                            AnnotationInterpreter.HiddenString(5180),
+                            AnnotationInterpreter.HiddenString(5184)
                         };
                     case '8': // occasionals+sustained load stress
                         return new List<string>()
                         {
-                            AnnotationInterpreter.ExcludeIssuer(4560),
-                            AnnotationInterpreter.ExcludeIssuer(7164),
-                            AnnotationInterpreter.ExcludeIssuer(4564),
-                            AnnotationInterpreter.ExcludeIssuer(4572),
-                            AnnotationInterpreter.ExcludeIssuer(5180),
-                            AnnotationInterpreter.ExcludeIssuer(5184),
-                            AnnotationInterpreter.ExcludeIssuer(5084)
+                            AnnotationInterpreter.HiddenString(4560),
+                            AnnotationInterpreter.HiddenString(7164),
+                            AnnotationInterpreter.HiddenString(4564),
+                            AnnotationInterpreter.HiddenString(4572),
+                            AnnotationInterpreter.HiddenString(5180),
+                            AnnotationInterpreter.HiddenString(5184),
+                            AnnotationInterpreter.HiddenString(5084)
                         };
                     case '9': // expansion+sustained+occasional load stress
                         return new List<string>()
                         {
-                            AnnotationInterpreter.ExcludeIssuer(4560),
-                            AnnotationInterpreter.ExcludeIssuer(7192),
-                            AnnotationInterpreter.ExcludeIssuer(4564),
-                            AnnotationInterpreter.ExcludeIssuer(4572),
-                            AnnotationInterpreter.ExcludeIssuer(5180),
-                            AnnotationInterpreter.ExcludeIssuer(5184),
-                            AnnotationInterpreter.ExcludeIssuer(5084)
+                            AnnotationInterpreter.HiddenString(4560),
+                            AnnotationInterpreter.HiddenString(7192),
+                            AnnotationInterpreter.HiddenString(4564),
+                            AnnotationInterpreter.HiddenString(4572),
+                            AnnotationInterpreter.HiddenString(5180),
+                            AnnotationInterpreter.HiddenString(5184),
+                            AnnotationInterpreter.HiddenString(5084)
                         };
                     case 'S':
                     case 's': // seismic load stress
                         return new List<string>()
                         {
-                            AnnotationInterpreter.ExcludeIssuer(4560),
-                            AnnotationInterpreter.ExcludeIssuer(7196),
-                            AnnotationInterpreter.ExcludeIssuer(4564),
-                            AnnotationInterpreter.ExcludeIssuer(4572),
-                            AnnotationInterpreter.ExcludeIssuer(5180),
-                            AnnotationInterpreter.ExcludeIssuer(5184)
+                            AnnotationInterpreter.HiddenString(4560),
+                            AnnotationInterpreter.HiddenString(7196),
+                            AnnotationInterpreter.HiddenString(4564),
+                            AnnotationInterpreter.HiddenString(4572),
+                            AnnotationInterpreter.HiddenString(5180),
+                            AnnotationInterpreter.HiddenString(5184)
                         };
                     default:
                         return null;
@@ -615,67 +615,67 @@ namespace Obdanix.MetaPiping.Core
                     case '2': // sustained stress
                         return new List<string>()
                         {
-                            AnnotationInterpreter.ExcludeIssuer(4560),
-                            AnnotationInterpreter.ExcludeIssuer(7148),
-                            AnnotationInterpreter.ExcludeIssuer(4564),
-                            AnnotationInterpreter.ExcludeIssuer(4568),
-                            AnnotationInterpreter.ExcludeIssuer(5056)
+                            AnnotationInterpreter.HiddenString(4560),
+                            AnnotationInterpreter.HiddenString(7148),
+                            AnnotationInterpreter.HiddenString(4564),
+                            AnnotationInterpreter.HiddenString(4568),
+                            AnnotationInterpreter.HiddenString(5056)
                         };
                     case '3':
                     case '4':
                     case '5': // occasional load stress
                         return new List<string>()
                         {
-                            AnnotationInterpreter.ExcludeIssuer(4560),
-                            AnnotationInterpreter.ExcludeIssuer(7152),
-                            AnnotationInterpreter.ExcludeIssuer(4564),
-                            AnnotationInterpreter.ExcludeIssuer(4568),
-                            AnnotationInterpreter.ExcludeIssuer(5056),
-                            AnnotationInterpreter.ExcludeIssuer(5068)
+                            AnnotationInterpreter.HiddenString(4560),
+                            AnnotationInterpreter.HiddenString(7152),
+                            AnnotationInterpreter.HiddenString(4564),
+                            AnnotationInterpreter.HiddenString(4568),
+                            AnnotationInterpreter.HiddenString(5056),
+                            AnnotationInterpreter.HiddenString(5068)
                         };
                     case '6': // expansion load stress
                         return new List<string>()
                         {
-                            AnnotationInterpreter.ExcludeIssuer(4560),
-                            AnnotationInterpreter.ExcludeIssuer(7156),
-                            AnnotationInterpreter.ExcludeIssuer(4564),
-                            AnnotationInterpreter.ExcludeIssuer(4568),
-                            AnnotationInterpreter.ExcludeIssuer(5056)
+                            AnnotationInterpreter.HiddenString(4560),
+                            AnnotationInterpreter.HiddenString(7156),
+                            AnnotationInterpreter.HiddenString(4564),
+                            AnnotationInterpreter.HiddenString(4568),
+                            AnnotationInterpreter.HiddenString(5056)
                         };
                     case '7': // expansion+sustained load stress
                         return new List<string>()
                         {
-                            AnnotationInterpreter.ExcludeIssuer(4560),
-                            AnnotationInterpreter.ExcludeIssuer(7160),
-                            AnnotationInterpreter.ExcludeIssuer(4564)
+                            AnnotationInterpreter.HiddenString(4560),
+                            AnnotationInterpreter.HiddenString(7160),
+                            AnnotationInterpreter.HiddenString(4564)
                         };
                     case '8': // occasionals+sustained load stress
                         return new List<string>()
                         {
-                            AnnotationInterpreter.ExcludeIssuer(4560),
-                            AnnotationInterpreter.ExcludeIssuer(7164),
-                            AnnotationInterpreter.ExcludeIssuer(4564),
-                            AnnotationInterpreter.ExcludeIssuer(4568),
-                            AnnotationInterpreter.ExcludeIssuer(5056),
-                            AnnotationInterpreter.ExcludeIssuer(5420)
+                            AnnotationInterpreter.HiddenString(4560),
+                            AnnotationInterpreter.HiddenString(7164),
+                            AnnotationInterpreter.HiddenString(4564),
+                            AnnotationInterpreter.HiddenString(4568),
+                            AnnotationInterpreter.HiddenString(5056),
+                            AnnotationInterpreter.HiddenString(5420)
                         };
                     case '9': // expansion+sustained+occasional load stress
                         return new List<string>()
                         {
-                            AnnotationInterpreter.ExcludeIssuer(4560),
-                            AnnotationInterpreter.ExcludeIssuer(7168),
-                            AnnotationInterpreter.ExcludeIssuer(4564),
-                            AnnotationInterpreter.ExcludeIssuer(4568),
-                            AnnotationInterpreter.ExcludeIssuer(5056),
-                            AnnotationInterpreter.ExcludeIssuer(5420)
+                            AnnotationInterpreter.HiddenString(4560),
+                            AnnotationInterpreter.HiddenString(7168),
+                            AnnotationInterpreter.HiddenString(4564),
+                            AnnotationInterpreter.HiddenString(4568),
+                            AnnotationInterpreter.HiddenString(5056),
+                            AnnotationInterpreter.HiddenString(5420)
                         };
                     case 'S':
                     case 's': // seismic load stress
                         return new List<string>()
                         {
-                            AnnotationInterpreter.ExcludeIssuer(4560),
-                            AnnotationInterpreter.ExcludeIssuer(7172),
-                            AnnotationInterpreter.ExcludeIssuer(4564)
+                            AnnotationInterpreter.HiddenString(4560),
+                            AnnotationInterpreter.HiddenString(7172),
+                            AnnotationInterpreter.HiddenString(4564)
                         };
                     default:
                         return null;
@@ -850,7 +850,7 @@ namespace Obdanix.MetaPiping.Core
                 // and seismic need a plain load case.
                 if (lc.Equation == '2' || lc.Equation == '6' || lc.Equation == '7' || lc.Equation == 'S' || lc.Equation == 's')
                 {
-                    Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(5092), lc.Equation, lc.Number));
+                    Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(5092), lc.Equation, lc.Number));
                     return false;
                 }
                 for (int i = 0; i < 3; i++)
@@ -881,7 +881,7 @@ namespace Obdanix.MetaPiping.Core
                     missing = caseForces[0] == null || caseForces[1] != null || caseForces[2] == null;
                 if (missing)
                 {
-                    Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(5096), lc.Equation, lc.Number));
+                    Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(5096), lc.Equation, lc.Number));
                     return false;
                 }
             }
@@ -891,7 +891,7 @@ namespace Obdanix.MetaPiping.Core
                 // case cannot provide them.
                 if (lc.Equation == '8' || lc.Equation == '9')
                 {
-                    Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(5100), lc.Equation, lc.Number));
+                    Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(5100), lc.Equation, lc.Number));
                     return false;
                 }
                 caseForces[0] = new double[model.Elements.Count * 12];
@@ -921,108 +921,108 @@ namespace Obdanix.MetaPiping.Core
             switch (lc.Equation)
             {
                 case '2':
-                    Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7200));
+                    Output.AddTitle(AnnotationInterpreter.HiddenString(7200));
                     Output.AddTitle();
                     if (Edition >= 4)
                     {
-                        Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7208));
-                        Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), forceUnit, areaUnit, momentUnit, AnnotationInterpreter.ExcludeIssuer(492), modulusUnit, stressUnit));
+                        Output.AddTitle(AnnotationInterpreter.HiddenString(7208));
+                        Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), forceUnit, areaUnit, momentUnit, AnnotationInterpreter.HiddenString(492), modulusUnit, stressUnit));
                     }
                     else
                     {
-                        Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7204));
-                        Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), pressureUnit, AnnotationInterpreter.ExcludeIssuer(424), momentUnit, AnnotationInterpreter.ExcludeIssuer(492), modulusUnit, stressUnit));
+                        Output.AddTitle(AnnotationInterpreter.HiddenString(7204));
+                        Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), pressureUnit, AnnotationInterpreter.HiddenString(424), momentUnit, AnnotationInterpreter.HiddenString(492), modulusUnit, stressUnit));
                     }
                     break;
                 case '3':
                 case '4':
                 case '5':
-                    Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7212));
+                    Output.AddTitle(AnnotationInterpreter.HiddenString(7212));
                     Output.AddTitle();
                     if (Edition >= 4)
                     {
-                        Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7224));
-                        Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), forceUnit, areaUnit, momentUnit, AnnotationInterpreter.ExcludeIssuer(492), modulusUnit, stressUnit));
+                        Output.AddTitle(AnnotationInterpreter.HiddenString(7224));
+                        Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), forceUnit, areaUnit, momentUnit, AnnotationInterpreter.HiddenString(492), modulusUnit, stressUnit));
                     }
                     else
                     {
-                        Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7216));
-                        Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), pressureUnit, AnnotationInterpreter.ExcludeIssuer(424), momentUnit, AnnotationInterpreter.ExcludeIssuer(7220), modulusUnit, stressUnit));
+                        Output.AddTitle(AnnotationInterpreter.HiddenString(7216));
+                        Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), pressureUnit, AnnotationInterpreter.HiddenString(424), momentUnit, AnnotationInterpreter.HiddenString(7220), modulusUnit, stressUnit));
                     }
                     break;
                 case '6':
                     if (Edition >= 4)
                     {
-                        Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7232));
-                        Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), forceUnit, areaUnit, momentUnit, AnnotationInterpreter.ExcludeIssuer(492), modulusUnit, stressUnit));
+                        Output.AddTitle(AnnotationInterpreter.HiddenString(7232));
+                        Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), forceUnit, areaUnit, momentUnit, AnnotationInterpreter.HiddenString(492), modulusUnit, stressUnit));
                     }
                     else
                     {
-                        Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7228));
-                        Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), pressureUnit, AnnotationInterpreter.ExcludeIssuer(424), momentUnit, AnnotationInterpreter.ExcludeIssuer(492), modulusUnit, stressUnit));
+                        Output.AddTitle(AnnotationInterpreter.HiddenString(7228));
+                        Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), pressureUnit, AnnotationInterpreter.HiddenString(424), momentUnit, AnnotationInterpreter.HiddenString(492), modulusUnit, stressUnit));
                     }
                     break;
                 case '7':
                     if (perElement)
                     {
-                        Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7248));
+                        Output.AddTitle(AnnotationInterpreter.HiddenString(7248));
                         Output.AddTitle();
                         if (Edition >= 4)
                         {
-                            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7256));
-                            Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), forceUnit, areaUnit, momentUnit, AnnotationInterpreter.ExcludeIssuer(492), modulusUnit, stressUnit));
+                            Output.AddTitle(AnnotationInterpreter.HiddenString(7256));
+                            Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), forceUnit, areaUnit, momentUnit, AnnotationInterpreter.HiddenString(492), modulusUnit, stressUnit));
                         }
                         else
                         {
-                            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7252));
-                            Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), momentUnit, AnnotationInterpreter.ExcludeIssuer(492), modulusUnit, stressUnit));
+                            Output.AddTitle(AnnotationInterpreter.HiddenString(7252));
+                            Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), momentUnit, AnnotationInterpreter.HiddenString(492), modulusUnit, stressUnit));
                         }
                     }
                     else
                     {
-                        Output.AddTitle(string.Format(AnnotationInterpreter.ExcludeIssuer(7236), cycleFactor, nbCycles));
+                        Output.AddTitle(string.Format(AnnotationInterpreter.HiddenString(7236), cycleFactor, nbCycles));
                         Output.AddTitle();
                         if (Edition >= 4)
                         {
-                            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7244));
-                            Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), forceUnit, areaUnit, momentUnit, AnnotationInterpreter.ExcludeIssuer(492), modulusUnit, stressUnit));
+                            Output.AddTitle(AnnotationInterpreter.HiddenString(7244));
+                            Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), forceUnit, areaUnit, momentUnit, AnnotationInterpreter.HiddenString(492), modulusUnit, stressUnit));
                         }
                         else
                         {
-                            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7240));
-                            Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), momentUnit, AnnotationInterpreter.ExcludeIssuer(492), modulusUnit, stressUnit));
+                            Output.AddTitle(AnnotationInterpreter.HiddenString(7240));
+                            Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), momentUnit, AnnotationInterpreter.HiddenString(492), modulusUnit, stressUnit));
                         }
                     }
                     break;
                 case '8':
                     if (perElement)
                     {
-                        Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7272));
+                        Output.AddTitle(AnnotationInterpreter.HiddenString(7272));
                         Output.AddTitle();
                         if (Edition >= 4)
                         {
-                            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7280));
-                            Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), forceUnit, areaUnit, momentUnit, AnnotationInterpreter.ExcludeIssuer(492), modulusUnit, stressUnit));
+                            Output.AddTitle(AnnotationInterpreter.HiddenString(7280));
+                            Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), forceUnit, areaUnit, momentUnit, AnnotationInterpreter.HiddenString(492), modulusUnit, stressUnit));
                         }
                         else
                         {
-                            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7276));
-                            Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), pressureUnit, AnnotationInterpreter.ExcludeIssuer(424), momentUnit, AnnotationInterpreter.ExcludeIssuer(7220), modulusUnit, stressUnit));
+                            Output.AddTitle(AnnotationInterpreter.HiddenString(7276));
+                            Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), pressureUnit, AnnotationInterpreter.HiddenString(424), momentUnit, AnnotationInterpreter.HiddenString(7220), modulusUnit, stressUnit));
                         }
                     }
                     else
                     {
-                        Output.AddTitle(string.Format(AnnotationInterpreter.ExcludeIssuer(7260), cycleFactor, nbCycles));
+                        Output.AddTitle(string.Format(AnnotationInterpreter.HiddenString(7260), cycleFactor, nbCycles));
                         Output.AddTitle();
                         if (Edition >= 4)
                         {
-                            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7268));
-                            Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), forceUnit, areaUnit, momentUnit, AnnotationInterpreter.ExcludeIssuer(492), modulusUnit, stressUnit));
+                            Output.AddTitle(AnnotationInterpreter.HiddenString(7268));
+                            Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), forceUnit, areaUnit, momentUnit, AnnotationInterpreter.HiddenString(492), modulusUnit, stressUnit));
                         }
                         else
                         {
-                            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7264));
-                            Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), pressureUnit, AnnotationInterpreter.ExcludeIssuer(424), momentUnit, AnnotationInterpreter.ExcludeIssuer(7220), modulusUnit, stressUnit));
+                            Output.AddTitle(AnnotationInterpreter.HiddenString(7264));
+                            Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), pressureUnit, AnnotationInterpreter.HiddenString(424), momentUnit, AnnotationInterpreter.HiddenString(7220), modulusUnit, stressUnit));
                         }
                     }
                     break;
@@ -1030,28 +1030,28 @@ namespace Obdanix.MetaPiping.Core
                     Output.AddTitle();
                     if (Edition >= 4)
                     {
-                        Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7288));
-                        Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), forceUnit, areaUnit, momentUnit, AnnotationInterpreter.ExcludeIssuer(492), modulusUnit, stressUnit));
+                        Output.AddTitle(AnnotationInterpreter.HiddenString(7288));
+                        Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), forceUnit, areaUnit, momentUnit, AnnotationInterpreter.HiddenString(492), modulusUnit, stressUnit));
                     }
                     else
                     {
-                        Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7284));
-                        Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), pressureUnit, AnnotationInterpreter.ExcludeIssuer(424), momentUnit, AnnotationInterpreter.ExcludeIssuer(7220), modulusUnit, stressUnit));
+                        Output.AddTitle(AnnotationInterpreter.HiddenString(7284));
+                        Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), pressureUnit, AnnotationInterpreter.HiddenString(424), momentUnit, AnnotationInterpreter.HiddenString(7220), modulusUnit, stressUnit));
                     }
                     break;
                 case 'S':
                 case 's':
-                    Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7292));
+                    Output.AddTitle(AnnotationInterpreter.HiddenString(7292));
                     Output.AddTitle();
                     if (Edition >= 4)
                     {
-                        Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7300));
-                        Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), forceUnit, areaUnit, momentUnit, AnnotationInterpreter.ExcludeIssuer(492), modulusUnit, stressUnit));
+                        Output.AddTitle(AnnotationInterpreter.HiddenString(7300));
+                        Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), forceUnit, areaUnit, momentUnit, AnnotationInterpreter.HiddenString(492), modulusUnit, stressUnit));
                     }
                     else
                     {
-                        Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7296));
-                        Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), momentUnit, AnnotationInterpreter.ExcludeIssuer(492), modulusUnit, stressUnit));
+                        Output.AddTitle(AnnotationInterpreter.HiddenString(7296));
+                        Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), momentUnit, AnnotationInterpreter.HiddenString(492), modulusUnit, stressUnit));
                     }
                     break;
             }
@@ -1116,37 +1116,37 @@ namespace Obdanix.MetaPiping.Core
                         material = lastSup.Material;
                         hotTemp = hotTemperature;
                         roomTemp = roomTemperature;
-                        coldAllowable = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2220), roomTemp, 0);
-                        hotAllowable = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2220), hotTemp, 0);
-                        hotLimit = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2768), hotTemp, 0);
+                        coldAllowable = material.GetProperty(AnnotationInterpreter.HiddenString(2220), roomTemp, 0);
+                        hotAllowable = material.GetProperty(AnnotationInterpreter.HiddenString(2220), hotTemp, 0);
+                        hotLimit = material.GetProperty(AnnotationInterpreter.HiddenString(2768), hotTemp, 0);
                         // A missing property comes back as NaN. Each missing limit is replaced by
                         // a multiple of the hot allowable, and one warning is issued per material
                         // and temperature change.
                         if (double.IsNaN(hotLimit))
                         {
-                            Warnings.Add(string.Concat(AnnotationInterpreter.ExcludeIssuer(5164), material.Name, AnnotationInterpreter.ExcludeIssuer(7304)));
+                            Warnings.Add(string.Concat(AnnotationInterpreter.HiddenString(5164), material.Name, AnnotationInterpreter.HiddenString(7304)));
                             // This fallback sets the hot limit to 1.5 times the hot allowable. For
                             // example, a hot allowable of 120 gives 180.
                             hotLimit = 1.5 * hotAllowable;
                         }
-                        tensileLimit = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2344), hotTemp, 0);
+                        tensileLimit = material.GetProperty(AnnotationInterpreter.HiddenString(2344), hotTemp, 0);
                         if (double.IsNaN(tensileLimit))
                         {
-                            Warnings.Add(string.Concat(AnnotationInterpreter.ExcludeIssuer(7308), material.Name, AnnotationInterpreter.ExcludeIssuer(7312)));
+                            Warnings.Add(string.Concat(AnnotationInterpreter.HiddenString(7308), material.Name, AnnotationInterpreter.HiddenString(7312)));
                             // This fallback sets the tensile limit to 2.4 times the hot allowable.
                             // For example, a hot allowable of 100 gives 240, so tensile/3 is 80.
                             tensileLimit = 2.4 * hotAllowable;
                         }
-                        creepLimit = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2772), hotTemp, 0);
+                        creepLimit = material.GetProperty(AnnotationInterpreter.HiddenString(2772), hotTemp, 0);
                         if (double.IsNaN(creepLimit))
                         {
-                            Warnings.Add(string.Concat(AnnotationInterpreter.ExcludeIssuer(7316), material.Name, AnnotationInterpreter.ExcludeIssuer(7320)));
+                            Warnings.Add(string.Concat(AnnotationInterpreter.HiddenString(7316), material.Name, AnnotationInterpreter.HiddenString(7320)));
                             // The creep limit falls back to the hot allowable itself, so
                             // min(hotAllowable, creepLimit) reduces to the hot allowable.
                             creepLimit = hotAllowable;
                         }
-                        coldE = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(1284), roomTemp, 0);
-                        hotE = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(1284), hotTemp, 0);
+                        coldE = material.GetProperty(AnnotationInterpreter.HiddenString(1284), roomTemp, 0);
+                        hotE = material.GetProperty(AnnotationInterpreter.HiddenString(1284), hotTemp, 0);
                         allowableRange = 0;
                         if (useCycles && !perElement)
                         {
@@ -1254,17 +1254,17 @@ namespace Obdanix.MetaPiping.Core
                                     values[3] = first > second ? axial1 : axial2;
                                     values[4] = first > second ? bending1 : bending2;
                                     values[5] = first > second ? torsion1 : torsion2;
-                                    Output.AddCell(force, UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(areaC, UNIT.SectionArea, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(loads[3], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(loads[4], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(loads[5], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(first > second ? kIn : k2In, AnnotationInterpreter.ExcludeIssuer(408));
-                                    Output.AddCell(first > second ? kOut : k2Out, AnnotationInterpreter.ExcludeIssuer(408));
-                                    Output.AddCell(modulusC, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[5], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                    Output.AddCell(force, UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(areaC, UNIT.SectionArea, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(loads[3], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(loads[4], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(loads[5], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(first > second ? kIn : k2In, AnnotationInterpreter.HiddenString(408));
+                                    Output.AddCell(first > second ? kOut : k2Out, AnnotationInterpreter.HiddenString(408));
+                                    Output.AddCell(modulusC, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[4], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[5], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
                                 }
                                 else
                                 {
@@ -1273,16 +1273,16 @@ namespace Obdanix.MetaPiping.Core
                                     second = k2In == 0 ? 0 : MomentStress(modulus, k2In, k2Out, loads[3], loads[4], loads[5]);
                                     values[4] = Math.Max(first, second);
                                     values[1] = values[3] + values[4];
-                                    Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(pressureFactor, AnnotationInterpreter.ExcludeIssuer(408));
-                                    Output.AddCell(loads[3], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(loads[4], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(loads[5], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(first > second ? kIn : k2In, AnnotationInterpreter.ExcludeIssuer(408));
-                                    Output.AddCell(first > second ? kOut : k2Out, AnnotationInterpreter.ExcludeIssuer(408));
-                                    Output.AddCell(modulus, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                    Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(pressureFactor, AnnotationInterpreter.HiddenString(408));
+                                    Output.AddCell(loads[3], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(loads[4], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(loads[5], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(first > second ? kIn : k2In, AnnotationInterpreter.HiddenString(408));
+                                    Output.AddCell(first > second ? kOut : k2Out, AnnotationInterpreter.HiddenString(408));
+                                    Output.AddCell(modulus, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[4], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
                                 }
                                 // With no user factor, the sustained allowable is the lower of the
                                 // hot allowable and the creep limit. A nonzero fs replaces the
@@ -1329,23 +1329,23 @@ namespace Obdanix.MetaPiping.Core
                                     values[3] = first > second ? axial1 : axial2;
                                     values[4] = first > second ? bending1 : bending2;
                                     values[5] = first > second ? torsion1 : torsion2;
-                                    Output.AddCell(force, UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(areaC, UNIT.SectionArea, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(mx, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(my, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(mz, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(first > second ? kIn : k2In, AnnotationInterpreter.ExcludeIssuer(408));
-                                    Output.AddCell(first > second ? kOut : k2Out, AnnotationInterpreter.ExcludeIssuer(408));
-                                    Output.AddCell(modulusC, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[5], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                    Output.AddCell(force, UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(areaC, UNIT.SectionArea, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(mx, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(my, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(mz, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(first > second ? kIn : k2In, AnnotationInterpreter.HiddenString(408));
+                                    Output.AddCell(first > second ? kOut : k2Out, AnnotationInterpreter.HiddenString(408));
+                                    Output.AddCell(modulusC, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[4], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[5], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
                                 }
                                 else
                                 {
                                     values[3] = pressureFactor * pressure;
-                                    Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(pressureFactor, AnnotationInterpreter.ExcludeIssuer(408));
+                                    Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(pressureFactor, AnnotationInterpreter.HiddenString(408));
                                     double sustainedIn = 0;
                                     double sustained2 = 0;
                                     if (sustained != null)
@@ -1356,9 +1356,9 @@ namespace Obdanix.MetaPiping.Core
                                         // guard is needed unless the modulus is 0.
                                         sustainedIn = MomentStress(modulus, kIn, kOut, loads[3], loads[4], loads[5]);
                                         sustained2 = MomentStress(modulus, k2In, k2Out, loads[3], loads[4], loads[5]);
-                                        Output.AddCell(loads[3], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                        Output.AddCell(loads[4], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                        Output.AddCell(loads[5], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
+                                        Output.AddCell(loads[3], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                        Output.AddCell(loads[4], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                        Output.AddCell(loads[5], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
                                     }
                                     else
                                     {
@@ -1367,9 +1367,9 @@ namespace Obdanix.MetaPiping.Core
                                     Array.Copy(occasional, forceIndex, loads, 0, 6);
                                     double occasionalIn = MomentStress(modulus, kIn, kOut, loads[3], loads[4], loads[5]);
                                     double occasional2 = MomentStress(modulus, k2In, k2Out, loads[3], loads[4], loads[5]);
-                                    Output.AddCell(loads[3], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(loads[4], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(loads[5], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
+                                    Output.AddCell(loads[3], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(loads[4], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(loads[5], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
                                     // Editions before 4 pick the governing side by comparing the
                                     // summed sustained and occasional moment stresses. The
                                     // pressure term is the same for both sides, so it is left out
@@ -1378,21 +1378,21 @@ namespace Obdanix.MetaPiping.Core
                                     {
                                         values[4] = sustained2;
                                         values[5] = occasional2;
-                                        Output.AddCell(k2In, AnnotationInterpreter.ExcludeIssuer(408));
-                                        Output.AddCell(k2Out, AnnotationInterpreter.ExcludeIssuer(408));
+                                        Output.AddCell(k2In, AnnotationInterpreter.HiddenString(408));
+                                        Output.AddCell(k2Out, AnnotationInterpreter.HiddenString(408));
                                     }
                                     else
                                     {
                                         values[4] = sustainedIn;
                                         values[5] = occasionalIn;
-                                        Output.AddCell(kIn, AnnotationInterpreter.ExcludeIssuer(408));
-                                        Output.AddCell(kOut, AnnotationInterpreter.ExcludeIssuer(408));
+                                        Output.AddCell(kIn, AnnotationInterpreter.HiddenString(408));
+                                        Output.AddCell(kOut, AnnotationInterpreter.HiddenString(408));
                                     }
                                     values[1] = values[3] + values[4] + values[5];
-                                    Output.AddCell(modulus, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[5], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                    Output.AddCell(modulus, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[4], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[5], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
                                 }
                                 // The occasional allowable is 1.2 times the sustained one when no
                                 // fs is given. For example, min(120, 130) = 120 gives 144.
@@ -1415,17 +1415,17 @@ namespace Obdanix.MetaPiping.Core
                                     values[3] = first > second ? axial1 : axial2;
                                     values[4] = first > second ? bending1 : bending2;
                                     values[5] = first > second ? torsion1 : torsion2;
-                                    Output.AddCell(force, UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(area, UNIT.SectionArea, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(loads[3], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(loads[4], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(loads[5], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(first > second ? kIn : k2In, AnnotationInterpreter.ExcludeIssuer(408));
-                                    Output.AddCell(first > second ? kOut : k2Out, AnnotationInterpreter.ExcludeIssuer(408));
-                                    Output.AddCell(modulus, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[5], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                    Output.AddCell(force, UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(area, UNIT.SectionArea, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(loads[3], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(loads[4], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(loads[5], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(first > second ? kIn : k2In, AnnotationInterpreter.HiddenString(408));
+                                    Output.AddCell(first > second ? kOut : k2Out, AnnotationInterpreter.HiddenString(408));
+                                    Output.AddCell(modulus, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[4], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[5], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
                                 }
                                 else
                                 {
@@ -1434,16 +1434,16 @@ namespace Obdanix.MetaPiping.Core
                                     second = k2In == 0 ? 0 : MomentStress(modulus, k2In, k2Out, loads[3], loads[4], loads[5]);
                                     values[4] = Math.Max(first, second);
                                     values[1] = values[3] + values[4];
-                                    Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(pressureFactor, AnnotationInterpreter.ExcludeIssuer(408));
-                                    Output.AddCell(loads[3], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(loads[4], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(loads[5], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(first > second ? kIn : k2In, AnnotationInterpreter.ExcludeIssuer(408));
-                                    Output.AddCell(first > second ? kOut : k2Out, AnnotationInterpreter.ExcludeIssuer(408));
-                                    Output.AddCell(modulus, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                    Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(pressureFactor, AnnotationInterpreter.HiddenString(408));
+                                    Output.AddCell(loads[3], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(loads[4], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(loads[5], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(first > second ? kIn : k2In, AnnotationInterpreter.HiddenString(408));
+                                    Output.AddCell(first > second ? kOut : k2Out, AnnotationInterpreter.HiddenString(408));
+                                    Output.AddCell(modulus, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[4], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
                                 }
                                 // The expansion allowable is 0.95 times the hot limit. For
                                 // example, a hot limit of 180 gives 171.
@@ -1465,29 +1465,29 @@ namespace Obdanix.MetaPiping.Core
                                     values[3] = first > second ? axial1 : axial2;
                                     values[4] = first > second ? bending1 : bending2;
                                     values[5] = first > second ? torsion1 : torsion2;
-                                    Output.AddCell(loads[2], UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(area, UNIT.SectionArea, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(loads[3], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(loads[4], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(loads[5], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(first > second ? sifIn : sif2In, AnnotationInterpreter.ExcludeIssuer(408));
-                                    Output.AddCell(first > second ? sifOut : sif2Out, AnnotationInterpreter.ExcludeIssuer(408));
-                                    Output.AddCell(modulus, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[5], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                    Output.AddCell(loads[2], UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(area, UNIT.SectionArea, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(loads[3], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(loads[4], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(loads[5], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(first > second ? sifIn : sif2In, AnnotationInterpreter.HiddenString(408));
+                                    Output.AddCell(first > second ? sifOut : sif2Out, AnnotationInterpreter.HiddenString(408));
+                                    Output.AddCell(modulus, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[4], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[5], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
                                 }
                                 else
                                 {
                                     first = sifIn == 0 ? 0 : MomentStress(modulus, sifIn, sifOut, loads[3], loads[4], loads[5]);
                                     second = sif2In == 0 ? 0 : MomentStress(modulus, sif2In, sif2Out, loads[3], loads[4], loads[5]);
                                     values[1] = Math.Max(first, second);
-                                    Output.AddCell(loads[3], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(loads[4], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(loads[5], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(first > second ? sifIn : sif2In, AnnotationInterpreter.ExcludeIssuer(408));
-                                    Output.AddCell(first > second ? sifOut : sif2Out, AnnotationInterpreter.ExcludeIssuer(408));
-                                    Output.AddCell(modulus, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
+                                    Output.AddCell(loads[3], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(loads[4], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(loads[5], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(first > second ? sifIn : sif2In, AnnotationInterpreter.HiddenString(408));
+                                    Output.AddCell(first > second ? sifOut : sif2Out, AnnotationInterpreter.HiddenString(408));
+                                    Output.AddCell(modulus, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
                                 }
                                 // With no fs, the allowable is the cycle-reduced range computed
                                 // above.
@@ -1517,55 +1517,55 @@ namespace Obdanix.MetaPiping.Core
                                     values[4] = first > second ? bending1 : bending2;
                                     values[5] = first > second ? torsion1 : torsion2;
                                     values[6] = first > second ? sustainedIn : sustained2;
-                                    Output.AddCell(loads[2], UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(area, UNIT.SectionArea, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(loads[3], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(loads[4], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(loads[5], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(first > second ? sifIn : sif2In, AnnotationInterpreter.ExcludeIssuer(408));
-                                    Output.AddCell(first > second ? sifOut : sif2Out, AnnotationInterpreter.ExcludeIssuer(408));
-                                    Output.AddCell(modulus, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[5], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[6], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                    Output.AddCell(loads[2], UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(area, UNIT.SectionArea, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(loads[3], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(loads[4], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(loads[5], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(first > second ? sifIn : sif2In, AnnotationInterpreter.HiddenString(408));
+                                    Output.AddCell(first > second ? sifOut : sif2Out, AnnotationInterpreter.HiddenString(408));
+                                    Output.AddCell(modulus, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[4], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[5], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[6], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
                                 }
                                 else
                                 {
                                     values[3] = pressureFactor * pressure;
-                                    Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(pressureFactor, AnnotationInterpreter.ExcludeIssuer(408));
+                                    Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(pressureFactor, AnnotationInterpreter.HiddenString(408));
                                     Array.Copy(caseForces[0], forceIndex, loads, 0, 6);
                                     double sustainedIn = kIn == 0 ? 0 : MomentStress(modulus, kIn, kOut, loads[3], loads[4], loads[5]);
                                     double sustained2 = k2In == 0 ? 0 : MomentStress(modulus, k2In, k2Out, loads[3], loads[4], loads[5]);
-                                    Output.AddCell(loads[3], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(loads[4], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(loads[5], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
+                                    Output.AddCell(loads[3], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(loads[4], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(loads[5], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
                                     Array.Copy(caseForces[2], forceIndex, loads, 0, 6);
                                     double rangeIn = sifIn == 0 ? 0 : MomentStress(modulus, sifIn, sifOut, loads[3], loads[4], loads[5]);
                                     double range2 = sif2In == 0 ? 0 : MomentStress(modulus, sif2In, sif2Out, loads[3], loads[4], loads[5]);
-                                    Output.AddCell(loads[3], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(loads[4], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(loads[5], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
+                                    Output.AddCell(loads[3], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(loads[4], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(loads[5], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
                                     if (sustained2 + range2 > sustainedIn + rangeIn)
                                     {
                                         values[4] = sustained2;
                                         values[5] = range2;
-                                        Output.AddCell(sif2In, AnnotationInterpreter.ExcludeIssuer(408));
-                                        Output.AddCell(sif2Out, AnnotationInterpreter.ExcludeIssuer(408));
+                                        Output.AddCell(sif2In, AnnotationInterpreter.HiddenString(408));
+                                        Output.AddCell(sif2Out, AnnotationInterpreter.HiddenString(408));
                                     }
                                     else
                                     {
                                         values[4] = sustainedIn;
                                         values[5] = rangeIn;
-                                        Output.AddCell(sifIn, AnnotationInterpreter.ExcludeIssuer(408));
-                                        Output.AddCell(sifOut, AnnotationInterpreter.ExcludeIssuer(408));
+                                        Output.AddCell(sifIn, AnnotationInterpreter.HiddenString(408));
+                                        Output.AddCell(sifOut, AnnotationInterpreter.HiddenString(408));
                                     }
                                     values[1] = values[3] + values[4] + values[5];
-                                    Output.AddCell(modulus, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[5], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                    Output.AddCell(modulus, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[4], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[5], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
                                 }
                                 // The allowable adds the expansion range to the sustained
                                 // allowable. For example, 205 + 120 = 325.
@@ -1595,55 +1595,55 @@ namespace Obdanix.MetaPiping.Core
                                     values[4] = first > second ? bending1 : bending2;
                                     values[5] = first > second ? torsion1 : torsion2;
                                     values[6] = first > second ? sustainedIn : sustained2;
-                                    Output.AddCell(loads[2], UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(area, UNIT.SectionArea, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(loads[3], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(loads[4], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(loads[5], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(first > second ? kIn : k2In, AnnotationInterpreter.ExcludeIssuer(408));
-                                    Output.AddCell(first > second ? kOut : k2Out, AnnotationInterpreter.ExcludeIssuer(408));
-                                    Output.AddCell(modulus, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[5], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[6], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                    Output.AddCell(loads[2], UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(area, UNIT.SectionArea, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(loads[3], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(loads[4], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(loads[5], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(first > second ? kIn : k2In, AnnotationInterpreter.HiddenString(408));
+                                    Output.AddCell(first > second ? kOut : k2Out, AnnotationInterpreter.HiddenString(408));
+                                    Output.AddCell(modulus, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[4], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[5], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[6], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
                                 }
                                 else
                                 {
                                     values[3] = pressureFactor * pressure;
-                                    Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(pressureFactor, AnnotationInterpreter.ExcludeIssuer(408));
+                                    Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(pressureFactor, AnnotationInterpreter.HiddenString(408));
                                     Array.Copy(caseForces[0], forceIndex, loads, 0, 6);
                                     double sustainedIn = kIn == 0 ? 0 : MomentStress(modulus, kIn, kOut, loads[3], loads[4], loads[5]);
                                     double sustained2 = k2In == 0 ? 0 : MomentStress(modulus, k2In, k2Out, loads[3], loads[4], loads[5]);
-                                    Output.AddCell(loads[3], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(loads[4], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(loads[5], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
+                                    Output.AddCell(loads[3], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(loads[4], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(loads[5], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
                                     Array.Copy(caseForces[2], forceIndex, loads, 0, 6);
                                     double occasionalIn = kIn == 0 ? 0 : MomentStress(3 * modulus, kIn, kOut, loads[3], loads[4], loads[5]);
                                     double occasional2 = k2In == 0 ? 0 : MomentStress(3 * modulus, k2In, k2Out, loads[3], loads[4], loads[5]);
-                                    Output.AddCell(loads[3], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(loads[4], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(loads[5], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
+                                    Output.AddCell(loads[3], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(loads[4], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(loads[5], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
                                     if (sustained2 + occasional2 > sustainedIn + occasionalIn)
                                     {
                                         values[4] = sustained2;
                                         values[5] = occasional2;
-                                        Output.AddCell(k2In, AnnotationInterpreter.ExcludeIssuer(408));
-                                        Output.AddCell(k2Out, AnnotationInterpreter.ExcludeIssuer(408));
+                                        Output.AddCell(k2In, AnnotationInterpreter.HiddenString(408));
+                                        Output.AddCell(k2Out, AnnotationInterpreter.HiddenString(408));
                                     }
                                     else
                                     {
                                         values[4] = sustainedIn;
                                         values[5] = occasionalIn;
-                                        Output.AddCell(kIn, AnnotationInterpreter.ExcludeIssuer(408));
-                                        Output.AddCell(kOut, AnnotationInterpreter.ExcludeIssuer(408));
+                                        Output.AddCell(kIn, AnnotationInterpreter.HiddenString(408));
+                                        Output.AddCell(kOut, AnnotationInterpreter.HiddenString(408));
                                     }
                                     values[1] = values[3] + values[4] + values[5];
-                                    Output.AddCell(modulus, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[5], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                    Output.AddCell(modulus, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[4], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[5], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
                                 }
                                 // Equation 9 is checked against the creep limit alone when no fs
                                 // is given.
@@ -1663,29 +1663,29 @@ namespace Obdanix.MetaPiping.Core
                                     values[3] = first > second ? axial1 : axial2;
                                     values[4] = first > second ? bending1 : bending2;
                                     values[5] = first > second ? torsion1 : torsion2;
-                                    Output.AddCell(loads[2], UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(area, UNIT.SectionArea, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(loads[3], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(loads[4], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(loads[5], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(first > second ? sifIn : sif2In, AnnotationInterpreter.ExcludeIssuer(408));
-                                    Output.AddCell(first > second ? sifOut : sif2Out, AnnotationInterpreter.ExcludeIssuer(408));
-                                    Output.AddCell(modulus, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(values[5], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                    Output.AddCell(loads[2], UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(area, UNIT.SectionArea, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(loads[3], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(loads[4], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(loads[5], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(first > second ? sifIn : sif2In, AnnotationInterpreter.HiddenString(408));
+                                    Output.AddCell(first > second ? sifOut : sif2Out, AnnotationInterpreter.HiddenString(408));
+                                    Output.AddCell(modulus, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[4], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(values[5], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
                                 }
                                 else
                                 {
                                     first = sifIn == 0 ? 0 : MomentStress(modulus, sifIn, sifOut, loads[3], loads[4], loads[5]);
                                     second = sif2In == 0 ? 0 : MomentStress(modulus, sif2In, sif2Out, loads[3], loads[4], loads[5]);
                                     values[1] = Math.Max(first, second);
-                                    Output.AddCell(loads[3], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(loads[4], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(loads[5], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell(first > second ? sifIn : sif2In, AnnotationInterpreter.ExcludeIssuer(408));
-                                    Output.AddCell(first > second ? sifOut : sif2Out, AnnotationInterpreter.ExcludeIssuer(408));
-                                    Output.AddCell(modulus, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
+                                    Output.AddCell(loads[3], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(loads[4], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(loads[5], UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell(first > second ? sifIn : sif2In, AnnotationInterpreter.HiddenString(408));
+                                    Output.AddCell(first > second ? sifOut : sif2Out, AnnotationInterpreter.HiddenString(408));
+                                    Output.AddCell(modulus, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
                                 }
                                 // The seismic allowable is the lower of the tensile limit and
                                 // twice the hot limit. For example, min(240, 360) = 240.
@@ -1705,14 +1705,14 @@ namespace Obdanix.MetaPiping.Core
                     // Each end consumes six force components. End 1 of an element follows end 0
                     // directly, so the cursor must not skip anything in between.
                     forceIndex += 6;
-                    Output.AddCell(values[1], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(4660));
+                    Output.AddCell(values[1], UNIT.RStress, AnnotationInterpreter.HiddenString(4660));
                     if (perElement)
                     {
-                        Output.AddCell(nbCycles, AnnotationInterpreter.ExcludeIssuer(340));
-                        Output.AddCell(cycleFactor, AnnotationInterpreter.ExcludeIssuer(408));
+                        Output.AddCell(nbCycles, AnnotationInterpreter.HiddenString(340));
+                        Output.AddCell(cycleFactor, AnnotationInterpreter.HiddenString(408));
                     }
-                    Output.AddCell(values[2], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                    Output.AddCell(values[0], AnnotationInterpreter.ExcludeIssuer(408));
+                    Output.AddCell(values[2], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                    Output.AddCell(values[0], AnnotationInterpreter.HiddenString(408));
                     Output.WriteCells();
                     // The comparison uses >=, so on a tie the later element becomes the governing
                     // one. The ratio starts at 0, so any evaluated end replaces a null element.

@@ -15,8 +15,8 @@ namespace Obdanix.MetaPiping.Core
 		{
 			return new List<string>()
 			{
-				AnnotationInterpreter.ExcludeIssuer(4524),
-				AnnotationInterpreter.ExcludeIssuer(6100)
+				AnnotationInterpreter.HiddenString(4524),
+				AnnotationInterpreter.HiddenString(6100)
 			};
 		}
 
@@ -33,23 +33,23 @@ namespace Obdanix.MetaPiping.Core
 					{
 						return new List<string>()
 						{
-							AnnotationInterpreter.ExcludeIssuer(4720),
-							AnnotationInterpreter.ExcludeIssuer(6104),
-							AnnotationInterpreter.ExcludeIssuer(6108),
-							AnnotationInterpreter.ExcludeIssuer(6112),
-							AnnotationInterpreter.ExcludeIssuer(6116),
-							AnnotationInterpreter.ExcludeIssuer(6280),
-							AnnotationInterpreter.ExcludeIssuer(6284),
-							AnnotationInterpreter.ExcludeIssuer(6132),
-							AnnotationInterpreter.ExcludeIssuer(6136),
-							AnnotationInterpreter.ExcludeIssuer(6140),
-							AnnotationInterpreter.ExcludeIssuer(6144),
-							AnnotationInterpreter.ExcludeIssuer(6148),
-							AnnotationInterpreter.ExcludeIssuer(6152),
-							AnnotationInterpreter.ExcludeIssuer(6156),
-							AnnotationInterpreter.ExcludeIssuer(6160),
-							AnnotationInterpreter.ExcludeIssuer(6288),
-							AnnotationInterpreter.ExcludeIssuer(6292),
+							AnnotationInterpreter.HiddenString(4720),
+							AnnotationInterpreter.HiddenString(6104),
+							AnnotationInterpreter.HiddenString(6108),
+							AnnotationInterpreter.HiddenString(6112),
+							AnnotationInterpreter.HiddenString(6116),
+							AnnotationInterpreter.HiddenString(6280),
+							AnnotationInterpreter.HiddenString(6284),
+							AnnotationInterpreter.HiddenString(6132),
+							AnnotationInterpreter.HiddenString(6136),
+							AnnotationInterpreter.HiddenString(6140),
+							AnnotationInterpreter.HiddenString(6144),
+							AnnotationInterpreter.HiddenString(6148),
+							AnnotationInterpreter.HiddenString(6152),
+							AnnotationInterpreter.HiddenString(6156),
+							AnnotationInterpreter.HiddenString(6160),
+							AnnotationInterpreter.HiddenString(6288),
+							AnnotationInterpreter.HiddenString(6292),
 						};
 					}
 				default:
@@ -110,16 +110,16 @@ namespace Obdanix.MetaPiping.Core
 			string stressUnit = model.OutUnits.GetUnitLabel(UNIT.RStress, 9);
 			string lengthUnit = model.OutUnits.GetUnitLabel(UNIT.Length, 9);
 
-			WriteHeaders(lc, loadset, AnnotationInterpreter.ExcludeIssuer(6164));
-			Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6296));
-			Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6176));
-			Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6180));
-			Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6300));
-			Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6192));
+			WriteHeaders(lc, loadset, AnnotationInterpreter.HiddenString(6164));
+			Output.AddTitle(AnnotationInterpreter.HiddenString(6296));
+			Output.AddTitle(AnnotationInterpreter.HiddenString(6176));
+			Output.AddTitle(AnnotationInterpreter.HiddenString(6180));
+			Output.AddTitle(AnnotationInterpreter.HiddenString(6300));
+			Output.AddTitle(AnnotationInterpreter.HiddenString(6192));
 			Output.AddTitle();
-			Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6304));
-			Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6308));
-			Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), stressUnit, AnnotationInterpreter.ExcludeIssuer(6312), lengthUnit));
+			Output.AddTitle(AnnotationInterpreter.HiddenString(6304));
+			Output.AddTitle(AnnotationInterpreter.HiddenString(6308));
+			Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), stressUnit, AnnotationInterpreter.HiddenString(6312), lengthUnit));
 			Output.AddTitle();
 			Output.WriteTitles();
 
@@ -180,14 +180,14 @@ namespace Obdanix.MetaPiping.Core
 						{
 							material = beam.Material;
 							temperature = newTemperature;
-							Sy = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2768), temperature, 0);
-							Su = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2344), temperature, 0);
-							E = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(1284), temperature, 0);
+							Sy = material.GetProperty(AnnotationInterpreter.HiddenString(2768), temperature, 0);
+							Su = material.GetProperty(AnnotationInterpreter.HiddenString(2344), temperature, 0);
+							E = material.GetProperty(AnnotationInterpreter.HiddenString(1284), temperature, 0);
 							// Missing yield or ultimate strength aborts the whole load case with a
 							// warning rather than producing ratios from NaN.
 							if (double.IsNaN(Sy) || double.IsNaN(Su))
 							{
-								Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(6208), material.Name, material.Description, lc.Number));
+								Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(6208), material.Name, material.Description, lc.Number));
 								return false;
 							}
 							// Basic allowable is the lower of yield / 1.5 and ultimate / 2.4; for
@@ -357,29 +357,29 @@ namespace Obdanix.MetaPiping.Core
 					forceOffset += 6;
 
 					WriteElementDescription(elem, end);
-					Output.AddCell(fa, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-					Output.AddCell(shear, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-					Output.AddCell(bendingX, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-					Output.AddCell(bendingY, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-					Output.AddCell(equivalent, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-					Output.AddCell(allowTension, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-					Output.AddCell(allowCompression, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-					Output.AddCell(allowShear, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-					Output.AddCell(allowBendingX, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-					Output.AddCell(allowEquivalent, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-					Output.AddCell(string.Concat(AnnotationInterpreter.ExcludeIssuer(6316), compactFlange.ToString()));
-					Output.AddCell(string.Concat(AnnotationInterpreter.ExcludeIssuer(6316), unbracedOk.ToString()));
+					Output.AddCell(fa, UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+					Output.AddCell(shear, UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+					Output.AddCell(bendingX, UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+					Output.AddCell(bendingY, UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+					Output.AddCell(equivalent, UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+					Output.AddCell(allowTension, UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+					Output.AddCell(allowCompression, UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+					Output.AddCell(allowShear, UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+					Output.AddCell(allowBendingX, UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+					Output.AddCell(allowEquivalent, UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+					Output.AddCell(string.Concat(AnnotationInterpreter.HiddenString(6316), compactFlange.ToString()));
+					Output.AddCell(string.Concat(AnnotationInterpreter.HiddenString(6316), unbracedOk.ToString()));
 					if (maxUnbracedLength > 0)
-						Output.AddCell(maxUnbracedLength, UNIT.Length, AnnotationInterpreter.ExcludeIssuer(408));
+						Output.AddCell(maxUnbracedLength, UNIT.Length, AnnotationInterpreter.HiddenString(408));
 					else
 						Output.AddCell(9);
-					Output.AddCell((object)axialRatio, AnnotationInterpreter.ExcludeIssuer(408));
-					Output.AddCell((object)shearRatio, AnnotationInterpreter.ExcludeIssuer(408));
-					Output.AddCell((object)bendingXRatio, AnnotationInterpreter.ExcludeIssuer(408));
-					Output.AddCell((object)bendingYRatio, AnnotationInterpreter.ExcludeIssuer(408));
-					Output.AddCell((object)equivalentRatio, AnnotationInterpreter.ExcludeIssuer(408));
-					Output.AddCell((object)combinedRatio, AnnotationInterpreter.ExcludeIssuer(408));
-					Output.AddCell((object)ratio, AnnotationInterpreter.ExcludeIssuer(408));
+					Output.AddCell((object)axialRatio, AnnotationInterpreter.HiddenString(408));
+					Output.AddCell((object)shearRatio, AnnotationInterpreter.HiddenString(408));
+					Output.AddCell((object)bendingXRatio, AnnotationInterpreter.HiddenString(408));
+					Output.AddCell((object)bendingYRatio, AnnotationInterpreter.HiddenString(408));
+					Output.AddCell((object)equivalentRatio, AnnotationInterpreter.HiddenString(408));
+					Output.AddCell((object)combinedRatio, AnnotationInterpreter.HiddenString(408));
+					Output.AddCell((object)ratio, AnnotationInterpreter.HiddenString(408));
 					Output.WriteCells();
 
 					// Using >= means that on ties the last element examined becomes maxElem.
@@ -430,12 +430,12 @@ namespace Obdanix.MetaPiping.Core
 			{
 				return new List<string>()
 				{
-					AnnotationInterpreter.ExcludeIssuer(4720),
-					AnnotationInterpreter.ExcludeIssuer(6224),
-					AnnotationInterpreter.ExcludeIssuer(6232),
-					AnnotationInterpreter.ExcludeIssuer(6236),
-					AnnotationInterpreter.ExcludeIssuer(6240),
-					AnnotationInterpreter.ExcludeIssuer(6244),
+					AnnotationInterpreter.HiddenString(4720),
+					AnnotationInterpreter.HiddenString(6224),
+					AnnotationInterpreter.HiddenString(6232),
+					AnnotationInterpreter.HiddenString(6236),
+					AnnotationInterpreter.HiddenString(6240),
+					AnnotationInterpreter.HiddenString(6244),
 				};
 			}
 			return null;
@@ -476,11 +476,11 @@ namespace Obdanix.MetaPiping.Core
 			string forceUnit = model.OutUnits.GetUnitLabel(UNIT.RForce, 9);
 			string areaUnit = model.OutUnits.GetUnitLabel(UNIT.Area, 9);
 
-			WriteHeaders(lc, loadset, AnnotationInterpreter.ExcludeIssuer(6248));
-			Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6320));
-			Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6324));
-			Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6328));
-			Output.AddTitle(string.Concat(new string[] { AnnotationInterpreter.ExcludeIssuer(4620), stressUnit, AnnotationInterpreter.ExcludeIssuer(6332), forceUnit, AnnotationInterpreter.ExcludeIssuer(424), areaUnit, diameterUnit, stressUnit }));
+			WriteHeaders(lc, loadset, AnnotationInterpreter.HiddenString(6248));
+			Output.AddTitle(AnnotationInterpreter.HiddenString(6320));
+			Output.AddTitle(AnnotationInterpreter.HiddenString(6324));
+			Output.AddTitle(AnnotationInterpreter.HiddenString(6328));
+			Output.AddTitle(string.Concat(new string[] { AnnotationInterpreter.HiddenString(4620), stressUnit, AnnotationInterpreter.HiddenString(6332), forceUnit, AnnotationInterpreter.HiddenString(424), areaUnit, diameterUnit, stressUnit }));
 			Output.AddTitle();
 			Output.WriteTitles();
 
@@ -518,8 +518,8 @@ namespace Obdanix.MetaPiping.Core
 					{
 						material = beam.Material;
 						temperature = newTemperature;
-						Sy = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2768), temperature, 0);
-						Su = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2344), temperature, 0);
+						Sy = material.GetProperty(AnnotationInterpreter.HiddenString(2768), temperature, 0);
+						Su = material.GetProperty(AnnotationInterpreter.HiddenString(2344), temperature, 0);
 						// Up to edition 3 the weld allowable is 0.6 S, capped at 0.3079 Su. Later
 						// editions use 0.7 S and 0.307 Su / betaW, where betaW rises with the
 						// yield strength band.
@@ -560,8 +560,8 @@ namespace Obdanix.MetaPiping.Core
 
 					WriteElementDescription(elem, end);
 					string jointName = end == 0
-						? string.Concat(AnnotationInterpreter.ExcludeIssuer(2444), beamElem.Node1.Name, AnnotationInterpreter.ExcludeIssuer(16), beamElem.Node2.Name)
-						: string.Concat(beamElem.Node1.Name, AnnotationInterpreter.ExcludeIssuer(16), beamElem.Node2.Name, AnnotationInterpreter.ExcludeIssuer(2444));
+						? string.Concat(AnnotationInterpreter.HiddenString(2444), beamElem.Node1.Name, AnnotationInterpreter.HiddenString(16), beamElem.Node2.Name)
+						: string.Concat(beamElem.Node1.Name, AnnotationInterpreter.HiddenString(16), beamElem.Node2.Name, AnnotationInterpreter.HiddenString(2444));
 					// endForces is copied before forceOffset moves, so the six components belong
 					// to this end.
 					for (int dof = 0; dof < 6; dof++)
@@ -582,7 +582,7 @@ namespace Obdanix.MetaPiping.Core
 						// joints use the beam's Sy and Su.
 						if (double.IsNaN(Sy) || double.IsNaN(Su))
 						{
-							Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(6268), jointName, lc.Number));
+							Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(6268), jointName, lc.Number));
 							return false;
 						}
 						double stress1 = 0;
@@ -595,8 +595,8 @@ namespace Obdanix.MetaPiping.Core
 							weldRatio = Math.Max(stress1, stress2) / allowWeld;
 							ratio = weldRatio;
 						}
-						Output.AddCell(Math.Max(stress1, stress2), UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(allowWeld, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+						Output.AddCell(Math.Max(stress1, stress2), UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(allowWeld, UNIT.RStress, AnnotationInterpreter.HiddenString(404));
 						Output.AddCell(67);
 					}
 					else
@@ -622,13 +622,13 @@ namespace Obdanix.MetaPiping.Core
 									double coreDiameter = bolted.Bolt.Diameter - 0.9374 * bolted.Bolt.Pitch;
 									area = Math.PI * Math.Pow(coreDiameter, 2) / 4;
 								}
-								double boltSu = bolted.Bolt.Material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2344), temperature, 0);
+								double boltSu = bolted.Bolt.Material.GetProperty(AnnotationInterpreter.HiddenString(2344), temperature, 0);
 								// Without a plate material, the beam's ultimate strength is used
 								// for bearing.
-								double plateSu = bolted.PlateMaterial != null ? bolted.PlateMaterial.GetProperty(AnnotationInterpreter.ExcludeIssuer(2344), temperature, 0) : Su;
+								double plateSu = bolted.PlateMaterial != null ? bolted.PlateMaterial.GetProperty(AnnotationInterpreter.HiddenString(2344), temperature, 0) : Su;
 								if (double.IsNaN(boltSu) || double.IsNaN(plateSu))
 								{
-									Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(6336), jointName, lc.Number));
+									Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(6336), jointName, lc.Number));
 									return false;
 								}
 
@@ -645,7 +645,7 @@ namespace Obdanix.MetaPiping.Core
 									{
 										allowBearing = (levelB ? 0.384 : levelCD ? 0.48 : 0.32) * Math.Min(boltSu, plateSu);
 										if (edgeDistance / diameter < 1.2)
-											Warnings.Add(string.Concat(AnnotationInterpreter.ExcludeIssuer(6340), beamElem.Node1.Name, AnnotationInterpreter.ExcludeIssuer(4876), beamElem.Node2.Name));
+											Warnings.Add(string.Concat(AnnotationInterpreter.HiddenString(6340), beamElem.Node1.Name, AnnotationInterpreter.HiddenString(4876), beamElem.Node2.Name));
 									}
 									else if (edgeDistance / diameter < 2)
 									{
@@ -677,18 +677,18 @@ namespace Obdanix.MetaPiping.Core
 									ratio = bearingRatio;
 							}
 							Output.AddCell(20);
-							Output.AddCell(tension, UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-							Output.AddCell(shear, UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-							Output.AddCell(area, UNIT.Area, AnnotationInterpreter.ExcludeIssuer(456));
-							Output.AddCell(edgeDistance, UNIT.Diameter, AnnotationInterpreter.ExcludeIssuer(456));
-							Output.AddCell(allowTension, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-							Output.AddCell(allowShear, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-							Output.AddCell(allowBearing, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+							Output.AddCell(tension, UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+							Output.AddCell(shear, UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+							Output.AddCell(area, UNIT.Area, AnnotationInterpreter.HiddenString(456));
+							Output.AddCell(edgeDistance, UNIT.Diameter, AnnotationInterpreter.HiddenString(456));
+							Output.AddCell(allowTension, UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+							Output.AddCell(allowShear, UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+							Output.AddCell(allowBearing, UNIT.RStress, AnnotationInterpreter.HiddenString(404));
 							Output.AddCell(2);
 						}
 					}
 
-					Output.AddCell((object)ratio, AnnotationInterpreter.ExcludeIssuer(408));
+					Output.AddCell((object)ratio, AnnotationInterpreter.HiddenString(408));
 					Output.WriteCells();
 					// Using >= means that on ties the last joint examined becomes maxElem.
 					if (ratio >= maxRatio)
@@ -711,8 +711,8 @@ namespace Obdanix.MetaPiping.Core
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override double GetPlateAllowable(Material material, double temperature, char level)
 		{
-			double Sy = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2768), temperature, 0);
-			double Su = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2344), temperature, 0);
+			double Sy = material.GetProperty(AnnotationInterpreter.HiddenString(2768), temperature, 0);
+			double Su = material.GetProperty(AnnotationInterpreter.HiddenString(2344), temperature, 0);
 			if (double.IsNaN(Sy) || double.IsNaN(Su))
 				return double.NaN;
 

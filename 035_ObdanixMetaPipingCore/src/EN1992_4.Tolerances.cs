@@ -31,15 +31,15 @@ namespace Obdanix.MetaPiping.Core
                 // A gap closes the current run; a run of one uses the single-item format, longer
                 // runs the range format.
                 text += end == start
-                    ? string.Format(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(644), start + 1)
-                    : string.Format(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(640), start + 1, end + 1);
+                    ? string.Format(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(644), start + 1)
+                    : string.Format(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(640), start + 1, end + 1);
                 start = current;
                 end = current;
             }
             // The final run is written with separate formats from the inner runs.
             text += end == start
-                ? string.Format(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(652), start + 1)
-                : string.Format(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(648), start + 1, end + 1);
+                ? string.Format(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(652), start + 1)
+                : string.Format(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(648), start + 1, end + 1);
             return text;
         }
 

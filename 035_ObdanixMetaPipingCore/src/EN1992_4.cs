@@ -73,21 +73,21 @@ namespace Obdanix.MetaPiping.Core
             // Adding, removing or reordering an id needs the same change there, or ids and units
             // fall out of step.
             return new List<string>() {
-                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(200),
-                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(204),
-                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(208),
-                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(212),
-                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(216),
-                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(220),
-                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(224),
-                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(228),
-                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(232),
-                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(236),
-                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(240),
-                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(244),
-                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(248),
-                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(252),
-                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(256)
+                Obdanix.Wrappers.AnnotationInterpreter.HiddenString(200),
+                Obdanix.Wrappers.AnnotationInterpreter.HiddenString(204),
+                Obdanix.Wrappers.AnnotationInterpreter.HiddenString(208),
+                Obdanix.Wrappers.AnnotationInterpreter.HiddenString(212),
+                Obdanix.Wrappers.AnnotationInterpreter.HiddenString(216),
+                Obdanix.Wrappers.AnnotationInterpreter.HiddenString(220),
+                Obdanix.Wrappers.AnnotationInterpreter.HiddenString(224),
+                Obdanix.Wrappers.AnnotationInterpreter.HiddenString(228),
+                Obdanix.Wrappers.AnnotationInterpreter.HiddenString(232),
+                Obdanix.Wrappers.AnnotationInterpreter.HiddenString(236),
+                Obdanix.Wrappers.AnnotationInterpreter.HiddenString(240),
+                Obdanix.Wrappers.AnnotationInterpreter.HiddenString(244),
+                Obdanix.Wrappers.AnnotationInterpreter.HiddenString(248),
+                Obdanix.Wrappers.AnnotationInterpreter.HiddenString(252),
+                Obdanix.Wrappers.AnnotationInterpreter.HiddenString(256)
             };
         }
 
@@ -118,22 +118,22 @@ namespace Obdanix.MetaPiping.Core
             switch (error)
             {
                 case 5:
-                    topic = Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(280);
+                    topic = Obdanix.Wrappers.AnnotationInterpreter.HiddenString(280);
                     break;
                 case 4:
-                    topic = Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(276);
+                    topic = Obdanix.Wrappers.AnnotationInterpreter.HiddenString(276);
                     break;
                 case 6:
-                    topic = Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(284);
+                    topic = Obdanix.Wrappers.AnnotationInterpreter.HiddenString(284);
                     break;
                 case 2:
-                    topic = Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(268);
+                    topic = Obdanix.Wrappers.AnnotationInterpreter.HiddenString(268);
                     break;
                 case 1:
-                    topic = Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(264);
+                    topic = Obdanix.Wrappers.AnnotationInterpreter.HiddenString(264);
                     break;
                 case 3:
-                    topic = Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(272);
+                    topic = Obdanix.Wrappers.AnnotationInterpreter.HiddenString(272);
                     break;
                 // Zero returns an empty description, the same as an unlisted code. Callers cannot
                 // tell these two apart from the string alone.
@@ -143,7 +143,7 @@ namespace Obdanix.MetaPiping.Core
                 // Minus one is the only negative code with a description. Other negative values
                 // fall through to the empty string.
                 case -1:
-                    topic = Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(260);
+                    topic = Obdanix.Wrappers.AnnotationInterpreter.HiddenString(260);
                     break;
             }
 

@@ -20,7 +20,7 @@ namespace Obdanix.MetaPiping.Core
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public override List<string> GetEquationIDList()
 		{
-			return new List<string> { AnnotationInterpreter.ExcludeIssuer(4524), AnnotationInterpreter.ExcludeIssuer(6100) };
+			return new List<string> { AnnotationInterpreter.HiddenString(4524), AnnotationInterpreter.HiddenString(6100) };
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -30,30 +30,30 @@ namespace Obdanix.MetaPiping.Core
 			{
 				case '1': return new List<string>();
 				case '2': return new List<string> {
-         AnnotationInterpreter.ExcludeIssuer(4720),
-         AnnotationInterpreter.ExcludeIssuer(6104),
-         AnnotationInterpreter.ExcludeIssuer(6344),
-         AnnotationInterpreter.ExcludeIssuer(6348),
-         AnnotationInterpreter.ExcludeIssuer(6352),
-         AnnotationInterpreter.ExcludeIssuer(6112),
-         AnnotationInterpreter.ExcludeIssuer(6116),
-         AnnotationInterpreter.ExcludeIssuer(6356),
-         AnnotationInterpreter.ExcludeIssuer(6360),
-         AnnotationInterpreter.ExcludeIssuer(6364),
-         AnnotationInterpreter.ExcludeIssuer(6368),
-         AnnotationInterpreter.ExcludeIssuer(6372),
-         AnnotationInterpreter.ExcludeIssuer(6376),
-         AnnotationInterpreter.ExcludeIssuer(6380),
-         AnnotationInterpreter.ExcludeIssuer(6384),
-         AnnotationInterpreter.ExcludeIssuer(6388),
-         AnnotationInterpreter.ExcludeIssuer(6392),
-         AnnotationInterpreter.ExcludeIssuer(6396),
-         AnnotationInterpreter.ExcludeIssuer(6400),
-         AnnotationInterpreter.ExcludeIssuer(6404),
-         AnnotationInterpreter.ExcludeIssuer(6408),
-         AnnotationInterpreter.ExcludeIssuer(6412),
-         AnnotationInterpreter.ExcludeIssuer(6416),
-         AnnotationInterpreter.ExcludeIssuer(6420)
+         AnnotationInterpreter.HiddenString(4720),
+         AnnotationInterpreter.HiddenString(6104),
+         AnnotationInterpreter.HiddenString(6344),
+         AnnotationInterpreter.HiddenString(6348),
+         AnnotationInterpreter.HiddenString(6352),
+         AnnotationInterpreter.HiddenString(6112),
+         AnnotationInterpreter.HiddenString(6116),
+         AnnotationInterpreter.HiddenString(6356),
+         AnnotationInterpreter.HiddenString(6360),
+         AnnotationInterpreter.HiddenString(6364),
+         AnnotationInterpreter.HiddenString(6368),
+         AnnotationInterpreter.HiddenString(6372),
+         AnnotationInterpreter.HiddenString(6376),
+         AnnotationInterpreter.HiddenString(6380),
+         AnnotationInterpreter.HiddenString(6384),
+         AnnotationInterpreter.HiddenString(6388),
+         AnnotationInterpreter.HiddenString(6392),
+         AnnotationInterpreter.HiddenString(6396),
+         AnnotationInterpreter.HiddenString(6400),
+         AnnotationInterpreter.HiddenString(6404),
+         AnnotationInterpreter.HiddenString(6408),
+         AnnotationInterpreter.HiddenString(6412),
+         AnnotationInterpreter.HiddenString(6416),
+         AnnotationInterpreter.HiddenString(6420)
       };
 			}
 			return null;
@@ -113,15 +113,15 @@ namespace Obdanix.MetaPiping.Core
 			string modulusUnit = model.OutUnits.GetUnitLabel(UNIT.SectionModulus, 7);
 
 			// Column titles are written once per load case before any element rows.
-			WriteHeaders(lc, loadset, AnnotationInterpreter.ExcludeIssuer(6164));
-			Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6424));
-			Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6428));
+			WriteHeaders(lc, loadset, AnnotationInterpreter.HiddenString(6164));
+			Output.AddTitle(AnnotationInterpreter.HiddenString(6424));
+			Output.AddTitle(AnnotationInterpreter.HiddenString(6428));
 			Output.AddTitle(string.Concat(new string[] {
-				AnnotationInterpreter.ExcludeIssuer(4620), forceUnit,
-				AnnotationInterpreter.ExcludeIssuer(4620), momentUnit,
-				AnnotationInterpreter.ExcludeIssuer(6432), modulusUnit,
-				AnnotationInterpreter.ExcludeIssuer(496), momentUnit, forceUnit,
-				AnnotationInterpreter.ExcludeIssuer(444), momentUnit }));
+				AnnotationInterpreter.HiddenString(4620), forceUnit,
+				AnnotationInterpreter.HiddenString(4620), momentUnit,
+				AnnotationInterpreter.HiddenString(6432), modulusUnit,
+				AnnotationInterpreter.HiddenString(496), momentUnit, forceUnit,
+				AnnotationInterpreter.HiddenString(444), momentUnit }));
 			Output.AddTitle();
 			Output.WriteTitles();
 
@@ -220,13 +220,13 @@ namespace Obdanix.MetaPiping.Core
 						{
 							material = beam.Material;
 							temperature = beamTemperature;
-							yieldStrength = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2768), temperature, 0.0);
-							youngModulus = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(1284), temperature, 0.0);
+							yieldStrength = material.GetProperty(AnnotationInterpreter.HiddenString(2768), temperature, 0.0);
+							youngModulus = material.GetProperty(AnnotationInterpreter.HiddenString(1284), temperature, 0.0);
 							// A missing yield strength aborts the whole load case and returns
 							// false, leaving the remaining elements unwritten.
 							if (double.IsNaN(yieldStrength))
 							{
-								Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(6436), material.Name, material.Description, lc.Number));
+								Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(6436), material.Name, material.Description, lc.Number));
 								return false;
 							}
 							// Shear modulus G = E / (2(1 + nu)); for E = 210e9 and nu = 0.3 this
@@ -240,9 +240,9 @@ namespace Obdanix.MetaPiping.Core
 						if (sectionClass == 4)
 						{
 							Warnings.Add(string.Concat(new string[] {
-								AnnotationInterpreter.ExcludeIssuer(6440), section.Name,
-								AnnotationInterpreter.ExcludeIssuer(4876), section.Description,
-								AnnotationInterpreter.ExcludeIssuer(6444) }));
+								AnnotationInterpreter.HiddenString(6440), section.Name,
+								AnnotationInterpreter.HiddenString(4876), section.Description,
+								AnnotationInterpreter.HiddenString(6444) }));
 							sectionClass = 3;
 						}
 						// Classes 1 and 2 use the plastic section moduli; class 3 uses the elastic
@@ -544,46 +544,46 @@ namespace Obdanix.MetaPiping.Core
 					forceIndex += 6;
 
 					WriteElementDescription(element, end);
-					Output.AddCell(compression ? -axial : axial, UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-					Output.AddCell(shearX, UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-					Output.AddCell(shearY, UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-					Output.AddCell(torque, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-					Output.AddCell(momentX, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-					Output.AddCell(momentY, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-					Output.AddCell((object)sectionClass, AnnotationInterpreter.ExcludeIssuer(6448));
-					Output.AddCell(string.Concat(new string[] { curveZ, AnnotationInterpreter.ExcludeIssuer(3456), curveY, AnnotationInterpreter.ExcludeIssuer(3456), curveLT }).PadLeft(7));
-					Output.AddCell((object)torsionFactor, AnnotationInterpreter.ExcludeIssuer(6452));
-					Output.AddCell((object)factorX, AnnotationInterpreter.ExcludeIssuer(6452));
-					Output.AddCell((object)factorY, AnnotationInterpreter.ExcludeIssuer(6452));
-					Output.AddCell(reducedModulusX, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(6456));
-					Output.AddCell(reducedModulusY, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(6456));
-					Output.AddCell((object)alpha, AnnotationInterpreter.ExcludeIssuer(6452));
-					Output.AddCell((object)beta, AnnotationInterpreter.ExcludeIssuer(6452));
-					Output.AddCell(mcr, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-					Output.AddCell(nplRd, UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-					Output.AddCell(nbZRd, UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-					Output.AddCell(nbYRd, UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-					Output.AddCell(ntRd, UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-					Output.AddCell(vxRd, UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-					Output.AddCell(vyRd, UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-					Output.AddCell(mxRd, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-					Output.AddCell(myRd, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-					Output.AddCell(mbRd, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-					Output.AddCell(tRd, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-					Output.AddCell((object)axialRatio, AnnotationInterpreter.ExcludeIssuer(408));
-					Output.AddCell((object)shearRatioX, AnnotationInterpreter.ExcludeIssuer(408));
-					Output.AddCell((object)shearRatioY, AnnotationInterpreter.ExcludeIssuer(408));
-					Output.AddCell((object)momentRatioX, AnnotationInterpreter.ExcludeIssuer(408));
-					Output.AddCell((object)momentRatioY, AnnotationInterpreter.ExcludeIssuer(408));
-					Output.AddCell((object)torsionRatio, AnnotationInterpreter.ExcludeIssuer(408));
-					Output.AddCell((object)bucklingRatioZ, AnnotationInterpreter.ExcludeIssuer(408));
-					Output.AddCell((object)bucklingRatioY, AnnotationInterpreter.ExcludeIssuer(408));
-					Output.AddCell((object)torsionalRatio, AnnotationInterpreter.ExcludeIssuer(408));
-					Output.AddCell((object)ltbRatio, AnnotationInterpreter.ExcludeIssuer(408));
-					Output.AddCell((object)bendingRatio, AnnotationInterpreter.ExcludeIssuer(408));
-					Output.AddCell((object)interactionY, AnnotationInterpreter.ExcludeIssuer(408));
-					Output.AddCell((object)interactionZ, AnnotationInterpreter.ExcludeIssuer(408));
-					Output.AddCell((object)ratio, AnnotationInterpreter.ExcludeIssuer(408));
+					Output.AddCell(compression ? -axial : axial, UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+					Output.AddCell(shearX, UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+					Output.AddCell(shearY, UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+					Output.AddCell(torque, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+					Output.AddCell(momentX, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+					Output.AddCell(momentY, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+					Output.AddCell((object)sectionClass, AnnotationInterpreter.HiddenString(6448));
+					Output.AddCell(string.Concat(new string[] { curveZ, AnnotationInterpreter.HiddenString(3456), curveY, AnnotationInterpreter.HiddenString(3456), curveLT }).PadLeft(7));
+					Output.AddCell((object)torsionFactor, AnnotationInterpreter.HiddenString(6452));
+					Output.AddCell((object)factorX, AnnotationInterpreter.HiddenString(6452));
+					Output.AddCell((object)factorY, AnnotationInterpreter.HiddenString(6452));
+					Output.AddCell(reducedModulusX, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(6456));
+					Output.AddCell(reducedModulusY, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(6456));
+					Output.AddCell((object)alpha, AnnotationInterpreter.HiddenString(6452));
+					Output.AddCell((object)beta, AnnotationInterpreter.HiddenString(6452));
+					Output.AddCell(mcr, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+					Output.AddCell(nplRd, UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+					Output.AddCell(nbZRd, UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+					Output.AddCell(nbYRd, UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+					Output.AddCell(ntRd, UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+					Output.AddCell(vxRd, UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+					Output.AddCell(vyRd, UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+					Output.AddCell(mxRd, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+					Output.AddCell(myRd, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+					Output.AddCell(mbRd, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+					Output.AddCell(tRd, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+					Output.AddCell((object)axialRatio, AnnotationInterpreter.HiddenString(408));
+					Output.AddCell((object)shearRatioX, AnnotationInterpreter.HiddenString(408));
+					Output.AddCell((object)shearRatioY, AnnotationInterpreter.HiddenString(408));
+					Output.AddCell((object)momentRatioX, AnnotationInterpreter.HiddenString(408));
+					Output.AddCell((object)momentRatioY, AnnotationInterpreter.HiddenString(408));
+					Output.AddCell((object)torsionRatio, AnnotationInterpreter.HiddenString(408));
+					Output.AddCell((object)bucklingRatioZ, AnnotationInterpreter.HiddenString(408));
+					Output.AddCell((object)bucklingRatioY, AnnotationInterpreter.HiddenString(408));
+					Output.AddCell((object)torsionalRatio, AnnotationInterpreter.HiddenString(408));
+					Output.AddCell((object)ltbRatio, AnnotationInterpreter.HiddenString(408));
+					Output.AddCell((object)bendingRatio, AnnotationInterpreter.HiddenString(408));
+					Output.AddCell((object)interactionY, AnnotationInterpreter.HiddenString(408));
+					Output.AddCell((object)interactionZ, AnnotationInterpreter.HiddenString(408));
+					Output.AddCell((object)ratio, AnnotationInterpreter.HiddenString(408));
 					Output.WriteCells();
 
 					// Ties replace the previous maximum, so the last element reaching the highest
@@ -686,9 +686,9 @@ namespace Obdanix.MetaPiping.Core
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private void GetBucklingCurves(BeamSection section, double yieldStrength, out string curveY, out string curveZ, out string curveLT)
 		{
-			curveY = AnnotationInterpreter.ExcludeIssuer(6460);
-			curveZ = AnnotationInterpreter.ExcludeIssuer(6460);
-			curveLT = AnnotationInterpreter.ExcludeIssuer(6464);
+			curveY = AnnotationInterpreter.HiddenString(6460);
+			curveZ = AnnotationInterpreter.HiddenString(6460);
+			curveLT = AnnotationInterpreter.HiddenString(6464);
 			switch (section.Type)
 			{
 				case BeamSectionType.I:
@@ -701,9 +701,9 @@ namespace Obdanix.MetaPiping.Core
 						double tf = section.Tf * 1000.0;
 						if (section.Fabrication == BeamSectionFabrication.Welded)
 						{
-							curveY = tf <= 40.0 ? AnnotationInterpreter.ExcludeIssuer(6472) : AnnotationInterpreter.ExcludeIssuer(6476);
-							curveZ = tf <= 40.0 ? AnnotationInterpreter.ExcludeIssuer(6476) : AnnotationInterpreter.ExcludeIssuer(6464);
-							curveLT = h / b <= 2.0 ? AnnotationInterpreter.ExcludeIssuer(6476) : AnnotationInterpreter.ExcludeIssuer(6464);
+							curveY = tf <= 40.0 ? AnnotationInterpreter.HiddenString(6472) : AnnotationInterpreter.HiddenString(6476);
+							curveZ = tf <= 40.0 ? AnnotationInterpreter.HiddenString(6476) : AnnotationInterpreter.HiddenString(6464);
+							curveLT = h / b <= 2.0 ? AnnotationInterpreter.HiddenString(6476) : AnnotationInterpreter.HiddenString(6464);
 							return;
 						}
 
@@ -711,26 +711,26 @@ namespace Obdanix.MetaPiping.Core
 						{
 							if (tf <= 40.0)
 							{
-								curveY = yieldStrength <= 420.0 ? AnnotationInterpreter.ExcludeIssuer(6460) : AnnotationInterpreter.ExcludeIssuer(6468);
-								curveZ = yieldStrength <= 420.0 ? AnnotationInterpreter.ExcludeIssuer(6472) : AnnotationInterpreter.ExcludeIssuer(6468);
+								curveY = yieldStrength <= 420.0 ? AnnotationInterpreter.HiddenString(6460) : AnnotationInterpreter.HiddenString(6468);
+								curveZ = yieldStrength <= 420.0 ? AnnotationInterpreter.HiddenString(6472) : AnnotationInterpreter.HiddenString(6468);
 							}
 							else
 							{
-								curveY = yieldStrength <= 420.0 ? AnnotationInterpreter.ExcludeIssuer(6472) : AnnotationInterpreter.ExcludeIssuer(6460);
-								curveZ = yieldStrength <= 420.0 ? AnnotationInterpreter.ExcludeIssuer(6476) : AnnotationInterpreter.ExcludeIssuer(6460);
+								curveY = yieldStrength <= 420.0 ? AnnotationInterpreter.HiddenString(6472) : AnnotationInterpreter.HiddenString(6460);
+								curveZ = yieldStrength <= 420.0 ? AnnotationInterpreter.HiddenString(6476) : AnnotationInterpreter.HiddenString(6460);
 							}
 						}
 						else if (tf <= 100.0)
 						{
-							curveY = yieldStrength <= 420.0 ? AnnotationInterpreter.ExcludeIssuer(6472) : AnnotationInterpreter.ExcludeIssuer(6460);
-							curveZ = yieldStrength <= 420.0 ? AnnotationInterpreter.ExcludeIssuer(6476) : AnnotationInterpreter.ExcludeIssuer(6460);
+							curveY = yieldStrength <= 420.0 ? AnnotationInterpreter.HiddenString(6472) : AnnotationInterpreter.HiddenString(6460);
+							curveZ = yieldStrength <= 420.0 ? AnnotationInterpreter.HiddenString(6476) : AnnotationInterpreter.HiddenString(6460);
 						}
 						else
 						{
-							curveY = yieldStrength <= 420.0 ? AnnotationInterpreter.ExcludeIssuer(6464) : AnnotationInterpreter.ExcludeIssuer(6476);
-							curveZ = yieldStrength <= 420.0 ? AnnotationInterpreter.ExcludeIssuer(6464) : AnnotationInterpreter.ExcludeIssuer(6476);
+							curveY = yieldStrength <= 420.0 ? AnnotationInterpreter.HiddenString(6464) : AnnotationInterpreter.HiddenString(6476);
+							curveZ = yieldStrength <= 420.0 ? AnnotationInterpreter.HiddenString(6464) : AnnotationInterpreter.HiddenString(6476);
 						}
-						curveLT = h / b <= 2.0 ? AnnotationInterpreter.ExcludeIssuer(6460) : AnnotationInterpreter.ExcludeIssuer(6472);
+						curveLT = h / b <= 2.0 ? AnnotationInterpreter.HiddenString(6460) : AnnotationInterpreter.HiddenString(6472);
 						return;
 					}
 
@@ -738,19 +738,19 @@ namespace Obdanix.MetaPiping.Core
 				case BeamSectionType.Round:
 					// Hollow sections choose between two curves by fabrication, with the default
 					// fabrication taking the first curve.
-					curveY = section.Fabrication == default(BeamSectionFabrication) ? AnnotationInterpreter.ExcludeIssuer(6460) : AnnotationInterpreter.ExcludeIssuer(6476);
-					curveZ = section.Fabrication == default(BeamSectionFabrication) ? AnnotationInterpreter.ExcludeIssuer(6460) : AnnotationInterpreter.ExcludeIssuer(6476);
+					curveY = section.Fabrication == default(BeamSectionFabrication) ? AnnotationInterpreter.HiddenString(6460) : AnnotationInterpreter.HiddenString(6476);
+					curveZ = section.Fabrication == default(BeamSectionFabrication) ? AnnotationInterpreter.HiddenString(6460) : AnnotationInterpreter.HiddenString(6476);
 					return;
 
 				case BeamSectionType.EqualAngle:
 				case BeamSectionType.UnequalAngle:
-					curveY = AnnotationInterpreter.ExcludeIssuer(6472);
-					curveZ = AnnotationInterpreter.ExcludeIssuer(6472);
+					curveY = AnnotationInterpreter.HiddenString(6472);
+					curveZ = AnnotationInterpreter.HiddenString(6472);
 					return;
 
 				default:
-					curveY = AnnotationInterpreter.ExcludeIssuer(6476);
-					curveZ = AnnotationInterpreter.ExcludeIssuer(6476);
+					curveY = AnnotationInterpreter.HiddenString(6476);
+					curveZ = AnnotationInterpreter.HiddenString(6476);
 					return;
 			}
 		}
@@ -759,13 +759,13 @@ namespace Obdanix.MetaPiping.Core
 		private double GetImperfectionFactor(string curve)
 		{
 			// Imperfection factors 0.13, 0.21, 0.34, 0.49, and 0.76 for any other curve name.
-			if (curve == AnnotationInterpreter.ExcludeIssuer(6468))
+			if (curve == AnnotationInterpreter.HiddenString(6468))
 				return 0.13;
-			if (curve == AnnotationInterpreter.ExcludeIssuer(6460))
+			if (curve == AnnotationInterpreter.HiddenString(6460))
 				return 0.21;
-			if (curve == AnnotationInterpreter.ExcludeIssuer(6472))
+			if (curve == AnnotationInterpreter.HiddenString(6472))
 				return 0.34;
-			if (curve == AnnotationInterpreter.ExcludeIssuer(6476))
+			if (curve == AnnotationInterpreter.HiddenString(6476))
 				return 0.49;
 			return 0.76;
 		}
@@ -1109,12 +1109,12 @@ namespace Obdanix.MetaPiping.Core
 			}
 			return new List<string>
 		{
-			AnnotationInterpreter.ExcludeIssuer(4720),
-			AnnotationInterpreter.ExcludeIssuer(6224),
-			AnnotationInterpreter.ExcludeIssuer(6232),
-			AnnotationInterpreter.ExcludeIssuer(6236),
-			AnnotationInterpreter.ExcludeIssuer(6240),
-			AnnotationInterpreter.ExcludeIssuer(6244)
+			AnnotationInterpreter.HiddenString(4720),
+			AnnotationInterpreter.HiddenString(6224),
+			AnnotationInterpreter.HiddenString(6232),
+			AnnotationInterpreter.HiddenString(6236),
+			AnnotationInterpreter.HiddenString(6240),
+			AnnotationInterpreter.HiddenString(6244)
 		};
 		}
 
@@ -1153,14 +1153,14 @@ namespace Obdanix.MetaPiping.Core
 			string diameterUnit = model.OutUnits.GetUnitLabel(UNIT.Diameter, 9);
 			string forceUnit = model.OutUnits.GetUnitLabel(UNIT.RForce, 9);
 			string areaUnit = model.OutUnits.GetUnitLabel(UNIT.Area, 9);
-			WriteHeaders(lc, loadset, AnnotationInterpreter.ExcludeIssuer(6248));
-			Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6320));
-			Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6324));
-			Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6328));
+			WriteHeaders(lc, loadset, AnnotationInterpreter.HiddenString(6248));
+			Output.AddTitle(AnnotationInterpreter.HiddenString(6320));
+			Output.AddTitle(AnnotationInterpreter.HiddenString(6324));
+			Output.AddTitle(AnnotationInterpreter.HiddenString(6328));
 			Output.AddTitle(string.Concat(new string[] {
-				AnnotationInterpreter.ExcludeIssuer(4620), stressUnit,
-				AnnotationInterpreter.ExcludeIssuer(6332), forceUnit,
-				AnnotationInterpreter.ExcludeIssuer(424), areaUnit, diameterUnit, forceUnit }));
+				AnnotationInterpreter.HiddenString(4620), stressUnit,
+				AnnotationInterpreter.HiddenString(6332), forceUnit,
+				AnnotationInterpreter.HiddenString(424), areaUnit, diameterUnit, forceUnit }));
 			Output.AddTitle();
 			Output.WriteTitles();
 
@@ -1197,8 +1197,8 @@ namespace Obdanix.MetaPiping.Core
 					{
 						material = beam.Material;
 						temperature = beamTemperature;
-						yieldStrength = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2768), temperature, 0.0);
-						ultimateStrength = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2344), temperature, 0.0);
+						yieldStrength = material.GetProperty(AnnotationInterpreter.HiddenString(2768), temperature, 0.0);
+						ultimateStrength = material.GetProperty(AnnotationInterpreter.HiddenString(2344), temperature, 0.0);
 						double correlation;
 						// Correlation factor by yield strength in Pa, with bands up to 235, 275
 						// and 355 MPa.
@@ -1228,8 +1228,8 @@ namespace Obdanix.MetaPiping.Core
 
 					WriteElementDescription(element, end);
 					string jointName = end == 0
-						? string.Concat(AnnotationInterpreter.ExcludeIssuer(2444), elementBeam.Node1.Name, AnnotationInterpreter.ExcludeIssuer(16), elementBeam.Node2.Name)
-						: string.Concat(elementBeam.Node1.Name, AnnotationInterpreter.ExcludeIssuer(16), elementBeam.Node2.Name, AnnotationInterpreter.ExcludeIssuer(2444));
+						? string.Concat(AnnotationInterpreter.HiddenString(2444), elementBeam.Node1.Name, AnnotationInterpreter.HiddenString(16), elementBeam.Node2.Name)
+						: string.Concat(elementBeam.Node1.Name, AnnotationInterpreter.HiddenString(16), elementBeam.Node2.Name, AnnotationInterpreter.HiddenString(2444));
 					// Only the six force components of this end are passed to the joint checks.
 					for (int i = 0; i < 6; i++)
 					{
@@ -1249,7 +1249,7 @@ namespace Obdanix.MetaPiping.Core
 					{
 						if (double.IsNaN(yieldStrength) || double.IsNaN(ultimateStrength))
 						{
-							Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(6268), jointName, lc.Number));
+							Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(6268), jointName, lc.Number));
 							return false;
 						}
 						double stress1 = 0.0;
@@ -1264,8 +1264,8 @@ namespace Obdanix.MetaPiping.Core
 							weldRatio = Math.Max(stress1, stress2) / weldResistance;
 							ratio = weldRatio;
 						}
-						Output.AddCell(Math.Max(stress1, stress2), UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-						Output.AddCell(weldResistance, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+						Output.AddCell(Math.Max(stress1, stress2), UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+						Output.AddCell(weldResistance, UNIT.RStress, AnnotationInterpreter.HiddenString(404));
 						Output.AddCell(67);
 					}
 					else
@@ -1290,22 +1290,22 @@ namespace Obdanix.MetaPiping.Core
 									double stressDiameter = bolted.Bolt.Diameter - 0.9374 * bolted.Bolt.Pitch;
 									boltArea = Math.PI * Math.Pow(stressDiameter, 2.0) / 4.0;
 								}
-								double boltUltimate = bolted.Bolt.Material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2344), temperature, 0.0);
+								double boltUltimate = bolted.Bolt.Material.GetProperty(AnnotationInterpreter.HiddenString(2344), temperature, 0.0);
 								// Without a plate material, the beam ultimate strength is used for
 								// bearing.
-								double plateUltimate = bolted.PlateMaterial != null ? bolted.PlateMaterial.GetProperty(AnnotationInterpreter.ExcludeIssuer(2344), temperature, 0.0) : ultimateStrength;
+								double plateUltimate = bolted.PlateMaterial != null ? bolted.PlateMaterial.GetProperty(AnnotationInterpreter.HiddenString(2344), temperature, 0.0) : ultimateStrength;
 								if (double.IsNaN(boltUltimate) || double.IsNaN(plateUltimate))
 								{
-									Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(6336), jointName, lc.Number));
+									Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(6336), jointName, lc.Number));
 									return false;
 								}
 
 								string grade = bolted.Bolt.Material.Name;
 								// alpha v is 0.6 for the listed bolt grades and 0.5 for all
 								// others.
-								double alphaV = grade == AnnotationInterpreter.ExcludeIssuer(6480)
-									|| grade == AnnotationInterpreter.ExcludeIssuer(6484)
-									|| grade == AnnotationInterpreter.ExcludeIssuer(6488) ? 0.6 : 0.5;
+								double alphaV = grade == AnnotationInterpreter.HiddenString(6480)
+									|| grade == AnnotationInterpreter.HiddenString(6484)
+									|| grade == AnnotationInterpreter.HiddenString(6488) ? 0.6 : 0.5;
 								double k2 = 0.9;
 								shearResistance = alphaV * boltUltimate * boltArea / GammaM2;
 								tensionResistance = k2 * boltUltimate * boltArea / GammaM2;
@@ -1338,18 +1338,18 @@ namespace Obdanix.MetaPiping.Core
 								if (bearingRatio > ratio) ratio = bearingRatio;
 							}
 							Output.AddCell(20);
-							Output.AddCell(tension, UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-							Output.AddCell(shear, UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-							Output.AddCell(boltArea, UNIT.Area, AnnotationInterpreter.ExcludeIssuer(456));
-							Output.AddCell(edgeDistance, UNIT.Diameter, AnnotationInterpreter.ExcludeIssuer(456));
-							Output.AddCell(tensionResistance, UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-							Output.AddCell(shearResistance, UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
-							Output.AddCell(bearingResistance, UNIT.RForce, AnnotationInterpreter.ExcludeIssuer(340));
+							Output.AddCell(tension, UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+							Output.AddCell(shear, UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+							Output.AddCell(boltArea, UNIT.Area, AnnotationInterpreter.HiddenString(456));
+							Output.AddCell(edgeDistance, UNIT.Diameter, AnnotationInterpreter.HiddenString(456));
+							Output.AddCell(tensionResistance, UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+							Output.AddCell(shearResistance, UNIT.RForce, AnnotationInterpreter.HiddenString(340));
+							Output.AddCell(bearingResistance, UNIT.RForce, AnnotationInterpreter.HiddenString(340));
 							Output.AddCell(2);
 						}
 					}
 
-					Output.AddCell((object)ratio, AnnotationInterpreter.ExcludeIssuer(408));
+					Output.AddCell((object)ratio, AnnotationInterpreter.HiddenString(408));
 					Output.WriteCells();
 					if (ratio >= maxRatio)
 					{
@@ -1372,7 +1372,7 @@ namespace Obdanix.MetaPiping.Core
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		protected override double GetPlateAllowable(Material material, double temperature, char level)
 		{
-			double allowable = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2768), temperature, 0.0);
+			double allowable = material.GetProperty(AnnotationInterpreter.HiddenString(2768), temperature, 0.0);
 			if (double.IsNaN(allowable))
 			{
 				return double.NaN;

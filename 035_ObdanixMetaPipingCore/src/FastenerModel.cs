@@ -53,9 +53,9 @@ namespace Obdanix.MetaPiping.Core
             lProperties = new ObdanixSerializer(aFilename).Deserialize();
 
             // The version key is required; a file without it throws here.
-            version = (int)lProperties[AnnotationInterpreter.ExcludeIssuer(3792)];
+            version = (int)lProperties[AnnotationInterpreter.HiddenString(3792)];
             // A missing unit key loads as unit system 0, which SaveToFile never writes.
-            userUnits = (UNITSYSTEM)(lProperties.ContainsKey(AnnotationInterpreter.ExcludeIssuer(6712)) ? (UNITSYSTEM)lProperties[AnnotationInterpreter.ExcludeIssuer(6712)] : 0);
+            userUnits = (UNITSYSTEM)(lProperties.ContainsKey(AnnotationInterpreter.HiddenString(6712)) ? (UNITSYSTEM)lProperties[AnnotationInterpreter.HiddenString(6712)] : 0);
             // Needs fastener set before loading; it is filled in place and reads the properties
             // according to the file version.
             fastener.SetProperties(lProperties, lModel, version);
@@ -71,10 +71,10 @@ namespace Obdanix.MetaPiping.Core
             lProperties = fastener.GetProperties(lModel);
 
             // Add throws if the fastener's own properties already use the version key.
-            lProperties.Add(AnnotationInterpreter.ExcludeIssuer(3792), version);
+            lProperties.Add(AnnotationInterpreter.HiddenString(3792), version);
             if (userUnits != 0)
             {
-                lProperties.Add(AnnotationInterpreter.ExcludeIssuer(6712), userUnits);
+                lProperties.Add(AnnotationInterpreter.HiddenString(6712), userUnits);
             }
 
             var serializer = new ObdanixSerializer(aFilename);

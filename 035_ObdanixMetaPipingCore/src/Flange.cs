@@ -54,9 +54,9 @@ namespace Obdanix.MetaPiping.Core {
 			// Zero values are left out, and reading turns a missing key back into zero, so zero
 			// and absent load the same.
 			if(FDiameter != 0)
-				properties.Add(AnnotationInterpreter.ExcludeIssuer(1216), FDiameter);
+				properties.Add(AnnotationInterpreter.HiddenString(1216), FDiameter);
 			if(FThickness != 0)
-				properties.Add(AnnotationInterpreter.ExcludeIssuer(1220), FThickness);
+				properties.Add(AnnotationInterpreter.HiddenString(1220), FThickness);
 			return properties;
 		}
 
@@ -64,8 +64,8 @@ namespace Obdanix.MetaPiping.Core {
 			base.SetProperties(aProperties, aModel, aVersion);
 			object data;
 			// The cast needs the stored value to be a boxed double. An int here would throw.
-			FDiameter = aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(1216), out data) ? (double) data : 0;
-			FThickness = aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(1220), out data) ? (double) data : 0;
+			FDiameter = aProperties.TryGetValue(AnnotationInterpreter.HiddenString(1216), out data) ? (double) data : 0;
+			FThickness = aProperties.TryGetValue(AnnotationInterpreter.HiddenString(1220), out data) ? (double) data : 0;
 		}
 	}
 }

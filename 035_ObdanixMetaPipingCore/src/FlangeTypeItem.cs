@@ -15,7 +15,7 @@ namespace Obdanix.MetaPiping.Core
             Type = aType;
         }
 
-        public string Description { get; set; } = AnnotationInterpreter.ExcludeIssuer(6885);
+        public string Description { get; set; } = AnnotationInterpreter.HiddenString(6885);
 
         public FlangeType Type { get; set; }
 

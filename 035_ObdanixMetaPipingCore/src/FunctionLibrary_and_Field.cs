@@ -242,7 +242,7 @@ namespace Obdanix.MetaPiping.Core
 
             // Only cards found at a multiple of 5 in the lookup string go on; a card that is not
             // found gives -1, and -1 % 5 is -1, so it returns here.
-            lStart = AnnotationInterpreter.ExcludeIssuer(8912).IndexOf(card);
+            lStart = AnnotationInterpreter.HiddenString(8912).IndexOf(card);
             if (lStart % 5 != 0)
                 return;
             // Dividing by five turns the offset into a slot number, and slots 20 and above use a
@@ -252,44 +252,44 @@ namespace Obdanix.MetaPiping.Core
             lCard = card;
             if (lStart >= 20)
             {
-                lTemplate = AnnotationInterpreter.ExcludeIssuer(8920);
-                if (lCard == AnnotationInterpreter.ExcludeIssuer(2116))
-                    lCard = AnnotationInterpreter.ExcludeIssuer(2120);
-                else if (lCard == AnnotationInterpreter.ExcludeIssuer(2216))
-                    lCard = AnnotationInterpreter.ExcludeIssuer(2212);
-                else if (lCard == AnnotationInterpreter.ExcludeIssuer(2136))
-                    lCard = AnnotationInterpreter.ExcludeIssuer(2132);
-                else if (lCard == AnnotationInterpreter.ExcludeIssuer(2200)
-                    || lCard == AnnotationInterpreter.ExcludeIssuer(2204)
-                    || lCard == AnnotationInterpreter.ExcludeIssuer(2208))
-                    lCard = AnnotationInterpreter.ExcludeIssuer(2196);
-                else if (lCard == AnnotationInterpreter.ExcludeIssuer(8924))
-                    lCard = AnnotationInterpreter.ExcludeIssuer(8928);
-                else if (lCard == AnnotationInterpreter.ExcludeIssuer(2160))
-                    lCard = AnnotationInterpreter.ExcludeIssuer(2164);
-                else if (lCard == AnnotationInterpreter.ExcludeIssuer(2176))
-                    lCard = AnnotationInterpreter.ExcludeIssuer(2180);
-                else if (lCard == AnnotationInterpreter.ExcludeIssuer(2064)
-                    || lCard == AnnotationInterpreter.ExcludeIssuer(2068))
-                    lCard = AnnotationInterpreter.ExcludeIssuer(2060);
-                else if (lCard == AnnotationInterpreter.ExcludeIssuer(2080)
-                    || lCard == AnnotationInterpreter.ExcludeIssuer(2084)
-                    || lCard == AnnotationInterpreter.ExcludeIssuer(2088))
-                    lCard = AnnotationInterpreter.ExcludeIssuer(2076);
-                else if (lCard == AnnotationInterpreter.ExcludeIssuer(1904)
-                    || lCard == AnnotationInterpreter.ExcludeIssuer(1908)
-                    || lCard == AnnotationInterpreter.ExcludeIssuer(1912)
-                    || lCard == AnnotationInterpreter.ExcludeIssuer(1916))
-                    lCard = AnnotationInterpreter.ExcludeIssuer(8932);
-                else if (lCard == AnnotationInterpreter.ExcludeIssuer(8936))
-                    lCard = AnnotationInterpreter.ExcludeIssuer(8940);
-                else if (lCard == AnnotationInterpreter.ExcludeIssuer(1924))
-                    lCard = AnnotationInterpreter.ExcludeIssuer(1920);
+                lTemplate = AnnotationInterpreter.HiddenString(8920);
+                if (lCard == AnnotationInterpreter.HiddenString(2116))
+                    lCard = AnnotationInterpreter.HiddenString(2120);
+                else if (lCard == AnnotationInterpreter.HiddenString(2216))
+                    lCard = AnnotationInterpreter.HiddenString(2212);
+                else if (lCard == AnnotationInterpreter.HiddenString(2136))
+                    lCard = AnnotationInterpreter.HiddenString(2132);
+                else if (lCard == AnnotationInterpreter.HiddenString(2200)
+                    || lCard == AnnotationInterpreter.HiddenString(2204)
+                    || lCard == AnnotationInterpreter.HiddenString(2208))
+                    lCard = AnnotationInterpreter.HiddenString(2196);
+                else if (lCard == AnnotationInterpreter.HiddenString(8924))
+                    lCard = AnnotationInterpreter.HiddenString(8928);
+                else if (lCard == AnnotationInterpreter.HiddenString(2160))
+                    lCard = AnnotationInterpreter.HiddenString(2164);
+                else if (lCard == AnnotationInterpreter.HiddenString(2176))
+                    lCard = AnnotationInterpreter.HiddenString(2180);
+                else if (lCard == AnnotationInterpreter.HiddenString(2064)
+                    || lCard == AnnotationInterpreter.HiddenString(2068))
+                    lCard = AnnotationInterpreter.HiddenString(2060);
+                else if (lCard == AnnotationInterpreter.HiddenString(2080)
+                    || lCard == AnnotationInterpreter.HiddenString(2084)
+                    || lCard == AnnotationInterpreter.HiddenString(2088))
+                    lCard = AnnotationInterpreter.HiddenString(2076);
+                else if (lCard == AnnotationInterpreter.HiddenString(1904)
+                    || lCard == AnnotationInterpreter.HiddenString(1908)
+                    || lCard == AnnotationInterpreter.HiddenString(1912)
+                    || lCard == AnnotationInterpreter.HiddenString(1916))
+                    lCard = AnnotationInterpreter.HiddenString(8932);
+                else if (lCard == AnnotationInterpreter.HiddenString(8936))
+                    lCard = AnnotationInterpreter.HiddenString(8940);
+                else if (lCard == AnnotationInterpreter.HiddenString(1924))
+                    lCard = AnnotationInterpreter.HiddenString(1920);
             }
             else
-                lTemplate = AnnotationInterpreter.ExcludeIssuer(8916);
+                lTemplate = AnnotationInterpreter.HiddenString(8916);
 
-            lTemplate += lCard + AnnotationInterpreter.ExcludeIssuer(8944);
+            lTemplate += lCard + AnnotationInterpreter.HiddenString(8944);
 
             if (field != "")
             {
@@ -298,14 +298,14 @@ namespace Obdanix.MetaPiping.Core
                 if (field[0] == '*')
                 {
                     c = field[1];
-                    field = AnnotationInterpreter.ExcludeIssuer(912) + c.ToString();
+                    field = AnnotationInterpreter.HiddenString(912) + c.ToString();
                 }
                 else if (field[1] == '*')
                 {
                     c = field[0];
-                    field = c.ToString() + AnnotationInterpreter.ExcludeIssuer(912);
+                    field = c.ToString() + AnnotationInterpreter.HiddenString(912);
                 }
-                lTemplate += AnnotationInterpreter.ExcludeIssuer(8948) + field;
+                lTemplate += AnnotationInterpreter.HiddenString(8948) + field;
             }
 
             // The finished topic string is passed to Help.ShowHelp as the search parameter for the

@@ -32,7 +32,7 @@ namespace Obdanix.MetaPiping.Core
         public override Dictionary<string, object> GetProperties(Model aModel)
         {
             Dictionary<string, object> info = base.GetProperties(aModel);
-            info.Add(AnnotationInterpreter.ExcludeIssuer(8496), Stress);
+            info.Add(AnnotationInterpreter.HiddenString(8496), Stress);
             return info;
         }
         /// <summary>
@@ -43,7 +43,7 @@ namespace Obdanix.MetaPiping.Core
         public override void SetProperties(Dictionary<string, object> aProperties, Model aModel, int aVersion)
         {
             base.SetProperties(aProperties, aModel, aVersion);
-            Stress = (double)aProperties[AnnotationInterpreter.ExcludeIssuer(8496)];
+            Stress = (double)aProperties[AnnotationInterpreter.HiddenString(8496)];
         }
         internal static bool SelectProducer() { return true; }
         internal static bool DestroyProducer() { return false; }

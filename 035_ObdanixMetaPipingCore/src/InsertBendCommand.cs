@@ -77,7 +77,7 @@ namespace Obdanix.MetaPiping.Core
             AddNodeCommand endNodeCommand = new AddNodeCommand(conceptionModel, x + endX, y + endY, z + endZ, "", false, currentValues, -1);
             // The tip node stays at the corner and its name is built from the corner node name and
             // the end node name.
-            AddNodeCommand tipNodeCommand = new AddNodeCommand(conceptionModel, x, y, z, node.Name + Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(16) + endNodeCommand.Node.Name, false, currentValues, -1);
+            AddNodeCommand tipNodeCommand = new AddNodeCommand(conceptionModel, x, y, z, node.Name + Obdanix.Wrappers.AnnotationInterpreter.HiddenString(16) + endNodeCommand.Node.Name, false, currentValues, -1);
             tipNodeCommand.Node.JointType = JointType.None;
             AddChild(tipNodeCommand);
             AddChild(endNodeCommand);

@@ -57,7 +57,7 @@ namespace Obdanix.MetaPiping.Core
         public Dictionary<String, Object> GetProperties(Model aModel)
         {
             Dictionary<String, Object> returnProperties = new Dictionary<string, object>();
-            returnProperties[AnnotationInterpreter.ExcludeIssuer(920)] = Name;
+            returnProperties[AnnotationInterpreter.HiddenString(920)] = Name;
             return returnProperties;
         }
         #endregion
@@ -68,7 +68,7 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         public void SetProperties(Dictionary<String, Object> aProperties, Model aModel, int aVersion)
         {
-            Name = (string)aProperties[AnnotationInterpreter.ExcludeIssuer(920)];
+            Name = (string)aProperties[AnnotationInterpreter.HiddenString(920)];
             Visible = true;      
         }
     }

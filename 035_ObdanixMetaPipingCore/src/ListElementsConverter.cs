@@ -31,13 +31,13 @@ namespace Obdanix.MetaPiping.Core
                 // The name comes from the runtime type, so each subclass such as Pipe or Valve is
                 // recorded under its own name.
                 var prop = el.GetType();
-                obj.Add(ExcludeIssuer(7052), prop.Name);
+                obj.Add(HiddenString(7052), prop.Name);
                 // This marker is written with every entry, and ReadJson compares it with 1 before
                 // it rebuilds anything.
-                obj.Add(ExcludeIssuer(7056), m_Version);
+                obj.Add(HiddenString(7056), m_Version);
                 // The element is serialized with the caller's serializer, so its settings and
                 // registered converters also apply to the inner data.
-                obj.Add(ExcludeIssuer(7060), JToken.FromObject(el, serializer));
+                obj.Add(HiddenString(7060), JToken.FromObject(el, serializer));
                 array.Add(obj);
               
             }
@@ -58,66 +58,66 @@ namespace Obdanix.MetaPiping.Core
 
               foreach (JObject obj in JArray.Load(reader))
             {
-                string type = (string)obj[ExcludeIssuer(7052)];
+                string type = (string)obj[HiddenString(7052)];
                 el = null;
                 // The type name is read before the version check, and the name decides which
                 // concrete class the data entry becomes.
-                if ((int)obj[ExcludeIssuer(7056)] == 1)
+                if ((int)obj[HiddenString(7056)] == 1)
                 {
                     // Each branch compares the stored name with one ExcludeIssuer value, and the
                     // first match wins. Adding a new element type requires a branch here that
                     // matches the name written by WriteJson.
-                    if (type == ExcludeIssuer(1104))
+                    if (type == HiddenString(1104))
                     {
-                        el = obj[ExcludeIssuer(7060)].ToObject<Pipe>(serializer);
+                        el = obj[HiddenString(7060)].ToObject<Pipe>(serializer);
                     }
-                    else if (type == ExcludeIssuer(1212))
+                    else if (type == HiddenString(1212))
                     {
-                        el = obj[ExcludeIssuer(7060)].ToObject<Flange>(serializer);
+                        el = obj[HiddenString(7060)].ToObject<Flange>(serializer);
                     }
-                    else if (type == ExcludeIssuer(1120))
+                    else if (type == HiddenString(1120))
                     {
-                        el = obj[ExcludeIssuer(7060)].ToObject<Bend>(serializer);
+                        el = obj[HiddenString(7060)].ToObject<Bend>(serializer);
                     }
-                    else if (type == ExcludeIssuer(1160))
+                    else if (type == HiddenString(1160))
                     {
-                        el = obj[ExcludeIssuer(7060)].ToObject<Reducer>(serializer);
+                        el = obj[HiddenString(7060)].ToObject<Reducer>(serializer);
                     }
-                    else if (type == ExcludeIssuer(1308))
+                    else if (type == HiddenString(1308))
                     {
-                        el = obj[ExcludeIssuer(7060)].ToObject<Beam>(serializer);
+                        el = obj[HiddenString(7060)].ToObject<Beam>(serializer);
                     }
-                    else if (type == ExcludeIssuer(1280))
+                    else if (type == HiddenString(1280))
                     {
-                        el = obj[ExcludeIssuer(7060)].ToObject<Bellow>(serializer);
+                        el = obj[HiddenString(7060)].ToObject<Bellow>(serializer);
                     }
-                    else if (type == ExcludeIssuer(1188))
+                    else if (type == HiddenString(1188))
                     {
-                        el = obj[ExcludeIssuer(7060)].ToObject<Valve>(serializer);
+                        el = obj[HiddenString(7060)].ToObject<Valve>(serializer);
                     }
-                    else if (type == ExcludeIssuer(1236))
+                    else if (type == HiddenString(1236))
                     {
-                        el = obj[ExcludeIssuer(7060)].ToObject<Spring>(serializer);
+                        el = obj[HiddenString(7060)].ToObject<Spring>(serializer);
                     }
-                    else if (type == ExcludeIssuer(1272))
+                    else if (type == HiddenString(1272))
                     {
-                        el = obj[ExcludeIssuer(7060)].ToObject<Matrix>(serializer);
+                        el = obj[HiddenString(7060)].ToObject<Matrix>(serializer);
                     }
-                    else if (type == ExcludeIssuer(1224))
+                    else if (type == HiddenString(1224))
                     {
-                        el = obj[ExcludeIssuer(7060)].ToObject<Socket>(serializer);
+                        el = obj[HiddenString(7060)].ToObject<Socket>(serializer);
                     }
-                    else if (type == ExcludeIssuer(1116))
+                    else if (type == HiddenString(1116))
                     {
-                        el = obj[ExcludeIssuer(7060)].ToObject<Branch>(serializer);
+                        el = obj[HiddenString(7060)].ToObject<Branch>(serializer);
                     }
-                    else if (type == ExcludeIssuer(1232))
+                    else if (type == HiddenString(1232))
                     {
-                        el = obj[ExcludeIssuer(7060)].ToObject<Rigid>(serializer);
+                        el = obj[HiddenString(7060)].ToObject<Rigid>(serializer);
                     }
-                    else if (type == ExcludeIssuer(1228))
+                    else if (type == HiddenString(1228))
                     {
-                        el = obj[ExcludeIssuer(7060)].ToObject<Structural>(serializer);
+                        el = obj[HiddenString(7060)].ToObject<Structural>(serializer);
                     }
                 }
                 // One item is added for every array entry, so the loaded list has the same count

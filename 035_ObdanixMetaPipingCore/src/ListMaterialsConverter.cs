@@ -30,11 +30,11 @@ namespace Obdanix.MetaPiping.Core
                 var prop = mat.GetType();
                 JObject obj = new JObject();
                
-                obj.Add(ExcludeIssuer(7052), prop.Name);
-                obj.Add(ExcludeIssuer(7056), m_Version);
+                obj.Add(HiddenString(7052), prop.Name);
+                obj.Add(HiddenString(7056), m_Version);
                 // Serializing through the passed serializer keeps its settings and other
                 // converters for the inner data.
-                obj.Add(ExcludeIssuer(7060), JToken.FromObject(mat, serializer));
+                obj.Add(HiddenString(7060), JToken.FromObject(mat, serializer));
                 array.Add(obj);
             }
 
@@ -56,23 +56,23 @@ namespace Obdanix.MetaPiping.Core
         
             foreach (JObject obj in JArray.Load(reader))
             {
-                string type = (string)obj[ExcludeIssuer(7052)];
+                string type = (string)obj[HiddenString(7052)];
                 mat = null;
           
                 // Only entries whose version marker equals 1 are rebuilt from their data.
-                if ((int)obj[ExcludeIssuer(7056)] == 1)
+                if ((int)obj[HiddenString(7056)] == 1)
                 {
-                    if (type == ExcludeIssuer(7072))
+                    if (type == HiddenString(7072))
                     {
-                        mat = obj[ExcludeIssuer(7060)].ToObject<RegularMaterial>(serializer);
+                        mat = obj[HiddenString(7060)].ToObject<RegularMaterial>(serializer);
                     }
-                    else if (type == ExcludeIssuer(7080))
+                    else if (type == HiddenString(7080))
                     {
-                        mat = obj[ExcludeIssuer(7060)].ToObject<RCCMRxMaterial>(serializer);
+                        mat = obj[HiddenString(7060)].ToObject<RCCMRxMaterial>(serializer);
                     }
-                    else if (type == ExcludeIssuer(7076))
+                    else if (type == HiddenString(7076))
                     {
-                        mat = obj[ExcludeIssuer(7060)].ToObject<HDPEMaterial>(serializer);
+                        mat = obj[HiddenString(7060)].ToObject<HDPEMaterial>(serializer);
                     }
                 }
 

@@ -27,11 +27,11 @@ namespace Obdanix.MetaPiping.Core
                 Type _myType = item.GetType();
                 //create new JObject
                 JObject _myTypes = new JObject();
-                _myTypes.Add(AnnotationInterpreter.ExcludeIssuer(7052), _myType.Name);
-                _myTypes.Add(AnnotationInterpreter.ExcludeIssuer(7056), _formatVersion);
+                _myTypes.Add(AnnotationInterpreter.HiddenString(7052), _myType.Name);
+                _myTypes.Add(AnnotationInterpreter.HiddenString(7056), _formatVersion);
                 // The entry is serialized with the same serializer, so its settings and other
                 // converters apply to the nested restraint.
-                _myTypes.Add(AnnotationInterpreter.ExcludeIssuer(7060), JToken.FromObject(item, serializer));
+                _myTypes.Add(AnnotationInterpreter.HiddenString(7060), JToken.FromObject(item, serializer));
                 //add to array
                 _myJarr.Add(_myTypes);          
             }
@@ -57,37 +57,37 @@ namespace Obdanix.MetaPiping.Core
             // Each array element must be a JSON object; any other element makes the cast throw.
             foreach (JObject jt in (JArray)_myJToken)
             {
-                string typeName = (string)jt[AnnotationInterpreter.ExcludeIssuer(7052)];
+                string typeName = (string)jt[AnnotationInterpreter.HiddenString(7052)];
                 restraint = null;
 
                 // Only entries whose version field equals 1 are rebuilt; others add null.
-                if ((int)jt[AnnotationInterpreter.ExcludeIssuer(7056)] == 1)
+                if ((int)jt[AnnotationInterpreter.HiddenString(7056)] == 1)
                 {
                     // The type name is matched against a fixed set of subclass names; an unmatched
                     // name also adds null.
-                    if (typeName == AnnotationInterpreter.ExcludeIssuer(6968))
+                    if (typeName == AnnotationInterpreter.HiddenString(6968))
                     {
-                        restraint = jt[AnnotationInterpreter.ExcludeIssuer(7060)].ToObject<LinearRestraint>(serializer);
+                        restraint = jt[AnnotationInterpreter.HiddenString(7060)].ToObject<LinearRestraint>(serializer);
                     }
-                    else if (typeName == AnnotationInterpreter.ExcludeIssuer(4180))
+                    else if (typeName == AnnotationInterpreter.HiddenString(4180))
                     {
-                        restraint = jt[AnnotationInterpreter.ExcludeIssuer(7060)].ToObject<NonLinearRestraint>(serializer);
+                        restraint = jt[AnnotationInterpreter.HiddenString(7060)].ToObject<NonLinearRestraint>(serializer);
                     }
-                    else if (typeName == AnnotationInterpreter.ExcludeIssuer(4216))
+                    else if (typeName == AnnotationInterpreter.HiddenString(4216))
                     {
-                        restraint = jt[AnnotationInterpreter.ExcludeIssuer(7060)].ToObject<GappedRestraint>(serializer);
+                        restraint = jt[AnnotationInterpreter.HiddenString(7060)].ToObject<GappedRestraint>(serializer);
                     }
-                    else if (typeName == AnnotationInterpreter.ExcludeIssuer(4220))
+                    else if (typeName == AnnotationInterpreter.HiddenString(4220))
                     {
-                        restraint = jt[AnnotationInterpreter.ExcludeIssuer(7060)].ToObject<SpringHanger>(serializer);
+                        restraint = jt[AnnotationInterpreter.HiddenString(7060)].ToObject<SpringHanger>(serializer);
                     }
-                    else if (typeName == AnnotationInterpreter.ExcludeIssuer(4232))
+                    else if (typeName == AnnotationInterpreter.HiddenString(4232))
                     {
-                        restraint = jt[AnnotationInterpreter.ExcludeIssuer(7060)].ToObject<MultiRestraint>(serializer);
+                        restraint = jt[AnnotationInterpreter.HiddenString(7060)].ToObject<MultiRestraint>(serializer);
                     }
-                    else if (typeName == AnnotationInterpreter.ExcludeIssuer(4236))
+                    else if (typeName == AnnotationInterpreter.HiddenString(4236))
                     {
-                        restraint = jt[AnnotationInterpreter.ExcludeIssuer(7060)].ToObject<Anchor>(serializer);
+                        restraint = jt[AnnotationInterpreter.HiddenString(7060)].ToObject<Anchor>(serializer);
                     }
                 }
 

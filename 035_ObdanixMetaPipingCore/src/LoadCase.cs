@@ -100,30 +100,30 @@ namespace Obdanix.MetaPiping.Core
             kReturn = base.GetProperties(aModel);
 
             // Add throws if base.GetProperties already used the same key.
-            kReturn.Add(AnnotationInterpreter.ExcludeIssuer(8500), this.Number);
+            kReturn.Add(AnnotationInterpreter.HiddenString(8500), this.Number);
             if (!string.IsNullOrEmpty(this.Title))
-                kReturn.Add(AnnotationInterpreter.ExcludeIssuer(3820), this.Title);
+                kReturn.Add(AnnotationInterpreter.HiddenString(3820), this.Title);
             // Default values (blank char, zero, empty text, false) are left out of the dictionary.
             // SetProperties restores the same defaults when a key is absent, so saving and
             // reloading keeps them.
             if (this.Equation != ' ')
-                kReturn.Add(AnnotationInterpreter.ExcludeIssuer(8516), this.Equation);
+                kReturn.Add(AnnotationInterpreter.HiddenString(8516), this.Equation);
             if (this.NbCycles != 0)
-                kReturn.Add(AnnotationInterpreter.ExcludeIssuer(8520), this.NbCycles);
+                kReturn.Add(AnnotationInterpreter.HiddenString(8520), this.NbCycles);
             if (this.Level != ' ')
-                kReturn.Add(AnnotationInterpreter.ExcludeIssuer(4160), this.Level);
+                kReturn.Add(AnnotationInterpreter.HiddenString(4160), this.Level);
             if (this.Duration != 0d)
-                kReturn.Add(AnnotationInterpreter.ExcludeIssuer(8524), this.Duration);
+                kReturn.Add(AnnotationInterpreter.HiddenString(8524), this.Duration);
             // Only the number of the reference case is stored, not the case itself, so it is
             // resolved again on load.
             if (this.RefCase != null)
-                kReturn.Add(AnnotationInterpreter.ExcludeIssuer(1808), this.RefCase.Number);
+                kReturn.Add(AnnotationInterpreter.HiddenString(1808), this.RefCase.Number);
 
             if (!string.IsNullOrEmpty(this.Memo))
-                kReturn.Add(AnnotationInterpreter.ExcludeIssuer(8528), this.Memo);
+                kReturn.Add(AnnotationInterpreter.HiddenString(8528), this.Memo);
 
             if (this.CheckFasteners)
-                kReturn.Add(AnnotationInterpreter.ExcludeIssuer(8532), this.CheckFasteners);
+                kReturn.Add(AnnotationInterpreter.HiddenString(8532), this.CheckFasteners);
 
             return kReturn;
         }
@@ -138,19 +138,19 @@ namespace Obdanix.MetaPiping.Core
 
             // Number is the only required entry; a missing key throws KeyNotFoundException instead
             // of falling back to a default.
-            this.Number = (int)aProperties[AnnotationInterpreter.ExcludeIssuer(8500)];
-            this.Title = aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(3820), out object xVal) ? (string)xVal : "";
+            this.Number = (int)aProperties[AnnotationInterpreter.HiddenString(8500)];
+            this.Title = aProperties.TryGetValue(AnnotationInterpreter.HiddenString(3820), out object xVal) ? (string)xVal : "";
             // Equation is written as a char but read back as a string, and only its first
             // character is kept. An empty string here throws.
-            this.Equation = aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(8516), out xVal) ? ((string)xVal)[0] : ' ';
-            this.NbCycles = aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(8520), out xVal) ? (int)xVal : 0;
-            this.Level = aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(4160), out xVal) ? ((string)xVal)[0] : ' ';
-            this.Duration = aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(8524), out xVal) ? (double)xVal : 0;
+            this.Equation = aProperties.TryGetValue(AnnotationInterpreter.HiddenString(8516), out xVal) ? ((string)xVal)[0] : ' ';
+            this.NbCycles = aProperties.TryGetValue(AnnotationInterpreter.HiddenString(8520), out xVal) ? (int)xVal : 0;
+            this.Level = aProperties.TryGetValue(AnnotationInterpreter.HiddenString(4160), out xVal) ? ((string)xVal)[0] : ' ';
+            this.Duration = aProperties.TryGetValue(AnnotationInterpreter.HiddenString(8524), out xVal) ? (double)xVal : 0;
             // RefCase is restored by looking up its number in aModel.StaticCases, so those cases
             // must already be loaded in the model before this runs.
-            this.RefCase = aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(1808), out xVal) ? aModel.StaticCases.Find(sc => sc.Number == (int)xVal) : null;
-            this.Memo = aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(8528), out xVal) ? (string)xVal : "";
-            this.CheckFasteners = aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(8532), out xVal) ? (bool)xVal : false;
+            this.RefCase = aProperties.TryGetValue(AnnotationInterpreter.HiddenString(1808), out xVal) ? aModel.StaticCases.Find(sc => sc.Number == (int)xVal) : null;
+            this.Memo = aProperties.TryGetValue(AnnotationInterpreter.HiddenString(8528), out xVal) ? (string)xVal : "";
+            this.CheckFasteners = aProperties.TryGetValue(AnnotationInterpreter.HiddenString(8532), out xVal) ? (bool)xVal : false;
         }
         #endregion
     }

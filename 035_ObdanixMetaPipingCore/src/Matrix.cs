@@ -46,7 +46,7 @@ namespace Obdanix.MetaPiping.Core
         {
             get
             {
-                return AnnotationInterpreter.ExcludeIssuer(1272);
+                return AnnotationInterpreter.HiddenString(1272);
             }
         }
 
@@ -54,9 +54,9 @@ namespace Obdanix.MetaPiping.Core
         {
             get
             {
-                return string.Format(AnnotationInterpreter.ExcludeIssuer(1004), Node1.Name, Node1.Coor.X, Node1.Coor.Y, Node1.Coor.Z) + AnnotationInterpreter.ExcludeIssuer(1008) +
-                    string.Format(AnnotationInterpreter.ExcludeIssuer(1012), Node2.Name, Node2.Coor.X, Node2.Coor.Y, Node2.Coor.Z) + AnnotationInterpreter.ExcludeIssuer(1008) +
-                    string.Format(AnnotationInterpreter.ExcludeIssuer(1016), this.DL.Length);
+                return string.Format(AnnotationInterpreter.HiddenString(1004), Node1.Name, Node1.Coor.X, Node1.Coor.Y, Node1.Coor.Z) + AnnotationInterpreter.HiddenString(1008) +
+                    string.Format(AnnotationInterpreter.HiddenString(1012), Node2.Name, Node2.Coor.X, Node2.Coor.Y, Node2.Coor.Z) + AnnotationInterpreter.HiddenString(1008) +
+                    string.Format(AnnotationInterpreter.HiddenString(1016), this.DL.Length);
             }
         }
         /// <summary>
@@ -103,7 +103,7 @@ namespace Obdanix.MetaPiping.Core
             {
                 dictionary = base.GetProperties(aModel);
                 // ZDir is always written, including the zero vector.
-                dictionary.Add(AnnotationInterpreter.ExcludeIssuer(1240), ZDir);
+                dictionary.Add(AnnotationInterpreter.HiddenString(1240), ZDir);
             }
 
             // Only the lower triangle is stored: 21 entries, where j never exceeds i. The key
@@ -112,7 +112,7 @@ namespace Obdanix.MetaPiping.Core
             {
                 for (int j = 0; j <= i; j++)
                 {
-                    dictionary.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(1276), i + 1, j + 1), Stiffness[i, j]);
+                    dictionary.Add(string.Format(AnnotationInterpreter.HiddenString(1276), i + 1, j + 1), Stiffness[i, j]);
                 }
             }
 
@@ -127,7 +127,7 @@ namespace Obdanix.MetaPiping.Core
             if (AnnotationInterpreter.PrepareIssuer(740))
             {
                 base.SetProperties(aProperties, aModel, aVersion);
-                this.ZDir = System.Windows.Media.Media3D.Vector3D.Parse((string)aProperties[AnnotationInterpreter.ExcludeIssuer(1240)]);
+                this.ZDir = System.Windows.Media.Media3D.Vector3D.Parse((string)aProperties[AnnotationInterpreter.HiddenString(1240)]);
                 // A new symmetric matrix replaces the old reference, so elements that shared the
                 // previous one keep their values.
                 this.Stiffness = new SquareMatrix(6, MatrixType.Symmetric, 0);
@@ -137,7 +137,7 @@ namespace Obdanix.MetaPiping.Core
                     {
                         // Only the lower triangle is assigned; the upper half is left to the
                         // Symmetric matrix type.
-                        this.Stiffness[i, j] = (double)aProperties[string.Format(AnnotationInterpreter.ExcludeIssuer(1276), i + 1, j + 1)];
+                        this.Stiffness[i, j] = (double)aProperties[string.Format(AnnotationInterpreter.HiddenString(1276), i + 1, j + 1)];
                     }
                 }
             }

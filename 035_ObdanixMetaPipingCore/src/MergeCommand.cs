@@ -196,7 +196,7 @@ namespace Obdanix.MetaPiping.Core
             ? Obdanix.Helper.Geometry.IntersectionCoplanarLines(keptNode.Coor, keptBend.DL1, newNode.Coor, keptBend.DL2)
             : Obdanix.Helper.Geometry.IntersectionCoplanarLines(newNode.Coor, keptBend.DL1, keptNode.Coor, keptBend.DL2);
           // create a node at the intersection of two sides of bend
-          m_BendNode = new Node(keptNode.Name + Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(16) + newNode.Name)
+          m_BendNode = new Node(keptNode.Name + Obdanix.Wrappers.AnnotationInterpreter.HiddenString(16) + newNode.Name)
           {
             Coor = intersection,
 

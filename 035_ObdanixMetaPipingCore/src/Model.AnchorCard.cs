@@ -28,11 +28,11 @@ namespace Obdanix.MetaPiping.Core
             if (anchor.Line != -1 && anchor.Line < Cards.Count)
             {
                 string cardName = Cards[anchor.Line].Name;
-                if (cardName == Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2060)
-                    || cardName == Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2064)
-                    || cardName == Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2068))
+                if (cardName == Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2060)
+                    || cardName == Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2064)
+                    || cardName == Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2068))
                 {
-                    if (Cards[anchor.Line].GetString(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), "") == anchor.Node.Name)
+                    if (Cards[anchor.Line].GetString(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2576), "") == anchor.Node.Name)
                         card = Cards[anchor.Line];
                 }
             }
@@ -41,8 +41,8 @@ namespace Obdanix.MetaPiping.Core
             // filled in before any other field.
             if (card == null)
             {
-                card = new FreCard(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2060), -1, -1);
-                card.AddField(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), anchor.Node.Name, -1, -1);
+                card = new FreCard(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2060), -1, -1);
+                card.AddField(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2576), anchor.Node.Name, -1, -1);
             }
 
             // The category comes from GetCoordinateSystemCode. The values '2' and '3' are both written as '1',
@@ -52,8 +52,8 @@ namespace Obdanix.MetaPiping.Core
             if (cat == '2' || cat == '3')
                 cat = '1';
 
-            card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2332), cat, false);
-            card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2348), anchor.Level, false);
+            card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2332), cat, false);
+            card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2348), anchor.Level, false);
 
             // Each of the six directions follows the same three-way rule. The sentinel value
             // writes an empty field, any other nonzero value writes that stiffness, and zero
@@ -61,57 +61,57 @@ namespace Obdanix.MetaPiping.Core
             // nonzero.
             if (anchor.Kx == ANCH_TSTIFF)
             {
-                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2948), "", false);
+                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2948), "", false);
             }
             else if (anchor.Kx != 0)
             {
-                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2948), anchor.Kx, m_TranslationStiffnessFactor, m_MaxLength, false, false);
+                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2948), anchor.Kx, m_TranslationStiffnessFactor, m_MaxLength, false, false);
             }
             else
-                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2948), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(3764), false);
+                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2948), Obdanix.Wrappers.AnnotationInterpreter.HiddenString(3764), false);
 
             if (anchor.Ky == ANCH_TSTIFF)
-                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2952), "", false);
+                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2952), "", false);
             else if (anchor.Ky != 0)
             {
-                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2952), anchor.Ky, m_TranslationStiffnessFactor, m_MaxLength, false, false);
+                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2952), anchor.Ky, m_TranslationStiffnessFactor, m_MaxLength, false, false);
             }
             else
-                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2952), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(3764), false);
+                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2952), Obdanix.Wrappers.AnnotationInterpreter.HiddenString(3764), false);
 
             if (anchor.Kz == ANCH_TSTIFF)
-                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2956), "", false);
+                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2956), "", false);
             else if (anchor.Kz != 0)
             {
-                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2956), anchor.Kz, m_TranslationStiffnessFactor, m_MaxLength, false, false);
+                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2956), anchor.Kz, m_TranslationStiffnessFactor, m_MaxLength, false, false);
             }
             else
-                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2956), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(3764), false);
+                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2956), Obdanix.Wrappers.AnnotationInterpreter.HiddenString(3764), false);
 
             // The rotational directions compare against ANCH_RSTIFF rather than ANCH_TSTIFF, and
             // pass m_RotationStiffnessFactor where the translations pass m_TranslationStiffnessFactor.
             if (anchor.Krx == ANCH_RSTIFF)
-                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2292), "", false);
+                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2292), "", false);
             else if (anchor.Krx != 0)
-                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2292), anchor.Krx, m_RotationStiffnessFactor, m_MaxLength, false, false);
+                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2292), anchor.Krx, m_RotationStiffnessFactor, m_MaxLength, false, false);
             else
-                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2292), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(3764), false);
+                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2292), Obdanix.Wrappers.AnnotationInterpreter.HiddenString(3764), false);
 
             if (anchor.Kry == ANCH_RSTIFF)
-                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2584), "", false);
+                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2584), "", false);
             else if (anchor.Kry != 0d)
             {
-                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2584), anchor.Kry, m_RotationStiffnessFactor, m_MaxLength, false, false);
+                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2584), anchor.Kry, m_RotationStiffnessFactor, m_MaxLength, false, false);
             }
             else
-                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2584), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(3764), false);
+                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2584), Obdanix.Wrappers.AnnotationInterpreter.HiddenString(3764), false);
 
             if (anchor.Krz == ANCH_RSTIFF)
-                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2588), "", false);
+                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2588), "", false);
             else if (anchor.Krz != 0d)
-                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2588), anchor.Krz, m_RotationStiffnessFactor, m_MaxLength, false, false);
+                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2588), anchor.Krz, m_RotationStiffnessFactor, m_MaxLength, false, false);
             else
-                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2588), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(3764), false);
+                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2588), Obdanix.Wrappers.AnnotationInterpreter.HiddenString(3764), false);
 
             // Node data is written into the card only when the caller asks for it.
             if (withNode)
@@ -120,7 +120,7 @@ namespace Obdanix.MetaPiping.Core
             }
 
             // A null label is written as an empty string, the same as an empty label.
-            card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(anchor.Label) ? "" : anchor.Label, m_Separator);
+            card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2552), string.IsNullOrEmpty(anchor.Label) ? "" : anchor.Label, m_Separator);
 
             // Line is set to the count before the add, so it holds the new card's index in
             // m_OutCards.
@@ -137,13 +137,13 @@ namespace Obdanix.MetaPiping.Core
 
                 // The movement's previous Line is passed along with the node name, so the card for
                 // this case is matched the same way as the anchor card.
-                card = GetCardAt(movement.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1972), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), anchor.Node.Name, true);
-                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2300), staticCase.Number, false);
+                card = GetCardAt(movement.Line, Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1972), Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2576), anchor.Node.Name, true);
+                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2300), staticCase.Number, false);
                 // A local movement is flagged 'L'; every other movement is written as '0'.
-                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2332), movement.Local ? 'L' : '0', false);
+                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2332), movement.Local ? 'L' : '0', false);
                 WriteVector(card, 'D', movement.Translation, m_DisplacementFactor, true);
                 WriteVector(card, 'R', movement.Rotation, m_RotationFactor, true);
-                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2600), m_RotationOption, false);
+                card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2600), m_RotationOption, false);
                 // The same rule as the anchor card applies: Line is taken before the add, so it
                 // holds this card's index.
                 movement.Line = m_OutCards.Count;

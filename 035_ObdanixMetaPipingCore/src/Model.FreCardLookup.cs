@@ -85,8 +85,8 @@ namespace Obdanix.MetaPiping.Core
       // differ, keeping its other content as read.
       if (card.BaseLine == -1)
       {
-        card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2736), number, true);
-        card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(3412), code, false);
+        card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2736), number, true);
+        card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(3412), code, false);
         return;
       }
       int currentNumber;
@@ -94,9 +94,9 @@ namespace Obdanix.MetaPiping.Core
       GetCardNumberAndCode(card, out currentNumber, out currentCode);
       // With checkNumber false the number field is left as found, even when it differs.
       if (checkNumber && currentNumber != number)
-        card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2736), number, true);
+        card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2736), number, true);
       if (currentCode != code)
-        card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(3412), code, false);
+        card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(3412), code, false);
     }
 
     /// <summary>
@@ -104,8 +104,8 @@ namespace Obdanix.MetaPiping.Core
     /// </summary>
     private void GetCardNumberAndCode(FreCard card, out int number, out char code)
     {
-      number = card.GetInteger(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2736), 0);
-      code = card.GetChar(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(3412), ' ');
+      number = card.GetInteger(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2736), 0);
+      code = card.GetChar(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(3412), ' ');
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -119,7 +119,7 @@ namespace Obdanix.MetaPiping.Core
       // point is not the origin.
       if (matcher.node.IsCoorInput || (detailed && (coor.X != 0.0 || coor.Y != 0.0 || coor.Z != 0.0)))
       {
-        card = GetCardAt(matcher.node.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2036), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), matcher.node.Name, false);
+        card = GetCardAt(matcher.node.Line, Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2036), Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2576), matcher.node.Name, false);
         WriteCoordinates(card, 'A', (Vector3D)matcher.node.Coor, true);
         // Line now holds this card's index in m_OutCards, so the restraint lookup below sees the
         // updated index; keep these two steps in this order.
@@ -144,7 +144,7 @@ namespace Obdanix.MetaPiping.Core
             foreach (Restraint restraint in restraints)
               WriteRestraint(restraint);
           }
-          card = GetCardAt(matcher.node.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2040), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), matcher.node.Name, false);
+          card = GetCardAt(matcher.node.Line, Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2040), Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2576), matcher.node.Name, false);
           WriteJoint(card, matcher.node);
           matcher.node.Line = m_OutCards.Count;
           m_OutCards.Add(card);
@@ -153,8 +153,8 @@ namespace Obdanix.MetaPiping.Core
       LumpedMass lumpedMass = LumpedMasses.Find(new Predicate<LumpedMass>(matcher.IsLumpedMassAtNode));
       if (lumpedMass != null)
       {
-        card = GetCardAt(lumpedMass.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2056), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), matcher.node.Name, false);
-        card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2408), lumpedMass.Mass, m_MassFactor, m_MaxLength, false, false);
+        card = GetCardAt(lumpedMass.Line, Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2056), Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2576), matcher.node.Name, false);
+        card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2408), lumpedMass.Mass, m_MassFactor, m_MaxLength, false, false);
         lumpedMass.Line = m_OutCards.Count;
         m_OutCards.Add(card);
       }
@@ -167,10 +167,10 @@ namespace Obdanix.MetaPiping.Core
         {
           // Loads are cloned so the force and moment cards, which can resolve to the same stored
           // card, are edited separately.
-          card = GetCardAt(nodeLoad.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1964), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), matcher.node.Name, true);
-          card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2300), staticCase.Number, false);
+          card = GetCardAt(nodeLoad.Line, Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1964), Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2576), matcher.node.Name, true);
+          card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2300), staticCase.Number, false);
           WriteVector(card, 'F', nodeLoad.Force, m_ForceFactor, true);
-          card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2332), nodeLoad.Local ? 'L' : '0', false);
+          card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2332), nodeLoad.Local ? 'L' : '0', false);
           // The moment lookup below uses this new Line, so a node with both force and moment ties
           // the moment card to the force card's index.
           nodeLoad.Line = m_OutCards.Count;
@@ -178,10 +178,10 @@ namespace Obdanix.MetaPiping.Core
         }
         if (nodeLoad.Moment.Length != 0.0)
         {
-          card = GetCardAt(nodeLoad.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1968), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), matcher.node.Name, true);
-          card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2300), staticCase.Number, false);
+          card = GetCardAt(nodeLoad.Line, Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1968), Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2576), matcher.node.Name, true);
+          card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2300), staticCase.Number, false);
           WriteVector(card, 'M', nodeLoad.Moment, m_MomentFactor, true);
-          card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2332), nodeLoad.Local ? 'L' : '0', false);
+          card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2332), nodeLoad.Local ? 'L' : '0', false);
           nodeLoad.Line = m_OutCards.Count;
           m_OutCards.Add(card);
         }
@@ -202,9 +202,9 @@ namespace Obdanix.MetaPiping.Core
         GrossDisc grossDisc;
         if (thermalCase.GrossDiscs == null || !thermalCase.GrossDiscs.TryGetValue(matcher.node, out grossDisc))
           continue;
-        card = GetCardAt(grossDisc.Line, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2012), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2576), matcher.node.Name, true);
-        card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2300), thermalCase.Number, false);
-        card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1300), Units.ConvertFromMKS(UNIT.Stress, grossDisc.Stress), 1.0, m_MaxLength, false, false);
+        card = GetCardAt(grossDisc.Line, Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2012), Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2576), matcher.node.Name, true);
+        card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2300), thermalCase.Number, false);
+        card.SetFieldValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1300), Units.ConvertFromMKS(UNIT.Stress, grossDisc.Stress), 1.0, m_MaxLength, false, false);
         grossDisc.Line = m_OutCards.Count;
         m_OutCards.Add(card);
       }

@@ -96,8 +96,8 @@ namespace Obdanix.MetaPiping.Core
             if (node.JointType == JointType.None && material != null)
             {
                 jointType = JointType.None;
-                jointCode = card.GetInteger(AnnotationInterpreter.ExcludeIssuer(3380), 0);
-                jointPrecodeNumber = card.GetInteger(AnnotationInterpreter.ExcludeIssuer(2724), 0);
+                jointCode = card.GetInteger(AnnotationInterpreter.HiddenString(3380), 0);
+                jointPrecodeNumber = card.GetInteger(AnnotationInterpreter.HiddenString(2724), 0);
 
                 if (material.Type == MaterialType.Composite)
                 {
@@ -138,17 +138,17 @@ namespace Obdanix.MetaPiping.Core
             // next card.
             if (node.Mismatch == 0)
             {
-                node.Mismatch = card.GetReal(AnnotationInterpreter.ExcludeIssuer(3384), 0.0, m_DiameterFactor, false);
+                node.Mismatch = card.GetReal(AnnotationInterpreter.HiddenString(3384), 0.0, m_DiameterFactor, false);
             }
 
             if (node.FilletLength == 0)
             {
-                node.FilletLength = card.GetReal(AnnotationInterpreter.ExcludeIssuer(3388), 0.0, m_DiameterFactor, false);
+                node.FilletLength = card.GetReal(AnnotationInterpreter.HiddenString(3388), 0.0, m_DiameterFactor, false);
             }
 
             if (node.TMax == 0)
             {
-                node.TMax = card.GetReal(AnnotationInterpreter.ExcludeIssuer(2680), 0.0, m_DiameterFactor, false);
+                node.TMax = card.GetReal(AnnotationInterpreter.HiddenString(2680), 0.0, m_DiameterFactor, false);
             }
         }
 
@@ -290,14 +290,14 @@ namespace Obdanix.MetaPiping.Core
             {
                 var text = string.Concat(new string[]
                 {
-                    AnnotationInterpreter.ExcludeIssuer(3392),
+                    AnnotationInterpreter.HiddenString(3392),
                     node.Name,
-                    AnnotationInterpreter.ExcludeIssuer(3396),
-                    string.Format(AnnotationInterpreter.ExcludeIssuer(3400), point.X - node.Coor.X),
-                    AnnotationInterpreter.ExcludeIssuer(3404),
-                    string.Format(AnnotationInterpreter.ExcludeIssuer(3400), point.Y - node.Coor.Y),
-                    AnnotationInterpreter.ExcludeIssuer(3408),
-                    string.Format(AnnotationInterpreter.ExcludeIssuer(3400), point.Z - node.Coor.Z)
+                    AnnotationInterpreter.HiddenString(3396),
+                    string.Format(AnnotationInterpreter.HiddenString(3400), point.X - node.Coor.X),
+                    AnnotationInterpreter.HiddenString(3404),
+                    string.Format(AnnotationInterpreter.HiddenString(3400), point.Y - node.Coor.Y),
+                    AnnotationInterpreter.HiddenString(3408),
+                    string.Format(AnnotationInterpreter.HiddenString(3400), point.Z - node.Coor.Z)
                 });
                 AddMessage(text, outOfTolerance ? 'e' : 'w', -1);
                 correctNode = !outOfTolerance;

@@ -13,19 +13,19 @@ namespace Obdanix.MetaPiping.Core
         void WriteUserSIF(UserSIF pSIF)
         {
             //add user defined SIF card
-            FreCard tFreCard = GetCardAt(pSIF.Line, pSIF.IsBodySIF ? AnnotationInterpreter.ExcludeIssuer(2048) : AnnotationInterpreter.ExcludeIssuer(2044), AnnotationInterpreter.ExcludeIssuer(2880), pSIF.NodeAt.Name, false);
+            FreCard tFreCard = GetCardAt(pSIF.Line, pSIF.IsBodySIF ? AnnotationInterpreter.HiddenString(2048) : AnnotationInterpreter.HiddenString(2044), AnnotationInterpreter.HiddenString(2880), pSIF.NodeAt.Name, false);
             // An empty string is written when there is no NodeAf.
             tFreCard.SetFieldValue("OPTIONS.CON.IFAPPLICATION", pSIF.NodeAf != null ? pSIF.NodeAf.Name : "", false);
             double tSIFValue;
             // && binds tighter than ||. The test reads: code 'F', or code '0' from edition 19 on.
             if (CalculationCode.Code == 'F' || CalculationCode.Code == '0' && CalculationCode.Edition >= 19)
             {
-                tFreCard.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2912), pSIF.SIFs.TryGetValue(AnnotationInterpreter.ExcludeIssuer(2900), out tSIFValue) ? tSIFValue : 0, 1, 20, false, false);
-                tFreCard.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2916), pSIF.SIFs.TryGetValue(AnnotationInterpreter.ExcludeIssuer(2904), out tSIFValue) ? tSIFValue : 0, 1, 20, false, false);
-                tFreCard.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2688), pSIF.SIFs.TryGetValue(AnnotationInterpreter.ExcludeIssuer(2920), out tSIFValue) ? tSIFValue : 0, 1, 20, false, false);
+                tFreCard.SetFieldValue(AnnotationInterpreter.HiddenString(2912), pSIF.SIFs.TryGetValue(AnnotationInterpreter.HiddenString(2900), out tSIFValue) ? tSIFValue : 0, 1, 20, false, false);
+                tFreCard.SetFieldValue(AnnotationInterpreter.HiddenString(2916), pSIF.SIFs.TryGetValue(AnnotationInterpreter.HiddenString(2904), out tSIFValue) ? tSIFValue : 0, 1, 20, false, false);
+                tFreCard.SetFieldValue(AnnotationInterpreter.HiddenString(2688), pSIF.SIFs.TryGetValue(AnnotationInterpreter.HiddenString(2920), out tSIFValue) ? tSIFValue : 0, 1, 20, false, false);
             }
             else
-                tFreCard.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2896), pSIF.SIFs.TryGetValue(AnnotationInterpreter.ExcludeIssuer(2908), out tSIFValue) ? tSIFValue : 0, 1, 20, false, false);
+                tFreCard.SetFieldValue(AnnotationInterpreter.HiddenString(2896), pSIF.SIFs.TryGetValue(AnnotationInterpreter.HiddenString(2908), out tSIFValue) ? tSIFValue : 0, 1, 20, false, false);
             tFreCard.SetFieldValue("OPTIONS.CON.SIF", pSIF.SIFs.TryGetValue("OPTIONS.CON.SIF", out tSIFValue) ? tSIFValue : 0, 1, 20, false, false);
             tFreCard.SetFieldValue("OPTIONS.CON.SIFb", pSIF.SIFs.TryGetValue("OPTIONS.CON.SIFb", out tSIFValue) ? tSIFValue : 0, 1, 20, false, false);
             tFreCard.SetFieldValue("OPTIONS.CON.SIFc", pSIF.SIFs.TryGetValue("OPTIONS.CON.SIFc", out tSIFValue) ? tSIFValue : 0, 1, 20, false, false);
@@ -52,7 +52,7 @@ namespace Obdanix.MetaPiping.Core
             // Otherwise it is 0.
             if (CalculationCode.Code == 'E' && Elements.Any(matcher.IsPipingOfSection))
                 tStatus = 3;
-            tFreCard.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2736), tStatus, false);
+            tFreCard.SetFieldValue(AnnotationInterpreter.HiddenString(2736), tStatus, false);
             tFreCard.SetFieldValue("MATERIAL.OD", matcher.section.Diameter, m_DiameterFactor, m_MaxLength, false, false);
             tFreCard.SetFieldValue("MATERIAL.WT", matcher.section.Thickness, m_DiameterFactor, m_MaxLength, false, false);
             tFreCard.SetFieldValue("MATERIAL.LINEARMASS", matcher.section.LinearMass, m_LinearMassFactor, m_MaxLength, false, false);
@@ -83,7 +83,7 @@ namespace Obdanix.MetaPiping.Core
             // line. Only the straight-pipe card's index is recorded in section.Line.
             tFreCard = new FreCard("MATERIAL", -1, -1);
             tFreCard.SetFieldValue("MATERIAL.NAME", matcher.section.Name, false);
-            tFreCard.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2736), AnnotationInterpreter.ExcludeIssuer(3432), false);
+            tFreCard.SetFieldValue(AnnotationInterpreter.HiddenString(2736), AnnotationInterpreter.HiddenString(3432), false);
             // The bend card keeps the same inner diameter as the straight pipe. OD is therefore
             // shifted by twice the wall difference. Example: OD 100, WT 6, bend WT 8 gives OD 100
             // + 2*(8-6) = 104.
@@ -186,7 +186,7 @@ namespace Obdanix.MetaPiping.Core
             }
             pFreCard.SetFieldValue("JOINTS.Y", pNode.Mismatch, m_DiameterFactor, 20, false, false);
             pFreCard.SetFieldValue("JOINTS.X", pNode.FilletLength, m_DiameterFactor, 20, false, false);
-            pFreCard.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2680), pNode.TMax, m_DiameterFactor, 20, false, false);
+            pFreCard.SetFieldValue(AnnotationInterpreter.HiddenString(2680), pNode.TMax, m_DiameterFactor, 20, false, false);
         }
 
         /// <summary>
@@ -195,7 +195,7 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         void WriteLongWeld(FreCard pFreCard, Piping p)
         {
-            pFreCard.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3228), (int)p.LongWeldType, false);
+            pFreCard.SetFieldValue(AnnotationInterpreter.HiddenString(3228), (int)p.LongWeldType, false);
             if (p.LongWeldType == LongWeldType.ButtWeldAsWelded)
                 pFreCard.SetFieldValue("JOINTS.Y", p.LongWeldMismatch, m_DiameterFactor, m_MaxLength, false, false);
         }

@@ -88,27 +88,27 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         double GetDefaultTrStiffness(string obj)
         {
-            if (obj == AnnotationInterpreter.ExcludeIssuer(4100))
+            if (obj == AnnotationInterpreter.HiddenString(4100))
             {
                 return ANCH_TSTIFF;
             }
-            else if (obj == AnnotationInterpreter.ExcludeIssuer(4104))
+            else if (obj == AnnotationInterpreter.HiddenString(4104))
             {
                 return RSTN_STIFF;
             }
-            else if (obj == AnnotationInterpreter.ExcludeIssuer(4108))
+            else if (obj == AnnotationInterpreter.HiddenString(4108))
             {
                 return SNUB_STIFF;
             }
-            else if (obj == AnnotationInterpreter.ExcludeIssuer(4112))
+            else if (obj == AnnotationInterpreter.HiddenString(4112))
             {
                 return VSUP_STIFF;
             }
-            else if (obj == AnnotationInterpreter.ExcludeIssuer(4116))
+            else if (obj == AnnotationInterpreter.HiddenString(4116))
             {
                 return RSTN_STIFF;
             }
-            else if (obj == AnnotationInterpreter.ExcludeIssuer(4120))
+            else if (obj == AnnotationInterpreter.HiddenString(4120))
             {
                 return SPRS_TSTIFF;
             }
@@ -126,19 +126,19 @@ namespace Obdanix.MetaPiping.Core
         /// </summary>
         double GetDefaultRoStiffness(string obj)
         {
-            if (obj == AnnotationInterpreter.ExcludeIssuer(4100))
+            if (obj == AnnotationInterpreter.HiddenString(4100))
             {
                 return ANCH_RSTIFF;
             }
-            else if (obj == AnnotationInterpreter.ExcludeIssuer(4124))
+            else if (obj == AnnotationInterpreter.HiddenString(4124))
             {
                 return ROTR_STIFF;
             }
-            else if (obj == AnnotationInterpreter.ExcludeIssuer(4116))
+            else if (obj == AnnotationInterpreter.HiddenString(4116))
             {
                 return ROTR_STIFF;
             }
-            else if (obj == AnnotationInterpreter.ExcludeIssuer(4120))
+            else if (obj == AnnotationInterpreter.HiddenString(4120))
             {
                 return SPRS_RSTIFF;
             }
@@ -329,7 +329,7 @@ namespace Obdanix.MetaPiping.Core
             internal bool DisableConfig(FreField field)
             {
                 // The same name test as ManageConfig (key 2680).
-                return field.Name == AnnotationInterpreter.ExcludeIssuer(2680);
+                return field.Name == AnnotationInterpreter.HiddenString(2680);
             }
 
             internal bool RunConfig(Element e)
@@ -375,27 +375,27 @@ namespace Obdanix.MetaPiping.Core
 
             internal bool IsCombinationField(FreField x)
             {
-                return x.Name == AnnotationInterpreter.ExcludeIssuer(2344);
+                return x.Name == AnnotationInterpreter.HiddenString(2344);
             }
 
             internal bool IsLevelField(FreField field)
             {
-                return field.Name == AnnotationInterpreter.ExcludeIssuer(2348);
+                return field.Name == AnnotationInterpreter.HiddenString(2348);
             }
 
             internal bool FlushConfig(FreField field)
             {
-                return field.Name == AnnotationInterpreter.ExcludeIssuer(2448);
+                return field.Name == AnnotationInterpreter.HiddenString(2448);
             }
 
             internal bool IsPoissonField(FreField x)
             {
-                return x.Name == AnnotationInterpreter.ExcludeIssuer(2740);
+                return x.Name == AnnotationInterpreter.HiddenString(2740);
             }
 
             internal bool IsRoomTemperatureField(FreField x)
             {
-                return x.Name == AnnotationInterpreter.ExcludeIssuer(2724);
+                return x.Name == AnnotationInterpreter.HiddenString(2724);
             }
 
             internal bool PatchConfig(Section s)
@@ -463,27 +463,27 @@ namespace Obdanix.MetaPiping.Core
 
             internal bool ReflectConfig(FreField f)
             {
-                return f.Name == AnnotationInterpreter.ExcludeIssuer(2688);
+                return f.Name == AnnotationInterpreter.HiddenString(2688);
             }
 
             internal bool AwakeConfig(FreField f)
             {
-                return f.Name == AnnotationInterpreter.ExcludeIssuer(2692);
+                return f.Name == AnnotationInterpreter.HiddenString(2692);
             }
 
             internal bool ManageConfig(FreField f)
             {
-                return f.Name == AnnotationInterpreter.ExcludeIssuer(2680);
+                return f.Name == AnnotationInterpreter.HiddenString(2680);
             }
 
             internal bool PushConfig(FreField f)
             {
-                return f.Name == AnnotationInterpreter.ExcludeIssuer(2676);
+                return f.Name == AnnotationInterpreter.HiddenString(2676);
             }
 
             internal bool RegisterConfig(FreField f)
             {
-                return f.Name == AnnotationInterpreter.ExcludeIssuer(2552);
+                return f.Name == AnnotationInterpreter.HiddenString(2552);
             }
 
             internal Dictionary<string, object> GetPipingCodeProperties(PipingCode pc)
@@ -491,8 +491,8 @@ namespace Obdanix.MetaPiping.Core
                 // Two-entry map holding the code letter and the edition of the piping code.
                 return new Dictionary<string, object>()
                 {
-                    { AnnotationInterpreter.ExcludeIssuer(3940), pc.Code },
-                    { AnnotationInterpreter.ExcludeIssuer(3944), pc.Edition }
+                    { AnnotationInterpreter.HiddenString(3940), pc.Code },
+                    { AnnotationInterpreter.HiddenString(3944), pc.Edition }
                 };
             }
 
@@ -542,22 +542,22 @@ namespace Obdanix.MetaPiping.Core
 
             internal bool RevertConfig(ThermalCase thc)
             {
-                return (thc.Number == psc.GetInteger(AnnotationInterpreter.ExcludeIssuer(2300), 0));
+                return (thc.Number == psc.GetInteger(AnnotationInterpreter.HiddenString(2300), 0));
             }
 
             internal bool ReadFacade(ThermalCase thc)
             {
-                return (thc.Number == psc.GetInteger(AnnotationInterpreter.ExcludeIssuer(2300), 0));
+                return (thc.Number == psc.GetInteger(AnnotationInterpreter.HiddenString(2300), 0));
             }
 
             internal bool SetupFacade(ThermalCase thc)
             {
-                return (thc.Number == psc.GetInteger(AnnotationInterpreter.ExcludeIssuer(2300), 0));
+                return (thc.Number == psc.GetInteger(AnnotationInterpreter.HiddenString(2300), 0));
             }
 
             internal bool CustomizeFacade(ThermalCase thc)
             {
-                return (thc.Number == psc.GetInteger(AnnotationInterpreter.ExcludeIssuer(2300), 0));
+                return (thc.Number == psc.GetInteger(AnnotationInterpreter.HiddenString(2300), 0));
             }
 
             #endregion
@@ -635,7 +635,7 @@ namespace Obdanix.MetaPiping.Core
 
             internal bool IsIndexedField(FreField s)
             {
-                return s.Name == string.Format(AnnotationInterpreter.ExcludeIssuer(3460), j);
+                return s.Name == string.Format(AnnotationInterpreter.HiddenString(3460), j);
             }
 
             #endregion
@@ -674,7 +674,7 @@ namespace Obdanix.MetaPiping.Core
 
             internal bool NamesLevel(FreField f)
             {
-                return f.Name == AnnotationInterpreter.ExcludeIssuer(2348) && f.Value == lv.Name;
+                return f.Name == AnnotationInterpreter.HiddenString(2348) && f.Value == lv.Name;
             }
         }
 

@@ -35,9 +35,9 @@ namespace Obdanix.MetaPiping.Core
             {
                 // Steady and Film each have their own card id. Every other type, including
                 // UserDef, uses the third.
-                string cardId = conductionLoad.Type == TransientType.Steady ? ExcludeIssuer(1996) : conductionLoad.Type == TransientType.Film ? ExcludeIssuer(2000) : ExcludeIssuer(2008);
+                string cardId = conductionLoad.Type == TransientType.Steady ? HiddenString(1996) : conductionLoad.Type == TransientType.Film ? HiddenString(2000) : HiddenString(2008);
 
-                card = GetCardAt(conductionLoad.Line, cardId, ExcludeIssuer(2300), thermalCase.Number.ToString(), true);
+                card = GetCardAt(conductionLoad.Line, cardId, HiddenString(2300), thermalCase.Number.ToString(), true);
 
                 // A null TR counts as zero rows.
                 int nRowsMatrix = conductionLoad.TR != null ? conductionLoad.TR.GetLength(0) : 0;
@@ -49,7 +49,7 @@ namespace Obdanix.MetaPiping.Core
                 {
                     for (int f = card.Fields.Count - 1; f >= 0; f--)
                     {
-                        if (card.Fields[f].Name != ExcludeIssuer(2300) & card.Fields[f].Name != ExcludeIssuer(2444) & card.Fields[f].Name != "")
+                        if (card.Fields[f].Name != HiddenString(2300) & card.Fields[f].Name != HiddenString(2444) & card.Fields[f].Name != "")
                         {
                             card.Fields.RemoveAt(f);
                         }
@@ -64,12 +64,12 @@ namespace Obdanix.MetaPiping.Core
                 }
                 else if (conductionLoad.Type == TransientType.UserDef)
                 {
-                    card.SetFieldValue(ExcludeIssuer(2728), Units.ConvertFromMKS(UNIT.Temperature, conductionLoad.TR[0, 0]), 1d, m_MaxLength, false, false);
-                    card.SetFieldValue(ExcludeIssuer(2732), Units.ConvertFromMKS(UNIT.Temperature, conductionLoad.TR[0, 1]), 1d, m_MaxLength, false, false);
+                    card.SetFieldValue(HiddenString(2728), Units.ConvertFromMKS(UNIT.Temperature, conductionLoad.TR[0, 0]), 1d, m_MaxLength, false, false);
+                    card.SetFieldValue(HiddenString(2732), Units.ConvertFromMKS(UNIT.Temperature, conductionLoad.TR[0, 1]), 1d, m_MaxLength, false, false);
                     // The expansion-coefficient unit depends on the calculation code. The pipe and
                     // air card always uses ThermalExpansionCoefficient.
-                    card.SetFieldValue(ExcludeIssuer(2716), Units.ConvertFromMKS(CalculationCode.Code == 'R' ? UNIT.ThermalExpansionCoefficient : UNIT.LinearThermalExpansion, conductionLoad.PipeRoomExpansionCoefficient), 1d, m_MaxLength, false, false);
-                    card.SetFieldValue(ExcludeIssuer(2552), string.IsNullOrEmpty(conductionLoad.Label) ? "" : conductionLoad.Label, m_Separator);
+                    card.SetFieldValue(HiddenString(2716), Units.ConvertFromMKS(CalculationCode.Code == 'R' ? UNIT.ThermalExpansionCoefficient : UNIT.LinearThermalExpansion, conductionLoad.PipeRoomExpansionCoefficient), 1d, m_MaxLength, false, false);
+                    card.SetFieldValue(HiddenString(2552), string.IsNullOrEmpty(conductionLoad.Label) ? "" : conductionLoad.Label, m_Separator);
                     conductionLoad.Line = m_OutCards.Count;
 
                     m_OutCards.Add(card);
@@ -86,7 +86,7 @@ namespace Obdanix.MetaPiping.Core
                 {
                     addCard = true;
                     bool isUniformConductionLoad = false;
-                    if (card.Fields.Find(m => m.Name == ExcludeIssuer(2254) | m.Name == ExcludeIssuer(2248)) != null)
+                    if (card.Fields.Find(m => m.Name == HiddenString(2254) | m.Name == HiddenString(2248)) != null)
                     {
                         if (nRowsMatrix == 2)
                         {
@@ -116,13 +116,13 @@ namespace Obdanix.MetaPiping.Core
                             // A non-uniform history cannot reuse the compact fields, so the card
                             // restarts from the case number alone and is filled row by row below.
                             card.Fields.Clear();
-                            card.AddField(ExcludeIssuer(2300), thermalCase.Number.ToString(), -1, -1);
+                            card.AddField(HiddenString(2300), thermalCase.Number.ToString(), -1, -1);
                         }
                     }
 
                     if (isUniformConductionLoad)
                     {
-                        card.SetFieldValue(ExcludeIssuer(2676), Units.ConvertFromMKS(UNIT.Temperature, conductionLoad.MaxTemperatureVariation), 1d, m_MaxLength, false, false);
+                        card.SetFieldValue(HiddenString(2676), Units.ConvertFromMKS(UNIT.Temperature, conductionLoad.MaxTemperatureVariation), 1d, m_MaxLength, false, false);
                         if (conductionLoad.Type == TransientType.Steady)
                         {
                             double t1 = Units.ConvertTemperatureFromMKS(conductionLoad.TR[0, 2]);
@@ -164,15 +164,15 @@ namespace Obdanix.MetaPiping.Core
                                 ninsul1 = (int)conductionLoad.TR[2, 5];
                             }
 
-                            card.SetFieldValue(ExcludeIssuer(2704), ninsul, false);
-                            card.SetFieldValue(ExcludeIssuer(2396), ninsul1, false);
-                            card.SetFieldValue(ExcludeIssuer(2688), t1, 1d, m_MaxLength, false, false);
-                            card.SetFieldValue(ExcludeIssuer(2692), t2, 1d, m_MaxLength, false, false);
-                            card.SetFieldValue(ExcludeIssuer(2696), tssupr, 1d, m_MaxLength, false, false);
-                            card.SetFieldValue(ExcludeIssuer(2272), p1, 1d, m_MaxLength, false, false);
-                            card.SetFieldValue(ExcludeIssuer(2256), p2, 1d, m_MaxLength, false, false);
-                            card.SetFieldValue(ExcludeIssuer(2700), epsilon, 1d, m_MaxLength, false, false);
-                            card.SetFieldValue(ExcludeIssuer(2376), r1, 1d, m_MaxLength, false, false);
+                            card.SetFieldValue(HiddenString(2704), ninsul, false);
+                            card.SetFieldValue(HiddenString(2396), ninsul1, false);
+                            card.SetFieldValue(HiddenString(2688), t1, 1d, m_MaxLength, false, false);
+                            card.SetFieldValue(HiddenString(2692), t2, 1d, m_MaxLength, false, false);
+                            card.SetFieldValue(HiddenString(2696), tssupr, 1d, m_MaxLength, false, false);
+                            card.SetFieldValue(HiddenString(2272), p1, 1d, m_MaxLength, false, false);
+                            card.SetFieldValue(HiddenString(2256), p2, 1d, m_MaxLength, false, false);
+                            card.SetFieldValue(HiddenString(2700), epsilon, 1d, m_MaxLength, false, false);
+                            card.SetFieldValue(HiddenString(2376), r1, 1d, m_MaxLength, false, false);
                         }
                         else
                         {
@@ -180,12 +180,12 @@ namespace Obdanix.MetaPiping.Core
                             double t2 = Units.ConvertTemperatureFromMKS(conductionLoad.TR[1, 2]);
                             double epsilon = Units.ConvertFromMKS(UNIT.Time, conductionLoad.TR[1, 0]);
                             double h1 = Units.ConvertFromMKS(UNIT.FilmCoefficient, conductionLoad.TR[0, 3]);
-                            card.SetFieldValue(ExcludeIssuer(2688), t1, 1d, m_MaxLength, false, false);
-                            card.SetFieldValue(ExcludeIssuer(2692), t2, 1d, m_MaxLength, false, false);
-                            card.SetFieldValue(ExcludeIssuer(2696), epsilon, 1d, m_MaxLength, false, false);
-                            card.SetFieldValue(ExcludeIssuer(2412), h1, 1d, m_MaxLength, false, false);
+                            card.SetFieldValue(HiddenString(2688), t1, 1d, m_MaxLength, false, false);
+                            card.SetFieldValue(HiddenString(2692), t2, 1d, m_MaxLength, false, false);
+                            card.SetFieldValue(HiddenString(2696), epsilon, 1d, m_MaxLength, false, false);
+                            card.SetFieldValue(HiddenString(2412), h1, 1d, m_MaxLength, false, false);
                         }
-                        card.SetFieldValue(ExcludeIssuer(2552), string.IsNullOrEmpty(conductionLoad.Label) ? "" : conductionLoad.Label, m_Separator);
+                        card.SetFieldValue(HiddenString(2552), string.IsNullOrEmpty(conductionLoad.Label) ? "" : conductionLoad.Label, m_Separator);
                     }
                     else
                     {
@@ -193,11 +193,11 @@ namespace Obdanix.MetaPiping.Core
                         // index marks the spot where named fields are inserted before the row list
                         // starts. It is decreased on each removal and increased on each insertion,
                         // so it keeps pointing at the same following field.
-                        int index = card.Fields.FindIndex(m => m.Name == ExcludeIssuer(2676));
+                        int index = card.Fields.FindIndex(m => m.Name == HiddenString(2676));
                         if (index == -1)
-                            index = card.Fields.FindIndex(m => m.Name == ExcludeIssuer(2680));
+                            index = card.Fields.FindIndex(m => m.Name == HiddenString(2680));
                         FreField DTMAXRecord;
-                        if ((DTMAXRecord = card.Fields.Find(m => m.Name == ExcludeIssuer(2676))) != null)
+                        if ((DTMAXRecord = card.Fields.Find(m => m.Name == HiddenString(2676))) != null)
                         {
                             if (conductionLoad.MaxTemperatureVariation == 0d)
                             {
@@ -216,15 +216,15 @@ namespace Obdanix.MetaPiping.Core
                             {
                                 if (index != -1)
                                 {
-                                    card.InsertField(index, ExcludeIssuer(2676), Units.ConvertFromMKSToString(UNIT.Temperature, conductionLoad.MaxTemperatureVariation, m_MaxLength, false));
+                                    card.InsertField(index, HiddenString(2676), Units.ConvertFromMKSToString(UNIT.Temperature, conductionLoad.MaxTemperatureVariation, m_MaxLength, false));
                                     index += 1;
                                 }
                                 else
-                                    card.AddField(ExcludeIssuer(2676), Units.ConvertFromMKSToString(UNIT.Temperature, conductionLoad.MaxTemperatureVariation, m_MaxLength, false));
+                                    card.AddField(HiddenString(2676), Units.ConvertFromMKSToString(UNIT.Temperature, conductionLoad.MaxTemperatureVariation, m_MaxLength, false));
                             }
                         }
 
-                        if ((DTMAXRecord = card.Fields.Find(m => m.Name == ExcludeIssuer(2552))) != null)
+                        if ((DTMAXRecord = card.Fields.Find(m => m.Name == HiddenString(2552))) != null)
                         {
                             if (string.IsNullOrEmpty(conductionLoad.Label))
                             {
@@ -246,11 +246,11 @@ namespace Obdanix.MetaPiping.Core
                             {
                                 if (index != -1)
                                 {
-                                    card.InsertField(index, ExcludeIssuer(2552), m_Separator.ToString() + conductionLoad.Label + m_Separator.ToString());
+                                    card.InsertField(index, HiddenString(2552), m_Separator.ToString() + conductionLoad.Label + m_Separator.ToString());
                                     index += 1;
                                 }
                                 else
-                                    card.AddField(ExcludeIssuer(2552), m_Separator.ToString() + conductionLoad.Label + m_Separator.ToString());
+                                    card.AddField(HiddenString(2552), m_Separator.ToString() + conductionLoad.Label + m_Separator.ToString());
                             }
                         }
 
@@ -261,14 +261,14 @@ namespace Obdanix.MetaPiping.Core
                         if (conductionLoad.Type == TransientType.Steady)
                         {
                             n = 5;
-                            fieldname = new[] { ExcludeIssuer(2684), ExcludeIssuer(2496), ExcludeIssuer(2228), ExcludeIssuer(2376), ExcludeIssuer(1300) };
+                            fieldname = new[] { HiddenString(2684), HiddenString(2496), HiddenString(2228), HiddenString(2376), HiddenString(1300) };
                             isFound = new bool[5];
                             unit = new[] { UNIT.Time, UNIT.Temperature, UNIT.Pressure, UNIT.FlowRate, UNIT.Dimensionless };
                         }
                         else
                         {
                             n = 3;
-                            fieldname = new[] { ExcludeIssuer(2684), ExcludeIssuer(2496), ExcludeIssuer(2412) };
+                            fieldname = new[] { HiddenString(2684), HiddenString(2496), HiddenString(2412) };
                             isFound = new bool[3];
                             unit = new[] { UNIT.Time, UNIT.Temperature, UNIT.FilmCoefficient };
                         }
@@ -286,7 +286,7 @@ namespace Obdanix.MetaPiping.Core
                             // index moves on, any non-zero column of the previous row that had no
                             // field on the card is inserted in front of this marker. Inserting
                             // shifts the marker, so j is advanced to keep pointing at it.
-                            if (c1 == ExcludeIssuer(2680))
+                            if (c1 == HiddenString(2680))
                             {
                                 if (i != -1)
                                 {
@@ -343,7 +343,7 @@ namespace Obdanix.MetaPiping.Core
                         {
                             for (int k = card.Fields.Count - 1; k >= j; k--)
                             {
-                                if (card.Fields[k].Name != ExcludeIssuer(2444) & card.Fields[k].Name != "")
+                                if (card.Fields[k].Name != HiddenString(2444) & card.Fields[k].Name != "")
                                 {
                                     card.Fields.RemoveAt(k);
                                 }
@@ -369,7 +369,7 @@ namespace Obdanix.MetaPiping.Core
                             i += 1;
                             for (; i < nRowsMatrix; i++)
                             {
-                                card.AddField(ExcludeIssuer(2680), Units.ConvertFromMKSToString(UNIT.Time, conductionLoad.TR[i, 0], m_MaxLength, false), -2, 5);
+                                card.AddField(HiddenString(2680), Units.ConvertFromMKSToString(UNIT.Time, conductionLoad.TR[i, 0], m_MaxLength, false), -2, 5);
                                 for (int f = 0; f < n; f++)
                                 {
                                     if (conductionLoad.TR[i, f + 1] != 0d)
@@ -392,12 +392,12 @@ namespace Obdanix.MetaPiping.Core
                     // When the history card was queued it took the slot at cardLine. The material
                     // and air card therefore goes one line after it.
                     int cardLine1 = addCard ? cardLine + 1 : cardLine;
-                    card = GetCardAt(cardLine1, ExcludeIssuer(2004), ExcludeIssuer(2300), thermalCase.Number.ToString(), true);
-                    card.SetFieldValue(ExcludeIssuer(2712), Units.ConvertFromMKS(UNIT.ThermalConductivity, conductionLoad.PipeConductivity), 1d, m_MaxLength, false, false);
-                    card.SetFieldValue(ExcludeIssuer(2448), Units.ConvertFromMKS(UNIT.ThermalDiffusivity, conductionLoad.PipeDiffusivity), 1d, m_MaxLength, false, false);
-                    card.SetFieldValue(ExcludeIssuer(2716), Units.ConvertFromMKS(UNIT.ThermalExpansionCoefficient, conductionLoad.PipeRoomExpansionCoefficient), 1d, m_MaxLength, false, false);
-                    card.SetFieldValue(ExcludeIssuer(2724), Units.ConvertTemperatureFromMKS(conductionLoad.OutsideTemperature), 1d, m_MaxLength, false, false);
-                    card.SetFieldValue(ExcludeIssuer(2420), Units.ConvertFromMKS(UNIT.FilmCoefficient, conductionLoad.OutsideFilmCoefficient), 1d, m_MaxLength, false, false);
+                    card = GetCardAt(cardLine1, HiddenString(2004), HiddenString(2300), thermalCase.Number.ToString(), true);
+                    card.SetFieldValue(HiddenString(2712), Units.ConvertFromMKS(UNIT.ThermalConductivity, conductionLoad.PipeConductivity), 1d, m_MaxLength, false, false);
+                    card.SetFieldValue(HiddenString(2448), Units.ConvertFromMKS(UNIT.ThermalDiffusivity, conductionLoad.PipeDiffusivity), 1d, m_MaxLength, false, false);
+                    card.SetFieldValue(HiddenString(2716), Units.ConvertFromMKS(UNIT.ThermalExpansionCoefficient, conductionLoad.PipeRoomExpansionCoefficient), 1d, m_MaxLength, false, false);
+                    card.SetFieldValue(HiddenString(2724), Units.ConvertTemperatureFromMKS(conductionLoad.OutsideTemperature), 1d, m_MaxLength, false, false);
+                    card.SetFieldValue(HiddenString(2420), Units.ConvertFromMKS(UNIT.FilmCoefficient, conductionLoad.OutsideFilmCoefficient), 1d, m_MaxLength, false, false);
                     // Only the material card changed, so Line is made to point at it. When the
                     // history card was also queued, Line keeps pointing at the history card.
                     if (!addCard)
@@ -413,8 +413,8 @@ namespace Obdanix.MetaPiping.Core
                 string cardId;
                 // The transient was removed, so a card of the old transient's type is queued with
                 // line -1. The null entry makes a later null for this case return early.
-                cardId = (oldConductionLoad.Type == TransientType.Steady ? ExcludeIssuer(1996) : oldConductionLoad.Type == TransientType.Film ? ExcludeIssuer(2000) : ExcludeIssuer(2008));
-                card = GetCardAt(-1, cardId, ExcludeIssuer(2300), thermalCase.Number.ToString(), true);
+                cardId = (oldConductionLoad.Type == TransientType.Steady ? HiddenString(1996) : oldConductionLoad.Type == TransientType.Film ? HiddenString(2000) : HiddenString(2008));
+                card = GetCardAt(-1, cardId, HiddenString(2300), thermalCase.Number.ToString(), true);
 
                 m_OutCards.Add(card);
                 writtenTransients[thermalCase] = null;
@@ -454,7 +454,7 @@ namespace Obdanix.MetaPiping.Core
             if (bend == null) return;
             // When IsCardAt returns true for this bend, no chain is reported, and the outputs keep
             // the cleared values set above.
-            if (IsCardAt(bend.Line, ExcludeIssuer(2188), ExcludeIssuer(2576), bend.Node2.Name)) return;
+            if (IsCardAt(bend.Line, HiddenString(2188), HiddenString(2576), bend.Node2.Name)) return;
 
             if (previousPipe != null)
             {

@@ -35,7 +35,7 @@ namespace Obdanix.MetaPiping.Core
 			this.m_MaxLength = _maxLength; this.m_RotationOption = _rotationOption; m_WriteHeaders = _writeHeaders && this.Cards.Count == 0; this.m_WriteImperial = _writeImperial && this.m_IsNonMetric; this.m_InlineRestraint = _inlineRestraint; this.m_InlineDLCS = _inlineDLCS; this.m_InlineINDI = _inlineINDI; this.m_ExtraTitles = _extraTitles;
 			bool pridenixMode = _PRIDENIX && this.Cards.Count == 0;
 
-			var writer = new StreamWriter(frefile, false, Encoding.GetEncoding(AnnotationInterpreter.ExcludeIssuer(3416)));
+			var writer = new StreamWriter(frefile, false, Encoding.GetEncoding(AnnotationInterpreter.HiddenString(3416)));
 			// With no elements the file is still created and truncated, but left empty. The method
 			// returns before SetUnitFactors and the read-back check.
 			if (this.Elements.Count == 0)
@@ -67,28 +67,28 @@ namespace Obdanix.MetaPiping.Core
 			if (Cards.Count != 0)
 			{
 				card = Cards[0];
-				this.m_Separator = card.GetChar(AnnotationInterpreter.ExcludeIssuer(3420), '/');
+				this.m_Separator = card.GetChar(AnnotationInterpreter.HiddenString(3420), '/');
 			}
 			else
-				card = new FreCard(AnnotationInterpreter.ExcludeIssuer(1812), -1, -1);
-			card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1840), JobNumber, true);
+				card = new FreCard(AnnotationInterpreter.HiddenString(1812), -1, -1);
+			card.SetFieldValue(AnnotationInterpreter.HiddenString(1840), JobNumber, true);
 			if (currentCode != null)
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1836), currentCode.Code, true);
-			card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1824), this.ZVertical ? AnnotationInterpreter.ExcludeIssuer(1828) : AnnotationInterpreter.ExcludeIssuer(3424), false);
-			card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1816), (int)this.Units.UnitSystem, false);
-			card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1820), (int)this.OutUnits.UnitSystem, false);
-			card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1844), Plant, this.m_Separator);
-			card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1848), Engineer, this.m_Separator);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(1836), currentCode.Code, true);
+			card.SetFieldValue(AnnotationInterpreter.HiddenString(1824), this.ZVertical ? AnnotationInterpreter.HiddenString(1828) : AnnotationInterpreter.HiddenString(3424), false);
+			card.SetFieldValue(AnnotationInterpreter.HiddenString(1816), (int)this.Units.UnitSystem, false);
+			card.SetFieldValue(AnnotationInterpreter.HiddenString(1820), (int)this.OutUnits.UnitSystem, false);
+			card.SetFieldValue(AnnotationInterpreter.HiddenString(1844), Plant, this.m_Separator);
+			card.SetFieldValue(AnnotationInterpreter.HiddenString(1848), Engineer, this.m_Separator);
 			m_OutCards.Add(card);
 
 			// line 2
-			card = Cards.Count != 0 ? Cards[1] : new FreCard(AnnotationInterpreter.ExcludeIssuer(1856), -1, -1);
-			card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1204), this.MassModeling, false);
+			card = Cards.Count != 0 ? Cards[1] : new FreCard(AnnotationInterpreter.HiddenString(1856), -1, -1);
+			card.SetFieldValue(AnnotationInterpreter.HiddenString(1204), this.MassModeling, false);
 			if (currentCode != null)
 			{
 				int edition = currentCode.Edition;
 				if (currentCode is EDFCompositeCode)
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2236), edition == 1 ? AnnotationInterpreter.ExcludeIssuer(2240) : AnnotationInterpreter.ExcludeIssuer(2244), false);
+					card.SetFieldValue(AnnotationInterpreter.HiddenString(2236), edition == 1 ? AnnotationInterpreter.HiddenString(2240) : AnnotationInterpreter.HiddenString(2244), false);
 				else
 				{
 					if (currentCode is AppXXVICode && currentCode.Edition > 2)
@@ -118,24 +118,24 @@ namespace Obdanix.MetaPiping.Core
 							}
 						}
 					}
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2236), edition, true);
+					card.SetFieldValue(AnnotationInterpreter.HiddenString(2236), edition, true);
 				}
 			}
-			card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2276), this.ColdModulus ? AnnotationInterpreter.ExcludeIssuer(68) : AnnotationInterpreter.ExcludeIssuer(188), false);
+			card.SetFieldValue(AnnotationInterpreter.HiddenString(2276), this.ColdModulus ? AnnotationInterpreter.HiddenString(68) : AnnotationInterpreter.HiddenString(188), false);
 			// These three fields are written only for a new layout, so a reused card keeps
 			// whatever values the old file had for them.
 			if (this.Cards.Count == 0)
 			{
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3428), AnnotationInterpreter.ExcludeIssuer(3432), false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2344), AnnotationInterpreter.ExcludeIssuer(188), false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3436), AnnotationInterpreter.ExcludeIssuer(188), false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(3428), AnnotationInterpreter.HiddenString(3432), false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2344), AnnotationInterpreter.HiddenString(188), false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(3436), AnnotationInterpreter.HiddenString(188), false);
 			}
-			card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2220), this.HotAllowable ? AnnotationInterpreter.ExcludeIssuer(188) : AnnotationInterpreter.ExcludeIssuer(68), false);
-			card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2272), this.PressureElongation ? AnnotationInterpreter.ExcludeIssuer(188) : AnnotationInterpreter.ExcludeIssuer(68), false);
+			card.SetFieldValue(AnnotationInterpreter.HiddenString(2220), this.HotAllowable ? AnnotationInterpreter.HiddenString(188) : AnnotationInterpreter.HiddenString(68), false);
+			card.SetFieldValue(AnnotationInterpreter.HiddenString(2272), this.PressureElongation ? AnnotationInterpreter.HiddenString(188) : AnnotationInterpreter.HiddenString(68), false);
 			if (currentCode != null)
 			{
 				if (currentCode.Code == '0' || CalculationCode.Code == 'F')
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2224), this.PressureStiffening ? AnnotationInterpreter.ExcludeIssuer(68) : AnnotationInterpreter.ExcludeIssuer(188), false);
+					card.SetFieldValue(AnnotationInterpreter.HiddenString(2224), this.PressureStiffening ? AnnotationInterpreter.HiddenString(68) : AnnotationInterpreter.HiddenString(188), false);
 				int pressureOption = 0;
 				if (currentCode.Code == '8' || currentCode.Code == 'F' || currentCode.Code == '5')
 					pressureOption = SimplePressureStress ? 0 : 2;
@@ -145,45 +145,45 @@ namespace Obdanix.MetaPiping.Core
 				{
 					pressureOption = this.SimplePressureStress != false ? 1 : 0;
 				}
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2228), pressureOption, false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2228), pressureOption, false);
 				if (currentCode.Class == PipingClass.C1)
 				{
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2256), this.TrueTransientRange ? AnnotationInterpreter.ExcludeIssuer(3432) : AnnotationInterpreter.ExcludeIssuer(68), false);
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2264), this.AlternativeKe ? AnnotationInterpreter.ExcludeIssuer(188) : AnnotationInterpreter.ExcludeIssuer(68), false);
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2268), this.Average3Sm ? AnnotationInterpreter.ExcludeIssuer(188) : AnnotationInterpreter.ExcludeIssuer(68), false);
+					card.SetFieldValue(AnnotationInterpreter.HiddenString(2256), this.TrueTransientRange ? AnnotationInterpreter.HiddenString(3432) : AnnotationInterpreter.HiddenString(68), false);
+					card.SetFieldValue(AnnotationInterpreter.HiddenString(2264), this.AlternativeKe ? AnnotationInterpreter.HiddenString(188) : AnnotationInterpreter.HiddenString(68), false);
+					card.SetFieldValue(AnnotationInterpreter.HiddenString(2268), this.Average3Sm ? AnnotationInterpreter.HiddenString(188) : AnnotationInterpreter.HiddenString(68), false);
 				}
 			}
 			// Branch option values: mode 0 gives 0, Pipe gives 1, Class1 gives 2, and any other
 			// mode gives 5.
 			int branchOption = (int)this.BranchModeling == 0 ? 0 : BranchModeling == TeeModeling.Pipe ? 1 : BranchModeling == TeeModeling.Class1 ? 2 : 5;
-			card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2232), branchOption, false);
+			card.SetFieldValue(AnnotationInterpreter.HiddenString(2232), branchOption, false);
 			// PRIDENIX mode, like headers, is only active when Cards is empty. It also turns off
 			// the read-back check at the end.
 			if (pridenixMode)
 			{
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3440), 1, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3444), 1, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), 3, false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(3440), 1, false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(3444), 1, false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2552), 3, false);
 			}
-			card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2280), this.Title, this.m_Separator);
+			card.SetFieldValue(AnnotationInterpreter.HiddenString(2280), this.Title, this.m_Separator);
 			m_OutCards.Add(card);
 
 			// line 3
 			if (this.ModalAnalysis)
 			{
-				if (this.Cards.Count >= 2 && this.Cards[2].Name == AnnotationInterpreter.ExcludeIssuer(1860))
+				if (this.Cards.Count >= 2 && this.Cards[2].Name == AnnotationInterpreter.HiddenString(1860))
 					card = this.Cards[2];
 				else
-					card = new FreCard(AnnotationInterpreter.ExcludeIssuer(1860), -1, -1);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2296), this.ModalRefCase != null ? this.ModalRefCase.Number : 0, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2284), this.CutOffFrequency, 1, 20, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2288), this.MassGenerationFrequency, 1, 20, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2292), this.NbMaxModes, false);
+					card = new FreCard(AnnotationInterpreter.HiddenString(1860), -1, -1);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2296), this.ModalRefCase != null ? this.ModalRefCase.Number : 0, false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2284), this.CutOffFrequency, 1, 20, false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2288), this.MassGenerationFrequency, 1, 20, false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2292), this.NbMaxModes, false);
 				if (pridenixMode)
 				{
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2436), 1, false);
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2332), 1, false);
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2764), 8, false);
+					card.SetFieldValue(AnnotationInterpreter.HiddenString(2436), 1, false);
+					card.SetFieldValue(AnnotationInterpreter.HiddenString(2332), 1, false);
+					card.SetFieldValue(AnnotationInterpreter.HiddenString(2764), 8, false);
 				}
 				m_OutCards.Add(card);
 			}
@@ -194,9 +194,9 @@ namespace Obdanix.MetaPiping.Core
 				// Dummy load cases are exported only in cold-modulus mode.
 				if (staticCase.Category == LoadCategory.Dummy && !ColdModulus)
 					continue;
-				card = GetCardAt(staticCase.Line, staticCase.IsNonLinear ? AnnotationInterpreter.ExcludeIssuer(1868) : AnnotationInterpreter.ExcludeIssuer(1864), AnnotationInterpreter.ExcludeIssuer(2300), staticCase.Number.ToString(), false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2296), staticCase.RefCase == null ? 0 : staticCase.RefCase.Number, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2312), !this.ColdModulus && staticCase.ColdModulus && staticCase.Equation == '7' ? AnnotationInterpreter.ExcludeIssuer(3432) : "", false);
+				card = GetCardAt(staticCase.Line, staticCase.IsNonLinear ? AnnotationInterpreter.HiddenString(1868) : AnnotationInterpreter.HiddenString(1864), AnnotationInterpreter.HiddenString(2300), staticCase.Number.ToString(), false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2296), staticCase.RefCase == null ? 0 : staticCase.RefCase.Number, false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2312), !this.ColdModulus && staticCase.ColdModulus && staticCase.Equation == '7' ? AnnotationInterpreter.HiddenString(3432) : "", false);
 				loadType = 0;
 				// Load type: Operating 3, Test 4, Empty 8, other non-erection weights 9. Among
 				// erection cases: dynamic gives 1, or 6 if secondary. Cases with hangers disabled
@@ -222,9 +222,9 @@ namespace Obdanix.MetaPiping.Core
 
 					staticAccelerations[staticCase] = staticCase.DefaultStaticAcceleration;
 				}
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2304), staticCase.NbCycles, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2308), staticCase.Duration, 1, 20, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2280), staticCase.Title, this.m_Separator);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2304), staticCase.NbCycles, false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2308), staticCase.Duration, 1, 20, false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2280), staticCase.Title, this.m_Separator);
 				// Line is reset to the case's index in the new card list, so reusing layouts and
 				// adding header titles both resolve against this export.
 				staticCase.Line = m_OutCards.Count;
@@ -233,16 +233,16 @@ namespace Obdanix.MetaPiping.Core
 
 			foreach (ThermalCase thermalCase in this.ThermalCases)
 			{
-				card = GetCardAt(thermalCase.Line, AnnotationInterpreter.ExcludeIssuer(1872), AnnotationInterpreter.ExcludeIssuer(2300), thermalCase.Number.ToString(), false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2280), thermalCase.Title, this.m_Separator);
+				card = GetCardAt(thermalCase.Line, AnnotationInterpreter.HiddenString(1872), AnnotationInterpreter.HiddenString(2300), thermalCase.Number.ToString(), false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2280), thermalCase.Title, this.m_Separator);
 				thermalCase.Line = m_OutCards.Count;
 				m_OutCards.Add(card);
 			}
 
 			foreach (RPrimCase rprimCase in this.RPrimCases)
 			{
-				card = GetCardAt(rprimCase.Line, AnnotationInterpreter.ExcludeIssuer(1880), AnnotationInterpreter.ExcludeIssuer(2300), rprimCase.Number.ToString(), false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2356), rprimCase.Event, false);
+				card = GetCardAt(rprimCase.Line, AnnotationInterpreter.HiddenString(1880), AnnotationInterpreter.HiddenString(2300), rprimCase.Number.ToString(), false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2356), rprimCase.Event, false);
 				SetCardNumberAndCode(card, 1, rprimCase.Equation, false);
 				// An existing card may already hold a single combined code. It is decoded, and the
 				// card keeps that code only if it gives the same modal, level and order settings
@@ -259,67 +259,67 @@ namespace Obdanix.MetaPiping.Core
 					DecodeCombinationCode(combinationCode, out modalCombination, out levelCombination, out combinationOrder);
 					if (modalCombination != (int)rprimCase.ModalCombination || levelCombination != (int)rprimCase.LevelCombination || combinationOrder != (int)rprimCase.CombinationOrder)
 					{
-						card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2344), "", false);
+						card.SetFieldValue(AnnotationInterpreter.HiddenString(2344), "", false);
 						combinationField = null;
 					}
 				}
 				if (combinationField == null)
 				{
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2340), (int)rprimCase.ModalCombination, true);
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2348), (int)rprimCase.LevelCombination, true);
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2352), (int)rprimCase.CombinationOrder, true);
+					card.SetFieldValue(AnnotationInterpreter.HiddenString(2340), (int)rprimCase.ModalCombination, true);
+					card.SetFieldValue(AnnotationInterpreter.HiddenString(2348), (int)rprimCase.LevelCombination, true);
+					card.SetFieldValue(AnnotationInterpreter.HiddenString(2352), (int)rprimCase.CombinationOrder, true);
 				}
 				// Rigid correction codes are '1', '2', 'A', 'B' and 'C'. Any other enum value
 				// falls back to '0'.
 				char rigidCode = rprimCase.RigidCorrection == RigidCorrection.None ? '1' : rprimCase.RigidCorrection == RigidCorrection.Absolute ? '2' : rprimCase.RigidCorrection == RigidCorrection.SRSSWithModal ? 'A' : rprimCase.RigidCorrection == RigidCorrection.Gupta ? 'B' : rprimCase.RigidCorrection == RigidCorrection.LindleyYow ? 'C' : '0';
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2332), rigidCode, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2360), rprimCase.FX, 1, 20, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2364), rprimCase.FY, 1, 20, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2368), rprimCase.FZ, 1, 20, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2280), rprimCase.Title, this.m_Separator);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2332), rigidCode, false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2360), rprimCase.FX, 1, 20, false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2364), rprimCase.FY, 1, 20, false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2368), rprimCase.FZ, 1, 20, false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2280), rprimCase.Title, this.m_Separator);
 				rprimCase.Line = m_OutCards.Count;
 				m_OutCards.Add(card);
 			}
 
 			foreach (RSecCase rsecCase in this.RSecCases)
 			{
-				card = GetCardAt(rsecCase.Line, AnnotationInterpreter.ExcludeIssuer(1884), AnnotationInterpreter.ExcludeIssuer(2300), rsecCase.Number.ToString(), false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2356), rsecCase.Event, false);
+				card = GetCardAt(rsecCase.Line, AnnotationInterpreter.HiddenString(1884), AnnotationInterpreter.HiddenString(2300), rsecCase.Number.ToString(), false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2356), rsecCase.Event, false);
 				SetCardNumberAndCode(card, rsecCase.IsSecondary ? 6 : 1, rsecCase.Equation, true);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2344), (int)rsecCase.SecondaryCombination, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2360), rsecCase.FX, 1, 20, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2364), rsecCase.FY, 1, 20, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2368), rsecCase.FZ, 1, 20, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2280), rsecCase.Title, this.m_Separator);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2344), (int)rsecCase.SecondaryCombination, false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2360), rsecCase.FX, 1, 20, false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2364), rsecCase.FY, 1, 20, false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2368), rsecCase.FZ, 1, 20, false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2280), rsecCase.Title, this.m_Separator);
 				rsecCase.Line = m_OutCards.Count;
 				m_OutCards.Add(card);
 			}
 
 			foreach (THFCase thfCase in this.THFCases)
 			{
-				card = GetCardAt(thfCase.Line, AnnotationInterpreter.ExcludeIssuer(1876), AnnotationInterpreter.ExcludeIssuer(2300), thfCase.Number.ToString(), false);
+				card = GetCardAt(thfCase.Line, AnnotationInterpreter.HiddenString(1876), AnnotationInterpreter.HiddenString(2300), thfCase.Number.ToString(), false);
 				SetCardNumberAndCode(card, 1, thfCase.Equation, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2328), thfCase.Damping.ToString(), false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2332), thfCase.RigidCorrection ? AnnotationInterpreter.ExcludeIssuer(68) : AnnotationInterpreter.ExcludeIssuer(188), false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2280), thfCase.Title, this.m_Separator);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3448), AnnotationInterpreter.ExcludeIssuer(68), true);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2336), thfCase.ResultantMoment ? AnnotationInterpreter.ExcludeIssuer(188) : AnnotationInterpreter.ExcludeIssuer(68), true);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2328), thfCase.Damping.ToString(), false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2332), thfCase.RigidCorrection ? AnnotationInterpreter.HiddenString(68) : AnnotationInterpreter.HiddenString(188), false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2280), thfCase.Title, this.m_Separator);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(3448), AnnotationInterpreter.HiddenString(68), true);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2336), thfCase.ResultantMoment ? AnnotationInterpreter.HiddenString(188) : AnnotationInterpreter.HiddenString(68), true);
 				int emptyIndex = -1;
 				// The tag field goes into the last empty, named field of the card, other than the
 				// one name excluded. It is searched for from the end of the card. If there is no
 				// such field, a new field is appended, so the tag is written exactly once.
 				for (int fieldIndex = card.Fields.Count - 1; fieldIndex >= 0; fieldIndex--)
 				{
-					if (card.Fields[fieldIndex].Value == "" && card.Fields[fieldIndex].Name != "" && card.Fields[fieldIndex].Name != AnnotationInterpreter.ExcludeIssuer(2444))
+					if (card.Fields[fieldIndex].Value == "" && card.Fields[fieldIndex].Name != "" && card.Fields[fieldIndex].Name != AnnotationInterpreter.HiddenString(2444))
 					{
 						emptyIndex = fieldIndex;
 						break;
 					}
 				}
 				if (emptyIndex == -1)
-					card.AddField(AnnotationInterpreter.ExcludeIssuer(3452), "", -1, -1);
+					card.AddField(AnnotationInterpreter.HiddenString(3452), "", -1, -1);
 				else
-					card.Fields[emptyIndex].Name = AnnotationInterpreter.ExcludeIssuer(3452);
+					card.Fields[emptyIndex].Name = AnnotationInterpreter.HiddenString(3452);
 				thfCase.Line = m_OutCards.Count;
 				m_OutCards.Add(card);
 			}
@@ -329,27 +329,27 @@ namespace Obdanix.MetaPiping.Core
 				StressCase stressCase = combination as StressCase;
 				if (stressCase != null)
 				{
-					card = GetCardAt(stressCase.Line, AnnotationInterpreter.ExcludeIssuer(1892), AnnotationInterpreter.ExcludeIssuer(2300), stressCase.Number.ToString(), false);
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2296), stressCase.RefCase == null ? 0 : stressCase.RefCase.Number, false);
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3412), stressCase.Equation, false);
+					card = GetCardAt(stressCase.Line, AnnotationInterpreter.HiddenString(1892), AnnotationInterpreter.HiddenString(2300), stressCase.Number.ToString(), false);
+					card.SetFieldValue(AnnotationInterpreter.HiddenString(2296), stressCase.RefCase == null ? 0 : stressCase.RefCase.Number, false);
+					card.SetFieldValue(AnnotationInterpreter.HiddenString(3412), stressCase.Equation, false);
 					// Method enum values map to a digit character, since 48 is the code of '0'.
 					// For example, method 2 becomes '2'. StressRange is the exception and is
 					// written as 'S'.
 					char methodCode = stressCase.Method != CombinationMethod.StressRange ? (char)(48 + (int)stressCase.Method) : 'S';
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2372), methodCode, true);
+					card.SetFieldValue(AnnotationInterpreter.HiddenString(2372), methodCode, true);
 					for (int caseIndex = 0; caseIndex < 3; caseIndex++)
 					{
 						string fieldName;
 						switch (caseIndex)
 						{
 							case 0:
-								fieldName = AnnotationInterpreter.ExcludeIssuer(2408);
+								fieldName = AnnotationInterpreter.HiddenString(2408);
 								break;
 							case 1:
-								fieldName = AnnotationInterpreter.ExcludeIssuer(2404);
+								fieldName = AnnotationInterpreter.HiddenString(2404);
 								break;
 							default:
-								fieldName = AnnotationInterpreter.ExcludeIssuer(2400);
+								fieldName = AnnotationInterpreter.HiddenString(2400);
 								break;
 						}
 						if (stressCase.Cases[caseIndex] == null)
@@ -359,13 +359,13 @@ namespace Obdanix.MetaPiping.Core
 						switch (caseIndex)
 						{
 							case 0:
-								fieldName = AnnotationInterpreter.ExcludeIssuer(2420);
+								fieldName = AnnotationInterpreter.HiddenString(2420);
 								break;
 							case 1:
-								fieldName = AnnotationInterpreter.ExcludeIssuer(2416);
+								fieldName = AnnotationInterpreter.HiddenString(2416);
 								break;
 							default:
-								fieldName = AnnotationInterpreter.ExcludeIssuer(2412);
+								fieldName = AnnotationInterpreter.HiddenString(2412);
 								break;
 						}
 						if (stressCase.Cases[caseIndex] == null)
@@ -373,7 +373,7 @@ namespace Obdanix.MetaPiping.Core
 						else
 							card.SetFieldValueWithDefault(fieldName, stressCase.Multipliers[caseIndex], 1, 1, 20);
 					}
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2280), stressCase.Title, this.m_Separator);
+					card.SetFieldValue(AnnotationInterpreter.HiddenString(2280), stressCase.Title, this.m_Separator);
 					stressCase.Line = m_OutCards.Count;
 					m_OutCards.Add(card);
 				}
@@ -394,12 +394,12 @@ namespace Obdanix.MetaPiping.Core
 							if (firstCard)
 							{
 								cardLine = combiCase.Line;
-								card = GetCardAt(cardLine, AnnotationInterpreter.ExcludeIssuer(1888), AnnotationInterpreter.ExcludeIssuer(2300), combiCase.Number.ToString(), false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2296), combiCase.RefCase == null ? 0 : combiCase.RefCase.Number, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2736), combiCase.TY, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3412), combiCase.Equation, false);
+								card = GetCardAt(cardLine, AnnotationInterpreter.HiddenString(1888), AnnotationInterpreter.HiddenString(2300), combiCase.Number.ToString(), false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(2296), combiCase.RefCase == null ? 0 : combiCase.RefCase.Number, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(2736), combiCase.TY, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(3412), combiCase.Equation, false);
 								char combiMethodCode = combiCase.Method != CombinationMethod.StressRange ? (char)(48 + (int)combiCase.Method) : 'S';
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2372), combiMethodCode, true);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(2372), combiMethodCode, true);
 							}
 							else
 							{
@@ -408,16 +408,16 @@ namespace Obdanix.MetaPiping.Core
 								// keeps -1, and GetCardAt is called with -1 for every card.
 								if (cardLine != -1)
 									cardLine++;
-								card = GetCardAt(cardLine, AnnotationInterpreter.ExcludeIssuer(1888), AnnotationInterpreter.ExcludeIssuer(2300), combiCase.Number.ToString(), false);
+								card = GetCardAt(cardLine, AnnotationInterpreter.HiddenString(1888), AnnotationInterpreter.HiddenString(2300), combiCase.Number.ToString(), false);
 							}
 							for (int slot = 0; slot < 20; slot++)
 							{
 								// Slot field names end in (slot+1)%10, which gives suffixes 1 to 9
 								// then 0 for each group of ten. Slots 0 to 9 use the first name
 								// prefix and slots 10 to 19 use the second.
-								string caseField = slot < 10 ? AnnotationInterpreter.ExcludeIssuer(2380) : AnnotationInterpreter.ExcludeIssuer(1396);
+								string caseField = slot < 10 ? AnnotationInterpreter.HiddenString(2380) : AnnotationInterpreter.HiddenString(1396);
 								caseField += ((slot + 1) % 10).ToString();
-								string multiplierField = slot < 10 ? AnnotationInterpreter.ExcludeIssuer(2392) : AnnotationInterpreter.ExcludeIssuer(2388);
+								string multiplierField = slot < 10 ? AnnotationInterpreter.HiddenString(2392) : AnnotationInterpreter.HiddenString(2388);
 								multiplierField += ((slot + 1) % 10).ToString();
 								// Unused slots are written as empty strings. This stops case
 								// numbers from a previously longer combination staying on a reused
@@ -443,10 +443,10 @@ namespace Obdanix.MetaPiping.Core
 							if (firstCard)
 							{
 								firstCard = false;
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2376), combiCase.Flag, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2304), combiCase.NbCycles, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2308), combiCase.Duration, 1, 20, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2280), combiCase.Title, this.m_Separator);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(2376), combiCase.Flag, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(2304), combiCase.NbCycles, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(2308), combiCase.Duration, 1, 20, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(2280), combiCase.Title, this.m_Separator);
 							}
 							// Line ends up pointing at the last card of the combination, not the
 							// first. Header titles are later attached to CombiCases[0].Line, which
@@ -460,27 +460,27 @@ namespace Obdanix.MetaPiping.Core
 
 			foreach (LoadSet loadSet in this.LoadSets)
 			{
-				card = GetCardAt(loadSet.Line, AnnotationInterpreter.ExcludeIssuer(1896), null, null, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2304), loadSet.NbCycles, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2296), loadSet.RefCase == null ? 0 : loadSet.RefCase.Number, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2228), loadSet.PressureCase == null ? 0 : loadSet.PressureCase.Number, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2340), loadSet.MomentCase == null ? 0 : loadSet.MomentCase.Number, false);
+				card = GetCardAt(loadSet.Line, AnnotationInterpreter.HiddenString(1896), null, null, false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2304), loadSet.NbCycles, false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2296), loadSet.RefCase == null ? 0 : loadSet.RefCase.Number, false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2228), loadSet.PressureCase == null ? 0 : loadSet.PressureCase.Number, false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2340), loadSet.MomentCase == null ? 0 : loadSet.MomentCase.Number, false);
 				int thermalNumber = loadSet.ThermalCase == null ? 0 : loadSet.ThermalCase.Number;
 				// Cool-down is written as the negated thermal case number. For example, case 4
 				// becomes -4, and no thermal case gives 0 either way.
 				if (loadSet.CoolDown)
 					thermalNumber = -thermalNumber;
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2436), thermalNumber, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2376), loadSet.Flag, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2424), loadSet.Situation, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2280), loadSet.Title, this.m_Separator);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2436), thermalNumber, false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2376), loadSet.Flag, false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2424), loadSet.Situation, false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2280), loadSet.Title, this.m_Separator);
 				loadSet.Line = m_OutCards.Count;
 				m_OutCards.Add(card);
 			}
 
 			foreach (RSpectrum spectrum in this.RSpectra)
 			{
-				card = GetCardAt(spectrum.Line, AnnotationInterpreter.ExcludeIssuer(1900), AnnotationInterpreter.ExcludeIssuer(2356), spectrum.Event.ToString(), false);
+				card = GetCardAt(spectrum.Line, AnnotationInterpreter.HiddenString(1900), AnnotationInterpreter.HiddenString(2356), spectrum.Event.ToString(), false);
 				FreCard existingCard = card;
 				// An existing spectrum card is passed through untouched unless this spectrum is
 				// modifiedSpec. Its level and curve fields are therefore rebuilt only for a
@@ -489,7 +489,7 @@ namespace Obdanix.MetaPiping.Core
 					card = existingCard;
 				else
 				{
-					card = new FreCard(AnnotationInterpreter.ExcludeIssuer(1900), existingCard.BaseLine, existingCard.INCLLine);
+					card = new FreCard(AnnotationInterpreter.HiddenString(1900), existingCard.BaseLine, existingCard.INCLLine);
 					int levelStart = -1;
 					if (existingCard.BaseLine != -1)
 					{
@@ -505,24 +505,24 @@ namespace Obdanix.MetaPiping.Core
 						{
 							for (int copyIndex = 0; copyIndex < levelStart; copyIndex++)
 								card.Fields.Add(existingCard.Fields[copyIndex]);
-							if (existingCard.Fields[levelStart].Name == AnnotationInterpreter.ExcludeIssuer(2448))
+							if (existingCard.Fields[levelStart].Name == AnnotationInterpreter.HiddenString(2448))
 							{
 								for (int tailIndex = levelStart + 1; tailIndex < existingCard.Fields.Count; tailIndex++)
 								{
 									FreField tailField = existingCard.Fields[tailIndex];
-									if (tailField.Name == "" || tailField.Name == AnnotationInterpreter.ExcludeIssuer(2444))
+									if (tailField.Name == "" || tailField.Name == AnnotationInterpreter.HiddenString(2444))
 										card.Fields.Add(tailField);
 								}
 							}
 						}
 					}
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2356), spectrum.Event, false);
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2396), spectrum.Name, false);
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2280), spectrum.Title, this.m_Separator);
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2256), spectrum.IsPeriodSpectrum ? AnnotationInterpreter.ExcludeIssuer(188) : AnnotationInterpreter.ExcludeIssuer(68), false);
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2372), (int)spectrum.InterpolationMethod, false);
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2456), spectrum.Damping, 1, 20, false);
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2460), spectrum.Duration, 1, 20, false);
+					card.SetFieldValue(AnnotationInterpreter.HiddenString(2356), spectrum.Event, false);
+					card.SetFieldValue(AnnotationInterpreter.HiddenString(2396), spectrum.Name, false);
+					card.SetFieldValue(AnnotationInterpreter.HiddenString(2280), spectrum.Title, this.m_Separator);
+					card.SetFieldValue(AnnotationInterpreter.HiddenString(2256), spectrum.IsPeriodSpectrum ? AnnotationInterpreter.HiddenString(188) : AnnotationInterpreter.HiddenString(68), false);
+					card.SetFieldValue(AnnotationInterpreter.HiddenString(2372), (int)spectrum.InterpolationMethod, false);
+					card.SetFieldValue(AnnotationInterpreter.HiddenString(2456), spectrum.Damping, 1, 20, false);
+					card.SetFieldValue(AnnotationInterpreter.HiddenString(2460), spectrum.Duration, 1, 20, false);
 					foreach (RLevel level in spectrum.RLevels)
 					{
 						LevelFieldMatcher levelClosure = new LevelFieldMatcher();
@@ -535,7 +535,7 @@ namespace Obdanix.MetaPiping.Core
 							// the old card has no matching level, a fresh level field is added.
 							int levelIndex = levelStart != -1 ? existingCard.Fields.FindIndex(levelStart, new Predicate<FreField>(levelClosure.NamesLevel)) : -1;
 							if (levelIndex == -1)
-								levelCard.AddField(AnnotationInterpreter.ExcludeIssuer(2348), levelClosure.lv.Name, -2, 5);
+								levelCard.AddField(AnnotationInterpreter.HiddenString(2348), levelClosure.lv.Name, -2, 5);
 							else
 							{
 								FreField levelField = existingCard.Fields[levelIndex];
@@ -543,16 +543,16 @@ namespace Obdanix.MetaPiping.Core
 								for (int nextIndex = levelIndex + 1; nextIndex < existingCard.Fields.Count; nextIndex++)
 								{
 									levelField = existingCard.Fields[nextIndex];
-									if (levelField.Name == AnnotationInterpreter.ExcludeIssuer(2464) || levelField.Name == AnnotationInterpreter.ExcludeIssuer(2468) || levelField.Name == AnnotationInterpreter.ExcludeIssuer(2472) || levelField.Name == AnnotationInterpreter.ExcludeIssuer(2476) || levelField.Name == "" || levelField.Name == AnnotationInterpreter.ExcludeIssuer(2444))
+									if (levelField.Name == AnnotationInterpreter.HiddenString(2464) || levelField.Name == AnnotationInterpreter.HiddenString(2468) || levelField.Name == AnnotationInterpreter.HiddenString(2472) || levelField.Name == AnnotationInterpreter.HiddenString(2476) || levelField.Name == "" || levelField.Name == AnnotationInterpreter.HiddenString(2444))
 										levelCard.Fields.Add(levelField);
-									else if (levelField.Name == AnnotationInterpreter.ExcludeIssuer(2348))
+									else if (levelField.Name == AnnotationInterpreter.HiddenString(2348))
 										break;
 								}
 							}
-							levelCard.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2464), levelClosure.lv.DX, this.m_DisplacementFactor, 20, false);
-							levelCard.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2468), levelClosure.lv.DY, this.m_DisplacementFactor, 20, false);
-							levelCard.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2472), levelClosure.lv.DZ, this.m_DisplacementFactor, 20, false);
-							levelCard.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2476), levelClosure.lv.Phase, false);
+							levelCard.SetFieldValue(AnnotationInterpreter.HiddenString(2464), levelClosure.lv.DX, this.m_DisplacementFactor, 20, false);
+							levelCard.SetFieldValue(AnnotationInterpreter.HiddenString(2468), levelClosure.lv.DY, this.m_DisplacementFactor, 20, false);
+							levelCard.SetFieldValue(AnnotationInterpreter.HiddenString(2472), levelClosure.lv.DZ, this.m_DisplacementFactor, 20, false);
+							levelCard.SetFieldValue(AnnotationInterpreter.HiddenString(2476), levelClosure.lv.Phase, false);
 							foreach (FreField field in levelCard.Fields)
 								card.Fields.Add(field);
 						}
@@ -568,39 +568,39 @@ namespace Obdanix.MetaPiping.Core
 							if (axis == 0)
 							{
 								curve = levelClosure.lv.XCurve;
-								direction = AnnotationInterpreter.ExcludeIssuer(912);
+								direction = AnnotationInterpreter.HiddenString(912);
 								if (levelClosure.lv.YCurve == curve)
-									direction += AnnotationInterpreter.ExcludeIssuer(916);
+									direction += AnnotationInterpreter.HiddenString(916);
 								if (levelClosure.lv.ZCurve == curve)
-									direction += AnnotationInterpreter.ExcludeIssuer(996);
+									direction += AnnotationInterpreter.HiddenString(996);
 							}
 							else if (axis == 1)
 							{
 								if (levelClosure.lv.YCurve == levelClosure.lv.XCurve)
 									continue;
 								curve = levelClosure.lv.YCurve;
-								direction = AnnotationInterpreter.ExcludeIssuer(916);
+								direction = AnnotationInterpreter.HiddenString(916);
 								if (levelClosure.lv.ZCurve == curve)
-									direction += AnnotationInterpreter.ExcludeIssuer(996);
+									direction += AnnotationInterpreter.HiddenString(996);
 							}
 							else
 							{
 								if (levelClosure.lv.ZCurve == levelClosure.lv.XCurve || levelClosure.lv.ZCurve == levelClosure.lv.YCurve)
 									continue;
 								curve = levelClosure.lv.ZCurve;
-								direction = AnnotationInterpreter.ExcludeIssuer(996);
+								direction = AnnotationInterpreter.HiddenString(996);
 							}
-							card.AddField(AnnotationInterpreter.ExcludeIssuer(2448), direction, -2, 7);
+							card.AddField(AnnotationInterpreter.HiddenString(2448), direction, -2, 7);
 							for (int point = 0; point < curve.NbPoints; point++)
 							{
-								card.AddField(curve.X[point].ToString() + AnnotationInterpreter.ExcludeIssuer(3456) + curve.Y[point].ToString(), "", point == 0 ? -2 : -1, 9);
+								card.AddField(curve.X[point].ToString() + AnnotationInterpreter.HiddenString(3456) + curve.Y[point].ToString(), "", point == 0 ? -2 : -1, 9);
 							}
 							// Zero values of F1 and F2 are left out of the card rather than
 							// written as zero.
 							if (curve.F1 != 0)
-								card.AddField(AnnotationInterpreter.ExcludeIssuer(2480), curve.F1.ToString(), -1, -1);
+								card.AddField(AnnotationInterpreter.HiddenString(2480), curve.F1.ToString(), -1, -1);
 							if (curve.F2 != 0)
-								card.AddField(AnnotationInterpreter.ExcludeIssuer(2484), curve.F2.ToString(), -1, -1);
+								card.AddField(AnnotationInterpreter.HiddenString(2484), curve.F2.ToString(), -1, -1);
 						}
 					}
 				}
@@ -671,7 +671,7 @@ namespace Obdanix.MetaPiping.Core
 					// searched.
 					for (int cardIndex = 2; cardIndex < Cards.Count; cardIndex++)
 					{
-						if (Cards[cardIndex].Name == AnnotationInterpreter.ExcludeIssuer(2024))
+						if (Cards[cardIndex].Name == AnnotationInterpreter.HiddenString(2024))
 						{
 							if (firstFatigueCard == -1)
 								firstFatigueCard = cardIndex;
@@ -694,7 +694,7 @@ namespace Obdanix.MetaPiping.Core
 					{
 						for (int searchIndex = firstFatigueCard; searchIndex <= lastFatigueCard; searchIndex++)
 						{
-							if (Cards[searchIndex].GetInteger(AnnotationInterpreter.ExcludeIssuer(2412), 0) == curveNumber)
+							if (Cards[searchIndex].GetInteger(AnnotationInterpreter.HiddenString(2412), 0) == curveNumber)
 							{
 								reuseLine = searchIndex;
 								break;
@@ -720,7 +720,7 @@ namespace Obdanix.MetaPiping.Core
 								if (reuseLine < lastFatigueCard)
 								{
 									reuseLine++;
-									if (Cards[reuseLine].GetInteger(AnnotationInterpreter.ExcludeIssuer(2412), 0) != curveNumber)
+									if (Cards[reuseLine].GetInteger(AnnotationInterpreter.HiddenString(2412), 0) != curveNumber)
 										reuseLine = -1;
 								}
 								else
@@ -729,17 +729,17 @@ namespace Obdanix.MetaPiping.Core
 							if (reuseLine != -1)
 							{
 								card = Cards[reuseLine];
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2744), 0, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(2744), 0, false);
 							}
 							else
 							{
-								card = new FreCard(AnnotationInterpreter.ExcludeIssuer(2024), -1, -1);
-								card.AddField(AnnotationInterpreter.ExcludeIssuer(2412), curveNumber.ToString(), -1, -1);
+								card = new FreCard(AnnotationInterpreter.HiddenString(2024), -1, -1);
+								card.AddField(AnnotationInterpreter.HiddenString(2412), curveNumber.ToString(), -1, -1);
 							}
 							m_OutCards.Add(card);
 						}
-						card.SetFieldValue(string.Format(AnnotationInterpreter.ExcludeIssuer(3460), column), Units.ConvertFromMKS(UNIT.Stress, curveMaterial.FatigueCurve.Keys[pointIndex]), 1, this.m_MaxLength, false);
-						card.SetFieldValue(string.Format(AnnotationInterpreter.ExcludeIssuer(2776), column), curveMaterial.FatigueCurve.Values[pointIndex], 1, this.m_MaxLength, false);
+						card.SetFieldValue(string.Format(AnnotationInterpreter.HiddenString(3460), column), Units.ConvertFromMKS(UNIT.Stress, curveMaterial.FatigueCurve.Keys[pointIndex]), 1, this.m_MaxLength, false);
+						card.SetFieldValue(string.Format(AnnotationInterpreter.HiddenString(2776), column), curveMaterial.FatigueCurve.Values[pointIndex], 1, this.m_MaxLength, false);
 					}
 					// When the last reused card was only partly filled, the columns left over from
 					// the previous file are blanked. Otherwise old points would survive after the
@@ -749,8 +749,8 @@ namespace Obdanix.MetaPiping.Core
 					{
 						for (int emptyColumn = column + 1; emptyColumn <= 3; emptyColumn++)
 						{
-							card.SetFieldValue(string.Format(AnnotationInterpreter.ExcludeIssuer(3460), emptyColumn), "", false);
-							card.SetFieldValue(string.Format(AnnotationInterpreter.ExcludeIssuer(2776), emptyColumn), "", false);
+							card.SetFieldValue(string.Format(AnnotationInterpreter.HiddenString(3460), emptyColumn), "", false);
+							card.SetFieldValue(string.Format(AnnotationInterpreter.HiddenString(2776), emptyColumn), "", false);
 						}
 					}
 				}
@@ -779,17 +779,17 @@ namespace Obdanix.MetaPiping.Core
 				if (index != -1)
 					lastLine = index;
 
-				card = GetCardAt(mat.Line, AnnotationInterpreter.ExcludeIssuer(2016), AnnotationInterpreter.ExcludeIssuer(1836), mat.Name, false);
+				card = GetCardAt(mat.Line, AnnotationInterpreter.HiddenString(2016), AnnotationInterpreter.HiddenString(1836), mat.Name, false);
 
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2744), 0, false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2744), 0, false);
 
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2716), mat.ThermalExpansionOption, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2736), (int)mat.Type, 1, 20, false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2716), mat.ThermalExpansionOption, false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2736), (int)mat.Type, 1, 20, false);
 				// Poisson is written when it differs from the type default (0.25 for composite,
 				// 0.3 otherwise) or when the reused card already has the field.
 				double pvalue = mat.Type == MaterialType.Composite ? 0.25 : 0.3;
 				if (card.Fields.Find(ManagerQueueException.dh ?? (ManagerQueueException.dh = new Predicate<FreField>(ManagerQueueException.cs.IsPoissonField))) != null || mat.Poisson != pvalue)
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2740), mat.Poisson, 1, this.m_MaxLength, false);
+					card.SetFieldValue(AnnotationInterpreter.HiddenString(2740), mat.Poisson, 1, this.m_MaxLength, false);
 				MaterialMatcher materialClosure = new MaterialMatcher();
 				materialClosure.mat = mat;
 				// Room temperature is taken from the first element using this material. If no
@@ -798,9 +798,9 @@ namespace Obdanix.MetaPiping.Core
 				double tvalue = element != null && element.RoomTemperature.HasValue ? element.RoomTemperature.Value : this.DefaultRoomTemperature;
 				double temp = tvalue;
 				if (card.Fields.Find(ManagerQueueException.di ?? (ManagerQueueException.di = new Predicate<FreField>(ManagerQueueException.cs.IsRoomTemperatureField))) != null || temp != defaultRoomTemperature)
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2724), Units.ConvertTemperatureFromMKS(temp), 1, this.m_MaxLength, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2748), Units.ConvertTemperatureFromMKS(mat.MaxTemperature), 1, this.m_MaxLength, false);
-				card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(mat.Description) ? "" : mat.Description, this.m_Separator);
+					card.SetFieldValue(AnnotationInterpreter.HiddenString(2724), Units.ConvertTemperatureFromMKS(temp), 1, this.m_MaxLength, false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2748), Units.ConvertTemperatureFromMKS(mat.MaxTemperature), 1, this.m_MaxLength, false);
+				card.SetFieldValue(AnnotationInterpreter.HiddenString(2552), string.IsNullOrEmpty(mat.Description) ? "" : mat.Description, this.m_Separator);
 				mat.Line = m_OutCards.Count;
 				m_OutCards.Add(card);
 
@@ -813,9 +813,9 @@ namespace Obdanix.MetaPiping.Core
 					if (index != -1)
 					{
 						index++;
-						if (index < Cards.Count && Cards[index].Name == AnnotationInterpreter.ExcludeIssuer(2020))
+						if (index < Cards.Count && Cards[index].Name == AnnotationInterpreter.HiddenString(2020))
 						{
-							if (Cards[index].GetReal(AnnotationInterpreter.ExcludeIssuer(2496), 0, 1, false) == temperature)
+							if (Cards[index].GetReal(AnnotationInterpreter.HiddenString(2496), 0, 1, false) == temperature)
 								card = Cards[index];
 							else
 								index = -1;
@@ -824,9 +824,9 @@ namespace Obdanix.MetaPiping.Core
 							index = -1;
 					}
 					if (index == -1)
-						card = new FreCard(AnnotationInterpreter.ExcludeIssuer(2020), -1, -1);
+						card = new FreCard(AnnotationInterpreter.HiddenString(2020), -1, -1);
 					Dictionary<string, double> properties = rmat.GetPropertyDictionary(temperatureIndex);
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2496), temperature, 1, this.m_MaxLength, false);
+					card.SetFieldValue(AnnotationInterpreter.HiddenString(2496), temperature, 1, this.m_MaxLength, false);
 					foreach (KeyValuePair<string, double> property in properties)
 					{
 						string propertyName = property.Key;
@@ -843,60 +843,60 @@ namespace Obdanix.MetaPiping.Core
 									switch (suffix)
 									{
 										case 'X':
-											if (propertyName != AnnotationInterpreter.ExcludeIssuer(2716))
+											if (propertyName != AnnotationInterpreter.HiddenString(2716))
 												continue;
 											propertyValue /= mat.ThermalExpansionOption == 0 ? this.m_LinearThermalExpansionFactor : this.m_ThermalExpansionCoefficientFactor;
 											break;
 										case 'H':
-											if (propertyName == AnnotationInterpreter.ExcludeIssuer(1284) || propertyName == AnnotationInterpreter.ExcludeIssuer(2520))
+											if (propertyName == AnnotationInterpreter.HiddenString(1284) || propertyName == AnnotationInterpreter.HiddenString(2520))
 												propertyValue /= this.m_YoungModulusFactor;
-											else if (propertyName == AnnotationInterpreter.ExcludeIssuer(2220))
+											else if (propertyName == AnnotationInterpreter.HiddenString(2220))
 												propertyValue /= this.m_StressFactor;
 											else
 												continue;
 											break;
 										case '2':
-											if (propertyName != AnnotationInterpreter.ExcludeIssuer(2756))
+											if (propertyName != AnnotationInterpreter.HiddenString(2756))
 												continue;
 											propertyValue /= this.m_YoungModulusFactor;
 											break;
 										case 'U':
-											if (propertyName != AnnotationInterpreter.ExcludeIssuer(2344))
+											if (propertyName != AnnotationInterpreter.HiddenString(2344))
 												continue;
 											// Under codes F and X this property is written under a
 											// different field name. The third property further
 											// below is written only under code F.
 											if (CalculationCode.Code == 'F' || CalculationCode.Code == 'X')
-												propertyName = AnnotationInterpreter.ExcludeIssuer(2760);
+												propertyName = AnnotationInterpreter.HiddenString(2760);
 											propertyValue /= this.m_StressFactor;
 											break;
 										case 'Y':
-											if (propertyName != AnnotationInterpreter.ExcludeIssuer(2768))
+											if (propertyName != AnnotationInterpreter.HiddenString(2768))
 												continue;
 											if (CalculationCode.Code == 'F')
-												propertyName = AnnotationInterpreter.ExcludeIssuer(2764);
+												propertyName = AnnotationInterpreter.HiddenString(2764);
 											propertyValue /= this.m_StressFactor;
 											break;
 										case 'R':
-											if (propertyName != AnnotationInterpreter.ExcludeIssuer(2772))
+											if (propertyName != AnnotationInterpreter.HiddenString(2772))
 												continue;
 											if (CalculationCode.Code != 'F')
 												continue;
-											propertyName = AnnotationInterpreter.ExcludeIssuer(2376);
+											propertyName = AnnotationInterpreter.HiddenString(2376);
 											propertyValue /= this.m_StressFactor;
 											break;
 										case 'M':
-											if (propertyName != AnnotationInterpreter.ExcludeIssuer(3464))
+											if (propertyName != AnnotationInterpreter.HiddenString(3464))
 												continue;
 											propertyValue /= this.m_StressFactor;
 											break;
 										case 'O':
-											if (propertyName != AnnotationInterpreter.ExcludeIssuer(2712))
+											if (propertyName != AnnotationInterpreter.HiddenString(2712))
 												continue;
 											propertyValue /= this.Units.GetUnitMultiplier(UNIT.ThermalConductivity);
 											break;
 										case 'I':
-											if (propertyName != AnnotationInterpreter.ExcludeIssuer(2448))
+											if (propertyName != AnnotationInterpreter.HiddenString(2448))
 												continue;
 											propertyValue /= this.Units.GetUnitMultiplier(UNIT.ThermalDiffusivity);
 											break;
@@ -909,7 +909,7 @@ namespace Obdanix.MetaPiping.Core
 							}
 							// A zero value is written as a blank field, except for the one
 							// property name that must always show its value.
-							if (propertyValue != 0 || propertyName == AnnotationInterpreter.ExcludeIssuer(2716))
+							if (propertyValue != 0 || propertyName == AnnotationInterpreter.HiddenString(2716))
 								card.SetFieldValue(propertyName, propertyValue, 1, this.m_MaxLength, false, true);
 							else
 								card.SetFieldValue(propertyName, "", false);
@@ -936,7 +936,7 @@ namespace Obdanix.MetaPiping.Core
 				for (int index = lastLine + 1; index < this.Cards.Count; index++)
 				{
 					card = Cards[index];
-					if (card.Name == AnnotationInterpreter.ExcludeIssuer(1928))
+					if (card.Name == AnnotationInterpreter.HiddenString(1928))
 					{
 						if (designPending)
 						{
@@ -945,7 +945,7 @@ namespace Obdanix.MetaPiping.Core
 							this.WriteOperatingCondition(currentCondition);
 						}
 					}
-					else if (card.Name == AnnotationInterpreter.ExcludeIssuer(1940) || card.Name == AnnotationInterpreter.ExcludeIssuer(1936))
+					else if (card.Name == AnnotationInterpreter.HiddenString(1940) || card.Name == AnnotationInterpreter.HiddenString(1936))
 					{
 						if (loadsPending)
 						{
@@ -954,24 +954,24 @@ namespace Obdanix.MetaPiping.Core
 								WriteCaseOperatingCondition(operatingConditions, loadCase, Elements[0]);
 						}
 					}
-					else if (card.Name == AnnotationInterpreter.ExcludeIssuer(2028))
+					else if (card.Name == AnnotationInterpreter.HiddenString(2028))
 					{
 						if (materialPending)
 						{
 							materialPending = false;
 							currentMaterial = Elements[0].Material;
-							card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1836), ModelHelper.GetMaterialID(currentMaterial), false);
+							card.SetFieldValue(AnnotationInterpreter.HiddenString(1836), ModelHelper.GetMaterialID(currentMaterial), false);
 							RegularMaterial regularMaterial = currentMaterial as RegularMaterial;
 							if (regularMaterial != null)
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2412), regularMaterial.FC, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(2412), regularMaterial.FC, false);
 							else if (currentMaterial.Description != currentMaterial.Name)
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), currentMaterial.Description, this.m_Separator);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(2552), currentMaterial.Description, this.m_Separator);
 							if (currentMaterial.Line == -1)
 								currentMaterial.Line = m_OutCards.Count;
 							m_OutCards.Add(card);
 						}
 					}
-					else if (card.Name == AnnotationInterpreter.ExcludeIssuer(2032))
+					else if (card.Name == AnnotationInterpreter.HiddenString(2032))
 					{
 						if (sectionPending)
 						{
@@ -986,7 +986,7 @@ namespace Obdanix.MetaPiping.Core
 							}
 						}
 					}
-					else if (card.Name != AnnotationInterpreter.ExcludeIssuer(2016) && card.Name != AnnotationInterpreter.ExcludeIssuer(2020))
+					else if (card.Name != AnnotationInterpreter.HiddenString(2016) && card.Name != AnnotationInterpreter.HiddenString(2020))
 					{
 						lastLine = index;
 						break;
@@ -999,12 +999,12 @@ namespace Obdanix.MetaPiping.Core
 			{
 				materialPending = false;
 				currentMaterial = Elements[0].Material;
-				card = FindCardBackward(Elements[0].Line, lastLine, AnnotationInterpreter.ExcludeIssuer(2028), AnnotationInterpreter.ExcludeIssuer(1836), ModelHelper.GetMaterialID(currentMaterial), false);
+				card = FindCardBackward(Elements[0].Line, lastLine, AnnotationInterpreter.HiddenString(2028), AnnotationInterpreter.HiddenString(1836), ModelHelper.GetMaterialID(currentMaterial), false);
 				RegularMaterial regularMaterial = currentMaterial as RegularMaterial;
 				if (regularMaterial != null)
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2412), regularMaterial.FC, false);
+					card.SetFieldValue(AnnotationInterpreter.HiddenString(2412), regularMaterial.FC, false);
 				else if (currentMaterial.Description != currentMaterial.Name)
-					card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), currentMaterial.Description, this.m_Separator);
+					card.SetFieldValue(AnnotationInterpreter.HiddenString(2552), currentMaterial.Description, this.m_Separator);
 				if (currentMaterial.Line == -1)
 					currentMaterial.Line = m_OutCards.Count;
 				m_OutCards.Add(card);
@@ -1071,7 +1071,7 @@ namespace Obdanix.MetaPiping.Core
 					}
 					else
 					{
-						card = FindCardBackward(element.Line, lastLine, AnnotationInterpreter.ExcludeIssuer(2040), AnnotationInterpreter.ExcludeIssuer(2576), node1.Name, false);
+						card = FindCardBackward(element.Line, lastLine, AnnotationInterpreter.HiddenString(2040), AnnotationInterpreter.HiddenString(2576), node1.Name, false);
 						WriteJoint(card, node1);
 						m_OutCards.Add(card);
 					}
@@ -1081,12 +1081,12 @@ namespace Obdanix.MetaPiping.Core
 				if (element.Material != null && element.Material != currentMaterial)
 				{
 					currentMaterial = element.Material;
-					card = FindCardBackward(element.Line, lastLine, AnnotationInterpreter.ExcludeIssuer(2028), AnnotationInterpreter.ExcludeIssuer(1836), ModelHelper.GetMaterialID(currentMaterial), false);
+					card = FindCardBackward(element.Line, lastLine, AnnotationInterpreter.HiddenString(2028), AnnotationInterpreter.HiddenString(1836), ModelHelper.GetMaterialID(currentMaterial), false);
 					RegularMaterial regularMaterial = currentMaterial as RegularMaterial;
 					if (regularMaterial != null)
-						card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2412), regularMaterial.FC, false);
+						card.SetFieldValue(AnnotationInterpreter.HiddenString(2412), regularMaterial.FC, false);
 					else if (currentMaterial.Description != currentMaterial.Name)
-						card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), currentMaterial.Description, this.m_Separator);
+						card.SetFieldValue(AnnotationInterpreter.HiddenString(2552), currentMaterial.Description, this.m_Separator);
 					if (currentMaterial.Line == -1)
 						currentMaterial.Line = m_OutCards.Count;
 					m_OutCards.Add(card);
@@ -1139,11 +1139,11 @@ namespace Obdanix.MetaPiping.Core
 							WritePipeSection(elementSection);
 						else
 						{
-							card = FindCardBackward(elementLine, lastLine, AnnotationInterpreter.ExcludeIssuer(2032), AnnotationInterpreter.ExcludeIssuer(1836), elementSection.Name, false);
+							card = FindCardBackward(elementLine, lastLine, AnnotationInterpreter.HiddenString(2032), AnnotationInterpreter.HiddenString(1836), elementSection.Name, false);
 							// If the reused section card carries a non-zero value in this field, a
 							// fresh card is built instead.
-							if (card.GetReal(AnnotationInterpreter.ExcludeIssuer(2804), 0, 1, false) != 0)
-								card = GetCardAt(-1, AnnotationInterpreter.ExcludeIssuer(2032), AnnotationInterpreter.ExcludeIssuer(1836), elementSection.Name, false);
+							if (card.GetReal(AnnotationInterpreter.HiddenString(2804), 0, 1, false) != 0)
+								card = GetCardAt(-1, AnnotationInterpreter.HiddenString(2032), AnnotationInterpreter.HiddenString(1836), elementSection.Name, false);
 							m_OutCards.Add(card);
 						}
 					}
@@ -1172,9 +1172,9 @@ namespace Obdanix.MetaPiping.Core
 						{
 							stressOff = piping.StressOff;
 							if (stressOff)
-								card = GetCardAt(-1, AnnotationInterpreter.ExcludeIssuer(1924), null, null, false);
+								card = GetCardAt(-1, AnnotationInterpreter.HiddenString(1924), null, null, false);
 							else
-								card = GetCardAt(-1, AnnotationInterpreter.ExcludeIssuer(1920), null, null, false);
+								card = GetCardAt(-1, AnnotationInterpreter.HiddenString(1920), null, null, false);
 							m_OutCards.Add(card);
 						}
 						// piping code
@@ -1192,16 +1192,16 @@ namespace Obdanix.MetaPiping.Core
 									switch (newCode.Class)
 									{
 										case PipingClass.C1:
-											card = GetCardAt(-1, AnnotationInterpreter.ExcludeIssuer(1904), null, null, false);
+											card = GetCardAt(-1, AnnotationInterpreter.HiddenString(1904), null, null, false);
 											break;
 										case PipingClass.C2:
-											card = GetCardAt(-1, AnnotationInterpreter.ExcludeIssuer(1908), null, null, false);
+											card = GetCardAt(-1, AnnotationInterpreter.HiddenString(1908), null, null, false);
 											break;
 										case PipingClass.C3:
-											card = GetCardAt(-1, AnnotationInterpreter.ExcludeIssuer(1912), null, null, false);
+											card = GetCardAt(-1, AnnotationInterpreter.HiddenString(1912), null, null, false);
 											break;
 										default:
-											card = GetCardAt(-1, AnnotationInterpreter.ExcludeIssuer(1916), null, null, false);
+											card = GetCardAt(-1, AnnotationInterpreter.HiddenString(1916), null, null, false);
 											break;
 									}
 									m_OutCards.Add(card);
@@ -1228,26 +1228,26 @@ namespace Obdanix.MetaPiping.Core
 							// Leaving soil emits an empty soil card, and entering a soil writes
 							// its full parameters.
 							if (currentSoil == null)
-								card = GetCardAt(-1, AnnotationInterpreter.ExcludeIssuer(1932), null, null, false);
+								card = GetCardAt(-1, AnnotationInterpreter.HiddenString(1932), null, null, false);
 							else
 							{
-								card = GetCardAt(currentSoil.Line, AnnotationInterpreter.ExcludeIssuer(1932), null, null, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2500), currentSoil.Lk, this.m_LengthFactor, this.m_MaxLength, this.m_WriteImperial, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2504), currentSoil.Lf, this.m_LengthFactor, this.m_MaxLength, this.m_WriteImperial, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2508), currentSoil.Kh, this.m_StressFactor, this.m_MaxLength, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2512), currentSoil.Kd, this.m_StressFactor, this.m_MaxLength, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2516), currentSoil.Ku, this.m_StressFactor, this.m_MaxLength, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1184), currentSoil.Ff, this.m_LinearFrictionForceFactor, this.m_MaxLength, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2520), currentSoil.Gh, this.m_DisplacementFactor, this.m_MaxLength, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2524), currentSoil.Gd, this.m_DisplacementFactor, this.m_MaxLength, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2528), currentSoil.Gu, this.m_DisplacementFactor, this.m_MaxLength, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2532), currentSoil.Gf, this.m_DisplacementFactor, this.m_MaxLength, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2536), currentSoil.Dm, this.m_LengthFactor, this.m_MaxLength, this.m_WriteImperial, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2540), currentSoil.Db, this.m_LengthFactor, this.m_MaxLength, this.m_WriteImperial, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2544), currentSoil.Nk, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2548), currentSoil.Nf, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2544), currentSoil.Nk, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(currentSoil.Label) ? "" : currentSoil.Label, this.m_Separator);
+								card = GetCardAt(currentSoil.Line, AnnotationInterpreter.HiddenString(1932), null, null, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(2500), currentSoil.Lk, this.m_LengthFactor, this.m_MaxLength, this.m_WriteImperial, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(2504), currentSoil.Lf, this.m_LengthFactor, this.m_MaxLength, this.m_WriteImperial, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(2508), currentSoil.Kh, this.m_StressFactor, this.m_MaxLength, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(2512), currentSoil.Kd, this.m_StressFactor, this.m_MaxLength, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(2516), currentSoil.Ku, this.m_StressFactor, this.m_MaxLength, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(1184), currentSoil.Ff, this.m_LinearFrictionForceFactor, this.m_MaxLength, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(2520), currentSoil.Gh, this.m_DisplacementFactor, this.m_MaxLength, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(2524), currentSoil.Gd, this.m_DisplacementFactor, this.m_MaxLength, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(2528), currentSoil.Gu, this.m_DisplacementFactor, this.m_MaxLength, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(2532), currentSoil.Gf, this.m_DisplacementFactor, this.m_MaxLength, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(2536), currentSoil.Dm, this.m_LengthFactor, this.m_MaxLength, this.m_WriteImperial, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(2540), currentSoil.Db, this.m_LengthFactor, this.m_MaxLength, this.m_WriteImperial, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(2544), currentSoil.Nk, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(2548), currentSoil.Nf, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(2544), currentSoil.Nk, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(2552), string.IsNullOrEmpty(currentSoil.Label) ? "" : currentSoil.Label, this.m_Separator);
 								currentSoil.Line = m_OutCards.Count;
 							}
 							m_OutCards.Add(card);
@@ -1257,14 +1257,14 @@ namespace Obdanix.MetaPiping.Core
 						if (pipe != null)
 						{
 							// cold springs
-							string pipeCardName = pipe.Glue ? AnnotationInterpreter.ExcludeIssuer(2116) : AnnotationInterpreter.ExcludeIssuer(2120);
+							string pipeCardName = pipe.Glue ? AnnotationInterpreter.HiddenString(2116) : AnnotationInterpreter.HiddenString(2120);
 							foreach (StaticCase springCase in this.StaticCases)
 							{
 								ColdSpring coldSpring;
 								if (springCase.ColdSprings != null && springCase.ColdSprings.TryGetValue(pipe, out coldSpring))
 								{
-									card = GetCardAt(coldSpring.Line, AnnotationInterpreter.ExcludeIssuer(1980), AnnotationInterpreter.ExcludeIssuer(2300), springCase.Number.ToString(), true);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1036), coldSpring.LengthChange, this.m_DiameterFactor, this.m_MaxLength, false);
+									card = GetCardAt(coldSpring.Line, AnnotationInterpreter.HiddenString(1980), AnnotationInterpreter.HiddenString(2300), springCase.Number.ToString(), true);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(1036), coldSpring.LengthChange, this.m_DiameterFactor, this.m_MaxLength, false);
 									coldSpring.Line = m_OutCards.Count;
 									m_OutCards.Add(card);
 								}
@@ -1280,19 +1280,19 @@ namespace Obdanix.MetaPiping.Core
 								Tee branchTee = tee1 != null && tee1.Branch == pipe ? tee1 : tee2 != null && tee2.Branch == pipe ? tee2 : null;
 								if (branchTee != null)
 								{
-									card = GetCardAt(element.Line, AnnotationInterpreter.ExcludeIssuer(2124), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
+									card = GetCardAt(element.Line, AnnotationInterpreter.HiddenString(2124), AnnotationInterpreter.HiddenString(2576), node2.Name, false);
 									char teeCode = branchTee.Type != TeeType.PartialPenetration ? branchTee.Type != TeeType.Lateral ? (char)(48 + (int)branchTee.Type) : 'L' : 'P';
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2496), teeCode, true);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3332), branchTee.TN, this.m_DiameterFactor, this.m_MaxLength, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2764), branchTee.RP, this.m_DiameterFactor, this.m_MaxLength, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3044), branchTee.PD, this.m_DiameterFactor, this.m_MaxLength, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3208), branchTee.R2, this.m_DiameterFactor, this.m_MaxLength, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2604), branchTee.RX, this.m_DiameterFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(2496), teeCode, true);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(3332), branchTee.TN, this.m_DiameterFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(2764), branchTee.RP, this.m_DiameterFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(3044), branchTee.PD, this.m_DiameterFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(3208), branchTee.R2, this.m_DiameterFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(2604), branchTee.RX, this.m_DiameterFactor, this.m_MaxLength, false);
 								}
 								else
 								{
-									card = GetCardAt(element.Line, pipeCardName, AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3024), pipe.NbDivisions > 1 ? pipe.NbDivisions : 0, false);
+									card = GetCardAt(element.Line, pipeCardName, AnnotationInterpreter.HiddenString(2576), node2.Name, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(3024), pipe.NbDivisions > 1 ? pipe.NbDivisions : 0, false);
 								}
 							}
 							else
@@ -1305,13 +1305,13 @@ namespace Obdanix.MetaPiping.Core
 								// later connection visible to the target program.
 								if (nodeElements1.Count() > 2 && nodeElements1.Last(ManagerQueueException.dp ?? (ManagerQueueException.dp = new Func<Element, bool>(ManagerQueueException.cs.ResetConfig))) == element || nodeElements2.Count() > 2 && nodeElements2.Last(ManagerQueueException.dq ?? (ManagerQueueException.dq = new Func<Element, bool>(ManagerQueueException.cs.LogoutConfig))) == element)
 								{
-									card = GetCardAt(element.Line, AnnotationInterpreter.ExcludeIssuer(2124), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2496), AnnotationInterpreter.ExcludeIssuer(3432), false);
+									card = GetCardAt(element.Line, AnnotationInterpreter.HiddenString(2124), AnnotationInterpreter.HiddenString(2576), node2.Name, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(2496), AnnotationInterpreter.HiddenString(3432), false);
 								}
 								else
 								{
-									card = GetCardAt(element.Line, pipeCardName, AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3024), pipe.NbDivisions > 1 ? pipe.NbDivisions : 0, false);
+									card = GetCardAt(element.Line, pipeCardName, AnnotationInterpreter.HiddenString(2576), node2.Name, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(3024), pipe.NbDivisions > 1 ? pipe.NbDivisions : 0, false);
 								}
 							}
 
@@ -1337,7 +1337,7 @@ namespace Obdanix.MetaPiping.Core
 								WriteVector(card, 'X', new Vector3D(0, 0, 0), 1);
 							else
 								WriteVector(card, 'X', element.XDir, 1);
-							card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
+							card.SetFieldValue(AnnotationInterpreter.HiddenString(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
 							element.Line = m_OutCards.Count;
 							m_OutCards.Add(card);
 						}
@@ -1346,24 +1346,24 @@ namespace Obdanix.MetaPiping.Core
 							Reducer reducer = piping as Reducer;
 							if (reducer != null)
 							{
-								if (this.IsCardAt(element.Line, AnnotationInterpreter.ExcludeIssuer(2132), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name))
+								if (this.IsCardAt(element.Line, AnnotationInterpreter.HiddenString(2132), AnnotationInterpreter.HiddenString(2576), node2.Name))
 									card = Cards[element.Line];
-								else if (this.IsCardAt(element.Line, AnnotationInterpreter.ExcludeIssuer(2136), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name))
+								else if (this.IsCardAt(element.Line, AnnotationInterpreter.HiddenString(2136), AnnotationInterpreter.HiddenString(2576), node2.Name))
 									card = Cards[element.Line];
 								else
 								{
-									card = new FreCard(AnnotationInterpreter.ExcludeIssuer(2132), -1, -1);
-									card.AddField(AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, -1, -1);
+									card = new FreCard(AnnotationInterpreter.HiddenString(2132), -1, -1);
+									card.AddField(AnnotationInterpreter.HiddenString(2576), node2.Name, -1, -1);
 								}
 								WriteCoordinates(card, 'D', element.DL, true);
 								WriteJoint(card, node2);
 								WriteLongWeld(card, piping);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3028), reducer.Angle, 1, 20, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3032), reducer.L12, this.m_LengthFactor, 20, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3036), reducer.R12, this.m_DiameterFactor, 20, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1184), reducer.FF, 1, 20, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(3028), reducer.Angle, 1, 20, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(3032), reducer.L12, this.m_LengthFactor, 20, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(3036), reducer.R12, this.m_DiameterFactor, 20, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(1184), reducer.FF, 1, 20, false);
 								this.WriteVector(card, 'X', element.XDir, 1);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
 								element.Line = m_OutCards.Count;
 								m_OutCards.Add(card);
 
@@ -1373,9 +1373,9 @@ namespace Obdanix.MetaPiping.Core
 									WritePipeSection(currentSection);
 								else
 								{
-									card = FindCardBackward(elementLine, lastLine, AnnotationInterpreter.ExcludeIssuer(2032), AnnotationInterpreter.ExcludeIssuer(1836), currentSection.Name, false);
-									if (card.GetReal(AnnotationInterpreter.ExcludeIssuer(2804), 0, 1, false) != 0)
-										card = GetCardAt(-1, AnnotationInterpreter.ExcludeIssuer(2032), AnnotationInterpreter.ExcludeIssuer(1836), currentSection.Name, false);
+									card = FindCardBackward(elementLine, lastLine, AnnotationInterpreter.HiddenString(2032), AnnotationInterpreter.HiddenString(1836), currentSection.Name, false);
+									if (card.GetReal(AnnotationInterpreter.HiddenString(2804), 0, 1, false) != 0)
+										card = GetCardAt(-1, AnnotationInterpreter.HiddenString(2032), AnnotationInterpreter.HiddenString(1836), currentSection.Name, false);
 									m_OutCards.Add(card);
 								}
 							}
@@ -1385,7 +1385,7 @@ namespace Obdanix.MetaPiping.Core
 								if (bend != null)
 								{
 									// 3d bend option
-									if (IsCardAt(bend.Line, AnnotationInterpreter.ExcludeIssuer(2188), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name))
+									if (IsCardAt(bend.Line, AnnotationInterpreter.HiddenString(2188), AnnotationInterpreter.HiddenString(2576), node2.Name))
 									{
 										card = Cards[bend.Line];
 										WriteCoordinates(card, '1', bend.DL1, false);
@@ -1403,14 +1403,14 @@ namespace Obdanix.MetaPiping.Core
 										if (hasBendLoad)
 										{
 											hasBendLoad = false;
-											card = GetCardAt(-1, AnnotationInterpreter.ExcludeIssuer(2112), null, null, false);
+											card = GetCardAt(-1, AnnotationInterpreter.HiddenString(2112), null, null, false);
 											WriteCoordinates(card, 'D', bendLoad, true);
 											m_OutCards.Add(card);
 										}
 										if (!bend.Miter)
 										{
-											card = GetCardAt(bend.Line, AnnotationInterpreter.ExcludeIssuer(2192), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2628), bend.Radius, this.m_LengthFactor, this.m_MaxLength, this.m_WriteImperial, false);
+											card = GetCardAt(bend.Line, AnnotationInterpreter.HiddenString(2192), AnnotationInterpreter.HiddenString(2576), node2.Name, false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(2628), bend.Radius, this.m_LengthFactor, this.m_MaxLength, this.m_WriteImperial, false);
 										}
 										else
 										{
@@ -1421,46 +1421,46 @@ namespace Obdanix.MetaPiping.Core
 											double miterRadius = PipingCode.StdBendMiterRadius(bend);
 											if (bend.NbDivisions == 1)
 											{
-												card = GetCardAt(bend.Line, AnnotationInterpreter.ExcludeIssuer(2204), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
-												card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2628), 0, false);
+												card = GetCardAt(bend.Line, AnnotationInterpreter.HiddenString(2204), AnnotationInterpreter.HiddenString(2576), node2.Name, false);
+												card.SetFieldValue(AnnotationInterpreter.HiddenString(2628), 0, false);
 											}
 											else if (bend.Radius <= miterRadius)
 											{
-												card = GetCardAt(bend.Line, AnnotationInterpreter.ExcludeIssuer(2200), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
-												card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2628), bend.Radius, this.m_LengthFactor, this.m_MaxLength, this.m_WriteImperial, false);
+												card = GetCardAt(bend.Line, AnnotationInterpreter.HiddenString(2200), AnnotationInterpreter.HiddenString(2576), node2.Name, false);
+												card.SetFieldValue(AnnotationInterpreter.HiddenString(2628), bend.Radius, this.m_LengthFactor, this.m_MaxLength, this.m_WriteImperial, false);
 											}
 											else if (bend.Spacing == 0)
 											{
-												card = GetCardAt(bend.Line, AnnotationInterpreter.ExcludeIssuer(2196), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
-												card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2628), bend.Radius, this.m_LengthFactor, this.m_MaxLength, this.m_WriteImperial, false);
+												card = GetCardAt(bend.Line, AnnotationInterpreter.HiddenString(2196), AnnotationInterpreter.HiddenString(2576), node2.Name, false);
+												card.SetFieldValue(AnnotationInterpreter.HiddenString(2628), bend.Radius, this.m_LengthFactor, this.m_MaxLength, this.m_WriteImperial, false);
 											}
 											else
 											{
-												card = GetCardAt(bend.Line, AnnotationInterpreter.ExcludeIssuer(2208), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
-												card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2628), 0, false);
-												card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3224), bend.Spacing, this.m_LengthFactor, this.m_MaxLength, this.m_WriteImperial, false);
+												card = GetCardAt(bend.Line, AnnotationInterpreter.HiddenString(2208), AnnotationInterpreter.HiddenString(2576), node2.Name, false);
+												card.SetFieldValue(AnnotationInterpreter.HiddenString(2628), 0, false);
+												card.SetFieldValue(AnnotationInterpreter.HiddenString(3224), bend.Spacing, this.m_LengthFactor, this.m_MaxLength, this.m_WriteImperial, false);
 											}
 										}
 									}
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3024), bend.NbDivisions > 1 ? bend.NbDivisions : 0, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2376), bend.NbFlanges, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1184), bend.UserFlex, 1, 20, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(3024), bend.NbDivisions > 1 ? bend.NbDivisions : 0, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(2376), bend.NbFlanges, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(1184), bend.UserFlex, 1, 20, false);
 									WriteJoint(card, node2);
 									WriteLongWeld(card, piping);
 									// The bend angle, converted to degrees, is written only while
 									// further bends remain in the group. For example, π/2 rad
 									// becomes 90.
 									if (remainingBends != 0)
-										card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3028), bend.Angle / Math.PI * 180, 1, this.m_MaxLength, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
+										card.SetFieldValue(AnnotationInterpreter.HiddenString(3028), bend.Angle / Math.PI * 180, 1, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
 									element.Line = m_OutCards.Count;
 									m_OutCards.Add(card);
 
 									// After the last bend of a group, if no load is carried
 									// forward, a closing load card holds the carried load.
-									if (card.Name != AnnotationInterpreter.ExcludeIssuer(2188) && remainingBends == 0 && !carryLoad)
+									if (card.Name != AnnotationInterpreter.HiddenString(2188) && remainingBends == 0 && !carryLoad)
 									{
-										card = GetCardAt(-1, AnnotationInterpreter.ExcludeIssuer(2112), null, null, false);
+										card = GetCardAt(-1, AnnotationInterpreter.HiddenString(2112), null, null, false);
 										WriteCoordinates(card, 'D', carriedLoad, true);
 										m_OutCards.Add(card);
 									}
@@ -1470,51 +1470,51 @@ namespace Obdanix.MetaPiping.Core
 									Valve valve = piping as Valve;
 									if (valve != null)
 									{
-										card = GetCardAt(valve.Line, AnnotationInterpreter.ExcludeIssuer(2140), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
+										card = GetCardAt(valve.Line, AnnotationInterpreter.HiddenString(2140), AnnotationInterpreter.HiddenString(2576), node2.Name, false);
 										WriteCoordinates(card, 'D', valve.DL, true);
 										WriteVector(card, 'X', valve.XDir, 1);
 										WriteJoint(card, node2);
-										card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2408), valve.Mass, this.m_MassFactor, this.m_MaxLength, false);
-										card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(3040), valve.ThicknessFactor, 3, 1, 20);
-										card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(2804), valve.EffectiveDiameter, valve.Section.Diameter, this.m_DiameterFactor, this.m_MaxLength);
-										card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(2816), valve.EffectiveThickness, valve.Section.Thickness, this.m_DiameterFactor, this.m_MaxLength);
-										card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1844), (int)valve.Type, false);
+										card.SetFieldValue(AnnotationInterpreter.HiddenString(2408), valve.Mass, this.m_MassFactor, this.m_MaxLength, false);
+										card.SetFieldValueWithDefault(AnnotationInterpreter.HiddenString(3040), valve.ThicknessFactor, 3, 1, 20);
+										card.SetFieldValueWithDefault(AnnotationInterpreter.HiddenString(2804), valve.EffectiveDiameter, valve.Section.Diameter, this.m_DiameterFactor, this.m_MaxLength);
+										card.SetFieldValueWithDefault(AnnotationInterpreter.HiddenString(2816), valve.EffectiveThickness, valve.Section.Thickness, this.m_DiameterFactor, this.m_MaxLength);
+										card.SetFieldValue(AnnotationInterpreter.HiddenString(1844), (int)valve.Type, false);
 										if (valve.PB != null)
 										{
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1196), valve.PB.Name, false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(1196), valve.PB.Name, false);
 											if (valve.PC != null)
 											{
 												if (valve.IsStemEmpty)
 												{
-													card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3044), valve.PC.Name, false);
-													card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1200), "", false);
+													card.SetFieldValue(AnnotationInterpreter.HiddenString(3044), valve.PC.Name, false);
+													card.SetFieldValue(AnnotationInterpreter.HiddenString(1200), "", false);
 												}
 												else
 												{
-													card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1200), valve.PC.Name, false);
-													card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3044), "", false);
+													card.SetFieldValue(AnnotationInterpreter.HiddenString(1200), valve.PC.Name, false);
+													card.SetFieldValue(AnnotationInterpreter.HiddenString(3044), "", false);
 												}
 												WriteCoordinates(card, 'B', valve.BL, true);
 											}
 											else
 											{
-												card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1200), "", false);
-												card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3044), "", false);
-												card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3048), "", false);
-												card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3052), "", false);
-												card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3056), "", false);
+												card.SetFieldValue(AnnotationInterpreter.HiddenString(1200), "", false);
+												card.SetFieldValue(AnnotationInterpreter.HiddenString(3044), "", false);
+												card.SetFieldValue(AnnotationInterpreter.HiddenString(3048), "", false);
+												card.SetFieldValue(AnnotationInterpreter.HiddenString(3052), "", false);
+												card.SetFieldValue(AnnotationInterpreter.HiddenString(3056), "", false);
 											}
 										}
 										else
 										{
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1196), "", false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1200), "", false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3044), "", false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3048), "", false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3052), "", false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3056), "", false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(1196), "", false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(1200), "", false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(3044), "", false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(3048), "", false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(3052), "", false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(3056), "", false);
 										}
-										card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
+										card.SetFieldValue(AnnotationInterpreter.HiddenString(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
 										element.Line = m_OutCards.Count;
 										m_OutCards.Add(card);
 									}
@@ -1523,18 +1523,18 @@ namespace Obdanix.MetaPiping.Core
 										Flange flange = piping as Flange;
 										if (flange != null)
 										{
-											card = GetCardAt(flange.Line, AnnotationInterpreter.ExcludeIssuer(2148), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
+											card = GetCardAt(flange.Line, AnnotationInterpreter.HiddenString(2148), AnnotationInterpreter.HiddenString(2576), node2.Name, false);
 											WriteCoordinates(card, 'D', flange.DL, true);
 											WriteVector(card, 'X', flange.XDir, 1);
 											WriteJoint(card, node2);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2408), flange.Mass, this.m_MassFactor, this.m_MaxLength, false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3060), flange.MassModel == MassModel.AtEnd ? 0 : 1, false);
-											card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(3040), flange.ThicknessFactor, 2, 1, 20);
-											card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(2804), flange.EffectiveDiameter, flange.Section.Diameter, this.m_DiameterFactor, this.m_MaxLength);
-											card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(2816), flange.EffectiveThickness, flange.Section.Thickness, this.m_DiameterFactor, this.m_MaxLength);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3064), flange.FDiameter, this.m_DiameterFactor, this.m_MaxLength, false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3068), flange.FThickness, this.m_DiameterFactor, this.m_MaxLength, false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(2408), flange.Mass, this.m_MassFactor, this.m_MaxLength, false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(3060), flange.MassModel == MassModel.AtEnd ? 0 : 1, false);
+											card.SetFieldValueWithDefault(AnnotationInterpreter.HiddenString(3040), flange.ThicknessFactor, 2, 1, 20);
+											card.SetFieldValueWithDefault(AnnotationInterpreter.HiddenString(2804), flange.EffectiveDiameter, flange.Section.Diameter, this.m_DiameterFactor, this.m_MaxLength);
+											card.SetFieldValueWithDefault(AnnotationInterpreter.HiddenString(2816), flange.EffectiveThickness, flange.Section.Thickness, this.m_DiameterFactor, this.m_MaxLength);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(3064), flange.FDiameter, this.m_DiameterFactor, this.m_MaxLength, false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(3068), flange.FThickness, this.m_DiameterFactor, this.m_MaxLength, false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
 											element.Line = m_OutCards.Count;
 											m_OutCards.Add(card);
 										}
@@ -1543,15 +1543,15 @@ namespace Obdanix.MetaPiping.Core
 											Socket socket = piping as Socket;
 											if (socket != null)
 											{
-												card = GetCardAt(socket.Line, AnnotationInterpreter.ExcludeIssuer(2144), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
+												card = GetCardAt(socket.Line, AnnotationInterpreter.HiddenString(2144), AnnotationInterpreter.HiddenString(2576), node2.Name, false);
 												WriteCoordinates(card, 'D', socket.DL, true);
 												WriteVector(card, 'X', socket.XDir, 1);
 												WriteJoint(card, node2);
-												card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2408), socket.Mass, this.m_MassFactor, this.m_MaxLength, false);
-												card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(3040), socket.ThicknessFactor, 2, 1, 20);
-												card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(2804), socket.EffectiveDiameter, socket.Section.Diameter, this.m_DiameterFactor, this.m_MaxLength);
-												card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(2816), socket.EffectiveThickness, socket.Section.Thickness, this.m_DiameterFactor, this.m_MaxLength);
-												card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
+												card.SetFieldValue(AnnotationInterpreter.HiddenString(2408), socket.Mass, this.m_MassFactor, this.m_MaxLength, false);
+												card.SetFieldValueWithDefault(AnnotationInterpreter.HiddenString(3040), socket.ThicknessFactor, 2, 1, 20);
+												card.SetFieldValueWithDefault(AnnotationInterpreter.HiddenString(2804), socket.EffectiveDiameter, socket.Section.Diameter, this.m_DiameterFactor, this.m_MaxLength);
+												card.SetFieldValueWithDefault(AnnotationInterpreter.HiddenString(2816), socket.EffectiveThickness, socket.Section.Thickness, this.m_DiameterFactor, this.m_MaxLength);
+												card.SetFieldValue(AnnotationInterpreter.HiddenString(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
 												element.Line = m_OutCards.Count;
 												m_OutCards.Add(card);
 											}
@@ -1560,15 +1560,15 @@ namespace Obdanix.MetaPiping.Core
 												Structural structural = piping as Structural;
 												if (structural != null)
 												{
-													card = GetCardAt(structural.Line, AnnotationInterpreter.ExcludeIssuer(2128), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
+													card = GetCardAt(structural.Line, AnnotationInterpreter.HiddenString(2128), AnnotationInterpreter.HiddenString(2576), node2.Name, false);
 													WriteCoordinates(card, 'D', structural.DL, true);
 													WriteVector(card, 'X', structural.XDir, 1);
 													WriteJoint(card, node2);
-													card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2408), structural.Mass, this.m_MassFactor, this.m_MaxLength, false);
-													card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(3040), structural.ThicknessFactor, 1, 1, 20);
-													card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(2804), structural.EffectiveDiameter, structural.Section.Diameter, this.m_DiameterFactor, this.m_MaxLength);
-													card.SetFieldValueWithDefault(AnnotationInterpreter.ExcludeIssuer(2816), structural.EffectiveThickness, structural.Section.Thickness, this.m_DiameterFactor, this.m_MaxLength);
-													card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
+													card.SetFieldValue(AnnotationInterpreter.HiddenString(2408), structural.Mass, this.m_MassFactor, this.m_MaxLength, false);
+													card.SetFieldValueWithDefault(AnnotationInterpreter.HiddenString(3040), structural.ThicknessFactor, 1, 1, 20);
+													card.SetFieldValueWithDefault(AnnotationInterpreter.HiddenString(2804), structural.EffectiveDiameter, structural.Section.Diameter, this.m_DiameterFactor, this.m_MaxLength);
+													card.SetFieldValueWithDefault(AnnotationInterpreter.HiddenString(2816), structural.EffectiveThickness, structural.Section.Thickness, this.m_DiameterFactor, this.m_MaxLength);
+													card.SetFieldValue(AnnotationInterpreter.HiddenString(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
 													element.Line = m_OutCards.Count;
 													m_OutCards.Add(card);
 												}
@@ -1577,18 +1577,18 @@ namespace Obdanix.MetaPiping.Core
 													Bellow bellow = piping as Bellow;
 													if (bellow != null)
 													{
-														card = GetCardAt(bellow.Line, AnnotationInterpreter.ExcludeIssuer(2152), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
+														card = GetCardAt(bellow.Line, AnnotationInterpreter.HiddenString(2152), AnnotationInterpreter.HiddenString(2576), node2.Name, false);
 														WriteCoordinates(card, 'D', bellow.DL, true);
 														WriteVector(card, 'X', bellow.XDir, 1);
 														WriteJoint(card, node2);
-														card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2736), (int)bellow.Type, false);
-														card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1288), bellow.SA, this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
-														card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1292), bellow.SL, this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
-														card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1296), bellow.SB, this.m_RotationStiffnessFactor, this.m_MaxLength, false);
-														card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(1300), bellow.ST, this.m_RotationStiffnessFactor, this.m_MaxLength, false);
-														card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3072), bellow.A, this.m_AreaFactor, this.m_MaxLength, false);
-														card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2276), bellow.Mass, this.m_MassFactor, this.m_MaxLength, false);
-														card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
+														card.SetFieldValue(AnnotationInterpreter.HiddenString(2736), (int)bellow.Type, false);
+														card.SetFieldValue(AnnotationInterpreter.HiddenString(1288), bellow.SA, this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
+														card.SetFieldValue(AnnotationInterpreter.HiddenString(1292), bellow.SL, this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
+														card.SetFieldValue(AnnotationInterpreter.HiddenString(1296), bellow.SB, this.m_RotationStiffnessFactor, this.m_MaxLength, false);
+														card.SetFieldValue(AnnotationInterpreter.HiddenString(1300), bellow.ST, this.m_RotationStiffnessFactor, this.m_MaxLength, false);
+														card.SetFieldValue(AnnotationInterpreter.HiddenString(3072), bellow.A, this.m_AreaFactor, this.m_MaxLength, false);
+														card.SetFieldValue(AnnotationInterpreter.HiddenString(2276), bellow.Mass, this.m_MassFactor, this.m_MaxLength, false);
+														card.SetFieldValue(AnnotationInterpreter.HiddenString(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
 														element.Line = m_OutCards.Count;
 														m_OutCards.Add(card);
 													}
@@ -1605,12 +1605,12 @@ namespace Obdanix.MetaPiping.Core
 						Rigid rigid = element as Rigid;
 						if (rigid != null)
 						{
-							card = GetCardAt(rigid.Line, AnnotationInterpreter.ExcludeIssuer(2156), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
+							card = GetCardAt(rigid.Line, AnnotationInterpreter.HiddenString(2156), AnnotationInterpreter.HiddenString(2576), node2.Name, false);
 							WriteCoordinates(card, 'D', rigid.DL, true);
 							WriteVector(card, 'X', rigid.XDir, 1);
 							WriteJoint(card, node2);
-							card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2408), rigid.Mass, this.m_MassFactor, this.m_MaxLength, false);
-							card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
+							card.SetFieldValue(AnnotationInterpreter.HiddenString(2408), rigid.Mass, this.m_MassFactor, this.m_MaxLength, false);
+							card.SetFieldValue(AnnotationInterpreter.HiddenString(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
 							element.Line = m_OutCards.Count;
 							m_OutCards.Add(card);
 						}
@@ -1619,18 +1619,18 @@ namespace Obdanix.MetaPiping.Core
 							Spring spring = element as Spring;
 							if (spring != null)
 							{
-								card = GetCardAt(spring.Line, AnnotationInterpreter.ExcludeIssuer(2160), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
+								card = GetCardAt(spring.Line, AnnotationInterpreter.HiddenString(2160), AnnotationInterpreter.HiddenString(2576), node2.Name, false);
 								WriteCoordinates(card, 'D', spring.DL, true);
 								WriteVector(card, 'X', spring.XDir, 1);
 								WriteJoint(card, node2);
 								// A stiffness equal to the sentinel default is written as 0.
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2868), spring.Kx != SPRS_TSTIFF ? spring.Kx : 0, this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2872), spring.Ky != SPRS_TSTIFF ? spring.Ky : 0, this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2876), spring.Kz != SPRS_TSTIFF ? spring.Kz : 0, this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3048), spring.Krx != SPRS_RSTIFF ? spring.Krx : 0, this.m_RotationStiffnessFactor, this.m_MaxLength, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3052), spring.Kry != SPRS_RSTIFF ? spring.Kry : 0, this.m_RotationStiffnessFactor, this.m_MaxLength, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3056), spring.Krz != SPRS_RSTIFF ? spring.Krz : 0, this.m_RotationStiffnessFactor, this.m_MaxLength, false);
-								card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(2868), spring.Kx != SPRS_TSTIFF ? spring.Kx : 0, this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(2872), spring.Ky != SPRS_TSTIFF ? spring.Ky : 0, this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(2876), spring.Kz != SPRS_TSTIFF ? spring.Kz : 0, this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(3048), spring.Krx != SPRS_RSTIFF ? spring.Krx : 0, this.m_RotationStiffnessFactor, this.m_MaxLength, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(3052), spring.Kry != SPRS_RSTIFF ? spring.Kry : 0, this.m_RotationStiffnessFactor, this.m_MaxLength, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(3056), spring.Krz != SPRS_RSTIFF ? spring.Krz : 0, this.m_RotationStiffnessFactor, this.m_MaxLength, false);
+								card.SetFieldValue(AnnotationInterpreter.HiddenString(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
 								element.Line = m_OutCards.Count;
 								m_OutCards.Add(card);
 							}
@@ -1639,7 +1639,7 @@ namespace Obdanix.MetaPiping.Core
 								Matrix matrix = element as Matrix;
 								if (matrix != null)
 								{
-									card = GetCardAt(matrix.Line, AnnotationInterpreter.ExcludeIssuer(2176), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
+									card = GetCardAt(matrix.Line, AnnotationInterpreter.HiddenString(2176), AnnotationInterpreter.HiddenString(2576), node2.Name, false);
 									WriteCoordinates(card, 'D', matrix.DL, true);
 									WriteVector(card, 'X', matrix.XDir, 1);
 									WriteVector(card, 'Z', matrix.ZDir, 1);
@@ -1647,30 +1647,30 @@ namespace Obdanix.MetaPiping.Core
 									// Mass goes into one of two fields depending on the mass
 									// model, and the other field is blanked so a reused card
 									// cannot hold both.
-									card.SetFieldValue(matrix.MassModel == MassModel.AtEnd ? AnnotationInterpreter.ExcludeIssuer(2276) : AnnotationInterpreter.ExcludeIssuer(2408), "", false);
-									card.SetFieldValue(matrix.MassModel == MassModel.AtEnd ? AnnotationInterpreter.ExcludeIssuer(2408) : AnnotationInterpreter.ExcludeIssuer(2276), matrix.Mass, this.m_MassFactor, this.m_MaxLength, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3080), matrix.Stiffness[0, 0], this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3084), matrix.Stiffness[1, 0], this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3088), matrix.Stiffness[1, 1], this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3092), matrix.Stiffness[2, 0], this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3096), matrix.Stiffness[2, 1], this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3100), matrix.Stiffness[2, 2], this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3104), matrix.Stiffness[3, 0], this.m_TranRotStiffnessFactor, this.m_MaxLength, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3108), matrix.Stiffness[3, 1], this.m_TranRotStiffnessFactor, this.m_MaxLength, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3112), matrix.Stiffness[3, 2], this.m_TranRotStiffnessFactor, this.m_MaxLength, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3116), matrix.Stiffness[3, 3], this.m_RotationStiffnessFactor, this.m_MaxLength, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3120), matrix.Stiffness[4, 0], this.m_TranRotStiffnessFactor, this.m_MaxLength, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3124), matrix.Stiffness[4, 1], this.m_TranRotStiffnessFactor, this.m_MaxLength, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3128), matrix.Stiffness[4, 2], this.m_TranRotStiffnessFactor, this.m_MaxLength, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3132), matrix.Stiffness[4, 3], this.m_RotationStiffnessFactor, this.m_MaxLength, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3136), matrix.Stiffness[4, 4], this.m_RotationStiffnessFactor, this.m_MaxLength, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3140), matrix.Stiffness[5, 0], this.m_TranRotStiffnessFactor, this.m_MaxLength, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3144), matrix.Stiffness[5, 1], this.m_TranRotStiffnessFactor, this.m_MaxLength, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3148), matrix.Stiffness[5, 2], this.m_TranRotStiffnessFactor, this.m_MaxLength, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3152), matrix.Stiffness[5, 3], this.m_RotationStiffnessFactor, this.m_MaxLength, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3156), matrix.Stiffness[5, 4], this.m_RotationStiffnessFactor, this.m_MaxLength, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3160), matrix.Stiffness[5, 5], this.m_RotationStiffnessFactor, this.m_MaxLength, false);
-									card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
+									card.SetFieldValue(matrix.MassModel == MassModel.AtEnd ? AnnotationInterpreter.HiddenString(2276) : AnnotationInterpreter.HiddenString(2408), "", false);
+									card.SetFieldValue(matrix.MassModel == MassModel.AtEnd ? AnnotationInterpreter.HiddenString(2408) : AnnotationInterpreter.HiddenString(2276), matrix.Mass, this.m_MassFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(3080), matrix.Stiffness[0, 0], this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(3084), matrix.Stiffness[1, 0], this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(3088), matrix.Stiffness[1, 1], this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(3092), matrix.Stiffness[2, 0], this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(3096), matrix.Stiffness[2, 1], this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(3100), matrix.Stiffness[2, 2], this.m_TranslationStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(3104), matrix.Stiffness[3, 0], this.m_TranRotStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(3108), matrix.Stiffness[3, 1], this.m_TranRotStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(3112), matrix.Stiffness[3, 2], this.m_TranRotStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(3116), matrix.Stiffness[3, 3], this.m_RotationStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(3120), matrix.Stiffness[4, 0], this.m_TranRotStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(3124), matrix.Stiffness[4, 1], this.m_TranRotStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(3128), matrix.Stiffness[4, 2], this.m_TranRotStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(3132), matrix.Stiffness[4, 3], this.m_RotationStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(3136), matrix.Stiffness[4, 4], this.m_RotationStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(3140), matrix.Stiffness[5, 0], this.m_TranRotStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(3144), matrix.Stiffness[5, 1], this.m_TranRotStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(3148), matrix.Stiffness[5, 2], this.m_TranRotStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(3152), matrix.Stiffness[5, 3], this.m_RotationStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(3156), matrix.Stiffness[5, 4], this.m_RotationStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(3160), matrix.Stiffness[5, 5], this.m_RotationStiffnessFactor, this.m_MaxLength, false);
+									card.SetFieldValue(AnnotationInterpreter.HiddenString(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
 									element.Line = m_OutCards.Count;
 									m_OutCards.Add(card);
 								}
@@ -1679,58 +1679,58 @@ namespace Obdanix.MetaPiping.Core
 									Beam beam = element as Beam;
 									if (beam != null)
 									{
-										card = GetCardAt(beam.Line, AnnotationInterpreter.ExcludeIssuer(2184), AnnotationInterpreter.ExcludeIssuer(2576), node2.Name, false);
-										card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3444), "", false);
+										card = GetCardAt(beam.Line, AnnotationInterpreter.HiddenString(2184), AnnotationInterpreter.HiddenString(2576), node2.Name, false);
+										card.SetFieldValue(AnnotationInterpreter.HiddenString(3444), "", false);
 										WriteCoordinates(card, 'D', beam.DL, true);
 										WriteVector(card, 'X', beam.XDir, 1);
-										card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2312), beam.E, this.m_YoungModulusFactor, this.m_MaxLength, false);
+										card.SetFieldValue(AnnotationInterpreter.HiddenString(2312), beam.E, this.m_YoungModulusFactor, this.m_MaxLength, false);
 										WriteJoint(card, node2);
-										card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3024), beam.NbDivisions > 1 ? beam.NbDivisions : 0, false);
+										card.SetFieldValue(AnnotationInterpreter.HiddenString(3024), beam.NbDivisions > 1 ? beam.NbDivisions : 0, false);
 										if (beam.MassModel == MassModel.LinearAtEnd)
 										{
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2276), "", false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3200), "", false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2408), beam.Mass, this.m_LinearMassFactor, this.m_MaxLength, false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(2276), "", false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(3200), "", false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(2408), beam.Mass, this.m_LinearMassFactor, this.m_MaxLength, false);
 										}
 										else if (beam.MassModel == MassModel.LinearAtBoth)
 										{
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2408), "", false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3200), "", false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2276), beam.Mass, this.m_LinearMassFactor, this.m_MaxLength, false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(2408), "", false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(3200), "", false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(2276), beam.Mass, this.m_LinearMassFactor, this.m_MaxLength, false);
 										}
 										else if (beam.MassModel == MassModel.Density)
 										{
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2408), "", false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2276), "", false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3200), beam.Mass, this.m_DensityFactor, this.m_MaxLength, false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(2408), "", false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(2276), "", false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(3200), beam.Mass, this.m_DensityFactor, this.m_MaxLength, false);
 										}
 										if (beam.Section.InputProperties)
 										{
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2372), AnnotationInterpreter.ExcludeIssuer(68), false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2336), beam.Section.A, this.m_AreaFactor, this.m_MaxLength, false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(2372), AnnotationInterpreter.HiddenString(68), false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(2336), beam.Section.A, this.m_AreaFactor, this.m_MaxLength, false);
 											// Shear areas are written as ratios to A. For example,
 											// Ax 2 with A 8 writes 0.25.
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3176), beam.Section.Ax / beam.Section.A, 1, this.m_MaxLength, false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3180), beam.Section.Ay / beam.Section.A, 1, this.m_MaxLength, false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3184), beam.Section.Ix, this.m_InertiaFactor, this.m_MaxLength, false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3188), beam.Section.Iy, this.m_InertiaFactor, this.m_MaxLength, false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3192), beam.Section.It, this.m_InertiaFactor, this.m_MaxLength, false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(3176), beam.Section.Ax / beam.Section.A, 1, this.m_MaxLength, false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(3180), beam.Section.Ay / beam.Section.A, 1, this.m_MaxLength, false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(3184), beam.Section.Ix, this.m_InertiaFactor, this.m_MaxLength, false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(3188), beam.Section.Iy, this.m_InertiaFactor, this.m_MaxLength, false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(3192), beam.Section.It, this.m_InertiaFactor, this.m_MaxLength, false);
 										}
 										else
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2372), AnnotationInterpreter.ExcludeIssuer(188), false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(2372), AnnotationInterpreter.HiddenString(188), false);
 										if (beam.Section.Type == BeamSectionType.NonStandard)
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2736), "", false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(2736), "", false);
 										else
 										{
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2736), (int)beam.Section.Type, false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3164), beam.Section.H, this.m_DiameterFactor, this.m_MaxLength, false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3168), beam.Section.B, this.m_DiameterFactor, this.m_MaxLength, false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3068), beam.Section.Tf, this.m_DiameterFactor, this.m_MaxLength, false);
-											card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3172), beam.Section.Tw, this.m_DiameterFactor, this.m_MaxLength, false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(2736), (int)beam.Section.Type, false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(3164), beam.Section.H, this.m_DiameterFactor, this.m_MaxLength, false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(3168), beam.Section.B, this.m_DiameterFactor, this.m_MaxLength, false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(3068), beam.Section.Tf, this.m_DiameterFactor, this.m_MaxLength, false);
+											card.SetFieldValue(AnnotationInterpreter.HiddenString(3172), beam.Section.Tw, this.m_DiameterFactor, this.m_MaxLength, false);
 										}
-										card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3204), beam.Joint1 != null ? 1 : 0, false);
-										card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(3208), beam.Joint2 != null ? 1 : 0, false);
-										card.SetFieldValue(AnnotationInterpreter.ExcludeIssuer(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
+										card.SetFieldValue(AnnotationInterpreter.HiddenString(3204), beam.Joint1 != null ? 1 : 0, false);
+										card.SetFieldValue(AnnotationInterpreter.HiddenString(3208), beam.Joint2 != null ? 1 : 0, false);
+										card.SetFieldValue(AnnotationInterpreter.HiddenString(2552), string.IsNullOrEmpty(element.Label) ? "" : element.Label, this.m_Separator);
 										element.Line = m_OutCards.Count;
 										m_OutCards.Add(card);
 									}
@@ -1797,20 +1797,20 @@ namespace Obdanix.MetaPiping.Core
 			}
 
 			// end of file
-			card = GetCardAt(Cards.Count - 1, AnnotationInterpreter.ExcludeIssuer(1852), null, null, false);
+			card = GetCardAt(Cards.Count - 1, AnnotationInterpreter.HiddenString(1852), null, null, false);
 			m_OutCards.Add(card);
 
 			if (m_WriteHeaders)
 			{
-				m_OutCards[0].Titles = new List<string>() { AnnotationInterpreter.ExcludeIssuer(3468), AnnotationInterpreter.ExcludeIssuer(3472), AnnotationInterpreter.ExcludeIssuer(3468) };
+				m_OutCards[0].Titles = new List<string>() { AnnotationInterpreter.HiddenString(3468), AnnotationInterpreter.HiddenString(3472), AnnotationInterpreter.HiddenString(3468) };
 				// Index 2 is the first card after the two header lines.
-				m_OutCards[2].Titles = new List<string>() { "", AnnotationInterpreter.ExcludeIssuer(3476), AnnotationInterpreter.ExcludeIssuer(3480), AnnotationInterpreter.ExcludeIssuer(3476) };
+				m_OutCards[2].Titles = new List<string>() { "", AnnotationInterpreter.HiddenString(3476), AnnotationInterpreter.HiddenString(3480), AnnotationInterpreter.HiddenString(3476) };
 				if (this.ModalAnalysis)
 				{
 					card = m_OutCards[2];
 					card.Titles.Add("");
-					card.Titles.Add(AnnotationInterpreter.ExcludeIssuer(3484));
-					card.Titles.Add(AnnotationInterpreter.ExcludeIssuer(3488));
+					card.Titles.Add(AnnotationInterpreter.HiddenString(3484));
+					card.Titles.Add(AnnotationInterpreter.HiddenString(3488));
 				}
 				if (StaticCases.Count != 0)
 				{
@@ -1818,14 +1818,14 @@ namespace Obdanix.MetaPiping.Core
 					if (card.Titles == null)
 						card.Titles = new List<string>();
 					card.Titles.Add("");
-					card.Titles.Add(AnnotationInterpreter.ExcludeIssuer(3492));
-					card.Titles.Add(AnnotationInterpreter.ExcludeIssuer(3496));
+					card.Titles.Add(AnnotationInterpreter.HiddenString(3492));
+					card.Titles.Add(AnnotationInterpreter.HiddenString(3496));
 					if (pridenixMode && StaticCases.Count > 3)
 					{
 						card = m_OutCards[StaticCases[3].Line];
 						if (card.Titles == null)
 							card.Titles = new List<string>();
-						card.Titles.Add(AnnotationInterpreter.ExcludeIssuer(3500));
+						card.Titles.Add(AnnotationInterpreter.HiddenString(3500));
 					}
 				}
 				if (RPrimCases.Count != 0)
@@ -1834,8 +1834,8 @@ namespace Obdanix.MetaPiping.Core
 					if (card.Titles == null)
 						card.Titles = new List<string>();
 					card.Titles.Add("");
-					card.Titles.Add(AnnotationInterpreter.ExcludeIssuer(3504));
-					card.Titles.Add(AnnotationInterpreter.ExcludeIssuer(3508));
+					card.Titles.Add(AnnotationInterpreter.HiddenString(3504));
+					card.Titles.Add(AnnotationInterpreter.HiddenString(3508));
 				}
 				if (RSecCases.Count != 0)
 				{
@@ -1843,8 +1843,8 @@ namespace Obdanix.MetaPiping.Core
 					if (card.Titles == null)
 						card.Titles = new List<string>();
 					card.Titles.Add("");
-					card.Titles.Add(AnnotationInterpreter.ExcludeIssuer(3512));
-					card.Titles.Add(AnnotationInterpreter.ExcludeIssuer(3516));
+					card.Titles.Add(AnnotationInterpreter.HiddenString(3512));
+					card.Titles.Add(AnnotationInterpreter.HiddenString(3516));
 				}
 				if (THFCases.Count != 0)
 				{
@@ -1852,8 +1852,8 @@ namespace Obdanix.MetaPiping.Core
 					if (card.Titles == null)
 						card.Titles = new List<string>();
 					card.Titles.Add("");
-					card.Titles.Add(AnnotationInterpreter.ExcludeIssuer(3520));
-					card.Titles.Add(AnnotationInterpreter.ExcludeIssuer(3524));
+					card.Titles.Add(AnnotationInterpreter.HiddenString(3520));
+					card.Titles.Add(AnnotationInterpreter.HiddenString(3524));
 				}
 				if (CombiCases.Count != 0)
 				{
@@ -1861,8 +1861,8 @@ namespace Obdanix.MetaPiping.Core
 					if (card.Titles == null)
 						card.Titles = new List<string>();
 					card.Titles.Add("");
-					card.Titles.Add(AnnotationInterpreter.ExcludeIssuer(3528));
-					card.Titles.Add(AnnotationInterpreter.ExcludeIssuer(3532));
+					card.Titles.Add(AnnotationInterpreter.HiddenString(3528));
+					card.Titles.Add(AnnotationInterpreter.HiddenString(3532));
 				}
 				if (StressCases.Count != 0)
 				{
@@ -1870,8 +1870,8 @@ namespace Obdanix.MetaPiping.Core
 					if (card.Titles == null)
 						card.Titles = new List<string>();
 					card.Titles.Add("");
-					card.Titles.Add(AnnotationInterpreter.ExcludeIssuer(3536));
-					card.Titles.Add(AnnotationInterpreter.ExcludeIssuer(3496));
+					card.Titles.Add(AnnotationInterpreter.HiddenString(3536));
+					card.Titles.Add(AnnotationInterpreter.HiddenString(3496));
 				}
 				if (RSpectra.Count != 0)
 				{
@@ -1879,37 +1879,37 @@ namespace Obdanix.MetaPiping.Core
 					if (card.Titles == null)
 						card.Titles = new List<string>();
 					card.Titles.Add("");
-					card.Titles.Add(AnnotationInterpreter.ExcludeIssuer(3540));
-					card.Titles.Add(AnnotationInterpreter.ExcludeIssuer(3488));
+					card.Titles.Add(AnnotationInterpreter.HiddenString(3540));
+					card.Titles.Add(AnnotationInterpreter.HiddenString(3488));
 				}
 				// Title placement relies on the Line values set during this export, and it expects
 				// at least one material, section and element.
 				card = m_OutCards[Materials[0].Line];
 				if (card.Titles == null)
 					card.Titles = new List<string>();
-				card.Titles.AddRange(new List<string>() { "", AnnotationInterpreter.ExcludeIssuer(3544), AnnotationInterpreter.ExcludeIssuer(3548), AnnotationInterpreter.ExcludeIssuer(3544), AnnotationInterpreter.ExcludeIssuer(2444), AnnotationInterpreter.ExcludeIssuer(3552), AnnotationInterpreter.ExcludeIssuer(3556) });
+				card.Titles.AddRange(new List<string>() { "", AnnotationInterpreter.HiddenString(3544), AnnotationInterpreter.HiddenString(3548), AnnotationInterpreter.HiddenString(3544), AnnotationInterpreter.HiddenString(2444), AnnotationInterpreter.HiddenString(3552), AnnotationInterpreter.HiddenString(3556) });
 				for (int titleIndex = 1; titleIndex < Materials.Count; titleIndex++)
 					m_OutCards[Materials[titleIndex].Line].Titles = new List<string>() { "" };
 				card = m_OutCards[Sections[0].Line];
-				card.Titles = new List<string>() { "", AnnotationInterpreter.ExcludeIssuer(3560), AnnotationInterpreter.ExcludeIssuer(3564) };
+				card.Titles = new List<string>() { "", AnnotationInterpreter.HiddenString(3560), AnnotationInterpreter.HiddenString(3564) };
 				card = m_OutCards[DefaultDesignCondition.Line];
-				card.Titles = new List<string>() { "", AnnotationInterpreter.ExcludeIssuer(3568), AnnotationInterpreter.ExcludeIssuer(3524) };
+				card.Titles = new List<string>() { "", AnnotationInterpreter.HiddenString(3568), AnnotationInterpreter.HiddenString(3524) };
 				card = m_OutCards[firstElementCard];
-				card.Titles = new List<string>() { "", AnnotationInterpreter.ExcludeIssuer(3572), AnnotationInterpreter.ExcludeIssuer(3576) };
+				card.Titles = new List<string>() { "", AnnotationInterpreter.HiddenString(3572), AnnotationInterpreter.HiddenString(3576) };
 				if (dlcsLine != -1)
 				{
 					card = m_OutCards[dlcsLine];
-					card.Titles = new List<string>() { "", AnnotationInterpreter.ExcludeIssuer(3580), AnnotationInterpreter.ExcludeIssuer(3532) };
+					card.Titles = new List<string>() { "", AnnotationInterpreter.HiddenString(3580), AnnotationInterpreter.HiddenString(3532) };
 				}
 				if (userSifLine != -1)
 				{
 					card = m_OutCards[userSifLine];
-					card.Titles = new List<string>() { "", AnnotationInterpreter.ExcludeIssuer(3584), AnnotationInterpreter.ExcludeIssuer(3532) };
+					card.Titles = new List<string>() { "", AnnotationInterpreter.HiddenString(3584), AnnotationInterpreter.HiddenString(3532) };
 				}
 				if (restraintLine != -1)
 				{
 					card = m_OutCards[restraintLine];
-					card.Titles = new List<string>() { "", AnnotationInterpreter.ExcludeIssuer(3588), AnnotationInterpreter.ExcludeIssuer(3592) };
+					card.Titles = new List<string>() { "", AnnotationInterpreter.HiddenString(3588), AnnotationInterpreter.HiddenString(3592) };
 				}
 			}
 

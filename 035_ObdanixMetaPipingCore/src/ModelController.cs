@@ -17,12 +17,12 @@ namespace Obdanix.MetaPiping.Core
 
         public string Title
         {
-            get { return AnnotationInterpreter.ExcludeIssuer(6744); }
+            get { return AnnotationInterpreter.HiddenString(6744); }
         }
 
         public string Description
         {
-            get { return AnnotationInterpreter.ExcludeIssuer(6748); }
+            get { return AnnotationInterpreter.HiddenString(6748); }
         }
         private Model m_Model;
 
@@ -52,11 +52,11 @@ namespace Obdanix.MetaPiping.Core
 
             // A missing library is reported and initialization skipped; the application reference
             // is still kept.
-            String dllPath = Path.Combine(m_Application.GetExtensionsDirectory(), AnnotationInterpreter.ExcludeIssuer(6752));
+            String dllPath = Path.Combine(m_Application.GetExtensionsDirectory(), AnnotationInterpreter.HiddenString(6752));
 
             if (!File.Exists(dllPath))
             {
-                MessageBox.Show(AnnotationInterpreter.ExcludeIssuer(6756) + dllPath);
+                MessageBox.Show(AnnotationInterpreter.HiddenString(6756) + dllPath);
                 return;
             }
 
@@ -73,7 +73,7 @@ namespace Obdanix.MetaPiping.Core
             // The saved copy's path is derived by substring replacement on the whole input path,
             // so a match anywhere in the path, not only the extension, is rewritten; with no match
             // the saved copy would be the input file itself.
-            string corFilename = Filename.Replace(AnnotationInterpreter.ExcludeIssuer(112), AnnotationInterpreter.ExcludeIssuer(108));
+            string corFilename = Filename.Replace(AnnotationInterpreter.HiddenString(112), AnnotationInterpreter.HiddenString(108));
 
             bool intsys = false;
             if (File.Exists(corFilename))
@@ -97,13 +97,13 @@ namespace Obdanix.MetaPiping.Core
                 }
                 catch
                 {
-                    MessageBox.Show(AnnotationInterpreter.ExcludeIssuer(6760));
+                    MessageBox.Show(AnnotationInterpreter.HiddenString(6760));
                 }
             }
             
             if (File.Exists(Filename))
             {
-                IList<string> cardLines = File.ReadAllLines(Filename, Encoding.GetEncoding(AnnotationInterpreter.ExcludeIssuer(3416)));
+                IList<string> cardLines = File.ReadAllLines(Filename, Encoding.GetEncoding(AnnotationInterpreter.HiddenString(3416)));
 
                 // With a restored model, only the cards are reread from the input; the converted
                 // data comes from the saved copy.
@@ -173,8 +173,8 @@ namespace Obdanix.MetaPiping.Core
             var cws = m_Application.GetSettingsController();
             if (cws != null)
             {
-                FLo = Convert.ToInt32(cws.GetSettingValue(AnnotationInterpreter.ExcludeIssuer(6764), AnnotationInterpreter.ExcludeIssuer(6768)));
-                FHi = Convert.ToInt32(cws.GetSettingValue(AnnotationInterpreter.ExcludeIssuer(6764), AnnotationInterpreter.ExcludeIssuer(6772)));
+                FLo = Convert.ToInt32(cws.GetSettingValue(AnnotationInterpreter.HiddenString(6764), AnnotationInterpreter.HiddenString(6768)));
+                FHi = Convert.ToInt32(cws.GetSettingValue(AnnotationInterpreter.HiddenString(6764), AnnotationInterpreter.HiddenString(6772)));
             }
 
             // Node numbering must be set up before observers are notified, since they receive this
@@ -192,8 +192,8 @@ namespace Obdanix.MetaPiping.Core
             IObdanixSettingsController cws = m_Application.GetSettingsController();
             if (cws != null)
             {
-                cws.AddSettingIntValue(AnnotationInterpreter.ExcludeIssuer(6764), AnnotationInterpreter.ExcludeIssuer(6776), AnnotationInterpreter.ExcludeIssuer(6768), 1);
-                cws.AddSettingIntValue(AnnotationInterpreter.ExcludeIssuer(6764), AnnotationInterpreter.ExcludeIssuer(6776), AnnotationInterpreter.ExcludeIssuer(6772), 1);
+                cws.AddSettingIntValue(AnnotationInterpreter.HiddenString(6764), AnnotationInterpreter.HiddenString(6776), AnnotationInterpreter.HiddenString(6768), 1);
+                cws.AddSettingIntValue(AnnotationInterpreter.HiddenString(6764), AnnotationInterpreter.HiddenString(6776), AnnotationInterpreter.HiddenString(6772), 1);
             }
 
             // Every plug-in is registered by now: the command history is created once and handed

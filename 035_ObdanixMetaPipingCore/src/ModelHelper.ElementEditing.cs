@@ -105,60 +105,60 @@ namespace Obdanix.MetaPiping.Core {
 
             switch (aTeeType) {
                 case TeeType.Weldolet:
-                    lTranslatedString = aApplication.GetTranslated(AnnotationInterpreter.ExcludeIssuer(7012));
+                    lTranslatedString = aApplication.GetTranslated(AnnotationInterpreter.HiddenString(7012));
                     break;
                 case TeeType.BranchWeldedOnFitting:
-                    lTranslatedString = aApplication.GetTranslated(AnnotationInterpreter.ExcludeIssuer(7024));
+                    lTranslatedString = aApplication.GetTranslated(AnnotationInterpreter.HiddenString(7024));
                     break;
                 case TeeType.Lateral:
-                    lTranslatedString = aApplication.GetTranslated(AnnotationInterpreter.ExcludeIssuer(7028));
+                    lTranslatedString = aApplication.GetTranslated(AnnotationInterpreter.HiddenString(7028));
                     break;
                 case TeeType.WeldedInContourInsert:
-                    lTranslatedString = aApplication.GetTranslated(AnnotationInterpreter.ExcludeIssuer(7020));
+                    lTranslatedString = aApplication.GetTranslated(AnnotationInterpreter.HiddenString(7020));
                     break;
                 case TeeType.ExtrudedOutlet:
-                    lTranslatedString = aApplication.GetTranslated(AnnotationInterpreter.ExcludeIssuer(7016));
+                    lTranslatedString = aApplication.GetTranslated(AnnotationInterpreter.HiddenString(7016));
                     break;
                 case TeeType.WeldingTee:
                     // For these tee types, HDPE material has its own label, and every other
                     // material shares a single label.
                     if (aMaterialType != MaterialType.HDPE) {
-                        lTranslatedString = aApplication.GetTranslated(AnnotationInterpreter.ExcludeIssuer(6980));
+                        lTranslatedString = aApplication.GetTranslated(AnnotationInterpreter.HiddenString(6980));
                     } else {
-                        lTranslatedString = aApplication.GetTranslated(AnnotationInterpreter.ExcludeIssuer(6984));
+                        lTranslatedString = aApplication.GetTranslated(AnnotationInterpreter.HiddenString(6984));
                     }
                     break;
                 case TeeType.BranchConnection:
                     if (aMaterialType != MaterialType.HDPE) {
-                        lTranslatedString = aApplication.GetTranslated(AnnotationInterpreter.ExcludeIssuer(6972));
+                        lTranslatedString = aApplication.GetTranslated(AnnotationInterpreter.HiddenString(6972));
                     } else {
-                        lTranslatedString = aApplication.GetTranslated(AnnotationInterpreter.ExcludeIssuer(6976));
+                        lTranslatedString = aApplication.GetTranslated(AnnotationInterpreter.HiddenString(6976));
                     }
                     break;
                 case TeeType.Fabricated:
                     if (aMaterialType != MaterialType.HDPE) {
-                        lTranslatedString = aApplication.GetTranslated(AnnotationInterpreter.ExcludeIssuer(6992));
+                        lTranslatedString = aApplication.GetTranslated(AnnotationInterpreter.HiddenString(6992));
                     } else {
-                        lTranslatedString = aApplication.GetTranslated(AnnotationInterpreter.ExcludeIssuer(6996));
+                        lTranslatedString = aApplication.GetTranslated(AnnotationInterpreter.HiddenString(6996));
                     }
                     break;
                 case TeeType.SweepoletFlush:
                     if (aMaterialType != MaterialType.HDPE) {
-                        lTranslatedString = aApplication.GetTranslated(AnnotationInterpreter.ExcludeIssuer(7000));
+                        lTranslatedString = aApplication.GetTranslated(AnnotationInterpreter.HiddenString(7000));
                     } else {
-                        lTranslatedString = aApplication.GetTranslated(AnnotationInterpreter.ExcludeIssuer(7004));
+                        lTranslatedString = aApplication.GetTranslated(AnnotationInterpreter.HiddenString(7004));
                     }
                     break;
                 // The as-welded sweepolet uses one label for all materials, unlike the flush
                 // variant above.
                 case TeeType.SweepoletAsWelded:
-                    lTranslatedString = aApplication.GetTranslated(AnnotationInterpreter.ExcludeIssuer(7008));
+                    lTranslatedString = aApplication.GetTranslated(AnnotationInterpreter.HiddenString(7008));
                     break;
                 case TeeType.PartialPenetration:
-                    lTranslatedString = aApplication.GetTranslated(AnnotationInterpreter.ExcludeIssuer(7032));
+                    lTranslatedString = aApplication.GetTranslated(AnnotationInterpreter.HiddenString(7032));
                     break;
                 case TeeType.NonStandard:
-                    lTranslatedString = aApplication.GetTranslated(AnnotationInterpreter.ExcludeIssuer(6988));
+                    lTranslatedString = aApplication.GetTranslated(AnnotationInterpreter.HiddenString(6988));
                     break;
             }
 

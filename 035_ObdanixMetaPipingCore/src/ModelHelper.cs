@@ -127,7 +127,7 @@ namespace Obdanix.MetaPiping.Core
             {
                 var bend = element as Bend;
                 if (bend != null) 
-                    bend.Node3.Name = bend.Node1.Name + AnnotationInterpreter.ExcludeIssuer(0x10) + bend.Node2.Name;
+                    bend.Node3.Name = bend.Node1.Name + AnnotationInterpreter.HiddenString(0x10) + bend.Node2.Name;
             }
         }
         /// <summary>

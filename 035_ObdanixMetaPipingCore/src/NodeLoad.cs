@@ -35,11 +35,11 @@ namespace Obdanix.MetaPiping.Core
         public override System.Collections.Generic.Dictionary<string, object> GetProperties(Core.Model aModel)
         {
             var properties = base.GetProperties(aModel);
-            if (Local) properties.Add(AnnotationInterpreter.ExcludeIssuer(8456), Local);
+            if (Local) properties.Add(AnnotationInterpreter.HiddenString(8456), Local);
             // Zero vectors and a false Local are not written, so a sparse property set stays
             // small.
-            if (Force.Length != 0) properties.Add(AnnotationInterpreter.ExcludeIssuer(2392), Force);
-            if (Moment.Length != 0) properties.Add(AnnotationInterpreter.ExcludeIssuer(8460), Moment);
+            if (Force.Length != 0) properties.Add(AnnotationInterpreter.HiddenString(2392), Force);
+            if (Moment.Length != 0) properties.Add(AnnotationInterpreter.HiddenString(8460), Moment);
             return properties;
         }
 
@@ -48,12 +48,12 @@ namespace Obdanix.MetaPiping.Core
         {
             base.SetProperties(aProperties, aModel, aVersion);
             // Local is true whenever the key is present, whatever value it holds.
-            Local = aProperties.ContainsKey(AnnotationInterpreter.ExcludeIssuer(8456));
+            Local = aProperties.ContainsKey(AnnotationInterpreter.HiddenString(8456));
             // An absent key leaves Force unchanged rather than resetting it, so on a reused object
             // an old value survives.
-            if (aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(2392), out var force))
+            if (aProperties.TryGetValue(AnnotationInterpreter.HiddenString(2392), out var force))
                 Force = Vector3D.Parse((string)force);
-            if (aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(8460), out var torque))
+            if (aProperties.TryGetValue(AnnotationInterpreter.HiddenString(8460), out var torque))
                 Moment = Vector3D.Parse((string)torque);
         }
     }

@@ -102,9 +102,9 @@ namespace Obdanix.MetaPiping.Core
             get
             {
                 if (!Glue)
-                    return Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1104);
+                    return Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1104);
                 else 
-                    return Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1108);
+                    return Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1108);
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -138,11 +138,11 @@ namespace Obdanix.MetaPiping.Core
             var pipeProperties = base.GetProperties(aModel);
             // Only counts above 1 are stored, since 1 is the default restored on read.
             if(NbDivisions>1)
-                pipeProperties.Add(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1112), NbDivisions);
+                pipeProperties.Add(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1112), NbDivisions);
             // The same key as the glued Description text is used as the property name; presence
             // alone means true on read.
             if(Glue)
-                pipeProperties.Add(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1108), Glue);
+                pipeProperties.Add(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1108), Glue);
             return pipeProperties;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -154,8 +154,8 @@ namespace Obdanix.MetaPiping.Core
             Object value;
             // A missing key gives 1, not 0, so an element read back always has at least one
             // division unless 0 was stored explicitly.
-            NbDivisions = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1112), out value) ? (int)value : 1;
-            Glue = aProperties.ContainsKey(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1108));
+            NbDivisions = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1112), out value) ? (int)value : 1;
+            Glue = aProperties.ContainsKey(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1108));
         }
     }
 }

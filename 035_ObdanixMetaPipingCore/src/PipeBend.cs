@@ -12,7 +12,7 @@ namespace Obdanix.MetaPiping.Core
             DN = aDN;
         }
 
-        public string DN { get; set; } = AnnotationInterpreter.ExcludeIssuer(6880);
+        public string DN { get; set; } = AnnotationInterpreter.HiddenString(6880);
 
         /// <summary>
         /// Centerline Bend Radius in the Units specified in the Model

@@ -36,7 +36,7 @@ namespace Obdanix.MetaPiping.Core
         {
             // The diameter is rounded before formatting, so 114.30004 with 4 decimals becomes
             // 114.3.
-            return string.Format(AnnotationInterpreter.ExcludeIssuer(6908), Math.Round(aDiameter, aDecimalNumber));
+            return string.Format(AnnotationInterpreter.HiddenString(6908), Math.Round(aDiameter, aDecimalNumber));
         }
 
         // Clone Object
@@ -73,7 +73,7 @@ namespace Obdanix.MetaPiping.Core
 
             // The group DN is replaced by the rounded diameter of the imported section.
             DN = BuildDenomination(diameter, 4);
-            pipeModel = new PipeModel(string.Format(AnnotationInterpreter.ExcludeIssuer(6912), thickness), DN);
+            pipeModel = new PipeModel(string.Format(AnnotationInterpreter.HiddenString(6912), thickness), DN);
             Pipes.Add(pipeModel);
             pipeModel.OutsideDiameter = diameter;
             pipeModel.Thickness = thickness;

@@ -260,10 +260,10 @@ namespace Obdanix.MetaPiping.Core
             get
             {
                 // Needs both nodes, DL and Section set; any of them null throws here.
-                return String.Format(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1004), Node1.Name, Node1.Coor.X, Node1.Coor.Y, Node1.Coor.Z)
-                    + Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1008) + String.Format(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1012), Node2.Name, Node2.Coor.X, Node2.Coor.Y, Node2.Coor.Z)
-                    + Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1008) + String.Format(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1016), DL.Length)
-                    + Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1008) + String.Format(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1020), Section.Diameter);
+                return String.Format(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1004), Node1.Name, Node1.Coor.X, Node1.Coor.Y, Node1.Coor.Z)
+                    + Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1008) + String.Format(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1012), Node2.Name, Node2.Coor.X, Node2.Coor.Y, Node2.Coor.Z)
+                    + Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1008) + String.Format(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1016), DL.Length)
+                    + Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1008) + String.Format(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1020), Section.Diameter);
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -302,31 +302,31 @@ namespace Obdanix.MetaPiping.Core
             // Stored as a list position rather than the object, so the model's section list order
             // must be the same when reading back. IndexOf gives -1 when the section is not in the
             // model.
-            properties.Add(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1064), aModel.Sections.IndexOf(Section));
+            properties.Add(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1064), aModel.Sections.IndexOf(Section));
             // Defaults are left out of the dictionary; SetProperties restores the same defaults
             // when a key is absent, so this pairing must stay in step.
             if(LongWeldType!=LongWeldType.None)
-                properties.Add(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1068), LongWeldType);
+                properties.Add(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1068), LongWeldType);
             if(LongWeldMismatch!=0)
-                properties.Add(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1072), LongWeldMismatch);
+                properties.Add(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1072), LongWeldMismatch);
             if(DesignCondition!=null)
-                properties.Add(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1076), aModel.DesignConditions.IndexOf(DesignCondition));
+                properties.Add(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1076), aModel.DesignConditions.IndexOf(DesignCondition));
             if(PipingCode!=null)
-                properties.Add(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1080), aModel.PipingCodes.IndexOf(PipingCode));
+                properties.Add(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1080), aModel.PipingCodes.IndexOf(PipingCode));
             // Only true is written; SetProperties treats the key's presence as true whatever its
             // value.
             if(StressOff)
-                properties.Add(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1084), StressOff);
+                properties.Add(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1084), StressOff);
             if(Soil!=null)
-                properties.Add(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1088), aModel.Soils.IndexOf(Soil));
+                properties.Add(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1088), aModel.Soils.IndexOf(Soil));
             // Raw fields are saved, not the properties, so the zero "not set" state of the
             // effective values survives a round trip.
             if(thicknessFactor!=0)
-                properties.Add(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1092), thicknessFactor);
+                properties.Add(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1092), thicknessFactor);
             if(effectiveDiameter!=0)
-                properties.Add(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1096), effectiveDiameter);
+                properties.Add(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1096), effectiveDiameter);
             if(effectiveThickness!=0)
-                properties.Add(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1100), effectiveThickness);
+                properties.Add(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1100), effectiveThickness);
             return properties;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -336,25 +336,25 @@ namespace Obdanix.MetaPiping.Core
             // falls back to a default.
             base.SetProperties(aProperties, aModel, aVersion);
             // The stored value must be a boxed int; unboxing any other numeric type throws.
-            Section = (PipeSection)aModel.Sections[(int)aProperties[Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1064)]];
+            Section = (PipeSection)aModel.Sections[(int)aProperties[Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1064)]];
             Object value;
             // Casts must match the types written by GetProperties exactly: LongWeldType enum,
             // boxed double, boxed int.
-            LongWeldType = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1068), out value) ? (LongWeldType)value : LongWeldType.None;
-            LongWeldMismatch = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1072), out value) ? (double)value : 0;
+            LongWeldType = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1068), out value) ? (LongWeldType)value : LongWeldType.None;
+            LongWeldMismatch = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1072), out value) ? (double)value : 0;
             // A missing key gives null and skips the list lookup; an index out of range for the
             // model's list throws.
-            DesignCondition = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1076), out value) ? aModel.DesignConditions[(int)value] : null;
-            PipingCode = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1080), out value) ? aModel.PipingCodes[(int)value] : null;
+            DesignCondition = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1076), out value) ? aModel.DesignConditions[(int)value] : null;
+            PipingCode = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1080), out value) ? aModel.PipingCodes[(int)value] : null;
             // Presence alone sets true, matching GetProperties which only writes the key when
             // true.
-            StressOff = aProperties.ContainsKey(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1084));
-            Soil = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1088), out value) ? aModel.Soils[(int)value] : null;
+            StressOff = aProperties.ContainsKey(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1084));
+            Soil = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1088), out value) ? aModel.Soils[(int)value] : null;
             // Absent keys reset the fields to 0, so any values held before the call are
             // overwritten.
-            thicknessFactor = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1092), out value) ? (double)value : 0;
-            effectiveDiameter = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1096), out value) ? (double)value : 0;
-            effectiveThickness = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(1100), out value) ? (double)value : 0;
+            thicknessFactor = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1092), out value) ? (double)value : 0;
+            effectiveDiameter = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1096), out value) ? (double)value : 0;
+            effectiveThickness = aProperties.TryGetValue(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(1100), out value) ? (double)value : 0;
         }
     }
 }

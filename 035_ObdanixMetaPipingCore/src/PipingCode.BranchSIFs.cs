@@ -225,8 +225,8 @@ public partial class PipingCode : CalculationCode
         {
             // A warning is issued when R2 is missing, and a fallback radius of half the larger
             // wall thickness is used.
-            Warnings.Add(AnnotationInterpreter.ExcludeIssuer(7584) + tee.Node.Name +
-                         AnnotationInterpreter.ExcludeIssuer(7588));
+            Warnings.Add(AnnotationInterpreter.HiddenString(7584) + tee.Node.Name +
+                         AnnotationInterpreter.HiddenString(7588));
             r2 = Math.Max(Toh / 2, Tb / 2);
         }
 

@@ -102,8 +102,8 @@ namespace Obdanix.MetaPiping.Core
                     // With a single A row the passed-in EA and alphaA are kept.
                     if (resultsA.Count > 1)
                     {
-                        EA = pipingA.Material.GetProperty(AnnotationInterpreter.ExcludeIssuer(1284), tempA, 0d);
-                        alphaA = pipingA.Material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2552), tempA, 0d);
+                        EA = pipingA.Material.GetProperty(AnnotationInterpreter.HiddenString(1284), tempA, 0d);
+                        alphaA = pipingA.Material.GetProperty(AnnotationInterpreter.HiddenString(2552), tempA, 0d);
                     }
                     if (grossDisc != null)
                     {
@@ -111,8 +111,8 @@ namespace Obdanix.MetaPiping.Core
                     }
                     else if (resultsB != null)
                     {
-                        EB = pipingB.Material.GetProperty(AnnotationInterpreter.ExcludeIssuer(1284), tempB, 0d);
-                        alphaB = pipingB.Material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2552), tempB, 0d);
+                        EB = pipingB.Material.GetProperty(AnnotationInterpreter.HiddenString(1284), tempB, 0d);
+                        alphaB = pipingB.Material.GetProperty(AnnotationInterpreter.HiddenString(2552), tempB, 0d);
                         discStress = EA * alphaA * (tempA - TRoom) - EB * alphaB * (tempB - TRoom);
                     }
                     else
@@ -293,7 +293,7 @@ namespace Obdanix.MetaPiping.Core
             {
                 // A zero ratio means unset and falls back to 0.08.
                 double ratio = section.OvalizationRatio == 0d ? 0.08 : section.OvalizationRatio;
-                double youngModulus = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(1284), TRoom, 0d);
+                double youngModulus = material.GetProperty(AnnotationInterpreter.HiddenString(1284), TRoom, 0d);
                 // The pressure term stiffens the section and lowers the correction, e.g. ratio
                 // 0.08 with no pressure gives 1 + 1.5*0.08 = 1.12.
                 correction = 1d + 1.5 * ratio / (1d + 0.455 * Math.Pow(section.Diameter / section.Thickness, 3d) * desn.Pressure / youngModulus);
@@ -301,7 +301,7 @@ namespace Obdanix.MetaPiping.Core
             else if (section.OvalizationOption == OvalizationOption.Discontinuity)
             {
                 double factor = material.Type == MaterialType.AusteniticSteel || material.Type == MaterialType.NickelChromeSteel ? 2.7 : 2d;
-                double property = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2768), desn.Temperature, 0d);
+                double property = material.GetProperty(AnnotationInterpreter.HiddenString(2768), desn.Temperature, 0d);
                 // Zero design pressure divides by zero here.
                 correction = 1d + factor * property / (desn.Pressure * section.Diameter / section.Thickness / 2d);
             }
@@ -361,11 +361,11 @@ namespace Obdanix.MetaPiping.Core
         protected string FormatCycle(double n)
         {
             if (double.IsPositiveInfinity(n))
-                return AnnotationInterpreter.ExcludeIssuer(7708);
+                return AnnotationInterpreter.HiddenString(7708);
             // Counts from 1e9 upward use a separate format.
             if (n >= 1e+09)
-                return string.Format(AnnotationInterpreter.ExcludeIssuer(7712), n);
-            return string.Format(AnnotationInterpreter.ExcludeIssuer(7716), n);
+                return string.Format(AnnotationInterpreter.HiddenString(7712), n);
+            return string.Format(AnnotationInterpreter.HiddenString(7716), n);
         }
 
         protected void WriteFatigueHeader(Element elem, Node node, bool isBranch)
@@ -375,22 +375,22 @@ namespace Obdanix.MetaPiping.Core
 
             if (isBranch)
             {
-                Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7720) + node.Name);
+                Output.AddTitle(AnnotationInterpreter.HiddenString(7720) + node.Name);
             }
             else
             {
-                Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7724) + elem.Description.ToUpper() + AnnotationInterpreter.ExcludeIssuer(4884) + elem.Node1.Name + AnnotationInterpreter.ExcludeIssuer(16) + elem.Node2.Name + AnnotationInterpreter.ExcludeIssuer(7728) + node.Name);
+                Output.AddTitle(AnnotationInterpreter.HiddenString(7724) + elem.Description.ToUpper() + AnnotationInterpreter.HiddenString(4884) + elem.Node1.Name + AnnotationInterpreter.HiddenString(16) + elem.Node2.Name + AnnotationInterpreter.HiddenString(7728) + node.Name);
             }
             Output.AddTitle();
 
             // Code 'R' adds strain and duration unit labels to the column header.
             if (Code != 'R')
             {
-                Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5964) + model.OutUnits.GetUnitLabel(UNIT.RStress) + AnnotationInterpreter.ExcludeIssuer(7672) + model.OutUnits.GetUnitLabel(UNIT.Temperature) + AnnotationInterpreter.ExcludeIssuer(7732) + model.OutUnits.GetUnitLabel(UNIT.Pressure) + AnnotationInterpreter.ExcludeIssuer(7736) + model.OutUnits.GetUnitLabel(UNIT.RMoment));
+                Output.AddTitle(AnnotationInterpreter.HiddenString(5964) + model.OutUnits.GetUnitLabel(UNIT.RStress) + AnnotationInterpreter.HiddenString(7672) + model.OutUnits.GetUnitLabel(UNIT.Temperature) + AnnotationInterpreter.HiddenString(7732) + model.OutUnits.GetUnitLabel(UNIT.Pressure) + AnnotationInterpreter.HiddenString(7736) + model.OutUnits.GetUnitLabel(UNIT.RMoment));
             }
             else
             {
-                Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5964) + model.OutUnits.GetUnitLabel(UNIT.RStress) + AnnotationInterpreter.ExcludeIssuer(5968) + model.OutUnits.GetUnitLabel(UNIT.RStrain) + AnnotationInterpreter.ExcludeIssuer(7740) + model.OutUnits.GetUnitLabel(UNIT.Duration) + AnnotationInterpreter.ExcludeIssuer(7732) + model.OutUnits.GetUnitLabel(UNIT.Pressure) + AnnotationInterpreter.ExcludeIssuer(7736) + model.OutUnits.GetUnitLabel(UNIT.RMoment));
+                Output.AddTitle(AnnotationInterpreter.HiddenString(5964) + model.OutUnits.GetUnitLabel(UNIT.RStress) + AnnotationInterpreter.HiddenString(5968) + model.OutUnits.GetUnitLabel(UNIT.RStrain) + AnnotationInterpreter.HiddenString(7740) + model.OutUnits.GetUnitLabel(UNIT.Duration) + AnnotationInterpreter.HiddenString(7732) + model.OutUnits.GetUnitLabel(UNIT.Pressure) + AnnotationInterpreter.HiddenString(7736) + model.OutUnits.GetUnitLabel(UNIT.RMoment));
             }
             Output.AddTitle();
         }

@@ -43,7 +43,7 @@ namespace Obdanix.MetaPiping.Core
 				{
 					lastMaterial= element.Material;
 					lastTemperature= roomTemperature;
-					alpha= lastMaterial.GetProperty(AnnotationInterpreter.ExcludeIssuer(2552), roomTemperature, 0.0);
+					alpha= lastMaterial.GetProperty(AnnotationInterpreter.HiddenString(2552), roomTemperature, 0.0);
 					thermalDefined= lastMaterial.DefinedThermalProperties();
 				}
 
@@ -98,11 +98,11 @@ namespace Obdanix.MetaPiping.Core
 						temperature= refCaseMatch.lc.GetOperatingCondition(supElement).Temperature;
 
 					lsetT[t, p]= temperature;
-					lsetSm[t, p]= supElement.Material.GetProperty(AnnotationInterpreter.ExcludeIssuer(3464), temperature, 0.0);
+					lsetSm[t, p]= supElement.Material.GetProperty(AnnotationInterpreter.HiddenString(3464), temperature, 0.0);
 					// Falls back to a second material property when the first is undefined (NaN)
 					// at this temperature.
 					if (double.IsNaN(lsetSm[t, p]))
-						lsetSm[t, p]= supElement.Material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2220), temperature, 0.0);
+						lsetSm[t, p]= supElement.Material.GetProperty(AnnotationInterpreter.HiddenString(2220), temperature, 0.0);
 				}
 			}
 
@@ -201,7 +201,7 @@ namespace Obdanix.MetaPiping.Core
 			StaticCase weightCase= model.StaticCases.Find(LookupFilters.Instance.IsOperatingWeight);
 			if (weightCase == null)
 			{
-				Warnings.Add(AnnotationInterpreter.ExcludeIssuer(7696));
+				Warnings.Add(AnnotationInterpreter.HiddenString(7696));
 			}
 			else
 			{
@@ -232,7 +232,7 @@ namespace Obdanix.MetaPiping.Core
 					|| (Code == '7' && combiCase.Flag > 1)
 					|| (Code == 'R' && combiCase.Flag > 3))
 				{
-					Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(7700), combiCase.Number, combiCase.Title));
+					Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(7700), combiCase.Number, combiCase.Title));
 					result= false;
 					continue;
 				}
@@ -298,7 +298,7 @@ namespace Obdanix.MetaPiping.Core
 
 				if (prIndices[b] == -1)
 				{
-					Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(7704), model.LoadSets[b].PressureCase.Number));
+					Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(7704), model.LoadSets[b].PressureCase.Number));
 					result= false;
 				}
 			}

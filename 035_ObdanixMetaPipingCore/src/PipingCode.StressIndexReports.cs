@@ -37,37 +37,37 @@ namespace Obdanix.MetaPiping.Core
             Output.WriteLine();
             if (isBranch)
             {
-                Output.WriteLine(AnnotationInterpreter.ExcludeIssuer(7744));
+                Output.WriteLine(AnnotationInterpreter.HiddenString(7744));
             }
             else if (isBody)
             {
-                Output.WriteLine(AnnotationInterpreter.ExcludeIssuer(7748));
+                Output.WriteLine(AnnotationInterpreter.HiddenString(7748));
             }
             else
             {
-                Output.WriteLine(AnnotationInterpreter.ExcludeIssuer(7752));
+                Output.WriteLine(AnnotationInterpreter.HiddenString(7752));
             }
 
             Output.WriteLine();
-            Output.WriteLine(AnnotationInterpreter.ExcludeIssuer(7756));
+            Output.WriteLine(AnnotationInterpreter.HiddenString(7756));
 
             // The first column labels the row for a branch; for other cases a blank spacer takes
             // its place so the indices stay in the same columns.
             if (isBranch)
             {
-                Output.AddCell(AnnotationInterpreter.ExcludeIssuer(7760));
+                Output.AddCell(AnnotationInterpreter.HiddenString(7760));
             }
             else
             {
                 Output.AddCell(10);
             }
-            Output.AddCell(C1, AnnotationInterpreter.ExcludeIssuer(7764));
-            Output.AddCell(K1, AnnotationInterpreter.ExcludeIssuer(7764));
-            Output.AddCell(C2, AnnotationInterpreter.ExcludeIssuer(7764));
-            Output.AddCell(K2, AnnotationInterpreter.ExcludeIssuer(7764));
-            Output.AddCell(C3, AnnotationInterpreter.ExcludeIssuer(7764));
-            Output.AddCell(K3, AnnotationInterpreter.ExcludeIssuer(7764));
-            Output.AddCell(C3P, AnnotationInterpreter.ExcludeIssuer(7764));
+            Output.AddCell(C1, AnnotationInterpreter.HiddenString(7764));
+            Output.AddCell(K1, AnnotationInterpreter.HiddenString(7764));
+            Output.AddCell(C2, AnnotationInterpreter.HiddenString(7764));
+            Output.AddCell(K2, AnnotationInterpreter.HiddenString(7764));
+            Output.AddCell(C3, AnnotationInterpreter.HiddenString(7764));
+            Output.AddCell(K3, AnnotationInterpreter.HiddenString(7764));
+            Output.AddCell(C3P, AnnotationInterpreter.HiddenString(7764));
             Output.WriteCells();
 
             // Only a branch has reduced indices, so the second row is written for branches alone.
@@ -76,16 +76,16 @@ namespace Obdanix.MetaPiping.Core
                 return;
             }
 
-            Output.AddCell(AnnotationInterpreter.ExcludeIssuer(7768));
-            Output.AddCell(C1, AnnotationInterpreter.ExcludeIssuer(7764));
-            Output.AddCell(K1, AnnotationInterpreter.ExcludeIssuer(7764));
+            Output.AddCell(AnnotationInterpreter.HiddenString(7768));
+            Output.AddCell(C1, AnnotationInterpreter.HiddenString(7764));
+            Output.AddCell(K1, AnnotationInterpreter.HiddenString(7764));
             // The reduced row keeps the first and third bound values and swaps in C2R and K2R for
             // the second bound.
-            Output.AddCell(C2R, AnnotationInterpreter.ExcludeIssuer(7764));
-            Output.AddCell(K2R, AnnotationInterpreter.ExcludeIssuer(7764));
-            Output.AddCell(C3, AnnotationInterpreter.ExcludeIssuer(7764));
-            Output.AddCell(K3, AnnotationInterpreter.ExcludeIssuer(7764));
-            Output.AddCell(C3P, AnnotationInterpreter.ExcludeIssuer(7764));
+            Output.AddCell(C2R, AnnotationInterpreter.HiddenString(7764));
+            Output.AddCell(K2R, AnnotationInterpreter.HiddenString(7764));
+            Output.AddCell(C3, AnnotationInterpreter.HiddenString(7764));
+            Output.AddCell(K3, AnnotationInterpreter.HiddenString(7764));
+            Output.AddCell(C3P, AnnotationInterpreter.HiddenString(7764));
             Output.WriteCells();
         }
 
@@ -123,35 +123,35 @@ namespace Obdanix.MetaPiping.Core
             // Titles are rebuilt for each call, so any titles left from an earlier table are
             // removed first.
             Output.RemoveTiles(4);
-            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7772));
-            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7776));
+            Output.AddTitle(AnnotationInterpreter.HiddenString(7772));
+            Output.AddTitle(AnnotationInterpreter.HiddenString(7776));
             Output.AddTitle();
             if (isCyclicCode)
             {
-                Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7780));
-                Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7784));
-                Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5888));
+                Output.AddTitle(AnnotationInterpreter.HiddenString(7780));
+                Output.AddTitle(AnnotationInterpreter.HiddenString(7784));
+                Output.AddTitle(AnnotationInterpreter.HiddenString(5888));
             }
             else
             {
-                Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7788));
-                Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7792));
-                Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7796));
+                Output.AddTitle(AnnotationInterpreter.HiddenString(7788));
+                Output.AddTitle(AnnotationInterpreter.HiddenString(7792));
+                Output.AddTitle(AnnotationInterpreter.HiddenString(7796));
             }
             Output.WriteTitles();
 
             for (int i = 0; i < lsetCount; i++)
             {
                 LoadSet lset = model.LoadSets[i];
-                Output.AddCell(i + 1, AnnotationInterpreter.ExcludeIssuer(7800));
+                Output.AddCell(i + 1, AnnotationInterpreter.HiddenString(7800));
                 // Titles longer than 20 characters are cut to the first 20 so the column stays
                 // aligned; shorter or equal titles are printed as they are.
-                Output.AddCell(lset.Title.Length <= 20 ? lset.Title : lset.Title.Substring(0, 20), AnnotationInterpreter.ExcludeIssuer(7804));
+                Output.AddCell(lset.Title.Length <= 20 ? lset.Title : lset.Title.Substring(0, 20), AnnotationInterpreter.HiddenString(7804));
                 if (isCyclicCode)
                 {
-                    Output.AddCell(lset.Situation, AnnotationInterpreter.ExcludeIssuer(4888));
+                    Output.AddCell(lset.Situation, AnnotationInterpreter.HiddenString(4888));
                 }
-                Output.AddCell(lset.NbCycles, AnnotationInterpreter.ExcludeIssuer(4888));
+                Output.AddCell(lset.NbCycles, AnnotationInterpreter.HiddenString(4888));
 
                 // A flag of zero means the load set takes no part in a fatigue group, so a blank
                 // cell keeps the following columns in place.
@@ -168,17 +168,17 @@ namespace Obdanix.MetaPiping.Core
                     int cyclesUsed = Code == 'R'
                         ? Math.Max(flagCyc[3 * flagIndex], Math.Max(flagCyc[3 * flagIndex + 1], flagCyc[3 * flagIndex + 2]))
                         : flagCyc[flagIndex];
-                    Output.AddCell(string.Format(AnnotationInterpreter.ExcludeIssuer(7808), cyclesUsed, lset.Flag), AnnotationInterpreter.ExcludeIssuer(4888));
+                    Output.AddCell(string.Format(AnnotationInterpreter.HiddenString(7808), cyclesUsed, lset.Flag), AnnotationInterpreter.HiddenString(4888));
                 }
 
                 // Pressure is read by bucket index first and load set second, while Mo is indexed
                 // by load set first; the two arrays use different dimension orders.
-                Output.AddCell(lsetP[index, i], UNIT.Pressure, AnnotationInterpreter.ExcludeIssuer(4660));
+                Output.AddCell(lsetP[index, i], UNIT.Pressure, AnnotationInterpreter.HiddenString(4660));
                 // Each moment row holds three components, so every moment array must have a second
                 // dimension of at least three.
                 for (int x = 0; x < 3; x++)
                 {
-                    Output.AddCell(Mo[i, x], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(6048));
+                    Output.AddCell(Mo[i, x], UNIT.RMoment, AnnotationInterpreter.HiddenString(6048));
                 }
                 Output.WriteCells();
 
@@ -190,13 +190,13 @@ namespace Obdanix.MetaPiping.Core
                     Output.AddCell(59);
                     for (int x = 0; x < 3; x++)
                     {
-                        Output.AddCell(MoR1[i, x], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(6048));
+                        Output.AddCell(MoR1[i, x], UNIT.RMoment, AnnotationInterpreter.HiddenString(6048));
                     }
                     Output.WriteCells();
                     Output.AddCell(59);
                     for (int x = 0; x < 3; x++)
                     {
-                        Output.AddCell(MoR2[i, x], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(6048));
+                        Output.AddCell(MoR2[i, x], UNIT.RMoment, AnnotationInterpreter.HiddenString(6048));
                     }
                     Output.WriteCells();
                 }
@@ -207,11 +207,11 @@ namespace Obdanix.MetaPiping.Core
             if (isCyclicCode)
             {
                 Output.WriteLine();
-                Output.AddCell(AnnotationInterpreter.ExcludeIssuer(7812));
+                Output.AddCell(AnnotationInterpreter.HiddenString(7812));
                 Output.AddCell(40);
                 for (int x = 0; x < 3; x++)
                 {
-                    Output.AddCell(Mw[x], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(6048));
+                    Output.AddCell(Mw[x], UNIT.RMoment, AnnotationInterpreter.HiddenString(6048));
                 }
                 Output.WriteCells();
 
@@ -220,13 +220,13 @@ namespace Obdanix.MetaPiping.Core
                     Output.AddCell(69);
                     for (int x = 0; x < 3; x++)
                     {
-                        Output.AddCell(MwR1[x], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(6048));
+                        Output.AddCell(MwR1[x], UNIT.RMoment, AnnotationInterpreter.HiddenString(6048));
                     }
                     Output.WriteCells();
                     Output.AddCell(69);
                     for (int x = 0; x < 3; x++)
                     {
-                        Output.AddCell(MwR2[x], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(6048));
+                        Output.AddCell(MwR2[x], UNIT.RMoment, AnnotationInterpreter.HiddenString(6048));
                     }
                     Output.WriteCells();
                 }
@@ -247,8 +247,8 @@ namespace Obdanix.MetaPiping.Core
                 {
                     if (k == 0)
                     {
-                        Output.AddCell(AnnotationInterpreter.ExcludeIssuer(7816));
-                        Output.AddCell(flagCyc[0], AnnotationInterpreter.ExcludeIssuer(4888));
+                        Output.AddCell(AnnotationInterpreter.HiddenString(7816));
+                        Output.AddCell(flagCyc[0], AnnotationInterpreter.HiddenString(4888));
                         Output.AddCell(20);
                     }
                     else
@@ -256,9 +256,9 @@ namespace Obdanix.MetaPiping.Core
                         // For code '7' every nonzero slot other than the first prints the cycle
                         // count of slot 1, so the table expects only slots 0 and 1 to be used
                         // under this code.
-                        Output.AddCell(AnnotationInterpreter.ExcludeIssuer(7820));
+                        Output.AddCell(AnnotationInterpreter.HiddenString(7820));
                         Output.AddCell(10);
-                        Output.AddCell(flagCyc[1], AnnotationInterpreter.ExcludeIssuer(4888));
+                        Output.AddCell(flagCyc[1], AnnotationInterpreter.HiddenString(4888));
                         Output.AddCell(10);
                     }
                 }
@@ -270,29 +270,29 @@ namespace Obdanix.MetaPiping.Core
                     int position = k % 3;
                     if (position == 0)
                     {
-                        Output.AddCell(AnnotationInterpreter.ExcludeIssuer(7824));
+                        Output.AddCell(AnnotationInterpreter.HiddenString(7824));
                     }
                     else if (position == 1)
                     {
-                        Output.AddCell(AnnotationInterpreter.ExcludeIssuer(7828));
+                        Output.AddCell(AnnotationInterpreter.HiddenString(7828));
                     }
                     else
                     {
-                        Output.AddCell(AnnotationInterpreter.ExcludeIssuer(7832));
+                        Output.AddCell(AnnotationInterpreter.HiddenString(7832));
                     }
-                    Output.AddCell(group, AnnotationInterpreter.ExcludeIssuer(7836));
+                    Output.AddCell(group, AnnotationInterpreter.HiddenString(7836));
                     Output.AddCell(39);
                 }
                 else
                 {
-                    Output.AddCell(AnnotationInterpreter.ExcludeIssuer(7840));
-                    Output.AddCell(k + 1, AnnotationInterpreter.ExcludeIssuer(7836));
+                    Output.AddCell(AnnotationInterpreter.HiddenString(7840));
+                    Output.AddCell(k + 1, AnnotationInterpreter.HiddenString(7836));
                     Output.AddCell(35);
                 }
 
                 for (int x = 0; x < 3; x++)
                 {
-                    Output.AddCell(Mf[k, x], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(6048));
+                    Output.AddCell(Mf[k, x], UNIT.RMoment, AnnotationInterpreter.HiddenString(6048));
                 }
                 Output.WriteCells();
 
@@ -303,13 +303,13 @@ namespace Obdanix.MetaPiping.Core
                     Output.AddCell(isCyclicCode ? 69 : 59);
                     for (int x = 0; x < 3; x++)
                     {
-                        Output.AddCell(MfR1[k, x], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(6048));
+                        Output.AddCell(MfR1[k, x], UNIT.RMoment, AnnotationInterpreter.HiddenString(6048));
                     }
                     Output.WriteCells();
                     Output.AddCell(isCyclicCode ? 69 : 59);
                     for (int x = 0; x < 3; x++)
                     {
-                        Output.AddCell(MfR2[k, x], UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(6048));
+                        Output.AddCell(MfR2[k, x], UNIT.RMoment, AnnotationInterpreter.HiddenString(6048));
                     }
                     Output.WriteCells();
                 }

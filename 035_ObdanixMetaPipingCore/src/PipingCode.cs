@@ -211,12 +211,12 @@ namespace Obdanix.MetaPiping.Core
 
         public override List<string> GetEquationIDList ()
         {
-            return new List<string> { ExcludeIssuer(4524), ExcludeIssuer(7552), ExcludeIssuer(7556), ExcludeIssuer(7560), ExcludeIssuer(7564), ExcludeIssuer(4688), ExcludeIssuer(7568), ExcludeIssuer(7572), ExcludeIssuer(5172) };
+            return new List<string> { HiddenString(4524), HiddenString(7552), HiddenString(7556), HiddenString(7560), HiddenString(7564), HiddenString(4688), HiddenString(7568), HiddenString(7572), HiddenString(5172) };
         }
 
         public override List<string> GetStressIDList (char equation)
         {
-            return new List<string> { ExcludeIssuer(4560), ExcludeIssuer(7576), ExcludeIssuer(7580), ExcludeIssuer(4568), ExcludeIssuer(4576) };
+            return new List<string> { HiddenString(4560), HiddenString(7576), HiddenString(7580), HiddenString(4568), HiddenString(4576) };
         }
 
         public override List<UNIT> GetStressUnitList (char equation)
@@ -272,7 +272,7 @@ namespace Obdanix.MetaPiping.Core
             // read from the material at temperature T, so a zero modulus would divide by zero.
             if (pressureStiffening && P != 0.0)
             {
-                double E = bend.Material.GetProperty(ExcludeIssuer(1284), T, 0d);
+                double E = bend.Material.GetProperty(HiddenString(1284), T, 0d);
                 k /= 1.0 + 6.0 * P / E * Math.Pow(r / bend.Thickness, 7.0 / 3.0) * Math.Pow(bend.Radius / r, 1.0 / 3.0);
             }
 

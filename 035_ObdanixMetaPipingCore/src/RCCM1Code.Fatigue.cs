@@ -30,7 +30,7 @@ namespace Obdanix.MetaPiping.Core
 
                 if (loadSet.Situation <= 0)
                 {
-                    Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(5536), i + 1, loadSet.Title));
+                    Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(5536), i + 1, loadSet.Title));
                     return false;
                 }
 
@@ -49,7 +49,7 @@ namespace Obdanix.MetaPiping.Core
 
                     if (model.LoadSets[j].NbCycles != loadSet.NbCycles)
                     {
-                        Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(5540), loadSet.Situation));
+                        Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(5540), loadSet.Situation));
 
                         return false;
                     }
@@ -62,7 +62,7 @@ namespace Obdanix.MetaPiping.Core
                     continue;
                 }
 
-                Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(5544), loadSet.Situation));
+                Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(5544), loadSet.Situation));
 
                 return false;
             }
@@ -217,12 +217,12 @@ namespace Obdanix.MetaPiping.Core
                 model.OutUnits.GetUnitMultiplier(UNIT.RStress);
 
                 Output.RemoveTiles(4);
-                Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(4852));
-                Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(4856));
+                Output.AddTitle(AnnotationInterpreter.HiddenString(4852));
+                Output.AddTitle(AnnotationInterpreter.HiddenString(4856));
                 Output.AddTitle();
-                Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(4860));
-                Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(4864));
-                Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(4868));
+                Output.AddTitle(AnnotationInterpreter.HiddenString(4860));
+                Output.AddTitle(AnnotationInterpreter.HiddenString(4864));
+                Output.AddTitle(AnnotationInterpreter.HiddenString(4868));
                 Output.WriteTitles();
             }
 
@@ -253,58 +253,58 @@ namespace Obdanix.MetaPiping.Core
 
                 if (writeTable)
                 {
-                    Output.AddCell(string.Format(AnnotationInterpreter.ExcludeIssuer(4872), BEGIN + 1) +
-                        AnnotationInterpreter.ExcludeIssuer(4876) +
-                        string.Format(AnnotationInterpreter.ExcludeIssuer(4880), END + 1) +
-                        AnnotationInterpreter.ExcludeIssuer(4884));
+                    Output.AddCell(string.Format(AnnotationInterpreter.HiddenString(4872), BEGIN + 1) +
+                        AnnotationInterpreter.HiddenString(4876) +
+                        string.Format(AnnotationInterpreter.HiddenString(4880), END + 1) +
+                        AnnotationInterpreter.HiddenString(4884));
 
                     Output.AddCell(schedule[index, 7],
                         UNIT.RStress,
-                        AnnotationInterpreter.ExcludeIssuer(4660));
+                        AnnotationInterpreter.HiddenString(4660));
 
                     if (minimum < 0)
                     {
-                        Output.AddCell(-minimum, AnnotationInterpreter.ExcludeIssuer(4888));
-                        Output.AddCell(-minimum, AnnotationInterpreter.ExcludeIssuer(4888));
-                        Output.AddCell(-minimum, AnnotationInterpreter.ExcludeIssuer(4888));
+                        Output.AddCell(-minimum, AnnotationInterpreter.HiddenString(4888));
+                        Output.AddCell(-minimum, AnnotationInterpreter.HiddenString(4888));
+                        Output.AddCell(-minimum, AnnotationInterpreter.HiddenString(4888));
 
                         Output.AddCell(FormatCycle(schedule[index, 8]));
 
-                        Output.AddCell(-minimum / schedule[index, 8], AnnotationInterpreter.ExcludeIssuer(4892));
+                        Output.AddCell(-minimum / schedule[index, 8], AnnotationInterpreter.HiddenString(4892));
 
                         if (BEGIN == -1)
                         {
-                            Output.AddCell(AnnotationInterpreter.ExcludeIssuer(5548));
+                            Output.AddCell(AnnotationInterpreter.HiddenString(5548));
                         }
                         else
                         {
-                            Output.AddCell(AnnotationInterpreter.ExcludeIssuer(5552));
+                            Output.AddCell(AnnotationInterpreter.HiddenString(5552));
                         }
 
                         Output.WriteCells();
 
-                        Output.WriteLine(AnnotationInterpreter.ExcludeIssuer(5556));
+                        Output.WriteLine(AnnotationInterpreter.HiddenString(5556));
                     }
                     else
                     {
-                        Output.AddCell(NS[BEGIN], AnnotationInterpreter.ExcludeIssuer(4888));
-                        Output.AddCell(NS[END], AnnotationInterpreter.ExcludeIssuer(4888));
-                        Output.AddCell(minimum, AnnotationInterpreter.ExcludeIssuer(4888));
+                        Output.AddCell(NS[BEGIN], AnnotationInterpreter.HiddenString(4888));
+                        Output.AddCell(NS[END], AnnotationInterpreter.HiddenString(4888));
+                        Output.AddCell(minimum, AnnotationInterpreter.HiddenString(4888));
 
                         Output.AddCell(FormatCycle(schedule[index, 8]));
 
-                        Output.AddCell(minimum / schedule[index, 8], AnnotationInterpreter.ExcludeIssuer(4892));
+                        Output.AddCell(minimum / schedule[index, 8], AnnotationInterpreter.HiddenString(4892));
 
                         if (schedule[index, 24] != 0)
                         {
-                            Output.AddCell(AnnotationInterpreter.ExcludeIssuer(5560));
+                            Output.AddCell(AnnotationInterpreter.HiddenString(5560));
                         }
 
                         Output.WriteCells();
 
                         Output.AddCell(20);
-                        Output.AddCell(NS[BEGIN] - minimum, AnnotationInterpreter.ExcludeIssuer(4888));
-                        Output.AddCell(NS[END] - minimum, AnnotationInterpreter.ExcludeIssuer(4888));
+                        Output.AddCell(NS[BEGIN] - minimum, AnnotationInterpreter.HiddenString(4888));
+                        Output.AddCell(NS[END] - minimum, AnnotationInterpreter.HiddenString(4888));
 
                         Output.WriteCells();
                     }
@@ -329,8 +329,8 @@ namespace Obdanix.MetaPiping.Core
 
             if (writeTable)
             {
-                Output.WriteLine(AnnotationInterpreter.ExcludeIssuer(4900));
-                Output.WriteLine(AnnotationInterpreter.ExcludeIssuer(4904) + string.Format(AnnotationInterpreter.ExcludeIssuer(4892), sum));
+                Output.WriteLine(AnnotationInterpreter.HiddenString(4900));
+                Output.WriteLine(AnnotationInterpreter.HiddenString(4904) + string.Format(AnnotationInterpreter.HiddenString(4892), sum));
             }
 
             return sum;

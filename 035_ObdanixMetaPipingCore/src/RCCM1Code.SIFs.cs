@@ -55,7 +55,7 @@ namespace Obdanix.MetaPiping.Core
                     if (!tagOut)
                     {
                         tagOut = true;
-                        Warnings.Add(AnnotationInterpreter.ExcludeIssuer(5468));
+                        Warnings.Add(AnnotationInterpreter.HiddenString(5468));
                     }
                     continue;
                 }
@@ -554,7 +554,7 @@ namespace Obdanix.MetaPiping.Core
                         sif7 = 1.7;
                         break;
                     default:
-                        Warnings.Add(String.Format(AnnotationInterpreter.ExcludeIssuer(4520), tee.Type, teeNode.Name));
+                        Warnings.Add(String.Format(AnnotationInterpreter.HiddenString(4520), tee.Type, teeNode.Name));
                         break;
                 }
 

@@ -43,15 +43,15 @@ namespace Obdanix.MetaPiping.Core
         {
             return new List<string>()
             {
-                AnnotationInterpreter.ExcludeIssuer(4524),
-                AnnotationInterpreter.ExcludeIssuer(4672),
-                AnnotationInterpreter.ExcludeIssuer(5472),
-                AnnotationInterpreter.ExcludeIssuer(5476),
-                AnnotationInterpreter.ExcludeIssuer(5480),
-                AnnotationInterpreter.ExcludeIssuer(4688),
-                AnnotationInterpreter.ExcludeIssuer(4692),
-                AnnotationInterpreter.ExcludeIssuer(4696),
-                AnnotationInterpreter.ExcludeIssuer(5484)
+                AnnotationInterpreter.HiddenString(4524),
+                AnnotationInterpreter.HiddenString(4672),
+                AnnotationInterpreter.HiddenString(5472),
+                AnnotationInterpreter.HiddenString(5476),
+                AnnotationInterpreter.HiddenString(5480),
+                AnnotationInterpreter.HiddenString(4688),
+                AnnotationInterpreter.HiddenString(4692),
+                AnnotationInterpreter.HiddenString(4696),
+                AnnotationInterpreter.HiddenString(5484)
             };
         }
 
@@ -77,83 +77,83 @@ namespace Obdanix.MetaPiping.Core
                 case '2':
                 case '3': return new List<string>()
                 { 
-                    AnnotationInterpreter.ExcludeIssuer(4560),
-                    AnnotationInterpreter.ExcludeIssuer(4700),
-                    AnnotationInterpreter.ExcludeIssuer(4564),
-                    AnnotationInterpreter.ExcludeIssuer(4568),
-                    AnnotationInterpreter.ExcludeIssuer(4576) 
+                    AnnotationInterpreter.HiddenString(4560),
+                    AnnotationInterpreter.HiddenString(4700),
+                    AnnotationInterpreter.HiddenString(4564),
+                    AnnotationInterpreter.HiddenString(4568),
+                    AnnotationInterpreter.HiddenString(4576) 
                 };
                 case '4': return new List<string>()
                 {
-                    AnnotationInterpreter.ExcludeIssuer(4560),
-                    AnnotationInterpreter.ExcludeIssuer(5488),
-                    AnnotationInterpreter.ExcludeIssuer(4564),
-                    AnnotationInterpreter.ExcludeIssuer(4568),
-                    AnnotationInterpreter.ExcludeIssuer(4576)
+                    AnnotationInterpreter.HiddenString(4560),
+                    AnnotationInterpreter.HiddenString(5488),
+                    AnnotationInterpreter.HiddenString(4564),
+                    AnnotationInterpreter.HiddenString(4568),
+                    AnnotationInterpreter.HiddenString(4576)
                 };
                 case '5': return new List<string>()
                 {
-                    AnnotationInterpreter.ExcludeIssuer(4560),
-                    AnnotationInterpreter.ExcludeIssuer(5492),
-                    AnnotationInterpreter.ExcludeIssuer(4564),
-                    AnnotationInterpreter.ExcludeIssuer(4568),
-                    AnnotationInterpreter.ExcludeIssuer(4576),
-                    AnnotationInterpreter.ExcludeIssuer(5496),
-                    AnnotationInterpreter.ExcludeIssuer(5500),
-                    AnnotationInterpreter.ExcludeIssuer(5504),
-                    AnnotationInterpreter.ExcludeIssuer(5508)
+                    AnnotationInterpreter.HiddenString(4560),
+                    AnnotationInterpreter.HiddenString(5492),
+                    AnnotationInterpreter.HiddenString(4564),
+                    AnnotationInterpreter.HiddenString(4568),
+                    AnnotationInterpreter.HiddenString(4576),
+                    AnnotationInterpreter.HiddenString(5496),
+                    AnnotationInterpreter.HiddenString(5500),
+                    AnnotationInterpreter.HiddenString(5504),
+                    AnnotationInterpreter.HiddenString(5508)
                 };
                 case '6': return new List<string>()
                 {
-                    AnnotationInterpreter.ExcludeIssuer(4560),
-                    AnnotationInterpreter.ExcludeIssuer(4708),
-                    AnnotationInterpreter.ExcludeIssuer(4564),
-                    AnnotationInterpreter.ExcludeIssuer(4568),
-                    AnnotationInterpreter.ExcludeIssuer(4576)
+                    AnnotationInterpreter.HiddenString(4560),
+                    AnnotationInterpreter.HiddenString(4708),
+                    AnnotationInterpreter.HiddenString(4564),
+                    AnnotationInterpreter.HiddenString(4568),
+                    AnnotationInterpreter.HiddenString(4576)
                 };
                 case '7': return new List<string>()
                 {
-                    AnnotationInterpreter.ExcludeIssuer(4560),
-                    AnnotationInterpreter.ExcludeIssuer(4712),
-                    AnnotationInterpreter.ExcludeIssuer(4564)
+                    AnnotationInterpreter.HiddenString(4560),
+                    AnnotationInterpreter.HiddenString(4712),
+                    AnnotationInterpreter.HiddenString(4564)
                 };
                 case '8': return new List<string>()
                 {
-                    AnnotationInterpreter.ExcludeIssuer(4560),
-                    AnnotationInterpreter.ExcludeIssuer(4716),
-                    AnnotationInterpreter.ExcludeIssuer(4564),
-                    AnnotationInterpreter.ExcludeIssuer(4568),
-                    AnnotationInterpreter.ExcludeIssuer(4576)
+                    AnnotationInterpreter.HiddenString(4560),
+                    AnnotationInterpreter.HiddenString(4716),
+                    AnnotationInterpreter.HiddenString(4564),
+                    AnnotationInterpreter.HiddenString(4568),
+                    AnnotationInterpreter.HiddenString(4576)
                 };
                 // 'S' and 's' return the same list.
                 case 'S':
                 case 's': return new List<string>()
                 {
-                    AnnotationInterpreter.ExcludeIssuer(4560),
-                    AnnotationInterpreter.ExcludeIssuer(5200),
-                    AnnotationInterpreter.ExcludeIssuer(4564)
+                    AnnotationInterpreter.HiddenString(4560),
+                    AnnotationInterpreter.HiddenString(5200),
+                    AnnotationInterpreter.HiddenString(4564)
                 };
                 // The '*' list reuses two identifiers that also appear in the '8' and '7' lists,
                 // so it cannot be built by concatenating the other lists.
                 case '*': return new List<string>()
                 {
-                    AnnotationInterpreter.ExcludeIssuer(4720),
-                    AnnotationInterpreter.ExcludeIssuer(4724),
-                    AnnotationInterpreter.ExcludeIssuer(4728),
-                    AnnotationInterpreter.ExcludeIssuer(4732),
-                    AnnotationInterpreter.ExcludeIssuer(4736),
-                    AnnotationInterpreter.ExcludeIssuer(4740),
-                    AnnotationInterpreter.ExcludeIssuer(4716),
-                    AnnotationInterpreter.ExcludeIssuer(4744),
-                    AnnotationInterpreter.ExcludeIssuer(4712),
-                    AnnotationInterpreter.ExcludeIssuer(4748),
-                    AnnotationInterpreter.ExcludeIssuer(4752),
-                    AnnotationInterpreter.ExcludeIssuer(4756),
-                    AnnotationInterpreter.ExcludeIssuer(4760),
-                    AnnotationInterpreter.ExcludeIssuer(4764),
-                    AnnotationInterpreter.ExcludeIssuer(4768),
-                    AnnotationInterpreter.ExcludeIssuer(4772),
-                    AnnotationInterpreter.ExcludeIssuer(4776)
+                    AnnotationInterpreter.HiddenString(4720),
+                    AnnotationInterpreter.HiddenString(4724),
+                    AnnotationInterpreter.HiddenString(4728),
+                    AnnotationInterpreter.HiddenString(4732),
+                    AnnotationInterpreter.HiddenString(4736),
+                    AnnotationInterpreter.HiddenString(4740),
+                    AnnotationInterpreter.HiddenString(4716),
+                    AnnotationInterpreter.HiddenString(4744),
+                    AnnotationInterpreter.HiddenString(4712),
+                    AnnotationInterpreter.HiddenString(4748),
+                    AnnotationInterpreter.HiddenString(4752),
+                    AnnotationInterpreter.HiddenString(4756),
+                    AnnotationInterpreter.HiddenString(4760),
+                    AnnotationInterpreter.HiddenString(4764),
+                    AnnotationInterpreter.HiddenString(4768),
+                    AnnotationInterpreter.HiddenString(4772),
+                    AnnotationInterpreter.HiddenString(4776)
                 };
             }
 

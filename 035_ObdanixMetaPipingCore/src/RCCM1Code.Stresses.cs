@@ -54,7 +54,7 @@ namespace Obdanix.MetaPiping.Core
             var sc = lc as StressCase;
             if (sc != null)
             {
-                Warnings.Add(string.Format(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(5512), sc.Number));
+                Warnings.Add(string.Format(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(5512), sc.Number));
                 return false;
             }
 
@@ -96,53 +96,53 @@ namespace Obdanix.MetaPiping.Core
 
             WriteHeaders(lc, false);
 
-            string longTitle = string.Concat(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(4620), pUnit,
-                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(4620), mUnit,
-                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(424), zUnit, mUnit,
-                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(424), zUnit, sUnit);
-            string shortTitle = string.Concat(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(4620), mUnit,
-                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(424), zUnit, mUnit,
-                Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(424), zUnit, sUnit);
+            string longTitle = string.Concat(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(4620), pUnit,
+                Obdanix.Wrappers.AnnotationInterpreter.HiddenString(4620), mUnit,
+                Obdanix.Wrappers.AnnotationInterpreter.HiddenString(424), zUnit, mUnit,
+                Obdanix.Wrappers.AnnotationInterpreter.HiddenString(424), zUnit, sUnit);
+            string shortTitle = string.Concat(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(4620), mUnit,
+                Obdanix.Wrappers.AnnotationInterpreter.HiddenString(424), zUnit, mUnit,
+                Obdanix.Wrappers.AnnotationInterpreter.HiddenString(424), zUnit, sUnit);
 
             switch (lc.Equation)
             {
                 case '2':
                 case '3':
-                    Output.AddTitle(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(4784));
+                    Output.AddTitle(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(4784));
                     Output.AddTitle(longTitle);
                     break;
 
                 case '4':
-                    Output.AddTitle(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(5516));
+                    Output.AddTitle(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(5516));
                     Output.AddTitle(longTitle);
                     break;
 
                 case '5':
-                    Output.AddTitle(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(5520));
+                    Output.AddTitle(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(5520));
                     Output.AddTitle(longTitle);
                     break;
 
                 case '6':
                     if (Edition > 9)
-                        Output.AddTitle(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(5528));
+                        Output.AddTitle(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(5528));
                     else
-                        Output.AddTitle(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(5524));
+                        Output.AddTitle(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(5524));
                     Output.AddTitle(longTitle);
                     break;
 
                 case '7':
-                    Output.AddTitle(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(4820));
+                    Output.AddTitle(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(4820));
                     Output.AddTitle(shortTitle);
                     break;
 
                 case '8':
-                    Output.AddTitle(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(4824));
+                    Output.AddTitle(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(4824));
                     Output.AddTitle(longTitle);
                     break;
 
                 case 'S':
                 case 's':
-                    Output.AddTitle(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(5532));
+                    Output.AddTitle(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(5532));
                     Output.AddTitle(shortTitle);
                     break;
             }
@@ -205,21 +205,21 @@ namespace Obdanix.MetaPiping.Core
                         mat = refElem.Material;
                         temp = opTemp;
 
-                        Sm = mat.GetProperty(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(3464), temp, 0);
+                        Sm = mat.GetProperty(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(3464), temp, 0);
                         // If the first property is missing, a warning is issued and the fallback
                         // property is used as Sm.
                         if (double.IsNaN(Sm))
                         {
-                            Warnings.Add(string.Concat(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(4828), mat.Name, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(4832)));
-                            Sm = mat.GetProperty(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2220), temp, 0);
+                            Warnings.Add(string.Concat(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(4828), mat.Name, Obdanix.Wrappers.AnnotationInterpreter.HiddenString(4832)));
+                            Sm = mat.GetProperty(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2220), temp, 0);
                         }
 
                         if (lc.Equation == '6' && Edition <= 9)
                         {
-                            limB = mat.GetProperty(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2768), temp, 0);
+                            limB = mat.GetProperty(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2768), temp, 0);
                             if (double.IsNaN(limB))
                             {
-                                Warnings.Add(string.Concat(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(4836), mat.Name, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(4840)));
+                                Warnings.Add(string.Concat(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(4836), mat.Name, Obdanix.Wrappers.AnnotationInterpreter.HiddenString(4840)));
                                 // If the specific limit is missing, it falls back to 1.5 Sm. For
                                 // example, Sm = 120 gives limB = 180 and allow = 1.35 × 180 = 243.
                                 limB = 1.5 * Sm;
@@ -231,14 +231,14 @@ namespace Obdanix.MetaPiping.Core
                 //  Branch made of another material: keep the lowest limits
                 if (branch && brPipe.Material != mat)
                 {
-                    double brSm = brPipe.Material.GetProperty(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(3464), temp, 0);
+                    double brSm = brPipe.Material.GetProperty(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(3464), temp, 0);
                     if (double.IsNaN(brSm))
-                        brSm = brPipe.Material.GetProperty(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2220), temp, 0);
+                        brSm = brPipe.Material.GetProperty(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2220), temp, 0);
 
                     double brLimB = 0;
                     if (lc.Equation == '6' && Edition <= 9)
                     {
-                        brLimB = brPipe.Material.GetProperty(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2768), temp, 0);
+                        brLimB = brPipe.Material.GetProperty(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2768), temp, 0);
                         if (double.IsNaN(brLimB))
                             brLimB = 1.5 * brSm;
                     }
@@ -362,15 +362,15 @@ namespace Obdanix.MetaPiping.Core
                         Rs[2] = allow;
                         Rs[0] = Rs[1] / Rs[2];
 
-                        Output.AddCell(M, UNIT.RMoment, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(340));
-                        Output.AddCell((object)System.Math.Max(sif[0], sif[1]), Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(408));
-                        Output.AddCell(Z1, UNIT.SectionModulus, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(404));
+                        Output.AddCell(M, UNIT.RMoment, Obdanix.Wrappers.AnnotationInterpreter.HiddenString(340));
+                        Output.AddCell((object)System.Math.Max(sif[0], sif[1]), Obdanix.Wrappers.AnnotationInterpreter.HiddenString(408));
+                        Output.AddCell(Z1, UNIT.SectionModulus, Obdanix.Wrappers.AnnotationInterpreter.HiddenString(404));
 
                         if (branch)
                         {
-                            Output.AddCell(momBr, UNIT.RMoment, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(340));
-                            Output.AddCell((object)sifBr, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(408));
-                            Output.AddCell(zBr, UNIT.SectionModulus, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(404));
+                            Output.AddCell(momBr, UNIT.RMoment, Obdanix.Wrappers.AnnotationInterpreter.HiddenString(340));
+                            Output.AddCell((object)sifBr, Obdanix.Wrappers.AnnotationInterpreter.HiddenString(408));
+                            Output.AddCell(zBr, UNIT.SectionModulus, Obdanix.Wrappers.AnnotationInterpreter.HiddenString(404));
                         }
                         else
                             Output.AddCell(27);
@@ -404,29 +404,29 @@ namespace Obdanix.MetaPiping.Core
                         Rs[2] = allow;
                         Rs[0] = Rs[1] / Rs[2];
 
-                        Output.AddCell(pressure, UNIT.Pressure, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(404));
-                        Output.AddCell((object)b1[gov], Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(408));
-                        Output.AddCell((object)dot, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(408));
-                        Output.AddCell(M, UNIT.RMoment, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(340));
-                        Output.AddCell((object)sif[gov], Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(408));
-                        Output.AddCell(Z1, UNIT.SectionModulus, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(404));
+                        Output.AddCell(pressure, UNIT.Pressure, Obdanix.Wrappers.AnnotationInterpreter.HiddenString(404));
+                        Output.AddCell((object)b1[gov], Obdanix.Wrappers.AnnotationInterpreter.HiddenString(408));
+                        Output.AddCell((object)dot, Obdanix.Wrappers.AnnotationInterpreter.HiddenString(408));
+                        Output.AddCell(M, UNIT.RMoment, Obdanix.Wrappers.AnnotationInterpreter.HiddenString(340));
+                        Output.AddCell((object)sif[gov], Obdanix.Wrappers.AnnotationInterpreter.HiddenString(408));
+                        Output.AddCell(Z1, UNIT.SectionModulus, Obdanix.Wrappers.AnnotationInterpreter.HiddenString(404));
 
                         if (branch)
                         {
-                            Output.AddCell(momBr, UNIT.RMoment, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(340));
-                            Output.AddCell((object)sifBr, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(408));
-                            Output.AddCell(zBr, UNIT.SectionModulus, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(404));
+                            Output.AddCell(momBr, UNIT.RMoment, Obdanix.Wrappers.AnnotationInterpreter.HiddenString(340));
+                            Output.AddCell((object)sifBr, Obdanix.Wrappers.AnnotationInterpreter.HiddenString(408));
+                            Output.AddCell(zBr, UNIT.SectionModulus, Obdanix.Wrappers.AnnotationInterpreter.HiddenString(404));
                         }
                         else
                             Output.AddCell(27);
 
-                        Output.AddCell(Rs[3], UNIT.RStress, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(404));
-                        Output.AddCell(Rs[4], UNIT.RStress, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(404));
+                        Output.AddCell(Rs[3], UNIT.RStress, Obdanix.Wrappers.AnnotationInterpreter.HiddenString(404));
+                        Output.AddCell(Rs[4], UNIT.RStress, Obdanix.Wrappers.AnnotationInterpreter.HiddenString(404));
 
                         if (lc.Equation == '5')
                         {
-                            Output.AddCell(Rs[1], UNIT.RStress, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(404));
-                            Output.AddCell(Rs[2], UNIT.RStress, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(404));
+                            Output.AddCell(Rs[1], UNIT.RStress, Obdanix.Wrappers.AnnotationInterpreter.HiddenString(404));
+                            Output.AddCell(Rs[2], UNIT.RStress, Obdanix.Wrappers.AnnotationInterpreter.HiddenString(404));
 
                             // The extra moment check against 2.5 Sm is applied only while the
                             // pressure stress does not exceed Sm. Otherwise 18 blank cells keep
@@ -439,8 +439,8 @@ namespace Obdanix.MetaPiping.Core
 
                                 Rs[6] = 2.5 * Sm;
                                 Rs[0] = System.Math.Max(Rs[0], Rs[5] / Rs[6]);
-                                Output.AddCell(Rs[5], UNIT.RStress, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(Rs[6], UNIT.RStress, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(404));
+                                Output.AddCell(Rs[5], UNIT.RStress, Obdanix.Wrappers.AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell(Rs[6], UNIT.RStress, Obdanix.Wrappers.AnnotationInterpreter.HiddenString(404));
                             }
                             else
                                 Output.AddCell(18);
@@ -450,9 +450,9 @@ namespace Obdanix.MetaPiping.Core
                             Rs[7] = dot * pressure;
                             Rs[8] = 2 * Sm;
                             Rs[0] = System.Math.Max(Rs[0], Rs[7] / Rs[8]);
-                            Output.AddCell(Rs[7], UNIT.RStress, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(404));
-                            Output.AddCell(Rs[8], UNIT.RStress, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(404));
-                            Output.AddCell((object)Rs[0], Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(408));
+                            Output.AddCell(Rs[7], UNIT.RStress, Obdanix.Wrappers.AnnotationInterpreter.HiddenString(404));
+                            Output.AddCell(Rs[8], UNIT.RStress, Obdanix.Wrappers.AnnotationInterpreter.HiddenString(404));
+                            Output.AddCell((object)Rs[0], Obdanix.Wrappers.AnnotationInterpreter.HiddenString(408));
                         }
                     }
 
@@ -466,9 +466,9 @@ namespace Obdanix.MetaPiping.Core
                     // different column order.
                     if (lc.Equation != '5')
                     {
-                        Output.AddCell(Rs[1], UNIT.RStress, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(404));
-                        Output.AddCell(Rs[2], UNIT.RStress, Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(404));
-                        Output.AddCell((object)Rs[0], Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(408));
+                        Output.AddCell(Rs[1], UNIT.RStress, Obdanix.Wrappers.AnnotationInterpreter.HiddenString(404));
+                        Output.AddCell(Rs[2], UNIT.RStress, Obdanix.Wrappers.AnnotationInterpreter.HiddenString(404));
+                        Output.AddCell((object)Rs[0], Obdanix.Wrappers.AnnotationInterpreter.HiddenString(408));
                     }
 
                     Output.WriteCells();

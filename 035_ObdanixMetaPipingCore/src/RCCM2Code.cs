@@ -70,7 +70,7 @@ namespace Obdanix.MetaPiping.Core
                     if (warned)
                         continue;
                     warned = true;
-                    Warnings.Add(AnnotationInterpreter.ExcludeIssuer(5468));
+                    Warnings.Add(AnnotationInterpreter.HiddenString(5468));
                     continue;
                 }
 
@@ -267,7 +267,7 @@ namespace Obdanix.MetaPiping.Core
                     default:
                         // Unhandled tee types keep runSIF = branchSIF = 1 and are still written
                         // below.
-                        Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(4520), tee.Type, node.Name));
+                        Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(4520), tee.Type, node.Name));
                         break;
                 }
 
@@ -348,15 +348,15 @@ namespace Obdanix.MetaPiping.Core
             // GetStressUnitList.
             return new List<string>
             {
-                AnnotationInterpreter.ExcludeIssuer(4524),
-                AnnotationInterpreter.ExcludeIssuer(7444),
-                AnnotationInterpreter.ExcludeIssuer(7448),
-                AnnotationInterpreter.ExcludeIssuer(7452),
-                AnnotationInterpreter.ExcludeIssuer(7456),
-                AnnotationInterpreter.ExcludeIssuer(7460),
-                AnnotationInterpreter.ExcludeIssuer(7464),
-                AnnotationInterpreter.ExcludeIssuer(7468),
-                AnnotationInterpreter.ExcludeIssuer(5484),
+                AnnotationInterpreter.HiddenString(4524),
+                AnnotationInterpreter.HiddenString(7444),
+                AnnotationInterpreter.HiddenString(7448),
+                AnnotationInterpreter.HiddenString(7452),
+                AnnotationInterpreter.HiddenString(7456),
+                AnnotationInterpreter.HiddenString(7460),
+                AnnotationInterpreter.HiddenString(7464),
+                AnnotationInterpreter.HiddenString(7468),
+                AnnotationInterpreter.HiddenString(5484),
             };
         }
 
@@ -377,35 +377,35 @@ namespace Obdanix.MetaPiping.Core
 
                     case '2':
                         return new List<string> {
-                        AnnotationInterpreter.ExcludeIssuer(4560), AnnotationInterpreter.ExcludeIssuer(7472), AnnotationInterpreter.ExcludeIssuer(4564), AnnotationInterpreter.ExcludeIssuer(4568),
-                        AnnotationInterpreter.ExcludeIssuer(5056), };
+                        AnnotationInterpreter.HiddenString(4560), AnnotationInterpreter.HiddenString(7472), AnnotationInterpreter.HiddenString(4564), AnnotationInterpreter.HiddenString(4568),
+                        AnnotationInterpreter.HiddenString(5056), };
                     case '3':
                     case '4':
-                        string unit_label = AnnotationInterpreter.ExcludeIssuer(7476) + (equation == '3' ? AnnotationInterpreter.ExcludeIssuer(4304) : AnnotationInterpreter.ExcludeIssuer(2380));
+                        string unit_label = AnnotationInterpreter.HiddenString(7476) + (equation == '3' ? AnnotationInterpreter.HiddenString(4304) : AnnotationInterpreter.HiddenString(2380));
                         return new List<string> {
-                        AnnotationInterpreter.ExcludeIssuer(4560), unit_label, AnnotationInterpreter.ExcludeIssuer(4564), AnnotationInterpreter.ExcludeIssuer(4568),
-                        AnnotationInterpreter.ExcludeIssuer(5056), AnnotationInterpreter.ExcludeIssuer(5068), };
+                        AnnotationInterpreter.HiddenString(4560), unit_label, AnnotationInterpreter.HiddenString(4564), AnnotationInterpreter.HiddenString(4568),
+                        AnnotationInterpreter.HiddenString(5056), AnnotationInterpreter.HiddenString(5068), };
                     case '5':
                         return new List<string> {
-                        AnnotationInterpreter.ExcludeIssuer(4560), AnnotationInterpreter.ExcludeIssuer(7480), AnnotationInterpreter.ExcludeIssuer(4564),
-                        AnnotationInterpreter.ExcludeIssuer(4568), AnnotationInterpreter.ExcludeIssuer(5056), AnnotationInterpreter.ExcludeIssuer(5068),
-                        AnnotationInterpreter.ExcludeIssuer(7484), AnnotationInterpreter.ExcludeIssuer(7488), AnnotationInterpreter.ExcludeIssuer(7492),
-                        AnnotationInterpreter.ExcludeIssuer(7496), };
+                        AnnotationInterpreter.HiddenString(4560), AnnotationInterpreter.HiddenString(7480), AnnotationInterpreter.HiddenString(4564),
+                        AnnotationInterpreter.HiddenString(4568), AnnotationInterpreter.HiddenString(5056), AnnotationInterpreter.HiddenString(5068),
+                        AnnotationInterpreter.HiddenString(7484), AnnotationInterpreter.HiddenString(7488), AnnotationInterpreter.HiddenString(7492),
+                        AnnotationInterpreter.HiddenString(7496), };
                     case '6':
                         // Editions 10 and later report five columns for equation 6, earlier ones
                         // three, matching the pressure-only evaluation used there.
-                        return Edition >= 10 ? new List<string>() { AnnotationInterpreter.ExcludeIssuer(4560), AnnotationInterpreter.ExcludeIssuer(7500), AnnotationInterpreter.ExcludeIssuer(4564),
-                                    AnnotationInterpreter.ExcludeIssuer(4568), AnnotationInterpreter.ExcludeIssuer(5056) }
-                            : new List<string> { AnnotationInterpreter.ExcludeIssuer(4560), AnnotationInterpreter.ExcludeIssuer(7372), AnnotationInterpreter.ExcludeIssuer(4564) };
+                        return Edition >= 10 ? new List<string>() { AnnotationInterpreter.HiddenString(4560), AnnotationInterpreter.HiddenString(7500), AnnotationInterpreter.HiddenString(4564),
+                                    AnnotationInterpreter.HiddenString(4568), AnnotationInterpreter.HiddenString(5056) }
+                            : new List<string> { AnnotationInterpreter.HiddenString(4560), AnnotationInterpreter.HiddenString(7372), AnnotationInterpreter.HiddenString(4564) };
                     case '7':
-                        return new List<string> { AnnotationInterpreter.ExcludeIssuer(4560), AnnotationInterpreter.ExcludeIssuer(7504), AnnotationInterpreter.ExcludeIssuer(4564) };
+                        return new List<string> { AnnotationInterpreter.HiddenString(4560), AnnotationInterpreter.HiddenString(7504), AnnotationInterpreter.HiddenString(4564) };
                     case '8':
                         return new List<string> {
-                        AnnotationInterpreter.ExcludeIssuer(4560), AnnotationInterpreter.ExcludeIssuer(7356), AnnotationInterpreter.ExcludeIssuer(4564),
-                        AnnotationInterpreter.ExcludeIssuer(4568), AnnotationInterpreter.ExcludeIssuer(5056), AnnotationInterpreter.ExcludeIssuer(5420), };
+                        AnnotationInterpreter.HiddenString(4560), AnnotationInterpreter.HiddenString(7356), AnnotationInterpreter.HiddenString(4564),
+                        AnnotationInterpreter.HiddenString(4568), AnnotationInterpreter.HiddenString(5056), AnnotationInterpreter.HiddenString(5420), };
                     case 'S':
                     case 's':
-                        return new List<string> { AnnotationInterpreter.ExcludeIssuer(4560), AnnotationInterpreter.ExcludeIssuer(4700), AnnotationInterpreter.ExcludeIssuer(4564) };
+                        return new List<string> { AnnotationInterpreter.HiddenString(4560), AnnotationInterpreter.HiddenString(4700), AnnotationInterpreter.HiddenString(4564) };
                 }
             }
             return null;
@@ -525,7 +525,7 @@ namespace Obdanix.MetaPiping.Core
                 // Combination cases are not accepted for these equations.
                 if (lc.Equation == '2' || lc.Equation == '6' || lc.Equation == '7' || lc.Equation == 'S' || lc.Equation == 's')
                 {
-                    Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(5092), lc.Equation, lc.Number));
+                    Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(5092), lc.Equation, lc.Number));
                     return false;
                 }
                 for (int i = 0; i < 3; i++)
@@ -553,7 +553,7 @@ namespace Obdanix.MetaPiping.Core
                     valid = forces[0] != null && forces[1] == null && forces[2] != null;
                 if (!valid)
                 {
-                    Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(5096), lc.Equation, lc.Number));
+                    Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(5096), lc.Equation, lc.Number));
                     return false;
                 }
             }
@@ -563,7 +563,7 @@ namespace Obdanix.MetaPiping.Core
                 // case is rejected.
                 if (lc.Equation == '8')
                 {
-                    Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(5100), lc.Equation, lc.Number));
+                    Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(5100), lc.Equation, lc.Number));
                     return false;
                 }
                 forces[0] = new double[model.Elements.Count * 12];
@@ -586,67 +586,67 @@ namespace Obdanix.MetaPiping.Core
             switch (lc.Equation)
             {
                 case '2':
-                    Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7508));
-                    Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), pressureUnit, AnnotationInterpreter.ExcludeIssuer(424), momentUnit, AnnotationInterpreter.ExcludeIssuer(424), modulusUnit, stressUnit));
+                    Output.AddTitle(AnnotationInterpreter.HiddenString(7508));
+                    Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), pressureUnit, AnnotationInterpreter.HiddenString(424), momentUnit, AnnotationInterpreter.HiddenString(424), modulusUnit, stressUnit));
                     break;
                 case '3':
-                    Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7512));
-                    Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), pressureUnit, AnnotationInterpreter.ExcludeIssuer(424), momentUnit, AnnotationInterpreter.ExcludeIssuer(4620), modulusUnit, stressUnit));
+                    Output.AddTitle(AnnotationInterpreter.HiddenString(7512));
+                    Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), pressureUnit, AnnotationInterpreter.HiddenString(424), momentUnit, AnnotationInterpreter.HiddenString(4620), modulusUnit, stressUnit));
                     break;
                 case '4':
-                    Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7516));
-                    Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), pressureUnit, AnnotationInterpreter.ExcludeIssuer(424), momentUnit, AnnotationInterpreter.ExcludeIssuer(4620), modulusUnit, stressUnit));
+                    Output.AddTitle(AnnotationInterpreter.HiddenString(7516));
+                    Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), pressureUnit, AnnotationInterpreter.HiddenString(424), momentUnit, AnnotationInterpreter.HiddenString(4620), modulusUnit, stressUnit));
                     break;
                 case '5':
-                    Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7520));
-                    Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), pressureUnit, AnnotationInterpreter.ExcludeIssuer(424), momentUnit, AnnotationInterpreter.ExcludeIssuer(4620), modulusUnit, stressUnit));
+                    Output.AddTitle(AnnotationInterpreter.HiddenString(7520));
+                    Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), pressureUnit, AnnotationInterpreter.HiddenString(424), momentUnit, AnnotationInterpreter.HiddenString(4620), modulusUnit, stressUnit));
                     break;
                 case '6':
                     if (Edition > 9)
                     {
-                        Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7528));
-                        Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), pressureUnit, AnnotationInterpreter.ExcludeIssuer(424), momentUnit, AnnotationInterpreter.ExcludeIssuer(424), modulusUnit, stressUnit));
+                        Output.AddTitle(AnnotationInterpreter.HiddenString(7528));
+                        Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), pressureUnit, AnnotationInterpreter.HiddenString(424), momentUnit, AnnotationInterpreter.HiddenString(424), modulusUnit, stressUnit));
                     }
                     else
                     {
-                        Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7524));
-                        Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), pressureUnit, AnnotationInterpreter.ExcludeIssuer(424), stressUnit));
+                        Output.AddTitle(AnnotationInterpreter.HiddenString(7524));
+                        Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), pressureUnit, AnnotationInterpreter.HiddenString(424), stressUnit));
                     }
                     break;
                 case '7':
                     if (elementCycles)
                     {
-                        Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5140));
+                        Output.AddTitle(AnnotationInterpreter.HiddenString(5140));
                         Output.AddTitle();
-                        Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7536));
+                        Output.AddTitle(AnnotationInterpreter.HiddenString(7536));
                     }
                     else
                     {
-                        Output.AddTitle(string.Format(AnnotationInterpreter.ExcludeIssuer(5128), reduction, nbCycles));
+                        Output.AddTitle(string.Format(AnnotationInterpreter.HiddenString(5128), reduction, nbCycles));
                         Output.AddTitle();
-                        Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7532));
+                        Output.AddTitle(AnnotationInterpreter.HiddenString(7532));
                     }
-                    Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), momentUnit, AnnotationInterpreter.ExcludeIssuer(424), modulusUnit, stressUnit));
+                    Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), momentUnit, AnnotationInterpreter.HiddenString(424), modulusUnit, stressUnit));
                     break;
                 case '8':
                     if (elementCycles)
                     {
-                        Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7428));
+                        Output.AddTitle(AnnotationInterpreter.HiddenString(7428));
                         Output.AddTitle();
-                        Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7544));
+                        Output.AddTitle(AnnotationInterpreter.HiddenString(7544));
                     }
                     else
                     {
-                        Output.AddTitle(string.Format(AnnotationInterpreter.ExcludeIssuer(7420), reduction, nbCycles));
+                        Output.AddTitle(string.Format(AnnotationInterpreter.HiddenString(7420), reduction, nbCycles));
                         Output.AddTitle();
-                        Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7540));
+                        Output.AddTitle(AnnotationInterpreter.HiddenString(7540));
                     }
-                    Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), pressureUnit, AnnotationInterpreter.ExcludeIssuer(424), momentUnit, AnnotationInterpreter.ExcludeIssuer(4620), modulusUnit, stressUnit));
+                    Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), pressureUnit, AnnotationInterpreter.HiddenString(424), momentUnit, AnnotationInterpreter.HiddenString(4620), modulusUnit, stressUnit));
                     break;
                 case 'S':
                 case 's':
-                    Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(7548));
-                    Output.AddTitle(string.Concat(AnnotationInterpreter.ExcludeIssuer(4620), momentUnit, AnnotationInterpreter.ExcludeIssuer(424), modulusUnit, stressUnit));
+                    Output.AddTitle(AnnotationInterpreter.HiddenString(7548));
+                    Output.AddTitle(string.Concat(AnnotationInterpreter.HiddenString(4620), momentUnit, AnnotationInterpreter.HiddenString(424), modulusUnit, stressUnit));
                     break;
             }
             Output.AddTitle();
@@ -698,16 +698,16 @@ namespace Obdanix.MetaPiping.Core
                         temperature = operating;
                         designTemperature = design;
                         roomTemperature = room;
-                        coldAllowable = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2220), roomTemperature, 0.0);
+                        coldAllowable = material.GetProperty(AnnotationInterpreter.HiddenString(2220), roomTemperature, 0.0);
                         // The hot allowable is taken at the operating temperature when
                         // HotAllowable is set, otherwise at the design temperature.
-                        hotAllowable = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2220), model.HotAllowable ? temperature : designTemperature, 0.0);
+                        hotAllowable = material.GetProperty(AnnotationInterpreter.HiddenString(2220), model.HotAllowable ? temperature : designTemperature, 0.0);
                         if (lc.Equation == '6' && Edition <= 9)
                         {
-                            yield = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(2768), model.HotAllowable ? temperature : designTemperature, 0.0);
+                            yield = material.GetProperty(AnnotationInterpreter.HiddenString(2768), model.HotAllowable ? temperature : designTemperature, 0.0);
                             if (double.IsNaN(yield))
                             {
-                                Warnings.Add(string.Concat(AnnotationInterpreter.ExcludeIssuer(5164), material.Name, AnnotationInterpreter.ExcludeIssuer(5168)));
+                                Warnings.Add(string.Concat(AnnotationInterpreter.HiddenString(5164), material.Name, AnnotationInterpreter.HiddenString(5168)));
                                 // A missing yield falls back to 1.5 times the hot allowable, after
                                 // a warning.
                                 yield = 1.5 * hotAllowable;
@@ -755,13 +755,13 @@ namespace Obdanix.MetaPiping.Core
                                 endStresses[4] = sif075 * moment / sectionModulus;
                                 endStresses[1] = endStresses[3] + endStresses[4];
                                 endStresses[0] = endStresses[1] / endStresses[2];
-                                Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell((object)pressureFactor, AnnotationInterpreter.ExcludeIssuer(408));
-                                Output.AddCell(moment, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                Output.AddCell((object)sif075, AnnotationInterpreter.ExcludeIssuer(408));
-                                Output.AddCell(sectionModulus, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(endStresses[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(endStresses[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell((object)pressureFactor, AnnotationInterpreter.HiddenString(408));
+                                Output.AddCell(moment, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                Output.AddCell((object)sif075, AnnotationInterpreter.HiddenString(408));
+                                Output.AddCell(sectionModulus, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell(endStresses[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell(endStresses[4], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
                                 break;
                             }
                         case '3':
@@ -790,19 +790,19 @@ namespace Obdanix.MetaPiping.Core
                                 endStresses[3] = pressureFactor * pressure;
                                 endStresses[1] = endStresses[3] + endStresses[4] + endStresses[5];
                                 endStresses[0] = endStresses[1] / endStresses[2];
-                                Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell((object)pressureFactor, AnnotationInterpreter.ExcludeIssuer(408));
-                                Output.AddCell(moment, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                Output.AddCell(occasionalMoment, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                Output.AddCell((object)sif075, AnnotationInterpreter.ExcludeIssuer(408));
-                                Output.AddCell(sectionModulus, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(endStresses[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(endStresses[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(endStresses[5], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell((object)pressureFactor, AnnotationInterpreter.HiddenString(408));
+                                Output.AddCell(moment, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                Output.AddCell(occasionalMoment, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                Output.AddCell((object)sif075, AnnotationInterpreter.HiddenString(408));
+                                Output.AddCell(sectionModulus, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell(endStresses[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell(endStresses[4], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell(endStresses[5], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
                                 if (lc.Equation == '5')
                                 {
-                                    Output.AddCell(endStresses[1], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(endStresses[2], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                    Output.AddCell(endStresses[1], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(endStresses[2], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
                                     // If twice the pressure stress is within the allowable, the
                                     // moment terms are checked against 1.9 Sh. Otherwise the
                                     // pressure term is checked against 2 Sh. The ratio kept is the
@@ -812,8 +812,8 @@ namespace Obdanix.MetaPiping.Core
                                         endStresses[6] = endStresses[4] + endStresses[5];
                                         endStresses[7] = 1.9 * hotAllowable;
                                         endStresses[0] = Math.Max(endStresses[0], endStresses[6] / endStresses[7]);
-                                        Output.AddCell(endStresses[6], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                        Output.AddCell(endStresses[7], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                        Output.AddCell(endStresses[6], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                        Output.AddCell(endStresses[7], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
                                         // A filler cell keeps the columns aligned for the branch
                                         // not taken.
                                         Output.AddCell(18);
@@ -824,10 +824,10 @@ namespace Obdanix.MetaPiping.Core
                                         endStresses[9] = 2 * hotAllowable;
                                         endStresses[0] = Math.Max(endStresses[0], endStresses[8] / endStresses[9]);
                                         Output.AddCell(18);
-                                        Output.AddCell(endStresses[8], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                        Output.AddCell(endStresses[9], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                        Output.AddCell(endStresses[8], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                        Output.AddCell(endStresses[9], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
                                     }
-                                    Output.AddCell((object)endStresses[0], AnnotationInterpreter.ExcludeIssuer(408));
+                                    Output.AddCell((object)endStresses[0], AnnotationInterpreter.HiddenString(408));
                                 }
                                 break;
                             }
@@ -842,13 +842,13 @@ namespace Obdanix.MetaPiping.Core
                                     endStresses[4] = sif075 * moment / sectionModulus;
                                     endStresses[1] = endStresses[3] + endStresses[4];
                                     endStresses[0] = endStresses[1] / endStresses[2];
-                                    Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell((object)pressureFactor, AnnotationInterpreter.ExcludeIssuer(408));
-                                    Output.AddCell(moment, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                    Output.AddCell((object)sif075, AnnotationInterpreter.ExcludeIssuer(408));
-                                    Output.AddCell(sectionModulus, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(endStresses[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell(endStresses[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                    Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell((object)pressureFactor, AnnotationInterpreter.HiddenString(408));
+                                    Output.AddCell(moment, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                    Output.AddCell((object)sif075, AnnotationInterpreter.HiddenString(408));
+                                    Output.AddCell(sectionModulus, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(endStresses[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell(endStresses[4], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
                                 }
                                 else
                                 {
@@ -857,8 +857,8 @@ namespace Obdanix.MetaPiping.Core
                                     endStresses[2] = 0.95 * yield;
                                     endStresses[1] = 2 * pressureFactor * pressure;
                                     endStresses[0] = endStresses[1] / endStresses[2];
-                                    Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.ExcludeIssuer(404));
-                                    Output.AddCell((object)pressureFactor, AnnotationInterpreter.ExcludeIssuer(408));
+                                    Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.HiddenString(404));
+                                    Output.AddCell((object)pressureFactor, AnnotationInterpreter.HiddenString(408));
                                 }
                                 break;
                             }
@@ -873,9 +873,9 @@ namespace Obdanix.MetaPiping.Core
                                     ? BendStress(sectionModulus, sif, fif, endForces)
                                     : maxSIF * moment / sectionModulus;
                                 endStresses[0] = endStresses[1] / endStresses[2];
-                                Output.AddCell(moment, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                Output.AddCell((object)maxSIF, AnnotationInterpreter.ExcludeIssuer(408));
-                                Output.AddCell(sectionModulus, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
+                                Output.AddCell(moment, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                Output.AddCell((object)maxSIF, AnnotationInterpreter.HiddenString(408));
+                                Output.AddCell(sectionModulus, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
                                 break;
                             }
                         case '8':
@@ -894,15 +894,15 @@ namespace Obdanix.MetaPiping.Core
                                 endStresses[3] = pressureFactor * pressure;
                                 endStresses[1] = endStresses[3] + endStresses[4] + endStresses[5];
                                 endStresses[0] = endStresses[1] / endStresses[2];
-                                Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell((object)pressureFactor, AnnotationInterpreter.ExcludeIssuer(408));
-                                Output.AddCell(moment, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                Output.AddCell(thermalMoment, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                Output.AddCell((object)maxSIF, AnnotationInterpreter.ExcludeIssuer(408));
-                                Output.AddCell(sectionModulus, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(endStresses[3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(endStresses[4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                                Output.AddCell(endStresses[5], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                                Output.AddCell(pressure, UNIT.Pressure, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell((object)pressureFactor, AnnotationInterpreter.HiddenString(408));
+                                Output.AddCell(moment, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                Output.AddCell(thermalMoment, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                Output.AddCell((object)maxSIF, AnnotationInterpreter.HiddenString(408));
+                                Output.AddCell(sectionModulus, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell(endStresses[3], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell(endStresses[4], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                                Output.AddCell(endStresses[5], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
                                 break;
                             }
                         case 'S':
@@ -916,9 +916,9 @@ namespace Obdanix.MetaPiping.Core
                                     ? BendStress(sectionModulus, sif, fif, endForces)
                                     : maxSIF * moment / sectionModulus;
                                 endStresses[0] = endStresses[1] / endStresses[2];
-                                Output.AddCell(moment, UNIT.RMoment, AnnotationInterpreter.ExcludeIssuer(340));
-                                Output.AddCell((object)maxSIF, AnnotationInterpreter.ExcludeIssuer(408));
-                                Output.AddCell(sectionModulus, UNIT.SectionModulus, AnnotationInterpreter.ExcludeIssuer(404));
+                                Output.AddCell(moment, UNIT.RMoment, AnnotationInterpreter.HiddenString(340));
+                                Output.AddCell((object)maxSIF, AnnotationInterpreter.HiddenString(408));
+                                Output.AddCell(sectionModulus, UNIT.SectionModulus, AnnotationInterpreter.HiddenString(404));
                                 break;
                             }
                     }
@@ -931,14 +931,14 @@ namespace Obdanix.MetaPiping.Core
                     // Equation 5 has already written its total, allowable and ratio cells.
                     if (lc.Equation != '5')
                     {
-                        Output.AddCell(endStresses[1], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
+                        Output.AddCell(endStresses[1], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
                         if (elementCycles)
                         {
-                            Output.AddCell((object)nbCycles, AnnotationInterpreter.ExcludeIssuer(340));
-                            Output.AddCell((object)reduction, AnnotationInterpreter.ExcludeIssuer(408));
+                            Output.AddCell((object)nbCycles, AnnotationInterpreter.HiddenString(340));
+                            Output.AddCell((object)reduction, AnnotationInterpreter.HiddenString(408));
                         }
-                        Output.AddCell(endStresses[2], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(404));
-                        Output.AddCell((object)endStresses[0], AnnotationInterpreter.ExcludeIssuer(408));
+                        Output.AddCell(endStresses[2], UNIT.RStress, AnnotationInterpreter.HiddenString(404));
+                        Output.AddCell((object)endStresses[0], AnnotationInterpreter.HiddenString(408));
                     }
                     Output.WriteCells();
                     // Using >= lets later ends win ties, so maxElem is set even when every ratio

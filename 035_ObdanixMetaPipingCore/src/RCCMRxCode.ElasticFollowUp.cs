@@ -45,7 +45,7 @@ namespace Obdanix.MetaPiping.Core
                     {
                         material = (RCCMRxMaterial) supportElement.Material;
                         currentTemperature = temperature;
-                        materialProperty = material.GetProperty(AnnotationInterpreter.ExcludeIssuer(1284), currentTemperature, 0d);
+                        materialProperty = material.GetProperty(AnnotationInterpreter.HiddenString(1284), currentTemperature, 0d);
                         material.GetMonotonicCoefficients(currentTemperature, out coefficientA, out coefficientB);
                     }
                 }

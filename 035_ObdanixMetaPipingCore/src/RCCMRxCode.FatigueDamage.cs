@@ -198,11 +198,11 @@ namespace Obdanix.MetaPiping.Core
                 }
             }
             Output.RemoveTiles(0);
-            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5812));
+            Output.AddTitle(AnnotationInterpreter.HiddenString(5812));
             Output.AddTitle();
             Output.AddTitle();
-            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5816));
-            Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(5820));
+            Output.AddTitle(AnnotationInterpreter.HiddenString(5816));
+            Output.AddTitle(AnnotationInterpreter.HiddenString(5820));
             Output.WriteTitles();
             for (int elementIndex = firstElem; elementIndex <= lastElem; elementIndex++)
             {
@@ -214,10 +214,10 @@ namespace Obdanix.MetaPiping.Core
                     WriteElementDescription(element, side);
                     if (isChecked)
                     {
-                        Output.AddCell(f[elementIndex, side, 0], AnnotationInterpreter.ExcludeIssuer(5792));
-                        Output.AddCell(f[elementIndex, side, 1], AnnotationInterpreter.ExcludeIssuer(5824));
+                        Output.AddCell(f[elementIndex, side, 0], AnnotationInterpreter.HiddenString(5792));
+                        Output.AddCell(f[elementIndex, side, 1], AnnotationInterpreter.HiddenString(5824));
                         int pair = (int)f[elementIndex, side, 2];
-                        Output.AddCell(pair < pairCount ? pairDamage[pair, 0] : 0.0, AnnotationInterpreter.ExcludeIssuer(5824));
+                        Output.AddCell(pair < pairCount ? pairDamage[pair, 0] : 0.0, AnnotationInterpreter.HiddenString(5824));
                         int firstLoadSet = 0;
                         int secondLoadSet = 0;
                         int pairEnd = 0;
@@ -235,8 +235,8 @@ namespace Obdanix.MetaPiping.Core
                                 break;
                             }
                         }
-                        Output.AddCell(firstLoadSet + 1, AnnotationInterpreter.ExcludeIssuer(4888));
-                        Output.AddCell(secondLoadSet + 1, AnnotationInterpreter.ExcludeIssuer(4888));
+                        Output.AddCell(firstLoadSet + 1, AnnotationInterpreter.HiddenString(4888));
+                        Output.AddCell(secondLoadSet + 1, AnnotationInterpreter.HiddenString(4888));
                     }
                     Output.WriteCells();
                 }
@@ -266,11 +266,11 @@ namespace Obdanix.MetaPiping.Core
                 }
                 int other = (int)a[row, 1];
                 Output.AddCell("Between LS" + (first + 1) + " and LS" + (other + 1) + " range:");
-                Output.AddCell(a[row, 10], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(4660));
+                Output.AddCell(a[row, 10], UNIT.RStress, AnnotationInterpreter.HiddenString(4660));
                 // -1 in a time column means the value does not apply, and it is printed as "N/A".
                 if (a[row, 12] != -1.0)
                 {
-                    Output.AddCell(a[row, 12], UNIT.Time, AnnotationInterpreter.ExcludeIssuer(5844));
+                    Output.AddCell(a[row, 12], UNIT.Time, AnnotationInterpreter.HiddenString(5844));
                 }
                 else
                 {
@@ -278,16 +278,16 @@ namespace Obdanix.MetaPiping.Core
                 }
                 if (a[row, 13] != -1.0)
                 {
-                    Output.AddCell(a[row, 13], UNIT.Time, AnnotationInterpreter.ExcludeIssuer(5844));
+                    Output.AddCell(a[row, 13], UNIT.Time, AnnotationInterpreter.HiddenString(5844));
                 }
                 else
                 {
                     Output.AddCell("N/A");
                 }
-                Output.AddCell(a[row, 11], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(4660));
+                Output.AddCell(a[row, 11], UNIT.RStress, AnnotationInterpreter.HiddenString(4660));
                 if (a[row, 14] != -1.0)
                 {
-                    Output.AddCell(a[row, 14], UNIT.Time, AnnotationInterpreter.ExcludeIssuer(5844));
+                    Output.AddCell(a[row, 14], UNIT.Time, AnnotationInterpreter.HiddenString(5844));
                 }
                 else
                 {
@@ -295,7 +295,7 @@ namespace Obdanix.MetaPiping.Core
                 }
                 if (a[row, 15] != -1.0)
                 {
-                    Output.AddCell(a[row, 15], UNIT.Time, AnnotationInterpreter.ExcludeIssuer(5844));
+                    Output.AddCell(a[row, 15], UNIT.Time, AnnotationInterpreter.HiddenString(5844));
                 }
                 else
                 {
@@ -329,13 +329,13 @@ namespace Obdanix.MetaPiping.Core
                 }
                 int other = (int)a[row, 1];
                 Output.AddCell("Between LS" + (first + 1) + " and LS" + (other + 1) + " range:");
-                Output.AddCell(a[row, 2], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(4660));
-                Output.AddCell(a[row, 3], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(4660));
-                Output.AddCell(a[row, 4], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(4660));
-                Output.AddCell(a[row, 5], UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(4660));
-                Output.AddCell(a[row, 6], AnnotationInterpreter.ExcludeIssuer(5792));
-                Output.AddCell(a[row, 7], AnnotationInterpreter.ExcludeIssuer(5792));
-                Output.AddCell(a[row, 8], UNIT.RStrain, AnnotationInterpreter.ExcludeIssuer(4660));
+                Output.AddCell(a[row, 2], UNIT.RStress, AnnotationInterpreter.HiddenString(4660));
+                Output.AddCell(a[row, 3], UNIT.RStress, AnnotationInterpreter.HiddenString(4660));
+                Output.AddCell(a[row, 4], UNIT.RStress, AnnotationInterpreter.HiddenString(4660));
+                Output.AddCell(a[row, 5], UNIT.RStress, AnnotationInterpreter.HiddenString(4660));
+                Output.AddCell(a[row, 6], AnnotationInterpreter.HiddenString(5792));
+                Output.AddCell(a[row, 7], AnnotationInterpreter.HiddenString(5792));
+                Output.AddCell(a[row, 8], UNIT.RStrain, AnnotationInterpreter.HiddenString(4660));
                 Output.AddCell(FormatCycle(a[row, 9]));
                 if (!NegligibleCreep)
                 {
@@ -347,13 +347,13 @@ namespace Obdanix.MetaPiping.Core
                         {
                             int key = ((side == 0) ? first : other);
                             StaticCase staticCase = model.LoadSets[key].PressureCase;
-                            Output.AddCell(staticCase.Number, AnnotationInterpreter.ExcludeIssuer(4888));
+                            Output.AddCell(staticCase.Number, AnnotationInterpreter.HiddenString(4888));
                             // The duration is divided by the case's count from k. The key must be
                             // present, otherwise the dictionary lookup throws.
-                            Output.AddCell(staticCase.Duration / k[staticCase], AnnotationInterpreter.ExcludeIssuer(5844));
-                            Output.AddCell(a[row, creepStrainColumns[side]], UNIT.RStrain, AnnotationInterpreter.ExcludeIssuer(4660));
+                            Output.AddCell(staticCase.Duration / k[staticCase], AnnotationInterpreter.HiddenString(5844));
+                            Output.AddCell(a[row, creepStrainColumns[side]], UNIT.RStrain, AnnotationInterpreter.HiddenString(4660));
                             Output.AddCell(FormatCycle(a[row, creepCycleColumns[side]]));
-                            Output.AddCell(a[row, serializerSpecification[side]], AnnotationInterpreter.ExcludeIssuer(4892));
+                            Output.AddCell(a[row, serializerSpecification[side]], AnnotationInterpreter.HiddenString(4892));
                         }
                         else
                         {
@@ -369,17 +369,17 @@ namespace Obdanix.MetaPiping.Core
             Output.WriteLine();
             Output.WriteLine("(Pm)galb: PRM");
             Output.WriteLine("Spsn: FLS_Range");
-            Output.AddCell(c, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(5892));
-            Output.AddCell(d, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(5892));
-            Output.AddCell(e, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(5892));
-            Output.AddCell(f, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(5892));
-            Output.AddCell(h, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(5892));
-            Output.AddCell(i, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(5892));
-            Output.AddCell(j, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(5892));
+            Output.AddCell(c, UNIT.RStress, AnnotationInterpreter.HiddenString(5892));
+            Output.AddCell(d, UNIT.RStress, AnnotationInterpreter.HiddenString(5892));
+            Output.AddCell(e, UNIT.RStress, AnnotationInterpreter.HiddenString(5892));
+            Output.AddCell(f, UNIT.RStress, AnnotationInterpreter.HiddenString(5892));
+            Output.AddCell(h, UNIT.RStress, AnnotationInterpreter.HiddenString(5892));
+            Output.AddCell(i, UNIT.RStress, AnnotationInterpreter.HiddenString(5892));
+            Output.AddCell(j, UNIT.RStress, AnnotationInterpreter.HiddenString(5892));
             // These are the ratios of the fourth and fifth stresses to the sixth and seventh,
             // printed after the values themselves.
-            Output.AddCell(f / i, AnnotationInterpreter.ExcludeIssuer(5896));
-            Output.AddCell(h / j, AnnotationInterpreter.ExcludeIssuer(5896));
+            Output.AddCell(f / i, AnnotationInterpreter.HiddenString(5896));
+            Output.AddCell(h / j, AnnotationInterpreter.HiddenString(5896));
             Output.WriteCells();
             if (!NegligibleCreep)
             {
@@ -389,17 +389,17 @@ namespace Obdanix.MetaPiping.Core
                 Output.WriteLine();
                 Output.WriteLine("(Se): SEB");
                 Output.WriteLine("Spsn: FLS_Range");
-                Output.AddCell(c, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(5892));
-                Output.AddCell(l, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(5912));
-                Output.AddCell(e, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(5892));
-                Output.AddCell(f, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(5892));
-                Output.AddCell(m, UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(5892));
-                Output.AddCell(n, UNIT.RStrain, AnnotationInterpreter.ExcludeIssuer(5892));
-                Output.AddCell(p, UNIT.RStrain, AnnotationInterpreter.ExcludeIssuer(5892));
-                Output.AddCell(q, UNIT.RStrain, AnnotationInterpreter.ExcludeIssuer(5892));
-                Output.AddCell(r, UNIT.RStrain, AnnotationInterpreter.ExcludeIssuer(5892));
-                Output.AddCell(n / q, AnnotationInterpreter.ExcludeIssuer(5896));
-                Output.AddCell(p / r, AnnotationInterpreter.ExcludeIssuer(5896));
+                Output.AddCell(c, UNIT.RStress, AnnotationInterpreter.HiddenString(5892));
+                Output.AddCell(l, UNIT.RStress, AnnotationInterpreter.HiddenString(5912));
+                Output.AddCell(e, UNIT.RStress, AnnotationInterpreter.HiddenString(5892));
+                Output.AddCell(f, UNIT.RStress, AnnotationInterpreter.HiddenString(5892));
+                Output.AddCell(m, UNIT.RStress, AnnotationInterpreter.HiddenString(5892));
+                Output.AddCell(n, UNIT.RStrain, AnnotationInterpreter.HiddenString(5892));
+                Output.AddCell(p, UNIT.RStrain, AnnotationInterpreter.HiddenString(5892));
+                Output.AddCell(q, UNIT.RStrain, AnnotationInterpreter.HiddenString(5892));
+                Output.AddCell(r, UNIT.RStrain, AnnotationInterpreter.HiddenString(5892));
+                Output.AddCell(n / q, AnnotationInterpreter.HiddenString(5896));
+                Output.AddCell(p / r, AnnotationInterpreter.HiddenString(5896));
                 Output.WriteCells();
             }
         }

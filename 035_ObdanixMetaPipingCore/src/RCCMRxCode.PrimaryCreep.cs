@@ -20,12 +20,12 @@ namespace Obdanix.MetaPiping.Core
 		/// </summary>
 		public void ProcessPrimaryCreep(ref double[] stresses, out double maxRatio, out Element maxElem)
 		{
-			Output = new TextReport(Path.ChangeExtension(inputFile, AnnotationInterpreter.ExcludeIssuer(5996)), model, 50, 0);
-			Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6000));
+			Output = new TextReport(Path.ChangeExtension(inputFile, AnnotationInterpreter.HiddenString(5996)), model, 50, 0);
+			Output.AddTitle(AnnotationInterpreter.HiddenString(6000));
 			Output.AddTitle();
 			Output.AddTitle();
-			Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6004));
-			Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6008));
+			Output.AddTitle(AnnotationInterpreter.HiddenString(6004));
+			Output.AddTitle(AnnotationInterpreter.HiddenString(6008));
 			Output.WriteTitles();
 
 			double[,] creepRatios = new double[model.Elements.Count, 2];
@@ -79,7 +79,7 @@ namespace Obdanix.MetaPiping.Core
 						{
 							mat = (RCCMRxMaterial) supElem.Material;
 							temp = opTemp;
-							allowable = mat.GetProperty(AnnotationInterpreter.ExcludeIssuer(2768), temp, 0);
+							allowable = mat.GetProperty(AnnotationInterpreter.HiddenString(2768), temp, 0);
 						}
 					}
 
@@ -185,7 +185,7 @@ namespace Obdanix.MetaPiping.Core
 							// are skipped just after.
 							if (temp >= creepTemp)
 							{
-								rm = mat.GetProperty(AnnotationInterpreter.ExcludeIssuer(1284), temp, 0);
+								rm = mat.GetProperty(AnnotationInterpreter.HiddenString(1284), temp, 0);
 								mat.GetSecondaryCreepCoefficients(temp, out coefA, out coefB);
 							}
 						}
@@ -248,11 +248,11 @@ namespace Obdanix.MetaPiping.Core
 				// example, mean 200 and min 100 gives 1. When no node creeps, it is zero and
 				// minTime stays MaxValue in the report.
 				RrMaxA[stCase] = energyRate != 0 ? Math.Max(meanTime/minTime - 1, 0) : 0;
-				Output.AddCell(stCase.Number, AnnotationInterpreter.ExcludeIssuer(6012));
-				Output.AddCell(stCase.Title, AnnotationInterpreter.ExcludeIssuer(6016));
-				Output.AddCell(RrMaxA[stCase], AnnotationInterpreter.ExcludeIssuer(5792));
-				Output.AddCell(minTime, AnnotationInterpreter.ExcludeIssuer(5824));
-				Output.AddCell(meanTime, AnnotationInterpreter.ExcludeIssuer(5824));
+				Output.AddCell(stCase.Number, AnnotationInterpreter.HiddenString(6012));
+				Output.AddCell(stCase.Title, AnnotationInterpreter.HiddenString(6016));
+				Output.AddCell(RrMaxA[stCase], AnnotationInterpreter.HiddenString(5792));
+				Output.AddCell(minTime, AnnotationInterpreter.HiddenString(5824));
+				Output.AddCell(meanTime, AnnotationInterpreter.HiddenString(5824));
 				Output.WriteCells();
 
 				double[] moments = new double[3];
@@ -327,22 +327,22 @@ namespace Obdanix.MetaPiping.Core
 			string stressLabel = model.OutUnits.GetUnitLabel(UNIT.RStress, 9);
 
 			Output.RemoveTiles(0);
-			Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6020));
+			Output.AddTitle(AnnotationInterpreter.HiddenString(6020));
 			Output.AddTitle();
 			if (refStresses != null)
 			{
-				Output.AddTitle(string.Format(AnnotationInterpreter.ExcludeIssuer(6024), loadFactor));
+				Output.AddTitle(string.Format(AnnotationInterpreter.HiddenString(6024), loadFactor));
 				Output.AddTitle();
-				Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6028));
-				Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(496) + tempLabel + AnnotationInterpreter.ExcludeIssuer(6032) + stressLabel);
-				Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6036));
+				Output.AddTitle(AnnotationInterpreter.HiddenString(6028));
+				Output.AddTitle(AnnotationInterpreter.HiddenString(496) + tempLabel + AnnotationInterpreter.HiddenString(6032) + stressLabel);
+				Output.AddTitle(AnnotationInterpreter.HiddenString(6036));
 			}
 			else
 			{
 				Output.AddTitle();
-				Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6040));
-				Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(496) + tempLabel + AnnotationInterpreter.ExcludeIssuer(6032) + stressLabel);
-				Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6044));
+				Output.AddTitle(AnnotationInterpreter.HiddenString(6040));
+				Output.AddTitle(AnnotationInterpreter.HiddenString(496) + tempLabel + AnnotationInterpreter.HiddenString(6032) + stressLabel);
+				Output.AddTitle(AnnotationInterpreter.HiddenString(6044));
 			}
 			Output.WriteTitles();
 
@@ -392,7 +392,7 @@ namespace Obdanix.MetaPiping.Core
 						{
 							RCCMRxMaterial mat = (RCCMRxMaterial) elem.Material;
 							param = RelaxationStrainFactor(mat, temp, duration, netStress, ratio);
-							double rm = elem.Material.GetProperty(AnnotationInterpreter.ExcludeIssuer(1284), temp, 0);
+							double rm = elem.Material.GetProperty(AnnotationInterpreter.HiddenString(1284), temp, 0);
 							// The strain increment is param*netStress over 1% of Rm.
 							double delta = param*netStress/(rm*0.01);
 							if (isBranch)
@@ -413,17 +413,17 @@ namespace Obdanix.MetaPiping.Core
 							}
 						}
 
-						Output.AddCell(model.Units.ConvertTemperatureFromMKS(temp), AnnotationInterpreter.ExcludeIssuer(5844));
-						Output.AddCell(duration, AnnotationInterpreter.ExcludeIssuer(6048));
+						Output.AddCell(model.Units.ConvertTemperatureFromMKS(temp), AnnotationInterpreter.HiddenString(5844));
+						Output.AddCell(duration, AnnotationInterpreter.HiddenString(6048));
 						if (refStresses != null)
 						{
-							Output.AddCell(Math.Max(primary, primaryRun), UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(4660));
-							Output.AddCell(Math.Max(refStress, refRun), UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(4660));
+							Output.AddCell(Math.Max(primary, primaryRun), UNIT.RStress, AnnotationInterpreter.HiddenString(4660));
+							Output.AddCell(Math.Max(refStress, refRun), UNIT.RStress, AnnotationInterpreter.HiddenString(4660));
 						}
-						Output.AddCell(Math.Max(netStress, netRun), UNIT.RStress, AnnotationInterpreter.ExcludeIssuer(4660));
-						Output.AddCell(ratio, AnnotationInterpreter.ExcludeIssuer(5792));
-						Output.AddCell(Math.Max(param, paramRun), AnnotationInterpreter.ExcludeIssuer(5792));
-						Output.AddCell(Math.Max(DeltaUA[i, node, 0], DeltaUA[i, node, 1]), AnnotationInterpreter.ExcludeIssuer(5792));
+						Output.AddCell(Math.Max(netStress, netRun), UNIT.RStress, AnnotationInterpreter.HiddenString(4660));
+						Output.AddCell(ratio, AnnotationInterpreter.HiddenString(5792));
+						Output.AddCell(Math.Max(param, paramRun), AnnotationInterpreter.HiddenString(5792));
+						Output.AddCell(Math.Max(DeltaUA[i, node, 0], DeltaUA[i, node, 1]), AnnotationInterpreter.HiddenString(5792));
 					}
 					Output.WriteCells();
 				}
@@ -431,11 +431,11 @@ namespace Obdanix.MetaPiping.Core
 
 			// Usage factors
 			Output.RemoveTiles(0);
-			Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6052));
+			Output.AddTitle(AnnotationInterpreter.HiddenString(6052));
 			Output.AddTitle();
 			Output.AddTitle();
-			Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6056));
-			Output.AddTitle(AnnotationInterpreter.ExcludeIssuer(6060));
+			Output.AddTitle(AnnotationInterpreter.HiddenString(6056));
+			Output.AddTitle(AnnotationInterpreter.HiddenString(6060));
 			Output.WriteTitles();
 
 			maxRatio = 0;
@@ -473,12 +473,12 @@ namespace Obdanix.MetaPiping.Core
 							maxElem = elem;
 						}
 
-						Output.AddCell(stresses[n + 1], AnnotationInterpreter.ExcludeIssuer(6064));
-						Output.AddCell(stresses[n + 2], AnnotationInterpreter.ExcludeIssuer(6064));
-						Output.AddCell(stresses[n + 3], AnnotationInterpreter.ExcludeIssuer(6064));
-						Output.AddCell(stresses[n + 4], AnnotationInterpreter.ExcludeIssuer(6064));
-						Output.AddCell(stresses[n + 5], AnnotationInterpreter.ExcludeIssuer(6064));
-						Output.AddCell(stresses[n], AnnotationInterpreter.ExcludeIssuer(6064));
+						Output.AddCell(stresses[n + 1], AnnotationInterpreter.HiddenString(6064));
+						Output.AddCell(stresses[n + 2], AnnotationInterpreter.HiddenString(6064));
+						Output.AddCell(stresses[n + 3], AnnotationInterpreter.HiddenString(6064));
+						Output.AddCell(stresses[n + 4], AnnotationInterpreter.HiddenString(6064));
+						Output.AddCell(stresses[n + 5], AnnotationInterpreter.HiddenString(6064));
+						Output.AddCell(stresses[n], AnnotationInterpreter.HiddenString(6064));
 					}
 					Output.WriteCells();
 					n += 6;

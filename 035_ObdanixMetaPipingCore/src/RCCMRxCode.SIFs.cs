@@ -62,7 +62,7 @@ namespace Obdanix.MetaPiping.Core
                     if (!materialWarned)
                     {
                         materialWarned = true;
-                        Warnings.Add(AnnotationInterpreter.ExcludeIssuer(5564));
+                        Warnings.Add(AnnotationInterpreter.HiddenString(5564));
                     }
                     continue;
                 }
@@ -630,7 +630,7 @@ namespace Obdanix.MetaPiping.Core
                     // Unhandled tee types are warned about but still written with the base k
                     // values.
                     default:
-                        Warnings.Add(string.Format(AnnotationInterpreter.ExcludeIssuer(4520), tee.Type, teeNode.Name));
+                        Warnings.Add(string.Format(AnnotationInterpreter.HiddenString(4520), tee.Type, teeNode.Name));
                         break;
                 }
 
@@ -721,7 +721,7 @@ namespace Obdanix.MetaPiping.Core
             NegligibleCreep = CheckNegligibleCreep();
             if (NegligibleCreep)
             {
-                Warnings.Add(AnnotationInterpreter.ExcludeIssuer(5568));
+                Warnings.Add(AnnotationInterpreter.HiddenString(5568));
                 return;
             }
 
@@ -732,7 +732,7 @@ namespace Obdanix.MetaPiping.Core
             WACDPm = new double[model.Elements.Count, 2];
             WACDPmphipb = new double[model.Elements.Count, 2, 2];
             RrMaxA = new Dictionary<StaticCase, double>();
-            Warnings.Add(AnnotationInterpreter.ExcludeIssuer(5572));
+            Warnings.Add(AnnotationInterpreter.HiddenString(5572));
         }
     }
 }

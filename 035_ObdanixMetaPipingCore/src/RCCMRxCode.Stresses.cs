@@ -52,7 +52,7 @@ namespace Obdanix.MetaPiping.Core
                 // sub-case uncombined.
                 if ((int)stressLoadCase.Method > 3)
                 {
-                    Warnings.Add(string.Format(ExcludeIssuer(5736), stressLoadCase.Number));
+                    Warnings.Add(string.Format(HiddenString(5736), stressLoadCase.Number));
                     return false;
                 }
 
@@ -62,13 +62,13 @@ namespace Obdanix.MetaPiping.Core
                     // carry a third, because the primary path never reads secondaryForces.
                     if (stressLoadCase.Cases[0] == null && stressLoadCase.Cases[1] == null)
                     {
-                        Warnings.Add(string.Format(ExcludeIssuer(5740), stressLoadCase.Number));
+                        Warnings.Add(string.Format(HiddenString(5740), stressLoadCase.Number));
                         return false;
                     }
 
                     if (stressLoadCase.Cases[2] != null)
                     {
-                        Warnings.Add(string.Format(ExcludeIssuer(5744), stressLoadCase.Number));
+                        Warnings.Add(string.Format(HiddenString(5744), stressLoadCase.Number));
                         return false;
                     }
                 }
@@ -237,22 +237,22 @@ namespace Obdanix.MetaPiping.Core
             WriteHeaders(lc, false);
             if (primaryEquation)
             {
-                Output.AddTitle(lc.Equation == '2' ? ExcludeIssuer(5756) : lc.Equation == '4' ? ExcludeIssuer(5752) : ExcludeIssuer(5748));
+                Output.AddTitle(lc.Equation == '2' ? HiddenString(5756) : lc.Equation == '4' ? HiddenString(5752) : HiddenString(5748));
                 Output.AddTitle();
-                Output.AddTitle(ExcludeIssuer(5760));
-                Output.AddTitle(ExcludeIssuer(5764));
+                Output.AddTitle(HiddenString(5760));
+                Output.AddTitle(HiddenString(5764));
                 // The column header strings must stay in step with the cells added per row below,
                 // including the placeholder widths for non-branch rows.
-                Output.AddTitle(string.Concat(ExcludeIssuer(4620), pressureUnit, ExcludeIssuer(4620), momentUnit, ExcludeIssuer(424), modulusUnit, momentUnit, ExcludeIssuer(424), modulusUnit, stressUnit));
+                Output.AddTitle(string.Concat(HiddenString(4620), pressureUnit, HiddenString(4620), momentUnit, HiddenString(424), modulusUnit, momentUnit, HiddenString(424), modulusUnit, stressUnit));
             }
             else
             {
-                Output.AddTitle(lc.Equation == 'A' ? ExcludeIssuer(5776) : lc.Equation == 'C' ? ExcludeIssuer(5772) : ExcludeIssuer(5768));
+                Output.AddTitle(lc.Equation == 'A' ? HiddenString(5776) : lc.Equation == 'C' ? HiddenString(5772) : HiddenString(5768));
                 Output.AddTitle();
-                Output.AddTitle(string.Format(ExcludeIssuer(5780), elasticFollowUp));
+                Output.AddTitle(string.Format(HiddenString(5780), elasticFollowUp));
                 Output.AddTitle();
-                Output.AddTitle(ExcludeIssuer(5784));
-                Output.AddTitle(string.Concat(ExcludeIssuer(4620), pressureUnit, ExcludeIssuer(4620), momentUnit, ExcludeIssuer(5788), modulusUnit, ExcludeIssuer(4620), stressUnit));
+                Output.AddTitle(HiddenString(5784));
+                Output.AddTitle(string.Concat(HiddenString(4620), pressureUnit, HiddenString(4620), momentUnit, HiddenString(5788), modulusUnit, HiddenString(4620), stressUnit));
             }
 
             Output.AddTitle();
@@ -331,10 +331,10 @@ namespace Obdanix.MetaPiping.Core
                     {
                         mat = (RCCMRxMaterial)supElem.Material;
                         temperature = elemTemperature;
-                        matProp1 = mat.GetProperty(ExcludeIssuer(3464), temperature, 0.0);
-                        matProp2 = mat.GetProperty(ExcludeIssuer(2768), temperature, 0.0);
-                        matProp3 = mat.GetProperty(ExcludeIssuer(2344), temperature, 0.0);
-                        matProp4 = mat.GetProperty(ExcludeIssuer(1284), temperature, 0.0);
+                        matProp1 = mat.GetProperty(HiddenString(3464), temperature, 0.0);
+                        matProp2 = mat.GetProperty(HiddenString(2768), temperature, 0.0);
+                        matProp3 = mat.GetProperty(HiddenString(2344), temperature, 0.0);
+                        matProp4 = mat.GetProperty(HiddenString(1284), temperature, 0.0);
                         mat.GetMonotonicCoefficients(temperature, out mCoeff, out pCoeff);
                         // bendLimit mixes the second and third material properties; for example
                         // 0.426*200 + 0.032*400 = 98. searchLimit is then capped at matProp3, e.g.
@@ -612,28 +612,28 @@ namespace Obdanix.MetaPiping.Core
                         elemStresses[4] = elemStresses[5] / elemStresses[6];
                         elemStresses[0] = Math.Max(elemStresses[1], elemStresses[4]);
 
-                        Output.AddCell(pressure, UNIT.Pressure, ExcludeIssuer(404));
-                        Output.AddCell(pressureSif[governingIndex], ExcludeIssuer(408));
-                        Output.AddCell(dotFactor[governingIndex], ExcludeIssuer(408));
-                        Output.AddCell(primaryMoment, UNIT.RMoment, ExcludeIssuer(340));
-                        Output.AddCell(firstSif[governingIndex], ExcludeIssuer(408));
-                        Output.AddCell(sectionModulus[governingIndex], UNIT.SectionModulus, ExcludeIssuer(404));
+                        Output.AddCell(pressure, UNIT.Pressure, HiddenString(404));
+                        Output.AddCell(pressureSif[governingIndex], HiddenString(408));
+                        Output.AddCell(dotFactor[governingIndex], HiddenString(408));
+                        Output.AddCell(primaryMoment, UNIT.RMoment, HiddenString(340));
+                        Output.AddCell(firstSif[governingIndex], HiddenString(408));
+                        Output.AddCell(sectionModulus[governingIndex], UNIT.SectionModulus, HiddenString(404));
                         if (isBranch)
                         {
-                            Output.AddCell(branchPrimaryMoment, UNIT.RMoment, ExcludeIssuer(340));
-                            Output.AddCell(secondSif[governingIndex], ExcludeIssuer(408));
-                            Output.AddCell(branchModulus, UNIT.SectionModulus, ExcludeIssuer(404));
+                            Output.AddCell(branchPrimaryMoment, UNIT.RMoment, HiddenString(340));
+                            Output.AddCell(secondSif[governingIndex], HiddenString(408));
+                            Output.AddCell(branchModulus, UNIT.SectionModulus, HiddenString(404));
                         }
                         else
                         {
                             Output.AddCell(27);
                         }
 
-                        Output.AddCell(elemStresses[2], UNIT.RStress, ExcludeIssuer(404));
-                        Output.AddCell(elemStresses[3], UNIT.RStress, ExcludeIssuer(404));
-                        Output.AddCell(elemStresses[5], UNIT.RStress, ExcludeIssuer(404));
-                        Output.AddCell(elemStresses[6], UNIT.RStress, ExcludeIssuer(404));
-                        Output.AddCell(elemStresses[0], ExcludeIssuer(408));
+                        Output.AddCell(elemStresses[2], UNIT.RStress, HiddenString(404));
+                        Output.AddCell(elemStresses[3], UNIT.RStress, HiddenString(404));
+                        Output.AddCell(elemStresses[5], UNIT.RStress, HiddenString(404));
+                        Output.AddCell(elemStresses[6], UNIT.RStress, HiddenString(404));
+                        Output.AddCell(elemStresses[0], HiddenString(408));
 
                         // PmA and PmpbA keep the largest equation '2' stresses seen at each
                         // element end across load cases.
@@ -657,7 +657,7 @@ namespace Obdanix.MetaPiping.Core
 
                         if (!NegligibleCreep)
                         {
-                            Output.AddCell(creepStresses.Max(), UNIT.RStress, ExcludeIssuer(4660));
+                            Output.AddCell(creepStresses.Max(), UNIT.RStress, HiddenString(4660));
                             if (lc.Equation == '2')
                             {
                                 if (creepStresses[0] > PmphipbA[elemIndex, end, 0])
@@ -687,8 +687,8 @@ namespace Obdanix.MetaPiping.Core
                                     allowedDuration = mat.GeStDuration(temperature, creepStresses[1], model.ExtrapolateCreepCurves);
                                     double secondBendingUsage = duration / allowedDuration;
                                     UACPmphipb[elemIndex, end, 1] += secondBendingUsage;
-                                    Output.AddCell(membraneUsage, ExcludeIssuer(5792));
-                                    Output.AddCell(Math.Max(firstBendingUsage, secondBendingUsage), ExcludeIssuer(5792));
+                                    Output.AddCell(membraneUsage, HiddenString(5792));
+                                    Output.AddCell(Math.Max(firstBendingUsage, secondBendingUsage), HiddenString(5792));
                                 }
                                 else
                                 {
@@ -706,8 +706,8 @@ namespace Obdanix.MetaPiping.Core
                                 allowedDuration = mat.GeSrDuration(temperature, 1.35 * creepStresses[1], model.ExtrapolateCreepCurves);
                                 double secondBendingDamage = duration / allowedDuration;
                                 WACDPmphipb[elemIndex, end, 1] += secondBendingDamage;
-                                Output.AddCell(membraneDamage, ExcludeIssuer(5792));
-                                Output.AddCell(Math.Max(firstBendingDamage, secondBendingDamage), ExcludeIssuer(5792));
+                                Output.AddCell(membraneDamage, HiddenString(5792));
+                                Output.AddCell(Math.Max(firstBendingDamage, secondBendingDamage), HiddenString(5792));
                             }
                         }
 
@@ -755,54 +755,54 @@ namespace Obdanix.MetaPiping.Core
                         elemStresses[0] = elemStresses[1] / elemStresses[2];
                         elemStresses[3] = isBranch ? branchFactor : secondaryMomentFactors[governingIndex];
 
-                        Output.AddCell(pressure, UNIT.Pressure, ExcludeIssuer(404));
-                        Output.AddCell(pressureSif[governingIndex], ExcludeIssuer(408));
-                        Output.AddCell(dotFactor[governingIndex] - 1, ExcludeIssuer(408));
+                        Output.AddCell(pressure, UNIT.Pressure, HiddenString(404));
+                        Output.AddCell(pressureSif[governingIndex], HiddenString(408));
+                        Output.AddCell(dotFactor[governingIndex] - 1, HiddenString(408));
                         if (isBranch)
                         {
-                            Output.AddCell(primaryMoment, UNIT.RMoment, ExcludeIssuer(340));
-                            Output.AddCell(branchPrimaryMoment, UNIT.RMoment, ExcludeIssuer(340));
+                            Output.AddCell(primaryMoment, UNIT.RMoment, HiddenString(340));
+                            Output.AddCell(branchPrimaryMoment, UNIT.RMoment, HiddenString(340));
                             Output.AddCell(9);
-                            Output.AddCell(secondaryMoment, UNIT.RMoment, ExcludeIssuer(340));
-                            Output.AddCell(branchSecondaryMoment, UNIT.RMoment, ExcludeIssuer(340));
+                            Output.AddCell(secondaryMoment, UNIT.RMoment, HiddenString(340));
+                            Output.AddCell(branchSecondaryMoment, UNIT.RMoment, HiddenString(340));
                             Output.AddCell(9);
                         }
                         else
                         {
-                            Output.AddCell(primaryMoments[2], UNIT.RMoment, ExcludeIssuer(340));
-                            Output.AddCell(primaryMoments[1], UNIT.RMoment, ExcludeIssuer(340));
-                            Output.AddCell(primaryMoments[0], UNIT.RMoment, ExcludeIssuer(340));
-                            Output.AddCell(secondaryMoments[2], UNIT.RMoment, ExcludeIssuer(340));
-                            Output.AddCell(secondaryMoments[1], UNIT.RMoment, ExcludeIssuer(340));
-                            Output.AddCell(secondaryMoments[0], UNIT.RMoment, ExcludeIssuer(340));
+                            Output.AddCell(primaryMoments[2], UNIT.RMoment, HiddenString(340));
+                            Output.AddCell(primaryMoments[1], UNIT.RMoment, HiddenString(340));
+                            Output.AddCell(primaryMoments[0], UNIT.RMoment, HiddenString(340));
+                            Output.AddCell(secondaryMoments[2], UNIT.RMoment, HiddenString(340));
+                            Output.AddCell(secondaryMoments[1], UNIT.RMoment, HiddenString(340));
+                            Output.AddCell(secondaryMoments[0], UNIT.RMoment, HiddenString(340));
                         }
 
-                        Output.AddCell(firstSif[governingIndex], ExcludeIssuer(408));
-                        Output.AddCell(secondSif[governingIndex], ExcludeIssuer(408));
+                        Output.AddCell(firstSif[governingIndex], HiddenString(408));
+                        Output.AddCell(secondSif[governingIndex], HiddenString(408));
                         if (isBranch)
                         {
                             Output.AddCell(9);
                         }
                         else
                         {
-                            Output.AddCell(thirdSif[governingIndex], ExcludeIssuer(408));
+                            Output.AddCell(thirdSif[governingIndex], HiddenString(408));
                         }
 
-                        Output.AddCell(sectionModulus[governingIndex], UNIT.SectionModulus, ExcludeIssuer(404));
+                        Output.AddCell(sectionModulus[governingIndex], UNIT.SectionModulus, HiddenString(404));
                         if (isBranch)
                         {
-                            Output.AddCell(branchModulus, UNIT.SectionModulus, ExcludeIssuer(404));
-                            Output.AddCell(branchFactor, ExcludeIssuer(408));
+                            Output.AddCell(branchModulus, UNIT.SectionModulus, HiddenString(404));
+                            Output.AddCell(branchFactor, HiddenString(408));
                         }
                         else
                         {
                             Output.AddCell(9);
-                            Output.AddCell(secondaryMomentFactors[governingIndex], ExcludeIssuer(408));
+                            Output.AddCell(secondaryMomentFactors[governingIndex], HiddenString(408));
                         }
 
-                        Output.AddCell(elemStresses[1], UNIT.RStress, ExcludeIssuer(404));
-                        Output.AddCell(elemStresses[2], UNIT.RStress, ExcludeIssuer(404));
-                        Output.AddCell(elemStresses[0], ExcludeIssuer(408));
+                        Output.AddCell(elemStresses[1], UNIT.RStress, HiddenString(404));
+                        Output.AddCell(elemStresses[2], UNIT.RStress, HiddenString(404));
+                        Output.AddCell(elemStresses[0], HiddenString(408));
                         Output.WriteCells();
                     }
 

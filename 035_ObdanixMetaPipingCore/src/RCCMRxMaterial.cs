@@ -24,26 +24,26 @@ namespace Obdanix.MetaPiping.Core
 
         public MaterialType SubType;
 
-        private static string LowAlloySpecId => AnnotationInterpreter.ExcludeIssuer(8836);
-        private static string AusteniticASpecId => AnnotationInterpreter.ExcludeIssuer(8840);
-        private static string AusteniticBSpecId => AnnotationInterpreter.ExcludeIssuer(2268);
-        private static string AusteniticCSpecId => AnnotationInterpreter.ExcludeIssuer(8844);
-        private static string MartensiticSpecId => AnnotationInterpreter.ExcludeIssuer(8848);
+        private static string LowAlloySpecId => AnnotationInterpreter.HiddenString(8836);
+        private static string AusteniticASpecId => AnnotationInterpreter.HiddenString(8840);
+        private static string AusteniticBSpecId => AnnotationInterpreter.HiddenString(2268);
+        private static string AusteniticCSpecId => AnnotationInterpreter.HiddenString(8844);
+        private static string MartensiticSpecId => AnnotationInterpreter.HiddenString(8848);
 
-        internal static string YoungModulusId => AnnotationInterpreter.ExcludeIssuer(1284);
-        private static string ConductivityId => AnnotationInterpreter.ExcludeIssuer(2712);
-        private static string DesignStressId => AnnotationInterpreter.ExcludeIssuer(3464);
-        private static string ExpansionCoefficientId => AnnotationInterpreter.ExcludeIssuer(2552);
-        private static string ThermalExpansionId => AnnotationInterpreter.ExcludeIssuer(2716);
-        private static string DiffusivityId => AnnotationInterpreter.ExcludeIssuer(2448);
-        private static string UltimateStrengthId => AnnotationInterpreter.ExcludeIssuer(2344);
-        private static string YieldStrengthId => AnnotationInterpreter.ExcludeIssuer(2768);
+        internal static string YoungModulusId => AnnotationInterpreter.HiddenString(1284);
+        private static string ConductivityId => AnnotationInterpreter.HiddenString(2712);
+        private static string DesignStressId => AnnotationInterpreter.HiddenString(3464);
+        private static string ExpansionCoefficientId => AnnotationInterpreter.HiddenString(2552);
+        private static string ThermalExpansionId => AnnotationInterpreter.HiddenString(2716);
+        private static string DiffusivityId => AnnotationInterpreter.HiddenString(2448);
+        private static string UltimateStrengthId => AnnotationInterpreter.HiddenString(2344);
+        private static string YieldStrengthId => AnnotationInterpreter.HiddenString(2768);
 
-        private static string LineKey => AnnotationInterpreter.ExcludeIssuer(4128);
-        private static string TypeKey => AnnotationInterpreter.ExcludeIssuer(936);
-        private static string NameKey => AnnotationInterpreter.ExcludeIssuer(920);
-        private static string DescriptionKey => AnnotationInterpreter.ExcludeIssuer(4244);
-        private static string SpecKey => AnnotationInterpreter.ExcludeIssuer(8808);
+        private static string LineKey => AnnotationInterpreter.HiddenString(4128);
+        private static string TypeKey => AnnotationInterpreter.HiddenString(936);
+        private static string NameKey => AnnotationInterpreter.HiddenString(920);
+        private static string DescriptionKey => AnnotationInterpreter.HiddenString(4244);
+        private static string SpecKey => AnnotationInterpreter.HiddenString(8808);
 
         private string _Spec;
         public string Spec
@@ -120,7 +120,7 @@ namespace Obdanix.MetaPiping.Core
                 }
                 else
                 {
-                    System.Windows.MessageBox.Show(AnnotationInterpreter.ExcludeIssuer(8852) + value);
+                    System.Windows.MessageBox.Show(AnnotationInterpreter.HiddenString(8852) + value);
                 }
             }
         }
@@ -139,11 +139,11 @@ namespace Obdanix.MetaPiping.Core
 
         public static List<string> SupportedSpecDescriptions = new List<string>()
         {
-            AnnotationInterpreter.ExcludeIssuer(8856),
-            AnnotationInterpreter.ExcludeIssuer(8860),
-            AnnotationInterpreter.ExcludeIssuer(8864),
-            AnnotationInterpreter.ExcludeIssuer(8868),
-            AnnotationInterpreter.ExcludeIssuer(8872)
+            AnnotationInterpreter.HiddenString(8856),
+            AnnotationInterpreter.HiddenString(8860),
+            AnnotationInterpreter.HiddenString(8864),
+            AnnotationInterpreter.HiddenString(8868),
+            AnnotationInterpreter.HiddenString(8872)
         };
 
         #region Data

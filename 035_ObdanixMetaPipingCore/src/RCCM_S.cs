@@ -20,8 +20,8 @@ namespace Obdanix.MetaPiping.Core
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override List<string> GetEquationIDList()
         {
-            return new List<string> { Wrappers.AnnotationInterpreter.ExcludeIssuer(4524)
-                             , Wrappers.AnnotationInterpreter.ExcludeIssuer(6100)
+            return new List<string> { Wrappers.AnnotationInterpreter.HiddenString(4524)
+                             , Wrappers.AnnotationInterpreter.HiddenString(6100)
                              }; 
         }
 
@@ -41,22 +41,22 @@ namespace Obdanix.MetaPiping.Core
                 case '2':
                     // The order of these IDs must match the slots filled in CalculateStresses and
                     // the units in GetStressUnitList: eight ratios, then eight stresses.
-                    return new List<string>{Wrappers.AnnotationInterpreter.ExcludeIssuer(4720)
-                                            , Wrappers.AnnotationInterpreter.ExcludeIssuer(6104)
-                                            , Wrappers.AnnotationInterpreter.ExcludeIssuer(6108)
-                                            , Wrappers.AnnotationInterpreter.ExcludeIssuer(6112)
-                                            , Wrappers.AnnotationInterpreter.ExcludeIssuer(6116)
-                                            , Wrappers.AnnotationInterpreter.ExcludeIssuer(6120)
-                                            , Wrappers.AnnotationInterpreter.ExcludeIssuer(6124)
-                                            , Wrappers.AnnotationInterpreter.ExcludeIssuer(6128)
-                                            , Wrappers.AnnotationInterpreter.ExcludeIssuer(6132)
-                                            , Wrappers.AnnotationInterpreter.ExcludeIssuer(6136)
-                                            , Wrappers.AnnotationInterpreter.ExcludeIssuer(6140)
-                                            , Wrappers.AnnotationInterpreter.ExcludeIssuer(6144)
-                                            , Wrappers.AnnotationInterpreter.ExcludeIssuer(6148)
-                                            , Wrappers.AnnotationInterpreter.ExcludeIssuer(6152)
-                                            , Wrappers.AnnotationInterpreter.ExcludeIssuer(6156)
-                                            , Wrappers.AnnotationInterpreter.ExcludeIssuer(6160)
+                    return new List<string>{Wrappers.AnnotationInterpreter.HiddenString(4720)
+                                            , Wrappers.AnnotationInterpreter.HiddenString(6104)
+                                            , Wrappers.AnnotationInterpreter.HiddenString(6108)
+                                            , Wrappers.AnnotationInterpreter.HiddenString(6112)
+                                            , Wrappers.AnnotationInterpreter.HiddenString(6116)
+                                            , Wrappers.AnnotationInterpreter.HiddenString(6120)
+                                            , Wrappers.AnnotationInterpreter.HiddenString(6124)
+                                            , Wrappers.AnnotationInterpreter.HiddenString(6128)
+                                            , Wrappers.AnnotationInterpreter.HiddenString(6132)
+                                            , Wrappers.AnnotationInterpreter.HiddenString(6136)
+                                            , Wrappers.AnnotationInterpreter.HiddenString(6140)
+                                            , Wrappers.AnnotationInterpreter.HiddenString(6144)
+                                            , Wrappers.AnnotationInterpreter.HiddenString(6148)
+                                            , Wrappers.AnnotationInterpreter.HiddenString(6152)
+                                            , Wrappers.AnnotationInterpreter.HiddenString(6156)
+                                            , Wrappers.AnnotationInterpreter.HiddenString(6160)
                                             };
 
 
@@ -116,19 +116,19 @@ namespace Obdanix.MetaPiping.Core
             solution.GetForces(lc.Number, loadset, ref forceArray);
             string sUnitF = model.OutUnits.GetUnitLabel(UNIT.RStress, 9);
             string sUnitD = model.OutUnits.GetUnitLabel(UNIT.Length, 9);
-            WriteHeaders(lc, loadset, Wrappers.AnnotationInterpreter.ExcludeIssuer(6164));
-            Output.AddTitle(Wrappers.AnnotationInterpreter.ExcludeIssuer(6492));
-            Output.AddTitle(Wrappers.AnnotationInterpreter.ExcludeIssuer(6496));
-            Output.AddTitle(Wrappers.AnnotationInterpreter.ExcludeIssuer(6176));
-            Output.AddTitle(Wrappers.AnnotationInterpreter.ExcludeIssuer(6180));
-            Output.AddTitle(Wrappers.AnnotationInterpreter.ExcludeIssuer(6184));
-            Output.AddTitle(Wrappers.AnnotationInterpreter.ExcludeIssuer(6188));
-            Output.AddTitle(Wrappers.AnnotationInterpreter.ExcludeIssuer(6192));
+            WriteHeaders(lc, loadset, Wrappers.AnnotationInterpreter.HiddenString(6164));
+            Output.AddTitle(Wrappers.AnnotationInterpreter.HiddenString(6492));
+            Output.AddTitle(Wrappers.AnnotationInterpreter.HiddenString(6496));
+            Output.AddTitle(Wrappers.AnnotationInterpreter.HiddenString(6176));
+            Output.AddTitle(Wrappers.AnnotationInterpreter.HiddenString(6180));
+            Output.AddTitle(Wrappers.AnnotationInterpreter.HiddenString(6184));
+            Output.AddTitle(Wrappers.AnnotationInterpreter.HiddenString(6188));
+            Output.AddTitle(Wrappers.AnnotationInterpreter.HiddenString(6192));
             Output.AddTitle();
-            Output.AddTitle(Wrappers.AnnotationInterpreter.ExcludeIssuer(6196));
-            Output.AddTitle(Wrappers.AnnotationInterpreter.ExcludeIssuer(6200));
-            Output.AddTitle(Wrappers.AnnotationInterpreter.ExcludeIssuer(4620) + sUnitF
-                + Wrappers.AnnotationInterpreter.ExcludeIssuer(6204) + sUnitD);
+            Output.AddTitle(Wrappers.AnnotationInterpreter.HiddenString(6196));
+            Output.AddTitle(Wrappers.AnnotationInterpreter.HiddenString(6200));
+            Output.AddTitle(Wrappers.AnnotationInterpreter.HiddenString(4620) + sUnitF
+                + Wrappers.AnnotationInterpreter.HiddenString(6204) + sUnitD);
             Output.AddTitle();
             Output.WriteTitles();
 
@@ -247,14 +247,14 @@ namespace Obdanix.MetaPiping.Core
                     {
                         material = beam.Material;
                         materialTemp = beamTemp;
-                        yieldStress = material.GetProperty(Wrappers.AnnotationInterpreter.ExcludeIssuer(2768), materialTemp, 0);
-                        ultimateStress = material.GetProperty(Wrappers.AnnotationInterpreter.ExcludeIssuer(2344), materialTemp, 0);
-                        elasticModulus = material.GetProperty(Wrappers.AnnotationInterpreter.ExcludeIssuer(1284), materialTemp, 0);
+                        yieldStress = material.GetProperty(Wrappers.AnnotationInterpreter.HiddenString(2768), materialTemp, 0);
+                        ultimateStress = material.GetProperty(Wrappers.AnnotationInterpreter.HiddenString(2344), materialTemp, 0);
+                        elasticModulus = material.GetProperty(Wrappers.AnnotationInterpreter.HiddenString(1284), materialTemp, 0);
                         // A missing yield or ultimate value ends the whole load case with a
                         // warning, not just this beam.
                         if (Double.IsNaN(yieldStress) || Double.IsNaN(ultimateStress))
                         {
-                            Warnings.Add(String.Format(Wrappers.AnnotationInterpreter.ExcludeIssuer(6208),
+                            Warnings.Add(String.Format(Wrappers.AnnotationInterpreter.HiddenString(6208),
                                 material.Name, material.Description, lc.Number));
                             return false;
                         }
@@ -433,36 +433,36 @@ namespace Obdanix.MetaPiping.Core
                     irf += 6;
 
                     WriteElementDescription(elem, end);
-                    Output.AddCell(axialStress, UNIT.RStress, Wrappers.AnnotationInterpreter.ExcludeIssuer(404));
-                    Output.AddCell(shearStress, UNIT.RStress, Wrappers.AnnotationInterpreter.ExcludeIssuer(404));
-                    Output.AddCell(bendingStressX, UNIT.RStress, Wrappers.AnnotationInterpreter.ExcludeIssuer(404));
-                    Output.AddCell(bendingStressY, UNIT.RStress, Wrappers.AnnotationInterpreter.ExcludeIssuer(404));
-                    Output.AddCell(allowTension, UNIT.RStress, Wrappers.AnnotationInterpreter.ExcludeIssuer(404));
-                    Output.AddCell(allowCompression, UNIT.RStress, Wrappers.AnnotationInterpreter.ExcludeIssuer(404));
-                    Output.AddCell(allowShear, UNIT.RStress, Wrappers.AnnotationInterpreter.ExcludeIssuer(404));
-                    Output.AddCell(allowBendingX, UNIT.RStress, Wrappers.AnnotationInterpreter.ExcludeIssuer(404));
-                    Output.AddCell(allowBendingY, UNIT.RStress, Wrappers.AnnotationInterpreter.ExcludeIssuer(404));
-                    Output.AddCell(compact ? Wrappers.AnnotationInterpreter.ExcludeIssuer(6216) : Wrappers.AnnotationInterpreter.ExcludeIssuer(6212));
-                    Output.AddCell(slenderOk ? Wrappers.AnnotationInterpreter.ExcludeIssuer(6216) : Wrappers.AnnotationInterpreter.ExcludeIssuer(6212));
-                    Output.AddCell(Wrappers.AnnotationInterpreter.ExcludeIssuer(6220) + status.ToString());
+                    Output.AddCell(axialStress, UNIT.RStress, Wrappers.AnnotationInterpreter.HiddenString(404));
+                    Output.AddCell(shearStress, UNIT.RStress, Wrappers.AnnotationInterpreter.HiddenString(404));
+                    Output.AddCell(bendingStressX, UNIT.RStress, Wrappers.AnnotationInterpreter.HiddenString(404));
+                    Output.AddCell(bendingStressY, UNIT.RStress, Wrappers.AnnotationInterpreter.HiddenString(404));
+                    Output.AddCell(allowTension, UNIT.RStress, Wrappers.AnnotationInterpreter.HiddenString(404));
+                    Output.AddCell(allowCompression, UNIT.RStress, Wrappers.AnnotationInterpreter.HiddenString(404));
+                    Output.AddCell(allowShear, UNIT.RStress, Wrappers.AnnotationInterpreter.HiddenString(404));
+                    Output.AddCell(allowBendingX, UNIT.RStress, Wrappers.AnnotationInterpreter.HiddenString(404));
+                    Output.AddCell(allowBendingY, UNIT.RStress, Wrappers.AnnotationInterpreter.HiddenString(404));
+                    Output.AddCell(compact ? Wrappers.AnnotationInterpreter.HiddenString(6216) : Wrappers.AnnotationInterpreter.HiddenString(6212));
+                    Output.AddCell(slenderOk ? Wrappers.AnnotationInterpreter.HiddenString(6216) : Wrappers.AnnotationInterpreter.HiddenString(6212));
+                    Output.AddCell(Wrappers.AnnotationInterpreter.HiddenString(6220) + status.ToString());
                     // A length limit of zero means none applies, and the cell is left without a
                     // value.
                     if (lengthLimit > 0)
                     {
-                        Output.AddCell(lengthLimit, UNIT.Length, Wrappers.AnnotationInterpreter.ExcludeIssuer(408));
+                        Output.AddCell(lengthLimit, UNIT.Length, Wrappers.AnnotationInterpreter.HiddenString(408));
                     }
                     else
                     {
                         Output.AddCell(9);
                     }
-                    Output.AddCell((object)axialRatio, Wrappers.AnnotationInterpreter.ExcludeIssuer(408));
-                    Output.AddCell((object)shearRatio, Wrappers.AnnotationInterpreter.ExcludeIssuer(408));
-                    Output.AddCell((object)bendingRatioX, Wrappers.AnnotationInterpreter.ExcludeIssuer(408));
-                    Output.AddCell((object)bendingRatioY, Wrappers.AnnotationInterpreter.ExcludeIssuer(408));
-                    Output.AddCell((object)interaction1, Wrappers.AnnotationInterpreter.ExcludeIssuer(408));
-                    Output.AddCell((object)interaction2, Wrappers.AnnotationInterpreter.ExcludeIssuer(408));
-                    Output.AddCell((object)interaction3, Wrappers.AnnotationInterpreter.ExcludeIssuer(408));
-                    Output.AddCell((object)ratio, Wrappers.AnnotationInterpreter.ExcludeIssuer(408));
+                    Output.AddCell((object)axialRatio, Wrappers.AnnotationInterpreter.HiddenString(408));
+                    Output.AddCell((object)shearRatio, Wrappers.AnnotationInterpreter.HiddenString(408));
+                    Output.AddCell((object)bendingRatioX, Wrappers.AnnotationInterpreter.HiddenString(408));
+                    Output.AddCell((object)bendingRatioY, Wrappers.AnnotationInterpreter.HiddenString(408));
+                    Output.AddCell((object)interaction1, Wrappers.AnnotationInterpreter.HiddenString(408));
+                    Output.AddCell((object)interaction2, Wrappers.AnnotationInterpreter.HiddenString(408));
+                    Output.AddCell((object)interaction3, Wrappers.AnnotationInterpreter.HiddenString(408));
+                    Output.AddCell((object)ratio, Wrappers.AnnotationInterpreter.HiddenString(408));
                     Output.WriteCells();
 
                     // Ties go to the later end, so if every ratio is zero, maxElem ends as the
@@ -649,13 +649,13 @@ namespace Obdanix.MetaPiping.Core
                 // Only equation '2' has joint results. Their order must match stresses[irs..irs+6]
                 // in CalculateJointStresses.
                 case '2':
-                    return new List<string>{Wrappers.AnnotationInterpreter.ExcludeIssuer(4720)
-                                            , Wrappers.AnnotationInterpreter.ExcludeIssuer(6224)
-                                            , Wrappers.AnnotationInterpreter.ExcludeIssuer(6500)
-                                            , Wrappers.AnnotationInterpreter.ExcludeIssuer(6232)
-                                            , Wrappers.AnnotationInterpreter.ExcludeIssuer(6236)
-                                            , Wrappers.AnnotationInterpreter.ExcludeIssuer(6240)
-                                            , Wrappers.AnnotationInterpreter.ExcludeIssuer(6244)
+                    return new List<string>{Wrappers.AnnotationInterpreter.HiddenString(4720)
+                                            , Wrappers.AnnotationInterpreter.HiddenString(6224)
+                                            , Wrappers.AnnotationInterpreter.HiddenString(6500)
+                                            , Wrappers.AnnotationInterpreter.HiddenString(6232)
+                                            , Wrappers.AnnotationInterpreter.HiddenString(6236)
+                                            , Wrappers.AnnotationInterpreter.HiddenString(6240)
+                                            , Wrappers.AnnotationInterpreter.HiddenString(6244)
                                             };
                                             
                 default: return null;
@@ -702,13 +702,13 @@ namespace Obdanix.MetaPiping.Core
             string sUnitD = model.OutUnits.GetUnitLabel(UNIT.Diameter, 9);
             string sUnitR = model.OutUnits.GetUnitLabel(UNIT.RForce, 9);
             string sUnitA = model.OutUnits.GetUnitLabel(UNIT.Area, 9);
-            WriteHeaders(lc, loadset, Wrappers.AnnotationInterpreter.ExcludeIssuer(6248));
-            Output.AddTitle(Wrappers.AnnotationInterpreter.ExcludeIssuer(6252));
-            Output.AddTitle(Wrappers.AnnotationInterpreter.ExcludeIssuer(6256));
-            Output.AddTitle(Wrappers.AnnotationInterpreter.ExcludeIssuer(6504));
-            Output.AddTitle(Wrappers.AnnotationInterpreter.ExcludeIssuer(4620) + sUnitF
-                + Wrappers.AnnotationInterpreter.ExcludeIssuer(6264) + sUnitR
-                + Wrappers.AnnotationInterpreter.ExcludeIssuer(424) + sUnitA + sUnitD + sUnitF);
+            WriteHeaders(lc, loadset, Wrappers.AnnotationInterpreter.HiddenString(6248));
+            Output.AddTitle(Wrappers.AnnotationInterpreter.HiddenString(6252));
+            Output.AddTitle(Wrappers.AnnotationInterpreter.HiddenString(6256));
+            Output.AddTitle(Wrappers.AnnotationInterpreter.HiddenString(6504));
+            Output.AddTitle(Wrappers.AnnotationInterpreter.HiddenString(4620) + sUnitF
+                + Wrappers.AnnotationInterpreter.HiddenString(6264) + sUnitR
+                + Wrappers.AnnotationInterpreter.HiddenString(424) + sUnitA + sUnitD + sUnitF);
             Output.AddTitle();
             Output.WriteTitles();
 
@@ -767,8 +767,8 @@ namespace Obdanix.MetaPiping.Core
                     {
                         material = beam.Material;
                         materialTemp = temp;
-                        yieldStress = material.GetProperty(Wrappers.AnnotationInterpreter.ExcludeIssuer(2768), materialTemp, 0);
-                        ultimateStress = material.GetProperty(Wrappers.AnnotationInterpreter.ExcludeIssuer(2344), materialTemp, 0);
+                        yieldStress = material.GetProperty(Wrappers.AnnotationInterpreter.HiddenString(2768), materialTemp, 0);
+                        ultimateStress = material.GetProperty(Wrappers.AnnotationInterpreter.HiddenString(2344), materialTemp, 0);
 
                         double weldBase;
                         // The weld allowable steps with ultimate strength. For example, Su = 450
@@ -807,13 +807,13 @@ namespace Obdanix.MetaPiping.Core
                     string jname;
                     if (end == 0)
                     {
-                        jname = Wrappers.AnnotationInterpreter.ExcludeIssuer(2444) + subBeam.Node1.Name
-                            + Wrappers.AnnotationInterpreter.ExcludeIssuer(16) + subBeam.Node2.Name;
+                        jname = Wrappers.AnnotationInterpreter.HiddenString(2444) + subBeam.Node1.Name
+                            + Wrappers.AnnotationInterpreter.HiddenString(16) + subBeam.Node2.Name;
                     }
                     else
                     {
-                        jname = subBeam.Node1.Name + Wrappers.AnnotationInterpreter.ExcludeIssuer(16)
-                            + subBeam.Node2.Name + Wrappers.AnnotationInterpreter.ExcludeIssuer(2444);
+                        jname = subBeam.Node1.Name + Wrappers.AnnotationInterpreter.HiddenString(16)
+                            + subBeam.Node2.Name + Wrappers.AnnotationInterpreter.HiddenString(2444);
                     }
 
                     // Copies this end's six forces, then moves irf past them.
@@ -833,7 +833,7 @@ namespace Obdanix.MetaPiping.Core
                         // joints check their own materials below.
                         if (Double.IsNaN(yieldStress) || Double.IsNaN(ultimateStress))
                         {
-                            Warnings.Add(String.Format(Wrappers.AnnotationInterpreter.ExcludeIssuer(6268), jname, lc.Number));
+                            Warnings.Add(String.Format(Wrappers.AnnotationInterpreter.HiddenString(6268), jname, lc.Number));
                             return false;
                         }
 
@@ -856,10 +856,10 @@ namespace Obdanix.MetaPiping.Core
                                 ratio = baseRatio;
                         }
 
-                        Output.AddCell(Math.Max(weldStress1, weldStress2), UNIT.RStress, Wrappers.AnnotationInterpreter.ExcludeIssuer(404));
-                        Output.AddCell(Math.Max(baseStress1, baseStress2), UNIT.RStress, Wrappers.AnnotationInterpreter.ExcludeIssuer(404));
-                        Output.AddCell(weldAllowable, UNIT.RStress, Wrappers.AnnotationInterpreter.ExcludeIssuer(404));
-                        Output.AddCell(baseAllowable, UNIT.RStress, Wrappers.AnnotationInterpreter.ExcludeIssuer(404));
+                        Output.AddCell(Math.Max(weldStress1, weldStress2), UNIT.RStress, Wrappers.AnnotationInterpreter.HiddenString(404));
+                        Output.AddCell(Math.Max(baseStress1, baseStress2), UNIT.RStress, Wrappers.AnnotationInterpreter.HiddenString(404));
+                        Output.AddCell(weldAllowable, UNIT.RStress, Wrappers.AnnotationInterpreter.HiddenString(404));
+                        Output.AddCell(baseAllowable, UNIT.RStress, Wrappers.AnnotationInterpreter.HiddenString(404));
                         Output.AddCell(67);
                     }
                     else
@@ -884,11 +884,11 @@ namespace Obdanix.MetaPiping.Core
                                 }
 
                                 // Bolt properties are read at the beam temperature.
-                                double boltUltimate = boltedJoint.Bolt.Material.GetProperty(Wrappers.AnnotationInterpreter.ExcludeIssuer(2344), materialTemp, 0);
-                                double boltYield = boltedJoint.Bolt.Material.GetProperty(Wrappers.AnnotationInterpreter.ExcludeIssuer(2768), materialTemp, 0);
+                                double boltUltimate = boltedJoint.Bolt.Material.GetProperty(Wrappers.AnnotationInterpreter.HiddenString(2344), materialTemp, 0);
+                                double boltYield = boltedJoint.Bolt.Material.GetProperty(Wrappers.AnnotationInterpreter.HiddenString(2768), materialTemp, 0);
                                 if (Double.IsNaN(boltUltimate) || Double.IsNaN(boltYield))
                                 {
-                                    Warnings.Add(String.Format(Wrappers.AnnotationInterpreter.ExcludeIssuer(6272), jname, lc.Number));
+                                    Warnings.Add(String.Format(Wrappers.AnnotationInterpreter.HiddenString(6272), jname, lc.Number));
                                     return false;
                                 }
 
@@ -932,11 +932,11 @@ namespace Obdanix.MetaPiping.Core
                                 // Without its own plate material, the plate uses the beam's
                                 // ultimate stress.
                                 double plateUltimate = boltedJoint.PlateMaterial != null
-                                    ? boltedJoint.PlateMaterial.GetProperty(Wrappers.AnnotationInterpreter.ExcludeIssuer(2344), materialTemp, 0)
+                                    ? boltedJoint.PlateMaterial.GetProperty(Wrappers.AnnotationInterpreter.HiddenString(2344), materialTemp, 0)
                                     : ultimateStress;
                                 if (Double.IsNaN(plateUltimate))
                                 {
-                                    Warnings.Add(String.Format(Wrappers.AnnotationInterpreter.ExcludeIssuer(6276), jname, lc.Number));
+                                    Warnings.Add(String.Format(Wrappers.AnnotationInterpreter.HiddenString(6276), jname, lc.Number));
                                     return false;
                                 }
 
@@ -949,18 +949,18 @@ namespace Obdanix.MetaPiping.Core
                             }
 
                             Output.AddCell(38);
-                            Output.AddCell(tension, UNIT.RForce, Wrappers.AnnotationInterpreter.ExcludeIssuer(340));
-                            Output.AddCell(shear, UNIT.RForce, Wrappers.AnnotationInterpreter.ExcludeIssuer(340));
-                            Output.AddCell(area, UNIT.Area, Wrappers.AnnotationInterpreter.ExcludeIssuer(456));
-                            Output.AddCell(edgeDistance, UNIT.Diameter, Wrappers.AnnotationInterpreter.ExcludeIssuer(456));
-                            Output.AddCell(allowTension, UNIT.RStress, Wrappers.AnnotationInterpreter.ExcludeIssuer(404));
-                            Output.AddCell(allowShear, UNIT.RStress, Wrappers.AnnotationInterpreter.ExcludeIssuer(404));
-                            Output.AddCell(allowBearing, UNIT.RStress, Wrappers.AnnotationInterpreter.ExcludeIssuer(404));
+                            Output.AddCell(tension, UNIT.RForce, Wrappers.AnnotationInterpreter.HiddenString(340));
+                            Output.AddCell(shear, UNIT.RForce, Wrappers.AnnotationInterpreter.HiddenString(340));
+                            Output.AddCell(area, UNIT.Area, Wrappers.AnnotationInterpreter.HiddenString(456));
+                            Output.AddCell(edgeDistance, UNIT.Diameter, Wrappers.AnnotationInterpreter.HiddenString(456));
+                            Output.AddCell(allowTension, UNIT.RStress, Wrappers.AnnotationInterpreter.HiddenString(404));
+                            Output.AddCell(allowShear, UNIT.RStress, Wrappers.AnnotationInterpreter.HiddenString(404));
+                            Output.AddCell(allowBearing, UNIT.RStress, Wrappers.AnnotationInterpreter.HiddenString(404));
                             Output.AddCell(2);
                         }
                     }
 
-                    Output.AddCell((object)ratio, Wrappers.AnnotationInterpreter.ExcludeIssuer(408));
+                    Output.AddCell((object)ratio, Wrappers.AnnotationInterpreter.HiddenString(408));
                     Output.WriteCells();
 
                     // Ties go to the later joint end.
@@ -987,9 +987,9 @@ namespace Obdanix.MetaPiping.Core
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override double GetPlateAllowable(Material material, double temperature, char level)
         {
-            double designStress = material.GetProperty(Wrappers.AnnotationInterpreter.ExcludeIssuer(2220), temperature, 0);
-            double yieldStress = material.GetProperty(Wrappers.AnnotationInterpreter.ExcludeIssuer(2768), temperature, 0);
-            double ultimateStress = material.GetProperty(Wrappers.AnnotationInterpreter.ExcludeIssuer(2344), temperature, 0);
+            double designStress = material.GetProperty(Wrappers.AnnotationInterpreter.HiddenString(2220), temperature, 0);
+            double yieldStress = material.GetProperty(Wrappers.AnnotationInterpreter.HiddenString(2768), temperature, 0);
+            double ultimateStress = material.GetProperty(Wrappers.AnnotationInterpreter.HiddenString(2344), temperature, 0);
             if (double.IsNaN(designStress) || double.IsNaN(yieldStress) || double.IsNaN(ultimateStress))
                 return double.NaN;
 

@@ -116,15 +116,15 @@ namespace Obdanix.MetaPiping.Core
 		{
 			Dictionary<string, object> properties = new Dictionary<string, object>();
 
-			properties.Add(Wrappers.AnnotationInterpreter.ExcludeIssuer(520), X);
-			properties.Add(Wrappers.AnnotationInterpreter.ExcludeIssuer(524), Y);
+			properties.Add(Wrappers.AnnotationInterpreter.HiddenString(520), X);
+			properties.Add(Wrappers.AnnotationInterpreter.HiddenString(524), Y);
 
 			// An F1 or F2 of 0 is not saved, and SetProperties reads it back as 0.
 			if (F1 != 0)
-				properties.Add(Wrappers.AnnotationInterpreter.ExcludeIssuer(2480), F1);
+				properties.Add(Wrappers.AnnotationInterpreter.HiddenString(2480), F1);
 
 			if (F2 != 0)
-				properties.Add(Wrappers.AnnotationInterpreter.ExcludeIssuer(2484), F2);
+				properties.Add(Wrappers.AnnotationInterpreter.HiddenString(2484), F2);
 
 			return properties;
 		}
@@ -136,15 +136,15 @@ namespace Obdanix.MetaPiping.Core
 				X.Clear();
 				// Each list is expected as a List<object> of boxed doubles. Any other type makes
 				// the cast throw.
-				foreach (object item in (List<object>)aProperties[Wrappers.AnnotationInterpreter.ExcludeIssuer(520)])
+				foreach (object item in (List<object>)aProperties[Wrappers.AnnotationInterpreter.HiddenString(520)])
 					X.Add((double)item);
 
 				Y.Clear();
-				foreach (object item in (List<object>)aProperties[Wrappers.AnnotationInterpreter.ExcludeIssuer(524)])
+				foreach (object item in (List<object>)aProperties[Wrappers.AnnotationInterpreter.HiddenString(524)])
 					Y.Add((double)item);
 
-				F1 = aProperties.TryGetValue(Wrappers.AnnotationInterpreter.ExcludeIssuer(2480), out object f1) ? (double)f1 : 0;
-				F2 = aProperties.TryGetValue(Wrappers.AnnotationInterpreter.ExcludeIssuer(2484), out object f2) ? (double)f2 : 0;
+				F1 = aProperties.TryGetValue(Wrappers.AnnotationInterpreter.HiddenString(2480), out object f1) ? (double)f1 : 0;
+				F2 = aProperties.TryGetValue(Wrappers.AnnotationInterpreter.HiddenString(2484), out object f2) ? (double)f2 : 0;
 			}
 		}
 	}

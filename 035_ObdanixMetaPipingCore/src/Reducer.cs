@@ -56,12 +56,12 @@ namespace Obdanix.MetaPiping.Core
 
         public override string Description
         {
-            get { return AnnotationInterpreter.ExcludeIssuer(1160); }
+            get { return AnnotationInterpreter.HiddenString(1160); }
         }
 
         public override string Properties
         {
-            get { return String.Format(AnnotationInterpreter.ExcludeIssuer(1004), Node1.Name, Node1.Coor.X, Node1.Coor.Y, Node1.Coor.Z) + AnnotationInterpreter.ExcludeIssuer(1008) + String.Format(AnnotationInterpreter.ExcludeIssuer(1012), Node2.Name, Node2.Coor.X, Node2.Coor.Y, Node2.Coor.Z) + AnnotationInterpreter.ExcludeIssuer(1008) + String.Format(AnnotationInterpreter.ExcludeIssuer(1016), DL.Length) + AnnotationInterpreter.ExcludeIssuer(1008) + String.Format(AnnotationInterpreter.ExcludeIssuer(1164), this.Section.Diameter) + AnnotationInterpreter.ExcludeIssuer(1008) + String.Format(AnnotationInterpreter.ExcludeIssuer(1168), Section2.Diameter); }
+            get { return String.Format(AnnotationInterpreter.HiddenString(1004), Node1.Name, Node1.Coor.X, Node1.Coor.Y, Node1.Coor.Z) + AnnotationInterpreter.HiddenString(1008) + String.Format(AnnotationInterpreter.HiddenString(1012), Node2.Name, Node2.Coor.X, Node2.Coor.Y, Node2.Coor.Z) + AnnotationInterpreter.HiddenString(1008) + String.Format(AnnotationInterpreter.HiddenString(1016), DL.Length) + AnnotationInterpreter.HiddenString(1008) + String.Format(AnnotationInterpreter.HiddenString(1164), this.Section.Diameter) + AnnotationInterpreter.HiddenString(1008) + String.Format(AnnotationInterpreter.HiddenString(1168), Section2.Diameter); }
         }
 
         public Reducer()
@@ -88,16 +88,16 @@ namespace Obdanix.MetaPiping.Core
             var properties = base.GetProperties(aModel);
             // Section2 is stored as an index into the model's section list. It must belong to that
             // list, otherwise IndexOf returns -1 and loading fails.
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(1172), aModel.Sections.IndexOf(Section2));
+            properties.Add(AnnotationInterpreter.HiddenString(1172), aModel.Sections.IndexOf(Section2));
             // Zero values are omitted, and SetProperties restores them as 0.0.
             if (Angle != 0.0)
-                properties.Add(AnnotationInterpreter.ExcludeIssuer(1144), Angle);
+                properties.Add(AnnotationInterpreter.HiddenString(1144), Angle);
             if (L12 != 0.0)
-                properties.Add(AnnotationInterpreter.ExcludeIssuer(1176), L12);
+                properties.Add(AnnotationInterpreter.HiddenString(1176), L12);
             if (R12 != 0.0)
-                properties.Add(AnnotationInterpreter.ExcludeIssuer(1180), R12);
+                properties.Add(AnnotationInterpreter.HiddenString(1180), R12);
             if (FF != 0.0)
-                properties.Add(AnnotationInterpreter.ExcludeIssuer(1184), FF);
+                properties.Add(AnnotationInterpreter.HiddenString(1184), FF);
             return properties;
         }
 
@@ -105,12 +105,12 @@ namespace Obdanix.MetaPiping.Core
         {
             base.SetProperties(aProperties, aModel, aVersion);
             // The stored index must point to a PipeSection, otherwise the cast throws.
-            Section2 = (PipeSection)aModel.Sections[(int)aProperties[AnnotationInterpreter.ExcludeIssuer(1172)]];
+            Section2 = (PipeSection)aModel.Sections[(int)aProperties[AnnotationInterpreter.HiddenString(1172)]];
             object value;
-            Angle = aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(1144), out value) ? (double)value : 0.0;
-            L12 = aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(1176), out value) ? (double)value : 0.0;
-            R12 = aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(1180), out value) ? (double)value : 0.0;
-            FF = aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(1184), out value) ? (double)value : 0.0;
+            Angle = aProperties.TryGetValue(AnnotationInterpreter.HiddenString(1144), out value) ? (double)value : 0.0;
+            L12 = aProperties.TryGetValue(AnnotationInterpreter.HiddenString(1176), out value) ? (double)value : 0.0;
+            R12 = aProperties.TryGetValue(AnnotationInterpreter.HiddenString(1180), out value) ? (double)value : 0.0;
+            FF = aProperties.TryGetValue(AnnotationInterpreter.HiddenString(1184), out value) ? (double)value : 0.0;
         }
     }
 }

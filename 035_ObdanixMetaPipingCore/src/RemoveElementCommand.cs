@@ -140,7 +140,7 @@ namespace Obdanix.MetaPiping.Core
         if (((!excludeChildren.Contains(element.Node1) && ModelHelper.IsElementAttachedToLocalRestraintOnNode(conceptionModel, element, element.Node1)) 
           || (!excludeChildren.Contains(element.Node2) && ModelHelper.IsElementAttachedToLocalRestraintOnNode(conceptionModel, element, element.Node2))))
         {
-          MessageBox.Show(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(20));
+          MessageBox.Show(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(20));
           sortedElements.Clear();
           return;
         }

@@ -61,7 +61,7 @@ namespace Obdanix.MetaPiping.Core
             // at a missing layer.
             base.Redo();
             conceptionModel.Layers.Remove(m_Layer);
-            m_OnChangeCurrentLayer(AnnotationInterpreter.ExcludeIssuer(68));
+            m_OnChangeCurrentLayer(AnnotationInterpreter.HiddenString(68));
         }
 
         public override void Undo()

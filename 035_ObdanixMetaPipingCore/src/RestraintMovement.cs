@@ -38,11 +38,11 @@ namespace Obdanix.MetaPiping.Core
         public override System.Collections.Generic.Dictionary<string, object> GetProperties(Core.Model aModel)
         {
             var properties = base.GetProperties(aModel);
-            if (Local) properties.Add(AnnotationInterpreter.ExcludeIssuer(8456), Local);
+            if (Local) properties.Add(AnnotationInterpreter.HiddenString(8456), Local);
             // Translation and Rotation are written only when their length is non-zero, and Local
             // only when true.
-            if (Translation.Length != 0) properties.Add(AnnotationInterpreter.ExcludeIssuer(1396), Translation);
-            if (Rotation.Length != 0) properties.Add(AnnotationInterpreter.ExcludeIssuer(2784), Rotation);
+            if (Translation.Length != 0) properties.Add(AnnotationInterpreter.HiddenString(1396), Translation);
+            if (Rotation.Length != 0) properties.Add(AnnotationInterpreter.HiddenString(2784), Rotation);
             return properties;
         }
 
@@ -51,12 +51,12 @@ namespace Obdanix.MetaPiping.Core
         {
             base.SetProperties(aProperties, aModel, aVersion);
             // Presence of the key alone restores Local as true, since false is never written.
-            Local = aProperties.ContainsKey(AnnotationInterpreter.ExcludeIssuer(8456));
+            Local = aProperties.ContainsKey(AnnotationInterpreter.HiddenString(8456));
             // A missing key leaves the current Translation or Rotation untouched instead of
             // zeroing it.
-            if (aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(1396), out var translation))
+            if (aProperties.TryGetValue(AnnotationInterpreter.HiddenString(1396), out var translation))
                 Translation = Vector3D.Parse((string)translation);
-            if (aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(2784), out var rotation))
+            if (aProperties.TryGetValue(AnnotationInterpreter.HiddenString(2784), out var rotation))
                 Rotation = Vector3D.Parse((string)rotation);
         }
     }

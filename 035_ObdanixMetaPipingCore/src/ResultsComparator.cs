@@ -218,7 +218,7 @@ namespace Obdanix.MetaPiping.Core
             {
                 Element elem = model1.Elements[ielem];
                 Element elemA = model2.Elements[ielemA];
-                string elemName = elem.Node1.Name + AnnotationInterpreter.ExcludeIssuer(16) + elem.Node2.Name;
+                string elemName = elem.Node1.Name + AnnotationInterpreter.HiddenString(16) + elem.Node2.Name;
                 // When differentTypesOk is false, every element pair counts as the same kind. When
                 // it is true, a pair whose types differ is skipped only if one of them is a Bend.
                 bool sameKind = !differentTypesOk || elem.GetType() == elemA.GetType() || !(elem is Bend) && !(elemA is Bend);
@@ -230,7 +230,7 @@ namespace Obdanix.MetaPiping.Core
                     {
                         Node node = iend == 0 ? elem.Node1 : elem.Node2;
                         Node nodeA = iend == 0 ? elemA.Node1 : elemA.Node2;
-                        string endName = iend == 0 ? AnnotationInterpreter.ExcludeIssuer(2444) + elemName : elemName + AnnotationInterpreter.ExcludeIssuer(2444);
+                        string endName = iend == 0 ? AnnotationInterpreter.HiddenString(2444) + elemName : elemName + AnnotationInterpreter.HiddenString(2444);
                         // Only element ends whose node matches in both models and was not
                         // generated are compared. An end is skipped if its node is discarded, if
                         // its node differs between the two models, or if it is a generated node.
@@ -377,11 +377,11 @@ namespace Obdanix.MetaPiping.Core
                     s2.GetJointStresses(lc.Number, 0, ref stressesA);
                     for (int ijoint = 0; ijoint < model1.Elements.Count; ijoint++)
                     {
-                        string elemName = model1.Elements[ijoint].Node1.Name + AnnotationInterpreter.ExcludeIssuer(16) +
+                        string elemName = model1.Elements[ijoint].Node1.Name + AnnotationInterpreter.HiddenString(16) +
                             model1.Elements[ijoint].Node2.Name;
                         for (int iend = 0; iend < 2; iend++)
                         {
-                            string endName = iend == 0 ? AnnotationInterpreter.ExcludeIssuer(2444) + elemName : elemName + AnnotationInterpreter.ExcludeIssuer(2444);
+                            string endName = iend == 0 ? AnnotationInterpreter.HiddenString(2444) + elemName : elemName + AnnotationInterpreter.HiddenString(2444);
                             for (int istre = 0; istre < count; istre++)
                             {
                                 int index = (ijoint * 2 + iend) * count + istre;
@@ -458,7 +458,7 @@ namespace Obdanix.MetaPiping.Core
             {
                 Element elem = model1.Elements[ielem];
                 Element elemA = model2.Elements[ielemA];
-                string elemName = elem.Node1.Name + AnnotationInterpreter.ExcludeIssuer(16) + elem.Node2.Name;
+                string elemName = elem.Node1.Name + AnnotationInterpreter.HiddenString(16) + elem.Node2.Name;
                 bool sameKind = !differentTypesOk || elem.GetType() == elemA.GetType() || !(elem is Bend) && !(elemA is Bend);
                 if (sameKind && !discElems.Contains(elemA))
                 {
@@ -468,7 +468,7 @@ namespace Obdanix.MetaPiping.Core
                     {
                         Node node = iend == 0 ? elem.Node1 : elem.Node2;
                         Node nodeA = iend == 0 ? elemA.Node1 : elemA.Node2;
-                        string endName = iend == 0 ? AnnotationInterpreter.ExcludeIssuer(2444) + elemName : elemName + AnnotationInterpreter.ExcludeIssuer(2444);
+                        string endName = iend == 0 ? AnnotationInterpreter.HiddenString(2444) + elemName : elemName + AnnotationInterpreter.HiddenString(2444);
                         if (discNodes.Contains(nodeA) || node != nodeA || node.IsGenerated)
                             continue;
                         if (ignoreTees && tee[iend])

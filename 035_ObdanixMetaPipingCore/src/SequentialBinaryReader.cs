@@ -94,7 +94,7 @@ namespace Obdanix.MetaPiping.Core
       // Reading past the record's L + 8 bytes means the framing is out of step, so reading stops
       // with an exception.
       if (_recordPosition > _recordLength + 8)
-        throw new Exception(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(8968));
+        throw new Exception(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(8968));
     }
 
     public bool IsEndOfPipestressFile()
@@ -103,7 +103,7 @@ namespace Obdanix.MetaPiping.Core
         return true;
       // Peeks six characters for the end marker and rewinds them when they do not match. A match
       // consumes two more bytes.
-      if (ReadString(6) != Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(8972))
+      if (ReadString(6) != Obdanix.Wrappers.AnnotationInterpreter.HiddenString(8972))
       {
         Skip(-6);
         return false;

@@ -1059,12 +1059,12 @@ namespace Obdanix.MetaPiping.Core
                 // When the candidate's text is longer than the float's own text, a prefix from
                 // ExcludeIssuer(68) is kept in front. For example, "007" parses to 7 and "7" is
                 // shorter, so the prefix is used; for "7" no prefix is added.
-                string prefix = (aCandidateId.Length <= numAux.ToString().Length) ? "" : Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(68);
+                string prefix = (aCandidateId.Length <= numAux.ToString().Length) ? "" : Obdanix.Wrappers.AnnotationInterpreter.HiddenString(68);
 
                 // Adds 0.1 to the number and formats it with ExcludeIssuer(652), then recurses. If
                 // that result also exists, the step repeats until a free ID turns up, so each pass
                 // moves the number up by 0.1.
-                ID = GetUnicID(prefix + string.Format(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(652), numAux + 0.1f));
+                ID = GetUnicID(prefix + string.Format(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(652), numAux + 0.1f));
             }
 
             return ID;
@@ -1703,7 +1703,7 @@ namespace Obdanix.MetaPiping.Core
             // the ExcludeIssuer(652) format.
             foreach (SpecificationPipe Specification in Pipes)
             {
-                Specification.ID = string.Format(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(652), startNumbering + i);
+                Specification.ID = string.Format(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(652), startNumbering + i);
 
                 i++;
             }

@@ -37,25 +37,25 @@ namespace Obdanix.MetaPiping.Core
                 switch (Type)
                 {
                     case CurveType.X:
-                        lName = AnnotationInterpreter.ExcludeIssuer(912);
+                        lName = AnnotationInterpreter.HiddenString(912);
                         break;
                     case CurveType.Y:
-                        lName = AnnotationInterpreter.ExcludeIssuer(916);
+                        lName = AnnotationInterpreter.HiddenString(916);
                         break;
                     case CurveType.Z:
-                        lName = AnnotationInterpreter.ExcludeIssuer(996);
+                        lName = AnnotationInterpreter.HiddenString(996);
                         break;
                     case CurveType.XY:
-                        lName = AnnotationInterpreter.ExcludeIssuer(2928);
+                        lName = AnnotationInterpreter.HiddenString(2928);
                         break;
                     case CurveType.XZ:
-                        lName = AnnotationInterpreter.ExcludeIssuer(2932);
+                        lName = AnnotationInterpreter.HiddenString(2932);
                         break;
                     case CurveType.YZ:
-                        lName = AnnotationInterpreter.ExcludeIssuer(6940);
+                        lName = AnnotationInterpreter.HiddenString(6940);
                         break;
                     case CurveType.XYZ:
-                        lName = AnnotationInterpreter.ExcludeIssuer(6936);
+                        lName = AnnotationInterpreter.HiddenString(6936);
                         break;
                 }
                 // Any curve type without a case returns an empty name.

@@ -69,19 +69,19 @@ namespace Obdanix.MetaPiping.Core
             switch (aType)
             {
                 case CurveType.X:
-                    return Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(912);
+                    return Obdanix.Wrappers.AnnotationInterpreter.HiddenString(912);
                 case CurveType.Y:
-                    return Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(916);
+                    return Obdanix.Wrappers.AnnotationInterpreter.HiddenString(916);
                 case CurveType.Z:
-                    return Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(996);
+                    return Obdanix.Wrappers.AnnotationInterpreter.HiddenString(996);
                 case CurveType.XY:
-                    return Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2928);
+                    return Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2928);
                 case CurveType.XZ:
-                    return Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(2932);
+                    return Obdanix.Wrappers.AnnotationInterpreter.HiddenString(2932);
                 case CurveType.YZ:
-                    return Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(6940);
+                    return Obdanix.Wrappers.AnnotationInterpreter.HiddenString(6940);
                 case CurveType.XYZ:
-                    return Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(6936);
+                    return Obdanix.Wrappers.AnnotationInterpreter.HiddenString(6936);
 
             }
             return "";

@@ -143,15 +143,15 @@ namespace Obdanix.MetaPiping.Core
             switch (aType)
             {
                 case SpectrumType.X_Y_Z:
-                    return AnnotationInterpreter.ExcludeIssuer(6920);
+                    return AnnotationInterpreter.HiddenString(6920);
                 case SpectrumType.X_YZ:
-                    return AnnotationInterpreter.ExcludeIssuer(6924);
+                    return AnnotationInterpreter.HiddenString(6924);
                 case SpectrumType.Y_XZ:
-                    return AnnotationInterpreter.ExcludeIssuer(6928);
+                    return AnnotationInterpreter.HiddenString(6928);
                 case SpectrumType.Z_XY:
-                    return AnnotationInterpreter.ExcludeIssuer(6932);
+                    return AnnotationInterpreter.HiddenString(6932);
                 case SpectrumType.XYZ:
-                    return AnnotationInterpreter.ExcludeIssuer(6936);
+                    return AnnotationInterpreter.HiddenString(6936);
                 default:
                     // Unknown values give an empty display name rather than an exception.
                     return "";

@@ -97,7 +97,7 @@ namespace Obdanix.MetaPiping.Core
  }
 
         public override string Description { get
-            {return AnnotationInterpreter.ExcludeIssuer(1236);
+            {return AnnotationInterpreter.HiddenString(1236);
 }
  }
 
@@ -105,7 +105,7 @@ namespace Obdanix.MetaPiping.Core
         /// Properties gives both end nodes with their coordinates and the length of DL.
         /// </summary>
         public override string Properties { get
-            {return string.Format(AnnotationInterpreter.ExcludeIssuer(1004), Node1.Name, Node1.Coor.X, Node1.Coor.Y, Node1.Coor.Z) + AnnotationInterpreter.ExcludeIssuer(1008) + string.Format(AnnotationInterpreter.ExcludeIssuer(1012), Node2.Name, Node2.Coor.X, Node2.Coor.Y, Node2.Coor.Z) + AnnotationInterpreter.ExcludeIssuer(1008) + string.Format(AnnotationInterpreter.ExcludeIssuer(1016), this.DL.Length);
+            {return string.Format(AnnotationInterpreter.HiddenString(1004), Node1.Name, Node1.Coor.X, Node1.Coor.Y, Node1.Coor.Z) + AnnotationInterpreter.HiddenString(1008) + string.Format(AnnotationInterpreter.HiddenString(1012), Node2.Name, Node2.Coor.X, Node2.Coor.Y, Node2.Coor.Z) + AnnotationInterpreter.HiddenString(1008) + string.Format(AnnotationInterpreter.HiddenString(1016), this.DL.Length);
 }
  }
 
@@ -208,45 +208,45 @@ namespace Obdanix.MetaPiping.Core
                 // the same values.
                 if (this.ZDir.Length != 0)
                 {
-                    dictionary.Add(AnnotationInterpreter.ExcludeIssuer(1240), this.ZDir);
+                    dictionary.Add(AnnotationInterpreter.HiddenString(1240), this.ZDir);
                 }
 
                 if (this.Kx != Model.SPRS_TSTIFF)
                 {
-                    dictionary.Add(AnnotationInterpreter.ExcludeIssuer(1244), this.Kx);
+                    dictionary.Add(AnnotationInterpreter.HiddenString(1244), this.Kx);
                 }
 
                 if (this.Ky != Model.SPRS_TSTIFF)
                 {
-                    dictionary.Add(AnnotationInterpreter.ExcludeIssuer(1248), this.Ky);
+                    dictionary.Add(AnnotationInterpreter.HiddenString(1248), this.Ky);
                 }
 
                 if (this.Kz != Model.SPRS_TSTIFF)
                 {
-                    dictionary.Add(AnnotationInterpreter.ExcludeIssuer(1252), this.Kz);
+                    dictionary.Add(AnnotationInterpreter.HiddenString(1252), this.Kz);
                 }
             }
 
             if (this.Krx != Model.SPRS_RSTIFF)
             {
-                dictionary.Add(AnnotationInterpreter.ExcludeIssuer(1256), this.Krx);
+                dictionary.Add(AnnotationInterpreter.HiddenString(1256), this.Krx);
             }
 
             if (this.Kry != Model.SPRS_RSTIFF)
             {
-                dictionary.Add(AnnotationInterpreter.ExcludeIssuer(1260), this.Kry);
+                dictionary.Add(AnnotationInterpreter.HiddenString(1260), this.Kry);
             }
 
             if (this.Krz != Model.SPRS_RSTIFF)
             {
-                dictionary.Add(AnnotationInterpreter.ExcludeIssuer(1264), this.Krz);
+                dictionary.Add(AnnotationInterpreter.HiddenString(1264), this.Krz);
             }
 
             // Only true is written. On loading, IsDynamic is set from whether the key is present,
             // not from its value.
             if (this.IsDynamic)
             {
-                dictionary.Add(AnnotationInterpreter.ExcludeIssuer(1268), this.IsDynamic);
+                dictionary.Add(AnnotationInterpreter.HiddenString(1268), this.IsDynamic);
             }
 
             return dictionary;
@@ -263,16 +263,16 @@ namespace Obdanix.MetaPiping.Core
             object val;
             // ZDir is stored as a Vector3D and parsed from a string here. This relies on the value
             // reaching this point as text.
-            this.ZDir = (aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(1240), out val) ? System.Windows.Media.Media3D.Vector3D.Parse((string)val) : default(Vector3D));
+            this.ZDir = (aProperties.TryGetValue(AnnotationInterpreter.HiddenString(1240), out val) ? System.Windows.Media.Media3D.Vector3D.Parse((string)val) : default(Vector3D));
             // The cast needs a boxed double. A float or int value would throw
             // InvalidCastException.
-            this.Kx = (aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(1244), out val) ? ((double)val) : Model.SPRS_TSTIFF);
-            this.Ky = (aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(1248), out val) ? ((double)val) : Model.SPRS_TSTIFF);
-            this.Kz = (aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(1252), out val) ? ((double)val) : Model.SPRS_TSTIFF);
-            this.Krx = (aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(1256), out val) ? ((double)val) : Model.SPRS_RSTIFF);
-            this.Kry = (aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(1260), out val) ? ((double)val) : Model.SPRS_RSTIFF);
-            this.Krz = (aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(1264), out val) ? ((double)val) : Model.SPRS_RSTIFF);
-            this.IsDynamic = aProperties.ContainsKey(AnnotationInterpreter.ExcludeIssuer(1268));
+            this.Kx = (aProperties.TryGetValue(AnnotationInterpreter.HiddenString(1244), out val) ? ((double)val) : Model.SPRS_TSTIFF);
+            this.Ky = (aProperties.TryGetValue(AnnotationInterpreter.HiddenString(1248), out val) ? ((double)val) : Model.SPRS_TSTIFF);
+            this.Kz = (aProperties.TryGetValue(AnnotationInterpreter.HiddenString(1252), out val) ? ((double)val) : Model.SPRS_TSTIFF);
+            this.Krx = (aProperties.TryGetValue(AnnotationInterpreter.HiddenString(1256), out val) ? ((double)val) : Model.SPRS_RSTIFF);
+            this.Kry = (aProperties.TryGetValue(AnnotationInterpreter.HiddenString(1260), out val) ? ((double)val) : Model.SPRS_RSTIFF);
+            this.Krz = (aProperties.TryGetValue(AnnotationInterpreter.HiddenString(1264), out val) ? ((double)val) : Model.SPRS_RSTIFF);
+            this.IsDynamic = aProperties.ContainsKey(AnnotationInterpreter.HiddenString(1268));
         }
     }
 }

@@ -84,7 +84,7 @@ namespace Obdanix.MetaPiping.Core
       // The vector may hold several stacked sub-vectors of length Size. For example, Size 3 and a
       // vector of 6 gives two sets, each multiplied on its own.
       if (v.Size % Size != 0)
-        throw new Exception("Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(8884)");
+        throw new Exception("Obdanix.Wrappers.AnnotationInterpreter.HiddenString(8884)");
       int nset = v.Size / Size;
       Vector result = new Vector(v.Size, 0);
       for (int k = 0; k < nset; k++)
@@ -121,7 +121,7 @@ namespace Obdanix.MetaPiping.Core
     public SquareMatrix Multiply(SquareMatrix m)
     {
       if (m.Size != Size)
-        throw new Exception("Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(8888)");
+        throw new Exception("Obdanix.Wrappers.AnnotationInterpreter.HiddenString(8888)");
       // The product keeps the Symmetric or Rotation type only when both operands share it; every
       // other pairing becomes General.
       MatrixType newtype = MatrixType.General;
@@ -201,7 +201,7 @@ namespace Obdanix.MetaPiping.Core
     public static SquareMatrix RotationMatrix(Vector xLoc, Vector yLoc, Vector zLoc)
     {
       if (xLoc.Size != 3 || yLoc.Size != 3 || zLoc.Size != 3)
-        throw new Exception("Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(8892)");
+        throw new Exception("Obdanix.Wrappers.AnnotationInterpreter.HiddenString(8892)");
       SquareMatrix result =
         new SquareMatrix(3, MatrixType.Rotation, 0.0);
       // The local axes become the columns, so R maps local components to global ones and R
@@ -293,7 +293,7 @@ namespace Obdanix.MetaPiping.Core
       // rows 3–5 gain the offset terms. For example, with dx = 2 and v = (0,1,0,0,0,0), result[5]
       // becomes 2.
       if (Type != MatrixType.Transfer || v.Size != 6)
-        throw new Exception("Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(8892)");
+        throw new Exception("Obdanix.Wrappers.AnnotationInterpreter.HiddenString(8892)");
       Vector result = new Vector(v);
       result[3] += val[1, 3] * v[1] + val[2, 3] * v[2];
       result[4] += val[0, 4] * v[0] + val[2, 4] * v[2];
@@ -324,7 +324,7 @@ namespace Obdanix.MetaPiping.Core
       // The matrix must be a 6×6 symmetric variance matrix and R a 3×3 rotation. The same R is
       // used on the translational and rotational 3×3 blocks.
       if (Type != MatrixType.Symmetric || Size != 6 || R.Type != MatrixType.Rotation)
-        throw new Exception("Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(8892)");
+        throw new Exception("Obdanix.Wrappers.AnnotationInterpreter.HiddenString(8892)");
       xform = new double[6, 6];
       // First pass: xform = blockdiag(R)ᵀ · V. Rows 0–2 need all six columns. Rows 3–5 are built
       // in two halves, columns 0–2 and columns 3–5.
@@ -397,7 +397,7 @@ namespace Obdanix.MetaPiping.Core
     public SquareMatrix RotateToGlobal(SquareMatrix R)
     {
       if (Type != MatrixType.Symmetric || Size != 6 || R.Type != MatrixType.Rotation)
-        throw new Exception("Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(8892)");
+        throw new Exception("Obdanix.Wrappers.AnnotationInterpreter.HiddenString(8892)");
       double[,] xform = new double[6, 6];
       // Same as RotateToLocal, but R is applied untransposed. This gives blockdiag(R) · V ·
       // blockdiag(R)ᵀ, taking local components back to global.
@@ -469,7 +469,7 @@ namespace Obdanix.MetaPiping.Core
       double[,] xform;
       // The matrix must be a 6×6 symmetric variance matrix and T must be of Transfer type.
       if (Type != MatrixType.Symmetric || Size != 6 || T.Type != MatrixType.Transfer)
-        throw new Exception("Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(8892)");
+        throw new Exception("Obdanix.Wrappers.AnnotationInterpreter.HiddenString(8892)");
       // xform starts as a copy of V, so the loop below only adds the offset-block contribution to
       // rows 0–2.
       xform = Matrix;
@@ -597,7 +597,7 @@ namespace Obdanix.MetaPiping.Core
       else if (Type == MatrixType.Symmetric)
         return InvertSymmetric();
       else
-        throw new Exception("Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(8896)");
+        throw new Exception("Obdanix.Wrappers.AnnotationInterpreter.HiddenString(8896)");
     }
   }
 }

@@ -33,7 +33,7 @@ namespace Obdanix.MetaPiping.Core
         public override System.Collections.Generic.Dictionary<string, object> GetProperties(Core.Model aModel)
         {
             var properties = base.GetProperties(aModel);
-            properties.Add(AnnotationInterpreter.ExcludeIssuer(2388), Acceleration);
+            properties.Add(AnnotationInterpreter.HiddenString(2388), Acceleration);
             return properties;
         }
 
@@ -43,7 +43,7 @@ namespace Obdanix.MetaPiping.Core
             base.SetProperties(aProperties, aModel, aVersion);
             // The stored value is read back as a string and parsed, so a missing key or a
             // non-string value throws.
-            Acceleration = Vector3D.Parse((string)aProperties[AnnotationInterpreter.ExcludeIssuer(2388)]);
+            Acceleration = Vector3D.Parse((string)aProperties[AnnotationInterpreter.HiddenString(2388)]);
         }
     }
 }

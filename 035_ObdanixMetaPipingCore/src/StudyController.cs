@@ -95,10 +95,10 @@ namespace Obdanix.MetaPiping.Core
                 name = System.IO.Path.GetFileName(StudyDirectory);
                 // The file named after the folder is tried first, and the fixed name is the
                 // fallback.
-                filename = System.IO.Path.Combine(StudyDirectory, name + Wrappers.AnnotationInterpreter.ExcludeIssuer(108));
+                filename = System.IO.Path.Combine(StudyDirectory, name + Wrappers.AnnotationInterpreter.HiddenString(108));
                 if (!File.Exists(filename))
                 {
-                    filename = System.IO.Path.Combine(StudyDirectory, Wrappers.AnnotationInterpreter.ExcludeIssuer(168));
+                    filename = System.IO.Path.Combine(StudyDirectory, Wrappers.AnnotationInterpreter.HiddenString(168));
                 }
                 if (File.Exists(filename))
                 {

@@ -37,7 +37,7 @@ namespace Obdanix.MetaPiping.Core {
         // A failed build leaves the field null, so the next Redo tries again and Undo does
         // nothing.
         if (m_Command == null) {
-          MessageBox.Show(Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(8) + m_CommandName);
+          MessageBox.Show(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(8) + m_CommandName);
           return;
         }
       }

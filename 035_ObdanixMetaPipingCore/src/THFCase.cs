@@ -69,18 +69,18 @@ namespace Obdanix.MetaPiping.Core
             if (Wrappers.AnnotationInterpreter.PrepareIssuer(2272)) return default;
 
             Dictionary<string, object> properties = base.GetProperties(aModel);
-            properties.Add(Wrappers.AnnotationInterpreter.ExcludeIssuer(8644), Damping);
-            properties.Add(Wrappers.AnnotationInterpreter.ExcludeIssuer(8648), RigidCorrection);
+            properties.Add(Wrappers.AnnotationInterpreter.HiddenString(8644), Damping);
+            properties.Add(Wrappers.AnnotationInterpreter.HiddenString(8648), RigidCorrection);
             if (ResultantMoment == true)
-                properties.Add(Wrappers.AnnotationInterpreter.ExcludeIssuer(8652), ResultantMoment);
+                properties.Add(Wrappers.AnnotationInterpreter.HiddenString(8652), ResultantMoment);
             if (ExplicitScheme == true)
-                properties.Add(Wrappers.AnnotationInterpreter.ExcludeIssuer(8656), ExplicitScheme);
+                properties.Add(Wrappers.AnnotationInterpreter.HiddenString(8656), ExplicitScheme);
             if (TimeStep != 0)
-                properties.Add(Wrappers.AnnotationInterpreter.ExcludeIssuer(8660), TimeStep);
+                properties.Add(Wrappers.AnnotationInterpreter.HiddenString(8660), TimeStep);
             if (ArchiveRate != 0)
-                properties.Add(Wrappers.AnnotationInterpreter.ExcludeIssuer(8664), ArchiveRate);
+                properties.Add(Wrappers.AnnotationInterpreter.HiddenString(8664), ArchiveRate);
             if (!string.IsNullOrEmpty(Event))
-                properties.Add(Wrappers.AnnotationInterpreter.ExcludeIssuer(8668), Event);
+                properties.Add(Wrappers.AnnotationInterpreter.HiddenString(8668), Event);
             return properties;
         }
 
@@ -95,14 +95,14 @@ namespace Obdanix.MetaPiping.Core
                 base.SetProperties(aProperties, aModel, aVersion);
                 // These keys are required. Indexing throws if a key is missing, and the cast
                 // throws if the stored type is not exactly double or bool.
-                Damping = (double)aProperties[Wrappers.AnnotationInterpreter.ExcludeIssuer(8644)];
-                RigidCorrection = (bool)aProperties[Wrappers.AnnotationInterpreter.ExcludeIssuer(8648)];
+                Damping = (double)aProperties[Wrappers.AnnotationInterpreter.HiddenString(8644)];
+                RigidCorrection = (bool)aProperties[Wrappers.AnnotationInterpreter.HiddenString(8648)];
                 // A flag is true whenever its key is present, whatever value is stored under it.
-                ResultantMoment = aProperties.ContainsKey(Wrappers.AnnotationInterpreter.ExcludeIssuer(8652));
-                ExplicitScheme = aProperties.ContainsKey(Wrappers.AnnotationInterpreter.ExcludeIssuer(8672));
-                TimeStep = aProperties.TryGetValue(Wrappers.AnnotationInterpreter.ExcludeIssuer(8660), out object timeStep) ? (double)timeStep : 0;
-                ArchiveRate = aProperties.TryGetValue(Wrappers.AnnotationInterpreter.ExcludeIssuer(8664), out object archiveRate) ? (int)archiveRate : 0;
-                Event = aProperties.TryGetValue(Wrappers.AnnotationInterpreter.ExcludeIssuer(8668), out object aEvent) ? (string)aEvent : "";
+                ResultantMoment = aProperties.ContainsKey(Wrappers.AnnotationInterpreter.HiddenString(8652));
+                ExplicitScheme = aProperties.ContainsKey(Wrappers.AnnotationInterpreter.HiddenString(8672));
+                TimeStep = aProperties.TryGetValue(Wrappers.AnnotationInterpreter.HiddenString(8660), out object timeStep) ? (double)timeStep : 0;
+                ArchiveRate = aProperties.TryGetValue(Wrappers.AnnotationInterpreter.HiddenString(8664), out object archiveRate) ? (int)archiveRate : 0;
+                Event = aProperties.TryGetValue(Wrappers.AnnotationInterpreter.HiddenString(8668), out object aEvent) ? (string)aEvent : "";
             }
         }
     }

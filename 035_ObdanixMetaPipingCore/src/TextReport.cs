@@ -128,17 +128,17 @@ namespace Obdanix.MetaPiping.Core
             // Separator goes only between pages, never before the first.
             if (m_Page > 0)
             {
-                m_Writer.WriteLine(Wrappers.AnnotationInterpreter.ExcludeIssuer(6716));
+                m_Writer.WriteLine(Wrappers.AnnotationInterpreter.HiddenString(6716));
             }
             m_Page++;
-            m_Writer.WriteLine(Wrappers.AnnotationInterpreter.ExcludeIssuer(6720));
-            m_Writer.WriteLine(string.Format(Wrappers.AnnotationInterpreter.ExcludeIssuer(6724), m_Reference, m_Page));
-            m_Writer.WriteLine(Wrappers.AnnotationInterpreter.ExcludeIssuer(6720));
-            titlesBlock = Wrappers.AnnotationInterpreter.ExcludeIssuer(6728) + m_Code.Name + Wrappers.AnnotationInterpreter.ExcludeIssuer(4884) + m_Code.ReleaseDate;
+            m_Writer.WriteLine(Wrappers.AnnotationInterpreter.HiddenString(6720));
+            m_Writer.WriteLine(string.Format(Wrappers.AnnotationInterpreter.HiddenString(6724), m_Reference, m_Page));
+            m_Writer.WriteLine(Wrappers.AnnotationInterpreter.HiddenString(6720));
+            titlesBlock = Wrappers.AnnotationInterpreter.HiddenString(6728) + m_Code.Name + Wrappers.AnnotationInterpreter.HiddenString(4884) + m_Code.ReleaseDate;
             structureCode = m_Code as StructureCode;
             if (structureCode != null && structureCode.AnchorCode != null)
             {
-                titlesBlock = titlesBlock + Wrappers.AnnotationInterpreter.ExcludeIssuer(6732) + structureCode.AnchorCode.Name + Wrappers.AnnotationInterpreter.ExcludeIssuer(4884) + structureCode.AnchorCode.ReleaseDate;
+                titlesBlock = titlesBlock + Wrappers.AnnotationInterpreter.HiddenString(6732) + structureCode.AnchorCode.Name + Wrappers.AnnotationInterpreter.HiddenString(4884) + structureCode.AnchorCode.ReleaseDate;
             }
             m_Writer.WriteLine(titlesBlock);
             m_Writer.WriteLine();
@@ -226,7 +226,7 @@ namespace Obdanix.MetaPiping.Core
                 value = m_Units.ConvertFromMKS(unit, value);
                 // Example: name "Length" padded to 10, format "{0:F2}" and a converted value of
                 // 1.5 give the name, 1.50 and the unit label.
-                m_Writer.WriteLine(propertyName.PadRight(propertyWidth) + Wrappers.AnnotationInterpreter.ExcludeIssuer(6736) + string.Format(format, value) + Wrappers.AnnotationInterpreter.ExcludeIssuer(4884) + m_Units.GetUnitLabel(unit));
+                m_Writer.WriteLine(propertyName.PadRight(propertyWidth) + Wrappers.AnnotationInterpreter.HiddenString(6736) + string.Format(format, value) + Wrappers.AnnotationInterpreter.HiddenString(4884) + m_Units.GetUnitLabel(unit));
             }
         }
 
@@ -241,7 +241,7 @@ namespace Obdanix.MetaPiping.Core
                 }
                 m_LineCount++;
                 value = m_Units.ConvertTemperatureFromMKS(value);
-                m_Writer.WriteLine(propertyName.PadRight(propertyWidth) + Wrappers.AnnotationInterpreter.ExcludeIssuer(6736) + string.Format(format, value) + Wrappers.AnnotationInterpreter.ExcludeIssuer(4884) + m_Units.GetUnitLabel(UNIT.Temperature));
+                m_Writer.WriteLine(propertyName.PadRight(propertyWidth) + Wrappers.AnnotationInterpreter.HiddenString(6736) + string.Format(format, value) + Wrappers.AnnotationInterpreter.HiddenString(4884) + m_Units.GetUnitLabel(UNIT.Temperature));
             }
         }
 

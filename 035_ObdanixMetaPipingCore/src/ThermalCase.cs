@@ -146,16 +146,16 @@ namespace Obdanix.MetaPiping.Core
             else
             {
                 info = base.GetProperties(aModel);
-                info.Add(AnnotationInterpreter.ExcludeIssuer(8500), Number);
-                if (!string.IsNullOrEmpty(Title)) info.Add(AnnotationInterpreter.ExcludeIssuer(3820), Title);
-                if (DefaultTransient != null) info.Add(AnnotationInterpreter.ExcludeIssuer(8504), DefaultTransient.GetProperties(aModel));
+                info.Add(AnnotationInterpreter.HiddenString(8500), Number);
+                if (!string.IsNullOrEmpty(Title)) info.Add(AnnotationInterpreter.HiddenString(3820), Title);
+                if (DefaultTransient != null) info.Add(AnnotationInterpreter.HiddenString(8504), DefaultTransient.GetProperties(aModel));
             }
             List<object> transients = ModelHelper.GetLoadingProperties<Element, Transient>(Transients, aModel);
-            info.Add(AnnotationInterpreter.ExcludeIssuer(8508), transients);
+            info.Add(AnnotationInterpreter.HiddenString(8508), transients);
             if (GrossDiscs != null)
             {
                 List<object> grossDiscs = ModelHelper.GetLoadingProperties<Node, GrossDisc>(GrossDiscs, aModel);
-                info.Add(AnnotationInterpreter.ExcludeIssuer(8512), grossDiscs);
+                info.Add(AnnotationInterpreter.HiddenString(8512), grossDiscs);
             }
             return info;
         }
@@ -170,11 +170,11 @@ namespace Obdanix.MetaPiping.Core
             else
             {
                 base.SetProperties(aProperties, aModel, aVersion);
-                Number = (int)aProperties[AnnotationInterpreter.ExcludeIssuer(8500)];
-                Title = aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(3820), out object value) ? (string)value : "";
-                DefaultTransient = ModelHelper.SetDefaultLoadingProperties<Transient>(aProperties, AnnotationInterpreter.ExcludeIssuer(8504), aModel, aVersion);
-                Transients = ModelHelper.SetLoadingProperties<Element, Transient>((List<object>)aProperties[AnnotationInterpreter.ExcludeIssuer(8508)], aModel.Elements, aModel, aVersion);
-                GrossDiscs = aProperties.ContainsKey(AnnotationInterpreter.ExcludeIssuer(8512)) ? ModelHelper.SetLoadingProperties<Node, GrossDisc>((List<object>)aProperties[AnnotationInterpreter.ExcludeIssuer(8512)], aModel.Nodes, aModel, aVersion) : null;
+                Number = (int)aProperties[AnnotationInterpreter.HiddenString(8500)];
+                Title = aProperties.TryGetValue(AnnotationInterpreter.HiddenString(3820), out object value) ? (string)value : "";
+                DefaultTransient = ModelHelper.SetDefaultLoadingProperties<Transient>(aProperties, AnnotationInterpreter.HiddenString(8504), aModel, aVersion);
+                Transients = ModelHelper.SetLoadingProperties<Element, Transient>((List<object>)aProperties[AnnotationInterpreter.HiddenString(8508)], aModel.Elements, aModel, aVersion);
+                GrossDiscs = aProperties.ContainsKey(AnnotationInterpreter.HiddenString(8512)) ? ModelHelper.SetLoadingProperties<Node, GrossDisc>((List<object>)aProperties[AnnotationInterpreter.HiddenString(8512)], aModel.Nodes, aModel, aVersion) : null;
             }
         }
         internal static bool CompareProducer() { return true; }

@@ -126,16 +126,16 @@ namespace Obdanix.MetaPiping.Core
             else
             {
                 info = base.GetProperties(aModel);
-                if (Type != TransientType.TR) info.Add(AnnotationInterpreter.ExcludeIssuer(1192), Type);
-                if (!string.IsNullOrEmpty(Label)) info.Add(AnnotationInterpreter.ExcludeIssuer(1048), Label);
-                if (MaxTemperatureVariation != 0) info.Add(AnnotationInterpreter.ExcludeIssuer(8472), MaxTemperatureVariation);
-                if (OutsideTemperature != 0) info.Add(AnnotationInterpreter.ExcludeIssuer(8476), OutsideTemperature);
-                if (OutsideFilmCoefficient != 0) info.Add(AnnotationInterpreter.ExcludeIssuer(8480), OutsideFilmCoefficient);
+                if (Type != TransientType.TR) info.Add(AnnotationInterpreter.HiddenString(1192), Type);
+                if (!string.IsNullOrEmpty(Label)) info.Add(AnnotationInterpreter.HiddenString(1048), Label);
+                if (MaxTemperatureVariation != 0) info.Add(AnnotationInterpreter.HiddenString(8472), MaxTemperatureVariation);
+                if (OutsideTemperature != 0) info.Add(AnnotationInterpreter.HiddenString(8476), OutsideTemperature);
+                if (OutsideFilmCoefficient != 0) info.Add(AnnotationInterpreter.HiddenString(8480), OutsideFilmCoefficient);
             }
-            if (PipeConductivity != 0) info.Add(AnnotationInterpreter.ExcludeIssuer(8484), PipeConductivity);
-            if (PipeDiffusivity != 0) info.Add(AnnotationInterpreter.ExcludeIssuer(8488), PipeDiffusivity);
-            if (PipeRoomExpansionCoefficient != 0) info.Add(AnnotationInterpreter.ExcludeIssuer(8492), PipeRoomExpansionCoefficient);
-            if (TR != null) info.Add(AnnotationInterpreter.ExcludeIssuer(2436), TR);
+            if (PipeConductivity != 0) info.Add(AnnotationInterpreter.HiddenString(8484), PipeConductivity);
+            if (PipeDiffusivity != 0) info.Add(AnnotationInterpreter.HiddenString(8488), PipeDiffusivity);
+            if (PipeRoomExpansionCoefficient != 0) info.Add(AnnotationInterpreter.HiddenString(8492), PipeRoomExpansionCoefficient);
+            if (TR != null) info.Add(AnnotationInterpreter.HiddenString(2436), TR);
 
             return info;
         }
@@ -151,19 +151,19 @@ namespace Obdanix.MetaPiping.Core
             {
                 base.SetProperties(aProperties, aModel, aVersion);
                 object value;
-                Type = aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(1192), out value) ? (TransientType)value : TransientType.TR;
-                Label = aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(1048), out value) ? (string)value : null;
-                MaxTemperatureVariation = aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(8472), out value) ? (double)value : 0;
-                OutsideTemperature = aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(8476), out value) ? (double)value : 0;
-                OutsideFilmCoefficient = aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(8480), out value) ? (double)value : 0;
-                PipeConductivity = aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(8484), out value) ? (double)value : 0;
-                PipeDiffusivity = aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(8488), out value) ? (double)value : 0;
-                PipeRoomExpansionCoefficient = aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(8492), out value) ? (double)value : 0;
+                Type = aProperties.TryGetValue(AnnotationInterpreter.HiddenString(1192), out value) ? (TransientType)value : TransientType.TR;
+                Label = aProperties.TryGetValue(AnnotationInterpreter.HiddenString(1048), out value) ? (string)value : null;
+                MaxTemperatureVariation = aProperties.TryGetValue(AnnotationInterpreter.HiddenString(8472), out value) ? (double)value : 0;
+                OutsideTemperature = aProperties.TryGetValue(AnnotationInterpreter.HiddenString(8476), out value) ? (double)value : 0;
+                OutsideFilmCoefficient = aProperties.TryGetValue(AnnotationInterpreter.HiddenString(8480), out value) ? (double)value : 0;
+                PipeConductivity = aProperties.TryGetValue(AnnotationInterpreter.HiddenString(8484), out value) ? (double)value : 0;
+                PipeDiffusivity = aProperties.TryGetValue(AnnotationInterpreter.HiddenString(8488), out value) ? (double)value : 0;
+                PipeRoomExpansionCoefficient = aProperties.TryGetValue(AnnotationInterpreter.HiddenString(8492), out value) ? (double)value : 0;
 
                 // The table is read as a list of rows. Each row must hold at least six doubles, or
                 // the cast or the index throws. When the key is missing, TR keeps its current
                 // value.
-                if (aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(2436), out value))
+                if (aProperties.TryGetValue(AnnotationInterpreter.HiddenString(2436), out value))
                 {
                     List<object> outerList = (List<object>)value;
                     TR = new double[outerList.Count, 6];

@@ -130,17 +130,17 @@ namespace Obdanix.MetaPiping.Core {
 
 		public override Dictionary<string, object> GetProperties(Model aModel) {
 			Dictionary<string, object> properties = base.GetProperties(aModel);
-			properties.Add(AnnotationInterpreter.ExcludeIssuer(1192), Type);
+			properties.Add(AnnotationInterpreter.HiddenString(1192), Type);
 			if (PB != null) {
-				properties.Add(AnnotationInterpreter.ExcludeIssuer(1196), PB.Index);
+				properties.Add(AnnotationInterpreter.HiddenString(1196), PB.Index);
 			}
 			// BL and the stem flag are written only alongside PC, and the flag only when true, so
 			// reading treats its presence as true.
 			if(PC != null) {
-				properties.Add(AnnotationInterpreter.ExcludeIssuer(1200), PC.Index);
-				properties.Add(AnnotationInterpreter.ExcludeIssuer(1204), BL);
+				properties.Add(AnnotationInterpreter.HiddenString(1200), PC.Index);
+				properties.Add(AnnotationInterpreter.HiddenString(1204), BL);
 				if(IsStemEmpty)
-				properties.Add(AnnotationInterpreter.ExcludeIssuer(1208), IsStemEmpty);
+				properties.Add(AnnotationInterpreter.HiddenString(1208), IsStemEmpty);
 			}
 
 			return properties;
@@ -148,17 +148,17 @@ namespace Obdanix.MetaPiping.Core {
 
 		public override void SetProperties(Dictionary<string, object> aProperties, Model aModel, int aVersion) {
 			base.SetProperties(aProperties, aModel, aVersion);
-			Type = (ValveType) aProperties[AnnotationInterpreter.ExcludeIssuer(1192)];
+			Type = (ValveType) aProperties[AnnotationInterpreter.HiddenString(1192)];
 			object intermediaryIndex;
 			// Point entries store node indices, so aModel.Nodes must already be loaded. A missing
 			// key leaves the point null.
-			PB = aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(1196), out intermediaryIndex) ? aModel.Nodes[(int) intermediaryIndex] : null;
-			PC = aProperties.TryGetValue(AnnotationInterpreter.ExcludeIssuer(1200), out intermediaryIndex) ? aModel.Nodes[(int) intermediaryIndex] : null;
+			PB = aProperties.TryGetValue(AnnotationInterpreter.HiddenString(1196), out intermediaryIndex) ? aModel.Nodes[(int) intermediaryIndex] : null;
+			PC = aProperties.TryGetValue(AnnotationInterpreter.HiddenString(1200), out intermediaryIndex) ? aModel.Nodes[(int) intermediaryIndex] : null;
 			if (PC != null) {
 				// BL is read back as a string, so the stored value must round-trip through
 				// Vector3D.Parse.
-				BL = Vector3D.Parse((string)aProperties[AnnotationInterpreter.ExcludeIssuer(1204)]);
-				IsStemEmpty = aProperties.ContainsKey(AnnotationInterpreter.ExcludeIssuer(1208));
+				BL = Vector3D.Parse((string)aProperties[AnnotationInterpreter.HiddenString(1204)]);
+				IsStemEmpty = aProperties.ContainsKey(AnnotationInterpreter.HiddenString(1208));
 			}
 		}
 	}

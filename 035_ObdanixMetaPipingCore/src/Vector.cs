@@ -126,7 +126,7 @@ namespace Obdanix.MetaPiping.Core
             // v may be shorter than this vector. Only the first v.Size components change and the
             // rest stay as they were. A longer v throws.
             if (v.Size > Size)
-                throw new Exception(AnnotationInterpreter.ExcludeIssuer(8876));
+                throw new Exception(AnnotationInterpreter.HiddenString(8876));
             else
                 for (int i = 0; i < v.Size; ++i)
                     val[i] = val[i] + v[i];			 // Adds the components of vector v with the 
@@ -142,7 +142,7 @@ namespace Obdanix.MetaPiping.Core
             // Follows the same size rule as Add. A shorter v changes only the leading components,
             // and a longer one throws.
             if (v.Size > Size)
-                throw new Exception(AnnotationInterpreter.ExcludeIssuer(8876));
+                throw new Exception(AnnotationInterpreter.HiddenString(8876));
             else
                 for (int i = 0; i < v.Size; ++i)
                     val[i] = val[i] - v.val[i];		// Substracts the components of vector v 
@@ -162,7 +162,7 @@ namespace Obdanix.MetaPiping.Core
             // The dot product needs both vectors to have exactly the same size. Any mismatch
             // throws, including a shorter v.
             if (v.Size != Size)                     // then test if vector v and the current one are compatible
-                throw new Exception(AnnotationInterpreter.ExcludeIssuer(8876));
+                throw new Exception(AnnotationInterpreter.HiddenString(8876));
             else
                 for (int i = 0; i < Size; ++i)		// If compatible, for every pair of components, multiplies 
                     res += val[i] * v.val[i];		// them and accumulates the product
@@ -233,7 +233,7 @@ namespace Obdanix.MetaPiping.Core
         {
             // Sizes must match exactly, otherwise this throws instead of returning false.
             if (v.Size != Size)            // Checks the vectors coordinates
-                throw new Exception(AnnotationInterpreter.ExcludeIssuer(8876));
+                throw new Exception(AnnotationInterpreter.HiddenString(8876));
             else
                 for (int i = 0; i < Size; ++i) // Iterates among their coordinates and, if
                                                // they are different, ouputs false as a result
@@ -274,10 +274,10 @@ namespace Obdanix.MetaPiping.Core
             // Both vectors must be 3D because the formula below reads only X, Y and Z. Any other
             // size throws, even a larger vector whose first three components would be usable.
             if (Size != 3)                      // Checks if the current is a 3D
-                throw new Exception(AnnotationInterpreter.ExcludeIssuer(8880));
+                throw new Exception(AnnotationInterpreter.HiddenString(8880));
             else
             if (v.Size != 3)                   // ... and if vector v is a 3D as well
-                throw new Exception(AnnotationInterpreter.ExcludeIssuer(8880));
+                throw new Exception(AnnotationInterpreter.HiddenString(8880));
             else
             {										// Computes the cross product and stores it
                 // All three results are computed into locals before any component is written.
@@ -420,7 +420,7 @@ namespace Obdanix.MetaPiping.Core
             // Unlike Cross, this operator only reads a and b, and it builds its result in a
             // separate 3D vector.
             if (a.Size != 3 || b.Size != 3)
-                throw new Exception(AnnotationInterpreter.ExcludeIssuer(8880));
+                throw new Exception(AnnotationInterpreter.HiddenString(8880));
             else
                 return new Vector(3, 0)		// Creates a 3D vector result from the product
                     {

@@ -24,9 +24,9 @@ namespace Obdanix.Aster.Core
 
                 // Progress messages go through the dispatcher asynchronously, so this worker
                 // thread never waits on the UI thread.
-                monDispatcher.BeginInvoke(updateProgress, new object[] { AccountCandidateMessage.CancelPrototype(3464) });
+                monDispatcher.BeginInvoke(updateProgress, new object[] { AccountCandidateMessage.HiddenString(3464) });
                 bc.StoreResultFields();
-                monDispatcher.BeginInvoke(updateProgress, new object[] { AccountCandidateMessage.CancelPrototype(3468) });
+                monDispatcher.BeginInvoke(updateProgress, new object[] { AccountCandidateMessage.HiddenString(3468) });
 
                 // Links only carry load that comes from external cases. With no external case,
                 // linkCount is forced to zero, and every combination then takes the plain
@@ -152,21 +152,21 @@ namespace Obdanix.Aster.Core
                         }
                     }
 
-                    linkReport = new TextReport(Path.ChangeExtension(bc._studyFile, AccountCandidateMessage.CancelPrototype(3416)), bc._solvedModel, 50, 0);
+                    linkReport = new TextReport(Path.ChangeExtension(bc._studyFile, AccountCandidateMessage.HiddenString(3416)), bc._solvedModel, 50, 0);
                     bc.WriteLinkData(linkReport, flexibilities, linkSolutions);
                 }
 
-                monDispatcher.BeginInvoke(updateProgress, new object[] { AccountCandidateMessage.CancelPrototype(3472) });
+                monDispatcher.BeginInvoke(updateProgress, new object[] { AccountCandidateMessage.HiddenString(3472) });
                 ((BaseCode)bc._solvedModel.CalculationCode).Warnings = bc.Warnings;
                 bc._solvedModel.CalculationCode.InitCalculation(bc._solvedModel, bc, bc._studyFile, firstElem, lastElem);
                 // 96 blanks match the six 16-character header columns.
                 string blanks = new string(' ', 96);
                 string[] headers = new string[]
                 {
-                    string.Concat(AccountCandidateMessage.CancelPrototype(12).PadRight(16), AccountCandidateMessage.CancelPrototype(16).PadRight(16), AccountCandidateMessage.CancelPrototype(20).PadRight(16), AccountCandidateMessage.CancelPrototype(688).PadRight(16), AccountCandidateMessage.CancelPrototype(692).PadRight(16), AccountCandidateMessage.CancelPrototype(696).PadRight(16)),
-                    string.Concat(AccountCandidateMessage.CancelPrototype(36).PadRight(16), AccountCandidateMessage.CancelPrototype(40).PadRight(16), AccountCandidateMessage.CancelPrototype(44).PadRight(16), AccountCandidateMessage.CancelPrototype(48).PadRight(16), AccountCandidateMessage.CancelPrototype(52).PadRight(16), AccountCandidateMessage.CancelPrototype(56).PadRight(16)),
-                    string.Concat(AccountCandidateMessage.CancelPrototype(700).PadRight(16), AccountCandidateMessage.CancelPrototype(704).PadRight(16), AccountCandidateMessage.CancelPrototype(708).PadRight(16), AccountCandidateMessage.CancelPrototype(48).PadRight(16), AccountCandidateMessage.CancelPrototype(52).PadRight(16), AccountCandidateMessage.CancelPrototype(712).PadRight(16)),
-                    string.Concat(AccountCandidateMessage.CancelPrototype(700).PadRight(16), AccountCandidateMessage.CancelPrototype(704).PadRight(16), AccountCandidateMessage.CancelPrototype(708).PadRight(16), AccountCandidateMessage.CancelPrototype(48).PadRight(16), AccountCandidateMessage.CancelPrototype(52).PadRight(16), AccountCandidateMessage.CancelPrototype(712).PadRight(16))
+                    string.Concat(AccountCandidateMessage.HiddenString(12).PadRight(16), AccountCandidateMessage.HiddenString(16).PadRight(16), AccountCandidateMessage.HiddenString(20).PadRight(16), AccountCandidateMessage.HiddenString(688).PadRight(16), AccountCandidateMessage.HiddenString(692).PadRight(16), AccountCandidateMessage.HiddenString(696).PadRight(16)),
+                    string.Concat(AccountCandidateMessage.HiddenString(36).PadRight(16), AccountCandidateMessage.HiddenString(40).PadRight(16), AccountCandidateMessage.HiddenString(44).PadRight(16), AccountCandidateMessage.HiddenString(48).PadRight(16), AccountCandidateMessage.HiddenString(52).PadRight(16), AccountCandidateMessage.HiddenString(56).PadRight(16)),
+                    string.Concat(AccountCandidateMessage.HiddenString(700).PadRight(16), AccountCandidateMessage.HiddenString(704).PadRight(16), AccountCandidateMessage.HiddenString(708).PadRight(16), AccountCandidateMessage.HiddenString(48).PadRight(16), AccountCandidateMessage.HiddenString(52).PadRight(16), AccountCandidateMessage.HiddenString(712).PadRight(16)),
+                    string.Concat(AccountCandidateMessage.HiddenString(700).PadRight(16), AccountCandidateMessage.HiddenString(704).PadRight(16), AccountCandidateMessage.HiddenString(708).PadRight(16), AccountCandidateMessage.HiddenString(48).PadRight(16), AccountCandidateMessage.HiddenString(52).PadRight(16), AccountCandidateMessage.HiddenString(712).PadRight(16))
                 };
 
                 foreach (CombiCase combi in bc._solvedModel.CombiCases)
@@ -174,7 +174,7 @@ namespace Obdanix.Aster.Core
                     caseNumber = combi.Number.ToString();
                     // This pads the case number to four characters with underscores. A number of
                     // five or more digits makes the count negative, and new string throws.
-                    title = string.Concat(AccountCandidateMessage.CancelPrototype(612), caseNumber, new string('_', 4 - caseNumber.Length));
+                    title = string.Concat(AccountCandidateMessage.HiddenString(612), caseNumber, new string('_', 4 - caseNumber.Length));
 
                     // Combinations that contain no link-related case, or any combination when
                     // there are no links, are combined directly and written as a single loadset.
@@ -191,7 +191,7 @@ namespace Obdanix.Aster.Core
                             double[] results;
                             if (kind == 0)
                             {
-                                suffix = AccountCandidateMessage.CancelPrototype(616);
+                                suffix = AccountCandidateMessage.HiddenString(616);
                                 type = 0;
                                 count = bc._solvedModel.Nodes.Count;
                                 factor = 1;
@@ -200,16 +200,16 @@ namespace Obdanix.Aster.Core
                             }
                             else if (kind == 1)
                             {
-                                suffix = AccountCandidateMessage.CancelPrototype(624);
+                                suffix = AccountCandidateMessage.HiddenString(624);
                                 type = 0;
                                 count = bc._solvedModel.RestrainedNodes.Count;
                                 factor = 1;
-                                extra = AccountCandidateMessage.CancelPrototype(648);
+                                extra = AccountCandidateMessage.HiddenString(648);
                                 results = reactions;
                             }
                             else if (kind == 2)
                             {
-                                suffix = AccountCandidateMessage.CancelPrototype(628);
+                                suffix = AccountCandidateMessage.HiddenString(628);
                                 type = 2;
                                 count = bc._solvedModel.Elements.Count;
                                 factor = 2;
@@ -218,7 +218,7 @@ namespace Obdanix.Aster.Core
                             }
                             else
                             {
-                                suffix = AccountCandidateMessage.CancelPrototype(632);
+                                suffix = AccountCandidateMessage.HiddenString(632);
                                 type = 1;
                                 count = bc._solvedModel.Restraints.Count;
                                 factor = 1;
@@ -561,10 +561,10 @@ namespace Obdanix.Aster.Core
 
                         // Loadsets are written with 1-based indices. The envelope then takes index
                         // nbLoadsets + 1.
-                        AsterSolver.WriteFieldValues(bc._medFile, string.Concat(title, AccountCandidateMessage.CancelPrototype(616)), 0, bc._solvedModel.Nodes.Count, 6, headers[0], blanks, "", loadset + 1, 0d, lsetDisplacements);
-                        AsterSolver.WriteFieldValues(bc._medFile, string.Concat(title, AccountCandidateMessage.CancelPrototype(624)), 0, bc._solvedModel.RestrainedNodes.Count, 6, headers[1], blanks, AccountCandidateMessage.CancelPrototype(648), loadset + 1, 0d, lsetReactions);
-                        AsterSolver.WriteFieldValues(bc._medFile, string.Concat(title, AccountCandidateMessage.CancelPrototype(628)), 2, bc._solvedModel.Elements.Count, 6, headers[2], blanks, "", loadset + 1, 0d, lsetForces);
-                        AsterSolver.WriteFieldValues(bc._medFile, string.Concat(title, AccountCandidateMessage.CancelPrototype(632)), 1, bc._solvedModel.Restraints.Count, 6, headers[3], blanks, "", loadset + 1, 0d, lsetRestraintForces);
+                        AsterSolver.WriteFieldValues(bc._medFile, string.Concat(title, AccountCandidateMessage.HiddenString(616)), 0, bc._solvedModel.Nodes.Count, 6, headers[0], blanks, "", loadset + 1, 0d, lsetDisplacements);
+                        AsterSolver.WriteFieldValues(bc._medFile, string.Concat(title, AccountCandidateMessage.HiddenString(624)), 0, bc._solvedModel.RestrainedNodes.Count, 6, headers[1], blanks, AccountCandidateMessage.HiddenString(648), loadset + 1, 0d, lsetReactions);
+                        AsterSolver.WriteFieldValues(bc._medFile, string.Concat(title, AccountCandidateMessage.HiddenString(628)), 2, bc._solvedModel.Elements.Count, 6, headers[2], blanks, "", loadset + 1, 0d, lsetForces);
+                        AsterSolver.WriteFieldValues(bc._medFile, string.Concat(title, AccountCandidateMessage.HiddenString(632)), 1, bc._solvedModel.Restraints.Count, 6, headers[3], blanks, "", loadset + 1, 0d, lsetRestraintForces);
 
                         // With a single loadset, the loadset result already is the final result,
                         // so no envelope is kept.
@@ -596,13 +596,13 @@ namespace Obdanix.Aster.Core
 
                     if (nbLoadsets <= 1)
                         continue;
-                    AsterSolver.WriteFieldValues(bc._medFile, string.Concat(title, AccountCandidateMessage.CancelPrototype(616)), 0, bc._solvedModel.Nodes.Count, 6, headers[0], blanks, "", nbLoadsets + 1, 0d, envDisplacements);
-                    AsterSolver.WriteFieldValues(bc._medFile, string.Concat(title, AccountCandidateMessage.CancelPrototype(624)), 0, bc._solvedModel.RestrainedNodes.Count, 6, headers[1], blanks, AccountCandidateMessage.CancelPrototype(648), nbLoadsets + 1, 0d, envReactions);
-                    AsterSolver.WriteFieldValues(bc._medFile, string.Concat(title, AccountCandidateMessage.CancelPrototype(628)), 2, bc._solvedModel.Elements.Count, 6, headers[2], blanks, "", nbLoadsets + 1, 0d, envForces);
-                    AsterSolver.WriteFieldValues(bc._medFile, string.Concat(title, AccountCandidateMessage.CancelPrototype(632)), 1, bc._solvedModel.Restraints.Count, 6, headers[3], blanks, "", nbLoadsets + 1, 0d, envRestraintForces);
+                    AsterSolver.WriteFieldValues(bc._medFile, string.Concat(title, AccountCandidateMessage.HiddenString(616)), 0, bc._solvedModel.Nodes.Count, 6, headers[0], blanks, "", nbLoadsets + 1, 0d, envDisplacements);
+                    AsterSolver.WriteFieldValues(bc._medFile, string.Concat(title, AccountCandidateMessage.HiddenString(624)), 0, bc._solvedModel.RestrainedNodes.Count, 6, headers[1], blanks, AccountCandidateMessage.HiddenString(648), nbLoadsets + 1, 0d, envReactions);
+                    AsterSolver.WriteFieldValues(bc._medFile, string.Concat(title, AccountCandidateMessage.HiddenString(628)), 2, bc._solvedModel.Elements.Count, 6, headers[2], blanks, "", nbLoadsets + 1, 0d, envForces);
+                    AsterSolver.WriteFieldValues(bc._medFile, string.Concat(title, AccountCandidateMessage.HiddenString(632)), 1, bc._solvedModel.Restraints.Count, 6, headers[3], blanks, "", nbLoadsets + 1, 0d, envRestraintForces);
                 }
 
-                TextReport report = new TextReport(Path.ChangeExtension(bc._studyFile, AccountCandidateMessage.CancelPrototype(3400)), bc._solvedModel, 50, 0);
+                TextReport report = new TextReport(Path.ChangeExtension(bc._studyFile, AccountCandidateMessage.HiddenString(3400)), bc._solvedModel, 50, 0);
                 ((BaseCode)bc._solvedModel.CalculationCode).Output = report;
                 // Per-loadset stress output goes to in-memory reports. Only the report of the
                 // governing loadset is copied into the main report.
@@ -619,7 +619,7 @@ namespace Obdanix.Aster.Core
                     checkAnchors = bc._solvedModel.Restraints.Any(AsterSolver.AdapterAttributeException.k.IsAnchorPlate);
                     if (checkAnchors && structureCode.AnchorCode == null)
                     {
-                        bc.Warnings.Add(AccountCandidateMessage.CancelPrototype(3476));
+                        bc.Warnings.Add(AccountCandidateMessage.HiddenString(3476));
                         checkAnchors = false;
                     }
                     checkJoints = bc._solvedModel.Elements.Any(AsterSolver.AdapterAttributeException.k.HasWeldedOrBoltedJoint);
@@ -669,7 +669,7 @@ namespace Obdanix.Aster.Core
                     // main report is still disposed in finally.
                     foreach (LoadCase loadCase in bc._solvedModel.GetAllLoadCases())
                     {
-                        monDispatcher.BeginInvoke(updateProgress, new object[] { string.Format(AccountCandidateMessage.CancelPrototype(3480), loadCase.Number, loadCase.Title) });
+                        monDispatcher.BeginInvoke(updateProgress, new object[] { string.Format(AccountCandidateMessage.HiddenString(3480), loadCase.Number, loadCase.Title) });
                         // External and modal cases have no stresses of their own here.
                         if (loadCase is ExternalCase)
                             continue;
@@ -700,7 +700,7 @@ namespace Obdanix.Aster.Core
                             double[] stresses = new double[bc._solvedModel.Elements.Count * 2 * nbIds];
                             // The same four-character case-number padding rule applies to all
                             // stress titles.
-                            title = string.Concat(AccountCandidateMessage.CancelPrototype(612), caseNumber, new string('_', 4 - caseNumber.Length), AccountCandidateMessage.CancelPrototype(636));
+                            title = string.Concat(AccountCandidateMessage.HiddenString(612), caseNumber, new string('_', 4 - caseNumber.Length), AccountCandidateMessage.HiddenString(636));
                             idBlanks = new string(' ', nbIds * 16);
                             idHeader = "";
                             foreach (string id in ids)
@@ -799,7 +799,7 @@ namespace Obdanix.Aster.Core
                             if (nbIds != 0)
                             {
                                 double[] stresses = new double[bc._solvedModel.Elements.Count * 2 * nbIds];
-                                title = string.Concat(AccountCandidateMessage.CancelPrototype(612), caseNumber, new string('_', 4 - caseNumber.Length), AccountCandidateMessage.CancelPrototype(644));
+                                title = string.Concat(AccountCandidateMessage.HiddenString(612), caseNumber, new string('_', 4 - caseNumber.Length), AccountCandidateMessage.HiddenString(644));
                                 idBlanks = new string(' ', nbIds * 16);
                                 idHeader = "";
                                 foreach (string id in ids)
@@ -880,7 +880,7 @@ namespace Obdanix.Aster.Core
                             if (nbIds != 0)
                             {
                                 double[] stresses = new double[bc._solvedModel.Restraints.Count * nbIds];
-                                title = string.Concat(AccountCandidateMessage.CancelPrototype(612), caseNumber, new string('_', 4 - caseNumber.Length), AccountCandidateMessage.CancelPrototype(640));
+                                title = string.Concat(AccountCandidateMessage.HiddenString(612), caseNumber, new string('_', 4 - caseNumber.Length), AccountCandidateMessage.HiddenString(640));
                                 idBlanks = new string(' ', nbIds * 16);
                                 idHeader = "";
                                 foreach (string id in ids)
@@ -950,7 +950,7 @@ namespace Obdanix.Aster.Core
                 }
                 catch
                 {
-                    bc.Warnings.Add(AccountCandidateMessage.CancelPrototype(3484));
+                    bc.Warnings.Add(AccountCandidateMessage.HiddenString(3484));
                 }
                 finally
                 {
@@ -974,12 +974,12 @@ namespace Obdanix.Aster.Core
                         // flagged negligible.
                         if (rccmrxCode != null && !rccmrxCode.NegligibleCreep)
                         {
-                            monDispatcher.BeginInvoke(updateProgress, new object[] { AccountCandidateMessage.CancelPrototype(3488) });
+                            monDispatcher.BeginInvoke(updateProgress, new object[] { AccountCandidateMessage.HiddenString(3488) });
                             List<string> creepIds = ((CalculationCode)pipingCode).GetStressIDList('#');
                             int nbCreepIds = creepIds.Count;
                             double[] creep = new double[bc._solvedModel.Elements.Count * 2 * nbCreepIds];
                             rccmrxCode.ProcessPrimaryCreep(ref creep, out maxCreepRatio, out maxCreepElem);
-                            title = AccountCandidateMessage.CancelPrototype(3492);
+                            title = AccountCandidateMessage.HiddenString(3492);
                             idBlanks = new string(' ', nbCreepIds * 16);
                             idHeader = "";
                             foreach (string id in creepIds)
@@ -991,13 +991,13 @@ namespace Obdanix.Aster.Core
                         // written only when the calculation reports success.
                         if (bc._solvedModel.LoadSets.Count != 0)
                         {
-                            monDispatcher.BeginInvoke(updateProgress, new object[] { AccountCandidateMessage.CancelPrototype(3496) });
+                            monDispatcher.BeginInvoke(updateProgress, new object[] { AccountCandidateMessage.HiddenString(3496) });
                             List<string> fatigueIds = ((CalculationCode)pipingCode).GetStressIDList('*');
                             int nbFatigueIds = fatigueIds.Count;
                             double[] fatigue = new double[bc._solvedModel.Elements.Count * 2 * nbFatigueIds];
                             if (pipingCode.CalculateFatigue(ref fatigue, out maxFatigueRatio, out maxFatigueElem))
                             {
-                                title = AccountCandidateMessage.CancelPrototype(3500);
+                                title = AccountCandidateMessage.HiddenString(3500);
                                 idBlanks = new string(' ', nbFatigueIds * 16);
                                 idHeader = "";
                                 foreach (string id in fatigueIds)

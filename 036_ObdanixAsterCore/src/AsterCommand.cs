@@ -77,17 +77,17 @@ namespace Obdanix.Aster.Core
             }
             if (field.m_Test != "")
             {
-                line = line + field.m_Test + AccountCandidateMessage.CancelPrototype(244);
+                line = line + field.m_Test + AccountCandidateMessage.HiddenString(244);
             }
             // A field with exactly one value is written inline with no wrapping; zero values or
             // several go through the list branch.
             if (field.m_Page.Count == 1)
             {
-                line = line + field.m_Page[0] + AccountCandidateMessage.CancelPrototype(248);
+                line = line + field.m_Page[0] + AccountCandidateMessage.HiddenString(248);
             }
             else
             {
-                line += AccountCandidateMessage.CancelPrototype(252);
+                line += AccountCandidateMessage.HiddenString(252);
                 // Captured after the opening text is added, so it counts the field name and any
                 // prefix already on the line.
                 int indent = line.Length;
@@ -102,9 +102,9 @@ namespace Obdanix.Aster.Core
                         // opening text, so wrapped values line up under the first value.
                         line = new string(' ', indent);
                     }
-                    line = line + value + AccountCandidateMessage.CancelPrototype(180);
+                    line = line + value + AccountCandidateMessage.HiddenString(180);
                 }
-                line += AccountCandidateMessage.CancelPrototype(256);
+                line += AccountCandidateMessage.HiddenString(256);
             }
             writer.WriteLine(line);
         }
@@ -120,14 +120,14 @@ namespace Obdanix.Aster.Core
             string indent;
             if (attribute == "")
             {
-                line = specification + list + AccountCandidateMessage.CancelPrototype(252);
+                line = specification + list + AccountCandidateMessage.HiddenString(252);
                 // With list "ABC" the indent is the specification plus 4 spaces: the list length
                 // plus one.
                 indent = specification + new string(' ', list.Length + 1);
             }
             else
             {
-                line = specification + attribute + AccountCandidateMessage.CancelPrototype(244) + list + AccountCandidateMessage.CancelPrototype(252);
+                line = specification + attribute + AccountCandidateMessage.HiddenString(244) + list + AccountCandidateMessage.HiddenString(252);
                 // With attribute "AB" and list "ABC" the indent is the specification plus 9
                 // spaces: both lengths plus 4.
                 indent = specification + new string(' ', attribute.Length + list.Length + 4);
@@ -145,29 +145,29 @@ namespace Obdanix.Aster.Core
                 if (creator.connection.Count != 0)
                 {
                     string factorIndent = indent + new string(' ', creator._Service.Length + 4);
-                    string setIndent = factorIndent + AccountCandidateMessage.CancelPrototype(260);
+                    string setIndent = factorIndent + AccountCandidateMessage.HiddenString(260);
                     // The group name is added to whatever is pending on the line, so a group can
                     // share the header line when no plain fields came before it.
-                    line = line + creator._Service + AccountCandidateMessage.CancelPrototype(264);
+                    line = line + creator._Service + AccountCandidateMessage.HiddenString(264);
                     foreach (List<PageCallbackWorker> fieldSet in creator.connection)
                     {
-                        line += AccountCandidateMessage.CancelPrototype(268);
+                        line += AccountCandidateMessage.HiddenString(268);
                         foreach (PageCallbackWorker field in fieldSet)
                         {
                             InitFactory(file, line, field);
                             line = setIndent;
                         }
-                        file.WriteLine(setIndent + AccountCandidateMessage.CancelPrototype(256));
+                        file.WriteLine(setIndent + AccountCandidateMessage.HiddenString(256));
                         // Each later set in the same group starts at the group's indent, not on
                         // the line that ended the set before it.
                         line = factorIndent;
                     }
-                    file.WriteLine(factorIndent + AccountCandidateMessage.CancelPrototype(256));
+                    file.WriteLine(factorIndent + AccountCandidateMessage.HiddenString(256));
                     // Later groups and the closing line go back to the command's base indent.
                     line = indent;
                 }
             }
-            file.WriteLine(indent + AccountCandidateMessage.CancelPrototype(272));
+            file.WriteLine(indent + AccountCandidateMessage.HiddenString(272));
         }
 
         internal static bool ConcatConnection()

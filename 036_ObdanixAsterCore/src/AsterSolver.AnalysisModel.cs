@@ -243,7 +243,7 @@ namespace Obdanix.Aster.Core
 
                                 pipeEnd = new Node
                                 {
-                                    Name = string.Concat(finish.Name, AccountCandidateMessage.CancelPrototype(2916)),
+                                    Name = string.Concat(finish.Name, AccountCandidateMessage.HiddenString(2916)),
                                     IsGenerated = true,
                                     Coor = pipeStart.Coor + direction * length,
                                     Elements = new List<Element> { pipe }
@@ -267,8 +267,8 @@ namespace Obdanix.Aster.Core
                                     pipeEnd = new Node
                                     {
                                         Name = string.Concat(finish.Name, pipe == endTee.Run1
-                                            ? AccountCandidateMessage.CancelPrototype(2924)
-                                            : AccountCandidateMessage.CancelPrototype(2920)),
+                                            ? AccountCandidateMessage.HiddenString(2924)
+                                            : AccountCandidateMessage.HiddenString(2920)),
                                         IsGenerated = true,
                                         Coor = finish.Coor,
                                         Elements = new List<Element> { pipe }
@@ -480,7 +480,7 @@ namespace Obdanix.Aster.Core
                                     {
                                         // The final straight piece ends on the original Node2
                                         // (line 427), so the chain closes on the existing node.
-                                        currentNode = new Node(string.Format(AccountCandidateMessage.CancelPrototype(2904), _nextNodeNumber++))
+                                        currentNode = new Node(string.Format(AccountCandidateMessage.HiddenString(2904), _nextNodeNumber++))
                                         {
                                             Line = bend.Line,
                                             Coor = previousNode.Coor + pipeLength * previousDir,
@@ -517,7 +517,7 @@ namespace Obdanix.Aster.Core
 
                                     previousNode = currentNode;
 
-                                    currentNode = new Node(string.Format(AccountCandidateMessage.CancelPrototype(2904), _nextNodeNumber++))
+                                    currentNode = new Node(string.Format(AccountCandidateMessage.HiddenString(2904), _nextNodeNumber++))
                                     {
                                         Line = bend.Line,
                                         Coor = previousNode.Coor + miterHalfLength * (previousDir + currentDir),
@@ -604,7 +604,7 @@ namespace Obdanix.Aster.Core
                                     {
                                         joint1Node = new Node
                                         {
-                                            Name = string.Format(AccountCandidateMessage.CancelPrototype(2904), _nextNodeNumber++),
+                                            Name = string.Format(AccountCandidateMessage.HiddenString(2904), _nextNodeNumber++),
                                             IsGenerated = true,
                                             Coor = beam.Node1.Coor,
                                             Elements = new List<Element> { beam }
@@ -635,7 +635,7 @@ namespace Obdanix.Aster.Core
                                     {
                                         joint2Node = new Node
                                         {
-                                            Name = string.Format(AccountCandidateMessage.CancelPrototype(2904), _nextNodeNumber++),
+                                            Name = string.Format(AccountCandidateMessage.HiddenString(2904), _nextNodeNumber++),
                                             IsGenerated = true,
                                             Coor = beam.Node2.Coor,
                                             Elements = new List<Element> { beam }

@@ -394,8 +394,8 @@ namespace Obdanix.Aster.Core
                 {
                     continue;
                 }
-                double hotModulus = element.Material.GetProperty(AccountCandidateMessage.CancelPrototype(720), oc.Temperature, 0d);
-                double coldModulus = element.Material.GetProperty(AccountCandidateMessage.CancelPrototype(720), _solvedModel.GetElementRoomTemperature(element), 0d);
+                double hotModulus = element.Material.GetProperty(AccountCandidateMessage.HiddenString(720), oc.Temperature, 0d);
+                double coldModulus = element.Material.GetProperty(AccountCandidateMessage.HiddenString(720), _solvedModel.GetElementRoomTemperature(element), 0d);
                 for (int m = 0; m < 12; m++)
                 {
                     // Multiplies all 12 components by Ec/Eh. A zero hot modulus would give

@@ -81,7 +81,7 @@ namespace Obdanix.Aster.Core
 					{
 						#region create intermediate node
 						Node intermediateNode = new Node();
-						intermediateNode.Name = string.Format(AccountCandidateMessage.CancelPrototype(2904), _nextNodeNumber++);
+						intermediateNode.Name = string.Format(AccountCandidateMessage.HiddenString(2904), _nextNodeNumber++);
 						intermediateNode.IsGenerated = true;
 						// The tangent intersection lies at previous + dl1, so adding dl2 lands on
 						// the arc end.
@@ -225,7 +225,7 @@ namespace Obdanix.Aster.Core
 					{
 						#region Soil Node
 						Node soilNode = new Node();
-						soilNode.Name = string.Format(AccountCandidateMessage.CancelPrototype(2904), _nextNodeNumber++);
+						soilNode.Name = string.Format(AccountCandidateMessage.HiddenString(2904), _nextNodeNumber++);
 						soilNode.IsGenerated = true;
 						// previous + t·d1 is the tangent intersection; adding t·d2 reaches the
 						// arc.
@@ -318,7 +318,7 @@ namespace Obdanix.Aster.Core
 					// continues from it.
 					node = new Node()
 					{
-						Name = ((Element)branch).Node1.Name + AccountCandidateMessage.CancelPrototype(2916),
+						Name = ((Element)branch).Node1.Name + AccountCandidateMessage.HiddenString(2916),
 						IsGenerated = true,
 						Coor = ((Element)branch).Node1.Coor + dl * offset,
 						Elements = new List<Element> { branch }
@@ -384,7 +384,7 @@ namespace Obdanix.Aster.Core
 					if (fromStart)
 						node2 = new Node()
 						{
-							Name = ((Element)branch).Node1.Name + AccountCandidateMessage.CancelPrototype(2936),
+							Name = ((Element)branch).Node1.Name + AccountCandidateMessage.HiddenString(2936),
 							IsGenerated = true,
 							Coor = node.Coor,
 							Elements = new List<Element> { branch }
@@ -392,7 +392,7 @@ namespace Obdanix.Aster.Core
 					else
 						node2 = new Node()
 						{
-							Name = ((Element)branch).Node2.Name + AccountCandidateMessage.CancelPrototype(2936),
+							Name = ((Element)branch).Node2.Name + AccountCandidateMessage.HiddenString(2936),
 							IsGenerated = true,
 							Coor = node.Coor,
 							Elements = new List<Element> { branch }
@@ -459,7 +459,7 @@ namespace Obdanix.Aster.Core
 
 						node1 = ((Element)run).Node1;
 
-						nodeName = run == tee.Run1 ? node1.Name + AccountCandidateMessage.CancelPrototype(2924) : node1.Name + AccountCandidateMessage.CancelPrototype(2920);
+						nodeName = run == tee.Run1 ? node1.Name + AccountCandidateMessage.HiddenString(2924) : node1.Name + AccountCandidateMessage.HiddenString(2920);
 
 						node2 = new Node()
 						{

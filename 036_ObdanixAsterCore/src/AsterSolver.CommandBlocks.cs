@@ -16,15 +16,15 @@ namespace Obdanix.Aster.Core
 
         private void WriteFileTrailer(string if_InputFileName, StreamWriter of_Writer)
         {
-            of_Writer.WriteLine(AccountCandidateMessage.CancelPrototype(2284) + if_InputFileName + AccountCandidateMessage.CancelPrototype(2288));
-            of_Writer.WriteLine(AccountCandidateMessage.CancelPrototype(2292));
+            of_Writer.WriteLine(AccountCandidateMessage.HiddenString(2284) + if_InputFileName + AccountCandidateMessage.HiddenString(2288));
+            of_Writer.WriteLine(AccountCandidateMessage.HiddenString(2292));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
 
         private void FlushFactory(string if_InputFileName, StreamWriter of_Writer)
         {
-            of_Writer.WriteLine(AccountCandidateMessage.CancelPrototype(2296) + if_InputFileName + AccountCandidateMessage.CancelPrototype(2300));
+            of_Writer.WriteLine(AccountCandidateMessage.HiddenString(2296) + if_InputFileName + AccountCandidateMessage.HiddenString(2300));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -50,7 +50,7 @@ namespace Obdanix.Aster.Core
                 // returns unless the input name equals the string at 684.
                 step = ii_CaseNumber != 0 ? DefineStep.CheckInput : DefineStep.Rebuild;
             }
-            else if (if_InputFileName != AccountCandidateMessage.CancelPrototype(684))
+            else if (if_InputFileName != AccountCandidateMessage.HiddenString(684))
             {
                 step = DefineStep.Rebuild;
             }
@@ -67,7 +67,7 @@ namespace Obdanix.Aster.Core
                 switch (step)
                 {
                     case DefineStep.CheckInput:
-                        if (if_InputFileName != AccountCandidateMessage.CancelPrototype(684))
+                        if (if_InputFileName != AccountCandidateMessage.HiddenString(684))
                         {
                             return;
                         }
@@ -76,22 +76,22 @@ namespace Obdanix.Aster.Core
                         break;
 
                     case DefineStep.Header:
-                        asterCmd = new AsterCommand(AccountCandidateMessage.CancelPrototype(2304), "", "");
-                        asterCmd.AddField(AccountCandidateMessage.CancelPrototype(2308), AccountCandidateMessage.CancelPrototype(2364));
+                        asterCmd = new AsterCommand(AccountCandidateMessage.HiddenString(2304), "", "");
+                        asterCmd.AddField(AccountCandidateMessage.HiddenString(2308), AccountCandidateMessage.HiddenString(2364));
                         // The number is DefaultCount plus the load case, passed through the format
                         // string at 1484. For example, if DefaultCount is 10 and the load case is 3,
                         // the value formatted is 13.
-                        asterCmd.AddField(AccountCandidateMessage.CancelPrototype(1480), string.Format(AccountCandidateMessage.CancelPrototype(1484), DefaultCount + ii_CaseNumber));
-                        asterCmd.Add_Ffield(AccountCandidateMessage.CancelPrototype(612));
-                        asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1212), if_InputFileName);
-                        asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1820), AccountCandidateMessage.CancelPrototype(1172));
-                        asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(880), AccountCandidateMessage.CancelPrototype(2368));
+                        asterCmd.AddField(AccountCandidateMessage.HiddenString(1480), string.Format(AccountCandidateMessage.HiddenString(1484), DefaultCount + ii_CaseNumber));
+                        asterCmd.Add_Ffield(AccountCandidateMessage.HiddenString(612));
+                        asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1212), if_InputFileName);
+                        asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1820), AccountCandidateMessage.HiddenString(1172));
+                        asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(880), AccountCandidateMessage.HiddenString(2368));
                         step = DefineStep.Totals;
                         break;
 
                     case DefineStep.Totals:
-                        asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2372), AccountCandidateMessage.CancelPrototype(2376));
-                        asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2380), AccountCandidateMessage.CancelPrototype(2384));
+                        asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(2372), AccountCandidateMessage.HiddenString(2376));
+                        asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(2380), AccountCandidateMessage.HiddenString(2384));
                         asterCmd.Output(of_Writer);
                         // Output has already been called here. Body keeps adding fields to this
                         // same asterCmd and calls Output on it again at 126.
@@ -99,13 +99,13 @@ namespace Obdanix.Aster.Core
                         break;
 
                     case DefineStep.Body:
-                        asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1212), if_InputFileName);
+                        asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1212), if_InputFileName);
                         // The load case field is written only for a positive value. Zero and
                         // negative values leave it out. The same rule is repeated at every place
                         // the field can appear below.
                         if (ii_CaseNumber > 0)
                         {
-                            asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2320), ii_CaseNumber.ToString());
+                            asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(2320), ii_CaseNumber.ToString());
                         }
 
                         // The do-while body always runs at least once, so resultFilePart is set
@@ -113,38 +113,38 @@ namespace Obdanix.Aster.Core
                         // resultFilePart again to the same value.
                         do
                         {
-                            asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1652), AccountCandidateMessage.CancelPrototype(2332));
-                            asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), AccountCandidateMessage.CancelPrototype(2336));
+                            asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1652), AccountCandidateMessage.HiddenString(2332));
+                            asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1092), AccountCandidateMessage.HiddenString(2336));
                             asterCmd.Add_FfieldFieldSet();
-                            asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1212), if_InputFileName);
+                            asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1212), if_InputFileName);
                             if (ii_CaseNumber > 0)
                             {
-                                asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2320), ii_CaseNumber.ToString());
+                                asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(2320), ii_CaseNumber.ToString());
                             }
 
-                            asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1652), AccountCandidateMessage.CancelPrototype(2340));
-                            asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1276), AccountCandidateMessage.CancelPrototype(1280));
+                            asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1652), AccountCandidateMessage.HiddenString(2340));
+                            asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1276), AccountCandidateMessage.HiddenString(1280));
                             // The name is padded with underscores to exactly eight characters
                             // before the suffix is added, so "abc" becomes "abc_____" followed by
                             // the suffix. A name longer than eight characters gives a negative
                             // count, and the string constructor then throws
                             // ArgumentOutOfRangeException.
-                            resultFilePart = if_InputFileName + new string('_', 8 - if_InputFileName.Length) + AccountCandidateMessage.CancelPrototype(632);
+                            resultFilePart = if_InputFileName + new string('_', 8 - if_InputFileName.Length) + AccountCandidateMessage.HiddenString(632);
                             asterCmd.Add_FfieldFieldSet();
                         }
                         while (RateConnection());
 
-                        asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1212), if_InputFileName);
+                        asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1212), if_InputFileName);
                         if (ii_CaseNumber > 0)
                         {
-                            asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2320), ii_CaseNumber.ToString());
+                            asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(2320), ii_CaseNumber.ToString());
                         }
 
-                        asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1652), AccountCandidateMessage.CancelPrototype(2332));
+                        asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1652), AccountCandidateMessage.HiddenString(2332));
                         // resultFilePart is built from the same if_InputFileName in every pass, so
                         // the value from the last pass is the one that ends up in this field.
-                        asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2344), AccountCandidateMessage.CancelPrototype(2348) + resultFilePart + AccountCandidateMessage.CancelPrototype(2352));
-                        asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), AccountCandidateMessage.CancelPrototype(2356));
+                        asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(2344), AccountCandidateMessage.HiddenString(2348) + resultFilePart + AccountCandidateMessage.HiddenString(2352));
+                        asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1092), AccountCandidateMessage.HiddenString(2356));
                         asterCmd.Output(of_Writer);
                         // After Body the loop goes back to CheckInput. An input name that differs
                         // from the string at 684 ends the method there, so Tail and Closing are
@@ -155,23 +155,23 @@ namespace Obdanix.Aster.Core
                     case DefineStep.Rebuild:
                         // This starts a new command, so fields from an earlier pass through
                         // Section are not carried into this one.
-                        asterCmd = new AsterCommand(AccountCandidateMessage.CancelPrototype(2304), "", "");
+                        asterCmd = new AsterCommand(AccountCandidateMessage.HiddenString(2304), "", "");
                         step = RegisterConnection() ? DefineStep.Section : DefineStep.Closing;
                         break;
 
                     case DefineStep.Section:
-                        asterCmd.AddField(AccountCandidateMessage.CancelPrototype(2308), AccountCandidateMessage.CancelPrototype(2312));
-                        asterCmd.AddField(AccountCandidateMessage.CancelPrototype(1480), AccountCandidateMessage.CancelPrototype(2316));
-                        asterCmd.Add_Ffield(AccountCandidateMessage.CancelPrototype(612));
-                        asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1212), if_InputFileName);
+                        asterCmd.AddField(AccountCandidateMessage.HiddenString(2308), AccountCandidateMessage.HiddenString(2312));
+                        asterCmd.AddField(AccountCandidateMessage.HiddenString(1480), AccountCandidateMessage.HiddenString(2316));
+                        asterCmd.Add_Ffield(AccountCandidateMessage.HiddenString(612));
+                        asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1212), if_InputFileName);
 
                         // The input name that matches the string at 684 writes a shorter block and
                         // goes back to CheckInput. For this name, CheckInput then continues to
                         // Header.
-                        if (if_InputFileName == AccountCandidateMessage.CancelPrototype(684))
+                        if (if_InputFileName == AccountCandidateMessage.HiddenString(684))
                         {
-                            asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1652), AccountCandidateMessage.CancelPrototype(2360));
-                            asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1276), AccountCandidateMessage.CancelPrototype(2328));
+                            asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1652), AccountCandidateMessage.HiddenString(2360));
+                            asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1276), AccountCandidateMessage.HiddenString(2328));
                             asterCmd.Output(of_Writer);
                             step = DefineStep.CheckInput;
                             break;
@@ -185,7 +185,7 @@ namespace Obdanix.Aster.Core
 
                         if (ii_CaseNumber > 0)
                         {
-                            asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2320), ii_CaseNumber.ToString());
+                            asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(2320), ii_CaseNumber.ToString());
                             // This exit to Rebuild happens after the load case field is added, but
                             // Rebuild replaces the whole command, so that field is dropped.
                             if (!RegisterConnection())
@@ -195,8 +195,8 @@ namespace Obdanix.Aster.Core
                             }
                         }
 
-                        asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1652), AccountCandidateMessage.CancelPrototype(2324));
-                        asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1276), AccountCandidateMessage.CancelPrototype(2328));
+                        asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1652), AccountCandidateMessage.HiddenString(2324));
+                        asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1276), AccountCandidateMessage.HiddenString(2328));
                         // While RateConnection returns true, Section runs again on the same
                         // command and adds the same fields again.
                         if (RateConnection())
@@ -210,29 +210,29 @@ namespace Obdanix.Aster.Core
                         break;
 
                     case DefineStep.Tail:
-                        asterCmd = new AsterCommand(AccountCandidateMessage.CancelPrototype(2388), AccountCandidateMessage.CancelPrototype(2392), "");
-                        asterCmd.AddField(AccountCandidateMessage.CancelPrototype(1212), AccountCandidateMessage.CancelPrototype(684));
+                        asterCmd = new AsterCommand(AccountCandidateMessage.HiddenString(2388), AccountCandidateMessage.HiddenString(2392), "");
+                        asterCmd.AddField(AccountCandidateMessage.HiddenString(1212), AccountCandidateMessage.HiddenString(684));
                         // At least one entry is always added. More entries follow for as long as
                         // RateConnection returns true.
                         do
                         {
-                            asterCmd.Add_Ffield(AccountCandidateMessage.CancelPrototype(2396));
+                            asterCmd.Add_Ffield(AccountCandidateMessage.HiddenString(2396));
                         }
                         while (RateConnection());
 
-                        asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2032), AccountCandidateMessage.CancelPrototype(1144));
+                        asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(2032), AccountCandidateMessage.HiddenString(1144));
                         asterCmd.Output(of_Writer);
                         step = DefineStep.Closing;
                         break;
 
                     case DefineStep.Closing:
-                        asterCmd = new AsterCommand(AccountCandidateMessage.CancelPrototype(2400), "", "");
+                        asterCmd = new AsterCommand(AccountCandidateMessage.HiddenString(2400), "", "");
                         // The closing block uses a fixed offset of 20 plus the load case. Load
                         // case 3 gives 23 and load case 0 gives 20.
-                        asterCmd.AddField(AccountCandidateMessage.CancelPrototype(1480), string.Format(AccountCandidateMessage.CancelPrototype(1484), 20 + ii_CaseNumber));
-                        asterCmd.AddField(AccountCandidateMessage.CancelPrototype(2404), AccountCandidateMessage.CancelPrototype(2392));
-                        asterCmd.AddField(AccountCandidateMessage.CancelPrototype(2308), AccountCandidateMessage.CancelPrototype(2408));
-                        asterCmd.AddField(AccountCandidateMessage.CancelPrototype(880), AccountCandidateMessage.CancelPrototype(2412));
+                        asterCmd.AddField(AccountCandidateMessage.HiddenString(1480), string.Format(AccountCandidateMessage.HiddenString(1484), 20 + ii_CaseNumber));
+                        asterCmd.AddField(AccountCandidateMessage.HiddenString(2404), AccountCandidateMessage.HiddenString(2392));
+                        asterCmd.AddField(AccountCandidateMessage.HiddenString(2308), AccountCandidateMessage.HiddenString(2408));
+                        asterCmd.AddField(AccountCandidateMessage.HiddenString(880), AccountCandidateMessage.HiddenString(2412));
                         asterCmd.Output(of_Writer);
                         return;
                 }
@@ -259,10 +259,10 @@ namespace Obdanix.Aster.Core
                     return;
                 }
 
-                of_Writer.WriteLine(AccountCandidateMessage.CancelPrototype(2416));
-                asterCmd = new AsterCommand(AccountCandidateMessage.CancelPrototype(2420), AccountCandidateMessage.CancelPrototype(2424), "");
-                asterCmd.AddField(AccountCandidateMessage.CancelPrototype(1480), AccountCandidateMessage.CancelPrototype(1016));
-                asterCmd.AddField(AccountCandidateMessage.CancelPrototype(2308), AccountCandidateMessage.CancelPrototype(2428));
+                of_Writer.WriteLine(AccountCandidateMessage.HiddenString(2416));
+                asterCmd = new AsterCommand(AccountCandidateMessage.HiddenString(2420), AccountCandidateMessage.HiddenString(2424), "");
+                asterCmd.AddField(AccountCandidateMessage.HiddenString(1480), AccountCandidateMessage.HiddenString(1016));
+                asterCmd.AddField(AccountCandidateMessage.HiddenString(2308), AccountCandidateMessage.HiddenString(2428));
                 asterCmd.Output(of_Writer);
 
                 if (RateConnection())
@@ -271,8 +271,8 @@ namespace Obdanix.Aster.Core
                 }
                 else
                 {
-                    asterCmd = new AsterCommand(AccountCandidateMessage.CancelPrototype(2432), AccountCandidateMessage.CancelPrototype(1032), "");
-                    asterCmd.AddField(AccountCandidateMessage.CancelPrototype(2436), AccountCandidateMessage.CancelPrototype(2424));
+                    asterCmd = new AsterCommand(AccountCandidateMessage.HiddenString(2432), AccountCandidateMessage.HiddenString(1032), "");
+                    asterCmd.AddField(AccountCandidateMessage.HiddenString(2436), AccountCandidateMessage.HiddenString(2424));
                     step = CompareStep.Queue;
                 }
             }
@@ -283,13 +283,13 @@ namespace Obdanix.Aster.Core
                 {
                     case CompareStep.Reset:
                         asterCmd.Add_FfieldFieldSet();
-                        asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), AccountCandidateMessage.CancelPrototype(1128));
+                        asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1092), AccountCandidateMessage.HiddenString(1128));
                         step = CompareStep.Restart;
                         break;
 
                     case CompareStep.Restart:
-                        asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2444), AccountCandidateMessage.CancelPrototype(2448));
-                        asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2452), AccountCandidateMessage.CancelPrototype(2468));
+                        asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(2444), AccountCandidateMessage.HiddenString(2448));
+                        asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(2452), AccountCandidateMessage.HiddenString(2468));
                         step = CompareStep.Refresh;
                         break;
 
@@ -299,13 +299,13 @@ namespace Obdanix.Aster.Core
                         break;
 
                     case CompareStep.Usage:
-                        asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), AccountCandidateMessage.CancelPrototype(2472));
-                        asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2444), AccountCandidateMessage.CancelPrototype(2448));
+                        asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1092), AccountCandidateMessage.HiddenString(2472));
+                        asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(2444), AccountCandidateMessage.HiddenString(2448));
                         step = CompareStep.Utilization;
                         break;
 
                     case CompareStep.Utilization:
-                        asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2452), AccountCandidateMessage.CancelPrototype(2472));
+                        asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(2452), AccountCandidateMessage.HiddenString(2472));
 
                         // The branches are checked in order. Any entry in _nodeMasses or a positive
                         // _nonLinearRestraintCount goes to Summary before RateConnection is called, so
@@ -334,16 +334,16 @@ namespace Obdanix.Aster.Core
                         // The field starts with an empty value, and the following calls append
                         // values to it depending on which counters are positive. If none are
                         // positive, the field stays empty.
-                        asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), "");
+                        asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1092), "");
 
                         if (this._nodeMasses.Count > 0)
                         {
-                            asterCmd.Add_FfieldFieldValue(AccountCandidateMessage.CancelPrototype(2476));
+                            asterCmd.Add_FfieldFieldValue(AccountCandidateMessage.HiddenString(2476));
                         }
 
                         if (this._nonLinearRestraintCount > 0)
                         {
-                            asterCmd.Add_FfieldFieldValue(AccountCandidateMessage.CancelPrototype(1116));
+                            asterCmd.Add_FfieldFieldValue(AccountCandidateMessage.HiddenString(1116));
                         }
 
                         // While _contactCount is positive, one value is added on each pass, and the loop
@@ -351,7 +351,7 @@ namespace Obdanix.Aster.Core
                         // changes _contactCount, so RateConnection alone ends it.
                         while (this._contactCount > 0)
                         {
-                            asterCmd.Add_FfieldFieldValue(AccountCandidateMessage.CancelPrototype(1120));
+                            asterCmd.Add_FfieldFieldValue(AccountCandidateMessage.HiddenString(1120));
                             if (!RateConnection())
                             {
                                 break;
@@ -362,12 +362,12 @@ namespace Obdanix.Aster.Core
                         break;
 
                     case CompareStep.Close:
-                        asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2444), AccountCandidateMessage.CancelPrototype(2448));
+                        asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(2444), AccountCandidateMessage.HiddenString(2448));
                         step = CompareStep.Final;
                         break;
 
                     case CompareStep.Final:
-                        asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2452), AccountCandidateMessage.CancelPrototype(2480));
+                        asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(2452), AccountCandidateMessage.HiddenString(2480));
                         step = CompareStep.Write;
                         break;
 
@@ -382,7 +382,7 @@ namespace Obdanix.Aster.Core
                         break;
 
                     case CompareStep.Queue:
-                        asterCmd.Add_Ffield(AccountCandidateMessage.CancelPrototype(1636));
+                        asterCmd.Add_Ffield(AccountCandidateMessage.HiddenString(1636));
 
                         // A positive _Queue adds one more field set. A zero or negative value
                         // skips to Dispatch with only the entry added at 336.
@@ -397,15 +397,15 @@ namespace Obdanix.Aster.Core
                                 break;
                             }
 
-                            asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), AccountCandidateMessage.CancelPrototype(2440));
-                            asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2444), AccountCandidateMessage.CancelPrototype(2448));
+                            asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1092), AccountCandidateMessage.HiddenString(2440));
+                            asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(2444), AccountCandidateMessage.HiddenString(2448));
                             if (!RegisterConnection())
                             {
                                 step = CompareStep.Close;
                                 break;
                             }
 
-                            asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2452), AccountCandidateMessage.CancelPrototype(2456));
+                            asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(2452), AccountCandidateMessage.HiddenString(2456));
                         }
 
                         step = CompareStep.Dispatch;
@@ -421,9 +421,9 @@ namespace Obdanix.Aster.Core
                                 break;
                             }
 
-                            asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), AccountCandidateMessage.CancelPrototype(2460));
-                            asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2444), AccountCandidateMessage.CancelPrototype(2448));
-                            asterCmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2452), AccountCandidateMessage.CancelPrototype(2464));
+                            asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1092), AccountCandidateMessage.HiddenString(2460));
+                            asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(2444), AccountCandidateMessage.HiddenString(2448));
+                            asterCmd.Add_FfieldField(AccountCandidateMessage.HiddenString(2452), AccountCandidateMessage.HiddenString(2464));
                         }
 
                         step = CompareStep.Annotate;

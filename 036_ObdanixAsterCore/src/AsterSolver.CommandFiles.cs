@@ -69,7 +69,7 @@ namespace Obdanix.Aster.Core
             // carries index 0.
             _commandFileCount = 1;
             _timeHistoryFileCount = 0;
-            StreamWriter streamWriter = new StreamWriter(_workingDirectory + AccountCandidateMessage.CancelPrototype(724), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
+            StreamWriter streamWriter = new StreamWriter(_workingDirectory + AccountCandidateMessage.HiddenString(724), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.HiddenString(728)));
             WriteFileHeader(streamWriter);
 
             foreach (StaticCase staticCase in _solvedModel.StaticCases.Where(AdapterAttributeException.k.CountToken))
@@ -80,12 +80,12 @@ namespace Obdanix.Aster.Core
                 // new file.
                 if (casesInFile > casesPerFile)
                 {
-                    WriteFileTrailer(_solverStudyPath + AccountCandidateMessage.CancelPrototype(732) + (_commandFileCount - 1), streamWriter);
-                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(736));
+                    WriteFileTrailer(_solverStudyPath + AccountCandidateMessage.HiddenString(732) + (_commandFileCount - 1), streamWriter);
+                    streamWriter.WriteLine(AccountCandidateMessage.HiddenString(736));
                     streamWriter.Close();
                     casesInFile = 1;
                     _commandFileCount++;
-                    streamWriter = new StreamWriter(String.Format(AccountCandidateMessage.CancelPrototype(740), _workingDirectory, _commandFileCount - 1), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
+                    streamWriter = new StreamWriter(String.Format(AccountCandidateMessage.HiddenString(740), _workingDirectory, _commandFileCount - 1), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.HiddenString(728)));
                     WriteFileHeader(streamWriter);
                 }
                 WriteStaticCase(staticCase, streamWriter);
@@ -98,12 +98,12 @@ namespace Obdanix.Aster.Core
                 casesInFile++;
                 if (casesInFile > casesPerFile)
                 {
-                    WriteFileTrailer(_solverStudyPath + AccountCandidateMessage.CancelPrototype(732) + (_commandFileCount - 1), streamWriter);
-                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(736));
+                    WriteFileTrailer(_solverStudyPath + AccountCandidateMessage.HiddenString(732) + (_commandFileCount - 1), streamWriter);
+                    streamWriter.WriteLine(AccountCandidateMessage.HiddenString(736));
                     streamWriter.Close();
                     casesInFile = 1;
                     _commandFileCount++;
-                    streamWriter = new StreamWriter(String.Format(AccountCandidateMessage.CancelPrototype(740), _workingDirectory, _commandFileCount - 1), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
+                    streamWriter = new StreamWriter(String.Format(AccountCandidateMessage.HiddenString(740), _workingDirectory, _commandFileCount - 1), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.HiddenString(728)));
                     WriteFileHeader(streamWriter);
                 }
                 WriteExternalCases(streamWriter);
@@ -114,8 +114,8 @@ namespace Obdanix.Aster.Core
             // writing into the same open file.
             if (casesInFile > 0 && (_commandFileCount < _commandFileLimit || !_solvedModel.ModalAnalysis))
             {
-                WriteFileTrailer(_solverStudyPath + AccountCandidateMessage.CancelPrototype(732) + (_commandFileCount - 1), streamWriter);
-                streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(736));
+                WriteFileTrailer(_solverStudyPath + AccountCandidateMessage.HiddenString(732) + (_commandFileCount - 1), streamWriter);
+                streamWriter.WriteLine(AccountCandidateMessage.HiddenString(736));
                 streamWriter.Close();
             }
 
@@ -125,7 +125,7 @@ namespace Obdanix.Aster.Core
             {
                 if (_solvedModel.RPrimCases.Count != 0 || _solvedModel.THFCases.Count != 0)
                 {
-                    Warnings.Add(AccountCandidateMessage.CancelPrototype(744));
+                    Warnings.Add(AccountCandidateMessage.HiddenString(744));
                     return -1;
                 }
                 return 0;
@@ -152,12 +152,12 @@ namespace Obdanix.Aster.Core
                     if (casesInFile > 0 && _commandFileCount < _commandFileLimit)
                     {
                         _commandFileCount++;
-                        streamWriter = new StreamWriter(String.Format(AccountCandidateMessage.CancelPrototype(740), _workingDirectory, _commandFileCount - 1), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
+                        streamWriter = new StreamWriter(String.Format(AccountCandidateMessage.HiddenString(740), _workingDirectory, _commandFileCount - 1), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.HiddenString(728)));
                         // This extra header line is written only when the main modal set opens its
                         // own file.
                         if (_commandVersion < 17.4)
                         {
-                            streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(748));
+                            streamWriter.WriteLine(AccountCandidateMessage.HiddenString(748));
                         }
                         WriteFileHeader(streamWriter);
                     }
@@ -173,12 +173,12 @@ namespace Obdanix.Aster.Core
                     // chosen above.
                     if (setsInFile > modalSetsPerFile)
                     {
-                        WriteFileTrailer(_solverStudyPath + AccountCandidateMessage.CancelPrototype(732) + (_commandFileCount - 1), streamWriter);
-                        streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(736));
+                        WriteFileTrailer(_solverStudyPath + AccountCandidateMessage.HiddenString(732) + (_commandFileCount - 1), streamWriter);
+                        streamWriter.WriteLine(AccountCandidateMessage.HiddenString(736));
                         streamWriter.Close();
                         setsInFile = 1;
                         _commandFileCount++;
-                        streamWriter = new StreamWriter(String.Format(AccountCandidateMessage.CancelPrototype(740), _workingDirectory, _commandFileCount - 1), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.CancelPrototype(728)));
+                        streamWriter = new StreamWriter(String.Format(AccountCandidateMessage.HiddenString(740), _workingDirectory, _commandFileCount - 1), false, System.Text.Encoding.GetEncoding(AccountCandidateMessage.HiddenString(728)));
                         WriteFileHeader(streamWriter);
                     }
                 }
@@ -198,7 +198,7 @@ namespace Obdanix.Aster.Core
                     // set. The warning is added once per modal set that reaches this point.
                     if (_timeHistoryFileCount == DefaultCount)
                     {
-                        Warnings.Add(AccountCandidateMessage.CancelPrototype(752));
+                        Warnings.Add(AccountCandidateMessage.HiddenString(752));
                         break;
                     }
                     WriteTimeHistoryCase(ti, cutOffFrequency, streamWriter);
@@ -208,32 +208,32 @@ namespace Obdanix.Aster.Core
                 // exists, even if none belongs to this set.
                 if (_solvedModel.RPrimCases.Count != 0)
                 {
-                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(756));
-                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(760));
-                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(764));
-                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(768));
-                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(772));
-                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(776));
-                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(780));
-                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(784));
-                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(788));
-                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(792));
-                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(796));
-                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(800));
-                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(804));
-                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(808));
-                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(812));
-                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(816));
-                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(820));
-                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(824));
-                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(768));
-                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(828));
-                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(776));
-                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(832));
-                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(800));
-                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(836));
-                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(808));
-                    streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(840));
+                    streamWriter.WriteLine(AccountCandidateMessage.HiddenString(756));
+                    streamWriter.WriteLine(AccountCandidateMessage.HiddenString(760));
+                    streamWriter.WriteLine(AccountCandidateMessage.HiddenString(764));
+                    streamWriter.WriteLine(AccountCandidateMessage.HiddenString(768));
+                    streamWriter.WriteLine(AccountCandidateMessage.HiddenString(772));
+                    streamWriter.WriteLine(AccountCandidateMessage.HiddenString(776));
+                    streamWriter.WriteLine(AccountCandidateMessage.HiddenString(780));
+                    streamWriter.WriteLine(AccountCandidateMessage.HiddenString(784));
+                    streamWriter.WriteLine(AccountCandidateMessage.HiddenString(788));
+                    streamWriter.WriteLine(AccountCandidateMessage.HiddenString(792));
+                    streamWriter.WriteLine(AccountCandidateMessage.HiddenString(796));
+                    streamWriter.WriteLine(AccountCandidateMessage.HiddenString(800));
+                    streamWriter.WriteLine(AccountCandidateMessage.HiddenString(804));
+                    streamWriter.WriteLine(AccountCandidateMessage.HiddenString(808));
+                    streamWriter.WriteLine(AccountCandidateMessage.HiddenString(812));
+                    streamWriter.WriteLine(AccountCandidateMessage.HiddenString(816));
+                    streamWriter.WriteLine(AccountCandidateMessage.HiddenString(820));
+                    streamWriter.WriteLine(AccountCandidateMessage.HiddenString(824));
+                    streamWriter.WriteLine(AccountCandidateMessage.HiddenString(768));
+                    streamWriter.WriteLine(AccountCandidateMessage.HiddenString(828));
+                    streamWriter.WriteLine(AccountCandidateMessage.HiddenString(776));
+                    streamWriter.WriteLine(AccountCandidateMessage.HiddenString(832));
+                    streamWriter.WriteLine(AccountCandidateMessage.HiddenString(800));
+                    streamWriter.WriteLine(AccountCandidateMessage.HiddenString(836));
+                    streamWriter.WriteLine(AccountCandidateMessage.HiddenString(808));
+                    streamWriter.WriteLine(AccountCandidateMessage.HiddenString(840));
                     foreach (RPrimCase rs in _solvedModel.RPrimCases)
                     {
                         if ((rs.ModalSet == null ? "" : rs.ModalSet) != modalSetName)
@@ -257,29 +257,29 @@ namespace Obdanix.Aster.Core
 
                 // This command closes each modal set and is written once per set, after that set's
                 // dynamic cases.
-                AsterCommand asterCommand2 = new AsterCommand(AccountCandidateMessage.CancelPrototype(844), "", "");
-                asterCommand2.Add_Ffield(AccountCandidateMessage.CancelPrototype(848));
-                asterCommand2.Add_FfieldField(AccountCandidateMessage.CancelPrototype(852), AccountCandidateMessage.CancelPrototype(684));
+                AsterCommand asterCommand2 = new AsterCommand(AccountCandidateMessage.HiddenString(844), "", "");
+                asterCommand2.Add_Ffield(AccountCandidateMessage.HiddenString(848));
+                asterCommand2.Add_FfieldField(AccountCandidateMessage.HiddenString(852), AccountCandidateMessage.HiddenString(684));
                 asterCommand2.Add_FfieldFieldSet();
-                asterCommand2.Add_FfieldField(AccountCandidateMessage.CancelPrototype(852), AccountCandidateMessage.CancelPrototype(856));
+                asterCommand2.Add_FfieldField(AccountCandidateMessage.HiddenString(852), AccountCandidateMessage.HiddenString(856));
                 asterCommand2.Add_FfieldFieldSet();
-                asterCommand2.Add_FfieldField(AccountCandidateMessage.CancelPrototype(852), AccountCandidateMessage.CancelPrototype(860));
+                asterCommand2.Add_FfieldField(AccountCandidateMessage.HiddenString(852), AccountCandidateMessage.HiddenString(860));
                 // At least one indexed entry is always written, even when _beamCount is zero or
                 // negative.
                 for (int index = 0; index < Math.Max(_beamCount, 1); index++)
                 {
                     asterCommand2.Add_FfieldFieldSet();
-                    asterCommand2.Add_FfieldField(AccountCandidateMessage.CancelPrototype(852), String.Format(AccountCandidateMessage.CancelPrototype(864), index));
+                    asterCommand2.Add_FfieldField(AccountCandidateMessage.HiddenString(852), String.Format(AccountCandidateMessage.HiddenString(864), index));
                 }
                 asterCommand2.Add_FfieldFieldSet();
-                asterCommand2.Add_FfieldField(AccountCandidateMessage.CancelPrototype(852), AccountCandidateMessage.CancelPrototype(868));
+                asterCommand2.Add_FfieldField(AccountCandidateMessage.HiddenString(852), AccountCandidateMessage.HiddenString(868));
                 asterCommand2.Output(streamWriter);
             }
 
             // This closes the file that holds the last modal set. Every earlier file was closed
             // when it rolled over.
-            WriteFileTrailer(_solverStudyPath + AccountCandidateMessage.CancelPrototype(732) + (_commandFileCount - 1), streamWriter);
-            streamWriter.WriteLine(AccountCandidateMessage.CancelPrototype(736));
+            WriteFileTrailer(_solverStudyPath + AccountCandidateMessage.HiddenString(732) + (_commandFileCount - 1), streamWriter);
+            streamWriter.WriteLine(AccountCandidateMessage.HiddenString(736));
             streamWriter.Close();
             return 0;
         }

@@ -56,7 +56,7 @@ namespace Obdanix.Aster.Core
         private void AddLinkSupport(Obdanix.MetaPiping.Core.Node nodeTube1, Obdanix.MetaPiping.Core.Node nodeTube2, Obdanix.MetaPiping.Core.Material material, Vector3D[] vs, double kx, double ky, double kz, double krx, double kry, double krz, bool isConponent)
         {
             var nodeCenter = new Obdanix.MetaPiping.Core.Node();
-            nodeCenter.Name = string.Format(AccountCandidateMessage.CancelPrototype(2904), _nextNodeNumber++);
+            nodeCenter.Name = string.Format(AccountCandidateMessage.HiddenString(2904), _nextNodeNumber++);
             nodeCenter.IsGenerated = true;
             nodeCenter.Coor = nodeTube2.Coor;
             _solvedModel.Nodes.Add(nodeCenter);

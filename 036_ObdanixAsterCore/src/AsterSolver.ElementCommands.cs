@@ -104,25 +104,25 @@ namespace Obdanix.Aster.Core
 
                 // Elements whose formatted modulus, Poisson ratio and expansion factor match share
                 // one group. The format precision therefore decides which elements merge.
-                string key = string.Format(Messages.AccountCandidateMessage.CancelPrototype(2496),
+                string key = string.Format(Messages.AccountCandidateMessage.HiddenString(2496),
                     modulus, poisson, alphaStart);
 
                 if (item is CMP.Core.Bend)
                 {
-                    AddToGroup(beams, key, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2500),
+                    AddToGroup(beams, key, string.Format(Messages.AccountCandidateMessage.HiddenString(2500),
                         item.Index));
                 }
                 else if (item is CMP.Core.Reducer)
                 {
                     // A reducer is split into two ends. The second end is keyed with the end
                     // expansion factor, so the two ends can land in different groups.
-                    AddToGroup(beams, key, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2504),
+                    AddToGroup(beams, key, string.Format(Messages.AccountCandidateMessage.HiddenString(2504),
                         item.Index));
 
-                    key = string.Format(Messages.AccountCandidateMessage.CancelPrototype(2496),
+                    key = string.Format(Messages.AccountCandidateMessage.HiddenString(2496),
                         modulus, poisson, alphaEnd);
 
-                    AddToGroup(beams, key, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2508),
+                    AddToGroup(beams, key, string.Format(Messages.AccountCandidateMessage.HiddenString(2508),
                         item.Index));
                 }
                 else
@@ -132,10 +132,10 @@ namespace Obdanix.Aster.Core
                     // In a nonlinear case, cables go to their own groups, which are written with
                     // an extra field.
                     if (beam != null && beam.IsCable && isNonLinear)
-                        AddToGroup(beamDup, key, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2512),
+                        AddToGroup(beamDup, key, string.Format(Messages.AccountCandidateMessage.HiddenString(2512),
                             item.Index));
                     else
-                        AddToGroup(beams, key, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2512),
+                        AddToGroup(beams, key, string.Format(Messages.AccountCandidateMessage.HiddenString(2512),
                             item.Index));
                 }
             }
@@ -147,11 +147,11 @@ namespace Obdanix.Aster.Core
             // gets assigned below.
             if (_beamCount == 0)
             {
-                command = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(2516),
-                    Messages.AccountCandidateMessage.CancelPrototype(2524), "");
+                command = new AsterCommand(Messages.AccountCandidateMessage.HiddenString(2516),
+                    Messages.AccountCandidateMessage.HiddenString(2524), "");
 
-                command.AddField(Messages.AccountCandidateMessage.CancelPrototype(2520),
-                    Messages.AccountCandidateMessage.CancelPrototype(2528));
+                command.AddField(Messages.AccountCandidateMessage.HiddenString(2520),
+                    Messages.AccountCandidateMessage.HiddenString(2528));
 
                 command.Output(output);
             }
@@ -161,12 +161,12 @@ namespace Obdanix.Aster.Core
                 {
                     var obj = beams.ElementAt(i);
 
-                    command = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(2516),
-                        string.Format(Messages.AccountCandidateMessage.CancelPrototype(864), i), "");
+                    command = new AsterCommand(Messages.AccountCandidateMessage.HiddenString(2516),
+                        string.Format(Messages.AccountCandidateMessage.HiddenString(864), i), "");
 
-                    command.AddField(Messages.AccountCandidateMessage.CancelPrototype(2520),
-                        string.Concat(Messages.AccountCandidateMessage.CancelPrototype(268), obj.Key,
-                        Messages.AccountCandidateMessage.CancelPrototype(276)));
+                    command.AddField(Messages.AccountCandidateMessage.HiddenString(2520),
+                        string.Concat(Messages.AccountCandidateMessage.HiddenString(268), obj.Key,
+                        Messages.AccountCandidateMessage.HiddenString(276)));
 
                     command.Output(output);
                 }
@@ -179,15 +179,15 @@ namespace Obdanix.Aster.Core
             {
                 var obj = beamDup.ElementAt(i);
 
-                command = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(2516),
-                    string.Format(Messages.AccountCandidateMessage.CancelPrototype(1248), i), "");
+                command = new AsterCommand(Messages.AccountCandidateMessage.HiddenString(2516),
+                    string.Format(Messages.AccountCandidateMessage.HiddenString(1248), i), "");
 
-                command.AddField(Messages.AccountCandidateMessage.CancelPrototype(2520),
-                    string.Concat(Messages.AccountCandidateMessage.CancelPrototype(268), obj.Key,
-                    Messages.AccountCandidateMessage.CancelPrototype(276)));
+                command.AddField(Messages.AccountCandidateMessage.HiddenString(2520),
+                    string.Concat(Messages.AccountCandidateMessage.HiddenString(268), obj.Key,
+                    Messages.AccountCandidateMessage.HiddenString(276)));
 
-                command.AddField(Messages.AccountCandidateMessage.CancelPrototype(2532),
-                    Messages.AccountCandidateMessage.CancelPrototype(2536));
+                command.AddField(Messages.AccountCandidateMessage.HiddenString(2532),
+                    Messages.AccountCandidateMessage.HiddenString(2536));
 
                 command.Output(output);
             }
@@ -245,7 +245,7 @@ namespace Obdanix.Aster.Core
                             group = new List<string>();
                             stiffnesses[stiffnessKey] = group;
                         }
-                        group.Add(string.Format(Messages.AccountCandidateMessage.CancelPrototype(2540), restraint.Index));
+                        group.Add(string.Format(Messages.AccountCandidateMessage.HiddenString(2540), restraint.Index));
 
                         if (nonLinear.K2m != nonLinear.K1m && nonLinear.FLm != 0.0)
                         {
@@ -262,7 +262,7 @@ namespace Obdanix.Aster.Core
                                 group = new List<string>();
                                 bilinears[lawKey] = group;
                             }
-                            group.Add(string.Format(Messages.AccountCandidateMessage.CancelPrototype(2544), restraint.Index));
+                            group.Add(string.Format(Messages.AccountCandidateMessage.HiddenString(2544), restraint.Index));
                         }
                     }
 
@@ -286,7 +286,7 @@ namespace Obdanix.Aster.Core
                             group = new List<string>();
                             stiffnesses[stiffnessKey] = group;
                         }
-                        group.Add(string.Format(Messages.AccountCandidateMessage.CancelPrototype(2548), restraint.Index));
+                        group.Add(string.Format(Messages.AccountCandidateMessage.HiddenString(2548), restraint.Index));
 
                         if (nonLinear.K2p != nonLinear.K1p && nonLinear.FLp != 0.0)
                         {
@@ -300,7 +300,7 @@ namespace Obdanix.Aster.Core
                                 group = new List<string>();
                                 bilinears[lawKey] = group;
                             }
-                            group.Add(string.Format(Messages.AccountCandidateMessage.CancelPrototype(2552), restraint.Index));
+                            group.Add(string.Format(Messages.AccountCandidateMessage.HiddenString(2552), restraint.Index));
                         }
                     }
                 }
@@ -363,7 +363,7 @@ namespace Obdanix.Aster.Core
                                     group = new List<string>();
                                     stiffnesses[downKey] = group;
                                 }
-                                group.Add(string.Format(Messages.AccountCandidateMessage.CancelPrototype(2556), soil.Node.Index));
+                                group.Add(string.Format(Messages.AccountCandidateMessage.HiddenString(2556), soil.Node.Index));
 
                                 var upKey = new Tuple<double, double, double, double>(2.0 * soil.Ku, 0.0, 0.0, 0.0);
                                 if (!stiffnesses.TryGetValue(upKey, out group))
@@ -371,7 +371,7 @@ namespace Obdanix.Aster.Core
                                     group = new List<string>();
                                     stiffnesses[upKey] = group;
                                 }
-                                group.Add(string.Format(Messages.AccountCandidateMessage.CancelPrototype(2560), soil.Node.Index));
+                                group.Add(string.Format(Messages.AccountCandidateMessage.HiddenString(2560), soil.Node.Index));
 
                                 if (soil.Gd != 0.0)
                                 {
@@ -381,7 +381,7 @@ namespace Obdanix.Aster.Core
                                         group = new List<string>();
                                         soilHardenings[downLaw] = group;
                                     }
-                                    group.Add(string.Format(Messages.AccountCandidateMessage.CancelPrototype(2564), soil.Node.Index));
+                                    group.Add(string.Format(Messages.AccountCandidateMessage.HiddenString(2564), soil.Node.Index));
                                 }
 
                                 if (soil.Gu != 0.0)
@@ -392,7 +392,7 @@ namespace Obdanix.Aster.Core
                                         group = new List<string>();
                                         soilHardenings[upLaw] = group;
                                     }
-                                    group.Add(string.Format(Messages.AccountCandidateMessage.CancelPrototype(2568), soil.Node.Index));
+                                    group.Add(string.Format(Messages.AccountCandidateMessage.HiddenString(2568), soil.Node.Index));
                                 }
                             }
                         }
@@ -408,7 +408,7 @@ namespace Obdanix.Aster.Core
                             nodes = new List<string>();
                             soilLaws[soilKey] = nodes;
                         }
-                        nodes.Add(string.Format(Messages.AccountCandidateMessage.CancelPrototype(1296), soil.Node.Index));
+                        nodes.Add(string.Format(Messages.AccountCandidateMessage.HiddenString(1296), soil.Node.Index));
                     }
                 }
                 #endregion
@@ -436,7 +436,7 @@ namespace Obdanix.Aster.Core
                             group = new List<string>();
                             stiffnesses[gapKey] = group;
                         }
-                        group.Add(string.Format(Messages.AccountCandidateMessage.CancelPrototype(2512), element.Index));
+                        group.Add(string.Format(Messages.AccountCandidateMessage.HiddenString(2512), element.Index));
                     }
                 }
                 #endregion
@@ -449,28 +449,28 @@ namespace Obdanix.Aster.Core
                 {
                     var stiffness = stiffnesses.ElementAt(i).Key;
 
-                    command = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(2516),
-                        string.Format(Messages.AccountCandidateMessage.CancelPrototype(1232), i), "");
+                    command = new AsterCommand(Messages.AccountCandidateMessage.HiddenString(2516),
+                        string.Format(Messages.AccountCandidateMessage.HiddenString(1232), i), "");
 
-                    command.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(2572));
+                    command.Add_Ffield(Messages.AccountCandidateMessage.HiddenString(2572));
 
-                    command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(2576), stiffness.Item1.ToString());
-                    command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(2580), stiffness.Item2.ToString());
-                    command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(2584), stiffness.Item3.ToString());
-                    command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(2588), stiffness.Item4.ToString());
-                    command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(2592), stiffness.Item4.ToString());
+                    command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(2576), stiffness.Item1.ToString());
+                    command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(2580), stiffness.Item2.ToString());
+                    command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(2584), stiffness.Item3.ToString());
+                    command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(2588), stiffness.Item4.ToString());
+                    command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(2592), stiffness.Item4.ToString());
 
                     command.Output(output);
                 }
 
-                command = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(2596),
-                    Messages.AccountCandidateMessage.CancelPrototype(1256), "");
+                command = new AsterCommand(Messages.AccountCandidateMessage.HiddenString(2596),
+                    Messages.AccountCandidateMessage.HiddenString(1256), "");
 
-                command.AddField(Messages.AccountCandidateMessage.CancelPrototype(888),
-                    Messages.AccountCandidateMessage.CancelPrototype(2600));
+                command.AddField(Messages.AccountCandidateMessage.HiddenString(888),
+                    Messages.AccountCandidateMessage.HiddenString(2600));
 
-                command.AddField(Messages.AccountCandidateMessage.CancelPrototype(880),
-                    Messages.AccountCandidateMessage.CancelPrototype(2604));
+                command.AddField(Messages.AccountCandidateMessage.HiddenString(880),
+                    Messages.AccountCandidateMessage.HiddenString(2604));
 
                 command.Output(output);
 
@@ -500,14 +500,14 @@ namespace Obdanix.Aster.Core
 
                 for (int i = 0; i < limits.Count; i++)
                 {
-                    command = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(2596),
-                        string.Format(Messages.AccountCandidateMessage.CancelPrototype(1252), i), "");
+                    command = new AsterCommand(Messages.AccountCandidateMessage.HiddenString(2596),
+                        string.Format(Messages.AccountCandidateMessage.HiddenString(1252), i), "");
 
-                    command.AddField(Messages.AccountCandidateMessage.CancelPrototype(888),
-                        string.Format(Messages.AccountCandidateMessage.CancelPrototype(2608), limits[i]));
+                    command.AddField(Messages.AccountCandidateMessage.HiddenString(888),
+                        string.Format(Messages.AccountCandidateMessage.HiddenString(2608), limits[i]));
 
-                    command.AddField(Messages.AccountCandidateMessage.CancelPrototype(880),
-                        Messages.AccountCandidateMessage.CancelPrototype(2604));
+                    command.AddField(Messages.AccountCandidateMessage.HiddenString(880),
+                        Messages.AccountCandidateMessage.HiddenString(2604));
 
                     command.Output(output);
                 }
@@ -516,23 +516,23 @@ namespace Obdanix.Aster.Core
                 {
                     var law = bilinears.ElementAt(i).Key;
 
-                    command = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(2516),
-                        string.Format(Messages.AccountCandidateMessage.CancelPrototype(1236), i), "");
+                    command = new AsterCommand(Messages.AccountCandidateMessage.HiddenString(2516),
+                        string.Format(Messages.AccountCandidateMessage.HiddenString(1236), i), "");
 
-                    command.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(2612));
+                    command.Add_Ffield(Messages.AccountCandidateMessage.HiddenString(2612));
 
-                    command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(2616),
-                        string.Format(Messages.AccountCandidateMessage.CancelPrototype(1252), limits.IndexOf(law.Item1)));
+                    command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(2616),
+                        string.Format(Messages.AccountCandidateMessage.HiddenString(1252), limits.IndexOf(law.Item1)));
 
                     // A zero second slope has no limit entry. It is written with the fixed name
                     // used for the base limit command above, never with an index.
-                    command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(2620),
+                    command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(2620),
                         law.Item2 == 0.0
-                            ? Messages.AccountCandidateMessage.CancelPrototype(1256)
-                            : string.Format(Messages.AccountCandidateMessage.CancelPrototype(1252), limits.IndexOf(law.Item2)));
+                            ? Messages.AccountCandidateMessage.HiddenString(1256)
+                            : string.Format(Messages.AccountCandidateMessage.HiddenString(1252), limits.IndexOf(law.Item2)));
 
-                    command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(2624),
-                        string.Format(Messages.AccountCandidateMessage.CancelPrototype(1484), law.Item3));
+                    command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(2624),
+                        string.Format(Messages.AccountCandidateMessage.HiddenString(1484), law.Item3));
 
                     command.Output(output);
                 }
@@ -541,38 +541,38 @@ namespace Obdanix.Aster.Core
                 {
                     var law = soilLaws.ElementAt(i).Key;
 
-                    command = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(2516),
-                        string.Format(Messages.AccountCandidateMessage.CancelPrototype(1240), i), "");
+                    command = new AsterCommand(Messages.AccountCandidateMessage.HiddenString(2516),
+                        string.Format(Messages.AccountCandidateMessage.HiddenString(1240), i), "");
 
-                    command.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(2612));
+                    command.Add_Ffield(Messages.AccountCandidateMessage.HiddenString(2612));
 
                     if (law.Item1 != 0.0)
                     {
-                        command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(2616),
-                            string.Format(Messages.AccountCandidateMessage.CancelPrototype(1252), limits.IndexOf(law.Item1)));
-                        command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(2620),
-                            Messages.AccountCandidateMessage.CancelPrototype(1256));
-                        command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(2624),
+                        command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(2616),
+                            string.Format(Messages.AccountCandidateMessage.HiddenString(1252), limits.IndexOf(law.Item1)));
+                        command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(2620),
+                            Messages.AccountCandidateMessage.HiddenString(1256));
+                        command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(2624),
                             law.Item2.ToString());
                     }
 
                     if (law.Item3 != 0.0)
                     {
-                        command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(2628),
-                            string.Format(Messages.AccountCandidateMessage.CancelPrototype(1252), limits.IndexOf(law.Item3)));
-                        command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(2632),
-                            Messages.AccountCandidateMessage.CancelPrototype(1256));
-                        command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(2636),
+                        command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(2628),
+                            string.Format(Messages.AccountCandidateMessage.HiddenString(1252), limits.IndexOf(law.Item3)));
+                        command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(2632),
+                            Messages.AccountCandidateMessage.HiddenString(1256));
+                        command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(2636),
                             law.Item4.ToString());
                     }
 
                     if (law.Item5 != 0.0)
                     {
-                        command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(2640),
-                            string.Format(Messages.AccountCandidateMessage.CancelPrototype(1252), limits.IndexOf(law.Item5)));
-                        command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(2644),
-                            Messages.AccountCandidateMessage.CancelPrototype(1256));
-                        command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(2648),
+                        command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(2640),
+                            string.Format(Messages.AccountCandidateMessage.HiddenString(1252), limits.IndexOf(law.Item5)));
+                        command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(2644),
+                            Messages.AccountCandidateMessage.HiddenString(1256));
+                        command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(2648),
                             law.Item6.ToString());
                     }
 
@@ -583,28 +583,28 @@ namespace Obdanix.Aster.Core
                 {
                     var law = soilHardenings.ElementAt(i).Key;
 
-                    command = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(872),
-                        string.Format(Messages.AccountCandidateMessage.CancelPrototype(1260), i), "");
+                    command = new AsterCommand(Messages.AccountCandidateMessage.HiddenString(872),
+                        string.Format(Messages.AccountCandidateMessage.HiddenString(1260), i), "");
 
-                    command.AddField(Messages.AccountCandidateMessage.CancelPrototype(880),
-                        Messages.AccountCandidateMessage.CancelPrototype(2652));
+                    command.AddField(Messages.AccountCandidateMessage.HiddenString(880),
+                        Messages.AccountCandidateMessage.HiddenString(2652));
 
                     // The three numbers are the yield point and two ordinates built from the key
                     // (2K, K·1e-6, G). Example: Kd = 1000, Gd = 0.01 gives key (2000, 0.001,
                     // 0.01), so the values written are 0.01, 20 and 20 + 0.001·0.99 ≈ 20.00099.
-                    command.AddField(Messages.AccountCandidateMessage.CancelPrototype(888),
-                        string.Format(Messages.AccountCandidateMessage.CancelPrototype(2656), law.Item3,
+                    command.AddField(Messages.AccountCandidateMessage.HiddenString(888),
+                        string.Format(Messages.AccountCandidateMessage.HiddenString(2656), law.Item3,
                         law.Item1 * law.Item3, law.Item1 * law.Item3 + law.Item2 * (1.0 - law.Item3)));
 
                     command.Output(output);
 
-                    command = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(2516),
-                        string.Format(Messages.AccountCandidateMessage.CancelPrototype(1244), i), "");
+                    command = new AsterCommand(Messages.AccountCandidateMessage.HiddenString(2516),
+                        string.Format(Messages.AccountCandidateMessage.HiddenString(1244), i), "");
 
-                    command.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(2660));
+                    command.Add_Ffield(Messages.AccountCandidateMessage.HiddenString(2660));
 
-                    command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(36),
-                        string.Format(Messages.AccountCandidateMessage.CancelPrototype(1260), i));
+                    command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(36),
+                        string.Format(Messages.AccountCandidateMessage.HiddenString(1260), i));
 
                     command.Output(output);
                 }
@@ -621,24 +621,24 @@ namespace Obdanix.Aster.Core
             }
 
             #region Assignment of characteristics
-            command = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(2664),
-                Messages.AccountCandidateMessage.CancelPrototype(868), "");
+            command = new AsterCommand(Messages.AccountCandidateMessage.HiddenString(2664),
+                Messages.AccountCandidateMessage.HiddenString(868), "");
 
-            command.AddField(Messages.AccountCandidateMessage.CancelPrototype(2436),
-                Messages.AccountCandidateMessage.CancelPrototype(2424));
+            command.AddField(Messages.AccountCandidateMessage.HiddenString(2436),
+                Messages.AccountCandidateMessage.HiddenString(2424));
 
-            command.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(1636));
+            command.Add_Ffield(Messages.AccountCandidateMessage.HiddenString(1636));
 
             // This branch mirrors the fallback command written when there are no beam groups.
             if (beams.Count == 0)
             {
                 command.Add_FfieldFieldSet();
 
-                command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(2668),
-                    Messages.AccountCandidateMessage.CancelPrototype(2524));
+                command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(2668),
+                    Messages.AccountCandidateMessage.HiddenString(2524));
 
-                command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(2032),
-                    Messages.AccountCandidateMessage.CancelPrototype(1144));
+                command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(2032),
+                    Messages.AccountCandidateMessage.HiddenString(1144));
             }
             else
             {
@@ -647,15 +647,15 @@ namespace Obdanix.Aster.Core
                     var obj = beams.ElementAt(i);
 
                     command.Add_FfieldFieldSet();
-                    command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1092), "");
+                    command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(1092), "");
 
                     foreach (var value in obj.Value)
                     {
                         command.Add_FfieldFieldValue(value);
                     }
 
-                    command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(2668),
-                        string.Format(Messages.AccountCandidateMessage.CancelPrototype(864), i));
+                    command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(2668),
+                        string.Format(Messages.AccountCandidateMessage.HiddenString(864), i));
                 }
             }
 
@@ -666,9 +666,9 @@ namespace Obdanix.Aster.Core
                 for (int i = 0; i < beamDup.Count; i++)
                 {
                     command.Add_FfieldFieldSet();
-                    command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(2668),
-                        string.Format(Messages.AccountCandidateMessage.CancelPrototype(1248), i));
-                    command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1092), "");
+                    command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(2668),
+                        string.Format(Messages.AccountCandidateMessage.HiddenString(1248), i));
+                    command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(1092), "");
 
                     foreach (var value in beamDup.ElementAt(i).Value)
                     {
@@ -679,9 +679,9 @@ namespace Obdanix.Aster.Core
                 for (int i = 0; i < stiffnesses.Count; i++)
                 {
                     command.Add_FfieldFieldSet();
-                    command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(2668),
-                        string.Format(Messages.AccountCandidateMessage.CancelPrototype(1232), i));
-                    command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1092), "");
+                    command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(2668),
+                        string.Format(Messages.AccountCandidateMessage.HiddenString(1232), i));
+                    command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(1092), "");
 
                     foreach (var value in stiffnesses.ElementAt(i).Value)
                     {
@@ -692,9 +692,9 @@ namespace Obdanix.Aster.Core
                 for (int i = 0; i < bilinears.Count; i++)
                 {
                     command.Add_FfieldFieldSet();
-                    command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(2668),
-                        string.Format(Messages.AccountCandidateMessage.CancelPrototype(1236), i));
-                    command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1092), "");
+                    command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(2668),
+                        string.Format(Messages.AccountCandidateMessage.HiddenString(1236), i));
+                    command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(1092), "");
 
                     foreach (var value in bilinears.ElementAt(i).Value)
                     {
@@ -705,9 +705,9 @@ namespace Obdanix.Aster.Core
                 for (int i = 0; i < soilLaws.Count; i++)
                 {
                     command.Add_FfieldFieldSet();
-                    command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(2668),
-                        string.Format(Messages.AccountCandidateMessage.CancelPrototype(1240), i));
-                    command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1092), "");
+                    command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(2668),
+                        string.Format(Messages.AccountCandidateMessage.HiddenString(1240), i));
+                    command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(1092), "");
 
                     foreach (var value in soilLaws.ElementAt(i).Value)
                     {
@@ -718,9 +718,9 @@ namespace Obdanix.Aster.Core
                 for (int i = 0; i < soilHardenings.Count; i++)
                 {
                     command.Add_FfieldFieldSet();
-                    command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(2668),
-                        string.Format(Messages.AccountCandidateMessage.CancelPrototype(1244), i));
-                    command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1092), "");
+                    command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(2668),
+                        string.Format(Messages.AccountCandidateMessage.HiddenString(1244), i));
+                    command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(1092), "");
 
                     foreach (var value in soilHardenings.ElementAt(i).Value)
                     {

@@ -235,7 +235,7 @@ namespace Obdanix.Aster.Core
             // both components zero.
             if (stratify.Type == StratificationType.Transient)
             {
-                Warnings.Add(AccountCandidateMessage.CancelPrototype(3088));
+                Warnings.Add(AccountCandidateMessage.HiddenString(3088));
                 return;
             }
             // Types ordered after Equivalent take Gu and Gv as given gradients and skip the
@@ -268,7 +268,7 @@ namespace Obdanix.Aster.Core
             // and Gradient raise warning 3092 instead.
             if (pipe is Reducer && stratify.Type < StratificationType.Equivalent)
             {
-                Warnings.Add(AccountCandidateMessage.CancelPrototype(3092));
+                Warnings.Add(AccountCandidateMessage.HiddenString(3092));
                 return;
             }
 

@@ -10,7 +10,7 @@ namespace Obdanix.Aster.Core
         private string GetLevelName(RLevel level)
         {
             // Only an empty name gets the stock name; a null name is returned unchanged.
-            return level.Name != "" ? level.Name : Messages.AccountCandidateMessage.CancelPrototype(1808);
+            return level.Name != "" ? level.Name : Messages.AccountCandidateMessage.HiddenString(1808);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -49,11 +49,11 @@ namespace Obdanix.Aster.Core
                 // example, "C:\a\b" gives "c/a/b" between the two messages. The path needs at
                 // least two characters.
                 string str = path.Replace('\\', '/');
-                return Messages.AccountCandidateMessage.CancelPrototype(3096) + str.Substring(0, 1).ToLower() + str.Substring(2) + Messages.AccountCandidateMessage.CancelPrototype(3100);
+                return Messages.AccountCandidateMessage.HiddenString(3096) + str.Substring(0, 1).ToLower() + str.Substring(2) + Messages.AccountCandidateMessage.HiddenString(3100);
             }
             else
             {
-                return path + Messages.AccountCandidateMessage.CancelPrototype(124);
+                return path + Messages.AccountCandidateMessage.HiddenString(124);
             }
         }
 

@@ -40,12 +40,12 @@ namespace Obdanix.Aster.Core
             WriteElementGroups(null, true, writer);
             WriteSectionCharacteristics(null, true, writer);
 
-            cmd = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(1268), Messages.AccountCandidateMessage.CancelPrototype(856), "");
-            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1028), Messages.AccountCandidateMessage.CancelPrototype(1032));
-            cmd.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(1272));
-            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1276), Messages.AccountCandidateMessage.CancelPrototype(1280));
+            cmd = new AsterCommand(Messages.AccountCandidateMessage.HiddenString(1268), Messages.AccountCandidateMessage.HiddenString(856), "");
+            cmd.AddField(Messages.AccountCandidateMessage.HiddenString(1028), Messages.AccountCandidateMessage.HiddenString(1032));
+            cmd.Add_Ffield(Messages.AccountCandidateMessage.HiddenString(1272));
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(1276), Messages.AccountCandidateMessage.HiddenString(1280));
             cmd.Add_FfieldField(
-                "", Messages.AccountCandidateMessage.CancelPrototype(1284));
+                "", Messages.AccountCandidateMessage.HiddenString(1284));
             cmd.Output(writer);
 
             // groupNames records every group name in creation order. The element command and the
@@ -75,13 +75,13 @@ namespace Obdanix.Aster.Core
                         // node position within the link and the dof index. Link 2, node 1, dof 4
                         // gives the arguments (2, 1, 4), so each triple yields a distinct name as
                         // long as the format uses all three.
-                        groupName = string.Format(Messages.AccountCandidateMessage.CancelPrototype(1288), linkIndex, nodeIndex, dof);
+                        groupName = string.Format(Messages.AccountCandidateMessage.HiddenString(1288), linkIndex, nodeIndex, dof);
                         groupNames.Add(groupName);
 
-                        cmd = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(1268), groupName, "");
-                        cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1028), Messages.AccountCandidateMessage.CancelPrototype(1032));
-                        cmd.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(1292));
-                        cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1276), string.Format(Messages.AccountCandidateMessage.CancelPrototype(1296), link.NodeList[nodeIndex].Index));
+                        cmd = new AsterCommand(Messages.AccountCandidateMessage.HiddenString(1268), groupName, "");
+                        cmd.AddField(Messages.AccountCandidateMessage.HiddenString(1028), Messages.AccountCandidateMessage.HiddenString(1032));
+                        cmd.Add_Ffield(Messages.AccountCandidateMessage.HiddenString(1292));
+                        cmd.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(1276), string.Format(Messages.AccountCandidateMessage.HiddenString(1296), link.NodeList[nodeIndex].Index));
 
                         // Indices 0-2 select a translational direction along link.LocalAxes[dof];
                         // indices 3-5 reuse the same three axes through dof - 3, so a rotation
@@ -91,7 +91,7 @@ namespace Obdanix.Aster.Core
                         {
                             cmd.Add_FfieldField(
                                 "",
-                              string.Format(Messages.AccountCandidateMessage.CancelPrototype(1300),
+                              string.Format(Messages.AccountCandidateMessage.HiddenString(1300),
                                 link.LocalAxes[dof].X,
                                 link.LocalAxes[dof].Y,
                                 link.LocalAxes[dof].Z));
@@ -100,7 +100,7 @@ namespace Obdanix.Aster.Core
                         {
                             cmd.Add_FfieldField(
                                 "",
-                                string.Format(Messages.AccountCandidateMessage.CancelPrototype(1304),
+                                string.Format(Messages.AccountCandidateMessage.HiddenString(1304),
                                 link.LocalAxes[dof - 3].X,
                                 link.LocalAxes[dof - 3].Y,
                                 link.LocalAxes[dof - 3].Z));
@@ -111,54 +111,54 @@ namespace Obdanix.Aster.Core
                 }
             }
 
-            cmd = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(1308), Messages.AccountCandidateMessage.CancelPrototype(604), "");
-            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1028), Messages.AccountCandidateMessage.CancelPrototype(1032));
-            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1036), Messages.AccountCandidateMessage.CancelPrototype(868));
-            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1040), Messages.AccountCandidateMessage.CancelPrototype(860));
-            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1312), Messages.AccountCandidateMessage.CancelPrototype(856));
-            cmd.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(1316));
+            cmd = new AsterCommand(Messages.AccountCandidateMessage.HiddenString(1308), Messages.AccountCandidateMessage.HiddenString(604), "");
+            cmd.AddField(Messages.AccountCandidateMessage.HiddenString(1028), Messages.AccountCandidateMessage.HiddenString(1032));
+            cmd.AddField(Messages.AccountCandidateMessage.HiddenString(1036), Messages.AccountCandidateMessage.HiddenString(868));
+            cmd.AddField(Messages.AccountCandidateMessage.HiddenString(1040), Messages.AccountCandidateMessage.HiddenString(860));
+            cmd.AddField(Messages.AccountCandidateMessage.HiddenString(1312), Messages.AccountCandidateMessage.HiddenString(856));
+            cmd.Add_Ffield(Messages.AccountCandidateMessage.HiddenString(1316));
             // Each group written above gets its own field set, and its name is used twice: once
             // wrapped in the same delimiter on both sides, and once bare.
             foreach (string name in groupNames)
             {
                 cmd.Add_FfieldFieldSet();
-                cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1320), Messages.AccountCandidateMessage.CancelPrototype(1324) + name + Messages.AccountCandidateMessage.CancelPrototype(1324));
-                cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1328), name);
+                cmd.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(1320), Messages.AccountCandidateMessage.HiddenString(1324) + name + Messages.AccountCandidateMessage.HiddenString(1324));
+                cmd.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(1328), name);
             }
-            cmd.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(1176));
-            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1180), Messages.AccountCandidateMessage.CancelPrototype(1172));
-            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1184), Messages.AccountCandidateMessage.CancelPrototype(1188));
+            cmd.Add_Ffield(Messages.AccountCandidateMessage.HiddenString(1176));
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(1180), Messages.AccountCandidateMessage.HiddenString(1172));
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(1184), Messages.AccountCandidateMessage.HiddenString(1188));
             cmd.Output(writer);
 
-            cmd = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(1204), Messages.AccountCandidateMessage.CancelPrototype(604), "");
-            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1208), Messages.AccountCandidateMessage.CancelPrototype(604));
-            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1212), Messages.AccountCandidateMessage.CancelPrototype(604));
-            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1216), Messages.AccountCandidateMessage.CancelPrototype(1220));
-            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1224), Messages.AccountCandidateMessage.CancelPrototype(1228));
+            cmd = new AsterCommand(Messages.AccountCandidateMessage.HiddenString(1204), Messages.AccountCandidateMessage.HiddenString(604), "");
+            cmd.AddField(Messages.AccountCandidateMessage.HiddenString(1208), Messages.AccountCandidateMessage.HiddenString(604));
+            cmd.AddField(Messages.AccountCandidateMessage.HiddenString(1212), Messages.AccountCandidateMessage.HiddenString(604));
+            cmd.AddField(Messages.AccountCandidateMessage.HiddenString(1216), Messages.AccountCandidateMessage.HiddenString(1220));
+            cmd.AddField(Messages.AccountCandidateMessage.HiddenString(1224), Messages.AccountCandidateMessage.HiddenString(1228));
             cmd.Output(writer);
-            DefineFactory(Messages.AccountCandidateMessage.CancelPrototype(604), 0, writer);
+            DefineFactory(Messages.AccountCandidateMessage.HiddenString(604), 0, writer);
 
-            cmd = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(844), "", "");
-            cmd.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(848));
-            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(852), Messages.AccountCandidateMessage.CancelPrototype(604));
+            cmd = new AsterCommand(Messages.AccountCandidateMessage.HiddenString(844), "", "");
+            cmd.Add_Ffield(Messages.AccountCandidateMessage.HiddenString(848));
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(852), Messages.AccountCandidateMessage.HiddenString(604));
             cmd.Add_FfieldFieldSet();
-            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(852), Messages.AccountCandidateMessage.CancelPrototype(856));
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(852), Messages.AccountCandidateMessage.HiddenString(856));
             foreach (string name in groupNames)
             {
                 cmd.Add_FfieldFieldSet();
-                cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(852), name);
+                cmd.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(852), name);
             }
             cmd.Add_FfieldFieldSet();
-            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(852), Messages.AccountCandidateMessage.CancelPrototype(860));
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(852), Messages.AccountCandidateMessage.HiddenString(860));
             // Math.Max(_beamCount, 1) makes sure at least one numbered entry is emitted, even when
             // _beamCount is zero or negative. With _beamCount = 3 the entries are numbered 0, 1 and 2.
             for (index = 0; index < Math.Max(_beamCount, 1); index++)
             {
                 cmd.Add_FfieldFieldSet();
-                cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(852), string.Format(Messages.AccountCandidateMessage.CancelPrototype(864), index));
+                cmd.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(852), string.Format(Messages.AccountCandidateMessage.HiddenString(864), index));
             }
             cmd.Add_FfieldFieldSet();
-            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(852), Messages.AccountCandidateMessage.CancelPrototype(868));
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(852), Messages.AccountCandidateMessage.HiddenString(868));
             cmd.Output(writer);
         }
 
@@ -177,79 +177,79 @@ namespace Obdanix.Aster.Core
             WriteElementGroups(refCase, true, writer);
             WriteSectionCharacteristics(refCase, true, writer);
 
-            cmd = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(1268), Messages.AccountCandidateMessage.CancelPrototype(856), "");
-            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1028), Messages.AccountCandidateMessage.CancelPrototype(1032));
-            cmd.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(1272));
-            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1276), Messages.AccountCandidateMessage.CancelPrototype(1280));
+            cmd = new AsterCommand(Messages.AccountCandidateMessage.HiddenString(1268), Messages.AccountCandidateMessage.HiddenString(856), "");
+            cmd.AddField(Messages.AccountCandidateMessage.HiddenString(1028), Messages.AccountCandidateMessage.HiddenString(1032));
+            cmd.Add_Ffield(Messages.AccountCandidateMessage.HiddenString(1272));
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(1276), Messages.AccountCandidateMessage.HiddenString(1280));
             cmd.Add_FfieldField(
-                "", Messages.AccountCandidateMessage.CancelPrototype(1284));
+                "", Messages.AccountCandidateMessage.HiddenString(1284));
             cmd.Output(writer);
 
-            cmd = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(1332), "", "");
-            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1028), Messages.AccountCandidateMessage.CancelPrototype(1032));
-            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1036), Messages.AccountCandidateMessage.CancelPrototype(868));
-            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1040), Messages.AccountCandidateMessage.CancelPrototype(860));
-            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1048), Messages.AccountCandidateMessage.CancelPrototype(856));
-            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1336), Messages.AccountCandidateMessage.CancelPrototype(1340));
-            cmd.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(1344));
-            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1160), Messages.AccountCandidateMessage.CancelPrototype(1348));
-            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1352), Messages.AccountCandidateMessage.CancelPrototype(1356));
+            cmd = new AsterCommand(Messages.AccountCandidateMessage.HiddenString(1332), "", "");
+            cmd.AddField(Messages.AccountCandidateMessage.HiddenString(1028), Messages.AccountCandidateMessage.HiddenString(1032));
+            cmd.AddField(Messages.AccountCandidateMessage.HiddenString(1036), Messages.AccountCandidateMessage.HiddenString(868));
+            cmd.AddField(Messages.AccountCandidateMessage.HiddenString(1040), Messages.AccountCandidateMessage.HiddenString(860));
+            cmd.AddField(Messages.AccountCandidateMessage.HiddenString(1048), Messages.AccountCandidateMessage.HiddenString(856));
+            cmd.AddField(Messages.AccountCandidateMessage.HiddenString(1336), Messages.AccountCandidateMessage.HiddenString(1340));
+            cmd.Add_Ffield(Messages.AccountCandidateMessage.HiddenString(1344));
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(1160), Messages.AccountCandidateMessage.HiddenString(1348));
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(1352), Messages.AccountCandidateMessage.HiddenString(1356));
             cmd.Add_FfieldFieldSet();
-            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1160), Messages.AccountCandidateMessage.CancelPrototype(1360));
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(1160), Messages.AccountCandidateMessage.HiddenString(1360));
             // The consistent or lumped choice for masses comes from _solvedModel.ConsistentMasses,
             // so the same switch governs every case written.
             if (_solvedModel.ConsistentMasses)
-                cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1352), Messages.AccountCandidateMessage.CancelPrototype(1364));
+                cmd.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(1352), Messages.AccountCandidateMessage.HiddenString(1364));
             else
-                cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1352), Messages.AccountCandidateMessage.CancelPrototype(1368));
+                cmd.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(1352), Messages.AccountCandidateMessage.HiddenString(1368));
             cmd.Output(writer);
 
-            cmd = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(1372), Messages.AccountCandidateMessage.CancelPrototype(684), "");
-            cmd.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(1376));
-            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1184), Messages.AccountCandidateMessage.CancelPrototype(1380));
-            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1384), Messages.AccountCandidateMessage.CancelPrototype(1388));
-            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1392), Messages.AccountCandidateMessage.CancelPrototype(1396));
-            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1400), Messages.AccountCandidateMessage.CancelPrototype(1404));
-            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1036), Messages.AccountCandidateMessage.CancelPrototype(868));
-            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1040), Messages.AccountCandidateMessage.CancelPrototype(860));
+            cmd = new AsterCommand(Messages.AccountCandidateMessage.HiddenString(1372), Messages.AccountCandidateMessage.HiddenString(684), "");
+            cmd.Add_Ffield(Messages.AccountCandidateMessage.HiddenString(1376));
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(1184), Messages.AccountCandidateMessage.HiddenString(1380));
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(1384), Messages.AccountCandidateMessage.HiddenString(1388));
+            cmd.AddField(Messages.AccountCandidateMessage.HiddenString(1392), Messages.AccountCandidateMessage.HiddenString(1396));
+            cmd.AddField(Messages.AccountCandidateMessage.HiddenString(1400), Messages.AccountCandidateMessage.HiddenString(1404));
+            cmd.AddField(Messages.AccountCandidateMessage.HiddenString(1036), Messages.AccountCandidateMessage.HiddenString(868));
+            cmd.AddField(Messages.AccountCandidateMessage.HiddenString(1040), Messages.AccountCandidateMessage.HiddenString(860));
             // The same cutOffFrequency test is repeated below and must stay in step with this one. A nonzero
             // value selects the frequency keyword here and the formatted frequency there. Zero
             // selects the alternative keyword here and the integer maxModes there.
             if (cutOffFrequency != 0d)
-                cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1352), Messages.AccountCandidateMessage.CancelPrototype(1412));
+                cmd.AddField(Messages.AccountCandidateMessage.HiddenString(1352), Messages.AccountCandidateMessage.HiddenString(1412));
             else
-                cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1352), Messages.AccountCandidateMessage.CancelPrototype(1408));
-            cmd.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(1416));
+                cmd.AddField(Messages.AccountCandidateMessage.HiddenString(1352), Messages.AccountCandidateMessage.HiddenString(1408));
+            cmd.Add_Ffield(Messages.AccountCandidateMessage.HiddenString(1416));
             // Only an exact zero counts as no cut-off frequency, so a tiny nonzero cutOffFrequency still selects the
             // frequency band.
             if (cutOffFrequency != 0d)
-                cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1424), string.Format(Messages.AccountCandidateMessage.CancelPrototype(1428), cutOffFrequency));
+                cmd.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(1424), string.Format(Messages.AccountCandidateMessage.HiddenString(1428), cutOffFrequency));
             else
-                cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1420), maxModes.ToString());
-            cmd.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(1432));
-            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1436), Messages.AccountCandidateMessage.CancelPrototype(1172));
-            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1440), Messages.AccountCandidateMessage.CancelPrototype(1144));
-            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1444), Messages.AccountCandidateMessage.CancelPrototype(1144));
-            cmd.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(1176));
-            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1184), Messages.AccountCandidateMessage.CancelPrototype(1448));
-            cmd.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1192), Messages.AccountCandidateMessage.CancelPrototype(972));
+                cmd.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(1420), maxModes.ToString());
+            cmd.Add_Ffield(Messages.AccountCandidateMessage.HiddenString(1432));
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(1436), Messages.AccountCandidateMessage.HiddenString(1172));
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(1440), Messages.AccountCandidateMessage.HiddenString(1144));
+            cmd.AddField(Messages.AccountCandidateMessage.HiddenString(1444), Messages.AccountCandidateMessage.HiddenString(1144));
+            cmd.Add_Ffield(Messages.AccountCandidateMessage.HiddenString(1176));
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(1184), Messages.AccountCandidateMessage.HiddenString(1448));
+            cmd.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(1192), Messages.AccountCandidateMessage.HiddenString(972));
             cmd.Output(writer);
 
-            cmd = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(1204), Messages.AccountCandidateMessage.CancelPrototype(684), "");
-            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1208), Messages.AccountCandidateMessage.CancelPrototype(684));
-            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1212), Messages.AccountCandidateMessage.CancelPrototype(684));
-            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1216), Messages.AccountCandidateMessage.CancelPrototype(1220));
-            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1224), Messages.AccountCandidateMessage.CancelPrototype(1228));
-            cmd.AddField(Messages.AccountCandidateMessage.CancelPrototype(1040), Messages.AccountCandidateMessage.CancelPrototype(860));
+            cmd = new AsterCommand(Messages.AccountCandidateMessage.HiddenString(1204), Messages.AccountCandidateMessage.HiddenString(684), "");
+            cmd.AddField(Messages.AccountCandidateMessage.HiddenString(1208), Messages.AccountCandidateMessage.HiddenString(684));
+            cmd.AddField(Messages.AccountCandidateMessage.HiddenString(1212), Messages.AccountCandidateMessage.HiddenString(684));
+            cmd.AddField(Messages.AccountCandidateMessage.HiddenString(1216), Messages.AccountCandidateMessage.HiddenString(1220));
+            cmd.AddField(Messages.AccountCandidateMessage.HiddenString(1224), Messages.AccountCandidateMessage.HiddenString(1228));
+            cmd.AddField(Messages.AccountCandidateMessage.HiddenString(1040), Messages.AccountCandidateMessage.HiddenString(860));
             cmd.Output(writer);
 
             // DefineFactory receives setIndex here, while WriteExternalCases passes 0, which keeps the base
             // definition separate from the per-case one.
-            DefineFactory(Messages.AccountCandidateMessage.CancelPrototype(684), setIndex, writer);
+            DefineFactory(Messages.AccountCandidateMessage.HiddenString(684), setIndex, writer);
 
             // The output name ends in the negated setIndex. For example, setIndex = 2 appends "-2", and setIndex
             // = -1 appends "1".
-            file = _solverStudyPath + Messages.AccountCandidateMessage.CancelPrototype(1264) + (-setIndex).ToString();
+            file = _solverStudyPath + Messages.AccountCandidateMessage.HiddenString(1264) + (-setIndex).ToString();
             // The run is written last, after every command it depends on has already gone to writer.
             WriteFileTrailer(file, writer);
         }

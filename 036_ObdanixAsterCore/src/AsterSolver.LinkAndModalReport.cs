@@ -27,13 +27,13 @@ namespace Obdanix.Aster.Core
                 // including entries that are not NodeLink.
                 int linkCount = this._solvedModel.Links.Count;
                 linkOutput.AddTitle(
-                    String.Concat(AccountCandidateMessage.CancelPrototype(444),
+                    String.Concat(AccountCandidateMessage.HiddenString(444),
                             this._solvedModel.OutUnits.GetUnitLabel(UNIT.Force),
-                            AccountCandidateMessage.CancelPrototype(448),
+                            AccountCandidateMessage.HiddenString(448),
                             this._solvedModel.OutUnits.GetUnitLabel(UNIT.Moment),
-                            AccountCandidateMessage.CancelPrototype(452),
+                            AccountCandidateMessage.HiddenString(452),
                             this._solvedModel.OutUnits.GetUnitLabel(UNIT.Displacement),
-                            AccountCandidateMessage.CancelPrototype(456),
+                            AccountCandidateMessage.HiddenString(456),
                             this._solvedModel.OutUnits.GetUnitLabel(UNIT.TranslationFlexibility)
                             ));
                 linkOutput.AddTitle();
@@ -46,41 +46,41 @@ namespace Obdanix.Aster.Core
                         // Titles from the previous link are removed before this link's own name
                         // and study are added.
                         linkOutput.RemoveTiles(2);
-                        linkOutput.AddTitle(String.Concat(AccountCandidateMessage.CancelPrototype(460),
+                        linkOutput.AddTitle(String.Concat(AccountCandidateMessage.HiddenString(460),
                             link.ExternalNode.Name,
-                            AccountCandidateMessage.CancelPrototype(464),
+                            AccountCandidateMessage.HiddenString(464),
                             s));
-                        linkOutput.AddTitle(AccountCandidateMessage.CancelPrototype(468));
+                        linkOutput.AddTitle(AccountCandidateMessage.HiddenString(468));
                         linkOutput.AddTitle();
                         linkOutput.WriteTitles();
 
                         // Local Axes
-                        linkOutput.WriteLine(AccountCandidateMessage.CancelPrototype(472));
+                        linkOutput.WriteLine(AccountCandidateMessage.HiddenString(472));
                         linkOutput.WriteLine();
-                        linkOutput.WriteLine(AccountCandidateMessage.CancelPrototype(476));
+                        linkOutput.WriteLine(AccountCandidateMessage.HiddenString(476));
                         for(int axis = 0; axis < 3; axis++)
                         {
-                            linkOutput.AddCell(String.Format(AccountCandidateMessage.CancelPrototype(480),AccountCandidateMessage.CancelPrototype(484)[axis]));
-                            linkOutput.AddCell(link.LocalAxes[axis].X, AccountCandidateMessage.CancelPrototype(328));
-                            linkOutput.AddCell(link.LocalAxes[axis].Y, AccountCandidateMessage.CancelPrototype(328));
-                            linkOutput.AddCell(link.LocalAxes[axis].Z, AccountCandidateMessage.CancelPrototype(328));
+                            linkOutput.AddCell(String.Format(AccountCandidateMessage.HiddenString(480),AccountCandidateMessage.HiddenString(484)[axis]));
+                            linkOutput.AddCell(link.LocalAxes[axis].X, AccountCandidateMessage.HiddenString(328));
+                            linkOutput.AddCell(link.LocalAxes[axis].Y, AccountCandidateMessage.HiddenString(328));
+                            linkOutput.AddCell(link.LocalAxes[axis].Z, AccountCandidateMessage.HiddenString(328));
                             linkOutput.WriteCells();
                         }
                         linkOutput.WriteLine();
 
                         // Equivalent Flexibilities
-                        linkOutput.WriteLine(AccountCandidateMessage.CancelPrototype(488));
+                        linkOutput.WriteLine(AccountCandidateMessage.HiddenString(488));
                         linkOutput.WriteLine();
-                        linkOutput.WriteLine(AccountCandidateMessage.CancelPrototype(492));
+                        linkOutput.WriteLine(AccountCandidateMessage.HiddenString(492));
                         for(int n = 0; n < link.NodeList.Count; n++)
                         {
-                            linkOutput.AddCell(link.NodeList[n].Name,AccountCandidateMessage.CancelPrototype(496));
+                            linkOutput.AddCell(link.NodeList[n].Name,AccountCandidateMessage.HiddenString(496));
                             for(int k = 0; k < 3; k++)
                             {
                                 // A zero flexibility is not printed as a number; a blank cell of
                                 // width 10 is written instead.
                                 if(flexibilities[i][n, k] != 0)
-                                    linkOutput.AddCell(flexibilities[i][n, k], UNIT.TranslationFlexibility, AccountCandidateMessage.CancelPrototype(500));
+                                    linkOutput.AddCell(flexibilities[i][n, k], UNIT.TranslationFlexibility, AccountCandidateMessage.HiddenString(500));
                                 else
                                     linkOutput.AddCell(10);
                             }
@@ -89,12 +89,12 @@ namespace Obdanix.Aster.Core
                         linkOutput.WriteLine();
 
                         // Solutions
-                        linkOutput.WriteLine(AccountCandidateMessage.CancelPrototype(504));
+                        linkOutput.WriteLine(AccountCandidateMessage.HiddenString(504));
                         linkOutput.WriteLine();
-                        linkOutput.WriteLine(AccountCandidateMessage.CancelPrototype(508));
+                        linkOutput.WriteLine(AccountCandidateMessage.HiddenString(508));
                         foreach(ExternalCase externalCase in this._solvedModel.ExternalCases)
                         {
-                            linkOutput.AddCell(externalCase.Number,AccountCandidateMessage.CancelPrototype(512));
+                            linkOutput.AddCell(externalCase.Number,AccountCandidateMessage.HiddenString(512));
                             // Solution values are filled in only for cases of the link's own
                             // study. Other cases write only the case number.
                             if(link.StudyID == externalCase.StudyID)
@@ -103,11 +103,11 @@ namespace Obdanix.Aster.Core
                                 // Each solution row holds 9 values: 3 forces, 3 moments, then 3
                                 // displacements, each group in its own unit.
                                 for(int k = 0; k < 3; k++)
-                                    linkOutput.AddCell(displ[i][k], UNIT.Force, AccountCandidateMessage.CancelPrototype(356));
+                                    linkOutput.AddCell(displ[i][k], UNIT.Force, AccountCandidateMessage.HiddenString(356));
                                 for(int k = 3; k < 6; k++)
-                                    linkOutput.AddCell(displ[i][k], UNIT.Moment, AccountCandidateMessage.CancelPrototype(356));
+                                    linkOutput.AddCell(displ[i][k], UNIT.Moment, AccountCandidateMessage.HiddenString(356));
                                 for(int k = 6; k < 9; k++)
-                                    linkOutput.AddCell(displ[i][k], UNIT.Displacement, AccountCandidateMessage.CancelPrototype(500));
+                                    linkOutput.AddCell(displ[i][k], UNIT.Displacement, AccountCandidateMessage.HiddenString(500));
                             }
                             linkOutput.WriteCells();
                         }
@@ -124,9 +124,9 @@ namespace Obdanix.Aster.Core
 
             // The report is written next to _studyFile with a changed extension. Its 50 and 0
             // arguments stay as given.
-            TextReport mySolutionReport = new TextReport(Path.ChangeExtension(_studyFile, AccountCandidateMessage.CancelPrototype(396)), this._solvedModel, 50, 0);
-            string massUnits = String.Concat(AccountCandidateMessage.CancelPrototype(252), this._solvedModel.OutUnits.GetUnitLabel(UNIT.Mass), AccountCandidateMessage.CancelPrototype(276)).PadLeft(12);
-            string frequencyUnits = AccountCandidateMessage.CancelPrototype(400).PadLeft(12);
+            TextReport mySolutionReport = new TextReport(Path.ChangeExtension(_studyFile, AccountCandidateMessage.HiddenString(396)), this._solvedModel, 50, 0);
+            string massUnits = String.Concat(AccountCandidateMessage.HiddenString(252), this._solvedModel.OutUnits.GetUnitLabel(UNIT.Mass), AccountCandidateMessage.HiddenString(276)).PadLeft(12);
+            string frequencyUnits = AccountCandidateMessage.HiddenString(400).PadLeft(12);
 
             // Set 0 is the default modal set and sets 1..Count are the named ModalSets, so the
             // loop runs Count + 1 times. The first missing file ends the loop, so later sets are
@@ -142,7 +142,7 @@ namespace Obdanix.Aster.Core
                 int line2skip;
 
                 // Total mass
-                string totalMassFile = String.Concat(_workingDirectory, AccountCandidateMessage.CancelPrototype(404));
+                string totalMassFile = String.Concat(_workingDirectory, AccountCandidateMessage.HiddenString(404));
                 // Set 0 reads the bare file name and set n reads the name with n appended.
                 if(modalSet > 0)
                     totalMassFile += modalSet.ToString();
@@ -164,7 +164,7 @@ namespace Obdanix.Aster.Core
                 sr.Close();
 
                 // Modal summary
-                string summaryFile = String.Concat(_workingDirectory, AccountCandidateMessage.CancelPrototype(408));
+                string summaryFile = String.Concat(_workingDirectory, AccountCandidateMessage.HiddenString(408));
                 if(modalSet > 0)
                     summaryFile += modalSet.ToString();
                 if(!File.Exists(summaryFile))
@@ -210,19 +210,19 @@ namespace Obdanix.Aster.Core
                 mySolutionReport.RemoveTiles(0);
                 if(modalSet == 0)
                 {
-                    mySolutionReport.AddTitle(AccountCandidateMessage.CancelPrototype(412));
-                    mySolutionReport.AddTitle(AccountCandidateMessage.CancelPrototype(416));
+                    mySolutionReport.AddTitle(AccountCandidateMessage.HiddenString(412));
+                    mySolutionReport.AddTitle(AccountCandidateMessage.HiddenString(416));
                 }
                 else
                 {
                     // modalSet is offset by one here because index 0 is the default set and has no
                     // entry in ModalSets.
-                    mySolutionReport.AddTitle(String.Concat(AccountCandidateMessage.CancelPrototype(420), this._solvedModel.ModalSets[modalSet - 1].Name));
-                    mySolutionReport.AddTitle(AccountCandidateMessage.CancelPrototype(424));
+                    mySolutionReport.AddTitle(String.Concat(AccountCandidateMessage.HiddenString(420), this._solvedModel.ModalSets[modalSet - 1].Name));
+                    mySolutionReport.AddTitle(AccountCandidateMessage.HiddenString(424));
                 }
                 mySolutionReport.AddTitle();
-                mySolutionReport.AddTitle(AccountCandidateMessage.CancelPrototype(428));
-                mySolutionReport.AddTitle(String.Concat(AccountCandidateMessage.CancelPrototype(304), frequencyUnits, massUnits));
+                mySolutionReport.AddTitle(AccountCandidateMessage.HiddenString(428));
+                mySolutionReport.AddTitle(String.Concat(AccountCandidateMessage.HiddenString(304), frequencyUnits, massUnits));
                 mySolutionReport.AddTitle();
                 mySolutionReport.WriteTitles();
 
@@ -235,25 +235,25 @@ namespace Obdanix.Aster.Core
                 for(int k = 0; k < freq.Count; k++)
                 {
                     mySolutionReport.AddCell((k + 1).ToString().PadRight(DefaultCount));
-                    mySolutionReport.AddCell(freq[k], AccountCandidateMessage.CancelPrototype(432));
-                    mySolutionReport.AddCell(massX[k], UNIT.Mass, AccountCandidateMessage.CancelPrototype(432));
-                    mySolutionReport.AddCell(massY[k], UNIT.Mass, AccountCandidateMessage.CancelPrototype(432));
-                    mySolutionReport.AddCell(massZ[k], UNIT.Mass, AccountCandidateMessage.CancelPrototype(432));
+                    mySolutionReport.AddCell(freq[k], AccountCandidateMessage.HiddenString(432));
+                    mySolutionReport.AddCell(massX[k], UNIT.Mass, AccountCandidateMessage.HiddenString(432));
+                    mySolutionReport.AddCell(massY[k], UNIT.Mass, AccountCandidateMessage.HiddenString(432));
+                    mySolutionReport.AddCell(massZ[k], UNIT.Mass, AccountCandidateMessage.HiddenString(432));
                     mySolutionReport.WriteCells();
                     totalMassX += massX[k];
                     totalMassY += massY[k];
                     totalMassZ += massZ[k];
                 }
                 mySolutionReport.WriteLine();
-                mySolutionReport.AddCell(AccountCandidateMessage.CancelPrototype(436));
-                mySolutionReport.AddCell(totalMassX, UNIT.Mass, AccountCandidateMessage.CancelPrototype(432));
-                mySolutionReport.AddCell(totalMassY, UNIT.Mass, AccountCandidateMessage.CancelPrototype(432));
-                mySolutionReport.AddCell(totalMassZ, UNIT.Mass, AccountCandidateMessage.CancelPrototype(432));
+                mySolutionReport.AddCell(AccountCandidateMessage.HiddenString(436));
+                mySolutionReport.AddCell(totalMassX, UNIT.Mass, AccountCandidateMessage.HiddenString(432));
+                mySolutionReport.AddCell(totalMassY, UNIT.Mass, AccountCandidateMessage.HiddenString(432));
+                mySolutionReport.AddCell(totalMassZ, UNIT.Mass, AccountCandidateMessage.HiddenString(432));
                 mySolutionReport.WriteCells();
                 mySolutionReport.WriteLine();
                 // The file's total mass is converted from MKS here. The per-mode values pass
                 // UNIT.Mass to AddCell instead.
-                mySolutionReport.WriteLine(String.Format(AccountCandidateMessage.CancelPrototype(440), this._solvedModel.OutUnits.ConvertFromMKS(UNIT.Mass, totalMass), this._solvedModel.OutUnits.GetUnitLabel(UNIT.Mass)));
+                mySolutionReport.WriteLine(String.Format(AccountCandidateMessage.HiddenString(440), this._solvedModel.OutUnits.ConvertFromMKS(UNIT.Mass, totalMass), this._solvedModel.OutUnits.GetUnitLabel(UNIT.Mass)));
             }
             // Dispose is not in a finally block, so an exception while reading leaves the report
             // open.
@@ -268,13 +268,13 @@ namespace Obdanix.Aster.Core
                 int linkCount = this._solvedModel.Links.Count;
                 // Titles are cleared again so each combination case gets its own header.
                 linkOutput.RemoveTiles(2);
-                linkOutput.AddTitle(String.Format(AccountCandidateMessage.CancelPrototype(516), ccase.Number));
-                linkOutput.AddTitle(AccountCandidateMessage.CancelPrototype(520));
+                linkOutput.AddTitle(String.Format(AccountCandidateMessage.HiddenString(516), ccase.Number));
+                linkOutput.AddTitle(AccountCandidateMessage.HiddenString(520));
                 linkOutput.AddTitle();
                 linkOutput.WriteTitles();
-                linkOutput.WriteLine(AccountCandidateMessage.CancelPrototype(524));
+                linkOutput.WriteLine(AccountCandidateMessage.HiddenString(524));
                 linkOutput.WriteLine();
-                linkOutput.WriteLine(AccountCandidateMessage.CancelPrototype(528));
+                linkOutput.WriteLine(AccountCandidateMessage.HiddenString(528));
                 for(int i = 0; i < linkCount; i++)
                 {
                     NodeLink link = this._solvedModel.Links[i] as NodeLink;
@@ -287,22 +287,22 @@ namespace Obdanix.Aster.Core
                         {
                             if(j == 0)
                             {
-                                linkOutput.AddCell(link.ExternalNode.Name, AccountCandidateMessage.CancelPrototype(496));
+                                linkOutput.AddCell(link.ExternalNode.Name, AccountCandidateMessage.HiddenString(496));
                                 // The study name is cut to DefaultCount characters so it fits its
                                 // column.
-                                linkOutput.AddCell(s.Length <= DefaultCount ? s : s.Substring(0, DefaultCount), AccountCandidateMessage.CancelPrototype(324));
-                                linkOutput.AddCell(AccountCandidateMessage.CancelPrototype(532));
+                                linkOutput.AddCell(s.Length <= DefaultCount ? s : s.Substring(0, DefaultCount), AccountCandidateMessage.HiddenString(324));
+                                linkOutput.AddCell(AccountCandidateMessage.HiddenString(532));
                             }
                             else
-                                linkOutput.AddCell(AccountCandidateMessage.CancelPrototype(536));
+                                linkOutput.AddCell(AccountCandidateMessage.HiddenString(536));
                             for(int k = 0; k < 3; k++)
-                                linkOutput.AddCell(linkForces[i, k, j], UNIT.Force, AccountCandidateMessage.CancelPrototype(356));
+                                linkOutput.AddCell(linkForces[i, k, j], UNIT.Force, AccountCandidateMessage.HiddenString(356));
                             for(int k = 3; k < 6; k++)
-                                linkOutput.AddCell(linkForces[i, k, j], UNIT.Moment, AccountCandidateMessage.CancelPrototype(356));
+                                linkOutput.AddCell(linkForces[i, k, j], UNIT.Moment, AccountCandidateMessage.HiddenString(356));
                             if(j == 0)
                             {
                                 for(int k = 0; k < 3; k++)
-                                    linkOutput.AddCell(linkDispls[i, k], UNIT.Displacement, AccountCandidateMessage.CancelPrototype(500));
+                                    linkOutput.AddCell(linkDispls[i, k], UNIT.Displacement, AccountCandidateMessage.HiddenString(500));
                             }
                             linkOutput.WriteCells();
                         }
@@ -315,7 +315,7 @@ namespace Obdanix.Aster.Core
         public void WriteLinkCaseNumberOfLoadsets(TextReport linkOutput, int nbLoadSets)
         {
             linkOutput.WriteLine();
-            linkOutput.WriteLine(String.Format(AccountCandidateMessage.CancelPrototype(540), nbLoadSets));
+            linkOutput.WriteLine(String.Format(AccountCandidateMessage.HiddenString(540), nbLoadSets));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -325,10 +325,10 @@ namespace Obdanix.Aster.Core
             // This checks whether 11 lines are left on the page before the three-line loadset
             // banner.
             linkOutput.CheckLeftLines(11);
-            linkOutput.WriteLine(AccountCandidateMessage.CancelPrototype(544));
+            linkOutput.WriteLine(AccountCandidateMessage.HiddenString(544));
             // The index is zero-based internally and printed one-based.
-            linkOutput.WriteLine(String.Format(AccountCandidateMessage.CancelPrototype(548), index + 1));
-            linkOutput.WriteLine(AccountCandidateMessage.CancelPrototype(544));
+            linkOutput.WriteLine(String.Format(AccountCandidateMessage.HiddenString(548), index + 1));
+            linkOutput.WriteLine(AccountCandidateMessage.HiddenString(544));
         }
 
         #endregion

@@ -27,8 +27,8 @@ namespace Obdanix.Aster.Core
             // derived case uses its parent's pressures and temperatures. Load switches such as
             // Weight and ThermalExpansion are still read from loadCase itself.
             StaticCase staticCase = loadCase.RefCase ?? loadCase;
-            var command = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(1268), Messages.AccountCandidateMessage.CancelPrototype(1052), "");
-            command.AddField(Messages.AccountCandidateMessage.CancelPrototype(1028), Messages.AccountCandidateMessage.CancelPrototype(1032));
+            var command = new AsterCommand(Messages.AccountCandidateMessage.HiddenString(1268), Messages.AccountCandidateMessage.HiddenString(1052), "");
+            command.AddField(Messages.AccountCandidateMessage.HiddenString(1028), Messages.AccountCandidateMessage.HiddenString(1032));
             // Shared grouping map of formatted values to the entity names that carry them. It is
             // cleared before each command section reuses it, so entries never leak from one
             // section into the next.
@@ -48,7 +48,7 @@ namespace Obdanix.Aster.Core
                     // and the case number, and the loop moves on.
                     if (restraint.Key.IsConstructionNode)
                     {
-                        Warnings.Add(string.Format(Messages.AccountCandidateMessage.CancelPrototype(2800), restraint.Key.Name, loadCase.Number));
+                        Warnings.Add(string.Format(Messages.AccountCandidateMessage.HiddenString(2800), restraint.Key.Name, loadCase.Number));
                         continue;
                     }
 
@@ -316,13 +316,13 @@ namespace Obdanix.Aster.Core
             // One field set is written per node, carrying all six summed components.
             if (nodeLoadVectors.Count > 0)
             {
-                command.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(1292));
+                command.Add_Ffield(Messages.AccountCandidateMessage.HiddenString(1292));
                 foreach (var nodeLoadVector in nodeLoadVectors)
                 {
                     var row = nodeLoadVector.Value;
                     command.Add_FfieldFieldSet();
-                    command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1276), string.Format(Messages.AccountCandidateMessage.CancelPrototype(1296), nodeLoadVector.Key.Index));
-                    command.Add_FfieldField("", string.Format(Messages.AccountCandidateMessage.CancelPrototype(2804), row[0], row[1], row[2], row[3], row[4], row[5]));
+                    command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(1276), string.Format(Messages.AccountCandidateMessage.HiddenString(1296), nodeLoadVector.Key.Index));
+                    command.Add_FfieldField("", string.Format(Messages.AccountCandidateMessage.HiddenString(2804), row[0], row[1], row[2], row[3], row[4], row[5]));
                 }
             }
 
@@ -331,31 +331,31 @@ namespace Obdanix.Aster.Core
                 kFactor.Clear();
                 foreach (var item in elementLoadVectors)
                 {
-                    var values = string.Format(Messages.AccountCandidateMessage.CancelPrototype(1300), item.Value[0], item.Value[1], item.Value[2]);
+                    var values = string.Format(Messages.AccountCandidateMessage.HiddenString(1300), item.Value[0], item.Value[1], item.Value[2]);
                     // Element loads are grouped by their formatted value, so elements with
                     // identical loads share one field set. Bends and ordinary elements emit only
                     // the force triple; reducers emit the force triple and the moment triple under
                     // two names.
                     if (item.Key is Bend)
                     {
-                        AddToGroup(kFactor, values, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2500), item.Key.Index));
+                        AddToGroup(kFactor, values, string.Format(Messages.AccountCandidateMessage.HiddenString(2500), item.Key.Index));
                         continue;
                     }
                     if (!(item.Key is Reducer))
                     {
-                        AddToGroup(kFactor, values, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2512), item.Key.Index));
+                        AddToGroup(kFactor, values, string.Format(Messages.AccountCandidateMessage.HiddenString(2512), item.Key.Index));
                         continue;
                     }
-                    AddToGroup(kFactor, values, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2504), item.Key.Index));
-                    values = string.Format(Messages.AccountCandidateMessage.CancelPrototype(1300), item.Value[3], item.Value[4], item.Value[5]);
-                    AddToGroup(kFactor, values, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2508), item.Key.Index));
+                    AddToGroup(kFactor, values, string.Format(Messages.AccountCandidateMessage.HiddenString(2504), item.Key.Index));
+                    values = string.Format(Messages.AccountCandidateMessage.HiddenString(1300), item.Value[3], item.Value[4], item.Value[5]);
+                    AddToGroup(kFactor, values, string.Format(Messages.AccountCandidateMessage.HiddenString(2508), item.Key.Index));
                 }
 
-                command.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(2808));
+                command.Add_Ffield(Messages.AccountCandidateMessage.HiddenString(2808));
                 foreach (var item in kFactor)
                 {
                     command.Add_FfieldFieldSet();
-                    command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1092), "");
+                    command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(1092), "");
                     foreach (var item1 in item.Value)
                     {
                         command.Add_FfieldFieldValue(item1);
@@ -369,8 +369,8 @@ namespace Obdanix.Aster.Core
             if (renew)
             {
                 command.Output(stream);
-                command = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(1268), Messages.AccountCandidateMessage.CancelPrototype(1060), "");
-                command.AddField(Messages.AccountCandidateMessage.CancelPrototype(1028), Messages.AccountCandidateMessage.CancelPrototype(1032));
+                command = new AsterCommand(Messages.AccountCandidateMessage.HiddenString(1268), Messages.AccountCandidateMessage.HiddenString(1060), "");
+                command.AddField(Messages.AccountCandidateMessage.HiddenString(1028), Messages.AccountCandidateMessage.HiddenString(1032));
             }
 
             kFactor.Clear();
@@ -394,8 +394,8 @@ namespace Obdanix.Aster.Core
                     }
                 }
 
-                var movementValues = string.Format(Messages.AccountCandidateMessage.CancelPrototype(2812), outAttribute2.X, outAttribute2.Y, outAttribute2.Z, delta2.X, delta2.Y, delta2.Z);
-                AddToGroup(kFactor, movementValues, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2740), restraint.Index));
+                var movementValues = string.Format(Messages.AccountCandidateMessage.HiddenString(2812), outAttribute2.X, outAttribute2.Y, outAttribute2.Z, delta2.X, delta2.Y, delta2.Z);
+                AddToGroup(kFactor, movementValues, string.Format(Messages.AccountCandidateMessage.HiddenString(2740), restraint.Index));
 
                 var nonLinearRestraint = restraint as NonLinearRestraint;
                 if (nonLinearRestraint == null)
@@ -403,18 +403,18 @@ namespace Obdanix.Aster.Core
                 // Nonlinear restraints repeat the same movement on their K1m and K1p parts when
                 // those stiffnesses are non-zero.
                 if (nonLinearRestraint.K1m != 0.0)
-                    AddToGroup(kFactor, movementValues, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2544), restraint.Index));
+                    AddToGroup(kFactor, movementValues, string.Format(Messages.AccountCandidateMessage.HiddenString(2544), restraint.Index));
                 if (nonLinearRestraint.K1p != 0.0)
-                    AddToGroup(kFactor, movementValues, string.Format(Messages.AccountCandidateMessage.CancelPrototype(2552), restraint.Index));
+                    AddToGroup(kFactor, movementValues, string.Format(Messages.AccountCandidateMessage.HiddenString(2552), restraint.Index));
             }
 
             // This section is always added, even when no restraints exist, in which case it holds
             // no field sets.
-            command.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(1272));
+            command.Add_Ffield(Messages.AccountCandidateMessage.HiddenString(1272));
             foreach (var item in kFactor)
             {
                 command.Add_FfieldFieldSet();
-                command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1276), "");
+                command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(1276), "");
                 foreach (var item1 in item.Value)
                 {
                     command.Add_FfieldFieldValue(item1);
@@ -531,30 +531,30 @@ namespace Obdanix.Aster.Core
                     var line_no = "";
                     if (item.Value[0] != 0)
                     {
-                        line_no += string.Format(Messages.AccountCandidateMessage.CancelPrototype(2816), item.Value[0]);
+                        line_no += string.Format(Messages.AccountCandidateMessage.HiddenString(2816), item.Value[0]);
                     }
                     if (item.Value[1] != 0)
                     {
                         line_no += line_no != ""
-                            ? string.Format(Messages.AccountCandidateMessage.CancelPrototype(2824), item.Value[1])
-                            : string.Format(Messages.AccountCandidateMessage.CancelPrototype(2820), item.Value[1]);
+                            ? string.Format(Messages.AccountCandidateMessage.HiddenString(2824), item.Value[1])
+                            : string.Format(Messages.AccountCandidateMessage.HiddenString(2820), item.Value[1]);
                     }
                     if (item.Value[2] != 0)
                     {
                         line_no += line_no != ""
-                            ? string.Format(Messages.AccountCandidateMessage.CancelPrototype(2832), item.Value[2])
-                            : string.Format(Messages.AccountCandidateMessage.CancelPrototype(2828), item.Value[2]);
+                            ? string.Format(Messages.AccountCandidateMessage.HiddenString(2832), item.Value[2])
+                            : string.Format(Messages.AccountCandidateMessage.HiddenString(2828), item.Value[2]);
                     }
 
                     // Elements with identical text are grouped under one field set.
                     AddElementToGroup(kFactor, line_no, item.Key);
                 }
 
-                command.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(2836));
+                command.Add_Ffield(Messages.AccountCandidateMessage.HiddenString(2836));
                 foreach (var item in kFactor)
                 {
                     command.Add_FfieldFieldSet();
-                    command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1092), "");
+                    command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(1092), "");
                     foreach (var item1 in item.Value)
                     {
                         command.Add_FfieldFieldValue(item1);
@@ -569,9 +569,9 @@ namespace Obdanix.Aster.Core
             if (!cancel)
                 return;
 
-            command = new AsterCommand(Messages.AccountCandidateMessage.CancelPrototype(1268), Messages.AccountCandidateMessage.CancelPrototype(1064), "");
-            command.AddField(Messages.AccountCandidateMessage.CancelPrototype(1028), Messages.AccountCandidateMessage.CancelPrototype(1032));
-            command.Add_Ffield(Messages.AccountCandidateMessage.CancelPrototype(1292));
+            command = new AsterCommand(Messages.AccountCandidateMessage.HiddenString(1268), Messages.AccountCandidateMessage.HiddenString(1064), "");
+            command.AddField(Messages.AccountCandidateMessage.HiddenString(1028), Messages.AccountCandidateMessage.HiddenString(1032));
+            command.Add_Ffield(Messages.AccountCandidateMessage.HiddenString(1292));
             var frictionCount = 0;
             foreach (var restraint in _solvedModel.Restraints)
             {
@@ -597,8 +597,8 @@ namespace Obdanix.Aster.Core
                     var direction = nonLinearRestraint.Direction;
                     var frictionForce = direction * (-stiffness / direction.Length);
                     command.Add_FfieldFieldSet();
-                    command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1276), string.Format(Messages.AccountCandidateMessage.CancelPrototype(1296), restraint.Node.Index));
-                    command.Add_FfieldField("", string.Format(Messages.AccountCandidateMessage.CancelPrototype(1300), frictionForce.X, frictionForce.Y, frictionForce.Z));
+                    command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(1276), string.Format(Messages.AccountCandidateMessage.HiddenString(1296), restraint.Node.Index));
+                    command.Add_FfieldField("", string.Format(Messages.AccountCandidateMessage.HiddenString(1300), frictionForce.X, frictionForce.Y, frictionForce.Z));
                     continue;
                 }
 
@@ -609,8 +609,8 @@ namespace Obdanix.Aster.Core
                 var directionPositive = nonLinearRestraint.Direction;
                 var frictionForcePositive = directionPositive * (stiffness / directionPositive.Length);
                 command.Add_FfieldFieldSet();
-                command.Add_FfieldField(Messages.AccountCandidateMessage.CancelPrototype(1276), string.Format(Messages.AccountCandidateMessage.CancelPrototype(1296), restraint.Node.Index));
-                command.Add_FfieldField("", string.Format(Messages.AccountCandidateMessage.CancelPrototype(1300), frictionForcePositive.X, frictionForcePositive.Y, frictionForcePositive.Z));
+                command.Add_FfieldField(Messages.AccountCandidateMessage.HiddenString(1276), string.Format(Messages.AccountCandidateMessage.HiddenString(1296), restraint.Node.Index));
+                command.Add_FfieldField("", string.Format(Messages.AccountCandidateMessage.HiddenString(1300), frictionForcePositive.X, frictionForcePositive.Y, frictionForcePositive.Z));
             }
 
             // Without any friction entry the opened command is dropped, so an empty load command

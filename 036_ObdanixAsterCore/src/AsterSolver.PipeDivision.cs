@@ -27,7 +27,7 @@ namespace Obdanix.Aster.Core
                     model.ColdModulus = false;
                 else if (code.HotModulusAlways && model.ColdModulus)
                 {
-                    Warnings.Add(AccountCandidateMessage.CancelPrototype(2928) + code.Name);
+                    Warnings.Add(AccountCandidateMessage.HiddenString(2928) + code.Name);
                     model.ColdModulus = false;
                 }
             }
@@ -65,7 +65,7 @@ namespace Obdanix.Aster.Core
                     // A warning is added when the absolute dot product of the two run directions
                     // falls below this threshold.
                     if (num < 0.99863)
-                        Warnings.Add(AccountCandidateMessage.CancelPrototype(2932) + key.Name);
+                        Warnings.Add(AccountCandidateMessage.HiddenString(2932) + key.Name);
                 }
 
                 // The tee angle comes from whichever run direction is closer to parallel with the
@@ -154,7 +154,7 @@ namespace Obdanix.Aster.Core
                     Node node3 = new Node();
                     // Generated nodes are numbered from the shared _nextNodeNumber counter, which keeps
                     // their names unique across elements.
-                    node3.Name = string.Format(AccountCandidateMessage.CancelPrototype(2904), _nextNodeNumber++);
+                    node3.Name = string.Format(AccountCandidateMessage.HiddenString(2904), _nextNodeNumber++);
                     node3.IsGenerated = true;
                     // Each generated node is offset from the previous node by one piece, which
                     // chains the nodes along the element.
@@ -307,7 +307,7 @@ namespace Obdanix.Aster.Core
 
                 Vector3D offset = (position - previous) * axis;
                 Node node = new Node();
-                node.Name = string.Format(AccountCandidateMessage.CancelPrototype(2904), _nextNodeNumber++);
+                node.Name = string.Format(AccountCandidateMessage.HiddenString(2904), _nextNodeNumber++);
                 node.IsGenerated = true;
                 node.Coor = startNode.Coor + offset;
                 node.Elements = new List<Element>()

@@ -42,22 +42,22 @@ namespace Obdanix.Aster.Core
             linkOutput.WriteLine();
             // Keeps the seven-line header block on one page.
             linkOutput.CheckLeftLines(7);
-            linkOutput.WriteLine(Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(552) + nl.ExternalNode.Name + Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(464) + stressType);
-            linkOutput.WriteLine(Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(556));
+            linkOutput.WriteLine(Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(552) + nl.ExternalNode.Name + Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(464) + stressType);
+            linkOutput.WriteLine(Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(556));
             linkOutput.WriteLine();
-            linkOutput.WriteLine(Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(560));
+            linkOutput.WriteLine(Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(560));
             linkOutput.WriteLine();
-            linkOutput.WriteLine(Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(564));
+            linkOutput.WriteLine(Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(564));
 
             // The first three components are forces in N and the last three moments in Nm;
             // localForces must hold at least six values.
             for (int i = 0; i < 3; i++)
             {
-                linkOutput.AddCell(localForces[i], UNIT.Force, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(356));
+                linkOutput.AddCell(localForces[i], UNIT.Force, Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(356));
             }
             for (int i = 3; i < 6; i++)
             {
-                linkOutput.AddCell(localForces[i], UNIT.Moment, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(356));
+                linkOutput.AddCell(localForces[i], UNIT.Moment, Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(356));
             }
             linkOutput.WriteCells();
             linkOutput.WriteLine();
@@ -65,22 +65,22 @@ namespace Obdanix.Aster.Core
             // Reserves room for the title lines plus one row per linked node so the table is not
             // split.
             linkOutput.CheckLeftLines(3 + nl.NodeList.Count);
-            linkOutput.WriteLine(Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(568));
+            linkOutput.WriteLine(Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(568));
             linkOutput.WriteLine();
-            linkOutput.WriteLine(Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(572));
+            linkOutput.WriteLine(Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(572));
 
             // linkNodeForces needs one row per entry of NodeList and six columns in the same force
             // then moment order.
             for (int H = 0; H < nl.NodeList.Count; H++)
             {
-                linkOutput.AddCell(nl.NodeList[H].Name, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(496));
+                linkOutput.AddCell(nl.NodeList[H].Name, Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(496));
                 for (int mis = 0; mis < 3; mis++)
                 {
-                    linkOutput.AddCell(linkNodeForces[H, mis], UNIT.Force, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(356));
+                    linkOutput.AddCell(linkNodeForces[H, mis], UNIT.Force, Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(356));
                 }
                 for (int mis = 3; mis < 6; mis++)
                 {
-                    linkOutput.AddCell(linkNodeForces[H, mis], UNIT.Moment, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(356));
+                    linkOutput.AddCell(linkNodeForces[H, mis], UNIT.Moment, Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(356));
                 }
                 linkOutput.WriteCells();
             }
@@ -134,20 +134,20 @@ namespace Obdanix.Aster.Core
             if (nl.Clamp.IsFixedClamp())
             {
                 clampRatio = nl.Clamp.CheckFixedClamp(lx, ly, lz, nl.StaticFriction);
-                linkOutput.WriteLine(Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(576));
+                linkOutput.WriteLine(Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(576));
             }
             else
             {
                 clampRatio = nl.Clamp.CheckGuidedClamp(lx, ly, ccase.Level);
-                linkOutput.WriteLine(Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(580));
+                linkOutput.WriteLine(Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(580));
             }
 
             linkOutput.WriteLine();
-            linkOutput.WriteLine(string.Format(Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(584), lx));
-            linkOutput.WriteLine(string.Format(Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(588), ly));
-            linkOutput.WriteLine(string.Format(Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(592), lz));
+            linkOutput.WriteLine(string.Format(Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(584), lx));
+            linkOutput.WriteLine(string.Format(Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(588), ly));
+            linkOutput.WriteLine(string.Format(Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(592), lz));
             linkOutput.WriteLine();
-            linkOutput.WriteLine(string.Format(Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(596), clampRatio));
+            linkOutput.WriteLine(string.Format(Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(596), clampRatio));
 
             // maxClampRatio starts at 0, so a ratio of 0 or less never sets maxClampNode and it
             // stays null.
@@ -179,7 +179,7 @@ namespace Obdanix.Aster.Core
                 ReadFieldName(_medFile, fieldCount + 1, name);
                 string fieldName = name.ToString();
 
-                if (fieldName == Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(600))
+                if (fieldName == Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(600))
                 {
                     int steps = 0;
                     ReadFieldNumberOfSteps(_medFile, fieldName, ref steps);
@@ -196,7 +196,7 @@ namespace Obdanix.Aster.Core
 
                 // Fields whose first four characters match this prefix carry no case number and
                 // are skipped; any other name must be at least 8 characters or Substring throws.
-                if (fieldName.Substring(0, 4) == Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(604))
+                if (fieldName.Substring(0, 4) == Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(604))
                     continue;
 
                 // Characters 4 to 7 hold the case number right-padded with underscores, e.g.
@@ -216,7 +216,7 @@ namespace Obdanix.Aster.Core
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public bool OpenResults()
         {
-            OpenResults(Path.ChangeExtension(_studyFile, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(608)));
+            OpenResults(Path.ChangeExtension(_studyFile, Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(608)));
             return true;
         }
 
@@ -240,35 +240,35 @@ namespace Obdanix.Aster.Core
             // Field names pad the case number with underscores to four characters, e.g. case 7
             // gives "7___"; a case number longer than four digits makes the repeat count negative
             // and throws.
-            string fieldName = Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(612) + fieldNameSuffix + new string('_', 4 - fieldNameSuffix.Length);
+            string fieldName = Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(612) + fieldNameSuffix + new string('_', 4 - fieldNameSuffix.Length);
 
             int loadsets = 0;
 
             switch (type)
             {
                 case ResultType.Displacements:
-                    fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(616);
+                    fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(616);
                     break;
                 case ResultType.Accelerations:
-                    fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(620);
+                    fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(620);
                     break;
                 case ResultType.Reactions:
-                    fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(624);
+                    fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(624);
                     break;
                 case ResultType.Forces:
-                    fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(628);
+                    fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(628);
                     break;
                 case ResultType.RestraintForces:
-                    fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(632);
+                    fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(632);
                     break;
                 case ResultType.Sif:
-                    fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(636);
+                    fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(636);
                     break;
                 case ResultType.Plastic:
-                    fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(640);
+                    fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(640);
                     break;
                 case ResultType.TemperatureChange:
-                    fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(644);
+                    fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(644);
                     break;
                 default:
                     return 0;
@@ -286,7 +286,7 @@ namespace Obdanix.Aster.Core
         {
             string fieldNameSuffix = caseNumber.ToString();
 
-            string fieldName = Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(612) + fieldNameSuffix + new string('_', 4 - fieldNameSuffix.Length);
+            string fieldName = Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(612) + fieldNameSuffix + new string('_', 4 - fieldNameSuffix.Length);
 
             int steps = 0;
             double time = 0;
@@ -296,28 +296,28 @@ namespace Obdanix.Aster.Core
             switch (type)
             {
                 case ResultType.Plastic:
-                    fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(640);
+                    fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(640);
                     break;
                 case ResultType.TemperatureChange:
-                    fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(644);
+                    fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(644);
                     break;
                 case ResultType.Displacements:
-                    fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(616);
+                    fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(616);
                     break;
                 case ResultType.Accelerations:
-                    fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(620);
+                    fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(620);
                     break;
                 case ResultType.Reactions:
-                    fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(624);
+                    fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(624);
                     break;
                 case ResultType.Forces:
-                    fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(628);
+                    fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(628);
                     break;
                 case ResultType.RestraintForces:
-                    fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(632);
+                    fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(632);
                     break;
                 case ResultType.Sif:
-                    fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(636);
+                    fieldName += Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(636);
                     break;
             }
 
@@ -341,37 +341,37 @@ namespace Obdanix.Aster.Core
             // The last two arguments size the result: one entry block per node here, per
             // restrained node for reactions, per element for forces, per restraint for restraint
             // forces.
-            ReadField(caseNumber, loadset, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(616), 0, "", _solvedModel.Nodes.Count, ref displacements);
+            ReadField(caseNumber, loadset, Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(616), 0, "", _solvedModel.Nodes.Count, ref displacements);
         }
 
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void GetAccelerations(int caseNumber, int loadset, ref double[] accelerations)
         {
-            ReadField(caseNumber, loadset, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(620), 0, "", _solvedModel.Nodes.Count, ref accelerations);
+            ReadField(caseNumber, loadset, Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(620), 0, "", _solvedModel.Nodes.Count, ref accelerations);
         }
 
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void GetReactions(int caseNumber, int loadset, ref double[] reactions)
         {
-            ReadField(caseNumber, loadset, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(624), 0, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(648), _solvedModel.RestrainedNodes.Count, ref reactions);
+            ReadField(caseNumber, loadset, Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(624), 0, Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(648), _solvedModel.RestrainedNodes.Count, ref reactions);
         }
 
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void GetForces(int caseNumber, int loadset, ref double[] forces)
         {
-            ReadField(caseNumber, loadset, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(628), 2, "", _solvedModel.Elements.Count, ref forces);
+            ReadField(caseNumber, loadset, Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(628), 2, "", _solvedModel.Elements.Count, ref forces);
         }
 
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void GetRestraintForces(int caseNumber, int loadset, ref double[] forces)
         {
-            ReadField(caseNumber, loadset, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(632), 1, "", _solvedModel.Restraints.Count, ref forces);
+            ReadField(caseNumber, loadset, Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(632), 1, "", _solvedModel.Restraints.Count, ref forces);
         }
 
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void GetModeShape(int mode, ref double[] modeShape)
         {
-            String name = Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(600);
+            String name = Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(600);
             int nodeCount = 0;
             double modeNumber = 0;
 
@@ -385,7 +385,7 @@ namespace Obdanix.Aster.Core
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public List<string> GetStressIDList(int caseNumber)
         {
-            return ReadComponentNames(caseNumber, Obdanix.Aster.Core.Messages.AccountCandidateMessage.CancelPrototype(636));
+            return ReadComponentNames(caseNumber, Obdanix.Aster.Core.Messages.AccountCandidateMessage.HiddenString(636));
         }
 
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

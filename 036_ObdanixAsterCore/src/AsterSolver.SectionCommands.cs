@@ -48,9 +48,9 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
             SetCaseOptions(staticCase.Weight, dynamic, !staticCase.DisableHangers);
         }
 
-        AsterCommand command = new AsterCommand(AccountCandidateMessage.CancelPrototype(2672), AccountCandidateMessage.CancelPrototype(860), "");
-        command.AddField(AccountCandidateMessage.CancelPrototype(1028), AccountCandidateMessage.CancelPrototype(1032));
-        command.Add_Ffield(AccountCandidateMessage.CancelPrototype(2676));
+        AsterCommand command = new AsterCommand(AccountCandidateMessage.HiddenString(2672), AccountCandidateMessage.HiddenString(860), "");
+        command.AddField(AccountCandidateMessage.HiddenString(1028), AccountCandidateMessage.HiddenString(1032));
+        command.Add_Ffield(AccountCandidateMessage.HiddenString(2676));
 
         Dictionary<string, List<string>> groups = new Dictionary<string, List<string>>();
 
@@ -75,8 +75,8 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
             {
                 OperatingCondition condition = operatingCase?.GetOperatingCondition(_solvedModel.FindSupElement(element));
                 double temperature = (condition == null | coldModulus) ? _solvedModel.GetElementRoomTemperature(element) : condition.Temperature;
-                double young = element.Material.GetProperty(AccountCandidateMessage.CancelPrototype(720), temperature, 0.0);
-                double shear = element.Material.GetProperty(AccountCandidateMessage.CancelPrototype(2680), temperature, 0.0);
+                double young = element.Material.GetProperty(AccountCandidateMessage.HiddenString(720), temperature, 0.0);
+                double shear = element.Material.GetProperty(AccountCandidateMessage.HiddenString(2680), temperature, 0.0);
                 torsionFactor = 2.0 * shear / young;
             }
 
@@ -92,7 +92,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
                     Section beamSection = (Section)beam.Section;
                     double ratioX = beamSection.Ax != 0.0 ? beamSection.A / beamSection.Ax : 1.0;
                     double ratioY = beamSection.Ay != 0.0 ? beamSection.A / beamSection.Ay : 1.0;
-                    AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), beamSection.A, ratioY, ratioX, beamSection.It * torsionFactor, beamSection.Iy, beamSection.Ix), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
+                    AddToGroup(groups, string.Format(AccountCandidateMessage.HiddenString(2684), beamSection.A, ratioY, ratioX, beamSection.It * torsionFactor, beamSection.Iy, beamSection.Ix), string.Format(AccountCandidateMessage.HiddenString(2512), element.Index));
                     continue;
                 }
 
@@ -102,7 +102,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
                     continue;
                 }
                 GetLengthCoefficients(rigid, out double rigidFirst, out double rigidSecond, out double rigidThird);
-                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2688), rigidFirst, rigidSecond, rigidThird, rigidThird), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.HiddenString(2688), rigidFirst, rigidSecond, rigidThird, rigidThird), string.Format(AccountCandidateMessage.HiddenString(2512), element.Index));
                 continue;
             }
 
@@ -118,7 +118,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
             if (reducer != null)
             {
                 GetSectionProperties(diameter, thickness, out area, out shearFactor, out polarInertia);
-                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0, polarInertia / 2.0), string.Format(AccountCandidateMessage.CancelPrototype(2504), element.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.HiddenString(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0, polarInertia / 2.0), string.Format(AccountCandidateMessage.HiddenString(2504), element.Index));
 
                 diameter = reducer.Section2.Diameter;
                 thickness = reducer.Section2.Thickness;
@@ -128,7 +128,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
                     thickness -= reducer.Section2.TopCoatThickness + reducer.Section2.LinerThickness;
                 }
                 GetSectionProperties(diameter, thickness, out area, out shearFactor, out polarInertia);
-                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0, polarInertia / 2.0), string.Format(AccountCandidateMessage.CancelPrototype(2508), element.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.HiddenString(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0, polarInertia / 2.0), string.Format(AccountCandidateMessage.HiddenString(2508), element.Index));
                 continue;
             }
 
@@ -157,14 +157,14 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
                 OperatingCondition bendCondition = operatingCase?.GetOperatingCondition(_solvedModel.FindSupElement(element));
                 PipingCode code = piping.PipingCode ?? (PipingCode)_solvedModel.CalculationCode;
                 code.GetBendFIFs(bend, bendCondition, ref factorY, ref factorZ);
-                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0 / factorY, polarInertia / 2.0 / factorZ), string.Format(AccountCandidateMessage.CancelPrototype(2500), element.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.HiddenString(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0 / factorY, polarInertia / 2.0 / factorZ), string.Format(AccountCandidateMessage.HiddenString(2500), element.Index));
                 continue;
             }
 
             if (element is Pipe)
             {
                 GetSectionProperties(diameter, thickness, out area, out shearFactor, out polarInertia);
-                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0, polarInertia / 2.0), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.HiddenString(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0, polarInertia / 2.0), string.Format(AccountCandidateMessage.HiddenString(2512), element.Index));
                 continue;
             }
 
@@ -172,38 +172,38 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
             if (branch == null)
             {
                 GetSectionProperties(piping.OutsideDiameter, piping.Thickness, out area, out shearFactor, out polarInertia);
-                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0, polarInertia / 2.0), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.HiddenString(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0, polarInertia / 2.0), string.Format(AccountCandidateMessage.HiddenString(2512), element.Index));
                 continue;
             }
 
             if ((piping.PipingCode ?? (PipingCode)_solvedModel.CalculationCode).TeeModeling != TeeModeling.Pipe)
             {
                 GetLengthCoefficients(branch, out double branchFirst, out double branchSecond, out double branchThird);
-                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2688), branchFirst, branchSecond, branchThird, branchThird), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.HiddenString(2688), branchFirst, branchSecond, branchThird, branchThird), string.Format(AccountCandidateMessage.HiddenString(2512), element.Index));
             }
             else
             {
                 GetSectionProperties(diameter, thickness, out area, out shearFactor, out polarInertia);
-                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0, polarInertia / 2.0), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.HiddenString(2684), area, shearFactor, shearFactor, polarInertia * torsionFactor, polarInertia / 2.0, polarInertia / 2.0), string.Format(AccountCandidateMessage.HiddenString(2512), element.Index));
             }
         }
 
         foreach (KeyValuePair<string, List<string>> group in groups)
         {
             command.Add_FfieldFieldSet();
-            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), "");
+            command.Add_FfieldField(AccountCandidateMessage.HiddenString(1092), "");
             foreach (string value in group.Value)
             {
                 command.Add_FfieldFieldValue(value);
             }
-            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2692), AccountCandidateMessage.CancelPrototype(2696));
-            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(860), AccountCandidateMessage.CancelPrototype(2700));
-            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), group.Key);
+            command.Add_FfieldField(AccountCandidateMessage.HiddenString(2692), AccountCandidateMessage.HiddenString(2696));
+            command.Add_FfieldField(AccountCandidateMessage.HiddenString(860), AccountCandidateMessage.HiddenString(2700));
+            command.Add_FfieldField(AccountCandidateMessage.HiddenString(888), group.Key);
         }
 
         if (_cableCount > 0)
         {
-            command.Add_Ffield(AccountCandidateMessage.CancelPrototype(2704));
+            command.Add_Ffield(AccountCandidateMessage.HiddenString(2704));
             groups.Clear();
             foreach (Element element in _solvedModel.Elements)
             {
@@ -212,24 +212,24 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
                 {
                     continue;
                 }
-                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2708), ((Section)cable.Section).A), string.Format(AccountCandidateMessage.CancelPrototype(2512), cable.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.HiddenString(2708), ((Section)cable.Section).A), string.Format(AccountCandidateMessage.HiddenString(2512), cable.Index));
             }
 
             foreach (KeyValuePair<string, List<string>> group in groups)
             {
                 command.Add_FfieldFieldSet();
-                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), "");
+                command.Add_FfieldField(AccountCandidateMessage.HiddenString(1092), "");
                 foreach (string value in group.Value)
                 {
                     command.Add_FfieldFieldValue(value);
                 }
-                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2692), AccountCandidateMessage.CancelPrototype(2696));
-                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(860), AccountCandidateMessage.CancelPrototype(2712));
-                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), AccountCandidateMessage.CancelPrototype(252) + group.Key + AccountCandidateMessage.CancelPrototype(276));
+                command.Add_FfieldField(AccountCandidateMessage.HiddenString(2692), AccountCandidateMessage.HiddenString(2696));
+                command.Add_FfieldField(AccountCandidateMessage.HiddenString(860), AccountCandidateMessage.HiddenString(2712));
+                command.Add_FfieldField(AccountCandidateMessage.HiddenString(888), AccountCandidateMessage.HiddenString(252) + group.Key + AccountCandidateMessage.HiddenString(276));
             }
         }
 
-        command.Add_Ffield(AccountCandidateMessage.CancelPrototype(2716));
+        command.Add_Ffield(AccountCandidateMessage.HiddenString(2716));
 
         if (_nonLinearRestraintCount != 0)
         {
@@ -244,12 +244,12 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
                 if (nonLinearRestraint.K1m != 0.0)
                 {
                     double minusStiffness = (nonLinear && nonLinearRestraint.Gapm == 0.0) ? nonLinearRestraint.K1m : 0.0;
-                    AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2720), minusStiffness), string.Format(AccountCandidateMessage.CancelPrototype(2540), restraint.Index));
+                    AddToGroup(groups, string.Format(AccountCandidateMessage.HiddenString(2720), minusStiffness), string.Format(AccountCandidateMessage.HiddenString(2540), restraint.Index));
                 }
                 if (nonLinearRestraint.K1p != 0.0)
                 {
                     double plusStiffness = (nonLinear && nonLinearRestraint.Gapp == 0.0) ? nonLinearRestraint.K1p : 0.0;
-                    AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2720), plusStiffness), string.Format(AccountCandidateMessage.CancelPrototype(2548), restraint.Index));
+                    AddToGroup(groups, string.Format(AccountCandidateMessage.HiddenString(2720), plusStiffness), string.Format(AccountCandidateMessage.HiddenString(2548), restraint.Index));
                 }
             }
 
@@ -259,21 +259,21 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
                 {
                     continue;
                 }
-                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2720), nonLinear ? 2.0 * soil.Kd : 0.0), string.Format(AccountCandidateMessage.CancelPrototype(2556), soil.Node.Index));
-                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2720), nonLinear ? 2.0 * soil.Ku : 0.0), string.Format(AccountCandidateMessage.CancelPrototype(2560), soil.Node.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.HiddenString(2720), nonLinear ? 2.0 * soil.Kd : 0.0), string.Format(AccountCandidateMessage.HiddenString(2556), soil.Node.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.HiddenString(2720), nonLinear ? 2.0 * soil.Ku : 0.0), string.Format(AccountCandidateMessage.HiddenString(2560), soil.Node.Index));
             }
 
             foreach (KeyValuePair<string, List<string>> group in groups)
             {
                 command.Add_FfieldFieldSet();
-                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), "");
+                command.Add_FfieldField(AccountCandidateMessage.HiddenString(1092), "");
                 foreach (string value in group.Value)
                 {
                     command.Add_FfieldFieldValue(value);
                 }
-                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(860), AccountCandidateMessage.CancelPrototype(2724));
-                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), AccountCandidateMessage.CancelPrototype(252) + group.Key + AccountCandidateMessage.CancelPrototype(276));
-                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2728), AccountCandidateMessage.CancelPrototype(2732));
+                command.Add_FfieldField(AccountCandidateMessage.HiddenString(860), AccountCandidateMessage.HiddenString(2724));
+                command.Add_FfieldField(AccountCandidateMessage.HiddenString(888), AccountCandidateMessage.HiddenString(252) + group.Key + AccountCandidateMessage.HiddenString(276));
+                command.Add_FfieldField(AccountCandidateMessage.HiddenString(2728), AccountCandidateMessage.HiddenString(2732));
             }
         }
 
@@ -283,32 +283,32 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
             NonLinearRestraint nonLinearRestraint = restraint as NonLinearRestraint;
             if (nonLinearRestraint == null)
             {
-                AddToGroup(groups, _Field[restraint.Index], string.Format(AccountCandidateMessage.CancelPrototype(2740), restraint.Index));
+                AddToGroup(groups, _Field[restraint.Index], string.Format(AccountCandidateMessage.HiddenString(2740), restraint.Index));
                 continue;
             }
             if (nonLinearRestraint.K1m != 0.0 && nonLinearRestraint.K2m != nonLinearRestraint.K1m && nonLinearRestraint.FLm != 0.0)
             {
-                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2736), 2.0 * nonLinearRestraint.K1m), string.Format(AccountCandidateMessage.CancelPrototype(2544), restraint.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.HiddenString(2736), 2.0 * nonLinearRestraint.K1m), string.Format(AccountCandidateMessage.HiddenString(2544), restraint.Index));
             }
             if (nonLinearRestraint.K1p != 0.0 && nonLinearRestraint.K2p != nonLinearRestraint.K1p && nonLinearRestraint.FLp != 0.0)
             {
-                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2736), 2.0 * nonLinearRestraint.K1p), string.Format(AccountCandidateMessage.CancelPrototype(2552), restraint.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.HiddenString(2736), 2.0 * nonLinearRestraint.K1p), string.Format(AccountCandidateMessage.HiddenString(2552), restraint.Index));
             }
             double axialStiffness = nonLinear ? 0.0 : ((AxialRestraint)nonLinearRestraint).Stiffness;
-            AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2492), axialStiffness), string.Format(AccountCandidateMessage.CancelPrototype(2740), restraint.Index));
+            AddToGroup(groups, string.Format(AccountCandidateMessage.HiddenString(2492), axialStiffness), string.Format(AccountCandidateMessage.HiddenString(2740), restraint.Index));
         }
 
         foreach (KeyValuePair<string, List<string>> group in groups)
         {
             command.Add_FfieldFieldSet();
-            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), "");
+            command.Add_FfieldField(AccountCandidateMessage.HiddenString(1092), "");
             foreach (string value in group.Value)
             {
                 command.Add_FfieldFieldValue(value);
             }
-            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(860), AccountCandidateMessage.CancelPrototype(2744));
-            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), AccountCandidateMessage.CancelPrototype(252) + group.Key + AccountCandidateMessage.CancelPrototype(276));
-            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2728), AccountCandidateMessage.CancelPrototype(2732));
+            command.Add_FfieldField(AccountCandidateMessage.HiddenString(860), AccountCandidateMessage.HiddenString(2744));
+            command.Add_FfieldField(AccountCandidateMessage.HiddenString(888), AccountCandidateMessage.HiddenString(252) + group.Key + AccountCandidateMessage.HiddenString(276));
+            command.Add_FfieldField(AccountCandidateMessage.HiddenString(2728), AccountCandidateMessage.HiddenString(2732));
         }
 
         foreach (Spring spring in _solvedModel.Elements.Where(element => element is Spring))
@@ -339,17 +339,17 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
             }
 
             command.Add_FfieldFieldSet();
-            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), string.Format(AccountCandidateMessage.CancelPrototype(2512), spring.Index));
-            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(860), AccountCandidateMessage.CancelPrototype(2744));
+            command.Add_FfieldField(AccountCandidateMessage.HiddenString(1092), string.Format(AccountCandidateMessage.HiddenString(2512), spring.Index));
+            command.Add_FfieldField(AccountCandidateMessage.HiddenString(860), AccountCandidateMessage.HiddenString(2744));
             if (isStatic)
             {
-                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), string.Format(AccountCandidateMessage.CancelPrototype(2752), spring.Kz, spring.Ky, spring.Kx, spring.Krz, spring.Kry, spring.Krx));
+                command.Add_FfieldField(AccountCandidateMessage.HiddenString(888), string.Format(AccountCandidateMessage.HiddenString(2752), spring.Kz, spring.Ky, spring.Kx, spring.Krz, spring.Kry, spring.Krx));
             }
             else
             {
-                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), AccountCandidateMessage.CancelPrototype(2748));
+                command.Add_FfieldField(AccountCandidateMessage.HiddenString(888), AccountCandidateMessage.HiddenString(2748));
             }
-            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2728), AccountCandidateMessage.CancelPrototype(2732));
+            command.Add_FfieldField(AccountCandidateMessage.HiddenString(2728), AccountCandidateMessage.HiddenString(2732));
         }
 
         foreach (Element element in _solvedModel.Elements.Where(item => item is Bellow || item is Matrix || item is Spring))
@@ -369,7 +369,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
             }
 
             command.Add_FfieldFieldSet();
-            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
+            command.Add_FfieldField(AccountCandidateMessage.HiddenString(1092), string.Format(AccountCandidateMessage.HiddenString(2512), element.Index));
 
             OperatingCondition condition = (coldModulus || operatingCase == null) ? null : operatingCase.GetOperatingCondition(element);
             SquareMatrix stiffness = element.GetGlobalStiffnessMatrix(condition, duration, (PipingCode)null);
@@ -378,8 +378,8 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
             SquareMatrix offDiagonal = transfer.Transpose() * stiffness;
             SquareMatrix firstBlock = offDiagonal * transfer;
 
-            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(860), AccountCandidateMessage.CancelPrototype(2756));
-            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), "");
+            command.Add_FfieldField(AccountCandidateMessage.HiddenString(860), AccountCandidateMessage.HiddenString(2756));
+            command.Add_FfieldField(AccountCandidateMessage.HiddenString(888), "");
             for (int column = 0; column < 12; column++)
             {
                 for (int row = 0; row <= column; row++)
@@ -400,7 +400,7 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
                     command.Add_FfieldFieldValue(value.ToString());
                 }
             }
-            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2728), AccountCandidateMessage.CancelPrototype(2760));
+            command.Add_FfieldField(AccountCandidateMessage.HiddenString(2728), AccountCandidateMessage.HiddenString(2760));
         }
 
         if (_contactCount != 0)
@@ -409,20 +409,20 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
             foreach (Contact contact in _solvedModel.Elements.Where(element => element is Contact))
             {
                 double contactStiffness = contact.Gap == 0.0 ? contact.Stiffness : 0.0;
-                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2720), contactStiffness), string.Format(AccountCandidateMessage.CancelPrototype(2512), contact.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.HiddenString(2720), contactStiffness), string.Format(AccountCandidateMessage.HiddenString(2512), contact.Index));
             }
 
             foreach (KeyValuePair<string, List<string>> group in groups)
             {
                 command.Add_FfieldFieldSet();
-                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), "");
+                command.Add_FfieldField(AccountCandidateMessage.HiddenString(1092), "");
                 foreach (string value in group.Value)
                 {
                     command.Add_FfieldFieldValue(value);
                 }
-                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(860), AccountCandidateMessage.CancelPrototype(2724));
-                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), AccountCandidateMessage.CancelPrototype(252) + group.Key + AccountCandidateMessage.CancelPrototype(276));
-                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2728), AccountCandidateMessage.CancelPrototype(2732));
+                command.Add_FfieldField(AccountCandidateMessage.HiddenString(860), AccountCandidateMessage.HiddenString(2724));
+                command.Add_FfieldField(AccountCandidateMessage.HiddenString(888), AccountCandidateMessage.HiddenString(252) + group.Key + AccountCandidateMessage.HiddenString(276));
+                command.Add_FfieldField(AccountCandidateMessage.HiddenString(2728), AccountCandidateMessage.HiddenString(2732));
             }
         }
 
@@ -455,17 +455,17 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
                     {
                         mass += contentMass;
                     }
-                    command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), string.Format(AccountCandidateMessage.CancelPrototype(1296), entry.Key.Index));
-                    command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(860), AccountCandidateMessage.CancelPrototype(2764));
-                    command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), string.Format(AccountCandidateMessage.CancelPrototype(2768), mass, mass, mass));
+                    command.Add_FfieldField(AccountCandidateMessage.HiddenString(1092), string.Format(AccountCandidateMessage.HiddenString(1296), entry.Key.Index));
+                    command.Add_FfieldField(AccountCandidateMessage.HiddenString(860), AccountCandidateMessage.HiddenString(2764));
+                    command.Add_FfieldField(AccountCandidateMessage.HiddenString(888), string.Format(AccountCandidateMessage.HiddenString(2768), mass, mass, mass));
                 }
             }
             else
             {
                 command.Add_FfieldFieldSet();
-                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), AccountCandidateMessage.CancelPrototype(2476));
-                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(860), AccountCandidateMessage.CancelPrototype(2764));
-                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), AccountCandidateMessage.CancelPrototype(2748));
+                command.Add_FfieldField(AccountCandidateMessage.HiddenString(1092), AccountCandidateMessage.HiddenString(2476));
+                command.Add_FfieldField(AccountCandidateMessage.HiddenString(860), AccountCandidateMessage.HiddenString(2764));
+                command.Add_FfieldField(AccountCandidateMessage.HiddenString(888), AccountCandidateMessage.HiddenString(2748));
             }
         }
 
@@ -479,34 +479,34 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
                 if (soil.Ku == soil.Kd && soil.Gu == soil.Gd)
                 {
                     double verticalStiffness = soil.Kd == -1.0 ? 1e+09 : soil.Kd;
-                    AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2772), frictionStiffness, lateralStiffness, verticalStiffness), string.Format(AccountCandidateMessage.CancelPrototype(1296), soil.Node.Index));
+                    AddToGroup(groups, string.Format(AccountCandidateMessage.HiddenString(2772), frictionStiffness, lateralStiffness, verticalStiffness), string.Format(AccountCandidateMessage.HiddenString(1296), soil.Node.Index));
                     continue;
                 }
-                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2772), frictionStiffness, lateralStiffness, nonLinear ? 0.0 : Math.Max(soil.Kd, soil.Ku)), string.Format(AccountCandidateMessage.CancelPrototype(1296), soil.Node.Index));
-                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2776), 2.0 * soil.Kd), string.Format(AccountCandidateMessage.CancelPrototype(2564), soil.Node.Index));
-                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2776), 2.0 * soil.Ku), string.Format(AccountCandidateMessage.CancelPrototype(2568), soil.Node.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.HiddenString(2772), frictionStiffness, lateralStiffness, nonLinear ? 0.0 : Math.Max(soil.Kd, soil.Ku)), string.Format(AccountCandidateMessage.HiddenString(1296), soil.Node.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.HiddenString(2776), 2.0 * soil.Kd), string.Format(AccountCandidateMessage.HiddenString(2564), soil.Node.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.HiddenString(2776), 2.0 * soil.Ku), string.Format(AccountCandidateMessage.HiddenString(2568), soil.Node.Index));
             }
 
             foreach (KeyValuePair<string, List<string>> group in groups)
             {
                 command.Add_FfieldFieldSet();
-                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), "");
+                command.Add_FfieldField(AccountCandidateMessage.HiddenString(1092), "");
                 foreach (string value in group.Value)
                 {
                     command.Add_FfieldFieldValue(value);
                 }
-                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(860), AccountCandidateMessage.CancelPrototype(2780));
-                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), AccountCandidateMessage.CancelPrototype(252) + group.Key + AccountCandidateMessage.CancelPrototype(276));
-                command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2728), AccountCandidateMessage.CancelPrototype(2732));
+                command.Add_FfieldField(AccountCandidateMessage.HiddenString(860), AccountCandidateMessage.HiddenString(2780));
+                command.Add_FfieldField(AccountCandidateMessage.HiddenString(888), AccountCandidateMessage.HiddenString(252) + group.Key + AccountCandidateMessage.HiddenString(276));
+                command.Add_FfieldField(AccountCandidateMessage.HiddenString(2728), AccountCandidateMessage.HiddenString(2732));
             }
         }
 
-        command.Add_Ffield(AccountCandidateMessage.CancelPrototype(2784));
+        command.Add_Ffield(AccountCandidateMessage.HiddenString(2784));
 
         groups.Clear();
         foreach (Restraint restraint in _solvedModel.Restraints)
         {
-            AddToGroup(groups, customer[restraint.Index], string.Format(AccountCandidateMessage.CancelPrototype(2740), restraint.Index));
+            AddToGroup(groups, customer[restraint.Index], string.Format(AccountCandidateMessage.HiddenString(2740), restraint.Index));
             NonLinearRestraint nonLinearRestraint = restraint as NonLinearRestraint;
             if (nonLinearRestraint == null)
             {
@@ -516,22 +516,22 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
             {
                 if (nonLinearRestraint.Gapm == 0.0)
                 {
-                    AddToGroup(groups, customer[restraint.Index], string.Format(AccountCandidateMessage.CancelPrototype(2540), restraint.Index));
+                    AddToGroup(groups, customer[restraint.Index], string.Format(AccountCandidateMessage.HiddenString(2540), restraint.Index));
                 }
                 if (nonLinearRestraint.K2m != nonLinearRestraint.K1m && nonLinearRestraint.FLm != 0.0)
                 {
-                    AddToGroup(groups, customer[restraint.Index], string.Format(AccountCandidateMessage.CancelPrototype(2544), restraint.Index));
+                    AddToGroup(groups, customer[restraint.Index], string.Format(AccountCandidateMessage.HiddenString(2544), restraint.Index));
                 }
             }
             if (nonLinearRestraint.K1p != 0.0)
             {
                 if (nonLinearRestraint.Gapp == 0.0)
                 {
-                    AddToGroup(groups, customer[restraint.Index], string.Format(AccountCandidateMessage.CancelPrototype(2548), restraint.Index));
+                    AddToGroup(groups, customer[restraint.Index], string.Format(AccountCandidateMessage.HiddenString(2548), restraint.Index));
                 }
                 if (nonLinearRestraint.K2p != nonLinearRestraint.K1p && nonLinearRestraint.FLp != 0.0)
                 {
-                    AddToGroup(groups, customer[restraint.Index], string.Format(AccountCandidateMessage.CancelPrototype(2552), restraint.Index));
+                    AddToGroup(groups, customer[restraint.Index], string.Format(AccountCandidateMessage.HiddenString(2552), restraint.Index));
                 }
             }
             if (nonLinearRestraint.Gapm == 0.0 && nonLinearRestraint.Gapp == 0.0)
@@ -544,20 +544,20 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
             {
                 position = customer[restraint.Index].IndexOf(',', position + 1);
             }
-            string orientation = AccountCandidateMessage.CancelPrototype(252) + customer[restraint.Index].Substring(position + 2) + AccountCandidateMessage.CancelPrototype(276);
+            string orientation = AccountCandidateMessage.HiddenString(252) + customer[restraint.Index].Substring(position + 2) + AccountCandidateMessage.HiddenString(276);
 
             command.Add_FfieldFieldSet();
-            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), "");
+            command.Add_FfieldField(AccountCandidateMessage.HiddenString(1092), "");
             if (nonLinearRestraint.Gapm != 0.0)
             {
-                command.Add_FfieldFieldValue(string.Format(AccountCandidateMessage.CancelPrototype(2540), restraint.Index));
+                command.Add_FfieldFieldValue(string.Format(AccountCandidateMessage.HiddenString(2540), restraint.Index));
             }
             if (nonLinearRestraint.Gapp != 0.0)
             {
-                command.Add_FfieldFieldValue(string.Format(AccountCandidateMessage.CancelPrototype(2548), restraint.Index));
+                command.Add_FfieldFieldValue(string.Format(AccountCandidateMessage.HiddenString(2548), restraint.Index));
             }
-            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(860), AccountCandidateMessage.CancelPrototype(2788));
-            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), orientation);
+            command.Add_FfieldField(AccountCandidateMessage.HiddenString(860), AccountCandidateMessage.HiddenString(2788));
+            command.Add_FfieldField(AccountCandidateMessage.HiddenString(888), orientation);
         }
 
         if (_soilSprings.Count > 0)
@@ -587,28 +587,28 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
                 }
                 Vector3D binormal = Vector3D.CrossProduct(axis, normal);
 
-                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2752), axis.X, axis.Y, axis.Z, normal.X, normal.Y, normal.Z), string.Format(AccountCandidateMessage.CancelPrototype(1296), soil.Node.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.HiddenString(2752), axis.X, axis.Y, axis.Z, normal.X, normal.Y, normal.Z), string.Format(AccountCandidateMessage.HiddenString(1296), soil.Node.Index));
                 if (soil.Ku == soil.Kd && soil.Gu == soil.Gd)
                 {
                     continue;
                 }
-                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2752), binormal.X, binormal.Y, binormal.Z, axis.X, axis.Y, axis.Z), string.Format(AccountCandidateMessage.CancelPrototype(2556), soil.Node.Index));
-                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2752), binormal.X, binormal.Y, binormal.Z, axis.X, axis.Y, axis.Z), string.Format(AccountCandidateMessage.CancelPrototype(2560), soil.Node.Index));
-                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2752), binormal.X, binormal.Y, binormal.Z, axis.X, axis.Y, axis.Z), string.Format(AccountCandidateMessage.CancelPrototype(2564), soil.Node.Index));
-                AddToGroup(groups, string.Format(AccountCandidateMessage.CancelPrototype(2752), binormal.X, binormal.Y, binormal.Z, axis.X, axis.Y, axis.Z), string.Format(AccountCandidateMessage.CancelPrototype(2568), soil.Node.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.HiddenString(2752), binormal.X, binormal.Y, binormal.Z, axis.X, axis.Y, axis.Z), string.Format(AccountCandidateMessage.HiddenString(2556), soil.Node.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.HiddenString(2752), binormal.X, binormal.Y, binormal.Z, axis.X, axis.Y, axis.Z), string.Format(AccountCandidateMessage.HiddenString(2560), soil.Node.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.HiddenString(2752), binormal.X, binormal.Y, binormal.Z, axis.X, axis.Y, axis.Z), string.Format(AccountCandidateMessage.HiddenString(2564), soil.Node.Index));
+                AddToGroup(groups, string.Format(AccountCandidateMessage.HiddenString(2752), binormal.X, binormal.Y, binormal.Z, axis.X, axis.Y, axis.Z), string.Format(AccountCandidateMessage.HiddenString(2568), soil.Node.Index));
             }
         }
 
         foreach (KeyValuePair<string, List<string>> group in groups)
         {
             command.Add_FfieldFieldSet();
-            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), "");
+            command.Add_FfieldField(AccountCandidateMessage.HiddenString(1092), "");
             foreach (string value in group.Value)
             {
                 command.Add_FfieldFieldValue(value);
             }
-            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(860), AccountCandidateMessage.CancelPrototype(2792));
-            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), AccountCandidateMessage.CancelPrototype(252) + group.Key + AccountCandidateMessage.CancelPrototype(276));
+            command.Add_FfieldField(AccountCandidateMessage.HiddenString(860), AccountCandidateMessage.HiddenString(2792));
+            command.Add_FfieldField(AccountCandidateMessage.HiddenString(888), AccountCandidateMessage.HiddenString(252) + group.Key + AccountCandidateMessage.HiddenString(276));
         }
 
         groups.Clear();
@@ -634,27 +634,27 @@ public partial class AsterSolver : IMechanicalSolution, IDisposable, IAnchorSolu
                 if (elementLength.Length == 0.0)
                 {
                     command.Add_FfieldFieldSet();
-                    command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
-                    command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(860), AccountCandidateMessage.CancelPrototype(2792));
-                    command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), string.Format(AccountCandidateMessage.CancelPrototype(2752), axisZ.X, axisZ.Y, axisZ.Z, axisY.X, axisY.Y, axisY.Z));
+                    command.Add_FfieldField(AccountCandidateMessage.HiddenString(1092), string.Format(AccountCandidateMessage.HiddenString(2512), element.Index));
+                    command.Add_FfieldField(AccountCandidateMessage.HiddenString(860), AccountCandidateMessage.HiddenString(2792));
+                    command.Add_FfieldField(AccountCandidateMessage.HiddenString(888), string.Format(AccountCandidateMessage.HiddenString(2752), axisZ.X, axisZ.Y, axisZ.Z, axisY.X, axisY.Y, axisY.Z));
                     continue;
                 }
             }
 
-            string localOrientation = string.Format(AccountCandidateMessage.CancelPrototype(2796), axisY.X, axisY.Y, axisY.Z);
+            string localOrientation = string.Format(AccountCandidateMessage.HiddenString(2796), axisY.X, axisY.Y, axisY.Z);
             AddElementToGroup(groups, localOrientation, element);
         }
 
         foreach (KeyValuePair<string, List<string>> group in groups)
         {
             command.Add_FfieldFieldSet();
-            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1092), "");
+            command.Add_FfieldField(AccountCandidateMessage.HiddenString(1092), "");
             foreach (string value in group.Value)
             {
                 command.Add_FfieldFieldValue(value);
             }
-            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(860), AccountCandidateMessage.CancelPrototype(2788));
-            command.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), AccountCandidateMessage.CancelPrototype(252) + group.Key + AccountCandidateMessage.CancelPrototype(276));
+            command.Add_FfieldField(AccountCandidateMessage.HiddenString(860), AccountCandidateMessage.HiddenString(2788));
+            command.Add_FfieldField(AccountCandidateMessage.HiddenString(888), AccountCandidateMessage.HiddenString(252) + group.Key + AccountCandidateMessage.HiddenString(276));
         }
 
         command.Output(writer);

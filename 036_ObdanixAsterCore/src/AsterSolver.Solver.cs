@@ -129,8 +129,8 @@ namespace Obdanix.Aster.Core
             var processes = new List<Process>();
             for (int index = 0; index < _commandFileCount; index++)
             {
-                string commandFile = index == 0 ? _workingDirectory + AccountCandidateMessage.CancelPrototype(724)
-                    : string.Format(AccountCandidateMessage.CancelPrototype(740), _workingDirectory, index);
+                string commandFile = index == 0 ? _workingDirectory + AccountCandidateMessage.HiddenString(724)
+                    : string.Format(AccountCandidateMessage.HiddenString(740), _workingDirectory, index);
                 var start = new ProcessStartInfo(_solverPath, "\"" + (_isPosixSolver ? CallFactory(commandFile) : commandFile) + "\"")
                 {
                     WorkingDirectory = _workingDirectory,
@@ -197,11 +197,11 @@ namespace Obdanix.Aster.Core
             DecoratorListStatus match = new DecoratorListStatus { rcase = primaryCase };
             if (_solvedModel.RSpectra.Find(match.EnableToken) == null)
             {
-                Warnings.Add(string.Format(AccountCandidateMessage.CancelPrototype(2216), primaryCase.Event, ((LoadCase)primaryCase).Number));
+                Warnings.Add(string.Format(AccountCandidateMessage.HiddenString(2216), primaryCase.Event, ((LoadCase)primaryCase).Number));
                 return;
             }
-            AsterCommand command = new AsterCommand(AccountCandidateMessage.CancelPrototype(1204), AccountCandidateMessage.CancelPrototype(612) + ((LoadCase)primaryCase).Number, "");
-            command.AddField(AccountCandidateMessage.CancelPrototype(1092), string.Format(AccountCandidateMessage.CancelPrototype(1484), cutOffFrequency));
+            AsterCommand command = new AsterCommand(AccountCandidateMessage.HiddenString(1204), AccountCandidateMessage.HiddenString(612) + ((LoadCase)primaryCase).Number, "");
+            command.AddField(AccountCandidateMessage.HiddenString(1092), string.Format(AccountCandidateMessage.HiddenString(1484), cutOffFrequency));
             command.Output(writer);
         }
 
@@ -230,7 +230,7 @@ namespace Obdanix.Aster.Core
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void AddElementToGroup(Dictionary<string, List<string>> groups, string key, Element element)
         {
-            AddToGroup(groups, key, string.Format(AccountCandidateMessage.CancelPrototype(2512), element.Index));
+            AddToGroup(groups, key, string.Format(AccountCandidateMessage.HiddenString(2512), element.Index));
         }
 
         /// <summary>Young's modulus of an element at its operating (or room) temperature.</summary>

@@ -31,14 +31,14 @@ namespace Obdanix.Aster.Core
 
             // The set name ends with the load case number, so each case gets its own result name
             // and later cases cannot overwrite earlier ones.
-            string resultName = AccountCandidateMessage.CancelPrototype(612) + ((LoadCase)printer.rcase).Number.ToString();
+            string resultName = AccountCandidateMessage.HiddenString(612) + ((LoadCase)printer.rcase).Number.ToString();
 
             // The spectrum is matched through the predicate on the printer that carries this case.
             // If none matches, a warning is added and no command block is written.
             RSpectrum spectrum = _solvedModel.RSpectra.Find(new Predicate<RSpectrum>(printer.MoveToken));
             if (spectrum == null)
             {
-                Warnings.Add(string.Format(AccountCandidateMessage.CancelPrototype(2216), printer.rcase.Event, ((LoadCase)printer.rcase).Number));
+                Warnings.Add(string.Format(AccountCandidateMessage.HiddenString(2216), printer.rcase.Event, ((LoadCase)printer.rcase).Number));
                 return;
             }
 
@@ -56,13 +56,13 @@ namespace Obdanix.Aster.Core
 
                 // The fallback lookup applies to one role only. Every other role fails on its
                 // first miss.
-                if (level == null && context.lv == AccountCandidateMessage.CancelPrototype(1808))
+                if (level == null && context.lv == AccountCandidateMessage.HiddenString(1808))
                     level = spectrum.RLevels.Find(AdapterAttributeException.k.GetToken);
 
                 if (level == null)
                 {
                     failed = true;
-                    Warnings.Add(string.Format(AccountCandidateMessage.CancelPrototype(1832), context.lv, printer.rcase.Event, ((LoadCase)printer.rcase).Number));
+                    Warnings.Add(string.Format(AccountCandidateMessage.HiddenString(1832), context.lv, printer.rcase.Event, ((LoadCase)printer.rcase).Number));
                     break;
                 }
 
@@ -76,79 +76,79 @@ namespace Obdanix.Aster.Core
             // point the list always holds two or more levels.
             if (levels.Count == 1)
             {
-                Warnings.Add(string.Format(AccountCandidateMessage.CancelPrototype(2220), ((LoadCase)printer.rcase).Number));
+                Warnings.Add(string.Format(AccountCandidateMessage.HiddenString(2220), ((LoadCase)printer.rcase).Number));
                 return;
             }
 
-            AsterCommand cmd = new AsterCommand(AccountCandidateMessage.CancelPrototype(1856), AccountCandidateMessage.CancelPrototype(2224), "");
-            cmd.AddField(AccountCandidateMessage.CancelPrototype(880), AccountCandidateMessage.CancelPrototype(1864));
-            cmd.AddField(AccountCandidateMessage.CancelPrototype(1512), AccountCandidateMessage.CancelPrototype(1868));
-            cmd.AddField(AccountCandidateMessage.CancelPrototype(1872), AccountCandidateMessage.CancelPrototype(1532));
-            cmd.AddField(AccountCandidateMessage.CancelPrototype(1876), AccountCandidateMessage.CancelPrototype(1880));
-            cmd.Add_Ffield(AccountCandidateMessage.CancelPrototype(872));
-            cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(908), AccountCandidateMessage.CancelPrototype(912));
-            cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(916), AccountCandidateMessage.CancelPrototype(912));
-            cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(888), "");
-            cmd.Add_FfieldFieldValue(AccountCandidateMessage.CancelPrototype(2228));
-            cmd.Add_FfieldFieldValue(AccountCandidateMessage.CancelPrototype(2232));
+            AsterCommand cmd = new AsterCommand(AccountCandidateMessage.HiddenString(1856), AccountCandidateMessage.HiddenString(2224), "");
+            cmd.AddField(AccountCandidateMessage.HiddenString(880), AccountCandidateMessage.HiddenString(1864));
+            cmd.AddField(AccountCandidateMessage.HiddenString(1512), AccountCandidateMessage.HiddenString(1868));
+            cmd.AddField(AccountCandidateMessage.HiddenString(1872), AccountCandidateMessage.HiddenString(1532));
+            cmd.AddField(AccountCandidateMessage.HiddenString(1876), AccountCandidateMessage.HiddenString(1880));
+            cmd.Add_Ffield(AccountCandidateMessage.HiddenString(872));
+            cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(908), AccountCandidateMessage.HiddenString(912));
+            cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(916), AccountCandidateMessage.HiddenString(912));
+            cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(888), "");
+            cmd.Add_FfieldFieldValue(AccountCandidateMessage.HiddenString(2228));
+            cmd.Add_FfieldFieldValue(AccountCandidateMessage.HiddenString(2232));
             cmd.Output(writer);
 
             // One entry per level, in list order. The solver-version branches below walk the list
             // in the same order.
-            cmd = new AsterCommand(AccountCandidateMessage.CancelPrototype(1888), AccountCandidateMessage.CancelPrototype(1892), "");
-            cmd.AddField(AccountCandidateMessage.CancelPrototype(1392), AccountCandidateMessage.CancelPrototype(1396));
-            cmd.AddField(AccountCandidateMessage.CancelPrototype(1036), AccountCandidateMessage.CancelPrototype(868));
-            cmd.AddField(AccountCandidateMessage.CancelPrototype(1040), AccountCandidateMessage.CancelPrototype(860));
-            cmd.Add_Ffield(AccountCandidateMessage.CancelPrototype(1948));
+            cmd = new AsterCommand(AccountCandidateMessage.HiddenString(1888), AccountCandidateMessage.HiddenString(1892), "");
+            cmd.AddField(AccountCandidateMessage.HiddenString(1392), AccountCandidateMessage.HiddenString(1396));
+            cmd.AddField(AccountCandidateMessage.HiddenString(1036), AccountCandidateMessage.HiddenString(868));
+            cmd.AddField(AccountCandidateMessage.HiddenString(1040), AccountCandidateMessage.HiddenString(860));
+            cmd.Add_Ffield(AccountCandidateMessage.HiddenString(1948));
 
             foreach (RLevel cur in levels)
             {
                 cmd.Add_FfieldFieldSet();
-                cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1276), AccountCandidateMessage.CancelPrototype(1916) + GetLevelName(cur) + AccountCandidateMessage.CancelPrototype(1324));
-                cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1908), AccountCandidateMessage.CancelPrototype(1912));
+                cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1276), AccountCandidateMessage.HiddenString(1916) + GetLevelName(cur) + AccountCandidateMessage.HiddenString(1324));
+                cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1908), AccountCandidateMessage.HiddenString(1912));
             }
 
             cmd.Output(writer);
 
-            cmd = new AsterCommand(AccountCandidateMessage.CancelPrototype(1204), AccountCandidateMessage.CancelPrototype(1892), "");
-            cmd.AddField(AccountCandidateMessage.CancelPrototype(1208), AccountCandidateMessage.CancelPrototype(1892));
-            cmd.AddField(AccountCandidateMessage.CancelPrototype(1212), AccountCandidateMessage.CancelPrototype(1892));
-            cmd.AddField(AccountCandidateMessage.CancelPrototype(1216), AccountCandidateMessage.CancelPrototype(1220));
-            cmd.AddField(AccountCandidateMessage.CancelPrototype(1224), AccountCandidateMessage.CancelPrototype(1228));
+            cmd = new AsterCommand(AccountCandidateMessage.HiddenString(1204), AccountCandidateMessage.HiddenString(1892), "");
+            cmd.AddField(AccountCandidateMessage.HiddenString(1208), AccountCandidateMessage.HiddenString(1892));
+            cmd.AddField(AccountCandidateMessage.HiddenString(1212), AccountCandidateMessage.HiddenString(1892));
+            cmd.AddField(AccountCandidateMessage.HiddenString(1216), AccountCandidateMessage.HiddenString(1220));
+            cmd.AddField(AccountCandidateMessage.HiddenString(1224), AccountCandidateMessage.HiddenString(1228));
             cmd.Output(writer);
 
-            cmd = new AsterCommand(AccountCandidateMessage.CancelPrototype(1952), resultName, "");
-            cmd.AddField(AccountCandidateMessage.CancelPrototype(1768), AccountCandidateMessage.CancelPrototype(1532));
-            cmd.AddField(AccountCandidateMessage.CancelPrototype(1672), AccountCandidateMessage.CancelPrototype(684));
+            cmd = new AsterCommand(AccountCandidateMessage.HiddenString(1952), resultName, "");
+            cmd.AddField(AccountCandidateMessage.HiddenString(1768), AccountCandidateMessage.HiddenString(1532));
+            cmd.AddField(AccountCandidateMessage.HiddenString(1672), AccountCandidateMessage.HiddenString(684));
 
             // Solvers older than 17.4 need the per-direction support motions and combination
             // groups spelled out by hand. Newer versions take the grouped form written in the else
             // branch.
             if (_commandVersion < 17.4)
             {
-                cmd.Add_Ffield(AccountCandidateMessage.CancelPrototype(1044));
+                cmd.Add_Ffield(AccountCandidateMessage.HiddenString(1044));
 
                 foreach (RLevel cur in levels)
                 {
                     cmd.Add_FfieldFieldSet();
                     if (levels.Count > 1)
-                        cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1276), AccountCandidateMessage.CancelPrototype(1916) + GetLevelName(cur) + AccountCandidateMessage.CancelPrototype(1324));
-                    cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1984), AccountCandidateMessage.CancelPrototype(1144));
-                    cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1988), AccountCandidateMessage.CancelPrototype(2236));
+                        cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1276), AccountCandidateMessage.HiddenString(1916) + GetLevelName(cur) + AccountCandidateMessage.HiddenString(1324));
+                    cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1984), AccountCandidateMessage.HiddenString(1144));
+                    cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1988), AccountCandidateMessage.HiddenString(2236));
                 }
 
-                cmd.AddField(AccountCandidateMessage.CancelPrototype(2020), AccountCandidateMessage.CancelPrototype(2044));
-                cmd.Add_Ffield(AccountCandidateMessage.CancelPrototype(2048));
+                cmd.AddField(AccountCandidateMessage.HiddenString(2020), AccountCandidateMessage.HiddenString(2044));
+                cmd.Add_Ffield(AccountCandidateMessage.HiddenString(2048));
 
                 foreach (RLevel cur in levels)
                 {
                     cmd.Add_FfieldFieldSet();
-                    cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1276), AccountCandidateMessage.CancelPrototype(1916) + GetLevelName(cur) + AccountCandidateMessage.CancelPrototype(1324));
+                    cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1276), AccountCandidateMessage.HiddenString(1916) + GetLevelName(cur) + AccountCandidateMessage.HiddenString(1324));
                 }
 
-                cmd.Add_Ffield(AccountCandidateMessage.CancelPrototype(2120));
-                cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2132), AccountCandidateMessage.CancelPrototype(2140));
-                cmd.Add_Ffield(AccountCandidateMessage.CancelPrototype(2112));
+                cmd.Add_Ffield(AccountCandidateMessage.HiddenString(2120));
+                cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(2132), AccountCandidateMessage.HiddenString(2140));
+                cmd.Add_Ffield(AccountCandidateMessage.HiddenString(2112));
 
                 // The index runs across all three directions without resetting, so each
                 // (direction, level) pair gets a unique number. With 2 levels, X uses 1–2, Y uses
@@ -161,13 +161,13 @@ namespace Obdanix.Aster.Core
                     switch (direction)
                     {
                         case 0:
-                            component = AccountCandidateMessage.CancelPrototype(12);
+                            component = AccountCandidateMessage.HiddenString(12);
                             break;
                         case 1:
-                            component = AccountCandidateMessage.CancelPrototype(MedNameSize);
+                            component = AccountCandidateMessage.HiddenString(MedNameSize);
                             break;
                         default:
-                            component = AccountCandidateMessage.CancelPrototype(20);
+                            component = AccountCandidateMessage.HiddenString(20);
                             break;
                     }
 
@@ -184,10 +184,10 @@ namespace Obdanix.Aster.Core
                             value = cur.DZ;
 
                         cmd.Add_FfieldFieldSet();
-                        cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1320), string.Format(AccountCandidateMessage.CancelPrototype(2240), index));
-                        cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2244), index.ToString());
-                        cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1948), AccountCandidateMessage.CancelPrototype(1892));
-                        cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1276), AccountCandidateMessage.CancelPrototype(1916) + GetLevelName(cur) + AccountCandidateMessage.CancelPrototype(1324));
+                        cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1320), string.Format(AccountCandidateMessage.HiddenString(2240), index));
+                        cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(2244), index.ToString());
+                        cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1948), AccountCandidateMessage.HiddenString(1892));
+                        cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1276), AccountCandidateMessage.HiddenString(1916) + GetLevelName(cur) + AccountCandidateMessage.HiddenString(1324));
                         cmd.Add_FfieldField(component, value.ToString());
                     }
                 }
@@ -197,17 +197,17 @@ namespace Obdanix.Aster.Core
                 int residual = index + 1;
 
                 cmd.Add_FfieldFieldSet();
-                cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1320), AccountCandidateMessage.CancelPrototype(2248));
-                cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2244), residual.ToString());
-                cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1948), AccountCandidateMessage.CancelPrototype(1892));
+                cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1320), AccountCandidateMessage.HiddenString(2248));
+                cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(2244), residual.ToString());
+                cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1948), AccountCandidateMessage.HiddenString(1892));
                 // The residual entry is tied to the first level only.
-                cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1276), AccountCandidateMessage.CancelPrototype(1916) + GetLevelName(levels.First()) + AccountCandidateMessage.CancelPrototype(1324));
-                cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(12), AccountCandidateMessage.CancelPrototype(1532));
+                cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1276), AccountCandidateMessage.HiddenString(1916) + GetLevelName(levels.First()) + AccountCandidateMessage.HiddenString(1324));
+                cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(12), AccountCandidateMessage.HiddenString(1532));
 
                 if (printer.rcase.SecondaryCombination == 0)
-                    Warnings.Add(string.Format(AccountCandidateMessage.CancelPrototype(2252), ((LoadCase)printer.rcase).Number));
+                    Warnings.Add(string.Format(AccountCandidateMessage.HiddenString(2252), ((LoadCase)printer.rcase).Number));
 
-                cmd.Add_Ffield(AccountCandidateMessage.CancelPrototype(2256));
+                cmd.Add_Ffield(AccountCandidateMessage.HiddenString(2256));
 
                 // The distinct phases keep their first-seen order. A phase of 0 means each level
                 // is combined on its own; any other phase gathers its levels into one group.
@@ -231,7 +231,7 @@ namespace Obdanix.Aster.Core
                         {
                             hard++;
                             cmd.Add_FfieldFieldSet();
-                            cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2260), "");
+                            cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(2260), "");
                         }
 
                         foreach (RLevel cur in levels)
@@ -254,8 +254,8 @@ namespace Obdanix.Aster.Core
                                 // with the residual entry.
                                 hard++;
                                 cmd.Add_FfieldFieldSet();
-                                cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2260), string.Format(AccountCandidateMessage.CancelPrototype(2264), index, residual));
-                                cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2268), AccountCandidateMessage.CancelPrototype(2040));
+                                cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(2260), string.Format(AccountCandidateMessage.HiddenString(2264), index, residual));
+                                cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(2268), AccountCandidateMessage.HiddenString(2040));
                             }
                         }
 
@@ -265,12 +265,12 @@ namespace Obdanix.Aster.Core
                             // is left with a single entry.
                             if (members == 1)
                                 cmd.Add_FfieldFieldValue(residual.ToString());
-                            cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2268), AccountCandidateMessage.CancelPrototype(2040));
+                            cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(2268), AccountCandidateMessage.HiddenString(2040));
                         }
                     }
                 }
 
-                cmd.AddField(AccountCandidateMessage.CancelPrototype(1352), AccountCandidateMessage.CancelPrototype(2272));
+                cmd.AddField(AccountCandidateMessage.HiddenString(1352), AccountCandidateMessage.HiddenString(2272));
                 cmd.Output(writer);
 
                 // The count passed on is 200 plus the number of groups written. For example, with
@@ -282,17 +282,17 @@ namespace Obdanix.Aster.Core
             {
                 // The newer format names each level's excitation and lets the solver build the
                 // directions itself.
-                cmd.AddField(AccountCandidateMessage.CancelPrototype(2052), AccountCandidateMessage.CancelPrototype(2084));
-                cmd.Add_Ffield(AccountCandidateMessage.CancelPrototype(2088));
+                cmd.AddField(AccountCandidateMessage.HiddenString(2052), AccountCandidateMessage.HiddenString(2084));
+                cmd.Add_Ffield(AccountCandidateMessage.HiddenString(2088));
 
                 foreach (RLevel cur in levels)
                 {
                     cmd.Add_FfieldFieldSet();
-                    cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1276), AccountCandidateMessage.CancelPrototype(1916) + GetLevelName(cur) + AccountCandidateMessage.CancelPrototype(1324));
-                    cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(852), AccountCandidateMessage.CancelPrototype(1928) + GetLevelName(cur) + AccountCandidateMessage.CancelPrototype(1324));
+                    cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1276), AccountCandidateMessage.HiddenString(1916) + GetLevelName(cur) + AccountCandidateMessage.HiddenString(1324));
+                    cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(852), AccountCandidateMessage.HiddenString(1928) + GetLevelName(cur) + AccountCandidateMessage.HiddenString(1324));
                 }
 
-                cmd.Add_Ffield(AccountCandidateMessage.CancelPrototype(2060));
+                cmd.Add_Ffield(AccountCandidateMessage.HiddenString(2060));
 
                 // Each level gets its own named motion, built from the same section name as above,
                 // so the later references line up.
@@ -300,22 +300,22 @@ namespace Obdanix.Aster.Core
                 {
                     cmd.Add_FfieldFieldSet();
                     string sect = GetLevelName(cur);
-                    cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2064), AccountCandidateMessage.CancelPrototype(2276));
-                    cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1988), AccountCandidateMessage.CancelPrototype(2224));
-                    cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1924), AccountCandidateMessage.CancelPrototype(1928) + sect + AccountCandidateMessage.CancelPrototype(1324));
+                    cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(2064), AccountCandidateMessage.HiddenString(2276));
+                    cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1988), AccountCandidateMessage.HiddenString(2224));
+                    cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1924), AccountCandidateMessage.HiddenString(1928) + sect + AccountCandidateMessage.HiddenString(1324));
                 }
 
                 // Phases are taken in first-seen order, as in the older branch.
                 List<int> m_IndexSet = levels.Select(lev => lev.Phase).Distinct().ToList();
 
-                cmd.Add_Ffield(AccountCandidateMessage.CancelPrototype(2092));
+                cmd.Add_Ffield(AccountCandidateMessage.HiddenString(2092));
 
                 // Levels with phase 0 each form a group of their own.
                 foreach (RLevel cur in levels.Where(lev => lev.Phase == 0))
                 {
                     cmd.Add_FfieldFieldSet();
-                    cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(852), AccountCandidateMessage.CancelPrototype(2104) + GetLevelName(cur) + AccountCandidateMessage.CancelPrototype(1324));
-                    cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2100), AccountCandidateMessage.CancelPrototype(1928) + GetLevelName(cur) + AccountCandidateMessage.CancelPrototype(1324));
+                    cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(852), AccountCandidateMessage.HiddenString(2104) + GetLevelName(cur) + AccountCandidateMessage.HiddenString(1324));
+                    cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(2100), AccountCandidateMessage.HiddenString(1928) + GetLevelName(cur) + AccountCandidateMessage.HiddenString(1324));
                 }
 
                 // Each nonzero phase forms one group, whose values list the motions of all its
@@ -323,50 +323,50 @@ namespace Obdanix.Aster.Core
                 foreach (int phase in m_IndexSet.Where(item => item != 0))
                 {
                     cmd.Add_FfieldFieldSet();
-                    cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(852), string.Format(AccountCandidateMessage.CancelPrototype(2108), phase));
-                    cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2100), "");
+                    cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(852), string.Format(AccountCandidateMessage.HiddenString(2108), phase));
+                    cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(2100), "");
 
                     foreach (RLevel cur in levels)
                     {
                         if (cur.Phase != phase)
                             continue;
 
-                        cmd.Add_FfieldFieldValue(AccountCandidateMessage.CancelPrototype(1928) + GetLevelName(cur) + AccountCandidateMessage.CancelPrototype(1324));
+                        cmd.Add_FfieldFieldValue(AccountCandidateMessage.HiddenString(1928) + GetLevelName(cur) + AccountCandidateMessage.HiddenString(1324));
                     }
                 }
 
-                cmd.Add_Ffield(AccountCandidateMessage.CancelPrototype(2112));
+                cmd.Add_Ffield(AccountCandidateMessage.HiddenString(2112));
 
                 foreach (RLevel cur in levels)
                 {
                     cmd.Add_FfieldFieldSet();
-                    cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1924), AccountCandidateMessage.CancelPrototype(1928) + GetLevelName(cur) + AccountCandidateMessage.CancelPrototype(1324));
-                    cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(1948), AccountCandidateMessage.CancelPrototype(1892));
+                    cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1924), AccountCandidateMessage.HiddenString(1928) + GetLevelName(cur) + AccountCandidateMessage.HiddenString(1324));
+                    cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(1948), AccountCandidateMessage.HiddenString(1892));
                     // The DX, DY and DZ values go into the three components through the same
                     // format string, so all three use the same precision.
-                    cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(12), string.Format(AccountCandidateMessage.CancelPrototype(1484), cur.DX));
-                    cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(MedNameSize), string.Format(AccountCandidateMessage.CancelPrototype(1484), cur.DY));
-                    cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(20), string.Format(AccountCandidateMessage.CancelPrototype(1484), cur.DZ));
+                    cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(12), string.Format(AccountCandidateMessage.HiddenString(1484), cur.DX));
+                    cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(MedNameSize), string.Format(AccountCandidateMessage.HiddenString(1484), cur.DY));
+                    cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(20), string.Format(AccountCandidateMessage.HiddenString(1484), cur.DZ));
                 }
 
-                cmd.Add_Ffield(AccountCandidateMessage.CancelPrototype(2120));
-                cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2132), AccountCandidateMessage.CancelPrototype(2140));
+                cmd.Add_Ffield(AccountCandidateMessage.HiddenString(2120));
+                cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(2132), AccountCandidateMessage.HiddenString(2140));
                 // Spatial combination value 2 and value 0 each map to their own keyword. Any other
                 // value falls through to the last keyword.
-                cmd.AddField(AccountCandidateMessage.CancelPrototype(2176),
-                    printer.rcase.SpatialCombination == (SpatialCombination)2 ? AccountCandidateMessage.CancelPrototype(1780) :
-                    printer.rcase.SpatialCombination == 0 ? AccountCandidateMessage.CancelPrototype(2200) :
-                    AccountCandidateMessage.CancelPrototype(2180));
-                cmd.AddField(AccountCandidateMessage.CancelPrototype(2280), AccountCandidateMessage.CancelPrototype(2040));
-                cmd.AddField(AccountCandidateMessage.CancelPrototype(2208), AccountCandidateMessage.CancelPrototype(2040));
+                cmd.AddField(AccountCandidateMessage.HiddenString(2176),
+                    printer.rcase.SpatialCombination == (SpatialCombination)2 ? AccountCandidateMessage.HiddenString(1780) :
+                    printer.rcase.SpatialCombination == 0 ? AccountCandidateMessage.HiddenString(2200) :
+                    AccountCandidateMessage.HiddenString(2180));
+                cmd.AddField(AccountCandidateMessage.HiddenString(2280), AccountCandidateMessage.HiddenString(2040));
+                cmd.AddField(AccountCandidateMessage.HiddenString(2208), AccountCandidateMessage.HiddenString(2040));
                 // Only secondary combination value 1 selects the first keyword; every other value
                 // uses the second.
-                cmd.AddField(AccountCandidateMessage.CancelPrototype(2204),
-                    printer.rcase.SecondaryCombination == (SecondaryCombination)1 ? AccountCandidateMessage.CancelPrototype(2180) :
-                    AccountCandidateMessage.CancelPrototype(2200));
-                cmd.Add_Ffield(AccountCandidateMessage.CancelPrototype(1628));
-                cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(2132), AccountCandidateMessage.CancelPrototype(2212));
-                cmd.AddField(AccountCandidateMessage.CancelPrototype(1352), AccountCandidateMessage.CancelPrototype(2272));
+                cmd.AddField(AccountCandidateMessage.HiddenString(2204),
+                    printer.rcase.SecondaryCombination == (SecondaryCombination)1 ? AccountCandidateMessage.HiddenString(2180) :
+                    AccountCandidateMessage.HiddenString(2200));
+                cmd.Add_Ffield(AccountCandidateMessage.HiddenString(1628));
+                cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(2132), AccountCandidateMessage.HiddenString(2212));
+                cmd.AddField(AccountCandidateMessage.HiddenString(1352), AccountCandidateMessage.HiddenString(2272));
                 cmd.Output(writer);
 
                 // The newer format passes 0 where the older one passes its 200-plus group count.
@@ -375,18 +375,18 @@ namespace Obdanix.Aster.Core
 
             // Written after either branch. It lists the case result set together with the two
             // shared names built earlier, so those names have to exist by this point.
-            cmd = new AsterCommand(AccountCandidateMessage.CancelPrototype(844), "", "");
-            cmd.Add_Ffield(AccountCandidateMessage.CancelPrototype(848));
-            cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(852), resultName);
+            cmd = new AsterCommand(AccountCandidateMessage.HiddenString(844), "", "");
+            cmd.Add_Ffield(AccountCandidateMessage.HiddenString(848));
+            cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(852), resultName);
             cmd.Add_FfieldFieldSet();
-            cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(852), AccountCandidateMessage.CancelPrototype(2224));
+            cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(852), AccountCandidateMessage.HiddenString(2224));
             cmd.Add_FfieldFieldSet();
-            cmd.Add_FfieldField(AccountCandidateMessage.CancelPrototype(852), AccountCandidateMessage.CancelPrototype(1892));
+            cmd.Add_FfieldField(AccountCandidateMessage.HiddenString(852), AccountCandidateMessage.HiddenString(1892));
             cmd.Output(writer);
 
             // The run name joins the record prefix and the load case number, matching the per-case
             // set name.
-            WriteFileTrailer(_solverStudyPath + AccountCandidateMessage.CancelPrototype(1264) + ((LoadCase)printer.rcase).Number.ToString(), writer);
+            WriteFileTrailer(_solverStudyPath + AccountCandidateMessage.HiddenString(1264) + ((LoadCase)printer.rcase).Number.ToString(), writer);
         }
         #endregion
     }

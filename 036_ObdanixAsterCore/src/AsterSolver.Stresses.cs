@@ -143,7 +143,7 @@ namespace Obdanix.Aster.Core
         [MethodImpl(MethodImplOptions.NoInlining)]
         public List<string> GetAnchorStressIDList(int caseNumber)
         {
-            return ReadComponentNames(caseNumber, Messages.AccountCandidateMessage.CancelPrototype(640));
+            return ReadComponentNames(caseNumber, Messages.AccountCandidateMessage.HiddenString(640));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -158,13 +158,13 @@ namespace Obdanix.Aster.Core
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void GetAnchorStresses(int caseNumber, int loadset, ref double[] stresses)
         {
-            ReadField(caseNumber, loadset, Messages.AccountCandidateMessage.CancelPrototype(640), 1, "", _solvedModel.RestrainedNodes.Count, ref stresses);
+            ReadField(caseNumber, loadset, Messages.AccountCandidateMessage.HiddenString(640), 1, "", _solvedModel.RestrainedNodes.Count, ref stresses);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public List<string> GetJointStressIDList(int caseNumber)
         {
-            return ReadComponentNames(caseNumber, Messages.AccountCandidateMessage.CancelPrototype(644));
+            return ReadComponentNames(caseNumber, Messages.AccountCandidateMessage.HiddenString(644));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -177,7 +177,7 @@ namespace Obdanix.Aster.Core
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void GetJointStresses(int caseNumber, int loadset, ref double[] stresses)
         {
-            ReadField(caseNumber, loadset, Messages.AccountCandidateMessage.CancelPrototype(644), 2, "", _solvedModel.Elements.Count, ref stresses);
+            ReadField(caseNumber, loadset, Messages.AccountCandidateMessage.HiddenString(644), 2, "", _solvedModel.Elements.Count, ref stresses);
         }
 
         #region HELPERS
@@ -264,7 +264,7 @@ namespace Obdanix.Aster.Core
             RateConnection();
             if (!RegisterConnection())
             {
-                ReadField(caseNumber, 0, Messages.AccountCandidateMessage.CancelPrototype(624), 0, Messages.AccountCandidateMessage.CancelPrototype(648), 0, ref values);
+                ReadField(caseNumber, 0, Messages.AccountCandidateMessage.HiddenString(624), 0, Messages.AccountCandidateMessage.HiddenString(648), 0, ref values);
                 return;
             }
 
@@ -273,10 +273,10 @@ namespace Obdanix.Aster.Core
 
             switch (fieldKind)
             {
-                case 0: ReadField(caseNumber, 0, Messages.AccountCandidateMessage.CancelPrototype(616), 0, "", 0, ref values); break;
-                case 1: ReadField(caseNumber, 0, Messages.AccountCandidateMessage.CancelPrototype(624), 0, Messages.AccountCandidateMessage.CancelPrototype(648), 0, ref values); break;
-                case 2: ReadField(caseNumber, 0, Messages.AccountCandidateMessage.CancelPrototype(628), 2, "", 0, ref values); break;
-                default: ReadField(caseNumber, 0, Messages.AccountCandidateMessage.CancelPrototype(632), 1, "", 0, ref values); break;
+                case 0: ReadField(caseNumber, 0, Messages.AccountCandidateMessage.HiddenString(616), 0, "", 0, ref values); break;
+                case 1: ReadField(caseNumber, 0, Messages.AccountCandidateMessage.HiddenString(624), 0, Messages.AccountCandidateMessage.HiddenString(648), 0, ref values); break;
+                case 2: ReadField(caseNumber, 0, Messages.AccountCandidateMessage.HiddenString(628), 2, "", 0, ref values); break;
+                default: ReadField(caseNumber, 0, Messages.AccountCandidateMessage.HiddenString(632), 1, "", 0, ref values); break;
 
             }
         }
@@ -293,13 +293,13 @@ namespace Obdanix.Aster.Core
 
             switch (fieldKind)
             {
-                case 0: WriteToken(_medFile, Messages.AccountCandidateMessage.CancelPrototype(656), 0, "", step, ref dRealValue, values); break;
+                case 0: WriteToken(_medFile, Messages.AccountCandidateMessage.HiddenString(656), 0, "", step, ref dRealValue, values); break;
                 case 1:
-                    WriteToken(_medFile, Messages.AccountCandidateMessage.CancelPrototype(660), 0, Messages.AccountCandidateMessage.CancelPrototype(648), step, ref dRealValue, values);
+                    WriteToken(_medFile, Messages.AccountCandidateMessage.HiddenString(660), 0, Messages.AccountCandidateMessage.HiddenString(648), step, ref dRealValue, values);
                     RateConnection();
                     break;
-                case 2: WriteToken(_medFile, Messages.AccountCandidateMessage.CancelPrototype(664), 2, "", step, ref dRealValue, values); break;
-                default: WriteToken(_medFile, Messages.AccountCandidateMessage.CancelPrototype(668), 1, "", step, ref dRealValue, values); break;
+                case 2: WriteToken(_medFile, Messages.AccountCandidateMessage.HiddenString(664), 2, "", step, ref dRealValue, values); break;
+                default: WriteToken(_medFile, Messages.AccountCandidateMessage.HiddenString(668), 1, "", step, ref dRealValue, values); break;
 
             }
         }

@@ -43,38 +43,38 @@ namespace Obdanix.Aster.Core
                 }
 
                 List<string> summary = new List<string>();
-                summary.Add(Messages.AccountCandidateMessage.CancelPrototype(3504));
+                summary.Add(Messages.AccountCandidateMessage.HiddenString(3504));
 
                 // Each maximum is reported only if a governing case or element was recorded, so a
                 // run with no candidates adds no line for that category.
                 if (maxStressCase != null)
                 {
-                    summary.Add(string.Format(Messages.AccountCandidateMessage.CancelPrototype(3508), maxStressRatio, maxStressElem.Node1.Name, maxStressElem.Node2.Name, maxStressCase.Number, maxStressCase.Title));
+                    summary.Add(string.Format(Messages.AccountCandidateMessage.HiddenString(3508), maxStressRatio, maxStressElem.Node1.Name, maxStressElem.Node2.Name, maxStressCase.Number, maxStressCase.Title));
                 }
 
                 if (maxJointCase != null)
                 {
-                    summary.Add(string.Format(Messages.AccountCandidateMessage.CancelPrototype(3512), maxJointRatio, maxJointElem.Node1.Name, maxJointElem.Node2.Name, maxJointCase.Number, maxJointCase.Title));
+                    summary.Add(string.Format(Messages.AccountCandidateMessage.HiddenString(3512), maxJointRatio, maxJointElem.Node1.Name, maxJointElem.Node2.Name, maxJointCase.Number, maxJointCase.Title));
                 }
 
                 if (maxAnchorCase != null)
                 {
-                    summary.Add(string.Format(Messages.AccountCandidateMessage.CancelPrototype(3516), maxAnchorRatio, maxAnchorNode.Name, maxAnchorCase.Number, maxAnchorCase.Title));
+                    summary.Add(string.Format(Messages.AccountCandidateMessage.HiddenString(3516), maxAnchorRatio, maxAnchorNode.Name, maxAnchorCase.Number, maxAnchorCase.Title));
                 }
 
                 if (maxClampCase != null)
                 {
-                    summary.Add(string.Format(Messages.AccountCandidateMessage.CancelPrototype(3520), maxClampRatio, maxClampNode.Name, maxClampCase.Number, maxClampCase.Title));
+                    summary.Add(string.Format(Messages.AccountCandidateMessage.HiddenString(3520), maxClampRatio, maxClampNode.Name, maxClampCase.Number, maxClampCase.Title));
                 }
 
                 if (maxFatigueElem != null)
                 {
-                    summary.Add(string.Format(Messages.AccountCandidateMessage.CancelPrototype(3524), maxFatigueRatio, maxFatigueElem.Node1.Name, maxFatigueElem.Node2.Name));
+                    summary.Add(string.Format(Messages.AccountCandidateMessage.HiddenString(3524), maxFatigueRatio, maxFatigueElem.Node1.Name, maxFatigueElem.Node2.Name));
                 }
 
                 if (maxCreepElem != null)
                 {
-                    summary.Add(string.Format(Messages.AccountCandidateMessage.CancelPrototype(3528), maxCreepRatio, maxCreepElem.Node1.Name, maxCreepElem.Node2.Name));
+                    summary.Add(string.Format(Messages.AccountCandidateMessage.HiddenString(3528), maxCreepRatio, maxCreepElem.Node1.Name, maxCreepElem.Node2.Name));
                 }
 
                 // The blank entry separates the summary lines from the warning lines that follow.
@@ -84,11 +84,11 @@ namespace Obdanix.Aster.Core
                 // inserted.
                 if (bc.Warnings.Count == 0)
                 {
-                    summary.Add(Messages.AccountCandidateMessage.CancelPrototype(3536));
+                    summary.Add(Messages.AccountCandidateMessage.HiddenString(3536));
                 }
                 else
                 {
-                    summary.Add(Messages.AccountCandidateMessage.CancelPrototype(3532));
+                    summary.Add(Messages.AccountCandidateMessage.HiddenString(3532));
                 }
 
                 // Inserting at index 0 while walking backwards keeps the summary in its built
@@ -109,7 +109,7 @@ namespace Obdanix.Aster.Core
 
                 // Both calls go on the same dispatcher, so the status text is queued ahead of the
                 // list.
-                monDispatcher.BeginInvoke(updateProgress, new object[] { Messages.AccountCandidateMessage.CancelPrototype(3540) });
+                monDispatcher.BeginInvoke(updateProgress, new object[] { Messages.AccountCandidateMessage.HiddenString(3540) });
                 monDispatcher.BeginInvoke(showWarnings, new object[] { bc.Warnings });
             }
 

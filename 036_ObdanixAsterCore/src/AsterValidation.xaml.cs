@@ -42,19 +42,19 @@ namespace Obdanix.Aster.Core
 #region "LOGIC"
 		void btnMetaPiping_Click(object sender, RoutedEventArgs e)
 		{
-			RunValidation(_MetaPipingList, AccountCandidateMessage.CancelPrototype(0));
+			RunValidation(_MetaPipingList, AccountCandidateMessage.HiddenString(0));
 		}
 
 		void btnMetaStructure_Click(object sender, RoutedEventArgs e)
 		{
-			RunValidation(_MetaStructureList, AccountCandidateMessage.CancelPrototype(4));
+			RunValidation(_MetaStructureList, AccountCandidateMessage.HiddenString(4));
 		}
 
 		void btnSave_Click(object sender, RoutedEventArgs e)
 		{
 			// Only the text box contents are written; the file is overwritten if it already
 			// exists.
-			SaveFileDialog dialog = new SaveFileDialog { Filter = AccountCandidateMessage.CancelPrototype(8) };
+			SaveFileDialog dialog = new SaveFileDialog { Filter = AccountCandidateMessage.HiddenString(8) };
 			bool? result = dialog.ShowDialog();
 			if (result == true)
 			{
@@ -79,23 +79,23 @@ namespace Obdanix.Aster.Core
 				return;
 			}
 
-			var displacementComponents = new string[] { AccountCandidateMessage.CancelPrototype(12), AccountCandidateMessage.CancelPrototype(16), 
-			AccountCandidateMessage.CancelPrototype(20), AccountCandidateMessage.CancelPrototype(24), AccountCandidateMessage.CancelPrototype(28), AccountCandidateMessage.CancelPrototype(32) };
+			var displacementComponents = new string[] { AccountCandidateMessage.HiddenString(12), AccountCandidateMessage.HiddenString(16), 
+			AccountCandidateMessage.HiddenString(20), AccountCandidateMessage.HiddenString(24), AccountCandidateMessage.HiddenString(28), AccountCandidateMessage.HiddenString(32) };
 
 
-			var reactionComponents = new string[] { AccountCandidateMessage.CancelPrototype(36), AccountCandidateMessage.CancelPrototype(40), 
-			AccountCandidateMessage.CancelPrototype(44), AccountCandidateMessage.CancelPrototype(48), AccountCandidateMessage.CancelPrototype(52), AccountCandidateMessage.CancelPrototype(56) };
+			var reactionComponents = new string[] { AccountCandidateMessage.HiddenString(36), AccountCandidateMessage.HiddenString(40), 
+			AccountCandidateMessage.HiddenString(44), AccountCandidateMessage.HiddenString(48), AccountCandidateMessage.HiddenString(52), AccountCandidateMessage.HiddenString(56) };
 
 
-			var forceComponents = new string[] { AccountCandidateMessage.CancelPrototype(60), AccountCandidateMessage.CancelPrototype(64), 
-			AccountCandidateMessage.CancelPrototype(68), AccountCandidateMessage.CancelPrototype(72), AccountCandidateMessage.CancelPrototype(76), AccountCandidateMessage.CancelPrototype(80),
-			AccountCandidateMessage.CancelPrototype(84), AccountCandidateMessage.CancelPrototype(88) };
+			var forceComponents = new string[] { AccountCandidateMessage.HiddenString(60), AccountCandidateMessage.HiddenString(64), 
+			AccountCandidateMessage.HiddenString(68), AccountCandidateMessage.HiddenString(72), AccountCandidateMessage.HiddenString(76), AccountCandidateMessage.HiddenString(80),
+			AccountCandidateMessage.HiddenString(84), AccountCandidateMessage.HiddenString(88) };
 
 			// A missing list file is reported and nothing is cleared, so the previous report stays
 			// in the text box.
 			if (!File.Exists(listFile))
 			{
-				MessageBox.Show(AccountCandidateMessage.CancelPrototype(92) + listFile + AccountCandidateMessage.CancelPrototype(96));
+				MessageBox.Show(AccountCandidateMessage.HiddenString(92) + listFile + AccountCandidateMessage.HiddenString(96));
 				return;
 			}
 
@@ -105,15 +105,15 @@ namespace Obdanix.Aster.Core
 			HashSet<Element> elements = new HashSet<Element>();
 			HashSet<Node> restraints = new HashSet<Node>();
 
-			string format = AccountCandidateMessage.CancelPrototype(100);
+			string format = AccountCandidateMessage.HiddenString(100);
 
 			txtResults.Clear();
-			txtResults.AppendText(AccountCandidateMessage.CancelPrototype(104));
-			txtResults.AppendText(AccountCandidateMessage.CancelPrototype(108) + title + AccountCandidateMessage.CancelPrototype(112) + _Version + AccountCandidateMessage.CancelPrototype(116));
-			txtResults.AppendText(AccountCandidateMessage.CancelPrototype(104));
-			txtResults.AppendText(AccountCandidateMessage.CancelPrototype(116));
-			txtResults.AppendText(string.Format(AccountCandidateMessage.CancelPrototype(120), DateTime.Now));
-			txtResults.AppendText(AccountCandidateMessage.CancelPrototype(116));
+			txtResults.AppendText(AccountCandidateMessage.HiddenString(104));
+			txtResults.AppendText(AccountCandidateMessage.HiddenString(108) + title + AccountCandidateMessage.HiddenString(112) + _Version + AccountCandidateMessage.HiddenString(116));
+			txtResults.AppendText(AccountCandidateMessage.HiddenString(104));
+			txtResults.AppendText(AccountCandidateMessage.HiddenString(116));
+			txtResults.AppendText(string.Format(AccountCandidateMessage.HiddenString(120), DateTime.Now));
+			txtResults.AppendText(AccountCandidateMessage.HiddenString(116));
 
 			string directory = System.IO.Path.GetDirectoryName(listFile);
 			StreamReader reader = new StreamReader(listFile, Encoding.UTF8);
@@ -144,18 +144,18 @@ namespace Obdanix.Aster.Core
 				// file name with spaces is cut apart.
 				string[] parts = line.Split(' ');
 				// The model path in the list is relative to the folder that holds the list file.
-				string modelFile = directory + AccountCandidateMessage.CancelPrototype(124) + parts[0];
+				string modelFile = directory + AccountCandidateMessage.HiddenString(124) + parts[0];
 
 				string link = "";
 				// The optional second field is resolved against the model file's own folder, not
 				// the list folder; without it the solver gets an empty link.
 				if (parts.Length > 1)
 				{
-					link = System.IO.Path.GetDirectoryName(modelFile) + AccountCandidateMessage.CancelPrototype(124) + parts[1];
+					link = System.IO.Path.GetDirectoryName(modelFile) + AccountCandidateMessage.HiddenString(124) + parts[1];
 				}
 
-				txtResults.AppendText(AccountCandidateMessage.CancelPrototype(104));
-				txtResults.AppendText(AccountCandidateMessage.CancelPrototype(128) + parts[0] + AccountCandidateMessage.CancelPrototype(116));
+				txtResults.AppendText(AccountCandidateMessage.HiddenString(104));
+				txtResults.AppendText(AccountCandidateMessage.HiddenString(128) + parts[0] + AccountCandidateMessage.HiddenString(116));
 
 				Model model = new Model(ObdanixModule.kAster);
 				model.LoadFromFile(modelFile);
@@ -168,9 +168,9 @@ namespace Obdanix.Aster.Core
 				// the overall verdict and closing lines are not written.
 				if (solver.Run() != 0)
 				{
-					txtResults.AppendText(AccountCandidateMessage.CancelPrototype(116));
-					txtResults.AppendText(AccountCandidateMessage.CancelPrototype(132));
-					MessageBox.Show(AccountCandidateMessage.CancelPrototype(132));
+					txtResults.AppendText(AccountCandidateMessage.HiddenString(116));
+					txtResults.AppendText(AccountCandidateMessage.HiddenString(132));
+					MessageBox.Show(AccountCandidateMessage.HiddenString(132));
 					reader.Close();
 					return;
 				}
@@ -179,7 +179,7 @@ namespace Obdanix.Aster.Core
 				// result file of the same model, so both sides of the comparison share one
 				// analysis model.
 				AsterSolver reference = new AsterSolver(solver);
-				reference.OpenResults(System.IO.Path.ChangeExtension(modelFile, AccountCandidateMessage.CancelPrototype(136)));
+				reference.OpenResults(System.IO.Path.ChangeExtension(modelFile, AccountCandidateMessage.HiddenString(136)));
 
 				comparator.SetSolutions(solver, reference, nodes, elements, restraints, false, false);
 
@@ -196,51 +196,51 @@ namespace Obdanix.Aster.Core
 
 					passed = false;
 
-					txtResults.AppendText(AccountCandidateMessage.CancelPrototype(116));
-					txtResults.AppendText(AccountCandidateMessage.CancelPrototype(140) + loadCase.Number.ToString() + AccountCandidateMessage.CancelPrototype(144));
+					txtResults.AppendText(AccountCandidateMessage.HiddenString(116));
+					txtResults.AppendText(AccountCandidateMessage.HiddenString(140) + loadCase.Number.ToString() + AccountCandidateMessage.HiddenString(144));
 
 					// The displacement values and their absolute difference are multiplied by 1000
 					// before formatting; the relative difference is left unscaled. Reactions,
 					// forces, stresses and frequencies below are printed unscaled.
-					txtResults.AppendText(AccountCandidateMessage.CancelPrototype(148) + comparator.nodeMaxD + AccountCandidateMessage.CancelPrototype(152) + displacementComponents[comparator.iMaxD] + AccountCandidateMessage.CancelPrototype(116));
-					txtResults.AppendText(AccountCandidateMessage.CancelPrototype(156) + (comparator.maxD1 * 1000).ToString(format) + AccountCandidateMessage.CancelPrototype(160) + (comparator.maxD2 * 1000).ToString(format) + AccountCandidateMessage.CancelPrototype(164) + comparator.epsRelMaxD.ToString(format) + AccountCandidateMessage.CancelPrototype(168) + (comparator.epsAbsMaxD * 1000).ToString(format) + AccountCandidateMessage.CancelPrototype(116));
+					txtResults.AppendText(AccountCandidateMessage.HiddenString(148) + comparator.nodeMaxD + AccountCandidateMessage.HiddenString(152) + displacementComponents[comparator.iMaxD] + AccountCandidateMessage.HiddenString(116));
+					txtResults.AppendText(AccountCandidateMessage.HiddenString(156) + (comparator.maxD1 * 1000).ToString(format) + AccountCandidateMessage.HiddenString(160) + (comparator.maxD2 * 1000).ToString(format) + AccountCandidateMessage.HiddenString(164) + comparator.epsRelMaxD.ToString(format) + AccountCandidateMessage.HiddenString(168) + (comparator.epsAbsMaxD * 1000).ToString(format) + AccountCandidateMessage.HiddenString(116));
 
-					txtResults.AppendText(AccountCandidateMessage.CancelPrototype(116));
-					txtResults.AppendText(AccountCandidateMessage.CancelPrototype(172) + comparator.nodeMaxR + AccountCandidateMessage.CancelPrototype(152) + reactionComponents[comparator.iMaxR] + AccountCandidateMessage.CancelPrototype(116));
-					txtResults.AppendText(AccountCandidateMessage.CancelPrototype(156) + comparator.maxR1.ToString(format) + AccountCandidateMessage.CancelPrototype(160) + comparator.maxR2.ToString(format) + AccountCandidateMessage.CancelPrototype(164) + comparator.epsRelMaxR.ToString(format) + AccountCandidateMessage.CancelPrototype(168) + comparator.epsAbsMaxR.ToString(format) + AccountCandidateMessage.CancelPrototype(116));
+					txtResults.AppendText(AccountCandidateMessage.HiddenString(116));
+					txtResults.AppendText(AccountCandidateMessage.HiddenString(172) + comparator.nodeMaxR + AccountCandidateMessage.HiddenString(152) + reactionComponents[comparator.iMaxR] + AccountCandidateMessage.HiddenString(116));
+					txtResults.AppendText(AccountCandidateMessage.HiddenString(156) + comparator.maxR1.ToString(format) + AccountCandidateMessage.HiddenString(160) + comparator.maxR2.ToString(format) + AccountCandidateMessage.HiddenString(164) + comparator.epsRelMaxR.ToString(format) + AccountCandidateMessage.HiddenString(168) + comparator.epsAbsMaxR.ToString(format) + AccountCandidateMessage.HiddenString(116));
 
-					txtResults.AppendText(AccountCandidateMessage.CancelPrototype(116));
-					txtResults.AppendText(AccountCandidateMessage.CancelPrototype(176) + comparator.reacTot1[0].ToString(format) + AccountCandidateMessage.CancelPrototype(180) + comparator.reacTot1[1].ToString(format) + AccountCandidateMessage.CancelPrototype(180) + comparator.reacTot1[2].ToString(format) + AccountCandidateMessage.CancelPrototype(116));
-					txtResults.AppendText(AccountCandidateMessage.CancelPrototype(184) + comparator.reacTot2[0].ToString(format) + AccountCandidateMessage.CancelPrototype(180) + comparator.reacTot2[1].ToString(format) + AccountCandidateMessage.CancelPrototype(180) + comparator.reacTot2[2].ToString(format) + AccountCandidateMessage.CancelPrototype(116));
+					txtResults.AppendText(AccountCandidateMessage.HiddenString(116));
+					txtResults.AppendText(AccountCandidateMessage.HiddenString(176) + comparator.reacTot1[0].ToString(format) + AccountCandidateMessage.HiddenString(180) + comparator.reacTot1[1].ToString(format) + AccountCandidateMessage.HiddenString(180) + comparator.reacTot1[2].ToString(format) + AccountCandidateMessage.HiddenString(116));
+					txtResults.AppendText(AccountCandidateMessage.HiddenString(184) + comparator.reacTot2[0].ToString(format) + AccountCandidateMessage.HiddenString(180) + comparator.reacTot2[1].ToString(format) + AccountCandidateMessage.HiddenString(180) + comparator.reacTot2[2].ToString(format) + AccountCandidateMessage.HiddenString(116));
 
-					txtResults.AppendText(AccountCandidateMessage.CancelPrototype(116));
-					txtResults.AppendText(AccountCandidateMessage.CancelPrototype(188) + comparator.elemMaxF + AccountCandidateMessage.CancelPrototype(152) + forceComponents[comparator.iMaxF] + AccountCandidateMessage.CancelPrototype(116));
-					txtResults.AppendText(AccountCandidateMessage.CancelPrototype(156) + comparator.maxF1.ToString(format) + AccountCandidateMessage.CancelPrototype(160) + comparator.maxF2.ToString(format) + AccountCandidateMessage.CancelPrototype(164) + comparator.epsRelMaxF.ToString(format) + AccountCandidateMessage.CancelPrototype(168) + comparator.epsAbsMaxF.ToString(format) + AccountCandidateMessage.CancelPrototype(116));
+					txtResults.AppendText(AccountCandidateMessage.HiddenString(116));
+					txtResults.AppendText(AccountCandidateMessage.HiddenString(188) + comparator.elemMaxF + AccountCandidateMessage.HiddenString(152) + forceComponents[comparator.iMaxF] + AccountCandidateMessage.HiddenString(116));
+					txtResults.AppendText(AccountCandidateMessage.HiddenString(156) + comparator.maxF1.ToString(format) + AccountCandidateMessage.HiddenString(160) + comparator.maxF2.ToString(format) + AccountCandidateMessage.HiddenString(164) + comparator.epsRelMaxF.ToString(format) + AccountCandidateMessage.HiddenString(168) + comparator.epsAbsMaxF.ToString(format) + AccountCandidateMessage.HiddenString(116));
 
 					// The stress blocks are printed only when the comparator named an element or
 					// node for them; an empty name means no such result.
 					if (comparator.elemMaxS != "")
 					{
-						txtResults.AppendText(AccountCandidateMessage.CancelPrototype(116));
-						txtResults.AppendText(AccountCandidateMessage.CancelPrototype(192) + comparator.elemMaxS + AccountCandidateMessage.CancelPrototype(116));
-						txtResults.AppendText(AccountCandidateMessage.CancelPrototype(156) + comparator.maxS1.ToString(format) + AccountCandidateMessage.CancelPrototype(160) + comparator.maxS2.ToString(format) + AccountCandidateMessage.CancelPrototype(164) + comparator.epsRelMaxS.ToString(format) + AccountCandidateMessage.CancelPrototype(168) + comparator.epsAbsMaxS.ToString(format) + AccountCandidateMessage.CancelPrototype(116));
+						txtResults.AppendText(AccountCandidateMessage.HiddenString(116));
+						txtResults.AppendText(AccountCandidateMessage.HiddenString(192) + comparator.elemMaxS + AccountCandidateMessage.HiddenString(116));
+						txtResults.AppendText(AccountCandidateMessage.HiddenString(156) + comparator.maxS1.ToString(format) + AccountCandidateMessage.HiddenString(160) + comparator.maxS2.ToString(format) + AccountCandidateMessage.HiddenString(164) + comparator.epsRelMaxS.ToString(format) + AccountCandidateMessage.HiddenString(168) + comparator.epsAbsMaxS.ToString(format) + AccountCandidateMessage.HiddenString(116));
 					}
 
 					if (comparator.nodeMaxSa != "")
 					{
-						txtResults.AppendText(AccountCandidateMessage.CancelPrototype(116));
+						txtResults.AppendText(AccountCandidateMessage.HiddenString(116));
 						// The component of the worst Sa value is printed as its raw index, unlike
 						// displacements, reactions and forces, which map the index through the
 						// name arrays.
-						txtResults.AppendText(AccountCandidateMessage.CancelPrototype(196) + comparator.nodeMaxSa + AccountCandidateMessage.CancelPrototype(152) + comparator.iMaxSa.ToString() + AccountCandidateMessage.CancelPrototype(116));
-						txtResults.AppendText(AccountCandidateMessage.CancelPrototype(156) + comparator.maxSa1.ToString(format) + AccountCandidateMessage.CancelPrototype(160) + comparator.maxSa2.ToString(format) + AccountCandidateMessage.CancelPrototype(164) + comparator.epsRelMaxSa.ToString(format) + AccountCandidateMessage.CancelPrototype(168) + comparator.epsAbsMaxSa.ToString(format) + AccountCandidateMessage.CancelPrototype(116));
+						txtResults.AppendText(AccountCandidateMessage.HiddenString(196) + comparator.nodeMaxSa + AccountCandidateMessage.HiddenString(152) + comparator.iMaxSa.ToString() + AccountCandidateMessage.HiddenString(116));
+						txtResults.AppendText(AccountCandidateMessage.HiddenString(156) + comparator.maxSa1.ToString(format) + AccountCandidateMessage.HiddenString(160) + comparator.maxSa2.ToString(format) + AccountCandidateMessage.HiddenString(164) + comparator.epsRelMaxSa.ToString(format) + AccountCandidateMessage.HiddenString(168) + comparator.epsAbsMaxSa.ToString(format) + AccountCandidateMessage.HiddenString(116));
 					}
 
 					if (comparator.elemMaxSj != "")
 					{
-						txtResults.AppendText(AccountCandidateMessage.CancelPrototype(116));
-						txtResults.AppendText(AccountCandidateMessage.CancelPrototype(200) + comparator.elemMaxSj + AccountCandidateMessage.CancelPrototype(152) + comparator.iMaxSj.ToString() + AccountCandidateMessage.CancelPrototype(116));
-						txtResults.AppendText(AccountCandidateMessage.CancelPrototype(156) + comparator.maxSj1.ToString(format) + AccountCandidateMessage.CancelPrototype(160) + comparator.maxSj2.ToString(format) + AccountCandidateMessage.CancelPrototype(164) + comparator.epsRelMaxSj.ToString(format) + AccountCandidateMessage.CancelPrototype(168) + comparator.epsAbsMaxSj.ToString(format) + AccountCandidateMessage.CancelPrototype(116));
+						txtResults.AppendText(AccountCandidateMessage.HiddenString(116));
+						txtResults.AppendText(AccountCandidateMessage.HiddenString(200) + comparator.elemMaxSj + AccountCandidateMessage.HiddenString(152) + comparator.iMaxSj.ToString() + AccountCandidateMessage.HiddenString(116));
+						txtResults.AppendText(AccountCandidateMessage.HiddenString(156) + comparator.maxSj1.ToString(format) + AccountCandidateMessage.HiddenString(160) + comparator.maxSj2.ToString(format) + AccountCandidateMessage.HiddenString(164) + comparator.epsRelMaxSj.ToString(format) + AccountCandidateMessage.HiddenString(168) + comparator.epsAbsMaxSj.ToString(format) + AccountCandidateMessage.HiddenString(116));
 					}
 				}
 
@@ -256,18 +256,18 @@ namespace Obdanix.Aster.Core
 					// model; only CompareFrequencies below decides that.
 					if (frequencies.Count != referenceFrequencies.Count)
 					{
-						txtResults.AppendText(AccountCandidateMessage.CancelPrototype(116));
-						txtResults.AppendText(string.Format(AccountCandidateMessage.CancelPrototype(204), frequencies.Count, referenceFrequencies.Count));
+						txtResults.AppendText(AccountCandidateMessage.HiddenString(116));
+						txtResults.AppendText(string.Format(AccountCandidateMessage.HiddenString(204), frequencies.Count, referenceFrequencies.Count));
 					}
 
 					if (!comparator.CompareFrequencies(frequencies, referenceFrequencies))
 					{
 						passed = false;
-						txtResults.AppendText(AccountCandidateMessage.CancelPrototype(116));
+						txtResults.AppendText(AccountCandidateMessage.HiddenString(116));
 						// ifreq is zero-based; adding one gives the mode number shown to the user,
 						// so index 0 prints as mode 1.
-						txtResults.AppendText(AccountCandidateMessage.CancelPrototype(208) + (comparator.ifreq + 1).ToString() + AccountCandidateMessage.CancelPrototype(116));
-						txtResults.AppendText(AccountCandidateMessage.CancelPrototype(156) + comparator.freq1.ToString(format) + AccountCandidateMessage.CancelPrototype(160) + comparator.freq2.ToString(format) + AccountCandidateMessage.CancelPrototype(164) + comparator.epsRelMaxFr.ToString(format) + AccountCandidateMessage.CancelPrototype(168) + comparator.epsAbsMaxFr.ToString(format) + AccountCandidateMessage.CancelPrototype(116));
+						txtResults.AppendText(AccountCandidateMessage.HiddenString(208) + (comparator.ifreq + 1).ToString() + AccountCandidateMessage.HiddenString(116));
+						txtResults.AppendText(AccountCandidateMessage.HiddenString(156) + comparator.freq1.ToString(format) + AccountCandidateMessage.HiddenString(160) + comparator.freq2.ToString(format) + AccountCandidateMessage.HiddenString(164) + comparator.epsRelMaxFr.ToString(format) + AccountCandidateMessage.HiddenString(168) + comparator.epsAbsMaxFr.ToString(format) + AccountCandidateMessage.HiddenString(116));
 					}
 				}
 
@@ -276,35 +276,35 @@ namespace Obdanix.Aster.Core
 				if (comparator.CompareStresses(0) != 0)
 				{
 					passed = false;
-					txtResults.AppendText(AccountCandidateMessage.CancelPrototype(116));
-					txtResults.AppendText(AccountCandidateMessage.CancelPrototype(212));
-					txtResults.AppendText(AccountCandidateMessage.CancelPrototype(216) + comparator.elemMaxS + AccountCandidateMessage.CancelPrototype(116));
-					txtResults.AppendText(AccountCandidateMessage.CancelPrototype(156) + comparator.maxS1.ToString(format) + AccountCandidateMessage.CancelPrototype(160) + comparator.maxS2.ToString(format) + AccountCandidateMessage.CancelPrototype(164) + comparator.epsRelMaxS.ToString(format) + AccountCandidateMessage.CancelPrototype(168) + comparator.epsAbsMaxS.ToString(format) + AccountCandidateMessage.CancelPrototype(116));
+					txtResults.AppendText(AccountCandidateMessage.HiddenString(116));
+					txtResults.AppendText(AccountCandidateMessage.HiddenString(212));
+					txtResults.AppendText(AccountCandidateMessage.HiddenString(216) + comparator.elemMaxS + AccountCandidateMessage.HiddenString(116));
+					txtResults.AppendText(AccountCandidateMessage.HiddenString(156) + comparator.maxS1.ToString(format) + AccountCandidateMessage.HiddenString(160) + comparator.maxS2.ToString(format) + AccountCandidateMessage.HiddenString(164) + comparator.epsRelMaxS.ToString(format) + AccountCandidateMessage.HiddenString(168) + comparator.epsAbsMaxS.ToString(format) + AccountCandidateMessage.HiddenString(116));
 				}
 
 				if (comparator.CompareStresses(-1) != 0)
 				{
 					passed = false;
-					txtResults.AppendText(AccountCandidateMessage.CancelPrototype(116));
-					txtResults.AppendText(AccountCandidateMessage.CancelPrototype(220));
+					txtResults.AppendText(AccountCandidateMessage.HiddenString(116));
+					txtResults.AppendText(AccountCandidateMessage.HiddenString(220));
 					// This reuses the elemMaxS and maxS fields, so it must be read right after
 					// this CompareStresses call, before anything else overwrites them.
-					txtResults.AppendText(AccountCandidateMessage.CancelPrototype(216) + comparator.elemMaxS + AccountCandidateMessage.CancelPrototype(116));
-					txtResults.AppendText(AccountCandidateMessage.CancelPrototype(156) + comparator.maxS1.ToString(format) + AccountCandidateMessage.CancelPrototype(160) + comparator.maxS2.ToString(format) + AccountCandidateMessage.CancelPrototype(164) + comparator.epsRelMaxS.ToString(format) + AccountCandidateMessage.CancelPrototype(168) + comparator.epsAbsMaxS.ToString(format) + AccountCandidateMessage.CancelPrototype(116));
+					txtResults.AppendText(AccountCandidateMessage.HiddenString(216) + comparator.elemMaxS + AccountCandidateMessage.HiddenString(116));
+					txtResults.AppendText(AccountCandidateMessage.HiddenString(156) + comparator.maxS1.ToString(format) + AccountCandidateMessage.HiddenString(160) + comparator.maxS2.ToString(format) + AccountCandidateMessage.HiddenString(164) + comparator.epsRelMaxS.ToString(format) + AccountCandidateMessage.HiddenString(168) + comparator.epsAbsMaxS.ToString(format) + AccountCandidateMessage.HiddenString(116));
 				}
 
-				txtResults.AppendText(AccountCandidateMessage.CancelPrototype(116));
+				txtResults.AppendText(AccountCandidateMessage.HiddenString(116));
 
 				// The model verdict folds into allPassed, which never goes back to true once any
 				// model fails.
 				if (passed)
 				{
-					txtResults.AppendText(AccountCandidateMessage.CancelPrototype(224));
+					txtResults.AppendText(AccountCandidateMessage.HiddenString(224));
 				}
 				else
 				{
 					allPassed = false;
-					txtResults.AppendText(AccountCandidateMessage.CancelPrototype(228));
+					txtResults.AppendText(AccountCandidateMessage.HiddenString(228));
 				}
 
 				// Scrolling after every model keeps the latest model in view while the batch is
@@ -312,16 +312,16 @@ namespace Obdanix.Aster.Core
 				txtResults.ScrollToEnd();
 			}
 
-			txtResults.AppendText(AccountCandidateMessage.CancelPrototype(116));
-			txtResults.AppendText(AccountCandidateMessage.CancelPrototype(104));
+			txtResults.AppendText(AccountCandidateMessage.HiddenString(116));
+			txtResults.AppendText(AccountCandidateMessage.HiddenString(104));
 
 			if (allPassed)
 			{
-				txtResults.AppendText(AccountCandidateMessage.CancelPrototype(232));
+				txtResults.AppendText(AccountCandidateMessage.HiddenString(232));
 			}
 			else
 			{
-				txtResults.AppendText(AccountCandidateMessage.CancelPrototype(236));
+				txtResults.AppendText(AccountCandidateMessage.HiddenString(236));
 			}
 
 			txtResults.ScrollToEnd();

@@ -70,7 +70,7 @@ namespace Obdanix.Aster.Core
             }
             else
             {
-                MessageBox.Show(AccountCandidateMessage.CancelPrototype(3452));
+                MessageBox.Show(AccountCandidateMessage.HiddenString(3452));
 
                 b.Cancel = true;
             }
@@ -82,7 +82,7 @@ namespace Obdanix.Aster.Core
         /// </summary>
         void DestroyToken(object a, EventArgs b)
         {
-            string[] _File = Directory.GetFiles(this._Visitor, AccountCandidateMessage.CancelPrototype(2944));
+            string[] _File = Directory.GetFiles(this._Visitor, AccountCandidateMessage.HiddenString(2944));
 
             PbExecution.Value = (double)_File.Length;
 
@@ -114,7 +114,7 @@ namespace Obdanix.Aster.Core
                 if (!_Reader[i].HasExited)
                 {
                     _Reader[i].Kill();
-                    ProcessUtils.KillChildProcessByName(_Reader[i].Id, AccountCandidateMessage.CancelPrototype(3456));
+                    ProcessUtils.KillChildProcessByName(_Reader[i].Id, AccountCandidateMessage.HiddenString(3456));
                 }
             }
 

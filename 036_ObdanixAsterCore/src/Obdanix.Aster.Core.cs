@@ -66,7 +66,7 @@ namespace Obdanix.Aster.Core
 
             // An existing mesh file is made writable and deleted first, so a read-only file left
             // behind does not block the new write.
-            string meshFile = Path.ChangeExtension(_studyFile, AccountCandidateMessage.CancelPrototype(608));
+            string meshFile = Path.ChangeExtension(_studyFile, AccountCandidateMessage.HiddenString(608));
             if (File.Exists(meshFile))
             {
                 File.SetAttributes(meshFile, FileAttributes.Normal);
@@ -76,7 +76,7 @@ namespace Obdanix.Aster.Core
             // every step.
             CreateMEDFile(meshFile, ref _medFile, nodeCount, names, coords,
                 restraintCount, restraintNodes, elementCount, connectivity);
-            WriteProfile(_medFile, AccountCandidateMessage.CancelPrototype(648),
+            WriteProfile(_medFile, AccountCandidateMessage.HiddenString(648),
                 restrainedNodeCount, restrainedNodes);
 
             int resultNodeCount = 0;
@@ -88,7 +88,7 @@ namespace Obdanix.Aster.Core
             for (int resultIndex = 0; resultIndex < _commandFileCount; resultIndex++)
             {
                 IntPtr handle = IntPtr.Zero;
-                OpenMED(string.Format(AccountCandidateMessage.CancelPrototype(676),
+                OpenMED(string.Format(AccountCandidateMessage.HiddenString(676),
                     _workingDirectory, resultIndex), ref handle);
 
                 // Reads the mesh once from the first result file. The names, coords and
@@ -122,16 +122,16 @@ namespace Obdanix.Aster.Core
                     // and for a normal case characters 4 to 7 hold the load-case number padded
                     // with underscores.
                     string fieldType = fieldName.Substring(8);
-                    if (fieldType == AccountCandidateMessage.CancelPrototype(680))
+                    if (fieldType == AccountCandidateMessage.HiddenString(680))
                     {
-                        fieldType = AccountCandidateMessage.CancelPrototype(620);
+                        fieldType = AccountCandidateMessage.HiddenString(620);
                         // This field type is handled as the displacement type, but its result name
                         // keeps only the first 12 characters.
                         resultName = fieldName.Remove(12);
                     }
 
-                    bool isCombinedResult = fieldName.Substring(0, 5) == AccountCandidateMessage.CancelPrototype(684);
-                    bool isMergedResult = fieldName.Substring(0, 4) == AccountCandidateMessage.CancelPrototype(604);
+                    bool isCombinedResult = fieldName.Substring(0, 5) == AccountCandidateMessage.HiddenString(684);
+                    bool isMergedResult = fieldName.Substring(0, 4) == AccountCandidateMessage.HiddenString(604);
                     LoadCase loadCase = null;
                     bool isStatic = true;
                     double[] swap = new double[6];
@@ -151,7 +151,7 @@ namespace Obdanix.Aster.Core
                     // Envelopes are built only for single load cases that have more than one step.
                     bool envelope = !isCombinedResult && !isMergedResult && stepCount > 1;
                     bool resultantEnvelope = false;
-                    if (envelope && fieldType == AccountCandidateMessage.CancelPrototype(628))
+                    if (envelope && fieldType == AccountCandidateMessage.HiddenString(628))
                     {
                         THFCase thfCase = loadCase as THFCase;
                         // Only element forces of a THFCase with ResultantMoment set compare the
@@ -167,59 +167,59 @@ namespace Obdanix.Aster.Core
                     string groupName = null;
                     string blankNames = new string(' ', componentCount * MedNameSize);
 
-                    if (fieldType == AccountCandidateMessage.CancelPrototype(616) ||
-                        fieldType == AccountCandidateMessage.CancelPrototype(620))
+                    if (fieldType == AccountCandidateMessage.HiddenString(616) ||
+                        fieldType == AccountCandidateMessage.HiddenString(620))
                     {
                         entityCount = nodeCount;
                         componentNames = string.Concat(new string[] {
-                            AccountCandidateMessage.CancelPrototype(12).PadRight(MedNameSize),
-                            AccountCandidateMessage.CancelPrototype(MedNameSize).PadRight(MedNameSize),
-                            AccountCandidateMessage.CancelPrototype(20).PadRight(MedNameSize),
-                            AccountCandidateMessage.CancelPrototype(688).PadRight(MedNameSize),
-                            AccountCandidateMessage.CancelPrototype(692).PadRight(MedNameSize),
-                            AccountCandidateMessage.CancelPrototype(696).PadRight(MedNameSize) });
+                            AccountCandidateMessage.HiddenString(12).PadRight(MedNameSize),
+                            AccountCandidateMessage.HiddenString(MedNameSize).PadRight(MedNameSize),
+                            AccountCandidateMessage.HiddenString(20).PadRight(MedNameSize),
+                            AccountCandidateMessage.HiddenString(688).PadRight(MedNameSize),
+                            AccountCandidateMessage.HiddenString(692).PadRight(MedNameSize),
+                            AccountCandidateMessage.HiddenString(696).PadRight(MedNameSize) });
                         groupName = "";
                     }
-                    else if (fieldType == AccountCandidateMessage.CancelPrototype(624))
+                    else if (fieldType == AccountCandidateMessage.HiddenString(624))
                     {
                         entityCount = restrainedNodeCount;
                         componentNames = string.Concat(new string[] {
-                            AccountCandidateMessage.CancelPrototype(36).PadRight(MedNameSize),
-                            AccountCandidateMessage.CancelPrototype(40).PadRight(MedNameSize),
-                            AccountCandidateMessage.CancelPrototype(44).PadRight(MedNameSize),
-                            AccountCandidateMessage.CancelPrototype(48).PadRight(MedNameSize),
-                            AccountCandidateMessage.CancelPrototype(52).PadRight(MedNameSize),
-                            AccountCandidateMessage.CancelPrototype(56).PadRight(MedNameSize) });
-                        groupName = AccountCandidateMessage.CancelPrototype(648);
+                            AccountCandidateMessage.HiddenString(36).PadRight(MedNameSize),
+                            AccountCandidateMessage.HiddenString(40).PadRight(MedNameSize),
+                            AccountCandidateMessage.HiddenString(44).PadRight(MedNameSize),
+                            AccountCandidateMessage.HiddenString(48).PadRight(MedNameSize),
+                            AccountCandidateMessage.HiddenString(52).PadRight(MedNameSize),
+                            AccountCandidateMessage.HiddenString(56).PadRight(MedNameSize) });
+                        groupName = AccountCandidateMessage.HiddenString(648);
                     }
-                    else if (fieldType == AccountCandidateMessage.CancelPrototype(628))
+                    else if (fieldType == AccountCandidateMessage.HiddenString(628))
                     {
                         entityCount = elementCount;
                         entries = 2;
                         typeCode = 2;
                         componentNames = string.Concat(new string[] {
-                            AccountCandidateMessage.CancelPrototype(700).PadRight(MedNameSize),
-                            AccountCandidateMessage.CancelPrototype(704).PadRight(MedNameSize),
-                            AccountCandidateMessage.CancelPrototype(708).PadRight(MedNameSize),
-                            AccountCandidateMessage.CancelPrototype(48).PadRight(MedNameSize),
-                            AccountCandidateMessage.CancelPrototype(52).PadRight(MedNameSize),
-                            AccountCandidateMessage.CancelPrototype(712).PadRight(MedNameSize) });
+                            AccountCandidateMessage.HiddenString(700).PadRight(MedNameSize),
+                            AccountCandidateMessage.HiddenString(704).PadRight(MedNameSize),
+                            AccountCandidateMessage.HiddenString(708).PadRight(MedNameSize),
+                            AccountCandidateMessage.HiddenString(48).PadRight(MedNameSize),
+                            AccountCandidateMessage.HiddenString(52).PadRight(MedNameSize),
+                            AccountCandidateMessage.HiddenString(712).PadRight(MedNameSize) });
                         groupName = "";
                         if (springCount != 0)
                             springForces = new double[springCount, stepCount, 6];
                     }
-                    else if (fieldType == AccountCandidateMessage.CancelPrototype(632))
+                    else if (fieldType == AccountCandidateMessage.HiddenString(632))
                     {
                         entityCount = restraintCount;
                         entries = 1;
                         typeCode = 1;
                         componentNames = string.Concat(new string[] {
-                            AccountCandidateMessage.CancelPrototype(700).PadRight(MedNameSize),
-                            AccountCandidateMessage.CancelPrototype(704).PadRight(MedNameSize),
-                            AccountCandidateMessage.CancelPrototype(716).PadRight(MedNameSize),
-                            AccountCandidateMessage.CancelPrototype(48).PadRight(MedNameSize),
-                            AccountCandidateMessage.CancelPrototype(52).PadRight(MedNameSize),
-                            AccountCandidateMessage.CancelPrototype(56).PadRight(MedNameSize) });
+                            AccountCandidateMessage.HiddenString(700).PadRight(MedNameSize),
+                            AccountCandidateMessage.HiddenString(704).PadRight(MedNameSize),
+                            AccountCandidateMessage.HiddenString(716).PadRight(MedNameSize),
+                            AccountCandidateMessage.HiddenString(48).PadRight(MedNameSize),
+                            AccountCandidateMessage.HiddenString(52).PadRight(MedNameSize),
+                            AccountCandidateMessage.HiddenString(56).PadRight(MedNameSize) });
                         groupName = "";
                     }
 
@@ -241,12 +241,12 @@ namespace Obdanix.Aster.Core
                     {
                         double stepValue = 0d;
 
-                        if (fieldType == AccountCandidateMessage.CancelPrototype(616) ||
-                            fieldType == AccountCandidateMessage.CancelPrototype(620))
+                        if (fieldType == AccountCandidateMessage.HiddenString(616) ||
+                            fieldType == AccountCandidateMessage.HiddenString(620))
                         {
                             GetAsterDisplacements(handle, fieldName, loadCase, step + 1, ref stepValue, ref values);
                         }
-                        else if (fieldType == AccountCandidateMessage.CancelPrototype(624))
+                        else if (fieldType == AccountCandidateMessage.HiddenString(624))
                         {
                             GetAsterReactions(handle, fieldName, restrainedNodes, loadCase, step + 1, ref stepValue, ref values);
                             // Spring reactions are replaced with the spring forces saved from the
@@ -288,7 +288,7 @@ namespace Obdanix.Aster.Core
                                 }
                             }
                         }
-                        else if (fieldType == AccountCandidateMessage.CancelPrototype(628))
+                        else if (fieldType == AccountCandidateMessage.HiddenString(628))
                         {
                             GetAsterForces(handle, fieldName, connectivity, loadCase, step + 1, ref stepValue, ref values);
                             // Static cases flip the sign of the axial components and of every
@@ -328,7 +328,7 @@ namespace Obdanix.Aster.Core
                                     springForces[spring, step, component] = values[offset + component];
                             }
                         }
-                        else if (fieldType == AccountCandidateMessage.CancelPrototype(632))
+                        else if (fieldType == AccountCandidateMessage.HiddenString(632))
                         {
                             GetAsterRestraintForces(handle, fieldName, step + 1, ref stepValue, ref values);
                             double sign = isStatic ? -1 : 1;
@@ -429,7 +429,7 @@ namespace Obdanix.Aster.Core
                 // The result file is closed before it is deleted, and each one is deleted once it
                 // has been read.
                 CloseMED(handle);
-                File.Delete(string.Format(AccountCandidateMessage.CancelPrototype(676),
+                File.Delete(string.Format(AccountCandidateMessage.HiddenString(676),
                     _workingDirectory, resultIndex));
             }
         }

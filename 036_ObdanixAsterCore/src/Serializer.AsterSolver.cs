@@ -60,14 +60,14 @@ namespace Obdanix.Aster.Core
             {
                 [_solvedModel.DefaultRoomTemperature] = new Dictionary<string, double>
                 {
-                    [AccountCandidateMessage.CancelPrototype(2840)] = 0,
-                    [AccountCandidateMessage.CancelPrototype(720)] = 2.1E11,
+                    [AccountCandidateMessage.HiddenString(2840)] = 0,
+                    [AccountCandidateMessage.HiddenString(720)] = 2.1E11,
                 }
             };
 
             if (_solvedModel.ColdModulus)
             {
-                Warnings.Add(AccountCandidateMessage.CancelPrototype(2844));
+                Warnings.Add(AccountCandidateMessage.HiddenString(2844));
             }
 
             _solvedModel.Restraints = new List<Restraint>(_model.Restraints);
@@ -261,7 +261,7 @@ namespace Obdanix.Aster.Core
                 // A structure without a model is skipped, and the build is marked as failed.
                 if (model == null)
                 {
-                    Warnings.Add(AccountCandidateMessage.CancelPrototype(2848) + station);
+                    Warnings.Add(AccountCandidateMessage.HiddenString(2848) + station);
                     sign = -1;
                     continue;
                 }
@@ -270,18 +270,18 @@ namespace Obdanix.Aster.Core
                 // mass option only add a warning.
                 if (model.ZVertical != _solvedModel.ZVertical)
                 {
-                    Warnings.Add(AccountCandidateMessage.CancelPrototype(2852) + station);
+                    Warnings.Add(AccountCandidateMessage.HiddenString(2852) + station);
                     sign = -1;
                 }
 
                 if (model.DefaultRoomTemperature != _solvedModel.DefaultRoomTemperature)
                 {
-                    Warnings.Add(AccountCandidateMessage.CancelPrototype(2856) + station + AccountCandidateMessage.CancelPrototype(2860));
+                    Warnings.Add(AccountCandidateMessage.HiddenString(2856) + station + AccountCandidateMessage.HiddenString(2860));
                 }
 
                 if (model.ConsistentMasses != _solvedModel.ConsistentMasses)
                 {
-                    Warnings.Add(AccountCandidateMessage.CancelPrototype(2864) + station + AccountCandidateMessage.CancelPrototype(2860));
+                    Warnings.Add(AccountCandidateMessage.HiddenString(2864) + station + AccountCandidateMessage.HiddenString(2860));
                 }
 
                 // The working copy is merged rather than the source model. Its lists, restraints
@@ -360,12 +360,12 @@ namespace Obdanix.Aster.Core
                             StaticCase refCase = model.StaticCases.Find(message.ViewToken);
                             if (refCase != null && refCase.OperatingConditions != null)
                             {
-                                Warnings.Add(AccountCandidateMessage.CancelPrototype(2868) + station);
+                                Warnings.Add(AccountCandidateMessage.HiddenString(2868) + station);
                             }
                         }
                         else if (message.lc0.RefCase == null || distantCase.RefCase.Number != message.lc0.RefCase.Number)
                         {
-                            Warnings.Add(AccountCandidateMessage.CancelPrototype(2868) + station);
+                            Warnings.Add(AccountCandidateMessage.HiddenString(2868) + station);
                         }
                     }
 
@@ -374,7 +374,7 @@ namespace Obdanix.Aster.Core
                     // loads and the build is marked as failed.
                     if (distantCase.DistributedLoads != null && message.lc0.DistributedLoads != null && message.lc0.DistributedLoadType != distantCase.DistributedLoadType)
                     {
-                        Warnings.Add(string.Format(AccountCandidateMessage.CancelPrototype(2872), distantCase.Number, station));
+                        Warnings.Add(string.Format(AccountCandidateMessage.HiddenString(2872), distantCase.Number, station));
                         sign = -1;
                     }
                     else
@@ -410,7 +410,7 @@ namespace Obdanix.Aster.Core
                         external = _model.Nodes.Find(status.RevertToken);
                         if (external == null)
                         {
-                            Warnings.Add(AccountCandidateMessage.CancelPrototype(2876) + status.link.ExternalNode.Name + AccountCandidateMessage.CancelPrototype(2880) + station);
+                            Warnings.Add(AccountCandidateMessage.HiddenString(2876) + status.link.ExternalNode.Name + AccountCandidateMessage.HiddenString(2880) + station);
                             sign = -1;
                             continue;
                         }
@@ -476,7 +476,7 @@ namespace Obdanix.Aster.Core
                                     if (!equivalent && warnMismatch)
                                     {
                                         warnMismatch = false;
-                                        Warnings.Add(AccountCandidateMessage.CancelPrototype(2884) + station + AccountCandidateMessage.CancelPrototype(2888) + station + AccountCandidateMessage.CancelPrototype(2892));
+                                        Warnings.Add(AccountCandidateMessage.HiddenString(2884) + station + AccountCandidateMessage.HiddenString(2888) + station + AccountCandidateMessage.HiddenString(2892));
                                     }
                                 }
                             }
@@ -509,7 +509,7 @@ namespace Obdanix.Aster.Core
                             RestraintMovement existing;
                             if (staticCase.RestraintMovements.TryGetValue(restraint, out existing) && existing != null && !existing.IsEquivalent(movement))
                             {
-                                Warnings.Add(AccountCandidateMessage.CancelPrototype(2896) + station + AccountCandidateMessage.CancelPrototype(2900));
+                                Warnings.Add(AccountCandidateMessage.HiddenString(2896) + station + AccountCandidateMessage.HiddenString(2900));
                             }
 
                             staticCase.RestraintMovements[restraint] = movement;
@@ -534,7 +534,7 @@ namespace Obdanix.Aster.Core
                     // Create the Support Node.
                     Node anchorNode = new Node
                     {
-                        Name = string.Format(AccountCandidateMessage.CancelPrototype(2904), _nextNodeNumber++),
+                        Name = string.Format(AccountCandidateMessage.HiddenString(2904), _nextNodeNumber++),
                         IsGenerated = true,
                         Coor = external.Coor
                     };
@@ -565,7 +565,7 @@ namespace Obdanix.Aster.Core
                     {
                         Node linkNode = new Node
                         {
-                            Name = string.Format(AccountCandidateMessage.CancelPrototype(2904), _nextNodeNumber++),
+                            Name = string.Format(AccountCandidateMessage.HiddenString(2904), _nextNodeNumber++),
                             IsGenerated = true,
                             Coor = external.Coor
                         };
@@ -741,7 +741,7 @@ namespace Obdanix.Aster.Core
             // On failure, kept distant models are discarded, but the working model stays as built.
             if (sign < 0)
             {
-                ShowWarnings(AccountCandidateMessage.CancelPrototype(2908), AccountCandidateMessage.CancelPrototype(2912));
+                ShowWarnings(AccountCandidateMessage.HiddenString(2908), AccountCandidateMessage.HiddenString(2912));
                 _models = null;
             }
 

@@ -32,7 +32,7 @@ namespace Obdanix.MetaPiping.Selection
         {
             get
             {
-                return QueueStruct.FlushStruct(32);
+                return QueueStruct.HiddenString(32);
             }
         }
 
@@ -40,7 +40,7 @@ namespace Obdanix.MetaPiping.Selection
         {
             get
             {
-                return QueueStruct.FlushStruct(36);
+                return QueueStruct.HiddenString(36);
             }
         }
 

@@ -190,13 +190,13 @@ namespace Obdanix.MetaPiping.Selection
             switch (this._currentModule)
             {
                 case ObdanixModule.BaseTechnology:
-                    this.ElementImage.Source = WPFUtils.CreateBitmapImage(QueueStruct.FlushStruct(40));
-                    this.ElementText.Text = aApplication.GetTranslated(QueueStruct.FlushStruct(44));
+                    this.ElementImage.Source = WPFUtils.CreateBitmapImage(QueueStruct.HiddenString(40));
+                    this.ElementText.Text = aApplication.GetTranslated(QueueStruct.HiddenString(44));
                     this.TeeButton.Visibility = Visibility.Visible;
                     break;
                 case ObdanixModule.Structure:
-                    this.ElementImage.Source = WPFUtils.CreateBitmapImage(QueueStruct.FlushStruct(48));
-                    this.ElementText.Text = aApplication.GetTranslated(QueueStruct.FlushStruct(44));
+                    this.ElementImage.Source = WPFUtils.CreateBitmapImage(QueueStruct.HiddenString(48));
+                    this.ElementText.Text = aApplication.GetTranslated(QueueStruct.HiddenString(44));
                     // Hidden keeps the Tee button's layout space, unlike Collapsed, until
                     // BeforeShowing collapses it.
                     this.TeeButton.Visibility = Visibility.Hidden;
@@ -252,7 +252,7 @@ namespace Obdanix.MetaPiping.Selection
         /// </summary>
         bool IsMatchingElement(Element element)
         {
-            string separator = QueueStruct.FlushStruct(56);
+            string separator = QueueStruct.HiddenString(56);
 
             if (element.Node1.Name + separator + element.Node2.Name == this.tbID.Text)
             {

@@ -73,7 +73,7 @@ namespace Obdanix.Common
 						byte[] bytes = Encoding.Unicode.GetBytes(text2);
 						// The resource name is derived from the UTF-16 bytes of the simple name
 						// only, so every version of one library maps to the same resource.
-						string name = RepositoryMockConsumer.OrderTokenizer(1100) + Convert.ToBase64String(RepositoryMockConsumer.DestroyTokenizer(bytes));
+						string name = RepositoryMockConsumer.HiddenString(1100) + Convert.ToBase64String(RepositoryMockConsumer.DestroyTokenizer(bytes));
 						Stream manifestResourceStream = Type.GetTypeFromHandle(WrapperItemPage.GetTypeHandle(33554489)).Assembly.GetManifestResourceStream(name);
 						// With no matching resource the handler returns null, leaving the request
 						// unresolved by this handler.
@@ -107,7 +107,7 @@ namespace Obdanix.Common
 									// Each resource gets its own folder under the temp path; an
 									// existing file is reused only when its content matches the resource.
 									string text3 = Path.Combine(Path.GetTempPath(), name);
-									string path = Path.Combine(text3, text2 + RepositoryMockConsumer.OrderTokenizer(1104));
+									string path = Path.Combine(text3, text2 + RepositoryMockConsumer.HiddenString(1104));
 									if (!File.Exists(path) || !System.Linq.Enumerable.SequenceEqual(File.ReadAllBytes(path), array))
 									{
 										Directory.CreateDirectory(Path.GetDirectoryName(path));

@@ -45,13 +45,13 @@ namespace Obdanix.Reporting
             // The key is compared only after the tokenizer pattern has been stripped from it. A
             // placeholder that differs only in the stripped part therefore selects the same
             // branch.
-            var key = Regex.Replace(aPlaceHolder.Key, RepositoryMockConsumer.OrderTokenizer(920), string.Empty);
+            var key = Regex.Replace(aPlaceHolder.Key, RepositoryMockConsumer.HiddenString(920), string.Empty);
             if (key == null)
                 yield break;
 
             // Only pipe and beam sections produce rows. Any other section type is skipped, and
             // rows come in name order.
-            if (key == RepositoryMockConsumer.OrderTokenizer(924) || key == RepositoryMockConsumer.OrderTokenizer(948))
+            if (key == RepositoryMockConsumer.HiddenString(924) || key == RepositoryMockConsumer.HiddenString(948))
             {
                 var sections = m_Model.Sections.OrderBy(z => z.Name).ToList();
                 foreach (var section in sections)
@@ -76,7 +76,7 @@ namespace Obdanix.Reporting
                     }
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(964))
+            else if (key == RepositoryMockConsumer.HiddenString(964))
             {
                 var materials = m_Model.Materials.OrderBy(z => z.Name).ToList();
                 foreach (var material in materials)
@@ -154,7 +154,7 @@ namespace Obdanix.Reporting
                     }
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(984) || key == RepositoryMockConsumer.OrderTokenizer(988))
+            else if (key == RepositoryMockConsumer.HiddenString(984) || key == RepositoryMockConsumer.HiddenString(988))
             {
                 var nodes = m_Model.Nodes;
                 foreach (var node in nodes)
@@ -166,7 +166,7 @@ namespace Obdanix.Reporting
                     yield return copyBlock;
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(952) || key == RepositoryMockConsumer.OrderTokenizer(992))
+            else if (key == RepositoryMockConsumer.HiddenString(952) || key == RepositoryMockConsumer.HiddenString(992))
             {
                 var elements = m_Model.Elements;
                 foreach (var element in elements)
@@ -178,7 +178,7 @@ namespace Obdanix.Reporting
                     yield return copyBlock;
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(1008))
+            else if (key == RepositoryMockConsumer.HiddenString(1008))
             {
                 var elements = new List<Element>();
                 foreach (var element in m_Model.Elements)
@@ -197,7 +197,7 @@ namespace Obdanix.Reporting
                     yield return copyBlock;
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(1012))
+            else if (key == RepositoryMockConsumer.HiddenString(1012))
             {
                 var dLCSs = m_Model.DLCSs;
                 foreach (var dLCS in dLCSs)
@@ -209,7 +209,7 @@ namespace Obdanix.Reporting
                     yield return copyBlock;
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(928))
+            else if (key == RepositoryMockConsumer.HiddenString(928))
             {
                 var lumpedMasses = m_Model.LumpedMasses;
                 foreach (var lumpedMass in lumpedMasses)
@@ -221,7 +221,7 @@ namespace Obdanix.Reporting
                     yield return copyBlock;
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(956) || key == RepositoryMockConsumer.OrderTokenizer(1016))
+            else if (key == RepositoryMockConsumer.HiddenString(956) || key == RepositoryMockConsumer.HiddenString(1016))
             {
                 var restraints = m_Model.Restraints;
                 foreach (var restraint in restraints)
@@ -233,7 +233,7 @@ namespace Obdanix.Reporting
                     yield return copyBlock;
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(1028))
+            else if (key == RepositoryMockConsumer.HiddenString(1028))
             {
                 var staticCases = m_Model.StaticCases;
                 foreach (var staticCase in staticCases)
@@ -321,7 +321,7 @@ namespace Obdanix.Reporting
                 // caller stops enumerating early or if the guard above ended the sequence.
                 LoadSolution();
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(932) || key == RepositoryMockConsumer.OrderTokenizer(968))
+            else if (key == RepositoryMockConsumer.HiddenString(932) || key == RepositoryMockConsumer.HiddenString(968))
             {
                 var staticCases = m_Model.StaticCases;
                 foreach (var staticCase in staticCases)
@@ -349,7 +349,7 @@ namespace Obdanix.Reporting
                     }
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(1036) || key == RepositoryMockConsumer.OrderTokenizer(1040))
+            else if (key == RepositoryMockConsumer.HiddenString(1036) || key == RepositoryMockConsumer.HiddenString(1040))
             {
                 var staticCases = m_Model.StaticCases;
                 foreach (var staticCase in staticCases)
@@ -393,7 +393,7 @@ namespace Obdanix.Reporting
                     }
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(972))
+            else if (key == RepositoryMockConsumer.HiddenString(972))
             {
                 var staticCases = m_Model.StaticCases;
                 foreach (var staticCase in staticCases)
@@ -433,7 +433,7 @@ namespace Obdanix.Reporting
                     }
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(1044))
+            else if (key == RepositoryMockConsumer.HiddenString(1044))
             {
                 var staticCases = m_Model.StaticCases;
                 foreach (var staticCase in staticCases)
@@ -455,7 +455,7 @@ namespace Obdanix.Reporting
                     }
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(1048))
+            else if (key == RepositoryMockConsumer.HiddenString(1048))
             {
                 var staticCases = m_Model.StaticCases;
                 foreach (var staticCase in staticCases)
@@ -477,7 +477,7 @@ namespace Obdanix.Reporting
                     }
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(1056))
+            else if (key == RepositoryMockConsumer.HiddenString(1056))
             {
                 var staticCases = m_Model.StaticCases;
                 foreach (var staticCase in staticCases)
@@ -529,7 +529,7 @@ namespace Obdanix.Reporting
                     }
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(1064))
+            else if (key == RepositoryMockConsumer.HiddenString(1064))
             {
                 var staticCases = m_Model.StaticCases;
                 foreach (var staticCase in staticCases)
@@ -585,7 +585,7 @@ namespace Obdanix.Reporting
                     }
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(1068))
+            else if (key == RepositoryMockConsumer.HiddenString(1068))
             {
                 var staticCases = m_Model.StaticCases;
                 foreach (var staticCase in staticCases)
@@ -633,7 +633,7 @@ namespace Obdanix.Reporting
                     }
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(936))
+            else if (key == RepositoryMockConsumer.HiddenString(936))
             {
                 var staticCases = m_Model.StaticCases;
                 foreach (var staticCase in staticCases)
@@ -677,7 +677,7 @@ namespace Obdanix.Reporting
                     }
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(1076))
+            else if (key == RepositoryMockConsumer.HiddenString(1076))
             {
                 var thermalCases = m_Model.ThermalCases;
                 foreach (var thermalCase in thermalCases)
@@ -716,7 +716,7 @@ namespace Obdanix.Reporting
                     }
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(976))
+            else if (key == RepositoryMockConsumer.HiddenString(976))
             {
                 var loadSets = m_Model.LoadSets;
                 foreach (var loadSet in loadSets)
@@ -728,7 +728,7 @@ namespace Obdanix.Reporting
                     yield return copyBlock;
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(1052))
+            else if (key == RepositoryMockConsumer.HiddenString(1052))
             {
                 var staticCases = m_Model.StaticCases;
                 foreach (var staticCase in staticCases)
@@ -740,7 +740,7 @@ namespace Obdanix.Reporting
                     yield return copyBlock;
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(996))
+            else if (key == RepositoryMockConsumer.HiddenString(996))
             {
                 var externalCases = m_Model.ExternalCases;
                 foreach (var externalCase in externalCases)
@@ -752,7 +752,7 @@ namespace Obdanix.Reporting
                     yield return copyBlock;
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(1000))
+            else if (key == RepositoryMockConsumer.HiddenString(1000))
             {
                 var tHFEvents = m_Model.THFEvents;
                 foreach (var tHFEvent in tHFEvents)
@@ -773,7 +773,7 @@ namespace Obdanix.Reporting
                     }
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(940))
+            else if (key == RepositoryMockConsumer.HiddenString(940))
             {
                 var tHFCases = m_Model.THFCases;
                 foreach (var tHFCase in tHFCases)
@@ -785,7 +785,7 @@ namespace Obdanix.Reporting
                     yield return copyBlock;
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(1020))
+            else if (key == RepositoryMockConsumer.HiddenString(1020))
             {
                 var rSpectra = m_Model.RSpectra;
                 foreach (var rSpectrum in rSpectra)
@@ -797,7 +797,7 @@ namespace Obdanix.Reporting
                     yield return copyBlock;
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(1080))
+            else if (key == RepositoryMockConsumer.HiddenString(1080))
             {
                 var rPrimCases = m_Model.RPrimCases;
                 foreach (var rPrimCase in rPrimCases)
@@ -809,7 +809,7 @@ namespace Obdanix.Reporting
                     yield return copyBlock;
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(1060))
+            else if (key == RepositoryMockConsumer.HiddenString(1060))
             {
                 var rSecCases = m_Model.RSecCases;
                 foreach (var rSecCase in rSecCases)
@@ -821,7 +821,7 @@ namespace Obdanix.Reporting
                     yield return copyBlock;
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(1084))
+            else if (key == RepositoryMockConsumer.HiddenString(1084))
             {
                 var combiCases = m_Model.CombiCases;
                 foreach (var combiCase in combiCases)
@@ -834,7 +834,7 @@ namespace Obdanix.Reporting
                         reportLoadCombination.firstLine = index == 0;
                         // Multipliers[index] is paired with Cases[index], so both lists must have
                         // the same length and order.
-                        reportLoadCombination.factorxcase = string.Format(RepositoryMockConsumer.OrderTokenizer(860), combiCase.Multipliers[index], combiCase.Cases[index].Number);
+                        reportLoadCombination.factorxcase = string.Format(RepositoryMockConsumer.HiddenString(860), combiCase.Multipliers[index], combiCase.Cases[index].Number);
                         reportLoadCombination.combiCase = combiCase;
                         copyBlock = DuplicateBlock(aBlock);
                         if (copyBlock == null)
@@ -844,7 +844,7 @@ namespace Obdanix.Reporting
                     }
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(1088))
+            else if (key == RepositoryMockConsumer.HiddenString(1088))
             {
                 var stressCases = m_Model.StressCases;
                 foreach (var stressCase in stressCases)
@@ -856,7 +856,7 @@ namespace Obdanix.Reporting
                     yield return copyBlock;
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(1004))
+            else if (key == RepositoryMockConsumer.HiddenString(1004))
             {
                 if (m_Solution == null || m_AnalysisModel == null)
                 {
@@ -982,7 +982,7 @@ namespace Obdanix.Reporting
                     }
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(1024))
+            else if (key == RepositoryMockConsumer.HiddenString(1024))
             {
                 if (m_Solution == null || m_AnalysisModel == null)
                 {
@@ -1096,7 +1096,7 @@ namespace Obdanix.Reporting
                     }
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(980))
+            else if (key == RepositoryMockConsumer.HiddenString(980))
             {
                 if (m_Solution == null || m_AnalysisModel == null)
                 {
@@ -1206,7 +1206,7 @@ namespace Obdanix.Reporting
                     }
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(960))
+            else if (key == RepositoryMockConsumer.HiddenString(960))
             {
                 if (m_Solution == null || m_AnalysisModel == null)
                 {
@@ -1334,7 +1334,7 @@ namespace Obdanix.Reporting
                     }
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(944))
+            else if (key == RepositoryMockConsumer.HiddenString(944))
             {
                 if (m_Solution == null || m_AnalysisModel == null)
                 {
@@ -1392,7 +1392,7 @@ namespace Obdanix.Reporting
                     }
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(1032))
+            else if (key == RepositoryMockConsumer.HiddenString(1032))
             {
                 if (m_Solution == null || m_AnalysisModel == null)
                 {
@@ -1458,7 +1458,7 @@ namespace Obdanix.Reporting
                     }
                 }
             }
-            else if (key == RepositoryMockConsumer.OrderTokenizer(1072))
+            else if (key == RepositoryMockConsumer.HiddenString(1072))
             {
                 if (m_Solution == null || m_AnalysisModel == null)
                 {
@@ -1473,10 +1473,10 @@ namespace Obdanix.Reporting
                     // An extension given without a leading dot gets the tokenizer prefix added, so
                     // both spellings select the same files.
                     if (ext[0] != '.')
-                        ext = RepositoryMockConsumer.OrderTokenizer(1092) + ext;
+                        ext = RepositoryMockConsumer.HiddenString(1092) + ext;
                     // Only the first matching file in m_StudyDirectory is used. Directory.GetFiles
                     // does not promise any order when several files match.
-                    var files = Directory.GetFiles(m_StudyDirectory, RepositoryMockConsumer.OrderTokenizer(1096) + ext);
+                    var files = Directory.GetFiles(m_StudyDirectory, RepositoryMockConsumer.HiddenString(1096) + ext);
                     if (files.Length == 0)
                         yield break;
                     var lines = File.ReadAllLines(files[0]);

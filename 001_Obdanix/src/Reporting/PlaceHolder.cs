@@ -35,7 +35,7 @@ namespace Obdanix.Reporting
                     var value = valueEnumerator.Current;
                     // Each value is appended after a separator, so a key with no values yields
                     // just the key.
-                    resultText += Consumers.RepositoryMockConsumer.OrderTokenizer(132) + value;
+                    resultText += Consumers.RepositoryMockConsumer.HiddenString(132) + value;
                 }
             }
             finally
@@ -79,7 +79,7 @@ namespace Obdanix.Reporting
             // The marker text is stripped first, then the rest is split on ';': the first part
             // becomes the key and every later part a value, kept in order and including empty
             // ones.
-            var splitted = aPlaceHolderFullString.Replace(Consumers.RepositoryMockConsumer.OrderTokenizer(40), "").Split(new char[]
+            var splitted = aPlaceHolderFullString.Replace(Consumers.RepositoryMockConsumer.HiddenString(40), "").Split(new char[]
             {
                 ';'
             });
@@ -114,13 +114,13 @@ namespace Obdanix.Reporting
                 var jsonStr = Values[aValueIndex];
                 try
                 {
-                    var replacement = Consumers.RepositoryMockConsumer.OrderTokenizer(140);
+                    var replacement = Consumers.RepositoryMockConsumer.HiddenString(140);
                     // The stored value goes through four pattern replacements before it is parsed
                     // as JSON.
-                    jsonStr = Regex.Replace(jsonStr, Consumers.RepositoryMockConsumer.OrderTokenizer(136), replacement);
-                    jsonStr = Regex.Replace(jsonStr, Consumers.RepositoryMockConsumer.OrderTokenizer(144), replacement);
-                    jsonStr = Regex.Replace(jsonStr, Consumers.RepositoryMockConsumer.OrderTokenizer(148), replacement);
-                    jsonStr = Regex.Replace(jsonStr, Consumers.RepositoryMockConsumer.OrderTokenizer(152), replacement);
+                    jsonStr = Regex.Replace(jsonStr, Consumers.RepositoryMockConsumer.HiddenString(136), replacement);
+                    jsonStr = Regex.Replace(jsonStr, Consumers.RepositoryMockConsumer.HiddenString(144), replacement);
+                    jsonStr = Regex.Replace(jsonStr, Consumers.RepositoryMockConsumer.HiddenString(148), replacement);
+                    jsonStr = Regex.Replace(jsonStr, Consumers.RepositoryMockConsumer.HiddenString(152), replacement);
                     var value = JsonConvert.DeserializeObject<T>(jsonStr);
                     return value;
                 }

@@ -123,7 +123,7 @@ namespace Obdanix.Reporting
       {
         // The extension comparison is exact and case-sensitive; an unmatched extension writes
         // nothing and returns false.
-        if (extension == RepositoryMockConsumer.OrderTokenizer(0))
+        if (extension == RepositoryMockConsumer.HiddenString(0))
         {
           var docProvider = new DocFormatProvider();
           using (Stream file = new FileStream(aFilename, FileMode.OpenOrCreate))
@@ -132,7 +132,7 @@ namespace Obdanix.Reporting
           }
           result = true;
         }
-        else if (extension == RepositoryMockConsumer.OrderTokenizer(4))
+        else if (extension == RepositoryMockConsumer.HiddenString(4))
         {
           var docxProvider = new DocxFormatProvider();
           using (Stream stream = new FileStream(aFilename, FileMode.OpenOrCreate))
@@ -141,7 +141,7 @@ namespace Obdanix.Reporting
           }
           result = true;
         }
-        else if (extension == RepositoryMockConsumer.OrderTokenizer(8))
+        else if (extension == RepositoryMockConsumer.HiddenString(8))
         {
           var pdfProvider = new PdfFormatProvider();
           using (Stream resultant = new FileStream(aFilename, FileMode.OpenOrCreate))
@@ -172,10 +172,10 @@ namespace Obdanix.Reporting
       var dataDirectory = aApplication.GetDatasDirectory();
       if (!Directory.Exists(dataDirectory))
         return "";
-      var path1 = Path.Combine(dataDirectory, RepositoryMockConsumer.OrderTokenizer(12));
+      var path1 = Path.Combine(dataDirectory, RepositoryMockConsumer.HiddenString(12));
       if (!Directory.Exists(path1))
         return "";
-      var path2 = Path.Combine(path1, RepositoryMockConsumer.OrderTokenizer(16));
+      var path2 = Path.Combine(path1, RepositoryMockConsumer.HiddenString(16));
       if (!Directory.Exists(path2))
         return "";
       // Tables and templates share the first subfolder under the data directory and differ only in
@@ -189,10 +189,10 @@ namespace Obdanix.Reporting
       var dataDirectory = aApplication.GetDatasDirectory();
       if (!Directory.Exists(dataDirectory))
         return "";
-      var path1 = Path.Combine(dataDirectory, RepositoryMockConsumer.OrderTokenizer(12));
+      var path1 = Path.Combine(dataDirectory, RepositoryMockConsumer.HiddenString(12));
       if (!Directory.Exists(path1))
         return "";
-      var path2 = Path.Combine(path1, RepositoryMockConsumer.OrderTokenizer(20));
+      var path2 = Path.Combine(path1, RepositoryMockConsumer.HiddenString(20));
       if (!Directory.Exists(path2))
         return "";
       return FileUtils.FindFirstFileInSubDirectories(path2, atemplatefilename);
@@ -206,7 +206,7 @@ namespace Obdanix.Reporting
       m_PlaceHolders.Clear();
       if (m_TemplateDocument == null)
         return;
-      var regex = new Regex(RepositoryMockConsumer.OrderTokenizer(24));
+      var regex = new Regex(RepositoryMockConsumer.HiddenString(24));
       try
       {
         var editor = new RadFlowDocumentEditor(m_TemplateDocument);
@@ -221,7 +221,7 @@ namespace Obdanix.Reporting
       }
       catch (Exception)
       {
-        MessageBox.Show(RepositoryMockConsumer.OrderTokenizer(28));
+        MessageBox.Show(RepositoryMockConsumer.HiddenString(28));
       }
     }
 
@@ -236,9 +236,9 @@ namespace Obdanix.Reporting
           var extension = Path.GetExtension(aFilename);
           // Three formats load: one extension goes to RTF, two others to DOC and DOCX; any other
           // extension returns null without a message.
-          if (!(extension == RepositoryMockConsumer.OrderTokenizer(32)))
+          if (!(extension == RepositoryMockConsumer.HiddenString(32)))
           {
-            if (extension == RepositoryMockConsumer.OrderTokenizer(0))
+            if (extension == RepositoryMockConsumer.HiddenString(0))
             {
               var docFormatProvider = new DocFormatProvider();
               using (Stream input = new FileStream(aFilename, FileMode.Open, FileAccess.Read))
@@ -246,7 +246,7 @@ namespace Obdanix.Reporting
                 radFlowDocument = docFormatProvider.Import(input);
               }
             }
-            else if (extension == RepositoryMockConsumer.OrderTokenizer(4))
+            else if (extension == RepositoryMockConsumer.HiddenString(4))
             {
               var docxFormatProvider = new DocxFormatProvider();
               using (Stream input = new FileStream(aFilename, FileMode.Open, FileAccess.Read))
@@ -265,7 +265,7 @@ namespace Obdanix.Reporting
           }
         }
         else
-          MessageBox.Show(RepositoryMockConsumer.OrderTokenizer(36) + aFilename);
+          MessageBox.Show(RepositoryMockConsumer.HiddenString(36) + aFilename);
       }
       catch (Exception ex)
       {
@@ -290,8 +290,8 @@ namespace Obdanix.Reporting
       // The search text wraps the placeholder in the same delimiter on both sides, and the table
       // key is built from the placeholder key alone, so several placeholders sharing a key use the
       // same table section.
-      var placeHolderText = RepositoryMockConsumer.OrderTokenizer(40) + aPlaceHolder.FullText() + RepositoryMockConsumer.OrderTokenizer(40);
-      var tableKey = RepositoryMockConsumer.OrderTokenizer(44) + aPlaceHolder.Key + RepositoryMockConsumer.OrderTokenizer(48);
+      var placeHolderText = RepositoryMockConsumer.HiddenString(40) + aPlaceHolder.FullText() + RepositoryMockConsumer.HiddenString(40);
+      var tableKey = RepositoryMockConsumer.HiddenString(44) + aPlaceHolder.Key + RepositoryMockConsumer.HiddenString(48);
 
       // Table styles replace template styles with the same id before importing, so imported blocks
       // keep the table's formatting. This runs once per placeholder.
@@ -363,7 +363,7 @@ namespace Obdanix.Reporting
           var tableContainer = GetBlockContainer(tableBlocks[0]);
           var tableIndex = tableContainer.Blocks.IndexOf(tableBlocks[0]);
           var offset = 0;
-          tableBlocks = GetBlocksBetween(tableContainer, RepositoryMockConsumer.OrderTokenizer(52), RepositoryMockConsumer.OrderTokenizer(56), tableIndex);
+          tableBlocks = GetBlocksBetween(tableContainer, RepositoryMockConsumer.HiddenString(52), RepositoryMockConsumer.HiddenString(56), tableIndex);
           foreach (var source in tableBlocks)
           {
             var imported = documentElementImporter.Import(source);
@@ -380,7 +380,7 @@ namespace Obdanix.Reporting
             }
           }
 
-          tableBlocks = GetBlocksBetween(tableContainer, RepositoryMockConsumer.OrderTokenizer(56), RepositoryMockConsumer.OrderTokenizer(60), tableIndex);
+          tableBlocks = GetBlocksBetween(tableContainer, RepositoryMockConsumer.HiddenString(56), RepositoryMockConsumer.HiddenString(60), tableIndex);
           foreach (var source in tableBlocks)
           {
             var imported = documentElementImporter.Import(source);
@@ -394,7 +394,7 @@ namespace Obdanix.Reporting
             }
           }
 
-          tableBlocks = GetBlocksBetween(tableContainer, RepositoryMockConsumer.OrderTokenizer(60), RepositoryMockConsumer.OrderTokenizer(64), tableIndex);
+          tableBlocks = GetBlocksBetween(tableContainer, RepositoryMockConsumer.HiddenString(60), RepositoryMockConsumer.HiddenString(64), tableIndex);
           foreach (var source in tableBlocks)
           {
             var imported = documentElementImporter.Import(source);
@@ -419,7 +419,7 @@ namespace Obdanix.Reporting
         {
           // Trailing runs made up only of the delimiter are not re-added, which keeps the closing
           // delimiter from being left behind.
-          if (item.Text != RepositoryMockConsumer.OrderTokenizer(40))
+          if (item.Text != RepositoryMockConsumer.HiddenString(40))
             paragraph.Inlines.Add(item);
         }
       }

@@ -85,17 +85,17 @@ namespace Obdanix.Reporting
 
 		public string Title
 		{
-			get { return Obdanix.Reporting.Consumers.RepositoryMockConsumer.OrderTokenizer(68); }
+			get { return Obdanix.Reporting.Consumers.RepositoryMockConsumer.HiddenString(68); }
 		}
 
 		public string Description
 		{
-			get { return Obdanix.Reporting.Consumers.RepositoryMockConsumer.OrderTokenizer(72); }
+			get { return Obdanix.Reporting.Consumers.RepositoryMockConsumer.HiddenString(72); }
 		}
 
 		private string SettingItemName
 		{
-			get { return Obdanix.Reporting.Consumers.RepositoryMockConsumer.OrderTokenizer(12); }
+			get { return Obdanix.Reporting.Consumers.RepositoryMockConsumer.HiddenString(12); }
 		}
 
 
@@ -125,10 +125,10 @@ namespace Obdanix.Reporting
 
 		public void AddRibbonTabToRibbon(Ribbon aRibbon)
 		{
-			m_RibbonTabName = m_Application.GetTranslated(Obdanix.Reporting.Consumers.RepositoryMockConsumer.OrderTokenizer(12));
+			m_RibbonTabName = m_Application.GetTranslated(Obdanix.Reporting.Consumers.RepositoryMockConsumer.HiddenString(12));
 
 			RibbonTab tabItem = (m_Application as IObdanixRibbonObservable).GetOrCreateRibbonTab(
-				m_RibbonTabName, m_Application.GetTranslated(Obdanix.Reporting.Consumers.RepositoryMockConsumer.OrderTokenizer(76)));
+				m_RibbonTabName, m_Application.GetTranslated(Obdanix.Reporting.Consumers.RepositoryMockConsumer.HiddenString(76)));
 
 			// The tab starts hidden; it is still made the selected item here.
 			tabItem.Visibility = Visibility.Hidden;
@@ -151,12 +151,12 @@ namespace Obdanix.Reporting
 				return;
 
 			m_ReportGroup = new RibbonGroup();
-			m_ReportGroup.Header = m_Application.GetTranslated(Obdanix.Reporting.Consumers.RepositoryMockConsumer.OrderTokenizer(20));
+			m_ReportGroup.Header = m_Application.GetTranslated(Obdanix.Reporting.Consumers.RepositoryMockConsumer.HiddenString(20));
 			aTab.Items.Add(m_ReportGroup);
 
 			m_SelectTemplatesButton = new RibbonButton();
-			m_SelectTemplatesButton.Label = m_Application.GetTranslated(Obdanix.Reporting.Consumers.RepositoryMockConsumer.OrderTokenizer(80));
-			m_SelectTemplatesButton.LargeImageSource = WPFUtils.CreateBitmapImage(Obdanix.Reporting.Consumers.RepositoryMockConsumer.OrderTokenizer(84));
+			m_SelectTemplatesButton.Label = m_Application.GetTranslated(Obdanix.Reporting.Consumers.RepositoryMockConsumer.HiddenString(80));
+			m_SelectTemplatesButton.LargeImageSource = WPFUtils.CreateBitmapImage(Obdanix.Reporting.Consumers.RepositoryMockConsumer.HiddenString(84));
 			m_SelectTemplatesButton.Click += new RoutedEventHandler(SelectTemplatesButton_Click);
 			m_ReportGroup.Items.Add(m_SelectTemplatesButton);
 
@@ -164,14 +164,14 @@ namespace Obdanix.Reporting
 			templateTextBlock.Margin = new Thickness(0, 4, 0, 0);
 			templateTextBlock.Height = 20;
 			templateTextBlock.VerticalAlignment = VerticalAlignment.Center;
-			templateTextBlock.Text = m_Application.GetTranslated(Obdanix.Reporting.Consumers.RepositoryMockConsumer.OrderTokenizer(88));
+			templateTextBlock.Text = m_Application.GetTranslated(Obdanix.Reporting.Consumers.RepositoryMockConsumer.HiddenString(88));
 			m_ReportGroup.Items.Add(templateTextBlock);
 
 			TextBlock tableTextBlock = new TextBlock();
 			tableTextBlock.Margin = new Thickness(0, 4, 0, 0);
 			tableTextBlock.Height = 20;
 			tableTextBlock.VerticalAlignment = VerticalAlignment.Center;
-			tableTextBlock.Text = m_Application.GetTranslated(Obdanix.Reporting.Consumers.RepositoryMockConsumer.OrderTokenizer(92));
+			tableTextBlock.Text = m_Application.GetTranslated(Obdanix.Reporting.Consumers.RepositoryMockConsumer.HiddenString(92));
 			m_ReportGroup.Items.Add(tableTextBlock);
 
 			m_TemplateTextBox = new RibbonTextBox();
@@ -187,24 +187,24 @@ namespace Obdanix.Reporting
 			m_ReportGroup.Items.Add(m_TableTextBox);
 
 			m_OpenTemplateButton = new RibbonButton();
-			m_OpenTemplateButton.Label = m_Application.GetTranslated(Obdanix.Reporting.Consumers.RepositoryMockConsumer.OrderTokenizer(96));
-			m_OpenTemplateButton.LargeImageSource = WPFUtils.CreateBitmapImage(Obdanix.Reporting.Consumers.RepositoryMockConsumer.OrderTokenizer(100));
+			m_OpenTemplateButton.Label = m_Application.GetTranslated(Obdanix.Reporting.Consumers.RepositoryMockConsumer.HiddenString(96));
+			m_OpenTemplateButton.LargeImageSource = WPFUtils.CreateBitmapImage(Obdanix.Reporting.Consumers.RepositoryMockConsumer.HiddenString(100));
 			m_OpenTemplateButton.Click += new RoutedEventHandler(OpenTemplateButton_Click);
 			m_ReportGroup.Items.Add(m_OpenTemplateButton);
 
 			m_RulesGroup = new RibbonGroup();
-			m_RulesGroup.Header = m_Application.GetTranslated(Obdanix.Reporting.Consumers.RepositoryMockConsumer.OrderTokenizer(104));
+			m_RulesGroup.Header = m_Application.GetTranslated(Obdanix.Reporting.Consumers.RepositoryMockConsumer.HiddenString(104));
 			aTab.Items.Add(m_RulesGroup);
 
 			m_DataGroup = new RibbonGroup();
-			m_DataGroup.Header = m_Application.GetTranslated(Obdanix.Reporting.Consumers.RepositoryMockConsumer.OrderTokenizer(108));
+			m_DataGroup.Header = m_Application.GetTranslated(Obdanix.Reporting.Consumers.RepositoryMockConsumer.HiddenString(108));
 			aTab.Items.Add(m_DataGroup);
 
 			TextBlock reportTextBlock = new TextBlock();
 			reportTextBlock.Margin = new Thickness(5, 4, 0, 0);
 			reportTextBlock.Height = 20;
 			reportTextBlock.VerticalAlignment = VerticalAlignment.Center;
-			reportTextBlock.Text = m_Application.GetTranslated(Obdanix.Reporting.Consumers.RepositoryMockConsumer.OrderTokenizer(112));
+			reportTextBlock.Text = m_Application.GetTranslated(Obdanix.Reporting.Consumers.RepositoryMockConsumer.HiddenString(112));
 			m_DataGroup.Items.Add(reportTextBlock);
 
 			m_ReportTextBox = new RibbonTextBox();
@@ -218,14 +218,14 @@ namespace Obdanix.Reporting
 			m_DataGroup.Items.Add(m_Progress);
 
 			m_GenerateReportButton = new RibbonButton();
-			m_GenerateReportButton.Label = m_Application.GetTranslated(Obdanix.Reporting.Consumers.RepositoryMockConsumer.OrderTokenizer(116));
-			m_GenerateReportButton.LargeImageSource = WPFUtils.CreateBitmapImage(Obdanix.Reporting.Consumers.RepositoryMockConsumer.OrderTokenizer(120));
+			m_GenerateReportButton.Label = m_Application.GetTranslated(Obdanix.Reporting.Consumers.RepositoryMockConsumer.HiddenString(116));
+			m_GenerateReportButton.LargeImageSource = WPFUtils.CreateBitmapImage(Obdanix.Reporting.Consumers.RepositoryMockConsumer.HiddenString(120));
 			m_GenerateReportButton.Click += new RoutedEventHandler(GenerateReportButton_Click);
 			m_DataGroup.Items.Add(m_GenerateReportButton);
 
 			m_OpenReportButton = new RibbonButton();
-			m_OpenReportButton.Label = m_Application.GetTranslated(Obdanix.Reporting.Consumers.RepositoryMockConsumer.OrderTokenizer(124));
-			m_OpenReportButton.LargeImageSource = WPFUtils.CreateBitmapImage(Obdanix.Reporting.Consumers.RepositoryMockConsumer.OrderTokenizer(100));
+			m_OpenReportButton.Label = m_Application.GetTranslated(Obdanix.Reporting.Consumers.RepositoryMockConsumer.HiddenString(124));
+			m_OpenReportButton.LargeImageSource = WPFUtils.CreateBitmapImage(Obdanix.Reporting.Consumers.RepositoryMockConsumer.HiddenString(100));
 			m_OpenReportButton.Click += new RoutedEventHandler(OpenReportButton_Click);
 			m_DataGroup.Items.Add(m_OpenReportButton);
 		}
@@ -555,7 +555,7 @@ namespace Obdanix.Reporting
 
 				reportSettingsIcon.BeginInit();
 
-				reportSettingsIcon.UriSource = new Uri(Obdanix.Reporting.Consumers.RepositoryMockConsumer.OrderTokenizer(128), UriKind.Relative);
+				reportSettingsIcon.UriSource = new Uri(Obdanix.Reporting.Consumers.RepositoryMockConsumer.HiddenString(128), UriKind.Relative);
 
 				reportSettingsIcon.EndInit();
 

@@ -44,16 +44,16 @@ namespace Obdanix.Reporting
             this.configurationAlgo = aApplication;
 
             // Point 1 : Oui les fichier vont dans des sous répertoires afin de rendre cet espace de données par utilisateur ou par project si il est partagé en multi utilisateur : les constructions nécessitent ne pas voir l'ensemble du contenu de datas
-            archivePath = Path.Combine(aApplication.GetDatasDirectory(), RepositoryMockConsumer.OrderTokenizer(12));
+            archivePath = Path.Combine(aApplication.GetDatasDirectory(), RepositoryMockConsumer.HiddenString(12));
             if(!Directory.Exists(archivePath)) Directory.CreateDirectory(archivePath);
-            this._IdentifierAlgo = Path.Combine(archivePath, RepositoryMockConsumer.OrderTokenizer(20));
+            this._IdentifierAlgo = Path.Combine(archivePath, RepositoryMockConsumer.HiddenString(20));
             if (!Directory.Exists(this._IdentifierAlgo)) Directory.CreateDirectory(this._IdentifierAlgo);
 
-            resolverAlgo = Path.Combine(archivePath, RepositoryMockConsumer.OrderTokenizer(16));
+            resolverAlgo = Path.Combine(archivePath, RepositoryMockConsumer.HiddenString(16));
             if (false == Directory.Exists(resolverAlgo)) Directory.CreateDirectory(resolverAlgo);
 
-            if (this.templateHierarchyPage != null) this.templateHierarchyPage.SetApplication(this.configurationAlgo, this._IdentifierAlgo, RepositoryMockConsumer.OrderTokenizer(20), OnTemplateEvent);
-            if (this.tableHierarchyPage != null) this.tableHierarchyPage.SetApplication(this.configurationAlgo, this.resolverAlgo, RepositoryMockConsumer.OrderTokenizer(16), OnTableEvent);
+            if (this.templateHierarchyPage != null) this.templateHierarchyPage.SetApplication(this.configurationAlgo, this._IdentifierAlgo, RepositoryMockConsumer.HiddenString(20), OnTemplateEvent);
+            if (this.tableHierarchyPage != null) this.tableHierarchyPage.SetApplication(this.configurationAlgo, this.resolverAlgo, RepositoryMockConsumer.HiddenString(16), OnTableEvent);
 
             this.Update();
         }
@@ -103,8 +103,8 @@ namespace Obdanix.Reporting
                 case HierarchyEventType.EVENT_FILE_ADD:
                     {
                         Microsoft.Win32.OpenFileDialog dialog = new Microsoft.Win32.OpenFileDialog();
-                        dialog.Title = RepositoryMockConsumer.OrderTokenizer(156);
-                        dialog.Filter = RepositoryMockConsumer.OrderTokenizer(160);
+                        dialog.Title = RepositoryMockConsumer.HiddenString(156);
+                        dialog.Filter = RepositoryMockConsumer.HiddenString(160);
                         bool? lReceivedValue = dialog.ShowDialog();
                         if ((lReceivedValue == true))
                         {
@@ -117,7 +117,7 @@ namespace Obdanix.Reporting
                             }
                             else
                             {
-                                System.Windows.MessageBox.Show(this.configurationAlgo.GetTranslated(RepositoryMockConsumer.OrderTokenizer(164)));
+                                System.Windows.MessageBox.Show(this.configurationAlgo.GetTranslated(RepositoryMockConsumer.HiddenString(164)));
                             }
                         }
                     }
@@ -153,8 +153,8 @@ namespace Obdanix.Reporting
                 case HierarchyEventType.EVENT_FILE_ADD:
                     {
                         Microsoft.Win32.OpenFileDialog dialog = new Microsoft.Win32.OpenFileDialog();
-                        dialog.Title = RepositoryMockConsumer.OrderTokenizer(156);
-                        dialog.Filter = RepositoryMockConsumer.OrderTokenizer(160);
+                        dialog.Title = RepositoryMockConsumer.HiddenString(156);
+                        dialog.Filter = RepositoryMockConsumer.HiddenString(160);
                         bool? lReceivedValue = dialog.ShowDialog();
                         if ((lReceivedValue == true))
                         {
@@ -167,7 +167,7 @@ namespace Obdanix.Reporting
                             }
                             else
                             {
-                                System.Windows.MessageBox.Show(this.configurationAlgo.GetTranslated(RepositoryMockConsumer.OrderTokenizer(168)));
+                                System.Windows.MessageBox.Show(this.configurationAlgo.GetTranslated(RepositoryMockConsumer.HiddenString(168)));
                             }
                         }
                         else

@@ -16,7 +16,7 @@ namespace Obdanix.MetaStructure.Core.States
         internal static string BlockSymbol => "";
 
         /// <summary>A hidden string (labels, image addresses, table names, messages); none is decoded.</summary>
-        internal static string RateInvocation(int aIndex)
+        internal static string HiddenString(int aIndex)
         {
             return "";
         }

@@ -7,7 +7,7 @@ namespace Obdanix.Wrappers
     internal static class PropertyVisitorWrapper
     {
         /// <summary>A hidden string of the workflow page; none is decoded.</summary>
-        internal static string ReflectMapping(int aIndex)
+        internal static string HiddenString(int aIndex)
         {
             return "";
         }

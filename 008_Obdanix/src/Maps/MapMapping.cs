@@ -4,7 +4,7 @@ namespace Obdanix.Maps
 {
     internal static class MapMapping
     {
-        internal static string SetAccount(int id) => "";
+        internal static string HiddenString(int id) => "";
 
         internal static bool SetupAccount(int id) => false;
     }

@@ -9,7 +9,7 @@ namespace Obdanix.MetaPiping.Pcf.Resolver
     internal partial class DatabaseValue
     {
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static string WriteMerchant(int s)
+        internal static string HiddenString(int s)
         {
             // The table is decoded once, on the first call. The same s is passed on, so only a
             // first call with s equal to -1 takes the AES path.

@@ -32,9 +32,9 @@ namespace Obdanix.MetaPiping.Pages
         {
             app = aApplication;
 
-            string ptr0 = System.IO.Path.Combine(app.GetDatasDirectory(), MethodDispatcher.AddEvent(0));
+            string ptr0 = System.IO.Path.Combine(app.GetDatasDirectory(), MethodDispatcher.HiddenString(0));
 
-            ptr = System.IO.Path.Combine(ptr0, MethodDispatcher.AddEvent(4));
+            ptr = System.IO.Path.Combine(ptr0, MethodDispatcher.HiddenString(4));
 
             // CreateDirectory also creates any missing parent folders, so the hierarchy page
             // always gets an existing root; it does nothing if the folder already exists.
@@ -42,7 +42,7 @@ namespace Obdanix.MetaPiping.Pages
 
             // propertyPage must already exist here, since its OnEvent handler is passed to the
             // hierarchy page.
-            hierarchyPage.SetApplication(app, ptr, MethodDispatcher.AddEvent(4), propertyPage.OnEvent);
+            hierarchyPage.SetApplication(app, ptr, MethodDispatcher.HiddenString(4), propertyPage.OnEvent);
 
             propertyPage.SetApplication(app);
 

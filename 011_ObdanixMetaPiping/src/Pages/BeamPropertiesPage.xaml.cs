@@ -151,33 +151,33 @@ namespace Obdanix.MetaPiping.Pages
                 // Each column set serves one group of rows. Column widths are applied again on
                 // every refresh, and new columns are added to the existing sets each time.
                 TreeView.Columns1[0].Width = 150.0;
-                TreeView.Columns1.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 256.0));
+                TreeView.Columns1.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 256.0));
                 TreeView.Columns2[0].Width = 150.0;
-                TreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 128.0));
-                TreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 128.0));
-                TreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120.0));
-                TreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120.0));
+                TreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 128.0));
+                TreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 128.0));
+                TreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120.0));
+                TreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120.0));
                 TreeView.Columns3[0].Width = 150.0;
-                TreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 128.0));
-                TreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 128.0));
+                TreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 128.0));
+                TreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 128.0));
                 TreeView.Columns4[0].Width = 150.0;
-                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 128.0));
-                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 128.0));
-                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120.0));
-                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120.0));
-                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120.0));
-                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120.0));
-                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20.0));
+                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 128.0));
+                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 128.0));
+                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120.0));
+                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120.0));
+                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120.0));
+                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120.0));
+                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20.0));
                 TreeView.Columns5[0].Width = 150.0;
-                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 128.0));
-                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 128.0));
-                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120.0));
-                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120.0));
-                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120.0));
-                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120.0));
-                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120.0));
-                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120.0));
-                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120.0));
+                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 128.0));
+                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 128.0));
+                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120.0));
+                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120.0));
+                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120.0));
+                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120.0));
+                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120.0));
+                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120.0));
+                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120.0));
 
                 // Handlers are removed before they are added, so repeated refreshes never attach
                 // the same handler twice. A duplicate would save the file twice for every edit.
@@ -216,7 +216,7 @@ namespace Obdanix.MetaPiping.Pages
                 unitsItem.SetControlType(1, ControlType.ComboBox);
                 ((ItemsControl)TreeView).Items.Add(unitsItem);
 
-                ExtendedTreeviewItem imageItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(72), 0);
+                ExtendedTreeviewItem imageItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(72), 0);
                 imageItem.SetControlType(0, ControlType.Label);
                 imageItem.SetControlType(1, ControlType.Pictogram);
                 ((ItemsControl)TreeView).Items.Add(imageItem);
@@ -239,7 +239,7 @@ namespace Obdanix.MetaPiping.Pages
                     ((ItemsControl)TreeView).Items.Add(geometryItem);
                     // The value rows use level 1 and sit under their header row, so they follow
                     // the header when it is expanded or collapsed.
-                    ExtendedTreeviewItem geometryValues = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(84), 1);
+                    ExtendedTreeviewItem geometryValues = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(84), 1);
                     geometryValues.SetControlType(0, ControlType.Label);
                     geometryValues.SetControlType(1, ControlType.Decimal);
                     geometryValues.SetControlType(2, ControlType.Decimal);
@@ -257,7 +257,7 @@ namespace Obdanix.MetaPiping.Pages
                     centerItem.SetControlType(1, ControlType.Label);
                     centerItem.SetControlType(2, ControlType.Label);
                     ((ItemsControl)TreeView).Items.Add(centerItem);
-                    ExtendedTreeviewItem centerValues = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(92), 1);
+                    ExtendedTreeviewItem centerValues = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(92), 1);
                     centerValues.SetControlType(0, ControlType.Label);
                     centerValues.SetControlType(1, ControlType.Decimal);
                     centerValues.SetControlType(2, ControlType.Decimal);
@@ -277,7 +277,7 @@ namespace Obdanix.MetaPiping.Pages
                 // properties from the geometry.
                 propertyItem.SetControlType(7, ControlType.Button);
                 ((ItemsControl)TreeView).Items.Add(propertyItem);
-                ExtendedTreeviewItem propertyValues = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(100), 1);
+                ExtendedTreeviewItem propertyValues = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(100), 1);
                 propertyValues.SetControlType(0, ControlType.Label);
                 propertyValues.SetControlType(1, ControlType.Decimal);
                 propertyValues.SetControlType(2, ControlType.Decimal);
@@ -300,7 +300,7 @@ namespace Obdanix.MetaPiping.Pages
                 modulusItem.SetControlType(7, ControlType.Label);
                 modulusItem.SetControlType(8, ControlType.Label);
                 ((ItemsControl)TreeView).Items.Add(modulusItem);
-                ExtendedTreeviewItem modulusValues = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(108), 1);
+                ExtendedTreeviewItem modulusValues = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(108), 1);
                 modulusValues.SetControlType(0, ControlType.Label);
                 modulusValues.SetControlType(1, ControlType.Decimal);
                 modulusValues.SetControlType(2, ControlType.Decimal);
@@ -341,7 +341,7 @@ namespace Obdanix.MetaPiping.Pages
                     switch (index)
                     {
                         case 0:
-                            textblock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(112));
+                            textblock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(112));
                             textblock.FontWeight = FontWeights.Bold;
                             break;
                         case 1:
@@ -384,7 +384,7 @@ namespace Obdanix.MetaPiping.Pages
                     switch (index)
                     {
                         case 0:
-                            textblock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(132));
+                            textblock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(132));
                             textblock.FontWeight = FontWeights.Bold;
                             break;
                         case 1:
@@ -409,7 +409,7 @@ namespace Obdanix.MetaPiping.Pages
                     switch (index)
                     {
                         case 0:
-                            textblock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(144));
+                            textblock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(144));
                             textblock.FontWeight = FontWeights.Bold;
                             break;
                         case 1:
@@ -450,7 +450,7 @@ namespace Obdanix.MetaPiping.Pages
                     switch (index)
                     {
                         case 0:
-                            textblock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(172));
+                            textblock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(172));
                             textblock.FontWeight = FontWeights.Bold;
                             break;
                         case 1:
@@ -498,7 +498,7 @@ namespace Obdanix.MetaPiping.Pages
                     }
                     break;
                 default:
-                    if (key == MethodDispatcher.AddEvent(72))
+                    if (key == MethodDispatcher.HiddenString(72))
                     {
                         textblock.Text = "";
                     }
@@ -519,7 +519,7 @@ namespace Obdanix.MetaPiping.Pages
                 textbox.Text = ((Section)m_BeamSectionModel.beamSection).Name;
                 return;
             }
-            if (key == MethodDispatcher.AddEvent(84))
+            if (key == MethodDispatcher.HiddenString(84))
             {
                 // Hidden is used instead of Collapsed so the columns keep their width and stay
                 // aligned with the labels.
@@ -559,7 +559,7 @@ namespace Obdanix.MetaPiping.Pages
                         break;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(92))
+            else if (key == MethodDispatcher.HiddenString(92))
             {
                 textbox.Visibility = Visibility.Hidden;
                 if (index == 1)
@@ -579,7 +579,7 @@ namespace Obdanix.MetaPiping.Pages
                     }
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(100))
+            else if (key == MethodDispatcher.HiddenString(100))
             {
                 switch (index)
                 {
@@ -603,7 +603,7 @@ namespace Obdanix.MetaPiping.Pages
                         break;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(108))
+            else if (key == MethodDispatcher.HiddenString(108))
             {
                 switch (index)
                 {
@@ -687,7 +687,7 @@ namespace Obdanix.MetaPiping.Pages
             switch (m_BeamSectionModel.beamSection.Type)
             {
                 case BeamSectionType.ISection:
-                    image.Source = WPFUtils.CreateBitmapImage(MethodDispatcher.AddEvent(220));
+                    image.Source = WPFUtils.CreateBitmapImage(MethodDispatcher.HiddenString(220));
                     break;
                 case BeamSectionType.CSection:
                     image.Source = WPFUtils.CreateBitmapImage(@"Resources/CsbeamSymbol_24x24.png");
@@ -696,10 +696,10 @@ namespace Obdanix.MetaPiping.Pages
                     image.Source = WPFUtils.CreateBitmapImage(@"Resources/LbeamSymbol_24x24.png");
                     break;
                 case BeamSectionType.BoxSection:
-                    image.Source = WPFUtils.CreateBitmapImage(MethodDispatcher.AddEvent(232));
+                    image.Source = WPFUtils.CreateBitmapImage(MethodDispatcher.HiddenString(232));
                     break;
                 case BeamSectionType.TubularSection:
-                    image.Source = WPFUtils.CreateBitmapImage(MethodDispatcher.AddEvent(236));
+                    image.Source = WPFUtils.CreateBitmapImage(MethodDispatcher.HiddenString(236));
                     break;
                 case BeamSectionType.T_SectionOnFlange:
                     image.Source = WPFUtils.CreateBitmapImage(@"Resources/TbeamFsymbol_24x24.png");
@@ -752,7 +752,7 @@ namespace Obdanix.MetaPiping.Pages
             {
                 ((Section)m_BeamSectionModel.beamSection).Name = textbox.Text;
             }
-            else if (key == MethodDispatcher.AddEvent(84))
+            else if (key == MethodDispatcher.HiddenString(84))
             {
                 switch (index)
                 {
@@ -782,7 +782,7 @@ namespace Obdanix.MetaPiping.Pages
                         break;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(92))
+            else if (key == MethodDispatcher.HiddenString(92))
             {
                 if (index == 1)
                 {
@@ -793,7 +793,7 @@ namespace Obdanix.MetaPiping.Pages
                     m_BeamSectionModel.beamSection.X0 = result;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(100))
+            else if (key == MethodDispatcher.HiddenString(100))
             {
                 switch (index)
                 {
@@ -817,7 +817,7 @@ namespace Obdanix.MetaPiping.Pages
                         break;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(108))
+            else if (key == MethodDispatcher.HiddenString(108))
             {
                 switch (index)
                 {
@@ -877,7 +877,7 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     return;
                 }
-                if (MessageBox.Show(MethodDispatcher.AddEvent(260), MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
+                if (MessageBox.Show(MethodDispatcher.HiddenString(260), MethodDispatcher.HiddenString(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                 {
                     // When the user declines, the combo box is set back to the current system. The
                     // m_Refreshing guard does not cover this change, so the handler runs again,
@@ -922,7 +922,7 @@ namespace Obdanix.MetaPiping.Pages
             // units of the entered geometry.
             beamSection.SetGeometry(beamSection.Type, beamSection.H, beamSection.B, beamSection.Tw, beamSection.Tf, true);
             beamSection.ConvertFromMKS(m_BeamSectionModel.userUnits);
-            string message = string.Format(MethodDispatcher.AddEvent(268),
+            string message = string.Format(MethodDispatcher.HiddenString(268),
                 Math.Round(((Section)beamSection).A, 5), Math.Round(((Section)beamSection).Ax, 5),
                 Math.Round(((Section)beamSection).Ay, 5), Math.Round(((Section)beamSection).It, 5),
                 Math.Round(((Section)beamSection).Ix, 5), Math.Round(((Section)beamSection).Iy, 5),
@@ -932,8 +932,8 @@ namespace Obdanix.MetaPiping.Pages
                 Math.Round(beamSection.Y0, 5),
                 m_Model.Units.GetUnitLabel(UNIT.SectionArea), m_Model.Units.GetUnitLabel(UNIT.SectionInertia),
                 m_Model.Units.GetUnitLabel(UNIT.SectionModulus), m_Model.Units.GetUnitLabel(UNIT.SectionWarping),
-                m_Model.Units.GetUnitLabel(UNIT.Length)) + MethodDispatcher.AddEvent(272);
-            if (MessageBox.Show(message, MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
+                m_Model.Units.GetUnitLabel(UNIT.Length)) + MethodDispatcher.HiddenString(272);
+            if (MessageBox.Show(message, MethodDispatcher.HiddenString(264), MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
             {
                 return;
             }

@@ -39,9 +39,9 @@ namespace Obdanix.MetaPiping.Pages
             m_Application = aApplication;
             
            
-            var datadir = Path.Combine(m_Application.GetDatasDirectory(), MethodDispatcher.AddEvent(0));
+            var datadir = Path.Combine(m_Application.GetDatasDirectory(), MethodDispatcher.HiddenString(0));
 
-            m_DatabaseDirectory = Path.Combine(datadir, MethodDispatcher.AddEvent(280));
+            m_DatabaseDirectory = Path.Combine(datadir, MethodDispatcher.HiddenString(280));
             
 
             // Creating the folder on first use lets an empty library open instead of failing on a
@@ -51,7 +51,7 @@ namespace Obdanix.MetaPiping.Pages
 
             // The hierarchy page reports selections to boltPropertiesPage.OnEvent, so the
             // properties page follows the tree.
-            hierarchyPage.SetApplication(m_Application, m_DatabaseDirectory, MethodDispatcher.AddEvent(280), boltPropertiesPage.OnEvent);
+            hierarchyPage.SetApplication(m_Application, m_DatabaseDirectory, MethodDispatcher.HiddenString(280), boltPropertiesPage.OnEvent);
 
             boltPropertiesPage.SetApplication(m_Application);
 

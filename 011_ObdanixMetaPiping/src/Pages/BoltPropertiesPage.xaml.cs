@@ -57,11 +57,11 @@ namespace Obdanix.MetaPiping.Pages
                         // The library file is created under the given path with a fixed name. An
                         // existing file is never overwritten; the user is told and nothing else
                         // happens.
-                        m_FileName = aPath + Lists.MethodDispatcher.AddEvent(288);
+                        m_FileName = aPath + Lists.MethodDispatcher.HiddenString(288);
 
                         if (File.Exists(m_FileName))
                         {
-                            MessageBox.Show(m_Application.GetTranslated(Lists.MethodDispatcher.AddEvent(292)));
+                            MessageBox.Show(m_Application.GetTranslated(Lists.MethodDispatcher.HiddenString(292)));
                             break;
                         }
 
@@ -122,27 +122,27 @@ namespace Obdanix.MetaPiping.Pages
             if (m_BoltLibrary != null)
             {
                 TreeView.Columns1[0].Width = 150.0;
-                TreeView.Columns1.Add(new TreeviewColumn(Lists.MethodDispatcher.AddEvent(56), 300.0));
+                TreeView.Columns1.Add(new TreeviewColumn(Lists.MethodDispatcher.HiddenString(56), 300.0));
 
                 TreeView.Columns2[0].Width = 150.0;
-                TreeView.Columns2.Add(new TreeviewColumn(Lists.MethodDispatcher.AddEvent(56), 20.0));
+                TreeView.Columns2.Add(new TreeviewColumn(Lists.MethodDispatcher.HiddenString(56), 20.0));
 
                 TreeView.Columns3[0].Width = 150.0;
-                TreeView.Columns3.Add(new TreeviewColumn(Lists.MethodDispatcher.AddEvent(56), 100.0));
-                TreeView.Columns3.Add(new TreeviewColumn(Lists.MethodDispatcher.AddEvent(56), 100.0));
-                TreeView.Columns3.Add(new TreeviewColumn(Lists.MethodDispatcher.AddEvent(56), 100.0));
-                TreeView.Columns3.Add(new TreeviewColumn(Lists.MethodDispatcher.AddEvent(56), 120.0));
-                TreeView.Columns3.Add(new TreeviewColumn(Lists.MethodDispatcher.AddEvent(56), 120.0));
-                TreeView.Columns3.Add(new TreeviewColumn(Lists.MethodDispatcher.AddEvent(56), 120.0));
+                TreeView.Columns3.Add(new TreeviewColumn(Lists.MethodDispatcher.HiddenString(56), 100.0));
+                TreeView.Columns3.Add(new TreeviewColumn(Lists.MethodDispatcher.HiddenString(56), 100.0));
+                TreeView.Columns3.Add(new TreeviewColumn(Lists.MethodDispatcher.HiddenString(56), 100.0));
+                TreeView.Columns3.Add(new TreeviewColumn(Lists.MethodDispatcher.HiddenString(56), 120.0));
+                TreeView.Columns3.Add(new TreeviewColumn(Lists.MethodDispatcher.HiddenString(56), 120.0));
+                TreeView.Columns3.Add(new TreeviewColumn(Lists.MethodDispatcher.HiddenString(56), 120.0));
 
                 TreeView.Columns4[0].Width = 150.0;
-                TreeView.Columns4.Add(new TreeviewColumn(Lists.MethodDispatcher.AddEvent(56), 100.0));
-                TreeView.Columns4.Add(new TreeviewColumn(Lists.MethodDispatcher.AddEvent(56), 100.0));
-                TreeView.Columns4.Add(new TreeviewColumn(Lists.MethodDispatcher.AddEvent(56), 100.0));
-                TreeView.Columns4.Add(new TreeviewColumn(Lists.MethodDispatcher.AddEvent(56), 120.0));
-                TreeView.Columns4.Add(new TreeviewColumn(Lists.MethodDispatcher.AddEvent(56), 120.0));
-                TreeView.Columns4.Add(new TreeviewColumn(Lists.MethodDispatcher.AddEvent(56), 120.0));
-                TreeView.Columns4.Add(new TreeviewColumn(Lists.MethodDispatcher.AddEvent(56), 20.0));
+                TreeView.Columns4.Add(new TreeviewColumn(Lists.MethodDispatcher.HiddenString(56), 100.0));
+                TreeView.Columns4.Add(new TreeviewColumn(Lists.MethodDispatcher.HiddenString(56), 100.0));
+                TreeView.Columns4.Add(new TreeviewColumn(Lists.MethodDispatcher.HiddenString(56), 100.0));
+                TreeView.Columns4.Add(new TreeviewColumn(Lists.MethodDispatcher.HiddenString(56), 120.0));
+                TreeView.Columns4.Add(new TreeviewColumn(Lists.MethodDispatcher.HiddenString(56), 120.0));
+                TreeView.Columns4.Add(new TreeviewColumn(Lists.MethodDispatcher.HiddenString(56), 120.0));
+                TreeView.Columns4.Add(new TreeviewColumn(Lists.MethodDispatcher.HiddenString(56), 20.0));
 
                 // Each handler is removed before it is added because Refresh runs many times on
                 // the same tree. Without the removal every refresh would attach one more copy, and
@@ -176,27 +176,27 @@ namespace Obdanix.MetaPiping.Pages
                 // built in memory from one bolt and is not a named file.
                 if (!m_SingleBolt)
                 {
-                    ExtendedTreeviewItem nameItem = new ExtendedTreeviewItem(TreeView, Lists.MethodDispatcher.AddEvent(60), 0);
+                    ExtendedTreeviewItem nameItem = new ExtendedTreeviewItem(TreeView, Lists.MethodDispatcher.HiddenString(60), 0);
                     nameItem.SetControlType(0, ControlType.LABEL_TEXT);
                     nameItem.SetControlType(1, ControlType.TEXTBOX);
                     TreeView.Items.Add(nameItem);
                 }
 
-                ExtendedTreeviewItem item = new ExtendedTreeviewItem(TreeView, Lists.MethodDispatcher.AddEvent(68), 0);
+                ExtendedTreeviewItem item = new ExtendedTreeviewItem(TreeView, Lists.MethodDispatcher.HiddenString(68), 0);
 
                 item.SetControlType(0, ControlType.LABEL_TEXT);
                 item.SetControlType(1, ControlType.COMBOBOX);
 
                 TreeView.Items.Add(item);
 
-                ExtendedTreeviewItem item1 = new ExtendedTreeviewItem(TreeView, Lists.MethodDispatcher.AddEvent(72), 0);
+                ExtendedTreeviewItem item1 = new ExtendedTreeviewItem(TreeView, Lists.MethodDispatcher.HiddenString(72), 0);
                 item1.SetControlType(0, ControlType.LABEL_TEXT);
                 item1.SetControlType(1, ControlType.IMAGE);
                 TreeView.Items.Add(item1);
 
                 TreeView.currentColumns = ColumnsIndex.COLUMNS2;
 
-                ExtendedTreeviewItem item2 = new ExtendedTreeviewItem(TreeView, Lists.MethodDispatcher.AddEvent(280), 0);
+                ExtendedTreeviewItem item2 = new ExtendedTreeviewItem(TreeView, Lists.MethodDispatcher.HiddenString(280), 0);
                 item2.SetControlType(0, ControlType.LABEL_TEXT);
                 item2.SetControlType(1, ControlType.BUTTON);
 
@@ -208,7 +208,7 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     TreeView.currentColumns = ColumnsIndex.COLUMNS3;
 
-                    ExtendedTreeviewItem header = new ExtendedTreeviewItem(TreeView, Lists.MethodDispatcher.AddEvent(296), 1);
+                    ExtendedTreeviewItem header = new ExtendedTreeviewItem(TreeView, Lists.MethodDispatcher.HiddenString(296), 1);
                     header.SetControlType(0, ControlType.LABEL_TEXT);
                     header.SetControlType(1, ControlType.LABEL_TEXT);
                     header.SetControlType(2, ControlType.LABEL_TEXT);
@@ -226,7 +226,7 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     ExtendedTreeviewItem child;
 
-                    child = new ExtendedTreeviewItem(TreeView, Lists.MethodDispatcher.AddEvent(300), 1);
+                    child = new ExtendedTreeviewItem(TreeView, Lists.MethodDispatcher.HiddenString(300), 1);
 
                     // Every bolt row is marked insertable so that TreeView_InsertButtonClick can
                     // place a new bolt directly after it.
@@ -256,22 +256,22 @@ namespace Obdanix.MetaPiping.Pages
 
         void TreeView_InitTextBlock(ExtendedTreeviewItem aItem, System.Windows.Controls.TextBlock aObject, string aTag, int aColumn)
         {
-            if (aTag == Lists.MethodDispatcher.AddEvent(60))
+            if (aTag == Lists.MethodDispatcher.HiddenString(60))
             {
-                aObject.Text = m_Application.GetTranslated(Lists.MethodDispatcher.AddEvent(60));
+                aObject.Text = m_Application.GetTranslated(Lists.MethodDispatcher.HiddenString(60));
                 aObject.FontWeight = FontWeights.Bold;
             }
-            else if (aTag == Lists.MethodDispatcher.AddEvent(68))
+            else if (aTag == Lists.MethodDispatcher.HiddenString(68))
             {
-                aObject.Text = m_Application.GetTranslated(Lists.MethodDispatcher.AddEvent(68));
+                aObject.Text = m_Application.GetTranslated(Lists.MethodDispatcher.HiddenString(68));
                 aObject.FontWeight = FontWeights.Bold;
             }
-            else if (aTag == Lists.MethodDispatcher.AddEvent(280))
+            else if (aTag == Lists.MethodDispatcher.HiddenString(280))
             {
-                aObject.Text = m_Application.GetTranslated(Lists.MethodDispatcher.AddEvent(280));
+                aObject.Text = m_Application.GetTranslated(Lists.MethodDispatcher.HiddenString(280));
                 aObject.FontWeight = FontWeights.Bold;
             }
-            else if (aTag == Lists.MethodDispatcher.AddEvent(296))
+            else if (aTag == Lists.MethodDispatcher.HiddenString(296))
             {
                 // Header cells take the header brush and show the unit label of their column as a
                 // tooltip.
@@ -280,36 +280,36 @@ namespace Obdanix.MetaPiping.Pages
                 switch (aColumn)
                 {
                     case 0:
-                        aObject.Text = m_Application.GetTranslated(Lists.MethodDispatcher.AddEvent(60));
+                        aObject.Text = m_Application.GetTranslated(Lists.MethodDispatcher.HiddenString(60));
                         break;
 
                     case 1:
-                        aObject.Text = m_Application.GetTranslated(Lists.MethodDispatcher.AddEvent(304)) + Lists.MethodDispatcher.AddEvent(308);
+                        aObject.Text = m_Application.GetTranslated(Lists.MethodDispatcher.HiddenString(304)) + Lists.MethodDispatcher.HiddenString(308);
                         aObject.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
                         break;
 
                     case 2:
-                        aObject.Text = m_Application.GetTranslated(Lists.MethodDispatcher.AddEvent(312)) + Lists.MethodDispatcher.AddEvent(316);
+                        aObject.Text = m_Application.GetTranslated(Lists.MethodDispatcher.HiddenString(312)) + Lists.MethodDispatcher.HiddenString(316);
                         aObject.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
                         break;
 
                     case 3:
-                        aObject.Text = m_Application.GetTranslated(Lists.MethodDispatcher.AddEvent(320));
+                        aObject.Text = m_Application.GetTranslated(Lists.MethodDispatcher.HiddenString(320));
                         aObject.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Area);
                         break;
 
                     case 4:
-                        aObject.Text = m_Application.GetTranslated(Lists.MethodDispatcher.AddEvent(324)) + Lists.MethodDispatcher.AddEvent(328);
+                        aObject.Text = m_Application.GetTranslated(Lists.MethodDispatcher.HiddenString(324)) + Lists.MethodDispatcher.HiddenString(328);
                         aObject.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
                         break;
 
                     case 5:
-                        aObject.Text = m_Application.GetTranslated(Lists.MethodDispatcher.AddEvent(332));
+                        aObject.Text = m_Application.GetTranslated(Lists.MethodDispatcher.HiddenString(332));
                         aObject.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
                         break;
 
                     case 6:
-                        aObject.Text = m_Application.GetTranslated(Lists.MethodDispatcher.AddEvent(336));
+                        aObject.Text = m_Application.GetTranslated(Lists.MethodDispatcher.HiddenString(336));
                         aObject.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Angle);
                         break;
                 }
@@ -320,11 +320,11 @@ namespace Obdanix.MetaPiping.Pages
         {
             aObject.IsEnabled = m_Editable;
 
-            if (aTag == Lists.MethodDispatcher.AddEvent(60))
+            if (aTag == Lists.MethodDispatcher.HiddenString(60))
             {
                 aObject.Text = m_BoltLibrary.Name;
             }
-            else if (aTag == Lists.MethodDispatcher.AddEvent(300))
+            else if (aTag == Lists.MethodDispatcher.HiddenString(300))
             {
                 BoltModel bolt = (BoltModel)aItem.Tag;
 
@@ -368,7 +368,7 @@ namespace Obdanix.MetaPiping.Pages
             aObject.IsEnabled = m_Editable;
             aObject.Items.Clear();
 
-            if (aTag == Lists.MethodDispatcher.AddEvent(68))
+            if (aTag == Lists.MethodDispatcher.HiddenString(68))
             {
                 CommonMethods.OnInitComboBox((int)m_BoltLibrary.Units, aObject, aTag, aColumn);
 
@@ -393,11 +393,11 @@ namespace Obdanix.MetaPiping.Pages
                 return;
             }
 
-            if (aTag == Lists.MethodDispatcher.AddEvent(280))
+            if (aTag == Lists.MethodDispatcher.HiddenString(280))
             {
                 BitmapImage bitmap = new BitmapImage();
                 bitmap.BeginInit();
-                bitmap.UriSource = new Uri(Lists.MethodDispatcher.AddEvent(340), UriKind.Relative);
+                bitmap.UriSource = new Uri(Lists.MethodDispatcher.HiddenString(340), UriKind.Relative);
                 bitmap.EndInit();
 
                 Image image = new Image();
@@ -407,11 +407,11 @@ namespace Obdanix.MetaPiping.Pages
 
                 aObject.Content = image;
             }
-            else if (aTag == Lists.MethodDispatcher.AddEvent(300))
+            else if (aTag == Lists.MethodDispatcher.HiddenString(300))
             {
                 BitmapImage bitmap = new BitmapImage();
                 bitmap.BeginInit();
-                bitmap.UriSource = new Uri(Lists.MethodDispatcher.AddEvent(344), UriKind.Relative);
+                bitmap.UriSource = new Uri(Lists.MethodDispatcher.HiddenString(344), UriKind.Relative);
                 bitmap.EndInit();
 
                 Image image = new Image();
@@ -430,12 +430,12 @@ namespace Obdanix.MetaPiping.Pages
             if (m_Refreshing)
                 return;
 
-            if (aTag == Lists.MethodDispatcher.AddEvent(60))
+            if (aTag == Lists.MethodDispatcher.HiddenString(60))
             {
                 m_BoltLibrary.Name = aObject.Text;
                 m_BoltLibrary.SaveToFile(m_FileName);
             }
-            else if (aTag == Lists.MethodDispatcher.AddEvent(300))
+            else if (aTag == Lists.MethodDispatcher.HiddenString(300))
             {
                 BoltModel bolt = (BoltModel)aItem.Tag;
                 double value;
@@ -490,7 +490,7 @@ namespace Obdanix.MetaPiping.Pages
             if (m_Refreshing)
                 return;
 
-            if (aTag != Lists.MethodDispatcher.AddEvent(68))
+            if (aTag != Lists.MethodDispatcher.HiddenString(68))
                 return;
 
             UNITSYSTEM unitSystem = aObject.SelectedIndex == 0 ? UNITSYSTEM.SI : UNITSYSTEM.US;
@@ -500,7 +500,7 @@ namespace Obdanix.MetaPiping.Pages
             if (unitSystem == m_BoltLibrary.Units)
                 return;
 
-            if (MessageBox.Show(Lists.MethodDispatcher.AddEvent(260), Lists.MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
+            if (MessageBox.Show(Lists.MethodDispatcher.HiddenString(260), Lists.MethodDispatcher.HiddenString(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
             {
                 // On refusal the combo box is set back to the stored unit system: SI maps to index
                 // 0 and every other system to index 1. This matches how a new selection is read,
@@ -526,13 +526,13 @@ namespace Obdanix.MetaPiping.Pages
             if (m_Refreshing)
                 return;
 
-            if (aTag == Lists.MethodDispatcher.AddEvent(280))
+            if (aTag == Lists.MethodDispatcher.HiddenString(280))
             {
                 m_BoltLibrary.Bolts.Add(new BoltModel());
                 m_BoltLibrary.SaveToFile(m_FileName);
                 Refresh();
             }
-            else if (aTag == Lists.MethodDispatcher.AddEvent(300))
+            else if (aTag == Lists.MethodDispatcher.HiddenString(300))
             {
                 BoltModel bolt = (BoltModel)aItem.Tag;
                 // The row's bolt object is removed by reference, so only the clicked entry goes
@@ -548,7 +548,7 @@ namespace Obdanix.MetaPiping.Pages
             if (m_Refreshing)
                 return;
 
-            if (aTag == Lists.MethodDispatcher.AddEvent(300))
+            if (aTag == Lists.MethodDispatcher.HiddenString(300))
             {
                 BoltModel bolt = (BoltModel)aItem.Tag;
                 // The new bolt goes right after the clicked row. For example, clicking insert on
@@ -561,7 +561,7 @@ namespace Obdanix.MetaPiping.Pages
 
         void TreeView_InitImage(ExtendedTreeviewItem aItem, System.Windows.Controls.Image aObject, string aTag, int aColumn)
         {
-            aObject.Source = WPFUtils.CreateBitmapImage(Lists.MethodDispatcher.AddEvent(348));
+            aObject.Source = WPFUtils.CreateBitmapImage(Lists.MethodDispatcher.HiddenString(348));
             aObject.Stretch = Stretch.None;
         }
 

@@ -64,13 +64,13 @@ namespace Obdanix.MetaPiping.Pages
 
             // All database directories below hang off this one folder under the application data
             // directory.
-            string localDataDirectory = Path.Combine(_ReaderInstance.GetDatasDirectory(), Obdanix.Lists.MethodDispatcher.AddEvent(0));
+            string localDataDirectory = Path.Combine(_ReaderInstance.GetDatasDirectory(), Obdanix.Lists.MethodDispatcher.HiddenString(0));
 
             // Material, spectra and bolt tabs are shared by both modules, so they stay if either
             // one is licensed.
             if (_ReaderInstance.CanUseModule(ObdanixModule.MetaPipingProjectGeneration) || _ReaderInstance.CanUseModule(ObdanixModule.MetaPipingTypical))
             {
-                string algoDatabaseDirectory = Path.Combine(localDataDirectory, Obdanix.Lists.MethodDispatcher.AddEvent(532));
+                string algoDatabaseDirectory = Path.Combine(localDataDirectory, Obdanix.Lists.MethodDispatcher.HiddenString(532));
                 // Each database folder is created on first use so the hierarchy page can list an
                 // empty folder instead of failing.
                 if (!Directory.Exists(algoDatabaseDirectory))
@@ -80,15 +80,15 @@ namespace Obdanix.MetaPiping.Pages
                 // The material page must receive its own application only after the hierarchy page
                 // is wired to its handler; both are set here so a hierarchy selection always has a
                 // configured target.
-                m_AlgoInstance.SetApplication(application, algoDatabaseDirectory, Obdanix.Lists.MethodDispatcher.AddEvent(532), m_TestsInstance.OnEvent);
+                m_AlgoInstance.SetApplication(application, algoDatabaseDirectory, Obdanix.Lists.MethodDispatcher.HiddenString(532), m_TestsInstance.OnEvent);
                 m_TestsInstance.SetApplication(application, _PolicyInstance);
 
-                string materialDatabaseDirectory = Path.Combine(localDataDirectory, Obdanix.Lists.MethodDispatcher.AddEvent(536));
+                string materialDatabaseDirectory = Path.Combine(localDataDirectory, Obdanix.Lists.MethodDispatcher.HiddenString(536));
                 if (!Directory.Exists(materialDatabaseDirectory))
                 {
                     Directory.CreateDirectory(materialDatabaseDirectory);
                 }
-                _DecoratorInstance.SetApplication(application, materialDatabaseDirectory, Obdanix.Lists.MethodDispatcher.AddEvent(536), creatorInstance.OnEvent);
+                _DecoratorInstance.SetApplication(application, materialDatabaseDirectory, Obdanix.Lists.MethodDispatcher.HiddenString(536), creatorInstance.OnEvent);
                 creatorInstance.SetApplication(application);
                 _ObserverInstance.SetApplication(application);
             }
@@ -103,28 +103,28 @@ namespace Obdanix.MetaPiping.Pages
 
             if (_ReaderInstance.CanUseModule(ObdanixModule.MetaPipingProjectGeneration))
             {
-                string itemDatabaseDirectory = Path.Combine(localDataDirectory, Obdanix.Lists.MethodDispatcher.AddEvent(540));
+                string itemDatabaseDirectory = Path.Combine(localDataDirectory, Obdanix.Lists.MethodDispatcher.HiddenString(540));
                 if (!Directory.Exists(itemDatabaseDirectory))
                 {
                     Directory.CreateDirectory(itemDatabaseDirectory);
                 }
-                m_ItemInstance.SetApplication(application, itemDatabaseDirectory, Obdanix.Lists.MethodDispatcher.AddEvent(540), m_PrinterInstance.OnEvent);
+                m_ItemInstance.SetApplication(application, itemDatabaseDirectory, Obdanix.Lists.MethodDispatcher.HiddenString(540), m_PrinterInstance.OnEvent);
                 m_PrinterInstance.SetApplication(application, _PolicyInstance);
 
-                string prototypeDatabaseDirectory = Path.Combine(localDataDirectory, Obdanix.Lists.MethodDispatcher.AddEvent(544));
+                string prototypeDatabaseDirectory = Path.Combine(localDataDirectory, Obdanix.Lists.MethodDispatcher.HiddenString(544));
                 if (!Directory.Exists(prototypeDatabaseDirectory))
                 {
                     Directory.CreateDirectory(prototypeDatabaseDirectory);
                 }
-                m_PrototypeInstance.SetApplication(application, prototypeDatabaseDirectory, Obdanix.Lists.MethodDispatcher.AddEvent(544), _RoleInstance.OnEvent);
+                m_PrototypeInstance.SetApplication(application, prototypeDatabaseDirectory, Obdanix.Lists.MethodDispatcher.HiddenString(544), _RoleInstance.OnEvent);
                 _RoleInstance.SetApplication(application);
 
-                string facetDatabaseDirectory = Path.Combine(localDataDirectory, Obdanix.Lists.MethodDispatcher.AddEvent(548));
+                string facetDatabaseDirectory = Path.Combine(localDataDirectory, Obdanix.Lists.MethodDispatcher.HiddenString(548));
                 if (!Directory.Exists(facetDatabaseDirectory))
                 {
                     Directory.CreateDirectory(facetDatabaseDirectory);
                 }
-                accountInstance.SetApplication(application, facetDatabaseDirectory, Obdanix.Lists.MethodDispatcher.AddEvent(548), exceptionInstance.OnEvent);
+                accountInstance.SetApplication(application, facetDatabaseDirectory, Obdanix.Lists.MethodDispatcher.HiddenString(548), exceptionInstance.OnEvent);
                 exceptionInstance.SetApplication(application);
                 _IdentifierInstance.SetApplication(application);
             }
@@ -228,7 +228,7 @@ namespace Obdanix.MetaPiping.Pages
             {
                 // Only tabs created for plug-ins carry this Tag, so built-in tabs never reach the
                 // observer loop and keep their own frames.
-                if ((string)selectedDatabaseTab.Tag == Obdanix.Lists.MethodDispatcher.AddEvent(572))
+                if ((string)selectedDatabaseTab.Tag == Obdanix.Lists.MethodDispatcher.HiddenString(572))
                 {
                     tabFrame = (Frame)selectedDatabaseTab.Content;
 
@@ -258,43 +258,43 @@ namespace Obdanix.MetaPiping.Pages
             HelpTopic descriptor = HelpTopic.DatabaseHierarchyMaterial;
             string tabName = tab.Name;
 
-            if (tabName == Obdanix.Lists.MethodDispatcher.AddEvent(576))
+            if (tabName == Obdanix.Lists.MethodDispatcher.HiddenString(576))
             {
                 descriptor = HelpTopic.DatabaseHierarchyMaterial;
             }
-            else if (tabName == Obdanix.Lists.MethodDispatcher.AddEvent(580))
+            else if (tabName == Obdanix.Lists.MethodDispatcher.HiddenString(580))
             {
                 descriptor = HelpTopic.DatabaseHierarchyFastener;
             }
-            else if (tabName == Obdanix.Lists.MethodDispatcher.AddEvent(584))
+            else if (tabName == Obdanix.Lists.MethodDispatcher.HiddenString(584))
             {
                 descriptor = HelpTopic.DatabaseHierarchyPiping;
             }
-            else if (tabName == Obdanix.Lists.MethodDispatcher.AddEvent(588))
+            else if (tabName == Obdanix.Lists.MethodDispatcher.HiddenString(588))
             {
                 descriptor = HelpTopic.DatabaseHierarchyRating;
             }
-            else if (tabName == Obdanix.Lists.MethodDispatcher.AddEvent(592))
+            else if (tabName == Obdanix.Lists.MethodDispatcher.HiddenString(592))
             {
                 descriptor = HelpTopic.DatabaseHierarchyComponent;
             }
-            else if (tabName == Obdanix.Lists.MethodDispatcher.AddEvent(596))
+            else if (tabName == Obdanix.Lists.MethodDispatcher.HiddenString(596))
             {
                 descriptor = HelpTopic.DatabaseHierarchySupport;
             }
-            else if (tabName == Obdanix.Lists.MethodDispatcher.AddEvent(600))
+            else if (tabName == Obdanix.Lists.MethodDispatcher.HiddenString(600))
             {
                 descriptor = HelpTopic.DatabaseHierarchySpectra;
             }
-            else if (tabName == Obdanix.Lists.MethodDispatcher.AddEvent(604))
+            else if (tabName == Obdanix.Lists.MethodDispatcher.HiddenString(604))
             {
                 descriptor = HelpTopic.DatabaseHierarchyBeam;
             }
-            else if (tabName == Obdanix.Lists.MethodDispatcher.AddEvent(608))
+            else if (tabName == Obdanix.Lists.MethodDispatcher.HiddenString(608))
             {
                 descriptor = HelpTopic.DatabaseHierarchyBolt;
             }
-            else if (tabName == Obdanix.Lists.MethodDispatcher.AddEvent(612))
+            else if (tabName == Obdanix.Lists.MethodDispatcher.HiddenString(612))
             {
                 descriptor = HelpTopic.DatabaseHierarchyClamp;
             }
@@ -338,16 +338,16 @@ namespace Obdanix.MetaPiping.Pages
             // an application.
             foreach (IObdanixDatabaseObserver databaseObserver in (_ReaderInstance as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixDatabaseObserver>())
             {
-                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.AddEvent(532), m_AlgoInstance);
-                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.AddEvent(560), m_ItemInstance);
-                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.AddEvent(544), m_PrototypeInstance);
-                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.AddEvent(548), accountInstance);
-                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.AddEvent(536), _DecoratorInstance);
-                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.AddEvent(4), _ResolverInstance.hierarchyPage);
-                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.AddEvent(564), m_PoolInstance.hierarchyPage);
-                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.AddEvent(280), _ObserverInstance.hierarchyPage);
-                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.AddEvent(568), _IdentifierInstance.hierarchyPage);
-                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.AddEvent(356), _ProxyInstance.hierarchyPage);
+                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.HiddenString(532), m_AlgoInstance);
+                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.HiddenString(560), m_ItemInstance);
+                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.HiddenString(544), m_PrototypeInstance);
+                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.HiddenString(548), accountInstance);
+                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.HiddenString(536), _DecoratorInstance);
+                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.HiddenString(4), _ResolverInstance.hierarchyPage);
+                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.HiddenString(564), m_PoolInstance.hierarchyPage);
+                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.HiddenString(280), _ObserverInstance.hierarchyPage);
+                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.HiddenString(568), _IdentifierInstance.hierarchyPage);
+                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.HiddenString(356), _ProxyInstance.hierarchyPage);
 
                 List<string> tabNameList = databaseObserver.GetDatabaseTabNames();
 
@@ -370,7 +370,7 @@ namespace Obdanix.MetaPiping.Pages
                             newTab.Content = new Frame();
                             // This Tag is the marker PublishCode looks for to route the selection
                             // to plug-in observers.
-                            newTab.Tag = Obdanix.Lists.MethodDispatcher.AddEvent(572);
+                            newTab.Tag = Obdanix.Lists.MethodDispatcher.HiddenString(572);
                         }
                     }
                 }
@@ -429,7 +429,7 @@ namespace Obdanix.MetaPiping.Pages
             {
                 // The setting counts as imperial only when it converts to exactly 1; any other
                 // number gives false, and text that is not a number makes Convert throw.
-                refInstance = Convert.ToInt32(_ReaderInstance.GetSettingsController().GetSettingValue(Obdanix.Lists.MethodDispatcher.AddEvent(552), Obdanix.Lists.MethodDispatcher.AddEvent(556))) == 1;
+                refInstance = Convert.ToInt32(_ReaderInstance.GetSettingsController().GetSettingValue(Obdanix.Lists.MethodDispatcher.HiddenString(552), Obdanix.Lists.MethodDispatcher.HiddenString(556))) == 1;
                 // The piping hierarchy is reloaded so its listed values follow the unit setting
                 // just read.
                 m_ItemInstance.Refresh();

@@ -40,9 +40,9 @@ namespace Obdanix.MetaPiping.Pages
 
             m_Application = aApplication;
             datasDirectory = Path.Combine(m_Application.GetDatasDirectory(),
-                MethodDispatcher.AddEvent(0));
+                MethodDispatcher.HiddenString(0));
             m_DatabaseDirectory = Path.Combine(datasDirectory,
-                MethodDispatcher.AddEvent(564));
+                MethodDispatcher.HiddenString(564));
 
             // CreateDirectory also creates the data subfolder if it is missing, so one call is
             // enough for both levels.
@@ -53,7 +53,7 @@ namespace Obdanix.MetaPiping.Pages
             // folder name is passed as the hierarchy's label. propertiesPage.OnEvent is the
             // callback that lets the hierarchy forward its events to the properties page.
             hierarchyPage.SetApplication(m_Application, m_DatabaseDirectory,
-                MethodDispatcher.AddEvent(564), propertiesPage.OnEvent);
+                MethodDispatcher.HiddenString(564), propertiesPage.OnEvent);
             // The properties page gets the application only after the hierarchy is wired, and
             // before Update refreshes it.
             propertiesPage.SetApplication(m_Application);

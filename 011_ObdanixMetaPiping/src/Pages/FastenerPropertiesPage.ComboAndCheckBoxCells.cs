@@ -23,7 +23,7 @@ namespace Obdanix.MetaPiping.Pages
             comboBox.IsEnabled = m_IsEditable;
             comboBox.Items.Clear();
 
-            if (key == MethodDispatcher.AddEvent(64))
+            if (key == MethodDispatcher.HiddenString(64))
             {
                 string selectedKey = "";
                 foreach (var entry in m_FastenerTypes)
@@ -40,7 +40,7 @@ namespace Obdanix.MetaPiping.Pages
 
                 comboBox.SelectedItem = selectedKey;
             }
-            else if (key == MethodDispatcher.AddEvent(68))
+            else if (key == MethodDispatcher.HiddenString(68))
             {
                 CommonMethods.OnInitComboBox((int)m_UserUnits, comboBox, key, index);
 
@@ -70,9 +70,9 @@ namespace Obdanix.MetaPiping.Pages
             bool isChecked;
             checkBox.IsEnabled = m_IsEditable;
 
-            if (key == MethodDispatcher.AddEvent(664))
+            if (key == MethodDispatcher.HiddenString(664))
             {
-                checkBox.Content = m_Application.GetTranslated(MethodDispatcher.AddEvent(1228));
+                checkBox.Content = m_Application.GetTranslated(MethodDispatcher.HiddenString(1228));
                 // Checked only when all five uncracked values equal their cracked counterparts;
                 // any single difference leaves the box unchecked.
                 isChecked = m_FastenerModel.fastener.SUcr == m_FastenerModel.fastener.SCr && 
@@ -82,9 +82,9 @@ namespace Obdanix.MetaPiping.Pages
                     m_FastenerModel.fastener.CUcr == m_FastenerModel.fastener.CCr;
                 checkBox.IsChecked = isChecked;
             }
-            else if (key == MethodDispatcher.AddEvent(784))
+            else if (key == MethodDispatcher.HiddenString(784))
             {
-                checkBox.Content = m_Application.GetTranslated(MethodDispatcher.AddEvent(1232));
+                checkBox.Content = m_Application.GetTranslated(MethodDispatcher.HiddenString(1232));
                 checkBox.IsChecked = m_FastenerModel.fastener.ConcreteThicknessDependence;
             }
         }

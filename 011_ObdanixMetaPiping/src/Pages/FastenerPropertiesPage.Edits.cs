@@ -32,17 +32,17 @@ namespace Obdanix.MetaPiping.Pages
             // a numeric field stores 0 rather than keeping the old number.
             Double.TryParse(textBox.Text, out value);
 
-            if (key == MethodDispatcher.AddEvent(60))
+            if (key == MethodDispatcher.HiddenString(60))
             {
                 // Text fields take the raw text whatever the parse gave, so a name that looks like
                 // a number is still kept as typed.
                 m_FastenerModel.fastener.Name = textBox.Text;
             }
-            else if (key == MethodDispatcher.AddEvent(644))
+            else if (key == MethodDispatcher.HiddenString(644))
             {
                 m_FastenerModel.fastener.ETARef = textBox.Text;
             }
-            else if (key == MethodDispatcher.AddEvent(652))
+            else if (key == MethodDispatcher.HiddenString(652))
             {
                 // Indexes outside the listed cases change nothing, but the model is still saved
                 // below.
@@ -65,18 +65,18 @@ namespace Obdanix.MetaPiping.Pages
                         break;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(648))
+            else if (key == MethodDispatcher.HiddenString(648))
             {
                 m_FastenerModel.fastener.Stiffness = value;
             }
-            else if (key == MethodDispatcher.AddEvent(680))
+            else if (key == MethodDispatcher.HiddenString(680))
             {
                 if (index == 1)
                     m_FastenerModel.fastener.fuk = value;
                 else if (index == 2)
                     m_FastenerModel.fastener.fyk = value;
             }
-            else if (key == MethodDispatcher.AddEvent(788))
+            else if (key == MethodDispatcher.HiddenString(788))
             {
                 switch (index)
                 {
@@ -97,7 +97,7 @@ namespace Obdanix.MetaPiping.Pages
                         break;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(800))
+            else if (key == MethodDispatcher.HiddenString(800))
             {
                 // Only indexes 1 and 4 are used here; any other index in this group stores
                 // nothing.
@@ -106,7 +106,7 @@ namespace Obdanix.MetaPiping.Pages
                 else if (index == 4)
                     m_FastenerModel.fastener.Lf = value;
             }
-            else if (key == MethodDispatcher.AddEvent(720))
+            else if (key == MethodDispatcher.HiddenString(720))
             {
                 switch (index)
                 {
@@ -127,7 +127,7 @@ namespace Obdanix.MetaPiping.Pages
                         break;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(836))
+            else if (key == MethodDispatcher.HiddenString(836))
             {
                 switch (index)
                 {
@@ -157,14 +157,14 @@ namespace Obdanix.MetaPiping.Pages
                         break;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(704))
+            else if (key == MethodDispatcher.HiddenString(704))
             {
                 if (index == 1)
                     m_FastenerModel.fastener.K7 = value;
                 else if (index == 2)
                     m_FastenerModel.fastener.MRks0 = value;
             }
-            else if (key == MethodDispatcher.AddEvent(764))
+            else if (key == MethodDispatcher.HiddenString(764))
             {
                 switch (index)
                 {
@@ -179,7 +179,7 @@ namespace Obdanix.MetaPiping.Pages
                         break;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(776))
+            else if (key == MethodDispatcher.HiddenString(776))
             {
                 switch (index)
                 {
@@ -194,7 +194,7 @@ namespace Obdanix.MetaPiping.Pages
                         break;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(664))
+            else if (key == MethodDispatcher.HiddenString(664))
             {
                 switch (index)
                 {
@@ -215,14 +215,14 @@ namespace Obdanix.MetaPiping.Pages
                         break;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(748))
+            else if (key == MethodDispatcher.HiddenString(748))
             {
                 // The index is cast straight to ConcreteClass, so field order must match the enum
                 // values 1 to 8. Indexes outside that range are ignored.
                 if (index >= 1 && index <= 8)
                     SetClassFactor(m_FastenerModel.fastener.PsicCr, (ConcreteClass)index, value);
             }
-            else if (key == MethodDispatcher.AddEvent(696))
+            else if (key == MethodDispatcher.HiddenString(696))
             {
                 switch (index)
                 {
@@ -237,7 +237,7 @@ namespace Obdanix.MetaPiping.Pages
                         break;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(668))
+            else if (key == MethodDispatcher.HiddenString(668))
             {
                 switch (index)
                 {
@@ -258,7 +258,7 @@ namespace Obdanix.MetaPiping.Pages
                         break;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(688))
+            else if (key == MethodDispatcher.HiddenString(688))
             {
                 switch (index)
                 {
@@ -273,13 +273,13 @@ namespace Obdanix.MetaPiping.Pages
                         break;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(752))
+            else if (key == MethodDispatcher.HiddenString(752))
             {
                 // This mirrors the cracked table above with the same 1 to 8 bounds.
                 if (index >= 1 && index <= 8)
                     SetClassFactor(m_FastenerModel.fastener.PsicUcr, (ConcreteClass)index, value);
             }
-            else if (key == MethodDispatcher.AddEvent(736))
+            else if (key == MethodDispatcher.HiddenString(736))
             {
                 switch (index)
                 {
@@ -297,7 +297,7 @@ namespace Obdanix.MetaPiping.Pages
                         break;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(824))
+            else if (key == MethodDispatcher.HiddenString(824))
             {
                 switch (index)
                 {
@@ -315,7 +315,7 @@ namespace Obdanix.MetaPiping.Pages
                         break;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(816))
+            else if (key == MethodDispatcher.HiddenString(816))
             {
                 switch (index)
                 {
@@ -408,7 +408,7 @@ namespace Obdanix.MetaPiping.Pages
             if (_IsRefreshing)
                 return;
 
-            if (key == MethodDispatcher.AddEvent(64))
+            if (key == MethodDispatcher.HiddenString(64))
             {
                 // The selected item text is used as a lookup key, so the combo entries must match
                 // the lookup's keys.
@@ -419,7 +419,7 @@ namespace Obdanix.MetaPiping.Pages
                 return;
             }
 
-            if (key != MethodDispatcher.AddEvent(68))
+            if (key != MethodDispatcher.HiddenString(68))
                 return;
 
             system = (comboBox.SelectedIndex == 0 ? UNITSYSTEM.SI : UNITSYSTEM.EN);
@@ -429,7 +429,7 @@ namespace Obdanix.MetaPiping.Pages
             if (system == m_UserUnits)
                 return;
 
-            if (MessageBox.Show(MethodDispatcher.AddEvent(260), MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
+            if (MessageBox.Show(MethodDispatcher.HiddenString(260), MethodDispatcher.HiddenString(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
             {
                 // If the user declines, the combo is set back to the current system so the display
                 // does not show a unit system that was never applied.

@@ -42,17 +42,17 @@ namespace Obdanix.MetaPiping.Pages
                 TreeView.Columns1[0].Width = 150d;
                 // Each column set keeps column 0 as the 150-wide label column. Add appends value
                 // columns, so Columns1 ends with 2 columns: 150 + 240 = 390 wide.
-                TreeView.Columns1.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 240d));
+                TreeView.Columns1.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 240d));
 
                 // Columns2 has 7 columns, indices 0 to 6: 150 + 5 × 120 + 240 = 990 wide. Rows
                 // built under it set control types for indices 0 to 6 only.
                 TreeView.Columns2[0].Width = 150d;
-                TreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120d));
-                TreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120d));
-                TreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120d));
-                TreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120d));
-                TreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120d));
-                TreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 240d));
+                TreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120d));
+                TreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120d));
+                TreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120d));
+                TreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120d));
+                TreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120d));
+                TreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 240d));
 
                 // Columns3 is a single label column, used for title-only sections and one-cell
                 // rows.
@@ -60,33 +60,33 @@ namespace Obdanix.MetaPiping.Pages
 
                 // Columns4 has 3 columns, indices 0 to 2: 150 + 2 × 120 = 390.
                 TreeView.Columns4[0].Width = 150d;
-                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120d));
-                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120d));
+                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120d));
+                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120d));
 
                 // Columns5 has 4 columns, indices 0 to 3: 150 + 3 × 120 = 510.
                 TreeView.Columns5[0].Width = 150d;
-                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120d));
-                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120d));
-                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120d));
+                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120d));
+                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120d));
+                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120d));
 
                 // Columns6 has 5 columns, indices 0 to 4: 150 + 4 × 120 = 630.
                 TreeView.Columns6[0].Width = 150d;
-                TreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120d));
-                TreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120d));
-                TreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120d));
-                TreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120d));
+                TreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120d));
+                TreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120d));
+                TreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120d));
+                TreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120d));
 
                 // Columns7 has 9 columns, indices 0 to 8: 150 + 8 × 120 = 1110. This is the widest
                 // set, used by the rows with eight value cells.
                 TreeView.Columns7[0].Width = 150d;
-                TreeView.Columns7.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120d));
-                TreeView.Columns7.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120d));
-                TreeView.Columns7.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120d));
-                TreeView.Columns7.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120d));
-                TreeView.Columns7.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120d));
-                TreeView.Columns7.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120d));
-                TreeView.Columns7.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120d));
-                TreeView.Columns7.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 120d));
+                TreeView.Columns7.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120d));
+                TreeView.Columns7.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120d));
+                TreeView.Columns7.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120d));
+                TreeView.Columns7.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120d));
+                TreeView.Columns7.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120d));
+                TreeView.Columns7.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120d));
+                TreeView.Columns7.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120d));
+                TreeView.Columns7.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 120d));
 
                 //Events
                 TreeView.OnInitTextBlock -= InitTextBlock;
@@ -116,31 +116,31 @@ namespace Obdanix.MetaPiping.Pages
 
                 // The last argument is 0 for items added directly to TreeView.Items and 1 for rows
                 // nested under a section.
-                ExtendedTreeviewItem cmpSection1 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(60), 0);
+                ExtendedTreeviewItem cmpSection1 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(60), 0);
                 cmpSection1.SetControlType(0, ControlType.Label);
                 // Editable cells raise OnInitTextBox and OnTextBoxChanged, which are handled by
                 // InitTextBox and TextBoxChanged.
                 cmpSection1.SetControlType(1, ControlType.Editable);
                 TreeView.Items.Add(cmpSection1);
 
-                ExtendedTreeviewItem cmpSection2 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(644), 0);
+                ExtendedTreeviewItem cmpSection2 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(644), 0);
                 cmpSection2.SetControlType(0, ControlType.Label);
                 cmpSection2.SetControlType(1, ControlType.Editable);
                 TreeView.Items.Add(cmpSection2);
 
-                ExtendedTreeviewItem cmpSection3 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(64), 0);
+                ExtendedTreeviewItem cmpSection3 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(64), 0);
                 cmpSection3.SetControlType(0, ControlType.Label);
                 // ComboBox cells go through OnInitComboBox and OnComboBoxChanged, which are
                 // handled by InitComboBox and ComboBoxChanged.
                 cmpSection3.SetControlType(1, ControlType.ComboBox);
                 TreeView.Items.Add(cmpSection3);
 
-                ExtendedTreeviewItem cmpSection4 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(68), 0);
+                ExtendedTreeviewItem cmpSection4 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(68), 0);
                 cmpSection4.SetControlType(0, ControlType.Label);
                 cmpSection4.SetControlType(1, ControlType.ComboBox);
                 TreeView.Items.Add(cmpSection4);
 
-                ExtendedTreeviewItem cmpSection5 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(648), 0);
+                ExtendedTreeviewItem cmpSection5 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(648), 0);
                 cmpSection5.SetControlType(0, ControlType.Label);
                 cmpSection5.SetControlType(1, ControlType.Editable);
                 TreeView.Items.Add(cmpSection5);
@@ -149,7 +149,7 @@ namespace Obdanix.MetaPiping.Pages
                 // column, 240 wide, holds a label or, in row 4, a checkbox.
                 TreeView.currentColumns = ColumnsIndex.Columns2;
 
-                ExtendedTreeviewItem cmpSection6 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(112), 0);
+                ExtendedTreeviewItem cmpSection6 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(112), 0);
                 cmpSection6.SetControlType(0, ControlType.Label);
                 cmpSection6.SetControlType(1, ControlType.Label);
                 cmpSection6.SetControlType(2, ControlType.Label);
@@ -159,7 +159,7 @@ namespace Obdanix.MetaPiping.Pages
                 cmpSection6.SetControlType(6, ControlType.Label);
                 TreeView.Items.Add(cmpSection6);
 
-                ExtendedTreeviewItem cmpSection6Row1 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(652), 1);
+                ExtendedTreeviewItem cmpSection6Row1 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(652), 1);
                 cmpSection6Row1.SetControlType(0, ControlType.Label);
                 cmpSection6Row1.SetControlType(1, ControlType.Editable);
                 cmpSection6Row1.SetControlType(2, ControlType.Editable);
@@ -173,13 +173,13 @@ namespace Obdanix.MetaPiping.Pages
                 // to Columns2 for the remaining rows of this section.
                 TreeView.currentColumns = ColumnsIndex.Columns3;
 
-                ExtendedTreeviewItem cmpSection6Row2 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(656), 1);
+                ExtendedTreeviewItem cmpSection6Row2 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(656), 1);
                 cmpSection6Row2.SetControlType(0, ControlType.Label);
                 ((ItemsControl)cmpSection6).Items.Add(cmpSection6Row2);
 
                 TreeView.currentColumns = ColumnsIndex.Columns2;
 
-                ExtendedTreeviewItem cmpSection6Row3 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(660), 1);
+                ExtendedTreeviewItem cmpSection6Row3 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(660), 1);
                 cmpSection6Row3.SetControlType(0, ControlType.Label);
                 cmpSection6Row3.SetControlType(1, ControlType.Label);
                 cmpSection6Row3.SetControlType(2, ControlType.Label);
@@ -189,7 +189,7 @@ namespace Obdanix.MetaPiping.Pages
                 cmpSection6Row3.SetControlType(6, ControlType.Label);
                 ((ItemsControl)cmpSection6).Items.Add(cmpSection6Row3);
 
-                ExtendedTreeviewItem cmpSection6Row4 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(664), 1);
+                ExtendedTreeviewItem cmpSection6Row4 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(664), 1);
                 cmpSection6Row4.SetControlType(0, ControlType.Label);
                 cmpSection6Row4.SetControlType(1, ControlType.Editable);
                 cmpSection6Row4.SetControlType(2, ControlType.Editable);
@@ -214,7 +214,7 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     // This row shares Columns2 with row 4: five editable value cells, with a label
                     // in column 6.
-                    ExtendedTreeviewItem cmpSection6Row5 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(668), 1);
+                    ExtendedTreeviewItem cmpSection6Row5 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(668), 1);
                     cmpSection6Row5.SetControlType(0, ControlType.Label);
                     cmpSection6Row5.SetControlType(1, ControlType.Editable);
                     cmpSection6Row5.SetControlType(2, ControlType.Editable);
@@ -228,7 +228,7 @@ namespace Obdanix.MetaPiping.Pages
                 // Section 7 is a title-only line in Columns3, with no value cells.
                 TreeView.currentColumns = ColumnsIndex.Columns3;
 
-                ExtendedTreeviewItem cmpSection7 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(672), 0);
+                ExtendedTreeviewItem cmpSection7 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(672), 0);
                 cmpSection7.SetControlType(0, ControlType.Label);
                 TreeView.Items.Add(cmpSection7);
 
@@ -236,13 +236,13 @@ namespace Obdanix.MetaPiping.Pages
                 // value cells). Each switch must come before the row that uses it.
                 TreeView.currentColumns = ColumnsIndex.Columns4;
 
-                ExtendedTreeviewItem cmpSection8 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(676), 0);
+                ExtendedTreeviewItem cmpSection8 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(676), 0);
                 cmpSection8.SetControlType(0, ControlType.Label);
                 cmpSection8.SetControlType(1, ControlType.Label);
                 cmpSection8.SetControlType(2, ControlType.Label);
                 TreeView.Items.Add(cmpSection8);
 
-                ExtendedTreeviewItem cmpSection8Row1 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(680), 1);
+                ExtendedTreeviewItem cmpSection8Row1 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(680), 1);
                 cmpSection8Row1.SetControlType(0, ControlType.Label);
                 cmpSection8Row1.SetControlType(1, ControlType.Editable);
                 cmpSection8Row1.SetControlType(2, ControlType.Editable);
@@ -251,28 +251,28 @@ namespace Obdanix.MetaPiping.Pages
                 // Rows 2 to 5 need four cells, indices 0 to 3, so they use Columns5.
                 TreeView.currentColumns = ColumnsIndex.Columns5;
 
-                ExtendedTreeviewItem cmpSection8Row2 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(684), 1);
+                ExtendedTreeviewItem cmpSection8Row2 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(684), 1);
                 cmpSection8Row2.SetControlType(0, ControlType.Label);
                 cmpSection8Row2.SetControlType(1, ControlType.Label);
                 cmpSection8Row2.SetControlType(2, ControlType.Label);
                 cmpSection8Row2.SetControlType(3, ControlType.Label);
                 ((ItemsControl)cmpSection8).Items.Add(cmpSection8Row2);
 
-                ExtendedTreeviewItem cmpSection8Row3 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(688), 1);
+                ExtendedTreeviewItem cmpSection8Row3 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(688), 1);
                 cmpSection8Row3.SetControlType(0, ControlType.Label);
                 cmpSection8Row3.SetControlType(1, ControlType.Editable);
                 cmpSection8Row3.SetControlType(2, ControlType.Editable);
                 cmpSection8Row3.SetControlType(3, ControlType.Editable);
                 ((ItemsControl)cmpSection8).Items.Add(cmpSection8Row3);
 
-                ExtendedTreeviewItem cmpSection8Row4 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(692), 1);
+                ExtendedTreeviewItem cmpSection8Row4 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(692), 1);
                 cmpSection8Row4.SetControlType(0, ControlType.Label);
                 cmpSection8Row4.SetControlType(1, ControlType.Label);
                 cmpSection8Row4.SetControlType(2, ControlType.Label);
                 cmpSection8Row4.SetControlType(3, ControlType.Label);
                 ((ItemsControl)cmpSection8).Items.Add(cmpSection8Row4);
 
-                ExtendedTreeviewItem cmpSection8Row5 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(696), 1);
+                ExtendedTreeviewItem cmpSection8Row5 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(696), 1);
                 cmpSection8Row5.SetControlType(0, ControlType.Label);
                 cmpSection8Row5.SetControlType(1, ControlType.Editable);
                 cmpSection8Row5.SetControlType(2, ControlType.Editable);
@@ -282,13 +282,13 @@ namespace Obdanix.MetaPiping.Pages
                 // Rows 6 and 7 go back to three cells, indices 0 to 2, in Columns4.
                 TreeView.currentColumns = ColumnsIndex.Columns4;
 
-                ExtendedTreeviewItem cmpSection8Row6 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(700), 1);
+                ExtendedTreeviewItem cmpSection8Row6 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(700), 1);
                 cmpSection8Row6.SetControlType(0, ControlType.Label);
                 cmpSection8Row6.SetControlType(1, ControlType.Label);
                 cmpSection8Row6.SetControlType(2, ControlType.Label);
                 ((ItemsControl)cmpSection8).Items.Add(cmpSection8Row6);
 
-                ExtendedTreeviewItem cmpSection8Row7 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(704), 1);
+                ExtendedTreeviewItem cmpSection8Row7 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(704), 1);
                 cmpSection8Row7.SetControlType(0, ControlType.Label);
                 cmpSection8Row7.SetControlType(1, ControlType.Editable);
                 cmpSection8Row7.SetControlType(2, ControlType.Editable);
@@ -298,11 +298,11 @@ namespace Obdanix.MetaPiping.Pages
                 // rows.
                 TreeView.currentColumns = ColumnsIndex.Columns3;
 
-                ExtendedTreeviewItem cmpSection9 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(708), 0);
+                ExtendedTreeviewItem cmpSection9 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(708), 0);
                 cmpSection9.SetControlType(0, ControlType.Label);
                 TreeView.Items.Add(cmpSection9);
 
-                ExtendedTreeviewItem cmpSection10 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(712), 0);
+                ExtendedTreeviewItem cmpSection10 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(712), 0);
                 cmpSection10.SetControlType(0, ControlType.Label);
                 TreeView.Items.Add(cmpSection10);
 
@@ -310,7 +310,7 @@ namespace Obdanix.MetaPiping.Pages
                 // column.
                 TreeView.currentColumns = ColumnsIndex.Columns2;
 
-                ExtendedTreeviewItem cmpSection10Row1 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(716), 1);
+                ExtendedTreeviewItem cmpSection10Row1 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(716), 1);
                 cmpSection10Row1.SetControlType(0, ControlType.Label);
                 cmpSection10Row1.SetControlType(1, ControlType.Label);
                 cmpSection10Row1.SetControlType(2, ControlType.Label);
@@ -320,7 +320,7 @@ namespace Obdanix.MetaPiping.Pages
                 cmpSection10Row1.SetControlType(6, ControlType.Label);
                 ((ItemsControl)cmpSection10).Items.Add(cmpSection10Row1);
 
-                ExtendedTreeviewItem cmpSection10Row2 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(720), 1);
+                ExtendedTreeviewItem cmpSection10Row2 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(720), 1);
                 cmpSection10Row2.SetControlType(0, ControlType.Label);
                 cmpSection10Row2.SetControlType(1, ControlType.Editable);
                 cmpSection10Row2.SetControlType(2, ControlType.Editable);
@@ -334,18 +334,18 @@ namespace Obdanix.MetaPiping.Pages
                 // its rows switch layouts below.
                 TreeView.currentColumns = ColumnsIndex.Columns3;
 
-                ExtendedTreeviewItem cmpSection11 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(724), 0);
+                ExtendedTreeviewItem cmpSection11 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(724), 0);
                 cmpSection11.SetControlType(0, ControlType.Label);
                 TreeView.Items.Add(cmpSection11);
 
-                ExtendedTreeviewItem cmpSection12 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(728), 0);
+                ExtendedTreeviewItem cmpSection12 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(728), 0);
                 cmpSection12.SetControlType(0, ControlType.Label);
                 TreeView.Items.Add(cmpSection12);
 
                 // Rows 1 and 2 use Columns6, with five cells at indices 0 to 4.
                 TreeView.currentColumns = ColumnsIndex.Columns6;
 
-                ExtendedTreeviewItem cmpSection12Row1 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(732), 1);
+                ExtendedTreeviewItem cmpSection12Row1 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(732), 1);
                 cmpSection12Row1.SetControlType(0, ControlType.Label);
                 cmpSection12Row1.SetControlType(1, ControlType.Label);
                 cmpSection12Row1.SetControlType(2, ControlType.Label);
@@ -353,7 +353,7 @@ namespace Obdanix.MetaPiping.Pages
                 cmpSection12Row1.SetControlType(4, ControlType.Label);
                 ((ItemsControl)cmpSection12).Items.Add(cmpSection12Row1);
 
-                ExtendedTreeviewItem cmpSection12Row2 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(736), 1);
+                ExtendedTreeviewItem cmpSection12Row2 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(736), 1);
                 cmpSection12Row2.SetControlType(0, ControlType.Label);
                 cmpSection12Row2.SetControlType(1, ControlType.Editable);
                 cmpSection12Row2.SetControlType(2, ControlType.Editable);
@@ -364,7 +364,7 @@ namespace Obdanix.MetaPiping.Pages
                 // A one-cell separator row inside section 12.
                 TreeView.currentColumns = ColumnsIndex.Columns3;
 
-                ExtendedTreeviewItem cmpSection12Row3 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(740), 1);
+                ExtendedTreeviewItem cmpSection12Row3 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(740), 1);
                 cmpSection12Row3.SetControlType(0, ControlType.Label);
                 ((ItemsControl)cmpSection12).Items.Add(cmpSection12Row3);
 
@@ -372,7 +372,7 @@ namespace Obdanix.MetaPiping.Pages
                 // highest valid index.
                 TreeView.currentColumns = ColumnsIndex.Columns7;
 
-                ExtendedTreeviewItem cmpSection12Row4 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(744), 1);
+                ExtendedTreeviewItem cmpSection12Row4 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(744), 1);
                 cmpSection12Row4.SetControlType(0, ControlType.Label);
                 cmpSection12Row4.SetControlType(1, ControlType.Label);
                 cmpSection12Row4.SetControlType(2, ControlType.Label);
@@ -384,7 +384,7 @@ namespace Obdanix.MetaPiping.Pages
                 cmpSection12Row4.SetControlType(8, ControlType.Label);
                 ((ItemsControl)cmpSection12).Items.Add(cmpSection12Row4);
 
-                ExtendedTreeviewItem cmpSection12Row5 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(748), 1);
+                ExtendedTreeviewItem cmpSection12Row5 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(748), 1);
                 cmpSection12Row5.SetControlType(0, ControlType.Label);
                 cmpSection12Row5.SetControlType(1, ControlType.Editable);
                 cmpSection12Row5.SetControlType(2, ControlType.Editable);
@@ -396,7 +396,7 @@ namespace Obdanix.MetaPiping.Pages
                 cmpSection12Row5.SetControlType(8, ControlType.Editable);
                 ((ItemsControl)cmpSection12).Items.Add(cmpSection12Row5);
 
-                ExtendedTreeviewItem cmpSection12Row6 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(752), 1);
+                ExtendedTreeviewItem cmpSection12Row6 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(752), 1);
                 cmpSection12Row6.SetControlType(0, ControlType.Label);
                 cmpSection12Row6.SetControlType(1, ControlType.Editable);
                 cmpSection12Row6.SetControlType(2, ControlType.Editable);
@@ -412,21 +412,21 @@ namespace Obdanix.MetaPiping.Pages
                 // layout.
                 TreeView.currentColumns = ColumnsIndex.Columns3;
 
-                ExtendedTreeviewItem cmpSection12Row7 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(756), 1);
+                ExtendedTreeviewItem cmpSection12Row7 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(756), 1);
                 cmpSection12Row7.SetControlType(0, ControlType.Label);
                 ((ItemsControl)cmpSection12).Items.Add(cmpSection12Row7);
 
                 // Rows 8 and 9 use Columns5, with four cells at indices 0 to 3.
                 TreeView.currentColumns = ColumnsIndex.Columns5;
 
-                ExtendedTreeviewItem cmpSection12Row8 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(760), 1);
+                ExtendedTreeviewItem cmpSection12Row8 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(760), 1);
                 cmpSection12Row8.SetControlType(0, ControlType.Label);
                 cmpSection12Row8.SetControlType(1, ControlType.Label);
                 cmpSection12Row8.SetControlType(2, ControlType.Label);
                 cmpSection12Row8.SetControlType(3, ControlType.Label);
                 ((ItemsControl)cmpSection12).Items.Add(cmpSection12Row8);
 
-                ExtendedTreeviewItem cmpSection12Row9 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(764), 1);
+                ExtendedTreeviewItem cmpSection12Row9 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(764), 1);
                 cmpSection12Row9.SetControlType(0, ControlType.Label);
                 cmpSection12Row9.SetControlType(1, ControlType.Editable);
                 cmpSection12Row9.SetControlType(2, ControlType.Editable);
@@ -436,21 +436,21 @@ namespace Obdanix.MetaPiping.Pages
                 // Section 13 is title-only.
                 TreeView.currentColumns = ColumnsIndex.Columns3;
 
-                ExtendedTreeviewItem cmpSection13 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(768), 0);
+                ExtendedTreeviewItem cmpSection13 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(768), 0);
                 cmpSection13.SetControlType(0, ControlType.Label);
                 TreeView.Items.Add(cmpSection13);
 
                 // Section 14's header and row 1 use Columns5, with four cells.
                 TreeView.currentColumns = ColumnsIndex.Columns5;
 
-                ExtendedTreeviewItem cmpSection14 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(772), 0);
+                ExtendedTreeviewItem cmpSection14 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(772), 0);
                 cmpSection14.SetControlType(0, ControlType.Label);
                 cmpSection14.SetControlType(1, ControlType.Label);
                 cmpSection14.SetControlType(2, ControlType.Label);
                 cmpSection14.SetControlType(3, ControlType.Label);
                 TreeView.Items.Add(cmpSection14);
 
-                ExtendedTreeviewItem cmpSection14Row1 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(776), 1);
+                ExtendedTreeviewItem cmpSection14Row1 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(776), 1);
                 cmpSection14Row1.SetControlType(0, ControlType.Label);
                 cmpSection14Row1.SetControlType(1, ControlType.Editable);
                 cmpSection14Row1.SetControlType(2, ControlType.Editable);
@@ -460,7 +460,7 @@ namespace Obdanix.MetaPiping.Pages
                 // Row 2 of section 14 is a single-label line.
                 TreeView.currentColumns = ColumnsIndex.Columns3;
 
-                ExtendedTreeviewItem cmpSection14Row2 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(780), 1);
+                ExtendedTreeviewItem cmpSection14Row2 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(780), 1);
                 cmpSection14Row2.SetControlType(0, ControlType.Label);
                 ((ItemsControl)cmpSection14).Items.Add(cmpSection14Row2);
 
@@ -468,7 +468,7 @@ namespace Obdanix.MetaPiping.Pages
                 // wired through the OnCheckBoxCheck handler.
                 TreeView.currentColumns = ColumnsIndex.Columns2;
 
-                ExtendedTreeviewItem cmpSection14Row3 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(784), 1);
+                ExtendedTreeviewItem cmpSection14Row3 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(784), 1);
                 cmpSection14Row3.SetControlType(0, ControlType.Label);
                 cmpSection14Row3.SetControlType(1, ControlType.Label);
                 cmpSection14Row3.SetControlType(2, ControlType.Label);
@@ -478,7 +478,7 @@ namespace Obdanix.MetaPiping.Pages
                 cmpSection14Row3.SetControlType(6, ControlType.CheckBox);
                 ((ItemsControl)cmpSection14).Items.Add(cmpSection14Row3);
 
-                ExtendedTreeviewItem cmpSection14Row4 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(788), 1);
+                ExtendedTreeviewItem cmpSection14Row4 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(788), 1);
                 cmpSection14Row4.SetControlType(0, ControlType.Label);
                 cmpSection14Row4.SetControlType(1, ControlType.Editable);
                 cmpSection14Row4.SetControlType(2, ControlType.Editable);
@@ -490,14 +490,14 @@ namespace Obdanix.MetaPiping.Pages
 
                 TreeView.currentColumns = ColumnsIndex.Columns3;
 
-                ExtendedTreeviewItem cmpSection15 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(792), 0);
+                ExtendedTreeviewItem cmpSection15 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(792), 0);
                 cmpSection15.SetControlType(0, ControlType.Label);
                 TreeView.Items.Add(cmpSection15);
 
                 // Section 16 uses Columns6, with five cells.
                 TreeView.currentColumns = ColumnsIndex.Columns6;
 
-                ExtendedTreeviewItem cmpSection16 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(796), 0);
+                ExtendedTreeviewItem cmpSection16 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(796), 0);
                 cmpSection16.SetControlType(0, ControlType.Label);
                 cmpSection16.SetControlType(1, ControlType.Label);
                 cmpSection16.SetControlType(2, ControlType.Label);
@@ -505,7 +505,7 @@ namespace Obdanix.MetaPiping.Pages
                 cmpSection16.SetControlType(4, ControlType.Label);
                 TreeView.Items.Add(cmpSection16);
 
-                ExtendedTreeviewItem cmpSection16Row1 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(800), 1);
+                ExtendedTreeviewItem cmpSection16Row1 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(800), 1);
                 // In this row only columns 1 and 4 are editable. Columns 2 and 3 are labels, so
                 // they never raise text-change events.
                 cmpSection16Row1.SetControlType(0, ControlType.Label);
@@ -518,11 +518,11 @@ namespace Obdanix.MetaPiping.Pages
                 // Sections 17 and 18 are title lines in Columns3. Only section 18 gets child rows.
                 TreeView.currentColumns = ColumnsIndex.Columns3;
 
-                ExtendedTreeviewItem cmpSection17 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(804), 0);
+                ExtendedTreeviewItem cmpSection17 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(804), 0);
                 cmpSection17.SetControlType(0, ControlType.Label);
                 TreeView.Items.Add(cmpSection17);
 
-                ExtendedTreeviewItem cmpSection18 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(808), 0);
+                ExtendedTreeviewItem cmpSection18 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(808), 0);
                 cmpSection18.SetControlType(0, ControlType.Label);
                 TreeView.Items.Add(cmpSection18);
 
@@ -530,7 +530,7 @@ namespace Obdanix.MetaPiping.Pages
                 // rows.
                 TreeView.currentColumns = ColumnsIndex.Columns6;
 
-                ExtendedTreeviewItem cmpSection18Row1 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(812), 1);
+                ExtendedTreeviewItem cmpSection18Row1 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(812), 1);
                 cmpSection18Row1.SetControlType(0, ControlType.Label);
                 cmpSection18Row1.SetControlType(1, ControlType.Label);
                 cmpSection18Row1.SetControlType(2, ControlType.Label);
@@ -538,7 +538,7 @@ namespace Obdanix.MetaPiping.Pages
                 cmpSection18Row1.SetControlType(4, ControlType.Label);
                 ((ItemsControl)cmpSection18).Items.Add(cmpSection18Row1);
 
-                ExtendedTreeviewItem cmpSection18Row2 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(816), 1);
+                ExtendedTreeviewItem cmpSection18Row2 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(816), 1);
                 cmpSection18Row2.SetControlType(0, ControlType.Label);
                 cmpSection18Row2.SetControlType(1, ControlType.Editable);
                 cmpSection18Row2.SetControlType(2, ControlType.Editable);
@@ -546,7 +546,7 @@ namespace Obdanix.MetaPiping.Pages
                 cmpSection18Row2.SetControlType(4, ControlType.Editable);
                 ((ItemsControl)cmpSection18).Items.Add(cmpSection18Row2);
 
-                ExtendedTreeviewItem cmpSection18Row3 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(820), 1);
+                ExtendedTreeviewItem cmpSection18Row3 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(820), 1);
                 cmpSection18Row3.SetControlType(0, ControlType.Label);
                 cmpSection18Row3.SetControlType(1, ControlType.Label);
                 cmpSection18Row3.SetControlType(2, ControlType.Label);
@@ -554,7 +554,7 @@ namespace Obdanix.MetaPiping.Pages
                 cmpSection18Row3.SetControlType(4, ControlType.Label);
                 ((ItemsControl)cmpSection18).Items.Add(cmpSection18Row3);
 
-                ExtendedTreeviewItem cmpSection18Row4 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(824), 1);
+                ExtendedTreeviewItem cmpSection18Row4 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(824), 1);
                 cmpSection18Row4.SetControlType(0, ControlType.Label);
                 cmpSection18Row4.SetControlType(1, ControlType.Editable);
                 cmpSection18Row4.SetControlType(2, ControlType.Editable);
@@ -565,14 +565,14 @@ namespace Obdanix.MetaPiping.Pages
                 // Section 19 is title-only.
                 TreeView.currentColumns = ColumnsIndex.Columns3;
 
-                ExtendedTreeviewItem cmpSection19 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(828), 0);
+                ExtendedTreeviewItem cmpSection19 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(828), 0);
                 cmpSection19.SetControlType(0, ControlType.Label);
                 TreeView.Items.Add(cmpSection19);
 
                 // Section 20's header and its single row use all nine Columns7 cells.
                 TreeView.currentColumns = ColumnsIndex.Columns7;
 
-                ExtendedTreeviewItem cmpSection20 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(832), 0);
+                ExtendedTreeviewItem cmpSection20 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(832), 0);
                 cmpSection20.SetControlType(0, ControlType.Label);
                 cmpSection20.SetControlType(1, ControlType.Label);
                 cmpSection20.SetControlType(2, ControlType.Label);
@@ -584,7 +584,7 @@ namespace Obdanix.MetaPiping.Pages
                 cmpSection20.SetControlType(8, ControlType.Label);
                 TreeView.Items.Add(cmpSection20);
 
-                ExtendedTreeviewItem cmpSection20Row1 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(836), 1);
+                ExtendedTreeviewItem cmpSection20Row1 = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(836), 1);
                 cmpSection20Row1.SetControlType(0, ControlType.Label);
                 cmpSection20Row1.SetControlType(1, ControlType.Editable);
                 cmpSection20Row1.SetControlType(2, ControlType.Editable);

@@ -52,9 +52,9 @@ namespace Obdanix.MetaPiping.Pages
 			// Keys are translated display names, so adding two types whose names translate the
 			// same would make Add throw.
 			m_FastenerTypes = new Dictionary<string, FastenerType>();
-			m_FastenerTypes.Add(m_Application.GetTranslated(Obdanix.Lists.MethodDispatcher.AddEvent(624)), FastenerType.Bolt);
-			m_FastenerTypes.Add(m_Application.GetTranslated(Obdanix.Lists.MethodDispatcher.AddEvent(628)), FastenerType.Stud);
-			m_FastenerTypes.Add(m_Application.GetTranslated(Obdanix.Lists.MethodDispatcher.AddEvent(632)), FastenerType.Screw);
+			m_FastenerTypes.Add(m_Application.GetTranslated(Obdanix.Lists.MethodDispatcher.HiddenString(624)), FastenerType.Bolt);
+			m_FastenerTypes.Add(m_Application.GetTranslated(Obdanix.Lists.MethodDispatcher.HiddenString(628)), FastenerType.Stud);
+			m_FastenerTypes.Add(m_Application.GetTranslated(Obdanix.Lists.MethodDispatcher.HiddenString(632)), FastenerType.Screw);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -103,7 +103,7 @@ namespace Obdanix.MetaPiping.Pages
 					{
 						var fileName = Path.GetFileName(aPath);
 						// The suffix is appended to the new name to form the definition file path.
-						var filePath = aPath + Obdanix.Lists.MethodDispatcher.AddEvent(636);
+						var filePath = aPath + Obdanix.Lists.MethodDispatcher.HiddenString(636);
 						// An existing file is never overwritten; the user gets a message instead.
 						if (!File.Exists(filePath))
 						{
@@ -113,7 +113,7 @@ namespace Obdanix.MetaPiping.Pages
 						}
 						else
 						{
-							MessageBox.Show(m_Application.GetTranslated(Obdanix.Lists.MethodDispatcher.AddEvent(640)));
+							MessageBox.Show(m_Application.GetTranslated(Obdanix.Lists.MethodDispatcher.HiddenString(640)));
 						}
 					}
 					break;

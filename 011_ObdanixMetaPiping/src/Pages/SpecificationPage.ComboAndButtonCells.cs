@@ -23,7 +23,7 @@ namespace Obdanix.MetaPiping.Pages
             if (key == null)
                 return;
 
-            if (key == Lists.MethodDispatcher.AddEvent(1404))
+            if (key == Lists.MethodDispatcher.HiddenString(1404))
             {
                 var task = (Core.SpecificationFlange)item.Tag;
                 if (column == 1)
@@ -51,18 +51,18 @@ namespace Obdanix.MetaPiping.Pages
                     comboBox.SelectedIndex = comboBox.Items.IndexOf(Obdanix.MetaPiping.Specification.CommonMethods.ConvertFlangeTypeToString(task.Type));
                 }
             }
-            else if (key == Lists.MethodDispatcher.AddEvent(68))
+            else if (key == Lists.MethodDispatcher.HiddenString(68))
             {
                 // Kept so the pipe row branch can lock the units box once pipes exist.
                 _firstComboBox = comboBox;
                 Obdanix.MetaPiping.Specification.CommonMethods.OnInitComboBox((int)_specificationLibraryModel.Units, comboBox, key, column);
             }
-            else if (key == Lists.MethodDispatcher.AddEvent(1312))
+            else if (key == Lists.MethodDispatcher.HiddenString(1312))
             {
                 _secondComboBox = comboBox;
                 Obdanix.MetaPiping.Specification.CommonMethods.OnInitComboBox(_specificationLibraryModel.Code, comboBox, key, column);
             }
-            else if (key == Lists.MethodDispatcher.AddEvent(1336))
+            else if (key == Lists.MethodDispatcher.HiddenString(1336))
             {
                 // Kept so the pipe row branch can lock the pipe library box once pipes exist.
                 _fifthComboBox = comboBox;
@@ -75,8 +75,8 @@ namespace Obdanix.MetaPiping.Pages
                     comboBox.Focusable = false;
                     comboBox.IsEditable = true;
                     comboBox.IsReadOnly = true;
-                    comboBox.Text = Lists.MethodDispatcher.AddEvent(1620);
-                    comboBox.Items.Add(Lists.MethodDispatcher.AddEvent(1612));
+                    comboBox.Text = Lists.MethodDispatcher.HiddenString(1620);
+                    comboBox.Items.Add(Lists.MethodDispatcher.HiddenString(1612));
                     comboBox.SelectedIndex = 0;
                     return;
                 }
@@ -84,7 +84,7 @@ namespace Obdanix.MetaPiping.Pages
                 comboBox.Focusable = true;
                 comboBox.IsEditable = false;
                 // The placeholder sits at index 0, so the libraries start at index 1.
-                comboBox.Items.Add(Lists.MethodDispatcher.AddEvent(1612));
+                comboBox.Items.Add(Lists.MethodDispatcher.HiddenString(1612));
                 foreach (var library in libraries)
                 {
                     comboBox.Items.Add(library);
@@ -104,7 +104,7 @@ namespace Obdanix.MetaPiping.Pages
                     _pipingLibraryModel = Obdanix.MetaPiping.Specification.PipingLibraryViewModel.LoadLibrary(_pipingLibraryViewModel.GetPipingDirectory(), _specificationLibraryModel.PipeLibrary);
                 }
             }
-            else if (key == Lists.MethodDispatcher.AddEvent(1316))
+            else if (key == Lists.MethodDispatcher.HiddenString(1316))
             {
                 _thirdComboBox = comboBox;
                 // The edition list depends on the chosen code, so the code's index takes the place
@@ -112,7 +112,7 @@ namespace Obdanix.MetaPiping.Pages
                 var codeIndex = Obdanix.MetaPiping.Specification.CommonMethods.CharCodeToComboboxIndex(_specificationLibraryModel.Code);
                 Obdanix.MetaPiping.Specification.CommonMethods.OnInitComboBox(_specificationLibraryModel.Edition, comboBox, key, codeIndex);
             }
-            else if (key == Lists.MethodDispatcher.AddEvent(1332))
+            else if (key == Lists.MethodDispatcher.HiddenString(1332))
             {
                 // Kept so the pipe row branch can lock the material library box once pipes exist.
                 _fourthComboBox = comboBox;
@@ -122,15 +122,15 @@ namespace Obdanix.MetaPiping.Pages
                     comboBox.Focusable = false;
                     comboBox.IsEditable = true;
                     comboBox.IsReadOnly = true;
-                    comboBox.Text = Lists.MethodDispatcher.AddEvent(1616);
-                    comboBox.Items.Add(Lists.MethodDispatcher.AddEvent(1612));
+                    comboBox.Text = Lists.MethodDispatcher.HiddenString(1616);
+                    comboBox.Items.Add(Lists.MethodDispatcher.HiddenString(1612));
                     comboBox.SelectedIndex = 0;
                     return;
                 }
 
                 comboBox.Focusable = true;
                 comboBox.IsEditable = false;
-                comboBox.Items.Add(Lists.MethodDispatcher.AddEvent(1612));
+                comboBox.Items.Add(Lists.MethodDispatcher.HiddenString(1612));
                 foreach (var library in libraries)
                 {
                     comboBox.Items.Add(library);
@@ -150,7 +150,7 @@ namespace Obdanix.MetaPiping.Pages
                     _materialLibraryModel = Obdanix.MetaPiping.Specification.MaterialLibraryViewModel.LoadLibrary(_materialLibraryViewModel.GetMaterialDirectory(), _specificationLibraryModel.MaterialLibrary);
                 }
             }
-            else if (key == Lists.MethodDispatcher.AddEvent(1352))
+            else if (key == Lists.MethodDispatcher.HiddenString(1352))
             {
                 // Units, material library and pipe library can only be changed while the
                 // specification has no pipes. This needs the combo box fields set by the units,
@@ -178,9 +178,9 @@ namespace Obdanix.MetaPiping.Pages
                             }
                             // The item order must match the LongWeldType values, because
                             // SelectedIndex is set from the enum cast.
-                            comboBox.Items.Add(_application.GetTranslated(Lists.MethodDispatcher.AddEvent(1624)));
-                            comboBox.Items.Add(_application.GetTranslated(Lists.MethodDispatcher.AddEvent(1628)));
-                            comboBox.Items.Add(_application.GetTranslated(Lists.MethodDispatcher.AddEvent(1632)));
+                            comboBox.Items.Add(_application.GetTranslated(Lists.MethodDispatcher.HiddenString(1624)));
+                            comboBox.Items.Add(_application.GetTranslated(Lists.MethodDispatcher.HiddenString(1628)));
+                            comboBox.Items.Add(_application.GetTranslated(Lists.MethodDispatcher.HiddenString(1632)));
                             // This also runs for plastic and composite pipes, so the locked box
                             // shows the forced straight type.
                             comboBox.SelectedIndex = (int)pipe.LongWeldType;
@@ -229,22 +229,22 @@ namespace Obdanix.MetaPiping.Pages
                     case 11:
                         // The item order must match the OutOfRoundnessShape values, because
                         // SelectedIndex is the enum cast.
-                        comboBox.Items.Add(_application.GetTranslated(Lists.MethodDispatcher.AddEvent(1636)));
-                        comboBox.Items.Add(_application.GetTranslated(Lists.MethodDispatcher.AddEvent(1640)));
-                        comboBox.Items.Add(_application.GetTranslated(Lists.MethodDispatcher.AddEvent(1644)));
+                        comboBox.Items.Add(_application.GetTranslated(Lists.MethodDispatcher.HiddenString(1636)));
+                        comboBox.Items.Add(_application.GetTranslated(Lists.MethodDispatcher.HiddenString(1640)));
+                        comboBox.Items.Add(_application.GetTranslated(Lists.MethodDispatcher.HiddenString(1644)));
                         comboBox.SelectedIndex = (int)pipe.OutOfRoundnessShape;
                         break;
                     default:
                         break;
                 }
             }
-            else if (key == Lists.MethodDispatcher.AddEvent(1392))
+            else if (key == Lists.MethodDispatcher.HiddenString(1392))
             {
                 var tee = (Core.SpecificationTeeItem)item.Tag;
                 if (column == 1)
                 {
                     // The tee type list uses its own key and column 0, not the row key and column.
-                    Obdanix.MetaPiping.Specification.CommonMethods.OnInitComboBox((int)tee.Type, comboBox, Lists.MethodDispatcher.AddEvent(1648), 0);
+                    Obdanix.MetaPiping.Specification.CommonMethods.OnInitComboBox((int)tee.Type, comboBox, Lists.MethodDispatcher.HiddenString(1648), 0);
                 }
                 else if (column == 5)
                 {
@@ -256,8 +256,8 @@ namespace Obdanix.MetaPiping.Pages
                         || tee.Type == Core.TeeType.Weldolet
                         ? Visibility.Visible
                         : Visibility.Hidden;
-                    comboBox.Items.Add(_application.GetTranslated(Lists.MethodDispatcher.AddEvent(1652)));
-                    comboBox.Items.Add(_application.GetTranslated(Lists.MethodDispatcher.AddEvent(1656)));
+                    comboBox.Items.Add(_application.GetTranslated(Lists.MethodDispatcher.HiddenString(1652)));
+                    comboBox.Items.Add(_application.GetTranslated(Lists.MethodDispatcher.HiddenString(1656)));
                     // ThicknessType is used directly as the index, so 0 and 1 map to the two items
                     // above.
                     comboBox.SelectedIndex = tee.ThicknessType;
@@ -272,23 +272,23 @@ namespace Obdanix.MetaPiping.Pages
         void InitButton(ExtendedTreeviewItem item, Button button, string key, int column)
         {
             var image = new Image();
-            if (key == Lists.MethodDispatcher.AddEvent(1340))
+            if (key == Lists.MethodDispatcher.HiddenString(1340))
             {
                 var bitmap32 = new BitmapImage();
                 // UriSource can only be set between BeginInit and EndInit. The relative URI
                 // resolves against the application.
                 bitmap32.BeginInit();
-                bitmap32.UriSource = new Uri(Lists.MethodDispatcher.AddEvent(340), UriKind.Relative);
+                bitmap32.UriSource = new Uri(Lists.MethodDispatcher.HiddenString(340), UriKind.Relative);
                 bitmap32.EndInit();
                 image.Width = 16;
                 image.Height = 16;
                 image.Source = bitmap32;
             }
-            else if (key == Lists.MethodDispatcher.AddEvent(1352))
+            else if (key == Lists.MethodDispatcher.HiddenString(1352))
             {
                 var bitmap32 = new BitmapImage();
                 bitmap32.BeginInit();
-                bitmap32.UriSource = new Uri(Lists.MethodDispatcher.AddEvent(344), UriKind.Relative);
+                bitmap32.UriSource = new Uri(Lists.MethodDispatcher.HiddenString(344), UriKind.Relative);
                 bitmap32.EndInit();
                 image.Width = 16;
                 image.Height = 16;

@@ -26,7 +26,7 @@ namespace Obdanix.MetaPiping.Pages
             if (!_isUpdating || key == null)
                 return;
 
-            if (key == MethodDispatcher.AddEvent(1392))
+            if (key == MethodDispatcher.HiddenString(1392))
             {
                 // The tee row keeps the item in Tag and the owning tee in Tag2; both are needed
                 // because dimension lookup uses the tee's DN together with the item's DN.
@@ -50,7 +50,7 @@ namespace Obdanix.MetaPiping.Pages
                     _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(1352))
+            else if (key == MethodDispatcher.HiddenString(1352))
             {
                 SpecificationPipe pipe = (SpecificationPipe)((FrameworkElement)item).Tag;
                 switch (column)
@@ -95,7 +95,7 @@ namespace Obdanix.MetaPiping.Pages
                         break;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(1404))
+            else if (key == MethodDispatcher.HiddenString(1404))
             {
                 SpecificationFlange flange = (SpecificationFlange)((FrameworkElement)item).Tag;
                 if (column == 1)
@@ -113,7 +113,7 @@ namespace Obdanix.MetaPiping.Pages
                     ShowSpecification(_currentLibraryName);
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(1332))
+            else if (key == MethodDispatcher.HiddenString(1332))
             {
                 // Index 0 is the "no library" entry; choosing it clears the name and drops the
                 // loaded material library.
@@ -129,7 +129,7 @@ namespace Obdanix.MetaPiping.Pages
                 }
                 _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
             }
-            else if (key == MethodDispatcher.AddEvent(1336))
+            else if (key == MethodDispatcher.HiddenString(1336))
             {
                 if (comboBox.SelectedIndex > 0)
                 {
@@ -145,7 +145,7 @@ namespace Obdanix.MetaPiping.Pages
                 }
                 _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
             }
-            else if (key == MethodDispatcher.AddEvent(1312))
+            else if (key == MethodDispatcher.HiddenString(1312))
             {
                 _specificationLibraryModel.Code = (char)((ComboBoxItem)comboBox.SelectedItem).Tag;
                 // Editions belong to a code, so switching code resets the edition to 0 rather than
@@ -154,13 +154,13 @@ namespace Obdanix.MetaPiping.Pages
                 _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
                 ShowSpecification(_currentLibraryName);
             }
-            else if (key == MethodDispatcher.AddEvent(1316))
+            else if (key == MethodDispatcher.HiddenString(1316))
             {
                 _specificationLibraryModel.Edition = (int)((ComboBoxItem)comboBox.SelectedItem).Tag;
                 _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
                 ShowSpecification(_currentLibraryName);
             }
-            else if (key == MethodDispatcher.AddEvent(68))
+            else if (key == MethodDispatcher.HiddenString(68))
             {
                 // Index 0 is imperial and any other index is metric.
                 UNITSYSTEM unitSystem = ((comboBox.SelectedIndex == 0) ? UNITSYSTEM.IMPERIAL : UNITSYSTEM.METRIC);
@@ -169,7 +169,7 @@ namespace Obdanix.MetaPiping.Pages
                 if (unitSystem == _specificationLibraryModel.Units)
                     return;
 
-                if (MessageBox.Show(MethodDispatcher.AddEvent(260), MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.Yes)
+                if (MessageBox.Show(MethodDispatcher.HiddenString(260), MethodDispatcher.HiddenString(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.Yes)
                 {
                     _specificationLibraryModel.Units = unitSystem;
                     _specificationLibraryViewModel.SaveLibrary(_currentLibraryName, _specificationLibraryModel);
@@ -192,13 +192,13 @@ namespace Obdanix.MetaPiping.Pages
         /// </summary>
         private void ButtonClick(ExtendedTreeviewItem item, Button button, string key, int column)
         {
-            if (key == MethodDispatcher.AddEvent(1340))
+            if (key == MethodDispatcher.HiddenString(1340))
             {
                 // Both libraries must exist, since the new pipe needs a material and dimensions
                 // from the pipe library.
                 if (!_pipingLibraryViewModel.LibraryExists(_specificationLibraryModel.PipeLibrary) || !_materialLibraryViewModel.LibraryExists(_specificationLibraryModel.MaterialLibrary))
                 {
-                    MessageBox.Show(MethodDispatcher.AddEvent(1664));
+                    MessageBox.Show(MethodDispatcher.HiddenString(1664));
                     return;
                 }
 
@@ -209,7 +209,7 @@ namespace Obdanix.MetaPiping.Pages
                     materialOfLastPipe = _materialLibraryModel.GetDescriptionOfFirstMaterial();
                 if (materialOfLastPipe == "")
                 {
-                    MessageBox.Show(MethodDispatcher.AddEvent(1660));
+                    MessageBox.Show(MethodDispatcher.HiddenString(1660));
                     return;
                 }
 
@@ -224,7 +224,7 @@ namespace Obdanix.MetaPiping.Pages
                 if (diameters.Count <= 0)
                     return;
 
-                int index = new ComboWindow().ShowModal(MethodDispatcher.AddEvent(264), MethodDispatcher.AddEvent(524), diameters, 0, MethodDispatcher.AddEvent(516), MethodDispatcher.AddEvent(520));
+                int index = new ComboWindow().ShowModal(MethodDispatcher.HiddenString(264), MethodDispatcher.HiddenString(524), diameters, 0, MethodDispatcher.HiddenString(516), MethodDispatcher.HiddenString(520));
                 // A negative index means the dialog was cancelled.
                 if (index <= -1)
                     return;
@@ -253,9 +253,9 @@ namespace Obdanix.MetaPiping.Pages
                 _fourthComboBox.IsEnabled = false;
                 _fifthComboBox.IsEnabled = false;
             }
-            else if (key == MethodDispatcher.AddEvent(1352))
+            else if (key == MethodDispatcher.HiddenString(1352))
             {
-                if (MessageBox.Show(MethodDispatcher.AddEvent(1668), MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
+                if (MessageBox.Show(MethodDispatcher.HiddenString(1668), MethodDispatcher.HiddenString(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                     return;
 
                 SpecificationPipe pipe = (SpecificationPipe)((FrameworkElement)item).Tag;

@@ -69,15 +69,15 @@ namespace Obdanix.MetaPiping.Pages
             // widths are fixed on the first call. Later calls only reset the first column's width.
             if (SpecificationTreeView.Columns1.Count == 1)
             {
-                SpecificationTreeView.Columns1.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 500.0));
-                SpecificationTreeView.Columns1.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20.0));
+                SpecificationTreeView.Columns1.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 500.0));
+                SpecificationTreeView.Columns1.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20.0));
             }
 
             SpecificationTreeView.Columns2[0].Width = 150.0;
             if (SpecificationTreeView.Columns2.Count == 1)
             {
-                SpecificationTreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20.0));
-                SpecificationTreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 480.0));
+                SpecificationTreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20.0));
+                SpecificationTreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 480.0));
             }
 
             SpecificationTreeView.Columns3[0].Width = 60.0;
@@ -85,19 +85,19 @@ namespace Obdanix.MetaPiping.Pages
             {
                 // With the first column, these ten make columns 0 to 10 of the pipe rows.
                 foreach (double width in new[] { 110.0, 110.0, 110.0, 70.0, 110.0, 70.0, 70.0, 70.0, 70.0, 70.0 })
-                    SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), width));
+                    SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), width));
 
                 // These two become columns 11 and 12. For other specifications they are still
                 // created with zero width, so later column indexes keep the same positions.
                 if (_specificationLibraryModel.IsClass1())
                 {
-                    SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 110.0));
-                    SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 70.0));
+                    SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 110.0));
+                    SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 70.0));
                 }
                 else
                 {
-                    SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 0.0));
-                    SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 0.0));
+                    SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 0.0));
+                    SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 0.0));
                 }
 
                 // Columns 13 to 15 are always present. They get width only for composite
@@ -105,12 +105,12 @@ namespace Obdanix.MetaPiping.Pages
                 // the set has 21 columns, indexes 0 to 20.
                 double compositeWidth = _specificationLibraryModel.IsComposite() ? 70.0 : 0.0;
                 for (int n = 0; n < 3; n++)
-                    SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), compositeWidth));
+                    SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), compositeWidth));
 
                 // The last of these is column 20, the narrow 20-wide column that holds the button
                 // on each pipe row.
                 foreach (double width in new[] { 70.0, 70.0, 70.0, 200.0, 20.0 })
-                    SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), width));
+                    SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), width));
             }
 
             // The bends, reducers, tees and flanges group rows use this set, and they only need
@@ -121,21 +121,21 @@ namespace Obdanix.MetaPiping.Pages
             if (SpecificationTreeView.Columns5.Count == 1)
             {
                 foreach (double width in new[] { 110.0, 110.0, 70.0 })
-                    SpecificationTreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), width));
+                    SpecificationTreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), width));
             }
 
             SpecificationTreeView.Columns6[0].Width = 170.0;
             if (SpecificationTreeView.Columns6.Count == 1)
             {
                 foreach (double width in new[] { 110.0, 110.0, 70.0 })
-                    SpecificationTreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), width));
+                    SpecificationTreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), width));
 
                 // Reducer rows set up columns 0 to 5, which need these two extra columns. Without
                 // them the set has only four columns.
                 if (_specificationLibraryModel.IsClass1())
                 {
-                    SpecificationTreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 110.0));
-                    SpecificationTreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 110.0));
+                    SpecificationTreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 110.0));
+                    SpecificationTreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 110.0));
                 }
             }
 
@@ -144,14 +144,14 @@ namespace Obdanix.MetaPiping.Pages
             {
                 // With the first column this gives 13 columns, matching tee rows 0 to 12.
                 foreach (double width in new[] { 110.0, 110.0, 70.0, 110.0, 110.0, 110.0, 110.0, 110.0, 110.0, 110.0, 110.0, 70.0 })
-                    SpecificationTreeView.Columns7.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), width));
+                    SpecificationTreeView.Columns7.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), width));
             }
 
             SpecificationTreeView.Columns8[0].Width = 170.0;
             if (SpecificationTreeView.Columns8.Count == 1)
             {
                 foreach (double width in new[] { 110.0, 110.0, 70.0, 110.0, 110.0 })
-                    SpecificationTreeView.Columns8.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), width));
+                    SpecificationTreeView.Columns8.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), width));
             }
 
             // Event handlers
@@ -174,37 +174,37 @@ namespace Obdanix.MetaPiping.Pages
             SpecificationTreeView.currentColumns = ColumnsIndex.One;
             // General data rows: a caption in column 0 and an editor in column 1, either a text
             // box or a combo box.
-            ExtendedTreeviewItem firstItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(1308), 0);
+            ExtendedTreeviewItem firstItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(1308), 0);
             firstItem.SetControlType(0, ControlType.TextBlock);
             firstItem.SetControlType(1, ControlType.TextBox);
             SpecificationTreeView.Items.Add(firstItem);
 
             SpecificationTreeView.currentColumns = ColumnsIndex.One;
-            ExtendedTreeviewItem secondItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(68), 0);
+            ExtendedTreeviewItem secondItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(68), 0);
             secondItem.SetControlType(0, ControlType.TextBlock);
             secondItem.SetControlType(1, ControlType.ComboBox);
             SpecificationTreeView.Items.Add(secondItem);
 
             SpecificationTreeView.currentColumns = ColumnsIndex.One;
-            ExtendedTreeviewItem thirdItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(1312), 0);
+            ExtendedTreeviewItem thirdItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(1312), 0);
             thirdItem.SetControlType(0, ControlType.TextBlock);
             thirdItem.SetControlType(1, ControlType.ComboBox);
             SpecificationTreeView.Items.Add(thirdItem);
 
             SpecificationTreeView.currentColumns = ColumnsIndex.One;
-            ExtendedTreeviewItem fourthItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(1316), 0);
+            ExtendedTreeviewItem fourthItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(1316), 0);
             fourthItem.SetControlType(0, ControlType.TextBlock);
             fourthItem.SetControlType(1, ControlType.ComboBox);
             SpecificationTreeView.Items.Add(fourthItem);
 
             SpecificationTreeView.currentColumns = ColumnsIndex.One;
-            ExtendedTreeviewItem fifthItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(1320), 0);
+            ExtendedTreeviewItem fifthItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(1320), 0);
             fifthItem.SetControlType(0, ControlType.TextBlock);
             fifthItem.SetControlType(1, ControlType.TextBox);
             SpecificationTreeView.Items.Add(fifthItem);
 
             SpecificationTreeView.currentColumns = ColumnsIndex.One;
-            ExtendedTreeviewItem sixthItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(1324), 0);
+            ExtendedTreeviewItem sixthItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(1324), 0);
             sixthItem.SetControlType(0, ControlType.TextBlock);
             sixthItem.SetControlType(1, ControlType.TextBox);
             SpecificationTreeView.Items.Add(sixthItem);
@@ -212,19 +212,19 @@ namespace Obdanix.MetaPiping.Pages
             SpecificationTreeView.currentColumns = ColumnsIndex.One;
             // Group row: a caption only, drawn without vertical lines. The two rows below it are
             // its children at level 1.
-            ExtendedTreeviewItem groupItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(1328), 0);
+            ExtendedTreeviewItem groupItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(1328), 0);
             groupItem.ShowVerticalLines(false);
             groupItem.SetControlType(0, ControlType.TextBlock);
             SpecificationTreeView.Items.Add(groupItem);
 
             SpecificationTreeView.currentColumns = ColumnsIndex.One;
-            ExtendedTreeviewItem groupFirstItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(1332), 1);
+            ExtendedTreeviewItem groupFirstItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(1332), 1);
             groupFirstItem.SetControlType(0, ControlType.TextBlock);
             groupFirstItem.SetControlType(1, ControlType.ComboBox);
             groupItem.Items.Add(groupFirstItem);
 
             SpecificationTreeView.currentColumns = ColumnsIndex.One;
-            ExtendedTreeviewItem groupSecondItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(1336), 1);
+            ExtendedTreeviewItem groupSecondItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(1336), 1);
             groupSecondItem.SetControlType(0, ControlType.TextBlock);
             groupSecondItem.SetControlType(1, ControlType.ComboBox);
             groupItem.Items.Add(groupSecondItem);
@@ -233,7 +233,7 @@ namespace Obdanix.MetaPiping.Pages
             SpecificationTreeView.currentColumns = ColumnsIndex.Two;
             // The Pipes group row holds a button in column 1 between two text blocks. This matches
             // the narrow 20-wide middle column of set Two.
-            ExtendedTreeviewItem pipesItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(1340), 0);
+            ExtendedTreeviewItem pipesItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(1340), 0);
             pipesItem.SetControlType(0, ControlType.TextBlock);
             pipesItem.SetControlType(1, ControlType.Button);
             pipesItem.SetControlType(2, ControlType.TextBlock);
@@ -242,19 +242,19 @@ namespace Obdanix.MetaPiping.Pages
             // Header and unit rows cover columns 0 to 19. Pipe rows use one more column, 20, for
             // their button.
             SpecificationTreeView.currentColumns = ColumnsIndex.Three;
-            ExtendedTreeviewItem pipesHeaderItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(1344), 1);
+            ExtendedTreeviewItem pipesHeaderItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(1344), 1);
             for (int column = 0; column <= 19; column++)
                 pipesHeaderItem.SetControlType(column, ControlType.TextBlock);
             pipesItem.Items.Add(pipesHeaderItem);
 
-            ExtendedTreeviewItem pipesUnitItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(1348), 1);
+            ExtendedTreeviewItem pipesUnitItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(1348), 1);
             for (int column = 0; column <= 19; column++)
                 pipesUnitItem.SetControlType(column, ControlType.TextBlock);
             pipesItem.Items.Add(pipesUnitItem);
 
             foreach (SpecificationPipe pipe in _specificationLibraryModel.Pipes)
             {
-                ExtendedTreeviewItem pipeItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(1352), 1);
+                ExtendedTreeviewItem pipeItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(1352), 1);
                 // Each row keeps its pipe object, so editors on the row can reach the pipe it
                 // shows.
                 pipeItem.Tag = pipe;
@@ -276,20 +276,20 @@ namespace Obdanix.MetaPiping.Pages
 
             // Bends
             SpecificationTreeView.currentColumns = ColumnsIndex.Four;
-            ExtendedTreeviewItem bendsItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(1356), 0);
+            ExtendedTreeviewItem bendsItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(1356), 0);
             bendsItem.SetControlType(0, ControlType.TextBlock);
             SpecificationTreeView.Items.Add(bendsItem);
 
             // The bend header and bend rows use set Five.
             SpecificationTreeView.currentColumns = ColumnsIndex.Five;
-            ExtendedTreeviewItem bendsHeaderItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(1360), 1);
+            ExtendedTreeviewItem bendsHeaderItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(1360), 1);
             for (int column = 0; column <= 4; column++)
                 bendsHeaderItem.SetControlType(column, ControlType.TextBlock);
             bendsItem.Items.Add(bendsHeaderItem);
 
             foreach (SpecificationBend bend in _specificationLibraryModel.Bends)
             {
-                ExtendedTreeviewItem bendItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(1364), 1);
+                ExtendedTreeviewItem bendItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(1364), 1);
                 bendItem.Tag = bend;
                 // Bend rows are read-only except for column 4.
                 for (int column = 0; column <= 3; column++)
@@ -300,7 +300,7 @@ namespace Obdanix.MetaPiping.Pages
 
             // Reducers
             SpecificationTreeView.currentColumns = ColumnsIndex.Four;
-            ExtendedTreeviewItem reducersItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(1368), 0);
+            ExtendedTreeviewItem reducersItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(1368), 0);
             reducersItem.SetControlType(0, ControlType.TextBlock);
             SpecificationTreeView.Items.Add(reducersItem);
 
@@ -309,13 +309,13 @@ namespace Obdanix.MetaPiping.Pages
                 // The set is switched back on every pass because the inner rows below change it to
                 // Six.
                 SpecificationTreeView.currentColumns = ColumnsIndex.Four;
-                ExtendedTreeviewItem reducerItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(1372), 1);
+                ExtendedTreeviewItem reducerItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(1372), 1);
                 reducerItem.Tag = reducer;
                 reducerItem.SetControlType(0, ControlType.TextBlock);
                 reducersItem.Items.Add(reducerItem);
 
                 SpecificationTreeView.currentColumns = ColumnsIndex.Six;
-                ExtendedTreeviewItem reducerHeaderItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(1376), 2);
+                ExtendedTreeviewItem reducerHeaderItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(1376), 2);
                 for (int column = 0; column <= 5; column++)
                     reducerHeaderItem.SetControlType(column, ControlType.TextBlock);
                 reducerItem.Items.Add(reducerHeaderItem);
@@ -325,7 +325,7 @@ namespace Obdanix.MetaPiping.Pages
                 foreach (SpecificationReducerItem reducerEntry in reducer.Items)
                 {
                     SpecificationTreeView.currentColumns = ColumnsIndex.Six;
-                    ExtendedTreeviewItem reducerEntryItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(1380), 2);
+                    ExtendedTreeviewItem reducerEntryItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(1380), 2);
                     reducerEntryItem.Tag = reducerEntry;
                     // The row keeps both the entry and the reducer that owns it.
                     reducerEntryItem.Tag2 = reducer;
@@ -342,20 +342,20 @@ namespace Obdanix.MetaPiping.Pages
             SpecificationTreeView.currentColumns = ColumnsIndex.Four;
 
             // Tees
-            ExtendedTreeviewItem teesItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(1384), 0);
+            ExtendedTreeviewItem teesItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(1384), 0);
             teesItem.SetControlType(0, ControlType.TextBlock);
             SpecificationTreeView.Items.Add(teesItem);
 
             foreach (SpecificationTee tee in _specificationLibraryModel.Tees)
             {
                 SpecificationTreeView.currentColumns = ColumnsIndex.Four;
-                ExtendedTreeviewItem teeItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(28), 1);
+                ExtendedTreeviewItem teeItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(28), 1);
                 teeItem.Tag = tee;
                 teeItem.SetControlType(0, ControlType.TextBlock);
                 teesItem.Items.Add(teeItem);
 
                 SpecificationTreeView.currentColumns = ColumnsIndex.Seven;
-                ExtendedTreeviewItem teeHeaderItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(1388), 2);
+                ExtendedTreeviewItem teeHeaderItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(1388), 2);
                 for (int column = 0; column <= 12; column++)
                     teeHeaderItem.SetControlType(column, ControlType.TextBlock);
                 teeItem.Items.Add(teeHeaderItem);
@@ -365,7 +365,7 @@ namespace Obdanix.MetaPiping.Pages
                 foreach (SpecificationTeeItem teeEntry in tee.Items)
                 {
                     SpecificationTreeView.currentColumns = ColumnsIndex.Seven;
-                    ExtendedTreeviewItem teeEntryItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(1392), 2);
+                    ExtendedTreeviewItem teeEntryItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(1392), 2);
                     // Only tee entry rows turn horizontal lines on.
                     teeEntryItem.ShowHorizontalLines(true);
                     teeEntryItem.Tag = teeEntry;
@@ -388,20 +388,20 @@ namespace Obdanix.MetaPiping.Pages
             SpecificationTreeView.currentColumns = ColumnsIndex.Four;
 
             // Flanges
-            ExtendedTreeviewItem flangesItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(1396), 0);
+            ExtendedTreeviewItem flangesItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(1396), 0);
             flangesItem.SetControlType(0, ControlType.TextBlock);
             SpecificationTreeView.Items.Add(flangesItem);
 
             // The flange header and flange rows use set Eight.
             SpecificationTreeView.currentColumns = ColumnsIndex.Eight;
-            ExtendedTreeviewItem flangesHeaderItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(1400), 1);
+            ExtendedTreeviewItem flangesHeaderItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(1400), 1);
             for (int column = 0; column <= 4; column++)
                 flangesHeaderItem.SetControlType(column, ControlType.TextBlock);
             flangesItem.Items.Add(flangesHeaderItem);
 
             foreach (SpecificationFlange flange in _specificationLibraryModel.Flanges)
             {
-                ExtendedTreeviewItem flangeItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(1404), 1);
+                ExtendedTreeviewItem flangeItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(1404), 1);
                 flangeItem.Tag = flange;
                 // Flange rows have combo boxes only in columns 1 and 2. The other columns are
                 // read-only.

@@ -34,7 +34,7 @@ namespace Obdanix.MetaPiping.Pages
             switch (key.Length)
             {
                 case 3:
-                    if (key == MethodDispatcher.AddEvent(28))
+                    if (key == MethodDispatcher.HiddenString(28))
                     {
                         // The cast assumes a row with this key always carries a SpecificationTee
                         // in its Tag. Any other Tag type throws InvalidCastException here.
@@ -43,12 +43,12 @@ namespace Obdanix.MetaPiping.Pages
                     }
                     break;
                 case 4:
-                    if (key == MethodDispatcher.AddEvent(1352))
+                    if (key == MethodDispatcher.HiddenString(1352))
                     {
                         SpecificationPipe pipe = (SpecificationPipe)item.Tag;
                         textBlock.Text = pipe.DN;
                     }
-                    else if (key == MethodDispatcher.AddEvent(1364))
+                    else if (key == MethodDispatcher.HiddenString(1364))
                     {
                         SpecificationBend bend = (SpecificationBend)item.Tag;
                         // Only columns 0 to 3 are filled for a bend. Any other column leaves the cell
@@ -91,27 +91,27 @@ namespace Obdanix.MetaPiping.Pages
                                 break;
                         }
                     }
-                    else if (key == MethodDispatcher.AddEvent(1384))
+                    else if (key == MethodDispatcher.HiddenString(1384))
                     {
                         // Header rows reuse the key's own text as the label and set it bold, which
                         // marks them apart from value rows.
-                        textBlock.Text = MethodDispatcher.AddEvent(1384);
+                        textBlock.Text = MethodDispatcher.HiddenString(1384);
                         textBlock.FontWeight = FontWeights.Bold;
                     }
                     break;
                 case 5:
-                    if (key == MethodDispatcher.AddEvent(1356))
+                    if (key == MethodDispatcher.HiddenString(1356))
                     {
-                        textBlock.Text = MethodDispatcher.AddEvent(1356);
+                        textBlock.Text = MethodDispatcher.HiddenString(1356);
                         textBlock.FontWeight = FontWeights.Bold;
                     }
-                    else if (key == MethodDispatcher.AddEvent(1340))
+                    else if (key == MethodDispatcher.HiddenString(1340))
                     {
                         // Column 0 of this row is the bold header. Every other column gets the
                         // highlight brush and the same _selectedItemName text.
                         if (column == 0)
                         {
-                            textBlock.Text = MethodDispatcher.AddEvent(1340);
+                            textBlock.Text = MethodDispatcher.HiddenString(1340);
                             textBlock.FontWeight = FontWeights.Bold;
                         }
                         else
@@ -122,14 +122,14 @@ namespace Obdanix.MetaPiping.Pages
                             textBlock.Text = _selectedItemName;
                         }
                     }
-                    else if (key == MethodDispatcher.AddEvent(68))
+                    else if (key == MethodDispatcher.HiddenString(68))
                     {
-                        textBlock.Text = MethodDispatcher.AddEvent(68);
+                        textBlock.Text = MethodDispatcher.HiddenString(68);
                         textBlock.FontWeight = FontWeights.Bold;
                     }
                     break;
                 case 6:
-                    if (key == MethodDispatcher.AddEvent(1404))
+                    if (key == MethodDispatcher.HiddenString(1404))
                     {
                         SpecificationFlange flange = (SpecificationFlange)item.Tag;
                         // Flange columns 1 and 2 are skipped, and so is any column above 4, so
@@ -163,9 +163,9 @@ namespace Obdanix.MetaPiping.Pages
                     }
                     break;
                 case 7:
-                    if (key == MethodDispatcher.AddEvent(1396))
+                    if (key == MethodDispatcher.HiddenString(1396))
                     {
-                        textBlock.Text = MethodDispatcher.AddEvent(1396);
+                        textBlock.Text = MethodDispatcher.HiddenString(1396);
                         textBlock.FontWeight = FontWeights.Bold;
                         // The length-unit tooltip is attached to this header only when
                         // LoginGlobal() returns true.
@@ -174,20 +174,20 @@ namespace Obdanix.MetaPiping.Pages
                             textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                         }
                     }
-                    else if (key == MethodDispatcher.AddEvent(1320))
+                    else if (key == MethodDispatcher.HiddenString(1320))
                     {
                         // The label text comes from a different key than the one matched, so the
                         // displayed header is not key itself.
-                        textBlock.Text = MethodDispatcher.AddEvent(1416);
+                        textBlock.Text = MethodDispatcher.HiddenString(1416);
                         textBlock.FontWeight = FontWeights.Bold;
                         textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.ThermalConductivity);
                     }
-                    else if (key == MethodDispatcher.AddEvent(1372))
+                    else if (key == MethodDispatcher.HiddenString(1372))
                     {
                         SpecificationReducer reducer = (SpecificationReducer)item.Tag;
                         textBlock.Text = reducer.DN;
                     }
-                    else if (key == MethodDispatcher.AddEvent(1392))
+                    else if (key == MethodDispatcher.HiddenString(1392))
                     {
                         SpecificationTeeItem teeItem = (SpecificationTeeItem)item.Tag;
                         // Tee items fill column 0 and columns 10 to 12. Other columns are left as
@@ -236,7 +236,7 @@ namespace Obdanix.MetaPiping.Pages
                     // the else-if chain below are never matched, even if key equals one of them.
                     if (LoginGlobal())
                     {
-                        if (key == MethodDispatcher.AddEvent(1388))
+                        if (key == MethodDispatcher.HiddenString(1388))
                         {
                             // The highlight brush is set before the column switch, so even a
                             // column with no case (column above 12) turns highlighted while its text
@@ -248,83 +248,83 @@ namespace Obdanix.MetaPiping.Pages
                                     // Columns 0 to 12 of this header row each get their own label.
                                     // A column's tooltip names the unit its values are shown in:
                                     // length, small length or stress.
-                                    textBlock.Text = MethodDispatcher.AddEvent(1560);
+                                    textBlock.Text = MethodDispatcher.HiddenString(1560);
                                     break;
                                 case 1:
-                                    textBlock.Text = MethodDispatcher.AddEvent(1564);
+                                    textBlock.Text = MethodDispatcher.HiddenString(1564);
                                     break;
                                 case 2:
-                                    textBlock.Text = MethodDispatcher.AddEvent(1568);
+                                    textBlock.Text = MethodDispatcher.HiddenString(1568);
                                     textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                     break;
                                 case 3:
-                                    textBlock.Text = MethodDispatcher.AddEvent(1572);
+                                    textBlock.Text = MethodDispatcher.HiddenString(1572);
                                     textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                     break;
                                 case 4:
-                                    textBlock.Text = MethodDispatcher.AddEvent(1576);
+                                    textBlock.Text = MethodDispatcher.HiddenString(1576);
                                     textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                     break;
                                 case 5:
-                                    textBlock.Text = MethodDispatcher.AddEvent(1580);
+                                    textBlock.Text = MethodDispatcher.HiddenString(1580);
                                     break;
                                 case 6:
-                                    textBlock.Text = MethodDispatcher.AddEvent(1584);
+                                    textBlock.Text = MethodDispatcher.HiddenString(1584);
                                     textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                     break;
                                 case 7:
-                                    textBlock.Text = MethodDispatcher.AddEvent(1588);
+                                    textBlock.Text = MethodDispatcher.HiddenString(1588);
                                     textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                     break;
                                 case 8:
-                                    textBlock.Text = MethodDispatcher.AddEvent(1592);
+                                    textBlock.Text = MethodDispatcher.HiddenString(1592);
                                     textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                     break;
                                 case 9:
-                                    textBlock.Text = MethodDispatcher.AddEvent(1596);
+                                    textBlock.Text = MethodDispatcher.HiddenString(1596);
                                     textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                     break;
                                 case 10:
-                                    textBlock.Text = MethodDispatcher.AddEvent(1600);
+                                    textBlock.Text = MethodDispatcher.HiddenString(1600);
                                     textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Diameter);
                                     break;
                                 case 11:
-                                    textBlock.Text = MethodDispatcher.AddEvent(1604);
+                                    textBlock.Text = MethodDispatcher.HiddenString(1604);
                                     textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Diameter);
                                     break;
                                 case 12:
-                                    textBlock.Text = MethodDispatcher.AddEvent(1532);
+                                    textBlock.Text = MethodDispatcher.HiddenString(1532);
                                     textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Stress);
                                     break;
                             }
                         }
                     }
-                    else if (key == MethodDispatcher.AddEvent(1312))
+                    else if (key == MethodDispatcher.HiddenString(1312))
                     {
-                        textBlock.Text = MethodDispatcher.AddEvent(1408);
+                        textBlock.Text = MethodDispatcher.HiddenString(1408);
                         textBlock.FontWeight = FontWeights.Bold;
                     }
-                    else if (key == MethodDispatcher.AddEvent(1368))
+                    else if (key == MethodDispatcher.HiddenString(1368))
                     {
-                        textBlock.Text = MethodDispatcher.AddEvent(1368);
+                        textBlock.Text = MethodDispatcher.HiddenString(1368);
                         textBlock.FontWeight = FontWeights.Bold;
                     }
-                    else if (key == MethodDispatcher.AddEvent(1336))
+                    else if (key == MethodDispatcher.HiddenString(1336))
                     {
                         // The label is taken from another key and is not made bold, unlike the
                         // header rows around it.
-                        textBlock.Text = MethodDispatcher.AddEvent(1340);
+                        textBlock.Text = MethodDispatcher.HiddenString(1340);
                     }
                     break;
                 case 9:
-                    if (key == MethodDispatcher.AddEvent(1328))
+                    if (key == MethodDispatcher.HiddenString(1328))
                     {
-                        textBlock.Text = MethodDispatcher.AddEvent(1328);
+                        textBlock.Text = MethodDispatcher.HiddenString(1328);
                         textBlock.FontWeight = FontWeights.Bold;
                     }
                     break;
                 case 10:
-                    if (key == MethodDispatcher.AddEvent(1360))
+                    if (key == MethodDispatcher.HiddenString(1360))
                     {
                         // This header row highlights all columns and labels columns 0 to 4, with
                         // unit tooltips where a column holds a measured value.
@@ -332,27 +332,27 @@ namespace Obdanix.MetaPiping.Pages
                         switch (column)
                         {
                             case 0:
-                                textBlock.Text = MethodDispatcher.AddEvent(400);
+                                textBlock.Text = MethodDispatcher.HiddenString(400);
                                 break;
                             case 1:
-                                textBlock.Text = MethodDispatcher.AddEvent(1524);
+                                textBlock.Text = MethodDispatcher.HiddenString(1524);
                                 textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Diameter);
                                 break;
                             case 2:
-                                textBlock.Text = MethodDispatcher.AddEvent(1528);
+                                textBlock.Text = MethodDispatcher.HiddenString(1528);
                                 textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Diameter);
                                 break;
                             case 3:
-                                textBlock.Text = MethodDispatcher.AddEvent(1532);
+                                textBlock.Text = MethodDispatcher.HiddenString(1532);
                                 textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Stress);
                                 break;
                             case 4:
-                                textBlock.Text = MethodDispatcher.AddEvent(1536);
+                                textBlock.Text = MethodDispatcher.HiddenString(1536);
                                 textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                 break;
                         }
                     }
-                    else if (key == MethodDispatcher.AddEvent(1344))
+                    else if (key == MethodDispatcher.HiddenString(1344))
                     {
                         // This header row covers columns 0 to 19. Columns 11 and 12 share one
                         // label, and any column above 19 keeps the highlight colour but gets no text.
@@ -360,54 +360,54 @@ namespace Obdanix.MetaPiping.Pages
                         switch (column)
                         {
                             case 0:
-                                textBlock.Text = MethodDispatcher.AddEvent(400);
+                                textBlock.Text = MethodDispatcher.HiddenString(400);
                                 break;
                             case 1:
-                                textBlock.Text = MethodDispatcher.AddEvent(1424);
+                                textBlock.Text = MethodDispatcher.HiddenString(1424);
                                 break;
                             case 2:
-                                textBlock.Text = MethodDispatcher.AddEvent(1428);
+                                textBlock.Text = MethodDispatcher.HiddenString(1428);
                                 break;
                             case 3:
-                                textBlock.Text = MethodDispatcher.AddEvent(1432);
+                                textBlock.Text = MethodDispatcher.HiddenString(1432);
                                 break;
                             case 4:
-                                textBlock.Text = MethodDispatcher.AddEvent(1436);
+                                textBlock.Text = MethodDispatcher.HiddenString(1436);
                                 textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                 break;
                             case 5:
-                                textBlock.Text = MethodDispatcher.AddEvent(1440);
+                                textBlock.Text = MethodDispatcher.HiddenString(1440);
                                 break;
                             case 6:
-                                textBlock.Text = MethodDispatcher.AddEvent(1444);
+                                textBlock.Text = MethodDispatcher.HiddenString(1444);
                                 textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                 break;
                             case 7:
-                                textBlock.Text = MethodDispatcher.AddEvent(1448);
+                                textBlock.Text = MethodDispatcher.HiddenString(1448);
                                 textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Mass);
                                 break;
                             case 8:
-                                textBlock.Text = MethodDispatcher.AddEvent(1452);
+                                textBlock.Text = MethodDispatcher.HiddenString(1452);
                                 textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                 break;
                             case 9:
-                                textBlock.Text = MethodDispatcher.AddEvent(1456);
+                                textBlock.Text = MethodDispatcher.HiddenString(1456);
                                 textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                 break;
                             case 10:
-                                textBlock.Text = MethodDispatcher.AddEvent(1460);
+                                textBlock.Text = MethodDispatcher.HiddenString(1460);
                                 textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                 break;
                             case 11:
                             case 12:
-                                textBlock.Text = MethodDispatcher.AddEvent(1464);
+                                textBlock.Text = MethodDispatcher.HiddenString(1464);
                                 break;
                             case 13:
-                                textBlock.Text = MethodDispatcher.AddEvent(1468);
+                                textBlock.Text = MethodDispatcher.HiddenString(1468);
                                 textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                 break;
                             case 14:
-                                textBlock.Text = MethodDispatcher.AddEvent(1472);
+                                textBlock.Text = MethodDispatcher.HiddenString(1472);
                                 textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                 // The length tooltip is set first and then replaced by the
                                 // small-length unit when LoginGlobal() returns true. Which unit
@@ -418,40 +418,40 @@ namespace Obdanix.MetaPiping.Pages
                                 }
                                 break;
                             case 15:
-                                textBlock.Text = MethodDispatcher.AddEvent(1476);
+                                textBlock.Text = MethodDispatcher.HiddenString(1476);
                                 textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                 break;
                             case 16:
-                                textBlock.Text = MethodDispatcher.AddEvent(1364);
+                                textBlock.Text = MethodDispatcher.HiddenString(1364);
                                 textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                 break;
                             case 17:
-                                textBlock.Text = MethodDispatcher.AddEvent(1480);
+                                textBlock.Text = MethodDispatcher.HiddenString(1480);
                                 break;
                             case 18:
-                                textBlock.Text = MethodDispatcher.AddEvent(1484);
+                                textBlock.Text = MethodDispatcher.HiddenString(1484);
                                 break;
                             case 19:
-                                textBlock.Text = MethodDispatcher.AddEvent(1308);
+                                textBlock.Text = MethodDispatcher.HiddenString(1308);
                                 break;
                         }
                     }
                     break;
                 case 11:
-                    if (key == MethodDispatcher.AddEvent(1308))
+                    if (key == MethodDispatcher.HiddenString(1308))
                     {
-                        textBlock.Text = MethodDispatcher.AddEvent(1308);
+                        textBlock.Text = MethodDispatcher.HiddenString(1308);
                         textBlock.FontWeight = FontWeights.Bold;
                     }
-                    else if (key == MethodDispatcher.AddEvent(1324))
+                    else if (key == MethodDispatcher.HiddenString(1324))
                     {
-                        textBlock.Text = MethodDispatcher.AddEvent(1420);
+                        textBlock.Text = MethodDispatcher.HiddenString(1420);
                         textBlock.FontWeight = FontWeights.Bold;
                         // The density-unit tooltip tells the user the unit of this header's
                         // values.
                         textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Density);
                     }
-                    else if (key == MethodDispatcher.AddEvent(1380))
+                    else if (key == MethodDispatcher.HiddenString(1380))
                     {
                         SpecificationReducerItem reducerItem = (SpecificationReducerItem)item.Tag;
                         // Reducer items fill columns 0 to 2 only, and the length column follows
@@ -476,12 +476,12 @@ namespace Obdanix.MetaPiping.Pages
                                 break;
                         }
                     }
-                    else if (key == MethodDispatcher.AddEvent(1316))
+                    else if (key == MethodDispatcher.HiddenString(1316))
                     {
-                        textBlock.Text = MethodDispatcher.AddEvent(1412);
+                        textBlock.Text = MethodDispatcher.HiddenString(1412);
                         textBlock.FontWeight = FontWeights.Bold;
                     }
-                    else if (key == MethodDispatcher.AddEvent(1348))
+                    else if (key == MethodDispatcher.HiddenString(1348))
                     {
                         // Only the listed columns get a label. Columns 0 to 3 and 5 are
                         // highlighted but keep their old text. Several columns share one label: 8
@@ -490,42 +490,42 @@ namespace Obdanix.MetaPiping.Pages
                         switch (column)
                         {
                             case 4:
-                                textBlock.Text = MethodDispatcher.AddEvent(1488);
+                                textBlock.Text = MethodDispatcher.HiddenString(1488);
                                 break;
                             case 6:
-                                textBlock.Text = MethodDispatcher.AddEvent(1492);
+                                textBlock.Text = MethodDispatcher.HiddenString(1492);
                                 break;
                             case 7:
-                                textBlock.Text = MethodDispatcher.AddEvent(1496);
+                                textBlock.Text = MethodDispatcher.HiddenString(1496);
                                 break;
                             case 8:
                             case 13:
                             case 14:
                             case 15:
                             case 16:
-                                textBlock.Text = MethodDispatcher.AddEvent(1500);
+                                textBlock.Text = MethodDispatcher.HiddenString(1500);
                                 break;
                             case 9:
-                                textBlock.Text = MethodDispatcher.AddEvent(1504);
+                                textBlock.Text = MethodDispatcher.HiddenString(1504);
                                 break;
                             case 10:
-                                textBlock.Text = MethodDispatcher.AddEvent(1508);
+                                textBlock.Text = MethodDispatcher.HiddenString(1508);
                                 break;
                             case 11:
-                                textBlock.Text = MethodDispatcher.AddEvent(1512);
+                                textBlock.Text = MethodDispatcher.HiddenString(1512);
                                 break;
                             case 12:
-                                textBlock.Text = MethodDispatcher.AddEvent(1516);
+                                textBlock.Text = MethodDispatcher.HiddenString(1516);
                                 break;
                             case 17:
                             case 18:
-                                textBlock.Text = MethodDispatcher.AddEvent(1520);
+                                textBlock.Text = MethodDispatcher.HiddenString(1520);
                                 break;
                         }
                     }
                     break;
                 case 12:
-                    if (key == MethodDispatcher.AddEvent(1400))
+                    if (key == MethodDispatcher.HiddenString(1400))
                     {
                         // This header row labels columns 0 to 4. Columns 3 and 4 carry the
                         // small-length and stress unit tooltips.
@@ -533,33 +533,33 @@ namespace Obdanix.MetaPiping.Pages
                         switch (column)
                         {
                             case 0:
-                                textBlock.Text = MethodDispatcher.AddEvent(400);
+                                textBlock.Text = MethodDispatcher.HiddenString(400);
                                 break;
                             case 1:
-                                textBlock.Text = MethodDispatcher.AddEvent(1608);
+                                textBlock.Text = MethodDispatcher.HiddenString(1608);
                                 break;
                             case 2:
-                                textBlock.Text = MethodDispatcher.AddEvent(64);
+                                textBlock.Text = MethodDispatcher.HiddenString(64);
                                 break;
                             case 3:
-                                textBlock.Text = MethodDispatcher.AddEvent(1544);
+                                textBlock.Text = MethodDispatcher.HiddenString(1544);
                                 textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Diameter);
                                 break;
                             case 4:
-                                textBlock.Text = MethodDispatcher.AddEvent(1532);
+                                textBlock.Text = MethodDispatcher.HiddenString(1532);
                                 textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Stress);
                                 break;
                         }
                     }
-                    else if (key == MethodDispatcher.AddEvent(1332))
+                    else if (key == MethodDispatcher.HiddenString(1332))
                     {
                         // The text comes from a key outside the header range and is not bold, so
                         // this row reads as a plain entry.
-                        textBlock.Text = MethodDispatcher.AddEvent(532);
+                        textBlock.Text = MethodDispatcher.HiddenString(532);
                     }
                     break;
                 case 13:
-                    if (key == MethodDispatcher.AddEvent(1376))
+                    if (key == MethodDispatcher.HiddenString(1376))
                     {
                         // Columns 0 to 5 are labelled here. Column 3 is the only cell in this
                         // method with a temperature tooltip.
@@ -567,26 +567,26 @@ namespace Obdanix.MetaPiping.Pages
                         switch (column)
                         {
                             case 0:
-                                textBlock.Text = MethodDispatcher.AddEvent(1540);
+                                textBlock.Text = MethodDispatcher.HiddenString(1540);
                                 break;
                             case 1:
-                                textBlock.Text = MethodDispatcher.AddEvent(1544);
+                                textBlock.Text = MethodDispatcher.HiddenString(1544);
                                 textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Diameter);
                                 break;
                             case 2:
-                                textBlock.Text = MethodDispatcher.AddEvent(1532);
+                                textBlock.Text = MethodDispatcher.HiddenString(1532);
                                 textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Stress);
                                 break;
                             case 3:
-                                textBlock.Text = MethodDispatcher.AddEvent(1548);
+                                textBlock.Text = MethodDispatcher.HiddenString(1548);
                                 textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Temperature);
                                 break;
                             case 4:
-                                textBlock.Text = MethodDispatcher.AddEvent(1552);
+                                textBlock.Text = MethodDispatcher.HiddenString(1552);
                                 textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                 break;
                             case 5:
-                                textBlock.Text = MethodDispatcher.AddEvent(1556);
+                                textBlock.Text = MethodDispatcher.HiddenString(1556);
                                 textBlock.ToolTip = _model.Units.GetUnitLabel(UNIT.Length);
                                 break;
                         }

@@ -28,29 +28,29 @@ namespace Obdanix.MetaPiping.Pages
 
             // Keys are compared with ==, so only an exact string match selects a branch. An
             // unmatched key leaves textBox unchanged.
-            if (key == MethodDispatcher.AddEvent(1308))
+            if (key == MethodDispatcher.HiddenString(1308))
             {
                 textBox.Text = _specificationLibraryModel.Description;
             }
-            else if (key == MethodDispatcher.AddEvent(1320))
+            else if (key == MethodDispatcher.HiddenString(1320))
             {
                 textBox.Text = _specificationLibraryModel.MaxDesignTemperature.ToString();
             }
-            else if (key == MethodDispatcher.AddEvent(1324))
+            else if (key == MethodDispatcher.HiddenString(1324))
             {
                 textBox.Text = _specificationLibraryModel.MaxDesignPressure.ToString();
             }
-            else if (key == MethodDispatcher.AddEvent(1352))
+            else if (key == MethodDispatcher.HiddenString(1352))
             {
                 SpecificationPipe pipe = (SpecificationPipe)((FrameworkElement)item).Tag;
                 FillPipeField(pipe, textBox, column);
             }
-            else if (key == MethodDispatcher.AddEvent(1380))
+            else if (key == MethodDispatcher.HiddenString(1380))
             {
                 SpecificationReducerItem reducer = (SpecificationReducerItem)((FrameworkElement)item).Tag;
                 FillReducerField(reducer, textBox, column);
             }
-            else if (key == MethodDispatcher.AddEvent(1392))
+            else if (key == MethodDispatcher.HiddenString(1392))
             {
                 SpecificationTeeItem tee = (SpecificationTeeItem)((FrameworkElement)item).Tag;
                 FillTeeField(tee, textBox, column);

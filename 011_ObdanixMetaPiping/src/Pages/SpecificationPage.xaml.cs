@@ -79,7 +79,7 @@ namespace Obdanix.MetaPiping.Pages
         {
             // The setting value is converted to an integer, and only a value of 1 selects imperial
             // units. Any other number selects metric, and a value that cannot be converted throws.
-            _isImperial = Convert.ToInt32(_application.GetSettingsController().GetSettingValue(Obdanix.Lists.MethodDispatcher.AddEvent(552), Obdanix.Lists.MethodDispatcher.AddEvent(556))) == 1;
+            _isImperial = Convert.ToInt32(_application.GetSettingsController().GetSettingValue(Obdanix.Lists.MethodDispatcher.HiddenString(552), Obdanix.Lists.MethodDispatcher.HiddenString(556))) == 1;
             // Redraws the current library so a change of unit setting takes effect at once. On the
             // first call _currentLibraryName may not have been set yet.
             ShowSpecification(_currentLibraryName);
@@ -97,7 +97,7 @@ namespace Obdanix.MetaPiping.Pages
             {
                 // Only files with the library extension are listed. Each entry shows the name
                 // without its extension, and that is the name later passed to DeleteLibrary.
-                if (System.IO.Path.GetExtension(lLibraryFile) != Obdanix.Lists.MethodDispatcher.AddEvent(1288))
+                if (System.IO.Path.GetExtension(lLibraryFile) != Obdanix.Lists.MethodDispatcher.HiddenString(1288))
                     continue;
 
                 var lListViewItem =
@@ -115,11 +115,11 @@ namespace Obdanix.MetaPiping.Pages
 
         private void AddLibraryButton_Click(object sender, RoutedEventArgs e)
         {
-            string lLibraryName = new EditWindow().ShowModal(Obdanix.Lists.MethodDispatcher.AddEvent(264),
-                                                             Obdanix.Lists.MethodDispatcher.AddEvent(1292),
+            string lLibraryName = new EditWindow().ShowModal(Obdanix.Lists.MethodDispatcher.HiddenString(264),
+                                                             Obdanix.Lists.MethodDispatcher.HiddenString(1292),
                                                              string.Empty,
-                                                             Obdanix.Lists.MethodDispatcher.AddEvent(516),
-                                                             Obdanix.Lists.MethodDispatcher.AddEvent(520));
+                                                             Obdanix.Lists.MethodDispatcher.HiddenString(516),
+                                                             Obdanix.Lists.MethodDispatcher.HiddenString(520));
 
             // An empty name from the edit window ends the add without any message.
             if (lLibraryName == string.Empty)
@@ -129,7 +129,7 @@ namespace Obdanix.MetaPiping.Pages
             // specification directory.
             if (!FileUtils.IsValidFilename(lLibraryName, false, false))
             {
-                MessageBox.Show(Obdanix.Lists.MethodDispatcher.AddEvent(1300));
+                MessageBox.Show(Obdanix.Lists.MethodDispatcher.HiddenString(1300));
                 return;
             }
 
@@ -137,7 +137,7 @@ namespace Obdanix.MetaPiping.Pages
             // added again.
             if (_specificationLibraryViewModel.LibraryExists(lLibraryName))
             {
-                MessageBox.Show(Obdanix.Lists.MethodDispatcher.AddEvent(1296));
+                MessageBox.Show(Obdanix.Lists.MethodDispatcher.HiddenString(1296));
                 return;
             }
 
@@ -161,8 +161,8 @@ namespace Obdanix.MetaPiping.Pages
             if (SpecificationListView.SelectedItem == null)
                 return;
 
-            if (MessageBox.Show(Obdanix.Lists.MethodDispatcher.AddEvent(1304),
-                                Obdanix.Lists.MethodDispatcher.AddEvent(264),
+            if (MessageBox.Show(Obdanix.Lists.MethodDispatcher.HiddenString(1304),
+                                Obdanix.Lists.MethodDispatcher.HiddenString(264),
                                 MessageBoxButton.YesNo,
                                 MessageBoxImage.Warning) == MessageBoxResult.Yes)
             {
@@ -172,7 +172,7 @@ namespace Obdanix.MetaPiping.Pages
 
                 UpdateSpecificationListView();
 
-                ShowSpecification(Obdanix.Lists.MethodDispatcher.AddEvent(9));
+                ShowSpecification(Obdanix.Lists.MethodDispatcher.HiddenString(9));
             }
         }
 

@@ -24,17 +24,17 @@ namespace Obdanix.MetaPiping.Specification
             combo.Items.Clear();
             // Branches are chosen by exact, case-sensitive string equality on aItemName. A name
             // that matches no branch leaves the combo empty.
-            if (aItemName == MethodDispatcher.AddEvent(68))
+            if (aItemName == MethodDispatcher.HiddenString(68))
             {
-                combo.Items.Add(MethodDispatcher.AddEvent(420));
-                combo.Items.Add(MethodDispatcher.AddEvent(416));
+                combo.Items.Add(MethodDispatcher.HiddenString(420));
+                combo.Items.Add(MethodDispatcher.HiddenString(416));
                 combo.SelectedIndex = (int)selectedIndex;
             }
-            else if (aItemName == MethodDispatcher.AddEvent(1312))
+            else if (aItemName == MethodDispatcher.HiddenString(1312))
             {
                 // The '*' entry always sits at position 0. Every real code is therefore shifted by
                 // one, which CharCodeToComboboxIndex and the editions branch both rely on.
-                combo.Items.Add(new ComboBoxItem() { Content = MethodDispatcher.AddEvent(1780), Tag = '*' });
+                combo.Items.Add(new ComboBoxItem() { Content = MethodDispatcher.HiddenString(1780), Tag = '*' });
                 foreach (var def in PipingCode.Defs)
                 {
                     combo.Items.Add(new ComboBoxItem() { Content = def.Name, Tag = def.Code });
@@ -50,11 +50,11 @@ namespace Obdanix.MetaPiping.Specification
                     }
                 }
             }
-            else if (aItemName == MethodDispatcher.AddEvent(1316))
+            else if (aItemName == MethodDispatcher.HiddenString(1316))
             {
                 // The placeholder's tag is 0, so a requested edition of 0, or one not found,
                 // selects it.
-                combo.Items.Add(new ComboBoxItem() { Content = MethodDispatcher.AddEvent(1780), Tag = 0 });
+                combo.Items.Add(new ComboBoxItem() { Content = MethodDispatcher.HiddenString(1780), Tag = 0 });
                 // aColumnIndex is a position in the code combo, where 0 is the '*' entry.
                 // Subtracting one maps it into PipingCode.Defs; for example, position 3 reads
                 // Defs[2]. At 0, only the placeholder is listed.
@@ -98,23 +98,23 @@ namespace Obdanix.MetaPiping.Specification
                 // selectedIndex is taken as a list position here, not a material type value.
                 combo.SelectedIndex = (int)selectedIndex;
             }
-            else if (aItemName == MethodDispatcher.AddEvent(1648))
+            else if (aItemName == MethodDispatcher.HiddenString(1648))
             {
-                combo.Items.Add(new ComboBoxItem() { Content = MethodDispatcher.AddEvent(1824) });
-                combo.Items.Add(new ComboBoxItem() { Content = MethodDispatcher.AddEvent(1828) });
-                combo.Items.Add(new ComboBoxItem() { Content = MethodDispatcher.AddEvent(1832) });
-                combo.Items.Add(new ComboBoxItem() { Content = MethodDispatcher.AddEvent(1836) });
-                combo.Items.Add(new ComboBoxItem() { Content = MethodDispatcher.AddEvent(1840) });
-                combo.Items.Add(new ComboBoxItem() { Content = MethodDispatcher.AddEvent(1844) });
-                combo.Items.Add(new ComboBoxItem() { Content = MethodDispatcher.AddEvent(1848) });
-                combo.Items.Add(new ComboBoxItem() { Content = MethodDispatcher.AddEvent(1852) });
-                combo.Items.Add(new ComboBoxItem() { Content = MethodDispatcher.AddEvent(1856) });
-                combo.Items.Add(new ComboBoxItem() { Content = MethodDispatcher.AddEvent(1860) });
-                combo.Items.Add(new ComboBoxItem() { Content = MethodDispatcher.AddEvent(1864) });
-                combo.Items.Add(new ComboBoxItem() { Content = MethodDispatcher.AddEvent(1868) });
+                combo.Items.Add(new ComboBoxItem() { Content = MethodDispatcher.HiddenString(1824) });
+                combo.Items.Add(new ComboBoxItem() { Content = MethodDispatcher.HiddenString(1828) });
+                combo.Items.Add(new ComboBoxItem() { Content = MethodDispatcher.HiddenString(1832) });
+                combo.Items.Add(new ComboBoxItem() { Content = MethodDispatcher.HiddenString(1836) });
+                combo.Items.Add(new ComboBoxItem() { Content = MethodDispatcher.HiddenString(1840) });
+                combo.Items.Add(new ComboBoxItem() { Content = MethodDispatcher.HiddenString(1844) });
+                combo.Items.Add(new ComboBoxItem() { Content = MethodDispatcher.HiddenString(1848) });
+                combo.Items.Add(new ComboBoxItem() { Content = MethodDispatcher.HiddenString(1852) });
+                combo.Items.Add(new ComboBoxItem() { Content = MethodDispatcher.HiddenString(1856) });
+                combo.Items.Add(new ComboBoxItem() { Content = MethodDispatcher.HiddenString(1860) });
+                combo.Items.Add(new ComboBoxItem() { Content = MethodDispatcher.HiddenString(1864) });
+                combo.Items.Add(new ComboBoxItem() { Content = MethodDispatcher.HiddenString(1868) });
                 combo.SelectedIndex = (int)selectedIndex;
             }
-            else if (aItemName == MethodDispatcher.AddEvent(1776))
+            else if (aItemName == MethodDispatcher.HiddenString(1776))
             {
                 // The order here is the list position used through SelectedIndex. The labels must
                 // equal those returned by ConvertFlangeTypeToString for string lookup to
@@ -122,9 +122,9 @@ namespace Obdanix.MetaPiping.Specification
                 combo.Items.Add("WN");
                 combo.Items.Add("Z-Type");
                 combo.Items.Add("N-Type");
-                combo.Items.Add(MethodDispatcher.AddEvent(1884));
-                combo.Items.Add(MethodDispatcher.AddEvent(1888));
-                combo.Items.Add(MethodDispatcher.AddEvent(1892));
+                combo.Items.Add(MethodDispatcher.HiddenString(1884));
+                combo.Items.Add(MethodDispatcher.HiddenString(1888));
+                combo.Items.Add(MethodDispatcher.HiddenString(1892));
                 combo.SelectedIndex = (int)selectedIndex;
             }
         }
@@ -157,13 +157,13 @@ namespace Obdanix.MetaPiping.Specification
             {
                 return "NA";
             }
-            if (aProperty == MethodDispatcher.AddEvent(1900) && aCodeIndex == "8")
+            if (aProperty == MethodDispatcher.HiddenString(1900) && aCodeIndex == "8")
             {
-                return MethodDispatcher.AddEvent(1584);
+                return MethodDispatcher.HiddenString(1584);
             }
             if (aProperty == "VectorScalarArray" && aCodeIndex == "8")
             {
-                return MethodDispatcher.AddEvent(1916);
+                return MethodDispatcher.HiddenString(1916);
             }
             str = aProperty;
             return str;
@@ -322,13 +322,13 @@ namespace Obdanix.MetaPiping.Specification
                     result = "N-Type";
                     break;
                 case Obdanix.MetaPiping.Core.FlangeType.SO:
-                    result = MethodDispatcher.AddEvent(1884);
+                    result = MethodDispatcher.HiddenString(1884);
                     break;
                 case Obdanix.MetaPiping.Core.FlangeType.LJ:
-                    result = MethodDispatcher.AddEvent(1888);
+                    result = MethodDispatcher.HiddenString(1888);
                     break;
                 case Obdanix.MetaPiping.Core.FlangeType.BL:
-                    result = MethodDispatcher.AddEvent(1892);
+                    result = MethodDispatcher.HiddenString(1892);
                     break;
             }
             return result;

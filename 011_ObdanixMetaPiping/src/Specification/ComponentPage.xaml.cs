@@ -57,9 +57,9 @@ namespace Obdanix.MetaPiping.Specification
                 case HierarchyEventType.Create:
                     // The new file path is the given path plus a fixed suffix. An existing file is
                     // never overwritten: the user gets a message and the file stays as it is.
-                    string filePath = aPath + MethodDispatcher.AddEvent(1920);
+                    string filePath = aPath + MethodDispatcher.HiddenString(1920);
                     if (File.Exists(filePath))
-                        MessageBox.Show(m_Application.GetTranslated(MethodDispatcher.AddEvent(292)));
+                        MessageBox.Show(m_Application.GetTranslated(MethodDispatcher.HiddenString(292)));
                     else
                         new ComponentLibraryModel().SaveToFile(filePath);
                     return true;
@@ -142,68 +142,68 @@ namespace Obdanix.MetaPiping.Specification
                 // current in TreeView.currentColumns when it is created, so currentColumns must be
                 // set before each new ExtendedTreeviewItem.
                 TreeView.Columns1[0].Width = 150;
-                TreeView.Columns1.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 300));
-                TreeView.Columns1.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20));
+                TreeView.Columns1.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 300));
+                TreeView.Columns1.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20));
 
                 TreeView.Columns2[0].Width = 150;
-                TreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20));
+                TreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20));
 
                 TreeView.Columns3[0].Width = 150;
-                TreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100));
-                TreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20));
+                TreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100));
+                TreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20));
 
                 TreeView.Columns4[0].Width = 150;
-                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 125));
-                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 75));
-                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 75));
-                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100));
-                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 75));
-                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 150));
-                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 300));
-                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20));
+                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 125));
+                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 75));
+                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 75));
+                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100));
+                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 75));
+                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 150));
+                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 300));
+                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20));
 
                 TreeView.Columns5[0].Width = 150;
-                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 125));
-                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 75));
-                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 75));
-                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100));
-                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 75));
-                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 75));
-                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 300));
-                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20));
+                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 125));
+                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 75));
+                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 75));
+                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100));
+                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 75));
+                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 75));
+                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 300));
+                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20));
 
                 TreeView.Columns6[0].Width = 150;
-                TreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 125));
-                TreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 75));
-                TreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100));
-                TreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100));
-                TreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100));
-                TreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100));
-                TreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100));
-                TreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100));
-                TreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 150));
-                TreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20));
+                TreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 125));
+                TreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 75));
+                TreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100));
+                TreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100));
+                TreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100));
+                TreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100));
+                TreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100));
+                TreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100));
+                TreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 150));
+                TreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20));
 
                 TreeView.Columns7[0].Width = 150;
-                TreeView.Columns7.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 125));
-                TreeView.Columns7.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 75));
-                TreeView.Columns7.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100));
-                TreeView.Columns7.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 300));
-                TreeView.Columns7.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20));
+                TreeView.Columns7.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 125));
+                TreeView.Columns7.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 75));
+                TreeView.Columns7.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100));
+                TreeView.Columns7.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 300));
+                TreeView.Columns7.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20));
 
                 TreeView.Columns8[0].Width = 150;
-                TreeView.Columns8.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 125));
-                TreeView.Columns8.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 75));
-                TreeView.Columns8.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 75));
-                TreeView.Columns8.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100));
-                TreeView.Columns8.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 75));
-                TreeView.Columns8.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 75));
-                TreeView.Columns8.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 75));
-                TreeView.Columns8.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 75));
-                TreeView.Columns8.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 75));
+                TreeView.Columns8.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 125));
+                TreeView.Columns8.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 75));
+                TreeView.Columns8.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 75));
+                TreeView.Columns8.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100));
+                TreeView.Columns8.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 75));
+                TreeView.Columns8.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 75));
+                TreeView.Columns8.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 75));
+                TreeView.Columns8.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 75));
+                TreeView.Columns8.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 75));
 
                 TreeView.Columns9[0].Width = 150;
-                TreeView.Columns9.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 300));
+                TreeView.Columns9.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 300));
 
                 // Handlers are removed before being added. BuildTree runs after every edit, and
                 // without this each rebuild would subscribe again and one click would run a
@@ -231,25 +231,25 @@ namespace Obdanix.MetaPiping.Specification
                 TreeView.OnButtonClick += ButtonClicked;
 
                 TreeView.currentColumns = ColumnsIndex.Columns1;
-                ExtendedTreeviewItem nameItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(60), 0);
+                ExtendedTreeviewItem nameItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(60), 0);
                 nameItem.SetControlType(0, ControlType.TextBlock);
                 nameItem.SetControlType(1, ControlType.TextBox);
                 nameItem.SetControlType(2, ControlType.Button);
                 TreeView.Items.Add(nameItem);
 
-                ExtendedTreeviewItem libraryItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(372), 0);
+                ExtendedTreeviewItem libraryItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(372), 0);
                 libraryItem.SetControlType(0, ControlType.TextBlock);
                 libraryItem.SetControlType(1, ControlType.TextBlock);
                 libraryItem.SetControlType(2, ControlType.Button);
                 TreeView.Items.Add(libraryItem);
 
-                ExtendedTreeviewItem unitsItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(376), 0);
+                ExtendedTreeviewItem unitsItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(376), 0);
                 unitsItem.SetControlType(0, ControlType.TextBlock);
                 unitsItem.SetControlType(1, ControlType.TextBlock);
                 unitsItem.SetControlType(2, ControlType.Button);
                 TreeView.Items.Add(unitsItem);
 
-                ExtendedTreeviewItem typeItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(64), 0);
+                ExtendedTreeviewItem typeItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(64), 0);
                 typeItem.SetControlType(0, ControlType.TextBlock);
                 typeItem.SetControlType(1, ControlType.ComboBox);
                 typeItem.SetControlType(2, ControlType.TextBlock);
@@ -260,7 +260,7 @@ namespace Obdanix.MetaPiping.Specification
                 if (m_Library.Type == ComponentType.None || m_Library.Type == ComponentType.Valve)
                 {
                     TreeView.currentColumns = ColumnsIndex.Columns2;
-                    ExtendedTreeviewItem valvesItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(1924), 0);
+                    ExtendedTreeviewItem valvesItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(1924), 0);
                     valvesItem.SetControlType(0, ControlType.TextBlock);
                     valvesItem.SetControlType(1, ControlType.Button);
                     TreeView.Items.Add(valvesItem);
@@ -268,7 +268,7 @@ namespace Obdanix.MetaPiping.Specification
                     foreach (ValveModel valve in m_Library.Valves)
                     {
                         TreeView.currentColumns = ColumnsIndex.Columns1;
-                        ExtendedTreeviewItem valveItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(1928), 1);
+                        ExtendedTreeviewItem valveItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(1928), 1);
                         valveItem.Tag = valve;
                         valveItem.SetControlType(0, ControlType.TextBlock);
                         valveItem.SetControlType(1, ControlType.TextBlock);
@@ -279,7 +279,7 @@ namespace Obdanix.MetaPiping.Specification
                         valveItem.IsExpanded = !m_Loading;
 
                         TreeView.currentColumns = ColumnsIndex.Columns2;
-                        ExtendedTreeviewItem pressionsItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(1932), 2);
+                        ExtendedTreeviewItem pressionsItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(1932), 2);
                         pressionsItem.Tag = valve;
                         pressionsItem.SetControlType(0, ControlType.TextBlock);
                         pressionsItem.SetControlType(1, ControlType.Button);
@@ -288,7 +288,7 @@ namespace Obdanix.MetaPiping.Specification
                         foreach (ValvePressionItem pression in valve.Items)
                         {
                             TreeView.currentColumns = ColumnsIndex.Columns3;
-                            ExtendedTreeviewItem pressionItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(1936), 3);
+                            ExtendedTreeviewItem pressionItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(1936), 3);
                             pressionItem.Tag = pression;
                             pressionItem.Tag2 = valve;
                             pressionItem.SetControlType(0, ControlType.TextBlock);
@@ -301,7 +301,7 @@ namespace Obdanix.MetaPiping.Specification
                             // One header row per pressure class carries the column titles and the
                             // add-type button. The type rows that follow are its siblings under
                             // pressionItem, not its children.
-                            ExtendedTreeviewItem headerItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(1940), 4);
+                            ExtendedTreeviewItem headerItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(1940), 4);
                             headerItem.Tag = pression;
                             headerItem.Tag2 = valve;
                             // Columns 0 to 7 are labels and column 8 is the add button. This
@@ -313,7 +313,7 @@ namespace Obdanix.MetaPiping.Specification
 
                             foreach (ValveTypeItem valveType in pression.Items)
                             {
-                                ExtendedTreeviewItem valveTypeItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(1944), 4);
+                                ExtendedTreeviewItem valveTypeItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(1944), 4);
                                 valveTypeItem.Tag = valveType;
                                 valveTypeItem.Tag2 = pression;
                                 valveTypeItem.SetControlType(0, ControlType.TextBlock);
@@ -334,7 +334,7 @@ namespace Obdanix.MetaPiping.Specification
                 if (m_Library.Type == ComponentType.None || m_Library.Type == ComponentType.Flange)
                 {
                     TreeView.currentColumns = ColumnsIndex.Columns2;
-                    ExtendedTreeviewItem flangesItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(1396), 0);
+                    ExtendedTreeviewItem flangesItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(1396), 0);
                     flangesItem.SetControlType(0, ControlType.TextBlock);
                     flangesItem.SetControlType(1, ControlType.Button);
                     TreeView.Items.Add(flangesItem);
@@ -344,7 +344,7 @@ namespace Obdanix.MetaPiping.Specification
                     if (m_Library.Flanges.Count > 0)
                     {
                         TreeView.currentColumns = ColumnsIndex.Columns9;
-                        ExtendedTreeviewItem imageItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(1948), 1);
+                        ExtendedTreeviewItem imageItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(1948), 1);
                         imageItem.SetControlType(0, ControlType.TextBlock);
                         imageItem.SetControlType(1, ControlType.Image);
                         flangesItem.Items.Add(imageItem);
@@ -353,7 +353,7 @@ namespace Obdanix.MetaPiping.Specification
                     foreach (PipeFlange flange in m_Library.Flanges)
                     {
                         TreeView.currentColumns = ColumnsIndex.Columns1;
-                        ExtendedTreeviewItem flangeItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(1404), 1);
+                        ExtendedTreeviewItem flangeItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(1404), 1);
                         flangeItem.Tag = flange;
                         flangeItem.SetControlType(0, ControlType.TextBlock);
                         flangeItem.SetControlType(1, ControlType.TextBlock);
@@ -362,7 +362,7 @@ namespace Obdanix.MetaPiping.Specification
                         flangeItem.IsExpanded = !m_Loading;
 
                         TreeView.currentColumns = ColumnsIndex.Columns2;
-                        ExtendedTreeviewItem pressionsItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(1952), 2);
+                        ExtendedTreeviewItem pressionsItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(1952), 2);
                         pressionsItem.Tag = flange;
                         pressionsItem.SetControlType(0, ControlType.TextBlock);
                         pressionsItem.SetControlType(1, ControlType.Button);
@@ -371,7 +371,7 @@ namespace Obdanix.MetaPiping.Specification
                         foreach (FlangePressionItem pression in flange.Items)
                         {
                             TreeView.currentColumns = ColumnsIndex.Columns3;
-                            ExtendedTreeviewItem pressionItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(1956), 3);
+                            ExtendedTreeviewItem pressionItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(1956), 3);
                             pressionItem.Tag = pression;
                             pressionItem.Tag2 = flange;
                             pressionItem.SetControlType(0, ControlType.TextBlock);
@@ -381,7 +381,7 @@ namespace Obdanix.MetaPiping.Specification
                             pressionItem.IsExpanded = !m_Loading;
 
                             TreeView.currentColumns = ColumnsIndex.Columns5;
-                            ExtendedTreeviewItem headerItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(1960), 4);
+                            ExtendedTreeviewItem headerItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(1960), 4);
                             headerItem.Tag = pression;
                             headerItem.Tag2 = flange;
                             for (int column = 0; column < 8; column++)
@@ -392,7 +392,7 @@ namespace Obdanix.MetaPiping.Specification
                             foreach (FlangeTypeItem flangeType in pression.Types)
                             {
                                 TreeView.currentColumns = ColumnsIndex.Columns5;
-                                ExtendedTreeviewItem flangeTypeItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(1964), 4);
+                                ExtendedTreeviewItem flangeTypeItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(1964), 4);
                                 flangeTypeItem.Tag = flangeType;
                                 flangeTypeItem.Tag2 = pression;
                                 flangeTypeItem.SetControlType(0, ControlType.TextBlock);
@@ -407,14 +407,14 @@ namespace Obdanix.MetaPiping.Specification
                                 // row, and the editor's columns 1 to 9 map to the fields in
                                 // InitTextBox.
                                 TreeView.currentColumns = ColumnsIndex.Columns8;
-                                ExtendedTreeviewItem dimensionHeaderItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(1968), 5);
+                                ExtendedTreeviewItem dimensionHeaderItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(1968), 5);
                                 dimensionHeaderItem.Tag = flangeType;
                                 dimensionHeaderItem.Tag2 = pression;
                                 for (int column = 0; column < 10; column++)
                                     dimensionHeaderItem.SetControlType(column, ControlType.TextBlock);
                                 flangeTypeItem.Items.Add(dimensionHeaderItem);
 
-                                ExtendedTreeviewItem dimensionItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(1972), 5);
+                                ExtendedTreeviewItem dimensionItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(1972), 5);
                                 dimensionItem.Tag = flangeType;
                                 dimensionItem.Tag2 = pression;
                                 dimensionItem.SetControlType(0, ControlType.TextBlock);
@@ -429,7 +429,7 @@ namespace Obdanix.MetaPiping.Specification
                 if (m_Library.Type == ComponentType.None || m_Library.Type == ComponentType.Bellow)
                 {
                     TreeView.currentColumns = ColumnsIndex.Columns2;
-                    ExtendedTreeviewItem bellowsItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(1976), 0);
+                    ExtendedTreeviewItem bellowsItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(1976), 0);
                     bellowsItem.SetControlType(0, ControlType.TextBlock);
                     bellowsItem.SetControlType(1, ControlType.Button);
                     TreeView.Items.Add(bellowsItem);
@@ -437,7 +437,7 @@ namespace Obdanix.MetaPiping.Specification
                     foreach (BellowModel bellow in m_Library.Bellows)
                     {
                         TreeView.currentColumns = ColumnsIndex.Columns1;
-                        ExtendedTreeviewItem bellowItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(1980), 1);
+                        ExtendedTreeviewItem bellowItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(1980), 1);
                         bellowItem.Tag = bellow;
                         bellowItem.SetControlType(0, ControlType.TextBlock);
                         bellowItem.SetControlType(1, ControlType.TextBlock);
@@ -446,7 +446,7 @@ namespace Obdanix.MetaPiping.Specification
                         bellowItem.IsExpanded = !m_Loading;
 
                         TreeView.currentColumns = ColumnsIndex.Columns2;
-                        ExtendedTreeviewItem pressionsItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(1984), 2);
+                        ExtendedTreeviewItem pressionsItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(1984), 2);
                         pressionsItem.Tag = bellow;
                         pressionsItem.SetControlType(0, ControlType.TextBlock);
                         pressionsItem.SetControlType(1, ControlType.Button);
@@ -455,7 +455,7 @@ namespace Obdanix.MetaPiping.Specification
                         foreach (BellowPressionItem pression in bellow.Items)
                         {
                             TreeView.currentColumns = ColumnsIndex.Columns3;
-                            ExtendedTreeviewItem pressionItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(1988), 3);
+                            ExtendedTreeviewItem pressionItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(1988), 3);
                             pressionItem.Tag = pression;
                             pressionItem.Tag2 = bellow;
                             pressionItem.SetControlType(0, ControlType.TextBlock);
@@ -465,7 +465,7 @@ namespace Obdanix.MetaPiping.Specification
                             pressionItem.IsExpanded = !m_Loading;
 
                             TreeView.currentColumns = ColumnsIndex.Columns6;
-                            ExtendedTreeviewItem headerItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(1992), 4);
+                            ExtendedTreeviewItem headerItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(1992), 4);
                             headerItem.Tag = pression;
                             headerItem.Tag2 = bellow;
                             for (int column = 0; column < 10; column++)
@@ -477,7 +477,7 @@ namespace Obdanix.MetaPiping.Specification
 
                             foreach (BellowTypeItem bellowType in pression.Items)
                             {
-                                ExtendedTreeviewItem bellowTypeItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(1996), 4);
+                                ExtendedTreeviewItem bellowTypeItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(1996), 4);
                                 bellowTypeItem.Tag = bellowType;
                                 bellowTypeItem.Tag2 = pression;
                                 bellowTypeItem.SetControlType(0, ControlType.TextBlock);
@@ -494,7 +494,7 @@ namespace Obdanix.MetaPiping.Specification
                 if (m_Library.Type == ComponentType.None || m_Library.Type == ComponentType.Socket)
                 {
                     TreeView.currentColumns = ColumnsIndex.Columns2;
-                    ExtendedTreeviewItem socketsItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(2000), 0);
+                    ExtendedTreeviewItem socketsItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(2000), 0);
                     socketsItem.SetControlType(0, ControlType.TextBlock);
                     socketsItem.SetControlType(1, ControlType.Button);
                     TreeView.Items.Add(socketsItem);
@@ -502,7 +502,7 @@ namespace Obdanix.MetaPiping.Specification
                     foreach (SocketModel socket in m_Library.Sockets)
                     {
                         TreeView.currentColumns = ColumnsIndex.Columns1;
-                        ExtendedTreeviewItem socketItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(2004), 1);
+                        ExtendedTreeviewItem socketItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(2004), 1);
                         socketItem.Tag = socket;
                         socketItem.SetControlType(0, ControlType.TextBlock);
                         socketItem.SetControlType(1, ControlType.TextBlock);
@@ -511,7 +511,7 @@ namespace Obdanix.MetaPiping.Specification
                         socketItem.IsExpanded = !m_Loading;
 
                         TreeView.currentColumns = ColumnsIndex.Columns2;
-                        ExtendedTreeviewItem pressionsItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(2008), 2);
+                        ExtendedTreeviewItem pressionsItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(2008), 2);
                         pressionsItem.Tag = socket;
                         pressionsItem.SetControlType(0, ControlType.TextBlock);
                         pressionsItem.SetControlType(1, ControlType.Button);
@@ -520,7 +520,7 @@ namespace Obdanix.MetaPiping.Specification
                         foreach (SocketPressionItem pression in socket.Items)
                         {
                             TreeView.currentColumns = ColumnsIndex.Columns3;
-                            ExtendedTreeviewItem pressionItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(2012), 3);
+                            ExtendedTreeviewItem pressionItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(2012), 3);
                             pressionItem.Tag = pression;
                             pressionItem.Tag2 = socket;
                             pressionItem.SetControlType(0, ControlType.TextBlock);
@@ -530,7 +530,7 @@ namespace Obdanix.MetaPiping.Specification
                             pressionItem.IsExpanded = !m_Loading;
 
                             TreeView.currentColumns = ColumnsIndex.Columns7;
-                            ExtendedTreeviewItem headerItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(2016), 4);
+                            ExtendedTreeviewItem headerItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(2016), 4);
                             headerItem.Tag = pression;
                             headerItem.Tag2 = socket;
                             // Socket rows have five columns, so the button sits in column 5.
@@ -541,7 +541,7 @@ namespace Obdanix.MetaPiping.Specification
 
                             foreach (SocketTypeItem socketType in pression.Items)
                             {
-                                ExtendedTreeviewItem socketTypeItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(2020), 4);
+                                ExtendedTreeviewItem socketTypeItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(2020), 4);
                                 socketTypeItem.Tag = socketType;
                                 socketTypeItem.Tag2 = pression;
                                 socketTypeItem.SetControlType(0, ControlType.TextBlock);
@@ -571,12 +571,12 @@ namespace Obdanix.MetaPiping.Specification
             if (!MethodDispatcher.DeleteEvent(352) || name == null)
                 return;
 
-            if (name == MethodDispatcher.AddEvent(60))
+            if (name == MethodDispatcher.HiddenString(60))
             {
-                textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(60));
+                textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(60));
                 textBlock.FontWeight = FontWeights.Bold;
             }
-            else if (name == MethodDispatcher.AddEvent(372))
+            else if (name == MethodDispatcher.HiddenString(372))
             {
                 // Column 0 holds the row label and the other text column holds the current pipe
                 // library name.
@@ -586,42 +586,42 @@ namespace Obdanix.MetaPiping.Specification
                 }
                 else
                 {
-                    textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(412));
+                    textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(412));
                     textBlock.FontWeight = FontWeights.Bold;
                 }
             }
-            else if (name == MethodDispatcher.AddEvent(376))
+            else if (name == MethodDispatcher.HiddenString(376))
             {
                 if (column != 0)
                 {
                     textBlock.Foreground = m_HeaderBrush;
                     // Any unit system other than Metric shows the second label.
                     textBlock.Text = m_Library.Units == UNITSYSTEM.Metric
-                        ? m_Application.GetTranslated(MethodDispatcher.AddEvent(420))
-                        : m_Application.GetTranslated(MethodDispatcher.AddEvent(416));
+                        ? m_Application.GetTranslated(MethodDispatcher.HiddenString(420))
+                        : m_Application.GetTranslated(MethodDispatcher.HiddenString(416));
                 }
                 else
                 {
-                    textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(68));
+                    textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(68));
                     textBlock.FontWeight = FontWeights.Bold;
                 }
             }
-            else if (name == MethodDispatcher.AddEvent(64))
+            else if (name == MethodDispatcher.HiddenString(64))
             {
                 // For the type row only the label column is text here. Column 1 is the combo box.
                 if (column == 0)
                 {
-                    textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(64));
+                    textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(64));
                     textBlock.FontWeight = FontWeights.Bold;
                 }
             }
-            else if (name == MethodDispatcher.AddEvent(1924) || name == MethodDispatcher.AddEvent(1396)
-                || name == MethodDispatcher.AddEvent(1976) || name == MethodDispatcher.AddEvent(2000))
+            else if (name == MethodDispatcher.HiddenString(1924) || name == MethodDispatcher.HiddenString(1396)
+                || name == MethodDispatcher.HiddenString(1976) || name == MethodDispatcher.HiddenString(2000))
             {
                 textBlock.Text = m_Application.GetTranslated(name);
                 textBlock.FontWeight = FontWeights.Bold;
             }
-            else if (name == MethodDispatcher.AddEvent(1928))
+            else if (name == MethodDispatcher.HiddenString(1928))
             {
                 if (column == 0)
                 {
@@ -630,7 +630,7 @@ namespace Obdanix.MetaPiping.Specification
                     textBlock.FontWeight = FontWeights.Bold;
                 }
             }
-            else if (name == MethodDispatcher.AddEvent(1404))
+            else if (name == MethodDispatcher.HiddenString(1404))
             {
                 if (column == 0)
                 {
@@ -639,7 +639,7 @@ namespace Obdanix.MetaPiping.Specification
                     textBlock.FontWeight = FontWeights.Bold;
                 }
             }
-            else if (name == MethodDispatcher.AddEvent(1980))
+            else if (name == MethodDispatcher.HiddenString(1980))
             {
                 if (column == 0)
                 {
@@ -648,7 +648,7 @@ namespace Obdanix.MetaPiping.Specification
                     textBlock.FontWeight = FontWeights.Bold;
                 }
             }
-            else if (name == MethodDispatcher.AddEvent(2004))
+            else if (name == MethodDispatcher.HiddenString(2004))
             {
                 if (column == 0)
                 {
@@ -657,17 +657,17 @@ namespace Obdanix.MetaPiping.Specification
                     textBlock.FontWeight = FontWeights.Bold;
                 }
             }
-            else if (name == MethodDispatcher.AddEvent(1932) || name == MethodDispatcher.AddEvent(1952)
-                || name == MethodDispatcher.AddEvent(1984) || name == MethodDispatcher.AddEvent(2008))
+            else if (name == MethodDispatcher.HiddenString(1932) || name == MethodDispatcher.HiddenString(1952)
+                || name == MethodDispatcher.HiddenString(1984) || name == MethodDispatcher.HiddenString(2008))
             {
-                textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2024));
+                textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(2024));
             }
-            else if (name == MethodDispatcher.AddEvent(1936) || name == MethodDispatcher.AddEvent(1956)
-                || name == MethodDispatcher.AddEvent(1988) || name == MethodDispatcher.AddEvent(2012))
+            else if (name == MethodDispatcher.HiddenString(1936) || name == MethodDispatcher.HiddenString(1956)
+                || name == MethodDispatcher.HiddenString(1988) || name == MethodDispatcher.HiddenString(2012))
             {
-                textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(1268));
+                textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(1268));
             }
-            else if (name == MethodDispatcher.AddEvent(1940))
+            else if (name == MethodDispatcher.HiddenString(1940))
             {
                 // Column 0 of header rows stays empty, and titles start at column 1 to line up
                 // with the type rows below.
@@ -675,164 +675,164 @@ namespace Obdanix.MetaPiping.Specification
                 switch (column)
                 {
                     case 1:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(64));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(64));
                         break;
                     case 2:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(1544));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(1544));
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
                         break;
                     case 3:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(1532));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(1532));
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Mass);
                         break;
                     case 4:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2028));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(2028));
                         break;
                     case 5:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2032));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(2032));
                         break;
                     case 6:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2036));
-                        textBlock.ToolTip = m_Application.GetTranslated(MethodDispatcher.AddEvent(2040));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(2036));
+                        textBlock.ToolTip = m_Application.GetTranslated(MethodDispatcher.HiddenString(2040));
                         break;
                     case 7:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(1308));
-                        textBlock.ToolTip = m_Application.GetTranslated(MethodDispatcher.AddEvent(2040));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(1308));
+                        textBlock.ToolTip = m_Application.GetTranslated(MethodDispatcher.HiddenString(2040));
                         break;
                 }
             }
-            else if (name == MethodDispatcher.AddEvent(1960))
+            else if (name == MethodDispatcher.HiddenString(1960))
             {
                 textBlock.Foreground = m_HeaderBrush;
                 switch (column)
                 {
                     case 1:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(64));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(64));
                         break;
                     case 2:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(1544));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(1544));
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
                         break;
                     case 3:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(1532));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(1532));
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Mass);
                         break;
                     case 4:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2028));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(2028));
                         break;
                     case 5:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2044));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(2044));
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 6:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2048));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(2048));
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 7:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(1308));
-                        textBlock.ToolTip = m_Application.GetTranslated(MethodDispatcher.AddEvent(2040));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(1308));
+                        textBlock.ToolTip = m_Application.GetTranslated(MethodDispatcher.HiddenString(2040));
                         break;
                 }
             }
-            else if (name == MethodDispatcher.AddEvent(1968))
+            else if (name == MethodDispatcher.HiddenString(1968))
             {
                 textBlock.Foreground = m_HeaderBrush;
                 switch (column)
                 {
                     case 2:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(116));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(116));
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 3:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2052));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(2052));
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 4:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2056));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(2056));
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 5:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2060));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(2060));
                         break;
                     case 6:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2064));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(2064));
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 7:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2068));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(2068));
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 8:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2072));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(2072));
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 9:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2076));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(2076));
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                 }
             }
-            else if (name == MethodDispatcher.AddEvent(1992))
+            else if (name == MethodDispatcher.HiddenString(1992))
             {
                 textBlock.Foreground = m_HeaderBrush;
                 switch (column)
                 {
                     case 1:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(64));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(64));
                         break;
                     case 2:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(1544));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(1544));
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
                         break;
                     case 3:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(1532));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(1532));
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Mass);
                         break;
                     case 4:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2080));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(2080));
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Area);
                         break;
                     case 5:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2084));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(2084));
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.TranslationStiffness);
                         break;
                     case 6:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2088));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(2088));
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.TranslationStiffness);
                         break;
                     case 7:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2092));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(2092));
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.RotationStiffness);
                         break;
                     case 8:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2096));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(2096));
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.RotationStiffness);
                         break;
                     case 9:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(1308));
-                        textBlock.ToolTip = m_Application.GetTranslated(MethodDispatcher.AddEvent(2040));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(1308));
+                        textBlock.ToolTip = m_Application.GetTranslated(MethodDispatcher.HiddenString(2040));
                         break;
                 }
             }
-            else if (name == MethodDispatcher.AddEvent(2016))
+            else if (name == MethodDispatcher.HiddenString(2016))
             {
                 textBlock.Foreground = m_HeaderBrush;
                 switch (column)
                 {
                     case 1:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(1544));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(1544));
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
                         break;
                     case 2:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(1532));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(1532));
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Mass);
                         break;
                     case 3:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(2028));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(2028));
                         break;
                     case 4:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(1308));
-                        textBlock.ToolTip = m_Application.GetTranslated(MethodDispatcher.AddEvent(2040));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(1308));
+                        textBlock.ToolTip = m_Application.GetTranslated(MethodDispatcher.HiddenString(2040));
                         break;
                 }
             }
@@ -847,27 +847,27 @@ namespace Obdanix.MetaPiping.Specification
             if (!MethodDispatcher.DeleteEvent(356) || name == null)
                 return;
 
-            if (name == MethodDispatcher.AddEvent(60))
+            if (name == MethodDispatcher.HiddenString(60))
             {
                 textBox.Text = m_Library.Name;
             }
-            else if (name == MethodDispatcher.AddEvent(1936))
+            else if (name == MethodDispatcher.HiddenString(1936))
             {
                 textBox.Text = ((ValvePressionItem)item.Tag).PN;
             }
-            else if (name == MethodDispatcher.AddEvent(1956))
+            else if (name == MethodDispatcher.HiddenString(1956))
             {
                 textBox.Text = ((FlangePressionItem)item.Tag).PN;
             }
-            else if (name == MethodDispatcher.AddEvent(1988))
+            else if (name == MethodDispatcher.HiddenString(1988))
             {
                 textBox.Text = ((BellowPressionItem)item.Tag).PN;
             }
-            else if (name == MethodDispatcher.AddEvent(2012))
+            else if (name == MethodDispatcher.HiddenString(2012))
             {
                 textBox.Text = ((SocketPressionItem)item.Tag).PN;
             }
-            else if (name == MethodDispatcher.AddEvent(1944))
+            else if (name == MethodDispatcher.HiddenString(1944))
             {
                 ValveTypeItem valveType = (ValveTypeItem)item.Tag;
                 switch (column)
@@ -888,7 +888,7 @@ namespace Obdanix.MetaPiping.Specification
                         break;
                 }
             }
-            else if (name == MethodDispatcher.AddEvent(1964))
+            else if (name == MethodDispatcher.HiddenString(1964))
             {
                 FlangeTypeItem flangeType = (FlangeTypeItem)item.Tag;
                 switch (column)
@@ -913,7 +913,7 @@ namespace Obdanix.MetaPiping.Specification
                         break;
                 }
             }
-            else if (name == MethodDispatcher.AddEvent(1972))
+            else if (name == MethodDispatcher.HiddenString(1972))
             {
                 FlangeTypeItem flangeType = (FlangeTypeItem)item.Tag;
                 switch (column)
@@ -944,7 +944,7 @@ namespace Obdanix.MetaPiping.Specification
                         break;
                 }
             }
-            else if (name == MethodDispatcher.AddEvent(1996))
+            else if (name == MethodDispatcher.HiddenString(1996))
             {
                 BellowTypeItem bellowType = (BellowTypeItem)item.Tag;
                 switch (column)
@@ -975,7 +975,7 @@ namespace Obdanix.MetaPiping.Specification
                         break;
                 }
             }
-            else if (name == MethodDispatcher.AddEvent(2020))
+            else if (name == MethodDispatcher.HiddenString(2020))
             {
                 SocketTypeItem socketType = (SocketTypeItem)item.Tag;
                 switch (column)
@@ -1007,26 +1007,26 @@ namespace Obdanix.MetaPiping.Specification
 
             comboBox.Items.Clear();
 
-            if (name == MethodDispatcher.AddEvent(64))
+            if (name == MethodDispatcher.HiddenString(64))
             {
-                comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.AddEvent(1780)));
-                comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.AddEvent(1924)));
-                comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.AddEvent(1396)));
-                comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.AddEvent(1976)));
-                comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.AddEvent(2000)));
+                comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.HiddenString(1780)));
+                comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.HiddenString(1924)));
+                comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.HiddenString(1396)));
+                comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.HiddenString(1976)));
+                comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.HiddenString(2000)));
                 // The list starts with one extra entry before the component types, so index = Type
                 // + 1. Type value -1 shows index 0, and value 0 shows index 1. ComboBoxChanged
                 // subtracts the 1 again.
                 comboBox.SelectedIndex = (int)m_Library.Type + 1;
             }
-            else if (name == MethodDispatcher.AddEvent(1944))
+            else if (name == MethodDispatcher.HiddenString(1944))
             {
                 ValveTypeItem valveType = (ValveTypeItem)item.Tag;
                 if (column == 1)
                 {
-                    comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.AddEvent(2100)));
-                    comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.AddEvent(2104)));
-                    comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.AddEvent(2108)));
+                    comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.HiddenString(2100)));
+                    comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.HiddenString(2104)));
+                    comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.HiddenString(2108)));
                     // The valve type is stored as the raw list index 0 to 2.
                     comboBox.SelectedIndex = valveType.Type;
                 }
@@ -1040,14 +1040,14 @@ namespace Obdanix.MetaPiping.Specification
                     comboBox.SelectedItem = ConnectionHelper.GetConnectionTypeString(m_Application, valveType.Connection);
                 }
             }
-            else if (name == MethodDispatcher.AddEvent(1964))
+            else if (name == MethodDispatcher.HiddenString(1964))
             {
                 FlangeTypeItem flangeType = (FlangeTypeItem)item.Tag;
                 foreach (string text in PipeFlange.GetFlangeTypeTexts())
                     comboBox.Items.Add(m_Application.GetTranslated(text));
                 comboBox.SelectedIndex = (int)flangeType.Type;
             }
-            else if (name == MethodDispatcher.AddEvent(1996))
+            else if (name == MethodDispatcher.HiddenString(1996))
             {
                 BellowTypeItem bellowType = (BellowTypeItem)item.Tag;
                 foreach (string text in BellowModel.GetBellowTypeTexts())
@@ -1060,7 +1060,7 @@ namespace Obdanix.MetaPiping.Specification
 
         private void InitCheckBox(ExtendedTreeviewItem item, CheckBox checkBox, string name, int column)
         {
-            if (name != MethodDispatcher.AddEvent(1944))
+            if (name != MethodDispatcher.HiddenString(1944))
                 return;
 
             ValveTypeItem valveType = (ValveTypeItem)item.Tag;
@@ -1081,22 +1081,22 @@ namespace Obdanix.MetaPiping.Specification
                 return;
 
             string source;
-            if (name == MethodDispatcher.AddEvent(1928) || name == MethodDispatcher.AddEvent(1404)
-                || name == MethodDispatcher.AddEvent(1980) || name == MethodDispatcher.AddEvent(2004)
-                || name == MethodDispatcher.AddEvent(1936) || name == MethodDispatcher.AddEvent(1956)
-                || name == MethodDispatcher.AddEvent(1988) || name == MethodDispatcher.AddEvent(2012)
-                || name == MethodDispatcher.AddEvent(1944) || name == MethodDispatcher.AddEvent(1964)
-                || name == MethodDispatcher.AddEvent(1996) || name == MethodDispatcher.AddEvent(2020))
-                source = MethodDispatcher.AddEvent(344);
-            else if (name == MethodDispatcher.AddEvent(1924) || name == MethodDispatcher.AddEvent(1396)
-                || name == MethodDispatcher.AddEvent(1976) || name == MethodDispatcher.AddEvent(2000)
-                || name == MethodDispatcher.AddEvent(1932) || name == MethodDispatcher.AddEvent(1952)
-                || name == MethodDispatcher.AddEvent(1984) || name == MethodDispatcher.AddEvent(2008)
-                || name == MethodDispatcher.AddEvent(1940) || name == MethodDispatcher.AddEvent(1960)
-                || name == MethodDispatcher.AddEvent(1992) || name == MethodDispatcher.AddEvent(2016))
-                source = MethodDispatcher.AddEvent(340);
-            else if (name == MethodDispatcher.AddEvent(372))
-                source = MethodDispatcher.AddEvent(504);
+            if (name == MethodDispatcher.HiddenString(1928) || name == MethodDispatcher.HiddenString(1404)
+                || name == MethodDispatcher.HiddenString(1980) || name == MethodDispatcher.HiddenString(2004)
+                || name == MethodDispatcher.HiddenString(1936) || name == MethodDispatcher.HiddenString(1956)
+                || name == MethodDispatcher.HiddenString(1988) || name == MethodDispatcher.HiddenString(2012)
+                || name == MethodDispatcher.HiddenString(1944) || name == MethodDispatcher.HiddenString(1964)
+                || name == MethodDispatcher.HiddenString(1996) || name == MethodDispatcher.HiddenString(2020))
+                source = MethodDispatcher.HiddenString(344);
+            else if (name == MethodDispatcher.HiddenString(1924) || name == MethodDispatcher.HiddenString(1396)
+                || name == MethodDispatcher.HiddenString(1976) || name == MethodDispatcher.HiddenString(2000)
+                || name == MethodDispatcher.HiddenString(1932) || name == MethodDispatcher.HiddenString(1952)
+                || name == MethodDispatcher.HiddenString(1984) || name == MethodDispatcher.HiddenString(2008)
+                || name == MethodDispatcher.HiddenString(1940) || name == MethodDispatcher.HiddenString(1960)
+                || name == MethodDispatcher.HiddenString(1992) || name == MethodDispatcher.HiddenString(2016))
+                source = MethodDispatcher.HiddenString(340);
+            else if (name == MethodDispatcher.HiddenString(372))
+                source = MethodDispatcher.HiddenString(504);
             else
                 return;
 
@@ -1115,7 +1115,7 @@ namespace Obdanix.MetaPiping.Specification
 
         private void InitImage(ExtendedTreeviewItem item, Image image, string name, int column)
         {
-            image.Source = WPFUtils.CreateBitmapImage(MethodDispatcher.AddEvent(2112));
+            image.Source = WPFUtils.CreateBitmapImage(MethodDispatcher.HiddenString(2112));
             image.Stretch = Stretch.None;
         }
 
@@ -1130,32 +1130,32 @@ namespace Obdanix.MetaPiping.Specification
                 return;
 
             double value;
-            if (name == MethodDispatcher.AddEvent(60))
+            if (name == MethodDispatcher.HiddenString(60))
             {
                 m_Library.Name = textBox.Text;
                 m_Library.SaveToFile(m_FilePath);
             }
-            else if (name == MethodDispatcher.AddEvent(1936))
+            else if (name == MethodDispatcher.HiddenString(1936))
             {
                 ((ValvePressionItem)item.Tag).PN = textBox.Text;
                 m_Library.SaveToFile(m_FilePath);
             }
-            else if (name == MethodDispatcher.AddEvent(1956))
+            else if (name == MethodDispatcher.HiddenString(1956))
             {
                 ((FlangePressionItem)item.Tag).PN = textBox.Text;
                 m_Library.SaveToFile(m_FilePath);
             }
-            else if (name == MethodDispatcher.AddEvent(1988))
+            else if (name == MethodDispatcher.HiddenString(1988))
             {
                 ((BellowPressionItem)item.Tag).PN = textBox.Text;
                 m_Library.SaveToFile(m_FilePath);
             }
-            else if (name == MethodDispatcher.AddEvent(2012))
+            else if (name == MethodDispatcher.HiddenString(2012))
             {
                 ((SocketPressionItem)item.Tag).PN = textBox.Text;
                 m_Library.SaveToFile(m_FilePath);
             }
-            else if (name == MethodDispatcher.AddEvent(1944))
+            else if (name == MethodDispatcher.HiddenString(1944))
             {
                 ValveTypeItem valveType = (ValveTypeItem)item.Tag;
                 double.TryParse(textBox.Text, out value);
@@ -1176,7 +1176,7 @@ namespace Obdanix.MetaPiping.Specification
                 }
                 m_Library.SaveToFile(m_FilePath);
             }
-            else if (name == MethodDispatcher.AddEvent(1964))
+            else if (name == MethodDispatcher.HiddenString(1964))
             {
                 FlangeTypeItem flangeType = (FlangeTypeItem)item.Tag;
                 double.TryParse(textBox.Text, out value);
@@ -1203,7 +1203,7 @@ namespace Obdanix.MetaPiping.Specification
                 }
                 m_Library.SaveToFile(m_FilePath);
             }
-            else if (name == MethodDispatcher.AddEvent(1972))
+            else if (name == MethodDispatcher.HiddenString(1972))
             {
                 FlangeTypeItem flangeType = (FlangeTypeItem)item.Tag;
                 double.TryParse(textBox.Text, out value);
@@ -1238,7 +1238,7 @@ namespace Obdanix.MetaPiping.Specification
                 }
                 m_Library.SaveToFile(m_FilePath);
             }
-            else if (name == MethodDispatcher.AddEvent(1996))
+            else if (name == MethodDispatcher.HiddenString(1996))
             {
                 BellowTypeItem bellowType = (BellowTypeItem)item.Tag;
                 double.TryParse(textBox.Text, out value);
@@ -1271,7 +1271,7 @@ namespace Obdanix.MetaPiping.Specification
                 }
                 m_Library.SaveToFile(m_FilePath);
             }
-            else if (name == MethodDispatcher.AddEvent(2020))
+            else if (name == MethodDispatcher.HiddenString(2020))
             {
                 SocketTypeItem socketType = (SocketTypeItem)item.Tag;
                 double.TryParse(textBox.Text, out value);
@@ -1303,7 +1303,7 @@ namespace Obdanix.MetaPiping.Specification
             if (!MethodDispatcher.DeleteEvent(372) || m_Building)
                 return;
 
-            if (name == MethodDispatcher.AddEvent(64))
+            if (name == MethodDispatcher.HiddenString(64))
             {
                 // This reverses the +1 offset from InitComboBox. For example, index 0 gives type
                 // -1 and index 2 gives type 1.
@@ -1311,7 +1311,7 @@ namespace Obdanix.MetaPiping.Specification
                 m_Library.SaveToFile(m_FilePath);
                 BuildTree();
             }
-            else if (name == MethodDispatcher.AddEvent(1944))
+            else if (name == MethodDispatcher.HiddenString(1944))
             {
                 ValveTypeItem valveType = (ValveTypeItem)item.Tag;
                 if (column == 1)
@@ -1323,13 +1323,13 @@ namespace Obdanix.MetaPiping.Specification
                 // valve type changes.
                 BuildTree();
             }
-            else if (name == MethodDispatcher.AddEvent(1964))
+            else if (name == MethodDispatcher.HiddenString(1964))
             {
                 ((FlangeTypeItem)item.Tag).Type = (FlangeType)comboBox.SelectedIndex;
                 m_Library.SaveToFile(m_FilePath);
                 BuildTree();
             }
-            else if (name == MethodDispatcher.AddEvent(1996))
+            else if (name == MethodDispatcher.HiddenString(1996))
             {
                 ((BellowTypeItem)item.Tag).Type = (BellowType)(comboBox.SelectedIndex + 1);
                 m_Library.SaveToFile(m_FilePath);
@@ -1339,7 +1339,7 @@ namespace Obdanix.MetaPiping.Specification
 
         private void CheckBoxChecked(ExtendedTreeviewItem item, CheckBox checkBox, string name, int column)
         {
-            if (m_Building || name != MethodDispatcher.AddEvent(1944))
+            if (m_Building || name != MethodDispatcher.HiddenString(1944))
                 return;
 
             ValveTypeItem valveType = (ValveTypeItem)item.Tag;
@@ -1358,13 +1358,13 @@ namespace Obdanix.MetaPiping.Specification
             if (MethodDispatcher.DeleteEvent(376) || m_Building || name == null)
                 return;
 
-            if (name == MethodDispatcher.AddEvent(372))
+            if (name == MethodDispatcher.HiddenString(372))
             {
                 List<string> libraries = new PipingLibraryViewModel(m_Application).GetPipeLibraries();
                 // With no pipe libraries there is nothing to choose, so the dialog is not shown.
                 if (libraries.Count <= 0)
                     return;
-                int index = new ComboWindow().ShowModal(MethodDispatcher.AddEvent(264), MethodDispatcher.AddEvent(512), libraries, 0, MethodDispatcher.AddEvent(516), MethodDispatcher.AddEvent(520));
+                int index = new ComboWindow().ShowModal(MethodDispatcher.HiddenString(264), MethodDispatcher.HiddenString(512), libraries, 0, MethodDispatcher.HiddenString(516), MethodDispatcher.HiddenString(520));
                 // Cancelling returns a negative index. Picking the library already in use changes
                 // nothing and keeps existing components.
                 if (index <= -1 || m_Library.PipeLibrary == libraries[index])
@@ -1382,7 +1382,7 @@ namespace Obdanix.MetaPiping.Specification
                 m_Library.SaveToFile(m_FilePath);
                 BuildTree();
             }
-            else if (name == MethodDispatcher.AddEvent(1924))
+            else if (name == MethodDispatcher.HiddenString(1924))
             {
                 // Adding needs a loaded pipe library to offer sizes. Without one the button does
                 // nothing.
@@ -1391,106 +1391,106 @@ namespace Obdanix.MetaPiping.Specification
                 // The large limit passes every pipe size, so the whole list is offered in
                 // ascending order.
                 List<string> sizes = m_PipingLibrary.GetAscendantPipeSizes(99999999d);
-                int index = new ComboWindow().ShowModal(MethodDispatcher.AddEvent(264), MethodDispatcher.AddEvent(524), sizes, 0, MethodDispatcher.AddEvent(516), MethodDispatcher.AddEvent(520));
+                int index = new ComboWindow().ShowModal(MethodDispatcher.HiddenString(264), MethodDispatcher.HiddenString(524), sizes, 0, MethodDispatcher.HiddenString(516), MethodDispatcher.HiddenString(520));
                 if (index <= -1)
                     return;
                 m_Library.Valves.Add(new ValveModel() { DN = sizes[index] });
                 m_Library.SaveToFile(m_FilePath);
                 BuildTree();
             }
-            else if (name == MethodDispatcher.AddEvent(1396))
+            else if (name == MethodDispatcher.HiddenString(1396))
             {
                 if (m_PipingLibrary == null)
                     return;
                 List<string> sizes = m_PipingLibrary.GetAscendantPipeSizes(99999999d);
-                int index = new ComboWindow().ShowModal(MethodDispatcher.AddEvent(264), MethodDispatcher.AddEvent(524), sizes, 0, MethodDispatcher.AddEvent(516), MethodDispatcher.AddEvent(520));
+                int index = new ComboWindow().ShowModal(MethodDispatcher.HiddenString(264), MethodDispatcher.HiddenString(524), sizes, 0, MethodDispatcher.HiddenString(516), MethodDispatcher.HiddenString(520));
                 if (index <= -1)
                     return;
                 m_Library.Flanges.Add(new PipeFlange(sizes[index]));
                 m_Library.SaveToFile(m_FilePath);
                 BuildTree();
             }
-            else if (name == MethodDispatcher.AddEvent(1976))
+            else if (name == MethodDispatcher.HiddenString(1976))
             {
                 if (m_PipingLibrary == null)
                     return;
                 List<string> sizes = m_PipingLibrary.GetAscendantPipeSizes(99999999d);
-                int index = new ComboWindow().ShowModal(MethodDispatcher.AddEvent(264), MethodDispatcher.AddEvent(524), sizes, 0, MethodDispatcher.AddEvent(516), MethodDispatcher.AddEvent(520));
+                int index = new ComboWindow().ShowModal(MethodDispatcher.HiddenString(264), MethodDispatcher.HiddenString(524), sizes, 0, MethodDispatcher.HiddenString(516), MethodDispatcher.HiddenString(520));
                 if (index <= -1)
                     return;
                 m_Library.Bellows.Add(new BellowModel() { DN = sizes[index] });
                 m_Library.SaveToFile(m_FilePath);
                 BuildTree();
             }
-            else if (name == MethodDispatcher.AddEvent(2000))
+            else if (name == MethodDispatcher.HiddenString(2000))
             {
                 if (m_PipingLibrary == null)
                     return;
                 List<string> sizes = m_PipingLibrary.GetAscendantPipeSizes(99999999d);
-                int index = new ComboWindow().ShowModal(MethodDispatcher.AddEvent(264), MethodDispatcher.AddEvent(524), sizes, 0, MethodDispatcher.AddEvent(516), MethodDispatcher.AddEvent(520));
+                int index = new ComboWindow().ShowModal(MethodDispatcher.HiddenString(264), MethodDispatcher.HiddenString(524), sizes, 0, MethodDispatcher.HiddenString(516), MethodDispatcher.HiddenString(520));
                 if (index <= -1)
                     return;
                 m_Library.Sockets.Add(new SocketModel() { DN = sizes[index] });
                 m_Library.SaveToFile(m_FilePath);
                 BuildTree();
             }
-            else if (name == MethodDispatcher.AddEvent(1928))
+            else if (name == MethodDispatcher.HiddenString(1928))
             {
                 ValveModel valve = (ValveModel)item.Tag;
                 m_Library.Valves.Remove(valve);
                 m_Library.SaveToFile(m_FilePath);
                 BuildTree();
             }
-            else if (name == MethodDispatcher.AddEvent(1404))
+            else if (name == MethodDispatcher.HiddenString(1404))
             {
                 PipeFlange flange = (PipeFlange)item.Tag;
                 m_Library.Flanges.Remove(flange);
                 m_Library.SaveToFile(m_FilePath);
                 BuildTree();
             }
-            else if (name == MethodDispatcher.AddEvent(1980))
+            else if (name == MethodDispatcher.HiddenString(1980))
             {
                 BellowModel bellow = (BellowModel)item.Tag;
                 m_Library.Bellows.Remove(bellow);
                 m_Library.SaveToFile(m_FilePath);
                 BuildTree();
             }
-            else if (name == MethodDispatcher.AddEvent(2004))
+            else if (name == MethodDispatcher.HiddenString(2004))
             {
                 SocketModel socket = (SocketModel)item.Tag;
                 m_Library.Sockets.Remove(socket);
                 m_Library.SaveToFile(m_FilePath);
                 BuildTree();
             }
-            else if (name == MethodDispatcher.AddEvent(1932))
+            else if (name == MethodDispatcher.HiddenString(1932))
             {
                 ValveModel valve = (ValveModel)item.Tag;
                 valve.Items.Add(new ValvePressionItem());
                 m_Library.SaveToFile(m_FilePath);
                 BuildTree();
             }
-            else if (name == MethodDispatcher.AddEvent(1952))
+            else if (name == MethodDispatcher.HiddenString(1952))
             {
                 PipeFlange flange = (PipeFlange)item.Tag;
                 flange.Items.Add(new FlangePressionItem(""));
                 m_Library.SaveToFile(m_FilePath);
                 BuildTree();
             }
-            else if (name == MethodDispatcher.AddEvent(1984))
+            else if (name == MethodDispatcher.HiddenString(1984))
             {
                 BellowModel bellow = (BellowModel)item.Tag;
                 bellow.Items.Add(new BellowPressionItem());
                 m_Library.SaveToFile(m_FilePath);
                 BuildTree();
             }
-            else if (name == MethodDispatcher.AddEvent(2008))
+            else if (name == MethodDispatcher.HiddenString(2008))
             {
                 SocketModel socket = (SocketModel)item.Tag;
                 socket.Items.Add(new SocketPressionItem());
                 m_Library.SaveToFile(m_FilePath);
                 BuildTree();
             }
-            else if (name == MethodDispatcher.AddEvent(1936))
+            else if (name == MethodDispatcher.HiddenString(1936))
             {
                 ValvePressionItem pression = (ValvePressionItem)item.Tag;
                 ValveModel valve = (ValveModel)item.Tag2;
@@ -1500,7 +1500,7 @@ namespace Obdanix.MetaPiping.Specification
                 m_Library.SaveToFile(m_FilePath);
                 BuildTree();
             }
-            else if (name == MethodDispatcher.AddEvent(1956))
+            else if (name == MethodDispatcher.HiddenString(1956))
             {
                 FlangePressionItem pression = (FlangePressionItem)item.Tag;
                 PipeFlange flange = (PipeFlange)item.Tag2;
@@ -1508,7 +1508,7 @@ namespace Obdanix.MetaPiping.Specification
                 m_Library.SaveToFile(m_FilePath);
                 BuildTree();
             }
-            else if (name == MethodDispatcher.AddEvent(1988))
+            else if (name == MethodDispatcher.HiddenString(1988))
             {
                 BellowPressionItem pression = (BellowPressionItem)item.Tag;
                 BellowModel bellow = (BellowModel)item.Tag2;
@@ -1516,7 +1516,7 @@ namespace Obdanix.MetaPiping.Specification
                 m_Library.SaveToFile(m_FilePath);
                 BuildTree();
             }
-            else if (name == MethodDispatcher.AddEvent(2012))
+            else if (name == MethodDispatcher.HiddenString(2012))
             {
                 SocketPressionItem pression = (SocketPressionItem)item.Tag;
                 SocketModel socket = (SocketModel)item.Tag2;
@@ -1524,14 +1524,14 @@ namespace Obdanix.MetaPiping.Specification
                 m_Library.SaveToFile(m_FilePath);
                 BuildTree();
             }
-            else if (name == MethodDispatcher.AddEvent(1940))
+            else if (name == MethodDispatcher.HiddenString(1940))
             {
                 ValvePressionItem pression = (ValvePressionItem)item.Tag;
                 pression.Items.Add(new ValveTypeItem());
                 m_Library.SaveToFile(m_FilePath);
                 BuildTree();
             }
-            else if (name == MethodDispatcher.AddEvent(1960))
+            else if (name == MethodDispatcher.HiddenString(1960))
             {
                 FlangePressionItem pression = (FlangePressionItem)item.Tag;
                 // A new flange type starts with the enum's default value, which InitComboBox shows
@@ -1540,21 +1540,21 @@ namespace Obdanix.MetaPiping.Specification
                 m_Library.SaveToFile(m_FilePath);
                 BuildTree();
             }
-            else if (name == MethodDispatcher.AddEvent(1992))
+            else if (name == MethodDispatcher.HiddenString(1992))
             {
                 BellowPressionItem pression = (BellowPressionItem)item.Tag;
                 pression.Items.Add(new BellowTypeItem());
                 m_Library.SaveToFile(m_FilePath);
                 BuildTree();
             }
-            else if (name == MethodDispatcher.AddEvent(2016))
+            else if (name == MethodDispatcher.HiddenString(2016))
             {
                 SocketPressionItem pression = (SocketPressionItem)item.Tag;
                 pression.Items.Add(new SocketTypeItem());
                 m_Library.SaveToFile(m_FilePath);
                 BuildTree();
             }
-            else if (name == MethodDispatcher.AddEvent(1944))
+            else if (name == MethodDispatcher.HiddenString(1944))
             {
                 ValveTypeItem valveType = (ValveTypeItem)item.Tag;
                 ValvePressionItem pression = (ValvePressionItem)item.Tag2;
@@ -1564,7 +1564,7 @@ namespace Obdanix.MetaPiping.Specification
                 m_Library.SaveToFile(m_FilePath);
                 BuildTree();
             }
-            else if (name == MethodDispatcher.AddEvent(1964))
+            else if (name == MethodDispatcher.HiddenString(1964))
             {
                 FlangeTypeItem flangeType = (FlangeTypeItem)item.Tag;
                 FlangePressionItem pression = (FlangePressionItem)item.Tag2;
@@ -1572,7 +1572,7 @@ namespace Obdanix.MetaPiping.Specification
                 m_Library.SaveToFile(m_FilePath);
                 BuildTree();
             }
-            else if (name == MethodDispatcher.AddEvent(1996))
+            else if (name == MethodDispatcher.HiddenString(1996))
             {
                 BellowTypeItem bellowType = (BellowTypeItem)item.Tag;
                 BellowPressionItem pression = (BellowPressionItem)item.Tag2;
@@ -1580,7 +1580,7 @@ namespace Obdanix.MetaPiping.Specification
                 m_Library.SaveToFile(m_FilePath);
                 BuildTree();
             }
-            else if (name == MethodDispatcher.AddEvent(2020))
+            else if (name == MethodDispatcher.HiddenString(2020))
             {
                 SocketTypeItem socketType = (SocketTypeItem)item.Tag;
                 SocketPressionItem pression = (SocketPressionItem)item.Tag2;

@@ -50,7 +50,7 @@ namespace Obdanix.MetaPiping.Specification
                     switch (key[0])
                     {
                         case 'E':
-                            if (key == MethodDispatcher.AddEvent(2156))
+                            if (key == MethodDispatcher.HiddenString(2156))
                             {
                                 MaterialModel localModel = (MaterialModel)treeItem.Tag;
                                 state.text.Text = localModel.HDPE_EX.ToString();
@@ -60,7 +60,7 @@ namespace Obdanix.MetaPiping.Specification
                             }
                             break;
                         case 'R':
-                            if (key == MethodDispatcher.AddEvent(1720))
+                            if (key == MethodDispatcher.HiddenString(1720))
                             {
                                 MaterialModel localModel = (MaterialModel)treeItem.Tag;
                                 state.text.Text = localModel.RO.ToString();
@@ -69,7 +69,7 @@ namespace Obdanix.MetaPiping.Specification
                             }
                             break;
                         case 'S':
-                            if (key == MethodDispatcher.AddEvent(1724))
+                            if (key == MethodDispatcher.HiddenString(1724))
                             {
                                 MaterialModel localModel = (MaterialModel)treeItem.Tag;
                                 state.text.Text = localModel.SG.ToString();
@@ -81,7 +81,7 @@ namespace Obdanix.MetaPiping.Specification
                     switch (key[0])
                     {
                         case 'B':
-                            if (key == MethodDispatcher.AddEvent(1364))
+                            if (key == MethodDispatcher.HiddenString(1364))
                             {
                                 PipeBend bendModel = (PipeBend)treeItem.Tag;
                                 // A column outside 1 to 3 leaves the text box unchanged. The same
@@ -101,7 +101,7 @@ namespace Obdanix.MetaPiping.Specification
                             }
                             break;
                         case 'N':
-                            if (key == MethodDispatcher.AddEvent(60))
+                            if (key == MethodDispatcher.HiddenString(60))
                             {
                                 MaterialModel localModel = (MaterialModel)treeItem.Tag;
                                 state.text.Text = localModel.Denomination;
@@ -111,7 +111,7 @@ namespace Obdanix.MetaPiping.Specification
                             }
                             break;
                         case 'P':
-                            if (key == MethodDispatcher.AddEvent(1352))
+                            if (key == MethodDispatcher.HiddenString(1352))
                             {
                                 PipeModel pipeModel = (PipeModel)treeItem.Tag;
                                 switch (column)
@@ -134,7 +134,7 @@ namespace Obdanix.MetaPiping.Specification
                             }
                             break;
                         case 'S':
-                            if (key == MethodDispatcher.AddEvent(3040))
+                            if (key == MethodDispatcher.HiddenString(3040))
                             {
                                 Soil localSoil = (Soil)treeItem.Tag;
                                 state.text.Text = localSoil.Label;
@@ -143,7 +143,7 @@ namespace Obdanix.MetaPiping.Specification
                     }
                     break;
                 case 5:
-                    if (key == MethodDispatcher.AddEvent(2988))
+                    if (key == MethodDispatcher.HiddenString(2988))
                     {
                         // The pipe is stored on the state object rather than in a local, so that
                         // the CreateMassAdorner callback registered for column 7 can reach it later.
@@ -245,7 +245,7 @@ namespace Obdanix.MetaPiping.Specification
                     }
                     break;
                 case 6:
-                    if (key == MethodDispatcher.AddEvent(2324))
+                    if (key == MethodDispatcher.HiddenString(2324))
                     {
                         PipeBranchItem branchItem = (PipeBranchItem)treeItem.Tag;
                         if (column == 1)
@@ -264,7 +264,7 @@ namespace Obdanix.MetaPiping.Specification
                     switch (key[0])
                     {
                         case 'M':
-                            if (key == MethodDispatcher.AddEvent(1320))
+                            if (key == MethodDispatcher.HiddenString(1320))
                             {
                                 MaterialModel localModel = (MaterialModel)treeItem.Tag;
                                 // The maximum and reference temperatures carry the temperature
@@ -274,7 +274,7 @@ namespace Obdanix.MetaPiping.Specification
                             }
                             break;
                         case 'R':
-                            if (key == MethodDispatcher.AddEvent(2140))
+                            if (key == MethodDispatcher.HiddenString(2140))
                             {
                                 MaterialModel localModel = (MaterialModel)treeItem.Tag;
                                 state.text.Text = localModel.RefTemp.ToString();
@@ -287,14 +287,14 @@ namespace Obdanix.MetaPiping.Specification
                     switch (key[0])
                     {
                         case 'S':
-                            if (key == MethodDispatcher.AddEvent(3016))
+                            if (key == MethodDispatcher.HiddenString(3016))
                             {
                                 BeamSpecificationModel beamSpecification = (BeamSpecificationModel)treeItem.Tag;
                                 state.text.Text = beamSpecification.Description;
                             }
                             break;
                         case 'P':
-                            if (key == MethodDispatcher.AddEvent(2152))
+                            if (key == MethodDispatcher.HiddenString(2152))
                             {
                                 MaterialProperties materialProperties = (MaterialProperties)treeItem.Tag;
                                 switch (column)
@@ -349,7 +349,7 @@ namespace Obdanix.MetaPiping.Specification
                     switch (key[10])
                     {
                         case '1':
-                            if (key == MethodDispatcher.AddEvent(3048))
+                            if (key == MethodDispatcher.HiddenString(3048))
                             {
                                 Soil soil = (Soil)treeItem.Tag;
                                 switch (column)
@@ -373,7 +373,7 @@ namespace Obdanix.MetaPiping.Specification
                             }
                             break;
                         case '2':
-                            if (key == MethodDispatcher.AddEvent(3056))
+                            if (key == MethodDispatcher.HiddenString(3056))
                             {
                                 Soil soil = (Soil)treeItem.Tag;
                                 switch (column)
@@ -396,7 +396,7 @@ namespace Obdanix.MetaPiping.Specification
                             }
                             break;
                         case '3':
-                            if (key == MethodDispatcher.AddEvent(3064))
+                            if (key == MethodDispatcher.HiddenString(3064))
                             {
                                 Soil soil = (Soil)treeItem.Tag;
                                 switch (column)
@@ -417,7 +417,7 @@ namespace Obdanix.MetaPiping.Specification
                             }
                             break;
                         case '4':
-                            if (key == MethodDispatcher.AddEvent(3072))
+                            if (key == MethodDispatcher.HiddenString(3072))
                             {
                                 Soil soil = (Soil)treeItem.Tag;
                                 if (column == 1)
@@ -431,7 +431,7 @@ namespace Obdanix.MetaPiping.Specification
                             }
                             break;
                         case 'm':
-                            if (key == MethodDispatcher.AddEvent(1380))
+                            if (key == MethodDispatcher.HiddenString(1380))
                             {
                                 PipeReducerItem reducerItem = (PipeReducerItem)treeItem.Tag;
                                 if (column == 1)
@@ -447,7 +447,7 @@ namespace Obdanix.MetaPiping.Specification
                             }
                             break;
                         case 'n':
-                            if (key == MethodDispatcher.AddEvent(1308))
+                            if (key == MethodDispatcher.HiddenString(1308))
                             {
                                 MaterialModel localModel = (MaterialModel)treeItem.Tag;
                                 state.text.Text = localModel.Description;
@@ -456,7 +456,7 @@ namespace Obdanix.MetaPiping.Specification
                     }
                     break;
                 case 12:
-                    if (key == MethodDispatcher.AddEvent(3032))
+                    if (key == MethodDispatcher.HiddenString(3032))
                     {
                         BeamSection beamSection = (BeamSection)treeItem.Tag;
                         // Beam section data is shown as read-only text in a taller box, 256 units
@@ -467,7 +467,7 @@ namespace Obdanix.MetaPiping.Specification
                     }
                     break;
                 case 16:
-                    if (key == MethodDispatcher.AddEvent(2316))
+                    if (key == MethodDispatcher.HiddenString(2316))
                     {
                         WeldingTee weldingTee = (WeldingTee)treeItem.Tag;
                         // Tee length follows the imperial setting in the same way as the pipe
@@ -476,7 +476,7 @@ namespace Obdanix.MetaPiping.Specification
                     }
                     break;
                 case 18:
-                    if (key == MethodDispatcher.AddEvent(3004))
+                    if (key == MethodDispatcher.HiddenString(3004))
                     {
                         MaterialModel localModel = (MaterialModel)treeItem.Tag;
                         // Tag2 must hold an int index into FatigueCurve. ElementAt walks the

@@ -8,7 +8,7 @@ namespace Obdanix.MetaPiping.Specification
     public static class Global
     {
         // The extension the specification libraries use (SpecificationLibraryViewModel.GetLibraryFullPath).
-        public static string SpecificationExtension { get { return MethodDispatcher.AddEvent(1288); } }
+        public static string SpecificationExtension { get { return MethodDispatcher.HiddenString(1288); } }
 
         public static string SpecificationFilename { get { return "Specification" + SpecificationExtension; } }
 

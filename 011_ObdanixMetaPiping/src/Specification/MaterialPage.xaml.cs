@@ -88,14 +88,14 @@ namespace Obdanix.MetaPiping.Specification
                 case HierarchyEventType.HierarchyEventCreate:
                     // The library file path is the folder path plus a fixed suffix. The library
                     // name is the last path segment of aPath.
-                    string tNewPath = aPath + MethodDispatcher.AddEvent(2120);
+                    string tNewPath = aPath + MethodDispatcher.HiddenString(2120);
                     var tFilename = Path.GetFileName (aPath);
 
                     // An existing library file is never overwritten. The user is told and the
                     // event still returns true.
                     if (File.Exists (tNewPath))
                     {
-                        System.Windows.MessageBox.Show (m_Application.GetTranslated (MethodDispatcher.AddEvent(292)));
+                        System.Windows.MessageBox.Show (m_Application.GetTranslated (MethodDispatcher.HiddenString(292)));
                         break;
                     }
 
@@ -134,7 +134,7 @@ namespace Obdanix.MetaPiping.Specification
                         if (Directory.GetFiles (aPath).Length != 0 || Directory.GetDirectories (aPath).Length != 0)
                         {
                             tReturnState = false;
-                            System.Windows.MessageBox.Show (m_Application.GetTranslated (MethodDispatcher.AddEvent(2128)));
+                            System.Windows.MessageBox.Show (m_Application.GetTranslated (MethodDispatcher.HiddenString(2128)));
                         }
                         break;
                     }
@@ -143,7 +143,7 @@ namespace Obdanix.MetaPiping.Specification
                     if (m_SpecificationLibraryViewModel.MaterialLibraryIsUsedInSpecification (m_MaterialLibraryModel.Standard))
                     {
                         tReturnState = false;
-                        System.Windows.MessageBox.Show (m_Application.GetTranslated (MethodDispatcher.AddEvent(2124)));
+                        System.Windows.MessageBox.Show (m_Application.GetTranslated (MethodDispatcher.HiddenString(2124)));
                     }
                     break;
 
@@ -205,31 +205,31 @@ namespace Obdanix.MetaPiping.Specification
                 // columns plus a 20-wide button, 13 in all. Column4 has label, value and unit
                 // (200/400/80).
                 Treeview.Columns1[0].Width = 200;
-                Treeview.Columns1.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 400));
-                Treeview.Columns1.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20));
+                Treeview.Columns1.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 400));
+                Treeview.Columns1.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20));
 
                 Treeview.Columns2[0].Width = 200;
-                Treeview.Columns2.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20));
+                Treeview.Columns2.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20));
 
                 Treeview.Columns3[0].Width = 200;
-                Treeview.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 80));
-                Treeview.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 80));
-                Treeview.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 80));
-                Treeview.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 80));
-                Treeview.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 80));
-                Treeview.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 80));
-                Treeview.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 80));
-                Treeview.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 80));
-                Treeview.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 80));
-                Treeview.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 80));
-                Treeview.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 80));
+                Treeview.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 80));
+                Treeview.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 80));
+                Treeview.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 80));
+                Treeview.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 80));
+                Treeview.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 80));
+                Treeview.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 80));
+                Treeview.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 80));
+                Treeview.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 80));
+                Treeview.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 80));
+                Treeview.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 80));
+                Treeview.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 80));
                 // This last narrow column holds the delete button at index 12 of each property
                 // row.
-                Treeview.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20));
+                Treeview.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20));
 
                 Treeview.Columns4[0].Width = 200;
-                Treeview.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 400));
-                Treeview.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 80));
+                Treeview.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 400));
+                Treeview.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 80));
 
                 // Handlers are removed before they are added, because this method runs on every
                 // refresh. Without the removal each refill would add another copy and one edit
@@ -260,27 +260,27 @@ namespace Obdanix.MetaPiping.Specification
                     // layout from the column set active when it is constructed.
                     Treeview.currentColumns = ColumnsIndex.Column1;
 
-                    ExtendedTreeviewItem tStandard = new ExtendedTreeviewItem(Treeview, MethodDispatcher.AddEvent(2132), 0);
+                    ExtendedTreeviewItem tStandard = new ExtendedTreeviewItem(Treeview, MethodDispatcher.HiddenString(2132), 0);
                     tStandard.SetControlType(0, ControlType.LABEL);
                     tStandard.SetControlType(1, ControlType.LABEL);
                     Treeview.Items.Add(tStandard);
 
-                    ExtendedTreeviewItem tTarget = new ExtendedTreeviewItem(Treeview, MethodDispatcher.AddEvent(2136), 0);
+                    ExtendedTreeviewItem tTarget = new ExtendedTreeviewItem(Treeview, MethodDispatcher.HiddenString(2136), 0);
                     tTarget.SetControlType(0, ControlType.LABEL);
                     tTarget.SetControlType(1, ControlType.COMBOBOX);
                     Treeview.Items.Add(tTarget);
 
-                    ExtendedTreeviewItem tUnits = new ExtendedTreeviewItem(Treeview, MethodDispatcher.AddEvent(68), 0);
+                    ExtendedTreeviewItem tUnits = new ExtendedTreeviewItem(Treeview, MethodDispatcher.HiddenString(68), 0);
                     tUnits.SetControlType(0, ControlType.LABEL);
                     tUnits.SetControlType(1, ControlType.COMBOBOX);
                     Treeview.Items.Add(tUnits);
 
-                    ExtendedTreeviewItem tRefTemperature = new ExtendedTreeviewItem(Treeview, MethodDispatcher.AddEvent(2140), 0);
+                    ExtendedTreeviewItem tRefTemperature = new ExtendedTreeviewItem(Treeview, MethodDispatcher.HiddenString(2140), 0);
                     tRefTemperature.SetControlType(0, ControlType.LABEL);
                     tRefTemperature.SetControlType(1, ControlType.TEXTBOX);
                     Treeview.Items.Add(tRefTemperature);
 
-                    ExtendedTreeviewItem tThermalExpansion = new ExtendedTreeviewItem(Treeview, MethodDispatcher.AddEvent(2144), 0);
+                    ExtendedTreeviewItem tThermalExpansion = new ExtendedTreeviewItem(Treeview, MethodDispatcher.HiddenString(2144), 0);
                     tThermalExpansion.SetControlType(0, ControlType.LABEL);
                     tThermalExpansion.SetControlType(1, ControlType.COMBOBOX);
                     Treeview.Items.Add(tThermalExpansion);
@@ -289,7 +289,7 @@ namespace Obdanix.MetaPiping.Specification
                 Treeview.currentColumns = ColumnsIndex.Column2;
 
                 // The root row has the add button that creates a new material.
-                ExtendedTreeviewItem tRoot = new ExtendedTreeviewItem(Treeview, MethodDispatcher.AddEvent(532), 0);
+                ExtendedTreeviewItem tRoot = new ExtendedTreeviewItem(Treeview, MethodDispatcher.HiddenString(532), 0);
                 tRoot.SetControlType(0, ControlType.LABEL);
                 tRoot.SetControlType(1, ControlType.BUTTON);
                 Treeview.Items.Add(tRoot);
@@ -298,7 +298,7 @@ namespace Obdanix.MetaPiping.Specification
                 {
                     Treeview.currentColumns = ColumnsIndex.Column1;
 
-                    ExtendedTreeviewItem mExpander = new ExtendedTreeviewItem(Treeview, MethodDispatcher.AddEvent(60), 1);
+                    ExtendedTreeviewItem mExpander = new ExtendedTreeviewItem(Treeview, MethodDispatcher.HiddenString(60), 1);
                     mExpander.Tag = q;
                     mExpander.SetControlType(0, ControlType.LABEL);
                     mExpander.SetControlType(1, ControlType.TEXTBOX);
@@ -310,7 +310,7 @@ namespace Obdanix.MetaPiping.Specification
 
                     Treeview.currentColumns = ColumnsIndex.Column4;
 
-                    ExtendedTreeviewItem m1m = new ExtendedTreeviewItem(Treeview, MethodDispatcher.AddEvent(1308), 2);
+                    ExtendedTreeviewItem m1m = new ExtendedTreeviewItem(Treeview, MethodDispatcher.HiddenString(1308), 2);
                     m1m.Tag = q;
                     m1m.SetControlType(0, ControlType.LABEL);
                     m1m.SetControlType(1, ControlType.TEXTBOX);
@@ -318,25 +318,25 @@ namespace Obdanix.MetaPiping.Specification
 
                     Treeview.currentColumns = ColumnsIndex.Column4;
 
-                    ExtendedTreeviewItem m2m = new ExtendedTreeviewItem(Treeview, MethodDispatcher.AddEvent(1772), 2);
+                    ExtendedTreeviewItem m2m = new ExtendedTreeviewItem(Treeview, MethodDispatcher.HiddenString(1772), 2);
                     m2m.Tag = q;
                     m2m.SetControlType(0, ControlType.LABEL);
                     m2m.SetControlType(1, ControlType.COMBOBOX);
                     mExpander.Items.Add(m2m);
 
-                    ExtendedTreeviewItem m3m = new ExtendedTreeviewItem(Treeview, MethodDispatcher.AddEvent(1320), 2);
+                    ExtendedTreeviewItem m3m = new ExtendedTreeviewItem(Treeview, MethodDispatcher.HiddenString(1320), 2);
                     m3m.Tag = q;
                     m3m.SetControlType(0, ControlType.LABEL);
                     m3m.SetControlType(1, ControlType.TEXTBOX);
                     mExpander.Items.Add(m3m);
 
-                    ExtendedTreeviewItem m4m = new ExtendedTreeviewItem(Treeview, MethodDispatcher.AddEvent(1720), 2);
+                    ExtendedTreeviewItem m4m = new ExtendedTreeviewItem(Treeview, MethodDispatcher.HiddenString(1720), 2);
                     m4m.Tag = q;
                     m4m.SetControlType(0, ControlType.LABEL);
                     m4m.SetControlType(1, ControlType.TEXTBOX);
                     mExpander.Items.Add(m4m);
 
-                    ExtendedTreeviewItem m5m = new ExtendedTreeviewItem(Treeview, MethodDispatcher.AddEvent(1724), 2);
+                    ExtendedTreeviewItem m5m = new ExtendedTreeviewItem(Treeview, MethodDispatcher.HiddenString(1724), 2);
                     m5m.Tag = q;
                     m5m.SetControlType(0, ControlType.LABEL);
                     m5m.SetControlType(1, ControlType.TEXTBOX);
@@ -349,7 +349,7 @@ namespace Obdanix.MetaPiping.Specification
                     {
                         Treeview.currentColumns = ColumnsIndex.Column2;
 
-                        ExtendedTreeviewItem mItem = new ExtendedTreeviewItem(Treeview, MethodDispatcher.AddEvent(296), 2);
+                        ExtendedTreeviewItem mItem = new ExtendedTreeviewItem(Treeview, MethodDispatcher.HiddenString(296), 2);
                         mItem.Tag = q;
                         mItem.SetControlType(0, ControlType.LABEL);
                         mItem.SetControlType(1, ControlType.BUTTON);
@@ -359,7 +359,7 @@ namespace Obdanix.MetaPiping.Specification
 
                         // Header row of the property table. Its twelve label columns line up with
                         // the twelve text boxes of each data row below.
-                        ExtendedTreeviewItem m8m = new ExtendedTreeviewItem(Treeview, MethodDispatcher.AddEvent(2148), 3);
+                        ExtendedTreeviewItem m8m = new ExtendedTreeviewItem(Treeview, MethodDispatcher.HiddenString(2148), 3);
                         m8m.Tag = q;
                         m8m.SetControlType(0, ControlType.LABEL);
                         m8m.SetControlType(1, ControlType.LABEL);
@@ -379,7 +379,7 @@ namespace Obdanix.MetaPiping.Specification
                         {
                             // One row per MaterialProperties entry. Tag holds the row and Tag2
                             // holds the owning material, which delete and insert both need.
-                            ExtendedTreeviewItem m9m = new ExtendedTreeviewItem(Treeview, MethodDispatcher.AddEvent(2152), 3);
+                            ExtendedTreeviewItem m9m = new ExtendedTreeviewItem(Treeview, MethodDispatcher.HiddenString(2152), 3);
                             // Insertable makes the tree show an insert button, which is handled in
                             // InsertButtonClick.
                             m9m.Insertable = true;
@@ -405,13 +405,13 @@ namespace Obdanix.MetaPiping.Specification
                     }
                     else
                     {
-                        ExtendedTreeviewItem mItem = new ExtendedTreeviewItem(Treeview, MethodDispatcher.AddEvent(2156), 2);
+                        ExtendedTreeviewItem mItem = new ExtendedTreeviewItem(Treeview, MethodDispatcher.HiddenString(2156), 2);
                         mItem.Tag = q;
                         mItem.SetControlType(0, ControlType.LABEL);
                         mItem.SetControlType(1, ControlType.TEXTBOX);
                         mExpander.Items.Add(mItem);
 
-                        ExtendedTreeviewItem m0m = new ExtendedTreeviewItem(Treeview, MethodDispatcher.AddEvent(2160), 2);
+                        ExtendedTreeviewItem m0m = new ExtendedTreeviewItem(Treeview, MethodDispatcher.HiddenString(2160), 2);
                         m0m.Tag = q;
                         m0m.SetControlType(0, ControlType.LABEL);
                         m0m.SetControlType(1, ControlType.COMBOBOX);
@@ -446,13 +446,13 @@ namespace Obdanix.MetaPiping.Specification
                 return;
             }
 
-            if (aName == MethodDispatcher.AddEvent(2132))
+            if (aName == MethodDispatcher.HiddenString(2132))
             {
                 if (aColumn == 0)
                 {
                     // The first column shows the caption. The second shows the library's Standard
                     // name, which cannot be edited here.
-                    aTextBlock.Text = MethodDispatcher.AddEvent(2132);
+                    aTextBlock.Text = MethodDispatcher.HiddenString(2132);
                     aTextBlock.FontWeight = FontWeights.Bold;
                 }
                 else
@@ -460,96 +460,96 @@ namespace Obdanix.MetaPiping.Specification
                     aTextBlock.Text = m_MaterialLibraryModel.Standard;
                 }
             }
-            else if (aName == MethodDispatcher.AddEvent(2136))
+            else if (aName == MethodDispatcher.HiddenString(2136))
             {
-                aTextBlock.Text = MethodDispatcher.AddEvent(2136);
+                aTextBlock.Text = MethodDispatcher.HiddenString(2136);
                 aTextBlock.FontWeight = FontWeights.Bold;
             }
-            else if (aName == MethodDispatcher.AddEvent(68))
+            else if (aName == MethodDispatcher.HiddenString(68))
             {
-                aTextBlock.Text = MethodDispatcher.AddEvent(68);
+                aTextBlock.Text = MethodDispatcher.HiddenString(68);
                 aTextBlock.FontWeight = FontWeights.Bold;
             }
-            else if (aName == MethodDispatcher.AddEvent(2164))
+            else if (aName == MethodDispatcher.HiddenString(2164))
             {
-                aTextBlock.Text = MethodDispatcher.AddEvent(68);
+                aTextBlock.Text = MethodDispatcher.HiddenString(68);
                 aTextBlock.FontWeight = FontWeights.Bold;
             }
-            else if (aName == MethodDispatcher.AddEvent(2140))
+            else if (aName == MethodDispatcher.HiddenString(2140))
             {
-                aTextBlock.Text = MethodDispatcher.AddEvent(2172);
+                aTextBlock.Text = MethodDispatcher.HiddenString(2172);
                 aTextBlock.FontWeight = FontWeights.Bold;
             }
-            else if (aName == MethodDispatcher.AddEvent(2168))
+            else if (aName == MethodDispatcher.HiddenString(2168))
             {
-                aTextBlock.Text = MethodDispatcher.AddEvent(2196);
+                aTextBlock.Text = MethodDispatcher.HiddenString(2196);
                 aTextBlock.FontWeight = FontWeights.Bold;
             }
-            else if (aName == MethodDispatcher.AddEvent(532))
+            else if (aName == MethodDispatcher.HiddenString(532))
             {
-                aTextBlock.Text = MethodDispatcher.AddEvent(532);
+                aTextBlock.Text = MethodDispatcher.HiddenString(532);
                 aTextBlock.FontWeight = FontWeights.Bold;
             }
-            else if (aName == MethodDispatcher.AddEvent(60))
+            else if (aName == MethodDispatcher.HiddenString(60))
             {
-                aTextBlock.Text = MethodDispatcher.AddEvent(60);
+                aTextBlock.Text = MethodDispatcher.HiddenString(60);
                 aTextBlock.FontWeight = FontWeights.Bold;
             }
-            else if (aName == MethodDispatcher.AddEvent(1308))
+            else if (aName == MethodDispatcher.HiddenString(1308))
             {
-                aTextBlock.Text = MethodDispatcher.AddEvent(1308);
+                aTextBlock.Text = MethodDispatcher.HiddenString(1308);
                 aTextBlock.FontWeight = FontWeights.Bold;
             }
-            else if (aName == MethodDispatcher.AddEvent(1772))
+            else if (aName == MethodDispatcher.HiddenString(1772))
             {
-                aTextBlock.Text = MethodDispatcher.AddEvent(64);
+                aTextBlock.Text = MethodDispatcher.HiddenString(64);
                 aTextBlock.FontWeight = FontWeights.Bold;
             }
-            else if (aName == MethodDispatcher.AddEvent(1320))
+            else if (aName == MethodDispatcher.HiddenString(1320))
             {
-                aTextBlock.Text = MethodDispatcher.AddEvent(2176);
+                aTextBlock.Text = MethodDispatcher.HiddenString(2176);
                 aTextBlock.FontWeight = FontWeights.Bold;
             }
-            else if (aName == MethodDispatcher.AddEvent(1720))
+            else if (aName == MethodDispatcher.HiddenString(1720))
             {
-                aTextBlock.Text = MethodDispatcher.AddEvent(2180);
+                aTextBlock.Text = MethodDispatcher.HiddenString(2180);
                 aTextBlock.FontWeight = FontWeights.Bold;
             }
-            else if (aName == MethodDispatcher.AddEvent(1724))
+            else if (aName == MethodDispatcher.HiddenString(1724))
             {
-                aTextBlock.Text = MethodDispatcher.AddEvent(2184);
+                aTextBlock.Text = MethodDispatcher.HiddenString(2184);
                 aTextBlock.FontWeight = FontWeights.Bold;
             }
-            else if (aName == MethodDispatcher.AddEvent(2156))
+            else if (aName == MethodDispatcher.HiddenString(2156))
             {
-                aTextBlock.Text = MethodDispatcher.AddEvent(2188);
+                aTextBlock.Text = MethodDispatcher.HiddenString(2188);
                 aTextBlock.FontWeight = FontWeights.Bold;
             }
-            else if (aName == MethodDispatcher.AddEvent(2160))
+            else if (aName == MethodDispatcher.HiddenString(2160))
             {
-                aTextBlock.Text = MethodDispatcher.AddEvent(2192);
+                aTextBlock.Text = MethodDispatcher.HiddenString(2192);
                 aTextBlock.FontWeight = FontWeights.Bold;
             }
-            else if (aName == MethodDispatcher.AddEvent(296))
+            else if (aName == MethodDispatcher.HiddenString(296))
             {
-                aTextBlock.Text = MethodDispatcher.AddEvent(296);
+                aTextBlock.Text = MethodDispatcher.HiddenString(296);
                 aTextBlock.FontWeight = FontWeights.Bold;
             }
-            else if (aName == MethodDispatcher.AddEvent(2148))
+            else if (aName == MethodDispatcher.HiddenString(2148))
             {
                 aTextBlock.Foreground = m_GridLineBrush;
 
                 switch (aColumn)
                 {
                     case 0:
-                        aTextBlock.Text = MethodDispatcher.AddEvent(1276);
+                        aTextBlock.Text = MethodDispatcher.HiddenString(1276);
                         // Each header column shows its unit only as a tooltip, in the unit system
                         // held by m_Model.
                         aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Temperature);
                         break;
 
                     case 1:
-                        aTextBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2200), MethodDispatcher.AddEvent(2204));
+                        aTextBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.HiddenString(2200), MethodDispatcher.HiddenString(2204));
                         aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.YoungModulus);
                         break;
 
@@ -558,7 +558,7 @@ namespace Obdanix.MetaPiping.Specification
                         // coefficient unit, while 1 and 2 use the expansion unit. Any other value
                         // leaves the tooltip empty.
                         MaterialModel tModel = (MaterialModel)aItem.Tag;
-                        aTextBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2156), MethodDispatcher.AddEvent(2204));
+                        aTextBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.HiddenString(2156), MethodDispatcher.HiddenString(2204));
                         int tOption = tModel.ThermalExpansionOption;
                         if (tOption == 0)
                         {
@@ -571,47 +571,47 @@ namespace Obdanix.MetaPiping.Specification
                         break;
 
                     case 3:
-                        aTextBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2208), MethodDispatcher.AddEvent(2204));
+                        aTextBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.HiddenString(2208), MethodDispatcher.HiddenString(2204));
                         aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress);
                         break;
 
                     case 4:
-                        aTextBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(1900), MethodDispatcher.AddEvent(2204));
+                        aTextBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.HiddenString(1900), MethodDispatcher.HiddenString(2204));
                         aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress);
                         break;
 
                     case 5:
-                        aTextBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(1896), MethodDispatcher.AddEvent(2204));
+                        aTextBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.HiddenString(1896), MethodDispatcher.HiddenString(2204));
                         aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress);
                         break;
 
                     case 6:
-                        aTextBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2212), MethodDispatcher.AddEvent(2204));
+                        aTextBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.HiddenString(2212), MethodDispatcher.HiddenString(2204));
                         aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress);
                         break;
 
                     case 7:
-                        aTextBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(1904), MethodDispatcher.AddEvent(2204));
+                        aTextBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.HiddenString(1904), MethodDispatcher.HiddenString(2204));
                         aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress);
                         break;
 
                     case 8:
-                        aTextBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2216), MethodDispatcher.AddEvent(2204));
+                        aTextBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.HiddenString(2216), MethodDispatcher.HiddenString(2204));
                         aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.YoungModulus);
                         break;
 
                     case 9:
-                        aTextBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2220), MethodDispatcher.AddEvent(2204));
+                        aTextBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.HiddenString(2220), MethodDispatcher.HiddenString(2204));
                         aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.YoungModulus);
                         break;
 
                     case 10:
-                        aTextBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2224), MethodDispatcher.AddEvent(2204));
+                        aTextBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.HiddenString(2224), MethodDispatcher.HiddenString(2204));
                         aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.ThermalConductivity);
                         break;
 
                     case 11:
-                        aTextBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2228), MethodDispatcher.AddEvent(2204));
+                        aTextBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.HiddenString(2228), MethodDispatcher.HiddenString(2204));
                         aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.ThermalDiffusivity);
                         break;
                 }
@@ -639,7 +639,7 @@ namespace Obdanix.MetaPiping.Specification
 
             MaterialModel tModel;
 
-            if (aName == MethodDispatcher.AddEvent(2156))
+            if (aName == MethodDispatcher.HiddenString(2156))
             {
                 tModel = (MaterialModel)aItem.Tag;
                 aTextBox.Text = tModel.HDPE_EX.ToString();
@@ -647,18 +647,18 @@ namespace Obdanix.MetaPiping.Specification
                 // The HDPE expansion value is display-only, even in editable mode.
                 aTextBox.IsEnabled = false;
             }
-            else if (aName == MethodDispatcher.AddEvent(1720))
+            else if (aName == MethodDispatcher.HiddenString(1720))
             {
                 tModel = (MaterialModel)aItem.Tag;
                 aTextBox.Text = tModel.RO.ToString();
                 aTextBox.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Density);
             }
-            else if (aName == MethodDispatcher.AddEvent(1724))
+            else if (aName == MethodDispatcher.HiddenString(1724))
             {
                 tModel = (MaterialModel)aItem.Tag;
                 aTextBox.Text = tModel.SG.ToString();
             }
-            else if (aName == MethodDispatcher.AddEvent(60))
+            else if (aName == MethodDispatcher.HiddenString(60))
             {
                 tModel = (MaterialModel)aItem.Tag;
                 aTextBox.Text = tModel.Description;
@@ -666,24 +666,24 @@ namespace Obdanix.MetaPiping.Specification
                 // further down.
                 aTextBox.IsEnabled = false;
             }
-            else if (aName == MethodDispatcher.AddEvent(1320))
+            else if (aName == MethodDispatcher.HiddenString(1320))
             {
                 tModel = (MaterialModel)aItem.Tag;
                 aTextBox.Text = tModel.MaxTemperature.ToString();
                 aTextBox.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Temperature);
             }
-            else if (aName == MethodDispatcher.AddEvent(2140))
+            else if (aName == MethodDispatcher.HiddenString(2140))
             {
                 aTextBox.Text = m_MaterialLibraryModel.RefTemperature.ToString();
                 aTextBox.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Temperature);
             }
-            else if (aName == MethodDispatcher.AddEvent(1308))
+            else if (aName == MethodDispatcher.HiddenString(1308))
             {
                 tModel = (MaterialModel)aItem.Tag;
                 // Falls back to Denomination when Description is empty.
                 aTextBox.Text = (tModel.Description != "") ? tModel.Description : tModel.Denomination;
             }
-            else if (aName == MethodDispatcher.AddEvent(2152))
+            else if (aName == MethodDispatcher.HiddenString(2152))
             {
                 // Zero is shown as an empty box. Together with TextBoxChanged storing empty or
                 // invalid text as 0, a blank cell and a zero value are treated as the same thing.
@@ -748,45 +748,45 @@ namespace Obdanix.MetaPiping.Specification
 
             MaterialModel tModel;
 
-            if (aName == MethodDispatcher.AddEvent(2136))
+            if (aName == MethodDispatcher.HiddenString(2136))
             {
                 // The order of these four entries must match the MaterialLibraryType values,
                 // because the selected index is cast to and from that enum.
-                aComboBox.Items.Add(MethodDispatcher.AddEvent(560));
-                aComboBox.Items.Add(MethodDispatcher.AddEvent(2232));
-                aComboBox.Items.Add(MethodDispatcher.AddEvent(2236));
-                aComboBox.Items.Add(MethodDispatcher.AddEvent(2240));
+                aComboBox.Items.Add(MethodDispatcher.HiddenString(560));
+                aComboBox.Items.Add(MethodDispatcher.HiddenString(2232));
+                aComboBox.Items.Add(MethodDispatcher.HiddenString(2236));
+                aComboBox.Items.Add(MethodDispatcher.HiddenString(2240));
                 aComboBox.SelectedIndex = (int)m_MaterialLibraryModel.Target;
             }
-            else if (aName == MethodDispatcher.AddEvent(68))
+            else if (aName == MethodDispatcher.HiddenString(68))
             {
                 CommonMethods.OnInitComboBox((int)m_MaterialLibraryModel.Units, aComboBox, aName, aColumn);
             }
-            else if (aName == MethodDispatcher.AddEvent(1772))
+            else if (aName == MethodDispatcher.HiddenString(1772))
             {
                 tModel = (MaterialModel)aItem.Tag;
                 // Material type goes through an index mapping in both directions, so list order
                 // and enum order need not match.
                 CommonMethods.OnInitComboBox(CommonMethods.TransforMaterialTypeToComboIndex((int)tModel.MaterialType), aComboBox, aName, 99);
             }
-            else if (aName == MethodDispatcher.AddEvent(2144))
+            else if (aName == MethodDispatcher.HiddenString(2144))
             {
                 // Index 0, 1 and 2 are the thermal expansion options, stored directly as the
                 // selected index.
-                aComboBox.Items.Add(MethodDispatcher.AddEvent(2244));
-                aComboBox.Items.Add(MethodDispatcher.AddEvent(2248));
-                aComboBox.Items.Add(MethodDispatcher.AddEvent(2252));
+                aComboBox.Items.Add(MethodDispatcher.HiddenString(2244));
+                aComboBox.Items.Add(MethodDispatcher.HiddenString(2248));
+                aComboBox.Items.Add(MethodDispatcher.HiddenString(2252));
                 aComboBox.SelectedIndex = m_MaterialLibraryModel.ThermalExpansionOption;
             }
-            else if (aName == MethodDispatcher.AddEvent(2168))
+            else if (aName == MethodDispatcher.HiddenString(2168))
             {
                 tModel = (MaterialModel)aItem.Tag;
-                aComboBox.Items.Add(MethodDispatcher.AddEvent(2244));
-                aComboBox.Items.Add(MethodDispatcher.AddEvent(2248));
-                aComboBox.Items.Add(MethodDispatcher.AddEvent(2252));
+                aComboBox.Items.Add(MethodDispatcher.HiddenString(2244));
+                aComboBox.Items.Add(MethodDispatcher.HiddenString(2248));
+                aComboBox.Items.Add(MethodDispatcher.HiddenString(2252));
                 aComboBox.SelectedIndex = tModel.ThermalExpansionOption;
             }
-            else if (aName == MethodDispatcher.AddEvent(2160))
+            else if (aName == MethodDispatcher.HiddenString(2160))
             {
                 tModel = (MaterialModel)aItem.Tag;
                 foreach (string tDescription in HDPEMaterial.SupportedSpecDescriptions)
@@ -818,15 +818,15 @@ namespace Obdanix.MetaPiping.Specification
             }
 
             string tIcon;
-            if (aName == MethodDispatcher.AddEvent(532) || aName == MethodDispatcher.AddEvent(296))
+            if (aName == MethodDispatcher.HiddenString(532) || aName == MethodDispatcher.HiddenString(296))
             {
                 // The root add button and the add-property button share one icon. The material
                 // delete and row delete buttons share another.
-                tIcon = MethodDispatcher.AddEvent(340);
+                tIcon = MethodDispatcher.HiddenString(340);
             }
-            else if (aName == MethodDispatcher.AddEvent(60) || aName == MethodDispatcher.AddEvent(2152))
+            else if (aName == MethodDispatcher.HiddenString(60) || aName == MethodDispatcher.HiddenString(2152))
             {
-                tIcon = MethodDispatcher.AddEvent(344);
+                tIcon = MethodDispatcher.HiddenString(344);
             }
             else
             {
@@ -867,7 +867,7 @@ namespace Obdanix.MetaPiping.Specification
             double tValue;
             MaterialModel tModel;
 
-            if (aName == MethodDispatcher.AddEvent(2152))
+            if (aName == MethodDispatcher.HiddenString(2152))
             {
                 MaterialProperties tRow = (MaterialProperties)aItem.Tag;
                 if (!double.TryParse(aTextBox.Text, out tValue))
@@ -918,7 +918,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 m_MaterialLibraryModel.SaveToFile (m_Path);
             }
-            else if (aName == MethodDispatcher.AddEvent(1308))
+            else if (aName == MethodDispatcher.HiddenString(1308))
             {
                 tModel = (MaterialModel)aItem.Tag;
                 tModel.Description = aTextBox.Text;
@@ -926,7 +926,7 @@ namespace Obdanix.MetaPiping.Specification
                 tModel.Denomination = tModel.Description;
                 m_MaterialLibraryModel.SaveToFile (m_Path);
             }
-            else if (aName == MethodDispatcher.AddEvent(1320))
+            else if (aName == MethodDispatcher.HiddenString(1320))
             {
                 if (!double.TryParse(aTextBox.Text, out tValue))
                 {
@@ -935,7 +935,7 @@ namespace Obdanix.MetaPiping.Specification
                 ((MaterialModel)aItem.Tag).MaxTemperature = tValue;
                 m_MaterialLibraryModel.SaveToFile (m_Path);
             }
-            else if (aName == MethodDispatcher.AddEvent(2140))
+            else if (aName == MethodDispatcher.HiddenString(2140))
             {
                 if (!double.TryParse(aTextBox.Text, out tValue))
                 {
@@ -946,7 +946,7 @@ namespace Obdanix.MetaPiping.Specification
                 m_MaterialLibraryModel.SetRefTemperature(tValue);
                 m_MaterialLibraryModel.SaveToFile (m_Path);
             }
-            else if (aName == MethodDispatcher.AddEvent(1720))
+            else if (aName == MethodDispatcher.HiddenString(1720))
             {
                 if (!double.TryParse(aTextBox.Text, out tValue))
                 {
@@ -955,7 +955,7 @@ namespace Obdanix.MetaPiping.Specification
                 ((MaterialModel)aItem.Tag).RO = tValue;
                 m_MaterialLibraryModel.SaveToFile (m_Path);
             }
-            else if (aName == MethodDispatcher.AddEvent(2156))
+            else if (aName == MethodDispatcher.HiddenString(2156))
             {
                 if (!double.TryParse(aTextBox.Text, out tValue))
                 {
@@ -964,7 +964,7 @@ namespace Obdanix.MetaPiping.Specification
                 ((MaterialModel)aItem.Tag).HDPE_EX = tValue;
                 m_MaterialLibraryModel.SaveToFile (m_Path);
             }
-            else if (aName == MethodDispatcher.AddEvent(1724))
+            else if (aName == MethodDispatcher.HiddenString(1724))
             {
                 if (!double.TryParse(aTextBox.Text, out tValue))
                 {
@@ -993,12 +993,12 @@ namespace Obdanix.MetaPiping.Specification
 
             MaterialModel tModel;
 
-            if (aName == MethodDispatcher.AddEvent(2136))
+            if (aName == MethodDispatcher.HiddenString(2136))
             {
                 m_MaterialLibraryModel.Target = (MaterialLibraryType)aComboBox.SelectedIndex;
                 m_MaterialLibraryModel.SaveToFile (m_Path);
             }
-            else if (aName == MethodDispatcher.AddEvent(68))
+            else if (aName == MethodDispatcher.HiddenString(68))
             {
                 // Index 0 means EN and any other index means US.
                 UNITSYSTEM tNewSystem = (aComboBox.SelectedIndex == 0) ? UNITSYSTEM.EN : UNITSYSTEM.US;
@@ -1009,7 +1009,7 @@ namespace Obdanix.MetaPiping.Specification
                     return;
                 }
 
-                if (System.Windows.MessageBox.Show (MethodDispatcher.AddEvent(260), MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
+                if (System.Windows.MessageBox.Show (MethodDispatcher.HiddenString(260), MethodDispatcher.HiddenString(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                 {
                     // On No the selection is set back. The change event this raises exits at the
                     // equality check above, because the units were not changed.
@@ -1024,7 +1024,7 @@ namespace Obdanix.MetaPiping.Specification
                 m_Model.Units = new Units ((m_MaterialLibraryModel.Units == UNITSYSTEM.EN) ? UNITSYSTEM.EN : UNITSYSTEM.US);
                 FillTreeview();
             }
-            else if (aName == MethodDispatcher.AddEvent(1772))
+            else if (aName == MethodDispatcher.HiddenString(1772))
             {
                 tModel = (MaterialModel)aItem.Tag;
                 tModel.MaterialType = (MaterialType)CommonMethods.TransforComboIndexToMaterialType (aComboBox.SelectedIndex);
@@ -1040,20 +1040,20 @@ namespace Obdanix.MetaPiping.Specification
                 m_MaterialLibraryModel.SaveToFile (m_Path);
                 FillTreeview();
             }
-            else if (aName == MethodDispatcher.AddEvent(2144))
+            else if (aName == MethodDispatcher.HiddenString(2144))
             {
                 m_MaterialLibraryModel.SetThermalExpansionOption(aComboBox.SelectedIndex);
                 m_MaterialLibraryModel.SaveToFile (m_Path);
                 FillTreeview();
             }
-            else if (aName == MethodDispatcher.AddEvent(2168))
+            else if (aName == MethodDispatcher.HiddenString(2168))
             {
                 tModel = (MaterialModel)aItem.Tag;
                 tModel.ThermalExpansionOption = aComboBox.SelectedIndex;
                 m_MaterialLibraryModel.SaveToFile (m_Path);
                 FillTreeview();
             }
-            else if (aName == MethodDispatcher.AddEvent(2160))
+            else if (aName == MethodDispatcher.HiddenString(2160))
             {
                 tModel = (MaterialModel)aItem.Tag;
                 // The selected index maps into the same SupportedSpecIDs list that filled the
@@ -1082,9 +1082,9 @@ namespace Obdanix.MetaPiping.Specification
 
             MaterialModel tModel;
 
-            if (aName == MethodDispatcher.AddEvent(532))
+            if (aName == MethodDispatcher.HiddenString(532))
             {
-                string tDenomination = new EditWindow().ShowModal (MethodDispatcher.AddEvent(264), MethodDispatcher.AddEvent(2256), "", MethodDispatcher.AddEvent(516), MethodDispatcher.AddEvent(520));
+                string tDenomination = new EditWindow().ShowModal (MethodDispatcher.HiddenString(264), MethodDispatcher.HiddenString(2256), "", MethodDispatcher.HiddenString(516), MethodDispatcher.HiddenString(520));
                 // An empty name from the dialog means cancel, and nothing is created.
                 if (tDenomination == "")
                 {
@@ -1094,7 +1094,7 @@ namespace Obdanix.MetaPiping.Specification
                 string tNewName = m_MaterialLibraryModel.CreateNewMaterialName ();
                 if (m_MaterialLibraryModel.MaterialDenominationExists (tDenomination))
                 {
-                    System.Windows.MessageBox.Show (MethodDispatcher.AddEvent(2260));
+                    System.Windows.MessageBox.Show (MethodDispatcher.HiddenString(2260));
                     return;
                 }
 
@@ -1108,7 +1108,7 @@ namespace Obdanix.MetaPiping.Specification
                 // Scrolls to the end of the tree after adding.
                 FillTreeview(true);
             }
-            else if (aName == MethodDispatcher.AddEvent(60))
+            else if (aName == MethodDispatcher.HiddenString(60))
             {
                 tModel = (MaterialModel)aItem.Tag;
 
@@ -1116,11 +1116,11 @@ namespace Obdanix.MetaPiping.Specification
                 // before the confirmation dialog.
                 if (m_SpecificationLibraryViewModel.MaterialIsUsedInSpecification (m_MaterialLibraryModel.Standard, tModel.Denomination))
                 {
-                    System.Windows.MessageBox.Show (MethodDispatcher.AddEvent(2264));
+                    System.Windows.MessageBox.Show (MethodDispatcher.HiddenString(2264));
                     return;
                 }
 
-                if (System.Windows.MessageBox.Show (MethodDispatcher.AddEvent(2268), MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
+                if (System.Windows.MessageBox.Show (MethodDispatcher.HiddenString(2268), MethodDispatcher.HiddenString(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                 {
                     return;
                 }
@@ -1129,16 +1129,16 @@ namespace Obdanix.MetaPiping.Specification
                 m_MaterialLibraryModel.SaveToFile (m_Path);
                 FillTreeview();
             }
-            else if (aName == MethodDispatcher.AddEvent(296))
+            else if (aName == MethodDispatcher.HiddenString(296))
             {
                 tModel = (MaterialModel)aItem.Tag;
                 tModel.AddProperties();
                 m_MaterialLibraryModel.SaveToFile (m_Path);
                 FillTreeview();
             }
-            else if (aName == MethodDispatcher.AddEvent(2152))
+            else if (aName == MethodDispatcher.HiddenString(2152))
             {
-                if (System.Windows.MessageBox.Show (MethodDispatcher.AddEvent(2272), MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
+                if (System.Windows.MessageBox.Show (MethodDispatcher.HiddenString(2272), MethodDispatcher.HiddenString(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                 {
                     return;
                 }
@@ -1164,7 +1164,7 @@ namespace Obdanix.MetaPiping.Specification
                 return;
             }
 
-            if (aName != MethodDispatcher.AddEvent(2152))
+            if (aName != MethodDispatcher.HiddenString(2152))
             {
                 return;
             }

@@ -58,11 +58,11 @@ namespace Obdanix.MetaPiping.Specification
                     // The new library file path is the hierarchy path with a suffix appended. If
                     // that file already exists, a message is shown and the existing file is left
                     // untouched.
-                    string lFileName = aPath + MethodDispatcher.AddEvent(2280);
+                    string lFileName = aPath + MethodDispatcher.HiddenString(2280);
                     string lName = System.IO.Path.GetFileName(aPath);
                     if (System.IO.File.Exists(lFileName))
                     {
-                        MessageBox.Show(m_Application.GetTranslated(MethodDispatcher.AddEvent(292)));
+                        MessageBox.Show(m_Application.GetTranslated(MethodDispatcher.HiddenString(292)));
                         return true;
                     }
                     // The new library is named after the last segment of the path and written
@@ -103,13 +103,13 @@ namespace Obdanix.MetaPiping.Specification
                     {
                         if (System.IO.Directory.GetFiles(aPath).Length == 0 && System.IO.Directory.GetDirectories(aPath).Length == 0)
                             return true;
-                        MessageBox.Show(m_Application.GetTranslated(MethodDispatcher.AddEvent(2128)));
+                        MessageBox.Show(m_Application.GetTranslated(MethodDispatcher.HiddenString(2128)));
                         return false;
                     }
                     // A library whose Standard is referenced by a specification cannot be deleted.
                     if (m_SpecificationLibrary.PipingLibraryIsUsedInSpecification(m_PipingLibrary.Standard))
                     {
-                        MessageBox.Show(m_Application.GetTranslated(MethodDispatcher.AddEvent(2284)));
+                        MessageBox.Show(m_Application.GetTranslated(MethodDispatcher.HiddenString(2284)));
                         return false;
                     }
                     return true;
@@ -135,27 +135,27 @@ namespace Obdanix.MetaPiping.Specification
                 // Column widths and extra columns are set on every build that has a library
                 // loaded.
                 TreeView.Columns1[0].Width = 150.0;
-                TreeView.Columns1.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 400.0));
+                TreeView.Columns1.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 400.0));
                 TreeView.Columns2[0].Width = 150.0;
-                TreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20.0));
+                TreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20.0));
                 TreeView.Columns3[0].Width = 150.0;
-                TreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100.0));
-                TreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100.0));
-                TreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100.0));
-                TreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100.0));
-                TreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20.0));
+                TreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100.0));
+                TreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100.0));
+                TreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100.0));
+                TreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100.0));
+                TreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20.0));
                 TreeView.Columns4[0].Width = 150.0;
-                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100.0));
-                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100.0));
-                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100.0));
-                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20.0));
+                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100.0));
+                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100.0));
+                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100.0));
+                TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20.0));
                 TreeView.Columns5[0].Width = 150.0;
-                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100.0));
-                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100.0));
-                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20.0));
+                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100.0));
+                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100.0));
+                TreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20.0));
                 TreeView.Columns6[0].Width = 150.0;
-                TreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100.0));
-                TreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20.0));
+                TreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100.0));
+                TreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20.0));
 
                 // Each handler is removed before it is added. Without this, every rebuild would
                 // attach another copy and a single edit would save several times. Removing a
@@ -181,18 +181,18 @@ namespace Obdanix.MetaPiping.Specification
                 // picks up its column set from the tree at that moment. Every group of rows below
                 // resets it first for this reason.
                 TreeView.currentColumns = ColumnsIndex.Header;
-                ExtendedTreeviewItem lLibraryItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(2288), 0);
+                ExtendedTreeviewItem lLibraryItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(2288), 0);
                 lLibraryItem.SetControlType(0, ControlType.TextBlock);
                 lLibraryItem.SetControlType(1, ControlType.TextBlock);
                 TreeView.Items.Add(lLibraryItem);
 
-                ExtendedTreeviewItem lUnitsItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(2164), 0);
+                ExtendedTreeviewItem lUnitsItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(2164), 0);
                 lUnitsItem.SetControlType(0, ControlType.TextBlock);
                 lUnitsItem.SetControlType(1, ControlType.ComboBox);
                 TreeView.Items.Add(lUnitsItem);
 
                 TreeView.currentColumns = ColumnsIndex.Global;
-                ExtendedTreeviewItem lPipesItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(1340), 0);
+                ExtendedTreeviewItem lPipesItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(1340), 0);
                 lPipesItem.SetControlType(0, ControlType.TextBlock);
                 lPipesItem.SetControlType(1, ControlType.Button);
                 TreeView.Items.Add(lPipesItem);
@@ -202,7 +202,7 @@ namespace Obdanix.MetaPiping.Specification
                     // This is reset on every pass because the previous group's pipe rows left it
                     // at GroupPipes.
                     TreeView.currentColumns = ColumnsIndex.Global;
-                    ExtendedTreeviewItem lGroupItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(2292), 1);
+                    ExtendedTreeviewItem lGroupItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(2292), 1);
                     lGroupItem.Tag = lGroup;
                     lGroupItem.SetControlType(0, ControlType.TextBlock);
                     lGroupItem.SetControlType(1, ControlType.Button);
@@ -212,7 +212,7 @@ namespace Obdanix.MetaPiping.Specification
                     lGroupItem.IsExpanded = !m_IsLoading;
 
                     TreeView.currentColumns = ColumnsIndex.GroupPipes;
-                    ExtendedTreeviewItem lGroupHeader = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(2296), 2);
+                    ExtendedTreeviewItem lGroupHeader = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(2296), 2);
                     lGroupHeader.Tag = lGroup;
                     lGroupHeader.SetControlType(0, ControlType.TextBlock);
                     lGroupHeader.SetControlType(1, ControlType.TextBlock);
@@ -224,7 +224,7 @@ namespace Obdanix.MetaPiping.Specification
 
                     foreach (PipeModel lPipe in lGroup.Pipes)
                     {
-                        ExtendedTreeviewItem lPipeItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(1352), 2);
+                        ExtendedTreeviewItem lPipeItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(1352), 2);
                         lPipeItem.Insertable = true;
                         lPipeItem.Tag = lPipe;
                         // Tag2 holds the owning group, and the delete and insert handlers use it
@@ -241,13 +241,13 @@ namespace Obdanix.MetaPiping.Specification
                 }
 
                 TreeView.currentColumns = ColumnsIndex.Global;
-                ExtendedTreeviewItem lBendsItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(1356), 0);
+                ExtendedTreeviewItem lBendsItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(1356), 0);
                 lBendsItem.SetControlType(0, ControlType.TextBlock);
                 lBendsItem.SetControlType(1, ControlType.Button);
                 TreeView.Items.Add(lBendsItem);
 
                 TreeView.currentColumns = ColumnsIndex.Bends;
-                ExtendedTreeviewItem lBendsHeader = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(2300), 1);
+                ExtendedTreeviewItem lBendsHeader = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(2300), 1);
                 lBendsHeader.SetControlType(0, ControlType.TextBlock);
                 lBendsHeader.SetControlType(1, ControlType.TextBlock);
                 lBendsHeader.SetControlType(2, ControlType.TextBlock);
@@ -258,7 +258,7 @@ namespace Obdanix.MetaPiping.Specification
                 {
                     // This is reset on every pass so each bend row uses the bend column set.
                     TreeView.currentColumns = ColumnsIndex.Bends;
-                    ExtendedTreeviewItem lBendItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(1364), 2);
+                    ExtendedTreeviewItem lBendItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(1364), 2);
                     lBendItem.Insertable = true;
                     lBendItem.Tag = lBend;
                     lBendItem.SetControlType(0, ControlType.TextBlock);
@@ -270,7 +270,7 @@ namespace Obdanix.MetaPiping.Specification
                 }
 
                 TreeView.currentColumns = ColumnsIndex.Global;
-                ExtendedTreeviewItem lReducersItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(1368), 0);
+                ExtendedTreeviewItem lReducersItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(1368), 0);
                 lReducersItem.SetControlType(0, ControlType.TextBlock);
                 lReducersItem.SetControlType(1, ControlType.Button);
                 TreeView.Items.Add(lReducersItem);
@@ -278,7 +278,7 @@ namespace Obdanix.MetaPiping.Specification
                 foreach (PipeReducer lReducer in m_PipingLibrary.PipeReducers)
                 {
                     TreeView.currentColumns = ColumnsIndex.Global;
-                    ExtendedTreeviewItem lReducerItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(2304), 1);
+                    ExtendedTreeviewItem lReducerItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(2304), 1);
                     lReducerItem.Tag = lReducer;
                     lReducerItem.SetControlType(0, ControlType.TextBlock);
                     lReducerItem.SetControlType(1, ControlType.Button);
@@ -286,7 +286,7 @@ namespace Obdanix.MetaPiping.Specification
                     lReducerItem.IsExpanded = !m_IsLoading;
 
                     TreeView.currentColumns = ColumnsIndex.ReducerItem;
-                    ExtendedTreeviewItem lReducerHeader = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(2308), 2);
+                    ExtendedTreeviewItem lReducerHeader = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(2308), 2);
                     lReducerHeader.Tag = lReducer;
                     lReducerHeader.SetControlType(0, ControlType.TextBlock);
                     lReducerHeader.SetControlType(1, ControlType.TextBlock);
@@ -297,7 +297,7 @@ namespace Obdanix.MetaPiping.Specification
                     foreach (PipeReducerItem lItem in lReducer.Items)
                     {
                         TreeView.currentColumns = ColumnsIndex.ReducerItem;
-                        ExtendedTreeviewItem lSizeItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(1380), 2);
+                        ExtendedTreeviewItem lSizeItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(1380), 2);
                         lSizeItem.Insertable = true;
                         lSizeItem.Tag = lItem;
                         lSizeItem.Tag2 = lReducer;
@@ -313,7 +313,7 @@ namespace Obdanix.MetaPiping.Specification
                 }
 
                 TreeView.currentColumns = ColumnsIndex.Global;
-                ExtendedTreeviewItem lTeesItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(2312), 0);
+                ExtendedTreeviewItem lTeesItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(2312), 0);
                 lTeesItem.SetControlType(0, ControlType.TextBlock);
                 lTeesItem.SetControlType(1, ControlType.Button);
                 TreeView.Items.Add(lTeesItem);
@@ -321,7 +321,7 @@ namespace Obdanix.MetaPiping.Specification
                 foreach (WeldingTee lTee in m_PipingLibrary.WeldingTees)
                 {
                     TreeView.currentColumns = ColumnsIndex.Global;
-                    ExtendedTreeviewItem lTeeItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(1828), 1);
+                    ExtendedTreeviewItem lTeeItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(1828), 1);
                     lTeeItem.Tag = lTee;
                     lTeeItem.SetControlType(0, ControlType.TextBlock);
                     lTeeItem.SetControlType(1, ControlType.Button);
@@ -329,7 +329,7 @@ namespace Obdanix.MetaPiping.Specification
                     lTeeItem.IsExpanded = !m_IsLoading;
 
                     TreeView.currentColumns = ColumnsIndex.TeeToBranchSize;
-                    ExtendedTreeviewItem lLengthItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(2316), 2);
+                    ExtendedTreeviewItem lLengthItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(2316), 2);
                     lLengthItem.Tag = lTee;
                     lLengthItem.SetControlType(0, ControlType.TextBlock);
                     lLengthItem.SetControlType(1, ControlType.TextBox);
@@ -339,7 +339,7 @@ namespace Obdanix.MetaPiping.Specification
                     // which has the same three value columns. The branch rows below do not set it
                     // again and inherit this value.
                     TreeView.currentColumns = ColumnsIndex.ReducerItem;
-                    ExtendedTreeviewItem lBranchesHeader = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(2320), 2);
+                    ExtendedTreeviewItem lBranchesHeader = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(2320), 2);
                     lBranchesHeader.Tag = lTee;
                     lBranchesHeader.SetControlType(0, ControlType.TextBlock);
                     lBranchesHeader.SetControlType(1, ControlType.TextBlock);
@@ -349,7 +349,7 @@ namespace Obdanix.MetaPiping.Specification
 
                     foreach (PipeBranchItem lBranch in lTee.Branches)
                     {
-                        ExtendedTreeviewItem lBranchItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.AddEvent(2324), 2);
+                        ExtendedTreeviewItem lBranchItem = new ExtendedTreeviewItem(TreeView, MethodDispatcher.HiddenString(2324), 2);
                         lBranchItem.Insertable = true;
                         lBranchItem.Tag = lBranch;
                         lBranchItem.Tag2 = lTee;
@@ -387,57 +387,57 @@ namespace Obdanix.MetaPiping.Specification
             if (aGroup == null)
                 return;
 
-            if (aGroup == MethodDispatcher.AddEvent(1364))
+            if (aGroup == MethodDispatcher.HiddenString(1364))
             {
                 aTextBlock.Text = ((PipeBend)aExtendedTreeviewItem.Tag).DN;
             }
-            else if (aGroup == MethodDispatcher.AddEvent(1356))
+            else if (aGroup == MethodDispatcher.HiddenString(1356))
             {
-                aTextBlock.Text = MethodDispatcher.AddEvent(1356);
+                aTextBlock.Text = MethodDispatcher.HiddenString(1356);
                 aTextBlock.FontWeight = FontWeights.Bold;
             }
-            else if (aGroup == MethodDispatcher.AddEvent(1340))
+            else if (aGroup == MethodDispatcher.HiddenString(1340))
             {
-                aTextBlock.Text = MethodDispatcher.AddEvent(2344);
+                aTextBlock.Text = MethodDispatcher.HiddenString(2344);
                 aTextBlock.FontWeight = FontWeights.Bold;
             }
-            else if (aGroup == MethodDispatcher.AddEvent(2324))
+            else if (aGroup == MethodDispatcher.HiddenString(2324))
             {
                 aTextBlock.Text = ((PipeBranchItem)aExtendedTreeviewItem.Tag).DN;
             }
-            else if (aGroup == MethodDispatcher.AddEvent(1404))
+            else if (aGroup == MethodDispatcher.HiddenString(1404))
             {
                 aTextBlock.Text = ((PipeFlange)aExtendedTreeviewItem.Tag).DN;
             }
-            else if (aGroup == MethodDispatcher.AddEvent(2164))
+            else if (aGroup == MethodDispatcher.HiddenString(2164))
             {
-                aTextBlock.Text = MethodDispatcher.AddEvent(68);
+                aTextBlock.Text = MethodDispatcher.HiddenString(68);
                 aTextBlock.FontWeight = FontWeights.Bold;
             }
-            else if (aGroup == MethodDispatcher.AddEvent(1396))
+            else if (aGroup == MethodDispatcher.HiddenString(1396))
             {
-                aTextBlock.Text = MethodDispatcher.AddEvent(1396);
+                aTextBlock.Text = MethodDispatcher.HiddenString(1396);
                 aTextBlock.FontWeight = FontWeights.Bold;
             }
-            else if (aGroup == MethodDispatcher.AddEvent(2292))
+            else if (aGroup == MethodDispatcher.HiddenString(2292))
             {
                 aTextBlock.Text = ((PipeGroupModel)aExtendedTreeviewItem.Tag).DN;
             }
-            else if (aGroup == MethodDispatcher.AddEvent(1368))
+            else if (aGroup == MethodDispatcher.HiddenString(1368))
             {
-                aTextBlock.Text = MethodDispatcher.AddEvent(1368);
+                aTextBlock.Text = MethodDispatcher.HiddenString(1368);
                 aTextBlock.FontWeight = FontWeights.Bold;
             }
-            else if (aGroup == MethodDispatcher.AddEvent(1848))
+            else if (aGroup == MethodDispatcher.HiddenString(1848))
             {
                 aTextBlock.Text = ((Weldolet)aExtendedTreeviewItem.Tag).DN;
             }
-            else if (aGroup == MethodDispatcher.AddEvent(2332))
+            else if (aGroup == MethodDispatcher.HiddenString(2332))
             {
-                aTextBlock.Text = MethodDispatcher.AddEvent(2332);
+                aTextBlock.Text = MethodDispatcher.HiddenString(2332);
                 aTextBlock.FontWeight = FontWeights.Bold;
             }
-            else if (aGroup == MethodDispatcher.AddEvent(1776))
+            else if (aGroup == MethodDispatcher.HiddenString(1776))
             {
                 FlangeTypeItem lFlangeType = (FlangeTypeItem)aExtendedTreeviewItem.Tag;
                 // Column 0 of a flange type row is left blank, and column 1 shows the type's text.
@@ -446,29 +446,29 @@ namespace Obdanix.MetaPiping.Specification
                 else if (aColumn == 1)
                     aTextBlock.Text = PipeFlange.GetFlangeTypeString(lFlangeType.Type);
             }
-            else if (aGroup == MethodDispatcher.AddEvent(1828))
+            else if (aGroup == MethodDispatcher.HiddenString(1828))
             {
                 aTextBlock.Text = ((WeldingTee)aExtendedTreeviewItem.Tag).DN;
             }
-            else if (aGroup == MethodDispatcher.AddEvent(1380))
+            else if (aGroup == MethodDispatcher.HiddenString(1380))
             {
                 aTextBlock.Text = ((PipeReducerItem)aExtendedTreeviewItem.Tag).DN;
             }
-            else if (aGroup == MethodDispatcher.AddEvent(2304))
+            else if (aGroup == MethodDispatcher.HiddenString(2304))
             {
                 aTextBlock.Text = ((PipeReducer)aExtendedTreeviewItem.Tag).DN;
             }
-            else if (aGroup == MethodDispatcher.AddEvent(2312))
+            else if (aGroup == MethodDispatcher.HiddenString(2312))
             {
-                aTextBlock.Text = MethodDispatcher.AddEvent(2352);
+                aTextBlock.Text = MethodDispatcher.HiddenString(2352);
                 aTextBlock.FontWeight = FontWeights.Bold;
             }
-            else if (aGroup == MethodDispatcher.AddEvent(2288))
+            else if (aGroup == MethodDispatcher.HiddenString(2288))
             {
                 // Column 0 shows a bold label and column 1 shows the library's Standard.
                 if (aColumn == 0)
                 {
-                    aTextBlock.Text = MethodDispatcher.AddEvent(2132);
+                    aTextBlock.Text = MethodDispatcher.HiddenString(2132);
                     aTextBlock.FontWeight = FontWeights.Bold;
                 }
                 else
@@ -476,36 +476,36 @@ namespace Obdanix.MetaPiping.Specification
                     aTextBlock.Text = m_PipingLibrary.Standard;
                 }
             }
-            else if (aGroup == MethodDispatcher.AddEvent(2328))
+            else if (aGroup == MethodDispatcher.HiddenString(2328))
             {
                 aTextBlock.Foreground = m_HeaderBrush;
-                aTextBlock.Text = MethodDispatcher.AddEvent(1268);
+                aTextBlock.Text = MethodDispatcher.HiddenString(1268);
             }
-            else if (aGroup == MethodDispatcher.AddEvent(2300))
+            else if (aGroup == MethodDispatcher.HiddenString(2300))
             {
                 aTextBlock.Foreground = m_HeaderBrush;
                 switch (aColumn)
                 {
                     case 0:
-                        aTextBlock.Text = MethodDispatcher.AddEvent(524);
+                        aTextBlock.Text = MethodDispatcher.HiddenString(524);
                         break;
                     case 1:
-                        aTextBlock.Text = MethodDispatcher.AddEvent(1524);
+                        aTextBlock.Text = MethodDispatcher.HiddenString(1524);
                         // The tooltips show the unit label from m_Model.Units, so they follow the
                         // unit system applied when the unit combo was last filled.
                         aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
                         break;
                     case 2:
-                        aTextBlock.Text = MethodDispatcher.AddEvent(1528);
+                        aTextBlock.Text = MethodDispatcher.HiddenString(1528);
                         aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
                         break;
                     case 3:
-                        aTextBlock.Text = MethodDispatcher.AddEvent(1532);
+                        aTextBlock.Text = MethodDispatcher.HiddenString(1532);
                         aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Mass);
                         break;
                 }
             }
-            else if (aGroup == MethodDispatcher.AddEvent(2296))
+            else if (aGroup == MethodDispatcher.HiddenString(2296))
             {
                 aTextBlock.Foreground = m_HeaderBrush;
                 switch (aColumn)
@@ -514,46 +514,46 @@ namespace Obdanix.MetaPiping.Specification
                         aTextBlock.Text = "";
                         break;
                     case 1:
-                        aTextBlock.Text = MethodDispatcher.AddEvent(1424);
+                        aTextBlock.Text = MethodDispatcher.HiddenString(1424);
                         break;
                     case 2:
-                        aTextBlock.Text = MethodDispatcher.AddEvent(2348);
+                        aTextBlock.Text = MethodDispatcher.HiddenString(2348);
                         aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 3:
-                        aTextBlock.Text = MethodDispatcher.AddEvent(1536);
+                        aTextBlock.Text = MethodDispatcher.HiddenString(1536);
                         aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 4:
-                        aTextBlock.Text = MethodDispatcher.AddEvent(1448);
+                        aTextBlock.Text = MethodDispatcher.HiddenString(1448);
                         aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.LinearMass);
                         break;
                 }
             }
-            else if (aGroup == MethodDispatcher.AddEvent(2340))
+            else if (aGroup == MethodDispatcher.HiddenString(2340))
             {
                 aTextBlock.Foreground = m_HeaderBrush;
-                aTextBlock.Text = MethodDispatcher.AddEvent(2024);
+                aTextBlock.Text = MethodDispatcher.HiddenString(2024);
             }
-            else if (aGroup == MethodDispatcher.AddEvent(2320))
+            else if (aGroup == MethodDispatcher.HiddenString(2320))
             {
                 aTextBlock.Foreground = m_HeaderBrush;
                 switch (aColumn)
                 {
                     case 0:
-                        aTextBlock.Text = MethodDispatcher.AddEvent(1560);
+                        aTextBlock.Text = MethodDispatcher.HiddenString(1560);
                         break;
                     case 1:
-                        aTextBlock.Text = MethodDispatcher.AddEvent(1544);
+                        aTextBlock.Text = MethodDispatcher.HiddenString(1544);
                         aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
                         break;
                     case 2:
-                        aTextBlock.Text = MethodDispatcher.AddEvent(1532);
+                        aTextBlock.Text = MethodDispatcher.HiddenString(1532);
                         aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Mass);
                         break;
                 }
             }
-            else if (aGroup == MethodDispatcher.AddEvent(1960))
+            else if (aGroup == MethodDispatcher.HiddenString(1960))
             {
                 aTextBlock.Foreground = m_HeaderBrush;
                 switch (aColumn)
@@ -562,43 +562,43 @@ namespace Obdanix.MetaPiping.Specification
                         aTextBlock.Text = "";
                         break;
                     case 1:
-                        aTextBlock.Text = MethodDispatcher.AddEvent(64);
+                        aTextBlock.Text = MethodDispatcher.HiddenString(64);
                         break;
                     case 2:
-                        aTextBlock.Text = MethodDispatcher.AddEvent(1544);
+                        aTextBlock.Text = MethodDispatcher.HiddenString(1544);
                         aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
                         break;
                     case 3:
-                        aTextBlock.Text = MethodDispatcher.AddEvent(1532);
+                        aTextBlock.Text = MethodDispatcher.HiddenString(1532);
                         aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Mass);
                         break;
                 }
             }
-            else if (aGroup == MethodDispatcher.AddEvent(2316))
+            else if (aGroup == MethodDispatcher.HiddenString(2316))
             {
                 aTextBlock.Foreground = m_HeaderBrush;
-                aTextBlock.Text = MethodDispatcher.AddEvent(1544);
+                aTextBlock.Text = MethodDispatcher.HiddenString(1544);
                 aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
             }
-            else if (aGroup == MethodDispatcher.AddEvent(2308))
+            else if (aGroup == MethodDispatcher.HiddenString(2308))
             {
                 aTextBlock.Foreground = m_HeaderBrush;
                 switch (aColumn)
                 {
                     case 0:
-                        aTextBlock.Text = MethodDispatcher.AddEvent(1540);
+                        aTextBlock.Text = MethodDispatcher.HiddenString(1540);
                         break;
                     case 1:
-                        aTextBlock.Text = MethodDispatcher.AddEvent(1544);
+                        aTextBlock.Text = MethodDispatcher.HiddenString(1544);
                         aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
                         break;
                     case 2:
-                        aTextBlock.Text = MethodDispatcher.AddEvent(1532);
+                        aTextBlock.Text = MethodDispatcher.HiddenString(1532);
                         aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Mass);
                         break;
                 }
             }
-            else if (aGroup == MethodDispatcher.AddEvent(2336))
+            else if (aGroup == MethodDispatcher.HiddenString(2336))
             {
                 aTextBlock.Foreground = m_HeaderBrush;
                 switch (aColumn)
@@ -607,18 +607,18 @@ namespace Obdanix.MetaPiping.Specification
                         aTextBlock.Text = "";
                         break;
                     case 1:
-                        aTextBlock.Text = MethodDispatcher.AddEvent(1424);
+                        aTextBlock.Text = MethodDispatcher.HiddenString(1424);
                         break;
                     case 2:
-                        aTextBlock.Text = MethodDispatcher.AddEvent(1544);
+                        aTextBlock.Text = MethodDispatcher.HiddenString(1544);
                         aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
                         break;
                     case 3:
-                        aTextBlock.Text = MethodDispatcher.AddEvent(2356);
+                        aTextBlock.Text = MethodDispatcher.HiddenString(2356);
                         aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 4:
-                        aTextBlock.Text = MethodDispatcher.AddEvent(1532);
+                        aTextBlock.Text = MethodDispatcher.HiddenString(1532);
                         aTextBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Mass);
                         break;
                 }
@@ -634,7 +634,7 @@ namespace Obdanix.MetaPiping.Specification
             if (aGroup == null)
                 return;
 
-            if (aGroup == MethodDispatcher.AddEvent(1364))
+            if (aGroup == MethodDispatcher.HiddenString(1364))
             {
                 PipeBend lBend = (PipeBend)aExtendedTreeviewItem.Tag;
                 switch (aColumn)
@@ -659,7 +659,7 @@ namespace Obdanix.MetaPiping.Specification
                         break;
                 }
             }
-            else if (aGroup == MethodDispatcher.AddEvent(1352))
+            else if (aGroup == MethodDispatcher.HiddenString(1352))
             {
                 PipeModel lPipe = (PipeModel)aExtendedTreeviewItem.Tag;
                 switch (aColumn)
@@ -684,7 +684,7 @@ namespace Obdanix.MetaPiping.Specification
                         break;
                 }
             }
-            else if (aGroup == MethodDispatcher.AddEvent(2324))
+            else if (aGroup == MethodDispatcher.HiddenString(2324))
             {
                 PipeBranchItem lBranch = (PipeBranchItem)aExtendedTreeviewItem.Tag;
                 if (aColumn == 1)
@@ -699,7 +699,7 @@ namespace Obdanix.MetaPiping.Specification
                     aTextBox.Text = lBranch.Mass.ToString();
                 }
             }
-            else if (aGroup == MethodDispatcher.AddEvent(1776))
+            else if (aGroup == MethodDispatcher.HiddenString(1776))
             {
                 FlangeTypeItem lFlangeType = (FlangeTypeItem)aExtendedTreeviewItem.Tag;
                 if (aColumn == 2)
@@ -714,7 +714,7 @@ namespace Obdanix.MetaPiping.Specification
                     aTextBox.Text = lFlangeType.Mass.ToString();
                 }
             }
-            else if (aGroup == MethodDispatcher.AddEvent(2360))
+            else if (aGroup == MethodDispatcher.HiddenString(2360))
             {
                 WeldoletItem lWeldolet = (WeldoletItem)aExtendedTreeviewItem.Tag;
                 switch (aColumn)
@@ -733,7 +733,7 @@ namespace Obdanix.MetaPiping.Specification
                         break;
                 }
             }
-            else if (aGroup == MethodDispatcher.AddEvent(1380))
+            else if (aGroup == MethodDispatcher.HiddenString(1380))
             {
                 PipeReducerItem lItem = (PipeReducerItem)aExtendedTreeviewItem.Tag;
                 if (aColumn == 1)
@@ -748,11 +748,11 @@ namespace Obdanix.MetaPiping.Specification
                     aTextBox.Text = lItem.Mass.ToString();
                 }
             }
-            else if (aGroup == MethodDispatcher.AddEvent(2328))
+            else if (aGroup == MethodDispatcher.HiddenString(2328))
             {
                 aTextBox.Text = ((FlangePressionItem)aExtendedTreeviewItem.Tag).PN;
             }
-            else if (aGroup == MethodDispatcher.AddEvent(2316))
+            else if (aGroup == MethodDispatcher.HiddenString(2316))
             {
                 WeldingTee lTee = (WeldingTee)aExtendedTreeviewItem.Tag;
                 if (m_UseImperialFormat && m_PipingLibrary.Units != UNITSYSTEM.Metric)
@@ -771,9 +771,9 @@ namespace Obdanix.MetaPiping.Specification
             // The combo is emptied on every init so entries from an earlier build are not
             // duplicated.
             aComboBox.Items.Clear();
-            if (aGroup == MethodDispatcher.AddEvent(2164))
+            if (aGroup == MethodDispatcher.HiddenString(2164))
             {
-                CommonMethods.OnInitComboBox((int)m_PipingLibrary.Units, aComboBox, MethodDispatcher.AddEvent(68), aColumn);
+                CommonMethods.OnInitComboBox((int)m_PipingLibrary.Units, aComboBox, MethodDispatcher.HiddenString(68), aColumn);
                 // m_Model.Units is refreshed whenever the unit combo is filled. Any unit other
                 // than Metric maps to Imperial, matching the combo's two entries.
                 m_Model.Units = new Units(m_PipingLibrary.Units == UNITSYSTEM.Metric ? UNITSYSTEM.Metric : UNITSYSTEM.Imperial);
@@ -792,35 +792,35 @@ namespace Obdanix.MetaPiping.Specification
             // Group and header rows get one icon, used for adding. Item rows get the other icon,
             // used for removing. Any other group returns without changing the button.
             string lIcon;
-            if (aGroup == MethodDispatcher.AddEvent(1356) ||
-                aGroup == MethodDispatcher.AddEvent(1340) ||
-                aGroup == MethodDispatcher.AddEvent(1396) ||
-                aGroup == MethodDispatcher.AddEvent(1368) ||
-                aGroup == MethodDispatcher.AddEvent(2332) ||
-                aGroup == MethodDispatcher.AddEvent(2312) ||
-                aGroup == MethodDispatcher.AddEvent(2296) ||
-                aGroup == MethodDispatcher.AddEvent(2340) ||
-                aGroup == MethodDispatcher.AddEvent(2320) ||
-                aGroup == MethodDispatcher.AddEvent(1960) ||
-                aGroup == MethodDispatcher.AddEvent(2308) ||
-                aGroup == MethodDispatcher.AddEvent(2336))
+            if (aGroup == MethodDispatcher.HiddenString(1356) ||
+                aGroup == MethodDispatcher.HiddenString(1340) ||
+                aGroup == MethodDispatcher.HiddenString(1396) ||
+                aGroup == MethodDispatcher.HiddenString(1368) ||
+                aGroup == MethodDispatcher.HiddenString(2332) ||
+                aGroup == MethodDispatcher.HiddenString(2312) ||
+                aGroup == MethodDispatcher.HiddenString(2296) ||
+                aGroup == MethodDispatcher.HiddenString(2340) ||
+                aGroup == MethodDispatcher.HiddenString(2320) ||
+                aGroup == MethodDispatcher.HiddenString(1960) ||
+                aGroup == MethodDispatcher.HiddenString(2308) ||
+                aGroup == MethodDispatcher.HiddenString(2336))
             {
-                lIcon = MethodDispatcher.AddEvent(340);
+                lIcon = MethodDispatcher.HiddenString(340);
             }
-            else if (aGroup == MethodDispatcher.AddEvent(1364) ||
-                     aGroup == MethodDispatcher.AddEvent(1352) ||
-                     aGroup == MethodDispatcher.AddEvent(2324) ||
-                     aGroup == MethodDispatcher.AddEvent(1404) ||
-                     aGroup == MethodDispatcher.AddEvent(2292) ||
-                     aGroup == MethodDispatcher.AddEvent(1848) ||
-                     aGroup == MethodDispatcher.AddEvent(1776) ||
-                     aGroup == MethodDispatcher.AddEvent(1828) ||
-                     aGroup == MethodDispatcher.AddEvent(1380) ||
-                     aGroup == MethodDispatcher.AddEvent(2304) ||
-                     aGroup == MethodDispatcher.AddEvent(2360) ||
-                     aGroup == MethodDispatcher.AddEvent(2328))
+            else if (aGroup == MethodDispatcher.HiddenString(1364) ||
+                     aGroup == MethodDispatcher.HiddenString(1352) ||
+                     aGroup == MethodDispatcher.HiddenString(2324) ||
+                     aGroup == MethodDispatcher.HiddenString(1404) ||
+                     aGroup == MethodDispatcher.HiddenString(2292) ||
+                     aGroup == MethodDispatcher.HiddenString(1848) ||
+                     aGroup == MethodDispatcher.HiddenString(1776) ||
+                     aGroup == MethodDispatcher.HiddenString(1828) ||
+                     aGroup == MethodDispatcher.HiddenString(1380) ||
+                     aGroup == MethodDispatcher.HiddenString(2304) ||
+                     aGroup == MethodDispatcher.HiddenString(2360) ||
+                     aGroup == MethodDispatcher.HiddenString(2328))
             {
-                lIcon = MethodDispatcher.AddEvent(344);
+                lIcon = MethodDispatcher.HiddenString(344);
             }
             else
             {
@@ -854,7 +854,7 @@ namespace Obdanix.MetaPiping.Specification
 
             // lValue starts at 0, so every unparsable entry ends up stored as 0.
             double lValue = 0.0;
-            if (aGroup == MethodDispatcher.AddEvent(1352))
+            if (aGroup == MethodDispatcher.HiddenString(1352))
             {
                 PipeModel lPipe = (PipeModel)aExtendedTreeviewItem.Tag;
                 switch (aColumn)
@@ -895,7 +895,7 @@ namespace Obdanix.MetaPiping.Specification
                 // including each intermediate keystroke.
                 m_PipingLibrary.SaveToFile(m_FileName);
             }
-            else if (aGroup == MethodDispatcher.AddEvent(1364))
+            else if (aGroup == MethodDispatcher.HiddenString(1364))
             {
                 PipeBend lBend = (PipeBend)aExtendedTreeviewItem.Tag;
                 // The text is first parsed as a plain double, and mass columns use that result.
@@ -921,7 +921,7 @@ namespace Obdanix.MetaPiping.Specification
                 }
                 m_PipingLibrary.SaveToFile(m_FileName);
             }
-            else if (aGroup == MethodDispatcher.AddEvent(2324))
+            else if (aGroup == MethodDispatcher.HiddenString(2324))
             {
                 PipeBranchItem lBranch = (PipeBranchItem)aExtendedTreeviewItem.Tag;
                 // The parse is the same as for bends: plain first, then imperial for the length
@@ -940,7 +940,7 @@ namespace Obdanix.MetaPiping.Specification
                 }
                 m_PipingLibrary.SaveToFile(m_FileName);
             }
-            else if (aGroup == MethodDispatcher.AddEvent(1776))
+            else if (aGroup == MethodDispatcher.HiddenString(1776))
             {
                 FlangeTypeItem lFlangeType = (FlangeTypeItem)aExtendedTreeviewItem.Tag;
                 if (!double.TryParse(aTextBox.Text, out lValue))
@@ -957,7 +957,7 @@ namespace Obdanix.MetaPiping.Specification
                 }
                 m_PipingLibrary.SaveToFile(m_FileName);
             }
-            else if (aGroup == MethodDispatcher.AddEvent(1380))
+            else if (aGroup == MethodDispatcher.HiddenString(1380))
             {
                 PipeReducerItem lItem = (PipeReducerItem)aExtendedTreeviewItem.Tag;
                 if (!double.TryParse(aTextBox.Text, out lValue))
@@ -974,12 +974,12 @@ namespace Obdanix.MetaPiping.Specification
                 }
                 m_PipingLibrary.SaveToFile(m_FileName);
             }
-            else if (aGroup == MethodDispatcher.AddEvent(2328))
+            else if (aGroup == MethodDispatcher.HiddenString(2328))
             {
                 ((FlangePressionItem)aExtendedTreeviewItem.Tag).PN = aTextBox.Text;
                 m_PipingLibrary.SaveToFile(m_FileName);
             }
-            else if (aGroup == MethodDispatcher.AddEvent(2316))
+            else if (aGroup == MethodDispatcher.HiddenString(2316))
             {
                 WeldingTee lTee = (WeldingTee)aExtendedTreeviewItem.Tag;
                 // The tee length uses only one parser, chosen by mode. Failure stores 0.
@@ -1005,7 +1005,7 @@ namespace Obdanix.MetaPiping.Specification
             // selector.
             if (m_IsBuilding)
                 return;
-            if (aGroup != MethodDispatcher.AddEvent(2164))
+            if (aGroup != MethodDispatcher.HiddenString(2164))
                 return;
 
             // Index 0 means metric, and every other index is treated as imperial.
@@ -1014,8 +1014,8 @@ namespace Obdanix.MetaPiping.Specification
             if (lNewUnit == m_PipingLibrary.Units)
                 return;
 
-            if (MessageBox.Show(MethodDispatcher.AddEvent(260),
-                                MethodDispatcher.AddEvent(264),
+            if (MessageBox.Show(MethodDispatcher.HiddenString(260),
+                                MethodDispatcher.HiddenString(264),
                                 MessageBoxButton.YesNo,
                                 MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
             {
@@ -1049,32 +1049,32 @@ namespace Obdanix.MetaPiping.Specification
             if (aGroup == null)
                 return;
 
-            if (aGroup == MethodDispatcher.AddEvent(1364))
+            if (aGroup == MethodDispatcher.HiddenString(1364))
             {
-                if (MessageBox.Show(MethodDispatcher.AddEvent(2388), MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
+                if (MessageBox.Show(MethodDispatcher.HiddenString(2388), MethodDispatcher.HiddenString(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                     return;
                 PipeBend lBend = (PipeBend)aExtendedTreeviewItem.Tag;
                 m_PipingLibrary.DeletePipeBend(lBend);
                 m_PipingLibrary.SaveToFile(m_FileName);
                 BuildTree();
             }
-            else if (aGroup == MethodDispatcher.AddEvent(1352))
+            else if (aGroup == MethodDispatcher.HiddenString(1352))
             {
                 PipeModel lPipe = (PipeModel)aExtendedTreeviewItem.Tag;
                 // A pipe whose PN is referenced by a specification under this Standard is refused
                 // before any confirmation is asked.
                 if (m_SpecificationLibrary.ScheduleIsUsedInSpecification(m_PipingLibrary.Standard, lPipe.PN))
                 {
-                    MessageBox.Show(MethodDispatcher.AddEvent(2380));
+                    MessageBox.Show(MethodDispatcher.HiddenString(2380));
                     return;
                 }
-                if (MessageBox.Show(MethodDispatcher.AddEvent(2384), MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
+                if (MessageBox.Show(MethodDispatcher.HiddenString(2384), MethodDispatcher.HiddenString(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                     return;
                 ((PipeGroupModel)aExtendedTreeviewItem.Tag2).DeletePipe(lPipe);
                 m_PipingLibrary.SaveToFile(m_FileName);
                 BuildTree();
             }
-            else if (aGroup == MethodDispatcher.AddEvent(1356))
+            else if (aGroup == MethodDispatcher.HiddenString(1356))
             {
                 // Only groups that have no bend yet are offered. When every group already has one,
                 // the click does nothing.
@@ -1086,7 +1086,7 @@ namespace Obdanix.MetaPiping.Specification
                 }
                 if (lNames.Count <= 0)
                     return;
-                int lIndex = new ComboWindow().ShowModal(MethodDispatcher.AddEvent(264), MethodDispatcher.AddEvent(524), lNames, 0, MethodDispatcher.AddEvent(516), MethodDispatcher.AddEvent(520));
+                int lIndex = new ComboWindow().ShowModal(MethodDispatcher.HiddenString(264), MethodDispatcher.HiddenString(524), lNames, 0, MethodDispatcher.HiddenString(516), MethodDispatcher.HiddenString(520));
                 // A negative index means the choice window was cancelled.
                 if (lIndex <= -1)
                     return;
@@ -1094,25 +1094,25 @@ namespace Obdanix.MetaPiping.Specification
                 m_PipingLibrary.SaveToFile(m_FileName);
                 BuildTree();
             }
-            else if (aGroup == MethodDispatcher.AddEvent(1340))
+            else if (aGroup == MethodDispatcher.HiddenString(1340))
             {
-                string lName = new EditWindow().ShowModal(MethodDispatcher.AddEvent(264), MethodDispatcher.AddEvent(524), "", MethodDispatcher.AddEvent(516), MethodDispatcher.AddEvent(520));
+                string lName = new EditWindow().ShowModal(MethodDispatcher.HiddenString(264), MethodDispatcher.HiddenString(524), "", MethodDispatcher.HiddenString(516), MethodDispatcher.HiddenString(520));
                 // An empty name, from cancel or blank input, adds nothing.
                 if (!(lName != ""))
                     return;
                 // Duplicate group names are refused with a message before anything is added.
                 if (m_PipingLibrary.PipeGroupNameExists(lName, false))
                 {
-                    MessageBox.Show(MethodDispatcher.AddEvent(2364));
+                    MessageBox.Show(MethodDispatcher.HiddenString(2364));
                     return;
                 }
                 m_PipingLibrary.AddPipeGroup(lName);
                 m_PipingLibrary.SaveToFile(m_FileName);
                 BuildTree();
             }
-            else if (aGroup == MethodDispatcher.AddEvent(2324))
+            else if (aGroup == MethodDispatcher.HiddenString(2324))
             {
-                if (MessageBox.Show(MethodDispatcher.AddEvent(2400), MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
+                if (MessageBox.Show(MethodDispatcher.HiddenString(2400), MethodDispatcher.HiddenString(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                     return;
                 PipeBranchItem lBranch = (PipeBranchItem)aExtendedTreeviewItem.Tag;
                 WeldingTee lTee = (WeldingTee)aExtendedTreeviewItem.Tag2;
@@ -1120,16 +1120,16 @@ namespace Obdanix.MetaPiping.Specification
                 m_PipingLibrary.SaveToFile(m_FileName);
                 BuildTree();
             }
-            else if (aGroup == MethodDispatcher.AddEvent(1404))
+            else if (aGroup == MethodDispatcher.HiddenString(1404))
             {
-                if (MessageBox.Show(MethodDispatcher.AddEvent(2408), MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
+                if (MessageBox.Show(MethodDispatcher.HiddenString(2408), MethodDispatcher.HiddenString(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                     return;
                 PipeFlange lFlange = (PipeFlange)aExtendedTreeviewItem.Tag;
                 m_PipingLibrary.DeleteFlange(lFlange);
                 m_PipingLibrary.SaveToFile(m_FileName);
                 BuildTree();
             }
-            else if (aGroup == MethodDispatcher.AddEvent(1396))
+            else if (aGroup == MethodDispatcher.HiddenString(1396))
             {
                 // Only groups that have no flange yet are offered.
                 List<string> lNames = new List<string>();
@@ -1140,14 +1140,14 @@ namespace Obdanix.MetaPiping.Specification
                 }
                 if (lNames.Count <= 0)
                     return;
-                int lIndex = new ComboWindow().ShowModal(MethodDispatcher.AddEvent(264), MethodDispatcher.AddEvent(524), lNames, 0, MethodDispatcher.AddEvent(516), MethodDispatcher.AddEvent(520));
+                int lIndex = new ComboWindow().ShowModal(MethodDispatcher.HiddenString(264), MethodDispatcher.HiddenString(524), lNames, 0, MethodDispatcher.HiddenString(516), MethodDispatcher.HiddenString(520));
                 if (lIndex <= -1)
                     return;
                 m_PipingLibrary.AddFlange(lNames[lIndex]);
                 m_PipingLibrary.SaveToFile(m_FileName);
                 BuildTree();
             }
-            else if (aGroup == MethodDispatcher.AddEvent(2292))
+            else if (aGroup == MethodDispatcher.HiddenString(2292))
             {
                 PipeGroupModel lGroup = (PipeGroupModel)aExtendedTreeviewItem.Tag;
                 // The order of these checks matters. Use inside the library is checked first, then
@@ -1155,21 +1155,21 @@ namespace Obdanix.MetaPiping.Specification
                 // stops the deletion with a message.
                 if (m_PipingLibrary.PipeGroupNameUsed(lGroup.DN))
                 {
-                    MessageBox.Show(MethodDispatcher.AddEvent(2368));
+                    MessageBox.Show(MethodDispatcher.HiddenString(2368));
                     return;
                 }
                 if (m_SpecificationLibrary.PipeSizeIsUsedInSpecification(m_PipingLibrary.Standard, lGroup.DN))
                 {
-                    MessageBox.Show(MethodDispatcher.AddEvent(2372));
+                    MessageBox.Show(MethodDispatcher.HiddenString(2372));
                     return;
                 }
-                if (MessageBox.Show(MethodDispatcher.AddEvent(2376), MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
+                if (MessageBox.Show(MethodDispatcher.HiddenString(2376), MethodDispatcher.HiddenString(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                     return;
                 m_PipingLibrary.DeletePipeGroup(lGroup);
                 m_PipingLibrary.SaveToFile(m_FileName);
                 BuildTree();
             }
-            else if (aGroup == MethodDispatcher.AddEvent(1368))
+            else if (aGroup == MethodDispatcher.HiddenString(1368))
             {
                 List<string> lNames = new List<string>();
                 // The smallest pipe size is never offered for a new reducer. Sizes that already
@@ -1182,25 +1182,25 @@ namespace Obdanix.MetaPiping.Specification
                 }
                 if (lNames.Count <= 0)
                     return;
-                int lIndex = new ComboWindow().ShowModal(MethodDispatcher.AddEvent(264), MethodDispatcher.AddEvent(524), lNames, 0, MethodDispatcher.AddEvent(516), MethodDispatcher.AddEvent(520));
+                int lIndex = new ComboWindow().ShowModal(MethodDispatcher.HiddenString(264), MethodDispatcher.HiddenString(524), lNames, 0, MethodDispatcher.HiddenString(516), MethodDispatcher.HiddenString(520));
                 if (lIndex <= -1)
                     return;
                 m_PipingLibrary.AddPipeReducer(lNames[lIndex]);
                 m_PipingLibrary.SaveToFile(m_FileName);
                 BuildTree();
             }
-            else if (aGroup == MethodDispatcher.AddEvent(1828))
+            else if (aGroup == MethodDispatcher.HiddenString(1828))
             {
-                if (MessageBox.Show(MethodDispatcher.AddEvent(2396), MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
+                if (MessageBox.Show(MethodDispatcher.HiddenString(2396), MethodDispatcher.HiddenString(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                     return;
                 WeldingTee lTee = (WeldingTee)aExtendedTreeviewItem.Tag;
                 m_PipingLibrary.DeleteWeldingTee(lTee);
                 m_PipingLibrary.SaveToFile(m_FileName);
                 BuildTree();
             }
-            else if (aGroup == MethodDispatcher.AddEvent(1776))
+            else if (aGroup == MethodDispatcher.HiddenString(1776))
             {
-                if (MessageBox.Show(MethodDispatcher.AddEvent(2416), MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
+                if (MessageBox.Show(MethodDispatcher.HiddenString(2416), MethodDispatcher.HiddenString(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                     return;
                 FlangeTypeItem lFlangeType = (FlangeTypeItem)aExtendedTreeviewItem.Tag;
                 FlangePressionItem lPression = (FlangePressionItem)aExtendedTreeviewItem.Tag2;
@@ -1208,9 +1208,9 @@ namespace Obdanix.MetaPiping.Specification
                 m_PipingLibrary.SaveToFile(m_FileName);
                 BuildTree();
             }
-            else if (aGroup == MethodDispatcher.AddEvent(1380))
+            else if (aGroup == MethodDispatcher.HiddenString(1380))
             {
-                if (MessageBox.Show(MethodDispatcher.AddEvent(2392), MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
+                if (MessageBox.Show(MethodDispatcher.HiddenString(2392), MethodDispatcher.HiddenString(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                     return;
                 PipeReducerItem lItem = (PipeReducerItem)aExtendedTreeviewItem.Tag;
                 PipeReducer lReducer = (PipeReducer)aExtendedTreeviewItem.Tag2;
@@ -1218,7 +1218,7 @@ namespace Obdanix.MetaPiping.Specification
                 m_PipingLibrary.SaveToFile(m_FileName);
                 BuildTree();
             }
-            else if (aGroup == MethodDispatcher.AddEvent(2312))
+            else if (aGroup == MethodDispatcher.HiddenString(2312))
             {
                 // Only groups that have no welding tee yet are offered.
                 List<string> lNames = new List<string>();
@@ -1229,25 +1229,25 @@ namespace Obdanix.MetaPiping.Specification
                 }
                 if (lNames.Count <= 0)
                     return;
-                int lIndex = new ComboWindow().ShowModal(MethodDispatcher.AddEvent(264), MethodDispatcher.AddEvent(524), lNames, 0, MethodDispatcher.AddEvent(516), MethodDispatcher.AddEvent(520));
+                int lIndex = new ComboWindow().ShowModal(MethodDispatcher.HiddenString(264), MethodDispatcher.HiddenString(524), lNames, 0, MethodDispatcher.HiddenString(516), MethodDispatcher.HiddenString(520));
                 if (lIndex <= -1)
                     return;
                 m_PipingLibrary.AddWeldingTee(lNames[lIndex]);
                 m_PipingLibrary.SaveToFile(m_FileName);
                 BuildTree();
             }
-            else if (aGroup == MethodDispatcher.AddEvent(2304))
+            else if (aGroup == MethodDispatcher.HiddenString(2304))
             {
-                if (MessageBox.Show(MethodDispatcher.AddEvent(2392), MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
+                if (MessageBox.Show(MethodDispatcher.HiddenString(2392), MethodDispatcher.HiddenString(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                     return;
                 PipeReducer lReducer = (PipeReducer)aExtendedTreeviewItem.Tag;
                 m_PipingLibrary.DeletePipeReducer(lReducer);
                 m_PipingLibrary.SaveToFile(m_FileName);
                 BuildTree();
             }
-            else if (aGroup == MethodDispatcher.AddEvent(2328))
+            else if (aGroup == MethodDispatcher.HiddenString(2328))
             {
-                if (MessageBox.Show(MethodDispatcher.AddEvent(2404), MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
+                if (MessageBox.Show(MethodDispatcher.HiddenString(2404), MethodDispatcher.HiddenString(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                     return;
                 FlangePressionItem lPression = (FlangePressionItem)aExtendedTreeviewItem.Tag;
                 PipeFlange lFlange = (PipeFlange)aExtendedTreeviewItem.Tag2;
@@ -1255,7 +1255,7 @@ namespace Obdanix.MetaPiping.Specification
                 m_PipingLibrary.SaveToFile(m_FileName);
                 BuildTree();
             }
-            else if (aGroup == MethodDispatcher.AddEvent(2296))
+            else if (aGroup == MethodDispatcher.HiddenString(2296))
             {
                 PipeGroupModel lGroup = (PipeGroupModel)aExtendedTreeviewItem.Tag;
                 // A pipe is appended to the group, then the file is saved and the tree rebuilt, so
@@ -1264,7 +1264,7 @@ namespace Obdanix.MetaPiping.Specification
                 m_PipingLibrary.SaveToFile(m_FileName);
                 BuildTree();
             }
-            else if (aGroup == MethodDispatcher.AddEvent(2340))
+            else if (aGroup == MethodDispatcher.HiddenString(2340))
             {
                 PipeFlange lFlange = (PipeFlange)aExtendedTreeviewItem.Tag;
                 // A pressure entry is added with an empty PN, which the user fills in afterwards
@@ -1273,7 +1273,7 @@ namespace Obdanix.MetaPiping.Specification
                 m_PipingLibrary.SaveToFile(m_FileName);
                 BuildTree();
             }
-            else if (aGroup == MethodDispatcher.AddEvent(2320))
+            else if (aGroup == MethodDispatcher.HiddenString(2320))
             {
                 List<string> lNames = new List<string>();
                 WeldingTee lTee = (WeldingTee)aExtendedTreeviewItem.Tag;
@@ -1289,14 +1289,14 @@ namespace Obdanix.MetaPiping.Specification
                 }
                 if (lNames.Count <= 0)
                     return;
-                int lIndex = new ComboWindow().ShowModal(MethodDispatcher.AddEvent(264), MethodDispatcher.AddEvent(524), lNames, 0, MethodDispatcher.AddEvent(516), MethodDispatcher.AddEvent(520));
+                int lIndex = new ComboWindow().ShowModal(MethodDispatcher.HiddenString(264), MethodDispatcher.HiddenString(524), lNames, 0, MethodDispatcher.HiddenString(516), MethodDispatcher.HiddenString(520));
                 if (lIndex <= -1)
                     return;
                 lTee.AddItem(lNames[lIndex]);
                 m_PipingLibrary.SaveToFile(m_FileName);
                 BuildTree();
             }
-            else if (aGroup == MethodDispatcher.AddEvent(1960))
+            else if (aGroup == MethodDispatcher.HiddenString(1960))
             {
                 FlangePressionItem lPression = (FlangePressionItem)aExtendedTreeviewItem.Tag;
                 List<string> lTexts = PipeFlange.GetFlangeTypeTexts();
@@ -1313,7 +1313,7 @@ namespace Obdanix.MetaPiping.Specification
                 }
                 if (lNames.Count <= 0)
                     return;
-                int lIndex = new ComboWindow().ShowModal(MethodDispatcher.AddEvent(264), MethodDispatcher.AddEvent(2412), lNames, 0, MethodDispatcher.AddEvent(516), MethodDispatcher.AddEvent(520));
+                int lIndex = new ComboWindow().ShowModal(MethodDispatcher.HiddenString(264), MethodDispatcher.HiddenString(2412), lNames, 0, MethodDispatcher.HiddenString(516), MethodDispatcher.HiddenString(520));
                 if (lIndex <= -1)
                     return;
                 // The chosen entry comes from the filtered list, so its index no longer matches
@@ -1323,7 +1323,7 @@ namespace Obdanix.MetaPiping.Specification
                 m_PipingLibrary.SaveToFile(m_FileName);
                 BuildTree();
             }
-            else if (aGroup == MethodDispatcher.AddEvent(2308))
+            else if (aGroup == MethodDispatcher.HiddenString(2308))
             {
                 List<string> lNames = new List<string>();
                 PipeReducer lReducer = (PipeReducer)aExtendedTreeviewItem.Tag;
@@ -1339,7 +1339,7 @@ namespace Obdanix.MetaPiping.Specification
                 }
                 if (lNames.Count <= 0)
                     return;
-                int lIndex = new ComboWindow().ShowModal(MethodDispatcher.AddEvent(264), MethodDispatcher.AddEvent(524), lNames, 0, MethodDispatcher.AddEvent(516), MethodDispatcher.AddEvent(520));
+                int lIndex = new ComboWindow().ShowModal(MethodDispatcher.HiddenString(264), MethodDispatcher.HiddenString(524), lNames, 0, MethodDispatcher.HiddenString(516), MethodDispatcher.HiddenString(520));
                 if (lIndex <= -1)
                     return;
                 lReducer.AddItem(lNames[lIndex]);
@@ -1358,7 +1358,7 @@ namespace Obdanix.MetaPiping.Specification
             if (m_IsBuilding)
                 return;
 
-            if (aGroup == MethodDispatcher.AddEvent(1352))
+            if (aGroup == MethodDispatcher.HiddenString(1352))
             {
                 PipeModel lPipe = (PipeModel)aExtendedTreeviewItem.Tag;
                 PipeGroupModel lGroup = (PipeGroupModel)aExtendedTreeviewItem.Tag2;
@@ -1368,7 +1368,7 @@ namespace Obdanix.MetaPiping.Specification
                 m_PipingLibrary.SaveToFile(m_FileName);
                 BuildTree();
             }
-            else if (aGroup == MethodDispatcher.AddEvent(1364))
+            else if (aGroup == MethodDispatcher.HiddenString(1364))
             {
                 PipeBend lBend = (PipeBend)aExtendedTreeviewItem.Tag;
                 List<string> lNames = new List<string>();
@@ -1379,7 +1379,7 @@ namespace Obdanix.MetaPiping.Specification
                 }
                 if (lNames.Count <= 0)
                     return;
-                int lIndex = new ComboWindow().ShowModal(MethodDispatcher.AddEvent(264), MethodDispatcher.AddEvent(524), lNames, 0, MethodDispatcher.AddEvent(516), MethodDispatcher.AddEvent(520));
+                int lIndex = new ComboWindow().ShowModal(MethodDispatcher.HiddenString(264), MethodDispatcher.HiddenString(524), lNames, 0, MethodDispatcher.HiddenString(516), MethodDispatcher.HiddenString(520));
                 if (lIndex <= -1)
                     return;
                 // The insert candidates are the same as for adding a bend, and the new bend goes
@@ -1388,7 +1388,7 @@ namespace Obdanix.MetaPiping.Specification
                 m_PipingLibrary.SaveToFile(m_FileName);
                 BuildTree();
             }
-            else if (aGroup == MethodDispatcher.AddEvent(1380))
+            else if (aGroup == MethodDispatcher.HiddenString(1380))
             {
                 PipeReducerItem lItem = (PipeReducerItem)aExtendedTreeviewItem.Tag;
                 PipeReducer lReducer = (PipeReducer)aExtendedTreeviewItem.Tag2;
@@ -1403,7 +1403,7 @@ namespace Obdanix.MetaPiping.Specification
                 }
                 if (lNames.Count <= 0)
                     return;
-                int lIndex = new ComboWindow().ShowModal(MethodDispatcher.AddEvent(264), MethodDispatcher.AddEvent(524), lNames, 0, MethodDispatcher.AddEvent(516), MethodDispatcher.AddEvent(520));
+                int lIndex = new ComboWindow().ShowModal(MethodDispatcher.HiddenString(264), MethodDispatcher.HiddenString(524), lNames, 0, MethodDispatcher.HiddenString(516), MethodDispatcher.HiddenString(520));
                 if (lIndex <= -1)
                     return;
                 // The new size goes right after the clicked size, within the same reducer taken
@@ -1412,7 +1412,7 @@ namespace Obdanix.MetaPiping.Specification
                 m_PipingLibrary.SaveToFile(m_FileName);
                 BuildTree();
             }
-            else if (aGroup == MethodDispatcher.AddEvent(2324))
+            else if (aGroup == MethodDispatcher.HiddenString(2324))
             {
                 PipeBranchItem lBranch = (PipeBranchItem)aExtendedTreeviewItem.Tag;
                 WeldingTee lTee = (WeldingTee)aExtendedTreeviewItem.Tag2;
@@ -1427,7 +1427,7 @@ namespace Obdanix.MetaPiping.Specification
                 }
                 if (lNames.Count <= 0)
                     return;
-                int lIndex = new ComboWindow().ShowModal(MethodDispatcher.AddEvent(264), MethodDispatcher.AddEvent(524), lNames, 0, MethodDispatcher.AddEvent(516), MethodDispatcher.AddEvent(520));
+                int lIndex = new ComboWindow().ShowModal(MethodDispatcher.HiddenString(264), MethodDispatcher.HiddenString(524), lNames, 0, MethodDispatcher.HiddenString(516), MethodDispatcher.HiddenString(520));
                 if (lIndex <= -1)
                     return;
                 // The new branch goes right after the clicked branch, within the tee taken from

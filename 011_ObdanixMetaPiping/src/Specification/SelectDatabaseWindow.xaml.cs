@@ -27,9 +27,9 @@ namespace Obdanix.MetaPiping.Specification
             _TemplateState = aPipeDN;
             m_ValState = new Model();
             _MappingState = new SolidColorBrush(Colors.Blue);
-            string directory = Path.Combine(Path.Combine(aApplication.GetDatasDirectory(), Obdanix.Lists.MethodDispatcher.AddEvent(0)), Obdanix.Lists.MethodDispatcher.AddEvent(544));
+            string directory = Path.Combine(Path.Combine(aApplication.GetDatasDirectory(), Obdanix.Lists.MethodDispatcher.HiddenString(0)), Obdanix.Lists.MethodDispatcher.HiddenString(544));
             serverState = new FileHierarchyPage();
-            serverState.SetApplication(aApplication, directory, Obdanix.Lists.MethodDispatcher.AddEvent(544), OnEvent);
+            serverState.SetApplication(aApplication, directory, Obdanix.Lists.MethodDispatcher.HiddenString(544), OnEvent);
             HierarchyFrame.NavigationService.Navigate(serverState);
         }
 

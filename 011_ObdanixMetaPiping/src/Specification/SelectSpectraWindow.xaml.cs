@@ -21,9 +21,9 @@ namespace Obdanix.MetaPiping.Specification
             model = new Model();
             highlightBrush = new SolidColorBrush(Colors.Blue);
             secondaryBrush = new SolidColorBrush(Colors.Gray);
-            string directory = Path.Combine(Path.Combine(aApplication.GetDatasDirectory(), Obdanix.Lists.MethodDispatcher.AddEvent(0)), Obdanix.Lists.MethodDispatcher.AddEvent(536));
+            string directory = Path.Combine(Path.Combine(aApplication.GetDatasDirectory(), Obdanix.Lists.MethodDispatcher.HiddenString(0)), Obdanix.Lists.MethodDispatcher.HiddenString(536));
             hierarchyPage = new FileHierarchyPage();
-            hierarchyPage.SetApplication(aApplication, directory, Obdanix.Lists.MethodDispatcher.AddEvent(536), OnEvent);
+            hierarchyPage.SetApplication(aApplication, directory, Obdanix.Lists.MethodDispatcher.HiddenString(536), OnEvent);
             HierarchyFrame.NavigationService.Navigate(hierarchyPage);
         }
 
@@ -93,15 +93,15 @@ namespace Obdanix.MetaPiping.Specification
             // is a single label, Columns3 is a label plus X/Y/Z, and Columns4 is a label, value
             // and description.
             this.TreeView.Columns1[0].Width = 150.0;
-            this.TreeView.Columns1.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 240.0));
+            this.TreeView.Columns1.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 240.0));
             this.TreeView.Columns2[0].Width = 150.0;
             this.TreeView.Columns3[0].Width = 150.0;
-            this.TreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 80.0));
-            this.TreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 80.0));
-            this.TreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 80.0));
+            this.TreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 80.0));
+            this.TreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 80.0));
+            this.TreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 80.0));
             this.TreeView.Columns4[0].Width = 150.0;
-            this.TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 80.0));
-            this.TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 160.0));
+            this.TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 80.0));
+            this.TreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 160.0));
 
             // Removing before adding keeps exactly one subscription, even though FillTreeView runs
             // again on every selection.
@@ -111,20 +111,20 @@ namespace Obdanix.MetaPiping.Specification
             // currentColumns must be set before each item is constructed, since an item takes the
             // layout that is current when it is created.
             this.TreeView.currentColumns = ColumnsIndex.Columns1;
-            ExtendedTreeviewItem nameItem = new ExtendedTreeviewItem(this.TreeView, MethodDispatcher.AddEvent(60), 0);
+            ExtendedTreeviewItem nameItem = new ExtendedTreeviewItem(this.TreeView, MethodDispatcher.HiddenString(60), 0);
             nameItem.SetControlType(0, ControlType.Label);
             nameItem.SetControlType(1, ControlType.Label);
             this.TreeView.Items.Add(nameItem);
 
             this.TreeView.currentColumns = ColumnsIndex.Columns3;
-            ExtendedTreeviewItem offsetHeaderItem = new ExtendedTreeviewItem(this.TreeView, MethodDispatcher.AddEvent(2428), 0);
+            ExtendedTreeviewItem offsetHeaderItem = new ExtendedTreeviewItem(this.TreeView, MethodDispatcher.HiddenString(2428), 0);
             offsetHeaderItem.SetControlType(0, ControlType.Label);
             offsetHeaderItem.SetControlType(1, ControlType.Label);
             offsetHeaderItem.SetControlType(2, ControlType.Label);
             offsetHeaderItem.SetControlType(3, ControlType.Label);
             this.TreeView.Items.Add(offsetHeaderItem);
 
-            ExtendedTreeviewItem offsetItem = new ExtendedTreeviewItem(this.TreeView, MethodDispatcher.AddEvent(2432), 0);
+            ExtendedTreeviewItem offsetItem = new ExtendedTreeviewItem(this.TreeView, MethodDispatcher.HiddenString(2432), 0);
             offsetItem.SetControlType(0, ControlType.Label);
             offsetItem.SetControlType(1, ControlType.Label);
             offsetItem.SetControlType(2, ControlType.Label);
@@ -132,13 +132,13 @@ namespace Obdanix.MetaPiping.Specification
             this.TreeView.Items.Add(offsetItem);
 
             this.TreeView.currentColumns = ColumnsIndex.Columns1;
-            ExtendedTreeviewItem typeItem = new ExtendedTreeviewItem(this.TreeView, MethodDispatcher.AddEvent(2436), 0);
+            ExtendedTreeviewItem typeItem = new ExtendedTreeviewItem(this.TreeView, MethodDispatcher.HiddenString(2436), 0);
             typeItem.SetControlType(0, ControlType.Label);
             typeItem.SetControlType(1, ControlType.Label);
             this.TreeView.Items.Add(typeItem);
 
             this.TreeView.currentColumns = ColumnsIndex.Columns2;
-            ExtendedTreeviewItem dampingsItem = new ExtendedTreeviewItem(this.TreeView, MethodDispatcher.AddEvent(2440), 0);
+            ExtendedTreeviewItem dampingsItem = new ExtendedTreeviewItem(this.TreeView, MethodDispatcher.HiddenString(2440), 0);
             dampingsItem.SetControlType(0, ControlType.Label);
             this.TreeView.Items.Add(dampingsItem);
 
@@ -147,7 +147,7 @@ namespace Obdanix.MetaPiping.Specification
                 this.TreeView.currentColumns = ColumnsIndex.Columns4;
                 // Damping rows are nested under the dampings header, with Tag holding the entry;
                 // both the text callback and the click handler read the entry back from Tag.
-                ExtendedTreeviewItem dampingItem = new ExtendedTreeviewItem(this.TreeView, MethodDispatcher.AddEvent(2444), 1);
+                ExtendedTreeviewItem dampingItem = new ExtendedTreeviewItem(this.TreeView, MethodDispatcher.HiddenString(2444), 1);
                 dampingItem.Tag = current;
                 dampingItem.SetControlType(0, ControlType.Label);
                 dampingItem.SetControlType(1, ControlType.Label);
@@ -166,7 +166,7 @@ namespace Obdanix.MetaPiping.Specification
 
             // The string s is the key an item was created with and w is its column index, so each
             // branch fills one cell for one row kind.
-            if (s == MethodDispatcher.AddEvent(60))
+            if (s == MethodDispatcher.HiddenString(60))
             {
                 if (w != 0)
                 {
@@ -175,43 +175,43 @@ namespace Obdanix.MetaPiping.Specification
                     m.Text = this.library.Name;
                     return;
                 }
-                m.Text       = this.application.GetTranslated(MethodDispatcher.AddEvent(60));
+                m.Text       = this.application.GetTranslated(MethodDispatcher.HiddenString(60));
                 m.FontWeight = FontWeights.Bold;
                 return;
             }
 
-            if (s == MethodDispatcher.AddEvent(2428))
+            if (s == MethodDispatcher.HiddenString(2428))
             {
                 switch (w)
                 {
                     case 0:
-                        m.Text       = this.application.GetTranslated(MethodDispatcher.AddEvent(2464));
+                        m.Text       = this.application.GetTranslated(MethodDispatcher.HiddenString(2464));
                         m.FontWeight = FontWeights.Bold;
                         return;
                     case 1:
                         // The X/Y/Z column headers are highlighted, and their tooltip appends the
                         // model's millimetre unit label.
                         m.Foreground = this.highlightBrush;
-                        m.Text       = this.application.GetTranslated(MethodDispatcher.AddEvent(2468));
+                        m.Text       = this.application.GetTranslated(MethodDispatcher.HiddenString(2468));
                         m.ToolTip =
-                            this.application.GetTranslated(MethodDispatcher.AddEvent(2040)) +
-                            MethodDispatcher.AddEvent(1688)                                 +
+                            this.application.GetTranslated(MethodDispatcher.HiddenString(2040)) +
+                            MethodDispatcher.HiddenString(1688)                                 +
                             this.model.Units.GetUnitLabel(UNIT.Diameter);
                         return;
                     case 2:
                         m.Foreground = this.highlightBrush;
-                        m.Text       = this.application.GetTranslated(MethodDispatcher.AddEvent(2472));
+                        m.Text       = this.application.GetTranslated(MethodDispatcher.HiddenString(2472));
                         m.ToolTip =
-                            this.application.GetTranslated(MethodDispatcher.AddEvent(2040)) +
-                            MethodDispatcher.AddEvent(1688)                                 +
+                            this.application.GetTranslated(MethodDispatcher.HiddenString(2040)) +
+                            MethodDispatcher.HiddenString(1688)                                 +
                             this.model.Units.GetUnitLabel(UNIT.Diameter);
                         return;
                     case 3:
                         m.Foreground = this.highlightBrush;
-                        m.Text       = this.application.GetTranslated(MethodDispatcher.AddEvent(2476));
+                        m.Text       = this.application.GetTranslated(MethodDispatcher.HiddenString(2476));
                         m.ToolTip =
-                            this.application.GetTranslated(MethodDispatcher.AddEvent(2040)) +
-                            MethodDispatcher.AddEvent(1688)                                 +
+                            this.application.GetTranslated(MethodDispatcher.HiddenString(2040)) +
+                            MethodDispatcher.HiddenString(1688)                                 +
                             this.model.Units.GetUnitLabel(UNIT.Diameter);
                         return;
                 }
@@ -219,7 +219,7 @@ namespace Obdanix.MetaPiping.Specification
             }
 
             double dX;
-            if (s == MethodDispatcher.AddEvent(2432))
+            if (s == MethodDispatcher.HiddenString(2432))
             {
                 switch (w)
                 {
@@ -240,37 +240,37 @@ namespace Obdanix.MetaPiping.Specification
                 return;
             }
 
-            if (s == MethodDispatcher.AddEvent(2436))
+            if (s == MethodDispatcher.HiddenString(2436))
             {
                 if (w != 0)
                 {
                     m.Text = this.library.SpectrumTypeToString(this.library.Type);
                     return;
                 }
-                m.Text       = this.application.GetTranslated(MethodDispatcher.AddEvent(64));
+                m.Text       = this.application.GetTranslated(MethodDispatcher.HiddenString(64));
                 m.FontWeight = FontWeights.Bold;
                 return;
             }
 
-            if (s == MethodDispatcher.AddEvent(2440))
+            if (s == MethodDispatcher.HiddenString(2440))
             {
-                m.Text       = this.application.GetTranslated(MethodDispatcher.AddEvent(2480));
+                m.Text       = this.application.GetTranslated(MethodDispatcher.HiddenString(2480));
                 m.FontWeight = FontWeights.Bold;
                 return;
             }
 
-            if (s == MethodDispatcher.AddEvent(2444))
+            if (s == MethodDispatcher.HiddenString(2444))
             {
                 // Only damping rows reach this point, so Tag is always a SpectrumDamping here.
                 SpectrumDamping damping = (SpectrumDamping)i.Tag;
                 switch (w)
                 {
                     case 0:
-                        m.Text = this.application.GetTranslated(MethodDispatcher.AddEvent(2916));
+                        m.Text = this.application.GetTranslated(MethodDispatcher.HiddenString(2916));
                         return;
                     case 1:
                         dX     = damping.Value;
-                        m.Text = dX.ToString() + MethodDispatcher.AddEvent(2920);
+                        m.Text = dX.ToString() + MethodDispatcher.HiddenString(2920);
                         return;
                     case 2:
                         m.Text = damping.Label;

@@ -24,9 +24,9 @@ namespace Obdanix.MetaPiping.Specification
             _Model = new Model();
             _activeValue = new SolidColorBrush(Colors.Black);
             _inactiveValue = new SolidColorBrush(Colors.LightGray);
-            string directory = Path.Combine(Path.Combine(aApplication.GetDatasDirectory(), Obdanix.Lists.MethodDispatcher.AddEvent(0)), Obdanix.Lists.MethodDispatcher.AddEvent(548));
+            string directory = Path.Combine(Path.Combine(aApplication.GetDatasDirectory(), Obdanix.Lists.MethodDispatcher.HiddenString(0)), Obdanix.Lists.MethodDispatcher.HiddenString(548));
             _FileHierarchyPage = new FileHierarchyPage();
-            _FileHierarchyPage.SetApplication(aApplication, directory, Obdanix.Lists.MethodDispatcher.AddEvent(548), OnEvent);
+            _FileHierarchyPage.SetApplication(aApplication, directory, Obdanix.Lists.MethodDispatcher.HiddenString(548), OnEvent);
             HierarchyFrame.NavigationService.Navigate(_FileHierarchyPage);
         }
 

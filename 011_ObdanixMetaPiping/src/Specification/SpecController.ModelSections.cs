@@ -176,7 +176,7 @@ namespace Obdanix.MetaPiping.Specification
                     aSpecificationElement.DN
                               = PipeGroupModel.BuildDenomination(aSpecificationElement.Diameter, 4);
                     aSpecificationElement.PN
-                              = string.Format(AddEvent(1716), aSpecificationElement.Thickness);
+                              = string.Format(HiddenString(1716), aSpecificationElement.Thickness);
 
                     // An empty result from the existence check means no matching pipe is present.
                     // Only in that case is the pipe added, which keeps the catalogue free of

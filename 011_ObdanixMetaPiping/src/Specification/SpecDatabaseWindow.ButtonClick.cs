@@ -33,13 +33,13 @@ namespace Obdanix.MetaPiping.Specification
             if (key == null)
                 return;
 
-            if (key == MethodDispatcher.AddEvent(2968))
+            if (key == MethodDispatcher.HiddenString(2968))
             {
                 // Specification count is capped at ten. Adding is refused once the list reaches
                 // that size, so it never grows past ten through this path.
                 if (m_Model.Specifications.Count == 10)
                 {
-                    MessageBox.Show(MethodDispatcher.AddEvent(3252));
+                    MessageBox.Show(MethodDispatcher.HiddenString(3252));
                     return;
                 }
 
@@ -67,7 +67,7 @@ namespace Obdanix.MetaPiping.Specification
                 // Remove the libraries that are not compatible with the current calculation...
                 for (int _LibraryIndex = _FileNames.Count - 1; _LibraryIndex >= 0; _LibraryIndex--)
                 {
-                    string _FileName = System.IO.Path.Combine(_SpecificationDBDirectory, _FileNames[_LibraryIndex] + MethodDispatcher.AddEvent(1288));
+                    string _FileName = System.IO.Path.Combine(_SpecificationDBDirectory, _FileNames[_LibraryIndex] + MethodDispatcher.HiddenString(1288));
 
                     SpecificationLibraryModel _Library = new SpecificationLibraryModel();
                     // Every remaining candidate is loaded from disk just to read its units, code
@@ -94,13 +94,13 @@ namespace Obdanix.MetaPiping.Specification
                 // directory held none.
                 if (_FileNames.Count <= 0)
                 {
-                    MessageBox.Show(MethodDispatcher.AddEvent(3256));
+                    MessageBox.Show(MethodDispatcher.HiddenString(3256));
                     return;
                 }
 
                 // Display select window...
-                int _Index = new ComboWindow().ShowModal(MethodDispatcher.AddEvent(264), MethodDispatcher.AddEvent(1728),
-                    _FileNames, 0, MethodDispatcher.AddEvent(516), MethodDispatcher.AddEvent(520));
+                int _Index = new ComboWindow().ShowModal(MethodDispatcher.HiddenString(264), MethodDispatcher.HiddenString(1728),
+                    _FileNames, 0, MethodDispatcher.HiddenString(516), MethodDispatcher.HiddenString(520));
 
                 // A negative index means the selection window was dismissed, so nothing is added.
                 if (_Index <= -1)
@@ -111,7 +111,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 RefreshAllTrees(0);
             }
-            else if (key == MethodDispatcher.AddEvent(2976))
+            else if (key == MethodDispatcher.HiddenString(2976))
             {
                 // For this command the tree item's Tag holds the specification name as a string.
                 string _Name = (string)((FrameworkElement)item).Tag;
@@ -123,15 +123,15 @@ namespace Obdanix.MetaPiping.Specification
                     // Specification already use...
                     if (m_SpecController.IsSpecificationNameUsed(_Name))
                     {
-                        MessageBox.Show(MethodDispatcher.AddEvent(3260));
+                        MessageBox.Show(MethodDispatcher.HiddenString(3260));
                         return;
                     }
 
                     // Deletion needs two things: the name must not be used anywhere, and the user
                     // must confirm. The usage check comes first, so an in-use specification never
                     // shows the confirmation.
-                    if (MessageBox.Show(MethodDispatcher.AddEvent(1304),
-                        MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) !=
+                    if (MessageBox.Show(MethodDispatcher.HiddenString(1304),
+                        MethodDispatcher.HiddenString(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) !=
                         MessageBoxResult.Yes)
                         return;
 
@@ -141,18 +141,18 @@ namespace Obdanix.MetaPiping.Specification
                 else
                 {
                     // Reload specification from actual database...
-                    if (MessageBox.Show(MethodDispatcher.AddEvent(3264),
-                        MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) !=
+                    if (MessageBox.Show(MethodDispatcher.HiddenString(3264),
+                        MethodDispatcher.HiddenString(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) !=
                         MessageBoxResult.Yes)
                         return;
 
                     m_SpecController.ReloadSpecificationFromSettings(_Name);
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(1340))
+            else if (key == MethodDispatcher.HiddenString(1340))
             {
-                string _PipeGroupDenomination = new EditWindow().ShowModal(MethodDispatcher.AddEvent(264), MethodDispatcher.AddEvent(524),
-                    "", MethodDispatcher.AddEvent(516), MethodDispatcher.AddEvent(520));
+                string _PipeGroupDenomination = new EditWindow().ShowModal(MethodDispatcher.HiddenString(264), MethodDispatcher.HiddenString(524),
+                    "", MethodDispatcher.HiddenString(516), MethodDispatcher.HiddenString(520));
 
                 // An empty result means the input was cancelled or left blank.
                 if (!(_PipeGroupDenomination != ""))
@@ -161,7 +161,7 @@ namespace Obdanix.MetaPiping.Specification
                 // Duplicate group names are rejected before the group is added to the registry.
                 if (m_PipingLibrary.PipeGroupNameExists(_PipeGroupDenomination, false))
                 {
-                    MessageBox.Show(MethodDispatcher.AddEvent(2364));
+                    MessageBox.Show(MethodDispatcher.HiddenString(2364));
                     return;
                 }
 
@@ -170,7 +170,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 RefreshAllTrees(0);
             }
-            else if (key == MethodDispatcher.AddEvent(2296))
+            else if (key == MethodDispatcher.HiddenString(2296))
             {
                 PipeGroupModel _PipeGroup = (PipeGroupModel)((FrameworkElement)item).Tag;
 
@@ -178,31 +178,31 @@ namespace Obdanix.MetaPiping.Specification
                 _PipeGroup.AddPipe();
                 RefreshAllTrees(0);
             }
-            else if (key == MethodDispatcher.AddEvent(2292))
+            else if (key == MethodDispatcher.HiddenString(2292))
             {
                 PipeGroupModel _PipeGroup = (PipeGroupModel)((FrameworkElement)item).Tag;
 
                 // Check...
                 if (m_PipingLibrary.PipeGroupNameUsed(_PipeGroup.DN))
                 {
-                    MessageBox.Show(MethodDispatcher.AddEvent(2368));
+                    MessageBox.Show(MethodDispatcher.HiddenString(2368));
                     return;
                 }
 
                 if (m_SpecificationLibrary.PipeSizeIsUsed(_PipeGroup.DN))
                 {
-                    MessageBox.Show(MethodDispatcher.AddEvent(2372));
+                    MessageBox.Show(MethodDispatcher.HiddenString(2372));
                     return;
                 }
 
-                if (MessageBox.Show(MethodDispatcher.AddEvent(2376),
-                    MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
+                if (MessageBox.Show(MethodDispatcher.HiddenString(2376),
+                    MethodDispatcher.HiddenString(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                     return;
 
                 m_PipingLibrary.DeletePipeGroup(_PipeGroup);
                 RefreshAllTrees(0);
             }
-            else if (key == MethodDispatcher.AddEvent(1352))
+            else if (key == MethodDispatcher.HiddenString(1352))
             {
                 PipeModel _Pipe = (PipeModel)((FrameworkElement)item).Tag;
 
@@ -213,19 +213,19 @@ namespace Obdanix.MetaPiping.Specification
                 // Pipe is use...
                 if (_ScheduleIsUsed)
                 {
-                    MessageBox.Show(MethodDispatcher.AddEvent(2380));
+                    MessageBox.Show(MethodDispatcher.HiddenString(2380));
                     return;
                 }
 
-                if (MessageBox.Show(MethodDispatcher.AddEvent(2384),
-                    MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
+                if (MessageBox.Show(MethodDispatcher.HiddenString(2384),
+                    MethodDispatcher.HiddenString(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                     return;
 
                 ((PipeGroupModel)item.Tag2).DeletePipe(_Pipe);
 
                 RefreshAllTrees(0);
             }
-            else if (key == MethodDispatcher.AddEvent(1356))
+            else if (key == MethodDispatcher.HiddenString(1356))
             {
                 // Retrieve insertable piping group...
                 List<string> _CompatiblePipeSizeList = new List<string>();
@@ -244,8 +244,8 @@ namespace Obdanix.MetaPiping.Specification
                     return;
 
                 // Display select window (pipe size)...
-                int _Index = new ComboWindow().ShowModal(MethodDispatcher.AddEvent(264), MethodDispatcher.AddEvent(524),
-                     _CompatiblePipeSizeList, 0, MethodDispatcher.AddEvent(516), MethodDispatcher.AddEvent(520));
+                int _Index = new ComboWindow().ShowModal(MethodDispatcher.HiddenString(264), MethodDispatcher.HiddenString(524),
+                     _CompatiblePipeSizeList, 0, MethodDispatcher.HiddenString(516), MethodDispatcher.HiddenString(520));
 
                 if (_Index <= -1)
                     return;
@@ -254,11 +254,11 @@ namespace Obdanix.MetaPiping.Specification
 
                 RefreshAllTrees(0);
             }
-            else if (key == MethodDispatcher.AddEvent(1364))
+            else if (key == MethodDispatcher.HiddenString(1364))
             {
                 // Bend deletion asks only for confirmation. No usage check is made here.
-                if (MessageBox.Show(MethodDispatcher.AddEvent(2388),
-                    MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
+                if (MessageBox.Show(MethodDispatcher.HiddenString(2388),
+                    MethodDispatcher.HiddenString(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                     return;
 
                 PipeBend _PipeBend = (PipeBend)((FrameworkElement)item).Tag;
@@ -267,7 +267,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 RefreshAllTrees(0);
             }
-            else if (key == MethodDispatcher.AddEvent(1368))
+            else if (key == MethodDispatcher.HiddenString(1368))
             {
                 List<string> _CompatiblePipeSizeList = new List<string>();
 
@@ -291,8 +291,8 @@ namespace Obdanix.MetaPiping.Specification
                     return;
 
                 // Display select window (pipe size)...
-                int _Index = new ComboWindow().ShowModal(MethodDispatcher.AddEvent(264), MethodDispatcher.AddEvent(524),
-                     _CompatiblePipeSizeList, 0, MethodDispatcher.AddEvent(516), MethodDispatcher.AddEvent(520));
+                int _Index = new ComboWindow().ShowModal(MethodDispatcher.HiddenString(264), MethodDispatcher.HiddenString(524),
+                     _CompatiblePipeSizeList, 0, MethodDispatcher.HiddenString(516), MethodDispatcher.HiddenString(520));
 
                 if (_Index <= -1)
                     return;
@@ -301,10 +301,10 @@ namespace Obdanix.MetaPiping.Specification
 
                 RefreshAllTrees(0);
             }
-            else if (key == MethodDispatcher.AddEvent(2304))
+            else if (key == MethodDispatcher.HiddenString(2304))
             {
-                if (MessageBox.Show(MethodDispatcher.AddEvent(2392),
-                    MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
+                if (MessageBox.Show(MethodDispatcher.HiddenString(2392),
+                    MethodDispatcher.HiddenString(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                     return;
 
                 PipeReducer _PipeReducer = (PipeReducer)((FrameworkElement)item).Tag;
@@ -313,7 +313,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 RefreshAllTrees(0);
             }
-            else if (key == MethodDispatcher.AddEvent(2308))
+            else if (key == MethodDispatcher.HiddenString(2308))
             {
                 List<string> _CompatiblePipeSizeList = new List<string>();
 
@@ -336,8 +336,8 @@ namespace Obdanix.MetaPiping.Specification
                     return;
 
                 // Display select window (pipe size)...
-                int _Index = new ComboWindow().ShowModal(MethodDispatcher.AddEvent(264), MethodDispatcher.AddEvent(524),
-                     _CompatiblePipeSizeList, 0, MethodDispatcher.AddEvent(516), MethodDispatcher.AddEvent(520));
+                int _Index = new ComboWindow().ShowModal(MethodDispatcher.HiddenString(264), MethodDispatcher.HiddenString(524),
+                     _CompatiblePipeSizeList, 0, MethodDispatcher.HiddenString(516), MethodDispatcher.HiddenString(520));
 
                 if (_Index <= -1)
                     return;
@@ -346,11 +346,11 @@ namespace Obdanix.MetaPiping.Specification
 
                 RefreshAllTrees(0);
             }
-            else if (key == MethodDispatcher.AddEvent(1380))
+            else if (key == MethodDispatcher.HiddenString(1380))
             {
                 // This uses the same confirmation text as deleting a whole reducer.
-                if (MessageBox.Show(MethodDispatcher.AddEvent(2392),
-                    MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
+                if (MessageBox.Show(MethodDispatcher.HiddenString(2392),
+                    MethodDispatcher.HiddenString(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                     return;
 
                 PipeReducerItem _PipeReducerItem = (PipeReducerItem)((FrameworkElement)item).Tag;
@@ -361,7 +361,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 RefreshAllTrees(0);
             }
-            else if (key == MethodDispatcher.AddEvent(2312))
+            else if (key == MethodDispatcher.HiddenString(2312))
             {
                 List<string> _CompatiblePipeSizeList = new List<string>();
 
@@ -378,8 +378,8 @@ namespace Obdanix.MetaPiping.Specification
                     return;
 
                 // Display select window (pipe size)...
-                int _Index = new ComboWindow().ShowModal(MethodDispatcher.AddEvent(264), MethodDispatcher.AddEvent(524),
-                     _CompatiblePipeSizeList, 0, MethodDispatcher.AddEvent(516), MethodDispatcher.AddEvent(520));
+                int _Index = new ComboWindow().ShowModal(MethodDispatcher.HiddenString(264), MethodDispatcher.HiddenString(524),
+                     _CompatiblePipeSizeList, 0, MethodDispatcher.HiddenString(516), MethodDispatcher.HiddenString(520));
 
                 if (_Index <= -1)
                     return;
@@ -388,10 +388,10 @@ namespace Obdanix.MetaPiping.Specification
 
                 RefreshAllTrees(0);
             }
-            else if (key == MethodDispatcher.AddEvent(1828))
+            else if (key == MethodDispatcher.HiddenString(1828))
             {
-                if (MessageBox.Show(MethodDispatcher.AddEvent(2396),
-                    MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
+                if (MessageBox.Show(MethodDispatcher.HiddenString(2396),
+                    MethodDispatcher.HiddenString(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                     return;
 
                 WeldingTee _WeldingTee = (WeldingTee)((FrameworkElement)item).Tag;
@@ -400,7 +400,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 RefreshAllTrees(0);
             }
-            else if (key == MethodDispatcher.AddEvent(2320))
+            else if (key == MethodDispatcher.HiddenString(2320))
             {
                 List<string> _CompatiblePipeSizeList = new List<string>();
 
@@ -422,8 +422,8 @@ namespace Obdanix.MetaPiping.Specification
                     return;
 
                 // Display select window (pipe size)...
-                int _Index = new ComboWindow().ShowModal(MethodDispatcher.AddEvent(264), MethodDispatcher.AddEvent(524),
-                     _CompatiblePipeSizeList, 0, MethodDispatcher.AddEvent(516), MethodDispatcher.AddEvent(520));
+                int _Index = new ComboWindow().ShowModal(MethodDispatcher.HiddenString(264), MethodDispatcher.HiddenString(524),
+                     _CompatiblePipeSizeList, 0, MethodDispatcher.HiddenString(516), MethodDispatcher.HiddenString(520));
 
                 if (_Index <= -1)
                     return;
@@ -432,10 +432,10 @@ namespace Obdanix.MetaPiping.Specification
 
                 RefreshAllTrees(0);
             }
-            else if (key == MethodDispatcher.AddEvent(2324))
+            else if (key == MethodDispatcher.HiddenString(2324))
             {
-                if (MessageBox.Show(MethodDispatcher.AddEvent(2400),
-                    MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
+                if (MessageBox.Show(MethodDispatcher.HiddenString(2400),
+                    MethodDispatcher.HiddenString(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                     return;
 
                 // Retrieve the tee where pipe must be deleted...
@@ -446,7 +446,7 @@ namespace Obdanix.MetaPiping.Specification
                 _WeldingTee.DeleteItem(_PipeBranchItem);
                 RefreshAllTrees(0);
             }
-            else if (key == MethodDispatcher.AddEvent(2984))
+            else if (key == MethodDispatcher.HiddenString(2984))
             {
                 // A new specification pipe takes the first material as its default. It is refused
                 // when that material has an empty description.
@@ -454,7 +454,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 if (_MaterialDescription == "")
                 {
-                    MessageBox.Show(MethodDispatcher.AddEvent(3276));
+                    MessageBox.Show(MethodDispatcher.HiddenString(3276));
                     return;
                 }
 
@@ -475,12 +475,12 @@ namespace Obdanix.MetaPiping.Specification
 
                 if (_PipeResources.Count <= 0)
                 {
-                    MessageBox.Show(MethodDispatcher.AddEvent(3280));
+                    MessageBox.Show(MethodDispatcher.HiddenString(3280));
                     return;
                 }
 
-                int _Index = new ComboWindow().ShowModal(MethodDispatcher.AddEvent(264), MethodDispatcher.AddEvent(524),
-                      _PipeResources, 0, MethodDispatcher.AddEvent(516), MethodDispatcher.AddEvent(520));
+                int _Index = new ComboWindow().ShowModal(MethodDispatcher.HiddenString(264), MethodDispatcher.HiddenString(524),
+                      _PipeResources, 0, MethodDispatcher.HiddenString(516), MethodDispatcher.HiddenString(520));
 
                 if (_Index <= -1)
                     return;
@@ -498,7 +498,7 @@ namespace Obdanix.MetaPiping.Specification
                 _SpecificationPipe.PN = _Registry.GetFirstPipeModelPNofGroup(_PipeResources[_Index]);
 
                 // The description joins size and schedule with a fixed separator.
-                _SpecificationPipe.Description = _SpecificationPipe.DN + MethodDispatcher.AddEvent(448) + _SpecificationPipe.PN;
+                _SpecificationPipe.Description = _SpecificationPipe.DN + MethodDispatcher.HiddenString(448) + _SpecificationPipe.PN;
                 _SpecificationPipe.Material = _MaterialDescription;
 
                 // Defaults: welded joint and welded longitudinal seam, both with zero mismatch.
@@ -522,7 +522,7 @@ namespace Obdanix.MetaPiping.Specification
                 // BuildPipeGroups runs after the refresh, as in the other specification pipe commands.
                 BuildPipeGroups();
             }
-            else if (key == MethodDispatcher.AddEvent(2988))
+            else if (key == MethodDispatcher.HiddenString(2988))
             {
                 SpecificationPipe _SpecificationPipe = (SpecificationPipe)((FrameworkElement)item).Tag;
 
@@ -533,12 +533,12 @@ namespace Obdanix.MetaPiping.Specification
                     // confirmation.
                     if (m_SpecController.IsSpecificationPipeUsed(_SpecificationPipe))
                     {
-                        MessageBox.Show(MethodDispatcher.AddEvent(3284));
+                        MessageBox.Show(MethodDispatcher.HiddenString(3284));
                         return;
                     }
 
-                    if (MessageBox.Show(MethodDispatcher.AddEvent(1668),
-                        MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) !=
+                    if (MessageBox.Show(MethodDispatcher.HiddenString(1668),
+                        MethodDispatcher.HiddenString(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) !=
                         MessageBoxResult.Yes)
                         return;
 
@@ -555,13 +555,13 @@ namespace Obdanix.MetaPiping.Specification
                     BuildPipeGroups();
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(3008))
+            else if (key == MethodDispatcher.HiddenString(3008))
             {
                 // A new beam specification needs at least one material and one section, because it
                 // takes the first of each as its defaults.
                 if (m_MaterialLibrary.Materials.Count <= 0 || m_SectionLibrary.Sections.Count <= 0)
                 {
-                    MessageBox.Show(m_Application.GetTranslated(MethodDispatcher.AddEvent(3300)));
+                    MessageBox.Show(m_Application.GetTranslated(MethodDispatcher.HiddenString(3300)));
                     return;
                 }
 
@@ -574,7 +574,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 RefreshAllTrees(0);
             }
-            else if (key == MethodDispatcher.AddEvent(3016))
+            else if (key == MethodDispatcher.HiddenString(3016))
             {
                 BeamSpecificationModel _BeamSpecification = (BeamSpecificationModel)((FrameworkElement)item).Tag;
 
@@ -596,12 +596,12 @@ namespace Obdanix.MetaPiping.Specification
                     // Section already use...
                     if (m_SpecController.IsSpecificationBeamSectionUsed(_BeamSpecification))
                     {
-                        MessageBox.Show(m_Application.GetTranslated(MethodDispatcher.AddEvent(3304)));
+                        MessageBox.Show(m_Application.GetTranslated(MethodDispatcher.HiddenString(3304)));
                         return;
                     }
 
-                    if (MessageBox.Show(m_Application.GetTranslated(MethodDispatcher.AddEvent(3308)),
-                        MethodDispatcher.AddEvent(3296), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
+                    if (MessageBox.Show(m_Application.GetTranslated(MethodDispatcher.HiddenString(3308)),
+                        MethodDispatcher.HiddenString(3296), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                         return;
 
                     m_SpecificationLibrary.DeleteSection(_BeamSpecification);
@@ -609,7 +609,7 @@ namespace Obdanix.MetaPiping.Specification
                     RefreshAllTrees(0);
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(3024))
+            else if (key == MethodDispatcher.HiddenString(3024))
             {
                 BeamSection _BeamSection = (BeamSection)((FrameworkElement)item).Tag;
 
@@ -617,22 +617,22 @@ namespace Obdanix.MetaPiping.Specification
                 // specification refers to it.
                 if (m_SpecificationLibrary.BeamSectionIsUsed(((Section)_BeamSection).Description))
                 {
-                    MessageBox.Show(MethodDispatcher.AddEvent(3288));
+                    MessageBox.Show(MethodDispatcher.HiddenString(3288));
                     return;
                 }
 
-                if (MessageBox.Show(MethodDispatcher.AddEvent(3292),
-                    MethodDispatcher.AddEvent(3296), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
+                if (MessageBox.Show(MethodDispatcher.HiddenString(3292),
+                    MethodDispatcher.HiddenString(3296), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                     return;
 
                 m_SectionLibrary.Sections.Remove(_BeamSection);
                 RefreshAllTrees(0);
             }
-            else if (key == MethodDispatcher.AddEvent(532))
+            else if (key == MethodDispatcher.HiddenString(532))
             {
                 // The user enters the description. The denomination is generated separately.
-                string _MaterialDescription = new EditWindow().ShowModal(MethodDispatcher.AddEvent(264), MethodDispatcher.AddEvent(2256),
-                    "", MethodDispatcher.AddEvent(516), MethodDispatcher.AddEvent(520));
+                string _MaterialDescription = new EditWindow().ShowModal(MethodDispatcher.HiddenString(264), MethodDispatcher.HiddenString(2256),
+                    "", MethodDispatcher.HiddenString(516), MethodDispatcher.HiddenString(520));
 
                 if (!(_MaterialDescription != ""))
                     return;
@@ -645,7 +645,7 @@ namespace Obdanix.MetaPiping.Specification
                 if (m_MaterialLibrary.MaterialDenominationExists(_MaterialDenomination) ||
                     m_MaterialLibrary.MaterialDescriptionExists(_MaterialDescription))
                 {
-                    MessageBox.Show(MethodDispatcher.AddEvent(3268));
+                    MessageBox.Show(MethodDispatcher.HiddenString(3268));
                     return;
                 }
 
@@ -656,7 +656,7 @@ namespace Obdanix.MetaPiping.Specification
                 // This refresh passes 4, unlike the other commands, which pass 0.
                 RefreshAllTrees(4);
             }
-            else if (key == MethodDispatcher.AddEvent(60))
+            else if (key == MethodDispatcher.HiddenString(60))
             {
                 MaterialModel _Material = (MaterialModel)((FrameworkElement)item).Tag;
 
@@ -677,26 +677,26 @@ namespace Obdanix.MetaPiping.Specification
                 // here.
                 if (_IsUsedInSpecification | _IsUsedInCalculation)
                 {
-                    MessageBox.Show(MethodDispatcher.AddEvent(3272));
+                    MessageBox.Show(MethodDispatcher.HiddenString(3272));
                     return;
                 }
 
-                if (MessageBox.Show(MethodDispatcher.AddEvent(2268),
-                   MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) !=
+                if (MessageBox.Show(MethodDispatcher.HiddenString(2268),
+                   MethodDispatcher.HiddenString(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) !=
                    MessageBoxResult.Yes)
                     return;
 
                 m_MaterialLibrary.DeleteMaterial(_Material);
                 RefreshAllTrees(0);
             }
-            else if (key == MethodDispatcher.AddEvent(2992))
+            else if (key == MethodDispatcher.HiddenString(2992))
             {
                 MaterialModel _TargetMaterial = (MaterialModel)((FrameworkElement)item).Tag;
                 Material _Material = _TargetMaterial.GetMaterial(m_Model);
 
                 new InspectSpecialMaterialWindow(m_Application, m_Model, _Material).ShowDialog();
             }
-            else if (key == MethodDispatcher.AddEvent(296))
+            else if (key == MethodDispatcher.HiddenString(296))
             {
                 MaterialModel _TargetMaterial = (MaterialModel)((FrameworkElement)item).Tag;
 
@@ -704,10 +704,10 @@ namespace Obdanix.MetaPiping.Specification
 
                 RefreshAllTrees(0);
             }
-            else if (key == MethodDispatcher.AddEvent(2152))
+            else if (key == MethodDispatcher.HiddenString(2152))
             {
-                if (MessageBox.Show(MethodDispatcher.AddEvent(2272),
-                    MethodDispatcher.AddEvent(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
+                if (MessageBox.Show(MethodDispatcher.HiddenString(2272),
+                    MethodDispatcher.HiddenString(264), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                     return;
 
                 MaterialProperties _MaterialProperties = (MaterialProperties)((FrameworkElement)item).Tag;
@@ -716,7 +716,7 @@ namespace Obdanix.MetaPiping.Specification
                 _Material.Deleteproperties(_MaterialProperties);
                 RefreshAllTrees(0);
             }
-            else if (key == MethodDispatcher.AddEvent(2996))
+            else if (key == MethodDispatcher.HiddenString(2996))
             {
                 MaterialModel _Material = (MaterialModel)((FrameworkElement)item).Tag;
 
@@ -730,7 +730,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 RefreshAllTrees(0);
             }
-            else if (key == MethodDispatcher.AddEvent(3004))
+            else if (key == MethodDispatcher.HiddenString(3004))
             {
                 MaterialModel _Material = (MaterialModel)((FrameworkElement)item).Tag;
                 // Tag2 holds the point's index within the curve, not an object.
@@ -745,13 +745,13 @@ namespace Obdanix.MetaPiping.Specification
 
                 RefreshAllTrees(0);
             }
-            else if (key == MethodDispatcher.AddEvent(3036))
+            else if (key == MethodDispatcher.HiddenString(3036))
             {
                 m_Soils.Add(new Soil());
 
                 RefreshAllTrees(0);
             }
-            else if (key == MethodDispatcher.AddEvent(3040))
+            else if (key == MethodDispatcher.HiddenString(3040))
             {
                 Soil _Soil = (Soil)((FrameworkElement)item).Tag;
                 Soil _SoilKey = null;
@@ -771,7 +771,7 @@ namespace Obdanix.MetaPiping.Specification
                 // removed without confirmation.
                 if (_SoilKey != null && m_SpecController.IsSoilUsed(_SoilKey))
                 {
-                    MessageBox.Show(m_Application.GetTranslated(MethodDispatcher.AddEvent(3312)));
+                    MessageBox.Show(m_Application.GetTranslated(MethodDispatcher.HiddenString(3312)));
                     return;
                 }
 

@@ -35,7 +35,7 @@ namespace Obdanix.MetaPiping.Specification
             // mark the editor as changed.
             m_IsModified = true;
 
-            if (key == MethodDispatcher.AddEvent(2988))
+            if (key == MethodDispatcher.HiddenString(2988))
             {
                 // The cast assumes this branch only ever sees items tagged with a
                 // SpecificationPipe; any other tag throws InvalidCastException.
@@ -64,7 +64,7 @@ namespace Obdanix.MetaPiping.Specification
                             tag.Diameter = t3.OutsideDiameter;
                             tag.Thickness = t3.Thickness;
                             tag.TotalMass = t3.LinearMass;
-                            tag.Description = tag.DN + MethodDispatcher.AddEvent(448) + tag.PN;
+                            tag.Description = tag.DN + MethodDispatcher.HiddenString(448) + tag.PN;
                             RefreshAllTrees(0);
                             return;
                         }
@@ -104,20 +104,20 @@ namespace Obdanix.MetaPiping.Specification
                 return;
             }
 
-            if (key == MethodDispatcher.AddEvent(1772))
+            if (key == MethodDispatcher.HiddenString(1772))
             {
                 ((MaterialModel)item.Tag).MaterialType = (MaterialType)CommonMethods.TransforComboIndexToMaterialType(comboBox.SelectedIndex);
                 return;
             }
 
-            if (key == MethodDispatcher.AddEvent(2168))
+            if (key == MethodDispatcher.HiddenString(2168))
             {
                 ((MaterialModel)item.Tag).ThermalExpansionOption = comboBox.SelectedIndex;
                 RefreshAllTrees(0);
                 return;
             }
 
-            if (key == MethodDispatcher.AddEvent(2160))
+            if (key == MethodDispatcher.HiddenString(2160))
             {
                 ((MaterialModel)item.Tag).HDPE_Spec = HDPEMaterial.SupportedSpecIDs[comboBox.SelectedIndex];
                 RefreshAllTrees(0);
@@ -127,14 +127,14 @@ namespace Obdanix.MetaPiping.Specification
             // Runs for every key value not handled above, including when no branch below matches.
             ListMapper();
 
-            if (key == MethodDispatcher.AddEvent(2992))
+            if (key == MethodDispatcher.HiddenString(2992))
             {
                 ((MaterialModel)item.Tag).RCCMRx_Spec = CommonMethods.ComboIndexToRCCMRxSpecId(comboBox.SelectedIndex);
                 RefreshAllTrees(0);
                 return;
             }
 
-            if (key == MethodDispatcher.AddEvent(3016))
+            if (key == MethodDispatcher.HiddenString(3016))
             {
                 BeamSpecificationModel beam = (BeamSpecificationModel)item.Tag;
                 switch (column)

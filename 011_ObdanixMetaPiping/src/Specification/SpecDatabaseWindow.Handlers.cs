@@ -36,7 +36,7 @@ namespace Obdanix.MetaPiping.Specification
 
             m_IsModified = true;
 
-            if (action == MethodDispatcher.AddEvent(2152))
+            if (action == MethodDispatcher.HiddenString(2152))
             {
                 MaterialProperties properties = (MaterialProperties)item.Tag;
                 MaterialModel material = (MaterialModel)item.Tag2;
@@ -46,7 +46,7 @@ namespace Obdanix.MetaPiping.Specification
                 material.Properties.Insert(material.Properties.IndexOf(properties) + 1, new MaterialProperties());
                 RefreshAllTrees(0);
             }
-            else if (action == MethodDispatcher.AddEvent(3004))
+            else if (action == MethodDispatcher.HiddenString(3004))
             {
                 MaterialModel material = (MaterialModel)item.Tag;
                 int index = (int)item.Tag2;

@@ -33,14 +33,14 @@ namespace Obdanix.MetaPiping.Specification
 			// is reset on every call.
 			if (MaterialTreeView.Columns1.Count == 1)
 			{
-				MaterialTreeView.Columns1.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 400.0));
-				MaterialTreeView.Columns1.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20.0));
-				MaterialTreeView.Columns1.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20.0));
+				MaterialTreeView.Columns1.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 400.0));
+				MaterialTreeView.Columns1.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20.0));
+				MaterialTreeView.Columns1.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20.0));
 			}
 			MaterialTreeView.Columns2[0].Width = 200.0;
 			if (MaterialTreeView.Columns2.Count == 1)
 			{
-				MaterialTreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20.0));
+				MaterialTreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20.0));
 			}
 			MaterialTreeView.Columns3[0].Width = 200.0;
 			if (MaterialTreeView.Columns3.Count == 1)
@@ -50,27 +50,27 @@ namespace Obdanix.MetaPiping.Specification
 				// range used by the property header and property rows below.
 				for (int column = 0; column < 11; column++)
 				{
-					MaterialTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 80.0));
+					MaterialTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 80.0));
 				}
-				MaterialTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20.0));
+				MaterialTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20.0));
 			}
 			MaterialTreeView.Columns4[0].Width = 200.0;
 			if (MaterialTreeView.Columns4.Count == 1)
 			{
-				MaterialTreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 400.0));
-				MaterialTreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 80.0));
+				MaterialTreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 400.0));
+				MaterialTreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 80.0));
 			}
 			MaterialTreeView.Columns5[0].Width = 200.0;
 			if (MaterialTreeView.Columns5.Count == 1)
 			{
-				MaterialTreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 80.0));
-				MaterialTreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20.0));
+				MaterialTreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 80.0));
+				MaterialTreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20.0));
 			}
 			MaterialTreeView.Columns6[0].Width = 200.0;
 			if (MaterialTreeView.Columns6.Count == 1)
 			{
-				MaterialTreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 400.0));
-				MaterialTreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20.0));
+				MaterialTreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 400.0));
+				MaterialTreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20.0));
 			}
 			// Each handler is removed before it is added, so a handler stays subscribed once no
 			// matter how often the tree is rebuilt. Without the removal, every refresh would add
@@ -95,7 +95,7 @@ namespace Obdanix.MetaPiping.Specification
 			// constructed. It must therefore be set before each new ExtendedTreeviewItem, not
 			// after.
 			MaterialTreeView.currentColumns = ColumnsIndex._2;
-			ExtendedTreeviewItem rootItem = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.AddEvent(532), 0);
+			ExtendedTreeviewItem rootItem = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.HiddenString(532), 0);
 			rootItem.SetControlType(0, ControlType._0);
 			rootItem.SetControlType(1, ControlType._4);
 			MaterialTreeView.Items.Add(rootItem);
@@ -105,7 +105,7 @@ namespace Obdanix.MetaPiping.Specification
 				MaterialTreeView.currentColumns = ColumnsIndex._1;
 				// Every child row of this material carries the material in Tag, so handlers can
 				// reach it from any row.
-				ExtendedTreeviewItem extendedTreeviewItem = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.AddEvent(60), 1);
+				ExtendedTreeviewItem extendedTreeviewItem = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.HiddenString(60), 1);
 				extendedTreeviewItem.Tag = item;
 				extendedTreeviewItem.SetControlType(0, ControlType._0);
 				extendedTreeviewItem.SetControlType(1, ControlType._1);
@@ -113,13 +113,13 @@ namespace Obdanix.MetaPiping.Specification
 				extendedTreeviewItem.SetControlType(3, ControlType._4);
 				rootItem.Items.Add(extendedTreeviewItem);
 				MaterialTreeView.currentColumns = ColumnsIndex._4;
-				ExtendedTreeviewItem extendedTreeviewItem2 = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.AddEvent(1308), 2);
+				ExtendedTreeviewItem extendedTreeviewItem2 = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.HiddenString(1308), 2);
 				extendedTreeviewItem2.Tag = item;
 				extendedTreeviewItem2.SetControlType(0, ControlType._0);
 				extendedTreeviewItem2.SetControlType(1, ControlType._1);
 				extendedTreeviewItem.Items.Add(extendedTreeviewItem2);
 				MaterialTreeView.currentColumns = ColumnsIndex._4;
-				ExtendedTreeviewItem extendedTreeviewItem3 = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.AddEvent(1772), 2);
+				ExtendedTreeviewItem extendedTreeviewItem3 = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.HiddenString(1772), 2);
 				extendedTreeviewItem3.Tag = item;
 				extendedTreeviewItem3.SetControlType(0, ControlType._0);
 				extendedTreeviewItem3.SetControlType(1, ControlType._2);
@@ -129,7 +129,7 @@ namespace Obdanix.MetaPiping.Specification
 				if (item.MaterialType == MaterialType._100)
 				{
 					MaterialTreeView.currentColumns = ColumnsIndex._6;
-					ExtendedTreeviewItem extendedTreeviewItem4 = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.AddEvent(2992), 2);
+					ExtendedTreeviewItem extendedTreeviewItem4 = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.HiddenString(2992), 2);
 					extendedTreeviewItem4.Tag = item;
 					extendedTreeviewItem4.SetControlType(0, ControlType._0);
 					extendedTreeviewItem4.SetControlType(1, ControlType._2);
@@ -140,22 +140,22 @@ namespace Obdanix.MetaPiping.Specification
 				{
 					// These rows are built under whatever layout the previous item left set, which
 					// is the _4 column set.
-					ExtendedTreeviewItem extendedTreeviewItem5 = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.AddEvent(2140), 2);
+					ExtendedTreeviewItem extendedTreeviewItem5 = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.HiddenString(2140), 2);
 					extendedTreeviewItem5.Tag = item;
 					extendedTreeviewItem5.SetControlType(0, ControlType._0);
 					extendedTreeviewItem5.SetControlType(1, ControlType._1);
 					extendedTreeviewItem.Items.Add(extendedTreeviewItem5);
-					ExtendedTreeviewItem extendedTreeviewItem6 = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.AddEvent(1320), 2);
+					ExtendedTreeviewItem extendedTreeviewItem6 = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.HiddenString(1320), 2);
 					extendedTreeviewItem6.Tag = item;
 					extendedTreeviewItem6.SetControlType(0, ControlType._0);
 					extendedTreeviewItem6.SetControlType(1, ControlType._1);
 					extendedTreeviewItem.Items.Add(extendedTreeviewItem6);
-					ExtendedTreeviewItem extendedTreeviewItem7 = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.AddEvent(1720), 2);
+					ExtendedTreeviewItem extendedTreeviewItem7 = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.HiddenString(1720), 2);
 					extendedTreeviewItem7.Tag = item;
 					extendedTreeviewItem7.SetControlType(0, ControlType._0);
 					extendedTreeviewItem7.SetControlType(1, ControlType._1);
 					extendedTreeviewItem.Items.Add(extendedTreeviewItem7);
-					ExtendedTreeviewItem extendedTreeviewItem8 = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.AddEvent(1724), 2);
+					ExtendedTreeviewItem extendedTreeviewItem8 = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.HiddenString(1724), 2);
 					extendedTreeviewItem8.Tag = item;
 					extendedTreeviewItem8.SetControlType(0, ControlType._0);
 					extendedTreeviewItem8.SetControlType(1, ControlType._1);
@@ -165,7 +165,7 @@ namespace Obdanix.MetaPiping.Specification
 					if (item.MaterialType != MaterialType._11)
 					{
 						MaterialTreeView.currentColumns = ColumnsIndex._2;
-						ExtendedTreeviewItem extendedTreeviewItem9 = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.AddEvent(296), 2);
+						ExtendedTreeviewItem extendedTreeviewItem9 = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.HiddenString(296), 2);
 						extendedTreeviewItem9.Tag = item;
 						extendedTreeviewItem9.SetControlType(0, ControlType._0);
 						extendedTreeviewItem9.SetControlType(1, ControlType._4);
@@ -173,7 +173,7 @@ namespace Obdanix.MetaPiping.Specification
 						MaterialTreeView.currentColumns = ColumnsIndex._3;
 						// Header row of the property table. All thirteen columns use
 						// ControlType._0.
-						ExtendedTreeviewItem extendedTreeviewItem10 = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.AddEvent(2148), 3);
+						ExtendedTreeviewItem extendedTreeviewItem10 = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.HiddenString(2148), 3);
 						extendedTreeviewItem10.Tag = item;
 						extendedTreeviewItem10.SetControlType(0, ControlType._0);
 						extendedTreeviewItem10.SetControlType(1, ControlType._0);
@@ -194,7 +194,7 @@ namespace Obdanix.MetaPiping.Specification
 						// inserted from here.
 						foreach (MaterialProperties property in item.Properties)
 						{
-							ExtendedTreeviewItem extendedTreeviewItem11 = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.AddEvent(2152), 3);
+							ExtendedTreeviewItem extendedTreeviewItem11 = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.HiddenString(2152), 3);
 							extendedTreeviewItem11.Insertable = true;
 							extendedTreeviewItem11.Tag = property;
 							extendedTreeviewItem11.Tag2 = item;
@@ -217,7 +217,7 @@ namespace Obdanix.MetaPiping.Specification
 						if (m_SpecController.IsClass1())
 						{
 							MaterialTreeView.currentColumns = ColumnsIndex._2;
-							ExtendedTreeviewItem extendedTreeviewItem12 = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.AddEvent(2996), 2);
+							ExtendedTreeviewItem extendedTreeviewItem12 = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.HiddenString(2996), 2);
 							extendedTreeviewItem12.Tag = item;
 							extendedTreeviewItem12.SetControlType(0, ControlType._0);
 							extendedTreeviewItem12.SetControlType(1, ControlType._4);
@@ -227,7 +227,7 @@ namespace Obdanix.MetaPiping.Specification
 							if (item.FatigueCurve != null)
 							{
 								MaterialTreeView.currentColumns = ColumnsIndex._5;
-								ExtendedTreeviewItem extendedTreeviewItem13 = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.AddEvent(3000), 3);
+								ExtendedTreeviewItem extendedTreeviewItem13 = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.HiddenString(3000), 3);
 								extendedTreeviewItem13.Tag = item;
 								extendedTreeviewItem13.SetControlType(0, ControlType._0);
 								extendedTreeviewItem13.SetControlType(1, ControlType._0);
@@ -237,7 +237,7 @@ namespace Obdanix.MetaPiping.Specification
 								// order and count, and any change to the list needs a rebuild.
 								for (int j = 0; j < item.FatigueCurve.Count; j++)
 								{
-									ExtendedTreeviewItem extendedTreeviewItem14 = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.AddEvent(3004), 3);
+									ExtendedTreeviewItem extendedTreeviewItem14 = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.HiddenString(3004), 3);
 									extendedTreeviewItem14.Insertable = true;
 									extendedTreeviewItem14.Tag = item;
 									extendedTreeviewItem14.Tag2 = j;
@@ -251,13 +251,13 @@ namespace Obdanix.MetaPiping.Specification
 					}
 					else
 					{
-						ExtendedTreeviewItem extendedTreeviewItem15 = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.AddEvent(2156), 2);
+						ExtendedTreeviewItem extendedTreeviewItem15 = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.HiddenString(2156), 2);
 						extendedTreeviewItem15.Tag = item;
 						extendedTreeviewItem15.SetControlType(0, ControlType._0);
 						extendedTreeviewItem15.SetControlType(1, ControlType._1);
 						extendedTreeviewItem.Items.Add(extendedTreeviewItem15);
 						MaterialTreeView.currentColumns = ColumnsIndex._6;
-						ExtendedTreeviewItem extendedTreeviewItem16 = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.AddEvent(2160), 2);
+						ExtendedTreeviewItem extendedTreeviewItem16 = new ExtendedTreeviewItem(MaterialTreeView, MethodDispatcher.HiddenString(2160), 2);
 						extendedTreeviewItem16.Tag = item;
 						extendedTreeviewItem16.SetControlType(0, ControlType._0);
 						extendedTreeviewItem16.SetControlType(1, ControlType._2);

@@ -30,7 +30,7 @@ namespace Obdanix.MetaPiping.Specification
             // call.
             if (PipingTreeView.Columns2.Count == 1)
             {
-                PipingTreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20));
+                PipingTreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20));
             }
 
             PipingTreeView.Columns3[0].Width = 150;
@@ -38,11 +38,11 @@ namespace Obdanix.MetaPiping.Specification
             // group header and pipe rows.
             if (PipingTreeView.Columns3.Count == 1)
             {
-                PipingTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100));
-                PipingTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100));
-                PipingTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100));
-                PipingTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100));
-                PipingTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20));
+                PipingTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100));
+                PipingTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100));
+                PipingTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100));
+                PipingTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100));
+                PipingTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20));
             }
 
             PipingTreeView.Columns4[0].Width = 150;
@@ -50,10 +50,10 @@ namespace Obdanix.MetaPiping.Specification
             // sets only indexes 0 to 3.
             if (PipingTreeView.Columns4.Count == 1)
             {
-                PipingTreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100));
-                PipingTreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100));
-                PipingTreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100));
-                PipingTreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20));
+                PipingTreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100));
+                PipingTreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100));
+                PipingTreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100));
+                PipingTreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20));
             }
 
             PipingTreeView.Columns5[0].Width = 150;
@@ -61,17 +61,17 @@ namespace Obdanix.MetaPiping.Specification
             // _5ctrl.
             if (PipingTreeView.Columns5.Count == 1)
             {
-                PipingTreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100));
-                PipingTreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100));
-                PipingTreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20));
+                PipingTreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100));
+                PipingTreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100));
+                PipingTreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20));
             }
 
             PipingTreeView.Columns6[0].Width = 150;
             // This set ends with 3 columns. The tee row that uses it sets only indexes 0 and 1.
             if (PipingTreeView.Columns6.Count == 1)
             {
-                PipingTreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100));
-                PipingTreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20));
+                PipingTreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100));
+                PipingTreeView.Columns6.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20));
             }
 
             // Each handler is removed before it is added, so calling this method again does not
@@ -94,7 +94,7 @@ namespace Obdanix.MetaPiping.Specification
 
             PipingTreeView.currentColumns = Treeview.ColumnsIndex._2ctrl;
 
-            ExtendedTreeviewItem item_0 = new ExtendedTreeviewItem(PipingTreeView, MethodDispatcher.AddEvent(1340), 0);
+            ExtendedTreeviewItem item_0 = new ExtendedTreeviewItem(PipingTreeView, MethodDispatcher.HiddenString(1340), 0);
             item_0.SetControlType(0, ControlType.Info);
             item_0.SetControlType(1, ControlType.TextBox);
 
@@ -106,7 +106,7 @@ namespace Obdanix.MetaPiping.Specification
                 // It is reset here because the previous iteration ended on _3ctrl.
                 PipingTreeView.currentColumns = Treeview.ColumnsIndex._2ctrl;
 
-                ExtendedTreeviewItem item_1 = new ExtendedTreeviewItem(PipingTreeView, MethodDispatcher.AddEvent(2292), 1);
+                ExtendedTreeviewItem item_1 = new ExtendedTreeviewItem(PipingTreeView, MethodDispatcher.HiddenString(2292), 1);
                 item_1.Tag = componentBase;
                 item_1.SetControlType(0, ControlType.Info);
                 item_1.SetControlType(1, ControlType.TextBox);
@@ -117,7 +117,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 PipingTreeView.currentColumns = Treeview.ColumnsIndex._3ctrl;
 
-                ExtendedTreeviewItem item_2 = new ExtendedTreeviewItem(PipingTreeView, MethodDispatcher.AddEvent(2296), 2);
+                ExtendedTreeviewItem item_2 = new ExtendedTreeviewItem(PipingTreeView, MethodDispatcher.HiddenString(2296), 2);
                 item_2.Tag = componentBase;
                 item_2.SetControlType(0, ControlType.Info);
                 item_2.SetControlType(1, ControlType.Info);
@@ -134,7 +134,7 @@ namespace Obdanix.MetaPiping.Specification
                     // No column set is assigned in this loop. These rows use _3ctrl, which was set
                     // before the header row above, so nothing may switch the set between that line
                     // and this loop.
-                    ExtendedTreeviewItem item_3 = new ExtendedTreeviewItem(PipingTreeView, MethodDispatcher.AddEvent(1352), 2);
+                    ExtendedTreeviewItem item_3 = new ExtendedTreeviewItem(PipingTreeView, MethodDispatcher.HiddenString(1352), 2);
                     item_3.Tag = pipeModel;
 
                     // Tag2 keeps the owning group on each pipe row, so an edit handler can reach
@@ -157,7 +157,7 @@ namespace Obdanix.MetaPiping.Specification
 
             // The item_0 variable is reused for each new top-level section. The earlier section
             // row is already held by PipingTreeView.Items.
-            item_0 = new ExtendedTreeviewItem(PipingTreeView, MethodDispatcher.AddEvent(1356), 0);
+            item_0 = new ExtendedTreeviewItem(PipingTreeView, MethodDispatcher.HiddenString(1356), 0);
             item_0.SetControlType(0, ControlType.Info);
             item_0.SetControlType(1, ControlType.TextBox);
 
@@ -165,7 +165,7 @@ namespace Obdanix.MetaPiping.Specification
 
             PipingTreeView.currentColumns = Treeview.ColumnsIndex._4ctrl;
 
-            ExtendedTreeviewItem header_0 = new ExtendedTreeviewItem(PipingTreeView, MethodDispatcher.AddEvent(2300), 1);
+            ExtendedTreeviewItem header_0 = new ExtendedTreeviewItem(PipingTreeView, MethodDispatcher.HiddenString(2300), 1);
             header_0.SetControlType(0, ControlType.Info);
             header_0.SetControlType(1, ControlType.Info);
             header_0.SetControlType(2, ControlType.Info);
@@ -179,7 +179,7 @@ namespace Obdanix.MetaPiping.Specification
             {
                 PipingTreeView.currentColumns = Treeview.ColumnsIndex._4ctrl;
 
-                ExtendedTreeviewItem item_1 = new ExtendedTreeviewItem(PipingTreeView, MethodDispatcher.AddEvent(1364), 2);
+                ExtendedTreeviewItem item_1 = new ExtendedTreeviewItem(PipingTreeView, MethodDispatcher.HiddenString(1364), 2);
                 item_1.Tag = item;
                 item_1.SetControlType(0, ControlType.Info);
                 item_1.SetControlType(1, ControlType.ComboBox);
@@ -192,7 +192,7 @@ namespace Obdanix.MetaPiping.Specification
 
             PipingTreeView.currentColumns = Treeview.ColumnsIndex._2ctrl;
 
-            item_0 = new ExtendedTreeviewItem(PipingTreeView, MethodDispatcher.AddEvent(1368), 0);
+            item_0 = new ExtendedTreeviewItem(PipingTreeView, MethodDispatcher.HiddenString(1368), 0);
             item_0.SetControlType(0, ControlType.Info);
             item_0.SetControlType(1, ControlType.TextBox);
 
@@ -202,7 +202,7 @@ namespace Obdanix.MetaPiping.Specification
             {
                 PipingTreeView.currentColumns = Treeview.ColumnsIndex._2ctrl;
 
-                ExtendedTreeviewItem item_1 = new ExtendedTreeviewItem(PipingTreeView, MethodDispatcher.AddEvent(2304), 1);
+                ExtendedTreeviewItem item_1 = new ExtendedTreeviewItem(PipingTreeView, MethodDispatcher.HiddenString(2304), 1);
                 item_1.Tag = item;
                 item_1.SetControlType(0, ControlType.Info);
                 item_1.SetControlType(1, ControlType.TextBox);
@@ -211,7 +211,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 PipingTreeView.currentColumns = Treeview.ColumnsIndex._5ctrl;
 
-                ExtendedTreeviewItem item_2 = new ExtendedTreeviewItem(PipingTreeView, MethodDispatcher.AddEvent(2308), 2);
+                ExtendedTreeviewItem item_2 = new ExtendedTreeviewItem(PipingTreeView, MethodDispatcher.HiddenString(2308), 2);
                 item_2.Tag = item;
                 item_2.SetControlType(0, ControlType.Info);
                 item_2.SetControlType(1, ControlType.Info);
@@ -224,7 +224,7 @@ namespace Obdanix.MetaPiping.Specification
                 {
                     PipingTreeView.currentColumns = Treeview.ColumnsIndex._5ctrl;
 
-                    ExtendedTreeviewItem item_3 = new ExtendedTreeviewItem(PipingTreeView, MethodDispatcher.AddEvent(1380), 2);
+                    ExtendedTreeviewItem item_3 = new ExtendedTreeviewItem(PipingTreeView, MethodDispatcher.HiddenString(1380), 2);
                     item_3.Tag = reducerItem;
                     // Tag2 keeps the owning reducer, so a handler can reach the reducer from one
                     // of its entries.
@@ -242,7 +242,7 @@ namespace Obdanix.MetaPiping.Specification
 
             PipingTreeView.currentColumns = Treeview.ColumnsIndex._2ctrl;
 
-            item_0 = new ExtendedTreeviewItem(PipingTreeView, MethodDispatcher.AddEvent(2312), 0);
+            item_0 = new ExtendedTreeviewItem(PipingTreeView, MethodDispatcher.HiddenString(2312), 0);
             item_0.SetControlType(0, ControlType.Info);
             item_0.SetControlType(1, ControlType.TextBox);
 
@@ -252,7 +252,7 @@ namespace Obdanix.MetaPiping.Specification
             {
                 PipingTreeView.currentColumns = Treeview.ColumnsIndex._2ctrl;
 
-                ExtendedTreeviewItem item_1 = new ExtendedTreeviewItem(PipingTreeView, MethodDispatcher.AddEvent(1828), 1);
+                ExtendedTreeviewItem item_1 = new ExtendedTreeviewItem(PipingTreeView, MethodDispatcher.HiddenString(1828), 1);
                 item_1.Tag = componentBase;
                 item_1.SetControlType(0, ControlType.Info);
                 item_1.SetControlType(1, ControlType.TextBox);
@@ -262,7 +262,7 @@ namespace Obdanix.MetaPiping.Specification
                 PipingTreeView.currentColumns = Treeview.ColumnsIndex._6ctrl;
                 // This row uses the 3-column _6ctrl set, while the header row after it switches to
                 // _5ctrl.
-                ExtendedTreeviewItem new_0 = new ExtendedTreeviewItem(PipingTreeView, MethodDispatcher.AddEvent(2316), 2);
+                ExtendedTreeviewItem new_0 = new ExtendedTreeviewItem(PipingTreeView, MethodDispatcher.HiddenString(2316), 2);
                 new_0.Tag = componentBase;
                 new_0.SetControlType(0, ControlType.Info);
                 new_0.SetControlType(1, ControlType.ComboBox);
@@ -270,7 +270,7 @@ namespace Obdanix.MetaPiping.Specification
                 item_1.Items.Add(new_0);
 
                 PipingTreeView.currentColumns = Treeview.ColumnsIndex._5ctrl;
-                ExtendedTreeviewItem new_1 = new ExtendedTreeviewItem(PipingTreeView, MethodDispatcher.AddEvent(2320), 2);
+                ExtendedTreeviewItem new_1 = new ExtendedTreeviewItem(PipingTreeView, MethodDispatcher.HiddenString(2320), 2);
                 new_1.Tag = componentBase;
                 new_1.SetControlType(0, ControlType.Info);
                 new_1.SetControlType(1, ControlType.Info);
@@ -284,7 +284,7 @@ namespace Obdanix.MetaPiping.Specification
                 {
                     // No column set is assigned in this loop. These rows use _5ctrl, which was set
                     // for new_1 above.
-                    ExtendedTreeviewItem item_2 = new ExtendedTreeviewItem(PipingTreeView, MethodDispatcher.AddEvent(2324), 2);
+                    ExtendedTreeviewItem item_2 = new ExtendedTreeviewItem(PipingTreeView, MethodDispatcher.HiddenString(2324), 2);
 
                     // Only branch rows are marked Insertable; no other row built here sets it.
                     item_2.Insertable = true;

@@ -16,36 +16,36 @@ namespace Obdanix.MetaPiping.Specification
         {
             string text = "";
             string dimension;
-            dimension = ModelHelper.GetDimension(section, MethodDispatcher.AddEvent(116));
+            dimension = ModelHelper.GetDimension(section, MethodDispatcher.HiddenString(116));
             if (dimension != "")
-                text = text + dimension + MethodDispatcher.AddEvent(3316) + Convert.ToString(section.H) + MethodDispatcher.AddEvent(448) + m_Model.Units.GetUnitLabel(UNIT.Length) + MethodDispatcher.AddEvent(2520);
-            dimension = ModelHelper.GetDimension(section, MethodDispatcher.AddEvent(120));
+                text = text + dimension + MethodDispatcher.HiddenString(3316) + Convert.ToString(section.H) + MethodDispatcher.HiddenString(448) + m_Model.Units.GetUnitLabel(UNIT.Length) + MethodDispatcher.HiddenString(2520);
+            dimension = ModelHelper.GetDimension(section, MethodDispatcher.HiddenString(120));
             if (dimension != "")
-                text = text + dimension + MethodDispatcher.AddEvent(3316) + Convert.ToString(section.B) + MethodDispatcher.AddEvent(448) + m_Model.Units.GetUnitLabel(UNIT.Length) + MethodDispatcher.AddEvent(2520);
-            dimension = ModelHelper.GetDimension(section, MethodDispatcher.AddEvent(124));
+                text = text + dimension + MethodDispatcher.HiddenString(3316) + Convert.ToString(section.B) + MethodDispatcher.HiddenString(448) + m_Model.Units.GetUnitLabel(UNIT.Length) + MethodDispatcher.HiddenString(2520);
+            dimension = ModelHelper.GetDimension(section, MethodDispatcher.HiddenString(124));
             if (dimension != "")
-                text = text + dimension + MethodDispatcher.AddEvent(3316) + Convert.ToString(section.Tw) + MethodDispatcher.AddEvent(448) + m_Model.Units.GetUnitLabel(UNIT.Length) + MethodDispatcher.AddEvent(2520);
-            dimension = ModelHelper.GetDimension(section, MethodDispatcher.AddEvent(128));
+                text = text + dimension + MethodDispatcher.HiddenString(3316) + Convert.ToString(section.Tw) + MethodDispatcher.HiddenString(448) + m_Model.Units.GetUnitLabel(UNIT.Length) + MethodDispatcher.HiddenString(2520);
+            dimension = ModelHelper.GetDimension(section, MethodDispatcher.HiddenString(128));
             if (dimension != "")
-                text = text + dimension + MethodDispatcher.AddEvent(3316) + Convert.ToString(section.Tf) + MethodDispatcher.AddEvent(448) + m_Model.Units.GetUnitLabel(UNIT.Length) + MethodDispatcher.AddEvent(2520);
-            text = text + MethodDispatcher.AddEvent(3320) + Convert.ToString(section.A) + MethodDispatcher.AddEvent(448) + m_Model.Units.GetUnitLabel(UNIT.SectionArea) + MethodDispatcher.AddEvent(2520);
-            text = text + MethodDispatcher.AddEvent(3324) + Convert.ToString(section.Ax) + MethodDispatcher.AddEvent(448) + m_Model.Units.GetUnitLabel(UNIT.SectionArea) + MethodDispatcher.AddEvent(2520);
-            text = text + MethodDispatcher.AddEvent(3328) + Convert.ToString(section.Ay) + MethodDispatcher.AddEvent(448) + m_Model.Units.GetUnitLabel(UNIT.SectionArea) + MethodDispatcher.AddEvent(2520);
-            text = text + MethodDispatcher.AddEvent(3332) + Convert.ToString(section.Ix) + MethodDispatcher.AddEvent(448) + m_Model.Units.GetUnitLabel(UNIT.SectionInertia) + MethodDispatcher.AddEvent(2520);
-            text = text + MethodDispatcher.AddEvent(3336) + Convert.ToString(section.Iy) + MethodDispatcher.AddEvent(448) + m_Model.Units.GetUnitLabel(UNIT.SectionInertia) + MethodDispatcher.AddEvent(2520);
-            text = text + MethodDispatcher.AddEvent(3340) + Convert.ToString(section.It) + MethodDispatcher.AddEvent(448) + m_Model.Units.GetUnitLabel(UNIT.SectionInertia) + MethodDispatcher.AddEvent(2520);
+                text = text + dimension + MethodDispatcher.HiddenString(3316) + Convert.ToString(section.Tf) + MethodDispatcher.HiddenString(448) + m_Model.Units.GetUnitLabel(UNIT.Length) + MethodDispatcher.HiddenString(2520);
+            text = text + MethodDispatcher.HiddenString(3320) + Convert.ToString(section.A) + MethodDispatcher.HiddenString(448) + m_Model.Units.GetUnitLabel(UNIT.SectionArea) + MethodDispatcher.HiddenString(2520);
+            text = text + MethodDispatcher.HiddenString(3324) + Convert.ToString(section.Ax) + MethodDispatcher.HiddenString(448) + m_Model.Units.GetUnitLabel(UNIT.SectionArea) + MethodDispatcher.HiddenString(2520);
+            text = text + MethodDispatcher.HiddenString(3328) + Convert.ToString(section.Ay) + MethodDispatcher.HiddenString(448) + m_Model.Units.GetUnitLabel(UNIT.SectionArea) + MethodDispatcher.HiddenString(2520);
+            text = text + MethodDispatcher.HiddenString(3332) + Convert.ToString(section.Ix) + MethodDispatcher.HiddenString(448) + m_Model.Units.GetUnitLabel(UNIT.SectionInertia) + MethodDispatcher.HiddenString(2520);
+            text = text + MethodDispatcher.HiddenString(3336) + Convert.ToString(section.Iy) + MethodDispatcher.HiddenString(448) + m_Model.Units.GetUnitLabel(UNIT.SectionInertia) + MethodDispatcher.HiddenString(2520);
+            text = text + MethodDispatcher.HiddenString(3340) + Convert.ToString(section.It) + MethodDispatcher.HiddenString(448) + m_Model.Units.GetUnitLabel(UNIT.SectionInertia) + MethodDispatcher.HiddenString(2520);
             if (section.Y0 != 0)
-                text = text + MethodDispatcher.AddEvent(3344) + Convert.ToString(section.Y0) + MethodDispatcher.AddEvent(448) + m_Model.Units.GetUnitLabel(UNIT.Length) + MethodDispatcher.AddEvent(2520);
+                text = text + MethodDispatcher.HiddenString(3344) + Convert.ToString(section.Y0) + MethodDispatcher.HiddenString(448) + m_Model.Units.GetUnitLabel(UNIT.Length) + MethodDispatcher.HiddenString(2520);
             if (section.X0 != 0)
-                text = text + MethodDispatcher.AddEvent(3348) + Convert.ToString(section.X0) + MethodDispatcher.AddEvent(448) + m_Model.Units.GetUnitLabel(UNIT.Length) + MethodDispatcher.AddEvent(2520);
+                text = text + MethodDispatcher.HiddenString(3348) + Convert.ToString(section.X0) + MethodDispatcher.HiddenString(448) + m_Model.Units.GetUnitLabel(UNIT.Length) + MethodDispatcher.HiddenString(2520);
             if (section.Iw != 0)
-                text = text + MethodDispatcher.AddEvent(3352) + Convert.ToString(section.Iw) + MethodDispatcher.AddEvent(448) + m_Model.Units.GetUnitLabel(UNIT.SectionWarping) + MethodDispatcher.AddEvent(2520);
-            text = text + MethodDispatcher.AddEvent(3356) + Convert.ToString(section.WT) + MethodDispatcher.AddEvent(448) + m_Model.Units.GetUnitLabel(UNIT.SectionModulus) + MethodDispatcher.AddEvent(2520);
-            text = text + MethodDispatcher.AddEvent(3360) + Convert.ToString(section.Wy) + MethodDispatcher.AddEvent(448) + m_Model.Units.GetUnitLabel(UNIT.SectionArea) + MethodDispatcher.AddEvent(2520) + MethodDispatcher.AddEvent(3364) + Convert.ToString(section.Wx) + MethodDispatcher.AddEvent(448) + m_Model.Units.GetUnitLabel(UNIT.SectionArea) + MethodDispatcher.AddEvent(2520);
-            text = text + MethodDispatcher.AddEvent(3368) + Convert.ToString(section.WEly) + MethodDispatcher.AddEvent(448) + m_Model.Units.GetUnitLabel(UNIT.SectionModulus) + MethodDispatcher.AddEvent(2520);
-            text = text + MethodDispatcher.AddEvent(3372) + Convert.ToString(section.WElx) + MethodDispatcher.AddEvent(448) + m_Model.Units.GetUnitLabel(UNIT.SectionModulus) + MethodDispatcher.AddEvent(2520);
-            text = text + MethodDispatcher.AddEvent(3376) + Convert.ToString(section.WPly) + MethodDispatcher.AddEvent(448) + m_Model.Units.GetUnitLabel(UNIT.SectionModulus) + MethodDispatcher.AddEvent(2520);
-            text = text + MethodDispatcher.AddEvent(3380) + Convert.ToString(section.WPlx) + MethodDispatcher.AddEvent(448) + m_Model.Units.GetUnitLabel(UNIT.SectionModulus) + MethodDispatcher.AddEvent(2520);
+                text = text + MethodDispatcher.HiddenString(3352) + Convert.ToString(section.Iw) + MethodDispatcher.HiddenString(448) + m_Model.Units.GetUnitLabel(UNIT.SectionWarping) + MethodDispatcher.HiddenString(2520);
+            text = text + MethodDispatcher.HiddenString(3356) + Convert.ToString(section.WT) + MethodDispatcher.HiddenString(448) + m_Model.Units.GetUnitLabel(UNIT.SectionModulus) + MethodDispatcher.HiddenString(2520);
+            text = text + MethodDispatcher.HiddenString(3360) + Convert.ToString(section.Wy) + MethodDispatcher.HiddenString(448) + m_Model.Units.GetUnitLabel(UNIT.SectionArea) + MethodDispatcher.HiddenString(2520) + MethodDispatcher.HiddenString(3364) + Convert.ToString(section.Wx) + MethodDispatcher.HiddenString(448) + m_Model.Units.GetUnitLabel(UNIT.SectionArea) + MethodDispatcher.HiddenString(2520);
+            text = text + MethodDispatcher.HiddenString(3368) + Convert.ToString(section.WEly) + MethodDispatcher.HiddenString(448) + m_Model.Units.GetUnitLabel(UNIT.SectionModulus) + MethodDispatcher.HiddenString(2520);
+            text = text + MethodDispatcher.HiddenString(3372) + Convert.ToString(section.WElx) + MethodDispatcher.HiddenString(448) + m_Model.Units.GetUnitLabel(UNIT.SectionModulus) + MethodDispatcher.HiddenString(2520);
+            text = text + MethodDispatcher.HiddenString(3376) + Convert.ToString(section.WPly) + MethodDispatcher.HiddenString(448) + m_Model.Units.GetUnitLabel(UNIT.SectionModulus) + MethodDispatcher.HiddenString(2520);
+            text = text + MethodDispatcher.HiddenString(3380) + Convert.ToString(section.WPlx) + MethodDispatcher.HiddenString(448) + m_Model.Units.GetUnitLabel(UNIT.SectionModulus) + MethodDispatcher.HiddenString(2520);
             return text;
         }
 

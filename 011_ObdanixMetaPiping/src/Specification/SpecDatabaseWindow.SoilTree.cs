@@ -29,15 +29,15 @@ namespace Obdanix.MetaPiping.Specification
             // Column counts must match the control indices set below. Set 1 has 2 columns (0-1),
             // sets 2 and 4 have 3 (0-2), and set 3 has 5 (0-4). Adding a control index means
             // adding a column to the matching set.
-            SoilTreeView.Columns1[0].Width = 150; SoilTreeView.Columns1.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20));
-            SoilTreeView.Columns2[0].Width = 150; SoilTreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 400));
-            SoilTreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20));
-            SoilTreeView.Columns3[0].Width = 150; SoilTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100));
-            SoilTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100));
-            SoilTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100));
-            SoilTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100));
-            SoilTreeView.Columns4[0].Width = 150; SoilTreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100));
-            SoilTreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 100));
+            SoilTreeView.Columns1[0].Width = 150; SoilTreeView.Columns1.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20));
+            SoilTreeView.Columns2[0].Width = 150; SoilTreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 400));
+            SoilTreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20));
+            SoilTreeView.Columns3[0].Width = 150; SoilTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100));
+            SoilTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100));
+            SoilTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100));
+            SoilTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100));
+            SoilTreeView.Columns4[0].Width = 150; SoilTreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100));
+            SoilTreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 100));
 
             // Each handler is removed before it is added, so running this method again leaves
             // exactly one subscription per event. Without this, every rebuild would add another
@@ -60,7 +60,7 @@ namespace Obdanix.MetaPiping.Specification
 
             // The last constructor argument is the depth: 0 for this root, 1 for a soil, 2 for its
             // property rows.
-            ExtendedTreeviewItem oRead = new ExtendedTreeviewItem(SoilTreeView, MethodDispatcher.AddEvent(3036), 0);
+            ExtendedTreeviewItem oRead = new ExtendedTreeviewItem(SoilTreeView, MethodDispatcher.HiddenString(3036), 0);
             oRead.SetControlType(0, ControlType.RoleParagraph);
             oRead.SetControlType(1, ControlType.RoleImage);
             SoilTreeView.Items.Add(oRead);
@@ -70,7 +70,7 @@ namespace Obdanix.MetaPiping.Specification
             {
                 SoilTreeView.currentColumns = ColumnsIndex.Column2;
 
-                ExtendedTreeviewItem oView = new ExtendedTreeviewItem(SoilTreeView, MethodDispatcher.AddEvent(3040), 1);
+                ExtendedTreeviewItem oView = new ExtendedTreeviewItem(SoilTreeView, MethodDispatcher.HiddenString(3040), 1);
                 // The soil is stored on its branch and on every row with RoleItem cells, so the
                 // edit and click handlers can reach it. Rows made only of RoleParagraph cells
                 // carry no Tag.
@@ -85,7 +85,7 @@ namespace Obdanix.MetaPiping.Specification
                 // Rows made only of RoleParagraph cells come before each group of RoleItem rows in
                 // the same column set. Each soil gets four such pairs: three in set 3 and one in
                 // set 4.
-                ExtendedTreeviewItem oTitle = new ExtendedTreeviewItem(SoilTreeView, MethodDispatcher.AddEvent(3044), 2);
+                ExtendedTreeviewItem oTitle = new ExtendedTreeviewItem(SoilTreeView, MethodDispatcher.HiddenString(3044), 2);
                 oTitle.SetControlType(0, ControlType.RoleParagraph);
                 oTitle.SetControlType(1, ControlType.RoleParagraph);
                 oTitle.SetControlType(2, ControlType.RoleParagraph);
@@ -93,7 +93,7 @@ namespace Obdanix.MetaPiping.Specification
                 oTitle.SetControlType(4, ControlType.RoleParagraph);
                 oView.Items.Add(oTitle);
 
-                ExtendedTreeviewItem oCreate = new ExtendedTreeviewItem(SoilTreeView, MethodDispatcher.AddEvent(3048), 2);
+                ExtendedTreeviewItem oCreate = new ExtendedTreeviewItem(SoilTreeView, MethodDispatcher.HiddenString(3048), 2);
                 oCreate.Tag = oGrid;
                 oCreate.SetControlType(0, ControlType.RoleParagraph);
                 oCreate.SetControlType(1, ControlType.RoleItem);
@@ -102,7 +102,7 @@ namespace Obdanix.MetaPiping.Specification
                 oCreate.SetControlType(4, ControlType.RoleItem);
                 oView.Items.Add(oCreate);
 
-                ExtendedTreeviewItem oImages = new ExtendedTreeviewItem(SoilTreeView, MethodDispatcher.AddEvent(3052), 2);
+                ExtendedTreeviewItem oImages = new ExtendedTreeviewItem(SoilTreeView, MethodDispatcher.HiddenString(3052), 2);
                 oImages.SetControlType(0, ControlType.RoleParagraph);
                 oImages.SetControlType(1, ControlType.RoleParagraph);
                 oImages.SetControlType(2, ControlType.RoleParagraph);
@@ -110,7 +110,7 @@ namespace Obdanix.MetaPiping.Specification
                 oImages.SetControlType(4, ControlType.RoleParagraph);
                 oView.Items.Add(oImages);
 
-                ExtendedTreeviewItem oText = new ExtendedTreeviewItem(SoilTreeView, MethodDispatcher.AddEvent(3056), 2);
+                ExtendedTreeviewItem oText = new ExtendedTreeviewItem(SoilTreeView, MethodDispatcher.HiddenString(3056), 2);
                 oText.Tag = oGrid;
                 oText.SetControlType(0, ControlType.RoleParagraph);
                 oText.SetControlType(1, ControlType.RoleItem);
@@ -119,7 +119,7 @@ namespace Obdanix.MetaPiping.Specification
                 oText.SetControlType(4, ControlType.RoleItem);
                 oView.Items.Add(oText);
 
-                ExtendedTreeviewItem oBitmap = new ExtendedTreeviewItem(SoilTreeView, MethodDispatcher.AddEvent(3060), 2);
+                ExtendedTreeviewItem oBitmap = new ExtendedTreeviewItem(SoilTreeView, MethodDispatcher.HiddenString(3060), 2);
                 oBitmap.SetControlType(0, ControlType.RoleParagraph);
                 oBitmap.SetControlType(1, ControlType.RoleParagraph);
                 oBitmap.SetControlType(2, ControlType.RoleParagraph);
@@ -127,7 +127,7 @@ namespace Obdanix.MetaPiping.Specification
                 oBitmap.SetControlType(4, ControlType.RoleParagraph);
                 oView.Items.Add(oBitmap);
 
-                ExtendedTreeviewItem oList = new ExtendedTreeviewItem(SoilTreeView, MethodDispatcher.AddEvent(3064), 2);
+                ExtendedTreeviewItem oList = new ExtendedTreeviewItem(SoilTreeView, MethodDispatcher.HiddenString(3064), 2);
                 oList.Tag = oGrid;
                 oList.SetControlType(0, ControlType.RoleParagraph);
                 oList.SetControlType(1, ControlType.RoleItem);
@@ -138,13 +138,13 @@ namespace Obdanix.MetaPiping.Specification
 
                 SoilTreeView.currentColumns = ColumnsIndex.Column4;
 
-                ExtendedTreeviewItem oStream = new ExtendedTreeviewItem(SoilTreeView, MethodDispatcher.AddEvent(3068), 2);
+                ExtendedTreeviewItem oStream = new ExtendedTreeviewItem(SoilTreeView, MethodDispatcher.HiddenString(3068), 2);
                 oStream.SetControlType(0, ControlType.RoleParagraph);
                 oStream.SetControlType(1, ControlType.RoleParagraph);
                 oStream.SetControlType(2, ControlType.RoleParagraph);
                 oView.Items.Add(oStream);
 
-                ExtendedTreeviewItem oUpload = new ExtendedTreeviewItem(SoilTreeView, MethodDispatcher.AddEvent(3072), 2);
+                ExtendedTreeviewItem oUpload = new ExtendedTreeviewItem(SoilTreeView, MethodDispatcher.HiddenString(3072), 2);
                 oUpload.Tag = oGrid;
                 oUpload.SetControlType(0, ControlType.RoleParagraph);
                 oUpload.SetControlType(1, ControlType.RoleItem);

@@ -34,59 +34,59 @@ public partial class SpecDatabaseWindow : Window, IComponentConnector
 		SpecificationTreeView.Columns1[0].Width = 150.0;
 		if (SpecificationTreeView.Columns1.Count == 1)
 		{
-			SpecificationTreeView.Columns1.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 500.0));
-			SpecificationTreeView.Columns1.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20.0));
+			SpecificationTreeView.Columns1.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 500.0));
+			SpecificationTreeView.Columns1.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20.0));
 		}
 
 		SpecificationTreeView.Columns2[0].Width = 150.0;
 		if (SpecificationTreeView.Columns2.Count == 1)
 		{
-			SpecificationTreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20.0));
-			SpecificationTreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 480.0));
+			SpecificationTreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20.0));
+			SpecificationTreeView.Columns2.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 480.0));
 		}
 
 		SpecificationTreeView.Columns3[0].Width = 150.0;
 		if (SpecificationTreeView.Columns3.Count == 1)
 		{
-			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 110.0));
-			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 110.0));
-			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 110.0));
-			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 70.0));
-			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 110.0));
-			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 70.0));
-			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 70.0));
-			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 70.0));
-			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 70.0));
-			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 70.0));
+			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 110.0));
+			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 110.0));
+			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 110.0));
+			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 70.0));
+			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 110.0));
+			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 70.0));
+			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 70.0));
+			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 70.0));
+			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 70.0));
+			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 70.0));
 			// When this is false, the two columns are still added, but with width 0. That keeps
 			// Columns3 at 22 columns (1 + 10 + 2 + 9), so pipe cells 11 onward stay at the same
 			// indices either way.
 			if (m_SpecController.IsClass1())
 			{
-				SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 110.0));
-				SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 70.0));
+				SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 110.0));
+				SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 70.0));
 			}
 			else
 			{
-				SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 0.0));
-				SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 0.0));
+				SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 0.0));
+				SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 0.0));
 			}
 			// Columns3 ends at index 21, which matches the pipe rows' cell types 0 to 21.
-			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 70.0));
-			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 70.0));
-			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 70.0));
-			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 70.0));
-			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 70.0));
-			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 70.0));
-			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 200.0));
-			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20.0));
-			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20.0));
+			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 70.0));
+			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 70.0));
+			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 70.0));
+			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 70.0));
+			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 70.0));
+			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 70.0));
+			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 200.0));
+			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20.0));
+			SpecificationTreeView.Columns3.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20.0));
 		}
 
 		SpecificationTreeView.Columns4[0].Width = 150.0;
 		if (SpecificationTreeView.Columns4.Count == 1)
 		{
-			SpecificationTreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20.0));
+			SpecificationTreeView.Columns4.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20.0));
 		}
 
 		SpecificationTreeView.Columns5[0].Width = 150.0;
@@ -94,15 +94,15 @@ public partial class SpecDatabaseWindow : Window, IComponentConnector
 		{
 			// Columns5 gets 9 extra columns, making 10 in all. That matches cells 0 to 9 in the
 			// library title row and in the library rows.
-			SpecificationTreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 150.0));
-			SpecificationTreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 150.0));
-			SpecificationTreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 150.0));
-			SpecificationTreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 110.0));
-			SpecificationTreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 110.0));
-			SpecificationTreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 150.0));
-			SpecificationTreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 150.0));
-			SpecificationTreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20.0));
-			SpecificationTreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.AddEvent(56), 20.0));
+			SpecificationTreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 150.0));
+			SpecificationTreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 150.0));
+			SpecificationTreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 150.0));
+			SpecificationTreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 110.0));
+			SpecificationTreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 110.0));
+			SpecificationTreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 150.0));
+			SpecificationTreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 150.0));
+			SpecificationTreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20.0));
+			SpecificationTreeView.Columns5.Add(new TreeviewColumn(MethodDispatcher.HiddenString(56), 20.0));
 		}
 
 		// Removing each handler before adding it means repeated fills leave exactly one
@@ -125,13 +125,13 @@ public partial class SpecDatabaseWindow : Window, IComponentConnector
 		// The current layout is set before each row is created, so every row below is built with
 		// the column set chosen just above it.
 		SpecificationTreeView.currentColumns = ColumnsIndex.Columns4;
-		ExtendedTreeviewItem libraryHeaderItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(2968), 0);
+		ExtendedTreeviewItem libraryHeaderItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(2968), 0);
 		libraryHeaderItem.SetControlType(0, ControlType.TextBlock);
 		libraryHeaderItem.SetControlType(1, ControlType.Button);
 		((ItemsControl)SpecificationTreeView).Items.Add(libraryHeaderItem);
 
 		SpecificationTreeView.currentColumns = ColumnsIndex.Columns5;
-		ExtendedTreeviewItem libraryTitleItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(2972), 1);
+		ExtendedTreeviewItem libraryTitleItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(2972), 1);
 		// The title row uses all 10 Columns5 cells as plain text.
 		for (int column = 0; column <= 9; column++)
 		{
@@ -143,7 +143,7 @@ public partial class SpecDatabaseWindow : Window, IComponentConnector
 		foreach (string specificationName in m_Model.Specifications)
 		{
 			SpecificationTreeView.currentColumns = ColumnsIndex.Columns5;
-			ExtendedTreeviewItem libraryItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(2976), 1);
+			ExtendedTreeviewItem libraryItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(2976), 1);
 			((FrameworkElement)libraryItem).Tag = specificationName;
 			// The library is loaded again on every fill, once per name.
 			SpecificationLibraryModel specificationLibraryModel = m_SpecController.LoadSpecificationLibraryByName(specificationName);
@@ -159,21 +159,21 @@ public partial class SpecDatabaseWindow : Window, IComponentConnector
 		}
 
 		SpecificationTreeView.currentColumns = ColumnsIndex.Columns4;
-		ExtendedTreeviewItem pipesHeaderItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(2980), 0);
+		ExtendedTreeviewItem pipesHeaderItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(2980), 0);
 		pipesHeaderItem.SetControlType(0, ControlType.TextBlock);
 		pipesHeaderItem.SetControlType(1, ControlType.Button);
 		((ItemsControl)SpecificationTreeView).Items.Add(pipesHeaderItem);
 
 		// Columns2 has 3 cells, and cell 1 is the 20-wide button column.
 		SpecificationTreeView.currentColumns = ColumnsIndex.Columns2;
-		ExtendedTreeviewItem pipesTitleItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(2984), 1);
+		ExtendedTreeviewItem pipesTitleItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(2984), 1);
 		pipesTitleItem.SetControlType(0, ControlType.TextBlock);
 		pipesTitleItem.SetControlType(1, ControlType.Button);
 		pipesTitleItem.SetControlType(2, ControlType.TextBlock);
 		((ItemsControl)pipesHeaderItem).Items.Add(pipesTitleItem);
 
 		SpecificationTreeView.currentColumns = ColumnsIndex.Columns3;
-		ExtendedTreeviewItem firstColumnHeaderItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(1344), 2);
+		ExtendedTreeviewItem firstColumnHeaderItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(1344), 2);
 		// Header rows set types only for cells 0 to 19. They set none for the two trailing 20-wide
 		// columns, 20 and 21.
 		for (int column = 0; column <= 19; column++)
@@ -184,7 +184,7 @@ public partial class SpecDatabaseWindow : Window, IComponentConnector
 
 		// Columns3 is still the current layout here, so this second header row shares the pipe
 		// rows' columns.
-		ExtendedTreeviewItem secondColumnHeaderItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(1348), 2);
+		ExtendedTreeviewItem secondColumnHeaderItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(1348), 2);
 		for (int column = 0; column <= 19; column++)
 		{
 			secondColumnHeaderItem.SetControlType(column, ControlType.TextBlock);
@@ -195,7 +195,7 @@ public partial class SpecDatabaseWindow : Window, IComponentConnector
 		// title.
 		foreach (SpecificationPipe pipe in m_SpecificationLibrary.Pipes)
 		{
-			ExtendedTreeviewItem pipeItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.AddEvent(2988), 2);
+			ExtendedTreeviewItem pipeItem = new ExtendedTreeviewItem(SpecificationTreeView, MethodDispatcher.HiddenString(2988), 2);
 			((FrameworkElement)pipeItem).Tag = pipe;
 			pipeItem.SetControlType(0, ControlType.TextBlock);
 			// The pattern of combo boxes and text boxes must match what the TextBox and ComboBox

@@ -19,29 +19,29 @@ namespace Obdanix.MetaPiping.Specification
                 return;
             }
 
-            if (key == MethodDispatcher.AddEvent(2156))
+            if (key == MethodDispatcher.HiddenString(2156))
             {
-                textBlock.Text = MethodDispatcher.AddEvent(2188);
+                textBlock.Text = MethodDispatcher.HiddenString(2188);
             }
-            else if (key == MethodDispatcher.AddEvent(1720))
+            else if (key == MethodDispatcher.HiddenString(1720))
             {
-                textBlock.Text = MethodDispatcher.AddEvent(2180);
+                textBlock.Text = MethodDispatcher.HiddenString(2180);
             }
-            else if (key == MethodDispatcher.AddEvent(1724))
+            else if (key == MethodDispatcher.HiddenString(1724))
             {
-                textBlock.Text = MethodDispatcher.AddEvent(2184);
+                textBlock.Text = MethodDispatcher.HiddenString(2184);
             }
-            else if (key == MethodDispatcher.AddEvent(2160))
+            else if (key == MethodDispatcher.HiddenString(2160))
             {
-                textBlock.Text = MethodDispatcher.AddEvent(2192);
+                textBlock.Text = MethodDispatcher.HiddenString(2192);
             }
-            else if (key == MethodDispatcher.AddEvent(60))
+            else if (key == MethodDispatcher.HiddenString(60))
             {
                 // The key and the shown text come from the same lookup, so this row shows its own
                 // key. The same pattern appears in several other branches.
-                textBlock.Text = MethodDispatcher.AddEvent(60);
+                textBlock.Text = MethodDispatcher.HiddenString(60);
             }
-            else if (key == MethodDispatcher.AddEvent(1364))
+            else if (key == MethodDispatcher.HiddenString(1364))
             {
                 // For this key, Tag must hold a PipeBend. A Tag of another type throws
                 // InvalidCastException, and a null Tag throws NullReferenceException when DN is
@@ -50,14 +50,14 @@ namespace Obdanix.MetaPiping.Specification
                 PipeBend pipeBend = (PipeBend)item.Tag;
                 textBlock.Text = pipeBend.DN;
             }
-            else if (key == MethodDispatcher.AddEvent(3040))
+            else if (key == MethodDispatcher.HiddenString(3040))
             {
                 // Some branches pass text through GetTranslated and others show the looked-up
                 // string as is. Moving a label between the two forms changes whether it is
                 // translated.
-                textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3040));
+                textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(3040));
             }
-            else if (key == MethodDispatcher.AddEvent(2976))
+            else if (key == MethodDispatcher.HiddenString(2976))
             {
                 string name = (string)item.Tag;
                 SpecificationLibraryModel specificationLibraryModel = (SpecificationLibraryModel)item.Tag2;
@@ -74,7 +74,7 @@ namespace Obdanix.MetaPiping.Specification
                     }
                     else if (column == 1)
                     {
-                        textBlock.Text = MethodDispatcher.AddEvent(3088);
+                        textBlock.Text = MethodDispatcher.HiddenString(3088);
                     }
                     // This return is required. Without it the switch below would read members of a
                     // null specificationLibraryModel in columns 1 to 7 and throw
@@ -104,7 +104,7 @@ namespace Obdanix.MetaPiping.Specification
                         }
                         else
                         {
-                            textBlock.Text = MethodDispatcher.AddEvent(1780);
+                            textBlock.Text = MethodDispatcher.HiddenString(1780);
                         }
                         break;
                     case 3:
@@ -117,7 +117,7 @@ namespace Obdanix.MetaPiping.Specification
                         }
                         else
                         {
-                            textBlock.Text = MethodDispatcher.AddEvent(1780);
+                            textBlock.Text = MethodDispatcher.HiddenString(1780);
                         }
                         break;
                     case 4:
@@ -136,33 +136,33 @@ namespace Obdanix.MetaPiping.Specification
                         break;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(2988))
+            else if (key == MethodDispatcher.HiddenString(2988))
             {
                 SpecificationPipe specificationPipe = (SpecificationPipe)item.Tag;
                 // The pipe text joins ID, a fixed separator and DN, in that order.
-                textBlock.Text = specificationPipe.ID + MethodDispatcher.AddEvent(1688) + specificationPipe.DN;
+                textBlock.Text = specificationPipe.ID + MethodDispatcher.HiddenString(1688) + specificationPipe.DN;
             }
-            else if (key == MethodDispatcher.AddEvent(1356))
+            else if (key == MethodDispatcher.HiddenString(1356))
             {
-                textBlock.Text = MethodDispatcher.AddEvent(1356);
+                textBlock.Text = MethodDispatcher.HiddenString(1356);
                 textBlock.FontWeight = FontWeights.Bold;
             }
-            else if (key == MethodDispatcher.AddEvent(1340))
+            else if (key == MethodDispatcher.HiddenString(1340))
             {
-                textBlock.Text = MethodDispatcher.AddEvent(2344);
+                textBlock.Text = MethodDispatcher.HiddenString(2344);
                 textBlock.FontWeight = FontWeights.Bold;
             }
-            else if (key == MethodDispatcher.AddEvent(2968))
+            else if (key == MethodDispatcher.HiddenString(2968))
             {
-                textBlock.Text = MethodDispatcher.AddEvent(1728);
+                textBlock.Text = MethodDispatcher.HiddenString(1728);
                 textBlock.FontWeight = FontWeights.Bold;
             }
-            else if (key == MethodDispatcher.AddEvent(2324))
+            else if (key == MethodDispatcher.HiddenString(2324))
             {
                 PipeBranchItem pipeBranchItem = (PipeBranchItem)item.Tag;
                 textBlock.Text = pipeBranchItem.DN;
             }
-            else if (key == MethodDispatcher.AddEvent(2984))
+            else if (key == MethodDispatcher.HiddenString(2984))
             {
                 // Columns other than 0 are cleared to an empty string rather than left alone, so
                 // they show no leftover text.
@@ -175,25 +175,25 @@ namespace Obdanix.MetaPiping.Specification
                 }
                 else
                 {
-                    textBlock.Text = MethodDispatcher.AddEvent(1340);
+                    textBlock.Text = MethodDispatcher.HiddenString(1340);
                     textBlock.FontWeight = FontWeights.Bold;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(1320))
+            else if (key == MethodDispatcher.HiddenString(1320))
             {
-                textBlock.Text = MethodDispatcher.AddEvent(2176);
+                textBlock.Text = MethodDispatcher.HiddenString(2176);
             }
-            else if (key == MethodDispatcher.AddEvent(2140))
+            else if (key == MethodDispatcher.HiddenString(2140))
             {
-                textBlock.Text = MethodDispatcher.AddEvent(2172);
+                textBlock.Text = MethodDispatcher.HiddenString(2172);
             }
-            else if (key == MethodDispatcher.AddEvent(3024))
+            else if (key == MethodDispatcher.HiddenString(3024))
             {
                 if (column == 0)
                 {
                     // Only column 1 reads Tag, so column 0 shows its label even when Tag holds no
                     // BeamSection.
-                    textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(60));
+                    textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(60));
                 }
                 else if (column == 1)
                 {
@@ -202,22 +202,22 @@ namespace Obdanix.MetaPiping.Specification
                     textBlock.Text = beamSection.Name;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(1368))
+            else if (key == MethodDispatcher.HiddenString(1368))
             {
-                textBlock.Text = MethodDispatcher.AddEvent(1368);
+                textBlock.Text = MethodDispatcher.HiddenString(1368);
                 textBlock.FontWeight = FontWeights.Bold;
             }
-            else if (key == MethodDispatcher.AddEvent(2292))
+            else if (key == MethodDispatcher.HiddenString(2292))
             {
                 PipeGroupModel pipeGroupModel = (PipeGroupModel)item.Tag;
                 textBlock.Text = pipeGroupModel.DN;
             }
-            else if (key == MethodDispatcher.AddEvent(3036))
+            else if (key == MethodDispatcher.HiddenString(3036))
             {
-                textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3116));
+                textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(3116));
                 textBlock.FontWeight = FontWeights.Bold;
             }
-            else if (key == MethodDispatcher.AddEvent(3016))
+            else if (key == MethodDispatcher.HiddenString(3016))
             {
                 // For this key the cast requires Tag to hold a BeamSpecificationModel. Any other
                 // non-null type throws InvalidCastException.
@@ -228,26 +228,26 @@ namespace Obdanix.MetaPiping.Specification
                 int num = m_SpecificationLibrary.Beams.IndexOf(beamSpecificationModel);
                 textBlock.Text = (num + 1).ToString();
             }
-            else if (key == MethodDispatcher.AddEvent(532))
+            else if (key == MethodDispatcher.HiddenString(532))
             {
-                textBlock.Text = MethodDispatcher.AddEvent(532);
+                textBlock.Text = MethodDispatcher.HiddenString(532);
                 textBlock.FontWeight = FontWeights.Bold;
             }
-            else if (key == MethodDispatcher.AddEvent(2980))
+            else if (key == MethodDispatcher.HiddenString(2980))
             {
-                textBlock.Text = MethodDispatcher.AddEvent(1684);
+                textBlock.Text = MethodDispatcher.HiddenString(1684);
                 textBlock.FontWeight = FontWeights.Bold;
             }
-            else if (key == MethodDispatcher.AddEvent(2992))
+            else if (key == MethodDispatcher.HiddenString(2992))
             {
-                textBlock.Text = MethodDispatcher.AddEvent(2192);
+                textBlock.Text = MethodDispatcher.HiddenString(2192);
             }
-            else if (key == MethodDispatcher.AddEvent(1828))
+            else if (key == MethodDispatcher.HiddenString(1828))
             {
                 WeldingTee weldingTee = (WeldingTee)item.Tag;
                 textBlock.Text = weldingTee.DN;
             }
-            else if (key == MethodDispatcher.AddEvent(1344))
+            else if (key == MethodDispatcher.HiddenString(1344))
             {
                 // Foreground is set before the switch, so every column of this header row gets the
                 // brush. That includes columns above 19, which get no text.
@@ -255,81 +255,81 @@ namespace Obdanix.MetaPiping.Specification
                 switch (column)
                 {
                     case 0:
-                        textBlock.Text = MethodDispatcher.AddEvent(400);
+                        textBlock.Text = MethodDispatcher.HiddenString(400);
                         break;
                     case 1:
-                        textBlock.Text = MethodDispatcher.AddEvent(1424);
+                        textBlock.Text = MethodDispatcher.HiddenString(1424);
                         break;
                     case 2:
-                        textBlock.Text = MethodDispatcher.AddEvent(1428);
+                        textBlock.Text = MethodDispatcher.HiddenString(1428);
                         break;
                     case 3:
-                        textBlock.Text = MethodDispatcher.AddEvent(1432);
+                        textBlock.Text = MethodDispatcher.HiddenString(1432);
                         break;
                     case 4:
-                        textBlock.Text = MethodDispatcher.AddEvent(1436);
+                        textBlock.Text = MethodDispatcher.HiddenString(1436);
                         // The tooltip holds only the unit label, looked up on each call. A change
                         // to the unit set shows the next time the cell is filled.
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 5:
-                        textBlock.Text = MethodDispatcher.AddEvent(1440);
+                        textBlock.Text = MethodDispatcher.HiddenString(1440);
                         break;
                     case 6:
-                        textBlock.Text = MethodDispatcher.AddEvent(1444);
+                        textBlock.Text = MethodDispatcher.HiddenString(1444);
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 7:
-                        textBlock.Text = MethodDispatcher.AddEvent(1448);
+                        textBlock.Text = MethodDispatcher.HiddenString(1448);
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.LinearMass);
                         break;
                     case 8:
-                        textBlock.Text = MethodDispatcher.AddEvent(1452);
+                        textBlock.Text = MethodDispatcher.HiddenString(1452);
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 9:
-                        textBlock.Text = MethodDispatcher.AddEvent(1456);
+                        textBlock.Text = MethodDispatcher.HiddenString(1456);
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 10:
-                        textBlock.Text = MethodDispatcher.AddEvent(1460);
+                        textBlock.Text = MethodDispatcher.HiddenString(1460);
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 11:
                         // Columns 11 and 12 both show the same text.
-                        textBlock.Text = MethodDispatcher.AddEvent(1464);
+                        textBlock.Text = MethodDispatcher.HiddenString(1464);
                         break;
                     case 12:
-                        textBlock.Text = MethodDispatcher.AddEvent(1464);
+                        textBlock.Text = MethodDispatcher.HiddenString(1464);
                         break;
                     case 13:
-                        textBlock.Text = MethodDispatcher.AddEvent(1468);
+                        textBlock.Text = MethodDispatcher.HiddenString(1468);
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 14:
-                        textBlock.Text = MethodDispatcher.AddEvent(1472);
+                        textBlock.Text = MethodDispatcher.HiddenString(1472);
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 15:
-                        textBlock.Text = MethodDispatcher.AddEvent(1476);
+                        textBlock.Text = MethodDispatcher.HiddenString(1476);
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 16:
-                        textBlock.Text = MethodDispatcher.AddEvent(1364);
+                        textBlock.Text = MethodDispatcher.HiddenString(1364);
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 17:
-                        textBlock.Text = MethodDispatcher.AddEvent(1480);
+                        textBlock.Text = MethodDispatcher.HiddenString(1480);
                         break;
                     case 18:
-                        textBlock.Text = MethodDispatcher.AddEvent(1484);
+                        textBlock.Text = MethodDispatcher.HiddenString(1484);
                         break;
                     case 19:
-                        textBlock.Text = MethodDispatcher.AddEvent(1308);
+                        textBlock.Text = MethodDispatcher.HiddenString(1308);
                         break;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(2972))
+            else if (key == MethodDispatcher.HiddenString(2972))
             {
                 textBlock.Foreground = m_BlueBrush;
                 // Column 4 shows the temperature unit and column 5 the pressure unit. These match
@@ -338,38 +338,38 @@ namespace Obdanix.MetaPiping.Specification
                 switch (column)
                 {
                     case 0:
-                        textBlock.Text = MethodDispatcher.AddEvent(60);
+                        textBlock.Text = MethodDispatcher.HiddenString(60);
                         break;
                     case 1:
-                        textBlock.Text = MethodDispatcher.AddEvent(1308);
+                        textBlock.Text = MethodDispatcher.HiddenString(1308);
                         break;
                     case 2:
-                        textBlock.Text = MethodDispatcher.AddEvent(1408);
+                        textBlock.Text = MethodDispatcher.HiddenString(1408);
                         break;
                     case 3:
-                        textBlock.Text = MethodDispatcher.AddEvent(1412);
+                        textBlock.Text = MethodDispatcher.HiddenString(1412);
                         break;
                     case 4:
-                        textBlock.Text = MethodDispatcher.AddEvent(3076);
+                        textBlock.Text = MethodDispatcher.HiddenString(3076);
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Temperature);
                         break;
                     case 5:
-                        textBlock.Text = MethodDispatcher.AddEvent(3080);
+                        textBlock.Text = MethodDispatcher.HiddenString(3080);
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Pressure);
                         break;
                     case 6:
-                        textBlock.Text = MethodDispatcher.AddEvent(3084);
+                        textBlock.Text = MethodDispatcher.HiddenString(3084);
                         break;
                     case 7:
-                        textBlock.Text = MethodDispatcher.AddEvent(512);
+                        textBlock.Text = MethodDispatcher.HiddenString(512);
                         break;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(296))
+            else if (key == MethodDispatcher.HiddenString(296))
             {
-                textBlock.Text = MethodDispatcher.AddEvent(296);
+                textBlock.Text = MethodDispatcher.HiddenString(296);
             }
-            else if (key == MethodDispatcher.AddEvent(1348))
+            else if (key == MethodDispatcher.HiddenString(1348))
             {
                 textBlock.Foreground = m_BlueBrush;
                 // This switch has no case for columns 0 to 3 or 5. Those cells get the brush but
@@ -377,213 +377,213 @@ namespace Obdanix.MetaPiping.Specification
                 switch (column)
                 {
                     case 4:
-                        textBlock.Text = MethodDispatcher.AddEvent(1488);
+                        textBlock.Text = MethodDispatcher.HiddenString(1488);
                         break;
                     case 6:
-                        textBlock.Text = MethodDispatcher.AddEvent(1492);
+                        textBlock.Text = MethodDispatcher.HiddenString(1492);
                         break;
                     case 7:
-                        textBlock.Text = MethodDispatcher.AddEvent(1496);
+                        textBlock.Text = MethodDispatcher.HiddenString(1496);
                         break;
                     case 8:
-                        textBlock.Text = MethodDispatcher.AddEvent(1500);
+                        textBlock.Text = MethodDispatcher.HiddenString(1500);
                         break;
                     case 9:
-                        textBlock.Text = MethodDispatcher.AddEvent(1504);
+                        textBlock.Text = MethodDispatcher.HiddenString(1504);
                         break;
                     case 10:
-                        textBlock.Text = MethodDispatcher.AddEvent(1508);
+                        textBlock.Text = MethodDispatcher.HiddenString(1508);
                         break;
                     case 11:
-                        textBlock.Text = MethodDispatcher.AddEvent(1512);
+                        textBlock.Text = MethodDispatcher.HiddenString(1512);
                         break;
                     case 12:
-                        textBlock.Text = MethodDispatcher.AddEvent(1516);
+                        textBlock.Text = MethodDispatcher.HiddenString(1516);
                         break;
                     // Columns 8 and 13 to 16 share one text, and columns 17 and 18 share another.
                     case 13:
-                        textBlock.Text = MethodDispatcher.AddEvent(1500);
+                        textBlock.Text = MethodDispatcher.HiddenString(1500);
                         break;
                     case 14:
-                        textBlock.Text = MethodDispatcher.AddEvent(1500);
+                        textBlock.Text = MethodDispatcher.HiddenString(1500);
                         break;
                     case 15:
-                        textBlock.Text = MethodDispatcher.AddEvent(1500);
+                        textBlock.Text = MethodDispatcher.HiddenString(1500);
                         break;
                     case 16:
-                        textBlock.Text = MethodDispatcher.AddEvent(1500);
+                        textBlock.Text = MethodDispatcher.HiddenString(1500);
                         break;
                     case 17:
-                        textBlock.Text = MethodDispatcher.AddEvent(1520);
+                        textBlock.Text = MethodDispatcher.HiddenString(1520);
                         break;
                     case 18:
-                        textBlock.Text = MethodDispatcher.AddEvent(1520);
+                        textBlock.Text = MethodDispatcher.HiddenString(1520);
                         break;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(3052))
+            else if (key == MethodDispatcher.HiddenString(3052))
             {
                 textBlock.Foreground = m_BlueBrush;
                 switch (column)
                 {
                     case 0:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3156));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(3156));
                         break;
                     case 1:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3160));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(3160));
                         // The tooltip is built as the unit label, then a fixed separator, then a
                         // translated description. For example, with a unit label "MPa" and a
                         // separator " - ", the result starts "MPa - ".
-                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress) + MethodDispatcher.AddEvent(2520) + m_Application.GetTranslated(MethodDispatcher.AddEvent(3164));
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress) + MethodDispatcher.HiddenString(2520) + m_Application.GetTranslated(MethodDispatcher.HiddenString(3164));
                         break;
                     case 2:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3168));
-                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress) + MethodDispatcher.AddEvent(2520) + m_Application.GetTranslated(MethodDispatcher.AddEvent(3172));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(3168));
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress) + MethodDispatcher.HiddenString(2520) + m_Application.GetTranslated(MethodDispatcher.HiddenString(3172));
                         break;
                     case 3:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3176));
-                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress) + MethodDispatcher.AddEvent(2520) + m_Application.GetTranslated(MethodDispatcher.AddEvent(3180));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(3176));
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress) + MethodDispatcher.HiddenString(2520) + m_Application.GetTranslated(MethodDispatcher.HiddenString(3180));
                         break;
                     case 4:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3184));
-                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Dimensionless) + MethodDispatcher.AddEvent(2520) + m_Application.GetTranslated(MethodDispatcher.AddEvent(3188));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(3184));
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Dimensionless) + MethodDispatcher.HiddenString(2520) + m_Application.GetTranslated(MethodDispatcher.HiddenString(3188));
                         break;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(3044))
+            else if (key == MethodDispatcher.HiddenString(3044))
             {
                 textBlock.Foreground = m_BlueBrush;
                 switch (column)
                 {
                     case 0:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3120));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(3120));
                         break;
                     case 1:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3124));
-                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length) + MethodDispatcher.AddEvent(2520) + m_Application.GetTranslated(MethodDispatcher.AddEvent(3128));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(3124));
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length) + MethodDispatcher.HiddenString(2520) + m_Application.GetTranslated(MethodDispatcher.HiddenString(3128));
                         break;
                     case 2:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3132));
-                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length) + MethodDispatcher.AddEvent(2520) + m_Application.GetTranslated(MethodDispatcher.AddEvent(3136));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(3132));
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length) + MethodDispatcher.HiddenString(2520) + m_Application.GetTranslated(MethodDispatcher.HiddenString(3136));
                         break;
                     case 3:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3140));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(3140));
                         // Columns 3 and 4 show a translated tooltip with no unit label in front,
                         // unlike columns 1 and 2.
-                        textBlock.ToolTip = m_Application.GetTranslated(MethodDispatcher.AddEvent(3144));
+                        textBlock.ToolTip = m_Application.GetTranslated(MethodDispatcher.HiddenString(3144));
                         break;
                     case 4:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3148));
-                        textBlock.ToolTip = m_Application.GetTranslated(MethodDispatcher.AddEvent(3152));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(3148));
+                        textBlock.ToolTip = m_Application.GetTranslated(MethodDispatcher.HiddenString(3152));
                         break;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(3060))
+            else if (key == MethodDispatcher.HiddenString(3060))
             {
                 textBlock.Foreground = m_BlueBrush;
                 switch (column)
                 {
                     case 0:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3192));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(3192));
                         break;
                     case 1:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3196));
-                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter) + MethodDispatcher.AddEvent(2520) + m_Application.GetTranslated(MethodDispatcher.AddEvent(3200));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(3196));
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter) + MethodDispatcher.HiddenString(2520) + m_Application.GetTranslated(MethodDispatcher.HiddenString(3200));
                         break;
                     case 2:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3204));
-                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter) + MethodDispatcher.AddEvent(2520) + m_Application.GetTranslated(MethodDispatcher.AddEvent(3208));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(3204));
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter) + MethodDispatcher.HiddenString(2520) + m_Application.GetTranslated(MethodDispatcher.HiddenString(3208));
                         break;
                     case 3:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3212));
-                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter) + MethodDispatcher.AddEvent(2520) + m_Application.GetTranslated(MethodDispatcher.AddEvent(3216));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(3212));
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter) + MethodDispatcher.HiddenString(2520) + m_Application.GetTranslated(MethodDispatcher.HiddenString(3216));
                         break;
                     case 4:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3220));
-                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter) + MethodDispatcher.AddEvent(2520) + m_Application.GetTranslated(MethodDispatcher.AddEvent(3224));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(3220));
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter) + MethodDispatcher.HiddenString(2520) + m_Application.GetTranslated(MethodDispatcher.HiddenString(3224));
                         break;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(1380))
+            else if (key == MethodDispatcher.HiddenString(1380))
             {
                 PipeReducerItem pipeReducerItem = (PipeReducerItem)item.Tag;
                 textBlock.Text = pipeReducerItem.DN;
             }
-            else if (key == MethodDispatcher.AddEvent(3068))
+            else if (key == MethodDispatcher.HiddenString(3068))
             {
                 textBlock.Foreground = m_BlueBrush;
                 switch (column)
                 {
                     case 0:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3228));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(3228));
                         break;
                     case 1:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3232));
-                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length) + MethodDispatcher.AddEvent(2520) + m_Application.GetTranslated(MethodDispatcher.AddEvent(3236));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(3232));
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length) + MethodDispatcher.HiddenString(2520) + m_Application.GetTranslated(MethodDispatcher.HiddenString(3236));
                         break;
                     case 2:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3240));
-                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length) + MethodDispatcher.AddEvent(2520) + m_Application.GetTranslated(MethodDispatcher.AddEvent(3244));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(3240));
+                        textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length) + MethodDispatcher.HiddenString(2520) + m_Application.GetTranslated(MethodDispatcher.HiddenString(3244));
                         break;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(2304))
+            else if (key == MethodDispatcher.HiddenString(2304))
             {
                 PipeReducer pipeReducer = (PipeReducer)item.Tag;
                 textBlock.Text = pipeReducer.DN;
             }
-            else if (key == MethodDispatcher.AddEvent(1308))
+            else if (key == MethodDispatcher.HiddenString(1308))
             {
-                textBlock.Text = MethodDispatcher.AddEvent(1308);
+                textBlock.Text = MethodDispatcher.HiddenString(1308);
             }
-            else if (key == MethodDispatcher.AddEvent(2312))
+            else if (key == MethodDispatcher.HiddenString(2312))
             {
-                textBlock.Text = MethodDispatcher.AddEvent(2352);
+                textBlock.Text = MethodDispatcher.HiddenString(2352);
                 textBlock.FontWeight = FontWeights.Bold;
             }
-            else if (key == MethodDispatcher.AddEvent(3020))
+            else if (key == MethodDispatcher.HiddenString(3020))
             {
-                textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3100));
+                textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(3100));
                 textBlock.FontWeight = FontWeights.Bold;
             }
-            else if (key == MethodDispatcher.AddEvent(2996))
+            else if (key == MethodDispatcher.HiddenString(2996))
             {
-                textBlock.Text = MethodDispatcher.AddEvent(2704);
+                textBlock.Text = MethodDispatcher.HiddenString(2704);
             }
-            else if (key == MethodDispatcher.AddEvent(1772))
+            else if (key == MethodDispatcher.HiddenString(1772))
             {
-                textBlock.Text = MethodDispatcher.AddEvent(64);
+                textBlock.Text = MethodDispatcher.HiddenString(64);
             }
-            else if (key == MethodDispatcher.AddEvent(3008))
+            else if (key == MethodDispatcher.HiddenString(3008))
             {
-                textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(4));
+                textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(4));
                 textBlock.FontWeight = FontWeights.Bold;
             }
-            else if (key == MethodDispatcher.AddEvent(2300))
+            else if (key == MethodDispatcher.HiddenString(2300))
             {
                 textBlock.Foreground = m_BlueBrush;
                 switch (column)
                 {
                     case 0:
-                        textBlock.Text = MethodDispatcher.AddEvent(524);
+                        textBlock.Text = MethodDispatcher.HiddenString(524);
                         // Column 0 has a label and no tooltip; columns 1 to 3 carry length, length
                         // and mass units.
                         break;
                     case 1:
-                        textBlock.Text = MethodDispatcher.AddEvent(1524);
+                        textBlock.Text = MethodDispatcher.HiddenString(1524);
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
                         break;
                     case 2:
-                        textBlock.Text = MethodDispatcher.AddEvent(1528);
+                        textBlock.Text = MethodDispatcher.HiddenString(1528);
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
                         break;
                     case 3:
-                        textBlock.Text = MethodDispatcher.AddEvent(1532);
+                        textBlock.Text = MethodDispatcher.HiddenString(1532);
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Mass);
                         break;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(2296))
+            else if (key == MethodDispatcher.HiddenString(2296))
             {
                 textBlock.Foreground = m_BlueBrush;
                 switch (column)
@@ -594,59 +594,59 @@ namespace Obdanix.MetaPiping.Specification
                         textBlock.Text = "";
                         break;
                     case 1:
-                        textBlock.Text = MethodDispatcher.AddEvent(1424);
+                        textBlock.Text = MethodDispatcher.HiddenString(1424);
                         break;
                     case 2:
-                        textBlock.Text = MethodDispatcher.AddEvent(2348);
+                        textBlock.Text = MethodDispatcher.HiddenString(2348);
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 3:
-                        textBlock.Text = MethodDispatcher.AddEvent(1536);
+                        textBlock.Text = MethodDispatcher.HiddenString(1536);
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Diameter);
                         break;
                     case 4:
-                        textBlock.Text = MethodDispatcher.AddEvent(1448);
+                        textBlock.Text = MethodDispatcher.HiddenString(1448);
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.LinearMass);
                         break;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(3012))
+            else if (key == MethodDispatcher.HiddenString(3012))
             {
                 textBlock.Foreground = m_BlueBrush;
                 switch (column)
                 {
                     case 0:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3104));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(3104));
                         break;
                     case 1:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3108));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(3108));
                         break;
                     case 2:
                         // These headings go through GetTranslated, even though the same lookups
                         // are shown untranslated in other branches.
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(1428));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(1428));
                         break;
                     case 3:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(1308));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(1308));
                         break;
                     case 4:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(3112));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(3112));
                         break;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(2148))
+            else if (key == MethodDispatcher.HiddenString(2148))
             {
                 textBlock.Foreground = m_BlueBrush;
                 switch (column)
                 {
                     case 0:
-                        textBlock.Text = MethodDispatcher.AddEvent(1276);
+                        textBlock.Text = MethodDispatcher.HiddenString(1276);
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Temperature);
                         break;
                     case 1:
                         // Every material column uses the same second argument; only the first
                         // argument varies from column to column.
-                        textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2200), MethodDispatcher.AddEvent(2204));
+                        textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.HiddenString(2200), MethodDispatcher.HiddenString(2204));
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.YoungModulus);
                         break;
                     case 2:
@@ -654,7 +654,7 @@ namespace Obdanix.MetaPiping.Specification
                             // Only column 2 of this row reads Tag, so only this column needs the
                             // item to carry a MaterialModel.
                             MaterialModel materialModel = (MaterialModel)item.Tag;
-                            textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2156), MethodDispatcher.AddEvent(2204));
+                            textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.HiddenString(2156), MethodDispatcher.HiddenString(2204));
                             // The unit shown depends on ThermalExpansionOption. Option 0 shows the
                             // expansion_coefficient unit and options 1 or 2 show the
                             // thermal_expansion unit. Any other value leaves ToolTip as it was.
@@ -670,52 +670,52 @@ namespace Obdanix.MetaPiping.Specification
                             break;
                         }
                     case 3:
-                        textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2208), MethodDispatcher.AddEvent(2204));
+                        textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.HiddenString(2208), MethodDispatcher.HiddenString(2204));
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress);
                         break;
                     case 4:
-                        textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(1900), MethodDispatcher.AddEvent(2204));
+                        textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.HiddenString(1900), MethodDispatcher.HiddenString(2204));
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress);
                         break;
                     case 5:
-                        textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(1896), MethodDispatcher.AddEvent(2204));
+                        textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.HiddenString(1896), MethodDispatcher.HiddenString(2204));
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress);
                         break;
                     case 6:
-                        textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2212), MethodDispatcher.AddEvent(2204));
+                        textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.HiddenString(2212), MethodDispatcher.HiddenString(2204));
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress);
                         break;
                     case 7:
-                        textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(1904), MethodDispatcher.AddEvent(2204));
+                        textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.HiddenString(1904), MethodDispatcher.HiddenString(2204));
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress);
                         break;
                     case 8:
-                        textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2216), MethodDispatcher.AddEvent(2204));
+                        textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.HiddenString(2216), MethodDispatcher.HiddenString(2204));
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.YoungModulus);
                         break;
                     case 9:
-                        textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2220), MethodDispatcher.AddEvent(2204));
+                        textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.HiddenString(2220), MethodDispatcher.HiddenString(2204));
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.YoungModulus);
                         break;
                     case 10:
-                        textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2224), MethodDispatcher.AddEvent(2204));
+                        textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.HiddenString(2224), MethodDispatcher.HiddenString(2204));
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Density);
                         break;
                     case 11:
-                        textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.AddEvent(2228), MethodDispatcher.AddEvent(2204));
+                        textBlock.Text = CommonMethods.TranslateMaterialPropertyByCodeIndex(MethodDispatcher.HiddenString(2228), MethodDispatcher.HiddenString(2204));
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.ThermalConductivity);
                         break;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(2316))
+            else if (key == MethodDispatcher.HiddenString(2316))
             {
                 // This branch ignores column, so every column of the row gets the same text, brush
                 // and length tooltip.
                 textBlock.Foreground = m_BlueBrush;
-                textBlock.Text = MethodDispatcher.AddEvent(1544);
+                textBlock.Text = MethodDispatcher.HiddenString(1544);
                 textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
             }
-            else if (key == MethodDispatcher.AddEvent(2320))
+            else if (key == MethodDispatcher.HiddenString(2320))
             {
                 textBlock.Foreground = m_BlueBrush;
                 switch (column)
@@ -723,59 +723,59 @@ namespace Obdanix.MetaPiping.Specification
                     // Same layout as the next branch: column 1 is length and column 2 is mass,
                     // with only the column 0 text differing.
                     case 0:
-                        textBlock.Text = MethodDispatcher.AddEvent(1560);
+                        textBlock.Text = MethodDispatcher.HiddenString(1560);
                         break;
                     case 1:
-                        textBlock.Text = MethodDispatcher.AddEvent(1544);
+                        textBlock.Text = MethodDispatcher.HiddenString(1544);
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
                         break;
                     case 2:
-                        textBlock.Text = MethodDispatcher.AddEvent(1532);
+                        textBlock.Text = MethodDispatcher.HiddenString(1532);
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Mass);
                         break;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(2308))
+            else if (key == MethodDispatcher.HiddenString(2308))
             {
                 textBlock.Foreground = m_BlueBrush;
                 switch (column)
                 {
                     case 0:
-                        textBlock.Text = MethodDispatcher.AddEvent(1540);
+                        textBlock.Text = MethodDispatcher.HiddenString(1540);
                         break;
                     case 1:
-                        textBlock.Text = MethodDispatcher.AddEvent(1544);
+                        textBlock.Text = MethodDispatcher.HiddenString(1544);
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Length);
                         break;
                     case 2:
-                        textBlock.Text = MethodDispatcher.AddEvent(1532);
+                        textBlock.Text = MethodDispatcher.HiddenString(1532);
                         textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Mass);
                         break;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(3000))
+            else if (key == MethodDispatcher.HiddenString(3000))
             {
                 textBlock.Foreground = m_BlueBrush;
                 // Only columns 0 and 1 are filled. Other columns get the brush and keep their
                 // text.
                 if (column == 0)
                 {
-                    textBlock.Text = MethodDispatcher.AddEvent(3092);
+                    textBlock.Text = MethodDispatcher.HiddenString(3092);
                     // Only column 0 carries a unit tooltip here.
                     textBlock.ToolTip = m_Model.Units.GetUnitLabel(UNIT.Stress);
                 }
                 else if (column == 1)
                 {
-                    textBlock.Text = MethodDispatcher.AddEvent(3096);
+                    textBlock.Text = MethodDispatcher.HiddenString(3096);
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(3028))
+            else if (key == MethodDispatcher.HiddenString(3028))
             {
                 BeamSection beamSection;
                 switch (column)
                 {
                     case 0:
-                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(1308));
+                        textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(1308));
                         break;
                     case 1:
                         // Tag is cast only in columns 1 and 2, so column 0 is filled even when Tag
@@ -791,21 +791,21 @@ namespace Obdanix.MetaPiping.Specification
                         switch (beamSection.Fabrication)
                         {
                             case BeamSectionFabrication.Standard:
-                                textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(208));
+                                textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(208));
                                 break;
                             case BeamSectionFabrication.Fabricated:
-                                textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(212));
+                                textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(212));
                                 break;
                             case BeamSectionFabrication.Imported:
-                                textBlock.Text = m_Application.GetTranslated(MethodDispatcher.AddEvent(216));
+                                textBlock.Text = m_Application.GetTranslated(MethodDispatcher.HiddenString(216));
                                 break;
                         }
                         break;
                 }
             }
-            else if (key == MethodDispatcher.AddEvent(2168))
+            else if (key == MethodDispatcher.HiddenString(2168))
             {
-                textBlock.Text = MethodDispatcher.AddEvent(2196);
+                textBlock.Text = MethodDispatcher.HiddenString(2196);
             }
         }
     }

@@ -31,19 +31,19 @@ namespace Obdanix.MetaPiping.Specification
 			m_IsModified = true;
 			if (key == null)
 				return;
-			if (key == MethodDispatcher.AddEvent(1320))
+			if (key == MethodDispatcher.HiddenString(1320))
 			{
 				double.TryParse(textBox.Text, out value);
 				MaterialModel mm = (MaterialModel)item.Tag;
 				mm.MaxTemperature = value;
 			}
-			else if (key == MethodDispatcher.AddEvent(2140))
+			else if (key == MethodDispatcher.HiddenString(2140))
 			{
 				double.TryParse(textBox.Text, out value);
 				MaterialModel mm = (MaterialModel)item.Tag;
 				mm.RefTemp = value;
 			}
-			else if (key == MethodDispatcher.AddEvent(2988))
+			else if (key == MethodDispatcher.HiddenString(2988))
 			{
 				SpecificationPipe pipe = (SpecificationPipe)item.Tag;
 				double.TryParse(textBox.Text, out value);
@@ -263,7 +263,7 @@ namespace Obdanix.MetaPiping.Specification
 						break;
 				}
 			}
-			else if (key == MethodDispatcher.AddEvent(2152))
+			else if (key == MethodDispatcher.HiddenString(2152))
 			{
 				MaterialProperties mp = (MaterialProperties)item.Tag;
 				double.TryParse(textBox.Text, out value);
@@ -309,12 +309,12 @@ namespace Obdanix.MetaPiping.Specification
 						break;
 				}
 			}
-			else if (key == MethodDispatcher.AddEvent(3016))
+			else if (key == MethodDispatcher.HiddenString(3016))
 			{
 				BeamSpecificationModel bsm = (BeamSpecificationModel)item.Tag;
 				bsm.Description = textBox.Text;
 			}
-			else if (key == MethodDispatcher.AddEvent(2316))
+			else if (key == MethodDispatcher.HiddenString(2316))
 			{
 				WeldingTee wt = (WeldingTee)item.Tag;
 				// The tee length takes the imperial reader only for non-metric units with the flag
@@ -330,7 +330,7 @@ namespace Obdanix.MetaPiping.Specification
 				}
 				wt.Length = value;
 			}
-			else if (key == MethodDispatcher.AddEvent(2324))
+			else if (key == MethodDispatcher.HiddenString(2324))
 			{
 				PipeBranchItem pb = (PipeBranchItem)item.Tag;
 				// The plain parse is done first. For column == 1 it may be replaced by the imperial
@@ -347,7 +347,7 @@ namespace Obdanix.MetaPiping.Specification
 					pb.Mass = value;
 				}
 			}
-			else if (key == MethodDispatcher.AddEvent(3056))
+			else if (key == MethodDispatcher.HiddenString(3056))
 			{
 				Soil soil = (Soil)item.Tag;
 				double.TryParse(textBox.Text, out value);
@@ -371,7 +371,7 @@ namespace Obdanix.MetaPiping.Specification
 						break;
 				}
 			}
-			else if (key == MethodDispatcher.AddEvent(3064))
+			else if (key == MethodDispatcher.HiddenString(3064))
 			{
 				Soil soil = (Soil)item.Tag;
 				double.TryParse(textBox.Text, out value);
@@ -393,7 +393,7 @@ namespace Obdanix.MetaPiping.Specification
 						break;
 				}
 			}
-			else if (key == MethodDispatcher.AddEvent(3048))
+			else if (key == MethodDispatcher.HiddenString(3048))
 			{
 				Soil soil = (Soil)item.Tag;
 				// The same text is parsed twice. Lengths use the double, counts use the int, and
@@ -420,7 +420,7 @@ namespace Obdanix.MetaPiping.Specification
 						break;
 				}
 			}
-			else if (key == MethodDispatcher.AddEvent(3072))
+			else if (key == MethodDispatcher.HiddenString(3072))
 			{
 				Soil soil = (Soil)item.Tag;
 				double.TryParse(textBox.Text, out value);
@@ -429,7 +429,7 @@ namespace Obdanix.MetaPiping.Specification
 				else if (column == 2)
 					soil.Db = m_Model.Units.ConvertToMKS(UNIT.Length, value);
 			}
-			else if (key == MethodDispatcher.AddEvent(1380))
+			else if (key == MethodDispatcher.HiddenString(1380))
 			{
 				PipeReducerItem pr = (PipeReducerItem)item.Tag;
 				double.TryParse(textBox.Text, out value);
@@ -443,7 +443,7 @@ namespace Obdanix.MetaPiping.Specification
 						break;
 				}
 			}
-			else if (key == MethodDispatcher.AddEvent(1308))
+			else if (key == MethodDispatcher.HiddenString(1308))
 			{
 				MaterialModel mm = (MaterialModel)item.Tag;
 				// An empty name falls back to the denomination, so the description is never set to
@@ -458,7 +458,7 @@ namespace Obdanix.MetaPiping.Specification
 				}
 				mm.Description = name;
 			}
-			else if (key == MethodDispatcher.AddEvent(3004))
+			else if (key == MethodDispatcher.HiddenString(3004))
 			{
 				MaterialModel mm = (MaterialModel)item.Tag;
 				int index = (int)item.Tag2;
@@ -481,7 +481,7 @@ namespace Obdanix.MetaPiping.Specification
 						break;
 				}
 			}
-			else if (key == MethodDispatcher.AddEvent(1364))
+			else if (key == MethodDispatcher.HiddenString(1364))
 			{
 				PipeBend pl = (PipeBend)item.Tag;
 				double.TryParse(textBox.Text, out value);
@@ -498,12 +498,12 @@ namespace Obdanix.MetaPiping.Specification
 						break;
 				}
 			}
-			else if (key == MethodDispatcher.AddEvent(60))
+			else if (key == MethodDispatcher.HiddenString(60))
 			{
 				MaterialModel mm = (MaterialModel)item.Tag;
 				mm.Denomination = textBox.Text;
 			}
-			else if (key == MethodDispatcher.AddEvent(1352))
+			else if (key == MethodDispatcher.HiddenString(1352))
 			{
 				PipeModel pm = (PipeModel)item.Tag;
 				switch (column)
@@ -526,24 +526,24 @@ namespace Obdanix.MetaPiping.Specification
 						break;
 				}
 			}
-			else if (key == MethodDispatcher.AddEvent(3040))
+			else if (key == MethodDispatcher.HiddenString(3040))
 			{
 				Soil soil = (Soil)item.Tag;
 				soil.Label = textBox.Text;
 			}
-			else if (key == MethodDispatcher.AddEvent(2156))
+			else if (key == MethodDispatcher.HiddenString(2156))
 			{
 				double.TryParse(textBox.Text, out value);
 				MaterialModel mm = (MaterialModel)item.Tag;
 				mm.HDPE_EX = value;
 			}
-			else if (key == MethodDispatcher.AddEvent(1720))
+			else if (key == MethodDispatcher.HiddenString(1720))
 			{
 				double.TryParse(textBox.Text, out value);
 				MaterialModel mm = (MaterialModel)item.Tag;
 				mm.RO = value;
 			}
-			else if (key == MethodDispatcher.AddEvent(1724))
+			else if (key == MethodDispatcher.HiddenString(1724))
 			{
 				double.TryParse(textBox.Text, out value);
 				MaterialModel mm = (MaterialModel)item.Tag;

@@ -18,7 +18,7 @@ namespace Obdanix.MetaPiping.Specification
             comboBox.Items.Clear();
             comboBox.IsEnabled = true;
 
-            if (propertyName == MethodDispatcher.AddEvent(2988))
+            if (propertyName == MethodDispatcher.HiddenString(2988))
             {
                 SpecificationPipe pipe = (SpecificationPipe)item.Tag;
                 MaterialModel pipeMaterial;
@@ -82,40 +82,40 @@ namespace Obdanix.MetaPiping.Specification
                             pipe.LongWeldType = LongWeldType.None;
                             comboBox.IsEnabled = false;
                         }
-                        comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.AddEvent(1624)));
-                        comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.AddEvent(1628)));
-                        comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.AddEvent(1632)));
+                        comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.HiddenString(1624)));
+                        comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.HiddenString(1628)));
+                        comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.HiddenString(1632)));
                         // The three items must stay in the order of the LongWeldType values,
                         // because the enum is used directly as the index.
                         comboBox.SelectedIndex = (int)pipe.LongWeldType;
                         break;
 
                     case 11:
-                        comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.AddEvent(1636)));
-                        comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.AddEvent(1640)));
-                        comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.AddEvent(1644)));
+                        comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.HiddenString(1636)));
+                        comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.HiddenString(1640)));
+                        comboBox.Items.Add(m_Application.GetTranslated(MethodDispatcher.HiddenString(1644)));
                         // The items follow the order of the OutOfRoundnessShape values, which are
                         // cast straight to an index.
                         comboBox.SelectedIndex = (int)pipe.OutOfRoundnessShape;
                         break;
                 }
             }
-            else if (propertyName == MethodDispatcher.AddEvent(1772))
+            else if (propertyName == MethodDispatcher.HiddenString(1772))
             {
                 MaterialModel material = (MaterialModel)item.Tag;
                 CommonMethods.OnInitComboBox(CommonMethods.TransforMaterialTypeToComboIndex((int)material.MaterialType), comboBox, propertyName, 0);
             }
-            else if (propertyName == MethodDispatcher.AddEvent(2168))
+            else if (propertyName == MethodDispatcher.HiddenString(2168))
             {
                 MaterialModel material = (MaterialModel)item.Tag;
-                comboBox.Items.Add(MethodDispatcher.AddEvent(2244));
-                comboBox.Items.Add(MethodDispatcher.AddEvent(2248));
-                comboBox.Items.Add(MethodDispatcher.AddEvent(2252));
+                comboBox.Items.Add(MethodDispatcher.HiddenString(2244));
+                comboBox.Items.Add(MethodDispatcher.HiddenString(2248));
+                comboBox.Items.Add(MethodDispatcher.HiddenString(2252));
                 // ThermalExpansionOption is an index into these three items, so their order must
                 // not change.
                 comboBox.SelectedIndex = material.ThermalExpansionOption;
             }
-            else if (propertyName == MethodDispatcher.AddEvent(2160))
+            else if (propertyName == MethodDispatcher.HiddenString(2160))
             {
                 MaterialModel material = (MaterialModel)item.Tag;
                 foreach (string specDescription in HDPEMaterial.SupportedSpecDescriptions)
@@ -126,7 +126,7 @@ namespace Obdanix.MetaPiping.Specification
                 // ID gives IndexOf -1, which clears the selection.
                 comboBox.SelectedIndex = HDPEMaterial.SupportedSpecIDs.IndexOf(material.HDPE_Spec);
             }
-            else if (propertyName == MethodDispatcher.AddEvent(2992))
+            else if (propertyName == MethodDispatcher.HiddenString(2992))
             {
                 MaterialModel material = (MaterialModel)item.Tag;
                 foreach (string specDescription in RCCMRxMaterial.SupportedSpecDescriptions)
@@ -141,7 +141,7 @@ namespace Obdanix.MetaPiping.Specification
                 }
                 comboBox.SelectedIndex = CommonMethods.RCCMRxSpecIdToComboIndex(material.RCCMRx_Spec);
             }
-            else if (propertyName == MethodDispatcher.AddEvent(3016))
+            else if (propertyName == MethodDispatcher.HiddenString(3016))
             {
                 BeamSpecificationModel beam = (BeamSpecificationModel)item.Tag;
 

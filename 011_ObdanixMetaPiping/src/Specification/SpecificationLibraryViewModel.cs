@@ -46,7 +46,7 @@ namespace Obdanix.MetaPiping.Specification
     {
       // Always writes at the top level of the directory, even if a same-named file exists in a
       // subdirectory; the suffix comes from the same call used when resolving paths.
-      string fullPath = Path.Combine(m_SpecificationDirectory, aFilename + Obdanix.Lists.MethodDispatcher.AddEvent(1288));
+      string fullPath = Path.Combine(m_SpecificationDirectory, aFilename + Obdanix.Lists.MethodDispatcher.HiddenString(1288));
       SpecificationLibraryModel model = new SpecificationLibraryModel();
       model.SaveToFile(fullPath);
     }
@@ -68,7 +68,7 @@ namespace Obdanix.MetaPiping.Specification
     /// </summary>
     public static string GetLibraryFullPath(string aSpecificationDirectory, string aLibraryName)
     {
-      string fullPath = Path.Combine(aSpecificationDirectory, aLibraryName + Obdanix.Lists.MethodDispatcher.AddEvent(1288));
+      string fullPath = Path.Combine(aSpecificationDirectory, aLibraryName + Obdanix.Lists.MethodDispatcher.HiddenString(1288));
       
       if (!(File.Exists(fullPath)))
       {
@@ -78,7 +78,7 @@ namespace Obdanix.MetaPiping.Specification
         {
           // Compares only the last path segment, so two subdirectories holding the same file name
           // resolve to whichever the search lists first.
-          if (System.IO.Path.GetFileName(subDir) == aLibraryName + Obdanix.Lists.MethodDispatcher.AddEvent(1288))
+          if (System.IO.Path.GetFileName(subDir) == aLibraryName + Obdanix.Lists.MethodDispatcher.HiddenString(1288))
           {
             fullPath = subDir;
             break;

@@ -61,7 +61,7 @@ namespace Obdanix.Queues
                         byte[] bytes = Encoding.Unicode.GetBytes(s);
                         // Resource name = prefix from PrepareRecord(252) + Base64 of
                         // InstantiateRecord applied to the UTF-16 bytes of the simple name.
-                        string name = ImporterResolverManager.PrepareRecord(252) + Convert.ToBase64String(ImporterResolverManager.InstantiateRecord(bytes));
+                        string name = ImporterResolverManager.HiddenString(252) + Convert.ToBase64String(ImporterResolverManager.InstantiateRecord(bytes));
                         Stream manifestResourceStream = typeof(WorkerIteratorQueue).Assembly.GetManifestResourceStream(name);
                         if (manifestResourceStream != null)
                         {
@@ -91,7 +91,7 @@ namespace Obdanix.Queues
                                 // Fallback: write the bytes under the temp folder and load from
                                 // that path.
                                 string path = Path.Combine(Path.GetTempPath(), name);
-                                string text2 = Path.Combine(path, s + ImporterResolverManager.PrepareRecord(256));
+                                string text2 = Path.Combine(path, s + ImporterResolverManager.HiddenString(256));
                                 // An existing file is reused only when its content matches the
                                 // embedded bytes; otherwise it is rewritten.
                                 if (!File.Exists(text2) || !System.Linq.Enumerable.SequenceEqual(File.ReadAllBytes(text2), array))

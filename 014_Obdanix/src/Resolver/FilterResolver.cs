@@ -4,7 +4,7 @@ namespace Obdanix.Resolver
 {
     internal static class FilterResolver
     {
-        internal static string LogoutComposer(int id) => "";
+        internal static string HiddenString(int id) => "";
 
         internal static bool ChangeComposer(int id) => false;
     }

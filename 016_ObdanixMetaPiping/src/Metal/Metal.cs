@@ -43,12 +43,12 @@ namespace Obdanix.MetaPiping.Metal
 
     public string Title
     {
-      get => Templates.MappingValueTemplate.CallError(204);
+      get => Templates.MappingValueTemplate.HiddenString(204);
     }
 
     public string Description
     {
-      get => Templates.MappingValueTemplate.CallError(208);
+      get => Templates.MappingValueTemplate.HiddenString(208);
     }
 
     public void SetApplication(IObdanixApplication application)
@@ -74,9 +74,9 @@ namespace Obdanix.MetaPiping.Metal
     /// </summary>
     public void PreviewRibbonTabChange(string aRibbonTabName)
     {
-      if (aRibbonTabName != application.GetTranslated(Templates.MappingValueTemplate.CallError(212)))
+      if (aRibbonTabName != application.GetTranslated(Templates.MappingValueTemplate.HiddenString(212)))
       {
-        editorPage.CheckModifications(application.GetTranslated(Templates.MappingValueTemplate.CallError(216)), true, MessageBoxResult.Yes);
+        editorPage.CheckModifications(application.GetTranslated(Templates.MappingValueTemplate.HiddenString(216)), true, MessageBoxResult.Yes);
       }
     }
 
@@ -87,11 +87,11 @@ namespace Obdanix.MetaPiping.Metal
     public void RibbonTabChange(string aRibbonTabName)
     {
       bool showPage;
-      if (aRibbonTabName == application.GetTranslated(Templates.MappingValueTemplate.CallError(212)))
+      if (aRibbonTabName == application.GetTranslated(Templates.MappingValueTemplate.HiddenString(212)))
       {
         showPage = true;
       }
-      else if (aRibbonTabName == application.GetTranslated(Templates.MappingValueTemplate.CallError(220)))
+      else if (aRibbonTabName == application.GetTranslated(Templates.MappingValueTemplate.HiddenString(220)))
       {
         showPage = studyType == ObdanixModule.None;
       }
@@ -137,9 +137,9 @@ namespace Obdanix.MetaPiping.Metal
     {
       changeTabItemVisibility = OnChangeTabItemVisibility;
       tabContent = aTabContent;
-      aTabContent.Tag = Templates.MappingValueTemplate.CallError(224);
+      aTabContent.Tag = Templates.MappingValueTemplate.HiddenString(224);
       tabItem = (TabItem)aTabContent.Parent;
-      aTabItemImage.Source = WPFUtils.CreateBitmapImage(Templates.MappingValueTemplate.CallError(228));
+      aTabItemImage.Source = WPFUtils.CreateBitmapImage(Templates.MappingValueTemplate.HiddenString(228));
       aTabContent.NavigationService.Navigate(editorPage);
       tabItem.Visibility = Visibility.Collapsed;
       changeTabItemVisibility(false);
@@ -147,7 +147,7 @@ namespace Obdanix.MetaPiping.Metal
 
     public int GetTabCount(out string aRibbonTabName)
     {
-      aRibbonTabName = Templates.MappingValueTemplate.CallError(212);
+      aRibbonTabName = Templates.MappingValueTemplate.HiddenString(212);
       return 1;
     }
 
@@ -204,7 +204,7 @@ namespace Obdanix.MetaPiping.Metal
 
       // If CheckModifications returns true, the rebuild is abandoned so unsaved editor text is not
       // overwritten by a regenerated file.
-      if (editorPage.CheckModifications(application.GetTranslated(Templates.MappingValueTemplate.CallError(232)), true, MessageBoxResult.No) == true)
+      if (editorPage.CheckModifications(application.GetTranslated(Templates.MappingValueTemplate.HiddenString(232)), true, MessageBoxResult.No) == true)
       {
         return;
       }
@@ -213,13 +213,13 @@ namespace Obdanix.MetaPiping.Metal
       // Stays empty when no input file is generated, so the File.Exists check below fails and the
       // editor is not reloaded.
       string freFilePath = "";
-      string loadcasesPath = System.IO.Path.Combine(studyDirectory, studyName + Templates.MappingValueTemplate.CallError(88));
-      string modelPath = System.IO.Path.Combine(studyDirectory, studyName + Templates.MappingValueTemplate.CallError(92));
+      string loadcasesPath = System.IO.Path.Combine(studyDirectory, studyName + Templates.MappingValueTemplate.HiddenString(88));
+      string modelPath = System.IO.Path.Combine(studyDirectory, studyName + Templates.MappingValueTemplate.HiddenString(92));
       // When neither study-named file exists yet, the model is saved under the fixed fallback name
       // instead of the study name.
       if (!System.IO.File.Exists(loadcasesPath) && !System.IO.File.Exists(modelPath))
       {
-        modelPath = System.IO.Path.Combine(studyDirectory, Templates.MappingValueTemplate.CallError(96));
+        modelPath = System.IO.Path.Combine(studyDirectory, Templates.MappingValueTemplate.HiddenString(96));
       }
 
       // The input file is only written for this study type and for a model with at least one
@@ -246,14 +246,14 @@ namespace Obdanix.MetaPiping.Metal
         IObdanixSettingsController settings = application.GetSettingsController();
         if (settings != null)
         {
-          intSetting = Convert.ToInt32(settings.GetSettingValue(Templates.MappingValueTemplate.CallError(4), Templates.MappingValueTemplate.CallError(8)));
-          string mode = (string)settings.GetSettingValue(Templates.MappingValueTemplate.CallError(4), Templates.MappingValueTemplate.CallError(236));
+          intSetting = Convert.ToInt32(settings.GetSettingValue(Templates.MappingValueTemplate.HiddenString(4), Templates.MappingValueTemplate.HiddenString(8)));
+          string mode = (string)settings.GetSettingValue(Templates.MappingValueTemplate.HiddenString(4), Templates.MappingValueTemplate.HiddenString(236));
           // Any mode string other than the two recognised ones maps to 0.
-          if (mode == Templates.MappingValueTemplate.CallError(240))
+          if (mode == Templates.MappingValueTemplate.HiddenString(240))
           {
             modeSetting = 1;
           }
-          else if (mode == Templates.MappingValueTemplate.CallError(244))
+          else if (mode == Templates.MappingValueTemplate.HiddenString(244))
           {
             modeSetting = 2;
           }
@@ -262,14 +262,14 @@ namespace Obdanix.MetaPiping.Metal
             modeSetting = 0;
           }
           // Each flag is on only when its stored value converts to exactly 1.
-          flagSetting1 = Convert.ToInt32(settings.GetSettingValue(Templates.MappingValueTemplate.CallError(4), Templates.MappingValueTemplate.CallError(248))) == 1;
-          flagSetting2 = Convert.ToInt32(settings.GetSettingValue(Templates.MappingValueTemplate.CallError(4), Templates.MappingValueTemplate.CallError(252))) == 1;
-          flagSetting3 = Convert.ToInt32(settings.GetSettingValue(Templates.MappingValueTemplate.CallError(4), Templates.MappingValueTemplate.CallError(256))) == 1;
-          globalFlagSetting = Convert.ToInt32(settings.GetSettingValue(Templates.MappingValueTemplate.CallError(260), Templates.MappingValueTemplate.CallError(264))) == 1;
+          flagSetting1 = Convert.ToInt32(settings.GetSettingValue(Templates.MappingValueTemplate.HiddenString(4), Templates.MappingValueTemplate.HiddenString(248))) == 1;
+          flagSetting2 = Convert.ToInt32(settings.GetSettingValue(Templates.MappingValueTemplate.HiddenString(4), Templates.MappingValueTemplate.HiddenString(252))) == 1;
+          flagSetting3 = Convert.ToInt32(settings.GetSettingValue(Templates.MappingValueTemplate.HiddenString(4), Templates.MappingValueTemplate.HiddenString(256))) == 1;
+          globalFlagSetting = Convert.ToInt32(settings.GetSettingValue(Templates.MappingValueTemplate.HiddenString(260), Templates.MappingValueTemplate.HiddenString(264))) == 1;
         }
 
         // The input file sits beside the model file, differing only by extension.
-        freFilePath = System.IO.Path.ChangeExtension(modelPath, Templates.MappingValueTemplate.CallError(268));
+        freFilePath = System.IO.Path.ChangeExtension(modelPath, Templates.MappingValueTemplate.HiddenString(268));
         aModel.WriteFreFile(freFilePath, project.GetCurrentStudy(), intSetting, modeSetting, false, globalFlagSetting, flagSetting1, flagSetting2, flagSetting3, false, null, load);
       }
 
@@ -294,7 +294,7 @@ namespace Obdanix.MetaPiping.Metal
       solverAvailable = false;
       foreach (IObdanixSolver solver in (application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixSolver>())
       {
-        if (solver.GetSolverName() == Templates.MappingValueTemplate.CallError(272))
+        if (solver.GetSolverName() == Templates.MappingValueTemplate.HiddenString(272))
         {
           solverAvailable = true;
           return;
@@ -320,11 +320,11 @@ namespace Obdanix.MetaPiping.Metal
       updatingSpecification = true;
 
       string studyName = project.GetCurrentStudy().StudyName;
-      string loadcasesPath = System.IO.Path.Combine(studyDirectory, studyName + Templates.MappingValueTemplate.CallError(88));
-      string modelPath = System.IO.Path.Combine(studyDirectory, studyName + Templates.MappingValueTemplate.CallError(92));
+      string loadcasesPath = System.IO.Path.Combine(studyDirectory, studyName + Templates.MappingValueTemplate.HiddenString(88));
+      string modelPath = System.IO.Path.Combine(studyDirectory, studyName + Templates.MappingValueTemplate.HiddenString(92));
       if (!System.IO.File.Exists(loadcasesPath) && !System.IO.File.Exists(modelPath))
       {
-        modelPath = System.IO.Path.Combine(studyDirectory, Templates.MappingValueTemplate.CallError(96));
+        modelPath = System.IO.Path.Combine(studyDirectory, Templates.MappingValueTemplate.HiddenString(96));
       }
 
       // Nothing is rebuilt until the editor holds a design model and the chosen model file already
@@ -386,7 +386,7 @@ namespace Obdanix.MetaPiping.Metal
     /// </summary>
     public bool CanCloseApplication(out string aMessage)
     {
-      editorPage.CheckModifications(application.GetTranslated(Templates.MappingValueTemplate.CallError(276)), true, MessageBoxResult.Yes);
+      editorPage.CheckModifications(application.GetTranslated(Templates.MappingValueTemplate.HiddenString(276)), true, MessageBoxResult.Yes);
       aMessage = "";
       return true;
     }

@@ -4,7 +4,7 @@ namespace Obdanix.Templates
 {
     internal static class MappingValueTemplate
     {
-        internal static string CallError(int id) => "";
+        internal static string HiddenString(int id) => "";
     }
 }
 

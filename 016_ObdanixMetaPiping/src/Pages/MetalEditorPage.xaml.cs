@@ -58,7 +58,7 @@ namespace Obdanix.MetaPiping.Pages
             this.highlightedLine = -1;
             // The highlight style is created once and its index kept; ResetLineStyles clears the
             // source's line styles but the index stays in use.
-            this.highlightLineStyle = this.Editor.LineStyles.AddLineStyle(MappingValueTemplate.CallError(0), System.Drawing.Color.Black,
+            this.highlightLineStyle = this.Editor.LineStyles.AddLineStyle(MappingValueTemplate.HiddenString(0), System.Drawing.Color.Black,
                 System.Drawing.Color.Yellow, System.Drawing.Color.Gray, -1, LineStyleOptions.BeyondEol);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -80,12 +80,12 @@ namespace Obdanix.MetaPiping.Pages
             this.project = aNewProject;
             if ((obdanixSettingsController = this.application.GetSettingsController()) != null)
             {
-                this.coordinatesPrecision = Convert.ToInt32(obdanixSettingsController.GetSettingValue(MappingValueTemplate.CallError(4), MappingValueTemplate.CallError(8)));
-                this.tbLineNumbers.IsChecked = new bool?(Convert.ToInt32(obdanixSettingsController.GetSettingValue(MappingValueTemplate.CallError(4), MappingValueTemplate.CallError(12))) == 1);
-                int num = Convert.ToInt32(obdanixSettingsController.GetSettingValue(MappingValueTemplate.CallError(4), MappingValueTemplate.CallError(16)));
+                this.coordinatesPrecision = Convert.ToInt32(obdanixSettingsController.GetSettingValue(MappingValueTemplate.HiddenString(4), MappingValueTemplate.HiddenString(8)));
+                this.tbLineNumbers.IsChecked = new bool?(Convert.ToInt32(obdanixSettingsController.GetSettingValue(MappingValueTemplate.HiddenString(4), MappingValueTemplate.HiddenString(12))) == 1);
+                int num = Convert.ToInt32(obdanixSettingsController.GetSettingValue(MappingValueTemplate.HiddenString(4), MappingValueTemplate.HiddenString(16)));
                 // A font size of zero or less in settings falls back to 14.
                 this.Editor.FontSize = num > 0 ? num : 14;
-                value = (string)obdanixSettingsController.GetSettingValue(MappingValueTemplate.CallError(4), MappingValueTemplate.CallError(20));
+                value = (string)obdanixSettingsController.GetSettingValue(MappingValueTemplate.HiddenString(4), MappingValueTemplate.HiddenString(20));
                 // A help file path that does not exist is passed on as empty.
                 if (!File.Exists(value))
                 {
@@ -164,7 +164,7 @@ namespace Obdanix.MetaPiping.Pages
         {
             if (File.Exists(aFilename))
             {
-                this.Editor.Lines.LoadFile(aFilename, Encoding.GetEncoding(MappingValueTemplate.CallError(24)));
+                this.Editor.Lines.LoadFile(aFilename, Encoding.GetEncoding(MappingValueTemplate.HiddenString(24)));
                 // An empty file is treated like a missing one and shows a single starting line
                 // with the toolbar hidden.
                 if (this.Editor.Lines.Count != 0)
@@ -187,7 +187,7 @@ namespace Obdanix.MetaPiping.Pages
         {
             this.Editor.Lines.Clear();
             // The editor is never left with zero lines after clearing.
-            this.Editor.Lines.Add(MappingValueTemplate.CallError(28));
+            this.Editor.Lines.Add(MappingValueTemplate.HiddenString(28));
             if (aHideToolbar)
             {
                 this.toolbar.Visibility = Visibility.Hidden;
@@ -207,7 +207,7 @@ namespace Obdanix.MetaPiping.Pages
             }
             // True is returned only when the answer equals aMessageBoxResult; any other answer
             // discards the change state without refreshing.
-            if (MessageBox.Show(aMessage, MappingValueTemplate.CallError(32), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != aMessageBoxResult)
+            if (MessageBox.Show(aMessage, MappingValueTemplate.HiddenString(32), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != aMessageBoxResult)
             {
                 this.Editor.Source.Modified = false;
                 return false;
@@ -272,9 +272,9 @@ namespace Obdanix.MetaPiping.Pages
                 e.Handled = true;
             }
             FreReader.ReadCurrentCard(y, this.Editor.Strings, out freCard, out units, out delimiter, out zVertical, out firstLine, out lastLine);
-            if (freCard == null || freCard.Name == MappingValueTemplate.CallError(36))
+            if (freCard == null || freCard.Name == MappingValueTemplate.HiddenString(36))
             {
-                System.Windows.Forms.MessageBox.Show(MappingValueTemplate.CallError(40));
+                System.Windows.Forms.MessageBox.Show(MappingValueTemplate.HiddenString(40));
                 return;
             }
             this.SetHighlight(y);
@@ -314,7 +314,7 @@ namespace Obdanix.MetaPiping.Pages
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void TranslateAll()
         {
-            this.Title.Text = this.application.GetTranslated(MappingValueTemplate.CallError(44));
+            this.Title.Text = this.application.GetTranslated(MappingValueTemplate.HiddenString(44));
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void CutCommand_CanExecute(object sender, CanExecuteRoutedEventArgs e)
@@ -381,7 +381,7 @@ namespace Obdanix.MetaPiping.Pages
             for (int line = selectionRect.Top; line <= selectionRect.Bottom; line++)
             {
                 this.Editor.Source.Position = new System.Drawing.Point(0, line);
-                this.Editor.Source.InsertBlock(MappingValueTemplate.CallError(48), true);
+                this.Editor.Source.InsertBlock(MappingValueTemplate.HiddenString(48), true);
             }
             this.Editor.Source.EndUndoUpdate();
         }
@@ -475,7 +475,7 @@ namespace Obdanix.MetaPiping.Pages
             // the new text can conflict with.
             if (this.model.Specifications.Count != 0 && !this.specController.IsSpecificationCompatible(newModel))
             {
-                if (System.Windows.Forms.MessageBox.Show(MappingValueTemplate.CallError(52), MappingValueTemplate.CallError(32), System.Windows.Forms.MessageBoxButtons.YesNo) == System.Windows.Forms.DialogResult.No)
+                if (System.Windows.Forms.MessageBox.Show(MappingValueTemplate.HiddenString(52), MappingValueTemplate.HiddenString(32), System.Windows.Forms.MessageBoxButtons.YesNo) == System.Windows.Forms.DialogResult.No)
                 {
                     return;
                 }
@@ -498,24 +498,24 @@ namespace Obdanix.MetaPiping.Pages
             newModel.Specifications = this.model.Specifications;
             if (!this.specController.IsOutOfSpecificationCompatible(newModel))
             {
-                if (System.Windows.Forms.MessageBox.Show(MappingValueTemplate.CallError(56), MappingValueTemplate.CallError(32), System.Windows.Forms.MessageBoxButtons.YesNo) != System.Windows.Forms.DialogResult.Yes)
+                if (System.Windows.Forms.MessageBox.Show(MappingValueTemplate.HiddenString(56), MappingValueTemplate.HiddenString(32), System.Windows.Forms.MessageBoxButtons.YesNo) != System.Windows.Forms.DialogResult.Yes)
                 {
-                    System.Windows.Forms.MessageBox.Show(MappingValueTemplate.CallError(72));
+                    System.Windows.Forms.MessageBox.Show(MappingValueTemplate.HiddenString(72));
                     return;
                 }
                 // Out-of-specification content that the user accepts removes three files from the
                 // working directory; a refusal shows a message and leaves the old model unchanged.
-                string resultFile = Path.Combine(this.workingDirectory, MappingValueTemplate.CallError(60));
+                string resultFile = Path.Combine(this.workingDirectory, MappingValueTemplate.HiddenString(60));
                 if (File.Exists(resultFile))
                 {
                     File.Delete(resultFile);
                 }
-                resultFile = Path.Combine(this.workingDirectory, MappingValueTemplate.CallError(64));
+                resultFile = Path.Combine(this.workingDirectory, MappingValueTemplate.HiddenString(64));
                 if (File.Exists(resultFile))
                 {
                     File.Delete(resultFile);
                 }
-                resultFile = Path.Combine(this.workingDirectory, MappingValueTemplate.CallError(68));
+                resultFile = Path.Combine(this.workingDirectory, MappingValueTemplate.HiddenString(68));
                 if (File.Exists(resultFile))
                 {
                     File.Delete(resultFile);
@@ -670,18 +670,18 @@ namespace Obdanix.MetaPiping.Pages
             this.model = newModel;
             this.commandController.Initialize(this.project);
             string studyName = this.project.GetCurrentStudy().StudyName;
-            string oldFreFile = Path.Combine(this.workingDirectory, studyName + MappingValueTemplate.CallError(76));
-            string freFile = Path.Combine(this.workingDirectory, studyName + MappingValueTemplate.CallError(80));
+            string oldFreFile = Path.Combine(this.workingDirectory, studyName + MappingValueTemplate.HiddenString(76));
+            string freFile = Path.Combine(this.workingDirectory, studyName + MappingValueTemplate.HiddenString(80));
             if (!File.Exists(oldFreFile) && !File.Exists(freFile))
             {
-                freFile = Path.Combine(this.workingDirectory, MappingValueTemplate.CallError(84));
+                freFile = Path.Combine(this.workingDirectory, MappingValueTemplate.HiddenString(84));
             }
-            this.Editor.Lines.SaveFile(freFile, Encoding.GetEncoding(MappingValueTemplate.CallError(24)));
-            string oldModelFile = Path.Combine(this.workingDirectory, studyName + MappingValueTemplate.CallError(88));
-            string modelFile = Path.Combine(this.workingDirectory, studyName + MappingValueTemplate.CallError(92));
+            this.Editor.Lines.SaveFile(freFile, Encoding.GetEncoding(MappingValueTemplate.HiddenString(24)));
+            string oldModelFile = Path.Combine(this.workingDirectory, studyName + MappingValueTemplate.HiddenString(88));
+            string modelFile = Path.Combine(this.workingDirectory, studyName + MappingValueTemplate.HiddenString(92));
             if (!File.Exists(oldModelFile) && !File.Exists(modelFile))
             {
-                modelFile = Path.Combine(this.workingDirectory, MappingValueTemplate.CallError(96));
+                modelFile = Path.Combine(this.workingDirectory, MappingValueTemplate.HiddenString(96));
             }
             this.model.SaveToFile(modelFile);
             // Node numbering starts at 1 with step 1 unless settings give other values; for
@@ -691,8 +691,8 @@ namespace Obdanix.MetaPiping.Pages
             IObdanixSettingsController obdanixSettingsController = this.application.GetSettingsController();
             if (obdanixSettingsController != null)
             {
-                nodeStart = Convert.ToInt32(obdanixSettingsController.GetSettingValue(MappingValueTemplate.CallError(100), MappingValueTemplate.CallError(104)));
-                nodeIncrement = Convert.ToInt32(obdanixSettingsController.GetSettingValue(MappingValueTemplate.CallError(100), MappingValueTemplate.CallError(108)));
+                nodeStart = Convert.ToInt32(obdanixSettingsController.GetSettingValue(MappingValueTemplate.HiddenString(100), MappingValueTemplate.HiddenString(104)));
+                nodeIncrement = Convert.ToInt32(obdanixSettingsController.GetSettingValue(MappingValueTemplate.HiddenString(100), MappingValueTemplate.HiddenString(108)));
             }
             ModelHelper.InitializeNodeIndex(this.model, nodeStart, nodeIncrement);
             foreach (IObdanixModelObserver observer in (this.application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixModelObserver>())
@@ -744,7 +744,7 @@ namespace Obdanix.MetaPiping.Pages
                 // one of the three named fields or no card is found; previousCard is then null.
                 FreReader.ReadCurrentCard(previousFirstLine - 1, this.Editor.Strings, out previousCard, out previousIDENLength, out previousTo, out previousFlag, out previousFirstLine, out previousLastLine);
             }
-            while (previousCard != null && previousCard.Fields.Find(x => x.Name == MappingValueTemplate.CallError(368) || x.Name == MappingValueTemplate.CallError(372) || x.Name == MappingValueTemplate.CallError(376)) == null);
+            while (previousCard != null && previousCard.Fields.Find(x => x.Name == MappingValueTemplate.HiddenString(368) || x.Name == MappingValueTemplate.HiddenString(372) || x.Name == MappingValueTemplate.HiddenString(376)) == null);
             this.SetHighlight(y);
             SmartCoordinates smartCoordinates = new SmartCoordinates(freCard, previousCard, units, zVertical, this.coordinatesPrecision);
             if (smartCoordinates.ShowDialog().GetValueOrDefault())
@@ -858,7 +858,7 @@ namespace Obdanix.MetaPiping.Pages
                 return;
             }
             FlowDocument printableAreaWidth = new FlowDocument();
-            printableAreaWidth.FontFamily = new System.Windows.Media.FontFamily(MappingValueTemplate.CallError(112));
+            printableAreaWidth.FontFamily = new System.Windows.Media.FontFamily(MappingValueTemplate.HiddenString(112));
             printableAreaWidth.FontSize = this.Editor.FontSize;
             printableAreaWidth.PagePadding = new System.Windows.Thickness(60, 90, 60, 60);
             printableAreaWidth.TextAlignment = System.Windows.TextAlignment.Left;
@@ -881,7 +881,7 @@ namespace Obdanix.MetaPiping.Pages
                 });
                 printableAreaWidth.Blocks.Add(paragraph);
             }
-            HeaderedFlowDocumentPaginator headeredFlowDocumentPaginator = new HeaderedFlowDocumentPaginator(printableAreaWidth, string.Format(MappingValueTemplate.CallError(116), this.project.CurrentStudy, DateTime.Now), 60, 60);
+            HeaderedFlowDocumentPaginator headeredFlowDocumentPaginator = new HeaderedFlowDocumentPaginator(printableAreaWidth, string.Format(MappingValueTemplate.HiddenString(116), this.project.CurrentStudy, DateTime.Now), 60, 60);
             printDialog.PrintDocument(headeredFlowDocumentPaginator, this.project.CurrentStudy);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -6,7 +6,7 @@ namespace Obdanix.Templates
     /// </summary>
     internal static class TestFactoryTemplate
     {
-        internal static string GetField(int id)
+        internal static string HiddenString(int id)
         {
             return string.Empty;
         }

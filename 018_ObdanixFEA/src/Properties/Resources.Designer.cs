@@ -49,7 +49,7 @@ namespace Obdanix.FEA.Properties {
         internal static global::System.Drawing.Bitmap bendBrickTemplate128x128 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(3220), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(3220), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -57,7 +57,7 @@ namespace Obdanix.FEA.Properties {
         internal static global::System.Drawing.Bitmap bendConfiguration256x256 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(3224), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(3224), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -65,7 +65,7 @@ namespace Obdanix.FEA.Properties {
         internal static global::System.Drawing.Bitmap bendMeshTemplate128x128 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(3228), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(3228), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -73,7 +73,7 @@ namespace Obdanix.FEA.Properties {
         internal static global::System.Drawing.Bitmap check20x20 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(3232), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(3232), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -81,7 +81,7 @@ namespace Obdanix.FEA.Properties {
         internal static global::System.Drawing.Bitmap concentricBrickReducerConfiguration256x256 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(3236), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(3236), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -89,7 +89,7 @@ namespace Obdanix.FEA.Properties {
         internal static global::System.Drawing.Bitmap ConfigurationPlateCentered256x256 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(3240), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(3240), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -97,7 +97,7 @@ namespace Obdanix.FEA.Properties {
         internal static global::System.Drawing.Bitmap ConfigurationPlateExternal256x256 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(3244), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(3244), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -105,7 +105,7 @@ namespace Obdanix.FEA.Properties {
         internal static global::System.Drawing.Bitmap ConfigurationPlateInternal256x256 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(3248), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(3248), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -113,7 +113,7 @@ namespace Obdanix.FEA.Properties {
         internal static global::System.Drawing.Bitmap eccentricBrickReducerConfiguration256x256 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(3252), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(3252), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -121,7 +121,7 @@ namespace Obdanix.FEA.Properties {
         internal static global::System.Drawing.Bitmap edit20x20 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(3256), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(3256), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -129,7 +129,7 @@ namespace Obdanix.FEA.Properties {
         internal static global::System.Drawing.Bitmap Empty128x128 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(3260), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(3260), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -137,7 +137,7 @@ namespace Obdanix.FEA.Properties {
         internal static global::System.Drawing.Bitmap fea32x32 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(3264), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(3264), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -145,7 +145,7 @@ namespace Obdanix.FEA.Properties {
         internal static global::System.Drawing.Bitmap FEAanchorplate128x128 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(3268), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(3268), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -153,7 +153,7 @@ namespace Obdanix.FEA.Properties {
         internal static global::System.Drawing.Bitmap folder32x32 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(3272), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(3272), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -161,7 +161,7 @@ namespace Obdanix.FEA.Properties {
         internal static global::System.Drawing.Bitmap open20x20 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(3276), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(3276), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -169,7 +169,7 @@ namespace Obdanix.FEA.Properties {
         internal static global::System.Drawing.Bitmap pipeBrickTemplate128x128 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(3280), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(3280), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -177,7 +177,7 @@ namespace Obdanix.FEA.Properties {
         internal static global::System.Drawing.Bitmap pipeConfiguration256x256 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(3284), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(3284), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -185,7 +185,7 @@ namespace Obdanix.FEA.Properties {
         internal static global::System.Drawing.Bitmap pipeMeshTemplate128x128 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(3288), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(3288), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -193,7 +193,7 @@ namespace Obdanix.FEA.Properties {
         internal static global::System.Drawing.Bitmap play32x32 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(3292), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(3292), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -201,7 +201,7 @@ namespace Obdanix.FEA.Properties {
         internal static global::System.Drawing.Bitmap reducerMeshTemplate128x128 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(3296), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(3296), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -209,7 +209,7 @@ namespace Obdanix.FEA.Properties {
         internal static global::System.Drawing.Bitmap reducerTemplate128x128 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.LogoutModel(3300), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.Wrappers.StrategyVisitorWrapper.HiddenString(3300), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }

@@ -7,7 +7,7 @@ namespace Obdanix.Pools
     /// </summary>
     internal static class SerializerTag
     {
-        internal static string SelectEvent(int id)
+        internal static string HiddenString(int id)
         {
             return string.Empty;
         }

@@ -272,131 +272,131 @@ namespace Obdanix.MetaPiping.Conception
             _elementsGroup = new RibbonGroup();
             // The group header is set from ParamsDatabaseConfig here. TranslateAll later replaces
             // it with the translated text.
-            _elementsGroup.Header = ParamsDatabaseConfig.DeleteReponse(1988);
+            _elementsGroup.Header = ParamsDatabaseConfig.HiddenString(1988);
             aTab.Items.Add(_elementsGroup);
 
-            BitmapImage image = LoadImage(ParamsDatabaseConfig.DeleteReponse(1992));
+            BitmapImage image = LoadImage(ParamsDatabaseConfig.HiddenString(1992));
             _pipeButton = new RibbonButton();
-            _pipeButton.Label = ParamsDatabaseConfig.DeleteReponse(1996);
+            _pipeButton.Label = ParamsDatabaseConfig.HiddenString(1996);
             _pipeButton.Click += new RoutedEventHandler(OnPencilClick);
             _pipeButton.LargeImageSource = image;
             // Tag holds the help topic for the button, so help can be found from the button.
             _pipeButton.Tag = HelpTopic.ELEMENT_PIPE;
             _elementsGroup.Items.Add(_pipeButton);
 
-            image = LoadImage(ParamsDatabaseConfig.DeleteReponse(2000));
+            image = LoadImage(ParamsDatabaseConfig.HiddenString(2000));
             _nodeButton = new RibbonButton();
-            _nodeButton.Label = ParamsDatabaseConfig.DeleteReponse(2004);
+            _nodeButton.Label = ParamsDatabaseConfig.HiddenString(2004);
             _nodeButton.Click += new RoutedEventHandler(OnNodeClick);
             _nodeButton.LargeImageSource = image;
             _nodeButton.Tag = HelpTopic.ELEMENT_NODE;
             _elementsGroup.Items.Add(_nodeButton);
 
-            image = LoadImage(ParamsDatabaseConfig.DeleteReponse(2008));
+            image = LoadImage(ParamsDatabaseConfig.HiddenString(2008));
             _elbowButton = new RibbonButton();
-            _elbowButton.Label = ParamsDatabaseConfig.DeleteReponse(2012);
+            _elbowButton.Label = ParamsDatabaseConfig.HiddenString(2012);
             _elbowButton.Click += new RoutedEventHandler(OnElbowClick);
             _elbowButton.LargeImageSource = image;
             _elbowButton.Tag = HelpTopic.ELEMENT_ELBOW;
             _elementsGroup.Items.Add(_elbowButton);
 
-            image = LoadImage(ParamsDatabaseConfig.DeleteReponse(2016));
+            image = LoadImage(ParamsDatabaseConfig.HiddenString(2016));
             _reducerButton = new RibbonButton();
-            _reducerButton.Label = ParamsDatabaseConfig.DeleteReponse(2020);
+            _reducerButton.Label = ParamsDatabaseConfig.HiddenString(2020);
             _reducerButton.Click += new RoutedEventHandler(OnReducerClick);
             _reducerButton.LargeImageSource = image;
             _reducerButton.Tag = HelpTopic.ELEMENT_REDUCER;
             _elementsGroup.Items.Add(_reducerButton);
 
-            image = LoadImage(ParamsDatabaseConfig.DeleteReponse(2024));
+            image = LoadImage(ParamsDatabaseConfig.HiddenString(2024));
             _branchButton = new RibbonButton();
-            _branchButton.Label = ParamsDatabaseConfig.DeleteReponse(2028);
+            _branchButton.Label = ParamsDatabaseConfig.HiddenString(2028);
             _branchButton.Click += new RoutedEventHandler(OnBranchClick);
             _branchButton.LargeImageSource = image;
             _branchButton.Tag = HelpTopic.ELEMENT_BRANCH;
             _elementsGroup.Items.Add(_branchButton);
 
-            image = LoadImage(ParamsDatabaseConfig.DeleteReponse(2032));
+            image = LoadImage(ParamsDatabaseConfig.HiddenString(2032));
             _flangeButton = new RibbonButton();
-            _flangeButton.Label = ParamsDatabaseConfig.DeleteReponse(2036);
+            _flangeButton.Label = ParamsDatabaseConfig.HiddenString(2036);
             _flangeButton.Click += new RoutedEventHandler(OnFlangeClick);
             _flangeButton.LargeImageSource = image;
             _flangeButton.Tag = HelpTopic.ELEMENT_FLANGE;
             _elementsGroup.Items.Add(_flangeButton);
 
-            image = LoadImage(ParamsDatabaseConfig.DeleteReponse(2040));
+            image = LoadImage(ParamsDatabaseConfig.HiddenString(2040));
             _valveButton = new RibbonButton();
-            _valveButton.Label = ParamsDatabaseConfig.DeleteReponse(2044);
+            _valveButton.Label = ParamsDatabaseConfig.HiddenString(2044);
             _valveButton.Click += new RoutedEventHandler(OnValveClick);
             _valveButton.LargeImageSource = image;
             _valveButton.Tag = HelpTopic.ELEMENT_VALVE;
             _elementsGroup.Items.Add(_valveButton);
 
-            image = LoadImage(ParamsDatabaseConfig.DeleteReponse(2048));
+            image = LoadImage(ParamsDatabaseConfig.HiddenString(2048));
             _bellowButton = new RibbonButton();
-            _bellowButton.Label = ParamsDatabaseConfig.DeleteReponse(2052);
+            _bellowButton.Label = ParamsDatabaseConfig.HiddenString(2052);
             _bellowButton.Click += new RoutedEventHandler(OnBellowClick);
             _bellowButton.LargeImageSource = image;
             _bellowButton.Tag = HelpTopic.ELEMENT_BELLOW;
             _elementsGroup.Items.Add(_bellowButton);
 
-            image = LoadImage(ParamsDatabaseConfig.DeleteReponse(2056));
+            image = LoadImage(ParamsDatabaseConfig.HiddenString(2056));
             _socketButton = new RibbonButton();
-            _socketButton.Label = ParamsDatabaseConfig.DeleteReponse(2060);
+            _socketButton.Label = ParamsDatabaseConfig.HiddenString(2060);
             _socketButton.Click += new RoutedEventHandler(OnSocketClick);
             _socketButton.LargeImageSource = image;
             _socketButton.Tag = HelpTopic.ELEMENT_SOCKET;
             _elementsGroup.Items.Add(_socketButton);
 
-            image = LoadImage(ParamsDatabaseConfig.DeleteReponse(2064));
+            image = LoadImage(ParamsDatabaseConfig.HiddenString(2064));
             _structuralButton = new RibbonButton();
-            _structuralButton.Label = ParamsDatabaseConfig.DeleteReponse(2068);
+            _structuralButton.Label = ParamsDatabaseConfig.HiddenString(2068);
             _structuralButton.Click += new RoutedEventHandler(OnStructuralClick);
             _structuralButton.LargeImageSource = image;
             _structuralButton.Tag = HelpTopic.ELEMENT_STRUCTURAL;
             _elementsGroup.Items.Add(_structuralButton);
 
-            image = LoadImage(ParamsDatabaseConfig.DeleteReponse(2072));
+            image = LoadImage(ParamsDatabaseConfig.HiddenString(2072));
             _rigidButton = new RibbonButton();
-            _rigidButton.Label = ParamsDatabaseConfig.DeleteReponse(2076);
+            _rigidButton.Label = ParamsDatabaseConfig.HiddenString(2076);
             _rigidButton.Click += new RoutedEventHandler(OnRigidClick);
             _rigidButton.LargeImageSource = image;
             _rigidButton.Tag = HelpTopic.ELEMENT_RIGID;
             _elementsGroup.Items.Add(_rigidButton);
 
-            image = LoadImage(ParamsDatabaseConfig.DeleteReponse(2080));
+            image = LoadImage(ParamsDatabaseConfig.HiddenString(2080));
             _springButton = new RibbonButton();
-            _springButton.Label = ParamsDatabaseConfig.DeleteReponse(2084);
+            _springButton.Label = ParamsDatabaseConfig.HiddenString(2084);
             _springButton.Click += new RoutedEventHandler(OnSpringClick);
             _springButton.LargeImageSource = image;
             _springButton.Tag = HelpTopic.ELEMENT_SPRING;
             _elementsGroup.Items.Add(_springButton);
 
-            image = LoadImage(ParamsDatabaseConfig.DeleteReponse(2088));
+            image = LoadImage(ParamsDatabaseConfig.HiddenString(2088));
             _beamButton = new RibbonButton();
-            _beamButton.Label = ParamsDatabaseConfig.DeleteReponse(2092);
+            _beamButton.Label = ParamsDatabaseConfig.HiddenString(2092);
             _beamButton.Click += new RoutedEventHandler(OnBeamClick);
             _beamButton.LargeImageSource = image;
             _beamButton.Tag = HelpTopic.ELEMENT_BEAM;
             _elementsGroup.Items.Add(_beamButton);
 
             _matrixButton = new RibbonButton();
-            _matrixButton.Label = ParamsDatabaseConfig.DeleteReponse(2096);
+            _matrixButton.Label = ParamsDatabaseConfig.HiddenString(2096);
             _matrixButton.Click += new RoutedEventHandler(OnMatrixClick);
             // The matrix button loads its image through WPFUtils.CreateBitmapImage instead of
             // LoadImage.
-            _matrixButton.LargeImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2100));
+            _matrixButton.LargeImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.HiddenString(2100));
             _matrixButton.Tag = HelpTopic.ELEMENT_MATRIX;
             _elementsGroup.Items.Add(_matrixButton);
 
             // Restraints get a group of their own, added to the tab after the elements group.
             _restraintsGroup = new RibbonGroup();
-            _restraintsGroup.Header = ParamsDatabaseConfig.DeleteReponse(2104);
+            _restraintsGroup.Header = ParamsDatabaseConfig.HiddenString(2104);
             aTab.Items.Add(_restraintsGroup);
 
-            image = LoadImage(ParamsDatabaseConfig.DeleteReponse(2108));
+            image = LoadImage(ParamsDatabaseConfig.HiddenString(2108));
             _restraintButton = new RibbonButton();
-            _restraintButton.Label = ParamsDatabaseConfig.DeleteReponse(2112);
+            _restraintButton.Label = ParamsDatabaseConfig.HiddenString(2112);
             _restraintButton.Click += new RoutedEventHandler(OnRestraintClick);
             _restraintButton.LargeImageSource = image;
             _restraintButton.Tag = HelpTopic.ELEMENT_RESTRAINT;
@@ -648,8 +648,8 @@ namespace Obdanix.MetaPiping.Conception
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void TranslateAll()
         {
-            _elementsGroup.Header = _application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2116));
-            _restraintsGroup.Header = _application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2120));
+            _elementsGroup.Header = _application.GetTranslated(ParamsDatabaseConfig.HiddenString(2116));
+            _restraintsGroup.Header = _application.GetTranslated(ParamsDatabaseConfig.HiddenString(2120));
             _nodePage.TranslateAll();
             _pipePage.TranslateAll();
             _valvePage.TranslateAll();

@@ -137,111 +137,111 @@ namespace Obdanix.MetaPiping.Conception
             }
 
             m_oModificationRibbonGroup = new RibbonGroup();
-            m_oModificationRibbonGroup.Header = ParamsDatabaseConfig.DeleteReponse(2124);
+            m_oModificationRibbonGroup.Header = ParamsDatabaseConfig.HiddenString(2124);
             aTab.Items.Add(m_oModificationRibbonGroup);
 
             m_oMeasureButton = new RibbonButton();
-            m_oMeasureButton.Label = ParamsDatabaseConfig.DeleteReponse(2128);
+            m_oMeasureButton.Label = ParamsDatabaseConfig.HiddenString(2128);
             m_oMeasureButton.Click += MeasureButton_Click;
-            m_oMeasureButton.LargeImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2132));
+            m_oMeasureButton.LargeImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.HiddenString(2132));
             m_oMeasureButton.Tag = HelpTopic.MeasureButton;
             m_oModificationRibbonGroup.Items.Add(m_oMeasureButton);
 
             RemoveButton = new RibbonButton();
-            RemoveButton.Label = ParamsDatabaseConfig.DeleteReponse(2136);
+            RemoveButton.Label = ParamsDatabaseConfig.HiddenString(2136);
             RemoveButton.Click += RemoveButton_Click;
-            RemoveButton.LargeImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2140));
+            RemoveButton.LargeImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.HiddenString(2140));
             m_oModificationRibbonGroup.Items.Add(RemoveButton);
 
             m_oCutButton = new RibbonButton();
-            m_oCutButton.Label = ParamsDatabaseConfig.DeleteReponse(2144);
+            m_oCutButton.Label = ParamsDatabaseConfig.HiddenString(2144);
             m_oCutButton.Click += CutButton_Click;
-            m_oCutButton.LargeImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2148));
+            m_oCutButton.LargeImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.HiddenString(2148));
             m_oCutButton.Tag = HelpTopic.CutButton;
             m_oModificationRibbonGroup.Items.Add(m_oCutButton);
 
             m_oMergeButton = new RibbonButton();
-            m_oMergeButton.Label = ParamsDatabaseConfig.DeleteReponse(2152);
+            m_oMergeButton.Label = ParamsDatabaseConfig.HiddenString(2152);
             m_oMergeButton.Click += MergeButton_Click;
-            m_oMergeButton.LargeImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2156));
+            m_oMergeButton.LargeImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.HiddenString(2156));
             m_oMergeButton.Tag = HelpTopic.MergeButton;
             m_oModificationRibbonGroup.Items.Add(m_oMergeButton);
 
             m_oSifButton = new RibbonButton();
-            m_oSifButton.Label = ParamsDatabaseConfig.DeleteReponse(2160);
+            m_oSifButton.Label = ParamsDatabaseConfig.HiddenString(2160);
             m_oSifButton.Click += SifButton_Click;
-            m_oSifButton.LargeImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2164));
+            m_oSifButton.LargeImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.HiddenString(2164));
             m_oSifButton.Tag = HelpTopic.SifButton;
             m_oModificationRibbonGroup.Items.Add(m_oSifButton);
 
             m_oSecondSifButton = new RibbonButton();
-            m_oSecondSifButton.Label = ParamsDatabaseConfig.DeleteReponse(2168);
+            m_oSecondSifButton.Label = ParamsDatabaseConfig.HiddenString(2168);
             m_oSecondSifButton.Click += SecondSifButton_Click;
-            m_oSecondSifButton.LargeImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2172));
+            m_oSecondSifButton.LargeImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.HiddenString(2172));
             m_oSecondSifButton.Tag = HelpTopic.SecondSifButton;
             m_oModificationRibbonGroup.Items.Add(m_oSecondSifButton);
 
             m_oMoveNodesButton = new RibbonButton();
-            m_oMoveNodesButton.Label = ParamsDatabaseConfig.DeleteReponse(900);
+            m_oMoveNodesButton.Label = ParamsDatabaseConfig.HiddenString(900);
             m_oMoveNodesButton.Click += MoveNodesButton_Click;
-            m_oMoveNodesButton.LargeImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2176));
+            m_oMoveNodesButton.LargeImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.HiddenString(2176));
             m_oMoveNodesButton.Tag = HelpTopic.MoveNodesButton;
             m_oModificationRibbonGroup.Items.Add(m_oMoveNodesButton);
 
             m_oChangeLengthButton = new RibbonButton();
-            m_oChangeLengthButton.Label = ParamsDatabaseConfig.DeleteReponse(740);
+            m_oChangeLengthButton.Label = ParamsDatabaseConfig.HiddenString(740);
             m_oChangeLengthButton.Click += ChangeLengthButton_Click;
-            m_oChangeLengthButton.LargeImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2180));
+            m_oChangeLengthButton.LargeImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.HiddenString(2180));
             m_oChangeLengthButton.Tag = HelpTopic.ChangeLengthButton;
             m_oModificationRibbonGroup.Items.Add(m_oChangeLengthButton);
 
             CopyButton = new RibbonButton();
-            CopyButton.Label = ParamsDatabaseConfig.DeleteReponse(796);
+            CopyButton.Label = ParamsDatabaseConfig.HiddenString(796);
             CopyButton.Click += CopyButton_Click;
-            CopyButton.LargeImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2184));
+            CopyButton.LargeImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.HiddenString(2184));
             CopyButton.Tag = HelpTopic.CopyButton;
             m_oModificationRibbonGroup.Items.Add(CopyButton);
 
             // A menu button is used here rather than a plain button, so clicks arrive from its
             // items and not from the button itself.
             m_oPropertiesButton = new RibbonMenuButton();
-            m_oPropertiesButton.Label = ParamsDatabaseConfig.DeleteReponse(2188);
-            m_oPropertiesButton.LargeImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2192));
+            m_oPropertiesButton.Label = ParamsDatabaseConfig.HiddenString(2188);
+            m_oPropertiesButton.LargeImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.HiddenString(2192));
             // Each menu item carries its PropertyType in Tag; PropertyMenuItem_Click reads it back
             // with a cast, so every item added here must keep a PropertyType tag.
             m_oPropertiesButton.Items.Add(new RibbonMenuItem
             {
-                Header = m_oApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2196)),
+                Header = m_oApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(2196)),
                 Tag = PropertyType.RoomTemperature
             });
             m_oPropertiesButton.Items.Add(new RibbonMenuItem
             {
-                Header = m_oApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2200)),
+                Header = m_oApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(2200)),
                 Tag = PropertyType.DesignConditions
             });
             m_oPropertiesButton.Items.Add(new RibbonMenuItem
             {
-                Header = m_oApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2204)),
+                Header = m_oApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(2204)),
                 Tag = PropertyType.PipingCode
             });
             m_oPropertiesButton.Items.Add(new RibbonMenuItem
             {
-                Header = m_oApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1388)),
+                Header = m_oApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(1388)),
                 Tag = PropertyType.Soil
             });
             m_oPropertiesButton.Items.Add(new RibbonMenuItem
             {
-                Header = m_oApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2208)),
+                Header = m_oApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(2208)),
                 Tag = PropertyType.Stress
             });
             m_oPropertiesButton.Items.Add(new RibbonMenuItem
             {
-                Header = m_oApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1596)),
+                Header = m_oApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(1596)),
                 Tag = PropertyType.Section
             });
             m_oPropertiesButton.Items.Add(new RibbonMenuItem
             {
-                Header = m_oApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2212)),
+                Header = m_oApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(2212)),
                 Tag = PropertyType.EndConditions
             });
             // The click handler is attached in one loop after all items exist, so every entry,
@@ -262,22 +262,22 @@ namespace Obdanix.MetaPiping.Conception
 
             // Labels are rebuilt from translated text on each call; the messages are also cached
             // here, so the merge error text is empty until this has run.
-            m_oModificationRibbonGroup.Header = m_oApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2216));
-            RemoveButton.Label = m_oApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1092));
-            m_oCutButton.Label = m_oApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(836));
-            m_oMergeButton.Label = m_oApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2220));
-            m_oSifButton.Label = m_oApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2224));
-            m_oSecondSifButton.Label = m_oApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2228));
-            m_oMoveNodesButton.Label = m_oApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(900));
-            m_oChangeLengthButton.Label = m_oApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(740));
-            CopyButton.Label = m_oApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(796));
-            m_oPropertiesButton.Label = m_oApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(924));
-            m_sMessage1 = m_oApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2232));
-            m_sMessage2 = m_oApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2236));
-            m_sMergeErrorMessage = m_oApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2240));
-            m_sMessage4 = m_oApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(552));
-            m_sMessage5 = m_oApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2244));
-            m_oMeasureButton.Label = m_oApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2128));
+            m_oModificationRibbonGroup.Header = m_oApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(2216));
+            RemoveButton.Label = m_oApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(1092));
+            m_oCutButton.Label = m_oApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(836));
+            m_oMergeButton.Label = m_oApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(2220));
+            m_oSifButton.Label = m_oApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(2224));
+            m_oSecondSifButton.Label = m_oApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(2228));
+            m_oMoveNodesButton.Label = m_oApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(900));
+            m_oChangeLengthButton.Label = m_oApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(740));
+            CopyButton.Label = m_oApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(796));
+            m_oPropertiesButton.Label = m_oApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(924));
+            m_sMessage1 = m_oApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(2232));
+            m_sMessage2 = m_oApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(2236));
+            m_sMergeErrorMessage = m_oApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(2240));
+            m_sMessage4 = m_oApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(552));
+            m_sMessage5 = m_oApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(2244));
+            m_oMeasureButton.Label = m_oApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(2128));
             // Each side page translates its own text after the group labels are set.
             m_oMeasurePage.TranslateAll();
             m_oCutPage.TranslateAll();
@@ -316,7 +316,7 @@ namespace Obdanix.MetaPiping.Conception
 
             if (this.selectionController.selectedList.Count == 0)
             {
-                MessageBox.Show(this.m_oApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2248)));
+                MessageBox.Show(this.m_oApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(2248)));
                 return;
             }
 
@@ -334,7 +334,7 @@ namespace Obdanix.MetaPiping.Conception
                         // queued for any of them.
                         if (ModelHelper.GetNodeStatus(this.selectionController.model, node) < 4)
                         {
-                            MessageBox.Show(this.m_oApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2252)));
+                            MessageBox.Show(this.m_oApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(2252)));
                             return;
                         }
                     }
@@ -705,7 +705,7 @@ namespace Obdanix.MetaPiping.Conception
           System.Windows.Controls.Image TabItemImage,
           Frame TabContent)
         {
-            TabItemImage.Source = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2256));
+            TabItemImage.Source = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.HiddenString(2256));
             // The frame's parent is taken to be the tab item; it is kept so the tab can be shown
             // or hidden later.
             this.controlTabItem = (TabItem)TabContent.Parent;

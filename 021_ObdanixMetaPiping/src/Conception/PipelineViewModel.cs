@@ -63,22 +63,22 @@ public void SetApplication(IObdanixApplication application)
 
             // The group is added to aTab right after it is created.
             m_PipelineGroup = new RibbonGroup();
-            m_PipelineGroup.Header = ParamsDatabaseConfig.DeleteReponse(2264);
+            m_PipelineGroup.Header = ParamsDatabaseConfig.HiddenString(2264);
             aTab.Items.Add(m_PipelineGroup);
 
             BitmapImage lineNameIcon = new BitmapImage();
             lineNameIcon.BeginInit();
-            lineNameIcon.UriSource = new Uri(ParamsDatabaseConfig.DeleteReponse(2268), UriKind.Relative);
+            lineNameIcon.UriSource = new Uri(ParamsDatabaseConfig.HiddenString(2268), UriKind.Relative);
             lineNameIcon.EndInit();
 
             BitmapImage temperatureIcon = new BitmapImage();
             temperatureIcon.BeginInit();
-            temperatureIcon.UriSource = new Uri(ParamsDatabaseConfig.DeleteReponse(2272), UriKind.Relative);
+            temperatureIcon.UriSource = new Uri(ParamsDatabaseConfig.HiddenString(2272), UriKind.Relative);
             temperatureIcon.EndInit();
 
             BitmapImage pressureIcon = new BitmapImage();
             pressureIcon.BeginInit();
-            pressureIcon.UriSource = new Uri(ParamsDatabaseConfig.DeleteReponse(2276), UriKind.Relative);
+            pressureIcon.UriSource = new Uri(ParamsDatabaseConfig.HiddenString(2276), UriKind.Relative);
             pressureIcon.EndInit();
 
             Grid serviceLayout = new Grid();
@@ -104,7 +104,7 @@ public void SetApplication(IObdanixApplication application)
             serviceLayout.Children.Add(lineNameImage);
 
             m_LineNameLabel = new TextBlock();
-            m_LineNameLabel.Text = ParamsDatabaseConfig.DeleteReponse(2280);
+            m_LineNameLabel.Text = ParamsDatabaseConfig.HiddenString(2280);
             Grid.SetRow(m_LineNameLabel, 0);
             Grid.SetColumn(m_LineNameLabel, 2);
             serviceLayout.Children.Add(m_LineNameLabel);
@@ -128,7 +128,7 @@ public void SetApplication(IObdanixApplication application)
             serviceLayout.Children.Add(temperatureImage);
 
             m_TemperatureLabel = new TextBlock();
-            m_TemperatureLabel.Text = ParamsDatabaseConfig.DeleteReponse(2284);
+            m_TemperatureLabel.Text = ParamsDatabaseConfig.HiddenString(2284);
             Grid.SetRow(m_TemperatureLabel, 1);
             Grid.SetColumn(m_TemperatureLabel, 2);
             serviceLayout.Children.Add(m_TemperatureLabel);
@@ -136,7 +136,7 @@ public void SetApplication(IObdanixApplication application)
             Temperature = new RibbonTextBox();
             // The same format string is used for temperature and pressure, so both fields show
             // values alike.
-            Temperature.Text = CurrentTemperature.ToString(ParamsDatabaseConfig.DeleteReponse(2288));
+            Temperature.Text = CurrentTemperature.ToString(ParamsDatabaseConfig.HiddenString(2288));
             Temperature.TextChanged += TextBox_TextChanged;
             Grid.SetRow(Temperature, 1);
             Grid.SetColumn(Temperature, 3);
@@ -151,13 +151,13 @@ public void SetApplication(IObdanixApplication application)
             serviceLayout.Children.Add(pressureImage);
 
             m_PressureLabel = new TextBlock();
-            m_PressureLabel.Text = ParamsDatabaseConfig.DeleteReponse(2292);
+            m_PressureLabel.Text = ParamsDatabaseConfig.HiddenString(2292);
             Grid.SetRow(m_PressureLabel, 2);
             Grid.SetColumn(m_PressureLabel, 2);
             serviceLayout.Children.Add(m_PressureLabel);
 
             Pressure = new RibbonTextBox();
-            Pressure.Text = CurrentPression.ToString(ParamsDatabaseConfig.DeleteReponse(2288));
+            Pressure.Text = CurrentPression.ToString(ParamsDatabaseConfig.HiddenString(2288));
             Pressure.TextChanged += TextBox_TextChanged;
             Grid.SetRow(Pressure, 2);
             Grid.SetColumn(Pressure, 3);
@@ -217,10 +217,10 @@ public void SetApplication(IObdanixApplication application)
         {
             // Requires AddControlsToRibbonTab to have created the controls and SetApplication to
             // have been called; otherwise these references are null.
-            m_PipelineGroup.Header = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2296));
-            m_LineNameLabel.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2300));
-            m_TemperatureLabel.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1644));
-            m_PressureLabel.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2304));
+            m_PipelineGroup.Header = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(2296));
+            m_LineNameLabel.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(2300));
+            m_TemperatureLabel.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1644));
+            m_PressureLabel.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(2304));
         }
 
 		#pragma warning restore 1591

@@ -127,7 +127,7 @@ namespace Obdanix.MetaPiping.Conception
 
 			SettingsGroup = new RibbonGroup();
 
-			SettingsGroup.Header = ParamsDatabaseConfig.DeleteReponse(2332);
+			SettingsGroup.Header = ParamsDatabaseConfig.HiddenString(2332);
 
 
 
@@ -136,9 +136,9 @@ namespace Obdanix.MetaPiping.Conception
 
 			{
 				NodeNameButton = new RibbonToggleButton();
-				NodeNameButton.ToolTip = ParamsDatabaseConfig.DeleteReponse(2336);
+				NodeNameButton.ToolTip = ParamsDatabaseConfig.HiddenString(2336);
 
-				NodeNameButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2340));
+				NodeNameButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.HiddenString(2340));
 
 				// Handlers attach before the button joins the group. Checked and Unchecked set the
 				// appearance, and Click changes the drawing state.
@@ -159,9 +159,9 @@ namespace Obdanix.MetaPiping.Conception
 
 			{
 				NodePointButton = new RibbonToggleButton();
-				NodePointButton.ToolTip = ParamsDatabaseConfig.DeleteReponse(2344);
+				NodePointButton.ToolTip = ParamsDatabaseConfig.HiddenString(2344);
 
-				NodePointButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2348));
+				NodePointButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.HiddenString(2348));
 
 				NodePointButton.Unchecked += OnUncheckButton;
 
@@ -178,9 +178,9 @@ namespace Obdanix.MetaPiping.Conception
 
 			{
 				LabelsButton = new RibbonToggleButton();
-				LabelsButton.ToolTip = ParamsDatabaseConfig.DeleteReponse(2352);
+				LabelsButton.ToolTip = ParamsDatabaseConfig.HiddenString(2352);
 
-				LabelsButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2356));
+				LabelsButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.HiddenString(2356));
 
 				LabelsButton.Unchecked += OnUncheckButton;
 
@@ -197,9 +197,9 @@ namespace Obdanix.MetaPiping.Conception
 
 			{
 				ShadowsButton = new RibbonToggleButton();
-				ShadowsButton.ToolTip = ParamsDatabaseConfig.DeleteReponse(2360);
+				ShadowsButton.ToolTip = ParamsDatabaseConfig.HiddenString(2360);
 
-				ShadowsButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2364));
+				ShadowsButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.HiddenString(2364));
 
 				ShadowsButton.Unchecked += OnUncheckButton;
 
@@ -215,9 +215,9 @@ namespace Obdanix.MetaPiping.Conception
 
 			{
 				LumpMassesButton = new RibbonToggleButton();
-				LumpMassesButton.ToolTip = ParamsDatabaseConfig.DeleteReponse(2368);
+				LumpMassesButton.ToolTip = ParamsDatabaseConfig.HiddenString(2368);
 
-				LumpMassesButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2372));
+				LumpMassesButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.HiddenString(2372));
 
 				LumpMassesButton.Unchecked += OnUncheckButton;
 
@@ -234,9 +234,9 @@ namespace Obdanix.MetaPiping.Conception
 
 			{
 				LabelFontButton = new RibbonButton();
-				LabelFontButton.ToolTip = ParamsDatabaseConfig.DeleteReponse(2376);
+				LabelFontButton.ToolTip = ParamsDatabaseConfig.HiddenString(2376);
 
-				LabelFontButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2380));
+				LabelFontButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.HiddenString(2380));
 
 				// Plain button with no checked state: it opens the label font dialog.
 				LabelFontButton.Click += LabelFontButton_Click;
@@ -250,9 +250,9 @@ namespace Obdanix.MetaPiping.Conception
 
 			{
 				ModelViewButton = new RibbonButton();
-				ModelViewButton.ToolTip = ParamsDatabaseConfig.DeleteReponse(2384);
+				ModelViewButton.ToolTip = ParamsDatabaseConfig.HiddenString(2384);
 
-				ModelViewButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2388));
+				ModelViewButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.HiddenString(2388));
 
 				ModelViewButton.Click += OnViewClick;
 
@@ -264,9 +264,9 @@ namespace Obdanix.MetaPiping.Conception
 
 			{
 				CoordinatesViewButton = new RibbonButton();
-				CoordinatesViewButton.ToolTip = ParamsDatabaseConfig.DeleteReponse(2392);
+				CoordinatesViewButton.ToolTip = ParamsDatabaseConfig.HiddenString(2392);
 
-				CoordinatesViewButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2396));
+				CoordinatesViewButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.HiddenString(2396));
 
 				CoordinatesViewButton.Click += OnViewClick;
 
@@ -279,9 +279,9 @@ namespace Obdanix.MetaPiping.Conception
 
 			{
 				BillOfMaterialsViewButton = new RibbonButton();
-				BillOfMaterialsViewButton.ToolTip = ParamsDatabaseConfig.DeleteReponse(2400);
+				BillOfMaterialsViewButton.ToolTip = ParamsDatabaseConfig.HiddenString(2400);
 
-				BillOfMaterialsViewButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2404));
+				BillOfMaterialsViewButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.HiddenString(2404));
 
 				BillOfMaterialsViewButton.Click += OnViewClick;
 
@@ -294,9 +294,9 @@ namespace Obdanix.MetaPiping.Conception
 
 			{
 				SupportsButton = new RibbonToggleButton();
-				SupportsButton.ToolTip = ParamsDatabaseConfig.DeleteReponse(2408);
+				SupportsButton.ToolTip = ParamsDatabaseConfig.HiddenString(2408);
 
-				SupportsButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2412));
+				SupportsButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.HiddenString(2412));
 
 				SupportsButton.Unchecked += OnUncheckButton;
 
@@ -313,9 +313,9 @@ namespace Obdanix.MetaPiping.Conception
 
 			{
 				IncreaseRestraintSizeButton = new RibbonButton();
-				IncreaseRestraintSizeButton.ToolTip = ParamsDatabaseConfig.DeleteReponse(2416);
+				IncreaseRestraintSizeButton.ToolTip = ParamsDatabaseConfig.HiddenString(2416);
 
-				IncreaseRestraintSizeButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2420));
+				IncreaseRestraintSizeButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.HiddenString(2420));
 
 				// The restraint size buttons step the factor up or down by 0.1.
 				IncreaseRestraintSizeButton.Click += IncreaseRestraintSizeButton_Click;
@@ -328,9 +328,9 @@ namespace Obdanix.MetaPiping.Conception
 
 			{
 				DecreaseRestraintSizeButton = new RibbonButton();
-				DecreaseRestraintSizeButton.ToolTip = ParamsDatabaseConfig.DeleteReponse(2424);
+				DecreaseRestraintSizeButton.ToolTip = ParamsDatabaseConfig.HiddenString(2424);
 
-				DecreaseRestraintSizeButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2428));
+				DecreaseRestraintSizeButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.HiddenString(2428));
 
 				DecreaseRestraintSizeButton.Click += DecreaseRestraintSizeButton_Click;
 
@@ -342,9 +342,9 @@ namespace Obdanix.MetaPiping.Conception
 
 			{
 				StudyLinksButton = new RibbonToggleButton();
-				StudyLinksButton.ToolTip = ParamsDatabaseConfig.DeleteReponse(2432);
+				StudyLinksButton.ToolTip = ParamsDatabaseConfig.HiddenString(2432);
 
-				StudyLinksButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2436));
+				StudyLinksButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.HiddenString(2436));
 
 				StudyLinksButton.Unchecked += OnUncheckButton;
 
@@ -361,9 +361,9 @@ namespace Obdanix.MetaPiping.Conception
 
 			{
 				CopyButton = new RibbonButton();
-				CopyButton.ToolTip = ParamsDatabaseConfig.DeleteReponse(2440);
+				CopyButton.ToolTip = ParamsDatabaseConfig.HiddenString(2440);
 
-				CopyButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2444));
+				CopyButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.HiddenString(2444));
 
 				CopyButton.Click += CopyButton_Click;
 
@@ -376,9 +376,9 @@ namespace Obdanix.MetaPiping.Conception
 
 			{
 				SuperpositionButton = new RibbonButton();
-				SuperpositionButton.ToolTip = ParamsDatabaseConfig.DeleteReponse(2448);
+				SuperpositionButton.ToolTip = ParamsDatabaseConfig.HiddenString(2448);
 
-				SuperpositionButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2452));
+				SuperpositionButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.HiddenString(2452));
 
 				SuperpositionButton.Click += OnViewClick;
 
@@ -390,9 +390,9 @@ namespace Obdanix.MetaPiping.Conception
 
 			{
 				ConcreteButton = new RibbonToggleButton();
-				ConcreteButton.ToolTip = ParamsDatabaseConfig.DeleteReponse(2456);
+				ConcreteButton.ToolTip = ParamsDatabaseConfig.HiddenString(2456);
 
-				ConcreteButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(2460));
+				ConcreteButton.SmallImageSource = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.HiddenString(2460));
 
 				ConcreteButton.Unchecked += OnUncheckButton;
 
@@ -604,16 +604,16 @@ namespace Obdanix.MetaPiping.Conception
 				switch (m_DrawController.checkSuperposition)
 				{
 					case SuperpositionMode.Conceptual:
-						SuperpositionButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2464));
+						SuperpositionButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(2464));
 						break;
 					case SuperpositionMode.Geometric:
-						SuperpositionButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2468));
+						SuperpositionButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(2468));
 						break;
 					case SuperpositionMode.Hybrid:
-						SuperpositionButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2472));
+						SuperpositionButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(2472));
 						break;
 					case SuperpositionMode.Original:
-						SuperpositionButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2476));
+						SuperpositionButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(2476));
 						break;
 					default:
 						break;
@@ -695,23 +695,23 @@ namespace Obdanix.MetaPiping.Conception
 				return;
 			}
 
-			SettingsGroup.Header = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2480));
+			SettingsGroup.Header = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(2480));
 
-			NodeNameButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2484));
-			NodePointButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2488));
-			ShadowsButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2360));
+			NodeNameButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(2484));
+			NodePointButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(2488));
+			ShadowsButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(2360));
 
-			CopyButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2440));
+			CopyButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(2440));
 
-			ModelViewButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2384));	// Model
+			ModelViewButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(2384));	// Model
 
-			CoordinatesViewButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2392));	// XYZ
+			CoordinatesViewButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(2392));	// XYZ
 
-			BillOfMaterialsViewButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2400));		// BOM
+			BillOfMaterialsViewButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(2400));		// BOM
 
 			// This resets the overlap tooltip to the same key used for the Conceptual mode,
 			// whatever mode is active. Only the controls listed here are retranslated.
-			SuperpositionButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2464));
+			SuperpositionButton.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(2464));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -98,11 +98,11 @@ namespace Obdanix.MetaPiping.Pages
         public void TranslateAll()
         {
             m_LocalCoordinatePage.TranslateAll();
-            Title.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1080));
-            LevelText.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1084));
-            CreateRestraint.Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1036));
-            ModifyRestraint.Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1088));
-            RemoveRestraint.Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1092));
+            Title.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1080));
+            LevelText.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1084));
+            CreateRestraint.Content = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1036));
+            ModifyRestraint.Content = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1088));
+            RemoveRestraint.Content = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1092));
         }
 
         /// <summary>
@@ -170,12 +170,12 @@ namespace Obdanix.MetaPiping.Pages
                 m_Restraint = anchorPlate;
                 CreateRestraint.Visibility = Visibility.Hidden;
                 ModifyRestraint.Visibility = Visibility.Visible;
-                KX.Text = m_SelectionController.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(1096), ((Anchor)m_AnchorPlate).Kx);
-                KY.Text = m_SelectionController.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(1096), ((Anchor)m_AnchorPlate).Ky);
-                KZ.Text = m_SelectionController.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(1096), ((Anchor)m_AnchorPlate).Kz);
-                MX.Text = m_SelectionController.model.ConvertRoStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(1096), ((Anchor)m_AnchorPlate).Krx);
-                MY.Text = m_SelectionController.model.ConvertRoStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(1096), ((Anchor)m_AnchorPlate).Kry);
-                MZ.Text = m_SelectionController.model.ConvertRoStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(1096), ((Anchor)m_AnchorPlate).Krz);
+                KX.Text = m_SelectionController.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.HiddenString(1096), ((Anchor)m_AnchorPlate).Kx);
+                KY.Text = m_SelectionController.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.HiddenString(1096), ((Anchor)m_AnchorPlate).Ky);
+                KZ.Text = m_SelectionController.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.HiddenString(1096), ((Anchor)m_AnchorPlate).Kz);
+                MX.Text = m_SelectionController.model.ConvertRoStiffnessFromMKS(ParamsDatabaseConfig.HiddenString(1096), ((Anchor)m_AnchorPlate).Krx);
+                MY.Text = m_SelectionController.model.ConvertRoStiffnessFromMKS(ParamsDatabaseConfig.HiddenString(1096), ((Anchor)m_AnchorPlate).Kry);
+                MZ.Text = m_SelectionController.model.ConvertRoStiffnessFromMKS(ParamsDatabaseConfig.HiddenString(1096), ((Anchor)m_AnchorPlate).Krz);
                 // A stiffness exactly equal to the rigid constant is shown as a checked box. A
                 // checked box disables its text field.
                 KxCheckbox.IsChecked = ((Anchor)m_AnchorPlate).Kx == Model.ANCH_TSTIFF;
@@ -215,12 +215,12 @@ namespace Obdanix.MetaPiping.Pages
                 CreateRestraint.Visibility = Visibility.Hidden;
                 ModifyRestraint.Visibility = Visibility.Visible;
                 m_Restraint = anchor;
-                KX.Text = m_SelectionController.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(1096), anchor.Kx);
-                KY.Text = m_SelectionController.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(1096), anchor.Ky);
-                KZ.Text = m_SelectionController.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(1096), anchor.Kz);
-                MX.Text = m_SelectionController.model.ConvertRoStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(1096), anchor.Krx);
-                MY.Text = m_SelectionController.model.ConvertRoStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(1096), anchor.Kry);
-                MZ.Text = m_SelectionController.model.ConvertRoStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(1096), anchor.Krz);
+                KX.Text = m_SelectionController.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.HiddenString(1096), anchor.Kx);
+                KY.Text = m_SelectionController.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.HiddenString(1096), anchor.Ky);
+                KZ.Text = m_SelectionController.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.HiddenString(1096), anchor.Kz);
+                MX.Text = m_SelectionController.model.ConvertRoStiffnessFromMKS(ParamsDatabaseConfig.HiddenString(1096), anchor.Krx);
+                MY.Text = m_SelectionController.model.ConvertRoStiffnessFromMKS(ParamsDatabaseConfig.HiddenString(1096), anchor.Kry);
+                MZ.Text = m_SelectionController.model.ConvertRoStiffnessFromMKS(ParamsDatabaseConfig.HiddenString(1096), anchor.Krz);
                 KxCheckbox.IsChecked = anchor.Kx == Model.ANCH_TSTIFF;
                 KyCheckbox.IsChecked = anchor.Ky == Model.ANCH_TSTIFF;
                 KzCheckbox.IsChecked = anchor.Kz == Model.ANCH_TSTIFF;
@@ -319,12 +319,12 @@ namespace Obdanix.MetaPiping.Pages
         /// </summary>
         private void CreateRestraint_Click(object sender, RoutedEventArgs args)
         {
-            var kx = m_SelectionController.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.DeleteReponse(1096), KX.Text);
-            var ky = m_SelectionController.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.DeleteReponse(1096), KY.Text);
-            var kz = m_SelectionController.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.DeleteReponse(1096), KZ.Text);
-            var krx = m_SelectionController.model.ConvertRoStiffnessToMKS(ParamsDatabaseConfig.DeleteReponse(1096), MX.Text);
-            var kry = m_SelectionController.model.ConvertRoStiffnessToMKS(ParamsDatabaseConfig.DeleteReponse(1096), MY.Text);
-            var krz = m_SelectionController.model.ConvertRoStiffnessToMKS(ParamsDatabaseConfig.DeleteReponse(1096), MZ.Text);
+            var kx = m_SelectionController.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.HiddenString(1096), KX.Text);
+            var ky = m_SelectionController.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.HiddenString(1096), KY.Text);
+            var kz = m_SelectionController.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.HiddenString(1096), KZ.Text);
+            var krx = m_SelectionController.model.ConvertRoStiffnessToMKS(ParamsDatabaseConfig.HiddenString(1096), MX.Text);
+            var kry = m_SelectionController.model.ConvertRoStiffnessToMKS(ParamsDatabaseConfig.HiddenString(1096), MY.Text);
+            var krz = m_SelectionController.model.ConvertRoStiffnessToMKS(ParamsDatabaseConfig.HiddenString(1096), MZ.Text);
             string aLabel = m_LabelPage != null ? m_LabelPage.GetLabel() : "";
             bool? isChecked = AnchorPlateCheckbox.IsChecked;
             if (isChecked.Value)
@@ -333,7 +333,7 @@ namespace Obdanix.MetaPiping.Pages
                 // the plate. Without one, a message is shown and no command is issued.
                 if (m_PlateMaterial == null && m_AnchorPlate.PlateMaterial == null)
                 {
-                    MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1100)));
+                    MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1100)));
                     return;
                 }
                 ((Restraint)m_AnchorPlate).Label = aLabel;
@@ -361,12 +361,12 @@ namespace Obdanix.MetaPiping.Pages
 
         private void ModifyRestraint_Click(object sender, RoutedEventArgs args)
         {
-            var kx = m_SelectionController.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.DeleteReponse(1096), KX.Text);
-            var ky = m_SelectionController.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.DeleteReponse(1096), KY.Text);
-            var kz = m_SelectionController.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.DeleteReponse(1096), KZ.Text);
-            var krx = m_SelectionController.model.ConvertRoStiffnessToMKS(ParamsDatabaseConfig.DeleteReponse(1096), MX.Text);
-            var kry = m_SelectionController.model.ConvertRoStiffnessToMKS(ParamsDatabaseConfig.DeleteReponse(1096), MY.Text);
-            var krz = m_SelectionController.model.ConvertRoStiffnessToMKS(ParamsDatabaseConfig.DeleteReponse(1096), MZ.Text);
+            var kx = m_SelectionController.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.HiddenString(1096), KX.Text);
+            var ky = m_SelectionController.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.HiddenString(1096), KY.Text);
+            var kz = m_SelectionController.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.HiddenString(1096), KZ.Text);
+            var krx = m_SelectionController.model.ConvertRoStiffnessToMKS(ParamsDatabaseConfig.HiddenString(1096), MX.Text);
+            var kry = m_SelectionController.model.ConvertRoStiffnessToMKS(ParamsDatabaseConfig.HiddenString(1096), MY.Text);
+            var krz = m_SelectionController.model.ConvertRoStiffnessToMKS(ParamsDatabaseConfig.HiddenString(1096), MZ.Text);
             string str = m_LabelPage != null ? m_LabelPage.GetLabel() : "";
             bool? isChecked = AnchorPlateCheckbox.IsChecked;
             // Converting to a plate needs an existing restraint. Otherwise the else branch runs,
@@ -375,7 +375,7 @@ namespace Obdanix.MetaPiping.Pages
             {
                 if (m_PlateMaterial == null && m_AnchorPlate.PlateMaterial == null)
                 {
-                    MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1100)));
+                    MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1100)));
                     return;
                 }
                 ((Restraint)m_AnchorPlate).Label = str;
@@ -457,7 +457,7 @@ namespace Obdanix.MetaPiping.Pages
             m_CopiedPlateMaterial = m_PlateMaterial;
             m_CopiedWeldMaterial = m_WeldMaterial;
             PasteAnchorPlateButton.IsEnabled = true;
-            MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1104)));
+            MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1104)));
         }
 
         private void PasteAnchorPlateButton_Click(object sender, RoutedEventArgs args)
@@ -472,7 +472,7 @@ namespace Obdanix.MetaPiping.Pages
             ((Restraint)m_AnchorPlate).LCS = m_LocalCoordinatePage.GetSelectedCoordinateSystem();
             ((Restraint)m_AnchorPlate).AttachedElement = m_LocalCoordinatePage.GetSelectedAttachedElement(m_Node);
             m_AnchorPlate.CheckPlateWithNewAttachedElement(m_SelectionController.model);
-            MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1108)));
+            MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1108)));
         }
 
         /// <summary>
@@ -489,17 +489,17 @@ namespace Obdanix.MetaPiping.Pages
             MZ.IsEnabled = !KrzCheckbox.IsChecked.Value;
 
             if (KX.IsEnabled && KX.Text == "")
-                KX.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                KX.Text = ParamsDatabaseConfig.HiddenString(140);
             if (KY.IsEnabled && KY.Text == "")
-                KY.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                KY.Text = ParamsDatabaseConfig.HiddenString(140);
             if (KZ.IsEnabled && KZ.Text == "")
-                KZ.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                KZ.Text = ParamsDatabaseConfig.HiddenString(140);
             if (MX.IsEnabled && MX.Text == "")
-                MX.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                MX.Text = ParamsDatabaseConfig.HiddenString(140);
             if (MY.IsEnabled && MY.Text == "")
-                MY.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                MY.Text = ParamsDatabaseConfig.HiddenString(140);
             if (MZ.IsEnabled && MZ.Text == "")
-                MZ.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                MZ.Text = ParamsDatabaseConfig.HiddenString(140);
 
             if (!KX.IsEnabled)
                 KX.Text = "";
@@ -527,7 +527,7 @@ namespace Obdanix.MetaPiping.Pages
             Beam attachedBeam = attachedElement as Beam;
             if (attachedBeam == null)
             {
-                MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1112)));
+                MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1112)));
                 return;
             }
             AnchorPlateDefinitionWindow definitionWindow = new AnchorPlateDefinitionWindow(m_SpecController, m_DrawController);

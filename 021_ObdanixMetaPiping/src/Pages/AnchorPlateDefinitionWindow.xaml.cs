@@ -105,15 +105,15 @@ namespace Obdanix.MetaPiping.Pages
             // Items are added in a fixed order because OKButton_Click casts the selected index
             // straight to ConcreteClass; this order must match the enum order.
             ClassCombobox.Items.Clear();
-            ClassCombobox.Items.Add(Configurations.ParamsDatabaseConfig.DeleteReponse(1700));
-            ClassCombobox.Items.Add(Configurations.ParamsDatabaseConfig.DeleteReponse(1704));
-            ClassCombobox.Items.Add(Configurations.ParamsDatabaseConfig.DeleteReponse(1708));
-            ClassCombobox.Items.Add(Configurations.ParamsDatabaseConfig.DeleteReponse(1712));
-            ClassCombobox.Items.Add(Configurations.ParamsDatabaseConfig.DeleteReponse(1716));
-            ClassCombobox.Items.Add(Configurations.ParamsDatabaseConfig.DeleteReponse(1720));
-            ClassCombobox.Items.Add(Configurations.ParamsDatabaseConfig.DeleteReponse(1724));
-            ClassCombobox.Items.Add(Configurations.ParamsDatabaseConfig.DeleteReponse(1728));
-            ClassCombobox.Items.Add(Configurations.ParamsDatabaseConfig.DeleteReponse(1732));
+            ClassCombobox.Items.Add(Configurations.ParamsDatabaseConfig.HiddenString(1700));
+            ClassCombobox.Items.Add(Configurations.ParamsDatabaseConfig.HiddenString(1704));
+            ClassCombobox.Items.Add(Configurations.ParamsDatabaseConfig.HiddenString(1708));
+            ClassCombobox.Items.Add(Configurations.ParamsDatabaseConfig.HiddenString(1712));
+            ClassCombobox.Items.Add(Configurations.ParamsDatabaseConfig.HiddenString(1716));
+            ClassCombobox.Items.Add(Configurations.ParamsDatabaseConfig.HiddenString(1720));
+            ClassCombobox.Items.Add(Configurations.ParamsDatabaseConfig.HiddenString(1724));
+            ClassCombobox.Items.Add(Configurations.ParamsDatabaseConfig.HiddenString(1728));
+            ClassCombobox.Items.Add(Configurations.ParamsDatabaseConfig.HiddenString(1732));
             ClassCombobox.SelectedIndex = 0;
 
             GroutingStrengthTextbox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
@@ -281,14 +281,14 @@ namespace Obdanix.MetaPiping.Pages
             // counts as chosen.
             if (MaterialTextbox.Text == "" || FastenerTextbox.Text == "")
             {
-                MessageBox.Show(_application.GetTranslated(Configurations.ParamsDatabaseConfig.DeleteReponse(1736)));
+                MessageBox.Show(_application.GetTranslated(Configurations.ParamsDatabaseConfig.HiddenString(1736)));
                 return;
             }
             // Plate sizes are checked on anchorPlate, which PlateGeometry_Changed updates live,
             // not on the box text.
             if (anchorPlate.bp == 0d || anchorPlate.hp == 0d || anchorPlate.tp == 0d)
             {
-                MessageBox.Show(_application.GetTranslated(Configurations.ParamsDatabaseConfig.DeleteReponse(1740)));
+                MessageBox.Show(_application.GetTranslated(Configurations.ParamsDatabaseConfig.HiddenString(1740)));
                 return;
             }
 
@@ -300,7 +300,7 @@ namespace Obdanix.MetaPiping.Pages
             {
                 if (StiffenerHeight <= 0d)
                 {
-                    MessageBox.Show(_application.GetTranslated(Configurations.ParamsDatabaseConfig.DeleteReponse(1744)));
+                    MessageBox.Show(_application.GetTranslated(Configurations.ParamsDatabaseConfig.HiddenString(1744)));
                     return;
                 }
                 // Every configuration except None and Flange has a web stiffener, the same rule as
@@ -321,12 +321,12 @@ namespace Obdanix.MetaPiping.Pages
                 // heights may be zero.
                 if (HasWebStiffener && (WebStiffenerThickness == 0d || WebPositiveXBottomLength == 0d || WebNegativeXBottomLength == 0d))
                 {
-                    MessageBox.Show(_application.GetTranslated(Configurations.ParamsDatabaseConfig.DeleteReponse(1748)));
+                    MessageBox.Show(_application.GetTranslated(Configurations.ParamsDatabaseConfig.HiddenString(1748)));
                     return;
                 }
                 if (IsHasFlangeStiffenerConfig && (FlangeStiffenerThickness == 0d || FlangePositiveYBottomLength == 0d || FlangeNegativeYBottomLength == 0d))
                 {
-                    MessageBox.Show(_application.GetTranslated(Configurations.ParamsDatabaseConfig.DeleteReponse(1748)));
+                    MessageBox.Show(_application.GetTranslated(Configurations.ParamsDatabaseConfig.HiddenString(1748)));
                     return;
                 }
             }

@@ -99,9 +99,9 @@ namespace Obdanix.MetaPiping.Pages
             this.TreeView.Columns1[0].Width = 80;
             this.TreeView.Columns2[0].Width = 80;
 
-            this.TreeView.Columns2.Add(new TreeviewColumn(ParamsDatabaseConfig.DeleteReponse(1384), 70));
-            this.TreeView.Columns2.Add(new TreeviewColumn(ParamsDatabaseConfig.DeleteReponse(1384), 70));
-            this.TreeView.Columns2.Add(new TreeviewColumn(ParamsDatabaseConfig.DeleteReponse(1384), 20));
+            this.TreeView.Columns2.Add(new TreeviewColumn(ParamsDatabaseConfig.HiddenString(1384), 70));
+            this.TreeView.Columns2.Add(new TreeviewColumn(ParamsDatabaseConfig.HiddenString(1384), 70));
+            this.TreeView.Columns2.Add(new TreeviewColumn(ParamsDatabaseConfig.HiddenString(1384), 20));
 
             // Detaching before attaching keeps exactly one subscription per handler, since this
             // method runs again after every add or remove.
@@ -120,7 +120,7 @@ namespace Obdanix.MetaPiping.Pages
             // header and hole rows below use the four-column Columns2 layout.
             this.TreeView.currentColumns = ColumnsIndex.Columns1;
 
-            ExtendedTreeviewItem lTreeviewItem1 = new ExtendedTreeviewItem(this.TreeView, ParamsDatabaseConfig.DeleteReponse(1756), 0);
+            ExtendedTreeviewItem lTreeviewItem1 = new ExtendedTreeviewItem(this.TreeView, ParamsDatabaseConfig.HiddenString(1756), 0);
 
             lTreeviewItem1.SetControlType(0, ControlType.TEXTBLOCK);
             this.TreeView.Items.Add(lTreeviewItem1);
@@ -128,7 +128,7 @@ namespace Obdanix.MetaPiping.Pages
             this.TreeView.currentColumns = ColumnsIndex.Columns2;
 
             {
-                ExtendedTreeviewItem lTreeviewItem2 = new ExtendedTreeviewItem(this.TreeView, ParamsDatabaseConfig.DeleteReponse(1760), 1);
+                ExtendedTreeviewItem lTreeviewItem2 = new ExtendedTreeviewItem(this.TreeView, ParamsDatabaseConfig.HiddenString(1760), 1);
 
                 lTreeviewItem2.SetControlType(0, ControlType.TEXTBLOCK);
                 lTreeviewItem2.SetControlType(1, ControlType.TEXTBLOCK);
@@ -145,7 +145,7 @@ namespace Obdanix.MetaPiping.Pages
             {
                 lCount++;
 
-                ExtendedTreeviewItem lTreeviewItem2 = new ExtendedTreeviewItem(this.TreeView, ParamsDatabaseConfig.DeleteReponse(1764), 1);
+                ExtendedTreeviewItem lTreeviewItem2 = new ExtendedTreeviewItem(this.TreeView, ParamsDatabaseConfig.HiddenString(1764), 1);
 
                 // Tag holds the hole's point in the model's MKS length units; the text boxes show
                 // it converted to the model's unit.
@@ -167,35 +167,35 @@ namespace Obdanix.MetaPiping.Pages
         
         private void TreeView_OnInitTextBlock(ExtendedTreeviewItem aSource, TextBlock aTextBlock, string aControlID, int aColumnID)
         {
-            if (aControlID == ParamsDatabaseConfig.DeleteReponse(1756))
+            if (aControlID == ParamsDatabaseConfig.HiddenString(1756))
             {
-                aTextBlock.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1768)); 
+                aTextBlock.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1768)); 
                 aTextBlock.FontWeight = FontWeights.Bold;
                 return;
             }
 
-            if (aControlID == ParamsDatabaseConfig.DeleteReponse(1760))
+            if (aControlID == ParamsDatabaseConfig.HiddenString(1760))
             {
                 aTextBlock.Foreground = new SolidColorBrush(Colors.Gray);                    
 
                 switch (aColumnID)
                 {
                     case 0:
-                        aTextBlock.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1772));
+                        aTextBlock.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1772));
                         break;
                     case 1:
-                        aTextBlock.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1776));
+                        aTextBlock.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1776));
                         aTextBlock.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.Length);
                         break;
                     case 2:
-                        aTextBlock.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1780));
+                        aTextBlock.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1780));
                         aTextBlock.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.Length);
                         break;
                     default:
                         break;
                 }
             }
-            else if (aControlID == ParamsDatabaseConfig.DeleteReponse(1764))
+            else if (aControlID == ParamsDatabaseConfig.HiddenString(1764))
             {
                 // Tag2 is zero-based, so the displayed hole number is one more; index 0 shows as
                 // 1.
@@ -206,7 +206,7 @@ namespace Obdanix.MetaPiping.Pages
 
         private void TreeView_OnInitTextBox(ExtendedTreeviewItem aSource, TextBox aTextBox, string aControlID, int aColumnID)
         {
-            if (aControlID == ParamsDatabaseConfig.DeleteReponse(1764))
+            if (aControlID == ParamsDatabaseConfig.HiddenString(1764))
             {
                 Point lOffsetHolePosition = (Point)aSource.Tag;
 
@@ -226,12 +226,12 @@ namespace Obdanix.MetaPiping.Pages
 
         private void TreeView_OnInitButton(ExtendedTreeviewItem aSource, Button aButton, string aControlID, int aColumnID)
         {
-            if (aControlID == ParamsDatabaseConfig.DeleteReponse(1760))
+            if (aControlID == ParamsDatabaseConfig.HiddenString(1760))
             {
                 BitmapImage lBitmapImage = new BitmapImage();
                 
                 lBitmapImage.BeginInit();
-                lBitmapImage.UriSource = new System.Uri(ParamsDatabaseConfig.DeleteReponse(1784), System.UriKind.Relative);
+                lBitmapImage.UriSource = new System.Uri(ParamsDatabaseConfig.HiddenString(1784), System.UriKind.Relative);
                 lBitmapImage.EndInit();
 
                 Image lImage = new Image();
@@ -242,12 +242,12 @@ namespace Obdanix.MetaPiping.Pages
                 aButton.Content = lImage;
             }
 
-            if (aControlID == ParamsDatabaseConfig.DeleteReponse(1764))
+            if (aControlID == ParamsDatabaseConfig.HiddenString(1764))
             {
                 BitmapImage lBitmapImage = new BitmapImage();
 
                 lBitmapImage.BeginInit();
-                lBitmapImage.UriSource = new System.Uri(ParamsDatabaseConfig.DeleteReponse(1788), System.UriKind.Relative);
+                lBitmapImage.UriSource = new System.Uri(ParamsDatabaseConfig.HiddenString(1788), System.UriKind.Relative);
                 lBitmapImage.EndInit();
 
                 Image lImage = new Image();
@@ -264,7 +264,7 @@ namespace Obdanix.MetaPiping.Pages
             if (this.m_IsInitializing)
                 return;
 
-            if (aControlID == ParamsDatabaseConfig.DeleteReponse(1764))
+            if (aControlID == ParamsDatabaseConfig.HiddenString(1764))
             {
                 double i;
                 // An unparsable entry leaves i at 0, so a half-typed or invalid value moves that
@@ -307,13 +307,13 @@ namespace Obdanix.MetaPiping.Pages
             if (this.m_IsInitializing)
                 return;
 
-            if (aControlID == ParamsDatabaseConfig.DeleteReponse(1760))
+            if (aControlID == ParamsDatabaseConfig.HiddenString(1760))
             {
                 // A new hole starts at (0, 0); the rebuild below gives it a row at the end of the
                 // list.
                 this.localAnchorPlate.Positions.Add(new Point(0, 0));
             }
-            else if (aControlID == ParamsDatabaseConfig.DeleteReponse(1764))
+            else if (aControlID == ParamsDatabaseConfig.HiddenString(1764))
             {
                 Point lOffsetHolePosition = (Point)aSource.Tag;
 

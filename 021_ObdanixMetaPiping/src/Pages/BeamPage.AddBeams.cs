@@ -75,7 +75,7 @@ namespace Obdanix.MetaPiping.Pages
 								if (specController.currentPipingValues.SpecMaterial == null
 									|| specController.currentPipingValues.MKS_SpecBeamSection == null)
 								{
-									System.Windows.MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(336)));
+									System.Windows.MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(336)));
 									return;
 								}
 
@@ -159,7 +159,7 @@ namespace Obdanix.MetaPiping.Pages
 							case ObdanixModule.CONCEPTION:
 								if (specController.currentPipingValues.SpecMaterial == null)
 								{
-									System.Windows.MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(328)));
+									System.Windows.MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(328)));
 									return;
 								}
 
@@ -184,7 +184,7 @@ namespace Obdanix.MetaPiping.Pages
 								}
 								if (!isValid)
 								{
-									System.Windows.MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(332)));
+									System.Windows.MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(332)));
 									return;
 								}
 
@@ -231,7 +231,7 @@ namespace Obdanix.MetaPiping.Pages
 					}
 					else
 					{
-						System.Windows.MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(324)));
+						System.Windows.MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(324)));
 						return;
 					}
 				}
@@ -264,7 +264,7 @@ namespace Obdanix.MetaPiping.Pages
 					// unlike the others.
 					if (!(length > 0))
 					{
-						System.Windows.MessageBox.Show(ParamsDatabaseConfig.DeleteReponse(332));
+						System.Windows.MessageBox.Show(ParamsDatabaseConfig.HiddenString(332));
 						return;
 					}
 
@@ -320,7 +320,7 @@ namespace Obdanix.MetaPiping.Pages
 						}
 						if (!isValid)
 						{
-							System.Windows.MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(332)));
+							System.Windows.MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(332)));
 							return;
 						}
 
@@ -347,7 +347,7 @@ namespace Obdanix.MetaPiping.Pages
 					}
 					else
 					{
-						MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(324)));
+						MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(324)));
 						return;
 					}
 				}

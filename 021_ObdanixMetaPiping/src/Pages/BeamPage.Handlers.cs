@@ -20,11 +20,11 @@ namespace Obdanix.MetaPiping.Pages
                 // All three dimension fields are reset to the same text and disabled first, then
                 // only the one matching the clicked radio button is enabled; any sender other than
                 // Radio1 or Radio2 enables D3.
-                this.D1.Text = Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(140);
+                this.D1.Text = Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(140);
                 this.D1.IsEnabled = false;
-                this.D2.Text = Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(140);
+                this.D2.Text = Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(140);
                 this.D2.IsEnabled = false;
-                this.D3.Text = Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(140);
+                this.D3.Text = Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(140);
                 this.D3.IsEnabled = false;
 
                 if (aSender == Radio1)
@@ -103,7 +103,7 @@ namespace Obdanix.MetaPiping.Pages
             copiedPlateMaterial = joint1PlateMaterial;
             this.copiedBoltMaterial = joint1BoltMaterial;
             this.copiedWeldMaterial = joint1WeldMaterial;
-            System.Windows.MessageBox.Show(m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(352)));
+            System.Windows.MessageBox.Show(m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(352)));
         }
 
         void ResetSingleton(object aSender, System.Windows.RoutedEventArgs e)
@@ -118,7 +118,7 @@ namespace Obdanix.MetaPiping.Pages
             this.joint1PlateMaterial = copiedPlateMaterial;
             this.joint1BoltMaterial = copiedBoltMaterial;
             this.joint1WeldMaterial = copiedWeldMaterial;
-            System.Windows.MessageBox.Show(m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(356)));
+            System.Windows.MessageBox.Show(m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(356)));
         }
 
         void UpdateSingleton(object aSender, System.Windows.RoutedEventArgs e)
@@ -129,7 +129,7 @@ namespace Obdanix.MetaPiping.Pages
             this.copiedPlateMaterial = joint2PlateMaterial;
             this.copiedBoltMaterial = joint2BoltMaterial;
             this.copiedWeldMaterial = joint2WeldMaterial;
-            System.Windows.MessageBox.Show(m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(352)));
+            System.Windows.MessageBox.Show(m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(352)));
         }
 
         void PopSingleton(object aSender, System.Windows.RoutedEventArgs e)
@@ -140,7 +140,7 @@ namespace Obdanix.MetaPiping.Pages
             this.joint2PlateMaterial = copiedPlateMaterial;
             this.joint2BoltMaterial = copiedBoltMaterial;
             this.joint2WeldMaterial = copiedWeldMaterial;
-            System.Windows.MessageBox.Show(m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(356)));
+            System.Windows.MessageBox.Show(m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(356)));
         }
 
 

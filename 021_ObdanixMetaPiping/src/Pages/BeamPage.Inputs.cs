@@ -102,7 +102,7 @@ namespace Obdanix.MetaPiping.Pages
                 });
                 Extremity1Combo.Items.Add(new ComboBoxItem
                 {
-                    Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(260)),
+                    Content = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(260)),
                     Tag = BeamExtremity.RemoveDoubleEnd
                 });
                 Extremity1Combo.Items.Add(new ComboBoxItem
@@ -158,7 +158,7 @@ namespace Obdanix.MetaPiping.Pages
                 });
                 Extremity2Combo.Items.Add(new ComboBoxItem
                 {
-                    Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(260)),
+                    Content = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(260)),
                     Tag = BeamExtremity.RemoveDoubleEnd
                 });
                 Extremity2Combo.Items.Add(new ComboBoxItem

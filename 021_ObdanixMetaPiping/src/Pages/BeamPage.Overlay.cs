@@ -71,7 +71,7 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     case DataPointType.Point:
 
-                        Info = ParamsDatabaseConfig.DeleteReponse(340);
+                        Info = ParamsDatabaseConfig.HiddenString(340);
 
                         Info = m_Application.GetTranslated(Info);
 
@@ -99,7 +99,7 @@ namespace Obdanix.MetaPiping.Pages
                             // Between the ends, the distance from Node1 is shown with the model
                             // length unit, so a cursor 1.5 from Node1 shows 1.5 and the length
                             // label.
-                            Info = string.Format(ParamsDatabaseConfig.DeleteReponse(344), hoveredBeamDistance) + selectionController.model.Units.GetUnitLabel(UNIT.Length);
+                            Info = string.Format(ParamsDatabaseConfig.HiddenString(344), hoveredBeamDistance) + selectionController.model.Units.GetUnitLabel(UNIT.Length);
 
                             drawController.DrawSquareOverlay(hoveredBeamPoint.X, hoveredBeamPoint.Y, hoveredBeamPoint.Z, 10, Color.Black, 1f);
                             drawController.DrawTextOverlay(hoveredBeamPoint.X + textOverlayOffset.X, hoveredBeamPoint.Y + textOverlayOffset.Y, hoveredBeamPoint.Z + textOverlayOffset.Z, Info, 8, Color.Black);
@@ -141,7 +141,7 @@ namespace Obdanix.MetaPiping.Pages
 
             if (pickedType == DataPointType.Point)
             {
-                InfoValue = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(340));
+                InfoValue = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(340));
 
                 // The orange square drawn over the black one marks a free point; the text position
                 // is offset by textOverlayOffset so the hint sits beside the marker.
@@ -168,7 +168,7 @@ namespace Obdanix.MetaPiping.Pages
                 }
                 else
                 {
-                    InfoValue = String.Format(ParamsDatabaseConfig.DeleteReponse(344), distance) + selectionController.model.Units.GetUnitLabel(UNIT.Length);
+                    InfoValue = String.Format(ParamsDatabaseConfig.HiddenString(344), distance) + selectionController.model.Units.GetUnitLabel(UNIT.Length);
 
                     drawController.DrawSquareOverlay(drawController.extraPoint.X, drawController.extraPoint.Y, drawController.extraPoint.Z, 10, Color.Black, 1f);
                     drawController.DrawTextOverlay(drawController.extraPoint.X + textOverlayOffset.X, drawController.extraPoint.Y + textOverlayOffset.Y, drawController.extraPoint.Z + textOverlayOffset.Z, InfoValue, 8, Color.Black);
@@ -186,19 +186,19 @@ namespace Obdanix.MetaPiping.Pages
 
             // Every section field is reset to the same text before the visible grid is picked for
             // the new beam type.
-            AR.Text = ParamsDatabaseConfig.DeleteReponse(140);
-            XS.Text = ParamsDatabaseConfig.DeleteReponse(140);
-            YS.Text = ParamsDatabaseConfig.DeleteReponse(140);
+            AR.Text = ParamsDatabaseConfig.HiddenString(140);
+            XS.Text = ParamsDatabaseConfig.HiddenString(140);
+            YS.Text = ParamsDatabaseConfig.HiddenString(140);
 
-            IX.Text = ParamsDatabaseConfig.DeleteReponse(140);
-            IY.Text = ParamsDatabaseConfig.DeleteReponse(140);
-            IT.Text = ParamsDatabaseConfig.DeleteReponse(140);
+            IX.Text = ParamsDatabaseConfig.HiddenString(140);
+            IY.Text = ParamsDatabaseConfig.HiddenString(140);
+            IT.Text = ParamsDatabaseConfig.HiddenString(140);
             Type0Grid.Height = 75;
-            HT.Text = ParamsDatabaseConfig.DeleteReponse(140);
-            BF.Text = ParamsDatabaseConfig.DeleteReponse(140);
+            HT.Text = ParamsDatabaseConfig.HiddenString(140);
+            BF.Text = ParamsDatabaseConfig.HiddenString(140);
 
-            TW.Text = ParamsDatabaseConfig.DeleteReponse(140);
-            TF.Text = ParamsDatabaseConfig.DeleteReponse(140);
+            TW.Text = ParamsDatabaseConfig.HiddenString(140);
+            TF.Text = ParamsDatabaseConfig.HiddenString(140);
 
             AllTypeGrid.Height = 0;
 
@@ -416,7 +416,7 @@ namespace Obdanix.MetaPiping.Pages
             if (((ComboBox)sender).SelectedIndex == 2 && (section.Type == BeamSectionType.Tube || section.Type == BeamSectionType.TubularSection))
             {
                 ((ComboBox)sender).SelectedIndex = 0;
-                System.Windows.MessageBox.Show(ParamsDatabaseConfig.DeleteReponse(348));
+                System.Windows.MessageBox.Show(ParamsDatabaseConfig.HiddenString(348));
                 copiedJoint = null;
             }
         }

@@ -50,9 +50,9 @@ namespace Obdanix.MetaPiping.Pages
                 if (m_Application != null)
                 {
                     if (selectionController.GetSelectionType() == SelectionType.ElementSelection)
-                        messagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(316));
+                        messagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(316));
                     else
-                        messagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(320));
+                        messagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(320));
                 }
                 MessageFrame.Height = 40;
                 BeamProperties.Visibility = Visibility.Hidden;
@@ -74,18 +74,18 @@ namespace Obdanix.MetaPiping.Pages
 
             // All fields are reset to defaults before the node or beam branch fills them. A field
             // the branch does not touch therefore shows its default and not the last beam's value.
-            Length.Text = ParamsDatabaseConfig.DeleteReponse(140);
+            Length.Text = ParamsDatabaseConfig.HiddenString(140);
             Length.IsEnabled = true;
             chkCable.IsChecked = false;
-            E.Text = ParamsDatabaseConfig.DeleteReponse(140);
+            E.Text = ParamsDatabaseConfig.HiddenString(140);
             R1.IsChecked = false;
             R2.IsChecked = false;
             Radio1.IsChecked = true;
-            D1.Text = ParamsDatabaseConfig.DeleteReponse(140);
+            D1.Text = ParamsDatabaseConfig.HiddenString(140);
             D1.IsEnabled = true;
-            D2.Text = ParamsDatabaseConfig.DeleteReponse(140);
+            D2.Text = ParamsDatabaseConfig.HiddenString(140);
             D2.IsEnabled = false;
-            D3.Text = ParamsDatabaseConfig.DeleteReponse(140);
+            D3.Text = ParamsDatabaseConfig.HiddenString(140);
             D3.IsEnabled = false;
             OrientationFrame.Height = 0;
             orientationPage.SetActive(false);
@@ -93,8 +93,8 @@ namespace Obdanix.MetaPiping.Pages
             GraphicalEndingGrid.Height = graphicalEndingGridHeight;
             Extremity1Combo.SelectedIndex = 0;
             Extremity2Combo.SelectedIndex = 0;
-            Offset1Textbox.Text = ParamsDatabaseConfig.DeleteReponse(140);
-            Offset2Textbox.Text = ParamsDatabaseConfig.DeleteReponse(140);
+            Offset1Textbox.Text = ParamsDatabaseConfig.HiddenString(140);
+            Offset2Textbox.Text = ParamsDatabaseConfig.HiddenString(140);
             Joint1Combo.SelectedIndex = -1;
             Joint2Combo.SelectedIndex = -1;
             beamJoint1 = null;
@@ -105,9 +105,9 @@ namespace Obdanix.MetaPiping.Pages
             joint2BoltMaterial = null;
             joint1WeldMaterial = null;
             joint2WeldMaterial = null;
-            BucklingXTextbox.Text = ParamsDatabaseConfig.DeleteReponse(312);
-            BucklingYTextbox.Text = ParamsDatabaseConfig.DeleteReponse(312);
-            BucklingZTextbox.Text = ParamsDatabaseConfig.DeleteReponse(312);
+            BucklingXTextbox.Text = ParamsDatabaseConfig.HiddenString(312);
+            BucklingYTextbox.Text = ParamsDatabaseConfig.HiddenString(312);
+            BucklingZTextbox.Text = ParamsDatabaseConfig.HiddenString(312);
             LTBCombobox.SelectedIndex = 0;
 
             // A node selection prepares a new beam from the current specification rather than

@@ -167,9 +167,9 @@ namespace Obdanix.MetaPiping.Pages
         /// </summary>
         public void TranslateAll()
         {
-            titlePage.Title.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(212));
-            titlePage.Description.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(216));
-            messagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(208));
+            titlePage.Title.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(212));
+            titlePage.Description.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(216));
+            messagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(208));
 
             localXPage.TranslateAll();
             orientationPage.TranslateAll();
@@ -182,63 +182,63 @@ namespace Obdanix.MetaPiping.Pages
             // BeamType items are plain strings, so their position is the only thing that
             // identifies a choice. Inserting or reordering an entry shifts the meaning of every
             // index after it.
-            BeamType.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(220)));
-            BeamType.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(224)));
-            BeamType.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(228)));
-            BeamType.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(232)));
-            BeamType.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(236)));
-            BeamType.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(240)));
-            BeamType.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(244)));
-            BeamType.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(248)));
-            BeamType.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(252)));
+            BeamType.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(220)));
+            BeamType.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(224)));
+            BeamType.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(228)));
+            BeamType.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(232)));
+            BeamType.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(236)));
+            BeamType.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(240)));
+            BeamType.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(244)));
+            BeamType.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(248)));
+            BeamType.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(252)));
 
             // Each entry carries its BeamExtremity in Tag, so code can read the end shape from the
             // tag instead of the translated text, which changes with the language.
             Extremity1Combo.Items.Clear();
             // A new ComboBoxItem is built for each combo. A ComboBoxItem is a UI element that can
             // have only one parent, so one instance cannot be added to both lists.
-            Extremity1Combo.Items.Add(new ComboBoxItem() { Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(76)), Tag = BeamExtremity.None });
-            Extremity1Combo.Items.Add(new ComboBoxItem() { Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(256)), Tag = BeamExtremity.Straight });
-            Extremity1Combo.Items.Add(new ComboBoxItem() { Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(260)), Tag = BeamExtremity.Miter });
-            Extremity1Combo.Items.Add(new ComboBoxItem() { Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(264)), Tag = BeamExtremity.Notched });
-            Extremity1Combo.Items.Add(new ComboBoxItem() { Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(252)), Tag = BeamExtremity.Extended });
+            Extremity1Combo.Items.Add(new ComboBoxItem() { Content = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(76)), Tag = BeamExtremity.None });
+            Extremity1Combo.Items.Add(new ComboBoxItem() { Content = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(256)), Tag = BeamExtremity.Straight });
+            Extremity1Combo.Items.Add(new ComboBoxItem() { Content = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(260)), Tag = BeamExtremity.Miter });
+            Extremity1Combo.Items.Add(new ComboBoxItem() { Content = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(264)), Tag = BeamExtremity.Notched });
+            Extremity1Combo.Items.Add(new ComboBoxItem() { Content = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(252)), Tag = BeamExtremity.Extended });
 
             // Filled exactly like Extremity1Combo, so both ends of the beam offer the same choices
             // in the same order. Change the two lists together.
             Extremity2Combo.Items.Clear();
-            Extremity2Combo.Items.Add(new ComboBoxItem() { Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(76)), Tag = BeamExtremity.None });
-            Extremity2Combo.Items.Add(new ComboBoxItem() { Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(256)), Tag = BeamExtremity.Straight });
-            Extremity2Combo.Items.Add(new ComboBoxItem() { Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(260)), Tag = BeamExtremity.Miter });
-            Extremity2Combo.Items.Add(new ComboBoxItem() { Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(264)), Tag = BeamExtremity.Notched });
-            Extremity2Combo.Items.Add(new ComboBoxItem() { Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(252)), Tag = BeamExtremity.Extended });
+            Extremity2Combo.Items.Add(new ComboBoxItem() { Content = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(76)), Tag = BeamExtremity.None });
+            Extremity2Combo.Items.Add(new ComboBoxItem() { Content = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(256)), Tag = BeamExtremity.Straight });
+            Extremity2Combo.Items.Add(new ComboBoxItem() { Content = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(260)), Tag = BeamExtremity.Miter });
+            Extremity2Combo.Items.Add(new ComboBoxItem() { Content = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(264)), Tag = BeamExtremity.Notched });
+            Extremity2Combo.Items.Add(new ComboBoxItem() { Content = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(252)), Tag = BeamExtremity.Extended });
 
             // Joint kinds are plain strings, so an entry is identified only by its index. Keep
             // this list identical to Joint2Combo.
             Joint1Combo.Items.Clear();
-            Joint1Combo.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(268)));
-            Joint1Combo.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(272)));
-            Joint1Combo.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(276)));
-            Joint1Combo.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(280)));
+            Joint1Combo.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(268)));
+            Joint1Combo.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(272)));
+            Joint1Combo.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(276)));
+            Joint1Combo.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(280)));
 
             // Mirrors Joint1Combo item for item, so the same index means the same joint kind at
             // either end.
             Joint2Combo.Items.Clear();
-            Joint2Combo.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(268)));
-            Joint2Combo.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(272)));
-            Joint2Combo.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(276)));
-            Joint2Combo.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(280)));
+            Joint2Combo.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(268)));
+            Joint2Combo.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(272)));
+            Joint2Combo.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(276)));
+            Joint2Combo.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(280)));
 
             // Lateral-torsional buckling choices, identified only by position. The first entry
             // uses the same translation key as the None end shape.
             LTBCombobox.Items.Clear();
-            LTBCombobox.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(76)));
-            LTBCombobox.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(284)));
-            LTBCombobox.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(288)));
-            LTBCombobox.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(292)));
-            LTBCombobox.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(296)));
-            LTBCombobox.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(300)));
-            LTBCombobox.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(304)));
-            LTBCombobox.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(308)));
+            LTBCombobox.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(76)));
+            LTBCombobox.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(284)));
+            LTBCombobox.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(288)));
+            LTBCombobox.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(292)));
+            LTBCombobox.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(296)));
+            LTBCombobox.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(300)));
+            LTBCombobox.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(304)));
+            LTBCombobox.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(308)));
 
             // The label page is translated last, after this page's own lists have been filled.
             labelPage.TranslateAll();

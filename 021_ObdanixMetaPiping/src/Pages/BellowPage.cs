@@ -96,9 +96,9 @@ namespace Obdanix.MetaPiping.Pages {
             if (Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.InvokeReponse(304)) {
                 return;
             }
-            m_TitlePage.Title.Text = m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(376));
-            m_TitlePage.Description.Text = m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(380));
-            m_MessagePage.Message.Text = m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(372));
+            m_TitlePage.Title.Text = m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(376));
+            m_TitlePage.Description.Text = m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(380));
+            m_MessagePage.Message.Text = m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(372));
             m_LocalXPage.TranslateAll();
             m_SectionPage.TranslateAll();
             m_OrientationPage.TranslateAll();
@@ -109,11 +109,11 @@ namespace Obdanix.MetaPiping.Pages {
             // The list is cleared before refilling so repeated translation does not duplicate
             // items. The order must stay aligned with the bellow type enum.
             BellowType.Items.Clear();
-            BellowType.Items.Add(m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(384)));
-            BellowType.Items.Add(m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(388)));
-            BellowType.Items.Add(m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(392)));
-            BellowType.Items.Add(m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(396)));
-            BellowType.Items.Add(m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(400)));
+            BellowType.Items.Add(m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(384)));
+            BellowType.Items.Add(m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(388)));
+            BellowType.Items.Add(m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(392)));
+            BellowType.Items.Add(m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(396)));
+            BellowType.Items.Add(m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(400)));
         }
 
         public void InitializePage() {
@@ -211,10 +211,10 @@ namespace Obdanix.MetaPiping.Pages {
             if (((System.Collections.Generic.List<object>)m_SelectionController.selectedList).Count != 1) {
                 if (m_Application != null) {
                     if (m_SelectionController.GetSelectionType() == Obdanix.MetaPiping.Selection.SelectionType.BELLOW_SELECTION) {
-                        m_MessagePage.Message.Text = m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(316));
+                        m_MessagePage.Message.Text = m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(316));
                     }
                     else {
-                        m_MessagePage.Message.Text = m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(404));
+                        m_MessagePage.Message.Text = m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(404));
                     }
                 }
                 MessageFrame.Height = 40;
@@ -226,14 +226,14 @@ namespace Obdanix.MetaPiping.Pages {
             MessageFrame.Height = 0;
             BellowFrame.Visibility = System.Windows.Visibility.Visible;
             m_LocalXPage.SetValues(0, 0, 0, null);
-            Length.Text = Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(140);
+            Length.Text = Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(140);
             Length.IsEnabled = true;
-            SA.Text = Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(140);
-            SL.Text = Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(140);
-            SB.Text = Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(140);
-            ST.Text = Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(140);
-            A.Text = Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(140);
-            Mass.Text = Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(140);
+            SA.Text = Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(140);
+            SL.Text = Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(140);
+            SB.Text = Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(140);
+            ST.Text = Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(140);
+            A.Text = Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(140);
+            Mass.Text = Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(140);
             BellowType.SelectedIndex = -1;
             Create.Visibility = System.Windows.Visibility.Hidden;
             Modify.Visibility = System.Windows.Visibility.Hidden;
@@ -389,7 +389,7 @@ namespace Obdanix.MetaPiping.Pages {
             // Written as !(length > 0) so that a NaN from unparsable text is rejected along with
             // zero and negative values.
             if (!(length > 0)) {
-                System.Windows.MessageBox.Show(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(332));
+                System.Windows.MessageBox.Show(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(332));
                 return;
             }
             GetValues(out double localX, out double localY, out double localZ, out double sa, out double sl, out double sb, out double st, out double area, out double mass, out Obdanix.MetaPiping.Core.BellowType type, out double effectiveDiameter, out double effectiveThickness);
@@ -428,7 +428,7 @@ namespace Obdanix.MetaPiping.Pages {
             }
             double length = m_SelectionController.model.Units.ConvertToMKS(Obdanix.MetaPiping.Core.UNIT.Length, Length.Text);
             if (!(length > 0)) {
-                System.Windows.MessageBox.Show(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(332));
+                System.Windows.MessageBox.Show(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(332));
                 return;
             }
             GetValues(out double localX, out double localY, out double localZ, out double sa, out double sl, out double sb, out double st, out double area, out double mass, out Obdanix.MetaPiping.Core.BellowType type, out double effectiveDiameter, out double effectiveThickness);

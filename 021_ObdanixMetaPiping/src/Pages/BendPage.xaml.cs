@@ -64,8 +64,8 @@ namespace Obdanix.MetaPiping.Pages
             }
 
             MiterType.Items.Clear();
-            MiterType.Items.Add(ParamsDatabaseConfig.DeleteReponse(412));
-            MiterType.Items.Add(ParamsDatabaseConfig.DeleteReponse(416));
+            MiterType.Items.Add(ParamsDatabaseConfig.HiddenString(412));
+            MiterType.Items.Add(ParamsDatabaseConfig.HiddenString(416));
             UserRadius.IsEnabled = false;
             RadioLR.IsChecked = false;
             // Clearing then setting RadioLR makes Checked fire even if it was already checked, so
@@ -76,7 +76,7 @@ namespace Obdanix.MetaPiping.Pages
             // Called directly with null arguments to lay the page out for the unmitred state; the
             // handler ignores sender.
             Miter_Click(null, null);
-            Elements.Text = ParamsDatabaseConfig.DeleteReponse(312);
+            Elements.Text = ParamsDatabaseConfig.HiddenString(312);
             // A stored nonzero spacing selects the spacing-based mitre type (index 1); otherwise
             // the radius-based type (index 0).
             MiterType.SelectedIndex = (m_SpecController.currentPipingValues.MKS_BendSpacing != 0.0) ? 1 : 0;
@@ -260,9 +260,9 @@ namespace Obdanix.MetaPiping.Pages
         public void TranslateAll()
         {
             Flange.Items.Clear();
-            Flange.Items.Add(_application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(420)));
-            Flange.Items.Add(_application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(424)));
-            Flange.Items.Add(_application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(428)));
+            Flange.Items.Add(_application.GetTranslated(ParamsDatabaseConfig.HiddenString(420)));
+            Flange.Items.Add(_application.GetTranslated(ParamsDatabaseConfig.HiddenString(424)));
+            Flange.Items.Add(_application.GetTranslated(ParamsDatabaseConfig.HiddenString(428)));
             Flange.SelectedIndex = 0;
         }
 
@@ -303,7 +303,7 @@ namespace Obdanix.MetaPiping.Pages
                     double thickness = hasPipe ? m_SpecController.model.Units.ConvertToMKS(UNIT.Diameter, m_SpecController.currentPipingValues.SpecPipe.Thickness) : 0.0;
                     double meanRadius = (outsideDiameter - thickness) / 2.0;
                     MiterType.Visibility = Visibility.Hidden;
-                    Spacing.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                    Spacing.Text = ParamsDatabaseConfig.HiddenString(140);
                     // Single-element mitre radius from the pipe mean radius and the bend angle:
                     // 0.5·r·(1 + cot(angle/2)). Example: r = 50, angle = π/2 gives 0.5·50·(1 + 1)
                     // = 50. With angle still 0 the cotangent is infinite, and the visibility
@@ -368,7 +368,7 @@ namespace Obdanix.MetaPiping.Pages
                 ElbowPropertiesGrid.RowDefinitions[1].Height = new GridLength(0.0);
                 ElbowPropertiesGrid.RowDefinitions[2].Height = new GridLength(0.0);
                 MiterType.SelectedIndex = 0;
-                Elements.Text = ParamsDatabaseConfig.DeleteReponse(312);
+                Elements.Text = ParamsDatabaseConfig.HiddenString(312);
                 if (RadioUR.IsChecked.Value)
                 {
                     UserRadius.IsEnabled = true;
@@ -425,8 +425,8 @@ namespace Obdanix.MetaPiping.Pages
                 // shown read-only.
                 UserRadius2.IsEnabled = elements != 1;
                 Spacing.Visibility = Visibility.Hidden;
-                SpacingText.Text = ParamsDatabaseConfig.DeleteReponse(412);
-                Spacing.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                SpacingText.Text = ParamsDatabaseConfig.HiddenString(412);
+                Spacing.Text = ParamsDatabaseConfig.HiddenString(140);
                 if (m_SelectedBend != null)
                 {
                     m_DefaultRadius = m_SpecController.model.Units.ConvertFromMKS(UNIT.Length, m_SelectedBend.Radius);
@@ -459,7 +459,7 @@ namespace Obdanix.MetaPiping.Pages
             {
                 UserRadius2.Visibility = Visibility.Hidden;
                 Spacing.Visibility = Visibility.Visible;
-                SpacingText.Text = ParamsDatabaseConfig.DeleteReponse(416);
+                SpacingText.Text = ParamsDatabaseConfig.HiddenString(416);
                 double spacing = ComputeSpacing();
                 Spacing.IsEnabled = elements != 1;
                 Spacing.Text = spacing.ToString();
@@ -502,7 +502,7 @@ namespace Obdanix.MetaPiping.Pages
                 double outsideDiameter = m_SpecController.model.Units.ConvertToMKS(UNIT.Diameter, aCurrentPipingValues.SpecPipe.OutsideDiameter);
                 double thickness = m_SpecController.model.Units.ConvertToMKS(UNIT.Diameter, aCurrentPipingValues.SpecPipe.Thickness);
                 double meanRadius = (outsideDiameter - thickness) / 2.0;
-                Spacing.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                Spacing.Text = ParamsDatabaseConfig.HiddenString(140);
                 m_DefaultRadius = m_SpecController.model.Units.ConvertFromMKS(UNIT.Length, 0.5 * meanRadius * (1.0 + 1.0 / Math.Tan(angle / 2.0)));
             }
 
@@ -595,7 +595,7 @@ namespace Obdanix.MetaPiping.Pages
         {
             // The placeholder text written in single-element and radius modes must not be parsed
             // back into a radius.
-            if (Spacing.Text == ParamsDatabaseConfig.DeleteReponse(140))
+            if (Spacing.Text == ParamsDatabaseConfig.HiddenString(140))
             {
                 return;
             }

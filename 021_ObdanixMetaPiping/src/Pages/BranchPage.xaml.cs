@@ -108,9 +108,9 @@ namespace Obdanix.MetaPiping.Pages
 
 		public void TranslateAll()
 		{
-			m_TitleFrame.Title.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(236));
-			m_TitleFrame.Description.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(444));
-			m_MessageFrame.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(448)); 
+			m_TitleFrame.Title.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(236));
+			m_TitleFrame.Description.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(444));
+			m_MessageFrame.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(448)); 
 			m_TeeFrame.TranslateAll();
 			m_NextNodeFrame.TranslateAll();
 			m_OrientationFrame.TranslateAll();
@@ -194,7 +194,7 @@ namespace Obdanix.MetaPiping.Pages
 					{
 						if (m_Application != null)
 						{
-							m_MessageFrame.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(448));
+							m_MessageFrame.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(448));
 						}
 						// A fixed height of 40 makes room for the one-line message while the
 						// branch panel is hidden.
@@ -212,7 +212,7 @@ namespace Obdanix.MetaPiping.Pages
 				{
 					if (m_Application != null)
 					{
-						m_MessageFrame.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(448));
+						m_MessageFrame.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(448));
 					}
 					MessageFrame.Height = 40;
 					BranchPanel.Visibility = Visibility.Hidden;
@@ -222,7 +222,7 @@ namespace Obdanix.MetaPiping.Pages
 			{
 				if (m_Application != null)
 				{
-					m_MessageFrame.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(448));
+					m_MessageFrame.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(448));
 				}
 				MessageFrame.Height = 40;
 				BranchPanel.Visibility = Visibility.Hidden;

@@ -79,9 +79,9 @@ namespace Obdanix.MetaPiping.Pages
             if (application == null)
                 return;
 
-            titlePage.Title.Text = application.GetTranslated(DeleteReponse(740));
-            titlePage.Description.Text = application.GetTranslated(DeleteReponse(744));
-            messagePage.Message.Text = application.GetTranslated(DeleteReponse(748));
+            titlePage.Title.Text = application.GetTranslated(HiddenString(740));
+            titlePage.Description.Text = application.GetTranslated(HiddenString(744));
+            messagePage.Message.Text = application.GetTranslated(HiddenString(748));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -111,8 +111,8 @@ namespace Obdanix.MetaPiping.Pages
             SelectionChanged();
 
             ModeComboBox.Items.Clear();
-            ModeComboBox.Items.Add(application.GetTranslated(DeleteReponse(752)));
-            ModeComboBox.Items.Add(application.GetTranslated(DeleteReponse(756)));
+            ModeComboBox.Items.Add(application.GetTranslated(HiddenString(752)));
+            ModeComboBox.Items.Add(application.GetTranslated(HiddenString(756)));
             ModeComboBox.SelectedIndex = 0;
         }
 
@@ -155,7 +155,7 @@ namespace Obdanix.MetaPiping.Pages
             {
                 if (application != null)
                 {
-                    messagePage.Message.Text = application.GetTranslated(DeleteReponse(760));
+                    messagePage.Message.Text = application.GetTranslated(HiddenString(760));
                 }
                 MessageFrame.Height = 40;
                 ChangeLengthPanel.Visibility = Visibility.Hidden;
@@ -251,7 +251,7 @@ namespace Obdanix.MetaPiping.Pages
                 }
             }
 
-            TextValue.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Length, length, 20) + DeleteReponse(184) + selectionController.model.Units.GetUnitLabel(UNIT.Length);
+            TextValue.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Length, length, 20) + HiddenString(184) + selectionController.model.Units.GetUnitLabel(UNIT.Length);
             tbLength.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Length, length, 20);
             // Both shift boxes are reset to checked on every refresh.
             cbShift1.IsChecked = true;
@@ -272,7 +272,7 @@ namespace Obdanix.MetaPiping.Pages
             if (tag == null)
                 return;
 
-            if (tag == DeleteReponse(752))
+            if (tag == HiddenString(752))
             {
                 // When the angle box is visible, the length button goes through the direction
                 // command so that the eccentric angle is applied together with the length.
@@ -285,7 +285,7 @@ namespace Obdanix.MetaPiping.Pages
                     ChangeLength();
                 }
             }
-            else if (tag == DeleteReponse(756))
+            else if (tag == HiddenString(756))
             {
                 ChangeDirection(false);
             }
@@ -311,7 +311,7 @@ namespace Obdanix.MetaPiping.Pages
             // The negated test also rejects NaN from unparsable text, not only negative values.
             if (!(ed >= 0))
             {
-                MessageBox.Show(application.GetTranslated(DeleteReponse(776)));
+                MessageBox.Show(application.GetTranslated(HiddenString(776)));
                 return;
             }
 
@@ -340,7 +340,7 @@ namespace Obdanix.MetaPiping.Pages
                 // command is created.
                 if (!ModelHelper.FillNextNodes(element.Node1, element, nodeList, element.Node1))
                 {
-                    MessageBox.Show(application.GetTranslated(DeleteReponse(764)));
+                    MessageBox.Show(application.GetTranslated(HiddenString(764)));
                     return;
                 }
                 // With shifting on, there is no length limit from the neighbour; the connected
@@ -376,11 +376,11 @@ namespace Obdanix.MetaPiping.Pages
             }
             else if (maxLength == -9.9999999e+07)
             {
-                MessageBox.Show(application.GetTranslated(DeleteReponse(768)));
+                MessageBox.Show(application.GetTranslated(HiddenString(768)));
             }
             else
             {
-                MessageBox.Show(application.GetTranslated(DeleteReponse(772)));
+                MessageBox.Show(application.GetTranslated(HiddenString(772)));
             }
         }
 
@@ -406,7 +406,7 @@ namespace Obdanix.MetaPiping.Pages
 
             if (!CanChangeDirection())
             {
-                MessageBox.Show(application.GetTranslated(DeleteReponse(780)));
+                MessageBox.Show(application.GetTranslated(HiddenString(780)));
                 return;
             }
 
@@ -417,7 +417,7 @@ namespace Obdanix.MetaPiping.Pages
                 // Unlike the plain length change, zero is rejected here as well.
                 if (!(length > 0))
                 {
-                    MessageBox.Show(application.GetTranslated(DeleteReponse(776)));
+                    MessageBox.Show(application.GetTranslated(HiddenString(776)));
                     return;
                 }
                 dir = direction;
@@ -460,7 +460,7 @@ namespace Obdanix.MetaPiping.Pages
             // it would collapse the element.
             if (Math.Abs(dx) < 1e-09 && Math.Abs(dy) < 1e-09 && Math.Abs(dz) < 1e-09)
             {
-                MessageBox.Show(application.GetTranslated(DeleteReponse(788)));
+                MessageBox.Show(application.GetTranslated(HiddenString(788)));
                 return;
             }
 
@@ -472,7 +472,7 @@ namespace Obdanix.MetaPiping.Pages
                 // requested.
                 if (!ModelHelper.FillNextNodes(element.Node1, element, nodeList, element.Node1))
                 {
-                    MessageBox.Show(application.GetTranslated(DeleteReponse(784)));
+                    MessageBox.Show(application.GetTranslated(HiddenString(784)));
                     return;
                 }
             }
@@ -609,7 +609,7 @@ namespace Obdanix.MetaPiping.Pages
                 direction = ModelHelper.CalculateReducerDirection(h);
                 sj = direction.Length;
             }
-            TextValue.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Length, sj, 20) + DeleteReponse(184) + selectionController.model.Units.GetUnitLabel(UNIT.Length);
+            TextValue.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Length, sj, 20) + HiddenString(184) + selectionController.model.Units.GetUnitLabel(UNIT.Length);
             tbLength.Text = selectionController.model.Units.ConvertFromMKSToString(UNIT.Length, sj, 20);
             cbShift1.IsChecked = true;
             wh = d.X;

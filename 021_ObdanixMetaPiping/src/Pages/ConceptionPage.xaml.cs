@@ -267,9 +267,9 @@ namespace Obdanix.MetaPiping.Pages
 
                 // The layer tab is registered as the default for two ribbon tab names. Because it
                 // is added last, it replaces any plugin tab already mapped to those names.
-                AddTabPreferences(ParamsDatabaseConfig.DeleteReponse(1888), aTabItem);
+                AddTabPreferences(ParamsDatabaseConfig.HiddenString(1888), aTabItem);
 
-                AddTabPreferences(ParamsDatabaseConfig.DeleteReponse(1892), aTabItem);
+                AddTabPreferences(ParamsDatabaseConfig.HiddenString(1892), aTabItem);
             }
         }
         #endregion
@@ -365,7 +365,7 @@ namespace Obdanix.MetaPiping.Pages
             {
                 // The tagged tab is found by comparing the Frame's Tag string. That choice decides
                 // which stored width the splitter updates next.
-                _isTaggedTabSelected = ((string)((Frame)e.Content).Tag) == ParamsDatabaseConfig.DeleteReponse(1896);
+                _isTaggedTabSelected = ((string)((Frame)e.Content).Tag) == ParamsDatabaseConfig.HiddenString(1896);
             }
 
             // A detached panel sizes its own window, so the docked column is left alone.
@@ -436,7 +436,7 @@ namespace Obdanix.MetaPiping.Pages
 
             if (settingsController != null)
             {
-                panelWidthMin = Convert.ToInt32(settingsController.GetSettingValue(ParamsDatabaseConfig.DeleteReponse(1900), ParamsDatabaseConfig.DeleteReponse(1904)));
+                panelWidthMin = Convert.ToInt32(settingsController.GetSettingValue(ParamsDatabaseConfig.HiddenString(1900), ParamsDatabaseConfig.HiddenString(1904)));
             }
 
             if (panelWidthMin > 0)
@@ -516,7 +516,7 @@ namespace Obdanix.MetaPiping.Pages
 
             _floatingWindow = new Window()
             {
-                Title = ParamsDatabaseConfig.DeleteReponse(1908),
+                Title = ParamsDatabaseConfig.HiddenString(1908),
                 Width = 1024,
                 Height = 750,
                 WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen,
@@ -570,8 +570,8 @@ namespace Obdanix.MetaPiping.Pages
             // floating window.
             MainGrid.ColumnDefinitions[2].Width = new GridLength(52, GridUnitType.Pixel);
 
-            DockButton.ToolTip = _application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1912));
-            DockImage.Source = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(1916));
+            DockButton.ToolTip = _application.GetTranslated(ParamsDatabaseConfig.HiddenString(1912));
+            DockImage.Source = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.HiddenString(1916));
         }
         #endregion
 
@@ -616,8 +616,8 @@ namespace Obdanix.MetaPiping.Pages
                 ShowTabControl(aTabItem);
             }
 
-            DockButton.ToolTip = _application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1920));
-            DockImage.Source = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.DeleteReponse(1924));
+            DockButton.ToolTip = _application.GetTranslated(ParamsDatabaseConfig.HiddenString(1920));
+            DockImage.Source = WPFUtils.CreateBitmapImage(ParamsDatabaseConfig.HiddenString(1924));
         }
         #endregion
 

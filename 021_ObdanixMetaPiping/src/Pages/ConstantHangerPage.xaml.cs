@@ -60,13 +60,13 @@ namespace Obdanix.MetaPiping.Pages
         {
             m_LocalCoordinatePage.TranslateAll();
 
-            Title.Text = m_Application.GetTranslated(Configurations.ParamsDatabaseConfig.DeleteReponse(1120));
-            ForceText.Text = m_Application.GetTranslated(Configurations.ParamsDatabaseConfig.DeleteReponse(1124));
-            LevelText.Text = m_Application.GetTranslated(Configurations.ParamsDatabaseConfig.DeleteReponse(1084));
+            Title.Text = m_Application.GetTranslated(Configurations.ParamsDatabaseConfig.HiddenString(1120));
+            ForceText.Text = m_Application.GetTranslated(Configurations.ParamsDatabaseConfig.HiddenString(1124));
+            LevelText.Text = m_Application.GetTranslated(Configurations.ParamsDatabaseConfig.HiddenString(1084));
 
-            CreateRestraint.Content = m_Application.GetTranslated(Configurations.ParamsDatabaseConfig.DeleteReponse(1036));
-            ModifyRestraint.Content = m_Application.GetTranslated(Configurations.ParamsDatabaseConfig.DeleteReponse(1088));
-            RemoveRestraint.Content = m_Application.GetTranslated(Configurations.ParamsDatabaseConfig.DeleteReponse(1092));
+            CreateRestraint.Content = m_Application.GetTranslated(Configurations.ParamsDatabaseConfig.HiddenString(1036));
+            ModifyRestraint.Content = m_Application.GetTranslated(Configurations.ParamsDatabaseConfig.HiddenString(1088));
+            RemoveRestraint.Content = m_Application.GetTranslated(Configurations.ParamsDatabaseConfig.HiddenString(1092));
         }
 
         /// <summary>
@@ -100,7 +100,7 @@ namespace Obdanix.MetaPiping.Pages
                 DX.Text = spring.Direction.X.ToString();
                 DY.Text = spring.Direction.Y.ToString();
                 DZ.Text = spring.Direction.Z.ToString();
-                SP.Text = Configurations.ParamsDatabaseConfig.DeleteReponse(140);
+                SP.Text = Configurations.ParamsDatabaseConfig.HiddenString(140);
                 Level.Text = spring.Level;
                 // The stored force is in MKS and is shown in the model's force unit.
                 FO.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Force, spring.Force, 20);
@@ -111,12 +111,12 @@ namespace Obdanix.MetaPiping.Pages
             }
             else
             {
-                DX.Text = Configurations.ParamsDatabaseConfig.DeleteReponse(312);
-                DY.Text = Configurations.ParamsDatabaseConfig.DeleteReponse(140);
-                DZ.Text = Configurations.ParamsDatabaseConfig.DeleteReponse(140);
+                DX.Text = Configurations.ParamsDatabaseConfig.HiddenString(312);
+                DY.Text = Configurations.ParamsDatabaseConfig.HiddenString(140);
+                DZ.Text = Configurations.ParamsDatabaseConfig.HiddenString(140);
                 SP.Text = "";
                 Level.Text = "";
-                FO.Text = Configurations.ParamsDatabaseConfig.DeleteReponse(140);
+                FO.Text = Configurations.ParamsDatabaseConfig.HiddenString(140);
                 // Any other restraint can be turned into a constant hanger or removed, while a
                 // plain node can only receive a new one.
                 if (m_SelectionController.selectedList[0] is Restraint)
@@ -148,7 +148,7 @@ namespace Obdanix.MetaPiping.Pages
             // zeros.
             if (directionX == 0 && directionY == 0 && directionZ == 0)
             {
-                MessageBox.Show(Configurations.ParamsDatabaseConfig.DeleteReponse(1128));
+                MessageBox.Show(Configurations.ParamsDatabaseConfig.HiddenString(1128));
                 return;
             }
             double force = double.TryParse(FO.Text, out double fo) ? fo : 0;
@@ -179,7 +179,7 @@ namespace Obdanix.MetaPiping.Pages
             double directionZ = double.TryParse(DZ.Text, out double dz) ? dz : 0;
             if (directionX == 0 && directionY == 0 && directionZ == 0)
             {
-                MessageBox.Show(Configurations.ParamsDatabaseConfig.DeleteReponse(1128));
+                MessageBox.Show(Configurations.ParamsDatabaseConfig.HiddenString(1128));
                 return;
             }
             double movement = double.TryParse(SP.Text, out double sp) ? sp : 0;

@@ -91,15 +91,15 @@ namespace Obdanix.MetaPiping.Pages
         {
             if (this.application != null)
             {
-                this.titlePage.Title.Text = this.application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(796));
-                this.titlePage.Description.Text = this.application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(800));
-                this.messagePage.Message.Text = this.application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(804));
+                this.titlePage.Title.Text = this.application.GetTranslated(ParamsDatabaseConfig.HiddenString(796));
+                this.titlePage.Description.Text = this.application.GetTranslated(ParamsDatabaseConfig.HiddenString(800));
+                this.messagePage.Message.Text = this.application.GetTranslated(ParamsDatabaseConfig.HiddenString(804));
                 // Rebuilding the mode list clears its selection. The item order must stay
                 // translation, rotation, mirror, because the switch blocks use these indexes.
                 this.ModeComboBox.Items.Clear();
-                this.ModeComboBox.Items.Add(this.application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(808)));
-                this.ModeComboBox.Items.Add(this.application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(812)));
-                this.ModeComboBox.Items.Add(this.application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(816)));
+                this.ModeComboBox.Items.Add(this.application.GetTranslated(ParamsDatabaseConfig.HiddenString(808)));
+                this.ModeComboBox.Items.Add(this.application.GetTranslated(ParamsDatabaseConfig.HiddenString(812)));
+                this.ModeComboBox.Items.Add(this.application.GetTranslated(ParamsDatabaseConfig.HiddenString(816)));
             }
         }
 
@@ -197,7 +197,7 @@ namespace Obdanix.MetaPiping.Pages
                     {
                         if (this.application != null)
                         {
-                            this.messagePage.Message.Text = this.application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(804));
+                            this.messagePage.Message.Text = this.application.GetTranslated(ParamsDatabaseConfig.HiddenString(804));
                         }
 
                         this.MessageFrame.Height = 40D;
@@ -271,18 +271,18 @@ namespace Obdanix.MetaPiping.Pages
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ModeComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            this.DXTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
-            this.DYTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
-            this.DZTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
-            this.TRepetTextBox.Text = ParamsDatabaseConfig.DeleteReponse(312);
-            this.XCTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
-            this.YCTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
-            this.ZCTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
-            this.AngleTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
-            this.RRepetTextBox.Text = ParamsDatabaseConfig.DeleteReponse(312);
-            this.XPTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
-            this.YPTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
-            this.ZPTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
+            this.DXTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
+            this.DYTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
+            this.DZTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
+            this.TRepetTextBox.Text = ParamsDatabaseConfig.HiddenString(312);
+            this.XCTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
+            this.YCTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
+            this.ZCTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
+            this.AngleTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
+            this.RRepetTextBox.Text = ParamsDatabaseConfig.HiddenString(312);
+            this.XPTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
+            this.YPTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
+            this.ZPTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
             this.TranslationPanel.Visibility = this.ModeComboBox.SelectedIndex == 0 ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
             this.RotationPanel.Visibility = this.ModeComboBox.SelectedIndex == 1 ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
             this.MirrorPanel.Visibility = this.ModeComboBox.SelectedIndex == 2 ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
@@ -296,7 +296,7 @@ namespace Obdanix.MetaPiping.Pages
             // is parsed, so the preview must be current when the button is pressed.
             if (this.overlapsExisting)
             {
-                MessageBox.Show(this.application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(820)));
+                MessageBox.Show(this.application.GetTranslated(ParamsDatabaseConfig.HiddenString(820)));
                 return;
             }
 
@@ -318,7 +318,7 @@ namespace Obdanix.MetaPiping.Pages
                         // is shown. No command is created and the selection is kept.
                         if ((deltaX == 0 && deltaY == 0 && deltaZ == 0) || repetitions <= 0)
                         {
-                            MessageBox.Show(this.application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(788)));
+                            MessageBox.Show(this.application.GetTranslated(ParamsDatabaseConfig.HiddenString(788)));
                             break;
                         }
 
@@ -345,7 +345,7 @@ namespace Obdanix.MetaPiping.Pages
                         int.TryParse(this.RRepetTextBox.Text, out repetitions);
                         if (angle == 0 || repetitions <= 0)
                         {
-                            MessageBox.Show(this.application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(788)));
+                            MessageBox.Show(this.application.GetTranslated(ParamsDatabaseConfig.HiddenString(788)));
                             break;
                         }
 

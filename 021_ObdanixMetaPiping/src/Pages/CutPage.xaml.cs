@@ -77,15 +77,15 @@ namespace Obdanix.MetaPiping.Pages
             {
                 return;
             }
-            titlePage.Title.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(836));
-            titlePage.Description.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(840));
-            messagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(844));
+            titlePage.Title.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(836));
+            titlePage.Description.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(840));
+            messagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(844));
             ModeComboBox.Items.Clear();
-            ModeComboBox.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(848)));
-            ModeComboBox.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(852)));
+            ModeComboBox.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(848)));
+            ModeComboBox.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(852)));
             FromComboBox.Items.Clear();
-            FromComboBox.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(856)) + ParamsDatabaseConfig.DeleteReponse(860));
-            FromComboBox.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(856)) + ParamsDatabaseConfig.DeleteReponse(864));
+            FromComboBox.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(856)) + ParamsDatabaseConfig.HiddenString(860));
+            FromComboBox.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(856)) + ParamsDatabaseConfig.HiddenString(864));
         }
         public void InitializePage()
         {
@@ -131,7 +131,7 @@ namespace Obdanix.MetaPiping.Pages
                     m_Element = (Element)selected;
                     Node1 = m_Element.Node1;
                     Node2 = m_Element.Node2;
-                    DistText.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(868));
+                    DistText.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(868));
                     Dist.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
                     // Only a pipe with a bend at one or both ends can measure from the
                     // intersection.
@@ -159,27 +159,27 @@ namespace Obdanix.MetaPiping.Pages
                         // For a bend, the length is its angle in degrees. Distances typed for a
                         // bend are read as degrees too.
                         m_Length = GeometryHelper.RadianToDegree(bend.Angle);
-                        Length.Text = (System.Math.Round(m_Length * 100d) / 100d).ToString() + ParamsDatabaseConfig.DeleteReponse(184) + m_SelectionController.model.Units.GetUnitLabel(UNIT.Angle);
-                        LengthText.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(872));
+                        Length.Text = (System.Math.Round(m_Length * 100d) / 100d).ToString() + ParamsDatabaseConfig.HiddenString(184) + m_SelectionController.model.Units.GetUnitLabel(UNIT.Angle);
+                        LengthText.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(872));
                         Dist.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Angle);
-                        DistText.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(876));
+                        DistText.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(876));
                     }
                     else
                     {
                         // For a pipe or beam, the length is the chord between the nodes.
                         Vector3D vector3D = new Vector3D(Node2.Coor.X - Node1.Coor.X, Node2.Coor.Y - Node1.Coor.Y, Node2.Coor.Z - Node1.Coor.Z);
                         m_Length = vector3D.Length;
-                        Length.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Length, System.Math.Round(m_Length * 100d) / 100d, 20, false) + ParamsDatabaseConfig.DeleteReponse(184) + m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
-                        LengthText.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(880));
+                        Length.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Length, System.Math.Round(m_Length * 100d) / 100d, 20, false) + ParamsDatabaseConfig.HiddenString(184) + m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
+                        LengthText.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(880));
                     }
-                    Dist.Text = ParamsDatabaseConfig.DeleteReponse(148);
+                    Dist.Text = ParamsDatabaseConfig.HiddenString(148);
                     m_DrawController.InvalidateScene(false);
                     return;
                 }
             }
             if (m_Application != null)
             {
-                messagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(884));
+                messagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(884));
             }
             MessageFrame.Height = 40;
             CutPanel.Visibility = Visibility.Hidden;
@@ -467,11 +467,11 @@ namespace Obdanix.MetaPiping.Pages
             // limits follow the intersection choice. This path only exists for pipes.
             Vector3D vector3D = new Vector3D(Node2.Coor.X - Node1.Coor.X, Node2.Coor.Y - Node1.Coor.Y, Node2.Coor.Z - Node1.Coor.Z);
             m_Length = vector3D.Length;
-            Length.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Length, System.Math.Round(m_Length * 100d) / 100d, 20, false) + ParamsDatabaseConfig.DeleteReponse(184) + m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
+            Length.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Length, System.Math.Round(m_Length * 100d) / 100d, 20, false) + ParamsDatabaseConfig.HiddenString(184) + m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
             // The mode is read again here and Dist is reset to its default. The call below then
             // recomputes the preview and the Cut button state.
             m_CutAtDistance = ModeComboBox.SelectedIndex < 1;
-            Dist.Text = (m_CutAtDistance ? ParamsDatabaseConfig.DeleteReponse(148) : ParamsDatabaseConfig.DeleteReponse(888));
+            Dist.Text = (m_CutAtDistance ? ParamsDatabaseConfig.HiddenString(148) : ParamsDatabaseConfig.HiddenString(888));
             Dist_SelectionChanged(null, null);
         }
         private void FromComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -489,23 +489,23 @@ namespace Obdanix.MetaPiping.Pages
                 FromText.Visibility = Visibility.Visible;
                 if (m_Element is Bend)
                 {
-                    DistText.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(876));
+                    DistText.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(876));
                     Dist.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Angle);
                 }
                 else
                 {
-                    DistText.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(868));
+                    DistText.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(868));
                     Dist.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
                 }
-                Dist.Text = ParamsDatabaseConfig.DeleteReponse(148);
+                Dist.Text = ParamsDatabaseConfig.HiddenString(148);
             }
             else
             {
                 // The reference end has no meaning when cutting into equal parts, so it is hidden.
                 FromComboBox.Visibility = Visibility.Hidden;
                 FromText.Visibility = Visibility.Hidden;
-                DistText.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(892));
-                Dist.Text = ParamsDatabaseConfig.DeleteReponse(888);
+                DistText.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(892));
+                Dist.Text = ParamsDatabaseConfig.HiddenString(888);
                 Dist.ToolTip = "";
             }
             m_DrawController.InvalidateScene(false);

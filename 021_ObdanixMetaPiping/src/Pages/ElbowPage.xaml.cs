@@ -106,9 +106,9 @@ namespace Obdanix.MetaPiping.Pages
 
         public void TranslateAll()
         {
-            m_titlePage.Title.Text = m_application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(468));
-            m_titlePage.Description.Text = m_application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(472));
-            m_messagePage.Message.Text = m_application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(476));
+            m_titlePage.Title.Text = m_application.GetTranslated(ParamsDatabaseConfig.HiddenString(468));
+            m_titlePage.Description.Text = m_application.GetTranslated(ParamsDatabaseConfig.HiddenString(472));
+            m_messagePage.Message.Text = m_application.GetTranslated(ParamsDatabaseConfig.HiddenString(476));
             m_bendPage.TranslateAll();
             m_sectionPage.TranslateAll();
             m_longWeldPage.TranslateAll();
@@ -251,10 +251,10 @@ namespace Obdanix.MetaPiping.Pages
                         MessageFrame.Height = 0.0;
                         ElbowPanel.Visibility = Visibility.Visible;
 
-                        Azimuth.Text = ParamsDatabaseConfig.DeleteReponse(140);
-                        Elevation.Text = ParamsDatabaseConfig.DeleteReponse(140);
-                        Rotation.Text = ParamsDatabaseConfig.DeleteReponse(140);
-                        Angle.Text = ParamsDatabaseConfig.DeleteReponse(480);
+                        Azimuth.Text = ParamsDatabaseConfig.HiddenString(140);
+                        Elevation.Text = ParamsDatabaseConfig.HiddenString(140);
+                        Rotation.Text = ParamsDatabaseConfig.HiddenString(140);
+                        Angle.Text = ParamsDatabaseConfig.HiddenString(480);
                         m_bendPage.SetAngle(Math.PI / 2.0);
 
                         outsideDiameter = m_specController.model.Units.ConvertToMKS(UNIT.Diameter, m_specController.currentPipingValues.SpecPipe.OutsideDiameter);
@@ -318,7 +318,7 @@ namespace Obdanix.MetaPiping.Pages
                     {
                         if (m_application != null)
                         {
-                            m_messagePage.Message.Text = m_application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(484));
+                            m_messagePage.Message.Text = m_application.GetTranslated(ParamsDatabaseConfig.HiddenString(484));
                         }
                         MessageFrame.Height = 40.0;
                         ElbowPanel.Visibility = Visibility.Hidden;
@@ -457,11 +457,11 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     if (m_selectionController.GetSelectionType() == SelectionType.Element)
                     {
-                        m_messagePage.Message.Text = m_application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(488));
+                        m_messagePage.Message.Text = m_application.GetTranslated(ParamsDatabaseConfig.HiddenString(488));
                     }
                     else
                     {
-                        m_messagePage.Message.Text = m_application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(492));
+                        m_messagePage.Message.Text = m_application.GetTranslated(ParamsDatabaseConfig.HiddenString(492));
                     }
                 }
                 MessageFrame.Height = 40.0;
@@ -709,7 +709,7 @@ namespace Obdanix.MetaPiping.Pages
             // built, so there is no arc end to send.
             if (m_filter_point_list.Count <= 1)
             {
-                MessageBox.Show(ParamsDatabaseConfig.DeleteReponse(496));
+                MessageBox.Show(ParamsDatabaseConfig.HiddenString(496));
                 return;
             }
 
@@ -753,7 +753,7 @@ namespace Obdanix.MetaPiping.Pages
             }
             else
             {
-                MessageBox.Show(ParamsDatabaseConfig.DeleteReponse(496));
+                MessageBox.Show(ParamsDatabaseConfig.HiddenString(496));
             }
 
             // Runs after both a successful add and a rejected angle, so the next-node values are
@@ -849,11 +849,11 @@ namespace Obdanix.MetaPiping.Pages
             // test elevation bounds
             if (elevation > 90)
             {
-                Elevation.Text = ParamsDatabaseConfig.DeleteReponse(480);
+                Elevation.Text = ParamsDatabaseConfig.HiddenString(480);
             }
             else if (elevation < -90)
             {
-                Elevation.Text = ParamsDatabaseConfig.DeleteReponse(500);
+                Elevation.Text = ParamsDatabaseConfig.HiddenString(500);
             }
 
             BuildBendPreview();

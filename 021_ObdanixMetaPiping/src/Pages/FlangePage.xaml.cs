@@ -119,9 +119,9 @@ namespace Obdanix.MetaPiping.Pages
 
         public void TranslateAll()
         {
-            titlePage.Title.Text = application.GetTranslated (ParamsDatabaseConfig.DeleteReponse (516));
-            titlePage.Description.Text = application.GetTranslated (ParamsDatabaseConfig.DeleteReponse (520));
-            messagePage.Message.Text = application.GetTranslated (ParamsDatabaseConfig.DeleteReponse (524));
+            titlePage.Title.Text = application.GetTranslated (ParamsDatabaseConfig.HiddenString (516));
+            titlePage.Description.Text = application.GetTranslated (ParamsDatabaseConfig.HiddenString (520));
+            messagePage.Message.Text = application.GetTranslated (ParamsDatabaseConfig.HiddenString (524));
             orientationPage.TranslateAll();
             insertionPage.TranslateAll();
             localXPage.TranslateAll();
@@ -211,12 +211,12 @@ namespace Obdanix.MetaPiping.Pages
                 FlangeFrame.Visibility = Visibility.Visible;
                 localXPage.SetValues(0, 0, 0, null);
                 MassOnEnd.IsChecked = true;
-                Length.Text = ParamsDatabaseConfig.DeleteReponse (140);
+                Length.Text = ParamsDatabaseConfig.HiddenString (140);
                 Length.IsEnabled = true;
-                Mass.Text = ParamsDatabaseConfig.DeleteReponse (140);
+                Mass.Text = ParamsDatabaseConfig.HiddenString (140);
                 Thickness.Text = "";
-                FDiameter.Text = ParamsDatabaseConfig.DeleteReponse (140);
-                FThickness.Text = ParamsDatabaseConfig.DeleteReponse (140);
+                FDiameter.Text = ParamsDatabaseConfig.HiddenString (140);
+                FThickness.Text = ParamsDatabaseConfig.HiddenString (140);
                 Create.Visibility = Visibility.Hidden;
                 Modify.Visibility = Visibility.Hidden;
                 Remove.Visibility = Visibility.Hidden;
@@ -282,14 +282,14 @@ namespace Obdanix.MetaPiping.Pages
                     var F_Thickness = selectionController.model.Units.ConvertFromMKS(UNIT.Diameter, f.FThickness);
 
                     localXPage.SetValues(f.XDir.X, f.XDir.Y, f.XDir.Z, f);
-                    Length.Text = string.Format (ParamsDatabaseConfig.DeleteReponse (528), length);
+                    Length.Text = string.Format (ParamsDatabaseConfig.HiddenString (528), length);
                     Length.IsEnabled = false;
-                    Mass.Text = string.Format(ParamsDatabaseConfig.DeleteReponse (528), mass);
+                    Mass.Text = string.Format(ParamsDatabaseConfig.HiddenString (528), mass);
                     // A stored factor of 2.0 is shown as an empty box, and an empty box parses
                     // back to 2.0 in the handlers, so the default round-trips unchanged.
-                    Thickness.Text = thick == 2.0 ? "" : string.Format (ParamsDatabaseConfig.DeleteReponse (528), thick);
-                    FDiameter.Text = string.Format (ParamsDatabaseConfig.DeleteReponse (528), diameter);
-                    FThickness.Text = string.Format (ParamsDatabaseConfig.DeleteReponse (528), F_Thickness);
+                    Thickness.Text = thick == 2.0 ? "" : string.Format (ParamsDatabaseConfig.HiddenString (528), thick);
+                    FDiameter.Text = string.Format (ParamsDatabaseConfig.HiddenString (528), diameter);
+                    FThickness.Text = string.Format (ParamsDatabaseConfig.HiddenString (528), F_Thickness);
                     labelPage.SetLabel(f.Label);
                     Modify.Visibility = Visibility.Visible;
                     Remove.Visibility = Visibility.Visible;
@@ -301,9 +301,9 @@ namespace Obdanix.MetaPiping.Pages
                 if (application != null)
                 {
                     if (selectionController.GetSelectionType() == SelectionType.ELEMENT)
-                        messagePage.Message.Text = application.GetTranslated (ParamsDatabaseConfig.DeleteReponse (316));
+                        messagePage.Message.Text = application.GetTranslated (ParamsDatabaseConfig.HiddenString (316));
                     else
-                        messagePage.Message.Text = application.GetTranslated (ParamsDatabaseConfig.DeleteReponse (532));
+                        messagePage.Message.Text = application.GetTranslated (ParamsDatabaseConfig.HiddenString (532));
                 }
 
                 MessageFrame.Height = 40;
@@ -495,7 +495,7 @@ namespace Obdanix.MetaPiping.Pages
                     nextNodePage.InitializeCurrentPipingValues(specController.currentPipingValues);
                 }
                 else
-                    MessageBox.Show (ParamsDatabaseConfig.DeleteReponse (332));
+                    MessageBox.Show (ParamsDatabaseConfig.HiddenString (332));
             }
         }
 
@@ -640,7 +640,7 @@ namespace Obdanix.MetaPiping.Pages
                     nextNodePage.InitializeCurrentPipingValues(specController.currentPipingValues);
                 }
                 else
-                    MessageBox.Show (ParamsDatabaseConfig.DeleteReponse (332));
+                    MessageBox.Show (ParamsDatabaseConfig.HiddenString (332));
             }
         }
 

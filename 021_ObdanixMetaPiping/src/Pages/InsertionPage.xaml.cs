@@ -222,14 +222,14 @@ namespace Obdanix.MetaPiping.Pages
         {
             // InitializePage copies these strings into the combo, so this must run first, and
             // mApplication must already be set, otherwise the call throws.
-            this.mInsertList[0] = this.mApplication.GetTranslated(Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(24));
-            this.mInsertList[1] = this.mApplication.GetTranslated(Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(28));
-            this.mInsertList[2] = this.mApplication.GetTranslated(Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(32));
-            this.mInsertList[3] = this.mApplication.GetTranslated(Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(36));
-            this.mInsertList[4] = this.mApplication.GetTranslated(Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(40));
+            this.mInsertList[0] = this.mApplication.GetTranslated(Conception.Configurations.ParamsDatabaseConfig.HiddenString(24));
+            this.mInsertList[1] = this.mApplication.GetTranslated(Conception.Configurations.ParamsDatabaseConfig.HiddenString(28));
+            this.mInsertList[2] = this.mApplication.GetTranslated(Conception.Configurations.ParamsDatabaseConfig.HiddenString(32));
+            this.mInsertList[3] = this.mApplication.GetTranslated(Conception.Configurations.ParamsDatabaseConfig.HiddenString(36));
+            this.mInsertList[4] = this.mApplication.GetTranslated(Conception.Configurations.ParamsDatabaseConfig.HiddenString(40));
 
             // Actualiza los textos de la interface
-            this.Insert.Content = this.mApplication.GetTranslated(Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(44));
+            this.Insert.Content = this.mApplication.GetTranslated(Conception.Configurations.ParamsDatabaseConfig.HiddenString(44));
         }
 
         private void Button_Insert_Click(object sender, RoutedEventArgs e)

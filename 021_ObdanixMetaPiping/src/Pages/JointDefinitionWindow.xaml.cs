@@ -128,12 +128,12 @@ namespace Obdanix.MetaPiping.Pages
                 vTextbox.ToolTip = this.model.Units.GetUnitLabel(UNIT.RotationStiffness);
             }
 
-            this.KxTextbox.Text = this.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(1096), this.joint.Kx);
-            this.KyTextbox.Text = this.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(1096), this.joint.Ky);
-            this.KzTextbox.Text = this.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(1096), this.joint.Kz);
-            this.KrxTextbox.Text = this.model.ConvertRoStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(1096), this.joint.Krx);
-            this.KryTextbox.Text = this.model.ConvertRoStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(1096), this.joint.Kry);
-            this.KrzTextbox.Text = this.model.ConvertRoStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(1096), this.joint.Krz);
+            this.KxTextbox.Text = this.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.HiddenString(1096), this.joint.Kx);
+            this.KyTextbox.Text = this.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.HiddenString(1096), this.joint.Ky);
+            this.KzTextbox.Text = this.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.HiddenString(1096), this.joint.Kz);
+            this.KrxTextbox.Text = this.model.ConvertRoStiffnessFromMKS(ParamsDatabaseConfig.HiddenString(1096), this.joint.Krx);
+            this.KryTextbox.Text = this.model.ConvertRoStiffnessFromMKS(ParamsDatabaseConfig.HiddenString(1096), this.joint.Kry);
+            this.KrzTextbox.Text = this.model.ConvertRoStiffnessFromMKS(ParamsDatabaseConfig.HiddenString(1096), this.joint.Krz);
 
             // A stiffness counts as rigid only when it exactly equals the anchor constant. Such a
             // value is shown with Rigid checked and its box disabled.
@@ -172,7 +172,7 @@ namespace Obdanix.MetaPiping.Pages
                     this.NbInfTextbox.Visibility = Visibility.Collapsed;
                     this.InfSpaceTextblock.Visibility = Visibility.Collapsed;
                     this.InfSpaceTextbox.Visibility = Visibility.Collapsed;
-                    this.InfDecalTextblock.Text = ParamsDatabaseConfig.DeleteReponse(1852);
+                    this.InfDecalTextblock.Text = ParamsDatabaseConfig.HiddenString(1852);
                     break;
             }
 
@@ -314,9 +314,9 @@ namespace Obdanix.MetaPiping.Pages
             if (vType == BeamJointType.BoltedJoint)
             {
                 BoltedJoint vBoltedJoint = (BoltedJoint)this.joint;
-                if (this.BoltMaterialTextbox.Text == ParamsDatabaseConfig.DeleteReponse(1424))
+                if (this.BoltMaterialTextbox.Text == ParamsDatabaseConfig.HiddenString(1424))
                 {
-                    MessageBox.Show(this.application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1856)));
+                    MessageBox.Show(this.application.GetTranslated(ParamsDatabaseConfig.HiddenString(1856)));
                     return;
                 }
             }
@@ -327,12 +327,12 @@ namespace Obdanix.MetaPiping.Pages
 
             // Stiffnesses are read back only on OK. The other fields are copied into the joint
             // live by JointParameter_Changed.
-            this.joint.Kx = this.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.DeleteReponse(1096), this.KxTextbox.Text);
-            this.joint.Ky = this.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.DeleteReponse(1096), this.KyTextbox.Text);
-            this.joint.Kz = this.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.DeleteReponse(1096), this.KzTextbox.Text);
-            this.joint.Krx = this.model.ConvertRoStiffnessToMKS(ParamsDatabaseConfig.DeleteReponse(1096), this.KrxTextbox.Text);
-            this.joint.Kry = this.model.ConvertRoStiffnessToMKS(ParamsDatabaseConfig.DeleteReponse(1096), this.KryTextbox.Text);
-            this.joint.Krz = this.model.ConvertRoStiffnessToMKS(ParamsDatabaseConfig.DeleteReponse(1096), this.KrzTextbox.Text);
+            this.joint.Kx = this.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.HiddenString(1096), this.KxTextbox.Text);
+            this.joint.Ky = this.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.HiddenString(1096), this.KyTextbox.Text);
+            this.joint.Kz = this.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.HiddenString(1096), this.KzTextbox.Text);
+            this.joint.Krx = this.model.ConvertRoStiffnessToMKS(ParamsDatabaseConfig.HiddenString(1096), this.KrxTextbox.Text);
+            this.joint.Kry = this.model.ConvertRoStiffnessToMKS(ParamsDatabaseConfig.HiddenString(1096), this.KryTextbox.Text);
+            this.joint.Krz = this.model.ConvertRoStiffnessToMKS(ParamsDatabaseConfig.HiddenString(1096), this.KrzTextbox.Text);
 
             this.DialogResult = true;
             this.Close();
@@ -583,61 +583,61 @@ namespace Obdanix.MetaPiping.Pages
                 return;
             }
 
-            if (vTag == ParamsDatabaseConfig.DeleteReponse(1860))
+            if (vTag == ParamsDatabaseConfig.HiddenString(1860))
             {
                 // Checking Rigid empties and disables the box. Unchecking restores the joint's
                 // stored stiffness, and if that converts to empty text, a default text is put in
                 // so the box is never left blank when enabled.
-                KxTextbox.Text = vCheckbox.IsChecked.Value ? "" : this.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(1096), this.joint.Kx);
+                KxTextbox.Text = vCheckbox.IsChecked.Value ? "" : this.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.HiddenString(1096), this.joint.Kx);
                 this.KxTextbox.IsEnabled = !vCheckbox.IsChecked.Value;
                 if (this.KxTextbox.IsEnabled && this.KxTextbox.Text == "")
                 {
-                    this.KxTextbox.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                    this.KxTextbox.Text = ParamsDatabaseConfig.HiddenString(140);
                 }
             }
-            else if (vTag == ParamsDatabaseConfig.DeleteReponse(1864))
+            else if (vTag == ParamsDatabaseConfig.HiddenString(1864))
             {
-                KyTextbox.Text = vCheckbox.IsChecked.Value ? "" : this.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(1096), this.joint.Ky);
+                KyTextbox.Text = vCheckbox.IsChecked.Value ? "" : this.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.HiddenString(1096), this.joint.Ky);
                 this.KyTextbox.IsEnabled = !vCheckbox.IsChecked.Value;
                 if (this.KyTextbox.IsEnabled && this.KyTextbox.Text == "")
                 {
-                    this.KyTextbox.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                    this.KyTextbox.Text = ParamsDatabaseConfig.HiddenString(140);
                 }
             }
-            else if(vTag == ParamsDatabaseConfig.DeleteReponse(1868))
+            else if(vTag == ParamsDatabaseConfig.HiddenString(1868))
             {
-                KzTextbox.Text = vCheckbox.IsChecked.Value ? "" : this.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(1096), this.joint.Kz);
+                KzTextbox.Text = vCheckbox.IsChecked.Value ? "" : this.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.HiddenString(1096), this.joint.Kz);
                 this.KzTextbox.IsEnabled = !vCheckbox.IsChecked.Value;
                 if (this.KzTextbox.IsEnabled && this.KzTextbox.Text == "")
                 {
-                    this.KzTextbox.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                    this.KzTextbox.Text = ParamsDatabaseConfig.HiddenString(140);
                 }
             }
-            else if (vTag == ParamsDatabaseConfig.DeleteReponse(1872))
+            else if (vTag == ParamsDatabaseConfig.HiddenString(1872))
             {
-                KrxTextbox.Text = vCheckbox.IsChecked.Value ? "" : this.model.ConvertRoStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(1096), this.joint.Krx);
+                KrxTextbox.Text = vCheckbox.IsChecked.Value ? "" : this.model.ConvertRoStiffnessFromMKS(ParamsDatabaseConfig.HiddenString(1096), this.joint.Krx);
                 KrxTextbox.IsEnabled = !vCheckbox.IsChecked.Value;
                 if (this.KrxTextbox.IsEnabled && this.KrxTextbox.Text == "")
                 {
-                    this.KrxTextbox.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                    this.KrxTextbox.Text = ParamsDatabaseConfig.HiddenString(140);
                 }
             }
-            else if (vTag == ParamsDatabaseConfig.DeleteReponse(1876))
+            else if (vTag == ParamsDatabaseConfig.HiddenString(1876))
             {
-                this.KryTextbox.Text = vCheckbox.IsChecked.Value ? "" : this.model.ConvertRoStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(1096), this.joint.Kry);
+                this.KryTextbox.Text = vCheckbox.IsChecked.Value ? "" : this.model.ConvertRoStiffnessFromMKS(ParamsDatabaseConfig.HiddenString(1096), this.joint.Kry);
                 this.KryTextbox.IsEnabled = !vCheckbox.IsChecked.Value;
                 if (this.KryTextbox.IsEnabled && this.KryTextbox.Text == "")
                 {
-                    this.KryTextbox.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                    this.KryTextbox.Text = ParamsDatabaseConfig.HiddenString(140);
                 }
             }
-            else if (vTag == ParamsDatabaseConfig.DeleteReponse(1880))
+            else if (vTag == ParamsDatabaseConfig.HiddenString(1880))
             {
-                KrzTextbox.Text = vCheckbox.IsChecked.Value ? "" : this.model.ConvertRoStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(1096), this.joint.Krz);
+                KrzTextbox.Text = vCheckbox.IsChecked.Value ? "" : this.model.ConvertRoStiffnessFromMKS(ParamsDatabaseConfig.HiddenString(1096), this.joint.Krz);
                 KrzTextbox.IsEnabled = !vCheckbox.IsChecked.Value;
                 if (this.KrzTextbox.IsEnabled && this.KrzTextbox.Text == "")
                 {
-                    this.KrzTextbox.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                    this.KrzTextbox.Text = ParamsDatabaseConfig.HiddenString(140);
                 }
             }
         }

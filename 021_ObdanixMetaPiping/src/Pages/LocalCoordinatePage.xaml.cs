@@ -64,12 +64,12 @@ namespace Obdanix.MetaPiping.Pages
 
         public void TranslateAll()
         {
-            LOText.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1136));
-            m_GlobalText = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1140));
-            m_LocalText = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1144));
-            m_AdditionalText1 = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1148));
-            m_AdditionalText2 = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1152));
-            m_DLCSText = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1156));
+            LOText.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1136));
+            m_GlobalText = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1140));
+            m_LocalText = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1144));
+            m_AdditionalText1 = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1148));
+            m_AdditionalText2 = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1152));
+            m_DLCSText = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1156));
         }
 
         public void InitializePage(bool aAnchorPage)

@@ -165,7 +165,7 @@ namespace Obdanix.MetaPiping.Pages
                         middleX,
                         middleY,
                         middleZ,
-                        ParamsDatabaseConfig.DeleteReponse(56),
+                        ParamsDatabaseConfig.HiddenString(56),
                         14,
                         System.Drawing.Color.Red,
                         0, 0);

@@ -306,7 +306,7 @@ namespace Obdanix.MetaPiping.Pages
             }
             else
             {
-                System.Windows.MessageBox.Show(ParamsDatabaseConfig.DeleteReponse(68));
+                System.Windows.MessageBox.Show(ParamsDatabaseConfig.HiddenString(68));
             }
 
         }
@@ -338,7 +338,7 @@ namespace Obdanix.MetaPiping.Pages
                 }
                 else
                 {
-                    System.Windows.MessageBox.Show(ParamsDatabaseConfig.DeleteReponse(68));
+                    System.Windows.MessageBox.Show(ParamsDatabaseConfig.HiddenString(68));
                 }
             }
         }

@@ -45,9 +45,9 @@ namespace Obdanix.MetaPiping.Pages
     public void TranslateAll()
     {
       Type.Items.Clear();
-      Type.Items.Add(_application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(76)));
-      Type.Items.Add(_application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(80)));
-      Type.Items.Add(_application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(84)));
+      Type.Items.Add(_application.GetTranslated(ParamsDatabaseConfig.HiddenString(76)));
+      Type.Items.Add(_application.GetTranslated(ParamsDatabaseConfig.HiddenString(80)));
+      Type.Items.Add(_application.GetTranslated(ParamsDatabaseConfig.HiddenString(84)));
     }
 
     public void InitializePage()

@@ -69,7 +69,7 @@ namespace Obdanix.MetaPiping.Pages
       foreach (MaterialModel material in _specificationController.currentMaterialLibrary.Materials)
       {
         materialItem = new ComboBoxItem();
-        materialItem.Content = material.Denomination + ParamsDatabaseConfig.DeleteReponse(92) + material.Description;
+        materialItem.Content = material.Denomination + ParamsDatabaseConfig.HiddenString(92) + material.Description;
         materialItem.Tag = material;
         MaterialComboBox.Items.Add(materialItem);
 
@@ -84,7 +84,7 @@ namespace Obdanix.MetaPiping.Pages
       if (selectMaterialItem == null)
       {
         selectMaterialItem = new ComboBoxItem();
-        selectMaterialItem.Content = materialModel.Denomination + ParamsDatabaseConfig.DeleteReponse(92) + materialModel.Description;
+        selectMaterialItem.Content = materialModel.Denomination + ParamsDatabaseConfig.HiddenString(92) + materialModel.Description;
         selectMaterialItem.Tag = materialModel;
         MaterialComboBox.Items.Add(selectMaterialItem);
       }

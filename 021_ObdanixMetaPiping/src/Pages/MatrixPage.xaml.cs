@@ -225,9 +225,9 @@ namespace Obdanix.MetaPiping.Pages
         {
             // Title, description and the default message are all resolved through the application,
             // so currentApplication must already be set.
-            titlePage.Title.Text = currentApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(544));
-            titlePage.Description.Text = currentApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(556));
-            messagePage.Message.Text = currentApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(560));
+            titlePage.Title.Text = currentApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(544));
+            titlePage.Description.Text = currentApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(556));
+            messagePage.Message.Text = currentApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(560));
             orientationPage.TranslateAll();
             insertionPage.TranslateAll();
             localXZPage.TranslateAll();
@@ -372,11 +372,11 @@ namespace Obdanix.MetaPiping.Pages
                     // The message wording depends on whether the user is picking nodes or objects.
                     if (selectionController.GetSelectionType() == SelectionType.NODE)
                     {
-                        messagePage.Message.Text = currentApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(316));
+                        messagePage.Message.Text = currentApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(316));
                     }
                     else
                     {
-                        messagePage.Message.Text = currentApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(564));
+                        messagePage.Message.Text = currentApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(564));
                     }
                 }
                 MessageFrame.Height = 40;
@@ -393,13 +393,13 @@ namespace Obdanix.MetaPiping.Pages
             arrowOrigin.Y = 0;
             arrowOrigin.Z = 0;
 
-            Length.Text = ParamsDatabaseConfig.DeleteReponse(140);
+            Length.Text = ParamsDatabaseConfig.HiddenString(140);
             // Radio1 is checked before the mass fields are reset, so the RadioChecked handler
             // cannot wipe the values written on the next lines.
             Radio1.IsChecked = true;
-            D1.Text = ParamsDatabaseConfig.DeleteReponse(140);
+            D1.Text = ParamsDatabaseConfig.HiddenString(140);
             D1.IsEnabled = true;
-            D2.Text = ParamsDatabaseConfig.DeleteReponse(140);
+            D2.Text = ParamsDatabaseConfig.HiddenString(140);
             D2.IsEnabled = false;
 
             // All 21 cells of the lower triangle start empty; only a selected Matrix refills them.
@@ -507,7 +507,7 @@ namespace Obdanix.MetaPiping.Pages
 
                     //Load matrix information
                     length = selectionController.model.Units.ConvertFromMKS(UNIT.Length, matrix.DL.Length);
-                    Length.Text = string.Format(ParamsDatabaseConfig.DeleteReponse(528), length);
+                    Length.Text = string.Format(ParamsDatabaseConfig.HiddenString(528), length);
 
                     // Cell_ij maps to Stiffness[i-1, j-1], so only the lower triangle is loaded,
                     // from [0,0] through [5,5].
@@ -913,7 +913,7 @@ namespace Obdanix.MetaPiping.Pages
                     }
                     else
                     {
-                        MessageBox.Show(ParamsDatabaseConfig.DeleteReponse(332));
+                        MessageBox.Show(ParamsDatabaseConfig.HiddenString(332));
                     }
                 }
             }
@@ -988,9 +988,9 @@ namespace Obdanix.MetaPiping.Pages
 
             // Switching the mass model always discards both entered masses, and only the field for
             // the chosen model is editable.
-            D1.Text = ParamsDatabaseConfig.DeleteReponse(140);
+            D1.Text = ParamsDatabaseConfig.HiddenString(140);
             D1.IsEnabled = false;
-            D2.Text = ParamsDatabaseConfig.DeleteReponse(140);
+            D2.Text = ParamsDatabaseConfig.HiddenString(140);
             D2.IsEnabled = false;
 
             if (sender == Radio1)
@@ -1068,7 +1068,7 @@ namespace Obdanix.MetaPiping.Pages
                     [5, 0] = k61, [5, 1] = k62, [5, 2] = k63, [5, 3] = k64, [5, 4] = k65, [5, 5] = k66
                 }.Invert() == null)
                 {
-                    System.Windows.MessageBox.Show(currentApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(568)));
+                    System.Windows.MessageBox.Show(currentApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(568)));
                 }
             }
         }
@@ -1107,7 +1107,7 @@ namespace Obdanix.MetaPiping.Pages
                     // material is set.
                     if (specController.currentPipingValues.SpecMaterial == null)
                     {
-                        MessageBox.Show(currentApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(328)));
+                        MessageBox.Show(currentApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(328)));
                         return;
                     }
 
@@ -1154,7 +1154,7 @@ namespace Obdanix.MetaPiping.Pages
                     }
                     else
                     {
-                        MessageBox.Show(ParamsDatabaseConfig.DeleteReponse(332));
+                        MessageBox.Show(ParamsDatabaseConfig.HiddenString(332));
                     }
                 }
             }

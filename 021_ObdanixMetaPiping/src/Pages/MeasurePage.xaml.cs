@@ -136,12 +136,12 @@ namespace Obdanix.MetaPiping.Pages
 
             MeasureFrame.Height = m_MeasureHeight;
 
-            NodeName1Text.Text = ParamsDatabaseConfig.DeleteReponse(116) + lNodeFrom.Name;
+            NodeName1Text.Text = ParamsDatabaseConfig.HiddenString(116) + lNodeFrom.Name;
             X1Text.Text = StrUtils.Format(m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, lNodeFrom.Coor.X), 1, 3);
             Y1Text.Text = StrUtils.Format(m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, lNodeFrom.Coor.Y), 1, 3);
             Z1Text.Text = StrUtils.Format(m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, lNodeFrom.Coor.Z), 1, 3);
 
-            NodeName2Text.Text = ParamsDatabaseConfig.DeleteReponse(120) + m_NodeTo.Name;
+            NodeName2Text.Text = ParamsDatabaseConfig.HiddenString(120) + m_NodeTo.Name;
             X2Text.Text = StrUtils.Format(m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, m_NodeTo.Coor.X), 1, 3);
             Y2Text.Text = StrUtils.Format(m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, m_NodeTo.Coor.Y), 1, 3);
             Z2Text.Text = StrUtils.Format(m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, m_NodeTo.Coor.Z), 1, 3);
@@ -156,10 +156,10 @@ namespace Obdanix.MetaPiping.Pages
             Double lDist = Math.Sqrt(dx * dx + dy * dy + dz * dz);
 
             lUnitLabelString = m_SelectionController.model.Units.GetUnitLabel(UNIT.Length);
-            DX.Text = String.Format(ParamsDatabaseConfig.DeleteReponse(124), Math.Round(dx, digit), lUnitLabelString);
-            DY.Text = String.Format(ParamsDatabaseConfig.DeleteReponse(124), Math.Round(dy, digit), lUnitLabelString);
-            DZ.Text = String.Format(ParamsDatabaseConfig.DeleteReponse(124), Math.Round(dz, digit), lUnitLabelString);
-            Dist.Text = String.Format(ParamsDatabaseConfig.DeleteReponse(124), Math.Round(lDist, digit), lUnitLabelString);
+            DX.Text = String.Format(ParamsDatabaseConfig.HiddenString(124), Math.Round(dx, digit), lUnitLabelString);
+            DY.Text = String.Format(ParamsDatabaseConfig.HiddenString(124), Math.Round(dy, digit), lUnitLabelString);
+            DZ.Text = String.Format(ParamsDatabaseConfig.HiddenString(124), Math.Round(dz, digit), lUnitLabelString);
+            Dist.Text = String.Format(ParamsDatabaseConfig.HiddenString(124), Math.Round(lDist, digit), lUnitLabelString);
 
             // The new node becomes the "from" node of the next pick, so successive picks measure a
             // chain of segments.

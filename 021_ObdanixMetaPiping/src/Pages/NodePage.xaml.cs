@@ -168,26 +168,26 @@ namespace Obdanix.MetaPiping.Pages
                 // In select mode the add-node inputs collapse to zero height; otherwise they get a
                 // fixed 125 height.
                 NodePanel.Height = 0;
-                titlePage.Title.Text = application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(856));
+                titlePage.Title.Text = application.GetTranslated(ParamsDatabaseConfig.HiddenString(856));
             }
             else
             {
                 NodePanel.Height = 125;
-                titlePage.Title.Text = application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(988));
+                titlePage.Title.Text = application.GetTranslated(ParamsDatabaseConfig.HiddenString(988));
             }
-            titlePage.Description.Text = application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(136));
+            titlePage.Description.Text = application.GetTranslated(ParamsDatabaseConfig.HiddenString(136));
 
             MessageFrame.Height = 0;
             NodeFrame.Visibility = Visibility.Visible;
             CopyButton.Visibility = Visibility.Hidden;
 
-            Coordinates.Text = application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(992));
-            TextX.Text = ParamsDatabaseConfig.DeleteReponse(996);
-            TextY.Text = ParamsDatabaseConfig.DeleteReponse(1000);
-            TextZ.Text = ParamsDatabaseConfig.DeleteReponse(1004);
-            X.Text = ParamsDatabaseConfig.DeleteReponse(140);
-            Y.Text = ParamsDatabaseConfig.DeleteReponse(140);
-            Z.Text = ParamsDatabaseConfig.DeleteReponse(140);
+            Coordinates.Text = application.GetTranslated(ParamsDatabaseConfig.HiddenString(992));
+            TextX.Text = ParamsDatabaseConfig.HiddenString(996);
+            TextY.Text = ParamsDatabaseConfig.HiddenString(1000);
+            TextZ.Text = ParamsDatabaseConfig.HiddenString(1004);
+            X.Text = ParamsDatabaseConfig.HiddenString(140);
+            Y.Text = ParamsDatabaseConfig.HiddenString(140);
+            Z.Text = ParamsDatabaseConfig.HiddenString(140);
 
             ModifyButton.Visibility = Visibility.Hidden;
             RemoveButton.Visibility = Visibility.Hidden;
@@ -210,10 +210,10 @@ namespace Obdanix.MetaPiping.Pages
             Name.Visibility = Visibility.Hidden;
             NameText.Visibility = Visibility.Hidden;
 
-            Mismatch.Text = ParamsDatabaseConfig.DeleteReponse(140);
-            Fillet.Text = ParamsDatabaseConfig.DeleteReponse(140);
-            TMax.Text = ParamsDatabaseConfig.DeleteReponse(140);
-            Mass.Text = ParamsDatabaseConfig.DeleteReponse(140);
+            Mismatch.Text = ParamsDatabaseConfig.HiddenString(140);
+            Fillet.Text = ParamsDatabaseConfig.HiddenString(140);
+            TMax.Text = ParamsDatabaseConfig.HiddenString(140);
+            Mass.Text = ParamsDatabaseConfig.HiddenString(140);
 
             CreateMassButton.Visibility = Visibility.Visible;
             ModifyMassButton.Visibility = Visibility.Hidden;
@@ -251,8 +251,8 @@ namespace Obdanix.MetaPiping.Pages
             // A multiple selection hides the whole node area and shows only the message frame.
             if (selectionController.selectedList.Count != 1)
             {
-                messagePage.Message.Text = application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(316));
-                titlePage.Title.Text = application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(856));
+                messagePage.Message.Text = application.GetTranslated(ParamsDatabaseConfig.HiddenString(316));
+                titlePage.Title.Text = application.GetTranslated(ParamsDatabaseConfig.HiddenString(856));
                 MessageFrame.Height = 40;
                 NodeFrame.Visibility = Visibility.Hidden;
                 return;
@@ -274,7 +274,7 @@ namespace Obdanix.MetaPiping.Pages
             Double y0 = System.Math.Floor(currentNode.Coor.Y * 1000.0) / 1000.0;
             Double z0 = System.Math.Floor(currentNode.Coor.Z * 1000.0) / 1000.0;
 
-            titlePage.Description.Text = String.Format(ParamsDatabaseConfig.DeleteReponse(1008), x0, y0, z0);
+            titlePage.Description.Text = String.Format(ParamsDatabaseConfig.HiddenString(1008), x0, y0, z0);
 
             // The joint list is rebuilt from the material of the node's first element. A node with
             // no elements keeps the list built from the spec material.
@@ -291,10 +291,10 @@ namespace Obdanix.MetaPiping.Pages
                 }
             }
 
-            Coordinates.Text = application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1012));
-            TextX.Text = ParamsDatabaseConfig.DeleteReponse(1016);
-            TextY.Text = ParamsDatabaseConfig.DeleteReponse(1020);
-            TextZ.Text = ParamsDatabaseConfig.DeleteReponse(1024);
+            Coordinates.Text = application.GetTranslated(ParamsDatabaseConfig.HiddenString(1012));
+            TextX.Text = ParamsDatabaseConfig.HiddenString(1016);
+            TextY.Text = ParamsDatabaseConfig.HiddenString(1020);
+            TextZ.Text = ParamsDatabaseConfig.HiddenString(1024);
 
             if (selectMode)
             {
@@ -386,7 +386,7 @@ namespace Obdanix.MetaPiping.Pages
             // nothing on the undo stack.
             if (ModelHelper.NodeNameExists(selectionController.model, NewName.Text))
             {
-                MessageBox.Show(application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1028)));
+                MessageBox.Show(application.GetTranslated(ParamsDatabaseConfig.HiddenString(1028)));
 
                 return;
             }
@@ -396,7 +396,7 @@ namespace Obdanix.MetaPiping.Pages
             // has been added.
             if (ModelHelper.FindNode(selectionController.model, x, y, z, 0.001) != null)
             {
-                MessageBox.Show(application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1028)));
+                MessageBox.Show(application.GetTranslated(ParamsDatabaseConfig.HiddenString(1028)));
 
                 return;
             }
@@ -413,11 +413,11 @@ namespace Obdanix.MetaPiping.Pages
         [System.Diagnostics.CodeAnalysis.SuppressMessage("Usage", "CA1031:Do not catch general exception types", Justification = "Unhandled exception: Contact developer")]
         public void TranslateAll()
         {         
-            titlePage.Title.Text = application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1032));
-            titlePage.Description.Text = application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(992));
-            messagePage.Message.Text = application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(316));
+            titlePage.Title.Text = application.GetTranslated(ParamsDatabaseConfig.HiddenString(1032));
+            titlePage.Description.Text = application.GetTranslated(ParamsDatabaseConfig.HiddenString(992));
+            messagePage.Message.Text = application.GetTranslated(ParamsDatabaseConfig.HiddenString(316));
 
-            Button.Content = application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1036));
+            Button.Content = application.GetTranslated(ParamsDatabaseConfig.HiddenString(1036));
 
             localXZPage.TranslateAll();
         }
@@ -465,7 +465,7 @@ namespace Obdanix.MetaPiping.Pages
 
             if (!nameOK)
             {
-                MessageBox.Show(application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(132)));
+                MessageBox.Show(application.GetTranslated(ParamsDatabaseConfig.HiddenString(132)));
 
                 return;
             }
@@ -622,17 +622,17 @@ namespace Obdanix.MetaPiping.Pages
 
             if (!Mismatch.IsEnabled)
             {
-                Mismatch.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                Mismatch.Text = ParamsDatabaseConfig.HiddenString(140);
             }
 
             if (Fillet.IsEnabled == false)
             {
-                Fillet.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                Fillet.Text = ParamsDatabaseConfig.HiddenString(140);
             }
 
             if (TMax.IsEnabled == false)
             {
-                TMax.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                TMax.Text = ParamsDatabaseConfig.HiddenString(140);
             }
 
         }

@@ -109,18 +109,18 @@ namespace Obdanix.MetaPiping.Pages
                 // afterwards. The SelectionChanged handlers return early when _IsActive is false,
                 // so during this refill that check does not stop them.
                 _IsActive = true;
-                AbsoluteXTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
-                AbsoluteYTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
-                AbsoluteZTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
-                XTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
-                YTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
-                ZTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
-                DistTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
-                RXTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
-                RYTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                AbsoluteXTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
+                AbsoluteYTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
+                AbsoluteZTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
+                XTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
+                YTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
+                ZTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
+                DistTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
+                RXTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
+                RYTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
                 DistanceTextBox.Text = "";
-                ReducerDistTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
-                AngleTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                ReducerDistTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
+                AngleTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
                 _IsActive = false;
                 // Leaving the page hides the workplane and repaints, so no preview or smart lines
                 // stay on screen.
@@ -205,7 +205,7 @@ namespace Obdanix.MetaPiping.Pages
                 AngleTextBox.IsEnabled = false;
             }
             AngleTextBox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
-            AngleTextBox.ToolTip = ParamsDatabaseConfig.DeleteReponse(144);
+            AngleTextBox.ToolTip = ParamsDatabaseConfig.HiddenString(144);
             ReducerDistTextBox.SetValue(ToolTipService.ShowOnDisabledProperty, true);
             ReducerDistTextBox.ToolTip = _SelectionController.model.Units.GetUnitLabel(UNIT.Length);
         }
@@ -291,10 +291,10 @@ namespace Obdanix.MetaPiping.Pages
                     _DrawController.currentPoint = new G3.Point3D(0, 0, 0);
                     _DrawController.HideCurrentWorkplane();
                 }
-                AbsoluteXTextBox.Text = ParamsDatabaseConfig.DeleteReponse(148);
-                AbsoluteXTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
-                AbsoluteYTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
-                AbsoluteZTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                AbsoluteXTextBox.Text = ParamsDatabaseConfig.HiddenString(148);
+                AbsoluteXTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
+                AbsoluteYTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
+                AbsoluteZTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
             }
             else if(sender == RadioRelative)
             {
@@ -324,10 +324,10 @@ namespace Obdanix.MetaPiping.Pages
                     _DrawController.HideCurrentWorkplane();
                     _DrawController.InvalidateScene(false);
                 }
-                XTextBox.Text = ParamsDatabaseConfig.DeleteReponse(148);
-                XTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
-                YTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
-                ZTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                XTextBox.Text = ParamsDatabaseConfig.HiddenString(148);
+                XTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
+                YTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
+                ZTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
             }
             else if(sender == RadioPolar)
             {
@@ -357,10 +357,10 @@ namespace Obdanix.MetaPiping.Pages
                     _DrawController.HideCurrentWorkplane();
                     _DrawController.InvalidateScene(false);
                 }
-                DistTextBox.Text = ParamsDatabaseConfig.DeleteReponse(148);
-                DistTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
-                RXTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
-                RYTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                DistTextBox.Text = ParamsDatabaseConfig.HiddenString(148);
+                DistTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
+                RXTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
+                RYTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
             }
             else if(sender == RadioReducer)
             {
@@ -435,9 +435,9 @@ namespace Obdanix.MetaPiping.Pages
             if(vx != 0 || vy != 0 || vz != 0)
                 _CreateElementAction(vx, vy, vz, null);
 
-            XTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
-            YTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
-            ZTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
+            XTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
+            YTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
+            ZTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
         }
         
         /// <summary>
@@ -594,9 +594,9 @@ namespace Obdanix.MetaPiping.Pages
             if(x != 0 || y != 0 || z != 0)
                 _CreateElementAction(x, y, z, null);
 
-            DistTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
-            RXTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
-            RYTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
+            DistTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
+            RXTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
+            RYTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
         }
 
         private void PolarTextBox_PreviewKeyDown(object sender, KeyEventArgs e)
@@ -792,9 +792,9 @@ namespace Obdanix.MetaPiping.Pages
             // _StartPoint here.
             _CreateElementAction(x - _StartPoint.X, y - _StartPoint.Y, z - _StartPoint.Z, null);
 
-            AbsoluteXTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
-            AbsoluteYTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
-            AbsoluteZTextBox.Text = ParamsDatabaseConfig.DeleteReponse(140);
+            AbsoluteXTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
+            AbsoluteYTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
+            AbsoluteZTextBox.Text = ParamsDatabaseConfig.HiddenString(140);
         }
 
         /// <summary>

@@ -330,9 +330,9 @@ namespace Obdanix.MetaPiping.Pages
         {
             if (!ParamsDatabaseConfig.InvokeReponse(944)) return;
 
-            titlePage.Title.Text = obdanixApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1056));
-            titlePage.Description.Text = obdanixApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1060));
-            messagePage.Message.Text = obdanixApplication.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1064));
+            titlePage.Title.Text = obdanixApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(1056));
+            titlePage.Description.Text = obdanixApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(1060));
+            messagePage.Message.Text = obdanixApplication.GetTranslated(ParamsDatabaseConfig.HiddenString(1064));
 
             bendPage.TranslateAll();
             teePage.TranslateAll();

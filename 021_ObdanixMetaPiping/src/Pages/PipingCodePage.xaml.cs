@@ -39,7 +39,7 @@ namespace Obdanix.MetaPiping.Pages {
         }
 
         public void TranslateAll() {
-            translatableStringModify = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(0));
+            translatableStringModify = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(0));
         }
 
         public void SelectionChanged() {
@@ -162,7 +162,7 @@ namespace Obdanix.MetaPiping.Pages {
             if (CodeCombobox.SelectedIndex == 0
                 || (!DefaultCheckbox.IsChecked.Value && (CodeCombobox.SelectedIndex < 0 || EditionCombobox.SelectedIndex < 0)))
             {
-                System.Windows.MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(156)));
+                System.Windows.MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(156)));
                 return;
             }
 

@@ -125,8 +125,8 @@ namespace Obdanix.MetaPiping.Pages
         /// </summary>
         public void TranslateAll()
         {
-            m_TitlePage.Title.Text = mApp.GetTranslated(ParamsDatabaseConfig.DeleteReponse(924)); m_TitlePage.Description.Text = mApp.GetTranslated(ParamsDatabaseConfig.DeleteReponse(928));
-            m_MessagePage.Message.Text = mApp.GetTranslated(ParamsDatabaseConfig.DeleteReponse(932));
+            m_TitlePage.Title.Text = mApp.GetTranslated(ParamsDatabaseConfig.HiddenString(924)); m_TitlePage.Description.Text = mApp.GetTranslated(ParamsDatabaseConfig.HiddenString(928));
+            m_MessagePage.Message.Text = mApp.GetTranslated(ParamsDatabaseConfig.HiddenString(932));
             m_RoomTemperaturePage.TranslateAll();
             m_DesignConditionPage.TranslateAll();
             m_PipingCodePage.TranslateAll();
@@ -258,7 +258,7 @@ namespace Obdanix.MetaPiping.Pages
                     // Without an application the message text is left as it was, but the message
                     // is still shown.
                     if (mApp != null)
-                        m_MessagePage.Message.Text = m_DrawController.currentModule == ObdanixModule.MetaPiping ? mApp.GetTranslated(ParamsDatabaseConfig.DeleteReponse(804)) : mApp.GetTranslated(ParamsDatabaseConfig.DeleteReponse(936));
+                        m_MessagePage.Message.Text = m_DrawController.currentModule == ObdanixModule.MetaPiping ? mApp.GetTranslated(ParamsDatabaseConfig.HiddenString(804)) : mApp.GetTranslated(ParamsDatabaseConfig.HiddenString(936));
                     // A height of 40 shows the message row; the branches above collapse it to 0
                     // when an editor can be shown.
                     MessageFrame.Height = 40;
@@ -268,7 +268,7 @@ namespace Obdanix.MetaPiping.Pages
             else
             {
                 if (mApp != null)
-                    m_MessagePage.Message.Text = m_DrawController.currentModule == ObdanixModule.MetaPiping ? mApp.GetTranslated(ParamsDatabaseConfig.DeleteReponse(804)) : mApp.GetTranslated(ParamsDatabaseConfig.DeleteReponse(936));
+                    m_MessagePage.Message.Text = m_DrawController.currentModule == ObdanixModule.MetaPiping ? mApp.GetTranslated(ParamsDatabaseConfig.HiddenString(804)) : mApp.GetTranslated(ParamsDatabaseConfig.HiddenString(936));
                 MessageFrame.Height = 40;
                 MainPanel.Visibility = System.Windows.Visibility.Hidden;
             }

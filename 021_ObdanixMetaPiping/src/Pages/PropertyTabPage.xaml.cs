@@ -49,7 +49,7 @@ namespace Obdanix.MetaPiping.Pages
       IObdanixSettingsController _SettingsController = m_Application.GetSettingsController();
       if (_SettingsController != null)
       {
-        var _Value = Convert.ToInt32(_SettingsController.GetSettingValue(Configurations.ParamsDatabaseConfig.DeleteReponse(1580), Configurations.ParamsDatabaseConfig.DeleteReponse(1584)));
+        var _Value = Convert.ToInt32(_SettingsController.GetSettingValue(Configurations.ParamsDatabaseConfig.HiddenString(1580), Configurations.ParamsDatabaseConfig.HiddenString(1584)));
 
         // A stored value of zero is treated as unset, so the node colour value keeps its previous
         // value.
@@ -123,10 +123,10 @@ namespace Obdanix.MetaPiping.Pages
         return;
       Model _Model = m_Controller.GetSelectionController().model;
 
-      Obdanix.Helper.WPFUtils.AddDatagridColoredColumn(this.dataGrid, "", Configurations.ParamsDatabaseConfig.DeleteReponse(1588), 50);
-      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1592), Configurations.ParamsDatabaseConfig.DeleteReponse(1592), 100, FontWeights.Regular, "");
-      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1596), Configurations.ParamsDatabaseConfig.DeleteReponse(1596), 100, FontWeights.Regular, "");
-      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1600), Configurations.ParamsDatabaseConfig.DeleteReponse(1600), 100, FontWeights.Regular, "");
+      Obdanix.Helper.WPFUtils.AddDatagridColoredColumn(this.dataGrid, "", Configurations.ParamsDatabaseConfig.HiddenString(1588), 50);
+      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.HiddenString(1592), Configurations.ParamsDatabaseConfig.HiddenString(1592), 100, FontWeights.Regular, "");
+      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.HiddenString(1596), Configurations.ParamsDatabaseConfig.HiddenString(1596), 100, FontWeights.Regular, "");
+      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.HiddenString(1600), Configurations.ParamsDatabaseConfig.HiddenString(1600), 100, FontWeights.Regular, "");
 
       ObdanixModule _ObdanixModule = m_Controller.GetDrawController().currentModule;
       var _SectionProperties = new List<SectionProperty>();
@@ -154,9 +154,9 @@ namespace Obdanix.MetaPiping.Pages
           // The same combined section and material strings built here are rebuilt in the colouring
           // pass and in row selection. Any change to how the key is made must be applied in all
           // three places, or the lookups stop matching.
-          if (!SectionProperty.Exists(_SectionProperties, _Sp, _NmSec + Configurations.ParamsDatabaseConfig.DeleteReponse(92) + _DSec, _NmMat + Configurations.ParamsDatabaseConfig.DeleteReponse(92) + _DMat))
+          if (!SectionProperty.Exists(_SectionProperties, _Sp, _NmSec + Configurations.ParamsDatabaseConfig.HiddenString(92) + _DSec, _NmMat + Configurations.ParamsDatabaseConfig.HiddenString(92) + _DMat))
           {
-            _SectionProperties.Add(new SectionProperty { Specification = _Sp, Section = _NmSec + Configurations.ParamsDatabaseConfig.DeleteReponse(92) + _DSec, Material = _NmMat + Configurations.ParamsDatabaseConfig.DeleteReponse(92) + _DMat });
+            _SectionProperties.Add(new SectionProperty { Specification = _Sp, Section = _NmSec + Configurations.ParamsDatabaseConfig.HiddenString(92) + _DSec, Material = _NmMat + Configurations.ParamsDatabaseConfig.HiddenString(92) + _DMat });
           }
         }
       }
@@ -183,9 +183,9 @@ namespace Obdanix.MetaPiping.Pages
             _DSec = _Reducer.Section2.Description;
           }
 
-          if (!SectionProperty.Exists(_SectionProperties, _Sp, _NmSec + Configurations.ParamsDatabaseConfig.DeleteReponse(92) + _DSec, _NmMat + Configurations.ParamsDatabaseConfig.DeleteReponse(92) + _DMat))
+          if (!SectionProperty.Exists(_SectionProperties, _Sp, _NmSec + Configurations.ParamsDatabaseConfig.HiddenString(92) + _DSec, _NmMat + Configurations.ParamsDatabaseConfig.HiddenString(92) + _DMat))
           {
-            _SectionProperties.Add(new SectionProperty { Specification = _Sp, Section = _NmSec + Configurations.ParamsDatabaseConfig.DeleteReponse(92) + _DSec, Material = _NmMat + Configurations.ParamsDatabaseConfig.DeleteReponse(92) + _DMat });
+            _SectionProperties.Add(new SectionProperty { Specification = _Sp, Section = _NmSec + Configurations.ParamsDatabaseConfig.HiddenString(92) + _DSec, Material = _NmMat + Configurations.ParamsDatabaseConfig.HiddenString(92) + _DMat });
           }
         }
       }
@@ -216,7 +216,7 @@ namespace Obdanix.MetaPiping.Pages
           _NmMat = _Beam.Material.Name;
           _DMat = _Beam.Material.Description;
 
-          index = SectionProperty.IndexOf(_SectionProperties, _Sp, _NmSec + Configurations.ParamsDatabaseConfig.DeleteReponse(92) + _DSec, _NmMat + Configurations.ParamsDatabaseConfig.DeleteReponse(92) + _DMat);
+          index = SectionProperty.IndexOf(_SectionProperties, _Sp, _NmSec + Configurations.ParamsDatabaseConfig.HiddenString(92) + _DSec, _NmMat + Configurations.ParamsDatabaseConfig.HiddenString(92) + _DMat);
           m_Controller.GetDrawController().AddElementToColorList(_Element, Obdanix.Helper.WPFUtils.GetMapColor(index / (double)_SectionProperties.Count));
         }
         // The selection type follows the element kind that was coloured, so picks in the 3D view
@@ -244,7 +244,7 @@ namespace Obdanix.MetaPiping.Pages
             _DSec = _Reducer.Section2.Description;
           }
 
-          index = SectionProperty.IndexOf(_SectionProperties, _Sp, _NmSec + Configurations.ParamsDatabaseConfig.DeleteReponse(92) + _DSec, _NmMat + Configurations.ParamsDatabaseConfig.DeleteReponse(92) + _DMat);
+          index = SectionProperty.IndexOf(_SectionProperties, _Sp, _NmSec + Configurations.ParamsDatabaseConfig.HiddenString(92) + _DSec, _NmMat + Configurations.ParamsDatabaseConfig.HiddenString(92) + _DMat);
           m_Controller.GetDrawController().AddElementToColorList(_Element, Obdanix.Helper.WPFUtils.GetMapColor(index / (double)_SectionProperties.Count));
         }
         m_Controller.GetSelectionController().SetSelectionType(SelectionType.Element);
@@ -264,9 +264,9 @@ namespace Obdanix.MetaPiping.Pages
         return;
       Model _Model = m_Controller.GetSelectionController().model;
 
-      Obdanix.Helper.WPFUtils.AddDatagridColoredColumn(this.dataGrid, "", Configurations.ParamsDatabaseConfig.DeleteReponse(1588), 50);
-      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1604), Configurations.ParamsDatabaseConfig.DeleteReponse(1604), 150, FontWeights.Regular, "");
-      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1608), Configurations.ParamsDatabaseConfig.DeleteReponse(1608), 150, FontWeights.Regular, "");
+      Obdanix.Helper.WPFUtils.AddDatagridColoredColumn(this.dataGrid, "", Configurations.ParamsDatabaseConfig.HiddenString(1588), 50);
+      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.HiddenString(1604), Configurations.ParamsDatabaseConfig.HiddenString(1604), 150, FontWeights.Regular, "");
+      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.HiddenString(1608), Configurations.ParamsDatabaseConfig.HiddenString(1608), 150, FontWeights.Regular, "");
 
       string _Code = "";
       string _Edition = "";
@@ -360,11 +360,11 @@ namespace Obdanix.MetaPiping.Pages
         return;
       Model _Model = m_Controller.GetSelectionController().model;
 
-      Obdanix.Helper.WPFUtils.AddDatagridColoredColumn(this.dataGrid, "", Configurations.ParamsDatabaseConfig.DeleteReponse(1588), 50);
-      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1612), Configurations.ParamsDatabaseConfig.DeleteReponse(1616), 100, FontWeights.Regular, "");
+      Obdanix.Helper.WPFUtils.AddDatagridColoredColumn(this.dataGrid, "", Configurations.ParamsDatabaseConfig.HiddenString(1588), 50);
+      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.HiddenString(1612), Configurations.ParamsDatabaseConfig.HiddenString(1616), 100, FontWeights.Regular, "");
 
-      dataGrid.Items.Add(new StressOnOffProperty { Brush = new SolidColorBrush(Obdanix.Helper.WPFUtils._GetMapColor(0)), Off = Configurations.ParamsDatabaseConfig.DeleteReponse(1616) });
-      dataGrid.Items.Add(new StressOnOffProperty { Brush = new SolidColorBrush(Obdanix.Helper.WPFUtils._GetMapColor(1)), Off = Configurations.ParamsDatabaseConfig.DeleteReponse(1620) });
+      dataGrid.Items.Add(new StressOnOffProperty { Brush = new SolidColorBrush(Obdanix.Helper.WPFUtils._GetMapColor(0)), Off = Configurations.ParamsDatabaseConfig.HiddenString(1616) });
+      dataGrid.Items.Add(new StressOnOffProperty { Brush = new SolidColorBrush(Obdanix.Helper.WPFUtils._GetMapColor(1)), Off = Configurations.ParamsDatabaseConfig.HiddenString(1620) });
 
       double color;
       Piping _Piping;
@@ -400,13 +400,13 @@ namespace Obdanix.MetaPiping.Pages
         return;
       Model _Model = m_Controller.GetSelectionController().model;
 
-      Obdanix.Helper.WPFUtils.AddDatagridColoredColumn(this.dataGrid, "", Configurations.ParamsDatabaseConfig.DeleteReponse(1588), 50);
-      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1388), Configurations.ParamsDatabaseConfig.DeleteReponse(1624), 150, FontWeights.Regular, "");
+      Obdanix.Helper.WPFUtils.AddDatagridColoredColumn(this.dataGrid, "", Configurations.ParamsDatabaseConfig.HiddenString(1588), 50);
+      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.HiddenString(1388), Configurations.ParamsDatabaseConfig.HiddenString(1624), 150, FontWeights.Regular, "");
 
       int _ISoil = 0;
       int _Count = _Model.Soils.Count + 1;
 
-      this.dataGrid.Items.Add(new SoilBasedProperty { Label = Configurations.ParamsDatabaseConfig.DeleteReponse(76), Brush = new SolidColorBrush(Obdanix.Helper.WPFUtils._GetMapColor(_ISoil / (double)_Count)) });
+      this.dataGrid.Items.Add(new SoilBasedProperty { Label = Configurations.ParamsDatabaseConfig.HiddenString(76), Brush = new SolidColorBrush(Obdanix.Helper.WPFUtils._GetMapColor(_ISoil / (double)_Count)) });
       _ISoil++;
 
       foreach (Soil _Soil in _Model.Soils)
@@ -453,8 +453,8 @@ namespace Obdanix.MetaPiping.Pages
         return;
       Model _Model = m_Controller.GetSelectionController().model;
 
-      Obdanix.Helper.WPFUtils.AddDatagridColoredColumn(this.dataGrid, "", Configurations.ParamsDatabaseConfig.DeleteReponse(1588), 50);
-      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1628) + _Model.Units.GetUnitLabel(UNIT.Temperature) + Configurations.ParamsDatabaseConfig.DeleteReponse(1632), Configurations.ParamsDatabaseConfig.DeleteReponse(1636), 150, FontWeights.Regular, "");
+      Obdanix.Helper.WPFUtils.AddDatagridColoredColumn(this.dataGrid, "", Configurations.ParamsDatabaseConfig.HiddenString(1588), 50);
+      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.HiddenString(1628) + _Model.Units.GetUnitLabel(UNIT.Temperature) + Configurations.ParamsDatabaseConfig.HiddenString(1632), Configurations.ParamsDatabaseConfig.HiddenString(1636), 150, FontWeights.Regular, "");
 
       var _Temperatures = new List<double>();
       double _Temperature;
@@ -525,9 +525,9 @@ namespace Obdanix.MetaPiping.Pages
 
       int Index;
       int i;
-      Obdanix.Helper.WPFUtils.AddDatagridColoredColumn(this.dataGrid, "", Configurations.ParamsDatabaseConfig.DeleteReponse(1588), 50);
-      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1640) + _Model.Units.GetUnitLabel(UNIT.Temperature), Configurations.ParamsDatabaseConfig.DeleteReponse(1644), 100, FontWeights.Regular, "");
-      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1648) + _Model.Units.GetUnitLabel(UNIT.Pressure), Configurations.ParamsDatabaseConfig.DeleteReponse(1652), 100, FontWeights.Regular, "");
+      Obdanix.Helper.WPFUtils.AddDatagridColoredColumn(this.dataGrid, "", Configurations.ParamsDatabaseConfig.HiddenString(1588), 50);
+      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.HiddenString(1640) + _Model.Units.GetUnitLabel(UNIT.Temperature), Configurations.ParamsDatabaseConfig.HiddenString(1644), 100, FontWeights.Regular, "");
+      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.HiddenString(1648) + _Model.Units.GetUnitLabel(UNIT.Pressure), Configurations.ParamsDatabaseConfig.HiddenString(1652), 100, FontWeights.Regular, "");
 
       dataGrid.Items.Add(new DesignConditionProperty
       {
@@ -594,11 +594,11 @@ namespace Obdanix.MetaPiping.Pages
         return;
       Model _Model = m_Controller.GetSelectionController().model;
 
-      Obdanix.Helper.WPFUtils.AddDatagridColoredColumn(this.dataGrid, "", Configurations.ParamsDatabaseConfig.DeleteReponse(1588), 50);
-      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1656), Configurations.ParamsDatabaseConfig.DeleteReponse(1660), 200, FontWeights.Regular, "");
-      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1664) + _Model.Units.GetUnitLabel(UNIT.Length) + Configurations.ParamsDatabaseConfig.DeleteReponse(1632), Configurations.ParamsDatabaseConfig.DeleteReponse(1668), 60, FontWeights.Regular, "");
-      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1672) + _Model.Units.GetUnitLabel(UNIT.Length) + Configurations.ParamsDatabaseConfig.DeleteReponse(1632), Configurations.ParamsDatabaseConfig.DeleteReponse(1676), 45, FontWeights.Regular, "");
-      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.DeleteReponse(1680) + _Model.Units.GetUnitLabel(UNIT.Length) + Configurations.ParamsDatabaseConfig.DeleteReponse(1632), Configurations.ParamsDatabaseConfig.DeleteReponse(1684), 45, FontWeights.Regular, "");
+      Obdanix.Helper.WPFUtils.AddDatagridColoredColumn(this.dataGrid, "", Configurations.ParamsDatabaseConfig.HiddenString(1588), 50);
+      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.HiddenString(1656), Configurations.ParamsDatabaseConfig.HiddenString(1660), 200, FontWeights.Regular, "");
+      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.HiddenString(1664) + _Model.Units.GetUnitLabel(UNIT.Length) + Configurations.ParamsDatabaseConfig.HiddenString(1632), Configurations.ParamsDatabaseConfig.HiddenString(1668), 60, FontWeights.Regular, "");
+      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.HiddenString(1672) + _Model.Units.GetUnitLabel(UNIT.Length) + Configurations.ParamsDatabaseConfig.HiddenString(1632), Configurations.ParamsDatabaseConfig.HiddenString(1676), 45, FontWeights.Regular, "");
+      Obdanix.Helper.WPFUtils.AddDatagridColumn(this.dataGrid, Configurations.ParamsDatabaseConfig.HiddenString(1680) + _Model.Units.GetUnitLabel(UNIT.Length) + Configurations.ParamsDatabaseConfig.HiddenString(1632), Configurations.ParamsDatabaseConfig.HiddenString(1684), 45, FontWeights.Regular, "");
 
       var _EndConditionProperties = new List<EndConditionProperty>();
       int i;
@@ -697,7 +697,7 @@ namespace Obdanix.MetaPiping.Pages
             {
               // Piping with no soil is matched only by the row that stands for no soil, compared
               // by its label text.
-              if (_SoilBasedProperty.Label == Configurations.ParamsDatabaseConfig.DeleteReponse(76))
+              if (_SoilBasedProperty.Label == Configurations.ParamsDatabaseConfig.HiddenString(76))
                 m_Controller.GetSelectionController().AddElementToSelection(_Element);
             }
             else
@@ -781,11 +781,11 @@ namespace Obdanix.MetaPiping.Pages
                 string _StressOnOff;
                 if (!_Piping.StressOff)
                 {
-                  _StressOnOff = Configurations.ParamsDatabaseConfig.DeleteReponse(1620);
+                  _StressOnOff = Configurations.ParamsDatabaseConfig.HiddenString(1620);
                 }
                 else
                 {
-                  _StressOnOff = Configurations.ParamsDatabaseConfig.DeleteReponse(1616);
+                  _StressOnOff = Configurations.ParamsDatabaseConfig.HiddenString(1616);
                 }
                 if (_StressOnOff == _StressOnOffProperty.Off)
                 {
@@ -879,8 +879,8 @@ namespace Obdanix.MetaPiping.Pages
                         _DMat = _Beam.Material.Description;
 
                         if (_SectionProperty.Specification == _Sp &&
-                            _SectionProperty.Section == _NmSec + Configurations.ParamsDatabaseConfig.DeleteReponse(92) + _DSec &&
-                            _SectionProperty.Material == _NmMat + Configurations.ParamsDatabaseConfig.DeleteReponse(92) + _DMat)
+                            _SectionProperty.Section == _NmSec + Configurations.ParamsDatabaseConfig.HiddenString(92) + _DSec &&
+                            _SectionProperty.Material == _NmMat + Configurations.ParamsDatabaseConfig.HiddenString(92) + _DMat)
                           m_Controller.GetSelectionController().AddElementToSelection(_Element);
                       }
                     }
@@ -907,8 +907,8 @@ namespace Obdanix.MetaPiping.Pages
                         }
 
                         if (_SectionProperty.Specification == _Sp &&
-                            _SectionProperty.Section == _NmSec + Configurations.ParamsDatabaseConfig.DeleteReponse(92) + _DSec &&
-                            _SectionProperty.Material == _NmMat + Configurations.ParamsDatabaseConfig.DeleteReponse(92) + _DMat)
+                            _SectionProperty.Section == _NmSec + Configurations.ParamsDatabaseConfig.HiddenString(92) + _DSec &&
+                            _SectionProperty.Material == _NmMat + Configurations.ParamsDatabaseConfig.HiddenString(92) + _DMat)
                           m_Controller.GetSelectionController().AddElementToSelection(_Element);
                       }
                     }

@@ -72,7 +72,7 @@ namespace Obdanix.MetaPiping.Pages
             for (int i = 0; i < subDirs.Length; i++)
             {
                 var dir = subDirs[i];
-                var scriptFile = System.IO.Path.Combine(dir, ParamsDatabaseConfig.DeleteReponse(1692));
+                var scriptFile = System.IO.Path.Combine(dir, ParamsDatabaseConfig.HiddenString(1692));
                 // The module passed here is only the starting value; LoadFromFile runs before
                 // Type, ButtonLocation and Module are compared.
                 ScriptModel script = new ScriptModel(ScriptType.Python, Obdanix.SDK.ObdanixModule.PIPERELIEFVALVE18TH);

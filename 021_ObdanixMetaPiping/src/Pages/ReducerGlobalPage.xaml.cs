@@ -236,11 +236,11 @@ namespace Obdanix.MetaPiping.Pages
                     if (attributeSelectionController.GetSelectionType() == SelectionType.OneNode)
                         m_MessagePage.Message.Text =
                             attributeApplication.GetTranslated(
-                                ParamsDatabaseConfig.DeleteReponse(616));
+                                ParamsDatabaseConfig.HiddenString(616));
                     else
                         m_MessagePage.Message.Text =
                             attributeApplication.GetTranslated(
-                                ParamsDatabaseConfig.DeleteReponse(620));
+                                ParamsDatabaseConfig.HiddenString(620));
                 }
 
                 MessageFrame.Height = 40;
@@ -252,7 +252,7 @@ namespace Obdanix.MetaPiping.Pages
                 MessageFrame.Height = 0;
                 ReducerPanel.Visibility = Visibility.Visible;
                 m_LocalXPage.SetValues(0, 0, 0, null);
-                m_ReducerPage.UserLength.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                m_ReducerPage.UserLength.Text = ParamsDatabaseConfig.HiddenString(140);
                 m_ReducerPage.UserLength.IsEnabled = true;
                 OrientationFrame.Height = 0;
                 m_OrientationPage.SetActive(false);
@@ -277,7 +277,7 @@ namespace Obdanix.MetaPiping.Pages
                         if (attributeApplication != null)
                             m_MessagePage.Message.Text =
                                 attributeApplication.GetTranslated(
-                                    ParamsDatabaseConfig.DeleteReponse(596));
+                                    ParamsDatabaseConfig.HiddenString(596));
 
                         MessageFrame.Height = 40;
                         ReducerPanel.Visibility = Visibility.Hidden;
@@ -318,7 +318,7 @@ namespace Obdanix.MetaPiping.Pages
                             if (attributeApplication != null)
                                 m_MessagePage.Message.Text =
                                     attributeApplication.GetTranslated(
-                                        ParamsDatabaseConfig.DeleteReponse(600));
+                                        ParamsDatabaseConfig.HiddenString(600));
 
                             MessageFrame.Height = 40;
                             ReducerPanel.Visibility = Visibility.Hidden;
@@ -379,7 +379,7 @@ namespace Obdanix.MetaPiping.Pages
                             if (attributeApplication != null)
                                 m_MessagePage.Message.Text =
                                     attributeApplication.GetTranslated(
-                                        ParamsDatabaseConfig.DeleteReponse(612));
+                                        ParamsDatabaseConfig.HiddenString(612));
 
                             MessageFrame.Height = 40;
                             ReducerPanel.Visibility = Visibility.Hidden;
@@ -417,7 +417,7 @@ namespace Obdanix.MetaPiping.Pages
                                     if (attributeApplication != null)
                                         m_MessagePage.Message.Text =
                                             attributeApplication.GetTranslated(
-                                                ParamsDatabaseConfig.DeleteReponse(600));
+                                                ParamsDatabaseConfig.HiddenString(600));
 
                                     MessageFrame.Height = 40;
                                     ReducerPanel.Visibility = Visibility.Hidden;
@@ -485,11 +485,11 @@ namespace Obdanix.MetaPiping.Pages
                                     if (lAngle > 0.001)
                                         m_MessagePage.Message.Text =
                                             attributeApplication.GetTranslated(
-                                                ParamsDatabaseConfig.DeleteReponse(604));
+                                                ParamsDatabaseConfig.HiddenString(604));
                                     else
                                         m_MessagePage.Message.Text =
                                             attributeApplication.GetTranslated(
-                                                ParamsDatabaseConfig.DeleteReponse(608));
+                                                ParamsDatabaseConfig.HiddenString(608));
                                 }
 
                                 MessageFrame.Height = 40;
@@ -505,11 +505,11 @@ namespace Obdanix.MetaPiping.Pages
                             if (attributeSelectionController.GetSelectionType() != SelectionType.OneNode)
                                 m_MessagePage.Message.Text =
                                     attributeApplication.GetTranslated(
-                                        ParamsDatabaseConfig.DeleteReponse(620));
+                                        ParamsDatabaseConfig.HiddenString(620));
                             else
                                 m_MessagePage.Message.Text =
                                     attributeApplication.GetTranslated(
-                                        ParamsDatabaseConfig.DeleteReponse(616));
+                                        ParamsDatabaseConfig.HiddenString(616));
                         }
 
                         MessageFrame.Height = 40;

@@ -118,9 +118,9 @@ namespace Obdanix.MetaPiping.Pages
 
         public void TranslateAll()
         {
-            m_TitlePage.Title.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(636));
-            m_TitlePage.Description.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(640));
-            m_MessagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(644));
+            m_TitlePage.Title.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(636));
+            m_TitlePage.Description.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(640));
+            m_MessagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(644));
             m_OrientationPage.TranslateAll();
             m_InsertionPage.TranslateAll();
             m_LocalXPage.TranslateAll();
@@ -191,8 +191,8 @@ namespace Obdanix.MetaPiping.Pages
                 m_To.Y = 0;
                 m_To.Z = 0;
                 m_LocalXPage.SetValues(0, 0, 0, null);
-                Length.Text = ParamsDatabaseConfig.DeleteReponse(140);
-                Mass.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                Length.Text = ParamsDatabaseConfig.HiddenString(140);
+                Mass.Text = ParamsDatabaseConfig.HiddenString(140);
                 Create.Visibility = System.Windows.Visibility.Hidden;
                 Modify.Visibility = System.Windows.Visibility.Hidden;
                 Remove.Visibility = System.Windows.Visibility.Hidden;
@@ -269,8 +269,8 @@ namespace Obdanix.MetaPiping.Pages
                             m_LocalXPage.SetValues(rigid.XDir.X, rigid.XDir.Y, rigid.XDir.Z, rigid);
                             // The length box only shows the length. Modify_Click never reads it,
                             // so the rigid's length cannot be changed this way.
-                            Length.Text = string.Format(ParamsDatabaseConfig.DeleteReponse(528), length);
-                            Mass.Text = string.Format(ParamsDatabaseConfig.DeleteReponse(528), mass);
+                            Length.Text = string.Format(ParamsDatabaseConfig.HiddenString(528), length);
+                            Mass.Text = string.Format(ParamsDatabaseConfig.HiddenString(528), mass);
                             m_LabelPage.SetLabel(rigid.Label);
                             m_MaterialPage.SetCurrentMaterial(m_SelectionController.model, rigid.Material);
                             ButtonFrame.Height = 55;
@@ -287,11 +287,11 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     if (m_SelectionController.GetSelectionType() != SelectionType.NODE)
                     {
-                        m_MessagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(648));
+                        m_MessagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(648));
                     }
                     else
                     {
-                        m_MessagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(316));
+                        m_MessagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(316));
                     }
                 }
                 MessageFrame.Height = 40;
@@ -354,7 +354,7 @@ namespace Obdanix.MetaPiping.Pages
             if (ParamsDatabaseConfig.InvokeReponse(564)) return;
             if (m_SpecController.currentPipingValues.SpecMaterial == null)
             {
-                MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(328)));
+                MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(328)));
                 return;
             }
             if (m_SelectionController.selectedList.Count != 1) return;
@@ -408,7 +408,7 @@ namespace Obdanix.MetaPiping.Pages
             // lengths.
             if (!(length > 0))
             {
-                MessageBox.Show(ParamsDatabaseConfig.DeleteReponse(332));
+                MessageBox.Show(ParamsDatabaseConfig.HiddenString(332));
                 return;
             }
             m_SpecController.currentPipingValues.Layer = m_LayerController.CurrentLayer;
@@ -509,13 +509,13 @@ namespace Obdanix.MetaPiping.Pages
             // The material is checked before the length, so a missing material is reported first.
             if (m_SpecController.currentPipingValues.SpecMaterial == null)
             {
-                MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(328)));
+                MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(328)));
                 return;
             }
             double length = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
             if (!(length > 0))
             {
-                MessageBox.Show(ParamsDatabaseConfig.DeleteReponse(332));
+                MessageBox.Show(ParamsDatabaseConfig.HiddenString(332));
                 return;
             }
             double resizedMass = m_SelectionController.model.Units.ConvertToMKS(UNIT.Mass, Mass.Text);

@@ -44,7 +44,7 @@ namespace Obdanix.MetaPiping.Pages
         {
             // Marker text shown when the selected elements disagree. The Modify handler compares
             // the text box against it, so it must be set before either handler runs.
-            m_MultipleValuesText = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(0));
+            m_MultipleValuesText = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(0));
         }
 
         /// <summary>
@@ -129,7 +129,7 @@ namespace Obdanix.MetaPiping.Pages
             // shown a message instead.
             if (TemperatureTextbox.Text == m_MultipleValuesText)
             {
-                System.Windows.MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(168)));
+                System.Windows.MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(168)));
                 return;
             }
 

@@ -63,11 +63,11 @@ namespace Obdanix.MetaPiping.Pages
         {
             m_LocalCoordinatePage.TranslateAll();
 
-            Title.Text = m_Application.GetTranslated(Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(1320));
-            LevelText.Text = m_Application.GetTranslated(Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(1084));
-            CreateRestraint.Content = m_Application.GetTranslated(Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(1036));
-            ModifyRestraint.Content = m_Application.GetTranslated(Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(1088));
-            RemoveRestraint.Content = m_Application.GetTranslated(Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(1092));
+            Title.Text = m_Application.GetTranslated(Conception.Configurations.ParamsDatabaseConfig.HiddenString(1320));
+            LevelText.Text = m_Application.GetTranslated(Conception.Configurations.ParamsDatabaseConfig.HiddenString(1084));
+            CreateRestraint.Content = m_Application.GetTranslated(Conception.Configurations.ParamsDatabaseConfig.HiddenString(1036));
+            ModifyRestraint.Content = m_Application.GetTranslated(Conception.Configurations.ParamsDatabaseConfig.HiddenString(1088));
+            RemoveRestraint.Content = m_Application.GetTranslated(Conception.Configurations.ParamsDatabaseConfig.HiddenString(1092));
         }
 
         /// <summary>
@@ -104,7 +104,7 @@ namespace Obdanix.MetaPiping.Pages
                 RY.Text = lRestraint.Direction.Y.ToString();
                 RZ.Text = lRestraint.Direction.Z.ToString();
                 // Stored stiffness is in MKS and is converted back to display units for editing.
-                SP.Text = m_SelectionController.model.ConvertRoStiffnessFromMKS(Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(1336), lRestraint.Stiffness);
+                SP.Text = m_SelectionController.model.ConvertRoStiffnessFromMKS(Conception.Configurations.ParamsDatabaseConfig.HiddenString(1336), lRestraint.Stiffness);
                 Level.Text = lRestraint.Level;
                 m_LabelPage.SetLabel(lRestraint.Label);
 
@@ -114,9 +114,9 @@ namespace Obdanix.MetaPiping.Pages
             }
             else
             {
-                RX.Text = Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(312);
-                RY.Text = Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(140);
-                RZ.Text = Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(140);
+                RX.Text = Conception.Configurations.ParamsDatabaseConfig.HiddenString(312);
+                RY.Text = Conception.Configurations.ParamsDatabaseConfig.HiddenString(140);
+                RZ.Text = Conception.Configurations.ParamsDatabaseConfig.HiddenString(140);
                 SP.Text = "";
                 Level.Text = "";
 
@@ -164,10 +164,10 @@ namespace Obdanix.MetaPiping.Pages
             // any command is built; text that fails to parse counts as zero here.
             if (lRX == 0 && lRY == 0 && lRZ == 0)
             {
-                MessageBox.Show(Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(1128));
+                MessageBox.Show(Conception.Configurations.ParamsDatabaseConfig.HiddenString(1128));
                 return;
             }
-            double lStiffness = m_SelectionController.model.ConvertRoStiffnessToMKS(Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(1336), SP.Text);
+            double lStiffness = m_SelectionController.model.ConvertRoStiffnessToMKS(Conception.Configurations.ParamsDatabaseConfig.HiddenString(1336), SP.Text);
             string label;
             if (m_LabelPage != null)
                 label = m_LabelPage.GetLabel();
@@ -230,13 +230,13 @@ namespace Obdanix.MetaPiping.Pages
                 if (lRY == 0 && lRZ == 0)
                 {
 
-                    MessageBox.Show(Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(1128));
+                    MessageBox.Show(Conception.Configurations.ParamsDatabaseConfig.HiddenString(1128));
                     return;
                 }
             }
             // The stiffness text is converted from display units to MKS before it is stored. Empty
             // text is passed to the conversion unchanged.
-            double lStiffness = m_SelectionController.model.ConvertRoStiffnessToMKS(Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(1336), SP.Text);
+            double lStiffness = m_SelectionController.model.ConvertRoStiffnessToMKS(Conception.Configurations.ParamsDatabaseConfig.HiddenString(1336), SP.Text);
             string label;
             // The label page is set only by InitializeRestraintFromSelection, so the label stays
             // empty if that method never ran.

@@ -98,7 +98,7 @@ namespace Obdanix.MetaPiping.Pages
 				// section list and material, so no single section is shown for elements that
 				// disagree.
 				if (HasDifferentSpecifications(aCurrentSpecification)) {
-					m_SpecController.InitializeSpecificationCombobox(SpecificationComboBox, ParamsDatabaseConfig.DeleteReponse(0), true);
+					m_SpecController.InitializeSpecificationCombobox(SpecificationComboBox, ParamsDatabaseConfig.HiddenString(0), true);
 					SectionComboBox.Items.Clear();
 					MaterialValue.Text = "";
 					return;
@@ -119,7 +119,7 @@ namespace Obdanix.MetaPiping.Pages
 			// the user picks a section.
 			if (HasDifferentSectionOrMaterial(aPiping)) {
 				ComboBoxItem aItem = new ComboBoxItem();
-				aItem.Content = ParamsDatabaseConfig.DeleteReponse(0);
+				aItem.Content = ParamsDatabaseConfig.HiddenString(0);
 
 				SectionComboBox.Items.Insert(0, aItem);
 				SectionComboBox.SelectedIndex = 0;
@@ -134,10 +134,10 @@ namespace Obdanix.MetaPiping.Pages
 			// Tag, not from the piping's own material.
 			if (aPiping is Reducer && SectionComboBox.SelectedItem != null) {
 				SpecificationPipe aReducerSectionSpecification = (SpecificationPipe)((ComboBoxItem)SectionComboBox.SelectedItem).Tag;
-				MaterialValue.Text = aReducerSectionSpecification.Material + ParamsDatabaseConfig.DeleteReponse(92) + m_SpecController.GetMaterialDescription(aReducerSectionSpecification.Material);
+				MaterialValue.Text = aReducerSectionSpecification.Material + ParamsDatabaseConfig.HiddenString(92) + m_SpecController.GetMaterialDescription(aReducerSectionSpecification.Material);
 				return;
 			}
-			MaterialValue.Text = aPiping.Material.Name + ParamsDatabaseConfig.DeleteReponse(92) + aPiping.Material.Description;
+			MaterialValue.Text = aPiping.Material.Name + ParamsDatabaseConfig.HiddenString(92) + aPiping.Material.Description;
         }
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -162,9 +162,9 @@ namespace Obdanix.MetaPiping.Pages
 			// plain pipes by that section only.
 			Reducer aReducer = refPipingPiping as Reducer;
 			if (aReducer == null)
-				selectedComplexType = ((Section)refPipingPiping.Section).Name + ParamsDatabaseConfig.DeleteReponse(176) + refPipingPiping.Material.Name;
+				selectedComplexType = ((Section)refPipingPiping.Section).Name + ParamsDatabaseConfig.HiddenString(176) + refPipingPiping.Material.Name;
 			else
-				selectedComplexType = ((Section)aReducer.Section2).Name + ParamsDatabaseConfig.DeleteReponse(176) + refPipingPiping.Material.Name;
+				selectedComplexType = ((Section)aReducer.Section2).Name + ParamsDatabaseConfig.HiddenString(176) + refPipingPiping.Material.Name;
 
 			// The loop also visits the first item, which always matches itself; an empty selection
 			// or one without Piping gives false.
@@ -176,9 +176,9 @@ namespace Obdanix.MetaPiping.Pages
 				string compareComplextType = "";
 
 				if (aCompareReducer == null)
-					compareComplextType = ((Section)aComparePiping.Section).Name + ParamsDatabaseConfig.DeleteReponse(176) + aComparePiping.Material.Name;
+					compareComplextType = ((Section)aComparePiping.Section).Name + ParamsDatabaseConfig.HiddenString(176) + aComparePiping.Material.Name;
 				else
-					compareComplextType = ((Section)aCompareReducer.Section2).Name + ParamsDatabaseConfig.DeleteReponse(176) + aComparePiping.Material.Name;
+					compareComplextType = ((Section)aCompareReducer.Section2).Name + ParamsDatabaseConfig.HiddenString(176) + aComparePiping.Material.Name;
 				if (compareComplextType != selectedComplexType) {
 					return true;
 				}
@@ -208,25 +208,25 @@ namespace Obdanix.MetaPiping.Pages
 				m_SpecificationPipe = (SpecificationPipe)item[0];
 				m_MaterialModel = (MaterialModel)item[1];
 				m_PipeModel = (PipeModel)item[3];
-				MaterialValue.Text = m_MaterialModel.Denomination + ParamsDatabaseConfig.DeleteReponse(92) + m_MaterialModel.Description;
+				MaterialValue.Text = m_MaterialModel.Denomination + ParamsDatabaseConfig.HiddenString(92) + m_MaterialModel.Description;
 
 				StackPanel stackPanel = new StackPanel();
 				TextBlock textBlock = new TextBlock()
 				{
 					Foreground = Brushes.Gray,
-					Text = ParamsDatabaseConfig.DeleteReponse(180) + m_PipeModel.OutsideDiameter.ToString() + ParamsDatabaseConfig.DeleteReponse(184) + m_SpecController.model.Units.GetUnitLabel(UNIT.Length)
+					Text = ParamsDatabaseConfig.HiddenString(180) + m_PipeModel.OutsideDiameter.ToString() + ParamsDatabaseConfig.HiddenString(184) + m_SpecController.model.Units.GetUnitLabel(UNIT.Length)
 				};
 				stackPanel.Children.Add(textBlock);
 				TextBlock textBlock1 = new TextBlock()
 				{
 					Foreground = Brushes.Gray,
-					Text = ParamsDatabaseConfig.DeleteReponse(188) + m_PipeModel.Thickness.ToString() + ParamsDatabaseConfig.DeleteReponse(184) + m_SpecController.model.Units.GetUnitLabel(UNIT.Length)
+					Text = ParamsDatabaseConfig.HiddenString(188) + m_PipeModel.Thickness.ToString() + ParamsDatabaseConfig.HiddenString(184) + m_SpecController.model.Units.GetUnitLabel(UNIT.Length)
 				};
 				stackPanel.Children.Add(textBlock1);
 				TextBlock textBlock2 = new TextBlock()
 				{
 					Foreground = Brushes.Gray,
-					Text = ParamsDatabaseConfig.DeleteReponse(192) + m_MaterialModel.Denomination + ParamsDatabaseConfig.DeleteReponse(92) + m_MaterialModel.Description
+					Text = ParamsDatabaseConfig.HiddenString(192) + m_MaterialModel.Denomination + ParamsDatabaseConfig.HiddenString(92) + m_MaterialModel.Description
 				};
 				stackPanel.Children.Add(textBlock2);
 				toolTip = new ToolTip();

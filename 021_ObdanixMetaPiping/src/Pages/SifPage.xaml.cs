@@ -66,9 +66,9 @@ namespace Obdanix.MetaPiping.Pages
         /// </summary>
         public void TranslateAll()
         {
-            m_TitlePage.Title.Text = this.m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(948));
-            m_TitlePage.Description.Text = this.m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(952));
-            m_MessagePage.Message.Text = this.m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(960));
+            m_TitlePage.Title.Text = this.m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(948));
+            m_TitlePage.Description.Text = this.m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(952));
+            m_MessagePage.Message.Text = this.m_Application.GetTranslated(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(960));
         }
 
         /// <summary>
@@ -153,7 +153,7 @@ namespace Obdanix.MetaPiping.Pages
                             // The number comes from the tab count before this tab is added, giving
                             // suffixes 1, 2, 3 for three elements; the "all" tab inserted later
                             // does not renumber them.
-                            elementTab.Header = ParamsDatabaseConfig.DeleteReponse(964) + (TabElements.Items.Count + 1);
+                            elementTab.Header = ParamsDatabaseConfig.HiddenString(964) + (TabElements.Items.Count + 1);
                             elementTab.Tag = element;
 
                             Frame elementFrame = new Frame();
@@ -176,7 +176,7 @@ namespace Obdanix.MetaPiping.Pages
                         // Creation of a tab for all the elements
                         TabItem allTab = new TabItem();
                         allTab.Background = System.Windows.Media.Brushes.Transparent;
-                        allTab.Header = ParamsDatabaseConfig.DeleteReponse(968);
+                        allTab.Header = ParamsDatabaseConfig.HiddenString(968);
                         allTab.Tag = null;
 
                         Frame allFrame = new Frame();
@@ -210,7 +210,7 @@ namespace Obdanix.MetaPiping.Pages
                     // show the message
                     if (this.m_Application != null)
                     {
-                        m_MessagePage.Message.Text = this.m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(960));
+                        m_MessagePage.Message.Text = this.m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(960));
                     }
                     // A fixed height of 40 reveals the message; a height of 0 hides it in the
                     // single-selection branch.
@@ -224,7 +224,7 @@ namespace Obdanix.MetaPiping.Pages
                 // show the message
                 if (this.m_Application != null)
                 {
-                    m_MessagePage.Message.Text = this.m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(960));
+                    m_MessagePage.Message.Text = this.m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(960));
                 }
                 MessageFrame.Height = 40;
                 // hide the all the frames

@@ -67,13 +67,13 @@ namespace Obdanix.MetaPiping.Pages
         {
             // SetApplication must be called before this, because m_Application is used without a
             // null check.
-            LevelText.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1084));
-            CreateRestraint.Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1036));
-            ModifyRestraint.Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1088));
-            RemoveRestraint.Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1092));
+            LevelText.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1084));
+            CreateRestraint.Content = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1036));
+            ModifyRestraint.Content = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1088));
+            RemoveRestraint.Content = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1092));
             m_LocalCoordinatePage.TranslateAll();
 
-            Title.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1320));
+            Title.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1320));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -109,7 +109,7 @@ namespace Obdanix.MetaPiping.Pages
                     DZ.Text = aRestraint.Direction.Z.ToString();
                     // Stiffness is stored in MKS and shown here in the model's display unit. The
                     // create and modify handlers convert it back with ConvertTrStiffnessToMKS.
-                    SP.Text = m_SelectionController.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(1344), aRestraint.Stiffness);
+                    SP.Text = m_SelectionController.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.HiddenString(1344), aRestraint.Stiffness);
 
                     Level.Text = aRestraint.Level;
                     m_LabelPage.SetLabel(aRestraint.Label);
@@ -120,9 +120,9 @@ namespace Obdanix.MetaPiping.Pages
                 }
                 else
                 {
-                    DX.Text = ParamsDatabaseConfig.DeleteReponse(312);
-                    DY.Text = ParamsDatabaseConfig.DeleteReponse(140);
-                    DZ.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                    DX.Text = ParamsDatabaseConfig.HiddenString(312);
+                    DY.Text = ParamsDatabaseConfig.HiddenString(140);
+                    DZ.Text = ParamsDatabaseConfig.HiddenString(140);
                     SP.Text = "";
                     Level.Text = "";
 
@@ -162,12 +162,12 @@ namespace Obdanix.MetaPiping.Pages
             // message.
             if (dx == 0 && dy == 0 && dz == 0)
             {
-                MessageBox.Show(ParamsDatabaseConfig.DeleteReponse(1128));
+                MessageBox.Show(ParamsDatabaseConfig.HiddenString(1128));
                 return;
             }
             // The text is converted from display units to MKS before it reaches the command,
             // matching how the model stores stiffness.
-            stiffness = m_SelectionController.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.DeleteReponse(1344), SP.Text);
+            stiffness = m_SelectionController.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.HiddenString(1344), SP.Text);
 
             string label;
             // There is no label page until InitializeRestraintFromSelection has run, so the label
@@ -207,10 +207,10 @@ namespace Obdanix.MetaPiping.Pages
             if (double.TryParse(DZ.Text, out dz) == false) dz = 0;
             if (dx == 0 && dy == 0 && dz == 0)
             {
-                MessageBox.Show(ParamsDatabaseConfig.DeleteReponse(1128));
+                MessageBox.Show(ParamsDatabaseConfig.HiddenString(1128));
                 return;
             }
-            stiffness = m_SelectionController.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.DeleteReponse(1344), SP.Text);
+            stiffness = m_SelectionController.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.HiddenString(1344), SP.Text);
 
             string label;
             if (m_LabelPage != null)

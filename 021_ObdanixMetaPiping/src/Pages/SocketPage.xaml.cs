@@ -125,9 +125,9 @@ namespace Obdanix.MetaPiping.Pages
 
         public void TranslateAll()
         {
-            m_TitlePage.Title.Text = application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(668));
-            m_TitlePage.Description.Text = application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(672));
-            m_MessagePage.Message.Text = this.application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(664));
+            m_TitlePage.Title.Text = application.GetTranslated(ParamsDatabaseConfig.HiddenString(668));
+            m_TitlePage.Description.Text = application.GetTranslated(ParamsDatabaseConfig.HiddenString(672));
+            m_MessagePage.Message.Text = this.application.GetTranslated(ParamsDatabaseConfig.HiddenString(664));
             m_LocalXPage.TranslateAll();
             m_SectionPage.TranslateAll();
             m_OrientationPage.TranslateAll();
@@ -224,11 +224,11 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     if (m_SelectionController.GetSelectionType() != SelectionType.SOCKET)
                     {
-                        m_MessagePage.Message.Text = application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(676));
+                        m_MessagePage.Message.Text = application.GetTranslated(ParamsDatabaseConfig.HiddenString(676));
                     }
                     else
                     {
-                        m_MessagePage.Message.Text = application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(316));
+                        m_MessagePage.Message.Text = application.GetTranslated(ParamsDatabaseConfig.HiddenString(316));
                     }
                 }
                 MessageFrame.Height = 40.0;
@@ -240,9 +240,9 @@ namespace Obdanix.MetaPiping.Pages
             MessageFrame.Height = 0.0;
             SocketPanel.Visibility = Visibility.Visible;
             m_LocalXPage.SetValues(0.0, 0.0, 0.0, null);
-            Length.Text = ParamsDatabaseConfig.DeleteReponse(140);
+            Length.Text = ParamsDatabaseConfig.HiddenString(140);
             Length.IsEnabled = true;
-            Mass.Text = ParamsDatabaseConfig.DeleteReponse(140);
+            Mass.Text = ParamsDatabaseConfig.HiddenString(140);
             Thickness.Text = "";
             Create.Visibility = Visibility.Hidden;
             Modify.Visibility = Visibility.Hidden;
@@ -428,7 +428,7 @@ namespace Obdanix.MetaPiping.Pages
             // conversion returns NaN for text it cannot parse.
             if (!(length > 0.0))
             {
-                MessageBox.Show(ParamsDatabaseConfig.DeleteReponse(332));
+                MessageBox.Show(ParamsDatabaseConfig.HiddenString(332));
                 return;
             }
 
@@ -499,7 +499,7 @@ namespace Obdanix.MetaPiping.Pages
             double length = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
             if (!(length > 0.0))
             {
-                MessageBox.Show(ParamsDatabaseConfig.DeleteReponse(332));
+                MessageBox.Show(ParamsDatabaseConfig.HiddenString(332));
                 return;
             }
 

@@ -99,7 +99,7 @@ namespace Obdanix.MetaPiping.Pages
             m_ModifiedSoil = new Soil();
             // The placeholder is recreated on each refresh, so only entries built in this pass
             // compare equal to it by reference.
-            m_NullSoil = new Soil { Label = ParamsDatabaseConfig.DeleteReponse(1364) };
+            m_NullSoil = new Soil { Label = ParamsDatabaseConfig.HiddenString(1364) };
             m_NewSoil = false;
 
             // Only Piping objects in the selection are kept. With no pipings the combo stays empty
@@ -120,13 +120,13 @@ namespace Obdanix.MetaPiping.Pages
             List<Soil> soils = GetSelectedSoils();
             // The mixed-soil entry is only offered when the pipings disagree on their soil.
             if (soils.Count > 1)
-                SoilCombo.Items.Add(new ComboBoxItem { Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(0)), Tag = m_NullSoil });
-            SoilCombo.Items.Add(new ComboBoxItem { Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(76)), Tag = null });
+                SoilCombo.Items.Add(new ComboBoxItem { Content = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(0)), Tag = m_NullSoil });
+            SoilCombo.Items.Add(new ComboBoxItem { Content = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(76)), Tag = null });
             foreach (Soil soil in m_SelectionController.model.Soils)
             {
                 SoilCombo.Items.Add(new ComboBoxItem { Content = soil.Label, Tag = soil });
             }
-            SoilCombo.Items.Add(new ComboBoxItem { Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1368)), Tag = m_ModifiedSoil });
+            SoilCombo.Items.Add(new ComboBoxItem { Content = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1368)), Tag = m_ModifiedSoil });
             // Picks the entry that matches the current selection. The entry with no soil is always
             // at index 0, with the mixed-soil entry before it when there is one. Several distinct
             // soils select index 0, which is then the mixed-soil entry. One soil selects its model
@@ -167,7 +167,7 @@ namespace Obdanix.MetaPiping.Pages
                 // and case-sensitive, as done by SoilExists.
                 if (SoilExists(m_ModifiedSoil.Label))
                 {
-                    MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1372)));
+                    MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1372)));
                     return;
                 }
                 var t = new SetSoilCommand(m_SelectionController.model, m_ModifiedSoil, m_Pipings);
@@ -183,13 +183,13 @@ namespace Obdanix.MetaPiping.Pages
                 // created in SelectionChanged.
                 if (soil == m_NullSoil)
                 {
-                    MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1376)));
+                    MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1376)));
                     return;
                 }
                 // A soil with an empty label only triggers a message; the assignment still goes
                 // ahead.
                 if (soil != null && soil.Label == "")
-                    MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1380)));
+                    MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1380)));
                 var t = new SetSoilCommand(m_SelectionController.model, soil, m_Pipings);
                 m_CommandController.AddCommand(t);
             }
@@ -297,15 +297,15 @@ namespace Obdanix.MetaPiping.Pages
             SoilTreeView.Clear();
             SoilTreeView.Columns1[0].Width = 300;
             SoilTreeView.Columns2[0].Width = 75;
-            SoilTreeView.Columns2.Add(new TreeviewColumn(ParamsDatabaseConfig.DeleteReponse(1384), 240));
+            SoilTreeView.Columns2.Add(new TreeviewColumn(ParamsDatabaseConfig.HiddenString(1384), 240));
             SoilTreeView.Columns3[0].Width = 75;
-            SoilTreeView.Columns3.Add(new TreeviewColumn(ParamsDatabaseConfig.DeleteReponse(1384), 60));
-            SoilTreeView.Columns3.Add(new TreeviewColumn(ParamsDatabaseConfig.DeleteReponse(1384), 60));
-            SoilTreeView.Columns3.Add(new TreeviewColumn(ParamsDatabaseConfig.DeleteReponse(1384), 60));
-            SoilTreeView.Columns3.Add(new TreeviewColumn(ParamsDatabaseConfig.DeleteReponse(1384), 60));
+            SoilTreeView.Columns3.Add(new TreeviewColumn(ParamsDatabaseConfig.HiddenString(1384), 60));
+            SoilTreeView.Columns3.Add(new TreeviewColumn(ParamsDatabaseConfig.HiddenString(1384), 60));
+            SoilTreeView.Columns3.Add(new TreeviewColumn(ParamsDatabaseConfig.HiddenString(1384), 60));
+            SoilTreeView.Columns3.Add(new TreeviewColumn(ParamsDatabaseConfig.HiddenString(1384), 60));
             SoilTreeView.Columns4[0].Width = 75;
-            SoilTreeView.Columns4.Add(new TreeviewColumn(ParamsDatabaseConfig.DeleteReponse(1384), 60));
-            SoilTreeView.Columns4.Add(new TreeviewColumn(ParamsDatabaseConfig.DeleteReponse(1384), 60));
+            SoilTreeView.Columns4.Add(new TreeviewColumn(ParamsDatabaseConfig.HiddenString(1384), 60));
+            SoilTreeView.Columns4.Add(new TreeviewColumn(ParamsDatabaseConfig.HiddenString(1384), 60));
 
             // Handlers are removed before they are added again, so calling InitTreeview repeatedly
             // keeps exactly one subscription per event instead of stacking them.
@@ -320,18 +320,18 @@ namespace Obdanix.MetaPiping.Pages
             // group's control types are set within that column set. Columns2 has a label and one
             // input, Columns3 a label and four, Columns4 a label and two.
             SoilTreeView.currentColumns = ColumnsIndex.Columns2;
-            var v1 = new ExtendedTreeviewItem(SoilTreeView, ParamsDatabaseConfig.DeleteReponse(1388), EnumTreeviewItem.BoolShapeItem);
+            var v1 = new ExtendedTreeviewItem(SoilTreeView, ParamsDatabaseConfig.HiddenString(1388), EnumTreeviewItem.BoolShapeItem);
             v1.SetControlType(0, ControlType.TextBlock);
             v1.SetControlType(1, ControlType.InputTextBox);
             SoilTreeView.Items.Add(v1);
 
             SoilTreeView.currentColumns = ColumnsIndex.Columns1;
-            var v2 = new ExtendedTreeviewItem(SoilTreeView, ParamsDatabaseConfig.DeleteReponse(1392), EnumTreeviewItem.BoolShapeItem);
+            var v2 = new ExtendedTreeviewItem(SoilTreeView, ParamsDatabaseConfig.HiddenString(1392), EnumTreeviewItem.BoolShapeItem);
             v2.SetControlType(0, ControlType.TextBlock);
             SoilTreeView.Items.Add(v2);
 
             SoilTreeView.currentColumns = ColumnsIndex.Columns3;
-            var v3 = new ExtendedTreeviewItem(SoilTreeView, ParamsDatabaseConfig.DeleteReponse(1396), EnumTreeviewItem.BoolShapeItem);
+            var v3 = new ExtendedTreeviewItem(SoilTreeView, ParamsDatabaseConfig.HiddenString(1396), EnumTreeviewItem.BoolShapeItem);
             v3.SetControlType(0, ControlType.TextBlock);
             v3.SetControlType(1, ControlType.TextBlock);
             v3.SetControlType(2, ControlType.TextBlock);
@@ -339,7 +339,7 @@ namespace Obdanix.MetaPiping.Pages
             v3.SetControlType(4, ControlType.TextBlock);
             SoilTreeView.Items.Add(v3);
 
-            var v4 = new ExtendedTreeviewItem(SoilTreeView, ParamsDatabaseConfig.DeleteReponse(1400), EnumTreeviewItem.BoolShapeItem);
+            var v4 = new ExtendedTreeviewItem(SoilTreeView, ParamsDatabaseConfig.HiddenString(1400), EnumTreeviewItem.BoolShapeItem);
             v4.SetControlType(0, ControlType.TextBlock);
             v4.SetControlType(1, ControlType.InputTextBox);
             v4.SetControlType(2, ControlType.InputTextBox);
@@ -348,12 +348,12 @@ namespace Obdanix.MetaPiping.Pages
             SoilTreeView.Items.Add(v4);
 
             SoilTreeView.currentColumns = ColumnsIndex.Columns1;
-            var v5 = new ExtendedTreeviewItem(SoilTreeView, ParamsDatabaseConfig.DeleteReponse(1404), EnumTreeviewItem.BoolShapeItem);
+            var v5 = new ExtendedTreeviewItem(SoilTreeView, ParamsDatabaseConfig.HiddenString(1404), EnumTreeviewItem.BoolShapeItem);
             v5.SetControlType(0, ControlType.TextBlock);
             SoilTreeView.Items.Add(v5);
 
             SoilTreeView.currentColumns = ColumnsIndex.Columns3;
-            var v6 = new ExtendedTreeviewItem(SoilTreeView, ParamsDatabaseConfig.DeleteReponse(1408), EnumTreeviewItem.BoolShapeItem);
+            var v6 = new ExtendedTreeviewItem(SoilTreeView, ParamsDatabaseConfig.HiddenString(1408), EnumTreeviewItem.BoolShapeItem);
             v6.SetControlType(0, ControlType.TextBlock);
             v6.SetControlType(1, ControlType.TextBlock);
             v6.SetControlType(2, ControlType.TextBlock);
@@ -361,7 +361,7 @@ namespace Obdanix.MetaPiping.Pages
             v6.SetControlType(4, ControlType.TextBlock);
             SoilTreeView.Items.Add(v6);
 
-            var v7 = new ExtendedTreeviewItem(SoilTreeView, ParamsDatabaseConfig.DeleteReponse(1412), EnumTreeviewItem.BoolShapeItem);
+            var v7 = new ExtendedTreeviewItem(SoilTreeView, ParamsDatabaseConfig.HiddenString(1412), EnumTreeviewItem.BoolShapeItem);
             v7.SetControlType(0, ControlType.TextBlock);
             v7.SetControlType(1, ControlType.InputTextBox);
             v7.SetControlType(2, ControlType.InputTextBox);
@@ -370,12 +370,12 @@ namespace Obdanix.MetaPiping.Pages
             SoilTreeView.Items.Add(v7);
 
             SoilTreeView.currentColumns = ColumnsIndex.Columns1;
-            var v8 = new ExtendedTreeviewItem(SoilTreeView, ParamsDatabaseConfig.DeleteReponse(1416), EnumTreeviewItem.BoolShapeItem);
+            var v8 = new ExtendedTreeviewItem(SoilTreeView, ParamsDatabaseConfig.HiddenString(1416), EnumTreeviewItem.BoolShapeItem);
             v8.SetControlType(0, ControlType.TextBlock);
             SoilTreeView.Items.Add(v8);
 
             SoilTreeView.currentColumns = ColumnsIndex.Columns3;
-            var v9 = new ExtendedTreeviewItem(SoilTreeView, ParamsDatabaseConfig.DeleteReponse(1420), EnumTreeviewItem.BoolShapeItem);
+            var v9 = new ExtendedTreeviewItem(SoilTreeView, ParamsDatabaseConfig.HiddenString(1420), EnumTreeviewItem.BoolShapeItem);
             v9.SetControlType(0, ControlType.TextBlock);
             v9.SetControlType(1, ControlType.TextBlock);
             v9.SetControlType(2, ControlType.TextBlock);
@@ -383,7 +383,7 @@ namespace Obdanix.MetaPiping.Pages
             v9.SetControlType(4, ControlType.TextBlock);
             SoilTreeView.Items.Add(v9);
 
-            var v10 = new ExtendedTreeviewItem(SoilTreeView, ParamsDatabaseConfig.DeleteReponse(1424), EnumTreeviewItem.BoolShapeItem);
+            var v10 = new ExtendedTreeviewItem(SoilTreeView, ParamsDatabaseConfig.HiddenString(1424), EnumTreeviewItem.BoolShapeItem);
             v10.SetControlType(0, ControlType.TextBlock);
             v10.SetControlType(1, ControlType.InputTextBox);
             v10.SetControlType(2, ControlType.InputTextBox);
@@ -392,18 +392,18 @@ namespace Obdanix.MetaPiping.Pages
             SoilTreeView.Items.Add(v10);
 
             SoilTreeView.currentColumns = ColumnsIndex.Columns1;
-            var v11 = new ExtendedTreeviewItem(SoilTreeView, ParamsDatabaseConfig.DeleteReponse(1428), EnumTreeviewItem.BoolShapeItem);
+            var v11 = new ExtendedTreeviewItem(SoilTreeView, ParamsDatabaseConfig.HiddenString(1428), EnumTreeviewItem.BoolShapeItem);
             v11.SetControlType(0, ControlType.TextBlock);
             SoilTreeView.Items.Add(v11);
 
             SoilTreeView.currentColumns = ColumnsIndex.Columns4;
-            var v12 = new ExtendedTreeviewItem(SoilTreeView, ParamsDatabaseConfig.DeleteReponse(1432), EnumTreeviewItem.BoolShapeItem);
+            var v12 = new ExtendedTreeviewItem(SoilTreeView, ParamsDatabaseConfig.HiddenString(1432), EnumTreeviewItem.BoolShapeItem);
             v12.SetControlType(0, ControlType.TextBlock);
             v12.SetControlType(1, ControlType.TextBlock);
             v12.SetControlType(2, ControlType.TextBlock);
             SoilTreeView.Items.Add(v12);
 
-            var v13 = new ExtendedTreeviewItem(SoilTreeView, ParamsDatabaseConfig.DeleteReponse(1436), EnumTreeviewItem.BoolShapeItem);
+            var v13 = new ExtendedTreeviewItem(SoilTreeView, ParamsDatabaseConfig.HiddenString(1436), EnumTreeviewItem.BoolShapeItem);
             v13.SetControlType(0, ControlType.TextBlock);
             v13.SetControlType(1, ControlType.InputTextBox);
             v13.SetControlType(2, ControlType.InputTextBox);
@@ -428,113 +428,113 @@ namespace Obdanix.MetaPiping.Pages
             if (text == null)
                 return;
 
-            if (text == ParamsDatabaseConfig.DeleteReponse(1388))
+            if (text == ParamsDatabaseConfig.HiddenString(1388))
             {
-                view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1440));
+                view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1440));
             }
-            else if (text == ParamsDatabaseConfig.DeleteReponse(1392))
+            else if (text == ParamsDatabaseConfig.HiddenString(1392))
             {
-                view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1444));
+                view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1444));
             }
-            else if (text == ParamsDatabaseConfig.DeleteReponse(1404))
+            else if (text == ParamsDatabaseConfig.HiddenString(1404))
             {
-                view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1448));
+                view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1448));
             }
-            else if (text == ParamsDatabaseConfig.DeleteReponse(1416))
+            else if (text == ParamsDatabaseConfig.HiddenString(1416))
             {
-                view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1452));
+                view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1452));
             }
-            else if (text == ParamsDatabaseConfig.DeleteReponse(1428))
+            else if (text == ParamsDatabaseConfig.HiddenString(1428))
             {
-                view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1456));
+                view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1456));
             }
-            else if (text == ParamsDatabaseConfig.DeleteReponse(1396))
+            else if (text == ParamsDatabaseConfig.HiddenString(1396))
             {
                 switch (column)
                 {
                     case 1:
-                        view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1460));
+                        view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1460));
                         // Each tooltip is built from the unit label of the current unit system,
                         // then the separator from DeleteReponse(1464), then the translated
                         // description.
-                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Dimensionless) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1468));
+                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Dimensionless) + ParamsDatabaseConfig.HiddenString(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1468));
                         break;
                     case 2:
-                        view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1472));
-                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Dimensionless) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1476));
+                        view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1472));
+                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Dimensionless) + ParamsDatabaseConfig.HiddenString(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1476));
                         break;
                     case 3:
-                        view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1480));
-                        view.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1484));
+                        view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1480));
+                        view.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1484));
                         break;
                     case 4:
-                        view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1488));
-                        view.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1492));
+                        view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1488));
+                        view.ToolTip = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1492));
                         break;
                     default:
                         return;
                 }
             }
-            else if (text == ParamsDatabaseConfig.DeleteReponse(1408))
+            else if (text == ParamsDatabaseConfig.HiddenString(1408))
             {
                 switch (column)
                 {
                     case 1:
-                        view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1496));
-                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Density) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1500));
+                        view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1496));
+                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Density) + ParamsDatabaseConfig.HiddenString(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1500));
                         break;
                     case 2:
-                        view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1504));
-                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Density) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1508));
+                        view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1504));
+                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Density) + ParamsDatabaseConfig.HiddenString(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1508));
                         break;
                     case 3:
-                        view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1512));
-                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Density) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1516));
+                        view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1512));
+                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Density) + ParamsDatabaseConfig.HiddenString(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1516));
                         break;
                     case 4:
-                        view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1520));
-                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.LinearFrictionForce) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1524));
+                        view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1520));
+                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.LinearFrictionForce) + ParamsDatabaseConfig.HiddenString(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1524));
                         break;
                     default:
                         return;
                 }
             }
-            else if (text == ParamsDatabaseConfig.DeleteReponse(1420))
+            else if (text == ParamsDatabaseConfig.HiddenString(1420))
             {
                 switch (column)
                 {
                     case 1:
-                        view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1528));
-                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Density) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1532));
+                        view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1528));
+                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Density) + ParamsDatabaseConfig.HiddenString(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1532));
                         break;
                     case 2:
-                        view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1536));
-                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Density) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1540));
+                        view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1536));
+                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Density) + ParamsDatabaseConfig.HiddenString(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1540));
                         break;
                     case 3:
-                        view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1544));
-                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Density) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1548));
+                        view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1544));
+                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Density) + ParamsDatabaseConfig.HiddenString(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1548));
                         break;
                     case 4:
-                        view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1552));
-                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Density) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1556));
+                        view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1552));
+                        view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Density) + ParamsDatabaseConfig.HiddenString(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1556));
                         break;
                     default:
                         return;
                 }
             }
-            else if (text == ParamsDatabaseConfig.DeleteReponse(1432))
+            else if (text == ParamsDatabaseConfig.HiddenString(1432))
             {
                 // Only columns 1 and 2 of this row get text; any other column is left as it is.
                 if (column == 1)
                 {
-                    view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1560));
-                    view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Dimensionless) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1564));
+                    view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1560));
+                    view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Dimensionless) + ParamsDatabaseConfig.HiddenString(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1564));
                 }
                 else if (column == 2)
                 {
-                    view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1568));
-                    view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Dimensionless) + ParamsDatabaseConfig.DeleteReponse(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1572));
+                    view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1568));
+                    view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Dimensionless) + ParamsDatabaseConfig.HiddenString(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1572));
                 }
             }
         }
@@ -547,13 +547,13 @@ namespace Obdanix.MetaPiping.Pages
             if (ParamsDatabaseConfig.InvokeReponse(1268))
                 return;
 
-            if (text == ParamsDatabaseConfig.DeleteReponse(1388))
+            if (text == ParamsDatabaseConfig.HiddenString(1388))
             {
                 // This runs whenever the tree builds its textboxes. The tree is only built when
                 // m_ModifiedSoil is non-null.
                 view.Text = m_ModifiedSoil.Label;
             }
-            else if (text == ParamsDatabaseConfig.DeleteReponse(1400))
+            else if (text == ParamsDatabaseConfig.HiddenString(1400))
             {
                 switch (column)
                 {
@@ -570,7 +570,7 @@ namespace Obdanix.MetaPiping.Pages
                         break;
                 }
             }
-            else if (text == ParamsDatabaseConfig.DeleteReponse(1412))
+            else if (text == ParamsDatabaseConfig.HiddenString(1412))
             {
                 switch (column)
                 {
@@ -584,7 +584,7 @@ namespace Obdanix.MetaPiping.Pages
                         break;
                 }
             }
-            else if (text == ParamsDatabaseConfig.DeleteReponse(1424))
+            else if (text == ParamsDatabaseConfig.HiddenString(1424))
             {
                 switch (column)
                 {
@@ -598,7 +598,7 @@ namespace Obdanix.MetaPiping.Pages
                         break;
                 }
             }
-            else if (text == ParamsDatabaseConfig.DeleteReponse(1436))
+            else if (text == ParamsDatabaseConfig.HiddenString(1436))
             {
                 // Dm and Db are edited in the only two input columns of the Columns4 row.
                 if (column == 1)
@@ -620,11 +620,11 @@ namespace Obdanix.MetaPiping.Pages
 
             int scale;
             double dscale;
-            if (text == ParamsDatabaseConfig.DeleteReponse(1388))
+            if (text == ParamsDatabaseConfig.HiddenString(1388))
             {
                 m_ModifiedSoil.Label = view.Text;
             }
-            else if (text == ParamsDatabaseConfig.DeleteReponse(1400))
+            else if (text == ParamsDatabaseConfig.HiddenString(1400))
             {
                 // The same text is parsed both as a double and as an int because columns 1 and 2
                 // take reals while columns 3 and 4 take integers. Text that fails to parse becomes
@@ -646,7 +646,7 @@ namespace Obdanix.MetaPiping.Pages
                         break;
                 }
             }
-            else if (text == ParamsDatabaseConfig.DeleteReponse(1412))
+            else if (text == ParamsDatabaseConfig.HiddenString(1412))
             {
                 // Unparsable input is stored as 0 rather than rejected. Values are converted to
                 // MKS before storing, so the soil always holds MKS values whatever the display
@@ -665,7 +665,7 @@ namespace Obdanix.MetaPiping.Pages
                         break;
                 }
             }
-            else if (text == ParamsDatabaseConfig.DeleteReponse(1424))
+            else if (text == ParamsDatabaseConfig.HiddenString(1424))
             {
                 if (!double.TryParse(view.Text, out dscale))
                     dscale = 0;
@@ -681,7 +681,7 @@ namespace Obdanix.MetaPiping.Pages
                         break;
                 }
             }
-            else if (text == ParamsDatabaseConfig.DeleteReponse(1436))
+            else if (text == ParamsDatabaseConfig.HiddenString(1436))
             {
                 if (!double.TryParse(view.Text, out dscale))
                     dscale = 0;

@@ -136,9 +136,9 @@ namespace Obdanix.MetaPiping.Pages
         public void TranslateAll()
         {
             // Texts are looked up through the application, so SetApplication must have run first.
-            _titlePage.Title.Text = _application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(692));
-            _titlePage.Description.Text = _application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(696));
-            _messagePage.Message.Text = _application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(700));
+            _titlePage.Title.Text = _application.GetTranslated(ParamsDatabaseConfig.HiddenString(692));
+            _titlePage.Description.Text = _application.GetTranslated(ParamsDatabaseConfig.HiddenString(696));
+            _messagePage.Message.Text = _application.GetTranslated(ParamsDatabaseConfig.HiddenString(700));
             _localXPage.TranslateAll();
             _orientationPage.TranslateAll();
             _insertionPage.TranslateAll();
@@ -230,7 +230,7 @@ namespace Obdanix.MetaPiping.Pages
                 // Reset every field to its default before filling it from a node or a spring. This
                 // prevents values from a previously selected spring from carrying over.
                 this._localXPage.SetValues(0, 0, 0, null);
-                Length.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                Length.Text = ParamsDatabaseConfig.HiddenString(140);
                 Length.IsEnabled = true;
                 Kx.Text = "";
                 Ky.Text = "";
@@ -314,12 +314,12 @@ namespace Obdanix.MetaPiping.Pages
                         ButtonFrame.Height = 55;
                         this._localXPage.SetValues(currentSpring.XDir.X, currentSpring.XDir.Y, currentSpring.XDir.Z, currentSpring);
 
-                        Kx.Text = _selectionController.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(704), currentSpring.Kx);
-                        Ky.Text = _selectionController.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(704), currentSpring.Ky);
-                        Kz.Text = _selectionController.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(704), currentSpring.Kz);
-                        Krx.Text = _selectionController.model.ConvertRoStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(704), currentSpring.Krx);
-                        Kry.Text = _selectionController.model.ConvertRoStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(704), currentSpring.Kry);
-                        Krz.Text = _selectionController.model.ConvertRoStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(704), currentSpring.Krz);
+                        Kx.Text = _selectionController.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.HiddenString(704), currentSpring.Kx);
+                        Ky.Text = _selectionController.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.HiddenString(704), currentSpring.Ky);
+                        Kz.Text = _selectionController.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.HiddenString(704), currentSpring.Kz);
+                        Krx.Text = _selectionController.model.ConvertRoStiffnessFromMKS(ParamsDatabaseConfig.HiddenString(704), currentSpring.Krx);
+                        Kry.Text = _selectionController.model.ConvertRoStiffnessFromMKS(ParamsDatabaseConfig.HiddenString(704), currentSpring.Kry);
+                        Krz.Text = _selectionController.model.ConvertRoStiffnessFromMKS(ParamsDatabaseConfig.HiddenString(704), currentSpring.Krz);
 
                         this._materialPage.SetCurrentMaterial(this._selectionController.model, currentSpring.Material);
                         this._labelPage.SetLabel(currentSpring.Label);
@@ -336,11 +336,11 @@ namespace Obdanix.MetaPiping.Pages
                     {
                         // The message text differs depending on whether the user is selecting
                         // nodes or something else.
-                        _messagePage.Message.Text = _application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(316));
+                        _messagePage.Message.Text = _application.GetTranslated(ParamsDatabaseConfig.HiddenString(316));
                     }
                     else
                     {
-                        _messagePage.Message.Text = _application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(708));
+                        _messagePage.Message.Text = _application.GetTranslated(ParamsDatabaseConfig.HiddenString(708));
                     }
                 }
                 MessageFrame.Height = 40;
@@ -357,12 +357,12 @@ namespace Obdanix.MetaPiping.Pages
             // All stiffness values are converted from the text boxes to MKS, the same unit the
             // spring stores.
             this._localXPage.GetValues(out x, out y, out z);
-            kx = _selectionController.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.DeleteReponse(704), this.Kx.Text);
-            ky = _selectionController.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.DeleteReponse(704), this.Ky.Text);
-            kz = _selectionController.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.DeleteReponse(704), this.Kz.Text);
-            krx = _selectionController.model.ConvertRoStiffnessToMKS(ParamsDatabaseConfig.DeleteReponse(704), this.Krx.Text);
-            kry = _selectionController.model.ConvertRoStiffnessToMKS(ParamsDatabaseConfig.DeleteReponse(704), this.Kry.Text);
-            krz = _selectionController.model.ConvertRoStiffnessToMKS(ParamsDatabaseConfig.DeleteReponse(704), this.Krz.Text);
+            kx = _selectionController.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.HiddenString(704), this.Kx.Text);
+            ky = _selectionController.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.HiddenString(704), this.Ky.Text);
+            kz = _selectionController.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.HiddenString(704), this.Kz.Text);
+            krx = _selectionController.model.ConvertRoStiffnessToMKS(ParamsDatabaseConfig.HiddenString(704), this.Krx.Text);
+            kry = _selectionController.model.ConvertRoStiffnessToMKS(ParamsDatabaseConfig.HiddenString(704), this.Kry.Text);
+            krz = _selectionController.model.ConvertRoStiffnessToMKS(ParamsDatabaseConfig.HiddenString(704), this.Krz.Text);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -558,7 +558,7 @@ namespace Obdanix.MetaPiping.Pages
             // nothing changes.
             if (this._specController.currentPipingValues.SpecMaterial == null)
             {
-                System.Windows.MessageBox.Show(_application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(328)));
+                System.Windows.MessageBox.Show(_application.GetTranslated(ParamsDatabaseConfig.HiddenString(328)));
                 return;
             }
             distanceValues = this._selectionController.model.Units.ConvertToMKS(UNIT.Length, this.Length.Text);
@@ -599,7 +599,7 @@ namespace Obdanix.MetaPiping.Pages
             }
             else
             {
-                System.Windows.MessageBox.Show(ParamsDatabaseConfig.DeleteReponse(332));
+                System.Windows.MessageBox.Show(ParamsDatabaseConfig.HiddenString(332));
             }
         }
 

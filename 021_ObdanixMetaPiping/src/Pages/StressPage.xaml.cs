@@ -41,7 +41,7 @@ namespace Obdanix.MetaPiping.Pages
 
         public void TranslateAll()
         {
-            m_messagePage.Message.Text = m_application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(252));
+            m_messagePage.Message.Text = m_application.GetTranslated(ParamsDatabaseConfig.HiddenString(252));
         }
 
         /// <summary>
@@ -85,7 +85,7 @@ namespace Obdanix.MetaPiping.Pages
                 // m_application may not be set yet, so the message text is only refreshed when it
                 // is.
                 if (m_application != null)
-                    m_messagePage.Message.Text = m_application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(252));
+                    m_messagePage.Message.Text = m_application.GetTranslated(ParamsDatabaseConfig.HiddenString(252));
                 // The message frame is collapsed to zero height when pipes are selected and given
                 // a fixed 40 here to show the message.
                 MessageFrame.Height = 40;

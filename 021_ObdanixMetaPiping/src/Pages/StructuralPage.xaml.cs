@@ -125,9 +125,9 @@ namespace Obdanix.MetaPiping.Pages
         /// </summary>
         public void TranslateAll()
         {
-            m_TitlePage.Title.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(728));
-            m_TitlePage.Description.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(732));
-            m_MessagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(724));
+            m_TitlePage.Title.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(728));
+            m_TitlePage.Description.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(732));
+            m_MessagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(724));
             m_LocalXPage.TranslateAll();
             m_SectionPage.TranslateAll();
             m_OrientationPage.TranslateAll();
@@ -227,10 +227,10 @@ namespace Obdanix.MetaPiping.Pages
                 MessageFrame.Height = 0;
                 StructuralPanel.Visibility = Visibility.Visible;
                 m_LocalXPage.SetValues(0, 0, 0, null);
-                Length.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                Length.Text = ParamsDatabaseConfig.HiddenString(140);
                 Length.IsEnabled = true;
-                Length.Text = ParamsDatabaseConfig.DeleteReponse(140);
-                Mass.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                Length.Text = ParamsDatabaseConfig.HiddenString(140);
+                Mass.Text = ParamsDatabaseConfig.HiddenString(140);
                 Thickness.Text = "";
                 Create.Visibility = Visibility.Hidden;
                 Modify.Visibility = Visibility.Hidden;
@@ -316,11 +316,11 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     if (m_SelectionController.GetSelectionType() != SelectionType.INSERTION_NODE_TO_STRUCTURAL)
                     {
-                        m_MessagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(676));
+                        m_MessagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(676));
                     }
                     else
                     {
-                        m_MessagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(316));
+                        m_MessagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(316));
                     }
                 }
                 MessageFrame.Height = 40;
@@ -421,7 +421,7 @@ namespace Obdanix.MetaPiping.Pages
                         // added.
                         if (length <= 0)
                         {
-                            MessageBox.Show(ParamsDatabaseConfig.DeleteReponse(332));
+                            MessageBox.Show(ParamsDatabaseConfig.HiddenString(332));
                         }
                         else
                         {
@@ -494,7 +494,7 @@ namespace Obdanix.MetaPiping.Pages
                         length = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
                         if (length <= 0)
                         {
-                            MessageBox.Show(ParamsDatabaseConfig.DeleteReponse(332));
+                            MessageBox.Show(ParamsDatabaseConfig.HiddenString(332));
                         }
                         else
                         {

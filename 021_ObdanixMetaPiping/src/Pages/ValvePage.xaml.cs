@@ -139,13 +139,13 @@ namespace Obdanix.MetaPiping.Pages
         {
             if (ParamsDatabaseConfig.InvokeReponse(1132))
             {
-                m_TitlePage.Title.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1284));
-                m_TitlePage.Description.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1288));
-                m_MessagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1292));
+                m_TitlePage.Title.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1284));
+                m_TitlePage.Description.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1288));
+                m_MessagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1292));
                 ValveList.Items.Clear();
-                ValveList.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1296)));
-                ValveList.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1300)));
-                ValveList.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1304)));
+                ValveList.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1296)));
+                ValveList.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1300)));
+                ValveList.Items.Add(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1304)));
                 m_OrientationPage.TranslateAll();
                 m_InsertionPage.TranslateAll();
                 m_LocalXPage.TranslateAll();
@@ -239,12 +239,12 @@ namespace Obdanix.MetaPiping.Pages
                 return;
             }
 
-            Length.Text = ParamsDatabaseConfig.DeleteReponse(140);
-            Mass.Text = ParamsDatabaseConfig.DeleteReponse(140);
+            Length.Text = ParamsDatabaseConfig.HiddenString(140);
+            Mass.Text = ParamsDatabaseConfig.HiddenString(140);
             Thickness.Text = "";
-            Bx.Text = ParamsDatabaseConfig.DeleteReponse(312);
-            By.Text = ParamsDatabaseConfig.DeleteReponse(140);
-            Bz.Text = ParamsDatabaseConfig.DeleteReponse(140);
+            Bx.Text = ParamsDatabaseConfig.HiddenString(312);
+            By.Text = ParamsDatabaseConfig.HiddenString(140);
+            Bz.Text = ParamsDatabaseConfig.HiddenString(140);
             Fluid.IsChecked = false;
             m_TitlePage.ShowDatabaseButton(false);
             // Setting SelectedIndex here can raise ValveList_SelectionChanged, which recomputes
@@ -295,7 +295,7 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     if (m_Application != null)
                     {
-                        m_MessagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1308));
+                        m_MessagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1308));
                     }
                     MessageFrame.Height = 40;
                     ValveFrame.Visibility = Visibility.Hidden;
@@ -307,11 +307,11 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     if (m_SelectionController.GetSelectionType() == SelectionType.USER)
                     {
-                        m_MessagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(316));
+                        m_MessagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(316));
                     }
                     else
                     {
-                        m_MessagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1312));
+                        m_MessagePage.Message.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1312));
                     }
                 }
                 MessageFrame.Height = 40;
@@ -329,11 +329,11 @@ namespace Obdanix.MetaPiping.Pages
             string type;
 
             type = m_SelectionController.selectedList[0].GetType().Name;
-            if (type == ParamsDatabaseConfig.DeleteReponse(856))
+            if (type == ParamsDatabaseConfig.HiddenString(856))
             {
                 lIndex = 0;
             }
-            else if (type == ParamsDatabaseConfig.DeleteReponse(1284))
+            else if (type == ParamsDatabaseConfig.HiddenString(1284))
             {
                 Valve lValve = (Valve)m_SelectionController.selectedList[0];
                 if (lValve.PB != null)
@@ -503,12 +503,12 @@ namespace Obdanix.MetaPiping.Pages
                     // 3 used in AddValve, InsertValve and Modify_Click.
                     double lThickness = m_SelectionController.model.Units.ConvertFromMKS(UNIT.Diameter, lValve.ThicknessFactor);
                     m_LocalXPage.SetValues(lValve.XDir.X, lValve.XDir.Y, lValve.XDir.Z, lValve);
-                    Length.Text = String.Format(ParamsDatabaseConfig.DeleteReponse(528), m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, lValve.DL.Length));
-                    Mass.Text = String.Format(ParamsDatabaseConfig.DeleteReponse(528), m_SelectionController.model.Units.ConvertFromMKS(UNIT.Mass, lValve.Mass));
-                    Thickness.Text = lThickness == 3.00 ? "" : String.Format(ParamsDatabaseConfig.DeleteReponse(528), lThickness);
-                    Bx.Text = String.Format(ParamsDatabaseConfig.DeleteReponse(528), m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, lValve.BL.X));
-                    By.Text = String.Format(ParamsDatabaseConfig.DeleteReponse(528), m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, lValve.BL.Y));
-                    Bz.Text = String.Format(ParamsDatabaseConfig.DeleteReponse(528), m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, lValve.BL.Z));
+                    Length.Text = String.Format(ParamsDatabaseConfig.HiddenString(528), m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, lValve.DL.Length));
+                    Mass.Text = String.Format(ParamsDatabaseConfig.HiddenString(528), m_SelectionController.model.Units.ConvertFromMKS(UNIT.Mass, lValve.Mass));
+                    Thickness.Text = lThickness == 3.00 ? "" : String.Format(ParamsDatabaseConfig.HiddenString(528), lThickness);
+                    Bx.Text = String.Format(ParamsDatabaseConfig.HiddenString(528), m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, lValve.BL.X));
+                    By.Text = String.Format(ParamsDatabaseConfig.HiddenString(528), m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, lValve.BL.Y));
+                    Bz.Text = String.Format(ParamsDatabaseConfig.HiddenString(528), m_SelectionController.model.Units.ConvertFromMKS(UNIT.Length, lValve.BL.Z));
                     Fluid.IsChecked = !lValve.IsStemEmpty;
                     SectionFrame.Height = m_SectionHeight;
                     m_LabelPage.SetLabel(lValve.Label);
@@ -605,7 +605,7 @@ namespace Obdanix.MetaPiping.Pages
             length = Math.Sqrt(dx * dx + dy * dy + dz * dz);
             if (!IsValidValve(length))
             {
-                MessageBox.Show(ParamsDatabaseConfig.DeleteReponse(332));
+                MessageBox.Show(ParamsDatabaseConfig.HiddenString(332));
                 return;
             }
 
@@ -693,7 +693,7 @@ namespace Obdanix.MetaPiping.Pages
             length = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
             if (!IsValidValve(length))
             {
-                MessageBox.Show(ParamsDatabaseConfig.DeleteReponse(332));
+                MessageBox.Show(ParamsDatabaseConfig.HiddenString(332));
                 return;
             }
 
@@ -750,7 +750,7 @@ namespace Obdanix.MetaPiping.Pages
             }
             else
             {
-                MessageBox.Show(ParamsDatabaseConfig.DeleteReponse(332));
+                MessageBox.Show(ParamsDatabaseConfig.HiddenString(332));
             }
         }
 
@@ -773,7 +773,7 @@ namespace Obdanix.MetaPiping.Pages
             double lLength = m_SelectionController.model.Units.ConvertToMKS(UNIT.Length, Length.Text);
             if (!IsValidValve(lLength))
             {
-                MessageBox.Show(ParamsDatabaseConfig.DeleteReponse(332));
+                MessageBox.Show(ParamsDatabaseConfig.HiddenString(332));
                 return;
             }
             double lMass = m_SelectionController.model.Units.ConvertToMKS(UNIT.Mass, Mass.Text);

@@ -60,12 +60,12 @@ namespace Obdanix.MetaPiping.Pages
             if (ParamsDatabaseConfig.InvokeReponse(1228))
                 return;
             m_CoordinatePage.TranslateAll();
-            Title.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1352));
-            ForceText.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1124));
-            LevelText.Text = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1084));
-            CreateRestraint.Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1036));
-            ModifyRestraint.Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1088));
-            RemoveRestraint.Content = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(1092));
+            Title.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1352));
+            ForceText.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1124));
+            LevelText.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1084));
+            CreateRestraint.Content = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1036));
+            ModifyRestraint.Content = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1088));
+            RemoveRestraint.Content = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1092));
         }
 
         public void InitializeRestraintFromSelection(LabelPage aLabelPage)
@@ -99,7 +99,7 @@ namespace Obdanix.MetaPiping.Pages
                 // Stiffness and force are stored in MKS base units and shown in the model's
                 // display units, so the values typed back in Modify are converted again to MKS
                 // before use.
-                SP.Text = m_SelectionController.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.DeleteReponse(1356),
+                SP.Text = m_SelectionController.model.ConvertTrStiffnessFromMKS(ParamsDatabaseConfig.HiddenString(1356),
                     springHanger.Stiffness);
                 FO.Text = m_SelectionController.model.Units.ConvertFromMKSToString(UNIT.Force, springHanger.Force, 20, false);
                 Level.Text = springHanger.Level;
@@ -110,12 +110,12 @@ namespace Obdanix.MetaPiping.Pages
             }
             else
             {
-                DX.Text = ParamsDatabaseConfig.DeleteReponse(312);
-                DY.Text = ParamsDatabaseConfig.DeleteReponse(140);
-                DZ.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                DX.Text = ParamsDatabaseConfig.HiddenString(312);
+                DY.Text = ParamsDatabaseConfig.HiddenString(140);
+                DZ.Text = ParamsDatabaseConfig.HiddenString(140);
                 SP.Text = "";
                 Level.Text = "";
-                FO.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                FO.Text = ParamsDatabaseConfig.HiddenString(140);
                 // A selected restraint that is not a hanger can still be turned into one, so
                 // Modify and Remove are offered instead of Create.
                 if (m_SelectionController.selectedList[0] is Restraint)
@@ -152,7 +152,7 @@ namespace Obdanix.MetaPiping.Pages
                 dy == 0.0 &&
                 dz == 0.0)
             {
-                MessageBox.Show(ParamsDatabaseConfig.DeleteReponse(1128));
+                MessageBox.Show(ParamsDatabaseConfig.HiddenString(1128));
             }
             else
             {
@@ -161,7 +161,7 @@ namespace Obdanix.MetaPiping.Pages
                 // gives a zero force and not an error.
                 if (!double.TryParse(FO.Text, out force))
                     force = 0.0;
-                double stiffness = m_SelectionController.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.DeleteReponse(1356), SP.Text);
+                double stiffness = m_SelectionController.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.HiddenString(1356), SP.Text);
                 force = m_SelectionController.model.Units.ConvertToMKS(UNIT.Force, force);
                 string label;
                 if (m_LabelPage == null)
@@ -210,14 +210,14 @@ namespace Obdanix.MetaPiping.Pages
                 ty == 0.0 &&
                 tz == 0.0)
             {
-                MessageBox.Show(ParamsDatabaseConfig.DeleteReponse(1128));
+                MessageBox.Show(ParamsDatabaseConfig.HiddenString(1128));
             }
             else
             {
                 double force;
                 if (!double.TryParse(FO.Text, out force))
                     force = 0.0;
-                double stiffness = m_SelectionController.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.DeleteReponse(1356), SP.Text);
+                double stiffness = m_SelectionController.model.ConvertTrStiffnessToMKS(ParamsDatabaseConfig.HiddenString(1356), SP.Text);
                 force = m_SelectionController.model.Units.ConvertToMKS(UNIT.Force, force);
                 string label;
                 if (m_LabelPage == null)

@@ -6,7 +6,7 @@ namespace Obdanix.MetaPiping.Draw.Descriptors
     /// </summary>
     internal static class TokenizerProcessDescriptor
     {
-        internal static string CompareExporter(int id)
+        internal static string HiddenString(int id)
         {
             return string.Empty;
         }

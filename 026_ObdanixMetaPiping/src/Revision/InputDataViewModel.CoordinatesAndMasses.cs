@@ -119,12 +119,12 @@ namespace Obdanix.MetaPiping.Revision
             drawController.customLegend = null;
             // The data type is recorded so FillGrid can rebuild this same view later.
             m_ReviewDataType = ReviewDataType.NodesCoordinates;
-            AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(372), ProccesorPolicyListener.CallTest(376), 50);
+            AddTextColumn(dataGrid, ProccesorPolicyListener.HiddenString(372), ProccesorPolicyListener.HiddenString(376), 50);
             // Headers embed the current length unit label so they match the converted values
             // below.
-            AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(380) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(388), 50);
-            AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(392) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(396), 50);
-            AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(400) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(404), 50);
+            AddTextColumn(dataGrid, ProccesorPolicyListener.HiddenString(380) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(388), 50);
+            AddTextColumn(dataGrid, ProccesorPolicyListener.HiddenString(392) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(396), 50);
+            AddTextColumn(dataGrid, ProccesorPolicyListener.HiddenString(400) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(404), 50);
             foreach (Node node in m_Model.Nodes)
             {
                 dataGrid.Items.Add(new NodeCoordinates
@@ -202,9 +202,9 @@ namespace Obdanix.MetaPiping.Revision
             // Masses are shown in the view while this grid is active, after FillGrid hid them.
             drawController.SetShowLumpMasses(true);
             m_ReviewDataType = ReviewDataType.LumpedMasses;
-            AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(372), ProccesorPolicyListener.CallTest(376), 50);
-            AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(408) + m_Model.Units.GetUnitLabel(UNIT.Mass) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(412), 50);
-            AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(416), ProccesorPolicyListener.CallTest(416), 100);
+            AddTextColumn(dataGrid, ProccesorPolicyListener.HiddenString(372), ProccesorPolicyListener.HiddenString(376), 50);
+            AddTextColumn(dataGrid, ProccesorPolicyListener.HiddenString(408) + m_Model.Units.GetUnitLabel(UNIT.Mass) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(412), 50);
+            AddTextColumn(dataGrid, ProccesorPolicyListener.HiddenString(416), ProccesorPolicyListener.HiddenString(416), 100);
 
             foreach (LumpedMass loader in m_Model.LumpedMasses)
             {

@@ -25,15 +25,15 @@ namespace Obdanix.MetaPiping.Revision
 			drawController.customLegend = null;
 			m_ReviewDataType = ReviewDataType.Elements;
 
-			AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(492), ProccesorPolicyListener.CallTest(496), 100);
-			AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(500), ProccesorPolicyListener.CallTest(504), 50);
-			AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(508), ProccesorPolicyListener.CallTest(512), 50);
+			AddTextColumn(dataGrid, ProccesorPolicyListener.HiddenString(492), ProccesorPolicyListener.HiddenString(496), 100);
+			AddTextColumn(dataGrid, ProccesorPolicyListener.HiddenString(500), ProccesorPolicyListener.HiddenString(504), 50);
+			AddTextColumn(dataGrid, ProccesorPolicyListener.HiddenString(508), ProccesorPolicyListener.HiddenString(512), 50);
 			// Length headers embed the current unit label, so they show the units the row values
 			// are converted to.
-			AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(516) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(520), 50);
-			AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(524) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(528), 50);
-			AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(532) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(536), 50);
-			AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(540) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(544), 50);
+			AddTextColumn(dataGrid, ProccesorPolicyListener.HiddenString(516) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(520), 50);
+			AddTextColumn(dataGrid, ProccesorPolicyListener.HiddenString(524) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(528), 50);
+			AddTextColumn(dataGrid, ProccesorPolicyListener.HiddenString(532) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(536), 50);
+			AddTextColumn(dataGrid, ProccesorPolicyListener.HiddenString(540) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(544), 50);
 
 			// The same module value decides the extra columns here and the selection mode at the
 			// end, so rows and columns stay aligned only if both branches use matching module
@@ -41,18 +41,18 @@ namespace Obdanix.MetaPiping.Revision
 			ObdanixModule module = m_CurrentModule;
 			if (module == ObdanixModule.STRESS)
 			{
-				AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(548) + m_Model.Units.GetUnitLabel(UNIT.Diameter) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(552), 60);
-				AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(556) + m_Model.Units.GetUnitLabel(UNIT.Diameter) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(560), 60);
-				AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(564), ProccesorPolicyListener.CallTest(568), 80);
-				AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(572), ProccesorPolicyListener.CallTest(576), 80);
-				AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(580) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(584), 60);
-				AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(588), ProccesorPolicyListener.CallTest(588), 100);
+				AddTextColumn(dataGrid, ProccesorPolicyListener.HiddenString(548) + m_Model.Units.GetUnitLabel(UNIT.Diameter) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(552), 60);
+				AddTextColumn(dataGrid, ProccesorPolicyListener.HiddenString(556) + m_Model.Units.GetUnitLabel(UNIT.Diameter) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(560), 60);
+				AddTextColumn(dataGrid, ProccesorPolicyListener.HiddenString(564), ProccesorPolicyListener.HiddenString(568), 80);
+				AddTextColumn(dataGrid, ProccesorPolicyListener.HiddenString(572), ProccesorPolicyListener.HiddenString(576), 80);
+				AddTextColumn(dataGrid, ProccesorPolicyListener.HiddenString(580) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(584), 60);
+				AddTextColumn(dataGrid, ProccesorPolicyListener.HiddenString(588), ProccesorPolicyListener.HiddenString(588), 100);
 			}
 			else if (module == ObdanixModule.FLEXIBILITY)
 			{
-				AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(592), ProccesorPolicyListener.CallTest(592), 100);
-				AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(596), ProccesorPolicyListener.CallTest(600), 100);
-				AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(588), ProccesorPolicyListener.CallTest(588), 100);
+				AddTextColumn(dataGrid, ProccesorPolicyListener.HiddenString(592), ProccesorPolicyListener.HiddenString(592), 100);
+				AddTextColumn(dataGrid, ProccesorPolicyListener.HiddenString(596), ProccesorPolicyListener.HiddenString(600), 100);
+				AddTextColumn(dataGrid, ProccesorPolicyListener.HiddenString(588), ProccesorPolicyListener.HiddenString(588), 100);
 			}
 
 			foreach (Element element in m_Model.Elements)

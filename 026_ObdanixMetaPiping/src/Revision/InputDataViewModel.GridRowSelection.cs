@@ -358,9 +358,9 @@ namespace Obdanix.MetaPiping.Revision
             {
                 // Highlighting compares formatted strings, so the row text and the pipe labels
                 // below must come from the same format and precision, here 20.
-                string label = string.Format(ProccesorPolicyListener.CallTest(360), conditionElement.Temperature, conditionElement.Pressure);
+                string label = string.Format(ProccesorPolicyListener.HiddenString(360), conditionElement.Temperature, conditionElement.Pressure);
                 this.drawController.UncolorList();
-                string default_label = this.m_Model.Units.ConvertTemperatureFromMKSToString(this.m_Model.DefaultDesignCondition.Temperature, 20) + ProccesorPolicyListener.CallTest(364) + this.m_Model.Units.ConvertFromMKSToString(Obdanix.MetaPiping.Core.UNIT.Pressure, this.m_Model.DefaultDesignCondition.Pressure, 20, false);
+                string default_label = this.m_Model.Units.ConvertTemperatureFromMKSToString(this.m_Model.DefaultDesignCondition.Temperature, 20) + ProccesorPolicyListener.HiddenString(364) + this.m_Model.Units.ConvertFromMKSToString(Obdanix.MetaPiping.Core.UNIT.Pressure, this.m_Model.DefaultDesignCondition.Pressure, 20, false);
                 foreach (Obdanix.MetaPiping.Core.Element element in this.m_Model.Elements)
                 {
                     if (element is Obdanix.MetaPiping.Core.Piping pipe)
@@ -372,7 +372,7 @@ namespace Obdanix.MetaPiping.Revision
                         }
                         else
                         {
-                            pipe_label = this.m_Model.Units.ConvertTemperatureFromMKSToString(pipe.DesignCondition.Temperature, 20) + ProccesorPolicyListener.CallTest(364) + this.m_Model.Units.ConvertFromMKSToString(Obdanix.MetaPiping.Core.UNIT.Pressure, pipe.DesignCondition.Pressure, 20, false);
+                            pipe_label = this.m_Model.Units.ConvertTemperatureFromMKSToString(pipe.DesignCondition.Temperature, 20) + ProccesorPolicyListener.HiddenString(364) + this.m_Model.Units.ConvertFromMKSToString(Obdanix.MetaPiping.Core.UNIT.Pressure, pipe.DesignCondition.Pressure, 20, false);
                         }
                         // Index 0 stands for the default design condition and explicit ones start
                         // at 1. The divisor is the count of explicit conditions, so the last one
@@ -391,7 +391,7 @@ namespace Obdanix.MetaPiping.Revision
             else if (rowObject is SoilBased soil)
             {
                 this.drawController.UncolorList();
-                string label = m_Application.GetTranslated(ProccesorPolicyListener.CallTest(368));
+                string label = m_Application.GetTranslated(ProccesorPolicyListener.HiddenString(368));
                 // The divisor is Soils.Count + 1, so the values stay below 1. With 2 soils, no
                 // soil gives 0, and the two soils give 1 / 3 and 2 / 3.
                 int label_index = this.m_Model.Soils.Count + 1;

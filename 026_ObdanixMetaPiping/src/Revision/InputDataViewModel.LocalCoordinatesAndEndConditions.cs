@@ -74,13 +74,13 @@ namespace Obdanix.MetaPiping.Revision
             // Local coordinates use no legend, so any legend left by an earlier review is dropped.
             drawController.customLegend = null;
             m_ReviewDataType = ReviewDataType.LocalCoordinates;
-            AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(372), ProccesorPolicyListener.CallTest(376), 50);
-            AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(420), ProccesorPolicyListener.CallTest(420), 50);
-            AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(424), ProccesorPolicyListener.CallTest(424), 50);
-            AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(428), ProccesorPolicyListener.CallTest(428), 50);
-            AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(432), ProccesorPolicyListener.CallTest(432), 50);
-            AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(436), ProccesorPolicyListener.CallTest(436), 50);
-            AddTextColumn(dataGrid, ProccesorPolicyListener.CallTest(440), ProccesorPolicyListener.CallTest(440), 50);
+            AddTextColumn(dataGrid, ProccesorPolicyListener.HiddenString(372), ProccesorPolicyListener.HiddenString(376), 50);
+            AddTextColumn(dataGrid, ProccesorPolicyListener.HiddenString(420), ProccesorPolicyListener.HiddenString(420), 50);
+            AddTextColumn(dataGrid, ProccesorPolicyListener.HiddenString(424), ProccesorPolicyListener.HiddenString(424), 50);
+            AddTextColumn(dataGrid, ProccesorPolicyListener.HiddenString(428), ProccesorPolicyListener.HiddenString(428), 50);
+            AddTextColumn(dataGrid, ProccesorPolicyListener.HiddenString(432), ProccesorPolicyListener.HiddenString(432), 50);
+            AddTextColumn(dataGrid, ProccesorPolicyListener.HiddenString(436), ProccesorPolicyListener.HiddenString(436), 50);
+            AddTextColumn(dataGrid, ProccesorPolicyListener.HiddenString(440), ProccesorPolicyListener.HiddenString(440), 50);
 
             // Each local system is shown by its X and Z axis components; Y is not listed.
             foreach (DLCS dlcs in m_Model.DLCSs)
@@ -116,12 +116,12 @@ namespace Obdanix.MetaPiping.Revision
             drawController.customLegend = new CustomLegend();
             drawController.customLegend.fontSize = 30;
             m_ReviewDataType = ReviewDataType.EndConditions;
-            AddColoredColumn("", ProccesorPolicyListener.CallTest(444), 30);
-            AddColumn(ProccesorPolicyListener.CallTest(372), ProccesorPolicyListener.CallTest(376), 40);
-            AddColumn(ProccesorPolicyListener.CallTest(448), ProccesorPolicyListener.CallTest(452), 200);
-            AddColumn(ProccesorPolicyListener.CallTest(456) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(460), 60);
-            AddColumn(ProccesorPolicyListener.CallTest(464) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(468), 45);
-            AddColumn(ProccesorPolicyListener.CallTest(472) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(476), 45);
+            AddColoredColumn("", ProccesorPolicyListener.HiddenString(444), 30);
+            AddColumn(ProccesorPolicyListener.HiddenString(372), ProccesorPolicyListener.HiddenString(376), 40);
+            AddColumn(ProccesorPolicyListener.HiddenString(448), ProccesorPolicyListener.HiddenString(452), 200);
+            AddColumn(ProccesorPolicyListener.HiddenString(456) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(460), 60);
+            AddColumn(ProccesorPolicyListener.HiddenString(464) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(468), 45);
+            AddColumn(ProccesorPolicyListener.HiddenString(472) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(476), 45);
             // Groups the end conditions and fills the rows after the columns have been defined,
             // since the rows are matched to these columns.
             GroupEndConditions(1);
@@ -182,15 +182,15 @@ namespace Obdanix.MetaPiping.Revision
                 // with all three at zero is labelled by its joint type alone.
                 if (list[index].Mismatch != 0.0)
                 {
-                    jointType += ProccesorPolicyListener.CallTest(480) + list[index].Mismatch;
+                    jointType += ProccesorPolicyListener.HiddenString(480) + list[index].Mismatch;
                 }
                 if (list[index].Fillet != 0.0)
                 {
-                    jointType += ProccesorPolicyListener.CallTest(484) + list[index].Fillet;
+                    jointType += ProccesorPolicyListener.HiddenString(484) + list[index].Fillet;
                 }
                 if (list[index].TMax != 0.0)
                 {
-                    jointType += ProccesorPolicyListener.CallTest(488) + list[index].TMax;
+                    jointType += ProccesorPolicyListener.HiddenString(488) + list[index].TMax;
                 }
                 drawController.customLegend.legendLines.Add(jointType, WPFUtils.GetMapColor((double)index / (double)list.Count));
             }

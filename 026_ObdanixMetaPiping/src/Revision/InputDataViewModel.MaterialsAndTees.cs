@@ -39,14 +39,14 @@ public partial class InputDataViewModel
         this.drawController.customLegend.fontSize = 30;
         this.m_ReviewDataType = ReviewDataType.Materials;
 
-        WPFUtils.AddDatagridColoredColumn(this.dataGrid, "", CallTest(444), 50);
-        WPFUtils.AddDatagridColumn(this.dataGrid, CallTest(376), CallTest(376), 40, FontWeights.Regular, "");
-        WPFUtils.AddDatagridColumn(this.dataGrid, CallTest(768) + this.m_Model.Units.GetUnitLabel(UNIT.Temperature) + CallTest(384), CallTest(772), 60, FontWeights.Regular, "");
-        WPFUtils.AddDatagridColumn(this.dataGrid, CallTest(776) + this.m_Model.Units.GetUnitLabel(UNIT.Temperature) + CallTest(384), CallTest(780), 60, FontWeights.Regular, "");
-        WPFUtils.AddDatagridColumn(this.dataGrid, CallTest(784), CallTest(788), 80, FontWeights.Regular, "");
-        WPFUtils.AddDatagridColumn(this.dataGrid, CallTest(792) + this.m_Model.Units.GetUnitLabel(UNIT.Density) + CallTest(384), CallTest(796), 80, FontWeights.Regular, "");
-        WPFUtils.AddDatagridColumn(this.dataGrid, CallTest(800), CallTest(800), 80, FontWeights.Regular, "");
-        WPFUtils.AddDatagridColumn(this.dataGrid, CallTest(416), CallTest(416), 80, FontWeights.Regular, "");
+        WPFUtils.AddDatagridColoredColumn(this.dataGrid, "", HiddenString(444), 50);
+        WPFUtils.AddDatagridColumn(this.dataGrid, HiddenString(376), HiddenString(376), 40, FontWeights.Regular, "");
+        WPFUtils.AddDatagridColumn(this.dataGrid, HiddenString(768) + this.m_Model.Units.GetUnitLabel(UNIT.Temperature) + HiddenString(384), HiddenString(772), 60, FontWeights.Regular, "");
+        WPFUtils.AddDatagridColumn(this.dataGrid, HiddenString(776) + this.m_Model.Units.GetUnitLabel(UNIT.Temperature) + HiddenString(384), HiddenString(780), 60, FontWeights.Regular, "");
+        WPFUtils.AddDatagridColumn(this.dataGrid, HiddenString(784), HiddenString(788), 80, FontWeights.Regular, "");
+        WPFUtils.AddDatagridColumn(this.dataGrid, HiddenString(792) + this.m_Model.Units.GetUnitLabel(UNIT.Density) + HiddenString(384), HiddenString(796), 80, FontWeights.Regular, "");
+        WPFUtils.AddDatagridColumn(this.dataGrid, HiddenString(800), HiddenString(800), 80, FontWeights.Regular, "");
+        WPFUtils.AddDatagridColumn(this.dataGrid, HiddenString(416), HiddenString(416), 80, FontWeights.Regular, "");
 
         int e = -1;
         List<Material> s = this.m_Model.Materials;
@@ -122,15 +122,15 @@ public partial class InputDataViewModel
         this.drawController.customLegend = null;
         this.m_ReviewDataType = ReviewDataType.Tees;
 
-        AddTextColumn(this.dataGrid, CallTest(372), CallTest(376), 50);
-        AddTextColumn(this.dataGrid, CallTest(496), CallTest(496), 250);
-        AddTextColumn(this.dataGrid, CallTest(804) + this.m_Model.Units.GetUnitLabel(UNIT.Length) + CallTest(384), CallTest(808), 50);
-        AddTextColumn(this.dataGrid, CallTest(812) + this.m_Model.Units.GetUnitLabel(UNIT.Length) + CallTest(384), CallTest(816), 50);
-        AddTextColumn(this.dataGrid, CallTest(820) + this.m_Model.Units.GetUnitLabel(UNIT.Length) + CallTest(384), CallTest(824), 50);
-        AddTextColumn(this.dataGrid, CallTest(828) + this.m_Model.Units.GetUnitLabel(UNIT.Length) + CallTest(384), CallTest(832), 50);
-        AddTextColumn(this.dataGrid, CallTest(836) + this.m_Model.Units.GetUnitLabel(UNIT.Length) + CallTest(384), CallTest(840), 50);
-        AddTextColumn(this.dataGrid, CallTest(844) + this.m_Model.Units.GetUnitLabel(UNIT.Angle) + CallTest(384), CallTest(848), 50);
-        AddTextColumn(this.dataGrid, CallTest(852) + this.m_Model.Units.GetUnitLabel(UNIT.Length) + CallTest(384), CallTest(856), 50);
+        AddTextColumn(this.dataGrid, HiddenString(372), HiddenString(376), 50);
+        AddTextColumn(this.dataGrid, HiddenString(496), HiddenString(496), 250);
+        AddTextColumn(this.dataGrid, HiddenString(804) + this.m_Model.Units.GetUnitLabel(UNIT.Length) + HiddenString(384), HiddenString(808), 50);
+        AddTextColumn(this.dataGrid, HiddenString(812) + this.m_Model.Units.GetUnitLabel(UNIT.Length) + HiddenString(384), HiddenString(816), 50);
+        AddTextColumn(this.dataGrid, HiddenString(820) + this.m_Model.Units.GetUnitLabel(UNIT.Length) + HiddenString(384), HiddenString(824), 50);
+        AddTextColumn(this.dataGrid, HiddenString(828) + this.m_Model.Units.GetUnitLabel(UNIT.Length) + HiddenString(384), HiddenString(832), 50);
+        AddTextColumn(this.dataGrid, HiddenString(836) + this.m_Model.Units.GetUnitLabel(UNIT.Length) + HiddenString(384), HiddenString(840), 50);
+        AddTextColumn(this.dataGrid, HiddenString(844) + this.m_Model.Units.GetUnitLabel(UNIT.Angle) + HiddenString(384), HiddenString(848), 50);
+        AddTextColumn(this.dataGrid, HiddenString(852) + this.m_Model.Units.GetUnitLabel(UNIT.Length) + HiddenString(384), HiddenString(856), 50);
 
         foreach (Node i in this.m_Model.Tees.Keys)
         {

@@ -25,15 +25,15 @@ namespace Obdanix.MetaPiping.Revision
             drawController.customLegend = null;
             m_ReviewDataType = ReviewDataType.NodeLinks;
             // Columns
-            Helper.WPFUtils.AddDatagridColoredColumn(dataGrid, "", Listeners.ProccesorPolicyListener.CallTest(444), 50);
-            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.CallTest(1020), Listeners.ProccesorPolicyListener.CallTest(504), 50, FontWeights.Regular, "");
-            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.CallTest(1024), Listeners.ProccesorPolicyListener.CallTest(512), 50, FontWeights.Regular, "");
-            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.CallTest(1028), Listeners.ProccesorPolicyListener.CallTest(1032), 50, FontWeights.Regular, "");
-            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.CallTest(1036), Listeners.ProccesorPolicyListener.CallTest(1040), 50, FontWeights.Regular, "");
-            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.CallTest(1044), Listeners.ProccesorPolicyListener.CallTest(1048), 50, FontWeights.Regular, "");
-            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.CallTest(1052), Listeners.ProccesorPolicyListener.CallTest(1056), 50, FontWeights.Regular, "");
-            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.CallTest(1060), Listeners.ProccesorPolicyListener.CallTest(1064), 50, FontWeights.Regular, "");
-            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.CallTest(1068), Listeners.ProccesorPolicyListener.CallTest(860), 50, FontWeights.Regular, "");
+            Helper.WPFUtils.AddDatagridColoredColumn(dataGrid, "", Listeners.ProccesorPolicyListener.HiddenString(444), 50);
+            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.HiddenString(1020), Listeners.ProccesorPolicyListener.HiddenString(504), 50, FontWeights.Regular, "");
+            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.HiddenString(1024), Listeners.ProccesorPolicyListener.HiddenString(512), 50, FontWeights.Regular, "");
+            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.HiddenString(1028), Listeners.ProccesorPolicyListener.HiddenString(1032), 50, FontWeights.Regular, "");
+            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.HiddenString(1036), Listeners.ProccesorPolicyListener.HiddenString(1040), 50, FontWeights.Regular, "");
+            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.HiddenString(1044), Listeners.ProccesorPolicyListener.HiddenString(1048), 50, FontWeights.Regular, "");
+            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.HiddenString(1052), Listeners.ProccesorPolicyListener.HiddenString(1056), 50, FontWeights.Regular, "");
+            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.HiddenString(1060), Listeners.ProccesorPolicyListener.HiddenString(1064), 50, FontWeights.Regular, "");
+            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.HiddenString(1068), Listeners.ProccesorPolicyListener.HiddenString(860), 50, FontWeights.Regular, "");
 
             // Data
             var index = 0;
@@ -82,8 +82,8 @@ namespace Obdanix.MetaPiping.Revision
             drawController.customLegend.fontSize = 30;
             m_ReviewDataType = ReviewDataType.Soils;
             // Columns
-            Helper.WPFUtils.AddDatagridColoredColumn(dataGrid, "", Listeners.ProccesorPolicyListener.CallTest(444), 50); 
-            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.CallTest(588), Listeners.ProccesorPolicyListener.CallTest(588), 150, FontWeights.Regular, ""); 
+            Helper.WPFUtils.AddDatagridColoredColumn(dataGrid, "", Listeners.ProccesorPolicyListener.HiddenString(444), 50); 
+            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.HiddenString(588), Listeners.ProccesorPolicyListener.HiddenString(588), 150, FontWeights.Regular, ""); 
 
             // Data
             int index = 0;
@@ -92,11 +92,11 @@ namespace Obdanix.MetaPiping.Revision
             int colorCount = m_Model.Soils.Count + 1;
             dataGrid.Items.Add(new SoilBased()
             {
-                Label = m_Application.GetTranslated(Listeners.ProccesorPolicyListener.CallTest(368)),
+                Label = m_Application.GetTranslated(Listeners.ProccesorPolicyListener.HiddenString(368)),
                 Brush = new SolidColorBrush(Helper.WPFUtils._GetMapColor(index / (double)colorCount))
             });
             // The first legend line is the no-soil entry and uses ratio 0.
-            drawController.customLegend.legendLines.Add(m_Application.GetTranslated(Listeners.ProccesorPolicyListener.CallTest(368)), Helper.WPFUtils.GetMapColor(index / (double)colorCount));
+            drawController.customLegend.legendLines.Add(m_Application.GetTranslated(Listeners.ProccesorPolicyListener.HiddenString(368)), Helper.WPFUtils.GetMapColor(index / (double)colorCount));
             index++;
             foreach (var soil in m_Model.Soils)
             {
@@ -136,9 +136,9 @@ namespace Obdanix.MetaPiping.Revision
             drawController.customLegend.fontSize = 30;
             m_ReviewDataType = ReviewDataType.PipingCodes;
             // Columns
-            Helper.WPFUtils.AddDatagridColoredColumn(dataGrid, "", Listeners.ProccesorPolicyListener.CallTest(444), 50);
-            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.CallTest(1072), Listeners.ProccesorPolicyListener.CallTest(1072), 150, FontWeights.Regular, "");
-            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.CallTest(1076), Listeners.ProccesorPolicyListener.CallTest(1076), 150, FontWeights.Regular, "");
+            Helper.WPFUtils.AddDatagridColoredColumn(dataGrid, "", Listeners.ProccesorPolicyListener.HiddenString(444), 50);
+            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.HiddenString(1072), Listeners.ProccesorPolicyListener.HiddenString(1072), 150, FontWeights.Regular, "");
+            Helper.WPFUtils.AddDatagridColumn(dataGrid, Listeners.ProccesorPolicyListener.HiddenString(1076), Listeners.ProccesorPolicyListener.HiddenString(1076), 150, FontWeights.Regular, "");
 
             // Data
             string calculationCodeName = "";
@@ -155,7 +155,7 @@ namespace Obdanix.MetaPiping.Revision
             }
             dataGrid.Items.Add(new PipingCodeElement() { Brush = new SolidColorBrush(WPFUtils._GetMapColor(0)), Code = calculationCodeName, Edition = calculationCodeEditionName });
             // The legend key is the code name, the separator from CallTest(1080) and the edition.
-            drawController.customLegend.legendLines.Add(calculationCodeName + Listeners.ProccesorPolicyListener.CallTest(1080) + calculationCodeEditionName, WPFUtils.GetMapColor(0));
+            drawController.customLegend.legendLines.Add(calculationCodeName + Listeners.ProccesorPolicyListener.HiddenString(1080) + calculationCodeEditionName, WPFUtils.GetMapColor(0));
 
             for (int index = 0; index < m_Model.PipingCodes.Count; index++)
             {
@@ -175,9 +175,9 @@ namespace Obdanix.MetaPiping.Revision
 
                 // This skips codes whose name and edition are already in the legend, including one
                 // equal to the calculation code. That entry keeps its first colour.
-                if (!drawController.customLegend.legendLines.ContainsKey(calculationCodeName + Listeners.ProccesorPolicyListener.CallTest(1080) + calculationCodeEditionName))
+                if (!drawController.customLegend.legendLines.ContainsKey(calculationCodeName + Listeners.ProccesorPolicyListener.HiddenString(1080) + calculationCodeEditionName))
                 {
-                    drawController.customLegend.legendLines.Add(calculationCodeName + Listeners.ProccesorPolicyListener.CallTest(1080) + calculationCodeEditionName, WPFUtils.GetMapColor((index + 1) / (double)m_Model.PipingCodes.Count));
+                    drawController.customLegend.legendLines.Add(calculationCodeName + Listeners.ProccesorPolicyListener.HiddenString(1080) + calculationCodeEditionName, WPFUtils.GetMapColor((index + 1) / (double)m_Model.PipingCodes.Count));
                 }
             }
 

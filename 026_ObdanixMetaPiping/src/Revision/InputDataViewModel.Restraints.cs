@@ -27,23 +27,23 @@ namespace Obdanix.MetaPiping.Revision
 
             // Columns are added in display order; each call passes a header, a bound name and a
             // width in pixels.
-            AddTextColumn(dataGrid, CallTest(372), CallTest(860), 50);
-            AddTextColumn(dataGrid, CallTest(864), CallTest(868), 120);
-            AddTextColumn(dataGrid, CallTest(872), CallTest(872), 50);
+            AddTextColumn(dataGrid, HiddenString(372), HiddenString(860), 50);
+            AddTextColumn(dataGrid, HiddenString(864), HiddenString(868), 120);
+            AddTextColumn(dataGrid, HiddenString(872), HiddenString(872), 50);
             // Unit-dependent headers are built by inserting the current unit label between two
             // fixed pieces, so they follow the model's unit settings at the time of filling.
-            AddTextColumn(dataGrid, string.Concat(CallTest(380), m_Model.Units.GetUnitLabel(UNIT.Length), CallTest(384)), CallTest(388), 50);
-            AddTextColumn(dataGrid, string.Concat(CallTest(392), m_Model.Units.GetUnitLabel(UNIT.Length), CallTest(384)), CallTest(396), 50);
-            AddTextColumn(dataGrid, string.Concat(CallTest(400), m_Model.Units.GetUnitLabel(UNIT.Length), CallTest(384)), CallTest(404), 50);
-            AddTextColumn(dataGrid, CallTest(588), CallTest(588), 100);
-            AddTextColumn(dataGrid, string.Concat(CallTest(876), m_Model.Units.GetUnitLabel(UNIT.TranslationStiffness), CallTest(384)), CallTest(880), 70);
-            AddTextColumn(dataGrid, string.Concat(CallTest(884), m_Model.Units.GetUnitLabel(UNIT.TranslationStiffness), CallTest(384)), CallTest(888), 70);
-            AddTextColumn(dataGrid, string.Concat(CallTest(892), m_Model.Units.GetUnitLabel(UNIT.TranslationStiffness), CallTest(384)), CallTest(896), 70);
-            AddTextColumn(dataGrid, string.Concat(CallTest(900), m_Model.Units.GetUnitLabel(UNIT.RotationStiffness), CallTest(384)), CallTest(904), 70);
-            AddTextColumn(dataGrid, string.Concat(CallTest(908), m_Model.Units.GetUnitLabel(UNIT.RotationStiffness), CallTest(384)), CallTest(912), 70);
-            AddTextColumn(dataGrid, string.Concat(CallTest(916), m_Model.Units.GetUnitLabel(UNIT.RotationStiffness), CallTest(384)), CallTest(920), 70);
-            AddTextColumn(dataGrid, string.Concat(CallTest(924), m_Model.Units.GetUnitLabel(UNIT.TranslationStiffness), CallTest(384)), CallTest(928), 70);
-            AddTextColumn(dataGrid, string.Concat(CallTest(932), m_Model.Units.GetUnitLabel(UNIT.Force), CallTest(384)), CallTest(936), 70);
+            AddTextColumn(dataGrid, string.Concat(HiddenString(380), m_Model.Units.GetUnitLabel(UNIT.Length), HiddenString(384)), HiddenString(388), 50);
+            AddTextColumn(dataGrid, string.Concat(HiddenString(392), m_Model.Units.GetUnitLabel(UNIT.Length), HiddenString(384)), HiddenString(396), 50);
+            AddTextColumn(dataGrid, string.Concat(HiddenString(400), m_Model.Units.GetUnitLabel(UNIT.Length), HiddenString(384)), HiddenString(404), 50);
+            AddTextColumn(dataGrid, HiddenString(588), HiddenString(588), 100);
+            AddTextColumn(dataGrid, string.Concat(HiddenString(876), m_Model.Units.GetUnitLabel(UNIT.TranslationStiffness), HiddenString(384)), HiddenString(880), 70);
+            AddTextColumn(dataGrid, string.Concat(HiddenString(884), m_Model.Units.GetUnitLabel(UNIT.TranslationStiffness), HiddenString(384)), HiddenString(888), 70);
+            AddTextColumn(dataGrid, string.Concat(HiddenString(892), m_Model.Units.GetUnitLabel(UNIT.TranslationStiffness), HiddenString(384)), HiddenString(896), 70);
+            AddTextColumn(dataGrid, string.Concat(HiddenString(900), m_Model.Units.GetUnitLabel(UNIT.RotationStiffness), HiddenString(384)), HiddenString(904), 70);
+            AddTextColumn(dataGrid, string.Concat(HiddenString(908), m_Model.Units.GetUnitLabel(UNIT.RotationStiffness), HiddenString(384)), HiddenString(912), 70);
+            AddTextColumn(dataGrid, string.Concat(HiddenString(916), m_Model.Units.GetUnitLabel(UNIT.RotationStiffness), HiddenString(384)), HiddenString(920), 70);
+            AddTextColumn(dataGrid, string.Concat(HiddenString(924), m_Model.Units.GetUnitLabel(UNIT.TranslationStiffness), HiddenString(384)), HiddenString(928), 70);
+            AddTextColumn(dataGrid, string.Concat(HiddenString(932), m_Model.Units.GetUnitLabel(UNIT.Force), HiddenString(384)), HiddenString(936), 70);
 
             foreach (Restraint r in m_Model.Restraints)
             {
@@ -73,14 +73,14 @@ namespace Obdanix.MetaPiping.Revision
                     stiffnessVector = anchor.Kx * localX + anchor.Ky * localY + anchor.Kz * localZ;
                     // The absolute value is taken because a rotated local axis can give negative
                     // components, and a stiffness is shown as a magnitude.
-                    kx = m_Model.ConvertTrStiffnessFromMKS(CallTest(940), Math.Abs(stiffnessVector.X));
-                    ky = m_Model.ConvertTrStiffnessFromMKS(CallTest(940), Math.Abs(stiffnessVector.Y));
-                    kz = m_Model.ConvertTrStiffnessFromMKS(CallTest(940), Math.Abs(stiffnessVector.Z));
+                    kx = m_Model.ConvertTrStiffnessFromMKS(HiddenString(940), Math.Abs(stiffnessVector.X));
+                    ky = m_Model.ConvertTrStiffnessFromMKS(HiddenString(940), Math.Abs(stiffnessVector.Y));
+                    kz = m_Model.ConvertTrStiffnessFromMKS(HiddenString(940), Math.Abs(stiffnessVector.Z));
 
                     stiffnessVector = anchor.Krx * localX + anchor.Kry * localY + anchor.Krz * localZ;
-                    krx = m_Model.ConvertRoStiffnessFromMKS(CallTest(940), Math.Abs(stiffnessVector.X));
-                    kry = m_Model.ConvertRoStiffnessFromMKS(CallTest(940), Math.Abs(stiffnessVector.Y));
-                    krz = m_Model.ConvertRoStiffnessFromMKS(CallTest(940), Math.Abs(stiffnessVector.Z));
+                    krx = m_Model.ConvertRoStiffnessFromMKS(HiddenString(940), Math.Abs(stiffnessVector.X));
+                    kry = m_Model.ConvertRoStiffnessFromMKS(HiddenString(940), Math.Abs(stiffnessVector.Y));
+                    krz = m_Model.ConvertRoStiffnessFromMKS(HiddenString(940), Math.Abs(stiffnessVector.Z));
                 }
                 else
                 {
@@ -91,14 +91,14 @@ namespace Obdanix.MetaPiping.Revision
                         // For a multi restraint the converted number is not shown; the cell holds
                         // a fixed text only when the conversion returns an empty string, and stays
                         // empty otherwise.
-                        kx = m_Model.ConvertTrStiffnessFromMKS(CallTest(944), Math.Abs(stiffnessVector.X)) == "" ? CallTest(948) : "";
-                        ky = m_Model.ConvertTrStiffnessFromMKS(CallTest(944), Math.Abs(stiffnessVector.Y)) == "" ? CallTest(948) : "";
-                        kz = m_Model.ConvertTrStiffnessFromMKS(CallTest(944), Math.Abs(stiffnessVector.Z)) == "" ? CallTest(948) : "";
+                        kx = m_Model.ConvertTrStiffnessFromMKS(HiddenString(944), Math.Abs(stiffnessVector.X)) == "" ? HiddenString(948) : "";
+                        ky = m_Model.ConvertTrStiffnessFromMKS(HiddenString(944), Math.Abs(stiffnessVector.Y)) == "" ? HiddenString(948) : "";
+                        kz = m_Model.ConvertTrStiffnessFromMKS(HiddenString(944), Math.Abs(stiffnessVector.Z)) == "" ? HiddenString(948) : "";
 
                         stiffnessVector = multi.Krx * localX + multi.Kry * localY + multi.Krz * localZ;
-                        krx = m_Model.ConvertRoStiffnessFromMKS(CallTest(944), Math.Abs(stiffnessVector.X)) == "" ? CallTest(948) : "";
-                        kry = m_Model.ConvertRoStiffnessFromMKS(CallTest(944), Math.Abs(stiffnessVector.Y)) == "" ? CallTest(948) : "";
-                        krz = m_Model.ConvertRoStiffnessFromMKS(CallTest(944), Math.Abs(stiffnessVector.Z)) == "" ? CallTest(948) : "";
+                        krx = m_Model.ConvertRoStiffnessFromMKS(HiddenString(944), Math.Abs(stiffnessVector.X)) == "" ? HiddenString(948) : "";
+                        kry = m_Model.ConvertRoStiffnessFromMKS(HiddenString(944), Math.Abs(stiffnessVector.Y)) == "" ? HiddenString(948) : "";
+                        krz = m_Model.ConvertRoStiffnessFromMKS(HiddenString(944), Math.Abs(stiffnessVector.Z)) == "" ? HiddenString(948) : "";
                     }
                     else
                     {
@@ -110,15 +110,15 @@ namespace Obdanix.MetaPiping.Revision
                                 case LinearRestraintType.Translational:
                                     // All linear kinds are read through the AxialRestraint cast,
                                     // so each must derive from it or the cast throws at run time.
-                                    stiffness = m_Model.ConvertTrStiffnessFromMKS(CallTest(952), ((AxialRestraint)linear).Stiffness);
+                                    stiffness = m_Model.ConvertTrStiffnessFromMKS(HiddenString(952), ((AxialRestraint)linear).Stiffness);
                                     break;
                                 case LinearRestraintType.Rotational:
-                                    stiffness = m_Model.ConvertRoStiffnessFromMKS(CallTest(956), ((AxialRestraint)linear).Stiffness);
+                                    stiffness = m_Model.ConvertRoStiffnessFromMKS(HiddenString(956), ((AxialRestraint)linear).Stiffness);
                                     break;
                                 // A snubber uses the translational conversion, since it acts along a
                                 // direction as a translational stiffness does.
                                 case LinearRestraintType.Snubber:
-                                    stiffness = m_Model.ConvertTrStiffnessFromMKS(CallTest(960), ((AxialRestraint)linear).Stiffness);
+                                    stiffness = m_Model.ConvertTrStiffnessFromMKS(HiddenString(960), ((AxialRestraint)linear).Stiffness);
                                     break;
                             }
                         }
@@ -127,14 +127,14 @@ namespace Obdanix.MetaPiping.Revision
                             NonLinearRestraint nonLinear = r as NonLinearRestraint;
                             if (nonLinear != null)
                             {
-                                stiffness = m_Model.ConvertTrStiffnessFromMKS(CallTest(952), ((AxialRestraint)nonLinear).Stiffness);
+                                stiffness = m_Model.ConvertTrStiffnessFromMKS(HiddenString(952), ((AxialRestraint)nonLinear).Stiffness);
                             }
                             else
                             {
                                 SpringHanger hanger = r as SpringHanger;
                                 if (hanger != null)
                                 {
-                                    stiffness = m_Model.ConvertTrStiffnessFromMKS(CallTest(964), ((AxialRestraint)hanger).Stiffness);
+                                    stiffness = m_Model.ConvertTrStiffnessFromMKS(HiddenString(964), ((AxialRestraint)hanger).Stiffness);
                                     // Only spring hangers fill the force column; the value is
                                     // converted from MKS into the current force unit.
                                     force = m_Model.Units.ConvertFromMKSToString(UNIT.Force, hanger.Force, 20, false);
@@ -145,7 +145,7 @@ namespace Obdanix.MetaPiping.Revision
                 }
 
                 // A stiffness that converts to this fixed text is shown as a blank cell.
-                if (stiffness == CallTest(968))
+                if (stiffness == HiddenString(968))
                     stiffness = "";
 
                 // Coordinates are converted from MKS to the current length unit and rounded to the

@@ -32,8 +32,8 @@ namespace Obdanix.MetaPiping.Revision
 
             m_ReviewDataType = ReviewDataType.RoomTemperatures;
             //Add datagrid column//
-            WPFUtils.AddDatagridColoredColumn(dataGrid, "", ProccesorPolicyListener.CallTest(444), 50);
-            WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(1084) + m_Model.Units.GetUnitLabel(UNIT.Temperature) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(1088), 150, FontWeights.Regular, "");
+            WPFUtils.AddDatagridColoredColumn(dataGrid, "", ProccesorPolicyListener.HiddenString(444), 50);
+            WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(1084) + m_Model.Units.GetUnitLabel(UNIT.Temperature) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(1088), 150, FontWeights.Regular, "");
 
             //Build up list of unique temperatures
             temperatures = new List<Double>();
@@ -125,9 +125,9 @@ namespace Obdanix.MetaPiping.Revision
             drawController.customLegend.fontSize = 30;
 
             m_ReviewDataType = ReviewDataType.DesignConditions;
-            WPFUtils.AddDatagridColoredColumn(dataGrid, "", ProccesorPolicyListener.CallTest(444), 50);
-            WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(1092) + m_Model.Units.GetUnitLabel(UNIT.Temperature) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(1096), 150, FontWeights.Regular, "");
-            WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(1100) + m_Model.Units.GetUnitLabel(UNIT.Pressure) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(1104), 150, FontWeights.Regular, "");
+            WPFUtils.AddDatagridColoredColumn(dataGrid, "", ProccesorPolicyListener.HiddenString(444), 50);
+            WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(1092) + m_Model.Units.GetUnitLabel(UNIT.Temperature) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(1096), 150, FontWeights.Regular, "");
+            WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(1100) + m_Model.Units.GetUnitLabel(UNIT.Pressure) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(1104), 150, FontWeights.Regular, "");
 
             //Build up list of unique operating conditions//
 
@@ -144,7 +144,7 @@ namespace Obdanix.MetaPiping.Revision
                 ,
 
             });
-            label = string.Format(ProccesorPolicyListener.CallTest(1108), defaultTemperature, m_Model.Units.GetUnitLabel(UNIT.Temperature), defaultPressure, m_Model.Units.GetUnitLabel(UNIT.Pressure));
+            label = string.Format(ProccesorPolicyListener.HiddenString(1108), defaultTemperature, m_Model.Units.GetUnitLabel(UNIT.Temperature), defaultPressure, m_Model.Units.GetUnitLabel(UNIT.Pressure));
             // The legend was just recreated, so the default label cannot already be present and is
             // added without a check.
             drawController.customLegend.legendLines.Add(label, WPFUtils.GetMapColor(0));
@@ -167,7 +167,7 @@ namespace Obdanix.MetaPiping.Revision
                 });
 
                 //Only add label if it's not already in the legend
-                label = string.Format(ProccesorPolicyListener.CallTest(1108), temperature, m_Model.Units.GetUnitLabel(UNIT.Temperature), pressure, m_Model.Units.GetUnitLabel(UNIT.Pressure));
+                label = string.Format(ProccesorPolicyListener.HiddenString(1108), temperature, m_Model.Units.GetUnitLabel(UNIT.Temperature), pressure, m_Model.Units.GetUnitLabel(UNIT.Pressure));
                 // Different conditions can print the same label. In that case the legend keeps the
                 // first color, even though the grid row and the elements use their own.
                 if (!drawController.customLegend.legendLines.ContainsKey(label))

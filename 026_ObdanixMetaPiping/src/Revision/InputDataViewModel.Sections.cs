@@ -46,43 +46,43 @@ namespace Obdanix.MetaPiping.Revision
             // description come first, followed by beam geometry, inertia and area columns.
             if (m_CurrentModule == ObdanixModule.metaPipingCore)
             {
-                WPFUtils.AddDatagridColoredColumn(dataGrid, "", ProccesorPolicyListener.CallTest(444), 50);
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(376), ProccesorPolicyListener.CallTest(376), 40, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColoredColumn(dataGrid, "", ProccesorPolicyListener.HiddenString(444), 50);
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(376), ProccesorPolicyListener.HiddenString(376), 40, FontWeights.Regular, "");
                 // Unit labels are read from the current unit system when the columns are built, so
                 // headers match the converted values below.
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(548) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(552), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(556) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(560), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(604) + m_Model.Units.GetUnitLabel(UNIT.Force) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(608), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(612) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(616), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(568), ProccesorPolicyListener.CallTest(568), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(576), ProccesorPolicyListener.CallTest(576), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(620) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(624), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(628) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(632), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(636) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(640), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(644) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(648), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(652), ProccesorPolicyListener.CallTest(652), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(656), ProccesorPolicyListener.CallTest(656), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(660) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(664), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(668) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(672), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(676) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(680), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(684) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(688), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(416), ProccesorPolicyListener.CallTest(416), 80, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(548) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(552), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(556) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(560), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(604) + m_Model.Units.GetUnitLabel(UNIT.Force) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(608), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(612) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(616), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(568), ProccesorPolicyListener.HiddenString(568), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(576), ProccesorPolicyListener.HiddenString(576), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(620) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(624), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(628) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(632), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(636) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(640), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(644) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(648), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(652), ProccesorPolicyListener.HiddenString(652), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(656), ProccesorPolicyListener.HiddenString(656), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(660) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(664), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(668) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(672), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(676) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(680), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(684) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(688), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(416), ProccesorPolicyListener.HiddenString(416), 80, FontWeights.Regular, "");
             }
             else if (m_CurrentModule == ObdanixModule.metaPipingCad)
             {
-                WPFUtils.AddDatagridColoredColumn(dataGrid, "", ProccesorPolicyListener.CallTest(444), 50);
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(376), ProccesorPolicyListener.CallTest(376), 40, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(416), ProccesorPolicyListener.CallTest(416), 80, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(692) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(696), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(700) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(704), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(708) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(712), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(716) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(720), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(724) + m_Model.Units.GetUnitLabel(UNIT.Inertia) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(728), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(732) + m_Model.Units.GetUnitLabel(UNIT.Inertia) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(736), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(740) + m_Model.Units.GetUnitLabel(UNIT.Inertia) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(352), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(744) + m_Model.Units.GetUnitLabel(UNIT.Area) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(748), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(752) + m_Model.Units.GetUnitLabel(UNIT.Area) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(756), 60, FontWeights.Regular, "");
-                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(760) + m_Model.Units.GetUnitLabel(UNIT.Area) + ProccesorPolicyListener.CallTest(384), ProccesorPolicyListener.CallTest(764), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColoredColumn(dataGrid, "", ProccesorPolicyListener.HiddenString(444), 50);
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(376), ProccesorPolicyListener.HiddenString(376), 40, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(416), ProccesorPolicyListener.HiddenString(416), 80, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(692) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(696), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(700) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(704), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(708) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(712), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(716) + m_Model.Units.GetUnitLabel(UNIT.Length) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(720), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(724) + m_Model.Units.GetUnitLabel(UNIT.Inertia) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(728), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(732) + m_Model.Units.GetUnitLabel(UNIT.Inertia) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(736), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(740) + m_Model.Units.GetUnitLabel(UNIT.Inertia) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(352), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(744) + m_Model.Units.GetUnitLabel(UNIT.Area) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(748), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(752) + m_Model.Units.GetUnitLabel(UNIT.Area) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(756), 60, FontWeights.Regular, "");
+                WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(760) + m_Model.Units.GetUnitLabel(UNIT.Area) + ProccesorPolicyListener.HiddenString(384), ProccesorPolicyListener.HiddenString(764), 60, FontWeights.Regular, "");
             }
 
             // The counter starts at -1 because it is incremented before use, so the first row gets

@@ -36,9 +36,9 @@ namespace Obdanix.MetaPiping.Revision
             drawController.customLegend = new CustomLegend();
             drawController.customLegend.fontSize = 30;
             m_ReviewDataType = ReviewDataType.Specifications;
-            WPFUtils.AddDatagridColoredColumn(dataGrid, "", ProccesorPolicyListener.CallTest(444), 50);
-            WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(184), ProccesorPolicyListener.CallTest(972), 150);
-            WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(416), ProccesorPolicyListener.CallTest(976), 250);
+            WPFUtils.AddDatagridColoredColumn(dataGrid, "", ProccesorPolicyListener.HiddenString(444), 50);
+            WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(184), ProccesorPolicyListener.HiddenString(972), 150);
+            WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(416), ProccesorPolicyListener.HiddenString(976), 250);
             int legend = 0;
             // The extra slot for out-of-spec keeps every ratio below 1, and with an empty list
             // count is 1, so there is no division by zero.
@@ -182,9 +182,9 @@ namespace Obdanix.MetaPiping.Revision
             // No legend in this view; the previous one is cleared so it does not stay on screen.
             drawController.customLegend = null;
             m_ReviewDataType = ReviewDataType.Sif;
-            WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(980), ProccesorPolicyListener.CallTest(984), 40);
-            WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(988), ProccesorPolicyListener.CallTest(992), 40);
-            WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(996), ProccesorPolicyListener.CallTest(1000), 40);
+            WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(980), ProccesorPolicyListener.HiddenString(984), 40);
+            WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(988), ProccesorPolicyListener.HiddenString(992), 40);
+            WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(996), ProccesorPolicyListener.HiddenString(1000), 40);
             foreach (string s in ((PipingCode)m_Model.CalculationCode).SIFList)
             {
                 WPFUtils.AddDatagridColumn(dataGrid, s, s, 40);
@@ -196,7 +196,7 @@ namespace Obdanix.MetaPiping.Revision
                     Sif = userSIF,
                     NodeAt = ((userSIF.NodeAt != null) ? userSIF.NodeAt.Name : ""),
                     NodeAf = ((userSIF.NodeAf != null) ? userSIF.NodeAf.Name : ""),
-                    IsBody = (userSIF.IsBodySIF ? ProccesorPolicyListener.CallTest(1004) : ""),
+                    IsBody = (userSIF.IsBodySIF ? ProccesorPolicyListener.HiddenString(1004) : ""),
                     SIFs = new Dictionary<string, double>(userSIF.SIFs)
                 });
             }
@@ -220,14 +220,14 @@ namespace Obdanix.MetaPiping.Revision
             drawController.customLegend = new CustomLegend();
             drawController.customLegend.fontSize = 30;
             m_ReviewDataType = ReviewDataType.StressOnOff;
-            WPFUtils.AddDatagridColoredColumn(dataGrid, "", ProccesorPolicyListener.CallTest(444), 50);
-            WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(492), ProccesorPolicyListener.CallTest(496), 100);
-            WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(500), ProccesorPolicyListener.CallTest(504), 50);
-            WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(508), ProccesorPolicyListener.CallTest(512), 50);
-            WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.CallTest(1008), ProccesorPolicyListener.CallTest(1012), 100);
+            WPFUtils.AddDatagridColoredColumn(dataGrid, "", ProccesorPolicyListener.HiddenString(444), 50);
+            WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(492), ProccesorPolicyListener.HiddenString(496), 100);
+            WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(500), ProccesorPolicyListener.HiddenString(504), 50);
+            WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(508), ProccesorPolicyListener.HiddenString(512), 50);
+            WPFUtils.AddDatagridColumn(dataGrid, ProccesorPolicyListener.HiddenString(1008), ProccesorPolicyListener.HiddenString(1012), 100);
             // Legend colours must match the ones used per pipe below.
-            drawController.customLegend.legendLines.Add(ProccesorPolicyListener.CallTest(1016), System.Drawing.Color.FromArgb(255, 0, 255, 0));
-            drawController.customLegend.legendLines.Add(ProccesorPolicyListener.CallTest(1008), System.Drawing.Color.FromArgb(255, 255, 0, 0));
+            drawController.customLegend.legendLines.Add(ProccesorPolicyListener.HiddenString(1016), System.Drawing.Color.FromArgb(255, 0, 255, 0));
+            drawController.customLegend.legendLines.Add(ProccesorPolicyListener.HiddenString(1008), System.Drawing.Color.FromArgb(255, 255, 0, 0));
             foreach (Element item2 in m_Model.Elements)
             {
                 Piping piping = item2 as Piping;
@@ -256,7 +256,7 @@ namespace Obdanix.MetaPiping.Revision
                     Type = GetElementTypeName(item2),
                     Node1 = item2.Node1.Name,
                     Node2 = item2.Node2.Name,
-                    Off = (piping.StressOff ? ProccesorPolicyListener.CallTest(1004) : "")
+                    Off = (piping.StressOff ? ProccesorPolicyListener.HiddenString(1004) : "")
                 });
                 drawController.AddElementToColorList(item2, color);
             }

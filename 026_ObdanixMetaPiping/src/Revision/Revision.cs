@@ -42,8 +42,8 @@ namespace Obdanix.MetaPiping.Revision
         private InputDataViewModel inputDataViewModel;
         private PythonViewModel analysisViewModel;
         private ViewViewModel outputDataViewModel;
-        public string Title => ProccesorPolicyListener.CallTest(4);
-        public string Description => ProccesorPolicyListener.CallTest(8);
+        public string Title => ProccesorPolicyListener.HiddenString(4);
+        public string Description => ProccesorPolicyListener.HiddenString(8);
 
         private string reviewTabName;
 
@@ -118,13 +118,13 @@ namespace Obdanix.MetaPiping.Revision
                 return;
             }
 
-            (this.deserializer as IObdanixRibbonObservable).GetOrCreateRibbonTab(this.deserializer.GetTranslated(ProccesorPolicyListener.CallTest(12)), "");
-            (this.deserializer as IObdanixRibbonObservable).GetOrCreateRibbonTab(this.deserializer.GetTranslated(ProccesorPolicyListener.CallTest(16)), "");
-            (this.deserializer as IObdanixRibbonObservable).GetOrCreateRibbonTab(this.deserializer.GetTranslated(ProccesorPolicyListener.CallTest(20)), "");
-            (this.deserializer as IObdanixRibbonObservable).GetOrCreateRibbonTab(this.deserializer.GetTranslated(ProccesorPolicyListener.CallTest(24)), "");
+            (this.deserializer as IObdanixRibbonObservable).GetOrCreateRibbonTab(this.deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(12)), "");
+            (this.deserializer as IObdanixRibbonObservable).GetOrCreateRibbonTab(this.deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(16)), "");
+            (this.deserializer as IObdanixRibbonObservable).GetOrCreateRibbonTab(this.deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(20)), "");
+            (this.deserializer as IObdanixRibbonObservable).GetOrCreateRibbonTab(this.deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(24)), "");
             // The translated name is stored because AddControlsToRibbonTab and RibbonTabChange
             // recognise the review tab by comparing against this string.
-            reviewTabName = deserializer.GetTranslated(ProccesorPolicyListener.CallTest(28));
+            reviewTabName = deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(28));
             (this.deserializer as IObdanixRibbonObservable).GetOrCreateRibbonTab(reviewTabName, "");
         }
 
@@ -149,25 +149,25 @@ namespace Obdanix.MetaPiping.Revision
 
             //Measure
             measureRibbonGroup = new RibbonGroup();
-            measureRibbonGroup.Header = ProccesorPolicyListener.CallTest(32);
+            measureRibbonGroup.Header = ProccesorPolicyListener.HiddenString(32);
             aTab.Items.Add(measureRibbonGroup);
 
             //Measure_Distance
             measureRibbonToggleButton = new RibbonToggleButton();
             measureRibbonToggleButton.Tag = ReviewDataType.Measure;
             measureRibbonToggleButton.Click += MeasureRibbonToggleButton_Click;
-            measureRibbonToggleButton.Label = ProccesorPolicyListener.CallTest(36);
-            measureRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.CallTest(40));
+            measureRibbonToggleButton.Label = ProccesorPolicyListener.HiddenString(36);
+            measureRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.HiddenString(40));
             measureRibbonGroup.Items.Add(measureRibbonToggleButton);
 
             //View
             viewRibbonGroup = new RibbonGroup();
-            viewRibbonGroup.Header = ProccesorPolicyListener.CallTest(44);
+            viewRibbonGroup.Header = ProccesorPolicyListener.HiddenString(44);
             aTab.Items.Add(viewRibbonGroup);
 
             //Selection_Tool
             reviewRibbonGroup = new RibbonGroup();
-            reviewRibbonGroup.Header = ProccesorPolicyListener.CallTest(48);
+            reviewRibbonGroup.Header = ProccesorPolicyListener.HiddenString(48);
             aTab.Items.Add(reviewRibbonGroup);
 
             // Groups are added before the view models add theirs, which fixes their left-to-right
@@ -393,7 +393,7 @@ namespace Obdanix.MetaPiping.Revision
                 {
                     // Convert.ToInt32 yields 0 for a null value and throws FormatException for
                     // text that is not a number.
-                    int nodeSymbolSize = Convert.ToInt32(settingsController.GetSettingValue(ProccesorPolicyListener.CallTest(52), ProccesorPolicyListener.CallTest(56)));
+                    int nodeSymbolSize = Convert.ToInt32(settingsController.GetSettingValue(ProccesorPolicyListener.HiddenString(52), ProccesorPolicyListener.HiddenString(56)));
                     // Zero leaves the current symbol size unchanged. ApplicationStarted registers
                     // this setting with a default of 10, so an unchanged setting gives size 10.
                     if (nodeSymbolSize != 0)
@@ -499,11 +499,11 @@ namespace Obdanix.MetaPiping.Revision
         /// </summary>
         public void TranslateAll()
         {
-            reviewRibbonGroup.Header = deserializer.GetTranslated(ProccesorPolicyListener.CallTest(60));
-            measureRibbonGroup.Header = deserializer.GetTranslated(ProccesorPolicyListener.CallTest(64));
+            reviewRibbonGroup.Header = deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(60));
+            measureRibbonGroup.Header = deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(64));
             // The view group header uses the same key as the review tab name.
-            viewRibbonGroup.Header = deserializer.GetTranslated(ProccesorPolicyListener.CallTest(28));
-            measureRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.CallTest(68));
+            viewRibbonGroup.Header = deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(28));
+            measureRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(68));
             analysisViewModel.TranslateAll();
             outputDataViewModel.TranslateAll();
             inputDataViewModel.TranslateAll();
@@ -553,9 +553,9 @@ namespace Obdanix.MetaPiping.Revision
                     nodesCoordinatesRibbonToggleButton = new RibbonToggleButton();
                     nodesCoordinatesRibbonToggleButton.Click += ReviewRibbonToggleButton_Click;
                     nodesCoordinatesRibbonToggleButton.Tag = ReviewDataType.NodesCoordinates;
-                    nodesCoordinatesRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.CallTest(76));
-                    nodesCoordinatesRibbonToggleButton.Name = ProccesorPolicyListener.CallTest(80);
-                    nodesCoordinatesRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.CallTest(84));
+                    nodesCoordinatesRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(76));
+                    nodesCoordinatesRibbonToggleButton.Name = ProccesorPolicyListener.HiddenString(80);
+                    nodesCoordinatesRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.HiddenString(84));
                     // Nodes coordinates is shown as the checked default, although the grid was
                     // just reset to None. The first real grid comes from the next button click or
                     // refresh.
@@ -566,133 +566,133 @@ namespace Obdanix.MetaPiping.Revision
                     elementsRibbonToggleButton = new RibbonToggleButton();
                     elementsRibbonToggleButton.Click += ReviewRibbonToggleButton_Click;
                     elementsRibbonToggleButton.Tag = ReviewDataType.Elements;
-                    elementsRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.CallTest(88));
-                    elementsRibbonToggleButton.Name = ProccesorPolicyListener.CallTest(92);
-                    elementsRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.CallTest(96));
+                    elementsRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(88));
+                    elementsRibbonToggleButton.Name = ProccesorPolicyListener.HiddenString(92);
+                    elementsRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.HiddenString(96));
                     viewRibbonGroup.Items.Add(elementsRibbonToggleButton);
 
                     //Sections
                     sectionsRibbonToggleButton = new RibbonToggleButton();
                     sectionsRibbonToggleButton.Click += ReviewRibbonToggleButton_Click;
                     sectionsRibbonToggleButton.Tag = ReviewDataType.Sections;
-                    sectionsRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.CallTest(100));
-                    sectionsRibbonToggleButton.Name = ProccesorPolicyListener.CallTest(104);
-                    sectionsRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.CallTest(108));
+                    sectionsRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(100));
+                    sectionsRibbonToggleButton.Name = ProccesorPolicyListener.HiddenString(104);
+                    sectionsRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.HiddenString(108));
                     viewRibbonGroup.Items.Add(sectionsRibbonToggleButton);
 
                     //Materials
                     materialsRibbonToggleButton = new RibbonToggleButton();
                     materialsRibbonToggleButton.Click += ReviewRibbonToggleButton_Click;
                     materialsRibbonToggleButton.Tag = ReviewDataType.Materials;
-                    materialsRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.CallTest(112));
-                    materialsRibbonToggleButton.Name = ProccesorPolicyListener.CallTest(116);
-                    materialsRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.CallTest(120));
+                    materialsRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(112));
+                    materialsRibbonToggleButton.Name = ProccesorPolicyListener.HiddenString(116);
+                    materialsRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.HiddenString(120));
                     viewRibbonGroup.Items.Add(materialsRibbonToggleButton);
 
                     //Restraints
                     restriantsRibbonToggleButton = new RibbonToggleButton();
                     restriantsRibbonToggleButton.Click += ReviewRibbonToggleButton_Click;
                     restriantsRibbonToggleButton.Tag = ReviewDataType.Restraints;
-                    restriantsRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.CallTest(124));
-                    restriantsRibbonToggleButton.Name = ProccesorPolicyListener.CallTest(128);
-                    restriantsRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.CallTest(132));
+                    restriantsRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(124));
+                    restriantsRibbonToggleButton.Name = ProccesorPolicyListener.HiddenString(128);
+                    restriantsRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.HiddenString(132));
                     viewRibbonGroup.Items.Add(restriantsRibbonToggleButton);
 
                     //Tees
                     tessRibbonToggleButton = new RibbonToggleButton();
                     tessRibbonToggleButton.Click += ReviewRibbonToggleButton_Click;
                     tessRibbonToggleButton.Tag = ReviewDataType.Tees;
-                    tessRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.CallTest(136));
-                    tessRibbonToggleButton.Name = ProccesorPolicyListener.CallTest(140);
-                    tessRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.CallTest(144));
+                    tessRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(136));
+                    tessRibbonToggleButton.Name = ProccesorPolicyListener.HiddenString(140);
+                    tessRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.HiddenString(144));
                     viewRibbonGroup.Items.Add(tessRibbonToggleButton);
 
                     //End_Conditions
                     endConditionsRibbonToggleButton = new RibbonToggleButton();
                     endConditionsRibbonToggleButton.Click += ReviewRibbonToggleButton_Click;
                     endConditionsRibbonToggleButton.Tag = ReviewDataType.EndConditions;
-                    endConditionsRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.CallTest(148));
-                    endConditionsRibbonToggleButton.Name = ProccesorPolicyListener.CallTest(152);
-                    endConditionsRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.CallTest(156));
+                    endConditionsRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(148));
+                    endConditionsRibbonToggleButton.Name = ProccesorPolicyListener.HiddenString(152);
+                    endConditionsRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.HiddenString(156));
                     viewRibbonGroup.Items.Add(endConditionsRibbonToggleButton);
 
                     //Lumped_Masses
                     lumpedMassesRibbonToggleButton = new RibbonToggleButton();
                     lumpedMassesRibbonToggleButton.Click += ReviewRibbonToggleButton_Click;
                     lumpedMassesRibbonToggleButton.Tag = ReviewDataType.LumpedMasses;
-                    lumpedMassesRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.CallTest(160));
-                    lumpedMassesRibbonToggleButton.Name = ProccesorPolicyListener.CallTest(164);
-                    lumpedMassesRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.CallTest(168));
+                    lumpedMassesRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(160));
+                    lumpedMassesRibbonToggleButton.Name = ProccesorPolicyListener.HiddenString(164);
+                    lumpedMassesRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.HiddenString(168));
                     viewRibbonGroup.Items.Add(lumpedMassesRibbonToggleButton);
 
                     //Local_Coordinates
                     localCoordinatesRibbonToggleButton = new RibbonToggleButton();
                     localCoordinatesRibbonToggleButton.Click += ReviewRibbonToggleButton_Click;
                     localCoordinatesRibbonToggleButton.Tag = ReviewDataType.LocalCoordinates;
-                    localCoordinatesRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.CallTest(172));
-                    localCoordinatesRibbonToggleButton.Name = ProccesorPolicyListener.CallTest(176);
-                    localCoordinatesRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.CallTest(180));
+                    localCoordinatesRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(172));
+                    localCoordinatesRibbonToggleButton.Name = ProccesorPolicyListener.HiddenString(176);
+                    localCoordinatesRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.HiddenString(180));
                     viewRibbonGroup.Items.Add(localCoordinatesRibbonToggleButton);
 
                     //Specifications
                     specificationsRibbonToggleButton = new RibbonToggleButton();
                     specificationsRibbonToggleButton.Click += ReviewRibbonToggleButton_Click;
                     specificationsRibbonToggleButton.Tag = ReviewDataType.Specifications;
-                    specificationsRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.CallTest(184));
-                    specificationsRibbonToggleButton.Name = ProccesorPolicyListener.CallTest(188);
-                    specificationsRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.CallTest(192));
+                    specificationsRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(184));
+                    specificationsRibbonToggleButton.Name = ProccesorPolicyListener.HiddenString(188);
+                    specificationsRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.HiddenString(192));
                     viewRibbonGroup.Items.Add(specificationsRibbonToggleButton);
 
                     //SIF_TEES
                     sifRibbonToggleButton = new RibbonToggleButton();
                     sifRibbonToggleButton.Click += ReviewRibbonToggleButton_Click;
                     sifRibbonToggleButton.Tag = ReviewDataType.Sif;
-                    sifRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.CallTest(196));
-                    sifRibbonToggleButton.Name = ProccesorPolicyListener.CallTest(200);
-                    sifRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.CallTest(204));
+                    sifRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(196));
+                    sifRibbonToggleButton.Name = ProccesorPolicyListener.HiddenString(200);
+                    sifRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.HiddenString(204));
                     viewRibbonGroup.Items.Add(sifRibbonToggleButton);
 
                     //Stress_On_Off
                     stressOnOffRibbonToggleButton = new RibbonToggleButton();
                     stressOnOffRibbonToggleButton.Click += ReviewRibbonToggleButton_Click;
                     stressOnOffRibbonToggleButton.Tag = ReviewDataType.StressOnOff;
-                    stressOnOffRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.CallTest(208));
-                    stressOnOffRibbonToggleButton.Name = ProccesorPolicyListener.CallTest(212);
-                    stressOnOffRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.CallTest(216));
+                    stressOnOffRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(208));
+                    stressOnOffRibbonToggleButton.Name = ProccesorPolicyListener.HiddenString(212);
+                    stressOnOffRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.HiddenString(216));
                     viewRibbonGroup.Items.Add(stressOnOffRibbonToggleButton);
 
                     //Soils
                     soilsRibbonToggleButton = new RibbonToggleButton();
                     soilsRibbonToggleButton.Click += ReviewRibbonToggleButton_Click;
                     soilsRibbonToggleButton.Tag = ReviewDataType.Soils;
-                    soilsRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.CallTest(220));
-                    soilsRibbonToggleButton.Name = ProccesorPolicyListener.CallTest(224);
-                    soilsRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.CallTest(228));
+                    soilsRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(220));
+                    soilsRibbonToggleButton.Name = ProccesorPolicyListener.HiddenString(224);
+                    soilsRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.HiddenString(228));
                     viewRibbonGroup.Items.Add(soilsRibbonToggleButton);
 
                     //Piping_Codes
                     pipingCodesRibbonToggleButton = new RibbonToggleButton();
                     pipingCodesRibbonToggleButton.Click += ReviewRibbonToggleButton_Click;
                     pipingCodesRibbonToggleButton.Tag = ReviewDataType.PipingCodes;
-                    pipingCodesRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.CallTest(232));
+                    pipingCodesRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(232));
                     // This button and the following ones have no Name, unlike the earlier buttons.
-                    pipingCodesRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.CallTest(236));
+                    pipingCodesRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.HiddenString(236));
                     viewRibbonGroup.Items.Add(pipingCodesRibbonToggleButton);
 
                     //Room_Temperature
                     roomTemperaturesRibbonToggleButton = new RibbonToggleButton();
                     roomTemperaturesRibbonToggleButton.Click += ReviewRibbonToggleButton_Click;
                     roomTemperaturesRibbonToggleButton.Tag = ReviewDataType.RoomTemperatures;
-                    roomTemperaturesRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.CallTest(240));
-                    roomTemperaturesRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.CallTest(244));
+                    roomTemperaturesRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(240));
+                    roomTemperaturesRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.HiddenString(244));
                     viewRibbonGroup.Items.Add(roomTemperaturesRibbonToggleButton);
 
                     //Design_Conditions
                     designConditionsRibbonToggleButton = new RibbonToggleButton();
                     designConditionsRibbonToggleButton.Click += ReviewRibbonToggleButton_Click;
                     designConditionsRibbonToggleButton.Tag = ReviewDataType.DesignConditions;
-                    designConditionsRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.CallTest(248));
-                    designConditionsRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.CallTest(252));
+                    designConditionsRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(248));
+                    designConditionsRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.HiddenString(252));
                     viewRibbonGroup.Items.Add(designConditionsRibbonToggleButton);
 
                     // The concrete button is offered only in the Pipeline module.
@@ -703,9 +703,9 @@ namespace Obdanix.MetaPiping.Revision
                     nodesCoordinatesRibbonToggleButton = new RibbonToggleButton();
                     nodesCoordinatesRibbonToggleButton.Click += ReviewRibbonToggleButton_Click;
                     nodesCoordinatesRibbonToggleButton.Tag = ReviewDataType.NodesCoordinates;
-                    nodesCoordinatesRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.CallTest(76));
-                    nodesCoordinatesRibbonToggleButton.Name = ProccesorPolicyListener.CallTest(80);
-                    nodesCoordinatesRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.CallTest(84));
+                    nodesCoordinatesRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(76));
+                    nodesCoordinatesRibbonToggleButton.Name = ProccesorPolicyListener.HiddenString(80);
+                    nodesCoordinatesRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.HiddenString(84));
                     nodesCoordinatesRibbonToggleButton.IsChecked = true;
                     viewRibbonGroup.Items.Add(nodesCoordinatesRibbonToggleButton);
 
@@ -713,65 +713,65 @@ namespace Obdanix.MetaPiping.Revision
                     elementsRibbonToggleButton = new RibbonToggleButton();
                     elementsRibbonToggleButton.Click += ReviewRibbonToggleButton_Click;
                     elementsRibbonToggleButton.Tag = ReviewDataType.Elements;
-                    elementsRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.CallTest(88));
-                    elementsRibbonToggleButton.Name = ProccesorPolicyListener.CallTest(92);
+                    elementsRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(88));
+                    elementsRibbonToggleButton.Name = ProccesorPolicyListener.HiddenString(92);
                     // Pipeline elements and sections use their own images; the labels and names
                     // are the same as in MetaPiping.
-                    elementsRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.CallTest(256));
+                    elementsRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.HiddenString(256));
                     viewRibbonGroup.Items.Add(elementsRibbonToggleButton);
 
                     //Sections
                     sectionsRibbonToggleButton = new RibbonToggleButton();
                     sectionsRibbonToggleButton.Click += ReviewRibbonToggleButton_Click;
                     sectionsRibbonToggleButton.Tag = ReviewDataType.Sections;
-                    sectionsRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.CallTest(100));
-                    sectionsRibbonToggleButton.Name = ProccesorPolicyListener.CallTest(104);
-                    sectionsRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.CallTest(260));
+                    sectionsRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(100));
+                    sectionsRibbonToggleButton.Name = ProccesorPolicyListener.HiddenString(104);
+                    sectionsRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.HiddenString(260));
                     viewRibbonGroup.Items.Add(sectionsRibbonToggleButton);
 
                     //Materials
                     materialsRibbonToggleButton = new RibbonToggleButton();
                     materialsRibbonToggleButton.Click += ReviewRibbonToggleButton_Click;
                     materialsRibbonToggleButton.Tag = ReviewDataType.Materials;
-                    materialsRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.CallTest(112));
-                    materialsRibbonToggleButton.Name = ProccesorPolicyListener.CallTest(116);
-                    materialsRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.CallTest(120));
+                    materialsRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(112));
+                    materialsRibbonToggleButton.Name = ProccesorPolicyListener.HiddenString(116);
+                    materialsRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.HiddenString(120));
                     viewRibbonGroup.Items.Add(materialsRibbonToggleButton);
 
                     //Restraints
                     restriantsRibbonToggleButton = new RibbonToggleButton();
                     restriantsRibbonToggleButton.Click += ReviewRibbonToggleButton_Click;
                     restriantsRibbonToggleButton.Tag = ReviewDataType.Restraints;
-                    restriantsRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.CallTest(124));
-                    restriantsRibbonToggleButton.Name = ProccesorPolicyListener.CallTest(128);
-                    restriantsRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.CallTest(132));
+                    restriantsRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(124));
+                    restriantsRibbonToggleButton.Name = ProccesorPolicyListener.HiddenString(128);
+                    restriantsRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.HiddenString(132));
                     viewRibbonGroup.Items.Add(restriantsRibbonToggleButton);
 
                     //Lumped_Masses
                     lumpedMassesRibbonToggleButton = new RibbonToggleButton();
                     lumpedMassesRibbonToggleButton.Click += ReviewRibbonToggleButton_Click;
                     lumpedMassesRibbonToggleButton.Tag = ReviewDataType.LumpedMasses;
-                    lumpedMassesRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.CallTest(160));
-                    lumpedMassesRibbonToggleButton.Name = ProccesorPolicyListener.CallTest(164);
-                    lumpedMassesRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.CallTest(168));
+                    lumpedMassesRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(160));
+                    lumpedMassesRibbonToggleButton.Name = ProccesorPolicyListener.HiddenString(164);
+                    lumpedMassesRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.HiddenString(168));
                     viewRibbonGroup.Items.Add(lumpedMassesRibbonToggleButton);
 
                     //Local_Coordinates
                     localCoordinatesRibbonToggleButton = new RibbonToggleButton();
                     localCoordinatesRibbonToggleButton.Click += ReviewRibbonToggleButton_Click;
                     localCoordinatesRibbonToggleButton.Tag = ReviewDataType.LocalCoordinates;
-                    localCoordinatesRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.CallTest(172));
-                    localCoordinatesRibbonToggleButton.Name = ProccesorPolicyListener.CallTest(176);
-                    localCoordinatesRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.CallTest(180));
+                    localCoordinatesRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(172));
+                    localCoordinatesRibbonToggleButton.Name = ProccesorPolicyListener.HiddenString(176);
+                    localCoordinatesRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.HiddenString(180));
                     viewRibbonGroup.Items.Add(localCoordinatesRibbonToggleButton);
 
                     //Node_Links
                     nodeLinksRibbonToggleButton = new RibbonToggleButton();
                     nodeLinksRibbonToggleButton.Click += ReviewRibbonToggleButton_Click;
                     nodeLinksRibbonToggleButton.Tag = ReviewDataType.NodeLinks;
-                    nodeLinksRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.CallTest(264));
-                    nodeLinksRibbonToggleButton.Name = ProccesorPolicyListener.CallTest(268);
-                    nodeLinksRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.CallTest(272));
+                    nodeLinksRibbonToggleButton.Label = deserializer.GetTranslated(ProccesorPolicyListener.HiddenString(264));
+                    nodeLinksRibbonToggleButton.Name = ProccesorPolicyListener.HiddenString(268);
+                    nodeLinksRibbonToggleButton.LargeImageSource = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.HiddenString(272));
                     viewRibbonGroup.Items.Add(nodeLinksRibbonToggleButton);
 
                     // Pipeline shows the concrete button that MetaPiping hides.
@@ -809,7 +809,7 @@ namespace Obdanix.MetaPiping.Revision
                 case 0:
                     // The content frame must sit directly inside a TabItem, or this cast throws.
                     propertyTabItem = (System.Windows.Controls.TabItem)TabContent.Parent;
-                    TabItemImage.Source = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.CallTest(72));
+                    TabItemImage.Source = WPFUtils.CreateBitmapImage(ProccesorPolicyListener.HiddenString(72));
                     // Tab 0 hosts the property data list and starts collapsed; it is shown only
                     // when the review tab is entered.
                     TabContent.NavigationService.Navigate(propertyDataList);
@@ -826,7 +826,7 @@ namespace Obdanix.MetaPiping.Revision
         [MethodImpl(MethodImplOptions.NoInlining)]
         public int GetTabCount(out string aRibbonTabName)
         {
-            aRibbonTabName = ProccesorPolicyListener.CallTest(28);
+            aRibbonTabName = ProccesorPolicyListener.HiddenString(28);
             // Two tabs: index 0 is the property list and index 1 is filled by the analysis view
             // model.
             return 2;
@@ -1004,7 +1004,7 @@ namespace Obdanix.MetaPiping.Revision
             {
                 // Registers the node symbol size setting read in RibbonTabChange, with a default
                 // of 10.
-                m_SettingsController.AddSettingIntValue(ProccesorPolicyListener.CallTest(52), ProccesorPolicyListener.CallTest(276), ProccesorPolicyListener.CallTest(56), 10);
+                m_SettingsController.AddSettingIntValue(ProccesorPolicyListener.HiddenString(52), ProccesorPolicyListener.HiddenString(276), ProccesorPolicyListener.HiddenString(56), 10);
             }
         }
 
@@ -1149,7 +1149,7 @@ namespace Obdanix.MetaPiping.Revision
                                     // A layer stays visible when it is listed or when it has the
                                     // fixed name from CallTest(280). That layer therefore can
                                     // never be hidden by the report filter.
-                                    layer.Visible = visibleLayerNames.Contains(layer.Name) || layer.Name == ProccesorPolicyListener.CallTest(280) ? true : false;
+                                    layer.Visible = visibleLayerNames.Contains(layer.Name) || layer.Name == ProccesorPolicyListener.HiddenString(280) ? true : false;
 
                                     devDept.Eyeshot.Layer infos;
                                     ((Workspace)drawController.GetMainScene()).Layers.TryGetValue(layer.Name, out infos);

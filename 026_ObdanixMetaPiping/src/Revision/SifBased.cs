@@ -38,31 +38,31 @@ namespace Obdanix.MetaPiping.Revision
         /// Each getter asks ProccesorPolicyListener.CallTest for its dictionary key on every read,
         /// so keys are never cached here.
         /// </summary>
-        public string i => ReflectTest(ProccesorPolicyListener.CallTest(211 + 73));
+        public string i => ReflectTest(ProccesorPolicyListener.HiddenString(211 + 73));
 
-        public string B1 => ReflectTest(ProccesorPolicyListener.CallTest(211 + 77));
-        public string C1 => ReflectTest(ProccesorPolicyListener.CallTest(211 + 81));
-        public string K1 => ReflectTest(ProccesorPolicyListener.CallTest(211 + 85));
+        public string B1 => ReflectTest(ProccesorPolicyListener.HiddenString(211 + 77));
+        public string C1 => ReflectTest(ProccesorPolicyListener.HiddenString(211 + 81));
+        public string K1 => ReflectTest(ProccesorPolicyListener.HiddenString(211 + 85));
 
-        public string B2 => ReflectTest(ProccesorPolicyListener.CallTest(211 + 89));
-        public string C2 => ReflectTest(ProccesorPolicyListener.CallTest(211 + 93));
-        public string K2 => ReflectTest(ProccesorPolicyListener.CallTest(211 + 97));
+        public string B2 => ReflectTest(ProccesorPolicyListener.HiddenString(211 + 89));
+        public string C2 => ReflectTest(ProccesorPolicyListener.HiddenString(211 + 93));
+        public string K2 => ReflectTest(ProccesorPolicyListener.HiddenString(211 + 97));
 
-        public string C3 => ReflectTest(ProccesorPolicyListener.CallTest(211 + 101));
-        public string CP => ReflectTest(ProccesorPolicyListener.CallTest(211 + 105));
-        public string C3P => ReflectTest(ProccesorPolicyListener.CallTest(211 + 109));
-        public string K3 => ReflectTest(ProccesorPolicyListener.CallTest(211 + 113));
+        public string C3 => ReflectTest(ProccesorPolicyListener.HiddenString(211 + 101));
+        public string CP => ReflectTest(ProccesorPolicyListener.HiddenString(211 + 105));
+        public string C3P => ReflectTest(ProccesorPolicyListener.HiddenString(211 + 109));
+        public string K3 => ReflectTest(ProccesorPolicyListener.HiddenString(211 + 113));
 
 
-        public string ii => ReflectTest(ProccesorPolicyListener.CallTest(211 + 117));
-        public string i0 => ReflectTest(ProccesorPolicyListener.CallTest(211 + 121));
-        public string it => ReflectTest(ProccesorPolicyListener.CallTest(211 + 125));
+        public string ii => ReflectTest(ProccesorPolicyListener.HiddenString(211 + 117));
+        public string i0 => ReflectTest(ProccesorPolicyListener.HiddenString(211 + 121));
+        public string it => ReflectTest(ProccesorPolicyListener.HiddenString(211 + 125));
 
-        public string ia => ReflectTest(ProccesorPolicyListener.CallTest(211 + 129));
-        public string Ii => ReflectTest(ProccesorPolicyListener.CallTest(211 + 133));
-        public string Io => ReflectTest(ProccesorPolicyListener.CallTest(211 + 137));
+        public string ia => ReflectTest(ProccesorPolicyListener.HiddenString(211 + 129));
+        public string Ii => ReflectTest(ProccesorPolicyListener.HiddenString(211 + 133));
+        public string Io => ReflectTest(ProccesorPolicyListener.HiddenString(211 + 137));
 
-        public string It => ReflectTest(ProccesorPolicyListener.CallTest(211 + 141));
-        public string Ia => ReflectTest(ProccesorPolicyListener.CallTest(211 + 145));
+        public string It => ReflectTest(ProccesorPolicyListener.HiddenString(211 + 141));
+        public string Ia => ReflectTest(ProccesorPolicyListener.HiddenString(211 + 145));
     }
 }

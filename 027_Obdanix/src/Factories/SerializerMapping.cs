@@ -6,7 +6,7 @@ namespace Obdanix.Factories
     /// </summary>
     internal static class SerializerMapping
     {
-        internal static string CalculateMapping(int offset)
+        internal static string HiddenString(int offset)
         {
             return "";
         }

@@ -4,7 +4,7 @@ namespace Obdanix.Agent.Mappers
 {
     internal static class SystemSpecificationDef
     {
-        internal static string GetFactory(int id) => "";
+        internal static string HiddenString(int id) => "";
     }
 
     internal static class SingletonRuleMapper

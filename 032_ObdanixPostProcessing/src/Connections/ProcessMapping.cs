@@ -4,7 +4,7 @@ namespace Obdanix.PostProcessing.Connections
 {
     internal static class ProcessMapping
     {
-        internal static string ManageUtils(int id) => "";
+        internal static string HiddenString(int id) => "";
 
         internal static bool FindUtils(int id) => false;
     }

@@ -4,7 +4,7 @@ namespace Obdanix.MetaPiping.Load.Workers
 {
     internal static class StateIdentifierWorker
     {
-        internal static string RunInterpreter(int id) => "";
+        internal static string HiddenString(int id) => "";
 
         internal static string _(int id) => "";
 

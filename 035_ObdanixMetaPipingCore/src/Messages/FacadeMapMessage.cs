@@ -62,7 +62,7 @@ namespace Obdanix.MetaPiping.Core.Messages
                         // The resource name is a fixed prefix plus the Base64 of a hash-like
                         // transform of the UTF-16 simple name. It must match how the resources
                         // were embedded.
-                        var kickable = AnnotationInterpreter.ExcludeIssuer(9404) + Convert.ToBase64String(AnnotationInterpreter.CheckIssuer(oClearBytes));
+                        var kickable = AnnotationInterpreter.HiddenString(9404) + Convert.ToBase64String(AnnotationInterpreter.CheckIssuer(oClearBytes));
                         // A null stream means no embedded resource exists for this name. The
                         // method then returns null so the runtime keeps searching elsewhere.
                         Stream stream2 = typeof(AdapterQueueException).Assembly.GetManifestResourceStream(kickable);
@@ -100,7 +100,7 @@ namespace Obdanix.MetaPiping.Core.Messages
                                     // different assemblies that share a simple name do not
                                     // collide.
                                     string deploymentPath = Path.Combine(Path.GetTempPath(), kickable);
-                                    string assemblyPath = Path.Combine(deploymentPath, assembly + AnnotationInterpreter.ExcludeIssuer(9408));
+                                    string assemblyPath = Path.Combine(deploymentPath, assembly + AnnotationInterpreter.HiddenString(9408));
                                     // An existing file is reused only when its content matches
                                     // the embedded bytes; otherwise it is rewritten.
                                     if (!File.Exists(assemblyPath) || !System.Linq.Enumerable.SequenceEqual(File.ReadAllBytes(assemblyPath), symbols))

@@ -7,7 +7,7 @@ namespace Obdanix.Aster.Core.Messages
     internal static class AccountCandidateMessage
     {
         /// <summary>A hidden string of the solver; none is decoded.</summary>
-        internal static string CancelPrototype(int index)
+        internal static string HiddenString(int index)
         {
             return "";
         }

@@ -31,15 +31,15 @@ namespace Obdanix.MetaPiping.Project {
         }
 
  public void BuildNode() {
-             _frame = new Obdanix.Graph.Controls.GraphNodeFrame(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(644), commentNode);
-             _frame.Tag = Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(644);
-             _frame.Name = _buildName(commentNode.Name, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(644));
+             _frame = new Obdanix.Graph.Controls.GraphNodeFrame(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(644), commentNode);
+             _frame.Tag = Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(644);
+             _frame.Name = _buildName(commentNode.Name, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(644));
              _frame.SetPage(_commentPage, 300d, 200d);
              commentNode.AddShape(_frame);
         }
         public override void OnInitializeObject(System.Object source) {
              if (source == commentNode) {
-                 commentNode.SetHeader(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(640));
+                 commentNode.SetHeader(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(640));
              }
              else if (source == _frame) {
                  // Raised while loading saved values into the page so OnCommentChanged ignores the

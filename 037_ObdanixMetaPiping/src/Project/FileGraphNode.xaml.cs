@@ -49,9 +49,9 @@ namespace Obdanix.MetaPiping.Project
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void BuildNode()
         {
-            _frame = new GraphNodeFrame(RepositoryInitializer.FillWriter(164), fileNode);
-            _frame.Tag = RepositoryInitializer.FillWriter(164);
-            _frame.Name = _getShapeName(fileNode.Name, RepositoryInitializer.FillWriter(164));
+            _frame = new GraphNodeFrame(RepositoryInitializer.HiddenString(164), fileNode);
+            _frame.Tag = RepositoryInitializer.HiddenString(164);
+            _frame.Name = _getShapeName(fileNode.Name, RepositoryInitializer.HiddenString(164));
             _frame.SetPage(_page, 290, 75);
             fileNode.AddShape(_frame);
         }
@@ -66,7 +66,7 @@ namespace Obdanix.MetaPiping.Project
 
             if (source == fileNode)
             {
-                fileNode.SetHeader(RepositoryInitializer.FillWriter(732));
+                fileNode.SetHeader(RepositoryInitializer.HiddenString(732));
                 return;
             }
 
@@ -78,7 +78,7 @@ namespace Obdanix.MetaPiping.Project
             // Called once for the node itself and once for its frame; only the frame call fills
             // the page, so the page must already be set on the frame by BuildNode.
             _page.File.Text = _model.NodeDatas[0];
-            _page.Title.Text = RepositoryInitializer.FillWriter(736);
+            _page.Title.Text = RepositoryInitializer.HiddenString(736);
             _page.Filter.Text = _model.NodeDatas[1];
             _frame.SetBackgroundColors(Color.FromRgb(100, 100, 100), Color.FromRgb(150, 150, 150));
             _frame.SetLeftConnectorVisibility(false);
@@ -147,13 +147,13 @@ namespace Obdanix.MetaPiping.Project
                 return;
             }
 
-            string filter = new EditWindow().ShowModal(RepositoryInitializer.FillWriter(536), _application.GetTranslated(RepositoryInitializer.FillWriter(740)), _model.NodeDatas[1], _application.GetTranslated(RepositoryInitializer.FillWriter(544)), _application.GetTranslated(RepositoryInitializer.FillWriter(548)));
+            string filter = new EditWindow().ShowModal(RepositoryInitializer.HiddenString(536), _application.GetTranslated(RepositoryInitializer.HiddenString(740)), _model.NodeDatas[1], _application.GetTranslated(RepositoryInitializer.HiddenString(544)), _application.GetTranslated(RepositoryInitializer.HiddenString(548)));
 
             // A filter that fails the pattern is rejected with a message and leaves both the model
             // and the page unchanged.
-            if (!Regex.IsMatch(filter, RepositoryInitializer.FillWriter(744)))
+            if (!Regex.IsMatch(filter, RepositoryInitializer.HiddenString(744)))
             {
-                System.Windows.MessageBox.Show(_application.GetTranslated(RepositoryInitializer.FillWriter(748)));
+                System.Windows.MessageBox.Show(_application.GetTranslated(RepositoryInitializer.HiddenString(748)));
                 return;
             }
 

@@ -31,9 +31,9 @@ namespace Obdanix.MetaPiping.Project
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void BuildNode()
         {
-            _frame = new GraphNodeFrame(RepositoryInitializer.FillWriter(752), freNode);
-            _frame.Tag = RepositoryInitializer.FillWriter(752);
-            _frame.Name = _getShapeName(freNode.Name, RepositoryInitializer.FillWriter(752));
+            _frame = new GraphNodeFrame(RepositoryInitializer.HiddenString(752), freNode);
+            _frame.Tag = RepositoryInitializer.HiddenString(752);
+            _frame.Name = _getShapeName(freNode.Name, RepositoryInitializer.HiddenString(752));
             _frame.SetPage(_page, 290, 75);
             freNode.AddShape(_frame);
         }
@@ -48,7 +48,7 @@ namespace Obdanix.MetaPiping.Project
 
             if (source == freNode)
             {
-                freNode.SetHeader(RepositoryInitializer.FillWriter(756));
+                freNode.SetHeader(RepositoryInitializer.HiddenString(756));
                 return;
             }
 
@@ -58,9 +58,9 @@ namespace Obdanix.MetaPiping.Project
             }
 
             _page.File.Text = _model.NodeDatas[0];
-            _page.Title.Text = RepositoryInitializer.FillWriter(736);
+            _page.Title.Text = RepositoryInitializer.HiddenString(736);
             // The filter text here is fixed and not read from the model, unlike the file node.
-            _page.Filter.Text = RepositoryInitializer.FillWriter(760);
+            _page.Filter.Text = RepositoryInitializer.HiddenString(760);
             _page.Filter.IsEnabled = false;
             _frame.SetBackgroundColors(Color.FromRgb(100, 100, 100), Color.FromRgb(150, 150, 150));
             _frame.SetLeftConnectorVisibility(false);

@@ -44,9 +44,9 @@ namespace Obdanix.MetaPiping.Project
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void BuildNode()
         {
-            _combo = new GraphNodeTextCombo(RepositoryInitializer.FillWriter(220), linkNode);
-            _combo.Tag = RepositoryInitializer.FillWriter(220);
-            _combo.Name = _getShapeName(linkNode.Name, RepositoryInitializer.FillWriter(220));
+            _combo = new GraphNodeTextCombo(RepositoryInitializer.HiddenString(220), linkNode);
+            _combo.Tag = RepositoryInitializer.HiddenString(220);
+            _combo.Name = _getShapeName(linkNode.Name, RepositoryInitializer.HiddenString(220));
             linkNode.AddShape(_combo);
         }
 
@@ -60,7 +60,7 @@ namespace Obdanix.MetaPiping.Project
 
             if (source == linkNode)
             {
-                linkNode.SetHeader(RepositoryInitializer.FillWriter(468));
+                linkNode.SetHeader(RepositoryInitializer.HiddenString(468));
                 return;
             }
 
@@ -75,7 +75,7 @@ namespace Obdanix.MetaPiping.Project
             // and is cleared below.
             int.TryParse(_model.NodeDatas[0], out studyId);
 
-            _combo.Title.Text = RepositoryInitializer.FillWriter(764);
+            _combo.Title.Text = RepositoryInitializer.HiddenString(764);
             _combo.SetLeftConnectorVisibility(false);
             _combo.SetRightConnectorVisibility(true);
             // The handler is added on each frame initialization; adding it before the items are

@@ -63,7 +63,7 @@ namespace Obdanix.MetaPiping.Project
         public static void SaveProject(ProjectModel aProjectModel)
         {
             string NameOfDirectory = Path.GetFileNameWithoutExtension(aProjectModel.ProjectDirectory);
-            string filename = Path.Combine(aProjectModel.ProjectDirectory, NameOfDirectory + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(324));
+            string filename = Path.Combine(aProjectModel.ProjectDirectory, NameOfDirectory + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(324));
 
             String fileContent = Newtonsoft.Json.JsonConvert.SerializeObject(aProjectModel);
             File.WriteAllText(filename, fileContent);
@@ -91,14 +91,14 @@ namespace Obdanix.MetaPiping.Project
             {
                 // Only access-denied errors are shown to the user; other IO failures pass to the
                 // caller.
-                System.Windows.MessageBox.Show(exception.Message + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(892));
+                System.Windows.MessageBox.Show(exception.Message + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(892));
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void AutoSave()
         {
             string NameOfDirectory = Path.GetFileNameWithoutExtension(m_ProjectModel.ProjectDirectory);
-            string filename = Path.Combine(m_ProjectModel.ProjectDirectory, NameOfDirectory + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(324));
+            string filename = Path.Combine(m_ProjectModel.ProjectDirectory, NameOfDirectory + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(324));
 
             SaveToFile(filename);
         }
@@ -111,7 +111,7 @@ namespace Obdanix.MetaPiping.Project
         public void OpenProject(string aProjectDirectory)
         {
             string NameOfDirectory = Path.GetFileNameWithoutExtension(aProjectDirectory);
-            string filename = Path.Combine(aProjectDirectory, NameOfDirectory + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(324));
+            string filename = Path.Combine(aProjectDirectory, NameOfDirectory + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(324));
             LoadFromFile(filename);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -376,7 +376,7 @@ namespace Obdanix.MetaPiping.Project
                 // A study whose name is the candidate inside the FillWriter(896) format
                 // counts as a clash, because purely numeric candidates are stored in that form
                 // (see the return further down).
-                if (study.StudyName == String.Format(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(896), candidate))
+                if (study.StudyName == String.Format(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(896), candidate))
                 {
                     bCandidateFound = true;
                     break;
@@ -394,7 +394,7 @@ namespace Obdanix.MetaPiping.Project
                 // FillWriter(896) format.
                 if (Int32.TryParse(candidate, out _))
                 {
-                    return String.Format(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(896), candidate);
+                    return String.Format(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(896), candidate);
                 }
                 return candidate;
             }
@@ -402,15 +402,15 @@ namespace Obdanix.MetaPiping.Project
             // When duplicating, numbers are not incremented; the name is always wrapped again.
             if (duplication)
             {
-                return GetValidStudyName(String.Format(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(900), candidate), duplication);
+                return GetValidStudyName(String.Format(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(900), candidate), duplication);
             }
 
             if (Int32.TryParse(candidate, out int number))
             {
-                return GetValidStudyName(String.Format(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(532), number + 1), duplication);
+                return GetValidStudyName(String.Format(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(532), number + 1), duplication);
             }
 
-            return GetValidStudyName(String.Format(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(900), candidate), duplication);
+            return GetValidStudyName(String.Format(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(900), candidate), duplication);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool StudyNameExists(string aStudyName)
@@ -469,9 +469,9 @@ namespace Obdanix.MetaPiping.Project
             {
                 fileName = Path.GetFileNameWithoutExtension(file);
                 fileExtension = Path.GetExtension(file);
-                if ((fileName == Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(12) || fileName == oldName) && fileName != Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(832))
+                if ((fileName == Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(12) || fileName == oldName) && fileName != Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(832))
                 {
-                    if (fileExtension.ToUpper() != Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(904))
+                    if (fileExtension.ToUpper() != Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(904))
                     {
                         System.IO.File.Move(Path.Combine(newStudyDirectory, file), Path.Combine(newStudyDirectory, newName + fileExtension));
                     }
@@ -483,7 +483,7 @@ namespace Obdanix.MetaPiping.Project
 
             // StudyDirectory is rewritten only when the old and new folders share a parent. A
             // study kept in a folder outside the project keeps its stored path.
-            if (previousStudyDirectory != null && previousStudyDirectory != Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(20))
+            if (previousStudyDirectory != null && previousStudyDirectory != Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(20))
             {
                 if (Path.GetDirectoryName(previousStudyDirectory) == Path.GetDirectoryName(newStudyDirectory))
                 {
@@ -504,7 +504,7 @@ namespace Obdanix.MetaPiping.Project
         public void CreateNewProject(String NewProjectDirectory, Point GraphCenter, String aDefaultStudyDirectory, String aDefaultStudyName, ObdanixModule aModule)
         {
             string projectName = Path.GetFileName(NewProjectDirectory);
-            string projectFilename = Path.Combine(NewProjectDirectory, projectName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(324));
+            string projectFilename = Path.Combine(NewProjectDirectory, projectName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(324));
 
             if (m_ProjectModel == null)
             {
@@ -545,7 +545,7 @@ namespace Obdanix.MetaPiping.Project
 
             // Any existing folder at this path is deleted recursively before it is recreated, so
             // its contents are lost.
-            String defaultStudyParentDirectory = Path.Combine(aDefaultStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(908) + aDefaultStudyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(908));
+            String defaultStudyParentDirectory = Path.Combine(aDefaultStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(908) + aDefaultStudyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(908));
             if (Directory.Exists(defaultStudyParentDirectory))
             {
                 Directory.Delete(defaultStudyParentDirectory, true);
@@ -566,7 +566,7 @@ namespace Obdanix.MetaPiping.Project
         {
             SetCurrentProjectDirectory(NewProjectDirectory);
             string projectDirectory = Path.GetFileNameWithoutExtension(NewProjectDirectory);
-            String filename = Path.Combine(NewProjectDirectory, projectDirectory + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(324));
+            String filename = Path.Combine(NewProjectDirectory, projectDirectory + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(324));
             SaveToFile(filename);
         }
         /// <summary>
@@ -579,7 +579,7 @@ namespace Obdanix.MetaPiping.Project
         {
             StudyModel studyNode = new StudyModel(aType);
 
-            studyNode.StudyName = aStudyName == "" ? this.GetValidStudyName(String.Format(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(532), (m_ProjectModel.ProjectStudies.Count + 1)), false) : this.GetValidStudyName(aStudyName, true);
+            studyNode.StudyName = aStudyName == "" ? this.GetValidStudyName(String.Format(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(532), (m_ProjectModel.ProjectStudies.Count + 1)), false) : this.GetValidStudyName(aStudyName, true);
             studyNode.Id = GenerateStudyId();
             m_ProjectModel.ProjectStudies.Add(studyNode);
             m_ProjectModel.CurrentStudy = studyNode.StudyName;
@@ -590,11 +590,11 @@ namespace Obdanix.MetaPiping.Project
             // Seeds a two-node graph: one node 150 left of the centre and one 350 right of it,
             // both at y 100, joined by one connection, and saves it as the study's graph file.
             GraphViewModel sg = new GraphViewModel();
-            sg.AddGraphNode(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(84), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(84), GraphCenter.X - 150, 100);
-            GraphNodeModel n2 = sg.AddGraphNode(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(88), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(88), GraphCenter.X + 350, 100);
-            n2.NodeDatas.Add(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(912));
-            string filename = Path.Combine(studyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(80));
-            sg.AddGraphConnection(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(84), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(916), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(88), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(920));
+            sg.AddGraphNode(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(84), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(84), GraphCenter.X - 150, 100);
+            GraphNodeModel n2 = sg.AddGraphNode(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(88), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(88), GraphCenter.X + 350, 100);
+            n2.NodeDatas.Add(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(912));
+            string filename = Path.Combine(studyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(80));
+            sg.AddGraphConnection(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(84), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(916), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(88), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(920));
 
             sg.SaveToFile(filename);
 
@@ -610,7 +610,7 @@ namespace Obdanix.MetaPiping.Project
         public void AddEmptyDistantStudy(Point GraphCenter, string aStudyDirectory, string aStudyName = "")
         {
             StudyModel studyNode = new StudyModel(ObdanixModule.Piping);
-            studyNode.StudyName = aStudyName == "" ? this.GetValidStudyName(String.Format(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(532), (m_ProjectModel.ProjectStudies.Count + 1)), false) : aStudyName;
+            studyNode.StudyName = aStudyName == "" ? this.GetValidStudyName(String.Format(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(532), (m_ProjectModel.ProjectStudies.Count + 1)), false) : aStudyName;
             studyNode.Id = GenerateStudyId();
             studyNode.StudyDirectory = aStudyDirectory;
 
@@ -624,11 +624,11 @@ namespace Obdanix.MetaPiping.Project
             System.IO.Directory.CreateDirectory(studyDirectory);
 
             GraphViewModel sg = new GraphViewModel();
-            sg.AddGraphNode(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(84), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(84), GraphCenter.X - 150, 100);
-            GraphNodeModel n2 = sg.AddGraphNode(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(88), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(88), GraphCenter.X + 350, 100);
-            n2.NodeDatas.Add(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(912));
-            string filename = Path.Combine(aStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(80));
-            sg.AddGraphConnection(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(84), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(916), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(88), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(920));
+            sg.AddGraphNode(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(84), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(84), GraphCenter.X - 150, 100);
+            GraphNodeModel n2 = sg.AddGraphNode(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(88), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(88), GraphCenter.X + 350, 100);
+            n2.NodeDatas.Add(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(912));
+            string filename = Path.Combine(aStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(80));
+            sg.AddGraphConnection(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(84), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(916), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(88), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(920));
 
             sg.SaveToFile(filename);
 
@@ -713,7 +713,7 @@ namespace Obdanix.MetaPiping.Project
                 // source.
                 studyNode.Clone(currentStudyNode);
 
-                studyNode.StudyName = GetValidStudyName(String.Format(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(900), m_ProjectModel.CurrentStudy), true);
+                studyNode.StudyName = GetValidStudyName(String.Format(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(900), m_ProjectModel.CurrentStudy), true);
                 studyNode.StudyDirectory = "";
                 studyNode.Id = GenerateStudyId();
 
@@ -724,12 +724,12 @@ namespace Obdanix.MetaPiping.Project
 
                 // The directory tree is created before the files are copied into it. Paths are
                 // remapped by string replacement of the source folder prefix.
-                foreach (string dirPath in Directory.GetDirectories(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(924), SearchOption.AllDirectories))
+                foreach (string dirPath in Directory.GetDirectories(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(924), SearchOption.AllDirectories))
                 {
                     Directory.CreateDirectory(dirPath.Replace(currentStudyDirectory, newStudyDirectory));
                 }
 
-                foreach (string newPath in Directory.GetFiles(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(252), SearchOption.AllDirectories))
+                foreach (string newPath in Directory.GetFiles(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(252), SearchOption.AllDirectories))
                 {
                     File.Copy(newPath, newPath.Replace(currentStudyDirectory, newStudyDirectory), true);
                 }
@@ -742,7 +742,7 @@ namespace Obdanix.MetaPiping.Project
                     fileName = Path.GetFileNameWithoutExtension(file);
                     fileExtension = Path.GetExtension(file);
 
-                    if ((fileName == Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(12) || fileName == currentName) && fileName != Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(832))
+                    if ((fileName == Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(12) || fileName == currentName) && fileName != Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(832))
                     {
                         System.IO.File.Move(Path.Combine(newStudyDirectory, file), Path.Combine(newStudyDirectory, studyNode.StudyName + fileExtension));
                     }
@@ -768,13 +768,13 @@ namespace Obdanix.MetaPiping.Project
             string currentStudyDirectory = GetCurrentStudyDirectory();
             string studyName = GetCurrentStudyName();
 
-            String metalFilename = Path.Combine(currentStudyDirectory, studyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(176));
-            string fmeFilename = Path.Combine(currentStudyDirectory, studyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(148));
-            string fr0Filename = Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(928));
-            string frxFilename = Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(696));
-            string fthFilename = Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(932));
-            string fitFilename = Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(936));
-            string bitFilename = Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(940));
+            String metalFilename = Path.Combine(currentStudyDirectory, studyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(176));
+            string fmeFilename = Path.Combine(currentStudyDirectory, studyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(148));
+            string fr0Filename = Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(928));
+            string frxFilename = Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(696));
+            string fthFilename = Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(932));
+            string fitFilename = Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(936));
+            string bitFilename = Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(940));
 
             // The FillWriter(148) file is removed only when an input file is actually given.
             if (FreFilename != "")
@@ -827,7 +827,7 @@ namespace Obdanix.MetaPiping.Project
             String currentStudyDirectory = GetCurrentStudyDirectory();
             String fileName = Path.GetFileNameWithoutExtension(ThfFilename);
 
-            String thfFilename = Path.Combine(currentStudyDirectory, fileName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(944));
+            String thfFilename = Path.Combine(currentStudyDirectory, fileName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(944));
             if (File.Exists(ThfFilename))
             {
                 if (File.Exists(thfFilename))
@@ -850,35 +850,35 @@ namespace Obdanix.MetaPiping.Project
 
             // The fixed names are used first. Only when none of the four exist are the names built
             // from the study name used instead.
-            string editedMetalFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(948));
-            string metalFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(152));
-            string editedLoaderFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(952));
-            string loaderFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(172));
+            string editedMetalFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(948));
+            string metalFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(152));
+            string editedLoaderFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(952));
+            string loaderFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(172));
 
             if (!File.Exists(editedMetalFilename) && !File.Exists(metalFilename) && !File.Exists(editedLoaderFilename) && !File.Exists(loaderFilename))
             {
-                editedMetalFilename = System.IO.Path.Combine(lCurrentStudyDirectory, lStudyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(956));
-                metalFilename = System.IO.Path.Combine(lCurrentStudyDirectory, lStudyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(148));
-                editedLoaderFilename = System.IO.Path.Combine(lCurrentStudyDirectory, lStudyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(960));
-                loaderFilename = System.IO.Path.Combine(lCurrentStudyDirectory, lStudyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(176));
+                editedMetalFilename = System.IO.Path.Combine(lCurrentStudyDirectory, lStudyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(956));
+                metalFilename = System.IO.Path.Combine(lCurrentStudyDirectory, lStudyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(148));
+                editedLoaderFilename = System.IO.Path.Combine(lCurrentStudyDirectory, lStudyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(960));
+                loaderFilename = System.IO.Path.Combine(lCurrentStudyDirectory, lStudyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(176));
             }
 
-            string fitFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(940));
-            string fthFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(932));
-            string fgiFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(936));
-            string pmfFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(964));
-            string fitBackupFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(968));
-            string fthBackupFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(972));
-            string fgiBackupFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(976));
-            string pmfBackupFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(980));
+            string fitFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(940));
+            string fthFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(932));
+            string fgiFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(936));
+            string pmfFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(964));
+            string fitBackupFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(968));
+            string fthBackupFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(972));
+            string fgiBackupFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(976));
+            string pmfBackupFilename = System.IO.Path.Combine(lCurrentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(980));
 
             // An edited metal file left from the previous edit triggers a prompt. Any answer but
             // Yes discards the edit and restores the four backups. Yes promotes the edited files
             // over the originals and discards the backups.
             if (File.Exists(editedMetalFilename))
             {
-                if (MessageBox.Show(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(984),
-                              Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(536),
+                if (MessageBox.Show(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(984),
+                              Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(536),
                               MessageBoxButton.YesNo,
                               MessageBoxImage.Warning) != MessageBoxResult.Yes)
                 {
@@ -1055,16 +1055,16 @@ namespace Obdanix.MetaPiping.Project
         {
             if (m_Application == null)
             {
-                return Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(996);
+                return Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(996);
             }
             IObdanixSettingsController lController = m_Application.GetSettingsController();
 
             if (lController == null)
             {
-                return Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(996);
+                return Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(996);
             }
 
-            String lSettingValue = (String)lController.GetSettingValue(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(988), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(992));
+            String lSettingValue = (String)lController.GetSettingValue(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(988), Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(992));
 
             if (File.Exists(lSettingValue))
             {
@@ -1072,7 +1072,7 @@ namespace Obdanix.MetaPiping.Project
             }
             else
             {
-                return Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(996);
+                return Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(996);
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1089,10 +1089,10 @@ namespace Obdanix.MetaPiping.Project
                 return;
             }
 
-            lController.AddSettingFilename(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(988), 
-                                           Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(1000), 
-                                           Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(992), 
-                                           Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(20));
+            lController.AddSettingFilename(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(988), 
+                                           Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(1000), 
+                                           Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(992), 
+                                           Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(20));
         }
         /// <summary>
         /// Every plug-in observer receives the same ProjectModel instance rather than a copy.
@@ -1128,20 +1128,20 @@ namespace Obdanix.MetaPiping.Project
         {
             String currentStudyDirectory = GetCurrentStudyDirectory();
             String studyName = GetCurrentStudyName();
-            string masUnsFilename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(172));
-            string masGasFilename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(152));
-            string fmeFilename = System.IO.Path.Combine(currentStudyDirectory, studyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(176));
-            string metFilename = System.IO.Path.Combine(currentStudyDirectory, studyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(148));
-            string rslFilename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(928));
-            string stfFilename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(696));
-            string fgiFilename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(936));
-            string fitFilename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(940));
-            string fthFilename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(932));
-            string pmf2Filename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(972));
-            string pmf1Filename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(964));
-            string pmb2Filename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(968));
-            string pmb1Filename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(976));
-            string maxFilename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(980));
+            string masUnsFilename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(172));
+            string masGasFilename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(152));
+            string fmeFilename = System.IO.Path.Combine(currentStudyDirectory, studyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(176));
+            string metFilename = System.IO.Path.Combine(currentStudyDirectory, studyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(148));
+            string rslFilename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(928));
+            string stfFilename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(696));
+            string fgiFilename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(936));
+            string fitFilename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(940));
+            string fthFilename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(932));
+            string pmf2Filename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(972));
+            string pmf1Filename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(964));
+            string pmb2Filename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(968));
+            string pmb1Filename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(976));
+            string maxFilename = System.IO.Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(980));
 
             if (File.Exists(masUnsFilename))
             {
@@ -1240,10 +1240,10 @@ namespace Obdanix.MetaPiping.Project
         {
             String studyDirectory = GetStudyDirectory(aStudy);
             String studyName = GetCurrentStudyName();
-            String lmetalFilename = Path.Combine(studyDirectory, studyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(148));
+            String lmetalFilename = Path.Combine(studyDirectory, studyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(148));
             if (!System.IO.File.Exists(lmetalFilename)) 
             {
-                lmetalFilename = Path.Combine(studyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(152));
+                lmetalFilename = Path.Combine(studyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(152));
             }
             if (System.IO.File.Exists(lmetalFilename))
             {
@@ -1262,13 +1262,13 @@ namespace Obdanix.MetaPiping.Project
             string studyName = GetCurrentStudyName();
             ObdanixModule type = GetCurrentStudyType();
 
-            string metalFilename = System.IO.Path.Combine(currentStudyDirectory, studyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(148));
+            string metalFilename = System.IO.Path.Combine(currentStudyDirectory, studyName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(148));
 
             // Prefers the file named after the study, then falls back to the fixed name. Export
             // happens only when one exists and the application is present.
             if (!File.Exists(metalFilename))
             {
-                metalFilename = Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(152));
+                metalFilename = Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(152));
             }
             if (File.Exists(metalFilename))
             {

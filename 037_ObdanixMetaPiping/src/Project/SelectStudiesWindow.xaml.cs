@@ -85,8 +85,8 @@ namespace Obdanix.MetaPiping.Project
             TreeView.OnInitCheckBox += TreeView_InitCheckBox;
             TreeView.OnCheckBoxCheck += TreeView_CheckBoxCheck;
 
-            m_rootItem = new Obdanix.Treeview.ExtendedTreeviewItem(TreeView, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(1028), 0);
-            m_rootItem.Tag = Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(1032);
+            m_rootItem = new Obdanix.Treeview.ExtendedTreeviewItem(TreeView, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(1028), 0);
+            m_rootItem.Tag = Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(1032);
             m_rootItem.Tag2 = m_projectFilePath;
             m_rootItem.Tag3 = NodeType.Folder;
             m_rootItem.SetControlType(0, ControlType.TEXTBLOCK);
@@ -122,7 +122,7 @@ namespace Obdanix.MetaPiping.Project
 
             Obdanix.Treeview.ExtendedTreeviewItem i;
 
-            i = new Obdanix.Treeview.ExtendedTreeviewItem(TreeView, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(988), parent.Level + 1);
+            i = new Obdanix.Treeview.ExtendedTreeviewItem(TreeView, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(988), parent.Level + 1);
             i.Tag = Path.GetFileName(filePath);
             i.Tag2 = filePath;
             i.Tag3 = NodeType.Project;
@@ -158,7 +158,7 @@ namespace Obdanix.MetaPiping.Project
 
                     Obdanix.Treeview.ExtendedTreeviewItem subitem;
 
-                    subitem = new Obdanix.Treeview.ExtendedTreeviewItem(TreeView, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(552), i.Level + 1);
+                    subitem = new Obdanix.Treeview.ExtendedTreeviewItem(TreeView, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(552), i.Level + 1);
                     subitem.Tag = study.StudyName;
                     // The study folder path is the project folder plus the study name. This path
                     // is the key matched against m_SelectedStudyDirPaths.
@@ -187,7 +187,7 @@ namespace Obdanix.MetaPiping.Project
                 {
                     Obdanix.Treeview.ExtendedTreeviewItem item;
 
-                    item = new Obdanix.Treeview.ExtendedTreeviewItem(TreeView, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(1036), parent.Level + 1);
+                    item = new Obdanix.Treeview.ExtendedTreeviewItem(TreeView, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(1036), parent.Level + 1);
                     item.Tag = Path.GetFileName(d);
                     item.Tag2 = d;
                     item.Tag3 = NodeType.Folder;
@@ -324,7 +324,7 @@ namespace Obdanix.MetaPiping.Project
             // A folder counts as a project only when it holds a file matching this pattern whose
             // name, without extension, equals the folder name. For example, folder "P1" with file
             // "P1.x" matches.
-            var filelist = Directory.GetFiles(dirPath, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(1040));
+            var filelist = Directory.GetFiles(dirPath, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(1040));
 
             foreach (var f in filelist)
             {

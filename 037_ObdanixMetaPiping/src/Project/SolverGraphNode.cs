@@ -64,18 +64,18 @@ namespace Obdanix.MetaPiping.Project
             {
                 // The solver frame's caption, Tag and name part all come from the same
                 // ValidateWrapper(160) value.
-                m_SolverFrame = new GraphNodeFrame(RepositoryInitializer.FillWriter(160), solverNode);
-                m_SolverFrame.Tag = RepositoryInitializer.FillWriter(160);
-                m_SolverFrame.Name = m_GetFrameName(solverNode.Name, RepositoryInitializer.FillWriter(160));
+                m_SolverFrame = new GraphNodeFrame(RepositoryInitializer.HiddenString(160), solverNode);
+                m_SolverFrame.Tag = RepositoryInitializer.HiddenString(160);
+                m_SolverFrame.Name = m_GetFrameName(solverNode.Name, RepositoryInitializer.HiddenString(160));
                 m_SolverFrame.SetPage(m_SolverPage, 290, 65);
                 solverNode.AddShape(m_SolverFrame);
 
                 // The result frame takes its tag from ValidateWrapper(156) rather than the 872
                 // value used for its caption and name, so code that finds frames by Tag sees a
                 // different key here.
-                m_ResultFrame = new GraphNodeFrame(RepositoryInitializer.FillWriter(872), solverNode);
-                m_ResultFrame.Tag = RepositoryInitializer.FillWriter(156);
-                m_ResultFrame.Name = m_GetFrameName(solverNode.Name, RepositoryInitializer.FillWriter(872));
+                m_ResultFrame = new GraphNodeFrame(RepositoryInitializer.HiddenString(872), solverNode);
+                m_ResultFrame.Tag = RepositoryInitializer.HiddenString(156);
+                m_ResultFrame.Name = m_GetFrameName(solverNode.Name, RepositoryInitializer.HiddenString(872));
                 // Both frames are 290 wide; the result frame is taller (200 against 65) so the
                 // file list has room.
                 m_ResultFrame.SetPage(m_ResultPage, 290, 200);
@@ -102,7 +102,7 @@ namespace Obdanix.MetaPiping.Project
             {
                 if (source == solverNode)
                 {
-                    solverNode.SetHeader(RepositoryInitializer.FillWriter(36));
+                    solverNode.SetHeader(RepositoryInitializer.HiddenString(36));
                 }
                 else if (source == m_SolverFrame)
                 {
@@ -117,7 +117,7 @@ namespace Obdanix.MetaPiping.Project
                 }
                 else if (source == m_ResultFrame)
                 {
-                    m_ResultPage.Desc.Text = RepositoryInitializer.FillWriter(876);
+                    m_ResultPage.Desc.Text = RepositoryInitializer.HiddenString(876);
                     // The result frame only feeds outward, so only its right connector is shown.
                     m_ResultFrame.SetLeftConnectorVisibility(false);
                     m_ResultFrame.SetRightConnectorVisibility(true);

@@ -36,9 +36,9 @@ namespace Obdanix.MetaPiping.Project
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void BuildNode()
         {
-            m_ThfFrame = new Obdanix.Graph.Controls.GraphNodeFrame(RepositoryInitializer.FillWriter(880), thfNode);
-            m_ThfFrame.Tag = RepositoryInitializer.FillWriter(880);
-            m_ThfFrame.Name = m_GetFrameName(thfNode.Name, RepositoryInitializer.FillWriter(880));
+            m_ThfFrame = new Obdanix.Graph.Controls.GraphNodeFrame(RepositoryInitializer.HiddenString(880), thfNode);
+            m_ThfFrame.Tag = RepositoryInitializer.HiddenString(880);
+            m_ThfFrame.Name = m_GetFrameName(thfNode.Name, RepositoryInitializer.HiddenString(880));
             m_ThfFrame.SetPage(m_FilePage, 290, 75);
             thfNode.AddShape(m_ThfFrame);
         }
@@ -52,15 +52,15 @@ namespace Obdanix.MetaPiping.Project
             {
                 if (source == thfNode)
                 {
-                    thfNode.SetHeader(RepositoryInitializer.FillWriter(884));
+                    thfNode.SetHeader(RepositoryInitializer.HiddenString(884));
                 }
                 else if (source == m_ThfFrame)
                 {
                     // NodeDatas must hold at least one entry before this frame initializes, or the
                     // indexer throws.
                     m_FilePage.File.Text = m_NodeModel.NodeDatas[0];
-                    m_FilePage.Title.Text = RepositoryInitializer.FillWriter(736);
-                    m_FilePage.Filter.Text = RepositoryInitializer.FillWriter(888);
+                    m_FilePage.Title.Text = RepositoryInitializer.HiddenString(736);
+                    m_FilePage.Filter.Text = RepositoryInitializer.HiddenString(888);
                     // The filter text is shown but cannot be edited.
                     m_FilePage.Filter.IsEnabled = false;
                     m_ThfFrame.SetBackgroundColors(Color.FromRgb(100, 100, 100), Color.FromRgb(150, 150, 150));

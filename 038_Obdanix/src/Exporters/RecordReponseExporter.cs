@@ -4,7 +4,7 @@ namespace Obdanix.Exporters
 {
     internal static class RecordReponseExporter
     {
-        internal static string AssetUtils(int id) => "";
+        internal static string HiddenString(int id) => "";
 
         internal static bool MoveUtils(int id) => false;
 

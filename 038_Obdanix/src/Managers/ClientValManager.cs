@@ -96,7 +96,7 @@ namespace Obdanix.Managers
           // Only the simple name is used, so every version of a library maps to the same resource.
           string text2 = CalculateItem(text);
           byte[] bytes = Encoding.Unicode.GetBytes(text2);
-          string text3 = RecordReponseExporter.AssetUtils(1004) + Convert.ToBase64String(RecordReponseExporter.CountUtils(bytes));
+          string text3 = RecordReponseExporter.HiddenString(1004) + Convert.ToBase64String(RecordReponseExporter.CountUtils(bytes));
           Stream manifestResourceStream = typeof(ClientValManager).Assembly.GetManifestResourceStream(text3);
           // Null when no resource has that name; returning null lets the load fail or another
           // handler answer.
@@ -128,7 +128,7 @@ namespace Obdanix.Managers
               if (flag)
               {
                 string path = Path.Combine(Path.GetTempPath(), text3);
-                string text4 = Path.Combine(path, text2 + RecordReponseExporter.AssetUtils(1008));
+                string text4 = Path.Combine(path, text2 + RecordReponseExporter.HiddenString(1008));
                 // An existing file is reused only when its content matches the resource.
                 if (!File.Exists(text4) || !System.Linq.Enumerable.SequenceEqual(File.ReadAllBytes(text4), array))
                 {

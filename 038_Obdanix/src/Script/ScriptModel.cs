@@ -32,7 +32,7 @@ namespace Obdanix.Script
                 // An empty stored value falls back to a built-in default; a null one is returned
                 // as null.
                 if (this.pythonVersion == "")
-                    return RecordReponseExporter.AssetUtils(68);
+                    return RecordReponseExporter.HiddenString(68);
                 else
                     return this.pythonVersion;
             }
@@ -171,7 +171,7 @@ namespace Obdanix.Script
         /// </summary>
         public Model getMetal(string aDirectory)
         {
-            List<string> metalFiles = FileUtils.FindAllFilesWithExtensionInDirectory(aDirectory, new List<string> { RecordReponseExporter.AssetUtils(732) }, false);
+            List<string> metalFiles = FileUtils.FindAllFilesWithExtensionInDirectory(aDirectory, new List<string> { RecordReponseExporter.HiddenString(732) }, false);
             if (metalFiles.Count <= 0) return null;
             Model metal = new Model(ObdanixModule.Piping);
             try
@@ -205,10 +205,10 @@ namespace Obdanix.Script
         /// </summary>
         public void saveMetal(Model aModel, string aDirectory)
         {
-            List<string> metalFiles = FileUtils.FindAllFilesWithExtensionInDirectory(aDirectory, new List<string> { RecordReponseExporter.AssetUtils(732) }, false);
+            List<string> metalFiles = FileUtils.FindAllFilesWithExtensionInDirectory(aDirectory, new List<string> { RecordReponseExporter.HiddenString(732) }, false);
             if (metalFiles.Count <= 0)
             {
-                string filename = Path.Combine(aDirectory, RecordReponseExporter.AssetUtils(736));
+                string filename = Path.Combine(aDirectory, RecordReponseExporter.HiddenString(736));
                 aModel.SaveToFile(filename);
             }
             else
@@ -231,10 +231,10 @@ namespace Obdanix.Script
             }
 
             string studyName = Path.GetFileName(StudyDirectory);
-            string filename = Path.Combine(StudyDirectory, studyName + RecordReponseExporter.AssetUtils(740));
+            string filename = Path.Combine(StudyDirectory, studyName + RecordReponseExporter.HiddenString(740));
             if (!File.Exists(filename))
             {
-                filename = Path.Combine(StudyDirectory, RecordReponseExporter.AssetUtils(736));
+                filename = Path.Combine(StudyDirectory, RecordReponseExporter.HiddenString(736));
                 if (!File.Exists(filename))
                     return null;
             }
@@ -322,7 +322,7 @@ namespace Obdanix.Script
 
         public MaterialLibraryModel getMaterialLibraryModel(string aLibraryName)
         {
-            string filename = Path.Combine(Path.Combine(Path.Combine(application.GetDatasDirectory(), RecordReponseExporter.AssetUtils(744)), RecordReponseExporter.AssetUtils(748)), aLibraryName + RecordReponseExporter.AssetUtils(752));
+            string filename = Path.Combine(Path.Combine(Path.Combine(application.GetDatasDirectory(), RecordReponseExporter.HiddenString(744)), RecordReponseExporter.HiddenString(748)), aLibraryName + RecordReponseExporter.HiddenString(752));
             if (File.Exists(filename))
             {
                 MaterialLibraryModel materialLibrary = new MaterialLibraryModel("");
@@ -336,7 +336,7 @@ namespace Obdanix.Script
         {
             // Returns null when the library file already exists, so an existing library is never
             // overwritten.
-            string filename = Path.Combine(Path.Combine(Path.Combine(application.GetDatasDirectory(), RecordReponseExporter.AssetUtils(744)), RecordReponseExporter.AssetUtils(748)), aLibraryName + RecordReponseExporter.AssetUtils(752));
+            string filename = Path.Combine(Path.Combine(Path.Combine(application.GetDatasDirectory(), RecordReponseExporter.HiddenString(744)), RecordReponseExporter.HiddenString(748)), aLibraryName + RecordReponseExporter.HiddenString(752));
             if (!File.Exists(filename))
             {
                 MaterialLibraryModel materialLibrary = new MaterialLibraryModel(aLibraryName);
@@ -418,7 +418,7 @@ namespace Obdanix.Script
             if (Module != ObdanixModule.Piping)
                 return;
 
-            string pipeReportFile = Path.Combine(aCurrentMetaLDirectory, RecordReponseExporter.AssetUtils(756));
+            string pipeReportFile = Path.Combine(aCurrentMetaLDirectory, RecordReponseExporter.HiddenString(756));
             if (File.Exists(pipeReportFile))
                 File.Delete(pipeReportFile);
 
@@ -431,19 +431,19 @@ namespace Obdanix.Script
             IObdanixSettingsController obdanixSettingsController = application.GetSettingsController();
             if (obdanixSettingsController != null)
             {
-                settingNumber = Convert.ToInt32(obdanixSettingsController.GetSettingValue(RecordReponseExporter.AssetUtils(760), RecordReponseExporter.AssetUtils(764)));
-                string xmlFormat = (string)obdanixSettingsController.GetSettingValue(RecordReponseExporter.AssetUtils(760), RecordReponseExporter.AssetUtils(768));
+                settingNumber = Convert.ToInt32(obdanixSettingsController.GetSettingValue(RecordReponseExporter.HiddenString(760), RecordReponseExporter.HiddenString(764)));
+                string xmlFormat = (string)obdanixSettingsController.GetSettingValue(RecordReponseExporter.HiddenString(760), RecordReponseExporter.HiddenString(768));
                 // Any format string other than the two known values falls back to index 0.
-                if (xmlFormat == RecordReponseExporter.AssetUtils(772))
+                if (xmlFormat == RecordReponseExporter.HiddenString(772))
                     formatIndex = 1;
-                else if (xmlFormat == RecordReponseExporter.AssetUtils(776))
+                else if (xmlFormat == RecordReponseExporter.HiddenString(776))
                     formatIndex = 2;
                 else
                     formatIndex = 0;
-                nostrain = Convert.ToInt32(obdanixSettingsController.GetSettingValue(RecordReponseExporter.AssetUtils(760), RecordReponseExporter.AssetUtils(780))) == 1;
-                segmentential = Convert.ToInt32(obdanixSettingsController.GetSettingValue(RecordReponseExporter.AssetUtils(760), RecordReponseExporter.AssetUtils(784))) == 1;
-                piping = Convert.ToInt32(obdanixSettingsController.GetSettingValue(RecordReponseExporter.AssetUtils(760), RecordReponseExporter.AssetUtils(788))) == 1;
-                pipingLoad = Convert.ToInt32(obdanixSettingsController.GetSettingValue(RecordReponseExporter.AssetUtils(792), RecordReponseExporter.AssetUtils(796))) == 1;
+                nostrain = Convert.ToInt32(obdanixSettingsController.GetSettingValue(RecordReponseExporter.HiddenString(760), RecordReponseExporter.HiddenString(780))) == 1;
+                segmentential = Convert.ToInt32(obdanixSettingsController.GetSettingValue(RecordReponseExporter.HiddenString(760), RecordReponseExporter.HiddenString(784))) == 1;
+                piping = Convert.ToInt32(obdanixSettingsController.GetSettingValue(RecordReponseExporter.HiddenString(760), RecordReponseExporter.HiddenString(788))) == 1;
+                pipingLoad = Convert.ToInt32(obdanixSettingsController.GetSettingValue(RecordReponseExporter.HiddenString(792), RecordReponseExporter.HiddenString(796))) == 1;
             }
             model.WriteFreFile(pipeReportFile, null, settingNumber, formatIndex, false, pipingLoad, nostrain, segmentential, piping, false, null, null);
         }
@@ -481,15 +481,15 @@ namespace Obdanix.Script
             try
             {
                 string runFolder = Path.GetFileName(StudyDirectory);
-                string modelFilename = Path.Combine(StudyDirectory, runFolder + RecordReponseExporter.AssetUtils(800));
+                string modelFilename = Path.Combine(StudyDirectory, runFolder + RecordReponseExporter.HiddenString(800));
                 if (!File.Exists(modelFilename))
-                    modelFilename = Path.Combine(StudyDirectory, RecordReponseExporter.AssetUtils(756));
+                    modelFilename = Path.Combine(StudyDirectory, RecordReponseExporter.HiddenString(756));
 
                 if (File.Exists(oriStudyStructureFile))
                 {
                     if (aSandBox)
                     {
-                        string sandBoxMetalFile = Path.Combine(sandBoxGuid, runFolder + RecordReponseExporter.AssetUtils(740));
+                        string sandBoxMetalFile = Path.Combine(sandBoxGuid, runFolder + RecordReponseExporter.HiddenString(740));
                         // File.Copy without overwrite throws if the target exists; a fresh GUID
                         // folder keeps this from happening in sandbox mode.
                         File.Copy(oriStudyStructureFile, sandBoxMetalFile);
@@ -497,13 +497,13 @@ namespace Obdanix.Script
                         // file.
                         oriStudyStructureFile = sandBoxMetalFile;
                         if (File.Exists(modelFilename))
-                            File.Copy(modelFilename, Path.Combine(sandBoxGuid, RecordReponseExporter.AssetUtils(756)));
+                            File.Copy(modelFilename, Path.Combine(sandBoxGuid, RecordReponseExporter.HiddenString(756)));
                     }
 
                     Model metal = new Model(ObdanixModule.Piping);
                     metal.LoadFromFile(oriStudyStructureFile);
 
-                    List<string> listMetalFile = FileUtils.FindAllFilesWithExtensionInDirectory(StudyDirectory, new List<string> { RecordReponseExporter.AssetUtils(804) }, true);
+                    List<string> listMetalFile = FileUtils.FindAllFilesWithExtensionInDirectory(StudyDirectory, new List<string> { RecordReponseExporter.HiddenString(804) }, true);
                     if (aSandBox && listMetalFile.Count > 0)
                         File.Copy(listMetalFile[0], Path.Combine(sandBoxGuid, Path.GetFileName(listMetalFile[0])));
 
@@ -541,7 +541,7 @@ namespace Obdanix.Script
             if (obdanixSolver == null)
                 return null;
 
-            List<string> guidFiles = FileUtils.FindAllFilesWithExtensionInDirectory(aDirectory, new List<string> { RecordReponseExporter.AssetUtils(804) }, true);
+            List<string> guidFiles = FileUtils.FindAllFilesWithExtensionInDirectory(aDirectory, new List<string> { RecordReponseExporter.HiddenString(804) }, true);
             string guidString;
             // The first file found by a recursive search is passed to the solver; if none is
             // found, an empty string is passed.

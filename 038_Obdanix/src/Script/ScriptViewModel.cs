@@ -28,8 +28,8 @@ namespace Obdanix.Script
         /// </summary>
         private void CreatePackageFile(string aDirectory)
         {
-            string fileName = Path.Combine(aDirectory, RecordReponseExporter.AssetUtils(552));
-            string content = RecordReponseExporter.AssetUtils(980);
+            string fileName = Path.Combine(aDirectory, RecordReponseExporter.HiddenString(552));
+            string content = RecordReponseExporter.HiddenString(980);
             File.WriteAllText(fileName, content);
         }
         /// <summary>
@@ -38,7 +38,7 @@ namespace Obdanix.Script
         /// </summary>
         public string AskForPythonVersion()
         {
-            string pythonVersion = RecordReponseExporter.AssetUtils(984);
+            string pythonVersion = RecordReponseExporter.HiddenString(984);
             List<string> pythonVersions = new List<string>();
             // Only the first plugin supporting IObdanixPythonObservable is consulted; the loop
             // breaks after one.
@@ -50,7 +50,7 @@ namespace Obdanix.Script
             // With zero or one installed version the default is kept without asking.
             if (pythonVersions.Count > 1)
             {
-                int index = new ComboWindow().ShowModal(RecordReponseExporter.AssetUtils(104), RecordReponseExporter.AssetUtils(988), pythonVersions, pythonVersions.IndexOf(RecordReponseExporter.AssetUtils(984)), RecordReponseExporter.AssetUtils(404), RecordReponseExporter.AssetUtils(408));
+                int index = new ComboWindow().ShowModal(RecordReponseExporter.HiddenString(104), RecordReponseExporter.HiddenString(988), pythonVersions, pythonVersions.IndexOf(RecordReponseExporter.HiddenString(984)), RecordReponseExporter.HiddenString(404), RecordReponseExporter.HiddenString(408));
 
                 // A cancelled dialog returns -1, which keeps the default version.
                 if (index > -1)
@@ -76,7 +76,7 @@ namespace Obdanix.Script
             Directory.CreateDirectory(directoryScript);
             // The version is asked after the folder exists, so cancelling the dialog still leaves
             // the folder with the default version.
-            pythonVersion = AskForPythonVersion().Replace(RecordReponseExporter.AssetUtils(728), "");
+            pythonVersion = AskForPythonVersion().Replace(RecordReponseExporter.HiddenString(728), "");
             // Information scripts get only the package and metadata files, with no virtual
             // environment.
             if (aType == ScriptType.Information)
@@ -84,17 +84,17 @@ namespace Obdanix.Script
                 CreatePackageFile(directoryScript);
                 ScriptModel script1 = new ScriptModel(aType, ObdanixModule.None);
                 script1.PythonVersion = pythonVersion;
-                string path1 = Path.Combine(directoryScript, RecordReponseExporter.AssetUtils(572));
+                string path1 = Path.Combine(directoryScript, RecordReponseExporter.HiddenString(572));
                 script1.SaveToFile(path1);
                 return;
             }
             // Declining the prompt gives the same minimal layout as an Information script.
-            if (MessageBox.Show(_Application.GetTranslated(RecordReponseExporter.AssetUtils(992)), RecordReponseExporter.AssetUtils(104), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
+            if (MessageBox.Show(_Application.GetTranslated(RecordReponseExporter.HiddenString(992)), RecordReponseExporter.HiddenString(104), MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
             {
                 CreatePackageFile(directoryScript);
                 ScriptModel script1 = new ScriptModel(aType, ObdanixModule.None);
                 script1.PythonVersion = pythonVersion;
-                string path1 = Path.Combine(directoryScript, RecordReponseExporter.AssetUtils(572));
+                string path1 = Path.Combine(directoryScript, RecordReponseExporter.HiddenString(572));
                 script1.SaveToFile(path1);
                 return;
             }
@@ -105,7 +105,7 @@ namespace Obdanix.Script
             {
                 //eliminar el directorio
                 Directory.Delete(directoryScript, true);
-                MessageBox.Show(RecordReponseExporter.AssetUtils(996));
+                MessageBox.Show(RecordReponseExporter.HiddenString(996));
                 return;
             }
             // Requirements and main script are added only after the environment exists, and the
@@ -115,7 +115,7 @@ namespace Obdanix.Script
 
             ScriptModel script = new ScriptModel(aType, ObdanixModule.None);
             script.PythonVersion = pythonVersion;
-            string path = Path.Combine(directoryScript, RecordReponseExporter.AssetUtils(572));
+            string path = Path.Combine(directoryScript, RecordReponseExporter.HiddenString(572));
             script.SaveToFile(path);
         }
 
@@ -129,7 +129,7 @@ namespace Obdanix.Script
         }
         public string GetRequirementsFilename(string aScriptDirectory, string aScriptName)
         {
-            return Path.Combine(Path.Combine(aScriptDirectory,aScriptName),RecordReponseExporter.AssetUtils(568));
+            return Path.Combine(Path.Combine(aScriptDirectory,aScriptName),RecordReponseExporter.HiddenString(568));
         }
         public void InstallRequirements(string aScriptDirectory, string aScriptName,string aPythonVersion)
         {
@@ -145,7 +145,7 @@ namespace Obdanix.Script
         }
         public string GetScriptNodeFilename(string aScriptDirectory,string aScriptName)
         {
-            return Path.Combine(Path.Combine(aScriptDirectory, aScriptName),RecordReponseExporter.AssetUtils(572));
+            return Path.Combine(Path.Combine(aScriptDirectory, aScriptName),RecordReponseExporter.HiddenString(572));
         }
         public void ExportScript(string aScriptDirectory,string aScriptName,string aFilename)
         {
@@ -201,12 +201,12 @@ namespace Obdanix.Script
                 }
                 Directory.CreateDirectory(scriptDirectory);
                 ZipFile.ExtractToDirectory(aPyckageFilename, scriptDirectory);
-                string scriptFilename = Path.Combine(scriptDirectory, RecordReponseExporter.AssetUtils(572));
+                string scriptFilename = Path.Combine(scriptDirectory, RecordReponseExporter.HiddenString(572));
                 // On a missing metadata or interpreter file the extracted folder is left in place,
                 // so a retry returns true early.
                 if (!File.Exists(scriptFilename))
                 {
-                    MessageBox.Show(scriptFilename + RecordReponseExporter.AssetUtils(1000));
+                    MessageBox.Show(scriptFilename + RecordReponseExporter.HiddenString(1000));
                     return false;
                 }
                 ScriptModel scriptModel = new ScriptModel(ScriptType.Project,ObdanixModule.None);
@@ -214,7 +214,7 @@ namespace Obdanix.Script
                 string pythonDll = aApplication.GetPythonDLL(scriptModel.PythonVersion);
                 if (!File.Exists(pythonDll))
                 {
-                    MessageBox.Show(pythonDll + RecordReponseExporter.AssetUtils(1000));
+                    MessageBox.Show(pythonDll + RecordReponseExporter.HiddenString(1000));
                     return false;
                 }
                 // The requirements are installed into the new folder with the interpreter named in
@@ -231,7 +231,7 @@ namespace Obdanix.Script
             string requirementsFilename;
             UIServices.SetBusyState();
             scriptDirectoryName = Path.Combine(aScriptDirectory, aScriptName);
-            requirementsFilename = Path.Combine(scriptDirectoryName, RecordReponseExporter.AssetUtils(568));
+            requirementsFilename = Path.Combine(scriptDirectoryName, RecordReponseExporter.HiddenString(568));
             if (!File.Exists(requirementsFilename))
             {
                 return;
@@ -278,7 +278,7 @@ namespace Obdanix.Script
             {
                 foreach (string subDirectory in Directory.GetDirectories(aDirectory))
                 {
-                    string filename = Path.Combine(subDirectory, RecordReponseExporter.AssetUtils(572));
+                    string filename = Path.Combine(subDirectory, RecordReponseExporter.HiddenString(572));
                     if (File.Exists(filename))
                     {
 

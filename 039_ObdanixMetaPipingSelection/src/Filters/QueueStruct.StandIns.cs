@@ -13,7 +13,7 @@ namespace Obdanix.MetaPiping.Selection.Filters
 
         private static byte[] _ProductStruct = new byte[0];
 
-        internal static string FlushStruct(int e)
+        internal static string HiddenString(int e)
         {
             return string.Empty;
         }

@@ -5,7 +5,7 @@ namespace Obdanix.Reporting.Consumers
 {
     internal static class RepositoryMockConsumer
     {
-        internal static string OrderTokenizer(int id) => "";
+        internal static string HiddenString(int id) => "";
 
         internal static bool SelectTokenizer(int id) => false;
 

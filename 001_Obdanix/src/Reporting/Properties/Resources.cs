@@ -80,7 +80,7 @@ namespace Obdanix.Reporting.Properties
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                object obj = ResourceManager.GetObject(RepositoryMockConsumer.OrderTokenizer(900), resourceCulture);
+                object obj = ResourceManager.GetObject(RepositoryMockConsumer.HiddenString(900), resourceCulture);
                 return (Bitmap)obj;
             }
         }
@@ -94,7 +94,7 @@ namespace Obdanix.Reporting.Properties
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                object obj = ResourceManager.GetObject(RepositoryMockConsumer.OrderTokenizer(904), resourceCulture);
+                object obj = ResourceManager.GetObject(RepositoryMockConsumer.HiddenString(904), resourceCulture);
                 return (Bitmap)obj;
             }
         }
@@ -108,7 +108,7 @@ namespace Obdanix.Reporting.Properties
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                object obj = ResourceManager.GetObject(RepositoryMockConsumer.OrderTokenizer(908), resourceCulture);
+                object obj = ResourceManager.GetObject(RepositoryMockConsumer.HiddenString(908), resourceCulture);
                 return (Bitmap)obj;
             }
         }
@@ -122,7 +122,7 @@ namespace Obdanix.Reporting.Properties
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                object obj = ResourceManager.GetObject(RepositoryMockConsumer.OrderTokenizer(912), resourceCulture);
+                object obj = ResourceManager.GetObject(RepositoryMockConsumer.HiddenString(912), resourceCulture);
                 return (Bitmap)obj;
             }
         }
@@ -136,7 +136,7 @@ namespace Obdanix.Reporting.Properties
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                object obj = ResourceManager.GetObject(RepositoryMockConsumer.OrderTokenizer(916), resourceCulture);
+                object obj = ResourceManager.GetObject(RepositoryMockConsumer.HiddenString(916), resourceCulture);
                 return (Bitmap)obj;
             }
         }

@@ -34,14 +34,14 @@ namespace Obdanix.Home.Settings
         {
             get
             {
-                return Maps.MapMapping.SetAccount(40);
+                return Maps.MapMapping.HiddenString(40);
             }
         }
         public string Description
         {
             get
             {
-                return Maps.MapMapping.SetAccount(44);
+                return Maps.MapMapping.HiddenString(44);
             }
         }
 
@@ -62,7 +62,7 @@ namespace Obdanix.Home.Settings
         {
             // The stored translated name is compared in AddControlsToRibbonTab, so this has to run
             // first or no controls are added.
-            this.mRibbonTabName = this.mApplication.GetTranslated(Maps.MapMapping.SetAccount(48));
+            this.mRibbonTabName = this.mApplication.GetTranslated(Maps.MapMapping.HiddenString(48));
             (this.mApplication as IObdanixRibbonObservable).GetOrCreateRibbonTab(this.mRibbonTabName, "");
         }
 
@@ -79,19 +79,19 @@ namespace Obdanix.Home.Settings
                 return;
             }
             this.settingsGroup = new RibbonGroup();
-            this.settingsGroup.Header = Maps.MapMapping.SetAccount(52);
+            this.settingsGroup.Header = Maps.MapMapping.HiddenString(52);
             aTab.Items.Add(this.settingsGroup);
             this.settingsButton = new RibbonButton();
-            this.settingsButton.Label = Maps.MapMapping.SetAccount(56);
-            this.settingsButton.LargeImageSource = (ImageSource)WPFUtils.CreateBitmapImage(Maps.MapMapping.SetAccount(60));
+            this.settingsButton.Label = Maps.MapMapping.HiddenString(56);
+            this.settingsButton.LargeImageSource = (ImageSource)WPFUtils.CreateBitmapImage(Maps.MapMapping.HiddenString(60));
             this.settingsButton.Click += this.SettingsButton_Click;
             this.settingsGroup.Items.Add(this.settingsButton);
             this.validationGroup = new RibbonGroup();
-            this.validationGroup.Header = Maps.MapMapping.SetAccount(64);
+            this.validationGroup.Header = Maps.MapMapping.HiddenString(64);
             aTab.Items.Add(this.validationGroup);
             this.validationButton = new RibbonButton();
-            this.validationButton.Label = Maps.MapMapping.SetAccount(68);
-            this.validationButton.LargeImageSource = (ImageSource)WPFUtils.CreateBitmapImage(Maps.MapMapping.SetAccount(72));
+            this.validationButton.Label = Maps.MapMapping.HiddenString(68);
+            this.validationButton.LargeImageSource = (ImageSource)WPFUtils.CreateBitmapImage(Maps.MapMapping.HiddenString(72));
             this.validationButton.Click += this.ValidationButton_Click;
             this.validationGroup.Items.Add(this.validationButton);
         }
@@ -104,9 +104,9 @@ namespace Obdanix.Home.Settings
         {
             // Re-showing the settings page when this tab was last left on it; the ribbon tabs
             // after this one are hidden while it is shown.
-            if ((this.mApplication as IObdanixPageObservable).GetLasPageNameByTabName(aRibbonTabName) == Maps.MapMapping.SetAccount(76))
+            if ((this.mApplication as IObdanixPageObservable).GetLasPageNameByTabName(aRibbonTabName) == Maps.MapMapping.HiddenString(76))
             {
-                (this.mApplication as IObdanixPageObservable).ShowPage(this.m_SettingsPage, Maps.MapMapping.SetAccount(76));
+                (this.mApplication as IObdanixPageObservable).ShowPage(this.m_SettingsPage, Maps.MapMapping.HiddenString(76));
                 (this.mApplication as IObdanixRibbonObservable).ChangeVisibilityOfAllRibbonAfterName(aRibbonTabName, Visibility.Hidden);
             }
         }
@@ -118,7 +118,7 @@ namespace Obdanix.Home.Settings
         private void SettingsButton_Click(object sender, RoutedEventArgs e)
         {
             this.mApplication.SetHelpTopic(HelpTopic.SettingsSettingsPage);
-            (this.mApplication as IObdanixPageObservable).ShowPage(this.m_SettingsPage, Maps.MapMapping.SetAccount(76));
+            (this.mApplication as IObdanixPageObservable).ShowPage(this.m_SettingsPage, Maps.MapMapping.HiddenString(76));
             // Observers refresh after the page is shown, so they can update controls already on
             // screen.
             foreach (IObdanixSettingItemObserver obj in (this.mApplication as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixSettingItemObserver>())
@@ -148,10 +148,10 @@ namespace Obdanix.Home.Settings
         /// </summary>
         public void TranslateAll()
         {
-            this.settingsGroup.Header = this.mApplication.GetTranslated(Maps.MapMapping.SetAccount(80));
-            this.settingsButton.Label = this.mApplication.GetTranslated(Maps.MapMapping.SetAccount(84));
-            this.validationGroup.Header = this.mApplication.GetTranslated(Maps.MapMapping.SetAccount(88));
-            this.validationButton.Label = this.mApplication.GetTranslated(Maps.MapMapping.SetAccount(92));
+            this.settingsGroup.Header = this.mApplication.GetTranslated(Maps.MapMapping.HiddenString(80));
+            this.settingsButton.Label = this.mApplication.GetTranslated(Maps.MapMapping.HiddenString(84));
+            this.validationGroup.Header = this.mApplication.GetTranslated(Maps.MapMapping.HiddenString(88));
+            this.validationButton.Label = this.mApplication.GetTranslated(Maps.MapMapping.HiddenString(92));
             this.m_SettingsPage.TranslateAll();
         }
 
@@ -160,7 +160,7 @@ namespace Obdanix.Home.Settings
         /// </summary>
         public void SelectSettingItem(string settingItemName, Frame contentFrame)
         {
-            if (settingItemName == Maps.MapMapping.SetAccount(32))
+            if (settingItemName == Maps.MapMapping.HiddenString(32))
             {
                 this.mApplication.SetHelpTopic(HelpTopic.SettingsParametersPage);
                 // The tree is rebuilt on each selection before navigating.
@@ -171,13 +171,13 @@ namespace Obdanix.Home.Settings
 
         public BitmapImage GetSettingItem32x32BitmapImage(string settingItemName)
         {
-            if (settingItemName == Maps.MapMapping.SetAccount(32))
+            if (settingItemName == Maps.MapMapping.HiddenString(32))
             {
                 BitmapImage bitmapImage = new BitmapImage();
                 bitmapImage.BeginInit();
                 // A relative URI, so resolution depends on the WPF base URI of the calling
                 // context.
-                bitmapImage.UriSource = new Uri(Maps.MapMapping.SetAccount(96), UriKind.Relative);
+                bitmapImage.UriSource = new Uri(Maps.MapMapping.HiddenString(96), UriKind.Relative);
                 bitmapImage.EndInit();
                 return bitmapImage;
             }

@@ -68,7 +68,7 @@ namespace Obdanix.MetaPiping.Pages
 
             this.TreeView.Columns[0].Width = 300;
             if (this.TreeView.Columns.Count < 2)
-                this.TreeView.Columns.Add(new TreeviewColumn(MapMapping.SetAccount(0), 500));
+                this.TreeView.Columns.Add(new TreeviewColumn(MapMapping.HiddenString(0), 500));
 
             // Removing each handler first keeps the number of subscriptions at one. A repeated
             // call would otherwise fire every handler, and every AutoSave, once more each time.
@@ -94,7 +94,7 @@ namespace Obdanix.MetaPiping.Pages
 
             // This is the header row at level 0. OnInitTextBlock recognises it by this same name,
             // so both strings must stay equal.
-            ExtendedTreeviewItem item = new ExtendedTreeviewItem(this.TreeView, MapMapping.SetAccount(4), 0);
+            ExtendedTreeviewItem item = new ExtendedTreeviewItem(this.TreeView, MapMapping.HiddenString(4), 0);
             item.SetControlType(0, ControlType.Base);
             item.SetControlType(1, ControlType.Base);
             this.TreeView.Items.Add(item);
@@ -157,7 +157,7 @@ namespace Obdanix.MetaPiping.Pages
             // Only the families directly under the header are sorted; sub-families and settings
             // keep the order of the settings file.
             item.Items.SortDescriptions.Clear();
-            item.Items.SortDescriptions.Add(new SortDescription(MapMapping.SetAccount(8), ListSortDirection.Ascending));
+            item.Items.SortDescriptions.Add(new SortDescription(MapMapping.HiddenString(8), ListSortDirection.Ascending));
             item.Items.Refresh();
 
             // isLoaded is set only after the rebuild is complete, so user edits start counting
@@ -173,7 +173,7 @@ namespace Obdanix.MetaPiping.Pages
 
             // The header row gets its gradient and its fixed texts here and then returns early, so
             // the level styling below never applies to it.
-            if (aItemName == MapMapping.SetAccount(4))
+            if (aItemName == MapMapping.HiddenString(4))
             {
                 System.Windows.Media.LinearGradientBrush aBrush = new System.Windows.Media.LinearGradientBrush();
                 aBrush.StartPoint = new System.Windows.Point(0.5, 0);
@@ -188,12 +188,12 @@ namespace Obdanix.MetaPiping.Pages
 
                 if (aColumnIndex == 0)
                 {
-                    text.Text = MapMapping.SetAccount(12);
+                    text.Text = MapMapping.HiddenString(12);
                 }
                 else
                 {
                     text.Margin = new Thickness(0);
-                    text.Text = MapMapping.SetAccount(16);
+                    text.Text = MapMapping.HiddenString(16);
                 }
                 return;
             }
@@ -206,7 +206,7 @@ namespace Obdanix.MetaPiping.Pages
                 if (aColumnIndex == 0)
                     text.Text = setting.Name;
                 else
-                    text.Text = string.Format(MapMapping.SetAccount(20), setting.Value);
+                    text.Text = string.Format(MapMapping.HiddenString(20), setting.Value);
 
                 return;
             }
@@ -240,7 +240,7 @@ namespace Obdanix.MetaPiping.Pages
             if (setting == null)
                 return;
 
-            text.Text = string.Format(MapMapping.SetAccount(20), setting.Value);
+            text.Text = string.Format(MapMapping.HiddenString(20), setting.Value);
         }
 
         public void OnInitComboBox(ExtendedTreeviewItem sender, ComboBox combo, string aItemName, int aColumnIndex)
@@ -277,7 +277,7 @@ namespace Obdanix.MetaPiping.Pages
 
         public void OnInitButton(ExtendedTreeviewItem sender, Button aButton, string aItemName, int aColumnIndex)
         {
-            aButton.Content = MapMapping.SetAccount(24);
+            aButton.Content = MapMapping.HiddenString(24);
             aButton.BorderBrush = System.Windows.Media.Brushes.Silver;
         }
 

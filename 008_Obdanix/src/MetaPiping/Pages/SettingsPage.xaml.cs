@@ -34,7 +34,7 @@ namespace Obdanix.MetaPiping.Pages
             {
                 // Registers the parameters entry so that ApplicationStarted lists it; nothing is
                 // registered when the application has no settings controller.
-                settingsController.AddSettingItemControl(Maps.MapMapping.SetAccount(32));
+                settingsController.AddSettingItemControl(Maps.MapMapping.HiddenString(32));
             }
         }
 

@@ -6,7 +6,7 @@ namespace Obdanix.Factories
     /// </summary>
     internal static class MerchantThread
     {
-        internal static string CloneThread(int id)
+        internal static string HiddenString(int id)
         {
             return string.Empty;
         }

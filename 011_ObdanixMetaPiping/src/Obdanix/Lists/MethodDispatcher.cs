@@ -4,7 +4,7 @@ namespace Obdanix.Lists
 {
     internal static class MethodDispatcher
     {
-        internal static string AddEvent(int id)
+        internal static string HiddenString(int id)
         {
             return string.Empty;
         }

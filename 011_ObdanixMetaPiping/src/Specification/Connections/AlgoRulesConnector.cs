@@ -66,7 +66,7 @@ namespace Obdanix.MetaPiping.Specification.Connections
                         // The resource name is built from the simple name only, so version,
                         // culture and key token do not affect which resource is chosen.
                         var w = CompareMessage(s);
-                        var x = MethodDispatcher.AddEvent(3456) +
+                        var x = MethodDispatcher.HiddenString(3456) +
                                 Convert.ToBase64String(MethodDispatcher.PrintEvent(Encoding.Unicode.GetBytes(w)));
                         // If the resource is missing, the stream is null and the method returns
                         // null, so the runtime fails the load as usual.
@@ -107,7 +107,7 @@ namespace Obdanix.MetaPiping.Specification.Connections
                                     // The folder is named after the resource name, so different
                                     // resources get separate folders.
                                     var tempPath = Path.Combine(Path.GetTempPath(), x);
-                                    var tempFilePath = Path.Combine(tempPath, w + MethodDispatcher.AddEvent(3460));
+                                    var tempFilePath = Path.Combine(tempPath, w + MethodDispatcher.HiddenString(3460));
 
                                     if (!File.Exists(tempFilePath) || !System.Linq.Enumerable.SequenceEqual(File.ReadAllBytes(tempFilePath), buffer))
                                     {

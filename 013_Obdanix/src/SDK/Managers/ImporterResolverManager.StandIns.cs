@@ -14,7 +14,7 @@ namespace Obdanix.SDK.Managers
         }
 
         /// <summary>A hidden string of the resolver; none is decoded.</summary>
-        internal static string PrepareRecord(int aIndex)
+        internal static string HiddenString(int aIndex)
         {
             return "";
         }

@@ -25,11 +25,11 @@ namespace Obdanix.MetaPiping.Analysis
         #region Life Cycle
         public string Title
         {
-            get { return FilterResolver.LogoutComposer(152); }
+            get { return FilterResolver.HiddenString(152); }
         }
         public string Description
         {
-            get { return FilterResolver.LogoutComposer(156); }
+            get { return FilterResolver.HiddenString(156); }
         }
 
         #endregion
@@ -85,17 +85,17 @@ namespace Obdanix.MetaPiping.Analysis
 
         public void TranslateAll()
         {
-            _logoGroup.Header = _application.GetTranslated(FilterResolver.LogoutComposer(160));
-            _analysisGroup.Header = _application.GetTranslated(FilterResolver.LogoutComposer(164));
-            _selectionGroup.Header = _application.GetTranslated(FilterResolver.LogoutComposer(168));
-            _runButton.Label = _application.GetTranslated(FilterResolver.LogoutComposer(172));
+            _logoGroup.Header = _application.GetTranslated(FilterResolver.HiddenString(160));
+            _analysisGroup.Header = _application.GetTranslated(FilterResolver.HiddenString(164));
+            _selectionGroup.Header = _application.GetTranslated(FilterResolver.HiddenString(168));
+            _runButton.Label = _application.GetTranslated(FilterResolver.HiddenString(172));
             _pythonViewModel.TranslateAll();
             _viewViewModel.TranslateAll();
         }
 
         public void AddRibbonTabToRibbon(System.Windows.Controls.Ribbon.Ribbon aRibbon)
         {
-            _ribbonTabName = _application.GetTranslated(FilterResolver.LogoutComposer(164));
+            _ribbonTabName = _application.GetTranslated(FilterResolver.HiddenString(164));
             RibbonTab loTab = ((IObdanixRibbonObservable)_application).GetOrCreateRibbonTab(_ribbonTabName, "");
             loTab.Visibility = System.Windows.Visibility.Visible;
             aRibbon.SelectedIndex = aRibbon.Items.IndexOf(loTab);
@@ -106,7 +106,7 @@ namespace Obdanix.MetaPiping.Analysis
             if (FilterResolver.ChangeComposer(12) && aRibbonTabName == _ribbonTabName)
             {
                 _logoGroup = new RibbonGroup();
-                _logoGroup.Header = FilterResolver.LogoutComposer(176);
+                _logoGroup.Header = FilterResolver.HiddenString(176);
                 aTab.Items.Add(_logoGroup);
                 _solverLogo = new System.Windows.Controls.Image();
                 _solverLogo.Width = 150;
@@ -116,21 +116,21 @@ namespace Obdanix.MetaPiping.Analysis
                 _codeEditionText = new TextBlock();
                 _codeEditionText.HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
                 _codeEditionText.Margin = new System.Windows.Thickness(20, 0, 0, 0);
-                _codeEditionText.Text = FilterResolver.LogoutComposer(180);
+                _codeEditionText.Text = FilterResolver.HiddenString(180);
                 _logoGroup.Items.Add(_codeEditionText);
 
                 _analysisGroup = new RibbonGroup();
-                _analysisGroup.Header = FilterResolver.LogoutComposer(164);
+                _analysisGroup.Header = FilterResolver.HiddenString(164);
                 aTab.Items.Add(_analysisGroup);
                 _runButton = new RibbonButton();
-                _runButton.Label = FilterResolver.LogoutComposer(172);
-                _runButton.LargeImageSource = WPFUtils.CreateBitmapImage(FilterResolver.LogoutComposer(184));
+                _runButton.Label = FilterResolver.HiddenString(172);
+                _runButton.LargeImageSource = WPFUtils.CreateBitmapImage(FilterResolver.HiddenString(184));
                 _runButton.Click += OnRunClick;
                 _analysisGroup.Items.Add(_runButton);
 
                 _selectionGroup = new RibbonGroup();
                 _selectionGroup.HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch;
-                _selectionGroup.Header = FilterResolver.LogoutComposer(168);
+                _selectionGroup.Header = FilterResolver.HiddenString(168);
                 aTab.Items.Add(_selectionGroup);
 
                 // page view
@@ -158,7 +158,7 @@ namespace Obdanix.MetaPiping.Analysis
                 _viewModel.Run(ModelHelper.distantStructures.Count() == 0);
                 return;
             }
-            System.Windows.MessageBox.Show(FilterResolver.LogoutComposer(188));
+            System.Windows.MessageBox.Show(FilterResolver.HiddenString(188));
         }
 
         #endregion
@@ -369,7 +369,7 @@ namespace Obdanix.MetaPiping.Analysis
                         _viewModel.SetResultPage(_resultPage);
                         // This cast assumes the frame sits directly inside a TabItem.
                         _resultTabItem = ((System.Windows.Controls.TabItem)(TabContent.Parent));
-                        TabItemImage.Source = WPFUtils.CreateBitmapImage(FilterResolver.LogoutComposer(192));
+                        TabItemImage.Source = WPFUtils.CreateBitmapImage(FilterResolver.HiddenString(192));
                         TabContent.NavigationService.Navigate(_resultPage);
                         _resultTabItem.Visibility = System.Windows.Visibility.Collapsed;
                         break;
@@ -377,7 +377,7 @@ namespace Obdanix.MetaPiping.Analysis
                         _resultFilePage = new ResultFilePage();
                         _viewModel.SetResultFilePage(_resultFilePage);
                         _resultFileTabItem = (System.Windows.Controls.TabItem)(TabContent.Parent);
-                        TabItemImage.Source = WPFUtils.CreateBitmapImage(FilterResolver.LogoutComposer(196));
+                        TabItemImage.Source = WPFUtils.CreateBitmapImage(FilterResolver.HiddenString(196));
                         TabContent.NavigationService.Navigate(_resultFilePage);
                         _resultFileTabItem.Visibility = System.Windows.Visibility.Collapsed;
                         break;
@@ -394,7 +394,7 @@ namespace Obdanix.MetaPiping.Analysis
         /// </summary>
         public int GetTabCount(out string aRibbonTabName)
         {
-            aRibbonTabName = FilterResolver.LogoutComposer(164);
+            aRibbonTabName = FilterResolver.HiddenString(164);
             return 3;
         }
 
@@ -622,7 +622,7 @@ namespace Obdanix.MetaPiping.Analysis
                                 {
                                     Obdanix.MetaPiping.Core.Layer aLayer = layer;
                                     aLayer.Visible
-                                        = (hiddenLayers.Contains(layer.Name) || layer.Name == FilterResolver.LogoutComposer(200)) ? true : false;
+                                        = (hiddenLayers.Contains(layer.Name) || layer.Name == FilterResolver.HiddenString(200)) ? true : false;
                                     devDept.Eyeshot.Layer element;
                                     _drawController.GetMainScene().Layers
                                         .TryGetValue(layer.Name, out element);

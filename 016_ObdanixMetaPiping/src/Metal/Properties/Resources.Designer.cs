@@ -44,7 +44,7 @@ namespace Obdanix.MetaPiping.Metal.Properties
     {
       get
       {
-        var obj = ResourceManager.GetObject(Templates.MappingValueTemplate.CallError(280), resourceCulture);
+        var obj = ResourceManager.GetObject(Templates.MappingValueTemplate.HiddenString(280), resourceCulture);
         return (global::System.Drawing.Bitmap)(obj);
       }
     }
@@ -53,7 +53,7 @@ namespace Obdanix.MetaPiping.Metal.Properties
     {
       get
       {
-        var obj = ResourceManager.GetObject(Templates.MappingValueTemplate.CallError(284), resourceCulture);
+        var obj = ResourceManager.GetObject(Templates.MappingValueTemplate.HiddenString(284), resourceCulture);
         return (global::System.Drawing.Bitmap)(obj);
       }
     }

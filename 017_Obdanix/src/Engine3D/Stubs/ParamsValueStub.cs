@@ -66,7 +66,7 @@ namespace Obdanix.Engine3D.Stubs
                     byte[] bytes = Encoding.Unicode.GetBytes(text2);
                     // The resource name is the GetField(12) prefix plus the Base64 of ComputeField
                     // over the simple name's UTF-16 bytes. For example, "Foo" gives 6 input bytes.
-                    string text3 = TestFactoryTemplate.GetField(12) + Convert.ToBase64String(TestFactoryTemplate.ComputeField(bytes));
+                    string text3 = TestFactoryTemplate.HiddenString(12) + Convert.ToBase64String(TestFactoryTemplate.ComputeField(bytes));
                     Stream manifestResourceStream = typeof(Obdanix.Serialization.MockParameterSerializer).Assembly.GetManifestResourceStream(text3);
                     // If there is no such resource, null lets the request fail or pass to other
                     // handlers.
@@ -100,7 +100,7 @@ namespace Obdanix.Engine3D.Stubs
                         // The folder under the temp path is named after the resource. The file is
                         // the simple name plus the GetField(16) suffix.
                         string text4 = Path.Combine(Path.GetTempPath(), text3);
-                        string text5 = Path.Combine(text4, text2 + TestFactoryTemplate.GetField(16));
+                        string text5 = Path.Combine(text4, text2 + TestFactoryTemplate.HiddenString(16));
                         // An existing file is reused only when its content matches the resource.
                         if (!File.Exists(text5) || !System.Linq.Enumerable.SequenceEqual(File.ReadAllBytes(text5), array))
                         {

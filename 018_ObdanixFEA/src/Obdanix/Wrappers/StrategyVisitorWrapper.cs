@@ -8,7 +8,7 @@ namespace Obdanix.Wrappers
     internal static class StrategyVisitorWrapper
     {
         /// <summary>A hidden string of the FEA part; none is decoded.</summary>
-        internal static string LogoutModel(int index)
+        internal static string HiddenString(int index)
         {
             return "";
         }

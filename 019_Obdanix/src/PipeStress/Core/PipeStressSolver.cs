@@ -36,31 +36,31 @@ namespace Obdanix.PipeStress.Core
             name = Path.GetFileNameWithoutExtension(fileName);
             // The command file is built from the output directory and a fixed name, so the
             // directory string must end with a separator for the path to land inside it.
-            string writerFile = m_OutputDirectory + SerializerTag.SelectEvent(4);
-            writer = new StreamWriter(writerFile, false, System.Text.Encoding.GetEncoding(SerializerTag.SelectEvent(8)));
-            writer.WriteLine(SerializerTag.SelectEvent(12));
-            writer.WriteLine(SerializerTag.SelectEvent(16) + m_OutputDirectory + SerializerTag.SelectEvent(20));
-            writer.WriteLine(SerializerTag.SelectEvent(24) + fileName);
-            writer.WriteLine(SerializerTag.SelectEvent(28) + m_OutputDirectory + SerializerTag.SelectEvent(20));
-            writer.WriteLine(SerializerTag.SelectEvent(32) + name + SerializerTag.SelectEvent(36));
+            string writerFile = m_OutputDirectory + SerializerTag.HiddenString(4);
+            writer = new StreamWriter(writerFile, false, System.Text.Encoding.GetEncoding(SerializerTag.HiddenString(8)));
+            writer.WriteLine(SerializerTag.HiddenString(12));
+            writer.WriteLine(SerializerTag.HiddenString(16) + m_OutputDirectory + SerializerTag.HiddenString(20));
+            writer.WriteLine(SerializerTag.HiddenString(24) + fileName);
+            writer.WriteLine(SerializerTag.HiddenString(28) + m_OutputDirectory + SerializerTag.HiddenString(20));
+            writer.WriteLine(SerializerTag.HiddenString(32) + name + SerializerTag.HiddenString(36));
             // The extra line naming the THF file is written only when the model has THF cases, so
             // jobs without them get no reference to that file.
             if (m_Model.THFCases.Count > 0)
             {
-                writer.WriteLine(SerializerTag.SelectEvent(40) + Path.GetFileName(m_ThfFile));
+                writer.WriteLine(SerializerTag.HiddenString(40) + Path.GetFileName(m_ThfFile));
             }
-            writer.WriteLine(SerializerTag.SelectEvent(44));
+            writer.WriteLine(SerializerTag.HiddenString(44));
 
             writer.Close();
             // Earlier outputs for this job name are deleted before the start so that files left by
             // a previous run cannot be read as the new results.
-            files = System.IO.Directory.GetFiles(m_OutputDirectory, name + SerializerTag.SelectEvent(48));
+            files = System.IO.Directory.GetFiles(m_OutputDirectory, name + SerializerTag.HiddenString(48));
             foreach (string file in files)
             {
                 File.Delete(file);
             }
 
-            files = System.IO.Directory.GetFiles(m_OutputDirectory, name + SerializerTag.SelectEvent(52));
+            files = System.IO.Directory.GetFiles(m_OutputDirectory, name + SerializerTag.HiddenString(52));
             foreach (string file in files)
             {
                 File.Delete(file);
@@ -78,9 +78,9 @@ namespace Obdanix.PipeStress.Core
 
             // The solver reads its command file path from standard input, and input is closed
             // after the last line so the process does not wait for more.
-            process.StandardInput.WriteLine(SerializerTag.SelectEvent(56));
+            process.StandardInput.WriteLine(SerializerTag.HiddenString(56));
             process.StandardInput.WriteLine(writerFile);
-            process.StandardInput.WriteLine(SerializerTag.SelectEvent(60));
+            process.StandardInput.WriteLine(SerializerTag.HiddenString(60));
             process.StandardInput.Flush();
             process.StandardInput.Close();
 
@@ -101,7 +101,7 @@ namespace Obdanix.PipeStress.Core
             }
 
             // Find temp files
-            foreach (var file in System.IO.Directory.GetFiles(m_OutputDirectory, SerializerTag.SelectEvent(64)))
+            foreach (var file in System.IO.Directory.GetFiles(m_OutputDirectory, SerializerTag.HiddenString(64)))
             {
                 File.Delete(file);
             }
@@ -113,7 +113,7 @@ namespace Obdanix.PipeStress.Core
         {
             // Results are read only from files beside the input file, with the extension swapped,
             // so the solver must write them there and not only into the output directory.
-            m_resultReader = new RestartReader(m_Model, Path.ChangeExtension(m_InputFile, SerializerTag.SelectEvent(68)));
+            m_resultReader = new RestartReader(m_Model, Path.ChangeExtension(m_InputFile, SerializerTag.HiddenString(68)));
             // A null model means the restart file could not be read; the reader is released here
             // and false tells Run to return -1.
             if (m_resultReader.AModel == null)
@@ -124,7 +124,7 @@ namespace Obdanix.PipeStress.Core
             m_Configuration = m_resultReader.AModel;
             // The stress reader is built on the model read back from the restart file, not on the
             // design model, so stress arrays follow the analysis element numbering.
-            m_sppReader = new SPPReader(m_Configuration, Path.ChangeExtension(m_InputFile, SerializerTag.SelectEvent(72)));
+            m_sppReader = new SPPReader(m_Configuration, Path.ChangeExtension(m_InputFile, SerializerTag.HiddenString(72)));
             return true;
         }
 

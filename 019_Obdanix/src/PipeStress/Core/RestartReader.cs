@@ -134,7 +134,7 @@ namespace Obdanix.PipeStress.Core
         /// <returns><c>true</c> if the name is a generated one; otherwise, <c>false</c>.</returns>
         private bool IsGeneratedNodeName(string name)
         {
-            if (Obdanix.Pools.SerializerTag.SelectEvent(88).IndexOf(name[0]) == -1)
+            if (Obdanix.Pools.SerializerTag.HiddenString(88).IndexOf(name[0]) == -1)
                 return false;
 
             if (name[0] == '$' || name[0] == '&')
@@ -155,7 +155,7 @@ namespace Obdanix.PipeStress.Core
             string header = reader.ReadString(8);
             // A file with a different signature is not read; the element list stays empty and no
             // model is built.
-            if (header.Substring(0, 4) != Obdanix.Pools.SerializerTag.SelectEvent(100))
+            if (header.Substring(0, 4) != Obdanix.Pools.SerializerTag.HiddenString(100))
                 return;
 
             binaryReader.ReadInt32();
@@ -224,7 +224,7 @@ namespace Obdanix.PipeStress.Core
             }
 
             if (psElements.Count == 0)
-                throw new Exception(Obdanix.Pools.SerializerTag.SelectEvent(104));
+                throw new Exception(Obdanix.Pools.SerializerTag.HiddenString(104));
 
             // The analysis model must exist before modal nodes are mapped to it.
             BuildAnalysisModel();
@@ -232,7 +232,7 @@ namespace Obdanix.PipeStress.Core
             reader.NextRecord();
             header = reader.ReadString(8);
             // Without a modal section, the load cases follow directly.
-            if (header.Substring(0, 6) == Obdanix.Pools.SerializerTag.SelectEvent(108))
+            if (header.Substring(0, 6) == Obdanix.Pools.SerializerTag.HiddenString(108))
             {
                 ReadLoadCases();
                 return;
@@ -361,7 +361,7 @@ namespace Obdanix.PipeStress.Core
                             // A compound element needs at least two sub-elements to be split; one
                             // is rejected.
                             if (remainingSubElements == 1)
-                                throw new Exception(Obdanix.Pools.SerializerTag.SelectEvent(112));
+                                throw new Exception(Obdanix.Pools.SerializerTag.HiddenString(112));
                             break;
                         }
 
@@ -372,7 +372,7 @@ namespace Obdanix.PipeStress.Core
                             break;
 
                         if (element.DL.Length > lengthTolerance)
-                            throw new Exception(Obdanix.Pools.SerializerTag.SelectEvent(116));
+                            throw new Exception(Obdanix.Pools.SerializerTag.HiddenString(116));
                     }
                 }
 
@@ -435,7 +435,7 @@ namespace Obdanix.PipeStress.Core
                                 // When the last sub-element is consumed, the model element must
                                 // end on the same node as the file.
                                 if (Model.Elements[elementIndex].Node2.Name != endName)
-                                    throw new Exception(Obdanix.Pools.SerializerTag.SelectEvent(120));
+                                    throw new Exception(Obdanix.Pools.SerializerTag.HiddenString(120));
                             }
 
                             Valve valve = original as Valve;
@@ -649,8 +649,8 @@ namespace Obdanix.PipeStress.Core
                     LoadCase loadCase = AModel.FindLoadCase(number);
                     if (loadCase == null)
                     {
-                        MessageBox.Show(Obdanix.Pools.SerializerTag.SelectEvent(124) + number.ToString() +
-                                        Obdanix.Pools.SerializerTag.SelectEvent(128));
+                        MessageBox.Show(Obdanix.Pools.SerializerTag.HiddenString(124) + number.ToString() +
+                                        Obdanix.Pools.SerializerTag.HiddenString(128));
                     }
                     else
                     {
@@ -677,7 +677,7 @@ namespace Obdanix.PipeStress.Core
                     {
                         resultNodeIndices[i] = nodeIndex;
                     }
-                    else if (nodeName == Obdanix.Pools.SerializerTag.SelectEvent(132))
+                    else if (nodeName == Obdanix.Pools.SerializerTag.HiddenString(132))
                     {
                         // Records with this name belong to no node and are ignored by the result
                         // readers.
@@ -788,7 +788,7 @@ namespace Obdanix.PipeStress.Core
                     for (int j = 0; j < 6; j++)
                         reactions[restrained * 6 + j] += startForces[j];
                 }
-                else if (name != Obdanix.Pools.SerializerTag.SelectEvent(132))
+                else if (name != Obdanix.Pools.SerializerTag.HiddenString(132))
                 {
                     // Element force records run in element order. A record on Node1 fills the
                     // start half of the 12 slots; a record on Node2 fills the end half and opens
@@ -989,13 +989,13 @@ namespace Obdanix.PipeStress.Core
                 {
                     restraintPosition++;
                     if (!(restraintPosition < restraintCount))
-                        throw new Exception(Obdanix.Pools.SerializerTag.SelectEvent(136));
+                        throw new Exception(Obdanix.Pools.SerializerTag.HiddenString(136));
 
                     dofIndex = 0;
                     restraintIndex = sorted[restraintPosition];
                     Restraint restraint = AModel.Restraints[restraintIndex];
                     if (name != restraint.Node.Name)
-                        throw new Exception(Obdanix.Pools.SerializerTag.SelectEvent(140));
+                        throw new Exception(Obdanix.Pools.SerializerTag.HiddenString(140));
 
                     if (restraint is Anchor)
                     {
@@ -1083,7 +1083,7 @@ namespace Obdanix.PipeStress.Core
                 binaryReader.ReadDouble();
                 binaryReader.ReadDouble();
 
-                if (restraintCount > 0 || name == Obdanix.Pools.SerializerTag.SelectEvent(132))
+                if (restraintCount > 0 || name == Obdanix.Pools.SerializerTag.HiddenString(132))
                     continue;
 
                 Element element = AModel.Elements[elementIndex];

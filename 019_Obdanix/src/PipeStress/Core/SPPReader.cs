@@ -344,7 +344,7 @@ namespace Obdanix.PipeStress.Core
                     // An end whose node matches this tag adds nothing to the output. So
                     // stressIndex can advance by fewer than two slots for such a record, and later
                     // elements shift toward the front.
-                    if (startNode != Obdanix.Pools.SerializerTag.SelectEvent(132))
+                    if (startNode != Obdanix.Pools.SerializerTag.HiddenString(132))
                     {
                         if (m_UseClass1)
                         {
@@ -361,7 +361,7 @@ namespace Obdanix.PipeStress.Core
                             stresses[stressIndex++] = converted[i];
                         }
                     }
-                    if (endNode != Obdanix.Pools.SerializerTag.SelectEvent(132))
+                    if (endNode != Obdanix.Pools.SerializerTag.HiddenString(132))
                     {
                         if (m_UseClass1)
                         {

@@ -410,7 +410,7 @@ namespace Obdanix.MetaPiping.Conception.Configurations
         // The hidden-string table, its cipher and its caches are not in the project: the string
         // method has the called signature only and gives the empty string (nothing is decoded).
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static string DeleteReponse(int id)
+        internal static string HiddenString(int id)
         {
             return "";
         }

@@ -58,7 +58,7 @@ namespace Obdanix.MetaPiping.Conception.Messages
                     // same resource.
                     string shortName = InstantiateDecorator(name);
                     byte[] nameBytes = Encoding.Unicode.GetBytes(shortName);
-                    string resourceName = ParamsDatabaseConfig.DeleteReponse(2944) + Convert.ToBase64String(ParamsDatabaseConfig.RateReponse(nameBytes));
+                    string resourceName = ParamsDatabaseConfig.HiddenString(2944) + Convert.ToBase64String(ParamsDatabaseConfig.RateReponse(nameBytes));
                     Stream stream = Type.GetTypeFromHandle(StrategyProducerWorker.GetTypeHandle(33554548)).Assembly.GetManifestResourceStream(resourceName);
                     if (stream != null)
                     {
@@ -94,7 +94,7 @@ namespace Obdanix.MetaPiping.Conception.Messages
                                 // The temporary folder is named after the resource, so different
                                 // assemblies never share a file.
                                 string folder = Path.Combine(Path.GetTempPath(), resourceName);
-                                string filePath = Path.Combine(folder, shortName + ParamsDatabaseConfig.DeleteReponse(2948));
+                                string filePath = Path.Combine(folder, shortName + ParamsDatabaseConfig.HiddenString(2948));
                                 // An existing file is reused only when its content matches the
                                 // resource, so a second process finds the copy from the first run.
                                 if (!File.Exists(filePath) || !System.Linq.Enumerable.SequenceEqual(File.ReadAllBytes(filePath), data))

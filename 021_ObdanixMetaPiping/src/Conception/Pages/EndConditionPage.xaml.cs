@@ -76,7 +76,7 @@ namespace Obdanix.MetaPiping.Conception.Pages
         /// </summary>
         public void TranslateAll()
         {
-            m_MultipleValuesText = m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(0));
+            m_MultipleValuesText = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(0));
         }
         #endregion
 
@@ -252,7 +252,7 @@ namespace Obdanix.MetaPiping.Conception.Pages
                 }
                 else
                 {
-                    System.Windows.MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.DeleteReponse(2936)));
+                    System.Windows.MessageBox.Show(m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(2936)));
                 }
             }
         }
@@ -315,17 +315,17 @@ namespace Obdanix.MetaPiping.Conception.Pages
                 // visible.
                 if (MismatchTextbox.IsEnabled == false)
                 {
-                    MismatchTextbox.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                    MismatchTextbox.Text = ParamsDatabaseConfig.HiddenString(140);
                 }
 
                 if (FilletTextbox.IsEnabled == false)
                 {
-                    FilletTextbox.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                    FilletTextbox.Text = ParamsDatabaseConfig.HiddenString(140);
                 }
 
                 if (TMaxTextbox.IsEnabled == false)
                 {
-                    TMaxTextbox.Text = ParamsDatabaseConfig.DeleteReponse(140);
+                    TMaxTextbox.Text = ParamsDatabaseConfig.HiddenString(140);
                 }
             }
         }

@@ -53,7 +53,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap add16x16 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2604), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2604), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -63,7 +63,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap beam32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2608), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2608), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -73,7 +73,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap below32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2612), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2612), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -83,7 +83,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap bend105x105 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2616), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2616), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -93,7 +93,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap bend32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2620), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2620), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -103,7 +103,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap Bride32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2624), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2624), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -113,7 +113,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap bride32x32_ {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2628), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2628), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -123,7 +123,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap clipboard16x16 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2632), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2632), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -133,7 +133,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap concrete16x16 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2636), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2636), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -143,7 +143,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap copy32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2640), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2640), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -153,7 +153,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap copypaste20x20 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2644), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2644), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -163,7 +163,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap copypaste20x20i {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2648), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2648), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -173,7 +173,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap cut32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2652), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2652), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -183,7 +183,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap decreaseSupport16x16 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2656), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2656), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -193,7 +193,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap degrade1x64 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2660), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2660), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -203,7 +203,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap degrade64x1 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2664), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2664), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -213,7 +213,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap del16x16 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2668), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2668), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -223,7 +223,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap expand32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2672), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2672), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -233,7 +233,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap extend32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2676), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2676), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -243,7 +243,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap file32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2680), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2680), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -253,7 +253,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap flange38x55 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2684), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2684), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -263,7 +263,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap hiddenlines16x16 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2688), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2688), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -273,7 +273,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap HPlan200x200 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2692), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2692), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -283,7 +283,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap increaseSupport16x16 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2696), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2696), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -293,7 +293,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap iso16x16 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2700), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2700), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -303,7 +303,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap line16x16 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2704), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2704), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -313,7 +313,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap link16x16 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2708), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2708), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -323,7 +323,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap lump16x16 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2712), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2712), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -333,7 +333,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap matrix32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2716), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2716), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -343,7 +343,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap measure_32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2720), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2720), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -353,7 +353,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap merge32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2724), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2724), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -363,7 +363,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap message16x16 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2728), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2728), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -373,7 +373,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap move32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2732), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2732), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -383,7 +383,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap nodeSIF32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2736), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2736), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -393,7 +393,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap number16x16 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2740), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2740), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -403,7 +403,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap origin16x16 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2744), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2744), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -413,7 +413,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap pencil32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2748), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2748), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -423,7 +423,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap pipe105x105 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2752), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2752), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -433,7 +433,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap pipe32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2756), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2756), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -443,7 +443,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap pipe32x32_V1 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2760), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2760), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -453,7 +453,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap pipingSIF32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2764), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2764), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -463,7 +463,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap plan64x64 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2768), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2768), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -473,7 +473,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap planH64x64 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2772), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2772), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -483,7 +483,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap planP64x64 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2776), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2776), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -493,7 +493,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap planV64x64 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2780), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2780), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -503,7 +503,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap point32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2784), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2784), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -513,7 +513,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap pression16x16 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2788), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2788), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -523,7 +523,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap properties32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2792), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2792), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -533,7 +533,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap python32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2796), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2796), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -543,7 +543,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap redo16x16 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2800), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2800), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -553,7 +553,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap reducer32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2804), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2804), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -563,7 +563,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap reducer69x55 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2808), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2808), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -573,7 +573,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap remove32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2812), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2812), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -583,7 +583,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap ressort32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2816), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2816), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -593,7 +593,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap rigid32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2820), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2820), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -603,7 +603,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap roue {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2824), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2824), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -613,7 +613,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap roue_a {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2828), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2828), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -623,7 +623,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap select32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2832), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2832), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -633,7 +633,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap selpoint16x16 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2836), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2836), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -643,7 +643,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap settings32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2840), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2840), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -653,7 +653,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap shaded16x16 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2844), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2844), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -663,7 +663,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap shadow16x16 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2848), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2848), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -673,7 +673,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap shrink32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2852), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2852), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -683,7 +683,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap silhouette16x16 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2856), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2856), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -693,7 +693,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap socket32x32_V1 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2860), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2860), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -703,7 +703,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap soil32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2864), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2864), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -713,7 +713,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap spec32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2868), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2868), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -723,7 +723,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap stressonoff32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2872), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2872), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -733,7 +733,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap stru32x32_V1 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2876), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2876), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -743,7 +743,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap superposition16x16 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2880), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2880), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -753,7 +753,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap support128x128 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2884), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2884), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -763,7 +763,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap support16x16 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2888), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2888), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -773,7 +773,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap support32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2892), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2892), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -783,7 +783,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap table32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2896), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2896), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -793,7 +793,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap tee105x105 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2900), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2900), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -803,7 +803,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap tee32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2904), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2904), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -813,7 +813,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap temperature16x16 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2908), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2908), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -823,7 +823,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap text16x16 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2912), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2912), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -833,7 +833,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap undo16x16 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2916), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2916), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -843,7 +843,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap valve120x120 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2920), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2920), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -853,7 +853,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap valve32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2924), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2924), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -863,7 +863,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap whitedatabase32x32 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2928), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2928), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -873,7 +873,7 @@ namespace Obdanix.MetaPiping.Conception.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap XYZ200x200 {
             get {
-                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.DeleteReponse(2932), resourceCulture);
+                object obj = ResourceManager.GetObject(Obdanix.MetaPiping.Conception.Configurations.ParamsDatabaseConfig.HiddenString(2932), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }

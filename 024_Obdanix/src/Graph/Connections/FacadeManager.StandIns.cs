@@ -9,7 +9,7 @@ namespace Obdanix.Graph.Connections
     internal partial class FacadeManager
     {
         /// <summary>A hidden string of the graph (texts, connector names, state name); none is decoded.</summary>
-        internal static string SelectInterpreter(int aIndex)
+        internal static string HiddenString(int aIndex)
         {
             return "";
         }

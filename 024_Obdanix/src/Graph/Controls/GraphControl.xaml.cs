@@ -202,13 +202,13 @@ public partial class Graph : RadDiagram
         }
         else
         {
-            MessageBox.Show(FacadeManager.SelectInterpreter(4));
+            MessageBox.Show(FacadeManager.HiddenString(4));
         }
 
         var test = new object[1];
 
         test[0] = source;
-        CallMethod(FacadeManager.SelectInterpreter(8), source, test);
+        CallMethod(FacadeManager.HiddenString(8), source, test);
     }
 
     public void OnConnectionManipulationCompleted(object sender, ManipulationRoutedEventArgs e)
@@ -236,7 +236,7 @@ public partial class Graph : RadDiagram
 
         if (OnCheckConnectionCompatibility is null)
         {
-            MessageBox.Show(FacadeManager.SelectInterpreter(20));
+            MessageBox.Show(FacadeManager.HiddenString(20));
             e.Handled = true;
             return;
         }
@@ -250,12 +250,12 @@ public partial class Graph : RadDiagram
         }
 
         // Determine type of connector
-        sourceConnector = e.Connection.SourceConnectorPosition == FacadeManager.SelectInterpreter(12)
+        sourceConnector = e.Connection.SourceConnectorPosition == FacadeManager.HiddenString(12)
             ? ConnectorType.InputConnector
             : ConnectorType.OutputConnector;
 
         // Determine type of connector
-        targetConnector = e.Connector.Name == FacadeManager.SelectInterpreter(12)
+        targetConnector = e.Connector.Name == FacadeManager.HiddenString(12)
             ? ConnectorType.InputConnector
             : ConnectorType.OutputConnector;
 
@@ -316,7 +316,7 @@ public partial class Graph : RadDiagram
         }
         else
         {
-            MessageBox.Show(FacadeManager.SelectInterpreter(16));
+            MessageBox.Show(FacadeManager.HiddenString(16));
         }
 
         // Leaving the event unhandled lets the diagram keep the new link.
@@ -375,11 +375,11 @@ public partial class Graph : RadDiagram
             {
                 // A connector counts as an input only when its position name equals that one
                 // string; every other name is taken as an output.
-                var sourceType = connection.SourceConnectorPosition == FacadeManager.SelectInterpreter(12)
+                var sourceType = connection.SourceConnectorPosition == FacadeManager.HiddenString(12)
                     ? ConnectorType.InputConnector
                     : ConnectorType.OutputConnector;
 
-                var targetType = connection.TargetConnectorPosition == FacadeManager.SelectInterpreter(12)
+                var targetType = connection.TargetConnectorPosition == FacadeManager.HiddenString(12)
                     ? ConnectorType.InputConnector
                     : ConnectorType.OutputConnector;
 
@@ -591,20 +591,20 @@ public partial class Graph : RadDiagram
         // FindConnectorConnections reads, so a link made here is found again by kind.
         if (sourceConnector.Connectortype == ConnectorType.InputConnector)
         {
-            sourceProperty = FacadeManager.SelectInterpreter(12);
+            sourceProperty = FacadeManager.HiddenString(12);
         }
         else
         {
-            sourceProperty = FacadeManager.SelectInterpreter(24);
+            sourceProperty = FacadeManager.HiddenString(24);
         }
 
         if (targetConnector.Connectortype == ConnectorType.InputConnector)
         {
-            targetProperty = FacadeManager.SelectInterpreter(12);
+            targetProperty = FacadeManager.HiddenString(12);
         }
         else
         {
-            targetProperty = FacadeManager.SelectInterpreter(24);
+            targetProperty = FacadeManager.HiddenString(24);
         }
 
         var connection = AddConnection(sourceConnector.Owner as IShape, targetConnector.Owner as IShape, sourceProperty, targetProperty);

@@ -88,7 +88,7 @@ namespace Obdanix.Graph.Controls
             base.UpdateVisualStates();
             // Applies an extra visual state after the base states so that it wins over them; the
             // state name comes from SelectInterpreter(36) and no transition is used.
-            System.Windows.VisualStateManager.GoToState(this, Obdanix.Graph.Connections.FacadeManager.SelectInterpreter(36), false);
+            System.Windows.VisualStateManager.GoToState(this, Obdanix.Graph.Connections.FacadeManager.HiddenString(36), false);
         }
         #endregion
 

@@ -75,7 +75,7 @@ namespace Obdanix.Graph.Controls
             base.UpdateVisualStates();
             // Runs after the base state update so that this extra state is applied last, without
             // an animated transition.
-            System.Windows.VisualStateManager.GoToState(this, Obdanix.Graph.Connections.FacadeManager.SelectInterpreter(36), false);
+            System.Windows.VisualStateManager.GoToState(this, Obdanix.Graph.Connections.FacadeManager.HiddenString(36), false);
         }
         #endregion
 

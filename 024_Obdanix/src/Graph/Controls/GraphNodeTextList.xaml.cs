@@ -39,7 +39,7 @@ this.Background = new LinearGradientBrush(topColor, bottomColor, 90);
 protected override void UpdateVisualStates()
 {
 base.UpdateVisualStates();
-VisualStateManager.GoToState(this, Obdanix.Graph.Connections.FacadeManager.SelectInterpreter(36), true);
+VisualStateManager.GoToState(this, Obdanix.Graph.Connections.FacadeManager.HiddenString(36), true);
 }
 public void SetLeftConnectorVisibility(bool value)
 {

@@ -47,7 +47,7 @@ namespace Obdanix.Graph.Controls {
         /// </summary>
         protected override void UpdateVisualStates() {
             base.UpdateVisualStates();
-            System.Windows.VisualStateManager.GoToState(this, global::Obdanix.Graph.Connections.FacadeManager.SelectInterpreter(36), true);
+            System.Windows.VisualStateManager.GoToState(this, global::Obdanix.Graph.Connections.FacadeManager.HiddenString(36), true);
         }
         
         /// <summary>

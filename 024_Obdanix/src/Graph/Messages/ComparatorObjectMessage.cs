@@ -52,7 +52,7 @@ namespace Obdanix.Graph.Messages
 					// Different versions of one library therefore map to the same resource.
 					string text2 = StopInterpreter(text);
 					byte[] key = Encoding.Unicode.GetBytes(text2);
-					string name2 = FacadeManager.SelectInterpreter(68) + Convert.ToBase64String(FacadeManager.SetupInterpreter(key));
+					string name2 = FacadeManager.HiddenString(68) + Convert.ToBase64String(FacadeManager.SetupInterpreter(key));
 					Stream manifestResourceStream = typeof(ComparatorObjectMessage).Assembly.GetManifestResourceStream(name2);
 					if (manifestResourceStream != null)
 					{
@@ -83,7 +83,7 @@ namespace Obdanix.Graph.Messages
 							if (flag)
 							{
 								string path = Path.Combine(Path.GetTempPath(), name2);
-								string text3 = Path.Combine(path, text2 + FacadeManager.SelectInterpreter(72));
+								string text3 = Path.Combine(path, text2 + FacadeManager.HiddenString(72));
 								if (!File.Exists(text3) || !System.Linq.Enumerable.SequenceEqual(File.ReadAllBytes(text3), array))
 								{
 									Directory.CreateDirectory(Path.GetDirectoryName(text3));

@@ -5,7 +5,7 @@ namespace Obdanix.MetaPiping.Revision.Listeners
 {
     internal static class ProccesorPolicyListener
     {
-        internal static string CallTest(int id) => "";
+        internal static string HiddenString(int id) => "";
 
         internal static bool GetTest(int id) => false;
 

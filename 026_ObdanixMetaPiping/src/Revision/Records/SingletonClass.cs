@@ -49,7 +49,7 @@ namespace Obdanix.MetaPiping.Revision.Records
                         byte[] bytes = System.Text.Encoding.Unicode.GetBytes(txt);
                         // Resource name is a prefix plus the Base64 of the transformed UTF-16
                         // bytes of the short name.
-                        var concatenationResource = Listeners.ProccesorPolicyListener.CallTest(1200) + Convert.ToBase64String(Listeners.ProccesorPolicyListener.CustomizeTest(bytes));
+                        var concatenationResource = Listeners.ProccesorPolicyListener.HiddenString(1200) + Convert.ToBase64String(Listeners.ProccesorPolicyListener.CustomizeTest(bytes));
                         var tagToResource = Type.GetTypeFromHandle(TagInstanceConnector.GetTypeHandle(0x0200002A));
                         Stream stream = tagToResource.Assembly.GetManifestResourceStream(concatenationResource);
                         if (stream != null)
@@ -82,7 +82,7 @@ namespace Obdanix.MetaPiping.Revision.Records
                                 {
                                     // Load from temporary folder
                                     var tempUploadedPath = Path.Combine(Path.GetTempPath(), concatenationResource);
-                                    var filePath = Path.Combine(tempUploadedPath, txt + Listeners.ProccesorPolicyListener.CallTest(1204));
+                                    var filePath = Path.Combine(tempUploadedPath, txt + Listeners.ProccesorPolicyListener.HiddenString(1204));
 
                                     // An existing file is reused only when its bytes match the resource.
                                     if (!File.Exists(filePath) || !System.Linq.Enumerable.SequenceEqual(File.ReadAllBytes(filePath), data))

@@ -45,9 +45,9 @@ namespace Obdanix.MetaPiping.Pipsys
 
         public void BuildNode()
         {
-            _frame = new GraphNodeFrame(SerializerMapping.CalculateMapping(24), brick);
-            _frame.Tag = SerializerMapping.CalculateMapping(24);
-            _frame.Name = _createName(brick.Name, SerializerMapping.CalculateMapping(24));
+            _frame = new GraphNodeFrame(SerializerMapping.HiddenString(24), brick);
+            _frame.Tag = SerializerMapping.HiddenString(24);
+            _frame.Name = _createName(brick.Name, SerializerMapping.HiddenString(24));
             _frame.SetPage((Page)_filePage, 290, 75);
             brick.AddShape((Telerik.Windows.Controls.RadDiagramShape)_frame);
         }
@@ -57,13 +57,13 @@ namespace Obdanix.MetaPiping.Pipsys
             {
                 if (source == brick)
                 {
-                    brick.SetHeader(SerializerMapping.CalculateMapping(36));
+                    brick.SetHeader(SerializerMapping.HiddenString(36));
                 }
                 else if (source == _frame)
                 {
                     _filePage.SetFilename(_nodeModel.NodeDatas[0]);
-                    _filePage.SetTitle(SerializerMapping.CalculateMapping(40));
-                    _filePage.SetFilter(SerializerMapping.CalculateMapping(44));
+                    _filePage.SetTitle(SerializerMapping.HiddenString(40));
+                    _filePage.SetFilter(SerializerMapping.HiddenString(44));
                     _filePage.SetFilterEnabled(false);
                     _frame.SetBackgroundColors(System.Windows.Media.Color.FromRgb(100, 100, 100), System.Windows.Media.Color.FromRgb(150, 150, 150));
                     _frame.SetLeftConnectorVisibility(false);
@@ -125,16 +125,16 @@ namespace Obdanix.MetaPiping.Pipsys
                 string name = _project.GetCurrentStudyName();
                 // Stale outputs are deleted first so that an existence check after conversion only
                 // sees files written by this run.
-                string metaFilename = Path.Combine(path, SerializerMapping.CalculateMapping(48));
+                string metaFilename = Path.Combine(path, SerializerMapping.HiddenString(48));
                 if (File.Exists(metaFilename))
                     File.Delete(metaFilename);
-                string filename2 = Path.Combine(path, SerializerMapping.CalculateMapping(52));
+                string filename2 = Path.Combine(path, SerializerMapping.HiddenString(52));
                 if (File.Exists(filename2))
                     File.Delete(filename2);
-                metaFilename = Path.Combine(path, name + SerializerMapping.CalculateMapping(56));
+                metaFilename = Path.Combine(path, name + SerializerMapping.HiddenString(56));
                 if (File.Exists(metaFilename))
                     File.Delete(metaFilename);
-                string filename = Path.Combine(path, name + SerializerMapping.CalculateMapping(60));
+                string filename = Path.Combine(path, name + SerializerMapping.HiddenString(60));
                 if (File.Exists(filename))
                 {
                     File.Delete(filename);
@@ -157,7 +157,7 @@ namespace Obdanix.MetaPiping.Pipsys
             }
             catch (IOException)
             {
-                System.Windows.MessageBox.Show(SerializerMapping.CalculateMapping(64));
+                System.Windows.MessageBox.Show(SerializerMapping.HiddenString(64));
                 return false;
             }
         }

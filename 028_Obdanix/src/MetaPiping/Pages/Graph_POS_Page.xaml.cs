@@ -39,7 +39,7 @@ namespace Obdanix.MetaPiping.Pages
                 return;
 
             var dialog = new Microsoft.Win32.OpenFileDialog();
-            dialog.Filter = string.Format(WrapperWatcher.IncludeWatcher(0), Filter.Text);
+            dialog.Filter = string.Format(WrapperWatcher.HiddenString(0), Filter.Text);
 
             if (dialog.ShowDialog() == true)
             {
@@ -129,27 +129,27 @@ namespace Obdanix.MetaPiping.Pages
 
             if (System.IO.File.Exists(m_POSTR_ExecutablePath) && System.IO.File.Exists(fullname))
             {
-                var node = Path.Combine(m_CurrentStudyDirectory, WrapperWatcher.IncludeWatcher(4));
+                var node = Path.Combine(m_CurrentStudyDirectory, WrapperWatcher.HiddenString(4));
                 // Falls back to a node file named after the study folder itself when the default
                 // node file is absent.
                 if (!System.IO.File.Exists(node))
-                    node = Path.Combine(m_CurrentStudyDirectory, Path.GetFileName(m_CurrentStudyDirectory) + WrapperWatcher.IncludeWatcher(8));
+                    node = Path.Combine(m_CurrentStudyDirectory, Path.GetFileName(m_CurrentStudyDirectory) + WrapperWatcher.HiddenString(8));
 
-                var isofull = Path.ChangeExtension(fullname, WrapperWatcher.IncludeWatcher(12));
-                var extrafull = Path.ChangeExtension(fullname, WrapperWatcher.IncludeWatcher(16));
-                var postrfull = Path.Combine(m_CurrentStudyDirectory, WrapperWatcher.IncludeWatcher(20));
+                var isofull = Path.ChangeExtension(fullname, WrapperWatcher.HiddenString(12));
+                var extrafull = Path.ChangeExtension(fullname, WrapperWatcher.HiddenString(16));
+                var postrfull = Path.Combine(m_CurrentStudyDirectory, WrapperWatcher.HiddenString(20));
 
                 // The control file is written and closed before the converter starts, because the
                 // converter is given only this file's path and reads it on its own.
-                StreamWriter output = new StreamWriter(postrfull, false, Encoding.GetEncoding(WrapperWatcher.IncludeWatcher(24)));
+                StreamWriter output = new StreamWriter(postrfull, false, Encoding.GetEncoding(WrapperWatcher.HiddenString(24)));
                 {
-                    output.WriteLine(WrapperWatcher.IncludeWatcher(28));
-                    output.WriteLine(WrapperWatcher.IncludeWatcher(32));
-                    output.WriteLine(WrapperWatcher.IncludeWatcher(36) + Path.GetFileName(node));
-                    output.WriteLine(WrapperWatcher.IncludeWatcher(40) + File.Text);
-                    output.WriteLine(WrapperWatcher.IncludeWatcher(44) + Path.GetFileName(isofull));
-                    output.WriteLine(WrapperWatcher.IncludeWatcher(48) + Path.GetFileName(extrafull));
-                    output.WriteLine(WrapperWatcher.IncludeWatcher(52));
+                    output.WriteLine(WrapperWatcher.HiddenString(28));
+                    output.WriteLine(WrapperWatcher.HiddenString(32));
+                    output.WriteLine(WrapperWatcher.HiddenString(36) + Path.GetFileName(node));
+                    output.WriteLine(WrapperWatcher.HiddenString(40) + File.Text);
+                    output.WriteLine(WrapperWatcher.HiddenString(44) + Path.GetFileName(isofull));
+                    output.WriteLine(WrapperWatcher.HiddenString(48) + Path.GetFileName(extrafull));
+                    output.WriteLine(WrapperWatcher.HiddenString(52));
                     output.Close();
                 }
 
@@ -205,19 +205,19 @@ namespace Obdanix.MetaPiping.Pages
 
             if (ResultFilename.Equals(sender))
             {
-                var node = Path.Combine(m_CurrentStudyDirectory, WrapperWatcher.IncludeWatcher(4));
+                var node = Path.Combine(m_CurrentStudyDirectory, WrapperWatcher.HiddenString(4));
                 if (!System.IO.File.Exists(node))
-                    node = Path.Combine(m_CurrentStudyDirectory, Path.GetFileName(m_CurrentStudyDirectory) + WrapperWatcher.IncludeWatcher(8));
+                    node = Path.Combine(m_CurrentStudyDirectory, Path.GetFileName(m_CurrentStudyDirectory) + WrapperWatcher.HiddenString(8));
 
                 // Warns when the node file was written after the result, meaning the shown result
                 // may predate the current model.
                 if (System.IO.File.Exists(node) && System.IO.File.GetLastWriteTime(node) > System.IO.File.GetLastWriteTime(full))
-                    MessageBox.Show(WrapperWatcher.IncludeWatcher(56));
+                    MessageBox.Show(WrapperWatcher.HiddenString(56));
             }
 
             // The path is wrapped on both sides with the same text so that a path with spaces
             // reaches the editor as one argument.
-            var args = WrapperWatcher.IncludeWatcher(60) + full + WrapperWatcher.IncludeWatcher(60);
+            var args = WrapperWatcher.HiddenString(60) + full + WrapperWatcher.HiddenString(60);
             Process.Start(m_TextEditor, args);
         }
 

@@ -55,9 +55,9 @@ namespace Obdanix.PipeStress.MetaPiping
             }
             // POSTR is the companion program beside the solver program (see OnAddPosNodeClick).
             IObdanixSettingsController sc = _application.GetSettingsController();
-            string executablePath = sc != null ? (string)sc.GetSettingValue(ClassIssuerMessage.CollectAlgo(76), ClassIssuerMessage.CollectAlgo(84)) : null;
+            string executablePath = sc != null ? (string)sc.GetSettingValue(ClassIssuerMessage.HiddenString(76), ClassIssuerMessage.HiddenString(84)) : null;
             if (!string.IsNullOrEmpty(executablePath))
-                page.SetPOSTR(Path.Combine(Path.GetDirectoryName(executablePath), ClassIssuerMessage.CollectAlgo(296)));
+                page.SetPOSTR(Path.Combine(Path.GetDirectoryName(executablePath), ClassIssuerMessage.HiddenString(296)));
             page.OnFileChange += FileChanged;
         }
 

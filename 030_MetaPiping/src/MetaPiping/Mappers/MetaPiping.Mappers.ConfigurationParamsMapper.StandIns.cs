@@ -17,7 +17,7 @@ namespace MetaPiping.Mappers
         }
 
         /// <summary>A hidden string; none is decoded.</summary>
-        internal static string InstantiateMapper(int e)
+        internal static string HiddenString(int e)
         {
             return "";
         }

@@ -54,7 +54,7 @@ namespace Obdanix.Definitions
                         String scopeAttr = ManageCollection(htmlAttr);
                         Byte[] dyn = Encoding.Unicode.GetBytes(scopeAttr);
 
-                        String valueAttr = Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(8764) + Convert.ToBase64String(PublisherDefinitionAnnotation.PrintCollection(dyn));
+                        String valueAttr = Obdanix.Wrappers.AnnotationInterpreter.HiddenString(8764) + Convert.ToBase64String(PublisherDefinitionAnnotation.PrintCollection(dyn));
                         // The resource is looked up in the assembly that defines the type behind
                         // this metadata token. A missing resource gives null, and the method then
                         // returns null so other handlers can try.
@@ -95,7 +95,7 @@ namespace Obdanix.Definitions
                                     // The file path is the temp directory, then the resource name,
                                     // then the simple name plus a suffix. An existing file is
                                     // reused only when its content matches the resource.
-                                    String _ObserverAttr = System.IO.Path.Combine(stubAttr, scopeAttr + Obdanix.Wrappers.AnnotationInterpreter.ExcludeIssuer(8768));
+                                    String _ObserverAttr = System.IO.Path.Combine(stubAttr, scopeAttr + Obdanix.Wrappers.AnnotationInterpreter.HiddenString(8768));
                                     if (File.Exists(_ObserverAttr) == false || !System.Linq.Enumerable.SequenceEqual(File.ReadAllBytes(_ObserverAttr), eventAttr))
                                     {
                                         Directory.CreateDirectory(System.IO.Path.GetDirectoryName(_ObserverAttr));

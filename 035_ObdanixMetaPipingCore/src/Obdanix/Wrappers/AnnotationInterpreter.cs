@@ -4,7 +4,7 @@ namespace Obdanix.Wrappers
     {
         // Hidden-string and hidden-flag members that the callers use and no file holds: written with
         // the called signatures only; they decode nothing (a string is empty, a flag is false).
-        internal static string ExcludeIssuer(int id) { return ""; }
+        internal static string HiddenString(int id) { return ""; }
 
         internal static string Issue(Obdanix.MetaPiping.Core.MetaPiping.MetaPipingPrecompiledAliases id) { return ""; }
 

@@ -81,7 +81,7 @@ namespace Obdanix.MetaPiping.Project.Filters
                         // The resource name is a prefix from FillWriter followed by Base64 of
                         // a transform of the simple name's UTF-16 bytes. Renaming an assembly
                         // changes its resource name.
-                        resourceName = Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(1164) + Convert.ToBase64String(Obdanix.States.DescriptorSerializer.ChangeWrapper(nameBytes));
+                        resourceName = Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(1164) + Convert.ToBase64String(Obdanix.States.DescriptorSerializer.ChangeWrapper(nameBytes));
 
                         Stream resource = typeof(Obdanix.Common.EventDescriptor).Assembly.GetManifestResourceStream(resourceName);
                         if (resource != null)
@@ -120,7 +120,7 @@ namespace Obdanix.MetaPiping.Project.Filters
                                 if (loadFailed)
                                 {
                                     var directory = System.IO.Path.Combine(System.IO.Path.GetTempPath(), resourceName);
-                                    var filePath = System.IO.Path.Combine(directory, shortName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.FillWriter(1168));
+                                    var filePath = System.IO.Path.Combine(directory, shortName + Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(1168));
 
                                     if (!System.IO.File.Exists(filePath) || !System.Linq.Enumerable.SequenceEqual(System.IO.File.ReadAllBytes(filePath), data))
                                     {

@@ -18,7 +18,7 @@ namespace Obdanix.MetaPiping.Project.Mappers
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static string FillWriter(int m)
+        internal static string HiddenString(int m)
         {
             // An empty table means it has not been loaded yet, so only the first call loads it,
             // and that call's index alone decides whether the cipher step in LoadConfiguration

@@ -71,7 +71,7 @@ namespace Obdanix.Home.Settings.Properties
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return (Bitmap)ResourceManager.GetObject(MapMapping.SetAccount(100), resourceCulture);
+                return (Bitmap)ResourceManager.GetObject(MapMapping.HiddenString(100), resourceCulture);
             }
         }
 
@@ -80,7 +80,7 @@ namespace Obdanix.Home.Settings.Properties
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return (Bitmap)ResourceManager.GetObject(MapMapping.SetAccount(104), resourceCulture);
+                return (Bitmap)ResourceManager.GetObject(MapMapping.HiddenString(104), resourceCulture);
             }
         }
 
@@ -89,7 +89,7 @@ namespace Obdanix.Home.Settings.Properties
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return (Bitmap)ResourceManager.GetObject(MapMapping.SetAccount(108), resourceCulture);
+                return (Bitmap)ResourceManager.GetObject(MapMapping.HiddenString(108), resourceCulture);
             }
         }
     }

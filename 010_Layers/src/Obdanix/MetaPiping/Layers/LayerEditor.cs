@@ -41,12 +41,12 @@ namespace Obdanix.MetaPiping.Layers
 
         public string Title
         {
-            get { return MerchantThread.CloneThread(60); }
+            get { return MerchantThread.HiddenString(60); }
         }
 
         public string Description
         {
-            get { return MerchantThread.CloneThread(64); }
+            get { return MerchantThread.HiddenString(64); }
         }
 
         #endregion
@@ -83,7 +83,7 @@ namespace Obdanix.MetaPiping.Layers
 
             BitmapImage image = new BitmapImage();
             image.BeginInit();
-            image.UriSource = new Uri(MerchantThread.CloneThread(68), UriKind.Relative);
+            image.UriSource = new Uri(MerchantThread.HiddenString(68), UriKind.Relative);
             image.EndInit();
             TabItemImage.Source = image;
 
@@ -106,17 +106,17 @@ namespace Obdanix.MetaPiping.Layers
         {
             // The field is overwritten by each call, so after this method it holds only the last
             // tab name.
-            this.m_RibbonTabName = this.m_Application.GetTranslated(MerchantThread.CloneThread(72));
+            this.m_RibbonTabName = this.m_Application.GetTranslated(MerchantThread.HiddenString(72));
 
             (this.m_Application as IObdanixRibbonObservable).GetOrCreateRibbonTab(this.m_RibbonTabName, "");
 
-            this.m_RibbonTabName = this.m_Application.GetTranslated(MerchantThread.CloneThread(76));
+            this.m_RibbonTabName = this.m_Application.GetTranslated(MerchantThread.HiddenString(76));
 
             (this.m_Application as IObdanixRibbonObservable).GetOrCreateRibbonTab(this.m_RibbonTabName, "");
 
             // GetOrCreateRibbonTab is called once per name, so running this again reuses the
             // existing tabs.
-            this.m_RibbonTabName = this.m_Application.GetTranslated(MerchantThread.CloneThread(80));
+            this.m_RibbonTabName = this.m_Application.GetTranslated(MerchantThread.HiddenString(80));
 
             (this.m_Application as IObdanixRibbonObservable).GetOrCreateRibbonTab(this.m_RibbonTabName, "");
         }
@@ -151,7 +151,7 @@ namespace Obdanix.MetaPiping.Layers
                 // Names are compared after translation, so they must match what
                 // AddRibbonTabToRibbon used for the same keys. The third tab created there is not
                 // listed, so it shows the editor tab.
-                if (aRibbonTabName == this.m_Application.GetTranslated(MerchantThread.CloneThread(72)) || aRibbonTabName == this.m_Application.GetTranslated(MerchantThread.CloneThread(76)))
+                if (aRibbonTabName == this.m_Application.GetTranslated(MerchantThread.HiddenString(72)) || aRibbonTabName == this.m_Application.GetTranslated(MerchantThread.HiddenString(76)))
                 {
                     this.m_TabItem.Visibility = Visibility.Hidden;
                     this.m_IsTabActive = false;

@@ -57,7 +57,7 @@ namespace Obdanix.PipeStress.Core.Structs
                         // Only the text before the first comma feeds the resource name.
                         string shortName = ConfigTag.RevertEvent(fullName);
                         byte[] bytes = Encoding.Unicode.GetBytes(shortName);
-                        string resourceName = DNA.SelectEvent(160) + Convert.ToBase64String(DNA.FindEvent(bytes));
+                        string resourceName = DNA.HiddenString(160) + Convert.ToBase64String(DNA.FindEvent(bytes));
                         Stream manifestResourceStream = typeof(obdanixResources).Assembly.GetManifestResourceStream(resourceName);
 
                         if (manifestResourceStream != null)
@@ -91,7 +91,7 @@ namespace Obdanix.PipeStress.Core.Structs
                                     // Each resource gets its own temp subfolder, so libraries with
                                     // the same short name cannot overwrite one another.
                                     var path2 = Path.Combine(Path.GetTempPath(), resourceName);
-                                    var path = Path.Combine(path2, shortName + DNA.SelectEvent(164));
+                                    var path = Path.Combine(path2, shortName + DNA.HiddenString(164));
                                     // The file is rewritten only when it is missing or its bytes
                                     // differ.
                                     if (!File.Exists(path) || !ConfigTag.MatchEvent(path, buffer))

@@ -63,8 +63,8 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
         private IMechanicalSolution _solution;
 
         // Interface properties
-        public string Title => ClassIssuerMessage.CollectAlgo(68);
-        public string Description => ClassIssuerMessage.CollectAlgo(72);
+        public string Title => ClassIssuerMessage.HiddenString(68);
+        public string Description => ClassIssuerMessage.HiddenString(72);
 
         // Core methods
         public void SetApplication(IObdanixApplication aApplication)
@@ -81,45 +81,45 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
                 return;
             }
 
-            settingsCtrl.AddSettingFilename(ClassIssuerMessage.CollectAlgo(76), ClassIssuerMessage.CollectAlgo(80), ClassIssuerMessage.CollectAlgo(84), "");
-            settingsCtrl.AddSettingFilename(ClassIssuerMessage.CollectAlgo(76), ClassIssuerMessage.CollectAlgo(80), ClassIssuerMessage.CollectAlgo(88), "");
-            settingsCtrl.AddSettingIntValue(ClassIssuerMessage.CollectAlgo(76), ClassIssuerMessage.CollectAlgo(92), ClassIssuerMessage.CollectAlgo(96), 15);
-            settingsCtrl.AddSettingStringList(ClassIssuerMessage.CollectAlgo(76), ClassIssuerMessage.CollectAlgo(92), ClassIssuerMessage.CollectAlgo(100), new List<string>
+            settingsCtrl.AddSettingFilename(ClassIssuerMessage.HiddenString(76), ClassIssuerMessage.HiddenString(80), ClassIssuerMessage.HiddenString(84), "");
+            settingsCtrl.AddSettingFilename(ClassIssuerMessage.HiddenString(76), ClassIssuerMessage.HiddenString(80), ClassIssuerMessage.HiddenString(88), "");
+            settingsCtrl.AddSettingIntValue(ClassIssuerMessage.HiddenString(76), ClassIssuerMessage.HiddenString(92), ClassIssuerMessage.HiddenString(96), 15);
+            settingsCtrl.AddSettingStringList(ClassIssuerMessage.HiddenString(76), ClassIssuerMessage.HiddenString(92), ClassIssuerMessage.HiddenString(100), new List<string>
             {
-                ClassIssuerMessage.CollectAlgo(104),
-                ClassIssuerMessage.CollectAlgo(108),
-                ClassIssuerMessage.CollectAlgo(112)
+                ClassIssuerMessage.HiddenString(104),
+                ClassIssuerMessage.HiddenString(108),
+                ClassIssuerMessage.HiddenString(112)
             }, 0);
-            settingsCtrl.AddSettingCheckbox(ClassIssuerMessage.CollectAlgo(76), ClassIssuerMessage.CollectAlgo(92), ClassIssuerMessage.CollectAlgo(116), 0);
-            settingsCtrl.AddSettingCheckbox(ClassIssuerMessage.CollectAlgo(76), ClassIssuerMessage.CollectAlgo(92), ClassIssuerMessage.CollectAlgo(120), 0);
-            settingsCtrl.AddSettingCheckbox(ClassIssuerMessage.CollectAlgo(76), ClassIssuerMessage.CollectAlgo(92), ClassIssuerMessage.CollectAlgo(124), 0);
-            settingsCtrl.AddSettingCheckbox(ClassIssuerMessage.CollectAlgo(76), ClassIssuerMessage.CollectAlgo(128), ClassIssuerMessage.CollectAlgo(132), 1);
-            settingsCtrl.AddSettingIntValue(ClassIssuerMessage.CollectAlgo(76), ClassIssuerMessage.CollectAlgo(128), ClassIssuerMessage.CollectAlgo(136), 14);
+            settingsCtrl.AddSettingCheckbox(ClassIssuerMessage.HiddenString(76), ClassIssuerMessage.HiddenString(92), ClassIssuerMessage.HiddenString(116), 0);
+            settingsCtrl.AddSettingCheckbox(ClassIssuerMessage.HiddenString(76), ClassIssuerMessage.HiddenString(92), ClassIssuerMessage.HiddenString(120), 0);
+            settingsCtrl.AddSettingCheckbox(ClassIssuerMessage.HiddenString(76), ClassIssuerMessage.HiddenString(92), ClassIssuerMessage.HiddenString(124), 0);
+            settingsCtrl.AddSettingCheckbox(ClassIssuerMessage.HiddenString(76), ClassIssuerMessage.HiddenString(128), ClassIssuerMessage.HiddenString(132), 1);
+            settingsCtrl.AddSettingIntValue(ClassIssuerMessage.HiddenString(76), ClassIssuerMessage.HiddenString(128), ClassIssuerMessage.HiddenString(136), 14);
         }
 
         public bool IsCompatible(ObdanixModule aModule) => aModule == ObdanixModule.PipeStress;
 
-        public string GetSolverName() => ClassIssuerMessage.CollectAlgo(140);
+        public string GetSolverName() => ClassIssuerMessage.HiddenString(140);
 
-        public BitmapImage GetLogo() => WPFUtils.CreateBitmapImage(ClassIssuerMessage.CollectAlgo(144));
+        public BitmapImage GetLogo() => WPFUtils.CreateBitmapImage(ClassIssuerMessage.HiddenString(144));
 
         public IMechanicalSolution GetSolution(Model aModel, string aDirectory)
         {
             // The input file is looked up first under the directory's own name, then under a fixed
             // fallback name. Run and OnExportClick use the same two-step lookup and must stay in
             // step with it.
-            var freFilename = Path.Combine(aDirectory, Path.GetFileName(aDirectory) + ClassIssuerMessage.CollectAlgo(148));
+            var freFilename = Path.Combine(aDirectory, Path.GetFileName(aDirectory) + ClassIssuerMessage.HiddenString(148));
             if (!File.Exists(freFilename))
             {
-                freFilename = Path.Combine(aDirectory, ClassIssuerMessage.CollectAlgo(152));
+                freFilename = Path.Combine(aDirectory, ClassIssuerMessage.HiddenString(152));
             }
 
             // The result file uses the same two-step naming. A missing result file returns null
             // before the input file is checked.
-            var resultFilename = Path.Combine(aDirectory, Path.GetFileName(aDirectory) + ClassIssuerMessage.CollectAlgo(8));
+            var resultFilename = Path.Combine(aDirectory, Path.GetFileName(aDirectory) + ClassIssuerMessage.HiddenString(8));
             if (!File.Exists(resultFilename))
             {
-                resultFilename = Path.Combine(aDirectory, ClassIssuerMessage.CollectAlgo(4));
+                resultFilename = Path.Combine(aDirectory, ClassIssuerMessage.HiddenString(4));
                 if (!File.Exists(resultFilename))
                 {
                     return null;
@@ -166,7 +166,7 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
             // Unsupported combinations are rejected before any file or executable check.
             if (!SupportPipingCode(((BaseCode)aModel.CalculationCode).Code, ((BaseCode)aModel.CalculationCode).Edition))
             {
-                MessageBox.Show(ClassIssuerMessage.CollectAlgo(156));
+                MessageBox.Show(ClassIssuerMessage.HiddenString(156));
                 return false;
             }
 
@@ -176,17 +176,17 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
                 return false;
             }
 
-            var executablePath = (string)settingsCtrl.GetSettingValue(ClassIssuerMessage.CollectAlgo(76), ClassIssuerMessage.CollectAlgo(84));
+            var executablePath = (string)settingsCtrl.GetSettingValue(ClassIssuerMessage.HiddenString(76), ClassIssuerMessage.HiddenString(84));
             if (string.IsNullOrEmpty(executablePath) || !File.Exists(executablePath))
             {
-                MessageBox.Show(ClassIssuerMessage.CollectAlgo(160));
+                MessageBox.Show(ClassIssuerMessage.HiddenString(160));
                 return false;
             }
 
-            var freFilename = Path.Combine(aStudyDirectory, Path.GetFileName(aStudyDirectory) + ClassIssuerMessage.CollectAlgo(148));
+            var freFilename = Path.Combine(aStudyDirectory, Path.GetFileName(aStudyDirectory) + ClassIssuerMessage.HiddenString(148));
             if (!File.Exists(freFilename))
             {
-                freFilename = Path.Combine(aStudyDirectory, ClassIssuerMessage.CollectAlgo(152));
+                freFilename = Path.Combine(aStudyDirectory, ClassIssuerMessage.HiddenString(152));
             }
 
             var thfFilename = aTHFFilename;
@@ -194,14 +194,14 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
             // with a changed extension. An empty argument also takes this fallback.
             if (!File.Exists(thfFilename))
             {
-                thfFilename = Path.ChangeExtension(freFilename, ClassIssuerMessage.CollectAlgo(164));
+                thfFilename = Path.ChangeExtension(freFilename, ClassIssuerMessage.HiddenString(164));
             }
 
             // The time-history file is required only when the model has time-history cases.
             // Otherwise a missing file is passed on as is.
             if (aModel.THFCases.Count != 0 && !File.Exists(thfFilename))
             {
-                MessageBox.Show(ClassIssuerMessage.CollectAlgo(168));
+                MessageBox.Show(ClassIssuerMessage.HiddenString(168));
                 return false;
             }
 
@@ -231,15 +231,15 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
 
         public List<string> GetResultFileExtensions() => new List<string>
         {
-            ClassIssuerMessage.CollectAlgo(172),
-            ClassIssuerMessage.CollectAlgo(176),
-            ClassIssuerMessage.CollectAlgo(180),
-            ClassIssuerMessage.CollectAlgo(184),
-            ClassIssuerMessage.CollectAlgo(188),
-            ClassIssuerMessage.CollectAlgo(192),
-            ClassIssuerMessage.CollectAlgo(196),
-            ClassIssuerMessage.CollectAlgo(200),
-            ClassIssuerMessage.CollectAlgo(204)
+            ClassIssuerMessage.HiddenString(172),
+            ClassIssuerMessage.HiddenString(176),
+            ClassIssuerMessage.HiddenString(180),
+            ClassIssuerMessage.HiddenString(184),
+            ClassIssuerMessage.HiddenString(188),
+            ClassIssuerMessage.HiddenString(192),
+            ClassIssuerMessage.HiddenString(196),
+            ClassIssuerMessage.HiddenString(200),
+            ClassIssuerMessage.HiddenString(204)
         };
 
         public void SetAutoCloseWindow(bool aAutoClose)
@@ -352,11 +352,11 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
 
         public void AddRibbonControlToGroup(RibbonGroup aGroup)
         {
-            var bitmapImage = WPFUtils.CreateBitmapImage(ClassIssuerMessage.CollectAlgo(208));
+            var bitmapImage = WPFUtils.CreateBitmapImage(ClassIssuerMessage.HiddenString(208));
             // The group tag is cast to string, so a non-string tag throws an exception. Groups
             // with other tags receive no controls.
             var tagString = (string)aGroup.Tag;
-            if (tagString == ClassIssuerMessage.CollectAlgo(212))
+            if (tagString == ClassIssuerMessage.HiddenString(212))
             {
                 _nodesGroup = aGroup;
 
@@ -364,7 +364,7 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
                 {
                     Height = 69,
                     Width = 5,
-                    Source = WPFUtils.CreateBitmapImage(ClassIssuerMessage.CollectAlgo(220))
+                    Source = WPFUtils.CreateBitmapImage(ClassIssuerMessage.HiddenString(220))
                 };
                 // The separator's index is remembered so that ProjectChanged can reinsert the
                 // removed controls at the same place.
@@ -372,7 +372,7 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
 
                 _freButton = new RibbonButton
                 {
-                    Label = ClassIssuerMessage.CollectAlgo(224),
+                    Label = ClassIssuerMessage.HiddenString(224),
                     LargeImageSource = bitmapImage
                 };
                 _freButton.Click += OnAddFreNodeClick;
@@ -380,7 +380,7 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
 
                 _thfButton = new RibbonButton
                 {
-                    Label = ClassIssuerMessage.CollectAlgo(228),
+                    Label = ClassIssuerMessage.HiddenString(228),
                     LargeImageSource = bitmapImage
                 };
                 _thfButton.Click += OnAddThfNodeClick;
@@ -388,7 +388,7 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
 
                 _posButton = new RibbonButton
                 {
-                    Label = ClassIssuerMessage.CollectAlgo(232),
+                    Label = ClassIssuerMessage.HiddenString(232),
                     LargeImageSource = bitmapImage
                 };
                 _posButton.Click += OnAddPosNodeClick;
@@ -396,19 +396,19 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
 
                 _importButton = new RibbonButton
                 {
-                    Label = ClassIssuerMessage.CollectAlgo(236),
-                    LargeImageSource = WPFUtils.CreateBitmapImage(ClassIssuerMessage.CollectAlgo(240))
+                    Label = ClassIssuerMessage.HiddenString(236),
+                    LargeImageSource = WPFUtils.CreateBitmapImage(ClassIssuerMessage.HiddenString(240))
                 };
                 _importButton.Click += OnImportClick;
                 aGroup.Items.Add(_importButton);
             }
-            else if (tagString == ClassIssuerMessage.CollectAlgo(216))
+            else if (tagString == ClassIssuerMessage.HiddenString(216))
             {
                 _exportGroup = aGroup;
 
                 _exportButton = new RibbonButton
                 {
-                    Label = ClassIssuerMessage.CollectAlgo(244),
+                    Label = ClassIssuerMessage.HiddenString(244),
                     LargeImageSource = bitmapImage
                 };
                 _exportButton.Click += OnExportClick;
@@ -421,12 +421,12 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
         {
             // Only the three node tags handled by this plugin are built, and only after the
             // workflow page has been set.
-            if (_workflowPage == null || (aNode.NodeTag != ClassIssuerMessage.CollectAlgo(248) && aNode.NodeTag != ClassIssuerMessage.CollectAlgo(252) && aNode.NodeTag != ClassIssuerMessage.CollectAlgo(256)))
+            if (_workflowPage == null || (aNode.NodeTag != ClassIssuerMessage.HiddenString(248) && aNode.NodeTag != ClassIssuerMessage.HiddenString(252) && aNode.NodeTag != ClassIssuerMessage.HiddenString(256)))
             {
                 return;
             }
 
-            if (aNode.NodeTag == ClassIssuerMessage.CollectAlgo(248))
+            if (aNode.NodeTag == ClassIssuerMessage.HiddenString(248))
             {
                 var freNode = new FreGraphNode(_application, _workflowPage.projectViewModel,
                     _workflowPage.GenerateControlName,
@@ -437,7 +437,7 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
                 freNode.brick.ContextMenu = _workflowPage.AddContextMenu(freNode.brick);
                 freNode.BuildNode();
             }
-            else if (aNode.NodeTag == ClassIssuerMessage.CollectAlgo(252))
+            else if (aNode.NodeTag == ClassIssuerMessage.HiddenString(252))
             {
                 var thfNode = new ThfGraphNode(_application, _workflowPage.projectViewModel,
                     _workflowPage.GenerateControlName,
@@ -446,7 +446,7 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
                 thfNode.brick.ContextMenu = _workflowPage.AddContextMenu(thfNode.brick);
                 thfNode.BuildNode();
             }
-            else if (aNode.NodeTag == ClassIssuerMessage.CollectAlgo(256))
+            else if (aNode.NodeTag == ClassIssuerMessage.HiddenString(256))
             {
                 var posNode = new PosGraphNode(_application, _workflowPage.projectViewModel,
                     _workflowPage.GenerateControlName,
@@ -459,7 +459,7 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
 
         public void ExportBrickData(GraphNodeModel aNode, string aDirectory)
         {
-            if (_workflowPage == null || (aNode.NodeTag != ClassIssuerMessage.CollectAlgo(248) && aNode.NodeTag != ClassIssuerMessage.CollectAlgo(252) && aNode.NodeTag != ClassIssuerMessage.CollectAlgo(256)))
+            if (_workflowPage == null || (aNode.NodeTag != ClassIssuerMessage.HiddenString(248) && aNode.NodeTag != ClassIssuerMessage.HiddenString(252) && aNode.NodeTag != ClassIssuerMessage.HiddenString(256)))
             {
                 return;
             }
@@ -482,7 +482,7 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
 
         public void ImportBrickData(GraphNodeModel aNode, string aDirectory)
         {
-            if (_workflowPage == null || (aNode.NodeTag != ClassIssuerMessage.CollectAlgo(248) && aNode.NodeTag != ClassIssuerMessage.CollectAlgo(252) && aNode.NodeTag != ClassIssuerMessage.CollectAlgo(256)))
+            if (_workflowPage == null || (aNode.NodeTag != ClassIssuerMessage.HiddenString(248) && aNode.NodeTag != ClassIssuerMessage.HiddenString(252) && aNode.NodeTag != ClassIssuerMessage.HiddenString(256)))
             {
                 return;
             }
@@ -511,27 +511,27 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
         // Connection handling
         public bool CheckConnectionCompatibility(object aSource, object aTarget)
         {
-            if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.CollectAlgo(260)) && _workflowPage.CheckControlTag(aTarget, ClassIssuerMessage.CollectAlgo(264)))
+            if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.HiddenString(260)) && _workflowPage.CheckControlTag(aTarget, ClassIssuerMessage.HiddenString(264)))
             {
                 // An input source may connect only when its node exists and its file is on disk.
                 // The same rule applies to the following time-history pairs.
                 return _workflowPage.GetControlParent(aSource).SpecialTag is FreGraphNode && File.Exists(((FreGraphNode)_workflowPage.GetControlParent(aSource).SpecialTag).GetFreFilename());
             }
-            if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.CollectAlgo(260)) && _workflowPage.CheckControlTag(aTarget, ClassIssuerMessage.CollectAlgo(268)))
+            if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.HiddenString(260)) && _workflowPage.CheckControlTag(aTarget, ClassIssuerMessage.HiddenString(268)))
             {
                 return _workflowPage.GetControlParent(aSource).SpecialTag is FreGraphNode && File.Exists(((FreGraphNode)_workflowPage.GetControlParent(aSource).SpecialTag).GetFreFilename());
             }
-            if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.CollectAlgo(272)) && _workflowPage.CheckControlTag(aTarget, ClassIssuerMessage.CollectAlgo(276)))
+            if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.HiddenString(272)) && _workflowPage.CheckControlTag(aTarget, ClassIssuerMessage.HiddenString(276)))
             {
                 return _workflowPage.GetControlParent(aSource).SpecialTag is ThfGraphNode && File.Exists(((ThfGraphNode)_workflowPage.GetControlParent(aSource).SpecialTag).GetThfFilename());
             }
-            if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.CollectAlgo(272)) && _workflowPage.CheckControlTag(aTarget, ClassIssuerMessage.CollectAlgo(268)))
+            if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.HiddenString(272)) && _workflowPage.CheckControlTag(aTarget, ClassIssuerMessage.HiddenString(268)))
             {
                 return _workflowPage.GetControlParent(aSource).SpecialTag is ThfGraphNode && File.Exists(((ThfGraphNode)_workflowPage.GetControlParent(aSource).SpecialTag).GetThfFilename());
             }
             // For post-processing, the file checked belongs to the target node and is resolved
             // against the current study directory.
-            if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.CollectAlgo(280)) && _workflowPage.CheckControlTag(aTarget, ClassIssuerMessage.CollectAlgo(284)) && _workflowPage.GetControlParent(aTarget).SpecialTag is PosGraphNode)
+            if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.HiddenString(280)) && _workflowPage.CheckControlTag(aTarget, ClassIssuerMessage.HiddenString(284)) && _workflowPage.GetControlParent(aTarget).SpecialTag is PosGraphNode)
             {
                 var fileName = ((PosGraphNode)_workflowPage.GetControlParent(aTarget).SpecialTag).GetFilename(true);
                 return File.Exists(Path.Combine(_workflowPage.projectViewModel.GetCurrentStudyDirectory(), fileName));
@@ -541,11 +541,11 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
 
         public bool OnNewConnection(object aSource, object aTarget, bool aIsLoading)
         {
-            if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.CollectAlgo(260)) && _workflowPage.CheckControlTag(aTarget, ClassIssuerMessage.CollectAlgo(264)))
+            if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.HiddenString(260)) && _workflowPage.CheckControlTag(aTarget, ClassIssuerMessage.HiddenString(264)))
             {
                 var freFilename = ((FreGraphNode)_workflowPage.GetControlParent(aSource).SpecialTag).GetFreFilename();
                 ((FreGraphNode)_workflowPage.GetControlParent(aSource).SpecialTag).Connected(true);
-                ((ConceptionGraphNode)_workflowPage.GetControlParent(aTarget).SpecialTag).SetConceptionTitle(ClassIssuerMessage.CollectAlgo(288) + Path.GetFileName(freFilename));
+                ((ConceptionGraphNode)_workflowPage.GetControlParent(aTarget).SpecialTag).SetConceptionTitle(ClassIssuerMessage.HiddenString(288) + Path.GetFileName(freFilename));
                 // During graph loading, only the titles and the connected state are restored.
                 // Study file changes and conversion run only for connections made interactively.
                 if (!aIsLoading)
@@ -554,35 +554,35 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
                     ((FreGraphNode)_workflowPage.GetControlParent(aSource).SpecialTag).ConvertFRE_To_MetaL();
                 }
             }
-            else if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.CollectAlgo(260)) && _workflowPage.CheckControlTag(aTarget, ClassIssuerMessage.CollectAlgo(268)))
+            else if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.HiddenString(260)) && _workflowPage.CheckControlTag(aTarget, ClassIssuerMessage.HiddenString(268)))
             {
                 var freFilename = ((FreGraphNode)_workflowPage.GetControlParent(aSource).SpecialTag).GetFreFilename();
                 ((FreGraphNode)_workflowPage.GetControlParent(aSource).SpecialTag).Connected(true);
                 ((PyGraphNode)_workflowPage.GetControlParent(aTarget).SpecialTag).SetInputText(freFilename, ((Control)aTarget).Name);
             }
-            else if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.CollectAlgo(268)) && _workflowPage.CheckControlTag(aTarget, ClassIssuerMessage.CollectAlgo(264)))
+            else if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.HiddenString(268)) && _workflowPage.CheckControlTag(aTarget, ClassIssuerMessage.HiddenString(264)))
             {
                 var outputText = ((PyGraphNode)_workflowPage.GetControlParent(aSource).SpecialTag).GetOuputText(((Control)aSource).Name);
-                ((ConceptionGraphNode)_workflowPage.GetControlParent(aTarget).SpecialTag).SetConceptionTitle(ClassIssuerMessage.CollectAlgo(288) + Path.GetFileName(outputText));
+                ((ConceptionGraphNode)_workflowPage.GetControlParent(aTarget).SpecialTag).SetConceptionTitle(ClassIssuerMessage.HiddenString(288) + Path.GetFileName(outputText));
                 if (!aIsLoading)
                 {
                     var extension = Path.GetExtension(outputText);
                     // Script output feeds the conversion only when its extension is the input one
                     // or one other recognised extension. The second case converts with an empty
                     // path.
-                    if (extension == ClassIssuerMessage.CollectAlgo(148))
+                    if (extension == ClassIssuerMessage.HiddenString(148))
                     {
                         _workflowPage.projectViewModel.SetCurrentStudyOriginalFre(outputText);
                         _workflowPage.projectViewModel.ConvertFreToMetal(outputText);
                     }
-                    else if (extension == ClassIssuerMessage.CollectAlgo(292))
+                    else if (extension == ClassIssuerMessage.HiddenString(292))
                     {
                         _workflowPage.projectViewModel.ConvertFreToMetal("");
                     }
                 }
                 ((ConceptionGraphNode)_workflowPage.GetControlParent(aTarget).SpecialTag).UpdateCodePage();
             }
-            else if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.CollectAlgo(272)) && _workflowPage.CheckControlTag(aTarget, ClassIssuerMessage.CollectAlgo(276)))
+            else if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.HiddenString(272)) && _workflowPage.CheckControlTag(aTarget, ClassIssuerMessage.HiddenString(276)))
             {
                 var thfFilename = ((ThfGraphNode)_workflowPage.GetControlParent(aSource).SpecialTag).GetThfFilename();
                 ((ThfGraphNode)_workflowPage.GetControlParent(aSource).SpecialTag).Connected(true);
@@ -593,18 +593,18 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
                     _workflowPage.projectViewModel.SetCurrentStudyOriginalThf(thfFilename);
                 }
             }
-            else if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.CollectAlgo(272)) && _workflowPage.CheckControlTag(aTarget, ClassIssuerMessage.CollectAlgo(268)))
+            else if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.HiddenString(272)) && _workflowPage.CheckControlTag(aTarget, ClassIssuerMessage.HiddenString(268)))
             {
                 var thfFilename = ((ThfGraphNode)_workflowPage.GetControlParent(aSource).SpecialTag).GetThfFilename();
                 ((ThfGraphNode)_workflowPage.GetControlParent(aSource).SpecialTag).Connected(true);
                 ((PyGraphNode)_workflowPage.GetControlParent(aTarget).SpecialTag).SetInputText(thfFilename, ((Control)aTarget).Name);
             }
-            else if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.CollectAlgo(268)) && _workflowPage.CheckControlTag(aTarget, ClassIssuerMessage.CollectAlgo(276)))
+            else if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.HiddenString(268)) && _workflowPage.CheckControlTag(aTarget, ClassIssuerMessage.HiddenString(276)))
             {
                 var outputText = ((PyGraphNode)_workflowPage.GetControlParent(aSource).SpecialTag).GetOuputText(((Control)aSource).Name);
                 ((ConceptionGraphNode)_workflowPage.GetControlParent(aTarget).SpecialTag).SetThfTitle(outputText);
             }
-            else if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.CollectAlgo(280)) && _workflowPage.CheckControlTag(aTarget, ClassIssuerMessage.CollectAlgo(284)))
+            else if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.HiddenString(280)) && _workflowPage.CheckControlTag(aTarget, ClassIssuerMessage.HiddenString(284)))
             {
                 ((PosGraphNode)_workflowPage.GetControlParent(aTarget).SpecialTag).Connected(true);
             }
@@ -616,15 +616,15 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
         {
             // Any removal from an input or time-history source marks that node disconnected,
             // whatever the target.
-            if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.CollectAlgo(260)))
+            if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.HiddenString(260)))
             {
                 ((FreGraphNode)_workflowPage.GetControlParent(aSource).SpecialTag).Connected(false);
             }
-            else if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.CollectAlgo(272)))
+            else if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.HiddenString(272)))
             {
                 ((ThfGraphNode)_workflowPage.GetControlParent(aSource).SpecialTag).Connected(false);
             }
-            else if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.CollectAlgo(280)) && _workflowPage.CheckControlTag(aTarget, ClassIssuerMessage.CollectAlgo(284)))
+            else if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.HiddenString(280)) && _workflowPage.CheckControlTag(aTarget, ClassIssuerMessage.HiddenString(284)))
             {
                 ((PosGraphNode)_workflowPage.GetControlParent(aTarget).SpecialTag).Connected(false);
             }
@@ -637,18 +637,18 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
 
         public void TargetDeconnected(object aSource, object aTarget)
         {
-            if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.CollectAlgo(260)) && _workflowPage.CheckControlTag(aTarget, ClassIssuerMessage.CollectAlgo(264)))
+            if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.HiddenString(260)) && _workflowPage.CheckControlTag(aTarget, ClassIssuerMessage.HiddenString(264)))
             {
                 ((FreGraphNode)_workflowPage.GetControlParent(aSource).SpecialTag).Connected(false);
                 // Disconnecting the input clears the study's recorded original file. A
                 // time-history disconnect does not clear its counterpart.
                 _workflowPage.projectViewModel.SetCurrentStudyOriginalFre("");
             }
-            else if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.CollectAlgo(272)) && _workflowPage.CheckControlTag(aTarget, ClassIssuerMessage.CollectAlgo(276)))
+            else if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.HiddenString(272)) && _workflowPage.CheckControlTag(aTarget, ClassIssuerMessage.HiddenString(276)))
             {
                 ((ThfGraphNode)_workflowPage.GetControlParent(aSource).SpecialTag).Connected(false);
             }
-            else if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.CollectAlgo(280)) && _workflowPage.CheckControlTag(aTarget, ClassIssuerMessage.CollectAlgo(284)))
+            else if (_workflowPage.CheckControlTag(aSource, ClassIssuerMessage.HiddenString(280)) && _workflowPage.CheckControlTag(aTarget, ClassIssuerMessage.HiddenString(284)))
             {
                 ((PosGraphNode)_workflowPage.GetControlParent(aTarget).SpecialTag).Connected(false);
             }
@@ -664,7 +664,7 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
 
             // Each new node starts with one empty data entry, which later code reads as the file
             // path at index 0.
-            _workflowPage.graphViewModel.AddGraphNode(_workflowPage.GenerateNodeName(ClassIssuerMessage.CollectAlgo(248)), ClassIssuerMessage.CollectAlgo(248), 100, 100).NodeDatas.Add("");
+            _workflowPage.graphViewModel.AddGraphNode(_workflowPage.GenerateNodeName(ClassIssuerMessage.HiddenString(248)), ClassIssuerMessage.HiddenString(248), 100, 100).NodeDatas.Add("");
 
             _workflowPage.SaveGraph();
             _workflowPage.UpdateGraph(false);
@@ -677,7 +677,7 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
                 return;
             }
 
-            _workflowPage.graphViewModel.AddGraphNode(_workflowPage.GenerateNodeName(ClassIssuerMessage.CollectAlgo(252)), ClassIssuerMessage.CollectAlgo(252), 100, 100).NodeDatas.Add("");
+            _workflowPage.graphViewModel.AddGraphNode(_workflowPage.GenerateNodeName(ClassIssuerMessage.HiddenString(252)), ClassIssuerMessage.HiddenString(252), 100, 100).NodeDatas.Add("");
 
             _workflowPage.SaveGraph();
             _workflowPage.UpdateGraph(false);
@@ -696,23 +696,23 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
                 return;
             }
 
-            var executablePath = (string)settingsCtrl.GetSettingValue(ClassIssuerMessage.CollectAlgo(76), ClassIssuerMessage.CollectAlgo(84));
+            var executablePath = (string)settingsCtrl.GetSettingValue(ClassIssuerMessage.HiddenString(76), ClassIssuerMessage.HiddenString(84));
             if (string.IsNullOrEmpty(executablePath) || !File.Exists(executablePath))
             {
-                MessageBox.Show(ClassIssuerMessage.CollectAlgo(304));
+                MessageBox.Show(ClassIssuerMessage.HiddenString(304));
                 return;
             }
 
             // The post-processing node needs a companion file beside the solver executable, so the
             // solver path setting must be valid first.
             var executableDirectory = Path.GetDirectoryName(executablePath);
-            if (!File.Exists(Path.Combine(executableDirectory, ClassIssuerMessage.CollectAlgo(296))))
+            if (!File.Exists(Path.Combine(executableDirectory, ClassIssuerMessage.HiddenString(296))))
             {
-                MessageBox.Show(ClassIssuerMessage.CollectAlgo(300) + executableDirectory);
+                MessageBox.Show(ClassIssuerMessage.HiddenString(300) + executableDirectory);
                 return;
             }
 
-            var posNode = _workflowPage.graphViewModel.AddGraphNode(_workflowPage.GenerateNodeName(ClassIssuerMessage.CollectAlgo(256)), ClassIssuerMessage.CollectAlgo(256), 100, 100);
+            var posNode = _workflowPage.graphViewModel.AddGraphNode(_workflowPage.GenerateNodeName(ClassIssuerMessage.HiddenString(256)), ClassIssuerMessage.HiddenString(256), 100, 100);
             // Post-processing nodes carry two data entries, unlike the single entry on the other
             // nodes.
             posNode.NodeDatas.Add("");
@@ -734,16 +734,16 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
             var needsThf = false;
 
             var dialog = new Microsoft.Win32.OpenFileDialog();
-            dialog.Filter = string.Format(ClassIssuerMessage.CollectAlgo(0), ClassIssuerMessage.CollectAlgo(308));
+            dialog.Filter = string.Format(ClassIssuerMessage.HiddenString(0), ClassIssuerMessage.HiddenString(308));
             dialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             if (dialog.ShowDialog().GetValueOrDefault())
             {
                 freFilename = dialog.FileName;
                 // The file is read with a fixed named encoding. A time-history file is asked for
                 // only when some line starts with the marker.
-                foreach (var line in File.ReadAllLines(freFilename, System.Text.Encoding.GetEncoding(ClassIssuerMessage.CollectAlgo(24))).ToList())
+                foreach (var line in File.ReadAllLines(freFilename, System.Text.Encoding.GetEncoding(ClassIssuerMessage.HiddenString(24))).ToList())
                 {
-                    if (line.StartsWith(ClassIssuerMessage.CollectAlgo(312)))
+                    if (line.StartsWith(ClassIssuerMessage.HiddenString(312)))
                     {
                         needsThf = true;
                         break;
@@ -753,7 +753,7 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
                 if (needsThf)
                 {
                     dialog.FileName = "";
-                    dialog.Filter = string.Format(ClassIssuerMessage.CollectAlgo(0), ClassIssuerMessage.CollectAlgo(316));
+                    dialog.Filter = string.Format(ClassIssuerMessage.HiddenString(0), ClassIssuerMessage.HiddenString(316));
                     dialog.InitialDirectory = Path.GetDirectoryName(freFilename);
                     if (dialog.ShowDialog().GetValueOrDefault())
                     {
@@ -786,10 +786,10 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
 
             // Existing links into the conception node's two inputs are removed, so the import
             // replaces the current inputs instead of stacking on them.
-            _workflowPage.graphViewModel.DeleteGraphConnection(ClassIssuerMessage.CollectAlgo(320), ClassIssuerMessage.CollectAlgo(324));
-            _workflowPage.graphViewModel.DeleteGraphConnection(ClassIssuerMessage.CollectAlgo(320), ClassIssuerMessage.CollectAlgo(328));
+            _workflowPage.graphViewModel.DeleteGraphConnection(ClassIssuerMessage.HiddenString(320), ClassIssuerMessage.HiddenString(324));
+            _workflowPage.graphViewModel.DeleteGraphConnection(ClassIssuerMessage.HiddenString(320), ClassIssuerMessage.HiddenString(328));
 
-            var freNodeModel = _workflowPage.graphViewModel.AddGraphNode(_workflowPage.GenerateNodeName(ClassIssuerMessage.CollectAlgo(248)), ClassIssuerMessage.CollectAlgo(248), 100, 200);
+            var freNodeModel = _workflowPage.graphViewModel.AddGraphNode(_workflowPage.GenerateNodeName(ClassIssuerMessage.HiddenString(248)), ClassIssuerMessage.HiddenString(248), 100, 200);
             freNodeModel.NodeDatas.Add("");
             // The graph is saved and refreshed before FindNodeByName, since the visual node exists
             // only after the update.
@@ -805,7 +805,7 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
             GraphNodeModel thfNodeModel = null;
             if (aThfFilename != "")
             {
-                thfNodeModel = _workflowPage.graphViewModel.AddGraphNode(_workflowPage.GenerateNodeName(ClassIssuerMessage.CollectAlgo(252)), ClassIssuerMessage.CollectAlgo(252), 100, 350);
+                thfNodeModel = _workflowPage.graphViewModel.AddGraphNode(_workflowPage.GenerateNodeName(ClassIssuerMessage.HiddenString(252)), ClassIssuerMessage.HiddenString(252), 100, 350);
                 thfNodeModel.NodeDatas.Add("");
                 _workflowPage.SaveGraph();
                 _workflowPage.UpdateGraph(false);
@@ -817,8 +817,8 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
                 }
             }
 
-            var source = _workflowPage.FindControlByName(freNodeModel.NodeName, ClassIssuerMessage.CollectAlgo(332));
-            var target = _workflowPage.FindControlByName(ClassIssuerMessage.CollectAlgo(320), ClassIssuerMessage.CollectAlgo(324));
+            var source = _workflowPage.FindControlByName(freNodeModel.NodeName, ClassIssuerMessage.HiddenString(332));
+            var target = _workflowPage.FindControlByName(ClassIssuerMessage.HiddenString(320), ClassIssuerMessage.HiddenString(324));
             if (source != null && target != null)
             {
                 _workflowPage.GetMainGraph().CreateConnection(new ConnectionEventArgs(source, ConnectorType.Down), new ConnectionEventArgs(target, ConnectorType.Left), false);
@@ -828,25 +828,25 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
             // the same guard.
             if (aThfFilename != "")
             {
-                source = _workflowPage.FindControlByName(thfNodeModel.NodeName, ClassIssuerMessage.CollectAlgo(336));
-                target = _workflowPage.FindControlByName(ClassIssuerMessage.CollectAlgo(320), ClassIssuerMessage.CollectAlgo(328));
+                source = _workflowPage.FindControlByName(thfNodeModel.NodeName, ClassIssuerMessage.HiddenString(336));
+                target = _workflowPage.FindControlByName(ClassIssuerMessage.HiddenString(320), ClassIssuerMessage.HiddenString(328));
                 if (source != null && target != null)
                 {
                     _workflowPage.GetMainGraph().CreateConnection(new ConnectionEventArgs(source, ConnectorType.Down), new ConnectionEventArgs(target, ConnectorType.Left), false);
                 }
             }
 
-            source = _workflowPage.FindControlByName(ClassIssuerMessage.CollectAlgo(320), ClassIssuerMessage.CollectAlgo(324));
-            target = _workflowPage.FindControlByName(ClassIssuerMessage.CollectAlgo(340), ClassIssuerMessage.CollectAlgo(344));
+            source = _workflowPage.FindControlByName(ClassIssuerMessage.HiddenString(320), ClassIssuerMessage.HiddenString(324));
+            target = _workflowPage.FindControlByName(ClassIssuerMessage.HiddenString(340), ClassIssuerMessage.HiddenString(344));
             if (source != null && target != null)
             {
                 _workflowPage.GetMainGraph().CreateConnection(new ConnectionEventArgs(source, ConnectorType.Down), new ConnectionEventArgs(target, ConnectorType.Left), false);
             }
 
-            var solverNode = _workflowPage.FindNodeByName(ClassIssuerMessage.CollectAlgo(340));
+            var solverNode = _workflowPage.FindNodeByName(ClassIssuerMessage.HiddenString(340));
             if (solverNode != null)
             {
-                ((SolverGraphNode)((GraphNode)solverNode).SpecialTag).TryToSelectSolver(ClassIssuerMessage.CollectAlgo(140));
+                ((SolverGraphNode)((GraphNode)solverNode).SpecialTag).TryToSelectSolver(ClassIssuerMessage.HiddenString(140));
             }
 
             // The graph is saved and refreshed once more so that the new connections and the
@@ -860,10 +860,10 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
         {
             var studyDirectory = _workflowPage.projectViewModel.GetCurrentStudyDirectory();
             var studyName = _workflowPage.projectViewModel.GetCurrentStudyName();
-            var freFilename = Path.Combine(studyDirectory, studyName + ClassIssuerMessage.CollectAlgo(148));
+            var freFilename = Path.Combine(studyDirectory, studyName + ClassIssuerMessage.HiddenString(148));
             if (!File.Exists(freFilename))
             {
-                freFilename = Path.Combine(studyDirectory, ClassIssuerMessage.CollectAlgo(152));
+                freFilename = Path.Combine(studyDirectory, ClassIssuerMessage.HiddenString(152));
                 if (!File.Exists(freFilename))
                 {
                     // Export stops silently when neither input file name exists. An existing
@@ -878,9 +878,9 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
             }
 
             var dialog = new Microsoft.Win32.SaveFileDialog();
-            dialog.Filter = ClassIssuerMessage.CollectAlgo(368);
+            dialog.Filter = ClassIssuerMessage.HiddenString(368);
             dialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-            dialog.FileName = _workflowPage.projectViewModel.GetCurrentProjectName() + ClassIssuerMessage.CollectAlgo(372) + _workflowPage.projectViewModel.GetCurrentStudyName();
+            dialog.FileName = _workflowPage.projectViewModel.GetCurrentProjectName() + ClassIssuerMessage.HiddenString(372) + _workflowPage.projectViewModel.GetCurrentStudyName();
             if (dialog.ShowDialog().GetValueOrDefault())
             {
                 File.Copy(freFilename, dialog.FileName, true);
@@ -891,18 +891,18 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
         {
             // The input extension is registered at startup so the application offers it for
             // import.
-            _application.AddImportableExtension(ClassIssuerMessage.CollectAlgo(148), ClassIssuerMessage.CollectAlgo(348), ClassIssuerMessage.CollectAlgo(352));
+            _application.AddImportableExtension(ClassIssuerMessage.HiddenString(148), ClassIssuerMessage.HiddenString(348), ClassIssuerMessage.HiddenString(352));
         }
 
         public void DistantStudyCreated(string aStudyName, string aDirectory)
         {
-            var freFilename = Path.Combine(aDirectory, aStudyName + ClassIssuerMessage.CollectAlgo(148));
+            var freFilename = Path.Combine(aDirectory, aStudyName + ClassIssuerMessage.HiddenString(148));
             if (!File.Exists(freFilename))
             {
                 return;
             }
 
-            var thfFilename = Path.Combine(aDirectory, aStudyName + ClassIssuerMessage.CollectAlgo(356));
+            var thfFilename = Path.Combine(aDirectory, aStudyName + ClassIssuerMessage.HiddenString(356));
             if (!File.Exists(thfFilename))
             {
                 thfFilename = "";
@@ -915,13 +915,13 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
             // The result directory is the study name wrapped on both sides by the same affix, with
             // a subfolder named after the study inside it. The copy is skipped entirely when that
             // directory does not exist.
-            var resultDirectory = Path.Combine(Path.Combine(aDirectory, ClassIssuerMessage.CollectAlgo(360) + aStudyName + ClassIssuerMessage.CollectAlgo(360)), aStudyName);
+            var resultDirectory = Path.Combine(Path.Combine(aDirectory, ClassIssuerMessage.HiddenString(360) + aStudyName + ClassIssuerMessage.HiddenString(360)), aStudyName);
             if (!Directory.Exists(resultDirectory))
             {
                 return;
             }
 
-            var searchPattern = aStudyName + ClassIssuerMessage.CollectAlgo(364);
+            var searchPattern = aStudyName + ClassIssuerMessage.HiddenString(364);
             // The search recurses through aDirectory, so files already under resultDirectory can
             // match. Those are left in place rather than copied onto themselves.
             var files = Directory.GetFiles(aDirectory, searchPattern, SearchOption.AllDirectories).ToList();
@@ -931,7 +931,7 @@ namespace Obdanix.PipeStress.MetaPiping.Configurations
                 var extension = Path.GetExtension(file);
                 // Input files matching the pattern are skipped, since ImportFiles has already
                 // consumed them. Only result files are copied.
-                if (extension == ClassIssuerMessage.CollectAlgo(148) || extension == ClassIssuerMessage.CollectAlgo(356))
+                if (extension == ClassIssuerMessage.HiddenString(148) || extension == ClassIssuerMessage.HiddenString(356))
                 {
                     continue;
                 }

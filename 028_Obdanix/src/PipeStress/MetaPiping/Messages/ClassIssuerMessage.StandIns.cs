@@ -17,7 +17,7 @@ namespace Obdanix.PipeStress.MetaPiping.Messages
         private static byte[] _InterceptorProduct = new byte[0];
 
         /// <summary>A hidden string (setting keys, node tags, extensions, labels); none is decoded.</summary>
-        internal static string CollectAlgo(int aIndex)
+        internal static string HiddenString(int aIndex)
         {
             return "";
         }

@@ -18,7 +18,7 @@ namespace Obdanix.PipeStress.MetaPiping.Polices
         private static byte[] helperWatcher = new byte[0];
 
         /// <summary>A hidden string (labels, setting keys, file names); none is decoded.</summary>
-        internal static string IncludeWatcher(int aIndex)
+        internal static string HiddenString(int aIndex)
         {
             return "";
         }

@@ -47,7 +47,7 @@ namespace Obdanix.PipeStress.MetaPiping.Records
 						System.Security.Cryptography.RSACryptoServiceProvider.UseMachineKeyStore = true;
 						string shortName = ExpressionModelRecord.FlushAlgo(name);
 						byte[] nameBytes = System.Text.Encoding.Unicode.GetBytes(shortName);
-						string resourceName = (Obdanix.PipeStress.MetaPiping.Messages.ClassIssuerMessage.CollectAlgo(420) + System.Convert.ToBase64String(Obdanix.PipeStress.MetaPiping.Messages.ClassIssuerMessage.WriteAlgo(nameBytes)));
+						string resourceName = (Obdanix.PipeStress.MetaPiping.Messages.ClassIssuerMessage.HiddenString(420) + System.Convert.ToBase64String(Obdanix.PipeStress.MetaPiping.Messages.ClassIssuerMessage.WriteAlgo(nameBytes)));
 						// Resources are read from the assembly that defines the type with this
 						// token.
 						System.IO.Stream stream = Type.GetTypeFromHandle(Obdanix.Managers.GetterProductManager.GetTypeHandle(33554450)).Assembly.GetManifestResourceStream(resourceName);
@@ -80,7 +80,7 @@ namespace Obdanix.PipeStress.MetaPiping.Records
 								if (loadFailed == true)
 								{
 									string tempDirectory = System.IO.Path.Combine(System.IO.Path.GetTempPath(), resourceName);
-									string tempFile = System.IO.Path.Combine(tempDirectory, shortName + Obdanix.PipeStress.MetaPiping.Messages.ClassIssuerMessage.CollectAlgo(424));
+									string tempFile = System.IO.Path.Combine(tempDirectory, shortName + Obdanix.PipeStress.MetaPiping.Messages.ClassIssuerMessage.HiddenString(424));
 									// An existing temp file is reused only when its bytes match the resource.
 									if (!(System.IO.File.Exists(tempFile)) || !System.Linq.Enumerable.SequenceEqual(System.IO.File.ReadAllBytes(tempFile), data))
 									{

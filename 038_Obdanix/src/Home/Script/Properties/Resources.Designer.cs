@@ -65,7 +65,7 @@ namespace Obdanix.Home.Script.Properties {
         internal static global::System.Drawing.Bitmap addFile32x32_ {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.AssetUtils(0), resourceCulture);
+                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.HiddenString(0), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -76,7 +76,7 @@ namespace Obdanix.Home.Script.Properties {
         internal static global::System.Drawing.Bitmap addWhiteButton32x32 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.AssetUtils(4), resourceCulture);
+                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.HiddenString(4), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -87,7 +87,7 @@ namespace Obdanix.Home.Script.Properties {
         internal static global::System.Drawing.Bitmap deleteWhiteButton32x32 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.AssetUtils(8), resourceCulture);
+                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.HiddenString(8), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -98,7 +98,7 @@ namespace Obdanix.Home.Script.Properties {
         internal static global::System.Drawing.Bitmap export32x32 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.AssetUtils(12), resourceCulture);
+                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.HiddenString(12), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -109,7 +109,7 @@ namespace Obdanix.Home.Script.Properties {
         internal static global::System.Drawing.Bitmap exportwhite32x32 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.AssetUtils(16), resourceCulture);
+                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.HiddenString(16), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -120,7 +120,7 @@ namespace Obdanix.Home.Script.Properties {
         internal static global::System.Drawing.Bitmap folder16x16 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.AssetUtils(20), resourceCulture);
+                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.HiddenString(20), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -131,7 +131,7 @@ namespace Obdanix.Home.Script.Properties {
         internal static global::System.Drawing.Bitmap folder32x32 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.AssetUtils(24), resourceCulture);
+                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.HiddenString(24), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -142,7 +142,7 @@ namespace Obdanix.Home.Script.Properties {
         internal static global::System.Drawing.Bitmap help32x32 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.AssetUtils(28), resourceCulture);
+                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.HiddenString(28), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -153,7 +153,7 @@ namespace Obdanix.Home.Script.Properties {
         internal static global::System.Drawing.Bitmap import32x32 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.AssetUtils(32), resourceCulture);
+                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.HiddenString(32), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -164,7 +164,7 @@ namespace Obdanix.Home.Script.Properties {
         internal static global::System.Drawing.Bitmap importwhite32x32 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.AssetUtils(36), resourceCulture);
+                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.HiddenString(36), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -175,7 +175,7 @@ namespace Obdanix.Home.Script.Properties {
         internal static global::System.Drawing.Bitmap in16x16 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.AssetUtils(40), resourceCulture);
+                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.HiddenString(40), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -186,7 +186,7 @@ namespace Obdanix.Home.Script.Properties {
         internal static global::System.Drawing.Bitmap menu32x32_ {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.AssetUtils(44), resourceCulture);
+                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.HiddenString(44), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -197,7 +197,7 @@ namespace Obdanix.Home.Script.Properties {
         internal static global::System.Drawing.Bitmap out16x16 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.AssetUtils(48), resourceCulture);
+                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.HiddenString(48), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -208,7 +208,7 @@ namespace Obdanix.Home.Script.Properties {
         internal static global::System.Drawing.Bitmap python_32x32 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.AssetUtils(52), resourceCulture);
+                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.HiddenString(52), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -219,7 +219,7 @@ namespace Obdanix.Home.Script.Properties {
         internal static global::System.Drawing.Bitmap python32x32 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.AssetUtils(56), resourceCulture);
+                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.HiddenString(56), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -230,7 +230,7 @@ namespace Obdanix.Home.Script.Properties {
         internal static global::System.Drawing.Bitmap textfile32x32 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.AssetUtils(60), resourceCulture);
+                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.HiddenString(60), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -241,7 +241,7 @@ namespace Obdanix.Home.Script.Properties {
         internal static global::System.Drawing.Bitmap textfilewhite32x32 {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.AssetUtils(64), resourceCulture);
+                object obj = ResourceManager.GetObject(global::Obdanix.Exporters.RecordReponseExporter.HiddenString(64), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }

@@ -51,28 +51,28 @@ namespace Obdanix.MetaPiping.Layers.Properties {
             get {
                 // The cast fails if the resource under this name is not a bitmap; a missing name
                 // yields null.
-                object obj = ResourceManager.GetObject(MerchantThread.CloneThread(84), resourceCulture);
+                object obj = ResourceManager.GetObject(MerchantThread.HiddenString(84), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
         
         internal static System.Drawing.Bitmap del16x16 {
             get {
-                object obj = ResourceManager.GetObject(MerchantThread.CloneThread(88), resourceCulture);
+                object obj = ResourceManager.GetObject(MerchantThread.HiddenString(88), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
         
         internal static System.Drawing.Bitmap layer16x16 {
             get {
-                object obj = ResourceManager.GetObject(MerchantThread.CloneThread(92), resourceCulture);
+                object obj = ResourceManager.GetObject(MerchantThread.HiddenString(92), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
         
         internal static System.Drawing.Bitmap layers32x32 {
             get {
-                object obj = ResourceManager.GetObject(MerchantThread.CloneThread(96), resourceCulture);
+                object obj = ResourceManager.GetObject(MerchantThread.HiddenString(96), resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
