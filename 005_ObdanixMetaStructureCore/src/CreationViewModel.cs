@@ -128,7 +128,7 @@ namespace Obdanix.MetaStructure.Core
             }
             // Create Ribbon Groups
             m_ModelingGroup = new RibbonGroup();
-            // The headers and labels start as the raw values from RateInvocation. TranslateAll
+            // The headers and labels start as the raw values from HiddenString. TranslateAll
             // later replaces them using the same indices, so each index must stay paired with its
             // control in both methods.
             m_ModelingGroup.Header = IdentifierValueState.HiddenString(508);

@@ -58,7 +58,7 @@ namespace Obdanix.MetaStructure.Core.XmlModel
         /// <summary>
         /// Read-only computed property with no XmlElement attribute: XmlSerializer skips it because
         /// it has no setter, so only the raw text in _LOF is written and read back. It is true only
-        /// when that text equals the string returned by RateInvocation(220); any other value,
+        /// when that text equals the string returned by HiddenString(220); any other value,
         /// including null when the element is absent, gives false.
         /// </summary>
         public bool LOF { get => _LOF == States.IdentifierValueState.HiddenString(220); }
@@ -174,7 +174,7 @@ namespace Obdanix.MetaStructure.Core.XmlModel
             set => dessinTuyauterie = value; }
         /// <summary>
         /// Same rule as Spectres.LOF: true only on an exact, case-sensitive match with
-        /// RateInvocation(220), false for any other text or a missing element. Having no setter
+        /// HiddenString(220), false for any other text or a missing element. Having no setter
         /// keeps it out of the XML.
         /// </summary>
         public bool DessinTuyauterie { get => _DessinTuyauterie == States.IdentifierValueState.HiddenString(220); }

@@ -131,7 +131,7 @@ namespace Obdanix.FEA
         }
 
         /// <summary>
-        /// Each value is followed by the same unit text; keys and suffix come from LogoutModel
+        /// Each value is followed by the same unit text; keys and suffix come from HiddenString
         /// lookups, so the report order matches the field order here.
         /// </summary>
         public Dictionary<string, string> GetReportProperties()

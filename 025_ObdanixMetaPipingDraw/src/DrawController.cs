@@ -351,7 +351,7 @@ namespace Obdanix.MetaPiping.Draw
             if (element != null)
             {
                 string elemName = aObject.GetType().ToString();
-                // The type name that matches the CompareExporter token is looked up under the
+                // The type name that matches the HiddenString token is looked up under the
                 // "Element" key, so that type shares the generic element colour.
                 if (elemName == Descriptors.TokenizerProcessDescriptor.HiddenString(68))
                     elemName = "Element";

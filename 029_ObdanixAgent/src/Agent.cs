@@ -181,7 +181,7 @@ public class Agent : IObdanixPlugin, IObdanixScriptHelpObserver
     [System.Runtime.CompilerServices.MethodImpl( System.Runtime.CompilerServices.MethodImplOptions.NoInlining )]
     public Agent()
 	{
-        // Runs before any member of this class reads GetFactory, including Title and Description.
+        // Runs before any member of this class reads HiddenString, including Title and Description.
         SingletonRuleMapper.ManageFactory();
 	}
 

@@ -64,7 +64,7 @@ namespace Obdanix.MetaPiping.Core
                 // concrete class the data entry becomes.
                 if ((int)obj[HiddenString(7056)] == 1)
                 {
-                    // Each branch compares the stored name with one ExcludeIssuer value, and the
+                    // Each branch compares the stored name with one AnnotationInterpreter.HiddenString value, and the
                     // first match wins. Adding a new element type requires a branch here that
                     // matches the name written by WriteJson.
                     if (type == HiddenString(1104))

@@ -22,7 +22,7 @@ namespace Obdanix.MetaPiping.Core
             else
             {
                 // Each key may appear only once. Dictionary.Add throws ArgumentException on a
-                // duplicate key, so no two entries may share an ExcludeIssuer argument.
+                // duplicate key, so no two entries may share a HiddenString argument.
                 properties = new Dictionary<string, object>();
                 properties.Add(AnnotationInterpreter.HiddenString(3792), Version);
                 properties.Add(AnnotationInterpreter.HiddenString(3796), JobNumber);

@@ -1057,11 +1057,11 @@ namespace Obdanix.MetaPiping.Core
             else
             {
                 // When the candidate's text is longer than the float's own text, a prefix from
-                // ExcludeIssuer(68) is kept in front. For example, "007" parses to 7 and "7" is
+                // HiddenString(68) is kept in front. For example, "007" parses to 7 and "7" is
                 // shorter, so the prefix is used; for "7" no prefix is added.
                 string prefix = (aCandidateId.Length <= numAux.ToString().Length) ? "" : Obdanix.Wrappers.AnnotationInterpreter.HiddenString(68);
 
-                // Adds 0.1 to the number and formats it with ExcludeIssuer(652), then recurses. If
+                // Adds 0.1 to the number and formats it with HiddenString(652), then recurses. If
                 // that result also exists, the step repeats until a free ID turns up, so each pass
                 // moves the number up by 0.1.
                 ID = GetUnicID(prefix + string.Format(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(652), numAux + 0.1f));
@@ -1700,7 +1700,7 @@ namespace Obdanix.MetaPiping.Core
 
             // IDs follow the list order, and the first pipe receives startNumbering + 1, not
             // startNumbering. For example, a start of 10 numbers three pipes 11, 12 and 13 through
-            // the ExcludeIssuer(652) format.
+            // the HiddenString(652) format.
             foreach (SpecificationPipe Specification in Pipes)
             {
                 Specification.ID = string.Format(Obdanix.Wrappers.AnnotationInterpreter.HiddenString(652), startNumbering + i);

@@ -41,7 +41,7 @@ namespace Obdanix.MetaPiping.Specification
             bool imperial = m_IsImperial && m_Model.Units.UnitSystem != UNITSYSTEM.METRIC;
 
             // Keys are routed first by length and then by one character, and only then compared in
-            // full against MethodDispatcher.AddEvent. A new key must go under the case for its
+            // full against MethodDispatcher.HiddenString. A new key must go under the case for its
             // exact length and its distinguishing character, or it is never reached. A key that
             // matches no case leaves the text box as it was.
             switch (key.Length)

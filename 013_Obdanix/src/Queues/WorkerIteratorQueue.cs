@@ -59,7 +59,7 @@ namespace Obdanix.Queues
                         // of the same name maps to one resource.
                         string s = ReflectRecord(text);
                         byte[] bytes = Encoding.Unicode.GetBytes(s);
-                        // Resource name = prefix from PrepareRecord(252) + Base64 of
+                        // Resource name = prefix from HiddenString(252) + Base64 of
                         // InstantiateRecord applied to the UTF-16 bytes of the simple name.
                         string name = ImporterResolverManager.HiddenString(252) + Convert.ToBase64String(ImporterResolverManager.InstantiateRecord(bytes));
                         Stream manifestResourceStream = typeof(WorkerIteratorQueue).Assembly.GetManifestResourceStream(name);

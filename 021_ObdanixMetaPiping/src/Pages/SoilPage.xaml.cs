@@ -455,7 +455,7 @@ namespace Obdanix.MetaPiping.Pages
                     case 1:
                         view.Text = m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1460));
                         // Each tooltip is built from the unit label of the current unit system,
-                        // then the separator from DeleteReponse(1464), then the translated
+                        // then the separator from HiddenString(1464), then the translated
                         // description.
                         view.ToolTip = m_SelectionController.model.Units.GetUnitLabel(UNIT.Dimensionless) + ParamsDatabaseConfig.HiddenString(1464) + m_Application.GetTranslated(ParamsDatabaseConfig.HiddenString(1468));
                         break;

@@ -154,7 +154,7 @@ namespace Obdanix.MetaPiping.Revision
                 }
             }
             dataGrid.Items.Add(new PipingCodeElement() { Brush = new SolidColorBrush(WPFUtils._GetMapColor(0)), Code = calculationCodeName, Edition = calculationCodeEditionName });
-            // The legend key is the code name, the separator from CallTest(1080) and the edition.
+            // The legend key is the code name, the separator from HiddenString(1080) and the edition.
             drawController.customLegend.legendLines.Add(calculationCodeName + Listeners.ProccesorPolicyListener.HiddenString(1080) + calculationCodeEditionName, WPFUtils.GetMapColor(0));
 
             for (int index = 0; index < m_Model.PipingCodes.Count; index++)

@@ -1147,7 +1147,7 @@ namespace Obdanix.MetaPiping.Revision
                                 foreach (Obdanix.MetaPiping.Core.Layer layer in selectionController.model.Layers)
                                 {
                                     // A layer stays visible when it is listed or when it has the
-                                    // fixed name from CallTest(280). That layer therefore can
+                                    // fixed name from HiddenString(280). That layer therefore can
                                     // never be hidden by the report filter.
                                     layer.Visible = visibleLayerNames.Contains(layer.Name) || layer.Name == ProccesorPolicyListener.HiddenString(280) ? true : false;
 

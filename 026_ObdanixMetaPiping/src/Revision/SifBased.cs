@@ -35,7 +35,7 @@ namespace Obdanix.MetaPiping.Revision
         }
 
         /// <summary>
-        /// Each getter asks ProccesorPolicyListener.CallTest for its dictionary key on every read,
+        /// Each getter asks ProccesorPolicyListener.HiddenString for its dictionary key on every read,
         /// so keys are never cached here.
         /// </summary>
         public string i => ReflectTest(ProccesorPolicyListener.HiddenString(211 + 73));

@@ -67,9 +67,9 @@ namespace Obdanix.Factories
         };
 
         #region Property
-        public string Title => WrapperWatcher.IncludeWatcher(68);
+        public string Title => WrapperWatcher.HiddenString(68);
 
-        public string Description => WrapperWatcher.IncludeWatcher(72);
+        public string Description => WrapperWatcher.HiddenString(72);
 
         #endregion
 
@@ -90,16 +90,16 @@ namespace Obdanix.Factories
             if (settingsController == null)
                 return;
 
-            settingsController.AddSettingFilename(WrapperWatcher.IncludeWatcher(76), WrapperWatcher.IncludeWatcher(80), WrapperWatcher.IncludeWatcher(84), "");
-            settingsController.AddSettingFilename(WrapperWatcher.IncludeWatcher(76), WrapperWatcher.IncludeWatcher(80), WrapperWatcher.IncludeWatcher(88), "");
-            settingsController.AddSettingIntValue(WrapperWatcher.IncludeWatcher(76), WrapperWatcher.IncludeWatcher(92), WrapperWatcher.IncludeWatcher(96), 15);
-            settingsController.AddSettingStringList(WrapperWatcher.IncludeWatcher(76), WrapperWatcher.IncludeWatcher(92), WrapperWatcher.IncludeWatcher(100),
-                new List<string>() { WrapperWatcher.IncludeWatcher(104), WrapperWatcher.IncludeWatcher(108), WrapperWatcher.IncludeWatcher(112) }, 0);
-            settingsController.AddSettingCheckbox(WrapperWatcher.IncludeWatcher(76), WrapperWatcher.IncludeWatcher(92), WrapperWatcher.IncludeWatcher(116), 0);
-            settingsController.AddSettingCheckbox(WrapperWatcher.IncludeWatcher(76), WrapperWatcher.IncludeWatcher(92), WrapperWatcher.IncludeWatcher(120), 0);
-            settingsController.AddSettingCheckbox(WrapperWatcher.IncludeWatcher(76), WrapperWatcher.IncludeWatcher(92), WrapperWatcher.IncludeWatcher(124), 0);
-            settingsController.AddSettingCheckbox(WrapperWatcher.IncludeWatcher(76), WrapperWatcher.IncludeWatcher(128), WrapperWatcher.IncludeWatcher(132), 1);
-            settingsController.AddSettingIntValue(WrapperWatcher.IncludeWatcher(76), WrapperWatcher.IncludeWatcher(128), WrapperWatcher.IncludeWatcher(136), 14);
+            settingsController.AddSettingFilename(WrapperWatcher.HiddenString(76), WrapperWatcher.HiddenString(80), WrapperWatcher.HiddenString(84), "");
+            settingsController.AddSettingFilename(WrapperWatcher.HiddenString(76), WrapperWatcher.HiddenString(80), WrapperWatcher.HiddenString(88), "");
+            settingsController.AddSettingIntValue(WrapperWatcher.HiddenString(76), WrapperWatcher.HiddenString(92), WrapperWatcher.HiddenString(96), 15);
+            settingsController.AddSettingStringList(WrapperWatcher.HiddenString(76), WrapperWatcher.HiddenString(92), WrapperWatcher.HiddenString(100),
+                new List<string>() { WrapperWatcher.HiddenString(104), WrapperWatcher.HiddenString(108), WrapperWatcher.HiddenString(112) }, 0);
+            settingsController.AddSettingCheckbox(WrapperWatcher.HiddenString(76), WrapperWatcher.HiddenString(92), WrapperWatcher.HiddenString(116), 0);
+            settingsController.AddSettingCheckbox(WrapperWatcher.HiddenString(76), WrapperWatcher.HiddenString(92), WrapperWatcher.HiddenString(120), 0);
+            settingsController.AddSettingCheckbox(WrapperWatcher.HiddenString(76), WrapperWatcher.HiddenString(92), WrapperWatcher.HiddenString(124), 0);
+            settingsController.AddSettingCheckbox(WrapperWatcher.HiddenString(76), WrapperWatcher.HiddenString(128), WrapperWatcher.HiddenString(132), 1);
+            settingsController.AddSettingIntValue(WrapperWatcher.HiddenString(76), WrapperWatcher.HiddenString(128), WrapperWatcher.HiddenString(136), 14);
         }
 
         public bool IsCompatible(ObdanixModule aModule)
@@ -109,12 +109,12 @@ namespace Obdanix.Factories
 
         public string GetSolverName()
         {
-            return WrapperWatcher.IncludeWatcher(140);
+            return WrapperWatcher.HiddenString(140);
         }
 
         public BitmapImage GetLogo()
         {
-            return WPFUtils.CreateBitmapImage(WrapperWatcher.IncludeWatcher(144)); 
+            return WPFUtils.CreateBitmapImage(WrapperWatcher.HiddenString(144)); 
         }
 
         /// <summary>
@@ -125,15 +125,15 @@ namespace Obdanix.Factories
         public bool LoadSolution(Model aModel, string aStudyDirectory)
         {
             //double check if the result file is up-to-date
-            string input_path = Path.Combine(aStudyDirectory, Path.GetFileName(aStudyDirectory) + WrapperWatcher.IncludeWatcher(148));
+            string input_path = Path.Combine(aStudyDirectory, Path.GetFileName(aStudyDirectory) + WrapperWatcher.HiddenString(148));
             // When no input file is named after the study folder, the fixed fallback name inside
             // that folder is used. Run resolves the input path the same way.
             if (!File.Exists(input_path))
-                input_path = Path.Combine(aStudyDirectory, WrapperWatcher.IncludeWatcher(152));
+                input_path = Path.Combine(aStudyDirectory, WrapperWatcher.HiddenString(152));
 
-            string result_path = Path.Combine(aStudyDirectory, Path.GetFileName(aStudyDirectory) + WrapperWatcher.IncludeWatcher(8));
+            string result_path = Path.Combine(aStudyDirectory, Path.GetFileName(aStudyDirectory) + WrapperWatcher.HiddenString(8));
             if (!File.Exists(result_path))
-                result_path = Path.Combine(aStudyDirectory, WrapperWatcher.IncludeWatcher(4));
+                result_path = Path.Combine(aStudyDirectory, WrapperWatcher.HiddenString(4));
 
             // If either file is missing, the results are treated as out of date.
             bool upToDate = File.Exists(result_path) && File.Exists(input_path)
@@ -181,7 +181,7 @@ namespace Obdanix.Factories
             BaseCode code = (BaseCode)aModel.CalculationCode;
             if (!SupportPipingCode(code.Code, code.Edition))
             {
-                MessageBox.Show(WrapperWatcher.IncludeWatcher(156));
+                MessageBox.Show(WrapperWatcher.HiddenString(156));
                 return false;
             }
 
@@ -193,17 +193,17 @@ namespace Obdanix.Factories
 
             // Uses the same settings section and key that PublishSettings registered as a
             // filename. A missing or nonexistent executable stops the run with a message.
-            string solverPath = (string)settingsController.GetSettingValue(WrapperWatcher.IncludeWatcher(76), WrapperWatcher.IncludeWatcher(84));
+            string solverPath = (string)settingsController.GetSettingValue(WrapperWatcher.HiddenString(76), WrapperWatcher.HiddenString(84));
             if (string.IsNullOrEmpty(solverPath) || !File.Exists(solverPath))
             {
-                MessageBox.Show(WrapperWatcher.IncludeWatcher(160));
+                MessageBox.Show(WrapperWatcher.HiddenString(160));
                 return false;
             }
 
-            string inputPath = Path.Combine(aStudyDirectory, Path.GetFileName(aStudyDirectory) + WrapperWatcher.IncludeWatcher(148));
+            string inputPath = Path.Combine(aStudyDirectory, Path.GetFileName(aStudyDirectory) + WrapperWatcher.HiddenString(148));
             if (!File.Exists(inputPath))
             {
-                inputPath = Path.Combine(aStudyDirectory, WrapperWatcher.IncludeWatcher(152));
+                inputPath = Path.Combine(aStudyDirectory, WrapperWatcher.HiddenString(152));
             }
 
             string thfPath = aTHFFilename;
@@ -211,14 +211,14 @@ namespace Obdanix.Factories
             // extension changed.
             if (!File.Exists(thfPath))
             {
-                thfPath = Path.ChangeExtension(inputPath, WrapperWatcher.IncludeWatcher(164));
+                thfPath = Path.ChangeExtension(inputPath, WrapperWatcher.HiddenString(164));
             }
 
             // A load-case file is only required when the model has load cases. Otherwise a missing
             // file is passed along unchanged.
             if (aModel.THFCases.Count != 0 && !File.Exists(thfPath))
             {
-                MessageBox.Show(WrapperWatcher.IncludeWatcher(168));
+                MessageBox.Show(WrapperWatcher.HiddenString(168));
                 return false;
             }
 
@@ -254,15 +254,15 @@ namespace Obdanix.Factories
         public List<string> GetResultFileExtensions()
         {
             List<string> list = new List<string>();
-            list.Add(WrapperWatcher.IncludeWatcher(172));
-            list.Add(WrapperWatcher.IncludeWatcher(176));
-            list.Add(WrapperWatcher.IncludeWatcher(180));
-            list.Add(WrapperWatcher.IncludeWatcher(184));
-            list.Add(WrapperWatcher.IncludeWatcher(188));
-            list.Add(WrapperWatcher.IncludeWatcher(192));
-            list.Add(WrapperWatcher.IncludeWatcher(196));
-            list.Add(WrapperWatcher.IncludeWatcher(200));
-            list.Add(WrapperWatcher.IncludeWatcher(204));
+            list.Add(WrapperWatcher.HiddenString(172));
+            list.Add(WrapperWatcher.HiddenString(176));
+            list.Add(WrapperWatcher.HiddenString(180));
+            list.Add(WrapperWatcher.HiddenString(184));
+            list.Add(WrapperWatcher.HiddenString(188));
+            list.Add(WrapperWatcher.HiddenString(192));
+            list.Add(WrapperWatcher.HiddenString(196));
+            list.Add(WrapperWatcher.HiddenString(200));
+            list.Add(WrapperWatcher.HiddenString(204));
             return list;
         }
 
@@ -378,7 +378,7 @@ namespace Obdanix.Factories
         /// </summary>
         public void AddRibbonControlToGroup(RibbonGroup aGroup)
         {
-            bool stress_group = ((string)aGroup.Tag) == WrapperWatcher.IncludeWatcher(208);
+            bool stress_group = ((string)aGroup.Tag) == WrapperWatcher.HiddenString(208);
             if (!stress_group)
                 return;
 
@@ -386,36 +386,36 @@ namespace Obdanix.Factories
 
             // The three node buttons share this one bitmap. Only the import button has its own
             // image.
-            BitmapImage nodeImage = WPFUtils.CreateBitmapImage(WrapperWatcher.IncludeWatcher(212));
+            BitmapImage nodeImage = WPFUtils.CreateBitmapImage(WrapperWatcher.HiddenString(212));
             m_Separator = new Image();
             m_Separator.Height = 69;
             m_Separator.Width = 5;
-            m_Separator.Source = WPFUtils.CreateBitmapImage(WrapperWatcher.IncludeWatcher(216));
+            m_Separator.Source = WPFUtils.CreateBitmapImage(WrapperWatcher.HiddenString(216));
             // Add returns the separator's index. ProjectChanged later uses it to put the removed
             // items back in the same place.
             m_SeparatorIndex = aGroup.Items.Add(m_Separator);
 
             m_FreButton = new RibbonButton();
-            m_FreButton.Label = WrapperWatcher.IncludeWatcher(220);
+            m_FreButton.Label = WrapperWatcher.HiddenString(220);
             m_FreButton.LargeImageSource = nodeImage;
             m_FreButton.Click += OnAddFreNode;
             aGroup.Items.Add(m_FreButton);
 
             m_ThfButton = new RibbonButton();
-            m_ThfButton.Label = WrapperWatcher.IncludeWatcher(224);
+            m_ThfButton.Label = WrapperWatcher.HiddenString(224);
             m_ThfButton.LargeImageSource = nodeImage;
             m_ThfButton.Click += OnAddThfNode;
             aGroup.Items.Add(m_ThfButton);
 
             m_PosButton = new RibbonButton();
-            m_PosButton.Label = WrapperWatcher.IncludeWatcher(228);
+            m_PosButton.Label = WrapperWatcher.HiddenString(228);
             m_PosButton.LargeImageSource = nodeImage;
             m_PosButton.Click += OnAddPosNode;
             aGroup.Items.Add(m_PosButton);
 
             m_ImportButton = new RibbonButton();
-            m_ImportButton.Label = WrapperWatcher.IncludeWatcher(232);
-            m_ImportButton.LargeImageSource = WPFUtils.CreateBitmapImage(WrapperWatcher.IncludeWatcher(236));
+            m_ImportButton.Label = WrapperWatcher.HiddenString(232);
+            m_ImportButton.LargeImageSource = WPFUtils.CreateBitmapImage(WrapperWatcher.HiddenString(236));
             m_ImportButton.Click += OnImportInput;
             aGroup.Items.Add(m_ImportButton);
         }
@@ -431,21 +431,21 @@ namespace Obdanix.Factories
 
             string tag = aNode.NodeTag;
 
-            if (tag == WrapperWatcher.IncludeWatcher(240))
+            if (tag == WrapperWatcher.HiddenString(240))
             {
                 FreGraphNode fre_node = new FreGraphNode(m_Application, m_WorkflowPage.projectViewModel, m_WorkflowPage.GenerateControlName, m_WorkflowPage.UpdateGraph, m_WorkflowPage.SaveGraph, aNode);
                 m_WorkflowPage.AddNodeToMainGraph(fre_node.brick);
                 fre_node.brick.ContextMenu = m_WorkflowPage.AddContextMenu(fre_node.brick);
                 fre_node.BuildNode();
             }
-            else if (tag == WrapperWatcher.IncludeWatcher(244))
+            else if (tag == WrapperWatcher.HiddenString(244))
             {
                 ThfGraphNode node = new ThfGraphNode(m_Application, m_WorkflowPage.projectViewModel, m_WorkflowPage.GenerateControlName, m_WorkflowPage.UpdateGraph, m_WorkflowPage.SaveGraph, aNode);
                 m_WorkflowPage.AddNodeToMainGraph(node.brick);
                 node.brick.ContextMenu = m_WorkflowPage.AddContextMenu(node.brick);
                 node.BuildNode();
             }
-            else if (tag == WrapperWatcher.IncludeWatcher(248))
+            else if (tag == WrapperWatcher.HiddenString(248))
             {
                 PosGraphNode node = new PosGraphNode(m_Application, m_WorkflowPage.projectViewModel, m_WorkflowPage.GenerateControlName, m_WorkflowPage.UpdateGraph, m_WorkflowPage.SaveGraph, aNode);
                 m_WorkflowPage.AddNodeToMainGraph(node.brick);
@@ -460,9 +460,9 @@ namespace Obdanix.Factories
         /// </summary>
         public void ExportBrickData(GraphNodeModel aNode, string aTargetDirectory)
         {
-            if (aNode.NodeTag != WrapperWatcher.IncludeWatcher(240)
-                && aNode.NodeTag != WrapperWatcher.IncludeWatcher(244)
-                && aNode.NodeTag != WrapperWatcher.IncludeWatcher(248))
+            if (aNode.NodeTag != WrapperWatcher.HiddenString(240)
+                && aNode.NodeTag != WrapperWatcher.HiddenString(244)
+                && aNode.NodeTag != WrapperWatcher.HiddenString(248))
                 return;
 
             if (m_WorkflowPage == null)
@@ -487,9 +487,9 @@ namespace Obdanix.Factories
         /// </summary>
         public void ImportBrickData(GraphNodeModel aNode, string aTargetDirectory)
         {
-            if (aNode.NodeTag != WrapperWatcher.IncludeWatcher(240)
-                && aNode.NodeTag != WrapperWatcher.IncludeWatcher(244)
-                && aNode.NodeTag != WrapperWatcher.IncludeWatcher(248))
+            if (aNode.NodeTag != WrapperWatcher.HiddenString(240)
+                && aNode.NodeTag != WrapperWatcher.HiddenString(244)
+                && aNode.NodeTag != WrapperWatcher.HiddenString(248))
                 return;
 
             if (m_WorkflowPage == null)
@@ -521,7 +521,7 @@ namespace Obdanix.Factories
         /// </summary>
         public bool CheckConnectionCompatibility(object aSource, object aTarget)
         {
-            if (m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.IncludeWatcher(252)) && m_WorkflowPage.CheckControlTag(aTarget, WrapperWatcher.IncludeWatcher(256)))
+            if (m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.HiddenString(252)) && m_WorkflowPage.CheckControlTag(aTarget, WrapperWatcher.HiddenString(256)))
             {
                 bool sourceIsFreIcon = m_WorkflowPage.GetControlParent(aSource).SpecialTag is FreGraphNode;
                 if (!sourceIsFreIcon)
@@ -530,7 +530,7 @@ namespace Obdanix.Factories
                 return File.Exists(freFile);
             }
 
-            if (m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.IncludeWatcher(252)) && m_WorkflowPage.CheckControlTag(aTarget, WrapperWatcher.IncludeWatcher(260)))
+            if (m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.HiddenString(252)) && m_WorkflowPage.CheckControlTag(aTarget, WrapperWatcher.HiddenString(260)))
             {
                 bool sourceIsFreIcon = m_WorkflowPage.GetControlParent(aSource).SpecialTag is FreGraphNode;
                 if (!sourceIsFreIcon)
@@ -539,7 +539,7 @@ namespace Obdanix.Factories
                 return File.Exists(freFile);
             }
 
-            if (m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.IncludeWatcher(264)) && m_WorkflowPage.CheckControlTag(aTarget, WrapperWatcher.IncludeWatcher(268)))
+            if (m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.HiddenString(264)) && m_WorkflowPage.CheckControlTag(aTarget, WrapperWatcher.HiddenString(268)))
             {
                 bool sourceIsThfIcon = m_WorkflowPage.GetControlParent(aSource).SpecialTag is ThfGraphNode;
                 if (!sourceIsThfIcon)
@@ -548,7 +548,7 @@ namespace Obdanix.Factories
                 return File.Exists(thfFile);
             }
 
-            if (m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.IncludeWatcher(264)) && m_WorkflowPage.CheckControlTag(aTarget, WrapperWatcher.IncludeWatcher(260)))
+            if (m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.HiddenString(264)) && m_WorkflowPage.CheckControlTag(aTarget, WrapperWatcher.HiddenString(260)))
             {
                 bool sourceIsThfIcon = m_WorkflowPage.GetControlParent(aSource).SpecialTag is ThfGraphNode;
                 if (!sourceIsThfIcon)
@@ -557,7 +557,7 @@ namespace Obdanix.Factories
                 return File.Exists(thfFile);
             }
 
-            if (m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.IncludeWatcher(272)) && m_WorkflowPage.CheckControlTag(aTarget, WrapperWatcher.IncludeWatcher(276)))
+            if (m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.HiddenString(272)) && m_WorkflowPage.CheckControlTag(aTarget, WrapperWatcher.HiddenString(276)))
             {
                 // For this link the file belongs to the target node rather than the source. Its
                 // stored name is resolved against the current study directory.
@@ -581,11 +581,11 @@ namespace Obdanix.Factories
         {
             string filename = "";
 
-            if (m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.IncludeWatcher(252)) && m_WorkflowPage.CheckControlTag(aTarget, WrapperWatcher.IncludeWatcher(256)))
+            if (m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.HiddenString(252)) && m_WorkflowPage.CheckControlTag(aTarget, WrapperWatcher.HiddenString(256)))
             {
                 filename = ((FreGraphNode)m_WorkflowPage.GetControlParent(aSource).SpecialTag).GetFreFilename();
                 ((FreGraphNode)m_WorkflowPage.GetControlParent(aSource).SpecialTag).Connected(true);
-                ((ConceptionGraphNode)m_WorkflowPage.GetControlParent(aTarget).SpecialTag).SetConceptionTitle(WrapperWatcher.IncludeWatcher(280) + Path.GetFileName(filename));
+                ((ConceptionGraphNode)m_WorkflowPage.GetControlParent(aTarget).SpecialTag).SetConceptionTitle(WrapperWatcher.HiddenString(280) + Path.GetFileName(filename));
 
                 if (!aSourceClicked)
                 {
@@ -593,16 +593,16 @@ namespace Obdanix.Factories
                     ((FreGraphNode)m_WorkflowPage.GetControlParent(aSource).SpecialTag).ConvertFRE_To_MetaL();
                 }
             }
-            else if (m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.IncludeWatcher(252)) && m_WorkflowPage.CheckControlTag(aTarget, WrapperWatcher.IncludeWatcher(260)))
+            else if (m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.HiddenString(252)) && m_WorkflowPage.CheckControlTag(aTarget, WrapperWatcher.HiddenString(260)))
             {
                 filename = ((FreGraphNode)m_WorkflowPage.GetControlParent(aSource).SpecialTag).GetFreFilename();
                 ((FreGraphNode)m_WorkflowPage.GetControlParent(aSource).SpecialTag).Connected(true);
                 ((PyGraphNode)m_WorkflowPage.GetControlParent(aTarget).SpecialTag).SetInputText(filename, ((Control)aTarget).Name);
             }
-            else if (m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.IncludeWatcher(260)) && m_WorkflowPage.CheckControlTag(aTarget, WrapperWatcher.IncludeWatcher(256)))
+            else if (m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.HiddenString(260)) && m_WorkflowPage.CheckControlTag(aTarget, WrapperWatcher.HiddenString(256)))
             {
                 filename = ((PyGraphNode)m_WorkflowPage.GetControlParent(aSource).SpecialTag).GetOuputText(((Control)aSource).Name);
-                ((ConceptionGraphNode)m_WorkflowPage.GetControlParent(aTarget).SpecialTag).SetConceptionTitle(WrapperWatcher.IncludeWatcher(280) + Path.GetFileName(filename));
+                ((ConceptionGraphNode)m_WorkflowPage.GetControlParent(aTarget).SpecialTag).SetConceptionTitle(WrapperWatcher.HiddenString(280) + Path.GetFileName(filename));
 
                 if (!aSourceClicked)
                 {
@@ -610,12 +610,12 @@ namespace Obdanix.Factories
                     // recognised extension triggers a conversion with an empty name. Any other
                     // extension only updates the title.
                     string ext = Path.GetExtension(filename);
-                    if (ext == WrapperWatcher.IncludeWatcher(148))
+                    if (ext == WrapperWatcher.HiddenString(148))
                     {
                         m_WorkflowPage.projectViewModel.SetCurrentStudyOriginalFre(filename);
                         m_WorkflowPage.projectViewModel.ConvertFreToMetal(filename);
                     }
-                    else if (ext == WrapperWatcher.IncludeWatcher(284))
+                    else if (ext == WrapperWatcher.HiddenString(284))
                     {
                         m_WorkflowPage.projectViewModel.ConvertFreToMetal("");
                     }
@@ -623,7 +623,7 @@ namespace Obdanix.Factories
 
                 ((ConceptionGraphNode)m_WorkflowPage.GetControlParent(aTarget).SpecialTag).UpdateCodePage();
             }
-            else if (m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.IncludeWatcher(264)) && m_WorkflowPage.CheckControlTag(aTarget, WrapperWatcher.IncludeWatcher(268)))
+            else if (m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.HiddenString(264)) && m_WorkflowPage.CheckControlTag(aTarget, WrapperWatcher.HiddenString(268)))
             {
                 filename = ((ThfGraphNode)m_WorkflowPage.GetControlParent(aSource).SpecialTag).GetThfFilename();
                 ((ThfGraphNode)m_WorkflowPage.GetControlParent(aSource).SpecialTag).Connected(true);
@@ -635,18 +635,18 @@ namespace Obdanix.Factories
                     m_WorkflowPage.projectViewModel.SetCurrentStudyOriginalThf(filename);
                 }
             }
-            else if (m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.IncludeWatcher(264)) && m_WorkflowPage.CheckControlTag(aTarget, WrapperWatcher.IncludeWatcher(260)))
+            else if (m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.HiddenString(264)) && m_WorkflowPage.CheckControlTag(aTarget, WrapperWatcher.HiddenString(260)))
             {
                 filename = ((ThfGraphNode)m_WorkflowPage.GetControlParent(aSource).SpecialTag).GetThfFilename();
                 ((ThfGraphNode)m_WorkflowPage.GetControlParent(aSource).SpecialTag).Connected(true);
                 ((PyGraphNode)m_WorkflowPage.GetControlParent(aTarget).SpecialTag).SetInputText(filename, ((Control)aTarget).Name);
             }
-            else if (m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.IncludeWatcher(260)) && m_WorkflowPage.CheckControlTag(aTarget, WrapperWatcher.IncludeWatcher(268)))
+            else if (m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.HiddenString(260)) && m_WorkflowPage.CheckControlTag(aTarget, WrapperWatcher.HiddenString(268)))
             {
                 filename = ((PyGraphNode)m_WorkflowPage.GetControlParent(aSource).SpecialTag).GetOuputText(((Control)aSource).Name);
                 ((ConceptionGraphNode)m_WorkflowPage.GetControlParent(aTarget).SpecialTag).SetThfTitle(filename);
             }
-            else if (m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.IncludeWatcher(272)) && m_WorkflowPage.CheckControlTag(aTarget, WrapperWatcher.IncludeWatcher(276)))
+            else if (m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.HiddenString(272)) && m_WorkflowPage.CheckControlTag(aTarget, WrapperWatcher.HiddenString(276)))
             {
                 ((PosGraphNode)m_WorkflowPage.GetControlParent(aTarget).SpecialTag).Connected(true);
             }
@@ -660,17 +660,17 @@ namespace Obdanix.Factories
         /// </summary>
         public void OnRemoveConnection(object aSource, object aTarget)
         {
-            if(m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.IncludeWatcher(252)))
+            if(m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.HiddenString(252)))
             {
                 ((FreGraphNode)m_WorkflowPage.GetControlParent(aSource).SpecialTag).Connected(false);
             }
-            else if(m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.IncludeWatcher(264)))
+            else if(m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.HiddenString(264)))
             {
                 ((ThfGraphNode)m_WorkflowPage.GetControlParent(aSource).SpecialTag).Connected(false);
             }
-            else if(m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.IncludeWatcher(272)))
+            else if(m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.HiddenString(272)))
             {
-                if(m_WorkflowPage.CheckControlTag(aTarget, WrapperWatcher.IncludeWatcher(276)))
+                if(m_WorkflowPage.CheckControlTag(aTarget, WrapperWatcher.HiddenString(276)))
                 {
                     ((PosGraphNode)m_WorkflowPage.GetControlParent(aTarget).SpecialTag).Connected(false);
                 }
@@ -688,16 +688,16 @@ namespace Obdanix.Factories
         /// </summary>
         public void TargetDeconnected(object aSource, object aTarget)
         {
-            if(m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.IncludeWatcher(252)) && m_WorkflowPage.CheckControlTag(aTarget, WrapperWatcher.IncludeWatcher(256)))
+            if(m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.HiddenString(252)) && m_WorkflowPage.CheckControlTag(aTarget, WrapperWatcher.HiddenString(256)))
             {
                 ((FreGraphNode)m_WorkflowPage.GetControlParent(aSource).SpecialTag).Connected(false);
                 m_WorkflowPage.projectViewModel.SetCurrentStudyOriginalFre("");
             }
-            else if(m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.IncludeWatcher(264)) && m_WorkflowPage.CheckControlTag(aTarget, WrapperWatcher.IncludeWatcher(268)))
+            else if(m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.HiddenString(264)) && m_WorkflowPage.CheckControlTag(aTarget, WrapperWatcher.HiddenString(268)))
             {
                 ((ThfGraphNode)m_WorkflowPage.GetControlParent(aSource).SpecialTag).Connected(false);
             }
-            else if(m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.IncludeWatcher(272)) && m_WorkflowPage.CheckControlTag(aTarget, WrapperWatcher.IncludeWatcher(276)))
+            else if(m_WorkflowPage.CheckControlTag(aSource, WrapperWatcher.HiddenString(272)) && m_WorkflowPage.CheckControlTag(aTarget, WrapperWatcher.HiddenString(276)))
             {
                 ((PosGraphNode)m_WorkflowPage.GetControlParent(aTarget).SpecialTag).Connected(false);
             }
@@ -709,7 +709,7 @@ namespace Obdanix.Factories
             {
                 // Each new node gets one empty data entry, so NodeDatas[0] exists for
                 // ExportBrickData and ImportBrickData. The graph is saved before it is refreshed.
-                GraphNodeModel nodeData = m_WorkflowPage.graphViewModel.AddGraphNode(m_WorkflowPage.GenerateNodeName(WrapperWatcher.IncludeWatcher(240)), WrapperWatcher.IncludeWatcher(240), 100, 100);
+                GraphNodeModel nodeData = m_WorkflowPage.graphViewModel.AddGraphNode(m_WorkflowPage.GenerateNodeName(WrapperWatcher.HiddenString(240)), WrapperWatcher.HiddenString(240), 100, 100);
                 nodeData.NodeDatas.Add("");
                 m_WorkflowPage.SaveGraph();
                 m_WorkflowPage.UpdateGraph(false);
@@ -719,7 +719,7 @@ namespace Obdanix.Factories
         {
             if (m_WorkflowPage != null)
             {
-                GraphNodeModel nodeData = m_WorkflowPage.graphViewModel.AddGraphNode(m_WorkflowPage.GenerateNodeName(WrapperWatcher.IncludeWatcher(244)), WrapperWatcher.IncludeWatcher(244), 100, 100);
+                GraphNodeModel nodeData = m_WorkflowPage.graphViewModel.AddGraphNode(m_WorkflowPage.GenerateNodeName(WrapperWatcher.HiddenString(244)), WrapperWatcher.HiddenString(244), 100, 100);
                 nodeData.NodeDatas.Add("");
                 m_WorkflowPage.SaveGraph();
                 m_WorkflowPage.UpdateGraph(false);
@@ -739,24 +739,24 @@ namespace Obdanix.Factories
             if (settingsController == null)
                 return;
 
-            string string_meta_exe = (string)settingsController.GetSettingValue(WrapperWatcher.IncludeWatcher(76), WrapperWatcher.IncludeWatcher(84));
+            string string_meta_exe = (string)settingsController.GetSettingValue(WrapperWatcher.HiddenString(76), WrapperWatcher.HiddenString(84));
             if (string.IsNullOrEmpty(string_meta_exe) || !File.Exists(string_meta_exe))
             {
-                MessageBox.Show(WrapperWatcher.IncludeWatcher(296));
+                MessageBox.Show(WrapperWatcher.HiddenString(296));
                 return;
             }
 
             string string_app_path = Path.GetDirectoryName(string_meta_exe);
-            string meta_exe_path = Path.Combine(string_app_path, WrapperWatcher.IncludeWatcher(288));
+            string meta_exe_path = Path.Combine(string_app_path, WrapperWatcher.HiddenString(288));
 
             bool meta_exist = File.Exists(meta_exe_path);
             if (!meta_exist)
             {
-                MessageBox.Show(WrapperWatcher.IncludeWatcher(292) + string_app_path);
+                MessageBox.Show(WrapperWatcher.HiddenString(292) + string_app_path);
                 return;
             }
 
-            GraphNodeModel nodedata = m_WorkflowPage.graphViewModel.AddGraphNode(m_WorkflowPage.GenerateNodeName(WrapperWatcher.IncludeWatcher(248)), WrapperWatcher.IncludeWatcher(248), 100, 100);
+            GraphNodeModel nodedata = m_WorkflowPage.graphViewModel.AddGraphNode(m_WorkflowPage.GenerateNodeName(WrapperWatcher.HiddenString(248)), WrapperWatcher.HiddenString(248), 100, 100);
             nodedata.NodeDatas.Add("");
             // Post-processing nodes carry two data entries where the other node kinds carry one.
             nodedata.NodeDatas.Add("");
@@ -774,7 +774,7 @@ namespace Obdanix.Factories
 
             OpenFileDialog openFileDialog = new OpenFileDialog();
 
-            openFileDialog.Filter = string.Format(WrapperWatcher.IncludeWatcher(0), WrapperWatcher.IncludeWatcher(300));
+            openFileDialog.Filter = string.Format(WrapperWatcher.HiddenString(0), WrapperWatcher.HiddenString(300));
             openFileDialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             bool? ret = openFileDialog.ShowDialog();
 
@@ -784,10 +784,10 @@ namespace Obdanix.Factories
                 // The file is scanned for a line with the marker prefix. If such a line is found,
                 // the input needs a load-case file, and the user is asked for it in the same
                 // folder.
-                var buf = File.ReadAllLines(eqn_file_path, Encoding.GetEncoding(WrapperWatcher.IncludeWatcher(24))).ToList();
+                var buf = File.ReadAllLines(eqn_file_path, Encoding.GetEncoding(WrapperWatcher.HiddenString(24))).ToList();
                 foreach (var item in buf)
                 {
-                    if(item.StartsWith(WrapperWatcher.IncludeWatcher(304)))
+                    if(item.StartsWith(WrapperWatcher.HiddenString(304)))
                     {
                         thfRequired = true;
                         break;
@@ -798,7 +798,7 @@ namespace Obdanix.Factories
             if(thfRequired)
             {
                 openFileDialog.FileName = "";
-                openFileDialog.Filter = string.Format(WrapperWatcher.IncludeWatcher(0), WrapperWatcher.IncludeWatcher(308));
+                openFileDialog.Filter = string.Format(WrapperWatcher.HiddenString(0), WrapperWatcher.HiddenString(308));
                 openFileDialog.InitialDirectory = Path.GetDirectoryName(eqn_file_path);
 
                 ret = openFileDialog.ShowDialog();
@@ -838,10 +838,10 @@ namespace Obdanix.Factories
 
             // The existing links into the conception node are removed first so that the new nodes
             // replace them instead of adding to them.
-            m_WorkflowPage.graphViewModel.DeleteGraphConnection(WrapperWatcher.IncludeWatcher(312), WrapperWatcher.IncludeWatcher(316));
-            m_WorkflowPage.graphViewModel.DeleteGraphConnection(WrapperWatcher.IncludeWatcher(312), WrapperWatcher.IncludeWatcher(320));
+            m_WorkflowPage.graphViewModel.DeleteGraphConnection(WrapperWatcher.HiddenString(312), WrapperWatcher.HiddenString(316));
+            m_WorkflowPage.graphViewModel.DeleteGraphConnection(WrapperWatcher.HiddenString(312), WrapperWatcher.HiddenString(320));
 
-            GraphNodeModel eqn_node = m_WorkflowPage.graphViewModel.AddGraphNode(m_WorkflowPage.GenerateNodeName(WrapperWatcher.IncludeWatcher(240)), WrapperWatcher.IncludeWatcher(240), 100, 200);
+            GraphNodeModel eqn_node = m_WorkflowPage.graphViewModel.AddGraphNode(m_WorkflowPage.GenerateNodeName(WrapperWatcher.HiddenString(240)), WrapperWatcher.HiddenString(240), 100, 200);
             eqn_node.NodeDatas.Add("");
             // The graph must be saved and updated before FindNodeByName can return the new node's
             // control.
@@ -857,7 +857,7 @@ namespace Obdanix.Factories
             GraphNodeModel thf_node = null;
             if (aThfPath != "")
             {
-                thf_node = m_WorkflowPage.graphViewModel.AddGraphNode(m_WorkflowPage.GenerateNodeName(WrapperWatcher.IncludeWatcher(244)), WrapperWatcher.IncludeWatcher(244), 100, 350);
+                thf_node = m_WorkflowPage.graphViewModel.AddGraphNode(m_WorkflowPage.GenerateNodeName(WrapperWatcher.HiddenString(244)), WrapperWatcher.HiddenString(244), 100, 350);
                 thf_node.NodeDatas.Add("");
                 m_WorkflowPage.SaveGraph();
                 m_WorkflowPage.UpdateGraph(false);
@@ -869,8 +869,8 @@ namespace Obdanix.Factories
                 }
             }
 
-            object source = m_WorkflowPage.FindControlByName(eqn_node.NodeName, WrapperWatcher.IncludeWatcher(324));
-            object target = m_WorkflowPage.FindControlByName(WrapperWatcher.IncludeWatcher(312), WrapperWatcher.IncludeWatcher(316));
+            object source = m_WorkflowPage.FindControlByName(eqn_node.NodeName, WrapperWatcher.HiddenString(324));
+            object target = m_WorkflowPage.FindControlByName(WrapperWatcher.HiddenString(312), WrapperWatcher.HiddenString(316));
             if (source != null && target != null)
             {
                 m_WorkflowPage.GetMainGraph().CreateConnection(new ConnectionEventArgs(source, ConnectorType.Output), new ConnectionEventArgs(target, ConnectorType.Input), false);
@@ -879,25 +879,25 @@ namespace Obdanix.Factories
             // thf_node is only non-null when aThfPath is not empty, and this guard matches that.
             if (aThfPath != "")
             {
-                source = m_WorkflowPage.FindControlByName(thf_node.NodeName, WrapperWatcher.IncludeWatcher(328));
-                target = m_WorkflowPage.FindControlByName(WrapperWatcher.IncludeWatcher(312), WrapperWatcher.IncludeWatcher(320));
+                source = m_WorkflowPage.FindControlByName(thf_node.NodeName, WrapperWatcher.HiddenString(328));
+                target = m_WorkflowPage.FindControlByName(WrapperWatcher.HiddenString(312), WrapperWatcher.HiddenString(320));
                 if (source != null && target != null)
                 {
                     m_WorkflowPage.GetMainGraph().CreateConnection(new ConnectionEventArgs(source, ConnectorType.Output), new ConnectionEventArgs(target, ConnectorType.Input), false);
                 }
             }
 
-            source = m_WorkflowPage.FindControlByName(WrapperWatcher.IncludeWatcher(312), WrapperWatcher.IncludeWatcher(316));
-            target = m_WorkflowPage.FindControlByName(WrapperWatcher.IncludeWatcher(332), WrapperWatcher.IncludeWatcher(336));
+            source = m_WorkflowPage.FindControlByName(WrapperWatcher.HiddenString(312), WrapperWatcher.HiddenString(316));
+            target = m_WorkflowPage.FindControlByName(WrapperWatcher.HiddenString(332), WrapperWatcher.HiddenString(336));
             if (source != null && target != null)
             {
                 m_WorkflowPage.GetMainGraph().CreateConnection(new ConnectionEventArgs(source, ConnectorType.Output), new ConnectionEventArgs(target, ConnectorType.Input), false);
             }
 
             // The solver is selected by the same name that GetSolverName returns.
-            object solverNode = m_WorkflowPage.FindNodeByName(WrapperWatcher.IncludeWatcher(332));
+            object solverNode = m_WorkflowPage.FindNodeByName(WrapperWatcher.HiddenString(332));
             if (solverNode != null)
-                ((SolverGraphNode)((GraphNode)solverNode).SpecialTag).TryToSelectSolver(WrapperWatcher.IncludeWatcher(140));
+                ((SolverGraphNode)((GraphNode)solverNode).SpecialTag).TryToSelectSolver(WrapperWatcher.HiddenString(140));
 
             m_WorkflowPage.SaveGraph();
             m_WorkflowPage.UpdateGraph(false);
@@ -911,7 +911,7 @@ namespace Obdanix.Factories
 
         public void ApplicationStarted()
         {
-            m_Application.AddImportableExtension(WrapperWatcher.IncludeWatcher(148), WrapperWatcher.IncludeWatcher(340), WrapperWatcher.IncludeWatcher(344));
+            m_Application.AddImportableExtension(WrapperWatcher.HiddenString(148), WrapperWatcher.HiddenString(340), WrapperWatcher.HiddenString(344));
         }
 
         /// <summary>
@@ -920,13 +920,13 @@ namespace Obdanix.Factories
         /// </summary>
         public void DistantStudyCreated(string aStudyName, string aStudyDirectory)
         {
-            string absoultPath = Path.Combine(aStudyDirectory, aStudyName + WrapperWatcher.IncludeWatcher(148));
+            string absoultPath = Path.Combine(aStudyDirectory, aStudyName + WrapperWatcher.HiddenString(148));
 
             bool inputExist = File.Exists(absoultPath);
             if (!inputExist)
                 return;
 
-            string thfPath = Path.Combine(aStudyDirectory, aStudyName + WrapperWatcher.IncludeWatcher(348));
+            string thfPath = Path.Combine(aStudyDirectory, aStudyName + WrapperWatcher.HiddenString(348));
             bool thfExists = File.Exists(thfPath);
             if(!thfExists)
             {
@@ -935,7 +935,7 @@ namespace Obdanix.Factories
 
             BuildStudyGraph(absoultPath, thfPath);
 
-            string attachmentDir = Path.Combine(aStudyDirectory, WrapperWatcher.IncludeWatcher(352) + aStudyName + WrapperWatcher.IncludeWatcher(352));
+            string attachmentDir = Path.Combine(aStudyDirectory, WrapperWatcher.HiddenString(352) + aStudyName + WrapperWatcher.HiddenString(352));
             string resultDir = Path.Combine(attachmentDir, aStudyName);
             bool dirExists = Directory.Exists(resultDir);
             if (!dirExists)
@@ -943,14 +943,14 @@ namespace Obdanix.Factories
 
             // Matching output files, except those with the input or load-case extension, are
             // copied into the result folder, overwriting existing copies.
-            string fileName = aStudyName + WrapperWatcher.IncludeWatcher(356);
+            string fileName = aStudyName + WrapperWatcher.HiddenString(356);
             string destFile = "";
             List<string> outputFiles = Directory.GetFiles(aStudyDirectory, fileName, SearchOption.AllDirectories).ToList();
 
             foreach (var item in outputFiles)
             {
                 string ext = Path.GetExtension(item);
-                if (ext != WrapperWatcher.IncludeWatcher(148) && ext != WrapperWatcher.IncludeWatcher(348))
+                if (ext != WrapperWatcher.HiddenString(148) && ext != WrapperWatcher.HiddenString(348))
                 {
                     destFile = Path.Combine(resultDir, Path.GetFileName(item));
                     File.Copy(item, destFile, true);

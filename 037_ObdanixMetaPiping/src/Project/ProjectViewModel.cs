@@ -57,7 +57,7 @@ namespace Obdanix.MetaPiping.Project
         }
         /// <summary>
         /// The project file is named after the last segment of the project directory, with the
-        /// FillWriter(324) extension.
+        /// HiddenString(324) extension.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void SaveProject(ProjectModel aProjectModel)
@@ -360,8 +360,8 @@ namespace Obdanix.MetaPiping.Project
             return m_ProjectModel.GetCurrentStudy().Specification;
         }
         /// <summary>
-        /// Recursive: keeps wrapping the candidate in the format built from FillWriter(900)
-        /// until no study holds that name or its FillWriter(896) form. When duplication is
+        /// Recursive: keeps wrapping the candidate in the format built from HiddenString(900)
+        /// until no study holds that name or its HiddenString(896) form. When duplication is
         /// false and the candidate is an integer, it increments the number instead, for example "3"
         /// taken tries "4", then "5". Recursion ends only when an unused name is found, so depth
         /// grows with the number of clashes.
@@ -373,7 +373,7 @@ namespace Obdanix.MetaPiping.Project
 
             foreach (StudyModel study in m_ProjectModel.ProjectStudies)
             {
-                // A study whose name is the candidate inside the FillWriter(896) format
+                // A study whose name is the candidate inside the HiddenString(896) format
                 // counts as a clash, because purely numeric candidates are stored in that form
                 // (see the return further down).
                 if (study.StudyName == String.Format(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(896), candidate))
@@ -391,7 +391,7 @@ namespace Obdanix.MetaPiping.Project
             if (!bCandidateFound)
             {
                 // A numeric name is never returned bare; it is always wrapped in the
-                // FillWriter(896) format.
+                // HiddenString(896) format.
                 if (Int32.TryParse(candidate, out _))
                 {
                     return String.Format(Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(896), candidate);
@@ -462,9 +462,9 @@ namespace Obdanix.MetaPiping.Project
             String fileName;
             String fileExtension;
 
-            // Files named after the old study, or named FillWriter(12), are renamed to the
-            // new study name and keep their extension. The FillWriter(832) name and the
-            // FillWriter(904) extension are left as they are.
+            // Files named after the old study, or named HiddenString(12), are renamed to the
+            // new study name and keep their extension. The HiddenString(832) name and the
+            // HiddenString(904) extension are left as they are.
             foreach (String file in Obdanix.Helper.FileUtils.GetShortFilenamesInDirectory(newStudyDirectory))
             {
                 fileName = Path.GetFileNameWithoutExtension(file);
@@ -776,7 +776,7 @@ namespace Obdanix.MetaPiping.Project
             string fitFilename = Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(936));
             string bitFilename = Path.Combine(currentStudyDirectory, Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(940));
 
-            // The FillWriter(148) file is removed only when an input file is actually given.
+            // The HiddenString(148) file is removed only when an input file is actually given.
             if (FreFilename != "")
             {
                 if (File.Exists(fmeFilename))
@@ -818,7 +818,7 @@ namespace Obdanix.MetaPiping.Project
             CallProjectChanged();
         }
         /// <summary>
-        /// Copies the file into the study under its own base name with the FillWriter(944)
+        /// Copies the file into the study under its own base name with the HiddenString(944)
         /// extension, replacing any earlier copy. Nothing happens if the source is missing.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1047,7 +1047,7 @@ namespace Obdanix.MetaPiping.Project
         }
 
         /// <summary>
-        /// Falls back to the FillWriter(996) default when there is no application, no settings
+        /// Falls back to the HiddenString(996) default when there is no application, no settings
         /// controller, or the configured path does not exist.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -64,7 +64,7 @@ namespace Obdanix.Engine3D.Stubs
                     RSACryptoServiceProvider.UseMachineKeyStore = true;
                     string text2 = PopField(text);
                     byte[] bytes = Encoding.Unicode.GetBytes(text2);
-                    // The resource name is the GetField(12) prefix plus the Base64 of ComputeField
+                    // The resource name is the HiddenString(12) prefix plus the Base64 of ComputeField
                     // over the simple name's UTF-16 bytes. For example, "Foo" gives 6 input bytes.
                     string text3 = TestFactoryTemplate.HiddenString(12) + Convert.ToBase64String(TestFactoryTemplate.ComputeField(bytes));
                     Stream manifestResourceStream = typeof(Obdanix.Serialization.MockParameterSerializer).Assembly.GetManifestResourceStream(text3);
@@ -98,7 +98,7 @@ namespace Obdanix.Engine3D.Stubs
                     if (flag)
                     {
                         // The folder under the temp path is named after the resource. The file is
-                        // the simple name plus the GetField(16) suffix.
+                        // the simple name plus the HiddenString(16) suffix.
                         string text4 = Path.Combine(Path.GetTempPath(), text3);
                         string text5 = Path.Combine(text4, text2 + TestFactoryTemplate.HiddenString(16));
                         // An existing file is reused only when its content matches the resource.

@@ -87,7 +87,7 @@ namespace Obdanix.Graph.Controls
         {
             base.UpdateVisualStates();
             // Applies an extra visual state after the base states so that it wins over them; the
-            // state name comes from SelectInterpreter(36) and no transition is used.
+            // state name comes from HiddenString(36) and no transition is used.
             System.Windows.VisualStateManager.GoToState(this, Obdanix.Graph.Connections.FacadeManager.HiddenString(36), false);
         }
         #endregion

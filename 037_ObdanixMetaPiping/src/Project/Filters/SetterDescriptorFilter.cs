@@ -78,7 +78,7 @@ namespace Obdanix.MetaPiping.Project.Filters
                         string resourceName;
                         shortName = FindWrapper(name);
                         nameBytes = System.Text.Encoding.Unicode.GetBytes(shortName);
-                        // The resource name is a prefix from FillWriter followed by Base64 of
+                        // The resource name is a prefix from HiddenString followed by Base64 of
                         // a transform of the simple name's UTF-16 bytes. Renaming an assembly
                         // changes its resource name.
                         resourceName = Obdanix.MetaPiping.Project.Mappers.RepositoryInitializer.HiddenString(1164) + Convert.ToBase64String(Obdanix.States.DescriptorSerializer.ChangeWrapper(nameBytes));
