@@ -17,8 +17,8 @@ namespace Obdanix.MetaPiping.Specification
             InitializeComponent();
         }
 
-        private IObdanixApplication m_InterpreterState = null;
-        private SpecController _MapperState = null;
+        private IObdanixApplication m_Application = null;
+        private SpecController m_SpecController = null;
 
         public PipingLibraryModel library = null;
         public PipeGroupModel group = null;
@@ -30,8 +30,8 @@ namespace Obdanix.MetaPiping.Specification
         public void ShowModal(IObdanixApplication aApplication, SpecController aSpecController)
         {
             // Reset so a second call never returns a pipe picked in an earlier session.
-            m_InterpreterState = aApplication;
-            _MapperState = aSpecController;
+            m_Application = aApplication;
+            m_SpecController = aSpecController;
 
             library = null;
             group = null;
@@ -40,7 +40,7 @@ namespace Obdanix.MetaPiping.Specification
             // OK stays disabled until the library, size and schedule cascade reaches a schedule.
             OKButton.IsEnabled = false;
 
-            ComboLibrary.ItemsSource = _MapperState.GetPipingLibrariesName();
+            ComboLibrary.ItemsSource = m_SpecController.GetPipingLibrariesName();
 
             if (ComboLibrary.Items.Count > 0)
             {
@@ -61,7 +61,7 @@ namespace Obdanix.MetaPiping.Specification
 
         #region EventDispatchers
 
-        private void ValidateDispatcher(object sender, SelectionChangedEventArgs asEvent)
+        private void ValidateDispatcher(object sender, SelectionChangedEventArgs e)
         {
             // Replacing ItemsSource clears the selection and raises SelectionChanged with index
             // -1; this guard ignores that event.
@@ -74,7 +74,7 @@ namespace Obdanix.MetaPiping.Specification
             // again.
             OKButton.IsEnabled = false;
 
-            library = _MapperState.LoadPipingLibrary((string)ComboLibrary.SelectedItem);
+            library = m_SpecController.LoadPipingLibrary((string)ComboLibrary.SelectedItem);
 
             ComboSize.ItemsSource = library.GetAscendantPipeSizes(99999999.0);
 
@@ -84,7 +84,7 @@ namespace Obdanix.MetaPiping.Specification
             }
         }
 
-        private void PrintDispatcher(object sender, SelectionChangedEventArgs asEvent)
+        private void PrintDispatcher(object sender, SelectionChangedEventArgs e)
         {
             if (ComboSize.SelectedIndex == -1)
             {
@@ -104,7 +104,7 @@ namespace Obdanix.MetaPiping.Specification
             }
         }
 
-        private void DeleteDispatcher(object sender, SelectionChangedEventArgs asEvent)
+        private void DeleteDispatcher(object sender, SelectionChangedEventArgs e)
         {
             if (ComboSchedule.SelectedIndex == -1)
             {
@@ -117,13 +117,13 @@ namespace Obdanix.MetaPiping.Specification
             pipe = group.GetPipeModelByName((string)ComboSchedule.SelectedItem);
         }
 
-        private void CloneDispatcher(object sender, RoutedEventArgs asEvent)
+        private void CloneDispatcher(object sender, RoutedEventArgs e)
         {
             this.DialogResult = true;
             this.Close();
         }
 
-        private void ComputeDispatcher(object sender, RoutedEventArgs asEvent)
+        private void ComputeDispatcher(object sender, RoutedEventArgs e)
         {
             // Cancel clears the results so callers reading the public fields see nulls rather than
             // a partial selection.
