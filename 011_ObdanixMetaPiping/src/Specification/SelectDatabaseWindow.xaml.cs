@@ -21,31 +21,31 @@ namespace Obdanix.MetaPiping.Specification
         public SelectDatabaseWindow(IObdanixApplication aApplication, ComponentType aComponentType, string aPipingLibrary, string aPipeDN)
         {
             InitializeComponent();
-            m_TagState = aApplication;
-            connectionState = aComponentType;
-            _AdvisorState = aPipingLibrary;
-            _TemplateState = aPipeDN;
-            m_ValState = new Model();
-            _MappingState = new SolidColorBrush(Colors.Blue);
+            m_Application = aApplication;
+            m_ComponentType = aComponentType;
+            m_PipingLibrary = aPipingLibrary;
+            m_PipeDN = aPipeDN;
+            m_Model = new Model();
+            m_HeaderBrush = new SolidColorBrush(Colors.Blue);
             string directory = Path.Combine(Path.Combine(aApplication.GetDatasDirectory(), Obdanix.Lists.MethodDispatcher.HiddenString(0)), Obdanix.Lists.MethodDispatcher.HiddenString(544));
-            serverState = new FileHierarchyPage();
-            serverState.SetApplication(aApplication, directory, Obdanix.Lists.MethodDispatcher.HiddenString(544), OnEvent);
-            HierarchyFrame.NavigationService.Navigate(serverState);
+            m_HierarchyPage = new FileHierarchyPage();
+            m_HierarchyPage.SetApplication(aApplication, directory, Obdanix.Lists.MethodDispatcher.HiddenString(544), OnEvent);
+            HierarchyFrame.NavigationService.Navigate(m_HierarchyPage);
         }
 
-        private IObdanixApplication m_TagState;
-        private ComponentType connectionState;
-        private string _TemplateState;
-        private string _AdvisorState;
-        private FileHierarchyPage serverState;
+        private IObdanixApplication m_Application;
+        private ComponentType m_ComponentType;
+        private string m_PipeDN;
+        private string m_PipingLibrary;
+        private FileHierarchyPage m_HierarchyPage;
         private ExtendedTreeviewItem _FieldState;
-        private Model m_ValState;
-        private SolidColorBrush _MappingState;
-        private ComponentLibraryModel setterState;
-        private ValveTypeItem m_CandidateState;
-        private FlangeTypeItem m_ProducerState;
-        private BellowTypeItem annotationState;
-        private SocketTypeItem filterState;
+        private Model m_Model;
+        private SolidColorBrush m_HeaderBrush;
+        private ComponentLibraryModel m_Library;
+        private ValveTypeItem m_SelectedValve;
+        private FlangeTypeItem m_SelectedFlange;
+        private BellowTypeItem m_SelectedBellow;
+        private SocketTypeItem m_SelectedSocket;
         
         /// <summary>
         /// Answers callbacks from the file hierarchy page. The result is true unless a rule below
@@ -65,15 +65,15 @@ namespace Obdanix.MetaPiping.Specification
                 // empty tree, and GetLibraryUnitSystem then returns NONE.
                 case HierarchyEventType.REFRESH:
                     path = aPath;
-                    this.setterState = null;
+                    this.m_Library = null;
                     if (File.Exists(path))
                     {
-                        this.setterState = new ComponentLibraryModel();
-                        this.setterState.LoadFromFile(path);
+                        this.m_Library = new ComponentLibraryModel();
+                        this.m_Library.LoadFromFile(path);
                     }
                     // The tree is rebuilt even when no file was loaded, which clears the previous
                     // library's rows.
-                    NewDispatcher();
+                    RebuildTree();
                     break;
                 case HierarchyEventType.REMOVE:
                     // Only files may be removed; directories are refused. File.GetAttributes
@@ -90,13 +90,13 @@ namespace Obdanix.MetaPiping.Specification
                         lib.LoadFromFile(path);
                         // An empty required library accepts any library. Otherwise the file's
                         // PipeLibrary must match exactly, case included.
-                        if (lib.PipeLibrary == this._AdvisorState ||
-                            this._AdvisorState == "")
+                        if (lib.PipeLibrary == this.m_PipingLibrary ||
+                            this.m_PipingLibrary == "")
                         {
                             // An empty DN accepts the file. Otherwise the library must contain
                             // that DN for the current component type.
-                            state = (this._TemplateState == "") ||
-                                    lib.ContainsDN(this.connectionState, this._TemplateState);
+                            state = (this.m_PipeDN == "") ||
+                                    lib.ContainsDN(this.m_ComponentType, this.m_PipeDN);
                         }
                         else
                         {
@@ -114,13 +114,13 @@ namespace Obdanix.MetaPiping.Specification
         /// whose DN equals the requested DN are shown. The shape is root &gt; pressure &gt; header
         /// plus types, with an extra DN level for flanges.
         /// </summary>
-        private void NewDispatcher()
+        private void RebuildTree()
         {
             this.TreeView.Clear();
             this._FieldState = null;
             
             // With no library loaded, the tree stays cleared and no columns are set up.
-            if (this.setterState != null)
+            if (this.m_Library != null)
             {
                 // Column counts must cover the highest column index given to SetControlType for
                 // the rows using that set. Columns3 ends up with 1+7 = 8 columns (indices 0..7,
@@ -167,13 +167,13 @@ namespace Obdanix.MetaPiping.Specification
                 
                 // The handler is removed before it is added, so repeated refreshes leave exactly
                 // one subscription. Without the removal, each REFRESH would add another call to
-                // InitDispatcher for every cell.
-                this.TreeView.OnInitTextBlock -= this.InitDispatcher;
-                this.TreeView.OnInitTextBlock += this.InitDispatcher;
+                // InitTextBlock for every cell.
+                this.TreeView.OnInitTextBlock -= this.InitTextBlock;
+                this.TreeView.OnInitTextBlock += this.InitTextBlock;
                 
                 ExtendedTreeviewItem item1;
                 
-                switch (this.connectionState)
+                switch (this.m_ComponentType)
                 {
                     case ComponentType.VALVE:
                         #region Creating fields for valves
@@ -186,11 +186,11 @@ namespace Obdanix.MetaPiping.Specification
                         item1.SetControlType(0, ControlType.CheckBox);
                         this.TreeView.Items.Add(item1);
                         
-                        foreach (ValveModel vm in this.setterState.Valves)
+                        foreach (ValveModel vm in this.m_Library.Valves)
                         {
                             // The valve DN must match exactly. An empty requested DN shows no
                             // valves here, while flanges treat empty as all.
-                            if (vm.DN == this._TemplateState)
+                            if (vm.DN == this.m_PipeDN)
                             {
                                 foreach (ValvePressionItem pvalve in vm.Items)
                                 {
@@ -243,12 +243,12 @@ namespace Obdanix.MetaPiping.Specification
                         item1.SetControlType(0, ControlType.CheckBox);
                         this.TreeView.Items.Add(item1);
                         
-                        foreach (PipeFlange flange in this.setterState.Flanges)
+                        foreach (PipeFlange flange in this.m_Library.Flanges)
                         {
                             // Flanges alone show every DN when none is requested, which is why
                             // they get their own DN level in the tree.
-                            if ((flange.DN == this._TemplateState) ||
-                                (this._TemplateState == ""))
+                            if ((flange.DN == this.m_PipeDN) ||
+                                (this.m_PipeDN == ""))
                             {
                                 this.TreeView.currentColumns = ColumnsIndex.I1;
                                 ExtendedTreeviewItem flangeItem = new ExtendedTreeviewItem(this.TreeView, "FlangeItem", 1);
@@ -308,9 +308,9 @@ namespace Obdanix.MetaPiping.Specification
                         item1.SetControlType(0, ControlType.CheckBox);
                         this.TreeView.Items.Add(item1);
                         
-                        foreach (BellowModel bmodel in this.setterState.Bellows)
+                        foreach (BellowModel bmodel in this.m_Library.Bellows)
                         {
-                            if (bmodel.DN == this._TemplateState)
+                            if (bmodel.DN == this.m_PipeDN)
                             {
                                 foreach (BellowPressionItem bpItem in bmodel.Items)
                                 {
@@ -361,9 +361,9 @@ namespace Obdanix.MetaPiping.Specification
                         item1.SetControlType(0, ControlType.CheckBox);
                         this.TreeView.Items.Add(item1);
 
-                        foreach (SocketModel smodel in this.setterState.Sockets)
+                        foreach (SocketModel smodel in this.m_Library.Sockets)
                         {
-                            if (smodel.DN == this._TemplateState)
+                            if (smodel.DN == this.m_PipeDN)
                             {
                                 foreach (SocketPressionItem spItem in smodel.Items)
                                 {
@@ -405,27 +405,27 @@ namespace Obdanix.MetaPiping.Specification
         /// <summary>
         /// Fills one cell as the tree draws it. typeName is the name given when the row was
         /// created, and columnIndex is the cell within that row's column set. Casts of caller.Tag
-        /// assume the row was built by NewDispatcher with the matching object.
+        /// assume the row was built by RebuildTree with the matching object.
         /// </summary>
-        private void InitDispatcher(ExtendedTreeviewItem caller, TextBlock block, string typeName, int columnIndex)
+        private void InitTextBlock(ExtendedTreeviewItem caller, TextBlock block, string typeName, int columnIndex)
         {
             switch (typeName)
             {
                 // Root text depends on the component type; the bold weight applies to all of them.
                 case "RootItem":
-                    switch (this.connectionState)
+                    switch (this.m_ComponentType)
                     {
                         case ComponentType.VALVE:
-                            block.Text = this.m_TagState.GetTranslated("Widget.ValveTemplateWidget.Field");
+                            block.Text = this.m_Application.GetTranslated("Widget.ValveTemplateWidget.Field");
                             break;
                         case ComponentType.FLANGE:
-                            block.Text = this.m_TagState.GetTranslated("Widget.ValveTemplateWidget.Flanges");
+                            block.Text = this.m_Application.GetTranslated("Widget.ValveTemplateWidget.Flanges");
                             break;
                         case ComponentType.BELLOW:
-                            block.Text = this.m_TagState.GetTranslated("Widget.ValveTemplateWidget.Bellows");
+                            block.Text = this.m_Application.GetTranslated("Widget.ValveTemplateWidget.Bellows");
                             break;
                         case ComponentType.SOCKET:
-                            block.Text = this.m_TagState.GetTranslated("Widget.ValveTemplateWidget.Sockets");
+                            block.Text = this.m_Application.GetTranslated("Widget.ValveTemplateWidget.Sockets");
                             break;
                     }
                     block.FontWeight = FontWeights.Bold;
@@ -444,11 +444,11 @@ namespace Obdanix.MetaPiping.Specification
                     // cast throws.
                     if (columnIndex == 0)
                     {
-                        block.Text = this.m_TagState.GetTranslated("Standard.TextBox.PN");
+                        block.Text = this.m_Application.GetTranslated("Standard.TextBox.PN");
                         break;
                     }
                     
-                    switch (this.connectionState)
+                    switch (this.m_ComponentType)
                     {
                         case ComponentType.VALVE:
                             ValvePressionItem model = (ValvePressionItem)caller.Tag;
@@ -472,35 +472,35 @@ namespace Obdanix.MetaPiping.Specification
                 case "ValveHeaderItem":
                     // Header cells are drawn in the stored brush so they stand apart from data
                     // rows. Column 0 is left blank.
-                    block.Foreground = this._MappingState;
+                    block.Foreground = this.m_HeaderBrush;
                     switch (columnIndex)
                     {
                         case 1:
-                            block.Text = this.m_TagState.GetTranslated("MetaPiping.Simple.Type");
+                            block.Text = this.m_Application.GetTranslated("MetaPiping.Simple.Type");
                             break;
                         case 2:
-                            block.Text = this.m_TagState.GetTranslated("MetaPiping.Simple.Length");
+                            block.Text = this.m_Application.GetTranslated("MetaPiping.Simple.Length");
                             // Unit labels come from the model's unit system and appear as
                             // tooltips, not in the header text.
-                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.Length);
+                            block.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.Length);
                             break;
                         case 3:
-                            block.Text = this.m_TagState.GetTranslated("MetaPiping.Simple.Mass");
-                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.Mass);
+                            block.Text = this.m_Application.GetTranslated("MetaPiping.Simple.Mass");
+                            block.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.Mass);
                             break;
                         case 4:
-                            block.Text = this.m_TagState.GetTranslated("MetaPiping.Special.ThicknessFactor");
+                            block.Text = this.m_Application.GetTranslated("MetaPiping.Special.ThicknessFactor");
                             break;
                         case 5:
-                            block.Text = this.m_TagState.GetTranslated("MetaPiping.Special.FilledStem");
+                            block.Text = this.m_Application.GetTranslated("MetaPiping.Special.FilledStem");
                             break;
                         case 6:
-                            block.Text = this.m_TagState.GetTranslated("MetaPiping.Special.Connection");
-                            block.ToolTip = this.m_TagState.GetTranslated("MetaPiping.Special.Description");
+                            block.Text = this.m_Application.GetTranslated("MetaPiping.Special.Connection");
+                            block.ToolTip = this.m_Application.GetTranslated("MetaPiping.Special.Description");
                             break;
                         case 7:
-                            block.Text = this.m_TagState.GetTranslated("Standard.TextBox.Description");
-                            block.ToolTip = this.m_TagState.GetTranslated("MetaPiping.Special.Description");
+                            block.Text = this.m_Application.GetTranslated("Standard.TextBox.Description");
+                            block.ToolTip = this.m_Application.GetTranslated("MetaPiping.Special.Description");
                             break;
                     }
                     break;
@@ -522,13 +522,13 @@ namespace Obdanix.MetaPiping.Specification
                                 switch (valve.Type)
                                 {
                                     case 0:
-                                        block.Text = this.m_TagState.GetTranslated("MetaPiping.Special.ValveType0");
+                                        block.Text = this.m_Application.GetTranslated("MetaPiping.Special.ValveType0");
                                         break;
                                     case 1:
-                                        block.Text = this.m_TagState.GetTranslated("MetaPiping.Special.ValveType1");
+                                        block.Text = this.m_Application.GetTranslated("MetaPiping.Special.ValveType1");
                                         break;
                                     case 2:
-                                        block.Text = this.m_TagState.GetTranslated("MetaPiping.Special.ValveType2");
+                                        block.Text = this.m_Application.GetTranslated("MetaPiping.Special.ValveType2");
                                         break;
                                 }
                                 break;
@@ -544,10 +544,10 @@ namespace Obdanix.MetaPiping.Specification
                                 break;
                             case 5:
                                 // False shows an empty cell rather than a "no" text.
-                                block.Text = valve.FilledStem ? this.m_TagState.GetTranslated("Standard.String.Yes") : "";
+                                block.Text = valve.FilledStem ? this.m_Application.GetTranslated("Standard.String.Yes") : "";
                                 break;
                             case 6:
-                                block.Text = ConnectionHelper.GetConnectionTypeString(this.m_TagState, valve.Connection);
+                                block.Text = ConnectionHelper.GetConnectionTypeString(this.m_Application, valve.Connection);
                                 break;
                             case 7:
                                 block.Text = valve.Description;
@@ -557,34 +557,34 @@ namespace Obdanix.MetaPiping.Specification
                     break;
                     
                 case "FlangeHeaderItem":
-                    block.Foreground = this._MappingState;
+                    block.Foreground = this.m_HeaderBrush;
                     switch (columnIndex)
                     {
                         case 1:
-                            block.Text = this.m_TagState.GetTranslated("MetaPiping.Simple.Type");
+                            block.Text = this.m_Application.GetTranslated("MetaPiping.Simple.Type");
                             break;
                         case 2:
-                            block.Text = this.m_TagState.GetTranslated("MetaPiping.Simple.Length");
-                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.Length);
+                            block.Text = this.m_Application.GetTranslated("MetaPiping.Simple.Length");
+                            block.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.Length);
                             break;
                         case 3:
-                            block.Text = this.m_TagState.GetTranslated("MetaPiping.Simple.Mass");
-                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.Mass);
+                            block.Text = this.m_Application.GetTranslated("MetaPiping.Simple.Mass");
+                            block.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.Mass);
                             break;
                         case 4:
-                            block.Text = this.m_TagState.GetTranslated("MetaPiping.Special.ThicknessFactor");
+                            block.Text = this.m_Application.GetTranslated("MetaPiping.Special.ThicknessFactor");
                             break;
                         case 5:
-                            block.Text = this.m_TagState.GetTranslated("MetaPiping.Special.OutsideDiameter");
-                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.Diameter);
+                            block.Text = this.m_Application.GetTranslated("MetaPiping.Special.OutsideDiameter");
+                            block.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.Diameter);
                             break;
                         case 6:
-                            block.Text = this.m_TagState.GetTranslated("MetaPiping.Special.Thickness");
-                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.Diameter);
+                            block.Text = this.m_Application.GetTranslated("MetaPiping.Special.Thickness");
+                            block.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.Diameter);
                             break;
                         case 7:
-                            block.Text = this.m_TagState.GetTranslated("Standard.TextBox.Description");
-                            block.ToolTip = this.m_TagState.GetTranslated("MetaPiping.Special.Description");
+                            block.Text = this.m_Application.GetTranslated("Standard.TextBox.Description");
+                            block.ToolTip = this.m_Application.GetTranslated("MetaPiping.Special.Description");
                             break;
                     }
                     break;
@@ -601,7 +601,7 @@ namespace Obdanix.MetaPiping.Specification
                             case 1:
                                 // The flange type string is a translation key, so it is passed
                                 // through GetTranslated.
-                                block.Text = this.m_TagState.GetTranslated(PipeFlange.GetFlangeTypeString(flangeType.Type));
+                                block.Text = this.m_Application.GetTranslated(PipeFlange.GetFlangeTypeString(flangeType.Type));
                                 break;
                             case 2:
                                 block.Text = flangeType.Length.ToString();
@@ -626,43 +626,43 @@ namespace Obdanix.MetaPiping.Specification
                     break;
                     
                 case "BellowHeaderItem":
-                    block.Foreground = this._MappingState;
+                    block.Foreground = this.m_HeaderBrush;
                     switch (columnIndex)
                     {
                         case 1:
-                            block.Text = this.m_TagState.GetTranslated("MetaPiping.Simple.Type");
+                            block.Text = this.m_Application.GetTranslated("MetaPiping.Simple.Type");
                             break;
                         case 2:
-                            block.Text = this.m_TagState.GetTranslated("MetaPiping.Simple.Length");
-                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.Length);
+                            block.Text = this.m_Application.GetTranslated("MetaPiping.Simple.Length");
+                            block.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.Length);
                             break;
                         case 3:
-                            block.Text = this.m_TagState.GetTranslated("MetaPiping.Simple.Mass");
-                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.Mass);
+                            block.Text = this.m_Application.GetTranslated("MetaPiping.Simple.Mass");
+                            block.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.Mass);
                             break;
                         case 4:
-                            block.Text = this.m_TagState.GetTranslated("MetaPiping.Special.PressureArea");
-                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.Area);
+                            block.Text = this.m_Application.GetTranslated("MetaPiping.Special.PressureArea");
+                            block.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.Area);
                             break;
                         case 5:
-                            block.Text = this.m_TagState.GetTranslated("MetaPiping.Special.AxialStiffness");
-                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.TranslationStiffness);
+                            block.Text = this.m_Application.GetTranslated("MetaPiping.Special.AxialStiffness");
+                            block.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.TranslationStiffness);
                             break;
                         case 6:
-                            block.Text = this.m_TagState.GetTranslated("MetaPiping.Special.LateralStiffness");
-                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.TranslationStiffness);
+                            block.Text = this.m_Application.GetTranslated("MetaPiping.Special.LateralStiffness");
+                            block.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.TranslationStiffness);
                             break;
                         case 7:
-                            block.Text = this.m_TagState.GetTranslated("MetaPiping.Special.AngularStiffness");
-                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.RotationStiffness);
+                            block.Text = this.m_Application.GetTranslated("MetaPiping.Special.AngularStiffness");
+                            block.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.RotationStiffness);
                             break;
                         case 8:
-                            block.Text = this.m_TagState.GetTranslated("MetaPiping.Special.TorsionalStiffness");
-                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.RotationStiffness);
+                            block.Text = this.m_Application.GetTranslated("MetaPiping.Special.TorsionalStiffness");
+                            block.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.RotationStiffness);
                             break;
                         case 9:
-                            block.Text = this.m_TagState.GetTranslated("Standard.TextBox.Description");
-                            block.ToolTip = this.m_TagState.GetTranslated("MetaPiping.Special.Description");
+                            block.Text = this.m_Application.GetTranslated("Standard.TextBox.Description");
+                            block.ToolTip = this.m_Application.GetTranslated("MetaPiping.Special.Description");
                             break;
                     }
                     break;
@@ -677,7 +677,7 @@ namespace Obdanix.MetaPiping.Specification
                                 block.FontSize = 18;
                                 break;
                             case 1:
-                                block.Text = this.m_TagState.GetTranslated(BellowModel.GetBellowTypeString(bellow.Type));
+                                block.Text = this.m_Application.GetTranslated(BellowModel.GetBellowTypeString(bellow.Type));
                                 break;
                             case 2:
                                 block.Text = bellow.Length.ToString();
@@ -709,25 +709,25 @@ namespace Obdanix.MetaPiping.Specification
                     break;
                     
                 case "SocketHeaderItem":
-                    block.Foreground = this._MappingState;
+                    block.Foreground = this.m_HeaderBrush;
                     switch (columnIndex)
                     {
                         // Socket rows have no Type column, so length starts at index 1 and every
                         // column sits one lower than in the other headers.
                         case 1:
-                            block.Text = this.m_TagState.GetTranslated("MetaPiping.Simple.Length");
-                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.Length);
+                            block.Text = this.m_Application.GetTranslated("MetaPiping.Simple.Length");
+                            block.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.Length);
                             break;
                         case 2:
-                            block.Text = this.m_TagState.GetTranslated("MetaPiping.Simple.Mass");
-                            block.ToolTip = this.m_ValState.Units.GetUnitLabel(UNIT.Mass);
+                            block.Text = this.m_Application.GetTranslated("MetaPiping.Simple.Mass");
+                            block.ToolTip = this.m_Model.Units.GetUnitLabel(UNIT.Mass);
                             break;
                         case 3:
-                            block.Text = this.m_TagState.GetTranslated("MetaPiping.Special.ThicknessFactor");
+                            block.Text = this.m_Application.GetTranslated("MetaPiping.Special.ThicknessFactor");
                             break;
                         case 4:
-                            block.Text = this.m_TagState.GetTranslated("Standard.TextBox.Description");
-                            block.ToolTip = this.m_TagState.GetTranslated("MetaPiping.Special.Description");
+                            block.Text = this.m_Application.GetTranslated("Standard.TextBox.Description");
+                            block.ToolTip = this.m_Application.GetTranslated("MetaPiping.Special.Description");
                             break;
                     }
                     break;
@@ -769,16 +769,16 @@ namespace Obdanix.MetaPiping.Specification
             // row is selected.
             if (this.ShowDialog() == true)
             {
-                switch (this.connectionState)
+                switch (this.m_ComponentType)
                 {
                     case ComponentType.VALVE:
-                        return this.m_CandidateState;
+                        return this.m_SelectedValve;
                     case ComponentType.FLANGE:
-                        return this.m_ProducerState;
+                        return this.m_SelectedFlange;
                     case ComponentType.BELLOW:
-                        return this.annotationState;
+                        return this.m_SelectedBellow;
                     case ComponentType.SOCKET:
-                        return this.filterState;
+                        return this.m_SelectedSocket;
                 }
             }
             
@@ -790,8 +790,8 @@ namespace Obdanix.MetaPiping.Specification
         /// </summary>
         public UNITSYSTEM GetLibraryUnitSystem()
         {
-            if (this.setterState != null)
-                return this.setterState.Units;
+            if (this.m_Library != null)
+                return this.m_Library.Units;
             return UNITSYSTEM.NONE;
         }
         
@@ -814,10 +814,10 @@ namespace Obdanix.MetaPiping.Specification
             // Every click clears all four selections and hides OK before anything is checked. A
             // click on a header, PN row or empty space therefore leaves nothing selected, and OK
             // cannot be pressed until a type row is clicked again.
-            this.m_CandidateState = null;
-            this.m_ProducerState = null;
-            this.annotationState = null;
-            this.filterState = null;
+            this.m_SelectedValve = null;
+            this.m_SelectedFlange = null;
+            this.m_SelectedBellow = null;
+            this.m_SelectedSocket = null;
             this.OKButton.Visibility = Visibility.Hidden;
             
             // Only clicks on a TextBlock can select. Clicks on checkboxes, margins or the grid
@@ -834,14 +834,14 @@ namespace Obdanix.MetaPiping.Specification
             // Only the field for the current component type is set, so ShowModal returns exactly
             // what was clicked. A Tag of another class, such as a pressure item or a header,
             // leaves OK hidden.
-            switch (this.connectionState)
+            switch (this.m_ComponentType)
             {
                 case ComponentType.VALVE:
                     ValveTypeItem item = tag as ValveTypeItem;
 
                     if (item != null)
                     {
-                        this.m_CandidateState = (ValveTypeItem)tag;
+                        this.m_SelectedValve = (ValveTypeItem)tag;
                         this.OKButton.Visibility = Visibility.Visible;
                     }
                     break;
@@ -850,7 +850,7 @@ namespace Obdanix.MetaPiping.Specification
 
                     if (item1 != null)
                     {
-                        this.m_ProducerState = (FlangeTypeItem)tag;
+                        this.m_SelectedFlange = (FlangeTypeItem)tag;
                         this.OKButton.Visibility = Visibility.Visible;
                     }
                     break;
@@ -859,7 +859,7 @@ namespace Obdanix.MetaPiping.Specification
 
                     if (item2 != null)
                     {
-                        this.filterState = (SocketTypeItem)tag;
+                        this.m_SelectedSocket = (SocketTypeItem)tag;
                         this.OKButton.Visibility = Visibility.Visible;
                     }
                     break;
@@ -868,7 +868,7 @@ namespace Obdanix.MetaPiping.Specification
 
                     if (item3 != null)
                     {
-                        this.annotationState = (BellowTypeItem)tag;
+                        this.m_SelectedBellow = (BellowTypeItem)tag;
                         this.OKButton.Visibility = Visibility.Visible;
                     }
                     break;
