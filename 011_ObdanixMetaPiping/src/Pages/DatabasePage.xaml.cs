@@ -18,115 +18,115 @@ namespace Obdanix.MetaPiping.Pages
         public DatabasePage()
         {
             InitializeComponent();
-            m_AlgoInstance = new FileHierarchyPage();
-            m_ItemInstance = new FileHierarchyPage();
-            m_PrototypeInstance = new FileHierarchyPage();
-            accountInstance = new FileHierarchyPage();
-            _DecoratorInstance = new FileHierarchyPage();
-            m_TestsInstance = new Obdanix.MetaPiping.Specification.MaterialPage();
-            m_PrinterInstance = new Obdanix.MetaPiping.Specification.PipingPage();
-            _RoleInstance = new Obdanix.MetaPiping.Specification.ComponentPage();
-            exceptionInstance = new Obdanix.MetaPiping.Specification.SupportPage();
-            creatorInstance = new Obdanix.MetaPiping.Specification.SpectraPage();
-            _ResolverInstance = new BeamDatabasePage();
-            m_PoolInstance = new FastenerDatabasePage();
-            _ObserverInstance = new BoltDatabasePage();
-            _IdentifierInstance = new RatingDatabasePage();
-            _ProxyInstance = new ClampDatabasePage();
+            m_MaterialHierarchyPage = new FileHierarchyPage();
+            m_PipingHierarchyPage = new FileHierarchyPage();
+            m_ComponentHierarchyPage = new FileHierarchyPage();
+            m_SupportHierarchyPage = new FileHierarchyPage();
+            m_SpectraHierarchyPage = new FileHierarchyPage();
+            m_MaterialPage = new Obdanix.MetaPiping.Specification.MaterialPage();
+            m_PipingPage = new Obdanix.MetaPiping.Specification.PipingPage();
+            m_ComponentPage = new Obdanix.MetaPiping.Specification.ComponentPage();
+            m_SupportPage = new Obdanix.MetaPiping.Specification.SupportPage();
+            m_SpectraPage = new Obdanix.MetaPiping.Specification.SpectraPage();
+            m_BeamDatabasePage = new BeamDatabasePage();
+            m_FastenerDatabasePage = new FastenerDatabasePage();
+            m_BoltDatabasePage = new BoltDatabasePage();
+            m_RatingDatabasePage = new RatingDatabasePage();
+            m_ClampDatabasePage = new ClampDatabasePage();
         }
 
-        IObdanixApplication _ReaderInstance;
-        Obdanix.MetaPiping.Specification.SpecificationLibraryViewModel _PolicyInstance;
+        IObdanixApplication m_Application;
+        Obdanix.MetaPiping.Specification.SpecificationLibraryViewModel m_SpecificationLibraryViewModel;
         SolidColorBrush requestInstance;
         Model indexerInstance;
-        bool refInstance;
-        HelpTopic descriptorInstance;
-        FileHierarchyPage m_PrototypeInstance;
-        FileHierarchyPage accountInstance;
-        FileHierarchyPage _DecoratorInstance;
-        FileHierarchyPage m_AlgoInstance;
-        FileHierarchyPage m_ItemInstance;
-        Obdanix.MetaPiping.Specification.ComponentPage _RoleInstance;
-        Obdanix.MetaPiping.Specification.SupportPage exceptionInstance;
-        Obdanix.MetaPiping.Specification.SpectraPage creatorInstance;
-        Obdanix.MetaPiping.Specification.MaterialPage m_TestsInstance;
-        Obdanix.MetaPiping.Specification.PipingPage m_PrinterInstance;
-        BeamDatabasePage _ResolverInstance;
-        FastenerDatabasePage m_PoolInstance;
-        BoltDatabasePage _ObserverInstance;
-        RatingDatabasePage _IdentifierInstance;
-        ClampDatabasePage _ProxyInstance;
+        bool m_IsImperial;
+        HelpTopic m_HelpTopic;
+        FileHierarchyPage m_ComponentHierarchyPage;
+        FileHierarchyPage m_SupportHierarchyPage;
+        FileHierarchyPage m_SpectraHierarchyPage;
+        FileHierarchyPage m_MaterialHierarchyPage;
+        FileHierarchyPage m_PipingHierarchyPage;
+        Obdanix.MetaPiping.Specification.ComponentPage m_ComponentPage;
+        Obdanix.MetaPiping.Specification.SupportPage m_SupportPage;
+        Obdanix.MetaPiping.Specification.SpectraPage m_SpectraPage;
+        Obdanix.MetaPiping.Specification.MaterialPage m_MaterialPage;
+        Obdanix.MetaPiping.Specification.PipingPage m_PipingPage;
+        BeamDatabasePage m_BeamDatabasePage;
+        FastenerDatabasePage m_FastenerDatabasePage;
+        BoltDatabasePage m_BoltDatabasePage;
+        RatingDatabasePage m_RatingDatabasePage;
+        ClampDatabasePage m_ClampDatabasePage;
 
         public void SetApplication(IObdanixApplication application, Obdanix.MetaPiping.Specification.SpecificationLibraryViewModel aSpecificationLibraryViewModel)
         {
-            _ReaderInstance = application;
-            _PolicyInstance = aSpecificationLibraryViewModel;
+            m_Application = application;
+            m_SpecificationLibraryViewModel = aSpecificationLibraryViewModel;
 
             // All database directories below hang off this one folder under the application data
             // directory.
-            string localDataDirectory = Path.Combine(_ReaderInstance.GetDatasDirectory(), Obdanix.Lists.MethodDispatcher.HiddenString(0));
+            string localDataDirectory = Path.Combine(m_Application.GetDatasDirectory(), Obdanix.Lists.MethodDispatcher.HiddenString(0));
 
             // Material, spectra and bolt tabs are shared by both modules, so they stay if either
             // one is licensed.
-            if (_ReaderInstance.CanUseModule(ObdanixModule.MetaPipingProjectGeneration) || _ReaderInstance.CanUseModule(ObdanixModule.MetaPipingTypical))
+            if (m_Application.CanUseModule(ObdanixModule.MetaPipingProjectGeneration) || m_Application.CanUseModule(ObdanixModule.MetaPipingTypical))
             {
-                string algoDatabaseDirectory = Path.Combine(localDataDirectory, Obdanix.Lists.MethodDispatcher.HiddenString(532));
+                string materialDatabaseDirectory = Path.Combine(localDataDirectory, Obdanix.Lists.MethodDispatcher.HiddenString(532));
                 // Each database folder is created on first use so the hierarchy page can list an
                 // empty folder instead of failing.
-                if (!Directory.Exists(algoDatabaseDirectory))
-                {
-                    Directory.CreateDirectory(algoDatabaseDirectory);
-                }
-                // The material page must receive its own application only after the hierarchy page
-                // is wired to its handler; both are set here so a hierarchy selection always has a
-                // configured target.
-                m_AlgoInstance.SetApplication(application, algoDatabaseDirectory, Obdanix.Lists.MethodDispatcher.HiddenString(532), m_TestsInstance.OnEvent);
-                m_TestsInstance.SetApplication(application, _PolicyInstance);
-
-                string materialDatabaseDirectory = Path.Combine(localDataDirectory, Obdanix.Lists.MethodDispatcher.HiddenString(536));
                 if (!Directory.Exists(materialDatabaseDirectory))
                 {
                     Directory.CreateDirectory(materialDatabaseDirectory);
                 }
-                _DecoratorInstance.SetApplication(application, materialDatabaseDirectory, Obdanix.Lists.MethodDispatcher.HiddenString(536), creatorInstance.OnEvent);
-                creatorInstance.SetApplication(application);
-                _ObserverInstance.SetApplication(application);
+                // The material page must receive its own application only after the hierarchy page
+                // is wired to its handler; both are set here so a hierarchy selection always has a
+                // configured target.
+                m_MaterialHierarchyPage.SetApplication(application, materialDatabaseDirectory, Obdanix.Lists.MethodDispatcher.HiddenString(532), m_MaterialPage.OnEvent);
+                m_MaterialPage.SetApplication(application, m_SpecificationLibraryViewModel);
+
+                string spectraDatabaseDirectory = Path.Combine(localDataDirectory, Obdanix.Lists.MethodDispatcher.HiddenString(536));
+                if (!Directory.Exists(spectraDatabaseDirectory))
+                {
+                    Directory.CreateDirectory(spectraDatabaseDirectory);
+                }
+                m_SpectraHierarchyPage.SetApplication(application, spectraDatabaseDirectory, Obdanix.Lists.MethodDispatcher.HiddenString(536), m_SpectraPage.OnEvent);
+                m_SpectraPage.SetApplication(application);
+                m_BoltDatabasePage.SetApplication(application);
             }
             else
             {
                 // Removing the tab leaves its pages unconfigured; later code that touches them,
-                // such as TranslateAll and CancelCode, still reaches them.
+                // such as TranslateAll and InitialiseDatabaseObservers, still reaches them.
                 DatabaseTabControl.Items.Remove(MaterialTab);
                 DatabaseTabControl.Items.Remove(SpectraTab);
                 DatabaseTabControl.Items.Remove(BoltTab);
             }
 
-            if (_ReaderInstance.CanUseModule(ObdanixModule.MetaPipingProjectGeneration))
+            if (m_Application.CanUseModule(ObdanixModule.MetaPipingProjectGeneration))
             {
-                string itemDatabaseDirectory = Path.Combine(localDataDirectory, Obdanix.Lists.MethodDispatcher.HiddenString(540));
-                if (!Directory.Exists(itemDatabaseDirectory))
+                string pipingDatabaseDirectory = Path.Combine(localDataDirectory, Obdanix.Lists.MethodDispatcher.HiddenString(540));
+                if (!Directory.Exists(pipingDatabaseDirectory))
                 {
-                    Directory.CreateDirectory(itemDatabaseDirectory);
+                    Directory.CreateDirectory(pipingDatabaseDirectory);
                 }
-                m_ItemInstance.SetApplication(application, itemDatabaseDirectory, Obdanix.Lists.MethodDispatcher.HiddenString(540), m_PrinterInstance.OnEvent);
-                m_PrinterInstance.SetApplication(application, _PolicyInstance);
+                m_PipingHierarchyPage.SetApplication(application, pipingDatabaseDirectory, Obdanix.Lists.MethodDispatcher.HiddenString(540), m_PipingPage.OnEvent);
+                m_PipingPage.SetApplication(application, m_SpecificationLibraryViewModel);
 
-                string prototypeDatabaseDirectory = Path.Combine(localDataDirectory, Obdanix.Lists.MethodDispatcher.HiddenString(544));
-                if (!Directory.Exists(prototypeDatabaseDirectory))
+                string componentDatabaseDirectory = Path.Combine(localDataDirectory, Obdanix.Lists.MethodDispatcher.HiddenString(544));
+                if (!Directory.Exists(componentDatabaseDirectory))
                 {
-                    Directory.CreateDirectory(prototypeDatabaseDirectory);
+                    Directory.CreateDirectory(componentDatabaseDirectory);
                 }
-                m_PrototypeInstance.SetApplication(application, prototypeDatabaseDirectory, Obdanix.Lists.MethodDispatcher.HiddenString(544), _RoleInstance.OnEvent);
-                _RoleInstance.SetApplication(application);
+                m_ComponentHierarchyPage.SetApplication(application, componentDatabaseDirectory, Obdanix.Lists.MethodDispatcher.HiddenString(544), m_ComponentPage.OnEvent);
+                m_ComponentPage.SetApplication(application);
 
-                string facetDatabaseDirectory = Path.Combine(localDataDirectory, Obdanix.Lists.MethodDispatcher.HiddenString(548));
-                if (!Directory.Exists(facetDatabaseDirectory))
+                string supportDatabaseDirectory = Path.Combine(localDataDirectory, Obdanix.Lists.MethodDispatcher.HiddenString(548));
+                if (!Directory.Exists(supportDatabaseDirectory))
                 {
-                    Directory.CreateDirectory(facetDatabaseDirectory);
+                    Directory.CreateDirectory(supportDatabaseDirectory);
                 }
-                accountInstance.SetApplication(application, facetDatabaseDirectory, Obdanix.Lists.MethodDispatcher.HiddenString(548), exceptionInstance.OnEvent);
-                exceptionInstance.SetApplication(application);
-                _IdentifierInstance.SetApplication(application);
+                m_SupportHierarchyPage.SetApplication(application, supportDatabaseDirectory, Obdanix.Lists.MethodDispatcher.HiddenString(548), m_SupportPage.OnEvent);
+                m_SupportPage.SetApplication(application);
+                m_RatingDatabasePage.SetApplication(application);
             }
             else
             {
@@ -137,11 +137,11 @@ namespace Obdanix.MetaPiping.Pages
                 DatabaseTabControl.Items.Remove(ClampTab);
             }
 
-            if (_ReaderInstance.CanUseModule(ObdanixModule.MetaPipingTypical))
+            if (m_Application.CanUseModule(ObdanixModule.MetaPipingTypical))
             {
-                _ResolverInstance.SetApplication(application);
-                m_PoolInstance.SetApplication(application);
-                _ProxyInstance.SetApplication(application);
+                m_BeamDatabasePage.SetApplication(application);
+                m_FastenerDatabasePage.SetApplication(application);
+                m_ClampDatabasePage.SetApplication(application);
             }
             else
             {
@@ -151,7 +151,7 @@ namespace Obdanix.MetaPiping.Pages
 
             // UpdateImperial checks the same module itself; this guard keeps it from running
             // before UpdateAllListView on pages that were never configured.
-            if (_ReaderInstance.CanUseModule(ObdanixModule.MetaPipingProjectGeneration))
+            if (m_Application.CanUseModule(ObdanixModule.MetaPipingProjectGeneration))
             {
                 UpdateImperial();
             }
@@ -163,50 +163,50 @@ namespace Obdanix.MetaPiping.Pages
         {
             // Every page is translated whatever the licensed modules, including pages whose tabs
             // were removed.
-            m_AlgoInstance.TranslateAll();
-            m_ItemInstance.TranslateAll();
-            m_TestsInstance.TranslateAll();
-            m_PrototypeInstance.TranslateAll();
-            _RoleInstance.TranslateAll();
-            accountInstance.TranslateAll();
-            exceptionInstance.TranslateAll();
-            _DecoratorInstance.TranslateAll();
-            creatorInstance.TranslateAll();
-            _ResolverInstance.TranslateAll();
-            m_PoolInstance.TranslateAll();
-            _ObserverInstance.TranslateAll();
-            _IdentifierInstance.TranslateAll();
-            _ProxyInstance.TranslateAll();
+            m_MaterialHierarchyPage.TranslateAll();
+            m_PipingHierarchyPage.TranslateAll();
+            m_MaterialPage.TranslateAll();
+            m_ComponentHierarchyPage.TranslateAll();
+            m_ComponentPage.TranslateAll();
+            m_SupportHierarchyPage.TranslateAll();
+            m_SupportPage.TranslateAll();
+            m_SpectraHierarchyPage.TranslateAll();
+            m_SpectraPage.TranslateAll();
+            m_BeamDatabasePage.TranslateAll();
+            m_FastenerDatabasePage.TranslateAll();
+            m_BoltDatabasePage.TranslateAll();
+            m_RatingDatabasePage.TranslateAll();
+            m_ClampDatabasePage.TranslateAll();
         }
 
         public void UpdateAllListView()
         {
             // The help topic cached from the last tab selection is restored here, because
             // navigating frames below can change the selection.
-            _ReaderInstance.SetHelpTopic(descriptorInstance);
-            if (_ReaderInstance.CanUseModule(ObdanixModule.MetaPipingProjectGeneration) || _ReaderInstance.CanUseModule(ObdanixModule.MetaPipingTypical))
+            m_Application.SetHelpTopic(m_HelpTopic);
+            if (m_Application.CanUseModule(ObdanixModule.MetaPipingProjectGeneration) || m_Application.CanUseModule(ObdanixModule.MetaPipingTypical))
             {
                 // The guards here mirror those in SetApplication, so a frame is only navigated to
                 // a page that was given an application.
-                DefineCode();
-                AwakeCode();
-                TestCode();
+                NavigateMaterialFrames();
+                NavigateSpectraFrames();
+                NavigateBoltFrame();
             }
-            if (_ReaderInstance.CanUseModule(ObdanixModule.MetaPipingProjectGeneration))
+            if (m_Application.CanUseModule(ObdanixModule.MetaPipingProjectGeneration))
             {
-                InterruptCode();
-                MoveCode();
-                ForgotCode();
+                NavigatePipingFrames();
+                NavigateComponentAndSupportFrames();
+                NavigateRatingFrame();
             }
-            if (_ReaderInstance.CanUseModule(ObdanixModule.MetaPipingTypical))
+            if (m_Application.CanUseModule(ObdanixModule.MetaPipingTypical))
             {
-                CalculateCode();
-                QueryCode();
-                WriteCode();
+                NavigateBeamFrame();
+                NavigateFastenerFrame();
+                NavigateClampFrame();
             }
             // Plug-in tabs are added last, after every built-in frame has been navigated, so
             // built-in tab order is kept.
-            CancelCode();
+            InitialiseDatabaseObservers();
         }
 
         void PublishCode(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
@@ -232,7 +232,7 @@ namespace Obdanix.MetaPiping.Pages
                 {
                     tabFrame = (Frame)selectedDatabaseTab.Content;
 
-                    foreach (IObdanixDatabaseObserver databaseObserver in (_ReaderInstance as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixDatabaseObserver>())
+                    foreach (IObdanixDatabaseObserver databaseObserver in (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixDatabaseObserver>())
                     {
                         // The first plug-in that accepts the tab wins; later observers are not
                         // asked, so plug-in order decides who fills a shared header.
@@ -245,13 +245,13 @@ namespace Obdanix.MetaPiping.Pages
             }
             // The help topic is set from the tab's Name, not its Header, so plug-in tabs (which
             // have no Name) fall through to the default topic.
-            _ReaderInstance.SetHelpTopic(LoginCode(selectedDatabaseTab));
+            m_Application.SetHelpTopic(GetTabHelpTopic(selectedDatabaseTab));
             // The topic is cached so UpdateAllListView can restore the same help context after a
             // rebuild instead of resetting it.
-            descriptorInstance = _ReaderInstance.GetHelpTopic();
+            m_HelpTopic = m_Application.GetHelpTopic();
         }
 
-        HelpTopic LoginCode(TabItem tab)
+        HelpTopic GetTabHelpTopic(TabItem tab)
         {
             // Any tab name that matches none of the branches below, including an empty one, keeps
             // this material topic.
@@ -301,7 +301,7 @@ namespace Obdanix.MetaPiping.Pages
             return descriptor;
         }
 
-        bool MapCode(string tabName)
+        bool HasTab(string tabName)
         {
             bool found = false;
             foreach (TabItem tab in DatabaseTabControl.Items)
@@ -317,37 +317,37 @@ namespace Obdanix.MetaPiping.Pages
             return found;
         }
 
-        void AwakeCode()
+        void NavigateSpectraFrames()
         {
-            SpectraHierarchyFrame.NavigationService.Navigate(_DecoratorInstance);
-            SpectraFrame.NavigationService.Navigate(creatorInstance);
+            SpectraHierarchyFrame.NavigationService.Navigate(m_SpectraHierarchyPage);
+            SpectraFrame.NavigationService.Navigate(m_SpectraPage);
             // Refresh comes after the frames navigate, so the detail page is already shown when
             // the hierarchy raises its first selection.
-            _DecoratorInstance.Refresh();
+            m_SpectraHierarchyPage.Refresh();
         }
 
-        void CalculateCode()
+        void NavigateBeamFrame()
         {
-            BeamFrame.NavigationService.Navigate(_ResolverInstance);
+            BeamFrame.NavigationService.Navigate(m_BeamDatabasePage);
         }
 
-        void CancelCode()
+        void InitialiseDatabaseObservers()
         {
             // Every observer is handed every hierarchy page, including pages whose tabs were
             // removed for lack of a module, so observers must tolerate pages that were never given
             // an application.
-            foreach (IObdanixDatabaseObserver databaseObserver in (_ReaderInstance as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixDatabaseObserver>())
+            foreach (IObdanixDatabaseObserver databaseObserver in (m_Application as IObdanixPluginRegistry).EnumPluginSupportingInterface<IObdanixDatabaseObserver>())
             {
-                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.HiddenString(532), m_AlgoInstance);
-                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.HiddenString(560), m_ItemInstance);
-                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.HiddenString(544), m_PrototypeInstance);
-                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.HiddenString(548), accountInstance);
-                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.HiddenString(536), _DecoratorInstance);
-                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.HiddenString(4), _ResolverInstance.hierarchyPage);
-                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.HiddenString(564), m_PoolInstance.hierarchyPage);
-                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.HiddenString(280), _ObserverInstance.hierarchyPage);
-                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.HiddenString(568), _IdentifierInstance.hierarchyPage);
-                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.HiddenString(356), _ProxyInstance.hierarchyPage);
+                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.HiddenString(532), m_MaterialHierarchyPage);
+                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.HiddenString(560), m_PipingHierarchyPage);
+                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.HiddenString(544), m_ComponentHierarchyPage);
+                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.HiddenString(548), m_SupportHierarchyPage);
+                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.HiddenString(536), m_SpectraHierarchyPage);
+                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.HiddenString(4), m_BeamDatabasePage.hierarchyPage);
+                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.HiddenString(564), m_FastenerDatabasePage.hierarchyPage);
+                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.HiddenString(280), m_BoltDatabasePage.hierarchyPage);
+                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.HiddenString(568), m_RatingDatabasePage.hierarchyPage);
+                databaseObserver.InitialiseDatabaseHierarchyPage(Obdanix.Lists.MethodDispatcher.HiddenString(356), m_ClampDatabasePage.hierarchyPage);
 
                 List<string> tabNameList = databaseObserver.GetDatabaseTabNames();
 
@@ -357,7 +357,7 @@ namespace Obdanix.MetaPiping.Pages
                     {
                         // Null and empty names are skipped; a header must be non-empty to be
                         // matched and selected later.
-                        if (tabName != null && tabName != "" && !MapCode(tabName))
+                        if (tabName != null && tabName != "" && !HasTab(tabName))
                         {
                             // Otherwise, add new tab and map string to it
                             TabItem newTab = new TabItem();
@@ -377,62 +377,62 @@ namespace Obdanix.MetaPiping.Pages
             }
         }
 
-        void DefineCode()
+        void NavigateMaterialFrames()
         {
-            MaterialHierarchyFrame.NavigationService.Navigate(m_AlgoInstance);
-            MaterialFrame.NavigationService.Navigate(m_TestsInstance);
-            m_AlgoInstance.Refresh();
+            MaterialHierarchyFrame.NavigationService.Navigate(m_MaterialHierarchyPage);
+            MaterialFrame.NavigationService.Navigate(m_MaterialPage);
+            m_MaterialHierarchyPage.Refresh();
         }
 
-        void InterruptCode()
+        void NavigatePipingFrames()
         {
-            PipingHierarchyFrame.NavigationService.Navigate(m_ItemInstance);
-            PipingFrame.NavigationService.Navigate(m_PrinterInstance);
-            m_ItemInstance.Refresh();
+            PipingHierarchyFrame.NavigationService.Navigate(m_PipingHierarchyPage);
+            PipingFrame.NavigationService.Navigate(m_PipingPage);
+            m_PipingHierarchyPage.Refresh();
         }
 
-        void MoveCode()
+        void NavigateComponentAndSupportFrames()
         {
-            ComponentHierarchyFrame.NavigationService.Navigate(m_PrototypeInstance);
-            ComponentFrame.NavigationService.Navigate(_RoleInstance);
-            SpringboxHierarchyFrame.NavigationService.Navigate(accountInstance);
-            SpringboxFrame.NavigationService.Navigate(exceptionInstance);
+            ComponentHierarchyFrame.NavigationService.Navigate(m_ComponentHierarchyPage);
+            ComponentFrame.NavigationService.Navigate(m_ComponentPage);
+            SpringboxHierarchyFrame.NavigationService.Navigate(m_SupportHierarchyPage);
+            SpringboxFrame.NavigationService.Navigate(m_SupportPage);
             // Both hierarchy pages are refreshed only after all four frames have navigated, so
             // each selection lands on a visible detail page.
-            m_PrototypeInstance.Refresh();
-            accountInstance.Refresh();
+            m_ComponentHierarchyPage.Refresh();
+            m_SupportHierarchyPage.Refresh();
         }
 
-        void QueryCode()
+        void NavigateFastenerFrame()
         {
-            FastenerFrame.NavigationService.Navigate(m_PoolInstance);
+            FastenerFrame.NavigationService.Navigate(m_FastenerDatabasePage);
         }
 
-        void TestCode()
+        void NavigateBoltFrame()
         {
-            BoltFrame.NavigationService.Navigate(_ObserverInstance);
+            BoltFrame.NavigationService.Navigate(m_BoltDatabasePage);
         }
 
-        void ForgotCode()
+        void NavigateRatingFrame()
         {
-            RatingFrame.NavigationService.Navigate(_IdentifierInstance);
+            RatingFrame.NavigationService.Navigate(m_RatingDatabasePage);
         }
 
-        void WriteCode()
+        void NavigateClampFrame()
         {
-            ClampFrame.NavigationService.Navigate(_ProxyInstance);
+            ClampFrame.NavigationService.Navigate(m_ClampDatabasePage);
         }
 
         public void UpdateImperial()
         {
-            if (_ReaderInstance.CanUseModule(ObdanixModule.MetaPipingProjectGeneration))
+            if (m_Application.CanUseModule(ObdanixModule.MetaPipingProjectGeneration))
             {
                 // The setting counts as imperial only when it converts to exactly 1; any other
                 // number gives false, and text that is not a number makes Convert throw.
-                refInstance = Convert.ToInt32(_ReaderInstance.GetSettingsController().GetSettingValue(Obdanix.Lists.MethodDispatcher.HiddenString(552), Obdanix.Lists.MethodDispatcher.HiddenString(556))) == 1;
+                m_IsImperial = Convert.ToInt32(m_Application.GetSettingsController().GetSettingValue(Obdanix.Lists.MethodDispatcher.HiddenString(552), Obdanix.Lists.MethodDispatcher.HiddenString(556))) == 1;
                 // The piping hierarchy is reloaded so its listed values follow the unit setting
                 // just read.
-                m_ItemInstance.Refresh();
+                m_PipingHierarchyPage.Refresh();
             }
         }
     }
