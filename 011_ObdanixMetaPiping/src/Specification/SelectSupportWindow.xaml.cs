@@ -75,7 +75,7 @@ namespace Obdanix.MetaPiping.Specification
                             _SupportLibraryModel = new SupportLibraryModel();
                             _SupportLibraryModel.LoadFromFile(sPath);
                         }
-                        SearchDispatcher();
+                        RebuildTree();
                     }
                     break;
                 case HierarchyEventType.Directory:
@@ -94,7 +94,7 @@ namespace Obdanix.MetaPiping.Specification
         /// Rebuilds the tree for the library that was just opened, showing only the group for
         /// _SupportType. When no library is loaded, the tree is left empty with no selectable item.
         /// </summary>
-        private void SearchDispatcher()
+        private void RebuildTree()
         {
             // Clearing the tree and _Parent first keeps rows from a previously opened file out of
             // the new tree.
@@ -117,17 +117,17 @@ namespace Obdanix.MetaPiping.Specification
             TreeView.Columns4[0].Width = 200;
             // Column set 4 gets five extra columns, giving six in all. These match the header and
             // item rows that set control types 0 to 5. Adding a lane means adding a column here
-            // and a case in RevertDispatcher.
+            // and a case in InitTextBlock.
             TreeView.Columns4.Add(new TreeviewColumn("56", 100));
             TreeView.Columns4.Add(new TreeviewColumn("56", 100));
             TreeView.Columns4.Add(new TreeviewColumn("56", 100));
             TreeView.Columns4.Add(new TreeviewColumn("56", 100));
             TreeView.Columns4.Add(new TreeviewColumn("56", 300));
             // Removing the handler before adding it keeps exactly one subscription.
-            // SearchDispatcher runs on every Opened event, and a second subscription would fill
+            // RebuildTree runs on every Opened event, and a second subscription would fill
             // each cell twice.
-            TreeView.OnInitTextBlock -= new ExtendedTreeview.InitTextBlockHandler(RevertDispatcher);
-            TreeView.OnInitTextBlock += new ExtendedTreeview.InitTextBlockHandler(RevertDispatcher);
+            TreeView.OnInitTextBlock -= new ExtendedTreeview.InitTextBlockHandler(InitTextBlock);
+            TreeView.OnInitTextBlock += new ExtendedTreeview.InitTextBlockHandler(InitTextBlock);
 
             // The column set chosen here applies to the items created after it. Each switch below
             // must set currentColumns before it builds rows that need another layout.
@@ -271,7 +271,7 @@ namespace Obdanix.MetaPiping.Specification
                             ParentFolderItem3.Items.Add(VariableSerieFolderItem);
 
                             // Series summary row. Its Tag is the series itself, and
-                            // RevertDispatcher reads the series' MinForce and MaxForce from it.
+                            // InitTextBlock reads the series' MinForce and MaxForce from it.
                             ExtendedTreeviewItem VariableSerieFolderItemColumn = new ExtendedTreeviewItem(TreeView, "2576", 1);
                             VariableSerieFolderItemColumn.Tag = VariableSerie;
                             VariableSerieFolderItemColumn.SetControlType(0, ControlType.Text);
@@ -376,18 +376,18 @@ namespace Obdanix.MetaPiping.Specification
         }
         /// <summary>
         /// Fills one cell when the tree creates it. Property is the key the row was built with, and
-        /// Lane is the column index. Each key must match a key used in SearchDispatcher, or the
+        /// Lane is the column index. Each key must match a key used in RebuildTree, or the
         /// cell stays blank. Data rows cast Item.Tag to the model type built for that key, so a key
         /// must never be reused for another Tag type.
         /// </summary>
-        private void RevertDispatcher(ExtendedTreeviewItem Item, TextBlock Control, string Property, int Lane)
+        private void InitTextBlock(ExtendedTreeviewItem Item, TextBlock Control, string Property, int Lane)
         {
             switch (Property)
             {
                 case "60":
                     // Lane 0 of the root row shows a translated label, and lane 1 shows the
                     // library name. This needs _SupportLibraryModel to be non-null, which
-                    // SearchDispatcher guarantees before it creates this row.
+                    // RebuildTree guarantees before it creates this row.
                     Control.Text = Lane == 0 ? _ObdanixApplication.GetTranslated("60") : _SupportLibraryModel.Name;
                     Control.FontWeight = FontWeights.Bold;
                     break;
