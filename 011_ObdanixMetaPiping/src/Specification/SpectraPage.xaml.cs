@@ -12,13 +12,13 @@ namespace Obdanix.MetaPiping.Specification
 
         #region Fields (7) 
 
-        private Obdanix.SDK.IObdanixApplication _InfoState;
-        private Obdanix.MetaPiping.Core.SpectrumLibraryModel m_ContextState;
-        private string _ReaderState;
-        private bool _PolicyState = true;
-        private System.Windows.Media.SolidColorBrush requestState = System.Windows.Media.Brushes.Blue;
-        private System.Windows.Media.SolidColorBrush m_IndexerState = System.Windows.Media.Brushes.Green;
-        private Obdanix.MetaPiping.Core.Model m_RefState = Obdanix.MetaPiping.Specification.Main.AppState;
+        private Obdanix.SDK.IObdanixApplication m_Application;
+        private Obdanix.MetaPiping.Core.SpectrumLibraryModel m_Library;
+        private string m_FilePath;
+        private bool m_IsRefreshing = true;
+        private System.Windows.Media.SolidColorBrush m_HeaderBrush = System.Windows.Media.Brushes.Blue;
+        private System.Windows.Media.SolidColorBrush m_DampingBrush = System.Windows.Media.Brushes.Green;
+        private Obdanix.MetaPiping.Core.Model m_Model = Obdanix.MetaPiping.Specification.Main.AppState;
 
         #endregion Fields 
 
@@ -28,8 +28,8 @@ namespace Obdanix.MetaPiping.Specification
 
         public void SetApplication(Obdanix.SDK.IObdanixApplication aApplication)
         {
-            _InfoState = aApplication;
-            m_ContextState = null;
+            m_Application = aApplication;
+            m_Library = null;
         }
 
         public void TranslateAll()
@@ -45,7 +45,7 @@ namespace Obdanix.MetaPiping.Specification
             {
                 case Obdanix.Controls.HierarchyEventType.Reinit:
                 {
-                    m_ContextState = null;
+                    m_Library = null;
                     ConcatDispatcher();
                 }
                 break;
@@ -59,7 +59,7 @@ namespace Obdanix.MetaPiping.Specification
 
                     if (System.IO.File.Exists(lPath))
                     {
-                        System.Windows.MessageBox.Show(_InfoState.GetTranslated("ID_spectra_page_652"));
+                        System.Windows.MessageBox.Show(m_Application.GetTranslated("ID_spectra_page_652"));
                     }
                     else
                     {
@@ -74,7 +74,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 case Obdanix.Controls.HierarchyEventType.Close:
                 {
-                    m_ContextState = null;
+                    m_Library = null;
                     ConcatDispatcher();
                 }
                 break;
@@ -83,13 +83,13 @@ namespace Obdanix.MetaPiping.Specification
                 {
                     // On Open, aPath is the library file itself. If the file does not exist, the
                     // model stays null and the rebuild leaves the tree empty.
-                    _ReaderState = aPath;
-                    m_ContextState = null;
+                    m_FilePath = aPath;
+                    m_Library = null;
 
-                    if (System.IO.File.Exists(_ReaderState))
+                    if (System.IO.File.Exists(m_FilePath))
                     {
-                        m_ContextState = new Obdanix.MetaPiping.Core.SpectrumLibraryModel();
-                        m_ContextState.LoadFromFile(_ReaderState);
+                        m_Library = new Obdanix.MetaPiping.Core.SpectrumLibraryModel();
+                        m_Library.LoadFromFile(m_FilePath);
                     }
 
                     ConcatDispatcher();
@@ -121,12 +121,12 @@ namespace Obdanix.MetaPiping.Specification
             // The flag stays true for the whole rebuild and is cleared only at the end. While it
             // is true, the change, click and insert handlers ignore events raised as controls are
             // created and filled.
-            _PolicyState = true;
+            m_IsRefreshing = true;
 
             TreeView.MemorizeExpands();
             TreeView.Clear();
 
-            if (m_ContextState != null)
+            if (m_Library != null)
             {
                 Obdanix.Treeview.ExtendedTreeviewItem lTvName;
                 Obdanix.Treeview.ExtendedTreeviewItem lTvUnits;
@@ -254,7 +254,7 @@ namespace Obdanix.MetaPiping.Specification
                 }
                 TreeView.Items.Add(lTvDampings);
 
-                foreach (Obdanix.MetaPiping.Core.SpectrumDamping lDamping in m_ContextState.Dampings)
+                foreach (Obdanix.MetaPiping.Core.SpectrumDamping lDamping in m_Library.Dampings)
                 {
                     TreeView.currentColumns = Obdanix.Treeview.ColumnsIndex.Columns1;
                     Obdanix.Treeview.ExtendedTreeviewItem lTvDamping = new Obdanix.Treeview.ExtendedTreeviewItem(TreeView, "Damping", 1);
@@ -347,7 +347,7 @@ namespace Obdanix.MetaPiping.Specification
             // RestoreExpands runs even when no model is loaded, and it pairs with the
             // MemorizeExpands call at the top, so the expand state survives a rebuild.
             TreeView.RestoreExpands();
-            _PolicyState = false;
+            m_IsRefreshing = false;
         }
 
         private void CompareDispatcher(Obdanix.Treeview.ExtendedTreeviewItem aItem, System.Windows.Controls.TextBlock aText, string aTag, int aIndex)
@@ -356,7 +356,7 @@ namespace Obdanix.MetaPiping.Specification
             {
                 case "Dampings" :
                 {
-                    aText.Text = _InfoState.GetTranslated("ID_spectra_page_147");
+                    aText.Text = m_Application.GetTranslated("ID_spectra_page_147");
                     aText.FontWeight = System.Windows.FontWeights.Bold;
                 }
                 break;
@@ -367,32 +367,32 @@ namespace Obdanix.MetaPiping.Specification
                     {
                         case 0 :
                         {
-                            aText.Text = _InfoState.GetTranslated("ID_spectra_page_132");
+                            aText.Text = m_Application.GetTranslated("ID_spectra_page_132");
                             aText.FontWeight = System.Windows.FontWeights.Bold;
                         }
                         break;
 
                         case 1 :
                         {
-                            aText.Foreground = requestState;
-                            aText.Text = _InfoState.GetTranslated("ID_spectra_page_157");
-                            aText.ToolTip = _InfoState.GetTranslated("ID_spectra_page_166") + " " + m_RefState.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.Length);
+                            aText.Foreground = m_HeaderBrush;
+                            aText.Text = m_Application.GetTranslated("ID_spectra_page_157");
+                            aText.ToolTip = m_Application.GetTranslated("ID_spectra_page_166") + " " + m_Model.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.Length);
                         }
                         break;
 
                         case 2 :
                         {
-                            aText.Foreground = requestState;
-                            aText.Text = _InfoState.GetTranslated("ID_spectra_page_160");
-                            aText.ToolTip = _InfoState.GetTranslated("ID_spectra_page_166") + " " + m_RefState.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.Length);
+                            aText.Foreground = m_HeaderBrush;
+                            aText.Text = m_Application.GetTranslated("ID_spectra_page_160");
+                            aText.ToolTip = m_Application.GetTranslated("ID_spectra_page_166") + " " + m_Model.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.Length);
                         }
                         break;
 
                         case 3 :
                         {
-                            aText.Foreground = requestState;
-                            aText.Text = _InfoState.GetTranslated("ID_spectra_page_163");
-                            aText.ToolTip = _InfoState.GetTranslated("ID_spectra_page_166") + " " + m_RefState.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.Length);
+                            aText.Foreground = m_HeaderBrush;
+                            aText.Text = m_Application.GetTranslated("ID_spectra_page_163");
+                            aText.ToolTip = m_Application.GetTranslated("ID_spectra_page_166") + " " + m_Model.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.Length);
                         }
                         break;
                     }
@@ -401,14 +401,14 @@ namespace Obdanix.MetaPiping.Specification
 
                 case "Name" :
                 {
-                    aText.Text = _InfoState.GetTranslated("Name");
+                    aText.Text = m_Application.GetTranslated("Name");
                     aText.FontWeight = System.Windows.FontWeights.Bold;
                 }
                 break;
 
                 case "Source" :
                 {
-                    aText.Text = _InfoState.GetTranslated("ID_spectra_page_137");
+                    aText.Text = m_Application.GetTranslated("ID_spectra_page_137");
                     aText.FontWeight = System.Windows.FontWeights.Bold;
                 }
                 break;
@@ -453,7 +453,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 case "Damping" :
                 {
-                    aText.Text = _InfoState.GetTranslated("ID_spectra_page_288");
+                    aText.Text = m_Application.GetTranslated("ID_spectra_page_288");
                 }
                 break;
 
@@ -465,27 +465,27 @@ namespace Obdanix.MetaPiping.Specification
                     {
                         case 1 :
                         {
-                            aText.Foreground = requestState;
-                            aText.Text = _InfoState.GetTranslated("ID_spectra_page_352");
+                            aText.Foreground = m_HeaderBrush;
+                            aText.Text = m_Application.GetTranslated("ID_spectra_page_352");
                             aText.ToolTip = "DataHeader";
                         }
                         break;
 
                         case 2 :
                         {
-                            aText.Foreground = requestState;
-                            aText.Text = _InfoState.GetTranslated("ID_spectra_page_356");
-                            aText.ToolTip = m_RefState.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.Acceleration);
+                            aText.Foreground = m_HeaderBrush;
+                            aText.Text = m_Application.GetTranslated("ID_spectra_page_356");
+                            aText.ToolTip = m_Model.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.Acceleration);
                         }
                         break;
 
                         case 5 :
                         {
-                            aText.Foreground = requestState;
+                            aText.Foreground = m_HeaderBrush;
 
                             if(lDamping.Curves.Count > 1)
                             {
-                                aText.Text = _InfoState.GetTranslated("ID_spectra_page_352");
+                                aText.Text = m_Application.GetTranslated("ID_spectra_page_352");
                                 aText.ToolTip = "DataHeader";
                             }
                         }
@@ -493,23 +493,23 @@ namespace Obdanix.MetaPiping.Specification
 
                         case 6 :
                         {
-                            aText.Foreground = requestState;
+                            aText.Foreground = m_HeaderBrush;
 
                             if(lDamping.Curves.Count > 1)
                             {
-                                aText.Text = _InfoState.GetTranslated("ID_spectra_page_356");
-                                aText.ToolTip = m_RefState.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.Acceleration);
+                                aText.Text = m_Application.GetTranslated("ID_spectra_page_356");
+                                aText.ToolTip = m_Model.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.Acceleration);
                             }
                         }
                         break;
 
                         case 9 :
                         {
-                            aText.Foreground = requestState;
+                            aText.Foreground = m_HeaderBrush;
 
                             if(lDamping.Curves.Count > 2)
                             {
-                                aText.Text = _InfoState.GetTranslated("ID_spectra_page_352");
+                                aText.Text = m_Application.GetTranslated("ID_spectra_page_352");
                                 aText.ToolTip = "DataHeader";
                             }
                         }
@@ -517,12 +517,12 @@ namespace Obdanix.MetaPiping.Specification
 
                         case 10 :
                         {
-                            aText.Foreground = requestState;
+                            aText.Foreground = m_HeaderBrush;
 
                             if(lDamping.Curves.Count > 2)
                             {
-                                aText.Text = _InfoState.GetTranslated("ID_spectra_page_356");
-                                aText.ToolTip = m_RefState.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.Acceleration);
+                                aText.Text = m_Application.GetTranslated("ID_spectra_page_356");
+                                aText.ToolTip = m_Model.Units.GetUnitLabel(Obdanix.MetaPiping.Core.UNIT.Acceleration);
                             }
                         }
                         break;
@@ -532,7 +532,7 @@ namespace Obdanix.MetaPiping.Specification
 
                 case "Label" :
                 {
-                    aText.Text = _InfoState.GetTranslated("ID_spectra_page_168");
+                    aText.Text = m_Application.GetTranslated("ID_spectra_page_168");
                 }
                 break;
 
@@ -540,7 +540,7 @@ namespace Obdanix.MetaPiping.Specification
                 {
                     if(aIndex == 0)
                     {
-                        aText.Text = _InfoState.GetTranslated("Units");
+                        aText.Text = m_Application.GetTranslated("Units");
                         aText.FontWeight = System.Windows.FontWeights.Bold;
                     }
                 }
@@ -552,7 +552,7 @@ namespace Obdanix.MetaPiping.Specification
         {
             if (aTag == "Name")
             {
-                aText.Text = m_ContextState.Name;
+                aText.Text = m_Library.Name;
             }
             else if(aTag == "Directions")
             {
@@ -560,26 +560,26 @@ namespace Obdanix.MetaPiping.Specification
                 {
                     case 1 :
                     {
-                        aText.Text = m_ContextState.DX.ToString();
+                        aText.Text = m_Library.DX.ToString();
                     }
                     break;
 
                     case 2 :
                     {
-                        aText.Text = m_ContextState.DY.ToString();
+                        aText.Text = m_Library.DY.ToString();
                     }
                     break;
 
                     case 3 :
                     {
-                        aText.Text = m_ContextState.DZ.ToString();
+                        aText.Text = m_Library.DZ.ToString();
                     }
                     break;
                 }
             }
             else if(aTag == "Damping")
             {
-                aText.Background = m_IndexerState;
+                aText.Background = m_DampingBrush;
 
                 Obdanix.MetaPiping.Core.SpectrumDamping lDamping = (Obdanix.MetaPiping.Core.SpectrumDamping)aItem.Tag;
                 aText.Text = lDamping.Value.ToString();
@@ -663,26 +663,26 @@ namespace Obdanix.MetaPiping.Specification
 
             if(aTag == "Source")
             {
-                aCombo.Items.Add(m_ContextState.SpectrumTypeToString(Obdanix.MetaPiping.Core.SpectrumType.SDRS));
-                aCombo.Items.Add(m_ContextState.SpectrumTypeToString(Obdanix.MetaPiping.Core.SpectrumType.TimeSeries));
-                aCombo.Items.Add(m_ContextState.SpectrumTypeToString(Obdanix.MetaPiping.Core.SpectrumType.GroundAcceleration));
-                aCombo.Items.Add(m_ContextState.SpectrumTypeToString(Obdanix.MetaPiping.Core.SpectrumType.RRS));
-                aCombo.Items.Add(m_ContextState.SpectrumTypeToString(Obdanix.MetaPiping.Core.SpectrumType.AbsoluteAcceleration));
+                aCombo.Items.Add(m_Library.SpectrumTypeToString(Obdanix.MetaPiping.Core.SpectrumType.SDRS));
+                aCombo.Items.Add(m_Library.SpectrumTypeToString(Obdanix.MetaPiping.Core.SpectrumType.TimeSeries));
+                aCombo.Items.Add(m_Library.SpectrumTypeToString(Obdanix.MetaPiping.Core.SpectrumType.GroundAcceleration));
+                aCombo.Items.Add(m_Library.SpectrumTypeToString(Obdanix.MetaPiping.Core.SpectrumType.RRS));
+                aCombo.Items.Add(m_Library.SpectrumTypeToString(Obdanix.MetaPiping.Core.SpectrumType.AbsoluteAcceleration));
 
                 // The combo is filled in the same order as the SpectrumType values, so the enum
                 // value doubles as the selected index. OrderDispatcher relies on the same order
                 // when it casts SelectedIndex back to the type.
-                aCombo.SelectedIndex = (int)m_ContextState.Type;
+                aCombo.SelectedIndex = (int)m_Library.Type;
             }
             else if(aTag == "Units")
             {
-                CommonMethods.OnInitComboBox((int)m_ContextState.Units, aCombo, aTag, aIndex);
+                CommonMethods.OnInitComboBox((int)m_Library.Units, aCombo, aTag, aIndex);
 
                 // The shared model's units follow this library's system, so the unit labels in the
                 // header and reference tooltips match the values shown. Every system other than SI
                 // maps to User.
-                Obdanix.MetaPiping.Core.UNITSYSTEM lUnits = m_ContextState.Units == Obdanix.MetaPiping.Core.UNITSYSTEM.SI ? Obdanix.MetaPiping.Core.UNITSYSTEM.SI : Obdanix.MetaPiping.Core.UNITSYSTEM.User;
-                m_RefState.Units = new Obdanix.MetaPiping.Core.Units(lUnits);
+                Obdanix.MetaPiping.Core.UNITSYSTEM lUnits = m_Library.Units == Obdanix.MetaPiping.Core.UNITSYSTEM.SI ? Obdanix.MetaPiping.Core.UNITSYSTEM.SI : Obdanix.MetaPiping.Core.UNITSYSTEM.User;
+                m_Model.Units = new Obdanix.MetaPiping.Core.Units(lUnits);
 
                 // The unit combo is always disabled here, so OrderDispatcher's Units branch only
                 // runs if the combo is enabled elsewhere.
@@ -911,7 +911,7 @@ namespace Obdanix.MetaPiping.Specification
             // Refreshes set this flag while the tree is rebuilt, so values pushed into controls by
             // the init handlers are not written back to the model or saved to disk. Without this
             // guard, every rebuild would rewrite the file once for each text box.
-            if(_PolicyState)
+            if(m_IsRefreshing)
             {
                 return;
             }
@@ -920,10 +920,10 @@ namespace Obdanix.MetaPiping.Specification
             {
                 case "Name" :
                 {
-                    m_ContextState.Name = aText.Text;
-                    // Every accepted edit saves the whole library to _ReaderState at once; there
+                    m_Library.Name = aText.Text;
+                    // Every accepted edit saves the whole library to m_FilePath at once; there
                     // is no separate save step for page edits.
-                    m_ContextState.SaveToFile(_ReaderState);
+                    m_Library.SaveToFile(m_FilePath);
                 }
                 break;
 
@@ -946,22 +946,22 @@ namespace Obdanix.MetaPiping.Specification
                     {
                         case 1 :
                         {
-                            m_ContextState.DX = lValue;
-                            m_ContextState.SaveToFile(_ReaderState);
+                            m_Library.DX = lValue;
+                            m_Library.SaveToFile(m_FilePath);
                         }
                         break;
 
                         case 2 :
                         {
-                            m_ContextState.DY = lValue;
-                            m_ContextState.SaveToFile(_ReaderState);
+                            m_Library.DY = lValue;
+                            m_Library.SaveToFile(m_FilePath);
                         }
                         break;
 
                         case 3 :
                         {
-                            m_ContextState.DZ = lValue;
-                            m_ContextState.SaveToFile(_ReaderState);
+                            m_Library.DZ = lValue;
+                            m_Library.SaveToFile(m_FilePath);
                         }
                         break;
                     }
@@ -984,14 +984,14 @@ namespace Obdanix.MetaPiping.Specification
                     }
 
                     lDamping.Value = lValue;
-                    m_ContextState.SaveToFile(_ReaderState);
+                    m_Library.SaveToFile(m_FilePath);
                 }
                 break;
 
                 case "Label" :
                 {
                     ((Obdanix.MetaPiping.Core.SpectrumDamping)aItem.Tag).Label = aText.Text;
-                    m_ContextState.SaveToFile(_ReaderState);
+                    m_Library.SaveToFile(m_FilePath);
                 }
                 break;
 
@@ -1076,7 +1076,7 @@ namespace Obdanix.MetaPiping.Specification
                         break;
                     }
 
-                    m_ContextState.SaveToFile(_ReaderState);
+                    m_Library.SaveToFile(m_FilePath);
                 }
                 break;
             }
@@ -1084,7 +1084,7 @@ namespace Obdanix.MetaPiping.Specification
 
         private void OrderDispatcher(Obdanix.Treeview.ExtendedTreeviewItem aItem, System.Windows.Controls.ComboBox aCombo, string aTag, int aIndex)
         {
-            if(_PolicyState)
+            if(m_IsRefreshing)
             {
                 return;
             }
@@ -1093,8 +1093,8 @@ namespace Obdanix.MetaPiping.Specification
             {
                 // The selected index is cast straight back to the enum, so the order of items in
                 // the Source combo must match SpectrumType.
-                m_ContextState.Type = (Obdanix.MetaPiping.Core.SpectrumType)aCombo.SelectedIndex;
-                m_ContextState.SaveToFile(_ReaderState);
+                m_Library.Type = (Obdanix.MetaPiping.Core.SpectrumType)aCombo.SelectedIndex;
+                m_Library.SaveToFile(m_FilePath);
 
                 ConcatDispatcher();
             }
@@ -1103,18 +1103,18 @@ namespace Obdanix.MetaPiping.Specification
                 // Combo index 0 means SI; every other index means the user unit system.
                 Obdanix.MetaPiping.Core.UNITSYSTEM lUser = aCombo.SelectedIndex == 0 ? Obdanix.MetaPiping.Core.UNITSYSTEM.SI : Obdanix.MetaPiping.Core.UNITSYSTEM.User;
 
-                if(lUser != m_ContextState.Units)
+                if(lUser != m_Library.Units)
                 {
                     // The unit system changes only after the user confirms. The model is then
                     // saved and the shared unit labels are rebuilt, so the header and reference
                     // tooltips show the new units.
                     if(System.Windows.MessageBox.Show("ID_word_472644436_ID_428144320_ID_557716732_ID_428144320", "ID_word_37136720_ID_428144320", System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Exclamation) == System.Windows.MessageBoxResult.Yes)
                     {
-                        m_ContextState.Units = lUser;
-                        m_ContextState.SaveToFile(_ReaderState);
+                        m_Library.Units = lUser;
+                        m_Library.SaveToFile(m_FilePath);
 
-                        Obdanix.MetaPiping.Core.UNITSYSTEM lUnits = m_ContextState.Units == Obdanix.MetaPiping.Core.UNITSYSTEM.SI ? Obdanix.MetaPiping.Core.UNITSYSTEM.SI : Obdanix.MetaPiping.Core.UNITSYSTEM.User;
-                        m_RefState.Units = new Obdanix.MetaPiping.Core.Units(lUnits);
+                        Obdanix.MetaPiping.Core.UNITSYSTEM lUnits = m_Library.Units == Obdanix.MetaPiping.Core.UNITSYSTEM.SI ? Obdanix.MetaPiping.Core.UNITSYSTEM.SI : Obdanix.MetaPiping.Core.UNITSYSTEM.User;
+                        m_Model.Units = new Obdanix.MetaPiping.Core.Units(lUnits);
 
                         ConcatDispatcher();
                     }
@@ -1123,7 +1123,7 @@ namespace Obdanix.MetaPiping.Specification
                         // On refusal, the combo goes back to the stored system. The handler runs
                         // again for that change, but it leaves the model as is, because the
                         // selection now matches.
-                        aCombo.SelectedIndex = m_ContextState.Units != Obdanix.MetaPiping.Core.UNITSYSTEM.SI ? 1 : 0;
+                        aCombo.SelectedIndex = m_Library.Units != Obdanix.MetaPiping.Core.UNITSYSTEM.SI ? 1 : 0;
                     }
                 }
             }
@@ -1131,7 +1131,7 @@ namespace Obdanix.MetaPiping.Specification
 
         private void StartDispatcher(Obdanix.Treeview.ExtendedTreeviewItem aItem, System.Windows.Controls.Button aButton, string aTag, int aIndex)
         {
-            if(_PolicyState)
+            if(m_IsRefreshing)
             {
                 return;
             }
@@ -1142,9 +1142,9 @@ namespace Obdanix.MetaPiping.Specification
                 {
                     // A new damping is built from the library's current spectrum type. The model
                     // constructor receives that type to set up the damping.
-                    m_ContextState.Dampings.Add(new Obdanix.MetaPiping.Core.SpectrumDamping(m_ContextState.Type));
+                    m_Library.Dampings.Add(new Obdanix.MetaPiping.Core.SpectrumDamping(m_Library.Type));
 
-                    m_ContextState.SaveToFile(_ReaderState);
+                    m_Library.SaveToFile(m_FilePath);
                     ConcatDispatcher();
                 }
                 break;
@@ -1159,9 +1159,9 @@ namespace Obdanix.MetaPiping.Specification
                         {
                             // Deletion happens only after a Yes answer. The removal is saved at
                             // once and the tree is rebuilt without that damping.
-                            m_ContextState.Dampings.Remove(lDamping);
+                            m_Library.Dampings.Remove(lDamping);
 
-                            m_ContextState.SaveToFile(_ReaderState);
+                            m_Library.SaveToFile(m_FilePath);
                             ConcatDispatcher();
                         }
                     }
@@ -1184,7 +1184,7 @@ namespace Obdanix.MetaPiping.Specification
                             Obdanix.MetaPiping.Core.SpectrumCurve lCurve = lDamping.Curves[0];
                             lCurve.Points.Add(new System.Windows.Point());
 
-                            m_ContextState.SaveToFile(_ReaderState);
+                            m_Library.SaveToFile(m_FilePath);
                             ConcatDispatcher();
                         }
                         break;
@@ -1198,7 +1198,7 @@ namespace Obdanix.MetaPiping.Specification
                                 Obdanix.MetaPiping.Core.SpectrumCurve lCurve = lDamping.Curves[0];
                                 CustomizeDispatcher(lCurve);
 
-                                m_ContextState.SaveToFile(_ReaderState);
+                                m_Library.SaveToFile(m_FilePath);
                                 ConcatDispatcher();
                             }
                         }
@@ -1211,7 +1211,7 @@ namespace Obdanix.MetaPiping.Specification
                                 Obdanix.MetaPiping.Core.SpectrumCurve lCurve = lDamping.Curves[1];
                                 lCurve.Points.Add(new System.Windows.Point());
 
-                                m_ContextState.SaveToFile(_ReaderState);
+                                m_Library.SaveToFile(m_FilePath);
                                 ConcatDispatcher();
                             }
                         }
@@ -1224,7 +1224,7 @@ namespace Obdanix.MetaPiping.Specification
                                 Obdanix.MetaPiping.Core.SpectrumCurve lCurve = lDamping.Curves[1];
                                 CustomizeDispatcher(lCurve);
 
-                                m_ContextState.SaveToFile(_ReaderState);
+                                m_Library.SaveToFile(m_FilePath);
                                 ConcatDispatcher();
                             }
                         }
@@ -1237,7 +1237,7 @@ namespace Obdanix.MetaPiping.Specification
                                 Obdanix.MetaPiping.Core.SpectrumCurve lCurve = lDamping.Curves[2];
                                 lCurve.Points.Add(new System.Windows.Point());
 
-                                m_ContextState.SaveToFile(_ReaderState);
+                                m_Library.SaveToFile(m_FilePath);
                                 ConcatDispatcher();
                             }
                         }
@@ -1250,7 +1250,7 @@ namespace Obdanix.MetaPiping.Specification
                                 Obdanix.MetaPiping.Core.SpectrumCurve lCurve = lDamping.Curves[2];
                                 CustomizeDispatcher(lCurve);
 
-                                m_ContextState.SaveToFile(_ReaderState);
+                                m_Library.SaveToFile(m_FilePath);
                                 ConcatDispatcher();
                             }
                         }
@@ -1299,7 +1299,7 @@ namespace Obdanix.MetaPiping.Specification
                         // tree is rebuilt, so each row's Tag2 index matches the list again.
                         lCurve.Points.RemoveAt(lIndex);
 
-                        m_ContextState.SaveToFile(_ReaderState);
+                        m_Library.SaveToFile(m_FilePath);
                         ConcatDispatcher();
                     }
                 }
@@ -1309,7 +1309,7 @@ namespace Obdanix.MetaPiping.Specification
 
         private void UpdateDispatcher(Obdanix.Treeview.ExtendedTreeviewItem aItem, System.Windows.Controls.Button aButton, string aTag, int aColumnIndex)
         {
-            if(_PolicyState)
+            if(m_IsRefreshing)
             {
                 return;
             }
@@ -1361,7 +1361,7 @@ namespace Obdanix.MetaPiping.Specification
                     lCurve.Points.Insert(lIndex + 1, new System.Windows.Point());
                 }
 
-                m_ContextState.SaveToFile(_ReaderState);
+                m_Library.SaveToFile(m_FilePath);
                 ConcatDispatcher();
             }
         }
