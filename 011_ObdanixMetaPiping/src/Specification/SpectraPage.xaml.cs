@@ -46,7 +46,7 @@ namespace Obdanix.MetaPiping.Specification
                 case Obdanix.Controls.HierarchyEventType.Reinit:
                 {
                     m_Library = null;
-                    ConcatDispatcher();
+                    RebuildTree();
                 }
                 break;
 
@@ -75,7 +75,7 @@ namespace Obdanix.MetaPiping.Specification
                 case Obdanix.Controls.HierarchyEventType.Close:
                 {
                     m_Library = null;
-                    ConcatDispatcher();
+                    RebuildTree();
                 }
                 break;
 
@@ -92,7 +92,7 @@ namespace Obdanix.MetaPiping.Specification
                         m_Library.LoadFromFile(m_FilePath);
                     }
 
-                    ConcatDispatcher();
+                    RebuildTree();
                 }
                 break;
 
@@ -116,7 +116,7 @@ namespace Obdanix.MetaPiping.Specification
 
         // Private Methods (10) 
 
-        private void ConcatDispatcher()
+        private void RebuildTree()
         {
             // The flag stays true for the whole rebuild and is cleared only at the end. While it
             // is true, the change, click and insert handlers ignore events raised as controls are
@@ -135,7 +135,7 @@ namespace Obdanix.MetaPiping.Specification
                 Obdanix.Treeview.ExtendedTreeviewItem lTvSource;
                 Obdanix.Treeview.ExtendedTreeviewItem lTvDampings;
 
-                // These column sets are widened on every rebuild. ConcatDispatcher runs after each
+                // These column sets are widened on every rebuild. RebuildTree runs after each
                 // edit, add, delete, paste and type change, so the calls to Add run again each
                 // time.
                 TreeView.Columns1[0].Width = 150;
@@ -180,23 +180,23 @@ namespace Obdanix.MetaPiping.Specification
 
                 // Each handler is removed before it is added, so repeated rebuilds leave exactly
                 // one subscription per event instead of firing the handler several times.
-                TreeView.OnInitTextBlock -= new Obdanix.Treeview.ExtendedTreeview.InitTextBlockHandler(CompareDispatcher);
-                TreeView.OnInitTextBox -= new Obdanix.Treeview.ExtendedTreeview.InitTextBoxHandler(LogoutDispatcher);
-                TreeView.OnInitComboBox -= new Obdanix.Treeview.ExtendedTreeview.InitComboBoxHandler(PushDispatcher);
-                TreeView.OnInitButton -= new Obdanix.Treeview.ExtendedTreeview.InitButtonHandler(RegisterDispatcher);
-                TreeView.OnTextBoxChanged -= new Obdanix.Treeview.ExtendedTreeview.TextBoxChangedHandler(ReflectDispatcher);
-                TreeView.OnComboBoxChanged -= new Obdanix.Treeview.ExtendedTreeview.ComboBoxChangedHandler(OrderDispatcher);
-                TreeView.OnButtonClick -= new Obdanix.Treeview.ExtendedTreeview.ButtonClickHandler(StartDispatcher);
-                TreeView.OnInsertButtonClick -= new Obdanix.Treeview.ExtendedTreeview.InsertButtonClickHandler(UpdateDispatcher);
+                TreeView.OnInitTextBlock -= new Obdanix.Treeview.ExtendedTreeview.InitTextBlockHandler(InitTextBlock);
+                TreeView.OnInitTextBox -= new Obdanix.Treeview.ExtendedTreeview.InitTextBoxHandler(InitTextBox);
+                TreeView.OnInitComboBox -= new Obdanix.Treeview.ExtendedTreeview.InitComboBoxHandler(InitComboBox);
+                TreeView.OnInitButton -= new Obdanix.Treeview.ExtendedTreeview.InitButtonHandler(InitButton);
+                TreeView.OnTextBoxChanged -= new Obdanix.Treeview.ExtendedTreeview.TextBoxChangedHandler(TextBoxChanged);
+                TreeView.OnComboBoxChanged -= new Obdanix.Treeview.ExtendedTreeview.ComboBoxChangedHandler(ComboBoxChanged);
+                TreeView.OnButtonClick -= new Obdanix.Treeview.ExtendedTreeview.ButtonClickHandler(ButtonClick);
+                TreeView.OnInsertButtonClick -= new Obdanix.Treeview.ExtendedTreeview.InsertButtonClickHandler(InsertButtonClick);
 
-                TreeView.OnInitTextBlock += new Obdanix.Treeview.ExtendedTreeview.InitTextBlockHandler(CompareDispatcher);
-                TreeView.OnInitTextBox += new Obdanix.Treeview.ExtendedTreeview.InitTextBoxHandler(LogoutDispatcher);
-                TreeView.OnInitComboBox += new Obdanix.Treeview.ExtendedTreeview.InitComboBoxHandler(PushDispatcher);
-                TreeView.OnInitButton += new Obdanix.Treeview.ExtendedTreeview.InitButtonHandler(RegisterDispatcher);
-                TreeView.OnTextBoxChanged += new Obdanix.Treeview.ExtendedTreeview.TextBoxChangedHandler(ReflectDispatcher);
-                TreeView.OnComboBoxChanged += new Obdanix.Treeview.ExtendedTreeview.ComboBoxChangedHandler(OrderDispatcher);
-                TreeView.OnButtonClick += new Obdanix.Treeview.ExtendedTreeview.ButtonClickHandler(StartDispatcher);
-                TreeView.OnInsertButtonClick += new Obdanix.Treeview.ExtendedTreeview.InsertButtonClickHandler(UpdateDispatcher);
+                TreeView.OnInitTextBlock += new Obdanix.Treeview.ExtendedTreeview.InitTextBlockHandler(InitTextBlock);
+                TreeView.OnInitTextBox += new Obdanix.Treeview.ExtendedTreeview.InitTextBoxHandler(InitTextBox);
+                TreeView.OnInitComboBox += new Obdanix.Treeview.ExtendedTreeview.InitComboBoxHandler(InitComboBox);
+                TreeView.OnInitButton += new Obdanix.Treeview.ExtendedTreeview.InitButtonHandler(InitButton);
+                TreeView.OnTextBoxChanged += new Obdanix.Treeview.ExtendedTreeview.TextBoxChangedHandler(TextBoxChanged);
+                TreeView.OnComboBoxChanged += new Obdanix.Treeview.ExtendedTreeview.ComboBoxChangedHandler(ComboBoxChanged);
+                TreeView.OnButtonClick += new Obdanix.Treeview.ExtendedTreeview.ButtonClickHandler(ButtonClick);
+                TreeView.OnInsertButtonClick += new Obdanix.Treeview.ExtendedTreeview.InsertButtonClickHandler(InsertButtonClick);
 
                 // currentColumns is set before each item is created, so the item takes the column
                 // layout that is current at that moment. Creation order and layout switches must
@@ -350,7 +350,7 @@ namespace Obdanix.MetaPiping.Specification
             m_IsRefreshing = false;
         }
 
-        private void CompareDispatcher(Obdanix.Treeview.ExtendedTreeviewItem aItem, System.Windows.Controls.TextBlock aText, string aTag, int aIndex)
+        private void InitTextBlock(Obdanix.Treeview.ExtendedTreeviewItem aItem, System.Windows.Controls.TextBlock aText, string aTag, int aIndex)
         {
             switch(aTag)
             {
@@ -548,7 +548,7 @@ namespace Obdanix.MetaPiping.Specification
             }
         }
 
-        private void LogoutDispatcher(Obdanix.Treeview.ExtendedTreeviewItem aItem, System.Windows.Controls.TextBox aText, string aTag, int aIndex)
+        private void InitTextBox(Obdanix.Treeview.ExtendedTreeviewItem aItem, System.Windows.Controls.TextBox aText, string aTag, int aIndex)
         {
             if (aTag == "Name")
             {
@@ -657,7 +657,7 @@ namespace Obdanix.MetaPiping.Specification
             }
         }
 
-        private void PushDispatcher(Obdanix.Treeview.ExtendedTreeviewItem aItem, System.Windows.Controls.ComboBox aCombo, string aTag, int aIndex)
+        private void InitComboBox(Obdanix.Treeview.ExtendedTreeviewItem aItem, System.Windows.Controls.ComboBox aCombo, string aTag, int aIndex)
         {
             aCombo.Items.Clear();
 
@@ -670,7 +670,7 @@ namespace Obdanix.MetaPiping.Specification
                 aCombo.Items.Add(m_Library.SpectrumTypeToString(Obdanix.MetaPiping.Core.SpectrumType.AbsoluteAcceleration));
 
                 // The combo is filled in the same order as the SpectrumType values, so the enum
-                // value doubles as the selected index. OrderDispatcher relies on the same order
+                // value doubles as the selected index. ComboBoxChanged relies on the same order
                 // when it casts SelectedIndex back to the type.
                 aCombo.SelectedIndex = (int)m_Library.Type;
             }
@@ -684,13 +684,13 @@ namespace Obdanix.MetaPiping.Specification
                 Obdanix.MetaPiping.Core.UNITSYSTEM lUnits = m_Library.Units == Obdanix.MetaPiping.Core.UNITSYSTEM.SI ? Obdanix.MetaPiping.Core.UNITSYSTEM.SI : Obdanix.MetaPiping.Core.UNITSYSTEM.User;
                 m_Model.Units = new Obdanix.MetaPiping.Core.Units(lUnits);
 
-                // The unit combo is always disabled here, so OrderDispatcher's Units branch only
+                // The unit combo is always disabled here, so ComboBoxChanged's Units branch only
                 // runs if the combo is enabled elsewhere.
                 aCombo.IsEnabled = false;
             }
         }
 
-        private void RegisterDispatcher(Obdanix.Treeview.ExtendedTreeviewItem aItem, System.Windows.Controls.Button aButton, string aTag, int aIndex)
+        private void InitButton(Obdanix.Treeview.ExtendedTreeviewItem aItem, System.Windows.Controls.Button aButton, string aTag, int aIndex)
         {
             switch(aTag)
             {
@@ -906,7 +906,7 @@ namespace Obdanix.MetaPiping.Specification
             }
         }
 
-        private void ReflectDispatcher(Obdanix.Treeview.ExtendedTreeviewItem aItem, System.Windows.Controls.TextBox aText, string aTag, int aIndex)
+        private void TextBoxChanged(Obdanix.Treeview.ExtendedTreeviewItem aItem, System.Windows.Controls.TextBox aText, string aTag, int aIndex)
         {
             // Refreshes set this flag while the tree is rebuilt, so values pushed into controls by
             // the init handlers are not written back to the model or saved to disk. Without this
@@ -1082,7 +1082,7 @@ namespace Obdanix.MetaPiping.Specification
             }
         }
 
-        private void OrderDispatcher(Obdanix.Treeview.ExtendedTreeviewItem aItem, System.Windows.Controls.ComboBox aCombo, string aTag, int aIndex)
+        private void ComboBoxChanged(Obdanix.Treeview.ExtendedTreeviewItem aItem, System.Windows.Controls.ComboBox aCombo, string aTag, int aIndex)
         {
             if(m_IsRefreshing)
             {
@@ -1096,7 +1096,7 @@ namespace Obdanix.MetaPiping.Specification
                 m_Library.Type = (Obdanix.MetaPiping.Core.SpectrumType)aCombo.SelectedIndex;
                 m_Library.SaveToFile(m_FilePath);
 
-                ConcatDispatcher();
+                RebuildTree();
             }
             else if(aTag == "Units")
             {
@@ -1116,7 +1116,7 @@ namespace Obdanix.MetaPiping.Specification
                         Obdanix.MetaPiping.Core.UNITSYSTEM lUnits = m_Library.Units == Obdanix.MetaPiping.Core.UNITSYSTEM.SI ? Obdanix.MetaPiping.Core.UNITSYSTEM.SI : Obdanix.MetaPiping.Core.UNITSYSTEM.User;
                         m_Model.Units = new Obdanix.MetaPiping.Core.Units(lUnits);
 
-                        ConcatDispatcher();
+                        RebuildTree();
                     }
                     else
                     {
@@ -1129,7 +1129,7 @@ namespace Obdanix.MetaPiping.Specification
             }
         }
 
-        private void StartDispatcher(Obdanix.Treeview.ExtendedTreeviewItem aItem, System.Windows.Controls.Button aButton, string aTag, int aIndex)
+        private void ButtonClick(Obdanix.Treeview.ExtendedTreeviewItem aItem, System.Windows.Controls.Button aButton, string aTag, int aIndex)
         {
             if(m_IsRefreshing)
             {
@@ -1145,7 +1145,7 @@ namespace Obdanix.MetaPiping.Specification
                     m_Library.Dampings.Add(new Obdanix.MetaPiping.Core.SpectrumDamping(m_Library.Type));
 
                     m_Library.SaveToFile(m_FilePath);
-                    ConcatDispatcher();
+                    RebuildTree();
                 }
                 break;
 
@@ -1162,7 +1162,7 @@ namespace Obdanix.MetaPiping.Specification
                             m_Library.Dampings.Remove(lDamping);
 
                             m_Library.SaveToFile(m_FilePath);
-                            ConcatDispatcher();
+                            RebuildTree();
                         }
                     }
                     else if(aIndex == 3)
@@ -1185,7 +1185,7 @@ namespace Obdanix.MetaPiping.Specification
                             lCurve.Points.Add(new System.Windows.Point());
 
                             m_Library.SaveToFile(m_FilePath);
-                            ConcatDispatcher();
+                            RebuildTree();
                         }
                         break;
 
@@ -1196,10 +1196,10 @@ namespace Obdanix.MetaPiping.Specification
                             if(System.Windows.Clipboard.ContainsText())
                             {
                                 Obdanix.MetaPiping.Core.SpectrumCurve lCurve = lDamping.Curves[0];
-                                CustomizeDispatcher(lCurve);
+                                PasteCurve(lCurve);
 
                                 m_Library.SaveToFile(m_FilePath);
-                                ConcatDispatcher();
+                                RebuildTree();
                             }
                         }
                         break;
@@ -1212,7 +1212,7 @@ namespace Obdanix.MetaPiping.Specification
                                 lCurve.Points.Add(new System.Windows.Point());
 
                                 m_Library.SaveToFile(m_FilePath);
-                                ConcatDispatcher();
+                                RebuildTree();
                             }
                         }
                         break;
@@ -1222,10 +1222,10 @@ namespace Obdanix.MetaPiping.Specification
                             if(lDamping.Curves.Count > 1 && System.Windows.Clipboard.ContainsText())
                             {
                                 Obdanix.MetaPiping.Core.SpectrumCurve lCurve = lDamping.Curves[1];
-                                CustomizeDispatcher(lCurve);
+                                PasteCurve(lCurve);
 
                                 m_Library.SaveToFile(m_FilePath);
-                                ConcatDispatcher();
+                                RebuildTree();
                             }
                         }
                         break;
@@ -1238,7 +1238,7 @@ namespace Obdanix.MetaPiping.Specification
                                 lCurve.Points.Add(new System.Windows.Point());
 
                                 m_Library.SaveToFile(m_FilePath);
-                                ConcatDispatcher();
+                                RebuildTree();
                             }
                         }
                         break;
@@ -1248,10 +1248,10 @@ namespace Obdanix.MetaPiping.Specification
                             if(lDamping.Curves.Count > 2 && System.Windows.Clipboard.ContainsText())
                             {
                                 Obdanix.MetaPiping.Core.SpectrumCurve lCurve = lDamping.Curves[2];
-                                CustomizeDispatcher(lCurve);
+                                PasteCurve(lCurve);
 
                                 m_Library.SaveToFile(m_FilePath);
-                                ConcatDispatcher();
+                                RebuildTree();
                             }
                         }
                         break;
@@ -1300,14 +1300,14 @@ namespace Obdanix.MetaPiping.Specification
                         lCurve.Points.RemoveAt(lIndex);
 
                         m_Library.SaveToFile(m_FilePath);
-                        ConcatDispatcher();
+                        RebuildTree();
                     }
                 }
                 break;
             }
         }
 
-        private void UpdateDispatcher(Obdanix.Treeview.ExtendedTreeviewItem aItem, System.Windows.Controls.Button aButton, string aTag, int aColumnIndex)
+        private void InsertButtonClick(Obdanix.Treeview.ExtendedTreeviewItem aItem, System.Windows.Controls.Button aButton, string aTag, int aColumnIndex)
         {
             if(m_IsRefreshing)
             {
@@ -1362,11 +1362,11 @@ namespace Obdanix.MetaPiping.Specification
                 }
 
                 m_Library.SaveToFile(m_FilePath);
-                ConcatDispatcher();
+                RebuildTree();
             }
         }
 
-        private void CustomizeDispatcher(Obdanix.MetaPiping.Core.SpectrumCurve aCurve)
+        private void PasteCurve(Obdanix.MetaPiping.Core.SpectrumCurve aCurve)
         {
             // Pasting replaces the whole curve. The old points are cleared before the clipboard is
             // read, so a clipboard with no usable lines leaves the curve empty.
