@@ -53,7 +53,7 @@ namespace Obdanix.MetaPiping.Specification
         /// </summary>
         public bool OnEvent(string aPath, HierarchyEventType aEventType)
         {
-            bool state = true;
+            bool result = true;
             
             string path = default;
             
@@ -78,7 +78,7 @@ namespace Obdanix.MetaPiping.Specification
                 case HierarchyEventType.REMOVE:
                     // Only files may be removed; directories are refused. File.GetAttributes
                     // throws if the path no longer exists.
-                    state = !((File.GetAttributes(aPath) & FileAttributes.Directory) == FileAttributes.Directory);
+                    result = !((File.GetAttributes(aPath) & FileAttributes.Directory) == FileAttributes.Directory);
                     break;
                 case HierarchyEventType.OPEN_FILES:
                     path = aPath;
@@ -95,18 +95,18 @@ namespace Obdanix.MetaPiping.Specification
                         {
                             // An empty DN accepts the file. Otherwise the library must contain
                             // that DN for the current component type.
-                            state = (this.m_PipeDN == "") ||
+                            result = (this.m_PipeDN == "") ||
                                     lib.ContainsDN(this.m_ComponentType, this.m_PipeDN);
                         }
                         else
                         {
-                            state = false;
+                            result = false;
                         }
                     }
                     break;
             }
             
-            return state;
+            return result;
         }
         
         /// <summary>
@@ -451,20 +451,20 @@ namespace Obdanix.MetaPiping.Specification
                     switch (this.m_ComponentType)
                     {
                         case ComponentType.VALVE:
-                            ValvePressionItem model = (ValvePressionItem)caller.Tag;
-                            block.Text = model.PN;
+                            ValvePressionItem valvePression = (ValvePressionItem)caller.Tag;
+                            block.Text = valvePression.PN;
                             break;
                         case ComponentType.FLANGE:
-                            FlangePressionItem item = (FlangePressionItem)caller.Tag;
-                            block.Text = item.PN;
+                            FlangePressionItem flangePression = (FlangePressionItem)caller.Tag;
+                            block.Text = flangePression.PN;
                             break;
                         case ComponentType.BELLOW:
-                            BellowPressionItem context = (BellowPressionItem)caller.Tag;
-                            block.Text = context.PN;
+                            BellowPressionItem bellowPression = (BellowPressionItem)caller.Tag;
+                            block.Text = bellowPression.PN;
                             break;
                         case ComponentType.SOCKET:
-                            SocketPressionItem i = (SocketPressionItem)caller.Tag;
-                            block.Text = i.PN;
+                            SocketPressionItem socketPression = (SocketPressionItem)caller.Tag;
+                            block.Text = socketPression.PN;
                             break;
                     }
                     break;
